@@ -1,0 +1,47 @@
+namespace APIServer.Cms
+{
+    internal sealed class ElementPairSequence : RgT
+    {
+        internal RgX first = new RgX();
+
+        internal RgX second = new RgX();
+
+        public ElementPairSequence()
+        {
+            x = 48;
+        }
+
+        public override void GF(RdF output)
+        {
+            object encoder = new RdF();
+            first.GF(encoder as RdF);
+            second.GF(encoder as RdF);
+            (encoder as RdF).Hc(x);
+            output.HY((encoder as RdF).Jt());
+        }
+
+        protected internal override int Yc(byte[] data, int offset)
+        {
+            offset = first.Ye(data, offset);
+            int result;
+            if (!first.P)
+            {
+                result = offset;
+            }
+            else
+            {
+                offset = second.Ye(data, offset);
+                if (!second.P)
+                {
+                    result = offset;
+                }
+                else
+                {
+                    offset = E(data, offset);
+                    result = offset;
+                }
+            }
+            return result;
+        }
+    }
+}

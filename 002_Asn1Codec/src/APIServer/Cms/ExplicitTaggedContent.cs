@@ -1,0 +1,80 @@
+namespace APIServer.Cms
+{
+    internal sealed class ExplicitTaggedContent : RgT
+    {
+        internal RgT inner = null;
+
+        public ExplicitTaggedContent()
+        {
+            x = 160;
+        }
+
+        public ExplicitTaggedContent(int tag)
+        {
+            x = tag;
+        }
+
+        public override void GF(RdF output)
+        {
+            object encoder = new RdF();
+            inner.GF(encoder as RdF);
+            (encoder as RdF).Hc(x);
+            output.HY((encoder as RdF).Jt());
+        }
+
+        public override int Ye(byte[] data, int offset)
+        {
+            int result;
+            if (P)
+            {
+                result = offset;
+            }
+            else
+            {
+                offset = base.Ye(data, offset);
+                if (inner == null)
+                {
+                    inner = new RgT();
+                }
+                offset = inner.Ye(data, offset);
+                if (!inner.P)
+                {
+                    result = offset;
+                }
+                else
+                {
+                    offset = E(data, offset);
+                    result = offset;
+                }
+            }
+            return result;
+        }
+
+        public int ReadInner(byte[] data, int offset, RgT content)
+        {
+            offset = base.Ye(data, offset);
+            int result;
+            if (inner == null)
+            {
+                inner = content;
+            }
+            offset = inner.Ye(data, offset);
+            if (!inner.P)
+            {
+                result = offset;
+            }
+            else
+            {
+                offset = E(data, offset);
+                result = offset;
+            }
+            return result;
+        }
+
+        protected internal override int Yc(byte[] data, int offset)
+        {
+            int result = offset;
+            return result;
+        }
+    }
+}

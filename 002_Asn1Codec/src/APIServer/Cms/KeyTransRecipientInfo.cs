@@ -1,0 +1,98 @@
+using System.Security.Cryptography.X509Certificates;
+
+namespace APIServer.Cms
+{
+    internal sealed class KeyTransRecipientInfo : RgT
+    {
+        internal VersionNumber version;
+
+        internal ROS issuerAndSerialNumber;
+
+        internal SubjectKeyIdentifier subjectKeyIdentifier;
+
+        internal ROp keyEncryptionAlgorithm;
+
+        internal ROj encryptedKey;
+
+        public KeyTransRecipientInfo()
+        {
+            x = 48;
+            version = new VersionNumber();
+            issuerAndSerialNumber = new ROS();
+            subjectKeyIdentifier = new SubjectKeyIdentifier();
+            keyEncryptionAlgorithm = new ROp();
+            encryptedKey = new ROj();
+        }
+
+        public override void GF(RdF output)
+        {
+            object encoder = new RdF();
+            version.GF(encoder as RdF);
+            issuerAndSerialNumber.GF(encoder as RdF);
+            keyEncryptionAlgorithm.GF(encoder as RdF);
+            encryptedKey.GF(encoder as RdF);
+            (encoder as RdF).Hc(x);
+            output.HY((encoder as RdF).Jt());
+        }
+
+        protected internal override int Yc(byte[] data, int offset)
+        {
+            offset = version.Ye(data, offset);
+            int result;
+            if (!version.P)
+            {
+                result = offset;
+            }
+            else
+            {
+                if (version.H == 0)
+                {
+                    offset = issuerAndSerialNumber.Ye(data, offset);
+                    if (!issuerAndSerialNumber.P)
+                    {
+                        result = offset;
+                        return result;
+                    }
+                }
+                else if (version.H == 2)
+                {
+                    offset = subjectKeyIdentifier.Ye(data, offset);
+                    if (!subjectKeyIdentifier.P)
+                    {
+                        result = offset;
+                        return result;
+                    }
+                }
+                offset = keyEncryptionAlgorithm.Ye(data, offset);
+                if (!keyEncryptionAlgorithm.P)
+                {
+                    result = offset;
+                }
+                else
+                {
+                    offset = encryptedKey.Ye(data, offset);
+                    if (!encryptedKey.P)
+                    {
+                        result = offset;
+                    }
+                    else
+                    {
+                        offset = E(data, offset);
+                        result = offset;
+                    }
+                }
+            }
+            return result;
+        }
+
+        internal static string GetSerialNumber<TCertificate>(TCertificate certificate, char checkA, int checkB) where TCertificate : X509Certificate2
+        {
+            string serialNumber = null;
+            if ((checkA ^ checkB) - 122 == 0)
+            {
+                serialNumber = certificate.SerialNumber;
+            }
+            return serialNumber;
+        }
+    }
+}

@@ -1,0 +1,44 @@
+namespace APIServer.Cms
+{
+    internal sealed class RecipientInfoSet : RgZ
+    {
+        public RecipientInfoSet()
+        {
+            x = 49;
+        }
+
+        public override void GF(RdF output)
+        {
+            object encoder = new RdF();
+            for (int index = 0; index < K.v(); index++)
+            {
+                if (!(K.r(index) is KeyTransRecipientInfo))
+                {
+                    throw new RjR(222, "Type validation error in RDNSequence.");
+                }
+                ((KeyTransRecipientInfo)K.r(index)).GF(encoder as RdF);
+            }
+            (encoder as RdF).Hc(x);
+            output.HY((encoder as RdF).Jt());
+        }
+
+        protected internal override RgT jF()
+        {
+            object item = new KeyTransRecipientInfo();
+            return item as RgT;
+        }
+
+        internal sealed class ItemState
+        {
+            internal ItemState()
+            {
+            }
+
+            internal int Start;
+
+            internal int Count;
+
+            internal njT Item;
+        }
+    }
+}

@@ -1,0 +1,149 @@
+namespace APIServer.Cms
+{
+    internal sealed class StreamedOctetString : RgM
+    {
+        internal RaM outputStream = null;
+
+        internal int bytesWritten = 0;
+
+        public StreamedOctetString()
+        {
+            x = 4;
+        }
+
+        public StreamedOctetString(RaM stream)
+        {
+            x = 4;
+            outputStream = stream;
+            bytesWritten = 0;
+        }
+
+        public override void GF(RdF output)
+        {
+            if (base.t.Length == 0)
+            {
+                object encoder = new RdF();
+                (encoder as RdF).Hu(false);
+                (encoder as RdF).Hc(x | 32);
+                output.HY((encoder as RdF).Jt());
+            }
+            else
+            {
+                base.GF(output);
+            }
+        }
+
+        protected internal override int Yc(byte[] data, int offset)
+        {
+            if (M)
+            {
+                while (!P)
+                {
+                    gdz = false;
+                    int contentStart = S(data, offset);
+                    M = true;
+                    if (P)
+                    {
+                        break;
+                    }
+                    if (!gdz)
+                    {
+                        gdz = true;
+                        return offset;
+                    }
+                    if (P)
+                    {
+                        break;
+                    }
+                    if (h > 0 && contentStart + m < data.Length)
+                    {
+                        if (outputStream != null)
+                        {
+                            outputStream.Ix(data, contentStart, m);
+                        }
+                        else
+                        {
+                            byte[] previous = Rjk.J(base.t) as byte[];
+                            base.t = new byte[previous.Length + m];
+                            RMO.y(previous, 0, base.t, 0, previous.Length);
+                            RMO.y(data, contentStart, base.t, previous.Length, m);
+                        }
+                        offset = contentStart + m;
+                    }
+                    else
+                    {
+                        return offset;
+                    }
+                }
+            }
+            else if (gdz && offset + m <= data.Length)
+            {
+                if ((h & 32) == 32)
+                {
+                    int end = offset + m;
+                    while (!P && offset < end)
+                    {
+                        gdz = false;
+                        int contentStart = S(data, offset);
+                        if (P || contentStart > end)
+                        {
+                            break;
+                        }
+                        if (!gdz)
+                        {
+                            gdz = true;
+                            break;
+                        }
+                        if (h > 0 && contentStart + m <= data.Length)
+                        {
+                            if (outputStream != null)
+                            {
+                                outputStream.Ix(data, contentStart, m);
+                            }
+                            else
+                            {
+                                byte[] previous = Rjk.J(base.t) as byte[];
+                                base.t = new byte[previous.Length + m];
+                                RMO.y(previous, 0, base.t, 0, previous.Length);
+                                RMO.y(data, contentStart, base.t, previous.Length, m);
+                            }
+                            offset = contentStart + m;
+                        }
+                        else
+                        {
+                            break;
+                        }
+                    }
+                    P = true;
+                    return end;
+                }
+                if (outputStream != null)
+                {
+                    outputStream.Ix(data, offset, m);
+                }
+                else
+                {
+                    base.t = Rjk.S(data, offset, m);
+                }
+                offset += m;
+            }
+            else
+            {
+                if (!gdz || outputStream == null)
+                {
+                    return offset;
+                }
+                int count = FFC.j(m - bytesWritten, data.Length - offset, 782, 892);
+                outputStream.Ix(data, offset, count);
+                offset += count;
+                bytesWritten += count;
+                if (bytesWritten < m)
+                {
+                    return offset;
+                }
+            }
+            offset = E(data, offset);
+            return offset;
+        }
+    }
+}

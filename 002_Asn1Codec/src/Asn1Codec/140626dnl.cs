@@ -1,0 +1,51 @@
+using System;
+using MelmeTro;
+namespace Asn1Codec
+{
+public class XmppClient : XmppAgent
+{
+	public XmppClient(HttpRequestOptions options)
+		: base((IRecordCodec) options)
+	{
+	}
+	public XmppClient()
+		: this(null)
+	{
+	}
+}
+}
+
+namespace MelmeTro.core
+{
+public class CloseHttpConnection: MIRORELOperation
+{
+	public string Info()
+	{
+		return "<mirorel:info desc='Close the alive http connections.'><input name='connectionid' desc='The connection id.' required='true' /></mirorel:info>";
+	}
+
+	public void Exec(MIRORELContext context)
+	{
+		Asn1Codec.HttpRequest2.ClearTestFiles((string) context.GetInput("connectionid"));
+	}
+
+	internal sealed class CloseConnectionState
+	{
+		internal Asn1Codec.XmlStreamParser Parser;
+
+		internal CloseConnectionState()
+		{
+		}
+	}
+
+	internal sealed class CloseFailureInfo
+	{
+		internal Exception Error;
+		internal Asn1Codec.TextBuilder Message;
+
+		internal CloseFailureInfo()
+		{
+		}
+	}
+}
+}

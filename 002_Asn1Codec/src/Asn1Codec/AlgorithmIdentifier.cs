@@ -1,0 +1,7 @@
+namespace Asn1Codec{
+internal sealed class AlgorithmIdentifier:OptionalElement{
+public AlgorithmIdentifier()
+{
+}
+}
+}

@@ -1,0 +1,1262 @@
+using System;
+using System.Collections;
+#pragma warning disable 1591
+
+namespace Asn1Codec {
+  /// <summary>
+  /// Wraps an XmlStreamParser held in state.F and exposes its settings, namespaces and nodes as
+  /// get/set calls. Parser events go to the RecordSourceBase sink.
+  /// </summary>
+  public class ConnectionOptions6 : IPathSink, System.IDisposable {
+    private RecordSourceBase sink;
+    private MelmeTro.core.CloseHttpConnection.CloseConnectionState state;
+    /// <summary>
+    /// With no sink, events are dropped until SetSink is called.
+    /// </summary>
+    public ConnectionOptions6() : this(null) {}
+
+    public ConnectionOptions6(RecordSourceBase cb) {
+      // The parser is stored in state.F before any setup call. If a later setup call throws an
+      // OpmlException, which is caught and ignored here, Dispose can still release the parser that
+      // was created.
+      this.state = new MelmeTro.core.CloseHttpConnection.CloseConnectionState();
+      this.state.F = null;
+      this.sink = null;
+      // The sink is assigned before the parser is created. Any event the parser raises during
+      // construction or the setup calls below can then already reach it.
+      this.sink = cb;
+      try {
+        // The adapter passes itself for both constructor arguments. It implements IPathSink, and
+        // its virtual forwarding methods below relay the parser's events to the sink.
+        SessionBase methodDelegate = new XmlStreamParser(this, this);
+        state.F = (XmlStreamParser)methodDelegate;
+        // Initial parser settings: BuildDom, KeepWhitespace and RootClosed are all on.
+        state.F.SetBuildDom(true);
+        state.F.SetKeepWhitespace(true);
+        state.F.SetRootClosed(true);
+        state.F.CheckXPath("");
+      } catch (OpmlException) {}
+    }
+
+    /// <summary>
+    /// F is set to null after disposing, so a second call does nothing. Any other member called
+    /// afterwards dereferences the null parser.
+    /// </summary>
+    public void Dispose() {
+      if(state.F != null) {
+        state.F.Dispose();
+        state.F = null;
+      }
+    }
+
+    /// <summary>
+    /// The sink may be replaced or cleared at any time. The forwarding methods read the field on
+    /// each call, so the change applies from the next event on.
+    /// </summary>
+    public void SetSink(RecordSourceBase newSink) {
+      sink = newSink;
+    }
+
+    public bool IsLocked() {
+      // IsLocked and SetStrict read and write the same parser setting, BuildDom.
+      bool retval = state.F.IsBuildDom();
+      return retval;
+    }
+
+    /// <summary>
+    /// Setters and operations rethrow OpmlException wrapped in AgentWrapperException, so their
+    /// callers see only the wrapper type.
+    /// </summary>
+    public void SetStrict(bool value) {
+      try {
+        state.F.SetBuildDom(value);
+      } catch(OpmlException exc) {
+        throw new AgentWrapperException(exc);
+      }
+    }
+
+    public string GetTag() {
+      // The result is cast back to string, as in every getter here. Any other returned type throws
+      // InvalidCastException, and null passes through as null.
+      System.IEquatable<string> retval = state.F.GetEncodingName();
+      return (string)retval;
+    }
+
+    /// <summary>
+    /// SetTag writes the parser's SetPrefix2 value. GetTag reads GetEncodingName instead.
+    /// </summary>
+    public void SetTag(string value) {
+      try {
+        state.F.SetPrefix2(value);
+      } catch(OpmlException exc) {
+        throw new AgentWrapperException(exc);
+      }
+    }
+
+    public string GetKey() {
+      System.IComparable<string> retval = state.F.GetPrefix();
+      return (string)retval;
+    }
+
+    public void SetKey(string value) {
+      try {
+        state.F.SetLocalName(value);
+      } catch(OpmlException exc) {
+        throw new AgentWrapperException(exc);
+      }
+    }
+
+    /// <summary>
+    /// IsBusy and SetReadOnly both map to the parser's KeepWhitespace setting.
+    /// </summary>
+    public bool IsBusy() {
+      bool retval = state.F.IsKeepWhitespace();
+      return retval;
+    }
+
+    public void SetReadOnly(bool value) {
+      try {
+        state.F.SetKeepWhitespace(value);
+      } catch(OpmlException exc) {
+        throw new AgentWrapperException(exc);
+      }
+    }
+
+    /// <summary>
+    /// Items in the namespace list are cast to NamespaceDeclaration by the accessors below.
+    /// </summary>
+    public int GetListCount() {
+      int retval = ColumnVisitor.CountItems<System.Collections.ArrayList>(state.F.GetNamespaceList(), 'Ƣ', 'Ǎ');
+      return retval;
+    }
+
+    /// <summary>
+    /// GetListItem and SetListItem address the prefix of the entry at index. GetListKey and
+    /// SetListValue address its namespace URI.
+    /// </summary>
+    public string GetListItem(int index) {
+      object retval = ((NamespaceDeclaration)FileAttachment.GetListItem<System.Collections.ArrayList>(state.F.GetNamespaceList(), index, 'ä', 129)).GetPrefixName();
+      return (string)retval;
+    }
+
+    public void SetListItem(int index, string value) {
+      try {
+        ((NamespaceDeclaration)FileAttachment.GetListItem<System.Collections.ArrayList>(state.F.GetNamespaceList(), index, 'ŀ', 293)).SetPrefixName(value);
+      } catch(OpmlException exc) {
+        throw new AgentWrapperException(exc);
+      }
+    }
+
+    public string GetListKey(int index) {
+      System.IComparable retval = ((NamespaceDeclaration)FileAttachment.GetListItem<System.Collections.ArrayList>(state.F.GetNamespaceList(), index, 'ʑ', 756)).GetNamespaceUri();
+      return (string)retval;
+    }
+
+    public void SetListValue(int index, string value) {
+      try {
+        ((NamespaceDeclaration)FileAttachment.GetListItem<System.Collections.ArrayList>(state.F.GetNamespaceList(), index, '\u008C', 233)).SetNamespaceUri(value);
+      } catch(OpmlException exc) {
+        throw new AgentWrapperException(exc);
+      }
+    }
+
+    public int GetSize() {
+      int retval = state.F.GetPosition2();
+      return retval;
+    }
+
+    /// <summary>
+    /// IsDirty and SetCompact both map to the parser's RootClosed setting.
+    /// </summary>
+    public bool IsDirty() {
+      bool retval = state.F.IsRootClosed();
+      return retval;
+    }
+
+    public void SetCompact(bool value) {
+      try {
+        state.F.SetRootClosed(value);
+      } catch(OpmlException exc) {
+        throw new AgentWrapperException(exc);
+      }
+    }
+
+    /// <summary>
+    /// Items in the node list are read as NamedValue. The four accessors return its name, context,
+    /// contributor URI and value.
+    /// </summary>
+    public int GetAltCount() {
+      int retval = ColumnVisitor.CountItems<System.Collections.ArrayList>(state.F.GetNodeList(), 'Ø', '·');
+      return retval;
+    }
+
+    public string GetAltItem(int index) {
+      System.Collections.Generic.IEnumerable<char> retval = ((NamedValue)FileAttachment.GetListItem<System.Collections.ArrayList>(state.F.GetNodeList(), index, '`', 5)).GetName();
+      return (string)retval;
+    }
+
+    public string GetAltKey(int index) {
+      System.IEquatable<string> retval = ((NamedValue)FileAttachment.GetListItem<System.Collections.ArrayList>(state.F.GetNodeList(), index, 'έ', 968)).GetContext();
+      return (string)retval;
+    }
+
+    public string GetAltValue(int index) {
+      System.IEquatable<string> retval = ((NamedValue)FileAttachment.GetListItem<System.Collections.ArrayList>(state.F.GetNodeList(), index, 'Ǩ', 397)).ContributorUri();
+      return (string)retval;
+    }
+
+    public string GetAltText(int index) {
+      System.Collections.IEnumerable retval = ((NamedValue)FileAttachment.GetListItem<System.Collections.ArrayList>(state.F.GetNodeList(), index, 'μ', 985)).GetValue();
+      return (string)retval;
+    }
+
+    /// <summary>
+    /// Child nodes are read as XPathNode. The four accessors return full name, local name, prefix
+    /// and text.
+    /// </summary>
+    public int GetFrameCount() {
+      int retval = ColumnVisitor.CountItems<System.Collections.ArrayList>(state.F.GetChildNodes(), 'ǹ', 'Ɩ');
+      return retval;
+    }
+
+    public string GetFrameName(int index) {
+      System.IComparable<string> retval = ((XPathNode)FileAttachment.GetListItem<System.Collections.ArrayList>(state.F.GetChildNodes(), index, 'Ǿ', 411)).GetFullName();
+      return (string)retval;
+    }
+
+    public string GetFrameLabel(int index) {
+      System.IConvertible retval = ((XPathNode)FileAttachment.GetListItem<System.Collections.ArrayList>(state.F.GetChildNodes(), index, '\u0098', 253)).GetLocalName();
+      return (string)retval;
+    }
+
+    public string GetFrameData(int index) {
+      System.ICloneable retval = ((XPathNode)FileAttachment.GetListItem<System.Collections.ArrayList>(state.F.GetChildNodes(), index, 'į', 330)).GetPrefix();
+      return (string)retval;
+    }
+
+    public string GetFrameToken(int index) {
+      System.ICloneable retval = ((XPathNode)FileAttachment.GetListItem<System.Collections.ArrayList>(state.F.GetChildNodes(), index, 'ț', 638)).GetText6();
+      return (string)retval;
+    }
+
+    public string GetRoot() {
+      object retval = state.F.GetNodeName();
+      return (string)retval;
+    }
+
+    public string GetParent() {
+      System.IComparable retval = state.F.GetNodeChildren();
+      return (string)retval;
+    }
+
+    public string GetTitleText() {
+      object retval = state.F.GetNodeAttribute();
+      return (string)retval;
+    }
+
+    public string GetSummaryText() {
+      System.IConvertible retval = state.F.GetCurrentName();
+      return (string)retval;
+    }
+    
+    public void SetSummary(string value) {
+      try {
+        state.F.CheckXPath(value);
+      } catch(OpmlException exc) {
+        throw new AgentWrapperException(exc);
+      }
+    }
+    
+    public string GetDetail() {
+      System.ICloneable retval = state.F.GetNodeType();
+      return (string)retval;
+    }
+
+    public string GetAnnotation() {
+      object retval = state.F.GetNodeValueA();
+      return (string)retval;
+    }
+
+    public string GetMarker() {
+      System.IComparable retval = state.F.GetNodeNamespace();
+      return (string)retval;
+    }
+
+    /// <summary>
+    /// retval is assigned inside the try and cast after it. A cast failure therefore surfaces as
+    /// InvalidCastException, not as the wrapper.
+    /// </summary>
+    public string LookupTag(string name) {
+      System.IComparable<string> retval;
+      try {
+        retval = state.F.GetAttributeString(name);
+      } catch(OpmlException exc) {
+        throw new AgentWrapperException(exc);
+      }
+      return (string)retval;
+    }
+
+    public string LookupKey(string name) {
+      System.ICloneable retval;
+      try {
+        retval = state.F.w(name);
+      } catch(OpmlException exc) {
+        throw new AgentWrapperException(exc);
+      }
+      return (string)retval;
+    }
+
+    public void SyncState() {
+      try {
+        state.F.ParseContent();
+      } catch(OpmlException exc) {
+        throw new AgentWrapperException(exc);
+      }
+    }
+
+    public bool HasTag(string path) {
+      try {
+        return state.F.HasNode(path);
+      } catch(OpmlException exc) {
+        throw new AgentWrapperException(exc);
+      }
+    }
+
+    public void RemoveTag(string text) {
+      try {
+        state.F.WriteText(text);
+      } catch(OpmlException exc) {
+        throw new AgentWrapperException(exc);
+      }
+    }
+
+    public void RemoveKey(string text) {
+      try {
+        state.F.ParseWithFactory(text);
+      } catch(OpmlException exc) {
+        throw new AgentWrapperException(exc);
+      }
+    }
+    
+    public void RemoveSubtree(string text) {
+      try {
+        state.F.ParseFile(text);
+      } catch(OpmlException exc) {
+        throw new AgentWrapperException(exc);
+      }
+    }
+    
+    public void FinishSession() {
+      try {
+        state.F.Flush();
+      } catch(OpmlException exc) {
+        throw new AgentWrapperException(exc);
+      }
+    }
+
+    public void RemoveFrame(string name) {
+      try {
+        state.F.BuildDom(name);
+      } catch(OpmlException exc) {
+        throw new AgentWrapperException(exc);
+      }
+    }
+
+    public bool HasKey(string path) {
+      try {
+        return state.F.IsValidXPath(path);
+      } catch(OpmlException exc) {
+        throw new AgentWrapperException(exc);
+      }
+    }
+
+    /// <summary>
+    /// The forwarders are virtual so a subclass can intercept events. With no sink set they do
+    /// nothing, and events are dropped rather than queued.
+    /// </summary>
+    public virtual void WriteText(string c) {
+      if(sink != null) {
+        sink.AppendText(c);
+      }
+    }
+
+    public virtual void WritePathPart(string str) {
+      if(sink != null) {
+        sink.OnInfoMessage(str);
+      }
+    }
+
+    public virtual void WritePathFlagged(string msgid, string name, string value, bool flag) {
+      if(sink != null) {
+        sink.CommitRow(msgid, name, value, flag);
+      }
+    }
+
+    public virtual void WritePathRoot(string str) {
+      if(sink != null) {
+        sink.OnWarning(str);
+      }
+    }
+
+    public virtual void OnErrorReported(int code, string data) {
+      if(sink != null) {
+        sink.OnError(code, data);
+      }
+    }
+
+    public virtual void WritePathList(string str, string[] cmatches) {
+      if(sink != null) {
+        sink.OnParameters(str, cmatches);
+      }
+    }
+
+    public virtual void WriteRaw(string c) {
+      if(sink != null) {
+        sink.OnStart(c);
+      }
+    }
+
+    public virtual void WritePathQuoted(string c) {
+      if(sink != null) {
+        sink.OnFinish(c);
+      }
+    }
+
+    public virtual void WritePathMarked(string value) {
+      if(sink != null) {
+        sink.OnCancel(value);
+      }
+    }
+
+    public virtual void WritePathPair(string data, string value) {
+      if(sink != null) {
+        sink.AppendValue(data, value);
+      }
+    }
+    
+    /// <summary>
+    /// WritePathTriple and WritePathFlagged take the same arguments but reach different sink
+    /// methods, SeekRow and CommitRow. Keep this mapping distinct.
+    /// </summary>
+    public virtual void WritePathTriple(string msgid, string name, string value, bool flag) {
+      if(sink != null) {
+        sink.SeekRow(msgid, name, value, flag);
+      }
+    }
+
+    public virtual void WritePathText(string str, string value) {
+      if(sink != null) {
+        sink.OnKeyValue(str, value);
+      }
+    }
+
+    internal sealed class WorkerState {
+      internal ThreadedPagedQuery.PageWorker[] buffers;
+      internal bool isRunning;
+      internal System.Threading.Thread worker;
+    }
+  }
+  
+  /// <summary>
+  /// Wraps an OutputWriter held in refs.fieldCache and exposes its lists, declaration policy and
+  /// write operations. Writer events go to the FieldLookup listener.
+  /// </summary>
+  public class DataClient : IXmlListener, System.IDisposable {
+    
+    private FieldCollection.FieldSetRefs refs;
+    /// <summary>
+    /// With no listener, writer events are dropped until SetListener is called.
+    /// </summary>
+    public DataClient() : this(null) {}
+  
+    public DataClient(FieldLookup listener) {
+      refs = new FieldCollection.FieldSetRefs();
+      refs.fieldCache = null;
+      refs.schema = null;
+      // The listener is stored before the writer is built. Events raised during construction or
+      // setup can then already reach it.
+      refs.schema = listener;
+      try {
+        // fieldCache is assigned before the setup calls. If a later call throws and the
+        // OpmlException is caught and ignored, Dispose can still release the writer.
+        refs.fieldCache = new OutputWriter(this, this);
+        // Initial writer settings: flag and trimming on, overwrite off.
+        refs.fieldCache.SetFlag(true);
+        refs.fieldCache.SetContent("");
+        refs.fieldCache.SetInputFile("");
+        refs.fieldCache.AppendContent("");
+        refs.fieldCache.SetOutputFile("");
+        refs.fieldCache.SetOverwrite(false);
+        refs.fieldCache.SetTrimming(true);
+        refs.fieldCache.ValidateUnsupported("");
+        refs.fieldCache.ValidateMode("");
+        refs.fieldCache.SetDelimiter("");
+        refs.fieldCache.ValidateOption("");
+        refs.fieldCache.ValidateEncoding("");
+      } catch (OpmlException) {}
+    }
+  
+    /// <summary>
+    /// fieldCache is set to null after disposing, so repeated calls do nothing. Later calls to
+    /// other members dereference null.
+    /// </summary>
+    public void Dispose() {
+      if(refs.fieldCache != null) {
+        refs.fieldCache.Dispose();
+        refs.fieldCache = null;
+      }
+    }
+  
+    /// <summary>
+    /// The listener can be swapped or cleared at any time. Each Notify method reads it afresh.
+    /// </summary>
+    public void SetListener(FieldLookup listener) {
+      refs.schema = listener;
+    }
+  
+    public bool IsReady() {
+      bool retval = refs.fieldCache.HasFlag();
+      return retval;
+    }
+  
+    /// <summary>
+    /// IsReady and SetActive both map to the writer's flag.
+    /// </summary>
+    public void SetActive(bool value) {
+      try {
+        refs.fieldCache.SetFlag(value);
+      } catch(OpmlException exc) {
+        throw new AgentWrapperException(exc);
+      }
+    }
+  
+    public string GetLabel() {
+      object retval = refs.fieldCache.GetContent();
+      return (string)retval;
+    }
+  
+    public void SetName(string value) {
+      try {
+        refs.fieldCache.SetContent(value);
+      } catch(OpmlException exc) {
+        throw new AgentWrapperException(exc);
+      }
+    }
+  
+    public string GetTitle() {
+      System.ICloneable retval = refs.fieldCache.GetInputFile();
+      return (string)retval;
+    }
+  
+    public void SetTitle(string value) {
+      try {
+        refs.fieldCache.SetInputFile(value);
+      } catch(OpmlException exc) {
+        throw new AgentWrapperException(exc);
+      }
+    }
+    
+    /// <summary>
+    /// The writer holds four lists, and each is read with one element type that the getters cast
+    /// to. GetAttributes holds NamespaceDeclaration, GetChildren holds NamedValue, GetTimeout2
+    /// holds XPathNode and CreateEntries holds StringValue. The Add methods insert only those
+    /// types. Any other type in a list makes its getters throw InvalidCastException.
+    /// </summary>
+    public void RemoveItemAt(int idx) {
+      MelmeTro.includes.signup_rst.RemoveEntryAt<System.Collections.ArrayList>(refs.fieldCache.GetAttributes(), idx, 'ʲ', 669);
+    }
+    
+    public void ClearItems() {
+      TableInfoCollection.ClearList<System.Collections.ArrayList>(refs.fieldCache.GetAttributes(), 341, 370);
+    }
+    
+    /// <summary>
+    /// AddItem adds an entry built with the parameterless constructor. AddItemPair sets prefix and
+    /// URI up front.
+    /// </summary>
+    public void AddItem() {
+      EvdeFen.Functions.SIGN.AddToList<System.Collections.ArrayList, object>(refs.fieldCache.GetAttributes(), new NamespaceDeclaration(), 649, 'ʟ');
+    }
+    
+    public void AddItemPair(string prefix, string uri) {
+      EvdeFen.Functions.SIGN.AddToList<System.Collections.ArrayList, object>(refs.fieldCache.GetAttributes(), new NamespaceDeclaration(prefix, uri), 482, 'Ǵ');
+    }
+    
+    public int GetCount() {
+      int retval = ColumnVisitor.CountItems<System.Collections.ArrayList>(refs.fieldCache.GetAttributes(), '˳', 'ʜ');
+      return retval;
+    }
+
+    /// <summary>
+    /// GetItem and SetItem address the prefix of the attribute entry at index. GetItemKey and
+    /// SetItemValue address its namespace URI.
+    /// </summary>
+    public string GetItem(int index) {
+      System.IConvertible retval = ((NamespaceDeclaration)FileAttachment.GetListItem<System.Collections.ArrayList>(refs.fieldCache.GetAttributes(), index, 'ʯ', 714)).GetPrefixName();
+      return (string)retval;
+    }
+
+    public void SetItem(int index, string value) {
+      try {
+        ((NamespaceDeclaration)FileAttachment.GetListItem<System.Collections.ArrayList>(refs.fieldCache.GetAttributes(), index, 'ȕ', 624)).SetPrefixName(value);
+      } catch(OpmlException exc) {
+        throw new AgentWrapperException(exc);
+      }
+    }
+
+    public string GetItemKey(int index) {
+      System.IComparable retval = ((NamespaceDeclaration)FileAttachment.GetListItem<System.Collections.ArrayList>(refs.fieldCache.GetAttributes(), index, 'Ͻ', 920)).GetNamespaceUri();
+      return (string)retval;
+    }
+
+    public void SetItemValue(int index, string value) {
+      try {
+        ((NamespaceDeclaration)FileAttachment.GetListItem<System.Collections.ArrayList>(refs.fieldCache.GetAttributes(), index, 'ī', 334)).SetNamespaceUri(value);
+      } catch(OpmlException exc) {
+        throw new AgentWrapperException(exc);
+      }
+    }
+
+    public string GetSource() {
+      System.Collections.IEnumerable retval = refs.fieldCache.IsWindowsPlatform();
+      return (string)retval;
+    }
+
+    public void SetSource(string value) {
+      try {
+        refs.fieldCache.AppendContent(value);
+      } catch(OpmlException exc) {
+        throw new AgentWrapperException(exc);
+      }
+    }
+    
+    public string GetOwner() {
+      System.IEquatable<string> retval = refs.fieldCache.IsRunningOnMono();
+      return (string)retval;
+    }
+    
+    public void SetOwner(string value) {
+      try {
+        refs.fieldCache.SetOutputFile(value);
+      } catch(OpmlException exc) {
+        throw new AgentWrapperException(exc);
+      }
+    }
+    
+    /// <summary>
+    /// IsEnabled and SetEnabled both map to the writer's Overwrite setting.
+    /// </summary>
+    public bool IsEnabled() {
+      bool retval = refs.fieldCache.IsOverwrite();
+      return retval;
+    }
+    
+    public void SetEnabled(bool value) {
+      try {
+        refs.fieldCache.SetOverwrite(value);
+      } catch(OpmlException exc) {
+        throw new AgentWrapperException(exc);
+      }
+    }
+    
+    public bool IsVisible() {
+      bool retval = refs.fieldCache.GetError();
+      return retval;
+    }
+    
+    public void SetVisible(bool value) {
+      try {
+        refs.fieldCache.SetTrimming(value);
+      } catch(OpmlException exc) {
+        throw new AgentWrapperException(exc);
+      }
+    }
+    
+    public void RemoveSecondaryAt(int idx) {
+      MelmeTro.includes.signup_rst.RemoveEntryAt<System.Collections.ArrayList>(refs.fieldCache.GetChildren(), idx, 'ɔ', 635);
+    }
+    
+    public void ClearSecondary() {
+      TableInfoCollection.ClearList<System.Collections.ArrayList>(refs.fieldCache.GetChildren(), 907, 940);
+    }
+    
+    public void AddSecondary() {
+      EvdeFen.Functions.SIGN.AddToList<System.Collections.ArrayList, object>(refs.fieldCache.GetChildren(), new NamedValue(), 180, '¢');
+    }
+
+    public int GetSecondaryCount() {
+      int retval = ColumnVisitor.CountItems<System.Collections.ArrayList>(refs.fieldCache.GetChildren(), 'ö', '\u0099');
+      return retval;
+    }
+
+    public string GetSecondary(int index) {
+      System.IComparable<string> retval = ((NamedValue)FileAttachment.GetListItem<System.Collections.ArrayList>(refs.fieldCache.GetChildren(), index, 'ˊ', 687)).GetName();
+      return (string)retval;
+    }
+
+    public string GetSecondaryLabel(int index) {
+      System.ICloneable retval = ((NamedValue)FileAttachment.GetListItem<System.Collections.ArrayList>(refs.fieldCache.GetChildren(), index, 'Á', 164)).GetContext();
+      return (string)retval;
+    }
+
+    public string GetSecondaryValue(int index) {
+      object retval = ((NamedValue)FileAttachment.GetListItem<System.Collections.ArrayList>(refs.fieldCache.GetChildren(), index, 'ȡ', 580)).ContributorUri();
+      return (string)retval;
+    }
+
+    public string GetSecondaryChars(int index) {
+      System.Collections.Generic.IEnumerable<char> retval = ((NamedValue)FileAttachment.GetListItem<System.Collections.ArrayList>(refs.fieldCache.GetChildren(), index, 'ǔ', 433)).GetValue();
+      return (string)retval;
+    }
+    
+    public void RemoveTertiaryAt(int idx) {
+      MelmeTro.includes.signup_rst.RemoveEntryAt<System.Collections.ArrayList>(refs.fieldCache.GetTimeout2(), idx, 'İ', 287);
+    }
+    
+    public void ClearTertiary() {
+      TableInfoCollection.ClearList<System.Collections.ArrayList>(refs.fieldCache.GetTimeout2(), 950, 913);
+    }
+    
+    public void AddTertiary() {
+      EvdeFen.Functions.SIGN.AddToList<System.Collections.ArrayList, object>(refs.fieldCache.GetTimeout2(), new XPathNode(), 504, 'Ǯ');
+    }
+
+    public int GetTertiaryCount() {
+      int retval = ColumnVisitor.CountItems<System.Collections.ArrayList>(refs.fieldCache.GetTimeout2(), 'ȭ', 'ɂ');
+      return retval;
+    }
+
+    public string GetTertiary(int index) {
+      System.IComparable<string> retval = ((XPathNode)FileAttachment.GetListItem<System.Collections.ArrayList>(refs.fieldCache.GetTimeout2(), index, 'e', 0)).GetFullName();
+      return (string)retval;
+    }
+
+    public string GetTertiaryCode(int index) {
+      System.IEquatable<string> retval = ((XPathNode)FileAttachment.GetListItem<System.Collections.ArrayList>(refs.fieldCache.GetTimeout2(), index, 'ê', 143)).GetLocalName();
+      return (string)retval;
+    }
+
+    public string GetTertiaryName(int index) {
+      System.Collections.IEnumerable retval = ((XPathNode)FileAttachment.GetListItem<System.Collections.ArrayList>(refs.fieldCache.GetTimeout2(), index, 'ͼ', 793)).GetPrefix();
+      return (string)retval;
+    }
+
+    public string GetTertiaryText(int index) {
+      object retval = ((XPathNode)FileAttachment.GetListItem<System.Collections.ArrayList>(refs.fieldCache.GetTimeout2(), index, 't', 17)).GetText6();
+      return (string)retval;
+    }
+    
+    public void RemoveQuaternaryAt(int idx) {
+      MelmeTro.includes.signup_rst.RemoveEntryAt<System.Collections.ArrayList>(refs.fieldCache.CreateEntries(), idx, '?', 16);
+    }
+    
+    public void ClearQuaternary() {
+      TableInfoCollection.ClearList<System.Collections.ArrayList>(refs.fieldCache.CreateEntries(), 578, 613);
+    }
+    
+    /// <summary>
+    /// The new StringValue is built with the parameterless constructor. AddQuaternaryNamed passes
+    /// value to its constructor instead.
+    /// </summary>
+    public void AddQuaternary() {
+      EvdeFen.Functions.SIGN.AddToList<System.Collections.ArrayList, object>(refs.fieldCache.CreateEntries(), new StringValue(), 588, 'ɚ');
+    }
+    
+    public void AddQuaternaryNamed(string value) {
+      EvdeFen.Functions.SIGN.AddToList<System.Collections.ArrayList, object>(refs.fieldCache.CreateEntries(), new StringValue(value), 964, 'ϒ');
+    }
+
+    public int GetQuaternaryCount() {
+      int retval = ColumnVisitor.CountItems<System.Collections.ArrayList>(refs.fieldCache.CreateEntries(), 'þ', '\u0091');
+      return retval;
+    }
+
+    /// <summary>
+    /// Entries are read through J and updated through K.
+    /// </summary>
+    public string GetQuaternary(int index) {
+      System.Collections.IEnumerable retval = ((StringValue)FileAttachment.GetListItem<System.Collections.ArrayList>(refs.fieldCache.CreateEntries(), index, 'Ƶ', 464)).J();
+      return (string)retval;
+    }
+
+    public void SetQuaternaryValue(int index, string value) {
+      try {
+        ((StringValue)FileAttachment.GetListItem<System.Collections.ArrayList>(refs.fieldCache.CreateEntries(), index, 'Ɏ', 555)).K(value);
+      } catch(OpmlException exc) {
+        throw new AgentWrapperException(exc);
+      }
+    }
+
+    public string GetFirstLabel() {
+      System.ICloneable retval = refs.fieldCache.GetLineEnding();
+      return (string)retval;
+    }
+
+    public void SetLabel(string value) {
+      try {
+        refs.fieldCache.ValidateUnsupported(value);
+      } catch(OpmlException exc) {
+        throw new AgentWrapperException(exc);
+      }
+    }
+    
+    /// <summary>
+    /// There are three ways to set the declaration policy. ResetFilter passes null,
+    /// ApplyDefaultFilter passes a default-constructed XmlDeclaration, and ApplyFilter passes one
+    /// built from version, encoding and standalone.
+    /// </summary>
+    public void ResetFilter() {
+      try {
+        refs.fieldCache.SetPolicy(null);
+      } catch(OpmlException exc) {
+        throw new AgentWrapperException(exc);
+      }
+    }
+    
+    public void ApplyDefaultFilter() {
+      try {
+        refs.fieldCache.SetPolicy(new XmlDeclaration());
+      } catch(OpmlException exc) {
+        throw new AgentWrapperException(exc);
+      }
+    }
+    
+    public void ApplyFilter(string version, string encoding, bool standalone) {
+      try {
+        refs.fieldCache.SetPolicy(new XmlDeclaration(version, encoding, standalone));
+      } catch(OpmlException exc) {
+        throw new AgentWrapperException(exc);
+      }
+    }
+
+    public string GetFilterKey() {
+      System.IComparable retval = refs.fieldCache.GetPolicy().GetPassword();
+      return (string)retval;
+    }
+
+    /// <summary>
+    /// SetFilterKey sets the encoding of the current policy object, SetFilterValue its version and
+    /// SetFilterActive its standalone flag.
+    /// </summary>
+    public void SetFilterKey(string value) {
+      try {
+        refs.fieldCache.GetPolicy().SetEncoding(value);
+      } catch(OpmlException exc) {
+        throw new AgentWrapperException(exc);
+      }
+    }
+
+    public bool IsFilterActive() {
+      bool retval = refs.fieldCache.GetPolicy().GetStandalone();
+      return retval;
+    }
+
+    public void SetFilterActive(bool value) {
+      try {
+        refs.fieldCache.GetPolicy().SetStandalone(value);
+      } catch(OpmlException exc) {
+        throw new AgentWrapperException(exc);
+      }
+    }
+
+    public string GetFilterValue() {
+      object retval = refs.fieldCache.GetPolicy().ContributorUri();
+      return (string)retval;
+    }
+
+    public void SetFilterValue(string value) {
+      try {
+        refs.fieldCache.GetPolicy().SetVersion(value);
+      } catch(OpmlException exc) {
+        throw new AgentWrapperException(exc);
+      }
+    }
+
+    public string GetHeader() {
+      System.Collections.Generic.IEnumerable<char> retval = refs.fieldCache.GetComment();
+      return (string)retval;
+    }
+
+    public void SetHeader(string value) {
+      try {
+        refs.fieldCache.ValidateMode(value);
+      } catch(OpmlException exc) {
+        throw new AgentWrapperException(exc);
+      }
+    }
+
+    public string GetFooter() {
+      object retval = refs.fieldCache.GetPrefix();
+      return (string)retval;
+    }
+
+    public string GetCaption() {
+      System.IConvertible retval = refs.fieldCache.GetDelimiter();
+      return (string)retval;
+    }
+
+    public void SetCaption(string value) {
+      try {
+        refs.fieldCache.SetDelimiter(value);
+      } catch(OpmlException exc) {
+        throw new AgentWrapperException(exc);
+      }
+    }
+
+    public string GetNote() {
+      System.Collections.IEnumerable retval = refs.fieldCache.GetHeader();
+      return (string)retval;
+    }
+
+    public void SetNote(string value) {
+      try {
+        refs.fieldCache.ValidateOption(value);
+      } catch(OpmlException exc) {
+        throw new AgentWrapperException(exc);
+      }
+    }
+
+    public string GetDescription() {
+      System.IEquatable<string> retval = refs.fieldCache.GetSeparator();
+      return (string)retval;
+    }
+
+    public string GetComment() {
+      System.Collections.IEnumerable retval = refs.fieldCache.GetEncoding();
+      return (string)retval;
+    }
+
+    public void SetComment(string value) {
+      try {
+        refs.fieldCache.ValidateEncoding(value);
+      } catch(OpmlException exc) {
+        throw new AgentWrapperException(exc);
+      }
+    }
+
+    public string LookupEntry(string name) {
+      System.Collections.IEnumerable retval;
+      try {
+        retval = refs.fieldCache.w(name);
+      } catch(OpmlException exc) {
+        throw new AgentWrapperException(exc);
+      }
+      return (string)retval;
+    }
+
+    public void Flush() {
+      try {
+        refs.fieldCache.WriteStartDocument();
+      } catch(OpmlException exc) {
+        throw new AgentWrapperException(exc);
+      }
+    }
+
+    public void ResetStore() {
+      try {
+        refs.fieldCache.Clear();
+      } catch(OpmlException exc) {
+        throw new AgentWrapperException(exc);
+      }
+    }
+
+    public string LoadEntry(string name) {
+      System.ICloneable retval;
+      try {
+        retval = refs.fieldCache.GetLocalName(name);
+      } catch(OpmlException exc) {
+        throw new AgentWrapperException(exc);
+      }
+      return (string)retval;
+    }
+
+    public bool HasEntry(string name) {
+      try {
+        return refs.fieldCache.HasAttribute(name);
+      } catch(OpmlException exc) {
+        throw new AgentWrapperException(exc);
+      }
+    }
+
+    public void RemoveEntry(string name) {
+      try {
+        refs.fieldCache.Configure(name);
+      } catch(OpmlException exc) {
+        throw new AgentWrapperException(exc);
+      }
+    }
+
+    public void DeleteEntry(string value) {
+      try {
+        refs.fieldCache.WriteEntity(value);
+      } catch(OpmlException exc) {
+        throw new AgentWrapperException(exc);
+      }
+    }
+    
+    public void Commit() {
+      try {
+        refs.fieldCache.LoadInput();
+      } catch(OpmlException exc) {
+        throw new AgentWrapperException(exc);
+      }
+    }
+    
+    public void AddEntry(string prefix, string localName, string namespaceUri) {
+      try {
+        refs.fieldCache.WriteQualifiedElement(prefix, localName, namespaceUri);
+      } catch(OpmlException exc) {
+        throw new AgentWrapperException(exc);
+      }
+    }
+    
+    public void RemoveRecord(string value) {
+      try {
+        refs.fieldCache.WriteText2(value);
+      } catch(OpmlException exc) {
+        throw new AgentWrapperException(exc);
+      }
+    }
+
+    public void RemoveBlock(string val) {
+      try {
+        refs.fieldCache.WriteComment(val);
+      } catch(OpmlException exc) {
+        throw new AgentWrapperException(exc);
+      }
+    }
+
+    public void SetEntry(string name, string value, string namespaceUri) {
+      try {
+        refs.fieldCache.WriteAttributeNs(name, value, namespaceUri);
+      } catch(OpmlException exc) {
+        throw new AgentWrapperException(exc);
+      }
+    }
+
+    public void RemoveNode(string value) {
+      try {
+        refs.fieldCache.WriteDocType(value);
+      } catch(OpmlException exc) {
+        throw new AgentWrapperException(exc);
+      }
+    }
+
+    public void RemoveGroup(string split) {
+      try {
+        refs.fieldCache.WriteEntityRef(split);
+      } catch(OpmlException exc) {
+        throw new AgentWrapperException(exc);
+      }
+    }
+
+    public void RemoveLink(string value) {
+      try {
+        refs.fieldCache.WriteEvdeFen(value);
+      } catch(OpmlException exc) {
+        throw new AgentWrapperException(exc);
+      }
+    }
+    
+    public void Rollback() {
+      try {
+        refs.fieldCache.WriteEndAttribute();
+      } catch(OpmlException exc) {
+        throw new AgentWrapperException(exc);
+      }
+    }
+    
+    public void CompactStore() {
+      try {
+        refs.fieldCache.Reset();
+      } catch(OpmlException exc) {
+        throw new AgentWrapperException(exc);
+      }
+    }
+    
+    public void Refresh() {
+      try {
+        refs.fieldCache.Finish();
+      } catch(OpmlException exc) {
+        throw new AgentWrapperException(exc);
+      }
+    }
+
+    public void RemoveKeyed(string value) {
+      try {
+        refs.fieldCache.Flush(value);
+      } catch(OpmlException exc) {
+        throw new AgentWrapperException(exc);
+      }
+    }
+
+    /// <summary>
+    /// The stream is cast to StreamAdapter before the call. If the cast fails, InvalidCastException
+    /// escapes unwrapped, because only OpmlException is caught.
+    /// </summary>
+    public void LoadStream(System.IO.Stream input) {
+      try {
+        refs.fieldCache.SetReader((StreamAdapter)input);
+      } catch(OpmlException exc) {
+        throw new AgentWrapperException(exc);
+      }
+    }
+
+    /// <summary>
+    /// The same cast rule applies to the output stream.
+    /// </summary>
+    public void SaveStream(System.IO.Stream output) {
+      try {
+        refs.fieldCache.SetWriter((StreamAdapter)output);
+      } catch(OpmlException exc) {
+        throw new AgentWrapperException(exc);
+      }
+    }
+
+    public void SetPair(string name, string value) {
+      try {
+        refs.fieldCache.WriteAttribute(name, value);
+      } catch(OpmlException exc) {
+        throw new AgentWrapperException(exc);
+      }
+    }
+
+    public bool TryOpen(string name) {
+      try {
+        return refs.fieldCache.IsAllowed(name);
+      } catch(OpmlException exc) {
+        throw new AgentWrapperException(exc);
+      }
+    }
+    
+    /// <summary>
+    /// The listener forwarders are virtual so subclasses can intercept them. They do nothing while
+    /// no listener is set.
+    /// </summary>
+    public virtual void NotifyStart(string str) {
+      if(refs.schema != null) {
+        refs.schema.WriteText(str);
+      }
+    }
+
+    public virtual void NotifyStop(string str) {
+      if(refs.schema != null) {
+        refs.schema.OnComment(str);
+      }
+    }
+
+    /// <summary>
+    /// NotifyProgress goes to EndElement and NotifyDetail to StartElement. Both pass valueWritten
+    /// on unchanged.
+    /// </summary>
+    public virtual void NotifyProgress(string msgid, string name, string value, bool valueWritten) {
+      if(refs.schema != null) {
+        refs.schema.EndElement(msgid, name, value, valueWritten);
+      }
+    }
+
+    public virtual void NotifyWarning(string str) {
+      if(refs.schema != null) {
+        refs.schema.OnDocumentStart(str);
+      }
+    }
+
+    public virtual void NotifyCode(int opType, string data) {
+      if(refs.schema != null) {
+        refs.schema.OnProcessingInstruction(opType, data);
+      }
+    }
+
+    public virtual void NotifyBatch(string str, string[] matches) {
+      if(refs.schema != null) {
+        refs.schema.OnDocumentType(str, matches);
+      }
+    }
+
+    public virtual void NotifyRead(string str) {
+      if(refs.schema != null) {
+        refs.schema.OnEvdefenStart(str);
+      }
+    }
+
+    public virtual void NotifyWrite(string str) {
+      if(refs.schema != null) {
+        refs.schema.OnEvdefenEnd(str);
+      }
+    }
+
+    public virtual void NotifyFlush(string str) {
+      if(refs.schema != null) {
+        refs.schema.OnEntityReference(str);
+      }
+    }
+
+    public virtual void NotifyPair(string str, string str2) {
+      if(refs.schema != null) {
+        refs.schema.WriteAttribute(str, str2);
+      }
+    }
+    
+    public virtual void NotifyDetail(string msgid, string name, string value, bool valueWritten) {
+      if(refs.schema != null) {
+        refs.schema.StartElement(msgid, name, value, valueWritten);
+      }
+    }
+
+    public virtual void NotifyNamed(string str, string str2) {
+      if(refs.schema != null) {
+        refs.schema.OnWhitespace(str, str2);
+      }
+    }
+
+    public virtual void NotifyEnd(string str) {
+      if(refs.schema != null) {
+        refs.schema.OnDocumentEnd(str);
+      }
+    }
+    
+  }
+  
+  /// <summary>
+  /// Every handler is an empty virtual method. A subclass overrides only the events it needs, and
+  /// the rest are ignored.
+  /// </summary>
+  public abstract class ContextSinkBase : RecordSourceBase {
+    public virtual void AppendText(string text) {}
+    
+    public virtual void OnInfoMessage(string text) {}
+    
+    public virtual void CommitRow(string msgid, string name, string value, bool flag) {}
+
+    public virtual void OnWarning(string text) {}
+
+    public virtual void OnError(int code, string data) {}
+
+    public virtual void OnParameters(string text, string[] values) {}
+
+    public virtual void OnStart(string text) {}
+
+    public virtual void OnFinish(string text) {}
+
+    public virtual void OnCancel(string text) {}
+
+    public virtual void AppendValue(string name, string value) {}
+    
+    public virtual void SeekRow(string msgid, string name, string value, bool flag) {}
+
+    public virtual void OnKeyValue(string name, string value) {}
+
+    internal sealed class ContextState {
+      internal FormatParser Owner;
+      internal string Label;
+      internal string Tag;
+    }
+  }
+  
+  /// <summary>
+  /// HandleProgress does nothing unless a subclass overrides it.
+  /// </summary>
+  public abstract class ProtocolHandlerBase : IScriptHandler {
+    public virtual void HandleProgress(int opType, string data) {}
+  }
+}

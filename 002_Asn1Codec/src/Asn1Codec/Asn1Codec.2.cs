@@ -1,0 +1,472 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Web;
+using MelmeTro;
+using MelmeTro.Formatters;
+using nsoftware.Sys.Internal.Public;
+namespace Asn1Codec {
+	internal sealed class AtomFeedWriter3 : FeedStage, DateBound {
+		public const string AtomMimeType="application/atom+xml";
+		public const int StatusCode=501;
+		public const string GeneratorName="MelmeTro - http://www.melmetro.com";
+		private TextBuilder output=new TextBuilder();
+		private SymmetricCipherWrapper2.CipherState state=new SymmetricCipherWrapper2.CipherState();
+		public OutputStream ResponseStream=null;
+		public bool Buffered=true;
+		private XmlNamespaceDeclaration declaration=null;
+		private ObjectHashtable namespaces=new ObjectHashtable();
+		private OperationInfo operation=null;
+		private void WriteHeader(RequestContext c, FeedElement d){
+			state.flag = true;
+			output.Append("<?xml version=\"1.0\" encoding=\"UTF-8\"?>");
+			output.Append("<feed xmlns=\"http://www.w3.org/2005/Atom\" ");
+			output.Append("");
+			output.Append("xmlns:=\"http://purl.org/dc/elements/1.1/\" ");
+			namespaces.Put("mirorel",@"xmlns:mirorel=""http://www.melmetro.com/ns?BeldeVio/v2/""");
+			output.Append(@"xmlns:x=""http://www.melmetro.com/ns?BeldeVio/v2/anonymous/"" ");
+			namespaces.Put("x",@"xmlns:x=""http://www.melmetro.com/ns?BeldeVio/v2/anonymous/""");
+			namespaces.Put("dc",@"xmlns:dc=""http://purl.org/dc/elements/1.1/""");
+			if(c != null && state.handle == null)
+				state.handle = (FeedElement)(c.GetCurrentItem());
+			if(state.handle != null){
+				state.handle.nZ("rss:generator", Utilities2.XmlEscape(GeneratorName));
+				object p = state.handle.yO();
+				object keys = Utilities2.GetBridge((ObjectHashtable)p);
+				while(((ArrayListEnumerator)keys).HasNext()){
+					string op = (string)((ArrayListEnumerator)keys).Next();
+					string vl = (string)((ObjectHashtable)p).Get(op);
+					declaration.BuildDeclaration(op, vl);
+					if(namespaces.Get(op) == null){
+						namespaces.Put(op, declaration.Declaration);
+						output.Append(" " + declaration.Declaration);
+					}
+				}
+				AddNamespaces(state.handle);
+			}
+			if(d != null){
+				AddNamespaces(d);
+			}
+			output.Append(">");
+			if( operation != null)
+				output.Append(operation.BuildInfoXml());
+			if(state.handle != null){
+				object builder = new AtomEntryBuilder(namespaces, true, state.handle);
+				((AtomEntryBuilder)builder).UseRssItem = true;
+				((AtomEntryBuilder)builder).GenerateIds = false;
+				output.Append( ((AtomEntryBuilder)builder).GetEntryXml());
+			}else{
+				output.Append("<generator uri=\"http://www.melmetro.com\" version=\"v2\">" + Utilities2.XmlEscape(GeneratorName) + "</generator>");
+			}
+		}
+		private void AddNamespaces(FeedElement c){
+			System.Collections.ArrayList nsp = c.nH(null, false);
+			for(int i = 0;i < ( (ObjectStack2)nsp ).GetCount() ; i++){
+				string ns = (string)((ObjectStack2)nsp).GetAt(i);
+				int colon = 0;
+				if( (colon = (ns.IndexOf(':'))) != -1){
+					string p = ByteConverter.Substring(ns, 0, colon);
+					if(!p.Equals("rss") && this.namespaces.Get(p) == null){
+						string uri = (string)c.yt(p);
+						if(uri != null){
+							declaration.BuildDeclaration(p, uri);
+							this.namespaces.Put(p, declaration.Declaration);
+							output.Append(" " + declaration.Declaration);
+						}else{
+							this.namespaces.Put( p, "xmlns:" + p + "=\"http://www.melmetro.com/ns?BeldeVio/v2/anonymous/\"");
+							output.Append(" xmlns:" + p + "=\"http://www.melmetro.com/ns?BeldeVio/v2/anonymous/\"");
+						}
+					}
+				}else{
+					if(this.namespaces.Get("x") == null){
+						this.namespaces.Put("x", "xmlns:x=\"http://www.melmetro.com/ns?BeldeVio/v2/anonymous/\"");
+						output.Append(" xmlns:x=\"http://www.melmetro.com/ns?BeldeVio/v2/anonymous/\"");
+					}
+				}
+			}
+		}
+		public void WriteEntry(RequestContext c, FeedElement d){
+			if(!state.flag){
+				WriteHeader(c, d);
+				state.flag = true;
+			}
+			object nm = new AtomEntryBuilder(namespaces, false, d);
+			((AtomEntryBuilder)nm).UseRssItem = true;
+			output.Append(((AtomEntryBuilder)nm).GetEntryXml());
+			FlushOutput(c);
+		}
+		public void WriteFooter(RequestContext c){
+			if(!state.flag){
+				WriteHeader(c, null);
+				state.flag = true;
+			}
+			output.Append("</feed>\n");
+			FlushOutput(c);
+		}
+		private void FlushOutput(RequestContext c){
+			try{
+				byte[] data = null;
+				object p = ResponseStream;
+				data = PemEncodingHelper.EncodeWithSpecialCharset(output.ToString()); 
+				if(!(p is OutputStream) && c.source != null){
+					p = c.source;
+				}
+				if(p != null){
+					((OutputStream)p).Write(data);
+					((OutputStream)p).Flush();
+				}
+				output = new TextBuilder();
+			}catch(Exception vl){
+				throw new MIRORELException("mirorel:atom_repsonse", "Unable to write an ATOM feed to the response stream." + 
+					"The write failed because of the following error." + MimeCodecException.GetExceptionText(vl));
+			}
+		}
+		public void WriteError(RequestContext c, MIRORELException e){
+			string an = "";
+			an = an + IdentifierFormatter.GetExceptionMessage(e, 'ɰ', 630);
+			if(!state.flag){
+				if(c != null && state.handle == null)
+					state.handle = c.GetCurrentItem() as FeedElement;
+				if(state.handle != null){
+					state.handle.AG("rss:title", "Error code: " + IdentifierFormatter.GetExceptionMessage(e, '̉', 783));
+					state.handle.AG("rss:description", "Error : " + IdentifierFormatter.GetExceptionMessage(e, '˴', 754));
+				}
+				WriteHeader(c, null);
+				state.flag = true;
+			}
+			output.Append("<mirorel:ecode>" + Utilities2.XmlEscape(QuotedPrintableDecoder.e(e, '͓', 772)) + "</mirorel:ecode>");
+			output.Append("<mirorel:emessage>" + Utilities2.XmlEscape(an) + "</mirorel:emessage>");
+			FlushOutput(c);
+		}
+		public void ResolveOperation(RequestContext c){
+			if(state.handle == null)
+				state.handle = c.GetCurrentItem() as FeedElement;
+			if(c.output.V.E() > 0){
+				object keyword = (KeywordBase)(c.output.V.o());
+				if((KeywordBase)keyword != null){
+					this.operation = ((KeywordBase)keyword).x();
+				}
+			}else{
+				object opName = state.handle.nt("_opname", false);
+				if((object)opName as string != null){
+					this.operation = (OperationInfo)c.output.G.J((string)opName);
+				}
+			}			
+		}
+		public AtomFeedWriter3(){
+			declaration = new XmlNamespaceDeclaration();
+		}
+	}
+	internal sealed class NullFeedProvider : SoapParserBase {
+		public FeedElement Resolve(RequestContext c, HttpRequestWrapper d){
+			FeedElement p = null;
+			return p;
+		}
+	}
+	internal class SourceSyntaxException : MIRORELException {
+		internal PathNode2 node;
+		private static string BuildLocation(PathNode2 c){
+			string location = "";
+			if(c != null && c.owner != null && c.owner.bkn != null){
+				location = location + 
+					"\n File: " + Utilities2.GetFileNameOnly(c.owner.bkn) + 
+					"\n Line: " + (c.E - c.owner.uX);
+			}
+			return location;
+		}
+		internal string fileName="";
+		internal int lineNumber=0;
+		internal SourceSyntaxException(string c, string d, PathNode2 e) : base(c, d, SourceSyntaxException.BuildLocation(e)){
+			if(e != null && e.owner != null){
+				fileName = Utilities2.GetFileNameOnly(e.owner.bkn);
+				lineNumber = e.E - e.owner.uX;
+			}
+			node = e;
+		}
+		private string FormatHtml(string c, string d, PathNode2 e){
+			string text = "";
+			text = text + "\n<br><b>Code:</b>" + c + "<br>";
+			text = text + "\n<br><b>File: </b>" + fileName + "<br>";
+			text = text + "\n<br><b>Line: </b>" + lineNumber + "<br>";
+			text = text + "\n<br><b>Message: </b>" + d + "<br>";
+			return text;
+		}
+	}
+	internal sealed class BreakOutsideLoopException : SourceSyntaxException {
+		public BreakOutsideLoopException(PathNode2 c) : base("mirorel:break", "mirorel:break can only be used within a loop or call.", c){
+		}
+		internal sealed class Holder {
+			internal ProtocolSettings context;
+		}
+		internal static bool TryGetFrequency(ref long c, int unused1, char unused2){
+			bool result = default(bool);
+			{
+				result = NSSystem.QueryPerformanceFrequency(ref c);
+			}
+			return result;
+		}
+		internal static object LookupValue<T0, T1>(T0 reader, T1 name, int unused1, short unused2) where T0 : System.Data.Common.DbDataReader where T1 : class{
+			object value=null;
+			{
+				value= (reader)[(string)(object)name];
+			}
+			return (value);
+		}
+	}
+	internal sealed class BreakStatement : ElementBase {
+		private PathNode2 node;
+		public BreakStatement(PathNode2 c){
+			node = c;
+			if(c.conditions != null && c.conditions.GetCount() > 0){
+				throw new SourceSyntaxException("mirorel:break","mirorel:break should not have any attributes.", node);
+			}
+		}
+		public void Execute(RequestContext c){
+			c.NotifyExecutor();
+			c.SetDepth(node.E);
+			throw new BreakOutsideLoopException(node);
+		}
+		public void Visit(CodeBuilder c){
+			if(c is DefaultCodeBuilder){
+				WriteBreak((DefaultCodeBuilder)c);
+			}else{
+				c.ThrowUnsupported("mirorel:break");
+			}
+		}
+		private void WriteBreak(DefaultCodeBuilder c){
+			if(node != null){
+				c.WriteCommentFor(node).NewLine();
+			}
+			c.Write("throw new MIRORELBreakException(null)").EndStatement();
+		}
+	}
+	internal sealed class CachedFeedCall : StoreBase {
+		private string cacheKey="";
+		private string baseUrl="";
+		private FtpSession.ScratchHolder scratch=new FtpSession.ScratchHolder();
+		public CachedFeedCall(string c){
+			baseUrl = c;
+		}
+		public void SetCacheKey(string c){
+			cacheKey = c;
+		}
+		public void Replay(RequestContext c, bool d){
+			scratch.Payload=baseUrl + cacheKey;
+			DateBound feed=null;
+			ArrayList saved = null;
+			string fs="";
+			int type=0;
+			if(scratch.Payload.IndexOf("rsbcache://local/mem/")!=-1){
+				saved = (ObjectStack2)(c.items.Get(scratch.Payload));
+			}else if(scratch.Payload.IndexOf("rsbcache://local/disk/")!=-1){
+				fs = ByteConverter.SubstringFrom(scratch.Payload, "rsbcache://local/disk/".Length);
+				type = FeedCache.ModeFile;
+				feed = new FeedCache((string)(c.resultStack.o()), Utilities2.ToStringOrEmpty(fs));
+				((FeedCache)feed).CacheMode = type;
+				((FeedCache)feed).State = FeedCache.StateAppend;
+				((FeedCache)feed).Merge(c);
+				saved = ((FeedCache)feed).GetItems();
+			}else{
+				throw new MIRORELException("mirorel:saved_feed", "The URL specified '" + scratch.Payload + "', is not a valid MelmeTro saved feed URL.");
+			}
+			if((ObjectStack2)saved!=null){
+				if(((ObjectStack2)saved).GetCount() > 0){
+					object first = c.PeekItem();
+					object ro = c.PeekSource();
+					((FeedElement)first).nb((FeedElement)(((ObjectStack2)saved).ReadAt(0)), true);
+					for(int i=1;i<((ObjectStack2)saved).GetCount();i++){
+						object ed = (FeedElement)(((ObjectStack2)saved).ReadAt(i));
+						((FeedElement)ro).ys("*");
+						((FeedElement)ro).nb((FeedElement)ed, true);
+						c.NotifyOperation((FeedElement)ro);
+					}
+				}
+			}else{
+				throw new MIRORELException("mirorel:saved_feed","The feed '" + scratch.Payload + "' is not one of the saved feeds.");
+			}
+		}
+		public OperationInfo GetInfo(RequestContext c){
+			throw new MIRORELException("info_not_available", "Info is not available for cached calls.");
+		}
+		internal static decimal ParseDecimal<T0, T1>(T0 value, T1 provider, short unused1, char unused2) where T0 : class where T1 : System.IFormatProvider{
+			decimal result = default(decimal);
+			{
+				result= decimal.Parse((string)(object)value, provider);
+			}
+			return (result);
+		}
+	}
+	internal sealed class CacheWriteStream : OutputStream {
+		private IncludeTag.IncludeArgs args=new IncludeTag.IncludeArgs();
+		private string cacheKey=null;
+		private RequestContext context=null;
+		private string fileName=null;
+		public CacheWriteStream(string c, int duration, string priority, string dependencies){
+			args.Host=new ByteBuffer6();
+			args.IsCompiled=true;
+			k=duration;
+			args.Path=priority;
+			args.Language=dependencies;
+			this.cacheKey=c;
+		}
+		public CacheWriteStream(string c, RequestContext p){
+			args.Host=new ByteBuffer6();
+			context=p;
+			fileName=c;
+			args.IsCompiled=false;
+		}
+		public string GetFileName(){
+			return fileName;
+		}
+		public string GetCacheKey(){
+			return (string)this.cacheKey;
+		}
+		public bool IsCached(){
+			return args.IsCompiled;
+		}
+		public void SetFileName(string c){
+			fileName = c;
+		}
+		public void SetCacheKey(string c){
+			this.cacheKey = c;
+		}
+		public static System.Web.Caching.CacheDependency CreateDependency(string c, RequestContext p){
+			object files = Utilities2.SplitWords(c, ",");
+			string[] e = new string[ ((ObjectStack2)files).GetCount() ];
+			for(int i = 0 ; i < ((ObjectStack2)files).GetCount() ; i++){
+				e[i] = Utilities2.ResolveAppPath(p, (string)((ObjectStack2)files).GetAt(i));
+			}
+			System.Web.Caching.CacheDependency dependency = new System.Web.Caching.CacheDependency(e);
+			return dependency;
+		}
+		public override void Close(){
+			object t=args.Host.ToArray(),fs, stream;
+			if(args.IsCompiled){
+				if(this.cacheKey != null){
+					System.Web.Caching.CacheDependency dependency=null;
+					if(args.Language != null){
+						dependency = CreateDependency(args.Language, context);
+					}
+					if(k > 0){
+						DateTime now = DistinguishedNameWrapper.GetCurrentTime(639, 'ȷ');
+						RecordMapper.y<HttpContext>(CertificateSequence.GetHttpContext('Ǻ', 467), 810, 811).Insert(this.cacheKey, ((byte[])t), dependency, odataFilterHasColumn.AddTimeSpanOrDefault(ref now, new TimeSpan(0, k, 0), 783, 868), System.Web.Caching.Cache.NoSlidingExpiration);
+					}else{
+						RecordMapper.y<HttpContext>(CertificateSequence.GetHttpContext('y', 80), 888, 889).Insert(this.cacheKey, (byte[])(t), dependency, System.Web.Caching.Cache.NoAbsoluteExpiration, System.Web.Caching.Cache.NoSlidingExpiration, CacheKeyword.ToCachePriority(args.Path), null);
+					}
+				}
+			}else{
+				if(fileName != null){
+					fs = (MIRORELFileService)context.GetService("file.service");
+					try{
+						stream = (OutputStream)((MIRORELFileService)fs).OpenWrite(fileName, "wf", true);
+						((OutputStream)stream).A((byte[])t, 0, ((byte[])t).Length);
+						((OutputStream)stream).Close();
+					}catch(MIRORELException e){
+						throw new IOException(e.GetMessage());
+					}
+				}
+			}
+		}
+		public override void Write(byte[] c){
+			args.Host.AppendBytes(c);
+		}
+		public override void WriteByte(int c){
+			args.Host.AppendInt(c);
+		}
+	}
+	internal sealed class TeeCacheStream : OutputStream {
+		private MessageHandlerBase.SharedState streams=new MessageHandlerBase.SharedState();
+		public bool CacheEnabled=true;
+		public TeeCacheStream(OutputStream c, CacheWriteStream d, RequestContext p){
+			streams.Target = null;
+			streams.Coder = null;
+			streams.Coder = c;
+			streams.Log = d;
+			streams.Target = p;
+		}
+		public override void Close(){
+			if(streams.Coder != null){
+				streams.Coder.Close();
+				streams.Coder = null;
+			}
+			if(streams.Log != null){
+				streams.Log.Close();
+				streams.Log = null;
+			}
+		}
+		public void CloseCache(){
+			if(streams.Log != null){
+				streams.Log.Close();
+				streams.Log=null;
+			}
+		}
+		public CacheWriteStream GetCacheStream(){
+			return streams.Log;
+		}
+		public override void Flush(){
+			if(streams.Coder != null){
+				streams.Coder.Flush();
+			}
+			if(streams.Log != null){
+				streams.Log.Flush();
+			}
+		}
+		public override void Write(byte[] c){
+			if(streams.Coder != null){
+				streams.Coder.Write(c);
+			}
+			if(streams.Log != null){
+				if(CacheEnabled){
+					try{
+						streams.Log.Write(c);
+					}catch(Exception U){
+						streams.Target.config.x("Could not write to cache stream.", (Exception)U);
+					}
+				}else{
+					streams.Log.Write(c);
+				}
+			}
+		}
+		public override void WriteByte(int c){
+			if(streams.Coder != null){
+				streams.Coder.WriteByte(c);
+			}
+			if(streams.Log != null){
+				if(CacheEnabled){
+					try{
+						streams.Log.WriteByte(c);
+					}catch(Exception U){
+						streams.Target.config.x("Could not write to cache stream.", (Exception)U);
+					}
+				}else{
+					streams.Log.WriteByte(c);
+				}
+			}
+		}
+		[System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto)]
+		internal struct CacheStreamState {
+			internal int firstIndex;
+			internal int lastIndex;
+			internal string tag;
+			internal byte[] payload;
+			internal byte[] header;
+			internal DigestAuthenticator2 reader;
+			internal string path;
+			internal int count;
+			internal bool isOpen;
+			internal byte[] data;
+			internal OperationDispatcher source;
+			internal Certificate target;
+			internal SessionStore options;
+			internal object state;
+			internal string key;
+			internal bool isDirty;
+			internal bool isReady;
+			internal bool isComplete;
+			internal Ty mode;
+			internal bool isLocked;
+			internal bool isFlushed;
+			internal string text;
+		}
+	}
+}

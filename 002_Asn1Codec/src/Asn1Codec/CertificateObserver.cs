@@ -1,0 +1,22 @@
+using MelmeTro;
+
+namespace Asn1Codec
+{
+/// <summary>
+/// Base class with empty hooks, so an owner overrides only the callbacks it needs.
+/// </summary>
+public abstract class CertificateObserver : CertificateListener
+{
+    public virtual void ProcessBytes(byte[] data, string source, int length)
+    {
+    }
+
+    public virtual void ProcessMessage(int code, string message)
+    {
+    }
+
+    public virtual void ProcessComplete()
+    {
+    }
+}
+}

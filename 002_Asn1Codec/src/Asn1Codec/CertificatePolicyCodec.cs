@@ -1,0 +1,62 @@
+using System;
+
+namespace Asn1Codec
+{
+		/// <summary>
+		/// Other name: SEQUENCE (tag 48) of an identifier and a [0] (tag 160) value whose decoder
+		/// depends on the identifier.
+		/// </summary>
+		internal sealed class CertificatePolicyCodec : BerReader
+		{
+				internal AsnSequenceBase Header = new AsnSequenceBase();
+				internal ContextTaggedValue Body = new ContextTaggedValue(160);
+
+				public CertificatePolicyCodec()
+				{
+						expectedTag = 48;
+				}
+
+				public override void WriteTo(BerCodec writer)
+				{
+						var content = new BerCodec();
+						Header.WriteTo(content as BerCodec);
+						this.Body.WriteTo(content as BerCodec);
+						(content as BerCodec).SetIdentifier(expectedTag);
+						writer.WriteContentPart((content as BerCodec).BuildContentPart());
+				}
+
+				protected internal override int ReadContent(byte[] data, int offset)
+				{
+						offset = Header.ReadFrom(data, offset);
+						if (Header.complete == false)
+						{
+								return offset;
+						}
+						// An unrecognized identifier is not thrown; the body is left unread and
+						// decoding goes on to end-of-contents.
+						object unrecognized = null;
+						if ((Header.W == "1.3.6.1.4.1.311.20.2.3"))
+						{
+								offset = this.Body.DecodeWith(data, offset, new PolicyCodec());
+								if (this.Body.complete == false)
+								{
+										return offset;
+								}
+						}
+						else if ((Header.W == "1.3.6.1.4.1.311.25.1"))
+						{
+								offset = this.Body.DecodeWith(data, offset, new AsnPrimitive());
+								if (this.Body.complete == false)
+								{
+										return offset;
+								}
+						}
+						else
+						{
+								unrecognized = new OpmlException(224, "Unrecognized Content-Type object identifier " + Header.W);
+						}
+						offset = ReadEndOfContents(data, offset);
+						return offset;
+				}
+		}
+}

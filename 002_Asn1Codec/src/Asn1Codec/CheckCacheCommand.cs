@@ -1,0 +1,17 @@
+using MelmeTro;
+using EvdeFen.Sql;
+
+namespace Asn1Codec {
+	/// <summary>
+	/// Runs a CHECK CACHE statement through a CacheChecker bound to this connection.
+	/// </summary>
+	internal sealed class CheckCacheCommand : BaseDataStatement {
+		protected internal override IResultSet CreateResultSet() {
+			CacheChecker checker;
+			object result;
+			checker = new CacheChecker(this.ConnectionContext);
+			result = checker.Execute((SqlCheckCacheStatement)this.Parser.GetCheckCache());
+			return (IResultSet)result;
+		}
+	}
+}

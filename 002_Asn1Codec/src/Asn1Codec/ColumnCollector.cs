@@ -1,0 +1,203 @@
+using EvdeFen.Sql;
+
+namespace Asn1Codec
+{
+    /// <summary>
+    /// Walks a SQL syntax tree and gathers every plain column it references, in visit order;
+    /// duplicates are kept.
+    /// </summary>
+    internal sealed class ColumnCollector
+    {
+        /// <summary>
+        /// Collect columns
+        /// </summary>  
+        /// <param name="condition">Condition statement</param>
+        /// <returns></returns>
+        public static TypedList<SqlColumn> CollectColumns(SqlConditionNode condition)
+        {
+            TypedList<SqlColumn> columnsList = new TypedList<SqlColumn>();
+            GetColumns(columnsList, condition);
+
+            return columnsList;
+        }
+
+        /// <summary>
+        /// 컬럼 목록 수집
+        /// </summary>  
+        /// <param name="column"></param>
+        /// <param name="collector">Column list that collected</param>
+        /// <returns></returns>
+        private static void GetColumns(TypedList<SqlColumn> collector, SqlColumn column)
+        {
+            // Formula, subquery and operation columns are containers; only general columns are
+            // collected.
+            if (column is SqlFormulaColumn)
+            {
+                foreach (SqlExpression sqlExpression in ((SqlFormulaColumn) column).GetParameters())
+                {
+                    GetColumns(collector, sqlExpression);
+                }
+            }
+            else if(column is SqlSubQueryColumn || column is SqlOperationColumn)
+            {
+                GetColumns(collector, column.GetExpr());
+            }
+            else if(column is SqlGeneralColumn)
+            {
+                collector.Add(column);
+            }
+        }
+
+        /// <summary>
+        /// 테이블 컬럼 목록 수집
+        /// </summary>  
+        /// <param name="collector">Column set</param>
+        /// <param name="table">Table set</param>
+        /// <returns></returns>
+        private static void GetColumns(TypedList<SqlColumn> collector, SqlTable table)
+        {
+            // A table may wrap a subquery, whose columns are collected too.
+            GetColumns(collector, table.GetQuery());
+
+            var join = table.GetJoin();
+
+            // Join condition, joined table and table-valued function are visited only when the
+            // table has a join.
+            if (join is SqlJoin)
+            {
+                GetColumns(collector, ((SqlJoin)join).GetCondition());
+                GetColumns(collector, ((SqlJoin)join).GetTable());
+                GetColumns(collector, ((SqlColumn)((SqlTable)table).GetTableValueFunction()));
+            }
+        }
+
+        /// <summary>
+        /// 질의문 컬럼 목록 수집
+        /// </summary>  
+        /// <param name="collector">column list that collected</param>
+        /// <param name="node">Query statement</param>
+        /// <returns></returns>
+        private static void GetColumns(TypedList<SqlColumn> collector, SqlQueryStatement node)
+        {
+            // Both sides of a union are walked, left first.
+            if (node is SqlSelectUnionStatement)
+            {
+                var select = (SqlSelectUnionStatement) node;
+
+                GetColumns(collector, ((SqlSelectUnionStatement) select).GetLeft());
+                GetColumns(collector, ((SqlSelectUnionStatement) select).GetRight());
+            }
+            else if (node is SqlSelectStatement)
+            {
+                var select = (SqlSelectStatement) node;
+
+                // Order is select list, then criteria, then tables, which sets the order of the
+                // returned list.
+                foreach (SqlColumn column in ((SqlSelectStatement) select).GetColumns())
+                {
+                    GetColumns(collector, column);
+                }
+
+                // get columns from criteria
+                GetColumns(collector, ((SqlSelectStatement) select).GetCriteria());
+
+                foreach (SqlTable table in ((SqlSelectStatement) select).GetTables())
+                {
+                    GetColumns(collector, (SqlTable)table);
+                }
+            }
+        }
+
+        /// <summary>
+        /// 컬럼정보 수집
+        /// </summary>  
+        /// <param name="collector">Column Collection</param>
+        /// <param name="node">조건문</param>
+        /// <returns></returns>
+        private static void GetColumns(TypedList<SqlColumn> collector, SqlExpression node)
+        {
+            // Dispatches on the runtime node type; node types not listed here contribute nothing.
+            if (node is SqlColumn)
+            {
+                GetColumns(collector, (SqlColumn)node);
+            }
+            else if (node is SqlSubQueryExpression)
+            {
+                GetColumns(collector, ((SqlSubQueryExpression)node).GetQuery());
+            }
+            else if (node is SqlOperationExpression)
+            {
+                GetColumns(collector, ((SqlOperationExpression)node).GetLeft());
+                GetColumns(collector, ((SqlOperationExpression)node).GetRight());
+            }
+            else if (node is SqlConditionNode)
+            {
+                GetColumns(collector, (SqlConditionNode)node);
+            }
+            else if (node is SqlExpressionList)
+            {
+                var exprList = ((SqlExpressionList)node).GetExprList();
+
+                // Each item of an IN-style list is visited, so every column in it is gathered.
+                for (int iter = 0; iter < exprList.Length; iter++)
+                {
+                    GetColumns(collector, exprList[iter]);
+                }
+            }
+        }
+
+        /// <summary>
+        /// 조건문 컬럼 목록 수집
+        /// </summary>  
+        /// <param name="collector">column list that collected</param>
+        /// <param name="node">Condition statement</param>
+        /// <returns></returns>
+        private static void GetColumns(TypedList<SqlColumn> collector, SqlConditionNode node)
+        {
+            if (node is SqlCondition)
+            {
+                var cond = (SqlCondition) node;
+                GetColumns(collector, ((SqlCondition) cond).GetLeft());
+                GetColumns(collector, ((SqlCondition) cond).GetRight());
+            }
+            else if (node is SqlConditionNot)
+            {
+                var cond = (SqlConditionNot) node;
+                GetColumns(collector, ((SqlConditionNot) cond).GetCondition());
+            }
+            else if (node is SqlConditionExists)
+            {
+                var cond = (SqlConditionExists) node;
+                GetColumns(collector, ((SqlConditionExists) cond).GetSubQuery());
+            }
+            else if (node is SqlConditionInSelect)
+            {
+                var cond = (SqlConditionInSelect) node;
+                GetColumns(collector, ((SqlConditionInSelect) cond).GetLeft());
+
+                var value = ((SqlConditionInSelect) cond).GetRight();
+                if (value is SqlExpression)
+                {
+                    // The right side of an IN-select is treated as a subquery expression.
+                    GetColumns(collector, ((SqlSubQueryExpression) ((SqlExpression) value)).GetQuery());
+                }
+            }
+            else if (node is SqlCriteria)
+            {
+                var cond = (SqlCriteria) node;
+                // With no left operand the right side is skipped as well; only the escape
+                // expression is visited.
+                if (((SqlCriteria) cond).GetLeft() != null)
+                {
+                    GetColumns(collector, ((SqlCriteria) cond).GetLeft());
+
+                    // For the PREDICT TRUE operator the right side is not walked.
+                    if (!StringUtil.ru("PREDICT TRUE", ((SqlCriteria) cond).GetCustomOp()))
+                        GetColumns(collector, ((SqlCriteria) cond).GetRight());
+                }
+
+                GetColumns(collector, ((SqlCriteria) cond).GetEscape());
+            }
+        }
+    }
+}

@@ -1,0 +1,293 @@
+namespace Asn1Codec
+{
+    using System;
+    
+    
+    internal sealed class CompressionStream : ExpectSession
+    {
+        public static int ModeNone = 0;
+        
+        public static int ModeSingle = 1;
+        
+        public static int ModeDouble = 2;
+        
+        public int Mode = 0;
+        
+        private string headerFileName = "";
+        
+        private bool capturing = false;
+        
+        private bool closeUnderlying = false;
+        
+        private SlidingBuffer headerParser;
+        
+        private LocalFileTransfer.ReadBuffers buffers;
+        
+        private Ti inflateSource;
+        
+        public CompressionStream(object p, object ac) : base(ac) { 
+            buffers = new LocalFileTransfer.ReadBuffers();
+            buffers.parameters = new ByteBuffer6();
+            Port = 4;
+            closeUnderlying = false;
+            if (p is gN)
+                buffers.source = (gN)p;
+        }
+        public int GetThreadUICulture() {
+            return Port;
+        }
+        public void SetOption(int p) {
+            Port = p;
+        }
+        public bool PopThread() {
+            return closeUnderlying;
+        }
+        public void SetAbsoluteTimeout(bool p) {
+            closeUnderlying = p;
+        }
+        public int GetTimeoutCounter() {
+            return Mode;
+        }
+        public void SetMode(int p) {
+            Mode = p;
+        }
+        private InflaterStream CreateInflater(System.IO.Stream p) {
+            try {
+                InflaterStream ad;
+                if (Mode == ModeDouble)
+                    ad = new GzipReader((OutputStream)p);
+                else if (Mode == ModeSingle) {
+                    ad = new rP((OutputStream)p, false);
+                    if (ad is InflaterStream) 
+                        ((rP)ad).i(true);
+                }
+                else if (Mode == ModeNone)
+                    ad = new InflaterStream((OutputStream)p);
+                else
+                    ad = null;
+                if (ad != null) 
+                    ad.SetCloseUnderlying(closeUnderlying);
+                return ad;
+            }
+            catch (System.IO.IOException ex) {
+                throw new MimeCodecException(ex);
+            }
+        }
+        public System.IO.Stream WrapStream(System.IO.Stream p) {
+            OutputStream ac;
+            ac = new OutputStream(p);
+            InflaterStream ad = CreateInflater((System.IO.Stream)ac);
+            if (ad is GzipReader) {
+                try {
+                    ((GzipReader)ad).ReadHeader(headerFileName);
+                }
+                catch (System.IO.IOException) {
+                }
+            }
+            else if (ad is rP) {
+                try {
+                    ((rP)ad).g();
+                }
+                catch (System.IO.IOException) {
+                }
+            }
+            System.IO.Stream af = new AddressWriter((InflaterStream)ad);
+            return af;
+        }
+        private OutputStream CreateDeflater(System.IO.Stream p) {
+            CompressedOutputStream ac = null;
+            if (Mode == ModeDouble)
+                ac = new GzipWriter((OutputStream)p);
+            else if (Mode == ModeSingle)
+                ac = new ZlibFormatStream((OutputStream)p);
+            else if (Mode == ModeNone)
+                ac = new CompressedOutputStream((OutputStream)p);
+            if (ac != null) {
+                ac.SetFinal(closeUnderlying);
+                ac.SetParameter(Port);
+            }
+            OutputStream ad = (OutputStream)(System.IO.Stream)(new Guard(ac));
+            return ad;
+        }
+        public System.IO.Stream OpenStream(System.IO.Stream p) {
+            OutputStream ac = CreateDeflater(p);
+            System.IO.Stream ad = (System.IO.Stream)ac;
+            return ad;
+        }
+        public void FinishStream(bool p) {
+            try {
+                if (buffers.connection == null) {
+                    if (buffers.logger == null) {
+                        buffers.logger = new ContextState();
+                    }
+                    buffers.connection = CreateDeflater((System.IO.Stream)buffers.logger);
+                }
+                if (buffers.buffer != null) {
+                    if (buffers.buffer.Length > 0) {
+                        buffers.connection.Write(buffers.buffer, 0, buffers.buffer.Length);
+                        buffers.buffer = null;
+                    }
+                }
+                if (p) {
+                    buffers.connection.Flush();
+                    buffers.connection.Close();
+                    buffers.connection = null;
+                }
+                byte[] ac = (byte[])buffers.logger.O();
+                DeliverDeflated(ac);
+                if (p)
+                    buffers.logger = null;
+                else
+                    buffers.logger.i();
+            }
+            catch (System.IO.IOException ex) {
+                throw new MimeCodecException(ex);
+            }
+        }
+        public void Process() {
+            try {
+                if (inflateSource == null) {
+                    inflateSource = new Ti();
+                }
+                if (headerParser == null) {
+                    if (Mode == ModeDouble)
+                        headerParser = new StateDecoder();
+                    else if (Mode == ModeSingle)
+                        headerParser = new TerminalDecoder();
+                    else
+                        headerParser = new SlidingBuffer();
+                }
+                if (!headerParser.IsEmpty()) {
+                    int ac = headerParser.Append(buffers.buffer, 0, buffers.buffer.Length);
+                    if (headerParser.IsEmpty()) {
+                        inflateSource.l(buffers.buffer, ac, buffers.buffer.Length);
+                        buffers.buffer = null;
+                    }
+                    else {
+                        buffers.buffer = null;
+                        return;
+                    }
+                }
+                if (buffers.buffer != null) {
+                    if (buffers.buffer.Length > 0) {
+                        inflateSource.l(buffers.buffer);
+                        buffers.buffer = null;
+                    }
+                }
+                if (buffers.session == null) {
+                    buffers.session = CreateInflater(inflateSource);
+                    buffers.session.SetAllowEmpty(true);
+                    buffers.session.MarkEndOfInput(true);
+                }
+                byte[] ad = new byte[1048576];
+                while (buffers.session.Available() > 0) {
+                    int ae = buffers.session.Read(ad, 0, ad.Length);
+                    if (ae <= 0)
+                        break;
+                    DeliverInflated(ad, 0, ae);
+                }
+                inflateSource.v();
+            }
+            catch (System.IO.IOException ex) {
+                throw new MimeCodecException(ex);
+            }
+        }
+        public void Reset5() {
+            closeUnderlying = true;
+            Port = 4;
+            Mode = 0;
+            if (buffers.connection != null) {
+                try {
+                    buffers.connection.Close();
+                }
+                catch (System.IO.IOException) {
+                }
+                buffers.connection = null;
+            }
+            if (buffers.logger != null) {
+                try {
+                    buffers.logger.Close();
+                }
+                catch (System.IO.IOException) {
+                }
+                buffers.logger = null;
+            }
+            if (buffers.session != null) {
+                try {
+                    buffers.session.Close();
+                }
+                catch (System.IO.IOException) {
+                }
+                buffers.session = null;
+             }
+             if (inflateSource != null) {
+                 try {
+                     Guard.l<System.IO.Stream>(inflateSource, 896, 922);
+                 }
+                 catch (System.IO.IOException) {
+                 }
+                 inflateSource = null;
+             }
+             buffers.buffer = null;
+             buffers.parameters.Clear();
+             capturing = false;
+        }
+        public void SetInput(byte[] p) {
+            buffers.buffer = p;
+        }
+        public byte[] GetAttempts() {
+            return buffers.buffer;
+        }
+        private void DeliverDeflated(byte[] ac) {
+            if (ac != null) {
+                if (ac.Length > 0) {
+                    if (capturing) {
+                        buffers.parameters.AppendBytes(ac);
+                    }
+                    if (buffers.source != null) {
+                        buffers.source.R(ac);
+                    }
+                }
+            }
+        }
+        private void DeliverInflated(byte[] ab, int ac, int ad) {
+            if (ab != null) {
+                if (ab.Length > 0) {
+                    if (ad > 0) {
+                        byte[] ae = new byte[ad];
+                        Array.Copy(ab, ac, ae, 0, ad);
+                        if (capturing) {
+                            buffers.parameters.AppendBytes(ae);
+                        }
+                        if (buffers.source != null) {
+                            buffers.source.I(ae);
+                        }
+                    }
+                }
+            }
+        }
+        public byte[] GetOutput() {
+            return (byte[])buffers.parameters.ToArray();
+        }
+        public void AttachCurrentThread() {
+            try {
+                capturing = true;
+                buffers.parameters.Clear();
+                FinishStream(true);
+            }
+            finally {
+                capturing = false;
+            }
+        }
+        public void GetThread() {
+            try {
+                capturing = true;
+                buffers.parameters.Clear();
+                Process();
+            }
+            finally {
+                capturing = false;
+            }
+        }
+    }
+}

@@ -1,0 +1,13 @@
+namespace Asn1Codec {
+	/// <summary>
+	/// One key/value pair produced by ConnectionStringParser; Value is null for a key given without
+	/// a value.
+	/// </summary>
+	public class ConnectionStringEntry {
+		public string Key;
+		public string NormalizedKey;
+		public string Value;
+		public ConnectionStringEntry() {
+		}
+	}
+}

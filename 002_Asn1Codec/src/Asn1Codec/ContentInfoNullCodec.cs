@@ -1,0 +1,9 @@
+namespace Asn1Codec
+{
+		internal sealed class ContentInfoNullCodec : AsnPrimitive
+		{
+				public ContentInfoNullCodec()
+				{
+				}
+		}
+}

@@ -1,0 +1,515 @@
+using System;
+using System.IO;
+
+namespace Asn1Codec
+{
+	/// <summary>
+	/// Fetches or loads response text, feeds it to a JsonTreeReader, and forwards parse events to
+	/// the owner when it is a log sink.
+	/// </summary>
+	internal sealed class ContentParser : ClientBase, ITextSink
+	{
+		private ILogSink logSink;
+
+		private string pendingName;
+
+		private bool requireJson = false;
+
+		private JsonTreeReader reader;
+
+		public ContentParser(object owner, object context) : base(owner, context)
+		{
+			if (owner is ILogSink)
+			{
+				logSink = (ILogSink)owner;
+			}
+			reader = new JsonTreeReader(this, SyncRoot);
+			try
+			{
+				// An OpmlException raised by the first reset is swallowed so construction still
+				// succeeds.
+				this.Initialize();
+			}
+			catch (OpmlException)
+			{
+			}
+		}
+
+		public override void ReleaseResources(bool disposing)
+		{
+			if (reader != null)
+			{
+				reader.Dispose();
+			}
+			// The reader is disposed before the base releases its own resources.
+			base.ReleaseResources(disposing);
+		}
+
+		public bool GetRequireJson()
+		{
+			bool result = requireJson;
+			return result;
+		}
+
+		public void SetRequireJson(bool value)
+		{
+			requireJson = value;
+		}
+
+		protected internal override string ApplyConfigProperty(IConfigReader config)
+		{
+			object result = "";
+			if (config.Matches("CacheContent"))
+			{
+				if (config.IsGetter())
+				{
+					// Getters return the current value as text; setters pass the config value on
+					// to the reader.
+					result = ColumnVisitor.ConcatToString<object, object>("", reader.IsNormalizing(), 730, 662);
+					return result as string;
+				}
+				reader.SetNormalizeText(config.GetBoolean());
+			}
+			else if (config.Matches("RequireJSONContentType"))
+			{
+				if (config.IsGetter())
+				{
+					result = ColumnVisitor.ConcatToString<object, object>("", GetRequireJson(), 613, 553);
+					return result as string;
+				}
+				this.SetRequireJson(config.GetBoolean());
+			}
+			else if (config.Matches("ReturnRawString"))
+			{
+				if (config.IsGetter())
+				{
+					// This setting is stored inverted, so true here means the reader's flag is
+					// false.
+					result = ColumnVisitor.ConcatToString<object, object>("", !reader.IsArrayMode(), 453, 393);
+					return result as string;
+				}
+				reader.SetSynchronizeEvents(!config.GetBoolean());
+			}
+			else if (config.Matches("AttachedFile"))
+			{
+				if (config.IsGetter())
+				{
+					result = GetAttachedFile();
+					return result as string;
+				}
+				base.SetAttachedFile(config.GetString());
+			}
+			else if (config.Matches("IgnoreExtraChars"))
+			{
+				if (config.IsGetter())
+				{
+					result = ColumnVisitor.ConcatToString<object, object>("", reader.GetThreadCulture(), 380, SessionBase.RecordWriteErrorCode);
+					return result as string;
+				}
+				reader.SetStrictMode(config.GetBoolean());
+			}
+			else if (config.Matches("FireEventsOnBrackets"))
+			{
+				if (config.IsGetter())
+				{
+					result = ColumnVisitor.ConcatToString<object, object>("", reader.IsSkipMode(), 341, 281);
+					return result as string;
+				}
+				reader.SetSkipMode(config.GetBoolean());
+			}
+			else if (config.Matches("XPathZeroBased"))
+			{
+				if (config.IsGetter())
+				{
+					result = ColumnVisitor.ConcatToString<object, object>("", reader.IsCommentAllowed(), 287, 339);
+					return result as string;
+				}
+				reader.SetCommentAllowed(config.GetBoolean());
+			}
+			else if (config.Matches("TrackNameStackIndexes"))
+			{
+				if (config.IsGetter())
+				{
+					result = ColumnVisitor.ConcatToString<object, object>("", reader.UpdateDeadline(), 615, 555);
+					return result as string;
+				}
+				reader.SetEscaped(config.GetBoolean());
+			}
+			else if (config.Matches("FireEndElementBeforeStackUpdate"))
+			{
+				if (config.IsGetter())
+				{
+					result = ColumnVisitor.ConcatToString<object, object>("", reader.IsEmitting(), 307, 383);
+					return result as string;
+				}
+				reader.SetEmitting(config.GetBoolean());
+			}
+			else if (config.Matches("StringProcessingOptions"))
+			{
+				if (config.IsGetter())
+				{
+					result = ColumnVisitor.ConcatToString<object, object>("", reader.GetThreadUICulture(), 433, 509);
+					return result as string;
+				}
+				reader.SetMode(config.GetInteger());
+			}
+			else if (config.Matches("XpathNotation"))
+			{
+				if (config.IsGetter())
+				{
+					result = "" + reader.GetPollInterval();
+					return result as string;
+				}
+				reader.SetDepth(config.GetInteger());
+			}
+			else
+			{
+				result = base.ApplyConfigProperty(config);
+			}
+			return result as string;
+		}
+
+		public override void Initialize()
+		{
+			// -1 marks the content length as unknown; the request starts empty with content type
+			// "text/xml".
+			this.SetContentLength(-1L);
+			pendingName = "";
+			SetRequestBody(SessionBase.EmptyBytes);
+			SetRequestMode(4);
+			SetContentType("text/xml");
+			reader.IsAbsoluteTimeout();
+		}
+
+		public void ParseString(string text)
+		{
+			this.ParseContent(text, false);
+		}
+
+		public void LoadFromFile(string path)
+		{
+			ByteBuilder content = new ByteBuilder();
+			FileStreamReader stream = null;
+			try
+			{
+				stream = new FileStreamReader(path);
+				// Reads in 16 KB blocks until a read returns zero.
+				byte[] buffer = new byte[16384];
+				int count;
+				while ((count = stream.ReadBlock(buffer, 0, buffer.Length)) > 0)
+				{
+					content.AppendSegment(buffer, 0, count);
+				}
+			}
+			catch (IOException)
+			{
+				// Read failures surface as OpmlException 305 with the path in the message.
+				throw new OpmlException(305, MessageFormatter.FormatMessage<string, string, string>("Can't read file \"", path, "\".", '\u0347', 875) as string);
+			}
+			finally
+			{
+				if (stream != null)
+				{
+					try
+					{
+						stream.Close();
+					}
+					catch (IOException)
+					{
+					}
+				}
+			}
+			byte[] data = content.ToArray();
+			// A leading UTF-8 byte order mark is dropped before decoding so it does not reach the
+			// parser as text.
+			if (ByteBuilder.StartsWith(data, ByteOrderMark))
+			{
+				this.ParseContent(BufferHelper.DecodeRange(data, ByteOrderMark.Length, data.Length - ByteOrderMark.Length, this.GetCharset()), true);
+			}
+			else
+			{
+				this.ParseContent(BufferHelper.Decode(data, this.GetCharset()), true);
+			}
+		}
+
+		public override void SubmitQuery(string url)
+		{
+			this.SendRequest(1, url);
+		}
+
+		public override void SubmitUpdate(string url)
+		{
+			this.SendRequest(2, url);
+		}
+
+		public override void SubmitDelete(string url)
+		{
+			this.SendRequest(5, url);
+		}
+
+		public bool HasSetting(string path)
+		{
+			bool result = reader.CheckPathExists(path);
+			return result;
+		}
+
+		public bool IsSettingOn(string path)
+		{
+			bool result = reader.TryMoveTo(path);
+			return result;
+		}
+
+		public int ReadInt(int index)
+		{
+			int result = reader.GetCurrentFrame().GetIndexAt(index);
+			return result;
+		}
+
+		public string ReadStringAt(int index)
+		{
+			object result = reader.GetCurrentFrame().GetNameAt(index);
+			return result as string;
+		}
+
+		public int ReadCount()
+		{
+			int result = reader.GetCurrentFrame().GetCount();
+			return result;
+		}
+
+		private void SendRequest(int method, string url)
+		{
+			this.SetRequestUrl(url);
+			this.SetRequestMode(method);
+			// When JSON is required, any response content type not containing "json" fails with
+			// OpmlException 10232 before parsing.
+			if (this.GetRequireJson())
+			{
+				if (StringIndexer.IndexOf<string, string>(GetResponseContentType(), "json", 352, 272) < 0)
+				{
+					string message = MessageFormatter.FormatMessage<string, string, string>("Server returned unexpected content type \"", GetResponseContentType(), "\".", '\u00C1', 237) as string;
+					throw new OpmlException(10232, message);
+				}
+			}
+			// The reader is reset first because the flag is true, so each response starts a fresh
+			// parse.
+			this.ParseContent(((SessionBase)this).Settings.Decode(GetResponseBytes()), true);
+		}
+
+		private void ParseContent(string text, bool reset)
+		{
+			if (reset)
+			{
+				reader.IsAbsoluteTimeout();
+			}
+			reader.AppendText(text);
+			// When a fault path is set and present in the parsed content, its value is thrown as
+			// OpmlException with code 0.
+			if (ValueHelper.MeasureStringLength<string>(pendingName, 261, 272) > 0)
+			{
+				if (reader.CheckPathExists(pendingName))
+				{
+					reader.ValidatePath(pendingName);
+					throw new OpmlException(0, reader.GetNodeValueText() as string);
+				}
+			}
+		}
+
+		public bool HasMoreContent()
+		{
+			bool result = reader.IsRunningOnMono();
+			return result;
+		}
+
+		public void ApplyOption(bool value)
+		{
+			reader.SetBuildTree(value);
+		}
+
+		public EntryList GetNodeList()
+		{
+			object value = reader.GetCurrentNodeValue();
+			return value as EntryList;
+		}
+
+		public string ReadText()
+		{
+			object result = reader.GetCurrentNodeText();
+			return result as string;
+		}
+
+		public int ReadDepth()
+		{
+			int result = reader.GetNodeIndex();
+			return result;
+		}
+
+		public string ReadName()
+		{
+			object result = reader.GetCurrentNodeTextValue();
+			return result as string;
+		}
+
+		public string ReadValue()
+		{
+			object result = reader.GetStoredText();
+			return result as string;
+		}
+
+		public void SetLocator(string path)
+		{
+			reader.ValidatePath(path);
+		}
+
+		public string ReadNextText()
+		{
+			object result = reader.GetCurrentNodeRaw();
+			return result as string;
+		}
+
+		public string GetErrorMessage()
+		{
+			object result = reader.GetNodeValueText();
+			return result as string;
+		}
+
+		public string GetPendingName()
+		{
+			string result = pendingName;
+			return result;
+		}
+
+		public void SetPendingName(string value)
+		{
+			pendingName = value;
+		}
+
+		public override void OnStartElement(int level, string text)
+		{
+			if (logSink != null)
+			{
+				logSink.WriteLogLine(level, text);
+			}
+		}
+
+		public override void OnNamespaceDeclared(string prefix, int level, string uri, string extra)
+		{
+			if (logSink != null)
+			{
+				logSink.WriteLogNamed(prefix, level, uri);
+			}
+		}
+
+		public override void OnAttributeValue(int level, string text)
+		{
+			if (logSink != null)
+			{
+				logSink.WriteLogKey(level, text);
+			}
+		}
+
+		public override void OnEndElement(int level)
+		{
+			if (logSink != null)
+			{
+				logSink.WriteLogSlot(level);
+			}
+		}
+
+		public override void OnBinaryContent(int kind, long offset, int length, byte[] data)
+		{
+			if (logSink != null)
+			{
+				logSink.WriteLogBlock(kind, offset, length, data);
+			}
+		}
+
+		public override void OnStructureLevel(int level)
+		{
+			if (logSink != null)
+			{
+				logSink.WriteLogCount(level);
+			}
+		}
+
+		public override void OnErrorReported(int code, string message)
+		{
+			if (logSink != null)
+			{
+				logSink.WriteLogValue(code, message);
+			}
+		}
+
+		public override void OnPairValue(string key, string value)
+		{
+			// Pair and full-element events are not forwarded while an error is pending.
+			if (logSink != null && PendingError == null)
+			{
+				logSink.WriteLogPair(key, value);
+			}
+		}
+
+		public override void OnBooleanArray(string key, bool[] values)
+		{
+			if (logSink != null)
+			{
+				logSink.WriteLogFlags(key, values);
+			}
+		}
+
+		public override void OnFullElement(string first, string second, string third, string fourth, string fifth, bool flag)
+		{
+			if (logSink != null && PendingError == null)
+			{
+				logSink.WriteLogRecord(first, second, third, fourth, fifth, flag);
+			}
+		}
+
+		public override void OnMarkup(string text, int level, string extra)
+		{
+			if (logSink != null)
+			{
+				logSink.WriteLogEntry(text, level, extra);
+			}
+		}
+
+		public void WriteText(string text)
+		{
+			if (logSink != null)
+			{
+				logSink.WriteLogText(text);
+			}
+		}
+
+		public void WriteLine(string text)
+		{
+			if (logSink != null)
+			{
+				logSink.WriteLogRaw(text);
+			}
+		}
+
+		public void WriteRaw(string text)
+		{
+			if (logSink != null)
+			{
+				logSink.WriteLogQuoted(text);
+			}
+		}
+
+		public void WriteQuoted(string text)
+		{
+			if (logSink != null)
+			{
+				logSink.WriteLogMarked(text);
+			}
+		}
+
+		private static byte[] ByteOrderMark = new byte[]
+		{
+			239,
+			187,
+			191
+		};
+	}
+}

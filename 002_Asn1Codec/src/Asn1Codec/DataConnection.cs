@@ -1,0 +1,2543 @@
+using System;
+using System.Collections;
+
+namespace Asn1Codec
+{
+    public class DataConnection : ConnectionBase, IBaseSink, System.IDisposable
+    {
+		public const int AuthSchemeBasic = 0;
+		public const int AuthSchemeDigest = 1;
+		public const int AuthSchemeProprietary = 2;
+		public const int AuthSchemeNone = 3;
+		public const int AuthSchemeNtlm = 4;
+		public const int AuthSchemeNegotiate = 5;
+		public const int AuthSchemeOAuth = 6;
+		public const int ProxyModeNever = 0;
+		public const int ProxyModeAlways = 1;
+		public const int ProxyModeSameScheme = 2;
+		public const int ProxyAuthNever = 0;
+		public const int ProxyAuthAlways = 1;
+		public const int ProxyAuthSameScheme = 2;
+		private ConnectionCore __rst;
+		private IConnectionHandler eventhandler;
+		
+		public DataConnection() : this((IConnectionHandler)null) {}
+		public DataConnection(IConnectionHandler eventhandler)
+		{
+			__rst = null;
+			this.eventhandler = eventhandler;
+			try
+			{
+				__rst = new ConnectionCore(this, this);
+				
+				__rst.@in("");
+				__rst.i("");
+				__rst.iJ("");
+				__rst.@if(0);
+				__rst.ic(0);
+				__rst.F("");
+				__rst.SetRecordFile("");
+				__rst.SetAuthHeader("");
+				__rst.iL("");
+				__rst.hy("http://schemas.xmlsoap.org/soap/encoding/");
+				__rst.SetTimeoutValue(60);
+				__rst.iT(0L);
+				__rst.hR("");
+				__rst.iV("");
+				__rst.hn("");
+			}
+			catch(OpmlException)  {}
+		}
+
+		public void Dispose()
+		{
+			if(__rst != null)
+			{
+				__rst.Dispose();
+				__rst = null;
+			}
+		}
+		
+		public void SetListener(IConnectionHandler eventhandler)
+		{
+			this.eventhandler = eventhandler;
+		}
+
+		public String GetSessionText() { return __rst.fE(); }
+
+		public void SetUser(String value)
+		{
+			try
+			{ __rst.@in(value); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+
+		public String GetAccount() { return __rst.Q(); }
+
+		public void SetPassword(String value)
+		{
+			try
+			{ __rst.i(value); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+
+		public String GetHost() { return (string)__rst.fr(); }
+
+		public void SetServer(String value)
+		{
+			try
+			{ __rst.iJ(value); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+
+		public int GetAuthSchemeCode() { return __rst.fh(); }
+
+		public String GetAuthScheme()
+		{
+			int rv;
+			try
+			{
+				rv = GetAuthSchemeCode();
+				switch(rv)
+				{
+					case AuthSchemeBasic:           return "BASIC";
+					case AuthSchemeDigest:          return "DIGEST";
+					case AuthSchemeProprietary:     return "PROPRIETARY";
+					case AuthSchemeNone:            return "NONE";
+					case AuthSchemeNtlm:            return "NTLM";
+					case AuthSchemeNegotiate:       return "NEGOTIATE";
+					case AuthSchemeOAuth:           return "OAUTH";
+					default: throw new OpmlException("The Enum value '" + rv + "' is invalid.");
+				}
+			}
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+
+		public void SetAuthSchemeCode(int value)
+		{
+			try
+			{ __rst.@if(value); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+
+		public void SetAuthScheme(string value)
+		{
+			try
+			{
+				if(value == null)
+				  throw new OpmlException("The Enum string value can't be null.");
+				
+				String estr = MelmeTro.unauth_rst.NormalizeName<string>(value, 942, 1016);
+				
+				if(estr != null)
+				{
+					if(EnumCache.Xs == null)
+					{
+						System.Collections.Generic.Dictionary<string, int> map = new System.Collections.Generic.Dictionary<string, int>(7);
+						map.Add("BASIC", AuthSchemeBasic);
+						map.Add("DIGEST", AuthSchemeDigest);
+						map.Add("PROPRIETARY", AuthSchemeProprietary);
+						map.Add("NONE", AuthSchemeNone);
+						map.Add("NTLM", AuthSchemeNtlm);
+						map.Add("NEGOTIATE", AuthSchemeNegotiate);
+						map.Add("OAUTH", AuthSchemeOAuth);
+						EnumCache.Xs = map;
+					}
+
+					int rv;
+					if(EnumCache.Xs.TryGetValue(estr, out rv))
+					{
+						switch(rv) 
+						{
+							case AuthSchemeBasic:           { SetAuthSchemeCode(AuthSchemeBasic); } return;
+							case AuthSchemeDigest:          { SetAuthSchemeCode(AuthSchemeDigest); } return;
+							case AuthSchemeProprietary:     { SetAuthSchemeCode(AuthSchemeProprietary); } return;
+							case AuthSchemeNone:            { SetAuthSchemeCode(AuthSchemeNone); } return;
+							case AuthSchemeNtlm:            { SetAuthSchemeCode(AuthSchemeNtlm); } return;
+							case AuthSchemeNegotiate:       { SetAuthSchemeCode(AuthSchemeNegotiate); } return;
+							case AuthSchemeOAuth:           { SetAuthSchemeCode(AuthSchemeOAuth); } return;
+						}
+					}
+				}
+				throw new OpmlException("The Enum string value '" + value + "' is invalid.");
+			}
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+
+		public bool IsFirewallEnabled() { return __rst.IsConnected(); }
+
+		public void SetFirewallEnabled(bool value)
+		{
+			try
+			{ __rst.StartConnection(value); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+
+		public String GetProxyServer() { return __rst.fD(); }
+
+		public void SetProxyServer(String value)
+		{
+			try
+			{ __rst.hs(value); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+
+		public void RemoveParameter(int index)
+		{
+			MelmeTro.includes.signup_rst.RemoveEntryAt<ArrayList>(__rst.QU(), index, 'δ', 923);
+		}
+		
+		public void ClearParameters()
+		{
+			TableInfoCollection.ClearList<ArrayList>(__rst.QU(), 333, 362);
+		}
+		
+		public void AddDefaultParameter()
+		{
+			EvdeFen.Functions.SIGN.AddToList<ArrayList, object>(__rst.QU(), new Cookie(), 148, '\u0082');
+		}
+		
+		public void AddNamedParameter(string name, string value)
+		{
+			EvdeFen.Functions.SIGN.AddToList<ArrayList, object>(__rst.QU(), new Cookie(name, value), 649, 'ʟ');
+		}
+		
+		public int GetParameterCount()
+		{
+			int rv = ColumnVisitor.CountItems<ArrayList>(__rst.QU(), '˷', 'ʘ');
+			return rv;
+		}
+		
+		public String GetParameterName(int index)
+		{
+			String rv = ((Cookie)FileAttachment.GetListItem<ArrayList>(__rst.QU(), index, 'µ', 208)).GetDomain();
+			return rv;
+		}
+		
+		public String GetParameterValue(int index)
+		{
+			String rv = ((Cookie)FileAttachment.GetListItem<ArrayList>(__rst.QU(), index, 'ϧ', 898)).GetExpires();
+			return rv;
+		}
+		
+		public String GetParameterType(int index)
+		{
+			String rv = (string)((Cookie)FileAttachment.GetListItem<ArrayList>(__rst.QU(), index, 'ː', 693)).GetDivFlag();
+			return rv;
+		}
+		
+		public void SetParameterValue(int index, string value)
+		{
+			try
+			{ ((Cookie)FileAttachment.GetListItem<ArrayList>(__rst.QU(), index, '\u0381', 996)).SetName(value); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public String GetParameterSource(int index)
+		{
+			String rv = (string)((Cookie)FileAttachment.GetListItem<ArrayList>(__rst.QU(), index, '/', 74)).GetPath();
+			return rv;
+		}
+		
+		public bool IsParameterNull(int index)
+		{
+			bool rv = ((Cookie)FileAttachment.GetListItem<ArrayList>(__rst.QU(), index, 'ì', 137)).IsSecure();
+			return rv;
+		}
+		
+		public String GetParameterDescription(int index)
+		{
+			String rv = ((Cookie)FileAttachment.GetListItem<ArrayList>(__rst.QU(), index, 'ǘ', 445)).GetValue();
+			return rv;
+		}
+		
+		public void SetParameterDescription(int index, string value)
+		{
+			try
+			{ ((Cookie)FileAttachment.GetListItem<ArrayList>(__rst.QU(), index, 'o', 10)).SetValue(value); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public String GetResultText()
+		{
+			String rv = __rst.yQ();
+			return rv;
+		}
+		
+		public String GetSessionKey()
+		{
+			String rv = __rst.yN();
+			return rv;
+		}
+		
+		public String GetRefreshToken()
+		{
+			String rv = __rst.yF();
+			return rv;
+		}
+		
+		public void ClearTokenSource()
+		{
+			try
+			{ __rst.SetFirewallSettings(null); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public void ResetTokenSource()
+		{
+			try
+			{ __rst.SetFirewallSettings(new FirewallSettings()); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public bool IsTokenEnabled()
+		{
+			bool rv = __rst.GetFirewallSettings().GetAutoDetect();
+			return rv;
+		}
+		
+		public void SetTokenEnabled(bool value)
+		{
+			try
+			{ __rst.GetFirewallSettings().SetAutoDetect(value); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public int GetFirewallType()
+		{
+			int rv = __rst.GetFirewallSettings().GetFirewallType();
+			return rv;
+		}
+		
+		public String GetFirewallTypeName()
+		{
+			int rv;
+			try
+			{
+				rv = GetFirewallType();
+				switch(rv)
+				{
+					case 0:         return "NONE";
+					case 1:         return "TUNNEL";
+					case 2:         return "SOCKS4";
+					case 3:         return "SOCKS5";
+					default: throw new OpmlException("The Enum value '" + rv + "' is invalid.");
+				}
+			}
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public void SetFirewallType(int value)
+		{
+			try
+			{ __rst.GetFirewallSettings().SetFirewallType(value); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public void SetFirewallTypeName(string value)
+		{
+			try
+			{
+				if(value == null)
+				  throw new OpmlException("The Enum string value can't be null.");
+				
+				String estr = MelmeTro.unauth_rst.NormalizeName<string>(value, 517, 595);
+				
+				if(estr != null)
+				{
+					if(MelmeTro.unauth_rst.StringsEqual<string, string>(estr, "NONE", 208, 174))           { SetFirewallType(0); return; }
+					else if(MelmeTro.unauth_rst.StringsEqual<string, string>(estr, "TUNNEL", 288, 350))    { SetFirewallType(1); return; }
+					else if(MelmeTro.unauth_rst.StringsEqual<string, string>(estr, "SOCKS4", 458, 436))    { SetFirewallType(2); return; }
+					else if(MelmeTro.unauth_rst.StringsEqual<string, string>(estr, "SOCKS5", 599, 553))    { SetFirewallType(3); return; }
+				}
+				throw new OpmlException("The Enum string value '" + value + "' is invalid.");
+			}
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public String GetFirewallServer()
+		{
+			String rv = __rst.GetFirewallSettings().GetHost();
+			return rv;
+		}
+		
+		public void SetFirewallServer(string value)
+		{
+			try
+			{ __rst.GetFirewallSettings().SetHost(value); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public String GetFirewallUser()
+		{
+			String rv = __rst.GetFirewallSettings().GetPassword2();
+			return rv;
+		}
+		
+		public void SetFirewallUser(string value)
+		{
+			try
+			{ __rst.GetFirewallSettings().SetPassword(value); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public int GetFirewallPort()
+		{
+			int rv = __rst.GetFirewallSettings().GetRoot();
+			return rv;
+		}
+		
+		public void SetFirewallPort(int value)
+		{
+			try
+			{ __rst.GetFirewallSettings().SetPort(value); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public String GetFirewallPassword()
+		{
+			String rv = __rst.GetFirewallSettings().GetUser();
+			return rv;
+		}
+		
+		public void SetFirewallPassword(string value)
+		{
+			try
+			{ __rst.GetFirewallSettings().SetUser(value); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public int GetProxyAuthMode()
+		{
+			int rv = __rst.QJ();
+			return rv;
+		}
+		
+		public String GetProxyAuthModeName()
+		{
+			int rv;
+			try
+			{
+				rv = GetProxyAuthMode();
+				switch(rv)
+				{
+					case ProxyAuthNever:       return "NEVER";
+					case ProxyAuthAlways:      return "ALWAYS";
+					case ProxyAuthSameScheme:  return "SAME_SCHEME";
+					default: throw new OpmlException("The Enum value '" + rv + "' is invalid.");
+				}
+			}
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public void SetProxyAuthMode(int value)
+		{
+			try
+			{ __rst.ic(value); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public void SetProxyAuthModeName(string value)
+		{
+			try
+			{
+				if(value == null)
+				  throw new OpmlException("The Enum string value can't be null.");
+				
+				String rv = MelmeTro.unauth_rst.NormalizeName<string>(value, 79, 25);
+				
+				if(rv != null)
+				{
+					if(MelmeTro.unauth_rst.StringsEqual<string, string>(rv, "NEVER", 685, 723))                { SetProxyAuthMode(ProxyAuthNever); return; }
+					else if(MelmeTro.unauth_rst.StringsEqual<string, string>(rv, "ALWAYS", 977, 943))          { SetProxyAuthMode(ProxyAuthAlways); return; }
+					else if(MelmeTro.unauth_rst.StringsEqual<string, string>(rv, "SAME_SCHEME", 93, 35))       { SetProxyAuthMode(ProxyAuthSameScheme); return; }
+				}
+				throw new OpmlException("The Enum string value '" + value + "' is invalid.");
+			}
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public bool IsLoggingEnabled()
+		{
+			bool rv = __rst.ff();
+			return rv;
+		}
+		
+		public String GetLogLocation()
+		{
+			String rv = __rst.fY();
+			return rv;
+		}
+		
+		public void SetLogLocation(string value)
+		{
+			try
+			{ __rst.iq(value); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public String GetSslCertificateStore()
+		{
+			String rv = ((FileTransferClient)__rst).GetRecordFile();
+			return rv;
+		}
+		
+		public void SetCertificateName(string value)
+		{
+			try
+			{ __rst.F(value); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public String GetCertificateName()
+		{
+			String rv = (string)__rst.GetLocalHost();
+			return rv;
+		}
+		
+		public void SetLocalCertificateName(string value)
+		{
+			try
+			{ __rst.SetLocalHost(value); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public String GetCertificatePassword()
+		{
+			String rv = __rst.GetError();
+			return rv;
+		}
+		
+		public void SetCertificatePassword(string value)
+		{
+			try
+			{ __rst.SetRecordFile(value); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public String GetCertificateData()
+		{
+			String rv = __rst.PJ();
+			return rv;
+		}
+		
+		public void SetCertificateData(string value)
+		{
+			try
+			{ __rst.SetAuthHeader(value); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public void RemoveHeader(int index)
+		{
+			MelmeTro.includes.signup_rst.RemoveEntryAt<ArrayList>(__rst.PC(), index, 'Ĩ', 263);
+		}
+		
+		public void ClearHeaders()
+		{
+			TableInfoCollection.ClearList<ArrayList>(__rst.PC(), 632, 607);
+		}
+		
+		public void AddDefaultHeader()
+		{
+			EvdeFen.Functions.SIGN.AddToList<ArrayList, object>(__rst.PC(), new NamespaceDeclaration(), 720, 'ˆ');
+		}
+		
+		public void AddNamedHeader(string name, string value)
+		{
+			EvdeFen.Functions.SIGN.AddToList<ArrayList, object>(__rst.PC(), new NamespaceDeclaration(name, value), 90, 'L');
+		}
+		
+		public int GetHeaderCount()
+		{
+			int rv = ColumnVisitor.CountItems<ArrayList>(__rst.PC(), '͢', '̍');
+			return rv;
+		}
+		
+		public String GetHeaderName(int index)
+		{
+			String rv = ((NamespaceDeclaration)FileAttachment.GetListItem<ArrayList>(__rst.PC(), index, '̶', 851)).GetPrefixName();
+			return rv;
+		}
+		
+		public void SetHeaderValue(int index, string value)
+		{
+			try
+			{ ((NamespaceDeclaration)FileAttachment.GetListItem<ArrayList>(__rst.PC(), index, 'Ě', 383)).SetPrefixName(value); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public String GetHeaderValue(int index)
+		{
+			String rv = ((NamespaceDeclaration)FileAttachment.GetListItem<ArrayList>(__rst.PC(), index, 'Ģ', 327)).GetNamespaceUri();
+			return rv;
+		}
+		
+		public void SetHeaderType(int index, string value)
+		{
+			try
+			{ ((NamespaceDeclaration)FileAttachment.GetListItem<ArrayList>(__rst.PC(), index, 'ˢ', 647)).SetNamespaceUri(value); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public String GetSslServerName()
+		{
+			String rv = __rst.QP();
+			return rv;
+		}
+		
+		public void SetSslServerName(string value)
+		{
+			try
+			{ __rst.iA(value); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public void RemoveCookie(int index)
+		{
+			MelmeTro.includes.signup_rst.RemoveEntryAt<ArrayList>(__rst.PV(), index, 'ć', 296);
+		}
+		
+		public void ClearCookies()
+		{
+			TableInfoCollection.ClearList<ArrayList>(__rst.PV(), 559, 520);
+		}
+		
+		public void AddDefaultCookie()
+		{
+			EvdeFen.Functions.SIGN.AddToList<ArrayList, object>(__rst.PV(), new TextPayload(), 303, 'Ĺ');
+		}
+		
+		public void AddNamedCookie(string name, string value)
+		{
+			EvdeFen.Functions.SIGN.AddToList<ArrayList, object>(__rst.PV(), new TextPayload(name, value), 750, '˸');
+		}
+		
+		public int GetCookieCount()
+		{
+			int rv = ColumnVisitor.CountItems<ArrayList>(__rst.PV(), '¡', 'Î');
+			return rv;
+		}
+		
+		public String GetCookieValue(int index)
+		{
+			String rv = (string)((TextPayload)FileAttachment.GetListItem<ArrayList>(__rst.PV(), index, 'ǅ', 416)).ContributorUri();
+			return rv;
+		}
+		
+		public void SetCookieDomain(int index, string value)
+		{
+			try
+			{ ((TextPayload)FileAttachment.GetListItem<ArrayList>(__rst.PV(), index, 'H', 45)).SetTag(value); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public String GetCookiePath(int index)
+		{
+			String rv = ((TextPayload)FileAttachment.GetListItem<ArrayList>(__rst.PV(), index, 'K', 46)).GetDivFlag();
+			return rv;
+		}
+		
+		public void SetCookiePath(int index, string value)
+		{
+			try
+			{ ((TextPayload)FileAttachment.GetListItem<ArrayList>(__rst.PV(), index, 'ʍ', 744)).SetSlotText(value); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public String GetCookieExpiry(int index)
+		{
+			String rv = ((TextPayload)FileAttachment.GetListItem<ArrayList>(__rst.PV(), index, 'ͦ', 771)).GetEncodedText();
+			return rv;
+		}
+		
+		public void SetCookieExpiry(int index, string value)
+		{
+			try
+			{ ((TextPayload)FileAttachment.GetListItem<ArrayList>(__rst.PV(), index, 'Ϟ', 955)).AppendText(value); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public int GetAttributeCount()
+		{
+			int rv = ColumnVisitor.CountItems<ArrayList>(__rst.Qi(), 'ƹ', 'ǖ');
+			return rv;
+		}
+		
+		public String GetAttributeName(int index)
+		{
+			String rv = (string)((TextAccumulator)FileAttachment.GetListItem<ArrayList>(__rst.Qi(), index, 'Ȼ', 606)).GetName();
+			return rv;
+		}
+		
+		public void SetAttributeName(int index, string value)
+		{
+			try
+			{ ((TextAccumulator)FileAttachment.GetListItem<ArrayList>(__rst.Qi(), index, 'ϙ', 956)).SetName(value); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+
+		public String GetAttributeValue(int index)
+		{
+			String rv = ((TextAccumulator)FileAttachment.GetListItem<ArrayList>(__rst.Qi(), index, '£', 198)).GetValue();
+			return rv;
+		}
+		
+		public void SetAttributeValue(int index, string value)
+		{
+			try
+			{ ((TextAccumulator)FileAttachment.GetListItem<ArrayList>(__rst.Qi(), index, 'ĥ', 320)).SetValue(value); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public String GetSslProtocol()
+		{
+			String rv = __rst.fc();
+			return rv;
+		}
+		
+		public void SetSslProtocol(string value)
+		{
+			try
+			{ __rst.iL(value); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public String GetSslCipher()
+		{
+			String rv = __rst.fz();
+			return rv;
+		}
+		
+		public void SetSslCipher(string value)
+		{
+			try
+			{ __rst.ig(value); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public void ClearClientCertificate()
+		{
+			try
+			{ __rst.hp(null); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public void ResetClientCertificate()
+		{
+			try
+			{ __rst.hp(new AuthSettings()); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public void SetClientCertificateNamed(string name, int sessionId)
+		{
+			try
+			{ __rst.hp(new AuthSettings(name, sessionId)); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public void SetClientCertificateFull(string name, int sessionId, string cacheName, string cacheServer)
+		{
+			try
+			{ __rst.hp(new AuthSettings(name, sessionId, cacheName, cacheServer)); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public int GetClientCertificateType()
+		{
+			int rv = __rst.fW().GetScheme();
+			return rv;
+		}
+		
+		public String GetClientCertificateTypeName()
+		{
+			int rv;
+			try
+			{
+				rv = GetClientCertificateType();
+				switch(rv)
+				{
+					case 0: return "BASIC";
+					case 1: return "DIGEST";
+					case 2: return "PROPRIETARY";
+					case 3: return "NONE";
+					case 4: return "NTLM";
+					case 5: return "NEGOTIATE";
+					default: throw new OpmlException("The Enum value '" + rv + "' is invalid.");
+				}
+			}
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public void SetClientCertificateType(int value)
+		{
+			try
+			{ __rst.fW().SetScheme(value); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public void SetClientCertificateTypeName(string value)
+		{
+			try
+			{
+				if(value == null)
+				  throw new OpmlException("The Enum string value can't be null.");
+				
+				String rv = MelmeTro.unauth_rst.NormalizeName<string>(value, 852, 770);
+				
+				if(rv != null)
+				{
+					if(EnumCache.XM == null)
+					{
+						System.Collections.Generic.Dictionary<string, int> map = new System.Collections.Generic.Dictionary<string, int>(6);
+						map.Add("BASIC", 0);
+						map.Add("DIGEST", 1);
+						map.Add("PROPRIETARY", 2);
+						map.Add("NONE", 3);
+						map.Add("NTLM", 4);
+						map.Add("NEGOTIATE", 5);
+						EnumCache.XM = map;
+					}
+
+					int trv;
+					if(EnumCache.XM.TryGetValue(rv, out trv))
+					{
+						switch(trv) 
+						{
+							case 0: { SetClientCertificateType(0); } return;
+							case 1: { SetClientCertificateType(1); } return;
+							case 2: { SetClientCertificateType(2); } return;
+							case 3: { SetClientCertificateType(3); } return;
+							case 4: { SetClientCertificateType(4); } return;
+							case 5: { SetClientCertificateType(5); } return;
+						}
+					}
+				}
+				throw new OpmlException("The Enum string value '" + value + "' is invalid.");
+			}
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public bool IsClientCertificatePersisted()
+		{
+			bool rv = __rst.fW().IsOptionsFlagSet();
+			return rv;
+		}
+		
+		public void SetClientCertificatePersisted(bool value)
+		{
+			try
+			{ __rst.fW().SetOptionsFlag(value); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public String GetClientCertificateStore()
+		{
+			String rv = __rst.fW().GetPassword3();
+			return rv;
+		}
+		
+		public void SetClientCertificateStore(string value)
+		{
+			try
+			{ __rst.fW().SetPassword(value); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public int GetClientCertificateSubject()
+		{
+			int rv = __rst.fW().GetPassword();
+			return rv;
+		}
+		
+		public void SetClientCertificateSubject(int value)
+		{
+			try
+			{ __rst.fW().SetPort(value); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public String GetClientCertificateAlias()
+		{
+			String rv = __rst.fW().GetHostName();
+			return rv;
+		}
+		
+		public void SetClientCertificateAlias(string value)
+		{
+			try
+			{ __rst.fW().SetHostName(value); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public int GetClientCertificateUsage()
+		{
+			int rv = __rst.fW().GetOptionsMode();
+			return rv;
+		}
+		
+		public String GetClientCertificateUsageName()
+		{
+			int rv;
+			try
+			{
+				rv = GetClientCertificateUsage();
+				switch(rv)
+				{
+					case 0: return "AUTOMATIC";
+					case 1: return "ALWAYS";
+					case 2: return "NEVER";
+					case 3: return "TUNNEL";
+					default: throw new OpmlException("The Enum value '" + rv + "' is invalid.");
+				}
+			}
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public void SetClientCertificateUsage(int value)
+		{
+			try
+			{ __rst.fW().SetOptionsMode(value); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public void SetClientCertificateUsageName(string value)
+		{
+			try
+			{
+				if(value == null)
+				  throw new OpmlException("The Enum string value can't be null.");
+				
+				String rv = MelmeTro.unauth_rst.NormalizeName<string>(value, 997, 947);
+				
+				if(rv != null)
+				{
+					if(MelmeTro.unauth_rst.StringsEqual<string, string>(rv, "AUTOMATIC", 318, 320))            { SetClientCertificateUsage(0); return; }
+					else if(MelmeTro.unauth_rst.StringsEqual<string, string>(rv, "ALWAYS", 238, 144))          { SetClientCertificateUsage(1); return; }
+					else if(MelmeTro.unauth_rst.StringsEqual<string, string>(rv, "NEVER", 408, 486))           { SetClientCertificateUsage(2); return; }
+					else if(MelmeTro.unauth_rst.StringsEqual<string, string>(rv, "TUNNEL", 54, 72))            { SetClientCertificateUsage(3); return; }
+				}
+				throw new OpmlException("The Enum string value '" + value + "' is invalid.");
+			}
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public String GetClientCertificatePath()
+		{
+			String rv = __rst.fW().GetUserName();
+			return rv;
+		}
+		
+		public void SetClientCertificatePath(string value)
+		{
+			try
+			{ __rst.fW().SetUserName(value); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public String GetClientCertificateData()
+		{
+			String rv = __rst.fb();
+			return rv;
+		}
+		
+		public void SetClientCertificateDataText(string value)
+		{
+			try
+			{ __rst.iM(value); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public String GetClientCertificateSerial()
+		{
+			String rv = __rst.Pu();
+			return rv;
+		}
+		
+		public String GetClientCertificateThumbprint()
+		{
+			String rv = __rst.Ph();
+			return rv;
+		}
+		
+		public void SetClientCertificateThumbprint(string value)
+		{
+			try
+			{ __rst.hy(value); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public String GetClientCertificateOwner()
+		{
+			String rv = __rst.PW();
+			return rv;
+		}
+		
+		public void SetClientCertificateOwner(string value)
+		{
+			try
+			{ __rst.hh(value); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public String GetClientCertificateIssuer()
+		{
+			String rv = __rst.PN();
+			return rv;
+		}
+		
+		public void SetClientCertificateIssuer(string value)
+		{
+			try
+			{ __rst.hi(value); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public void ClearServerCertificate()
+		{
+			try
+			{ __rst.SetClientCertificate(null); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public void ResetServerCertificate()
+		{
+			try
+			{ __rst.SetClientCertificate(new CertificateHolder()); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public void SetServerCertificateValidation(bool ignoreNameMismatch)
+		{
+			try
+			{ __rst.SetClientCertificate(new CertificateHolder(ignoreNameMismatch)); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public void SetServerCertificateName(string name)
+		{
+			try
+			{ __rst.SetClientCertificate(new CertificateHolder(name)); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public void SetServerCertificateNameValidation(string name, bool ignoreNameMismatch)
+		{
+			try
+			{ __rst.SetClientCertificate(new CertificateHolder(name, ignoreNameMismatch)); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public void SetServerCertificateBytes(byte[] blob)
+		{
+			try
+			{ __rst.SetClientCertificate(new CertificateHolder(blob != null ? (byte[])EncryptingStream.CloneValue<System.Array>(blob, 386, 453) : null)); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public void SetServerCertificateBytesValidation(byte[] blob, bool ignoreNameMismatch)
+		{
+			try
+			{ __rst.SetClientCertificate(new CertificateHolder(blob != null ? (byte[])EncryptingStream.CloneValue<System.Array>(blob, 56, 127) : null, ignoreNameMismatch)); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public void SetServerCertificateFull(int sessionId, string cacheName, string cacheServer, string password)
+		{
+			try
+			{ __rst.SetClientCertificate(new CertificateHolder(sessionId, cacheName, cacheServer, password)); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public void SetServerCertificateFullValidation(int sessionId, string cacheName, string cacheServer, string password, bool ignoreNameMismatch)
+		{
+			try
+			{ __rst.SetClientCertificate(new CertificateHolder(sessionId, cacheName, cacheServer, password, ignoreNameMismatch)); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public void SetServerCertificateStoreBytes(int sessionId, string cacheName, string cacheServer, byte[] blob)
+		{
+			try
+			{ __rst.SetClientCertificate(new CertificateHolder(sessionId, cacheName, cacheServer, blob != null ? (byte[])EncryptingStream.CloneValue<System.Array>(blob, 511, 440) : null)); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public void SetServerCertificateStoreBytesValidation(int sessionId, string cacheName, string cacheServer, byte[] blob, bool ignoreNameMismatch)
+		{
+			try
+			{ __rst.SetClientCertificate(new CertificateHolder(sessionId, cacheName, cacheServer, blob != null ? (byte[])EncryptingStream.CloneValue<System.Array>(blob, 807, 864) : null, ignoreNameMismatch)); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public void SetServerCertificateRawBytes(int sessionId, byte[] cacheBytes, string cacheServer, string password)
+		{
+			try
+			{ __rst.SetClientCertificate(new CertificateHolder(sessionId, cacheBytes != null ? (byte[])EncryptingStream.CloneValue<System.Array>(cacheBytes, 936, 1007) : null, cacheServer, password)); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public void SetServerCertificateRawBytesValidation(int sessionId, byte[] cacheBytes, string cacheServer, string password, bool ignoreNameMismatch)
+		{
+			try
+			{ __rst.SetClientCertificate(new CertificateHolder(sessionId, cacheBytes != null ? (byte[])EncryptingStream.CloneValue<System.Array>(cacheBytes, 145, 214) : null, cacheServer, password, ignoreNameMismatch)); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public void SetServerCertificateRawPair(int sessionId, byte[] cacheBytes, string cacheServer, byte[] blob)
+		{
+			try
+			{ __rst.SetClientCertificate(new CertificateHolder(sessionId, cacheBytes != null ? (byte[])EncryptingStream.CloneValue<System.Array>(cacheBytes, 714, 653) : null, cacheServer, blob != null ? (byte[])EncryptingStream.CloneValue<System.Array>(blob, 833, 774) : null)); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public void SetServerCertificateRawPairValidation(int sessionId, byte[] cacheBytes, string cacheServer, byte[] blob, bool ignoreNameMismatch)
+		{
+			try
+			{ __rst.SetClientCertificate(new CertificateHolder(sessionId, cacheBytes != null ? (byte[])EncryptingStream.CloneValue<System.Array>(cacheBytes, 821, 882) : null, cacheServer, blob != null ? (byte[])EncryptingStream.CloneValue<System.Array>(blob, 737, 678) : null, ignoreNameMismatch)); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public String GetServerCertificateAlias()
+		{
+			String rv = __rst.GetClientCertificate().Wc();
+			return rv;
+		}
+		
+		public byte[] GetServerCertificateData()
+		{
+			byte[] rv = (byte[])__rst.GetClientCertificate().P();
+			return rv;
+		}
+		
+		public void SetServerCertificateDataBytes(byte[] value)
+		{
+			try
+			{ __rst.GetClientCertificate().K(value != null ? (byte[])EncryptingStream.CloneValue<System.Array>(value, 507, 444) : null); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public void SetServerCertificateDataRange(byte[] value, int offset, int count)
+		{
+			try
+			{ __rst.GetClientCertificate().K(BufferHelper.F(value, offset, count)); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public void SetServerCertificateDataText(string value)
+		{
+			try
+			{ __rst.GetClientCertificate().K(BufferHelper.Ux(value)); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public String GetServerCertificateSerial()
+		{
+			String rv = __rst.GetClientCertificate().Wo();
+			return rv;
+		}
+		
+		public String GetServerCertificateThumbprint()
+		{
+			String rv = __rst.GetClientCertificate().WB();
+			return rv;
+		}
+		
+		public void SetServerCertificateThumbprint(string value)
+		{
+			try
+			{ __rst.GetClientCertificate().l(value); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public String GetServerCertificateOwner()
+		{
+			String rv = __rst.GetClientCertificate().Tg();
+			return rv;
+		}
+		
+		public String GetServerCertificateIssuer()
+		{
+			String rv = __rst.GetClientCertificate().WP();
+			return rv;
+		}
+		
+		public String GetServerCertificateStoreName()
+		{
+			String rv = __rst.GetClientCertificate().TQ();
+			return rv;
+		}
+		
+		public bool IsServerCertificateValid()
+		{
+			bool rv = __rst.GetClientCertificate().Wz();
+			return rv;
+		}
+		
+		public String GetServerCertificateStore()
+		{
+			String rv = (string)__rst.GetClientCertificate().WF();
+			return rv;
+		}
+		
+		public String GetServerCertificateUsage()
+		{
+			String rv = (string)__rst.GetClientCertificate().TW();
+			return rv;
+		}
+		
+		public String GetServerCertificatePath()
+		{
+			String rv = __rst.GetClientCertificate().TB();
+			return rv;
+		}
+		
+		public void SetServerCertificatePath(string value)
+		{
+			try
+			{ __rst.GetClientCertificate().J(value); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public int GetServerCertificateFlags()
+		{
+			int rv = __rst.GetClientCertificate().Tm();
+			return rv;
+		}
+		
+		public String GetServerCertificateFormat()
+		{
+			String rv = __rst.GetClientCertificate().Ta();
+			return rv;
+		}
+		
+		public String GetServerCertificateAlgorithm()
+		{
+			String rv = (string)__rst.GetClientCertificate().Tc();
+			return rv;
+		}
+		
+		public byte[] GetServerCertificateKey()
+		{
+			byte[] rv = (byte[])__rst.GetClientCertificate().c();
+			return rv;
+		}
+		
+		public void SetServerCertificateKey(byte[] value)
+		{
+			try
+			{ __rst.GetClientCertificate().c(value != null ? (byte[])EncryptingStream.CloneValue<System.Array>(value, 214, 145) : null); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public void SetServerCertificateKeyRange(byte[] value, int offset, int count)
+		{
+			try
+			{ __rst.GetClientCertificate().c(BufferHelper.F(value, offset, count)); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public void SetServerCertificateKeyText(string value)
+		{
+			try
+			{ __rst.GetClientCertificate().c(BufferHelper.Ux(value)); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public String GetServerCertificatePassword()
+		{
+			String rv = (string)__rst.GetClientCertificate().o();
+			return rv;
+		}
+		
+		public void SetServerCertificatePasswordText(string value)
+		{
+			try
+			{ __rst.GetClientCertificate().F(value); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public int GetKeyStoreType()
+		{
+			int rv = __rst.GetClientCertificate().r();
+			return rv;
+		}
+		
+		public String GetKeyStoreTypeName()
+		{
+			int rv;
+			try
+			{
+				rv = GetKeyStoreType();
+				return StoreTypeName(rv);
+			}
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public void SetKeyStoreType(int value)
+		{
+			try
+			{ __rst.GetClientCertificate().a(value); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public void SetKeyStoreTypeName(string value)
+		{
+			try
+			{
+				if(value == null)
+				  throw new OpmlException("The Enum string value can't be null.");
+				
+				String estr = MelmeTro.unauth_rst.NormalizeName<string>(value, 82, 4);
+				
+				if(estr != null)
+				{
+					if(EnumCache.Xf == null)
+					{
+						EnumCache.Xf = BuildStoreTypeMap();
+					}
+
+					int rv;
+					if(EnumCache.Xf.TryGetValue(estr, out rv) && rv >= 0 && rv <= 17)
+					{
+						SetKeyStoreType(rv);
+						return;
+					}
+				}
+				throw new OpmlException("The Enum string value '" + value + "' is invalid.");
+			}
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+
+		public String GetKeyStoreLocation()
+		{
+			String rv = (string)__rst.GetClientCertificate().Wx();
+			return rv;
+		}
+		
+		public void SetKeyStoreLocation(string value)
+		{
+			try
+			{ __rst.GetClientCertificate().Y(value); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public String GetKeyStoreSubject()
+		{
+			String rv = __rst.GetClientCertificate().WT();
+			return rv;
+		}
+		
+		public String GetKeyStoreAlias()
+		{
+			String rv = __rst.GetClientCertificate().TE();
+			return rv;
+		}
+		
+		public String GetKeyStoreData()
+		{
+			String rv = (string)__rst.GetClientCertificate().TD();
+			return rv;
+		}
+		
+		public String GetKeyStoreSerial()
+		{
+			String rv = __rst.GetClientCertificate().To();
+			return rv;
+		}
+		
+		public String GetKeyStoreOwner()
+		{
+			String rv = (string)__rst.GetClientCertificate().Tr();
+			return rv;
+		}
+		
+		public void SetKeyStoreOwner(string value)
+		{
+			try
+			{ __rst.GetClientCertificate().o(value); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public int GetKeyStoreFlags()
+		{
+			int rv = __rst.GetClientCertificate().TH();
+			return rv;
+		}
+		
+		public void SetKeyStoreFlags(int value)
+		{
+			try
+			{ __rst.GetClientCertificate().P(value); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public String GetKeyStoreFormat()
+		{
+			String rv = __rst.GetClientCertificate().Tu();
+			return rv;
+		}
+		
+		public void ClearKeyStore()
+		{
+			try
+			{ __rst.SetOwner(null); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public void ResetKeyStore()
+		{
+			try
+			{ __rst.SetOwner(new CertificateHolder()); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public void SetKeyStoreValidation(bool ignoreNameMismatch)
+		{
+			try
+			{ __rst.SetOwner(new CertificateHolder(ignoreNameMismatch)); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public void SetKeyStoreName(string name)
+		{
+			try
+			{ __rst.SetOwner(new CertificateHolder(name)); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public void SetKeyStoreNameValidation(string name, bool ignoreNameMismatch)
+		{
+			try
+			{ __rst.SetOwner(new CertificateHolder(name, ignoreNameMismatch)); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public void SetKeyStoreBytes(byte[] blob)
+		{
+			try
+			{ __rst.SetOwner(new CertificateHolder(blob != null ? (byte[])EncryptingStream.CloneValue<System.Array>(blob, 553, 622) : null)); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public void SetKeyStoreBytesValidation(byte[] blob, bool ignoreNameMismatch)
+		{
+			try
+			{ __rst.SetOwner(new CertificateHolder(blob != null ? (byte[])EncryptingStream.CloneValue<System.Array>(blob, 921, 990) : null, ignoreNameMismatch)); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public void SetKeyStoreFull(int sessionId, string cacheName, string cacheServer, string password)
+		{
+			try
+			{ __rst.SetOwner(new CertificateHolder(sessionId, cacheName, cacheServer, password)); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public void SetKeyStoreFullValidation(int sessionId, string cacheName, string cacheServer, string password, bool ignoreNameMismatch)
+		{
+			try
+			{ __rst.SetOwner(new CertificateHolder(sessionId, cacheName, cacheServer, password, ignoreNameMismatch)); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public void SetKeyStoreBytesFull(int sessionId, string cacheName, string cacheServer, byte[] blob)
+		{
+			try
+			{ __rst.SetOwner(new CertificateHolder(sessionId, cacheName, cacheServer, blob != null ? (byte[])EncryptingStream.CloneValue<System.Array>(blob, 358, 289) : null)); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public void SetKeyStoreBytesFullValidation(int sessionId, string cacheName, string cacheServer, byte[] blob, bool ignoreNameMismatch)
+		{
+			try
+			{ __rst.SetOwner(new CertificateHolder(sessionId, cacheName, cacheServer, blob != null ? (byte[])EncryptingStream.CloneValue<System.Array>(blob, 937, 1006) : null, ignoreNameMismatch)); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public void SetKeyStoreRawBytes(int sessionId, byte[] cacheBytes, string cacheServer, string password)
+		{
+			try
+			{ __rst.SetOwner(new CertificateHolder(sessionId, cacheBytes != null ? (byte[])EncryptingStream.CloneValue<System.Array>(cacheBytes, 21, 82) : null, cacheServer, password)); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public void SetKeyStoreRawBytesValidation(int sessionId, byte[] cacheBytes, string cacheServer, string password, bool ignoreNameMismatch)
+		{
+			try
+			{ __rst.SetOwner(new CertificateHolder(sessionId, cacheBytes != null ? (byte[])EncryptingStream.CloneValue<System.Array>(cacheBytes, 646, 705) : null, cacheServer, password, ignoreNameMismatch)); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public void SetKeyStoreRawPair(int sessionId, byte[] cacheBytes, string cacheServer, byte[] blob)
+		{
+			try
+			{ __rst.SetOwner(new CertificateHolder(sessionId, cacheBytes != null ? (byte[])EncryptingStream.CloneValue<System.Array>(cacheBytes, 680, 751) : null, cacheServer, blob != null ? (byte[])EncryptingStream.CloneValue<System.Array>(blob, 675, 740) : null)); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public void SetKeyStoreRawPairValidation(int sessionId, byte[] cacheBytes, string cacheServer, byte[] blob, bool ignoreNameMismatch)
+		{
+			try
+			{ __rst.SetOwner(new CertificateHolder(sessionId, cacheBytes != null ? (byte[])EncryptingStream.CloneValue<System.Array>(cacheBytes, 521, 590) : null, cacheServer, blob != null ? (byte[])EncryptingStream.CloneValue<System.Array>(blob, 794, 861) : null, ignoreNameMismatch)); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public String GetKeyStoreAliasName()
+		{
+			String rv = __rst.GetOwner().Wc();
+			return rv;
+		}
+		
+		public byte[] GetKeyStoreDataBytes()
+		{
+			byte[] rv = (byte[])__rst.GetOwner().P();
+			return rv;
+		}
+		
+		public void SetKeyStoreDataBytes(byte[] value)
+		{
+			try
+			{ __rst.GetOwner().K(value != null ? (byte[])EncryptingStream.CloneValue<System.Array>(value, 598, 529) : null); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public void SetKeyStoreDataRange(byte[] value, int offset, int count)
+		{
+			try
+			{ __rst.GetOwner().K(BufferHelper.F(value, offset, count)); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public void SetKeyStoreDataText(string value)
+		{
+			try
+			{ __rst.GetOwner().K(BufferHelper.Ux(value)); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public String GetKeyStoreSerialNumber()
+		{
+			String rv = __rst.GetOwner().Wo();
+			return rv;
+		}
+		
+		public String GetKeyStoreThumbprint()
+		{
+			String rv = __rst.GetOwner().WB();
+			return rv;
+		}
+		
+		public void SetKeyStoreThumbprint(string value)
+		{
+			try
+			{ __rst.GetOwner().l(value); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public String GetKeyStoreIssuer()
+		{
+			String rv = __rst.GetOwner().Tg();
+			return rv;
+		}
+		
+		public String GetKeyStoreIssuerName()
+		{
+			String rv = __rst.GetOwner().WP();
+			return rv;
+		}
+		
+		public String GetKeyStoreUsage()
+		{
+			String rv = __rst.GetOwner().TQ();
+			return rv;
+		}
+		
+		public bool IsKeyStoreValid()
+		{
+			bool rv = __rst.GetOwner().Wz();
+			return rv;
+		}
+		
+		public String GetKeyStorePath()
+		{
+			String rv = (string)__rst.GetOwner().WF();
+			return rv;
+		}
+		
+		public String GetKeyStorePathName()
+		{
+			String rv = __rst.GetOwner().TW();
+			return rv;
+		}
+		
+		public String GetKeyStoreSecret()
+		{
+			String rv = (string)__rst.GetOwner().TB();
+			return rv;
+		}
+		
+		public void SetKeyStoreSecret(string value)
+		{
+			try
+			{ __rst.GetOwner().J(value); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public int GetKeyStoreCount()
+		{
+			int rv = __rst.GetOwner().Tm();
+			return rv;
+		}
+		
+		public String GetKeyStoreFlagName()
+		{
+			String rv = __rst.GetOwner().Ta();
+			return rv;
+		}
+		
+		public String GetKeyStoreTag()
+		{
+			String rv = __rst.GetOwner().Tc();
+			return rv;
+		}
+		
+		public byte[] GetKeyStoreKey()
+		{
+			byte[] rv = (byte[])__rst.GetOwner().c();
+			return rv;
+		}
+		
+		public void SetKeyStoreKeyBytes(byte[] value)
+		{
+			try
+			{ __rst.GetOwner().c(value != null ? (byte[])EncryptingStream.CloneValue<System.Array>(value, 1022, 953) : null); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public void SetKeyStoreKeyRange(byte[] value, int offset, int count)
+		{
+			try
+			{ __rst.GetOwner().c(BufferHelper.F(value, offset, count)); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public void SetKeyStoreKeyText(string value)
+		{
+			try
+			{ __rst.GetOwner().c(BufferHelper.Ux(value)); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public String GetKeyStorePassword()
+		{
+			String rv = __rst.GetOwner().o();
+			return rv;
+		}
+		
+		public void SetKeyStorePasswordText(string value)
+		{
+			try
+			{ __rst.GetOwner().F(value); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public int GetKeyStoreMode()
+		{
+			int rv = __rst.GetOwner().r();
+			return rv;
+		}
+		
+		public String GetKeyStoreModeName()
+		{
+			int rv;
+			try
+			{
+				rv = GetKeyStoreMode();
+				return StoreTypeName(rv);
+			}
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public void SetKeyStoreMode(int value)
+		{
+			try
+			{ __rst.GetOwner().a(value); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public void SetKeyStoreModeName(string value)
+		{
+			try
+			{
+				if(value == null)
+				  throw new OpmlException("The Enum string value can't be null.");
+				
+				String estr = MelmeTro.unauth_rst.NormalizeName<string>(value, 981, 899);
+				
+				if(estr != null)
+				{
+					if(EnumCache.Xz == null)
+					{
+						EnumCache.Xz = BuildStoreTypeMap();
+					}
+
+					int rv;
+					if(EnumCache.Xz.TryGetValue(estr, out rv) && rv >= 0 && rv <= 17)
+					{
+						SetKeyStoreMode(rv);
+						return;
+					}
+				}
+				throw new OpmlException("The Enum string value '" + value + "' is invalid.");
+			}
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+
+		public String GetKeyStoreProvider()
+		{
+			String rv = (string)__rst.GetOwner().Wx();
+			return rv;
+		}
+		
+		public void SetKeyStoreProvider(string value)
+		{
+			try
+			{ __rst.GetOwner().Y(value); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public String GetKeyStoreVendor()
+		{
+			String rv = __rst.GetOwner().WT();
+			return rv;
+		}
+		
+		public String GetKeyStoreRealm()
+		{
+			String rv = __rst.GetOwner().TE();
+			return rv;
+		}
+		
+		public String GetKeyStoreDomain()
+		{
+			String rv = __rst.GetOwner().TD();
+			return rv;
+		}
+		
+		public String GetKeyStoreScope()
+		{
+			String rv = __rst.GetOwner().To();
+			return rv;
+		}
+		
+		public String GetKeyStoreLabel()
+		{
+			String rv = (string)__rst.GetOwner().Tr();
+			return rv;
+		}
+		
+		public void SetKeyStoreLabel(string value)
+		{
+			try
+			{ __rst.GetOwner().o(value); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public int GetKeyStoreLevel()
+		{
+			int rv = __rst.GetOwner().TH();
+			return rv;
+		}
+		
+		public void SetKeyStoreLevel(int value)
+		{
+			try
+			{ __rst.GetOwner().P(value); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public String GetKeyStoreTitle()
+		{
+			String rv = (string)__rst.GetOwner().Tu();
+			return rv;
+		}
+		
+		public String GetKeyStoreUser()
+		{
+			String rv = __rst.GetCachedSslCertificate().Wc();
+			return rv;
+		}
+		
+		public byte[] GetKeyStoreBlob()
+		{
+			byte[] rv = (byte[])__rst.GetCachedSslCertificate().P();
+			return rv;
+		}
+		
+		public void SetKeyStoreBlob(byte[] value)
+		{
+			try
+			{ __rst.GetCachedSslCertificate().K(value != null ? (byte[])EncryptingStream.CloneValue<System.Array>(value, 1002, 941) : null); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public void SetKeyStoreBlobRange(byte[] value, int offset, int count)
+		{
+			try
+			{ __rst.GetCachedSslCertificate().K(BufferHelper.F(value, offset, count)); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public void SetKeyStoreBlobText(string value)
+		{
+			try
+			{ __rst.GetCachedSslCertificate().K(BufferHelper.Ux(value)); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public String GetKeyStoreCode()
+		{
+			String rv = __rst.GetCachedSslCertificate().Wo();
+			return rv;
+		}
+		
+		public String GetKeyStoreHandle()
+		{
+			String rv = __rst.GetCachedSslCertificate().WB();
+			return rv;
+		}
+		
+		public void SetKeyStoreHandle(string value)
+		{
+			try
+			{ __rst.GetCachedSslCertificate().l(value); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public String GetKeyStoreToken()
+		{
+			String rv = __rst.GetCachedSslCertificate().Tg();
+			return rv;
+		}
+		
+		public String GetKeyStoreNote()
+		{
+			String rv = __rst.GetCachedSslCertificate().WP();
+			return rv;
+		}
+		
+		public String GetKeyStoreComment()
+		{
+			String rv = __rst.GetCachedSslCertificate().TQ();
+			return rv;
+		}
+		
+		public bool IsKeyStoreTrusted()
+		{
+			bool rv = __rst.GetCachedSslCertificate().Wz();
+			return rv;
+		}
+		
+		public String GetKeyStoreSource()
+		{
+			String rv = __rst.GetCachedSslCertificate().WF();
+			return rv;
+		}
+		
+		public String GetKeyStoreTarget()
+		{
+			String rv = __rst.GetCachedSslCertificate().TW();
+			return rv;
+		}
+		
+		public String GetKeyStoreHost()
+		{
+			String rv = __rst.GetCachedSslCertificate().TB();
+			return rv;
+		}
+		
+		public void SetKeyStoreHost(string value)
+		{
+			try
+			{ __rst.GetCachedSslCertificate().J(value); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public int GetKeyStoreIndex()
+		{
+			int rv = __rst.GetCachedSslCertificate().Tm();
+			return rv;
+		}
+		
+		public String GetKeyStoreName()
+		{
+			String rv = __rst.GetCachedSslCertificate().Ta();
+			return rv;
+		}
+		
+		public String GetKeyStoreKeyName()
+		{
+			String rv = __rst.GetCachedSslCertificate().Tc();
+			return rv;
+		}
+		
+		public byte[] GetKeyStoreBytesValue()
+		{
+			byte[] rv = (byte[])__rst.GetCachedSslCertificate().c();
+			return rv;
+		}
+		
+		public void SetKeyStoreBytesValue(byte[] value)
+		{
+			try
+			{ __rst.GetCachedSslCertificate().c(value != null ? (byte[])EncryptingStream.CloneValue<System.Array>(value, 281, 350) : null); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public void SetKeyStoreBytesRange(byte[] value, int offset, int count)
+		{
+			try
+			{ __rst.GetCachedSslCertificate().c(BufferHelper.F(value, offset, count)); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public void SetKeyStoreBytesText(string value)
+		{
+			try
+			{ __rst.GetCachedSslCertificate().c(BufferHelper.Ux(value)); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public String GetKeyStoreHash()
+		{
+			String rv = __rst.GetCachedSslCertificate().o();
+			return rv;
+		}
+		
+		public void SetKeyStoreHash(string value)
+		{
+			try
+			{ __rst.GetCachedSslCertificate().F(value); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public int GetKeyStoreFormatCode()
+		{
+			int rv = __rst.GetCachedSslCertificate().r();
+			return rv;
+		}
+		
+		public String GetKeyStoreFormatName()
+		{
+			int rv;
+			try
+			{
+				rv = GetKeyStoreFormatCode();
+				return StoreTypeName(rv);
+			}
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public void SetKeyStoreFormatCode(int value)
+		{
+			try
+			{ __rst.GetCachedSslCertificate().a(value); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public void SetKeyStoreFormatName(string value)
+		{
+			try
+			{
+				if(value == null)
+				  throw new OpmlException("The Enum string value can't be null.");
+				
+				String estr = MelmeTro.unauth_rst.NormalizeName<string>(value, 696, 750);
+				
+				if(estr != null)
+				{
+					if(EnumCache.gu == null)
+					{
+						EnumCache.gu = BuildStoreTypeMap();
+					}
+
+					int rv;
+					if(EnumCache.gu.TryGetValue(estr, out rv) && rv >= 0 && rv <= 17)
+					{
+						SetKeyStoreFormatCode(rv);
+						return;
+					}
+				}
+				throw new OpmlException("The Enum string value '" + value + "' is invalid.");
+			}
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+
+		public String GetKeyStoreSalt()
+		{
+			String rv = __rst.GetCachedSslCertificate().Wx();
+			return rv;
+		}
+		
+		public void SetKeyStoreSalt(string value)
+		{
+			try
+			{ __rst.GetCachedSslCertificate().Y(value); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public String GetKeyStoreSignature()
+		{
+			String rv = __rst.GetCachedSslCertificate().WT();
+			return rv;
+		}
+		
+		public String GetKeyStoreVersion()
+		{
+			String rv = (string)__rst.GetCachedSslCertificate().TE();
+			return rv;
+		}
+		
+		public String GetKeyStoreRevision()
+		{
+			String rv = __rst.GetCachedSslCertificate().TD();
+			return rv;
+		}
+		
+		public String GetKeyStoreEdition()
+		{
+			String rv = __rst.GetCachedSslCertificate().To();
+			return rv;
+		}
+		
+		public String GetKeyStoreBuild()
+		{
+			String rv = (string)__rst.GetCachedSslCertificate().Tr();
+			return rv;
+		}
+		
+		public void SetKeyStoreBuild(string value)
+		{
+			try
+			{ __rst.GetCachedSslCertificate().o(value); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public int GetKeyStoreSize()
+		{
+			int rv = __rst.GetCachedSslCertificate().TH();
+			return rv;
+		}
+		
+		public void SetKeyStoreSize(int value)
+		{
+			try
+			{ __rst.GetCachedSslCertificate().P(value); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public String GetKeyStoreAuthor()
+		{
+			String rv = __rst.GetCachedSslCertificate().Tu();
+			return rv;
+		}
+		
+		public String GetKeyStoreOwnerName()
+		{
+			String rv = __rst.Qf();
+			return rv;
+		}
+		
+		public int GetFirewallTimeout()
+		{
+			int rv = ((ScriptSession)__rst).IsRunningOnMono();
+			return rv;
+		}
+		
+		public void SetTimeout(int value)
+		{
+			try
+			{ __rst.SetTimeoutValue(value); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public byte[] GetKeyStorePayload()
+		{
+			byte[] rv = (byte[])__rst.Qo();
+			return rv;
+		}
+		
+		public long GetTimeoutTicks()
+		{
+			long rv = __rst.Qv();
+			return rv;
+		}
+		
+		public void SetTimeoutTicks(long value)
+		{
+			try
+			{ __rst.iT(value); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public String GetKeyStoreCaption()
+		{
+			String rv = (string)__rst.QS();
+			return rv;
+		}
+		
+		public String GetKeyStoreDescription()
+		{
+			String rv = __rst.fQ();
+			return rv;
+		}
+		
+		public void SetKeyStoreDescription(string value)
+		{
+			try
+			{ __rst.hR(value); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public String GetKeyStoreSummary()
+		{
+			String rv = __rst.fm();
+			return rv;
+		}
+		
+		public void SetKeyStoreSummary(string value)
+		{
+			try
+			{ __rst.iV(value); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public int GetDataFormat()
+		{
+			int rv = __rst.Pk();
+			return rv;
+		}
+		
+		public String GetDataFormatName()
+		{
+			int rv;
+			try
+			{
+				rv = GetDataFormat();
+				switch(rv)
+				{
+					case 0:            return "TEXT";
+					case 1:            return "XML";
+					case 2:            return "FULL_XML";
+					default: throw new OpmlException("The Enum value '" + rv + "' is invalid.");
+				}
+			}
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public void SetDataFormat(int value)
+		{
+			try
+			{ __rst.hV(value); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public void SetDataFormatName(string value)
+		{
+			try
+			{
+				if(value == null)
+				  throw new OpmlException("The Enum string value can't be null.");
+				
+				String rv = MelmeTro.unauth_rst.NormalizeName<string>(value, 558, 632);
+				
+				if(rv != null)
+				{
+					if(MelmeTro.unauth_rst.StringsEqual<string, string>(rv, "TEXT", 262, 376))                 { SetDataFormat(0); return; }
+					else if(MelmeTro.unauth_rst.StringsEqual<string, string>(rv, "XML", 832, 830))             { SetDataFormat(1); return; }
+					else if(MelmeTro.unauth_rst.StringsEqual<string, string>(rv, "FULL_XML", 626, 524))        { SetDataFormat(2); return; }
+				}
+				throw new OpmlException("The Enum string value '" + value + "' is invalid.");
+			}
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public int GetEntryCount()
+		{
+			int rv = ColumnVisitor.CountItems<ArrayList>(__rst.PE(), '\u009F', 'ð');
+			return rv;
+		}
+		
+		public String GetEntryName(int index)
+		{
+			String rv = ((NamedValue)FileAttachment.GetListItem<ArrayList>(__rst.PE(), index, '˰', 661)).GetName();
+			return rv;
+		}
+		
+		public String GetEntryType(int index)
+		{
+			String rv = ((NamedValue)FileAttachment.GetListItem<ArrayList>(__rst.PE(), index, '͍', 808)).GetContext();
+			return rv;
+		}
+		
+		public String GetEntryValue(int index)
+		{
+			String rv = ((NamedValue)FileAttachment.GetListItem<ArrayList>(__rst.PE(), index, '¿', 218)).ContributorUri();
+			return rv;
+		}
+		
+		public String GetEntryText(int index)
+		{
+			String rv = ((NamedValue)FileAttachment.GetListItem<ArrayList>(__rst.PE(), index, 'ʮ', 715)).GetValue();
+			return rv;
+		}
+		
+		public int GetItemCount()
+		{
+			int rv = ColumnVisitor.CountItems<ArrayList>(__rst.PO(), '\u0005', 'j');
+			return rv;
+		}
+		
+		public String GetItemName(int index)
+		{
+			String rv = ((XPathNode)FileAttachment.GetListItem<ArrayList>(__rst.PO(), index, 'ʰ', 725)).GetFullName();
+			return rv;
+		}
+		
+		public String GetItemText(int index)
+		{
+			String rv = ((XPathNode)FileAttachment.GetListItem<ArrayList>(__rst.PO(), index, 'ͤ', 769)).GetLocalName();
+			return rv;
+		}
+		
+		public String GetItemValue(int index)
+		{
+			String rv = ((XPathNode)FileAttachment.GetListItem<ArrayList>(__rst.PO(), index, '̧', 834)).GetPrefix();
+			return rv;
+		}
+		
+		public String GetItemData(int index)
+		{
+			String rv = (string)((XPathNode)FileAttachment.GetListItem<ArrayList>(__rst.PO(), index, '̭', 840)).GetText6();
+			return rv;
+		}
+		
+		public String GetRequestBody()
+		{
+			String rv = (string)__rst.Pt();
+			return rv;
+		}
+		
+		public String GetRequestHeaderValue()
+		{
+			String rv = __rst.PD();
+			return rv;
+		}
+		
+		public String GetRequestUrl()
+		{
+			String rv = __rst.PX();
+			return rv;
+		}
+		
+		public String GetRequestMethod()
+		{
+			String rv = __rst.PR();
+			return rv;
+		}
+		
+		public void SetRequestMethod(string value)
+		{
+			try
+			{ __rst.hn(value); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+		
+		public String GetResponseBody()
+		{
+			String rv = (string)__rst.PQ();
+			return rv;
+		}
+		
+		public String GetResponseStatus()
+		{
+			String rv = __rst.PA();
+			return rv;
+		}
+		
+		public void SetRequestPair(string name, string value)
+		{ 
+			try
+			{ __rst.U(name, value); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }	
+		}
+
+		public void SetRequestPairValue(string name, string value)
+		{ 
+			try
+			{ __rst.M(name, value); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }	
+		}
+
+		public void SetRequestField(string name, string value)
+		{ 
+			try
+			{ __rst.x(name, value); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }	
+		}
+
+		public String GetRequestField(string name)
+		{
+			String rv;
+			try
+			{ rv = __rst.c(name); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+			return rv;
+		}
+
+		public void SendRequest()
+		{
+			try
+			{ __rst.IsSslEnabled(); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+
+		public String SendRequestText(string text)
+		{
+			String rv;
+			try
+			{ rv = __rst.w(text); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+			return rv;
+		}
+
+		public void ExecuteRequest()
+		{
+			try
+			{ __rst.Mt(); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+
+		public void ConnectRequest()
+		{
+			try
+			{ __rst.IsSecurityBypassed(); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+
+		public bool IsRequestValid(string text)
+		{
+			try
+			{ return __rst.SetTls13SupportedGroups(text); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+
+		public void CloseRequest()
+		{
+			try
+			{ __rst.S(); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+
+		public void ResetRequest()
+		{
+			try
+			{ __rst.ResetState(); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+
+		public void FlushRequest()
+		{
+			try
+			{ __rst.h(); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+
+		public void DisposeRequest()
+		{
+			try
+			{ __rst.GetAuthHeader(); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+
+		public bool IsRequestReady(string text)
+		{
+			try
+			{ return __rst.d(text); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+		}
+
+		public String GetRequestResult(string text)
+		{
+			String rv;
+			try
+			{ rv = __rst.h(text); }
+			catch(OpmlException e) { throw new AgentWrapperException(e); }
+			return rv;
+		}
+
+		public virtual void Ck(int index, string text)
+		{
+			if (this.eventhandler != null)
+			{
+				this.eventhandler.fA(index, text);
+			}
+		}
+
+		public virtual void ym(string code, int row, string message)
+		{
+			if (this.eventhandler != null)
+			{
+				this.eventhandler.IA(code, row, message);
+			}
+		}
+
+		public virtual void Cs(int index, string name)
+		{
+			if (this.eventhandler != null)
+			{
+				this.eventhandler.fj(index, name);
+			}
+		}
+
+		public virtual void bb(int action)
+		{
+			if (this.eventhandler != null)
+			{
+				this.eventhandler.HD(action);
+			}
+		}
+
+		public virtual void CH(int index, string text)
+		{
+			if (this.eventhandler != null)
+			{
+				this.eventhandler.fu(index, text);
+			}
+		}
+
+		public virtual void CE(string name, string value)
+		{
+			if (this.eventhandler != null)
+			{
+				this.eventhandler.fy(name, value);
+			}
+		}
+
+		public virtual void yW(int index, string name, string value)
+		{
+			if (this.eventhandler != null)
+			{
+				this.eventhandler.Ij(index, name, value);
+			}
+		}
+
+		public virtual void Ct(string text, bool[] accept)
+		{
+			if (this.eventhandler != null)
+			{
+				this.eventhandler.fX(text, accept);
+			}
+		}
+
+		public virtual void D(string first, string second, string third, string fourth, string fifth, bool flag)
+		{
+			if (this.eventhandler != null)
+			{
+				this.eventhandler.nW(first, second, third, fourth, fifth, flag);
+			}
+		}
+
+		public virtual void WriteBaseBinary(byte[] content, string first, string second, string third, bool[] accept)
+		{
+			if (this.eventhandler != null)
+			{
+				this.eventhandler.AO(content, first, second, third, accept);
+			}
+		}
+
+		public virtual void WriteBase(string text)
+		{
+			if (this.eventhandler != null)
+			{
+				this.eventhandler.Hf(text);
+			}
+		}
+
+		public virtual void bV(int value)
+		{
+			if (this.eventhandler != null)
+			{
+				this.eventhandler.HV(value);
+			}
+		}
+
+		public virtual void yI(string name, int index, string value)
+		{
+			if (this.eventhandler != null)
+			{
+				this.eventhandler.Iu(name, index, value);
+			}
+		}
+
+		public virtual void yC(int direction, long bytesTransferred, int percentDone)
+		{
+			if (this.eventhandler != null)
+			{
+				this.eventhandler.Iy(direction, bytesTransferred, percentDone);
+			}
+		}
+
+		private static String StoreTypeName(int rv)
+		{
+			switch(rv)
+			{
+				case 0:  return "USER";
+				case 1:  return "MACHINE";
+				case 2:  return "PFXFILE";
+				case 3:  return "PFXBLOB";
+				case 4:  return "JKSFILE";
+				case 5:  return "JKSBLOB";
+				case 6:  return "PEMKEY_FILE";
+				case 7:  return "PEMKEY_BLOB";
+				case 8:  return "PUBLIC_KEY_FILE";
+				case 9:  return "PUBLIC_KEY_BLOB";
+				case 10: return "SSHPUBLIC_KEY_BLOB";
+				case 11: return "P7BFILE";
+				case 12: return "P7BBLOB";
+				case 13: return "SSHPUBLIC_KEY_FILE";
+				case 14: return "PPKFILE";
+				case 15: return "PPKBLOB";
+				case 16: return "XMLFILE";
+				case 17: return "XMLBLOB";
+				default: throw new OpmlException("The Enum value '" + rv + "' is invalid.");
+			}
+		}
+
+		private static System.Collections.Generic.Dictionary<string, int> BuildStoreTypeMap()
+		{
+			System.Collections.Generic.Dictionary<string, int> map = new System.Collections.Generic.Dictionary<string, int>(18);
+			map.Add("USER", 0);
+			map.Add("MACHINE", 1);
+			map.Add("PFXFILE", 2);
+			map.Add("PFXBLOB", 3);
+			map.Add("JKSFILE", 4);
+			map.Add("JKSBLOB", 5);
+			map.Add("PEMKEY_FILE", 6);
+			map.Add("PEMKEY_BLOB", 7);
+			map.Add("PUBLIC_KEY_FILE", 8);
+			map.Add("PUBLIC_KEY_BLOB", 9);
+			map.Add("SSHPUBLIC_KEY_BLOB", 10);
+			map.Add("P7BFILE", 11);
+			map.Add("P7BBLOB", 12);
+			map.Add("SSHPUBLIC_KEY_FILE", 13);
+			map.Add("PPKFILE", 14);
+			map.Add("PPKBLOB", 15);
+			map.Add("XMLFILE", 16);
+			map.Add("XMLBLOB", 17);
+			return map;
+		}
+    }
+}

@@ -1,0 +1,140 @@
+using System.Reflection;
+
+namespace Asn1Codec
+{
+	/// <summary>
+	/// Stores name, href, depth and owner in KeyBase fields, while language and source text live on
+	/// this class.
+	/// </summary>
+	internal sealed class DavProperty : KeyBase
+	{
+		private FtpSession.ScratchHolder sourceHolder = new FtpSession.ScratchHolder();
+
+		private string language;
+
+		private const string DavNamespace = "DAV:";
+
+		/// <summary>
+		/// With no name given, the name defaults to the DAV: namespace constant; every other text
+		/// field starts empty, never null.
+		/// </summary>
+		public DavProperty() : this("DAV:", "", 0, "", "", "")
+		{
+		}
+
+		public DavProperty(string href) : this("DAV:", href, 0, "", "", "")
+		{
+		}
+
+		public DavProperty(string name, string href) : this(name, href, 0, "", "", "")
+		{
+		}
+
+		public DavProperty(string name, string href, int depth, string language, string owner, string sourceText)
+		{
+			base.M = name;
+			base.H = href;
+			base.o = depth;
+			this.language = language;
+			base.r = owner;
+			// The source text is kept in a holder, so setters and getters go through Payload
+			// rather than a field.
+			this.sourceHolder.Payload = (string)sourceText;
+		}
+
+		public string GetSourceText()
+		{
+			string result = (string)this.sourceHolder.Payload;
+			return result;
+		}
+
+		public string GetHref()
+		{
+			return base.H as string;
+		}
+
+		public string GetName()
+		{
+			string result = (string)base.M;
+			return result;
+		}
+
+		public int GetDepth()
+		{
+			int depth = base.o;
+			return depth;
+		}
+
+		public string GetLanguage()
+		{
+			return this.language as string;
+		}
+
+		public string GetOwner()
+		{
+			return base.r as string;
+		}
+
+		public void SetSourceText(string value)
+		{
+			this.sourceHolder.Payload = (string)((object)value);
+		}
+
+		public void SetHref(string value)
+		{
+			base.H = value;
+		}
+
+		public void SetNameValue(string value)
+		{
+			base.M = value;
+		}
+
+		public void SetDepth(int value)
+		{
+			base.o = value;
+		}
+
+		/// <summary>
+		/// Despite its name, this sets the language; the name itself is set by SetNameValue.
+		/// </summary>
+		public void SetName(string value)
+		{
+			this.language = value;
+		}
+
+		public void SetOwner(string value)
+		{
+			base.r = value;
+		}
+
+		/// <summary>
+		/// Shallow copy: the clone shares the same sourceHolder instance, so SetSourceText on
+		/// either object is seen by both.
+		/// </summary>
+		public override object Clone()
+		{
+			return base.MemberwiseClone();
+		}
+
+		/// <summary>
+		/// Both keys are ignored; all manifest resource names are returned.
+		/// </summary>
+		internal static string[] GetResourceNames<T0>(T0 assembly, int firstKey, int secondKey) where T0 : Assembly
+		{
+			object result = assembly.GetManifestResourceNames();
+			return (string[])result;
+		}
+
+		internal sealed class IndexTable
+		{
+			internal int Position;
+
+			internal int[] Offsets;
+
+			internal int[] Sizes;
+
+			internal int[] Indices;
+		}
+	}
+}

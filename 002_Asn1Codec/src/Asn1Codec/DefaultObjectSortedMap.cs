@@ -1,0 +1,6 @@
+namespace Asn1Codec
+{
+	internal sealed class DefaultObjectSortedMap : ObjectSortedMap
+	{
+	}
+}

@@ -1,0 +1,33 @@
+using System;
+namespace Asn1Codec
+{
+	/// <summary>
+	/// Reads P2, Q, G and Y, each length-prefixed, so only a public key is produced.
+	/// </summary>
+	internal sealed class DsaComponentKey : DsaKeyBase2
+	{
+		internal sealed class KeyContext
+		{
+			internal PathNode2 Context;
+			internal FormatParser Primary;
+			internal FormatParser Secondary;
+			internal string Name;
+			internal string Tag;
+		}
+		public DsaComponentKey(PacketBuffer ds, string pstring)
+		{
+			try
+			{
+				this.P2 = new BigNumber2(1, ds.ReadLengthPrefixedBytes());
+				this.Q = new BigNumber2(1, ds.ReadLengthPrefixedBytes());
+				this.G = new BigNumber2(1, ds.ReadLengthPrefixedBytes());
+				this.PublicY = new BigNumber2(1, ds.ReadLengthPrefixedBytes());
+			}
+			catch (Exception)
+			{
+				throw new MimeCodecException(280, "Error decoding key: password was incorrect.");
+			}
+			this.ImportDsaKey(pstring);
+		}
+	}
+}

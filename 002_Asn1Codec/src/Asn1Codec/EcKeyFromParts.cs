@@ -1,0 +1,19 @@
+using System;
+
+namespace Asn1Codec 
+{
+
+	internal sealed class EcKeyFromParts : EcKeyBase 
+	{
+		/// <summary>
+		/// The curve name must be known; either part may be null, but not both.
+		/// </summary>
+		public EcKeyFromParts(String curveName, AffinePoint publicPoint, BigNumber2 privateValue, String provider) 
+		{
+			this.DomainParameters = EcKeyBase.GetDomainParameters(curveName);
+			PublicPoint = publicPoint;
+			PrivateValue = privateValue;
+			ValidateKey(provider);
+		}
+	}
+}

@@ -1,0 +1,1065 @@
+namespace Asn1Codec {
+
+using System;
+using System.Runtime.InteropServices;
+using System.Security.Cryptography;
+
+/// <summary>
+/// ElGamal implementation.  This is an abstract base class for an ElGamal
+/// algorithm implementation.
+/// </summary>
+
+internal abstract class ElGamalAlgorithmBase : AsymmetricAlgorithm {
+    //
+    // Constructor
+    //
+    protected ElGamalAlgorithmBase() : base() {}
+
+    /// <summary>
+    /// Creates the default ElGamal provider.
+    /// </summary>
+    public static AsymmetricAlgorithm CreateDefault () {
+        AsymmetricAlgorithm a = CreateByName("ElGamal");
+        return(a);
+    }
+
+    /// <summary>
+    /// Creates a new ElGamal provider.  The implementation is specified by a string;
+    /// only "ElGamal" is accepted.
+    /// </summary>
+    public static AsymmetricAlgorithm CreateByName (string algName) {
+        AsymmetricAlgorithm elGamal;
+        
+        // Only the exact name "ElGamal" is accepted. Any other name, including null, throws.
+        if (MelmeTro.unauth_rst.StringsEqual<string, string>(algName, "ElGamal", 332, 305)) {
+            elGamal = new ElGamalProvider();
+        }
+        else {
+            throw new CryptographicException(MessageFormatter.FormatMessage<string, string, string>("ElGamal implementation ", algName, " is not supported.", '\u0147', 363));
+        }
+        return elGamal;
+    }
+
+    /// <summary>
+    /// Reading key parameters from an XML string is not supported; the string is ignored.
+    /// </summary>   
+    public override void FromXmlString (string xmlString) {
+    }
+
+    /// <summary>
+    /// Returns an empty string; XML export of the parameters is not supported.
+    /// </summary>    
+    public override string ToXmlString (bool includePrivateParameters) {
+        string result = "";
+        return(result);
+    }
+
+    /// <summary>
+    /// Decrypts the specified cipher text pair.
+    /// </summary>
+    public abstract byte[] DecryptBlock (byte[][] rgb);
+
+    /// <summary>
+    /// Encrypts the specified data.
+    /// </summary>
+    public abstract byte[][] EncryptBlock (byte[] rgb);
+
+    /// <summary>
+    /// Exports the current ElGamal key.
+    /// </summary>
+    public abstract ElGamalParameters2 ExportParameters (bool includePrivateParameters);
+
+    /// <summary>
+    /// Imports the specified ElGamal key.
+    /// </summary>
+    public abstract void ImportParameters (ElGamalParameters2 parameters);
+
+    //
+    // Private data
+    //
+
+    internal sealed class KeyContext {
+        internal ByteBuffer3 Store;
+        internal bool IsOpen;
+    }
+
+    internal sealed class CipherHeader {
+        internal int Version;
+        internal long Length;
+        internal byte[] Iv;
+        internal byte[] Tag;
+        internal long Offset;
+    }
+
+    //
+    // Private members
+    //
+
+    internal Asn1Name Modulus;
+    internal Asn1Name PrivateKey;
+}
+}
+namespace Asn1Codec {
+
+using System;
+using System.Security.Cryptography;
+
+/// <summary>
+/// ElGamal implementation.  This is a managed code implementation of the
+/// ElGamal public key cryptosystem.
+/// </summary>
+
+internal sealed class ElGamalProvider : ElGamalAlgorithmBase {
+
+    public ElGamalProvider () : this(false) {}
+    public ElGamalProvider (bool checkKeySize) {
+        state = new JsonDocumentWriter.ScopeEntry();
+        state.Parent = null;
+        Modulus = null;
+        publicValue = null;
+        PrivateKey = null;
+        // The checkKeySize flag is kept in state.IsRoot and later read by ImportParameters.
+        state.IsRoot = checkKeySize;
+        // Allowed key sizes are 512 to 4096 bits in 64-bit steps. The default key size is 1024.
+        LegalKeySizesValue = new KeySizes[] { new KeySizes(512, 4096, 64) };
+        KeySizeValue = 1024;
+    }
+
+    /// <summary>
+    /// Decrypts the specified cipher text pair using the ElGamal algorithm.
+    /// </summary>
+    public override byte[] DecryptBlock (byte[][] rgb) {
+        byte[] result = DecryptPayload(rgb);
+        return(result);
+    }
+
+    /// <summary>
+    /// Encrypts the specified data using the ElGamal algorithm.
+    /// </summary>
+    public override byte[][] EncryptBlock (byte[] rgb) {
+        byte[][] result = EncryptPayload(rgb);
+        return(result);
+    }
+
+    /// <summary>
+    /// Exports the ElGamal key and its parameters.
+    /// </summary>
+    public override ElGamalParameters2 ExportParameters (bool includePrivateParameters) {
+        ElGamalParameters2 parameters;
+        
+        // Make sure we have a key to work with.  If not, create a new one.
+        if (Modulus == null) GenerateKeyPair(true);
+        
+        parameters = new ElGamalParameters2();
+        // The prime is held in state.Parent, while the Modulus field holds the generator. The
+        // exported fields map from them crosswise on purpose.
+        parameters.Modulus = CryptoHelper3.ToUnsignedByteArray(state.Parent);
+        parameters.Generator = CryptoHelper3.ToUnsignedByteArray(Modulus);
+        parameters.PublicValue = CryptoHelper3.ToUnsignedByteArray(publicValue);
+        if (includePrivateParameters) parameters.PrivateValue = CryptoHelper3.ToUnsignedByteArray(PrivateKey);
+        
+        return(parameters);
+    }
+
+    public ElGamalParameters2 ExportParametersOrGenerate (bool includePrivateParameters, bool strongKey) {
+        // A reduced-size key pair is generated only when no key exists and strongKey is false.
+        // Otherwise ExportParameters generates a full-strength pair if one is still needed.
+        bool flag1 = (Modulus != null ? true : strongKey);
+        if (!flag1) GenerateKeyPair(false);
+        ElGamalParameters2 result = ExportParameters(includePrivateParameters);
+        return(result);
+    }
+
+    /// <summary>
+    /// Imports an ElGamal key from the specified ElGamal parameters.
+    /// </summary>
+    public override void ImportParameters (ElGamalParameters2 parameters) {
+        Asn1Name prime = null;
+        // Parameters are valid only when the prime, generator and public value are all present and
+        // the prime is nonzero. The private value is optional, so a public-only key can be
+        // imported.
+        bool flag1 = (parameters.Modulus != null && (prime = new Asn1Name(1, parameters.Modulus)).J() != 0 && parameters.Generator != null && parameters.PublicValue != null);
+        
+        if (!flag1) {
+            throw new CryptographicException("Specified ElGamal parameters are invalid.");
+        }
+        // The legal-size check runs only when the provider was built with checkKeySize set (kept
+        // in state.IsRoot). Otherwise any prime length is accepted and becomes the key size.
+        flag1 = (!state.IsRoot || CryptoHelper3.IsValidKeySize(LegalKeySizesValue, prime.U()));
+        if (!flag1) {
+            CryptoHelper3.ValidateKeySizes(LegalKeySizesValue);
+        }
+        // The key size follows the imported prime's bit length, not the size set before.
+        // EncryptPayload and DecryptPayload size their blocks from it.
+        KeySizeValue = prime.U();
+        state.Parent = prime;
+        Modulus = new Asn1Name(1, parameters.Generator);
+        if (parameters.PublicValue != null) publicValue = new Asn1Name(1, parameters.PublicValue);
+        // A null private value leaves the PrivateKey field as it was before the import.
+        if (parameters.PrivateValue != null) PrivateKey = new Asn1Name(1, parameters.PrivateValue);
+    }
+
+
+    /// <summary>
+    /// Gets the key exchange algorithm name; none is defined.
+    /// </summary>
+    public override string KeyExchangeAlgorithm {
+        get { 
+            string name = null;
+            return name;
+        }
+    }
+
+    /// <summary>
+    /// Gets the XML signature algorithm URI of the ElGamal algorithm.
+    /// </summary>
+    public override string SignatureAlgorithm {
+        get {
+            string uri = "http://www.w3.org/2000/09/xmldsig#elgamal";
+            return uri;
+        }
+    }
+
+    //
+    // IDisposable
+    //
+
+    ~ElGamalProvider () {
+        // Nothing is held beyond managed fields, so Dispose does no work.
+        Dispose(false);
+    }
+
+    protected override void Dispose(bool disposing) {}
+
+    //
+    // Utility Methods
+    //
+
+    private byte[] DecryptPayload(byte[][] rgb) {
+        if (rgb == null) throw new ArgumentNullException("rgb");
+        if (rgb.Length != 2) {
+            throw new CryptographicException("Invlid ElGamal data.");
+        }
+        if (Modulus == null) {
+            throw new CryptographicException("ElGamal parameters not set.");
+        }
+        if (PrivateKey == null) {
+            throw new CryptographicException("Cannot decrypt without a private key.");
+        }
+
+        // Byte length of the prime, rounded up. For example, a 1024-bit prime gives (1024 + 7) / 8
+        // = 128 bytes.
+        int cbMax = (state.Parent.U() + 7) / 8;
+        Asn1Name c1 = new Asn1Name(1, rgb[0]);
+        Asn1Name c2 = new Asn1Name(1, rgb[1]);
+
+        // Combines c1 with an exponent derived from the prime and the private key, reduced mod the
+        // prime. Multiplying by c2 mod the prime below then yields the padded message block.
+        Asn1Name m = c1.v(state.Parent.S(Asn1Name.cnk).S(PrivateKey), state.Parent);
+        m = m.h(c2).e(state.Parent);
+        byte[] cb = m.v();
+        if (cb.Length > cbMax) {
+            throw new CryptographicException("Invalid cipher text length.");
+        }
+        // A padded block starts with a 2 after any leading zero is dropped. Anything above 2 means
+        // the pair was not produced for this key.
+        if (cb[0] > 2) {
+            throw new CryptographicException("Invalid cipher text. The data may not have been encrypted with the public key corresponding to the specified private key data.");
+        }
+        // Padding runs from index 1 up to the first zero byte, which is the delimiter before the
+        // message.
+        int lPadLen = 1;
+        while (lPadLen < cb.Length && cb[lPadLen] != 0) lPadLen++;
+        // At least 8 nonzero padding bytes are required, so the delimiter cannot be before index
+        // 9.
+        if (lPadLen < 9) {
+            throw new CryptographicException("Inadequate amount of padding in encrypted message.");
+        }
+        if (lPadLen == cb.Length) {
+            throw new CryptographicException("No delimiter between padding and encrypted data found.");
+        }
+        // Everything after the delimiter is the message. A delimiter at the last byte gives an
+        // empty result.
+        byte[] result = new byte[cb.Length - lPadLen - 1];
+        Clock.c(cb, lPadLen + 1, result, 0, result.Length);
+        return(result);
+    }
+
+    public byte[][] EncryptPayload(byte[] rgb) {
+        if (rgb == null) throw new ArgumentNullException("rgb");
+        if (Modulus == null) {
+            throw new CryptographicException("ElGamal parameters not set.");
+        }
+
+        int cbMax = (state.Parent.U() + 7) / 8;
+        // Eleven bytes are reserved for the 0x00, 0x02 header, at least 8 padding bytes and the
+        // zero delimiter. For example, a 1024-bit key gives 128 - 11 = 117 bytes at most.
+        if (rgb.Length > cbMax - 11) {
+            throw new CryptographicException("Message too long.");
+        }
+        // The block layout is pb[0] = 0, pb[1] = 2, nonzero random padding, one zero byte, then
+        // the message at the end.
+        byte[] pb = new byte[cbMax];
+        pb[1] = 2;
+        // Fills cbMax - len - 3 bytes starting at index 2, which ends just before the delimiter at
+        // cbMax - len - 1. For example, 128 bytes with a 117-byte message fills indexes 2 to 9,
+        // and index 10 stays zero.
+        CryptoHelper3.FillRandomSegment(pb, 2, cbMax - rgb.Length - 3);
+        // Zero padding bytes become 1, so the first zero after index 1 is always the delimiter.
+        // DecryptPayload relies on that to find where the message starts.
+        for (int i = 2; i < cbMax - rgb.Length - 1; i++) {
+            if (pb[i] == 0) {
+                pb[i] = 1;
+            }
+        }
+        Clock.c(rgb, 0, pb, cbMax - rgb.Length, rgb.Length);
+        Asn1Name p = new Asn1Name(1, pb);
+        Asn1Name k = new Asn1Name(1, CryptoHelper3.GenerateRandomBytes(KeySizeValue - 1));
+        // If the random k compares above the bound derived from the prime, it is drawn once more.
+        // The second draw is not checked again.
+        if (k.gy(state.Parent.S(Asn1Name.cnk)) > 0) {
+            k = new Asn1Name(1, CryptoHelper3.GenerateRandomBytes(KeySizeValue - 1));
+        }
+
+        byte[][] result = new byte[2][];
+        // The first element is the generator raised to k. The second is the padded message times
+        // the public value raised to k, all mod the prime. DecryptPayload expects exactly this
+        // two-element order.
+        result[0] = Modulus.v(k, state.Parent).v();
+        Asn1Name s = publicValue.v(k, state.Parent);
+        result[1] = p.h(s).e(state.Parent).v();
+        return(result);
+    }
+
+    /// <summary>
+    /// Clears all parameters.
+    /// </summary>
+    public void ClearKeys() {
+        state.Parent = null;
+        Modulus = null;
+        publicValue = null;
+        PrivateKey = null;
+    }
+
+    /// <summary>
+    /// Generates a ElGamal key pair.
+    /// </summary>
+    private void GenerateKeyPair(bool strong) {
+        Random rnd = new CryptoRandom();
+        // Strong keys use a random value of key size minus one bits in the generator check.
+        // Otherwise GetNBitDiv supplies a shorter length.
+        int nbitDiv = KeySizeValue - 1;
+        if (!strong) nbitDiv = GetNBitDiv(KeySizeValue);
+        Asn1Name divByMinMin = new Asn1Name(nbitDiv, 100, rnd);
+
+        state.Parent = new Asn1Name(KeySizeValue, 100, rnd);
+        Asn1Name divByMin;
+        Asn1Name divByMax;
+        // Candidate generators are drawn until neither of the two powers below equals 1 mod the
+        // prime.
+        do {
+            Modulus = new Asn1Name(KeySizeValue / 2, rnd);
+            divByMin = Modulus.v(new Asn1Name(2, rnd), state.Parent);
+            divByMax = Modulus.v(divByMinMin, state.Parent);
+        }
+        while (divByMin.J() == 1 || divByMax.J() == 1);
+        // The private key is redrawn until it compares below the bound derived from the prime.
+        do {
+            PrivateKey = new Asn1Name(KeySizeValue, rnd);
+        }
+        while (PrivateKey.gy(state.Parent.S(Asn1Name.cnk)) >= 0);
+        // The public value is the generator raised to the private key, mod the prime.
+        publicValue = Modulus.v(PrivateKey, state.Parent);
+    }
+
+    /// <summary>
+    /// Gets the bit length of the value used in key generation for the given key size.
+    /// </summary>
+    private int GetNBitDiv(int nBit) {
+        // Maps the key size in bits to the bit length used in key generation. Above the table the
+        // value is nBit / 8 + 200, so for example 6000 bits gives 950.
+        int div;
+        
+        if (nBit <= 512) div = 119;
+        else if (nBit <= 768) div = 145;
+        else if (nBit <= 1024) div = 165;
+        else if (nBit <= 1280) div = 183;
+        else if (nBit <= 1536) div = 198;
+        else if (nBit <= 1792) div = 212;
+        else if (nBit <= 2048) div = 225;
+        else if (nBit <= 2304) div = 237;
+        else if (nBit <= 2560) div = 249;
+        else if (nBit <= 2816) div = 249;
+        else if (nBit <= 3072) div = 259;
+        else if (nBit <= 3328) div = 269;
+        else if (nBit <= 3584) div = 279;
+        else if (nBit <= 3840) div = 288;
+        else if (nBit <= 4096) div = 296;
+        else if (nBit <= 4352) div = 305;
+        else if (nBit <= 4608) div = 313;
+        else if (nBit <= 4864) div = 320;
+        else if (nBit <= 5120) div = 328;
+        else if (nBit <= 2560) div = 335;
+        else div = nBit / 8 + 200;
+
+        return(div);
+    }
+
+    //
+    // private members
+    //
+
+    private Asn1Name publicValue;
+    private JsonDocumentWriter.ScopeEntry state;
+
+    /// <summary>
+    /// Random source backed by a cryptographic random number generator.
+    /// </summary>
+    private sealed class CryptoRandom : Random {
+        private readonly RandomNumberGenerator rng = RandomNumberGenerator.Create();
+
+        protected override double Sample() {
+            byte[] bytes = new byte[8];
+            rng.GetBytes(bytes);
+            // Keeps the top 53 bits of a random 64-bit value and divides by 2^53. The result is
+            // uniform in [0, 1), which the Next overloads scale.
+            return (BitConverter.ToUInt64(bytes, 0) >> 11) / (double)(1UL << 53);
+        }
+
+        public override int Next() { return (int)(Sample() * int.MaxValue); }
+        public override int Next(int maxValue) { return (int)(Sample() * maxValue); }
+        /// <summary>
+        /// The range is computed in long, so maxValue - minValue cannot overflow int when the
+        /// bounds span most of the int range.
+        /// </summary>
+        public override int Next(int minValue, int maxValue) { return (int)(minValue + (long)(Sample() * ((long)maxValue - minValue))); }
+        public override double NextDouble() { return Sample(); }
+        /// <summary>
+        /// Bytes come straight from the generator rather than from Sample.
+        /// </summary>
+        public override void NextBytes(byte[] buffer) { rng.GetBytes(buffer); }
+    }
+}
+}
+namespace Asn1Codec {
+    using System;
+    using System.Runtime.InteropServices;
+    using System.Security.Cryptography;
+    
+    /// <summary>
+    /// Parameter set of an ElGamal key.
+    /// </summary>
+    internal sealed class ElGamalParameters2 {
+        
+        /// <summary>
+        /// The ElGamal prime p parameter.
+        /// </summary>
+        public byte[] Modulus = null;
+        
+        /// <summary>
+        /// The ElGamal generator g parameter.
+        /// </summary>
+        public byte[] Generator = null;
+        
+        /// <summary>
+        /// The ElGamal public key y parameter.
+        /// </summary>
+        public byte[] PublicValue = null;
+        
+        /// <summary>
+        /// The ElGamal private key x parameter (optional).
+        /// </summary>
+        public byte[] PrivateValue = null;
+
+        public ElGamalParameters2() {
+        }
+
+        [StructLayout(LayoutKind.Auto)]
+        internal struct BigIntegerBox {
+            internal Asn1Name Value;
+        }
+    }
+}
+namespace Asn1Codec {
+    using System;
+    using System.Security.Cryptography;
+    
+    /// <summary>
+    /// Holds the working buffers and counters of a hash computation.
+    /// </summary>
+    internal sealed class HashState {
+        
+        public ulong[] LongBuffer = null;
+        
+        public byte[] ByteBuffer = null;
+
+        public byte[] Digest = null;
+        
+        public byte[] Block = null;
+        
+        public byte[] Message = null;
+        
+        public byte[] Pad = null;
+        
+        public ulong[] WordBuffer = null;
+        
+        public uint Counter = 0U;
+
+        public int Rounds = -1;
+        
+        public int Index = 0;
+        
+        public int Offset = 0;
+        
+        public bool IsFirstBlock = true;
+        
+        public uint[] State = null;
+        
+        public ulong BitLength = 0UL;
+        
+        public ulong TotalBits = 0UL;
+
+        public HashState() {
+        }
+    }
+}
+namespace Asn1Codec {
+    using System.Security.Cryptography;
+
+    /// <summary>
+    /// HMAC implementation. HMAC is a keyed-hash authentication code defined in RFC
+    /// 2104.  This is an abstract base class for HMAC implementations.
+    /// </summary>
+
+    internal abstract class HmacBase : System.Security.Cryptography.KeyedHashAlgorithm {
+        //
+        // Private constants
+        //
+
+        private const int InnerPad = 54;
+        /// <summary>
+        /// Standard HMAC pads: 54 is 0x36 for the inner key block and 92 is 0x5C for the outer one.
+        /// </summary>
+        private const int OuterPad = 92;
+
+        //
+        // Private data
+        //
+
+        private bool hashing;
+        private System.Security.Cryptography.HashAlgorithm innerHash;
+        private System.Security.Cryptography.HashAlgorithm outerHash;
+        private byte[] outerPadKey;
+        /// <summary>
+        /// state.Payload holds the inner-pad key block. state.Digest buffers input until a whole
+        /// block is ready, and state.Flags counts the bytes in that buffer.
+        /// </summary>
+        private QueuedFileMatcher.QueueEntry state;
+
+        //
+        // Constructors
+        //
+
+        /// <summary>
+        /// Creates the default HMAC provider.
+        /// </summary>
+        public static System.Security.Cryptography.HashAlgorithm CreateDefault () {
+            object algorithm = CreateByName("HMAC");
+            return (System.Security.Cryptography.HashAlgorithm)algorithm;
+        }
+
+        /// <summary>
+        /// Creates an HMAC provider for the specified hash algorithm name.
+        /// </summary>
+        public static System.Security.Cryptography.HashAlgorithm CreateByName (string algName) {
+            System.IDisposable hmac;
+            // Names are compared without regard to case. Each maps to one concrete HMAC class, and
+            // any other name throws.
+            bool flag1 = !PemEncodingHelper.EqualsIgnoreCase(algName, "HMACSHA1");
+            if (!flag1) {
+                hmac = new HmacSha12();
+            }
+            else {
+                flag1 = !PemEncodingHelper.EqualsIgnoreCase(algName, "HMACMD5");
+                if (!flag1) {
+                    hmac = new HmacMd54();
+                }
+                else {
+                    flag1 = !PemEncodingHelper.EqualsIgnoreCase(algName, "HMACSHA224");
+                    if (!flag1) {
+                        hmac = new HmacSha2242();
+                    }
+                    else {
+                        flag1 = !PemEncodingHelper.EqualsIgnoreCase(algName, "HMACSHA256");
+                        if (!flag1) {
+                            hmac = new HmacSha2562();
+                        }
+                        else {
+                            flag1 = !PemEncodingHelper.EqualsIgnoreCase(algName, "HMACSHA384");
+                            if (!flag1) {
+                                hmac = new HmacSha3842();
+                            }
+                            else {
+                                flag1 = !PemEncodingHelper.EqualsIgnoreCase(algName, "HMACSHA512");
+                                if (!flag1) {
+                                    hmac = new HmacSha5122();
+                                }
+                                else {
+                                    flag1 = !PemEncodingHelper.EqualsIgnoreCase(algName, "HMACRIPEMD160");
+                                    if (!flag1) {
+                                        hmac = new HmacRipemd160();
+                                    }
+                                    else {
+                                        throw new System.Security.Cryptography.CryptographicException(MessageFormatter.FormatMessage<string, string, string>("Keyed hash algorithm ", algName, " is not supported.", ' ', 12));
+                                    }
+                                }
+                            }
+                        }
+                    }
+                }
+            }
+            //return value
+            return (System.Security.Cryptography.HashAlgorithm)(System.Security.Cryptography.ICryptoTransform)hmac;
+        }
+
+        protected HmacBase(string str) : this(str, null) {
+        }
+
+        protected HmacBase(string str, byte[] rgbKey) {
+            state = new QueuedFileMatcher.QueueEntry();
+            hashing = false;
+            innerHash = null;
+            outerHash = null;
+            state.Digest = null;
+            state.Flags = 0;
+            // The block size must be set before SetKey, because it sizes the pad buffers and
+            // decides whether a key gets hashed.
+            SetBlockSize(str);
+            this.SetAlgorithmName(str);
+            SetKey(rgbKey);
+        }
+
+        public void SetBlockSize(string str) {
+            bool flag1 = !PemEncodingHelper.EqualsIgnoreCase(str, "SHA1");
+            if (!flag1) {
+                // Block sizes are 64 bytes for SHA1, SHA224, SHA256, MD5 and RIPEMD160, and 128
+                // bytes for SHA384 and SHA512. Any other name throws.
+                blockSize = 64;
+            }
+            else {
+                flag1 = !PemEncodingHelper.EqualsIgnoreCase(str, "SHA224");
+                if (!flag1) {
+                    blockSize = 64;
+                }
+                else {
+                    flag1 = !PemEncodingHelper.EqualsIgnoreCase(str, "SHA256");
+                    if (!flag1) {
+                        blockSize = 64;
+                    }
+                    else {
+                        flag1 = !PemEncodingHelper.EqualsIgnoreCase(str, "SHA384");
+                        if (!flag1) {
+                            blockSize = 128;
+                        }
+                        else {
+                            flag1 = !PemEncodingHelper.EqualsIgnoreCase(str, "SHA512");
+                            if (!flag1) {
+                                blockSize = 128;
+                            }
+                            else {
+                                flag1 = !PemEncodingHelper.EqualsIgnoreCase(str, "MD5");
+                                if (!flag1) {
+                                    blockSize = 64;
+                                }
+                                else {
+                                    flag1 = !PemEncodingHelper.EqualsIgnoreCase(str, "RIPEMD160");
+                                    if (!flag1) {
+                                        blockSize = 64;
+                                    }
+                                    else {
+                                        throw new CryptographicException(MessageFormatter.FormatMessage<string, string, string>("Keyed hash algorithm ", str, " is not supported.", '\u03FD', 977));
+                                    }
+                                }
+                            }
+                        }
+                    }
+                }
+            }
+            // Setting the block size reallocates both pad buffers, discarding any pads derived
+            // from an earlier key.
+            this.state.Payload = new byte[blockSize];
+            this.outerPadKey = new byte[blockSize];
+        }
+
+        /// <summary>
+        /// Gets the hash algorithm used for the core HMAC operation.
+        /// </summary>
+        public string GetAlgorithmName () {
+            string name = this.state.Name;
+            return name;
+        }
+
+        /// <summary>
+        /// Sets the hash algorithm used for the core HMAC operation.
+        /// </summary>
+        public void SetAlgorithmName (string value) {
+            this.state.Name = value;
+            innerHash = CreateHashAlgorithm(this.state.Name);
+            outerHash = CreateHashAlgorithm(this.state.Name);
+
+            hashing = false;
+            // The output size follows the core hash. HashValue is sized in bytes, for example 256
+            // / 8 = 32 for SHA256.
+            HashSizeValue = CryptoHelper3.GetHashSize(outerHash);
+            HashValue = new byte[HashSizeValue / 8];
+        }
+
+        /// <summary>
+        /// Create the hash algorithm to be used for the inner and outer HMAC operations.
+        /// </summary>
+        protected virtual System.Security.Cryptography.HashAlgorithm CreateHashAlgorithm (string alg) {
+            System.Security.Cryptography.ICryptoTransform transform = CryptoHelper3.CreateHashAlgorithm(alg);
+            System.Security.Cryptography.HashAlgorithm result = (System.Security.Cryptography.HashAlgorithm)transform;
+
+            return result;
+        }
+
+        /// <summary>
+        /// Gets or sets the key to be used for the HMAC calculation in its original
+        /// byte array form.
+        /// </summary>
+        public override byte[] Key {
+            get {
+                object c = base.Key;
+                return c as byte[];
+            }
+            set {
+                SetKey(value);
+            }
+        }
+
+        /// <summary>
+        /// Sets the HMAC key; if greater in length than the block size of the
+        /// core hash algorithm, the key is first hashed; if less in length,
+        /// it will be padded with zeros.
+        /// </summary>
+        public void SetKey (byte[] value) {
+            // The pads are absorbed when hashing starts, so changing the key mid-computation would
+            // mix two keys. The key is only accepted before that point.
+            bool flag1 = !hashing;
+            if (!flag1) {
+                throw new CryptographicException("Cannot set key once hashing has begun.");
+            }
+            flag1 = !(value == null);
+            if (!flag1) {
+                // A null key is treated as empty, which makes both pads consist purely of their
+                // constant bytes.
+                KeyValue = new byte[0];
+            }
+            else {
+                // Keys longer than the block size are first hashed down. Keys that fit are copied,
+                // so later changes to the caller's array do not reach the pads.
+                flag1 = value.Length <= blockSize;
+                if (!flag1) {
+                    KeyValue = ReplaySocket.ComputeKeyedHash<System.Security.Cryptography.HashAlgorithm>(innerHash, value, 555, 545);
+                }
+                else {
+                    KeyValue = (byte[])EncryptingStream.CloneValue<System.Array>(value, 607, 536);
+                }
+            }
+            // Clearing first makes the bytes past the key zero, so short keys are zero-padded to a
+            // full block.
+            for (int i = 0; i < blockSize; i++) {
+                state.Payload[i] = 0;
+                outerPadKey[i] = 0;
+            }
+            Clock.c(KeyValue, 0, state.Payload, 0, KeyValue.Length);
+            Clock.c(KeyValue, 0, outerPadKey, 0, KeyValue.Length);
+            for (int i = 0; i < blockSize; i++) {
+                state.Payload[i] ^= InnerPad;
+                outerPadKey[i] ^= OuterPad;
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the hash algorithm name of the core HMAC operation.
+        /// </summary>
+        public string HashName {
+            get {
+                string name = GetAlgorithmName();
+                return name;
+            }
+            set {
+                SetAlgorithmName(value);
+            }
+        }
+
+        /// <summary>
+        /// Frees all resources used by the object.
+        /// </summary>
+        protected override void Dispose (bool disposing) {
+            base.Dispose(disposing);
+        }
+
+        //
+        // Public methods
+        //
+
+        /// <summary>
+        /// Initializes an instance of an HMAC.
+        /// </summary>
+        public override void Initialize () {
+            hashing = false;
+            // Resets the buffered byte count so that stale partial input is not carried into the
+            // next computation.
+            this.state.Flags = 0;
+            HashDigestField.InitializeHash<System.Security.Cryptography.HashAlgorithm>(innerHash, 911, '\u03D2');
+            outerHash.Initialize();
+        }
+
+        /// <summary>
+        /// When overridden in a derived class, it routes data to be hashed by
+        /// the HashAlgorithm.
+        /// </summary>
+        protected override void HashCore (byte[] rgb, int ib, int cb) {
+            // The first data after a key or Initialize starts the inner hash with the inner-pad
+            // block. A Digest buffer of one block is then allocated for input.
+            if (!hashing) {
+                HashDigestField.InitializeHash<System.Security.Cryptography.HashAlgorithm>(innerHash, 905, '\u03D4');
+                CacheEntry4.TransformBlocks<System.Security.Cryptography.HashAlgorithm>(innerHash, state.Payload, 0, blockSize, state.Payload, 0, '\u03E6', 917);
+                this.state.Digest = new byte[blockSize];
+                hashing = true;
+            }
+            int c = 0;
+            // Input is copied into the block buffer, and the buffer goes to the inner hash each
+            // time it fills. This keeps the inner hash fed in whole blocks whatever sizes the
+            // caller passes.
+            while (c < cb) {
+                int count = MelmeTro.help.odata.pg_apiformathtml_rst.MinimumOf(state.Digest.Length - state.Flags, cb - c, 436, '\u0188');
+                Clock.c(rgb, ib + c, state.Digest, state.Flags, count);
+                state.Flags += count;
+                c += count;
+                if (this.state.Flags == this.state.Digest.Length) {
+                    CacheEntry4.TransformBlocks<System.Security.Cryptography.HashAlgorithm>(innerHash, state.Digest, 0, state.Digest.Length, state.Digest, 0, 'm', 30);
+                    this.state.Flags = 0;
+                }
+            }
+        }
+
+        /// <summary>
+        /// When overridden in a derived class, finalizes the hash computation
+        /// after the last data is processed by the cryptographic stream object.
+        /// </summary>
+        protected override byte[] HashFinal () {
+            // Flushes the partly filled buffer, which may be empty, as the final inner-hash input.
+            MelmeTro.Formatters.nchar.TransformFinal<System.Security.Cryptography.HashAlgorithm>(innerHash, state.Digest, 0, state.Flags, 732, 686);
+            this.state.Flags = 0;
+            byte[] innerResult = CryptoHelper3.GetHashValue(innerHash);
+            HashDigestField.InitializeHash<System.Security.Cryptography.HashAlgorithm>(outerHash, 905, '\u03D4');
+            // The outer hash takes the outer-pad block followed by the inner result, completing
+            // HMAC = H(opad || H(ipad || data)).
+            CacheEntry4.TransformBlocks<System.Security.Cryptography.HashAlgorithm>(outerHash, outerPadKey, 0, blockSize, outerPadKey, 0, '\u013E', 333);
+            MelmeTro.Formatters.nchar.TransformFinal<System.Security.Cryptography.HashAlgorithm>(outerHash, innerResult, 0, innerResult.Length, 879, 797);
+            Clock.c(CryptoHelper3.GetHashValue(outerHash), 0, HashValue, 0, HashSizeValue / 8);
+            return HashValue;
+        }
+
+        private int blockSize = 64;
+    }
+}
+namespace Asn1Codec {
+    /// <summary>
+    /// HMAC-MD5 implementation. 
+    /// </summary>
+
+    using System;
+    using System.Security.Cryptography;
+
+    internal sealed class HmacMd54 : HmacBase {
+        //
+        // Constructors
+        //
+
+        public HmacMd54() : this(null) {}
+
+        public HmacMd54(byte[] key) : base("MD5",key) {}
+    }
+}
+namespace Asn1Codec {
+    /// <summary>
+    /// HMAC-RIPEMD-160 implementation. 
+    /// </summary>
+
+    using System;
+    using System.Security.Cryptography;
+
+    internal sealed class HmacRipemd160 : HmacBase {
+        //
+        // Constructors
+        //
+
+        public HmacRipemd160(): this((byte[])null) {}
+
+        public HmacRipemd160(byte[] key): base("RIPEMD160", key) {}
+
+        internal sealed class DateContext {
+            internal XbD Context;
+        }
+    }
+}
+namespace Asn1Codec {
+    /// <summary>
+    /// HMAC-SHA1 implementation. 
+    /// </summary>
+
+    using System;
+    using System.Security.Cryptography;
+
+    internal sealed class HmacSha12 : HmacBase {
+
+        public HmacSha12() : this((byte[])null) {}
+
+        public HmacSha12(byte[] key) : base("SHA1", key) {}
+    }
+}
+namespace Asn1Codec {
+    /// <summary>
+    /// HMAC-SHA224 implementation. 
+    /// </summary>
+
+    using System;
+    using System.Security.Cryptography;
+
+    internal sealed class HmacSha2242 : HmacBase {
+
+        //
+        // Constructors
+        //
+
+        public HmacSha2242() : this((byte[])null) {}
+
+        public HmacSha2242(byte[] key) : base("SHA224", key) {}
+    }
+}
+namespace Asn1Codec {
+    /// <summary>
+    /// HMAC-SHA256 implementation. 
+    /// </summary>
+
+    using System;
+    using System.Security.Cryptography;
+
+    internal sealed class HmacSha2562 : HmacBase {
+        //
+        // Constructors
+        //
+
+        public HmacSha2562() : this((byte[])null) {}
+
+        public HmacSha2562(byte[] key) : base("SHA256", key) {}
+    }
+}
+namespace Asn1Codec {
+    /// <summary>
+    /// HMAC-SHA384 implementation. 
+    /// </summary>
+
+    using System;
+    using System.Security.Cryptography;
+
+    internal sealed class HmacSha3842 : HmacBase {
+
+
+        public HmacSha3842() : this((byte[])null) {}
+
+        public HmacSha3842(byte[] key) : base("SHA384", key) {}
+    }
+}
+namespace Asn1Codec {
+    /// <summary>
+    /// HMAC-SHA512 implementation. 
+    /// </summary>
+
+    using System;
+    using System.Security.Cryptography;
+
+    internal sealed class HmacSha5122 : HmacBase {
+
+        public HmacSha5122() : this((byte[])null) {}
+
+        public HmacSha5122(byte[] key) : base("SHA512", key) {}
+    }
+}
+namespace Asn1Codec {
+    /// <summary>
+    /// Block cipher provider with a 128-bit key and a 64-bit block, using CBC mode
+    /// without padding by default.
+    /// </summary>
+
+    using System;
+    using System.Security.Cryptography;
+
+    internal class BlockCipherProvider : CipherAlgorithmBase {
+
+        /// <summary>
+        /// Initializes a new instance of the cipher provider.
+        /// </summary>
+
+        public BlockCipherProvider() : base() {
+            // Only a 128-bit key and a 64-bit block are legal. The mode defaults to CBC with no
+            // padding, so the input length must be a multiple of 8 bytes.
+            LegalKeySizesValue = new KeySizes[] {new KeySizes(128, 128, 0)};
+            LegalBlockSizesValue = new KeySizes[] {new KeySizes(64, 64, 0)};
+            BlockSizeValue = 64;
+            FeedbackSizeValue = 64;
+            KeySizeValue = 128;
+            ModeValue = CipherMode.CBC;
+            PaddingValue = PaddingMode.None;
+        }
+
+
+        /// <summary>
+        /// Creates a decryptor object with the specified key and IV.
+        /// </summary>
+
+        public override ICryptoTransform CreateDecryptor(byte[] rgbKey, byte[] rgbIV) {
+            IDisposable _key = new lm(rgbKey, rgbIV, ModeValue, PaddingValue);
+            return (ICryptoTransform)_key;
+        }
+
+        /// <summary>
+        /// Creates an encryptor object with the specified key and IV.
+        /// </summary>
+
+        public override ICryptoTransform CreateEncryptor(byte[] rgbKey, byte[] rgbIV) {
+            object _key = new lV(rgbKey, rgbIV, ModeValue, PaddingValue);
+            return (ICryptoTransform)_key;
+        }
+
+        /// <summary>
+        /// Generates a random key to use for the algorithm.
+        /// </summary>
+
+        public override void GenerateKey() {
+            // The key length is 128 / 8 = 16 random bytes.
+            this.SetKey(CryptoHelper3.GenerateRandomBytes(KeySizeValue / 8));
+        }
+
+        /// <summary>
+        /// Generates a random IV to use for the algorithm.
+        /// </summary>
+        
+        public override void GenerateIV() {
+            // The IV length is the feedback size in bytes, 64 / 8 = 8, matching the block.
+            this.y(CryptoHelper3.GenerateRandomBytes(FeedbackSizeValue / 8));
+        }
+
+        /// <summary>
+        /// Sets the secret key used for the symmetric algorithm.
+        /// </summary>
+
+        public override void SetKey(byte[] value) {
+            base.SetKey(value);
+        }
+    }
+}

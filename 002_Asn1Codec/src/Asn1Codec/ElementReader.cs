@@ -1,0 +1,39 @@
+namespace Asn1Codec
+{
+	public class ElementReader : ProxyClient
+	{
+		/// <summary>
+		/// With no settings, the base receives a null sink.
+		/// </summary>
+		public ElementReader()
+			: this((ReaderSettings)null)
+		{
+		}
+
+		public ElementReader(ReaderSettings settings)
+			: base((IEncoderSink)settings)
+		{
+		}
+
+		/// <summary>
+		/// Both seed and salt are ignored; only the exception's error code is returned.
+		/// </summary>
+		internal static int ReadErrorCode<T0>(T0 exception, char seed, int salt) where T0 : global::System.Runtime.InteropServices.ExternalException
+		{
+			return exception.ErrorCode;
+		}
+
+		/// <summary>
+		/// Both seed and salt are ignored; the result is a shallow copy of the list.
+		/// </summary>
+		internal static object CloneList<T0>(T0 list, int seed, char salt) where T0 : global::System.Collections.ArrayList
+		{
+			return list.Clone();
+		}
+
+		internal static string GetDnsCacheTable<T0>(T0 callback, short seed, short salt) where T0 : global::nsoftware.Sys.Internal.Public.CDNSAPIDLL.DNSEntryCallback
+		{
+			return (string)(object)global::nsoftware.Sys.Internal.Public.CDNSAPIDLL.DnsGetCacheDataTable((global::nsoftware.Sys.Internal.Public.CDNSAPIDLL.DNSEntryCallback)callback);
+		}
+	}
+}

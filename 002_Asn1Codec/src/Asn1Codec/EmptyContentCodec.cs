@@ -1,0 +1,12 @@
+namespace Asn1Codec
+{
+		/// <summary>
+		/// Primitive with no added behaviour; everything comes from AsnPrimitive.
+		/// </summary>
+		internal sealed class EmptyContentCodec : AsnPrimitive
+		{
+				public EmptyContentCodec()
+				{
+				}
+		}
+}

@@ -1,0 +1,36 @@
+using System;
+
+namespace Asn1Codec
+{
+		/// <summary>
+		/// SEQUENCE (tag 48) of identifiers; any other item type throws code 222.
+		/// </summary>
+		internal sealed class ExtKeyUsageCodec : Asn1SetCodec
+		{
+				internal static byte[] ExtKeyUsageTable;
+				public ExtKeyUsageCodec()
+				{
+						expectedTag = 48;
+				}
+
+				public override void WriteTo(BerCodec writer)
+				{
+						var content = new BerCodec();
+						for (int index = 0; index < M.GetCount(); index++)
+						{
+								if (M.PeekItem(index) is AsnSequenceBase == false)
+								{
+										throw new OpmlException(222, "Type validation error in ExtKeyUsage.");
+								}
+								((AsnSequenceBase)M.PeekItem(index)).WriteTo(content as BerCodec);
+						}
+						(content as BerCodec).SetIdentifier(expectedTag);
+						writer.WriteContentPart((content as BerCodec).BuildContentPart());
+				}
+
+				protected internal override BerReader CreateItem()
+				{
+						return new AsnSequenceBase();
+				}
+		}
+}

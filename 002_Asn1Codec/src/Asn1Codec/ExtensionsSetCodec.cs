@@ -1,0 +1,35 @@
+using System;
+
+namespace Asn1Codec
+{
+	/// <summary>
+	/// SEQUENCE (tag 48) of alternative names; every item must be a SubjectAltNameCodec.
+	/// </summary>
+	internal sealed class ExtensionsSetCodec : Asn1SetCodec
+	{
+		public ExtensionsSetCodec()
+		{
+			expectedTag = 48;
+		}
+
+		public override void WriteTo(BerCodec writer)
+		{
+			var content = new BerCodec();
+			for (int index = 0; index < M.GetCount(); index++)
+			{
+				if (M.PeekItem(index) is SubjectAltNameCodec == false)
+				{
+					throw new OpmlException(222, "Type validation error in Extensions.");
+				}
+				((SubjectAltNameCodec)M.PeekItem(index)).WriteTo(content as BerCodec);
+			}
+			(content as BerCodec).SetIdentifier(expectedTag);
+			writer.WriteContentPart((content as BerCodec).BuildContentPart());
+		}
+
+		protected internal override BerReader CreateItem()
+		{
+			return new SubjectAltNameCodec();
+		}
+	}
+}

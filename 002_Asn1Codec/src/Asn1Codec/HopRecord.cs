@@ -1,0 +1,66 @@
+using System;
+
+namespace Asn1Codec {
+    /// <summary>
+    /// Holds one hop of a trace. Address, latency and host name live in the shared state object, so
+    /// a shallow clone shares that object with the original.
+    /// </summary>
+    internal sealed class HopRecord : ICloneable {
+
+        private execmodel.ConditionExecutor.ConditionState state = new execmodel.ConditionExecutor.ConditionState();
+
+        public HopRecord(string address, string targetText, int latency) {
+            state.Name = address;
+            target = targetText;
+            state.Position = latency;
+        }
+        internal long sendTime = 0;
+        public HopRecord() {
+            state.Name = "";
+            target = "";
+            state.Position = 0;
+            hopIndex = 0;
+            state.Alias = "";
+        }
+        private string target;
+        public string GetAddress() {
+            return (string)state.Name;
+        }
+        public string GetTarget() {
+            return target;
+        }
+        private int hopIndex;
+        public int GetLatency() {
+            return (int)state.Position;
+        }
+        public int GetHopIndex() {
+            return hopIndex;
+        }
+        public string GetHostName() {
+            return (string)state.Alias;
+        }
+        public void SetAddress(string value) {
+            state.Name = value;
+        }
+        public void SetTarget(string value) {
+            target = value;
+        }
+        public void SetLatency(int value) {
+            state.Position = value;
+        }
+        public void SetHopIndex(int value) {
+            hopIndex = value;
+        }
+        public void SetHostName(string value) {
+            state.Alias = value;
+        }
+        /// <summary>
+        /// MemberwiseClone copies only the reference to the state object, so setting the address,
+        /// latency or host name on the clone also changes the original.
+        /// </summary>
+        public object Clone()
+        {
+          return MemberwiseClone();
+        }
+    }
+}

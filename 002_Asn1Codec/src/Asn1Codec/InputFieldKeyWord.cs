@@ -1,0 +1,47 @@
+namespace Asn1Codec
+{
+	internal sealed class InputFieldKeyWord : ResponseWriter3
+	{
+		public FeedElement PopulateInput(RequestContext c, HttpRequestWrapper d)
+		{
+			FeedElement data = (FeedElement)c.GetOrAddItem("_input");
+			data.ys("*");
+			string[] variable = (string[])d.GetAllKeys();
+			for (int i = 0; i < variable.Length; i++)
+			{
+				string name = variable[i];
+				bool flag = !(name == null);
+				if (!flag)
+				{
+					continue;
+				}
+				string[] strArray = (string[])d.GetValues(name);
+				flag = !(strArray.Length == 0);
+				if (!flag)
+				{
+					data.nZ(name, "");
+				}
+				else
+				{
+					for (int j = 0; j < strArray.Length; j++)
+					{
+						flag = !(j == 0);
+						if (!flag)
+						{
+							data.nZ(name, strArray[j]);
+						}
+						else
+						{
+							data.nZ(MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(name, "#", 776, '\u0331'), strArray[j]);
+						}
+					}
+				}
+			}
+			return data;
+		}
+
+		public InputFieldKeyWord()
+		{
+		}
+	}
+}

@@ -1,0 +1,42 @@
+using System;
+
+namespace Asn1Codec {
+    class IntStack {
+
+		private int[] items = new int[16];
+		private int capacity = 16;
+		private int count = 0;
+
+		public void Reset () { count = 0; }
+
+		public void Push (int d) {
+
+			// Writes at the current count before checking room, so the array must never be full on
+			// entry; growing as soon as it fills keeps one free slot.
+			int[] j = items; int f = count; count = f + 1; j[f] = d;
+
+			if (count == capacity) {
+				capacity *= 2;
+				int[] e = new int[capacity];
+				Array.Copy(items, 0, (int[])e, 0, count);
+				items = (int[]) e;
+			}
+		}
+
+		/// <summary>
+		/// Pop and Peek on an empty stack index at -1 and throw; callers check Count first.
+		/// </summary>
+		public int Pop () { int k = items[count -= 1]; return k; }
+
+		public int Peek () { int f = items[count - 1]; return f; }
+
+		public int Count () { int d = count; return d; }
+
+        internal static byte[] ToBytes (ushort d, int e, short f) {
+			byte[] j = null;
+			if (((e ^ f) - 79) == 0)
+				j = System.BitConverter.GetBytes(d);
+			return (byte[]) j;
+		}
+	}
+}

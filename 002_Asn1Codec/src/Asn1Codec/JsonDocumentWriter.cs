@@ -1,0 +1,45 @@
+using System.Reflection;
+
+namespace Asn1Codec
+{
+	/// <summary>
+	/// Adds a one-call way to load a document on top of the base wrapper.
+	/// </summary>
+	public class JsonDocumentWriter : JsonWriter3
+	{
+		internal sealed class ScopeEntry
+		{
+			internal Asn1Name Parent;
+
+			internal bool IsRoot;
+		}
+
+		public JsonDocumentWriter()
+			: this((ContentHandler)null)
+		{
+		}
+
+		public JsonDocumentWriter(ContentHandler iJsonParserEventSink)
+			: base((IParserEventSink)iJsonParserEventSink)
+		{
+		}
+
+		/// <summary>
+		/// The name has to be set before EndDocument, because EndDocument reads the source that
+		/// SetName has just set.
+		/// </summary>
+		public void WriteDocument(string fileName)
+		{
+			SetName(fileName);
+			EndDocument();
+		}
+
+		/// <summary>
+		/// Both arguments are ignored.
+		/// </summary>
+		internal static Assembly GetCallerAssembly(short seed, short salt)
+		{
+			return Assembly.GetExecutingAssembly();
+		}
+	}
+}

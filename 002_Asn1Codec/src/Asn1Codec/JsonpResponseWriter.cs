@@ -1,0 +1,186 @@
+using MelmeTro;
+
+namespace Asn1Codec
+{
+	internal sealed class JsonpResponseWriter : JsonResponseWriter, ResponseBase, IResponseWriter
+	{
+		public const string JavascriptContentType = "application/javascript";
+
+		public DataNode dataSource;
+
+		private SshCertificateStore.ScanState columns;
+
+		public override void WriteRecord(RequestContext request, DataNode record)
+		{
+			if (this.isFirst == false)
+			{
+				base.output.Append(",");
+			}
+			base.output.Append("[");
+			if (columns.G)
+			{
+				var names = record.nH(null, false) as ObjectStack2;
+				for (var index = 0; index < names.GetCount(); index++)
+				{
+					if (ResultSetAdapter.ProbeState<System.Collections.ArrayList, object>(columns.n, names.ReadAt(index), 115, 86))
+					{
+						continue;
+					}
+					EvdeFen.Functions.SIGN.AddToList<System.Collections.ArrayList, object>(columns.n, names.ReadAt(index), 967, 'ϑ');
+				}
+			}
+			for (var index = 0; index < columns.n.GetCount(); index++)
+			{
+				if (index > 0)
+				{
+					base.output.Append(",");
+				}
+				base.output.Append("\"");
+				base.output.Append(this.Escape(record.Y((string)columns.n.ReadAt(index))));
+				base.output.Append("\"");
+			}
+			base.output.Append("]");
+			this.isFirst = false;
+			this.Flush(request);
+		}
+
+		private void LoadColumns()
+		{
+			if (this.metadata != null)
+			{
+				var fields = new ObjectStack2();
+				if (this.metadata.attributes != null && this.metadata.attributes.GetCount() > 0)
+				{
+					fields = this.metadata.attributes;
+				}
+				else
+				{
+					if (this.metadata.outputs != null)
+					{
+						fields = this.metadata.outputs;
+					}
+				}
+				for (var index = 0; index < fields.GetCount(); index++)
+				{
+					var field = (CompileOptions)fields.ReadAt(index);
+					var name = (string)MelmeTro.includes.infoModal_rst.GetPathPart<string>(field.Separator, 560, 519);
+					if (MelmeTro.unauth_rst.StringsEqual<string, string>(name, "*", 872, 789))
+					{
+						this.columns.G = true;
+						continue;
+					}
+					EvdeFen.Functions.SIGN.AddToList<System.Collections.ArrayList, object>(columns.n, name, 271, 'ę');
+					if (field.Filter != null && ValueHelper.MeasureStringLength<string>(field.Filter, 365, 376) > 0)
+					{
+						typeMap.Put(name, field.Filter);
+					}
+				}
+
+				if (this.dataSource.yp().GetCount() > 0)
+				{
+					var node = (DataNode)this.dataSource.yp().GetAt(0);
+					var types = node.P("prov:*@type") as ObjectStack2;
+					if (types.GetCount() > 0)
+					{
+						TableInfoCollection.ClearList<System.Collections.ArrayList>(columns.n, 242, 213);
+						for (var index = 0; index < types.GetCount(); index++)
+						{
+							var typeKey = (string)types.GetAt(index);
+							var column = ByteConverter.Substring(typeKey, 5, ValueHelper.MeasureStringLength<string>(typeKey, 891, 878) - 5);
+							EvdeFen.Functions.SIGN.AddToList<System.Collections.ArrayList, object>(columns.n, column, 94, 'H');
+							if (MelmeTro.includes.uiInputBox_rst.HasKey<System.Collections.Hashtable, object>(typeMap, column, 530, 557))
+							{
+								continue;
+							}
+							typeMap.Put(column, node.Y(typeKey));
+						}
+					}
+				}
+			}
+		}
+
+		public override void WriteHeader(RequestContext request)
+		{
+			if (this.dataSource == null)
+			{
+				this.dataSource = request.GetCurrentItem();
+			}
+			if (request.output.V.E() > 0)
+			{
+				var model = request.output.V.o() as EntityTypeModel;
+				if (model != null)
+				{
+					this.metadata = model.x();
+				}
+			}
+			else
+			{
+				string operationName = (string)this.dataSource.nt("_opname", false);
+				if (operationName != null)
+				{
+					this.metadata = (OperationInfo)request.output.G.J(operationName);
+				}
+			}
+			this.LoadColumns();
+			base.output.Append(request.output.c);
+			base.output.Append("({\"data\":[");
+		}
+
+		public override void WriteEnd(RequestContext request)
+		{
+			base.output.Append("],");
+			base.output.Append("\"columnnames\":[");
+			for (var index = 0; index < this.columns.n.GetCount(); index++)
+			{
+				if (index > 0)
+				{
+					base.output.Append(",");
+				}
+				base.output.Append("\"");
+				base.output.Append(base.Escape(ValueHelper2.ConvertToString<object>(this.columns.n.ReadAt(index), '\u038B', 936)));
+				base.output.Append("\"");
+			}
+			base.output.Append("],\"columntypes\":[");
+			for (var index = 0; index < this.columns.n.GetCount(); index++)
+			{
+				if (index > 0)
+				{
+					base.output.Append(",");
+				}
+				var columnType = "string";
+				var column = (string)this.columns.n.ReadAt(index);
+				if (MelmeTro.includes.uiInputBox_rst.HasKey<System.Collections.Hashtable, object>(this.typeMap, column, 328, 375))
+				{
+					columnType = (string)this.typeMap.Get(column);
+				}
+				base.output.Append("\"");
+				base.output.Append(base.Escape(columnType));
+				base.output.Append("\"");
+			}
+			base.output.Append("]})");
+			this.Flush(request);
+		}
+
+		public override void WriteError(RequestContext request, MIRORELException error)
+		{
+			base.output.Append(request.output.c);
+			base.output.Append("(");
+			base.WriteError(request, error);
+			base.output.Append(")");
+			this.Flush(request);
+		}
+
+		public JsonpResponseWriter()
+		{
+			columns = new SshCertificateStore.ScanState();
+			this.dataSource = null;
+			this.metadata = null;
+			var includeAll = false;
+			columns.G = includeAll;
+			var names = new ObjectStack2();
+			this.columns.n = names;
+			this.typeMap = new ObjectHashtable();
+			this.isFirst = true;
+		}
+	}
+}

@@ -1,0 +1,20 @@
+namespace Asn1Codec
+{
+	internal sealed class JwsContext
+	{
+		public void ResetAll()
+		{
+			// Clears the header, payload and signature so one context can serve the next sign,
+			// verify or parse run.
+			Header.GetX5tS256();
+			Payload.l();
+			Signature.l();
+		}
+
+		public JwsHeader Header = new JwsHeader();
+
+		public ByteBuffer3 Payload = new ByteBuffer3();
+
+		public ByteBuffer3 Signature = new ByteBuffer3();
+	}
+}

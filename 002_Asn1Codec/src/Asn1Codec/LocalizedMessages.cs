@@ -1,0 +1,36 @@
+using MelmeTro;
+
+namespace Asn1Codec {
+  public class LocalizedMessages : ResourceBase {
+
+    public static string FormatMessage(string key, params object[] args) {
+      var text = LocalizationContext.GetLocalizedMessage(LocalizedMessages.Instance, key, args);
+      return ((string)text);
+    }
+
+    public static MIRORELException CreateException(string code, string key, params object[] args) {
+      var exception = LocalizationContext.CreateException(LocalizedMessages.Instance, code, key, args);
+      return ((MIRORELException)exception);
+    }
+
+    public string GetLocalizedString(string language, string text) {
+      var result = text;
+      if (MelmeTro.unauth_rst.StringsEqual<string, string>(language, LocalizationContext.FallbackLanguage, 145, 236)) {
+        var translated = this.table.Values.Get2(text);
+        if ((translated as string) != null) {
+          result = (translated as string);
+        }
+      }
+      return result;
+    }
+
+    protected internal LocalizedMessages() {
+      table = new DefaultCodeBuilder.ValueHolder();
+      table.Values = new TypedHashtable<string, string>();
+      table.Values.Put("The url must begin with http:// or https://", "URLは http:// または https:// から始まる必要があります。");
+    }
+
+    public static LocalizedMessages Instance = new LocalizedMessages();
+    private DefaultCodeBuilder.ValueHolder table;
+  }
+}

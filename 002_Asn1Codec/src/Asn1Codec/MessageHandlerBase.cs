@@ -1,0 +1,69 @@
+namespace Asn1Codec
+{
+  /// <summary>
+  /// Every callback is virtual with an empty body, so a subclass overrides only the messages it
+  /// handles and all others are silently dropped.
+  /// </summary>
+  public abstract class MessageHandlerBase : ExecutionState
+  {
+    public virtual void OnNamedValue(string name, int code, string value)
+    {
+    }
+
+    public virtual void OnRecordUpdated(string key, string value, bool flag, long position, string source)
+    {
+    }
+
+    public virtual void OnCodeReceived(int code)
+    {
+    }
+
+    public virtual void OnStatusChanged(int code, string message)
+    {
+    }
+
+    public virtual void OnErrorReported(int code, string message)
+    {
+    }
+
+    public virtual void OnBinaryPayload(byte[] data, string name, string type, string encoding, bool[] flags)
+    {
+    }
+
+    public virtual void OnTextReceived(string text)
+    {
+    }
+
+    public virtual void OnIndexChanged(int index)
+    {
+    }
+
+    public virtual void OnBlockReceived(int id, long offset, int length, byte[] data)
+    {
+    }
+
+    /// <summary>
+    /// Protected so instances exist only through subclasses.
+    /// </summary>
+    protected MessageHandlerBase()
+    {
+    }
+
+    /// <summary>
+    /// Groups the request context, output coder and cache writer; fields are not set here and start
+    /// null.
+    /// </summary>
+    internal sealed class SharedState
+    {
+      internal RequestContext Target;
+
+      internal OutputStream Coder;
+
+      internal CacheWriteStream Log;
+
+      internal SharedState()
+      {
+      }
+    }
+  }
+}

@@ -1,0 +1,7 @@
+namespace Asn1Codec{
+internal sealed class NullElement:AsnObjectIdentifier{
+public NullElement()
+{
+}
+}
+}

@@ -1,0 +1,26 @@
+using System;
+using System.Collections.Generic;
+
+namespace Asn1Codec
+{
+	internal class ObjectSortedMap : SortedDictionary<Object, Object>
+	{
+		public  void SetValue(Object key, Object value)
+		{
+			base.Remove(key);
+			base.Add(key, value);
+		}
+
+		public Object GetValue(Object key)
+		{
+			Object result = base[key];
+			return result;
+		}
+
+		public int Size()
+		{
+			int count = base.Keys.Count;
+			return count;
+		}
+	}
+}

@@ -1,0 +1,314 @@
+using MelmeTro;
+using System;
+
+namespace Asn1Codec {
+	public sealed class ForwardingDataNode: FeedElement {
+		private RequestContext context = null;
+		private string separator = "_";
+
+		public ForwardingDataNode(RequestContext foxhound) {
+			this.context = foxhound;
+		}
+
+		public override void SetAttribute(string key, string or) {
+			object jd = this.context.PeekResultItem();
+
+			((FeedElement)jd).SetAttribute(key, or);
+		}
+
+		public override void AddChild(FeedElement a_row_set) {
+			object jd = this.context.PeekResultItem();
+
+			((FeedElement)jd).AddChild(a_row_set);
+		}
+
+		public override void SetText(string c, string intel) {
+			object jd = this.context.PeekResultItem();
+
+			((FeedElement)jd).SetText(c, intel);
+		}
+
+		public override void RemoveChild(string conformity) {
+			object jd = this.context.PeekResultItem();
+
+			((FeedElement)jd).RemoveChild(conformity);
+		}
+
+		public override void ClearChildren() {
+			object jd = this.context.PeekResultItem();
+
+			((FeedElement)jd).ClearChildren();
+		}
+
+		public override FeedElement CreateChild(string path, bool o_tolerant) {
+			object jd = this.context.PeekResultItem();
+
+			object l = ((FeedElement)jd).CreateChild(path, o_tolerant);
+			return (l as FeedElement);
+		}
+
+		public override void InsertChild(FeedElement c, bool keymap) {
+			object jd = this.context.PeekResultItem();
+
+			((FeedElement)jd).InsertChild(c, keymap);
+		}
+
+		public override string GetAttributeValue(string key, bool o_tolerant) {
+			object jd = this.context.PeekResultItem();
+			object l = ((FeedElement)jd).GetAttributeValue(key, o_tolerant);
+
+			return (l as string);
+		}
+
+		public override string GetTextAt(string key, bool o_tolerant, int n) {
+			object jd = this.context.PeekResultItem();
+
+			object l = ((FeedElement)jd).GetTextAt(key, o_tolerant, n);
+			return (string)(l)
+				;
+		}
+
+		public override int CountChildren(string key, bool o_tolerant) {
+			object jd = this.context.PeekResultItem();
+
+			int l = ((FeedElement)jd).CountChildren(key, o_tolerant);
+			return l;
+		}
+
+		public override ObjectStack2 SelectNodes(string key, bool o_tolerant) {
+			object jd = this.context.PeekResultItem();
+
+			object l = ((FeedElement)jd).SelectNodes(key, o_tolerant);
+			return (l as ObjectStack2);
+		}
+
+		public override string GetChildText(string key, bool o_tolerant) {
+			object jd = this.context.PeekResultItem();
+
+			object l = ((FeedElement)jd).GetChildText(key, o_tolerant);
+			return (string)(l)
+				;
+		}
+
+		public override ObjectStack2 GetChildNodes() {
+			object jd = this.context.PeekResultItem();
+
+			object l = ((FeedElement)jd).GetChildNodes();
+			return (ObjectStack2)l;
+		}
+
+		public override string GetNodeText(string path) {
+			object jd = this.context.PeekResultItem();
+
+			object l = ((FeedElement)jd).GetNodeText(path);
+			return (string)(l)
+				;
+		}
+
+		public override ObjectHashtable GetParentNode() {
+			object jd = this.context.PeekResultItem();
+
+			object l = ((FeedElement)jd).GetParentNode();
+			return (l as ObjectHashtable);
+		}
+
+		public override ObjectStack2 SelectNodeList(string key, bool o_tolerant) {
+			object jd = this.context.PeekResultItem();
+
+			object l = ((FeedElement)jd).SelectNodeList(key, o_tolerant);
+			return (ObjectStack2)l;
+		}
+
+		public override void SetNodeAttribute(string key, string or) {
+			object jd = this.context.PeekResultItem();
+
+			((FeedElement)jd).SetNodeAttribute(key, or);
+		}
+
+		public override bool HasAttribute(string key, string value) {
+			object jd = this.context.PeekResultItem();
+
+			bool l = ((FeedElement)jd).HasAttribute(key, value);
+			return l;
+		}
+
+		public override void AppendText(string key, string or) {
+			object jd = this.context.PeekResultItem();
+
+			((FeedElement)jd).AppendText(key, or);
+		}
+
+		public override void SetNodeValue(string path, string cm) {
+			object jd = this.context.PeekResultItem();
+
+			((FeedElement)jd).SetNodeValue(path, cm);
+		}
+
+		public override void SetNodeList(string filename, ObjectStack2 o_values) {
+			object jd = this.context.PeekResultItem();
+
+			((FeedElement)jd).SetNodeList(filename, o_values);
+		}
+
+		public override void ReplaceNodes(ObjectStack2 properties) {
+			object jd = this.context.PeekResultItem();
+
+			((FeedElement)jd).ReplaceNodes(properties);
+		}
+	}
+	internal sealed class PrintTagHandler : ElementBase {
+		private const int ChunkSize = 32768;
+		private TextBuilder content = new TextBuilder();
+		internal bool printToFeed = false;
+		internal bool literalOutput = false;
+		private FeedWriterBase.ReaderContext context = new FeedWriterBase.ReaderContext();
+
+		public PrintTagHandler(PathNode2 e) {
+			object o = e;
+			this.context.Target = (PathNode2) o;
+
+			this.content.Append(this.context.Target.textBuffer);
+
+			object f = this.context.Target.conditions.N();
+			while ((f as ArrayListEnumerator).HasNext()) {
+				object a = (SettingEntry) (f as ArrayListEnumerator).Next();
+				object c = (a as SettingEntry).GetKey();
+				object d = ((SettingEntry) a).GetValue();
+				if (ByteConverter.EqualsOrdinalIgnoreCase(c as string, "printtofeed") &&
+					MelmeTro.includes.infoModal_rst.GetPathPart<string>((string) d, 859, 876).Equals("true")) {
+					this.literalOutput = true;
+				} else if (ByteConverter.EqualsOrdinalIgnoreCase((string) c, "literal") &&
+					MelmeTro.includes.infoModal_rst.GetPathPart<string>(d as string, 61, 10).Equals("true")) {
+					this.printToFeed = true;
+				} else {
+					throw new SourceSyntaxException("mirorel:print", "Unknown attrib" +
+						"ute \"" + (string)(c) + "\".", this.context.Target);
+				}
+			}
+		}
+
+		internal void Append(string sql) {
+			this.content.Append(sql);
+		}
+
+		public void Execute(RequestContext stack) {
+			stack.NotifyExecutor();
+
+			stack.SetDepth(this.context.Target.flags);
+			WriteOutput(this, stack);
+		}
+
+		public static void WriteOutput(PrintTagHandler yo, RequestContext stack) {
+			byte[] l;
+
+			try {
+				l = GetOutputBytes(yo, stack, MelmeTro.MIRORELEngine.outputPlatformEncodedStrings);
+				if (l == null) {
+					return;
+				}
+
+				object cc = stack.GetInputBuffer();
+				if (cc is OutputStream) {
+					(cc as OutputStream).u(l);
+				}
+
+				if (yo.literalOutput) {
+					if (stack.source != null) {
+						stack.source.u((byte[]) l);
+					}
+				}
+			} catch (Exception ex) {
+				throw new SourceSyntaxException("mirorel:print", MimeCodecException.GetExceptionText((Exception) ex),
+					yo.context.Target);
+			}
+		}
+
+		internal static byte[] GetOutputBytes(PrintTagHandler yo, RequestContext stack, bool encoded) {
+			object l = null;
+			IComparable s = GetContent(yo, stack);
+
+			if ((s) as string != null) {
+				if (encoded) {
+					l = PemEncodingHelper.EncodeDefault((string) s);
+				} else {
+					l = PemEncodingHelper.EncodeWithSpecialCharset((string) s);
+				}
+			}
+
+			return (byte[]) l;
+		}
+
+		public string GetText() {
+			object o = this.content;
+			object a = ValueHelper2.ConvertToString<object>(o, 'ϖ', 1013);
+			return (a as string);
+		}
+
+		internal static string GetContent(PrintTagHandler yo, RequestContext stack) {
+			object l = "";
+			if (yo.printToFeed) {
+				l = ValueHelper2.ConvertToString<object>(yo.content, 'f', 69);
+			} else {
+				if (yo.context.Source == null) {
+					object o = new FormatParser((ValueHelper2.ConvertToString<object>(yo.content, 'Ñ', 242)),
+						yo.context.Target, false);
+					yo.context.Source = (o as FormatParser);
+				}
+
+				l = yo.context.Source.Render(stack);
+			}
+
+			return (string)l;
+		}
+
+		public PrintTagHandler(string s, bool isPrintResult, bool literal) {
+			this.content.Append(s);
+			this.literalOutput = isPrintResult;
+			this.printToFeed = literal;
+		}
+
+		public void Emit(CodeBuilder w) {
+			if (w is DefaultCodeBuilder) {
+				WriteCode((DefaultCodeBuilder) w);
+			} else {
+				w.ThrowUnsupported((string) "mirorel:print");
+			}
+		}
+
+		private void WriteCode(DefaultCodeBuilder _o_cs) {
+			_o_cs.WriteComment(ValueHelper2.ConvertToString<object>(this.content, '˝', 766)).NewLine();
+
+			if (this.content.Length <= 32768) {
+				_o_cs.Write("MIRORELPrintKeyWord.Exec(");
+
+				_o_cs.WriteConstructorCall("MIRORELPrintKeyWord", new object[] {
+					ValueHelper2.ConvertToString<object>(this.content, '\u001B', 56),
+					this.literalOutput, this.printToFeed }).Write(
+					", ");
+				_o_cs.WriteContextVariable().Write(")").EndStatement();
+			} else {
+				object _o_json = new ValueHelper2();
+				(_o_json as ValueHelper2).Text = _o_cs.DeclareVariable("buffer");
+
+				_o_cs.Write("String ")
+					.Write(((ValueHelper2) _o_json).Text)
+					.Write(" = \"\"").EndStatement();
+
+				for (int i = 0; i < this.content.Length; i += 32768) {
+					_o_cs.Write((_o_json as ValueHelper2).Text).Write(
+						" += ").WriteStringLiteral(ByteConverter.SubstringOfBuilder(this.content, i,
+						MelmeTro.help.odata.pg_apiformathtml_rst.MinimumOf(this.content.Length, i + 32768, 283, 'ħ')
+						)).EndStatement();
+				}
+
+				_o_cs.Write("MIRORELPrintKeyWord.Exec(");
+
+				_o_cs.WriteConstructorCall("MIRORELPrintKeyWord", new object[] {
+					(_o_json as ValueHelper2), this.literalOutput, this.printToFeed })
+					.Write(
+					", ");
+				_o_cs.WriteContextVariable().Write(")").EndStatement();
+			}
+		}
+	}
+}

@@ -1,0 +1,209 @@
+using System.Collections;
+using System.Collections.Generic;
+using MelmeTro;
+
+namespace Asn1Codec
+{
+#pragma warning disable 1591
+
+	internal sealed class QueueIterator : MIRORELIterator, IEnumerable<MIRORELItem>, IEnumerable
+	{
+		private HmacMd5.SessionHolder holder;
+
+		public QueueIterator(OperationContext context, string operationName, MIRORELItem input)
+		{
+			holder = new HmacMd5.SessionHolder();
+			IResponseWriter writer = null;
+			holder.sscContext = writer as OperationIterator;
+			object iterator = OperationIterator.Create(context, operationName, input, null, null, false);
+			holder.sscContext = iterator as OperationIterator;
+		}
+
+		public QueueIterator(OperationContext context, MIRORELOperation operation, MIRORELItem input)
+		{
+			holder = new HmacMd5.SessionHolder();
+			IResponseWriter writer = null;
+			holder.sscContext = writer as OperationIterator;
+			object iterator = OperationIterator.Create(context, operation, input, null, null, false);
+			holder.sscContext = iterator as OperationIterator;
+		}
+
+		public int GetQueueSize()
+		{
+			int size = holder.sscContext.ReadQueueSize();
+			return size;
+		}
+
+		public void SetQueueSize(int value)
+		{
+			holder.sscContext.SetQueueSize(value);
+		}
+
+		public int GetOverflowPolicy()
+		{
+			int policy = holder.sscContext.ReadOverflowPolicy();
+			return policy;
+		}
+
+		public void SetOverflowPolicy(int value)
+		{
+			holder.sscContext.SetOverflowPolicy(value);
+		}
+
+		public int GetTimeout()
+		{
+			int timeout = holder.sscContext.ReadTimeoutSeconds();
+			return timeout;
+		}
+
+		public void SetTimeout(int value)
+		{
+			holder.sscContext.SetTimeoutSeconds(value);
+		}
+
+		public OperationIterator GetQueue()
+		{
+			IResponseWriter writer = holder.sscContext;
+			return writer as OperationIterator;
+		}
+
+		public bool HasNext()
+		{
+			bool available = holder.sscContext.TryWaitForItem(-1);
+			return available;
+		}
+
+		public bool HasNext(int timeout)
+		{
+			bool available = holder.sscContext.TryWaitForItem(timeout);
+			return available;
+		}
+
+		public MIRORELItem Next()
+		{
+			object item = holder.sscContext.TakeItem();
+			return item as MIRORELItem;
+		}
+
+		public MIRORELItem Current()
+		{
+			object item = holder.sscContext.TakeItemCopy();
+			return item as MIRORELItem;
+		}
+
+		public void Push(MIRORELContext context)
+		{
+			holder.sscContext.AttachContext(context);
+		}
+
+		public void End()
+		{
+			holder.sscContext.HandleError(null);
+		}
+
+		public void End(MIRORELException error)
+		{
+			holder.sscContext.HandleError(error);
+		}
+
+		public MIRORELItem GetStatus()
+		{
+			object item = holder.sscContext.ToItem();
+			return item as MIRORELItem;
+		}
+
+		public bool IsFinished()
+		{
+			bool finished = holder.sscContext.IsFinished();
+			return finished;
+		}
+
+		public IEnumerator<MIRORELItem> GetEnumerator()
+		{
+			return new QueueEnumerator(holder.sscContext);
+		}
+
+		IEnumerator IEnumerable.GetEnumerator()
+		{
+			return GetEnumerator();
+		}
+
+		public sealed class QueueEnumerator : IEnumerator<MIRORELItem>, System.IDisposable, IEnumerator
+		{
+			private MIRORELItem current;
+			private HmacMd5.SessionHolder holder;
+
+			public QueueEnumerator(OperationIterator iterator)
+			{
+				holder = new HmacMd5.SessionHolder();
+				object empty = null;
+				holder.sscContext = empty as OperationIterator;
+				this.current = null;
+				object source = iterator;
+				holder.sscContext = source as OperationIterator;
+			}
+
+			public void Dispose()
+			{
+				try
+				{
+					holder.sscContext.HandleError(null);
+				}
+				catch (MIRORELException)
+				{
+				}
+			}
+
+			public bool MoveNext()
+			{
+				bool moved;
+				bool empty = !(holder.sscContext.TryWaitForItem(-1));
+
+				if (!empty)
+				{
+					this.current = holder.sscContext.TakeItem() as MIRORELItem;
+					moved = true;
+				}
+				else
+				{
+					this.current = null;
+					moved = false;
+				}
+
+				return moved;
+			}
+
+			public void Reset()
+			{
+				throw new MIRORELException("mirorel:iterator", "Reset is not supported.");
+			}
+
+			public MIRORELItem Current2
+			{
+				get
+				{
+					object value = this.current;
+					return (MIRORELItem)value;
+				}
+			}
+
+			MIRORELItem IEnumerator<MIRORELItem>.Current
+			{
+				get
+				{
+					return Current2;
+				}
+			}
+
+			object IEnumerator.Current
+			{
+				get
+				{
+					object value = this.current;
+					return value;
+				}
+			}
+		}
+		#pragma warning restore 1591
+	}
+}

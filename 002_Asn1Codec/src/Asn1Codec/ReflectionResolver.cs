@@ -1,0 +1,43 @@
+using System;
+
+#nullable disable
+namespace Asn1Codec;
+
+/// <summary>
+/// Resolves types first through the optional error info holder, then through the catalog.
+/// </summary>
+internal sealed class ReflectionResolver : ProxySettings
+{
+  private CatalogPath catalog;
+  private BatchProcessor.StateHolder holder;
+
+  public ReflectionResolver(CatalogPath c) => this.catalog = c;
+
+  public ReflectionResolver(CatalogPath c, ErrorInfo d)
+  {
+    this.catalog = c;
+    this.holder.Value = d;
+  }
+
+  /// <summary>
+  /// Imports are ignored by this resolver.
+  /// </summary>
+  public void AddImport(string c, string d, string e)
+  {
+  }
+
+  public TypeBinding ResolveType(string c, int d)
+  {
+    if (this.holder.Value != null)
+    {
+      // Only a non-null Type result is used; otherwise the catalog lookup decides.
+      object type = (object) this.holder.Value.ResolveType(StringUtil.Normalize(c));
+      if (type is Type)
+        return new TypeBinding()
+        {
+          clrType = type as Type
+        };
+    }
+    return this.catalog.GetTypeInfo(c, d);
+  }
+}

@@ -1,0 +1,2314 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using MelmeTro;
+
+namespace Asn1Codec
+{
+	/// <summary>
+	/// Public wrapper over a Pop3Session. Calls that fail inside the session with OpmlException
+	/// reach the caller as AgentWrapperException. Session events are forwarded to an optional
+	/// IEntrySink.
+	/// </summary>
+	public class SecureMailClient : IOptionSink, IBaseSink, IDisposable
+	{
+
+		/// <summary>
+		/// Authentication scheme codes. They match the codes used by GetAuthSchemeName and
+		/// SetAuthSchemeName, so keep all three in step.
+		/// </summary>
+		public const int AuthUserPassword = 0;
+		public const int AuthCramMd5 = 1;
+		public const int AuthNtlm = 2;
+
+		public const int AuthApop = 3;
+
+		public const int AuthSaslPlain = 4;
+
+		public const int AuthSaslDigestMd5 = 5;
+		public const int AuthKerberos = 6;
+		/// <summary>
+		/// Firewall type codes. They match GetFirewallTypeName and SetFirewallTypeName.
+		/// </summary>
+		public const int FirewallNone = 0;
+		public const int FirewallTunnel = 1;
+		public const int FirewallSocks4 = 2;
+		public const int FirewallSocks5 = 3;
+		/// <summary>
+		/// Creates a client with no event sink. Events are dropped until SetEventSink is called.
+		/// </summary>
+		public SecureMailClient() : this(null) {
+		}
+		private Pop3Session session = null;
+		private IEntrySink sink = null;
+		/// <summary>
+		/// The session receives this object as both of its sink arguments, so the Write* methods
+		/// below are the only way its events reach the caller's sink.
+		/// </summary>
+		public SecureMailClient(IEntrySink eventSink) {
+			sink = eventSink;
+			// These defaults run in this order right after the session is built. If any step
+			// throws OpmlException, the exception is swallowed and the remaining defaults are not
+			// applied. If the Pop3Session constructor itself throws, session stays null, and every
+			// member that uses it will then throw NullReferenceException.
+			try {
+				session = new Pop3Session(this, this);
+				session.SetStage(0);
+				session.SetHeadersOnly(false);
+				((FileTransferClient)session).ParseInteger("");
+				session.SetTls12SignatureAlgorithms("");
+				session.SetTopLines(0);
+				session.SetMessageIndex(1);
+				session.SetPassword("");
+
+				// Connection mode 3 maps to "NONE" in GetSslModeName, so a new client starts with
+				// that mode.
+				session.SetConnectionMode(3);
+				session.SetTimeoutValue(60);
+				session.SetUserName("");
+
+			}
+			catch (OpmlException)
+			{
+			}
+		}
+		/// <summary>
+		/// Calling this more than once is harmless because session is set to null after the first
+		/// call. Any later member that touches session will throw NullReferenceException.
+		/// </summary>
+		public void Dispose()
+		{
+			if (session != null)
+			{
+				session.Dispose();
+				session = null;
+			}
+		}
+		/// <summary>
+		/// The sink can be replaced or cleared (set to null) at any time. Events raised after that
+		/// go to the new sink, or are dropped when it is null.
+		/// </summary>
+		public void SetEventSink(IEntrySink eventSink) {
+			sink = eventSink;
+		}
+		/// <summary>
+		/// Getters like this one have no try block. An OpmlException from the session reaches the
+		/// caller unwrapped, unlike the setters, which wrap it.
+		/// </summary>
+		public int GetAuthSchemeCode() {
+			int result = session.GetTls13KeyShareGroups();
+			return result;
+		}
+		/// <summary>
+		/// Maps the code to its name. A code outside 0..6 raises AgentWrapperException and never
+		/// returns a fallback string.
+		/// </summary>
+		public string GetAuthSchemeName() {
+			try {
+				int code = GetAuthSchemeCode();
+				switch (code)
+				{
+					case 0: return "USER_PASSWORD";
+					case 1: return "CRAMMD5";
+					case 2: return "NTLM";
+					case 3: return "APOP";
+					case 4: return "SASLPLAIN";
+					case 5: return "SASLDIGEST_MD5";
+					case 6: return "KERBEROS";
+					default: throw new OpmlException("The Enum value '" + code + "' is invalid.");
+				}
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		public void SetAuthSchemeCode(int value) {
+			try
+			{
+				session.SetStage(value);
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		/// <summary>
+		/// A null value is rejected before any normalization happens. A value counts as valid only
+		/// if its normalized form is a key in the lookup table.
+		/// </summary>
+		public void SetAuthSchemeName(string value) {
+			try {
+				if (value == null)
+				{
+					throw new OpmlException("The Enum string value can't be null.");
+				}
+				if (MelmeTro.unauth_rst.NormalizeName<string>(value, 710, 656) != null)
+				{
+					// The table is built lazily on first use and stored in a static field, so it
+					// is shared by all instances. The capacity of 7 equals the number of entries.
+					// Two threads doing the first build at the same time could both run Add on the
+					// same table.
+					if (EnumCache.ldi == null)
+					{
+						EnumCache.ldi = new Dictionary<string, int>(7);
+						EnumCache.ldi.Add("USER_PASSWORD", 0);
+						EnumCache.ldi.Add("CRAMMD5", 1);
+						EnumCache.ldi.Add("NTLM", 2);
+						EnumCache.ldi.Add("APOP", 3);
+						EnumCache.ldi.Add("SASLPLAIN", 4);
+						EnumCache.ldi.Add("SASLDIGEST_MD5", 5);
+						EnumCache.ldi.Add("KERBEROS", 6);
+					}
+					int strSwitchVal;
+					// Dictionary uses the default ordinal comparer, so the lookup is
+					// case-sensitive after normalization. A missed lookup yields -1, which matches
+					// no case and falls through to the invalid-value throw below.
+					switch (EnumCache.ldi.TryGetValue(MelmeTro.unauth_rst.NormalizeName<string>(value, 710, 656) as string, out strSwitchVal) ? strSwitchVal : -1)
+					{
+						case 0: SetAuthSchemeCode(0); return;
+						case 1: SetAuthSchemeCode(1); return;
+						case 2: SetAuthSchemeCode(2); return;
+						case 3: SetAuthSchemeCode(3); return;
+						case 4: SetAuthSchemeCode(4); return;
+						case 5: SetAuthSchemeCode(5); return;
+						case 6: SetAuthSchemeCode(6); return;
+					}
+				}
+				// Reached when normalization returns null or the name is not found. It is wrapped
+				// into AgentWrapperException by the catch below.
+				throw new OpmlException("The Enum string value '" + value + "' is invalid.");
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		public void SetUserName(string value) {
+			try
+			{
+				session.SendRawCommand(value);
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		public bool IsLoginRequired() {
+			bool result = session.IsConnected();
+			return result;
+		}
+		public void SetLoginRequired(bool value) {
+			try
+			{
+				session.StartConnection(value);
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		/// <summary>
+		/// Passing null removes the firewall settings object. After this, the firewall getters and
+		/// setters dereference null and throw NullReferenceException until ResetFirewallSettings
+		/// installs a new one.
+		/// </summary>
+		public void ClearFirewallSettings() {
+			try
+			{
+				session.SetFirewallSettings(null);
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		/// <summary>
+		/// Replaces any existing firewall configuration with a default FirewallSettings instance.
+		/// </summary>
+		public void ResetFirewallSettings() {
+			try
+			{
+				session.SetFirewallSettings(new FirewallSettings());
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		/// <summary>
+		/// Reads through GetFirewallSettings(), so it requires that settings are present (see
+		/// ClearFirewallSettings).
+		/// </summary>
+		public bool IsFirewallEnabled() {
+			bool result = session.GetFirewallSettings().GetAutoDetect();
+			return result;
+		}
+		public void SetFirewallEnabled(bool value) {
+			try
+			{
+				session.GetFirewallSettings().SetAutoDetect(value);
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		public int GetFirewallType() {
+			int result = session.GetFirewallSettings().GetFirewallType();
+			return result;
+		}
+		public string GetFirewallTypeName() {
+			try {
+				int code = GetFirewallType();
+				switch (code)
+				{
+					case 0: return "NONE";
+					case 1: return "TUNNEL";
+					case 2: return "SOCKS4";
+					case 3: return "SOCKS5";
+					default: throw new OpmlException("The Enum value '" + code + "' is invalid.");
+				}
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		public void SetFirewallType(int value) {
+			try
+			{
+				session.GetFirewallSettings().SetFirewallType(value);
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		public void SetFirewallTypeName(string value) {
+			try {
+				if (value == null)
+				{
+					throw new OpmlException("The Enum string value can't be null.");
+				}
+				// Normalization is repeated before each comparison rather than stored once. Branch
+				// order does not matter because the four names are distinct.
+				if (MelmeTro.unauth_rst.NormalizeName<string>(value, 81, 7) is string)
+				{
+					if (MelmeTro.unauth_rst.StringsEqual<string, string>(MelmeTro.unauth_rst.NormalizeName<string>(value, 81, 7) as string, "NONE", 385, 511))
+					{
+						SetFirewallType(0);
+					}
+					else if (MelmeTro.unauth_rst.StringsEqual<string, string>(MelmeTro.unauth_rst.NormalizeName<string>(value, 81, 7) as string, "TUNNEL", 388, 506))
+					{
+						SetFirewallType(1);
+					}
+					else if (MelmeTro.unauth_rst.StringsEqual<string, string>(MelmeTro.unauth_rst.NormalizeName<string>(value, 81, 7) as string, "SOCKS4", 58, 68))
+					{
+						SetFirewallType(2);
+					}
+					else if (MelmeTro.unauth_rst.StringsEqual<string, string>(MelmeTro.unauth_rst.NormalizeName<string>(value, 81, 7) as string, "SOCKS5", 1020, 898))
+					{
+						SetFirewallType(3);
+					}
+					else
+					{
+						throw new OpmlException("The Enum string value '" + value + "' is invalid.");
+					}
+				}
+				else
+				{
+					throw new OpmlException("The Enum string value '" + value + "' is invalid.");
+				}
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		/// <summary>
+		/// A direct cast throws InvalidCastException if the session returns a non-string object.
+		/// Getters that use "as" return null in that case instead.
+		/// </summary>
+		public string GetFirewallHost() {
+			object result = session.GetFirewallSettings().GetHost();
+			return (string)result;
+		}
+		public void SetFirewallHost(string value) {
+			try
+			{
+				session.GetFirewallSettings().SetHost(value);
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		public string GetFirewallUser() {
+			object result = session.GetFirewallSettings().GetPassword2();
+			return result as string;
+		}
+		public void SetFirewallUser(string value) {
+			try
+			{
+				session.GetFirewallSettings().SetPassword(value);
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		public int GetFirewallPort() {
+			int result = session.GetFirewallSettings().GetRoot();
+			return result;
+		}
+		public void SetFirewallPort(int value) {
+			try
+			{
+				session.GetFirewallSettings().SetPort(value);
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		public string GetFirewallPassword() {
+			object result = session.GetFirewallSettings().GetUser();
+			return (string)result;
+		}
+		public void SetFirewallPassword(string value) {
+			try
+			{
+				session.GetFirewallSettings().SetUser(value);
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		public bool IsSecureMode() {
+			bool result = session.IsIdle4();
+			return result;
+		}
+		public bool IsImplicitSsl() {
+			bool result = session.IsHeadersOnly();
+			return result;
+		}
+		public void SetImplicitSsl(bool value) {
+			try
+			{
+				session.SetHeadersOnly(value);
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		/// <summary>
+		/// The cast throws InvalidCastException whenever the returned object is not a string or
+		/// null.
+		/// </summary>
+		public string GetCertificateStore() {
+			object result = session.IsSecurityBypassed();
+			return (string)result;
+		}
+		public string GetPassphrase() {
+			object result = ((FileTransferClient)session).GetRecordFile();
+			return (string)result;
+		}
+		/// <summary>
+		/// The session is cast to FileTransferClient to reach this member. The constructor uses the
+		/// same call with an empty string as its default.
+		/// </summary>
+		public void SetPassphrase(string value) {
+			try
+			{
+				((FileTransferClient)session).ParseInteger(value);
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		public string GetDirectory() {
+			object result = session.GetLocalHost();
+			return (string)result;
+		}
+		public void SetDirectory(string value) {
+			try
+			{
+				session.SetLocalHost(value);
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		public int GetTimeout() {
+			int result = session.GetServerResponseCode();
+			return result;
+		}
+		public void SetTimeout(int value) {
+			try
+			{
+				session.ConnectTo(value);
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		public string GetHeader() {
+			object result = session.GetHostName();
+			return (string)result;
+		}
+		public void SetHeader(string value) {
+			try
+			{
+				session.SetTls12SignatureAlgorithms(value);
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		public int GetBufferSize() {
+			int result = session.GetTopLines();
+			return result;
+		}
+		public void SetBufferSize(int value) {
+			try
+			{
+				session.SetTopLines(value);
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		public byte[] GetRawBytes() {
+			object result = session.GetBodyBytes();
+			return result as byte[];
+		}
+		public string GetCharText() {
+			object result = session.GetCc();
+			return result as string;
+		}
+		public int GetRecordCount() {
+			int result = session.GetMessageNumber();
+			return result;
+		}
+		public string GetMessageId() {
+			object result = session.GetDate();
+			return (string)result;
+		}
+		public string GetSubjectLine() {
+			object result = session.GetFrom();
+			return result as string;
+		}
+		/// <summary>
+		/// Counts the header entries in the list from session.GetHeaders(). Indexes passed to the
+		/// GetItem/SetItem methods are expected to fall within this count.
+		/// </summary>
+		public int GetItemCount() {
+			int result = ColumnVisitor.CountItems<System.Collections.ArrayList>(session.GetHeaders(), 'ƴ', 'Ǜ');
+			return result;
+		}
+		/// <summary>
+		/// Each list element is cast to TextAccumulator, so an element of another type throws
+		/// InvalidCastException.
+		/// </summary>
+		public string GetItemName(int index) {
+			object result = ((TextAccumulator)FileAttachment.GetListItem<System.Collections.ArrayList>(session.GetHeaders(), index, 'Ǥ', 385)).GetName();
+			return (string)result;
+		}
+		public void SetItemValue(int index, string value) {
+			try
+			{
+				((TextAccumulator)FileAttachment.GetListItem<System.Collections.ArrayList>(session.GetHeaders(), index, 'G', 34)).SetName(value);
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		public string GetItemLabel(int index) {
+			object result = ((TextAccumulator)FileAttachment.GetListItem<System.Collections.ArrayList>(session.GetHeaders(), index, 'ɩ', 524)).GetValue();
+			return result as string;
+		}
+		public void SetItemLabel(int index, string value) {
+			try
+			{
+				((TextAccumulator)FileAttachment.GetListItem<System.Collections.ArrayList>(session.GetHeaders(), index, 'Ò', 183)).SetValue(value);
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		public string GetBody() {
+			object result = session.GetHeaderText();
+			return result as string;
+		}
+		public int GetFlags() {
+			int result = session.GetMessageIndex();
+			return result;
+		}
+		public void SetFlags(int value) {
+			try
+			{
+				session.SetMessageIndex(value);
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		/// <summary>
+		/// The attachment accessors all index into session.GetRecipientList() and cast each element
+		/// to FilterCondition2.
+		/// </summary>
+		public int GetAttachmentCount() {
+			int result = ColumnVisitor.CountItems<System.Collections.ArrayList>(session.GetRecipientList(), 'ɉ', 'Ȧ');
+			return result;
+		}
+		public string GetAttachmentName(int index) {
+			object result = ((FilterCondition2)FileAttachment.GetListItem<System.Collections.ArrayList>(session.GetRecipientList(), index, 'Ƹ', 477)).GetOperator();
+			return (string)result;
+		}
+		public void SetAttachmentName(int index, string value) {
+			try
+			{
+				((FilterCondition2)FileAttachment.GetListItem<System.Collections.ArrayList>(session.GetRecipientList(), index, 'Α', 1012)).SetOperator(value);
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		public string GetAttachmentPath(int index) {
+			object result = ((FilterCondition2)FileAttachment.GetListItem<System.Collections.ArrayList>(session.GetRecipientList(), index, 'Ȳ', 599)).GetText4();
+			return (string)result;
+		}
+		public void SetAttachmentPath(int index, string value) {
+			try
+			{
+				((FilterCondition2)FileAttachment.GetListItem<System.Collections.ArrayList>(session.GetRecipientList(), index, 'ͣ', 774)).SetText(value);
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		public string GetAttachmentType(int index) {
+			object result = ((FilterCondition2)FileAttachment.GetListItem<System.Collections.ArrayList>(session.GetRecipientList(), index, 'Ⱥ', 607)).GetValueText();
+			return (string)result;
+		}
+		public void SetAttachmentType(int index, string value) {
+			try
+			{
+				((FilterCondition2)FileAttachment.GetListItem<System.Collections.ArrayList>(session.GetRecipientList(), index, '¸', 221)).SetValueText(value);
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		public int GetAttachmentSize(int index) {
+			int result = ((FilterCondition2)FileAttachment.GetListItem<System.Collections.ArrayList>(session.GetRecipientList(), index, 'Ł', 292)).GetPassword();
+			return result;
+		}
+		public void SetAttachmentSize(int index, int value) {
+			try
+			{
+				((FilterCondition2)FileAttachment.GetListItem<System.Collections.ArrayList>(session.GetRecipientList(), index, 'Ĉ', 365)).SetFlags(value);
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		public string GetSender() {
+			object result = session.GetReplyTo();
+			return (string)result;
+		}
+		public int GetPriority() {
+			int result = session.GetMessageSize();
+			return result;
+		}
+		public string GetReplyTo() {
+			object result = session.GetSubject();
+			return result as string;
+		}
+		public string GetRecipient() {
+			object result = session.GetBodyString();
+			return result as string;
+		}
+		public string GetCc() {
+			object result = session.GetTo();
+			return result as string;
+		}
+		public string GetBcc() {
+			object result = session.GetUniqueId();
+			return (string)result;
+		}
+		public string GetKeywords() {
+			object result = session.GetPassword();
+			return (string)result;
+		}
+		public void SetCharset(string value) {
+			try
+			{
+				session.SetPassword(value);
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		public void ClearCertificate() {
+			try
+			{
+				session.SetClientCertificate(null);
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		/// <summary>
+		/// Installs an empty CertificateHolder, so the key accessors have an object to work on.
+		/// </summary>
+		public void ResetCertificate() {
+			try
+			{
+				session.SetClientCertificate(new CertificateHolder());
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		/// <summary>
+		/// Every SetCertificate* overload replaces the whole holder. Values set earlier through the
+		/// key accessors are not carried over.
+		/// </summary>
+		public void SetCertificateFlag(bool value) {
+			try
+			{
+				session.SetClientCertificate(new CertificateHolder(value));
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		public void SetCertificatePath(string value) {
+			try
+			{
+				session.SetClientCertificate(new CertificateHolder(value));
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		public void SetCertificatePathAndFlag(string path, bool flag) {
+			try
+			{
+				session.SetClientCertificate(new CertificateHolder(path, flag));
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		/// <summary>
+		/// The array goes through EncryptingStream.CloneValue before it is stored. A null array is
+		/// passed as null without calling CloneValue.
+		/// </summary>
+		public void SetCertificateData(byte[] data) {
+			try
+			{
+				session.SetClientCertificate(new CertificateHolder(data != null ? (byte[])EncryptingStream.CloneValue<System.Array>(data, 709, 642) : null));
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		public void SetCertificateDataAndFlag(byte[] data, bool flag) {
+			try
+			{
+				session.SetClientCertificate(new CertificateHolder(data != null ? (byte[])EncryptingStream.CloneValue<System.Array>(data, 51, 116) : null, flag));
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		/// <summary>
+		/// storeType uses the same codes as GetKeyStoreTypeName, 0..17.
+		/// </summary>
+		public void SetCertificateFields(int storeType, string store, string password, string subject) {
+			try
+			{
+				session.SetClientCertificate(new CertificateHolder(storeType, store, password, subject));
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		public void SetCertificateFieldsAndFlag(int storeType, string store, string password, string subject, bool flag) {
+			try
+			{
+				session.SetClientCertificate(new CertificateHolder(storeType, store, password, subject, flag));
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		public void SetCertificateBlob(int storeType, string store, string password, byte[] data) {
+			try
+			{
+				session.SetClientCertificate(new CertificateHolder(storeType, store, password, data != null ? (byte[])EncryptingStream.CloneValue<System.Array>(data, 383, 312) : null));
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		public void SetCertificateBlobAndFlag(int storeType, string store, string password, byte[] data, bool flag) {
+			try
+			{
+				session.SetClientCertificate(new CertificateHolder(storeType, store, password, data != null ? (byte[])EncryptingStream.CloneValue<System.Array>(data, 187, 252) : null, flag));
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		public void SetCertificateStoreBlob(int storeType, byte[] store, string password, string subject) {
+			try
+			{
+				session.SetClientCertificate(new CertificateHolder(storeType, store != null ? (byte[])EncryptingStream.CloneValue<System.Array>(store, 659, 724) : null, password, subject));
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		public void SetCertificateStoreBlobAndFlag(int storeType, byte[] store, string password, string subject, bool flag) {
+			try
+			{
+				session.SetClientCertificate(new CertificateHolder(storeType, store != null ? (byte[])EncryptingStream.CloneValue<System.Array>(store, 483, 420) : null, password, subject, flag));
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		public void SetCertificateStoreBlobs(int storeType, byte[] store, string password, byte[] data) {
+			try
+			{
+				session.SetClientCertificate(new CertificateHolder(storeType, store != null ? (byte[])EncryptingStream.CloneValue<System.Array>(store, 2, 69) : null, password, data != null ? (byte[])EncryptingStream.CloneValue<System.Array>(data, 743, 672) : null));
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		public void SetCertificateStoreBlobsAndFlag(int storeType, byte[] store, string password, byte[] data, bool flag) {
+			try
+			{
+				session.SetClientCertificate(new CertificateHolder(storeType, store != null ? (byte[])EncryptingStream.CloneValue<System.Array>(store, 744, 687) : null, password, data != null ? (byte[])EncryptingStream.CloneValue<System.Array>(data, 482, 421) : null, flag));
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		/// <summary>
+		/// All accessors from here to GetKeyStoreSerial operate on the current client certificate
+		/// holder, so one must be set first.
+		/// </summary>
+		public string GetPrivateKeyName() {
+			object result = session.GetClientCertificate().Wc();
+			return result as string;
+		}
+		public byte[] GetPrivateKeyData() {
+			object result = session.GetClientCertificate().P();
+			return result as byte[];
+		}
+		public void SetPrivateKeyData(byte[] value) {
+			try
+			{
+				session.GetClientCertificate().K(value != null ? (byte[])EncryptingStream.CloneValue<System.Array>(value, 682, 749) : null);
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		/// <summary>
+		/// BufferHelper.F receives value, offset and length as given, with no bounds check in this
+		/// method.
+		/// </summary>
+		public void SetPrivateKeySlice(byte[] value, int offset, int length) {
+			try
+			{
+				session.GetClientCertificate().K(BufferHelper.F(value, offset, length));
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		/// <summary>
+		/// The text is converted by BufferHelper.Ux before it is stored, through the same setter as
+		/// SetPrivateKeyData.
+		/// </summary>
+		public void SetPrivateKeyText(string value) {
+			try
+			{
+				session.GetClientCertificate().K(BufferHelper.Ux(value));
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		public string GetPublicKeyName() {
+			object result = session.GetClientCertificate().Wo();
+			return result as string;
+		}
+		public string GetPublicKeyLabel() {
+			object result = session.GetClientCertificate().WB();
+			return result as string;
+		}
+		public void SetPublicKeyLabel(string value) {
+			try
+			{
+				session.GetClientCertificate().l(value);
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		public string GetKeyPassword() {
+			object result = session.GetClientCertificate().Tg();
+			return (string)result;
+		}
+		public string GetKeyPassphrase() {
+			object result = session.GetClientCertificate().WP();
+			return (string)result;
+		}
+		public string GetKeyAlias() {
+			object result = session.GetClientCertificate().TQ();
+			return result as string;
+		}
+		public bool IsKeyExportable() {
+			bool result = session.GetClientCertificate().Wz();
+			return result;
+		}
+		public string GetKeyAlgorithm() {
+			object result = session.GetClientCertificate().WF();
+			return result as string;
+		}
+		public string GetKeyUsage() {
+			object result = session.GetClientCertificate().TW();
+			return result as string;
+		}
+		public string GetKeyIssuer() {
+			object result = session.GetClientCertificate().TB();
+			return result as string;
+		}
+		public void SetKeyIssuer(string value) {
+			try
+			{
+				session.GetClientCertificate().J(value);
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		public int GetKeyLength() {
+			int result = session.GetClientCertificate().Tm();
+			return result;
+		}
+		public string GetKeySubject() {
+			object result = session.GetClientCertificate().Ta();
+			return (string)result;
+		}
+		public string GetKeyThumbprint() {
+			object result = session.GetClientCertificate().Tc();
+			return result as string;
+		}
+		public byte[] GetKeyData() {
+			object result = session.GetClientCertificate().c();
+			return result as byte[];
+		}
+		public void SetKeyData(byte[] value) {
+			try
+			{
+				session.GetClientCertificate().c(value != null ? (byte[])EncryptingStream.CloneValue<System.Array>(value, 634, 573) : null);
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		public void SetKeySlice(byte[] value, int offset, int length) {
+			try
+			{
+				session.GetClientCertificate().c(BufferHelper.F(value, offset, length));
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		public void SetKeyText(string value) {
+			try
+			{
+				session.GetClientCertificate().c(BufferHelper.Ux(value));
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		public string GetKeyStoreName() {
+			object result = session.GetClientCertificate().o();
+			return result as string;
+		}
+		public void SetKeyStoreName(string value) {
+			try
+			{
+				session.GetClientCertificate().F(value);
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		public int GetKeyStoreType() {
+			int result = session.GetClientCertificate().r();
+			return result;
+		}
+		/// <summary>
+		/// Valid codes are 0..17. Any other code raises AgentWrapperException.
+		/// </summary>
+		public string GetKeyStoreTypeName() {
+			try {
+				int code = GetKeyStoreType();
+				switch (code)
+				{
+					case 0: return "USER";
+					case 1: return "MACHINE";
+					case 2: return "PFXFILE";
+					case 3: return "PFXBLOB";
+					case 4: return "JKSFILE";
+					case 5: return "JKSBLOB";
+					case 6: return "PEMKEY_FILE";
+					case 7: return "PEMKEY_BLOB";
+					case 8: return "PUBLIC_KEY_FILE";
+					case 9: return "PUBLIC_KEY_BLOB";
+					case 10: return "SSHPUBLIC_KEY_BLOB";
+					case 11: return "P7BFILE";
+					case 12: return "P7BBLOB";
+					case 13: return "SSHPUBLIC_KEY_FILE";
+					case 14: return "PPKFILE";
+					case 15: return "PPKBLOB";
+					case 16: return "XMLFILE";
+					case 17: return "XMLBLOB";
+					default: throw new OpmlException("The Enum value '" + code + "' is invalid.");
+				}
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		public void SetKeyStoreType(int value) {
+			try
+			{
+				session.GetClientCertificate().a(value);
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		public void SetKeyStoreTypeName(string value) {
+			try {
+				if (value == null)
+				{
+					throw new OpmlException("The Enum string value can't be null.");
+				}
+				// Same lazy static table pattern as SetAuthSchemeName. The capacity of 18 equals
+				// the number of entries, and unknown names fall through to the throw.
+				if (MelmeTro.unauth_rst.NormalizeName<string>(value, 307, 357) != null)
+				{
+					if (EnumCache.ldj == null)
+					{
+						EnumCache.ldj = new Dictionary<string, int>(18);
+						EnumCache.ldj.Add("USER", 0);
+						EnumCache.ldj.Add("MACHINE", 1);
+						EnumCache.ldj.Add("PFXFILE", 2);
+						EnumCache.ldj.Add("PFXBLOB", 3);
+						EnumCache.ldj.Add("JKSFILE", 4);
+						EnumCache.ldj.Add("JKSBLOB", 5);
+						EnumCache.ldj.Add("PEMKEY_FILE", 6);
+						EnumCache.ldj.Add("PEMKEY_BLOB", 7);
+						EnumCache.ldj.Add("PUBLIC_KEY_FILE", 8);
+						EnumCache.ldj.Add("PUBLIC_KEY_BLOB", 9);
+						EnumCache.ldj.Add("SSHPUBLIC_KEY_BLOB", 10);
+						EnumCache.ldj.Add("P7BFILE", 11);
+						EnumCache.ldj.Add("P7BBLOB", 12);
+						EnumCache.ldj.Add("SSHPUBLIC_KEY_FILE", 13);
+						EnumCache.ldj.Add("PPKFILE", 14);
+						EnumCache.ldj.Add("PPKBLOB", 15);
+						EnumCache.ldj.Add("XMLFILE", 16);
+						EnumCache.ldj.Add("XMLBLOB", 17);
+					}
+					int strSwitchVal;
+					switch (EnumCache.ldj.TryGetValue(MelmeTro.unauth_rst.NormalizeName<string>(value, 307, 357) as string, out strSwitchVal) ? strSwitchVal : -1)
+					{
+						case 0: SetKeyStoreType(0); return;
+						case 1: SetKeyStoreType(1); return;
+						case 2: SetKeyStoreType(2); return;
+						case 3: SetKeyStoreType(3); return;
+						case 4: SetKeyStoreType(4); return;
+						case 5: SetKeyStoreType(5); return;
+						case 6: SetKeyStoreType(6); return;
+						case 7: SetKeyStoreType(7); return;
+						case 8: SetKeyStoreType(8); return;
+						case 9: SetKeyStoreType(9); return;
+						case 10: SetKeyStoreType(10); return;
+						case 11: SetKeyStoreType(11); return;
+						case 12: SetKeyStoreType(12); return;
+						case 13: SetKeyStoreType(13); return;
+						case 14: SetKeyStoreType(14); return;
+						case 15: SetKeyStoreType(15); return;
+						case 16: SetKeyStoreType(16); return;
+						case 17: SetKeyStoreType(17); return;
+					}
+				}
+				throw new OpmlException("The Enum string value '" + value + "' is invalid.");
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		public string GetKeyStoreLocation() {
+			object result = session.GetClientCertificate().Wx();
+			return (string)result;
+		}
+		public void SetKeyStoreLocation(string value) {
+			try
+			{
+				session.GetClientCertificate().Y(value);
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		public string GetKeyStoreProvider() {
+			object result = session.GetClientCertificate().WT();
+			return (string)result;
+		}
+		public string GetKeyStorePassword() {
+			object result = session.GetClientCertificate().TE();
+			return result as string;
+		}
+		public string GetKeyStoreAlias() {
+			object result = session.GetClientCertificate().TD();
+			return result as string;
+		}
+		public string GetKeyStoreSubject() {
+			object result = session.GetClientCertificate().To();
+			return result as string;
+		}
+		public string GetKeyStoreIssuer() {
+			object result = session.GetClientCertificate().Tr();
+			return (string)result;
+		}
+		public void SetKeyStoreIssuer(string value) {
+			try
+			{
+				session.GetClientCertificate().o(value);
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		public int GetKeyStoreFlags() {
+			int result = session.GetClientCertificate().TH();
+			return result;
+		}
+		public void SetKeyStoreFlags(int value) {
+			try
+			{
+				session.GetClientCertificate().P(value);
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		public string GetKeyStoreSerial() {
+			object result = session.GetClientCertificate().Tu();
+			return (string)result;
+		}
+		/// <summary>
+		/// Same clear/reset/replace rules as the client certificate methods, but applied to the
+		/// holder returned by session.GetOwner().
+		/// </summary>
+		public void ClearKeyStoreCert() {
+			try
+			{
+				session.SetOwner(null);
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		public void ResetKeyStoreCert() {
+			try
+			{
+				session.SetOwner(new CertificateHolder());
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		public void SetKeyStoreCertFlag(bool value) {
+			try
+			{
+				session.SetOwner(new CertificateHolder(value));
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		public void SetKeyStoreCertPath(string value) {
+			try
+			{
+				session.SetOwner(new CertificateHolder(value));
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		public void SetKeyStoreCertPathAndFlag(string path, bool flag) {
+			try
+			{
+				session.SetOwner(new CertificateHolder(path, flag));
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		public void SetKeyStoreCertData(byte[] data) {
+			try
+			{
+				session.SetOwner(new CertificateHolder(data != null ? (byte[])EncryptingStream.CloneValue<System.Array>(data, 429, 490) : null));
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		public void SetKeyStoreCertDataAndFlag(byte[] data, bool flag) {
+			try
+			{
+				session.SetOwner(new CertificateHolder(data != null ? (byte[])EncryptingStream.CloneValue<System.Array>(data, 68, 3) : null, flag));
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		public void SetKeyStoreCertFields(int storeType, string store, string password, string subject) {
+			try
+			{
+				session.SetOwner(new CertificateHolder(storeType, store, password, subject));
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		public void SetKeyStoreCertFieldsAndFlag(int storeType, string store, string password, string subject, bool flag) {
+			try
+			{
+				session.SetOwner(new CertificateHolder(storeType, store, password, subject, flag));
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		public void SetKeyStoreCertBlob(int storeType, string store, string password, byte[] data) {
+			try
+			{
+				session.SetOwner(new CertificateHolder(storeType, store, password, data != null ? (byte[])EncryptingStream.CloneValue<System.Array>(data, 811, 876) : null));
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		public void SetKeyStoreCertBlobAndFlag(int storeType, string store, string password, byte[] data, bool flag) {
+			try
+			{
+				session.SetOwner(new CertificateHolder(storeType, store, password, data != null ? (byte[])EncryptingStream.CloneValue<System.Array>(data, 1010, 949) : null, flag));
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		public void SetKeyStoreBlob(int storeType, byte[] store, string password, string subject) {
+			try
+			{
+				session.SetOwner(new CertificateHolder(storeType, store != null ? (byte[])EncryptingStream.CloneValue<System.Array>(store, 730, 669) : null, password, subject));
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		public void SetKeyStoreBlobAndFlag(int storeType, byte[] store, string password, string subject, bool flag) {
+			try
+			{
+				session.SetOwner(new CertificateHolder(storeType, store != null ? (byte[])EncryptingStream.CloneValue<System.Array>(store, 969, 910) : null, password, subject, flag));
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		public void SetKeyStoreBlobs(int storeType, byte[] store, string password, byte[] data) {
+			try
+			{
+				session.SetOwner(new CertificateHolder(storeType, store != null ? (byte[])EncryptingStream.CloneValue<System.Array>(store, 764, 699) : null, password, data != null ? (byte[])EncryptingStream.CloneValue<System.Array>(data, 775, 832) : null));
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		public void SetKeyStoreBlobsAndFlag(int storeType, byte[] store, string password, byte[] data, bool flag) {
+			try
+			{
+				session.SetOwner(new CertificateHolder(storeType, store != null ? (byte[])EncryptingStream.CloneValue<System.Array>(store, 53, 114) : null, password, data != null ? (byte[])EncryptingStream.CloneValue<System.Array>(data, 810, 877) : null, flag));
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		/// <summary>
+		/// Accessors from here to GetKeyStoreTitle require the GetOwner() holder to be non-null.
+		/// </summary>
+		public string GetKeyStoreUser() {
+			object result = session.GetOwner().Wc();
+			return (string)result;
+		}
+		public byte[] GetKeyStoreSecret() {
+			object result = session.GetOwner().P();
+			return result as byte[];
+		}
+		public void SetKeyStoreSecret(byte[] value) {
+			try
+			{
+				session.GetOwner().K(value != null ? (byte[])EncryptingStream.CloneValue<System.Array>(value, 754, 693) : null);
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		public void SetKeyStoreSecretSlice(byte[] value, int offset, int length) {
+			try
+			{
+				session.GetOwner().K(BufferHelper.F(value, offset, length));
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		public void SetKeyStoreSecretText(string value) {
+			try
+			{
+				session.GetOwner().K(BufferHelper.Ux(value));
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		public string GetKeyStoreDomain() {
+			object result = session.GetOwner().Wo();
+			return result as string;
+		}
+		public string GetKeyStoreRealm() {
+			object result = session.GetOwner().WB();
+			return (string)result;
+		}
+		public void SetKeyStoreRealm(string value) {
+			try
+			{
+				session.GetOwner().l(value);
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		public string GetKeyStoreScope() {
+			object result = session.GetOwner().Tg();
+			return result as string;
+		}
+		public string GetKeyStoreToken() {
+			object result = session.GetOwner().WP();
+			return result as string;
+		}
+		public string GetKeyStoreTokenType() {
+			object result = session.GetOwner().TQ();
+			return result as string;
+		}
+		public bool IsKeyStoreTokenValid() {
+			bool result = session.GetOwner().Wz();
+			return result;
+		}
+		public string GetKeyStoreVersion() {
+			object result = session.GetOwner().WF();
+			return result as string;
+		}
+		public string GetKeyStoreRevision() {
+			object result = session.GetOwner().TW();
+			return (string)result;
+		}
+		public string GetKeyStoreLabel() {
+			object result = session.GetOwner().TB();
+			return result as string;
+		}
+		public void SetKeyStoreLabel(string value) {
+			try
+			{
+				session.GetOwner().J(value);
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		public int GetKeyStoreOrder() {
+			int result = session.GetOwner().Tm();
+			return result;
+		}
+		public string GetKeyStoreNote() {
+			object result = session.GetOwner().Ta();
+			return (string)result;
+		}
+		public string GetKeyStoreCode() {
+			object result = session.GetOwner().Tc();
+			return (string)result;
+		}
+		public byte[] GetKeyStoreBytes() {
+			object result = session.GetOwner().c();
+			return result as byte[];
+		}
+		public void SetKeyStoreBytes(byte[] value) {
+			try
+			{
+				session.GetOwner().c(value != null ? (byte[])EncryptingStream.CloneValue<System.Array>(value, 49, 118) : null);
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		public void SetKeyStoreBytesSlice(byte[] value, int offset, int length) {
+			try
+			{
+				session.GetOwner().c(BufferHelper.F(value, offset, length));
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		public void SetKeyStoreCode(string value) {
+			try
+			{
+				session.GetOwner().c(BufferHelper.Ux(value));
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		public string GetKeyStoreTag() {
+			object result = session.GetOwner().o();
+			return result as string;
+		}
+		public void SetKeyStoreTag(string value) {
+			try
+			{
+				session.GetOwner().F(value);
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		public int GetKeyStoreIndex() {
+			int result = session.GetOwner().r();
+			return result;
+		}
+		public string GetKeyStoreIndexName() {
+			try {
+				int code = GetKeyStoreIndex();
+				switch (code)
+				{
+					case 0: return "USER";
+					case 1: return "MACHINE";
+					case 2: return "PFXFILE";
+					case 3: return "PFXBLOB";
+					case 4: return "JKSFILE";
+					case 5: return "JKSBLOB";
+					case 6: return "PEMKEY_FILE";
+					case 7: return "PEMKEY_BLOB";
+					case 8: return "PUBLIC_KEY_FILE";
+					case 9: return "PUBLIC_KEY_BLOB";
+					case 10: return "SSHPUBLIC_KEY_BLOB";
+					case 11: return "P7BFILE";
+					case 12: return "P7BBLOB";
+					case 13: return "SSHPUBLIC_KEY_FILE";
+					case 14: return "PPKFILE";
+					case 15: return "PPKBLOB";
+					case 16: return "XMLFILE";
+					case 17: return "XMLBLOB";
+					default: throw new OpmlException("The Enum value '" + code + "' is invalid.");
+				}
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		public void SetKeyStoreIndex(int value) {
+			try
+			{
+				session.GetOwner().a(value);
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		public void SetKeyStoreIndexName(string value) {
+			try {
+				if (value == null)
+				{
+					throw new OpmlException("The Enum string value can't be null.");
+				}
+				// Uses its own table, ldk, with the same 18 names and codes as ldj. Any change to
+				// one table has to be made in all of them, ldi, ldj, ldk and ldl, where they share
+				// entries.
+				if (MelmeTro.unauth_rst.NormalizeName<string>(value, 906, 988) is string)
+				{
+					if (EnumCache.ldk == null)
+					{
+						EnumCache.ldk = new Dictionary<string, int>(18);
+						EnumCache.ldk.Add("USER", 0);
+						EnumCache.ldk.Add("MACHINE", 1);
+						EnumCache.ldk.Add("PFXFILE", 2);
+						EnumCache.ldk.Add("PFXBLOB", 3);
+						EnumCache.ldk.Add("JKSFILE", 4);
+						EnumCache.ldk.Add("JKSBLOB", 5);
+						EnumCache.ldk.Add("PEMKEY_FILE", 6);
+						EnumCache.ldk.Add("PEMKEY_BLOB", 7);
+						EnumCache.ldk.Add("PUBLIC_KEY_FILE", 8);
+						EnumCache.ldk.Add("PUBLIC_KEY_BLOB", 9);
+						EnumCache.ldk.Add("SSHPUBLIC_KEY_BLOB", 10);
+						EnumCache.ldk.Add("P7BFILE", 11);
+						EnumCache.ldk.Add("P7BBLOB", 12);
+						EnumCache.ldk.Add("SSHPUBLIC_KEY_FILE", 13);
+						EnumCache.ldk.Add("PPKFILE", 14);
+						EnumCache.ldk.Add("PPKBLOB", 15);
+						EnumCache.ldk.Add("XMLFILE", 16);
+						EnumCache.ldk.Add("XMLBLOB", 17);
+					}
+					int strSwitchVal;
+					switch (EnumCache.ldk.TryGetValue(MelmeTro.unauth_rst.NormalizeName<string>(value, 906, 988) as string, out strSwitchVal) ? strSwitchVal : -1)
+					{
+						case 0: SetKeyStoreIndex(0); return;
+						case 1: SetKeyStoreIndex(1); return;
+						case 2: SetKeyStoreIndex(2); return;
+						case 3: SetKeyStoreIndex(3); return;
+						case 4: SetKeyStoreIndex(4); return;
+						case 5: SetKeyStoreIndex(5); return;
+						case 6: SetKeyStoreIndex(6); return;
+						case 7: SetKeyStoreIndex(7); return;
+						case 8: SetKeyStoreIndex(8); return;
+						case 9: SetKeyStoreIndex(9); return;
+						case 10: SetKeyStoreIndex(10); return;
+						case 11: SetKeyStoreIndex(11); return;
+						case 12: SetKeyStoreIndex(12); return;
+						case 13: SetKeyStoreIndex(13); return;
+						case 14: SetKeyStoreIndex(14); return;
+						case 15: SetKeyStoreIndex(15); return;
+						case 16: SetKeyStoreIndex(16); return;
+						case 17: SetKeyStoreIndex(17); return;
+					}
+				}
+				throw new OpmlException("The Enum string value '" + value + "' is invalid.");
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		public string GetKeyStoreMark() {
+			object result = session.GetOwner().Wx();
+			return (string)result;
+		}
+		public void SetKeyStoreMark(string value) {
+			try
+			{
+				session.GetOwner().Y(value);
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		public string GetKeyStorePrefix() {
+			object result = session.GetOwner().WT();
+			return (string)result;
+		}
+		public string GetKeyStoreSuffix() {
+			object result = session.GetOwner().TE();
+			return (string)result;
+		}
+		public string GetKeyStoreHost() {
+			object result = session.GetOwner().TD();
+			return (string)result;
+		}
+		public string GetKeyStorePort() {
+			object result = session.GetOwner().To();
+			return result as string;
+		}
+		public string GetKeyStoreServer() {
+			object result = session.GetOwner().Tr();
+			return (string)result;
+		}
+		public void SetKeyStoreServer(string value) {
+			try
+			{
+				session.GetOwner().o(value);
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		public int GetKeyStoreCount() {
+			int result = session.GetOwner().TH();
+			return result;
+		}
+		public void SetKeyStoreCount(int value) {
+			try
+			{
+				session.GetOwner().P(value);
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		public string GetKeyStoreTitle() {
+			object result = session.GetOwner().Tu();
+			return result as string;
+		}
+		public bool IsKeyStoreOpen() {
+			bool result = session.IsModeActive();
+			return result;
+		}
+		public void SetKeyStoreOpen(bool value) {
+			try
+			{
+				session.SetModeActive(value);
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		/// <summary>
+		/// Accessors from here to GetKeyStoreEnd act on session.GetCachedSslCertificate(). There is
+		/// no setter in this class for that holder.
+		/// </summary>
+		public string GetKeyStoreUri() {
+			object result = session.GetCachedSslCertificate().Wc();
+			return (string)result;
+		}
+		public byte[] GetKeyStoreHeader() {
+			object result = session.GetCachedSslCertificate().P();
+			return result as byte[];
+		}
+		public void SetKeyStoreHeader(byte[] value) {
+			try
+			{
+				session.GetCachedSslCertificate().K(value != null ? (byte[])EncryptingStream.CloneValue<System.Array>(value, 189, 250) : null);
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		public void SetKeyStoreHeaderSlice(byte[] value, int offset, int length) {
+			try
+			{
+				session.GetCachedSslCertificate().K(BufferHelper.F(value, offset, length));
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		public void SetKeyStoreHeaderText(string value) {
+			try
+			{
+				session.GetCachedSslCertificate().K(BufferHelper.Ux(value));
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		public string GetKeyStoreFooter() {
+			object result = session.GetCachedSslCertificate().Wo();
+			return result as string;
+		}
+		public string GetKeyStoreBody() {
+			object result = session.GetCachedSslCertificate().WB();
+			return result as string;
+		}
+		public void SetKeyStoreBody(string value) {
+			try
+			{
+				session.GetCachedSslCertificate().l(value);
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		public string GetKeyStoreEncoding() {
+			object result = session.GetCachedSslCertificate().Tg();
+			return result as string;
+		}
+		public string GetKeyStoreCharset() {
+			object result = session.GetCachedSslCertificate().WP();
+			return result as string;
+		}
+		public string GetKeyStoreLocale() {
+			object result = session.GetCachedSslCertificate().TQ();
+			return result as string;
+		}
+		public bool IsKeyStoreReadOnly() {
+			bool result = session.GetCachedSslCertificate().Wz();
+			return result;
+		}
+		public string GetKeyStoreMode() {
+			object result = session.GetCachedSslCertificate().WF();
+			return (string)result;
+		}
+		public string GetKeyStoreOwner() {
+			object result = session.GetCachedSslCertificate().TW();
+			return result as string;
+		}
+		public string GetKeyStoreGroup() {
+			object result = session.GetCachedSslCertificate().TB();
+			return result as string;
+		}
+		public void SetKeyStoreGroup(string value) {
+			try
+			{
+				session.GetCachedSslCertificate().J(value);
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		public int GetKeyStoreLimit() {
+			int result = session.GetCachedSslCertificate().Tm();
+			return result;
+		}
+		public string GetKeyStoreFilter() {
+			object result = session.GetCachedSslCertificate().Ta();
+			return result as string;
+		}
+		public string GetKeyStoreQuery() {
+			object result = session.GetCachedSslCertificate().Tc();
+			return result as string;
+		}
+		public byte[] GetKeyStoreRaw() {
+			object result = session.GetCachedSslCertificate().c();
+			return result as byte[];
+		}
+		public void SetKeyStoreRaw(byte[] value) {
+			try
+			{
+				session.GetCachedSslCertificate().c(value != null ? (byte[])EncryptingStream.CloneValue<System.Array>(value, 668, 731) : null);
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		public void SetKeyStoreRawSlice(byte[] value, int offset, int length) {
+			try
+			{
+				session.GetCachedSslCertificate().c(BufferHelper.F(value, offset, length));
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		public void SetKeyStoreRawText(string value) {
+			try
+			{
+				session.GetCachedSslCertificate().c(BufferHelper.Ux(value));
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		public string GetKeyStoreSource() {
+			object result = session.GetCachedSslCertificate().o();
+			return result as string;
+		}
+		public void SetKeyStoreSource(string value) {
+			try
+			{
+				session.GetCachedSslCertificate().F(value);
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		public int GetKeyStoreFlagCode() {
+			int result = session.GetCachedSslCertificate().r();
+			return result;
+		}
+		public string GetKeyStoreFlagName() {
+			try {
+				int code = GetKeyStoreFlagCode();
+				switch (code)
+				{
+					case 0: return "USER";
+					case 1: return "MACHINE";
+					case 2: return "PFXFILE";
+					case 3: return "PFXBLOB";
+					case 4: return "JKSFILE";
+					case 5: return "JKSBLOB";
+					case 6: return "PEMKEY_FILE";
+					case 7: return "PEMKEY_BLOB";
+					case 8: return "PUBLIC_KEY_FILE";
+					case 9: return "PUBLIC_KEY_BLOB";
+					case 10: return "SSHPUBLIC_KEY_BLOB";
+					case 11: return "P7BFILE";
+					case 12: return "P7BBLOB";
+					case 13: return "SSHPUBLIC_KEY_FILE";
+					case 14: return "PPKFILE";
+					case 15: return "PPKBLOB";
+					case 16: return "XMLFILE";
+					case 17: return "XMLBLOB";
+					default: throw new OpmlException("The Enum value '" + code + "' is invalid.");
+				}
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		public void SetKeyStoreFlagCode(int value) {
+			try
+			{
+				session.GetCachedSslCertificate().a(value);
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		public void SetKeyStoreFlagName(string value) {
+			try {
+				if (value == null)
+				{
+					throw new OpmlException("The Enum string value can't be null.");
+				}
+				// Uses table ldl, which mirrors ldj and ldk.
+				if (MelmeTro.unauth_rst.NormalizeName<string>(value, 345, 271) != null)
+				{
+					if (EnumCache.ldl == null)
+					{
+						EnumCache.ldl = new Dictionary<string, int>(18);
+						EnumCache.ldl.Add("USER", 0);
+						EnumCache.ldl.Add("MACHINE", 1);
+						EnumCache.ldl.Add("PFXFILE", 2);
+						EnumCache.ldl.Add("PFXBLOB", 3);
+						EnumCache.ldl.Add("JKSFILE", 4);
+						EnumCache.ldl.Add("JKSBLOB", 5);
+						EnumCache.ldl.Add("PEMKEY_FILE", 6);
+						EnumCache.ldl.Add("PEMKEY_BLOB", 7);
+						EnumCache.ldl.Add("PUBLIC_KEY_FILE", 8);
+						EnumCache.ldl.Add("PUBLIC_KEY_BLOB", 9);
+						EnumCache.ldl.Add("SSHPUBLIC_KEY_BLOB", 10);
+						EnumCache.ldl.Add("P7BFILE", 11);
+						EnumCache.ldl.Add("P7BBLOB", 12);
+						EnumCache.ldl.Add("SSHPUBLIC_KEY_FILE", 13);
+						EnumCache.ldl.Add("PPKFILE", 14);
+						EnumCache.ldl.Add("PPKBLOB", 15);
+						EnumCache.ldl.Add("XMLFILE", 16);
+						EnumCache.ldl.Add("XMLBLOB", 17);
+					}
+					int strSwitchVal;
+					switch (EnumCache.ldl.TryGetValue(MelmeTro.unauth_rst.NormalizeName<string>(value, 345, 271) as string, out strSwitchVal) ? strSwitchVal : -1)
+					{
+						case 0: SetKeyStoreFlagCode(0); return;
+						case 1: SetKeyStoreFlagCode(1); return;
+						case 2: SetKeyStoreFlagCode(2); return;
+						case 3: SetKeyStoreFlagCode(3); return;
+						case 4: SetKeyStoreFlagCode(4); return;
+						case 5: SetKeyStoreFlagCode(5); return;
+						case 6: SetKeyStoreFlagCode(6); return;
+						case 7: SetKeyStoreFlagCode(7); return;
+						case 8: SetKeyStoreFlagCode(8); return;
+						case 9: SetKeyStoreFlagCode(9); return;
+						case 10: SetKeyStoreFlagCode(10); return;
+						case 11: SetKeyStoreFlagCode(11); return;
+						case 12: SetKeyStoreFlagCode(12); return;
+						case 13: SetKeyStoreFlagCode(13); return;
+						case 14: SetKeyStoreFlagCode(14); return;
+						case 15: SetKeyStoreFlagCode(15); return;
+						case 16: SetKeyStoreFlagCode(16); return;
+						case 17: SetKeyStoreFlagCode(17); return;
+					}
+				}
+				throw new OpmlException("The Enum string value '" + value + "' is invalid.");
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		public string GetKeyStoreTarget() {
+			object result = session.GetCachedSslCertificate().Wx();
+			return result as string;
+		}
+		public void SetKeyStoreTarget(string value) {
+			try
+			{
+				session.GetCachedSslCertificate().Y(value);
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		public string GetKeyStoreAnchor() {
+			object result = session.GetCachedSslCertificate().WT();
+			return result as string;
+		}
+		public string GetKeyStoreSpan() {
+			object result = session.GetCachedSslCertificate().TE();
+			return (string)result;
+		}
+		public string GetKeyStoreTrail() {
+			object result = session.GetCachedSslCertificate().TD();
+			return result as string;
+		}
+		public string GetKeyStoreTail() {
+			object result = session.GetCachedSslCertificate().To();
+			return result as string;
+		}
+		public string GetKeyStoreStop() {
+			object result = session.GetCachedSslCertificate().Tr();
+			return (string)result;
+		}
+		public void SetKeyStoreStop(string value) {
+			try
+			{
+				session.GetCachedSslCertificate().o(value);
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		public int GetKeyStoreStart() {
+			int result = session.GetCachedSslCertificate().TH();
+			return result;
+		}
+		public void SetKeyStoreStart(int value) {
+			try
+			{
+				session.GetCachedSslCertificate().P(value);
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		public string GetKeyStoreEnd() {
+			object result = session.GetCachedSslCertificate().Tu();
+			return (string)result;
+		}
+		/// <summary>
+		/// Connection mode codes: 0 AUTOMATIC, 1 IMPLICIT, 2 EXPLICIT, 3 NONE. The constructor sets
+		/// 3.
+		/// </summary>
+		public int GetSslMode() {
+			int result = session.GetConnectionMode();
+			return result;
+		}
+		public string GetSslModeName() {
+			try {
+				int code = GetSslMode();
+				switch (code)
+				{
+					case 0: return "AUTOMATIC";
+					case 1: return "IMPLICIT";
+					case 2: return "EXPLICIT";
+					case 3: return "NONE";
+					default: throw new OpmlException("The Enum value '" + code + "' is invalid.");
+				}
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		public void SetSslMode(int value) {
+			try
+			{
+				session.SetConnectionMode(value);
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		public void SetSslModeName(string value) {
+			try {
+				if (value == null)
+				{
+					throw new OpmlException("The Enum string value can't be null.");
+				}
+				if (MelmeTro.unauth_rst.NormalizeName<string>(value, 722, 644) is string)
+				{
+					if (MelmeTro.unauth_rst.StringsEqual<string, string>(MelmeTro.unauth_rst.NormalizeName<string>(value, 722, 644) as string, "AUTOMATIC", 198, 184))
+					{
+						SetSslMode(0);
+					}
+					else if (MelmeTro.unauth_rst.StringsEqual<string, string>(MelmeTro.unauth_rst.NormalizeName<string>(value, 722, 644) as string, "IMPLICIT", 752, 654))
+					{
+						SetSslMode(1);
+					}
+					else if (MelmeTro.unauth_rst.StringsEqual<string, string>(MelmeTro.unauth_rst.NormalizeName<string>(value, 722, 644) as string, "EXPLICIT", 598, 552))
+					{
+						SetSslMode(2);
+					}
+					else if (MelmeTro.unauth_rst.StringsEqual<string, string>(MelmeTro.unauth_rst.NormalizeName<string>(value, 722, 644) as string, "NONE", 1018, 900))
+					{
+						SetSslMode(3);
+					}
+					else
+					{
+						throw new OpmlException("The Enum string value '" + value + "' is invalid.");
+					}
+				}
+				else
+				{
+					throw new OpmlException("The Enum string value '" + value + "' is invalid.");
+				}
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		public int GetRetryCount() {
+			// The session is cast to ScriptSession. If it is not one, InvalidCastException is
+			// thrown unwrapped.
+			int result = ((ScriptSession)session).IsRunningOnMono();
+			return result;
+		}
+		public void SetRetryCount(int value) {
+			try
+			{
+				// This is the same setter the constructor calls with 60.
+				session.SetTimeoutValue(value);
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		public long GetLongTimeout() {
+			long result = session.GetMailboxSize();
+			return result;
+		}
+		public string GetLogPath() {
+			object result = session.GetUserName();
+			return (string)result;
+		}
+		public void SetLogPath(string value) {
+			try
+			{
+				session.SetUserName(value);
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		/// <summary>
+		/// A null or non-string property value comes back as null, not as an error.
+		/// </summary>
+		public string GetLogEntry(string name) {
+			try {
+				var _ret = session.QueryProperty(name);
+				return _ret as string;
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		/// <summary>
+		/// The result is cast with (string), so a non-string result throws InvalidCastException,
+		/// which the catch does not handle.
+		/// </summary>
+		public string SendCommand(string command) {
+			try {
+				var _ret = session.ParseInteger(command);
+				return (string)_ret;
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		/// <summary>
+		/// Each action method below makes one session call. Only OpmlException is wrapped; other
+		/// exception types pass through unchanged.
+		/// </summary>
+		public void Stop() {
+			try
+			{
+				session.IsWindowsPlatform();
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		public void Open() {
+			try
+			{
+				session.IsSslEnabled();
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		public void Close() {
+			try
+			{
+				session.GetRecordFile();
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		public void Connect() {
+			try
+			{
+				session.GetAuthHeader();
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		public void Disconnect() {
+			try
+			{
+				session.WaitBriefly();
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		public void Reset() {
+			try
+			{
+				session.Interrupt();
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		public void Flush() {
+			try
+			{
+				session.IsMasterThreadEnabled();
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		public void Start() {
+			try
+			{
+				session.ListUniqueIds();
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		public void Receive() {
+			try
+			{
+				session.ResetState();
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		public void Abort() {
+			try
+			{
+				session.ThrowPendingErrors();
+			}
+			catch (OpmlException _e)
+			{
+				throw new AgentWrapperException(_e);
+			}
+		}
+		/// <summary>
+		/// The stream must be a StreamAdapter. Any other stream throws InvalidCastException before
+		/// the session is called, and that exception is not wrapped.
+		/// </summary>
+		public void AttachLogStream(System.IO.Stream stream) {
+			try {
+				session.ProcessMessage((StreamAdapter)stream);
+				return;
+			}
+			catch (OpmlException exc)
+			{
+				throw new AgentWrapperException(exc);
+			}
+		}
+		/// <summary>
+		/// All sink callbacks forward unchanged when a sink is set and do nothing otherwise. They
+		/// are virtual, so a subclass can intercept events even when no sink is set.
+		/// </summary>
+		public virtual void WriteOptionNamed(string name, int code, string text) {
+			if (sink != null)
+			{
+				sink.WriteNamedEntry(name, code, text);
+			}
+		}
+		public virtual void WriteOptionNumber(int value) {
+			if (sink != null)
+			{
+				sink.WriteEntryCount(value);
+			}
+		}
+		public virtual void WriteOptionKey(int code, string text) {
+			if (sink != null)
+			{
+				sink.WriteEntryTag(code, text);
+			}
+		}
+		public virtual void WriteOptionPair(string name, string value) {
+			if (sink != null)
+			{
+				sink.WriteEntryPair(name, value);
+			}
+		}
+		public virtual void WriteOptionRange(int code, string text, int length) {
+			if (sink != null)
+			{
+				sink.WriteEntryRange(code, text, length);
+			}
+		}
+		public virtual void WriteOptionTag(int code, string text) {
+			if (sink != null)
+			{
+				sink.WriteEntryValue(code, text);
+			}
+		}
+		public virtual void WriteBaseBinary(byte[] data, string first, string second, string third, bool[] flags) {
+			if (sink != null)
+			{
+				sink.WriteEntryBinary(data, first, second, third, flags);
+			}
+		}
+		public virtual void WriteBase(string text) {
+			if (sink != null)
+			{
+				sink.WriteEntryText(text);
+			}
+		}
+		public virtual void WriteOptionCount(int value) {
+			if (sink != null)
+			{
+				sink.WriteEntryNumber(value);
+			}
+		}
+		/// <summary>
+		/// position is a long and length an int, and both are passed through unchanged.
+		/// </summary>
+		public virtual void WriteOptionBlock(int code, long position, int length, byte[] data, bool last) {
+			if (sink != null)
+			{
+				sink.WriteEntryBlock(code, position, length, data, last);
+			}
+		}
+	}
+}

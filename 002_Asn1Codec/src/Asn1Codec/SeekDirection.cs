@@ -1,0 +1,12 @@
+namespace Asn1Codec
+{
+  /// <summary>
+  /// Seek origins for StreamBase.Seek.
+  /// </summary>
+  public enum SeekDirection
+  {
+    Begin,
+    Current,
+    End
+  }
+}

@@ -1,0 +1,587 @@
+using System;
+using System.Collections.Generic;
+using System.Collections;
+using System.Data;
+using System.Linq;
+using System.Web;
+using System.Web.Security;
+using MelmeTro;
+
+using Asn1Codec;
+namespace Asn1Codec {
+  internal sealed class AttrCaptureCallback : MIRORELCallback {
+    public string AttrName;
+    public string AttrValue;
+    public void FireItem(MIRORELItem c) {
+      AttrValue = c.GetAttr(this.AttrName);
+    }
+  }
+}
+namespace MelmeTro.BeldeVio {
+  public class Profile : MIRORELOperation {
+    public const string OperationName = "MIRORELProfileOperation";
+    public const string AdminUsersKey = "admin_users";
+    public string Info() {
+      IEnumerable<char> b = "<mirorel:info desc='Manages MelmeTro profile settings.'>" + Asn1Codec.ProfileSpecStrings.NamespaceDecl + Asn1Codec.ProfileSpecStrings.ActionInputSpec + Asn1Codec.ProfileSpecStrings.ProfileInputSpec + Asn1Codec.ProfileSpecStrings.ProfileOutputSpec + "</mirorel:info>";
+      return (string)(b);
+    }
+    public void Exec(MIRORELContext b) {
+      ICloneable c = MelmeTro.includes.infoModal_rst.GetPathPart<string>(b.GetInput("action"), 774, 817);
+      object d;
+      ICloneable f;
+      object g;
+      ICloneable i;
+      bool cq = unauth_rst.StringsEqual<string,string>((string)(c), "refresh", 539, 614);
+      if (cq) {
+        
+      }
+	  else {
+        d = ((Asn1Codec.OperationContext)(object)b).GetSource();
+        f = ((Asn1Codec.RequestContext)d).GetOutputSettings().T;
+        g = new Asn1Codec.ProfileStore((object)f as string);
+        i = ((Asn1Codec.ProfileStore)g).GetProfileValue(AdminUsersKey);
+        cq = (string)(i) != null && Asn1Codec.ValueHelper.MeasureStringLength<string>((object)i as string, 229, 240) > 0;
+        if (cq) {
+          adminUsers = Asn1Codec.Utilities2.SplitWords((object)i as string, ",");
+        }
+        cq = unauth_rst.StringsEqual<string,string>((string)(c), "get", 1021, 896);
+        if (cq) {
+          (g as Asn1Codec.ProfileStore).HandleAction(b);
+        }
+		else {
+          throw new MIRORELException("mirorel:profile", "MelmeTro profile entries cannot be modified.");
+        }
+      }
+    }
+    private string GetCurrentUserName() {
+      IEnumerable<char> b = null;
+      object c = Asn1Codec.ContextHolder.J();
+      IComparable<string> d;
+      bool cq = c as Asn1Codec.WebContext != null;
+      if (cq) {
+        cq = (c as Asn1Codec.WebContext).IsSecureRequest();
+        if (cq) {
+          b = (c as Asn1Codec.WebContext).GetUserName();
+        }
+      }
+	  else {
+        cq = Asn1Codec.QueuedFileMatcher.CheckIdentity<System.Security.Principal.WindowsIdentity>(Asn1Codec.FileSystemWriter.GetCurrentIdentity(456, 458), 'Ɏ', 616);
+        if (cq) {
+          b = Asn1Codec.FileSystemWriter.GetCurrentIdentity(762, 760).Name;
+        }
+      }
+      d = (object)b as string;
+      return(string)(d);    
+    }
+    private bool IsAdminUser(string b) {
+      int c = 0;
+      while (c < adminUsers.GetCount()) {
+        IEquatable<string> d = (string)adminUsers.GetAt(c);
+        bool cq = unauth_rst.StringsEqual<string,string>((object)d as string, b, 86, 43);
+        if (cq) {
+          return true;
+        }
+        c++;
+      }
+      return false;
+    }
+    private string currentUser = null;
+    private Asn1Codec.ObjectStack2 adminUsers = new Asn1Codec.ObjectStack2();
+  }
+}
+namespace Asn1Codec {
+  internal sealed class ProfileSpecStrings {
+    public const string AdminRole = "admin";
+    public const string NamespaceDecl = "<ns prefix='profile' name='http://www.melmetro.com/ns?ProfileOps/v1'/>";
+    public const string ActionInputSpec = "<input name=action desc='The action to be performed on the profile.' values='get, update, delete, replace, refresh' default='get' req='true'/>";
+    public const string ProfileInputSpec = "<input name=profile:* desc='The profile attribute to be manipulated.'/>";
+    public const string ProfileOutputSpec = "<output name=profile:* desc='The profile as a result of the action.'/>";
+  }
+}
+namespace MelmeTro.BeldeVio {
+  public class ReadItem : MIRORELOperation {
+    public string Info() {
+      IEquatable<string> a = "<mirorel:info desc='Reads an mirorel item from a file.'>" + Asn1Codec.MirorelSupport.MirorelNamespaceDecl + "<input name=file desc='The path of the file from which to read the item.' required='true'/>" + "<input name=format desc='The format of the file.' values='XML,JSON,RSS,ATOM,VCARD' def='XML'/>" + "<input name=cardpropertyonly desc='Indicates whether to output vCard pre-defined properties only.' def='false'/>" + "<input name=params:* desc='Specifies parameters for a vCard properties. For example, params:tel@type=WORK.' />" + "<output name=* desc='The output varies depends on the file.'/>" + "</mirorel:info>";
+      return (object)a as string;
+    }
+    public void Exec(MIRORELContext a) {
+      object b = a.GetInput("file");
+      bool cq = (string)(b) != null && !unauth_rst.StringsEqual<string,string>((string)(b), "", 869, 792);
+      Asn1Codec.FileItem c;
+      object d;
+      Asn1Codec.LockHandle e;
+      IDisposable f;
+      if (cq) {
+        c = new Asn1Codec.FileItem(b as string);
+        cq = c.IsAccessible();
+        if (cq) {          
+          d = Asn1Codec.ItemFormatter.Create(a);
+          e = null;
+          f = null;
+          try {
+            e = new Asn1Codec.LockHandle(b as string);
+            f = new System.IO.StreamReader((e) , Asn1Codec.CryptoHelper2.SelectEncoding('Κ', 'ϣ'));
+            (d as Asn1Codec.ItemFormatter).ReadFrom(f as System.IO.StreamReader);
+          } 
+          catch (System.Exception) {
+            throw new MIRORELException("mirorel:read", "Unable to open the file.");
+          } 
+          finally {
+            try {
+              cq = f as System.IO.StreamReader != null;
+              if (cq) {
+                Asn1Codec.SymmetricCipherBase2.CloseReader<System.IO.TextReader>((System.IO.StreamReader)f, 'Ϗ', 946);
+              }
+              cq = (Asn1Codec.LockHandle)e != null;
+              if (cq) {
+                e.y();
+              }
+            } 
+            catch (System.Exception) {
+            }
+          }
+        }
+		else {
+          throw new MIRORELException("mirorel:read", "Unable to find the file specified.");
+        }
+      }
+	  else {
+        throw new MIRORELException("mirorel:read", "The file name cannot be null.");
+      }
+    }
+  }
+}
+namespace Asn1Codec {
+  internal sealed class ColumnInfo2 {
+    internal string ColumnName = "";
+    internal string Alias = "";
+    internal string DataType = "";
+    internal string ColumnSize = "";
+    internal string Description = "";
+    internal string IsKey = "";
+    internal string Value = "";
+    internal string IsReadOnly = "";
+    internal string IsNullable = "";
+  }
+  internal sealed class OperationParameter {
+    internal string Name = "";
+    internal string Description = "";
+    internal string Required = "";
+    internal string ParameterType = "";
+    internal string DefaultValue = "";
+  }
+}
+namespace Asn1Codec {
+  internal sealed class SchemaInfoCallback : MIRORELCallback {
+    public ObjectHashtable ColumnMap = new ObjectHashtable();
+    public ObjectStack2 ParameterList = new ObjectStack2();
+    public string Title = "";
+    public string Connection = "";
+    public string Description = "";
+    public string Properties = "";
+    public string Methods = "";
+
+    public void FireItem(MIRORELItem c) {
+      FeedElement tr = (FeedElement)((AttributeItem)(object)c).GetNode();
+      bool cq = (string)(tr.nE("info:type",false)) == null;
+      if (cq) {
+        object d = new ColumnInfo2();
+        ((ColumnInfo2)(d)).ColumnName = Utilities2.GetAfterColon((string)(tr.nt("columnname",false)));
+        ((ColumnInfo2)(d)).DataType = tr.nt("datatype",false);
+        ((ColumnInfo2)d).Description = tr.nt("description",false);
+        ((ColumnInfo2)d).IsKey = (tr).nt("iskey",false);
+        ((ObjectHashtable)(ColumnMap)).Put(StringUtil.RD(((ColumnInfo2)(d)).ColumnName), (ColumnInfo2)d);
+      }
+	  else {
+        cq = StringUtil.rP((string)(tr.nt("info:type",false)),"summary");
+        if (cq) {
+          this.Title = tr.nt("info:title",false);
+          Connection = (tr).nt("info:connection",false);
+          Description = tr.nt("info:description",false);
+          Properties = tr.nt("info:properties",false);
+          Methods = tr.nt("info:methods",false);
+        }
+		else {
+          cq = unauth_rst.StringsEqual<string,string>((string)((tr).nt("info:type",false)),"data", 828, 833);
+          if (cq) {
+            object dddd = new ColumnInfo2();
+            ((ColumnInfo2)(dddd)).ColumnName = Utilities2.GetAfterColon(tr.nt("info:name",false));
+            ((ColumnInfo2)(dddd)).Alias = tr.nt("info:alias",false);
+            ((ColumnInfo2)(dddd)).DataType = tr.nt("info:datatype",false);
+            ((ColumnInfo2)(dddd)).ColumnSize = (tr).nt("info:columnsize",false);
+            (((ColumnInfo2)(dddd))).Description = tr.nt("info:description",false);
+            ((ColumnInfo2)(dddd)).IsKey = (tr).nt("info:iskey",false);
+            ((ColumnInfo2)(dddd)).Value = tr.nt("info:value",false);
+            (((ColumnInfo2)(dddd))).IsReadOnly = (tr).nt("info:isreadonly",false);
+            ((ColumnInfo2)(dddd)).IsNullable = tr.nt("info:isnullable",false);
+            ColumnMap.Put(StringUtil.RD(((ColumnInfo2)(dddd)).ColumnName), (ColumnInfo2)dddd);
+          }
+		  else {
+            cq = StringUtil.rP(tr.nt("info:type",false),"input") || StringUtil.rP((tr).nt("info:type",false),"output");
+            if (cq) {
+              object dddd = new OperationParameter();
+              ((OperationParameter)(dddd)).Name = (tr).nt("info:name",false);
+              ((OperationParameter)(dddd)).Description = tr.nt("info:description",false);
+              ((OperationParameter)(dddd)).Required = tr.nt("info:required",false);
+              ((OperationParameter)(dddd)).ParameterType = tr.nt("info:type",false);
+              ((OperationParameter)(dddd)).DefaultValue = (tr).nt("info:default",false);
+              cq = (((OperationParameter)(dddd)).Name) == null;
+              if (cq) {
+                return;
+              }
+			  else {
+                cq = ((OperationParameter)(dddd)).Description == null;
+                if (cq) {
+                  ((OperationParameter)(dddd)).Description = "";
+                }
+                cq = ((OperationParameter)(dddd)).Required == null;
+                if (cq) {
+                  ((OperationParameter)(dddd)).Required = "false";
+                }
+                cq = ((OperationParameter)(dddd)).ParameterType == null;
+                if (cq) {
+                  ((OperationParameter)(dddd)).ParameterType = "";
+                }
+                cq = ((OperationParameter)(dddd)).Description == null;
+                if (cq) {
+                  ((OperationParameter)(dddd)).Description = "";
+                }
+                EvdeFen.Functions.SIGN.AddToList<ArrayList, object>(ParameterList, (OperationParameter)dddd, 250, 'ì');
+              }
+            }
+          }
+        }
+      }
+    }
+
+    internal sealed class CapturedState {
+      internal TypedList<object> Captured;
+    }
+  }
+}
+namespace Asn1Codec {
+  internal abstract class ItemFormatter {
+    internal Exception Error;
+    internal ObjectHashtable Attributes;
+    internal bool IsSet;
+    public abstract void ReadFrom(System.IO.StreamReader reader);
+    public abstract void WriteTo(System.IO.StreamWriter writer);
+    public abstract void Initialize();
+
+    public static ItemFormatter Create(MIRORELContext context) {
+      if (context == null) {
+        throw new MIRORELException("mirorel:context", "The context cannot be null.");
+      }
+      string format = MelmeTro.unauth_rst.NormalizeName<string>(context.GetInput("format"), 624, 550);
+      ItemFormatter formatter = null;
+      if (MelmeTro.unauth_rst.StringsEqual<string, string>(format, "XML", 964, 953)) {
+        formatter = XmlFormatter;
+      }
+      else if (MelmeTro.unauth_rst.StringsEqual<string, string>(format, "JSON", 537, 612)) {
+        formatter = JsonFormatter;
+      }
+      else if (MelmeTro.unauth_rst.StringsEqual<string, string>(format, "RSS", 936, 981)) {
+        formatter = RssFormatter;
+      }
+      else if (MelmeTro.unauth_rst.StringsEqual<string, string>(format, "ATOM", 779, 886)) {
+        formatter = AtomFormatter;
+      }
+      else if (MelmeTro.unauth_rst.StringsEqual<string, string>(format, "VCARD", 876, 785)) {
+        formatter = VCardFormatter;
+      }
+      if (formatter == null) {
+        throw new MIRORELException("mirorel:format", "Unable to read the item from the file. The format of the file is not supported.");
+      }
+      formatter.Initialize();
+      formatter.SetContext(context);
+      return formatter;
+    }
+
+    internal void SetContext(MIRORELContext context) {
+      this.context = context;
+    }
+
+    internal MIRORELContext GetContext() {
+      return context;
+    }
+
+    protected internal void EnsureContext() {
+      if (GetContext() == null) {
+        throw new MIRORELException("mirorel:context", "Cannot retrieve the execution context.");
+      }
+    }
+
+    private MIRORELContext context = null;
+
+    public static ItemFormatter XmlFormatter = new XmlItemFormatter();
+    public static ItemFormatter JsonFormatter = new JsonConverter();
+    public static ItemFormatter AtomFormatter = new AtomFeedWriter2();
+    public static ItemFormatter RssFormatter = new FeedWriterBase();
+    public static ItemFormatter VCardFormatter = new VCardItemFormatter();
+  }
+
+  internal class XmlItemFormatter : ItemFormatter, IItemSink {
+    private static string[] EntityPairs;
+    private static char[] SpecialChars;
+    protected internal TextBuilder xmlBuffer;
+    internal XmlParser xmlWriter;
+    private RsaKeyContainer.KeyHolder elementCounts = new RsaKeyContainer.KeyHolder();
+
+    static XmlItemFormatter() {
+      EntityPairs = new string[] { "<", "&lt;", ">", "&gt;", "\"", "&quot;", "'", "&apos;", "&", "&amp;" };
+      SpecialChars = new char[] { '<', '>', '"', '\'', '&' };
+    }
+
+    public override void Initialize() {
+      xmlBuffer = new TextBuilder();
+      Error = null;
+      xmlWriter = null;
+      elementCounts.Payload = new ObjectHashtable();
+    }
+
+    public override void ReadFrom(System.IO.StreamReader reader) {
+      EnsureContext();
+      xmlWriter = new XmlParser(this, new object());
+      xmlWriter.SetBuildDomFlag(false);
+      xmlWriter.SetContentCapture(false);
+      char[] buffer = new char[1024];
+      TextBuilder text = new TextBuilder();
+      int count;
+      try {
+        while ((count = EvdeFen.Functions.RIGHT.ReadChars<System.IO.TextReader>(reader, buffer, 0, 1024, 175, 178)) > 0) {
+          text.AppendCharsRange(buffer, 0, count);
+        }
+      }
+      catch (Exception) {
+        throw new MIRORELException("mirorel:read", "Unable to read from the file.");
+      }
+      xmlWriter.WriteName(ValueHelper2.ConvertToString<object>(text, 'ǎ', 493));
+      if (Error != null) {
+        throw new MIRORELException("mirorel:read", OperationDispatcher.GetExceptionMessage<Exception>(Error, 'ͭ', 834));
+      }
+      GetContext().PushItem();
+    }
+
+    public override void WriteTo(System.IO.StreamWriter writer) {
+      EnsureContext();
+      MIRORELItem item = GetContext().GetInputItem();
+      try {
+        string prefix = item.GetAttr("prefix");
+        string[] names = new string[0];
+        if (prefix == null || MelmeTro.unauth_rst.StringsEqual<string, string>(prefix, "", 208, 173)) {
+          names = item.ListAttrs();
+        }
+        else {
+          if (ResponseState.FindCharIndex<string>(prefix, ':', '«', '\u0097') == -1) {
+            prefix = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(prefix, ":*", 534, 'ȯ');
+          }
+          names = item.ListAttrs(prefix);
+        }
+        TextBuilder content = new TextBuilder();
+        xmlBuffer.Append("<table>");
+        for (int i = 0; i < names.Length; i++) {
+          string name = names[i];
+          xmlBuffer.Append("<tr>");
+          int count = item.GetAttrCount(name);
+          if (count > 1) {
+            for (int x = 0; x < count; x++) {
+              string indexedName = MessageFormatter2.r<object, object, object>(name, "#", (object)(x + 1), 'ė', 'Ğ');
+              WriteElement(content, indexedName, item.GetAttr(indexedName));
+            }
+          }
+          else {
+            WriteElement(content, name, item.GetAttr(name));
+          }
+          xmlBuffer.Append("");
+        }
+        xmlBuffer.Append("</table>");
+        StreamAdapter.WriteText<System.IO.TextWriter, string>(writer, MessageFormatter.y<string, string, string>("<", RootTagName(), ">", 'ͭ', 833), '\t', 32);
+        WriteExtras(writer);
+        writer.Write(ValueHelper2.ConvertToString<object>(content, 'ʪ', 649));
+        writer.Write("</" + RootTagName() + ">");
+      }
+      catch (Exception) {
+        throw new MIRORELException("mirorel:write", "Unable to write to file.");
+      }
+    }
+
+    protected internal virtual void WriteExtras(System.IO.StreamWriter writer) {
+    }
+
+    protected internal virtual bool IsSkipped(string name) {
+      return false;
+    }
+
+    protected internal virtual string GetNamespacePrefix() {
+      return "";
+    }
+
+    protected internal virtual void WriteElement(TextBuilder builder, string name, string value) {
+      xmlBuffer.Append(MessageFormatter.y<string, string, string>("<td>", name, "</td>", 'ʣ', 655));
+      xmlBuffer.Append(MessageFormatter.y<string, string, string>("<td>", value, "</td>", 'ͧ', 843));
+      if (!IsSkipped(name)) {
+        name = ByteTransforms.DecodeString<string>(name, '@', '_', 995, 'ϥ');
+        int index = ResponseState.FindCharIndex<string>(name, '#', 'ʈ', 'ʴ');
+        if (index > -1) {
+          name = ByteConverter.Substring(name, 0, index);
+        }
+        if (MelmeTro.help.odata.CalviLia_p_CacheConnection_rst.HasPrefix<string, string>(name, MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(GetNamespacePrefix(), ":", 333, 'Ŵ'), 216, 240)) {
+          name = ByteConverter.SubstringFrom(name, ValueHelper.MeasureStringLength<string>(GetNamespacePrefix(), 20, 1) + 1);
+        }
+        builder.Append("<" + name + ">");
+        builder.Append(EscapeText(value));
+        builder.Append("</" + name + ">");
+      }
+    }
+
+    protected internal static string EscapeText(string text) {
+      if (text == null) {
+        return null;
+      }
+      TextBuilder builder = null;
+      int length = ValueHelper.MeasureStringLength<string>(text, 477, 456);
+      int start = 0;
+      while (true) {
+        int index = IndexOfAny2.G<string>(text, SpecialChars, start, 'Ϊ', 961);
+        if (index == -1) {
+          if (builder == null) {
+            return text;
+          }
+          builder.AppendCharsRange(CharArrays.i<string>(text, 'ɩ', 'Ȅ'), start, length - start);
+          return ValueHelper2.ConvertToString<object>(builder, 'ǽ', 478);
+        }
+        if (builder == null) {
+          builder = new TextBuilder();
+        }
+        builder.AppendCharsRange(CharArrays.i<string>(text, '[', '6'), start, index - start);
+        builder.Append(EscapeChar(text[index]));
+        start = index + 1;
+      }
+    }
+
+    protected internal static string UnescapeText(string text) {
+      if (text == null) {
+        return null;
+      }
+      TextBuilder builder = null;
+      int length = ValueHelper.MeasureStringLength<string>(text, 763, 750);
+      int start = 0;
+      while (true) {
+        int index = OperationDispatcher.FindCharIndex<string>(text, '&', start, '˽', 722);
+        if (index == -1) {
+          if (builder == null) {
+            return text;
+          }
+          builder.AppendCharsRange(CharArrays.i<string>(text, '\u0094', 'ù'), start, length - start);
+          return ValueHelper2.ConvertToString<object>(builder, '̾', 797);
+        }
+        if (builder == null) {
+          builder = new TextBuilder();
+        }
+        builder.AppendCharsRange(CharArrays.i<string>(text, 'v', '\u001B'), start, index - start);
+        builder.Append(DecodeEntity(text, index, out start));
+      }
+    }
+
+    private static string EscapeChar(char c) {
+      for (int i = 0; i < EntityPairs.Length; i += 2) {
+        if (ColumnVisitor.ReadCharAt<string>(EntityPairs[i], 0, 'ȕ', 'ɺ') == c) {
+          return EntityPairs[i + 1];
+        }
+      }
+      return c.ToString();
+    }
+
+    protected internal virtual string RootTagName() {
+      return "mirorel:item";
+    }
+
+    private static string DecodeEntity(string text, int index, out int next) {
+      int remaining = ValueHelper.MeasureStringLength<string>(text, 480, 501) - index;
+      for (int i = 0; i < EntityPairs.Length; i += 2) {
+        string entity = EntityPairs[i + 1];
+        int entityLength = ValueHelper.MeasureStringLength<string>(entity, 719, 730);
+        if (entityLength <= remaining && QueryResultEvaluation.CompareStrings<string, string>(entity, 0, text, index, entityLength, StringComparison.Ordinal, 266, 337) == 0) {
+          next = index + ValueHelper.MeasureStringLength<string>(entity, 695, 674);
+          return EntityPairs[i];
+        }
+      }
+      next = index + 1;
+      return text[index].ToString();
+    }
+
+    public void nI(string text) {
+      xmlBuffer.Append(text);
+    }
+
+    public void nC(string text) {
+    }
+
+    public void n(string namespaceUri, string name, string qualifiedName, bool isEmpty) {
+      MIRORELContext context = GetContext();
+      try {
+        int count = (int)elementCounts.Payload.Get(name);
+        if (xmlBuffer != null) {
+          context.SetOutput(MessageFormatter2.r<object, object, object>(name, "#", (object)count, '\u0094', '\u009D'), UnescapeText(ValueHelper2.ConvertToString<object>(xmlBuffer, 'ɇ', 612)));
+        }
+        xmlBuffer = null;
+      }
+      catch (Exception ex) {
+        Error = ex;
+      }
+    }
+
+    public void nW(string text) {
+    }
+
+    public void X(int code, string message) {
+    }
+
+    public void m(string name, string[] values) {
+    }
+
+    public void nq(string text) {
+    }
+
+    public void nL(string text) {
+    }
+
+    public void np(string text) {
+    }
+
+    public void I(string name, string value) {
+    }
+
+    public void A(string namespaceUri, string name, string qualifiedName, bool isEmpty) {
+      MIRORELContext context = GetContext();
+      xmlBuffer = new TextBuilder();
+      try {
+        if (MelmeTro.unauth_rst.StringsEqual<string, string>(MelmeTro.includes.infoModal_rst.GetPathPart<string>(name, 974, 1017), "StartTag", 946, 975)) {
+          context.GetOutputItem().ClearAttrs("*");
+        }
+        else {
+          int count = 1;
+          if (!MelmeTro.includes.uiInputBox_rst.HasKey<Hashtable, object>(elementCounts.Payload, name, 933, 922)) {
+            elementCounts.Payload.Put(name, (object)1);
+          }
+          else {
+            count = (int)elementCounts.Payload.Get(name) + 1;
+            elementCounts.Payload.RemoveAndReturn(name);
+            elementCounts.Payload.Put(name, (object)count);
+          }
+          ObjectStack2 attributes = (ObjectStack2)xmlWriter.GetCurrentNodes();
+          for (int i = 0; i < attributes.GetCount(); i++) {
+            SettingEntry attribute = (SettingEntry)attributes.ReadAt(i);
+            string key = ColumnLookup.a(new object[] { name, "_", attribute.GetKey(), "#", count }, '\u008F', 134) as string;
+            context.SetOutput(key, attribute.GetValue());
+          }
+        }
+      }
+      catch (Exception) {
+      }
+    }
+
+    public void C(string name, string value) {
+    }
+  }
+}

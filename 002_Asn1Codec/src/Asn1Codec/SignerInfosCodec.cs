@@ -1,0 +1,35 @@
+using System;
+
+namespace Asn1Codec
+{
+		/// <summary>
+		/// SET OF SignerInfoCodec with tag 49; any other item type throws code 222 when written.
+		/// </summary>
+		internal sealed class SignerInfosCodec : Asn1SetCodec
+		{
+				public SignerInfosCodec()
+				{
+						expectedTag = 49;
+				}
+
+				public override void WriteTo(BerCodec writer)
+				{
+						var content = new BerCodec();
+						for (int index = 0; index < M.GetCount(); index++)
+						{
+								if (M.PeekItem(index) is SignerInfoCodec == false)
+								{
+										throw new OpmlException(222, "Type validation error in SignerInfos.");
+								}
+								((SignerInfoCodec)M.PeekItem(index)).WriteTo(content as BerCodec);
+						}
+						(content as BerCodec).SetIdentifier(expectedTag);
+						writer.WriteContentPart((content as BerCodec).BuildContentPart());
+				}
+
+				protected internal override BerReader CreateItem()
+				{
+						return new SignerInfoCodec() as BerReader;
+				}
+		}
+}

@@ -1,0 +1,165 @@
+using System;
+using System.Web;
+using System.Web.SessionState;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using System.Web.UI.HtmlControls;
+using System.IO;
+using System.Security;
+using System.Security.Cryptography;
+using System.Management;
+using MelmeTro;
+
+namespace Asn1Codec
+{
+	internal sealed class SoapInputParser : SoapParserBase
+	{
+		// ==============================================================================
+		private string FormatError(Exception error)
+		{
+			return ("Failure parsing SOAP: " + (error as Exception).ToString());
+		}
+
+		// ==============================================================================
+		private void Parse(string soap, FeedElement input)
+		{
+			try
+			{
+                SoapPacketHandler handler = new SoapPacketHandler(input);
+                XmlParser parser = new XmlParser(handler, new object());
+                parser.SetBuildDomFlag(false);
+                parser.AppendName(soap);
+            }
+            catch (Exception ex)
+			{
+				throw new MIRORELException( "mirorel:parse_soap_packet", FormatError(ex as Exception) );
+			}
+
+		}
+
+		// ==============================================================================
+		public FeedElement ReadSoapInput ( RequestContext context, HttpRequestWrapper request )
+		{
+			object input = context.GetOrAddItem("_input") ;
+			(input as FeedElement).ClearAttr("*");
+			(input as FeedElement).SetAttr("@soap", "@soap");
+
+		    try
+		    {
+		        Parse(request.ReadBodyText(), input as FeedElement);
+		    }
+		    catch (IOException ex)
+		    {
+		        throw new MIRORELException("mirorel:soap_input_check", FormatError(ex as System.IO.IOException));
+		    }
+
+		    return ((FeedElement) input);
+		}
+
+        private sealed class SoapPacketHandler : ISoapHandler
+        {
+            private FeedElement item;
+            private TextBuilder text = new TextBuilder(16);
+
+            public SoapPacketHandler(FeedElement target)
+            {
+                item = target;
+            }
+
+            public void AppendText(string value)
+            {
+                text.Append(value);
+            }
+
+            public void OnComment(string value)
+            {
+            }
+
+            //-------------------------------------------------------------------
+            public void OnStartElement(string prefix, string name, string uri, bool empty)
+            {
+                if (!Utilities2.IsEmpty(name))
+                {
+                    try
+                    {
+                        int count = item.B(name);
+
+                        // store the collected text under the next free index
+                        string key = (name + '#' + (count + 1));
+                        item.SetAttr(key, text.ToString());
+
+                        // check if the name is qualified
+                        int colon = name.IndexOf(':');
+                        if (colon != -1)
+                        {
+                            name = name.Substring(colon + 1);
+
+                            // store it under the local name too
+                            count = item.B(name);
+                            key = (name + '#' + (count + 1));
+                            item.SetAttr(key, text.ToString());
+                        }
+                        text.SetLength(0);
+                    }
+                    catch (Exception)
+                    {
+                    }
+                }
+            }
+
+            public void OnCharacters(string value)
+            {
+
+            }
+
+            public void OnWarning(int code, string value)
+            {
+
+            }
+
+            public void OnDocType(string name, string[] values)
+            {
+                
+            }
+
+            public void OnEntity(string name)
+            {
+                
+            }
+
+            public void OnEvdeFen(string value)
+            {
+
+            }
+
+            public void OnProcessingInstruction(string value)
+            {
+
+            }
+
+            public void OnAttribute(string name, string value)
+            {
+
+            }
+
+            public void OnEmptyElement(string prefix, string name, string uri, bool empty)
+            {
+                // reset the buffer
+                text.SetLength(0);
+            }
+
+            public void OnNamespace(string prefix, string uri)
+            {
+            }
+        }
+
+        internal sealed class CultureCache
+        {
+            internal System.Globalization.CultureInfo Culture;
+
+            internal CultureCache()
+            {
+            }
+        }
+    }
+}

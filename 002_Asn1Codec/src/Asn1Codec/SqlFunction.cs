@@ -1,0 +1,65 @@
+using System;
+
+namespace Asn1Codec
+{
+	/// <summary>
+	/// Base for a SQL function: holds its name, return data type and allowed argument count.
+	/// </summary>
+	internal abstract class SqlFunction : global::EvdeFen.Sql.IFunction
+	{
+
+		private readonly string name;
+
+		private readonly int minArgs;
+
+		public abstract object Evaluate(object[] parameters);
+
+		private Cur.ParseState info = new Cur.ParseState();
+
+		/// <summary>
+		/// The return type and the maximum argument count are kept in the info object rather than
+		/// in their own fields.
+		/// </summary>
+		public SqlFunction(string name, int returnDataType, int minArgs, int maxArgs)
+		{
+			this.name = name;
+			global::Asn1Codec.SqlFunction self = this;
+			int dataType = returnDataType;
+			self.info.h = dataType;
+			this.minArgs = minArgs;
+			global::Asn1Codec.SqlFunction target = this;
+			int maximum = maxArgs;
+			target.info.d = maximum;
+		}
+
+		public string GetName()
+		{
+			System.ICloneable value = name;
+			return (string)(object)value;
+		}
+
+		public int GetReturnDataType()
+		{
+			int value = info.h;
+			return value;
+		}
+
+		public int GetMaxArgs()
+		{
+			int value = info.d;
+			return value;
+		}
+
+		public int GetMinArgs()
+		{
+			int value = minArgs;
+			return value;
+		}
+
+		public virtual bool IsEvaluatedOnServer()
+		{
+			bool value = false;
+			return value;
+		}
+	}
+}

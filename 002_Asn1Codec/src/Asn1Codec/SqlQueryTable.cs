@@ -1,0 +1,19 @@
+using EvdeFen.Sql;
+
+namespace Asn1Codec
+{
+    /// <summary>
+    /// Runs the parsed statement directly through the connection's data access.
+    /// </summary>
+    internal sealed class SqlQueryTable : BaseDataStatement
+    {
+        protected internal override IResultSet CreateResultSet()
+        {
+            var query = new SQLQuery(Parser, CommandType);
+
+            var results = ConnectionContext.GetDataAccess().ExecuteQuery(query, Parameters, Behavior);
+
+            return results;
+        }
+    }
+}

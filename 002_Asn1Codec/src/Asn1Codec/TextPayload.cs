@@ -1,0 +1,108 @@
+using System;
+
+namespace Asn1Codec
+{
+	internal sealed class TextPayload : KeyBase
+	{
+		private ByteBuilder buffer;
+
+		private FtpSession.ScratchHolder holder;
+
+		public TextPayload() : this("", "", "")
+		{
+		}
+
+		public TextPayload(string slotText, string text) : this(slotText, text, "")
+		{
+		}
+
+		public TextPayload(string slotText, string text, string tag)
+		{
+			holder = new FtpSession.ScratchHolder();
+			buffer = new ByteBuilder();
+			object value = slotText;
+			holder.Payload = (string)value;
+			// The encoding is set before text is assigned so that the text is stored as UTF-8.
+			buffer.SetEncoding("UTF-8");
+			buffer.AssignText(text);
+			base.d = tag;
+		}
+
+		/// <summary>
+		/// This overload leaves the tag unset.
+		/// </summary>
+		public TextPayload(string slotText, byte[] data, int count)
+		{
+			holder = new FtpSession.ScratchHolder();
+			buffer = new ByteBuilder();
+			System.IComparable<string> value = slotText;
+			holder.Payload = value as string;
+			buffer.SetEncoding("UTF-8");
+			buffer.AssignPrefix(data, count);
+		}
+
+		public string GetDivFlag()
+		{
+			object value = holder.Payload;
+			return value as string;
+		}
+
+		public string GetEncodedText()
+		{
+			System.IComparable<string> value = buffer.ToText();
+			return (string)value;
+		}
+
+		public byte[] GetBytes(int offset, int count)
+		{
+			// Slice takes an end index, so a request for 4 bytes at offset 10 reads indexes 10 to
+			// 14.
+			System.Array bytes = buffer.Slice(offset, offset + count);
+			return (byte[])bytes;
+		}
+
+		public int GetLength()
+		{
+			int length = buffer.GetLength();
+			return length;
+		}
+
+		public string ContributorUri()
+		{
+			System.ICloneable value = base.d;
+			return value as string;
+		}
+
+		public void SetSlotText(string text)
+		{
+			TextPayload self = this;
+			object value = text;
+			self.holder.Payload = value as string;
+		}
+
+		public void AppendText(string text)
+		{
+			buffer.AssignText(text);
+		}
+
+		public void AppendBytes(byte[] data)
+		{
+			buffer.Assign(data);
+		}
+
+		public void SetTag(string tag)
+		{
+			base.d = tag;
+		}
+
+		/// <summary>
+		/// The copy is shallow, so the clone shares the same buffer and holder, and appends through
+		/// either object are seen by both.
+		/// </summary>
+		public override object Clone()
+		{
+			object copy = base.MemberwiseClone();
+			return copy;
+		}
+	}
+}

@@ -1,0 +1,77 @@
+#pragma warning disable 169, 1591
+#region Using Directives
+
+using System;
+#endregion
+
+namespace Asn1Codec
+{
+
+/// <summary>
+/// Text pair with an enabled flag; a new value is enabled unless set otherwise.
+/// </summary>
+public sealed class TextValue : KeyBase
+{
+	private String k;
+
+	private Boolean l;
+
+	private FtpSession.ScratchHolder inner = new FtpSession.ScratchHolder();
+
+
+	public TextValue()
+		: this("", "", true)
+	{
+	}
+
+	public TextValue(String p, String z)
+		: this(p, z, true)
+	{
+	}
+
+	public TextValue(String p, String z, Boolean ac)
+	{
+		k = p;
+		this.inner.Payload = (String) z;
+		l = ac;
+	}
+
+	public String ToText()
+	{
+		return (String) k;
+	}
+
+	public System.String GetInner()
+	{
+		return (System.String) this.inner.Payload;
+	}
+
+	public Boolean IsEnabled()
+	{
+		return (Boolean) l;
+	}
+
+	public void SetText(String p)
+	{
+		k = p;
+	}
+
+	public void SetInner(System.String p)
+	{
+		this.inner.Payload = (System.String) p;
+	}
+
+	public void SetEnabled(Boolean p)
+	{
+		l = p;
+	}
+
+	/// <summary>
+	/// Shallow copy: the clone shares the same inner holder, so SetInner on one changes the other.
+	/// </summary>
+	public override Object Clone()
+	{
+		return MemberwiseClone();
+	}
+}
+}

@@ -1,0 +1,67 @@
+using System;
+using System.Collections;
+
+namespace Asn1Codec
+{
+	public class TypedStack2<T>
+	{
+		public void Push(T item)
+		{
+			EvdeFen.Functions.SIGN.AddToList<ArrayList, Object>(this.items, item, 866, 'ʹ');
+			this.count++;
+		}
+
+		public T Pop()
+		{
+			T result = (T)((Object)FileAttachment.GetListItem<ArrayList>(this.items, this.count - 1, 'ƿ', 474));
+			MelmeTro.includes.signup_rst.RemoveEntryAt<ArrayList>(this.items, this.count - 1, 'ǒ', 509);
+			this.count--;
+			return result;
+		}
+
+		public int Count()
+		{
+			int current = this.count;
+			int result = current;
+			return result;
+		}
+
+		public T Peek()
+		{
+			T result = (T)((Object)FileAttachment.GetListItem<ArrayList>(this.items, this.count - 1, 'ñ', 148));
+			return result;
+		}
+
+		public  T ItemAt(int index)
+		{
+			T result = (T)((Object)FileAttachment.GetListItem<ArrayList>(this.items, index, 'ϰ', 917));
+			return result;
+		}
+
+		public  void SetAt(T item, int index)
+		{
+			EvdeFen.Functions.LEFT.InsertOrReplace<ArrayList, Object>(this.items, index, item, 415, 'ƞ');
+		}
+
+		public  void PutAt(int index, T item)
+		{
+			EvdeFen.Functions.LEFT.InsertOrReplace<ArrayList, Object>(this.items, index, item, 415, 'ƞ');
+		}
+
+		public void Clear()
+		{
+			TableInfoCollection.ClearList<ArrayList>(this.items, 165, 130);
+			this.count = 0;
+		}
+
+		public bool IsEmpty()
+		{
+			bool result = ColumnVisitor.CountItems<ArrayList>(this.items, 'Ĭ', 'Ń') == 0;
+			return result;
+		}
+
+		private ArrayList items = new ArrayList();
+
+		private int count = 0;
+	}
+}

@@ -1,0 +1,866 @@
+using System;
+using System.IO;
+using System.Data;
+using System.Web;
+using EvdeFen;
+using EvdeFen.Functions;
+using MelmeTro;
+using System.Collections;
+using System.Collections.Specialized;
+using System.Web.Security;
+
+
+namespace Asn1Codec
+{
+    ////////////////////// BEGIN MODAL DEFINITIONS //////////////////////////
+    
+    internal sealed class ServerInfoObject : ItemBase
+    {
+        public const string AboutName = @"_about";
+        public string Filter = "*";
+        internal ObjectStack2 Items = null;
+        private RequestContext owner = null;
+        public ServerInfoObject(RequestContext d)
+        {
+            this.owner = d;
+            this.Items = new ObjectStack2();
+            this.ItemName = AboutName;
+            EvdeFen.Functions.SIGN.AddToList<System.Collections.ArrayList, object>(this.Items, "nodeid", 189, '«');
+            EvdeFen.Functions.SIGN.AddToList<System.Collections.ArrayList, object>(this.Items, "ec2nodeid", 801, '̷');
+            EvdeFen.Functions.SIGN.AddToList<System.Collections.ArrayList, object>(this.Items, "ec2instanceid", 339, 'Ņ');
+            EvdeFen.Functions.SIGN.AddToList<System.Collections.ArrayList, object>(this.Items, "sno", 114, 'd');
+            EvdeFen.Functions.SIGN.AddToList<System.Collections.ArrayList, object>(this.Items, "approot", 327, 'ő');
+            this.Items.Add("appbin");
+            this.Items.Add("env");
+        }
+        
+        /// <summary>
+        /// A derived object carries the pattern as its Filter; the listing above ignores it.
+        /// </summary>
+        public override FeedElement Derive(string d, bool f)
+        {
+            ItemBase j = new ServerInfoObject(this.owner);
+            ((ServerInfoObject)j).Filter = d;
+            return (FeedElement)(ServerInfoObject)j;
+        }
+        
+        /// <summary>
+        /// Unknown names return null; the known ones give the empty string instead of null, except
+        /// "ec2instanceid", which is returned as it comes.
+        /// </summary>
+        public override string GetAttr(string d, bool f)
+        {
+            object k = null;
+            if (ByteConverter.EqualsOrdinalIgnoreCase(d, "nodeid"))
+            {
+                k = ((NodeIdentity.GetNodeId()==null)?"":NodeIdentity.GetNodeId());
+            }
+            else if (ByteConverter.EqualsOrdinalIgnoreCase(d, "sno"))
+            {
+                k = ((this.owner.output.SerialNumber==null)?"":this.owner.output.SerialNumber);
+            }
+            else if (ByteConverter.EqualsOrdinalIgnoreCase(d, "approot"))
+            {
+                k = ((this.owner.output.AppRoot==null)?"":this.owner.output.AppRoot);
+            }
+            else if (ByteConverter.EqualsOrdinalIgnoreCase(d, "appbin"))
+            {
+                k = ((this.owner.output.AppBin==null)?"":this.owner.output.AppBin);
+            }
+            else if (ByteConverter.EqualsOrdinalIgnoreCase(d, "env"))
+            {
+                k = ((MelmeTro.MIRORELEngine.ENV==null)?"":MelmeTro.MIRORELEngine.ENV);
+            }
+            else if (ByteConverter.EqualsOrdinalIgnoreCase(d, "ec2nodeid"))
+            {
+                // The EC2 node id is derived from the instance id only when one exists; otherwise
+                // it is the empty string.
+                string l = MelmeTro.MIRORELEngine.GetAmazonInstanceId();
+                k = (Utilities2.IsEmpty(l) ? "" : NodeIdentity.GetNodeId(l));
+            }
+            else if (ByteConverter.EqualsOrdinalIgnoreCase(d, "ec2instanceid"))
+            {
+                k = MelmeTro.MIRORELEngine.GetAmazonInstanceId();
+            }
+            return (string)k;
+        }
+        
+        /// <summary>
+        /// The pattern is defaulted but not applied; all names are always returned.
+        /// </summary>
+        public override ObjectStack2 GetAttrNames(string d, bool f)
+        {
+            if (d == null)
+            {
+                d = "*";
+            }
+            return this.Items;
+        }
+        
+        /// <summary>
+        /// Server details are read-only; writes are silently ignored.
+        /// </summary>
+        public override void SetAttr(string d, string f)
+        {
+        }
+    }
+    
+    
+    
+    internal sealed class CookiesObject : ItemBase
+    {
+        public const string CookiesName = @"_cookies";
+        public string Filter = "*";
+        private RequestContext owner = null;
+        public CookiesObject(RequestContext d)
+        {
+            this.ItemName = CookiesName;
+            this.Context = ContextHolder.GetCurrent();
+            this.owner = d;
+        }
+        
+        public override FeedElement Derive(string d, bool f)
+        {
+            object j = new CookiesObject(this.owner);
+            ((CookiesObject)j).Filter = d;
+            return (FeedElement)(CookiesObject)j;
+        }
+        
+        public override string GetAttr(string d, bool f)
+        {
+            string j = "";
+            string k = d;
+            object n = "";
+            // A name of the form "prefix:key" is split at the first colon: the part before selects
+            // a multi-value cookie, the part after is the key inside it. "site:theme" reads key
+            // "theme" of cookie "site"; "theme" alone reads the plain cookie "theme".
+            int p = ResponseState.FindCharIndex<string>(d, ':', '\u001D', '!');
+            if (p != -1)
+            {
+                j = MelmeTro.includes.infoModal_rst.GetPathPart<string>(ByteConverter.Substring(d, 0, p), 225, 214);
+                k = ByteConverter.SubstringFrom(d, p + 1);
+            }
+            // An empty prefix means a plain single-value cookie read from the request; a missing
+            // cookie yields the empty string, never null.
+            if (ValueHelper.MeasureStringLength<string>(j, 414, 395) <= 0)
+            {
+                if (this.Context.GetRequest().GetCookieValue(k) != null)
+                    n = this.Context.GetRequest().GetCookieValue(k);
+            }
+            else
+            {
+                System.Web.HttpContext t = (System.Web.HttpContext)CertificateSequence.GetHttpContext('ͮ', 839);
+                // A named cookie is read only when it exists and has a Values collection;
+                // otherwise the result stays the empty string set above.
+                if (NodeCursor.GetByName<string, System.Web.HttpCookieCollection>(MelmeTro.help.odata.pg_apisrvexcustomschemas_rst.GetCookies<System.Web.HttpRequest>(RangeChecker.GetRequest<System.Web.HttpContext>(t, 353, 352), 408, 421), j, 343, 'Ľ') != null && MelmeTro.help.odata.pg_apisrvexcustomschemas_rst.GetCookies<System.Web.HttpRequest>(RangeChecker.GetRequest<System.Web.HttpContext>(t, 885, 884), 750, 723)[j].Values != null)
+                    n = t.Request.Cookies[j].Values[k];
+            }
+            return (string)n;
+        }
+        
+        public override ObjectStack2 GetAttrNames(string d, bool f)
+        {
+            if (d == null) d = "*";
+            ObjectStack2 j = new ObjectStack2();
+            if (this.Context != null)
+            {
+                System.Web.HttpContext n = (System.Web.HttpContext)CertificateSequence.GetHttpContext('<', 21);
+                string[] names = (string[])MathHelper.GetAllKeys<System.Web.HttpCookieCollection>(MelmeTro.help.odata.pg_apisrvexcustomschemas_rst.GetCookies<System.Web.HttpRequest>(RangeChecker.GetRequest<System.Web.HttpContext>(n, 1004, 1005), 426, 407), 'Ĕ', 'ų');
+                for (int p = 0; p < names.Length; p++)
+                {
+                    string t = names[p];
+                    System.Web.HttpCookie z = NodeCursor.GetByName<string, System.Web.HttpCookieCollection>(MelmeTro.help.odata.pg_apisrvexcustomschemas_rst.GetCookies<System.Web.HttpRequest>(RangeChecker.GetRequest<System.Web.HttpContext>(n, 116, 117), 211, 238), names[p], 781, 'ͧ') as System.Web.HttpCookie;
+                    // Cookies with subkeys are listed as "cookie:key" entries and filtered by both
+                    // the pattern and this object's Filter; cookies without subkeys are added by
+                    // bare name with no filtering at all.
+                    if (CookieInspector.HasKeys<System.Web.HttpCookie>(z, 15, 3))
+                    {
+                        string[] ac = (string[])PrimaryUserIdPacket.GetAllKeys<System.Collections.Specialized.NameValueCollection>(MelmeTro.help.odata.pg_publishlogs_rst.GetCookieValues<System.Web.HttpCookie>(z, 675, 676), 0, '3');
+                        for (int ad = 0; ad < ac.Length; ad++)
+                        {
+                            t = MessageFormatter.ConcatThree<string, string, string>(names[p], ":", ac[ad], '˟', 755);
+                            if (WildcardMatcher.MatchPattern(t, d) && WildcardMatcher.MatchPattern(t, Filter))
+                            {
+                                EvdeFen.Functions.SIGN.AddToList<System.Collections.ArrayList, object>(j, t, 926, 'Έ');
+                            }
+                        }
+                    }
+                    else
+                    {
+                        j.Add(t);
+                    }
+                }
+            }
+            return (ObjectStack2)j;
+        }
+        
+        public override void SetAttr(string d, string f)
+        {
+            string j = "";
+            string k = d;
+            System.Web.HttpContext n = (System.Web.HttpContext)CertificateSequence.GetHttpContext('Ϡ', 969);
+            // Same "prefix:key" split as reading: with a prefix the value goes into that cookie's
+            // subkey, without one it becomes the whole cookie value.
+            int p = ResponseState.FindCharIndex<string>(d, ':', '\\', '`');
+            if (p != -1)
+            {
+                j = MelmeTro.includes.infoModal_rst.GetPathPart<string>(ByteConverter.Substring(d, 0, p), 666, 685);
+                k = ByteConverter.SubstringFrom(d, p + 1);
+            }
+            if (this.Context != null)
+            {
+                if (ValueHelper.MeasureStringLength<string>(j, 446, 427) <= 0)
+                {
+                    System.Web.HttpCookie t = NodeCursor.GetByName<string, System.Web.HttpCookieCollection>(ContentCipher.GetResponseCookies<System.Web.HttpResponse>(DecimalPrecisionFormula.GetResponse<System.Web.HttpContext>(n, 'Ⱥ', 627), '̇', 821), k, 97, '\u000B') as System.Web.HttpCookie;
+                    // A cookie already added to the response this request is updated in place, so
+                    // repeated writes in one request do not add duplicate cookies.
+                    if (t == null)
+                    {
+                        t = new System.Web.HttpCookie(k);
+                        MelmeTro.src.logs_rsd.SetCookieValue<string, System.Web.HttpCookie>(t, f, 223, 227);
+                        EncodedBuffer.AddCookie<System.Web.HttpCookie, System.Web.HttpCookieCollection>(ContentCipher.GetResponseCookies<System.Web.HttpResponse>(DecimalPrecisionFormula.GetResponse<System.Web.HttpContext>(n, '\u03A2', 1003), 'Ɩ', 420), t, 788, 866);
+                    }
+                    else
+                        MelmeTro.src.logs_rsd.SetCookieValue<string, System.Web.HttpCookie>(t, f, 542, 546);
+                }
+                else
+                {
+                    System.Web.HttpCookie t = ContentCipher.GetResponseCookies<System.Web.HttpResponse>(DecimalPrecisionFormula.GetResponse<System.Web.HttpContext>(n, 'ľ', 375), 'ϣ', 977)[j];
+                    // The multi-value cookie is created on first write and later subkey writes
+                    // land in the same response cookie.
+                    if (t == null)
+                    {
+                        t = new System.Web.HttpCookie(j);
+                        t.Values[k] = f;
+                        n.Response.Cookies.Add(t);
+                    }
+                    else
+                        t.Values[k] = f;
+                }
+            }
+        }
+    }
+    
+    
+    
+    internal sealed class RequestObject : ItemBase
+    {
+        public const string RequestName = @"_request";
+        private Frame.FrameContext requestState = new Frame.FrameContext();
+        public RequestObject()
+        {
+            this.requestState.Holder = null;
+            this.requestState.Holder = ContextHolder.GetCurrent();
+            this.ItemName = RequestName;
+        }
+        
+        public override FeedElement Derive(string d, bool f)
+        {
+            ItemBase j = new RequestObject();
+            return (FeedElement)(RequestObject)j;
+        }
+        
+        public override string GetAttr(string d, bool f)
+        {
+            string j = "";
+            string k = d;
+            object n = null;
+            int p = ResponseState.FindCharIndex<string>(d, ':', 'ͪ', '͖');
+            if (p != -1)
+            {
+                j = Utilities2.ToComparableText(ByteConverter.Substring(d, 0, p));
+                k = ByteConverter.SubstringFrom(d, p + 1);
+            }
+            if (this.requestState.Holder != null)
+            {
+                HttpRequestWrapper t = (HttpRequestWrapper)this.requestState.Holder.GetRequest();
+                // With no prefix, a name starting with "body" returns the raw request body and any
+                // other name is read as a form value.
+                if (MelmeTro.unauth_rst.StringsEqual<string, string>(j, "", 559, 594))
+                {
+                    if (Utilities2.StartsWithText(d, "body"))
+                    {
+                        try
+                        {
+                            n = t.ReadBodyText();
+                        }
+                        catch (System.IO.IOException af)
+                        {
+                            throw new MelmeTro.MIRORELException("_request.body", MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("Could not read request body.", MimeCodecException.GetExceptionText(af), 640, 'ʹ'));
+                        }
+                    }
+                    else
+                    {
+                        n = t.GetFormValue(k);
+                    }
+                }
+                else if (MelmeTro.unauth_rst.StringsEqual<string, string>(j, "qstring", 38, 91) || MelmeTro.unauth_rst.StringsEqual<string, string>(j, "querystring", 728, 677))
+                {
+                    n = t.GetQueryValue(k);
+                }
+                else if (MelmeTro.unauth_rst.StringsEqual<string, string>(j, "form", 254, 131))
+                {
+                    // For "form:" names the parsed endpoint picks one value out of a multi-valued
+                    // field. When the index flag is set, the position counts from 1, so position 2
+                    // reads element 1; otherwise the first value is taken. Out-of-range positions
+                    // leave the result null.
+                    ParseState ad = Utilities2.ParseEndpoint(k) as ParseState;
+                    if (ad != null)
+                    {
+                        ObjectStack2 af = this.GetFormValues(ad.Source);
+                        if (af != null && af.GetCount() > 0)
+                        {
+                            int aj = 0;
+                            if (ad.IsRequired == true)
+                            {
+                                aj = ad.Position - 1;
+                            }
+                            if (aj >= 0 && aj < af.GetCount())
+                            {
+                                n = StringUtil.ToText(af.ReadAt(aj));
+                            }
+                        }
+                    }
+                }
+                else if (MelmeTro.unauth_rst.StringsEqual<string, string>(j, "server", 843, 822))
+                {
+                    n = t.GetServerVariable(k);
+                }
+                else if (MelmeTro.unauth_rst.StringsEqual<string, string>(j, "auth", 299, 342))
+                {
+                    if (Utilities2.StartsWithText(k, "isauthenticated"))
+                    {
+                        // Returns "True" or "False" as text for names starting with
+                        // "isauthenticated".
+                        n = ColumnVisitor.ConcatToString<object, object>("", (object)t.IsAjaxRequest(), 26, 86);
+                    }
+                }
+                else if (MelmeTro.unauth_rst.StringsEqual<string, string>(j, "other", 1018, 903))
+                {
+                    if (Utilities2.StartsWithText(k, "applicationpath"))
+                    {
+                        n = string.Concat("", t.GetPathInfo());
+                    }
+                }
+            }
+            return n as string;
+        }
+        
+        public override ObjectStack2 GetAttrList(string d, bool f)
+        {
+            ObjectStack2 j = null;
+            // Names starting with "form:" (case-insensitive) return every value of that field; the
+            // 5 skipped characters are the length of "form:".
+            if (this.requestState.Holder != null && this.requestState.Holder.GetRequest() != null && d != null && MelmeTro.help.odata.CalviLia_p_CacheConnection_rst.HasPrefix<string, string>(StringUtil.ToLowerText(d), "form:", 14, 38))
+            {
+                j = this.GetFormValues(ByteConverter.SubstringFrom(d, 5));
+            }
+            else
+                j = base.GetAttrList(d, f);
+            return (ObjectStack2)j;
+        }
+        
+        public override ObjectStack2 GetAttrNames(string d, bool f)
+        {
+            ObjectStack2 j = null;
+            if (d == null) d = "*";
+            j = new ObjectStack2();
+            string n = "";
+            string[] p = new string[] { "body" };
+            if (this.requestState.Holder != null)
+            {
+                string[] t = (string[])this.requestState.Holder.GetRequest().GetAllHeaderNames();
+                for (int z = 0; z < t.Length; z++)
+                {
+                    n = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("qstring:", t[z], 685, 'ʔ');
+                    if (WildcardMatcher.MatchPattern(n, d))
+                    {
+                        EvdeFen.Functions.SIGN.AddToList<System.Collections.ArrayList, object>(j, n, 239, 'ù');
+                    }
+                }
+                string[] ac = (string[])this.requestState.Holder.GetRequest().GetServerVariableNames();
+                for (int ad = 0; ad < ac.Length; ad++)
+                {
+                    n = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("form:", ac[ad], 170, '\u0093');
+                    if (WildcardMatcher.MatchPattern(n, d))
+                    {
+                        EvdeFen.Functions.SIGN.AddToList<System.Collections.ArrayList, object>(j, n, 245, 'ã');
+                    }
+                }
+                string[] af = (string[])this.requestState.Holder.GetRequest().GetAcceptedLanguages();
+                for (int aj = 0; aj < af.Length; aj++)
+                {
+                    n = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("server:", af[aj], 688, 'ʉ');
+                    if (WildcardMatcher.MatchPattern(n, d))
+                    {
+                        EvdeFen.Functions.SIGN.AddToList<System.Collections.ArrayList, object>(j, n, 992, '϶');
+                    }
+                }
+                for (int an = 0; an < p.Length; an++)
+                {
+                    n = p[an];
+                    if (WildcardMatcher.MatchPattern(n, d))
+                    {
+                        EvdeFen.Functions.SIGN.AddToList<System.Collections.ArrayList, object>(j, n, 998, 'ϰ');
+                    }
+                }
+            }
+            return j as ObjectStack2;
+        }
+        
+        public override void SetAttr(string d, string f)
+        {
+            string j = "";
+            string k = d;
+            int p = ResponseState.FindCharIndex<string>(d, ':', 'ė', 'ī');
+            if (p != -1)
+            {
+                j = MelmeTro.includes.infoModal_rst.GetPathPart<string>(ByteConverter.Substring(d, 0, p), 130, 181);
+                k = ByteConverter.SubstringFrom(d, p + 1);
+            }
+            // Only "transfer" may be set; it hands the request on to the given target, and every
+            // other attribute raises an error.
+            if (MelmeTro.unauth_rst.StringsEqual<string, string>(k, "transfer", 70, 59))
+            {
+                if (this.requestState.Holder != null)
+                {
+                    this.requestState.Holder.GetRequest().TransferTo(f);
+                }
+            }
+            else
+                throw new MelmeTro.MIRORELException("mirorel:item", "You cannot set this attribute of the http request.");
+        }
+        
+        private ObjectStack2 GetFormValues(string d)
+        {
+            if (this.requestState.Holder != null && this.requestState.Holder.GetRequest() != null && StringUtil.IsEmpty(d) == false)
+            {
+                HttpRequestWrapper k = (HttpRequestWrapper)this.requestState.Holder.GetRequest();
+                string[] n = (string[])k.GetServerVariableNames();
+                for (int p = 0; p < n.Length; p++)
+                {
+                    if (StringUtil.Matches(d, n[p]) == true)
+                    {
+                        // Only the first matching field with at least one value is returned; no
+                        // match or an empty value array gives null.
+                        object t = k.GetValues(n[p]);
+                        if ((t is string[]) && ((t as string[]).Length > 0))
+                        {
+                            ObjectStack2 z = new ObjectStack2();
+                            for (int ac = 0; ac < (t as string[]).Length; ac++)
+                            {
+                                EvdeFen.Functions.SIGN.AddToList<System.Collections.ArrayList, object>(z, ((string[])t)[ac], 1001, 'Ͽ');
+                            }
+                            return z as ObjectStack2;
+                        }
+                    }
+                }
+            }
+            return null;
+        }
+    }
+    
+    
+    
+    internal sealed class ResponseObject : ItemBase
+    {
+        public const string ResponseName = @"_response";
+        public string Filter = "*";
+        public ResponseObject(RequestContext d)
+        {
+            this.Store = null;
+            this.Response = d;
+            this.Store = ContextHolder.GetCurrent();
+            this.ItemName = ResponseObject.ResponseName;
+        }
+        
+        public override FeedElement Derive(string d, bool j)
+        {
+            ItemBase f = new ResponseObject(this.Response);
+            ((ResponseObject)f).Filter = d;
+            return (FeedElement)(ResponseObject)f;
+        }
+        
+        public override string GetAttr(string d, bool j)
+        {
+            object f = "";
+            string k = d;
+            object n = null;
+            int p = ResponseState.FindCharIndex<string>(d, ':', 'ȗ', 'ȫ');
+            if (p != -1)
+            {
+                f = MelmeTro.includes.infoModal_rst.GetPathPart<string>(ByteConverter.Substring(d, 0, p), 452, 499);
+                k = ByteConverter.SubstringFrom(d, p + 1);
+            }
+            // Only "redirect" and "buffer" are readable; any other name gives null.
+            if (MelmeTro.unauth_rst.StringsEqual<string, string>(k, "redirect", 347, 294))
+            {
+                if (this.Store != null)
+                    n = this.Store.GetResponse().GetRedirectLocation();
+            }
+            else if (MelmeTro.unauth_rst.StringsEqual<string, string>(k, "buffer", 20, 105))
+            {
+                if (this.Store != null)
+                    n = ((("" + this.Store.GetResponse().GetBufferOutput())));
+            }
+            return (string)n;
+        }
+        
+        public override ObjectStack2 GetAttrNames(string d, bool j)
+        {
+            if (d == null) d = "*";
+            ObjectStack2 f = new ObjectStack2();
+            // Only these names are listed, although more can be set.
+            string[] n = new string[] { "writefile", "header", "redirect", "statuscode" };
+            for (int p = 0; p < n.Length; p++)
+            {
+                EvdeFen.Functions.SIGN.AddToList<System.Collections.ArrayList, object>(f, n[p], 798, '̈');
+            }
+            return f as ObjectStack2;
+        }
+        
+        public override void SetAttr(string d, string j)
+        {
+            string f = "";
+            string k = d;
+            object n = null;
+            int p = ResponseState.FindCharIndex<string>(d, ':', 'Ϳ', '̓');
+            if (p != -1)
+            {
+                f = MelmeTro.includes.infoModal_rst.GetPathPart<string>(ByteConverter.Substring(d, 0, p), 87, 96);
+                k = ByteConverter.SubstringFrom(d, p + 1);
+            }
+            // A "header:" prefix adds the header and does not return, so the checks below still
+            // run against the same key.
+            if (MelmeTro.unauth_rst.StringsEqual<string, string>(f, "header", 861, 800))
+            {
+                if (this.Store != null)
+                    this.Store.GetResponse().AddHeader(k, j);
+            }
+            if (MelmeTro.unauth_rst.StringsEqual<string, string>(k, "statuscode", 376, 261))
+            {
+                if (this.Store != null)
+                {
+                    // The status code text is parsed as a number and cast to int.
+                    this.Store.GetResponse().SetStatusCode((int)NumberParser.ParseNumber<string>(j, 756, 644));
+                }
+            }
+            else if (MelmeTro.unauth_rst.StringsEqual<string, string>(k, "statusdescription", 579, 574))
+            {
+                if (this.Store != null)
+                {
+                    this.Store.GetResponse().SetStatusDescription(j);
+                }
+            }
+            else if (MelmeTro.unauth_rst.StringsEqual<string, string>(k, "redirect", 60, 65))
+            {
+                if (this.Store != null)
+                {
+                    try
+                    {
+                        this.Store.GetResponse().Redirect(j);
+                    }
+                    catch (System.IO.IOException e)
+                    {
+                        throw new MelmeTro.MIRORELException("_response.redirect", MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("Could not redirect.", MimeCodecException.GetExceptionText(e), 519, 'Ⱦ'));
+                    }
+                }
+            }
+            else if (MelmeTro.unauth_rst.StringsEqual<string, string>(k, "writefile", 284, 353))
+            {
+                if (this.Store != null)
+                {
+                    // The file path is resolved against the application before being written to
+                    // the response.
+                    n = Utilities2.ResolveAppPath(this.Response, j);
+                    try
+                    {
+                        this.Store.GetResponse().WriteFile(n as string);
+                    }
+                    catch (System.IO.IOException e)
+                    {
+                        throw new MelmeTro.MIRORELException("_response.writefile", MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("Could not write the file to response.", MimeCodecException.GetExceptionText(e), 603, 'ɢ'));
+                    }
+                }
+            }
+            else if (MelmeTro.unauth_rst.StringsEqual<string, string>(k, "writebase64", 67, 62))
+            {
+                if (this.Store != null)
+                {
+                    // The value is decoded to bytes and written raw to the response stream.
+                    n = Utilities2.DecodeBytes(j);
+                    try
+                    {
+                        this.Store.GetResponse().Write((byte[])n, 0, ((byte[])n).Length);
+                    }
+                    catch (System.IO.IOException e)
+                    {
+                        throw new MelmeTro.MIRORELException("_response.writefile", MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("Could not write the file to response.", MimeCodecException.GetExceptionText(e), 644, 'ʽ'));
+                    }
+                }
+            }
+            else if (k.Equals("buffer"))
+            {
+                if (this.Store != null)
+                    this.Store.GetResponse().SetBufferOutput(MelmeTro.MIRORELUtils.GetAsBool(j));
+            }
+        }
+    }
+    
+    
+    
+    internal sealed class SessionObject : ItemBase
+    {
+        public const string SessionName = @"_session";
+        public string Filter = "*";
+        public SessionObject()
+        {
+            this.Handle = null;
+            this.Handle = ContextHolder.GetCurrent();
+            this.ItemName = SessionName;
+        }
+        
+        public override FeedElement Derive(string d, bool f)
+        {
+            ItemBase j = new SessionObject();
+            ((SessionObject)j).Filter = d;
+            return (FeedElement)(SessionObject)j;
+        }
+        
+        /// <summary>
+        /// Session reads throw when the request has no session, rather than returning null; a
+        /// missing key or a non-string value returns null.
+        /// </summary>
+        public override string GetAttr(string d, bool f)
+        {
+            object j = null;
+            if (this.Handle != null && this.Handle.GetSession() != null)
+            {
+                j = this.Handle.GetSession().GetValue(MelmeTro.includes.infoModal_rst.GetPathPart<string>(d, 829, 778));
+            }
+            else
+                throw new MelmeTro.MIRORELException("mirorel:session", "An http session is not associated with the current request.");
+            return (string)(j as string);
+        }
+        
+        public override ObjectStack2 GetAttrNames(string d, bool f)
+        {
+            ObjectStack2 j = null;
+            if (d == null) d = "*";
+            j = new ObjectStack2();
+            if (this.Handle != null && this.Handle.GetSession() != null)
+            {
+                string[] k = (string[])this.Handle.GetSession().GetKeys();
+                for (int n = 0; n < k.Length; n++)
+                {
+                    if (WildcardMatcher.MatchPattern(k[n], d) && WildcardMatcher.MatchPattern(k[n], Filter))
+                    {
+                        EvdeFen.Functions.SIGN.AddToList<System.Collections.ArrayList, object>(j, k[n], 1001, 'Ͽ');
+                    }
+                }
+            }
+            return j as ObjectStack2;
+        }
+        
+        public override void SetAttr(string d, string f)
+        {
+            // Writing also requires a session and throws the same error without one.
+            if (this.Handle != null && this.Handle.GetSession() != null)
+            {
+                this.Handle.GetSession().SetValue(MelmeTro.includes.infoModal_rst.GetPathPart<string>(d, 295, 272), f);
+            }
+            else
+                throw new MelmeTro.MIRORELException("mirorel:session", "An http session is not associated with the current request.");
+        }
+    }
+    
+    
+    
+    internal sealed class ProfileObject : ItemBase, IResponseWriter
+    {
+        private const string ProfileScript = @"mirorelProfile";
+        public string Filter = "*";
+        public ProfileObject(RequestContext d)
+        {
+            this.State = new EncryptModeBase.EncryptState();
+            this.State.Owner = null;
+            this.State.Operation = null;
+            this.State.Values = new ObjectHashtable();
+            this.State.Owner = d;
+            this.ItemName = ProfileName;
+        }
+        
+        public override FeedElement Derive(string d, bool f)
+        {
+            ItemBase j = new ProfileObject(this.State.Owner);
+            ((ProfileObject)j).Filter = d;
+            return (FeedElement)(ProfileObject)j;
+        }
+        
+        public override string GetAttr(string d, bool f)
+        {
+            FeedElement j = this.State.Owner.CreateItem();
+            j.SetAttr("action", "get");
+            FeedElement k = this.State.Owner.CreateItem();
+            FeedElement n = this.State.Owner.CreateItem();
+            // Every read runs the profile script with action "get"; that script fills State.Values
+            // through LoadProfiles, and the requested key is then looked up there.
+            this.State.Owner.RunOperation(ProfileScript, j, this, k, n);
+            return (string)this.State.Values.Get(d);
+        }
+        
+        public override void SetAttr(string d, string f)
+        {
+            FeedElement j = this.State.Owner.CreateItem();
+            // A null value deletes the setting; any other value, even empty, updates it. Keys are
+            // sent to the script as "profile:" plus the name.
+            if (f == null)
+            {
+                j.SetAttr("action", "delete");
+                j.SetAttr(MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("profile:", d, 324, 'Ž'), "");
+            }
+            else
+            {
+                j.SetAttr("action", "update");
+                j.SetAttr(MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("profile:", d, 92, 'e'), f);
+            }
+            FeedElement k = this.State.Owner.CreateItem();
+            FeedElement n = this.State.Owner.CreateItem();
+            this.State.Owner.RunOperation(ProfileScript, j, this, k, n);
+        }
+        
+        public override ObjectStack2 GetAttrNames(string d, bool f)
+        {
+            ObjectStack2 j = new ObjectStack2();
+            if (d == null) d = "*";
+            // A Filter other than "*" replaces the requested pattern.
+            if (!MelmeTro.unauth_rst.StringsEqual<string, string>(this.Filter, "*", 499, 398)) d = this.Filter;
+            // A failing profile load is ignored so listing still returns whatever values were
+            // loaded before.
+            try
+            {
+                FeedElement k = this.State.Owner.CreateItem();
+                k.SetAttr("action", "get");
+                FeedElement n = this.State.Owner.CreateItem();
+                FeedElement p = this.State.Owner.CreateItem();
+                this.State.Owner.RunOperation(ProfileScript, k, this, n, p);
+            }
+            catch (System.Exception)
+            {
+            }
+            ArrayListEnumerator z = this.State.Values.GetKeyList() as ArrayListEnumerator;
+            while (z.HasNext())
+            {
+                string ac = (string)z.Next();
+                if (WildcardMatcher.MatchPattern(ac, d) && WildcardMatcher.MatchPattern(ac, this.Filter))
+                {
+                    EvdeFen.Functions.SIGN.AddToList<System.Collections.ArrayList, object>(j, ac, 637, 'ɫ');
+                }
+            }
+            // Names are returned sorted.
+            MelmeTro.Formatters.sysdatetime.SortList<System.Collections.ArrayList>(j, 'ϧ', 994);
+            return (ObjectStack2)j;
+        }
+        
+        /// <summary>
+        /// Replaces all cached values with the item's "profile:*" attributes, stripping the
+        /// 8-character "profile:" prefix, so "profile:theme" is stored as "theme".
+        /// </summary>
+        public void LoadProfiles(RequestContext d, FeedElement f)
+        {
+            ObjectStack2 j = (ObjectStack2)f.FindAttrs("profile:*");
+            ConnectionObserver.ResetTable<System.Collections.Hashtable>(this.State.Values, 63, 99);
+            for (int k = 0; k < j.GetCount(); k++)
+            {
+                string n = (string)j.GetAt(k);
+                string p = (string)f.GetAttrValue(n);
+                n = ByteConverter.SubstringFrom(n, ValueHelper.MeasureStringLength<string>("profile:", 685, 696));
+                this.State.Values.Put(n, p);
+            }
+        }
+        
+        public static string ProfileName = @"_profile";
+    }
+    
+    
+    
+    internal sealed class LogObject : ItemBase
+    {
+        internal DiagnosticLogger Logger = null;
+        internal RequestContext Owner = null;
+        internal string InfoMessage = "";
+        internal string ErrorMessage = "";
+        internal string WarningMessage = "";
+        public LogObject(RequestContext d)
+        {
+            this.ItemName = LogName;
+            this.Owner = d;
+        }
+        
+        public override FeedElement Derive(string d, bool f)
+        {
+            // Derive returns this same instance, so the last logged messages are shared rather
+            // than reset.
+            object j = this;
+            return (FeedElement)j;
+        }
+        
+        public override string GetAttr(string d, bool f)
+        {
+            string j = null;
+            if (MelmeTro.unauth_rst.StringsEqual<string, string>(MelmeTro.includes.infoModal_rst.GetPathPart<string>(d, 577, 630), "info", 596, 553))
+            {
+                j = InfoMessage;
+            }
+            else if (MelmeTro.unauth_rst.StringsEqual<string, string>(MelmeTro.includes.infoModal_rst.GetPathPart<string>(d, 922, 941), "error", 880, 781))
+            {
+                j = ErrorMessage;
+            }
+            else if (MelmeTro.includes.infoModal_rst.GetPathPart<string>(d, 670, 681).Equals("warning"))
+            {
+                j = this.WarningMessage;
+            }
+            return (string)j;
+        }
+        
+        /// <summary>
+        /// Messages are remembered and written only when a logger is available; unknown levels are
+        /// ignored.
+        /// </summary>
+        public override void SetAttr(string d, string f)
+        {
+            // The logger is taken from the owner's configuration on first write and reused
+            // afterwards.
+            if (this.Logger==null) this.Logger = Owner.config;
+            if (this.Logger != null)
+            {
+                if (MelmeTro.unauth_rst.StringsEqual<string, string>(MelmeTro.includes.infoModal_rst.GetPathPart<string>(d, 353, 342), "info", 454, 443))
+                {
+                    InfoMessage = f;
+                    this.Logger.WriteEntry(Owner.output.LogSource, "info", f);
+                }
+                else if (MelmeTro.unauth_rst.StringsEqual<string, string>(MelmeTro.includes.infoModal_rst.GetPathPart<string>(d, 304, 263), "error", 873, 788))
+                {
+                    ErrorMessage = f;
+                    this.Logger.WriteEntry(Owner.output.LogSource, "error", f);
+                }
+                else if (MelmeTro.unauth_rst.StringsEqual<string, string>(MelmeTro.includes.infoModal_rst.GetPathPart<string>(d, 663, 672), "warning", 941, 976))
+                {
+                    this.WarningMessage = f;
+                    this.Logger.WriteEntry(Owner.output.LogSource, "warning", f);
+                }
+            }
+        }
+        
+        public override ObjectStack2 GetAttrNames(string d, bool f)
+        {
+            ObjectStack2 j = new ObjectStack2();
+            EvdeFen.Functions.SIGN.AddToList<System.Collections.ArrayList, object>(j, "error", 931, 'ε');
+            EvdeFen.Functions.SIGN.AddToList<System.Collections.ArrayList, object>(j, "info", 254, 'è');
+            EvdeFen.Functions.SIGN.AddToList<System.Collections.ArrayList, object>(j, "warning", 988, 'ϊ');
+            return (ObjectStack2)j;
+        }
+        
+        public static string LogName = @"_log";
+    }
+}

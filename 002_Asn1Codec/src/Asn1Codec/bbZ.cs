@@ -1,0 +1,1046 @@
+using System;
+using System.Collections;
+using System.Data.Common;
+using System.IO;
+using System.Net;
+using System.Runtime.InteropServices;
+using System.Security.Cryptography;
+
+namespace Asn1Codec
+{
+	internal sealed class ResourceAddress
+	{
+		internal string Origin = "";
+
+		internal string FullAddress = "";
+
+		internal string HostPart = "";
+
+		internal string DomainPart = "";
+
+		internal string PathPart = "";
+
+		internal ResourceAddress(string address)
+		{
+			Parse(address, "", "");
+		}
+
+		internal ResourceAddress(string address, string defaultDomain)
+		{
+			Parse(address, defaultDomain, "");
+		}
+
+		internal ResourceAddress(string address, string defaultDomain, string defaultPath)
+		{
+			Parse(address, defaultDomain, defaultPath);
+		}
+
+		public void ResetFields()
+		{
+			PathPart = "";
+			DomainPart = "";
+			HostPart = "";
+			FullAddress = "";
+			Origin = "";
+		}
+
+		public void Parse(string address, string defaultDomain, string defaultPath)
+		{
+			ResetFields();
+			// The first "/" splits off the path, so "a@b/c/d" gives path "c/d" and host "a@b"
+			// before the "@" split. With no "/", the default path is used.
+			int index = address.IndexOf("/", StringComparison.Ordinal);
+			bool found = index >= 0;
+			if (!found)
+			{
+				PathPart = defaultPath;
+				HostPart = address;
+			}
+			else
+			{
+				PathPart = address.Substring(index + 1);
+				HostPart = address.Substring(0, index);
+			}
+			// The "@" is looked for only in the part before the "/", so an "@" inside the path
+			// never splits the domain.
+			index = HostPart.IndexOf("@", StringComparison.Ordinal);
+			found = index >= 0;
+			if (!found)
+			{
+				DomainPart = defaultDomain;
+			}
+			else
+			{
+				DomainPart = HostPart.Substring(index + 1);
+				HostPart = HostPart.Substring(0, index);
+			}
+			bool hasHost = HostPart.Length != 0;
+			if (!hasHost)
+			{
+				// Origin drops the "@" when either side is empty: "b" gives origin "b" with an
+				// empty host, and "a@" gives origin "a".
+				Origin = DomainPart;
+			}
+			else
+			{
+				bool hasDomain = DomainPart.Length != 0;
+				if (!hasDomain)
+				{
+					Origin = HostPart;
+				}
+				else
+				{
+					Origin = HostPart + "@" + DomainPart;
+				}
+			}
+			bool hasPath = PathPart.Length != 0;
+			if (hasPath)
+			{
+				FullAddress = Origin + "/" + PathPart;
+			}
+			else
+			{
+				FullAddress = Origin;
+			}
+		}
+
+		public string GetAuthority()
+		{
+			string authority;
+			bool hasHost = HostPart.Length != 0;
+			if (!hasHost)
+			{
+				authority = DomainPart;
+			}
+			else
+			{
+				bool hasDomain = DomainPart.Length != 0;
+				if (!hasDomain)
+				{
+					authority = HostPart;
+				}
+				else
+				{
+					authority = HostPart + "@" + DomainPart;
+				}
+			}
+			return authority;
+		}
+
+		public string GetFullPath()
+		{
+			string authority = GetAuthority();
+			string result;
+			bool hasPath = PathPart.Length != 0;
+			if (hasPath)
+			{
+				result = authority + "/" + PathPart;
+			}
+			else
+			{
+				result = authority;
+			}
+			return result;
+		}
+
+		/// <summary>
+		/// Equality compares only Origin, so addresses that differ only in path are equal, and a
+		/// plain string is compared against Origin as well.
+		/// </summary>
+		public override bool Equals(object other)
+		{
+			bool equal;
+			if (other is ResourceAddress)
+			{
+				equal = Origin.Equals(((ResourceAddress)other).Origin);
+			}
+			else if (other is string)
+			{
+				equal = Origin.Equals((string)other);
+			}
+			else
+			{
+				equal = false;
+			}
+			return equal;
+		}
+
+		public override int GetHashCode()
+		{
+			// The hash comes from the base object, so two equal addresses can hash differently;
+			// lookups by value in a hash table will miss.
+			return base.GetHashCode();
+		}
+
+		internal sealed class AddressScope
+		{
+			internal ThreadedPagedQuery Slot;
+		}
+	}
+
+	internal sealed class StreamParser : XmlStreamParser
+	{
+		private const string StreamsNamespace = "http://etherx.jabber.org/streams";
+
+		private XmppConnection connection;
+
+		private int depth;
+
+		private CookiesObject.CookieWrapperState state;
+
+		public StreamParser(XmppConnection owner, object context) : base(null, context)
+		{
+			state = new CookiesObject.CookieWrapperState();
+			connection = null;
+			depth = 0;
+			state.Payload = null;
+			SetBuildCache(false);
+			connection = owner;
+			bool noOwner = owner == null;
+			if (!noOwner)
+			{
+				state.Payload = new TextBuilder2();
+			}
+		}
+
+		public override void WriteRaw(string text)
+		{
+			bool hasText = text != null && text.Length != 0;
+			if (hasText)
+			{
+				for (int index = 0; index < text.Length; index++)
+				{
+					char current = text[index];
+					if (state.Payload != null)
+					{
+						// Every character is kept in the payload buffer so that when an element
+						// completes, its raw text can be handed to the connection as one string.
+						state.Payload.Append(current);
+					}
+					// The parser is fed one character at a time and pending errors are rethrown
+					// after each, so a bad open or close tag stops processing before any later
+					// character is buffered or parsed.
+					base.WriteRaw(text.Substring(index, 1));
+					((SessionBase)this).ThrowPendingErrors();
+				}
+			}
+		}
+
+		public override void CloseDocument()
+		{
+			// Depth and buffered text are cleared so a new document starts from the stream open
+			// tag.
+			depth = 0;
+			if (state.Payload != null)
+			{
+				state.Payload.SetLength(0);
+			}
+			base.CloseDocument();
+		}
+
+		private string TakeBufferedText()
+		{
+			string text = state.Payload.ToText();
+			state.Payload.SetLength(0);
+			return text;
+		}
+
+		public override void OnAttributeStart(string namespaceUri, string localName, string qualifiedName, bool isEmpty)
+		{
+			// Without an owner there is no payload buffer and no depth tracking, and the parser
+			// only forwards text to the base class.
+			if (connection != null)
+			{
+				// Depth 0 means this is the outermost element, which must be the stream open tag
+				// in the streams namespace.
+				if (depth == 0)
+				{
+					bool isStream = localName.Equals("stream") && namespaceUri.Equals(StreamsNamespace);
+					if (!isStream)
+					{
+						string message = "XML data is invalid: expected \"stream\" open tag but found \"" + localName + "\".";
+						SetError(new OpmlException(603, message));
+					}
+					// The stream header is handed on even when the tag was wrong; SetError only
+					// records the error, which WriteRaw rethrows once this callback returns.
+					connection.HandleStreamOpened(TakeBufferedText());
+				}
+				depth++;
+			}
+		}
+
+		public override void OnAttributeEnd(string namespaceUri, string localName, string qualifiedName, bool isEmpty)
+		{
+			if (connection != null)
+			{
+				// Depth is decremented before testing, so depth 1 after the decrement means a
+				// direct child of the stream element has just closed and its buffered text is a
+				// complete stanza.
+				depth--;
+				if (depth != 0)
+				{
+					if (depth == 1)
+					{
+						connection.HandleIncomingElement(TakeBufferedText());
+					}
+				}
+				else
+				{
+					bool isStream = localName.Equals("stream") && namespaceUri.Equals(StreamsNamespace);
+					if (!isStream)
+					{
+						string message = "XML data is invalid: expected \"stream\" close tag but found \"" + localName + "\".";
+						SetError(new OpmlException(603, message));
+					}
+					connection.HandleStreamClosed(TakeBufferedText());
+				}
+			}
+		}
+
+		internal sealed class ParseState
+		{
+			internal int Level;
+
+			internal int Height;
+
+			internal long Position;
+
+			internal long Length;
+
+			internal int Depth;
+
+			internal int Attempts;
+
+			internal short Flags;
+
+			internal short Mask;
+
+			internal ParseMode Mode;
+
+			internal short[] Keys;
+
+			internal short[] Values;
+
+			internal int Index;
+
+			internal long Total;
+		}
+	}
+
+	internal sealed class FileTransfer : ProgressCounter
+	{
+		internal string Label = "";
+
+		internal string MimeType = "";
+
+		internal StreamAdapter Output = null;
+
+		internal bool CreatedFile = false;
+
+		internal StreamAdapter Input = null;
+
+		internal bool IsLocalFile = false;
+
+		internal long BytesTransferred = 0L;
+
+		internal string FileName = "";
+
+		internal string Timestamp = "";
+
+		internal int RetryCount = 0;
+
+		internal int BufferSize = 0;
+
+		internal bool Closed = false;
+
+		internal FileTransfer(int bufferSize)
+		{
+			BufferSize = bufferSize;
+		}
+
+		public void OpenTarget(string directory, StreamAdapter stream, bool overwrite)
+		{
+			if (stream != null)
+			{
+				CreatedFile = false;
+				Output = stream;
+			}
+			else
+			{
+				// A file is opened only when both the directory and FileName are non-empty;
+				// otherwise Output stays as it was.
+				bool canOpen = directory != null && directory.Length > 0 && FileName != null && FileName.Length > 0;
+				if (canOpen)
+				{
+					CreatedFile = true;
+					// A "/" is appended so "dir" and "dir/" both give "dir/name".
+					if (!directory.EndsWith("/"))
+					{
+						directory = directory + "/";
+					}
+					// When overwrite is false, an accessible file at the target path makes this
+					// throw 613 before any stream is opened.
+					bool mayWrite = overwrite || !new FileNode(directory + FileName).IsAccessible();
+					if (!mayWrite)
+					{
+						throw new OpmlException(613, "LocalFile exists and Overwrite is set to False.");
+					}
+					try
+					{
+						Output = (StreamAdapter)(Stream)new ByteTable(new FileOutputStream(directory + FileName));
+					}
+					catch (IOException error)
+					{
+						throw new OpmlException(error);
+					}
+				}
+			}
+		}
+
+		public void Attach(string path, StreamAdapter stream, string name)
+		{
+			if (stream != null)
+			{
+				IsLocalFile = false;
+				Input = stream;
+				bool noName = name == null || name.Length <= 0;
+				if (!noName)
+				{
+					FileName = name;
+				}
+				else
+				{
+					// A caller stream with no name is still given a non-empty file name.
+					FileName = "unnamedfile";
+				}
+			}
+			else
+			{
+				bool hasPath = path != null && path.Length > 0;
+				if (hasPath)
+				{
+					IsLocalFile = true;
+					Input = (StreamAdapter)(Stream)new ChunkedStream(new FileStreamReader(path));
+					FileInfo info = new FileInfo(path);
+					FileName = info.Name;
+					Timestamp = DateValue.FormatDate(FileTimeReader.GetLastWriteTime<FileSystemInfo>(info, 'Ȉ', 558), "yyyy'-'MM'-'dd'T'HH':'mm':'ss'Z'");
+				}
+			}
+			// The total for progress is set from the input length whenever an input exists,
+			// including one kept from an earlier call.
+			if (Input != null)
+			{
+				SetTotal(Input.ReadLength());
+			}
+		}
+
+		public void Write(byte[] data)
+		{
+			bool hasData = data != null && data.Length > 0;
+			if (hasData)
+			{
+				// The count grows even when no Output is set, so progress still advances while
+				// data is dropped.
+				BytesTransferred += data.Length;
+				if (Output != null)
+				{
+					Output.WriteBytes(data);
+				}
+			}
+		}
+
+		public int Read(byte[] buffer)
+		{
+			int count = Input.Read(buffer);
+			if (count > 0)
+			{
+				BytesTransferred += count;
+			}
+			return count;
+		}
+
+		public void CloseStreams(bool force)
+		{
+			// Streams passed in by the caller are closed only when force is true; streams this
+			// class opened are always closed.
+			bool skipOutput = Output == null || !CreatedFile && !force;
+			if (!skipOutput)
+			{
+				Output.Close();
+			}
+			bool skipInput = Input == null || !IsLocalFile && !force;
+			if (!skipInput)
+			{
+				Input.Close();
+			}
+		}
+
+		public void SafeClose(bool force)
+		{
+			// IOException from closing is swallowed so cleanup cannot hide an earlier error; other
+			// exceptions still propagate.
+			try
+			{
+				CloseStreams(force);
+			}
+			catch (IOException)
+			{
+			}
+		}
+
+		/// <summary>
+		/// Returns a progress percent from the bytes moved so far, not a reset.
+		/// </summary>
+		public int Reset()
+		{
+			return base.ComputePercent(BytesTransferred);
+		}
+	}
+
+	internal sealed class ConnectionSettings : KeyBase
+	{
+		internal ResourceAddress Address = null;
+
+		internal string Label = "";
+
+		internal string Identifier = "";
+
+		internal int Ordinal = 0;
+
+		internal string Token = "";
+
+		internal string Text = "";
+
+		internal int Priority = 0;
+
+		internal string StatusText = "Available.";
+
+		internal XmppConnection Owner = null;
+
+		public ConnectionSettings(string token, string address, string identifier, string label, int ordinal)
+		{
+			Token = token;
+			Address = new ResourceAddress(address);
+			Identifier = identifier;
+			Label = label;
+			Ordinal = ordinal;
+		}
+
+		public ConnectionSettings(XmppConnection owner)
+		{
+			Token = "";
+			Address = null;
+			Identifier = "";
+			Label = "";
+			Ordinal = 0;
+			Owner = owner;
+		}
+
+		public ConnectionSettings() : this(null)
+		{
+		}
+
+		public override bool Equals(object other)
+		{
+			bool equal;
+			if (other is ConnectionSettings)
+			{
+				equal = MelmeTro.MIRORELDataCollection.ValuesEqual<object, object>(Address, ((ConnectionSettings)other).Address, 404, 491);
+			}
+			else if (other is ResourceAddress)
+			{
+				equal = MelmeTro.MIRORELDataCollection.ValuesEqual<object, object>(Address, other, 906, 1013);
+			}
+			else
+			{
+				equal = false;
+			}
+			return equal;
+		}
+
+		public override int GetHashCode()
+		{
+			return base.GetHashCode();
+		}
+
+		public string GetText7()
+		{
+			return Text;
+		}
+
+		public string GetToken()
+		{
+			return Token;
+		}
+
+		public string GetAddressText()
+		{
+			// Throws when the parameterless or owner constructor left Address null.
+			return Address.FullAddress;
+		}
+
+		public string GetIdentifier()
+		{
+			return Identifier;
+		}
+
+		public string GetDivFlag()
+		{
+			return Label;
+		}
+
+		public int GetOrdinal()
+		{
+			return Ordinal;
+		}
+
+		public void SetToken(string token)
+		{
+			Token = token;
+			// When an owner is attached, each token change is pushed to it at once.
+			if (Owner != null)
+			{
+				Owner.PushRosterItem(this);
+			}
+		}
+
+		public void SetIdentifier(string identifier)
+		{
+			Identifier = identifier;
+		}
+
+		public override object Clone()
+		{
+			// The clone is shallow: Address and Owner are shared with the original.
+			return this.MemberwiseClone();
+		}
+
+		internal static void RollbackTransaction<T0>(T0 transaction, short key1, short key2) where T0 : DbTransaction
+		{
+			transaction.Rollback();
+		}
+	}
+
+	internal sealed class NamedValue2 : KeyBase
+	{
+		internal string Key;
+
+		internal string Value;
+
+		public NamedValue2() : this("", "")
+		{
+		}
+
+		public NamedValue2(string key, string value)
+		{
+			Key = key;
+			Value = value;
+		}
+
+		public string GetKey()
+		{
+			return Key;
+		}
+
+		public string ContributorUri()
+		{
+			return Value;
+		}
+
+		public void SetKey(string key)
+		{
+			Key = key;
+		}
+
+		public void SetValue(string value)
+		{
+			Value = value;
+		}
+
+		public override object Clone()
+		{
+			return this.MemberwiseClone();
+		}
+	}
+
+	internal sealed class TableInfo2
+	{
+		private byte[] data;
+
+		private int ordinal;
+
+		private string tableName;
+
+		private string schemaName;
+
+		private string catalog;
+
+		private string description;
+
+		private string category;
+
+		private string typeName;
+
+		private string defaultValue;
+
+		private bool nullable;
+
+		private EvdeFen.Sql.SqlTableMeta.P meta;
+
+		internal TableInfo2()
+		{
+			meta = new EvdeFen.Sql.SqlTableMeta.P();
+			data = SessionBase.EmptyBytes;
+			ordinal = 0;
+			meta.B = "";
+			tableName = "";
+			schemaName = "";
+			meta.g = "";
+			catalog = "";
+			meta.d = "";
+			meta.c = "";
+			meta.U = "";
+			description = "";
+			category = "";
+			meta.e = "";
+			typeName = "";
+			defaultValue = "";
+			nullable = false;
+			meta.k = new EntryList();
+		}
+
+		public byte[] GetData()
+		{
+			return data;
+		}
+
+		public void SetData(byte[] value)
+		{
+			// The stored array comes from BufferHelper.e rather than the caller's reference
+			// itself.
+			data = BufferHelper.e(value);
+		}
+
+		public string GetName()
+		{
+			return meta.B;
+		}
+
+		public void SetName(string value)
+		{
+			meta.B = value;
+		}
+
+		public string GetTableName()
+		{
+			return tableName;
+		}
+
+		public void SetTableName(string value)
+		{
+			tableName = value;
+		}
+
+		public EntryList GetColumns()
+		{
+			return (EntryList)meta.k;
+		}
+
+		public void SetColumns(EntryList value)
+		{
+			meta.k = value;
+		}
+
+		public string GetSchemaName()
+		{
+			return schemaName;
+		}
+
+		public void SetSchemaName(string value)
+		{
+			schemaName = value;
+		}
+
+		public string GetAlias()
+		{
+			return meta.g;
+		}
+
+		public void SetAlias(string value)
+		{
+			meta.g = value;
+		}
+
+		public string GetCatalog()
+		{
+			return catalog;
+		}
+
+		public void SetCatalog(string value)
+		{
+			catalog = value;
+		}
+
+		public int GetOrdinal()
+		{
+			return ordinal;
+		}
+
+		public void SetOrdinal(int value)
+		{
+			ordinal = value;
+		}
+
+		public string GetRemarks()
+		{
+			return meta.d;
+		}
+
+		public void SetRemarks(string value)
+		{
+			meta.d = value;
+		}
+
+		public string GetComment()
+		{
+			return meta.c;
+		}
+
+		public void SetComment(string value)
+		{
+			meta.c = value;
+		}
+
+		public string GetDefault()
+		{
+			return meta.U;
+		}
+
+		public void SetDefault(string value)
+		{
+			meta.U = value;
+		}
+
+		public string GetDescription()
+		{
+			return description;
+		}
+
+		public void SetDescription(string value)
+		{
+			description = value;
+		}
+
+		public string GetCategory()
+		{
+			return category;
+		}
+
+		public void SetCategory(string value)
+		{
+			category = value;
+		}
+
+		public string GetKind()
+		{
+			return meta.e;
+		}
+
+		public void SetKind(string value)
+		{
+			meta.e = value;
+		}
+
+		public string GetDefaultValue()
+		{
+			return defaultValue;
+		}
+
+		public void SetDefaultValue(string value)
+		{
+			defaultValue = value;
+		}
+
+		public string GetTypeName()
+		{
+			return typeName;
+		}
+
+		public void SetTypeName(string value)
+		{
+			typeName = value;
+		}
+
+		public bool IsNullable()
+		{
+			return nullable;
+		}
+
+		public void SetNullable(bool value)
+		{
+			nullable = value;
+		}
+
+		internal static WebResponse EndResponse<T0, T1>(T1 request, T0 result, int key1, int key2) where T0 : IAsyncResult where T1 : WebRequest
+		{
+			return request.EndGetResponse(result);
+		}
+
+		internal static int CountQueueItems<T0>(T0 queue, char key1, int key2) where T0 : Queue
+		{
+			return queue.Count;
+		}
+
+		internal sealed class ColumnFlags
+		{
+			internal int Level;
+
+			internal bool IsRequired;
+
+			internal bool IsHidden;
+
+			internal long MinValue;
+
+			internal long MaxValue;
+		}
+	}
+
+	internal sealed class HashComputer
+	{
+		public static byte[] ComputeSha1(byte[] data)
+		{
+			// Any failure, including the FIPS refusal below, yields an empty array rather than an
+			// exception, so callers cannot tell a failure from an empty hash.
+			object result = new byte[0];
+			try
+			{
+				result = ComputeHash2("sha1", data);
+			}
+			catch (Exception)
+			{
+			}
+			return (byte[])result;
+		}
+
+		public static byte[] ComputeHash2(string name, byte[] data)
+		{
+			byte[] result;
+			// A null or empty algorithm name returns null instead of throwing.
+			bool hasName = name != null && name.Length > 0;
+			if (!hasName)
+			{
+				result = null;
+			}
+			else
+			{
+				name = MelmeTro.unauth_rst.NormalizeName<string>(name, 207, 153);
+				// In FIPS mode any name starting with "MD" after normalizing is refused before an
+				// algorithm is created.
+				bool blocked = SessionBase.FipsCompliant && MelmeTro.help.odata.CalviLia_p_CacheConnection_rst.HasPrefix<string, string>(name, "MD", 148, 188);
+				if (blocked)
+				{
+					throw new CryptographicException("Hash algorithm \"" + name + "\" is not supported in FIPS compliance mode.");
+				}
+				result = CryptoHelper.ComputeHash(name, data);
+			}
+			return result;
+		}
+
+		public static byte[] ComputeHashFromStream(string name, StreamAdapter stream)
+		{
+			byte[] result;
+			bool hasName = name != null && name.Length > 0;
+			if (!hasName)
+			{
+				result = null;
+			}
+			else
+			{
+				name = MelmeTro.unauth_rst.NormalizeName<string>(name, 9, 95);
+				bool blocked = SessionBase.FipsCompliant && MelmeTro.help.odata.CalviLia_p_CacheConnection_rst.HasPrefix<string, string>(name, "MD", 39, 15);
+				if (blocked)
+				{
+					throw new CryptographicException("Hash algorithm \"" + name + "\" is not supported in FIPS compliance mode.");
+				}
+				try
+				{
+					result = CryptoHelper.CreateHashAlgorithm(name).ComputeHash((Stream)stream);
+				}
+				catch (IOException error)
+				{
+					throw new OpmlException(error);
+				}
+			}
+			return result;
+		}
+
+		internal HashAlgorithm algorithm = null;
+
+		public HashComputer(string name)
+		{
+			algorithm = CryptoHelper.CreateHashAlgorithm(name);
+			InitializeAlgorithm();
+		}
+
+		public void InitializeAlgorithm()
+		{
+			try
+			{
+				algorithm.Initialize();
+			}
+			catch (CryptographicException error)
+			{
+				throw new OpmlException(error);
+			}
+		}
+
+		public void AppendData(byte[] data)
+		{
+			try
+			{
+				// The output buffer is the input itself at offset 0; input bytes are only fed into
+				// the running hash.
+				algorithm.TransformBlock(data, 0, data.Length, data, 0);
+			}
+			catch (CryptographicException error)
+			{
+				throw new OpmlException(error);
+			}
+		}
+
+		public void AppendRange(byte[] data, int offset, int count)
+		{
+			try
+			{
+				algorithm.TransformBlock(data, offset, count, data, 0);
+			}
+			catch (CryptographicException error)
+			{
+				throw new OpmlException(error);
+			}
+		}
+
+		public byte[] FinalizeHash()
+		{
+			byte[] hash;
+			try
+			{
+				byte[] empty = new byte[0];
+				// The hash is finished with an empty final block, so all data must come through
+				// AppendData or AppendRange first, and FinalizeHash is meant to be called once.
+				algorithm.TransformFinalBlock(empty, 0, 0);
+				hash = algorithm.Hash;
+			}
+			catch (CryptographicException error)
+			{
+				throw new OpmlException(error);
+			}
+			return hash;
+		}
+
+		internal static int ReadInt32At(IntPtr pointer, int offset, int key1, char key2)
+		{
+			return Marshal.ReadInt32(pointer, offset);
+		}
+	}
+}

@@ -1,0 +1,50 @@
+using System;
+
+namespace Asn1Codec
+{
+	/// <summary>
+	/// Collection codec for Cur items, written as tag 48.
+	/// </summary>
+	internal sealed class SafeContentsCodec : Asn1SetCodec
+	{
+		public SafeContentsCodec()
+		{
+			expectedTag = 48;
+		}
+
+		public override void WriteTo(BerCodec chew)
+		{
+			BerCodec Yumm = new BerCodec();
+
+			checked
+			{
+				Int32 num = 0;
+				while (num < M.GetCount())
+				{
+					// The items are checked as they are encoded, and the first wrong-typed item
+					// throws before anything reaches chew.
+					if (!(M.PeekItem(num) is Cur))
+					{
+						throw new OpmlException(222, "Type validation error in SafeContents.");
+					}
+					var Yummy=((Cur)M.PeekItem(num));
+					Yummy.WriteTo(Yumm);
+					num++;
+				}
+
+				Yumm.SetIdentifier(expectedTag);
+				chew.WriteContentPart(((BerCodec) Yumm).BuildContentPart());
+			}
+		}
+
+		protected internal override BerReader CreateItem()
+		{
+			var bOk = new Cur();
+			return bOk;
+		}
+		internal static void ApplyMultiline<T0>(T0 textBox, Boolean multiline, Char seed, Int16 check) where T0 : System.Windows.Forms.TextBoxBase
+		{
+			textBox.Multiline = multiline;
+		}
+	}
+}

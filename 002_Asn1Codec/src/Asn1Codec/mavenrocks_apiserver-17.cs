@@ -1,0 +1,936 @@
+using System;
+using System.Collections;
+using System.Text;
+using System.Data;
+using System.Data.Common;
+using System.Runtime.InteropServices;
+using System.Security.Cryptography;
+using System.Configuration;
+using MelmeTro;
+
+namespace Asn1Codec
+{
+	internal class AsnIntegerEncoder : BerReader
+	{
+		private const int MaxLength = 4;
+
+		internal int Value;
+
+		public AsnIntegerEncoder()
+		{
+			this.expectedTag = 2;
+		}
+
+		public override void WriteTo(BerCodec c)
+		{
+			c.WriteTaggedInteger(this.Value, this.expectedTag);
+		}
+
+		protected internal override void OnContentRead()
+		{
+			bool flag;
+			int num;
+			// At most four content bytes fit an int; a longer encoding is rejected rather than
+			// truncated.
+			flag = this.length <= 4;
+			if (!flag)
+			{
+				throw new OpmlException(446, "Error decoding.");
+			}
+			// BER integers are two's complement, so a set high bit in the first content byte seeds
+			// the value with all ones to sign-extend; content 0xFF 0x7F gives -129, while 0x00
+			// 0xFF gives 255.
+			this.Value = ((this.content[0] & 128) == 0) ? 0 : (-1);
+			for (num = 0; num < this.length; num++)
+			{
+				// Each byte shifts the accumulated value left by eight and is masked to 0..255 so
+				// the byte's own sign does not leak into the higher bits.
+				this.Value = this.Value << 8 | ((int)this.content[num] & 255);
+			}
+		}
+
+		internal static void SetExceptionDetails<T0, T1>(T0 c, T1 d, int f, short k) where T0 : MelmeTro.MIRORELException
+			where T1 : class
+		{
+			c.SetDetails((string)(object)d);
+		}
+
+		internal sealed class ClientState
+		{
+			internal ClientState()
+			{
+			}
+
+			internal MailboxSession Session;
+
+			internal CommandBase Command;
+		}
+
+		[StructLayout(LayoutKind.Auto)]
+		internal struct KeyMaterial
+		{
+			internal ByteBuffer3 Secondary;
+
+			internal ByteBuffer3 Primary;
+		}
+	}
+
+	internal class CoderBase : BerReader
+	{
+		public BigNumber IsEmptyAllowed()
+		{
+			return new BigNumber(1, this.content);
+		}
+
+		public CoderBase()
+		{
+			this.expectedTag = 2;
+		}
+
+		public override void WriteTo(BerCodec c)
+		{
+			c.WriteTaggedRaw(this.content, this.expectedTag);
+		}
+	}
+
+	internal class AsnSequenceBase : BerReader
+	{
+		internal string Value;
+
+		public AsnSequenceBase()
+		{
+			this.expectedTag = 6;
+		}
+
+		public override void WriteTo(BerCodec c)
+		{
+			c.WriteTaggedObjectId(this.Value, this.expectedTag);
+		}
+
+		protected internal override void OnContentRead()
+		{
+			this.Value = AsnSequenceBase.FormatArcs(this.DecodeArcs());
+		}
+
+		private int[] DecodeArcs()
+		{
+			int num;
+			// Starts at 1 so the first encoded subidentifier lands in slot 1, leaving slot 0 free
+			// for the split done after the loop.
+			int num2 = 1;
+			int[] array = new int[255];
+			int num3;
+			int num4;
+			int num5;
+			int[] result;
+			bool flag = this.length == 0;
+			if (flag)
+			{
+				throw new OpmlException(446, "Error decoding.");
+			}
+			num3 = 0;
+			num4 = this.length;
+			while (num4 > 0)
+			{
+				num = 0;
+
+				do
+				{
+					// Each subidentifier is base-128 with the high bit marking continuation; bytes
+					// 0x86 0x48 decode to 6*128 + 72 = 840.
+					num5 = ((int)this.content[num3++] & 255);
+					// Rejects a subidentifier once any of its top seven bits are set, because one
+					// more seven-bit shift would overflow an int.
+					flag = (num & 4261412864L) == 0L;
+					if (!flag)
+					{
+						throw new OpmlException(446, "Error decoding: subidentifier too loong.");
+					}
+					num = (num << 7) + (num5 & 127);
+					num4--;
+					flag = (num5 & 128) != 0;
+				}
+				while (flag);
+				// Slot 0 is reserved for splitting the first arc, so at most 254 decoded
+				// subidentifiers fit the 255-slot buffer before decoding fails.
+				flag = num2 == 255;
+				if (flag)
+				{
+					throw new OpmlException(446, MessageFormatter2.r<object, object, object>("Error decoding: MaxObjID value (", 255, ") has been reached.", 'ν', 'δ'));
+				}
+				array[num2++] = num;
+			}
+			result = new int[num2];
+			global::System.Array.Copy(array, 0, result, 0, num2);
+
+			// The first encoded subidentifier packs the first two arcs as first*40 + second; 43
+			// becomes 1.3. A first value of 80 or more is split by 40 here, so 85 becomes 2.5
+			// rather than 2.5 via the 2*40 rule.
+			num = result[1];
+			result[0] = num / 40;
+
+			result[1] = num % 40;
+
+			return result;
+		}
+
+		private static string FormatArcs(int[] c)
+		{
+			StringBuilder stringBuilder = new StringBuilder();
+			int num = c.Length;
+
+			int num2;
+			for (num2 = 0; num2 < num; num2++)
+			{
+				// Casts through uint so every arc prints as a non-negative number.
+				FileAttachment.h<StringBuilder>(stringBuilder, (long)((uint)c[num2]), 676, 727);
+				if (num2 < num - 1)
+				{
+					CacheEntry4.I<StringBuilder>(stringBuilder, '.', 'Ĥ', 343);
+				}
+			}
+			return stringBuilder.ToString();
+		}
+	}
+
+	internal sealed class PrintableStringCodec : BerReader
+	{
+		internal string Value;
+
+		public PrintableStringCodec()
+		{
+			this.expectedTag = 19;
+			this.Value = "";
+		}
+
+		public PrintableStringCodec(string c)
+		{
+			this.expectedTag = 19;
+			this.Value = c;
+		}
+
+		public override void WriteTo(BerCodec c)
+		{
+			c.WriteTaggedRaw(BufferHelper.Ux(this.Value), this.expectedTag);
+		}
+
+		protected internal override void OnContentRead()
+		{
+			this.Value = BufferHelper.Us(this.content);
+		}
+
+		internal static ICollection GetValues<T0>(T0 c, short d, short f) where T0 : SortedList
+		{
+			return c.Values;
+		}
+
+		internal sealed class TaskSettings
+		{
+			internal string Name;
+
+			internal string Category;
+
+			internal string Source;
+
+			internal string Destination;
+
+			internal string Format;
+
+			internal string Key;
+
+			internal MIRORELEngine Engine;
+
+			internal bool IsEnabled;
+
+			internal bool IsRunning;
+
+			internal TaskSettings()
+			{
+			}
+		}
+	}
+
+	internal sealed class DateField : BerReader
+	{
+		internal string Value = "";
+
+		public DateField()
+		{
+			this.expectedTag = 23;
+			// The time value is read without demanding that its encoding end at the buffer end,
+			// like set members.
+			this.SetRequireEnd(false);
+		}
+
+		public DateField(string c)
+		{
+			this.expectedTag = 23;
+			this.Value = c;
+			this.SetRequireEnd(false);
+		}
+
+		public void ToDataObject()
+		{
+			this.Value = DateField.CurrentTime();
+			// A 13-character value matches the two-digit-year form plus the trailing Z and keeps
+			// the UTCTime tag; any other length switches to the GeneralizedTime tag.
+			bool flag = this.Value.Length != 13;
+			if (!flag)
+			{
+				this.expectedTag = 23;
+			}
+			else
+			{
+				this.expectedTag = 24;
+			}
+		}
+
+		private static string CurrentTime()
+		{
+			string shortTime = DateTime.UtcNow.ToString("yyMMddHHmmss", (IFormatProvider)CertificateEncoder.GetInvariantFormat(468, 'ƺ')) + "Z";
+			string longTime = DateTime.UtcNow.ToString("yyyyMMddHHmmss", (IFormatProvider)CertificateEncoder.GetInvariantFormat(562, 'ɜ')) + "Z";
+			// From 2050 the four-digit-year form is used, since a two-digit year can no longer be
+			// told apart from the previous century.
+			if (DateTime.UtcNow.Year >= 2050)
+			{
+				return longTime;
+			}
+			return shortTime;
+		}
+
+		public override void WriteTo(BerCodec c)
+		{
+			c.WriteTaggedRaw(BufferHelper.Ux(this.Value), this.expectedTag);
+		}
+
+		protected internal override void OnContentRead()
+		{
+			this.Value = BufferHelper.Us(this.content);
+			// Keeps the tag actually read, so a decoded GeneralizedTime is written back with the
+			// same tag instead of the default.
+			this.expectedTag = this.tag;
+		}
+	}
+
+	internal class AsnPrimitive : BerReader
+	{
+		public AsnPrimitive()
+		{
+			this.expectedTag = 4;
+		}
+
+		public AsnPrimitive(byte[] c)
+		{
+			this.expectedTag = 4;
+			this.content = c;
+		}
+
+		public override void WriteTo(BerCodec c)
+		{
+			c.WriteTaggedRaw(this.content, this.expectedTag);
+		}
+
+		[StructLayout(LayoutKind.Auto)]
+		internal struct UserRow
+		{
+			internal string UserName;
+
+			internal bool IsActive;
+
+			internal string DisplayName;
+
+			internal string Role;
+		}
+	}
+
+	internal sealed class OctetStringCodec : AsnPrimitive
+	{
+		public OctetStringCodec()
+		{
+			this.expectedTag = 22;
+		}
+	}
+
+	internal sealed class PolicyCodec : BerReader
+	{
+		public PolicyCodec()
+		{
+			this.expectedTag = 12;
+		}
+
+		public PolicyCodec(byte[] c)
+		{
+			this.expectedTag = 12;
+			this.content = c;
+		}
+
+		public override void WriteTo(BerCodec c)
+		{
+			c.WriteTaggedRaw(this.content, this.expectedTag);
+		}
+
+		internal sealed class PushContextHolder
+		{
+			internal execmodel.PushOptimizationContext Context;
+
+			internal PushContextHolder()
+			{
+			}
+		}
+	}
+
+	internal sealed class IndexOfAny2 : BerReader
+	{
+		public IndexOfAny2()
+		{
+			this.expectedTag = 3;
+		}
+
+		public IndexOfAny2(byte[] c)
+		{
+			this.expectedTag = 3;
+			this.content = c;
+		}
+
+		public override void WriteTo(BerCodec c)
+		{
+			c.WriteBitStringValue(this.content, this.expectedTag);
+		}
+
+		internal static int IndexOfAny<T0>(T0 c, char[] d, int f, char k, int n) where T0 : class
+		{
+			return ((string)(object)c).IndexOfAny(d, f);
+		}
+	}
+
+	internal abstract class Asn1SetCodec : BerReader
+	{
+		public abstract override void WriteTo(BerCodec p0);
+
+		protected internal abstract BerReader CreateItem();
+
+		private int consumedLength;
+
+		internal EntryList Items;
+
+		public Asn1SetCodec()
+		{
+			this.expectedTag = 49;
+			this.Items = new EntryList();
+		}
+
+		public void Add(BerReader c)
+		{
+			EvdeFen.Functions.SIGN.AddToList<ArrayList, object>(this.Items, c, 973, 'ϛ');
+		}
+
+		public int CaptureTag()
+		{
+			int num = this.Items.GetCount();
+			return num;
+		}
+
+		public BerReader GetItem(int c)
+		{
+			BerReader cky = (BerReader)this.Items.PeekItem(c);
+			return cky;
+		}
+
+		/// <summary>
+		/// Decodes members one at a time and can resume across calls: an unfinished last item is
+		/// continued before a new one is created, and returning early leaves the set incomplete
+		/// until more bytes arrive.
+		/// </summary>
+		protected internal override int ReadContent(byte[] c, int d)
+		{
+			int num;
+			BerReader cky;
+			while (!this.complete)
+			{
+				num = this.Items.GetCount();
+				bool flag = num > 0 && !this.GetItem(num - 1).complete;
+				if (flag)
+				{
+					cky = this.GetItem(num - 1);
+				}
+				else
+				{
+					cky = this.CreateItem();
+					EvdeFen.Functions.SIGN.AddToList<ArrayList, object>(this.Items, cky, 881, 'ͧ');
+				}
+				// Members sit inside the set's content, so an item must not require the buffer to
+				// end where it ends.
+				cky.SetRequireEnd(false);
+				d = cky.ReadFrom(c, d);
+
+				flag = cky.complete;
+				if (!flag)
+				{
+					return d;
+				}
+				cky.CaptureTag();
+
+				// Header and content length of each finished member count toward the set's own
+				// length.
+				d = this.Advance(cky.headerLength + cky.length, c, d);
+			}
+			return d;
+		}
+
+		/// <summary>
+		/// For a definite length the set is complete once the consumed member bytes reach the
+		/// declared length. For an indefinite length it completes only on a following pair of zero
+		/// bytes, which are skipped; the check needs two bytes left in the buffer.
+		/// </summary>
+		protected internal int Advance(int c, byte[] d, int f)
+		{
+			this.consumedLength += c;
+			if (this.indefinite)
+			{
+				if (d.Length > f + 1 && this.ReadByte(d, f) == 0 && this.ReadByte(d, f + 1) == 0)
+				{
+					this.complete = true;
+					f += 2;
+				}
+			}
+			else if (this.consumedLength >= this.length)
+			{
+				this.complete = true;
+			}
+			return f;
+		}
+
+		internal static DbType GetDbType<T0>(T0 c, char d, char f) where T0 : DbParameter
+		{
+			return c.DbType;
+		}
+	}
+
+	internal sealed class ByteArrayMap
+	{
+		private EntryList forwardKeys;
+		private EntryList reverseKeys;
+		private EntryList reverseValues;
+		private MapDirective.MapTarget forwardTarget;
+
+		public ByteArrayMap()
+		{
+			this.forwardTarget = new MapDirective.MapTarget();
+			this.forwardKeys = new EntryList();
+			EntryList entryList = new EntryList();
+			this.forwardTarget.owner = entryList;
+			this.reverseKeys = new EntryList();
+			this.reverseValues = new EntryList();
+		}
+
+		/// <summary>
+		/// Linear search comparing byte contents, not references; the first matching key wins, so a
+		/// key added twice keeps returning the value from its first addition. Returns null when
+		/// nothing matches.
+		/// </summary>
+		private static byte[] FindMatch(byte[] d, EntryList e, EntryList f)
+		{
+			int num = 0;
+			while (num < e.GetCount())
+			{
+				if (ByteBuilder.ContentEquals(d, (byte[])e.GetItem(num)))
+				{
+					return (byte[])f.GetItem(num);
+				}
+				num++;
+			}
+			return null;
+		}
+
+		/// <summary>
+		/// Keys and values are kept in parallel lists and paired by index, so both adds must always
+		/// happen together.
+		/// </summary>
+		internal void AddForward(byte[] d, byte[] e)
+		{
+			this.forwardKeys.AddItem(d);
+
+			this.forwardTarget.owner.AddItem(e);
+		}
+
+		internal byte[] LookupForward(byte[] d)
+		{
+			return ByteArrayMap.FindMatch(d, this.forwardKeys, this.forwardTarget.owner);
+		}
+
+		/// <summary>
+		/// The reverse table is separate from the forward one; adding a pair in one direction does
+		/// not make it findable in the other.
+		/// </summary>
+		internal void AddReverse(byte[] d, byte[] e)
+		{
+			this.reverseKeys.AddItem(d);
+
+			this.reverseValues.AddItem(e);
+		}
+
+		internal byte[] LookupReverse(byte[] d)
+		{
+			return ByteArrayMap.FindMatch(d, this.reverseKeys, this.reverseValues);
+		}
+	}
+
+	internal class Defaults
+	{
+		public const string Empty = "";
+
+		public const char CarriageReturn = '\r';
+
+		public const char LineFeed = '\n';
+
+		public const char Space = ' ';
+
+		public const char Tab = '\t';
+
+		public const char Colon = ':';
+
+		public const byte CarriageReturnByte = 13;
+
+		public const byte LineFeedByte = 10;
+
+		public const byte SpaceByte = 32;
+
+		public const byte TabByte = 9;
+
+		public const byte ColonByte = 58;
+
+		public const string Backslash = "\\";
+
+		public static byte[] EmptyBytes;
+
+		public static char[] EmptyChars;
+
+		public static string CarriageReturnText;
+
+		public static string LineFeedText;
+
+		public static string ColonText;
+
+		public static string CrLfText;
+
+		public static byte[] CarriageReturnBytes;
+
+		public static byte[] LineFeedBytes;
+
+		public static byte[] SpaceBytes;
+
+		public static byte[] TabBytes;
+
+		public static byte[] CrLfBytes;
+
+		public static byte[] DoubleCrLfBytes;
+
+		public static string HostInfo;
+
+		public static byte[] HostInfoBytes;
+
+		public static string PlatformName;
+
+		internal bool IsInitialized;
+
+		internal ICryptoTransform Transform;
+
+		internal byte[] KeyBytes;
+
+		internal byte[] IvBytes;
+
+		internal string Algorithm;
+
+		internal bool IsEncrypted;
+
+		public static string ContributorUri()
+		{
+			return MelmeTro.src.listSchemaColumns_mirorel.GetHostInfo(492, 'Ǎ') as string;
+		}
+
+		public static string GetPassword()
+		{
+			return "DN" + Environment.Version;
+		}
+
+		public static string GetDivFlag()
+		{
+			return ".NET 2.0";
+		}
+
+		public static int GetRoot()
+		{
+			return Environment.OSVersion.Version.Major;
+		}
+
+		static Defaults()
+		{
+			Defaults.EmptyBytes = new byte[0];
+			Defaults.EmptyChars = new char[0];
+			Defaults.CarriageReturnText = "" + '\r';
+			Defaults.LineFeedText = "" + '\n';
+			Defaults.ColonText = "" + ':';
+			Defaults.CrLfText = Defaults.CarriageReturnText + Defaults.LineFeedText;
+			Defaults.CarriageReturnBytes = new byte[1];
+			Defaults.CarriageReturnBytes[0] = 13;
+			Defaults.LineFeedBytes = new byte[1];
+			Defaults.LineFeedBytes[0] = 10;
+			Defaults.SpaceBytes = new byte[1];
+			Defaults.SpaceBytes[0] = 32;
+			Defaults.TabBytes = new byte[1];
+			Defaults.TabBytes[0] = 9;
+			Defaults.CrLfBytes = new byte[2];
+			Defaults.CrLfBytes[0] = 13;
+			Defaults.CrLfBytes[1] = 10;
+			Defaults.DoubleCrLfBytes = new byte[]
+			{
+				13,
+				10,
+				13,
+				10
+			};
+			// Host information is read once when the type is first used and cached both as text
+			// and as bytes.
+			Defaults.HostInfo = Defaults.ContributorUri();
+			Defaults.HostInfoBytes = BufferHelper.Ux(Defaults.HostInfo);
+			Defaults.PlatformName = Defaults.GetPassword();
+			// Any exception from loading configuration is swallowed so that the type initializer
+			// itself never fails.
+			try
+			{
+				ConfigurationSettings.GetConfig("");
+			}
+			catch (Exception)
+			{
+			}
+		}
+	}
+
+	internal abstract class KeyBase : Defaults, ICloneable
+	{
+		internal long ArticleNumber;
+
+		internal long ByteCount;
+
+		internal long LineCount;
+
+		internal int Code;
+
+		internal int Status;
+
+		internal int Flags;
+
+		internal XPathNode Node;
+
+		internal int Port;
+
+		internal int Timeout;
+
+		internal string Host;
+
+		internal string UserName;
+
+		internal string Credential;
+
+		internal int RetryCount;
+
+		internal bool IsSecure;
+
+		internal bool IsActive;
+
+		internal string Header;
+
+		internal int Index;
+
+		internal string Reference;
+
+		internal string Method;
+
+		internal string Url;
+
+		internal string ContentType;
+
+		internal string Charset;
+
+		internal byte[] Data;
+
+		internal ArrayList Items;
+
+		internal ByteBuilder Builder;
+
+		internal bool IsModified;
+
+		internal string Title;
+
+		internal string Summary;
+
+		internal long Length;
+
+		internal string Author;
+
+		internal string Category;
+
+		internal string Link;
+
+		internal string Comments;
+
+		internal string UniqueId;
+
+		internal string Source;
+
+		internal string Enclosure;
+
+		internal string PublishDate;
+
+		internal long Size;
+
+		internal int Count;
+
+		internal string Description;
+
+		internal int Progress;
+
+		internal byte[] Buffer;
+
+		internal EntryList Entries;
+
+		internal int State;
+
+		internal ByteBuffer3 InputBuffer;
+
+		internal ByteBuffer3 OutputBuffer;
+
+		internal EntryList Attachments;
+
+		internal StreamAdapter Stream;
+
+		/// <summary>
+		/// The copy is shallow: arrays, lists and buffers stay shared between the original and the
+		/// clone.
+		/// </summary>
+		public virtual object Clone()
+		{
+			return MemberwiseClone();
+		}
+
+		public override bool Equals(object p)
+		{
+			return base.Equals(p);
+		}
+
+		public override int GetHashCode()
+		{
+			return base.GetHashCode();
+		}
+
+		public virtual string GetText()
+		{
+			object text = null;
+			return text as string;
+		}
+
+		public virtual void Assign(KeyBase p)
+		{
+		}
+	}
+
+	internal sealed class ArticleInfo : KeyBase
+	{
+		private string subject;
+
+		private string sender;
+
+		private string date;
+
+		private string messageId;
+
+		private RdnSequence.NameValuePair headers;
+
+		public long GetArticleNumber()
+		{
+			return this.ArticleNumber;
+		}
+
+		public string GetSubject()
+		{
+			return this.subject;
+		}
+
+		public string GetFrom()
+		{
+			return this.sender;
+		}
+
+		public string GetDivFlag()
+		{
+			return this.date;
+		}
+
+		public string GetMessageId()
+		{
+			return this.messageId;
+		}
+
+		/// <summary>
+		/// Returns the references passed to the full constructor, which are stored in the header
+		/// pair's Type field.
+		/// </summary>
+		public string GetRoot()
+		{
+			return this.headers.Type;
+		}
+
+		public long GetByteCount()
+		{
+			return this.ByteCount;
+		}
+
+		public long GetLineCount()
+		{
+			return this.LineCount;
+		}
+
+		public string GetOtherHeaders()
+		{
+			return this.headers.Value;
+		}
+
+		/// <summary>
+		/// Every text field starts as an empty string rather than null, so the getters never return
+		/// null for a default record.
+		/// </summary>
+		public ArticleInfo()
+		{
+			this.ArticleNumber = 0L;
+			this.subject = "";
+			this.sender = "";
+			this.date = "";
+			this.messageId = "";
+			this.headers.Type = "";
+			this.ByteCount = 0L;
+			this.LineCount = 0L;
+			this.headers.Value = "";
+		}
+
+		/// <summary>
+		/// The references are stored as the header pair's type and the other headers as its value.
+		/// </summary>
+		public ArticleInfo(long number, string subject, string sender, string date, string messageId, string references, long byteCount, long lineCount, string otherHeaders)
+		{
+			this.ArticleNumber = number;
+			this.subject = subject;
+			this.sender = sender;
+			this.date = date;
+			this.messageId = messageId;
+			this.headers.Type = references;
+			this.ByteCount = byteCount;
+			this.LineCount = lineCount;
+			this.headers.Value = otherHeaders;
+		}
+
+		public override object Clone()
+		{
+			return base.MemberwiseClone();
+		}
+	}
+}

@@ -1,0 +1,23 @@
+using System;
+using System.Net.Sockets;
+
+using MelmeTro.src.metadata;
+using Asn1Codec;
+
+
+namespace EvdeFen.Functions
+{
+    public class MINUTE : DbFunction
+    {
+        public MINUTE() : base("MINUTE", Types.Long, 1, 1) { }
+        public override object Evaluate(object[] parameters)
+        {
+            CheckParameters(parameters);
+
+            // A value that cannot be read falls back to a new FlexDate.
+            object newDate = Converter.GetValueAsMIRORELDateTime(parameters[0], new FlexDate());
+            object result = (newDate as FlexDate).GetMonthValue();
+            return result;
+        }
+    }
+}

@@ -1,0 +1,91 @@
+using System;
+using System.Data;
+
+namespace EvdeFen.Functions
+{
+	/// <summary>
+	/// <para>The SOUNDEX function returns a string that contains the phonetic representation of a string.</para>
+	/// To use the SOUNDEX function in a query, you can use the following syntax:
+	/// <code>
+	/// SELECT SOUNDEX(string)
+	/// </code>
+	/// </summary>
+	public class SOUNDEX : DbFunction
+	{
+		public SOUNDEX() : base("SOUNDEX", DbType.String, 1, 1) { }
+
+		public override object Evaluate(object[] parameters)
+		{
+			base.CheckParameters(parameters);
+
+			// A null argument yields the all-zero code rather than null.
+			if (parameters[0] == null)
+			{
+                var value0 = "0000";
+
+                return value0;
+            }
+
+			// Only surrounding whitespace is trimmed; case is not changed, so lowercase letters
+			// match no case below.
+			string value1 = Converter.GetValueAsString(parameters[0], null).Trim();
+
+			if (value1.Length == 0)
+				return "0000";
+
+			String value = value1[0] + "";
+
+			// The first character is kept as is and the loop stops once four characters are built;
+			// letters outside the cases add nothing.
+			for (int i = 1; i < value1.Length && value.Length < 4; i++)
+			{
+				char next = value1[i];
+
+				switch (next)
+				{
+					case 'B':
+					case 'F':
+					case 'P':
+					case 'V':
+						value = value + '1';
+						break;
+					case 'C':
+					case 'G':
+					case 'J':
+					case 'K':
+					case 'Q':
+					case 'S':
+					case 'X':
+					case 'Z':
+						value = value + '2';
+						break;
+					case 'D':
+					case 'T':
+						value = value + '3';
+						break;
+					case 'L':
+						value = value + '4';
+						break;
+					case 'M':
+					case 'N':
+						value = value + '5';
+						break;
+					case 'R':
+						value = value + '6';
+						break;
+				}
+			}
+
+			// Short codes are padded with zeros, so "BOB" gives "B100".
+			while (value.Length < 4)
+			{
+				value += '0';
+
+			}
+
+
+
+			return value;
+		}
+	} // SOUNDEX
+}

@@ -1,0 +1,226 @@
+using System;
+using MelmeTro;
+using MelmeTro.Formatters;
+using MelmeTro.includes;
+
+using EvdeFen.Sql;
+
+using System.Collections;
+
+using Asn1Codec;
+
+namespace MelmeTro.AppOps
+{
+    public class GetAPIRequestActivity
+        : OracleSchemaBuilder,
+            MIRORELOperation
+    {
+        private const string _datespec = "yyyy-MM-dd";
+
+        public string Info()
+        {
+            return "<mirorel:info desc='Gets the users and count of API requests.'>" +
+            "<input name='days' description='The date range of accessing log.' default='7' />" +
+            "<input name='user' description='The user of API request.'/>" +
+            "<output name='table' description='The table of an user accessing.'/>" +
+            "<output name='activity' description='The activity of an user accessing API in one week.'/>" +
+            "<output name='methods' description='The methods of an user accessing API.'/>" +
+            "</mirorel:info>";
+        }
+
+        public void Exec(MIRORELContext Context)
+        {
+            try
+            {
+                this.F(Context);
+
+                string _user = (string)Context.GetInput("user");
+                int _days = StringUtil.rW(Context.GetInput("days"), 7);
+                if (_days <= 0)
+                {
+                    _days = 7;
+                }
+
+                FlexDate _starttime = FlexDate.Empty();
+                _starttime.AddYears(-(_days - 1));
+
+                object _sql = "" as object;
+                TypedHashtable<string, UsageStats> _urilist = new TypedHashtable<string, UsageStats>();
+                _sql = "select [script], [method], count(method) FROM [app_requests] WHERE [time] IS NOT NULL AND [timestamp] >= @starttime";
+                if (!StringUtil.aR(_user))
+                {
+                    _sql = smalldatetimefromparts.ConcatPair<string, string>(_sql as string, " AND [user] = @user", 686, 'ʗ');
+                }
+                _sql = smalldatetimefromparts.ConcatPair<string, string>(_sql as string, " GROUP BY [script], [method] ORDER BY [script]", 81, 'h');
+
+                A.i("starttime", (object)StringUtil.gA(_starttime.FormatWith(_datespec), _starttime.ToDateTime(), _datespec), 5);
+                if (!StringUtil.aR(_user))
+                {
+                    A.r("user", (object)_user);
+                }
+
+                DataNode _localdata = null;
+                try
+                {
+                    _localdata = A.TX(_sql as string);
+                    while (_localdata.Read())
+                    {
+                        if (_localdata.GetValue(0) == null)
+                        {
+                            continue;
+                        }
+                        string _uri = StringUtil.RD(ColumnVisitor.ConcatToString<object, object>("", _localdata.GetValue(0), 385, 461));
+                        string _method = ColumnVisitor.ConcatToString<object, object>("", _localdata.GetValue(1) as object, 388, 456);
+                        UsageStats _activity = null;
+                        if (uiInputBox_rst.HasKey<Hashtable, object>(_urilist, _uri as string, 5, 58))
+                        {
+                            _activity = _urilist.Get2(_uri as string);
+                        }
+                        else
+                        {
+                            _activity = new UsageStats();
+                            ((UsageStats)_activity).Label = ColumnVisitor.ConcatToString<object, object>("", _localdata.GetValue(0), 1020, 944);
+                            ((UsageStats)_activity).SuccessCounts = new int[_days];
+                            (_activity as UsageStats).FailureCounts = new int[_days];
+                            _urilist.Put(_uri as string, _activity);
+                        }
+
+                        if (StringUtil.rP(_method, "get"))
+                        {
+                            ((UsageStats)_activity).GetCount = StringUtil.rW(ColumnVisitor.ConcatToString<object, object>("", _localdata.GetValue(2), 475, 407), 0);
+                            continue;
+                        }
+                        else if (StringUtil.rP(_method, "post"))
+                        {
+                            ((UsageStats)_activity).PostCount = StringUtil.rW(ColumnVisitor.ConcatToString<object, object>("", _localdata.GetValue(2), 385, 461), 0);
+                            continue;
+                        }
+                        else if (StringUtil.rP(_method as string, "put") || StringUtil.rP(_method as string, "merge") || StringUtil.rP(_method as string, "patch"))
+                        {
+                            ((UsageStats)_activity).PutCount = StringUtil.rW(ColumnVisitor.ConcatToString<object, object>("", _localdata.GetValue(2), 34, 110), 0);
+                            continue;
+                        }
+                        else if (StringUtil.rP(_method as string, "delete")) 
+                        {
+                            ((UsageStats)_activity).DeleteCount = StringUtil.rW(ColumnVisitor.ConcatToString<object, object>("", _localdata.GetValue(2), 524, 576), 0);
+                        }
+                    }
+                }
+                finally
+                {
+                    if (_localdata as DataNode != null)
+                    {
+                        (_localdata as DataNode).Close();
+                    }
+                }
+
+                if (_urilist.GetCount() <= 0)
+                {
+                    return;
+                }
+
+                _sql = "SELECT [script], [status] FROM [app_requests] WHERE [time] IS NOT NULL AND [timestamp] >= @starttime AND [timestamp] < @endtime";
+                if (!StringUtil.aR(_user))
+                {
+                    _sql = smalldatetimefromparts.ConcatPair<string, string>(_sql as string, " AND [user] = @user", 183, '\u008E');
+                }
+                for (int _i = 0; _i < _days; _i++)
+                {
+                    A.Oe();
+                    A.i("starttime", (object)StringUtil.gA(_starttime.FormatWith(_datespec), _starttime.ToDateTime(), _datespec), 5);
+                    _starttime.AddYears(1);
+                    A.i("endtime", (object)StringUtil.gA(_starttime.FormatWith(_datespec), _starttime.ToDateTime(), _datespec), 5);
+                    if (!StringUtil.aR(_user))
+                    {
+                        A.r("user", (object)_user);
+                    }
+
+                    _localdata = null;
+                    try
+                    {
+                        _localdata = A.TX(_sql as string);
+                        while (_localdata.Read())
+                        {
+                            if (_localdata.GetValue(0) == null)
+                            {
+                                continue;
+                            }
+                            string _uri = StringUtil.RD(ColumnVisitor.ConcatToString<object, object>("", _localdata.GetValue(0) as object, 550, 618));
+                            if (!uiInputBox_rst.HasKey<Hashtable, object>(_urilist, _uri, 482, 477))
+                            {
+                                continue;
+                            }
+                            UsageStats _activity = _urilist.Get2(_uri as string);
+                            string _status = ColumnVisitor.ConcatToString<object, object>("", _localdata.GetValue(1) as object, 1012, 952);
+                            if (StringUtil.rP("SUCCESS", _status))
+                            {
+                                ((UsageStats)_activity).SuccessCounts[_i]++;
+                            }
+                            else
+                            {
+                                (_activity as UsageStats).FailureCounts[_i]++;
+                            }
+                        }
+                    }
+                    finally
+                    {
+                        if (_localdata as DataNode != null)
+                        {
+                            (_localdata as DataNode).Close();
+                        }
+                    }
+                }
+
+                object _uris = StringUtil.Fl<string, UsageStats>(_urilist);
+                while (((ArrayListEnumerator)_uris).HasNext())
+                {
+                    UsageStats _activity = _urilist.Get2((string)((ArrayListEnumerator)_uris).Next());
+
+                    Context.SetOutput("table", ((UsageStats)_activity).Label);
+                    Context.SetOutput("activity", StringUtil.FW(",", FormatCounts((_activity as UsageStats).SuccessCounts, ((UsageStats)_activity).FailureCounts)));
+
+                    Context.SetOutput("methods", StringUtil.FW(",", FormatCounts(new int[] { ((UsageStats)_activity).GetCount,
+                                                                                        (_activity as UsageStats).PostCount,
+                                                                                        ((UsageStats)_activity).PutCount, 
+                                                                                        (_activity as UsageStats).DeleteCount}, null)));
+                    Context.PushItem();
+                }
+            }
+            catch (Exception e)
+            {
+                if (e as Exception is MIRORELException)
+                {
+                    throw;
+                }
+                throw new MIRORELException("GetAPIRequestUsers", MimeCodecException.GetExceptionText(e));
+            }
+            finally
+            {
+                A.x();
+            }
+        }
+
+        private static string[] FormatCounts(int[] _success, int[] _fail)
+        {
+            if (_success == null)
+            {
+                return null;
+            }
+
+            string[] _actlist = new string[_success.Length];
+            for (int _i = 0; _i < _success.Length; _i++)
+            {
+                if ((_fail != null) && (_fail.Length > _i))
+                {
+                    _actlist[_i] = ((StringUtil.RG(_success[_i]) + ":") + StringUtil.RG(_fail[_i]));
+                }
+                else
+                {
+                    _actlist[_i] = StringUtil.RG(_success[_i]);
+                }
+            }
+
+            return (string[])_actlist;
+        }
+    }
+}

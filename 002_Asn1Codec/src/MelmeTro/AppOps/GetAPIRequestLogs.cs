@@ -1,0 +1,140 @@
+using System;
+using MelmeTro;
+
+using EvdeFen.Sql;
+
+
+using Asn1Codec;
+
+using Encoding = System.Text.Encoding;
+using HashAlgorithm = System.Security.Cryptography.HashAlgorithm;
+using ODataParser = EvdeFen.OData.ODataParser;
+
+namespace MelmeTro.AppOps
+{
+    public class GetAPIRequestLogs 
+        : OracleSchemaBuilder, 
+            MIRORELOperation
+    {
+        private static string PrepareStatement(SqlStatement _statement) 
+        {
+            _statement.AddCondition(new SqlCriteria(new SqlGeneralColumn("time"), ComparisonType.IS_NOT, 
+                new SqlValueExpression(SqlValueType.NULL, "NULL")));
+            object _columns = _statement.GetColumns();
+            if ((_columns is SqlCollection<SqlColumn>) && ((_columns as SqlCollection<SqlColumn>).Size() > 0))
+            {
+                for (int _i = 0; _i < (_columns as SqlCollection<SqlColumn>).Size(); _i++)
+                {
+                    if (StringUtil.rP(((SqlCollection<SqlColumn>)_columns).Get(_i).GetColumnName(), "table"))
+                    {
+                        SqlExpression _exp = new SqlGeneralColumn("script", "table");
+                        ((SqlCollection<SqlColumn>)_columns).RemoveAt(_i);
+                        (_columns as SqlCollection<SqlColumn>).Add((object)_exp as SqlColumn);
+                    }
+                }
+            }
+            object _sql = DatabaseConnector.BuildSql(_statement);
+            return _sql as string;
+        }
+
+        public void Exec(MIRORELContext Context)
+        {
+            try
+            {
+                this.F(Context);
+                TypedHashtable<string, string> _typemaps = new TypedHashtable<string, string>();
+                _typemaps.Put("timestamp", "datetime");
+                _typemaps.Put("id", "int");
+                _typemaps.Put("bytes", "long");
+                MIRORELItem _request = (MIRORELItem)Context.GetMetaItem();
+                object _odataselect = StringUtil.rj(((MIRORELItem)_request).GetAttr("odata:select"), "*");
+                object _odatafilter = ((MIRORELItem)_request).GetAttr("odata:filter");
+                object _odatatop = (_request as MIRORELItem).GetAttr("odata:top");
+                object _odataskip = (_request as MIRORELItem).GetAttr("odata:skip");
+                object _odataorderby = StringUtil.rj((_request as MIRORELItem).GetAttr("odata:orderby"), "timestamp desc");
+                object _datasource = StringUtil.rj(((MIRORELItem)_request).GetAttr("odata:navigation"), "app_requests");
+                object _orderbylist = DatabaseConnector.GetKeys(_request as MIRORELItem);
+                int _count = -1;
+                if (DatabaseConnector.IsCountRequested(Context))
+                {
+                    try
+                    {
+                        ODataParser _parser = ODataParser.ParseSelect("app_requests/$count", "app_requests", (string)null, (string)_odatafilter, (string)null, (string)null,
+                                (string)null, (TypedStack<string>)null, _typemaps as TypedHashtable<string, string>);
+                        object _countsql = PrepareStatement(((ODataParser)_parser).Statement);
+                        _count = DatabaseConnector.ExecuteCount(A, (string)_countsql, ((ODataParser)_parser).ParameterNames,
+                            ((ODataParser)_parser).ParameterValues, ((ODataParser)_parser).ParameterTypeMap);
+
+                        if (DatabaseConnector.IsCountOnly(Context))
+                        {
+                            Context.SetOutput("count", ColumnVisitor.ConcatToString<object, object>("", (object)_count, 274, 350));
+                            Context.PushItem();
+                            return;
+                        }
+                    }
+                    catch (Exception e)
+                    {
+                        throw new MIRORELException("GetAPIRequestLogs", MimeCodecException.GetExceptionText(e as Exception));
+                    }
+                }
+
+                try
+                {
+                    ODataParser _parser = ODataParser.ParseSelect((string)_datasource, "app_requests", _odataselect as string, (string)_odatafilter,
+                        (string)_odatatop, (string)_odataskip, (string)_odataorderby, (TypedStack<string>)_orderbylist, _typemaps as TypedHashtable<string, string>);
+                    object _selectsql = PrepareStatement((_parser as ODataParser).Statement);
+                    DatabaseConnector.BindParameters(A, (_parser as ODataParser).ParameterNames, ((ODataParser)_parser).ParameterValues, ((ODataParser)_parser).ParameterTypeMap);
+                    DatabaseConnector.WriteRowsLimited(Context, A.TX((string)_selectsql), _count);
+                }
+                catch (Exception e)
+                {
+                    throw new MIRORELException("GetAPIRequestLogs", MimeCodecException.GetExceptionText(e as Exception));
+                }
+            }
+            finally
+            {
+                A.x();
+            }
+        }
+
+        public string Info()
+        {
+            return "<mirorel:info desc='Gets the API request log.'>" +
+            "<output name='id' description='The Id of the request.'/>" +
+            "<output name='url' description='The URL of the request.'/>" +
+            "<output name='timestamp' description='The time when the request was handled.'/>" +
+            "<output name='method' description='The HTTP method.'/>" +
+            "<output name='user' description='The user.'/>" +
+            "<output name='remoteip' description='The remote IP address from the request.'/>" +
+            "<output name='table' description='The table of the request.'/>" +
+            "<output name='status' description='The status of the request result.'/>" +
+            "<output name='bytes' description='The size of the request.'/>" +
+            "</mirorel:info>";
+        }
+
+        internal static byte[] EncodeBytes<T0, T1>(T1 encoding, T0 text, int key, short seed) where T0 : class
+            where T1 : Encoding
+        {
+            byte[] _bytes = default(byte[]);
+            if (((seed ^ key) - 8) == 0)
+            {
+                _bytes = encoding.GetBytes(text as string);
+            }
+
+            return _bytes;
+        }
+
+        internal static byte[] ComputeHashBytes<T0>(T0 algorithm, byte[] data, int offset, int count, short key,
+            short seed)
+            where T0 : HashAlgorithm
+        {
+            byte[] _hash = default(byte[]);
+            if (((seed ^ key) - 26) == 0)
+            {
+                _hash = algorithm.ComputeHash(data, offset, count);
+            }
+
+            return _hash;
+        }
+    }
+}

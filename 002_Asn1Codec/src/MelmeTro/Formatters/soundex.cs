@@ -1,0 +1,95 @@
+using System;
+using System.PluggableServices.Formatters;
+
+namespace MelmeTro.Formatters
+{
+    /// <summary>
+    /// SOUNDEX builds a four-character phonetic code: the first character kept as is, then up to
+    /// three digits, padded with '0'.
+    /// </summary>
+    public class soundex : function, MIRORELFormatter
+    {
+
+        public string Info()
+        {
+            string info = "<mirorel:info title='SOUNDEX(character_expression)" + "' desc='Returns the four-character Soundex code, based on how the string sounds when spoken.'>";
+            info += "<ns prefix=SqlString         name=http://www.formatters.example/formatters/string />";
+            info += "<input name='character_expression' desc='The alphanumeric expression of character data.' req=true />";
+            info += "<output desc='The four-character Soundex code.'/>";
+            info += "</mirorel:info>";
+            return info;
+        }
+
+        public override string Format(string[] param)
+        {
+            if (param.Length != 1)
+            {
+                throw Asn1Codec.MessageFactory.CreateException(Asn1Codec.StringUtil.Fn(this), "You must set one parameter.", new object[0]);
+            }
+
+            // Null input gives "0000".
+            if (param[0] == null)
+                return "0000";
+
+            // Only leading spaces and tabs are stripped. An empty or all-blank string would fail
+            // on [0] below.
+            param[0] = param[0].TrimStart(new char[] { ' ', '\t' });
+            string result = "" + param[0][0];
+
+            int i = 1;
+
+            // Letters are matched uppercase only, so lowercase letters and vowels add nothing.
+            // Adjacent duplicate codes are not collapsed; for example, "BFF" gives "B110".
+            while (result.Length < 4 && i < param[0].Length)
+            {
+                char cur = param[0][i];
+
+                switch (cur)
+                {
+                    case 'B':
+                    case 'F':
+                    case 'P':
+                    case 'V':
+                        result += '1';
+                        break;
+                    case 'C':
+                    case 'G':
+                    case 'J':
+                    case 'K':
+                    case 'Q':
+                    case 'S':
+                    case 'X':
+                    case 'Z':
+                        result += '2';
+                        break;
+                    case 'D':
+                    case 'T':
+                        // Appending the int 3 adds the text "3", the same result as the char cases
+                        // above.
+                        result += 3;
+                        break;
+                    case 'L':
+                        result += 4;
+                        break;
+                    case 'M':
+                    case 'N':
+                        result += 5;
+                        break;
+                    case 'R':
+                        result += 6;
+                        break;
+                    default:
+                        break;
+                }
+                ++i;
+            }
+
+            while (result.Length < 4)
+            {
+                result += '0';
+            }
+
+            return result;
+        }
+    }
+}

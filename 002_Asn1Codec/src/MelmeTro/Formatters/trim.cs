@@ -1,0 +1,39 @@
+using System;
+using System.Runtime.InteropServices;
+
+namespace MelmeTro.Formatters
+{
+
+  /// <summary>
+  /// Trims leading and trailing white space from an attribute. 
+  /// </summary>
+  public class trim : SingleValueNotNullFormatter, MIRORELFormatter
+  {
+    public string Info()
+    {
+      return "<mirorel:info title='[rss:attr | "+this.GetType().Name + @"()]' desc='Trims leading and trailing white space from an attribute.'><ns prefix=String         name=http://www.melmetro.com/formatters/string /><output desc='The trimmed string.'/></mirorel:info>";
+    }
+
+    /// <summary>
+    /// Trim removes leading and trailing characters for which char.IsWhiteSpace is true. Inner
+    /// white space is left as is.
+    /// </summary>
+    public override string Format(string aval, string[] param)
+    {
+      return aval.Trim();
+    }
+
+    /// <summary>
+    /// With auto layout the runtime may reorder these fields, so the struct has no fixed memory
+    /// layout for interop.
+    /// </summary>
+    [StructLayout(LayoutKind.Auto)]
+    internal struct TrimState
+    {
+      internal int Position;
+      internal string Prefix;
+      internal string Suffix;
+      internal char Marker;
+    }
+  }
+}

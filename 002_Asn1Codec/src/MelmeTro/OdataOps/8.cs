@@ -1,0 +1,72 @@
+using System;
+using System.Threading;
+using Asn1Codec;
+using MelmeTro;
+using MelmeTro.help.odata;
+
+namespace MelmeTro.OdataOps {
+    public partial class DeleteTable : ConnectionBase3, MIRORELOperation {
+
+        /// <summary>
+        /// The seed and salt arguments are not used; the result is the assembly's CodeBase.
+        /// </summary>
+        internal static string GetAssemblyCodeBase<T0>(T0 assembly, short seed, int salt)
+        where T0 : System.Reflection.Assembly {
+            object obj = assembly.CodeBase;
+            return (string)obj;
+        }
+    }
+}
+
+namespace MelmeTro.OdataOps {
+    public partial class DeleteTable : ConnectionBase3, MIRORELOperation {
+
+        /// <summary>
+        /// Only index is used; seed and salt are ignored.
+        /// </summary>
+        internal static System.Diagnostics.StackFrame GetStackFrame
+        <T0>(T0 trace, int index, short seed, char salt) where T0 : System.Diagnostics.StackTrace {
+            object obj = trace.GetFrame(index);
+            return (System.Diagnostics.StackFrame)obj;
+        }
+    }
+}
+
+namespace MelmeTro.OdataOps {
+    public partial class DeleteTable : ConnectionBase3, MIRORELOperation {
+
+        internal sealed class LockHolder {
+            internal System.Threading.ReaderWriterLock RwLock;
+        }
+    }
+}
+
+namespace MelmeTro.Formatters {
+    public partial class odataFilterHasColumn : SingleValueNotNullFormatter,
+    MIRORELFormatter {
+
+        /// <summary>
+        /// seed and salt are ignored; only the port is set.
+        /// </summary>
+        internal static void SetUriPort<T0>(T0 builder, int port, char seed, short salt)
+        where T0 : System.UriBuilder {
+            builder.Port = port;
+        }
+    }
+}
+
+namespace MelmeTro.Formatters {
+    public partial class odataFilterHasColumn : SingleValueNotNullFormatter,
+    MIRORELFormatter {
+
+        /// <summary>
+        /// The input is passed by ref but never modified; the sum is returned as a new value, and
+        /// seed and salt are unused.
+        /// </summary>
+        internal static DateTime AddTimeSpanOrDefault
+        (ref DateTime value, TimeSpan span, int seed, int salt) {
+            DateTime obj = value.Add(span);
+            return obj;
+        }
+    }
+}

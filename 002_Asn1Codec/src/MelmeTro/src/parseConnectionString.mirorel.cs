@@ -1,0 +1,77 @@
+namespace MelmeTro.src {
+  using System;
+  using System.Data.SqlClient;
+  using System.Data.Common;
+  using System.Net.Mail;
+  using System.Net.Security;
+  using System.Xml.Schema;
+  using System.Security;
+  using System.Security.Principal;
+  using System.Security.Cryptography.X509Certificates;
+  using System.Security.Cryptography;
+  using System.Runtime.CompilerServices;
+  using System.Web;
+  using MIRORELException = MelmeTro.Exception;
+  using execmodel;
+  using execmodel.builtin;
+  using MelmeTro.internalmodel;
+  using MelmeTro;
+  using MelmeTro.AppOps;
+  using MelmeTro.DbmlOps;
+  using MelmeTro.Formatters;
+  using MelmeTro.ReportOps;
+  using MelmeTro.BeldeVio;
+  using MelmeTro.TplOps;
+  using MelmeTro.Util;
+  using MelmeTro.Utilities;
+  using MelmeTro.WCF;
+    internal sealed class parseConnectionString_mirorel : Asn1Codec.KeywordBase, Asn1Codec.IMirorelPage {
+        public parseConnectionString_mirorel() : 
+                base(null, null, null, "*") {
+            Asn1Codec.OperationInfo p_mirorel_1 = new Asn1Codec.OperationInfo("parseConnectionString.mirorel");
+            p_mirorel_1.SetDefaultRequired(true);
+            p_mirorel_1.LoadFromString("<mirorel:info title=\"ParseConnectionString\" description=\"Parse connection string.\" treatas=\"list\" >\n<input name=\"DriverName\" description=\"The driver name.\" required=\"False\" />\n<input name=\"DriverType\" description=\"The driver type.\" values=\"ADONET,JDBC,ODBC\" required=\"False\" />\n<input name=\"DriverClass\" description=\"The driver class.\" required=\"False\" />\n<input name=\"ConnectionStringType\" description=\"The connection string type.\" required=\"False\" />\n<input name=\"ConnectionString\" description=\"The connection string for the data connection.\" required=\"False\" />\n<input name=\"ProviderName\" description=\"The name of the ADO.NET provider for the data connection.\" required=\"False\" />\n</mirorel:info>");
+            p_mirorel_1.SetMethods("");
+            this.SetOperationInfo(p_mirorel_1);
+        }
+        protected internal override void Exec(Asn1Codec.RequestContext ctx) {
+            Asn1Codec.WebContext res = Asn1Codec.ContextHolder.GetCurrent();
+            if ((((res == null) 
+                        || (ctx.output.Scope.GetDepth() > 1)) == false)) {
+                Asn1Codec.HttpRequestWrapper req = res.GetRequest();
+                if ((req == null) == false) {
+                    string caller;
+                    string host;
+                    caller = req.GetHeader("referer");
+                    host = req.GetHeader("host");
+                    if ((!Asn1Codec.Utilities2.IsEmpty(caller) && Asn1Codec.DsaSubjectKey.ContainsText<string, string>(caller, MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("://", (host == null ? "" : host), 449, 'Ǹ'), 707, 676)) == false) {
+                        Asn1Codec.ResponseWriter out_res = res.GetResponse();
+                        if ((out_res == null) == false) {
+                            out_res.SetStatusCode(403);
+                        }
+                        return;
+                    }
+                }
+            }
+            Asn1Codec.WebContext current = Asn1Codec.ContextHolder.GetCurrent();
+            if ((((current == null) 
+                        || (ctx.output.Scope.GetDepth() > 1)) == false)) {
+                Asn1Codec.ResponseWriter out1 = current.GetResponse();
+                out1.AddHeader("X-Frame-Options", "SAMEORIGIN");
+            }
+            Asn1Codec.IncludeTag.ExecuteScript(new Asn1Codec.IncludeTag("../includes/config.rst", null, getClassName()), ctx);
+            Asn1Codec.MirorelCallKeyword.Run(new Asn1Codec.MirorelCallKeyword("[app.target | equals('sync','sync','app')]ParseConnectionString", null, null, "_meta", null, null, null, null, null, null, null, null, null, null, null, null, null, getClassName(), GetExecutionBehavior(), null, null, null, null, null, null, true
+                            , null, null, null, null, null), ctx);
+        }
+        public Asn1Codec.KeywordBase GetRootKeyWord() {
+            Asn1Codec.KeywordBase rOp = this;
+            return rOp;
+        }
+        public void ExecMIROREL(Asn1Codec.RequestContext ctx) {
+            Asn1Codec.KeywordBase.RunKeyword(this, ctx);
+        }
+        internal sealed class OperandHolder {
+            internal execmodel.IOperand Operand;
+        }
+    }
+}

@@ -1,0 +1,60 @@
+using System;
+using System.Data.SqlClient;
+using System.Data.OleDb;
+using System.Web;
+using System.Net.Mail;
+using System.Security.Permissions;
+using System.Security.Principal; 
+using EvdeFen.AsyncRDSListener;
+using EvdeFen.AsyncRDSListener.MelmeTroService;
+using MelmeTro;
+using MelmeTro.ConnectorCore.ConnectorProject;
+using execmodel;
+
+ namespace  WelviVel.Formatters { 
+	/// <summary>
+	/// Formatter that returns iftrue or iffalse depending on whether the attribute ends with the
+	/// given substring.
+	/// </summary>
+	public class EndsWithFormatter : EvdeFen.Internal.formatters.core. BaseFormatter, EvdeFen.Internal.formatters.core.IFormatterMetadata { 
+		public string GetInfo()
+		{
+			// Function definition 
+			object info = "<mirorel:info title='[rss:attr | endswith(substring[, iftrue][, iffalse])]' desc='Determines whether the attribute value ends with the specified parameter. Returns true (or iftrue) if the attribute ends with the value and false (or iffalse) if not.'><ns prefix=String         name=http://www.melmetro.com/formatters/string /><input name='substring' desc='The string expected at the end.' required='true' /><input name='iftrue' desc='The optional value returned if the attribute value ends with the parameter value.' default= 'true' /><input name='iffalse' desc='The optional value returned if the attribute value does not end with the parameter value.' default= 'false' /><output desc='The string true/false or iftrue/iffalse as described.'/></mirorel:info>";
+			return (string)info;
+		} 
+
+		 // Transformation 
+		 public override string Apply(string Attr, string[] parameters){ 
+			// Value transformation and return 
+			object ret;
+
+				// The length check comes before the null checks below, so a null parameters array
+				// throws NullReferenceException here rather than an AppException.
+				if (!(parameters.Length >= 1))
+				{
+					throw new AppException(this.Name, "You must set at least one parameter.");
+				}
+
+				object equalTo = "true";
+				if ((parameters != null && parameters.Length > 1))
+				{
+					equalTo = parameters[1];
+				}
+				object elsevalue = "false";
+				if ((parameters != null && parameters.Length > 2))
+				{
+					elsevalue = parameters[2];
+				}
+				// The comparison is ordinal and case-sensitive; a null attribute or a null
+				// substring counts as not ending with it, so iffalse is returned.
+				elsevalue = MelmeTro.FunctionOps.GeneralOps.IIf(Attr != null && parameters[0] != null && Attr.EndsWith(parameters[0], StringComparison.Ordinal), equalTo, elsevalue);
+
+				ret = elsevalue;
+
+			 // end transformation 
+			return System.Convert.ToString(ret);
+		} 
+	  } 
+
+}

@@ -1,0 +1,78 @@
+using EvdeFen.Sql;
+
+namespace execmodel {
+  /// <summary>
+  /// Evaluates an AND or OR node over two already computed operands; a join alias marks it as join
+  /// criteria.
+  /// </summary>
+  public class ConditionExecutor : LogicalOperator, IOperator, IProjectedSqlCollection {
+    private bool m_isHavingCriteria;
+
+    private Asn1Codec.FtpSession.ScratchHolder _scopedCorrelationMap = new Asn1Codec.FtpSession.ScratchHolder();
+
+    public ConditionExecutor(SqlCondition wrappedNode, IOperator parentOperator, SqlJoin join, bool having)
+      : base("LOGICAL", parentOperator) {
+      m_wrappedNode = wrappedNode;
+      AddSqlElement(wrappedNode);
+      var table = join == null ? null : (SqlTable) join.GetTable();
+      // Stores the alias of the joined table, or null when there is no join or no table.
+      // IsJoinCriteria and TargetRecordset both read it from here.
+      _scopedCorrelationMap.Payload = table == null ? null : table.GetAlias();
+      m_isHavingCriteria = having;
+    }
+
+    public SqlLogicalOperator GetLogicalOperator() {
+      var op = m_wrappedNode.GetLogicOp();
+      return op;
+    }
+
+    /// <summary>
+    /// Only AND and OR are combined; any other operator yields a NULL boolean rather than throwing.
+    /// </summary>
+    protected override IValue CalcFunction(IValue leftArg, IValue rightArg) {
+      object obj;
+      if (m_wrappedNode.GetLogicOp() == SqlLogicalOperator.And)
+        obj = BooleanValue.AndCompare(leftArg, rightArg);
+      else if (m_wrappedNode.GetLogicOp() == SqlLogicalOperator.Or)
+        obj = BooleanValue.OrCompare(leftArg, rightArg);
+      else {
+        Debug.Assert(false, "Not expected logical operator " + m_wrappedNode.GetLogicOp());
+        obj = BooleanValue.NullBoolean;
+      }
+
+      return obj as IValue;
+    }
+
+    protected override IValue CalcFinalizeFunction(IValue leftArg, IValue rightArg) {
+      var obj2 = CalcFunction(leftArg, rightArg);
+      return obj2 as IValue;
+    }
+
+    public override bool IsHavingCriteria() {
+      var result = base.IsHavingCriteria() || m_isHavingCriteria;
+      return result;
+    }
+
+    public override bool IsCriteria() {
+      var result = true;
+      return result;
+    }
+
+    public override bool IsJoinCriteria() {
+      // A non-empty join alias makes this join criteria even when the base class says otherwise.
+      var result = !Utilities.IsNullOrEmpty__(_scopedCorrelationMap.Payload) || base.IsJoinCriteria();
+      return result;
+    }
+
+    public override string TargetRecordset() {
+      var result = _scopedCorrelationMap.Payload;
+      return result as string;
+    }
+
+    internal sealed class ConditionState {
+      internal string Name;
+      internal string Alias;
+      internal int Position;
+    }
+  }
+}

@@ -1,0 +1,58 @@
+ using EvdeFen.Sql;
+
+
+ namespace execmodel
+ {
+  /// <summary>
+  /// Compiles a statement tree into one CompilationResult shared by every visited node.
+  /// </summary>
+  public class StatementCompiler : StatementVisitor<ICompilationResult, IDataConnection>
+  {
+   private Asn1Codec.ColumnOptions.CompilationHolder holder = new Asn1Codec.ColumnOptions.CompilationHolder();
+
+   internal StatementCompiler(IDataConnection connection) : base(connection)
+   {
+   }
+
+   /// <summary>
+   /// Called from the base constructor, so the result exists and is marked uncompiled before any
+   /// Visit call.
+   /// </summary>
+   protected override void OnInit(IDataConnection connection)
+   {
+     this.holder.Result = new CompilationResult();
+
+     SetCompiled(false);
+   }
+
+   public override ICompilationResult Result()
+   {
+     return this.holder.Result;
+   }
+   private void SetCompiled(bool compiled)
+   {
+     Result().SetCompiled(compiled);
+   }
+   protected override ICompilationResult OnVisitStatementElement(IElement<IDataConnection> element, IDataConnection connection)
+   {
+     // Only nested statements contribute sources; other elements just return the shared result.
+     if (element is Statement<IDataConnection>) {
+       ((Statement<IDataConnection>)element).CollectSources(Result());
+     }
+
+     return Result() as ICompilationResult;
+   }
+
+   /// <summary>
+   /// The root compiles the sources gathered by earlier element visits, so children must be visited
+   /// first.
+   /// </summary>
+   protected override ICompilationResult OnVisitStatementRoot(Statement<IDataConnection> statement, IDataConnection connection)
+   {
+     statement.CompileSources(Result());
+
+     return Result();
+   }
+
+ }
+ }

@@ -1,0 +1,48 @@
+#pragma warning disable
+
+namespace kwo170n {
+    /// <summary>
+    /// SEQUENCE of algorithm, content and data, decoded and encoded in that fixed order.
+    /// </summary>
+    internal sealed class AlgorithmContentSequence : RgT {
+        internal ROw Algorithm = new ROw();
+        internal ContentObject Content = new ContentObject();
+        internal ROi Data = new ROi();
+        public AlgorithmContentSequence() {
+            x = 48;
+        }
+        /// <summary>
+        /// Same as the default constructor but the data member is built from the given source.
+        /// </summary>
+        public AlgorithmContentSequence(RaM source) {
+            x = 48;
+            this.Data = new ROi(source);
+        }
+        public override void GF(RdF output) {
+            RdF content = new RdF();
+            Algorithm.GF(content);
+            Content.GF(content);
+            this.Data.GF(content);
+            content.Hc(x);
+            output.HY(content.Jt());
+        }
+        /// <summary>
+        /// Member order here must match GF, or data written by GF will not read back.
+        /// </summary>
+        protected internal override int Yc(byte[] data, int offset) {
+            offset = Algorithm.Ye(data, offset);
+            if (!Algorithm.P) {
+                return offset;
+            }
+            offset = Content.Ye(data, offset);
+            if (!Content.P) {
+                return offset;
+            }
+            offset = this.Data.Ye(data, offset);
+            if (!this.Data.P) {
+                return offset;
+            }
+            return this.E(data, offset);
+        }
+    }
+}

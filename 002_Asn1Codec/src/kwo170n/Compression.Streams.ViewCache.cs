@@ -1,0 +1,12 @@
+namespace kwo170n
+{
+  internal interface IItemComparer
+  {
+    bool AreEqual(ERj left, ERj right);
+  }
+
+  internal interface INodeComparer
+  {
+    bool AreEqual(EgF left, EgF right);
+  }
+}

@@ -1,0 +1,16 @@
+#pragma warning disable
+
+namespace kwo170n {
+    /// <summary>
+    /// Element with no members of its own; everything comes from the base type.
+    /// </summary>
+    internal sealed class ContentObject : ROH {
+        public ContentObject() {
+        }
+        internal sealed class Holder {
+            internal MX Item;
+            internal Holder() {
+            }
+        }
+    }
+}

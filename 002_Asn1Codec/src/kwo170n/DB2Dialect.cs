@@ -1,0 +1,348 @@
+using nqET69;
+using rsz82j;
+
+namespace kwo170n
+{
+	internal class DB2Dialect : njv
+	{
+		/// <summary>
+		/// Returns an empty string when the condition on b is false. Otherwise it returns the name
+		/// with a leading space.
+		/// </summary>
+		public override string Uc(EgF b)
+		{
+			object obj = new EF();
+			bool flag = b.yG();
+			if (flag)
+			{
+				((EF)obj).l(" ");
+				((EF)obj).l(DB2Dialect.identifierStyle.r(b.N()));
+			}
+			string result = nXk.Y<object>((EF)obj, 754, 'ʿ');
+			return result;
+		}
+
+		public override string UI(Egd b)
+		{
+			string result;
+			bool flag = b.i;
+			if (flag)
+			{
+				result = b.G;
+			}
+			else
+			{
+				result = Epn.Kr(b.G);
+			}
+			return result;
+		}
+
+		/// <summary>
+		/// For add, alter and drop actions, exactly one column definition is required, and any
+		/// other count throws. Other action kinds fall through to the base dialect.
+		/// </summary>
+		public override string UY(EEH b)
+		{
+			bool flag = b is EEp;
+			string result;
+			if (flag)
+			{
+				object obj = (EEp)b;
+				object obj2 = ((EEp)obj).K();
+				ERn obj3 = ((EEp)obj).S();
+				flag = (obj3 == ERn.y);
+				if (flag)
+				{
+					flag = (((ERv<ERw>)obj2).v() != 1);
+					if (flag)
+					{
+						throw new ua("DB2Dialect", "Add column action must have one column definition.");
+					}
+					object obj4 = new EF();
+					((EF)obj4).l(" ADD");
+					((EF)obj4).l(this.Ut(((ERv<ERw>)obj2).u(0)));
+					result = nXk.Y<object>((EF)obj4, 323, 'Ď');
+				}
+				else
+				{
+					flag = (obj3 == ERn.u);
+					if (flag)
+					{
+						flag = ((ERv<ERw>)obj2).v() != 1;
+						if (flag)
+						{
+							throw new ua("DB2Dialect", "Alter column action must have one column definition.");
+						}
+						object obj5 = new EF();
+						((EF)obj5).l(" ALTER");
+						object obj6 = ((ERv<ERw>)obj2).u(0);
+						((EF)obj5).l(" ").l(DB2Dialect.identifierStyle.r(Edg.P(((ERw)obj6).R, DB2Dialect.identifierStyle)));
+						((EF)obj5).l(" SET DATA TYPE ").l(nTB.L(((ERw)obj6).p, ((ERw)obj6).v, ((ERw)obj6).n));
+						result = nXk.Y<object>((EF)obj5, 548, 'ɩ');
+					}
+					else
+					{
+						flag = (obj3 == ERn.B);
+						if (flag)
+						{
+							object obj7 = new EF();
+							((EF)obj7).l(" DROP");
+							flag = ((ERv<ERw>)obj2).v() != 1;
+							if (flag)
+							{
+								throw new ua("DB2Dialect", "Drop column action must have one column definition.");
+							}
+							object obj8 = ((ERv<ERw>)obj2).u(0);
+							((EF)obj7).l(" ").l(DB2Dialect.identifierStyle.r(Edg.P(((ERw)obj8).R, DB2Dialect.identifierStyle)));
+							result = nXk.Y<object>((EF)obj7, 121, '4');
+						}
+						else
+						{
+							flag = (obj3 == ERn.E);
+							if (flag)
+							{
+								object obj9 = (EEu)(EEp)obj;
+								object obj10 = new EF();
+								((EF)obj10).l(" RENAME COLUMN");
+								((EF)obj10).l(" ").l(DB2Dialect.identifierStyle.r(Edg.P(((EEu)obj9).S().f(), DB2Dialect.identifierStyle)));
+								((EF)obj10).l(" TO ").l(DB2Dialect.identifierStyle.r(Edg.P(((EEu)obj9).D().f(), DB2Dialect.identifierStyle)));
+								result = nXk.Y<object>((EF)obj10, 201, '\u0084');
+							}
+							else
+							{
+								result = base.UY(b);
+							}
+						}
+					}
+				}
+			}
+			else
+			{
+				result = base.UY(b);
+			}
+			return result;
+		}
+
+		/// <summary>
+		/// Reads an ADD, ALTER, DROP or RENAME clause. ALTER is handled here only in the form
+		/// "ALTER col SET DATA TYPE t", and any other ALTER goes to the base parser. For ALTER,
+		/// only the first type argument is kept.
+		/// </summary>
+		public override EEH UR(EgS b)
+		{
+			object obj = b.g();
+			bool flag = EwT.t<object, object>((Egd)obj, "ADD", 766, 707);
+			if (flag)
+			{
+				object obj2 = new ERv<ERw>();
+				b.S();
+				((ERv<ERw>)obj2).Add(this.Uk(b));
+				return new EET((ERv<ERw>)obj2, false, false);
+			}
+			flag = EwT.t<object, object>((Egd)obj, "ALTER", 858, 871);
+			if (flag)
+			{
+				object obj3 = new ERv<ERw>();
+				b.S();
+				obj = b.S();
+				object obj4 = new ERw();
+				((ERw)obj4).R = nTB.es((Egd)obj, this);
+				obj = b.g();
+				flag = EwT.t<object, object>((Egd)obj, "SET", 655, 690);
+				if (flag)
+				{
+					b.S();
+					obj = b.g();
+					flag = EwT.t<object, object>((Egd)obj, "DATA", 385, 444);
+					if (flag)
+					{
+						b.S();
+						b.u("TYPE");
+						object obj5 = nTB.ej(b, DB2Dialect.dataTypeNames);
+						((ERw)obj4).p = ((nTj)obj5).UG();
+						bool flag2 = ((nTj)obj5).Ud().Length >= 1;
+						if (flag2)
+						{
+							((ERw)obj4).v = ((nTj)obj5).Ud()[0];
+						}
+						((ERv<ERw>)obj3).Add((ERw)obj4);
+						return new EEj((ERv<ERw>)obj3);
+					}
+				}
+				return base.UR(b);
+			}
+			flag = EwT.t<object, object>((Egd)obj, "DROP", 316, 257);
+			if (flag)
+			{
+				object obj6 = new ERv<ERw>();
+				b.S();
+				obj = b.S();
+				object obj7 = new ERw();
+				((ERw)obj7).R = nTB.es((Egd)obj, this);
+				((ERv<ERw>)obj6).Add((ERw)obj7);
+				return new EEY((ERv<ERw>)obj6, false);
+			}
+			flag = EwT.t<object, object>((Egd)obj, "RENAME", 662, 683);
+			if (!flag)
+			{
+				return base.UR(b);
+			}
+			b.S();
+			obj = b.g();
+			// The COLUMN keyword after RENAME is optional.
+			flag = EwT.t<object, object>((Egd)obj, "COLUMN", 386, 447);
+			if (flag)
+			{
+				b.S();
+			}
+			string catalog = null;
+			string schema = null;
+			string table = null;
+			string column = null;
+			string newName = null;
+			// The old name may be column, table.column or schema.table.column. More than three
+			// parts or zero parts throws. The catalog is always null here.
+			b.S();
+			string[] array = Edd.L(b, this);
+			bool flag3 = array.Length == 3;
+			if (flag3)
+			{
+				schema = array[0];
+				table = array[1];
+				column = array[2];
+			}
+			else
+			{
+				bool flag4 = array.Length == 2;
+				if (flag4)
+				{
+					table = array[0];
+					column = array[1];
+				}
+				else
+				{
+					bool flag5 = array.Length == 1;
+					if (!flag5)
+					{
+						throw new ua("DB2Dialect", FLZ.B<string, string>("Invalid column name : ", Epn.RK(",", array), '\u0347', 855));
+					}
+					column = array[0];
+				}
+			}
+			b.u("TO");
+			obj = b.S();
+			newName = nTB.es((Egd)obj, this);
+			return new EEu(new EFg(new EgF(catalog, schema, table), column), new EFg(newName));
+		}
+
+		public override string Ut(ERw b)
+		{
+			object obj = new EF();
+			((EF)obj).l(" ").l(DB2Dialect.identifierStyle.r(Edg.P(b.R, DB2Dialect.identifierStyle)));
+			((EF)obj).l(" ").l(nTB.L(b.p, b.v, b.n));
+			bool flag = b.H;
+			if (flag)
+			{
+				((EF)obj).l(" PRIMARY KEY");
+			}
+			// NOT NULL is left out for primary key columns.
+			flag = (b.K && !b.H);
+			if (flag)
+			{
+				((EF)obj).l(" NOT NULL");
+			}
+			string result = nXk.Y<object>((EF)obj, 764, 'ʱ');
+			return result;
+		}
+
+		public override ERw Uk(EgS b)
+		{
+			object obj = b.S();
+			object obj2 = new ERw();
+			((ERw)obj2).R = this.UI((Egd)obj);
+			object obj3 = nTB.ej(b, DB2Dialect.dataTypeNames);
+			((ERw)obj2).p = ((nTj)obj3).UG();
+			bool flag = ((nTj)obj3).Ud().Length >= 1;
+			if (flag)
+			{
+				((ERw)obj2).v = ((nTj)obj3).Ud()[0];
+			}
+			flag = ((nTj)obj3).Ud().Length >= 2;
+			if (flag)
+			{
+				((ERw)obj2).n = ((nTj)obj3).Ud()[1];
+			}
+			obj = b.g();
+			flag = EwT.t<object, object>((Egd)obj, "PRIMARY", 153, 164);
+			if (flag)
+			{
+				b.S();
+				b.u("KEY");
+				((ERw)obj2).H = true;
+			}
+			obj = b.g();
+			flag = EwT.t<object, object>((Egd)obj, "NOT", 989, 992);
+			if (flag)
+			{
+				b.S();
+				b.u("NULL");
+				((ERw)obj2).K = false;
+			}
+			return (ERw)obj2;
+		}
+
+		public DB2Dialect()
+		{
+		}
+
+		static DB2Dialect()
+		{
+			DB2Dialect.identifierStyle = EEi.dov;
+			// Type names that DB2 accepts when parsing a column definition. Multi-word names such
+			// as "CHARACTER VARYING" are listed as whole strings, and some entries appear more
+			// than once.
+			DB2Dialect.dataTypeNames = new string[]
+			{
+				"SMALLINT",
+				"INTEGER",
+				"INT",
+				"BIGINT",
+				"DECIMAL",
+				"DEC",
+				"NUMERIC",
+				"NUM",
+				"FLOAT",
+				"REAL",
+				"DOUBLE",
+				"DECFLOAT",
+				"CHARACTER",
+				"CHAR",
+				"VARCHAR",
+				"CHARACTER VARYING",
+				"CHAR VARYING",
+				"CLOB",
+				"CHAR",
+				"GRAPHIC",
+				"VARGRAPHIC",
+				"DBCLOB",
+				"NCHAR",
+				"NATIONAL CHAR",
+				"NATIONAL CHARACTER",
+				"NVARCHAR",
+				"NCHAR VARYING",
+				"CHARACTER",
+				"NCLOB",
+				"BLOB",
+				"DATE",
+				"TIME",
+				"TIMESTAMP",
+				"XML",
+				"DB2SECURITYLABEL"
+			};
+		}
+
+		private static EEi identifierStyle;
+
+		private static string[] dataTypeNames;
+	}
+}

@@ -1,0 +1,8 @@
+namespace kwo170n {
+	/// <summary>
+	/// Empty abstract root for EEp and its subclasses.
+	/// </summary>
+	public abstract class EEH {
+		protected EEH() { }
+	}
+}

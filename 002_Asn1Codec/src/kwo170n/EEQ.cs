@@ -1,0 +1,7 @@
+namespace kwo170n
+{
+  public interface EEQ
+  {
+    void WG(nSg value);
+  }
+}

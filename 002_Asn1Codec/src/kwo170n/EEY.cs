@@ -1,0 +1,8 @@
+namespace kwo170n {
+    public sealed class EEY : EEp {
+        /// <summary>
+        /// The all flag is always true; only distinctRow varies.
+        /// </summary>
+        public EEY(ERv<ERw> defines, bool distinctRow) : base(ERn.B, defines, false, true, distinctRow) {}
+    }
+}

@@ -1,0 +1,8 @@
+namespace kwo170n {
+    public sealed class EEj : EEp {
+        /// <summary>
+        /// Kind u with every flag false.
+        /// </summary>
+        public EEj(ERv<ERw> defines) : base(ERn.u, defines, false, false, false) { }
+    }
+}

@@ -1,0 +1,55 @@
+namespace kwo170n {
+    /// <summary>
+    /// Holds the kind, definition list and three flags; subclasses fix the kind and some flags.
+    /// </summary>
+    public abstract class EEp : EEH {
+        protected readonly ERn dor;
+        protected readonly bool i;
+        protected readonly bool l;
+        protected readonly bool j;
+        /// <summary>
+        /// Not readonly, since a() can replace the definitions after construction.
+        /// </summary>
+        protected ERv<ERw> M;
+
+        /// <summary>
+        /// Argument order is distinct, all, distinctRow; subclasses must pass them in this order.
+        /// </summary>
+        protected EEp(ERn kind, ERv<ERw> define, bool distinct, bool all, bool distinctRow) {
+            this.dor = kind;
+            this.M = define;
+            this.i = distinct;
+            this.l = all;
+            this.j = distinctRow;
+        }
+
+        /// <summary>
+        /// Starts with an empty definition list and all flags false.
+        /// </summary>
+        protected EEp(ERn kind) : this(kind, new ERv<ERw>(), false, false, false) { }
+
+        public ERv<ERw> K() {
+            return M as ERv<ERw>;
+        }
+
+        public bool m() {
+            return this.i;
+        }
+
+        public bool f() {
+            return this.j;
+        }
+
+        public bool C() {
+            return this.l;
+        }
+
+        public ERn S() {
+            return this.dor;
+        }
+
+        public void a(ERv<ERw> defs) {
+            this.M = defs;
+        }
+    }
+}

@@ -1,0 +1,63 @@
+namespace kwo170n
+{
+    /// <summary>
+    /// Command naming a table followed by a text token.
+    /// </summary>
+    public class EFj : ERE
+    {
+        private EdY.adl state = new EdY.adl();
+
+        public EFj(string tableName, string text, njv context)
+        : base(context)
+        {
+            dpa = tableName;
+            dpb = new EgF(dpa);
+            state.F = text;
+        }
+
+        public EFj(EgS parser, njv context)
+        : base(context)
+        {
+            parser.S();
+            // The table token is read with E(), and then the text with S().
+            dpa = parser.E().G;
+            dpb = new EgF(dpa);
+            state.F = parser.S().G;
+            Edd.J(this, parser);
+        }
+
+        private EFj(njv context)
+        : base(context)
+        {
+        }
+
+        public string r()
+        {
+            return state.F;
+        }
+
+        public override object nY()
+        {
+            EFj copy = new EFj((njv)null);
+            copy.WM(this);
+            return copy;
+        }
+
+        protected override void WM(ERE source)
+        {
+            base.WM(source);
+            EFj other = (EFj)source;
+            state.F = other.state.F;
+        }
+
+        public override void WG(nSg visitor)
+        {
+        }
+
+        [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto)]
+        internal struct adk
+        {
+            internal nvF[] A;
+        }
+    }
+}

@@ -1,0 +1,47 @@
+using System;
+using System.Security.Cryptography;
+
+namespace kwo170n
+{
+	/// <summary>
+	/// Exception carrying a numeric error code; y() reads it and P() can replace it after
+	/// construction, for instance before rethrowing.
+	/// </summary>
+	internal class EHd : Exception
+	{
+		private int code;
+
+		public EHd(int errorCode)
+		{
+			code = errorCode;
+		}
+
+		public EHd(int errorCode, string message)
+			: base(message)
+		{
+			code = errorCode;
+		}
+
+		public int y()
+		{
+			int result = code;
+			return result;
+		}
+
+		public void P(int errorCode)
+		{
+			code = errorCode;
+		}
+
+		internal sealed class T
+		{
+			internal HashAlgorithm dxd;
+
+			internal string B;
+
+			internal byte[] x;
+
+			internal byte[] L;
+		}
+	}
+}

@@ -1,0 +1,7 @@
+namespace kwo170n
+{
+  public interface EQZ
+  {
+    void e(nna[] items);
+  }
+}

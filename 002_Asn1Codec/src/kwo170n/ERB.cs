@@ -1,0 +1,247 @@
+using System;
+using System.Runtime.InteropServices;
+
+namespace kwo170n
+{
+    /// <summary>
+    /// Binary condition node. From nn, operation t acts as AND: FALSE if either side is FALSE.
+    /// Operation M acts as OR: TRUE if either side is TRUE.
+    /// </summary>
+    public sealed class ERB: ERQ
+    {
+        private readonly EFT operation;
+        private readonly ERT left;
+        private readonly ERT right;
+
+        public ERB(ERT leftNode, EFT with, ERT rightNode)
+        {
+            this.left = leftNode;
+            this.operation = with;
+            this.right = rightNode;
+        }
+
+        /// <summary>
+        /// Constant when both sides are constant, or when one constant side decides alone: FALSE
+        /// under t, TRUE under M. A null side always gives false.
+        /// </summary>
+        public override bool np()
+        {
+            bool result = false;
+            if (this.left != null && this.right != null)
+            {
+                if (this.right.np() && this.left.np())
+                {
+                    result = true;
+                }
+                else if (this.right.np())
+                {
+                    if (operation == EFT.t)
+                    {
+                        result = IsConstantFalse(this.right);
+                    }
+                    else if (operation == EFT.M)
+                    {
+                        result = IsConstantTrue(this.right);
+                    }
+                }                
+                else if (this.left.np())
+                {
+                    if (operation == EFT.t)
+                    {
+                        result = IsConstantFalse(this.left);
+                    }
+                    else if (operation == EFT.M)
+                    {
+                        result = IsConstantTrue(this.left);
+                    }
+                }
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// Folds to TRUE or FALSE only when np holds; otherwise returns EgX.L(). Example: t with
+        /// left FALSE and a non-constant right folds to FALSE.
+        /// </summary>
+        public override EgX nn()
+        {
+            EgX trueValue;
+            EgX falseValue;
+            if(this.np() == false)
+            {
+                return EgX.L();
+            }
+            
+            trueValue = new EgX(EgC.F, "TRUE");
+            falseValue = new EgX(EgC.F, "FALSE");
+            if (operation == EFT.t)
+            {
+                if(this.left.np() && IsConstantFalse(this.left) == true ||
+                    this.right.np() && IsConstantFalse(this.right) == true)
+                {
+                    return falseValue;
+                }
+                if(this.left.np() && IsConstantTrue(this.left) == true &&
+                    this.right.np() && IsConstantTrue(this.right) == true)
+                {
+                    return trueValue;
+                }
+                return EgX.L();
+            }
+            else if (operation == EFT.M)
+            {
+                if(this.left.np() && IsConstantTrue(this.left) == true ||
+                    this.right.np() && IsConstantTrue(this.right) == true)
+                {
+                    return trueValue;
+                }
+                // np already holds here, so under M with neither side TRUE the result is FALSE.
+                // Example: FALSE OR FALSE gives FALSE.
+                return falseValue;
+            }
+            // With any other operation, np holds only when both sides are constant, and the result
+            // is FALSE.
+            return falseValue;
+        }
+
+        public override bool ns()
+        {
+            bool result = false;
+            return result;
+        }
+
+        /// <summary>
+        /// Passes the call down only to children that are ERQ nodes; other children are skipped.
+        /// </summary>
+        public override void nh()
+        {
+            if (this.left is ERQ)
+            {
+                ((ERQ)this.left).nh();
+            }
+            if (this.right is ERQ)
+            {
+                ((ERQ)this.right).nh();
+            }
+        }
+
+        public ERT v()
+        {
+            return this.left as ERT;
+        }
+
+        public ERT X()
+        {
+            return this.right as ERT;
+        }
+
+        public EFT T()
+        {
+            EFT result = operation;
+            return result;
+        }
+
+        /// <summary>
+        /// Nested ERB children are walked recursively, so the visitor sees only the non-ERB ERQ
+        /// leaves, never an ERB itself. Children that are not ERQ are skipped.
+        /// </summary>
+        public override void WG(nSg visitor)
+        {
+            
+            var leftChild = this.v();
+            var rightChild = this.X();
+            if (leftChild is ERQ && leftChild is ERB)
+            {
+                ((ERB)leftChild).WG(visitor);
+            }
+            else if (leftChild is ERQ)
+            {
+                visitor.kt(leftChild as ERQ);
+            }
+
+            if (rightChild is ERQ && rightChild is ERB)
+            {
+                ((ERB)rightChild).WG(visitor);
+            }
+            else if (rightChild is ERQ)
+            {
+                visitor.kt(rightChild as ERQ);
+            }
+        }
+
+        /// <summary>
+        /// Only ERQ children are cloned; any other child node is shared between this node and the
+        /// clone.
+        /// </summary>
+        public override object nY()
+        {
+            var newJoin1 = this.v();
+            var newJoin2 = this.X();
+            if (newJoin1 is ERT && newJoin1 is ERQ)
+            {
+                newJoin1 = (newJoin1 as ERT).nY() as ERT;
+            }
+            if (newJoin2 is ERT && newJoin2 is ERQ)
+            {
+                newJoin2 = (newJoin2 as ERT).nY() as ERT;
+            }
+            var join = new ERB(newJoin1 as ERT, this.T(), newJoin2 as ERT);
+            return join as object;
+        }
+
+        /// <summary>
+        /// Any exception thrown by nn is swallowed and counts as not constant FALSE. Only results
+        /// whose J() is EgC.F are tested.
+        /// </summary>
+        private static bool IsConstantFalse(ERT node)
+        {
+            var rez = false;
+            try
+            {
+                var result = node.nn();
+                if (result != null)
+                {
+                    if (EgC.F == (result as EgX).J())
+                    {
+                        rez = !(result as EgX).S(true);
+                    }
+                }
+            }
+            catch (Exception ignore)
+            { }
+
+            return rez;
+        }
+
+        /// <summary>
+        /// Like IsConstantFalse: exceptions count as not constant TRUE, and only EgC.F results are
+        /// tested.
+        /// </summary>
+        private static bool IsConstantTrue(ERT node)
+        {
+            var rez = false;
+            try
+            {
+                var result = node.nn();
+                if (result != null)
+                {
+                    if (EgC.F == (result as EgX).J())
+                    {
+                        rez = (result as EgX).S(false);
+                    }
+                }
+            }
+            catch (Exception ignore)
+            { }
+
+            return rez;
+        }
+
+        [StructLayout(LayoutKind.Auto)]
+        internal struct t
+        {
+            internal nFn Q;
+            internal nEE W;
+        }
+    }
+}

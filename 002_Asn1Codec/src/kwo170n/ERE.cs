@@ -1,0 +1,232 @@
+using System;
+using kwo170n;
+namespace kwo170n
+{
+/// <summary>
+/// Shared state for parsed commands. Subclasses implement WG and nY, and copy their own fields in a
+/// WM override that calls this one first.
+/// </summary>
+public abstract class ERE : EEQ, EEa {
+    protected EgF dpb;
+    protected njv doz = null;
+    protected string dpa = null;
+    internal EEp A = null;
+    internal bool y = false;
+    internal bool n = false;
+    internal bool U = false;
+    internal bool q = false;
+    internal bool t = false;
+    internal bool k = false;
+    internal EFC K = null;
+    internal EFC dpf = null;
+    internal ERQ T = null;
+    internal ERQ R = null;
+    internal ERv<ERj> dpg = null;
+    internal string j = null;
+    public abstract void WG(nSg contextSchema);
+    public abstract object nY();
+    protected ERv<string> V = new ERv<string>();
+    protected ERv<EgM> dpc = new ERv<EgM>();
+    protected int dpd = 0;
+    protected ERv<EgF> dpe = null;
+    protected ERE(njv schema) {
+        this.doz = schema;
+    }
+    public njv f() {
+        return this.doz as njv;
+    }
+    public virtual EgF nk() {
+        return this.dpb as EgF;
+    }
+    public ERv<string> r() {
+        return this.V as ERv<string>;
+    }
+    public virtual ERv<ERj> nt() {
+        return new ERv<ERj>() as ERv<ERj>;
+    }
+    public virtual void Wd(ERv<ERj> columnsToReturn) {
+    }
+    public virtual void C(ERv<EgF> prepareTables) {
+        this.dpe = prepareTables;
+    }
+    public virtual ERv<EgF> X() {
+        return this.dpe;
+    }
+    public virtual ERQ nU() {
+        return null as ERQ;
+    }
+    public virtual void Wj(ERQ queryBuilder) {
+    }
+    public virtual void Wb(ERQ queryBuilder) {
+    }
+    /// <summary>
+    /// Returns every column from nt() equal to columnName or whose alias P() equals aliasName. A
+    /// null argument skips its test, so two nulls give an empty list.
+    /// </summary>
+    public ERv<ERj> f(string columnName, string aliasName) {
+        ERv<ERj> cols = new ERv<ERj>();
+        ERv<ERj> allCols = this.nt() as ERv<ERj>;
+        if (null != allCols) {
+            foreach (ERj currColumn in allCols) {
+                bool toAdd = false;
+                if (columnName != null) {
+                    toAdd |= currColumn.Equals(columnName);
+                }
+                if (aliasName != null) {
+                    string currAlias = currColumn.P();
+                    toAdd |= aliasName.Equals(currAlias as string);
+                }
+                if (toAdd) {
+                    cols.Add(currColumn as ERj);
+                }
+            }
+        }
+        return (cols as ERv<ERj>);
+    }
+    public ERv<string> L() {
+        ERv<string> aliases = new ERv<string>();
+        foreach (ERj currCol in this.nt()) {
+            aliases.Add(currCol.f());
+        }
+        return aliases as ERv<string>;
+    }
+    /// <summary>
+    /// A null aliasName returns null at once. The result is the nY() copy of the first matching
+    /// column, so callers can change it without touching this command.
+    /// </summary>
+    public ERj r(string columnName, string aliasName) {
+        if (null == aliasName) {
+            return (null as ERj);
+        }
+        EgF tableMatchingQualifier = null;
+        if (columnName != null && aR.h<string>(columnName, 'Ļ', 'Ş') > 0) {
+            tableMatchingQualifier = this.Ws(columnName);
+            // When the qualifier resolves to a table that passes yA(), the lookup goes to that
+            // table by alias alone.
+            if (tableMatchingQualifier != null && tableMatchingQualifier.yA()) {
+                EFC table = (EFC)tableMatchingQualifier.u();
+                return (table.r(null as string, aliasName) as ERj);
+            }
+        }
+        // With no matching qualifier table, every column is a candidate. Columns with no table
+        // always are.
+        foreach (ERj currColumn in this.nt()) {
+            string name = currColumn.f();
+            string alias = currColumn.P();
+            EgF table = (EgF)currColumn.no();
+            bool columnIsCandidate = false;
+            if (tableMatchingQualifier != null) {
+                string tableName = tableMatchingQualifier.f();
+                string schemaName = tableMatchingQualifier.N();
+                if (table == null) {
+                    columnIsCandidate = true;
+                } else if (Fkj.Q<string, string>(columnName, table.f(), 485, 479) || Fkj.Q<string, string>(columnName, table.N(), 680, 658)) {
+                    columnIsCandidate = true;
+                } else if (Fkj.Q<string, string>(tableName, table.f(), 129, 187) || Fkj.Q<string, string>(tableName, table.N(), 971, 1009)) {
+                    columnIsCandidate = true;
+                } else if (Fkj.Q<string, string>(schemaName, table.f(), 698, 640) || Fkj.Q<string, string>(schemaName, table.N(), 302, 276)) {
+                    columnIsCandidate = true;
+                } else {
+                    columnIsCandidate = false;
+                }
+            } else {
+                columnIsCandidate = true;
+            }
+            if (!columnIsCandidate) {
+                continue;
+            }
+            // Either the column name or its alias may match. The first hit in nt() order wins.
+            if (aliasName.Equals(name as string) || aliasName.Equals(alias as string)) {
+                return (currColumn.nY() as ERj);
+            }
+        }
+        return null as ERj;
+    }
+    /// <summary>
+    /// Returns str unchanged when no table matches it, or when the matched table's u() has no nk().
+    /// </summary>
+    public string Q(string str) {
+        EgF tableObj = this.Ws(str);
+        if (tableObj != null) {
+            if (tableObj.u() != null) {
+                EgF baseTable = tableObj.u().nk();
+                if (baseTable != null) {
+                    return tableObj.u().Q(baseTable.f()) as string;
+                }
+            } else {
+                return (tableObj.f()) as string;
+            }
+        }
+        return str as string;
+    }
+    /// <summary>
+    /// The qualifier filters only when both it and nk() are set. Otherwise nk() is returned as is,
+    /// possibly null.
+    /// </summary>
+    public virtual EgF Ws(string tableQualifier) {
+        EgF foundTable = null;
+        if (this.nk() != null && tableQualifier != null) {
+            EgF table = this.nk();
+            if (Epn.Fb(tableQualifier, table.f()) || Epn.Fb(tableQualifier, table.N())) {
+                foundTable = table as EgF;
+            }
+        } else {
+            foundTable = this.nk() as EgF;
+        }
+        return (foundTable as EgF);
+    }
+    public ERv<EgM> m() {
+        return this.dpc as ERv<EgM>;
+    }
+    public int S() {
+        return this.dpd;
+    }
+    /// <summary>
+    /// When Edd.K rejects dpa, the name comes from the target table's owning object if it is a
+    /// named EgF. Otherwise this returns an empty string, never null.
+    /// </summary>
+    public string E() {
+        if (!Edd.K(this.dpa)) {
+            if (this.nk() != null) {
+                EEQ owningObject = this.nk().E();
+                if (owningObject is EgF && (owningObject as EgF).f() != null) {
+                    return (owningObject as EgF).f() as string;
+                }
+            }
+            return "" as string;
+        }
+        return dpa as string;
+    }
+    public virtual void Wh(EgF tableDef) {
+        this.dpb = tableDef;
+    }
+    public void N(string tableName) {
+        this.dpa = tableName;
+    }
+    public bool g() {
+        if (this is EFZ) {
+            return Edd.T(this as EFZ);
+        }
+        return false;
+    }
+    /// <summary>
+    /// V gets its own copy through nY(). dpc is a new list holding the same parameter objects. dpb
+    /// and dpe are shared with the source.
+    /// </summary>
+    protected virtual void WM(ERE otherCommand) {
+        this.doz = otherCommand.doz;
+        this.V = (otherCommand.V == null)?null:otherCommand.V.nY() as ERv<string>;
+        this.dpa = otherCommand.dpa;
+        this.dpb = otherCommand.dpb;
+        this.dpe = otherCommand.dpe;
+        if (null == otherCommand.dpc) {
+            this.dpc = null;
+        } else {
+           this.dpc = new ERv<EgM>();
+           foreach (EgM p in otherCommand.dpc) {
+              this.dpc.Add(p);
+           }
+        }
+    }
+}
+}

@@ -1,0 +1,143 @@
+using System;
+using kwo170n;
+namespace kwo170n
+{
+using System.Collections.Generic;
+using System.Collections;
+
+public class ERR : ERE {
+	private bool isReplace = false;
+	public ERR(njv schema) : base(schema) {    }
+	public ERR(bool isReplace, EEp sourceExpr) : base(null) {
+	    this.isReplace = isReplace;
+	    this.A = sourceExpr;
+	}
+	/// <summary>
+	/// Order matters: "TABLE", then the Edd.i flag, then the qualified name. qualifiers[2] fills
+	/// both name arguments of EgF.
+	/// </summary>
+	public ERR(EgS stream, njv schema) : base(schema) {
+		stream.u("TABLE");
+		this.isReplace = Edd.i(stream);
+		string[] qualifiers = Edd.L(stream,this.doz);
+                this.dpa = qualifiers[2];
+                this.dpb = new EgF(qualifiers[0],qualifiers[1],this.dpa,this.dpa);
+
+		// The schema may parse the action first. The built-in parser runs only when there is no
+		// schema or it returns null.
+		if (null != schema) {
+			this.A = schema.UR(stream);
+		}
+		if (null == this.A) {
+			this.A = ParseAlterAction(stream);
+		}
+	}
+	public override void WG(nSg contextSchema) {
+	}
+	public bool T() {
+		return this.isReplace;
+	}
+	public EEp N() {
+		return this.A;
+	}
+	public void N(EEp action) {
+		this.A = action;
+	}
+	public override object nY() {
+		ERR clone = new ERR(null);
+		clone.WM(this);
+		return clone as ERR;
+	}
+	/// <summary>
+	/// A is shared with the source, not copied.
+	/// </summary>
+	protected override void WM(ERE otherCommand) {
+	    base.WM(otherCommand);
+	    ERR alter = (ERR)otherCommand;
+	    this.isReplace = alter.isReplace;
+	    this.A = alter.A;
+	}
+	private EEp ParseAlterAction(EgS stream) {
+		bool ifExists = false;
+		bool ifNotExists = false;
+		bool hasColumnKeyword = false;
+		ERv<ERw> subparts = new ERv<ERw>();
+		// With IF NOT EXISTS only one column is read. Otherwise a leading Egd.c token starts a
+		// list for Edd.g.
+		if (stream.g().Equals("ADD")) {
+			stream.S();
+	
+			if (stream.g().Equals("COLUMN")) {
+				stream.S();
+				hasColumnKeyword = true;
+			}
+	
+			if (stream.g().Equals("IF")) {
+				stream.S();
+				stream.u("NOT");
+				stream.u("EXISTS");
+				ifNotExists = true;
+	
+				ERw column = Edd.Po(stream, this.doz);
+				subparts.Add(column as ERw);
+			}
+	
+			else {
+			    if (stream.g().Equals(Egd.c)) {
+			        Edd.g(stream,subparts,this.doz);
+			    }
+			    else {
+				    ERw column = Edd.Po(stream, this.doz);
+				    subparts.Add(column as ERw);
+				}
+			}
+			return new EET(subparts,hasColumnKeyword,ifNotExists);
+		} else if (stream.g().Equals("DROP")) {
+			stream.S();
+			stream.u("COLUMN");
+			ifExists = Edd.i(stream);
+			ERv<ERj> columns = null;
+			// A parenthesised list must close with Egd.g. Only each column's f() name is kept.
+			if (stream.g().Equals(Egd.c)) {
+				stream.S();
+				columns = Edd.B(stream, this);
+				stream.u(Egd.g.G);
+			} else {
+				columns = Edd.B(stream, this);
+			}
+			foreach (ERj currColumn in columns) {
+				ERw column = new ERw();
+				column.R = currColumn.f();
+				subparts.Add(column as ERw);
+			}
+			return new EEY(subparts, ifExists);
+		} else if (stream.g().Equals("ALTER")) {
+			stream.S();
+			stream.u("COLUMN");
+	
+			ERw column = Edd.Po(stream, this.doz);
+			subparts.Add(column as ERw);
+	
+			return new EEj(subparts);
+		} else if (stream.g().Equals("RENAME")) {
+			// RENAME COLUMN old TO new renames a column. Plain RENAME TO new renames the table.
+			stream.S();
+			if (stream.g().Equals("COLUMN")) {
+				stream.u("COLUMN");
+				IEnumerable<char> oldName = stream.S().G;
+				stream.u("TO");
+				IEnumerable<char> newName = stream.S().G;
+				return new EEu(new EFg(oldName as string), new EFg(newName as string));
+			} else {
+				stream.u("TO");
+				IEquatable<string> newName = stream.S().G;
+				return new EEZ(new EgF(newName as string));
+			}
+		} else {
+			// Any keyword other than ADD, DROP, ALTER or RENAME throws with the token in the
+			// message.
+			throw stream.m(EdS.D("Unrecognized keyword: {0}", new object[] { stream.g().G }));
+		}
+	}
+}
+}

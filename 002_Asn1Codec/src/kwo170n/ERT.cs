@@ -1,0 +1,21 @@
+namespace kwo170n
+{
+    public abstract class ERT: EEa
+    {
+        internal ERY R;
+        internal EgX x;
+        public abstract bool np();
+        public abstract EgX nn();
+        public abstract object nY();
+
+        protected ERT()
+        { 
+        }
+
+        /// <summary>
+        /// Copies state from another node; ERj casts the argument to ERj, so there it must be an
+        /// ERj.
+        /// </summary>
+        protected abstract void WF(ERT other);
+    }
+}

@@ -1,0 +1,147 @@
+namespace kwo170n
+{
+    public abstract class ERj: ERT, EEQ
+    {
+        private Lv.aae identifiers = new Lv.aae();
+
+        protected ERj(string name, string alias)
+        {
+            identifiers.j = name;
+            identifiers.t = alias;
+        }
+
+        public virtual string f()
+        {
+            return identifiers.j;
+        }
+
+        public virtual string P()
+        {
+            return identifiers.t;
+        }
+
+        /// <summary>
+        /// Always null in this class, so D returns null and E has no schema prefix unless a
+        /// subclass overrides this.
+        /// </summary>
+        public virtual EgF no()
+        {
+            EEQ result = null;
+            return (EgF)result;
+        }
+
+        public string D()
+        {
+            EgF localSchema;
+            return (localSchema = no()) == null ? null : localSchema.f() as string;
+        }
+
+
+        public string E()
+        {
+            EF currentString = new EF();
+            EgF localSchema;
+            if ((localSchema = no()) != null)
+            {
+                currentString.l(localSchema.L());
+            }
+            if (currentString.x > 0)
+            {
+                currentString.l(".");
+            }
+            // The name wins; the alias is used only when the name is null. If both are null, only
+            // the schema part is written.
+            if(f() != null)
+            {
+                currentString.l(f());
+            }
+            else
+            {
+                if(P() != null) 
+                {
+                    currentString.l(P());
+                }
+            }
+            return nXk.Y<object>(currentString, 542, 'ɓ') as string;
+        }
+
+        public virtual ERT nq()
+        {
+            ERT result = null;
+            return result;
+        }
+
+        public virtual bool nG()
+        {
+            bool result = false;
+            return result;
+        }
+
+        public virtual bool nd()
+        {
+            bool result = true;
+            return result;
+        }
+
+        public virtual EgX r()
+        {
+            ERT localJoin;
+            // With no node from nq, which is null by default, the result is EgX.L().
+            return (localJoin = nq()) == null ? EgX.L() : localJoin.nn();
+        }
+
+        public virtual ERT nj()
+        {
+            ERT result = null;
+            return result;
+        }
+
+        /// <summary>
+        /// False whenever the name or the alias is null; otherwise true only when the Fkj.Q check
+        /// fails.
+        /// </summary>
+        public virtual bool nb()
+        {
+            bool result = false;
+            if (f() != null && P() != null)
+            {
+                if ( Fkj.Q<string, string>(f(), P(), 864, 858) )
+                {
+                    result = false;
+                }
+                else
+                {
+                    result = true;
+                }
+            }
+            return result;
+        }
+
+        public ERY a()
+        {
+            return R as ERY;
+        }
+
+        public void K(ERY value)
+        {
+            this.R = value;
+        }
+
+        public abstract bool Equals(string other);
+
+        public void WG(nSg visitor)
+        {
+            visitor.kt(this);
+        }
+
+        /// <summary>
+        /// Only R is copied; the name and alias set in the constructor stay as they are. A non-ERj
+        /// argument throws InvalidCastException.
+        /// </summary>
+        protected override void WF(ERT other)
+        {
+            ERj local = (ERj)other;
+            this.R = local.R;
+        }
+    }
+}

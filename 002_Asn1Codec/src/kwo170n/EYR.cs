@@ -1,0 +1,18 @@
+using kwo170n;
+using MelmeTro;
+using SSBS;
+using SSService;
+using System.Security.Principal;
+using System.Data.SqlTypes;
+
+namespace kwo170n
+{
+    internal class EYR : EYE
+    {
+        public EYR() : this((EYi)null) { }
+
+        public EYR(EYi c) : base((EYC)c) {
+        }
+        
+    }
+}

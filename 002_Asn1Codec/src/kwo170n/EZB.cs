@@ -1,0 +1,20 @@
+namespace kwo170n
+{
+    /// <summary>
+    /// Plain field holder passed through EZQ.Go and EZQ.Gq.
+    /// </summary>
+    internal sealed class EZB
+    {
+        public int K;
+        public byte[] j = null;
+        public byte[] t = null;
+        public byte[] M = null;
+        public EZM R = null;
+        public byte[] x = null;
+        public byte[] P = null;
+
+        public EZB()
+        {
+        }
+    }
+}

@@ -1,0 +1,11 @@
+#pragma warning disable
+
+namespace kwo170n {
+    /// <summary>
+    /// Element with no members of its own; everything comes from the base type.
+    /// </summary>
+    internal sealed class EncodedData : ROH {
+        public EncodedData() {
+        }
+    }
+}

@@ -1,0 +1,25 @@
+using System;
+
+namespace kwo170n {
+/// <summary>
+/// LTRIM function; it checks for exactly one argument and hands the trimming to an EjR instance.
+/// </summary>
+public class Enk : nZE, iw {
+    public string Iq() {
+        string getinfo = "<mirorel:info title='LTRIM(character_expression)' desc='Returns the character expression with leading blanks removed.'><ns prefix=String         name=http://www.melmetro.com/formatters/string /><input name='character_expression' desc='The character expression.' req='true'/><output desc='The character expression with leading blanks removed.'/></mirorel:info>";
+        return getinfo;
+    }
+
+    public override string Wq(string[] args) {
+        if (args.Length != 1) {
+            throw EkS.f(Epn.FA(this), "You must set one parameter.");
+        }
+
+        // An empty option array is passed because LTRIM takes no options beyond the string itself.
+        return T.lW(args[0], new string[0]) as string;
+    }
+
+    private static EjR T = new EjR();
+}
+
+}

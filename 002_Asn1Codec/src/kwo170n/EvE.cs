@@ -1,0 +1,189 @@
+using System;
+using execmodel;
+
+
+namespace kwo170n
+{
+
+public class AggregateFunction : nvi
+{
+	protected AggregateFunction(string name, int resultType) : base(name, resultType, 1, 1)
+	{
+	}
+
+	protected AggregateFunction(string name) : base(name, -99, 1, 1)
+	{
+	}
+
+	public override bool tR()
+	{
+		bool result = true;
+		return result;
+	}
+
+	public override object kF(object[] arguments)
+	{
+		object result = null;
+		return result;
+	}
+
+	public override bool tI()
+	{
+		bool result = true;
+		return result;
+	}
+
+	/// <summary>
+	/// Prefers the column's known type, then a constant's type, then the referenced expression's
+	/// type, and falls back to tx.
+	/// </summary>
+	public virtual int ResolveResultType(EFR column, ERT expression)
+	{
+		object source = column.a();
+		int type;
+		object constant;
+		bool missing = source as ERY == null || (source as ERY).y() == null;
+		if (!missing)
+		{
+			type = (source as ERY).y().m();
+			// -99 means unknown, so the next sources are tried.
+			if (type != -99)
+			{
+				return type;
+			}
+		}
+		missing = !(expression is EgM);
+		if (!missing)
+		{
+			constant = ((EgM)expression).nn();
+			return (constant as EgX).Q();
+		}
+		missing = !(expression is EFg);
+		if (!missing)
+		{
+			source = ((EFg)expression).a();
+			missing = !(source is ERY) || (source as ERY).y() == null;
+			if (!missing)
+			{
+				return (source as ERY).y().m();
+			}
+		}
+		return tx();
+	}
+
+	public static string Avg = "AVG";
+
+	public static string StDev = "STDEV";
+
+	public static string StDevP = "STDEVP";
+
+	public static string Var = "VAR";
+
+	public static string VarP = "VARP";
+
+	public static string Sum = "SUM";
+
+	public static string Max = "MAX";
+
+	public static string Min = "MIN";
+
+	public static string Count = "COUNT";
+
+	public static string CountBig = "COUNT_BIG";
+}
+
+internal sealed class CountFunction : AggregateFunction
+{
+	public CountFunction() : base(AggregateFunction.Count, 11)
+	{
+	}
+}
+
+internal sealed class CountBigFunction : AggregateFunction
+{
+	public CountBigFunction() : base(AggregateFunction.CountBig, 12)
+	{
+	}
+}
+
+internal sealed class SumFunction : AggregateFunction
+{
+	public SumFunction() : base(AggregateFunction.Sum)
+	{
+	}
+
+	public override int ResolveResultType(EFR column, ERT expression)
+	{
+		object source = column.a();
+		int type;
+		object constant;
+		bool missing = source as ERY == null || (source as ERY).y() == null;
+		if (!missing)
+		{
+			type = (source as ERY).y().m();
+			if (type != -99)
+			{
+				return type;
+			}
+		}
+		missing = !(expression is EgM);
+		if (!missing)
+		{
+			constant = ((EgM)expression).nn();
+			return (constant as EgX).Q();
+		}
+		// Unlike the base, also accepts EFR expressions, which share the ERj base.
+		missing = !(expression is EFg) && !(expression is EFR);
+		if (!missing)
+		{
+			source = ((ERj)expression).a();
+			missing = source as ERY == null || (source as ERY).y() == null;
+			if (!missing)
+			{
+				type = (source as ERY).y().m();
+				switch (type)
+				{
+				// Same widening as SumAccumulator.GetResultType; both must change together.
+				case 2:
+					return 11;
+				case 10:
+				case 11:
+					return 12;
+				default:
+					return type;
+				}
+			}
+		}
+		return tx();
+	}
+}
+
+internal class AverageFunction : AggregateFunction
+{
+	public AverageFunction() : base(AggregateFunction.Avg)
+	{
+	}
+
+	protected AverageFunction(string name) : base(name)
+	{
+	}
+
+	public override int ResolveResultType(EFR column, ERT expression)
+	{
+		int type = base.ResolveResultType(column, expression);
+		// Every type other than 7 becomes 8, so averages of integer types are not integers.
+		if (type != 7)
+		{
+			type = 8;
+		}
+		return type;
+	}
+}
+
+internal sealed class StdDevFunction : AverageFunction
+{
+	public StdDevFunction() : base(AggregateFunction.StDev)
+	{
+	}
+}
+}

@@ -1,0 +1,211 @@
+using System;
+
+namespace kwo170n
+{
+internal sealed class ExportSelectStatement : StreamingSelectStatement
+{
+	private string exportConnection;
+
+	private EdY.adl exportTarget = new EdY.adl();
+
+	protected internal override void tn()
+	{
+		EFZ statement = R.D();
+		Egk exportStatement = (Egk)(object)statement;
+		targetTable = exportStatement.E();
+
+		exportTarget.F = exportStatement.f() as string;
+		string target = exportTarget.F;
+		if (Epn.jd(target))
+		{
+			target = targetTable.y();
+		}
+		if (Epn.jd(target))
+		{
+			target = targetTable.v();
+		}
+		if (Epn.jd(target))
+		{
+			target = targetTable.f();
+		}
+
+		string[] parts = SplitTarget(target);
+		if (parts != null && parts.Length == 2)
+		{
+			exportProvider = parts[0];
+			exportConnection = parts[1];
+		}
+
+		if (!Epn.jd(exportProvider))
+		{
+			nTw builder = (nTw)nTw.K(EuR.A.Q(ESS.FQ));
+			// For exports, the inner select statement is rebuilt and used as the query.
+			R = EFX.m(builder.qf(exportStatement.w()));
+		}
+
+		base.tn();
+	}
+
+	/// <summary>
+	/// Without an export provider this acts as a normal streaming select. With one, it creates the
+	/// target table, then inserts each source row in order and returns the summed affected count.
+	/// </summary>
+	protected internal override nLC td()
+	{
+		nLC source = base.td();
+
+		if (Epn.jd(exportProvider))
+		{
+			return source;
+		}
+
+		nvp connection = CreateExportConnection(exportProvider, exportConnection);
+		connection.Connect();
+
+		ESn[] metadata = (ESn[])source.GetMetadata();
+		EFX createQuery = EFX.m(BuildCreateTable(targetTable, metadata));
+		connection.ExecuteQuery(new ESa(createQuery, 1), null, 0);
+
+		EFX insertQuery = EFX.m(BuildInsert(targetTable, metadata));
+		ESa insertStatement = new ESa(insertQuery, 1);
+		connection.PrepareQuery(insertStatement);
+
+		ESp parameters = CreateParameters(metadata);
+
+		int rowsAffected = 0;
+		while (source.Next())
+		{
+			// Parameter i takes value i, so the parameters must follow the metadata order built by
+			// CreateParameters.
+			for (int i = 0; i < parameters.v(); i++)
+			{
+				parameters.u(i).H(source.GetValue(i));
+			}
+
+			nLC inserted = (nLC)connection.ExecuteQuery(insertStatement, parameters, 0);
+			rowsAffected += inserted.GetRowsAffected();
+		}
+		// Disconnect is skipped if any insert throws.
+		connection.Disconnect();
+
+		return new nBB(rowsAffected);
+	}
+
+	private static string BuildCreateTable(EgF table, ESn[] columns)
+	{
+		nTw builder = (nTw)nTw.P();
+		builder.J(new ERu((njv)null));
+		builder.xD(table);
+
+		ERv<ERw> definitions = new ERv<ERw>();
+
+		for (int s = 0; s < columns.Length; s++)
+		{
+			ESn column = columns[s];
+			ERw definition = new ERw();
+			definition.R = column.r();
+			definition.v = Ega.K<object, object>("", column.Q(), 'ɗ', 'Ȩ');
+			definition.n = Ega.K<object, object>("", column.X(), '˥', 'ʚ');
+			definition.p = FLZ.B<string, string>("", column.ab(), 'ȅ', 533);
+			definition.H = column.af();
+
+			definitions.Add(definition);
+		}
+		builder.xg(definitions);
+
+		return builder.L() as string;
+	}
+
+	private static string BuildInsert(EgF table, ESn[] columns)
+	{
+		nTw builder = (nTw)nTw.P();
+		builder.S(new EFv((njv)null));
+		builder.xD(table);
+
+		ERv<ERj> values = new ERv<ERj>();
+
+		for (int s = 0; s < columns.Length; s++)
+		{
+			ESn column = columns[s];
+			values.Add(new EFg(column.r(), (ERT)new EgM("?")));
+		}
+		builder.xL(values);
+		builder.xB(values);
+
+		return builder.L() as string;
+	}
+
+	private static ESp CreateParameters(ESn[] columns)
+	{
+		ESp parameters = new ESp();
+		for (int n = 0; n < columns.Length; n++)
+		{
+			ESn column = columns[n];
+			parameters.Add(new ESH(column.r(), column.m(), (object)null));
+		}
+		return parameters;
+	}
+
+	private static nvp CreateExportConnection(string provider, string connectionString)
+	{
+		nvH connection;
+		// Only the "csv" provider is accepted, and anything else throws.
+		if (Ek.p(provider, "csv"))
+		{
+			connection = new nTE(null);
+		}
+		else
+		{
+			throw new ua("", npu.f("Invalid database URL: '{0}'", new object[] { provider }));
+		}
+
+		nvL settings = new nvw("Data Export Provider");
+		settings.SetConnectionProperty("_connection", connectionString);
+
+		npQ parser = new npQ(connectionString);
+		// Reads properties until the parser returns null or throws. A bad property ends parsing
+		// silently, and the properties already read are kept.
+		do
+		{
+			try
+			{
+				npY property = (npY)parser.Q();
+				if (property == null)
+				{
+					break;
+				}
+				settings.SetConnectionProperty(property.n, property.t);
+			}
+			catch (Exception)
+			{
+				break;
+			}
+		}
+		while (true);
+
+		((nvp)connection).SetConnection(settings);
+
+		return (nvp)connection;
+	}
+
+	private static string[] SplitTarget(string target)
+	{
+		if (target != null)
+		{
+			string normalized = RLO.T<string>(target, 135, '\u00A0') as string;
+			int separator = MelmeTro.OdataOps.DeleteTable.t<string, string>(normalized, "://", 437, 511);
+			if (separator > -1)
+			{
+				string[] parts =
+				{
+					Ek.M(target, 0, separator),
+					Ek.M(target, separator + 3, aR.h<string>(target, ',', 'I'))
+				};
+
+				return parts;
+			}
+		}
+		return null;
+	}
+}
+}

@@ -1,0 +1,162 @@
+using System;
+using System.Data.Common;
+
+namespace kwo170n
+{
+    internal class FBi : nFE
+    {
+        public const int N = 101;
+
+        public const int u = 200;
+
+        public const int c = 201;
+
+        public const int k = 240;
+
+        public const int w = 300;
+
+        public const int J = 301;
+
+        public const int D = 302;
+
+        public const int S = 400;
+
+        public const int P = 401;
+
+        public const int O = 450;
+
+        public const int i = 500;
+
+        public const string L = "More restrictions were provided than the requested schema ('{0}') supports.";
+
+        public const string I = "The command could not be executed within the specified timeout.";
+
+        public const string p = "The connection is already open.";
+
+        public const string q = "Cannot execute a command on a closed connection.";
+
+        public const string G = "You must specify a connection object before executing the command.";
+
+        public const string V = "Cannot read a closed data reader.";
+
+        public const string t = "Cannot access values on result set without calling Read() at least once.";
+
+        public const string jym = "Cannot read past the last record in the result set.";
+
+        public const string Y = "This method or property cannot be called on Null values.";
+
+        public const string jyn = "The specified command cannot be executed when offline.";
+
+        public const string s = "";
+
+        public const string x = "A connection must be opened before it can be tested.";
+
+        public const string K = "Invalid attempt to call NextResult when reader is closed.";
+
+        public const string B = "The requested collection ({0}) is not defined.";
+
+        public const string jyo = "The provider does not support bytes type now.";
+
+        public const string a = "Invalid parameters.";
+
+        public const string R = "The method '{0}' is not supported.";
+
+        private nn<string, string> translations = null;
+        private static FBi instance = new FBi();
+
+        public FBi()
+        {
+            this.translations = new nn<string, string>();
+            this.translations.t(FBi.L, "TBD");
+            this.translations.t(FBi.I, "TBD");
+            this.translations.t(FBi.p, "TBD");
+            this.translations.t(FBi.q, "TBD");
+            this.translations.t(FBi.G, "TBD");
+            this.translations.t(FBi.V, "TBD");
+            this.translations.t("Cannot access values on result set without calling Read() at least once.", "TBD");
+            this.translations.t("Cannot read past the last record in the result set.", "TBD");
+            this.translations.t(FBi.Y, "TBD");
+            this.translations.t("The specified command cannot be executed when offline.", "TBD");
+            this.translations.t("", "TBD");
+            this.translations.t(FBi.x, "TBD");
+            this.translations.t("Invalid attempt to call NextResult when reader is closed.", "TBD");
+            this.translations.t(FBi.B, "TBD");
+            this.translations.t("The provider does not support bytes type now.", "TBD");
+            this.translations.t(FBi.a, "TBD");
+        }
+
+        private static string lxG(int b)
+        {
+            switch (b)
+            {
+                case 101:
+                    return FBi.I;
+                case 200:
+                    return FBi.p;
+                case 201:
+                    return FBi.q;
+                case 240:
+                    return FBi.G;
+                case 300:
+                    return FBi.V;
+                case 301:
+                    return FBi.t;
+                case 302:
+                    return FBi.jym;
+                case 401:
+                    return FBi.Y;
+                case 450:
+                    return FBi.jyn;
+                case 500:
+                    return FBi.s;
+            }
+            return "";
+        }
+
+        public static Exception lxd(Exception b)
+        {
+            return new System.Data.CData.APIServer.APIServerException(FBi.i, b.Message, b);
+        }
+
+        public string GetLocalizedString(string b, string e)
+        {
+            object result = e;
+            bool flag = Fkj.Q<string, string>(b, EHQ.y, 631, 589);
+            if (flag)
+            {
+                object obj = this.translations.e(e);
+                flag = (obj != null);
+                if (flag)
+                {
+                    result = obj;
+                }
+            }
+            return result as string;
+        }
+
+        public static string f(string b, params object[] e)
+        {
+            return EHQ.S(FBi.instance, b, e) as string;
+        }
+
+        public static DbException f(int b, string e, params object[] h)
+        {
+            return FBi.Q(b, FBi.lxG(b) + "--" + e, (h != null && h.Length > 0) ? (h[0] as Exception) : null) as DbException;
+        }
+
+        public static System.Data.CData.APIServer.APIServerException lxj(int b)
+        {
+            return FBi.Q(b, FBi.lxG(b), null) as System.Data.CData.APIServer.APIServerException;
+        }
+
+        public static System.Data.CData.APIServer.APIServerException g(int b, string e)
+        {
+            return FBi.Q(b, e, null) as System.Data.CData.APIServer.APIServerException;
+        }
+
+        public static System.Data.CData.APIServer.APIServerException Q(int b, string e, Exception h)
+        {
+            return new System.Data.CData.APIServer.APIServerException(b, e, h);
+        }
+    }
+}

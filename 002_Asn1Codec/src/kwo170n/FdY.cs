@@ -1,0 +1,14 @@
+using System;
+
+namespace kwo170n {
+    /// <summary>
+    /// Sealed; adds no state or behaviour beyond RjR, only code and message.
+    /// </summary>
+    internal sealed class FdY : RjR {
+        internal FdY(int code, string message) : base(code, message) {
+        }
+
+        internal FdY(Exception innerException, int code, string message) : base(innerException, code, message) {
+        }
+    }
+}

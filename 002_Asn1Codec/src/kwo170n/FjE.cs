@@ -1,0 +1,31 @@
+namespace kwo170n
+{
+  using System.Net;
+  using XCb7C1A2;
+
+  /// <summary>
+  /// Listener base for FjR events, with empty error and progress handlers.
+  /// </summary>
+  internal abstract class FjE : Fjn
+  {
+    public virtual void ot(int code, string message)
+    {
+    }
+
+    public virtual void oU(long count, int percent)
+    {
+    }
+
+    /// <summary>
+    /// Sets PreAuthenticate only when key XOR seed equals 47; otherwise the request is left
+    /// unchanged.
+    /// </summary>
+    internal static void T<T0>(T0 request, bool value, int key, short seed)
+      where T0 : WebRequest
+    {
+      if (((key ^ seed) - 47) != 0)
+        return;
+      request.PreAuthenticate = value;
+    }
+  }
+}

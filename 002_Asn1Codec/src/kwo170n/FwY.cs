@@ -1,0 +1,16 @@
+namespace kwo170n
+{
+	/// <summary>
+	/// Empty base for listeners handed to Fwa; both notices default to doing nothing.
+	/// </summary>
+	internal abstract class FwY : Fww
+	{
+		public virtual void qk(int status, string e)
+		{
+		}
+
+		public virtual void qt(long position, int totalbyteToSend)
+		{
+		}
+	}
+}

@@ -1,0 +1,17 @@
+namespace kwo170n
+{
+  public enum ERk
+  {
+    r = 0,
+    C = 1,
+  }
+
+  public enum ERn
+  {
+    y = 0,
+    u = 1,
+    B = 2,
+    E = 3,
+    l = 4,
+  }
+}

@@ -1,0 +1,7 @@
+namespace kwo170n
+{
+  /// <summary>
+  /// Returns the resolved result for the given name in the given context.
+  /// </summary>
+  internal delegate nLC ResolverCallback(ZS context, nvL source, string name, ESp options);
+}

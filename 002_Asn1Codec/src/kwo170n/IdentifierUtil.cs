@@ -1,0 +1,71 @@
+using System;
+
+namespace kwo170n
+{
+    internal sealed class IdentifierUtil
+    {
+        public static string NewId(Rdd source)
+        {
+            IComparable<string> comparable = NewId(source, 6);
+            return comparable as string;
+        }
+
+        /// <summary>
+        /// The seed adds a fresh object's hash, so repeated calls for the same source usually feed
+        /// different input.
+        /// </summary>
+        public static string NewId(Rdd source, int length)
+        {
+            long seed = RMO.v() + source.GetHashCode() + new object().GetHashCode();
+            object bytes = Rjk.Hr("" + source.GetHashCode() + seed);
+            object text = Rjk.HD(Rjk.K(8, Rjk.K(length, (byte[])bytes)));
+            return text as string;
+        }
+
+        public IdentifierUtil()
+        {
+        }
+
+        public static string QualifyAddress(string address, string reference)
+        {
+            // A '<' at index 0 is ignored; only a later one selects the bracketed part.
+            if (reference.IndexOf("<") > 0)
+            {
+                int start = reference.IndexOf("<") + 1;
+                if (start > 0)
+                {
+                    int end = reference.IndexOf(">", start);
+                    if (end > start)
+                    {
+                        reference = Rjk.Sk(reference, start, end);
+                    }
+                    else
+                    {
+                        reference = Rjk.BI(reference, start);
+                    }
+                }
+            }
+            // An address that already holds '@' is returned unchanged. A reference with no '@', or
+            // with '@' first, gets one prefixed. The suffix is appended only if the address does
+            // not already contain it.
+            if (address.IndexOf("@") < 0)
+            {
+                int at = reference.IndexOf("@");
+                if (at > 0)
+                {
+                    reference = Rjk.BI(reference, at);
+                }
+                else
+                {
+                    reference = "@" + reference;
+                }
+                if (address.IndexOf(reference) < 0)
+                {
+                    address += reference;
+                }
+            }
+            object result = address;
+            return result as string;
+        }
+    }
+}

@@ -1,0 +1,42 @@
+using System.Runtime.InteropServices;
+namespace kwo170n
+{
+    /// <summary>
+    /// MySQL dialect that reports a MariaDB driver name as its provider; all SQL generation is
+    /// inherited unchanged.
+    /// </summary>
+    internal sealed class MariaDbDialect : MySqlDialect
+    {
+        public const string DriverName = "org.mariadb.jdbc.Driver";
+        public override string pe()
+        {
+            object d = DriverName;
+            return (string)d;
+        }
+        protected internal override nij ne()
+        {
+            object next = new MariaDbDialect();
+            return (nij)next;
+        }
+        public MariaDbDialect()
+        {
+        }
+        internal sealed class DriverEntry
+        {
+            internal Fpd Driver;
+            internal int Index;
+            internal bool Enabled;
+            internal DriverEntry() { }
+        }
+        [StructLayout(LayoutKind.Auto)]
+        internal struct Handles
+        {
+            internal RRM First;
+            internal RRM Second;
+            internal RRM Third;
+            internal RRM Fourth;
+            internal RRM Fifth;
+            internal RRM Sixth;
+        }
+    }
+}

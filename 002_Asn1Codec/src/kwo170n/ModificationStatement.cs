@@ -1,0 +1,205 @@
+using System;
+
+namespace kwo170n
+{
+
+internal class ModificationStatement : nLX
+{
+
+internal EFX statementQuery;
+
+private int rowsAffected = 0;
+
+/// <summary>
+/// A read-only connection rejects modifications unless A.w() holds.
+/// </summary>
+protected internal override nLC td()
+{
+	if (A.m("readonly", false) && !A.w())
+	{
+		throw npu.T("ExecuteException", "The read-only data source supports only SELECT queries.", new object[0]);
+	}
+	nvp connection = (nvp)A.mm();
+	object result;
+	if (base.T != null)
+	{
+		result = connection.ExecuteQuery(base.T, l, F);
+	}
+	else
+	{
+		x = g();
+		ESa statement = new ESa(R, dcy);
+		result = connection.ExecuteQuery(statement, l, F);
+	}
+	// The cache is refreshed after every modification so that later cached selects do not return
+	// stale rows.
+	rowsAffected = result is nLC ? ((nLC)result).GetRowsAffected() : 0;
+	UpdateCache();
+	nBB output;
+	try
+	{
+		output = new nBB(ReadRows((nLC)result), rowsAffected);
+	}
+	finally
+	{
+		// The result is always closed, and errors on close are ignored so they do not hide the
+		// outcome.
+		try
+		{
+			(result as nLC).Close();
+		}
+		catch (Exception)
+		{
+		}
+	}
+	return output;
+}
+
+protected internal override void tn()
+{
+	E();
+	if (tG())
+	{
+		x = g();
+	}
+}
+
+protected internal override void tq()
+{
+	base.tq();
+}
+
+protected internal override nLC tl(nLC c)
+{
+	c = base.tl(c);
+	nju results = new nju(A, x, R);
+	if (ShouldReportResults() && c is nBB)
+	{
+		nLB settings = (nLB)A.y();
+		// When per-row results exist, each row is tagged with the batch id, the operation and a
+		// status message.
+		if (settings.u("LastResultInfo"))
+		{
+			ng<nna> rows = new ng<nna>();
+			nna[] lastResults = (nna[])A.y().Q("LastResultInfo");
+			if (lastResults != null)
+			{
+				for (int i = 0; i < lastResults.Length; i++)
+				{
+					nna row = lastResults[i];
+					object batchId = u("batchid");
+					if (batchId != null)
+					{
+						row.xz("Batch", nXk.Y<object>(batchId, 690, '˿'));
+					}
+					row.xz("Operation", GetOperationName());
+					row.xz("Message", GetMessage(row));
+					rows.Add(row);
+				}
+			}
+			c = new nBB(rows, c.GetRowsAffected());
+		}
+	}
+	if (c is nBB)
+	{
+		results.S(new nBB((nBB)c));
+	}
+	A.PM(results);
+	return c;
+}
+
+public override bool tG()
+{
+	if (!A.w() && new nLv(A).O(R))
+	{
+		X(R);
+	}
+	return base.tG();
+}
+
+protected internal virtual bool ShouldReportResults()
+{
+	return R != null && R.Z() != null && R.Z().D() != null;
+}
+
+private ng<nna> ReadRows(nLC data)
+{
+	ng<nna> rows;
+	// An nau already holds its rows in memory, while other results are read row by row and every
+	// value is stored as text (null stays null).
+	if (data is nau)
+	{
+		rows = (ng<nna>)((nau)data).Q();
+	}
+	else
+	{
+		rows = new ng<nna>();
+		while (data.Next())
+		{
+			nna row = (nna)nBk.y();
+			ESn[] metadata = (ESn[])data.GetMetadata();
+			for (int s = 0; s < metadata.Length; s++)
+			{
+				ESn column = metadata[s];
+				object value = data.GetValue(column.a());
+				object name = column.P();
+				string text = null;
+				if (value != null)
+				{
+					text = nXk.Y<object>(value, 898, 'Ϗ');
+				}
+				row.xz(Epn.jM((string)name), text);
+			}
+			rows.Add(row);
+		}
+	}
+	return rows;
+}
+
+private void UpdateCache()
+{
+	nHk cacheManager = (nHk)A.mE();
+	if (cacheManager.ddv != null)
+	{
+		cacheManager.ddv.X(x.f());
+	}
+}
+
+private string GetOperationName()
+{
+	string operation = "";
+	if (this is nQR)
+	{
+		operation = "UPDATED";
+	}
+	else if (this is nQF)
+	{
+		operation = "DELETED";
+	}
+	else if (this is nQg)
+	{
+		operation = "UPSERTED";
+	}
+	else
+	{
+		operation = "INSERTED";
+	}
+	return operation;
+}
+
+private string GetMessage(nna row)
+{
+	string message = "";
+	string success = row.YY("Success");
+	string errorMessage = row.YY("ErrorMessage");
+	string errorStatusCode = row.YY("ErrorStatusCode");
+	if (Epn.Fb("false", success) || !Epn.jd(errorMessage))
+	{
+		// Example: status "404" with message "Not found" gives "404:Not found". A failed row with
+		// no status code gives "FAILED".
+		message = Epn.jd(errorStatusCode) ? "FAILED" : RvB.J<string, string, string>(errorStatusCode, ":", errorMessage, '˛', 749);
+	}
+	return message;
+}
+}
+}

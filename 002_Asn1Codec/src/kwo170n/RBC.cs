@@ -1,0 +1,22 @@
+using System.Security.Cryptography.X509Certificates;
+using System.Security.Cryptography.Xml;
+using StringBuilder = System.Text.StringBuilder;
+
+namespace kwo170n
+{
+    /// <summary>
+    /// Object identifier element; its dotted text is read from R after a successful decode.
+    /// </summary>
+    internal sealed class RBC : RgB
+    {
+        public RBC()
+        {
+        }
+        //
+        [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto)]
+        internal struct ajg
+        {
+            internal nn<execmodel.IOperator, EFB> b;
+        }
+    }
+}

@@ -1,0 +1,184 @@
+#pragma warning disable
+
+using System.Data.SqlClient;
+using System.Management;
+using System.Resources;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
+using System.Web;
+using System.Windows.Forms;
+using MelmeTro;
+
+namespace kwo170n
+{
+   /// <summary>
+   /// A SEQUENCE of two required fields and an optional field that starts with an INTEGER.
+   /// </summary>
+   internal sealed class RBv : RgT
+   {
+      internal RXB F;
+
+      internal RgM l;
+
+      internal Rga A;
+
+      private CH.w parametersChecked;
+
+      public RBv()
+      {
+         parametersChecked = new CH.w();
+         F = new RXB();
+         l = new RgM();
+         A = new Rga();
+         bool initial = false;
+         parametersChecked.o = initial;
+         x = 48;
+      }
+
+      public override void GF(RdF output)
+      {
+         object content = new RdF();
+         F.GF(content as RdF);
+         l.GF(content as RdF);
+         // A is written only when it was marked present.
+         bool absent = !A.K();
+         if (!absent)
+         {
+            A.GF(content as RdF);
+         }
+
+         (content as RdF).Hc(x);
+         output.HY((content as RdF).Jt());
+      }
+
+      protected internal override int Yc(byte[] data, int offset)
+      {
+         offset = F.Ye(data, offset);
+         int result;
+         bool flag = F.P;
+         if (!flag)
+         {
+            result = offset;
+         }
+         else
+         {
+            offset = l.Ye(data, offset);
+            flag = l.P;
+            if (!flag)
+            {
+               result = offset;
+            }
+            else
+            {
+               flag = parametersChecked.o;
+               if (!flag)
+               {
+                  // If no bytes remain there can be no optional field, so the method returns
+                  // without checking further.
+                  flag = offset < data.Length;
+                  if (!flag)
+                  {
+                     return offset;
+                  }
+
+                  CheckParameters(data, offset);
+               }
+
+               flag = !A.K();
+               if (!flag)
+               {
+                  offset = A.Ye(data, offset);
+               }
+
+               offset = E(data, offset);
+               result = offset;
+            }
+         }
+
+         return result;
+      }
+
+      /// <summary>
+      /// A is present only if the next tag is 2 (INTEGER); otherwise it is marked absent, so
+      /// another tag cannot be read as A.
+      /// </summary>
+      private void CheckParameters(byte[] data, int offset)
+      {
+         A.L(B(data, offset) == 2);
+         RBv self = this;
+         bool done = true;
+         self.parametersChecked.o = done;
+      }
+
+      internal sealed class aja
+      {
+         internal string n;
+
+         internal nn<string, T<string>> u;
+
+         internal string t;
+
+         internal int d;
+
+         internal bool E;
+
+         internal bool P;
+
+         internal char Y;
+
+         internal int k;
+
+         internal int r;
+
+         internal int x;
+
+         internal bool I;
+
+         internal bool a;
+
+         internal bool F;
+
+         internal bool G;
+
+         internal int Q;
+
+         internal nk m;
+
+         internal string h;
+
+         internal bool w;
+
+         internal EQF j;
+
+         internal EQk o;
+
+         internal string S;
+
+         internal string V;
+
+         internal int l;
+
+         internal int c;
+
+         internal nn<string, bool> b;
+
+         internal int z;
+
+         internal bool un;
+
+         internal bool uu;
+
+         internal bool ut;
+
+         internal bool ud;
+
+         internal bool uE;
+
+         internal EF uP;
+
+         internal aja()
+         {
+         }
+      }
+   }
+}

@@ -1,0 +1,335 @@
+namespace kwo170n
+{
+	using System;
+
+	internal sealed class RFH : RFE
+	{
+
+		internal RFH() : base(null)
+		{
+		}
+
+		internal RFH(string name) : base(name)
+		{
+		}
+
+		public override RRZ Gh(RFn algorithm)
+		{
+			// Only an RFS spec is accepted; any other spec type throws.
+			bool n = !(algorithm is RFS);
+			if (n)
+			{
+				throw new System.Exception("KeySpec must be an RSA public key spec.");
+			}
+			return new RFH.RsaPublicKey((RFS)algorithm);
+		}
+
+		/// <summary>
+		/// Every RFv spec is accepted; an RFL spec yields the CRT key, other RFv specs the plain
+		/// private key.
+		/// </summary>
+		public override RFk GM(RFn keySpec)
+		{
+			bool n = keySpec is RFv;
+			if (!n)
+			{
+				throw new System.Exception("KeySpec must be an RSA public key spec.");
+			}
+			// RFL derives from RFv, so this test must come after the RFv check and before the
+			// fallback.
+			n = keySpec is RFL;
+			if (n)
+			{
+				return new RFH.RsaPrivateCrtKey((RFL)keySpec);
+			}
+
+			return new RFH.RsaPrivateKey((RFv)keySpec);
+		}
+
+		private sealed class RsaPublicKey : RFF, RRZ, RRu, RFR
+		{
+			private RiR.ajt values;
+
+			internal RsaPublicKey(RFS key)
+			{
+				this.values = new RiR.ajt();
+				object n = null;
+				this.values.i = n as RRM;
+				object h = null;
+				this.values.w = h as RRM;
+				object j = key.L();
+				this.values.i = j as RRM;
+				object x = key.f();
+				this.values.w = x as RRM;
+			}
+
+			public RRM jc()
+			{
+				object n = this.values.w;
+				return (RRM)n;
+			}
+
+			public RRM je()
+			{
+				return this.values.i;
+			}
+
+			/// <summary>
+			/// Builds SubjectPublicKeyInfo: SEQUENCE { algorithm, BIT STRING { SEQUENCE { modulus,
+			/// exponent } } }.
+			/// </summary>
+			public byte[] jx()
+			{
+				RdF writer = new RdF();
+				writer.Hn("1.2.840.113549.1.1.1");
+				// Appends the null algorithm parameters after the RSA identifier.
+				writer.tS();
+				byte[] algorithmId = writer.JW() as byte[];
+				writer = new RdF();
+				writer.O(this.values.i.ys(), 2);
+				writer.O(this.values.w.ys(), 2);
+				writer.ta();
+				byte[] keyBytes = writer.JW() as byte[];
+				// One extra leading byte is reserved for the BIT STRING's count of unused bits,
+				// which is zero here.
+				byte[] bitString = new byte[keyBytes.Length + 1];
+				nFj.x<System.Array, System.Array>(keyBytes, 0, bitString, 1, keyBytes.Length, 244, 164);
+				bitString[0] = 0;
+				writer = new RdF();
+				// Tag 48 (0x30) writes the algorithm identifier as a SEQUENCE and tag 3 the key as
+				// a BIT STRING.
+				writer.O(algorithmId, 48);
+				writer.O(bitString, 3);
+				writer.ta();
+				return writer.JW() as byte[];
+			}
+
+			public override int GetHashCode()
+			{
+				int n = base.GetHashCode();
+				return n;
+			}
+
+			/// <summary>
+			/// Equal to any RFF whose two values match this key's modulus and exponent, whatever
+			/// its concrete class.
+			/// </summary>
+			public override bool Equals(object obj)
+			{
+				bool p = obj is RFF;
+				if (!p)
+				{
+					return false;
+				}
+				RFF other = (RFF)obj;
+				return EwT.t<object, object>(other.je(), this.values.i, 219, 230) && EwT.t<object, object>(other.jc(), this.values.w, 731, 742);
+			}
+
+		}
+
+		private sealed class RsaPrivateKey : RFg, RFk, RRu, RFR
+		{
+			private RRM exponent;
+
+			private nCu.acx values;
+
+			internal RsaPrivateKey(RFv key)
+			{
+				this.values = new nCu.acx();
+				object n = null;
+				this.values.n = n as RRM;
+				this.exponent = null;
+				object h = key.T();
+				this.values.n = h as RRM;
+				this.exponent = key.B();
+			}
+
+			public RRM jI()
+			{
+				return this.exponent;
+			}
+
+			public RRM je()
+			{
+				return this.values.n;
+			}
+
+			/// <summary>
+			/// This key form produces no encoding; callers receive null.
+			/// </summary>
+			public byte[] jx()
+			{
+				return null;
+			}
+
+			public override int GetHashCode()
+			{
+				int n = base.GetHashCode();
+				return n;
+			}
+
+			/// <summary>
+			/// Compares modulus and private exponent with any RFg, so a CRT key can compare equal
+			/// to this one.
+			/// </summary>
+			public override bool Equals(object obj)
+			{
+				bool p = obj is RFg;
+				if (!p)
+				{
+					return false;
+				}
+				RFg other = (RFg)obj;
+				return EwT.t<object, object>(other.je(), this.values.n, 521, 564) && EwT.t<object, object>(other.jI(), this.exponent, 224, 221);
+			}
+
+		}
+
+		private sealed class RsaPrivateCrtKey : RFd, RFg, RFk, RRu, RFR
+		{
+			private RRM publicExponent;
+
+			private RRM primeP;
+
+			private niM.E values;
+
+			internal RsaPrivateCrtKey(RFL key)
+			{
+				this.values.a = null;
+				this.publicExponent = null;
+				object n = null;
+				this.values.d = n as RRM;
+				this.primeP = null;
+				object h = null;
+				this.values.U = h as RRM;
+				object j = null;
+				this.values.C = j as RRM;
+				object x = null;
+				this.values.r = x as RRM;
+				object y = null;
+				this.values.l = y as RRM;
+				object m = key.T();
+				this.values.a = m as RRM;
+				this.publicExponent = key.B();
+				object w = key.a();
+				this.values.d = w as RRM;
+				this.primeP = key.L();
+				object r = key.i();
+				this.values.U = r as RRM;
+				object s = key.f();
+				this.values.C = s as RRM;
+				object t = key.v();
+				this.values.r = t as RRM;
+				object v = key.y();
+				this.values.l = v as RRM;
+			}
+
+			public RRM jR()
+			{
+				return this.values.d;
+			}
+
+			public RRM jY()
+			{
+				return this.primeP;
+			}
+
+			public RRM jk()
+			{
+				object b = this.values.U;
+				return b as RRM;
+			}
+
+			public RRM jt()
+			{
+				return this.values.C;
+			}
+
+			public RRM jU()
+			{
+				RRM w = this.values.r;
+				return w;
+			}
+
+			public RRM jW()
+			{
+				object b = this.values.l;
+				return b as RRM;
+			}
+
+			public RRM jI()
+			{
+				return this.publicExponent;
+			}
+
+			public RRM je()
+			{
+				return this.values.a;
+			}
+
+			/// <summary>
+			/// Builds a PKCS#8 private key: SEQUENCE { version 0, algorithm, OCTET STRING {
+			/// RSAPrivateKey } }.
+			/// </summary>
+			public byte[] jx()
+			{
+				RdF f = new RdF();
+				f.Hn("1.2.840.113549.1.1.1");
+				f.tS();
+				byte[] je = f.JW() as byte[];
+				f = new RdF();
+				// The inner RSAPrivateKey starts with version 0 and lists its eight integers in
+				// PKCS#1 order.
+				f.HV(0);
+				f.O(this.values.a.ys(), 2);
+				f.O(this.values.d.ys(), 2);
+				f.O(this.publicExponent.ys(), 2);
+				f.O(this.primeP.ys(), 2);
+				f.O(this.values.U.ys(), 2);
+				f.O(this.values.C.ys(), 2);
+				f.O(this.values.r.ys(), 2);
+				f.O(this.values.l.ys(), 2);
+				f.ta();
+				byte[] m = f.JW() as byte[];
+				f = new RdF();
+				f.HV(0);
+				f.O(je, 0x30);
+				// Tag 4 wraps the encoded RSAPrivateKey in an OCTET STRING.
+				f.O(m, 4);
+				f.ta();
+				return f.JW() as byte[];
+			}
+
+			public override int GetHashCode()
+			{
+				int n = base.GetHashCode();
+				return n;
+			}
+
+			/// <summary>
+			/// All eight CRT components must match; the last two are compared with Equals and so
+			/// throw when the other key's value is null.
+			/// </summary>
+			public override bool Equals(object obj)
+			{
+				bool p = obj is RFd;
+				if (!p)
+				{
+					return false;
+				}
+				RFd other = (RFd)obj;
+				return EwT.t<object, object>(other.je(), this.values.a, 594, 623)
+					&& EwT.t<object, object>(other.jR(), this.values.d, 853, 872)
+					&& EwT.t<object, object>(other.jI(), this.publicExponent, 83, 110)
+					&& EwT.t<object, object>(other.jY(), this.primeP, 649, 692)
+					&& EwT.t<object, object>(other.jk(), this.values.U, 550, 539)
+					&& EwT.t<object, object>(other.jt(), this.values.C, 718, 755)
+					&& other.jU().Equals(this.values.r)
+					&& other.jW().Equals(this.values.l);
+			}
+
+		}
+
+	}
+
+}

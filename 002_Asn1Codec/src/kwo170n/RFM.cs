@@ -1,0 +1,99 @@
+namespace kwo170n
+{
+	using System;
+
+	/// <summary>
+	/// Affine curve point; M is the shared instance with no coordinates.
+	/// </summary>
+	internal sealed class RFM
+	{
+		public static readonly RFM M = new RFM();
+
+		private RiR.ajt coordinates;
+
+		private RFM()
+		{
+			this.coordinates = new RiR.ajt();
+			object n = null;
+			this.coordinates.i = n as RRM;
+			object h = null;
+			this.coordinates.w = h as RRM;
+			this.coordinates.w = null;
+			this.coordinates.i = null;
+		}
+
+		/// <summary>
+		/// Both coordinates are required; null for either throws.
+		/// </summary>
+		public RFM(RRM x, RRM y)
+		{
+			this.coordinates = new RiR.ajt();
+			object n = null;
+			this.coordinates.i = n as RRM;
+			object h = null;
+			this.coordinates.w = h as RRM;
+			bool j = x != null && y != null;
+			if (!j)
+			{
+				throw new System.NullReferenceException("Affine coordinate x or y is null");
+			}
+			object l = x;
+			this.coordinates.i = l as RRM;
+			object b = y;
+			this.coordinates.w = b as RRM;
+		}
+
+		public RRM y()
+		{
+			object n = this.coordinates.i;
+			return n as RRM;
+		}
+
+		public RRM P()
+		{
+			object n = this.coordinates.w;
+			return n as RRM;
+		}
+
+		public override bool Equals(object obj)
+		{
+			bool n = obj == null;
+			if (n)
+			{
+				return false;
+			}
+			n = this == obj;
+			if (n)
+			{
+				return true;
+			}
+			// M only equals itself by reference, caught by the check above.
+			n = this == RFM.M;
+			if (n)
+			{
+				return false;
+			}
+			n = obj.GetType() != this.GetType();
+			if (n)
+			{
+				return false;
+			}
+			// Same-type points are equal only when both coordinates match.
+			return EwT.t<object, object>(this.coordinates.i, ((RFM)obj).coordinates.i, 228, 217) && this.coordinates.w.Equals(((RFM)obj).coordinates.w);
+		}
+
+		public override int GetHashCode()
+		{
+			bool n = this == RFM.M;
+			if (n)
+			{
+				return 0;
+			}
+			// Shift binds looser than addition, so this computes hash(x) << (5 + hash(y)), and C#
+			// keeps only the low five bits of that count.
+			return Fgp.K<object>(this.coordinates.i, '\u026F', 564) << 5 + Fgp.K<object>(this.coordinates.w, '\u0309', 850);
+		}
+
+	}
+
+}

@@ -1,0 +1,246 @@
+namespace kwo170n
+{
+	using System;
+
+	internal sealed class RFQ : RFE
+	{
+
+		internal RFQ() : base(null)
+		{
+		}
+
+		internal RFQ(string name) : base(name)
+		{
+		}
+
+		/// <summary>
+		/// Only an RFY spec is accepted; any other spec type throws.
+		/// </summary>
+		public override RRZ Gh(RFn algorithm)
+		{
+			bool n = !(algorithm is RFY);
+			if (n)
+			{
+				throw new System.Exception("KeySpec must be a DSA public key spec.");
+			}
+			return new RFQ.DsaPublicKey((RFY)algorithm);
+		}
+
+		/// <summary>
+		/// Only an RFa spec is accepted; any other spec type throws.
+		/// </summary>
+		public override RFk GM(RFn keySpec)
+		{
+			bool n = !(keySpec is RFa);
+			if (n)
+			{
+				throw new System.Exception("KeySpec must be a DSA public key spec.");
+			}
+			return new RFQ.DsaPrivateKey((RFa)keySpec);
+		}
+
+		/// <summary>
+		/// Domain parameters p, q and g shared by both DSA key classes.
+		/// </summary>
+		private sealed class DsaParameters : RFp
+		{
+			private RRM subprime;
+
+			private RRM baseValue;
+
+			private nCu.acx values;
+
+			internal DsaParameters(RRM prime, RRM subprime, RRM baseValue)
+			{
+				this.values = new nCu.acx();
+				object n = null;
+				this.values.n = n as RRM;
+				this.subprime = null;
+				this.baseValue = null;
+				object h = prime;
+				this.values.n = h as RRM;
+				this.subprime = subprime;
+				this.baseValue = baseValue;
+			}
+
+			public RRM jp()
+			{
+				return this.values.n;
+			}
+
+			public RRM jn()
+			{
+				object n = this.subprime;
+				return (RRM)n;
+			}
+
+			public RRM jo()
+			{
+				RRM w = this.baseValue;
+				return w;
+			}
+
+		}
+
+		private sealed class DsaPublicKey : RFw, RFT, RRZ, RRu
+		{
+			private RRM publicValue;
+
+			private RXn.ajj parameters;
+
+			internal DsaPublicKey(RFY key)
+			{
+				this.publicValue = null;
+				object n = null;
+				this.parameters.n = n as RFp;
+				this.publicValue = key.K();
+				object h = new RFQ.DsaParameters(key.H(), key.O(), key.g());
+				this.parameters.n = h as RFp;
+			}
+
+			public RRM jd()
+			{
+				return this.publicValue;
+			}
+
+			public RFp jq()
+			{
+				return this.parameters.n;
+			}
+
+			/// <summary>
+			/// Builds SubjectPublicKeyInfo with SEQUENCE { DSA identifier, SEQUENCE { p, q, g } }
+			/// as algorithm and the INTEGER y inside a BIT STRING.
+			/// </summary>
+			public byte[] jx()
+			{
+				RdF x = new RdF();
+				x.O(this.parameters.n.jp().ys(), 2);
+				x.O(this.parameters.n.jn().ys(), 2);
+				x.O(this.parameters.n.jo().ys(), 2);
+				byte[] m = x.JW() as byte[];
+				x = new RdF();
+				x.Hn("1.2.840.10040.4.1");
+				x.O(m, 48);
+				byte[] n = x.JW() as byte[];
+				x = new RdF();
+				x.O(this.publicValue.ys(), 2);
+				byte[] h = x.JW() as byte[];
+				byte[] j = new byte[h.Length + 1];
+				nFj.x<System.Array, System.Array>(h, 0, j, 1, h.Length, 956, 1004);
+				h[0] = 0;
+				// The outer SEQUENCE is closed by ta(), which the inner writers do not call.
+				x = new RdF();
+				x.O(n, 48);
+				x.O(j, 3);
+				x.ta();
+				return x.JW() as byte[];
+			}
+
+			public override int GetHashCode()
+			{
+				int n = base.GetHashCode();
+				return n;
+			}
+
+			/// <summary>
+			/// Matches any RFw with the same p, q, g and public value; equal hash codes are not
+			/// implied.
+			/// </summary>
+			public override bool Equals(object obj)
+			{
+				bool q = obj is RFw;
+				if (!q)
+				{
+					return false;
+				}
+				RFw other = (RFw)obj;
+				RFp o = other.jq();
+				return EwT.t<object, object>(o.jp(), this.parameters.n.jp(), 953, 900)
+					&& EwT.t<object, object>(o.jn(), this.parameters.n.jn(), 701, 640)
+					&& EwT.t<object, object>(o.jo(), this.parameters.n.jo(), 472, 485)
+					&& other.jd().Equals(this.publicValue);
+			}
+
+		}
+
+		private sealed class DsaPrivateKey : RFj, RFT, RFk, RRu
+		{
+			private RRM privateValue;
+
+			private RXn.ajj parameters;
+
+			internal DsaPrivateKey(RFa key)
+			{
+				this.privateValue = null;
+				this.parameters.n = null;
+				this.privateValue = key.f();
+				object n = new RFQ.DsaParameters(key.P(), key.D(), key.E());
+				this.parameters.n = n as RFp;
+			}
+
+			public RRM jG()
+			{
+				return this.privateValue;
+			}
+
+			public RFp jq()
+			{
+				return this.parameters.n;
+			}
+
+			/// <summary>
+			/// Builds PKCS#8: version 0, the DSA algorithm with p, q, g, then the INTEGER x inside
+			/// an OCTET STRING.
+			/// </summary>
+			public byte[] jx()
+			{
+				RdF s = new RdF();
+				s.O(this.parameters.n.jp().ys(), 2);
+				s.O(this.parameters.n.jn().ys(), 2);
+				s.O(this.parameters.n.jo().ys(), 2);
+				byte[] a = s.JW() as byte[];
+				s = new RdF();
+				s.Hn("1.2.840.10040.4.1");
+				s.O(a, 48);
+				byte[] j = s.JW() as byte[];
+				s = new RdF();
+				s.O(this.privateValue.ys(), 2);
+				byte[] l = s.JW() as byte[];
+				s = new RdF();
+				s.HV(0);
+				s.O(j, 48);
+				s.O(l, 4);
+				s.ta();
+				return s.JW() as byte[];
+			}
+
+			public override int GetHashCode()
+			{
+				int n = base.GetHashCode();
+				return n;
+			}
+
+			/// <summary>
+			/// Matches any RFj with the same p, q, g and private value.
+			/// </summary>
+			public override bool Equals(object obj)
+			{
+				bool p = obj is RFj;
+				if (!p)
+				{
+					return false;
+				}
+				RFj other = (RFj)obj;
+				RFp n = other.jq();
+				return EwT.t<object, object>(n.jp(), this.parameters.n.jp(), 942, 915)
+					&& EwT.t<object, object>(n.jn(), this.parameters.n.jn(), 925, 928)
+					&& EwT.t<object, object>(n.jo(), this.parameters.n.jo(), 893, 832)
+					&& other.jG().Equals(this.privateValue);
+			}
+
+		}
+
+	}
+
+}

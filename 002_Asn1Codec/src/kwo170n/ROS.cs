@@ -1,0 +1,77 @@
+using System.Security.Cryptography;
+using System.Text;
+using System.Security.Cryptography.X509Certificates;
+using System.Security.Cryptography.Xml;
+using StringBuilder = System.Text.StringBuilder;
+
+namespace kwo170n
+{
+    /// <summary>
+    /// Issuer name followed by serial number, written in that order.
+    /// </summary>
+    internal sealed class ROS : RgT
+    {
+        public ROS()
+        {
+			x = 48;
+        }
+        //
+        public override void GF(RdF b)
+        {
+            RdF c = new RdF();
+            h.GF(c);
+            A.GF(c);
+            c.Hc(x);
+            b.HY(c.Jt());
+        }
+        //
+        protected internal override int Yc(byte[] b, int c)
+        {
+            c = h.Ye(b, c);
+            if (!h.P)
+            {
+                return c;
+            }
+            //
+            c = A.Ye(b, c);
+            if (!A.P)
+            {
+                return c;
+            }
+            // Trailing elements after the serial are skipped.
+            c = E(b, c);   // Just ignore it
+            return c;
+        }
+        //
+        internal ROg h = new ROg();
+        internal ROd A = new ROd();
+        //
+        [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto)]
+        internal struct R
+        {
+            internal bool t;
+            internal bool f;
+            internal bool P;
+            internal bool W;
+            internal RLH D;
+            internal string h;
+            internal bool V;
+            internal string Y;
+            internal string o;
+            internal string b;
+            internal bool E;
+            internal bool x;
+            internal bool r;
+            internal bool l;
+            internal bool a;
+            internal bool I;
+            internal Rjd j;
+            internal string K;
+            internal Rjd c;
+            internal Rjd u;
+            internal bool n;
+            internal bool s;
+            internal bool M;
+        }
+    }
+}

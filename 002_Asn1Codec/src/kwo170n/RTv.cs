@@ -1,0 +1,67 @@
+using System;
+using EvdeFen.msgabstractions;
+namespace kwo170n {
+	internal sealed class RTv : RdE {
+		private string key;
+		private bool enabled;
+
+		public RTv()
+			: this("", "", true) {
+		}
+
+		public RTv(string name, string value)
+			: this(name, value, true) {
+		}
+
+		private EdY.adl valueHolder = new EdY.adl();
+
+		/// <summary>
+		/// The value lives in a separate holder rather than a plain field.
+		/// </summary>
+		public RTv(string name, string value, bool isEnabled) {
+			key = name;
+			RTv self = this;
+			IComparable text = value;
+			self.valueHolder.F = (string) text;
+			enabled = isEnabled;
+		}
+
+		public string T() {
+			object name = key;
+			return name as string;
+		}
+
+		public string B() {
+			IConvertible value = valueHolder.F;
+			return (string) value;
+		}
+
+		public bool L() {
+			bool isEnabled = enabled;
+			return isEnabled;
+		}
+
+		public void u(string name) {
+			key = name;
+		}
+
+		public void E(string value) {
+			RTv self = this;
+			ICloneable text = value;
+			self.valueHolder.F = (string) text;
+		}
+
+		public void P(bool isEnabled) {
+			enabled = isEnabled;
+		}
+
+		/// <summary>
+		/// MemberwiseClone makes a shallow copy, so the copy shares the same value holder object as
+		/// this one.
+		/// </summary>
+		public override object Clone() {
+			object copy = MemberwiseClone();
+			return copy;
+		}
+	}
+}

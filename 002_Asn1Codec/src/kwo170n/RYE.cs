@@ -1,0 +1,114 @@
+using System.Collections;
+using System.Collections.Generic;
+namespace kwo170n
+{
+/// <summary>
+/// Session cache keyed by the string form of the public key, capped at R (200) entries unless
+/// changed by i().
+/// </summary>
+internal sealed class RYE
+{
+    public const int R = 200;
+    public RYE()
+    {
+        cache = new FBv.d();
+        cache.v = new Hashtable();
+        syncRoot = new object();
+        int r = R;
+        cache.R = r;
+    }
+    public int a()
+    {
+        return cache.R;
+    }
+    public void i(int limit)
+    {
+        cache.R = limit;
+    }
+    /// <summary>
+    /// Adding under an existing key replaces that entry; only growth past the cap triggers
+    /// eviction.
+    /// </summary>
+    public void C(RYn entry)
+    {
+        object obj;
+        Yd.w<object>(obj = syncRoot, 430, 409);
+        try
+        {
+            string str = entry.Q();
+            RjF.w(cache.v, str, entry);
+            if (RjF.L(cache.v) > cache.R)
+            {
+                C();
+            }
+        }
+        finally
+        {
+            FYj.e<object>(obj, 787, 'ͧ');
+        }
+    }
+    /// <summary>
+    /// Expired entries found on lookup are removed and reported as null, so callers never get a
+    /// stale session.
+    /// </summary>
+    public RYn N(byte[] key)
+    {
+        object obj2;
+        Yd.w<object>(obj2 = syncRoot, 447, 392);
+        RYn result;
+        try
+        {
+            string str = RYn.v(key);
+            RYn entry = (RYn)RjF.i(cache.v, str);
+            if (entry != null && !entry.w())
+            {
+                RjF.w(cache.v, str, null);
+                entry = null;
+            }
+            result = entry;
+        }
+        finally
+        {
+            FYj.e<object>(obj2, 445, 'ǉ');
+        }
+        return result;
+    }
+    /// <summary>
+    /// Evicts the single oldest entry plus every expired one. Keys are only collected during the
+    /// scan and removed afterwards, since changing the Hashtable while enumerating it would
+    /// invalidate the enumerator.
+    /// </summary>
+    private void C()
+    {
+        RYn oldest = null;
+        IEnumerator keys = (IEnumerator)RjF.y(cache.v);
+        Rdj expired = new Rdj();
+        while (keys.MoveNext())
+        {
+            string text = (string)keys.Current;
+            RYn entry = (RYn)RjF.i(cache.v, text);
+            if (!entry.w())
+            {
+                ROQ.R<object, ArrayList>(expired, text, 403, 496);
+            }
+            if (entry.O(oldest))
+            {
+                oldest = entry;
+            }
+        }
+        // Oldest stays null only when the cache is empty.
+        if (oldest != null)
+        {
+            string key = oldest.Q();
+            RjF.w(cache.v, key, null);
+        }
+        for (int i = 0; i < expired.v(); i++)
+        {
+            string key = (string)expired.r(i);
+            RjF.w(cache.v, key, null);
+        }
+    }
+    private object syncRoot;
+    private FBv.d cache;
+}
+}

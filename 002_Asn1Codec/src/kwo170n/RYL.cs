@@ -1,0 +1,13 @@
+namespace kwo170n
+{
+    /// <summary>
+    /// This is one private key bag. K is the local key ID used by FindKey, and x is the friendly
+    /// name.
+    /// </summary>
+    internal sealed class RYL
+    {
+        internal string K = "";
+        internal RBO b = null;
+        internal string x = "";
+    }
+}

@@ -1,0 +1,117 @@
+namespace kwo170n
+{
+/// <summary>
+/// Session entry holding the public key, the symmetric key and the creation time taken from RMO.v()
+/// at construction.
+/// </summary>
+internal sealed class RYn
+{
+    public RYn(byte[] sPub, byte[] symKey)
+    {
+        state.T = (sPub as byte[]);
+        state.N = symKey;
+        long h2 = RMO.v();
+        state.H = h2;
+    }
+    public byte[] T()
+    {
+        byte[] t = state.T;
+        return t as byte[];
+    }
+    public byte[] f()
+    {
+        byte[] t = state.N;
+        return t as byte[];
+    }
+    public void L(string str)
+    {
+        tag = str;
+    }
+    public bool E(string str)
+    {
+        bool result;
+        if (str != null)
+        {
+            result = Fkj.Q<string, string>(str, tag, 822, 780);
+        }
+        else
+        {
+            result = false;
+        }
+        return result;
+    }
+    public string Q()
+    {
+        string text = v(state.T) as string;
+        return text;
+    }
+    /// <summary>
+    /// An entry with no public key is never valid; otherwise it stays valid while the current time
+    /// is below creation time plus t.
+    /// </summary>
+    public bool w()
+    {
+        bool result;
+        if (state.T == null || state.T.Length == 0)
+        {
+            result = false;
+        }
+        else
+        {
+            long num = RMO.v();
+            result = (num < state.H + t);
+        }
+        return result;
+    }
+    /// <summary>
+    /// A null comparand counts as newer, so the first entry seen during a scan always wins;
+    /// otherwise true when this entry was created earlier.
+    /// </summary>
+    public bool O(RYn other)
+    {
+        bool result;
+        if (other == null)
+        {
+            result = true;
+        }
+        else
+        {
+            result = (state.H < other.state.H);
+        }
+        return result;
+    }
+    public static string v(byte[] data)
+    {
+        string text = (string)Rjk.HD(Rpi.N(data, true));
+        return text;
+    }
+    /// <summary>
+    /// Throws if key is null; lengths must match before the byte-by-byte comparison, which returns
+    /// at the first mismatch.
+    /// </summary>
+    public bool T(byte[] key)
+    {
+        bool result;
+        if (key.Length != state.T.Length)
+        {
+            result = false;
+        }
+        else
+        {
+            for (int i = 0; i < key.Length; i++)
+            {
+                if (key[i] != state.T[i])
+                {
+                    result = false;
+                    return result;
+                }
+            }
+            result = true;
+        }
+        return result;
+    }
+    private string tag;
+    private nOi.Q state;
+    public static long t = 36000000L;
+}
+}

@@ -1,0 +1,52 @@
+using System.Data.Common;
+using System.Runtime.Versioning;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
+using System.Windows.Forms;
+using evdefen.api.server;
+using evdefen.api.server.session;
+using evdefen.core;
+using evdefen.core.net;
+using evdefen.core.util;
+using evdefen.core.ObjectSerialize;
+using sun.util.resources;
+
+namespace kwo170n
+{
+    /// <summary>
+    /// Holds one token's pieces: q is the header, V the payload bytes and U the signature bytes.
+    /// </summary>
+    internal sealed class RZT
+    {
+        public void v()
+        {
+            // Clears header, payload and signature together so nothing from an earlier token is
+            // left for the next sign or verify.
+            q.VW();
+            V.D();
+            U.D();
+        }
+
+        public FET q = new FET();
+        public Fpd V = new Fpd();
+        public Fpd U = new Fpd();
+
+        [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto)]
+        internal struct m
+        {
+            internal char M;
+            internal char h;
+            internal EF V;
+            internal EF t;
+            internal string f;
+            internal bool c;
+            internal bool g;
+            internal string j;
+            internal int l;
+            internal bool y;
+            internal bool S;
+            internal bool E;
+            internal bool U;
+        }
+    }
+}

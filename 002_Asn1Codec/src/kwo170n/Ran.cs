@@ -1,0 +1,110 @@
+using System;
+using System.IO;
+using System.Security.Cryptography;
+using System.Web;
+using System.Windows.Forms;
+
+namespace kwo170n
+{
+    internal sealed class Ran
+    {
+        public const byte w = 7;
+
+        public const byte F = 2;
+
+        public void f(RYQ parser, string path)
+        {
+            RdX stream = null;
+            try
+            {
+                try
+                {
+                    stream = (RdX)RMM.J(path, FileMode.Create, FileAccess.ReadWrite, FileShare.Read);
+                    WriteHeader(stream);
+                    WriteElement(stream, (RaF)(object)parser.ica);
+                }
+                catch (Exception ex)
+                {
+                    throw new RjR(ex);
+                }
+            }
+            finally
+            {
+                if (stream != null)
+                {
+                    try
+                    {
+                        stream.bF();
+                    }
+                    catch (IOException)
+                    {
+                    }
+                }
+            }
+        }
+
+        public void P(RYQ parser, RdX stream)
+        {
+        }
+
+        private void WriteHeader(RdX stream)
+        {
+            byte[] header = new byte[] { w, F };
+            stream.ck(header, 0, header.Length);
+        }
+
+        private void WriteElement(RdX stream, RaF element)
+        {
+            WriteString(stream, element.J());
+            WriteString(stream, element.v());
+            WriteString(stream, nXk.Y<object>(element.j, 703, '˲'));
+            WriteInt(stream, element.p.v());
+            for (int index = 0; index < element.p.v(); index++)
+            {
+                WriteAttribute(stream, (Rak)element.p.r(index));
+            }
+            WriteInt(stream, element.FF());
+            RaF child = element.m() as RaF;
+            while (child != null)
+            {
+                WriteElement(stream, child);
+                child = child.S() as RaF;
+            }
+        }
+
+        private void WriteAttribute(RdX stream, Rak attribute)
+        {
+            string prefix = attribute.X();
+            if (prefix != null && aR.h<string>(prefix, 'Ϥ', '\u0381') > 0)
+            {
+                WriteString(stream, RHa.K<object, object, object>(prefix, ':', attribute.y(), 'ʛ', 715));
+            }
+            else
+            {
+                WriteString(stream, attribute.y());
+            }
+            WriteString(stream, attribute.D());
+            WriteString(stream, attribute.C());
+        }
+
+        private void WriteString(RdX stream, string text)
+        {
+            if (text == null || aR.h<string>(text, 'ϭ', 'Έ') == 0)
+            {
+                WriteInt(stream, 0);
+            }
+            else
+            {
+                WriteInt(stream, aR.h<string>(text, 'Ɯ', 'ǹ'));
+                byte[] bytes = (byte[])Rjk.HP(text);
+                stream.ck(bytes, 0, bytes.Length);
+            }
+        }
+
+        private void WriteInt(RdX stream, int value)
+        {
+            byte[] bytes = (byte[])Rjk.cg(value);
+            stream.ck(bytes, 0, bytes.Length);
+        }
+    }
+}

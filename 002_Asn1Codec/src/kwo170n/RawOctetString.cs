@@ -1,0 +1,11 @@
+#pragma warning disable
+
+namespace kwo170n {
+    /// <summary>
+    /// Octet string element with no members of its own.
+    /// </summary>
+    internal sealed class RawOctetString : RgM {
+        public RawOctetString() {
+        }
+    }
+}

@@ -1,0 +1,505 @@
+using System;
+
+namespace kwo170n
+{
+	internal class Rdd: IDisposable
+	{
+		//
+		// ERROR CONSTANTS
+		//
+		public const int Unexpected = 0;
+		public const int UserCancel = 508;
+		public const int InvalidArgument = 201;
+		public const int NullReference = 202;
+		public const int FileRenameFailed = 285;
+		public const int Timeout = 301;
+		public const int FileOpenFailed = 303;
+		public const int FileWriteFailed = 304;
+		public const int FileCreationFailed = 305;
+		public const int FileCloseFailed = 306;
+		public const int SecurityError = 699;
+		public const int MissingFIPS = 700;
+		public const int NotSupported = 702;
+
+		public const int Any = -1;
+
+		protected internal const int Internal = 65536;
+		protected internal const int External = 1048576;
+		protected internal const int DynamicCapacity = 262144;
+		protected internal const int FixedCapacity = 65536;
+		protected internal const int TemporaryCapacity = 16384;
+
+		public const string Unknown = "";
+
+		//
+		// COMMON CONSTANTS
+		//
+		public const int CrChar = 13;
+		public const int LfChar = 10;
+		public const string CrString = "\r";
+		public const string LfString = "\n";
+		public const string CrLfString = "\r\n";
+		public const string DelimiterString = ":";
+		
+		//
+		// DEVICE CONSTANTS
+		//
+		public const int CLIENT = 1;
+		public const int SERVER = 2;
+		public const int INFO = 3;
+
+		public const int INFINITE = 0;
+		public const int NEVER = 1;
+		public const int EXPECT = 2;
+		public const int REUSE = 3;
+
+		public const int NotContacted = 0;		
+		public const int Contacted = 1;
+		public const int FullyFiled = 2;
+		public const int Completed = 3;
+
+		public const int NotReceived = 0;	
+		public const int Useless = 1;
+		public const int Received = 2;
+		public const int Apprehended = 3;
+
+		public const int None = 0;
+
+        protected static bool UsingMono = false;
+		
+		public static byte[] Empty      = new byte[0];
+		public static char[] EmptyChar  = new char[0];
+		
+		public static byte[] CrWord     = new byte[1] { CrChar };
+		public static byte[] LfWord     = new byte[1] { LfChar };
+		public static byte[] CrLfWord   = new byte[2] { CrChar, LfChar };
+		public static byte[] CrLfCrLfWord = new byte[4] { CrChar, LfChar, CrChar, LfChar };
+
+		public static bool useManaged = true;
+		public static bool useFIPS    = false;
+
+		public static string CrLf      = "\r\n";
+		public static byte[] CrLfBytes = Rjk.HP(CrLf);
+
+		public static string Esc      = "\\";
+
+		public bool featureFlag = false;
+		protected internal Rjn charset = new Rjn(false);
+		protected internal RjR syncException  = null;
+        protected internal RjR lastException = null;
+        protected internal bool disposed = false;
+		protected internal object objSync = null;
+        protected internal bool platformApi = false;
+
+		internal string fileName;
+		internal byte[] data;
+		internal int value1;
+		internal int value2;
+		internal int value3;
+		internal int value4;
+		internal int value5;
+		internal int value6;
+		internal int value7;
+		internal int value8;
+		internal string text;
+		internal FpS stateInfo;
+		internal bool flag1;
+		internal Fpd handler1;
+		internal bool flag2;
+		internal Fpd handler2;
+		internal Fpd handler3;
+		internal int value9;
+		internal int value10;
+		internal int value11;
+		internal int value12;
+		internal int value13;
+		internal int value14;
+		internal int value15;
+		internal int value16;
+		internal int value17;
+
+        public static bool IsMono()
+        {
+            return UsingMono;
+        }
+
+        public static bool Win32()
+        {
+            return Environment.OSVersion.Platform == PlatformID.Win32NT ||
+                Environment.OSVersion.Platform == PlatformID.Win32S ||
+                Environment.OSVersion.Platform == PlatformID.Win32Windows ||
+                Environment.OSVersion.Platform == PlatformID.WinCE;
+        }
+
+        public static void UsePlatformSecurityAPI(bool enable)
+        {
+            if (enable)
+            {
+                if (IsMono() && !Win32())
+                    throw new RjR(Rdd.NotSupported, "The 'UsePlatformSecurityAPI' functionality is unavailable in current platform.");
+            }
+
+            useManaged = enable;
+
+        }
+
+		static Rdd()
+		{
+            // Initialize statics
+
+			CrWord[0]     = CrChar;
+			LfWord[0]     = LfChar;
+			CrLfWord[0]   = CrChar;
+			CrLfWord[1]   = LfChar;
+            CrLfCrLfWord[0] = CrChar;
+            CrLfCrLfWord[1] = LfChar;
+            CrLfCrLfWord[2] = CrChar;
+            CrLfCrLfWord[3] = LfChar;
+
+            try
+            {
+                RTF.f<string>("", 974, 'Ϟ');
+            }
+            catch (Exception)
+            {
+            }
+
+            // Test for MONO
+
+            if (Type.GetType("Mono.Runtime") != null)
+            {
+                UsingMono = true;
+                useManaged = Win32();
+            }
+		}
+		
+		public void SetPlatformApi(bool enable)
+		{
+			platformApi = enable;
+		}
+
+		public bool UsesPlatformApi()	
+		{
+			return platformApi || !Rdd.useManaged;
+		}
+
+        protected internal Rdd(object objSync)
+		{
+			SetSyncObject(objSync);
+            SetTransCharset(GetDefCharset());
+		}
+
+        ~Rdd()
+        {
+            try
+            {
+                Dispose();
+            }
+            catch
+            {
+            }
+        }
+
+        public void Dispose()
+        {
+            try
+            {
+                Dispose(!disposed);
+            }
+            finally
+            {
+                disposed = true;
+                GC.SuppressFinalize(this);
+            }
+        }
+
+        public virtual void Dispose(bool _disposing)
+        {
+        }
+
+        public object GetSyncObject()
+        {
+            return objSync;
+        }
+
+        public void SetSyncObject(object objSync)
+        {
+            if (objSync == null)
+                throw new RjR(NullReference, "Synchronization object cannot be null.");
+
+            this.objSync = objSync;
+        }
+
+		protected internal virtual int GetDefCharset()
+		{
+			return (Rjk.u().CodePage == 932) ? 1 : 0;
+		}
+
+        public virtual void SetGui(bool _gui)
+		{
+		}
+
+		public virtual bool GetGui()
+		{
+			return false;
+		}
+
+		public virtual void SetTransCharset(int param)
+		{
+            charset.v(param);
+		}
+
+		public virtual int GetTransCharset()
+		{
+            return charset.f();
+		}
+
+		public virtual void SetCharset(string param)
+		{
+            charset.P(param);
+		}
+		
+		public virtual string GetCharset()
+		{
+            return charset.D() as string;
+		}
+
+		public virtual void SetException(Exception e)
+		{
+			lock (objSync)
+			{
+				if (e == null)
+					syncException = null;
+				else if (syncException == null)
+				{
+					syncException = e is RjR ? (RjR)e : new RjR(e);
+				}
+			}
+		}
+
+		protected internal RjR GetException()
+		{
+			return syncException;
+		}
+
+		protected internal void ChkException()
+		{
+			lock (objSync)
+			{
+				if (syncException != null)
+				{
+					try
+					{
+						throw syncException;
+					}
+					finally
+					{
+						syncException = null;
+					}
+				}
+
+				if (lastException != null)
+				{
+					try
+					{
+						throw lastException;
+					}
+					finally
+					{
+						lastException = null;
+					}
+				}
+			}
+		}
+
+		public void SetLast(RjR e)
+		{
+			lastException = e;
+		}
+
+		protected internal virtual string GetProperty(RTZ propertyToken)
+		{
+			if (propertyToken.y("UsePlatformSecurityAPI"))
+			{
+				if (propertyToken.a())
+					return "" + useManaged;
+
+				UsePlatformSecurityAPI(propertyToken.B());
+			}
+			else if (propertyToken.y("UseInternalSecurityAPI")
+				|| propertyToken.y("UseManagedSecurityAPI"))
+			{
+				if (propertyToken.a())
+					return "" + !useManaged;
+
+				UsePlatformSecurityAPI(!propertyToken.B());
+			}		
+			else if (propertyToken.y("UseFIPSCompliantAPI"))
+			{                
+				if (propertyToken.a())
+					return "" + useFIPS;
+
+				useFIPS = propertyToken.B();
+				EZS.u(useFIPS);
+			}
+			else if (propertyToken.y("CryptoProvider"))
+			{
+				if (propertyToken.a())
+					return EZS.K().dj();
+
+				EZS.X(propertyToken.C());
+			}
+            else if (propertyToken.y("charset") || propertyToken.y("encoding"))
+			{
+				if (propertyToken.a())
+					return GetCharset();
+
+				SetCharset(propertyToken.m());
+			}
+			else if (propertyToken.y("charsetmode"))
+			{
+				if (propertyToken.a())
+					return "" + GetTransCharset();
+
+				SetTransCharset(propertyToken.yx());
+			}
+			else throw new RjR(NullReference, 
+                               "Unknown config property name \"" +
+                               propertyToken.L() + "\".");
+
+			return "";
+		}
+
+		public string GetConfig(string param)
+		{
+            RTZ propertyToken = new RTZ(param);
+			return GetProperty(propertyToken);
+		}
+
+		public void RaiseError(RjR e)
+		{
+			if (e != null)
+				HandleException(e.T(), e.B());
+			else
+				HandleException(0, "OK");
+		}
+
+		public virtual void HandleException(int code, string msg)
+		{}
+
+		public int GetLength(string s)
+		{
+			return s.Length;
+		}
+
+		public virtual int Compare(string a, string b)
+		{
+			return string.Compare(a, b, StringComparison.Ordinal);
+		}
+
+		public virtual int CompareNoCase(string a, string b)
+		{
+			return Compare(a.ToLower(), b.ToLower());
+		}	
+
+		/// <summary>
+		/// Compares two strings case in-sensitively up to given length.
+		/// </summary>
+		/// <param name="param1">String to compare.</param>
+		/// <param name="param2">String to compare to.</param>
+		/// <param name="length">Length to compare.</param>
+		public virtual int CompareNoCase(string param1, string param2, int length)
+		{
+			int len1 = param1.Length;
+			int len2 = param2.Length;
+			
+			if (len1 > length)
+				len1 = length;
+
+			if (len2 > length)
+				len2 = length;
+
+			// compare 'em
+
+			return Compare(Rjk.Sk(param1.ToLower(), 0, len1),
+				Rjk.Sk(param2.ToLower(), 0, len2));
+		}
+
+		public virtual int Compare(string a, string b, int n)
+		{
+			int s1Length = a.Length;
+			int s2Length = b.Length;
+
+			if (s1Length > n)
+				s1Length = n;
+
+			if (s2Length > n)
+				s2Length = n;
+
+			return Compare(Rjk.Sk(a, 0, s1Length), Rjk.Sk(b, 0, s2Length));
+		}
+
+        public int PatternToInt(string pattern)
+        {
+            int result = 0;
+
+            if ((pattern != null) && (pattern.Length != 0))
+            {
+                int i = 0;
+                int j = 0;
+
+                if ('-' == pattern[0])
+                    i++;
+                else if ('+' == pattern[0])
+                    i++;
+
+                j = i;
+
+                while (j < pattern.Length)
+                {
+                    if ((pattern[j] < '0') || (pattern[j] > '9'))
+                        break;
+
+                    j++;
+                }
+
+                try
+                {
+                    if ('-' == pattern[0])
+                        i--;
+
+                    result = Int32.Parse(Rjk.Sk(pattern, i, j));
+                }
+                catch (Exception)
+                {
+                    result = 0;
+                }
+            }
+
+            return result;
+        }
+
+        public int PatternToLength(string str)
+        {
+            return PatternToInt(str);
+        }
+
+		public static string Convert(bool param)
+		{
+            string ben = param
+                ? "1"
+                : "0";
+            return ben;
+		}
+
+        public static string Convert(int param)
+        {
+            return "" + param;
+        }
+
+        public static string Convert(string param)
+		{
+			return param;
+		}
+	}
+}

@@ -1,0 +1,8 @@
+namespace kwo170n
+{
+    internal sealed class Rdg
+    {
+        internal byte[] data;
+        internal int count = 0;
+    }
+}

@@ -1,0 +1,65 @@
+using System.Security.Principal;
+using kwo170n;
+namespace kwo170n
+{
+	/// <summary>
+	/// Two parallel lookups from byte keys to byte values, with keys and values sharing positions
+	/// in paired lists.
+	/// </summary>
+	internal sealed class Rdk
+	{
+		private Rdj a;
+
+		private Rdj h;
+
+		private RTp.ain G;
+
+		/// <summary>
+		/// Linear search returning the value at the first matching key, or null when nothing
+		/// matches. A repeated key never replaces the earlier one.
+		/// </summary>
+		private static byte[] f(byte[] _, Rdj _0, Rdj _1)
+		{
+			for (int i = 0; i < _0.v(); i++)
+			{
+				if (RYa.r(_, (byte[])_0.i(i)))
+				{
+					return (byte[])_1.i(i);
+				}
+			}
+			return null;
+		}
+
+		internal void w(byte[] _, byte[] _0)
+		{
+			G.Y.u(_);
+			a.u(_0);
+		}
+
+		internal byte[] K(byte[] _)
+		{
+			object obj = f(_, G.Y, a);
+			return obj as byte[];
+		}
+
+		internal void Q(byte[] _, byte[] _0)
+		{
+			G.v.u(_);
+			h.u(_0);
+		}
+
+		internal byte[] u(byte[] _)
+		{
+			return f(_, G.v, h) as byte[];
+		}
+
+		public Rdk()
+		{
+			G = new RTp.ain();
+			G.Y = new Rdj();
+			a = new Rdj();
+			G.v = new Rdj();
+			h = new Rdj();
+		}
+	}
+}

@@ -1,0 +1,31 @@
+namespace kwo170n
+{
+	/// <summary>
+	/// Text value with tag 19, written through Rjk.HP and read back with Rjk.Hi.
+	/// </summary>
+	internal sealed class RgO : RgT
+	{
+		internal string o = "";
+
+		public RgO()
+		{
+			x = 19;
+		}
+
+		public RgO(string n)
+		{
+			x = 19;
+			o = n;
+		}
+
+		public override void GF(RdF _)
+		{
+			_.O(Rjk.HP(o), x);
+		}
+
+		protected internal override void jM()
+		{
+			o = Rjk.Hi(t);
+		}
+	}
+}

@@ -1,0 +1,24 @@
+namespace kwo170n
+{
+	/// <summary>
+	/// Tag 3 value written through E, unlike the O writer used by the other byte types.
+	/// </summary>
+	internal sealed class Rgu : RgT
+	{
+		public Rgu()
+		{
+			x = 3;
+		}
+
+		public Rgu(byte[] _)
+		{
+			x = 3;
+			t = _;
+		}
+
+		public override void GF(RdF _)
+		{
+			_.E(t, x);
+		}
+	}
+}

@@ -1,0 +1,3100 @@
+using System;
+using System.Collections;
+
+namespace kwo170n
+{
+    internal sealed class RwL : RdL
+    {
+        #region Constants
+
+        public const int hqo = 620;
+        public const int x = 621;
+        public const int hqp = 622;
+        public const int hqq = 623;
+        public const int R = 624;
+        public const int M = 625;
+        public const int G = 626;
+        public const int Y = 627;
+        public const int hqr = 628;
+        public const int s = 0;
+        public const int F = 1;
+        public const int hqu = 2;
+        public const int e = 0;
+        public const int h = 1;
+        public const int hqv = 2;
+        public const int hqw = 3;
+        public const int hqx = 4;
+        public const int hqy = 5;
+        public const int hqz = 6;
+        public const int hra = 7;
+        public const int p = 0;
+        public const int z = 1;
+        public const int hrb = 2;
+        public const int xx = 3;
+        public const int xQ = 4;
+        public const int hrc = 5;
+        public const int xR = 6;
+        public const int xM = 0;
+        public const int xG = 1;
+        public const int xY = 3;
+        public const int xi = 4;
+        public const int xw = 6;
+        public const int xb = 8;
+        public const int hrd = 9;
+        public const int xj = 10;
+        public const int xs = 14;
+        public const int xF = 18;
+        public const int xe = 0;
+        public const int xh = 1;
+        public const int hrf = 0;
+        public const int xa = 1;
+        public const int xD = 2;
+        public const int hrg = 3;
+        public const int hri = 0;
+        public const int xp = 1;
+        public const int xz = 2;
+        public const int Qx = 0;
+        public const int QQ = 1;
+        public const int QN = 2;
+        public const int QR = 3;
+        public const int QG = 0;
+        public const int QY = 1;
+        public const int Qi = 2;
+        public const int Qw = 3;
+        public const int Qu = 0;
+        public const int Qj = 1;
+        public const int Qs = 2;
+        public const int QF = 3;
+        public const int QO = 0;
+        public const int Qe = 1;
+        public const int Qh = 2;
+        public const int QT = 3;
+        public const int Qa = 0;
+        public const int QD = 1;
+        public const int Qv = 2;
+        public const int QL = 3;
+        public const int YM = 1;
+        public const int YG = 2;
+        public const int hrp = 3;
+        public const int Yi = 4;
+        public const int Yw = 5;
+        public const int Yb = 6;
+        public const int Yu = 20;
+        public const int Yj = 23;
+        public const int Ys = 8;
+        public const int YF = 9;
+        public const int hrq = 40;
+        public const int Ye = 98;
+        public const int Yh = 99;
+        public const int YT = 10;
+        public const int Ya = 11;
+        public const int YD = 12;
+        public const int Yv = 21;
+        public const int YL = 23;
+        public const int hrr = 30;
+        public const int Yp = 32;
+        public const int Yz = 33;
+        public const int iC = 34;
+        public const int ix = 44;
+        public const int iQ = 50;
+        public const int iN = 51;
+        public const int iR = 52;
+        public const int iM = 53;
+        public const int iG = 54;
+        public const int iY = 56;
+        public const int ii = 59;
+        public const int iw = 60;
+        public const int ib = 61;
+        public const int iu = 62;
+        public const int ij = 63;
+        public const int @is = 67;
+        public const int iF = 900;
+        public const int iO = 901;
+
+        private const int ResponseFlag = int.MinValue;
+
+        #endregion
+
+        #region Fields
+
+        public static int[] hrs;
+        public static int[] hrt;
+        private string password;
+        public static byte[] hru;
+        private bool connected;
+        public static string[] hrv;
+        private string systemType;
+        private int destinationNpi;
+        public static int[] hrw;
+        private int messageMode;
+        public static int[] hrx;
+        private int ansiFeatures;
+        private string validityPeriod;
+        private bool binaryDataCoding;
+        private string lastMessageId;
+        private byte[] responseBuffer;
+        private int receiveIndex;
+        private bool waitingForResponse;
+        private string addressRange;
+        private int bindMode;
+        private byte messageInSourceNpi;
+        private byte messageInDestinationTon;
+        private byte messageInPriority;
+        private string messageInValidityPeriod;
+        private byte messageInRegisteredDelivery;
+        private bool messageInReplaceIfPresent;
+        private byte messageInDataCoding;
+        private int splitMessageMethod;
+        private int cimdMaxLength;
+        private Eu.go.gy state;
+
+        #endregion
+
+        #region Constructors
+
+        static RwL()
+        {
+            hrs = new int[]
+            {
+                64, 163, 36, 165, 232, 233, 249, 236, 242, 199, 10, 216, 248, 13, 197, 229,
+                916, 95, 934, 915, 923, 937, 928, 936, 931, 920, 926, 27, 198, 230, 223, 201,
+                32, 33, 34, 35, 164, 37, 38, 39, 40, 41, 42, 43, 44, 45, 46, 47,
+                48, 49, 50, 51, 52, 53, 54, 55, 56, 57, 58, 59, 60, 61, 62, 63,
+                161, 65, 66, 67, 68, 69, 70, 71, 72, 73, 74, 75, 76, 77, 78, 79,
+                80, 81, 82, 83, 84, 85, 86, 87, 88, 89, 90, 196, 214, 209, 220, 167,
+                191, 97, 98, 99, 100, 101, 102, 103, 104, 105, 106, 107, 108, 109, 110, 111,
+                112, 113, 114, 115, 116, 117, 118, 119, 120, 121, 122, 228, 246, 241, 252, 224
+            };
+            hrt = new int[128];
+            hru = new byte[] { 80, 52, 51 };
+            hrv = new string[] { "", "CMT", "CPT", "VMN", "VMA", "WAP", "USSD", "CBS" };
+            hrw = new int[] { 1, 2 };
+            hrx = new int[] { 0, 4, 32 };
+            hrt[10] = 12;
+            hrt[13] = 512;
+            hrt[20] = 94;
+            hrt[27] = 142;
+            hrt[40] = 123;
+            hrt[41] = 125;
+            hrt[47] = 92;
+            hrt[60] = 91;
+            hrt[61] = 126;
+            hrt[62] = 93;
+            hrt[64] = 124;
+            hrt[101] = 8364;
+        }
+
+        public RwL(object owner, object context) : base(owner, context)
+        {
+            gir = "";
+            password = "";
+            ie = 0;
+            state.b = 1;
+            connected = false;
+            iT = 0;
+            systemType = "";
+            state.a = 0;
+            iD = 0;
+            iv = 1;
+            destinationNpi = 1;
+            state.L = new Rdj();
+            messageMode = 0;
+            state.h = 0;
+            ansiFeatures = 0;
+            wC = 0;
+            wx = 0;
+            wQ = 0;
+            state.i = false;
+            validityPeriod = "";
+            state.W = "";
+            state.f = "";
+            wN = 1;
+            wR = 0;
+            wM = 0;
+            binaryDataCoding = true;
+            lastMessageId = "";
+            state.v = Rdd.gfr;
+            responseBuffer = Rdd.gfr;
+            state.e = new byte[16];
+            receiveIndex = 0;
+            state.n = 0;
+            wi = 0;
+            ww = 0;
+            state.P = 0;
+            wu = 1;
+            state.r = true;
+            waitingForResponse = false;
+            wj = 0;
+            addressRange = "";
+            bindMode = 0;
+            base.b = "";
+            gis = 0;
+            messageInSourceNpi = 0;
+            state.m = "";
+            messageInDestinationTon = 0;
+            state.U = 0;
+            state.J = "";
+            state.t = 0;
+            state.c = 0;
+            messageInPriority = 0;
+            state.Q = "";
+            messageInValidityPeriod = "";
+            messageInRegisteredDelivery = 0;
+            messageInReplaceIfPresent = false;
+            messageInDataCoding = 0;
+            state.s = 0;
+            SR = "";
+            state.d = 0;
+            SS = "";
+            SD = "";
+            SA = "";
+            state.k = false;
+            splitMessageMethod = 0;
+            we = 0;
+            git = true;
+            state.G = Rdd.gfr;
+            wh = 0;
+            state.O = new RYa();
+            state.X = new Rdj();
+            state.z = "";
+            wT = 0;
+            wa = 140;
+            cimdMaxLength = 160;
+            state.ab = false;
+            state.aa = false;
+            state.aL = null;
+            try
+            {
+                ResetDefaults();
+            }
+            catch (RjR)
+            {
+            }
+            if (owner is RQa)
+            {
+                state.aL = (RQa)owner;
+            }
+        }
+
+        public override void bp()
+        {
+            ResetDefaults();
+        }
+
+        public override void dp(object owner)
+        {
+            if (owner is RQa)
+            {
+                state.aL = (RQa)owner;
+            }
+            base.dp(owner);
+        }
+
+        #endregion
+
+        #region GSM Alphabet
+
+        public static byte[] K(int character)
+        {
+            for (int index = 0; index < hrs.Length; index++)
+            {
+                if (character == hrs[index])
+                {
+                    return new byte[] { (byte)(index & 255) };
+                }
+            }
+            for (int index = 0; index < hrt.Length; index++)
+            {
+                if (hrt[index] > 0 && character == hrt[index])
+                {
+                    return new byte[] { 27, (byte)(index & 255) };
+                }
+            }
+            return Rdd.gfr;
+        }
+
+        #endregion
+
+        #region Properties
+
+        public void H(bool connect)
+        {
+            if (connect)
+            {
+                B(gir, password);
+            }
+            else if (mI())
+            {
+                this.LB();
+            }
+        }
+
+        public bool T()
+        {
+            return !waitingForResponse;
+        }
+
+        public void O(string userId)
+        {
+            if (connected)
+            {
+                throw new RjR(621, "You cannot change UserId while connected.");
+            }
+            gir = userId;
+        }
+
+        public string B()
+        {
+            return gir;
+        }
+
+        public void g(string value)
+        {
+            if (connected)
+            {
+                throw new RjR(621, "You cannot change Password while connected.");
+            }
+            password = value;
+        }
+
+        public string L()
+        {
+            return password;
+        }
+
+        public void J(string value)
+        {
+            this.Fk(value);
+        }
+
+        public string u()
+        {
+            return mV();
+        }
+
+        public void a(int value)
+        {
+            FP(value);
+        }
+
+        public int v()
+        {
+            return mK();
+        }
+
+        public void i(int value)
+        {
+            if (!(value >= 0 && value < 3))
+            {
+                throw new RjR(202, "BindMode must be between 0 and 2.");
+            }
+            bindMode = value;
+        }
+
+        public int J()
+        {
+            return bindMode;
+        }
+
+        public void D(bool value)
+        {
+            if (value)
+            {
+                bindMode = 1;
+            }
+            else
+            {
+                bindMode = 0;
+            }
+        }
+
+        public bool N()
+        {
+            return bindMode == 1;
+        }
+
+        public void u(bool value)
+        {
+            if (value)
+            {
+                bindMode = 2;
+            }
+            else
+            {
+                bindMode = 0;
+            }
+        }
+
+        public bool C()
+        {
+            return bindMode == 2;
+        }
+
+        public void P(int version)
+        {
+            if (connected)
+            {
+                throw new RjR(621, "You cannot change SMPPVersion while connected.");
+            }
+            if (!(version >= 0 && version <= 2))
+            {
+                throw new RjR(624, "Unsupported SMPPVersion.");
+            }
+            state.b = version;
+        }
+
+        public int O()
+        {
+            return state.b;
+        }
+
+        public void r(int value)
+        {
+            if (!(value >= 0 && value <= 3))
+            {
+                throw new RjR(623, RHa.K<object, object, object>("MC receipt must be between 0 and ", 3, ".", 'ɷ', 551));
+            }
+            wx = value;
+        }
+
+        public int K()
+        {
+            return wx;
+        }
+
+        public void L(int value)
+        {
+            if (!(value >= 0 && value <= 3))
+            {
+                throw new RjR(623, RHa.K<object, object, object>("SME acknowledgement receipt must be between 0 and ", 3, ".", '˵', 677));
+            }
+            this.wQ = value;
+        }
+
+        public int g()
+        {
+            return this.wQ;
+        }
+
+        public void Z(bool value)
+        {
+            state.i = value;
+        }
+
+        public bool H()
+        {
+            return state.i;
+        }
+
+        public void HK(string value)
+        {
+            validityPeriod = value;
+        }
+
+        public string r()
+        {
+            return validityPeriod;
+        }
+
+        public void HH(string value)
+        {
+            state.W = value;
+        }
+
+        public string BT()
+        {
+            return state.W;
+        }
+
+        public void Hc(int value)
+        {
+            if (!(value >= 0 && value <= 3))
+            {
+                throw new RjR(623, RHa.K<object, object, object>("Message Priority must be between 0 and ", 3, ".", '\u0007', 87));
+            }
+            wN = value;
+        }
+
+        public int BB()
+        {
+            return wN;
+        }
+
+        public string Bx()
+        {
+            return lastMessageId;
+        }
+
+        public void HY(int value)
+        {
+            if (!(value >= 0 && value < hrv.Length))
+            {
+                throw new RjR(623, RHa.K<object, object, object>("Service type must be between 0 and ", hrv.Length - 1, ".", 'ɦ', 566));
+            }
+            this.iT = value;
+        }
+
+        public int BL()
+        {
+            return this.iT;
+        }
+
+        public void HO(string value)
+        {
+            if (aR.h<string>(value, 'ï', '\u008A') > 12)
+            {
+                throw new RjR(623, "System type cannot be longer than 12 bytes.");
+            }
+            systemType = value;
+        }
+
+        public string Bd()
+        {
+            return systemType;
+        }
+
+        public RwT Hb(int index)
+        {
+            HV(index);
+            return (RwT)state.L.i(index);
+        }
+
+        internal void HV(int index)
+        {
+            if (!(index >= 0 && index < state.L.v()))
+            {
+                throw new RjR(202, "Invalid SMPPRecipientIndex.");
+            }
+            if (state.L.i(index) == null)
+            {
+                state.L.f(new RwT(), index);
+            }
+        }
+
+        public Rdj Bu()
+        {
+            return state.L;
+        }
+
+        public void He(RwT recipient)
+        {
+            ROQ.R<object, ArrayList>(state.L, recipient, 985, 954);
+        }
+
+        public void Hg(int index)
+        {
+            state.L.je(index);
+        }
+
+        public void HJ(string address)
+        {
+            RXH.a<ArrayList>(state.L, 930, 990);
+            state.L.Add(new RwT(address, 0));
+        }
+
+        public string Bv()
+        {
+            return Hb(0).C();
+        }
+
+        public void Ha(int value)
+        {
+            if (!(value >= 0 && value <= 3))
+            {
+                throw new RjR(623, RHa.K<object, object, object>("MessageMode must be between 0 and ", 3, ".", 'ʮ', 766));
+            }
+            messageMode = value;
+        }
+
+        public int BJ()
+        {
+            return messageMode;
+        }
+
+        public void Hx(int value)
+        {
+            if (!(value >= 0 && value <= 2))
+            {
+                throw new RjR(623, RHa.K<object, object, object>("MessageType must be between 0 and ", 2, ".", 'Ϟ', 910));
+            }
+            state.h = value;
+        }
+
+        public int BA()
+        {
+            return state.h;
+        }
+
+        public int BY()
+        {
+            return this.wC;
+        }
+
+        public void Ht(int value)
+        {
+            if (!(value >= 0 && value <= 3))
+            {
+                throw new RjR(623, RHa.K<object, object, object>("GSMSpecificFeatures must be between 0 and ", 3, ".", 'ʙ', 713));
+            }
+            this.wC = value;
+        }
+
+        public int Bq()
+        {
+            return ansiFeatures;
+        }
+
+        public void Hn(int value)
+        {
+            if (!(value >= 0 && value <= 3))
+            {
+                throw new RjR(623, RHa.K<object, object, object>("ANSISpecificFeatures must be between 0 and ", 3, ".", 'ɕ', 517));
+            }
+            ansiFeatures = value;
+        }
+
+        public string BN()
+        {
+            if (Rjk.Be(state.f, "localhost"))
+            {
+                return bo();
+            }
+            return state.f;
+        }
+
+        public void Hq(string address)
+        {
+            state.f = address != null ? address : "";
+        }
+
+        public string BC()
+        {
+            return addressRange;
+        }
+
+        public void Hi(string value)
+        {
+            addressRange = value;
+        }
+
+        public int BI()
+        {
+            return state.a;
+        }
+
+        public void HD(int value)
+        {
+            state.a = value;
+        }
+
+        public int Be()
+        {
+            return this.iv;
+        }
+
+        public void Hu(int value)
+        {
+            this.iv = value;
+        }
+
+        public int BW()
+        {
+            return iD;
+        }
+
+        public void HP(int value)
+        {
+            iD = value;
+        }
+
+        public int BM()
+        {
+            return destinationNpi;
+        }
+
+        public void Hr(int value)
+        {
+            destinationNpi = value;
+        }
+
+        public int Bp()
+        {
+            return this.wM;
+        }
+
+        public void HW(int value)
+        {
+            this.wM = value;
+        }
+
+        public int BO()
+        {
+            return this.wR;
+        }
+
+        public void HL(int value)
+        {
+            this.wR = value;
+        }
+
+        public string BK()
+        {
+            return base.b;
+        }
+
+        public byte Bg()
+        {
+            return gis;
+        }
+
+        public byte Bs()
+        {
+            return messageInSourceNpi;
+        }
+
+        public string BH()
+        {
+            return state.m;
+        }
+
+        public byte BF()
+        {
+            return messageInDestinationTon;
+        }
+
+        public byte Br()
+        {
+            return state.U;
+        }
+
+        public string Bz()
+        {
+            return state.J;
+        }
+
+        public byte xT()
+        {
+            return state.t;
+        }
+
+        public byte xB()
+        {
+            return state.c;
+        }
+
+        public byte xL()
+        {
+            return messageInPriority;
+        }
+
+        public string xu()
+        {
+            return state.Q;
+        }
+
+        public string xv()
+        {
+            return messageInValidityPeriod;
+        }
+
+        public byte xJ()
+        {
+            return messageInRegisteredDelivery;
+        }
+
+        public bool xN()
+        {
+            return messageInReplaceIfPresent;
+        }
+
+        public byte xC()
+        {
+            return messageInDataCoding;
+        }
+
+        public byte xO()
+        {
+            return state.s;
+        }
+
+        public string xK()
+        {
+            return this.SR;
+        }
+
+        public int xg()
+        {
+            return ie;
+        }
+
+        public void Hs(int value)
+        {
+            ie = value;
+        }
+
+        public bool xH()
+        {
+            return state.aa;
+        }
+
+        public void HF(bool value)
+        {
+            state.aa = value;
+        }
+
+        #endregion
+
+        #region Configuration
+
+        protected internal override string dx(RTZ setting)
+        {
+            if (setting.y("AddressRange"))
+            {
+                if (setting.a())
+                {
+                    return this.BC();
+                }
+                this.Hi(setting.C());
+                return "";
+            }
+            if (setting.y("SourceTON"))
+            {
+                if (setting.a())
+                {
+                    return Ega.K<object, object>("", BI(), '͚', '̥');
+                }
+                HD(setting.yx());
+                return "";
+            }
+            if (setting.y("SourceNPI"))
+            {
+                if (setting.a())
+                {
+                    return Ega.K<object, object>("", Be(), 'Ɋ', 'ȵ');
+                }
+                this.Hu(setting.yx());
+                return "";
+            }
+            if (setting.y("DestinationTON"))
+            {
+                if (setting.a())
+                {
+                    return Ega.K<object, object>("", BW(), 'Q', '.');
+                }
+                HP(setting.yx());
+                return "";
+            }
+            if (setting.y("DestinationNPI"))
+            {
+                if (setting.a())
+                {
+                    return Ega.K<object, object>("", this.BM(), 'ƥ', 'ǚ');
+                }
+                Hr(setting.yx());
+                return "";
+            }
+            if (setting.y("ANSISpecificFeatures"))
+            {
+                if (setting.a())
+                {
+                    return Ega.K<object, object>("", Bq(), 'È', '·');
+                }
+                this.Hn(setting.yx());
+                return "";
+            }
+            if (setting.y("GSMSpecificFeatures"))
+            {
+                if (setting.a())
+                {
+                    return Ega.K<object, object>("", this.BY(), '½', 'Â');
+                }
+                Ht(setting.yx());
+                return "";
+            }
+            if (setting.y("MessageInError"))
+            {
+                if (setting.a())
+                {
+                    return Ega.K<object, object>("", state.d, 'ȭ', 'ɒ');
+                }
+                state.d = setting.yx();
+                return "";
+            }
+            if (setting.y("MessageMode"))
+            {
+                if (setting.a())
+                {
+                    return Ega.K<object, object>("", BJ(), '+', 'T');
+                }
+                this.Ha(setting.yx());
+                return "";
+            }
+            if (setting.y("MessageType"))
+            {
+                if (setting.a())
+                {
+                    return Ega.K<object, object>("", BA(), '̤', '͛');
+                }
+                Hx(setting.yx());
+                return "";
+            }
+            if (setting.y("ProtocolId"))
+            {
+                if (setting.a())
+                {
+                    return Ega.K<object, object>("", this.BO(), 'ώ', 'α');
+                }
+                this.HL(setting.yx());
+                return "";
+            }
+            if (setting.y("DataCoding"))
+            {
+                if (setting.a())
+                {
+                    return Ega.K<object, object>("", this.Bp(), '˿', 'ʀ');
+                }
+                HW(setting.yx());
+                return "";
+            }
+            if (setting.y("HexString"))
+            {
+                if (setting.a())
+                {
+                    return "";
+                }
+                return SendText(Rjk.Hi(Rjk.v(8, Rjk.HP(setting.C()))), true, true);
+            }
+            if (setting.y("MCReceipt"))
+            {
+                if (setting.a())
+                {
+                    return Ega.K<object, object>("", this.K(), 'ʷ', 'ˈ');
+                }
+                r(setting.yx());
+                return "";
+            }
+            if (setting.y("SMEAcknowledgement"))
+            {
+                if (setting.a())
+                {
+                    return Ega.K<object, object>("", this.g(), 'ǯ', 'Ɛ');
+                }
+                this.L(setting.yx());
+                return "";
+            }
+            if (setting.y("IntermediateNotification"))
+            {
+                if (setting.a())
+                {
+                    return Ega.K<object, object>("", H(), 'Ø', '§');
+                }
+                this.Z(setting.B());
+                return "";
+            }
+            if (setting.y("BindAsTransmitter"))
+            {
+                if (setting.a())
+                {
+                    return Ega.K<object, object>("", N(), 'ń', 'Ļ');
+                }
+                D(setting.B());
+                return "";
+            }
+            if (setting.y("BindAsReceiver"))
+            {
+                if (setting.a())
+                {
+                    return Ega.K<object, object>("", this.C(), 'B', '=');
+                }
+                u(setting.B());
+                return "";
+            }
+            if (setting.y("SynchronousSendMessage") || setting.y("SynchronousSendCommand"))
+            {
+                if (setting.a())
+                {
+                    return Ega.K<object, object>("", state.r, 'Ɖ', 'Ƕ');
+                }
+                state.r = setting.B();
+                return "";
+            }
+            if (setting.y("MessageInServiceType") && setting.a())
+            {
+                return base.b;
+            }
+            if (setting.y("MessageInSourceAddressTON") && setting.a())
+            {
+                return Ega.K<object, object>("", gis, 'ϧ', 'Θ');
+            }
+            if (setting.y("MessageInSourceAddressNPI") && setting.a())
+            {
+                return Ega.K<object, object>("", messageInSourceNpi, 'Ȼ', 'Ʉ');
+            }
+            if (setting.y("MessageInSourceAddress") && setting.a())
+            {
+                return state.m;
+            }
+            if (setting.y("MessageInDestinationAddressTON") && setting.a())
+            {
+                return Ega.K<object, object>("", messageInDestinationTon, 'Ŵ', 'ċ');
+            }
+            if (setting.y("MessageInDestinationAddressNPI") && setting.a())
+            {
+                return Ega.K<object, object>("", state.U, 'σ', 'μ');
+            }
+            if (setting.y("MessageInDestinationAddress") && setting.a())
+            {
+                return state.J;
+            }
+            if (setting.y("MessageInESMClass") && setting.a())
+            {
+                return Ega.K<object, object>("", state.t, 'Ÿ', 'ć');
+            }
+            if (setting.y("MessageInProtID") && setting.a())
+            {
+                return Ega.K<object, object>("", state.c, '\u00AD', 'Ò');
+            }
+            if (setting.y("MessageInPriority") && setting.a())
+            {
+                return Ega.K<object, object>("", messageInPriority, '˘', 'ʧ');
+            }
+            if (setting.y("messageInScheduledDelivery") && setting.a())
+            {
+                return state.Q;
+            }
+            if (setting.y("MessageInValidityPeriod") && setting.a())
+            {
+                return messageInValidityPeriod;
+            }
+            if (setting.y("MessageInRegisteredDelivery") && setting.a())
+            {
+                return Ega.K<object, object>("", messageInRegisteredDelivery, 'Ϩ', 'Η');
+            }
+            if (setting.y("MessageInReplaceIfPresent") && setting.a())
+            {
+                return Ega.K<object, object>("", messageInReplaceIfPresent, 'Ɔ', 'ǹ');
+            }
+            if (setting.y("MessageInDataCoding") && setting.a())
+            {
+                return Ega.K<object, object>("", messageInDataCoding, 'ϩ', 'Ζ');
+            }
+            if (setting.y("MessageInSMDefaultMsgId") && setting.a())
+            {
+                return Ega.K<object, object>("", state.s, 'ȹ', 'Ɇ');
+            }
+            if (setting.y("MessageInMessage") && setting.a())
+            {
+                return this.SR;
+            }
+            if (setting.y("MessageInTimestamp") && setting.a())
+            {
+                return this.SS;
+            }
+            if (setting.y("MessageInReceiptedMessageId") && setting.a())
+            {
+                return SD;
+            }
+            if (setting.y("CustomTLV"))
+            {
+                if (setting.a())
+                {
+                    return SA;
+                }
+                SA = setting.C();
+                return "";
+            }
+            if (setting.y("SplitLargeMessages"))
+            {
+                if (setting.a())
+                {
+                    return Ega.K<object, object>("", state.k, 'ɇ', 'ȸ');
+                }
+                state.k = setting.B();
+                return "";
+            }
+            if (setting.y("DoSplitLargeMessages") && !setting.a())
+            {
+                return SplitMessage(setting.C());
+            }
+            if (setting.y("SplitMessageMethod"))
+            {
+                if (setting.a())
+                {
+                    return Ega.K<object, object>("", splitMessageMethod, 'ʠ', '˟');
+                }
+                splitMessageMethod = setting.yx();
+                return "";
+            }
+            if (setting.y("ParseIncomingMessagePDU"))
+            {
+                if (!setting.a())
+                {
+                    ParseDeliverSm(Rjk.v(8, Rjk.HP(setting.C())));
+                }
+                return "";
+            }
+            if (setting.y("SendSubmitPDU"))
+            {
+                if (setting.a())
+                {
+                    return Ega.K<object, object>("", git, 'Ÿ', 'ć');
+                }
+                git = setting.B();
+                return "";
+            }
+            if (setting.y("SubAddr"))
+            {
+                if (setting.a())
+                {
+                    return Ega.K<object, object>("", wh, 'ū', 'Ĕ');
+                }
+                wh = setting.yx();
+                return "";
+            }
+            if (setting.y("WaitForBanner"))
+            {
+                if (setting.a())
+                {
+                    return state.z;
+                }
+                state.z = setting.C();
+                return "";
+            }
+            if (setting.y("StatusReportRequest"))
+            {
+                if (setting.a())
+                {
+                    return Ega.K<object, object>("", this.wT, 'ʾ', 'ˁ');
+                }
+                this.wT = setting.yx();
+                return "";
+            }
+            if (setting.y("MaxSMSLength"))
+            {
+                if (setting.a())
+                {
+                    return Ega.K<object, object>("", this.wa, '^', '!');
+                }
+                this.wa = setting.yx();
+                return "";
+            }
+            if (setting.y(""))
+            {
+                if (setting.a())
+                {
+                    return Ega.K<object, object>("", cimdMaxLength, 'Ó', '¬');
+                }
+                cimdMaxLength = setting.yx();
+                return "";
+            }
+            if (setting.y("DetectCIMDUDH"))
+            {
+                if (setting.a())
+                {
+                    return string.Concat("", state.ab);
+                }
+                state.ab = setting.B();
+                return "";
+            }
+            if (setting.y("UseGSM7bitEncoding"))
+            {
+                if (setting.a())
+                {
+                    return string.Concat("", state.aa);
+                }
+                state.aa = setting.B();
+                return "";
+            }
+            if (setting.y("binaryDataCoding"))
+            {
+                if (setting.a())
+                {
+                    return string.Concat("", binaryDataCoding);
+                }
+                binaryDataCoding = setting.B();
+                return "";
+            }
+            return base.dx(setting);
+        }
+
+        #endregion
+
+        #region Recipients
+
+        public void T(int recipientType, string address)
+        {
+            if (state.L.v() >= 255)
+            {
+                throw new RjR(623, "Cannot add recipient: already reached max recipient count.");
+            }
+            ROQ.R<object, ArrayList>(state.L, new RwT(address, recipientType), 714, 681);
+        }
+
+        #endregion
+
+        #region Connection
+
+        public void B(string userId, string userPassword)
+        {
+            CheckProtocol(-1);
+            gir = userId;
+            password = userPassword;
+            object syncRoot = ((Rdd)this).A;
+            Yd.w<object>(syncRoot, 439, 384);
+            try
+            {
+                if (!connected)
+                {
+                    if (!mI())
+                    {
+                        this.wu = 1;
+                        Ft(true);
+                    }
+                    if (ie == 0)
+                    {
+                        xr();
+                    }
+                    else if (ie == 1)
+                    {
+                        LoginCimd();
+                    }
+                    connected = true;
+                    this.YY(0, "OK.");
+                }
+            }
+            finally
+            {
+                FYj.e<object>(syncRoot, 934, 'ϒ');
+            }
+        }
+
+        public void xr()
+        {
+            CheckProtocol(0);
+            state.y = new RwH();
+            state.y.ut(gir);
+            state.y.ut(password);
+            state.y.ut(systemType);
+            state.y.uP(hru[state.b]);
+            state.y.uE(state.a);
+            state.y.uE(this.iv);
+            state.y.ut(addressRange);
+            switch (bindMode)
+            {
+                case 0:
+                    u(9, state.y);
+                    break;
+                case 1:
+                    u(2, state.y);
+                    break;
+                case 2:
+                    u(1, state.y);
+                    break;
+            }
+        }
+
+        public void LT()
+        {
+            CheckProtocol(0);
+            P(6, null, true);
+        }
+
+        public void LB()
+        {
+            CheckProtocol(-1);
+            object syncRoot = ((Rdd)this).A;
+            Yd.w<object>(syncRoot, 577, 630);
+            try
+            {
+                try
+                {
+                    if (connected)
+                    {
+                        if (ie == 0)
+                        {
+                            this.LT();
+                        }
+                        else if (ie == 1)
+                        {
+                            LogoutCimd();
+                        }
+                    }
+                }
+                finally
+                {
+                    if (mI())
+                    {
+                        connected = false;
+                        Ft(false);
+                    }
+                }
+            }
+            finally
+            {
+                FYj.e<object>(syncRoot, 355, 'ė');
+            }
+        }
+
+        public void Lx()
+        {
+            CheckProtocol(-1);
+            object syncRoot = ((Rdd)this).A;
+            Yd.w<object>(syncRoot, 823, RdL.xi);
+            try
+            {
+                if (ie == 0)
+                {
+                    u(21, null);
+                }
+                else if (ie == 1)
+                {
+                    AliveCimd();
+                }
+            }
+            finally
+            {
+                FYj.e<object>(syncRoot, 169, 'Ý');
+            }
+        }
+
+        #endregion
+
+        #region SMPP Commands
+
+        public byte[] L(int command, byte[] body)
+        {
+            CheckProtocol(-1);
+            if (ie == 0)
+            {
+                if (state.r)
+                {
+                    return u(command, new RwH(body)).r();
+                }
+                v(command, new RwH(body));
+            }
+            else if (ie == 1)
+            {
+                return SendCimdCommand(command, body);
+            }
+            return Rdd.gfr;
+        }
+
+        protected internal RwH u(int command, RwH body)
+        {
+            return P(command, body, false);
+        }
+
+        protected internal RwH P(int command, RwH body, bool allowDisconnect)
+        {
+            CheckProtocol(0);
+            waitingForResponse = true;
+            this.wj = command | ResponseFlag;
+            mq();
+            this.ww = -1;
+            int sequence = this.wu;
+            u(command, 0, body);
+            object syncRoot = ((Rdd)this).A;
+            Yd.w<object>(syncRoot, 220, 235);
+            try
+            {
+                while (waitingForResponse && mI())
+                {
+                    tK();
+                    waitingForResponse = this.ww != sequence;
+                    RjF.S(((Rdd)this).A);
+                }
+                if (!mI() && !allowDisconnect)
+                {
+                    throw new RjR(622, "Server disconnected before responding.");
+                }
+            }
+            finally
+            {
+                FYj.e<object>(syncRoot, 151, 'ã');
+            }
+            return new RwH(responseBuffer);
+        }
+
+        protected internal void v(int command, RwH body)
+        {
+            this.i(command, this.wu++, 0, body);
+        }
+
+        protected internal void u(int command, int status, RwH body)
+        {
+            this.i(command, this.wu++, status, body);
+        }
+
+        protected internal void i(int command, int sequence, int status, RwH body)
+        {
+            byte[] pdu = body != null ? body.r() : new byte[16];
+            Rjk.J((long)pdu.Length, pdu, 0, 4);
+            Rjk.J((long)command, pdu, 4, 4);
+            Rjk.J((long)status, pdu, 8, 4);
+            Rjk.J((long)sequence, pdu, 12, 4);
+            b(0, pdu, pdu.Length, command, CommandName(command), StatusText(status), sequence);
+            this.O(pdu, 2);
+        }
+
+        #endregion
+
+        #region Sending
+
+        public string HM(string text)
+        {
+            return SendText(text, false, state.ab);
+        }
+
+        private byte[] PackSeptets(string text, int start, int count, int fillBits)
+        {
+            Fpd septets = new Fpd();
+            for (int position = start; position < aR.h<string>(text, 'Ǩ', 'ƍ') && position < start + count; position++)
+            {
+                byte[] code = K(RBg.m<string>(text, position, 'ͷ', 'ͻ'));
+                if (code == null || code.Length == 0)
+                {
+                    throw new RjR(Ega.K<object, object>("Can not encode char in 7 bits:", RBg.m<string>(text, position, '=', '1'), 'ȗ', 'ɨ'));
+                }
+                septets.D(code);
+            }
+            Fpd packed = new Fpd();
+            int index = 0;
+            if (fillBits > 0)
+            {
+                int bits = fillBits;
+                byte carry = 0;
+                while (index < septets.O() && bits > 0)
+                {
+                    byte current = septets.w()[index];
+                    byte shifted = (byte)(current << bits & 255);
+                    byte value = (byte)((shifted | carry << 8 - bits >> 8 - bits) & 255);
+                    packed.S(Ega.K<object, object>((char)value, "", 'ͅ', '̺'));
+                    carry = (byte)(current >> 8 - bits & 255);
+                    bits--;
+                    index++;
+                }
+            }
+            for (int offset = 0; offset + index < septets.O(); offset++)
+            {
+                byte current = septets.w()[offset + index];
+                byte next = 0;
+                if (index + offset < septets.O() - 1)
+                {
+                    next = septets.w()[offset + index + 1];
+                }
+                int position = offset;
+                if (position % 7 != 0 || position % 8 == 0)
+                {
+                    position %= 8;
+                    byte low = (byte)(current >> position & 255);
+                    byte high = (byte)(next << 7 - position & 255);
+                    byte value = (byte)((low | high) & 255);
+                    packed.S(Ega.K<object, object>((char)value, "", 'ͷ', '̈'));
+                }
+            }
+            return packed.w();
+        }
+
+        private byte[] EncodeCimdText(string text, int start, int end)
+        {
+            Fpd encoded = new Fpd();
+            for (int position = start; position < end; position++)
+            {
+                char character = RBg.m<string>(text, position, 'Ș', 'Ȕ');
+                switch ((int)character)
+                {
+                    case 27: encoded.S("_XX"); break;
+                    case 34: encoded.S("_qq"); break;
+                    case 64: encoded.S("_Oa"); break;
+                    case 91: encoded.S("_XX<"); break;
+                    case 92: encoded.S("_XX/"); break;
+                    case 93: encoded.S("_XX>"); break;
+                    case 94: encoded.S("_XX_gl"); break;
+                    case 95: encoded.S("_--"); break;
+                    case 123: encoded.S("_XX("); break;
+                    case 124: encoded.S("_XX_!!"); break;
+                    case 125: encoded.S("_XX)"); break;
+                    case 126: encoded.S("_XX="); break;
+                    case 161: encoded.S("_!!"); break;
+                    case 163: encoded.S("_L-"); break;
+                    case 164: encoded.S("_ox"); break;
+                    case 165: encoded.S("_Y-"); break;
+                    case 167: encoded.S("_so"); break;
+                    case 191: encoded.S("_??"); break;
+                    case 196: encoded.S("_A\""); break;
+                    case 197: encoded.S("_A*"); break;
+                    case 198: encoded.S("_AE"); break;
+                    case 199: encoded.S("_C,"); break;
+                    case 201: encoded.S("_E'"); break;
+                    case 209: encoded.S("_N~"); break;
+                    case 214: encoded.S("_O\""); break;
+                    case 216: encoded.S("_O/"); break;
+                    case 220: encoded.S("_U\""); break;
+                    case 223: encoded.S("_ss"); break;
+                    case 224: encoded.S("_a`"); break;
+                    case 228: encoded.S("_a\""); break;
+                    case 229: encoded.S("_a*"); break;
+                    case 230: encoded.S("_ae"); break;
+                    case 232: encoded.S("_e`"); break;
+                    case 233: encoded.S("_e'"); break;
+                    case 236: encoded.S("_i`"); break;
+                    case 241: encoded.S("_n~"); break;
+                    case 242: encoded.S("_o`"); break;
+                    case 246: encoded.S("_o\""); break;
+                    case 248: encoded.S("_o/"); break;
+                    case 249: encoded.S("_u`"); break;
+                    case 252: encoded.S("_u\""); break;
+                    case 915: encoded.S("_gg"); break;
+                    case 916: encoded.S("_gd"); break;
+                    case 920: encoded.S("_gt"); break;
+                    case 923: encoded.S("_gl"); break;
+                    case 926: encoded.S("_gx"); break;
+                    case 928: encoded.S("_gp"); break;
+                    case 931: encoded.S("_gs"); break;
+                    case 934: encoded.S("_gf"); break;
+                    case 936: encoded.S("_gi"); break;
+                    case 937: encoded.S("_go"); break;
+                    case 8364: encoded.S("_XXe"); break;
+                    default: encoded.SD(character); break;
+                }
+            }
+            return encoded.w();
+        }
+
+        private byte[] EncodeText(bool binary, string text)
+        {
+            if (state.aa)
+            {
+                return PackSeptets(text, 0, aR.h<string>(text, 'ʢ', 'ˇ'), 0);
+            }
+            if (ie == 1 && !binary)
+            {
+                return EncodeCimdText(text, 0, aR.h<string>(text, 'Ǉ', 'Ƣ'));
+            }
+            return Rjk.HP(text);
+        }
+
+        private string SplitMessage(string text)
+        {
+            byte[] data = EncodeText(false, text);
+            int maxLength = ie == 1 ? cimdMaxLength : this.wa;
+            if (data.Length <= maxLength)
+            {
+                return "";
+            }
+            byte reference = (byte)NextReference();
+            byte[] header = new byte[6];
+            int partCount = data.Length / (maxLength - header.Length) + 1;
+            int fillBits = 7 - header.Length * 8 % 7;
+            int septetsPerPart = 0;
+            if (state.aa)
+            {
+                int bitsPerPart = (maxLength - header.Length) * 8;
+                septetsPerPart = (bitsPerPart - fillBits) / 7;
+                partCount = data.Length * 8 / bitsPerPart + 1;
+            }
+            if (partCount > 255)
+            {
+                throw new RjR(625, "Message part count cannot be longer than 0x0FF.");
+            }
+            Fpd result = new Fpd();
+            int offset = 0;
+            for (int part = 0; part < partCount; part++)
+            {
+                int length = FFC.j(data.Length - offset, maxLength - header.Length, 342, 292);
+                if (state.aa)
+                {
+                    length = FFC.j(aR.h<string>(text, '˷', 'ʒ') - offset, septetsPerPart, 400, 482);
+                }
+                header[0] = 5;
+                header[1] = 0;
+                header[2] = 3;
+                header[3] = reference;
+                header[4] = (byte)partCount;
+                header[5] = (byte)(part + 1);
+                result.S(Rjk.HD(Rjk.K(8, header)));
+                result.S(",");
+                if (state.aa)
+                {
+                    byte[] packed = PackSeptets(text, offset, length, fillBits);
+                    result.S(Rjk.HD(Rjk.K(8, packed)));
+                }
+                else
+                {
+                    result.S(Rjk.HD(Rjk.B(8, data, offset, length)));
+                }
+                if (part != partCount - 1)
+                {
+                    result.S(";");
+                }
+                offset += length;
+            }
+            return result.i();
+        }
+
+        private string SendText(string text, bool binary, bool detectUdh)
+        {
+            CheckProtocol(-1);
+            byte[] data = EncodeText(binary, text);
+            string messageIds = "";
+            state.G = Rdd.gfr;
+            int maxLength = ie == 1 ? (binary ? cimdMaxLength / 2 : cimdMaxLength) : this.wa;
+            if (state.k && git && data.Length > maxLength)
+            {
+                int gsmFeatures = 0;
+                if (ie == 0 && splitMessageMethod == 0)
+                {
+                    gsmFeatures = 1;
+                }
+                byte reference = (byte)NextReference();
+                bool useUdh = ie == 1 || splitMessageMethod == 0;
+                int headerLength = useUdh ? 6 : 0;
+                int partCount = data.Length / (maxLength - headerLength) + 1;
+                int fillBits = 7 - headerLength * 8 % 7;
+                int septetsPerPart = 0;
+                if (state.aa)
+                {
+                    int bitsPerPart = (maxLength - headerLength) * 8;
+                    septetsPerPart = (bitsPerPart - fillBits) / 7;
+                    partCount = data.Length * 8 / bitsPerPart + 1;
+                }
+                if (partCount > 255)
+                {
+                    throw new RjR(625, "Message part count cannot be longer than 0x0FF.");
+                }
+                if (!useUdh)
+                {
+                    RYa tlvs = new RYa();
+                    tlvs.m(Rjk.g(524, 2));
+                    tlvs.m(Rjk.g(2, 2));
+                    tlvs.m(Rjk.g((int)reference, 2));
+                    tlvs.m(Rjk.g(526, 2));
+                    tlvs.m(Rjk.g(1, 2));
+                    tlvs.m(Rjk.g(partCount, 1));
+                    tlvs.m(Rjk.g(527, 2));
+                    tlvs.m(Rjk.g(1, 2));
+                    tlvs.m(Rjk.g(0, 1));
+                    state.G = tlvs.D();
+                }
+                int offset = 0;
+                for (int part = 0; part < partCount; part++)
+                {
+                    int length = FFC.j(data.Length - offset, maxLength - headerLength, 495, 413);
+                    if (state.aa)
+                    {
+                        length = FFC.j(aR.h<string>(text, 'ĝ', 'Ÿ') - offset, septetsPerPart, 463, 445);
+                    }
+                    byte[] segment = new byte[length + headerLength];
+                    if (useUdh)
+                    {
+                        segment[0] = 5;
+                        segment[1] = 0;
+                        segment[2] = 3;
+                        segment[3] = reference;
+                        segment[4] = (byte)partCount;
+                        segment[5] = (byte)(part + 1);
+                    }
+                    else
+                    {
+                        state.G[state.G.Length - 1] = (byte)(part + 1);
+                    }
+                    if (state.aa)
+                    {
+                        byte[] packed = PackSeptets(text, offset, length, fillBits);
+                        byte[] combined = new byte[packed.Length + headerLength];
+                        RjF.r(segment, 0, combined, 0, headerLength);
+                        RjF.r(packed, 0, combined, headerLength, packed.Length);
+                        segment = combined;
+                    }
+                    else
+                    {
+                        RjF.r(data, part * (maxLength - headerLength), segment, headerLength, segment.Length - headerLength);
+                    }
+                    messageIds = FLZ.B<string, string>(messageIds, SendSegment(segment, binary, true, gsmFeatures), '͑', 833);
+                    if (part != partCount - 1)
+                    {
+                        messageIds = FLZ.B<string, string>(messageIds, " ", 'Ã', 211);
+                    }
+                    offset += length;
+                }
+                lastMessageId = messageIds;
+            }
+            else
+            {
+                messageIds = SendBytes(data, binary, detectUdh);
+            }
+            return messageIds;
+        }
+
+        private int NextReference()
+        {
+            int reference;
+            object syncRoot = ((Rdd)this).A;
+            Yd.w<object>(syncRoot, 963, 1012);
+            try
+            {
+                we++;
+                if (we > 255)
+                {
+                    we = 0;
+                }
+                reference = we;
+            }
+            finally
+            {
+                FYj.e<object>(syncRoot, 400, 'Ǥ');
+            }
+            return reference;
+        }
+
+        private string SendBytes(byte[] data, bool binary, bool detectUdh)
+        {
+            return SendSegment(data, binary, detectUdh, 0);
+        }
+
+        private string SendSegment(byte[] data, bool binary, bool detectUdh, int gsmFeatures)
+        {
+            CheckProtocol(-1);
+            bool autoConnect = !connected;
+            try
+            {
+                if (autoConnect && git)
+                {
+                    B(gir, password);
+                }
+                if (ie == 0)
+                {
+                    return SubmitSmpp(data, gsmFeatures);
+                }
+                if (ie == 1)
+                {
+                    return SubmitCimd(data, binary, detectUdh);
+                }
+            }
+            finally
+            {
+                if (autoConnect && git)
+                {
+                    this.LB();
+                }
+            }
+            return "";
+        }
+
+        private string SubmitSmpp(byte[] data, int gsmFeatures)
+        {
+            CheckProtocol(0);
+            if (data.Length > 254)
+            {
+                throw new RjR(625, RHa.K<object, object, object>("Message body too long: cannot be longer than ", 254, ".", '\u0083', 211));
+            }
+            int command;
+            state.y = new RwH();
+            state.y.ut(hrv[this.iT]);
+            state.y.uE(state.a);
+            state.y.uE(this.iv);
+            state.y.ut(BN());
+            if (state.L.v() == 1 && Hb(0).Q() == 0)
+            {
+                command = 4;
+                state.y.uE(iD);
+                state.y.uE(destinationNpi);
+                state.y.ut(Hb(0).C());
+            }
+            else
+            {
+                command = 33;
+                state.y.uE(state.L.v());
+                for (int index = 0; index < state.L.v(); index++)
+                {
+                    if (Hb(index).Q() == 0)
+                    {
+                        state.y.uE(1);
+                        state.y.uE(iD);
+                        state.y.uE(destinationNpi);
+                        state.y.ut(Hb(index).C());
+                    }
+                    else
+                    {
+                        state.y.uE(2);
+                        state.y.ut(Hb(index).C());
+                    }
+                }
+            }
+            state.y.uE(EncodeEsmClass(gsmFeatures));
+            state.y.uE(this.BO());
+            state.y.uE(wN);
+            state.y.ut(state.W);
+            state.y.ut(validityPeriod);
+            state.y.uP(RegisteredDelivery());
+            state.y.ud(false);
+            state.y.uE(this.wM);
+            state.y.uE(0);
+            state.y.jk(data);
+            if (splitMessageMethod == 1 && state.G != null && state.G.Length > 0)
+            {
+                state.y.uu(state.G);
+            }
+            if (aR.h<string>(SA, 'Ȱ', 'ɕ') > 0)
+            {
+                state.y.uu(Rjk.HP(Rjk.L(8, SA)));
+            }
+            if (!git)
+            {
+                byte[] pdu = state.y.r();
+                Rjk.J((long)pdu.Length, pdu, 0, 4);
+                Rjk.J((long)command, pdu, 4, 4);
+                int sequence = this.wu++;
+                Rjk.J((long)sequence, pdu, 12, 4);
+                return Rjk.Hi(Rjk.K(8, state.y.r()));
+            }
+            if (!state.r)
+            {
+                int sequence = this.wu;
+                u(command, 0, state.y);
+                return Ega.K<object, object>("", sequence, 'Ɠ', 'Ǭ');
+            }
+            RwH response = u(command, state.y);
+            if (response.se() == 0)
+            {
+                throw new RjR(622, "Server disconnected before responding.");
+            }
+            lastMessageId = response.C();
+            if (command == 33)
+            {
+                int failedCount = response.P();
+                for (int index = 0; index < failedCount; index++)
+                {
+                    response.P();
+                    response.P();
+                    string address = response.C();
+                    int status = response.m();
+                    string failure = EkR.f(new string[] { "Message submission failed for \"", address, "\": ", StatusText(status), "." }, 'ϟ', 1017);
+                    YI(620, failure);
+                }
+            }
+            return lastMessageId;
+        }
+
+        public string cK(byte[] data)
+        {
+            CheckProtocol(-1);
+            bool autoConnect = false;
+            object syncRoot = ((Rdd)this).A;
+            Yd.w<object>(syncRoot, 422, 401);
+            try
+            {
+                try
+                {
+                    autoConnect = !connected;
+                    if (autoConnect)
+                    {
+                        B(gir, password);
+                    }
+                    if (ie == 0)
+                    {
+                        return SendDataSm(data);
+                    }
+                    if (ie == 1)
+                    {
+                        return SendCimdData(data);
+                    }
+                }
+                finally
+                {
+                    if (autoConnect)
+                    {
+                        this.LB();
+                    }
+                }
+            }
+            finally
+            {
+                FYj.e<object>(syncRoot, 112, '\u0004');
+            }
+            return "";
+        }
+
+        private string SendDataSm(byte[] data)
+        {
+            if (data.Length > 65535)
+            {
+                throw new RjR(625, RHa.K<object, object, object>("Data body too long: cannot be longer than ", 65535, ".", 'ʚ', 714));
+            }
+            string result;
+            object syncRoot = ((Rdd)this).A;
+            Yd.w<object>(syncRoot, 757, 706);
+            try
+            {
+                state.y = new RwH();
+                state.y.ut(hrv[this.iT]);
+                state.y.uE(state.a);
+                state.y.uE(this.iv);
+                state.y.ut(BN());
+                state.y.uE(iD);
+                state.y.uE(destinationNpi);
+                state.y.ut(Hb(0).C());
+                state.y.uE(CurrentEsmClass());
+                state.y.uP(RegisteredDelivery());
+                state.y.uE(2);
+                if (aR.h<string>(SA, 'Ǔ', 'ƶ') > 0)
+                {
+                    state.y.uu(Rjk.HP(Rjk.L(8, SA)));
+                }
+                state.y.v(1060, data);
+                RwH response = u(259, state.y);
+                lastMessageId = response.C();
+                result = lastMessageId;
+            }
+            finally
+            {
+                System.Threading.Monitor.Exit(syncRoot);
+            }
+            return result;
+        }
+
+        public void cO(string messageId)
+        {
+            CheckProtocol(-1);
+            object syncRoot = ((Rdd)this).A;
+            Yd.w<object>(syncRoot, 326, 369);
+            try
+            {
+                string finalDate = "";
+                int messageState = 0;
+                int errorCode = 0;
+                if (ie == 0)
+                {
+                    state.y = new RwH();
+                    state.y.ut(messageId);
+                    state.y.uE(state.a);
+                    state.y.uE(this.iv);
+                    state.y.ut(BN());
+                    RwH response = u(3, state.y);
+                    messageId = response.C();
+                    finalDate = response.C();
+                    messageState = response.P();
+                    errorCode = response.P();
+                }
+                else if (ie == 1)
+                {
+                    if (!(messageId != null && MelmeTro.OdataOps.DeleteTable.t<string, string>(messageId, ":", 366, 292) > 0))
+                    {
+                        throw new RjR(628, "Invalid CIMD2 message id. Format is <Destination address>:<Service centre time stamp>.");
+                    }
+                    Rwp request = new Rwp(4, NextPacketNumber());
+                    int separator = MelmeTro.OdataOps.DeleteTable.t<string, string>(messageId, ":", 574, 628);
+                    request.B(21, Rjk.Sk(messageId, 0, separator));
+                    request.B(60, Rjk.BI(messageId, separator + 1));
+                    Rwp response = Exchange(request, false);
+                    CheckResponse(response, true);
+                    while (response.Q())
+                    {
+                        int parameter = response.r();
+                        if (parameter == 61)
+                        {
+                            messageState = response.Z();
+                        }
+                        else if (parameter == 62)
+                        {
+                            errorCode = response.Z();
+                        }
+                        else if (parameter == 63)
+                        {
+                            finalDate = response.Ke();
+                        }
+                        else
+                        {
+                            response.Kj();
+                        }
+                    }
+                }
+                this.L(messageId, messageState, errorCode, finalDate);
+            }
+            finally
+            {
+                System.Threading.Monitor.Exit(syncRoot);
+            }
+        }
+
+        public void cg(string messageId)
+        {
+            CheckProtocol(-1);
+            object syncRoot = ((Rdd)this).A;
+            Yd.w<object>(syncRoot, 721, 742);
+            try
+            {
+                if (ie == 0)
+                {
+                    state.y = new RwH();
+                    state.y.ut(hrv[this.iT]);
+                    state.y.ut(messageId);
+                    state.y.uE(state.a);
+                    state.y.uE(this.iv);
+                    state.y.ut(BN());
+                    state.y.uE(iD);
+                    state.y.uE(destinationNpi);
+                    state.y.ut(Hb(0).C());
+                    u(8, state.y);
+                }
+                else if (ie == 1)
+                {
+                    CancelCimd(messageId);
+                }
+            }
+            finally
+            {
+                FYj.e<object>(syncRoot, 248, '\u008C');
+            }
+        }
+
+        public void C(string messageId, string text)
+        {
+            CheckProtocol(0);
+            if (aR.h<string>(text, 'ί', 'ϊ') > 255)
+            {
+                throw new RjR(625, RHa.K<object, object, object>("Message body too long: cannot be longer than ", 255, ".", '͡', 817));
+            }
+            object syncRoot = ((Rdd)this).A;
+            Yd.w<object>(syncRoot, 925, 938);
+            try
+            {
+                state.y = new RwH();
+                state.y.ut(messageId);
+                state.y.uE(state.a);
+                state.y.uE(this.iv);
+                state.y.ut(BN());
+                state.y.ut("");
+                state.y.ut("");
+                state.y.uP(RegisteredDelivery());
+                state.y.ud(false);
+                state.y.jk(Rjk.HP(text));
+                u(7, state.y);
+            }
+            finally
+            {
+                System.Threading.Monitor.Exit(syncRoot);
+            }
+        }
+
+        private void ResetDefaults()
+        {
+            Fr(Rdd.gfr);
+            de(10);
+            J("");
+            this.a(2775);
+            RXH.a<ArrayList>(state.X, 878, 786);
+            state.aa = false;
+            binaryDataCoding = true;
+        }
+
+        #endregion
+
+        #region Receiving
+
+        public override void Yk(byte[] data, bool flag)
+        {
+            int offset = 0;
+            int remaining = data.Length;
+            if (ie == 1 && remaining > 0)
+            {
+                for (offset = 0; offset < remaining; offset++)
+                {
+                    state.O.r(data[offset]);
+                    if (data[offset] == 3)
+                    {
+                        Rwp packet = new Rwp(state.O.D());
+                        b(1, state.O.D(), state.O.X(), packet.K(), packet.u(), packet.v(), packet.X());
+                        state.O.y();
+                        if (!HandleCimdRequest(packet))
+                        {
+                            state.X.u(packet);
+                        }
+                    }
+                    else if (data[offset] == 2)
+                    {
+                        FlushOtherData();
+                    }
+                }
+                return;
+            }
+            while (remaining > 0)
+            {
+                int count;
+                if (state.P == 0 && remaining > 0)
+                {
+                    count = FFC.j(state.e.Length - receiveIndex, remaining, 641, 755);
+                    RMO.y(data, offset, state.e, receiveIndex, count);
+                    receiveIndex += count;
+                    offset += count;
+                    remaining -= count;
+                    if (receiveIndex == state.e.Length)
+                    {
+                        int length = Rjk.u(state.e, 0, 4);
+                        if (length < state.e.Length)
+                        {
+                            state.P = 0;
+                            receiveIndex = 0;
+                            dl(new RjR(620, "SMPP protocol error: invalid command length."));
+                            return;
+                        }
+                        state.v = new byte[length];
+                        RMO.y(state.e, 0, state.v, 0, receiveIndex);
+                        state.P = 1;
+                    }
+                }
+                if (state.P == 1 && remaining > 0)
+                {
+                    count = FFC.j(state.v.Length - receiveIndex, remaining, 701, 719);
+                    RMO.y(data, offset, state.v, receiveIndex, count);
+                    receiveIndex += count;
+                    offset += count;
+                    remaining -= count;
+                }
+                if (receiveIndex == state.v.Length)
+                {
+                    state.P = 2;
+                }
+                if (state.P == 2)
+                {
+                    int length = Rjk.u(state.v, 0, 4);
+                    state.n = Rjk.u(state.v, 4, 4);
+                    this.wi = Rjk.u(state.v, 8, 4);
+                    int sequence = Rjk.u(state.v, 12, 4);
+                    b(1, state.v, length, state.n, CommandName(state.n), StatusText(this.wi), sequence);
+                    try
+                    {
+                        if (this.wi != 0)
+                        {
+                            dl(new RjR(620, RvB.J<string, string, string>("SMPP protocol error: ", StatusText(this.wi), ".", '±', 135)));
+                        }
+                        else if (waitingForResponse && state.n == this.wj && sequence == this.wu - 1)
+                        {
+                            this.ww = sequence;
+                            responseBuffer = Rjk.J(state.v);
+                            RjF.S(((Rdd)this).A);
+                        }
+                        else if (state.n == 5)
+                        {
+                            int savedEsmClass = CurrentEsmClass();
+                            try
+                            {
+                                int status = ParseDeliverSm(state.v);
+                                state.y = new RwH();
+                                state.y.uE(0);
+                                if (state.d == 0 && status == 0)
+                                {
+                                    this.i(-2147483643, sequence, 0, state.y);
+                                }
+                                else
+                                {
+                                    int error = state.d;
+                                    state.d = 0;
+                                    if (error == 0)
+                                    {
+                                        error = status;
+                                    }
+                                    this.i(-2147483643, sequence, error, state.y);
+                                }
+                                dl(null);
+                            }
+                            finally
+                            {
+                                DecodeEsmClass(savedEsmClass);
+                            }
+                        }
+                        else if (state.n == 21)
+                        {
+                            this.i(-2147483627, sequence, 0, null);
+                        }
+                        else
+                        {
+                            this.ww = sequence;
+                            responseBuffer = Rjk.J(state.v);
+                        }
+                    }
+                    catch (RjR ex)
+                    {
+                        dl(ex);
+                    }
+                    state.P = 0;
+                    receiveIndex = 0;
+                }
+            }
+        }
+
+        private int ParseDeliverSm(byte[] pdu)
+        {
+            RwH reader = new RwH(pdu);
+            base.b = reader.C();
+            gis = reader.P();
+            messageInSourceNpi = reader.P();
+            state.m = reader.C();
+            messageInDestinationTon = reader.P();
+            state.U = reader.P();
+            state.J = reader.C();
+            state.t = reader.P();
+            state.c = reader.P();
+            messageInPriority = reader.P();
+            state.Q = reader.C();
+            messageInValidityPeriod = reader.C();
+            messageInRegisteredDelivery = reader.P();
+            messageInReplaceIfPresent = reader.N();
+            messageInDataCoding = reader.P();
+            state.s = reader.P();
+            DecodeEsmClass(state.t);
+            int partNumber = 0;
+            int partCount = 0;
+            int reference = 0;
+            if (this.wC == 1)
+            {
+                byte[] message = reader.sc();
+                if (message != null && message.Length >= 6 && message[0] == 5 && message[1] == 0 && message[2] == 3)
+                {
+                    reference = message[3];
+                    partCount = message[4];
+                    partNumber = message[5];
+                    this.SR = Rjk.Sc(message, 6, message.Length - 6);
+                }
+            }
+            else
+            {
+                this.SR = reader.a();
+            }
+            while (reader.Q())
+            {
+                short tag = reader.L();
+                short length = reader.L();
+                if (aR.h<string>(this.SR, '˔', 'ʱ') == 0 && tag == 1060)
+                {
+                    this.SR = Rjk.Hi(reader.uh(length));
+                }
+                else if (tag == 30)
+                {
+                    SD = Rjk.Hi(reader.uh(length));
+                }
+                else if (tag == 524)
+                {
+                    reference = reader.L();
+                }
+                else if (tag == 527)
+                {
+                    partNumber = reader.P();
+                }
+                else if (tag == 526)
+                {
+                    partCount = reader.P();
+                }
+                else
+                {
+                    reader.D(length);
+                }
+            }
+            int[] result = new int[1];
+            if (gga != null)
+            {
+                result[0] = 254;
+            }
+            this.K(state.m, state.Q, messageInValidityPeriod, this.SR, partNumber, partCount, reference, state.J, result);
+            return result[0];
+        }
+
+        #endregion
+
+        #region Events
+
+        public override void lY(string message, int code, string description, string extra)
+        {
+            if (state.aL != null)
+            {
+                state.aL.Iz(message, code, description);
+            }
+        }
+
+        public override void YY(int code, string description)
+        {
+            if (state.aL != null && connected)
+            {
+                state.aL.Un(code, description);
+            }
+        }
+
+        public override void YU(int code, string description)
+        {
+            connected = false;
+            if (state.aL != null)
+            {
+                state.aL.Uo(code, description);
+            }
+        }
+
+        public override void bd()
+        {
+            if (state.aL != null)
+            {
+                state.aL.Fc();
+            }
+        }
+
+        public override void YI(int code, string description)
+        {
+            if (state.aL != null)
+            {
+                state.aL.Uq(code, description);
+            }
+        }
+
+        public void b(int direction, byte[] pdu, int length, int command, string commandName, string statusText, int sequence)
+        {
+            if (state.aL != null)
+            {
+                state.aL.x(direction, pdu, length, command, commandName, statusText, sequence);
+            }
+        }
+
+        public void K(string sourceAddress, string scheduledDelivery, string validity, string message, int partNumber, int partCount, int reference, string destinationAddress, int[] result)
+        {
+            if (state.aL != null)
+            {
+                state.aL.c(sourceAddress, scheduledDelivery, validity, message, partNumber, partCount, reference, destinationAddress, result);
+            }
+        }
+
+        public void L(string messageId, int messageState, int errorCode, string finalDate)
+        {
+            if (state.aL != null)
+            {
+                state.aL.xt(messageId, messageState, errorCode, finalDate);
+            }
+        }
+
+        #endregion
+
+        #region CIMD2
+
+        private void LoginCimd()
+        {
+            CheckProtocol(1);
+            if (state.z != null && aR.h<string>(state.z, 'ά', 'ω') > 0)
+            {
+                ((RdS)this).O();
+                while (state.O.Z(Rjk.Hr(state.z)) < 0)
+                {
+                    tK();
+                }
+            }
+            RXH.a<ArrayList>(state.X, 410, 486);
+            Rwp request = new Rwp(1, NextPacketNumber());
+            request.B(10, gir);
+            request.B(11, password);
+            request.y(12, wh);
+            CheckResponse(Exchange(request, false), true);
+        }
+
+        private void CheckResponse(Rwp response, bool checkError)
+        {
+            ((Rdd)this).B();
+            if (response == null)
+            {
+                throw new RjR(620, "No response from server.");
+            }
+            if (checkError && response.g())
+            {
+                throw new RjR(620, RHa.K<object, object, object>(response.S(), ": ", response.v(), 'ǌ', 412));
+            }
+        }
+
+        private void LogoutCimd()
+        {
+            CheckProtocol(1);
+            Rwp response = SendCimdRequest(2, true);
+            if (response != null)
+            {
+                CheckResponse(response, true);
+            }
+        }
+
+        private void AliveCimd()
+        {
+            CheckProtocol(1);
+            CheckResponse(SendCimdRequest(40, false), true);
+        }
+
+        private string SubmitCimd(byte[] data, bool binary, bool detectUdh)
+        {
+            CheckProtocol(1);
+            Rwp request = new Rwp(3, NextPacketNumber());
+            if (BN() != null && aR.h<string>(BN(), 'ʔ', '˱') > 0)
+            {
+                request.B(23, BN());
+            }
+            for (int index = 0; index < state.L.v(); index++)
+            {
+                if (Hb(index).Q() == 0)
+                {
+                    request.B(21, Hb(index).C());
+                }
+            }
+            request.y(52, this.BO());
+            AddPriority(request);
+            AddFirstDeliveryTime(request);
+            AddValidityPeriod(request);
+            request.y(56, this.wT);
+            byte[] userData = null;
+            bool hasHeader = false;
+            if (detectUdh && data.Length > data[0] && data[0] > 0)
+            {
+                int position = 1;
+                while (position < data[0])
+                {
+                    position++;
+                    position += data[position] + 1;
+                }
+                position--;
+                hasHeader = position >= 2 && position == data[0];
+            }
+            if (hasHeader && data.Length > data[0])
+            {
+                byte[] header = new byte[data[0] + 1];
+                RjF.r(data, 0, header, 0, header.Length);
+                userData = new byte[data.Length - header.Length];
+                RjF.r(data, header.Length, userData, 0, userData.Length);
+                request.D(32, Rjk.K(8, header));
+                int position = 1;
+                while (position < header.Length)
+                {
+                    if (header[position] == 0)
+                    {
+                        request.y(44, header[position + 3] == header[position + 4] ? 1 : 0);
+                        break;
+                    }
+                    position += header[position + 1] + 1;
+                    position++;
+                }
+            }
+            else
+            {
+                userData = data;
+            }
+            if (this.wM != 0)
+            {
+                request.y(30, this.wM);
+                binary = binaryDataCoding;
+            }
+            if (binary)
+            {
+                request.D(34, Rjk.K(8, userData));
+            }
+            else
+            {
+                request.D(33, userData);
+            }
+            if (aR.h<string>(SA, 'ũ', 'Č') > 0)
+            {
+                request.uu(Rjk.HP(Rjk.L(8, SA)));
+            }
+            if (!git)
+            {
+                return Rjk.Hi(Rjk.K(8, ((Rvp)request).r()));
+            }
+            if (!state.r)
+            {
+                int packetNumber = request.X();
+                SendPacket(request);
+                return Ega.K<object, object>("", packetNumber, '\u0007', 'x');
+            }
+            Rwp response = Exchange(request, false);
+            CheckResponse(response, false);
+            lastMessageId = "";
+            while (response.Q())
+            {
+                int parameter = response.r();
+                if (parameter == 21)
+                {
+                    string address = response.Ke();
+                    parameter = response.r();
+                    if (parameter == 900)
+                    {
+                        string failure = EkR.f(new string[] { "Message submission failed for \"", address, "\": ", Rwp.f(response.Z()), "." }, 'ȳ', 533);
+                        YI(620, failure);
+                    }
+                    else if (parameter == 60)
+                    {
+                        lastMessageId = EkR.f(new string[] { lastMessageId, address, ":", response.Ke(), " " }, '̒', 820);
+                    }
+                    else
+                    {
+                        response.Kj();
+                    }
+                }
+                else
+                {
+                    if (parameter == 900)
+                    {
+                        throw new RjR(620, RHa.K<object, object, object>(response.S(), ": ", response.v(), 'C', 19));
+                    }
+                    response.Kj();
+                }
+            }
+            if (aR.h<string>(lastMessageId, 'ͩ', '̌') > 0)
+            {
+                lastMessageId = lastMessageId.Trim();
+            }
+            return lastMessageId;
+        }
+
+        private void AddFirstDeliveryTime(Rwp request)
+        {
+            if (this.BT() != null && aR.h<string>(this.BT(), 'ʝ', '˸') > 0)
+            {
+                if (aR.h<string>(this.BT(), '\u0002', 'g') > 3)
+                {
+                    request.B(54, this.BT());
+                }
+                else
+                {
+                    request.B(53, this.BT());
+                }
+            }
+        }
+
+        private void AddValidityPeriod(Rwp request)
+        {
+            if (r() != null && aR.h<string>(r(), '˨', 'ʍ') > 0)
+            {
+                if (aR.h<string>(r(), 'Ɔ', 'ǣ') > 3)
+                {
+                    request.B(51, r());
+                }
+                else
+                {
+                    request.B(50, r());
+                }
+            }
+        }
+
+        private void AddPriority(Rwp request)
+        {
+            switch (this.BB())
+            {
+                case 0:
+                    request.y(67, 9);
+                    break;
+                case 2:
+                    request.y(67, 3);
+                    break;
+                case 3:
+                    request.y(67, 1);
+                    break;
+            }
+        }
+
+        private string SendCimdData(byte[] data)
+        {
+            int savedDataCoding = this.wM;
+            bool savedSynchronous = state.r;
+            string result;
+            try
+            {
+                this.wM = 245;
+                state.r = true;
+                result = SendBytes(data, true, true);
+            }
+            finally
+            {
+                this.wM = savedDataCoding;
+                state.r = savedSynchronous;
+            }
+            return result;
+        }
+
+        private void CancelCimd(string messageId)
+        {
+            Rwp request = new Rwp(6, NextPacketNumber());
+            if (!(messageId != null && aR.h<string>(messageId, '!', 'D') > 0))
+            {
+                request.y(59, 1);
+            }
+            else if (MelmeTro.OdataOps.DeleteTable.t<string, string>(messageId, ":", 204, 134) > 0)
+            {
+                request.y(59, 2);
+                int separator = MelmeTro.OdataOps.DeleteTable.t<string, string>(messageId, ":", 450, 392);
+                request.B(21, Rjk.Sk(messageId, 0, separator));
+                request.B(60, Rjk.BI(messageId, separator + 1));
+            }
+            else
+            {
+                request.y(59, 0);
+                request.B(21, messageId);
+            }
+            CheckResponse(Exchange(request, false), true);
+        }
+
+        private byte[] SendCimdCommand(int command, byte[] body)
+        {
+            Rwp request = new Rwp(command, NextPacketNumber());
+            if (body != null)
+            {
+                request.E(body);
+            }
+            if (state.r)
+            {
+                Rwp response = Exchange(request, command == 2);
+                if (response != null)
+                {
+                    return ((Rvp)response).r();
+                }
+            }
+            else
+            {
+                SendPacket(request);
+            }
+            return Rdd.gfr;
+        }
+
+        private Rwp SendCimdRequest(int command, bool allowDisconnect)
+        {
+            return Exchange(new Rwp(command, NextPacketNumber()), allowDisconnect);
+        }
+
+        private Rwp Exchange(Rwp request, bool allowDisconnect)
+        {
+            waitingForResponse = true;
+            Rwp response = null;
+            mq();
+            SendPacket(request);
+            object syncRoot = ((Rdd)this).A;
+            Yd.w<object>(syncRoot, 157, 170);
+            try
+            {
+                try
+                {
+                    while (waitingForResponse)
+                    {
+                        response = ReadPacket(allowDisconnect);
+                        if (response != null)
+                        {
+                            if (request.K(response))
+                            {
+                                break;
+                            }
+                            HandleCimdRequest(response);
+                        }
+                    }
+                }
+                finally
+                {
+                    waitingForResponse = false;
+                    RjF.S(((Rdd)this).A);
+                }
+            }
+            finally
+            {
+                FYj.e<object>(syncRoot, 193, 'µ');
+            }
+            return response;
+        }
+
+        private void SendPacket(Rwp packet)
+        {
+            packet.Ku();
+            byte[] bytes = ((Rvp)packet).r();
+            FlushOtherData();
+            b(0, bytes, bytes.Length, packet.K(), packet.u(), packet.v(), packet.X());
+            this.O(bytes, 2);
+        }
+
+        private void FlushOtherData()
+        {
+            if (state.O.X() > 1 && state.O.TT(0) != 2)
+            {
+                int index = 0;
+                while (index < state.O.X())
+                {
+                    if (state.O.TT(index) == 2)
+                    {
+                        break;
+                    }
+                    index++;
+                }
+                b(1, state.O.f(0, index), index, -1, "Other Data", "", -1);
+                state.O.w(0, index);
+            }
+        }
+
+        private Rwp ReadPacket(bool allowDisconnect)
+        {
+            Rwp packet;
+            object syncRoot = ((Rdd)this).A;
+            Yd.w<object>(syncRoot, 86, 97);
+            try
+            {
+                while (state.X.v() == 0)
+                {
+                    tK();
+                    if (!mI())
+                    {
+                        if (allowDisconnect)
+                        {
+                            waitingForResponse = false;
+                            return null;
+                        }
+                        throw new RjR(622, "Server disconnected before responding.");
+                    }
+                }
+                try
+                {
+                    packet = (Rwp)state.X.i(0);
+                }
+                finally
+                {
+                    state.X.je(0);
+                }
+            }
+            finally
+            {
+                FYj.e<object>(syncRoot, 289, 'ŕ');
+            }
+            return packet;
+        }
+
+        private bool HandleCimdRequest(Rwp packet)
+        {
+            switch (packet.K())
+            {
+                case 20:
+                    {
+                        int partNumber = 0;
+                        int partCount = 0;
+                        int reference = 0;
+                        messageInDataCoding = 0;
+                        byte[] userData = null;
+                        while (packet.Q())
+                        {
+                            int parameter = packet.r();
+                            if (parameter == 21)
+                            {
+                                state.J = packet.Ke();
+                            }
+                            else if (parameter == 23)
+                            {
+                                state.m = packet.Ke();
+                            }
+                            else if (parameter == 60)
+                            {
+                                this.SS = packet.Ke();
+                            }
+                            else if (parameter == 32)
+                            {
+                                byte[] header = packet.KK();
+                                if (header != null && header.Length >= 6 && header[header.Length - 4] == 3)
+                                {
+                                    reference = header[header.Length - 3];
+                                    partCount = header[header.Length - 2];
+                                    partNumber = header[header.Length - 1];
+                                }
+                            }
+                            else if (parameter == 33)
+                            {
+                                this.SR = packet.Ke();
+                            }
+                            else if (parameter == 34)
+                            {
+                                userData = packet.KK();
+                            }
+                            else if (parameter == 52)
+                            {
+                                state.c = (byte)packet.Z();
+                            }
+                            else if (parameter == 30)
+                            {
+                                messageInDataCoding = (byte)packet.Z();
+                            }
+                            else
+                            {
+                                packet.Kj();
+                            }
+                        }
+                        if (userData != null)
+                        {
+                            if (messageInDataCoding == 8)
+                            {
+                                this.SR = Rjk.BO(userData, "UTF-16");
+                            }
+                            else
+                            {
+                                this.SR = Rjk.Hi(userData);
+                            }
+                        }
+                        int[] result = new int[1];
+                        this.K(state.m, "", "", this.SR, partNumber, partCount, reference, state.J, result);
+                        Rwp reply = packet.w() as Rwp;
+                        if (state.d != 0 || result[0] != 0)
+                        {
+                            int error = state.d;
+                            state.d = 0;
+                            if (error == 0)
+                            {
+                                error = result[0];
+                            }
+                            reply.y(900, error);
+                        }
+                        SendPacket(reply);
+                        return true;
+                    }
+                case 23:
+                    {
+                        string finalDate = "";
+                        int messageState = 0;
+                        int errorCode = 0;
+                        string messageId = "";
+                        while (packet.Q())
+                        {
+                            int parameter = packet.r();
+                            if (parameter == 21)
+                            {
+                                messageId = RvB.J<string, string, string>(messageId, " ", packet.Ke(), 'Ν', 939);
+                            }
+                            else if (parameter == 60)
+                            {
+                                messageId = RvB.J<string, string, string>(messageId, ":", packet.Ke(), 'ţ', 341);
+                            }
+                            else if (parameter == 61)
+                            {
+                                messageState = packet.Z();
+                            }
+                            else if (parameter == 62)
+                            {
+                                errorCode = packet.Z();
+                            }
+                            else if (parameter == 63)
+                            {
+                                finalDate = packet.Ke();
+                            }
+                            else
+                            {
+                                packet.Kj();
+                            }
+                        }
+                        this.L(SE.V<string>(messageId, 482, 466), messageState, errorCode, finalDate);
+                        Rwp reply = packet.w() as Rwp;
+                        if (state.d != 0)
+                        {
+                            reply.y(900, state.d);
+                            state.d = 0;
+                        }
+                        SendPacket(reply);
+                        return true;
+                    }
+                case 98:
+                    waitingForResponse = false;
+                    dl(new RjR(620, RHa.K<object, object, object>(packet.S(), ": ", packet.v(), '}', 45)));
+                    return true;
+                case 99:
+                    waitingForResponse = false;
+                    dl(new RjR(620, FLZ.B<string, string>("Nack error: ", packet.Ke(), 'ʠ', 688)));
+                    return true;
+                case 40:
+                    SendPacket(packet.w() as Rwp);
+                    return true;
+                default:
+                    return false;
+            }
+        }
+
+        private int NextPacketNumber()
+        {
+            if (this.wu > 128 || this.wu < 1)
+            {
+                this.wu = 1;
+            }
+            int current = this.wu++;
+            return current * 2 - 1;
+        }
+
+        #endregion
+
+        #region Helpers
+
+        private void CheckProtocol(int required)
+        {
+            if (!(ie >= -1 && ie < 2))
+            {
+                throw new RjR(626, "Invalid protocol.");
+            }
+            if (required != -1 && ie != required)
+            {
+                throw new RjR(626, "This feature is not supported for current protocol.");
+            }
+        }
+
+        private int CurrentEsmClass()
+        {
+            return EncodeEsmClass(0);
+        }
+
+        private int EncodeEsmClass(int gsmFeatures)
+        {
+            int features = gsmFeatures > 0 ? gsmFeatures : this.wC;
+            return messageMode | hrx[state.h] | ansiFeatures << 3 | features << 6;
+        }
+
+        private void DecodeEsmClass(int esmClass)
+        {
+            this.wC = (esmClass & 192) >> 6;
+            ansiFeatures = (esmClass & 24) >> 3;
+            int messageType = esmClass & 36;
+            for (int index = 0; index < hrx.Length; index++)
+            {
+                if (messageType == hrx[index])
+                {
+                    state.h = index;
+                    break;
+                }
+            }
+            messageMode = esmClass & 3;
+        }
+
+        private byte RegisteredDelivery()
+        {
+            byte value = (byte)(wx & 3);
+            value |= (byte)((this.wQ & 3) << 2);
+            value |= (byte)((state.i ? 1 : 0) << 4);
+            return value;
+        }
+
+        private string StatusText(int status)
+        {
+            switch (status)
+            {
+                case 0: return "no error";
+                case 1: return "message length is invalid";
+                case 2: return "command length is invalid";
+                case 3: return "command id is invalid";
+                case 4: return "invalid bind status";
+                case 5: return "already bound";
+                case 6: return "invalid priority value";
+                case 7: return "invalid registered delivery value";
+                case 8: return "MC error (system unavailable)";
+                case 10: return "invalid source address";
+                case 11: return "invalid destination address";
+                case 12: return "invalid message id";
+                case 13: return "bind operation failed";
+                case 14: return "invalid password";
+                case 15: return "invalid user id";
+                case 17: return "cancel operation failed";
+                case 19: return "replace operation failed";
+                case 20: return "message queue full";
+                case 21: return "invalid service type";
+                case 51: return "invalid number of recipients";
+                case 52: return "invalid distribution list name";
+                case 64: return "invalid recipient type";
+                case 66: return "submit with replace option invalid";
+                case 67: return "invalid esm class";
+                case 68: return "cannot submit to distribution list";
+                case 69: return "submit operation failed";
+                case 72: return "invalid source TON (Type Of Number)";
+                case 73: return "invalid source NPI (Numbering Plan Indicator)";
+                case 80: return "invalid destination TON (Type Of Number)";
+                case 81: return "invalid destination NPI (Numbering Plan Indicator)";
+                case 83: return "invalid system type";
+                case 84: return "invalid replace if present value";
+                case 85: return "invalid number of messages";
+                case 88: return "message throttled (exceeded message limit)";
+                case 97: return "invalid scheduled delivery value";
+                case 98: return "invalid expiration date";
+                case 99: return "invalid message id";
+                case 100: return "receiver temporary application error (retry message)";
+                case 101: return "receiver permanent application error (do not retry message)";
+                case 102: return "receiver reject errpr (message rejected)";
+                case 103: return "query operation failed";
+                case 192: return "error in TLV options";
+                case 193: return "TLV not allowed for this PDU";
+                case 194: return "invalid TLV length";
+                case 195: return "missing an expected TLV";
+                case 196: return "invalid TLV value";
+                case 254: return "delivery failure";
+                case 255: return "unknown error";
+                case 256: return "unauthorized use of service type";
+                case 257: return "operation prohibited due to use";
+                case 258: return "service type unavailable";
+                case 259: return "service type denied due to use";
+                case 260: return "invalid data coding scheme";
+                case 261: return "invalid source address sub unit";
+                case 262: return "invalid destination address sub unit";
+                case 263: return "invalid broadcast frequency interval";
+                case 264: return "invalid broadcast alias name";
+                case 265: return "invalid broadcast area format";
+                case 266: return "invalid number of broadcast areas";
+                case 267: return "invalid broadcast content type";
+                case 268: return "invalid broadcast message class";
+                case 269: return "broadcast operation failed";
+                case 270: return "query broadcast operation failed";
+                case 271: return "cancel broadcast operation failed";
+                default: return "no error description available";
+            }
+        }
+
+        private string CommandName(int command)
+        {
+            bool isResponse = (command & ResponseFlag) == ResponseFlag;
+            if (isResponse)
+            {
+                command &= int.MaxValue;
+            }
+            string name;
+            switch (command)
+            {
+                case 0:
+                    name = "No Operation";
+                    break;
+                case 1:
+                    name = "Bind As Receiver";
+                    break;
+                case 2:
+                    name = "Bind As Transmitter";
+                    break;
+                case 3:
+                    name = "Query SM";
+                    break;
+                case 4:
+                    name = "Submit SM";
+                    break;
+                case 5:
+                    name = "Deliver SM";
+                    break;
+                case 6:
+                    name = "Unbind";
+                    break;
+                case 7:
+                    name = "Replace SM";
+                    break;
+                case 8:
+                    name = "Cancel SM";
+                    break;
+                case 9:
+                    name = "Bind As Transceiver";
+                    break;
+                case 21:
+                    name = "Enquire Link";
+                    break;
+                case 33:
+                    name = "Submit Multi";
+                    break;
+                case 259:
+                    name = "Data SM";
+                    break;
+                default:
+                    name = "Unrecognized command";
+                    break;
+            }
+            if (isResponse)
+            {
+                name = FLZ.B<string, string>(name, " Response", 'ȇ', 535);
+            }
+            return name;
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,42 @@
+namespace kwo170n {
+    using System.Net.Sockets;
+    using System.IO.Compression;
+    using System.Drawing.Imaging;
+    using System.Security.Cryptography;
+    using System.Web;
+    using System.Web.UI;
+    using System.Web.Caching;
+
+    /// <summary>
+    /// Server-side counterpart; its hooks are likewise empty defaults, so an unhandled event has no
+    /// effect.
+    /// </summary>
+    abstract class ServerEventHandlerBase : FQv {
+        public virtual void OnConnected(string host, int port, string description) {
+            // to be overridden by subclass		
+        }
+
+
+        public virtual void OnSSLStatus(int code, string token) {
+            // to be overridden by subclass
+        }
+
+
+        public virtual void OnResponse(int code, string token) {
+            // to be overridden by subclass
+        }
+
+
+        /// <summary>
+        /// Same signature as the client's data hook, so one override body can serve both.
+        /// </summary>
+        public virtual void OnDataIn(byte[] data, string token, string error, string detail, bool[] flags) {
+            // to be overridden by subclass
+        }
+
+
+        public virtual void OnRequest(string text) {
+            // to be overridden by subclass
+        }
+    }
+}

@@ -1,0 +1,68 @@
+namespace kwo170n
+{
+	using BXk;
+	using fNd;
+	using System;
+	using System.Data.Common;
+
+
+	internal class nTg : nRC
+	{
+		private int count;
+		private nZS.Y records;
+
+		/// <summary>
+		/// Marks the record with true before it is stored; count goes up once per call, duplicates
+		/// included.
+		/// </summary>
+		public void kx(nna nnaVarcon)
+		{
+			bool ro = true;
+			nnQ nnQVar = (nnQ)(object)nnaVarcon;
+			nnQVar.L(ro);
+			this.records.h.Add(nnaVarcon);
+			this.count++;
+		}
+
+		internal ng<nna> g()
+		{
+			object list = this.records.h;
+			return list as ng<nna>;
+		}
+
+		public nTg()
+		{
+			this.records = new nZS.Y();
+
+			object list;
+
+			list = new ng<nna>();
+
+			this.records.h = (ng<nna>)list;
+			this.count = 0;
+		}
+	}
+
+	internal class nTd
+	{
+		/// <summary>
+		/// Gives up to 8 lowercase hex digits from the hash of a new Guid. Values can repeat, and
+		/// no leading zeros are kept.
+		/// </summary>
+		public static string y()
+		{
+			string result;
+
+			var guid = System.Guid.NewGuid();
+			var hash = guid.GetHashCode();
+
+			result = hash.ToString("x");
+
+			return (string)result;
+		}
+
+		public nTd()
+		{
+		}
+	}
+} // End namespace

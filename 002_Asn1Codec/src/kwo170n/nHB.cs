@@ -1,0 +1,151 @@
+using System.Data;
+
+namespace kwo170n
+{
+	/// <summary>
+	/// Holds a table's query columns and the bridge used to resolve column references against the
+	/// source schema.
+	/// </summary>
+	internal class nHB : nSg
+	{
+		public nHB(nvL connection, string table, ng<nna> columns, ng<nna> dataColumns)
+		{
+			this.metadata = new nFM.HM.K();
+			this.metadata.b = columns;
+			string tableName = null;
+			if (dataColumns != null)
+			{
+				// Takes the TableName of the first data column that has one; the loop stops once
+				// it is found.
+				for (int num = 0; num < dataColumns.h(); num++)
+				{
+					if (tableName != null)
+					{
+						break;
+					}
+					tableName = dataColumns.Get(num).YY("TableName");
+				}
+				// Falls back to the given table when no data column names a table.
+				if (Epn.jd(tableName))
+				{
+					tableName = table;
+				}
+				nQZ schemaReader = new nQZ(null);
+				schemaReader.SetConnection(connection);
+				ESn[] sourceColumns = (ESn[])schemaReader.S(tableName, dataColumns, false);
+				ESn[] bridgeColumns = new ESn[sourceColumns.Length];
+				for (int num = 0; num < sourceColumns.Length; num++)
+				{
+					ESn sourceColumn = sourceColumns[num];
+					string baseColumnName = dataColumns.Get(num).YY("BaseColumnName");
+					// When BaseColumnName is absent, the source column's own name is used.
+					if (baseColumnName == null)
+					{
+						baseColumnName = sourceColumn.P();
+					}
+					// Bridge columns are numbered by position so they stay aligned with
+					// dataColumns.
+					bridgeColumns[num] = new ESn(num, sourceColumn.v(), sourceColumn.y(), baseColumnName, sourceColumn.r(), sourceColumn);
+				}
+				this.dep = new npw(bridgeColumns);
+			}
+			this.metadata.a = tableName;
+		}
+
+		public nHB(string table, ng<nna> columns, npw bridge)
+		{
+			this.metadata = new nFM.HM.K();
+			this.metadata.b = columns;
+			string tableName = null;
+			if (bridge.y() > 0)
+			{
+				tableName = bridge.w(0);
+			}
+			if (Epn.jd(tableName))
+			{
+				tableName = table;
+			}
+			this.dep = bridge;
+			this.metadata.a = tableName;
+		}
+
+		public npw J()
+		{
+			return this.dep;
+		}
+
+		public nn<string, npw> i()
+		{
+			nn<string, npw> nn = new nn<string, npw>();
+			if (!Epn.jd(this.metadata.a))
+			{
+				// The map is empty when there is no table name, so callers must handle a missing
+				// entry.
+				nn.t(RLO.T<string>(this.metadata.a, 290, 'ą'), this.J());
+			}
+			return nn;
+		}
+
+		public ng<nna> P()
+		{
+			return this.metadata.b;
+		}
+
+		public virtual void kt(EgF gasExpr)
+		{
+		}
+
+		public virtual void kt(ERE exoExpr)
+		{
+		}
+
+		public virtual void kt(ERj ercExpr)
+		{
+			this.ResolveColumn(ercExpr, this.dep);
+			// A column that ResolveColumn left unresolved is reported as unrecognized.
+			if (ercExpr.a() == null)
+			{
+				string sourceName = "MetadataSchemaMgr";
+				string message = "Unrecognized column [{0}] in query for table [{1}].";
+				object[] array = new object[2];
+				array[0] = ercExpr.f();
+				array[1] = "";
+				throw npu.T(sourceName, message, array);
+			}
+		}
+
+		public virtual void kt(ERQ oerExpr)
+		{
+		}
+
+		private void ResolveColumn(ERj exprColumn, npw bridge)
+		{
+			string column = exprColumn.f() as string;
+			string table = exprColumn.P() as string;
+			if (bridge != null && bridge.y(column, table))
+			{
+				exprColumn.K(this.CreateColumnReference(column, table, bridge));
+			}
+			else
+			{
+				// Columns the bridge does not know get a standalone reference built from their own
+				// name and table.
+				exprColumn.K(new ERY(new ESn(column, exprColumn.P())));
+			}
+		}
+
+		private ERY CreateColumnReference(string column, string table, npw bridge)
+		{
+			ESn bridgeColumn = (ESn)bridge.u(column, table);
+			ERY result = new ERY(bridgeColumn);
+			result.f = bridgeColumn.r();
+			return result;
+		}
+
+		protected internal npw dep;
+
+		private nFM.HM.K metadata;
+
+		internal IDataReader Y;
+	}
+}

@@ -1,0 +1,953 @@
+namespace kwo170n {
+    using System.Text;
+
+    /// <summary>
+    /// Cache for per-name details (in three separate maps) and a catalog, schema and object tree,
+    /// each entry stamped with the time it was stored. Reads take a maxAge and treat an entry older
+    /// than that as absent, so callers get null and must refetch.
+    /// </summary>
+    internal class nHE
+    {
+        private nn<string, nHn> detailCache;
+        private Lj.K state;
+
+        /// <summary>
+        /// The provider is kept for filling in default catalog and schema names when an item
+        /// carries none, and is also handed to the tree root.
+        /// </summary>
+        public nHE(nvS provider)
+        {
+            state = new Lj.K();
+            state.a = new nn<string, nHn>();
+            detailCache = new nn<string, nHn>();
+            state.L = new nn<string, nHn>();
+            state.b = provider;
+            state.h = new nHS(state.b);
+        }
+
+        /// <summary>
+        /// Walks every key of the map and drops those whose entry has passed maxAge. Keys are read
+        /// before each removal, so an entry stored by another thread while the walk is under way
+        /// may survive until the next prune.
+        /// </summary>
+        private void RemoveExpired(nn<string, nHn> entries, int maxAge)
+        {
+            a keys = (a)entries.c();
+            while (keys.l())
+            {
+                string key = (string)keys.A();
+                nHn entry = entries.e(key);
+                if (entry.u(maxAge))
+                {
+                    entries.K(key);
+                }
+            }
+        }
+
+        /// <summary>
+        /// The tree root is locked for the whole check and prune, so writers that lock the same
+        /// root wait until pruning has finished.
+        /// </summary>
+        private void PruneSchemaTree(nHS tree, int maxAge)
+        {
+            lock (tree)
+            {
+                if (tree.w(maxAge))
+                {
+                    tree.v(maxAge);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Returns the cached column array for a name, or null when there is no entry or it is
+        /// older than maxAge. Null means "not cached", never "no columns".
+        /// </summary>
+        public ESn[] N(string name, int maxAge)
+        {
+            // The lookup key is derived from the name by EdE.F with these fixed arguments. The
+            // store in D uses different arguments, so a maintainer changing either call must keep
+            // the two producing the same key for the same name.
+            nHn entry = state.a.e(EdE.F<string>(name, 9, '4'));
+            if (entry == null || entry.u(maxAge))
+            {
+                return null;
+            }
+            return (ESn[])entry.x;
+        }
+
+        /// <summary>
+        /// Stores the array under the derived key, stamped with the current time from E.T,
+        /// replacing any earlier entry for that name.
+        /// </summary>
+        public void D(string name, ESn[] columns)
+        {
+            nHn entry = new nHn();
+            entry.x = columns;
+            entry.L = kwo170n.E.T();
+            state.a.t(EdE.F<string>(name, 823, '\u030a'), entry);
+        }
+
+        /// <summary>
+        /// Same contract as N: null on a miss or an expired entry, otherwise the array last stored
+        /// by w.
+        /// </summary>
+        public ESv[] B(string name, int maxAge)
+        {
+            nHn entry = state.L.e(EdE.F<string>(name, 672, '\u029d'));
+            if (entry == null || entry.u(maxAge))
+            {
+                return null;
+            }
+            return (ESv[])entry.x;
+        }
+
+        public void w(string name, ESv[] values)
+        {
+            nHn entry = new nHn();
+            entry.x = values;
+            entry.L = kwo170n.E.T();
+            state.L.t(EdE.F<string>(name, 520, '\u0235'), entry);
+        }
+
+        /// <summary>
+        /// Reads from the separate detail map. That map is never pruned by a(int), so expired
+        /// entries stay until they are overwritten, and only this maxAge check hides them.
+        /// </summary>
+        public ESY[] f(string name, int maxAge)
+        {
+            nHn entry = detailCache.e(EdE.F<string>(name, 190, '\u0083'));
+            if (entry == null || entry.u(maxAge))
+            {
+                return null;
+            }
+            return (ESY[])entry.x;
+        }
+
+        public void y(string name, ESY[] values)
+        {
+            nHn entry = new nHn();
+            entry.x = values;
+            entry.L = kwo170n.E.T();
+            detailCache.t(EdE.F<string>(name, 494, '\u01d3'), entry);
+        }
+
+        /// <summary>
+        /// Records the catalog names under the tree lock, so this never interleaves with other
+        /// tree-level changes.
+        /// </summary>
+        public void m(string[] names)
+        {
+            lock (state.h)
+            {
+                state.h.i(names);
+            }
+        }
+
+        /// <summary>
+        /// Returns the catalog name list from the tree, or whatever the tree reports for a stale
+        /// list (callers in this class treat null as a miss).
+        /// </summary>
+        public string[] r(int maxAge)
+        {
+            lock (state.h)
+            {
+                return state.h.P(maxAge);
+            }
+        }
+
+        /// <summary>
+        /// Stores schema listings. With a null catalog the items may span many catalogs, and each
+        /// is filed under its own catalog, falling back to the provider's default catalog and
+        /// schema when an item names none.
+        /// </summary>
+        public void E(string catalogName, ESj[] items)
+        {
+            if (catalogName == null)
+            {
+                lock (state.h)
+                {
+                    // Called with null on this branch, which marks the tree as covering all
+                    // catalogs. This must happen before items are added, so that later lookups
+                    // with a null catalog see the full set.
+                    state.h.N(catalogName);
+                }
+                for (int i = 0; i < items.Length; i++)
+                {
+                    ESj item = items[i];
+                    string itemCatalog = item.m();
+                    if (itemCatalog == null)
+                    {
+                        itemCatalog = state.b.GetCatalogName();
+                    }
+                    // The first lookup runs without the tree lock. Only on a miss is the catalog
+                    // created under the lock, which keeps the common path free of contention.
+                    nHv catalog = state.h.Q(itemCatalog) as nHv;
+                    if (catalog == null)
+                    {
+                        lock (state.h)
+                        {
+                            catalog = state.h.f(itemCatalog) as nHv;
+                        }
+                    }
+                    lock (catalog)
+                    {
+                        // Passing null to the catalog records that it now holds all of its
+                        // schemas. The listing for a null catalog name covers every schema.
+                        catalog.E(null);
+                        string itemSchema = item.r();
+                        if (itemSchema == null)
+                        {
+                            itemSchema = state.b.GetSchemaName();
+                        }
+                        catalog.Q(itemSchema);
+                    }
+                }
+            }
+            else
+            {
+                lock (state.h)
+                {
+                    state.h.N(catalogName);
+                }
+                // Like the branch above, the catalog is read first without the lock and created on
+                // a miss. A new catalog is marked complete in the same locked step that creates
+                // it.
+                nHv catalog = state.h.Q(catalogName) as nHv;
+                if (catalog == null)
+                {
+                    lock (state.h)
+                    {
+                        catalog = state.h.f(catalogName) as nHv;
+                        catalog.E(null);
+                    }
+                }
+                lock (catalog)
+                {
+                    catalog.u(items);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Returns schema listings. A null catalog combines the listings from every known catalog,
+        /// and only when the tree holds the full catalog set. Any stale catalog makes the whole
+        /// answer null rather than partial.
+        /// </summary>
+        public ESj[] a(string catalogName, int maxAge)
+        {
+            ng<ESj> result = new ng<ESj>();
+            if (catalogName == null)
+            {
+                lock (state.h)
+                {
+                    // Without a complete catalog set a null catalog cannot be answered, so result
+                    // stays empty and the method returns null.
+                    if (state.h.r() == nvnHiz.H)
+                    {
+                        string[] names = state.h.P(maxAge);
+                        if (names == null)
+                        {
+                            return null;
+                        }
+                        for (int i = 0; i < names.Length; i++)
+                        {
+                            nHv catalog = state.h.Q(names[i]) as nHv;
+                            ng<ESj> schemas = catalog.v(maxAge);
+                            if (schemas == null)
+                            {
+                                return null;
+                            }
+                            result.N(schemas);
+                        }
+                    }
+                }
+            }
+            else
+            {
+                nHv catalog = state.h.Q(catalogName) as nHv;
+                if (catalog == null)
+                {
+                    return null;
+                }
+                lock (catalog)
+                {
+                    ng<ESj> schemas = catalog.v(maxAge);
+                    if (schemas == null)
+                    {
+                        return null;
+                    }
+                    result.N(schemas);
+                }
+            }
+            // An empty result is reported as null, so "no schemas cached" and "cache miss" look
+            // the same to callers.
+            return result.h() == 0 ? null : result.m();
+        }
+
+        /// <summary>
+        /// Stores tables. If catalog or schema is null, each table is filed under its own catalog
+        /// and schema, defaulting from the provider, and stored one at a time. Otherwise the whole
+        /// array goes under one schema.
+        /// </summary>
+        public void y(string catalogName, string schemaName, string tableName, ESQ[] tables)
+        {
+            if (catalogName == null || schemaName == null)
+            {
+                for (int i = 0; i < tables.Length; i++)
+                {
+                    ESQ table = tables[i];
+                    string itemCatalog = catalogName == null ? table.w() : catalogName;
+                    string itemSchema = schemaName == null ? table.Q() : schemaName;
+                    if (itemCatalog == null)
+                    {
+                        itemCatalog = state.b.GetCatalogName();
+                    }
+                    if (itemSchema == null)
+                    {
+                        itemSchema = state.b.GetSchemaName();
+                    }
+                    lock (state.h)
+                    {
+                        // The caller's catalogName, not itemCatalog, is recorded here, so a null
+                        // argument marks the tree as holding all catalogs.
+                        state.h.N(catalogName);
+                    }
+                    nHv catalog = state.h.Q(itemCatalog) as nHv;
+                    if (catalog == null)
+                    {
+                        lock (state.h)
+                        {
+                            state.h.N(catalogName);
+                            catalog = state.h.f(itemCatalog) as nHv;
+                        }
+                    }
+                    // The schema is looked up before taking the catalog lock. The null check
+                    // inside the lock then creates it only if it was absent at that moment.
+                    nHL schema = catalog.w(itemSchema) as nHL;
+                    lock (catalog)
+                    {
+                        // Records the caller's schemaName on the catalog. Null marks the catalog
+                        // as holding all of its schemas, which the reads below require before they
+                        // answer with a null schema.
+                        catalog.E(schemaName);
+                        if (schema == null)
+                        {
+                            schema = catalog.Q(itemSchema) as nHL;
+                        }
+                    }
+                    lock (schema)
+                    {
+                        // Any tables already cached under this name are cleared before the new
+                        // ones are added. For a null table name the clear runs once per item, so
+                        // each item replaces the previous one.
+                        schema.L(tableName);
+                        schema.i(tableName, new ESQ[] { table });
+                    }
+                }
+            }
+            else
+            {
+                nHv catalog = state.h.Q(catalogName) as nHv;
+                if (catalog == null)
+                {
+                    lock (state.h)
+                    {
+                        state.h.N(catalogName);
+                        catalog = state.h.f(catalogName) as nHv;
+                    }
+                }
+                nHL schema = catalog.w(schemaName) as nHL;
+                if (schema == null)
+                {
+                    lock (catalog)
+                    {
+                        catalog.E(schemaName);
+                        schema = catalog.Q(schemaName) as nHL;
+                    }
+                }
+                lock (schema)
+                {
+                    schema.L(tableName);
+                    schema.i(tableName, tables);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Reads tables. Null catalog or schema widens the search across all cached ones, but only
+        /// when the tree or catalog is marked complete. Any stale level gives null instead of a
+        /// partial list.
+        /// </summary>
+        public ESQ[] N(string catalogName, string schemaName, string tableName, int maxAge)
+        {
+            bool found = true;
+            ng<ESQ> result = new ng<ESQ>();
+            if (catalogName == null)
+            {
+                lock (state.h)
+                {
+                    if (state.h.r() != nvnHiz.H)
+                    {
+                        return null;
+                    }
+                    ng<nHv> catalogs = state.h.E();
+                    for (int i = 0; i < catalogs.h(); i++)
+                    {
+                        nHv catalog = catalogs.Get(i);
+                        // A single stale catalog invalidates the whole answer, because its tables
+                        // could be missing from the combined list.
+                        if (catalog.w(maxAge))
+                        {
+                            found = false;
+                            break;
+                        }
+                        if (schemaName == null)
+                        {
+                            // Only a catalog marked as holding all of its schemas can answer a
+                            // null schema. Otherwise schemas could be missing, so the answer is a
+                            // miss.
+                            if (catalog.X() != nvnHix.r)
+                            {
+                                found = false;
+                                break;
+                            }
+                            ng<nHL> schemas = catalog.u();
+                            for (int k = 0; k < schemas.h(); k++)
+                            {
+                                nHL schema = schemas.Get(k);
+                                if (schema.w(maxAge))
+                                {
+                                    found = false;
+                                    break;
+                                }
+                                ng<ESQ> items = schema.v(tableName, maxAge);
+                                if (items != null)
+                                {
+                                    result.N(items);
+                                }
+                            }
+                            // The check runs on the running total across catalogs, so an earlier
+                            // catalog with matches can hide a later catalog that had none.
+                            if (result.h() == 0)
+                            {
+                                found = false;
+                            }
+                        }
+                        else
+                        {
+                            nHL schema = catalog.w(schemaName) as nHL;
+                            if (schema == null || schema.w(maxAge))
+                            {
+                                found = false;
+                                break;
+                            }
+                            ng<ESQ> items = schema.v(tableName, maxAge);
+                            if (items == null)
+                            {
+                                found = false;
+                                break;
+                            }
+                            result.N(items);
+                        }
+                    }
+                }
+            }
+            else
+            {
+                // A named catalog is read without the tree lock and then locked by itself, so
+                // lookups in other catalogs do not block it.
+                nHv catalog = state.h.Q(catalogName) as nHv;
+                if (catalog == null || catalog.w(maxAge))
+                {
+                    return null;
+                }
+                lock (catalog)
+                {
+                    if (schemaName == null)
+                    {
+                        if (catalog.X() != nvnHix.r)
+                        {
+                            return null;
+                        }
+                        ng<nHL> schemas = catalog.u();
+                        for (int k = 0; k < schemas.h(); k++)
+                        {
+                            nHL schema = schemas.Get(k);
+                            if (schema.w(maxAge))
+                            {
+                                found = false;
+                                break;
+                            }
+                            ng<ESQ> items = schema.v(tableName, maxAge);
+                            if (items != null)
+                            {
+                                result.N(items);
+                            }
+                        }
+                        if (result.h() == 0)
+                        {
+                            found = false;
+                        }
+                    }
+                    else
+                    {
+                        nHL schema = catalog.w(schemaName) as nHL;
+                        if (schema == null || schema.w(maxAge))
+                        {
+                            return null;
+                        }
+                        ng<ESQ> items = schema.v(tableName, maxAge);
+                        if (items == null)
+                        {
+                            return null;
+                        }
+                        result.N(items);
+                    }
+                }
+            }
+            // found is false whenever any level was stale or empty, and then the collected items
+            // are discarded in favour of null.
+            return found ? result.m() : null;
+        }
+
+        /// <summary>
+        /// Stores views with the same filing, defaulting and completeness marking as table storage.
+        /// Only the per-schema calls differ.
+        /// </summary>
+        public void h(string catalogName, string schemaName, string viewName, ESQ[] views)
+        {
+            if (catalogName == null || schemaName == null)
+            {
+                for (int i = 0; i < views.Length; i++)
+                {
+                    ESQ view = views[i];
+                    string itemCatalog = catalogName == null ? view.w() : catalogName;
+                    string itemSchema = schemaName == null ? view.Q() : schemaName;
+                    if (itemCatalog == null)
+                    {
+                        itemCatalog = state.b.GetCatalogName();
+                    }
+                    if (itemSchema == null)
+                    {
+                        itemSchema = state.b.GetSchemaName();
+                    }
+                    lock (state.h)
+                    {
+                        state.h.N(catalogName);
+                    }
+                    nHv catalog = state.h.Q(itemCatalog) as nHv;
+                    if (catalog == null)
+                    {
+                        lock (state.h)
+                        {
+                            state.h.N(catalogName);
+                            catalog = state.h.f(itemCatalog) as nHv;
+                        }
+                    }
+                    nHL schema = catalog.w(itemSchema) as nHL;
+                    lock (catalog)
+                    {
+                        catalog.E(schemaName);
+                        if (schema == null)
+                        {
+                            schema = catalog.Q(itemSchema) as nHL;
+                        }
+                    }
+                    lock (schema)
+                    {
+                        schema.B(viewName);
+                        schema.Q(viewName, new ESQ[] { view });
+                    }
+                }
+            }
+            else
+            {
+                nHv catalog = state.h.Q(catalogName) as nHv;
+                if (catalog == null)
+                {
+                    lock (state.h)
+                    {
+                        state.h.N(catalogName);
+                        catalog = state.h.f(catalogName) as nHv;
+                    }
+                }
+                nHL schema = catalog.w(schemaName) as nHL;
+                if (schema == null)
+                {
+                    lock (catalog)
+                    {
+                        catalog.E(schemaName);
+                        schema = catalog.Q(schemaName) as nHL;
+                    }
+                }
+                lock (schema)
+                {
+                    schema.B(viewName);
+                    schema.Q(viewName, views);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Reads views with the same rules as the table read: a widened search needs completeness
+        /// marks at each level, and any stale level gives null.
+        /// </summary>
+        public ESQ[] q(string catalogName, string schemaName, string viewName, int maxAge)
+        {
+            bool found = true;
+            ng<ESQ> result = new ng<ESQ>();
+            if (catalogName == null)
+            {
+                lock (state.h)
+                {
+                    if (state.h.r() != nvnHiz.H)
+                    {
+                        return null;
+                    }
+                    ng<nHv> catalogs = state.h.E();
+                    for (int i = 0; i < catalogs.h(); i++)
+                    {
+                        nHv catalog = catalogs.Get(i);
+                        if (catalog.w(maxAge))
+                        {
+                            found = false;
+                            break;
+                        }
+                        if (schemaName == null)
+                        {
+                            if (catalog.X() != nvnHix.r)
+                            {
+                                found = false;
+                                break;
+                            }
+                            ng<nHL> schemas = catalog.u();
+                            for (int k = 0; k < schemas.h(); k++)
+                            {
+                                nHL schema = schemas.Get(k);
+                                if (schema.w(maxAge))
+                                {
+                                    found = false;
+                                    break;
+                                }
+                                ng<ESQ> items = schema.J(viewName, maxAge);
+                                if (items != null)
+                                {
+                                    result.N(items);
+                                }
+                            }
+                            if (result.h() == 0)
+                            {
+                                found = false;
+                            }
+                        }
+                        else
+                        {
+                            nHL schema = catalog.w(schemaName) as nHL;
+                            if (schema == null || schema.w(maxAge))
+                            {
+                                found = false;
+                                break;
+                            }
+                            ng<ESQ> items = schema.J(viewName, maxAge);
+                            if (items == null)
+                            {
+                                found = false;
+                                break;
+                            }
+                            result.N(items);
+                        }
+                    }
+                }
+            }
+            else
+            {
+                nHv catalog = state.h.Q(catalogName) as nHv;
+                if (catalog == null || catalog.w(maxAge))
+                {
+                    return null;
+                }
+                lock (catalog)
+                {
+                    if (schemaName == null)
+                    {
+                        if (catalog.X() != nvnHix.r)
+                        {
+                            return null;
+                        }
+                        ng<nHL> schemas = catalog.u();
+                        for (int k = 0; k < schemas.h(); k++)
+                        {
+                            nHL schema = schemas.Get(k);
+                            if (schema.w(maxAge))
+                            {
+                                found = false;
+                                break;
+                            }
+                            ng<ESQ> items = schema.J(viewName, maxAge);
+                            if (items != null)
+                            {
+                                result.N(items);
+                            }
+                        }
+                        if (result.h() == 0)
+                        {
+                            found = false;
+                        }
+                    }
+                    else
+                    {
+                        nHL schema = catalog.w(schemaName) as nHL;
+                        if (schema == null || schema.w(maxAge))
+                        {
+                            return null;
+                        }
+                        ng<ESQ> items = schema.J(viewName, maxAge);
+                        if (items == null)
+                        {
+                            return null;
+                        }
+                        result.N(items);
+                    }
+                }
+            }
+            return found ? result.m() : null;
+        }
+
+        /// <summary>
+        /// Stores procedures with the same filing and defaulting as tables and views.
+        /// </summary>
+        public void a(string catalogName, string schemaName, string procedureName, ESw[] procedures)
+        {
+            if (catalogName == null || schemaName == null)
+            {
+                for (int i = 0; i < procedures.Length; i++)
+                {
+                    ESw procedure = procedures[i];
+                    string itemCatalog = catalogName == null ? procedure.a() : catalogName;
+                    string itemSchema = schemaName == null ? procedure.m() : schemaName;
+                    if (itemCatalog == null)
+                    {
+                        itemCatalog = state.b.GetCatalogName();
+                    }
+                    if (itemSchema == null)
+                    {
+                        itemSchema = state.b.GetSchemaName();
+                    }
+                    lock (state.h)
+                    {
+                        state.h.N(catalogName);
+                    }
+                    nHv catalog = state.h.Q(itemCatalog) as nHv;
+                    if (catalog == null)
+                    {
+                        lock (state.h)
+                        {
+                            state.h.N(catalogName);
+                            catalog = state.h.f(itemCatalog) as nHv;
+                        }
+                    }
+                    nHL schema = catalog.w(itemSchema) as nHL;
+                    lock (catalog)
+                    {
+                        catalog.E(schemaName);
+                        if (schema == null)
+                        {
+                            schema = catalog.Q(itemSchema) as nHL;
+                        }
+                    }
+                    lock (schema)
+                    {
+                        // Clears procedures cached under this name before adding, so a store
+                        // replaces rather than merges.
+                        schema.u(procedureName);
+                        schema.L(procedureName, new ESw[] { procedure });
+                    }
+                }
+            }
+            else
+            {
+                nHv catalog = state.h.Q(catalogName) as nHv;
+                if (catalog == null)
+                {
+                    lock (state.h)
+                    {
+                        state.h.N(catalogName);
+                        catalog = state.h.f(catalogName) as nHv;
+                    }
+                }
+                nHL schema = catalog.w(schemaName) as nHL;
+                if (schema == null)
+                {
+                    lock (catalog)
+                    {
+                        catalog.E(schemaName);
+                        schema = catalog.Q(schemaName) as nHL;
+                    }
+                }
+                lock (schema)
+                {
+                    schema.u(procedureName);
+                    schema.L(procedureName, procedures);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Reads procedures under the same completeness and staleness rules as tables and views.
+        /// </summary>
+        public ESw[] X(string catalogName, string schemaName, string procedureName, int maxAge)
+        {
+            bool found = true;
+            ng<ESw> result = new ng<ESw>();
+            if (catalogName == null)
+            {
+                lock (state.h)
+                {
+                    if (state.h.r() != nvnHiz.H)
+                    {
+                        return null;
+                    }
+                    ng<nHv> catalogs = state.h.E();
+                    for (int i = 0; i < catalogs.h(); i++)
+                    {
+                        nHv catalog = catalogs.Get(i);
+                        if (catalog.w(maxAge))
+                        {
+                            found = false;
+                            break;
+                        }
+                        if (schemaName == null)
+                        {
+                            if (catalog.X() != nvnHix.r)
+                            {
+                                found = false;
+                                break;
+                            }
+                            ng<nHL> schemas = catalog.u();
+                            for (int k = 0; k < schemas.h(); k++)
+                            {
+                                nHL schema = schemas.Get(k);
+                                if (schema.w(maxAge))
+                                {
+                                    found = false;
+                                    break;
+                                }
+                                ng<ESw> items = schema.O(procedureName, maxAge);
+                                if (items != null)
+                                {
+                                    result.N(items);
+                                }
+                            }
+                            if (result.h() == 0)
+                            {
+                                found = false;
+                            }
+                        }
+                        else
+                        {
+                            nHL schema = catalog.w(schemaName) as nHL;
+                            if (schema == null || schema.w(maxAge))
+                            {
+                                found = false;
+                                break;
+                            }
+                            ng<ESw> items = schema.O(procedureName, maxAge);
+                            if (items == null)
+                            {
+                                found = false;
+                                break;
+                            }
+                            result.N(items);
+                        }
+                    }
+                }
+            }
+            else
+            {
+                nHv catalog = state.h.Q(catalogName) as nHv;
+                if (catalog == null || catalog.w(maxAge))
+                {
+                    return null;
+                }
+                lock (catalog)
+                {
+                    if (schemaName == null)
+                    {
+                        if (catalog.X() != nvnHix.r)
+                        {
+                            return null;
+                        }
+                        ng<nHL> schemas = catalog.u();
+                        for (int k = 0; k < schemas.h(); k++)
+                        {
+                            nHL schema = schemas.Get(k);
+                            if (schema.w(maxAge))
+                            {
+                                found = false;
+                                break;
+                            }
+                            ng<ESw> items = schema.O(procedureName, maxAge);
+                            if (items != null)
+                            {
+                                result.N(items);
+                            }
+                        }
+                        if (result.h() == 0)
+                        {
+                            found = false;
+                        }
+                    }
+                    else
+                    {
+                        nHL schema = catalog.w(schemaName) as nHL;
+                        if (schema == null || schema.w(maxAge))
+                        {
+                            return null;
+                        }
+                        ng<ESw> items = schema.O(procedureName, maxAge);
+                        if (items == null)
+                        {
+                            return null;
+                        }
+                        result.N(items);
+                    }
+                }
+            }
+            return found ? result.m() : null;
+        }
+
+        /// <summary>
+        /// Prunes the column map and the tree. The two maps read by B and f are not touched here.
+        /// </summary>
+        public void a(int maxAge)
+        {
+            this.RemoveExpired(state.a, maxAge);
+            this.PruneSchemaTree(state.h, maxAge);
+        }
+
+        /// <summary>
+        /// Builds a readable summary: the column entry count with a per-name column count and store
+        /// time, then totals from the tree.
+        /// </summary>
+        public string S()
+        {
+            StringBuilder text = new StringBuilder();
+            text.Append("\n").Append(string.Concat("Table Columns accumulated: ", (object)state.a.K(), ", Details: "));
+            a keys = (a)state.a.c();
+            while (keys.l())
+            {
+                string name = (string)keys.A();
+                nHn entry = state.a.e(name);
+                // The stored value is cast to ng<nna> here, while D stores ESn[]. This summary
+                // depends on what is actually held in that slot.
+                int columnCount = ((ng<nna>)entry.x).h();
+                text.Append(string.Concat(new object[] { " ", name, "(Columns:", columnCount, ", Time:", new EHa(entry.L), ")" }));
+            }
+            text.Append(string.Concat("\nTable Info accumulated: ", (object)state.h.f(), " Items"));
+            text.Append(string.Concat("\nView Info accumulated: ", (object)state.h.P(), " Items")).Append("\n");
+            text.Append(string.Concat("\nSchema Info accumulated: ", (object)state.h.D(), " Items")).Append("\n");
+            return text.ToString();
+        }
+    }
+}

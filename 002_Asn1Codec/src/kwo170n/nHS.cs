@@ -1,0 +1,147 @@
+namespace kwo170n {
+	internal sealed partial class nHS : nHd {
+		public nHS(nvS connection) : base(connection) {
+			this.t = new ng<nHv>();
+		}
+
+		/// <summary>
+		/// Older than the limit drops all schemas; otherwise each schema ages its own tables.
+		/// Either way the state goes back to 1.
+		/// </summary>
+		public void v(int seconds) {
+			if (base.w(seconds)) {
+				this.t.Clear();
+			} else {
+				for (int i = 0; i < this.t.h(); i++) {
+					this.t.Get(i).f(seconds);
+				}
+			}
+			// State 1 marks the list as not fully loaded.
+			this.b = 1;
+		}
+
+		public int f() {
+			int num = 0;
+			for (int i = 0; i < this.t.h(); i++) {
+				nHd schema = this.t.Get(i);
+				for (int j = 0; j < (schema as nHv).u().h(); j++) {
+					object table = (schema as nHv).u().Get(j);
+					num += (table as nHL).t.K();
+				}
+			}
+			return num;
+		}
+
+		public int P() {
+			int num = 0;
+			for (int i = 0; i < this.t.h(); i++) {
+				object schema = this.t.Get(i);
+				for (int j = 0; j < (schema as nHv).u().h(); j++) {
+					object table = (schema as nHv).u().Get(j);
+					num += (table as nHL).j.K();
+				}
+			}
+			return num;
+		}
+
+		public int D() {
+			int num = 0;
+			for (int i = 0; i < this.t.h(); i++) {
+				object schema = this.t.Get(i);
+				for (int j = 0; j < (schema as nHv).u().h(); j++) {
+					num++;
+				}
+			}
+			return num;
+		}
+
+		public ng<nHv> E() {
+			return this.t as ng<nHv>;
+		}
+
+		/// <summary>
+		/// Names are returned only while fresh and fully loaded (state 3), and null when there are
+		/// none.
+		/// </summary>
+		public string[] P(int seconds) {
+			if (!base.w(seconds) && this.b == 3) {
+				ng<string> names = new ng<string>();
+				for (int i = 0; i < this.t.h(); i++) {
+					names.Add(this.t.Get(i).K());
+				}
+				return names.h() != 0 ? names.m() : null;
+			}
+			return null;
+		}
+
+		public int w(nHv schema) {
+			int result;
+			if (schema == null) {
+				result = -1;
+			} else if (schema.T == null) {
+				result = -1;
+			} else {
+				for (int i = 0; i < this.t.h(); i++) {
+					// Schemas match by their derived key T, not by the raw name.
+					if (Fkj.Q<string, string>(schema.T, this.t.Get(i).T, 955, 897)) {
+						result = i;
+						return result;
+					}
+				}
+				result = -1;
+			}
+			return result;
+		}
+
+		public nHv Q(string name) {
+			int num = this.w(new nHv(name, base.ded));
+			if (num > -1) {
+				return (nHv)this.t.Get(num);
+			}
+			return null;
+		}
+
+		/// <summary>
+		/// State 3 is sticky: a null name means all schemas are loaded (3), a named load gives
+		/// partial (2).
+		/// </summary>
+		public void N(string name) {
+			if (this.b != 3) {
+				if (name == null) {
+					this.b = 3;
+				} else {
+					this.b = 2;
+				}
+			}
+		}
+
+		public int r() {
+			return this.b;
+		}
+
+		/// <summary>
+		/// Replaces the list with a full load, so the state becomes 3.
+		/// </summary>
+		public void i(string[] names) {
+			this.t.Clear();
+			this.b = 3;
+			for (int i = 0; i < names.Length; i++) {
+				this.t.Add(new nHv(names[i], base.ded));
+			}
+		}
+
+		/// <summary>
+		/// Adds or replaces in place, keeping a schema's position in the list.
+		/// </summary>
+		public nHv f(string name) {
+			object obj = new nHv(name, base.ded);
+			int num = this.w(obj as nHv);
+			if (num > -1) {
+				this.t.x(num, obj as nHv);
+			} else {
+				this.t.Add(obj as nHv);
+			}
+			return obj as nHv;
+		}
+	}
+}

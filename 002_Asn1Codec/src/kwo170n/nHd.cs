@@ -1,0 +1,37 @@
+namespace kwo170n {
+	internal abstract class nHd {
+		protected internal nHd(nvS connection) {
+			this.ded = connection;
+			this.createdAt = E.T();
+		}
+
+		/// <summary>
+		/// Age check in milliseconds; a negative creation time never counts as old.
+		/// </summary>
+		public bool w(int seconds) {
+			return this.createdAt >= 0L && E.T() - this.createdAt > (long)(seconds * 1000);
+		}
+
+		public const int R = 1;
+
+		public const int v = 2;
+
+		public const int n = 3;
+
+		protected internal string T;
+
+		protected internal nvS ded;
+
+		internal int b;
+
+		internal string f;
+
+		internal ESj j;
+
+		internal nn<string, string> e;
+
+		internal nn<string, string> K;
+
+		private long createdAt;
+	}
+}

@@ -1,0 +1,252 @@
+using System;
+
+namespace kwo170n
+{
+	/// <summary>
+	/// Base class for result sets. It builds per-column metadata from the query, and its subclasses
+	/// supply the values through xl.
+	/// </summary>
+	public abstract class nHj : nLC
+	{
+		internal sealed class d
+		{
+			internal int[] A;
+
+			internal d()
+			{
+			}
+		}
+
+		protected internal nvL dei;
+
+		protected internal nLX R;
+
+		protected internal ERE t;
+
+		protected internal ESn[] dej;
+
+		protected internal ESg e;
+
+		protected internal npZ dek;
+
+		protected internal npZ v;
+
+		protected internal int[] i;
+
+		internal int x;
+
+		internal int k;
+
+		internal bool P;
+
+		internal int del;
+
+		public abstract bool Previous();
+
+		public abstract bool Next();
+
+		public abstract bool Absolute(int row);
+
+		public abstract int tz();
+
+		public abstract nHj Ul();
+
+		public abstract void AddNextPageWatcher(nTL watcher);
+
+		protected internal nHj(ERE query, nvL connection, nLX owner)
+		{
+			this.t = query;
+			this.dei = connection;
+			this.R = owner;
+			this.i = null;
+			if (this.dei != null)
+			{
+				this.dek = this.dei.mk();
+				this.v = this.dei.mD();
+				// The ignoretypeerrors property is a comma-separated list of type codes. A "*"
+				// anywhere in the list yields an empty array, which means every type is ignored.
+				object ignoredTypes = this.dei.GetConnectionProperty("ignoretypeerrors");
+				if (!Epn.jd(ignoredTypes as string))
+				{
+					string[] parts = (string[])Epn.RN(ignoredTypes as string, ',');
+					this.i = new int[parts.Length];
+					for (int index = 0; index < parts.Length; index++)
+					{
+						string part = parts[index];
+						if (Fkj.Q<string, string>(part, "*", 793, 803))
+						{
+							this.i = new int[0];
+							break;
+						}
+						this.i[index] = nwZ.g(part);
+					}
+				}
+				this.e = this.dei.mS();
+			}
+			else
+			{
+				// With no connection, npZ.x is used for dek and v.
+				this.dek = npZ.x;
+				this.v = npZ.x;
+			}
+			ERv<ERj> columns = (this.t == null) ? new ERv<ERj>() : this.t.nt();
+			this.dej = new ESn[columns.v()];
+			for (int index = 0; index < columns.v(); index++)
+			{
+				ERj column = (ERj)(object)columns.u(index);
+				ESn source = (ESn)(object)column.a().y();
+				EgF table = (EgF)(object)column.no();
+				string tableName = (table == null) ? null : table.N();
+				string name = source.v();
+				// Column metadata is indexed by position in the query.
+				this.dej[index] = new ESn(index, nwZ.y(name, tableName, source.P(), source.r()), name, tableName, source);
+			}
+		}
+
+		protected internal nHj()
+		{
+		}
+
+		public ESn[] GetMetadata()
+		{
+			return this.dej;
+		}
+
+		public virtual void Close()
+		{
+			this.t = null;
+		}
+
+		public object f(int column)
+		{
+			try
+			{
+				return this.GetValue(column);
+			}
+			catch (Exception ex)
+			{
+				throw new ua("QueryResultSet", vk.L(ex));
+			}
+		}
+
+		public object GetValue(int column, int type)
+		{
+			return this.en(column, type);
+		}
+
+		public object GetValue(int column)
+		{
+			return this.tU(column);
+		}
+
+		public virtual object en(int column, int type)
+		{
+			int scale = 0;
+			if (column > -1 && this.dej != null)
+			{
+				// Scale is read only for types 7, 8 and 15; all other types get 0.
+				if (type == 7 || type == 8 || type == 15)
+				{
+					ESn metadata = this.dej[column];
+					scale = metadata.X();
+				}
+			}
+			return this.xl(column, type, scale);
+		}
+
+		public virtual object tU(int column)
+		{
+			// Type 16 is the default when the column has no metadata, for example a negative
+			// index.
+			int type = 16;
+			int scale = 0;
+			if (column > -1 && this.dej != null)
+			{
+				ESn metadata = this.dej[column];
+				type = metadata.m();
+				if (type == 7 || type == 8 || type == 15)
+				{
+					scale = metadata.X();
+				}
+			}
+			return this.xl(column, type, scale);
+		}
+
+		public virtual int GetRowsAffected()
+		{
+			return -1;
+		}
+
+		public virtual int GetColumnCount()
+		{
+			return this.dej.Length;
+		}
+
+		public ERE K()
+		{
+			return this.t;
+		}
+
+		/// <summary>
+		/// A null list ignores no type errors, an empty list ignores all of them, and otherwise
+		/// only the listed codes are ignored.
+		/// </summary>
+		protected internal bool Q(int type)
+		{
+			if (this.i == null)
+			{
+				return false;
+			}
+			if (this.i.Length == 0)
+			{
+				return true;
+			}
+			int index = 0;
+			while (index < this.i.Length)
+			{
+				if (this.i[index] == type)
+				{
+					return true;
+				}
+				index++;
+			}
+			return false;
+		}
+
+		protected internal virtual object xl(int column, int type, int scale)
+		{
+			return null;
+		}
+
+		public virtual int UA()
+		{
+			return 0;
+		}
+
+		/// <summary>
+		/// Copies state into a clone. The query and metadata are shared, while dek and v are copied
+		/// through S().
+		/// </summary>
+		protected internal virtual void tW(nHj target)
+		{
+			target.dei = this.dei;
+			target.R = this.R;
+			target.t = this.t;
+			target.dej = this.dej;
+			target.e = this.e;
+			if (this.dek != null)
+			{
+				target.dek = this.dek.S();
+			}
+			if (this.v != null)
+			{
+				target.v = this.v.S();
+			}
+		}
+
+		internal static string r(int codePoint, int key, short check)
+		{
+			return char.ConvertFromUtf32(codePoint);
+		}
+	}
+}

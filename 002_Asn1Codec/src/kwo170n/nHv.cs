@@ -1,0 +1,124 @@
+namespace kwo170n {
+	internal sealed partial class nHv : nHd {
+		public nHv(string name, nvS connection) : base(connection) {
+			base.f = name;
+			this.T = EdE.F<string>(name, 764, '\u02C1');
+			this.G = new ng<nHL>();
+		}
+
+		/// <summary>
+		/// Expired schemas lose all tables; otherwise each table ages itself. State returns to 1.
+		/// </summary>
+		public void f(int seconds) {
+			if (base.w(seconds)) {
+				this.G.Clear();
+			} else {
+				for (int i = 0; i < this.G.h(); i++) {
+					this.G.Get(i).T(seconds);
+				}
+			}
+			this.A = 1;
+		}
+
+		public string K() {
+			return base.f as string;
+		}
+
+		public ng<nHL> u() {
+			return this.G as ng<nHL>;
+		}
+
+		public int K(string name) {
+			if (name == null) {
+				return -1;
+			}
+			// The name is converted to the same key form as T before comparing.
+			name = EdE.F<string>(name, 969, '\u03F4');
+			int result;
+			for (int i = 0; i < this.G.h(); i++) {
+				if (Fkj.Q<string, string>(EdE.F<string>(name, 297, '\u0114'), ((nHd)this.G.Get(i)).T, 447, 389)) {
+					result = i;
+					return result;
+				}
+			}
+			result = -1;
+			return result;
+		}
+
+		public void E(string name) {
+			if (this.A != 3) {
+				if (name == null) {
+					this.A = 3;
+				} else {
+					this.A = 2;
+				}
+			}
+		}
+
+		public int X() {
+			return this.A;
+		}
+
+		public nHL w(string name) {
+			int num = this.K(name);
+			if (num > -1) {
+				return (nHL)this.G.Get(num);
+			}
+			return null;
+		}
+
+		/// <summary>
+		/// Null when this schema is too old, so the caller reloads it.
+		/// </summary>
+		internal ng<ESj> v(int seconds) {
+			if (this.w(seconds)) {
+				return null;
+			}
+			object obj = new ng<ESj>();
+			for (int i = 0; i < this.G.h(); i++) {
+				(obj as ng<ESj>).Add(this.G.Get(i).T());
+			}
+			return obj as ng<ESj>;
+		}
+
+		/// <summary>
+		/// Full replacement of the table list marks it as loaded (state 3).
+		/// </summary>
+		public void u(ESj[] tables) {
+			this.G.Clear();
+			this.A = 3;
+			for (int i = 0; i < tables.Length; i++) {
+				this.G.Add(new nHL(tables[i], base.ded));
+			}
+		}
+
+		public nHL Q(string name) {
+			int num = -1;
+			object obj = new nHL(new ESj(base.f, name, null), base.ded);
+			// The entry is built before a null name falls back to the connection's schema name, so
+			// only the lookup uses that name.
+			if (name == null) {
+				name = base.ded.GetSchemaName();
+			}
+			name = EdE.F<string>(name, 994, '\u03DF');
+			for (int i = 0; i < this.G.h(); i++) {
+				if (Fkj.Q<string, string>(name, ((nHd)this.G.Get(i)).T, 542, 548)) {
+					num = i;
+					break;
+				}
+			}
+			// Adding one table marks a partial load unless the list is already full.
+			if (this.A != 3) {
+				this.A = 2;
+			}
+			if (num >= 0) {
+				this.G.x(num, obj as nHL);
+			} else {
+				this.G.Add(obj as nHL);
+			}
+			return obj as nHL;
+		}
+
+		private int A;
+	}
+}

@@ -1,0 +1,142 @@
+using System;
+
+namespace kwo170n
+{
+	internal sealed class nLH : nvg
+	{
+			[System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto)]
+		internal struct j
+		{
+			internal Rju K;
+		}
+		private ESp parameters;
+		private FRC.akr usedNames;
+		
+		public nLH(nvL b, ESp c)
+		{
+			this.usedNames=new FRC.akr();
+			dbh = b;
+			parameters = c;
+
+			// Names already used by existing parameters are seeded first so generated names never
+			// collide with them.
+			Object names = new ng<String>();
+			this.usedNames.T = (ng<String>)names;
+			if (parameters == null)
+			{
+				return;
+			}
+			for (Int32 index = 0; index < c.v(); index++)
+			{
+				this.usedNames.T.Add(c.u(index).S());
+			}
+			
+		}
+
+		protected override EgF Visit(EgF c)
+		{
+			Object name = c.f();
+			// Table names that normalize differently are replaced; an alias equal to the old name
+			// follows the new one.
+			if (!Epn.jd((name) as String))
+			{
+				String normalized = nwZ.w((name) as String);
+				if (!Epn.Fb(((name) as String), normalized))
+				{
+					String alias = c.N();
+					if (Epn.Fb(((name) as String), alias))
+					{
+						alias = normalized;
+					}
+					return new EgF(c.y(), c.v(), normalized, alias, c.S(), c.J(), c.u(), c.Q());
+				}
+			}
+			return base.Visit(c);
+		}
+
+		protected override ERj Visit(ERj d)
+		{
+			npT<ESn> columns = null;
+			if (dbf == nvg.cV.a && d is EFg && !d.nG())
+			{
+				Object value = d.r();
+				EgC valueType = (value as EgX).J();
+				// Literals of type EgC.y are left inline and not turned into parameters.
+				if (valueType == EgC.y)
+				{
+					return d;
+				}
+
+				// Names are "param" plus the first free index, e.g. param0 then param1 when param0
+				// is taken.
+				String parameterName = UniqueName("param", this.usedNames.T, 0);
+				EFg replaced;
+				if (d.nb())
+				{
+					replaced = new EFg(d.no(), d.f(), d.P(), (ERT)new EgM(FLZ.B<string, string>("@", parameterName, '\u0375', 869)));
+				}
+				else {
+					replaced = new EFg(d.no(), d.f(), (ERT)new EgM(FLZ.B<string, string>("@", parameterName, '\u00B8', 168)));
+				}
+
+				// The name is recorded before the next column so each generated parameter stays
+				// unique within the query.
+				this.usedNames.T.Add(parameterName);
+				Object parameter;
+				if (valueType == EgC.F)
+				{
+					parameter = new ESH(parameterName, 3, (Object)((EgX)value).S(false));
+				}
+				else if (valueType == EgC.s)
+				{
+					parameter = new ESH(parameterName, 8, (Object)(value as EgX).B(0D));
+				}
+				else if (valueType == EgC.k)
+				{
+					// Text literals take the column's type from table metadata, defaulting to 16
+					// when the column is not found.
+					Int32 type = 16;
+					// columns is local, so the table metadata is looked up again for each text
+					// literal.
+					if ((columns as npw) == null)
+					{
+						String tableName = nwZ.w(dbg.E());
+						columns = dbh.m((String)null, (String)null, tableName);
+					}
+					String columnName = d.f();
+					if (((npw)columns).v(columnName))
+					{
+						type = ((npw)columns).jG(columnName);
+					}
+					// Types 5 and 6 get a converted value; the other text types get the string,
+					// with an empty-string fallback.
+					if (type == 5 || type == 6)
+					{
+						parameter = new ESH(parameterName, type, (Object)(value as EgX).N(EHa.y()));
+					}
+					else {
+						parameter = new ESH(parameterName, type, (Object)((EgX)value).T(""));
+					}
+				}
+				else
+				{
+					parameter = new ESH(parameterName, (value as EgX).v());
+				}
+
+				parameters.Add(parameter as ESH);
+				return replaced;
+			}
+			return base.Visit(d);
+		}
+
+		private static String UniqueName(String prefix, ng<string> names, int index)
+		{
+			while (names.Contains(Ega.K<object, object>(prefix, (object)index, 'Ú', '¥') as String))
+			{
+				index++;
+			}
+			Object name = Ega.K<object, object>(prefix, (object)index, ('\u009B'), ('ä'));
+			return (name) as String;
+		}
+	}
+}

@@ -1,0 +1,152 @@
+using System;
+
+namespace kwo170n
+{
+	internal sealed class nLL : nvg
+	{
+    		private String[] pseudoColumnNames;
+    		private 
+			String[] functionPseudoColumnNames;
+    		private 
+			FkS.akb columnInfo = new FkS.akb();
+		/// <summary>
+		/// Pseudo-columns are either names listed in configuration or columns whose metadata
+		/// carries IsPseudoColumn.
+		/// </summary>
+		public nLL(ESn[] b)
+		{
+			pseudoColumnNames = EuR.A.i(ESS.Fg, null as String[]);
+			functionPseudoColumnNames = EuR.A.i(ESS.Fp, null as String[]);
+			// A null or empty column array disables the metadata check.
+			Boolean empty = b == null || !(b.Length > 0);
+			if (!empty)
+			{
+				npT<ESn> columns = new npw(b);
+				columnInfo.x = (columns as npw);
+			}
+			else
+			{
+				columnInfo.x = null;
+			}
+		}
+		protected override ERQ Visit(ERQ a)
+		{
+			if (a is ERX)
+			{
+				ERX comparison = (ERX)(a);
+				// Only the left side may be a function; the right side is checked only as a
+				// column.
+				if (comparison.Q() is EFg)
+				{
+					this.MarkColumn((EFg)comparison.Q());
+				}
+				else {
+					if (comparison.Q() is EFR)
+					{
+						this.MarkFunction((EFR)comparison.Q());
+					}
+				}
+				
+				if (comparison.J() is EFg)
+				{
+					this.MarkColumn((EFg)comparison.J());
+				}
+			}
+			return base.Visit(a);
+		}
+
+		private void MarkFunction(EFR e)
+		{
+			if (!(IsFunctionPseudoColumn((e).f())))
+			{
+				return;
+			}
+			// Missing column info is created on demand so the flag has somewhere to live.
+			Object info = e.a();
+			if ((info as ERY) == null)
+			{
+				info = new ERY(new ESn(((e).f()), e.P(), -99, 0));
+				e.K(info as ERY);
+			}
+			Object column = (info as ERY).y();
+			System.Collections.Hashtable properties = (column as ESn).an();
+			if ((properties as nk) == null)
+			{
+				// The flag is set on a new properties table and applied as a new ESn copy rather
+				// than written into the existing column.
+				properties = new nk();
+			}
+			(properties as nk).R("IsPseudoColumn", "true");
+			(info as ERY).Q(new ESn((ESn)column, properties as nk));
+			
+		}
+
+		private void MarkColumn(EFg e)
+		{
+			if (!(this.IsPseudoColumn(((ERj)e).f())))
+			{
+				return;
+			}
+			Object info = e.a();
+			if ((ERY)info == null)
+			{
+				info = new ERY(new ESn(((ERj)e).f(), e.P(), -99, 0));
+				e.K((ERY)info);
+			}
+			Object column = ((ERY)info).y();
+			System.Collections.Hashtable properties = ((ESn)column).an();
+			if ((properties as nk) == null)
+			{
+				properties = new nk();
+			}
+			(properties as nk).R("IsPseudoColumn", "true");
+			(info as ERY).Q(new ESn((ESn)column, properties as nk));
+			
+		}
+
+		private Boolean IsPseudoColumn(String c)
+		{
+			if (!(pseudoColumnNames == null))
+			{
+				for (Int32 index = 0; index < pseudoColumnNames.Length; index++)
+				{
+					if (Epn.Fb(pseudoColumnNames[index], c))
+					{
+						return true;
+					}
+				}
+			}
+			if (!(columnInfo.x == null))
+			{
+				try
+				{
+					if (columnInfo.x.v(c))
+					{
+						if (Epn.FV(columnInfo.x.eq(c, "IsPseudoColumn"), false))
+						{
+							return true;
+						}
+					}
+				}
+				catch (ua)
+				{
+				}
+			}
+			return false;
+		}
+		private Boolean IsFunctionPseudoColumn(String c)
+		{
+			if (!(functionPseudoColumnNames == null))
+			{
+				for (Int32 index = 0; index < functionPseudoColumnNames.Length; index++)
+				{
+					if (Epn.Fb(functionPseudoColumnNames[index], c))
+					{
+						return true;
+					}
+				}
+			}
+			return (false);
+		}
+	}
+}

@@ -1,0 +1,35 @@
+using System.Runtime.InteropServices;
+
+namespace kwo170n
+{
+    public class nOi : nvi
+    {
+        public nOi()
+            : base("DAY", 12, 1, 1)
+        { }
+        public override object kF(object[] c)
+        {
+            this.T(c);
+            object date = nvi.b.C(c[0], new EHa());
+            return ((EHa)date).yn();
+        }
+
+        [StructLayout(LayoutKind.Auto)]
+        internal struct Segment
+        {
+            internal byte[] First;
+            internal byte[] Second;
+            internal long Position;
+        }
+
+        [StructLayout(LayoutKind.Auto)]
+        internal struct Quintet
+        {
+            internal Fpd First;
+            internal Fpd Second;
+            internal Fpd Third;
+            internal Fpd Fourth;
+            internal Fpd Fifth;
+        }
+    }
+}

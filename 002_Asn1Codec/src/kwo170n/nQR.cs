@@ -1,0 +1,581 @@
+using WelviVel;
+using System;
+using System.Collections;
+
+namespace kwo170n;
+
+/// <summary>
+/// Runs a data-changing statement; when no key selection query is set it defers to the base class,
+/// otherwise it finds the matching keys first and changes rows by key.
+/// </summary>
+internal class nQR : nQE
+{
+	public EFX y()
+	{
+		EEa k = K;
+		return (EFX)k;
+	}
+
+	protected internal override nLC td()
+	{
+		// K is set by D only when a key selection query could be built; a null K means the
+		// statement runs as written.
+		nLC result = ((K != null) ? ExecuteForSelectedKeys() : base.td());
+		return result;
+	}
+
+	protected internal override void tn()
+	{
+		E();
+		if (tG())
+		{
+			x = g();
+		}
+		// Column binding must follow resolving x and ddb, because it looks up this table's key
+		// metadata in ddb.
+		BindColumns(A, R.FF(), ddb);
+		if (!A.w())
+		{
+			D();
+		}
+	}
+
+	public override bool tG()
+	{
+		if (null == ddb)
+		{
+			ddb = A.C(R.Q());
+		}
+		return base.tG();
+	}
+
+	protected internal override bool WM()
+	{
+		if (R != null && R.FF() != null && R.FF().K() != null)
+		{
+			return true;
+		}
+		return false;
+	}
+
+	/// <summary>
+	/// Builds the bulk statement that takes values from the temp table; the key columns are
+	/// appended after the set columns, so both lists share one column order.
+	/// </summary>
+	protected internal virtual string eV(ERv<ERj> c, ESn[] n)
+	{
+		nTw writer = nTw.P();
+		EF eF = new EF(writer.xZ(c));
+		foreach (ESn column in n)
+		{
+			eF.l(", [").l(column.P())
+				.l("]");
+		}
+		string text = nXk.Y<object>(eF, 386, 'Ǐ') as string;
+		// The buffer is cleared and reused, so the column list must be captured into text first.
+		eF.j(0);
+		IConvertible convertible = writer.qq(x);
+		eF.l("UPDATE ").l(convertible as string)
+			.l(" (")
+			.l(text)
+			.l(") (SELECT ")
+			.l(text)
+			.l(" FROM ")
+			.l("[")
+			.l(FLZ.B(x.L(), "#TEMP", '͘', 840))
+			.l("]")
+			.l(")");
+		return eF.ToString();
+	}
+
+	protected internal virtual string WA(ERv<ERj> c)
+	{
+		ERE fF = tY().FF();
+		nTw writer = nTw.P();
+		writer.w(fF as EgL);
+		writer.xi(c);
+		writer.xO((ERQ)null);
+		return writer.L();
+	}
+
+	/// <summary>
+	/// Returns null when the existing filter already names exactly the key columns, since the
+	/// statement can then run as written.
+	/// </summary>
+	protected internal virtual string Wl(ERv<ERj> c)
+	{
+		if (c.v() == 0)
+		{
+			// A table with no key columns cannot be changed row by row, so this fails instead of
+			// touching every row.
+			throw new Exception("There is no PK to use by update, delete or upsert operation");
+		}
+		nTw writer = nTw.P();
+		EEQ filter = tY().Q().nU();
+		IComparable comparable = null;
+		if (filter != null)
+		{
+			if (IsKeyFilter(filter as ERQ, c))
+			{
+				return null;
+			}
+			comparable = writer.qK(filter as ERQ);
+		}
+		EF eF = new EF();
+		eF.l("SELECT ").l(writer.xZ(c)).l(" FROM ")
+			.l(x.J('[', ']'));
+		// Without a usable filter the key selection covers the whole table.
+		if (comparable as string != null)
+		{
+			eF.l(" WHERE ").l((string)comparable);
+		}
+		return nXk.Y<object>(eF, 904, 'υ') as string;
+	}
+
+	protected internal void D()
+	{
+		bool flag = A.m("AllowNonKeyColumnInWhereClause", true);
+		if (!flag)
+		{
+			// When non-key columns may not appear in the filter, the statement is rejected unless
+			// the checker passes it.
+			flag = !new nvd(ddb, g(), true).O(R);
+			if (!flag)
+			{
+				X(R);
+			}
+		}
+		else if (!WM() && !EuR.A.f(ESS.j, false))
+		{
+			K = BuildKeySelectQuery();
+			if (K == null)
+			{
+				flag = !new nvd(ddb, g(), true).O(R);
+				if (!flag)
+				{
+					X(R);
+				}
+				ValidateKeyColumns(R.FF(), ddb);
+			}
+		}
+	}
+
+	/// <summary>
+	/// Returns null when the table name is empty, no key column is known, or the filter is already
+	/// key-only; a null result leaves the statement unchanged.
+	/// </summary>
+	private EFX BuildKeySelectQuery()
+	{
+		string tableName = x.f();
+		if (Epn.jd(tableName))
+		{
+			return null;
+		}
+		npw keyColumns = ddb.e(RLO.T<string>(tableName, 817, '̖'));
+		ERv<ERj> columns = new ERv<ERj>();
+		for (int i = 0; i < keyColumns.y(); i++)
+		{
+			if (keyColumns.IL(i))
+			{
+				object name = keyColumns.jL(i);
+				if (keyColumns.v((string)name))
+				{
+					columns.Add(new EFg(name as string, name as string));
+				}
+			}
+		}
+		if (columns.v() == 0)
+		{
+			return null;
+		}
+		string query = Wl(columns);
+		return (query == null) ? null : EFX.m(query);
+	}
+
+	private nLC RunQuery(EFX query, ESp parameters)
+	{
+		EEQ statement = query.Q();
+		// The query is rewritten through the writer so it reaches the executor in its final text
+		// form.
+		query = EFX.m(nTw.P().qf(statement as ERE));
+		nvH executor = A.mm();
+		ESa esa = new ESa(query, tk());
+		return (executor as nvp).ExecuteQuery(esa, parameters, tt()) as nLC;
+	}
+
+	/// <summary>
+	/// Throws 405 when a statement without a subquery has no filter, or when the table has no key
+	/// column or one of them fails the check.
+	/// </summary>
+	private static void ValidateKeyColumns(ERE statement, nn<string, npw> keys)
+	{
+		if (statement == null || keys == null)
+		{
+			return;
+		}
+		bool flag = statement is EgL && ((EgL)statement).K() != null;
+		bool flag2 = statement is ERZ && ((ERZ)statement).K() != null;
+		if (flag || flag2)
+		{
+			return;
+		}
+		if (statement is EgL || statement is ERZ)
+		{
+			npw columns = keys.e(RLO.T<string>(statement.E(), 486, 'ǁ'));
+			if (statement.nU() == null)
+			{
+				throw nvB.w(405);
+			}
+			int num = 0;
+			bool flag3 = true;
+			for (int i = 0; i < columns.y(); i++)
+			{
+				if (!columns.IL(i))
+				{
+					continue;
+				}
+				num++;
+				object name = columns.jL(i);
+				if (!columns.v((string)name))
+				{
+					flag3 = false;
+					break;
+				}
+			}
+			if (num == 0 || !flag3)
+			{
+				throw nvB.w(405);
+			}
+		}
+	}
+
+	private static void BindColumns(nvL connection, EgL statement, nn<string, npw> keys)
+	{
+		if (statement == null || keys == null || statement.K() != null)
+		{
+			return;
+		}
+		npw columns = keys.e(RLO.T<string>(statement.E(), 681, 'ʎ'));
+		if (columns != null)
+		{
+			ERH<ERj> enumerator = statement.nt().g();
+			try
+			{
+				while (enumerator.MoveNext())
+				{
+					nLX.B(connection, enumerator.i, columns);
+				}
+			}
+			finally
+			{
+				if (enumerator != null)
+				{
+					((IDisposable)enumerator).Dispose();
+				}
+			}
+		}
+	}
+
+	/// <summary>
+	/// True only when every key column appears in the filter and the filter has no other columns;
+	/// for keys (A,B), a filter on A, B and C gives false.
+	/// </summary>
+	private bool IsKeyFilter(ERQ filter, ERv<ERj> keyColumns)
+	{
+		nn<string, ERj> filterColumns = new nn<string, ERj>();
+		nS<ERj> enumerator = nQw.J(filter).x();
+		try
+		{
+			while (enumerator.MoveNext())
+			{
+				ERj column = enumerator.i;
+				filterColumns.t(RLO.T<string>(column.f() as string, 462, 'ǩ'), column);
+			}
+		}
+		finally
+		{
+			if (enumerator != null)
+			{
+				((IDisposable)enumerator).Dispose();
+			}
+		}
+		ERH<ERj> keys = keyColumns.g();
+		try
+		{
+			while (keys.MoveNext())
+			{
+				ERj column = keys.i;
+				if (!nQi.b<object, Hashtable>(filterColumns, RLO.T<string>(column.f(), 753, '˖'), 627, 'ɷ'))
+				{
+					return false;
+				}
+			}
+		}
+		finally
+		{
+			if (keys != null)
+			{
+				((IDisposable)keys).Dispose();
+			}
+		}
+		return keyColumns.v() == filterColumns.K();
+	}
+
+	/// <summary>
+	/// Key columns are always kept; other columns are kept only when a set clause names them.
+	/// </summary>
+	private ESn[] SelectTempColumns(ERv<ERj> setColumns, ESn[] tableColumns)
+	{
+		ng<ESn> selected = new ng<ESn>();
+		foreach (ESn column in tableColumns)
+		{
+			if (column.af())
+			{
+				selected.Add(column);
+			}
+			else
+			{
+				if (setColumns == null)
+				{
+					continue;
+				}
+				ERH<ERj> enumerator = setColumns.g();
+				try
+				{
+					while (enumerator.MoveNext())
+					{
+						ERj setColumn = enumerator.i;
+						if (Ek.p(setColumn.f() as string, column.P()))
+						{
+							selected.Add(column);
+							break;
+						}
+					}
+				}
+				finally
+				{
+					if (enumerator != null)
+					{
+						((IDisposable)enumerator).Dispose();
+					}
+				}
+			}
+		}
+		return selected.p(typeof(ESn)) as ESn[];
+	}
+
+	private nna AppendValues(ERv<ERj> columns, nna row)
+	{
+		if (columns != null)
+		{
+			npZ formatter = A.mD() as npZ;
+			ERH<ERj> enumerator = columns.g();
+			try
+			{
+				while (enumerator.MoveNext())
+				{
+					ERj column = enumerator.i;
+					EEa value = column.r();
+					// A value that is not a literal is stored as the text NULL.
+					object text = (value is EgX) ? (object)formatter.X(((EgX)value).v()) : "NULL";
+					IConvertible name = Epn.jM(column.f());
+					row.xz(name as string, (text is string) ? (string)text : "NULL");
+				}
+			}
+			finally
+			{
+				if (enumerator != null)
+				{
+					((IDisposable)enumerator).Dispose();
+				}
+			}
+		}
+		return row;
+	}
+
+	private ERv<ERj> ExcludeColumns(ERv<ERj> columns, ESn[] excluded)
+	{
+		if (columns == null)
+		{
+			return null;
+		}
+		ERv<ERj> remaining = new ERv<ERj>();
+		ERH<ERj> enumerator = columns.g();
+		try
+		{
+			while (enumerator.MoveNext())
+			{
+				ERj column = enumerator.i;
+				object name = column.f();
+				bool found = false;
+				foreach (ESn item in excluded)
+				{
+					found = Ek.p(name as string, item.P());
+					if (found)
+					{
+						break;
+					}
+				}
+				if (!found)
+				{
+					remaining.Add(column);
+				}
+			}
+		}
+		finally
+		{
+			if (enumerator != null)
+			{
+				((IDisposable)enumerator).Dispose();
+			}
+		}
+		// Returns null instead of an empty list, so callers can treat "no set columns" as one
+		// case.
+		return (remaining.v() == 0) ? null : remaining;
+	}
+
+	/// <summary>
+	/// The key reader is closed and K cleared even on failure, so the next call starts without a
+	/// stale key query.
+	/// </summary>
+	private nLC ExecuteForSelectedKeys()
+	{
+		nLC keys = null;
+		nLC result;
+		try
+		{
+			keys = RunQuery((EFX)K, l as ESp);
+			result = EuR.A.i(ESS.FK) ? ExecuteWithTempTable(keys) : ExecuteForEachRow(keys, null);
+		}
+		finally
+		{
+			if (keys != null)
+			{
+				keys.Close();
+			}
+			K = null;
+		}
+		return result;
+	}
+
+	private nLC ExecuteWithTempTable(nLC keys)
+	{
+		nLB tempStore = A.y() as nLB;
+		try
+		{
+			ESn[] metadata = keys.GetMetadata();
+			ERv<ERj> setColumns = ExcludeColumns(tY().Q().nt(), metadata);
+			ESn[] columns = SelectTempColumns(setColumns, A.GetColumns(x.y(), x.v(), x.f()));
+			string tempTable = FLZ.B(x.f(), "#TEMP", 'Ǭ', 508) as string;
+			tempStore.H(tempTable, columns);
+			npZ formatter = A.mD() as npZ;
+			nna template = AppendValues(setColumns, nBk.y());
+			ng<object> lastRow = new ng<object>();
+			int count = 0;
+			while (keys.Next())
+			{
+				lastRow.Clear();
+				nna row = nBk.J(template);
+				for (int j = 0; j < keys.GetColumnCount(); j++)
+				{
+					object value = keys.GetValue(j);
+					lastRow.Add(value);
+					row.xz(Epn.jM(metadata[j].P()) as string, formatter.X(value) as string);
+				}
+				tempStore.K(tempTable, row);
+				count++;
+			}
+			// No matching keys means nothing changes, so the result reports zero rows.
+			if (count == 0)
+			{
+				return new nBB(0);
+			}
+			// With one key row the temp row is removed and the per-row path is used; the values
+			// already read are passed on because the reader has advanced past them.
+			if (count == 1)
+			{
+				tempStore.K(tempTable);
+				return ExecuteForEachRow(keys, lastRow);
+			}
+			return RunQuery(EFX.m(eV(setColumns, metadata)), null);
+		}
+		finally
+		{
+			// The temp store is released on every path, including the early returns.
+			tempStore.D();
+		}
+	}
+
+	private nLC ExecuteForEachRow(nLC keys, ng<object> pending)
+	{
+		ESn[] metadata = keys.GetMetadata();
+		ERv<ERj> setColumns = ExcludeColumns(tY().Q().nt(), metadata);
+		string statement = WA(setColumns);
+		int num = 0;
+		ESp parameters = l as ESp;
+		ng<object[]> rows = new ng<object[]>();
+		// A row read earlier by the caller goes first, ahead of the rows still in the reader.
+		if (pending != null && pending.h() > 0)
+		{
+			rows.Add(pending.m());
+		}
+		while (keys.Next())
+		{
+			object[] row = new object[metadata.Length];
+			for (int i = 0; i < row.Length; i++)
+			{
+				row[i] = keys.GetValue(i);
+			}
+			rows.Add(row);
+		}
+		for (int j = 0; j < rows.h(); j++)
+		{
+			EF eF = new EF(statement).l(" WHERE ");
+			ESp rowParameters = new ESp();
+			// Key parameters are numbered after the request's own ones; with 2 request parameters
+			// the keys become @3, @4 and so on.
+			int num2 = parameters.v() + 1;
+			ERH<ESH> enumerator = parameters.g();
+			try
+			{
+				while (enumerator.MoveNext())
+				{
+					rowParameters.Add(enumerator.i);
+				}
+			}
+			finally
+			{
+				if (enumerator != null)
+				{
+					((IDisposable)enumerator).Dispose();
+				}
+			}
+			object[] values = rows.Get(j);
+			for (int i = 0; i < keys.GetColumnCount(); i++)
+			{
+				object value = values[i];
+				if (i > 0)
+				{
+					eF.l(" AND ");
+				}
+				eF.l("[").l(metadata[i].P())
+					.l("]");
+				// A null key is matched with IS NULL and takes no parameter, because "= NULL"
+				// never matches.
+				if (value == null)
+				{
+					eF.l(" IS NULL");
+					continue;
+				}
+				int num3 = num2++;
+				string text = num3.ToString();
+				ESH item = new ESH(text, metadata[i].m(), value);
+				rowParameters.Add(item);
+				eF.l("=").l(FLZ.B("@", text, '\u0004', 20));
+			}
+			nLC result = RunQuery(EFX.m(nXk.Y<object>(eF, 796, '͑') as string), rowParameters);
+			num += result.GetRowsAffected();
+		}
+		return new nBB(num);
+	}
+}

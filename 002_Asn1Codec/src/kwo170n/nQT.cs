@@ -1,0 +1,43 @@
+using System;
+using System.Collections;
+using System.Web.Compilation;
+
+namespace kwo170n
+{
+  internal sealed class nQT : nQk
+  {
+    protected internal override nLC td()
+    {
+      // The cache path is tried only when d is not 1 and y() allows it; any exception from it is
+      // logged and the query then runs directly through Wh().
+      if (this.d != 1L && this.y())
+      {
+        try
+        {
+          return (nLC)this.f();
+        }
+        catch (Exception ex)
+        {
+          this.A.et(npi.E("Cache failed: {0}", new object[] { Epn.FK(ex) }), 1);
+        }
+      }
+      return (nLC)this.Wh();
+    }
+
+    /// <summary>
+    /// Passes the result through unchanged.
+    /// </summary>
+    protected internal override nLC tl(nLC y)
+    {
+      object obj;
+      obj = (nLC)y;
+
+      return obj as nLC;
+    }
+
+    internal static IList M(int seed, short salt)
+    {
+      return (IList)BuildManager.CodeAssemblies;
+    }
+  }
+}

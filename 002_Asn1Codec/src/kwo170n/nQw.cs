@@ -1,0 +1,172 @@
+using System;
+
+namespace kwo170n
+{
+  internal sealed class nQw
+  {
+    /// <summary>
+    /// Collects the columns a condition tree uses, walking into subqueries, joins and nested
+    /// expressions; duplicates are added as often as they appear.
+    /// </summary>
+    public static ng<ERj> J(ERQ parent)
+    {
+      object ng = new ng<ERj>();
+      nQw.AddCondition((ng<ERj>)ng, parent);
+      return ng as ng<ERj>;
+    }
+
+    private static void AddColumn(ng<ERj> cols, ERj column)
+    {
+      if (column is EFR)
+      {
+        // For this column type every expression in its list is visited; the enumerator is disposed
+        // even if a visit throws.
+        object enumerator = ((EFR)column).K().g();
+        try
+        {
+          while (((ERH<ERT>)enumerator).MoveNext())
+          {
+            object item = (enumerator as ERH<ERT>).i;
+            nQw.AddExpression(cols, item as ERT);
+          }
+        }
+        finally
+        {
+          if (enumerator is ERH<ERT>)
+            ((IDisposable)(ERH<ERT>)enumerator).Dispose();
+        }
+      }
+      else if (column is EgE || column is EFY)
+        nQw.AddExpression(cols, column.nj());
+      else if (column is EFg)
+        cols.Add(column);
+    }
+
+    private static void AddTable(ng<ERj> cols, EgF table)
+    {
+      // The table's own source is walked first, then, for a join, its condition, the joined table
+      // and the join column, in that order.
+      nQw.AddSource(cols, table.u());
+      EEa join = table.S();
+      if (join is EFL)
+      {
+        nQw.AddCondition(cols, ((EFL)join).w());
+        nQw.AddTable(cols, ((EFL)join).Q());
+        nQw.AddColumn(cols, table.Q());
+      }
+    }
+
+    private static void AddSource(ng<ERj> cols, EFC source)
+    {
+      // Both sides of an Egn source are walked recursively.
+      if (source is Egn)
+      {
+        Egn local = (Egn)source;
+        nQw.AddSource(cols, local.N());
+        nQw.AddSource(cols, local.H());
+      }
+      else if (source is EFZ)
+      {
+        EFZ local1 = (EFZ)source;
+        object enumerator = local1.nt().g();
+        try
+        {
+          while (((ERH<ERj>)enumerator).MoveNext())
+          {
+            object item = ((ERH<ERj>)enumerator).i;
+            nQw.AddColumn(cols, item as ERj);
+          }
+        }
+        finally
+        {
+          if ((ERH<ERj>)enumerator != null)
+            ((IDisposable)(ERH<ERj>)enumerator).Dispose();
+        }
+        // For an EFZ source the selected columns come first, then its condition, then each of its
+        // tables.
+        nQw.AddCondition(cols, local1.nU());
+        object enumerator1 = local1.r().g();
+        try
+        {
+          while (((ERH<EgF>)enumerator1).MoveNext())
+          {
+            object item = ((ERH<EgF>)enumerator1).i;
+            nQw.AddTable(cols, (EgF)item);
+          }
+        }
+        finally
+        {
+          if ((ERH<EgF>)enumerator1 != null)
+            ((IDisposable)(ERH<EgF>)enumerator1).Dispose();
+        }
+      }
+    }
+
+    private static void AddExpression(ng<ERj> cols, ERT sx)
+    {
+      if (sx is ERj)
+        nQw.AddColumn(cols, (ERj)(object)sx);
+      else if (sx is EgR)
+        nQw.AddSource(cols, ((EgR)(object)sx).v());
+      else if (sx is EFa)
+      {
+        nQw.AddExpression(cols, ((EFa)(object)sx).w());
+        nQw.AddExpression(cols, ((EFa)(object)sx).O());
+      }
+      else if (sx is ERQ)
+        nQw.AddCondition(cols, (ERQ)(object)sx);
+      else if (sx is EFE)
+      {
+        ERT[] local = ((EFE)(object)sx).v();
+        for (int index = 0; index < local.Length; ++index)
+          nQw.AddExpression(cols, local[index]);
+      }
+    }
+
+    private static void AddCondition(ng<ERj> cols, ERQ md)
+    {
+      if (md is ERB)
+      {
+        ERB local = (ERB)(object)md;
+        nQw.AddExpression(cols, local.v());
+        nQw.AddExpression(cols, local.X());
+      }
+      else if (md is ERC)
+      {
+        ERC local1 = (ERC)(object)md;
+        nQw.AddExpression(cols, local1.L());
+      }
+      else if (md is ERO)
+      {
+        ERO local2 = (ERO)(object)md;
+        nQw.AddSource(cols, local2.i());
+      }
+      else if (md is ERM)
+      {
+        ERM local3 = (ERM)(object)md;
+        nQw.AddExpression(cols, local3.Q());
+        EEa local4 = local3.J();
+        // The check is against ERT but the cast is to EgR, so this branch expects the J() value to
+        // be an EgR.
+        if (local4 is ERT)
+          nQw.AddSource(cols, ((EgR)(object)local4).v());
+      }
+      else
+      {
+        if (!(md is ERX))
+          return;
+        ERX local5 = (ERX)(object)md;
+        // Q() and J() are skipped entirely when Q() is null; WQ() is always visited for this
+        // condition type.
+        if (local5.Q() != null)
+        {
+          nQw.AddExpression(cols, local5.Q());
+          // With "PREDICT TRUE" the J() part is left out of the collected columns.
+          if (!Epn.Fb("PREDICT TRUE", local5.B()))
+            nQw.AddExpression(cols, local5.J());
+        }
+        nQw.AddExpression(cols, local5.WQ());
+      }
+    }
+  }
+}

@@ -1,0 +1,100 @@
+using System;
+
+namespace kwo170n {
+  internal sealed class npH : nLX {
+    public npH(nvL c) {
+      this.A = c;
+    }
+
+    protected internal override nLC td() {
+      return (object)null as nLC;
+    }
+
+    /// <summary>
+    /// Builds a SELECT listing only the columns that i.IL accepts, then copies the rows from g into
+    /// rows of the result. Returns null when g is not an nju or when building the result throws.
+    /// </summary>
+    public override nLC tA(ESp c) {
+      object g = this.A.E();
+      if ((g as nju) == null)
+        return (nLC)null;
+      ng<nna> schemaCollection = new ng<nna>();
+      string str1 = "";
+      // The name is built as [a].[b].[table], and each prefix is added only when its setting is on
+      // and its value is not empty.
+      if (EuR.A.f(ESS.QF, false) && !Epn.jd(((nju)g).g().y()))
+        str1 = "[" + ((nju)g).g().y() + "]";
+      if (EuR.A.f(ESS.QR, false) && !Epn.jd(((nju)g).g().v())) {
+        if (aR.h<string>((object)str1 as string, ',', 'I') > 0)
+          str1 = FLZ.B<string, string>((object)str1 as string, ".", 'ľ', 302);
+        str1 = FL.t<string, string, string, string>((object)str1 as string, "[", ((nju)g).g().v(), "].", 378, 'Į');
+      }
+      string str2 = FL.t<string, string, string, string>((string)(object)str1, "[", ((nju)g).O(), "]", 484, 'ư');
+      if (!Epn.jd(((nju)g).O())) {
+        EEa selectAll = EFX.m("SELECT * FROM " + (string)(object)str2);
+        npw i = (this.A.C(((EFX)(object)selectAll).Q()) as nn<string, npw>).e(RLO.T<string>(((nju)g).O(), 892, '͛'));
+        object obj = (object)new EF();
+        for (int index = 0; index < i.y(); ++index) {
+          if (i.IL(index)) {
+            if ((obj as EF).x > 0)
+              (obj as EF).l(", ");
+            (obj as EF).l("[").l(i.jL(index)).l("]");
+          }
+        }
+        this.X(EFX.m("SELECT " + nXk.Y<object>(obj as EF, 219, '\u0096') + " FROM " + (string)(object)str2 + " "));
+        nn<string, npw> tables = new nn<string, npw>();
+        tables.t(RLO.T<string>(((nju)g).O(), 713, 'ˮ'), i);
+        nwu nwu = new nwu(this.A, (nHT)null, (string)null, (string)null, ((nju)g).O(), tables);
+        this.R.a().WG(nwu);
+        ng<nna> rows = ((nju)g).J();
+        // When there are no rows, the result is built from an empty collection.
+        if (rows != null) {
+          object rowEnumerator = rows.x();
+          try {
+            while ((rowEnumerator as nS<nna>).MoveNext()) {
+              nna source = (rowEnumerator as nS<nna>).i;
+              ZC data = new ZC();
+              nnQ row = new nnQ(data);
+              row.L(true);
+              object columnEnumerator = this.R.a().nt().g();
+              try {
+                while ((columnEnumerator as ERH<ERj>).MoveNext()) {
+                  object name = ((ERj)(object)(columnEnumerator as ERH<ERj>).i).f();
+                  // Copies only the columns known to the result metadata, so extra source fields
+                  // are dropped.
+                  row.xz(name as string, source.YY(name as string));
+                }
+              }
+              finally {
+                if ((columnEnumerator as ERH<ERj>) != null)
+                  ((System.IDisposable)(ERH<ERj>)columnEnumerator).Dispose();
+              }
+              schemaCollection.Add(row);
+            }
+          }
+          finally {
+            if ((rowEnumerator as nS<nna>) != null)
+              ((System.IDisposable)(nS<nna>)rowEnumerator).Dispose();
+          }
+        }
+      }
+      try {
+        return (nLC)new nau(schemaCollection as ng<nna>, (ERE)this.R.a(), this.A, (nLX)this);
+      }
+      catch (Exception ex) {
+        this.A.et(vk.L(ex), (byte)0);
+      }
+      return (nLC)null;
+    }
+
+    internal sealed class N {
+      internal RER e;
+    }
+
+    [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto)]
+    internal struct ace {
+      internal RpB J;
+      internal FaE i;
+    }
+  }
+}

@@ -1,0 +1,65 @@
+namespace Asn1Codec
+{
+	internal sealed class AddressUtil
+	{
+		public static string GenerateToken(BufferDefaults settings)
+		{
+			string result = AddressUtil.BuildToken(settings, 6);
+			return result;
+		}
+
+		public static string BuildToken(BufferDefaults settings, int count)
+		{
+			// The seed mixes the settings object's hash with a fresh object's hash, so repeated
+			// calls with the same settings can differ.
+			long num = ArrayCopier.P() + TimeZoneComponent.ComputeHash<object>(settings, '̊', '̵') + TimeZoneComponent.ComputeHash<object>(new object(), 'Σ', 'Μ');
+			byte[] array = TextCodec3.EncodeAsciiOrLatin1Bytes(TemplateFormatter.X<object, object, object>("", (object)TimeZoneComponent.ComputeHash<object>(settings, '\u0089', '¶'), (object)num, 745, 662));
+			string result = TextCodec3.DecodeAsciiOrLatin1(TextCodec3.P(8, TextCodec3.P(count, array))) as string;
+			return result;
+		}
+
+		public static string NormalizeAddress(string address, string domain)
+		{
+			// Checking for a result > 0 means a '<' in the very first position is not treated as a
+			// bracket.
+			bool hasBracket = nsoftware.core.CHTTPContextWrapper.IndexOfString<string, string>(domain, "<", 273, 'ĺ') > 0;
+			if (hasBracket)
+			{
+				int start = nsoftware.core.CHTTPContextWrapper.IndexOfString<string, string>(domain, "<", 778, '̡') + 1;
+				if (start > 0)
+				{
+					int end = RequestOptions.FindIndex<string, string>(domain, ">", start, 'Ĭ', 'Ŝ');
+					if (end > start)
+					{
+						domain = TextCodec3.SubstringRange(domain, start, end);
+					}
+					else
+					{
+						domain = TextCodec3.SubstringFrom(domain, start);
+					}
+				}
+			}
+			bool lacksAt = nsoftware.core.CHTTPContextWrapper.IndexOfString<string, string>(address, "@", 370, 'ř') < 0;
+			if (lacksAt)
+			{
+				int atIndex = nsoftware.core.CHTTPContextWrapper.IndexOfString<string, string>(domain, "@", 277, 'ľ');
+				if (atIndex > 0)
+				{
+					domain = TextCodec3.SubstringFrom(domain, atIndex);
+				}
+				else
+				{
+					domain = AtomFeed.ConcatValues<string, string>("@", domain, 645, 700);
+				}
+				// Nothing is appended when the address already contains the domain text.
+				bool missingDomain = nsoftware.core.CHTTPContextWrapper.IndexOfString<string, string>(address, domain, 1015, 'Ϝ') < 0;
+				if (missingDomain)
+				{
+					address += domain;
+				}
+			}
+			return address;
+		}
+
+	}
+}

@@ -1,0 +1,9 @@
+namespace Asn1Codec
+{
+    internal sealed class ComparableValue : Asn1ObjectIdReader
+    {
+        public ComparableValue()
+        {
+        }
+    }
+}

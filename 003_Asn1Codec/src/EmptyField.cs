@@ -1,0 +1,9 @@
+namespace Asn1Codec
+{
+    internal sealed class EmptyField : Asn1IntegerReader
+    {
+        public EmptyField()
+        {
+        }
+    }
+}

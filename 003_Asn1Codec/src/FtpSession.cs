@@ -1,0 +1,2923 @@
+using System;
+using System.Collections;
+using System.IO;
+using nsoftware.core;
+
+namespace Asn1Codec
+{
+    internal sealed class FtpSession : SocketTransfer
+    {
+        private const string WhiteSpace = "\\s+";
+        private const string RestOfLine = "(.*)";
+        private const string UnixPermissions = "([dl\\-])(?:(?:[r\\-][w\\-][x\\-]){3})";
+        private const string DayOfMonth = "[ \\d]\\d";
+        private const string MonthName = "[A-Z\\u00C0-\\u00ff][a-z\\u00C0-\\u00ff][a-z\\u00C0-\\u00ff]";
+        private const string ShortDay = "\\d?\\d";
+        private const string DayMonth = DayOfMonth + WhiteSpace + MonthName;
+        private const string MonthDay = MonthName + WhiteSpace + DayOfMonth;
+        private const string OrdinalDayMonth = ShortDay + "\\w" + WhiteSpace + DayOfMonth + "\\w";
+        private const string DatePart = "(?:(?:" + DayMonth + ")|(?:" + MonthDay + ")|(?:" + OrdinalDayMonth + "))";
+        private const string YearPart = "(?:\\d\\d\\d\\d\\w?)";
+        private const string TimePart = "(?:\\d{1,2}:\\d\\d(?:\\s+(?:AM|PM))?)";
+        private const string DateTimeGroup = "(" + DatePart + WhiteSpace + "(?:" + YearPart + "|" + TimePart + "))";
+        private const string LinkCount = "\\d*";
+        private const string OwnerAndGroup = "(?:\\S+\\s+){0,2}\\S+";
+        private const string SizeGroup = "(\\d+)";
+        private const string UnixListing = UnixPermissions + WhiteSpace + LinkCount + WhiteSpace + OwnerAndGroup + WhiteSpace + SizeGroup + WhiteSpace + DateTimeGroup + WhiteSpace + RestOfLine;
+        private const string NtDateGroup = "(\\d\\d-\\d\\d-\\d\\d(?:\\d\\d)?\\s+\\d\\d:\\d\\d(?:AM|PM)?)";
+        private const string NtSizeGroup = "(<DIR>|\\d+)";
+        private const string NtListing = NtDateGroup + WhiteSpace + NtSizeGroup + WhiteSpace + RestOfLine;
+        private const string As400Listing = "[I-][AC-][R-][T-][E-][M-][U-][N-][P-]-(?:TCP|FTP)\\s+[A]\\s+[^\\s]+\\s+\\d+\\s+(\\d+)\\s+([A-Z][a-z][a-z]\\s?\\d\\d\\s+\\d\\d:\\d\\d)\\s+(.*)";
+
+        public const int ProtocolErrorCode = 141;
+        public const int PreserveTimeErrorCode = 142;
+        public const int BusyErrorCode = 143;
+        public const int CommandErrorCode = 144;
+        public const int LocalFileErrorCode = 145;
+        public const int RemoteFileErrorCode = 146;
+        public const int TransferErrorCode = 147;
+        public const int LocalFileExistsErrorCode = 148;
+
+        private const int ActionIdle = 0;
+        private const int ActionAbort = 1;
+        private const int ActionLogon = 2;
+        private const int ActionLogoff = 3;
+        private const int ActionDownload = 4;
+        private const int ActionUpload = 5;
+        private const int ActionDeleteFile = 6;
+        private const int ActionRenameFile = 7;
+        private const int ActionListNames = 8;
+        private const int ActionListDetails = 9;
+        private const int ActionMakeDirectory = 10;
+        private const int ActionRemoveDirectory = 11;
+        private const int ActionAppend = 12;
+        private const int ActionStoreUnique = 13;
+        private const int ActionTypeAscii = 14;
+        private const int ActionTypeBinary = 15;
+        private const int ActionChangeDirectory = 16;
+        private const int ActionRawCommand = 17;
+        private const int ActionGetFileSize = 18;
+        private const int ActionGetFileTime = 19;
+        private const int ActionModeZ = 20;
+        private const int ActionModeStream = 21;
+        private const int ActionModeZLevel = 22;
+        private const int ActionNoop = 23;
+        private const int ActionReset = 24;
+
+        public const int TransferTypeUnspecified = 0;
+        public const int TransferTypeAscii = 1;
+        public const int TransferTypeBinary = 2;
+
+        public const int DataModeNone = 0;
+        public const int DataModeDownloadEvents = 1;
+        public const int DataModeUpload = 2;
+        public const int DataModeDownloadStream = 3;
+        public const int DataModeNameList = 4;
+        public const int DataModeList = 5;
+        public const int DataModeMachineList = 6;
+
+        public const int SslAutomatic = 0;
+        public const int SslImplicit = 1;
+        private const int SslExplicit = 2;
+        private const int SslNone = 3;
+
+        internal const int DefaultPort = 21;
+        internal const int ImplicitSslPort = 990;
+
+        private bool useProtWhenImplicit;
+        private bool reuseSslSessionInDataChannel;
+        private bool reusePiSslSession;
+        private FileServer dataChannel;
+        internal int transferType;
+        private string[] ignoredEntries;
+        private string[] ignorableErrors;
+        private bool multilineBanner;
+        private string proxyUser;
+        private string proxyPassword;
+        private string currentDirectory;
+        private string remoteFile;
+        private bool singleLineCommandResponse;
+        private bool responseComplete;
+        private bool appendToLocalFile;
+        private bool useEpsv;
+        private bool useEprt;
+        private bool useRemoteHostAddressForPassive;
+        private string activeModePortAddress;
+        private int dirEntryFileDateIndex;
+        private int dirEntryNameIndex;
+        private PatternMatcher ntListingPattern;
+        private PatternMatcher as400ListingPattern;
+        private PendingAction pendingActions;
+        private bool synchronizeDirEvents;
+        private NamespaceList dirEntries;
+        private bool useMlsd;
+        private bool checkTotalEntry;
+        private string multilineResponse;
+
+        private bool useSslForData;
+        private bool useClearDataChannel;
+        private bool useAuthSsl;
+        private bool stopSslBeforeDisconnecting;
+        private string startByte;
+        private bool usePassiveMode;
+        private bool overwrite;
+        private bool connectDataFirst;
+        private bool autoSelectDataIp;
+        private string activeModeIp;
+        private FileInfoParser dirEntryParser;
+        private string dirEntryPattern;
+        private IRecordFeed eventSink;
+        private bool calculatePercentDone;
+        private bool preserveFileTime;
+        private int modeZCompressionLevel;
+        private bool useMlst;
+
+        public FtpSession(object owner, object context) : base(owner, context)
+        {
+            useSslForData = false;
+            useClearDataChannel = false;
+            useAuthSsl = false;
+            useProtWhenImplicit = true;
+            stopSslBeforeDisconnecting = false;
+            base.disconnectDataOnSslComplete = false;
+            reuseSslSessionInDataChannel = true;
+            reusePiSslSession = true;
+            remoteFilePattern = "";
+            dataChannel = null;
+            currentAction = 0;
+            transferType = 0;
+            startByte = "0";
+            ignoredEntries = new string[0];
+            ignorableErrors = new string[0];
+            multilineBanner = false;
+            usePassiveMode = false;
+            userName = "";
+            proxyUser = "";
+            proxyPassword = "";
+            proxyType = 0;
+            password = "";
+            accountName = "";
+            loggedIn = false;
+            currentDirectory = "";
+            remoteFile = "";
+            renameTarget = "";
+            singleLineCommandResponse = false;
+            responseComplete = false;
+            overwrite = true;
+            appendToLocalFile = false;
+            useEpsv = false;
+            useEprt = false;
+            connectDataFirst = false;
+            useRemoteHostAddressForPassive = false;
+            autoSelectDataIp = true;
+            activeModePortAddress = "";
+            maxDirEntries = -1;
+            fileTimeFormat = "M/d/yyyy hh:mm:ss tt";
+            activeModeIp = "";
+            dirEntryParser = null;
+            base.customDirPattern = null;
+            dirEntryPattern = "";
+            dirEntrySizeIndex = -1;
+            dirEntryFileDateIndex = -1;
+            dirEntryNameIndex = -1;
+            dirEntryDateIndex = -1;
+            dataIpFilter = "";
+            unixListingPattern = new PatternMatcher(UnixListing, 5);
+            ntListingPattern = new PatternMatcher(NtListing, 5);
+            as400ListingPattern = new PatternMatcher(As400Listing, 5);
+            eventSink = null;
+            pendingActions = null;
+            synchronizeDirEvents = true;
+            dirEntries = new NamespaceList();
+            calculatePercentDone = true;
+            preserveFileTime = false;
+            base.modeZEnabled = false;
+            modeZCompressionLevel = 7;
+            useMlsd = false;
+            useMlst = false;
+            checkTotalEntry = true;
+            multilineResponse = "";
+            virtualHostName = "";
+            dataLocalPort = 0;
+            SetHandlers(owner);
+            Initialize();
+        }
+
+        public override void SetHandlers(object handlers)
+        {
+            if (handlers is IRecordFeed)
+            {
+                eventSink = (IRecordFeed)handlers;
+            }
+            base.SetHandlers(handlers);
+        }
+
+        private void Initialize()
+        {
+            pendingActions = new PendingAction(this, syncRoot);
+            dataChannel = new FileServer(this, syncRoot);
+            SetRemotePort(DefaultPort);
+            SetHttpPolicy(BufferDefaults.DefaultPolicy);
+            SetEventsEnabled(true);
+            currentAction = 0;
+            transferType = 0;
+            usePassiveMode = false;
+            overwrite = true;
+            useAuthSsl = false;
+            useProtWhenImplicit = true;
+            useEprt = false;
+            useEpsv = false;
+            connectDataFirst = false;
+            autoSelectDataIp = true;
+            useRemoteHostAddressForPassive = false;
+            loggedIn = false;
+            singleLineCommandResponse = false;
+            ResetProperties();
+            ConnectToUrl("");
+        }
+
+        public override void OnOpenChanged(bool disposing)
+        {
+            if (dataChannel != null)
+            {
+                dataChannel.Dispose();
+            }
+            base.OnOpenChanged(disposing);
+        }
+
+        private string DecodeUrlPart(string value)
+        {
+            if (TextCodec3.IsNullOrShort(value))
+            {
+                return "";
+            }
+            ByteBuffer2 buffer = new ByteBuffer2();
+            buffer.Append(value);
+            buffer.Decode();
+            return buffer.ToText();
+        }
+
+        private bool ParseUrl(string url)
+        {
+            bool implicitSsl = false;
+            bool ipv6 = false;
+            string user = "";
+            string pass = "";
+            string host = "";
+            int port = DefaultPort;
+            string directory = "";
+            string file = "";
+            string type = "";
+            int index;
+            try
+            {
+                url = CHTTPContextWrapper.TrimString<string>(url, '"', 11);
+                if (TripleDesHelper.MatchStrings<string, string>(url, "ftp://", 306, 257))
+                {
+                    url = TextCodec3.SubstringFrom(url, StringLengthHelper.LengthOf<string>("", 876, 847));
+                    port = DefaultPort;
+                }
+                else if (TripleDesHelper.MatchStrings<string, string>(url, "ftps://", 1005, 990))
+                {
+                    url = TextCodec3.SubstringFrom(url, StringLengthHelper.LengthOf<string>("", 118, 85));
+                    implicitSsl = true;
+                    port = ImplicitSslPort;
+                }
+                else
+                {
+                    return false;
+                }
+
+                if (TripleDesHelper.MatchStrings<string, string>(url, "@", 20, 37))
+                {
+                    index = CHTTPContextWrapper.IndexOfString<string, string>(url, "@", 812, '̇');
+                    string credentials = TextCodec3.SubstringRange(url, 0, index);
+                    url = CHTTPContextWrapper.TrimString<string>(TextCodec3.SubstringFrom(url, index + 1), 'ǂ', 491);
+                    string[] parts = TextCodec3.SplitString(credentials, ":");
+                    if (parts.Length != 2 && parts.Length != 1)
+                    {
+                        return false;
+                    }
+                    user = parts[0];
+                    pass = parts.Length > 1 ? parts[1] : "";
+                }
+
+                if (TripleDesHelper.MatchStrings<string, string>(url, "/", 407, 422))
+                {
+                    index = CHTTPContextWrapper.IndexOfString<string, string>(url, "/", 452, 'ǯ');
+                    string hostPart = TextCodec3.SubstringRange(url, 0, index);
+                    url = TextCodec3.SubstringFrom(url, index);
+                    index = StringFinder.LastIndexOf<string, string>(hostPart, ":", 's', 114);
+                    int bracket = StringFinder.LastIndexOf<string, string>(hostPart, "]", 'Ͽ', 1022);
+                    if (index > 0 && index > bracket)
+                    {
+                        string portText = TextCodec3.SubstringFrom(hostPart, index + 1);
+                        hostPart = TextCodec3.SubstringRange(hostPart, 0, index);
+                        port = KeyStoreEntry.LookupTableIndex<string>(portText, 'ə', 556);
+                    }
+                    hostPart = CHTTPContextWrapper.TrimString<string>(hostPart, 'ͣ', 842);
+                    if (TripleDesHelper.MatchStrings<string, string>(hostPart, "[", 280, 299) && Poly1305Mac.EndsWithText<string, string>(hostPart, "]", 'Ɵ', 'Ʒ'))
+                    {
+                        host = TextCodec3.SubstringRange(hostPart, 1, StringLengthHelper.LengthOf<string>(hostPart, 821, 790) - 1);
+                        ipv6 = true;
+                    }
+                    else
+                    {
+                        host = hostPart;
+                    }
+                }
+
+                if (TripleDesHelper.MatchStrings<string, string>(url, ";", 253, 204))
+                {
+                    index = StringFinder.LastIndexOf<string, string>(url, ";", 'ͤ', 869);
+                    type = CHTTPContextWrapper.TrimString<string>(TextCodec3.SubstringFrom(url, index + 1), '`', 73);
+                    url = CHTTPContextWrapper.TrimString<string>(TextCodec3.SubstringRange(url, 0, index), 'ơ', 392);
+                    if (!TripleDesHelper.MatchStrings<string, string>(type, "type", 252, 207))
+                    {
+                        return false;
+                    }
+                    type = CHTTPContextWrapper.TrimString<string>(TextCodec3.SubstringFrom(type, 4), '\u0004', 45);
+                    if (!TripleDesHelper.MatchStrings<string, string>(type, "=", 810, 793))
+                    {
+                        return false;
+                    }
+                    type = CHTTPContextWrapper.TrimString<string>(TextCodec3.SubstringFrom(type, 1), 'ή', 903);
+                    index = CHTTPContextWrapper.IndexOfString<string, string>(type, "+", 207, 'ä');
+                    if (index >= 0)
+                    {
+                        type = TextCodec3.SubstringRange(type, 0, index);
+                    }
+                    type = FileServer.ToLowerText<string>(type, 312, 'Ĵ');
+                }
+
+                index = StringFinder.LastIndexOf<string, string>(url, "/", 'µ', 180);
+                if (index == 0)
+                {
+                    directory = "/";
+                    file = TextCodec3.SubstringFrom(url, 1);
+                }
+                else
+                {
+                    directory = TextCodec3.SubstringRange(url, 0, index);
+                    file = TextCodec3.SubstringFrom(url, index + 1);
+                }
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+
+            SetUseIpv6(ipv6);
+            SetImplicitSsl(implicitSsl);
+            SetUserName(DecodeUrlPart(user));
+            SetPassword6(DecodeUrlPart(pass));
+            SetRemoteHost(DecodeUrlPart(host));
+            SetRemotePort(port);
+            SetCurrentDirectoryPath(DecodeUrlPart(directory));
+            SetRemoteFileName(DecodeUrlPart(file));
+            if (type.Equals("i"))
+            {
+                SetTransferType(TransferTypeBinary);
+            }
+            return true;
+        }
+
+        public void ConnectToUrl(string url)
+        {
+            SetRemoteHost(url);
+            ParseUrl(url);
+        }
+
+        public void SendAndAwaitResponse(bool value)
+        {
+            useSslForData = value;
+            if (value)
+            {
+                ((BufferDefaults)this).SetFileHashAlgorithm("GracefullyShutDownSSL=true");
+            }
+        }
+
+        public bool GetSyncFlag()
+        {
+            return useSslForData;
+        }
+
+        public void SetUseClearDataChannel(bool value)
+        {
+            useClearDataChannel = value;
+        }
+
+        public bool IsIndenting()
+        {
+            return useClearDataChannel;
+        }
+
+        public void SetUseAuthSsl(bool value)
+        {
+            useAuthSsl = value;
+        }
+
+        public bool GetCompressionId()
+        {
+            return useAuthSsl;
+        }
+
+        public bool GetResponseText()
+        {
+            return base.disconnectDataOnSslComplete;
+        }
+
+        public void SetActive(bool value)
+        {
+            base.disconnectDataOnSslComplete = value;
+        }
+
+        public bool GetBuffer()
+        {
+            return reuseSslSessionInDataChannel;
+        }
+
+        public void SetReuseSslSession(bool value)
+        {
+            reuseSslSessionInDataChannel = value;
+        }
+
+        public bool IsReusePiSslSession()
+        {
+            return reusePiSslSession;
+        }
+
+        public void SetAllowNulls(bool value)
+        {
+            reusePiSslSession = value;
+        }
+
+        public override void ResetState()
+        {
+            PerformAction(ActionReset);
+        }
+
+        public void ReceiveAll()
+        {
+            PerformAction(ActionAbort);
+        }
+
+        public void GetTargetPath()
+        {
+            PerformAction(ActionAppend);
+        }
+
+        public void SendCommandAndWait(string fileName)
+        {
+            SetRemoteFileName(fileName);
+            PerformAction(ActionDeleteFile);
+        }
+
+        public void EndAllElements()
+        {
+            PerformAction(ActionDownload);
+        }
+
+        public override void CloseSession()
+        {
+            Close();
+        }
+
+        public void GetCompressionLevel()
+        {
+            PerformAction(ActionListNames);
+        }
+
+        public void RequestRename()
+        {
+            PerformAction(ActionListDetails);
+        }
+
+        public void RequestMkdir()
+        {
+            PerformAction(ActionLogoff);
+        }
+
+        public void RequestRmdir()
+        {
+            PerformAction(ActionLogon);
+        }
+
+        public void GetAttributeValue(string directory)
+        {
+            SetRemoteFileName(directory);
+            PerformAction(ActionMakeDirectory);
+        }
+
+        public void SetFileHashAlgorithm(string directory)
+        {
+            SetRemoteFileName(directory);
+            PerformAction(ActionRemoveDirectory);
+        }
+
+        public void SendText(string newName)
+        {
+            renameTarget = newName;
+            PerformAction(ActionRenameFile);
+        }
+
+        public void RequestSetTransferModeZ()
+        {
+            PerformAction(ActionStoreUnique);
+        }
+
+        public void RequestGetFileTime()
+        {
+            PerformAction(ActionUpload);
+        }
+
+        public void SetUploadStream(BufferedStreamBase stream)
+        {
+            SetReadStream(stream);
+            if (stream != null)
+            {
+                TargetPath = "";
+            }
+        }
+
+        public void SetUploadBytes(byte[] data)
+        {
+            SetUploadStream(new MemoryBackedStream(data));
+        }
+
+        public void SetDownloadStream(BufferedStreamBase stream)
+        {
+            SetLocalStream(stream);
+            if (stream != null)
+            {
+                TargetPath = "";
+            }
+        }
+
+        protected internal override string ApplySetting(ConfigEntry2 entry)
+        {
+            if (entry.IsKey("BlockConnectOnPASV") || entry.IsKey("ConnectDIFirst"))
+            {
+                if (entry.IsQuery())
+                {
+                    return NumberBlock.JoinPair<object, object>("", (object)IsConnectDataFirst(), 620, 553);
+                }
+                SetConnectDataFirst(entry.GetBool());
+            }
+            else if (entry.IsKey("MultilineBanner"))
+            {
+                if (entry.IsQuery())
+                {
+                    return NumberBlock.JoinPair<object, object>("", (object)multilineBanner, 626, 567);
+                }
+                multilineBanner = entry.GetBool();
+            }
+            else if (entry.IsKey("FTPProxyType"))
+            {
+                if (entry.IsQuery())
+                {
+                    return NumberBlock.JoinPair<object, object>("", (object)proxyType, 310, 371);
+                }
+                proxyType = entry.GetInt();
+            }
+            else if (entry.IsKey("FTPProxyUser"))
+            {
+                if (entry.IsQuery())
+                {
+                    return proxyUser;
+                }
+                proxyUser = entry.GetValue();
+            }
+            else if (entry.IsKey("FTPProxyPassword"))
+            {
+                if (entry.IsQuery())
+                {
+                    return proxyPassword;
+                }
+                proxyPassword = entry.GetValue();
+            }
+            else if (entry.IsKey("PortRange"))
+            {
+                if (entry.IsQuery())
+                {
+                    return AtomFeed.ConcatValues<string, string>("", dataChannel.GetPortRange(), 368, 329);
+                }
+                dataChannel.SetPortRange(entry.GetValue());
+            }
+            else if (entry.IsKey("UseRemoteHostAddressForPassive"))
+            {
+                if (entry.IsQuery())
+                {
+                    return NumberBlock.JoinPair<object, object>("", (object)useRemoteHostAddressForPassive, 431, 490);
+                }
+                useRemoteHostAddressForPassive = entry.GetBool();
+            }
+            else if (entry.IsKey("ActiveModePORTAddress"))
+            {
+                if (entry.IsQuery())
+                {
+                    return AtomFeed.ConcatValues<string, string>("", activeModePortAddress, 137, 176);
+                }
+                activeModePortAddress = entry.GetString();
+            }
+            else if (entry.IsKey("MaxDirEntries"))
+            {
+                if (entry.IsQuery())
+                {
+                    return NumberBlock.JoinPair<object, object>("", (object)maxDirEntries, 837, formatKey);
+                }
+                maxDirEntries = entry.GetInt();
+            }
+            else if (entry.IsKey("UseClearChannel") || entry.IsKey("UseClearCommandChannel"))
+            {
+                if (entry.IsQuery())
+                {
+                    return NumberBlock.JoinPair<object, object>("", (object)GetSyncFlag(), 102, 35);
+                }
+                SendAndAwaitResponse(entry.GetBool());
+            }
+            else if (entry.IsKey("UseClearDataChannel"))
+            {
+                if (entry.IsQuery())
+                {
+                    return NumberBlock.JoinPair<object, object>("", (object)IsIndenting(), 390, 451);
+                }
+                SetUseClearDataChannel(entry.GetBool());
+            }
+            else if (entry.IsKey("IgnorableErrors"))
+            {
+                if (entry.IsQuery())
+                {
+                    return TextCodec3.JoinWithSeparator(ignorableErrors, ",");
+                }
+                ignorableErrors = TextCodec3.SplitString(entry.GetString(), ",");
+            }
+            else if (entry.IsKey("IgnoreDISSLHandshakeErrors"))
+            {
+                if (entry.IsQuery())
+                {
+                    return NumberBlock.JoinPair<object, object>("", (object)false, 291, 358);
+                }
+            }
+            else if (entry.IsKey("StopSSLBeforeDisconnecting"))
+            {
+                if (entry.IsQuery())
+                {
+                    return NumberBlock.JoinPair<object, object>("", (object)stopSslBeforeDisconnecting, 499, 438);
+                }
+                stopSslBeforeDisconnecting = entry.GetBool();
+            }
+            else if (entry.IsKey(""))
+            {
+                if (entry.IsQuery())
+                {
+                    return NumberBlock.JoinPair<object, object>("", (object)GetCompressionId(), 888, 829);
+                }
+                SetUseAuthSsl(entry.GetBool());
+            }
+            else if (entry.IsKey("DisconnectDIWhenSSLComplete"))
+            {
+                if (entry.IsQuery())
+                {
+                    return NumberBlock.JoinPair<object, object>("", (object)GetResponseText(), 849, 788);
+                }
+                SetActive(entry.GetBool());
+            }
+            else if (entry.IsKey("ReuseSSLSessionInDI"))
+            {
+                if (entry.IsQuery())
+                {
+                    return NumberBlock.JoinPair<object, object>("", (object)GetBuffer(), 369, 308);
+                }
+                SetReuseSslSession(entry.GetBool());
+            }
+            else if (entry.IsKey("ReusePISSLSessionInDI"))
+            {
+                if (entry.IsQuery())
+                {
+                    return NumberBlock.JoinPair<object, object>("", (object)IsReusePiSslSession(), 969, 908);
+                }
+                SetAllowNulls(entry.GetBool());
+            }
+            else if (entry.IsKey("UseProtWhenImplicit"))
+            {
+                if (entry.IsQuery())
+                {
+                    return NumberBlock.JoinPair<object, object>("", (object)useProtWhenImplicit, BufferDefaults.IoErrorCode, 362);
+                }
+                useProtWhenImplicit = entry.GetBool();
+            }
+            else if (entry.IsKey("UseEPSV"))
+            {
+                if (entry.IsQuery())
+                {
+                    return NumberBlock.JoinPair<object, object>("", (object)useEpsv, 748, 681);
+                }
+                useEpsv = entry.GetBool();
+            }
+            else if (entry.IsKey("UseEPRT"))
+            {
+                if (entry.IsQuery())
+                {
+                    return NumberBlock.JoinPair<object, object>("", (object)useEprt, 779, 846);
+                }
+                useEprt = entry.GetBool();
+            }
+            else if (entry.IsKey("SingleLineCommandResponse"))
+            {
+                if (entry.IsQuery())
+                {
+                    return NumberBlock.JoinPair<object, object>("", (object)singleLineCommandResponse, 901, 960);
+                }
+                singleLineCommandResponse = entry.GetBool();
+            }
+            else if (entry.IsKey("DirEntryFormat"))
+            {
+                if (entry.IsQuery())
+                {
+                    return dirEntryParser != null ? dirEntryParser.GetSource() : "";
+                }
+                dirEntryParser = new FileInfoParser(entry.GetString());
+            }
+            else if (entry.IsKey("DirEntryPattern"))
+            {
+                if (entry.IsQuery())
+                {
+                    return GetDirEntryFormat();
+                }
+                SetDirEntryFormat(entry.GetString());
+            }
+            else if (entry.IsKey("IgnoreEntries"))
+            {
+                if (entry.IsQuery())
+                {
+                    return TextCodec3.JoinWithSeparator(ignoredEntries, ",");
+                }
+                ignoredEntries = TextCodec3.SplitFields(entry.GetString(), ",", true, false);
+            }
+            else if (entry.IsKey("CheckTotalEntry"))
+            {
+                if (entry.IsQuery())
+                {
+                    return checkTotalEntry ? "True" : "False";
+                }
+                checkTotalEntry = entry.GetBool();
+            }
+            else if (entry.IsKey("SynchronizeDIEvents"))
+            {
+                if (entry.IsQuery())
+                {
+                    return NumberBlock.JoinPair<object, object>("", (object)synchronizeDirEvents, 551, 610);
+                }
+                synchronizeDirEvents = entry.GetBool();
+            }
+            else if (entry.IsKey("CalculatePercentDone"))
+            {
+                if (entry.IsQuery())
+                {
+                    return NumberBlock.JoinPair<object, object>("", (object)IsSynchronizeDirEvents(), 916, 977);
+                }
+                SetCalculatePercentDone(entry.GetBool());
+            }
+            else if (entry.IsKey("PreserveFileTime"))
+            {
+                if (entry.IsQuery())
+                {
+                    return NumberBlock.JoinPair<object, object>("", (object)IsPreserveFileTime(), 602, 543);
+                }
+                SetPreserveFileTime(entry.GetBool());
+            }
+            else if (entry.IsKey("FileTimeFormat"))
+            {
+                if (entry.IsQuery())
+                {
+                    return fileTimeFormat;
+                }
+                fileTimeFormat = entry.GetString();
+            }
+            else if (entry.IsKey("UseModeZ"))
+            {
+                if (entry.IsQuery())
+                {
+                    return NumberBlock.JoinPair<object, object>("", (object)IsTransferModeZ(), 239, 170);
+                }
+                SetTransferModeZ(entry.GetBool());
+            }
+            else if (entry.IsKey("ModeZCompressionLevel"))
+            {
+                if (entry.IsQuery())
+                {
+                    return NumberBlock.JoinPair<object, object>("", (object)GetModeZCompressionLevel(), 381, 312);
+                }
+                SetModeZCompressionLevel(entry.GetInt());
+            }
+            else if (entry.IsKey("DILinger"))
+            {
+                if (entry.IsQuery())
+                {
+                    return NumberBlock.JoinPair<object, object>("", (object)dataChannel.GetLinger(), 892, 825);
+                }
+                dataChannel.SetLinger(entry.GetBool());
+            }
+            else if (entry.IsKey("DILingerTime"))
+            {
+                if (entry.IsQuery())
+                {
+                    return NumberBlock.JoinPair<object, object>("", (object)dataChannel.GetLingerTime(), 10, 79);
+                }
+                dataChannel.SetLingerTime(entry.GetInt());
+            }
+            else if (entry.IsKey("DIMaxLineLength"))
+            {
+                if (entry.IsQuery())
+                {
+                    return NumberBlock.JoinPair<object, object>("", (object)dataChannel.GetMaxLineLength(), 941, 1000);
+                }
+                dataChannel.SetMaxLineLength(entry.GetInt());
+            }
+            else if (entry.IsKey("RealTimeUpload"))
+            {
+                if (entry.IsQuery())
+                {
+                    return NumberBlock.JoinPair<object, object>("", (object)dataChannel.EndAllElements(), 850, 791);
+                }
+                dataChannel.Shutdown(entry.GetBool());
+            }
+            else if (entry.IsKey("RealTimeUploadAgeLimit"))
+            {
+                if (entry.IsQuery())
+                {
+                    return NumberBlock.JoinPair<object, object>("", (object)dataChannel.GetHeaders(), 252, 185);
+                }
+                dataChannel.SetMode(entry.GetInt());
+            }
+            else if (entry.IsKey("MaxTransferRate"))
+            {
+                if (entry.IsQuery())
+                {
+                    return NumberBlock.JoinPair<object, object>("", (object)dataChannel.GetMaxTransferRate(), 82, 23);
+                }
+                dataChannel.SetMaxTransferRate(entry.GetLong());
+            }
+            else if (entry.IsKey("AppendToLocalFile"))
+            {
+                if (entry.IsQuery())
+                {
+                    return appendToLocalFile ? "True" : "False";
+                }
+                appendToLocalFile = entry.GetBool();
+            }
+            else if (entry.IsKey("UseMLSD"))
+            {
+                if (entry.IsQuery())
+                {
+                    return useMlsd ? "True" : "False";
+                }
+                useMlsd = entry.GetBool();
+            }
+            else if (entry.IsKey("UseMLST"))
+            {
+                if (entry.IsQuery())
+                {
+                    return useMlst ? "True" : "False";
+                }
+                useMlst = entry.GetBool();
+            }
+            else if (entry.IsKey("ActiveModeIP"))
+            {
+                if (entry.IsQuery())
+                {
+                    return AtomFeed.ConcatValues<string, string>("", activeModeIp, 9, 48);
+                }
+                activeModeIp = entry.GetString();
+            }
+            else if (entry.IsKey("DILocalPort"))
+            {
+                if (entry.IsQuery())
+                {
+                    return string.Concat("", dataLocalPort);
+                }
+                dataLocalPort = entry.GetInt();
+            }
+            else if (entry.IsKey("VirtualHostName"))
+            {
+                if (entry.IsQuery())
+                {
+                    return virtualHostName;
+                }
+                virtualHostName = entry.GetString();
+            }
+            else if (entry.IsKey("AutoSelectDataIP"))
+            {
+                if (entry.IsQuery())
+                {
+                    return autoSelectDataIp ? "True" : "False";
+                }
+                autoSelectDataIp = entry.GetBool();
+            }
+            else
+            {
+                return base.ApplySetting(entry);
+            }
+            return "";
+        }
+
+        public void SetCurrentDirectory(string path)
+        {
+            SetTargetPath(path);
+            if (StringLengthHelper.LengthOf<string>(TargetPath, 934, 901) != 0)
+            {
+                ReadStream = null;
+            }
+        }
+
+        public bool IsSynchronizeDirEvents()
+        {
+            return calculatePercentDone;
+        }
+
+        public void SetCalculatePercentDone(bool value)
+        {
+            calculatePercentDone = value;
+        }
+
+        public bool IsPreserveFileTime()
+        {
+            return preserveFileTime;
+        }
+
+        public void SetPreserveFileTime(bool value)
+        {
+            preserveFileTime = value;
+        }
+
+        private bool IsConnectDataFirst()
+        {
+            return connectDataFirst;
+        }
+
+        private void SetConnectDataFirst(bool value)
+        {
+            connectDataFirst = value;
+        }
+
+        public override void SetTimeout(int value)
+        {
+            object lockObject;
+            HmacMd5.ReleaseResources<object>(lockObject = syncRoot, 748, 'ˊ');
+            try
+            {
+                if (dataChannel != null)
+                {
+                    dataChannel.SetTimeout(value);
+                }
+                base.SetTimeout(value);
+            }
+            finally
+            {
+                TimedLockHelper.ExitLock<object>(lockObject, 631, 'ɹ');
+            }
+        }
+
+        public override void SetProgressForwarding(int value)
+        {
+            object lockObject;
+            HmacMd5.ReleaseResources<object>(lockObject = syncRoot, 853, 'ͳ');
+            try
+            {
+                base.SetProgressForwarding(value);
+                dataChannel.SetProgressForwarding(value);
+            }
+            finally
+            {
+                TimedLockHelper.ExitLock<object>(lockObject, 820, '̺');
+            }
+        }
+
+        public override void SetDataForwarding(int value)
+        {
+            object lockObject;
+            HmacMd5.ReleaseResources<object>(lockObject = syncRoot, 141, '«');
+            try
+            {
+                base.SetDataForwarding(value);
+                dataChannel.SetDataForwarding(value);
+            }
+            finally
+            {
+                TimedLockHelper.ExitLock<object>(lockObject, 809, '̧');
+            }
+        }
+
+        private void ResetProperties()
+        {
+            remoteFile = "";
+            currentDirectory = "";
+            TargetPath = "";
+            accountName = "";
+            password = "";
+            userName = "";
+            calculatePercentDone = true;
+            preserveFileTime = false;
+            useSslForData = false;
+            useClearDataChannel = false;
+            stopSslBeforeDisconnecting = false;
+            base.disconnectDataOnSslComplete = false;
+            reuseSslSessionInDataChannel = true;
+            reusePiSslSession = true;
+            remoteFilePattern = "";
+            startByte = "0";
+            ignoredEntries = new string[0];
+            ignorableErrors = new string[0];
+            multilineBanner = false;
+            proxyUser = "";
+            proxyPassword = "";
+            proxyType = 0;
+            renameTarget = "";
+            responseComplete = false;
+            appendToLocalFile = false;
+            activeModePortAddress = "";
+            maxDirEntries = -1;
+            fileTimeFormat = "M/d/yyyy hh:mm:ss tt";
+            activeModeIp = "";
+            dirEntryParser = null;
+            base.customDirPattern = null;
+            dirEntryPattern = "";
+            dirEntrySizeIndex = -1;
+            dirEntryFileDateIndex = -1;
+            dirEntryNameIndex = -1;
+            dirEntryDateIndex = -1;
+            dataIpFilter = "";
+            unixListingPattern = new PatternMatcher(UnixListing, 5);
+            ntListingPattern = new PatternMatcher(NtListing, 5);
+            as400ListingPattern = new PatternMatcher(As400Listing, 5);
+            synchronizeDirEvents = true;
+            dirEntries = new NamespaceList();
+            base.modeZEnabled = false;
+            modeZCompressionLevel = 7;
+            useMlsd = false;
+            useMlst = false;
+            checkTotalEntry = true;
+            multilineResponse = "";
+            virtualHostName = "";
+            dataLocalPort = 0;
+        }
+
+        public void SetDirEntryFilterDisabled(bool value)
+        {
+            overwrite = value;
+        }
+
+        public bool IsDirEntryFilterDisabled()
+        {
+            return overwrite;
+        }
+
+        public string GetDirEntryFormat()
+        {
+            return dirEntryPattern;
+        }
+
+        public void SetDirEntryFormat(string value)
+        {
+            if (value == null || StringLengthHelper.LengthOf<string>(value, 592, 627) == 0)
+            {
+                base.customDirPattern = null;
+            }
+            else
+            {
+                int separator = CHTTPContextWrapper.IndexOfString<string, string>(value, "|", 424, 'ƃ');
+                string[] parts = (string[])TextCodec3.SplitTokens(TextCodec3.SubstringRange(value, 0, separator), ",", true);
+                dirEntryNameIndex = KeyStoreEntry.LookupTableIndex<string>(parts[0], '\u001D', 104);
+                dirEntrySizeIndex = KeyStoreEntry.LookupTableIndex<string>(parts[1], 'Ä', 177);
+                dirEntryFileDateIndex = KeyStoreEntry.LookupTableIndex<string>(parts[2], '\u0019', 108);
+                string[] dirItem = (string[])TextCodec3.SplitTokens(parts[3], "=", true);
+                dirEntryDateIndex = KeyStoreEntry.LookupTableIndex<string>(dirItem[0], 'ȑ', 612);
+                dataIpFilter = "";
+                if (dirItem.Length > 1)
+                {
+                    dataIpFilter = dirItem[1];
+                }
+                base.customDirPattern = new PatternMatcher(TextCodec3.SubstringFrom(value, separator + 1), 5);
+            }
+            dirEntryPattern = value;
+        }
+
+        public bool SendCommandWithRestore(string fileName)
+        {
+            string previous = GetRemoteFileName();
+            SetRemoteFileName(fileName);
+            try
+            {
+                return ExecuteQueuedCommands();
+            }
+            finally
+            {
+                SetRemoteFileName(previous);
+            }
+        }
+
+        public bool ExecuteQueuedCommands()
+        {
+            if (!IsConnected2())
+            {
+                RequestRmdir();
+            }
+            int previousMax = maxDirEntries;
+            maxDirEntries = -1;
+            try
+            {
+                try
+                {
+                    StartSession();
+                    GetCompressionLevel();
+                    return dirEntries.ItemCount() > 0;
+                }
+                catch (Exception)
+                {
+                }
+            }
+            finally
+            {
+                ReportError(null);
+                HashWriter.ClearArrayList<ArrayList>(dirEntries, 729, 698);
+                maxDirEntries = previousMax;
+            }
+            return false;
+        }
+
+        private void SendFtpCommand(string command)
+        {
+            WriteFtpCommand(command, null, false, true);
+        }
+
+        private void SendFtpCommand(string command, string argument)
+        {
+            WriteFtpCommand(command, argument, false, true);
+        }
+
+        private void SendFtpCommand(string command, string argument, bool acceptPreliminary)
+        {
+            WriteFtpCommand(command, argument, acceptPreliminary, true);
+        }
+
+        private void WriteFtpCommand(string command, string argument, bool acceptPreliminary, bool waitForResponse)
+        {
+            string line = command;
+            if (argument != null && StringLengthHelper.LengthOf<string>(argument, 1003, 968) > 0)
+            {
+                argument = argument.Replace("\r", "").Replace("\n", "");
+                line = MessageBuilder.Format<string, string, string>(line, " ", argument, 270, 'ů');
+            }
+            WriteLog(0, command == "PASS" ? command + " ********" : line);
+            responseComplete = false;
+            SetText(AtomFeed.ConcatValues<string, string>(line, "\r\n", 22, 47));
+            if (waitForResponse)
+            {
+                ReadResponse(acceptPreliminary);
+            }
+        }
+
+        protected internal override string DecodeText(byte[] data, int offset, int length)
+        {
+            return ((BufferDefaults)this).Codec.GetString(data, offset, length);
+        }
+
+        private void ReadResponse(bool acceptPreliminary)
+        {
+            ReadResponse(acceptPreliminary, true);
+        }
+
+        private void ReadResponse(bool acceptPreliminary, bool throwOnError)
+        {
+            char[] multilineCode = new char[5];
+            bool done = false;
+            Exception error = null;
+            while (!done)
+            {
+                Flush();
+                WriteLog(1, ResponseText);
+                if (StringLengthHelper.LengthOf<string>(ResponseText, 262, 293) == 0)
+                {
+                    continue;
+                }
+
+                if (multilineCode[0] == '\0')
+                {
+                    if (StringLengthHelper.LengthOf<string>(ResponseText, 724, 759) > 3 && CryptoHelpers.GetCharAt<string>(ResponseText, 3, 45, 6) == '-')
+                    {
+                        // First line of a multi-line reply
+                        multilineCode[0] = CryptoHelpers.GetCharAt<string>(ResponseText, 0, 162, 137);
+                        multilineCode[1] = CryptoHelpers.GetCharAt<string>(ResponseText, 1, 330, 353);
+                        multilineCode[2] = CryptoHelpers.GetCharAt<string>(ResponseText, 2, 785, 826);
+                        multilineCode[3] = ' ';
+                        multilineCode[4] = '\0';
+                        multilineResponse = "";
+                        continue;
+                    }
+                }
+                else
+                {
+                    bool isLastLine = multilineCode[0] == CryptoHelpers.GetCharAt<string>(ResponseText, 0, 289, 266)
+                        && multilineCode[1] == CryptoHelpers.GetCharAt<string>(ResponseText, 1, 18, 57)
+                        && multilineCode[2] == CryptoHelpers.GetCharAt<string>(ResponseText, 2, 386, 425)
+                        && (CryptoHelpers.GetCharAt<string>(ResponseText, 3, 953, 914) == 0 || multilineCode[3] == CryptoHelpers.GetCharAt<string>(ResponseText, 3, 461, 486));
+                    if (!isLastLine)
+                    {
+                        multilineResponse = MessageBuilder.Format<string, string, string>(multilineResponse, ResponseText, "\r\n", 420, 'ǅ');
+                        continue;
+                    }
+                    multilineCode[0] = '\0';
+                }
+
+                switch (CryptoHelpers.GetCharAt<string>(ResponseText, 0, 259, 296))
+                {
+                    case '1':
+                        dataChannel.GetCompressionId();
+                        if (acceptPreliminary)
+                        {
+                            done = true;
+                        }
+                        break;
+                    case '2':
+                    case '3':
+                        done = true;
+                        break;
+                    case '4':
+                    case '5':
+                        while (dataChannel.IsConnecting())
+                        {
+                            dataChannel.StartSession();
+                        }
+                        dataChannel.CloseConnection(false, false);
+                        if (!dataChannel.IsConnected2())
+                        {
+                            dataChannel.SetState(0);
+                        }
+                        string code = TextCodec3.SubstringRange(ResponseText, 0, 3);
+                        if (TextCodec3.ContainsObject(ignorableErrors, code))
+                        {
+                            throwOnError = false;
+                        }
+                        if (throwOnError)
+                        {
+                            error = new PgpException(ProtocolErrorCode, AtomFeed.ConcatValues<string, string>("FTP protocol error: ", ResponseText, 971, 1010));
+                        }
+                        done = true;
+                        break;
+                    default:
+                        if (throwOnError)
+                        {
+                            error = new PgpException(ProtocolErrorCode, "Unexpected server response: " + ResponseText);
+                        }
+                        done = true;
+                        break;
+                }
+            }
+            responseComplete = true;
+            if (throwOnError && error is PgpException)
+            {
+                throw (PgpException)error;
+            }
+        }
+
+        public void SetUserName(string value)
+        {
+            userName = value != null ? value : "";
+        }
+
+        public string GetUserName()
+        {
+            return userName;
+        }
+
+        public void SetPassword6(string value)
+        {
+            password = value != null ? value : "";
+        }
+
+        public string GetPassword()
+        {
+            return password;
+        }
+
+        public void SetAccountName(string value)
+        {
+            accountName = value != null ? value : "";
+        }
+
+        public string GetAccountName()
+        {
+            return accountName;
+        }
+
+        public void SetCurrentDirectoryPath(string path)
+        {
+            if (currentAction != 0)
+            {
+                throw new PgpException(BusyErrorCode, "Busy performing current action.");
+            }
+            if (path == null)
+            {
+                path = "";
+            }
+            currentDirectory = path;
+            if (IsConnected2())
+            {
+                PerformAction(ActionChangeDirectory);
+            }
+        }
+
+        public string GetCurrentDirectory()
+        {
+            if (IsConnected2())
+            {
+                currentDirectory = "";
+                SendFtpCommand("PWD");
+                int start = 0;
+                while (start < StringLengthHelper.LengthOf<string>(ResponseText, 308, 279))
+                {
+                    if (CryptoHelpers.GetCharAt<string>(ResponseText, start++, 874, 833) == '"')
+                    {
+                        break;
+                    }
+                }
+                int end = start;
+                while (end < StringLengthHelper.LengthOf<string>(ResponseText, 588, 623) && CryptoHelpers.GetCharAt<string>(ResponseText, end, 243, 216) != '"')
+                {
+                    end++;
+                }
+                currentDirectory = TextCodec3.SubstringRange(ResponseText, start, end);
+            }
+            return currentDirectory;
+        }
+
+        public void SetRemoteFileName(string fileName)
+        {
+            remoteFile = fileName != null ? fileName : "";
+        }
+
+        public string GetRemoteFileName()
+        {
+            return remoteFile;
+        }
+
+        private string FormatFileTime(string value)
+        {
+            int milliseconds = 0;
+            int dot = EntryAttributes.IndexOfChar<string>(value, '.', 139, '\u0092');
+            if (dot > 0)
+            {
+                string fraction = TextCodec3.SubstringFrom(value, dot + 1);
+                try
+                {
+                    milliseconds = (int)TextCodec3.ParseLongDecimal(fraction);
+                }
+                catch (Exception)
+                {
+                }
+                value = TextCodec3.SubstringRange(value, 0, dot);
+            }
+            DateTime time = new DateTime(
+                KeyStoreEntry.LookupTableIndex<string>(ZipEntry.ExtractSubstring<string>(value, 0, 4, 218, 'æ'), 'Ȝ', 617),
+                KeyStoreEntry.LookupTableIndex<string>(ZipEntry.ExtractSubstring<string>(value, 4, 2, 149, '©'), '¡', 212),
+                KeyStoreEntry.LookupTableIndex<string>(ZipEntry.ExtractSubstring<string>(value, 6, 2, 962, 'Ͼ'), '»', 206),
+                int.Parse(ZipEntry.ExtractSubstring<string>(value, 8, 2, 476, 'Ǡ')),
+                int.Parse(value.Substring(10, 2)),
+                int.Parse(value.Substring(12)),
+                milliseconds);
+            return DateValue.FormatWith(time.ToLocalTime(), fileTimeFormat);
+        }
+
+        public string GetFileTimeSafe()
+        {
+            try
+            {
+                return ParseFileTime();
+            }
+            catch (Exception)
+            {
+                return "";
+            }
+        }
+
+        public string ParseFileTime()
+        {
+            PerformAction(ActionGetFileTime);
+            string value = TextCodec3.SubstringFrom(ResponseText, 4);
+            if (fileTimeFormat != null && StringLengthHelper.LengthOf<string>(fileTimeFormat, 521, 554) > 0)
+            {
+                return FormatFileTime(value);
+            }
+            return value;
+        }
+
+        public long GetFileSizeSafe()
+        {
+            try
+            {
+                return ParseFileSize();
+            }
+            catch (Exception)
+            {
+                return 0L;
+            }
+        }
+
+        public long ParseFileSize()
+        {
+            PerformAction(ActionGetFileSize);
+            return ExponentPart.ToInt64<string>(TextCodec3.SubstringFrom(ResponseText, 4), 720, '˦');
+        }
+
+        public void SetLoggedInFlag(bool value)
+        {
+            usePassiveMode = value;
+        }
+
+        public bool IsLoggedIn()
+        {
+            return usePassiveMode;
+        }
+
+        public void SetTransferType(int value)
+        {
+            if (IsConnected2())
+            {
+                if (value == TransferTypeAscii)
+                {
+                    PerformAction(ActionTypeAscii);
+                }
+                else if (value == TransferTypeBinary)
+                {
+                    PerformAction(ActionTypeBinary);
+                }
+            }
+            transferType = value;
+        }
+
+        public int GetTransferType()
+        {
+            return transferType;
+        }
+
+        public void SetTransferModeZ(bool value)
+        {
+            if (IsConnected2())
+            {
+                PerformAction(value ? ActionModeZ : ActionModeStream);
+            }
+            base.modeZEnabled = value;
+        }
+
+        public bool IsTransferModeZ()
+        {
+            return base.modeZEnabled;
+        }
+
+        public void SetModeZCompressionLevel(int value)
+        {
+            modeZCompressionLevel = value;
+            if (IsConnected2())
+            {
+                PerformAction(ActionModeZLevel);
+            }
+        }
+
+        public int GetModeZCompressionLevel()
+        {
+            return modeZCompressionLevel;
+        }
+
+        public string GetStartByte()
+        {
+            return startByte;
+        }
+
+        public void SetStartByte(string value)
+        {
+            startByte = value == null || StringLengthHelper.LengthOf<string>(value, 577, 610) == 0 ? "0" : value;
+        }
+
+        private void SetDataLogFile(int port, string portArgument, bool extended)
+        {
+            if (StringLengthHelper.LengthOf<string>(((CodecBase)this).GetLevel(), 734, 765) <= 0)
+            {
+                return;
+            }
+
+            if (!TextCodec3.IsNullOrShort(portArgument))
+            {
+                if (extended)
+                {
+                    string[] fields = TextCodec3.SplitFields(portArgument, "|", true, true) as string[];
+                    if (fields.Length < 4)
+                    {
+                        return;
+                    }
+                    try
+                    {
+                        port = KeyStoreEntry.LookupTableIndex<string>(fields[3], 'ʣ', 726);
+                    }
+                    catch (FormatException)
+                    {
+                        return;
+                    }
+                }
+                else
+                {
+                    string[] fields = TextCodec3.SplitTokens(portArgument, ",", true) as string[];
+                    if (fields.Length < 6)
+                    {
+                        return;
+                    }
+                    try
+                    {
+                        for (int i = 0; i < 2; i++)
+                        {
+                            port *= 256;
+                            port += KeyStoreEntry.LookupTableIndex<string>(fields[4 + i], 'ΐ', 997);
+                        }
+                    }
+                    catch (FormatException)
+                    {
+                        return;
+                    }
+                }
+            }
+
+            int dot = StringFinder.LastIndexOf<string, string>(((CodecBase)this).GetLevel(), ".", '˼', 765);
+            if (dot > 0)
+            {
+                object[] parts = new object[6];
+                parts[0] = ZipEntry.ExtractSubstring<string>(((CodecBase)this).GetLevel(), 0, dot, 893, '́');
+                parts[1] = "_";
+                parts[2] = port;
+                parts[3] = "_";
+                parts[4] = ArrayCopier.GetTimestamp();
+                parts[5] = PaddedBlock.SliceFrom<string>(((CodecBase)this).GetLevel(), dot, 'Ɍ', 535);
+                dataChannel.SetInputPath(TextValue2.JoinStrings(parts, 566, 'ȧ'));
+            }
+            else
+            {
+                object[] parts = new object[5];
+                parts[0] = ((CodecBase)this).GetLevel();
+                parts[1] = "_";
+                parts[2] = port;
+                parts[3] = "_";
+                parts[4] = ArrayCopier.GetTimestamp();
+                dataChannel.SetInputPath(string.Concat(parts));
+            }
+        }
+
+        private void OpenDataConnection()
+        {
+            dataChannel.CloseConnection(false, false);
+            while (!dataChannel.IsDisconnected())
+            {
+                StartSession();
+                dataChannel.WaitForData(20);
+            }
+
+            dataChannel.PrepareSocket();
+            if (GetConnectionState() == SslNone || useClearDataChannel)
+            {
+                dataChannel.SetSslStartMode(SslNone);
+            }
+            else
+            {
+                dataChannel.SetSslStartMode(SslExplicit);
+                dataChannel.SetSslProvider(GetSslProviderName());
+                dataChannel.SetSslCipherStrength(GetSslCipherStrength());
+                dataChannel.SetSslEnabledProtocols(GetSslEnabledProtocols());
+                dataChannel.SetSslClientCertificate(GetSslClientCertificate());
+                dataChannel.SetSslCertificate(GetSslCertificateInfo());
+                dataChannel.SetSslSessionSource(this);
+                ((BufferDefaults)dataChannel).SetFileHashAlgorithm(AtomFeed.ConcatValues<string, string>("SSLSecurityFlags=", ((BufferDefaults)this).SetFileHashAlgorithm("SSLSecurityFlags"), 28, 37));
+                ((BufferDefaults)dataChannel).SetFileHashAlgorithm(AtomFeed.ConcatValues<string, string>("SSLAlgorithmList=", ((BufferDefaults)this).SetFileHashAlgorithm("SSLAlgorithmList"), 951, 910));
+                dataChannel.GetAttributeValue(((FirewallClient)this).ReceiveAll());
+                dataChannel.SetInputString(GetPasswordString());
+                dataChannel.WriteString(base.GetSyncFlag());
+                dataChannel.SetFileHashAlgorithm(GetState());
+                dataChannel.SetInBufferSize(GetInBufferSizeValue());
+            }
+
+            dataChannel.SetAsDataChannel(true);
+            dataChannel.SetComment(GetHost());
+            bool extendedPassive = useEpsv;
+            bool extendedPort = useEprt;
+            if (IsIpv6Enabled())
+            {
+                extendedPassive = extendedPort = true;
+                dataChannel.SetUseIpv6(true);
+            }
+            if (!TextCodec3.IsNullOrShort(LocalHost))
+            {
+                dataChannel.SetLocalHost(GetLocalHost());
+            }
+            dataChannel.SetThrottle(base.modeZEnabled, modeZCompressionLevel);
+            dataChannel.SetLocalPort(dataLocalPort);
+
+            try
+            {
+                if (usePassiveMode)
+                {
+                    if (extendedPassive)
+                    {
+                        SendFtpCommand("EPSV");
+                    }
+                    else
+                    {
+                        SendFtpCommand("PASV");
+                    }
+
+                    if (CryptoHelpers.GetCharAt<string>(ResponseText, 0, 604, 631) == '2' && CryptoHelpers.GetCharAt<string>(ResponseText, 1, 987, 1008) == '2')
+                    {
+                        if (Firewall == null)
+                        {
+                            dataChannel.SetFirewallSettings(null);
+                        }
+                        else
+                        {
+                            try
+                            {
+                                dataChannel.SetFirewallSettings((FirewallSettings)Firewall.Clone());
+                            }
+                            catch (Exception)
+                            {
+                            }
+                        }
+
+                        int start = CHTTPContextWrapper.IndexOfString<string, string>(ResponseText, "(", 341, 'ž') + 1;
+                        int end = RequestOptions.FindIndex<string, string>(ResponseText, ")", start, '͂', '̲');
+                        if (!extendedPassive)
+                        {
+                            if (start == 0)
+                            {
+                                start = 4;
+                            }
+                            if (end == -1)
+                            {
+                                end = StringLengthHelper.LengthOf<string>(ResponseText, 433, 402);
+                            }
+                            while (start < StringLengthHelper.LengthOf<string>(ResponseText, 212, 247) && !CharClassifier.IsDigitChar(CryptoHelpers.GetCharAt<string>(ResponseText, start, 348, 375), 'Ü', 171))
+                            {
+                                start++;
+                            }
+                            while (end > start && !CharClassifier.IsDigitChar(CryptoHelpers.GetCharAt<string>(ResponseText, end - 1, 165, 142), '\\', 43))
+                            {
+                                end--;
+                            }
+                        }
+
+                        string arguments = TextCodec3.SubstringRange(ResponseText, start, end);
+                        int port = 0;
+                        string address = "";
+                        if (extendedPassive)
+                        {
+                            string[] fields = (string[])TextCodec3.SplitFields(arguments, "|", true, true);
+                            if (fields.Length < 4)
+                            {
+                                throw new PgpException(ProtocolErrorCode, "FTP protocol error: invalid server response to EPSV command.");
+                            }
+                            // The data address is the control address unless the server names one
+                            if (StringLengthHelper.LengthOf<string>(fields[1], 346, 377) > 0)
+                            {
+                                address = fields[2];
+                            }
+                            else
+                            {
+                                address = GetRemoteHost();
+                            }
+                            try
+                            {
+                                port = KeyStoreEntry.LookupTableIndex<string>(fields[3], 'ˤ', 657);
+                            }
+                            catch (FormatException ex)
+                            {
+                                throw new PgpException(ProtocolErrorCode, MessageBuilder.Format<string, string, string>("FTP protocol error: cannot parse port (", PgpException.GetMessage(ex), ").", BufferDefaults.ConfigKey, 'ż'));
+                            }
+                        }
+                        else
+                        {
+                            string[] fields = (string[])TextCodec3.SplitTokens(arguments, ",", true);
+                            if (fields.Length < 6)
+                            {
+                                throw new PgpException(ProtocolErrorCode, "FTP protocol error: invalid server response to PASV command.");
+                            }
+                            try
+                            {
+                                for (int i = 0; i < 2; i++)
+                                {
+                                    port *= 256;
+                                    port += KeyStoreEntry.LookupTableIndex<string>(fields[4 + i], '\u008C', 249);
+                                }
+                            }
+                            catch (FormatException ex)
+                            {
+                                throw new PgpException(ProtocolErrorCode, MessageBuilder.Format<string, string, string>("FTP protocol error: cannot parse port (", PgpException.GetMessage(ex), ").", 863, '̾'));
+                            }
+
+                            if (autoSelectDataIp)
+                            {
+                                address = ChoosePassiveAddress(GetRemoteHost(), TextCodec3.JoinRange(".", fields, 0, 4));
+                            }
+                            else if (useRemoteHostAddressForPassive)
+                            {
+                                address = GetRemoteHost();
+                            }
+                            else
+                            {
+                                address = TextCodec3.JoinRange(".", fields, 0, 4);
+                            }
+                        }
+
+                        if (dataChannel.HasFirewall() && IsReusePiSslSession())
+                        {
+                            if (XmlName.AreEqual<string, string>(address, GetSocketStatus(), 52, 67) && !XmlName.AreEqual<string, string>(GetRemoteHost(), GetSocketStatus(), 531, 612))
+                            {
+                                address = GetRemoteHost();
+                            }
+                        }
+
+                        dataChannel.SetRemoteHost(address);
+                        dataChannel.SetRemotePort(port);
+                        SetDataLogFile(port, null, false);
+                        try
+                        {
+                            dataChannel.GetHost();
+                        }
+                        catch (PgpException ex)
+                        {
+                            ReportMessage(ex.GetCode(), "Could not open a connection bound to a specific interface, trying INADDR_ANY.");
+                            dataChannel.SetLocalHost("");
+                            dataChannel.GetHost();
+                        }
+
+                        if (connectDataFirst)
+                        {
+                            while (!dataChannel.IsConnected2())
+                            {
+                                StartSession();
+                            }
+                        }
+                    }
+                    else
+                    {
+                        ReportMessage(ProtocolErrorCode, "Unexpected server reply.");
+                    }
+                }
+                else
+                {
+                    dataChannel.Activate(true);
+                    string portArgument = activeModePortAddress;
+                    if (portArgument == null || StringLengthHelper.LengthOf<string>(portArgument, 112, 83) == 0)
+                    {
+                        int port = dataChannel.GetLocalPort();
+                        string address = TextCodec3.IsNullOrShort(activeModeIp) ? dataChannel.GetLocalHost() : activeModeIp;
+                        if (extendedPort)
+                        {
+                            int family = 1;
+                            if (IsIpv6Enabled())
+                            {
+                                family = 2;
+                                int zone = CHTTPContextWrapper.IndexOfString<string, string>(address, "%", 562, 'ș');
+                                if (zone > -1)
+                                {
+                                    address = TextCodec3.SubstringRange(address, 0, zone);
+                                }
+                            }
+                            object[] parts = new object[7];
+                            parts[0] = "|";
+                            parts[1] = family;
+                            parts[2] = "|";
+                            parts[3] = address;
+                            parts[4] = "|";
+                            parts[5] = port;
+                            parts[6] = "|";
+                            portArgument = TextValue2.JoinStrings(parts, 123, 'j');
+                        }
+                        else
+                        {
+                            string[] octets = (string[])TextCodec3.SplitTokens(address, ".", true);
+                            object[] parts = new object[5];
+                            parts[0] = TextCodec3.JoinStrings(",", octets);
+                            parts[1] = ",";
+                            parts[2] = port / 256;
+                            parts[3] = ",";
+                            parts[4] = port % 256;
+                            portArgument = string.Concat(parts);
+                        }
+                    }
+
+                    SetDataLogFile(0, portArgument, extendedPort);
+                    if (extendedPort)
+                    {
+                        SendFtpCommand("EPRT", portArgument);
+                    }
+                    else
+                    {
+                        SendFtpCommand("PORT", portArgument);
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                dataChannel.SetState(0);
+                throw new PgpException(ex);
+            }
+        }
+
+        internal override void WaitForData(int timeout)
+        {
+            try
+            {
+                base.WaitForData(timeout);
+            }
+            finally
+            {
+                if ((object)HashtableUtil.CurrentThread() == (object)((CodecBase)this).eventThread && !pendingActions.IsIdle())
+                {
+                    pendingActions.Dispatch();
+                }
+            }
+        }
+
+        private void DispatchPendingEvents()
+        {
+            object lockObject;
+            HmacMd5.ReleaseResources<object>(lockObject = syncRoot, 998, 'π');
+            try
+            {
+                HashtableUtil.PulseAll(syncRoot);
+                while (!pendingActions.IsIdle())
+                {
+                    HashtableUtil.Wait(syncRoot, 20);
+                }
+                HashtableUtil.PulseAll(syncRoot);
+            }
+            finally
+            {
+                TimedLockHelper.ExitLock<object>(lockObject, 877, 'ͣ');
+            }
+        }
+
+        private string ChoosePassiveAddress(string remoteHost, string reportedAddress)
+        {
+            if (XmlName.AreEqual<string, string>(remoteHost, reportedAddress, 263, 368))
+            {
+                return remoteHost;
+            }
+            string[] octets = (string[])TextCodec3.SplitTokens(reportedAddress, ".", true);
+            int first = TextCodec3.ParseIntOrThrow(octets[0]);
+            int second = TextCodec3.ParseIntOrThrow(octets[1]);
+            // A private address reported by the server is replaced by the control address
+            bool isPrivate = first == 10 || (first == 172 && second > 15 && second < 32) || (first == 192 && second == 168);
+            return isPrivate ? remoteHost : reportedAddress;
+        }
+
+        internal override void OverrideProtocolVersion()
+        {
+            protocolVersion = 3;
+        }
+
+        private void StartControlConnection()
+        {
+            base.ReceiveAll();
+            bool responseRead = false;
+            bool hostSent = false;
+            switch (GetConnectionState())
+            {
+                case SslAutomatic:
+                    if (GetRemotePort() == DefaultPort)
+                    {
+                        goto case SslExplicit;
+                    }
+                    StartSslDefault();
+                    break;
+                case SslExplicit:
+                    ReadResponse(false);
+                    responseRead = true;
+                    SendFtpCommand("AUTH", useAuthSsl ? "SSL" : "TLS");
+                    StartSslDefault();
+                    if (!useAuthSsl)
+                    {
+                        if (!TextCodec3.IsNullOrShort(virtualHostName))
+                        {
+                            SendFtpCommand("HOST", virtualHostName);
+                            hostSent = true;
+                        }
+                        Login();
+                        if (!useClearDataChannel)
+                        {
+                            SendFtpCommand("PBSZ 0");
+                            SendFtpCommand("PROT P");
+                        }
+                    }
+                    break;
+                case SslImplicit:
+                    StartSslDefault();
+                    break;
+                case SslNone:
+                    break;
+            }
+
+            if (!responseRead)
+            {
+                ReadResponse(false);
+            }
+            if (!hostSent && !TextCodec3.IsNullOrShort(virtualHostName))
+            {
+                SendFtpCommand("HOST", virtualHostName);
+            }
+        }
+
+        private void Login()
+        {
+            if (StringLengthHelper.LengthOf<string>(userName, 593, 626) > 0)
+            {
+                WriteFtpCommand("USER", userName, false, false);
+                do
+                {
+                    Flush();
+                    SetSocksEnabled(false);
+                    WriteLog(1, ResponseText);
+                }
+                while (StringLengthHelper.LengthOf<string>(ResponseText, 465, 498) == 0 || (multilineBanner && !CharClassifier.IsDigitChar(CryptoHelpers.GetCharAt<string>(ResponseText, 0, 676, 655), 'Ţ', 277)));
+
+                if (TripleDesHelper.MatchStrings<string, string>(ResponseText, "220-", 527, 572))
+                {
+                    string user = proxyUser;
+                    if (StringLengthHelper.LengthOf<string>(user, 680, 651) == 0)
+                    {
+                        int at = CHTTPContextWrapper.IndexOfString<string, string>(userName, "@", 389, 'Ʈ');
+                        if (at > -1)
+                        {
+                            user = TextCodec3.SubstringRange(userName, 0, at);
+                        }
+                        else
+                        {
+                            user = userName;
+                        }
+                    }
+                    WriteFtpCommand("USER", user, false, true);
+                }
+                else if (CryptoHelpers.GetCharAt<string>(ResponseText, 3, 421, 398) == '-')
+                {
+                    ReadResponse(false);
+                }
+                else
+                {
+                    responseComplete = true;
+                }
+            }
+
+            if (StringLengthHelper.LengthOf<string>(password, 322, 353) > 0 || TripleDesHelper.MatchStrings<string, string>(ResponseText, "331", 316, 271))
+            {
+                SendFtpCommand("PASS", password);
+            }
+
+            if (proxyType == 1 && StringLengthHelper.LengthOf<string>(proxyUser, 357, 326) > 0)
+            {
+                WriteFtpCommand("USER", proxyUser, false, true);
+                if (StringLengthHelper.LengthOf<string>(proxyPassword, 1007, 972) > 0)
+                {
+                    SendFtpCommand("PASS", proxyPassword);
+                }
+            }
+
+            if (accountName.Length > 0)
+            {
+                SendFtpCommand("ACCT", accountName);
+            }
+
+            loggedIn = true;
+        }
+
+        public void SetControlConnectionState(bool connect)
+        {
+            if (connect)
+            {
+                if (!IsConnected2())
+                {
+                    object[] parts = new object[5];
+                    parts[0] = "Connecting to FTP server at ";
+                    parts[1] = GetRemoteHost();
+                    parts[2] = ":";
+                    parts[3] = GetRemotePort();
+                    parts[4] = ".";
+                    WriteLog(2, TextValue2.JoinStrings(parts, 161, '°'));
+                    SetTcpKeepAlive(true);
+                    StartControlConnection();
+                }
+            }
+            else
+            {
+                SetConnection(connect);
+                dataChannel.CloseConnection(false, false);
+            }
+        }
+
+        public void SetRenameSource(string command)
+        {
+            remoteFilePattern = command != null ? command : "";
+            PerformAction(ActionRawCommand);
+        }
+
+        internal override void Close()
+        {
+            PerformAction(ActionIdle);
+        }
+
+        public bool IsIdle()
+        {
+            return currentAction == 0;
+        }
+
+        public int GetCurrentAction()
+        {
+            return currentAction;
+        }
+
+        public void StartAction(int action)
+        {
+            PerformAction(action);
+        }
+
+        private void PerformAction(int action)
+        {
+            object lockObject;
+            HmacMd5.ReleaseResources<object>(lockObject = syncRoot, 900, '\u03A2');
+            try
+            {
+                if (currentAction != 0)
+                {
+                    if (action != ActionAbort && action != ActionIdle)
+                    {
+                        throw new PgpException(BusyErrorCode, "Busy performing current action.");
+                    }
+
+                    bool aborting = action == ActionAbort;
+                    bool abortSent = false;
+                    if (action == ActionAbort)
+                    {
+                        try
+                        {
+                            byte[] interrupt = new byte[] { 255, 244, 255, 242 };
+                            SetIgnoreResetErrors(true);
+                            SendRawBytes(interrupt);
+                            WriteFtpCommand("ABOR", null, false, false);
+                            abortSent = true;
+                        }
+                        catch (PgpException ex)
+                        {
+                            ReportMessage(ProtocolErrorCode, AtomFeed.ConcatValues<string, string>("Failed to send ABOR command: ", PgpException.GetMessage(ex), 736, 729));
+                            action = ActionIdle;
+                        }
+                    }
+
+                    if (action == ActionIdle)
+                    {
+                        base.Close();
+                        dataChannel.CloseConnection(false, false);
+                    }
+
+                    if (aborting)
+                    {
+                        HashtableUtil.PulseAll(syncRoot);
+                        DateValue deadline = new DateValue().AddMilliseconds(((CodecBase)this).timeout > 0 ? ((CodecBase)this).timeout * ((CodecBase)this).timeoutUnit : 10000);
+                        while (currentAction != 0)
+                        {
+                            if (deadline.CompareDates(DateValue.Create()) < 0)
+                            {
+                                throw new PgpException(201, "Timeout.");
+                            }
+                            HashtableUtil.Wait(syncRoot, 20);
+                        }
+                    }
+
+                    if (abortSent)
+                    {
+                        ReadResponse(false);
+                    }
+                    return;
+                }
+
+                if (action == ActionIdle || action == ActionAbort)
+                {
+                    return;
+                }
+
+                if (action == ActionReset)
+                {
+                    if (IsConnected2())
+                    {
+                        throw new PgpException(BusyErrorCode, "Busy performing current action.");
+                    }
+                    Initialize();
+                    return;
+                }
+
+                ReadOutputBytes();
+            }
+            finally
+            {
+                TimedLockHelper.ExitLock<object>(lockObject, 739, '˭');
+            }
+
+            if (!IsConnected2())
+            {
+                switch (action)
+                {
+                    case ActionLogon:
+                    case ActionLogoff:
+                        break;
+                    default:
+                        PerformAction(ActionLogon);
+                        break;
+                }
+            }
+
+            currentAction = action;
+            BufferedStreamBase uploadStream = null;
+            BufferedStreamBase downloadStream = null;
+            ByteEncoder localFile = null;
+            if (StringLengthHelper.LengthOf<string>(TargetPath, 973, 1006) > 0)
+            {
+                localFile = new ByteEncoder(TargetPath);
+            }
+            bool closeStreams = CloseStreamAfterTransfer;
+            long offset = 0L;
+            try
+            {
+                if (startByte != null && StringLengthHelper.LengthOf<string>(startByte, 614, 581) > 0)
+                {
+                    offset = ExponentPart.ToInt64<string>(startByte, 15, '9');
+                }
+            }
+            catch (FormatException ex)
+            {
+                throw new PgpException(202, AtomFeed.ConcatValues<string, string>("Invalid StartByte: ", PgpException.GetMessage(ex), 271, 310));
+            }
+            dataChannel.SetBytesTransferred(offset);
+
+            Exception error = null;
+            try
+            {
+                HmacMd5.ReleaseResources<object>(lockObject = syncRoot, 478, 'Ǹ');
+                try
+                {
+                    switch (action)
+                    {
+                        case ActionLogon:
+                            loggedIn = false;
+                            SetControlConnectionState(true);
+                            if (!loggedIn)
+                            {
+                                Login();
+                            }
+                            if (useClearDataChannel)
+                            {
+                                SendFtpCommand("PBSZ 0");
+                                SendFtpCommand("PROT C");
+                            }
+                            else if (useProtWhenImplicit && (GetConnectionState() == SslImplicit || (GetConnectionState() == SslAutomatic && GetRemotePort() != DefaultPort)))
+                            {
+                                SendFtpCommand("PBSZ 0");
+                                SendFtpCommand("PROT P");
+                            }
+                            if (useSslForData)
+                            {
+                                SendFtpCommand("CCC");
+                                ResetSslState();
+                            }
+                            if (transferType == TransferTypeAscii)
+                            {
+                                SendFtpCommand("TYPE", "A");
+                            }
+                            else if (transferType == TransferTypeBinary)
+                            {
+                                SendFtpCommand("TYPE", "I");
+                            }
+                            if (base.modeZEnabled)
+                            {
+                                SendFtpCommand("MODE", "Z");
+                                SendFtpCommand("OPTS MODE Z LEVEL", NumberBlock.JoinPair<object, object>("", (object)modeZCompressionLevel, 373, 304));
+                            }
+                            if (StringLengthHelper.LengthOf<string>(currentDirectory, 860, 895) != 0)
+                            {
+                                goto case ActionChangeDirectory;
+                            }
+                            break;
+
+                        case ActionChangeDirectory:
+                            if (XmlName.AreEqual<string, string>(currentDirectory, "..", 448, 439))
+                            {
+                                SendFtpCommand("CDUP");
+                            }
+                            else
+                            {
+                                SendFtpCommand("CWD", currentDirectory);
+                            }
+                            HashWriter.ClearArrayList<ArrayList>(dirEntries, 534, 629);
+                            break;
+
+                        case ActionLogoff:
+                            if (IsConnected2())
+                            {
+                                try
+                                {
+                                    try
+                                    {
+                                        SendFtpCommand("QUIT");
+                                    }
+                                    catch (PgpException ex)
+                                    {
+                                        if (ex.GetCode() == BufferDefaults.TimeoutErrorCode)
+                                        {
+                                            WriteLog(2, "Forcing disconnection from FTP server.");
+                                        }
+                                        ReportError(ex);
+                                    }
+                                }
+                                finally
+                                {
+                                    if (stopSslBeforeDisconnecting && sslState == 3)
+                                    {
+                                        ResetSslState();
+                                    }
+                                    SetControlConnectionState(false);
+                                }
+                            }
+                            break;
+
+                        case ActionDownload:
+                            if (!overwrite && localFile != null && localFile.Exists() && !appendToLocalFile)
+                            {
+                                throw new PgpException(LocalFileExistsErrorCode, "LocalFile already exists and Overwrite is False.");
+                            }
+                            if (remoteFile == null || StringLengthHelper.LengthOf<string>(remoteFile, 48, 19) == 0)
+                            {
+                                throw new PgpException(RemoteFileErrorCode, "Please specify a remote file for download.");
+                            }
+                            if (localFile != null)
+                            {
+                                if (offset > 0L && !localFile.Exists())
+                                {
+                                    throw new PgpException(LocalFileErrorCode, "Local file does not exist and StartByte > 0");
+                                }
+                                if (appendToLocalFile && !localFile.Exists())
+                                {
+                                    throw new PgpException(LocalFileErrorCode, "Local file does not exist and AppendToLocalFile=True");
+                                }
+                                downloadStream = (BufferedStreamBase)(Stream)new OutputStreamAdapter((Stream)new FileDataSink(localFile, offset > 0L || appendToLocalFile));
+                                closeStreams = true;
+                            }
+                            else
+                            {
+                                downloadStream = LocalStream;
+                            }
+
+                            Buffers[1].TotalBytes = 0L;
+                            if (calculatePercentDone)
+                            {
+                                try
+                                {
+                                    SendFtpCommand("SIZE", remoteFile);
+                                    Buffers[1].TotalBytes = ExponentPart.ToInt64<string>(TextCodec3.SubstringFrom(ResponseText, 4), 711, '˱');
+                                }
+                                catch (PgpException)
+                                {
+                                }
+                            }
+
+                            dataChannel.SetState(downloadStream != null ? DataModeDownloadStream : DataModeDownloadEvents);
+                            OpenDataConnection();
+                            dataChannel.SetWriter(downloadStream);
+                            if (StringLengthHelper.LengthOf<string>(startByte, 362, 329) > 0 && !XmlName.AreEqual<string, string>(startByte, "0", 475, 428))
+                            {
+                                SendFtpCommand("REST", startByte);
+                            }
+                            SendFtpCommand("RETR", remoteFile);
+                            while (dataChannel.IsConnected() != 0)
+                            {
+                                StartSession();
+                            }
+                            break;
+
+                        case ActionUpload:
+                        case ActionAppend:
+                            if (remoteFile != null && StringLengthHelper.LengthOf<string>(remoteFile, 1012, 983) != 0)
+                            {
+                                goto case ActionStoreUnique;
+                            }
+                            throw new PgpException(RemoteFileErrorCode, "Please specify a remote file for upload.");
+
+                        case ActionStoreUnique:
+                            if (localFile == null && ReadStream == null)
+                            {
+                                throw new PgpException(LocalFileErrorCode, "Please specify a local file for upload.");
+                            }
+                            uploadStream = ReadStream;
+                            Buffers[1].TotalBytes = 0L;
+                            if (uploadStream == null)
+                            {
+                                uploadStream = (BufferedStreamBase)(Stream)new InputStreamAdapter((Stream)new FileBackedStream(localFile));
+                                closeStreams = true;
+                                if (calculatePercentDone)
+                                {
+                                    Buffers[0].TotalBytes = localFile.Length;
+                                }
+                            }
+                            else if (calculatePercentDone)
+                            {
+                                try
+                                {
+                                    Buffers[0].TotalBytes = ReadStream.GetLength();
+                                }
+                                catch (IOException)
+                                {
+                                }
+                            }
+
+                            if (offset != 0L)
+                            {
+                                uploadStream.Seek(offset);
+                            }
+                            dataChannel.SetState(DataModeUpload);
+                            OpenDataConnection();
+                            dataChannel.SetReader(uploadStream);
+                            if (StringLengthHelper.LengthOf<string>(startByte, 955, 920) > 0 && !XmlName.AreEqual<string, string>(startByte, "0", 935, 976))
+                            {
+                                SendFtpCommand("REST", startByte);
+                            }
+                            switch (action)
+                            {
+                                case ActionUpload:
+                                    SendFtpCommand("STOR", remoteFile);
+                                    break;
+                                case ActionAppend:
+                                    SendFtpCommand("APPE", remoteFile);
+                                    break;
+                                case ActionStoreUnique:
+                                    SendFtpCommand("STOU", remoteFile);
+                                    break;
+                            }
+                            while (dataChannel.IsConnected() != 0)
+                            {
+                                StartSession();
+                            }
+                            break;
+
+                        case ActionDeleteFile:
+                            SendFtpCommand("DELE", remoteFile);
+                            break;
+
+                        case ActionRenameFile:
+                            SendFtpCommand("RNFR", remoteFile);
+                            SendFtpCommand("RNTO", renameTarget);
+                            break;
+
+                        case ActionListNames:
+                            HashWriter.ClearArrayList<ArrayList>(dirEntries, 750, 653);
+                            if (useMlst && !useMlsd)
+                            {
+                                SendFtpCommand("MLST", remoteFile);
+                                if (StringLengthHelper.LengthOf<string>(multilineResponse, 723, 752) > 3 && CryptoHelpers.GetCharAt<string>(multilineResponse, 0, 772, 815) == ' ')
+                                {
+                                    ParseDirLine(TextCodec3.SubstringRange(multilineResponse, 1, StringLengthHelper.LengthOf<string>(multilineResponse, 369, 338) - StringLengthHelper.LengthOf<string>("", 781, 814)), 6);
+                                }
+                            }
+                            else
+                            {
+                                dataChannel.SetState(useMlsd ? DataModeMachineList : DataModeNameList);
+                                OpenDataConnection();
+                                SendFtpCommand(useMlsd ? "MLSD" : "NLST", remoteFile);
+                                while (dataChannel.IsConnected() != 0)
+                                {
+                                    StartSession();
+                                }
+                            }
+                            break;
+
+                        case ActionListDetails:
+                            HashWriter.ClearArrayList<ArrayList>(dirEntries, 958, 989);
+                            if (useMlst && !useMlsd)
+                            {
+                                SendFtpCommand("MLST", remoteFile);
+                                if (StringLengthHelper.LengthOf<string>(multilineResponse, 799, 828) > 3 && CryptoHelpers.GetCharAt<string>(multilineResponse, 0, 515, 552) == ' ')
+                                {
+                                    ParseDirLine(TextCodec3.SubstringRange(multilineResponse, 1, StringLengthHelper.LengthOf<string>(multilineResponse, 800, 771) - StringLengthHelper.LengthOf<string>("", 645, 678)), 6);
+                                }
+                            }
+                            else
+                            {
+                                dataChannel.SetState(useMlsd ? DataModeMachineList : DataModeList);
+                                OpenDataConnection();
+                                SendFtpCommand(useMlsd ? "MLSD" : "LIST", remoteFile);
+                                while (dataChannel.IsConnected() != 0)
+                                {
+                                    StartSession();
+                                }
+                            }
+                            break;
+
+                        case ActionMakeDirectory:
+                            SendFtpCommand("MKD", remoteFile);
+                            break;
+
+                        case ActionRemoveDirectory:
+                            SendFtpCommand("RMD", remoteFile);
+                            break;
+
+                        case ActionTypeAscii:
+                            SendFtpCommand("TYPE", "A");
+                            transferType = TransferTypeAscii;
+                            break;
+
+                        case ActionTypeBinary:
+                            SendFtpCommand("TYPE", "I");
+                            transferType = TransferTypeBinary;
+                            break;
+
+                        case ActionGetFileSize:
+                            SendFtpCommand("SIZE", remoteFile);
+                            break;
+
+                        case ActionGetFileTime:
+                            SendFtpCommand("MDTM", remoteFile);
+                            break;
+
+                        case ActionModeZ:
+                            SendFtpCommand("MODE", "Z");
+                            break;
+
+                        case ActionModeStream:
+                            SendFtpCommand("MODE", "S");
+                            break;
+
+                        case ActionModeZLevel:
+                            SendFtpCommand("OPTS MODE Z LEVEL", NumberBlock.JoinPair<object, object>("", (object)modeZCompressionLevel, 23, 82));
+                            break;
+
+                        case ActionRawCommand:
+                            if (remoteFilePattern != null && StringLengthHelper.LengthOf<string>(remoteFilePattern, 469, 502) > 0)
+                            {
+                                SendFtpCommand(remoteFilePattern, null, singleLineCommandResponse);
+                            }
+                            else
+                            {
+                                ReadResponse(singleLineCommandResponse);
+                            }
+                            break;
+                    }
+                }
+                finally
+                {
+                    TimedLockHelper.ExitLock<object>(lockObject, 951, 'ι');
+                }
+            }
+            catch (IOException ex)
+            {
+                error = new PgpException(BufferDefaults.IoErrorCode, AtomFeed.ConcatValues<string, string>("Could not open LocalFile: ", PgpException.GetMessage(ex), 165, 156));
+            }
+            catch (PgpException ex)
+            {
+                error = new PgpException((Exception)ex);
+            }
+            catch (Exception ex)
+            {
+                error = new PgpException(ex, 0, AtomFeed.ConcatValues<string, string>("Unknown error: ", PgpException.GetMessage(ex), 662, 687));
+            }
+
+            if (error == null)
+            {
+                error = ((BufferDefaults)this).GetCompressionId();
+            }
+            ReportError(null);
+
+            try
+            {
+                try
+                {
+                    HmacMd5.ReleaseResources<object>(lockObject = syncRoot, 175, '\u0089');
+                    try
+                    {
+                        while (dataChannel.IsConnecting())
+                        {
+                            StartSession();
+                        }
+                        dataChannel.CloseConnection(false, false);
+                        dataChannel.ResetTransfer();
+                        while (dataChannel.IsConnected() != 0)
+                        {
+                            StartSession();
+                        }
+                    }
+                    finally
+                    {
+                        TimedLockHelper.ExitLock<object>(lockObject, 825, '̷');
+                    }
+                }
+                catch (Exception ex)
+                {
+                    if (error as PgpException == null)
+                    {
+                        error = new PgpException(ex);
+                    }
+                }
+            }
+            finally
+            {
+                if (downloadStream != null && closeStreams)
+                {
+                    try
+                    {
+                        downloadStream.Close();
+                    }
+                    catch (IOException)
+                    {
+                    }
+                    downloadStream = null;
+                }
+
+                try
+                {
+                    if (uploadStream != null && closeStreams)
+                    {
+                        uploadStream.Close();
+                    }
+                    uploadStream = null;
+                }
+                catch (Exception)
+                {
+                }
+
+                try
+                {
+                    if (action == ActionDownload && localFile != null && preserveFileTime)
+                    {
+                        SendFtpCommand("MDTM", remoteFile);
+                        string timestamp = TextCodec3.SubstringFrom(ResponseText, 4);
+                        int dot = CHTTPContextWrapper.IndexOfString<string, string>(timestamp, ".", 396, 'Ƨ');
+                        int milliseconds = 0;
+                        if (dot > 0)
+                        {
+                            milliseconds = KeyStoreEntry.LookupTableIndex<string>(TextCodec3.SubstringFrom(timestamp, dot + 1), 'ɥ', 528);
+                            timestamp = TextCodec3.SubstringRange(timestamp, 0, dot);
+                        }
+                        if (StringLengthHelper.LengthOf<string>(timestamp, 516, 551) == 14)
+                        {
+                            DateTime modified = Asn1DateTimeReader.ParseDateTime<string, IFormatProvider, string>(timestamp, "yyyyMMddHHmmss", null, 'ϖ', 'Ϧ');
+                            TimeSpan sinceEpoch = NotationPacket.Subtract(ref modified, new DateTime(1970, 1, 1, 0, 0, 0), 26, '\u0001');
+                            localFile.SetLastModified((long)(CharBuffer.ToMilliseconds(ref sinceEpoch, 876, '͆') + milliseconds));
+                        }
+                    }
+
+                    if (action == ActionUpload && localFile != null && preserveFileTime)
+                    {
+                        // MFMT sets the remote modification time
+                        long modifiedTime = localFile.GetLastModified();
+                        DateValue modifiedValue = new DateValue(modifiedTime);
+                        string formatted = modifiedValue.FormatWithPattern("");
+                        WriteFtpCommand("MFMT", MessageBuilder.Format<string, string, string>(formatted, " ", remoteFile, 524, 'ɭ'), true, true);
+                    }
+                }
+                catch (Exception ex)
+                {
+                    ReportMessage(PreserveTimeErrorCode, AtomFeed.ConcatValues<string, string>("Failed to preserve file time. Error: ", PgpException.GetMessage(ex), 556, 533));
+                }
+            }
+
+            if (error != null)
+            {
+                // An empty downloaded file is removed when the transfer failed
+                if (action == ActionDownload && localFile != null && localFile.Length == 0L)
+                {
+                    localFile.Delete();
+                }
+                if ((error as PgpException).GetCode() == BufferDefaults.TimeoutErrorCode)
+                {
+                    string message = IsConnected2() ? "Interrupted." : "Timeout.";
+                    error = new PgpException((Exception)(error as PgpException), (error as PgpException).GetCode(), message);
+                }
+            }
+
+            if (error == null)
+            {
+                error = ((BufferDefaults)this).GetCompressionId();
+            }
+            ReportError(null);
+
+            try
+            {
+                try
+                {
+                    if (!responseComplete && IsConnected2())
+                    {
+                        ReadResponse(false, error == null);
+                    }
+                }
+                catch (Exception ex)
+                {
+                    if (error as PgpException == null)
+                    {
+                        error = new PgpException(ex);
+                    }
+                }
+            }
+            finally
+            {
+                ReleaseConnection();
+                ignorableErrors = new string[0];
+                dataChannel.SetState(0);
+                currentAction = 0;
+            }
+
+            if (error != null && action == ActionLogon && IsConnected2())
+            {
+                SetControlConnectionState(false);
+            }
+            ReportError((PgpException)error);
+            ((BufferDefaults)this).IsFlagSet();
+        }
+
+        public NamespaceList GetDirEntries()
+        {
+            return dirEntries;
+        }
+
+        public int GetDirEntryCount()
+        {
+            return dirEntries.ItemCount();
+        }
+
+        public ConnectionRecord GetDirEntry(int index)
+        {
+            EnsureDirEntry(index);
+            return (ConnectionRecord)dirEntries.GetItem(index);
+        }
+
+        internal void EnsureDirEntry(int index)
+        {
+            if (index < 0 || index >= dirEntries.ItemCount())
+            {
+                throw new PgpException(202, "Invalid DirEntry index.");
+            }
+            if (dirEntries.GetItem(index) == null)
+            {
+                dirEntries.SetItem(new ConnectionRecord(), index);
+            }
+        }
+
+        public void ParseDirLine(string line, int format)
+        {
+            for (int i = 0; i < ignoredEntries.Length; i++)
+            {
+                if (TripleDesHelper.MatchStrings<string, string>(FileServer.ToLowerText<string>(line, 856, '͔'), FileServer.ToLowerText<string>(ignoredEntries[i], 350, 'Œ'), 437, 390))
+                {
+                    return;
+                }
+            }
+
+            try
+            {
+                if (TripleDesHelper.MatchStrings<string, string>(FileServer.ToLowerText<string>(line, 521, 'ȅ'), "total", 329, 378) && checkTotalEntry)
+                {
+                    return;
+                }
+
+                string fileName = "";
+                string fileDate = "";
+                long fileSize = 0L;
+                bool isDir = false;
+                MatchEnumerator match = null;
+
+                if (format == 4)
+                {
+                    fileName = line;
+                }
+                else if (format == 6)
+                {
+                    // MLSD/MLST facts: fact=value;fact=value; name
+                    string facts = line;
+                    int index;
+                    do
+                    {
+                        index = CHTTPContextWrapper.IndexOfString<string, string>(facts, ";", 385, 'ƪ');
+                        if (index < 0 || CryptoHelpers.GetCharAt<string>(facts, 0, 536, 563) == ' ')
+                        {
+                            fileName = TextCodec3.SubstringFrom(facts, 1);
+                            break;
+                        }
+                        string fact = TextCodec3.SubstringRange(facts, 0, index);
+                        facts = TextCodec3.SubstringFrom(facts, index + 1);
+                        int equals = CHTTPContextWrapper.IndexOfString<string, string>(fact, "=", 560, 'ț');
+                        if (equals > 0)
+                        {
+                            string factName = TextCodec3.SubstringRange(fact, 0, equals);
+                            string factValue = TextCodec3.SubstringFrom(fact, equals + 1);
+                            factName = FileServer.ToLowerText<string>(factName, 79, 'C');
+                            factValue = FileServer.ToLowerText<string>(factValue, 399, 'ƃ');
+                            if (XmlName.AreEqual<string, string>(factName, "type", 439, 448))
+                            {
+                                isDir = XmlName.AreEqual<string, string>(factValue, "dir", 977, 934);
+                            }
+                            else if (XmlName.AreEqual<string, string>(factName, "modify", 183, 192))
+                            {
+                                fileDate = factValue;
+                            }
+                            else if (XmlName.AreEqual<string, string>(factName, "size", 938, 989))
+                            {
+                                fileSize = ExponentPart.ToInt64<string>(factValue, 553, 'ȟ');
+                            }
+                        }
+                    }
+                    while (index >= 0);
+                }
+                else
+                {
+                    bool useDefaults;
+                    if (base.customDirPattern != null)
+                    {
+                        MatchEnumerator customMatch = base.customDirPattern.Match(line);
+                        match = customMatch;
+                        useDefaults = !customMatch.IsDone();
+                    }
+                    else
+                    {
+                        useDefaults = true;
+                    }
+
+                    if (!useDefaults)
+                    {
+                        if (dirEntryDateIndex != -1)
+                        {
+                            isDir = XmlName.AreEqual<string, string>(match.GetGroupValue(dirEntryDateIndex), dataIpFilter, 765, 650);
+                        }
+                        if (dirEntrySizeIndex != -1)
+                        {
+                            string size = match.GetGroupValue(dirEntrySizeIndex);
+                            if (size != null && StringLengthHelper.LengthOf<string>(size, 553, 522) > 0)
+                            {
+                                fileSize = ExponentPart.ToInt64<string>(PatternMatcher.ReplaceAll(size, ",", ""), 191, '\u0089');
+                            }
+                        }
+                        if (dirEntryFileDateIndex != -1)
+                        {
+                            fileDate = match.GetGroupValue(dirEntryFileDateIndex);
+                        }
+                        if (dirEntryNameIndex != -1)
+                        {
+                            fileName = match.GetGroupValue(dirEntryNameIndex);
+                        }
+                    }
+                    else if (dirEntryParser != null)
+                    {
+                        dirEntryParser.ApplyAttributes(line);
+                        isDir = dirEntryParser.IsValid();
+                        fileSize = dirEntryParser.GetSize();
+                        fileDate = dirEntryParser.GetFileTime();
+                        fileName = dirEntryParser.GetFileName();
+                    }
+                    else
+                    {
+                        // Unix listing
+                        MatchEnumerator unixMatch = unixListingPattern.Match(line);
+                        match = unixMatch;
+                        if (unixMatch.IsDone())
+                        {
+                            isDir = TextCodec3.EqualsIgnoreCase(match.GetGroupValue(1), "d");
+                            fileSize = ExponentPart.ToInt64<string>(match.GetGroupValue(2), 276, 'Ģ');
+                            fileDate = match.GetGroupValue(3);
+                            fileName = match.GetGroupValue(4);
+                        }
+                        else
+                        {
+                            // NT/OS2 listing
+                            MatchEnumerator ntMatch = ntListingPattern.Match(line);
+                            match = ntMatch;
+                            if (ntMatch.IsDone())
+                            {
+                                fileDate = match.GetGroupValue(1);
+                                isDir = TextCodec3.EqualsIgnoreCase(match.GetGroupValue(2), "<DIR>");
+                                if (!isDir)
+                                {
+                                    fileSize = ExponentPart.ToInt64<string>(PatternMatcher.ReplaceAll(match.GetGroupValue(2), ",", ""), 546, 'Ȕ');
+                                }
+                                fileName = match.GetGroupValue(3);
+                            }
+                            else
+                            {
+                                // OS/400 listing
+                                MatchEnumerator as400Match = as400ListingPattern.Match(line);
+                                match = as400Match;
+                                if (as400Match.IsDone())
+                                {
+                                    fileName = match.GetGroupValue(3);
+                                    string size = match.GetGroupValue(1);
+                                    if (size != null && size.Length > 0)
+                                    {
+                                        fileSize = long.Parse(PatternMatcher.ReplaceAll(size, ",", ""));
+                                    }
+                                    fileDate = match.GetGroupValue(2);
+                                    isDir = false;
+                                }
+                            }
+                        }
+                    }
+                }
+
+                RaiseDirEntry(line, fileName, isDir, fileSize, fileDate);
+            }
+            catch (Exception)
+            {
+                RaiseDirEntry(line, line, false, 0L, "");
+            }
+        }
+
+        public override void OnMessageEvent(string direction, int code, string message, string unused)
+        {
+            if (eventSink != null)
+            {
+                eventSink.FireMessage(direction, code, message);
+            }
+        }
+
+        public override void OpenMime(int direction)
+        {
+            if (synchronizeDirEvents && ((CodecBase)this).eventThread != null && (object)HashtableUtil.CurrentThread() != (object)((CodecBase)this).eventThread)
+            {
+                pendingActions.QueueRead(direction);
+                DispatchPendingEvents();
+            }
+            else if (eventSink != null)
+            {
+                eventSink.FireStartTransfer(direction);
+            }
+        }
+
+        public override void NotifyBytes(int direction, long bytesTransferred, byte[] text)
+        {
+            if (synchronizeDirEvents && ((CodecBase)this).eventThread != null && (object)HashtableUtil.CurrentThread() != (object)((CodecBase)this).eventThread)
+            {
+                pendingActions.QueueWrite(direction, bytesTransferred, text);
+                DispatchPendingEvents();
+            }
+            else if (eventSink != null)
+            {
+                eventSink.FireTransfer(direction, bytesTransferred, calculatePercentDone ? Buffers[direction].GetPercent(bytesTransferred) : 0, text);
+            }
+        }
+
+        public override void CloseMime(int direction)
+        {
+            if (synchronizeDirEvents && ((CodecBase)this).eventThread != null && (object)HashtableUtil.CurrentThread() != (object)((CodecBase)this).eventThread)
+            {
+                pendingActions.QueueFinish(direction);
+                DispatchPendingEvents();
+            }
+            else if (eventSink != null)
+            {
+                eventSink.FireEndTransfer(direction);
+            }
+        }
+
+        public override void ReportMessage(int code, string message)
+        {
+            if (eventSink != null)
+            {
+                eventSink.FireError(code, message);
+            }
+        }
+
+        public override void WriteLog(int level, string message)
+        {
+            if (eventSink != null)
+            {
+                eventSink.FireLog(level, message);
+            }
+        }
+
+        public void RaiseDirEntry(string line, string fileName, bool isDir, long fileSize, string fileDate)
+        {
+            if (synchronizeDirEvents && ((CodecBase)this).eventThread != null && (object)HashtableUtil.CurrentThread() != (object)((CodecBase)this).eventThread)
+            {
+                pendingActions.QueueSend(line, fileName, isDir, fileSize, fileDate);
+                DispatchPendingEvents();
+            }
+            else
+            {
+                if (maxDirEntries == -1 || (maxDirEntries > 0 && dirEntries.ItemCount() < maxDirEntries))
+                {
+                    ConnectionRecord entry = new ConnectionRecord(line, fileName, isDir, fileSize, fileDate);
+                    dirEntries.AddItem(entry);
+                }
+                if (eventSink != null)
+                {
+                    eventSink.FireDirEntry(line, fileName, isDir, fileSize, fileDate);
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,17 @@
+namespace Asn1Codec
+{
+    using System.Runtime.CompilerServices;
+
+    /// <summary>
+    /// Adds header and transfer callbacks to IRecordCounter.
+    /// </summary>
+    internal interface IRowEmitter : IRecordCounter, IFileSink
+    {
+        void OnHeaders(string name, string value, string[] values);
+        void OnText(string text);
+        /// <summary>
+        /// percent gives completion.
+        /// </summary>
+        void OnTransfer(long position, int percent);
+    }
+}

@@ -1,0 +1,36 @@
+namespace Asn1Codec
+{
+	using System.Security.Cryptography;
+
+	internal sealed class IdeaTransform : CipherModeTransform
+	{
+		private UnixCompressor.CodeTable ideaData;
+
+		/// <summary>
+		/// Constructor.
+		/// </summary>
+		/// <param name="key"></param>
+		/// <param name="IV"></param>
+		/// <param name="mode"></param>
+		/// <param name="padding"></param>
+		internal IdeaTransform(byte[] key, byte[] IV, CipherMode mode, PaddingMode padding) : base(IV, 8, 8, mode, padding)
+		{
+			this.ideaData = new UnixCompressor.CodeTable();
+			// 52 subkeys are filled by W from the key.
+			this.ideaData.K = new ushort[52];
+
+			IdeaAlgorithm.W(key, this.ideaData.K);
+			_useCng						= true;
+			_initialized				= true;
+        }
+
+		/// <summary>
+		/// Encrypt.
+		/// </summary>
+		protected override void ProcessBuffer()
+		{
+            // Only R is used, in every mode.
+            IdeaAlgorithm.R(_buff, this.ideaData.K);
+		}
+	}
+}

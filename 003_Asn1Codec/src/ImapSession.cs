@@ -1,0 +1,3816 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Threading;
+using nsoftware.core;
+
+namespace Asn1Codec
+{
+	/// <summary>
+	/// IMAP client session.
+	/// </summary>
+	internal class ImapSession : SocketTransfer
+	{
+		public const int ErrorBusy = 311;
+		public const int ErrorMailboxNotSelected = 312;
+		public const int ErrorMessageSetEmpty = 313;
+		public const int ErrorIdleNotStarted = 314;
+		public const int ErrorInvalidIndex = 315;
+		public const int ErrorProtocol = 317;
+		public const int ErrorLocalFileExists = 318;
+		private const int ActionNone = 0;
+		private const int ActionNoop = 1;
+		private const int ActionConnect = 2;
+		private const int ActionLogout = 3;
+		private const int ActionSelect = 4;
+		private const int ActionExamine = 5;
+		private const int ActionCreate = 6;
+		private const int ActionDelete = 7;
+		private const int ActionRename = 8;
+		private const int ActionSearch = 9;
+		private const int ActionAppend = 10;
+		private const int ActionCopy = 11;
+		private const int ActionCheck = 12;
+		private const int ActionExpunge = 13;
+		private const int ActionCloseMailbox = 14;
+		private const int ActionList = 15;
+		private const int ActionLsub = 16;
+		private const int ActionSubscribe = 17;
+		private const int ActionUnsubscribe = 18;
+		private const int ActionFetchInfo = 19;
+		private const int ActionFetchHeaders = 20;
+		private const int ActionFetchPart = 21;
+		private const int ActionFetchMimePart = 22;
+		private const int ActionStoreFlags = 23;
+		private const int ActionAddFlags = 24;
+		private const int ActionRemoveFlags = 25;
+		private const int ActionMoveMessage = 26;
+		private const int ActionDeleteMessage = 27;
+		private const int ActionRaw = 28;
+		private const int ActionFetchSearchResults = 29;
+		private const int ActionSort = 30;
+		private const int ActionGetAcl = 31;
+		private const int ActionDeleteAcl = 32;
+		private const int ActionSetAcl = 33;
+		private const int ActionOther = 34;
+		private const int ActionFetchPartHeaders = 50;
+		private const int ActionFetchMimeHeaders = 51;
+		private const int ActionIdleStart = 52;
+		private const int ActionIdleWait = 53;
+		private const int ActionCapability = 54;
+		public const int StateDisconnected = 0;
+		public const int ConnectionNotSet = 1;
+		public const int AuthNtlm = 2;
+		public const int AuthPlain = 3;
+		public const int AuthSaslPlain = 4;
+		public const int ActionClose = 5;
+		public const int ActionIdle = 6;
+		public const int AuthXoauth2 = 7;
+		private const int ResponseList = 0;
+		private const int ResponseLsub = 1;
+		private const int ResponseFetch = 2;
+		private const int ResponseSearch = 3;
+		/// <summary>
+		/// IMAP port.
+		/// </summary>
+		internal const int DefaultPort = 143;
+		/// <summary>
+		/// IMAP over SSL port.
+		/// </summary>
+		internal const int DefaultSslPort = 993;
+		internal const string OpenParen = "(";
+		internal const string CloseParen = ")";
+		private const int StepStart = 0;
+		private const int StepChunk = 1;
+		private const int StepEnd = 2;
+		private string aclIdentifier;
+		private string rawCommand;
+		private string messageEncoding;
+		private string messageCharset;
+		private string messageContentType;
+		private string messageDate;
+		private string messageFlags;
+		private string messageFrom;
+		private int headerLimit;
+		private NamespaceList headers;
+		private string messageUid;
+		private string messageInReplyTo;
+		private string messageId;
+		private string messageReplyTo;
+		private string threadId;
+		private string messageLabels;
+		private long messageSize;
+		private ByteBuffer3 messageText;
+		private string[] charsetAliases;
+		private string partId;
+		private string mimePartHeaders;
+		private string sortCriteria;
+		private bool quietMessageInfo;
+		private bool useUid;
+		private bool mailboxSelected;
+		private bool ignoreEmptyHeaderFields;
+		private bool partDecoding;
+		private int messagePartLimit;
+		private NamespaceList mailboxes;
+		private bool useAttachmentNameParam;
+		protected internal string searchCharset;
+		protected internal string searchFilter;
+		private bool includeHeaders;
+		private SspiAuthHelper.CredentialState state;
+
+		/// <summary>
+		/// Creates a new IMAP instance.
+		/// </summary>
+		public ImapSession(object owner, object context) : base(owner, context)
+		{
+			aclIdentifier = "";
+			state.ServerName = "";
+			this.gF = 0;
+			state.ServerPort = 0;
+			rawCommand = "";
+			state.BindingName = "Inbox";
+			state.ManagedUser = "";
+			messageEncoding = "";
+			messageCharset = "";
+			messageContentType = "";
+			state.TokenLength = 0;
+			messageDate = "";
+			state.HostName = "";
+			messageFlags = "";
+			messageFrom = "";
+			this.headerLimit = -1;
+			headers = new NamespaceList();
+			messageUid = "";
+			messageInReplyTo = "";
+			messageId = "";
+			messageReplyTo = "";
+			state.NetworkName = "";
+			state.EndpointName = "";
+			auw = "";
+			threadId = "";
+			messageLabels = "";
+			messageSize = 0L;
+			state.ExpiryTicks = 0L;
+			state.PackageName = "";
+			messageText = new ByteBuffer3();
+			aux = "";
+			charsetAliases = null;
+			state.ContextName = "";
+			partId = "";
+			this.nn = "";
+			mailboxLimit = 0;
+			existsCount = 0;
+			mimePartHeaders = "";
+			this.no = "";
+			this.sortCriteria = "";
+			state.KeyName = "";
+			state.ServicePrincipal = "";
+			na = "(FLAGS INTERNALDATE RFC822.SIZE ENVELOPE BODYSTRUCTURE)";
+			base.Q = false;
+			state.IsAuthenticated = false;
+			quietMessageInfo = false;
+			useUid = false;
+			auy = false;
+			nR = "";
+			nI = null;
+			mailboxSelected = false;
+			state.IsServerSide = false;
+			state.CreatedTicks = 0L;
+			auz = 0L;
+			ignoreEmptyHeaderFields = false;
+			autoDecodeText = false;
+			partDecoding = false;
+			state.IsDelegated = true;
+			state.IsMutual = false;
+			nw = "";
+			state.IsConfidential = false;
+			this.nv = "";
+			state.IsIntegrity = false;
+			nM = "";
+			this.nU = "";
+			state.ContextFlags = 0;
+			state.SecurityStatus = null;
+			this.messagePartLimit = -1;
+			state.ExtendedFlags = -1;
+			mailboxLimit = -1;
+			state.ClientContext = new NamespaceList();
+			state.ServerContext = new NamespaceList();
+			state.ChannelContext = new NamespaceList();
+			mailboxes = new NamespaceList();
+			state.HasChannelBinding = true;
+			base.v = new StreamCodec(null, new object());
+			state.ChannelBindingData = "";
+			useAttachmentNameParam = true;
+			searchCharset = "";
+			searchFilter = "";
+			includeHeaders = false;
+			if (owner is IRecordBuilder)
+			{
+				state.SecurityStatus = (IRecordBuilder)owner;
+			}
+
+			ResetMembers();
+		}
+
+		public override void ResetState()
+		{
+			ResetMembers();
+		}
+
+		private void ResetMembers()
+		{
+			aclIdentifier = "";
+			state.ServerName = "";
+			this.gF = 0;
+			state.ServerPort = 0;
+			rawCommand = "";
+			state.BindingName = "Inbox";
+			state.ManagedUser = "";
+			messageEncoding = "";
+			messageCharset = "";
+			messageContentType = "";
+			state.TokenLength = 0;
+			messageDate = "";
+			state.HostName = "";
+			messageFlags = "";
+			messageFrom = "";
+			this.headerLimit = -1;
+			headers = new NamespaceList();
+			messageUid = "";
+			messageInReplyTo = "";
+			messageId = "";
+			messageReplyTo = "";
+			state.NetworkName = "";
+			state.EndpointName = "";
+			auw = "";
+			threadId = "";
+			messageLabels = "";
+			messageSize = 0L;
+			state.ExpiryTicks = 0L;
+			state.PackageName = "";
+			messageText = new ByteBuffer3();
+			aux = "";
+			state.ContextName = "";
+			partId = "";
+			this.nn = "";
+			existsCount = 0;
+			mimePartHeaders = "";
+			this.no = "";
+			this.sortCriteria = "";
+			state.KeyName = "";
+			state.ServicePrincipal = "";
+			na = "(FLAGS INTERNALDATE RFC822.SIZE ENVELOPE BODYSTRUCTURE)";
+			base.Q = false;
+			useUid = false;
+			auy = false;
+			nR = "";
+			nI = null;
+			mailboxSelected = false;
+			state.IsServerSide = false;
+			quietMessageInfo = false;
+			state.CreatedTicks = 0L;
+			auz = 0L;
+			ignoreEmptyHeaderFields = false;
+			partDecoding = false;
+			autoDecodeText = false;
+			state.IsDelegated = true;
+			state.IsMutual = false;
+			nw = "";
+			state.IsConfidential = false;
+			this.nv = "";
+			state.IsIntegrity = false;
+			nM = "";
+			this.nU = "";
+			state.ContextFlags = 0;
+			this.messagePartLimit = -1;
+			state.ExtendedFlags = -1;
+			mailboxLimit = -1;
+			state.ClientContext = new NamespaceList();
+			state.ServerContext = new NamespaceList();
+			state.ChannelContext = new NamespaceList();
+			mailboxes = new NamespaceList();
+			state.HasChannelBinding = true;
+			base.v = new StreamCodec(null, new object());
+			state.ChannelBindingData = "";
+			useAttachmentNameParam = true;
+			searchCharset = "";
+			searchFilter = "";
+			includeHeaders = false;
+			SetHttpPolicy(BufferDefaults.apw);
+			base.v.SetUseModifiedUtf7(true);
+			try
+			{
+				SetRemotePort(DefaultPort);
+			}
+			catch (PgpException)
+			{
+			}
+
+			ExpectedCode = DefaultPort;
+		}
+
+		public override void SetHandlers(object handler)
+		{
+			if (handler is IRecordBuilder)
+			{
+				state.SecurityStatus = (IRecordBuilder)handler;
+			}
+
+			base.SetHandlers(handler);
+		}
+
+		public override void SetStatus(int mechanism)
+		{
+			if (mechanism == 6)
+			{
+				((FirewallClient)this).UseSystemSspi = true;
+			}
+
+			base.SetStatus(mechanism);
+		}
+
+		public override void OnCharset(int charset)
+		{
+			base.OnCharset(charset);
+			if (charset == 0)
+			{
+				((BufferDefaults)this).M.e(null);
+			}
+			else if (charset == 1)
+			{
+				((BufferDefaults)this).M.e("ISO-2022-JP");
+			}
+		}
+
+		protected internal override string ApplySetting(ConfigEntry2 setting)
+		{
+			if (setting.X("AlwaysReturnUIDs"))
+			{
+				if (setting.t())
+				{
+					return NumberBlock.JoinPair<object, object>("", state.IsMutual, 12, 73);
+				}
+
+				state.IsMutual = setting.u();
+			}
+			else if (setting.X("PrivateSimpleSearch"))
+			{
+				if (setting.t())
+				{
+					return RunSimpleSearch();
+				}
+			}
+			else if (setting.X("FetchOption"))
+			{
+				if (setting.t())
+				{
+					return na;
+				}
+
+				na = setting.W();
+			}
+			else if (setting.X("EnableIMAPIDLE"))
+			{
+				if (setting.t())
+				{
+					return NumberBlock.JoinPair<object, object>("", base.Q, 74, ActionList);
+				}
+
+				base.Q = setting.u();
+			}
+			else if (setting.X("MessagePartLimit"))
+			{
+				if (setting.t())
+				{
+					return NumberBlock.JoinPair<object, object>("", this.messagePartLimit, 158, 219);
+				}
+
+				this.messagePartLimit = setting.C();
+			}
+			else if (setting.X("MessageInfoLimit"))
+			{
+				if (setting.t())
+				{
+					return NumberBlock.JoinPair<object, object>("", state.ExtendedFlags, 196, 129);
+				}
+
+				state.ExtendedFlags = setting.C();
+			}
+			else if (setting.X("MailboxLimit"))
+			{
+				if (setting.t())
+				{
+					return NumberBlock.JoinPair<object, object>("", mailboxLimit, 246, 179);
+				}
+
+				mailboxLimit = setting.C();
+			}
+			else if (setting.X("HeaderLimit"))
+			{
+				if (setting.t())
+				{
+					return NumberBlock.JoinPair<object, object>("", this.headerLimit, 723, 662);
+				}
+
+				this.headerLimit = setting.C();
+			}
+			else if (setting.X("IgnoreEmptyHeaderFields"))
+			{
+				if (setting.t())
+				{
+					return NumberBlock.JoinPair<object, object>("", ignoreEmptyHeaderFields, 200, 141);
+				}
+
+				ignoreEmptyHeaderFields = setting.u();
+			}
+			else if (setting.X("AuthorizationIdentity"))
+			{
+				if (setting.t())
+				{
+					return AtomFeed.ConcatValues<string, string>("", this.nv, 212, 237);
+				}
+
+				this.nv = setting.W();
+			}
+			else if (setting.X("AutoDecodeText"))
+			{
+				if (setting.t())
+				{
+					return NumberBlock.JoinPair<object, object>("", autoDecodeText, 316, 377);
+				}
+
+				autoDecodeText = setting.u();
+			}
+			else if (setting.X("AutoDecodeHeaders"))
+			{
+				if (setting.t())
+				{
+					return NumberBlock.JoinPair<object, object>("", GetIncludeAttachments(), 818, 887);
+				}
+
+				SetAutoDecode(setting.u());
+			}
+			else if (setting.X("FetchAfterSearch"))
+			{
+				if (setting.t())
+				{
+					return NumberBlock.JoinPair<object, object>("", !state.IsConfidential, 195, 134);
+				}
+
+				state.IsConfidential = !setting.u();
+			}
+			else if (setting.X("MessageSizeLong"))
+			{
+				if (setting.t())
+				{
+					return NumberBlock.JoinPair<object, object>("", state.ExpiryTicks, 820, 881);
+				}
+
+				state.ExpiryTicks = setting.H();
+			}
+			else if (setting.X("FetchMessageMIMEPartHeaders"))
+			{
+				if (setting.t())
+				{
+					return "";
+				}
+
+				WriteString(setting.b());
+				return mimePartHeaders;
+			}
+			else if (setting.X("UTF7MailboxNames"))
+			{
+				if (setting.t())
+				{
+					return NumberBlock.JoinPair<object, object>("", state.HasChannelBinding, 390, 451);
+				}
+
+				state.HasChannelBinding = setting.u();
+			}
+			else if (setting.X("AppendToMailboxDateTime"))
+			{
+				if (setting.t())
+				{
+					return state.ChannelBindingData;
+				}
+
+				state.ChannelBindingData = setting.W();
+			}
+			else if (setting.X("UseAttachmentNameParam"))
+			{
+				if (setting.t())
+				{
+					return NumberBlock.JoinPair<object, object>("", useAttachmentNameParam, 451, 390);
+				}
+
+				useAttachmentNameParam = setting.u();
+			}
+			else if (setting.X("AuthMechanism"))
+			{
+				if (setting.t())
+				{
+					return NumberBlock.JoinPair<object, object>("", base.GetAlgorithm(), 396, 457);
+				}
+
+				SetStatus(setting.C());
+			}
+			else if (setting.X("IncludeHeaders"))
+			{
+				if (setting.t())
+				{
+					return NumberBlock.JoinPair<object, object>("", includeHeaders, 553, 620);
+				}
+
+				includeHeaders = setting.u();
+			}
+			else if (setting.X("CharsetAlias"))
+			{
+				if (setting.t())
+				{
+					return GetCharsetAliases();
+				}
+
+				this.SetCharsetAliases(setting.W());
+			}
+			else if (setting.X("FetchMessageInfoResp"))
+			{
+				if (setting.t())
+				{
+					return this.GetLastFetchResponse();
+				}
+
+				RaiseFetchMessageInfo(setting.W());
+			}
+			else
+			{
+				return base.ApplySetting(setting);
+			}
+
+			return "";
+		}
+
+		/// <summary>
+		/// Starts IDLE.
+		/// </summary>
+		public void GetPasswordString()
+		{
+			if (this.gF != 0)
+			{
+				throw new PgpException(312, "Busy performing current action.");
+			}
+
+			// IsAuthenticated records whether this call opened the connection, so the connection
+			// is closed again only in that case.
+			state.IsAuthenticated = !IsConnected2();
+			try
+			{
+				this.RunAction(54);
+				// IDLE is attempted only when the CAPABILITY reply names it.
+				if (!TripleDesHelper.MatchStrings<string, string>(state.KeyName, "IDLE", 671, 686))
+				{
+					throw new PgpException(311, "The IMAP server does not support IDLE.");
+				}
+
+				this.RunAction(4);
+				ExecuteCommand("IDLE", null, null, null, false);
+				SetSocksEnabled(true);
+				this.gF = ActionIdleWait;
+			}
+			finally
+			{
+				// When IDLE failed to start, a connection opened just for this call is dropped.
+				if (this.gF != ActionIdleWait && IsConnected2() && state.IsAuthenticated)
+				{
+					try
+					{
+						O(false, false);
+					}
+					catch (PgpException)
+					{
+					}
+				}
+			}
+		}
+
+		/// <summary>
+		/// Ends IDLE.
+		/// </summary>
+		public void GetLevel()
+		{
+			if (this.gF == 0)
+			{
+				return;
+			}
+
+			// Calls made while IDLE is still being set up are rejected, because DONE must not
+			// reach the server before IDLE.
+			if (this.gF != ActionIdleWait)
+			{
+				throw new PgpException(311, "IDLE has not yet started. Please wait and retry the action.");
+			}
+
+			ExecuteCommand("DONE", null, null, null, false);
+			SetSocksEnabled(false);
+			this.gF = 0;
+			if (state.IsAuthenticated)
+			{
+				try
+				{
+					O(false, false);
+				}
+				catch (PgpException)
+				{
+				}
+			}
+		}
+
+		public void IsIndenting()
+		{
+			this.RunAction(10);
+		}
+
+		public void ReadOutputBytes()
+		{
+			this.RunAction(12);
+		}
+
+		public void Verify()
+		{
+			this.RunAction(14);
+		}
+
+		public void GetConnectionTimeout()
+		{
+			this.RunAction(2);
+		}
+
+		public void GetQuoteChar()
+		{
+			this.RunAction(11);
+		}
+
+		public void IsFlagSet()
+		{
+			this.RunAction(6);
+		}
+
+		public void GetSignerCertificate()
+		{
+			this.RunAction(7);
+		}
+
+		public void GetTargetPath()
+		{
+			this.RunAction(ActionDeleteMessage);
+		}
+
+		public void SetSourcePath(string identifier)
+		{
+			aclIdentifier = identifier;
+			this.RunAction(32);
+		}
+
+		public void GetAlgorithm()
+		{
+			this.RunAction(31);
+		}
+
+		public void SetAclRights(string identifier, string rights)
+		{
+			aclIdentifier = identifier;
+			state.ServerName = rights;
+			this.RunAction(33);
+		}
+
+		private string RunSimpleSearch()
+		{
+			state.IsConfidential = true;
+			try
+			{
+				this.SetComment(this.no);
+				int index;
+				index = CHTTPContextWrapper.IndexOfString<string, string>(nI, " ", 163, '\u0088');
+				if (-1 == index)
+				{
+					return "";
+				}
+
+				index = RequestOptions.FindIndex<string, string>(nI, " ", index + 1, 'ʳ', '˃');
+				if (-1 == index)
+				{
+					return "";
+				}
+
+				return TextCodec3.SubstringFrom(nI, index + 1);
+			}
+			finally
+			{
+				state.IsConfidential = false;
+			}
+		}
+
+		public void EndAllElements()
+		{
+			this.RunAction(3);
+		}
+
+		public void CheckCommand()
+		{
+			this.RunAction(5);
+		}
+
+		public void CloseStreams()
+		{
+			this.RunAction(13);
+		}
+
+		public void CloseCommand()
+		{
+			this.RunAction(20);
+		}
+
+		public void ListCommand()
+		{
+			messageCharset = "";
+			this.nU = "";
+			this.RunAction(19);
+		}
+
+		public void SetInputString(string part)
+		{
+			// An existing local file is protected unless Overwrite is set.
+			if (!state.IsServerSide && StringLengthHelper.J<string>(TargetPath, 826, 793) > 0)
+			{
+				if (new ByteEncoder(TargetPath).b())
+				{
+					throw new PgpException(318, "LocalFile already exists and Overwrite is False.");
+				}
+			}
+
+			SetEnvelopeBody(part);
+			if (partDecoding)
+			{
+				nM = "";
+				this.nU = "";
+				this.RunAction(ActionFetchPartHeaders);
+			}
+
+			try
+			{
+				if (base.GetSignerCertificate() && includeHeaders)
+				{
+					try
+					{
+						if (StringLengthHelper.J<string>(TargetPath, 989, 1022) != 0)
+						{
+							SetLength(0L);
+						}
+					}
+					catch (PgpException ex)
+					{
+						ReportError(ex);
+						Y(ex);
+					}
+
+					this.ExecuteAction(51, part);
+				}
+
+				this.RunAction(ActionFetchMimePart);
+			}
+			finally
+			{
+				base.CloseStreams();
+			}
+		}
+
+		public void AppendCommand()
+		{
+			if (!state.IsServerSide && StringLengthHelper.J<string>(TargetPath, 509, 478) > 0)
+			{
+				if (new ByteEncoder(TargetPath).b())
+				{
+					throw new PgpException(318, "LocalFile already exists and Overwrite is False.");
+				}
+			}
+
+			try
+			{
+				if (base.GetSignerCertificate() && includeHeaders)
+				{
+					try
+					{
+						if (StringLengthHelper.J<string>(TargetPath, 415, 444) != 0)
+						{
+							SetLength(0L);
+						}
+					}
+					catch (PgpException ex)
+					{
+						ReportError(ex);
+						Y(ex);
+					}
+
+					this.RunAction(20);
+				}
+
+				this.RunAction(ActionFetchPart);
+			}
+			finally
+			{
+				base.CloseStreams();
+			}
+		}
+
+		public void ListMailboxes()
+		{
+			this.RunAction(ActionList);
+		}
+
+		public void LsubCommand()
+		{
+			this.RunAction(16);
+		}
+
+		public string ParseDateText(string text)
+		{
+			return (string)(object)DateValue.ParseToLocal(text);
+		}
+
+		public void DeleteMessages()
+		{
+			this.RunAction(ActionMoveMessage);
+		}
+
+		public void NoopCommand()
+		{
+			this.RunAction(1);
+		}
+
+		public void SetFileHashAlgorithm(string newName)
+		{
+			state.ContextName = newName;
+			this.RunAction(8);
+		}
+
+		public void ExpungeAllCommand()
+		{
+			this.RunAction(23);
+		}
+
+		public void SetComment(string criteria)
+		{
+			this.no = criteria != null ? criteria : "";
+			this.RunAction(9);
+		}
+
+		public void FetchHeaders()
+		{
+			this.RunAction(4);
+		}
+
+		public void AddFlags(string flags)
+		{
+			messageFlags = flags;
+			this.RunAction(ActionAddFlags);
+		}
+
+		public void UnsubscribeCommand()
+		{
+			this.RunAction(17);
+		}
+
+		public void SetChunkFlag()
+		{
+			this.RunAction(ActionRemoveFlags);
+		}
+
+		public void SetAutoExpunge()
+		{
+			this.RunAction(ActionUnsubscribe);
+		}
+
+		public void RetrieveTo(BufferedStreamBase stream)
+		{
+			SetLocalStream(stream);
+			if (LocalStream != null)
+			{
+				TargetPath = "";
+			}
+		}
+
+		public void WriteString(string part)
+		{
+			this.ExecuteAction(51, part);
+		}
+
+		public bool IsAutoExpunge()
+		{
+			return auy;
+		}
+
+		public void SendAndAwaitResponse(bool peek)
+		{
+			auy = peek;
+		}
+
+		public string GetSearchCharsetValue()
+		{
+			return this.nv;
+		}
+
+		public void SetSearchText(string identity)
+		{
+			this.nv = identity;
+		}
+
+		public int GetCurrentState()
+		{
+			return this.gF;
+		}
+
+		public void SetStartPosition(long position)
+		{
+			state.CreatedTicks = position;
+		}
+
+		public long GetMessageSizeValue()
+		{
+			return state.CreatedTicks;
+		}
+
+		public void SetEndPosition(long position)
+		{
+			auz = position;
+		}
+
+		public long GetPartSizeValue()
+		{
+			return auz;
+		}
+
+		public void SetFlagItem(string item)
+		{
+			searchCharset = item;
+		}
+
+		public void SetPassword(string value)
+		{
+			searchFilter = value;
+		}
+
+		public void SetText(string command)
+		{
+			rawCommand = command != null ? command : "";
+			if (base.Q && TextCodec3.EqualsIgnoreCase(command, "IDLE"))
+			{
+				this.RunAction(ActionIdleStart);
+			}
+			else
+			{
+				this.RunAction(28);
+			}
+		}
+
+		public string GetLength()
+		{
+			return state.BindingName;
+		}
+
+		public void SetBodyText(string mailbox)
+		{
+			state.BindingName = mailbox != null ? mailbox : "";
+		}
+
+		public string GetSubject()
+		{
+			return state.ManagedUser;
+		}
+
+		public TaggedValue2 GetRecipient(int index)
+		{
+			EnsureRecipientEntry(index);
+			return (TaggedValue2)state.ClientContext.GetItem(index);
+		}
+
+		internal void EnsureRecipientEntry(int index)
+		{
+			if (index < 0 || index >= state.ClientContext.ItemCount())
+			{
+				throw new PgpException(202, "Invalid RecipientIndex.");
+			}
+
+			if (state.ClientContext.GetItem(index) == null)
+			{
+				state.ClientContext.SetItem(new TaggedValue2(), index);
+			}
+		}
+
+		public NamespaceList GetRecipientsGroup()
+		{
+			return state.ClientContext;
+		}
+
+		public string GetFirstHeader()
+		{
+			return LineParser.JoinValues(state.ClientContext, 0);
+		}
+
+		public string GetSecondHeader()
+		{
+			return LineParser.JoinValues(state.ClientContext, 1);
+		}
+
+		public int GetRecipientTotal()
+		{
+			return state.ClientContext.ItemCount();
+		}
+
+		public void ResizeRecipients(int count)
+		{
+			if (count < 0)
+			{
+				return;
+			}
+
+			if (count > state.ClientContext.ItemCount())
+			{
+				for (int index = state.ClientContext.ItemCount(); index < count; index++)
+				{
+					DavLockEntry.AddAndGetIndex<ArrayList, object>(state.ClientContext, new TaggedValue2(), 'Í', 221);
+				}
+			}
+			else
+			{
+				state.ClientContext.TruncateTo(count);
+			}
+		}
+
+		public NamespaceList GetMessageList()
+		{
+			return state.ChannelContext;
+		}
+
+		public int GetMessageLimitCount()
+		{
+			return state.ChannelContext.ItemCount();
+		}
+
+		public NamespaceList GetRecipientList()
+		{
+			return state.ServerContext;
+		}
+
+		public int GetMessageCount()
+		{
+			return state.ServerContext.ItemCount();
+		}
+
+		public NamedValue GetMailbox(int index)
+		{
+			EnsureMailboxEntry(index);
+			return (NamedValue)mailboxes.GetItem(index);
+		}
+
+		internal void EnsureMailboxEntry(int index)
+		{
+			if (index < 0 || index >= mailboxes.ItemCount())
+			{
+				throw new PgpException(202, "Invalid MailboxIndex.");
+			}
+
+			if (mailboxes.GetItem(index) == null)
+			{
+				mailboxes.SetItem(new NamedValue(), index);
+			}
+		}
+
+		public NamespaceList GetMailboxList()
+		{
+			return mailboxes;
+		}
+
+		public int GetMailboxCount()
+		{
+			return mailboxes.ItemCount();
+		}
+
+		public void ResizeMailboxes(int count)
+		{
+			if (count < 0)
+			{
+				return;
+			}
+
+			if (count > mailboxes.ItemCount())
+			{
+				for (int index = mailboxes.ItemCount(); index < count; index++)
+				{
+					DavLockEntry.AddAndGetIndex<ArrayList, object>(mailboxes, new NamedValue(), 'Ζ', 902);
+				}
+			}
+			else
+			{
+				mailboxes.TruncateTo(count);
+			}
+		}
+
+		public int GetRecipientCount()
+		{
+			return GetRemotePort();
+		}
+
+		public void ReconnectAt(int port)
+		{
+			SetRemotePort(port);
+		}
+
+		public string GetGssapiHost()
+		{
+			return (string)(object)GetRemoteHost();
+		}
+
+		public void SetRawCommand(string host)
+		{
+			SetRemoteHost(host);
+		}
+
+		public string GetCharset()
+		{
+			return messageEncoding;
+		}
+
+		public string GetDisplayName()
+		{
+			return messageContentType;
+		}
+
+		public int GetPendingState()
+		{
+			return state.TokenLength;
+		}
+
+		public string GetThreadRoot()
+		{
+			return messageDate;
+		}
+
+		public string GetPartIdentifier()
+		{
+			return state.HostName;
+		}
+
+		public string GetCharsetValue()
+		{
+			return messageFlags;
+		}
+
+		public void SetMessageSet(string flags)
+		{
+			messageFlags = flags != null ? flags : "";
+		}
+
+		public string GetMimeType()
+		{
+			return messageFrom;
+		}
+
+		public NamespaceList GetHeaderList()
+		{
+			return headers;
+		}
+
+		public string GetHeaderText()
+		{
+			return this.BuildHeaderText(false);
+		}
+
+		public void SetHeaderList(string text)
+		{
+			HeaderParser.Parse(headers, text);
+		}
+
+		public string GetUid()
+		{
+			return messageUid;
+		}
+
+		public string GetBodyLiteral()
+		{
+			return messageInReplyTo;
+		}
+
+		public string GetMessageBody()
+		{
+			return messageId;
+		}
+
+		public string GetBodyText()
+		{
+			return messageReplyTo;
+		}
+
+		public string GetUserLabel()
+		{
+			return state.NetworkName;
+		}
+
+		public string GetRawFetchText()
+		{
+			return state.EndpointName;
+		}
+
+		public void SetSearchResults(string messageSet)
+		{
+			// Changing to a different message set drops the encoding of the previous part so a
+			// later decode does not use it.
+			if (messageSet == null || !XmlName.AreEqual<string, string>(messageSet, state.EndpointName, 140, 251))
+			{
+				nM = "";
+				messageEncoding = "";
+			}
+
+			state.EndpointName = messageSet != null ? messageSet : "";
+		}
+
+		public long GetMessageSize()
+		{
+			return messageSize;
+		}
+
+		public string GetMessageSubject()
+		{
+			return state.PackageName;
+		}
+
+		public string GetDataText()
+		{
+			try
+			{
+				if (StringLengthHelper.J<string>(aux, 642, 673) > 0)
+				{
+					return TextCodec3.fh(messageText.r(), this.ResolveCharset(aux)) as string;
+				}
+
+				return ((BufferDefaults)this).M.V(messageText.r()) as string;
+			}
+			catch (Exception ex)
+			{
+				PgpException error = new PgpException(ex);
+				ReportMessage(error.r(), error.C());
+				return TextCodec3.fh(messageText.r(), null) as string;
+			}
+		}
+
+		public void SetDataText(string text)
+		{
+			messageText.Y(((BufferDefaults)this).M.i(text != null ? text : ""));
+			aux = "";
+		}
+
+		public void SetAppendMode(bool value)
+		{
+			partDecoding = value;
+			autoDecodeText = value;
+		}
+
+		public bool IsAppendMode()
+		{
+			return partDecoding;
+		}
+
+		public void SetAutoDecode(bool value)
+		{
+			state.IsDelegated = value;
+		}
+
+		public bool GetIncludeAttachments()
+		{
+			return state.IsDelegated;
+		}
+
+		public bool GetAutoDecodeFlag()
+		{
+			return state.IsServerSide;
+		}
+
+		public void SetOverwrite2(bool value)
+		{
+			state.IsServerSide = value;
+		}
+
+		public string GetFetchOptionsText()
+		{
+			return partId;
+		}
+
+		public void SetEnvelopeBody(string part)
+		{
+			partId = part != null ? part : "";
+		}
+
+		public string GetSearchCharsetText()
+		{
+			return this.nn;
+		}
+
+		public void SetLocalFileName(string password)
+		{
+			this.nn = password != null ? password : "";
+		}
+
+		public int GetExistsCount()
+		{
+			return existsCount;
+		}
+
+		public string GetSortCriteria()
+		{
+			return this.sortCriteria;
+		}
+
+		public void SetSearchCharset(string criteria)
+		{
+			if (criteria == null)
+			{
+				criteria = "";
+			}
+
+			// Strips every outer pair of parentheses so the value is stored bare. "((DATE))"
+			// becomes "DATE".
+			while (TripleDesHelper.MatchStrings<string, string>(criteria, "(", BufferDefaults.V, 286))
+			{
+				int end;
+				end = StringLengthHelper.J<string>(criteria, 583, 612);
+				if (CryptoHelpers.GetCharAt<string>(criteria, end - 1, 986, 1009) == ')')
+				{
+					end--;
+				}
+
+				criteria = TextCodec3.SubstringRange(criteria, 1, end);
+			}
+
+			this.sortCriteria = criteria;
+		}
+
+		public bool IsIdleMode()
+		{
+			return useUid;
+		}
+
+		public string GetNamedItem()
+		{
+			return nw;
+		}
+
+		public void SetUseUid(bool value)
+		{
+			useUid = value;
+		}
+
+		public string GetFlagList()
+		{
+			return nR;
+		}
+
+		public void SetPartId(string user)
+		{
+			nR = user != null ? user : "";
+		}
+
+		protected internal override string DecodeText(byte[] data, int offset, int length)
+		{
+			return ((BufferDefaults)this).M.r(data, offset, length) as string;
+		}
+
+		protected internal override int DI()
+		{
+			return 0;
+		}
+
+		protected internal virtual string ApplySearchFilter(string criteria)
+		{
+			return criteria;
+		}
+
+		protected internal void SetFetchOption(string option)
+		{
+			this.na = option;
+		}
+
+		/// <summary>
+		/// Reads a response line, collecting literal data that follows it.
+		/// </summary>
+		internal override void Flush()
+		{
+			// Reads one response line, and when the line ends in a "{n}" literal marker, reads
+			// exactly n more bytes and appends them. It repeats until a line no longer ends in
+			// "}", so ResponseText ends up holding the whole logical response, with each literal
+			// joined on by CRLF.
+			try
+			{
+				aso.SetSuspended(true);
+				// Body fetches read their literal a line at a time in HandleBody, so here only the
+				// raw line is read and the literal bytes are left on the stream for that loop.
+				if (this.gF == ActionFetchPart || this.gF == ActionFetchMimePart)
+				{
+					base.Flush();
+					return;
+				}
+
+				TextBuilder builder = new TextBuilder();
+				while (true)
+				{
+					base.Flush();
+					builder.Append(ResponseText);
+					if (!Poly1305Mac.EndsWithText<string, string>(ResponseText, "}", ';', '\u0013'))
+					{
+						break;
+					}
+
+					// The byte count sits between the last "{" and the trailing "}". For "* 1
+					// FETCH (BODY[] {42}" the result is 42.
+					int start = StringFinder.J<string, string>(ResponseText, "{", 'ɭ', 620) + 1;
+					int length = KeyStoreEntry.LookupTableIndex<string>(TextCodec3.SubstringRange(ResponseText, start, StringLengthHelper.J<string>(ResponseText, 454, 485) - 1), 'û', 142);
+					builder.Append("\r\n");
+					// The expected literal size is recorded on channel 1 before the read, so the
+					// progress events raised below can report against that total.
+					Buffers[1].U = length;
+					if (length > 0)
+					{
+						// During a message-info fetch, literals such as subjects are not reported
+						// as transfer data, so the channel is neither opened nor closed and no
+						// progress events are raised.
+						if (this.gF != 19)
+						{
+							OpenMime(1);
+						}
+
+						SetHttpPolicy(BufferDefaults.v);
+						object lockObject;
+						HmacMd5.ReleaseResources<object>(lockObject = aqf, 441, 'Ɵ');
+						try
+						{
+							int received = 0;
+							// Loops until exactly length bytes have been consumed. Each pass asks
+							// for only the remaining count, so no bytes of the next response line
+							// are taken.
+							while (received < length)
+							{
+								int remaining = length - received;
+								aso.SetReadSize(remaining);
+								SetSocksEnabled(true);
+								StartSession();
+								if (ReceiveBuffer.j() > 0)
+								{
+									// Takes no more than is still owed and no more than is
+									// buffered. The consumed bytes are then removed from the front
+									// of the receive buffer.
+									int chunk = ClampHelper.d(remaining, ReceiveBuffer.j(), 'ˮ', 711);
+									received += chunk;
+									object segment = ReceiveBuffer.z(0, chunk);
+									ReceiveBuffer.i(0, chunk);
+									if (this.gF != 19)
+									{
+										WriteDebugEvent(1, received, (string)segment);
+									}
+
+									builder.Append(segment as string);
+								}
+							}
+
+							SetSocksEnabled(false);
+						}
+						finally
+						{
+							TimedLockHelper.ExitLock<object>(lockObject, 626, 'ɼ');
+						}
+
+						if (this.gF != 19)
+						{
+							CloseMime(1);
+						}
+
+						// Restores line-based reading once the literal has been fully consumed.
+						aso.SetReadSize(0);
+						SetHttpPolicy(BufferDefaults.apw);
+					}
+				}
+
+				ResponseText = builder.ToText();
+			}
+			finally
+			{
+				aso.SetSuspended(false);
+			}
+		}
+
+		internal static int ParseInt(string text)
+		{
+			try
+			{
+				return KeyStoreEntry.LookupTableIndex<string>(text, '4', 65);
+			}
+			catch (Exception)
+			{
+				return 0;
+			}
+		}
+
+		internal static long ParseLong(string text)
+		{
+			try
+			{
+				return ExponentPart.F<string>(text, 227, 'Õ');
+			}
+			catch (Exception)
+			{
+				return 0L;
+			}
+		}
+
+		/// <summary>
+		/// Looks up a parameter value in a parenthesized name/value list.
+		/// </summary>
+		private string FindParameter(string list, string name)
+		{
+			ResponseTokenizer tokens = new ResponseTokenizer(list, true);
+			while (tokens.i())
+			{
+				string key = tokens.b();
+				if (!tokens.i())
+				{
+					return "";
+				}
+
+				string value = tokens.b();
+				if (TextCodec3.EqualsIgnoreCase(key, name))
+				{
+					return this.DecodeHeaderValue(value);
+				}
+			}
+
+			return "";
+		}
+
+		private string GetSubtype(string text)
+		{
+			object token = null;
+			TextBuilder builder = new TextBuilder();
+			ResponseTokenizer tokens = new ResponseTokenizer(text, true);
+			while (tokens.i() && (!(token is string) || TripleDesHelper.MatchStrings<string, string>((string)token, "(", 266, 313)))
+			{
+				token = tokens.a(false);
+			}
+
+			if (token as string != null)
+			{
+				ResponseTokenizer.r(token as string, 0, builder);
+			}
+
+			return builder.ToText();
+		}
+
+		private void HandleMailboxResponse()
+		{
+			ResponseTokenizer tokens = new ResponseTokenizer(ResponseText);
+			tokens.b();
+			string first = tokens.b();
+			string second = tokens.b();
+			if (TextCodec3.EqualsIgnoreCase(first, "FLAGS"))
+			{
+				// FLAGS lists the flags defined for the mailbox. "n EXISTS" sets the message
+				// count, and "n RECENT" sets the recent count.
+				state.ManagedUser = second;
+			}
+			else if (TextCodec3.EqualsIgnoreCase(second, "EXISTS"))
+			{
+				state.TokenLength = ParseInt(first);
+			}
+			else if (TextCodec3.EqualsIgnoreCase(second, "RECENT"))
+			{
+				existsCount = ParseInt(first);
+			}
+			else if (TextCodec3.EqualsIgnoreCase(first, "OK"))
+			{
+				int start;
+				// UIDVALIDITY is taken from a "[UIDVALIDITY n]" code. The search is
+				// case-insensitive, and it reads up to the closing "]".
+				start = CHTTPContextWrapper.IndexOfString<string, string>(FileServer.ToLowerText<string>(ResponseText, 123, 'w'), "uidvalidity", 89, 'r');
+				if (-1 == start)
+				{
+					return;
+				}
+
+				start += StringLengthHelper.J<string>("uidvalidity", 783, 812);
+				int end;
+				end = RequestOptions.FindIndex<string, string>(ResponseText, "]", start, '˗', 'ʧ');
+				if (-1 == end)
+				{
+					return;
+				}
+
+				nw = TextCodec3.SubstringRange(ResponseText, start, end).Trim();
+			}
+		}
+
+		private void HandleListResponse()
+		{
+			if (this.IsUntaggedStatus())
+			{
+				return;
+			}
+
+			ResponseTokenizer tokens = new ResponseTokenizer(ResponseText);
+			tokens.b();
+			tokens.b();
+			string flags = tokens.b();
+			string delimiter = tokens.b();
+			string name = this.DecodeMailboxName(tokens.b());
+			this.OnMailboxList(name, delimiter, flags);
+		}
+
+		private void SetCharsetAliases(string text)
+		{
+			// The alias list has the form "a=b,c=d". Text without "=" clears it, and entries are
+			// stored flat as name and value pairs.
+			if (TextCodec3.IsNullOrShort(text) || !TripleDesHelper.MatchStrings<string, string>(text, "=", 3, ActionFetchPartHeaders))
+			{
+				this.charsetAliases = null;
+				return;
+			}
+
+			string[] entries = (string[])TextCodec3.H(text, ",", true, false);
+			this.charsetAliases = new string[entries.Length * 2];
+			for (int index = 0; index < entries.Length; index++)
+			{
+				string[] pair = (string[])TextCodec3.H(entries[index], "=", true, false);
+				if (pair.Length == 2 || (pair.Length == 1 && !TextCodec3.IsNullOrShort(pair[0])))
+				{
+					this.charsetAliases[index * 2] = pair[0];
+					this.charsetAliases[index * 2 + 1] = pair.Length > 1 ? pair[1] : "";
+				}
+			}
+		}
+
+		private string GetCharsetAliases()
+		{
+			if (this.charsetAliases == null || this.charsetAliases.Length < 2)
+			{
+				return "";
+			}
+
+			string text = "";
+			for (int index = 0; index < this.charsetAliases.Length - 1; index += 2)
+			{
+				if (StringLengthHelper.J<string>(text, 229, 198) > 0)
+				{
+					text = AtomFeed.ConcatValues<string, string>(text, ",", 101, 92);
+				}
+
+				if (!TextCodec3.IsNullOrShort(this.charsetAliases[index]))
+				{
+					text = AtomFeed.ConcatValues<string, string>(text, this.charsetAliases[index], 690, 651);
+					text = AtomFeed.ConcatValues<string, string>(text, "=", 336, 361);
+					text = AtomFeed.ConcatValues<string, string>(text, this.charsetAliases[index + 1], 844, 885);
+				}
+			}
+
+			return text;
+		}
+
+		private void RaiseFetchMessageInfo(string response)
+		{
+			quietMessageInfo = true;
+			try
+			{
+				this.HandleFetchResponse(response);
+			}
+			finally
+			{
+				quietMessageInfo = false;
+			}
+		}
+
+		private string GetLastFetchResponse()
+		{
+			return state.ServicePrincipal;
+		}
+
+		private string ResolveCharset(string charset)
+		{
+			if (this.charsetAliases == null || this.charsetAliases.Length < 2 || charset == null)
+			{
+				return charset;
+			}
+
+			for (int index = 0; index < this.charsetAliases.Length - 1; index += 2)
+			{
+				if (XmlName.AreEqual<string, string>(charset, charsetAliases[index], 440, 463))
+				{
+					return this.charsetAliases[index + 1];
+				}
+			}
+
+			return charset;
+		}
+
+		private TaggedValue2 ParseAddress(string text)
+		{
+			ResponseTokenizer tokens = new ResponseTokenizer(text, true);
+			string name = this.DecodeHeaderValue(tokens.b());
+			tokens.b();
+			// An IMAP address is (name route mailbox host), so the route is skipped and
+			// mailbox@host is formed.
+			string address = MessageBuilder.M<string, string, string>(tokens.b(), "@", tokens.b(), 559, 'Ɏ');
+			return new TaggedValue2(name, address, "", 0);
+		}
+
+		private string FormatAddressList(string text)
+		{
+			text = this.NilToEmpty(text);
+			if (StringLengthHelper.J<string>(text, 223, 252) <= 0 || XmlName.AreEqual<string, string>(text, "()", 550, 593))
+			{
+				return "";
+			}
+
+			ResponseTokenizer tokens = new ResponseTokenizer(text, true);
+			string address = tokens.a(false);
+			TextBuilder builder = new TextBuilder(this.ParseAddress(address).BuildDisplayValue());
+			while (StringLengthHelper.J<string>(address = tokens.a(false), 190, 157) > 0)
+			{
+				builder.Append(", ").Append(this.ParseAddress(address).BuildDisplayValue());
+			}
+
+			return builder.ToText();
+		}
+
+		private NamespaceList ParseAddressList(string text)
+		{
+			NamespaceList list = new NamespaceList();
+			text = this.NilToEmpty(text);
+			if (StringLengthHelper.J<string>(text, 527, 556) <= 0 || XmlName.AreEqual<string, string>(text, "()", 682, 733))
+			{
+				return list;
+			}
+
+			ResponseTokenizer tokens = new ResponseTokenizer(text, true);
+			string address = tokens.a(false);
+			list.AddItem(this.ParseAddress(address));
+			while (StringLengthHelper.J<string>(address = tokens.a(false), 960, 995) > 0)
+			{
+				list.AddItem(this.ParseAddress(address));
+			}
+
+			return list;
+		}
+
+		private void ParseEnvelope(string text)
+		{
+			ResponseTokenizer tokens = new ResponseTokenizer(text, true);
+			messageDate = this.NilToEmpty(tokens.b());
+			state.PackageName = this.DecodeHeaderValue(tokens.b());
+			messageFrom = this.FormatAddressList(tokens.a(false));
+			state.NetworkName = this.FormatAddressList(tokens.a(false));
+			messageReplyTo = this.FormatAddressList(tokens.a(false));
+			// To, Cc and Bcc recipients are tagged 0, 1 and 2 through SetCount and added to one
+			// recipient list.
+			NamespaceList to = this.ParseAddressList(tokens.a(false));
+			for (int index = 0; index < to.ItemCount(); index++)
+			{
+				TaggedValue2 recipient = (TaggedValue2)to.GetItem(index);
+				recipient.SetCount(0);
+				DavLockEntry.AddAndGetIndex<ArrayList, object>(state.ClientContext, recipient, 'Į', 318);
+			}
+
+			NamespaceList cc = this.ParseAddressList(tokens.a(false));
+			for (int index = 0; index < cc.ItemCount(); index++)
+			{
+				TaggedValue2 recipient = (TaggedValue2)cc.GetItem(index);
+				recipient.SetCount(1);
+				DavLockEntry.AddAndGetIndex<ArrayList, object>(state.ClientContext, recipient, 'z', 106);
+			}
+
+			NamespaceList bcc = this.ParseAddressList(tokens.a(false));
+			for (int index = 0; index < bcc.ItemCount(); index++)
+			{
+				TaggedValue2 recipient = (TaggedValue2)bcc.GetItem(index);
+				recipient.SetCount(2);
+				DavLockEntry.AddAndGetIndex<ArrayList, object>(state.ClientContext, recipient, 'A', 81);
+			}
+
+			messageInReplyTo = this.NilToEmpty(tokens.b());
+			messageId = this.NilToEmpty(tokens.b());
+		}
+
+		private bool IsUntaggedStatus()
+		{
+			return HandleUntaggedStatus("");
+		}
+
+		private bool HandleUntaggedStatus(string expected)
+		{
+			ResponseTokenizer tokens = new ResponseTokenizer(ResponseText);
+			tokens.b();
+			string number = tokens.b();
+			string keyword = tokens.b();
+			if (TextCodec3.EqualsIgnoreCase(keyword, "EXISTS"))
+			{
+				state.TokenLength = ParseInt(number);
+				return true;
+			}
+			else if (TextCodec3.EqualsIgnoreCase(keyword, "RECENT"))
+			{
+				existsCount = ParseInt(number);
+				return true;
+			}
+			else if (TextCodec3.EqualsIgnoreCase(keyword, "EXPUNGE"))
+			{
+				return true;
+			}
+			else if (!TextCodec3.IsNullOrShort(expected))
+			{
+				if (CHTTPContextWrapper.IndexOfString<string, string>(expected, keyword, 641, 'ʪ') >= 0)
+				{
+					return true;
+				}
+			}
+
+			return false;
+		}
+
+		private void ParseBodyStructure(string text)
+		{
+			ResponseTokenizer tokens = new ResponseTokenizer(text, true);
+			HashWriter.ClearArrayList<ArrayList>(state.ServerContext, 275, 368);
+			string token = tokens.a(false);
+			if (TripleDesHelper.MatchStrings<string, string>(token, "(", 46, 29))
+			{
+				string subtype = GetSubtype(text);
+				messageContentType = AtomFeed.ConcatValues<string, string>("multipart/", subtype, 719, 758);
+				// Top-level multipart parts are numbered from 1. Nested parts get dotted ids, such
+				// as "2.1".
+				int index = 1;
+				while (TripleDesHelper.MatchStrings<string, string>(token, "(", 350, 365))
+				{
+					ParseBodyPart(token, NumberBlock.JoinPair<object, object>("", index++, 598, 531), subtype);
+					token = tokens.a(false);
+				}
+			}
+			else
+			{
+				messageContentType = MessageBuilder.M<string, string, string>(token, "/", tokens.b(), 138, 'ë');
+				messageCharset = FindParameter(tokens.b(), "CHARSET");
+				tokens.b();
+				tokens.b();
+				messageEncoding = tokens.b();
+				token = tokens.b();
+				state.ExpiryTicks = messageSize = ParseLong(token);
+			}
+		}
+
+		private void ParseBodyPart(string text, string partNumber, string parentSubtype)
+		{
+			ResponseTokenizer tokens = new ResponseTokenizer(text, true);
+			string token = tokens.a(false);
+			if (TripleDesHelper.MatchStrings<string, string>(token, "(", 58, 9))
+			{
+				string subtype = this.GetSubtype(text);
+				int index = 1;
+				while (TripleDesHelper.MatchStrings<string, string>(token, "(", 1011, 960))
+				{
+					// The prefix is empty only at the top level, where the number is used without
+					// a dot.
+					string prefix = StringLengthHelper.J<string>(partNumber, 709, 742) != 0 ? AtomFeed.ConcatValues<string, string>(partNumber, ".", 911, 950) : partNumber;
+					ParseBodyPart(token, NumberBlock.JoinPair<object, object>(prefix, index++, 634, 575), subtype);
+					token = tokens.a(false);
+				}
+			}
+			else
+			{
+				string contentType = TemplateFormatter.X<object, object, object>(FileServer.ToLowerText<string>(token, 378, 'Ŷ'), '/', FileServer.ToLowerText<string>(tokens.b(), BufferDefaults.r, 'ʲ'), 899, 1020) as string;
+				string parameters = tokens.b();
+				string contentId = NilToEmpty(tokens.b());
+				tokens.b();
+				string encoding = tokens.b();
+				long size = ParseLong(tokens.b());
+				string disposition = "";
+				if (TextCodec3.EqualsIgnoreCase(contentType, "message/rfc822"))
+				{
+					tokens.b();
+					string nested = tokens.a(false);
+					tokens.b();
+					if (tokens.i())
+					{
+						tokens.b();
+					}
+
+					if (tokens.i())
+					{
+						disposition = NilToEmpty(tokens.b());
+					}
+
+					OnMessagePart(partNumber, size, contentType, "", encoding, parameters, parentSubtype, contentId, disposition);
+					if (StringLengthHelper.J<string>(nested, 749, 718) == 0)
+					{
+						return;
+					}
+
+					// A message/rfc822 whose body is a single part has that body numbered as ".1".
+					// A multipart body uses the parent id as its prefix.
+					string nestedPart = StringLengthHelper.J<string>(nested, 711, 740) > 1 && CryptoHelpers.GetCharAt<string>(nested, 1, 171, 128) != CryptoHelpers.GetCharAt<string>("(", 0, 673, 650) ? AtomFeed.ConcatValues<string, string>(partNumber, ".1", 9, 48) : partNumber;
+					ParseBodyPart(nested, nestedPart, "");
+				}
+				else
+				{
+					string parameterList = "";
+					try
+					{
+						parameterList = TextCodec3.SubstringRange(parameters, 1, StringLengthHelper.J<string>(parameters, 1014, 981) - 1);
+					}
+					catch (Exception)
+					{
+					}
+
+					if (TripleDesHelper.MatchStrings<string, string>(contentType, "text/", 238, 221))
+					{
+						tokens.b();
+					}
+
+					if (tokens.i())
+					{
+						tokens.b();
+					}
+
+					if (tokens.i())
+					{
+						disposition = NilToEmpty(tokens.b());
+					}
+
+					string name = FindParameter(parameterList, "NAME");
+					// When the NAME parameter is missing or not wanted, the filename comes from
+					// the disposition. Plain FILENAME is tried first, then the RFC 2231
+					// "FILENAME*".
+					if (!this.useAttachmentNameParam || (StringLengthHelper.J<string>(name, 101, 70) == 0 && StringLengthHelper.J<string>(disposition, 870, 837) > 0))
+					{
+						string fileName = "";
+						bool extended = false;
+						while (true)
+						{
+							ResponseTokenizer dispositionTokens = new ResponseTokenizer(disposition, true);
+							while (dispositionTokens.i() && StringLengthHelper.J<string>(fileName, 397, 430) == 0)
+							{
+								fileName = FindParameter(dispositionTokens.b(), AtomFeed.ConcatValues<string, string>("FILENAME", extended ? "*" : "", 562, 523));
+							}
+
+							if (StringLengthHelper.J<string>(fileName, 928, 899) > 0)
+							{
+								if (extended && state.IsDelegated)
+								{
+									fileName = DecodeExtendedParameter(fileName);
+								}
+
+								break;
+							}
+							else if (extended)
+							{
+								break;
+							}
+
+							extended = true;
+						}
+
+						if (fileName.Length > 0)
+						{
+							name = fileName;
+						}
+					}
+
+					OnMessagePart(partNumber, size, contentType, name, encoding, parameters, parentSubtype, contentId, disposition);
+				}
+			}
+		}
+
+		/// <summary>
+		/// Decodes an RFC 2231 extended parameter value.
+		/// </summary>
+		private string DecodeExtendedParameter(string value)
+		{
+			if (TextCodec3.IsNullOrShort(value))
+			{
+				return value;
+			}
+
+			int first;
+			first = CHTTPContextWrapper.IndexOfString<string, string>(value, "'", 60, '\u0017');
+			int last;
+			last = StringFinder.J<string, string>(value, "'", 'Ϊ', 939);
+			string charset = "";
+			// The form is charset'language'value. The charset comes before the first quote, and
+			// the value follows the last quote.
+			if (first != last && first != -1 && last != -1)
+			{
+				charset = TextCodec3.SubstringRange(value, 0, first);
+				value = TextCodec3.SubstringFrom(value, last + 1);
+			}
+
+			if (TextCodec3.IsNullOrShort(value))
+			{
+				return value;
+			}
+
+			byte[] bytes = TextCodec3.EncodeWithCharset(value, ((BufferDefaults)this).M.i());
+			ByteBuffer3 decoded = new ByteBuffer3();
+			for (int index = 0; index < bytes.Length; ++index)
+			{
+				byte current = bytes[index];
+				// "%XX" becomes one byte. A "%" with fewer than two characters after it is kept as
+				// is.
+				if (current == '%' && index + 2 < bytes.Length)
+				{
+					decoded.u((byte)(TextCodec3.ParseHexLong(((BufferDefaults)this).M.r(bytes, index + 1, 2)) & 255L));
+					index += 2;
+				}
+				else
+				{
+					decoded.u(current);
+				}
+			}
+
+			return TextCodec3.fh(decoded.r(), charset) as string;
+		}
+
+		private void HandleFetch()
+		{
+			this.HandleFetchResponse(ResponseText);
+		}
+
+		private void HandleFetchResponse(string response)
+		{
+			if (this.IsUntaggedStatus())
+			{
+				return;
+			}
+
+			state.ServicePrincipal = response;
+			ResponseTokenizer tokens = new ResponseTokenizer(response);
+			tokens.b();
+			string number = tokens.b();
+			tokens.b();
+			ResponseTokenizer items = new ResponseTokenizer(tokens.a(false), true);
+			if (this.gF != ActionFetchPartHeaders)
+			{
+				// When the fetch items ask for BODY and the reply has none, the reply is ignored
+				// as an unsolicited flag update.
+				if (TripleDesHelper.MatchStrings<string, string>(na, "BODY", 45, 28) && !TripleDesHelper.MatchStrings<string, string>(response, "BODY", 643, 690))
+				{
+					return;
+				}
+
+				this.ParseMessageInfo(number, items);
+			}
+			else
+			{
+				this.ParsePartHeaders(items);
+			}
+		}
+
+		private void ParsePartHeaders(ResponseTokenizer tokens)
+		{
+			string name;
+			while (StringLengthHelper.J<string>(name = tokens.b(), 120, 91) > 0)
+			{
+				string value = tokens.a(false);
+				if (partDecoding && TextCodec3.EqualsIgnoreCase(name, MessageBuilder.M<string, string, string>("BODY[", partId, ".MIME]", 758, 'ʗ')))
+				{
+					HeaderParser parser = new HeaderParser(value);
+					for (int index = 0; index < parser.EntryCount(); ++index)
+					{
+						string headerName = parser.GetNameAt(index);
+						if (TextCodec3.EqualsIgnoreCase(headerName, "Content-Transfer-Encoding"))
+						{
+							nM = parser.GetValueAt(index);
+						}
+						else if (TextCodec3.EqualsIgnoreCase(headerName, "Content-Type"))
+						{
+							NamespaceList parameters = (NamespaceList)(object)Cookie2.ParseCookieHeader(parser.GetValueAt(index));
+							for (int item = 0; item < parameters.ItemCount(); ++item)
+							{
+								Cookie2 parameter = (Cookie2)parameters.GetItem(item);
+								if (parameter.MatchesName("charset"))
+								{
+									this.nU = parameter.GetValue();
+								}
+							}
+						}
+					}
+				}
+			}
+		}
+
+		private void HandleMimeHeaders()
+		{
+			HashWriter.ClearArrayList<ArrayList>(headers, 232, 139);
+			ResponseTokenizer tokens = new ResponseTokenizer(ResponseText);
+			tokens.b();
+			tokens.b();
+			tokens.b();
+			ResponseTokenizer items = new ResponseTokenizer(tokens.a(false), true);
+			string name;
+			while ((name = items.b()).Length > 0)
+			{
+				if (TripleDesHelper.MatchStrings<string, string>(name, "BODY", 457, 506))
+				{
+					string value = items.a(false);
+					this.mimePartHeaders = CHTTPContextWrapper.TrimString<string>(value, '͆', 879);
+					this.ParseHeaders(this.mimePartHeaders);
+					break;
+				}
+			}
+		}
+
+		private void ParseMessageInfo(string number, ResponseTokenizer tokens)
+		{
+			messageUid = number;
+			state.PackageName = "";
+			messageContentType = "";
+			messageEncoding = "";
+			messageInReplyTo = "";
+			messageId = "";
+			messageFlags = "";
+			messageFrom = "";
+			state.NetworkName = "";
+			messageReplyTo = "";
+			messageDate = "";
+			state.HostName = "";
+			messageText = new ByteBuffer3();
+			aux = "";
+			auw = "";
+			threadId = "";
+			messageLabels = "";
+			HashWriter.ClearArrayList<ArrayList>(headers, 754, 657);
+			messageSize = 0L;
+			state.ClientContext = new NamespaceList();
+			string name;
+			while (StringLengthHelper.J<string>(name = tokens.b(), 992, 963) > 0)
+			{
+				string value = tokens.a(false);
+				if (TextCodec3.EqualsIgnoreCase(name, "UID"))
+				{
+					messageUid = value;
+				}
+				else if (TextCodec3.EqualsIgnoreCase(name, "FLAGS"))
+				{
+					messageFlags = NilToEmpty(value);
+				}
+				else if (TextCodec3.EqualsIgnoreCase(name, "INTERNALDATE"))
+				{
+					state.HostName = NilToEmpty(value);
+				}
+				else if (TextCodec3.EqualsIgnoreCase(name, "RFC822.SIZE"))
+				{
+					state.ExpiryTicks = messageSize = ParseLong(value);
+				}
+				else if (TextCodec3.EqualsIgnoreCase(name, "ENVELOPE"))
+				{
+					this.ParseEnvelope(value);
+				}
+				else if (TextCodec3.EqualsIgnoreCase(name, "BODY") || TextCodec3.EqualsIgnoreCase(name, "BODYSTRUCTURE"))
+				{
+					ParseBodyStructure(value);
+				}
+				else if (TextCodec3.EqualsIgnoreCase(name, "X-GM-THRID"))
+				{
+					threadId = NilToEmpty(value);
+				}
+				else if (TextCodec3.EqualsIgnoreCase(name, "X-GM-MSGID"))
+				{
+					auw = NilToEmpty(value);
+				}
+				else if (TextCodec3.EqualsIgnoreCase(name, "X-GM-LABELS"))
+				{
+					messageLabels = this.DecodeMailboxName(NilToEmpty(value));
+				}
+			}
+
+			OnMessageInfo(messageUid, state.PackageName, messageDate, messageFrom, messageFlags, messageSize, auw, threadId, messageLabels);
+		}
+
+		private void HandleHeaders()
+		{
+			if (this.IsUntaggedStatus())
+			{
+				return;
+			}
+
+			HashWriter.ClearArrayList<ArrayList>(headers, 476, 447);
+			ResponseTokenizer tokens = new ResponseTokenizer(ResponseText);
+			tokens.b();
+			tokens.b();
+			tokens.b();
+			tokens = new ResponseTokenizer(tokens.a(false), true);
+			string name;
+			while ((name = tokens.b().ToUpper()).Length > 0)
+			{
+				string value = tokens.a(false);
+				if (XmlName.AreEqual<string, string>(name, "UID", 887, qO))
+				{
+					messageUid = value;
+				}
+				else if (TripleDesHelper.MatchStrings<string, string>(name, "BODY", 994, 977) || TripleDesHelper.MatchStrings<string, string>(name, "RFC822", 689, 642))
+				{
+					this.ParseHeaders(CHTTPContextWrapper.TrimString<string>(value, 'ʣ', 650));
+				}
+			}
+		}
+
+		private void ParseHeaders(string text)
+		{
+			int written = 0;
+			if (includeHeaders && base.GetSignerCertificate())
+			{
+				// The announced size is the header text plus the final CRLF pair.
+				Buffers[1].U = StringLengthHelper.J<string>(text, 958, 925) + 4;
+				OpenMime(1);
+			}
+
+			string trimmed = TextCodec3.TrimLastLineBreak(text) as string;
+			string[] lines = (string[])TextCodec3.SplitString(trimmed, "\r\n");
+			for (int index = 0; index < lines.Length; ++index)
+			{
+				if (includeHeaders && base.GetSignerCertificate())
+				{
+					try
+					{
+						t(TextCodec3.EncodeWithCharset(lines[index], ((BufferDefaults)this).M.i()), BufferDefaults.apw);
+					}
+					catch (PgpException ex)
+					{
+						ReportError(ex);
+						Y(ex);
+					}
+
+					written += StringLengthHelper.J<string>(lines[index], 829, 798) + 2;
+					WriteDebugEvent(1, written, AtomFeed.ConcatValues<string, string>(lines[index], "\r\n", 598, 623));
+				}
+
+				string name = "";
+				string value = lines[index];
+				// A line that starts with whitespace is a folded continuation, so it keeps an
+				// empty name and is appended to the previous header.
+				if (!CharClassifier.j(CryptoHelpers.GetCharAt<string>(lines[index], 0, 868, 847), '̟', 871))
+				{
+					int colon = CHTTPContextWrapper.IndexOfString<string, string>(lines[index], ":", 315, 'Đ');
+					if (colon > 0)
+					{
+						name = TextCodec3.SubstringRange(value, 0, colon);
+						value = TextCodec3.SubstringFrom(value, colon + 1);
+					}
+					else if (colon == 0 && ignoreEmptyHeaderFields)
+					{
+						name = CHTTPContextWrapper.TrimString<string>(TextCodec3.SubstringFrom(value, colon + 1), '̢', 779);
+						value = "";
+					}
+				}
+
+				string decoded = DecodeHeaderValue(value);
+				AddHeader(name, decoded, XmlName.AreEqual<string, string>(decoded, CHTTPContextWrapper.TrimString<string>(value, 'ϣ', 970), 789, 866));
+			}
+
+			if (includeHeaders && base.GetSignerCertificate())
+			{
+				try
+				{
+					t(BufferDefaults.v, BufferDefaults.apw);
+				}
+				catch (PgpException ex)
+				{
+					ReportError(ex);
+					Y(ex);
+				}
+
+				written += 2;
+				WriteDebugEvent(1, written, "\r\n");
+				CloseMime(1);
+			}
+		}
+
+		private byte[] DecodeContent(int operation, string text)
+		{
+			if (operation == 1)
+			{
+				return TextCodec3.DecodeBase64Text(text);
+			}
+
+			base.v.SetActive(false);
+			base.v.SetResultBytes(((BufferDefaults)this).M.i(text));
+			base.v.SetOperation(operation);
+			try
+			{
+				base.v.IsFlagSet();
+			}
+			catch (PgpException)
+			{
+				return BufferDefaults.v;
+			}
+
+			return (byte[])base.v.GetLevel();
+		}
+
+		private void WriteDecodedChunk(string text, int position)
+		{
+			byte[] data = null;
+			bool appendLineBreak = true;
+			try
+			{
+				string encoding = "";
+				if (partDecoding)
+				{
+					if (this.gF == ActionFetchPart)
+					{
+						if (autoDecodeText)
+						{
+							encoding = messageEncoding;
+						}
+					}
+					else
+					{
+						encoding = nM;
+					}
+				}
+
+				if (encoding != null && StringLengthHelper.J<string>(encoding, 669, BufferDefaults.r) > 0)
+				{
+					if (TextCodec3.EqualsIgnoreCase(encoding, "quoted-printable"))
+					{
+						data = DecodeContent(2, text);
+						// A quoted-printable line ending in "=" is a soft break, so no CRLF is
+						// restored after it.
+						appendLineBreak = !Poly1305Mac.EndsWithText<string, string>(text, "=", '9', '\u0011');
+					}
+					else if (TextCodec3.EqualsIgnoreCase(encoding, "base64"))
+					{
+						data = DecodeContent(1, text);
+						// Base64 line breaks are not part of the data.
+						appendLineBreak = false;
+					}
+					else if (!TextCodec3.EqualsIgnoreCase(encoding, "7bit") && !TextCodec3.EqualsIgnoreCase(encoding, "8bit") && !TextCodec3.EqualsIgnoreCase(encoding, "binary"))
+					{
+						ReportMessage(ErrorProtocol, MessageBuilder.M<string, string, string>("Unknown content encoding \"", encoding, "\".", 90, ';'));
+					}
+				}
+			}
+			catch (PgpException ex)
+			{
+				Y(ex);
+				ReportError(ex);
+				return;
+			}
+
+			if (data == null)
+			{
+				data = ((BufferDefaults)this).M.i(text);
+			}
+
+			if (appendLineBreak)
+			{
+				byte[] extended = new byte[data.Length + 2];
+				ArrayCopier.F(data, 0, extended, 0, data.Length);
+				ArrayCopier.F(BufferDefaults.apw, 0, extended, data.Length, 2);
+				data = extended;
+				text = AtomFeed.ConcatValues<string, string>(text, "\r\n", 410, 419);
+			}
+
+			if (base.GetSignerCertificate())
+			{
+				try
+				{
+					t(data, BufferDefaults.v);
+				}
+				catch (PgpException ex)
+				{
+					ReportError(ex);
+					Y(ex);
+				}
+			}
+			else
+			{
+				this.messageText.V(data);
+			}
+
+			this.WriteDebugEvent(1, position, text);
+		}
+
+		private void HandleBody()
+		{
+			if (this.IsUntaggedStatus())
+			{
+				return;
+			}
+
+			int total = -1;
+			int received = 0;
+			if (Poly1305Mac.EndsWithText<string, string>(ResponseText, "}", '®', '\u0086'))
+			{
+				total = KeyStoreEntry.LookupTableIndex<string>(TextCodec3.SubstringRange(ResponseText, StringFinder.J<string, string>(ResponseText, "{", '¶', 183) + 1, StringLengthHelper.J<string>(ResponseText, 234, 201) - 1), 'È', 189);
+			}
+			else
+			{
+				// With no literal, the body is a quoted string inside the reply. The quotes and
+				// parentheses are counted so the last token is taken only when the parentheses are
+				// balanced and the token was quoted.
+				int depth = 0;
+				bool quoted = false;
+				for (int index = 0; index < StringLengthHelper.J<string>(ResponseText, 77, 110); ++index)
+				{
+					char current = CryptoHelpers.GetCharAt<string>(ResponseText, index, 461, 486);
+					if (current == '"')
+					{
+						quoted = !quoted;
+					}
+					else if (quoted && current == '\\')
+					{
+						index++;
+					}
+					else if (current == '(')
+					{
+						depth++;
+					}
+					else if (current == ')')
+					{
+						depth--;
+					}
+				}
+
+				ResponseTokenizer tokens = new ResponseTokenizer(ResponseText);
+				string last = tokens.r();
+				if (depth == 0)
+				{
+					if (TextCodec3.IsNullOrShort(last))
+					{
+						return;
+					}
+
+					int position = StringFinder.J<string, string>(ResponseText, last, '_', 94);
+					if (position > 0 && CryptoHelpers.GetCharAt<string>(ResponseText, position - 1, 681, 642) == '"')
+					{
+						ResponseText = last;
+					}
+					else
+					{
+						return;
+					}
+				}
+			}
+
+			this.messageText = new ByteBuffer3();
+			if (base.GetSignerCertificate() && !includeHeaders)
+			{
+				try
+				{
+					if (StringLengthHelper.J<string>(TargetPath, 260, 295) != 0)
+					{
+						SetLength(0L);
+					}
+				}
+				catch (PgpException ex)
+				{
+					ReportError(ex);
+					Y(ex);
+				}
+			}
+
+			Buffers[1].U = total;
+			OpenMime(1);
+			if (total < 0)
+			{
+				this.WriteDecodedChunk(ResponseText, received);
+			}
+			else
+			{
+				while (received < total)
+				{
+					Flush();
+					// The last line may go past the literal's length, such as a trailing ")", so
+					// it is cut to the remaining byte count. The CRLF removed by line reading
+					// counts toward the received total.
+					if (received + StringLengthHelper.J<string>(ResponseText, 900, 935) > total)
+					{
+						ResponseText = TextCodec3.SubstringRange(ResponseText, 0, total - received);
+					}
+
+					received += StringLengthHelper.J<string>(ResponseText, 839, 868) + 2;
+					WriteDecodedChunk(ResponseText, received);
+				}
+			}
+
+			CloseMime(1);
+			// Text decoding later uses the message charset for full-body fetches and the part's
+			// own charset for decoded part fetches.
+			if (this.gF == ActionFetchPart && StringLengthHelper.J<string>(messageCharset, 146, 177) > 0)
+			{
+				aux = messageCharset;
+			}
+			else if (partDecoding && this.nU.Length > 0)
+			{
+				aux = this.nU;
+			}
+			else
+			{
+				aux = "";
+			}
+		}
+
+		private void HandleAclResponse()
+		{
+			if (this.IsUntaggedStatus())
+			{
+				return;
+			}
+
+			ResponseTokenizer tokens = new ResponseTokenizer(ResponseText);
+			tokens.b();
+			tokens.b();
+			string mailbox = this.DecodeMailboxName(tokens.b());
+			while (tokens.i())
+			{
+				string identifier = tokens.b();
+				string rights = tokens.b();
+				this.OnRawLine(mailbox, identifier, rights);
+			}
+		}
+
+		/// <summary>
+		/// Sends a continuation line and optionally checks for a tagged OK.
+		/// </summary>
+		private void SendLine(string line, bool checkResult)
+		{
+			// Any non-empty continuation line is masked in the log because it carries
+			// authentication data.
+			this.WriteLog(0, line.Length > 0 ? "********" : line);
+			this.SendCommand(line, "\r\n");
+			this.WriteLog(1, ResponseText);
+			// The tag checked here comes from the counter, so it matches the last command sent by
+			// ExecuteCommand.
+			if (checkResult && !TripleDesHelper.MatchStrings<string, string>(ResponseText, NumberBlock.JoinPair<object, object>(state.ContextFlags, " OK ", 196, 129), 14, 61))
+			{
+				throw new PgpException(311, "IMAP protocol error. " + ResponseText + ".");
+			}
+		}
+
+		/// <summary>
+		/// Sends a tagged command and processes the responses until the tagged result.
+		/// </summary>
+		private void ExecuteCommand(string command, string argument1, string argument2, string literal, bool awaitResponse)
+		{
+			// Each command gets a fresh tag from the incremented counter in ContextFlags. The
+			// server's tagged reply must start with this tag, and SendLine checks against the same
+			// counter.
+			TextBuilder builder = new TextBuilder();
+			int tagNumber = state.ContextFlags + 1;
+			state.ContextFlags = tagNumber;
+			string tag = TextCodec3.FormatIntHex(tagNumber);
+			builder.Append(tag).Append(' ');
+			builder.Append(command);
+			if (argument1 != null)
+			{
+				// An empty argument is sent as the quoted empty string "" so the server still sees
+				// the argument.
+				builder.Append(" ").Append(StringLengthHelper.J<string>(argument1, 1018, 985) > 0 ? argument1 : "\"\"");
+			}
+
+			if (argument2 != null)
+			{
+				builder.Append(" ").Append(StringLengthHelper.J<string>(argument2, 742, 709) > 0 ? argument2 : "\"\"");
+			}
+
+			// A literal is announced as {byteCount}. The count is taken from the encoded bytes
+			// rather than from the character count, because the server reads exactly that many
+			// bytes.
+			if (literal != null)
+			{
+				int length = ((BufferDefaults)this).M.i(literal).Length;
+				builder.Append(" {").Append((object)length).Append("}");
+			}
+
+			string text = builder.ToText();
+			string logText = text;
+			// Keeps the password and the authentication payload out of the log.
+			if (argument2 != null && command == "LOGIN")
+			{
+				logText = tag + " LOGIN " + argument1 + " ********";
+			}
+			else if (argument1 != null && command.StartsWith("AUTHENTICATE ", StringComparison.Ordinal))
+			{
+				logText = tag + " " + command + " ********";
+			}
+
+			this.WriteLog(0, logText);
+			base.SetText(AtomFeed.ConcatValues<string, string>(text, "\r\n", 758, 719));
+			// When a literal is present, the first line read here is expected to be the server's
+			// "+" continuation. The literal is sent only after that line arrives.
+			if (awaitResponse)
+			{
+				this.Flush();
+			}
+
+			if (literal != null)
+			{
+				this.WriteLog(1, ResponseText);
+				this.WriteLog(0, literal);
+				base.SetText(literal);
+				this.SendBytes2(BufferDefaults.apw);
+			}
+
+			while (awaitResponse)
+			{
+				this.WriteLog(1, ResponseText);
+				if (TripleDesHelper.MatchStrings<string, string>(ResponseText, "*", 794, 809))
+				{
+					// While ApplySort has set ServerPort to ActionSort, untagged lines are read as
+					// SORT results. For a search, the raw line is stored; otherwise "* SORT 3 1 2"
+					// becomes the message set "3,1,2".
+					if (state.ServerPort == ActionSort)
+					{
+						if (this.gF == 9)
+						{
+							nI = ResponseText;
+						}
+						else
+						{
+							this.SetSearchResults(TripleDesHelper.MatchStrings<string, string>(ResponseText, "* SORT ", 109, 94) ? AlgorithmIdentifierCodec.ReplaceInText<string>(TextCodec3.SubstringFrom(ResponseText, 7), ' ', ',', 270, 372) : "");
+						}
+					}
+					else
+					{
+						switch (this.gF)
+						{
+							case 1:
+							case 4:
+							case 5:
+							case 52:
+							{
+								this.HandleMailboxResponse();
+								break;
+							}
+
+							case 9:
+							{
+								// Inside the search action, ServerPort 29 marks the follow-up
+								// FETCH per message, so its untagged lines are message info rather
+								// than search results.
+								if (state.ServerPort == 29)
+								{
+									this.HandleFetch();
+								}
+								else if (!HandleUntaggedStatus("FETCH"))
+								{
+									nI = ResponseText;
+								}
+
+								break;
+							}
+
+							case 15:
+							case 16:
+							{
+								HandleListResponse();
+								break;
+							}
+
+							case 19:
+							case 50:
+							{
+								this.HandleFetch();
+								break;
+							}
+
+							case 20:
+							{
+								this.HandleHeaders();
+								break;
+							}
+
+							case 21:
+							case 22:
+							{
+								HandleBody();
+								break;
+							}
+
+							case 31:
+							{
+								this.HandleAclResponse();
+								break;
+							}
+
+							case 51:
+							{
+								HandleMimeHeaders();
+								break;
+							}
+
+							case 54:
+							{
+								state.KeyName = ResponseText;
+								break;
+							}
+						}
+					}
+				}
+				else if (TripleDesHelper.MatchStrings<string, string>(ResponseText, "+", 521, 570))
+				{
+					// During connect, a "+" continuation hands control back to the authentication
+					// step, which sends the next SASL line itself.
+					if (this.gF == 2)
+					{
+						return;
+					}
+				}
+				else if (TripleDesHelper.MatchStrings<string, string>(ResponseText, tag, 148, 167))
+				{
+					// The command succeeds only on a tagged OK. A tagged NO or BAD is thrown with
+					// the server's text.
+					if (ResponseText.StartsWith(AtomFeed.ConcatValues<string, string>(tag, " OK ", 17, 40)))
+					{
+						return;
+					}
+
+					throw new PgpException(311, "IMAP protocol error. " + ResponseText + ".");
+				}
+
+				// Untagged lines and continuations not handled above are skipped, and the next
+				// line is read.
+				this.Flush();
+			}
+		}
+
+		private void ExecuteCommand(string command)
+		{
+			this.ExecuteCommand(command, null, null, null);
+		}
+
+		private void ExecuteCommand(string command, string argument1)
+		{
+			this.ExecuteCommand(command, argument1, null, null);
+		}
+
+		private void ExecuteCommand(string command, string argument1, string argument2)
+		{
+			this.ExecuteCommand(command, argument1, argument2, null);
+		}
+
+		private void ExecuteCommand(string command, string argument1, string argument2, string literal)
+		{
+			this.ExecuteCommand(command, argument1, argument2, literal, true);
+		}
+
+		internal void RequireMailboxSelected()
+		{
+			if (!this.mailboxSelected)
+			{
+				throw new PgpException(314, "Please select a mailbox first.");
+			}
+		}
+
+		private void RequireMessageSet()
+		{
+			this.ApplySort();
+			if (StringLengthHelper.J<string>(state.EndpointName, 924, 959) == 0)
+			{
+				throw new PgpException(315, "MessageSet cannot be empty for this Action.");
+			}
+		}
+
+		private string WrapInParens(string text)
+		{
+			if (TripleDesHelper.MatchStrings<string, string>(text, "(", 538, 553))
+			{
+				return text;
+			}
+
+			return MessageBuilder.M<string, string, string>("(", text, ")", 56, 'Y');
+		}
+
+		private string GetFetchItems()
+		{
+			if (!state.IsMutual)
+			{
+				return na;
+			}
+			else if (CHTTPContextWrapper.IndexOfString<string, string>(na, "UID", 769, '̪') != -1)
+			{
+				return na;
+			}
+
+			string items = this.na;
+			// UID is added inside the parenthesized item list. "(FLAGS)" becomes "(FLAGS UID)".
+			if (Poly1305Mac.EndsWithText<string, string>(items, ")", '\u0087', '¯'))
+			{
+				items = TextCodec3.SubstringRange(items, 0, StringLengthHelper.J<string>(items, 56, ActionDeleteMessage) - 1);
+			}
+
+			return items + " UID)";
+		}
+
+		public bool IsIdleState()
+		{
+			return this.gF == 0;
+		}
+
+		public void RunAction(int action)
+		{
+			this.PerformAction(action);
+		}
+
+		internal override void OverrideProtocolVersion()
+		{
+			base.PO = 3;
+		}
+
+		private void PerformAction(int action)
+		{
+			this.ExecuteAction(action, "");
+		}
+
+		/// <summary>
+		/// Performs an IMAP action.
+		/// </summary>
+		private void ExecuteAction(int action, string part)
+		{
+			// Action 0 closes the connection directly, without the busy check.
+			if (action == 0)
+			{
+				this.Close();
+				return;
+			}
+
+			object lockObject;
+			HmacMd5.ReleaseResources<object>(lockObject = aqf, 924, 'κ');
+			try
+			{
+				// Only one action may run at a time. The one exception is an IDLE raised by a raw
+				// command, which any new action ends.
+				if (this.gF != 0 && action != 0 && this.gF != ActionIdleStart)
+				{
+					throw new PgpException(312, "Busy performing current action.");
+				}
+
+				// While a raw IDLE is active, any action just sends DONE to end the IDLE and
+				// returns. The requested action itself does not run.
+				if (this.gF == ActionIdleStart)
+				{
+					base.SetText("DONE\r\n");
+					this.WriteLog(0, "DONE");
+					return;
+				}
+
+				base.ReadOutputBytes();
+				// Every action other than connect and logout connects first if needed. The
+				// recursive call runs and completes before gF is set, so it does not trip the busy
+				// check.
+				if (!IsConnected2() && action != 2 && action != 3)
+				{
+					this.PerformAction(2);
+				}
+
+				this.gF = action;
+				// Clears the response-routing marker so leftover SORT or search-fetch routing does
+				// not carry into this action.
+				state.ServerPort = 0;
+			}
+			finally
+			{
+				TimedLockHelper.ExitLock<object>(lockObject, 89, 'W');
+			}
+
+			try
+			{
+				switch (action)
+				{
+					case 1:
+					{
+						this.ExecuteCommand("NOOP");
+						break;
+					}
+
+					case 52:
+					{
+						// The raw IDLE has no time limit. The timeout is set to zero and then
+						// restored in finally, along with the thread that was released.
+						int timeout = ((CodecBase)this).IsConnected();
+						SetTimeout(0);
+						object idleThread = ((CodecBase)this).v;
+						ReleaseConnection();
+						try
+						{
+							this.ExecuteCommand("IDLE");
+						}
+						finally
+						{
+							SetTimeout(timeout);
+							V(idleThread as Thread);
+						}
+
+						break;
+					}
+
+					case 2:
+					{
+						if (!IsConnected2())
+						{
+							this.WriteLog(2, "Connecting to IMAP server.");
+							this.mailboxSelected = false;
+							ReceiveAll();
+							bool greetingRead = false;
+							int security = GetConnectionState();
+							// Mode 0 on port 143 is upgraded to STARTTLS, because plain 143 does
+							// not begin with TLS. Mode 0 on any other port starts TLS right away.
+							if (security == 0 && GetRemotePort() == DefaultPort)
+							{
+								security = 2;
+							}
+
+							switch (security)
+							{
+								case 0:
+								{
+									StartSslDefault();
+									break;
+								}
+
+								case 2:
+								{
+									// With STARTTLS the greeting must be read before the command
+									// is sent, and the handshake starts only after the server
+									// agrees.
+									Flush();
+									greetingRead = true;
+									this.WriteLog(1, ResponseText);
+									this.ExecuteCommand("STARTTLS");
+									StartSslDefault();
+									break;
+								}
+
+								case 1:
+								{
+									StartSslDefault();
+									break;
+								}
+
+								case 3:
+								{
+									break;
+								}
+							}
+
+							if (!greetingRead)
+							{
+								Flush();
+								this.WriteLog(1, ResponseText);
+							}
+						}
+
+						switch (base.Status)
+						{
+							case 0:
+							{
+								this.ExecuteCommand("LOGIN", ResponseTokenizer.Y(nR, true), ResponseTokenizer.Y(this.nn, false));
+								break;
+							}
+
+							case 1:
+							{
+								this.ExecuteCommand("AUTHENTICATE CRAM-MD5");
+								// The CRAM-MD5 challenge is the text after the first space of the
+								// "+ challenge" line.
+								string challenge = TextCodec3.SubstringFrom(ResponseText, CHTTPContextWrapper.IndexOfString<string, string>(ResponseText, " ", 63, '\u0014') + 1);
+								string response = TextCodec3.DecodeAsciiOrLatin1(L(TextCodec3.EncodeDefault(challenge), nR, this.nn));
+								this.SendLine(response, true);
+								break;
+							}
+
+							case 2:
+							{
+								this.ExecuteCommand("AUTHENTICATE NTLM");
+								this.SendLine(A("NTLM", nR, this.nn, GetRemoteHost(), ""), false);
+								// NTLM takes two legs: the first is sent, then the server's
+								// challenge, taken from after the first space, feeds the second.
+								this.SendLine(A("NTLM", nR, this.nn, GetRemoteHost(), TextCodec3.SubstringFrom(ResponseText, CHTTPContextWrapper.IndexOfString<string, string>(ResponseText, " ", 141, '¦'))), true);
+								break;
+							}
+
+							case 3:
+							case 4:
+							{
+								this.ExecuteCommand("AUTHENTICATE PLAIN");
+								NullSeparatedAuthenticator plain = new NullSeparatedAuthenticator();
+								plain.SetMode(1);
+								this.SendLine(plain.BuildAuthorization(nR, this.nn, this.nv), true);
+								break;
+							}
+
+							case 7:
+							{
+								BearerAuthenticator bearer = new BearerAuthenticator();
+								bearer.SetMode(1);
+								this.ExecuteCommand("AUTHENTICATE XOAUTH2", bearer.BuildAuthorization(nR, this.nn, this.nv));
+								// On failure, XOAUTH2 answers with a "+" line that carries a
+								// base64 error. An empty line must be sent to end the exchange
+								// before the error is thrown.
+								if (TripleDesHelper.MatchStrings<string, string>(ResponseText, "+ ", 100, 87))
+								{
+									string error = TextCodec3.SubstringFrom(ResponseText, 2);
+									error = CHTTPContextWrapper.TrimString<string>(error, 'ʘ', 689);
+									error = TextCodec3.DecodeAsciiOrLatin1(TextCodec3.DecodeBase64Text(error));
+									this.SendLine("\r\n", false);
+									throw new PgpException(311, MessageBuilder.M<string, string, string>("IMAP protocol error.  Invalid SASL XOAUTH2 credentials. ", error, ".", 572, 'ɝ'));
+								}
+
+								break;
+							}
+
+							case 5:
+							{
+								DigestAuthenticator2 digest = new DigestAuthenticator2();
+								digest.SetMode(1);
+								digest.SetDigestUri(AtomFeed.ConcatValues<string, string>("imap/", GetGssapiHost(), 719, 758));
+								this.ExecuteCommand("AUTHENTICATE DIGEST-MD5");
+								digest.ProcessChallenge(TextCodec3.SubstringFrom(ResponseText, CHTTPContextWrapper.IndexOfString<string, string>(ResponseText, " ", 275, 'ĸ') + 1));
+								string response = digest.BuildAuthorization(nR, this.nn, this.nv);
+								this.SendLine(MessageBuilder.M<string, string, string>(response, "\r\n", "", 426, 'ǈ'), false);
+								// DIGEST-MD5 sends an empty final response to the server's rspauth
+								// step before the tagged OK arrives.
+								this.SendLine("", true);
+								break;
+							}
+
+							case 6:
+							{
+								this.ExecuteCommand("AUTHENTICATE GSSAPI");
+								string servicePrincipal = GetKerberosSpn() as string;
+								// With no Kerberos SPN set, "IMAP4/" followed by the host is used.
+								if (servicePrincipal == null || StringLengthHelper.J<string>(servicePrincipal, 899, 928) == 0)
+								{
+									servicePrincipal = AtomFeed.ConcatValues<string, string>("IMAP4/", GetRemoteHost(), 539, 546);
+								}
+
+								this.SendLine(A("Kerberos", nR, this.nn, servicePrincipal, ""), false);
+								this.SendLine(C(TextCodec3.SubstringFrom(ResponseText, CHTTPContextWrapper.IndexOfString<string, string>(ResponseText, " ", 1018, 'ϑ') + 1), nR), true);
+								break;
+							}
+						}
+
+						break;
+					}
+
+					case 3:
+					{
+						if (IsConnected2())
+						{
+							this.ExecuteCommand("LOGOUT");
+							this.WriteLog(2, "Forcing disconnection from IMAP server.");
+							SetConnection(false);
+						}
+
+						break;
+					}
+
+					case 4:
+					{
+						// Mailbox counters are cleared before SELECT so untagged FLAGS, EXISTS,
+						// RECENT and UIDVALIDITY lines fill them in fresh.
+						state.ManagedUser = "";
+						existsCount = 0;
+						state.TokenLength = 0;
+						nw = "";
+						this.ExecuteCommand("SELECT", this.EncodeMailboxName(state.BindingName));
+						mailboxSelected = true;
+						break;
+					}
+
+					case 5:
+					{
+						state.ManagedUser = "";
+						existsCount = 0;
+						state.TokenLength = 0;
+						this.ExecuteCommand("EXAMINE", this.EncodeMailboxName(state.BindingName));
+						mailboxSelected = true;
+						break;
+					}
+
+					case 6:
+					{
+						this.ExecuteCommand("CREATE", this.EncodeMailboxName(state.BindingName));
+						break;
+					}
+
+					case 7:
+					{
+						this.ExecuteCommand("DELETE", this.EncodeMailboxName(state.BindingName));
+						break;
+					}
+
+					case 8:
+					{
+						this.ExecuteCommand("RENAME", this.EncodeMailboxName(state.BindingName), this.EncodeMailboxName(state.ContextName));
+						break;
+					}
+
+					case 9:
+					{
+						this.RequireMailboxSelected();
+						nI = "";
+						HashWriter.ClearArrayList<ArrayList>(state.ChannelContext, 697, 730);
+						string command = "";
+						string criteria = this.no;
+						// When sort criteria are set, the search becomes SORT, which needs a
+						// charset. UTF-8 is the default, and an empty criteria string becomes
+						// "ALL".
+						if (StringLengthHelper.J<string>(this.sortCriteria, 953, 922) > 0)
+						{
+							string charset = GetEncoding();
+							if (StringLengthHelper.J<string>(charset, 808, 779) == 0)
+							{
+								charset = "UTF-8";
+							}
+
+							command = ErrorCodes3.JoinStrings<string, string, string, string>("SORT (", this.sortCriteria, ") ", charset, 695, 722);
+							if (StringLengthHelper.J<string>(criteria, 675, 640) == 0)
+							{
+								criteria = "ALL";
+							}
+						}
+						else
+						{
+							command = "SEARCH";
+							criteria = ApplySearchFilter(criteria);
+						}
+
+						if (this.useUid || state.IsMutual)
+						{
+							command = AtomFeed.ConcatValues<string, string>("UID ", command, 196, 253);
+						}
+
+						this.ExecuteCommand(command, criteria);
+						// With FetchAfterSearch off, only message numbers are reported. All
+						// per-message fields are blanked so stale data from an earlier fetch is
+						// not read with them.
+						if (state.IsConfidential)
+						{
+							this.messageLabels = this.threadId = this.auw = state.HostName = this.messageDate = this.messageReplyTo = state.NetworkName = this.messageFrom = this.messageFlags = this.messageId = this.messageInReplyTo = this.messageUid = this.messageEncoding = this.messageContentType = state.PackageName = "";
+							SetDataText("");
+							messageSize = 0L;
+							HashWriter.ClearArrayList<ArrayList>(headers, 807, 836);
+							HashWriter.ClearArrayList<ArrayList>(state.ClientContext, 252, 159);
+							ResponseTokenizer tokens = new ResponseTokenizer(nI);
+							// The first two tokens of "* SEARCH n n ..." are skipped, leaving only
+							// the numbers.
+							tokens.b();
+							tokens.b();
+							string number;
+							while (StringLengthHelper.J<string>(number = tokens.b(), 70, 101) > 0)
+							{
+								this.messageUid = number;
+								this.OnMessageInfo(messageUid, "", "", "", "", 0L, "", "", "");
+							}
+
+							this.messageUid = "";
+						}
+						else
+						{
+							ResponseTokenizer tokens = new ResponseTokenizer(nI);
+							tokens.b();
+							tokens.b();
+							// With FetchAfterSearch on, each number found gets its own FETCH.
+							// ServerPort 29 sends those replies to the fetch handler.
+							state.ServerPort = 29;
+							string fetchCommand = this.useUid || state.IsMutual ? "UID FETCH" : "FETCH";
+							string number;
+							while (StringLengthHelper.J<string>(number = tokens.b(), 883, 848) > 0)
+							{
+								this.ExecuteCommand(fetchCommand, number, na);
+							}
+						}
+
+						break;
+					}
+
+					case 10:
+					{
+						this.RequireMailboxSelected();
+						// The appended message is the current headers, a blank line, then the body
+						// text. With no headers, only the body is sent.
+						string message = AtomFeed.ConcatValues<string, string>(headers.ItemCount() > 0 ? AtomFeed.ConcatValues<string, string>(this.BuildHeaderText(true), "\r\n", 994, 987) : "", this.GetDataText(), 732, 741);
+						string flags = null;
+						if (messageFlags != null && StringLengthHelper.J<string>(messageFlags, 873, 842) > 0)
+						{
+							flags = this.WrapInParens(messageFlags);
+						}
+
+						// AppendToMailboxDateTime is added after the flags, wrapped in quotes if
+						// it is not already quoted.
+						if (state.ChannelBindingData != null && StringLengthHelper.J<string>(state.ChannelBindingData, 7, 36) > 0)
+						{
+							if (flags != null && StringLengthHelper.J<string>(flags, 141, 174) > 0)
+							{
+								flags = AtomFeed.ConcatValues<string, string>(flags, " ", 375, 334);
+							}
+							else
+							{
+								flags = "";
+							}
+
+							if (!TripleDesHelper.MatchStrings<string, string>(state.ChannelBindingData, "\"", 684, 671))
+							{
+								flags = AtomFeed.ConcatValues<string, string>(flags, "\"", 429, 404);
+							}
+
+							flags = AtomFeed.ConcatValues<string, string>(flags, state.ChannelBindingData, 373, 332);
+							if (!Poly1305Mac.EndsWithText<string, string>(state.ChannelBindingData, "\"", 'ϗ', 'Ͽ'))
+							{
+								flags = AtomFeed.ConcatValues<string, string>(flags, "\"", 585, 624);
+							}
+						}
+
+						this.ExecuteCommand("APPEND", this.EncodeMailboxName(state.BindingName), flags, message);
+						break;
+					}
+
+					case 11:
+					{
+						this.RequireMailboxSelected();
+						this.RequireMessageSet();
+						this.ExecuteCommand(this.useUid ? "UID COPY" : "COPY", state.EndpointName, this.EncodeMailboxName(state.BindingName));
+						break;
+					}
+
+					case 26:
+					{
+						this.RequireMailboxSelected();
+						this.RequireMessageSet();
+						this.ExecuteCommand(this.useUid ? "UID COPY" : "COPY", state.EndpointName, this.EncodeMailboxName(state.BindingName));
+						// A move is a copy followed by setting \Deleted. The message stays until
+						// an expunge runs.
+						this.ExecuteCommand(this.useUid ? "UID STORE" : "STORE", state.EndpointName, "+FLAGS (\\Deleted)");
+						break;
+					}
+
+					case 27:
+					{
+						this.RequireMailboxSelected();
+						this.RequireMessageSet();
+						this.ExecuteCommand(this.useUid ? "UID STORE" : "STORE", state.EndpointName, "+FLAGS (\\Deleted)");
+						break;
+					}
+
+					case 12:
+					{
+						this.RequireMailboxSelected();
+						this.ExecuteCommand("CHECK");
+						break;
+					}
+
+					case 13:
+					{
+						this.RequireMailboxSelected();
+						this.ExecuteCommand("EXPUNGE");
+						break;
+					}
+
+					case 14:
+					{
+						this.RequireMailboxSelected();
+						this.ExecuteCommand("CLOSE");
+						break;
+					}
+
+					case 15:
+					{
+						HashWriter.ClearArrayList<ArrayList>(mailboxes, 359, 260);
+						this.ExecuteCommand("LIST \"\"", this.EncodeMailboxName(state.BindingName));
+						break;
+					}
+
+					case 16:
+					{
+						this.ExecuteCommand("LSUB \"\"", this.EncodeMailboxName(state.BindingName));
+						break;
+					}
+
+					case 17:
+					{
+						this.ExecuteCommand("SUBSCRIBE", this.EncodeMailboxName(state.BindingName));
+						break;
+					}
+
+					case 18:
+					{
+						this.ExecuteCommand("UNSUBSCRIBE", this.EncodeMailboxName(state.BindingName));
+						break;
+					}
+
+					case 19:
+					{
+						HashWriter.ClearArrayList<ArrayList>(state.ChannelContext, 811, 840);
+						this.RequireMailboxSelected();
+						this.RequireMessageSet();
+						string items = GetFetchItems();
+						this.ExecuteCommand(this.useUid ? "UID FETCH" : "FETCH", state.EndpointName, items);
+						break;
+					}
+
+					case 20:
+					{
+						this.RequireMailboxSelected();
+						this.RequireMessageSet();
+						string items = this.auy ? "BODY.PEEK[HEADER]" : "RFC822.HEADER";
+						if (state.IsMutual)
+						{
+							items = MessageBuilder.M<string, string, string>("(", items, " UID)", 776, 'ͩ');
+						}
+
+						this.ExecuteCommand(this.useUid ? "UID FETCH" : "FETCH", state.EndpointName, items);
+						break;
+					}
+
+					case 21:
+					{
+						this.RequireMailboxSelected();
+						this.RequireMessageSet();
+						string items;
+						// A byte range is sent as <start.count>. CreatedTicks is 1-based, and auz
+						// is an inclusive end. For start 1 and end 100 the request is <0.100>.
+						if (state.CreatedTicks > 0L || auz > 0L)
+						{
+							object[] parts = new object[] { "BODY.PEEK[]<", state.CreatedTicks == 0L ? 0L : state.CreatedTicks - 1L, ".", auz > 0L ? auz - state.CreatedTicks + 1L : 0L, ">" };
+							items = TextValue2.JoinStrings(parts, ActionFetchPart, '\u0004') as string;
+						}
+						else
+						{
+							items = this.auy ? "BODY.PEEK[TEXT]" : "RFC822.TEXT";
+						}
+
+						if (state.IsMutual)
+						{
+							items = MessageBuilder.M<string, string, string>("(", items, " UID)", 108, '\r');
+						}
+
+						this.ExecuteCommand(this.useUid ? "UID FETCH" : "FETCH", state.EndpointName, items);
+						break;
+					}
+
+					case 50:
+					{
+						this.RequireMailboxSelected();
+						// A part fetch needs a part id and an end that is not before the start.
+						if (StringLengthHelper.J<string>(partId, 421, 390) == 0 || auz < state.CreatedTicks)
+						{
+							throw new PgpException(315, "A valid PartId is required for this Action.");
+						}
+
+						string items = MessageBuilder.M<string, string, string>("BODY[", partId, ".MIME]", 446, 'ǟ');
+						this.ExecuteCommand(this.useUid ? "UID FETCH" : "FETCH", state.EndpointName, items);
+						break;
+					}
+
+					case 22:
+					{
+						this.RequireMailboxSelected();
+						if (StringLengthHelper.J<string>(partId, 1008, 979) == 0 || auz < state.CreatedTicks)
+						{
+							throw new PgpException(315, "A valid PartId is required for this Action.");
+						}
+
+						string[] itemParts = new string[] { "BODY", auy ? ".PEEK" : "", "[", partId, "]" };
+						string items = NamespaceXmlWriter.JoinStrings(itemParts, 489, 'ƻ') as string;
+						if (state.CreatedTicks > 0L || auz > 0L)
+						{
+							object[] parts = new object[] { items, "<", state.CreatedTicks == 0L ? 0L : state.CreatedTicks - 1L, ".", auz > 0L ? auz - state.CreatedTicks + 1L : 0L, ">" };
+							items = TextValue2.JoinStrings(parts, 366, 'ſ') as string;
+						}
+
+						this.ExecuteCommand(this.useUid ? "UID FETCH" : "FETCH", state.EndpointName, items);
+						break;
+					}
+
+					case 23:
+					{
+						this.RequireMailboxSelected();
+						this.RequireMessageSet();
+						this.ExecuteCommand(this.useUid ? "UID STORE" : "STORE", state.EndpointName, this.BuildStoreItems(23));
+						break;
+					}
+
+					case 24:
+					{
+						this.RequireMailboxSelected();
+						this.RequireMessageSet();
+						this.ExecuteCommand(this.useUid ? "UID STORE" : "STORE", state.EndpointName, this.BuildStoreItems(ActionAddFlags));
+						break;
+					}
+
+					case 25:
+					{
+						this.RequireMailboxSelected();
+						this.RequireMessageSet();
+						this.ExecuteCommand(this.useUid ? "UID STORE" : "STORE", state.EndpointName, this.BuildStoreItems(ActionRemoveFlags));
+						break;
+					}
+
+					case 31:
+					{
+						this.ExecuteCommand("GETACL", this.EncodeMailboxName(state.BindingName));
+						break;
+					}
+
+					case 32:
+					{
+						this.ExecuteCommand("DELETEACL", this.EncodeMailboxName(state.BindingName), aclIdentifier);
+						break;
+					}
+
+					case 33:
+					{
+						this.ExecuteCommand("SETACL", this.EncodeMailboxName(state.BindingName), aclIdentifier + " " + state.ServerName);
+						break;
+					}
+
+					case 51:
+					{
+						this.RequireMailboxSelected();
+						this.RequireMessageSet();
+						this.mimePartHeaders = "";
+						string items = "BODY[" + part + ".MIME]";
+						this.ExecuteCommand(this.useUid ? "UID FETCH" : "FETCH", state.EndpointName, items);
+						break;
+					}
+
+					case 28:
+					{
+						this.ExecuteCommand(rawCommand);
+						break;
+					}
+
+					case 54:
+					{
+						this.ExecuteCommand("CAPABILITY");
+						break;
+					}
+				}
+			}
+			finally
+			{
+				// Always clears the busy state and releases the connection, even after a failure,
+				// so the next action can run.
+				Monitor.Enter(lockObject = aqf);
+				try
+				{
+					this.gF = 0;
+					this.ReleaseConnection();
+					state.ServerPort = 0;
+					if (this.aqc != null)
+					{
+						// A status code of 201 closes the connection here, and any error from that
+						// close is ignored.
+						if (this.aqc.r() == 201)
+						{
+							try
+							{
+								this.O(false, false);
+							}
+							catch (PgpException)
+							{
+							}
+						}
+
+						((BufferDefaults)this).IsFlagSet();
+					}
+
+					switch (action)
+					{
+						// Part fetches close the local output stream that was opened for the
+						// downloaded data.
+						case 21:
+						case 22:
+						{
+							base.CloseStreams();
+							break;
+						}
+					}
+				}
+				finally
+				{
+					Monitor.Exit(lockObject);
+				}
+			}
+		}
+
+		private string BuildStoreItems(int kind)
+		{
+			string items = "";
+			if (kind == ActionAddFlags)
+			{
+				items = AtomFeed.ConcatValues<string, string>(items, "+", 226, 219);
+			}
+			else if (kind == ActionRemoveFlags)
+			{
+				items = AtomFeed.ConcatValues<string, string>(items, "-", 872, 849);
+			}
+
+			// By default the STORE item is FLAGS (...). When a custom item name is set, it is used
+			// instead, with searchFilter as its value.
+			if (StringLengthHelper.J<string>(searchCharset, 575, 540) == 0)
+			{
+				items = MessageBuilder.M<string, string, string>(items, "FLAGS ", WrapInParens(messageFlags), 493, 'ƌ');
+			}
+			else
+			{
+				items = items + searchCharset + " " + WrapInParens(searchFilter);
+			}
+
+			return items;
+		}
+
+		private string EncodeMailboxName(string name)
+		{
+			// The name is quoted first. With UTF7MailboxNames on, it is then converted to modified
+			// UTF-7.
+			name = ResponseTokenizer.Y(name, true);
+			if (state.HasChannelBinding)
+			{
+				try
+				{
+					name = base.v.DecodeDotStuffed(name);
+				}
+				catch (IOException ex)
+				{
+					throw new PgpException(ex);
+				}
+			}
+
+			return name;
+		}
+
+		private string DecodeMailboxName(string name)
+		{
+			if (state.HasChannelBinding)
+			{
+				try
+				{
+					name = base.v.EncodeDotStuffed(name);
+				}
+				catch (IOException ex)
+				{
+					throw new PgpException(ex);
+				}
+			}
+
+			return name;
+		}
+
+		/// <summary>
+		/// Sorts the mailbox when sort criteria are set and stores the result as the message set.
+		/// </summary>
+		private void ApplySort()
+		{
+			// With sort criteria set, the message set is replaced by the SORT result. The search
+			// scope is the current message set, else the search criteria, else ALL.
+			if (StringLengthHelper.J<string>(this.sortCriteria, 111, 76) > 0)
+			{
+				this.RequireMailboxSelected();
+				nI = "";
+				string criteria = MessageBuilder.M<string, string, string>(TripleDesHelper.MatchStrings<string, string>(this.GetSortCriteria(), "(", 64, 115) ? "" : "(", this.sortCriteria, Poly1305Mac.EndsWithText<string, string>(this.GetSortCriteria(), ")", '͖', ';') ? "" : ")", 405, 'Ǵ');
+				string charset = StringLengthHelper.J<string>(GetEncoding(), 516, 551) > 0 ? GetEncoding() : "UTF-8";
+				string search = StringLengthHelper.J<string>(this.GetRawFetchText(), 351, 380) > 0 ? state.EndpointName : StringLengthHelper.J<string>(this.no, 828, 799) > 0 ? this.no : "ALL";
+				// Routes the untagged SORT lines to SetSearchResults, and is cleared afterwards.
+				state.ServerPort = ActionSort;
+				this.ExecuteCommand(useUid ? "UID SORT" : "SORT", string.Concat(new string[] { criteria, " ", charset, " ", search }));
+				state.ServerPort = 0;
+			}
+		}
+
+		internal string BuildHeaderText(bool encode)
+		{
+			string text = "";
+			for (int index = 0; index < headers.ItemCount(); index++)
+			{
+				TokenBuilder header = (TokenBuilder)this.headers.GetItem(index);
+				if (encode)
+				{
+					text = MessageBuilder.M<string, string, string>(text, ((BufferDefaults)this).M.b(AtomFeed.ConcatValues<string, string>(header.GetOsMajor(), ": ", 879, 854), header.GetValue(), 72), "\r\n", 229, '\u0084');
+				}
+				else
+				{
+					string[] parts = new string[] { text, header.GetOsMajor(), ": ", header.GetValue(), "\r\n" };
+					text = NamespaceXmlWriter.JoinStrings(parts, 54, 'd') as string;
+				}
+			}
+
+			return text;
+		}
+
+		private string DecodeHeaderValue(string value)
+		{
+			value = this.NilToEmpty(value);
+			if (StringLengthHelper.J<string>(value, 424, 395) <= 0)
+			{
+				return "";
+			}
+			else if (state.IsDelegated)
+			{
+				return HeaderParser.UnfoldLines(((BufferDefaults)this).M.l(value)) as string;
+			}
+
+			return value;
+		}
+
+		public void WriteBytes(byte[] data)
+		{
+			this.AppendMessageBytes(data, true);
+		}
+
+		public void AppendMessageBytes(byte[] data, bool resetCharset)
+		{
+			this.messageText.Y(data);
+			if (resetCharset)
+			{
+				aux = "";
+			}
+		}
+
+		public byte[] GetDataBytes()
+		{
+			return this.messageText.r();
+		}
+
+		public override void OnReceived(byte[] data, bool last)
+		{
+			base.OnReceived(data, last);
+			if (this.gF == ActionIdleWait)
+			{
+				if (ResponseText != null)
+				{
+					bool[] done = new bool[1];
+					try
+					{
+						OnIdleInfo(ResponseText, done);
+					}
+					finally
+					{
+						ResponseText = null;
+						// The handler can ask to stop, which sends DONE. Otherwise reading is
+						// re-armed for the next untagged line.
+						if (done[0])
+						{
+							this.GetLevel();
+						}
+						else
+						{
+							SetSocksEnabled(true);
+						}
+					}
+				}
+			}
+		}
+
+		public virtual void OnIdleInfo(string message, bool[] done)
+		{
+			if (state.SecurityStatus != null)
+			{
+				state.SecurityStatus.D(message, done);
+			}
+		}
+
+		public override void OnMessageEvent(string direction, int code, string text, string extra)
+		{
+			if (state.SecurityStatus != null)
+			{
+				state.SecurityStatus.T(direction, code, text);
+			}
+		}
+
+		public override void OpenMime(int channel)
+		{
+			if (state.SecurityStatus != null)
+			{
+				state.SecurityStatus.a(channel);
+			}
+		}
+
+		public override void CloseMime(int channel)
+		{
+			if (state.SecurityStatus != null)
+			{
+				state.SecurityStatus.N(channel);
+			}
+		}
+
+		public virtual void OnFlagChanged(string name, string value)
+		{
+			if (state.SecurityStatus != null)
+			{
+				state.SecurityStatus.r(name, value);
+			}
+		}
+
+		private void AddHeader(string name, string value, bool unchanged)
+		{
+			// A header line with no name continues the previous header unless the limit has been
+			// passed. A new header is added only while fewer than headerLimit are stored, and -1
+			// means no limit.
+			if (StringLengthHelper.J<string>(name, 238, 205) == 0 && !(this.headerLimit != -1 && headers.ItemCount() > this.headerLimit))
+			{
+				((TokenBuilder)this.headers.GetLast()).AppendSpaced(value, unchanged);
+			}
+			else if (this.headerLimit == -1 || this.headers.ItemCount() < this.headerLimit)
+			{
+				this.headers.AddItem(new TokenBuilder(name, value));
+			}
+
+			OnFlagChanged(name, value);
+		}
+
+		public override void WriteLog(int level, string text)
+		{
+			this.ReportProgress(0);
+			if (state.SecurityStatus != null)
+			{
+				state.SecurityStatus.S(level, text);
+			}
+		}
+
+		public void OnRawLine(string mailbox, string identifier, string rights)
+		{
+			if (state.SecurityStatus != null)
+			{
+				state.SecurityStatus.P(mailbox, identifier, rights);
+			}
+		}
+
+		public virtual void OnMailboxList(string name, string delimiter, string flags)
+		{
+			// MailboxLimit -1 means no limit, and 0 means no mailboxes are stored. Events are
+			// raised either way.
+			if (mailboxLimit == -1 || (mailboxLimit > 0 && GetMailboxCount() < mailboxLimit))
+			{
+				this.mailboxes.AddItem(new NamedValue(name, delimiter, flags));
+			}
+
+			if (state.SecurityStatus != null)
+			{
+				state.SecurityStatus.Q(name, delimiter, flags);
+			}
+		}
+
+		public virtual void OnMessageInfo(string uid, string subject, string date, string from, string flags, long size, string messageIdentifier, string thread, string labels)
+		{
+			// MessageInfoLimit follows the same rule: -1 means no limit, and 0 stores nothing.
+			if (state.ExtendedFlags == -1 || (state.ExtendedFlags > 0 && GetMessageLimitCount() < state.ExtendedFlags))
+			{
+				state.ChannelContext.AddItem(new LogEntry(uid, subject, date, from, flags, size, messageIdentifier, thread, labels));
+			}
+
+			if (state.SecurityStatus != null && !quietMessageInfo)
+			{
+				state.SecurityStatus.r(uid, subject, date, from, flags, size);
+			}
+		}
+
+		public virtual void OnMessagePart(string partIdentifier, long size, string contentType, string name, string encoding, string parameters, string parentSubtype, string contentId, string disposition)
+		{
+			if (this.messagePartLimit == -1 || (this.messagePartLimit > 0 && GetMessageCount() < this.messagePartLimit))
+			{
+				state.ServerContext.AddItem(new ConfigEntry(partIdentifier, size, contentType, name, encoding, parameters, parentSubtype, contentId, disposition));
+			}
+
+			if (state.SecurityStatus != null && !quietMessageInfo)
+			{
+				state.SecurityStatus.T(partIdentifier, size, contentType, name, encoding, parameters, parentSubtype, contentId, disposition);
+			}
+		}
+
+		public virtual void WriteDebugEvent(int channel, int position, string text)
+		{
+			if (state.SecurityStatus != null)
+			{
+				state.SecurityStatus.k(channel, position, Buffers[channel].Q(position), text);
+			}
+		}
+
+		private string NilToEmpty(string value)
+		{
+			return value == null || TextCodec3.EqualsIgnoreCase(value, "NIL") ? "" : value;
+		}
+
+		internal sealed class ActionState
+		{
+			internal int Action;
+			internal BufferedStreamBase Stream;
+			internal string Name;
+
+			internal ActionState()
+			{
+			}
+		}
+	}
+}

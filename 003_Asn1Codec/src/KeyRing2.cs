@@ -1,0 +1,74 @@
+using System;
+using System.Collections;
+
+namespace Asn1Codec
+{
+	/// <summary>
+	/// Key ring pairing one key packet with an ordered list of signature packets.
+	/// </summary>
+	internal sealed class KeyRing2 : ConnectionBase, System.ICloneable
+	{
+		private ControlIndexValue keyPacket;
+		private DocumentProperties.ExtraState state;
+
+		public KeyRing2()
+		{
+			state = new DocumentProperties.ExtraState();
+			keyPacket = new ControlIndexValue();
+			object list = new NamespaceList();
+			state.Extras = list as NamespaceList;
+			keyPacket.Reset();
+		}
+
+		/// <summary>
+		/// Appends the given key's tag and body to the packet reset in the constructor, so calling
+		/// this twice adds to the existing content.
+		/// </summary>
+		internal void ImportKey(ControlIndexValue key)
+		{
+			keyPacket.Append(key.GetDnTag(), key.GetOsMajor());
+		}
+
+		public ControlIndexValue GetOsMajor()
+		{
+			Packet packet = keyPacket;
+			return (ControlIndexValue)(object)packet;
+		}
+
+		public void AddEntry(SignaturePacket signature)
+		{
+			DavLockEntry.AddAndGetIndex<ArrayList, object>(state.Extras, signature, '\u0251', 577);
+		}
+
+		/// <summary>
+		/// Appends this ring's signatures to the target in their stored order; an empty ring adds
+		/// nothing.
+		/// </summary>
+		public void CopyEntriesTo(NamespaceList target)
+		{
+			int index = 0;
+			while (index < state.Extras.ItemCount()) 
+			{
+				object item = (Packet)state.Extras.GetItemAt(index);
+				DavLockEntry.AddAndGetIndex<ArrayList, object>(target, item as Packet, '\u020A', 538);
+				index++;
+			}
+		}
+
+		public override object Clone()
+		{
+			System.ICloneable copy = new KeyRing2();
+			((KeyRing2)copy).ImportKey(keyPacket);
+			// Each signature is rebuilt into a new packet from its tag and body, so the copy does
+			// not share signature packets with this ring.
+			for (int index = 0; index < state.Extras.ItemCount(); index++)
+			{
+				object signature = new SignaturePacket();
+				Packet source = (SignaturePacket)state.Extras.GetItemAt(index);
+				((SignaturePacket)signature).Append(((SignaturePacket)source).GetDnTag(), ((Packet)source).GetOsMajor());
+				DavLockEntry.AddAndGetIndex<ArrayList, object>(((KeyRing2)copy).state.Extras, (SignaturePacket)signature, '\u0005', 21);
+			}
+			return (KeyRing2)copy;
+		}
+	}
+}

@@ -1,0 +1,9 @@
+namespace Asn1Codec
+{
+    internal sealed class OptionalKeyInfo : PrivateKeyInfo
+    {
+        public OptionalKeyInfo()
+        {
+        }
+    }
+}

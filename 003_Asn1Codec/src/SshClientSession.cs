@@ -1,0 +1,1738 @@
+using System;
+using System.Collections;
+using System.Net.Sockets;
+using System.Security.Cryptography;
+
+namespace Asn1Codec
+{
+	internal class SshClientSession : SshSession
+	{
+
+		public const int KexDhGroupFailed = 1030;
+
+		public const int HostKeyVerifyFailed = 1031;
+
+		public const int ChannelOpenFailed = 1032;
+
+		public const int ChannelRequestFailed = 1033;
+
+		public const int KexGroupFailed = 1034;
+
+		public const int UserAuthFailed = 1035;
+
+		public const int ConnectFailed = 1036;
+
+		public const int ReconnectStopped = 1037;
+
+		public const int KexEcdhFailed = 1038;
+
+		public const int AuthModeNone = 0;
+
+		public const int AuthModeMultiFactor = 1;
+
+		public const int DhGroupSetting = 2;
+
+		public const int AuthModePublicKey = 3;
+
+		public const int AuthModeKeyboardInteractive = 4;
+
+		public const int AuthModeGssapiWithMic = 5;
+
+		public const int AuthModeCustom = 6;
+
+		public const int AuthModeGssapiKeyExchange = 7;
+
+		public const int KexDhGroup = 0;
+
+		public const int KexGroupExchange = 1;
+
+		public const int KexPreferredBits = 2;
+
+		public const int RetryCountDefault = 0;
+
+		public const int RetryIntervalDefault = 5;
+
+		public const int ReconnectDisabled = 0;
+
+		public const int ReconnectAfterConnect = 1;
+
+		public const int ReconnectAlways = 2;
+
+		public const int StateInactive = 0;
+
+		public const int StateActive = 1;
+
+		private const string DefaultSigAlgorithms = "ssh-rsa,ssh-dss,ecdsa-sha2-nistp256,ecdsa-sha2-nistp384,ecdsa-sha2-nistp521";
+
+		private Certificate trustedHostKey;
+
+		private bool acceptAnyServerKey;
+
+		private string userName;
+
+		private string password;
+
+		private Certificate serverHostKey;
+
+		private string passwordPrompt;
+
+		private bool useNone;
+
+		private bool doNotRepeatAuthMethods;
+
+		private string kerberosRealm;
+
+		private int gssapiMechanisms;
+
+		private int maxRetryCount;
+
+		private long nextRetryTime;
+
+		private int retryCount;
+
+		private bool reconnectEnabled;
+
+		private bool authenticated;
+
+		private IGroupBase clientEvents;
+
+		private IGroupWriter channelEvents;
+
+		internal string serverVersion;
+
+		internal bool verbose;
+
+		private DsaKeyWrapper.PemSection options;
+
+		public SshClientSession(object owner, object eventSink) : base(owner, (Socket)null, eventSink)
+		{
+			options = new DsaKeyWrapper.PemSection();
+			options.Content = "";
+			if (owner is IGroupWriter)
+			{
+				channelEvents = (IGroupWriter)owner;
+			}
+			if (owner is IGroupBase)
+			{
+				clientEvents = (IGroupBase)owner;
+			}
+
+			InitializeDefaults();
+		}
+
+		private void InitializeDefaults()
+		{
+			trustedHostKey = null;
+			acceptAnyServerKey = false;
+			acceptedFingerprints = "";
+			options.Header = "";
+			options.Footer = "";
+			userName = "";
+			password = "";
+			serverHostKey = null;
+			passwordPrompt = "";
+			sessionMode = 2;
+			useNone = true;
+			doNotRepeatAuthMethods = true;
+			kerberosRealm = null;
+			options.IsPrivate = true;
+			allowRejectedSignature = false;
+			gssapiMechanisms = 0;
+			autoReconnect = 0;
+			maxRetryCount = 0;
+			retryInterval = 5;
+			nextRetryTime = 0L;
+			retryCount = 0;
+			reconnectEnabled = false;
+			options.IsEncrypted = false;
+			sigAlgorithms = DefaultSigAlgorithms;
+			SetRemoteVersion("SSH-2.0-IP*Works! SSH Client 2016");
+			this.preferredDhGroupBits = SshSession.DefaultBufferSize;
+			authenticated = false;
+		}
+
+		public override void SetEventHandlers(object eventSink)
+		{
+			if (eventSink is IGroupWriter)
+			{
+				channelEvents = (IGroupWriter)eventSink;
+			}
+			if (eventSink is IGroupBase)
+			{
+				clientEvents = (IGroupBase)eventSink;
+			}
+			base.SetEventHandlers(eventSink);
+		}
+
+		public override void ClearEventHandlers()
+		{
+			channelEvents = null;
+			clientEvents = null;
+			base.ClearEventHandlers();
+		}
+
+		public bool IsAuthenticated()
+		{
+			return this.authenticated;
+		}
+
+		public int GetAutoReconnect()
+		{
+			return this.autoReconnect;
+		}
+
+		public int GetMaxRetryCount()
+		{
+			return this.maxRetryCount;
+		}
+
+		public int GetRetryInterval()
+		{
+			return this.retryInterval;
+		}
+
+		public Certificate GetHostKey()
+		{
+			return this.trustedHostKey;
+		}
+
+		public bool GetUseNone()
+		{
+			return this.acceptAnyServerKey;
+		}
+
+		public string GetUserName()
+		{
+			return this.userName;
+		}
+
+		public string GetPassword()
+		{
+			return this.password;
+		}
+
+		public int GetSessionMode()
+		{
+			return this.sessionMode;
+		}
+
+		public int GetGssapiMechanisms()
+		{
+			return this.gssapiMechanisms;
+		}
+
+		public string GetServerHostKeyAlgo()
+		{
+			return this.options.Header;
+		}
+
+		public void SetAutoReconnect(int value)
+		{
+			this.autoReconnect = value;
+		}
+
+		public void SetMaxRetryCount(int value)
+		{
+			this.maxRetryCount = value;
+		}
+
+		public void SetRetryInterval(int value)
+		{
+			this.retryInterval = value;
+		}
+
+		public void SetHostKey(Certificate value)
+		{
+			this.trustedHostKey = value;
+		}
+
+		public void SetUseNone(bool value)
+		{
+			this.acceptAnyServerKey = value;
+		}
+
+		public void SetUserName(string value)
+		{
+			this.userName = value;
+		}
+
+		public void SetPassword(string value)
+		{
+			this.password = value;
+		}
+
+		public void SetSessionMode(int value)
+		{
+			this.sessionMode = value;
+		}
+
+		public void SetMaxRetryCountValue(int value)
+		{
+			this.gssapiMechanisms = value;
+		}
+
+		public void SetServerCaKey(string caKey)
+		{
+			options.Header = caKey;
+			string[] algorithms = (string[])base.HandleRetry();
+			NamespaceList ordered = new NamespaceList();
+			if (!TextCodec3.IsNullOrShort(caKey))
+			{
+				ordered.Add("ssh-rsa-cert-v01@openssh.com");
+			}
+			for (int i = 0; i < algorithms.Length; i++)
+			{
+				if (!TextCodec3.EqualsIgnoreCase(algorithms[i], "ssh-rsa-cert-v01@openssh.com"))
+				{
+					ordered.Add(algorithms[i]);
+				}
+			}
+			algorithms = new string[ordered.ItemCount()];
+			for (int i = 0; i < ordered.ItemCount(); i++)
+			{
+				algorithms[i] = (string)ordered.GetItemAt(i);
+			}
+			this.SetHostKeyAlgorithms(algorithms);
+		}
+
+		public void SetFingerprintHashAlgorithm(string value)
+		{
+			this.options.Content = value;
+		}
+
+		public string GetFingerprintHashAlgorithm()
+		{
+			if (TextCodec3.IsNullOrShort(options.Content))
+			{
+				return BufferDefaults.Sha256Available ? "SHA256" : "MD5";
+			}
+			return options.Content;
+		}
+
+		public override void ResetAndReinit()
+		{
+			base.ResetAndReinit();
+			InitializeDefaults();
+		}
+
+		protected internal virtual void OnReconnected()
+		{
+		}
+
+		protected internal virtual void OnReconnectFailed(int code, string message, int attempt, int remaining)
+		{
+		}
+
+		protected internal virtual void TryConnectOnce()
+		{
+			if (IsConnected2())
+			{
+				return;
+			}
+
+			bool[] cancel = new bool[1];
+			int remaining = GetMaxRetryCount() <= 0 ? -1 : GetMaxRetryCount() - retryCount - 1;
+			OnReconnectAttempt(base.GetAutoReconnect(), base.IsAuthenticated(), retryCount + 1, remaining, GetMaxRetryCount(), GetRetryInterval(), 0, 0, cancel);
+			if (cancel[0])
+			{
+				reconnectEnabled = false;
+				return;
+			}
+
+			lock (syncRoot)
+			{
+				try
+				{
+					Connect(true);
+					if (IsConnected2())
+					{
+						retryCount = 0;
+						OnReconnected();
+					}
+				}
+				catch (Exception ex)
+				{
+					if (!IsConnected2())
+					{
+						OnError(PgpException.CodeOf(ex), PgpException.MessageOf(ex));
+						OnReconnectFailed(PgpException.CodeOf(ex), PgpException.MessageOf(ex), retryCount + 1, remaining);
+					}
+					throw new CryptoException(ex);
+				}
+			}
+		}
+
+		protected internal virtual void HandleRetry()
+		{
+			if (options.IsEncrypted)
+			{
+				return;
+			}
+			if (GetMaxRetryCount() > 0 && retryCount >= GetMaxRetryCount())
+			{
+				return;
+			}
+			if (CharTables.CurrentTimeMillis() < nextRetryTime)
+			{
+				return;
+			}
+
+			try
+			{
+				try
+				{
+					options.IsEncrypted = true;
+					TryConnectOnce();
+					retryCount = 0;
+				}
+				catch (Exception ex)
+				{
+					retryCount++;
+					if (ex is CryptoException && ((CryptoException)ex).GetCode() == BufferDefaults.FatalErrorCode)
+					{
+						reconnectEnabled = false;
+						retryCount = 0;
+					}
+				}
+			}
+			finally
+			{
+				if (reconnectEnabled && GetMaxRetryCount() > 0 && retryCount >= GetMaxRetryCount())
+				{
+					reconnectEnabled = false;
+					if (!IsConnected2())
+					{
+						OnError(ReconnectStopped, "Reconnection attempts stopped. MaxRetryCount reached.");
+					}
+				}
+				nextRetryTime = CharTables.CurrentTimeMillis() + retryInterval * 1000;
+				options.IsEncrypted = false;
+			}
+		}
+
+		internal override void CheckKeepAlive(int timeout)
+		{
+			Exception error = null;
+			try
+			{
+				base.CheckKeepAlive(timeout);
+			}
+			catch (Exception ex)
+			{
+				error = ex;
+			}
+
+			if (!options.IsEncrypted && reconnectEnabled && GetAutoReconnect() > 0)
+			{
+				if (error != null)
+				{
+					OnError(PgpException.CodeOf(error), PgpException.MessageOf(error));
+					ResetSessionState();
+				}
+				lock (syncRoot)
+				{
+					HandleRetry();
+				}
+			}
+			else if (error != null)
+			{
+				throw new CryptoException(error);
+			}
+		}
+
+		protected internal override string ApplyConfigOption(ConfigReader setting)
+		{
+			if (setting.NameIs("UseNone"))
+			{
+				if (setting.IsQuery())
+				{
+					return "" + useNone;
+				}
+				useNone = setting.GetBool();
+			}
+			else if (setting.NameIs("AcceptAnyServerCert") || setting.NameIs("SSHAcceptAnyServerHostKey"))
+			{
+				if (setting.IsQuery())
+				{
+					return "" + GetUseNone();
+				}
+				SetUseNone(setting.GetBool());
+			}
+			else if (setting.NameIs("SSHAcceptServerHostKeyFingerPrint"))
+			{
+				if (setting.IsQuery())
+				{
+					return acceptedFingerprints;
+				}
+				acceptedFingerprints = setting.GetValue();
+			}
+			else if (setting.NameIs("SSHAcceptServerCAKey"))
+			{
+				if (setting.IsQuery())
+				{
+					return GetServerHostKeyAlgo();
+				}
+				SetServerCaKey(setting.GetValue());
+			}
+			else if (setting.NameIs("DoNotRepeatAuthMethods"))
+			{
+				if (setting.IsQuery())
+				{
+					return "" + doNotRepeatAuthMethods;
+				}
+				doNotRepeatAuthMethods = setting.GetBool();
+			}
+			else if (setting.NameIs("ClientSSHVersion") || setting.NameIs("ClientSSHVersionString"))
+			{
+				if (setting.IsQuery())
+				{
+					return GetVersionString();
+				}
+				SetRemoteVersion(setting.GetValue());
+			}
+			else if (setting.NameIs("KerberosRealm"))
+			{
+				if (setting.IsQuery())
+				{
+					return kerberosRealm;
+				}
+				kerberosRealm = setting.GetText();
+			}
+			else if (setting.NameIs("KerberosDelegation"))
+			{
+				if (setting.IsQuery())
+				{
+					return "" + options.IsPrivate;
+				}
+				options.IsPrivate = setting.GetBool();
+			}
+			else if (setting.NameIs("GSSAPIMechanisms"))
+			{
+				if (setting.IsQuery())
+				{
+					return "" + GetGssapiMechanisms();
+				}
+				SetMaxRetryCountValue(setting.GetInt());
+			}
+			else if (setting.NameIs("KerberosCacheCredentials"))
+			{
+				if (setting.IsQuery())
+				{
+					return "" + KerberosClient.ReadOption();
+				}
+				KerberosClient.ApplyOption(setting.GetBool());
+			}
+			else if (setting.NameIs("KerberosCacheExpiration"))
+			{
+				if (setting.IsQuery())
+				{
+					return "" + KerberosClient.ReadCount();
+				}
+				KerberosClient.ApplyLimit(setting.GetInt());
+			}
+			else if (setting.NameIs("KerberosReleaseCachedCredentials"))
+			{
+				KerberosClient.RaiseAlert();
+			}
+			else if (setting.NameIs("PreferredDHGroupBits"))
+			{
+				if (setting.IsQuery())
+				{
+					return "" + this.preferredDhGroupBits;
+				}
+				this.preferredDhGroupBits = SshAlgorithms.NormalizeDhGroupBits(setting.GetInt());
+			}
+			else if (setting.NameIs("AllowRejectedSignature"))
+			{
+				if (setting.IsQuery())
+				{
+					return "" + allowRejectedSignature;
+				}
+				allowRejectedSignature = setting.GetBool();
+			}
+			else if (setting.NameIs("UpdateTerminalSize") && !setting.IsQuery())
+			{
+				string[] parts = TextCodec3.SplitString(setting.GetValue(), ",");
+				if (parts.Length == 4)
+				{
+					UpdateTerminalSize(GetChannel(parts[0]), (int)TextCodec3.ParseLongDecimal(parts[1]), (int)TextCodec3.ParseLongDecimal(parts[2]), CompareText(parts[3], "true") == 0);
+				}
+			}
+			else if (setting.NameIs("SignedSSHCert"))
+			{
+				if (setting.IsQuery())
+				{
+					return "" + options.Footer;
+				}
+				options.Footer = setting.GetValue();
+			}
+			else if (setting.NameIs("SSHPubKeyAuthSigAlgorithms"))
+			{
+				if (setting.IsQuery())
+				{
+					return "" + sigAlgorithms;
+				}
+				sigAlgorithms = setting.GetText();
+			}
+			else if (setting.NameIs("PasswordPrompt"))
+			{
+				if (setting.IsQuery())
+				{
+					return passwordPrompt;
+				}
+				passwordPrompt = setting.GetValue();
+			}
+			else if (setting.NameIs("AutoReconnect"))
+			{
+				if (setting.IsQuery())
+				{
+					return "" + autoReconnect;
+				}
+				autoReconnect = setting.GetInt();
+			}
+			else if (setting.NameIs("MaxRetryCount"))
+			{
+				if (setting.IsQuery())
+				{
+					return "" + maxRetryCount;
+				}
+				maxRetryCount = setting.GetInt();
+			}
+			else if (setting.NameIs("RetryInterval"))
+			{
+				if (setting.IsQuery())
+				{
+					return "" + retryInterval;
+				}
+				retryInterval = setting.GetInt();
+			}
+			else if (setting.NameIs("SSHFingerprintHashAlgorithm"))
+			{
+				if (setting.IsQuery())
+				{
+					return GetFingerprintHashAlgorithm();
+				}
+				SetFingerprintHashAlgorithm(setting.GetValue());
+			}
+			else
+			{
+				return base.ApplyConfigOption(setting);
+			}
+			return "";
+		}
+
+		public void SendTerminalRequest(string host, int port)
+		{
+			lock (syncRoot)
+			{
+				try
+				{
+					SetHost(host);
+					this.SetPort(port);
+					Connect(true);
+				}
+				finally
+				{
+					if (GetAutoReconnect() == 2)
+					{
+						reconnectEnabled = true;
+					}
+					ReleaseConnection();
+				}
+			}
+		}
+
+		public void Connect(bool connect)
+		{
+			lock (syncRoot)
+			{
+				if (connect)
+				{
+					if (IsConnected2())
+					{
+						throw new CryptoException(104, "Already connected. If you want to reconnect, close the current connection first.");
+					}
+					try
+					{
+						this.OnConnected();
+						reconnectEnabled = true;
+					}
+					catch (Exception ex)
+					{
+						SetConnection(false);
+						if (ex is CryptoException)
+						{
+							throw new CryptoException(ex);
+						}
+						throw new CryptoException(ex, SshClientSession.ConnectFailed, "SSH connection failed: " + PgpException.MessageOf(ex));
+					}
+				}
+				else
+				{
+					if (IsConnected2())
+					{
+						reconnectEnabled = false;
+						Channels.Clear();
+						SetConnection(false);
+					}
+				}
+			}
+		}
+
+		protected internal override void OnConnected()
+		{
+			authenticated = false;
+			ResetSessionState();
+			serverHostKey = null;
+			SetHttpPolicy(BufferDefaults.DefaultPolicy);
+			EnableReceiving(true);
+			this.OpenConnection(true, true);
+			base.OnConnected();
+			AuthenticateUser("ssh-connection");
+			ReleaseConnection();
+		}
+
+		public void Connect()
+		{
+			Connect(false);
+		}
+
+		public void Reconnect()
+		{
+			BeginKeyExchange();
+		}
+
+		public string ExecuteCommand(string command)
+		{
+			ArmorStates channel = OpenChannelWithArgs(command, null);
+			return "" + channel.GetId();
+		}
+
+		public string OpenTcpChannel(string host, int port, string originHost, int originPort)
+		{
+			ArmorStates channel = OpenForwardedChannel(host, port, originHost, originPort);
+			return "" + channel.GetId();
+		}
+
+		public void OpenTerminal(string channelId, string terminal, int width, int height, bool pixels, string modes)
+		{
+			OpenTerminal(GetChannel(channelId), terminal, width, height, pixels, modes);
+		}
+
+		public void StartService(string channelId, string service, string parameter)
+		{
+			StartService(GetChannel(channelId), service, parameter);
+		}
+
+		protected internal void Reset()
+		{
+			userName = "";
+			password = "";
+			serverHostKey = null;
+			sessionMode = 2;
+			trustedHostKey = null;
+			SetLocalPort(0);
+			SetLocalHost("");
+			SetHost("");
+			this.SetPort(22);
+			this.SetCertificate(null);
+			SetKerberosSpn("");
+			SetFirewallSettings(null);
+		}
+
+		protected internal override void ApplyDefaultPort()
+		{
+			SetRemotePort(22);
+		}
+
+		protected internal override string NegotiateAlgorithm(string[] clientAlgorithms, string[] serverAlgorithms)
+		{
+			return SshSession.FindCommonAlgorithm(clientAlgorithms, serverAlgorithms);
+		}
+
+		public override void SetSessionId(BigNumber value)
+		{
+			base.SessionIdValue = value;
+		}
+
+		public override void SetKeySet(BigNumber value)
+		{
+			RemoteCookie = value;
+		}
+
+		public override void ComputeKeys()
+		{
+			if (SshAlgorithms.IsEcdhKex(base.KexAlgorithm))
+			{
+				byte[] secret = null;
+				KeyData peerKey = new KeyData();
+				int length = (RemoteCookie.ToByteArray().Length - 1) / 2;
+				byte[] x = new byte[length];
+				byte[] y = new byte[length];
+				AgreementCalculator.SplitPoint(RemoteCookie.ToByteArray(), ref x, ref y);
+				peerKey.PublicX = x;
+				peerKey.PublicY = y;
+				peerKey.CurveId = base.Keys.CurveId;
+				try
+				{
+					secret = AgreementCalculator.ComputeSharedSecret(base.Keys.PrivateKey, peerKey, false);
+				}
+				catch (Exception ex)
+				{
+					throw new CryptoException(SshClientSession.KexEcdhFailed, PgpException.MessageOf(ex));
+				}
+				if (secret == null || secret.Length == 0)
+				{
+					throw new CryptoException(SshClientSession.KexEcdhFailed, "Cannot compute ECDH shared secret.");
+				}
+				LocalCookie = new BigNumber(1, secret);
+			}
+			else
+			{
+				LocalCookie = RemoteCookie.ModPow(base.LocalExchangeValue, DhPrime);
+			}
+		}
+
+		public override void SetServerVersion(string version)
+		{
+			base.LocalIdentification = version;
+		}
+
+		public override void SetClientVersion(string version)
+		{
+			RemoteIdentification = version;
+		}
+
+		public override string GetClientVersion()
+		{
+			return RemoteIdentification;
+		}
+
+		public override void SetClientKexInit(byte[] data)
+		{
+			clientKexInit = data;
+		}
+
+		public override void SetServerKexInit(byte[] data)
+		{
+			serverKexInit = data;
+		}
+
+		protected internal override void ReadAlgorithmList(PacketBuffer packet)
+		{
+			base.ReadAlgorithmList(packet);
+			if (SshAlgorithms.IsGroupExchangeKex(base.KexAlgorithm))
+			{
+				SendDhGroupInit();
+			}
+			else if (SshAlgorithms.IsEcdhKex(base.KexAlgorithm))
+			{
+				SendEcdhInit();
+			}
+			else
+			{
+				InitDhGroup();
+				this.LogMessage("Sending Diffie-Hellman key exchange initialization request.");
+				packet = SshSession.CreatePacket(30);
+				packet.WritePayload(GetRemoteCookie().ToByteArray());
+				WritePacket(packet, true);
+			}
+		}
+
+		protected internal void SendDhGroupInit()
+		{
+			this.LogMessage("Sending Diffie-Hellman Group key exchange initialization request.");
+			PacketBuffer packet = SshSession.CreatePacket(34);
+			packet.WriteInt(SshSession.DefaultBufferSize);
+			packet.WriteInt(this.preferredDhGroupBits);
+			packet.WriteInt(8192);
+			WritePacket(packet, true);
+		}
+
+		protected internal void SendEcdhInit()
+		{
+			this.LogMessage("Sending ECDH key exchange initialization request.");
+			try
+			{
+				PacketBuffer packet = SshSession.CreatePacket(30);
+				AgreementCalculator agreement = (AgreementCalculator)CryptoBridge.CreateAsymmetricAlgorithm("ecdh");
+				if (base.KexAlgorithm == "ecdh-sha2-nistp256")
+				{
+					agreement.SetCurve(0);
+					ExchangeHashAlgorithm = CryptoBridge.CreateHashAlgorithm("SHA256");
+				}
+				else if (base.KexAlgorithm == "ecdh-sha2-nistp384")
+				{
+					agreement.SetCurve(1);
+					ExchangeHashAlgorithm = CryptoBridge.CreateHashAlgorithm("SHA384");
+				}
+				else if (base.KexAlgorithm == "ecdh-sha2-nistp521")
+				{
+					agreement.SetCurve(2);
+					ExchangeHashAlgorithm = CryptoBridge.CreateHashAlgorithm("SHA512");
+				}
+				base.Keys = agreement.GenerateKeyPair(true);
+				base.SessionIdValue = new BigNumber(AgreementCalculator.EncodePoint(false, base.Keys.PublicX, base.Keys.PublicY));
+				packet.WritePayload(base.SessionIdValue.ToByteArray());
+				WritePacket(packet, true);
+			}
+			catch (CryptographicException ex)
+			{
+				throw new CryptoException(SshClientSession.KexEcdhFailed, PgpException.MessageOf(ex));
+			}
+		}
+
+		protected internal void HandleDhGroupReply(PacketBuffer packet)
+		{
+			DhPrime = new BigNumber(1, packet.ReadPayload());
+			DhGenerator = new BigNumber(1, packet.ReadPayload());
+			int bits = DhPrime.BitLength();
+			try
+			{
+				if (base.KexAlgorithm == SshAlgorithms.KexGroupExchangeSha256)
+				{
+					ExchangeHashAlgorithm = CryptoBridge.CreateHashAlgorithm("SHA256");
+				}
+				else
+				{
+					ExchangeHashAlgorithm = CryptoBridge.CreateHashAlgorithm("SHA1");
+				}
+			}
+			catch (CryptographicException ex)
+			{
+				throw new CryptoException(KexGroupFailed, "Cannot set diffie-hellman group: " + PgpException.MessageOf(ex));
+			}
+			SetLocalExchangeValue(new BigNumber(CryptoBridge.GenerateRandomBytes(bits / 8)));
+			this.LogMessage("Sending Diffie-Hellman group exchange init message. Server selected safe prime with order of " + bits + " bits.");
+			packet = SshSession.CreatePacket(32);
+			packet.WritePayload(base.SessionIdValue.ToByteArray());
+			WritePacket(packet, true);
+		}
+
+		protected internal void HandleDhReply(PacketBuffer packet)
+		{
+			this.LogMessage("Verifying server's Diffie-Hellman key exchange response.");
+			byte[] hostKeyBlob = packet.ReadPayload();
+			SetServerHostKeyBlob(hostKeyBlob);
+			byte[] caKey = BufferDefaults.EmptyBytes;
+			bool signedKeyValid = false;
+			string certSubject = "";
+			string certIssuer = "";
+			Certificate hostKey = null;
+
+			if (TextCodec3.EqualsIgnoreCase(HostKeyAlgorithm, "ssh-rsa-cert-v01@openssh.com"))
+			{
+				Hashtable parsed = ParseSignedHostKey(hostKeyBlob);
+				hostKey = new Certificate(10, (byte[])parsed["HostKey"], "", "");
+				caKey = (byte[])parsed["CAKey"];
+				signedKeyValid = TextCodec3.EqualsIgnoreCase("true", (string)parsed["Result"]);
+			}
+			else if (SshSession.IsX509Algorithm(HostKeyAlgorithm))
+			{
+				hostKey = new Certificate(hostKeyBlob);
+				certSubject = hostKey.GetSubject();
+				certIssuer = hostKey.GetIssuer();
+			}
+			else
+			{
+				hostKey = new Certificate(10, hostKeyBlob, "", "");
+			}
+
+			if (serverHostKey == null)
+			{
+				serverHostKey = hostKey;
+				bool[] accept = new bool[] { acceptAnyServerKey };
+				if (trustedHostKey != null)
+				{
+					IKeyProvider trusted = trustedHostKey.GetPublicKeyData();
+					IKeyProvider received = serverHostKey.GetPublicKeyData();
+					if (trusted is KeyData2 && (KeyData2)received != null)
+					{
+						accept[0] = object.Equals(trusted, received);
+					}
+				}
+
+				string fingerprint = serverHostKey.GetFingerprint(GetFingerprintHashAlgorithm());
+				if (acceptedFingerprints != null && acceptedFingerprints.Length > 0)
+				{
+					string[] fingerprints = TextCodec3.Split(acceptedFingerprints, ",", true, false);
+					for (int i = 0; fingerprints != null && i < fingerprints.Length; i++)
+					{
+						accept[0] = accept[0] | TextCodec3.EqualsIgnoreCase(fingerprint, fingerprints[i]);
+					}
+				}
+
+				if (!accept[0] && signedKeyValid && caKey.Length > 0 && !TextCodec3.IsNullOrShort(options.Header))
+				{
+					if (TextCodec3.BytesEqual(caKey, ParseSignedCert(options.Header, null)))
+					{
+						accept[0] = true;
+					}
+				}
+
+				OnHostKeyPrompt(hostKeyBlob, fingerprint, HostKeyAlgorithm, certSubject, certIssuer, "", accept);
+				if (!accept[0])
+				{
+					throw new CryptoException(KexDhGroupFailed, "Server's host key has been rejected by user.");
+				}
+			}
+			else
+			{
+				this.LogMessage("Verifying that server's host key matches original.");
+				IKeyProvider current = hostKey.GetPublicKeyData();
+				IKeyProvider original = serverHostKey.GetPublicKeyData();
+				bool matched = false;
+				if ((KeyData2)current != null && original as KeyData2 != null)
+				{
+					matched = object.Equals(current, original);
+				}
+				if (!matched)
+				{
+					throw new CryptoException(KexDhGroupFailed, "Server's host key was different during key renegotiation.");
+				}
+				this.LogMessage("Verified server's host key matched original.");
+			}
+
+			SetKeySet(new BigNumber(1, packet.ReadPayload()));
+			byte[] signature = packet.ReadPayload();
+			ComputeExchangeHash();
+			string signatureAlgorithm = HostKeyAlgorithm == "ssh-rsa-cert-v01@openssh.com" ? "ssh-rsa" : HostKeyAlgorithm;
+			if (!VerifyHostKeySignature(serverHostKey, signatureAlgorithm, signature, GetSessionId()))
+			{
+				throw new CryptoException(HostKeyVerifyFailed, "Cannot verify server host key.");
+			}
+			this.LogMessage("Diffie-Hellman key exchange complete. Calculating key sets.");
+			DeriveAllKeys();
+			if (!RekeyRequested)
+			{
+				this.SendNewKeys();
+			}
+		}
+
+		protected internal override void SendNewKeys()
+		{
+			this.LogMessage("Sending new key packet to server. Setting client keys.");
+			WritePacket(SshSession.CreatePacket(21), true);
+			InitEncryption(ClientCipherName, clientEncryptionKey, clientEncryptionIv, ClientMacName, clientMacKey, ClientCompression);
+		}
+
+		protected internal override void ReceiveNewKeys()
+		{
+			this.LogMessage("Received new key packet from server. Setting server keys.");
+			InitDecryption(ServerCipherName, serverEncryptionKey, serverEncryptionIv, ServerMacName, serverMacKey, ServerCompression);
+		}
+
+		private string SelectSignatureAlgorithm()
+		{
+			string list = ",";
+			if (sigAlgorithms != null)
+			{
+				list = sigAlgorithms + list;
+			}
+			string[] names = TextCodec3.Split(list, ",", true, true);
+			for (int i = 0; i < names.Length; i++)
+			{
+				string name = names[i].Trim();
+				bool listEmpty = TextCodec3.IsNullOrShort(sigAlgorithms);
+				if ((listEmpty || TextCodec3.EqualsIgnoreCase(name, "ssh-rsa")) && GetKeyType() == 1)
+				{
+					return "ssh-rsa";
+				}
+				if ((listEmpty || TextCodec3.EqualsIgnoreCase(name, "ssh-dss")) && GetKeyType() == 2)
+				{
+					return "ssh-dss";
+				}
+				if ((listEmpty || TextCodec3.EqualsIgnoreCase(name, "ecdsa-sha2-nistp256") || TextCodec3.EqualsIgnoreCase(name, "ecdsa-sha2-nistp384") || TextCodec3.EqualsIgnoreCase(name, "ecdsa-sha2-nistp521")) && GetKeyType() == 3)
+				{
+					PacketBuffer keyBlob = new PacketBuffer(BuildRsaOrDsaBlob());
+					return keyBlob.ReadString();
+				}
+				if (TextCodec3.EqualsIgnoreCase(name, "x509v3-sign-rsa") && GetKeyType() == 1 && !GetClientCertificate().IsHardwareKey())
+				{
+					return "x509v3-sign-rsa";
+				}
+				if (TextCodec3.EqualsIgnoreCase(name, "x509v3-sign-dss") && GetKeyType() == 2 && !GetClientCertificate().IsHardwareKey())
+				{
+					return "x509v3-sign-dss";
+				}
+			}
+
+			if (TextCodec3.IsNullOrShort(sigAlgorithms))
+			{
+				throw new CryptoException(1032, "Can not find a valid client signing algorithm.");
+			}
+			throw new CryptoException(1032, "The client signing algorithm is not available: " + sigAlgorithms);
+		}
+
+		protected internal void AuthenticateUser(string service)
+		{
+			this.RequestService("ssh-userauth");
+			this.LogMessage("Authenticating user for service \"" + service + "\".");
+			PacketBuffer request = SshSession.CreatePacket(50);
+			request.WriteString(userName, "UTF-8");
+			request.WriteString(service, "US-ASCII");
+			if (useNone)
+			{
+				request.WriteString("none", "US-ASCII");
+			}
+			else
+			{
+				request.WriteString("");
+				request.WriteBoolean(false);
+			}
+
+			this.LogMessage("Requesting user's authentication mechanism list from SSH host.");
+			PacketBuffer response = SendAndWait(request, new byte[] { 52, 51 });
+			string methods = "";
+			if (GetMessageType(response) != 52)
+			{
+				methods = response.ReadString();
+			}
+
+			bool[] attempted = new bool[7];
+			attempted[0] = true;
+
+			while (GetMessageType(response) != 52)
+			{
+				string[] available = TextCodec3.SplitString(methods, ",");
+				string method = "Anonymous";
+				request = SshSession.CreatePacket(50);
+				request.WriteString(userName, "UTF-8");
+				request.WriteString(service, "US-ASCII");
+
+				if (GetSessionMode() == 6)
+				{
+					this.LogMessage("Attempting custom authentication.");
+					do
+					{
+						string[] token = new string[] { this.DecodeBytesToString(response.ToArray()) };
+						OnCustomPrompt(token);
+						request = new PacketBuffer();
+						request.WriteInt(0);
+						request.WriteByte(0);
+						request.WriteRaw(EncodeStringToBytes(token[0]));
+						response = SendAndWait(request, BufferDefaults.EmptyBytes);
+					}
+					while (GetMessageType(response) != 52 && GetMessageType(response) != 51);
+				}
+				else if (TextCodec3.ContainsObject(available, "publickey") && GetKeyType() != 0 && !attempted[3])
+				{
+					method = "Public key";
+					this.LogMessage("Attempting public key authentication.");
+					byte[] keyBlob = BufferDefaults.EmptyBytes;
+					string algorithm = "";
+					if (!TextCodec3.IsNullOrShort(options.Footer))
+					{
+						string[] certAlgorithm = new string[1];
+						keyBlob = ParseSignedCert(options.Footer, certAlgorithm);
+						algorithm = certAlgorithm[0];
+						if (keyBlob.Length == 0)
+						{
+							this.LogMessage("Failed to parse 'SignedSSHCert': \"" + options.Footer + "\".");
+						}
+					}
+					else
+					{
+						algorithm = SelectSignatureAlgorithm();
+						keyBlob = this.GetHostKeyBlob(algorithm);
+					}
+					request.WriteString("publickey", "US-ASCII");
+					request.WriteBoolean(false);
+					request.WriteString(algorithm);
+					request.WritePayload(keyBlob);
+					response = SendAndWait(request, new byte[] { 60, 51, 52 });
+					if (GetMessageType(response) == 60)
+					{
+						request = SshSession.CreatePacket(50);
+						request.WriteString(userName, "UTF-8");
+						request.WriteString(service, "US-ASCII");
+						request.WriteString("publickey", "US-ASCII");
+						request.WriteBoolean(true);
+						request.WriteString(algorithm);
+						request.WritePayload(keyBlob);
+						PacketBuffer signedData = new PacketBuffer();
+						signedData.WritePayload(GetExchangeHash());
+						signedData.WriteRaw(request.GetBytesFrom(5));
+						this.SignAndAppend(request, signedData.ToArray(), algorithm);
+						response = SendAndWait(request, new byte[] { 52, 51 });
+						if (GetMessageType(response) == 51 && allowRejectedSignature)
+						{
+							response = SshSession.CreatePacket(52);
+						}
+					}
+					if (doNotRepeatAuthMethods)
+					{
+						attempted[3] = true;
+					}
+				}
+				else if (BufferDefaults.GssapiAvailable && TextCodec3.ContainsObject(available, "gssapi-with-mic") && GetSessionMode() == 5 && !attempted[5])
+				{
+					method = "GSS-API with MIC";
+					this.LogMessage("Attempting GSS-API with MIC authentication.");
+					request.WriteString("gssapi-with-mic", "US-ASCII");
+					KerberosClient kerberos = new KerberosClient();
+					try
+					{
+						string[] mechanisms = SshAlgorithms.BuildGssMechanismOids(GetGssapiMechanisms());
+						request.WriteInt(mechanisms.Length);
+						for (int i = 0; i < mechanisms.Length; i++)
+						{
+							BerCodec oid = new BerCodec();
+							oid.WriteObjectIdentifier(mechanisms[i]);
+							request.WritePayload(oid.GetEncodedBytes());
+						}
+						response = SendAndWait(request, new byte[] { 60, 51 });
+						if (GetMessageType(response) == 60)
+						{
+							bool useRealm = true;
+							string realm = kerberosRealm;
+							kerberos.SetTarget(SshAlgorithms.GetGssMechanismName(response.ReadPayload()));
+							useRealm = kerberos.IsConnected();
+							bool hasPassword = GetPassword() != null && GetPassword().Length > 0;
+							bool skipRealmLookup;
+							if (useRealm && (realm == null || realm.Length == 0))
+							{
+								skipRealmLookup = GetKerberosSpn() != null && GetKerberosSpn().Length != 0 && !hasPassword;
+							}
+							else
+							{
+								skipRealmLookup = true;
+							}
+							if (!skipRealmLookup)
+							{
+								this.LogMessage("Looking up default Kerberos Realm.");
+								realm = kerberos.LookupPrincipal(null);
+							}
+							if (realm != null && realm.Length != 0)
+							{
+								this.LogMessage("Using Kerberos Realm '" + realm + "'.");
+							}
+							if (hasPassword)
+							{
+								kerberos.SetCredentials(this.GetUserName() + (useRealm ? "@" + realm : ""), (string)null, GetPassword());
+							}
+							string servicePrincipal = GetKerberosSpn();
+							if (useRealm && (servicePrincipal == null || servicePrincipal.Length == 0))
+							{
+								servicePrincipal = "host/" + base.GetAutoReconnect() + "@" + realm;
+							}
+							if (useRealm)
+							{
+								this.LogMessage("Acquiring client Kerberos credentials with service principal '" + servicePrincipal + "'.");
+							}
+
+							PacketBuffer micData = new PacketBuffer();
+							micData.WritePayload(GetExchangeHash());
+							micData.WriteMessageCode(50);
+							micData.WriteString(userName, "UTF-8");
+							micData.WriteString(service, "US-ASCII");
+							micData.WriteString("gssapi-with-mic");
+							kerberos.SetStringFlag(servicePrincipal, false);
+
+							byte[] serverToken = null;
+							byte[] clientToken = null;
+							bool continueNeeded = true;
+							while (continueNeeded)
+							{
+								this.LogMessage("Calling InitializeSecurityContext." + (serverToken != null ? " Server Token has " + serverToken.Length + " bytes." : ""));
+								continueNeeded = kerberos.ProcessToken(servicePrincipal, options.IsPrivate, false, serverToken, out clientToken);
+								if (continueNeeded)
+								{
+									request = SshSession.CreatePacket(61);
+									request.WritePayload(clientToken);
+									response = SendAndWait(request, new byte[] { 61, 51 });
+									if (GetMessageType(response) != 61)
+									{
+										this.LogMessage("GSSAPI-WITH-MIC authentication failed - invalid server response");
+										break;
+									}
+									serverToken = response.ReadPayload();
+								}
+							}
+							if (clientToken != null && clientToken.Length > 0)
+							{
+								request = SshSession.CreatePacket(61);
+								request.WritePayload(clientToken);
+								SendPacket(request);
+							}
+							this.LogMessage("Authenticating with username '" + kerberos.GetRealm() + "'.");
+							this.LogMessage("Signing GSSAPI MIC packet.");
+							byte[] mic = kerberos.ReadTicket(micData.ToArray());
+							request = SshSession.CreatePacket(66);
+							request.WritePayload(mic);
+							response = SendAndWait(request, new byte[] { 52, 51, 64 });
+						}
+					}
+					finally
+					{
+						kerberos.Connect();
+					}
+					if (doNotRepeatAuthMethods)
+					{
+						attempted[5] = true;
+					}
+				}
+				else if (TextCodec3.ContainsObject(available, "password") && password != null && password.Length > 0 && !attempted[2])
+				{
+					method = "Password";
+					this.LogMessage("Attempting password authentication.");
+					request.WriteString("password", "US-ASCII");
+					request.WriteBoolean(false);
+					request.WriteString(password, "UTF-8");
+					response = SendAndWait(request, new byte[] { 52, 51, 60 });
+					if (GetMessageType(response) == 60)
+					{
+						this.LogMessage("SSHHost has requested that the user change their password.");
+						string[] newPassword = { "" };
+						OnKeyboardPrompt("", "Please enter a new password.", "New password: ", newPassword, true);
+						if (newPassword[0] == null)
+						{
+							newPassword[0] = "";
+						}
+						this.LogMessage("Requesting new user password.");
+						request = SshSession.CreatePacket(50);
+						request.WriteString(userName, "UTF-8");
+						request.WriteString(service, "US-ASCII");
+						request.WriteString("password", "US-ASCII");
+						request.WriteBoolean(true);
+						request.WriteString(password, "UTF-8");
+						request.WriteString(newPassword[0], "UTF-8");
+						response = SendAndWait(request, new byte[] { 52, 51 });
+						if (GetMessageType(response) != 51)
+						{
+							password = newPassword[0];
+						}
+					}
+					if (doNotRepeatAuthMethods)
+					{
+						attempted[2] = true;
+					}
+				}
+				else if (TextCodec3.ContainsObject(available, "keyboard-interactive") && !attempted[4])
+				{
+					method = "Keyboard-Interactive";
+					this.LogMessage("Attempting keyboard-interactive authentication.");
+					request.WriteString("keyboard-interactive", "US-ASCII");
+					request.WriteString("");
+					request.WriteString("");
+					response = SendAndWait(request, new byte[] { 52, 60, 51 });
+					while (GetMessageType(response) == 60)
+					{
+						string name = response.ReadString();
+						string instruction = response.ReadString();
+						response.ReadString();
+						int promptsCount = response.ReadInt();
+						string[] passcode = { "" };
+						request = SshSession.CreatePacket(61);
+						request.WriteInt(promptsCount);
+						if (promptsCount == 0)
+						{
+							OnKeyboardPrompt(name, instruction, "", passcode, false);
+						}
+						else
+						{
+							for (int p = 0; p < promptsCount; p++)
+							{
+								string prompt = response.ReadString();
+								bool echo = response.ReadBoolean();
+								if (EncodingLookup.Matches(prompt.ToLower().Trim(), passwordPrompt.ToLower()))
+								{
+									passcode[0] = password;
+								}
+								OnKeyboardPrompt(name, instruction, prompt, passcode, echo);
+								if (passcode[0] == null)
+								{
+									passcode[0] = "";
+								}
+								request.WriteString(passcode[0]);
+								passcode[0] = "";
+							}
+						}
+						response = SendAndWait(request, new byte[] { 52, 60, 51 });
+					}
+					if (doNotRepeatAuthMethods)
+					{
+						attempted[4] = true;
+					}
+				}
+				else
+				{
+					throw new CryptoException(1032, "Cannot authenticate with provided credentials. The following authentication methods are available for this user: " + methods + ".");
+				}
+
+				if (GetMessageType(response) == 51)
+				{
+					methods = response.ReadString();
+					bool partialSuccess = response.ReadBoolean();
+					if (!partialSuccess)
+					{
+						throw new CryptoException(1032, method + " authentication failed. The following authentication methods are available for this user: " + methods + ".");
+					}
+				}
+				this.LogMessage(method + " authentication succeeded.");
+			}
+
+			if (ServerCompression.Equals("zlib@openssh.com"))
+			{
+				ResetReadState();
+			}
+			this.LogMessage("Successfully authenticated user for service \"" + service + "\".");
+			authenticated = true;
+		}
+
+		protected internal void OpenTerminal(ArmorStates channel, string terminal, int width, int height, bool pixels, string modes)
+		{
+			int channelId = channel.GetId();
+			this.LogMessage("Attempting to open " + terminal + " terminal for channel [" + channelId + "].");
+			PacketBuffer request = SshSession.CreatePacket(98);
+			request.WriteInt(channel.GetRemoteId());
+			request.WriteString("pty-req");
+			request.WriteBoolean(true);
+			request.WriteString(terminal);
+			request.WriteInt(pixels ? 0 : width);
+			request.WriteInt(pixels ? 0 : height);
+			request.WriteInt(pixels ? width : 0);
+			request.WriteInt(pixels ? height : 0);
+			request.WriteString(modes);
+			PacketBuffer response = SendAndWait(request, new byte[] { 99, 100 });
+			if (GetMessageType(response) == 100)
+			{
+				throw new CryptoException(1033, "Could not open " + terminal + " terminal for channel [" + channelId + "].");
+			}
+			this.LogMessage("Successfully opened " + terminal + " terminal for channel [" + channelId + "].");
+		}
+
+		protected internal void UpdateTerminalSize(ArmorStates channel, int width, int height, bool pixels)
+		{
+			int channelId = channel.GetId();
+			this.LogMessage("Attempting to update terminal size for channel [" + channelId + "].");
+			PacketBuffer request = SshSession.CreatePacket(98);
+			request.WriteInt(channel.GetRemoteId());
+			request.WriteString("window-change");
+			request.WriteBoolean(false);
+			request.WriteInt(pixels ? 0 : width);
+			request.WriteInt(pixels ? 0 : height);
+			request.WriteInt(pixels ? width : 0);
+			request.WriteInt(pixels ? height : 0);
+			SendPacket(request);
+			this.LogMessage("Successfully update terminal size for channel [" + channelId + "].");
+		}
+
+		protected internal void StartService(ArmorStates channel, string service, string parameter)
+		{
+			string description = "";
+			if (TextCodec3.EqualsIgnoreCase(service, "subsystem") && parameter != null && parameter.Length > 0)
+			{
+				description = description + parameter + " ";
+			}
+			description = description + service;
+			int channelId = channel.GetId();
+			this.LogMessage("Attempting to start service \"" + description + "\" on channel [" + channelId + "].");
+			PacketBuffer request = SshSession.CreatePacket(98);
+			request.WriteInt(channel.GetRemoteId());
+			request.WriteString(service);
+			request.WriteBoolean(true);
+			if (parameter != null && parameter.Length > 0)
+			{
+				request.WriteString(parameter, GetEncoding());
+			}
+			PacketBuffer response = SendAndWait(request, new byte[] { 99, 100 });
+			if (GetMessageType(response) == 100)
+			{
+				throw new CryptoException(1033, "Channel request failed: could not start \"" + description + "\".");
+			}
+			this.LogMessage("Successfully started service \"" + description + "\" on channel [" + channelId + "].");
+		}
+
+		protected internal override bool HandleUserAuthMessage(PacketBuffer packet)
+		{
+			if (KexState != 4)
+			{
+				return HandleKexMessage(packet);
+			}
+
+			switch (GetMessageType(packet))
+			{
+				case 53:
+					this.LogMessage("Userauth banner: " + packet.ReadString("UTF-8"));
+					break;
+				case 64:
+					OnError(1032, "(" + packet.ReadInt() + "." + packet.ReadInt() + ") " + packet.ReadString("UTF-8"));
+					break;
+				default:
+					return base.HandleUserAuthMessage(packet);
+			}
+			return true;
+		}
+
+		protected internal byte[] ParseSignedCert(string signedCert, string[] algorithm)
+		{
+			try
+			{
+				if (TextCodec3.IsNullOrShort(signedCert))
+				{
+					return BufferDefaults.EmptyBytes;
+				}
+				string[] parts = TextCodec3.Split(signedCert, " ", true, false);
+				if (parts.Length != 3)
+				{
+					return BufferDefaults.EmptyBytes;
+				}
+				if (algorithm != null && algorithm.Length > 0)
+				{
+					algorithm[0] = parts[0];
+				}
+				return TextCodec3.DecodeBase64Text(parts[1]);
+			}
+			catch (Exception)
+			{
+				return BufferDefaults.EmptyBytes;
+			}
+		}
+
+		private string FormatUnixTime(long seconds)
+		{
+			DateValue time = new DateValue("19700101000000+00:00").AddMinutes((int)seconds);
+			return time.FormatAs("yyyy-MM-dd HH:mm:ss");
+		}
+
+		protected internal Hashtable ParseSignedHostKey(byte[] keyBytes)
+		{
+			Hashtable result = new Hashtable();
+			result["HostKey"] = keyBytes;
+			result["CAKey"] = BufferDefaults.EmptyBytes;
+			result["Result"] = "True";
+			try
+			{
+				PacketBuffer reader = new PacketBuffer(keyBytes);
+				reader.ReadString();
+				reader.ReadPayload();
+				byte[] exponent = reader.ReadPayload();
+				byte[] modulus = reader.ReadPayload();
+				reader.ReadBytes(8);
+				reader.ReadInt();
+				reader.ReadString();
+				reader.ReadPayload();
+				long validAfter = reader.ReadInt64();
+				long validBefore = reader.ReadInt64();
+				reader.ReadPayload();
+				reader.ReadPayload();
+				reader.ReadPayload();
+				byte[] caKey = reader.ReadPayload();
+				PacketBuffer caReader = new PacketBuffer(caKey);
+				caReader.ReadString();
+				byte[] caExponent = caReader.ReadPayload();
+				byte[] caModulus = caReader.ReadPayload();
+				long now = TextCodec3.UnixTimeSeconds();
+				if (now < validAfter || now > validBefore)
+				{
+					this.LogMessage("The server host key is expired.(valid after: " + FormatUnixTime(validAfter) + "  valid before: " + FormatUnixTime(validBefore) + ").");
+					result["Result"] = "False";
+				}
+				else
+				{
+					int signedLength = reader.GetPosition();
+					reader.Rewind();
+					byte[] signedData = reader.ReadBytes(signedLength);
+					byte[] signatureBlob = reader.ReadPayload();
+					PacketBuffer signatureReader = new PacketBuffer(signatureBlob);
+					signatureReader.ReadString();
+					byte[] signature = signatureReader.ReadPayload();
+					RSAParameters caParameters = new RSAParameters() { Exponent = caExponent, Modulus = caModulus };
+					if (!CryptoBridge.VerifySignature(caParameters, signature, signedData, "SHA1"))
+					{
+						this.LogMessage("Failed to verify signed host key.");
+						result["Result"] = "False";
+					}
+				}
+				PacketBuffer hostKey = new PacketBuffer();
+				hostKey.WriteString("ssh-rsa");
+				hostKey.WritePayload(exponent);
+				hostKey.WritePayload(modulus);
+				result["HostKey"] = hostKey.ToArray();
+				result["CAKey"] = caKey;
+			}
+			catch (Exception ex)
+			{
+				this.LogMessage("Failed to parse signed host key: " + PgpException.MessageOf(ex));
+				result["Result"] = "False";
+			}
+			return result;
+		}
+
+		private bool HandleKexMessage(PacketBuffer packet)
+		{
+			if (SshAlgorithms.IsGroupExchangeKex(base.KexAlgorithm))
+			{
+				switch (GetMessageType(packet))
+				{
+					case 31:
+						if (KexState != 1)
+						{
+							throw new CryptoException(13003, "Received unexpected message SSH_MSG_KEX_DH_GEX_GROUP from server.");
+						}
+						HandleDhGroupReply(packet);
+						KexState = 2;
+						break;
+					case 33:
+						if (KexState != 2)
+						{
+							throw new CryptoException(13003, "Received unexpected message SSH_MSG_KEX_DH_GEX_REPLY from server.");
+						}
+						HandleDhReply(packet);
+						KexState = 3;
+						break;
+					default:
+						return base.HandleUserAuthMessage(packet);
+				}
+			}
+			else
+			{
+				if (GetMessageType(packet) != 31)
+				{
+					return base.HandleUserAuthMessage(packet);
+				}
+				if (KexState != 1)
+				{
+					throw new CryptoException(13003, "Received unexpected message SSH_MSG_KEXDH_REPLY from server.");
+				}
+				HandleDhReply(packet);
+				KexState = 3;
+			}
+			return true;
+		}
+
+		protected internal virtual void OnReconnectAttempt(string host, int port, int attempt, int remaining, int maxRetries, int interval, int reserved1, int reserved2, bool[] cancel)
+		{
+		}
+
+		public override void OnDebugMessage(int code, string text)
+		{
+			base.OnDebugMessage(code, text);
+			if (channelEvents != null)
+			{
+				channelEvents.DebugMessage(code, text);
+			}
+		}
+
+		public override void OnBanner(string text, int code, string host, string extra)
+		{
+			if (channelEvents != null)
+			{
+				channelEvents.Banner(text, code, host);
+			}
+		}
+
+		public override void OnAuthenticated(int code, string text)
+		{
+			base.OnAuthenticated(code, text);
+			if (channelEvents != null)
+			{
+				channelEvents.Disconnected(code, text);
+			}
+			authenticated = false;
+			Hashtable channelTable = (Hashtable)GetChannelTable();
+			IEnumerator keys = HashtableUtil.GetKeys(channelTable);
+			while (keys.MoveNext())
+			{
+				channelTable.Remove((string)keys.Current);
+			}
+		}
+
+		public override void OnError(int code, string text)
+		{
+			if (channelEvents != null)
+			{
+				channelEvents.Error(code, text);
+			}
+		}
+
+		protected internal override void OnChannelClosed(ArmorStates channel)
+		{
+			if (channelEvents != null)
+			{
+				channelEvents.ChannelClosed("" + channel.GetId());
+			}
+		}
+
+		protected internal override void OnChannelEof(ArmorStates channel)
+		{
+			if (channelEvents != null)
+			{
+				channelEvents.ChannelEof("" + channel.GetId());
+			}
+		}
+
+		protected internal override void OnChannelOpened(ArmorStates channel)
+		{
+			if (channelEvents != null)
+			{
+				channelEvents.ChannelOpened("" + channel.GetId());
+			}
+		}
+
+		protected internal override void OnChannelData(ArmorStates channel, PacketBuffer data)
+		{
+			if (channelEvents != null)
+			{
+				channelEvents.ChannelData(channel.GetChannelId(), data.ReadPayload());
+			}
+		}
+
+		protected internal override void OnChannelRequest(ArmorStates channel, string requestType, PacketBuffer data, bool[] accept)
+		{
+			if (channelEvents != null)
+			{
+				channelEvents.ChannelRequest(channel.GetChannelId(), requestType, data.ToArray(), accept);
+			}
+		}
+
+		protected internal override void OnChannelExtendedData(ArmorStates channel, string dataType, PacketBuffer data)
+		{
+			if (channelEvents != null)
+			{
+				channelEvents.ChannelExtendedData(channel.GetChannelId(), dataType, data.ToArray());
+			}
+		}
+
+		protected internal virtual void OnCustomPrompt(string[] token)
+		{
+			if (clientEvents != null)
+			{
+				clientEvents.CustomPrompt(token);
+			}
+		}
+
+		protected internal virtual void OnHostKeyPrompt(byte[] hostKey, string fingerprint, string keyAlgorithm, string certSubject, string certIssuer, string extra, bool[] accept)
+		{
+			if (clientEvents != null)
+			{
+				clientEvents.HostKeyPrompt(hostKey, fingerprint, keyAlgorithm, certSubject, certIssuer, extra, accept);
+			}
+		}
+
+		protected internal override void LogMessage(string message)
+		{
+			if (clientEvents != null)
+			{
+				clientEvents.Log(message);
+			}
+		}
+
+		protected internal virtual void OnKeyboardPrompt(string name, string instruction, string prompt, string[] response, bool echo)
+		{
+			if (clientEvents != null)
+			{
+				clientEvents.KeyboardPrompt(name, instruction, prompt, response, echo);
+			}
+		}
+
+		protected internal override void OnSignature(string algorithm, string keyName, byte[] data, bool[] handled)
+		{
+			if (channelEvents != null)
+			{
+				channelEvents.Signature(algorithm, keyName, data, handled);
+			}
+		}
+	}
+}

@@ -1,0 +1,3102 @@
+namespace Asn1Codec
+{
+    using System;
+    using System.Collections;
+    using System.Net.Sockets;
+    using System.Security.Cryptography;
+
+    internal abstract class SshSession : FirewallClient
+    {
+        public const int ErrorSendFailed = 1000;
+        public const int ErrorNotConnected = 1001;
+        public const int ErrorBadVersion = 1002;
+        public const int ErrorNegotiationFailed = 1003;
+        public const int ErrorCode1004 = 1004;
+        public const int ErrorCode1005 = 1005;
+        public const int ErrorKeyGeneration = 1006;
+        public const int ErrorSignatureVerification = 1010;
+        public const int ErrorExchangeHash = 1011;
+        public const int ErrorKeyCalculation = 1012;
+        public const int ErrorSigning = 1013;
+        public const int ErrorEncryption = 1014;
+        public const int ErrorPacketVerification = 1015;
+        public const int ErrorCompression = 1016;
+        public const int ErrorChannelOpen = 1020;
+        public const int ErrorInvalidChannelId = 1021;
+        public const int ErrorCode1022 = 1022;
+        public const int ErrorInvalidChannelMessage = 1023;
+        public const int ErrorCode1024 = 1024;
+        public const int ErrorCode1025 = 1025;
+        public const int ErrorCode1026 = 1026;
+        public const int ErrorCode1027 = 1027;
+        public const int ErrorCode1098 = 1098;
+        public const int ChannelMessageMaxSize = 1131;
+        public const int KeyMessageMaxSize = 1141;
+        public const int KexStateIdle = 0;
+        public const int KexStateNegotiated = 1;
+        public const int KexStateExchanging = 2;
+        public const int KexStateAwaitingNewKeys = 3;
+        public const int KexStateComplete = 4;
+        private const int LengthFieldSize = 4;
+        private const int PacketHeaderSize = 5;
+        private const int BlockAlignment = 16;
+        private const int GcmTagLength = 16;
+        private const int DefaultBlockSize = 8;
+        private const int MinPaddingLength = 4;
+        private const int ReadStateStart = 0;
+        private const int ReadStateHeader = 1;
+        private const int ReadStateBody = 2;
+        private const int ReadStateMac = 3;
+        protected internal const string VersionRegex = "SSH-(1.99|2.0)-(.*)";
+        private const int ReadBufferSize = 65536;
+        private const int VersionLineLimit = 1024;
+        protected internal const int DefaultBufferSize = 1024;
+        protected internal const int NoneFlag = 0;
+        protected internal const int DefaultCompressionLevel = 5;
+
+        private static byte[] ZlibHeader;
+        private static PatternMatcher versionMatcher;
+
+        protected internal bool AcceptAnyVersion;
+        protected internal string RemoteVersion;
+        protected internal string KexAlgorithm;
+        protected internal string HostKeyAlgorithm;
+        protected internal Hashtable Channels;
+        protected internal int NextChannelIndex;
+        protected internal int KexState;
+        protected internal bool RekeyRequested;
+        protected internal bool KeyAlgorithmMismatch;
+        private long rekeyThreshold;
+        private bool logPackets;
+        private bool logPacketBytes;
+        private bool logDebug;
+        private bool openSshCompatible;
+        private string[] kexAlgorithms;
+        private string[] publicKeyAlgorithms;
+        private string[] cipherAlgorithms;
+        private string[] macAlgorithms;
+        protected internal BigNumber2 DhPrime;
+        protected internal BigNumber2 DhGenerator;
+        protected internal BigNumber2 LocalExchangeValue;
+        protected internal BigNumber2 LocalCookie;
+        protected internal BigNumber2 SessionIdValue;
+        protected internal BigNumber2 RemoteCookie;
+        protected internal BigNumber2 ExtraValue;
+        protected internal int GexPreferredBits;
+        protected internal int GexMinBits;
+        protected internal int GexMaxBits;
+        protected internal bool UseOldGexRequest;
+        protected internal HashAlgorithm ExchangeHashAlgorithm;
+        protected internal byte[] SessionId;
+        protected internal byte[] ExchangeHash;
+        protected internal string LocalIdentification;
+        protected internal string RemoteIdentification;
+        protected internal byte[] LocalKexInit;
+        protected internal byte[] RemoteKexInit;
+        protected internal byte[] ServerHostKeyBlob;
+        private bool waitingForMessage;
+        protected internal bool KeyExchangeInProgress;
+        protected internal string ClientCipherName;
+        protected internal byte[] ClientKey;
+        protected internal byte[] ClientIv;
+        protected internal string ClientMacName;
+        protected internal byte[] ClientMacKey;
+        protected internal byte[] ReadIv;
+        protected internal byte[] WriteIv;
+        public string ClientCompression;
+        protected internal string ServerCipherName;
+        protected internal byte[] ServerKey;
+        protected internal byte[] ServerIv;
+        protected internal string ServerMacName;
+        protected internal byte[] ServerMacKey;
+        protected internal CertificateInfo2 Keys;
+        public string ServerCompression;
+        private ICryptoTransform decryptor;
+        private byte[] readBuffer;
+        private int readState;
+        private byte[] receivedMac;
+        private DeflateEngine compressor;
+        private byte[] compressBuffer;
+        private bool compressHeaderSent;
+        private bool bugCompatibleHmac;
+        protected internal bool KeyRenegotiating;
+        protected internal long NextKeepAliveTicks;
+        protected internal int KeepAliveCount;
+        private bool sendingKeepAlive;
+        private int maxChannelCount;
+        internal string SocksProxyHost;
+        internal int SocksProxyPort;
+        internal bool SocksProxyKrb4Direct;
+        internal int SocksProxyType;
+        internal int SocksProxyTimeout;
+        internal string SocksProxyUser;
+        private TransformSettings.CryptoState state;
+
+        public abstract void SetSessionId(BigNumber2 value);
+        public abstract void SetKeySet(BigNumber2 value);
+        public abstract void SetServerVersion(string version);
+        public abstract void SetClientVersion(string version);
+        public abstract string GetClientVersion();
+        public abstract void SetClientKexInit(byte[] payload);
+        public abstract void SetServerKexInit(byte[] payload);
+        public abstract void ComputeKeys();
+        protected internal abstract void SendNewKeys();
+        protected internal abstract void ReceiveNewKeys();
+        protected internal abstract string NegotiateAlgorithm(string[] local, string[] remote);
+        protected internal abstract void OnChannelEof(ArmorStates channel);
+        protected internal abstract void OnChannelData(ArmorStates channel, PacketBuffer packet);
+        protected internal abstract void OnSignature(string channelId, string channelType, byte[] data, bool[] accepted);
+        protected internal abstract void OnChannelClosed(ArmorStates channel);
+        protected internal abstract void OnChannelRequest(ArmorStates channel, string requestType, PacketBuffer packet, bool[] handled);
+        protected internal abstract void OnChannelExtendedData(ArmorStates channel, string requestType, PacketBuffer packet);
+        protected internal abstract void LogMessage(string message);
+
+        public static bool IsValidVersion(string version)
+        {
+            return versionMatcher.r(version);
+        }
+
+        public SshSession(object owner, object context) : this(owner, (Socket)null, context)
+        {
+        }
+
+        public SshSession(object owner, Socket socket, object context) : base(owner, socket, context)
+        {
+            this.state = new TransformSettings.CryptoState();
+            this.state.processors = new NamespaceList();
+            this.AcceptAnyVersion = true;
+            this.RemoteVersion = null;
+            this.KexAlgorithm = "";
+            this.HostKeyAlgorithm = "";
+            this.Channels = new Hashtable();
+            this.NextChannelIndex = 0;
+            this.MaxWindowSize = BufferDefaults.D;
+            this.MaxPacketSize = 32768;
+            this.KexState = KexStateIdle;
+            this.RekeyRequested = false;
+            this.KeyAlgorithmMismatch = false;
+            this.rekeyThreshold = 1073741824L;
+            this.state.byteCount = 0L;
+            this.logPackets = false;
+            this.logPacketBytes = true;
+            this.logDebug = false;
+            this.state.isFinal = true;
+            this.openSshCompatible = true;
+            this.kexAlgorithms = SshAlgorithms.KexAlgorithms;
+            this.publicKeyAlgorithms = SshAlgorithms.PublicKeyAlgorithms;
+            this.cipherAlgorithms = SshAlgorithms.CipherAlgorithms;
+            this.macAlgorithms = SshAlgorithms.MacAlgorithms;
+            this.state.names = SshAlgorithms.CompressionAlgorithms;
+            this.state.input = null;
+            this.DhPrime = null;
+            this.DhGenerator = null;
+            this.LocalExchangeValue = null;
+            this.LocalCookie = null;
+            this.SessionIdValue = null;
+            this.RemoteCookie = null;
+            this.ExtraValue = null;
+            this.GexPreferredBits = 0;
+            this.GexMinBits = 1024;
+            this.GexMaxBits = 8192;
+            this.UseOldGexRequest = false;
+            this.ExchangeHashAlgorithm = null;
+            this.SessionId = null;
+            this.ExchangeHash = null;
+            this.LocalIdentification = "";
+            this.RemoteIdentification = "";
+            this.LocalKexInit = null;
+            this.RemoteKexInit = null;
+            this.ServerHostKeyBlob = null;
+            this.state.isReady = false;
+            this.waitingForMessage = false;
+            this.KeyExchangeInProgress = false;
+            this.ClientCipherName = null;
+            this.ClientKey = null;
+            this.ClientIv = null;
+            this.ClientMacName = null;
+            this.ClientMacKey = null;
+            this.ReadIv = null;
+            this.WriteIv = null;
+            this.ClientCompression = null;
+            this.ServerCipherName = null;
+            this.ServerKey = null;
+            this.ServerIv = null;
+            this.ServerMacName = null;
+            this.ServerMacKey = null;
+            this.Keys = null;
+            this.ServerCompression = null;
+            this.state.transform = null;
+            this.state.width = 0;
+            this.decryptor = null;
+            this.state.offset = 0;
+            this.readBuffer = new byte[ReadBufferSize];
+            this.readState = ReadStateStart;
+            this.state.index = 0;
+            this.state.depth = 0;
+            this.state.endPosition = 0;
+            this.state.macAlgorithm = null;
+            this.state.hmacAlgorithm = null;
+            this.OutMacLength = 0;
+            this.InMacLength = 0;
+            this.receivedMac = BufferDefaults.v;
+            this.InMacIndex = 0;
+            this.state.bufferSize = 0;
+            this.state.outputCount = 0;
+            this.compressor = null;
+            this.compressBuffer = BufferDefaults.v;
+            this.compressHeaderSent = false;
+            this.state.reader = null;
+            this.state.buffer = BufferDefaults.v;
+            this.state.isComplete = false;
+            this.state.isOpen = false;
+            this.bugCompatibleHmac = false;
+            this.KeyRenegotiating = false;
+            this.state.isValid = true;
+            this.state.isDirty = false;
+            this.state.total = 0;
+            this.KeepAliveCountMax = 5;
+            this.NextKeepAliveTicks = 0L;
+            this.KeepAliveCount = 0;
+            this.sendingKeepAlive = false;
+            this.maxChannelCount = 1024;
+            this.DefaultChannelIdleTimeout = 0;
+            this.Initialize();
+            this.OnInitialized();
+        }
+
+        private void Initialize()
+        {
+            this.state.processors = new NamespaceList();
+            this.AcceptAnyVersion = true;
+            this.RemoteVersion = null;
+            this.KexAlgorithm = "";
+            this.HostKeyAlgorithm = "";
+            this.Channels = new Hashtable();
+            this.NextChannelIndex = 0;
+            this.MaxWindowSize = BufferDefaults.D;
+            this.MaxPacketSize = 32768;
+            this.KexState = KexStateIdle;
+            this.RekeyRequested = false;
+            this.KeyAlgorithmMismatch = false;
+            this.rekeyThreshold = 1073741824L;
+            this.state.byteCount = 0L;
+            this.logPackets = false;
+            this.logPacketBytes = true;
+            this.logDebug = false;
+            this.state.isFinal = true;
+            this.openSshCompatible = true;
+            this.kexAlgorithms = SshAlgorithms.KexAlgorithms;
+            this.publicKeyAlgorithms = SshAlgorithms.PublicKeyAlgorithms;
+            this.cipherAlgorithms = SshAlgorithms.CipherAlgorithms;
+            this.macAlgorithms = SshAlgorithms.MacAlgorithms;
+            this.state.names = SshAlgorithms.CompressionAlgorithms;
+            this.state.input = null;
+            this.DhPrime = null;
+            this.DhGenerator = null;
+            this.LocalExchangeValue = null;
+            this.LocalCookie = null;
+            this.SessionIdValue = null;
+            this.RemoteCookie = null;
+            this.ExtraValue = null;
+            this.GexPreferredBits = 0;
+            this.GexMinBits = 1024;
+            this.GexMaxBits = 8192;
+            this.UseOldGexRequest = false;
+            this.ExchangeHashAlgorithm = null;
+            this.SessionId = null;
+            this.ExchangeHash = null;
+            this.LocalIdentification = "";
+            this.RemoteIdentification = "";
+            this.LocalKexInit = null;
+            this.RemoteKexInit = null;
+            this.ServerHostKeyBlob = null;
+            this.state.isReady = false;
+            this.waitingForMessage = false;
+            this.KeyExchangeInProgress = false;
+            this.ClientCipherName = null;
+            this.ClientKey = null;
+            this.ClientIv = null;
+            this.ClientMacName = null;
+            this.ClientMacKey = null;
+            this.ReadIv = null;
+            this.WriteIv = null;
+            this.ClientCompression = null;
+            this.ServerCipherName = null;
+            this.ServerKey = null;
+            this.ServerIv = null;
+            this.ServerMacName = null;
+            this.ServerMacKey = null;
+            this.ServerCompression = null;
+            this.state.transform = null;
+            this.state.width = 0;
+            this.decryptor = null;
+            this.state.offset = 0;
+            this.readBuffer = new byte[ReadBufferSize];
+            this.readState = ReadStateStart;
+            this.state.index = 0;
+            this.state.depth = 0;
+            this.state.endPosition = 0;
+            this.state.macAlgorithm = null;
+            this.state.hmacAlgorithm = null;
+            this.OutMacLength = 0;
+            this.InMacLength = 0;
+            this.receivedMac = BufferDefaults.v;
+            this.InMacIndex = 0;
+            this.state.bufferSize = 0;
+            this.state.outputCount = 0;
+            this.compressor = null;
+            this.compressBuffer = BufferDefaults.v;
+            this.compressHeaderSent = false;
+            this.state.reader = null;
+            this.state.buffer = BufferDefaults.v;
+            this.state.isComplete = false;
+            this.state.isOpen = false;
+            this.bugCompatibleHmac = false;
+            this.KeyRenegotiating = false;
+            this.state.isValid = true;
+            this.state.isDirty = false;
+            this.f(false);
+            this.RK(ReadBufferSize);
+            this.SetSocksEnabled(false);
+            this.SetTcpNoDelay(true);
+            this.SetTimeout(60);
+            this.NextKeepAliveTicks = 0L;
+            this.state.total = 0;
+            this.KeepAliveCountMax = 5;
+            this.KeepAliveCount = 0;
+            this.sendingKeepAlive = false;
+            this.maxChannelCount = 1024;
+            this.DefaultChannelIdleTimeout = 0;
+        }
+
+        public int GetKeepAliveInterval()
+        {
+            return this.state.total;
+        }
+
+        public int GetKeepAliveCountMax()
+        {
+            return this.KeepAliveCountMax;
+        }
+
+        public string GetAutoReconnect()
+        {
+            return this.GetRemoteHost();
+        }
+
+        public int IsAuthenticated()
+        {
+            return this.GetRemotePort();
+        }
+
+        public string GetFingerprintHashAlgorithm()
+        {
+            return TextCodec3.JoinStrings(",", this.state.names);
+        }
+
+        public string GetSessionMode()
+        {
+            return TextCodec3.JoinStrings(",", this.cipherAlgorithms);
+        }
+
+        public string GetKexAlgorithmList()
+        {
+            return TextCodec3.JoinStrings(",", this.kexAlgorithms);
+        }
+
+        public string GetMacAlgorithmList()
+        {
+            return TextCodec3.JoinStrings(",", this.macAlgorithms);
+        }
+
+        public string GetPublicKeyAlgorithmList()
+        {
+            return TextCodec3.JoinStrings(",", this.publicKeyAlgorithms);
+        }
+
+        public string[] GetGssapiMechanisms()
+        {
+            return this.state.names;
+        }
+
+        public string[] GetCipherAlgorithmArray()
+        {
+            return this.cipherAlgorithms;
+        }
+
+        public string[] GetMaxRetryCount()
+        {
+            return this.kexAlgorithms;
+        }
+
+        public string[] GetMacAlgorithmArray()
+        {
+            return this.macAlgorithms;
+        }
+
+        public string[] HandleRetry()
+        {
+            return this.publicKeyAlgorithms;
+        }
+
+        public ByteSource GetClientCertificate()
+        {
+            return this.state.input;
+        }
+
+        public string GetRemoteVersion()
+        {
+            return this.RemoteVersion;
+        }
+
+        public Hashtable GetChannels()
+        {
+            return this.Channels;
+        }
+
+        public int GetMaxPacketSize()
+        {
+            return this.MaxPacketSize;
+        }
+
+        public int GetMaxWindowSize()
+        {
+            return this.MaxWindowSize;
+        }
+
+        public bool GetLogPackets()
+        {
+            return this.logPackets;
+        }
+
+        public bool GetOpenSshCompatible()
+        {
+            return this.openSshCompatible;
+        }
+
+        public bool IsSending()
+        {
+            return this.state.isReady;
+        }
+
+        public int GetMaxChannelCount()
+        {
+            return this.maxChannelCount;
+        }
+
+        public int GetDefaultChannelIdleTimeout()
+        {
+            return this.DefaultChannelIdleTimeout;
+        }
+
+        public void SetKeepAliveInterval(int interval)
+        {
+            this.state.total = interval;
+        }
+
+        public void SetKeepAliveCountMax(int count)
+        {
+            this.KeepAliveCountMax = count;
+        }
+
+        public void SetHost(string host)
+        {
+            this.SetRemoteHost(host);
+        }
+
+        public void SetPort(int port)
+        {
+            this.SetRemotePort(port);
+        }
+
+        public void SetCompressionAlgorithms(string algorithms)
+        {
+            this.SetCompressionAlgorithmArray(TextCodec3.V(algorithms, ",", true));
+        }
+
+        public void SetCipherAlgorithms(string algorithms)
+        {
+            this.SetCipherAlgorithmArray(TextCodec3.V(algorithms, ",", true));
+        }
+
+        public void SetKexAlgorithms(string algorithms)
+        {
+            this.SetKexAlgorithmArray(TextCodec3.V(algorithms, ",", true));
+        }
+
+        public void SetMacAlgorithms(string algorithms)
+        {
+            this.SetMacAlgorithmArray(TextCodec3.V(algorithms, ",", true));
+        }
+
+        public void SetPublicKeyAlgorithms(string algorithms)
+        {
+            this.SetPublicKeyAlgorithmArray(TextCodec3.V(algorithms, ",", true));
+        }
+
+        public void SetMaxChannelCount(int count)
+        {
+            this.maxChannelCount = count;
+        }
+
+        public void SetDefaultChannelIdleTimeout(int timeout)
+        {
+            this.DefaultChannelIdleTimeout = timeout;
+        }
+
+        public void SetCompressionAlgorithmArray(string[] algorithms)
+        {
+            this.state.names = (string[])SshAlgorithms.NegotiateCompression(algorithms);
+        }
+
+        public void SetCipherAlgorithmArray(string[] algorithms)
+        {
+            this.cipherAlgorithms = SshAlgorithms.NegotiateCipher(algorithms);
+        }
+
+        public void SetKexAlgorithmArray(string[] algorithms)
+        {
+            this.kexAlgorithms = SshAlgorithms.NegotiateKeyExchange(algorithms);
+        }
+
+        public void SetMacAlgorithmArray(string[] algorithms)
+        {
+            this.macAlgorithms = SshAlgorithms.NegotiateMac(algorithms);
+        }
+
+        public void SetPublicKeyAlgorithmArray(string[] algorithms)
+        {
+            this.publicKeyAlgorithms = SshAlgorithms.NegotiatePublicKey(algorithms);
+        }
+
+        public void SetCertificate(ByteSource certificate)
+        {
+            if (!(certificate == null || certificate.ql()))
+            {
+                throw new PgpException(223, "SSHCert must have a private key.");
+            }
+            this.state.input = certificate;
+        }
+
+        public void SetRemoteVersion(string version)
+        {
+            if (!IsValidVersion(version))
+            {
+                throw new PgpException(ErrorBadVersion, AtomFeed.ConcatValues<string, string>("Unrecognized remote SSH version string format: ", version, 42, 19));
+            }
+            this.RemoteVersion = version;
+        }
+
+        public override void ResetState()
+        {
+            base.ResetState();
+            this.Initialize();
+        }
+
+        internal override void WaitForData(int timeout)
+        {
+            base.WaitForData(timeout);
+            if (!this.IsKeyExchangeComplete() || !this.IsConnected2())
+            {
+                return;
+            }
+            if (this.GetKeepAliveInterval() > 0)
+            {
+                lock (this.aqf)
+                {
+                    this.SendKeepAlive();
+                }
+            }
+            lock (this.aqf)
+            {
+                IEnumerator keys = (IEnumerator)HashtableUtil.X(this.Channels);
+                NamespaceList idleChannels = new NamespaceList();
+                long now = ArrayCopier.P();
+                while (keys.MoveNext())
+                {
+                    object channel = HashtableUtil.d(this.Channels, keys.Current);
+                    if (channel is ArmorStates && ((ArmorStates)channel).K() > 0 && ((ArmorStates)channel).Q() > 0L && now > ((ArmorStates)channel).Q())
+                    {
+                        DavLockEntry.AddAndGetIndex<ArrayList, object>(idleChannels, channel, 'ʲ', 674);
+                    }
+                }
+                for (int i = 0; i < idleChannels.ItemCount(); i++)
+                {
+                    try
+                    {
+                        this.CloseChannelIfNeeded((ArmorStates)idleChannels.GetItemAt(i));
+                    }
+                    catch (PgpException ex)
+                    {
+                        this.Y(ex);
+                    }
+                }
+            }
+        }
+
+        private void SendKeepAlive()
+        {
+            if (this.sendingKeepAlive || !(ArrayCopier.P() > this.NextKeepAliveTicks))
+            {
+                return;
+            }
+            this.NextKeepAliveTicks = ArrayCopier.P() + this.GetKeepAliveInterval() * 1000;
+            this.sendingKeepAlive = true;
+            this.KeepAliveCount++;
+            try
+            {
+                try
+                {
+                    if (this.GetKeepAliveCountMax() > 0 && this.KeepAliveCount > this.GetKeepAliveCountMax())
+                    {
+                        this.O(false, false);
+                    }
+                    else
+                    {
+                        PacketBuffer packet = CreatePacket(80);
+                        packet.yp("keepalive@openssh.com");
+                        packet.yy(true);
+                        this.SendPacket(packet);
+                    }
+                }
+                catch (Exception ex)
+                {
+                    this.ReportMessage(PgpException.d(ex), PgpException.Y(ex));
+                }
+            }
+            finally
+            {
+                this.sendingKeepAlive = false;
+            }
+        }
+
+        protected internal override string ApplySetting(ConfigEntry2 entry)
+        {
+            if (entry.X("X"))
+            {
+                if (entry.t())
+                {
+                    return this.GetPendingString();
+                }
+                this.SetRemoteExchangeValue(entry.W());
+            }
+            else if (entry.X("SendLocalKeysAfterRemoteKeys"))
+            {
+                if (entry.t())
+                {
+                    return NumberBlock.JoinPair<object, object>("", (object)this.GetCompressionFlag(), 292, 353);
+                }
+                this.SetCompressionFlag(entry.u());
+            }
+            else if (entry.X("FailOnBadSSHVersion"))
+            {
+                if (entry.t())
+                {
+                    return NumberBlock.JoinPair<object, object>("", (object)this.AcceptAnyVersion, 836, 769);
+                }
+                this.AcceptAnyVersion = entry.u();
+            }
+            else if (entry.X("SSHVersion"))
+            {
+                if (entry.t())
+                {
+                    return this.GetRemoteVersion();
+                }
+                this.SetRemoteVersion(entry.W());
+            }
+            else if (entry.X("KeyRenegotiationThreshold"))
+            {
+                if (entry.t())
+                {
+                    return NumberBlock.JoinPair<object, object>("", (object)this.GetRekeyThreshold(), 1009, 948);
+                }
+                this.SetRekeyThreshold(entry.H());
+            }
+            else if (entry.X("MaxWindowSize"))
+            {
+                if (entry.t())
+                {
+                    return NumberBlock.JoinPair<object, object>("", (object)this.MaxWindowSize, 651, 718);
+                }
+                this.MaxWindowSize = entry.C();
+            }
+            else if (entry.X("MaxPacketSize"))
+            {
+                if (entry.t())
+                {
+                    return NumberBlock.JoinPair<object, object>("", (object)this.MaxPacketSize, 623, 554);
+                }
+                this.MaxPacketSize = entry.C();
+            }
+            else if (entry.X("SSHKeyRenegotiate") && entry.t())
+            {
+                this.BeginKeyExchange();
+            }
+            else if (entry.X("SSHEncryptionAlgorithms"))
+            {
+                if (entry.t())
+                {
+                    return this.GetSessionMode();
+                }
+                this.SetCipherAlgorithms(entry.W());
+            }
+            else if (entry.X("SSHMacAlgorithms"))
+            {
+                if (entry.t())
+                {
+                    return this.GetMacAlgorithmList();
+                }
+                this.SetMacAlgorithms(entry.W());
+            }
+            else if (entry.X("SSHCompressionAlgorithms"))
+            {
+                if (entry.t())
+                {
+                    return this.GetFingerprintHashAlgorithm();
+                }
+                this.SetCompressionAlgorithms(entry.W());
+            }
+            else if (entry.X("SSHKeyExchangeAlgorithms"))
+            {
+                if (entry.t())
+                {
+                    return this.GetKexAlgorithmList();
+                }
+                this.SetKexAlgorithms(entry.W());
+            }
+            else if (entry.X("SSHPublicKeyAlgorithms"))
+            {
+                if (entry.t())
+                {
+                    return this.GetPublicKeyAlgorithmList();
+                }
+                this.SetPublicKeyAlgorithms(entry.W());
+            }
+            else if (entry.X("PuttyCompatible"))
+            {
+                if (entry.t())
+                {
+                    return NumberBlock.JoinPair<object, object>("", (object)this.state.isFinal, 232, 173);
+                }
+                this.state.isFinal = entry.u();
+            }
+            else if (entry.X("OpenSSHCompatible"))
+            {
+                if (entry.t())
+                {
+                    return NumberBlock.JoinPair<object, object>("", (object)this.openSshCompatible, 330, 271);
+                }
+                this.openSshCompatible = entry.u();
+            }
+            else if (entry.X("LogSSHPackets"))
+            {
+                if (entry.t())
+                {
+                    return NumberBlock.JoinPair<object, object>("", (object)this.logPackets, 391, 450);
+                }
+                this.logPackets = entry.u();
+            }
+            else if (entry.X("LogSSHPacketsBytes"))
+            {
+                if (entry.t())
+                {
+                    return NumberBlock.JoinPair<object, object>("", (object)this.logPacketBytes, 776, 845);
+                }
+                this.logPacketBytes = entry.u();
+            }
+            else if (entry.X("LogDebug"))
+            {
+                if (entry.t())
+                {
+                    return NumberBlock.JoinPair<object, object>("", (object)this.logDebug, 226, 167);
+                }
+                this.logDebug = entry.u();
+            }
+            else if (entry.X("ExpectRawSignature"))
+            {
+                if (entry.t())
+                {
+                    return NumberBlock.JoinPair<object, object>("", (object)this.state.isOpen, 783, 842);
+                }
+                this.state.isOpen = entry.u();
+            }
+            else if (entry.X("UseBugCompatibleHMAC"))
+            {
+                if (entry.t())
+                {
+                    return NumberBlock.JoinPair<object, object>("", (object)this.bugCompatibleHmac, 543, 602);
+                }
+                this.bugCompatibleHmac = entry.u();
+            }
+            else if (entry.X("SSHHostIP") && entry.t())
+            {
+                return this.GetSocketStatus();
+            }
+            else if (entry.X("SendEOFBeforeCloseChannel"))
+            {
+                if (entry.t())
+                {
+                    return NumberBlock.JoinPair<object, object>("", (object)this.state.isValid, 689, 756);
+                }
+                this.state.isValid = entry.u();
+            }
+            else if (entry.X("IgnoreInvalidPackets"))
+            {
+                if (entry.t())
+                {
+                    return NumberBlock.JoinPair<object, object>("", (object)this.state.isDirty, 628, 561);
+                }
+                this.state.isDirty = entry.u();
+            }
+            else if (entry.X("RecordLength") && !TextCodec3.IsNullOrShort(entry.O()))
+            {
+                if (entry.t())
+                {
+                    return NumberBlock.JoinPair<object, object>("", (object)this.GetChannel(entry.O()).j(), 254, 187);
+                }
+                this.GetChannel(entry.O()).W(entry.C());
+            }
+            else if (entry.X("SSHKeepAliveInterval"))
+            {
+                if (entry.t())
+                {
+                    return NumberBlock.JoinPair<object, object>("", (object)this.state.total, 320, 261);
+                }
+                this.state.total = entry.C();
+            }
+            else if (entry.X("SSHKeepAliveCountMax"))
+            {
+                if (entry.t())
+                {
+                    return NumberBlock.JoinPair<object, object>("", (object)this.KeepAliveCountMax, 983, 914);
+                }
+                this.KeepAliveCountMax = entry.C();
+            }
+            else if (entry.X("MaxChannelCount"))
+            {
+                if (entry.t())
+                {
+                    return string.Concat("", this.maxChannelCount);
+                }
+                this.maxChannelCount = entry.C();
+            }
+            else if (entry.X("DefaultChannelIdleTimeout"))
+            {
+                if (entry.t())
+                {
+                    return string.Concat("", this.DefaultChannelIdleTimeout);
+                }
+                this.DefaultChannelIdleTimeout = entry.C();
+            }
+            else
+            {
+                return base.ApplySetting(entry);
+            }
+            return "";
+        }
+
+        public void WriteToChannel(string channelId, byte[] data)
+        {
+            this.SendChannelData(this.GetChannel(channelId), data);
+        }
+
+        public void SendChannelClose(string channelId)
+        {
+            this.CloseChannelIfNeeded(this.GetChannel(channelId));
+        }
+
+        public bool VerifySignature(byte[] key, byte[] signature, byte[] data)
+        {
+            return this.VerifySignature(key, "", signature, data);
+        }
+
+        public byte[] EncodeKeyBytes(byte[] data, string format)
+        {
+            return Qgt.m(data, format);
+        }
+
+        public string EncodeKeyText(byte[] data, string format)
+        {
+            return Qgt.X(data, format);
+        }
+
+        public byte[] EncodeKeyWithPassword(byte[] data, string format, string password)
+        {
+            return Qgt.P(data, format, password);
+        }
+
+        public string DecodeBytesToString(byte[] data)
+        {
+            return Qgt.O(data);
+        }
+
+        public byte[] EncodeStringToBytes(string text)
+        {
+            return Qgt.j(text);
+        }
+
+        public void SendRawMessage(string channelId, int messageType, byte[] payload)
+        {
+            PacketBuffer packet = CreatePacket((byte)messageType);
+            if (!XmlName.AreEqual<string, string>(channelId, "", 248, 143))
+            {
+                ArmorStates channel = this.GetChannel(channelId);
+                packet.yk(channel.a());
+            }
+            packet.j(payload);
+            this.SendPacket(packet);
+        }
+
+        public static PacketBuffer CreatePacket(byte messageType)
+        {
+            PacketBuffer packet = new PacketBuffer();
+            packet.yk(0);
+            packet.ym(0);
+            packet.yN(messageType);
+            return packet;
+        }
+
+        protected internal virtual void OnInitialized()
+        {
+        }
+
+        protected internal void SendPacket(PacketBuffer packet)
+        {
+            this.WritePacket(packet, false);
+        }
+
+        protected internal virtual bool IsKeyExchangeComplete()
+        {
+            return this.KexState == KexStateComplete;
+        }
+
+        protected internal void WritePacket(PacketBuffer packet, bool duringKeyExchange)
+        {
+            lock (this.aqf)
+            {
+                while (this.state.isReady)
+                {
+                    this.BR();
+                }
+                if (!duringKeyExchange)
+                {
+                    while (!this.IsKeyExchangeComplete() || this.KeyRenegotiating)
+                    {
+                        this.BR();
+                    }
+                }
+                this.state.isReady = true;
+            }
+            this.LogPacket(packet, true);
+            byte[] output = null;
+            int length = packet.GetPayloadLength();
+            int total = 0;
+            int padding = 0;
+            try
+            {
+                if (this.compressor != null)
+                {
+                    int compressed = 0;
+                    if (!this.compressHeaderSent)
+                    {
+                        ArrayCopier.F(ZlibHeader, 0, this.compressBuffer, 0, ZlibHeader.Length);
+                        compressed += ZlibHeader.Length;
+                        this.compressHeaderSent = true;
+                    }
+                    byte[] raw = (byte[])packet.u();
+                    this.compressor.j(raw, 5, length - 5);
+                    do
+                    {
+                        this.compressor.Q();
+                        compressed += this.compressor.DF(this.compressBuffer, compressed, this.compressBuffer.Length - compressed);
+                    } while (!this.compressor.b());
+                    compressed += this.compressor.K(this.compressBuffer, compressed, this.compressBuffer.Length - compressed);
+                    length = 5 + compressed;
+                }
+                if (this.IsEncryptorGcm())
+                {
+                    total = 4 + TextCodec3.RoundUpToMultiple(IdeaAlgorithm.I(length + 4, 16, 665, 'ˌ'), this.state.width) + 16;
+                    padding = total - length - 16;
+                    output = new byte[total];
+                    TextCodec3.WriteLittleEndian(total - 4 - 16, output, 0, 4);
+                    output[4] = (byte)padding;
+                    if (this.compressor != null)
+                    {
+                        ArrayCopier.F(this.compressBuffer, 0, output, 5, length - 5);
+                    }
+                    else
+                    {
+                        packet.B(5, length - 5, output, 5);
+                    }
+                    CryptoBridge.FillRandomRange(output, total - padding - 16, padding);
+                    ((StringFinder)this.state.transform).A(this.WriteIv, output, 0, output.Length, output, 0);
+                }
+                else
+                {
+                    total = TextCodec3.RoundUpToMultiple(IdeaAlgorithm.I(length + 4, 16, 836, '̑'), this.state.width);
+                    padding = total - length;
+                    output = new byte[total + this.OutMacLength];
+                    TextCodec3.WriteLittleEndian(total - 4, output, 0, 4);
+                    output[4] = (byte)padding;
+                    if (this.compressor != null)
+                    {
+                        ArrayCopier.F(this.compressBuffer, 0, output, 5, length - 5);
+                    }
+                    else
+                    {
+                        packet.B(5, length - 5, output, 5);
+                    }
+                    CryptoBridge.FillRandomRange(output, total - padding, padding);
+                    if (this.state.macAlgorithm != null)
+                    {
+                        HashInitializer.InitializeHash<HashAlgorithm>(this.state.macAlgorithm, 116, 8);
+                        byte[] sequence = (byte[])TextCodec3.Int32ToBytes(this.state.bufferSize);
+                        CbcCipher.TransformHashBlock<HashAlgorithm>(this.state.macAlgorithm, sequence, 0, sequence.Length, sequence, 0, 'Ř', 296);
+                        CbcCipher.TransformHashBlock<HashAlgorithm>(this.state.macAlgorithm, output, 0, total, output, 0, '̥', 853);
+                        ReadWriteBuffer.TransformData<HashAlgorithm>(this.state.macAlgorithm, new byte[0], 0, 0, 612, 597);
+                        ArrayCopier.F(CryptoBridge.GetHashValue(this.state.macAlgorithm), 0, output, total, this.OutMacLength);
+                    }
+                    if (this.state.transform != null)
+                    {
+                        this.TransformBlocks(this.state.transform, this.WriteIv, output, 0, total, output, 0);
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                string message = AtomFeed.ConcatValues<string, string>("Error encrypting packet: ", PgpException.Y(ex), 963, 1018);
+                try
+                {
+                    this.O(false, false);
+                }
+                finally
+                {
+                    lock (this.aqf)
+                    {
+                        this.state.isReady = false;
+                        HashtableUtil.K(this.aqf);
+                    }
+                }
+                throw new PgpException(ex, ErrorEncryption, message);
+            }
+            lock (this.aqf)
+            {
+                try
+                {
+                    this.a(output, 0, total + this.OutMacLength, 1);
+                }
+                catch (Exception ex)
+                {
+                    try
+                    {
+                        this.O(false, false);
+                    }
+                    finally
+                    {
+                        this.state.isReady = false;
+                    }
+                    string message = AtomFeed.ConcatValues<string, string>("Error sending packet: ", PgpException.Y(ex), 544, 537);
+                    throw new PgpException(ex, ErrorSendFailed, message);
+                }
+                this.state.bufferSize++;
+                this.state.isReady = false;
+                if (this.KexState == KexStateComplete)
+                {
+                    this.state.byteCount += total;
+                }
+                HashtableUtil.K(this.aqf);
+            }
+        }
+
+        internal override void RekeyIfNeeded()
+        {
+            if (!this.IsConnected2())
+            {
+                return;
+            }
+            lock (this.aqf)
+            {
+                if (!this.KeyExchangeInProgress)
+                {
+                    this.KeyExchangeInProgress = true;
+                    while (this.state.isReady || this.waitingForMessage)
+                    {
+                        this.BR();
+                    }
+                }
+                base.RekeyIfNeeded();
+                this.KeyExchangeInProgress = false;
+                HashtableUtil.K(this.aqf);
+            }
+        }
+
+        protected internal PacketBuffer ReceivePacket()
+        {
+            lock (this.aqf)
+            {
+                while (this.state.processors.ItemCount() == 0)
+                {
+                    this.BR();
+                    if (!this.IsConnected2())
+                    {
+                        throw new PgpException(ErrorNotConnected, "Encountered error while waiting for packet: remote end disconnected.");
+                    }
+                }
+                try
+                {
+                    return (PacketBuffer)this.state.processors.GetItem(0);
+                }
+                finally
+                {
+                    this.state.processors.RemoveAtIndex(0);
+                }
+            }
+        }
+
+        protected internal void Disconnect(int reasonCode, string description)
+        {
+            this.LogMessage(TextValue2.JoinStrings(new object[] { "Disconnecting: [", reasonCode, "] ", description }, 706, '˓'));
+            PacketBuffer packet = CreatePacket(1);
+            packet.yk(reasonCode);
+            packet.yp(description);
+            packet.yp("");
+            this.SendPacket(packet);
+            this.O(false, false);
+        }
+
+        protected internal bool VerifySignature(byte[] key, string algorithm, byte[] signature, byte[] data)
+        {
+            return this.VerifySignatureWithKey(new ByteSource(10, key, "", ""), algorithm, signature, data);
+        }
+
+        protected internal bool VerifySignatureWithKey(ByteSource key, string algorithm, byte[] signature, byte[] data)
+        {
+            PacketBuffer reader = new PacketBuffer(signature);
+            byte[] rawSignature = null;
+            if (this.state.isOpen)
+            {
+                rawSignature = signature;
+            }
+            else
+            {
+                string foundAlgorithm = reader.Be();
+                if (StringLengthHelper.LengthOf<string>(algorithm, 532, 567) > 0 && !XmlName.AreEqual<string, string>(algorithm, foundAlgorithm, 23, 96))
+                {
+                    throw new PgpException(ErrorSignatureVerification, NamespaceXmlWriter.JoinStrings(new string[] { "Cannot verify signature: found public key algorithm \"", foundAlgorithm, "\" while parsing signature blob; expected \"", algorithm, "\"." }, 397, 'ǟ'));
+                }
+                rawSignature = reader.ReadPayload();
+            }
+            object keyParameters = GetKeyParameters(key, true);
+            string hashName = "SHA1";
+            if (keyParameters is CertificateInfo2)
+            {
+                CertificateInfo2 ecKey = (CertificateInfo2)keyParameters;
+                if (ecKey.S == 0)
+                {
+                    hashName = "SHA256";
+                }
+                else if (ecKey.S == 1)
+                {
+                    hashName = "SHA384";
+                }
+                else if (ecKey.S == 2)
+                {
+                    hashName = "SHA521";
+                }
+                PacketBuffer signatureReader = new PacketBuffer(rawSignature);
+                ByteBuffer3 encoded = new ByteBuffer3();
+                encoded.K(EcMath.i(signatureReader.ReadPayload(), EcMath.a(ecKey.S)));
+                encoded.K(EcMath.i(signatureReader.ReadPayload(), EcMath.a(ecKey.S)));
+                rawSignature = encoded.r();
+            }
+            return CryptoBridge.VerifySignature(keyParameters, rawSignature, data, hashName);
+        }
+
+        private static byte[] ToUnsignedBytes(BigNumber2 value)
+        {
+            if (value == null)
+            {
+                return null;
+            }
+            byte[] bytes = value.q();
+            if (bytes[0] == 0)
+            {
+                bytes = TextCodec3.CopySegment(bytes, 1, bytes.Length - 1);
+            }
+            return bytes;
+        }
+
+        private static void WriteMpInt(PacketBuffer packet, byte[] value)
+        {
+            if (value[0] > 127)
+            {
+                byte[] padded = new byte[value.Length + 1];
+                ArrayCopier.F(value, 0, padded, 1, value.Length);
+                padded[0] = 0;
+                value = padded;
+            }
+            packet.WritePayload(value);
+        }
+
+        public static object GetKeyParameters(ByteSource key, bool publicOnly)
+        {
+            if (key.qA() == 1)
+            {
+                IEncryptorSource privateKey = null;
+                if (!publicOnly)
+                {
+                    privateKey = (IEncryptorSource)key.JW();
+                }
+                IDecryptorFactory publicKey = (IDecryptorFactory)key.Jt();
+                if (privateKey == null && publicKey == null)
+                {
+                    return null;
+                }
+                RSAParameters rsa = default(RSAParameters);
+                if (publicKey != null)
+                {
+                    rsa.Modulus = ToUnsignedBytes(publicKey.J());
+                    rsa.Exponent = ToUnsignedBytes(publicKey.y());
+                }
+                if (privateKey != null)
+                {
+                    rsa.Modulus = ToUnsignedBytes(privateKey.J());
+                    rsa.D = ToUnsignedBytes(privateKey.A());
+                    if (privateKey is ITransformFactory)
+                    {
+                        ITransformFactory crtKey = (ITransformFactory)privateKey;
+                        rsa.Exponent = ToUnsignedBytes(crtKey.h());
+                        rsa.P = ToUnsignedBytes(crtKey.n());
+                        rsa.Q = ToUnsignedBytes(crtKey.M());
+                        rsa.DP = ToUnsignedBytes(crtKey.B());
+                        rsa.DQ = ToUnsignedBytes(crtKey.q());
+                        rsa.InverseQ = ToUnsignedBytes(crtKey.w());
+                    }
+                }
+                return rsa;
+            }
+            if (key.qA() == 3)
+            {
+                IRequestSource privateKey = null;
+                if (!publicOnly)
+                {
+                    privateKey = (IRequestSource)key.JW();
+                }
+                IModelSource publicKey = (IModelSource)key.Jt();
+                if (privateKey == null && publicKey == null)
+                {
+                    return null;
+                }
+                return CertificateHelper.BuildEcParameters(privateKey, publicKey);
+            }
+            IFactory dsaPrivate = null;
+            if (!publicOnly)
+            {
+                dsaPrivate = (IFactory)key.JW();
+            }
+            IResponseFactory dsaPublic = (IResponseFactory)key.Jt();
+            if (dsaPrivate == null && dsaPublic == null)
+            {
+                return null;
+            }
+            DSAParameters dsa = default(DSAParameters);
+            object domain = null;
+            if (dsaPublic != null)
+            {
+                dsa.Y = ToUnsignedBytes(dsaPublic.GetY());
+                domain = dsaPublic.DD();
+            }
+            if (dsaPrivate != null)
+            {
+                dsa.X = ToUnsignedBytes(dsaPrivate.GetX());
+                if (dsaPublic == null)
+                {
+                    domain = dsaPrivate.DD();
+                }
+            }
+            if (domain is IFetcher)
+            {
+                IFetcher group = (IFetcher)domain;
+                dsa.P = ToUnsignedBytes(group.GetP());
+                dsa.G = ToUnsignedBytes(group.GetG());
+                dsa.Q = ToUnsignedBytes(group.GetQ());
+            }
+            return dsa;
+        }
+
+        protected internal void SignData(PacketBuffer packet, byte[] data, string algorithmName)
+        {
+            try
+            {
+                byte[] signature = null;
+                object keyParameters = null;
+                string hashName = "SHA1";
+                try
+                {
+                    keyParameters = GetKeyParameters(this.state.input, false);
+                    if (keyParameters is CertificateInfo2)
+                    {
+                        CertificateInfo2 ecKey = (CertificateInfo2)keyParameters;
+                        if (ecKey.S == 0)
+                        {
+                            hashName = "SHA256";
+                        }
+                        else if (ecKey.S == 1)
+                        {
+                            hashName = "SHA384";
+                        }
+                        else if (ecKey.S == 2)
+                        {
+                            hashName = "SHA521";
+                        }
+                    }
+                    signature = CryptoBridge.SignWithAlgorithm(keyParameters, data, hashName);
+                    if (keyParameters is CertificateInfo2)
+                    {
+                        PacketBuffer encoded = new PacketBuffer();
+                        int half = signature.Length / 2;
+                        encoded.WritePayload(CryptoBridge.PrependSignByte(TextCodec3.CopySegment(signature, 0, half)));
+                        encoded.WritePayload(CryptoBridge.PrependSignByte(TextCodec3.CopySegment(signature, half, half)));
+                        signature = encoded.V();
+                    }
+                }
+                catch (CharLookup ex)
+                {
+                    if (!BufferDefaults.s)
+                    {
+                        throw;
+                    }
+                    try
+                    {
+                        keyParameters = GetKeyParameters(this.state.input, true);
+                        if (KeyRing2.CompareHandles(this.state.input.JS(), IntPtr.Zero, 'Π', 934))
+                        {
+                            signature = UnixCompressor.ComputeSignature(data, this.state.input.JS(), 32772, 748, 666);
+                        }
+                    }
+                    catch
+                    {
+                        throw ex;
+                    }
+                }
+                string keyType = "";
+                if (keyParameters is RSAParameters)
+                {
+                    keyType = TextCodec3.IsNullOrShort(algorithmName) ? "ssh-rsa" : algorithmName;
+                }
+                else if (keyParameters is CertificateInfo2)
+                {
+                    CertificateInfo2 ecKey = (CertificateInfo2)keyParameters;
+                    if (ecKey.S == 0)
+                    {
+                        keyType = "ecdsa-sha2-nistp256";
+                    }
+                    else if (ecKey.S == 1)
+                    {
+                        keyType = "ecdsa-sha2-nistp384";
+                    }
+                    else if (ecKey.S == 2)
+                    {
+                        keyType = "ecdsa-sha2-nistp521";
+                    }
+                }
+                else
+                {
+                    keyType = TextCodec3.IsNullOrShort(algorithmName) ? "ssh-dss" : algorithmName;
+                }
+                packet.yk(StringLengthHelper.LengthOf<string>(keyType, 696, 667) + signature.Length + 8);
+                packet.yp(keyType);
+                packet.WritePayload(signature);
+            }
+            catch (CryptographicException ex)
+            {
+                throw new PgpException(ErrorSigning, "Cannot sign data: " + PgpException.Y(ex));
+            }
+        }
+
+        protected internal virtual void SendChannelData(ArmorStates channel, byte[] data, int offset, int count)
+        {
+            int sent = 0;
+            while (sent < count)
+            {
+                while (channel.P() == 0L)
+                {
+                    this.BR();
+                    if (!this.IsConnected2() || channel.QU())
+                    {
+                        throw new PgpException(ErrorNotConnected, "Cannot send channel data: remote end disconnected before adjusting window.");
+                    }
+                }
+                lock (this.aqf)
+                {
+                    int chunk = ClampHelper.d(count - sent, channel.N() - 48, 'Ͽ', 982);
+                    chunk = (int)EcdhKeyExchange.MinOfLongs(chunk, channel.P(), 'ȓ', 571);
+                    PacketBuffer packet = CreatePacket(94);
+                    packet.yk(channel.a());
+                    packet.m(data, offset + sent, chunk);
+                    this.SendPacket(packet);
+                    channel.i(chunk);
+                    if (channel.K() > 0)
+                    {
+                        channel.X(ArrayCopier.P() + channel.K() * g);
+                    }
+                    sent += chunk;
+                }
+            }
+        }
+
+        protected internal void SendChannelData(ArmorStates channel, byte[] data)
+        {
+            this.SendChannelData(channel, data, 0, data.Length);
+        }
+
+        protected internal PacketBuffer WaitForMessage(byte[] messageTypes)
+        {
+            this.waitingForMessage = true;
+            PacketBuffer packet = null;
+            lock (this.aqf)
+            {
+                try
+                {
+                    while (this.waitingForMessage)
+                    {
+                        packet = this.ReceivePacket();
+                        if (packet != null)
+                        {
+                            for (int i = 0; i < messageTypes.Length && this.waitingForMessage; i++)
+                            {
+                                this.waitingForMessage = !(GetMessageType(packet) == messageTypes[i]);
+                            }
+                            if (messageTypes.Length == 0)
+                            {
+                                this.waitingForMessage = false;
+                            }
+                            if (this.waitingForMessage)
+                            {
+                                this.HandleUserAuthMessage(packet);
+                            }
+                        }
+                    }
+                }
+                finally
+                {
+                    this.waitingForMessage = false;
+                    HashtableUtil.K(this.aqf);
+                }
+            }
+            return packet;
+        }
+
+        protected internal PacketBuffer WaitForMessage(byte messageType)
+        {
+            return this.WaitForMessage(new byte[] { messageType });
+        }
+
+        protected internal PacketBuffer SendAndWait(PacketBuffer packet, byte messageType)
+        {
+            return this.SendAndWait(packet, new byte[] { messageType });
+        }
+
+        protected internal PacketBuffer SendAndWait(PacketBuffer packet, byte[] messageTypes)
+        {
+            PacketBuffer reply;
+            lock (this.aqf)
+            {
+                this.SendPacket(packet);
+                reply = this.WaitForMessage(messageTypes);
+            }
+            return reply;
+        }
+
+        protected internal virtual void OnConnected()
+        {
+            this.kexAlgorithms = SshAlgorithms.NegotiateKeyExchange(this.kexAlgorithms);
+            this.publicKeyAlgorithms = SshAlgorithms.NegotiatePublicKey(this.publicKeyAlgorithms);
+            this.cipherAlgorithms = SshAlgorithms.NegotiateCipher(this.cipherAlgorithms);
+            this.macAlgorithms = SshAlgorithms.NegotiateMac(this.macAlgorithms);
+            this.state.names = (string[])SshAlgorithms.NegotiateCompression(this.state.names);
+            this.state.bufferSize = 0;
+            this.state.outputCount = 0;
+            this.state.transform = null;
+            this.decryptor = null;
+            this.state.macAlgorithm = null;
+            this.state.hmacAlgorithm = null;
+            this.OutMacLength = 0;
+            this.InMacLength = 0;
+            this.InMacIndex = 0;
+            this.compressBuffer = BufferDefaults.v;
+            this.state.buffer = BufferDefaults.v;
+            this.receivedMac = BufferDefaults.v;
+            this.compressor = null;
+            this.state.reader = null;
+            this.compressHeaderSent = false;
+            this.state.isComplete = false;
+            this.readState = ReadStateStart;
+            this.state.index = 0;
+            this.state.depth = 0;
+            this.state.endPosition = 0;
+            this.state.width = 8;
+            this.state.offset = 8;
+            this.DhPrime = null;
+            this.DhGenerator = null;
+            this.LocalExchangeValue = null;
+            this.SessionIdValue = null;
+            this.RemoteCookie = null;
+            this.LocalCookie = null;
+            this.ExchangeHashAlgorithm = null;
+            this.SessionId = null;
+            this.ExchangeHash = null;
+            this.LocalIdentification = "";
+            this.RemoteIdentification = "";
+            this.LocalKexInit = null;
+            this.RemoteKexInit = null;
+            this.ServerHostKeyBlob = null;
+            this.NextChannelIndex = 0;
+            KeyDerivationParameters.ClearHashtable<Hashtable>(this.Channels, '\u0344', '̈');
+            HashWriter.ClearArrayList<ArrayList>(this.state.processors, 992, 899);
+            this.St();
+            this.ExchangeVersions();
+            this.BeginKeyExchange();
+        }
+
+        protected internal void ExchangeVersions()
+        {
+            this.SetServerVersion(this.RemoteVersion);
+            this.LogMessage(MessageBuilder.Format<string, string, string>("Sending local version: \"", this.RemoteVersion, "\".", 689, 'ː'));
+            this.gz(this.RemoteVersion);
+            this.SetHttpPolicy(BufferDefaults.apw);
+            this.gx(true);
+            string line = null;
+            string received = "";
+            while (true)
+            {
+                line = (string)this.gp(VersionLineLimit);
+                received = AtomFeed.ConcatValues<string, string>(received, line, 752, 713);
+                if (!TripleDesHelper.MatchStrings<string, string>(line, "SSH-", 490, 473) && StringLengthHelper.LengthOf<string>(received, 239, 204) < ReadBufferSize)
+                {
+                    received = AtomFeed.ConcatValues<string, string>(received, "\r\n", 307, 266);
+                    continue;
+                }
+                if (IsValidVersion(line))
+                {
+                    break;
+                }
+                PgpException error = new PgpException(ErrorBadVersion, AtomFeed.ConcatValues<string, string>("Unrecognized remote SSH version string format: ", line, 542, 551));
+                if (this.AcceptAnyVersion)
+                {
+                    throw error;
+                }
+                this.Y(error);
+            }
+            this.LogMessage("Read remote version string: \"" + line + "\".");
+            this.SetClientVersion(received);
+            this.gx(false);
+            this.SetHttpPolicy(BufferDefaults.v);
+        }
+
+        protected internal void SendAlgorithmList()
+        {
+            this.LogMessage("Preparing algorithm negotiation.");
+            PacketBuffer packet = CreatePacket(20);
+            packet.yc(16);
+            packet.yp(TextCodec3.JoinWithSeparator(this.kexAlgorithms, ","));
+            packet.yp(TextCodec3.JoinWithSeparator(this.publicKeyAlgorithms, ","));
+            packet.yp(TextCodec3.JoinWithSeparator(this.cipherAlgorithms, ","));
+            packet.yp(TextCodec3.JoinWithSeparator(this.cipherAlgorithms, ","));
+            packet.yp(TextCodec3.JoinWithSeparator(this.macAlgorithms, ","));
+            packet.yp(TextCodec3.JoinWithSeparator(this.macAlgorithms, ","));
+            packet.yp(TextCodec3.JoinWithSeparator(this.state.names, ","));
+            packet.yp(TextCodec3.JoinWithSeparator(this.state.names, ","));
+            packet.yp("");
+            packet.yp("");
+            packet.yy(false);
+            packet.WritePayload(BufferDefaults.v);
+            this.SetClientKexInit(packet.b(5));
+            this.KexState = KexStateIdle;
+            this.LogMessage("Sending local enabled algorithm list.");
+            this.WritePacket(packet, true);
+        }
+
+        public void SetServerHostKeyBlob(byte[] blob)
+        {
+            this.ServerHostKeyBlob = blob;
+        }
+
+        public BigNumber2 GetRemoteCookie()
+        {
+            return this.SessionIdValue;
+        }
+
+        public BigNumber2 GetLocalCookie()
+        {
+            return this.RemoteCookie;
+        }
+
+        public BigNumber2 GetLocalCookieAlt()
+        {
+            return this.LocalCookie;
+        }
+
+        public void SetRemoteExchangeValue(string hexValue)
+        {
+            this.SetLocalExchangeValue(new BigNumber2(hexValue, 16));
+        }
+
+        public string GetPendingString()
+        {
+            return this.LocalExchangeValue != null ? this.LocalExchangeValue.qy(16) : "";
+        }
+
+        public void InitDhGroup()
+        {
+            int bits = 0;
+            try
+            {
+                if (XmlName.AreEqual<string, string>(this.KexAlgorithm, SshAlgorithms.KexGroup1Sha1, 555, 604))
+                {
+                    this.DhPrime = new BigNumber2("FFFFFFFFFFFFFFFFC90FDAA22168C234C4C6628B80DC1CD129024E088A67CC74020BBEA63B139B22514A08798E3404DDEF9519B3CD3A431B302B0A6DF25F14374FE1356D6D51C245E485B576625E7EC6F44C42E9A637ED6B0BFF5CB6F406B7EDEE386BFB5A899FA5AE9F24117C4B1FE649286651ECE65381FFFFFFFFFFFFFFFF", 16);
+                    this.DhGenerator = new BigNumber2("2", 10);
+                    bits = 1024;
+                    this.ExchangeHashAlgorithm = CryptoBridge.CreateHashAlgorithm("SHA1");
+                }
+                else if (XmlName.AreEqual<string, string>(this.KexAlgorithm, SshAlgorithms.KexGroup14Sha1, 812, 859))
+                {
+                    this.DhPrime = new BigNumber2("FFFFFFFFFFFFFFFFC90FDAA22168C234C4C6628B80DC1CD129024E088A67CC74020BBEA63B139B22514A08798E3404DDEF9519B3CD3A431B302B0A6DF25F14374FE1356D6D51C245E485B576625E7EC6F44C42E9A637ED6B0BFF5CB6F406B7EDEE386BFB5A899FA5AE9F24117C4B1FE649286651ECE45B3DC2007CB8A163BF0598DA48361C55D39A69163FA8FD24CF5F83655D23DCA3AD961C62F356208552BB9ED529077096966D670C354E4ABC9804F1746C08CA18217C32905E462E36CE3BE39E772C180E86039B2783A2EC07A28FB5C55DF06F4C52C9DE2BCBF6955817183995497CEA956AE515D2261898FA051015728E5A8AACAA68FFFFFFFFFFFFFFFF", 16);
+                    this.DhGenerator = new BigNumber2("2", 10);
+                    bits = 2048;
+                    this.ExchangeHashAlgorithm = CryptoBridge.CreateHashAlgorithm("SHA1");
+                }
+            }
+            catch (CryptographicException ex)
+            {
+                throw new PgpException(ErrorKeyGeneration, AtomFeed.ConcatValues<string, string>("Cannot generate X: ", PgpException.Y(ex), 902, 959));
+            }
+            this.SetLocalExchangeValue(new BigNumber2(CryptoBridge.GenerateRandomBytes(bits / 8)));
+        }
+
+        public void SetLocalExchangeValue(BigNumber2 value)
+        {
+            this.LocalExchangeValue = value;
+            this.SetSessionId(this.DhGenerator.K(this.LocalExchangeValue, this.DhPrime));
+        }
+
+        protected internal virtual void ReadAlgorithmList(PacketBuffer packet)
+        {
+            this.LogMessage("Reading remote enabled algorithm list.");
+            this.SetServerKexInit(packet.V());
+            packet.yq(16);
+            string[] remoteKex = TextCodec3.SplitString(packet.Be(), ",");
+            string[] remoteHostKey = TextCodec3.SplitString(packet.Be(), ",");
+            this.KexAlgorithm = this.NegotiateOrThrow(this.kexAlgorithms, remoteKex, "key exchange");
+            this.HostKeyAlgorithm = this.NegotiateOrThrow(this.publicKeyAlgorithms, remoteHostKey, "server host key");
+            this.ClientCipherName = this.NegotiateOrThrow(this.cipherAlgorithms, TextCodec3.SplitString(packet.Be(), ","), "client encryption");
+            this.ServerCipherName = this.NegotiateOrThrow(this.cipherAlgorithms, TextCodec3.SplitString(packet.Be(), ","), "server encryption");
+            if (this.IsGcmCipher(this.ClientCipherName))
+            {
+                packet.Be();
+                this.ClientMacName = "none";
+            }
+            else
+            {
+                this.ClientMacName = this.NegotiateOrThrow(this.macAlgorithms, TextCodec3.SplitString(packet.Be(), ","), "client MAC");
+            }
+            if (this.IsGcmCipher(this.ServerCipherName))
+            {
+                packet.Be();
+                this.ServerMacName = "none";
+            }
+            else
+            {
+                this.ServerMacName = this.NegotiateOrThrow(this.macAlgorithms, TextCodec3.SplitString(packet.Be(), ","), "server MAC");
+            }
+            this.ClientCompression = this.NegotiateOrThrow(this.state.names, TextCodec3.SplitString(packet.Be(), ","), "client compression");
+            this.ServerCompression = this.NegotiateOrThrow(this.state.names, TextCodec3.SplitString(packet.Be(), ","), "server compression");
+            packet.Be();
+            packet.Be();
+            this.KeyAlgorithmMismatch = false;
+            bool guessFollows = packet.G();
+            if (guessFollows)
+            {
+                if (!(TextCodec3.EqualsIgnoreCase(this.KexAlgorithm, remoteKex[0]) && TextCodec3.EqualsIgnoreCase(this.HostKeyAlgorithm, remoteHostKey[0])))
+                {
+                    this.KeyAlgorithmMismatch = true;
+                }
+            }
+            this.LogMessage("Algorithm negotiation complete.");
+        }
+
+        public void SetCompressionFlag(bool value)
+        {
+            this.RekeyRequested = value;
+        }
+
+        public bool GetCompressionFlag()
+        {
+            return this.RekeyRequested;
+        }
+
+        public void SetRekeyThreshold(long threshold)
+        {
+            this.rekeyThreshold = threshold;
+        }
+
+        public long GetRekeyThreshold()
+        {
+            return this.rekeyThreshold;
+        }
+
+        protected internal void BeginKeyExchange()
+        {
+            if (!this.IsConnected2())
+            {
+                throw new PgpException(ErrorNotConnected, "Action impossible while not connected.");
+            }
+            lock (this.aqf)
+            {
+                this.LogMessage("Beginning key exchange.");
+                this.SendAlgorithmList();
+                this.SetSocksEnabled(true);
+                while (this.KexState != KexStateComplete)
+                {
+                    if (!this.IsConnected2())
+                    {
+                        throw new PgpException(ErrorNotConnected, "Other end disconnected during key negotiation.");
+                    }
+                    this.BR();
+                }
+            }
+        }
+
+        private string StripVersionPrefix(string version)
+        {
+            int index = nsoftware.core.CHTTPContextWrapper.IndexOfString<string, string>(GeneralSettings.A<string>(version, 'Ô', 138), "SSH-", 857, 'Ͳ');
+            return index > 0 ? TextCodec3.SubstringFrom(version, index) : version;
+        }
+
+        protected internal void ComputeExchangeHash()
+        {
+            this.ComputeKeys();
+            PacketBuffer buffer = new PacketBuffer();
+            buffer.yp(this.StripVersionPrefix(this.LocalIdentification));
+            buffer.yp(this.StripVersionPrefix(this.RemoteIdentification));
+            buffer.WritePayload(this.LocalKexInit);
+            buffer.WritePayload(this.RemoteKexInit);
+            buffer.WritePayload(this.ServerHostKeyBlob);
+            if (SshAlgorithms.IsGroupExchangeKex(this.KexAlgorithm))
+            {
+                if (!this.UseOldGexRequest)
+                {
+                    buffer.yk(this.GexMinBits);
+                }
+                buffer.yk(this.GexPreferredBits);
+                if (!this.UseOldGexRequest)
+                {
+                    buffer.yk(this.GexMaxBits);
+                }
+                buffer.WritePayload(this.DhPrime.q());
+                buffer.WritePayload(this.DhGenerator.q());
+                buffer.WritePayload(this.SessionIdValue.q());
+                buffer.WritePayload(this.RemoteCookie.q());
+                buffer.WritePayload(this.LocalCookie.q());
+            }
+            else
+            {
+                buffer.WritePayload(this.SessionIdValue.q());
+                buffer.WritePayload(this.RemoteCookie.q());
+                buffer.WritePayload(this.LocalCookie.q());
+            }
+            try
+            {
+                this.SessionId = Asn1DigestReader.ComputeDigest<HashAlgorithm>(this.ExchangeHashAlgorithm, buffer.V(), 865, 774);
+            }
+            catch (CryptographicException ex)
+            {
+                throw new PgpException(ErrorExchangeHash, AtomFeed.ConcatValues<string, string>("Failed to generate exchange hash: ", PgpException.Y(ex), 76, 117));
+            }
+            if (this.ExchangeHash == null)
+            {
+                this.ExchangeHash = this.SessionId;
+            }
+        }
+
+        public byte[] GetSessionId()
+        {
+            if (this.SessionId == null)
+            {
+                this.ComputeExchangeHash();
+            }
+            return this.SessionId;
+        }
+
+        public byte[] GetExchangeHash()
+        {
+            if (this.ExchangeHash == null)
+            {
+                this.ComputeExchangeHash();
+            }
+            return this.ExchangeHash;
+        }
+
+        public byte[] GetServerHostKeyBlob()
+        {
+            return this.ServerHostKeyBlob;
+        }
+
+        protected internal void DeriveAllKeys()
+        {
+            this.ClientIv = this.DeriveKey('A', Qgo.Y(this.ClientCipherName));
+            this.ClientKey = this.DeriveKey('C', Qgo.Q(this.ClientCipherName));
+            if (!this.IsGcmCipher(this.ClientCipherName))
+            {
+                this.ClientMacKey = this.DeriveKey('E', Qgo.O(this.ClientMacName, this.bugCompatibleHmac));
+            }
+            this.ServerIv = this.DeriveKey('B', Qgo.Y(this.ServerCipherName));
+            this.ServerKey = this.DeriveKey('D', Qgo.Q(this.ServerCipherName));
+            if (!this.IsGcmCipher(this.ServerCipherName))
+            {
+                this.ServerMacKey = this.DeriveKey('F', Qgo.O(this.ServerMacName, this.bugCompatibleHmac));
+            }
+        }
+
+        public byte[] DeriveKey(char letter, int length)
+        {
+            try
+            {
+                byte[] key = new byte[length];
+                byte[] hash = this.GetSessionId();
+                byte[] secret = this.LocalCookie.q();
+                PacketBuffer buffer = new PacketBuffer();
+                buffer.WritePayload(secret);
+                buffer.j(hash);
+                buffer.yN((byte)letter);
+                buffer.j(this.ExchangeHash);
+                byte[] digest = Asn1DigestReader.ComputeDigest<HashAlgorithm>(this.ExchangeHashAlgorithm, buffer.V(), 862, 825);
+                int filled = ClampHelper.d(digest.Length, length, '\u0082', 171);
+                ArrayCopier.F(digest, 0, key, 0, filled);
+                while (filled < key.Length)
+                {
+                    buffer = new PacketBuffer();
+                    buffer.WritePayload(secret);
+                    buffer.j(hash);
+                    buffer.S(key, 0, filled);
+                    digest = Asn1DigestReader.ComputeDigest<HashAlgorithm>(this.ExchangeHashAlgorithm, buffer.V(), 277, 370);
+                    ArrayCopier.F(digest, 0, key, filled, ClampHelper.d(length - filled, digest.Length, 'ʫ', 642));
+                    filled += digest.Length;
+                }
+                return key;
+            }
+            catch (CryptographicException ex)
+            {
+                throw new PgpException(ErrorKeyCalculation, string.Concat(new object[] { "Failed to calculate key '", letter, "': ", PgpException.Y(ex) }));
+            }
+        }
+
+        protected internal void InitEncryption(string cipherName, byte[] iv, byte[] key, string macName, byte[] macKey, string compressionName)
+        {
+            try
+            {
+                this.WriteIv = null;
+                this.state.transform = this.CreateCipherTransform(cipherName, 1, key, iv);
+                this.state.width = CryptoBridge.GetOutputBlockSize(this.state.transform);
+                if (XmlName.AreEqual<string, string>(cipherName, "arcfour128", 44, 91) || XmlName.AreEqual<string, string>(cipherName, "arcfour256", 48, 71))
+                {
+                    try
+                    {
+                        this.state.transform.TransformBlock(new byte[1536], 0, 1536, new byte[1536], 0);
+                    }
+                    catch (Exception)
+                    {
+                    }
+                }
+                if (XmlName.AreEqual<string, string>(macName, "none", 25, 110))
+                {
+                    this.state.macAlgorithm = null;
+                    this.OutMacLength = 0;
+                }
+                else
+                {
+                    string[] parts = TextCodec3.SplitString(macName, "-");
+                    string hashName = TextCodec3.F("", parts, 0, 2);
+                    if (XmlName.AreEqual<string, string>(hashName, "hmacsha2", 812, 859))
+                    {
+                        if (parts.Length >= 3 && !XmlName.AreEqual<string, string>(parts[2], "256", 637, 522))
+                        {
+                            hashName = AtomFeed.ConcatValues<string, string>("hmacsha", parts[2], 840, 881);
+                        }
+                        else
+                        {
+                            hashName = "hmacsha256";
+                        }
+                    }
+                    this.state.macAlgorithm = null;
+                    if ((object)CryptoProvider.GetCurrentProvider() is DefaultCryptoProvider)
+                    {
+                        try
+                        {
+                            this.state.macAlgorithm = CryptoBridge.CreateKeyedHashAlgorithmScoped(hashName, true) as KeyedHashAlgorithm;
+                        }
+                        catch (Exception)
+                        {
+                        }
+                    }
+                    if (this.state.macAlgorithm == null)
+                    {
+                        this.state.macAlgorithm = CryptoBridge.CreateKeyedHashAlgorithm(hashName) as KeyedHashAlgorithm;
+                    }
+                    CryptoBridge.SetHashKey(this.state.macAlgorithm, macKey);
+                    this.OutMacLength = CryptoBridge.GetHashSize(this.state.macAlgorithm);
+                    int truncated = nsoftware.core.CHTTPContextWrapper.IndexOfString<string, string>(macName, "-96", 464, 'ǻ');
+                    if (truncated > -1)
+                    {
+                        this.OutMacLength = 96;
+                    }
+                    this.OutMacLength /= 8;
+                }
+                if (XmlName.AreEqual<string, string>(compressionName, "zlib", 569, 590))
+                {
+                    this.compressor = new DeflateEngine();
+                    this.compressBuffer = new byte[ReadBufferSize];
+                }
+                else
+                {
+                    this.compressor = null;
+                    this.compressBuffer = null;
+                }
+                this.compressHeaderSent = false;
+            }
+            catch (CryptographicException ex)
+            {
+                throw new PgpException(ErrorKeyGeneration, "Error calculating encryption keyset: " + PgpException.Y(ex));
+            }
+        }
+
+        protected internal ICryptoTransform CreateCipherTransform(string cipherName, int direction, byte[] key, byte[] iv)
+        {
+            SymmetricAlgorithm algorithm = null;
+            bool counterMode = false;
+            byte[] transformIv = iv;
+            ICryptoTransform transform;
+            if (Poly1305Mac.EndsWithText<string, string>(cipherName, "-gcm@openssh.com", 'Η', 'ο') && TripleDesHelper.MatchStrings<string, string>(cipherName, "aes", 888, 843))
+            {
+                if (BufferDefaults.aqa)
+                {
+                    throw new PgpException(BufferDefaults.r, MessageBuilder.Format<string, string, string>("Could not create symmetric algorithm: ", cipherName, ". Not supported in FIPS mode.", 225, '\u0080'));
+                }
+                if (direction == 0)
+                {
+                    this.ReadIv = (byte[])ValueCloner.CloneValue<Array>(iv, 453, 428);
+                }
+                else
+                {
+                    this.WriteIv = (byte[])ValueCloner.CloneValue<Array>(iv, 696, 721);
+                }
+                transform = (ICryptoTransform)new StringFinder(key, transformIv, 128, direction != 0);
+            }
+            else
+            {
+                if (Poly1305Mac.EndsWithText<string, string>(cipherName, "-ctr", 'd', 'L'))
+                {
+                    cipherName = TextCodec3.SubstringRange(cipherName, 0, StringLengthHelper.LengthOf<string>(cipherName, 914, 945) - 4);
+                    if ((object)CryptoProvider.GetCurrentProvider() is DefaultCryptoProvider)
+                    {
+                        try
+                        {
+                            algorithm = CryptoBridge.CreateSymmetricAlgorithmScoped(cipherName, true) as SymmetricAlgorithm;
+                        }
+                        catch (Exception)
+                        {
+                        }
+                    }
+                    if (algorithm == null)
+                    {
+                        algorithm = CryptoBridge.CreateSymmetricAlgorithm(cipherName) as SymmetricAlgorithm;
+                    }
+                    CryptoBridge.SetCipherMode(algorithm, CipherMode.ECB);
+                    transformIv = null;
+                    counterMode = true;
+                }
+                else
+                {
+                    if ((object)CryptoProvider.GetCurrentProvider() is DefaultCryptoProvider)
+                    {
+                        try
+                        {
+                            algorithm = CryptoBridge.CreateSymmetricAlgorithmScoped(cipherName, true) as SymmetricAlgorithm;
+                        }
+                        catch (Exception)
+                        {
+                        }
+                    }
+                    if (algorithm == null)
+                    {
+                        algorithm = CryptoBridge.CreateSymmetricAlgorithm(cipherName) as SymmetricAlgorithm;
+                    }
+                    CryptoBridge.SetCipherMode(algorithm, CipherMode.CBC);
+                }
+                CryptoBridge.SetPaddingMode(algorithm, PaddingMode.None);
+                if (direction == 0)
+                {
+                    if (counterMode)
+                    {
+                        this.ReadIv = (byte[])ValueCloner.CloneValue<Array>(iv, 254, 151);
+                        transform = (ICryptoTransform)CryptoTransformFactory.a<SymmetricAlgorithm>(algorithm, key, transformIv, 201, 204);
+                    }
+                    else
+                    {
+                        this.ReadIv = null;
+                        transform = (ICryptoTransform)MemoryBufferStream.CreateDecryptorTransform<SymmetricAlgorithm>(algorithm, key, transformIv, 1008, 957);
+                    }
+                }
+                else
+                {
+                    this.WriteIv = counterMode ? (byte[])iv.Clone() : null;
+                    transform = algorithm.CreateEncryptor(key, transformIv);
+                }
+            }
+            return transform;
+        }
+
+        protected internal void InitDecryption(string cipherName, byte[] iv, byte[] key, string macName, byte[] macKey, string compressionName)
+        {
+            try
+            {
+                this.ReadIv = null;
+                this.decryptor = this.CreateCipherTransform(cipherName, 0, key, iv);
+                this.state.offset = CryptoBridge.GetOutputBlockSize(this.decryptor);
+                if (XmlName.AreEqual<string, string>(cipherName, "arcfour128", 441, 462) || XmlName.AreEqual<string, string>(cipherName, "arcfour256", 53, 66))
+                {
+                    try
+                    {
+                        this.decryptor.TransformBlock(new byte[1536], 0, 1536, new byte[1536], 0);
+                    }
+                    catch (Exception)
+                    {
+                    }
+                }
+                if (XmlName.AreEqual<string, string>(macName, "none", 848, 807))
+                {
+                    this.state.hmacAlgorithm = null;
+                    this.InMacLength = 0;
+                }
+                else
+                {
+                    string[] parts = TextCodec3.SplitString(macName, "-");
+                    string hashName = TextCodec3.F("", parts, 0, 2);
+                    if (XmlName.AreEqual<string, string>(hashName, "hmacsha2", 942, 985))
+                    {
+                        if (parts.Length >= 3 && !XmlName.AreEqual<string, string>(parts[2], "256", 585, 574))
+                        {
+                            hashName = AtomFeed.ConcatValues<string, string>("hmacsha", parts[2], 68, 125);
+                        }
+                        else
+                        {
+                            hashName = "hmacsha256";
+                        }
+                    }
+                    this.state.hmacAlgorithm = null;
+                    if ((object)CryptoProvider.GetCurrentProvider() is DefaultCryptoProvider)
+                    {
+                        try
+                        {
+                            this.state.hmacAlgorithm = CryptoBridge.CreateKeyedHashAlgorithmScoped(hashName, true) as KeyedHashAlgorithm;
+                        }
+                        catch (Exception)
+                        {
+                        }
+                    }
+                    if (this.state.hmacAlgorithm == null)
+                    {
+                        this.state.hmacAlgorithm = CryptoBridge.CreateKeyedHashAlgorithm(hashName) as KeyedHashAlgorithm;
+                    }
+                    CryptoBridge.SetHashKey(this.state.hmacAlgorithm, macKey);
+                    this.InMacLength = CryptoBridge.GetHashSize(this.state.hmacAlgorithm);
+                    int truncated = nsoftware.core.CHTTPContextWrapper.IndexOfString<string, string>(macName, "-96", 979, 'ϸ');
+                    if (truncated > -1)
+                    {
+                        this.InMacLength = 96;
+                    }
+                    this.InMacLength /= 8;
+                }
+                this.receivedMac = new byte[this.InMacLength];
+                if (XmlName.AreEqual<string, string>(compressionName, "zlib", 587, 572))
+                {
+                    this.state.reader = new Inflater();
+                    this.state.buffer = new byte[ReadBufferSize];
+                }
+                else
+                {
+                    this.state.reader = null;
+                    this.state.buffer = null;
+                }
+                this.state.isComplete = false;
+            }
+            catch (CryptographicException ex)
+            {
+                throw new PgpException(ErrorKeyGeneration, "Error calculating decryption keyset: " + PgpException.Y(ex));
+            }
+        }
+
+        protected internal int TransformBlocks(ICryptoTransform transform, byte[] counter, byte[] input, int inputOffset, int count, byte[] output, int outputOffset)
+        {
+            if (counter == null)
+            {
+                return transform.TransformBlock(input, inputOffset, count, output, outputOffset);
+            }
+            int remaining = count;
+            byte[] keyStream = new byte[counter.Length];
+            while (remaining > 0)
+            {
+                transform.TransformBlock(counter, 0, counter.Length, keyStream, 0);
+                for (int i = 0; i < counter.Length; i++)
+                {
+                    output[outputOffset + i] = (byte)(keyStream[i] ^ input[inputOffset + i]);
+                }
+                outputOffset += counter.Length;
+                inputOffset += counter.Length;
+                remaining -= counter.Length;
+                IncrementSequence(counter);
+            }
+            return count;
+        }
+
+        public static void IncrementSequence(byte[] counter)
+        {
+            for (int offset = counter.Length - 4; offset > 0; offset -= 4)
+            {
+                long value = TextCodec3.ReadLittleEndianUnsigned(counter, offset, 4);
+                value++;
+                if (value <= 4294967295L)
+                {
+                    TextCodec3.WriteLittleEndian(value, counter, offset, 4);
+                    return;
+                }
+                TextCodec3.WriteLittleEndian(0L, counter, offset, 4);
+            }
+        }
+
+        protected internal int GetKeyType()
+        {
+            if (this.state.input != null && this.state.input.ql())
+            {
+                return this.state.input.qA();
+            }
+            return 0;
+        }
+
+        protected internal byte[] BuildRsaOrDsaBlob()
+        {
+            PacketBuffer blob = new PacketBuffer();
+            object keyParameters = GetKeyParameters(this.state.input, true);
+            if (keyParameters is RSAParameters)
+            {
+                RSAParameters rsa = (RSAParameters)keyParameters;
+                blob.yp("ssh-rsa");
+                blob.WritePayload(new BigNumber2(1, rsa.Exponent).q());
+                blob.WritePayload(new BigNumber2(1, rsa.Modulus).q());
+            }
+            else if (keyParameters is CertificateInfo2)
+            {
+                yh.S((CertificateInfo2)keyParameters, blob);
+            }
+            else
+            {
+                DSAParameters dsa = (DSAParameters)keyParameters;
+                blob.yp("");
+                blob.WritePayload(new BigNumber2(1, dsa.P).q());
+                blob.WritePayload(new BigNumber2(1, dsa.Q).q());
+                blob.WritePayload(new BigNumber2(1, dsa.G).q());
+                blob.WritePayload(new BigNumber2(1, dsa.Y).q());
+            }
+            return blob.V();
+        }
+
+        protected internal byte[] GetHostKeyBlob(string algorithm)
+        {
+            if (TextCodec3.EqualsIgnoreCase("ssh-rsa", algorithm) || TextCodec3.EqualsIgnoreCase("ssh-dss", algorithm) || this.GetKeyType() == 3)
+            {
+                return this.BuildRsaOrDsaBlob();
+            }
+            return (byte[])this.GetClientCertificate().qi();
+        }
+
+        public ArmorStates CreateTcpipChannel(string host, int port, string originatorHost, int originatorPort)
+        {
+            ArmorStates channel = this.OpenDirectTcpipChannel();
+            this.OpenTcpipChannel(channel, host, port, originatorHost, originatorPort);
+            return channel;
+        }
+
+        public void OpenTcpipChannel(ArmorStates channel, string host, int port, string originatorHost, int originatorPort)
+        {
+            this.ProcessChannelOpen(channel, new object[] { host, port, originatorHost, originatorPort });
+        }
+
+        protected internal ArmorStates OpenChannel(string channelType)
+        {
+            return this.OpenChannelWithArgs(channelType, null);
+        }
+
+        protected internal ArmorStates OpenChannelWithArgs(string channelType, object[] args)
+        {
+            ArmorStates channel = this.AllocateChannel(channelType);
+            this.ProcessChannelOpen(channel, args);
+            return channel;
+        }
+
+        public void ProcessChannelOpen(ArmorStates channel, object[] args)
+        {
+            if (!this.IsConnected2())
+            {
+                throw new PgpException(ErrorNotConnected, "Action impossible while not connected.");
+            }
+            string channelType = channel.X();
+            PacketBuffer packet = CreatePacket(90);
+            packet.yp(channelType);
+            packet.yk(channel.S());
+            packet.yk(channel.b());
+            packet.yk(channel.t());
+            if (TextCodec3.EqualsIgnoreCase(channelType, "direct-tcpip") || TextCodec3.EqualsIgnoreCase(channelType, "forwarded-tcpip"))
+            {
+                packet.yp((string)args[0]);
+                packet.yk((int)args[1]);
+                packet.yp((string)args[2]);
+                packet.yk((int)args[3]);
+            }
+            PacketBuffer reply = this.SendAndWait(packet, new byte[] { 91, 92 });
+            switch (GetMessageType(reply))
+            {
+                case 91:
+                    channel = this.GetMessageChannel(reply, false);
+                    if (channel == null)
+                    {
+                        break;
+                    }
+                    channel.r(reply.BB(), reply.yf(4), reply.BB());
+                    this.LogMessage(NamespaceXmlWriter.JoinStrings(new string[] { "Successfully opened \"", channel.X(), "\" channel [", channel.W(), "]." }, 358, 'Ĵ'));
+                    this.OnChannelClosed(channel);
+                    break;
+                case 92:
+                    channel = this.GetMessageChannel(reply, false);
+                    if (channel == null)
+                    {
+                        break;
+                    }
+                    Qmj.c<object, Hashtable>(this.Channels, channel.W(), '}', '#');
+                    throw new PgpException(ErrorChannelOpen, "Could not open channel.");
+            }
+        }
+
+        public ArmorStates OpenDirectTcpipChannel()
+        {
+            return this.AllocateChannel("direct-tcpip");
+        }
+
+        public virtual ArmorStates AllocateChannel(string channelType)
+        {
+            int index = this.NextChannelIndex;
+            while (HashtableUtil.d(this.Channels, NumberBlock.JoinPair<object, object>("", (object)index, 689, 756)) != null)
+            {
+                index = (index + 1) % this.GetMaxChannelCount();
+                if (index == this.NextChannelIndex)
+                {
+                    throw new PgpException(ErrorChannelOpen, "No channels available.");
+                }
+            }
+            this.NextChannelIndex = index;
+            this.LogMessage(TextValue2.JoinStrings(new object[] { "Attempting to open \"", channelType, "\" channel [", index, "]." }, 727, 'ˆ'));
+            ArmorStates channel = this.CreateChannel(this, channelType, NumberBlock.JoinPair<object, object>("", (object)index, 874, 815));
+            channel.O(index, this.MaxWindowSize, this.MaxPacketSize);
+            HashtableUtil.Y(this.Channels, string.Concat("", index), channel);
+            return channel;
+        }
+
+        protected internal virtual void AcceptChannelOpen(PacketBuffer packet)
+        {
+            int index = this.NextChannelIndex;
+            while (HashtableUtil.d(this.Channels, NumberBlock.JoinPair<object, object>("", (object)index, 650, 719)) != null)
+            {
+                index = (index + 1) % this.GetMaxChannelCount();
+                if (index == this.NextChannelIndex)
+                {
+                    throw new PgpException(ErrorChannelOpen, "No channels available.");
+                }
+            }
+            this.NextChannelIndex = index;
+            string channelType = packet.Be();
+            int senderChannel = packet.BB();
+            long initialWindow = packet.BB();
+            int maxPacket = packet.BB();
+            byte[] extraData = (byte[])packet.H(packet.e(), packet.GetPayloadLength() - packet.e());
+            bool[] accepted = new bool[1];
+            this.OnSignature(NumberBlock.JoinPair<object, object>("", (object)index, 772, 833), channelType, extraData, accepted);
+            if (!accepted[0])
+            {
+                packet = CreatePacket(92);
+                packet.yk(senderChannel);
+                packet.yk(2);
+                packet.yp("Connection denied by software.");
+                packet.yp("");
+            }
+            else
+            {
+                ArmorStates channel = this.CreateChannel(this, channelType, NumberBlock.JoinPair<object, object>("", (object)index, 619, 558));
+                channel.O(this.NextChannelIndex, BufferDefaults.D, BufferDefaults.B);
+                channel.r(senderChannel, initialWindow, maxPacket);
+                HashtableUtil.Y(this.Channels, NumberBlock.JoinPair<object, object>("", (object)index, 791, 850), channel);
+                packet = CreatePacket(91);
+                packet.yk(channel.a());
+                packet.yk(channel.S());
+                packet.yk(channel.b());
+                packet.yk(channel.t());
+                this.OnChannelClosed(channel);
+            }
+            this.SendPacket(packet);
+        }
+
+        protected internal virtual ArmorStates CreateChannel(SshSession session, string channelType, string channelId)
+        {
+            return new ArmorStates(session, channelType, AtomFeed.ConcatValues<string, string>("", channelId, 918, 943));
+        }
+
+        protected internal ArmorStates GetChannel(string channelId)
+        {
+            if (!XmlAttribute.HasKey<object, Hashtable>(this.Channels, channelId, 762, 'ʘ'))
+            {
+                throw new PgpException(ErrorInvalidChannelId, "Invalid channel id.");
+            }
+            return (ArmorStates)HashtableUtil.d(this.Channels, channelId);
+        }
+
+        protected internal ArmorStates GetMessageChannel(PacketBuffer packet, bool consumeWindow)
+        {
+            string channelId = NumberBlock.JoinPair<object, object>("", (object)packet.BB(), 925, 984);
+            if (!XmlAttribute.HasKey<object, Hashtable>(this.Channels, channelId, 825, '͛'))
+            {
+                if (this.state.isDirty)
+                {
+                    return null;
+                }
+                throw new PgpException(ErrorInvalidChannelMessage, "Received channel message with an invalid channel id.");
+            }
+            ArmorStates channel = (ArmorStates)HashtableUtil.d(this.Channels, channelId);
+            if (consumeWindow)
+            {
+                int length = packet.GetPayloadLength();
+                channel.t(length);
+                if (channel.b() <= 0 && this.IsKeyExchangeComplete() && channel.QK())
+                {
+                    this.SendWindowAdjust(channel);
+                }
+            }
+            return channel;
+        }
+
+        protected internal void SendWindowAdjust(ArmorStates channel)
+        {
+            int increment = this.MaxWindowSize - channel.b();
+            PacketBuffer packet = CreatePacket(93);
+            packet.yk(channel.a());
+            packet.yk(increment);
+            this.SendPacket(packet);
+            channel.f(increment);
+        }
+
+        public void CloseCurrentChannel()
+        {
+            this.CloseChannelIfNeeded(this.GetChannel(NumberBlock.JoinPair<object, object>("", (object)this.NextChannelIndex, 382, 315)));
+        }
+
+        public void CloseChannelIfNeeded(ArmorStates channel)
+        {
+            if (this.state.isValid)
+            {
+                channel.QY();
+            }
+            channel.Qi();
+        }
+
+        protected internal void RequestService(string serviceName)
+        {
+            this.LogMessage(MessageBuilder.Format<string, string, string>("Requesting service: \"", serviceName, "\".", 826, '͛'));
+            PacketBuffer packet = CreatePacket(5);
+            packet.yp(serviceName);
+            this.SendAndWait(packet, (byte)6);
+            this.LogMessage(MessageBuilder.Format<string, string, string>("Service request \"", serviceName, "\" accepted.", ErrorCode1005, 'Ό'));
+        }
+
+        private string NegotiateOrThrow(string[] local, string[] remote, string description)
+        {
+            string selected = this.NegotiateAlgorithm(local, remote);
+            if (selected == null)
+            {
+                throw new PgpException(ErrorNegotiationFailed, NamespaceXmlWriter.JoinStrings(new string[] { "Could not negotiate ", description, " algorithm. Remote host supports the following algorithms: \"", TextCodec3.JoinWithSeparator(remote, ","), "\"." }, 705, 'ʓ'));
+            }
+            this.LogMessage(NamespaceXmlWriter.JoinStrings(new string[] { "Selected ", description, " algorithm: \"", selected, "\"." }, 947, 'ϡ'));
+            return selected;
+        }
+
+        protected internal static string FindCommonAlgorithm(string[] local, string[] remote)
+        {
+            for (int i = 0; i < local.Length; i++)
+            {
+                for (int j = 0; j < remote.Length; j++)
+                {
+                    if (TextCodec3.EqualsIgnoreCase(local[i], remote[j]))
+                    {
+                        return local[i];
+                    }
+                }
+            }
+            return null;
+        }
+
+        public static int GetMessageType(PacketBuffer packet)
+        {
+            return packet.m(0);
+        }
+
+        protected internal virtual void HandleChannelData(ArmorStates channel, int increment)
+        {
+            channel.r(increment);
+        }
+
+        protected internal virtual bool HandleUserAuthMessage(PacketBuffer packet)
+        {
+            ArmorStates channel = null;
+            this.NextKeepAliveTicks = ArrayCopier.P() + this.GetKeepAliveInterval() * 1000;
+            this.KeepAliveCount = 0;
+            if (this.KeyRenegotiating && GetMessageType(packet) == 20)
+            {
+                this.KexState = KexStateIdle;
+                this.KeyRenegotiating = false;
+            }
+            switch (GetMessageType(packet))
+            {
+                case 1:
+                    {
+                        int reason = packet.BB();
+                        string description = packet.Be();
+                        packet.Be();
+                        this.LogMessage(TextValue2.JoinStrings(new object[] { "Disconnected: [", reason, "] ", description }, 909, 'Μ'));
+                        this.O(false, false);
+                        break;
+                    }
+                case 2:
+                    break;
+                case 20:
+                    if (this.KexState == KexStateComplete)
+                    {
+                        this.LogMessage("Server requested renegotiation of SSH session keys. Beginning key exchange.");
+                        this.SendAlgorithmList();
+                    }
+                    else if (this.KexState != KexStateIdle)
+                    {
+                        throw new PgpException(13003, "Received unexpected message SSH_MSG_KEXINIT during kex exchange.");
+                    }
+                    this.ReadAlgorithmList(packet);
+                    this.KexState = KexStateNegotiated;
+                    break;
+                case 21:
+                    {
+                        if (this.KexState != KexStateAwaitingNewKeys)
+                        {
+                            throw new PgpException(13003, "Received unexpected message SSH_MSG_NEWKEYS.");
+                        }
+                        this.ReceiveNewKeys();
+                        if (this.RekeyRequested)
+                        {
+                            this.SendNewKeys();
+                        }
+                        this.LogMessage("Key exchange complete.");
+                        this.KexState = KexStateComplete;
+                        this.state.byteCount = 0L;
+                        IEnumerator openChannels = (IEnumerator)HashtableUtil.l((ICollection)StringTokenizer.GetHashtableValues<Hashtable>(this.Channels, 223, 219));
+                        while (openChannels.MoveNext())
+                        {
+                            ArmorStates openChannel = (ArmorStates)openChannels.Current;
+                            if (openChannel.b() <= 0)
+                            {
+                                this.SendWindowAdjust(openChannel);
+                            }
+                        }
+                        this.ProcessQueuedPackets();
+                        break;
+                    }
+                case 80:
+                    {
+                        int position = packet.e();
+                        string requestName = packet.Be();
+                        bool wantReply = packet.G();
+                        if (TextCodec3.EqualsIgnoreCase(requestName, "keepalive@openssh.com"))
+                        {
+                            if (wantReply)
+                            {
+                                this.SendPacket(CreatePacket(82));
+                            }
+                            break;
+                        }
+                        packet.r(position);
+                        return false;
+                    }
+                case 90:
+                    if (this.KeyRenegotiating)
+                    {
+                        return false;
+                    }
+                    this.AcceptChannelOpen(packet);
+                    if (this.GetDefaultChannelIdleTimeout() > 0)
+                    {
+                        try
+                        {
+                            channel = this.GetChannel(NumberBlock.JoinPair<object, object>((object)this.NextChannelIndex, "", 856, 797));
+                            channel.m(this.GetDefaultChannelIdleTimeout());
+                            channel.X(ArrayCopier.P() + channel.K() * g);
+                        }
+                        catch (PgpException ex)
+                        {
+                            this.Y(ex);
+                        }
+                    }
+                    this.OnIncomingChannelOpened(NumberBlock.JoinPair<object, object>("", (object)this.NextChannelIndex, 50, 119));
+                    break;
+                case 93:
+                    if (this.KeyRenegotiating)
+                    {
+                        return false;
+                    }
+                    channel = this.GetMessageChannel(packet, false);
+                    if (channel != null)
+                    {
+                        this.HandleChannelData(channel, packet.BB());
+                    }
+                    break;
+                case 94:
+                    if (this.KeyRenegotiating)
+                    {
+                        return false;
+                    }
+                    channel = this.GetMessageChannel(packet, true);
+                    if (channel != null)
+                    {
+                        if (channel.K() > 0)
+                        {
+                            channel.X(ArrayCopier.P() + channel.K() * g);
+                        }
+                        if (channel.j() > 0)
+                        {
+                            channel.N(packet.ReadPayload());
+                        }
+                        else
+                        {
+                            this.OnChannelData(channel, packet);
+                        }
+                    }
+                    break;
+                case 95:
+                    if (this.KeyRenegotiating)
+                    {
+                        return false;
+                    }
+                    channel = this.GetMessageChannel(packet, true);
+                    if (channel != null)
+                    {
+                        this.OnChannelRequest(channel, packet);
+                    }
+                    break;
+                case 96:
+                    if (this.KeyRenegotiating)
+                    {
+                        return false;
+                    }
+                    channel = this.GetMessageChannel(packet, false);
+                    if (channel == null)
+                    {
+                        break;
+                    }
+                    this.LogMessage(MessageBuilder.Format<string, string, string>("Reached end of data channel [", channel.W(), "].", 733, 'ʼ'));
+                    this.OnChannelOpened(channel);
+                    break;
+                case 97:
+                    if (this.KeyRenegotiating)
+                    {
+                        return false;
+                    }
+                    channel = this.GetMessageChannel(packet, false);
+                    if (channel == null)
+                    {
+                        break;
+                    }
+                    this.CloseChannelIfNeeded(channel);
+                    Qmj.c<object, Hashtable>(this.Channels, NumberBlock.JoinPair<object, object>("", (object)channel.S(), 817, 884), '~', ' ');
+                    this.LogMessage(MessageBuilder.Format<string, string, string>("SSH channel [", channel.W(), "] closed.", 487, 'Ɔ'));
+                    this.OnChannelEof(channel);
+                    break;
+                case 98:
+                    {
+                        if (this.KeyRenegotiating)
+                        {
+                            return false;
+                        }
+                        channel = this.GetMessageChannel(packet, false);
+                        if (channel == null)
+                        {
+                            break;
+                        }
+                        string requestType = packet.Be();
+                        bool wantReply = packet.G();
+                        bool[] handled = new bool[1];
+                        bool isKeepAlive = TextCodec3.EqualsIgnoreCase(requestType, "keepalive@openssh.com");
+                        if (this.state.isFinal && TextCodec3.EqualsIgnoreCase(requestType, "winadj@putty.projects.tartarus.org"))
+                        {
+                            this.rekeyThreshold = 0L;
+                        }
+                        else if (isKeepAlive)
+                        {
+                            handled[0] = true;
+                        }
+                        else
+                        {
+                            this.OnChannelRequest(channel, requestType, packet, handled);
+                        }
+                        if (wantReply)
+                        {
+                            PacketBuffer reply = handled[0] ? CreatePacket(99) : CreatePacket(100);
+                            reply.yk(channel.a());
+                            channel.j(reply);
+                        }
+                        if (handled[0] && !isKeepAlive)
+                        {
+                            this.OnChannelExtendedData(channel, requestType, packet);
+                        }
+                        break;
+                    }
+                default:
+                    return false;
+            }
+            return true;
+        }
+
+        private void ProcessQueuedPackets()
+        {
+            lock (this.aqf)
+            {
+                while (this.state.processors.ItemCount() > 0)
+                {
+                    try
+                    {
+                        PacketBuffer queued = (PacketBuffer)this.state.processors.GetItem(0);
+                        if (!this.HandleUserAuthMessage(queued))
+                        {
+                            return;
+                        }
+                    }
+                    finally
+                    {
+                        this.state.processors.RemoveAtIndex(0);
+                    }
+                }
+            }
+        }
+
+        protected internal void ResetReadState()
+        {
+            this.state.reader = new Inflater();
+            this.state.buffer = new byte[ReadBufferSize];
+            this.state.isComplete = false;
+            this.compressor = new DeflateEngine();
+            this.compressBuffer = new byte[ReadBufferSize];
+            this.compressHeaderSent = false;
+        }
+
+        private void AppendAndDecrypt(byte[] data, int offset, int count)
+        {
+            try
+            {
+                ArrayCopier.F(data, offset, this.readBuffer, this.state.depth, count);
+            }
+            catch (Exception ex)
+            {
+                throw new PgpException(ex, ErrorPacketVerification, AtomFeed.ConcatValues<string, string>("Packet processing failed: ", PgpException.Y(ex), 958, 903));
+            }
+            this.state.depth += count;
+            if (this.IsDecryptorGcm())
+            {
+                this.state.endPosition += ((StringFinder)this.decryptor).A(this.ReadIv, this.readBuffer, this.state.endPosition, this.state.depth - this.state.endPosition, this.readBuffer, this.state.endPosition);
+            }
+            else if (this.decryptor != null)
+            {
+                int blockBytes = (this.state.depth - this.state.endPosition) / this.state.offset * this.state.offset;
+                if (blockBytes > 0)
+                {
+                    try
+                    {
+                        this.state.endPosition += this.TransformBlocks(this.decryptor, this.ReadIv, this.readBuffer, this.state.endPosition, blockBytes, this.readBuffer, this.state.endPosition);
+                    }
+                    catch (Exception ex)
+                    {
+                        throw new PgpException(ErrorPacketVerification, AtomFeed.ConcatValues<string, string>("Packet decryption failed: ", PgpException.Y(ex), 233, 208));
+                    }
+                }
+            }
+        }
+
+        public override void OnReceived(byte[] data, bool flag)
+        {
+            try
+            {
+                if (this.logDebug)
+                {
+                    this.LogDebug(TextValue2.JoinStrings(new object[] { "Received ", data.Length, " bytes:\r\n", this.ToHex(data) }, 1008, 'ϡ'));
+                    this.LogDebug(TextValue2.JoinStrings(new object[]
+                    {
+                        "Parameters:\r\n  SingleLineMode:  ", this.GetSingleLineMode(),
+                        "\r\n  ProcessState:    ", this.readState,
+                        "\r\n  InRead:          ", this.state.depth,
+                        "\r\n  InDecrypted:     ", this.state.endPosition,
+                        "\r\n  InPacketLength:  ", this.state.index,
+                        "\r\n  BlockSize:       ", this.state.offset,
+                        "\r\n  InMacLength:     ", this.InMacLength,
+                        "\r\n  InMacIndex:      ", this.InMacIndex,
+                        "\r\n"
+                    }, 582, 'ɗ'));
+                }
+                if (this.GetSingleLineMode())
+                {
+                    return;
+                }
+                int remaining = data.Length;
+                int position = 0;
+                while (remaining > 0)
+                {
+                    int chunk = 0;
+                    if (this.readState == ReadStateStart)
+                    {
+                        this.InMacIndex = 0;
+                        this.state.endPosition = 0;
+                        this.state.depth = 0;
+                        this.state.index = 0;
+                        this.readState = ReadStateHeader;
+                    }
+                    if (this.readState == ReadStateHeader)
+                    {
+                        int headerLength = this.IsDecryptorGcm() ? 4 : this.state.offset;
+                        chunk = ClampHelper.d(remaining, headerLength - this.state.depth, '˩', 704);
+                        this.AppendAndDecrypt(data, position, chunk);
+                        position += chunk;
+                        remaining -= chunk;
+                        if (this.state.depth < headerLength)
+                        {
+                            continue;
+                        }
+                        long packetLength = (long)TextCodec3.ReadInt32At(this.readBuffer, 0) + 4 + (this.IsDecryptorGcm() ? 16 : 0);
+                        if (packetLength < this.state.depth || packetLength < PacketHeaderSize || packetLength > (long)Math.Max(ReadBufferSize, this.MaxPacketSize) + ReadBufferSize)
+                        {
+                            throw new PgpException(ErrorPacketVerification, TemplateFormatter.X<object, object, object>("SSH packet verification failed: invalid packet length (", (object)packetLength, ").", 867, 796));
+                        }
+                        this.state.index = (int)packetLength;
+                        if (this.logDebug)
+                        {
+                            this.LogDebug(TextValue2.JoinStrings(new object[] { "Header Read(", this.state.depth, ") bytes, Decrypted(", this.state.endPosition, ") bytes:\r\n", this.ToHex(this.readBuffer, 0, this.state.depth), "\r\nPacket Length: ", this.state.index }, 92, 'M'));
+                        }
+                        if (this.state.index > this.readBuffer.Length)
+                        {
+                            byte[] larger = new byte[this.state.index];
+                            ArrayCopier.F(this.readBuffer, 0, larger, 0, this.state.depth);
+                            this.readBuffer = larger;
+                        }
+                        this.readState = ReadStateBody;
+                    }
+                    if (this.readState == ReadStateBody)
+                    {
+                        chunk = ClampHelper.d(remaining, this.state.index - this.state.depth, 'Ť', 333);
+                        this.AppendAndDecrypt(data, position, chunk);
+                        position += chunk;
+                        remaining -= chunk;
+                        if (this.logDebug)
+                        {
+                            this.LogDebug(TextValue2.JoinStrings(new object[] { "Body Read(", this.state.depth, ") bytes, Decrypted(", this.state.endPosition, ") bytes:\r\n", this.ToHex(this.readBuffer, 0, this.state.depth) }, 1010, 'ϣ'));
+                        }
+                        if (this.state.depth < this.state.index)
+                        {
+                            continue;
+                        }
+                        this.readState = ReadStateMac;
+                    }
+                    if (this.InMacLength > 0)
+                    {
+                        chunk = ClampHelper.d(remaining, this.InMacLength - this.InMacIndex, 'Ɍ', 613);
+                        ArrayCopier.F(data, position, this.receivedMac, this.InMacIndex, chunk);
+                        this.InMacIndex += chunk;
+                        position += chunk;
+                        remaining -= chunk;
+                    }
+                    if (this.InMacIndex < this.InMacLength)
+                    {
+                        continue;
+                    }
+                    if (this.state.hmacAlgorithm != null)
+                    {
+                        HashInitializer.InitializeHash<HashAlgorithm>(this.state.hmacAlgorithm, 336, 300);
+                        byte[] sequence = (byte[])TextCodec3.Int32ToBytes(this.state.outputCount);
+                        CbcCipher.TransformHashBlock<HashAlgorithm>(this.state.hmacAlgorithm, sequence, 0, sequence.Length, sequence, 0, 'å', 149);
+                        CbcCipher.TransformHashBlock<HashAlgorithm>(this.state.hmacAlgorithm, this.readBuffer, 0, this.state.index, this.readBuffer, 0, 'K', 59);
+                        ReadWriteBuffer.TransformData<HashAlgorithm>(this.state.hmacAlgorithm, BufferDefaults.v, 0, 0, 202, 251);
+                        byte[] expectedMac = (byte[])CryptoBridge.GetHashValue(this.state.hmacAlgorithm);
+                        for (int i = 0; i < this.InMacLength; i++)
+                        {
+                            if (expectedMac[i] != this.receivedMac[i])
+                            {
+                                throw new PgpException(ErrorPacketVerification, TemplateFormatter.X<object, object, object>("SSH packet verification failed: HMAC mismatch (sequence number ", (object)this.state.outputCount, ").", 867, 796));
+                            }
+                        }
+                    }
+                    this.state.outputCount++;
+                    byte[] payload = TextCodec3.CopySegment(this.readBuffer, 5, this.state.index - 5 - this.readBuffer[4] - (this.IsDecryptorGcm() ? 16 : 0));
+                    int payloadOffset = 0;
+                    if (this.state.reader != null)
+                    {
+                        if (!this.state.isComplete)
+                        {
+                            string error = null;
+                            int cmf = payload[payloadOffset++] & 255;
+                            int flg = payload[payloadOffset++] & 255;
+                            if ((cmf & 15) != 8)
+                            {
+                                error = "Unsupported compression algorithm, or stream is not in zlib format.";
+                            }
+                            else if (cmf > 127)
+                            {
+                                error = "Unsupported LZ77 window size.";
+                            }
+                            else if ((flg & 32) == 32)
+                            {
+                                error = "Dictionaries are not supported.";
+                            }
+                            else if (((cmf << 8) + flg) % 31 != 0)
+                            {
+                                error = "FCHECK value is incorrect.";
+                            }
+                            if (error != null)
+                            {
+                                throw new PgpException(ErrorCompression, error);
+                            }
+                            this.state.isComplete = true;
+                        }
+                        this.state.reader.AppendInput(payload, payloadOffset, payload.Length - payloadOffset);
+                        int inflated = 0;
+                        do
+                        {
+                            inflated += this.state.reader.Inflate(this.state.buffer, inflated, this.state.buffer.Length - inflated);
+                        } while (this.state.reader.GetAvailableOutput() > 0);
+                        payload = TextCodec3.CopySegment(this.state.buffer, 0, inflated);
+                    }
+                    this.readState = ReadStateStart;
+                    PacketBuffer received = new PacketBuffer(payload);
+                    received.GetSequence();
+                    this.LogPacket(received, false);
+                    if (!this.HandleUserAuthMessage(received))
+                    {
+                        this.state.processors.AddItem(received);
+                    }
+                    HashtableUtil.K(this.aqf);
+                    if (this.KexState == KexStateComplete)
+                    {
+                        this.state.byteCount += this.state.index;
+                        if (!(this.state.byteCount < this.rekeyThreshold || this.rekeyThreshold <= 0L || this.KeyRenegotiating))
+                        {
+                            this.LogMessage("Key renegotiation threshold exceeded. Beginning key renegotiation.");
+                            this.SendAlgorithmList();
+                            this.KeyRenegotiating = true;
+                            this.KexState = KexStateComplete;
+                        }
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                this.DD(ex is PgpException ? (PgpException)ex : new PgpException(ex));
+            }
+        }
+
+        private bool IsEncryptorGcm()
+        {
+            return this.state.transform is StringFinder;
+        }
+
+        private bool IsDecryptorGcm()
+        {
+            return this.decryptor is StringFinder;
+        }
+
+        private bool IsGcmCipher(string cipherName)
+        {
+            return XmlName.AreEqual<string, string>(cipherName, "aes128-gcm@openssh.com", FirewallClient.c, 365) || XmlName.AreEqual<string, string>(cipherName, "aes256-gcm@openssh.com", 615, 528);
+        }
+
+        private void LogPacket(PacketBuffer packet, bool outgoing)
+        {
+            if (!this.logPackets)
+            {
+                return;
+            }
+            TextBuilder line = new TextBuilder();
+            TextBuilder printable = new TextBuilder();
+            line.Append("[SSH] ");
+            line.Append(outgoing ? "Outgoing" : "Incoming");
+            line.Append(" packet type ");
+            int start = outgoing ? 5 : 0;
+            byte[] raw = (byte[])packet.u();
+            int length = packet.GetPayloadLength() - start;
+            int paddedLength = length + (16 - length % 16);
+            line.Append(TemplateFormatter.X<object, object, object>("(", (object)raw[start], ")", 415, 480));
+            string typeName = "Unknown";
+            switch (raw[start])
+            {
+                case 1: typeName = "SSH_MSG_DISCONNECT"; break;
+                case 2: typeName = "SSH_MSG_IGNORE"; break;
+                case 3: typeName = "SSH_MSG_UNIMPLEMENTED"; break;
+                case 4: typeName = "SSH_MSG_DEBUG"; break;
+                case 5: typeName = "SSH_MSG_SERVICE_REQUEST"; break;
+                case 6: typeName = "SSH_MSG_SERVICE_ACCEPT"; break;
+                case 20: typeName = "SSH_MSG_KEXINIT"; break;
+                case 21: typeName = "SSH_MSG_NEWKEYS"; break;
+                case 30: typeName = "SSH_MSG_KEXDH_INIT"; break;
+                case 31: typeName = "SSH_MSG_KEXDH_REPLY"; break;
+                case 32: typeName = "SSH_MSG_KEX_DH_GEX_INIT"; break;
+                case 33: typeName = "SSH_MSG_KEX_DH_GEX_REPLY"; break;
+                case 34: typeName = "SSH_MSG_KEX_DH_GEX_REQUEST"; break;
+                case 50: typeName = "SSH_MSG_USERAUTH_REQUEST"; break;
+                case 51: typeName = "SSH_MSG_USERAUTH_FAILURE"; break;
+                case 52: typeName = "SSH_MSG_USERAUTH_SUCCESS"; break;
+                case 53: typeName = "SSH_MSG_USERAUTH_BANNER"; break;
+                case 60: typeName = "SSH_MSG_USERAUTH_PK_OK (or SSH_MSG_USERAUTH_INFO_REQUEST)"; break;
+                case 61: typeName = "SSH_MSG_USERAUTH_INFO_RESPONSE"; break;
+                case 63: typeName = "SSH_MSG_USERAUTH_GSSAPI_EXCHANGE_COMPLETE"; break;
+                case 64: typeName = "SSH_MSG_USERAUTH_GSSAPI_ERROR"; break;
+                case 65: typeName = "SSH_MSG_USERAUTH_GSSAPI_ERRTOK"; break;
+                case 66: typeName = "SSH_MSG_USERAUTH_GSSAPI_MIC"; break;
+                case 80: typeName = "SSH_MSG_GLOBAL_REQUEST"; break;
+                case 81: typeName = "SSH_MSG_REQUEST_SUCCESS"; break;
+                case 82: typeName = "SSH_MSG_REQUEST_FAILURE"; break;
+                case 90: typeName = "SSH_MSG_CHANNEL_OPEN"; break;
+                case 91: typeName = "SSH_MSG_CHANNEL_OPEN_CONFIRMATION"; break;
+                case 92: typeName = "SSH_MSG_CHANNEL_OPEN_FAILURE"; break;
+                case 93: typeName = "SSH_MSG_CHANNEL_WINDOW_ADJUST"; break;
+                case 94: typeName = "SSH_MSG_CHANNEL_DATA"; break;
+                case 95: typeName = "SSH_MSG_CHANNEL_EXTENDED_DATA"; break;
+                case 96: typeName = "SSH_MSG_CHANNEL_EOF"; break;
+                case 97: typeName = "SSH_MSG_CHANNEL_CLOSE"; break;
+                case 98: typeName = "SSH_MSG_CHANNEL_REQUEST"; break;
+                case 99: typeName = "SSH_MSG_CHANNEL_SUCCESS"; break;
+                case 100: typeName = "SSH_MSG_CHANNEL_FAILURE"; break;
+            }
+            line.Append(typeName);
+            line.Append(".");
+            if (this.logPacketBytes)
+            {
+                int index = 0;
+                while (index < paddedLength)
+                {
+                    line.Append("\r\n");
+                    line.Append(TextCodec3.j((long)index, 4, true));
+                    line.Append("  ");
+                    printable.SetLength(0);
+                    for (int column = 0; column < 16; column++, index++)
+                    {
+                        char character;
+                        if (index < length)
+                        {
+                            byte value = raw[start + index];
+                            line.Append(TextCodec3.j((long)value, 1, true));
+                            character = (value >= 32 && value <= 126) ? (char)value : '.';
+                        }
+                        else
+                        {
+                            line.Append("  ");
+                            character = ' ';
+                        }
+                        line.Append(' ');
+                        printable.Append(character);
+                    }
+                    line.Append("  ").Append(printable.ToText());
+                }
+            }
+            this.LogMessage(line.ToText());
+        }
+
+        private void LogDebug(string message)
+        {
+            if (!this.logDebug)
+            {
+                return;
+            }
+            if (!Poly1305Mac.EndsWithText<string, string>(message, "\r\n", 'ʀ', 'ʨ'))
+            {
+                message = AtomFeed.ConcatValues<string, string>(message, "\r\n", 161, 152);
+            }
+            this.LogMessage("[Debug] " + message);
+        }
+
+        private string ToHex(byte[] data)
+        {
+            return this.ToHex(data, 0, data.Length);
+        }
+
+        private string ToHex(byte[] data, int offset, int count)
+        {
+            TextBuilder text = new TextBuilder();
+            int index = offset;
+            int end = ClampHelper.d(data.Length, offset + count, 'Ħ', 271);
+            while (index < end)
+            {
+                for (int column = 0; column < 16 && index < data.Length; column++, index++)
+                {
+                    text.Append(TextCodec3.j((long)data[index], 1, true));
+                    text.Append(" ");
+                }
+                text.Append("\r\n");
+            }
+            return text.ToText();
+        }
+
+        protected internal static bool IsX509Algorithm(string algorithm)
+        {
+            if (TextCodec3.IsNullOrShort(algorithm))
+            {
+                return false;
+            }
+            return TextCodec3.EqualsIgnoreCase(algorithm, "x509v3-sign-rsa") || TextCodec3.EqualsIgnoreCase(algorithm, "x509v3-sign-dss");
+        }
+
+        public override void OnDisconnected(int code, string description)
+        {
+            base.OnDisconnected(code, description);
+            this.KeepAliveCount = 0;
+            this.KexState = KexStateIdle;
+        }
+
+        public override void OnConnected(int code, string description)
+        {
+            base.OnConnected(code, description);
+            this.KeepAliveCount = 0;
+        }
+
+        protected internal virtual void OnChannelOpened(ArmorStates channel)
+        {
+        }
+
+        protected internal virtual void OnChannelRequest(ArmorStates channel, PacketBuffer packet)
+        {
+        }
+
+        protected internal virtual void OnIncomingChannelOpened(string channelId)
+        {
+        }
+
+        static SshSession()
+        {
+            ZlibHeader = new byte[] { 120, 156 };
+            versionMatcher = new PatternMatcher(VersionRegex, 4);
+        }
+    }
+}

@@ -1,0 +1,16 @@
+using System.Text;
+
+namespace Asn1Codec {
+    /// <summary>
+    /// Memory stream whose ToString decodes the whole contents with the OS-default encoding.
+    /// </summary>
+    internal sealed class StreamTextView : BufferedStreamBase
+    {
+        internal StreamTextView() : base() {
+        }
+        public override string ToString() {
+            byte[] data = ToArray() as byte[];
+            return  TextCodec2.DecodeBytes<Encoding>(TextCodec3.GetOsMajor(),data,0,data.Length,'Ý','·') as string;
+        }
+    }
+}

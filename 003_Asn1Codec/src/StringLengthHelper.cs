@@ -1,0 +1,44 @@
+using System.Data.Common;
+using MelmeTro;
+using EvdeFen.AppServerExtensions;
+using EvdeFen.AppServer;
+#pragma warning disable
+namespace Asn1Codec
+{
+   /// <summary>
+   /// Constructors only forward their arguments to TarEntry.
+   /// </summary>
+   internal sealed class StringLengthHelper : TarEntry
+   {
+      public StringLengthHelper() 
+      {
+      }
+      public StringLengthHelper(string z) : base(z)
+      {
+      }
+      public StringLengthHelper(string z, string aa) : base(z, aa)
+      {
+      }
+      public StringLengthHelper(string z, BufferedStreamBase aa) : base(z, aa)
+      {
+      }
+      internal sealed class ParseState
+      {
+         internal ByteBuffer2 Source;
+         internal bool IsReady;
+         internal ByteSource Anchor;
+         internal long Position;
+         internal bool IsClosed;
+         internal BufferedStreamBase Origin;
+         internal bool IsPending;
+         internal bool IsAborted;
+         /// <summary>
+         /// Sets nothing, so a new state starts with every flag false, Position at zero and all
+         /// references null.
+         /// </summary>
+         internal ParseState()
+         {
+         }
+      }
+   }
+}

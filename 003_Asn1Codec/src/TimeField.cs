@@ -1,0 +1,9 @@
+namespace Asn1Codec
+{
+    internal sealed class TimeField : Asn1StatusWriter
+    {
+        public TimeField()
+        {
+        }
+    }
+}

@@ -1,0 +1,212 @@
+using System;
+using System.IO;
+using System.Net;
+using nsoftware.Sys.Internal.Public;
+
+namespace Ciphers {
+	internal sealed partial class ByteBufferStream: ByteSourceStream {
+		public ByteBufferStream() {
+			buffer = new ByteBuffer();
+			// -1 means nothing has been read yet; ReadInternalByte moves to the next index before
+			// reading.
+			readIndex.Value = -1;
+		}
+
+		public void AppendBytes(byte[] data) => buffer.Add(data);
+
+		public void AppendRange(byte[] data, int offset, int count) => buffer.AddRange(data, offset, count);
+
+		public void FlushBuffer() {
+			// Drops the bytes before readIndex, then restarts indexing from the front. The byte at
+			// readIndex stays, so it is returned again on the next read.
+			if (readIndex.Value >= 0 && buffer.GetCount() > 0) {
+				buffer.Remove(0, readIndex.Value);
+				readIndex.Value = -1;
+			}
+		}
+
+		public override int ReadInternalByte() {
+			readIndex.Value++;
+			int result;
+			if ((readIndex.Value >= 0 && readIndex.Value < buffer.GetCount()))
+				result = buffer.GetAt(readIndex.Value) & 255;
+			else {
+				// Reading past the end discards the whole buffer and resets the index, so later
+				// appends are read from their start.
+				readIndex.Value = -1;
+				buffer.Clear();
+				result = -1;
+			}
+			return result;
+		}
+
+		public override int AvailableBytes() {
+			int available;
+			// Before any read the whole buffer counts; afterward the current byte is excluded.
+			// Example: 10 bytes, index 3 gives 6.
+			if ((readIndex.Value < 0))
+				available = buffer.GetCount();
+			else
+				available = buffer.GetCount() - readIndex.Value - 1;
+			return available;
+		}
+
+		public override void Close() {
+			buffer.Clear();
+			readIndex.Value = -1;
+		}
+
+		internal static byte[] ToByteArray<TStream>(TStream stream, int key, short check) where TStream: MemoryStream {
+			return stream.ToArray();
+		}
+	}
+
+	internal sealed partial class HttpFileService: MelmeTro.MIRORELFileService {
+		private sealed partial class HttpRequestStream: Stream {
+			/// <summary>
+			/// Forces POST and opens the body stream at once, so the request headers must be set
+			/// before this.
+			/// </summary>
+			public HttpRequestStream(HttpWebRequest request) {
+				this.request = request;
+				this.request.Method = "POST";
+				requestStream = request.GetRequestStream();
+			}
+
+			protected override void Dispose(bool disposing) {
+				// The body is closed before the response is fetched; setting null keeps repeated
+				// Dispose calls from sending twice.
+				if ((disposing && requestStream != null)) {
+					requestStream.Close();
+					ExtendedCertificate.FetchResponse<WebRequest>(request, 799, 885);
+					requestStream = null;
+				}
+			}
+
+			public override int EndRead(IAsyncResult asyncResult) => requestStream.EndRead(asyncResult);
+
+			public override void EndWrite(IAsyncResult asyncResult) => requestStream.EndWrite(asyncResult);
+
+			public override void Flush() => requestStream.Flush();
+
+			public override int Read(byte[] buffer, int offset, int count) => requestStream.Read(buffer, offset, count);
+
+			public override int ReadByte() => requestStream.ReadByte();
+
+			public override long Seek(long offset, SeekOrigin origin) => requestStream.Seek(offset, origin);
+
+			public override void SetLength(long value) => requestStream.SetLength(value);
+
+			public override void Write(byte[] buffer, int offset, int count) => requestStream.Write(buffer, offset, count);
+
+			public override void WriteByte(byte value) => requestStream.WriteByte(value);
+
+			public override bool CanRead => requestStream.CanRead;
+
+			public override bool CanSeek => requestStream.CanSeek;
+
+			public override bool CanWrite => requestStream.CanWrite;
+
+			public override long Length => requestStream.Length;
+
+			public override long Position { get => requestStream.Position; set => requestStream.Position = value; }
+		}
+	}
+
+	internal sealed partial class AzureFileService: MelmeTro.MIRORELFileService {
+		private sealed partial class WrappedStream: Stream {
+			public WrappedStream(AzureFileService.StorageAccount account) {
+				holder = new AccessDeniedException.StreamHolder();
+				request = new AzureFileService.StorageRequest(account);
+				// The upload stream is taken from the request at construction; all Stream members
+				// forward to it.
+				holder.Data = (Stream)request.GetWriteStream();
+			}
+
+			protected override void Dispose(bool disposing) {
+				// Closing first completes the written data, then Execute sends it; clearing Data
+				// makes a second Dispose do nothing.
+				if ((disposing && holder.Data != null)) {
+					holder.Data.Close();
+					request.Execute();
+					holder.Data = null;
+				}
+			}
+
+			public override int EndRead(IAsyncResult asyncResult) => holder.Data.EndRead(asyncResult);
+
+			public override void EndWrite(IAsyncResult asyncResult) => holder.Data.EndWrite(asyncResult);
+
+			public override void Flush() => holder.Data.Flush();
+
+			public override int Read(byte[] buffer, int offset, int count) => holder.Data.Read(buffer, offset, count);
+
+			public override int ReadByte() => holder.Data.ReadByte();
+
+			public override long Seek(long offset, SeekOrigin origin) => holder.Data.Seek(offset, origin);
+
+			public override void SetLength(long value) => holder.Data.SetLength(value);
+
+			public override void Write(byte[] buffer, int offset, int count) => holder.Data.Write(buffer, offset, count);
+
+			public override void WriteByte(byte value) => holder.Data.WriteByte(value);
+
+			public override bool CanRead => holder.Data.CanRead;
+
+			public override bool CanSeek => holder.Data.CanSeek;
+
+			public override bool CanWrite => holder.Data.CanWrite;
+
+			public override long Length => holder.Data.Length;
+
+			public override long Position { get => holder.Data.Position; set => holder.Data.Position = value; }
+		}
+	}
+
+	internal sealed partial class StreamFileService: MelmeTro.MIRORELFileService {
+		private sealed partial class StreamAdapter: Stream {
+			public StreamAdapter(StreamFileService.StreamFileOptions options) {
+				handle = new StreamFileService.StreamFileHandle(options);
+				stream = handle.OpenStream();
+			}
+
+			protected override void Dispose(bool disposing) {
+				// The stream is closed before its handle is released, and the null guard makes
+				// repeated disposal a no-op.
+				if ((disposing && stream != null)) {
+					stream.Close();
+					handle.Release();
+					stream = null;
+				}
+			}
+
+			public override int EndRead(IAsyncResult asyncResult) => stream.EndRead(asyncResult);
+
+			public override void EndWrite(IAsyncResult asyncResult) => stream.EndWrite(asyncResult);
+
+			public override void Flush() => stream.Flush();
+
+			public override int Read(byte[] buffer, int offset, int count) => stream.Read(buffer, offset, count);
+
+			public override int ReadByte() => stream.ReadByte();
+
+			public override long Seek(long offset, SeekOrigin origin) => stream.Seek(offset, origin);
+
+			public override void SetLength(long value) => stream.SetLength(value);
+
+			public override void Write(byte[] buffer, int offset, int count) => stream.Write(buffer, offset, count);
+
+			public override void WriteByte(byte value) => stream.WriteByte(value);
+
+			public override bool CanRead => stream.CanRead;
+
+			public override bool CanSeek => stream.CanSeek;
+
+			public override bool CanWrite => stream.CanWrite;
+
+			public override long Length => stream.Length;
+
+			public override long Position { get => stream.Position; set => stream.Position = value; }
+		}
+	}
+}

@@ -1,0 +1,68 @@
+using System;
+using System.Text.RegularExpressions;
+using System.Security.Cryptography;
+
+namespace Ciphers
+{
+    /// <summary>
+    /// A 64-bit-block cipher exposed through the standard algorithm interface; keys of 1 to 448
+    /// bits, CBC and no padding by default.
+    /// </summary>
+    class Cipher64Algorithm : CipherBase
+    {
+        public Cipher64Algorithm()
+        {
+            LegalKeySizesValue = new KeySizes[] { new KeySizes(1, 448, 1) };
+            LegalBlockSizesValue = new KeySizes[] { new KeySizes(64, 64, 0) };
+            BlockSizeValue = 64;
+            FeedbackSizeValue = 64;
+            // A 128-bit default key, so GenerateKey yields 16 bytes.
+            KeySizeValue = 128;
+            ModeValue = CipherMode.CBC;
+            PaddingValue = PaddingMode.None;
+        }
+
+        public override ICryptoTransform CreateDecryptor(byte[] b, byte[] e)
+        {
+            ICryptoTransform iCryptoTransform = new SboxCipherB(b, e, ModeValue, PaddingValue);
+            return iCryptoTransform;
+        }
+
+        public override ICryptoTransform CreateEncryptor(byte[] b, byte[] e)
+        {
+            ICryptoTransform icryptoTransform = new SboxCipher(b, e, ModeValue, PaddingValue);
+            return icryptoTransform;
+        }
+
+        public override void GenerateKey()
+        {
+            SetKeyBytes(CryptoBridge.GenerateRandomBytes(this.KeySizeValue / 8));
+        }
+
+        public override void GenerateIV()
+        {
+            // The IV length comes from FeedbackSizeValue, 64 bits, giving 8 bytes, one block.
+            InitVector(CryptoBridge.GenerateRandomBytes(FeedbackSizeValue / 8));
+        }
+
+        public override void SetKeyBytes(byte[] b)
+        {
+            base.SetKeyBytes(b);
+        }
+
+        internal static string GetExceptionMessage<T0>(T0 b, char e, short g) where T0 : Exception
+        {
+            return b.Message;
+        }
+
+        internal static int GetLastErrorCode(short b, char e)
+        {
+            return nsoftware.Sys.Internal.Public.NSSystem.GetLastError();
+        }
+
+        internal static string EscapeRegex<T0>(T0 b, int e, short g) where T0 : class
+        {
+            return Regex.Escape(b as string);
+        }
+    }
+}

@@ -1,0 +1,43 @@
+using System;
+using System.Security.Cryptography;
+using nsoftware.Sys.Internal.Public;
+
+namespace Ciphers {
+	internal sealed partial class CounterCipherWithTime: DecryptionModeBase {
+		/// <summary>
+		/// Round count and variant must equal those used for encryption or the output will not
+		/// match.
+		/// </summary>
+		internal CounterCipherWithTime(byte[] key, byte[] iv, CipherMode mode, PaddingMode padding, int rounds, int variantValue): base(iv, 8, 8, mode, padding) {
+			keyWords = new uint[4];
+			roundCount.Value = 32;
+			variant = 0;
+			TeaCipher.LoadKeyWords(key, keyWords);
+			roundCount.Value = rounds;
+			variant = variantValue;
+			CanTransformMultiple = true;
+			CanReuse = true;
+		}
+
+		protected override void EncryptOrDecryptBlock() {
+			// Feedback modes use EncryptBlock in both directions.
+			if (ActiveMode == CipherMode.CFB || ActiveMode == CipherMode.OFB)
+				TeaCipher.EncryptBlock(Block, keyWords, roundCount.Value, variant);
+			else
+				TeaCipher.DecryptBlock(Block, keyWords, roundCount.Value, variant);
+		}
+
+		internal static DateTime OffsetTime(ref DateTime value, double amount, char key, int check) {
+			// Check XOR key minus 114 picks the unit: 0 adds hours, 1 adds minutes, anything else
+			// yields default(DateTime).
+			switch ((check ^ key) - 114) {
+			case 0:
+				return value.AddHours(amount);
+			case 1:
+				return value.AddMinutes(amount);
+			default:
+				return default(DateTime);
+			}
+		}
+	}
+}

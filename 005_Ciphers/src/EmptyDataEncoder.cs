@@ -1,0 +1,7 @@
+namespace Ciphers {
+
+sealed class EmptyDataEncoder : Asn1ObjectIdElement {
+public EmptyDataEncoder() {
+}
+}
+}

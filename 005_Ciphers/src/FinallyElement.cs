@@ -1,0 +1,88 @@
+using System;
+using System.Collections;
+using System.Text.RegularExpressions;
+
+namespace Ciphers
+{
+	internal sealed class FinallyElement : Directive
+	{
+        private FeedNode node;
+
+        public FinallyElement(FeedNode node)
+        {
+            this.node = node;
+
+            StatementParser.CreateStatement(this.node.GetParent());
+
+            bool haveParent = ObjectStack.AreStringsEqual<string, string>(this.node.GetParent().GetId(), "call", 795, 869) ||
+                ObjectStack.AreStringsEqual<string, string>(this.node.GetParent().GetId(), "try", 125, 3) ||
+                ObjectStack.AreStringsEqual<string, string>(this.node.GetParent().GetId(), "render", 667, 741) ||
+                ObjectStack.AreStringsEqual<string, string>(this.node.GetParent().GetId(), "script", 61, 67);
+
+            if (!haveParent)
+            {
+                throw new LocatedMirorelException("mirorel:finally", "mirorel:finally is not allowed as a child of " + this.node.GetParent().Name() + ".", this.node);
+            }
+        }
+
+        public void Render(FeedContext context) 
+        {
+            context.NotifyListener();
+            context.SetDepth(this.node.kind);
+            object iter = ((ObjectList)node.GetChildren()).CreateEnumerator();
+            while (((ListEnumerator)iter).HasNext())
+            {
+                FeedNode child = (FeedNode) ((ListEnumerator)iter).Next();
+                object childObj = (Directive)child.tag;
+
+                if (childObj is Directive)
+                {
+                    ((Directive)childObj).Render(context);
+                }
+            }
+        }
+
+        public void Analyze(CodeBuilder builder)
+        {
+            if (builder is DefaultCodeBuilder)
+            {
+                WriteCode((DefaultCodeBuilder)builder);
+            }
+            else
+            {
+                builder.ThrowUnsupported("mirorel:finally");
+            }
+        }
+
+        private void WriteCode(DefaultCodeBuilder builder)
+        {
+            builder.WriteComment("mirorel:finally").NewLine();
+            object iter = ((ObjectList)node.GetChildren()).CreateEnumerator();
+            while (((ListEnumerator)iter).HasNext())
+            {
+                FeedNode child = (FeedNode) ((ListEnumerator)iter).Next();
+                object childObj = (Directive)child.tag;
+
+                if (childObj is Directive)
+                {
+                    ((Directive)childObj).Analyze(builder);
+                }
+            }
+        }
+
+        internal static int AppendItem<T0, T1>(T1 list, T0 item, short dummy1, char dummy2) where T1 : ArrayList
+        {
+            return list.Add((object)item);
+        }
+
+        internal static Match MatchPattern<T0, T1>(T0 regex, T1 input, char dummy1, int dummy2) where T0 : Regex where T1 : class
+        {
+            return regex.Match((string)(object)input);
+        }
+
+        internal static DateTime ParseDate<T0, T1, T2>(T1 text, T0 format, T2 provider, short dummy1, int dummy2) where T0 : class where T1 : class where T2 : IFormatProvider
+        {
+            return DateTime.ParseExact((string)(object)text, (string)(object)format, (IFormatProvider)provider);
+        }
+    }
+}

@@ -1,0 +1,74 @@
+using System;
+using System.Reflection;
+using nsoftware.Sys.Internal.Public;
+using MelmeTro;
+
+namespace Ciphers
+{
+	internal class LocatedMirorelException : MIRORELException
+	{
+		internal FeedNode Location;
+		internal string FileName = "";
+		internal int LineNumber = 0;
+
+		private static string FormatLocation(FeedNode node)
+		{
+			string text = "";
+			if(node != null && node.context != null && node.context.FilePath != null)
+			{
+				text = string.Concat(new object[] { "\n File: ", StringUtil.GetFileName(node.context.FilePath), "\n Line: ", node.kind - node.context.StartLine });
+			}
+			return text;
+		}
+
+		internal LocatedMirorelException(string code, string message, FeedNode node) : base(code, message, FormatLocation(node))
+		{
+			if(node != null && node.context != null)
+			{
+				FileName = StringUtil.GetFileName(node.context.FilePath);
+				LineNumber = node.kind - node.context.StartLine;
+			}
+			Location = node;
+		}
+
+		internal static CRYPT_BLOB ExtractBlob<T0>(T0 blob, short key, short salt) where T0 : CAPIBlob
+		{
+			return blob.GetBlob();
+		}
+
+		internal sealed class ParseOptions
+		{
+			internal bool IsInitialized;
+			internal bool IsDirty;
+			internal bool IsAttribute;
+			internal bool IsPrivate;
+			internal char Separator;
+			internal char[] Characters;
+			internal string[] Parts;
+		}
+	}
+
+	internal sealed class BreakException2 : LocatedMirorelException
+	{
+		public BreakException2(FeedNode node) : base("mirorel:break", "mirorel:break can only be used within a loop or call.", node)
+		{
+		}
+
+		internal static MethodInfo FindMethod<T0, T1>(T0 type, T1 name, Type[] types, int key, int salt) where T0 : Type where T1 : class
+		{
+			return type.GetMethod((string)(object)name, types);
+		}
+
+		internal static string JoinParts(object[] parts, short key, char salt)
+		{
+			return string.Concat(parts);
+		}
+
+		internal sealed class WriterState
+		{
+			internal AnnotationSource Feed;
+			internal XmlNamespaceDeclaration Values;
+			internal OperationInfo Operation;
+		}
+	}
+}

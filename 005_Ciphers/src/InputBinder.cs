@@ -1,0 +1,50 @@
+using System.IO;
+
+namespace Ciphers
+{
+    /// <summary>
+    /// Copies the request parameters into the input item.
+    /// </summary>
+    internal sealed class InputBinder : XmlParserBase
+    {
+        public AnnotationSource BindInputs(FeedContext context, RequestReader request)
+        {
+            AnnotationSource item = context.GetOrCreateItem("_input");
+            item.vm("*");
+
+            string[] keys = request.eu();
+            for (int p = 0; p < keys.Length; p++)
+            {
+                string key = keys[p];
+                if (key == null) continue;
+                string[] values = request.eo(key);
+
+                if (values.Length == 0)
+                {
+                    item.fz(key, "");
+                }
+                else
+                {
+                    for (int v = 0; v < values.Length; v++)
+                    {
+                        if (v == 0)
+                        {
+                            item.fz(key, values[v]);
+                        }
+                        else
+                        {
+                            item.fz(key + "#", values[v]);
+                        }
+                    }
+                }
+            }
+            return item;
+        }
+        public InputBinder()
+        { }
+        internal static Stream OpenStandardOutput(char c, short s)
+        {
+            return System.Console.OpenStandardOutput();
+        }
+    }
+}

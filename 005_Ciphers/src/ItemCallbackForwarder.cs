@@ -1,0 +1,30 @@
+using System.Data.SqlClient;
+using MelmeTro;
+
+namespace Ciphers
+{
+	/// <summary>
+	/// Passes each item to the registered callback through an accessor; nothing happens when no
+	/// callback is set.
+	/// </summary>
+	internal sealed class ItemCallbackForwarder : IMetadataHandler
+	{
+		public ItemCallbackForwarder(MIRORELCallback callback)
+		{
+			this.callback = null;
+			this.callback = callback;
+		}
+
+		public void ForwardItem(FeedContext context, AnnotationSource item)
+		{
+			if (this.callback != null)
+			{
+				ItemAccessor accessor = new ItemAccessor(item);
+				accessor.w(true);
+				this.callback.FireItem(accessor);
+			}
+		}
+
+		private MIRORELCallback callback;
+	}
+}

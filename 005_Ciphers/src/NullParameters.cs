@@ -1,0 +1,6 @@
+namespace Ciphers
+{
+    internal sealed class NullParameters : Asn1ObjectIdElement
+    {
+    }
+}

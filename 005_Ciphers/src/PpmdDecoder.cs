@@ -1,0 +1,79 @@
+using System;
+using System.Security.Cryptography;
+namespace Ciphers{
+sealed class PpmdDecoder:Inflater{
+protected internal const int StateReadHeader=0;
+protected internal const int StateStart=1;
+protected internal const int StateFinished=2;
+protected internal const int MaxOrder=16;
+protected internal const int StateInitial=1;
+protected internal const int MaxAllocation=256;
+protected internal const int StateReset=14;
+public PpmdDecoder(long memorySize){
+this.inputCount=0;
+inputCount=memorySize;
+}
+internal sealed class DataBuffer{
+internal uint[] Table;
+}
+internal sealed class RandomSource{
+internal RNGCryptoServiceProvider Rng;
+}
+/// <summary>
+/// Header is 16 bits. The low 4 bits hold order - 1 and the next 8 bits hold size - 1. For example,
+/// 0x0135 gives order 6 and size 20.
+/// </summary>
+protected internal override bool DecodeNext(){
+try{
+if(state==StateReadHeader){
+int header=bitInput.ReadBits(MaxOrder);
+// ReadBits consumes nothing on failure, so the header is read again on the next call.
+if(header==-1) {
+throw new CodecException(130,"Out of input.");
+}
+int order=(header&0xf)+1;
+int size=((header>>4)&0xff)+1;
+if(order<2||order>MaxOrder) {
+throw new CodecException(101,"Bad model order.");
+}
+if(size<1||size>MaxAllocation) {
+throw new CodecException(101,"Bad allocation size.");
+}
+checksum=new PpmdModel(order,size);
+if(!this.checksum.Allocate(inputCount-2L)) {
+throw new CodecException(153,"Memory allocation for PPMd failed!");
+}
+state=StateStart;
+}
+switch(state){
+case StateStart:
+// A result of 1 moves to state 7, and every later call returns false.
+if(this.checksum.Decode(bitInput,outputWindow)==1){
+state=7;
+return true;
+}
+return false;
+// Set by OnEndOfStream. It restarts the model, decodes once more and then finishes.
+case StateReset:this.checksum.Restart(0);
+this.checksum.Decode(bitInput,outputWindow);
+state=7;
+return true;
+case 7:
+return false;
+}
+throw new CodecException(199,"End of case statement!");
+}
+catch(CodecException ex){
+// Code 130 means out of input, and it returns false so that more input can be supplied.
+if(ex.GetCode()==130) {
+return false;
+}
+throw;}
+catch(Exception){
+throw new CodecException(101,"Error decoding compressed data.");}
+}
+public override void OnEndOfStream(){
+state=StateReset;
+}
+}
+}

@@ -1,0 +1,49 @@
+using System;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
+using nsoftware.Sys.Internal.Public;
+
+namespace Ciphers
+{
+  /// <summary>
+  /// Two-block public blob with the exponent before the modulus. The caller's buffer position
+  /// advances past both blocks.
+  /// </summary>
+  internal sealed class RsaPublicKeyBlob : RsaKeyBase
+  {
+    public RsaPublicKeyBlob(PacketBuffer e, string g)
+    {
+      try
+      {
+        PublicExponent = new BigNumber(1, e.ReadBlock());
+        this.Modulus = new BigNumber(1, e.ReadBlock());
+      }
+      catch (System.Exception)
+      {
+        System.IComparable<string> k = "Error decoding key: password was incorrect.";
+        throw new CodecException(280, (object)k as string);
+      }
+      ValidateKeyData(g);
+    }
+
+    internal sealed class KeyEntry
+    {
+      internal ValuePair KeyProvider;
+      internal string KeyLabel;
+
+      internal KeyEntry()
+      {
+      }
+    }
+
+    internal sealed class KeyMarker
+    {
+      internal char KeySymbol;
+      internal int KeyOffset;
+
+      internal KeyMarker()
+      {
+      }
+    }
+  }
+}

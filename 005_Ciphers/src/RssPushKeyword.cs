@@ -1,0 +1,704 @@
+using MelmeTro;
+using System;
+
+namespace Ciphers
+{
+    sealed class RssPushKeyword : Directive
+    {
+        private FormatTemplate encodingTemplate;
+        private FormatTemplate descriptionTemplate;
+        private FormatTemplate metaTemplate;
+        private FormatTemplate titleTemplate;
+        private AnnotationSource currentItem;
+        private FeedNode node;
+        private ListSorter.State state;
+
+        /// <summary>
+        /// Builds the keyword from its node's attributes; each recognised attribute becomes a
+        /// template bound to the node.
+        /// </summary>
+        public RssPushKeyword(FeedNode node)
+        {
+            this.state = new ListSorter.State();
+            this.state.Handler = null;
+            this.node = node;
+            ListEnumerator enumerator = (ListEnumerator)this.node.entries.CreateEnumerator();
+            while (enumerator.HasNext())
+            {
+                NamedValue entry = (NamedValue)enumerator.Next();
+                string name = entry.GetLocalName();
+                string value = entry.GetContent();
+                if (ByteConverter.EqualsIgnoreCase(name, "item"))
+                {
+                    this.state.ItemTemplate = new FormatTemplate(value, this.node);
+                }
+                else if (ByteConverter.EqualsIgnoreCase(name, "title"))
+                {
+                    this.titleTemplate = new FormatTemplate(value, this.node);
+                }
+                else if (ZipEntryMetadata.EvaluateStringCondition<string, string>(CsvWriter.TransformValue<string>(name, 597, 591), "desc", 865, 784))
+                {
+                    this.descriptionTemplate = new FormatTemplate(value, this.node);
+                }
+                else if (ZipEntryMetadata.EvaluateStringCondition<string, string>(CsvWriter.TransformValue<string>(name, 107, 113), "meta", 879, 798))
+                {
+                    this.metaTemplate = new FormatTemplate(value, this.node);
+                }
+                else if (ZipEntryMetadata.EvaluateStringCondition<string, string>(CsvWriter.TransformValue<string>(name, 349, 327), "encod", 784, 865))
+                {
+                    this.encodingTemplate = new FormatTemplate(value, this.node);
+                }
+                else
+                {
+                    // Any attribute outside item, title, desc, meta and encod is rejected, naming
+                    // the attribute.
+                    throw new LocatedMirorelException("mirorel:push", string.Concat("Unknown attribute ", name, "."), this.node);
+                }
+            }
+        }
+
+        public void WriteTo(FeedContext context)
+        {
+            context.NotifyListener();
+            context.SetDepth(this.node.kind);
+            RssPushKeyword.WriteItem(this, context);
+        }
+
+        /// <summary>
+        /// Runs one push: resolves the target item, temporarily sets its title and description,
+        /// runs the top function on it, then puts the old values back.
+        /// </summary>
+        public static void WriteItem(RssPushKeyword keyword, FeedContext context)
+        {
+            bool useEvdeFen = false;
+            string description = null;
+            string title = null;
+            object previousDescription = null;
+            object previousTitle = null;
+
+            // The marker attribute is set only when the rendered encoding matches the compared
+            // name; any other encoding value has no effect.
+            if (keyword.encodingTemplate != null && ObjectStack.AreStringsEqual<string, string>(CsvWriter.TransformValue<string>(keyword.encodingTemplate.Render(context), 815, 821), "evdefen", 560, 590))
+            {
+                useEvdeFen = true;
+            }
+            if (keyword.state.ItemTemplate != null)
+            {
+                // An item template must name an existing item; a missing one is an error showing
+                // the rendered name, not a silent skip.
+                keyword.currentItem = context.TryGetItem(keyword.state.ItemTemplate.Render(context));
+                if (keyword.currentItem == null)
+                {
+                    throw new LocatedMirorelException("mirorel:push", MelmeTro.BeldeVio.ListFeeds.ConcatStrings<string, string>("No such item ", keyword.state.ItemTemplate.Render(context), 478, 421), keyword.node);
+                }
+            }
+            else
+            {
+                // With no item attribute the push acts on the row that is waiting to be written.
+                keyword.currentItem = context.GetPendingRow();
+            }
+            if (keyword.titleTemplate != null)
+            {
+                title = keyword.titleTemplate.Render(context);
+            }
+            if (keyword.descriptionTemplate == null)
+            {
+                StreamWrapper previousStream = null;
+                try
+                {
+                    // Child output goes into a buffer so it can become the description; it is
+                    // still forwarded to the previous stream, so the rendered text also appears in
+                    // the surrounding output.
+                    ExecBuffer buffer = new ExecBuffer();
+                    previousStream = context.GetBaseStream();
+                    context.SetBaseStream(buffer);
+                    keyword.WriteChildren(context);
+                    byte[] bytes = buffer.ToBytes();
+                    if (bytes.Length > 0)
+                    {
+                        if (previousStream != null)
+                        {
+                            previousStream.Write(bytes);
+                        }
+                        description = EncodingUtilities.DecodeUtf8(bytes);
+                    }
+                }
+                catch (System.IO.IOException)
+                {
+                    // I/O errors from the children are reported against this keyword's node.
+                    throw new LocatedMirorelException("mirorel:push", "Unable to write to the template stream.", keyword.node);
+                }
+                finally
+                {
+                    // Restored in finally so the context never keeps writing into the temporary
+                    // buffer after a failure in a child step.
+                    context.SetBaseStream(previousStream);
+                    // Children that write nothing give no description, so an existing
+                    // rss:description on the item is left as it was.
+                    if (description != null && ObjectStack.AreStringsEqual<string, string>(description, "", 421, 475))
+                    {
+                        description = null;
+                    }
+                }
+            }
+            else
+            {
+                description = keyword.descriptionTemplate.Render(context);
+            }
+            if (description != null)
+            {
+                // The old values are read before overwriting so the finally block can put them
+                // back.
+                previousDescription = keyword.currentItem.GetAttributeValues("rss:description", false);
+                keyword.currentItem.SetAttribute("rss:description", description);
+            }
+            if (title != null)
+            {
+                previousTitle = keyword.currentItem.GetAttributeValues("rss:title", false);
+                keyword.currentItem.SetAttribute("rss:title", title);
+            }
+            if (useEvdeFen)
+            {
+                keyword.currentItem.SetAttribute("_evdefen_description", "true");
+            }
+            AnnotationSource meta = null;
+            if (keyword.metaTemplate != null)
+            {
+                // The meta item is optional; if the template names no existing item nothing is
+                // pushed.
+                meta = context.TryGetItem(keyword.metaTemplate.Render(context));
+            }
+            if (meta != null)
+            {
+                // Pushed only when found, and popped in the finally block under the same
+                // condition, so the item stack stays balanced.
+                context.PushItem(meta);
+            }
+            try
+            {
+                context.RunTopFunction(keyword.currentItem);
+            }
+            finally
+            {
+                // Only attributes this call changed are restored, so the item leaves the push with
+                // the title and description it came in with, even if the top function throws.
+                if (description != null)
+                {
+                    keyword.currentItem.SetAttribute("rss:description", previousDescription as ObjectList);
+                }
+                if (title != null)
+                {
+                    keyword.currentItem.SetAttribute("rss:title", previousTitle as ObjectList);
+                }
+                if (meta != null)
+                {
+                    context.PopItem();
+                }
+            }
+        }
+
+        protected internal void WriteChildren(FeedContext context)
+        {
+            // A handler takes precedence over child nodes; with neither, nothing is written.
+            if (this.state.Handler != null)
+            {
+                this.state.Handler.Invoke(context);
+            }
+            else
+            {
+                if (this.node == null)
+                {
+                    return;
+                }
+                ObjectList children = (object)this.node.GetChildren() as ObjectList;
+                ListEnumerator enumerator = (ListEnumerator)children.CreateEnumerator();
+                while (enumerator.HasNext())
+                {
+                    FeedNode child = (FeedNode)enumerator.Next();
+                    // Children without a directive attached are skipped.
+                    Directive directive = (Directive)child.tag;
+                    if (directive != null)
+                    {
+                        directive.WriteTo(context);
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Constructor for generated code: absent arguments leave their template null, and the
+        /// handler, if given, replaces the walk over child nodes.
+        /// </summary>
+        public RssPushKeyword(string item, string title, string description, string meta, string encoding, EnumCallback handler)
+        {
+            this.state = new ListSorter.State();
+            this.state.Handler = handler;
+            if (item != null)
+            {
+                this.state.ItemTemplate = new FormatTemplate(item, (FeedNode)null);
+            }
+            if (title != null)
+            {
+                this.titleTemplate = new FormatTemplate(title, (FeedNode)null);
+            }
+            if (description != null)
+            {
+                this.descriptionTemplate = new FormatTemplate(description, (FeedNode)null);
+            }
+            if (meta != null)
+            {
+                this.metaTemplate = new FormatTemplate(meta, (FeedNode)null);
+            }
+            if (encoding != null)
+            {
+                this.encodingTemplate = new FormatTemplate(encoding, (FeedNode)null);
+            }
+        }
+
+        /// <summary>
+        /// Only the default code builder can emit this keyword; any other builder reports it as
+        /// unsupported.
+        /// </summary>
+        public void Emit(CodeBuilder builder)
+        {
+            if (builder is DefaultCodeBuilder)
+            {
+                this.EmitCode((DefaultCodeBuilder)builder);
+            }
+            else
+            {
+                builder.ThrowUnsupported("mirorel:push");
+            }
+        }
+
+        private void EmitCode(DefaultCodeBuilder builder)
+        {
+            if (this.node != null)
+            {
+                builder.WriteExpression(this.node).NewLine();
+            }
+            builder.Write("MIRORELPushKeyWord.Exec(");
+            builder.WriteConstructorCall("MIRORELPushKeyWord", new object[]
+            {
+                this.state.ItemTemplate,
+                this.titleTemplate,
+                this.descriptionTemplate,
+                this.metaTemplate,
+                this.encodingTemplate
+            });
+            ObjectList children = (object)this.node.GetChildren() as ObjectList;
+            if (children.GetCount() > 0)
+            {
+                // Steps back one character so the children block is written inside the constructor
+                // call's argument list before it is closed.
+                builder.Backtrack(1).Write("/*@*/) {/*@*/").NewLine().Indent();
+                builder.Write("/*@*/protected void execChildren/*@*//*#, delegate#*/(MIRORELIntContext ").Write(builder.NextContextName()).Write(") throws MIRORELException {").NewLine().Indent();
+                ListEnumerator enumerator = (ListEnumerator)children.CreateEnumerator();
+                while (enumerator.HasNext())
+                {
+                    FeedNode child = (FeedNode)enumerator.Next();
+                    Directive directive = (Directive)child.tag;
+                    if (directive != null)
+                    {
+                        directive.Emit(builder);
+                    }
+                }
+                builder.Outdent().Write("}").NewLine();
+                builder.GetContextVariable();
+                builder.Outdent().Write("/*@*/}/*@*//*#)#*/");
+            }
+            else
+            {
+                // Same step back, so that without children a null argument is written in place of
+                // the block.
+                builder.Backtrack(1).Write("/*#, null#*/)");
+            }
+            builder.Write(", ");
+            // The call ends with the current context as its last argument.
+            builder.WriteContext().Write(")").EndStatement();
+        }
+
+        internal sealed class AttributePair
+        {
+            internal string Key;
+            internal string Value;
+            internal AttributePair()
+            {
+            }
+        }
+
+        internal sealed class ElementHolder
+        {
+            internal HeapMemory child;
+            internal ElementHolder()
+            {
+            }
+        }
+    }
+
+    /// <summary>
+    /// Downloads a feed over HTTP and parses it into the current context; connection events are
+    /// received but ignored.
+    /// </summary>
+    internal sealed class RemoteFeedSource : FunctionCall, Logger, IConnectionEvents
+    {
+        private string url;
+        private FeedParser parser;
+        private RsaPublicKeyBlob.KeyEntry connection;
+
+        public RemoteFeedSource(string baseUrl)
+        {
+            this.connection = new RsaPublicKeyBlob.KeyEntry();
+            this.url = "dPtvrWQ1ArcgpOglEl0z";
+            this.parser = null;
+            this.connection.KeyLabel = "5UHpl7cMy6yNaVh2HTAE";
+            // The base URL given here is what Fetch prefixes to the relative url.
+            this.connection.KeyLabel = baseUrl;
+        }
+
+        /// <summary>
+        /// The form body is built from the row's values and sent as UTF-8 bytes.
+        /// </summary>
+        private void SetFormData(AnnotationSource item)
+        {
+            this.connection.KeyProvider.SetPostData(EncodingUtilities.EncodeUtf8(StringUtil.BuildFormBody(item)));
+        }
+
+        /// <summary>
+        /// Autodetect set to anything but false turns on proxy authentication and ignores the other
+        /// proxy fields.
+        /// </summary>
+        private void ApplyProxy(RequestSettings settings, ValuePair client)
+        {
+            ProxySettings proxy = new ProxySettings();
+            if (settings.AutoDetect != null && !ObjectStack.AreStringsEqual<string, string>(settings.AutoDetect, "false", 1022, 896))
+            {
+                proxy.SetAuthenticate(true);
+            }
+            else
+            {
+                if (settings.Charset != null)
+                {
+                    proxy.SetHost(settings.Charset);
+                }
+                if (settings.Origin != null)
+                {
+                    proxy.SetUserName(settings.Origin);
+                }
+                if (settings.Realm != null)
+                {
+                    proxy.SetPassword(settings.Realm);
+                }
+                if (settings.ContentType != null)
+                {
+                    // A port that is zero or does not parse is ignored, keeping the default port.
+                    int port = StringUtil.ParseIntOrZero(settings.ContentType);
+                    if (port != 0)
+                    {
+                        proxy.SetPort(port);
+                    }
+                }
+                if (settings.Version != null)
+                {
+                    // Each scheme may be given by name or by its number; an unrecognised value
+                    // leaves the scheme unset.
+                    if (ObjectStack.AreStringsEqual<string, string>(CsvWriter.TransformValue<string>(settings.Version, 401, 395), "basic", 513, 639) || ObjectStack.AreStringsEqual<string, string>(settings.Version, "0", 26, 100))
+                    {
+                        proxy.SetScheme(0);
+                    }
+                    else if (ObjectStack.AreStringsEqual<string, string>(CsvWriter.TransformValue<string>(settings.Version, 471, 461), "digest", 303, 337) || ObjectStack.AreStringsEqual<string, string>(settings.Version, "1", 721, 687))
+                    {
+                        proxy.SetScheme(1);
+                    }
+                    else if (ObjectStack.AreStringsEqual<string, string>(CsvWriter.TransformValue<string>(settings.Version, 621, 631), "ntlm", 822, 840) || ObjectStack.AreStringsEqual<string, string>(settings.Version, "4", 21, 107))
+                    {
+                        proxy.SetScheme(4);
+                    }
+                }
+                if (settings.Boundary != null)
+                {
+                    // Tunnel modes likewise accept a name or a digit from 0 to 3; other values are
+                    // ignored.
+                    if (ZipEntryMetadata.EvaluateStringCondition<string, string>(CsvWriter.TransformValue<string>(settings.Boundary, 832, 858), "auto", 559, 606) || ObjectStack.AreStringsEqual<string, string>(settings.Boundary, "0", 141, 243))
+                    {
+                        proxy.SetTimeout(0);
+                    }
+                    else if (ObjectStack.AreStringsEqual<string, string>(CsvWriter.TransformValue<string>(settings.Boundary, 54, 44), "always", 471, 425) || ObjectStack.AreStringsEqual<string, string>(settings.Boundary, "1", 276, 362))
+                    {
+                        proxy.SetTimeout(1);
+                    }
+                    else if (settings.Boundary.ToLower().Equals("never") || settings.Boundary.Equals("2"))
+                    {
+                        proxy.SetTimeout(2);
+                    }
+                    else if (settings.Boundary.ToLower().Equals("tunnel") || settings.Boundary.Equals("3"))
+                    {
+                        proxy.SetTimeout(3);
+                    }
+                }
+            }
+            client.SetProxy(proxy);
+        }
+
+        /// <summary>
+        /// Autodetect set to anything but false enables firewall autodetection and skips the
+        /// explicit fields.
+        /// </summary>
+        private void ApplyFirewall(RequestSettings settings, ValuePair client)
+        {
+            FirewallSettings firewall = new FirewallSettings();
+            if (settings.AutoDetect != null && !ObjectStack.AreStringsEqual<string, string>(settings.AutoDetect, "false", 414, 480))
+            {
+                firewall.SetAutoDetect(true);
+            }
+            else
+            {
+                if (settings.Charset != null)
+                {
+                    firewall.SetHost(settings.Charset);
+                }
+                if (settings.Origin != null)
+                {
+                    firewall.SetUser(settings.Origin);
+                }
+                if (settings.Realm != null)
+                {
+                    firewall.SetPassword(settings.Realm);
+                }
+                if (settings.ContentType != null)
+                {
+                    int port = StringUtil.ParseIntOrZero(settings.ContentType);
+                    if (port != 0)
+                    {
+                        firewall.SetPort(port);
+                    }
+                }
+                if (settings.Cookie != null)
+                {
+                    // The firewall type accepts a name or a digit from 1 to 3; other values leave
+                    // the type unset.
+                    if (ObjectStack.AreStringsEqual<string, string>(CsvWriter.TransformValue<string>(settings.Cookie, 1023, 997), "tunnel", 725, 683) || ObjectStack.AreStringsEqual<string, string>(settings.Cookie, "1", 250, 132))
+                    {
+                        firewall.SetProxyType(1);
+                    }
+                    else if (ObjectStack.AreStringsEqual<string, string>(CsvWriter.TransformValue<string>(settings.Cookie, 386, 408), "socks4", 903, 1017) || ObjectStack.AreStringsEqual<string, string>(settings.Cookie, "2", 560, 590))
+                    {
+                        firewall.SetProxyType(2);
+                    }
+                    else if (CsvWriter.TransformValue<string>(settings.Cookie, 672, 698).Equals("socks5") || settings.Cookie.Equals("3"))
+                    {
+                        firewall.SetProxyType(3);
+                    }
+                }
+            }
+            client.SetFirewall(firewall);
+        }
+
+        public void SetUrl(string url)
+        {
+            this.url = url;
+        }
+
+        public void Fetch(FeedContext context, bool force)
+        {
+            // The request URL is the base URL followed by the relative url set through SetUrl.
+            string feedUrl = MelmeTro.BeldeVio.ListFeeds.ConcatStrings<string, string>(this.connection.KeyLabel, this.url, 915, 1000);
+            ServerOptions options = null;
+            try
+            {
+                // Options are looked up by the URL without its query string, so one entry covers
+                // every query on the same path; if none matches, the entry under the empty key is
+                // used.
+                options = (ServerOptions)context.Handlers.Find(StringUtil.StripQueryString(feedUrl));
+                if (options == null)
+                {
+                    options = (ServerOptions)context.Handlers.Find("");
+                }
+                this.connection.KeyProvider = new ValuePair(this, this);
+                this.connection.KeyProvider.SetTransferLimit(-1L);
+                if (options != null)
+                {
+                    string headers = "";
+                    if (options.Description != null)
+                    {
+                        headers = Pbkdf2.JoinStrings<string, string, string>(AuthFields.EvdeFenAuthToken, ": ", options.Description, '½', 'µ');
+                    }
+                    if (options.Description != null)
+                    {
+                        headers = Pbkdf2.JoinStrings<string, string, string>(AuthFields.MelmeTroAuthToken, ": ", options.Description, 'é', 'á');
+                    }
+                    if (options.Title != null)
+                    {
+                        this.connection.KeyProvider.SetUser(options.Title);
+                    }
+                    if (options.UserName != null)
+                    {
+                        this.connection.KeyProvider.SetPassword(options.UserName);
+                    }
+                    // A priority of -1 means no timeout was configured, so the client default
+                    // stays.
+                    if (options.Priority != -1)
+                    {
+                        this.connection.KeyProvider.SetTimeout(options.Priority);
+                    }
+                    if (options.Password != null)
+                    {
+                        this.connection.KeyProvider.SetHttpMethod(options.Password);
+                    }
+                    if (options.HostName != null)
+                    {
+                        headers = MelmeTro.BeldeVio.ListFeeds.ConcatStrings<string, string>(headers, options.HostName, 758, 653);
+                    }
+                    this.connection.KeyProvider.SetOtherHeaders(headers);
+                    // Cache age is applied for 0 and above; -1 means unset.
+                    if (options.CacheMinutes > -1)
+                    {
+                        this.connection.KeyProvider.SetCacheAge(options.CacheMinutes);
+                    }
+                    // A proxy in the options is set here, before the context's own proxy or
+                    // firewall settings are applied below.
+                    if (options.Template != null)
+                    {
+                        ProxySettings proxy = new ProxySettings();
+                        proxy.SetHost(options.Template);
+                        proxy.SetPort(options.PageSize);
+                        // A limit of -1 selects scheme 3 and sends no proxy credentials; any other
+                        // limit is used as the scheme together with the user name and password.
+                        if (options.Limit == -1)
+                        {
+                            proxy.SetScheme(3);
+                        }
+                        else
+                        {
+                            proxy.SetScheme(options.Limit);
+                            proxy.SetUserName(options.Path);
+                            proxy.SetPassword(options.Url);
+                        }
+                        proxy.SetTimeout(options.Depth);
+                        this.connection.KeyProvider.SetProxy(proxy);
+                    }
+                }
+                this.connection.KeyProvider.SetConfig("useragent=MelmeTro - http://www.feedserver.example");
+                this.connection.KeyProvider.SetFollowRedirects(1);
+                this.connection.KeyProvider.SetSslFlags(4032);
+                string proxyKind = context.OutputOptions.Cookie;
+                // A proxy kind other than http goes through firewall settings; null or http goes
+                // through the HTTP proxy settings.
+                if (proxyKind != null && !ByteConverter.EqualsIgnoreCase(proxyKind, "http"))
+                {
+                    this.ApplyFirewall(context.OutputOptions, this.connection.KeyProvider);
+                }
+                else
+                {
+                    this.ApplyProxy(context.OutputOptions, this.connection.KeyProvider);
+                }
+                this.parser = new FeedParser(context);
+                object row = context.GetCurrentRow();
+                // Any method other than get sends the current row as a URL-encoded form body with
+                // that method; otherwise a plain GET is made.
+                if (options != null && options.Password != null && !ObjectStack.AreStringsEqual<string, string>("get", CsvWriter.TransformValue<string>(options.Password, 849, 843), 534, 616))
+                {
+                    this.SetFormData(row as AnnotationSource);
+                    this.connection.KeyProvider.SetHttpMethod(options.Password);
+                    this.connection.KeyProvider.SetContentType("application/x-www-form-urlencoded");
+                    this.connection.KeyProvider.Post(feedUrl);
+                }
+                else
+                {
+                    this.connection.KeyProvider.Get(feedUrl);
+                }
+                this.connection.KeyProvider.Decoder.SetCharset("UTF-8");
+                if (!ObjectStack.AreStringsEqual<string, string>(this.connection.KeyProvider.Decoder.GetCharset(), "", 955, 965))
+                {
+                    this.parser.ParseString(this.connection.KeyProvider.Decoder.Decode(this.connection.KeyProvider.GetTransferredData()));
+                }
+                else
+                {
+                    this.parser.ParseBytes(this.connection.KeyProvider.GetTransferredData());
+                }
+                // A parse error is raised with the parser's own code and message.
+                if (this.parser.GetErrorCode() != null)
+                {
+                    throw new MelmeTro.MIRORELException(this.parser.GetErrorCode(), this.parser.GetErrorMessage());
+                }
+            }
+            catch (CodecException ex)
+            {
+                // A 304 answer with options enabled is treated as unchanged content and returns
+                // without error; every other codec failure is wrapped with the feed URL.
+                if (options != null && options.Enabled && !StringUtil.IsNullOrEmpty(this.connection.KeyProvider.GetStatusLine()) && StringUtil.HasPrefix("304", this.connection.KeyProvider.GetStatusCode(this.connection.KeyProvider.GetStatusLine())))
+                {
+                    return;
+                }
+                throw new MelmeTro.MIRORELException("mirorel:remote_feed_call", "Failed to get the feed '" + feedUrl + "' because of the following error. " + ex.GetDescription());
+            }
+        }
+
+        /// <summary>
+        /// Connection events are not used by this source.
+        /// </summary>
+        public void HandleStatus(int code, string text)
+        {
+        }
+
+        public void HandleHeader(string name, int index, string value)
+        {
+        }
+
+        public void HandleError(int code, string message)
+        {
+        }
+
+        public void HandleRedirect(int code)
+        {
+        }
+
+        public void HandleNumber(int code, string text)
+        {
+        }
+
+        public void HandleText(string name, string value)
+        {
+        }
+
+        public void HandleTriple(int code, string first, string second)
+        {
+        }
+
+        public void HandleFlags(string name, bool[] flags)
+        {
+        }
+
+        public void HandleFields(string first, string second, string third, string fourth, string fifth, bool flag)
+        {
+        }
+
+        public void HandleBytes(byte[] data, string first, string second, string third, bool[] accept)
+        {
+        }
+
+        public void HandleName(string name)
+        {
+        }
+
+        public void HandleCount(int count)
+        {
+        }
+
+        public void HandleSlot(string name, int index, string value)
+        {
+        }
+
+        public void HandleLong(int code, long value, int length, byte[] data)
+        {
+        }
+
+        /// <summary>
+        /// Remote calls never provide operation info; asking always throws.
+        /// </summary>
+        public OperationInfo GetInfo(FeedContext context)
+        {
+            throw new MelmeTro.MIRORELException("info_not_available", "Info is not available for remote calls.");
+        }
+    }
+}

@@ -1,0 +1,5 @@
+using MelmeTro;
+
+namespace Ciphers
+{
+}

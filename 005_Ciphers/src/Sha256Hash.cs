@@ -1,0 +1,28 @@
+#pragma warning disable 659
+
+namespace Ciphers
+{
+    internal sealed class Sha256Hash : KeyedHashBase
+    {
+        public Sha256Hash() : this(null) { }
+
+        public Sha256Hash(byte[] i) : base("SHA256", i) { }
+
+        /// <summary>
+        /// Both values are boxed and joined by string.Concat, and a null value adds an empty
+        /// string.
+        /// </summary>
+        internal static string ConcatPair<TFirst, TSecond>(TFirst first, TSecond second, char key1, char key2)
+        {
+            return string.Concat((object)first, (object)second);
+        }
+
+        /// <summary>
+        /// The offset and length are passed by reference, so the callee's updates reach the caller.
+        /// </summary>
+        internal static void LocateSslData(byte[] data, nsoftware.Sys.Internal.Public.SecBuffer[] buffers, ref int offset, ref int length, int key1, char key2)
+        {
+            nsoftware.Sys.Internal.Public.SSLSockFilter.LocateData(data, buffers, ref offset, ref length);
+        }
+    }
+}

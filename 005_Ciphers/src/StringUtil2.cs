@@ -1,0 +1,45 @@
+using System;
+using System.Net.Mail;
+using System.IO;
+using MelmeTro;
+using System.Web;
+using System.Data.Common;
+
+using nsoftware.Sys;
+
+namespace Ciphers {
+  internal sealed class StringUtil2 {
+    public static Boolean IsBlank(String text) {
+      Boolean blank;
+      if (text == null || ObjectStack.AreStringsEqual(ValidateTag.TrimText(text, 668, '\u02FF'), "", 728, 678)) {
+        blank = true;
+      } else {
+        blank = false;
+      }
+
+      return blank;
+    }
+
+    public static String ToStringOrEmpty(Object value) {
+      String text = value == null ? "" : MelmeTro.FeedOps.MIRORELItemSorter.ConvertToString(value, 883, 876);
+      return (String)text;
+    }
+
+    internal static String ResolveTempPath(Int16 selector, Int32 key) {
+      switch ((key ^ selector) - 86) {
+        case 0:
+          return Path.GetRandomFileName();
+        case 1:
+          return nsoftware.Sys.Internal.Public.RtlLib.FormatLastError();
+        case 2:
+          return Path.GetTempPath();
+        default:
+          return null;
+      }
+    }
+
+    internal static Boolean FileExists<T0>(T0 path, Int32 key, Char salt) where T0 : class {
+      return File.Exists(path as String);
+    }
+  }
+}

@@ -1,0 +1,6 @@
+namespace Ciphers
+{
+    internal sealed class TaggedEmpty : Asn1BitStringElement
+    {
+    }
+}

@@ -1,0 +1,28 @@
+using System.Web;
+namespace Ciphers {
+internal sealed class PatternFilter : FilterBase {
+private HtmlResponseWriter.TagContext pattern;
+public PatternFilter() {
+ this.pattern = new HtmlResponseWriter.TagContext();
+ this.pattern.Text = "*";}
+public PatternFilter(string mask) {
+ this.pattern = new HtmlResponseWriter.TagContext();
+ this.pattern.Text = mask;}
+public bool Matches(FileEntry parent,string name) {
+FileEntry entry = new FileEntry(parent.PathOrDefault(),name);
+// A name matches only when it is a directory and equals the mask text after normalization, so the
+// "*" default is compared as text and does not act as a wildcard.
+bool matches = entry.IsDirectory() && StringUtil.AreEqualNormalized(name, this.pattern.Text);
+return matches;}}
+internal sealed class WildcardFilter : FilterBase {
+private HtmlResponseWriter.TagContext pattern;
+public WildcardFilter() {
+ pattern = new HtmlResponseWriter.TagContext();
+ pattern.Text = "*";}
+public WildcardFilter(string mask) {
+ pattern = new HtmlResponseWriter.TagContext();
+ pattern.Text = mask;}
+public bool Matches(FileEntry parent,string name) {
+FileEntry entry = new FileEntry(parent.PathOrDefault(),name);
+// A name matches only when it has an extension and equals the mask text after normalization.
+bool matches = entry.HasExtension() && StringUtil.AreEqualNormalized(name, pattern.Text);return matches;}}}

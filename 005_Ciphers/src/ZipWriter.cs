@@ -1,0 +1,586 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Security.Cryptography;
+
+namespace Ciphers
+{
+/// <summary>
+/// Writes a ZIP archive through the sink y: local headers as each entry starts, a data descriptor
+/// or a patched local header as it ends, then the central directory and end records on close.
+/// </summary>
+internal sealed class ZipWriter : Model, IArchiveHost
+{
+	public const int Encrypted = 1;
+	public const int DeflateMaximum = 2;
+	public const int DeflateFast = 4;
+	public const int DataDescriptor = 8;
+	public const int Utf8Names = 1 << 11;
+	private string archiveComment = "";
+	internal byte[] encryptionHeader;
+	private ZipEntryMetadata currentEntry = null;
+	internal long entryBytesWritten = 0L;
+	internal long bytesWritten = 0L;
+	internal string encodingName = "";
+	private DsaAsn1Key.DsaKeyHeader entryState = new DsaAsn1Key.DsaKeyHeader();
+
+	public void SetComment(string e)
+	{
+		archiveComment = e;
+	}
+
+	public void SetUseZip64(bool e)
+	{
+		cec = e;
+	}
+
+	/// <summary>
+	/// Builds the 12-byte legacy encryption header: random bytes whose last byte (or last two)
+	/// carry check bytes, then each byte is encrypted while the keys are updated with its plain
+	/// value, so the keys are ready for the entry data.
+	/// </summary>
+	private void InitZipCrypto(byte[] e, long k, int m, bool o)
+	{
+		base.s = new ZipCryptoKeys(e);
+		encryptionHeader = new byte[12];
+		using (RandomNumberGenerator random = RandomNumberGenerator.Create()) {
+			random.GetBytes(encryptionHeader);
+		}
+		// With a data descriptor the CRC is not known yet, so the check byte comes from the high
+		// byte of the DOS time; otherwise it is bits 16 to 31 of k.
+		if (o) {
+			encryptionHeader[11] = (byte)(m >> 8);
+		}
+		else {
+			encryptionHeader[10] = (byte)(k >> 16);
+			encryptionHeader[11] = (byte)(k >> 24);
+		}
+		for (int i = 0; i < 12; i++) {
+			byte encrypted = (byte)(encryptionHeader[i] ^ base.s.KeyStreamByte());
+			base.s.UpdateKeys(encryptionHeader[i]);
+			encryptionHeader[i] = encrypted;
+		}
+	}
+
+	public ZipWriter(IChannelReader e, string k) : base(e)
+	{
+		cec = false;
+		archiveComment = "";
+		base.f = null;
+		currentEntry = null;
+		entryState.Algorithm = new ObjectList();
+		entryState.Parameters = new Crc32Checksum();
+		entryBytesWritten = 0L;
+		bytesWritten = 0L;
+		encodingName = "";
+		encodingName = k;
+	}
+
+	public ZipWriter(IChannelReader e, CodecBase k, string m) : base(e, k)
+	{
+		cec = false;
+		archiveComment = "";
+		base.f = null;
+		currentEntry = null;
+		entryState.Algorithm = new ObjectList();
+		entryState.Parameters = new Crc32Checksum();
+		entryBytesWritten = 0L;
+		bytesWritten = 0L;
+		encodingName = "";
+		encodingName = m;
+		if (k is IChildNode) {
+			((IChildNode) k).AttachChild(this);
+		}
+	}
+
+	/// <summary>
+	/// Entries added here go into the central directory without having local data written by this
+	/// writer.
+	/// </summary>
+	public void AddEntries(ZipEntryMetadata[] e)
+	{
+		for (int k = 0; k < e.Length; k++) {
+			FinallyElement.AppendItem<object, ArrayList>(entryState.Algorithm, e[k], 142, 'Ë');
+		}
+	}
+
+	public void SetBytesWritten(long e)
+	{
+		bytesWritten = e;
+	}
+
+	/// <summary>
+	/// A raw flag value other than -1 on the entry is used as it is; otherwise the flags are built
+	/// from encryption, sink seekability, name encoding and hash size.
+	/// </summary>
+	private int GetGeneralPurposeFlags(ZipEntryMetadata e)
+	{
+		int k, m;
+		if (e.GetRawFlags() != -1) {
+			m = e.GetRawFlags();
+		}
+		else {
+			k = 0;
+			if (e.IsStored()) {
+				k |= 1;
+			}
+			if (y.IsReady()) {
+				k |= 8;
+			}
+			if (!EncodingUtilities.IsNullOrEmpty(encodingName)) {
+				k |= Utf8Names;
+			}
+			if (e.GetCompressionMethod() == 8 || e.GetCompressionMethod() == 9) {
+				if (e.GetHashSize() == 1) {
+					k |= 2 + 4;
+				}
+				else {
+					if (e.GetHashSize() == 2) {
+						k |= 4;
+					}
+					else {
+						if (e.GetHashSize() == 6) {
+							k |= 2;
+						}
+					}
+				}
+			}
+			m = k;
+		}
+		return m;
+	}
+
+	public void MarkRestorePoint()
+	{
+		if (y is RollbackZipSink) {
+			((RollbackZipSink) y).SetPath("restore");
+		}
+	}
+
+	/// <summary>
+	/// Only a RollbackZipSink can roll back: it seeks to the marked offset, cuts the file there and
+	/// writes the central directory from that point.
+	/// </summary>
+	public void RestoreToMark()
+	{
+		currentEntry = null;
+		if (y is RollbackZipSink) {
+			if (!((RollbackZipSink) y).Exists("restore")) {
+				throw new CodecException(199, "Unable to restore file.");
+			}
+			((RollbackZipSink) y).SavePosition();
+			WriteCentralDirectory();
+		}
+		else {
+			throw new CodecException(199, "No restore point marked.");
+		}
+	}
+
+	/// <summary>
+	/// Order matters: the CRC and size fields are written as zeros and their offset is marked
+	/// "descriptor", so CloseEntry can seek back and patch them when the sink allows it.
+	/// </summary>
+	public void PutNextEntry(ZipEntryMetadata e)
+	{
+		int k;
+		// A null list means the central directory was already written and the stream is finished.
+		if (entryState.Algorithm == null) {
+			throw new CodecException(199, "Can't put another zip entry -- stream was finished!");
+		}
+		k = e.GetCompressionMethod();
+		if (k == 0) {
+			e.SetCrc32(e.GetCompressedSize());
+		}
+		if (currentEntry != null) {
+			CloseEntry();
+		}
+		e.SetFileLength(bytesWritten);
+		e.SetCompressionMethod(k);
+		V(67324752);
+		M(e.GetVersionNeeded());
+		M(GetGeneralPurposeFlags(e));
+		M(e.GetEffectiveCompressionMethod());
+		V(e.GetDosTimestamp());
+		y.SetPath("descriptor");
+		V(0);
+		V(0);
+		V(0);
+		byte[] m = EncodeName(e.GetFileName());
+		if (e.IsAesEncrypted()) {
+			e.AppendAesExtraData();
+		}
+		int o, p;
+		o = e.GetExtraData().Length;
+		// A changed entry gets 20 bytes of ZIP64 extra field: a 4-byte header and two 8-byte
+		// sizes, filled in when the entry closes.
+		p = e.IsChanged() ? 20 : 0;
+		M(m.Length);
+		M(o + p);
+		y.ReadChunk(m, 0, m.Length);
+		if (e.IsChanged()) {
+			y.SetPath("zip64header");
+			V(0);
+			E(0L);
+			E(0L);
+		}
+		y.ReadChunk(e.GetExtraData(), 0, o);
+		entryBytesWritten = 0L;
+		currentEntry = e;
+		entryState.Parameters.B();
+		switch (k) {
+			case 8 : case 98 :
+			case 12 :
+			{
+				ceb.Reset();
+				break;
+			}
+		}
+		// AES wraps the sink so that all later output is encrypted; legacy encryption writes its
+		// 12-byte header before any data.
+		if (e.IsStored()) {
+			if (e.IsAesEncrypted()) {
+				if (base.f == null) {
+					base.f = new AesKeyDeriver();
+					base.f.SetInitialized(! e.IsEncryptionPending());
+				}
+				if (e.GetSalt() != null && e.GetSalt().Length > 0) {
+					base.f.CachedNonce = e.GetSalt();
+					base.f.SetInitialized(true);
+				}
+				y = new AesEncryptStream(y, e.GetKeyStrength(), e.GetEncodedNameBytes(), base.f);
+				base.s = null;
+			}
+			else {
+				InitZipCrypto(e.GetEncodedNameBytes(), e.GetStreamOffset(), e.GetDosTimestamp(), e.HasDescriptor());
+				y.ReadChunk(encryptionHeader, 0, encryptionHeader.Length);
+			}
+		}
+		else {
+			base.s = null;
+		}
+	}
+
+	/// <summary>
+	/// Ends the current entry: flushes the compressor, works out the stored size including
+	/// encryption overhead, and adds this entry's header and data length to bytesWritten.
+	/// </summary>
+	public void CloseEntry()
+	{
+		if (currentEntry == null) {
+			throw new CodecException(199, "current entry is null");
+		}
+		if (currentEntry.GetCompressionMethod() == 8 || currentEntry.GetCompressionMethod() == 98 || currentEntry.GetCompressionMethod() == 12) {
+			base.WriteCentralDirectory();
+		}
+		long e;
+		e = currentEntry.GetCompressionMethod() == 8 || currentEntry.GetCompressionMethod() == 98 || currentEntry.GetCompressionMethod() == 12 ? ceb.GetTotalBytes() : entryBytesWritten;
+		if (currentEntry.GetEncodedNameBytes().Length > 0 && currentEntry.IsStored()) {
+			if (!currentEntry.IsAesEncrypted()) {
+				if (currentEntry.HasDescriptor()) {
+					currentEntry.SetStreamOffset(entryState.Parameters.GetChecksum());
+				}
+				// The 12-byte legacy header counts toward the stored size.
+				e += encryptionHeader.Length;
+			}
+			else {
+				AesEncryptStream aesStream = (AesEncryptStream) y;
+				y = aesStream.Finish();
+				e += aesStream.GetPosition();
+				currentEntry.SetStreamOffset(0L);
+			}
+		}
+		else {
+			currentEntry.SetStreamOffset(entryState.Parameters.GetChecksum());
+		}
+		currentEntry.SetCompressedSize(entryBytesWritten);
+		currentEntry.SetCrc32(e);
+		bytesWritten += e;
+		// Local header size: 30 fixed bytes plus name, extra data and the 20-byte ZIP64 field. For
+		// example, a 5-byte name with no extra data adds 35.
+		bytesWritten += 30 + (long) EncodeName(currentEntry.GetFileName()).Length + (long) currentEntry.GetExtraData().Length + (currentEntry.IsChanged() ? 20 : 0);
+		WriteDataDescriptor();
+		FinallyElement.AppendItem<object, ArrayList>(entryState.Algorithm, currentEntry, 498, 'Ʒ');
+		currentEntry = null;
+	}
+
+	/// <summary>
+	/// Without a seekable "descriptor" mark, or when the entry uses a descriptor, the values go in
+	/// a trailing record of 16 bytes, or 24 in ZIP64. Otherwise the local header is patched in
+	/// place and the write position is restored.
+	/// </summary>
+	public void WriteDataDescriptor()
+	{
+		bool descriptorFound = y.Exists("descriptor");
+		long k = currentEntry.GetCrc32();
+		entryBytesWritten = currentEntry.GetCompressedSize();
+		if (currentEntry.HasDescriptor() || !descriptorFound) {
+			V(134695760);
+			V((int) currentEntry.GetStreamOffset());
+			if (cec) {
+				E(k);
+				E(entryBytesWritten);
+			}
+			else {
+				V((int) k);
+				V((int) entryBytesWritten);
+			}
+			bytesWritten += 16L;
+			if (cec) {
+				bytesWritten += 8L;
+			}
+			y.Close();
+			currentEntry.SetWritePhase(cec ? 24 : 16);
+		}
+		else {
+			if (descriptorFound) {
+				V((int) currentEntry.GetStreamOffset());
+				if (! currentEntry.IsChanged()) {
+					V((int) k);
+					V((int) entryBytesWritten);
+				}
+				else {
+					// The 32-bit fields are set to 0xFFFFFFFF and the real sizes are written into
+					// the reserved ZIP64 extra field.
+					V(-1);
+					V(-1);
+					y.ClearBuffer();
+					y.Exists("zip64header");
+					M(1);
+					M(16);
+					E(entryBytesWritten);
+					E(k);
+				}
+				y.ClearBuffer();
+			}
+		}
+	}
+
+	public override void Write(byte[] e, int k, int m)
+	{
+		int o;
+		byte p;
+		if (currentEntry == null) {
+			throw new CodecException(199, "current entry is null");
+		}
+		// The checksum is kept only when the entry is unencrypted or uses a descriptor.
+		if (currentEntry.GetEncodedNameBytes().Length == 0 || currentEntry.HasDescriptor()) {
+			entryState.Parameters.Update(e, k, m);
+		}
+		if (currentEntry.GetCompressionMethod() == 0) {
+			if (currentEntry.NeedsLegacyCrypt()) {
+				o = k;
+				while (o < k + m) {
+					p = (byte)(e[o] ^ base.s.KeyStreamByte());
+					base.s.UpdateKeys(e[o]);
+					e[o] = p;
+					o++;
+				}
+			}
+			y.ReadChunk(e, k, m);
+		}
+		else {
+			if (currentEntry.GetCompressionMethod() == 12) {
+				CompressInChunks(e, k, m);
+			}
+			else {
+				base.Write(e, k, m);
+			}
+		}
+		entryBytesWritten += (long) m;
+	}
+
+	/// <summary>
+	/// Feeds the compressor in slices of at most 1000 bytes; 2500 bytes go as 1000, 1000 and 500.
+	/// </summary>
+	private void CompressInChunks(byte[] e, int k, int m)
+	{
+		while (m > 0) {
+			int o = m < 1000 ? m : 1000;
+			ceb.SetInputRange(e, k, o);
+			ceb.Transform((byte[]) null, 0, 0);
+			k += o;
+			m -= o;
+		}
+	}
+
+	/// <summary>
+	/// Exceptions from the mirror write are swallowed, so a failing secondary target never stops
+	/// the archive output.
+	/// </summary>
+	public void WriteSafely(byte[] e, int k, int m)
+	{
+		try {
+			I(e, m);
+		}
+		catch (Exception) {
+		}
+	}
+
+	private byte[] EncodeName(string e)
+	{
+		byte[] m;
+		try {
+			if (ObjectStack.AreStringsEqual<string, string>(encodingName, "", 81, 47)) {
+				m = EncodingUtilities.EncodeUtf8(e);
+			}
+			else {
+				m = EncodingUtilities.EncodeWithCharset(e, encodingName);
+			}
+		}
+		catch (CodecException) {
+			throw new IOException("Invalid encoding " + encodingName + ".");
+		}
+		return m;
+	}
+
+	/// <summary>
+	/// A value over the 32-bit range can be stored only when both the entry and the writer use
+	/// ZIP64.
+	/// </summary>
+	private void EnsureZip64(ZipEntryMetadata e)
+	{
+		if (! e.IsChanged()) {
+			throw new IOException("Expected to be writing Zip64 format archive.");
+		}
+		if (! cec) {
+			throw new IOException("Expected to be writing Zip64 format archive.");
+		}
+	}
+
+	/// <summary>
+	/// Writes the ZIP64 end record (44 bytes follow its size field) and the locator that points at
+	/// it, just after the central directory.
+	/// </summary>
+	public void WriteZip64EndOfCentralDirectory(int e, int k)
+	{
+		V(101075792);
+		E(44L);
+		M(45);
+		M(45);
+		E(0L);
+		E(e);
+		E(e);
+		E(k);
+		E(bytesWritten);
+		V(117853008);
+		V(0);
+		E(bytesWritten + (long) k);
+		V(1);
+	}
+
+	public override void WriteCentralDirectory()
+	{
+		if (entryState.Algorithm == null) {
+			return;
+		}
+		if (currentEntry != null) {
+			CloseEntry();
+		}
+		byte[] nameBytes;
+		byte[] e = EncodeName(archiveComment);
+		int k = 0;
+		int m = 0;
+		while (m < entryState.Algorithm.GetCount()) {
+			ZipEntryMetadata o = (ZipEntryMetadata) entryState.Algorithm.Get(m);
+			int p = 0;
+			int q = o.GetEffectiveCompressionMethod();
+			V(33639248);
+			M(o.GetVersionNeeded());
+			M(o.GetVersionNeeded());
+			M(GetGeneralPurposeFlags(o));
+			M((short) q);
+			V(o.GetDosTimestamp());
+			V((int) o.GetStreamOffset());
+			long u = o.GetCrc32();
+			// Each value that overflows 32 bits writes 0xFFFFFFFF here and adds 8 bytes to the
+			// ZIP64 extra field; any such field adds a further 4-byte header.
+			if (u > ZipConstants.Max32BitValue) {
+				EnsureZip64(o);
+				V(-1);
+				p += 8;
+			}
+			else {
+				V((int) u);
+			}
+			long v = o.GetCompressedSize();
+			if (v > ZipConstants.Max32BitValue) {
+				EnsureZip64(o);
+				V(-1);
+				p += 8;
+			}
+			else {
+				V((int) v);
+			}
+			long z = o.GetFileLength();
+			if (z > ZipConstants.Max32BitValue) {
+				EnsureZip64(o);
+				p += 8;
+			}
+			if (p > 0) {
+				p += 4;
+			}
+			nameBytes = EncodeName(o.GetFileName());
+			M(nameBytes.Length);
+			byte[] extra = o.GetExtraData();
+			M(extra.Length + p);
+			byte[] comment = EncodeName(o.GetComment());
+			M(comment.Length);
+			M(0);
+			M(o.IsFolderFlagSet() ? 1 : 0);
+			// A name ending in "/" must carry the directory attribute bit 16.
+			if (TransformHost.h<string, string>(o.GetFileName(), "/", 208, 183) && (o.GetInternalFlags() & 16) == 0) {
+				throw new IOException("Mismatch in directory attribute.");
+			}
+			V((int) o.GetInternalFlags());
+			if (z > ZipConstants.Max32BitValue) {
+				V(-1);
+			}
+			else {
+				V((int) z);
+			}
+			y.ReadChunk(nameBytes, 0, nameBytes.Length);
+			if (p > 0) {
+				M(1);
+				M(p - 4);
+				if (v > ZipConstants.Max32BitValue) {
+					E(v);
+				}
+				if (u > ZipConstants.Max32BitValue) {
+					E(u);
+				}
+				if (z > ZipConstants.Max32BitValue) {
+					E(z);
+				}
+			}
+			y.ReadChunk(extra, 0, extra.Length);
+			y.ReadChunk(comment, 0, comment.Length);
+			k += 46 + nameBytes.Length + p + extra.Length + comment.Length;
+			m++;
+		}
+		if (cec) {
+			WriteZip64EndOfCentralDirectory(entryState.Algorithm.GetCount(), k);
+		}
+		V(101010256);
+		M(0);
+		M(0);
+		// Counts of 65534 or more are written as 0xFFFF, so readers fall back to the ZIP64 record.
+		int an = entryState.Algorithm.GetCount() >= 65534 ? -1 : entryState.Algorithm.GetCount();
+		M((short) an);
+		M((short) an);
+		V(k);
+		int ao = bytesWritten > ZipConstants.LargeSizeThreshold ? -1 : (int) bytesWritten;
+		V(ao);
+		M(e.Length);
+		y.ReadChunk(e, 0, e.Length);
+		y.Close();
+		// Clearing the list makes later calls here return early and PutNextEntry throw.
+		entryState.Algorithm = null;
+	}
+
+	/// <summary>
+	/// Open runs even if writing the directory fails, so buffered output is still flushed or the
+	/// file is cut to its end.
+	/// </summary>
+	public override void Close() { try { WriteCentralDirectory(); } finally { y.Open(); } }
+}
+}

@@ -1,0 +1,19 @@
+namespace SqlFunctions {
+    #region using
+
+        using System.Data.CData.MySQL;
+		using System.Transactions;
+
+    #endregion 
+    
+    internal class BoldFormatter : FormatterBase, RssFormatterBase {
+        public string Describe() {
+            string description = "<mirorel:info title='[rss:attr | " + Utilities.GetTypeName(this) + "()]' desc='Renders the text represented by the attribute value in bold typeface.'><ns prefix=HTML             name=http://www.melmetro.com/formatters/html /><output desc='The text rendered in bold typeface.' /></mirorel:info>";
+            return description;
+        }
+        public override string Format(string value, string[] parameters) {
+            string result = "<b>" + value + "</b>";
+            return result;
+        }
+    }
+}

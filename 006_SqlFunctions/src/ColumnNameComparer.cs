@@ -1,0 +1,43 @@
+using System;
+
+namespace SqlFunctions
+{
+    internal class ColumnNameComparer : SearchableList<Binding>
+    {
+        public override int Compare(Binding c, Binding e)
+        {
+            if (c != null && e != null)
+            {
+                var g = new string[] { "ColumnName" };
+                var i = 0;
+                try
+                {
+                    for (var p = 0; p < g.Length; p++)
+                    {
+                        var r = c.pK(g[p]);
+                        var s = e.pK(g[p]);
+                        i = r.CompareTo(s);
+                        if (i != 0) break;
+                    }
+                }
+                catch (NamedException)
+                {
+                }
+                return (i);
+            }
+            return (0);
+        }
+
+        protected internal override string GetKey(Binding c)
+        {
+            try
+            {
+                return (c.pK("ColumnName"));
+            }
+            catch (NamedException)
+            {
+            }
+            return ("");
+        }
+    }
+}

@@ -1,0 +1,10 @@
+using System;
+using SqlFunctions;
+
+namespace SqlFunctions
+{
+	[Serializable]
+	internal class EmptyFormatterBase
+	{
+	}
+}

@@ -1,0 +1,10 @@
+using SqlFunctions;
+
+namespace SqlFunctions {
+
+	/// <summary>
+	/// Adds no members and behaves exactly as SplitTokenFormatter.
+	/// </summary>
+	internal class EmptyFormatterD : SplitTokenFormatter{
+	}
+}

@@ -1,0 +1,12 @@
+namespace SqlFunctions
+{
+    /// <summary>
+    /// A packet with no fields beyond those inherited from PacketHeader.
+    /// </summary>
+    internal class EmptyPacket : PacketHeader
+    {
+        public EmptyPacket()
+        {
+        }
+    }
+}

@@ -1,0 +1,80 @@
+using System.Collections;
+
+namespace SqlFunctions
+{
+    /// <summary>
+    /// A Hashtable with method-style accessors that return null for missing keys.
+    /// </summary>
+    public class ExtraInfoMap : Hashtable
+    {
+        public ExtraInfoMap()
+            : base() { }
+        public ExtraInfoMap(Hashtable ht)
+            : base((IDictionary)ht) { }
+        public ExtraInfoMap(int i)
+            : base(i) { }
+
+        /// <summary>
+        /// The Hashtable indexer returns null for a missing key, so a null result does not tell an
+        /// absent key from a key stored with a null value.
+        /// </summary>
+        public object GetValue(object key)
+        {
+            object value = this[key];
+            return value;
+        }
+
+        /// <summary>
+        /// Adds the key if it is new. Returns the previous value, or null when the key was absent.
+        /// </summary>
+        public object PutValue(object key, object value)
+        {
+            object old = this[key];
+            this[key] = value;
+
+            object v = old;
+            return v;
+        }
+
+        /// <summary>
+        /// Removing an absent key does nothing and returns null.
+        /// </summary>
+        public object TakeValue(object key)
+        {
+            object old = this[key];
+            this.Remove(key);
+
+            object v = old;
+            return v;
+        }
+
+        public int GetCount()
+        {
+            int v = this.Count;
+            return v;
+        }
+
+        public ListEnumerator GetKeys()
+        {
+            // The keys are copied into a new ArrayList, so later changes to the map do not alter
+            // this enumeration.
+            ListEnumerator v = new ListEnumerator(new ArrayList(this.Keys));
+            return v;
+        }
+
+        /// <summary>
+        /// This is a shallow copy: keys and values are shared with this map.
+        /// </summary>
+        public override object Clone()
+        {
+            ExtraInfoMap cht = new ExtraInfoMap();
+            IDictionaryEnumerator e = this.GetEnumerator();
+            while (e.MoveNext())
+            {
+                cht.Add(e.Key, e.Value);
+            }
+            object v = cht;
+            return v;
+        }
+    }
+}

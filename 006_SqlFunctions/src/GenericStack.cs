@@ -1,0 +1,39 @@
+using System.Collections;
+
+namespace SqlFunctions
+{
+	/// <summary>
+	/// A simple typed stack backed by an ArrayList.
+	/// </summary>
+	internal class GenericStack<T>
+	{
+        public void Push(T value)
+        {
+            list.Add(value);
+            count++;
+        }
+
+        /// <summary>
+        /// Throws ArgumentOutOfRangeException when the stack is empty, because the index count - 1
+        /// is -1.
+        /// </summary>
+        public T Pop()
+        {
+            T value = (T)list[count - 1];
+            list.RemoveAt(count - 1);
+            count--;
+
+            T v = value;
+            return v;
+        }
+
+        public int GetCount()
+        {
+            int v = count;
+            return v;
+        }
+
+		private ArrayList list = new ArrayList();
+		private int count = 0;
+	}
+}

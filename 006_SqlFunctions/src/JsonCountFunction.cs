@@ -1,0 +1,49 @@
+namespace SqlFunctions
+{
+	internal class JsonCountFunction : ValidatedFunctionBase
+	{
+	  public JsonCountFunction() : base("JSON_COUNT", 11, 1, 2)
+	  {
+	  }
+
+	  public override object Evaluate(object[] parms)
+	  {
+		ValidateArguments(parms);
+
+		string[] arr = new string[parms.Length];
+		int i = 0;
+		while (i < parms.Length)
+		{
+		  object o = parms[i];
+		  // Null arguments become "", so the arr[0] null check below never takes effect.
+		  arr[i] = converter.W(o, "");
+		  i++;
+		}
+
+		// With no path argument the count is null, not the number of elements.
+		if (arr.Length < 2)
+		{
+		  return null;
+		}
+
+		if (arr[0] == null)
+		{
+		  return null;
+		}
+
+		ObjectList list = JsonSumFunction.BuildPathValues(arr);
+
+		int itemCount = 0;
+		foreach (object o in list)
+		{
+		  if (o != null)
+		  {
+			itemCount++;
+		  }
+		}
+
+		return itemCount;
+	  }
+	}
+
+}

@@ -1,0 +1,30 @@
+using System;
+using System.Data.OleDb;
+using System.Security.Cryptography;
+using System.Resources;
+
+namespace SqlFunctions {
+  /// <summary>
+  /// Equality compares names, but the hash is reference-based. Two equal keys can still land in
+  /// different hash buckets.
+  /// </summary>
+  internal class NameKey {
+    private string name;
+    public override int GetHashCode() {
+      return base.GetHashCode();
+    }
+    public override bool Equals(object other) {
+      // The cast throws for a non-NameKey argument. A null argument throws too.
+      if ((((NameKey) other).GetName().Equals(name))) {
+        return true;
+      }
+      else {
+        return false;
+      }
+    }
+    public string GetName() {
+      return name;
+    }
+    private static DateValue defaultDate = new DateValue();
+  }
+}

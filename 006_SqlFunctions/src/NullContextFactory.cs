@@ -1,0 +1,12 @@
+namespace SqlFunctions {
+internal static class NullContextFactory {
+	/// <summary>
+	/// Always returns null; callers get no cache context.
+	/// </summary>
+	public static CacheManager CreateEmptyContext() {
+		CacheManager context = null;
+		return context;
+	}
+
+	}
+}

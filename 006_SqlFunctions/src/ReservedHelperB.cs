@@ -1,0 +1,13 @@
+namespace SqlFunctions
+{
+    /// <summary>
+    /// Has no members beyond its constructor.
+    /// </summary>
+    internal class ReservedHelperB
+    {
+
+        public ReservedHelperB()
+        {
+        }
+    }
+}

@@ -1,0 +1,204 @@
+using System;
+using System.Text;
+
+namespace SqlFunctions
+{
+    /// <summary>
+    /// String Utilities.
+    /// </summary>
+    internal class StringUtil : HttpConstants
+    {
+        public static string OrEmpty(string s)
+        {
+            string v = s == null ? EmptyString : s;
+            return v;
+        }
+
+        /// <summary>
+        /// Splits on each single character of token, not on the token as a whole. Null or empty s
+        /// gives an empty array. For example, "a, b,,c" with "," (trim false, keepEmpty false)
+        /// gives "a", " b", "c".
+        /// </summary>
+        public static string[] SplitInternal(string s, string token, bool trim, bool keepEmpty)
+        {
+            string[] v;
+
+            if (s == null || s.Length == 0)
+            {
+                v = new string[0];
+            }
+            else
+            {
+                char[] chars = s.ToCharArray();
+                char[] tokChars = token.ToCharArray();
+
+                ObjectList al = new ObjectList();
+
+                int prevPos = 0;
+                for (int i = 0; i < chars.Length; i++)
+                {
+                    for (int j = 0; j < tokChars.Length; j++)
+                    {
+                        if (chars[i] == tokChars[j])
+                        {
+                            int startPos = prevPos;
+                            int endPos = i;
+
+                            if (trim)
+                            {
+                                // Trimming only moves the slice bounds. chars is never changed, so
+                                // later positions stay valid.
+                                while (startPos < endPos && Char.IsWhiteSpace(chars[startPos]))
+                                {
+                                    startPos++;
+                                }
+                                while (startPos < endPos && Char.IsWhiteSpace(chars[endPos - 1]))
+                                {
+                                    endPos--;
+                                }
+                            }
+
+                            // An empty piece is kept only with keepEmpty. With trim, a piece that
+                            // is all whitespace counts as empty.
+                            if (startPos != endPos || keepEmpty)
+                            {
+                                al.Add(SliceOf(s, startPos, endPos));
+                            }
+
+                            // The break stops at the first matching token character, so each input
+                            // character ends at most one piece.
+                            prevPos = i + 1;
+                            break;
+                        }
+                    }
+                }
+
+                // The text after the last separator is added only when it is non-empty.
+                if (prevPos < s.Length)
+                {
+                    al.Add(TailOf(s, prevPos));
+                }
+
+                v = (string[])al.ToArray(typeof(string));
+            }
+
+            return v;
+        }
+
+        public static string[] SplitTrimmed(string s, string token, bool trim)
+        {
+            string[] v = SplitInternal(s, token, trim, false);
+            return v;
+        }
+
+        public static string[] Split(string s, string token)
+        {
+            string[] v = SplitTrimmed(s, token, false);
+            return v;
+        }
+
+        /// <summary>
+        /// end is exclusive, so the length taken is end - start.
+        /// </summary>
+        public static string SubstringRange(TextBuilder sb, int start, int end)
+        {
+            string v = sb.Substring(start, end - start);
+            return v;
+        }
+
+        public static string SubstringFrom(TextBuilder sb, int start)
+        {
+            string v = SubstringRange(sb, start, sb.GetLength());
+            return v;
+        }
+
+        public static string TailOf(string s, int start)
+        {
+            string v = s.Substring(start);
+            return v;
+        }
+
+        public static string SliceOf(string s, int start, int end)
+        {
+            string v = s.Substring(start, end - start);
+            return v;
+        }
+
+        public static bool EqualsIgnoreCase(string str1, string str2)
+        {
+            bool v = CompareIgnoreCase(str1, str2) == 0;
+            return v;
+        }
+
+        /// <summary>
+        /// Ordinal comparison, so the result is the same in every culture. A null string sorts
+        /// before any string, and two nulls compare equal.
+        /// </summary>
+        public static int CompareIgnoreCase(string str1, string str2)
+        {
+            int v = String.Compare(str1, str2, StringComparison.OrdinalIgnoreCase);
+            return v;
+        }
+
+        internal static Encoding DefaultEncoding()
+        {
+            // Code page 0 selects the system default ANSI code page on .NET Framework.
+            Encoding v = Encoding.GetEncoding(0);
+            return v;
+        }
+        internal static byte[] GetBytesWithCharset(string str, string cs)
+        {
+            byte[] v;
+
+            // A null or empty charset falls back to the default encoding. An unknown name makes
+            // Encoding.GetEncoding throw ArgumentException.
+            if (cs == null || cs.Length == 0)
+            {
+                v = GetDefaultBytes(str);
+            }
+            else
+            {
+                v = Encoding.GetEncoding(cs).GetBytes(str);
+            }
+
+            return v;
+        }
+
+        internal static byte[] GetDefaultBytes(string str)
+        {
+            byte[] v = DefaultEncoding().GetBytes(str);
+            return v;
+        }
+
+        internal static byte[] GetPlatformBytes(string str)
+        {
+            byte[] v;
+
+            // WinCE uses US-ASCII. Every other platform uses ISO-8859-1.
+            if (Environment.OSVersion.Platform == PlatformID.WinCE)
+            {
+                v = GetBytesWithCharset(str, AsciiCharset);
+            }
+            else
+            {
+                v = GetBytesWithCharset(str, Latin1Charset);
+            }
+
+            return v;
+        }
+
+        internal static string Utf8Name = "UTF-8";
+        internal static string EmptyCharset = EmptyString;
+        internal static string AsciiCharset = "US-ASCII";
+        internal static string Latin1Charset = "ISO-8859-1";
+        internal static string Iso2022JpCharset = "ISO-2022-JP";
+        internal static string ShiftJisCharset = "SJIS";
+        internal static string DefaultCharset = EmptyCharset;
+        internal static string PlatformCharset = AsciiCharset;
+        /// <summary>
+        /// These markers are pure ASCII text, so both platform charsets give the same bytes.
+        /// </summary>
+        internal static byte[] BeginCertificateBytes = GetPlatformBytes("-----BEGIN CERTIFICATE-----");
+        internal static byte[] EndCertificateBytes = GetPlatformBytes("-----END CERTIFICATE-----");
+    }
+}
