@@ -1,0 +1,44 @@
+using System.Diagnostics;
+using System.IO;
+using Xunit;
+
+namespace MelmeTro.Tests
+{
+  /// <summary>Runs melmetro.exe as a user does, under mono, and returns what it printed.</summary>
+  public static class Melmetro
+  {
+    public static string Exe
+    {
+      get { return Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "melmetro.exe"); }
+    }
+
+    public static (int code, string output, string error) Run(params string[] args)
+    {
+      var info = new ProcessStartInfo("mono", "\"" + Exe + "\" " + string.Join(" ", System.Array.ConvertAll(args, a => "\"" + a + "\"")))
+      {
+        UseShellExecute = false,
+        RedirectStandardOutput = true,
+        RedirectStandardError = true,
+      };
+      using (var p = Process.Start(info))
+      {
+        var err = p.StandardError.ReadToEndAsync();
+        string output = p.StandardOutput.ReadToEnd();
+        p.WaitForExit();
+        return (p.ExitCode, output, err.Result);
+      }
+    }
+  }
+
+  public class StartTests
+  {
+    [Fact]
+    public void HelpPrintsHeaderAndUsage()
+    {
+      var r = Melmetro.Run("--help");
+      Assert.Equal(0, r.code);
+      Assert.Contains("version", r.output);
+      Assert.Contains("MelmeTro Console Usage", r.output);
+    }
+  }
+}
