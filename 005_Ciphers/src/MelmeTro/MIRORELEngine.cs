@@ -1,6 +1,8 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using System.Text;
 
 namespace MelmeTro
@@ -8,7 +10,7 @@ namespace MelmeTro
   /// <summary>
   /// Runs operations, scripts and feed URLs for the console and the web hosts.
   /// </summary>
-  public class MIRORELEngine : IDisposable
+  public partial class MIRORELEngine : IDisposable
   {
     private readonly string home;
     private readonly string libdir;
@@ -18,6 +20,12 @@ namespace MelmeTro
     private Stream template;
     private HttpClientSettings http;
     private Hashtable input = new Hashtable();
+
+    /// <summary>The context of the last operation run; the web hosts read the request behind it.</summary>
+    public MIRORELContext context;
+
+    /// <summary>Operation types by name (fileListDir), built once from this assembly and the ones in libdir.</summary>
+    private static Hashtable operations;
 
     public MIRORELEngine(string home, string libdir)
     {
@@ -37,10 +45,34 @@ namespace MelmeTro
 
     public void SetInput(Hashtable inputs) { input = inputs; }
 
+    /// <summary>
+    /// Calls an operation by its name: the help flag (@infocon) prints its info, otherwise it runs
+    /// with the inputs and its items go to the response stream.
+    /// </summary>
     public void Call(string name)
     {
-      throw new MIRORELException("engine:call", "Unknown operation: " + name);
+      MIRORELOperation operation = FindOperation(name);
+      if (operation == null)
+      {
+        throw new MIRORELException("mirorel:call", "Unknown operation: " + name);
+      }
+
+      if (input.ContainsKey("@infocon"))
+      {
+        Write(operation.Info() + "\n");
+        return;
+      }
+
+      bool ran = false;
+      Run(operation, ref ran);
+      if (!ran)
+      {
+        throw new MIRORELException("mirorel:call", "The runtime that runs operations is not in this build; " + name + " cannot run.");
+      }
     }
+
+    /// <summary>Runs the operation through the runtime's request context (MIRORELEngine.Run.cs).</summary>
+    partial void Run(MIRORELOperation operation, ref bool ran);
 
     public void Compile(string file, string encoding, string lang)
     {
@@ -50,6 +82,104 @@ namespace MelmeTro
     public void Dispose()
     {
       if (response != null) response.Flush();
+    }
+
+    private void Write(string text)
+    {
+      if (response == null) return;
+      byte[] bytes = (platformOutput ? Encoding.Default : new UTF8Encoding(false)).GetBytes(text);
+      response.Write(bytes, 0, bytes.Length);
+      response.Flush();
+    }
+
+    /// <summary>
+    /// Finds an operation by name; a full type name (MelmeTro.FileOps.ListDir) is accepted as well.
+    /// </summary>
+    private MIRORELOperation FindOperation(string name)
+    {
+      if (name == null) return null;
+      Hashtable table = GetOperations(libdir);
+      Type type = (Type)table[name];
+      if (type == null)
+      {
+        foreach (Type t in table.Values)
+        {
+          if (t.FullName == name) { type = t; break; }
+        }
+      }
+      return type == null ? null : (MIRORELOperation)Activator.CreateInstance(type);
+    }
+
+    /// <summary>
+    /// The operations of this assembly and of the assemblies in libdir. The name of an operation is the
+    /// prefix of its namespace (FileOps: file, the BeldeVio namespace: mirorel) followed by the class name.
+    /// </summary>
+    private static Hashtable GetOperations(string libdir)
+    {
+      lock (typeof(MIRORELEngine))
+      {
+        if (operations != null) return operations;
+        Hashtable table = new Hashtable();
+        List<Assembly> assemblies = new List<Assembly>();
+        assemblies.Add(Assembly.GetExecutingAssembly());
+        if (libdir != null && Directory.Exists(libdir))
+        {
+          foreach (string file in Directory.GetFiles(libdir, "*.dll"))
+          {
+            try
+            {
+              assemblies.Add(Assembly.LoadFrom(file));
+            }
+            catch (Exception)
+            {
+              // A file that is not a loadable assembly holds no operations.
+            }
+          }
+        }
+        foreach (Assembly assembly in assemblies)
+        {
+          Type[] types;
+          try
+          {
+            types = assembly.GetTypes();
+          }
+          catch (ReflectionTypeLoadException e)
+          {
+            types = e.Types;
+          }
+          foreach (Type type in types)
+          {
+            if (type == null || !type.IsClass || type.IsAbstract || !typeof(MIRORELOperation).IsAssignableFrom(type)
+                || type.GetConstructor(Type.EmptyTypes) == null)
+              continue;
+            string name = OperationName(type);
+            if (name != null && !table.ContainsKey(name))
+              table[name] = type;
+          }
+        }
+        operations = table;
+        return operations;
+      }
+    }
+
+    /// <summary>MelmeTro.FileOps.ListDir gives fileListDir; a namespace without "Ops" gives no name.</summary>
+    private static string OperationName(Type type)
+    {
+      string ns = type.Namespace;
+      if (ns == null) return null;
+      string last = ns.Substring(ns.LastIndexOf('.') + 1);
+      string prefix;
+      if (last == "BeldeVio")
+      {
+        prefix = "mirorel";
+      }
+      else
+      {
+        int ops = last.IndexOf("Ops");
+        if (ops <= 0) return null;
+        prefix = char.ToLower(last[0]) + last.Substring(1, ops - 1);
+      }
+      return prefix + type.Name;
     }
   }
 }
