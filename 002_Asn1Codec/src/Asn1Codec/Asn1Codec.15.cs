@@ -518,14 +518,14 @@ namespace Asn1Codec {
 	}
 
 	internal interface FileService : MelmeTro.MIRORELFileService {
-		void SetValue(string section, string key, string value);
-		void Delete(string path, string name);
-		void CreateDirectory(string path, string name);
-		ServerInfo[] GetServers(string path, string filter, string type);
-		bool Exists(string path, string name);
-		string ReadText(string path, string name);
-		string GetFullPath(string path);
-		void WriteText(string path, string name, string content);
+		void CopyTo(string source, string destination, string flags);
+		void Rename(string path, string flags);
+		void ReplaceFile(string path, string flags);
+		ServerInfo[] ListFiles(string path, string mask, string type);
+		bool FileExists(string path, string flags);
+		string ReadText(string path, string flags);
+		string GetMimeType(string path);
+		void MoveTo(string source, string destination, string flags);
 	}
 
 	internal interface DateBound {

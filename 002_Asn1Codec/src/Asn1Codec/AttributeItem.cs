@@ -19,7 +19,7 @@ namespace Asn1Codec
 		/// <summary>
 		/// The underlying object.
 		/// </summary>
-		private DataNode node;
+		private FeedElement node;
 
 		/// <summary>
 		/// The flag passed to the underlying object when reading and listing attributes.
@@ -75,7 +75,7 @@ namespace Asn1Codec
 		/// Construct an item on the specified underlying object.
 		/// </summary>
 		/// <param name="value">the underlying object.</param>
-		public AttributeItem(DataNode value)
+		public AttributeItem(FeedElement value)
 		{
 			access = new execmodel.Debug.AssertState();
 			prefix = null;
@@ -89,7 +89,7 @@ namespace Asn1Codec
 		/// </summary>
 		/// <param name="value">the underlying object.</param>
 		/// <param name="writable">whether the item can be changed.</param>
-		public AttributeItem(DataNode value, bool writable)
+		public AttributeItem(FeedElement value, bool writable)
 		{
 			access = new execmodel.Debug.AssertState();
 			prefix = null;
@@ -221,7 +221,7 @@ namespace Asn1Codec
 			}
 
 			// Use the underlying as the value.
-			DataNode source = other.GetNode();
+			FeedElement source = other.GetNode();
 			// Copying requires both items to be of the same kind, vector or not; XOR is true
 			// exactly when they differ.
 			if (source.h() ^ item.IsVectorItem())
@@ -242,7 +242,7 @@ namespace Asn1Codec
 				{
 					for (int index = 0; index < values.GetCount(); index++)
 					{
-						target.Add((DataNode)values.GetAt(index));
+						target.Add((FeedElement)values.GetAt(index));
 					}
 				}
 			}
@@ -340,7 +340,7 @@ namespace Asn1Codec
 		/// <summary>
 		/// Get the underlying value.
 		/// </summary>
-		public DataNode GetNode()
+		public FeedElement GetNode()
 		{
 			return node;
 		}
@@ -477,7 +477,7 @@ namespace Asn1Codec
 		/// <summary>
 		/// Set the underlying value for an element.
 		/// </summary>
-		public void SetNode(DataNode value)
+		public void SetNode(FeedElement value)
 		{
 			// Replacing the node changes no access setting and takes effect on the next read or
 			// write.

@@ -44,7 +44,7 @@ namespace Asn1Codec {
 		/// mode. Attribute names are sorted so the column order does not depend on the order in
 		/// which the item stores them.
 		/// </summary>
-		private void process(DataNode item) {
+		private void process(FeedElement item) {
 			object attrNames = item.GetAttrNames(null, false);
 			string[] names = new String[((ObjectStack2)attrNames).GetCount()];
 
@@ -163,7 +163,7 @@ namespace Asn1Codec {
 
 		#region IResponseWriter Implementation
 
-		public void Write(RequestContext e, DataNode item) {
+		public void Write(RequestContext e, FeedElement item) {
 			// rowsRead is reset per item because process uses it to detect whether any column was
 			// selected.
 			rowsRead = 0;
@@ -183,7 +183,7 @@ namespace Asn1Codec {
 			Emit (e);
 		}
 
-		public void Finish(RequestContext e) {
+		public void End(RequestContext e) {
 			Emit(e);
 		}
 
@@ -206,11 +206,11 @@ namespace Asn1Codec {
 			}
 		}
 
-		public void RaiseError(RequestContext e, MIRORELException ex) {
+		public void WriteError(RequestContext e, MIRORELException ex) {
 			throw ex;
 		}
 
-		public void ReadSettings(RequestContext e) {
+		public void Begin(RequestContext e) {
 			object lenParam;
 
 			if (e.output.TableFormat) {

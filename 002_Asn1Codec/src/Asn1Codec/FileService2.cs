@@ -91,7 +91,7 @@ namespace Asn1Codec
 			return result;
 		}
 
-		public void CopyFile(string c, string d, string e)
+		public void CopyTo(string c, string d, string e)
 		{
 			bool overwrite = true;
 			if (StringIndexer.N<string, string>(e, "f", 39, 87) < 0)
@@ -135,7 +135,7 @@ namespace Asn1Codec
 			return result;
 		}
 
-		public void MoveFileTo(string c, string d, string e)
+		public void MoveTo(string c, string d, string e)
 		{
 			string source = this.ResolvePath(c);
 			string dest = this.ResolvePath(d);
@@ -145,7 +145,7 @@ namespace Asn1Codec
 			}
 		}
 
-		public void DeleteFileByPath(string c, string d)
+		public void Rename(string c, string d)
 		{
 			string path = this.ResolvePath(c);
 			if (!new FileItem(path).TryRemove())
@@ -154,7 +154,7 @@ namespace Asn1Codec
 			}
 		}
 
-		public void EnsureDirectory(string c, string d)
+		public void ReplaceFile(string c, string d)
 		{
 			FileItem d2 = new FileItem(this.ResolvePath(c));
 			if (d2.IsDirectory())
@@ -182,7 +182,7 @@ namespace Asn1Codec
 			this.CreateDir(c);
 		}
 
-		public ServerInfo[] ListEntries(string c, string d, string e)
+		public ServerInfo[] ListFiles(string c, string d, string e)
 		{
 			FileItem d2 = new FileItem(this.ResolvePath(c));
 			Array array = null;
@@ -260,7 +260,7 @@ namespace Asn1Codec
 			return new FileItem(path).IsAccessible();
 		}
 
-		public string GetEntryType(string c, string d)
+		public string ReadText(string c, string d)
 		{
 			string text = this.ResolvePath(c);
 			string result;
@@ -279,7 +279,7 @@ namespace Asn1Codec
 			return result;
 		}
 
-		public string GetDirectoryPath(string c)
+		public string GetMimeType(string c)
 		{
 			string text = this.ResolvePath(c);
 

@@ -14,7 +14,7 @@ namespace Asn1Codec {
 		
     private AttributeItem metaItem;
 		private AttributeItem outputItem;		
-		private IResponseWriter callback;		
+		private DateBound callback;		
 		private RequestContext myevent;
 		private AttributeItem inputItem;
 		
@@ -34,32 +34,32 @@ namespace Asn1Codec {
 			// The source item becomes the writable output, the result item the read-only input,
 			// and the top item the writable meta item.
 			object evtItem = evt.PeekSource();
-			if (evtItem is DataNode) {
-				outputItem = new AttributeItem ((DataNode) (evtItem));
+			if (evtItem is FeedElement) {
+				outputItem = new AttributeItem ((FeedElement) (evtItem));
 				outputItem.SetWritable(true);
 			}
 
 			evtItem = evt.PeekResultItem();
-			if (evtItem is DataNode) {
-				inputItem = new AttributeItem ((DataNode) evtItem);
+			if (evtItem is FeedElement) {
+				inputItem = new AttributeItem ((FeedElement) evtItem);
 			}
 
 			evtItem = evt.PeekItem();
-			if ((DataNode) evtItem != null) {
-				metaItem = new AttributeItem ((DataNode) evtItem);
+			if ((FeedElement) evtItem != null) {
+				metaItem = new AttributeItem ((FeedElement) evtItem);
 				metaItem.SetWritable(true);
 			}
 
 			// The response writer is taken off the request's operation stack. It is null when the
 			// popped object is not an IResponseWriter, and PushItem then throws.
-			callback = evt.PopOperation () as IResponseWriter;
+			callback = evt.PopOperation () as DateBound;
 		}
 
     /**
 	   * Constructor
 	   * @param	evt		Request context used with this execution context.
 	   */
-		public OperationContext(RequestContext evt, AttributeItem item, AttributeItem outputItem, AttributeItem metaItem, IResponseWriter callback) {
+		public OperationContext(RequestContext evt, AttributeItem item, AttributeItem outputItem, AttributeItem metaItem, DateBound callback) {
 
 			this.callback = null;
 			this.outputItem = null;
@@ -156,7 +156,7 @@ namespace Asn1Codec {
 
 			// Check for null item -- if item is null create an empty item
 			if (mirorelItem == null) {
-				mirorelItem = new AttributeItem (new DataNode());
+				mirorelItem = new AttributeItem (new FeedElement());
 			}
 			
 			// Check real item	
@@ -208,7 +208,7 @@ namespace Asn1Codec {
 
 			// Check input item
 			if (mirorelItem == null) {
-				mirorelItem = new AttributeItem ((DataNode)(new DataNode()));
+				mirorelItem = new AttributeItem ((FeedElement)(new FeedElement()));
 			}
 
 			// Check real item
@@ -267,12 +267,12 @@ namespace Asn1Codec {
 
 			// Check for null item
 			if (mirorelItem == null) {
-				mirorelItem = new AttributeItem (new DataNode());
+				mirorelItem = new AttributeItem (new FeedElement());
 			}
 
 			// Check for null output item
 			if (mirorelOutputItem == null) {
-				mirorelOutputItem = new AttributeItem (new DataNode());
+				mirorelOutputItem = new AttributeItem (new FeedElement());
 
 				((AttributeItem)(mirorelOutputItem)).SetWritable(true);
 			}
@@ -342,18 +342,18 @@ namespace Asn1Codec {
 
 			// Check input item
 			if (mirorelItem == null) {
-				mirorelItem = new AttributeItem ((DataNode) (new DataNode()));
+				mirorelItem = new AttributeItem ((FeedElement) (new FeedElement()));
 			}
 
 			// Check for null output item
 			if (mirorelOutputItem == null) {
-				mirorelOutputItem = new AttributeItem ((DataNode) (new DataNode()));
+				mirorelOutputItem = new AttributeItem ((FeedElement) (new FeedElement()));
 				((AttributeItem)(mirorelOutputItem)).SetWritable(true);
 			}
 
 			// Check meta item
 			if (mirorelMetaItem == null) {
-				mirorelMetaItem = new AttributeItem ((DataNode) (new DataNode()));
+				mirorelMetaItem = new AttributeItem ((FeedElement) (new FeedElement()));
 				((AttributeItem)(mirorelMetaItem)).SetWritable(true);
 			}
 
@@ -401,7 +401,7 @@ namespace Asn1Codec {
 		/// replaced, and only a named operation is accepted.
 		/// </summary>
 		public void CallAsync(String operation, MelmeTro.MIRORELItem mirorelItem, MelmeTro.MIRORELCallback callback, MelmeTro.MIRORELItem mirorelOutputItem, MelmeTro.MIRORELItem mirorelMetaItem) {
-			DataNode item, outputItem, metaItem;
+			FeedElement item, outputItem, metaItem;
 
 			// Check for null operation
 			if (operation == null) {
@@ -453,8 +453,8 @@ namespace Asn1Codec {
 		 * @return				An item.
 		 */
 		public MIRORELItem CreateItem() {
-			object item = new DataNode ();
-			object evtItem = new AttributeItem ((DataNode) (item));
+			object item = new FeedElement ();
+			object evtItem = new AttributeItem ((FeedElement) (item));
 
 			((AttributeItem) (evtItem)).SetWritable (true);
 
@@ -469,7 +469,7 @@ namespace Asn1Codec {
 		 * @return			A new writable item.
 		 */
 		public MelmeTro.MIRORELItem BuildItem(MelmeTro.MIRORELItem[] items) {
-			object item = new DataNode ();
+			object item = new FeedElement ();
 
 			if (items != null) {
 				object l = new ObjectStack2 ();
@@ -482,7 +482,7 @@ namespace Asn1Codec {
 				}
 			}
 
-			object evtItem = new AttributeItem ((DataNode) (item));
+			object evtItem = new AttributeItem ((FeedElement) (item));
 
 			((AttributeItem) (evtItem)).SetWritable (true);
 
@@ -619,10 +619,10 @@ namespace Asn1Codec {
 				// With CopyOutput, the callback gets a clone, so the clear in the finally block
 				// cannot change what was written.
 				if (myevent.output.CopyOutput) {
-					object resolvedItem = DataNode.Clone ((DataNode)(item), true);
-					item = (DataNode) (resolvedItem);
+					object resolvedItem = FeedElement.Clone ((FeedElement)(item), true);
+					item = (FeedElement) (resolvedItem);
 				}
-				callback.WriteEntry (myevent, ((DataNode)(item)));
+				callback.Write (myevent, ((FeedElement)(item)));
 			}
 			finally {
 				this.Clear ("*");
@@ -717,9 +717,9 @@ namespace Asn1Codec {
 	  MIRORELItem[] GetFeedItems(FeedCache realOp, MIRORELItem inputItem, MIRORELItem outputItem) {
             MIRORELItem[] filteredOut = null;
 
-            DataNode realInput = null;
+            FeedElement realInput = null;
 			
-			DataNode realOutput = null;
+			FeedElement realOutput = null;
 			
 			ObjectStack2 values;
 
@@ -731,7 +731,7 @@ namespace Asn1Codec {
                 realOutput = ((AttributeItem) (outputItem)).GetNode();
             }
 
-			DataNode realMeta = null;
+			FeedElement realMeta = null;
 
 			if(this.metaItem != null)
 				realMeta = metaItem.GetNode();
@@ -741,7 +741,7 @@ namespace Asn1Codec {
                 // Create an array of the results
                 filteredOut = new MIRORELItem[values.GetCount()];
                 for (int i = 0; i < values.GetCount(); i++) {
-                    filteredOut[i] = new AttributeItem((DataNode) (values.ReadAt(i)));
+                    filteredOut[i] = new AttributeItem((FeedElement) (values.ReadAt(i)));
                 }
                 
                 object retVal = filteredOut;

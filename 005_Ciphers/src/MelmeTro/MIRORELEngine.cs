@@ -92,10 +92,16 @@ namespace MelmeTro
       response.Flush();
     }
 
-    /// <summary>
-    /// Finds an operation by name; a full type name (MelmeTro.FileOps.ListDir) is accepted as well.
-    /// </summary>
     private MIRORELOperation FindOperation(string name)
+    {
+      return CreateOperation(name, libdir);
+    }
+
+    /// <summary>
+    /// A new instance of the operation of that name; a full type name (MelmeTro.FileOps.ListDir) is
+    /// accepted as well. Null when there is none.
+    /// </summary>
+    internal static MIRORELOperation CreateOperation(string name, string libdir)
     {
       if (name == null) return null;
       Hashtable table = GetOperations(libdir);

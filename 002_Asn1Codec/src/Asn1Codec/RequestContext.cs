@@ -1,0 +1,275 @@
+using System;
+using System.Collections;
+using System.Threading;
+using MelmeTro;
+
+namespace Asn1Codec
+{
+	/// <summary>
+	/// The state of one request: the stacks of output (source), input (result) and meta items and of
+	/// the writers items are pushed to, the output settings the @ switches choose, the response
+	/// stream, the base directories and the request's objects. Operations see it through
+	/// OperationContext.
+	/// </summary>
+	internal sealed class RequestContext
+	{
+		public const string InputItemName = "_input";
+		public const string MetaItemName = "_meta";
+		public const string OutputItemName = "_output";
+
+		/// <summary>Output settings: the format (o), table mode, column width, ...</summary>
+		public SessionOptions output = new SessionOptions();
+
+		/// <summary>The response stream the writers write to.</summary>
+		public OutputStream source = null;
+
+		/// <summary>The request's input stream.</summary>
+		public OutputStream inputBuffer = null;
+
+		/// <summary>Base directories; relative paths are resolved against the top one.</summary>
+		public Stack resultStack = new Stack();
+
+		public DiagnosticLogger config = null;
+
+		private readonly string libdir;
+		private Hashtable items = new Hashtable();
+		private Hashtable objects = new Hashtable();
+		private Stack sources = new Stack();
+		private Stack inputs = new Stack();
+		private Stack metas = new Stack();
+		private Stack operations = new Stack();
+
+		public RequestContext(string home, string libdir, DateBound callback, OutputStream input, OutputStream output)
+		{
+			this.libdir = libdir;
+			inputBuffer = input;
+			source = output;
+			resultStack.Push(home);
+
+			FeedElement inputItem = new FeedElement(InputItemName);
+			FeedElement metaItem = new FeedElement(MetaItemName);
+			FeedElement outputItem = new FeedElement(OutputItemName);
+			items[InputItemName] = inputItem;
+			items[MetaItemName] = metaItem;
+			items[OutputItemName] = outputItem;
+			PushSource(outputItem);
+			PushInput(inputItem);
+			PushItem(metaItem);
+			operations.Push(callback);
+		}
+
+		public FeedElement FindItem(string name)
+		{
+			return name == null ? null : (FeedElement)items[name.ToLower()];
+		}
+
+		public FeedElement CreateItem()
+		{
+			return new FeedElement();
+		}
+
+		public void PushSource(FeedElement item) { sources.Push(item); }
+
+		public FeedElement PeekSource() { return sources.Count == 0 ? null : (FeedElement)sources.Peek(); }
+
+		public FeedElement PopSource() { return sources.Count == 0 ? null : (FeedElement)sources.Pop(); }
+
+		public void PushInput(FeedElement item) { inputs.Push(item); }
+
+		public FeedElement PeekResultItem() { return inputs.Count == 0 ? null : (FeedElement)inputs.Peek(); }
+
+		public FeedElement PopResultItem() { return inputs.Count == 0 ? null : (FeedElement)inputs.Pop(); }
+
+		public void PushItem(FeedElement item) { metas.Push(item); }
+
+		public FeedElement PeekItem() { return metas.Count == 0 ? null : (FeedElement)metas.Peek(); }
+
+		public FeedElement PopItem() { return metas.Count == 0 ? null : (FeedElement)metas.Pop(); }
+
+		public void PushOperation(object writer) { operations.Push(writer); }
+
+		public object PopOperation() { return operations.Pop(); }
+
+		public object PopOperationSafe()
+		{
+			try
+			{
+				return operations.Pop();
+			}
+			catch (Exception)
+			{
+				return null;
+			}
+		}
+
+		/// <summary>The host's services, one new instance a call.</summary>
+		public object GetService(string name)
+		{
+			if (name == "file.service")
+				return new FileServiceRouter(this);
+			if (name == "language.service")
+				return new LanguageBridge(this);
+			if (name == "log.service")
+				return new ServiceLogger(this);
+			return null;
+		}
+
+		public object GetObject(string name)
+		{
+			if (name == null)
+				return null;
+			return objects[name.ToLower()];
+		}
+
+		public void SetObject(string name, object value)
+		{
+			if (name == null)
+				throw new MIRORELException("mirorel:setObject", "The 'objName' can not be null.");
+			if (value != null)
+				objects[name.ToLower()] = value;
+			else
+				objects.Remove(name.ToLower());
+		}
+
+		/// <summary>Runs an operation found by its name (fileListDir).</summary>
+		public void RunOperation(string name, FeedElement input, DateBound callback, FeedElement output, FeedElement meta)
+		{
+			MIRORELOperation operation = MIRORELEngine.CreateOperation(name, libdir);
+			if (operation == null)
+				throw new MIRORELException("mirorel:call", "Unknown operation: " + name);
+			ExecuteOperation(operation, input, callback, output, meta);
+		}
+
+		/// <summary>
+		/// Runs an operation with the given items on top of the stacks. The OperationContext takes the
+		/// writer off the operation stack; with no callback the current writer is pushed again for it.
+		/// </summary>
+		public void ExecuteOperation(MIRORELOperation operation, FeedElement input, DateBound callback, FeedElement output, FeedElement meta)
+		{
+			if (output == null)
+				output = new FeedElement();
+			PushSource(output);
+			if (input != null)
+				PushInput(input);
+			if (meta != null)
+				PushItem(meta);
+			PushOperation(callback != null ? callback : operations.Peek());
+			try
+			{
+				operation.Exec(new OperationContext(this));
+			}
+			finally
+			{
+				PopSource();
+				if (input != null)
+					PopResultItem();
+				if (meta != null)
+					PopItem();
+			}
+		}
+
+		/// <summary>Runs an operation on its own thread, on a copy of this request.</summary>
+		public void InvokeCallback(string name, FeedElement input, MIRORELCallback callback, FeedElement output, FeedElement meta)
+		{
+			RequestContext copy = CloneContext(new CacheItemSink(callback), inputBuffer, source);
+			Thread thread = new Thread(delegate() { copy.RunOperation(name, input, null, output, meta); });
+			thread.Start();
+		}
+
+		/// <summary>Reads the feed of an operation into a list of items.</summary>
+		public ObjectStack2 ExecuteQuery(FeedCache feed, FeedElement input, FeedElement output, FeedElement meta)
+		{
+			if (input != null)
+			{
+				PushInput(input);
+				feed.isKeyed = true;
+			}
+			try
+			{
+				feed.Merge(this, meta != null ? meta : new FeedElement());
+			}
+			finally
+			{
+				if (input != null)
+					PopResultItem();
+			}
+			return feed.GetItems();
+		}
+
+		/// <summary>A new request on the same base directory, sharing this one's meta item and objects.</summary>
+		public RequestContext CloneContext(DateBound callback, OutputStream input, OutputStream output)
+		{
+			if (callback == null)
+				throw new MIRORELException("newCleanContext", "Callback can't be null.");
+			RequestContext copy = new RequestContext((string)resultStack.Peek(), libdir, callback, input, output);
+			FeedElement meta = PeekItem();
+			copy.items[MetaItemName] = meta;
+			copy.PopItem();
+			copy.PushItem(meta);
+			copy.config = config;
+			foreach (DictionaryEntry entry in objects)
+				copy.objects[entry.Key] = entry.Value;
+			return copy;
+		}
+
+		/// <summary>
+		/// Reads the @ switches of the input item into the output settings; a switch the settings do
+		/// not know is taken off the input.
+		/// </summary>
+		public void ApplyInputDirectives()
+		{
+			FeedElement input = FindItem(InputItemName);
+			FeedElement meta = PeekItem();
+			ArrayList names = new ArrayList(input.GetAttributeHash().Keys);
+			bool formatSet = false;
+			foreach (string attr in names)
+			{
+				string name = attr;
+				if (!name.StartsWith("@"))
+					continue;
+				string value = input.GetValue(name);
+
+				if (name == "@format")
+				{
+					formatSet = true;
+					name = "@" + value;
+				}
+
+				if (name == "@html")
+					output.o = "html";
+				else if (name == "@json")
+					output.o = "json";
+				else if (name == "@rss")
+					output.o = "rss";
+				else if (name == "@atom")
+					output.o = "atom";
+				else if (name == "@csv")
+					output.o = "csv";
+				else if (name == "@tsv")
+					output.o = "tsv";
+				else if (name == "@console")
+				{
+					// The console's own marker: its format applies unless a format switch chose another.
+					if (output.o == null)
+						output.o = "console";
+				}
+				else if (name == "@infocon")
+					output.o = "infocon";
+				else if (name == "@ctable")
+					output.TableFormat = true;
+				else if (name == "@csize")
+					output.ColumnWidth = value;
+				else if (name == "@x-http-method")
+				{
+					string method = meta.GetValue("data:httpmethod");
+					if (method == null || String.Equals(method, "post", StringComparison.OrdinalIgnoreCase) || String.Equals(method, "get", StringComparison.OrdinalIgnoreCase))
+						meta.SetAttribute("data:httpmethod", value);
+				}
+				else if (formatSet)
+					output.o = value;
+				else
+					input.RemoveAttribute(name);
+			}
+		}
+	}
+}

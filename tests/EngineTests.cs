@@ -1,0 +1,168 @@
+using System;
+using System.IO;
+using Xunit;
+
+namespace MelmeTro.Tests
+{
+  /// <summary>The console's jobs through the engine: file operations, help, output formats, errors, introspection.</summary>
+  public class EngineTests : IDisposable
+  {
+    private readonly string dir;
+
+    public EngineTests()
+    {
+      dir = Path.Combine(Path.GetTempPath(), "melmetro-engine-" + Guid.NewGuid().ToString("N"));
+      Directory.CreateDirectory(dir);
+      File.WriteAllText(Path.Combine(dir, "a.txt"), "first line\nsecond line\n");
+      Directory.CreateDirectory(Path.Combine(dir, "sub"));
+    }
+
+    public void Dispose()
+    {
+      Directory.Delete(dir, true);
+    }
+
+    private string P(string name) { return Path.Combine(dir, name); }
+
+    [Fact]
+    public void ListDirListsTheFolder()
+    {
+      var r = Melmetro.Run("fileListDir", "-path", dir);
+      Assert.Equal(0, r.code);
+      Assert.Contains("a.txt", r.output);
+      Assert.Contains("sub", r.output);
+    }
+
+    [Fact]
+    public void ListDirOnlyFilesLeavesOutDirectories()
+    {
+      var r = Melmetro.Run("fileListDir", "-path", dir, "-fileordir", "files");
+      Assert.Equal(0, r.code);
+      Assert.Contains("a.txt", r.output);
+      Assert.DoesNotContain("(directory)", r.output);
+    }
+
+    [Fact]
+    public void ReadGivesTheFileText()
+    {
+      var r = Melmetro.Run("fileRead", "-file", P("a.txt"));
+      Assert.Equal(0, r.code);
+      Assert.Contains("second line", r.output);
+    }
+
+    [Fact]
+    public void ReadLineGivesEachLine()
+    {
+      var r = Melmetro.Run("fileReadLine", "-file", P("a.txt"));
+      Assert.Equal(0, r.code);
+      Assert.Contains("first line", r.output);
+      Assert.Contains("second line", r.output);
+    }
+
+    [Fact]
+    public void CreateWritesTheFile()
+    {
+      var r = Melmetro.Run("fileCreate", "-file", P("new.txt"), "-data", "hello");
+      Assert.Equal(0, r.code);
+      Assert.Equal("hello", File.ReadAllText(P("new.txt")));
+    }
+
+    [Fact]
+    public void MakeDirMakesTheFolder()
+    {
+      var r = Melmetro.Run("fileMakeDir", "-path", P("made"));
+      Assert.Equal(0, r.code);
+      Assert.True(Directory.Exists(P("made")));
+    }
+
+    [Fact]
+    public void CopyKeepsTheSource()
+    {
+      var r = Melmetro.Run("fileCopy", "-source", P("a.txt"), "-destination", P("b.txt"));
+      Assert.Equal(0, r.code);
+      Assert.True(File.Exists(P("a.txt")));
+      Assert.Equal(File.ReadAllText(P("a.txt")), File.ReadAllText(P("b.txt")));
+    }
+
+    [Fact]
+    public void MoveTakesTheSourceAway()
+    {
+      var r = Melmetro.Run("fileMove", "-source", P("a.txt"), "-destination", P("c.txt"));
+      Assert.Equal(0, r.code);
+      Assert.False(File.Exists(P("a.txt")));
+      Assert.True(File.Exists(P("c.txt")));
+    }
+
+    [Fact]
+    public void DeleteRemovesTheFile()
+    {
+      var r = Melmetro.Run("fileDelete", "-file", P("a.txt"));
+      Assert.Equal(0, r.code);
+      Assert.False(File.Exists(P("a.txt")));
+    }
+
+    [Fact]
+    public void HelpPrintsTheOperationInfo()
+    {
+      var r = Melmetro.Run("fileListDir", "--help");
+      Assert.Equal(0, r.code);
+      Assert.Contains("Lists the files and directories in the specified path.", r.output);
+    }
+
+    [Theory]
+    [InlineData("-@json", "{")]
+    [InlineData("-@html", "<html")]
+    [InlineData("-@rss", "<rss")]
+    [InlineData("-@atom", "<feed")]
+    [InlineData("-@ctable", "name")]
+    public void OutputFormatsWriteTheListing(string format, string mark)
+    {
+      var r = Melmetro.Run("fileListDir", "-path", dir, format);
+      Assert.Equal(0, r.code);
+      Assert.Contains(mark, r.output);
+      Assert.Contains("a.txt", r.output);
+    }
+
+    [Fact]
+    public void UnknownOperationIsAnError()
+    {
+      var r = Melmetro.Run("fileNoSuchOperation");
+      Assert.Equal(1, r.code);
+      Assert.Contains("Error Code: mirorel:call", r.error);
+      Assert.Contains("Unknown operation: fileNoSuchOperation", r.error);
+    }
+
+    [Fact]
+    public void MissingFileIsAnError()
+    {
+      var r = Melmetro.Run("fileRead", "-file", P("missing.txt"));
+      Assert.Equal(1, r.code);
+      Assert.Contains("Error Code: ", r.error);
+      Assert.Contains("Error Description: ", r.error);
+    }
+
+    [Fact]
+    public void ListOperationsNamesTheFileOperations()
+    {
+      var r = Melmetro.Run("mirorelListOperations", "-mask", "*ListDir");
+      Assert.Equal(0, r.code);
+      Assert.Contains("ListDir", r.output);
+    }
+
+    [Fact]
+    public void GetInfoDescribesAnOperation()
+    {
+      var r = Melmetro.Run("mirorelGetInfo", "-name", "fileListDir");
+      Assert.Equal(0, r.code);
+      Assert.Contains("path", r.output);
+    }
+
+    [Fact]
+    public void ListFormattersListsFormatters()
+    {
+      var r = Melmetro.Run("mirorelListFormatters");
+      Assert.Equal(0, r.code);
+      Assert.NotEqual("", r.output.Trim());
+    }
+  }
+}
