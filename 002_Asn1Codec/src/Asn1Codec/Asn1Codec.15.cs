@@ -529,13 +529,13 @@ namespace Asn1Codec {
 	}
 
 	internal interface DateBound {
-		void Write(RequestContext context, FeedElement element);
+		void WriteEntry(RequestContext context, FeedElement element);
 	}
 
 	internal interface FeedStage : DateBound {
-		void Begin(RequestContext context);
+		void SetResponseHeaders(RequestContext context);
 		void WriteError(RequestContext context, MelmeTro.MIRORELException exception);
-		void End(RequestContext context);
+		void CompleteWriting(RequestContext context);
 	}
 
 	internal interface ICurveKey {

@@ -95,7 +95,7 @@ namespace Asn1Codec {
 			output.Append(((AtomEntryBuilder)nm).GetEntryXml());
 			FlushOutput(c);
 		}
-		public void WriteFooter(RequestContext c){
+		public void CompleteWriting(RequestContext c){
 			if(!state.flag){
 				WriteHeader(c, null);
 				state.flag = true;
@@ -138,7 +138,7 @@ namespace Asn1Codec {
 			output.Append("<mirorel:emessage>" + Utilities2.XmlEscape(an) + "</mirorel:emessage>");
 			FlushOutput(c);
 		}
-		public void ResolveOperation(RequestContext c){
+		public void SetResponseHeaders(RequestContext c){
 			if(state.handle == null)
 				state.handle = c.GetCurrentItem() as FeedElement;
 			if(c.output.V.E() > 0){

@@ -10,7 +10,7 @@ namespace Asn1Codec
 
         private EvdeFen.Functions.LDWEEK.WeekContext context;
 
-        public void OnStart(RequestContext c)
+        public void SetResponseHeaders(RequestContext c)
         {
         }
 
@@ -22,7 +22,7 @@ namespace Asn1Codec
             this.Flush(c);
         }
 
-        public void GenerateModel(RequestContext c)
+        public void CompleteWriting(RequestContext c)
         {
             if (context.Zone == null)
             {
@@ -254,7 +254,7 @@ namespace Asn1Codec
             }
         }
 
-        public void OnRequestEntity(RequestContext c, FeedElement e)
+        public void WriteEntry(RequestContext c, FeedElement e)
         {
         }
 

@@ -14,7 +14,7 @@ namespace Asn1Codec
     /// Each received feed element is wrapped in a writable item and passed to the callback; with no
     /// callback it is dropped.
     /// </summary>
-    public void Write(RequestContext x, FeedElement ns){
+    public void WriteEntry(RequestContext x, FeedElement ns){
       if(callback != null){
       	MIRORELItem ss = new AttributeItem(ns);
 					((AttributeItem) (ss)).SetWritable(true);

@@ -163,7 +163,7 @@ namespace Asn1Codec {
 
 		#region IResponseWriter Implementation
 
-		public void Write(RequestContext e, FeedElement item) {
+		public void WriteEntry(RequestContext e, FeedElement item) {
 			// rowsRead is reset per item because process uses it to detect whether any column was
 			// selected.
 			rowsRead = 0;
@@ -183,7 +183,7 @@ namespace Asn1Codec {
 			Emit (e);
 		}
 
-		public void End(RequestContext e) {
+		public void CompleteWriting(RequestContext e) {
 			Emit(e);
 		}
 
@@ -210,7 +210,7 @@ namespace Asn1Codec {
 			throw ex;
 		}
 
-		public void Begin(RequestContext e) {
+		public void SetResponseHeaders(RequestContext e) {
 			object lenParam;
 
 			if (e.output.TableFormat) {

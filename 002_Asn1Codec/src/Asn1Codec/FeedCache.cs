@@ -67,7 +67,7 @@ namespace Asn1Codec {
             return false;
         }
 
-        public void AddFeedItem(RequestContext c, FeedElement node) {
+        public void WriteEntry(RequestContext c, FeedElement node) {
             object o;
 
             // The item is pushed as the result of FeedElement.a, not as the node that was passed

@@ -35,7 +35,7 @@ namespace Asn1Codec {
 			return this.sink;
 		}
 
-		public void Write(RequestContext context, FeedElement item) {
+		public void WriteEntry(RequestContext context, FeedElement item) {
 			if (!this.started) {
 				// With a callback set, no writer is chosen here, so rows go only to the callback
 				// and the sink.
@@ -50,7 +50,7 @@ namespace Asn1Codec {
 					// The started flag is set only when a writer exists, so with no writer this
 					// block runs again on later calls.
 					this.started = true;
-					this.writer.Begin(context);
+					this.writer.SetResponseHeaders(context);
 				}
 			}
 			System.Object projected = null;
@@ -89,7 +89,7 @@ namespace Asn1Codec {
 				this.state.Callback.FireItem(row);
 			}
 			else {
-				if (this.writer != null) this.writer.Write(context, item);
+				if (this.writer != null) this.writer.WriteEntry(context, item);
 			}
 		}
 
@@ -98,7 +98,7 @@ namespace Asn1Codec {
 				if (this.state.Callback == null) doFormatting(context);
 				if (this.writer != null) {
 					this.started = true;
-					this.writer.Begin(context);
+					this.writer.SetResponseHeaders(context);
 				}
 			}
 			// A stored error is reported only when a writer exists; with a callback and no writer
@@ -107,13 +107,13 @@ namespace Asn1Codec {
 				ReportError(context, this.state.Error);
 			}
 			if (this.writer != null) {
-				writer.End(context);
+				writer.CompleteWriting(context);
 			}
 		}
 
 		private void doFormatting(RequestContext context) {
 			// Does nothing once a writer exists or when the context has no source, so repeated
-			// calls from Write, CompleteRequest and ReportError pick a writer at most
+			// calls from WriteEntry, CompleteRequest and ReportError pick a writer at most
 			// once.
 			if ((this.writer == null) && (context.source != null)) {
 				System.Object format = context.output.o;
@@ -204,7 +204,7 @@ namespace Asn1Codec {
 				if (this.state.Callback == null) doFormatting(context);
 				if (this.writer != null) {
 					this.started = true;
-					this.writer.Begin(context);
+					this.writer.SetResponseHeaders(context);
 				}
 			}
 			if (this.writer != null) {

@@ -1,7 +1,7 @@
 namespace Asn1Codec
 {
-	/// <summary>A response writer: begins the response, writes each item or an error, and ends it.</summary>
-	internal interface IResponseWriter : FeedStage
+	/// <summary>Receives each item a request writes (its WriteEntry).</summary>
+	internal interface IResponseWriter : DateBound
 	{
 	}
 }

@@ -15,7 +15,7 @@ namespace Asn1Codec {
     internal ObjectHashtable typeMap;
     internal bool isFirst;
 
-    private void WriteProperties(DataNode node)
+    private void WriteProperties(FeedElement node)
     {
       var names = node.nH(null, false) as ObjectStack2;
       if (names.GetCount() > 0)
@@ -54,7 +54,7 @@ namespace Asn1Codec {
       }
     }
 
-    public virtual void WriteRecord(RequestContext request, DataNode record)
+    public virtual void WriteEntry(RequestContext request, FeedElement record)
     {
       this.output.Append(string.Format("{0}{{", this.prefix));
       this.WriteProperties(record);
@@ -63,7 +63,7 @@ namespace Asn1Codec {
       this.Flush(request);
     }
 
-    public virtual void WriteEnd(RequestContext request)
+    public virtual void CompleteWriting(RequestContext request)
     {
       if (Utilities2.ContainsLine("addparen", request.output))
       {
@@ -163,7 +163,7 @@ namespace Asn1Codec {
       return builder.ToString();
     }
 
-    public virtual void WriteHeader(RequestContext request)
+    public virtual void SetResponseHeaders(RequestContext request)
     {
       if (Utilities2.ContainsLine("ex_non_rss", request.output))
       {

@@ -6,11 +6,11 @@ namespace Asn1Codec
 	{
 		public const string JavascriptContentType = "application/javascript";
 
-		public DataNode dataSource;
+		public FeedElement dataSource;
 
 		private SshCertificateStore.ScanState columns;
 
-		public override void WriteRecord(RequestContext request, DataNode record)
+		public override void WriteEntry(RequestContext request, FeedElement record)
 		{
 			if (this.isFirst == false)
 			{
@@ -78,7 +78,7 @@ namespace Asn1Codec
 
 				if (this.dataSource.yp().GetCount() > 0)
 				{
-					var node = (DataNode)this.dataSource.yp().GetAt(0);
+					var node = (FeedElement)this.dataSource.yp().GetAt(0);
 					var types = node.P("prov:*@type") as ObjectStack2;
 					if (types.GetCount() > 0)
 					{
@@ -99,7 +99,7 @@ namespace Asn1Codec
 			}
 		}
 
-		public override void WriteHeader(RequestContext request)
+		public override void SetResponseHeaders(RequestContext request)
 		{
 			if (this.dataSource == null)
 			{
@@ -126,7 +126,7 @@ namespace Asn1Codec
 			base.output.Append("({\"data\":[");
 		}
 
-		public override void WriteEnd(RequestContext request)
+		public override void CompleteWriting(RequestContext request)
 		{
 			base.output.Append("],");
 			base.output.Append("\"columnnames\":[");

@@ -17,7 +17,7 @@ namespace Asn1Codec {
 		private bool nonRss;
 		private SqlExpressionList.J details;
 
-		public void BeginPage(RequestContext c) {
+		public void SetResponseHeaders(RequestContext c) {
 			if (Utilities2.ContainsLine("ex_non_rss", c.output)) {
 				this.nonRss = true;
 			}
@@ -60,7 +60,7 @@ namespace Asn1Codec {
 			Flush(c);
 		}
 
-		public void WriteItem(RequestContext ot, FeedElement @in) {
+		public void WriteEntry(RequestContext ot, FeedElement @in) {
 			string s = "item";
 			IComparable i = s + this.itemIndex++;
 			IEnumerable<char> t = JoinValues(@in.SelectNodes("rss:title", true), (string)
@@ -144,7 +144,7 @@ namespace Asn1Codec {
 			this.details.R.Append("  </div>\n</div>\n");
 		}
 
-		public void EndPage(RequestContext c) {
+		public void CompleteWriting(RequestContext c) {
 			this.page.Append("    </ul>\n  </div>\n");
 
 			if (this.errors.Length > 0) {

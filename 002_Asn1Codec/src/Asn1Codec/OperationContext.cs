@@ -622,7 +622,7 @@ namespace Asn1Codec {
 					object resolvedItem = FeedElement.Clone ((FeedElement)(item), true);
 					item = (FeedElement) (resolvedItem);
 				}
-				callback.Write (myevent, ((FeedElement)(item)));
+				callback.WriteEntry (myevent, ((FeedElement)(item)));
 			}
 			finally {
 				this.Clear ("*");

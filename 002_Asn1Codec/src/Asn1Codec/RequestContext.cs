@@ -32,6 +32,7 @@ namespace Asn1Codec
 		public DiagnosticLogger config = null;
 
 		private readonly string libdir;
+		private CatalogPath routes;
 		private Hashtable items = new Hashtable();
 		private Hashtable objects = new Hashtable();
 		private Stack sources = new Stack();
@@ -56,6 +57,14 @@ namespace Asn1Codec
 			PushInput(inputItem);
 			PushItem(metaItem);
 			operations.Push(callback);
+		}
+
+		/// <summary>The assemblies of the library folder, where the operations and formatters are found.</summary>
+		public CatalogPath GetRouteTable()
+		{
+			if (routes == null)
+				routes = new AssemblyLoader(libdir, config);
+			return routes;
 		}
 
 		public FeedElement FindItem(string name)

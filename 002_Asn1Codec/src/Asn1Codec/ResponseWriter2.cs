@@ -2,11 +2,11 @@ namespace Asn1Codec
 {
     internal sealed class ResponseWriter2 : ResponseBase, IResponseWriter
     {
-        public void Initialize(RequestContext c, FeedElement d)
+        public void WriteEntry(RequestContext c, FeedElement d)
         {
         }
 
-        public void WriteResponse(RequestContext c)
+        public void CompleteWriting(RequestContext c)
         {
             // The payload is expected to be a byte array already; any other non-null type fails
             // the cast with InvalidCastException.
@@ -44,7 +44,7 @@ namespace Asn1Codec
             }
         }
 
-        public void Close(RequestContext c)
+        public void SetResponseHeaders(RequestContext c)
         {
         }
 

@@ -168,7 +168,7 @@ namespace Asn1Codec
 		/// </summary>
 		/// <param name="context">request context</param>
 		/// <param name="item">item element</param>
-		public void WriteItem(RequestContext context, FeedElement item)
+		public void WriteEntry(RequestContext context, FeedElement item)
 		{
 			if (mHeaderWritten == false)
 			{
@@ -186,7 +186,7 @@ namespace Asn1Codec
 		/// Write the closing element for rss (/channel) into the response stream.
 		/// </summary>
 		/// <param name="context">request context</param>
-		public void EndChannel(RequestContext context)
+		public void CompleteWriting(RequestContext context)
 		{
 			if (mHeaderWritten == false)
 			{
@@ -264,7 +264,7 @@ namespace Asn1Codec
 		/// Find the operation whose information is printed out into the response.
 		/// </summary>
 		/// <param name="context">request context</param>
-		public void ResolveOperation(RequestContext context)
+		public void SetResponseHeaders(RequestContext context)
 		{
 			if (feedElement == null)
 				feedElement = context.GetCurrentItem();

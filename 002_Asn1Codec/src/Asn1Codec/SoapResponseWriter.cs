@@ -58,7 +58,7 @@ namespace Asn1Codec
 			buffer.Append("</soap:Body></soap:Envelope>") ;
 		}
 
-		public void RecordItem(RequestContext context, FeedElement record)
+		public void WriteEntry(RequestContext context, FeedElement record)
 		{
 			object item;
 
@@ -68,7 +68,7 @@ namespace Asn1Codec
 			items.Add(item as FeedElement);
 		}
 
-		public void WriteResponse(RequestContext context)
+		public void CompleteWriting(RequestContext context)
 		{
 			// wrap it into the envelope, the write is done at the end
 			WriteEnvelopeStart(context);
@@ -120,7 +120,7 @@ namespace Asn1Codec
 		}
 
 		// ==============================================================================
-		public void SetFault(RequestContext context, MIRORELException error)
+		public void WriteError(RequestContext context, MIRORELException error)
 		{
 			state.Error = error ;
 		}
@@ -225,7 +225,7 @@ namespace Asn1Codec
 
 		// ==============================================================================
 		// finds the operation the response is written for
-		public void ReadOperation(RequestContext context)
+		public void SetResponseHeaders(RequestContext context)
 		{
 			// get the request item
 			if (request == null)

@@ -16,7 +16,7 @@ namespace Asn1Codec
 			this.dbp.u = new JsonWriter4();
 		}
 
-		public void WriteSwaggerRoot(RequestContext context)
+		public void SetResponseHeaders(RequestContext context)
 		{
 			bool flag = context.FindItem("") != null;
 			if (flag)
@@ -82,7 +82,7 @@ namespace Asn1Codec
 			this.dbp.u.BeginObject();
 		}
 
-		public void WriteResource(RequestContext context, FeedElement node)
+		public void WriteEntry(RequestContext context, FeedElement node)
 		{
 			string type = node.Y("odata:type");
 			bool flag = StringUtil.rP("action", type);
@@ -108,7 +108,7 @@ namespace Asn1Codec
 			}
 		}
 
-		public void WritePathsAndDefinitions(RequestContext context)
+		public void CompleteWriting(RequestContext context)
 		{
 			this.dbp.J.EndObject();
 			this.dbp.V.WritePropertyValue("paths", this.dbp.J.ToString(), false);
@@ -150,7 +150,7 @@ namespace Asn1Codec
 			this.dbp.V.Reset();
 		}
 
-		public void ReportError(RequestContext context, MIRORELException error)
+		public void WriteError(RequestContext context, MIRORELException error)
 		{
 			object current = ContextHolder.J();
 			bool flag = current is WebContext;

@@ -18,7 +18,7 @@ namespace Asn1Codec {
 			this.holder.Formatter = (n as MIRORELFeedFormatter);
 		}
 
-		public void WriteItem(RequestContext ot, FeedElement @in) {
+		public void WriteEntry(RequestContext ot, FeedElement @in) {
 			object mirorelItem = new AttributeItem(@in);
 			(mirorelItem as AttributeItem).SetRawValues(false);
 
@@ -34,7 +34,7 @@ namespace Asn1Codec {
 			this.WriteBuffer(ot);
 		}
 
-		public void EndFeed(RequestContext c) {
+		public void CompleteWriting(RequestContext c) {
 			object l = this.holder.Formatter.FeedEnd();
 
 			if (!(l is string) ||
@@ -66,11 +66,11 @@ namespace Asn1Codec {
 			}
 		}
 
-		public void RaiseError(RequestContext carousel, MIRORELException pedigree) {
+		public void WriteError(RequestContext carousel, MIRORELException pedigree) {
 			throw pedigree;
 		}
 
-		public void StartFeed(RequestContext qq) {
+		public void SetResponseHeaders(RequestContext qq) {
 			object l = this.holder.Formatter.FeedStart(
 				(MIRORELItem) new AttributeItem(qq.PeekItem()), (string[]) null);
 

@@ -71,7 +71,7 @@ public class Save : MIRORELOperation, MIRORELCallback
 
             writer = new RssWriter();
             writer.responseStream = (OutputStream) myout;
-            writer.ResolveOperation(doc);
+            writer.SetResponseHeaders(doc);
 
             ((OperationContext) ctx).Call(ctx.GetInput("feed"), ctx.CreateItem(), this);
 
@@ -96,7 +96,7 @@ public class Save : MIRORELOperation, MIRORELCallback
         {
             if (writer != null)
             {
-                writer.EndChannel(doc);
+                writer.CompleteWriting(doc);
             }
             if (myout is OutputStream)
             {
@@ -120,7 +120,7 @@ public class Save : MIRORELOperation, MIRORELCallback
         if (sent == -1 || sent >= __sent)
         {
             object newItem = ((AttributeItem) item).GetNode();
-            writer.WriteItem(doc, (FeedElement) newItem);
+            writer.WriteEntry(doc, (FeedElement) newItem);
         }
     }
 
