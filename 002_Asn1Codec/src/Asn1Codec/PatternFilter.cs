@@ -7,7 +7,7 @@ namespace Asn1Codec
 	/*
 		Checks to see if a given element matches the wildcard pattern
 	 */
-    internal sealed class PatternFilter : N
+    internal sealed class PatternFilter : FilenameFilter
     {
         FtpSession.ScratchHolder myRule;
 

@@ -6,7 +6,7 @@ namespace Asn1Codec
 	/// <summary>
 	/// Accepts an entry only if it is a directory and its name matches the wildcard.
 	/// </summary>
-	internal sealed class WildcardFilter : N
+	internal sealed class WildcardFilter : FilenameFilter
 	{
 		FtpSession.ScratchHolder myRule;
 
