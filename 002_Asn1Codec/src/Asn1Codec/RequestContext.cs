@@ -118,6 +118,8 @@ namespace Asn1Codec
 				return new FileServiceRouter(this);
 			if (name == "language.service")
 				return new LanguageBridge(this);
+			if (name == "http.service")
+				return new HttpContextService();
 			if (name == "log.service")
 				return new ServiceLogger(this);
 			return null;
