@@ -137,7 +137,7 @@ namespace MelmeTro.Tests
     {
       var r = Melmetro.Run("fileRead", "-file", P("missing.txt"));
       Assert.Equal(1, r.code);
-      Assert.Contains("Error Code: ", r.error);
+      Assert.Contains("Error Code: file:read", r.error);
       Assert.Contains("Error Description: ", r.error);
     }
 
