@@ -141,15 +141,15 @@ namespace Asn1Codec {
 		public void SetResponseHeaders(RequestContext c){
 			if(state.handle == null)
 				state.handle = c.GetCurrentItem() as FeedElement;
-			if(c.output.V.E() > 0){
-				object keyword = (KeywordBase)(c.output.V.o());
+			if(c.output.Formats.GetCount() > 0){
+				object keyword = (KeywordBase)(c.output.Formats.GetFirst());
 				if((KeywordBase)keyword != null){
 					this.operation = ((KeywordBase)keyword).x();
 				}
 			}else{
 				object opName = state.handle.nt("_opname", false);
 				if((object)opName as string != null){
-					this.operation = (OperationInfo)c.output.G.J((string)opName);
+					this.operation = (OperationInfo)c.output.Operations.Get((string)opName);
 				}
 			}			
 		}

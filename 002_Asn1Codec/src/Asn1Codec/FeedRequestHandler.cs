@@ -44,7 +44,7 @@ namespace Asn1Codec {
 				System.Object opname = (System.Object) ((FeedElement)current).nt("_opname", false);
 				// The operation is looked up only when "_opname" holds a string, and its info
 				// attributes are written onto the item at the top of the context.
-				if (opname is System.String) this.operation = (OperationInfo) context.output.G.J((System.String)opname);
+				if (opname is System.String) this.operation = (OperationInfo) context.output.Operations.Get((System.String)opname);
 				if (this.operation != null) this.operation.WriteInfoAttributes((FeedElement) current);
 				if (this.writer != null) {
 					// The started flag is set only when a writer exists, so with no writer this

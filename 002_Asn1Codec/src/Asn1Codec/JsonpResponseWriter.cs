@@ -105,9 +105,9 @@ namespace Asn1Codec
 			{
 				this.dataSource = request.GetCurrentItem();
 			}
-			if (request.output.V.E() > 0)
+			if (request.output.Formats.GetCount() > 0)
 			{
-				var model = request.output.V.o() as EntityTypeModel;
+				var model = request.output.Formats.GetFirst() as EntityTypeModel;
 				if (model != null)
 				{
 					this.metadata = model.x();
@@ -118,7 +118,7 @@ namespace Asn1Codec
 				string operationName = (string)this.dataSource.nt("_opname", false);
 				if (operationName != null)
 				{
-					this.metadata = (OperationInfo)request.output.G.J(operationName);
+					this.metadata = (OperationInfo)request.output.Operations.Get(operationName);
 				}
 			}
 			this.LoadColumns();

@@ -31,8 +31,7 @@ namespace Asn1Codec
 
 		public DiagnosticLogger config = null;
 
-		private readonly string libdir;
-		private CatalogPath routes;
+		private readonly MirorelRequestHandler host;
 		private Hashtable items = new Hashtable();
 		private Hashtable objects = new Hashtable();
 		private Stack sources = new Stack();
@@ -40,12 +39,13 @@ namespace Asn1Codec
 		private Stack metas = new Stack();
 		private Stack operations = new Stack();
 
-		public RequestContext(string home, string libdir, DateBound callback, OutputStream input, OutputStream output)
+		public RequestContext(MirorelRequestHandler host, DateBound callback, OutputStream input, OutputStream output)
 		{
-			this.libdir = libdir;
+			this.host = host;
+			config = host.GetRequestSink();
 			inputBuffer = input;
 			source = output;
-			resultStack.Push(home);
+			resultStack.Push(host.GetConfigPath());
 
 			FeedElement inputItem = new FeedElement(InputItemName);
 			FeedElement metaItem = new FeedElement(MetaItemName);
@@ -62,14 +62,23 @@ namespace Asn1Codec
 		/// <summary>The assemblies of the library folder, where the operations and formatters are found.</summary>
 		public CatalogPath GetRouteTable()
 		{
-			if (routes == null)
-				routes = new AssemblyLoader(libdir, config);
-			return routes;
+			return host.GetRequestHandle();
 		}
 
 		public FeedElement FindItem(string name)
 		{
 			return name == null ? null : (FeedElement)items[name.ToLower()];
+		}
+
+		public FeedElement GetOrAddItem(string name)
+		{
+			FeedElement item = FindItem(name);
+			if (item == null)
+			{
+				item = new FeedElement(name);
+				items[name.ToLower()] = item;
+			}
+			return item;
 		}
 
 		public FeedElement CreateItem()
@@ -145,7 +154,7 @@ namespace Asn1Codec
 		/// <summary>Runs an operation found by its name (fileListDir).</summary>
 		public void RunOperation(string name, FeedElement input, DateBound callback, FeedElement output, FeedElement meta)
 		{
-			MIRORELOperation operation = MIRORELEngine.CreateOperation(name, libdir);
+			MIRORELOperation operation = MIRORELEngine.CreateOperation(name, host.GetServiceName());
 			if (operation == null)
 				throw new MIRORELException("mirorel:call", "Unknown operation: " + name);
 			ExecuteOperation(operation, input, callback, output, meta);
@@ -157,9 +166,8 @@ namespace Asn1Codec
 		/// </summary>
 		public void ExecuteOperation(MIRORELOperation operation, FeedElement input, DateBound callback, FeedElement output, FeedElement meta)
 		{
-			if (output == null)
-				output = new FeedElement();
-			PushSource(output);
+			if (output != null)
+				PushSource(output);
 			if (input != null)
 				PushInput(input);
 			if (meta != null)
@@ -171,7 +179,8 @@ namespace Asn1Codec
 			}
 			finally
 			{
-				PopSource();
+				if (output != null)
+					PopSource();
 				if (input != null)
 					PopResultItem();
 				if (meta != null)
@@ -212,12 +221,11 @@ namespace Asn1Codec
 		{
 			if (callback == null)
 				throw new MIRORELException("newCleanContext", "Callback can't be null.");
-			RequestContext copy = new RequestContext((string)resultStack.Peek(), libdir, callback, input, output);
+			RequestContext copy = new RequestContext(host, callback, input, output);
 			FeedElement meta = PeekItem();
 			copy.items[MetaItemName] = meta;
 			copy.PopItem();
 			copy.PushItem(meta);
-			copy.config = config;
 			foreach (DictionaryEntry entry in objects)
 				copy.objects[entry.Key] = entry.Value;
 			return copy;
@@ -227,7 +235,7 @@ namespace Asn1Codec
 		/// Reads the @ switches of the input item into the output settings; a switch the settings do
 		/// not know is taken off the input.
 		/// </summary>
-		public void ApplyInputDirectives()
+		public void ApplyFormatOptions()
 		{
 			FeedElement input = FindItem(InputItemName);
 			FeedElement meta = PeekItem();
@@ -254,6 +262,17 @@ namespace Asn1Codec
 					output.o = "rss";
 				else if (name == "@atom")
 					output.o = "atom";
+				else if (name == "@jsonp" || name == "@callback")
+				{
+					output.o = "jsonp";
+					if (String.IsNullOrEmpty(value))
+						value = input.GetValue("callback");
+					if (String.IsNullOrEmpty(value))
+						value = input.GetValue("jsonp");
+					if (String.IsNullOrEmpty(value))
+						value = "jsonpResponse";
+					output.c = value;
+				}
 				else if (name == "@csv")
 					output.o = "csv";
 				else if (name == "@tsv")

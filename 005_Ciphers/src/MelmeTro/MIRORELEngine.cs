@@ -27,10 +27,19 @@ namespace MelmeTro
     /// <summary>Operation types by name (fileListDir), built once from this assembly and the ones in libdir.</summary>
     private static Hashtable operations;
 
+    /// <summary>The home folder of the last engine made: the application's root outside a web request.</summary>
+    private static string appRoot;
+
     public MIRORELEngine(string home, string libdir)
     {
       this.home = home;
       this.libdir = libdir;
+      appRoot = home;
+    }
+
+    public static string GetAppRoot()
+    {
+      return appRoot;
     }
 
     public void SetPlatformEncodedScripts(bool value) { platformScripts = value; }
@@ -43,7 +52,12 @@ namespace MelmeTro
 
     public void SetHttpParams(HttpClientSettings settings) { http = settings; }
 
-    public void SetInput(Hashtable inputs) { input = inputs; }
+    /// <summary>Takes the inputs and sets up the request context they go into.</summary>
+    public void SetInput(Hashtable inputs)
+    {
+      input = inputs;
+      SetUp();
+    }
 
     /// <summary>
     /// Calls an operation by its name: the help flag (@infocon) prints its info, otherwise it runs
@@ -71,7 +85,10 @@ namespace MelmeTro
       }
     }
 
-    /// <summary>Runs the operation through the runtime's request context (MIRORELEngine.Run.cs).</summary>
+    /// <summary>Creates the runtime's request context for the inputs (MIRORELEngine.Run.cs).</summary>
+    partial void SetUp();
+
+    /// <summary>Runs the operation in the request context (MIRORELEngine.Run.cs).</summary>
     partial void Run(MIRORELOperation operation, ref bool ran);
 
     public void Compile(string file, string encoding, string lang)
