@@ -1,0 +1,6 @@
+namespace Asn1Codec
+{
+    internal sealed partial class Crc32Algorithm : Checksum
+    {
+    }
+}
