@@ -4,14 +4,14 @@ using System.Text.RegularExpressions;
 namespace kwo170n
 {
     /// <summary>
-    /// Reads Inner through a 64 KiB buffer. The BaseStream set by the base constructor is a
+    /// Reads Inner through a 64 KiB buffer. The F stream set by the base constructor is a
     /// separate, empty MemoryStream.
     /// </summary>
-    internal sealed class BufferedStreamWrapper : StreamWrapper
+    internal sealed class BufferedStreamWrapper : RdX
     {
         private byte[] buffer;
 
-        public BufferedStreamWrapper(StreamWrapper inner)
+        public BufferedStreamWrapper(RdX inner)
         {
             Inner = null;
             buffer = new byte[65536];
@@ -27,24 +27,24 @@ namespace kwo170n
         {
             if (BufferPosition >= BufferLength)
             {
-                BufferLength = Inner.Read(buffer);
+                BufferLength = Inner.jR(buffer);
                 BufferPosition = 0;
             }
             bool result = BufferPosition < BufferLength;
             return result;
         }
 
-        public override int Available()
+        public override int bh()
         {
-            int result = Inner.Available();
+            int result = Inner.bh();
             return result;
         }
 
-        public override int ReadByte()
+        public override int bM()
         {
             if (BufferPosition >= BufferLength)
             {
-                BufferLength = Inner.Read(buffer);
+                BufferLength = Inner.jR(buffer);
                 BufferPosition = 0;
             }
             // At end, BufferLength holds Inner's end value (-1 for the base wrapper), and that
@@ -53,9 +53,9 @@ namespace kwo170n
             return result;
         }
 
-        public override int Read(byte[] target)
+        public override int jR(byte[] target)
         {
-            int result = Read(target, 0, target.Length);
+            int result = cY(target, 0, target.Length);
             return result;
         }
 
@@ -63,14 +63,14 @@ namespace kwo170n
         /// Keeps refilling until count bytes are copied. At end it returns the partial total, and
         /// -1 only when nothing was copied.
         /// </summary>
-        public override int Read(byte[] target, int offset, int count)
+        public override int cY(byte[] target, int offset, int count)
         {
             int total = 0;
             while (total < count)
             {
                 if (BufferPosition >= BufferLength)
                 {
-                    BufferLength = Inner.Read(buffer);
+                    BufferLength = Inner.jR(buffer);
                     BufferPosition = 0;
                 }
                 if (BufferLength <= 0)
@@ -87,9 +87,9 @@ namespace kwo170n
             return total;
         }
 
-        public override void Flush()
+        public override void bV()
         {
-            Inner.Flush();
+            Inner.bV();
         }
 
         internal static Match RunMatch<T0, T1>(T1 regex, T0 input, char tag, int seed) where T0 : class where T1 : System.Text.RegularExpressions.Regex

@@ -15,7 +15,7 @@ namespace kwo170n
 				throw nXj.f("COT", nXj.S("The parameter is not a valid value."));
 			}
 			double num = nvi.b.g(c[0], 0.0);
-			object result = FSw.q(num, 595, 'Ƚ') / FFH.F(num, 'į', 345);
+			object result = FSw.q(num, 595, 'Ƚ') / FFH.F(num, 'į', 'ř');
 			return result;
 		}
 	}

@@ -9,9 +9,9 @@ namespace kwo170n
     /// Wraps a Stream. The parameterless, string and byte-array constructors start from an empty
     /// MemoryStream.
     /// </summary>
-    internal class StreamWrapper
+    internal class RdX
     {
-        protected internal Stream BaseStream;
+        protected internal Stream F;
 
         internal SymmetricAlgorithm Cipher;
 
@@ -25,7 +25,7 @@ namespace kwo170n
 
         internal bool Encrypting;
 
-        internal StreamWrapper Inner;
+        internal RdX Inner;
 
         internal int BufferLength;
 
@@ -34,8 +34,6 @@ namespace kwo170n
         internal int Count;
 
         internal int Offset;
-
-        internal FSg Codec;
 
         internal char[] InputChars;
 
@@ -69,7 +67,7 @@ namespace kwo170n
 
         internal byte[] Salt;
 
-        internal StreamWrapper Source;
+        internal RdX Source;
 
         internal byte[] Iv;
 
@@ -89,145 +87,145 @@ namespace kwo170n
 
         internal byte[] Data;
 
-        internal StreamWrapper Target;
+        internal RdX Target;
 
         internal bool Initialized;
 
         internal int Remaining;
 
-        internal StreamWrapper(Stream stream)
+        internal RdX(Stream stream)
         {
-            BaseStream = stream;
+            F = stream;
         }
 
-        internal StreamWrapper() : this(new MemoryStream())
+        internal RdX() : this(new MemoryStream())
         {
         }
 
-        internal StreamWrapper(string text) : this(new MemoryStream())
+        internal RdX(string text) : this(new MemoryStream())
         {
-            this.Write(text);
+            this.jY(text);
         }
 
-        internal StreamWrapper(byte[] bytes) : this(new MemoryStream())
+        internal RdX(byte[] bytes) : this(new MemoryStream())
         {
-            this.Write(bytes);
+            this.jY(bytes);
         }
 
         /// <summary>
         /// Both conversions map null to null. A Stream converts to a new wrapper each time and
         /// converts back to the same underlying stream.
         /// </summary>
-        public static implicit operator Stream(StreamWrapper wrapper)
+        public static implicit operator Stream(RdX wrapper)
         {
-            IDisposable result = ((wrapper != null) ? ((IDisposable)wrapper.BaseStream) : null);
+            IDisposable result = ((wrapper != null) ? ((IDisposable)wrapper.F) : null);
             return (Stream)result;
         }
 
-        public static implicit operator StreamWrapper(Stream stream)
+        public static implicit operator RdX(Stream stream)
         {
-            object result = ((stream == null) ? null : new StreamWrapper(stream));
-            return (StreamWrapper)result;
+            object result = ((stream == null) ? null : new RdX(stream));
+            return (RdX)result;
         }
 
         public virtual bool AtEnd()
         {
-            bool result = BaseStream.Position == BaseStream.Length;
+            bool result = F.Position == F.Length;
             return result;
         }
 
-        public virtual int Available()
+        public virtual int bh()
         {
             // The mask clears the sign bit, so the result is never negative. A remainder past int
             // range wraps: 0x80000005 gives 5.
-            int result = (int)(BaseStream.Length - BaseStream.Position & 2147483647L);
+            int result = (int)(F.Length - F.Position & 2147483647L);
             return result;
         }
 
-        public virtual long Skip(long count)
+        public virtual long jI(long count)
         {
-            long result = BaseStream.Seek(count, SeekOrigin.Current);
+            long result = F.Seek(count, SeekOrigin.Current);
             return result;
         }
 
-        public virtual int ReadByte()
+        public virtual int bM()
         {
-            int result = BaseStream.ReadByte();
+            int result = F.ReadByte();
             return result;
         }
 
-        public virtual int Read(byte[] buffer)
+        public virtual int jR(byte[] buffer)
         {
-            int result = Read(buffer, 0, buffer.Length);
+            int result = cY(buffer, 0, buffer.Length);
             return result;
         }
 
-        public virtual int Read(byte[] buffer, int offset, int count)
+        public virtual int cY(byte[] buffer, int offset, int count)
         {
-            int num = BaseStream.Read(buffer, offset, count);
-            // End of stream is reported as -1, not 0; BufferedStreamWrapper relies on this.
+            int num = F.Read(buffer, offset, count);
+            // End of stream is reported as -1, not 0; BufferedRdX relies on this.
             int result = ((num == 0) ? -1 : num);
             return result;
         }
 
-        public virtual void Write(string text)
+        public virtual void jY(string text)
         {
             // Encoding.Default is the system ANSI code page, so characters outside it do not
             // survive.
-            this.Write(Encoding.Default.GetBytes(text));
+            this.jY(Encoding.Default.GetBytes(text));
         }
 
         /// <summary>
         /// Only the low eight bits are written, so 0x1FF writes 0xFF. The long and char overloads
         /// do the same.
         /// </summary>
-        public virtual void Write(int value)
+        public virtual void jY(int value)
         {
-            BaseStream.WriteByte((byte)value);
+            F.WriteByte((byte)value);
         }
 
-        public virtual void Write(long value)
+        public virtual void jY(long value)
         {
-            BaseStream.WriteByte((byte)value);
+            F.WriteByte((byte)value);
         }
 
-        public virtual void Write(char value)
+        public virtual void jY(char value)
         {
-            BaseStream.WriteByte((byte)value);
+            F.WriteByte((byte)value);
         }
 
-        public virtual void Write(byte[] buffer, int offset, int count)
+        public virtual void ck(byte[] buffer, int offset, int count)
         {
-            BaseStream.Write(buffer, offset, count);
+            F.Write(buffer, offset, count);
         }
 
-        public virtual void Write(byte[] buffer)
+        public virtual void jY(byte[] buffer)
         {
-            Write(buffer, 0, buffer.Length);
+            ck(buffer, 0, buffer.Length);
         }
 
         public virtual byte[] ToArray()
         {
             // Null for any other stream type. MemoryStream.ToArray copies the whole content
             // regardless of Position.
-            object result = (BaseStream is MemoryStream) ? ((MemoryStream)BaseStream).ToArray() : null;
+            object result = (F is MemoryStream) ? ((MemoryStream)F).ToArray() : null;
             return (byte[])result;
         }
 
-        public virtual void Flush()
+        public virtual void bV()
         {
-            if (BaseStream != null)
+            if (F != null)
             {
-                BaseStream.Flush();
+                F.Flush();
             }
         }
 
         /// <summary>
-        /// Unlike Flush, this expects BaseStream to be non-null.
+        /// Unlike bV, this expects F to be non-null.
         /// </summary>
-        public virtual void Close()
+        public virtual void bF()
         {
-            BaseStream.Close();
+            F.Close();
         }
 
         internal sealed class Entry

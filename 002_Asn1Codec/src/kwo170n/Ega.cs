@@ -1,0 +1,10 @@
+namespace kwo170n
+{
+	internal static class Ega
+	{
+		internal static string K<T0, T1>(T0 first, T1 second, int key, int check)
+		{
+			return string.Concat(first, second);
+		}
+	}
+}

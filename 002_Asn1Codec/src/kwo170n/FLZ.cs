@@ -1,0 +1,10 @@
+namespace kwo170n
+{
+	internal static class FLZ
+	{
+		internal static string B<T0, T1>(T0 first, T1 second, int key, int check)
+		{
+			return string.Concat((string)(object)first, (string)(object)second);
+		}
+	}
+}

@@ -1,0 +1,10 @@
+namespace kwo170n
+{
+	internal static class RTp
+	{
+		internal static double A(double y, double x, int key, int check)
+		{
+			return System.Math.Atan2(y, x);
+		}
+	}
+}

@@ -1,0 +1,15 @@
+namespace kwo170n
+{
+	internal static class ndw
+	{
+		internal static double j(double value, int key, int check)
+		{
+			return System.Math.Asin(value);
+		}
+
+		internal static double j(float value, int key, int check)
+		{
+			return System.Math.Acos(value);
+		}
+	}
+}
