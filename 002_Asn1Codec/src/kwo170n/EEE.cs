@@ -18,7 +18,7 @@ namespace kwo170n {
                 Enn.D("TAN", args[0]);
             }
 
-            return "" + nMM.i(dArray[0], 763, 659);
+            return "" + System.Math.Tan(dArray[0]);
         }
 
         public string Iq() {

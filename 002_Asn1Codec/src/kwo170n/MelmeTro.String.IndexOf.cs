@@ -39,7 +39,7 @@ namespace kwo170n
 			// The start index is clamped between 0 and the value length minus one, so for "abc" a
 			// start of 9 becomes 2.
 			startIndex = FFC.j(startIndex, aR.h<string>(value, '\u0358', '\u033D') - 1, 418, 464);
-			startIndex = FFC.j(startIndex, 0, 609, 530);
+			startIndex = System.Math.Max(startIndex, 0);
 
 			// Not finding the substring gives "-1".
 			return Epn.KZ(value.IndexOf(parameters[0], startIndex));

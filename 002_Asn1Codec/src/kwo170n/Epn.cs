@@ -1,0 +1,98 @@
+using System;
+using System.IO;
+
+namespace kwo170n
+{
+	/// <summary>
+	/// String helpers: empty tests, comparisons, paths, joins and lenient number and flag parsing.
+	/// </summary>
+	internal static class Epn
+	{
+		/// <summary>
+		/// The short name of the object's class, as used for error codes.
+		/// </summary>
+		public static string FA(object o)
+		{
+			return o.GetType().Name;
+		}
+
+		public static bool jd(string text)
+		{
+			return string.IsNullOrEmpty(text);
+		}
+
+		public static bool Fb(string left, string right)
+		{
+			return string.Equals(left, right);
+		}
+
+		public static bool Fg(string left, string right)
+		{
+			return string.Equals(left, right, StringComparison.OrdinalIgnoreCase);
+		}
+
+		public static string T(string directory, string name)
+		{
+			return Path.Combine(directory, name);
+		}
+
+		public static bool Kj(string path)
+		{
+			return File.Exists(path);
+		}
+
+		public static string KZ(int value)
+		{
+			return value.ToString();
+		}
+
+		public static int Kn(string text)
+		{
+			return int.Parse(text);
+		}
+
+		public static string RK(string separator, string[] values)
+		{
+			return string.Join(separator, values);
+		}
+
+		public static string FK(Exception e)
+		{
+			return e.Message;
+		}
+
+		/// <summary>
+		/// A null or unparsable value gives the default.
+		/// </summary>
+		public static int FK(object value, int defaultValue)
+		{
+			int result;
+			if (value == null || !int.TryParse(value.ToString().Trim(), out result))
+			{
+				return defaultValue;
+			}
+			return result;
+		}
+
+		/// <summary>
+		/// "true"/"false" in any case, or "1"/"0"; anything else gives the default.
+		/// </summary>
+		public static bool FV(object value, bool defaultValue)
+		{
+			if (value == null)
+			{
+				return defaultValue;
+			}
+			string text = value.ToString().Trim();
+			if (string.Equals(text, "true", StringComparison.OrdinalIgnoreCase) || text == "1")
+			{
+				return true;
+			}
+			if (string.Equals(text, "false", StringComparison.OrdinalIgnoreCase) || text == "0")
+			{
+				return false;
+			}
+			return defaultValue;
+		}
+	}
+}

@@ -1,0 +1,10 @@
+namespace kwo170n
+{
+	internal static class FFC
+	{
+		internal static int j(int left, int right, int key, int check)
+		{
+			return System.Math.Min(left, right);
+		}
+	}
+}

@@ -1,0 +1,10 @@
+namespace kwo170n
+{
+	/// <summary>
+	/// Looks up the translation of a message for a language.
+	/// </summary>
+	public interface nFE
+	{
+		string GetLocalizedString(string language, string text);
+	}
+}
