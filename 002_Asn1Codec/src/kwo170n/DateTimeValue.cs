@@ -8,7 +8,7 @@ namespace kwo170n
     /// Wraps one DateTime. The Add methods change this instance in place and return it for
     /// chaining, so every holder of a shared instance sees the change.
     /// </summary>
-    internal sealed class DateTimeValue
+    public sealed class EHa
     {
         private DateTime value;
 
@@ -106,7 +106,7 @@ namespace kwo170n
 
         public static string FormatNow(string format)
         {
-            IConvertible result = new DateTimeValue().ToString(format);
+            IConvertible result = new EHa().ToString(format);
             return result as string;
         }
 
@@ -229,17 +229,17 @@ namespace kwo170n
             return hours;
         }
 
-        public static DateTimeValue Create()
+        public static EHa Create()
         {
-            DateTimeValue result = new DateTimeValue();
+            EHa result = new EHa();
             return result;
         }
 
-        public DateTimeValue() : this(DateTime.Now)
+        public EHa() : this(DateTime.Now)
         {
         }
 
-        public DateTimeValue(DateTime date)
+        public EHa(DateTime date)
         {
             value = date;
         }
@@ -248,14 +248,14 @@ namespace kwo170n
         /// Goes through Parse, so the daylight-saving shift applies and unknown formats throw RjR
         /// 202.
         /// </summary>
-        public DateTimeValue(string text) : this(Parse(text))
+        public EHa(string text) : this(Parse(text))
         {
         }
 
         /// <summary>
         /// Milliseconds since the Unix epoch in UTC, stored as local time.
         /// </summary>
-        public DateTimeValue(long milliseconds)
+        public EHa(long milliseconds)
         {
             DateTime epoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
             epoch = epoch.AddMilliseconds(milliseconds);
@@ -401,66 +401,164 @@ namespace kwo170n
             return month;
         }
 
-        public DateTimeValue AddDays(int days)
+        public EHa AddDays(int days)
         {
             value = value.AddDays((double)days);
             object result = this;
-            return result as DateTimeValue;
+            return result as EHa;
         }
 
-        public DateTimeValue AddHours(int hours)
+        public EHa AddHours(int hours)
         {
             value = value.AddHours((double)hours);
             object result = this;
-            return result as DateTimeValue;
+            return result as EHa;
         }
 
-        public DateTimeValue AddMilliseconds(long milliseconds)
+        public EHa AddMilliseconds(long milliseconds)
         {
             value = value.AddMilliseconds((double)milliseconds);
             object result = this;
-            return result as DateTimeValue;
+            return result as EHa;
         }
 
-        public DateTimeValue AddMinutes(int minutes)
+        public EHa AddMinutes(int minutes)
         {
             value = value.AddMinutes((double)minutes);
             object result = this;
-            return result as DateTimeValue;
+            return result as EHa;
         }
 
         /// <summary>
         /// The day is clamped to the target month's length, so January 31 plus one month lands on
         /// the last day of February.
         /// </summary>
-        public DateTimeValue AddMonths(int months)
+        public EHa AddMonths(int months)
         {
             value = value.AddMonths(months);
             object result = this;
-            return result as DateTimeValue;
+            return result as EHa;
         }
 
-        public DateTimeValue AddSeconds(int seconds)
+        public EHa AddSeconds(int seconds)
         {
             value = value.AddSeconds((double)seconds);
             object result = this;
-            return result as DateTimeValue;
+            return result as EHa;
         }
 
-        public DateTimeValue AddYears(int years)
+        public EHa AddYears(int years)
         {
             value = value.AddYears(years);
             object result = this;
-            return result as DateTimeValue;
+            return result as EHa;
         }
 
         /// <summary>
         /// Compares raw ticks regardless of Kind. other must not be null.
         /// </summary>
-        public int CompareTo(DateTimeValue other)
+        public int CompareTo(EHa other)
         {
             int result = GetDateTime().CompareTo(other.GetDateTime());
             return result;
+        }
+
+        public EHa(int year, int month, int day, int hour, int minute, int second) : this(new DateTime(year, month, day, hour, minute, second))
+        {
+        }
+
+        public EHa(int year, int month, int day, int hour, int minute, int second, int millisecond) : this(new DateTime(year, month, day, hour, minute, second, millisecond))
+        {
+        }
+
+        public static EHa y()
+        {
+            return Create();
+        }
+
+        public static EHa f(string text)
+        {
+            return new EHa(text);
+        }
+
+        public static EHa u(string text, string format)
+        {
+            return new EHa(Parse(text, new string[] { format }, true));
+        }
+
+        public DateTime yI()
+        {
+            return GetDateTime();
+        }
+
+        public int ys()
+        {
+            return GetYear();
+        }
+
+        public int yP()
+        {
+            return GetMonth();
+        }
+
+        public int yn()
+        {
+            return GetDay();
+        }
+
+        public int yW()
+        {
+            return value.DayOfYear;
+        }
+
+        public DayOfWeek yU()
+        {
+            return value.DayOfWeek;
+        }
+
+        public int yj()
+        {
+            return GetHour();
+        }
+
+        public int yo()
+        {
+            return GetMinute();
+        }
+
+        public int yR()
+        {
+            return GetSecond();
+        }
+
+        public int yL()
+        {
+            return value.Millisecond;
+        }
+
+        public string lv(string format)
+        {
+            return ToString(format);
+        }
+
+        public EHa u(int days)
+        {
+            return AddDays(days);
+        }
+
+        public EHa a(int months)
+        {
+            return AddMonths(months);
+        }
+
+        public EHa lK(int years)
+        {
+            return AddYears(years);
+        }
+
+        public int lE(EHa other)
+        {
+            return CompareTo(other);
         }
     }
 }

@@ -1,5 +1,5 @@
 using System.Runtime.InteropServices;
-using EdY;
+using static kwo170n.EdY;
 
 namespace kwo170n
 {

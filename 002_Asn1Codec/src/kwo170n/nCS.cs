@@ -1,4 +1,3 @@
-using rsbsvc;
 
 namespace kwo170n
 {

@@ -1,4 +1,3 @@
-using rsbsvc;
 using System;
 
 namespace kwo170n
