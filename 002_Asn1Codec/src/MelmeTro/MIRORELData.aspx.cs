@@ -11,7 +11,7 @@ namespace MelmeTro {
   /// <summary>
   /// Web Forms page that runs the requested script in OnInit and never renders its own markup.
   /// </summary>
-  public class MIRORELData : System.Web.UI.Page, System.Web.SessionState.IRequiresSessionState, System.Web.SessionState.IReadOnlySessionState {
+  public partial class MIRORELData : System.Web.UI.Page, System.Web.SessionState.IRequiresSessionState, System.Web.SessionState.IReadOnlySessionState {
     MIRORELEngine eng = null;
     Asn1Codec.ObjectHashtable param = new Asn1Codec.ObjectHashtable();
 

@@ -10,7 +10,7 @@ namespace MelmeTro {
   /// Handler entry point: runs one request through a fresh MIRORELEngine, with a CORS check first, then
   /// a script file, a compiled page or a procedure alias, else 404.
   /// </summary>
-  public class MIRORELDataCollection : IHttpHandler, System.Web.SessionState.IRequiresSessionState, System.Web.SessionState.IReadOnlySessionState {
+  public partial class MIRORELDataCollection : IHttpHandler, System.Web.SessionState.IRequiresSessionState, System.Web.SessionState.IReadOnlySessionState {
     MIRORELEngine eng = null;
     Asn1Codec.ObjectHashtable param = new Asn1Codec.ObjectHashtable();
 

@@ -6,7 +6,7 @@ namespace MelmeTro
     /// Access-denied page. It writes a fixed Bootstrap-style danger panel with a 401 title and a
     /// Japanese message, and it sets no status code of its own.
     /// </summary>
-    internal sealed class unauth_rst : KeywordBase, IMirorelPage
+    internal sealed partial class unauth_rst : KeywordBase, IMirorelPage
     {
         public unauth_rst() : base((string)null, (string)null, (string)null, "*") {
         }

@@ -3,7 +3,7 @@ namespace WelviVel
 using System;
 using System.Text;
 
-internal sealed class SettingEntry
+internal sealed partial class SettingEntry
 {
     private String _name;
     private String _value;

@@ -10,7 +10,7 @@ namespace dbops {
 	/// This class is used to wrap the SQLite data sources.
 	/// </summary>
 	///<inheritdoc/>
-	public class SQLiteDataAccess: RealDbDataAccess
+	public partial class SQLiteDataAccess: RealDbDataAccess
 	{
 		private const string System_Data_SQLite = "System.Data.SQLite";
 

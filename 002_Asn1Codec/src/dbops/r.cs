@@ -6,7 +6,7 @@ namespace dbops
    using MelmeTro;
    using Asn1Codec;
 
-   public class RealDbModifier : SqlModifier
+   public partial class RealDbModifier : SqlModifier
    {
       private bool supportMultipleCatalogs;
       private execmodel.Debug.AssertState schemaSupport;

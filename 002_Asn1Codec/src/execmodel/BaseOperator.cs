@@ -4,7 +4,7 @@ using System;
 
 namespace execmodel
 {
-    public abstract class BaseOperator : Value, IOperator, IProjectedSqlCollection
+    public abstract partial class BaseOperator : Value, IOperator, IProjectedSqlCollection
     {
         /// <summary>
         /// Two operators match only when both have child lists or both have none, with the same

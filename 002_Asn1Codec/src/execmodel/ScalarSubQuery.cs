@@ -5,7 +5,7 @@ namespace execmodel {
     /// Runs a subquery that must produce a single value; the base constructor gets true as its last
     /// argument.
     /// </summary>
-    public class ScalarSubQuery : SubQueryExecutor {
+    public partial class ScalarSubQuery : SubQueryExecutor {
 
         internal ScalarSubQuery(SqlSubQueryExpression wrappedSql, string levelMappingAlias, IOperator parent, IDataAccessExt queryExecutor, IDataConnection connection)
             : base(wrappedSql, levelMappingAlias, parent, queryExecutor, connection, true) {

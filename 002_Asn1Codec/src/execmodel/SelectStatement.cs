@@ -12,7 +12,7 @@ namespace execmodel
     /**
      * Compiles a SELECT statement into the tree of executors.
      */
-    public class SelectStatement : Statement<IDataConnection>
+    public partial class SelectStatement : Statement<IDataConnection>
     {
         /**
          * Paths of the source columns collected for this statement.

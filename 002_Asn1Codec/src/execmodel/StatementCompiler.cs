@@ -6,7 +6,7 @@
   /// <summary>
   /// Compiles a statement tree into one CompilationResult shared by every visited node.
   /// </summary>
-  public class StatementCompiler : StatementVisitor<ICompilationResult, IDataConnection>
+  public partial class StatementCompiler : StatementVisitor<ICompilationResult, IDataConnection>
   {
    private Asn1Codec.ColumnOptions.CompilationHolder holder = new Asn1Codec.ColumnOptions.CompilationHolder();
 

@@ -5,7 +5,7 @@ namespace EvdeFen.Functions
 	/// <summary>
 	/// Holds a list of all valid <see cref="EvdeFen.Sql.IFunction"/>'s defined by <see cref="EvdeFen.Functions"/>.
 	/// </summary>
-	public class DbFunctions
+	public partial class DbFunctions
 	{
 		/// <summary>
 		/// Built on the first call to GetFunctions and shared by every later caller.

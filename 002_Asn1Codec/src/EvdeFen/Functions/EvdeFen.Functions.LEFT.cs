@@ -8,7 +8,7 @@ using MelmeTro;
 
 namespace EvdeFen.Functions
 {
-    public class LEFT : DbFunction
+    public partial class LEFT : DbFunction
     {
         /// <summary>
         /// Takes exactly two parameters: the string and a character count.

@@ -9,7 +9,7 @@ using MelmeTro.help.odata;
 namespace EvdeFen.Functions
 {
 	/// \internal
-	public class JSON_AVG : DbFunction
+	public partial class JSON_AVG : DbFunction
 	{
 		/// \internal
 		public JSON_AVG() : base("JSON_AVG", 8, 1, 2)

@@ -2,7 +2,7 @@ using System;
 
 namespace EvdeFen.Functions
 {
-	public class RIGHT : DbFunction
+	public partial class RIGHT : DbFunction
 	{
 		public RIGHT() : base("RIGHT", 16, 2, 2) { }
 

@@ -3,7 +3,7 @@ using Asn1Codec;
 
 namespace EvdeFen.Functions
 {
-	public class SECOND : DbFunction
+	public partial class SECOND : DbFunction
 	{
 		public SECOND() : base("SECOND", 12, 1, 1) { }
 

@@ -4,7 +4,7 @@ using EvdeFen.Sql;
 
 namespace EvdeFen.Functions
 {
-	public class SIGN : DbFunction
+	public partial class SIGN : DbFunction
 	{
 		public SIGN() : base("SIGN", 11, 1, 1) { }
 

@@ -13,7 +13,7 @@ namespace EvdeFen.Functions
 	/// SELECT * FROM Customers WHERE  Birthday = STRTODATE('01.08.2017', 'MM.dd.yyyy')
 	/// </code>
 	/// </summary>
-	public class STRTODATE : DbFunction
+	public partial class STRTODATE : DbFunction
 	{
 		/// <summary>
 		/// Constructor for the class <b>STRTODATE</b>.

@@ -16,7 +16,7 @@ namespace EvdeFen.Functions
 	/// SELECT * FROM Customers WHERE Name = TIMEFROMPARTS(7, 2, 2, 0, 7)
 	/// </code>
 	/// </summary>
-	public class TIMEFROMPARTS : DbFunction
+	public partial class TIMEFROMPARTS : DbFunction
 	{
 		/// <summary>
 		/// Constructor for the class <b>TIMEFROMPARTS</b>.

@@ -9,7 +9,7 @@ namespace EvdeFen.Functions
 	/// SELECT * FROM Customers WHERE NumberOfItems = TOSTRING(56.29)
 	/// </code>
 	/// </summary>
-	public class TOSTRING : DbFunction
+	public partial class TOSTRING : DbFunction
 	{
 		/// <summary>
 		/// Constructor for the class <b>TOSTRING</b>.

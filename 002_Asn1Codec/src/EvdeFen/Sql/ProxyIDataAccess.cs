@@ -7,7 +7,7 @@ namespace EvdeFen.Sql
 	/// Base for a layer in a chain of data-access objects: every call is passed on to the next
 	/// layer, and with no next layer the call does nothing or returns a neutral default.
 	/// </summary>
-	public abstract class ProxyIDataAccess : IDataAccess, IDataNode
+	public abstract partial class ProxyIDataAccess : IDataAccess, IDataNode
 	{
 
 		internal global::Asn1Codec.ApiServerConnectionBase Session;

@@ -10,7 +10,7 @@ using Asn1Codec;
 
 namespace MelmeTro.ApiOps
 {
-public class Delete : ConnectionBase3, MIRORELOperation
+public partial class Delete : ConnectionBase3, MIRORELOperation
 {
 	public string Info()
 	{

@@ -4,7 +4,7 @@ using Asn1Codec;
 
 namespace MelmeTro.ApiOps
 {
-public class GetProviderTableColumns : ConnectionBase3, MIRORELOperation
+public partial class GetProviderTableColumns : ConnectionBase3, MIRORELOperation
 {
 	public string Info()
 	{

@@ -8,7 +8,7 @@ using Asn1Codec;
 
 namespace MelmeTro.ApiOps
 {
-public class Select : ConnectionBase3, MIRORELOperation
+public partial class Select : ConnectionBase3, MIRORELOperation
 {
 	private const string PROVIDER_SQL = "System.Data.SqlClient";
 

@@ -8,7 +8,7 @@ using Asn1Codec;
 
 namespace MelmeTro.ApiOps
 {
-public class Update : ConnectionBase3, MIRORELOperation
+public partial class Update : ConnectionBase3, MIRORELOperation
 {
 	public string Info()
 	{

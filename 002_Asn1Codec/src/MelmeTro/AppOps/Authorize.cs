@@ -8,7 +8,7 @@ namespace MelmeTro.AppOps
   /// <summary>
   /// Application operation for Autorization.
   /// </summary>
-  public class Authorize : MIRORELOperation
+  public partial class Authorize : MIRORELOperation
   {
     /// <summary>
     /// Execute the request.

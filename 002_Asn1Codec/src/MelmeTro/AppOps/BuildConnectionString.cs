@@ -7,7 +7,7 @@ namespace MelmeTro.AppOps
   /// Applicatition operation to build connection string from an item.
   /// In the itemn, driver name and driver properties are mandatory and others are optional.
   /// </summary>
-  public class BuildConnectionString : MIRORELOperation
+  public partial class BuildConnectionString : MIRORELOperation
   {
     /// <summary>
     /// Service information.

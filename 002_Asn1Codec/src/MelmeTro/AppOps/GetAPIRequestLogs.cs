@@ -12,7 +12,7 @@ using ODataParser = EvdeFen.OData.ODataParser;
 
 namespace MelmeTro.AppOps
 {
-    public class GetAPIRequestLogs 
+    public partial class GetAPIRequestLogs 
         : OracleSchemaBuilder, 
             MIRORELOperation
     {

@@ -12,7 +12,7 @@ namespace MelmeTro.AppOps
 	/// Reads a list of user names from a file and inserts each as an account in the user database,
 	/// counting successes and failures.
 	/// </summary>
-	public class ImportUsers : MelmeTro.MIRORELOperation
+	public partial class ImportUsers : MelmeTro.MIRORELOperation
 
 	{
 		public void Exec(MelmeTro.MIRORELContext context)

@@ -5,7 +5,7 @@ using Asn1Codec;
 
 namespace MelmeTro.AppOps
 {
-  public class Notify
+  public partial class Notify
   : MIRORELOperation
   {
     public string Info() {

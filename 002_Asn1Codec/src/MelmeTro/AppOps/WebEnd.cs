@@ -12,7 +12,7 @@ namespace MelmeTro.AppOps
 	/// This operation runs when the web application shuts down. It only invokes the matching end
 	/// feed.
 	/// </summary>
-	public class WebEnd : OperationHelper, MIRORELOperation
+	public partial class WebEnd : OperationHelper, MIRORELOperation
 	{
 		public string Info()
 		{

@@ -111,7 +111,7 @@ BuildConnectionInputsFull("db", "", true, true, true) +
 	}
 
 
-	public class EndTransaction: DatabaseTypeMapper, MIRORELOperation {
+	public partial class EndTransaction: DatabaseTypeMapper, MIRORELOperation {
 
 		public string Info() {
 

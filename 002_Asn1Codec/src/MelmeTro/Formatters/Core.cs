@@ -42,7 +42,7 @@ namespace MelmeTro.Formatters {
     #endregion
 
     #region Base Classes (SingleValueFormatter)
-    public abstract class SingleValueFormatter {
+    public abstract partial class SingleValueFormatter {
         /// <summary>
         /// Checks the formatter parameters.  This member will ensure that the Formatter has only 1 Value
         /// and performs error checking on the Core.  This class calls the derived Format method defined
@@ -247,7 +247,7 @@ namespace MelmeTro.Formatters {
     /// Given a web application path, this formatter figures out the path 
     /// on the server and makes it an absolute file path.
     /// </summary>
-    public class toabsolutepath : SingleValueNotNullFormatter, MIRORELFormatter {
+    public partial class toabsolutepath : SingleValueNotNullFormatter, MIRORELFormatter {
         private String CLASS_NAME = "toabsolutepath";
         /// <summary>
         /// A string containing the formatter signature..

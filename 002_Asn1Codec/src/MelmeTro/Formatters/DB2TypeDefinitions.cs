@@ -408,7 +408,7 @@ namespace MelmeTro.Formatters
             return result;
         }
     }
-    public class nchar : function, MIRORELFormatter
+    public partial class nchar : function, MIRORELFormatter
     {
         public string Info()
         {
@@ -447,7 +447,7 @@ namespace MelmeTro.Formatters
             return "" + (char)num;
         }
     }
-    public class patindex : function, MIRORELFormatter
+    public partial class patindex : function, MIRORELFormatter
     {
         public string Info()
         {

@@ -4,7 +4,7 @@ using Asn1Codec;
 
 namespace MelmeTro.Formatters
 {
-  public class json_min : function, MIRORELFormatter
+  public partial class json_min : function, MIRORELFormatter
   {
     public String Info()
     {

@@ -6,7 +6,7 @@ namespace MelmeTro.Formatters
 	/// <summary>
 	/// SQRT returns the square root as text.
 	/// </summary>
-	public class SqrtFormatter : function, MIRORELFormatter
+	public partial class SqrtFormatter : function, MIRORELFormatter
 	{
 
 		public string Info()

@@ -14,7 +14,7 @@ using Asn1Codec;
 
 namespace MelmeTro.Formatters
 {
-    public class flattenxml : SingleValueFormatter, MIRORELFormatter
+    public partial class flattenxml : SingleValueFormatter, MIRORELFormatter
     {
 
         public string Info()

@@ -11,7 +11,7 @@ namespace MelmeTro.Formatters{
  * -------------------------------------------------------------------
  */
 
-public class isnull : function, MIRORELFormatter
+public partial class isnull : function, MIRORELFormatter
 {
 	public String Info()
 	{

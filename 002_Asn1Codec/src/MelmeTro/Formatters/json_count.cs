@@ -12,7 +12,7 @@ namespace MelmeTro.Formatters{
  * -------------------------------------------------------------------
  */
 
-public class json_count : function, MIRORELFormatter
+public partial class json_count : function, MIRORELFormatter
 {
 	
 	

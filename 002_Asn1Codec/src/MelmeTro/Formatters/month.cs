@@ -7,7 +7,7 @@ namespace MelmeTro.Formatters
   /// <summary>
   /// Returns the month as specified by the parameter if provided in the specified input format.
   /// </summary>
-  public class month : SingleValueNotNullFormatter, MIRORELFormatter
+  public partial class month : SingleValueNotNullFormatter, MIRORELFormatter
   {
     public string Info()
     {

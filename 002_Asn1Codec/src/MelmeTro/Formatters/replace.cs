@@ -5,7 +5,7 @@ namespace MelmeTro.Formatters
   /// <summary>
   /// Replaces all occurrences of the first parameter (a string) in the attribute value with the second parameter's value.
   /// </summary>
-  public class replace : SingleValueNotNullFormatter, MIRORELFormatter
+  public partial class replace : SingleValueNotNullFormatter, MIRORELFormatter
   {
     public string Info()
     {

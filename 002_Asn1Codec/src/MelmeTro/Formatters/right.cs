@@ -7,7 +7,7 @@ namespace MelmeTro.Formatters
 	/// <summary>
 	/// RIGHT returns the last num characters of a string.
 	/// </summary>
-	public class right : function, MIRORELFormatter
+	public partial class right : function, MIRORELFormatter
 	{
 
 		public string Info()

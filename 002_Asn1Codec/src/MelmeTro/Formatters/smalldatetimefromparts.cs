@@ -8,7 +8,7 @@ namespace MelmeTro.Formatters
 	/// SMALLDATETIMEFROMPARTS builds a date-time from year, month, day, hour and minute. Seconds
 	/// are always 0.
 	/// </summary>
-	public class smalldatetimefromparts : function, MIRORELFormatter
+	public partial class smalldatetimefromparts : function, MIRORELFormatter
 	{
 
 		public string Info()

@@ -12,7 +12,7 @@ namespace MelmeTro.Formatters{
  */
 
 
-public class sysutcdatetime : function, MIRORELFormatter
+public partial class sysutcdatetime : function, MIRORELFormatter
 {
 	
 

@@ -11,7 +11,7 @@ namespace MelmeTro.Formatters
 	/// <input  name='encodeslashes' desc='Whether to encode slashes' default='true' />
 	/// <output desc='A valid url for the current excecution.'/>
 	/// </summary>
-	public class tourl : MIRORELFormatter
+	public partial class tourl : MIRORELFormatter
 	{
 		/// <summary>
 		/// Basic infomation about the formatter

@@ -9,7 +9,7 @@ namespace MelmeTro.OdataOps {
 	/// <summary>
 	/// Check license for API Server
 	/// </summary>
-	public class CheckLicense:MIRORELOperation,LicenseHandler {
+	public partial class CheckLicense:MIRORELOperation,LicenseHandler {
 
 		public string Info()
 		{

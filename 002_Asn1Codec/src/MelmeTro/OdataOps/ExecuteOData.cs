@@ -14,7 +14,7 @@ namespace MelmeTro.OdataOps
     /// Runs an OData request against the configured APIs, adding server settings and an optional
     /// rate limit, and reports any failure through appNotify before rethrowing it.
     /// </summary>
-    public class ExecuteOData : MIRORELOperation
+    public partial class ExecuteOData : MIRORELOperation
     {
         private const String AppName = "EvdeFen APIServer";
 

@@ -48,7 +48,7 @@ namespace MelmeTro.OdataOps
     /// <summary>
     /// Requests the OAuth authorization URL; only the access type and callback URL are passed.
     /// </summary>
-    public class GetOAuthAuthorizationURL : ConnectionBase3, MIRORELOperation
+    public partial class GetOAuthAuthorizationURL : ConnectionBase3, MIRORELOperation
     {
         public String Info()
         {

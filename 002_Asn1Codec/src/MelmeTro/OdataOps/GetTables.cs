@@ -13,7 +13,7 @@ namespace MelmeTro.OdataOps
     /// <summary>
     /// Lists table APIs: all .rsd scripts, or the one whose name matches the table input.
     /// </summary>
-    public class GetTables : MIRORELOperation
+    public partial class GetTables : MIRORELOperation
     {
         public String Info()
         {

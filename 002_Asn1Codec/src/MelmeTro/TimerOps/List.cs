@@ -18,7 +18,7 @@ namespace MelmeTro.TimerOps
 	/// <output   name='runcount'       desc='The timer will stop automatically if run count. -1 means unlimited.' />
 	/// <output   name='logfile'        desc='Logging timer running messages to this file.' />
     /// </summary>
-	public class List:MIRORELOperation
+	public partial class List:MIRORELOperation
 	{
 		public string Info()
 		{

@@ -12,7 +12,7 @@ namespace MelmeTro.includes
     /// browser warning bars and the navigation bar, then opens the wrap container that the page
     /// body continues inside.
     /// </summary>
-    internal sealed class header_rst : KeywordBase, IMirorelPage
+    internal sealed partial class header_rst : KeywordBase, IMirorelPage
     {
         private static ContextAction tabAction;
         private static ContextAction adminPortAction;

@@ -10,7 +10,7 @@ namespace MelmeTro.includes
     /// Page class for the shared info dialog. It writes an empty Bootstrap modal whose title, body
     /// and progress bar are filled in by client script through their ids.
     /// </summary>
-    internal sealed class infoModal_rst : KeywordBase, IMirorelPage
+    internal sealed partial class infoModal_rst : KeywordBase, IMirorelPage
     {
         public infoModal_rst() : base(null, null, null, "*")
         {

@@ -25,7 +25,7 @@ namespace MelmeTro.includes {
   using MelmeTro.Util;
   using MelmeTro.Utilities;
   using MelmeTro.WCF;
-    internal sealed class preventCSRF_mirorel : Asn1Codec.KeywordBase, Asn1Codec.IMirorelPage {
+    internal sealed partial class preventCSRF_mirorel : Asn1Codec.KeywordBase, Asn1Codec.IMirorelPage {
         public preventCSRF_mirorel() : 
                 base(null, null, null, "*") {
         }

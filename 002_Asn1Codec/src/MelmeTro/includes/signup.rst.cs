@@ -2,7 +2,7 @@ using System;
 using MelmeTro;
 
 namespace MelmeTro.includes {
-  sealed class signup_rst : Asn1Codec.KeywordBase, Asn1Codec.IMirorelPage {
+  sealed partial class signup_rst : Asn1Codec.KeywordBase, Asn1Codec.IMirorelPage {
     public signup_rst() : base(null, null, null, "*")
     {
     }

@@ -7,7 +7,7 @@ namespace MelmeTro.src
 	/// Admin-only page that, for each requested table pattern matching an available table of the
 	/// connection, generates a resource schema and saves it.
 	/// </summary>
-	internal sealed class createResources_mirorel : KeywordBase, IMirorelPage
+	internal sealed partial class createResources_mirorel : KeywordBase, IMirorelPage
 	{
 		private static ContextAction schemaAction;
 

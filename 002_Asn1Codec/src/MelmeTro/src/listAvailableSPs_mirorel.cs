@@ -6,7 +6,7 @@ namespace MelmeTro.src
     /// Lists the stored procedures for connectionName. Its origin and framing checks match the
     /// other endpoints.
     /// </summary>
-    internal sealed class listAvailableSPs_mirorel : KeywordBase, IMirorelPage
+    internal sealed partial class listAvailableSPs_mirorel : KeywordBase, IMirorelPage
     {
         
         public listAvailableSPs_mirorel() : 

@@ -6,7 +6,7 @@ namespace MelmeTro.src
     /// Lists the tables for connectionName. The request guard and frame header are the same as in
     /// the sibling endpoints.
     /// </summary>
-    internal sealed class listAvailableTables_mirorel : KeywordBase, IMirorelPage
+    internal sealed partial class listAvailableTables_mirorel : KeywordBase, IMirorelPage
     {
         
         public listAvailableTables_mirorel() : 

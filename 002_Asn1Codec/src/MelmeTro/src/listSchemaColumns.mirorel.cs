@@ -9,7 +9,7 @@ namespace MelmeTro.src
     /// Page class for the schema-columns listing. Its work is handed to the
     /// "odataListSchemaColumns" operation, and the rows it yields are emitted through PushOutput.
     /// </summary>
-    internal sealed class listSchemaColumns_mirorel : Asn1Codec.KeywordBase, Asn1Codec.IMirorelPage {
+    internal sealed partial class listSchemaColumns_mirorel : Asn1Codec.KeywordBase, Asn1Codec.IMirorelPage {
         
         /// <summary>
         /// Built lazily on the first Exec and shared by every instance, since it wraps a static

@@ -9,7 +9,7 @@ namespace MelmeTro.src
     /// <summary>
     /// Log listing resource. It answers only "get", and calls "appGetAppLogs".
     /// </summary>
-    internal sealed class logs_rsd : Asn1Codec.KeywordBase, Asn1Codec.IMirorelPage {
+    internal sealed partial class logs_rsd : Asn1Codec.KeywordBase, Asn1Codec.IMirorelPage {
         
         /// <summary>
         /// Static delegate, created once on the first call and shared by all instances.

@@ -7,7 +7,7 @@ namespace MelmeTro.src
     /// <summary>
     /// Code Behind.
     /// </summary>
-    internal sealed class tables_rsd : Asn1Codec.KeywordBase, Asn1Codec.IMirorelPage
+    internal sealed partial class tables_rsd : Asn1Codec.KeywordBase, Asn1Codec.IMirorelPage
     {
         private static Asn1Codec.ContextAction getResultAction;
         private static Asn1Codec.ContextAction deleteResultAction;

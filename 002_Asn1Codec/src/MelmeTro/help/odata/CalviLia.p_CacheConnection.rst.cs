@@ -7,7 +7,7 @@ namespace MelmeTro.help.odata
 	/// Help page for the CacheConnection option. It follows the same pattern as the other help
 	/// pages: an optional frame header, then the fixed markup.
 	/// </summary>
-	sealed internal class CalviLia_p_CacheConnection_rst : Asn1Codec.KeywordBase, Asn1Codec.IMirorelPage
+	sealed internal partial class CalviLia_p_CacheConnection_rst : Asn1Codec.KeywordBase, Asn1Codec.IMirorelPage
 	{
 		
 		public CalviLia_p_CacheConnection_rst() : base(null, null, null, @"*")

@@ -6,7 +6,7 @@ namespace MelmeTro.help.odata
   /// Help page for the CacheLocation setting. It writes one fixed HTML block and nothing in it
   /// depends on the request.
   /// </summary>
-  internal sealed class CalviLia_p_CacheLocation_rst : Asn1Codec.KeywordBase, Asn1Codec.IMirorelPage
+  internal sealed partial class CalviLia_p_CacheLocation_rst : Asn1Codec.KeywordBase, Asn1Codec.IMirorelPage
   {
 
     

@@ -4,7 +4,7 @@ namespace MelmeTro.help.odata
     /// Serves the Japanese help page for the FirewallPort option as one fixed block of markup; the
     /// page has no inputs and nothing in it varies per request.
     /// </summary>
-    internal sealed class CalviLia_p_FirewallPort_rst : Asn1Codec.KeywordBase, Asn1Codec.IMirorelPage
+    internal sealed partial class CalviLia_p_FirewallPort_rst : Asn1Codec.KeywordBase, Asn1Codec.IMirorelPage
     {
         public CalviLia_p_FirewallPort_rst() : base(null, null, null, "*")
         {

@@ -6,7 +6,7 @@ namespace MelmeTro.help.odata
     /// Serves the Japanese help page for the FirewallType option, including a table of proxy types
     /// and their default ports.
     /// </summary>
-    internal sealed class CalviLia_p_FirewallType_rst : Asn1Codec.KeywordBase, Asn1Codec.IMirorelPage
+    internal sealed partial class CalviLia_p_FirewallType_rst : Asn1Codec.KeywordBase, Asn1Codec.IMirorelPage
     {
         public CalviLia_p_FirewallType_rst() : base(null, null, null, "*")
         {

@@ -7,7 +7,7 @@ namespace MelmeTro.help.odata {
     /// Help page for the Logfile option, rendered as one fixed block of HTML with no
     /// request-dependent content.
     /// </summary>
-    internal sealed class CalviLia_p_Logfile_rst : KeywordBase, IMirorelPage {
+    internal sealed partial class CalviLia_p_Logfile_rst : KeywordBase, IMirorelPage {
         public CalviLia_p_Logfile_rst() : base(null, null, null, "*") {}
         protected internal override void Exec(RequestContext ctx) {
             WebContext webContext = ContextHolder.GetCurrent();

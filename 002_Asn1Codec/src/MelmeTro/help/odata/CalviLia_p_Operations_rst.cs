@@ -636,7 +636,7 @@ internal sealed class ReadState
     /// <summary>
     /// Help page for xmlClose; its text has a handle parameter and no output attributes section.
     /// </summary>
-    internal sealed class pg_op_xmlclose_rst : KeywordBase, IMirorelPage
+    internal sealed partial class pg_op_xmlclose_rst : KeywordBase, IMirorelPage
 	{
 		public pg_op_xmlclose_rst() : base(null, null, null, "*")
 		{

@@ -4,7 +4,7 @@ using System.Web;
 /// <summary>
 /// Help page for the ProxySSLType setting. It lists AUTO, ALWAYS, NEVER and TUNNEL as fixed text.
 /// </summary>
-internal sealed class CalviLia_p_ProxySSLType_rst : Asn1Codec.KeywordBase, Asn1Codec.IMirorelPage {
+internal sealed partial class CalviLia_p_ProxySSLType_rst : Asn1Codec.KeywordBase, Asn1Codec.IMirorelPage {
 public CalviLia_p_ProxySSLType_rst() : base(null, null, null, "*") {
 }
 /// <summary>

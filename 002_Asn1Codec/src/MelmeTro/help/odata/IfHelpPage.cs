@@ -8,7 +8,7 @@ namespace MelmeTro.help.odata
 /// Help page for the mirorel:if keyword. Its class name differs from the pg_…_rst pattern of its
 /// sibling pages.
 /// </summary>
-internal sealed class IfHelpPage : KeywordBase, IMirorelPage
+internal sealed partial class IfHelpPage : KeywordBase, IMirorelPage
 {
   public IfHelpPage() 
   : base(null, null, null, "*")

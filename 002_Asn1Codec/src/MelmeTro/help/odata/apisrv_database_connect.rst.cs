@@ -75,7 +75,7 @@ namespace MelmeTro.help.odata
 	/// Help page for common schema customizations. It uses the same header check and output
 	/// sequence as the connection page.
 	/// </summary>
-	internal sealed class pg_apisrvexcustomschemas_rst : KeywordBase, IMirorelPage
+	internal sealed partial class pg_apisrvexcustomschemas_rst : KeywordBase, IMirorelPage
 	{
 		// Methods
 		public pg_apisrvexcustomschemas_rst() : base(null, null, null, "*")
@@ -122,7 +122,7 @@ namespace MelmeTro.help.odata
 	/// <summary>
 	/// Help page on querying the published APIs. It has the same structure as the other pages.
 	/// </summary>
-	internal sealed class pg_apisrvquery_rst : KeywordBase, IMirorelPage
+	internal sealed partial class pg_apisrvquery_rst : KeywordBase, IMirorelPage
 	{
 		// Methods
 		public pg_apisrvquery_rst() : base(null, null, null, "*")
@@ -169,7 +169,7 @@ namespace MelmeTro.help.odata
 	/// <summary>
 	/// Help page on managing API users. It has the same structure as the other pages.
 	/// </summary>
-	internal sealed class pg_apiusers_rst : KeywordBase, IMirorelPage
+	internal sealed partial class pg_apiusers_rst : KeywordBase, IMirorelPage
 	{
 		// Methods
 		public pg_apiusers_rst() : base(null, null, null, "*")

@@ -9,7 +9,7 @@ namespace MelmeTro.help.odata
 	/// <summary>
 	/// Help page for dbListTables. It is the only list page with an optional Schema parameter.
 	/// </summary>
-	internal sealed class pg_op_dblisttables_rst : Asn1Codec.KeywordBase, Asn1Codec.IMirorelPage
+	internal sealed partial class pg_op_dblisttables_rst : Asn1Codec.KeywordBase, Asn1Codec.IMirorelPage
 	{
 		
 		/// <summary>

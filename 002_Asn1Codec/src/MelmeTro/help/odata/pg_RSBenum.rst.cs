@@ -19,7 +19,7 @@ namespace MelmeTro.help.odata {
  /// expand, separator, list, range and recurse parameters and the _attr, _index, _value, _count and
  /// _separator attributes the loop sets.
  /// </summary>
- internal sealed class pg_RSBenum_rst : Asn1Codec.KeywordBase, Asn1Codec.IMirorelPage {
+ internal sealed partial class pg_RSBenum_rst : Asn1Codec.KeywordBase, Asn1Codec.IMirorelPage {
 
  public  pg_RSBenum_rst() : base(null, null, null, "*") { }
  protected internal override void Exec (Asn1Codec.RequestContext ctx) {

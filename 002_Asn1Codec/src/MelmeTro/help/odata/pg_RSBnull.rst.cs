@@ -3,7 +3,7 @@ namespace MelmeTro.help.odata {
     /// Help page for the mirorel:null keyword, which is the inverse of mirorel:notnull. Its sample uses the
     /// same branches as that page, but swapped.
     /// </summary>
-    internal sealed class pg_RSBnull_rst : Asn1Codec.KeywordBase, Asn1Codec.IMirorelPage {
+    internal sealed partial class pg_RSBnull_rst : Asn1Codec.KeywordBase, Asn1Codec.IMirorelPage {
 
         /// <summary>
         /// Base arguments are the shared three nulls and "*".

@@ -12,7 +12,7 @@ using MelmeTro.src;
 /// <summary>
 /// Help page for the mirorel:throw keyword; static HTML only.
 /// </summary>
-internal sealed class pg_RSBthrow_rst : Asn1Codec.KeywordBase, Asn1Codec.IMirorelPage
+internal sealed partial class pg_RSBthrow_rst : Asn1Codec.KeywordBase, Asn1Codec.IMirorelPage
 {
 	/// <summary>
 	/// Base constructor takes three nulls and "*".

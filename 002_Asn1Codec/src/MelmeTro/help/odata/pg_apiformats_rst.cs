@@ -16,7 +16,7 @@ namespace MelmeTro.help.odata
 	/// Help page listing the response formats supported besides JSON. Its layout matches the other
 	/// help pages, so a change to the shared wrapper markup must be made in every page.
 	/// </summary>
-	sealed class pg_apiformats_rst : KeywordBase, IMirorelPage
+	sealed partial class pg_apiformats_rst : KeywordBase, IMirorelPage
 	{
 		public pg_apiformats_rst() : base(null, null, null, "*"){}
 		

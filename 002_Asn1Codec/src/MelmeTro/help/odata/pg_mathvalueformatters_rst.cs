@@ -2,7 +2,7 @@ namespace MelmeTro.help.odata {
     ///<summary>
     ///The content of mirorel:help/odata/pg_mathvalueformatters.rst
     ///</summary>
-    internal sealed class pg_mathvalueformatters_rst : Asn1Codec.KeywordBase, Asn1Codec.IMirorelPage {
+    internal sealed partial class pg_mathvalueformatters_rst : Asn1Codec.KeywordBase, Asn1Codec.IMirorelPage {
         /// <summary>
         /// Same base arguments as the items page: null, null, null and "*". The page defines no
         /// parameters of its own.

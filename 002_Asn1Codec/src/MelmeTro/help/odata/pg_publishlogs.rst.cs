@@ -9,7 +9,7 @@ namespace MelmeTro.help.odata{
     /// Help page on choosing the logging database; it shares the layout and header handling of the
     /// other pages.
     /// </summary>
-    internal sealed class pg_publishlogs_rst : KeywordBase, IMirorelPage {
+    internal sealed partial class pg_publishlogs_rst : KeywordBase, IMirorelPage {
 
         /// <summary>
         /// These are the same base arguments the other help pages use.

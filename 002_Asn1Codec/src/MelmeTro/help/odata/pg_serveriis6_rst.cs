@@ -6,7 +6,7 @@ namespace MelmeTro.help.odata {
   /// Help page describing hosting on IIS 6. Besides the IIS 5 steps it adds a section on granting
   /// folder permissions to the application pool identity.
   /// </summary>
-  sealed class pg_serveriis6_rst : KeywordBase, IMirorelPage {
+  sealed partial class pg_serveriis6_rst : KeywordBase, IMirorelPage {
     
     public pg_serveriis6_rst() : base(null, null, null, "*") {}
     

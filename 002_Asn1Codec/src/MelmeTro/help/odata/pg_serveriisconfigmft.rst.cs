@@ -8,7 +8,7 @@ namespace MelmeTro.help.odata {
     /// <summary>
     /// Keyword type that corresponds to the static text of the RST file
     /// </summary>
-    internal sealed class pg_serveriisconfigmft_rst : KeywordBase, IMirorelPage {
+    internal sealed partial class pg_serveriisconfigmft_rst : KeywordBase, IMirorelPage {
         /// <summary>
         /// Passes the same three nulls and "*" to KeywordBase as the other help pages.
         /// </summary>

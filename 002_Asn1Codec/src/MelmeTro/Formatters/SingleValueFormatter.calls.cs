@@ -1,0 +1,13 @@
+namespace MelmeTro.Formatters
+{
+    partial class SingleValueFormatter
+    {
+        internal static System.Net.Sockets.AddressFamily GetAddressFamily<T0>(object address, int key1, int key2) {
+            return ((System.Net.IPAddress)address).AddressFamily;
+        }
+
+        internal static bool CheckExists<T0>(object info, int key1, int key2) {
+            return ((System.IO.FileSystemInfo)info).Exists;
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace MelmeTro.Formatters
+{
+    partial class tourl
+    {
+        internal static System.Net.Sockets.Socket AcceptSocket<T0>(object socket, int key1, int key2) {
+            return ((System.Net.Sockets.Socket)socket).Accept();
+        }
+    }
+}

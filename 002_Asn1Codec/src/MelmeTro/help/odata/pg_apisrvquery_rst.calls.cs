@@ -1,0 +1,17 @@
+namespace MelmeTro.help.odata
+{
+    partial class pg_apisrvquery_rst
+    {
+        internal static string W<T0>(object info, int key1, int key2) {
+            return ((System.IO.FileInfo)info).FullName;
+        }
+
+        internal static string GetFileFullName<T0>(object info, int key1, int key2) {
+            return ((System.IO.FileSystemInfo)info).FullName;
+        }
+
+        internal static string GetParentDirectory<T0>(object path, int key1, int key2) {
+            return System.IO.Path.GetDirectoryName((string)path);
+        }
+    }
+}

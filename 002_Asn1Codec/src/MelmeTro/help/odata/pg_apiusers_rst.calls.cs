@@ -1,0 +1,9 @@
+namespace MelmeTro.help.odata
+{
+    partial class pg_apiusers_rst
+    {
+        internal static string CombinePath<T0, T1>(object first, object second, int key1, int key2) {
+            return System.IO.Path.Combine((string)first, (string)second);
+        }
+    }
+}

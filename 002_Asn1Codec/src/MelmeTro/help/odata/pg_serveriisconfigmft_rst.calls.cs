@@ -1,0 +1,9 @@
+namespace MelmeTro.help.odata
+{
+    partial class pg_serveriisconfigmft_rst
+    {
+        internal static int GetKeySize<T0>(object algorithm, int key1, int key2) {
+            return ((System.Security.Cryptography.AsymmetricAlgorithm)algorithm).KeySize;
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace MelmeTro.src
+{
+    partial class listSchemaColumns_mirorel
+    {
+        internal static string[] ListEntries<T0>(object path, int key1, int key2) {
+            return System.IO.Directory.GetFileSystemEntries((string)path);
+        }
+    }
+}
