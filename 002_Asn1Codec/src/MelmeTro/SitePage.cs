@@ -25,9 +25,9 @@ namespace MelmeTro
                 restHeader.AddHeader("X-Frame-Options", "SAMEORIGIN");
             }
             // 8 IncludeRSTFile
-            IncludeTag.ExecuteScript(new IncludeTag("includes/config.rst", (string)null, DefTimeout()), ctx);
+            IncludeTag.ExecuteScript(new IncludeTag("includes/config.rst", (string)null, GetScriptPath()), ctx);
             // 9 IncludeRSTFile
-            IncludeTag.ExecuteScript(new IncludeTag("includes/header.rst", (string)null, DefTimeout()), ctx);
+            IncludeTag.ExecuteScript(new IncludeTag("includes/header.rst", (string)null, GetScriptPath()), ctx);
             // 19 TryRSTCatch
             ErrorHandler safeHtmlErrorHandler29 = (MIRORELException exr, RequestContext ctx1) =>
             {
@@ -42,7 +42,7 @@ namespace MelmeTro
                     {
                         // FinishCatch runs even if the error page fails, so the catch state is
                         // always closed.
-                        IncludeTag.ExecuteScript(new IncludeTag("includes/genericError.rst", (string)null, DefTimeout()), ctx1);
+                        IncludeTag.ExecuteScript(new IncludeTag("includes/genericError.rst", (string)null, GetScriptPath()), ctx1);
                     }
                     finally
                     {
@@ -53,9 +53,9 @@ namespace MelmeTro
             };
             // The content file named by _master.content is rendered with _input as its input. Any
             // failure is replaced by the generic error page, and the footer is still written.
-            RenderKeyWord.RenderTemplate(new RenderKeyWord("[_master.content | filename]", (string)null, "_input", (string)null, (string)null, (string)null, @"clear", true, DefTimeout(), safeHtmlErrorHandler29, (ContextAction)null), ctx);
+            RenderKeyWord.RenderTemplate(new RenderKeyWord("[_master.content | filename]", (string)null, "_input", (string)null, (string)null, (string)null, @"clear", true, GetScriptPath(), safeHtmlErrorHandler29, (ContextAction)null), ctx);
             // 21 IncludeRSTFile
-            IncludeTag.ExecuteScript(new IncludeTag("includes/footer.rst", (string)null, DefTimeout()), ctx);
+            IncludeTag.ExecuteScript(new IncludeTag("includes/footer.rst", (string)null, GetScriptPath()), ctx);
         }
 
         public KeywordBase GetRootKeyWord()
@@ -65,7 +65,7 @@ namespace MelmeTro
 
         public void ExecMIROREL(RequestContext ctx)
         {
-            KeywordBase.Exec(this, ctx);
+            KeywordBase.B(this, ctx);
         }
 
         internal sealed class QueryContext2

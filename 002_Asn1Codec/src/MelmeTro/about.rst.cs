@@ -25,7 +25,7 @@ internal sealed class about_rst : KeywordBase, IMirorelPage {
 				httpResponse.AddHeader("X-Frame-Options", "SAMEORIGIN");
 			}
 			//<mirorel:include file="includes/config.rst" />
-			IncludeTag.ExecuteScript(new IncludeTag("includes/config.rst", null, g()),mirorelContext);
+			IncludeTag.ExecuteScript(new IncludeTag("includes/config.rst", null, GetScriptPath()),mirorelContext);
 			PrintTagHandler.WriteOutput(new PrintTagHandler("\r\n\r\n<div class=\"row\">\r\n  <div class=\"col-md-12\">\r\n    <h3 class=\"title\">ありがとうございました。</h3>\r\n    <p>\r\n      API Server のご愛顧をありがとうございます。本製品は、外部および内部プロセスでの利用のためにお客様のデータをセキュア、拡張性が高く、柔軟性が高いAPI として公開する、とても優れたソリューションです。\r\n    </p>\r\n    <p>\r\n      API Server を使えば、お客様のデータベースに安全に接続を行い、ほんの数分でセキュアなAPI として公開ができます。\r\n    </p>\r\n    <p>\r\n      API Server 製品とその逐次アップデートは弊社ウェブサイト上で提供されています。 - <a target='_blank' href='http://www.vendor.example'>www.vendor.example</a>\r\n    </p>\r\n    \r\n    <h3 class=\"title\">ライセンス情報</h3>\r\n    <p>\r\n      このマシンのライセンス:\r\n    </p>\r\n    ", false, false),mirorelContext);
 			OutputStream savedBuffer = null;
 			try {
@@ -44,8 +44,8 @@ internal sealed class about_rst : KeywordBase, IMirorelPage {
 			string odataExecuteOData_table = "odataGetLicenseInfo?silent=false";
 			string odataExecuteOData_output = "out";
 			string odataExecuteOData_metahandle = "_meta";
-			string odataExecuteOData_mirorelContext = g();
-			string odataExecuteOData_rootrsb = N();
+			string odataExecuteOData_mirorelContext = GetScriptPath();
+			string odataExecuteOData_rootrsb = GetScriptName();
 			bool odataExecuteOData_ignoreparentquery = false;
 			// The delegates are cached in statics on first use. This is unsynchronised, but a race
 			// only creates an equal delegate.
@@ -66,9 +66,9 @@ internal sealed class about_rst : KeywordBase, IMirorelPage {
 			}
 			PrintTagHandler.WriteOutput(new PrintTagHandler("\r\n      </div>\r\n    </div>\r\n    <p>\r\n      ライセンスについての追加情報はウェブサイトをご覧ください: <a target='_blank' href='http://www.vendor.example'>www.vendor.example</a>\r\n    </p>\r\n    \r\n    <h3 class=\"title\">バージョン</h3>\r\n    <p>\r\n      [app.name] - [lic.version]\r\n    </p>\r\n    \r\n  </div>\r\n</div>\r\n\r\n<script type=\"text/javascript\">\r\n  mirorel.about = mirorel.about || {};\r\n\r\n  mirorel.about.showSubValidUtil = function(isSub, expiredays) {\r\n    var tdSubValidUtil = $(\"#subvaliduntil\");\r\n    if (isSub.toLowerCase() === 'true' && expiredays) {\r\n      var d = new Date();\r\n      d.setDate(d.getDate() + parseInt(expiredays));\r\n      tdSubValidUtil.text(d.toDateString());\r\n      tdSubValidUtil.parent().removeClass(\"hidden\");\r\n    } else {\r\n      tdSubValidUtil.parent().addClass(\"hidden\");\r\n    }\r\n  }\r\n\r\n  mirorel.about.showSubValidUtil(\"[lic.issub | def('false')]\", [lic.expiredays | def(0)]);\r\n</script>\r\n", false, false),mirorelContext);
 			//<mirorel:include file="includes/installLicenseModal.rst" />
-			IncludeTag.ExecuteScript(new IncludeTag("includes/installLicenseModal.rst", null, g()),mirorelContext);
+			IncludeTag.ExecuteScript(new IncludeTag("includes/installLicenseModal.rst", null, GetScriptPath()),mirorelContext);
 			//<mirorel:include file="includes/installTrialModal.rst" />
-			IncludeTag.ExecuteScript(new IncludeTag("includes/installTrialModal.rst", null, g()),mirorelContext);
+			IncludeTag.ExecuteScript(new IncludeTag("includes/installTrialModal.rst", null, GetScriptPath()),mirorelContext);
 		}
 	
 	

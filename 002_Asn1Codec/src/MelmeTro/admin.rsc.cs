@@ -16,8 +16,8 @@ internal sealed class admin_rsc : KeywordBase, IMirorelPage {
 	admin.SetDefaultRequired(true);
 	admin.LoadFromString("<mirorel:info title=\"EvdeFen\" treatas=\"list\" >\n<input name=\"*\" description=\"\" required=\"False\" />\n</mirorel:info>");
 	admin.SetMethods("");
-	this.Xk(admin);
-	RestrictKeyword restrictKeyword = new RestrictKeyword(0,"admin",null,null,true,null,N());
+	this.SetInfo(admin);
+	RestrictKeyword restrictKeyword = new RestrictKeyword(0,"admin",null,null,true,null,GetScriptName());
 	this.XV(restrictKeyword);
 	}
 	
@@ -25,7 +25,7 @@ internal sealed class admin_rsc : KeywordBase, IMirorelPage {
 	protected internal override void Exec(RequestContext mirorelContext) {
 			// The ignore-parent-query flag is true here, so the call does not inherit the caller's
 			// query.
-			MirorelCallKeyword.Run(new MirorelCallKeyword("odataExecuteAdminOData",null,null,"_meta",null,null,null,null,null,null,null,null,null,null,null,null,null,this.g(),this.N(),null,null,null,null,null,null,true,null,null,null,null,null),mirorelContext);
+			MirorelCallKeyword.Run(new MirorelCallKeyword("odataExecuteAdminOData",null,null,"_meta",null,null,null,null,null,null,null,null,null,null,null,null,null,this.GetScriptPath(),this.GetScriptName(),null,null,null,null,null,null,true,null,null,null,null,null),mirorelContext);
 		}
 	
 	

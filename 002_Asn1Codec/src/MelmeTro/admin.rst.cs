@@ -25,7 +25,7 @@ internal sealed class admin_rst : KeywordBase, IMirorelPage {
 			// This must be set before the include so that api.rst sees isadminapi.
 			SetElement.ApplyTo(new SetElement(null,"isadminapi","true",null,null),mirorelContext);
 			//<mirorel:include file="api.rst" />
-			IncludeTag.ExecuteScript(new IncludeTag("api.rst", null, g()),mirorelContext);
+			IncludeTag.ExecuteScript(new IncludeTag("api.rst", null, GetScriptPath()),mirorelContext);
 		}
 	
 	

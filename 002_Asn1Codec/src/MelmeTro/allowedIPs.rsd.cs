@@ -22,7 +22,7 @@ internal sealed class allowedIPs_rsd : KeywordBase, IMirorelPage {
 	allowedIPs.SetDefaultRequired(true);
 	allowedIPs.LoadFromString("<mirorel:info title=\"Allowed IPs\" description=\"Retrieves a list of trusted IP addresses that can access the API.\" treatas=\"list\" >\n<attr name=\"IPAddress\" description=\"The IP address.\" xs:type=\"string\" required=\"False\" />\n<attr name=\"RawIPAddress\" description=\"The raw IP address to be updated.\" xs:type=\"string\" required=\"False\" />\n</mirorel:info>");
 	allowedIPs.SetMethods("get, post, put,merge,patch, delete");
-	this.Xk(allowedIPs);
+	this.SetInfo(allowedIPs);
 	}
 	
 	
@@ -59,8 +59,8 @@ internal sealed class allowedIPs_rsd : KeywordBase, IMirorelPage {
 				string appGetAllowedIPs_table = "appGetAllowedIPs";
 				string appGetAllowedIPs_output = "out";
 				string appGetAllowedIPs_metahandle = "_meta";
-				string appGetAllowedIPs_mirorelContext = g();
-				string appGetAllowedIPs_rootrsb = N();
+				string appGetAllowedIPs_mirorelContext = GetScriptPath();
+				string appGetAllowedIPs_rootrsb = GetScriptName();
 				bool appGetAllowedIPs_ignoreparentquery = false;
 				// Delegates are created lazily and shared by all requests. A race only builds a
 				// duplicate delegate.
@@ -72,8 +72,8 @@ internal sealed class allowedIPs_rsd : KeywordBase, IMirorelPage {
 				},null,null);
 			// Each operation keyword takes this page's context values before it runs. The keyword
 			// for the verb chosen by its type string handles the request.
-			getOperation.mG(N());
-			getOperation.XZ(g());
+			getOperation.SetPath(GetScriptName());
+			getOperation.SetDirectory(GetScriptPath());
 			KeywordBase.B(getOperation,mirorelContext);
 			//</mirorel:operation>
 			//<mirorel:operation type="post">
@@ -81,8 +81,8 @@ internal sealed class allowedIPs_rsd : KeywordBase, IMirorelPage {
 				string appCreateAllowedIP_table = "appCreateAllowedIP";
 				string appCreateAllowedIP_output = "out";
 				string appCreateAllowedIP_metahandle = "_meta";
-				string appCreateAllowedIP_mirorelContext = g();
-				string appCreateAllowedIP_rootrsb = N();
+				string appCreateAllowedIP_mirorelContext = GetScriptPath();
+				string appCreateAllowedIP_rootrsb = GetScriptName();
 				bool appCreateAllowedIP_ignoreparentquery = false;
 				if (createOutputAction == null) {
 					createOutputAction = new ContextAction(WriteCreateOutput);
@@ -90,8 +90,8 @@ internal sealed class allowedIPs_rsd : KeywordBase, IMirorelPage {
 				ContextAction appCreateAllowedIP_preExec = createOutputAction;
 				MirorelCallKeyword.Run(new MirorelCallKeyword(appCreateAllowedIP_table,null,appCreateAllowedIP_output,appCreateAllowedIP_metahandle,null,null,null,null,null,null,null,null,null,null,null,null,null,appCreateAllowedIP_mirorelContext,appCreateAllowedIP_rootrsb,null,null,null,null,null,null,appCreateAllowedIP_ignoreparentquery,null,appCreateAllowedIP_preExec,null,null,null),ctx1);
 				},null,null);
-			postOperation.mG(N());
-			postOperation.XZ(g());
+			postOperation.SetPath(GetScriptName());
+			postOperation.SetDirectory(GetScriptPath());
 			KeywordBase.B(postOperation,mirorelContext);
 			//</mirorel:operation>
 			//<mirorel:operation type="put,merge,patch">
@@ -99,8 +99,8 @@ internal sealed class allowedIPs_rsd : KeywordBase, IMirorelPage {
 				string appUpdateAllowedIP_table = "appUpdateAllowedIP";
 				string appUpdateAllowedIP_output = "out";
 				string appUpdateAllowedIP_metahandle = "_meta";
-				string appUpdateAllowedIP_mirorelContext = g();
-				string appUpdateAllowedIP_rootrsb = N();
+				string appUpdateAllowedIP_mirorelContext = GetScriptPath();
+				string appUpdateAllowedIP_rootrsb = GetScriptName();
 				bool appUpdateAllowedIP_ignoreparentquery = false;
 				if (updateOutputAction == null) {
 					updateOutputAction = new ContextAction(WriteUpdateOutput);
@@ -108,8 +108,8 @@ internal sealed class allowedIPs_rsd : KeywordBase, IMirorelPage {
 				ContextAction appUpdateAllowedIP_preExec = updateOutputAction;
 				MirorelCallKeyword.Run(new MirorelCallKeyword(appUpdateAllowedIP_table,null,appUpdateAllowedIP_output,appUpdateAllowedIP_metahandle,null,null,null,null,null,null,null,null,null,null,null,null,null,appUpdateAllowedIP_mirorelContext,appUpdateAllowedIP_rootrsb,null,null,null,null,null,null,appUpdateAllowedIP_ignoreparentquery,null,appUpdateAllowedIP_preExec,null,null,null),ctx1);
 				},null,null);
-			updateOperation.mG(N());
-			updateOperation.XZ(g());
+			updateOperation.SetPath(GetScriptName());
+			updateOperation.SetDirectory(GetScriptPath());
 			KeywordBase.B(updateOperation,mirorelContext);
 			//</mirorel:operation>
 			//<mirorel:operation type="delete">
@@ -117,8 +117,8 @@ internal sealed class allowedIPs_rsd : KeywordBase, IMirorelPage {
 				string appDeleteAllowedIP_table = "appDeleteAllowedIP";
 				string appDeleteAllowedIP_output = "out";
 				string appDeleteAllowedIP_metahandle = "_meta";
-				string appDeleteAllowedIP_mirorelContext = g();
-				string appDeleteAllowedIP_rootrsb = N();
+				string appDeleteAllowedIP_mirorelContext = GetScriptPath();
+				string appDeleteAllowedIP_rootrsb = GetScriptName();
 				bool appDeleteAllowedIP_ignoreparentquery = false;
 				if (deleteOutputAction == null) {
 					deleteOutputAction = new ContextAction(WriteDeleteOutput);
@@ -126,8 +126,8 @@ internal sealed class allowedIPs_rsd : KeywordBase, IMirorelPage {
 				ContextAction appDeleteAllowedIP_preExec = deleteOutputAction;
 				MirorelCallKeyword.Run(new MirorelCallKeyword(appDeleteAllowedIP_table,null,appDeleteAllowedIP_output,appDeleteAllowedIP_metahandle,null,null,null,null,null,null,null,null,null,null,null,null,null,appDeleteAllowedIP_mirorelContext,appDeleteAllowedIP_rootrsb,null,null,null,null,null,null,appDeleteAllowedIP_ignoreparentquery,null,appDeleteAllowedIP_preExec,null,null,null),ctx1);
 				},null,null);
-			deleteOperation.mG(N());
-			deleteOperation.XZ(g());
+			deleteOperation.SetPath(GetScriptName());
+			deleteOperation.SetDirectory(GetScriptPath());
 			KeywordBase.B(deleteOperation,mirorelContext);
 			//</mirorel:operation>
 		}

@@ -17,7 +17,7 @@ internal sealed class apiRequestActivity_mirorel : KeywordBase, IMirorelPage {
 	analyticsTrends.SetDefaultRequired(true);
 	analyticsTrends.LoadFromString("<mirorel:info treatas=\"list\" >\n<input name=\"user\" description=\"User name.\" required=\"False\" />\n<input name=\"days\" description=\"The date range of accessing log.\" default=\"7\" required=\"False\" />\n<output name=\"table\" description=\"The Resource or tables of user accessing.\"/>\n<output name=\"activity\" description=\"The user activity in 7 days.\"/>\n<output name=\"methods\" description=\"The distribution of request methods .\"/>\n</mirorel:info>");
 	analyticsTrends.SetMethods("");
-	this.Xk(analyticsTrends);
+	this.SetInfo(analyticsTrends);
 	}
 	
 	protected internal override void Exec(RequestContext mirorelContext) {
@@ -46,7 +46,7 @@ internal sealed class apiRequestActivity_mirorel : KeywordBase, IMirorelPage {
 			}
 			// The app operation's output passes straight through without a per-row action; the
 			// ignore-parent-query flag is true.
-			MirorelCallKeyword.Run(new MirorelCallKeyword("appGetAPIRequestActivity",null,null,"_meta",null,null,null,null,null,null,null,null,null,null,null,null,null,g(),N(),null,null,null,null,null,null,true,null,null,null,null,null),mirorelContext);
+			MirorelCallKeyword.Run(new MirorelCallKeyword("appGetAPIRequestActivity",null,null,"_meta",null,null,null,null,null,null,null,null,null,null,null,null,null,GetScriptPath(),GetScriptName(),null,null,null,null,null,null,true,null,null,null,null,null),mirorelContext);
 			}
 	
 		public KeywordBase GetRootKeyWord() {

@@ -11,15 +11,15 @@ namespace MelmeTro {
       // required.
       _.LoadFromString("<mirorel:info title=\"EvdeFen\" treatas=\"list\" >\n<input name=\"*\" description=\"\" required=\"False\" />\n</mirorel:info>");
       _.SetMethods("");
-      Xk(_);
+      SetInfo(_);
       // Access is limited to the "admin" and "evdefen_admin" roles.
-      RestrictKeyword __ = new RestrictKeyword(((long)(0)), "admin", "evdefen_admin", null, ((bool)((true))), null, N());
+      RestrictKeyword __ = new RestrictKeyword(((long)(0)), "admin", "evdefen_admin", null, ((bool)((true))), null, GetScriptName());
       XV(__);
     }
     protected internal override void Exec(RequestContext _) {
       // Every request goes to the OData engine with "_meta" as the metadata target, so this class
       // builds no response itself.
-      MirorelCallKeyword.Run(new MirorelCallKeyword("odataExecuteOData", null, null, "_meta", null, null, null, null, null, null, null, null, null, null, null, null, null, g(), N(), null, null, null, null, null, null, true, null, null, null, null, null), _);
+      MirorelCallKeyword.Run(new MirorelCallKeyword("odataExecuteOData", null, null, "_meta", null, null, null, null, null, null, null, null, null, null, null, null, null, GetScriptPath(), GetScriptName(), null, null, null, null, null, null, true, null, null, null, null, null), _);
     }
     public KeywordBase GetRootKeyWord() {
       KeywordBase _ = this;

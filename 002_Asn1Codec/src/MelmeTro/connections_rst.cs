@@ -26,7 +26,7 @@ namespace MelmeTro {
 
       // The config include runs before anything else, so the values it sets are available to the
       // checks below.
-      IncludeTag.ExecuteScript(new IncludeTag("~/includes/config.rst", null, g()), ctx);
+      IncludeTag.ExecuteScript(new IncludeTag("~/includes/config.rst", null, GetScriptPath()), ctx);
 
       // JDBC is the default driver type; it is replaced by ADONET only when _about.env equals
       // "net".
@@ -36,7 +36,7 @@ namespace MelmeTro {
       }
 
       if (IfStatement.EvaluateCondition(new IfStatement(null, "app.target", "equals", "sync", null, null), ctx)) {
-        IncludeTag.ExecuteScript(new IncludeTag("includes/checkProviderLicense.rst", null, g()), ctx);
+        IncludeTag.ExecuteScript(new IncludeTag("includes/checkProviderLicense.rst", null, GetScriptPath()), ctx);
       }
       // The odata target gets a plain header, since it shows connections inside its settings page;
       // other targets get a breadcrumb.
@@ -58,7 +58,7 @@ namespace MelmeTro {
 
 <div class=""row"">", (false), false), ctx);
       if (IfStatement.EvaluateCondition(new IfStatement(null, "app.target", "equals", "sync", null, null), ctx)) {
-        IncludeTag.ExecuteScript(new IncludeTag("~/includes/importSettings.rst", null, g()), ctx);
+        IncludeTag.ExecuteScript(new IncludeTag("~/includes/importSettings.rst", null, GetScriptPath()), ctx);
       }
       // The add button's target depends on the target: settings.rst with the connection form tab
       // for odata, drivers.rst otherwise. The table and the result box start hidden; the script

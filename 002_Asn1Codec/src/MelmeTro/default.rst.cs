@@ -80,7 +80,7 @@ namespace MelmeTro
 
 		public void ExecMIROREL(RequestContext ctx)
 		{
-			KeywordBase.__MIRORELExecMIROREL(this, ctx);
+			KeywordBase.B(this, ctx);
 		}
 
 		private static void CheckSerialNumber(RequestContext ctx1)

@@ -26,8 +26,8 @@ internal sealed class drivers_rst : KeywordBase, IMirorelPage
       httpResponse = app_instance.GetResponse();
       httpResponse.AddHeader("X-Frame-Options", "SAMEORIGIN");
     }
-    IncludeTag.ExecuteScript(new IncludeTag("~/includes/config.rst", null, g()), ctx);
-    IncludeTag.ExecuteScript(new IncludeTag("~/includes/availableDrivers.mirorel", null, g()), ctx);
+    IncludeTag.ExecuteScript(new IncludeTag("~/includes/config.rst", null, GetScriptPath()), ctx);
+    IncludeTag.ExecuteScript(new IncludeTag("~/includes/availableDrivers.mirorel", null, GetScriptPath()), ctx);
     // Driver type defaults to JDBC and switches to ADONET on the net environment; it selects the
     // driver info query and whether the Other tile is offered.
     SetElement.ApplyTo(new SetElement(null, "tmp.defdrivertype", "JDBC", null, null), ctx);
@@ -55,15 +55,15 @@ internal sealed class drivers_rst : KeywordBase, IMirorelPage
     }
 
     // Loads driver info into the dynamicdrivers feed, which both passes below enumerate.
-    MirorelCallKeyword.Run(new MirorelCallKeyword("appGetDriverInfo?DriverType=[tmp.defdrivertype]", null, "info", "_meta", null, null, "dynamicdrivers", null, null, null, null, null, null, null, null, null, null, g(), N(), null, null, null, null, null, null, false, null, null, null, null, null), ctx);
+    MirorelCallKeyword.Run(new MirorelCallKeyword("appGetDriverInfo?DriverType=[tmp.defdrivertype]", null, "info", "_meta", null, null, "dynamicdrivers", null, null, null, null, null, null, null, null, null, null, GetScriptPath(), GetScriptName(), null, null, null, null, null, null, false, null, null, null, null, null), ctx);
     // Header matching must run before AddOtherCategoryDriver, since that pass relies on the exist.
     // flags set here.
     EnumKeyword.Enumerate(new EnumKeyword(null, "conn.header#", null, null, null, null, null, null, false, null, new ContextAction((RequestContext ctx1) =>
     {
       SetElement.ApplyTo(new SetElement(null, "conn.index", "[_index]", null, null), ctx1);
-      MirorelCallKeyword.Run(new MirorelCallKeyword("[_feeds.dynamicDrivers]", null, null, "_meta", null, null, null, null, null, null, null, null, null, null, null, null, null, g(), N(), null, null, null, null, null, null, false, null, new ContextAction(MatchDriverHeader), null, null, null), ctx1);
+      MirorelCallKeyword.Run(new MirorelCallKeyword("[_feeds.dynamicDrivers]", null, null, "_meta", null, null, null, null, null, null, null, null, null, null, null, null, null, GetScriptPath(), GetScriptName(), null, null, null, null, null, null, false, null, new ContextAction(MatchDriverHeader), null, null, null), ctx1);
     }), null), ctx);
-    MirorelCallKeyword.Run(new MirorelCallKeyword("[_feeds.dynamicDrivers]", null, null, "_meta", null, null, null, null, null, null, null, null, null, null, null, null, null, g(), N(), null, null, null, null, null, null, false, null, new ContextAction(AddOtherCategoryDriver), null, null, null), ctx);
+    MirorelCallKeyword.Run(new MirorelCallKeyword("[_feeds.dynamicDrivers]", null, null, "_meta", null, null, null, null, null, null, null, null, null, null, null, null, null, GetScriptPath(), GetScriptName(), null, null, null, null, null, null, false, null, new ContextAction(AddOtherCategoryDriver), null, null, null), ctx);
     PrintTagHandler.WriteOutput(new PrintTagHandler("\r\n\r\n<style>\r\n  .providers-list>.driver {\r\n    margin-right:6px;\r\n    min-width:90px;\r\n  }\r\n\r\n  .providers-list div.thumbnail {\r\n    min-width: 90px;\r\n    height:120px;\r\n  }\r\n  \r\n  .providers-list>.non-published div.thumbnail {\r\n    background-color: whitesmoke;\r\n    opacity: 0.6;\r\n  }\r\n\r\n  .providers-list div.thumbnail:hover {\r\n    cursor: pointer;\r\n    box-shadow: 0px 0px 4px #37aCe8;\r\n  }\r\n  \r\n  .providers-list div.thumbnail .driver-title {\r\n    font-size:12px;\r\n    color:black;\r\n    text-align: center;\r\n    font-weight:600;\r\n    padding-top:10px;\r\n  }\r\n  \r\n  .providers-list div.thumbnail .multiword {\r\n    padding-top:0px;\r\n  }\r\n\r\n  .providers-list .driver a {\r\n    color: #4d4d4d;\r\n  }\r\n\r\n  .providers-list .driver a:hover {\r\n    text-decoration: none;\r\n  }\r\n  \r\n  .providers-list .driver .app-icon {\r\n    width: 50px;\r\n    height: 50px;\r\n    margin-left: 15px;\r\n    margin-top: 10px;\r\n  }\r\n  \r\n</style>\r\n\r\n<ol class=\"breadcrumb\">", false, false), ctx);
     flag = !IfStatement.EvaluateCondition(new IfStatement(null, "app.target", "equals", "odata", null, null), ctx);
     if (!flag)

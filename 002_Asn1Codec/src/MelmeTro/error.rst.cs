@@ -30,7 +30,7 @@ internal sealed class error_rst : KeywordBase, IMirorelPage
     // from them.
     SetElement.ApplyTo(new SetElement(null, "_code", "Internal Server Error", null, null), ctx);
     SetElement.ApplyTo(new SetElement(null, "_description", "Internal Server Error", null, null), ctx);
-    IncludeTag.ExecuteScript(new IncludeTag("includes/genericError.rst", null, g()), ctx);
+    IncludeTag.ExecuteScript(new IncludeTag("includes/genericError.rst", null, GetScriptPath()), ctx);
   }
 
   public KeywordBase GetRootKeyWord()

@@ -90,7 +90,7 @@ namespace MelmeTro
             }
             Asn1Codec.PrintTagHandler.WriteOutput(new Asn1Codec.PrintTagHandler("\r\n\r\n<div class=\"row\">\r\n  <div class=\"col-sm-8 col-sm-offset-2 col-md-6 col-md-offset-3\">", false, false), ctx);
             if ((Asn1Codec.IfStatement.EvaluateCondition(new Asn1Codec.IfStatement(null, null, "notnull", null, "[pg.showcreateuser]", null), ctx))) {
-                Asn1Codec.IncludeTag.ExecuteScript(new Asn1Codec.IncludeTag("~/includes/signup.rst", null, this.g()), ctx);
+                Asn1Codec.IncludeTag.ExecuteScript(new Asn1Codec.IncludeTag("~/includes/signup.rst", null, this.GetScriptPath()), ctx);
             }
             else {
                 Asn1Codec.PrintTagHandler.WriteOutput(new Asn1Codec.PrintTagHandler("\r\n        <div id=\"loginform\" class=\"panel panel-default\">\r\n          <div class=\"panel-heading\">\r\n            <strong>ログイン</strong>\r\n          </div>\r\n          <div class=\"panel-body\">\r\n", false, false), ctx);

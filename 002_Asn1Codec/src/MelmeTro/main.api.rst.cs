@@ -462,7 +462,7 @@ namespace MelmeTro {
         /// </summary>
         public void ExecMIROREL(Asn1Codec.RequestContext ctx)
         {
-            Asn1Codec.KeywordBase.Execute(this, ctx);
+            Asn1Codec.KeywordBase.B(this, ctx);
         }
         #endregion
 

@@ -33,7 +33,7 @@ namespace MelmeTro
 
         public void ExecMIROREL(RequestContext ctx)
         {
-            KeywordBase.Exec(this, ctx);
+            KeywordBase.B(this, ctx);
         }
 
         internal sealed class TickHolder

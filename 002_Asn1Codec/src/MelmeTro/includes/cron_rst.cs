@@ -128,7 +128,7 @@ namespace MelmeTro.includes
 
 		public void ExecMIROREL(RequestContext ctx)
 		{
-			KeywordBase.__MIRORELExecMIROREL(this, ctx);
+			KeywordBase.B(this, ctx);
 		}
 
 		private static void WriteTypeOption(RequestContext ctx1)

@@ -67,10 +67,10 @@ namespace MelmeTro.includes{
         if (Asn1Codec.CheckStatement.EvaluateCheck((new Asn1Codec.CheckStatement(((string)(null)), "_request.server:REMOTE_USER", "hasvalue", ((string)(null))
         , ((string)(null)), ((string)(null)), ((string)(null)))), ctx)){
           Asn1Codec.IncludeTag.ExecuteScript(
-          (new Asn1Codec.IncludeTag("~/includes/registerModal.rst", ((string)(null)), g()))
+          (new Asn1Codec.IncludeTag("~/includes/registerModal.rst", ((string)(null)), GetScriptPath()))
           , ctx);
           Asn1Codec.IncludeTag.ExecuteScript(
-          (new Asn1Codec.IncludeTag("~/includes/licenseWarningModal.rst", ((string)(null)), g()))
+          (new Asn1Codec.IncludeTag("~/includes/licenseWarningModal.rst", ((string)(null)), GetScriptPath()))
           , ctx);
         }
       }

@@ -15,7 +15,7 @@ namespace MelmeTro.includes {
         request.GetResponse().AddHeader("X-Frame-Options", "SAMEORIGIN");
       }
       // config.rst is run first because the support address reads app.companyshort.
-      Asn1Codec.IncludeTag.ExecuteScript(new Asn1Codec.IncludeTag("config.rst", (string)null, g()), ctx);
+      Asn1Codec.IncludeTag.ExecuteScript(new Asn1Codec.IncludeTag("config.rst", (string)null, GetScriptPath()), ctx);
       Asn1Codec.PrintTagHandler.WriteOutput(new Asn1Codec.PrintTagHandler("\r\n\r\n<div class=\"panel panel-danger\">\r\n  <div class=\"panel-heading\">\r\n    <h3 class=\"panel-title\">エラー: [_code | def('不明') | htmlencode]</h3>\r\n  </div>\r\n  <div class=\"panel-body\">\r\n    [_description | def('不明なエラー。') | htmlencode]<br/>\r\n    サポートはこちら<a href=\"mailto:support@[app.companyshort | tolower].co.jp\">support@[app.companyshort | tolower].co.jp</a> まで。\r\n  </div>\r\n</div>\r\n", false, false), ctx);
     }
 

@@ -120,7 +120,7 @@ namespace MelmeTro.includes
           <a id=""header-logo"" class=""navbar-brand"" href=""[page.linkbase][_request.auth:isauthenticated | iftrue('status.rst','api.rst')]"">", false, false), ctx);
             // The brand markup is included inside the logo anchor, which is still open at this
             // point. The following write must close it.
-            IncludeTag.ExecuteScript(new IncludeTag("~/includes/brand.rst", null, g()), ctx);
+            IncludeTag.ExecuteScript(new IncludeTag("~/includes/brand.rst", null, GetScriptPath()), ctx);
             PrintTagHandler.WriteOutput(new PrintTagHandler(@"
           </a>
         </div>
@@ -174,8 +174,8 @@ namespace MelmeTro.includes
                                 string operationName = "portListPorts";
                                 string outputName = "out1";
                                 string metaName = "_meta";
-                                string sourceName = g();
-                                string sourceKey = N();
+                                string sourceName = GetScriptPath();
+                                string sourceKey = GetScriptName();
                                 bool callFlag = false;
                                 if((adminPortAction == null))
                                 {
@@ -270,8 +270,8 @@ namespace MelmeTro.includes
                                 string operationName = "portListPorts";
                                 string outputName = "out1";
                                 string metaName = "_meta";
-                                string sourceName = g();
-                                string sourceKey = N();
+                                string sourceName = GetScriptPath();
+                                string sourceKey = GetScriptName();
                                 bool callFlag = false;
                                 if((guestPortAction == null))
                                 {

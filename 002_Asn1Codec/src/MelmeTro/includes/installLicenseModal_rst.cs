@@ -31,7 +31,7 @@ namespace MelmeTro.includes
             }
             // config.rst must run first, because the lic.* and app.* values used below come from
             // it.
-            IncludeTag.ExecuteScript(new IncludeTag("config.rst", null, this.g()), ctx);
+            IncludeTag.ExecuteScript(new IncludeTag("config.rst", null, this.GetScriptPath()), ctx);
             // _g0 is the negation, so the first branch is the beta case, where [lic.isbeta] is
             // True.
             _g0 = !IfStatement.EvaluateCondition(new IfStatement(null, null, "notnull", null, "[lic.isbeta]==True", null), ctx);

@@ -47,7 +47,7 @@ namespace MelmeTro.includes {
             return rOp;
         }
         public void ExecMIROREL(Asn1Codec.RequestContext ctx) {
-            Asn1Codec.KeywordBase.RunKeyword(this, ctx);
+            Asn1Codec.KeywordBase.B(this, ctx);
         }
     }
 }

@@ -46,7 +46,7 @@ namespace MelmeTro.includes
 			}
 			// The config include runs before the markup is written, so anything it sets up or
 			// emits comes ahead of the page body.
-			Asn1Codec.IncludeTag.ExecuteScript(new Asn1Codec.IncludeTag("config.rst",null,g()),ctx);
+			Asn1Codec.IncludeTag.ExecuteScript(new Asn1Codec.IncludeTag("config.rst",null,GetScriptPath()),ctx);
 			// In the embedded script, a row click dispatches on the clicked icon: fa-edit opens
 			// the code editor, fa-remove asks before deleting, and any other spot opens the schema
 			// editor with the row's table, connection and stored data. The reload treats an

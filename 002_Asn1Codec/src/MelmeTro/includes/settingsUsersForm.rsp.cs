@@ -32,7 +32,7 @@ namespace MelmeTro.includes {
       IncludeTag.ExecuteScript(new IncludeTag(
       "~/includes/config.rst", 
       null, 
-      g()), ctx);
+      GetScriptPath()), ctx);
       // The delegate is created once, cached in a static field, and then reused by every request
       // to this page.
       if(postAction == null) {
@@ -42,8 +42,8 @@ namespace MelmeTro.includes {
       // server-settings is present. Output is written only after this call, so any posted settings
       // are saved before the form is rendered with the [_settings...] values.
       KeywordBase postKeyword = new KeywordBase("post", null, null, "*", postAction, null, null);
-      postKeyword.mG(N());
-      postKeyword.XZ(g());
+      postKeyword.SetPath(GetScriptName());
+      postKeyword.SetDirectory(GetScriptPath());
       KeywordBase.B(postKeyword, ctx);
       // Page markup and client script. The users table's column order (checkbox, user, token,
       // privileges, max requests, max concurrent, active) is relied on by position: the edit

@@ -73,14 +73,14 @@ namespace MelmeTro.includes {
 
         return;
       }, null, null);
-      postAction.SetScriptName(GetScriptName());
-      postAction.SetScriptPath(GetScriptPath());
+      postAction.SetPath(GetScriptName());
+      postAction.SetDirectory(GetScriptPath());
       Asn1Codec.OperationInfo info = new Asn1Codec.OperationInfo("signup.rst");
       info.SetDefaultRequired(true);
       info.LoadFromString("<mirorel:info title=\"AddJettyUser\" description=\"Add a jetty user to the melmetro.ami.realm file.\" treatas=\"list\" >\n<input name=\"User\" description=\"Username\" required=\"True\" />\n<input name=\"Password\" description=\"Password\" required=\"True\" />\n<input name=\"ConfirmPassword\" description=\"ConfirmPassword\" required=\"True\" />\n<output name=\"Result\" description=\"The result.\"/>\n</mirorel:info>");
       info.SetMethods("");
       postAction.SetInfo(info);
-      Asn1Codec.KeywordBase.Execute(postAction, ctx);
+      Asn1Codec.KeywordBase.B(postAction, ctx);
       Asn1Codec.PrintTagHandler.WriteOutput(new Asn1Codec.PrintTagHandler("\r\n<div id=\"signupform\" class=\"panel panel-default\">\r\n  <div class=\"panel-heading\">\r\n    <strong>ユーザーを作成</strong>\r\n  </div>\r\n  <div class=\"panel-body\">", false, false), ctx);
       if (Asn1Codec.CheckStatement.EvaluateCheck(new Asn1Codec.CheckStatement(null, "pg.signuperror", "hasvalue", null, null, null, null), ctx)) {
         Asn1Codec.PrintTagHandler.WriteOutput(new Asn1Codec.PrintTagHandler("\r\n      <div class=\"alert alert-danger\" role=\"alert\">[pg.signuperror]</div>", false, false), ctx);
@@ -99,7 +99,7 @@ namespace MelmeTro.includes {
 
     public void ExecMIROREL(Asn1Codec.RequestContext ctx)
     {
-      Asn1Codec.KeywordBase.Execute(this, ctx);
+      Asn1Codec.KeywordBase.B(this, ctx);
     }
   }
 }

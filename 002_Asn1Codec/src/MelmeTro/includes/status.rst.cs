@@ -59,8 +59,8 @@ namespace MelmeTro.includes
             Asn1Codec.SetElement.ApplyTo(new Asn1Codec.SetElement((string)null, "page.errorsCount", "0", (string)null, (string)null), ctx);
             string table10 = "~/src/connectionInfo.rsd";
             string requestAction11 = "_meta";
-            string name12 = g();
-            string description13 = N();
+            string name12 = GetScriptPath();
+            string description13 = GetScriptName();
             bool debug14 = false;
             // The callback delegates are static and created on first use. Requests running at the
             // same time may each build one, but the delegates all point at the same static method.
@@ -74,8 +74,8 @@ namespace MelmeTro.includes
             Asn1Codec.MirorelCallKeyword.Run(new Asn1Codec.MirorelCallKeyword(table10, (string)null, (string)null, requestAction11, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, name12, description13, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, debug14, (Asn1Codec.ContextAction)null, databasesCountAction, (Asn1Codec.ContextAction)null, (Asn1Codec.ContextAction)null, (Asn1Codec.ErrorHandler)null), ctx);
             string table15 = "odataGetTables";
             string requestAction16 = "_meta";
-            string name17 = g();
-            string description18 = N();
+            string name17 = GetScriptPath();
+            string description18 = GetScriptName();
             bool debug19 = false;
             if (tablesCountAction == null)
             {
@@ -84,8 +84,8 @@ namespace MelmeTro.includes
             Asn1Codec.MirorelCallKeyword.Run(new Asn1Codec.MirorelCallKeyword(table15, (string)null, (string)null, requestAction16, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, name17, description18, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, debug19, (Asn1Codec.ContextAction)null, tablesCountAction, (Asn1Codec.ContextAction)null, (Asn1Codec.ContextAction)null, (Asn1Codec.ErrorHandler)null), ctx);
             string table20 = "odataGetSPs";
             string requestAction21 = "_meta";
-            string name22 = g();
-            string description23 = N();
+            string name22 = GetScriptPath();
+            string description23 = GetScriptName();
             bool debug24 = false;
             if (actionsCountAction == null)
             {
@@ -101,8 +101,8 @@ namespace MelmeTro.includes
                 string table25 = "appGetUsers";
                 string requestAction26 = "out";
                 string requestAction27 = "_meta";
-                string name28 = g();
-                string description29 = N();
+                string name28 = GetScriptPath();
+                string description29 = GetScriptName();
                 bool debug30 = false;
                 if (usersCountAction == null)
                 {
@@ -118,8 +118,8 @@ namespace MelmeTro.includes
                     string table31 = "appGetAPIRequestLogs";
                     string requestAction32 = "out";
                     string requestAction33 = "_meta";
-                    string name34 = g();
-                    string description35 = N();
+                    string name34 = GetScriptPath();
+                    string description35 = GetScriptName();
                     bool debug36 = false;
                     if (successRequestsCountAction == null)
                     {
@@ -165,8 +165,8 @@ namespace MelmeTro.includes
                     string table37 = "appGetAPIRequestLogs";
                     string requestAction38 = "out";
                     string requestAction39 = "_meta";
-                    string name40 = g();
-                    string description41 = N();
+                    string name40 = GetScriptPath();
+                    string description41 = GetScriptName();
                     bool debug42 = false;
                     if (errorsCountAction == null)
                     {
@@ -231,8 +231,8 @@ namespace MelmeTro.includes
             string table43 = "odataCheckLicense";
             string requestAction44 = "out";
             string requestAction45 = "_meta";
-            string name46 = g();
-            string description47 = N();
+            string name46 = GetScriptPath();
+            string description47 = GetScriptName();
             bool debug48 = false;
             if (licenseAction == null)
             {
@@ -388,16 +388,16 @@ namespace MelmeTro
             }
             // The config include runs before the others so that the settings it sets up, such as
             // _settings.recordsperpage, are in place when the rest are read.
-            Asn1Codec.IncludeTag include = new Asn1Codec.IncludeTag("includes/config.rst", null, g());
+            Asn1Codec.IncludeTag include = new Asn1Codec.IncludeTag("includes/config.rst", null, GetScriptPath());
             Asn1Codec.IncludeTag.ExecuteScript(include, ctx);
             Asn1Codec.PrintTagHandler.WriteOutput(new Asn1Codec.PrintTagHandler("\r\n\r\n<div class=\"row\">\r\n  <div class=\"col-sm-4\">", false, false), ctx);
-            Asn1Codec.IncludeTag include91 = new Asn1Codec.IncludeTag("includes/statusSummary.rst", null, g());
+            Asn1Codec.IncludeTag include91 = new Asn1Codec.IncludeTag("includes/statusSummary.rst", null, GetScriptPath());
             Asn1Codec.IncludeTag.ExecuteScript(include91, ctx);
             Asn1Codec.PrintTagHandler.WriteOutput(new Asn1Codec.PrintTagHandler("\r\n  </div>\r\n\r\n  <div class=\"col-sm-8\">", false, false), ctx);
-            Asn1Codec.IncludeTag include92 = new Asn1Codec.IncludeTag("includes/statusChart.rst", null, g());
+            Asn1Codec.IncludeTag include92 = new Asn1Codec.IncludeTag("includes/statusChart.rst", null, GetScriptPath());
             Asn1Codec.IncludeTag.ExecuteScript(include92, ctx);
             Asn1Codec.PrintTagHandler.WriteOutput(new Asn1Codec.PrintTagHandler("\r\n  </div>\r\n</div>\r\n\r\n<h3>リクエスト</h3>\r\n<hr/>", false, false), ctx);
-            Asn1Codec.IncludeTag include93 = new Asn1Codec.IncludeTag("includes/statusAPIActivity.rst", null, g());
+            Asn1Codec.IncludeTag include93 = new Asn1Codec.IncludeTag("includes/statusAPIActivity.rst", null, GetScriptPath());
             Asn1Codec.IncludeTag.ExecuteScript(include93, ctx);
             // The download links are first set for the tab named in the URL hash, or the
             // application log if there is none. They are set again each time a tab is shown.
@@ -413,10 +413,10 @@ namespace MelmeTro
             // open across midnight keeps the old dates in its links. An id that matches neither
             // tab leaves the url as "#".
             Asn1Codec.PrintTagHandler.WriteOutput(new Asn1Codec.PrintTagHandler("\r\n    mirorel.connectStatus = mirorel.connectStatus || {};\r\n    mirorel.connectStatus.changeDownloadLinks = function(id) {\r\n        var url = \"#\";\r\n        var queryStr = \"?@TSV&$filter=\";\r\n        var fmtStr = \"&@fmtoptions=filename:\";\r\n        if (id == \"applicationlogTab\") {\r\n            url = \"src/logs.rsd\" + queryStr;\r\n            fmtStr = fmtStr + \"Application\";\r\n        } else if (id == \"accesslogTab\") {\r\n            url = \"src/apirequest.rsd\" + queryStr;\r\n            fmtStr = fmtStr + \"Access\";\r\n        }\r\n        fmtStr = fmtStr + \"-[_|now(\'yyyy-MM-dd\')].log\";\r\n\r\n        $(\"#download1day\").attr(\"href\", url + \"timestamp gt \'[_|now(\'yyyy-MM-dd\')|dateadd(\'DAY\',-1,\'s\')]\'\" + fmtStr);\r\n        $(\"#download2days\").attr(\"href\", url + \"timestamp gt \'[_|now(\'yyyy-MM-dd\')|dateadd(\'DAY\',-2,\'s\')]\'\" + fmtStr);\r\n        $(\"#download5days\").attr(\"href\", url + \"timestamp gt \'[_|now(\'yyyy-MM-dd\')|dateadd(\'DAY\',-5,\'s\')]\'\" + fmtStr);\r\n    }\r\n</script>\r\n\r\n<h3>ログ</h3>\r\n<hr/>\r\n<div class=\"dropdown pull-right\">\r\n  <button class=\"btn btn-default dropdown-toggle\" type=\"button\" id=\"downloadMenu\" data-toggle=\"dropdown\" aria-expanded=\"true\">\r\n    <i class=\"fa fa-download\"></i> ログファイルのダウンロード\r\n    <span class=\"caret\"></span>\r\n  </button>\r\n  <ul class=\"dropdown-menu\" role=\"menu\" aria-labelledby=\"downloadMenu\">\r\n    <li role=\"presentation\"><a id=\"download1day\"  role=\"menuitem\" href=\"#\">過去1日</a></li>\r\n    <li role=\"presentation\"><a id=\"download2days\" role=\"menuitem\" href=\"#\">過去2日</a></li>\r\n    <li role=\"presentation\"><a id=\"download5days\" role=\"menuitem\" href=\"#\">過去5日</a></li>\r\n  </ul>\r\n</div>\r\n\r\n<ul id=\"status-table\" class=\"nav nav-tabs\">\r\n  <li class=\"active\"><a id=\"applicationlogTab\" data-target=\"#applicationlog\">アプリケーションログ</a></li>\r\n  <li><a id=\"accesslogTab\" data-target=\"#accesslog\">アクセスログ</a></li>\r\n</ul>\r\n\r\n<div class=\"tab-content\">\r\n  <div class=\"tab-pane active\" id=\"applicationlog\">", false, false), ctx);
-            Asn1Codec.IncludeTag include94 = new Asn1Codec.IncludeTag("includes/statusApplicationLogTable.rst", null, g());
+            Asn1Codec.IncludeTag include94 = new Asn1Codec.IncludeTag("includes/statusApplicationLogTable.rst", null, GetScriptPath());
             Asn1Codec.IncludeTag.ExecuteScript(include94, ctx);
             Asn1Codec.PrintTagHandler.WriteOutput(new Asn1Codec.PrintTagHandler("\r\n  </div>\r\n\r\n  <div class=\"tab-pane\" id=\"accesslog\">", false, false), ctx);
-            Asn1Codec.IncludeTag include95 = new Asn1Codec.IncludeTag("includes/statusAccessLogTable.rst", null, g());
+            Asn1Codec.IncludeTag include95 = new Asn1Codec.IncludeTag("includes/statusAccessLogTable.rst", null, GetScriptPath());
             Asn1Codec.IncludeTag.ExecuteScript(include95, ctx);
             Asn1Codec.PrintTagHandler.WriteOutput(new Asn1Codec.PrintTagHandler("\r\n  </div>\r\n</div>\r\n", false, false), ctx);
         }

@@ -29,7 +29,7 @@ namespace MelmeTro.includes {
 
     public void ExecMIROREL(Asn1Codec.RequestContext ctx)
     {
-      Asn1Codec.KeywordBase.Execute(this, ctx);
+      Asn1Codec.KeywordBase.B(this, ctx);
     }
 
     [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto)]

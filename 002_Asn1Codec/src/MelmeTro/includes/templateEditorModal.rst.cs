@@ -192,7 +192,7 @@ namespace MelmeTro.includes {
                         "                </div>", false, false), ctx);
             // config.rst runs only when app.target is null, before the next test reads app.target.
             if (IfStatement.EvaluateCondition(new IfStatement(null, "app.target", "null", null, null, null), ctx)) {
-                IncludeTag.ExecuteScript(new IncludeTag("config.rst", null, g()), ctx);
+                IncludeTag.ExecuteScript(new IncludeTag("config.rst", null, GetScriptPath()), ctx);
             }
             // The filter chain lowercases the equals result, so the comparison is against the
             // literal 'true'. The Generate Message checkbox is therefore rendered only when

@@ -32,7 +32,7 @@ internal sealed class uiInputBox_rst : Asn1Codec.KeywordBase, Asn1Codec.IMirorel
 			"<input name=\"other:*\" description=\"\" required=\"False\" />\n" +
 			"</mirorel:info>" );
 		__info.SetMethods( @"" );
-		this.Xk(__info);
+		this.SetInfo(__info);
 	}
 	protected internal override void Exec(Asn1Codec.RequestContext ctx)   {
 		Asn1Codec.WebContext res = Asn1Codec.ContextHolder.J();

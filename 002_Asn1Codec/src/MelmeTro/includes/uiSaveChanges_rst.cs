@@ -25,7 +25,7 @@ internal sealed class uiSaveChanges_rst : Asn1Codec.KeywordBase, Asn1Codec.IMiro
 		}
 		
 		// The result box include is run with this page's own output, so its markup lands inline.
-		Asn1Codec.IncludeTag.ExecuteScript(new Asn1Codec.IncludeTag("~/includes/uiFormResult.rst", (string)null, this.g()), ctx);
+		Asn1Codec.IncludeTag.ExecuteScript(new Asn1Codec.IncludeTag("~/includes/uiFormResult.rst", (string)null, this.GetScriptPath()), ctx);
 		// The affix at offset 120 keeps the button in view after scrolling, and data-loading-text
 		// supplies the label shown while saving.
 		Asn1Codec.PrintTagHandler.WriteOutput(new Asn1Codec.PrintTagHandler("\r\n<div class=\"pull-right save-btn\">\r\n  <button name=\"settingsbtn\" type=\"submit\" class=\"btn btn-primary\" data-spy=\"affix\" data-offset-top=\"120\" data-loading-text=\"Saving...\"><i class=\"fa fa-save\"></i> Save Changes</button>\r\n</div>", false, false), ctx);

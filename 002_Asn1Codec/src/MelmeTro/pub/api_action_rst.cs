@@ -80,13 +80,13 @@ internal sealed class api_action_rst : Asn1Codec.KeywordBase, Asn1Codec.IMirorel
 			ctx.SetBuffer(_baseoutput3);
 		}
 
-		Asn1Codec.IncludeTag.ExecuteScript(new Asn1Codec.IncludeTag("~/includes/config.rst", null, this.GetFileLocation()), ctx);
+		Asn1Codec.IncludeTag.ExecuteScript(new Asn1Codec.IncludeTag("~/includes/config.rst", null, this.GetScriptPath()), ctx);
 		// When isolateHelpPage is set, the public URL becomes an empty span rather than the URL
 		// built by pageurl.rst.
 		if (Asn1Codec.CheckStatement.EvaluateCheck(new Asn1Codec.CheckStatement(null, null, "hasvalue", null, null, null, "[isolateHelpPage | def('false')]"), ctx)) {
 			Asn1Codec.SetElement.ApplyTo(new Asn1Codec.SetElement(null, "page.puburl", "<span class='page-pub-url'></span>", null, null), ctx);
 		} else {
-			Asn1Codec.IncludeTag.ExecuteScript(new Asn1Codec.IncludeTag("~/includes/pageurl.rst", null, this.GetFileLocation()), ctx);
+			Asn1Codec.IncludeTag.ExecuteScript(new Asn1Codec.IncludeTag("~/includes/pageurl.rst", null, this.GetScriptPath()), ctx);
 		}
 
 		if (Asn1Codec.IfStatement.EvaluateCondition(new Asn1Codec.IfStatement(null, null, "notnull", null, "[isadminapi | def('false') | iftrue]", null), ctx)) {
@@ -113,14 +113,14 @@ internal sealed class api_action_rst : Asn1Codec.KeywordBase, Asn1Codec.IMirorel
 		// Lists the available actions, and OnApiItem overrides mirorel.name with the script of the
 		// entry whose name equals the current action. If no entry matches, the default path set
 		// above stays in place.
-		Asn1Codec.MirorelCallKeyword.Run(new Asn1Codec.MirorelCallKeyword("[tmp.getapioperation]", null, "out", "_meta", null, null, null, null, null, null, null, null, null, null, null, null, null, this.GetFileLocation(), this.GetFileName(), null, null, null, null, null, null, false, null, new Asn1Codec.ContextAction(OnApiItem), null, null, null), ctx);
+		Asn1Codec.MirorelCallKeyword.Run(new Asn1Codec.MirorelCallKeyword("[tmp.getapioperation]", null, "out", "_meta", null, null, null, null, null, null, null, null, null, null, null, null, null, this.GetScriptPath(), this.GetScriptName(), null, null, null, null, null, null, false, null, new Asn1Codec.ContextAction(OnApiItem), null, null, null), ctx);
 		// This must be set before mirorelGetInfo runs, because OnInfoItem formats sample output dates
 		// with it.
 		Asn1Codec.SetElement.ApplyTo(new Asn1Codec.SetElement(null, "page.datetimeformat", "yyyy-MM-dd'T'HH:mm:ss.fffzzz", null, null), ctx);
 		// mirorel.name must be final before this call, since the mirorel item carries it. Each info item
 		// feeds OnInfoItem, which fills the page name, description, methods and the two JSON
 		// samples.
-		Asn1Codec.MirorelCallKeyword.Run(new Asn1Codec.MirorelCallKeyword("mirorelGetInfo", "mirorel", null, "_meta", null, null, "info", null, null, null, null, null, null, null, null, null, null, this.GetFileLocation(), this.GetFileName(), null, null, null, null, null, null, false, null, new Asn1Codec.ContextAction(OnInfoItem), null, null, null), ctx);
+		Asn1Codec.MirorelCallKeyword.Run(new Asn1Codec.MirorelCallKeyword("mirorelGetInfo", "mirorel", null, "_meta", null, null, "info", null, null, null, null, null, null, null, null, null, null, this.GetScriptPath(), this.GetScriptName(), null, null, null, null, null, null, false, null, new Asn1Codec.ContextAction(OnInfoItem), null, null, null), ctx);
 		// Wraps the accumulated output fields in braces, but only when at least one was written.
 		// An action with no outputs keeps its output sample unwrapped.
 		if (Asn1Codec.IfStatement.EvaluateCondition(new Asn1Codec.IfStatement(null, null, "notnull", null, "[page.outItem | def | getlength] > 0", null), ctx)) {
@@ -143,13 +143,13 @@ internal sealed class api_action_rst : Asn1Codec.KeywordBase, Asn1Codec.IMirorel
 		Asn1Codec.PrintTagHandler.WriteOutput(new Asn1Codec.PrintTagHandler("\r\n\r\n <h3 class=\"title\">/[tmp.apiurl]/[action | urlencode]/</h3>\r\n  \r\n  <p id=\"api-desc\">[page.description]</p>\r\n  \r\n  <h4>HTTP POST (<small>[page.url]/[action | urlencode]/</small>)</h4>\r\n\r\n  <div class=\"btn-group pull-right\">\r\n    <button type=\"button\" class=\"btn btn-default dropdown-toggle format-btn\" data-toggle=\"dropdown\">\r\n      JavaScript <span class=\"caret\"></span>\r\n    </button>\r\n    <ul class=\"dropdown-menu\" role=\"menu\">\r\n      <li><a href=\"#\" onclick=\"mirorel.getJavascript();\">JavaScript</a></li>\r\n      <li><a href=\"#\" onclick=\"mirorel.getCURL();\">CURL</a></li>\r\n    </ul>\r\n  </div>   \r\n  \r\n  <h4>例</h4>\r\n  <div class=\"ex-curl\">\r\n    <h5>リクエスト:</h5>\r\n    <kbd>curl --header \"x-[app.companyshort | tolower]-authtoken: MY_AUTH_TOKEN\" -X POST -H \"Content-Type: application/json\" -d '{[page.inItem]}' \"[page.url]/[action | urlencode]\"</kbd>\r\n    \r\n    <h5>レスポンス:</h5>\r\n    <kbd>{[page.outItem]}</kbd>\r\n  </div>\r\n  \r\n  <div class=\"ex-javascript\">\r\n    <h5>リクエスト:</h5>\r\n<pre><code class=\"javascript\">var postdata = {[page.inItem]};\r\n\r\n$.ajax({\r\n  type: \"POST\",\r\n  url: \"[page.url]/[action | urlencode]?@authtoken=MY_AUTH_TOKEN\",\r\n  processData: false,\r\n  contentType: 'application/json',\r\n  data: JSON.stringify(postdata),\r\n  success: function(data) {\r\n    $(\"#result\").html(JSON.stringify(data));\r\n  }\r\n});</code></pre>\r\n    \r\n    <h5>レスポンス:</h5>\r\n<pre><code class=\"javascript\">{ \"value\": \\[[page.outItem]\\]}</code></pre>\r\n  \r\n  <h4>インプット</h4>\r\n  \r\n  <table class=\"table xxs-table api-table\">\r\n    <colgroup>\r\n      <col width=\"160px\"/>\r\n      <col width=\"*\"/>\r\n    </colgroup>\r\n    <tbody id=\"api-props-tbody\">\r\n      ", false, false), ctx);
 		// The same info feed is walked twice, once per table. OnInputRow and OnOutputRow each keep
 		// only their own parameter type, so all inputs print before all outputs.
-		Asn1Codec.MirorelCallKeyword.Run(new Asn1Codec.MirorelCallKeyword("[_feeds.info]", null, null, "_meta", null, null, null, null, null, null, null, null, null, null, null, null, null, this.GetFileLocation(), this.GetFileName(), null, null, null, null, null, null, false, null, new Asn1Codec.ContextAction(OnInputRow), null, null, null), ctx);
+		Asn1Codec.MirorelCallKeyword.Run(new Asn1Codec.MirorelCallKeyword("[_feeds.info]", null, null, "_meta", null, null, null, null, null, null, null, null, null, null, null, null, null, this.GetScriptPath(), this.GetScriptName(), null, null, null, null, null, null, false, null, new Asn1Codec.ContextAction(OnInputRow), null, null, null), ctx);
 		Asn1Codec.PrintTagHandler.WriteOutput(new Asn1Codec.PrintTagHandler("\r\n    \r\n    </tbody>\r\n  </table>\r\n\r\n  <h4>アウトプット</h4>\r\n  \r\n  <table class=\"table xxs-table api-table\">\r\n    <colgroup>\r\n      <col width=\"160px\"/>\r\n      <col width=\"*\"/>\r\n    </colgroup>\r\n    <tbody id=\"api-props-tbody\">\r\n      ", false, false), ctx);
-		Asn1Codec.MirorelCallKeyword.Run(new Asn1Codec.MirorelCallKeyword("[_feeds.info]", null, null, "_meta", null, null, null, null, null, null, null, null, null, null, null, null, null, this.GetFileLocation(), this.GetFileName(), null, null, null, null, null, null, false, null, new Asn1Codec.ContextAction(OnOutputRow), null, null, null), ctx);
+		Asn1Codec.MirorelCallKeyword.Run(new Asn1Codec.MirorelCallKeyword("[_feeds.info]", null, null, "_meta", null, null, null, null, null, null, null, null, null, null, null, null, null, this.GetScriptPath(), this.GetScriptName(), null, null, null, null, null, null, false, null, new Asn1Codec.ContextAction(OnOutputRow), null, null, null), ctx);
 		Asn1Codec.PrintTagHandler.WriteOutput(new Asn1Codec.PrintTagHandler("\r\n    \r\n    </tbody>\r\n  </table>\r\n</div>\r\n  ", false, false), ctx);
 		// The format script is included after both tables are closed, so the tables it works on
 		// already exist in the output.
-		Asn1Codec.IncludeTag.ExecuteScript(new Asn1Codec.IncludeTag("~/includes/api-format.rst", null, this.GetFileLocation()), ctx);
+		Asn1Codec.IncludeTag.ExecuteScript(new Asn1Codec.IncludeTag("~/includes/api-format.rst", null, this.GetScriptPath()), ctx);
 	}
 
 	/// <summary>
@@ -165,7 +165,7 @@ internal sealed class api_action_rst : Asn1Codec.KeywordBase, Asn1Codec.IMirorel
 	/// Runs the child keywords of this page against the given context.
 	/// </summary>
 	public void ExecMIROREL(Asn1Codec.RequestContext ctx) {
-		Asn1Codec.KeywordBase.ExecuteChildren(this, ctx);
+		Asn1Codec.KeywordBase.B(this, ctx);
 	}
 
 	/// <summary>

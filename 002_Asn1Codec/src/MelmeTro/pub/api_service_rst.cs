@@ -25,7 +25,7 @@ namespace MelmeTro.pub
 
       // config.rst is included first so that later checks and page text can read its values, such
       // as isolateHelpPage and app.companyshort.
-      IncludeTag.ExecuteScript(new IncludeTag("~/includes/config.rst", (string)null, g()), ctx);
+      IncludeTag.ExecuteScript(new IncludeTag("~/includes/config.rst", (string)null, GetScriptPath()), ctx);
       // When isolateHelpPage has a value, the URL is left as an empty span instead of running
       // pageurl.rst.
       if (CheckStatement.EvaluateCheck(new CheckStatement((string)null, (string)null, "hasvalue", (string)null, (string)null, (string)null, "[isolateHelpPage | def('false')]"), ctx))
@@ -34,7 +34,7 @@ namespace MelmeTro.pub
       }
       else
       {
-        IncludeTag.ExecuteScript(new IncludeTag("~/includes/pageurl.rst", (string)null, g()), ctx);
+        IncludeTag.ExecuteScript(new IncludeTag("~/includes/pageurl.rst", (string)null, GetScriptPath()), ctx);
       }
       if (CheckStatement.EvaluateCheck(new CheckStatement((string)null, "_input.portid", "hasvalue", (string)null, (string)null, (string)null, (string)null), ctx))
       {
@@ -55,7 +55,7 @@ namespace MelmeTro.pub
 
 
       // Runs after the examples are written, so its output follows them on the page.
-      IncludeTag.ExecuteScript(new IncludeTag("~/includes/api-format.rst", (string)null, g()), ctx);
+      IncludeTag.ExecuteScript(new IncludeTag("~/includes/api-format.rst", (string)null, GetScriptPath()), ctx);
     }
 
     public KeywordBase GetRootKeyWord()

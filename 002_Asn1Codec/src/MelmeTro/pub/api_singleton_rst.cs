@@ -22,14 +22,14 @@ namespace MelmeTro.pub {
 			// comma before it.
 			Asn1Codec.SetElement.ApplyTo((new Asn1Codec.SetElement((string)null, ("tmp.count"), ("1"), (string)null, (string)null)), ctx);
 			Asn1Codec.SetElement.ApplyTo((new Asn1Codec.SetElement((string)null, ("tmp.comma"), (""), (string)null, (string)null)), ctx);
-			Asn1Codec.IncludeTag.ExecuteScript((new Asn1Codec.IncludeTag(("~/includes/config.rst"), (string)null, GetImplicitAttr())), ctx);
+			Asn1Codec.IncludeTag.ExecuteScript((new Asn1Codec.IncludeTag(("~/includes/config.rst"), (string)null, GetScriptPath())), ctx);
 			// When the help page is isolated, the base URL is left as an empty span for the client
 			// to fill in, in place of a server-computed URL.
 			if(Asn1Codec.CheckStatement.EvaluateCheck((new Asn1Codec.CheckStatement((string)null, (string)null, ("hasvalue"), (string)null, (string)null, (string)null, ("[isolateHelpPage | def(\'false\')]"))), ctx)) {
 				Asn1Codec.SetElement.ApplyTo((new Asn1Codec.SetElement((string)null, ("page.puburl"), ("<span class=\'page-pub-url\'></span>"), (string)null, (string)null)), ctx);
 			}
 			else {
-				Asn1Codec.IncludeTag.ExecuteScript((new Asn1Codec.IncludeTag(("~/includes/pageurl.rst"), (string)null, GetImplicitAttr())), ctx);
+				Asn1Codec.IncludeTag.ExecuteScript((new Asn1Codec.IncludeTag(("~/includes/pageurl.rst"), (string)null, GetScriptPath())), ctx);
 			}
 			// The admin branch never applies the port prefix; only the API branch below checks
 			// _input.portid. The two branches choose the listing operation, the URL segment and a
@@ -56,7 +56,7 @@ namespace MelmeTro.pub {
 			}
 			// Each entry in the API listing is checked against [singleton] by OnApiItem. If no
 			// entry matches, mirorel.name keeps the default path set above.
-			Asn1Codec.MirorelCallKeyword.Run((new Asn1Codec.MirorelCallKeyword(("[tmp.getapioperation]"), (string)null, ("out"), ("_meta"), (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, GetImplicitAttr(), GetNamespaces(), (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, false, ((Asn1Codec.ContextAction)(null)), apiItemCallback, ((Asn1Codec.ContextAction)(null)), ((Asn1Codec.ContextAction)(null)), ((Asn1Codec.ErrorHandler)(null)))), ctx);
+			Asn1Codec.MirorelCallKeyword.Run((new Asn1Codec.MirorelCallKeyword(("[tmp.getapioperation]"), (string)null, ("out"), ("_meta"), (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, GetScriptPath(), GetNamespaces(), (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, false, ((Asn1Codec.ContextAction)(null)), apiItemCallback, ((Asn1Codec.ContextAction)(null)), ((Asn1Codec.ContextAction)(null)), ((Asn1Codec.ErrorHandler)(null)))), ctx);
 			Asn1Codec.SetElement.ApplyTo((new Asn1Codec.SetElement((string)null, ("page.datetimeformat"), ("yyyy-MM-dd\'T\'HH:mm:ss.fffzzz"), (string)null, (string)null)), ctx);
 			// This starts false and is set to true by OnInfoItem only if at least one data column
 			// exists. It decides whether the property table is written.
@@ -67,7 +67,7 @@ namespace MelmeTro.pub {
 			// mirorelGetInfo fills page.name, page.description, page.methods and page.resp through
 			// OnInfoItem. The HTML below reads all of these, so it must run before any page
 			// output.
-			Asn1Codec.MirorelCallKeyword.Run((new Asn1Codec.MirorelCallKeyword(("mirorelGetInfo"), ("mirorel"), (string)null, ("_meta"), (string)null, (string)null, ("info"), (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, GetImplicitAttr(), GetNamespaces(), (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, false, ((Asn1Codec.ContextAction)(null)), infoItemCallback, ((Asn1Codec.ContextAction)(null)), ((Asn1Codec.ContextAction)(null)), ((Asn1Codec.ErrorHandler)(null)))), ctx);
+			Asn1Codec.MirorelCallKeyword.Run((new Asn1Codec.MirorelCallKeyword(("mirorelGetInfo"), ("mirorel"), (string)null, ("_meta"), (string)null, (string)null, ("info"), (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, GetScriptPath(), GetNamespaces(), (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, false, ((Asn1Codec.ContextAction)(null)), infoItemCallback, ((Asn1Codec.ContextAction)(null)), ((Asn1Codec.ContextAction)(null)), ((Asn1Codec.ErrorHandler)(null)))), ctx);
 			// If no data columns produced a sample body, a fixed two-property placeholder is used
 			// instead. This keeps the example JSON from being empty.
 			if(!Asn1Codec.CheckStatement.EvaluateCheck((new Asn1Codec.CheckStatement((string)null, ("page.resp"), ("hasvalue"), (string)null, (string)null, (string)null, (string)null)), ctx)) {
@@ -104,11 +104,11 @@ namespace MelmeTro.pub {
 				}
 				// This calls the operation named by _feeds.info a second time to list columns for
 				// the table. OnPropertyRow writes only entries of type "data".
-				Asn1Codec.MirorelCallKeyword.Run((new Asn1Codec.MirorelCallKeyword(("[_feeds.info]"), (string)null, (string)null, ("_meta"), (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, GetImplicitAttr(), GetNamespaces(), (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, false, ((Asn1Codec.ContextAction)(null)), propertyRowCallback, ((Asn1Codec.ContextAction)(null)), ((Asn1Codec.ContextAction)(null)), ((Asn1Codec.ErrorHandler)(null)))), ctx);
+				Asn1Codec.MirorelCallKeyword.Run((new Asn1Codec.MirorelCallKeyword(("[_feeds.info]"), (string)null, (string)null, ("_meta"), (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, GetScriptPath(), GetNamespaces(), (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, false, ((Asn1Codec.ContextAction)(null)), propertyRowCallback, ((Asn1Codec.ContextAction)(null)), ((Asn1Codec.ContextAction)(null)), ((Asn1Codec.ErrorHandler)(null)))), ctx);
 				Asn1Codec.PrintTagHandler.WriteOutput((new Asn1Codec.PrintTagHandler(("\r\n" + "      \r\n" + "      </tbody>\r\n" + "    </table>"), (bool)false, (bool)false)), ctx);
 			}
 			Asn1Codec.PrintTagHandler.WriteOutput((new Asn1Codec.PrintTagHandler(("\r\n" + "</div>\r\n" + "  "), (bool)false, (bool)false)), ctx);
-			Asn1Codec.IncludeTag.ExecuteScript((new Asn1Codec.IncludeTag(("~/includes/api-format.rst"), (string)null, GetImplicitAttr())), ctx);
+			Asn1Codec.IncludeTag.ExecuteScript((new Asn1Codec.IncludeTag(("~/includes/api-format.rst"), (string)null, GetScriptPath())), ctx);
 			Asn1Codec.PrintTagHandler.WriteOutput((new Asn1Codec.PrintTagHandler(("\r\n" + "  \r\n" + "<script>\r\n" + "$(\'#accordion .panel-collapse\').on(\'shown.bs.collapse\', function () {\r\n" + "  $(this).prev().find(\"i\").removeClass(\"fa fa-plus\").addClass(\"fa fa-minus\");\r\n" + "});\r\n" + "\r\n" + "$(\'#accordion .panel-collapse\').on(\'hidden.bs.collapse\', function () {\r\n" + "  $(this).prev().find(\"i\").removeClass(\"fa fa-minus\").addClass(\"fa fa-plus\");\r\n" + "});\r\n" + "</script>\r\n"), (bool)false, (bool)false)), ctx);
 		}
 		
@@ -118,7 +118,7 @@ namespace MelmeTro.pub {
 		}
 		
 		public 			void ExecMIROREL(Asn1Codec.RequestContext ctx) {
-			Asn1Codec.KeywordBase.ExecuteRoot(this, ctx);
+			Asn1Codec.KeywordBase.B(this, ctx);
 		}
 		
 		/// <summary>

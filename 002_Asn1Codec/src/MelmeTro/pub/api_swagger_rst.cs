@@ -12,14 +12,14 @@ namespace MelmeTro.pub {
 				Asn1Codec.ResponseWriter headers = context.GetResponse();
 				headers.AddHeader("X-Frame-Options", "SAMEORIGIN");
 			}
-			Asn1Codec.IncludeTag.ExecuteScript((new Asn1Codec.IncludeTag(("~/includes/config.rst"), (string)null, GetImplicitAttr())), ctx);
+			Asn1Codec.IncludeTag.ExecuteScript((new Asn1Codec.IncludeTag(("~/includes/config.rst"), (string)null, GetScriptPath())), ctx);
 			// An isolated help page uses a span placeholder that the client fills in, in place of
 			// the computed public URL.
 			if(Asn1Codec.CheckStatement.EvaluateCheck((new Asn1Codec.CheckStatement((string)null, (string)null, ("hasvalue"), (string)null, (string)null, (string)null, ("[isolateHelpPage | def(\'false\')]"))), ctx)) {
 				Asn1Codec.SetElement.ApplyTo((new Asn1Codec.SetElement((string)null, ("page.puburl"), ("<span class=\'page-pub-url\'></span>"), (string)null, (string)null)), ctx);
 			}
 			else {
-				Asn1Codec.IncludeTag.ExecuteScript((new Asn1Codec.IncludeTag(("~/includes/pageurl.rst"), (string)null, GetImplicitAttr())), ctx);
+				Asn1Codec.IncludeTag.ExecuteScript((new Asn1Codec.IncludeTag(("~/includes/pageurl.rst"), (string)null, GetScriptPath())), ctx);
 			}
 			// The port prefix must be added to page.puburl before page.url is built from it on the
 			// next step.
@@ -59,7 +59,7 @@ namespace MelmeTro.pub {
 		}
 		
 		public 			void ExecMIROREL(Asn1Codec.RequestContext ctx) {
-			Asn1Codec.KeywordBase.ExecuteRoot(this, ctx);
+			Asn1Codec.KeywordBase.B(this, ctx);
 		}
 	}
 }

@@ -83,7 +83,7 @@ namespace MelmeTro.pub {
             }
             // config.rst must run first, because the checks that follow read values it may set,
             // such as isolateHelpPage and isadminapi.
-            Asn1Codec.IncludeTag.ExecuteScript(new Asn1Codec.IncludeTag("~/includes/config.rst", (string)null, this.g()), ctx);
+            Asn1Codec.IncludeTag.ExecuteScript(new Asn1Codec.IncludeTag("~/includes/config.rst", (string)null, this.GetScriptPath()), ctx);
             // isolateHelpPage falls back to 'false' when unset. When the check passes, page.puburl
             // becomes a placeholder span for the client to fill. Otherwise pageurl.rst supplies
             // the public URL.
@@ -91,7 +91,7 @@ namespace MelmeTro.pub {
             if (!skipSection) {
                 Asn1Codec.SetElement.ApplyTo(new Asn1Codec.SetElement((string)null, "page.puburl", "<span class=\'page-pub-url\'></span>", (string)null, (string)null), ctx);
             } else {
-                Asn1Codec.IncludeTag.ExecuteScript(new Asn1Codec.IncludeTag("~/includes/pageurl.rst", (string)null, this.g()), ctx);
+                Asn1Codec.IncludeTag.ExecuteScript(new Asn1Codec.IncludeTag("~/includes/pageurl.rst", (string)null, this.GetScriptPath()), ctx);
             }
             // isadminapi picks one of two sets of API operation, URL segment and script path. The
             // admin set does not get the port segment.
@@ -120,8 +120,8 @@ namespace MelmeTro.pub {
             string apiOperation = "[tmp.getapioperation]";
             string apiOutput = "out";
             string apiMeta = "_meta";
-            string apiBase = this.g();
-            string apiScript = this.N();
+            string apiBase = this.GetScriptPath();
+            string apiScript = this.GetScriptName();
             bool apiSilent = false;
             // The delegate is cached in a static field after the first request and shared by every
             // later request.
@@ -139,8 +139,8 @@ namespace MelmeTro.pub {
             string infoPrefix = "mirorel";
             string infoMeta = "_meta";
             string infoItem = "info";
-            string infoBase = this.g();
-            string infoScript = this.N();
+            string infoBase = this.GetScriptPath();
+            string infoScript = this.GetScriptName();
             bool infoSilent = false;
             if (infoItemAction == (Asn1Codec.ContextAction)null) {
                 infoItemAction = new Asn1Codec.ContextAction(OnInfoItem);
@@ -197,8 +197,8 @@ namespace MelmeTro.pub {
             // one table row when it is a data column.
             string feedName = "[_feeds.info]";
             string feedMeta = "_meta";
-            string feedBase = this.g();
-            string feedScript = this.N();
+            string feedBase = this.GetScriptPath();
+            string feedScript = this.GetScriptName();
             bool feedSilent = false;
             if (propertyItemAction == (Asn1Codec.ContextAction)null) {
                 propertyItemAction = new Asn1Codec.ContextAction(OnPropertyItem);
@@ -206,7 +206,7 @@ namespace MelmeTro.pub {
             Asn1Codec.MirorelCallKeyword.Run(new Asn1Codec.MirorelCallKeyword(feedName, (string)null, (string)null, feedMeta, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, feedBase, feedScript, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, feedSilent, (Asn1Codec.ContextAction)null, propertyItemAction, (Asn1Codec.ContextAction)null, (Asn1Codec.ContextAction)null, (Asn1Codec.ErrorHandler)null), ctx);
             Asn1Codec.PrintTagHandler.WriteOutput(new Asn1Codec.PrintTagHandler("\r\n    \r\n    </tbody>\r\n  </table>\r\n</div>\r\n", false, false), ctx);
             // api-format.rst runs after the whole page body has been written.
-            Asn1Codec.IncludeTag.ExecuteScript(new Asn1Codec.IncludeTag("~/includes/api-format.rst", (string)null, this.g()), ctx);
+            Asn1Codec.IncludeTag.ExecuteScript(new Asn1Codec.IncludeTag("~/includes/api-format.rst", (string)null, this.GetScriptPath()), ctx);
             // This client script swaps the plus and minus icon in a panel heading as its section
             // opens or closes. It relies on the heading being the element just before each
             // .panel-collapse.

@@ -40,7 +40,7 @@ namespace MelmeTro.pub
                     (headerCollection).AddHeader("X-Frame-Options", "SAMEORIGIN");
                 }
             }
-            IncludeTag.ExecuteScript((new IncludeTag("../includes/config.rst",null, GetPath())), ctx);
+            IncludeTag.ExecuteScript((new IncludeTag("../includes/config.rst",null, GetScriptPath())), ctx);
             SetElement.ApplyTo((new SetElement(null, "tmp.sep", "", null, null)), ctx);
             SetElement.ApplyTo((new SetElement(null, "tmp.incount", "1", null, null)), ctx);
             cc = null;
@@ -85,7 +85,7 @@ namespace MelmeTro.pub
             {
                 // Each action delegate is built once and cached in a static field, so all requests
                 // share the same delegate instance.
-                MirorelCallKeyword.Run((new MirorelCallKeyword("[tmp.getapioperation]", null, "out", "_meta", null, null, null, null, null, null, null, null, null, null, null, null, null, GetPath(), GetName(), null, null, null, null, null, null, false, null, (scriptNameAction ?? (scriptNameAction = delegate(RequestContext ctx1) { if (IfStatement.EvaluateCondition((new IfStatement(null, null, "notnull", null, "'[out.name].rse' == '[event]'", null)), ctx1))
+                MirorelCallKeyword.Run((new MirorelCallKeyword("[tmp.getapioperation]", null, "out", "_meta", null, null, null, null, null, null, null, null, null, null, null, null, null, GetScriptPath(), GetScriptName(), null, null, null, null, null, null, false, null, (scriptNameAction ?? (scriptNameAction = delegate(RequestContext ctx1) { if (IfStatement.EvaluateCondition((new IfStatement(null, null, "notnull", null, "'[out.name].rse' == '[event]'", null)), ctx1))
                             {
                                 SetElement.ApplyTo((new SetElement(null, "mirorel.name", new String('[', 1) + "out.script" + new String(']', 1), null, null)), ctx1);
                             } })), null, null, null)), ctx);
@@ -94,7 +94,7 @@ namespace MelmeTro.pub
                 // Summary entries fill the page name, description and methods; input entries fill
                 // the argument sample. Both happen before the HTML is printed because the template
                 // reads these values.
-                MirorelCallKeyword.Run((new MirorelCallKeyword("mirorelGetInfo", "mirorel", null, "_meta", null, null, "info", null, null, null, null, null, null, " ", null, null, null, GetPath(), GetName(), null, null, null, null, null, null, false, null, (infoAction ?? (infoAction = delegate(RequestContext ctx1) {
+                MirorelCallKeyword.Run((new MirorelCallKeyword("mirorelGetInfo", "mirorel", null, "_meta", null, null, "info", null, null, null, null, null, null, " ", null, null, null, GetScriptPath(), GetScriptName(), null, null, null, null, null, null, false, null, (infoAction ?? (infoAction = delegate(RequestContext ctx1) {
                             OutputStream cc1;
                             ContextState ci1;
                             string s1;
@@ -149,7 +149,7 @@ namespace MelmeTro.pub
             {
                 // The info feed is enumerated a second time to write one table row per input;
                 // non-input entries write nothing.
-                MirorelCallKeyword.Run((new MirorelCallKeyword(new String('[', 1) + "_feeds.info" + new String(']', 1), null, null, "_meta", null, null, null, null, null, null, null, null, null, null, null, null, null, GetPath(), GetName(), null, null, null, null, null, null, false, null, (inputRowAction ?? (inputRowAction = delegate(RequestContext ctx1) { if (IfStatement.EvaluateCondition((new IfStatement(null, "info:type", "equals", "input", null, null)), ctx1))
+                MirorelCallKeyword.Run((new MirorelCallKeyword(new String('[', 1) + "_feeds.info" + new String(']', 1), null, null, "_meta", null, null, null, null, null, null, null, null, null, null, null, null, null, GetScriptPath(), GetScriptName(), null, null, null, null, null, null, false, null, (inputRowAction ?? (inputRowAction = delegate(RequestContext ctx1) { if (IfStatement.EvaluateCondition((new IfStatement(null, "info:type", "equals", "input", null, null)), ctx1))
                         {
                             PrintTagHandler.WriteOutput((new PrintTagHandler("\r\n          <tr>\r\n            <td>\r\n              [info:name]", false, false)), ctx1);
                             // The "required" marker appears only when the required attribute
@@ -184,7 +184,7 @@ namespace MelmeTro.pub
         }
         public void ExecMIROREL(RequestContext ctx)
         {
-            KeywordBase.Execute(this, ctx);
+            KeywordBase.B(this, ctx);
         }
     }
 }
@@ -220,7 +220,7 @@ namespace MelmeTro.includes
         }
         public void ExecMIROREL(RequestContext ctx)
         {
-            KeywordBase.Execute(this, ctx);
+            KeywordBase.B(this, ctx);
         }
     }
 }
@@ -241,7 +241,7 @@ namespace MelmeTro.pub
                     (headerCollection).AddHeader("X-Frame-Options", "SAMEORIGIN");
                 }
             }
-            IncludeTag.ExecuteScript((new IncludeTag("~/includes/config.rst", null, GetPath())), ctx);
+            IncludeTag.ExecuteScript((new IncludeTag("~/includes/config.rst", null, GetScriptPath())), ctx);
             // An isolated help page gets a placeholder span as its base URL, which client script
             // can fill; otherwise the real base URL comes from the include.
             if (CheckStatement.EvaluateCheck((new CheckStatement(null, null, "hasvalue", null, null, null, "[isolateHelpPage | def('false')]")), ctx))
@@ -250,7 +250,7 @@ namespace MelmeTro.pub
             }
             else
             {
-                IncludeTag.ExecuteScript((new IncludeTag("~/includes/pageurl.rst", null, GetPath())), ctx);
+                IncludeTag.ExecuteScript((new IncludeTag("~/includes/pageurl.rst", null, GetScriptPath())), ctx);
             }
             // Port scoping must run after the base URL is set, because it appends to page.puburl.
             if (CheckStatement.EvaluateCheck((new CheckStatement(null, "_input.portid", "hasvalue", null, null, null, null)), ctx))
@@ -265,7 +265,7 @@ namespace MelmeTro.pub
             // sample curl request.
             PrintTagHandler.WriteOutput((new PrintTagHandler("\r\n\r\n <h3 class=\"title\">/api.rsc/$metadata</h3>\r\n  \r\n  <p id=\"api-desc\">API のメタデータエンドポイント。このURL はAPI の利用可能なリソースとアクションのすべてのメタデータをリストします。メタデータは、すべてのリソースのカラムおよび型情報、さらにアクションのインプットとアウトプット情報を保有します。</p>\r\n  \r\n  <h4>HTTP GET (<small>[page.url]</small>)</h4>\r\n    \r\n  <div class=\"btn-group pull-right\">\r\n    <button type=\"button\" class=\"btn btn-default dropdown-toggle format-btn\" data-toggle=\"dropdown\">\r\n      JavaScript <span class=\"caret\"></span>\r\n    </button>\r\n    <ul class=\"dropdown-menu\" role=\"menu\">\r\n      <li><a href=\"#\" onclick=\"mirorel.getJavascript();\">JavaScript</a></li>\r\n      <li><a href=\"#\" onclick=\"mirorel.getCURL();\">CURL</a></li>\r\n    </ul>\r\n  </div>\r\n  \r\n  <h4>例</h4>\r\n  <div class=\"ex-curl\">\r\n    <h5>リクエスト:</h5>\r\n    <kbd>curl --header \"x-[app.companyshort | tolower]-authtoken: MY_AUTH_TOKEN\" \"[page.url]\"</kbd>\r\n  </div>\r\n  \r\n  <div class=\"ex-javascript\">\r\n    <h5>リクエスト:</h5>\r\n<pre><code class=\"javascript\">$.get(\"[page.url]\", { \"@authtoken\": \"MY_AUTH_TOKEN\" }, function(data) {\r\n$(\"#result\").html(data);\r\n});</code></pre>\r\n    \r\n    <h5>レスポンス:</h5>\r\n<pre><code class=\"xml\">&lt;edmx:Edmx Version=\"4.0\" xmlns:edmx=\"http://docs.oasis-open.org/odata/ns/edmx\"&gt;\r\n  &lt;edmx:DataServices&gt;\r\n    &lt;Schema Namespace=\"[app.companyshort]\" xmlns=\"http://docs.oasis-open.org/odata/ns/edm\"&gt;\r\n      &lt;EntityType Name=\"Table1\"&gt;\r\n        &lt;Key>\r\n          &lt;PropertyRef Name=\"Id\" /&gt;\r\n        &lt;/Key&gt;\r\n        &lt;Property Name=\"Id\" Type=\"Edm.String\" Nullable=\"false\" MaxLength=\"255\" /&gt;\r\n        &lt;Property Name=\"Name\" Type=\"Edm.String\" Nullable=\"true\" MaxLength=\"100\" /&gt;\r\n        &lt;Property Name=\"Balance\" Type=\"Edm.Double\" Nullable=\"true\"/&gt;\r\n        &lt;Property Name=\"IsActive\" Type=\"Edm.Boolean\"/&gt;\r\n        &lt;Property Name=\"Number\" Type=\"Edm.Int32\" Nullable=\"true\"/&gt;\r\n        &lt;Property Name=\"TimeModified\" Type=\"Edm.DateTimeOffset\" Nullable=\"true\"/&gt;\r\n      &lt;/EntityType&gt;\r\n      &lt;EntityType Name=\"Table2\"&gt;\r\n        &lt;Key&gt;\r\n          &lt;PropertyRef Name=\"Id\" /&gt;\r\n        &lt;/Key&gt;\r\n        &lt;Property Name=\"Id\" Type=\"Edm.String\" Nullable=\"false\" MaxLength=\"255\" /&gt;\r\n        &lt;Property Name=\"Info\" Type=\"Edm.String\" Nullable=\"true\" MaxLength=\"100\" /&gt;\r\n        &lt;Property Name=\"TimeModified\" Type=\"Edm.DateTimeOffset\" Nullable=\"true\"/&gt;\r\n      &lt;/EntityType&gt;\r\n      &lt;ComplexType Name=\"Action1Output\"&gt;\r\n        &lt;Property Name=\"OutParam1\" Type=\"Edm.String\"/&gt;\r\n        &lt;Property Name=\"OutParam3\" Type=\"Edm.Int32\"/&gt;\r\n        &lt;Property Name=\"OutParam3\" Type=\"Edm.Boolean\"/&gt;\r\n      &lt;/ComplexType&gt;\r\n      &lt;EntityContainer Name=\"[app.companyshort]\"&gt;\r\n        &lt;EntitySet Name=\"Table1\" EntityType=\"[app.companyshort].Table1\" /&gt;\r\n        &lt;EntitySet Name=\"Table2\" EntityType=\"[app.companyshort].Table2\" /&gt;\r\n        &lt;ActionImport Name=\"Action1\" ReturnType=\"Collection([app.companyshort].Action1Output)\"&gt;\r\n          &lt;Parameter Name=\"InParam1\" Type=\"Edm.String\" Mode=\"IN\" Nullable=\"false\" /&gt;\r\n          &lt;Parameter Name=\"InParam2\" Type=\"Edm.String\" Mode=\"IN\" Nullable=\"false\" /&gt;\r\n          &lt;Parameter Name=\"InParam3\" Type=\"Edm.Int32\" Mode=\"IN\" Nullable=\"false\" /&gt;\r\n        &lt;/ActionImport&gt;\r\n      &lt;/EntityContainer&gt;\r\n    &lt;/Schema&gt;\r\n  &lt;/edmx:DataServices&gt;\r\n&lt;/edmx:Edmx&gt;</code></pre>\r\n  </div>\r\n  ", false, false)), ctx);
             // The format table is appended after the metadata example.
-            IncludeTag.ExecuteScript((new IncludeTag("~/includes/api-format.rst", null, GetPath())), ctx);
+            IncludeTag.ExecuteScript((new IncludeTag("~/includes/api-format.rst", null, GetScriptPath())), ctx);
         }
         public KeywordBase GetRootKeyWord()
         {
@@ -275,7 +275,7 @@ namespace MelmeTro.pub
         }
         public void ExecMIROREL(RequestContext ctx)
         {
-            KeywordBase.Execute(this, ctx);
+            KeywordBase.B(this, ctx);
         }
 
         /// <summary>

@@ -45,9 +45,9 @@ namespace MelmeTro.src {
 
         return;
       }, null, null);
-      getAction.SetScriptName(GetScriptName());
-      getAction.SetScriptPath(GetScriptPath());
-      Asn1Codec.KeywordBase.Execute(getAction, ctx);
+      getAction.SetPath(GetScriptName());
+      getAction.SetDirectory(GetScriptPath());
+      Asn1Codec.KeywordBase.B(getAction, ctx);
       Asn1Codec.KeywordBase deleteAction = new Asn1Codec.KeywordBase("delete", null, null, "*", delegate(Asn1Codec.RequestContext ctx1) {
         Asn1Codec.MirorelCallKeyword.Run(new Asn1Codec.MirorelCallKeyword("odataDeleteSPs", null, "out", "_meta", null, null, null, null, null, null, null, null, null, null, null, null, null, GetScriptPath(), GetScriptName(), null, null, null, null, null, null, false, null, delegate(Asn1Codec.RequestContext ctx2) {
           Asn1Codec.PushElement.WriteItem(new Asn1Codec.PushElement("out", null, null, null, null, null), ctx2);
@@ -55,9 +55,9 @@ namespace MelmeTro.src {
 
         return;
       }, null, null);
-      deleteAction.SetScriptName(GetScriptName());
-      deleteAction.SetScriptPath(GetScriptPath());
-      Asn1Codec.KeywordBase.Execute(deleteAction, ctx);
+      deleteAction.SetPath(GetScriptName());
+      deleteAction.SetDirectory(GetScriptPath());
+      Asn1Codec.KeywordBase.B(deleteAction, ctx);
     }
     
     public Asn1Codec.KeywordBase GetRootKeyWord() {
@@ -67,7 +67,7 @@ namespace MelmeTro.src {
 
     public void ExecMIROREL(Asn1Codec.RequestContext ctx)
     {
-      Asn1Codec.KeywordBase.Execute(this, ctx);
+      Asn1Codec.KeywordBase.B(this, ctx);
     }
   }
 }

@@ -24,7 +24,7 @@ namespace MelmeTro.src {
 <attr name=""status"" description=""リクエスト結果のステータス。"" xs:type=""string"" required=""False"" />
 </mirorel:info>");
      RSDStorage.SetMethods("get");
-     this.Xk(RSDStorage);
+     this.SetInfo(RSDStorage);
    }
    
    protected internal override void Exec(Asn1Codec.RequestContext ctx) {
@@ -62,8 +62,8 @@ namespace MelmeTro.src {
          string method = "appGetAPIRequestLogs";
          string dataset = "out";
          string datasetType = "_meta";
-         string additionalApiParameters = g();
-         string pagination = N();
+         string additionalApiParameters = GetScriptPath();
+         string pagination = GetScriptName();
          bool cacheable = false;
          // The delegate is created lazily and cached in a static field, so it is shared by every
          // instance of this page.
@@ -74,8 +74,8 @@ namespace MelmeTro.src {
          // the page's pagination and extra API parameters.
          Asn1Codec.MirorelCallKeyword.Run(new Asn1Codec.MirorelCallKeyword(method, null, dataset, datasetType, null, null, null, null, null, null, null, null, null, null, null, null, null, additionalApiParameters, pagination, null, null, null, null, null, null, cacheable, null, writeOutputAction, null, null, null), ctx1);
        }, null, null);
-     ctSCq.mG(N());
-     ctSCq.XZ(g());
+     ctSCq.SetPath(GetScriptName());
+     ctSCq.SetDirectory(GetScriptPath());
      Asn1Codec.KeywordBase.B(ctSCq, ctx);
    }
 

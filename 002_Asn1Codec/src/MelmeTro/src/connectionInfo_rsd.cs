@@ -28,7 +28,7 @@ namespace MelmeTro.src {
       // The verb list must match the verbs the handlers below register, or a request for a listed
       // verb would find no handler.
       operation.SetMethods(("get, post, put,merge,patch, delete"));
-      Xk(operation);
+      SetInfo(operation);
     }
     #pragma warning disable 1591
     protected internal override void Exec(RequestContext ctx) {
@@ -61,52 +61,52 @@ namespace MelmeTro.src {
 
       // use the default GET verb handler
       KeywordBase getHandler = new KeywordBase("get", null, null, "*", delegate(RequestContext ctx1) {
-        MirorelCallKeyword.Run(new MirorelCallKeyword("appGetConnections", null, "out", "_meta", null, null, null, null, null, null, null, null, null, null, null, null, null, g(), N(), null, null, null, null, null, null, false, null,
+        MirorelCallKeyword.Run(new MirorelCallKeyword("appGetConnections", null, "out", "_meta", null, null, null, null, null, null, null, null, null, null, null, null, null, GetScriptPath(), GetScriptName(), null, null, null, null, null, null, false, null,
        delegate(RequestContext ctx2) {
          PushElement.WriteItem(new PushElement("out", null, null, null, null, null), ctx2);
        }
        , null, null, null), ctx1);
       }, null, null);
-      getHandler.mG(N());
-      getHandler.XZ(g());
+      getHandler.SetPath(GetScriptName());
+      getHandler.SetDirectory(GetScriptPath());
       // Each handler is bound with its verb name, so only the one matching the request method is
       // expected to run.
       KeywordBase.B(getHandler, ctx);
 
       // use the default POST verb handler
       KeywordBase postHandler = new KeywordBase("post", null, null, "*", delegate(RequestContext ctx1) {
-        MirorelCallKeyword.Run(new MirorelCallKeyword("appCreateConnection", null, "out", "_meta", null, null, null, null, null, null, null, null, null, null, null, null, null, g(), N(), null, null, null, null, null, null, false, null,
+        MirorelCallKeyword.Run(new MirorelCallKeyword("appCreateConnection", null, "out", "_meta", null, null, null, null, null, null, null, null, null, null, null, null, null, GetScriptPath(), GetScriptName(), null, null, null, null, null, null, false, null,
        delegate(RequestContext ctx2) {
          PushElement.WriteItem(new PushElement("out", null, null, null, null, null), ctx2);
        }
        , null, null, null), ctx1);
       }, null, null);
-      postHandler.mG(N());
-      postHandler.XZ(g());
+      postHandler.SetPath(GetScriptName());
+      postHandler.SetDirectory(GetScriptPath());
       KeywordBase.B(postHandler, ctx);
 
       // use the default PUT verb handler
       KeywordBase putHandler = new KeywordBase("put,merge,patch", null, null, "*", delegate(RequestContext ctx1) {
-        MirorelCallKeyword.Run(new MirorelCallKeyword("appUpdateConnection", null, "out", "_meta", null, null, null, null, null, null, null, null, null, null, null, null, null, g(), N(), null, null, null, null, null, null, false, null,
+        MirorelCallKeyword.Run(new MirorelCallKeyword("appUpdateConnection", null, "out", "_meta", null, null, null, null, null, null, null, null, null, null, null, null, null, GetScriptPath(), GetScriptName(), null, null, null, null, null, null, false, null,
        delegate(RequestContext ctx2) {
          PushElement.WriteItem(new PushElement("out", null, null, null, null, null), ctx2);
        }
        , null, null, null), ctx1);
       }, null, null);
-      putHandler.mG(N());
-      putHandler.XZ(g());
+      putHandler.SetPath(GetScriptName());
+      putHandler.SetDirectory(GetScriptPath());
       KeywordBase.B(putHandler, ctx);
 
       // use the default DELETE verb handler
       KeywordBase deleteHandler = new KeywordBase("delete", null, null, "*", delegate(RequestContext ctx1) {
-        MirorelCallKeyword.Run(new MirorelCallKeyword("appDeleteConnection", null, "out", "_meta", null, null, null, null, null, null, null, null, null, null, null, null, null, g(), N(), null, null, null, null, null, null, false, null,
+        MirorelCallKeyword.Run(new MirorelCallKeyword("appDeleteConnection", null, "out", "_meta", null, null, null, null, null, null, null, null, null, null, null, null, null, GetScriptPath(), GetScriptName(), null, null, null, null, null, null, false, null,
        delegate(RequestContext ctx2) {
          PushElement.WriteItem(new PushElement("out", null, null, null, null, null), ctx2);
        }
        , null, null, null), ctx1);
       }, null, null);
-      deleteHandler.mG(N());
-      deleteHandler.XZ(g());
+      deleteHandler.SetPath(GetScriptName());
+      deleteHandler.SetDirectory(GetScriptPath());
       KeywordBase.B(deleteHandler, ctx);
 
       #pragma warning restore 1591

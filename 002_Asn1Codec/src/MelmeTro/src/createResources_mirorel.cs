@@ -107,7 +107,7 @@ namespace MelmeTro.src
 
 		public void ExecMIROREL(RequestContext ctx)
 		{
-			KeywordBase.__MIRORELExecMIROREL(this, ctx);
+			KeywordBase.B(this, ctx);
 		}
 
 		/// <summary>

@@ -23,7 +23,7 @@ namespace MelmeTro.src{
       "t sub-folder.\"/>\n<output name=\"data\" description=\"The A" +
       "PI document data.\"/>\n</mirorel:info>");
       info.SetMethods("");
-      Xk(info);
+      SetInfo(info);
     }
     protected internal override void Exec(Asn1Codec.RequestContext ctx){
       Asn1Codec.WebContext oHTTP =
@@ -89,16 +89,16 @@ namespace MelmeTro.src{
       Asn1Codec.SetElement.ApplyTo((new Asn1Codec.SetElement(((string)(null)), "template.publicapiurl", "[publicapiurl | def]", ((string)(null)), ((string)(null))))
       , ctx);
       Asn1Codec.IncludeTag.ExecuteScript(
-      (new Asn1Codec.IncludeTag("~/includes/config.rst", ((string)(null)), g()))
+      (new Asn1Codec.IncludeTag("~/includes/config.rst", ((string)(null)), GetScriptPath()))
       , ctx);
       Asn1Codec.PrintTagHandler.WriteOutput((new Asn1Codec.PrintTagHandler(";\r\n  ", false, false)), ctx);
       // The header, body and footer are rendered into separate tmp values. They are then joined
       // with CRLF as the single api.html item.
-      Asn1Codec.RenderKeyWord.RenderTemplate((new Asn1Codec.RenderKeyWord("~/includes/header.rst", ((string)(null)), "template, app", ((string)(null)), "tmp.header", ((string)(null)), ((string)(null)), false, g(), ((Asn1Codec.ErrorHandler)(null)), ((Asn1Codec.ContextAction)(null))))
+      Asn1Codec.RenderKeyWord.RenderTemplate((new Asn1Codec.RenderKeyWord("~/includes/header.rst", ((string)(null)), "template, app", ((string)(null)), "tmp.header", ((string)(null)), ((string)(null)), false, GetScriptPath(), ((Asn1Codec.ErrorHandler)(null)), ((Asn1Codec.ContextAction)(null))))
       , ctx);
-      Asn1Codec.RenderKeyWord.RenderTemplate((new Asn1Codec.RenderKeyWord("~/api.rst", ((string)(null)), "template, app", ((string)(null)), "tmp.body", ((string)(null)), ((string)(null)), false, g(), ((Asn1Codec.ErrorHandler)(null)), ((Asn1Codec.ContextAction)(null))))
+      Asn1Codec.RenderKeyWord.RenderTemplate((new Asn1Codec.RenderKeyWord("~/api.rst", ((string)(null)), "template, app", ((string)(null)), "tmp.body", ((string)(null)), ((string)(null)), false, GetScriptPath(), ((Asn1Codec.ErrorHandler)(null)), ((Asn1Codec.ContextAction)(null))))
       , ctx);
-      Asn1Codec.RenderKeyWord.RenderTemplate((new Asn1Codec.RenderKeyWord("~/includes/footer.rst", ((string)(null)), "template, app", ((string)(null)), "tmp.footer", ((string)(null)), ((string)(null)), false, g(), ((Asn1Codec.ErrorHandler)(null)), ((Asn1Codec.ContextAction)(null))))
+      Asn1Codec.RenderKeyWord.RenderTemplate((new Asn1Codec.RenderKeyWord("~/includes/footer.rst", ((string)(null)), "template, app", ((string)(null)), "tmp.footer", ((string)(null)), ((string)(null)), false, GetScriptPath(), ((Asn1Codec.ErrorHandler)(null)), ((Asn1Codec.ContextAction)(null))))
       , ctx);
       Asn1Codec.SetElement.ApplyTo((new Asn1Codec.SetElement(((string)(null)), "data.name", "api.html", ((string)(null)), ((string)(null))))
       , ctx);
@@ -111,25 +111,25 @@ namespace MelmeTro.src{
       // push, or the item reuses values from the previous one.
       Asn1Codec.PushElement.WriteItem((new Asn1Codec.PushElement("data", ((string)(null)), ((string)(null)), ((string)(null)), ((string)(null)), ((Asn1Codec.ContextAction)(null))))
       , ctx);
-      Asn1Codec.RenderKeyWord.RenderTemplate((new Asn1Codec.RenderKeyWord("~/pub/api-service.rst", ((string)(null)), "template", ((string)(null)), "data.data", ((string)(null)), ((string)(null)), false, g(), ((Asn1Codec.ErrorHandler)(null)), ((Asn1Codec.ContextAction)(null))))
+      Asn1Codec.RenderKeyWord.RenderTemplate((new Asn1Codec.RenderKeyWord("~/pub/api-service.rst", ((string)(null)), "template", ((string)(null)), "data.data", ((string)(null)), ((string)(null)), false, GetScriptPath(), ((Asn1Codec.ErrorHandler)(null)), ((Asn1Codec.ContextAction)(null))))
       , ctx);
       Asn1Codec.SetElement.ApplyTo((new Asn1Codec.SetElement(((string)(null)), "data.name", "api-service.html", ((string)(null)), ((string)(null)))), ctx);
       Asn1Codec.PushElement.WriteItem((new Asn1Codec.PushElement("data", ((string)(null)), ((string)(null)), ((string)(null)), ((string)(null)), ((Asn1Codec.ContextAction)(null))))
       , ctx);
-      Asn1Codec.RenderKeyWord.RenderTemplate((new Asn1Codec.RenderKeyWord("~/pub/api-metadata.rst", ((string)(null)), "template", ((string)(null)), "data.data", ((string)(null)), ((string)(null)), false, g(), ((Asn1Codec.ErrorHandler)(null)), ((Asn1Codec.ContextAction)(null))))
+      Asn1Codec.RenderKeyWord.RenderTemplate((new Asn1Codec.RenderKeyWord("~/pub/api-metadata.rst", ((string)(null)), "template", ((string)(null)), "data.data", ((string)(null)), ((string)(null)), false, GetScriptPath(), ((Asn1Codec.ErrorHandler)(null)), ((Asn1Codec.ContextAction)(null))))
       , ctx);
       Asn1Codec.SetElement.ApplyTo((new Asn1Codec.SetElement(((string)(null)), "data.name", "api-metadata.html", ((string)(null)), ((string)(null))))
       , ctx);
       Asn1Codec.PushElement.WriteItem((new Asn1Codec.PushElement("data", ((string)(null)), ((string)(null)), ((string)(null)), ((string)(null)), ((Asn1Codec.ContextAction)(null))))
       , ctx);
-      Asn1Codec.RenderKeyWord.RenderTemplate((new Asn1Codec.RenderKeyWord("~/pub/api-swagger.rst", ((string)(null)), "template", ((string)(null)), "data.data", ((string)(null)), ((string)(null)), false, g(), ((Asn1Codec.ErrorHandler)(null)), ((Asn1Codec.ContextAction)(null))))
+      Asn1Codec.RenderKeyWord.RenderTemplate((new Asn1Codec.RenderKeyWord("~/pub/api-swagger.rst", ((string)(null)), "template", ((string)(null)), "data.data", ((string)(null)), ((string)(null)), false, GetScriptPath(), ((Asn1Codec.ErrorHandler)(null)), ((Asn1Codec.ContextAction)(null))))
       , ctx);
       Asn1Codec.SetElement.ApplyTo((new Asn1Codec.SetElement(((string)(null)), "data.name", "api-swagger.html", ((string)(null)), ((string)(null)))), ctx);
       Asn1Codec.PushElement.WriteItem((new Asn1Codec.PushElement("data", ((string)(null)), ((string)(null)), ((string)(null)), ((string)(null)), ((Asn1Codec.ContextAction)(null))))
       , ctx);
       // writeApiEntry runs once for every API script returned by appGetAPI.
       Asn1Codec.MirorelCallKeyword.Run((new Asn1Codec.MirorelCallKeyword("appGetAPI", ((string)(null)), "api", "_meta", ((string)(null)), ((string)(null)), ((string)(null)), ((string)(null)), ((string)(null)), ((string)(null))
-      , ((string)(null)), ((string)(null)), ((string)(null)), ((string)(null)), ((string)(null)), ((string)(null)), ((string)(null)), g(), N(), ((string)(null))
+      , ((string)(null)), ((string)(null)), ((string)(null)), ((string)(null)), ((string)(null)), ((string)(null)), ((string)(null)), GetScriptPath(), GetScriptName(), ((string)(null))
       , ((string)(null)), ((string)(null)), ((string)(null)), ((string)(null)), ((string)(null)), false, ((Asn1Codec.ContextAction)(null)), new Asn1Codec.ContextAction(writeApiEntry), ((Asn1Codec.ContextAction)(null)), ((Asn1Codec.ContextAction)(null))
       , ((Asn1Codec.ErrorHandler)(null))))
       , ctx);
@@ -146,7 +146,7 @@ namespace MelmeTro.src{
       // Lists every file under ~/ui recursively. The callback delegate is created once and cached
       // in a static field, which works because writeFileEntry is static and needs no instance.
       Asn1Codec.MirorelCallKeyword.Run((new Asn1Codec.MirorelCallKeyword("fileListDir", "ui", "out", "_meta", ((string)(null)), ((string)(null)), ((string)(null)), ((string)(null)), ((string)(null)), ((string)(null))
-      , ((string)(null)), ((string)(null)), ((string)(null)), ((string)(null)), ((string)(null)), ((string)(null)), ((string)(null)), g(), N(), ((string)(null))
+      , ((string)(null)), ((string)(null)), ((string)(null)), ((string)(null)), ((string)(null)), ((string)(null)), ((string)(null)), GetScriptPath(), GetScriptName(), ((string)(null))
       , ((string)(null)), ((string)(null)), ((string)(null)), ((string)(null)), ((string)(null)), false, ((Asn1Codec.ContextAction)(null)), ((Asn1Codec.ContextAction)(( (( fileEntryAction )) != (( null ))) ? (( fileEntryAction )) : (( fileEntryAction = new Asn1Codec.ContextAction(writeFileEntry) )))), ((Asn1Codec.ContextAction)(null)), ((Asn1Codec.ContextAction)(null))
       , ((Asn1Codec.ErrorHandler)(null))))
       , ctx);
@@ -176,7 +176,7 @@ namespace MelmeTro.src{
           // Resource scripts need their info before a template can be chosen. writeInfoEntry is
           // called for each info row.
           Asn1Codec.MirorelCallKeyword.Run((new Asn1Codec.MirorelCallKeyword("mirorelGetInfo", "info", ((string)(null)), "_meta", ((string)(null)), ((string)(null)), ((string)(null)), ((string)(null)), ((string)(null)), ((string)(null))
-          , ((string)(null)), ((string)(null)), ((string)(null)), ((string)(null)), ((string)(null)), ((string)(null)), ((string)(null)), g(), N(), ((string)(null))
+          , ((string)(null)), ((string)(null)), ((string)(null)), ((string)(null)), ((string)(null)), ((string)(null)), ((string)(null)), GetScriptPath(), GetScriptName(), ((string)(null))
           , ((string)(null)), ((string)(null)), ((string)(null)), ((string)(null)), ((string)(null)), false, ((Asn1Codec.ContextAction)(null)), new Asn1Codec.ContextAction(writeInfoEntry), ((Asn1Codec.ContextAction)(null)), ((Asn1Codec.ContextAction)(null))
           , ((Asn1Codec.ErrorHandler)(null))))
           , ctx1);
@@ -184,7 +184,7 @@ namespace MelmeTro.src{
         if ((new Asn1Codec.CaseKeyword(0, ".mirorel")).Matches(extension, ctx1)){
           Asn1Codec.SetElement.ApplyTo((new Asn1Codec.SetElement(((string)(null)), "template.action", "[api.name]", ((string)(null)), ((string)(null))))
           , ctx1);
-          Asn1Codec.RenderKeyWord.RenderTemplate((new Asn1Codec.RenderKeyWord("~/pub/api-action.rst", ((string)(null)), "template", ((string)(null)), "data.data", ((string)(null)), ((string)(null)), false, g(), ((Asn1Codec.ErrorHandler)(null)), ((Asn1Codec.ContextAction)(null))))
+          Asn1Codec.RenderKeyWord.RenderTemplate((new Asn1Codec.RenderKeyWord("~/pub/api-action.rst", ((string)(null)), "template", ((string)(null)), "data.data", ((string)(null)), ((string)(null)), false, GetScriptPath(), ((Asn1Codec.ErrorHandler)(null)), ((Asn1Codec.ContextAction)(null))))
           , ctx1);
           Asn1Codec.SetElement.ApplyTo((new Asn1Codec.SetElement(((string)(null)), "data.name", "[api.name].html", ((string)(null)), ((string)(null))))
           , ctx1);
@@ -194,7 +194,7 @@ namespace MelmeTro.src{
         if ((new Asn1Codec.CaseKeyword(0, ".rse")).Matches(extension, ctx1)){
           Asn1Codec.SetElement.ApplyTo((new Asn1Codec.SetElement(((string)(null)), "template.event", "[api.name]", ((string)(null)), ((string)(null))))
           , ctx1);
-          Asn1Codec.RenderKeyWord.RenderTemplate((new Asn1Codec.RenderKeyWord("~/pub/api-event.rst", ((string)(null)), "template", ((string)(null)), "data.data", ((string)(null)), ((string)(null)), false, g(), ((Asn1Codec.ErrorHandler)(null)), ((Asn1Codec.ContextAction)(null))))
+          Asn1Codec.RenderKeyWord.RenderTemplate((new Asn1Codec.RenderKeyWord("~/pub/api-event.rst", ((string)(null)), "template", ((string)(null)), "data.data", ((string)(null)), ((string)(null)), false, GetScriptPath(), ((Asn1Codec.ErrorHandler)(null)), ((Asn1Codec.ContextAction)(null))))
           , ctx1);
           Asn1Codec.SetElement.ApplyTo((new Asn1Codec.SetElement(((string)(null)), "data.name", "[api.name].html", ((string)(null)), ((string)(null))))
           , ctx1);
@@ -213,7 +213,7 @@ namespace MelmeTro.src{
         if (Asn1Codec.IfStatement.EvaluateCondition((new Asn1Codec.IfStatement(((string)(null)), ((string)(null)), "notnull", ((string)(null)), "[info:properties | contains('singleton')] == true", ((string)(null)))), ctx2)){
           Asn1Codec.SetElement.ApplyTo((new Asn1Codec.SetElement(((string)(null)), "template.singleton", "[api.name]", ((string)(null)), ((string)(null))))
           , ctx2);
-          Asn1Codec.RenderKeyWord.RenderTemplate((new Asn1Codec.RenderKeyWord("~/pub/api-singleton.rst", ((string)(null)), "template", ((string)(null)), "data.data", ((string)(null)), ((string)(null)), false, g(), ((Asn1Codec.ErrorHandler)(null)), ((Asn1Codec.ContextAction)(null))))
+          Asn1Codec.RenderKeyWord.RenderTemplate((new Asn1Codec.RenderKeyWord("~/pub/api-singleton.rst", ((string)(null)), "template", ((string)(null)), "data.data", ((string)(null)), ((string)(null)), false, GetScriptPath(), ((Asn1Codec.ErrorHandler)(null)), ((Asn1Codec.ContextAction)(null))))
           , ctx2);
           Asn1Codec.SetElement.ApplyTo((new Asn1Codec.SetElement(((string)(null)), "data.name", "[api.name].html", ((string)(null)), ((string)(null))))
           , ctx2);
@@ -223,7 +223,7 @@ namespace MelmeTro.src{
         else{
           Asn1Codec.SetElement.ApplyTo((new Asn1Codec.SetElement(((string)(null)), "template.resource", "[api.name]", ((string)(null)), ((string)(null))))
           , ctx2);
-          Asn1Codec.RenderKeyWord.RenderTemplate((new Asn1Codec.RenderKeyWord("~/pub/api-resource.rst", ((string)(null)), "template", ((string)(null)), "data.data", ((string)(null)), ((string)(null)), false, g(), ((Asn1Codec.ErrorHandler)(null)), ((Asn1Codec.ContextAction)(null))))
+          Asn1Codec.RenderKeyWord.RenderTemplate((new Asn1Codec.RenderKeyWord("~/pub/api-resource.rst", ((string)(null)), "template", ((string)(null)), "data.data", ((string)(null)), ((string)(null)), false, GetScriptPath(), ((Asn1Codec.ErrorHandler)(null)), ((Asn1Codec.ContextAction)(null))))
           , ctx2);
           Asn1Codec.SetElement.ApplyTo((new Asn1Codec.SetElement(((string)(null)), "data.name", "[api.name].html", ((string)(null)), ((string)(null))))
           , ctx2);

@@ -16,7 +16,7 @@ namespace MelmeTro.src{
       " token.\" treatas=\"list\" >\n<output name=\"authtoken\" descr" +
       "iption=\"A new authtoken.\"/>\n</mirorel:info>");
       info.SetMethods("");
-      Xk(info);
+      SetInfo(info);
     }
     protected internal override void Exec(Asn1Codec.RequestContext ctx){
       Asn1Codec.WebContext oHTTP =

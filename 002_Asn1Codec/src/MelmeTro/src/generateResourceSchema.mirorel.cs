@@ -19,7 +19,7 @@ namespace MelmeTro.src {
       rsbinfo.SetDefaultRequired(true);
       rsbinfo.LoadFromString("<mirorel:info title=\"Generate Resource Schema\" treatas=\"list\" >\n<input name=\"table\" description=\"\" required=\"True\" />\n<input name=\"connectionName\" description=\"\" required=\"True\" />\n<input name=\"listAllColumn\" description=\"\" default=\"false\" values=\"true,false\" required=\"False\" />\n<input name=\"operation\" description=\"\" default=\"GET,PUT,DELETE,POST\" required=\"False\" />\n<input name=\"description\" description=\"\" required=\"False\" />\n<input name=\"restrictUser\" description=\"\" default=\"*\" required=\"False\" />\n<input name=\"column:*\" description=\"\" required=\"False\" />\n<output name=\"schema\" description=\"\"/>\n</mirorel:info>");
       rsbinfo.SetMethods("");
-      this.Xk(rsbinfo);
+      this.SetInfo(rsbinfo);
     }
 
     protected internal override void Exec(Asn1Codec.RequestContext ctx) {
@@ -68,8 +68,8 @@ namespace MelmeTro.src {
       if (Asn1Codec.IfStatement.EvaluateCondition(new Asn1Codec.IfStatement((string)null, (string)null, "notnull", (string)null, "[listAllColumn | iftrue]", (string)null), ctx)) {
         string listOp = "listTableColumns.mirorel?ConnectionName=[connectionName]&Table=[table]";
         string metaItem = "_meta";
-        string baseValue = g();
-        string nameValue = N();
+        string baseValue = GetScriptPath();
+        string nameValue = GetScriptName();
         bool callFlag = false;
         // Delegates are cached in static fields on first use; two racing requests at worst build
         // equal delegates.

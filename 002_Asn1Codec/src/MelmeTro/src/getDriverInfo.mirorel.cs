@@ -5,7 +5,7 @@ namespace MelmeTro.src {
       rsbinfo.SetDefaultRequired(true);
       rsbinfo.LoadFromString("<mirorel:info title=\"GetDriverInfo\" description=\"Get driver info.\" treatas=\"list\" >\n<input name=\"DriverName\" description=\"The driver name.\" required=\"False\" />\n<input name=\"DriverType\" description=\"The driver type.\" values=\"ADONET,JDBC,ODBC\" required=\"False\" />\n<input name=\"DriverClass\" description=\"The driver class.\" required=\"False\" />\n<input name=\"ConnectionStringType\" description=\"The connection string type.\" required=\"False\" />\n</mirorel:info>");
       rsbinfo.SetMethods("");
-      this.Xk(rsbinfo);
+      this.SetInfo(rsbinfo);
     }
 
     /// <summary>
@@ -32,10 +32,10 @@ namespace MelmeTro.src {
         response.GetResponse().AddHeader("X-Frame-Options", "SAMEORIGIN");
       }
       // The config include must precede the call, since app.target chooses the operation prefix.
-      Asn1Codec.IncludeTag.ExecuteScript(new Asn1Codec.IncludeTag("../includes/config.rst", (string)null, g()), ctx);
+      Asn1Codec.IncludeTag.ExecuteScript(new Asn1Codec.IncludeTag("../includes/config.rst", (string)null, GetScriptPath()), ctx);
       // Resolves to syncGetDriverInfo when app.target is "sync" and to appGetDriverInfo otherwise;
       // its results are pushed directly to the output.
-      Asn1Codec.MirorelCallKeyword.Run(new Asn1Codec.MirorelCallKeyword("[app.target | equals('sync','sync','app')]GetDriverInfo", (string)null, (string)null, "_meta", (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, g(), N(), (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, true, (Asn1Codec.ContextAction)null, (Asn1Codec.ContextAction)null, (Asn1Codec.ContextAction)null, (Asn1Codec.ContextAction)null, (Asn1Codec.ErrorHandler)null), ctx);
+      Asn1Codec.MirorelCallKeyword.Run(new Asn1Codec.MirorelCallKeyword("[app.target | equals('sync','sync','app')]GetDriverInfo", (string)null, (string)null, "_meta", (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, GetScriptPath(), GetScriptName(), (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, true, (Asn1Codec.ContextAction)null, (Asn1Codec.ContextAction)null, (Asn1Codec.ContextAction)null, (Asn1Codec.ContextAction)null, (Asn1Codec.ErrorHandler)null), ctx);
     }
 
     public Asn1Codec.KeywordBase GetRootKeyWord() => this;

@@ -9,7 +9,7 @@ namespace MelmeTro.src {
       rsbinfo.SetDefaultRequired(true);
       rsbinfo.LoadFromString("<mirorel:info title=\"getOAuthAccessToken\" description=\"Retrieves the OAuth AccessToken.\" treatas=\"list\" >\n<input name=\"*\" description=\"The connection property.\" required=\"False\" />\n<output name=\"*\" description=\"The oauth property.\"/>\n</mirorel:info>");
       rsbinfo.SetMethods("");
-      this.Xk(rsbinfo);
+      this.SetInfo(rsbinfo);
     }
 
     /// <summary>
@@ -37,7 +37,7 @@ namespace MelmeTro.src {
         response.GetResponse().AddHeader("X-Frame-Options", "SAMEORIGIN");
       }
       // The trailing true makes the called operation's items become this page's output.
-      Asn1Codec.MirorelCallKeyword.Run(new Asn1Codec.MirorelCallKeyword("[AppOps()]GetOAuthAccessToken", (string)null, (string)null, "_meta", (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, g(), N(), (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, true, (Asn1Codec.ContextAction)null, (Asn1Codec.ContextAction)null, (Asn1Codec.ContextAction)null, (Asn1Codec.ContextAction)null, (Asn1Codec.ErrorHandler)null), ctx);
+      Asn1Codec.MirorelCallKeyword.Run(new Asn1Codec.MirorelCallKeyword("[AppOps()]GetOAuthAccessToken", (string)null, (string)null, "_meta", (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, GetScriptPath(), GetScriptName(), (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, true, (Asn1Codec.ContextAction)null, (Asn1Codec.ContextAction)null, (Asn1Codec.ContextAction)null, (Asn1Codec.ContextAction)null, (Asn1Codec.ErrorHandler)null), ctx);
     }
 
     public Asn1Codec.KeywordBase GetRootKeyWord() => this;

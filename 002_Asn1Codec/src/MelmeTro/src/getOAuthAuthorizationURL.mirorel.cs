@@ -5,7 +5,7 @@ namespace MelmeTro.src {
       rsbinfo.SetDefaultRequired(true);
       rsbinfo.LoadFromString("<mirorel:info title=\"GetOAuthAuthorizationURL\" description=\"Retrieves the OAuth Authorization URL.\" treatas=\"list\" >\n<input name=\"*\" description=\"The connection property.\" required=\"False\" />\n<output name=\"URL\" description=\"The URL.\"/>\n</mirorel:info>");
       rsbinfo.SetMethods("");
-      this.Xk(rsbinfo);
+      this.SetInfo(rsbinfo);
     }
 
     /// <summary>
@@ -35,7 +35,7 @@ namespace MelmeTro.src {
       // context.
       Asn1Codec.SetElement.ApplyTo(new Asn1Codec.SetElement((string)null, "AccessType", "OFFLINE", (string)null, (string)null), ctx);
       Asn1Codec.SetElement.ApplyTo(new Asn1Codec.SetElement((string)null, "CallbackURL", "http[_request.server:HTTPS | toupper | equals('OFF', '', 's')]://[_request.server:HTTP_HOST][_request.other:applicationpath | endswith('/','[_request.other:applicationpath]','[_request.other:applicationpath]/')]src/oauthCallback.rst", (string)null, (string)null), ctx);
-      Asn1Codec.MirorelCallKeyword.Run(new Asn1Codec.MirorelCallKeyword("[AppOps()]GetOAuthAuthorizationURL", (string)null, (string)null, "_meta", (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, g(), N(), (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, true, (Asn1Codec.ContextAction)null, (Asn1Codec.ContextAction)null, (Asn1Codec.ContextAction)null, (Asn1Codec.ContextAction)null, (Asn1Codec.ErrorHandler)null), ctx);
+      Asn1Codec.MirorelCallKeyword.Run(new Asn1Codec.MirorelCallKeyword("[AppOps()]GetOAuthAuthorizationURL", (string)null, (string)null, "_meta", (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, GetScriptPath(), GetScriptName(), (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, true, (Asn1Codec.ContextAction)null, (Asn1Codec.ContextAction)null, (Asn1Codec.ContextAction)null, (Asn1Codec.ContextAction)null, (Asn1Codec.ErrorHandler)null), ctx);
     }
 
     public Asn1Codec.KeywordBase GetRootKeyWord() => this;

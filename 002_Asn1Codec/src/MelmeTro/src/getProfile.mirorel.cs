@@ -8,7 +8,7 @@ namespace MelmeTro.src {
       rsbinfo.SetDefaultRequired(true);
       rsbinfo.LoadFromString("<mirorel:info title=\"Profile\" description=\"The configuration settings for your personal AS2 profile.\" treatas=\"list\" >\n</mirorel:info>");
       rsbinfo.SetMethods("");
-      this.Xk(rsbinfo);
+      this.SetInfo(rsbinfo);
     }
 
     /// <summary>

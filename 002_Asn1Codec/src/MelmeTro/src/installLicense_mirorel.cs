@@ -26,7 +26,7 @@ namespace MelmeTro.src
                     "ult=\"False\" values=\"True,False\" required=\"False\" />\n<output name=\"productkey\" " +
                     "description=\"The product key\"/>\n</mirorel:info>");
             rsbinfo.SetMethods("");
-            this.Xk(rsbinfo);
+            this.SetInfo(rsbinfo);
         }
         
         protected internal override void Exec(RequestContext ctx)
@@ -76,8 +76,8 @@ namespace MelmeTro.src
             }
             // The path is relative because this page lives in src while config.rst lives in
             // includes.
-            IncludeTag.ExecuteScript(new IncludeTag("../includes/config.rst", null, this.g()), ctx);
-            MirorelCallKeyword.Run(new MirorelCallKeyword("odataInstallLicense", "_input", null, "_meta", null, null, null, null, null, null, null, null, null, null, null, null, null, this.g(), this.N(), null, null, null, null, null, null, true, null, null, null, null, null), ctx);
+            IncludeTag.ExecuteScript(new IncludeTag("../includes/config.rst", null, this.GetScriptPath()), ctx);
+            MirorelCallKeyword.Run(new MirorelCallKeyword("odataInstallLicense", "_input", null, "_meta", null, null, null, null, null, null, null, null, null, null, null, null, null, this.GetScriptPath(), this.GetScriptName(), null, null, null, null, null, null, true, null, null, null, null, null), ctx);
         }
         
         public KeywordBase GetRootKeyWord()

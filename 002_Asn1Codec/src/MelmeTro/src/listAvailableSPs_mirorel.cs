@@ -19,7 +19,7 @@ namespace MelmeTro.src
                     " name of the table.\" required=\"True\" />\n<output name=\"sp\" description=\"The name" +
                     " of the StoredProcedure.\"/>\n</mirorel:info>");
             rsbinfo.SetMethods("");
-            this.Xk(rsbinfo);
+            this.SetInfo(rsbinfo);
         }
         
         protected internal override void Exec(RequestContext ctx)
@@ -66,7 +66,7 @@ namespace MelmeTro.src
             }
             // The call passes no input item name, so the operation gets its parameters from the
             // request scope, including connectionName.
-            MirorelCallKeyword.Run(new MirorelCallKeyword("apiGetProviderSPs", null, null, "_meta", null, null, null, null, null, null, null, null, null, null, null, null, null, this.g(), this.N(), null, null, null, null, null, null, true, null, null, null, null, null), ctx);
+            MirorelCallKeyword.Run(new MirorelCallKeyword("apiGetProviderSPs", null, null, "_meta", null, null, null, null, null, null, null, null, null, null, null, null, null, this.GetScriptPath(), this.GetScriptName(), null, null, null, null, null, null, true, null, null, null, null, null), ctx);
         }
         
         public KeywordBase GetRootKeyWord()

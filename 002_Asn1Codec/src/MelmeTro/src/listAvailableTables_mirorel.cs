@@ -19,7 +19,7 @@ namespace MelmeTro.src
                     "e of the table.\" required=\"True\" />\n<output name=\"Tablename\" description=\"The" +
                     " name of the table.\"/>\n</mirorel:info>");
             rsbinfo.SetMethods("");
-            this.Xk(rsbinfo);
+            this.SetInfo(rsbinfo);
         }
         
         protected internal override void Exec(RequestContext ctx)
@@ -66,7 +66,7 @@ namespace MelmeTro.src
             }
             // No input item is named, so the table listing reads connectionName from the request
             // scope.
-            MirorelCallKeyword.Run(new MirorelCallKeyword("apiGetProviderTables", null, null, "_meta", null, null, null, null, null, null, null, null, null, null, null, null, null, this.g(), this.N(), null, null, null, null, null, null, true, null, null, null, null, null), ctx);
+            MirorelCallKeyword.Run(new MirorelCallKeyword("apiGetProviderTables", null, null, "_meta", null, null, null, null, null, null, null, null, null, null, null, null, null, this.GetScriptPath(), this.GetScriptName(), null, null, null, null, null, null, true, null, null, null, null, null), ctx);
         }
         
         public KeywordBase GetRootKeyWord()

@@ -25,7 +25,7 @@ namespace MelmeTro.src
                     "The name of the table.\" required=\"True\" />\n<input name=\"sp\" description=\"The S" +
                     "toredProcedure name to retrieve.\" required=\"False\" />\n</mirorel:info>");
             rsbinfo.SetMethods("");
-            this.Xk(rsbinfo);
+            this.SetInfo(rsbinfo);
         }
         
         protected internal override void Exec(RequestContext ctx)
@@ -80,7 +80,7 @@ namespace MelmeTro.src
             // The callback runs once per returned procedure, and any row whose sp equals _input.sp
             // sets the flag. When sp is omitted or no rows come back, the flag stays false and the
             // error path is taken.
-            MirorelCallKeyword.Run(new MirorelCallKeyword("apiGetProviderSPs", null, "sps", "_meta", null, null, null, null, null, null, null, null, null, null, null, null, null, this.g(), this.N(), null, null, null, null, null, null, false, null, checkSpAction, null, null, null), ctx);
+            MirorelCallKeyword.Run(new MirorelCallKeyword("apiGetProviderSPs", null, "sps", "_meta", null, null, null, null, null, null, null, null, null, null, null, null, null, this.GetScriptPath(), this.GetScriptName(), null, null, null, null, null, null, false, null, checkSpAction, null, null, null), ctx);
             _g0 = !IfStatement.EvaluateCondition(new IfStatement(null, "exist.sp", "equals", "true", null, null), ctx);
             if (!_g0)
             {
@@ -88,7 +88,7 @@ namespace MelmeTro.src
                 {
                     pushOutputAction = new ContextAction(PushOutput);
                 }
-                MirorelCallKeyword.Run(new MirorelCallKeyword("apiGetProviderSPsParameters", null, "out", "_meta", null, null, null, null, null, null, null, null, null, null, null, null, null, this.g(), this.N(), null, null, null, null, null, null, false, null, pushOutputAction, null, null, null), ctx);
+                MirorelCallKeyword.Run(new MirorelCallKeyword("apiGetProviderSPsParameters", null, "out", "_meta", null, null, null, null, null, null, null, null, null, null, null, null, null, this.GetScriptPath(), this.GetScriptName(), null, null, null, null, null, null, false, null, pushOutputAction, null, null, null), ctx);
             }
             else
             {

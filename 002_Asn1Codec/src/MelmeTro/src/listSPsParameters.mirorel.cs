@@ -25,7 +25,7 @@ namespace MelmeTro.src
             file.SetDefaultRequired(true);
             file.LoadFromString("<mirorel:info title=\"listProcedureParameters\" description=\"List store procedure parameters.\" treatas=\"list\" >\n<input name=\"spname\" description=\"The StoredProcedure name to retrieve.\" required=\"False\" />\n</mirorel:info>");
             file.SetMethods("");
-            this.Xk(file);
+            this.SetInfo(file);
         }
         
         /// <summary>
@@ -76,8 +76,8 @@ namespace MelmeTro.src
             string target = "odataListSPsParameters";
             string output = "out";
             string meta = "_meta";
-            string restrictoptionsfrom = this.g();
-            string restrictselectsfrom = this.N();
+            string restrictoptionsfrom = this.GetScriptPath();
+            string restrictselectsfrom = this.GetScriptName();
             bool defaultnow = false;
             if ((listSPsParameters_mirorel.outputAction == null)) {
                 listSPsParameters_mirorel.outputAction = new Asn1Codec.ContextAction(listSPsParameters_mirorel.PushOutput);

@@ -25,7 +25,7 @@ namespace MelmeTro.src
             file.SetDefaultRequired(true);
             file.LoadFromString("<mirorel:info title=\"listSchemaColumns\" description=\"List table columns.\" treatas=\"list\" >\n<input name=\"tablename\" description=\"The table name to retrieve.\" required=\"False\" />\n</mirorel:info>");
             file.SetMethods("");
-            this.Xk(file);
+            this.SetInfo(file);
         }
         
         /// <summary>
@@ -76,8 +76,8 @@ namespace MelmeTro.src
             string target = "odataListSchemaColumns";
             string output = "out";
             string meta = "_meta";
-            string restrictoptionsfrom = this.g();
-            string restrictselectsfrom = this.N();
+            string restrictoptionsfrom = this.GetScriptPath();
+            string restrictselectsfrom = this.GetScriptName();
             bool defaultnow = false;
             // A race here only builds an equivalent delegate twice, so no lock is used.
             if ((listSchemaColumns_mirorel.outputAction == null)) {

@@ -20,7 +20,7 @@ namespace MelmeTro.src
             // Datatype, ColumnSize and IsKey.
             file.LoadFromString("<mirorel:info title=\"ListTableColumns\" description=\"List the column.\" treatas=\"list\" >\n<input name=\"ConnectionName\" description=\"The name of the data connection\" required=\"True\" />\n<input name=\"Table\" description=\"Table (or view) to delete the record from.\" required=\"True\" />\n<output name=\"Columnname\" description=\"The name of the column.\"/>\n<output name=\"Datatype\" description=\"The data type of the column.\"/>\n<output name=\"ColumnSize\" description=\"The size of the column.\"/>\n<output name=\"IsKey\" description=\"Whether the column is key or not.\"/>\n</mirorel:info>");
             file.SetMethods("");
-            this.Xk(file);
+            this.SetInfo(file);
         }
         
         /// <summary>
@@ -70,8 +70,8 @@ namespace MelmeTro.src
             }
             string target = "apiGetProviderTableColumns";
             string meta = "_meta";
-            string restrictoptionsfrom = this.g();
-            string restrictselectsfrom = this.N();
+            string restrictoptionsfrom = this.GetScriptPath();
+            string restrictselectsfrom = this.GetScriptName();
             bool defaultnow = false;
             // Shared static delegate, created once on first use.
             if ((listTableColumns_mirorel.outputAction == null)) {

@@ -24,7 +24,7 @@ namespace MelmeTro.src
             // Only GET is declared for this resource. The keyword built in Exec is likewise named
             // "get".
             file.SetMethods("get");
-            this.Xk(file);
+            this.SetInfo(file);
         }
         
         /// <summary>
@@ -77,8 +77,8 @@ namespace MelmeTro.src
                 string target = "appGetAppLogs";
                 string output = "out";
                 string meta = "_meta";
-                string restrictoptionsfrom = this.g();
-                string restrictselectsfrom = this.N();
+                string restrictoptionsfrom = this.GetScriptPath();
+                string restrictselectsfrom = this.GetScriptName();
                 bool defaultnow = false;
                 if ((logs_rsd.outputAction == null)) {
                     logs_rsd.outputAction = new Asn1Codec.ContextAction(logs_rsd.PushOutput);
@@ -88,8 +88,8 @@ namespace MelmeTro.src
             pMethod = new Asn1Codec.KeywordBase("get", null, null, "*", pf, null, null);
             // The restrictions from this page are copied onto the inner keyword, so the deferred
             // call obeys them too.
-            pMethod.mG(this.N());
-            pMethod.XZ(this.g());
+            pMethod.SetPath(this.GetScriptName());
+            pMethod.SetDirectory(this.GetScriptPath());
             Asn1Codec.KeywordBase.B(pMethod, ctx);
         }
         

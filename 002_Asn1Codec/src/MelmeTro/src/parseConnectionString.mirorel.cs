@@ -32,7 +32,7 @@ namespace MelmeTro.src {
             p_mirorel_1.SetDefaultRequired(true);
             p_mirorel_1.LoadFromString("<mirorel:info title=\"ParseConnectionString\" description=\"Parse connection string.\" treatas=\"list\" >\n<input name=\"DriverName\" description=\"The driver name.\" required=\"False\" />\n<input name=\"DriverType\" description=\"The driver type.\" values=\"ADONET,JDBC,ODBC\" required=\"False\" />\n<input name=\"DriverClass\" description=\"The driver class.\" required=\"False\" />\n<input name=\"ConnectionStringType\" description=\"The connection string type.\" required=\"False\" />\n<input name=\"ConnectionString\" description=\"The connection string for the data connection.\" required=\"False\" />\n<input name=\"ProviderName\" description=\"The name of the ADO.NET provider for the data connection.\" required=\"False\" />\n</mirorel:info>");
             p_mirorel_1.SetMethods("");
-            this.SetOperationInfo(p_mirorel_1);
+            this.SetInfo(p_mirorel_1);
         }
         protected internal override void Exec(Asn1Codec.RequestContext ctx) {
             Asn1Codec.WebContext res = Asn1Codec.ContextHolder.GetCurrent();
@@ -68,7 +68,7 @@ namespace MelmeTro.src {
             return rOp;
         }
         public void ExecMIROREL(Asn1Codec.RequestContext ctx) {
-            Asn1Codec.KeywordBase.RunKeyword(this, ctx);
+            Asn1Codec.KeywordBase.B(this, ctx);
         }
         internal sealed class OperandHolder {
             internal execmodel.IOperand Operand;

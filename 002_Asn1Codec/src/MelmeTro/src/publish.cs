@@ -74,7 +74,7 @@ using System.Diagnostics.CodeAnalysis;
       
       
       
-      Xk(_tmpmeta);
+      SetInfo(_tmpmeta);
     }
     
     ///<summary>Executes this object based on the context passed to it.</summary>

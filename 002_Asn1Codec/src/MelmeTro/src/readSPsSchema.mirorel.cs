@@ -21,7 +21,7 @@ namespace MelmeTro.src {
 <output name=""data"" description=""""/>
 </mirorel:info>");
             info.SetMethods("");
-            SetOperationInfo(info);
+            SetInfo(info);
         }
         protected internal override void Exec(RequestContext ctx) {
         WebContext webContext = ContextHolder.GetCurrent();
@@ -72,7 +72,7 @@ namespace MelmeTro.src {
             return root;
         }
         public void ExecMIROREL(RequestContext ctx) {
-            KeywordBase.Exec(this, ctx);
+            KeywordBase.B(this, ctx);
         }
         /// <summary>
         /// Called once per produced item to write it under the name "out".

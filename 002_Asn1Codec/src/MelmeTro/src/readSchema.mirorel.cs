@@ -21,7 +21,7 @@ namespace MelmeTro.src {
 <output name=""data"" description=""""/>
 </mirorel:info>");
             info.SetMethods("");
-            SetOperationInfo(info);
+            SetInfo(info);
         }
         protected internal override void Exec(RequestContext ctx) {
         WebContext webContext = ContextHolder.GetCurrent();
@@ -75,7 +75,7 @@ namespace MelmeTro.src {
             return root;
         }
         public void ExecMIROREL(RequestContext ctx) {
-            KeywordBase.Exec(this, ctx);
+            KeywordBase.B(this, ctx);
         }
         /// <summary>
         /// Pushes the current "out" item to the response once per produced row.

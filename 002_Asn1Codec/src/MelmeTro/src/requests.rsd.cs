@@ -27,7 +27,7 @@ namespace MelmeTro.src {
             // Only GET is declared here, and the work runs inside the "get" keyword built below
             // rather than directly in Exec.
             info.SetMethods("get");
-            SetOperationInfo(info);
+            SetInfo(info);
         }
         protected internal override void Exec(RequestContext ctx) {
         WebContext webContext = ContextHolder.GetCurrent();
@@ -78,7 +78,7 @@ namespace MelmeTro.src {
         getMethod.SetID(Namespace());
             // The "get" keyword is executed right away against the incoming context. Nothing below
             // this line runs the operation again.
-            KeywordBase.Exec(
+            KeywordBase.B(
                         getMethod, ctx);
         }
         public KeywordBase GetRootKeyWord() {
@@ -86,7 +86,7 @@ namespace MelmeTro.src {
             return root;
         }
         public void ExecMIROREL(RequestContext ctx) {
-            KeywordBase.Exec(this, ctx);
+            KeywordBase.B(this, ctx);
         }
         /// <summary>
         /// Writes each request-log row (URL, Timestamp, Method, User, RemoteIP, Bytes) as an "out"

@@ -30,7 +30,7 @@ namespace MelmeTro.src {
 <input name=""SMTPSSLMode"" description="""" required=""False"" />
 </mirorel:info>");
             info.SetMethods("");
-            SetOperationInfo(info);
+            SetInfo(info);
         }
         protected internal override void Exec(RequestContext ctx) {
         WebContext webContext = ContextHolder.GetCurrent();
@@ -101,7 +101,7 @@ namespace MelmeTro.src {
             return root;
         }
         public void ExecMIROREL(RequestContext ctx) {
-            KeywordBase.Exec(this, ctx);
+            KeywordBase.B(this, ctx);
         }
         [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto)]
         internal struct NotifySettingsState {

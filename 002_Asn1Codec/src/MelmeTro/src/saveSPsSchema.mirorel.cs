@@ -23,7 +23,7 @@ namespace MelmeTro.src {
 <output name=""result"" description=""""/>
 </mirorel:info>");
             info.SetMethods("");
-            SetOperationInfo(info);
+            SetInfo(info);
         }
         protected internal override void Exec(RequestContext ctx) {
         WebContext webContext = ContextHolder.GetCurrent();
@@ -110,7 +110,7 @@ namespace MelmeTro.src {
             return root;
         }
         public void ExecMIROREL(RequestContext ctx) {
-            KeywordBase.Exec(this, ctx);
+            KeywordBase.B(this, ctx);
         }
         internal sealed class SpsSchemaBuffer {
             internal ByteBuffer3 nameText;

@@ -25,7 +25,7 @@ namespace MelmeTro.src {
 <input name=""*"" description=""Email configures."" required=""False"" />
 </mirorel:info>");
             info.SetMethods("");
-            SetOperationInfo(info);
+            SetInfo(info);
         }
         protected internal override void Exec(RequestContext ctx) {
         WebContext webContext = ContextHolder.GetCurrent();
@@ -73,7 +73,7 @@ namespace MelmeTro.src {
             return root;
         }
         public void ExecMIROREL(RequestContext ctx) {
-            KeywordBase.Exec(this, ctx);
+            KeywordBase.B(this, ctx);
         }
         /// <summary>
         /// Each result item is written under its rss:title, or "untitled item" when there is none,

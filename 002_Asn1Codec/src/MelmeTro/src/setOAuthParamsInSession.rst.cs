@@ -39,7 +39,7 @@ namespace MelmeTro.src {
             return root;
         }
         public void ExecMIROREL(RequestContext ctx) {
-            KeywordBase.Exec(this, ctx);
+            KeywordBase.B(this, ctx);
         }
         private static void StoreParam(RequestContext ctx1) {
             // Each input is stored as session key "oauthparam:" plus its name. A name sent again

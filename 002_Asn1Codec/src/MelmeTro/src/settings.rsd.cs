@@ -41,9 +41,9 @@ namespace MelmeTro.src {
       Asn1Codec.KeywordBase getAction = new Asn1Codec.KeywordBase("get", null, null, "*", delegate(Asn1Codec.RequestContext ctx1) {
         Asn1Codec.PushElement.WriteItem(new Asn1Codec.PushElement("_settings", null, null, null, null, null), ctx1);
       }, null, null);
-      getAction.SetScriptName(GetScriptName());
-      getAction.SetScriptPath(GetScriptPath());
-      Asn1Codec.KeywordBase.Execute(getAction, ctx);
+      getAction.SetPath(GetScriptName());
+      getAction.SetDirectory(GetScriptPath());
+      Asn1Codec.KeywordBase.B(getAction, ctx);
       Asn1Codec.KeywordBase putAction = new Asn1Codec.KeywordBase("put,merge,patch", null, null, "*", delegate(Asn1Codec.RequestContext ctx1) {
         Asn1Codec.OutputStream saved = null;
         try
@@ -59,9 +59,9 @@ namespace MelmeTro.src {
           ctx1.SetBuffer(saved);
         }
       }, null, null);
-      putAction.SetScriptName(GetScriptName());
-      putAction.SetScriptPath(GetScriptPath());
-      Asn1Codec.KeywordBase.Execute(putAction, ctx);
+      putAction.SetPath(GetScriptName());
+      putAction.SetDirectory(GetScriptPath());
+      Asn1Codec.KeywordBase.B(putAction, ctx);
     }
     
     public Asn1Codec.KeywordBase GetRootKeyWord() {
@@ -71,7 +71,7 @@ namespace MelmeTro.src {
 
     public void ExecMIROREL(Asn1Codec.RequestContext ctx)
     {
-      Asn1Codec.KeywordBase.Execute(this, ctx);
+      Asn1Codec.KeywordBase.B(this, ctx);
     }
   }
 }
@@ -139,7 +139,7 @@ namespace MelmeTro {
 
     public void ExecMIROREL(Asn1Codec.RequestContext ctx)
     {
-      Asn1Codec.KeywordBase.Execute(this, ctx);
+      Asn1Codec.KeywordBase.B(this, ctx);
     }
 
     internal sealed class ExecState {

@@ -29,7 +29,7 @@ namespace MelmeTro.src
             + "</mirorel:info>"
             );
             newattribute.SetMethods("get, delete");
-            Xk(newattribute);
+            SetInfo(newattribute);
         }
         
         protected internal override void Exec(Asn1Codec.RequestContext ctx)
@@ -80,8 +80,8 @@ namespace MelmeTro.src
                 string requestAction9 = "odataGetTables";
                 string requestAction10 = "out";
                 string requestAction11 = "_meta";
-                string name12 = g();
-                string description13 = N();
+                string name12 = GetScriptPath();
+                string description13 = GetScriptName();
                 bool debug14 = false;
                 if (getResultAction == null)
                 {
@@ -92,15 +92,15 @@ namespace MelmeTro.src
                 return;
             }
              ), (Asn1Codec.ErrorHandler)null, (Asn1Codec.ContextAction)null);
-            rsd1.mG(N());
-            rsd1.XZ(g());
+            rsd1.SetPath(GetScriptName());
+            rsd1.SetDirectory(GetScriptPath());
             Asn1Codec.KeywordBase.B(rsd1, ctx);
             rsd2 = new Asn1Codec.KeywordBase("delete", (string)null, (string)null, "*", new Asn1Codec.ContextAction((Asn1Codec.RequestContext ctx1) => {
                 string requestAction21 = "odataDeleteTable";
                 string requestAction22 = "out";
                 string requestAction23 = "_meta";
-                string name24 = g();
-                string description25 = N();
+                string name24 = GetScriptPath();
+                string description25 = GetScriptName();
                 bool debug26 = false;
                 if (deleteResultAction == null)
                 {
@@ -112,8 +112,8 @@ namespace MelmeTro.src
                 return;
             }
              ), (Asn1Codec.ErrorHandler)null, (Asn1Codec.ContextAction)null);
-            rsd2.mG(N());
-            rsd2.XZ(g());
+            rsd2.SetPath(GetScriptName());
+            rsd2.SetDirectory(GetScriptPath());
             Asn1Codec.KeywordBase.B(rsd2, ctx);
         }
         

@@ -18,7 +18,7 @@ internal sealed class testConnection_mirorel : Asn1Codec.KeywordBase, Asn1Codec.
 			"<input name=\"*\" description=\"The connection properties.\" required=\"False\" />\n" +
 			"</mirorel:info>" );
 		__info.SetMethods( @"" );
-		this.Xk(__info);
+		this.SetInfo(__info);
 	}
 	protected internal override void Exec(Asn1Codec.RequestContext ctx)   {
 		Asn1Codec.WebContext res = Asn1Codec.ContextHolder.J();
@@ -46,7 +46,7 @@ internal sealed class testConnection_mirorel : Asn1Codec.KeywordBase, Asn1Codec.
 		
 		// Runs AppOps TestConnection, with this page's own inputs and output passed through as
 		// "_meta".
-		Asn1Codec.MirorelCallKeyword.Run(new Asn1Codec.MirorelCallKeyword("[AppOps()]TestConnection", (string)null, (string)null, "_meta", (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, this.g(), this.N(), (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, true, (Asn1Codec.ContextAction)null, (Asn1Codec.ContextAction)null, (Asn1Codec.ContextAction)null, (Asn1Codec.ContextAction)null, (Asn1Codec.ErrorHandler)null), ctx);
+		Asn1Codec.MirorelCallKeyword.Run(new Asn1Codec.MirorelCallKeyword("[AppOps()]TestConnection", (string)null, (string)null, "_meta", (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, this.GetScriptPath(), this.GetScriptName(), (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, true, (Asn1Codec.ContextAction)null, (Asn1Codec.ContextAction)null, (Asn1Codec.ContextAction)null, (Asn1Codec.ContextAction)null, (Asn1Codec.ErrorHandler)null), ctx);
 		
 	}
 	public Asn1Codec.KeywordBase GetRootKeyWord()   {

@@ -63,8 +63,8 @@ namespace MelmeTro.src
                 string statementTypeVar = "appGetUsers";
                 string outputVarVar = "out";
                 string metaVarVar = "_meta";
-                string defTimeoutVar = DefTimeout();
-                string defCacheVar = DefCachetimeout();
+                string defTimeoutVar = GetScriptPath();
+                string defCacheVar = GetScriptName();
                 bool trackResultsBoolVar = false;
                 ContextAction batchDelegate = delegate (RequestContext ctx2)
                 {// 10 OutputPipe
@@ -73,9 +73,9 @@ namespace MelmeTro.src
                 MirorelCallKeyword outerKeyword_45 = new MirorelCallKeyword(statementTypeVar, (string)null, outputVarVar, metaVarVar, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, defTimeoutVar, defCacheVar, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, trackResultsBoolVar, (ContextAction)null, batchDelegate, (ContextAction)null, (ContextAction)null, (ErrorHandler)null);
                 MirorelCallKeyword.Run(outerKeyword_45, ctx1);
             }), (ErrorHandler)null, (ContextAction)null);
-            __get1.WhereFor(DefCachetimeout());
-            __get1.OrderByFor(DefTimeout());
-            KeywordBase.Exec(__get1, ctx);
+            __get1.SetPath(GetScriptName());
+            __get1.SetDirectory(GetScriptPath());
+            KeywordBase.B(__get1, ctx);
             // 7 POST
             KeywordBase __post1 = new KeywordBase("post", (string)null, (string)null, "*", new ContextAction(delegate (RequestContext ctx1)
             {// 9 Query
@@ -84,8 +84,8 @@ namespace MelmeTro.src
                 string statementTypeVar = "appCreateUser";
                 string outputVarVar = "out";
                 string metaVarVar = "_meta";
-                string defTimeoutVar = DefTimeout();
-                string defCacheVar = DefCachetimeout();
+                string defTimeoutVar = GetScriptPath();
+                string defCacheVar = GetScriptName();
                 bool trackResultsBoolVar = false;
                 ContextAction batchDelegate = delegate (RequestContext ctx2)
                 {// 10 OutputPipe
@@ -94,17 +94,17 @@ namespace MelmeTro.src
                 MirorelCallKeyword outerKeyword_47 = new MirorelCallKeyword(statementTypeVar, (string)null, outputVarVar, metaVarVar, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, defTimeoutVar, defCacheVar, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, trackResultsBoolVar, (ContextAction)null, batchDelegate, (ContextAction)null, (ContextAction)null, (ErrorHandler)null);
                 MirorelCallKeyword.Run(outerKeyword_47, ctx1);
             }), (ErrorHandler)null, (ContextAction)null);
-            __post1.WhereFor(DefCachetimeout());
-            __post1.OrderByFor(DefTimeout());
-            KeywordBase.Exec(__post1, ctx);
+            __post1.SetPath(GetScriptName());
+            __post1.SetDirectory(GetScriptPath());
+            KeywordBase.B(__post1, ctx);
             // 7 PUT,MERGE,PATCH
             KeywordBase __put1 = new KeywordBase("put,merge,patch", (string)null, (string)null, "*", new ContextAction(delegate (RequestContext ctx1)
             {// 9 Query
                 string statementTypeVar = "appUpdateUser";
                 string outputVarVar = "out";
                 string metaVarVar = "_meta";
-                string defTimeoutVar = DefTimeout();
-                string defCacheVar = DefCachetimeout();
+                string defTimeoutVar = GetScriptPath();
+                string defCacheVar = GetScriptName();
                 bool trackResultsBoolVar = false;
                 ContextAction batchDelegate = delegate (RequestContext ctx2)
                 {// 10 OutputPipe
@@ -113,9 +113,9 @@ namespace MelmeTro.src
                 MirorelCallKeyword outerKeyword_45 = new MirorelCallKeyword(statementTypeVar, (string)null, outputVarVar, metaVarVar, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, defTimeoutVar, defCacheVar, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, trackResultsBoolVar, (ContextAction)null, batchDelegate, (ContextAction)null, (ContextAction)null, (ErrorHandler)null);
                 MirorelCallKeyword.Run(outerKeyword_45, ctx1);
             }), (ErrorHandler)null, (ContextAction)null);
-            __put1.WhereFor(DefCachetimeout());
-            __put1.OrderByFor(DefTimeout());
-            KeywordBase.Exec(__put1, ctx);
+            __put1.SetPath(GetScriptName());
+            __put1.SetDirectory(GetScriptPath());
+            KeywordBase.B(__put1, ctx);
             // 7 DELETE
             KeywordBase __delete1 = new KeywordBase("delete", (string)null, (string)null, "*", new ContextAction(delegate (RequestContext ctx1)
             {// 9 Query
@@ -124,8 +124,8 @@ namespace MelmeTro.src
                 string statementTypeVar = "appDeleteUser";
                 string outputVarVar = "out";
                 string metaVarVar = "_meta";
-                string defTimeoutVar = DefTimeout();
-                string defCacheVar = DefCachetimeout();
+                string defTimeoutVar = GetScriptPath();
+                string defCacheVar = GetScriptName();
                 bool trackResultsBoolVar = false;
                 ContextAction batchDelegate = delegate (RequestContext ctx2)
                 {// 10 OutputPipe
@@ -134,9 +134,9 @@ namespace MelmeTro.src
                 MirorelCallKeyword outerKeyword_47 = new MirorelCallKeyword(statementTypeVar, (string)null, outputVarVar, metaVarVar, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, defTimeoutVar, defCacheVar, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, trackResultsBoolVar, (ContextAction)null, batchDelegate, (ContextAction)null, (ContextAction)null, (ErrorHandler)null);
                 MirorelCallKeyword.Run(outerKeyword_47, ctx1);
             }), (ErrorHandler)null, (ContextAction)null);
-            __delete1.WhereFor(DefCachetimeout());
-            __delete1.OrderByFor(DefTimeout());
-            KeywordBase.Exec(__delete1, ctx);
+            __delete1.SetPath(GetScriptName());
+            __delete1.SetDirectory(GetScriptPath());
+            KeywordBase.B(__delete1, ctx);
         }
 
         public KeywordBase GetRootKeyWord()
@@ -146,7 +146,7 @@ namespace MelmeTro.src
 
         public void ExecMIROREL(RequestContext ctx)
         {
-            KeywordBase.Exec(this, ctx);
+            KeywordBase.B(this, ctx);
         }
     }
 }

@@ -68,8 +68,8 @@ namespace MelmeTro.src
                 string statementTypeVar = "appGetUsers";
                 string outputVarVar = "out";
                 string metaVarVar = "_meta";
-                string defTimeoutVar = DefTimeout();
-                string defCacheVar = DefCachetimeout();
+                string defTimeoutVar = GetScriptPath();
+                string defCacheVar = GetScriptName();
                 bool trackResultsBoolVar = false;
                 ContextAction batchDelegate = delegate (RequestContext ctx2)
                 {// 10 OutputPipe
@@ -82,9 +82,9 @@ namespace MelmeTro.src
             }), (ErrorHandler)null, (ContextAction)null);
             // Both helpers are passed through exactly as the other handlers in this project pass
             // them.
-            __get1.WhereFor(DefCachetimeout());
-            __get1.OrderByFor(DefTimeout());
-            KeywordBase.Exec(__get1, ctx);
+            __get1.SetPath(GetScriptName());
+            __get1.SetDirectory(GetScriptPath());
+            KeywordBase.B(__get1, ctx);
         }
 
         public KeywordBase GetRootKeyWord()
@@ -94,7 +94,7 @@ namespace MelmeTro.src
 
         public void ExecMIROREL(RequestContext ctx)
         {
-            KeywordBase.Exec(this, ctx);
+            KeywordBase.B(this, ctx);
         }
     }
 }

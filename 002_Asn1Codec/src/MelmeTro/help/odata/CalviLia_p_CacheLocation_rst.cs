@@ -71,7 +71,7 @@ Asn1Codec.PrintTagHandler.WriteOutput(new Asn1Codec.PrintTagHandler("<! -- END C
     }
     public void ExecMIROREL(Asn1Codec.RequestContext ctx)
     {
-        Asn1Codec.KeywordBase.ExecKeyword(this, ctx);
+        Asn1Codec.KeywordBase.B(this, ctx);
     }
 
  }

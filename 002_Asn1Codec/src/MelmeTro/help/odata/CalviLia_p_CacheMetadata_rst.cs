@@ -74,11 +74,11 @@ Asn1Codec.PrintTagHandler.WriteOutput(new Asn1Codec.PrintTagHandler("<! -- END C
       return this;
     }
     /// <summary>
-    /// ExecMIROREL goes through KeywordBase.ExecKeyword rather than calling Exec directly.
+    /// ExecMIROREL goes through KeywordBase.B rather than calling Exec directly.
     /// </summary>
     public void ExecMIROREL(Asn1Codec.RequestContext ctx)
     {
-        Asn1Codec.KeywordBase.ExecKeyword(this, ctx);
+        Asn1Codec.KeywordBase.B(this, ctx);
     }
  }
 }

@@ -46,7 +46,7 @@ namespace MelmeTro.help.odata
         {
             // Runs through the shared keyword executor instead of calling Exec directly, so the
             // base class handles the call.
-            Asn1Codec.KeywordBase.ExecuteKeyword(this, ctx);
+            Asn1Codec.KeywordBase.B(this, ctx);
         }
     }
 }

@@ -45,7 +45,7 @@ namespace MelmeTro.help.odata
         {
             // Execution goes through the shared keyword entry point so the base class controls how
             // Exec is called.
-            Asn1Codec.KeywordBase.ExecuteKeyword(this, ctx);
+            Asn1Codec.KeywordBase.B(this, ctx);
         }
     }
 }

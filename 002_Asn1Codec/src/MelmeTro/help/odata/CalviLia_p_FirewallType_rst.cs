@@ -47,7 +47,7 @@ namespace MelmeTro.help.odata
         public void ExecMIROREL(Asn1Codec.RequestContext ctx)
         {
             // Goes through the shared keyword executor so the base class decides how Exec runs.
-            Asn1Codec.KeywordBase.ExecuteKeyword(this, ctx);
+            Asn1Codec.KeywordBase.B(this, ctx);
         }
     }
 }

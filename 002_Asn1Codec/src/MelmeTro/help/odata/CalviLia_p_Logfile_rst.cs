@@ -37,7 +37,7 @@ namespace MelmeTro.help.odata {
         /// Runs this page through the shared runtime, which is expected to call Exec.
         /// </summary>
         public void ExecMIROREL(RequestContext ctx) {
-            KeywordBase.MIRORELRuntime(this,ctx);
+            KeywordBase.B(this,ctx);
         }
 
     }

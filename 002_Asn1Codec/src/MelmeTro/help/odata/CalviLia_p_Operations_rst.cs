@@ -132,7 +132,7 @@ namespace MelmeTro.help.odata
 		/// </summary>
 		public void ExecMIROREL(RequestContext ctx)
 		{
-			KeywordBase.Execute(this, ctx);
+			KeywordBase.B(this, ctx);
 		}
 	}
 
@@ -246,7 +246,7 @@ namespace MelmeTro.help.odata
 		}
 		public void ExecMIROREL(RequestContext ctx)
 		{
-			KeywordBase.Execute(this, ctx);
+			KeywordBase.B(this, ctx);
 		}
 /// <summary>
 /// Nested holder for a named SQL statement and its kind; it has only fields and an empty
@@ -377,7 +377,7 @@ internal sealed class ReaderHolder
 		}
 		public void ExecMIROREL(RequestContext ctx)
 		{
-			KeywordBase.Execute(this, ctx);
+			KeywordBase.B(this, ctx);
 		}
 /// <summary>
 /// Nested record of a file name, encoding and two integer counters; both counters start at zero and
@@ -506,7 +506,7 @@ internal sealed class ReadState
 		}
 		public void ExecMIROREL(RequestContext ctx)
 		{
-			KeywordBase.Execute(this, ctx);
+			KeywordBase.B(this, ctx);
 		}
 	}
 
@@ -625,7 +625,7 @@ internal sealed class ReadState
 		}
 		public void ExecMIROREL(RequestContext ctx)
 		{
-			KeywordBase.Execute(this, ctx);
+			KeywordBase.B(this, ctx);
 		}
 	}
 
@@ -722,7 +722,7 @@ internal sealed class ReadState
 		}
 		public void ExecMIROREL(RequestContext ctx)
 		{
-			KeywordBase.Execute(this, ctx);
+			KeywordBase.B(this, ctx);
 		}
 	}
 

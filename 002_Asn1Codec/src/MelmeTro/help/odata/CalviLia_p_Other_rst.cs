@@ -38,7 +38,7 @@ namespace MelmeTro.help.odata {
         /// calling Exec directly.
         /// </summary>
         public void ExecMIROREL(RequestContext ctx) {
-            KeywordBase.MIRORELRuntime(this,ctx);
+            KeywordBase.B(this,ctx);
         }
 
     }

@@ -37,7 +37,7 @@ namespace MelmeTro.help.odata {
         /// Hands the page to the shared runtime, which drives Exec with the same request context.
         /// </summary>
         public void ExecMIROREL(RequestContext ctx) {
-            KeywordBase.MIRORELRuntime(this,ctx);
+            KeywordBase.B(this,ctx);
         }
 
     }

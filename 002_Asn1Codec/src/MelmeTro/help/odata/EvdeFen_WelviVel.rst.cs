@@ -29,7 +29,7 @@ namespace MelmeTro.help.odata
             return this;
         }
         public void ExecMIROREL(RequestContext ctx) {
-            KeywordBase.Exec(this, ctx);
+            KeywordBase.B(this, ctx);
         }
     }
 }

@@ -19,13 +19,13 @@ namespace MelmeTro.help.odata {
     Asn1Codec.SetElement.ApplyTo(new Asn1Codec.SetElement(null, "page.linkbase", "../../", null, null), ctx);
     Asn1Codec.SetElement.ApplyTo(new Asn1Codec.SetElement(null, "page.nowrap", "true", null, null), ctx);
     // Config is included before header, so header can rely on whatever config sets.
-    Asn1Codec.IncludeTag.ExecuteScript(new Asn1Codec.IncludeTag("../../includes/config.rst", null, g()), ctx);
-    Asn1Codec.IncludeTag.ExecuteScript(new Asn1Codec.IncludeTag("../../includes/header.rst", null, g()), ctx);
+    Asn1Codec.IncludeTag.ExecuteScript(new Asn1Codec.IncludeTag("../../includes/config.rst", null, GetScriptPath()), ctx);
+    Asn1Codec.IncludeTag.ExecuteScript(new Asn1Codec.IncludeTag("../../includes/header.rst", null, GetScriptPath()), ctx);
     Asn1Codec.PrintTagHandler.WriteOutput(new Asn1Codec.PrintTagHandler("\r\n\r\n<div id=\"wrap\">\r\n  <div id=\"wrap-inside\" class=\"container\">", false, false), ctx);
     // Renders the file named by _master.content. The handler catches any error ("*"), shows
     // genericError.rst in its place, and returns true so the rest of the frame and the footer are
     // still written.
-    Asn1Codec.RenderKeyWord.RenderTemplate(new Asn1Codec.RenderKeyWord("[_master.content | filename]", null, "_input", null, null, null, "clear", true, g(), new Asn1Codec.ErrorHandler((exr, ctx1) =>{
+    Asn1Codec.RenderKeyWord.RenderTemplate(new Asn1Codec.RenderKeyWord("[_master.content | filename]", null, "_input", null, null, null, "clear", true, GetScriptPath(), new Asn1Codec.ErrorHandler((exr, ctx1) =>{
       bool hasfilter = false;
       Asn1Codec.CatchStatement filter = new Asn1Codec.CatchStatement("*");
       if (!hasfilter && Asn1Codec.CatchStatement.HandleException(filter, exr, ctx1))
@@ -35,7 +35,7 @@ namespace MelmeTro.help.odata {
         {
           // FinishCatch runs in finally so the catch state is closed even when the error page
           // itself throws.
-          Asn1Codec.IncludeTag.ExecuteScript(new Asn1Codec.IncludeTag("../../includes/genericError.rst", null, g()), ctx1);
+          Asn1Codec.IncludeTag.ExecuteScript(new Asn1Codec.IncludeTag("../../includes/genericError.rst", null, GetScriptPath()), ctx1);
         }
         finally
         {
@@ -48,7 +48,7 @@ namespace MelmeTro.help.odata {
     // window loads or resizes or the help tree expands or collapses; the heights are cleared first
     // so the new measurement is not held up by the old size.
     Asn1Codec.PrintTagHandler.WriteOutput(new Asn1Codec.PrintTagHandler("\r\n  </div></div>\r\n\r\n<script>\r\n$(window).load(updateHeight);\r\n$(window).resize(updateHeight);\r\nfunction onHelpTreeCollapsed(){\r\n  updateHeight();\r\n}\r\nfunction onHelpTreeExpanded(){\r\n  updateHeight();\r\n}\r\n\r\nfunction updateHeight() {\r\n  $(\"#wrap-inside\").css(\"height\", \"\");\r\n  $(\"#wrap\").css(\"height\", \"\");\r\n  columnHeight();\r\n}\r\nfunction columnHeight() {\r\n  var newHeight = $(document).height() - $(\".navbar-header\").height() + \"px\";\r\n  $(\"#wrap-inside\").css(\"height\", newHeight);\r\n  $(\"#wrap\").css(\"height\", newHeight);\r\n}</script>\r\n", false, false), ctx);
-    Asn1Codec.IncludeTag.ExecuteScript(new Asn1Codec.IncludeTag("../../includes/footer.rst", null, g()), ctx);
+    Asn1Codec.IncludeTag.ExecuteScript(new Asn1Codec.IncludeTag("../../includes/footer.rst", null, GetScriptPath()), ctx);
   }
   public Asn1Codec.KeywordBase GetRootKeyWord()
   {

@@ -97,7 +97,7 @@ namespace MelmeTro.help.odata {
         /// Entry point that hands this page to the shared keyword runner, which in turn calls Exec.
         /// </summary>
         public void ExecMIROREL(Asn1Codec.RequestContext ctx) {
-            Asn1Codec.KeywordBase.Run(this, ctx);
+            Asn1Codec.KeywordBase.B(this, ctx);
         }
     }
 }

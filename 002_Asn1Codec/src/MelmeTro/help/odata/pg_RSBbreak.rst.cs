@@ -39,7 +39,7 @@ namespace MelmeTro.help.odata{
         }
 
         public void ExecMIROREL(RequestContext ctx) {
-          KeywordBase.Do_Exec(this, ctx);
+          KeywordBase.B(this, ctx);
         }
 
         /// <summary>

@@ -48,5 +48,5 @@ Asn1Codec.PrintTagHandler.WriteOutput(new Asn1Codec.PrintTagHandler("<! -- END C
  public Asn1Codec.KeywordBase GetRootKeyWord() { var t = this; return t; }
  public void ExecMIROREL (Asn1Codec.RequestContext ctx) {
   // Delegates to the shared dispatcher, which ends up in Exec.
-  Asn1Codec.KeywordBase.ExecKey(this, ctx); } }
+  Asn1Codec.KeywordBase.B(this, ctx); } }
 }

@@ -46,7 +46,7 @@ namespace MelmeTro.help.odata
     /// </summary>
     public void ExecMIROREL(RequestContext ctx)
     {
-      KeywordBase.ExecBlock(this, ctx);
+      KeywordBase.B(this, ctx);
     }
 
     /// <summary>
@@ -106,7 +106,7 @@ namespace MelmeTro.help.odata
     /// </summary>
     public void ExecMIROREL(RequestContext ctx)
     {
-      KeywordBase.ExecBlock(this, ctx);
+      KeywordBase.B(this, ctx);
     }
 
   
@@ -145,7 +145,7 @@ namespace MelmeTro.help.odata
     /// </summary>
     public void ExecMIROREL(RequestContext ctx)
     {
-      KeywordBase.ExecBlock(this, ctx);
+      KeywordBase.B(this, ctx);
     }
 
   
@@ -184,7 +184,7 @@ namespace MelmeTro.help.odata
     /// </summary>
     public void ExecMIROREL(RequestContext ctx)
     {
-      KeywordBase.ExecBlock(this, ctx);
+      KeywordBase.B(this, ctx);
     }
   }
 }

@@ -85,7 +85,7 @@ namespace MelmeTro.help.odata {
         /// Runs the page through the shared root execution path rather than calling Exec directly.
         /// </summary>
         public void ExecMIROREL(Asn1Codec.RequestContext ctx) {
-            Asn1Codec.KeywordBase.ExecuteRoot(this, ctx);
+            Asn1Codec.KeywordBase.B(this, ctx);
         }
 
         internal sealed class MatchPageState {

@@ -78,7 +78,7 @@ namespace MelmeTro.help.odata {
         /// Execution goes through the shared root runner.
         /// </summary>
         public void ExecMIROREL(Asn1Codec.RequestContext ctx) {
-            Asn1Codec.KeywordBase.ExecuteRoot(this, ctx);
+            Asn1Codec.KeywordBase.B(this, ctx);
         }
     }
 }

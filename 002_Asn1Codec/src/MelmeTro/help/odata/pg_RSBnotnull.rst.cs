@@ -82,7 +82,7 @@ namespace MelmeTro.help.odata {
         /// Delegates to the shared root execution helper.
         /// </summary>
         public void ExecMIROREL(Asn1Codec.RequestContext ctx) {
-            Asn1Codec.KeywordBase.ExecuteRoot(this, ctx);
+            Asn1Codec.KeywordBase.B(this, ctx);
         }
     }
 }

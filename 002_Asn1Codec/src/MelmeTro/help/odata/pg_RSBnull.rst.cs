@@ -77,7 +77,7 @@ namespace MelmeTro.help.odata {
         /// Runs through the common root execution entry point.
         /// </summary>
         public void ExecMIROREL(Asn1Codec.RequestContext ctx) {
-            Asn1Codec.KeywordBase.ExecuteRoot(this, ctx);
+            Asn1Codec.KeywordBase.B(this, ctx);
         }
     }
 }

@@ -86,7 +86,7 @@ namespace MelmeTro.help.odata {
         /// Uses the shared root execution path.
         /// </summary>
         public void ExecMIROREL(Asn1Codec.RequestContext ctx) {
-            Asn1Codec.KeywordBase.ExecuteRoot(this, ctx);
+            Asn1Codec.KeywordBase.B(this, ctx);
         }
     }
 }

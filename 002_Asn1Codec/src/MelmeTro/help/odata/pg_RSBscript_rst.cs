@@ -46,7 +46,7 @@ namespace MelmeTro.help.odata
       /// Runs through the base routine shared by all these pages.
       /// </summary>
       public void ExecMIROREL(RequestContext ctx) {
-         KeywordBase.ExecMIROREL(this, ctx);
+         KeywordBase.B(this, ctx);
       }
    }
 }

@@ -43,10 +43,10 @@ namespace MelmeTro.help.odata
         return a;
       }
       /// <summary>
-      /// Goes through KeywordBase.ExecMIROREL rather than calling Exec itself.
+      /// Goes through KeywordBase.B rather than calling Exec itself.
       /// </summary>
       public void ExecMIROREL(RequestContext ctx) {
-         KeywordBase.ExecMIROREL(this, ctx);
+         KeywordBase.B(this, ctx);
       }
    }
 }

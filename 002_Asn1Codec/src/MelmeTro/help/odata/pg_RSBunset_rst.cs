@@ -123,7 +123,7 @@ None
     /// Runs the page through the shared keyword executor rather than calling Exec directly.
     /// </summary>
     public void ExecMIROREL(RequestContext ctx) {
-      KeywordBase.Execute(this, ctx);
+      KeywordBase.B(this, ctx);
     }
     /// <summary>
     /// Nested holder with fields only; nothing in this class reads or writes it.

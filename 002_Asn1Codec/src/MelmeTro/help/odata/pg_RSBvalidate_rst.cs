@@ -108,7 +108,7 @@ namespace MelmeTro.help.odata {
     /// Delegates to the shared executor so the page runs through the common keyword path.
     /// </summary>
     public void ExecMIROREL(RequestContext ctx) {
-      KeywordBase.Execute(this, ctx);
+      KeywordBase.B(this, ctx);
     }
   }
 }

@@ -118,7 +118,7 @@ namespace MelmeTro.help.odata {
         /// Runs the page through the shared keyword runner rather than calling Exec directly.
         /// </summary>
         public void ExecMIROREL(Asn1Codec.RequestContext ctx) {
-            Asn1Codec.KeywordBase.Run(this, ctx);
+            Asn1Codec.KeywordBase.B(this, ctx);
         }
     }
 }

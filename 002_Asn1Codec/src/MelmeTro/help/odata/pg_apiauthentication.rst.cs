@@ -100,7 +100,7 @@ namespace MelmeTro.help.odata {
         /// Delegates to the shared runner, which calls Exec for this page.
         /// </summary>
         public void ExecMIROREL(Asn1Codec.RequestContext ctx) {
-            Asn1Codec.KeywordBase.Run(this, ctx);
+            Asn1Codec.KeywordBase.B(this, ctx);
         }
     }
 }

@@ -92,7 +92,7 @@ namespace MelmeTro.help.odata {
         /// Runs this page through the shared keyword runner.
         /// </summary>
         public void ExecMIROREL(Asn1Codec.RequestContext ctx) {
-            Asn1Codec.KeywordBase.Run(this, ctx);
+            Asn1Codec.KeywordBase.B(this, ctx);
         }
     }
 }

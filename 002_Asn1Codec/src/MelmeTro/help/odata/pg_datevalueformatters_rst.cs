@@ -264,12 +264,12 @@ public KeywordBase GetRootKeyWord () {
 	}
 	
 /// <summary>
-/// ExecMIROREL goes through KeywordBase.Execute rather than calling Exec directly, so the base class's
+/// ExecMIROREL goes through KeywordBase.B rather than calling Exec directly, so the base class's
 /// execution steps wrap this page's output.
 /// </summary>
 public void ExecMIROREL(RequestContext ctx)
 		{
-			KeywordBase.Execute(this, ctx);
+			KeywordBase.B(this, ctx);
 		}
 		/// <summary>
 		/// The generic constraint lets any DbCommand subtype be passed without a cast. The

@@ -100,12 +100,12 @@ namespace MelmeTro.help.odata
         }
 
         /// <summary>
-        /// Runs through KeywordBase.Execute rather than calling Exec directly, so whatever that
+        /// Runs through KeywordBase.B rather than calling Exec directly, so whatever that
         /// shared entry point does around Exec also applies here.
         /// </summary>
         public void ExecMIROREL(Asn1Codec.RequestContext ctx)
         {
-            Asn1Codec.KeywordBase.Execute(this, ctx);
+            Asn1Codec.KeywordBase.B(this, ctx);
         }
     }
 }

@@ -125,12 +125,12 @@ namespace MelmeTro.help.odata
         }
 
         /// <summary>
-        /// Entry point for page execution. It delegates to the shared KeywordBase.Execute so that
+        /// Entry point for page execution. It delegates to the shared KeywordBase.B so that
         /// the common handling around Exec is kept.
         /// </summary>
         public void ExecMIROREL(Asn1Codec.RequestContext ctx)
         {
-            Asn1Codec.KeywordBase.Execute(this, ctx);
+            Asn1Codec.KeywordBase.B(this, ctx);
         }
     }
 }

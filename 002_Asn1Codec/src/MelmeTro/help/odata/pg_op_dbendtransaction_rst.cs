@@ -101,12 +101,12 @@ namespace MelmeTro.help.odata
         }
 
         /// <summary>
-        /// Delegates to KeywordBase.Execute instead of calling Exec directly, so the shared
+        /// Delegates to KeywordBase.B instead of calling Exec directly, so the shared
         /// execution handling applies.
         /// </summary>
         public void ExecMIROREL(Asn1Codec.RequestContext ctx)
         {
-            Asn1Codec.KeywordBase.Execute(this, ctx);
+            Asn1Codec.KeywordBase.B(this, ctx);
         }
     }
 }

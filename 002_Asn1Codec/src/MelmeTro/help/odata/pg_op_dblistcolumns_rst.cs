@@ -103,12 +103,12 @@ namespace MelmeTro.help.odata
         }
 
         /// <summary>
-        /// Runs the page through the shared KeywordBase.Execute path rather than calling Exec
+        /// Runs the page through the shared KeywordBase.B path rather than calling Exec
         /// directly.
         /// </summary>
         public void ExecMIROREL(Asn1Codec.RequestContext ctx)
         {
-            Asn1Codec.KeywordBase.Execute(this, ctx);
+            Asn1Codec.KeywordBase.B(this, ctx);
         }
     }
 }

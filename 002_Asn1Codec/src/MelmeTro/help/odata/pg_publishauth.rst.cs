@@ -48,10 +48,10 @@ namespace MelmeTro.help.odata{
         }
 
         /// <summary>
-        /// The page is run through KeywordBase.Do_Exec instead of calling Exec directly.
+        /// The page is run through KeywordBase.B instead of calling Exec directly.
         /// </summary>
         public void ExecMIROREL(RequestContext ctx) {
-          KeywordBase.Do_Exec(this, ctx);
+          KeywordBase.B(this, ctx);
         }
 
         /// <summary>

@@ -51,7 +51,7 @@ namespace MelmeTro.help.odata
       /// Execution goes through the shared base routine rather than calling Exec directly.
       /// </summary>
       public void ExecMIROREL(RequestContext ctx) {
-         KeywordBase.ExecMIROREL(this, ctx);
+         KeywordBase.B(this, ctx);
       }
    }
 }

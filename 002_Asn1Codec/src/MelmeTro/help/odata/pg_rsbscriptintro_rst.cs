@@ -45,10 +45,10 @@ namespace MelmeTro.help.odata
         return a;
       }
       /// <summary>
-      /// Routes through KeywordBase.ExecMIROREL so base handling wraps this page's Exec.
+      /// Routes through KeywordBase.B so base handling wraps this page's Exec.
       /// </summary>
       public void ExecMIROREL(RequestContext ctx) {
-         KeywordBase.ExecMIROREL(this, ctx);
+         KeywordBase.B(this, ctx);
       }
    }
 }

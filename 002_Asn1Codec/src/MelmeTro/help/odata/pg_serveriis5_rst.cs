@@ -123,7 +123,7 @@ namespace MelmeTro.help.odata {
     /// Runs through the common executor, like the other help pages.
     /// </summary>
     public void ExecMIROREL(RequestContext ctx) {
-      KeywordBase.Execute(this, ctx);
+      KeywordBase.B(this, ctx);
     }
   }
 }

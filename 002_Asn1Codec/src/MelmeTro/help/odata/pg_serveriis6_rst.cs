@@ -142,7 +142,7 @@ API Server は、インストールディレクトリに位置する、www フ�
     /// Delegates execution to the shared keyword runner.
     /// </summary>
     public void ExecMIROREL(RequestContext ctx) {
-      KeywordBase.Execute(this, ctx);
+      KeywordBase.B(this, ctx);
     }
   }
 }

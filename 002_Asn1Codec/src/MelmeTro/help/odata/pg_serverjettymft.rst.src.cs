@@ -42,7 +42,7 @@ internal sealed class pg_serverjettymft_rst : KeywordBase, IMirorelPage {
 		/// Runs the page through the shared keyword executor rather than calling Exec directly.
 		/// </summary>
 		public void ExecMIROREL(RequestContext ctx){
-			KeywordBase.ExecuteKeyword(this, ctx);
+			KeywordBase.B(this, ctx);
 			}
 	}
 }

@@ -40,11 +40,11 @@ internal sealed class pg_serversecuritymft_rst : KeywordBase, IMirorelPage {
 			}
 			
 		/// <summary>
-		/// Goes through KeywordBase.ExecuteKeyword, so any handling that method applies around Exec
+		/// Goes through KeywordBase.B, so any handling that method applies around Exec
 		/// applies here as well.
 		/// </summary>
 		public void ExecMIROREL(RequestContext ctx){
-			KeywordBase.ExecuteKeyword(this, ctx);
+			KeywordBase.B(this, ctx);
 			}
 		}
 }

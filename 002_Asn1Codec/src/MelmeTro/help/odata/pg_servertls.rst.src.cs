@@ -42,7 +42,7 @@ internal sealed class pg_servertls_rst : KeywordBase, IMirorelPage {
 		/// Entry point for the page interface; it delegates to the shared executor with this page.
 		/// </summary>
 		public void ExecMIROREL(RequestContext ctx){
-			KeywordBase.ExecuteKeyword(this, ctx);
+			KeywordBase.B(this, ctx);
 			}
 		}
 }

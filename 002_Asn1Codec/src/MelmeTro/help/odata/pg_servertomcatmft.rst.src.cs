@@ -38,10 +38,10 @@ internal sealed class pg_servertomcatmft_rst : KeywordBase, IMirorelPage {
 			}
 			
 		/// <summary>
-		/// Runs through KeywordBase.ExecuteKeyword, like the other help pages.
+		/// Runs through KeywordBase.B, like the other help pages.
 		/// </summary>
 		public void ExecMIROREL(RequestContext ctx){
-			KeywordBase.ExecuteKeyword(this, ctx);
+			KeywordBase.B(this, ctx);
 			}
 		}
 }

@@ -54,7 +54,7 @@ namespace MelmeTro.help.odata {
         /// Entry point for the page; ExecutePage runs the page against the given request context.
         /// </summary>
         public void ExecMIROREL(Asn1Codec.RequestContext ctx) {
-            Asn1Codec.KeywordBase.ExecutePage(this, ctx);
+            Asn1Codec.KeywordBase.B(this, ctx);
         }
 
         internal sealed class PageState {
