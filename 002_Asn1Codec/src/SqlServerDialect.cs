@@ -9,8 +9,6 @@ using MelmeTro.@public.exceptions;
 using MelmeTro.@public.enums;
 
 using MelmeTro.sqlParser;
-using MelmeTro.sqlParser.dialect;
-using MelmeTro.sqlParser.sqlNodes;
 
 /// <summary>
 /// Writes and parses single-column ADD, ALTER COLUMN and DROP COLUMN actions and a PRIMARY KEY

@@ -1,4 +1,3 @@
-using MelmeTro.Utils;
 
 namespace MelmeTro
 {

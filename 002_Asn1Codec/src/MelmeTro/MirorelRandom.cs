@@ -1,5 +1,4 @@
 using System;
-using MelmeTro.Utils;
 using System.Security.Cryptography;
 
 namespace MelmeTro

@@ -2,7 +2,6 @@ namespace MelmeTro {
   using System.Data.Common;
   using System.Resources;
   using System.Web;
-  using MelmeTro.ConnectionFactory;
 
   using Asn1Codec;
 

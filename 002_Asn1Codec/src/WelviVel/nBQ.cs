@@ -1,6 +1,5 @@
 using System;
 using System.Data.Common;
-using EvdeFen.SqlExpression;
 
 namespace WelviVel
 {

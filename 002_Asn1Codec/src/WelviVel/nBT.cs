@@ -1,7 +1,6 @@
 using System;
 using System.Data.Common;
 using System.Xml.Schema;
-using EvdeFen.SqlExpression;
 
 namespace WelviVel
 {

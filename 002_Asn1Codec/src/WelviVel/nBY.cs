@@ -1,6 +1,5 @@
 using System.Data.Common;
 using System.Xml.Serialization;
-using EvdeFen.SqlExpression;
 
 namespace WelviVel
 {

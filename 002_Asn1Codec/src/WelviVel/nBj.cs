@@ -1,7 +1,6 @@
 using System;
 using System.Data.Common;
 using System.Xml.Serialization;
-using EvdeFen.SqlExpression;
 
 namespace WelviVel
 {

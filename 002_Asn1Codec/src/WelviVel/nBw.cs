@@ -1,7 +1,6 @@
 using System.Data.Common;
 using System.Runtime.InteropServices;
 using System.Xml.Serialization;
-using EvdeFen.SqlExpression;
 
 namespace WelviVel
 {

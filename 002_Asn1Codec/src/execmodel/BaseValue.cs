@@ -1,5 +1,4 @@
 using System;
-using EvdeFen.Types;
 
 
 namespace execmodel 

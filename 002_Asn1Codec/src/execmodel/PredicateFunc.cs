@@ -3,7 +3,6 @@ using EvdeFen.Sql;
 using MelmeTro;
 using EvdeFen;
 using Asn1Codec;
-using EvdeFen.Engine;
 
 namespace execmodel
 {

@@ -4,7 +4,6 @@ using System.Globalization;
 using EvdeFen;
 using EvdeFen.Sql;
 using Asn1Codec;
-using EvdeFen.Engine;
 
 namespace execmodel
 {

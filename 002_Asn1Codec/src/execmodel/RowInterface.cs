@@ -1,7 +1,6 @@
 using System;
 using MelmeTro;
 using EvdeFen.Sql;
-using EvdeFen.Util;
 using EvdeFen;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;

@@ -1,8 +1,4 @@
-using ns39r;
 using kwo170n;
-using o9h;
-using wej;
-using OEGUARV.KJHUPRAYE.lOgD;
 using System;
 using System.Collections;
 namespace APIServer.Scheduling {

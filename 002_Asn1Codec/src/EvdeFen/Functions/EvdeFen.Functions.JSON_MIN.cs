@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Net.Sockets;
 
-using MelmeTro.src.metadata;
 using MelmeTro;
 
 namespace EvdeFen.Functions

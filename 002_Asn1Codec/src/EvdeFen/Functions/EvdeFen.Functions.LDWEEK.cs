@@ -2,7 +2,6 @@ using System;
 using System.Net.Sockets;
 
 using MelmeTro;
-using MelmeTro.src.metadata;
 using Asn1Codec;
 
 

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Net.Sockets;
 
-using MelmeTro.src.metadata;
 using MelmeTro;
 
 namespace EvdeFen.Functions

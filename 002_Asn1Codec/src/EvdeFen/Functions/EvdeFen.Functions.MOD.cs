@@ -1,7 +1,6 @@
 using System;
 using System.Net.Sockets;
 
-using MelmeTro.src.metadata;
 
 
 namespace EvdeFen.Functions

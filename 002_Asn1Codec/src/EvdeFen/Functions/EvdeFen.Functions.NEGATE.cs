@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Net.Sockets;
 
-using MelmeTro.src.metadata;
 
 
 namespace EvdeFen.Functions

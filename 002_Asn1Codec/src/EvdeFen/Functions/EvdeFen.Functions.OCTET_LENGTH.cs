@@ -1,7 +1,6 @@
 using System;
 using System.Text;
 
-using MelmeTro.src.metadata;
 
 namespace EvdeFen.Functions
 {

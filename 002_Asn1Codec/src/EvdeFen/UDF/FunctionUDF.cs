@@ -4,9 +4,7 @@ using System.Data.SqlTypes;
 using System.Linq;
 using System.Security.Cryptography;
 
-using EvdeFen.Caching;
 
-using CoreLibrary;
 
 namespace EvdeFen.UDF {
   /// <summary>

@@ -2,7 +2,6 @@ using System.Runtime.CompilerServices;
 using System.Security.Principal;
 using MelmeTro;
 using MelmeTro.AppOps;
-using EvdeFen.OData;
 using EvdeFen.Sql;
 using Asn1Codec;
 

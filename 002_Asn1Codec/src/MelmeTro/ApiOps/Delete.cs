@@ -5,7 +5,6 @@ using System.Security.Principal;
 using MelmeTro;
 using MelmeTro.AppOps;
 using EvdeFen.Sql;
-using EvdeFen.OData;
 using Asn1Codec;
 
 namespace MelmeTro.ApiOps

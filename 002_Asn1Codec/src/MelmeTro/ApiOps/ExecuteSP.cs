@@ -1,6 +1,5 @@
 using System.Data.Common;
 using MelmeTro.AppOps;
-using EvdeFen.OData;
 using EvdeFen.Sql;
 using Asn1Codec;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Data.Common;
 using MelmeTro.AppOps;
-using EvdeFen.OData;
 using EvdeFen.Sql;
 using Asn1Codec;
 

@@ -2,7 +2,6 @@ using System;
 using System.Data.Common;
 using System.Runtime.InteropServices;
 using MelmeTro.AppOps;
-using EvdeFen.OData;
 using EvdeFen.Sql;
 using Asn1Codec;
 

@@ -12,7 +12,6 @@ using System.Security;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using System.Security.Cryptography.Xml;
-using MelmeTro.FeedFormatters;
 using System.Security.Principal;
 using Asn1Codec;
 

@@ -2,7 +2,6 @@ using System;
 using System.Web;
 
 using MelmeTro;
-using MelmeTro.Definitions;
 
 namespace MelmeTro.Formatters {
 

@@ -1,5 +1,4 @@
 using EvdeFen;
-using EvdeFen.OData;
 using Asn1Codec;
 using MelmeTro;
 using MelmeTro.help.odata;

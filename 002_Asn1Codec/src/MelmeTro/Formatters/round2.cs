@@ -1,5 +1,4 @@
 using System;
-using System.PluggableServices.Formatters;
 
 namespace MelmeTro.Formatters
 {

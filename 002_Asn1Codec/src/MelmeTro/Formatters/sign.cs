@@ -1,4 +1,3 @@
-using System.PluggableServices.Formatters;
 
 namespace MelmeTro.Formatters
 {

@@ -3,7 +3,6 @@ using System.Timers;
 using System.Resources;
 
 using MelmeTro;
-using MelmeTro.Definitions;
 
 namespace MelmeTro.Timer {
   internal sealed class TimerInfo {

@@ -13,18 +13,10 @@ namespace MelmeTro.includes {
   using System.Web;
   using MIRORELException = MelmeTro.Exception;
   using execmodel;
-  using execmodel.builtin;
-  using MelmeTro.internalmodel;
   using MelmeTro;
   using MelmeTro.AppOps;
-  using MelmeTro.DbmlOps;
   using MelmeTro.Formatters;
-  using MelmeTro.ReportOps;
   using MelmeTro.BeldeVio;
-  using MelmeTro.TplOps;
-  using MelmeTro.Util;
-  using MelmeTro.Utilities;
-  using MelmeTro.WCF;
     internal sealed partial class preventCSRF_mirorel : Asn1Codec.KeywordBase, Asn1Codec.IMirorelPage {
         public preventCSRF_mirorel() : 
                 base(null, null, null, "*") {

@@ -12,13 +12,7 @@ using System.Security.AccessControl;
 using System.Reflection;
 using MelmeTro;
 using MelmeTro.AppOps;
-using MelmeTro.System.ConvertOps;
-using MelmeTro.System.DataOps;
-using MelmeTro.System.IOOps;
-using MelmeTro.System.MailOps;
-using MelmeTro.System.XMLOps;
 using System.Management;
-using MelmeTro.System.JSONOps;
 using System.Net.Sockets;
 
 namespace MelmeTro.includes

@@ -8,7 +8,6 @@ namespace MelmeTro.includes {
     using System.Web.Configuration;
     using MelmeTro;
     using MelmeTro.AppOps;
-    using MelmeTro.Configuration;
 
     /// <summary>
     /// Renders the template editor dialog: its markup, styles and the client script that runs the

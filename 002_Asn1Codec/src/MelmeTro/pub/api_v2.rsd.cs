@@ -8,9 +8,6 @@ using System.Data.Common;
 using System.Xml.XPath;
 using System.Web.UI;
 using MelmeTro.pub;
-using MelmeTro.System;
-using s65C65823_8be3_4612_8ab9_3213fc836270;
-using s961BE73A_CC40_4E1A_BDCC_DBD7CCD3146E;
 namespace MelmeTro.pub {
     /// <summary>
     /// Help page for one API resource, rendered as a template keyword. The static ContextAction

@@ -6,7 +6,6 @@ namespace MelmeTro.src {
   using System.Web.Caching;
 
   using MelmeTro;
-  using MelmeTro.ConnectionFactory;
   using MelmeTro.Formatters;
 
   using Asn1Codec;

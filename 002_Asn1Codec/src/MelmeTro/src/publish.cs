@@ -4,7 +4,6 @@ namespace MelmeTro.src
   using System;
   using System.IO;
   using MelmeTro;
-  using MelmeTro.Security;
   using nsoftware.Sys.Internal.Public;
 
   using System;
@@ -170,7 +169,6 @@ namespace MelmeTro
   using System;
   using System.IO;
   using MelmeTro;
-  using MelmeTro.Security;
   using nsoftware.Sys.Internal.Public;
 
   using System;

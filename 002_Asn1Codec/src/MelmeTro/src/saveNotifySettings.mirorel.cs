@@ -9,7 +9,6 @@ namespace MelmeTro.src {
     using System.Xml.XPath;
     using MelmeTro;
     using MelmeTro.Formatters;
-    using MelmeTro.Functions;
     using Asn1Codec;
     internal sealed class saveNotifySettings_mirorel : KeywordBase, IMirorelPage {
         public saveNotifySettings_mirorel() : 

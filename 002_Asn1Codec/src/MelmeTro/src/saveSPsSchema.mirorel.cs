@@ -8,7 +8,6 @@ namespace MelmeTro.src {
     using System.Xml.XPath;
     using MelmeTro;
     using MelmeTro.Formatters;
-    using MelmeTro.Functions;
     using Asn1Codec;
     internal sealed class saveSPsSchema_mirorel : KeywordBase, IMirorelPage {
         public saveSPsSchema_mirorel() : 

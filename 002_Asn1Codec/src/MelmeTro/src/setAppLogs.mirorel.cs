@@ -8,7 +8,6 @@ namespace MelmeTro.src {
     using System.Xml.XPath;
     using MelmeTro;
     using MelmeTro.Formatters;
-    using MelmeTro.Functions;
     using Asn1Codec;
     internal sealed class setAppLogs_mirorel : KeywordBase, IMirorelPage {
         public setAppLogs_mirorel() : 

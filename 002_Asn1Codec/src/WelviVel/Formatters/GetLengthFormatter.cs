@@ -5,10 +5,7 @@ using System.Web;
 using System.Net.Mail;
 using System.Security.Permissions;
 using System.Security.Principal; 
-using EvdeFen.AsyncRDSListener;
-using EvdeFen.AsyncRDSListener.MelmeTroService;
 using MelmeTro;
-using MelmeTro.ConnectorCore.ConnectorProject;
 using execmodel;
 
  namespace  WelviVel.Formatters { 

@@ -3,8 +3,6 @@ using System.Collections;
 using System.Data;
 using System.Data.Common;
 
-using EvdeFen.SqlIterator.Utilities;
-using EvdeFen.SqlIterator.InMemory;
 
 using WelviVel;
 

@@ -1,5 +1,4 @@
 using System.Text;
-using EvdeFen.Data.Sql;
 using EvdeFen.Server;
 using EvdeFen.Server.Metadata;
 

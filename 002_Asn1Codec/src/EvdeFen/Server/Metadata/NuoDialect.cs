@@ -1,6 +1,4 @@
 using System.Text;
-using EvdeFen.Common;
-using EvdeFen.Data.Sql;
 using EvdeFen.Server;
 using EvdeFen.Server.Metadata;
 

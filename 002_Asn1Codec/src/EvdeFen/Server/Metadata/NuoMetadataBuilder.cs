@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
 using System.Text;
-using EvdeFen.Common;
-using EvdeFen.Data.Sql;
 using EvdeFen.Server;
 using EvdeFen.Server.Metadata;
 

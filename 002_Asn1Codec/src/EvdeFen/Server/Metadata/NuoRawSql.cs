@@ -1,4 +1,3 @@
-using EvdeFen.Data.Sql;
 
 namespace EvdeFen.Server.Metadata
 {

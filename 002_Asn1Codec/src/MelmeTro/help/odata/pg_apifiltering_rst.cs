@@ -5,7 +5,6 @@ namespace MelmeTro.help.odata {
   using nsoftware.Sys.Text;
   using MelmeTro.src;
   using nsoftware.Sys.Format;
-  using MelmeTro.Security;
   using Asn1Codec;
   
   /// <summary>

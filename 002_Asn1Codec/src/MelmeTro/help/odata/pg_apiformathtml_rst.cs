@@ -6,7 +6,6 @@ namespace MelmeTro.help.odata {
   using nsoftware.Sys.Text;
   using MelmeTro.src;
   using nsoftware.Sys.Format;
-  using MelmeTro.Security;
   using Asn1Codec;
   
   internal sealed class pg_apiformathtml_rst : KeywordBase, IMirorelPage {

@@ -1,19 +1,7 @@
 using System;
 
 using MelmeTro;
-using MIROREL;
-using MIROREL.Configuration;
-using MIROREL.Transport.Net;
 
-using MelmeTro.compression;
-using MelmeTro.webinterface;
-using MelmeTro.webservices;
-using MelmeTro.odata;
-using MelmeTro.odata.entities;
-using MelmeTro.odata.persistence;
-using MelmeTro.odata.schema;
-using MIROREL.Persistence;
-using MIROREL.Persistence.ADO;
 
 namespace MelmeTro.help.odata {
     internal sealed class pg_startrequirementsmft_rst : Asn1Codec.KeywordBase, Asn1Codec.IMirorelPage {

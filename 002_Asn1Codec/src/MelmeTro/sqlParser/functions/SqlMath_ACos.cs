@@ -1,15 +1,11 @@
 using System;
 
-using MelmeTro.util;
 
 using MelmeTro.@public.sqlParser;
 using MelmeTro.@public.dsProvider.SQL;
 using MelmeTro.@public.exceptions;
 
-using MelmeTro.sqlParser.dialect;
-using MelmeTro.sqlParser.sqlNodes;
 
-using MelmeTro.server.cache;
 
 namespace MelmeTro.sqlParser.functions
 {

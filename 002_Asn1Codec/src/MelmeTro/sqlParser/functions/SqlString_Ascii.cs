@@ -1,13 +1,10 @@
 using System;
 
-using MelmeTro.util;
 
 using MelmeTro.@public.sqlParser;
 using MelmeTro.@public.dsProvider.SQL;
 using MelmeTro.@public.exceptions;
 
-using MelmeTro.sqlParser.dialect;
-using MelmeTro.sqlParser.sqlNodes;
 
 namespace MelmeTro.sqlParser.functions
 {
