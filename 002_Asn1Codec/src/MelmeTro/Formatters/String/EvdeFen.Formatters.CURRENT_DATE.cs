@@ -3,7 +3,7 @@ using System;
 using MelmeTro;
 using MelmeTro.Formatters;
 
-namespace MelmeTro.Formatters.String
+namespace MelmeTro.Formatters.Strings
 {
 public class CURRENT_DATE : StringFunctionFormatter, IFormatter
 {

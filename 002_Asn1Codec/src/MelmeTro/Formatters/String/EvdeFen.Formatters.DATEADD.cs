@@ -4,7 +4,7 @@ using System.Collections;
 using MelmeTro;
 using MelmeTro.Formatters;
 
-namespace MelmeTro.Formatters.String
+namespace MelmeTro.Formatters.Strings
 {
 public class DATEADD : StringFunctionFormatter, IFormatter
 {

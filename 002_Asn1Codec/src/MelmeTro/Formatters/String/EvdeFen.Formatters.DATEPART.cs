@@ -5,7 +5,7 @@ using System.Globalization;
 using MelmeTro;
 using MelmeTro.Formatters;
 
-namespace MelmeTro.Formatters.String
+namespace MelmeTro.Formatters.Strings
 {
 
 public class DATEPART : StringFunctionFormatter, IFormatter 

@@ -3,9 +3,9 @@ using System.Collections.Generic;
 using System.Data;
 using System.Windows.Forms;
 using MelmeTro;
-using MelmeTro.OdataOps.InstallLicense;
+using MelmeTro.OdataOps.InstallLicenseResources;
 
-namespace MelmeTro.OdataOps.InstallLicense {
+namespace MelmeTro.OdataOps.InstallLicenseResources {
   /// <summary>
   /// Does best-effort attempt to localize service messages.
   /// Returns the supplied defaultMessage if unable to localize.  

@@ -1,6 +1,6 @@
 using Asn1Codec;
 
-namespace MelmeTro.help.odata.pg_op_dblistcolumns_rst
+namespace MelmeTro.help.odata.pg_op_dblistcolumns_state
 {
 	/// <summary>
 	/// Holds per-run stream and output state for the signer; Columns receives the output bytes when
