@@ -3,7 +3,7 @@ using MelmeTro;
 using Asn1Codec;
 using System;
 namespace MelmeTro.Formatters {
-    public class current_timestamp : EvdeFen.Sql.function, MIRORELFormatter {
+    public class current_timestamp : function, MIRORELFormatter {
         static date DATE = new date();
         public virtual string Info()
         {

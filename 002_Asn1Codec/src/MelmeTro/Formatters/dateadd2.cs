@@ -3,7 +3,7 @@ using MelmeTro;
 using Asn1Codec;
 using System;
 namespace MelmeTro.Formatters {
-    public class dateadd2 : EvdeFen.Sql.function, MIRORELFormatter {
+    public class dateadd2 : function, MIRORELFormatter {
         private const int Year = 0;
 
         private const int Quarter = 1;

@@ -3,7 +3,7 @@ using MelmeTro;
 using Asn1Codec;
 using System;
 namespace MelmeTro.Formatters {
-    public class datediff2 : EvdeFen.Sql.function, MIRORELFormatter {
+    public class datediff2 : function, MIRORELFormatter {
         private const int Year = 0;
 
         private const int Quarter = 1;

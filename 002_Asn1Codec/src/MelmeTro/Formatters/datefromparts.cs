@@ -3,7 +3,7 @@ using MelmeTro;
 using Asn1Codec;
 using System;
 namespace MelmeTro.Formatters {
-    public class datefromparts : EvdeFen.Sql.function, MIRORELFormatter {
+    public class datefromparts : function, MIRORELFormatter {
         public string Info()
         {
             return "<mirorel:info title='DATEFROMPARTS(integer_year, integer_month, integer_day)' desc='Returns the datetime value for the specified year, month, and day.'> " +

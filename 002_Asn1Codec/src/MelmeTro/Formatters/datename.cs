@@ -3,7 +3,7 @@ using MelmeTro;
 using Asn1Codec;
 using System;
 namespace MelmeTro.Formatters {
-    public class datename : EvdeFen.Sql.function, MIRORELFormatter {
+    public class datename : function, MIRORELFormatter {
         private const int Year = 0;
 
         private const int Quarter = 1;
