@@ -3,12 +3,11 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Net.Sockets;
 
-using MelmeTro.src.metadata;
 using MelmeTro;
 
 namespace EvdeFen.Functions
 {
-    public class LEFT : DbFunction
+    public partial class LEFT : DbFunction
     {
         /// <summary>
         /// Takes exactly two parameters: the string and a character count.
