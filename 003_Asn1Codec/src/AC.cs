@@ -84,7 +84,7 @@ namespace Asn1Codec {
 				try {
 					builder.Append(name.GetLocalName()).Append("=\"").Append(name.GetValue()).Append("\"");
 				}
-				catch (PgpException ex) {
+				catch (OpmlException ex) {
 					Y(ex);
 				}
 			}
@@ -205,7 +205,7 @@ namespace Asn1Codec {
 									context.keyInfo.GetProperty(i).SetHref(reason);
 								}
 							}
-						} catch (PgpException) {
+						} catch (OpmlException) {
 						}
 					}
 
@@ -276,7 +276,7 @@ namespace Asn1Codec {
 							context.decryptor = null;
 						}
 					}
-					catch (PgpException) {
+					catch (OpmlException) {
 					}
 				} else if (pendingEnd == 1) {
 					if (context.keyInfo.J) {
@@ -516,7 +516,7 @@ namespace Asn1Codec {
 			Monitor.Enter(sync = aqf);
 			try {
 				if (state.r != 0) {
-					throw new PgpException(143, "Busy performing other action.");
+					throw new OpmlException(143, "Busy performing other action.");
 				}
 
 				xo();
@@ -605,7 +605,7 @@ namespace Asn1Codec {
 
 		internal void EnsureField(int index) {
 			if (!(index >= 0 && index < fields.ItemCount())) {
-				throw new PgpException(202, "Invalid FormVarIndex.");
+				throw new OpmlException(202, "Invalid FormVarIndex.");
 			}
 
 			if (fields.GetItem(index) == null) {
@@ -625,7 +625,7 @@ namespace Asn1Codec {
 
 		public void SetFieldCount(int count) {
 			if (!(count >= 0)) {
-				throw new PgpException(202, "Invalid FormVarCount.");
+				throw new OpmlException(202, "Invalid FormVarCount.");
 			}
 			fields.TruncateTo(count);
 		}

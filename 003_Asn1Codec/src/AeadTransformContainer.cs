@@ -78,7 +78,7 @@ namespace Asn1Codec
 			public void RejectTag(byte[] tag)
 			{
 				// Encryption makes its own tag, so setting one throws.
-				throw new PgpException("Encrypt can not set tag.");
+				throw new OpmlException("Encrypt can not set tag.");
 			}
 		}
 

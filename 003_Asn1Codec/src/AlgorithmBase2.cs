@@ -433,7 +433,7 @@ namespace Asn1Codec
 			}
 			catch (IOException ex)
 			{
-				throw new PgpException(113, AtomFeed.ConcatValues<string, string>("An I/O exception has occurred: ", PgpException.Y(ex), 202, 243));
+				throw new OpmlException(113, AtomFeed.ConcatValues<string, string>("An I/O exception has occurred: ", OpmlException.GetErrorText(ex), 202, 243));
 			}
 		}
 		public static EcKeyPair ParseCompact(ByteSource certificate)
@@ -597,7 +597,7 @@ namespace Asn1Codec
 			}
 			catch (CryptographicException ex)
 			{
-				throw new PgpException(117, AttributeCodec.ExtractErrorMessage<Exception>(ex, 531, 577));
+				throw new OpmlException(117, AttributeCodec.ExtractErrorMessage<Exception>(ex, 531, 577));
 			}
 		}
 		/// <summary>
@@ -648,32 +648,32 @@ namespace Asn1Codec
 		{
 			if (!(state.IsValid || password.S() > 0))
 			{
-				throw new PgpException(116, "No password specified.");
+				throw new OpmlException(116, "No password specified.");
 			}
 			if (!(state.Count % 8 == 0 && state.Count >= 1))
 			{
-				throw new PgpException(108, "Invalid key length, the value must be divisible by 8.");
+				throw new OpmlException(108, "Invalid key length, the value must be divisible by 8.");
 			}
 			if (derivationMode == 0)
 			{
 				if (!(hashAlgorithm == 7 || hashAlgorithm == 8 || hashAlgorithm == 9))
 				{
-					throw new PgpException(118, "Invalid hash algorithm for PBKDF1.");
+					throw new OpmlException(118, "Invalid hash algorithm for PBKDF1.");
 				}
 				if ((hashAlgorithm == 8 || hashAlgorithm == 9) && state.Count > 128)
 				{
-					throw new PgpException(108, "Invalid key length, the maximum value is 128.");
+					throw new OpmlException(108, "Invalid key length, the maximum value is 128.");
 				}
 				if (hashAlgorithm == 7 && state.Count > 160)
 				{
-					throw new PgpException(108, "Invalid key length, the maximum value is 160.");
+					throw new OpmlException(108, "Invalid key length, the maximum value is 160.");
 				}
 			}
 			else if (derivationMode == 1)
 			{
 				if (hashAlgorithm == 7 || hashAlgorithm == 8 || hashAlgorithm == 9)
 				{
-					throw new PgpException(118, "Invalid hash algorithm for PBKDF2.");
+					throw new OpmlException(118, "Invalid hash algorithm for PBKDF2.");
 				}
 			}
 		}
@@ -876,7 +876,7 @@ namespace Asn1Codec
 				}
 				catch (IOException ex)
 				{
-					throw new PgpException(104, AtomFeed.ConcatValues<string, string>("An I/O exception has occurred: ", PgpException.Y(ex), 816, 777));
+					throw new OpmlException(104, AtomFeed.ConcatValues<string, string>("An I/O exception has occurred: ", OpmlException.GetErrorText(ex), 816, 777));
 				}
 			}
 			finally
@@ -907,7 +907,7 @@ namespace Asn1Codec
 				// wrong-sized key therefore fails only on the first block.
 				if (M.y.P() != 32)
 				{
-					throw new PgpException(108, "Poly1305 requires a 32 byte key.");
+					throw new OpmlException(108, "Poly1305 requires a 32 byte key.");
 				}
 				M.M.Finish(M.y.t());
 				state = 1;
@@ -928,7 +928,7 @@ namespace Asn1Codec
 				}
 				catch (Exception ex)
 				{
-					throw new PgpException(0, PgpException.Y(ex));
+					throw new OpmlException(0, OpmlException.GetErrorText(ex));
 				}
 			}
 			else
@@ -942,7 +942,7 @@ namespace Asn1Codec
 				}
 				catch (Exception ex)
 				{
-					throw new PgpException(0, PgpException.Y(ex));
+					throw new OpmlException(0, OpmlException.GetErrorText(ex));
 				}
 			}
 			object value = M.x.j();
@@ -1023,7 +1023,7 @@ namespace Asn1Codec
 					}
 					catch (FileNotFoundException ex)
 					{
-						throw new PgpException(305, AtomFeed.ConcatValues<string, string>("An I/O exception has occurred: ", PgpException.Y(ex), 786, 811));
+						throw new OpmlException(305, AtomFeed.ConcatValues<string, string>("An I/O exception has occurred: ", OpmlException.GetErrorText(ex), 786, 811));
 					}
 				}
 				else
@@ -1063,7 +1063,7 @@ namespace Asn1Codec
 			}
 			catch (IOException)
 			{
-				throw new PgpException(304, "Error writing data.");
+				throw new OpmlException(304, "Error writing data.");
 			}
 		}
 		/// <summary>

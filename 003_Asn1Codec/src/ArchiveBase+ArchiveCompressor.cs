@@ -306,7 +306,7 @@ namespace Asn1Codec
                 {
                     // Info is cleared in finally, so even a failed close leaves no half-closed
                     // reader behind, and the next access reopens it.
-                    throw new PgpException(exception1);
+                    throw new OpmlException(exception1);
                 }
                 finally
                 {
@@ -324,7 +324,7 @@ namespace Asn1Codec
             {
                 this.EnsureReader();
             }
-            catch (PgpException)
+            catch (OpmlException)
             {
             }
 
@@ -358,7 +358,7 @@ namespace Asn1Codec
 
                     entry.IsValid = true;
                 }
-                catch (PgpException exception1)
+                catch (OpmlException exception1)
                 {
                     if (entry.Info != null)
                     {
@@ -692,7 +692,7 @@ namespace Asn1Codec
                     {
                     }
 
-                    throw new PgpException(exception39);
+                    throw new OpmlException(exception39);
                 }
 
                 // A newly opened reader starts counting entries again from 0.
@@ -916,7 +916,7 @@ namespace Asn1Codec
             }
             catch (IOException exception)
             {
-                throw new PgpException(exception);
+                throw new OpmlException(exception);
             }
 
             return result;
@@ -934,7 +934,7 @@ namespace Asn1Codec
             }
             catch (IOException exception29)
             {
-                throw new PgpException(exception29);
+                throw new OpmlException(exception29);
             }
 
             return ZipFileWriter.ToBytes<MemoryStream>(output.stream, '(', 94);
@@ -983,7 +983,7 @@ namespace Asn1Codec
             }
             catch (IOException exception)
             {
-                throw new PgpException(exception);
+                throw new OpmlException(exception);
             }
 
         }
@@ -996,7 +996,7 @@ namespace Asn1Codec
             }
             catch (IOException exception2)
             {
-                throw new PgpException(exception2);
+                throw new OpmlException(exception2);
             }
 
         }
@@ -1019,7 +1019,7 @@ namespace Asn1Codec
             }
             catch (IOException exception)
             {
-                throw new PgpException(exception);
+                throw new OpmlException(exception);
             }
 
         }

@@ -263,7 +263,7 @@ namespace Asn1Codec
         {
           if (!Poly1305Mac.EndsWithText<string, string>(entryName, "/", 'ƚ', 'Ʋ'))
           {
-            throw new PgpException(0x70, MessageFormatter.Format<string, string, string>("Can't write file ", path, ": a directory of that name already exists.", 274, 'ų'));
+            throw new OpmlException(0x70, MessageFormatter.Format<string, string, string>("Can't write file ", path, ": a directory of that name already exists.", 274, 'ų'));
           }
           if (PreserveModifiedTime)
           {
@@ -324,7 +324,7 @@ namespace Asn1Codec
         // from.
         if (StringUtil.LengthOf<string>(((TarEntry)entries.GetItem(index)).GetDnTag(), 660, 695) == 0)
         {
-          throw new PgpException(124, "Must specify a compressed name when using the InputStream functionality.");
+          throw new OpmlException(124, "Must specify a compressed name when using the InputStream functionality.");
         }
         else
         {
@@ -460,10 +460,10 @@ namespace Asn1Codec
           }
           ProcessEntry(i);
         }
-        catch (PgpException e)
+        catch (OpmlException e)
         {
           State = 1;
-          ConfirmAction(e.C(), e.r(), i, ((TarEntry)entries.GetItem(i)).GetFullPath());
+          ConfirmAction(e.FormatMessage(), e.GetCode(), i, ((TarEntry)entries.GetItem(i)).GetFullPath());
           State = 3;
         }
         NotifyPercentDone(i);

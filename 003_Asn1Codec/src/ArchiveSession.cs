@@ -260,18 +260,18 @@ namespace Asn1Codec {
         }
 
         protected internal void ThrowError(int code, string message) {
-            throw new PgpException(code, message);
+            throw new OpmlException(code, message);
         }
 
         protected internal void ThrowUnspecifiedError() {
-            throw new PgpException(0, "Unspecified error.");
+            throw new OpmlException(0, "Unspecified error.");
         }
 
         protected internal void ThrowWrapped(Exception error) {
-            if (error is PgpException) {
-                throw (PgpException) error;
+            if (error is OpmlException) {
+                throw (OpmlException) error;
             }
-            throw new PgpException(error);
+            throw new OpmlException(error);
         }
 
         protected internal void ConfirmAction(string message, int code, int index, string file) {
@@ -289,7 +289,7 @@ namespace Asn1Codec {
             answer[0] = proceed;
             NotifyConfirm(message, code, index, file, answer);
             if (!answer[0]) {
-                throw new PgpException(code, message);
+                throw new OpmlException(code, message);
             }
         }
 
@@ -408,7 +408,7 @@ namespace Asn1Codec {
                     BufferedStreamBase probe = new FileDataSink(path[0]);
                     probe.Close();
                 } catch (IOException error) {
-                    ConfirmAction(AtomFeed.ConcatValues<string, string>("Unable to write file: ", PgpException.Y(error), 749, 724), 112, index, path[0]);
+                    ConfirmAction(AtomFeed.ConcatValues<string, string>("Unable to write file: ", OpmlException.GetErrorText(error), 749, 724), 112, index, path[0]);
                     return false;
                 }
             }
@@ -533,14 +533,14 @@ namespace Asn1Codec {
                 if (!(input is GzipInputStream) && !(input is PendingBuffer)) {
                     input.Close();
                 }
-            } catch (PgpException error) {
+            } catch (OpmlException error) {
                 try {
                     if (output != null) {
                         output.Close();
                     }
                 } catch (Exception) {
                 }
-                if (error.r() == 127) {
+                if (error.GetCode() == 127) {
                     if (!Cancelled) {
                         ConfirmAction("The CRC checksum is incorrect.", 127, index, path);
                     }

@@ -144,7 +144,7 @@ namespace Asn1Codec
 				}
 				catch (IOException)
 				{
-					throw new PgpException(112, "Unable to write to specified archive file.");
+					throw new OpmlException(112, "Unable to write to specified archive file.");
 				}
 			}
 			BufferedStreamBase input = outputStream;
@@ -156,7 +156,7 @@ namespace Asn1Codec
 				}
 				catch (IOException)
 				{
-					throw new PgpException(111, MessageBuilder.Format<string, string, string>("File ", archiveName, " not found.", 654, '\u02EF'));
+					throw new OpmlException(111, MessageBuilder.Format<string, string, string>("File ", archiveName, " not found.", 654, '\u02EF'));
 				}
 			}
 			try
@@ -169,7 +169,7 @@ namespace Asn1Codec
 			}
 			catch (IOException ex)
 			{
-				throw new PgpException(150, AttributeCodec.ExtractErrorMessage<Exception>(ex, 102, 52));
+				throw new OpmlException(150, AttributeCodec.ExtractErrorMessage<Exception>(ex, 102, 52));
 			}
 			finally
 			{
@@ -242,7 +242,7 @@ namespace Asn1Codec
 			}
 			catch (IOException ex)
 			{
-				throw new PgpException(ex);
+				throw new OpmlException(ex);
 			}
 			try
 			{
@@ -257,7 +257,7 @@ namespace Asn1Codec
 			}
 			catch (IOException ex)
 			{
-				throw new PgpException(ex);
+				throw new OpmlException(ex);
 			}
 			finally
 			{

@@ -162,7 +162,7 @@ namespace Asn1Codec
 				flag = available >= headerLength;
 				if (!flag)
 				{
-					throw new PgpException(130, "No enought data.");
+					throw new OpmlException(130, "No enought data.");
 				}
 				decoded = new ByteBuffer2();
 				output = new byte[available];
@@ -174,7 +174,7 @@ namespace Asn1Codec
 				flag = (decoded as ByteBuffer2).jL(headerLength - 3) == ((ByteBuffer2)decoded).jL(headerLength - 1) && (decoded as ByteBuffer2).jL(headerLength - 4) == ((ByteBuffer2)decoded).jL(headerLength - 2);
 				if (!flag)
 				{
-					throw new PgpException(130, "The key is invalid.");
+					throw new OpmlException(130, "The key is invalid.");
 				}
 				// The cipher is rebuilt with an IV taken from the ciphertext prefix starting at
 				// offset 2, one block long, so the content after the prefix decrypts against that
@@ -194,7 +194,7 @@ namespace Asn1Codec
 			catch (System.Exception ex)
 			{
 				object error = ex;
-				throw new PgpException((System.Exception)error, 130, CryptoHelper.qW(130));
+				throw new OpmlException((System.Exception)error, 130, CryptoHelper.qW(130));
 			}
 		}
 
@@ -210,7 +210,7 @@ namespace Asn1Codec
 			catch (System.Exception ex)
 			{
 				object error = ex;
-				throw new PgpException((System.Exception)error, 130, CryptoHelper.qW(130));
+				throw new OpmlException((System.Exception)error, 130, CryptoHelper.qW(130));
 			}
 		}
 
@@ -240,7 +240,7 @@ namespace Asn1Codec
 			{
 				object error;
 				error = ex;
-				throw new PgpException((System.Exception)error, 130, CryptoHelper.qW(130));
+				throw new OpmlException((System.Exception)error, 130, CryptoHelper.qW(130));
 			}
 		}
 
@@ -255,7 +255,7 @@ namespace Asn1Codec
 			{
 				object error;
 				error = ex;
-				throw new PgpException(error as System.Exception, 130, CryptoHelper.qW(130));
+				throw new OpmlException(error as System.Exception, 130, CryptoHelper.qW(130));
 			}
 		}
 
@@ -310,7 +310,7 @@ namespace Asn1Codec
 				catch (System.Exception ex)
 				{
 					error = ex;
-					throw new PgpException(error as System.Exception, 130, CryptoHelper.qW(130));
+					throw new OpmlException(error as System.Exception, 130, CryptoHelper.qW(130));
 				}
 			}
 		}
@@ -338,7 +338,7 @@ namespace Asn1Codec
 				catch (System.Exception ex)
 				{
 					error = ex;
-					throw new PgpException((System.Exception)error, 123, CryptoHelper.qW(123));
+					throw new OpmlException((System.Exception)error, 123, CryptoHelper.qW(123));
 				}
 				this.Append((byte[])encrypted, blockBytes);
 			}
@@ -363,7 +363,7 @@ namespace Asn1Codec
 			catch (System.Exception ex)
 			{
 				object error = ex;
-				throw new PgpException(error as System.Exception, 123, CryptoHelper.qW(123));
+				throw new OpmlException(error as System.Exception, 123, CryptoHelper.qW(123));
 			}
 			this.Append(((ByteBuffer2)output).j(), ((ByteBuffer2)output).S());
 		}
@@ -374,7 +374,7 @@ namespace Asn1Codec
 			bool hasData = this.HasSink() || this.buffers.B.S() > 0;
 			if (!hasData)
 			{
-				throw new PgpException(113, CryptoHelper.qW(113));
+				throw new OpmlException(113, CryptoHelper.qW(113));
 			}
 			output.f(this.buffers.B.j(), this.buffers.B.S());
 		}
@@ -531,7 +531,7 @@ namespace Asn1Codec
 				flag = available >= headerLength;
 				if (!flag)
 				{
-					throw new PgpException(130, "No enought data.");
+					throw new OpmlException(130, "No enought data.");
 				}
 				output = new byte[available];
 				this.cipher.TransformBlock(prefix as byte[], 0, available, output as byte[], 0);
@@ -541,7 +541,7 @@ namespace Asn1Codec
 				flag = ((ByteBuffer2)header).jL(headerLength - 3) == (header as ByteBuffer2).jL(headerLength - 1) && (header as ByteBuffer2).jL(headerLength - 4) == ((ByteBuffer2)header).jL(headerLength - 2);
 				if (!flag)
 				{
-					throw new PgpException(130, "The key is invalid.");
+					throw new OpmlException(130, "The key is invalid.");
 				}
 				this.hasher = CryptoHelper.V(2);
 				CryptoHelper.Dx(this.hasher, (header as ByteBuffer2).j(), headerLength);
@@ -557,7 +557,7 @@ namespace Asn1Codec
 			catch (System.Exception ex)
 			{
 				object error = ex;
-				throw new PgpException(error as System.Exception, 130, CryptoHelper.qW(130));
+				throw new OpmlException(error as System.Exception, 130, CryptoHelper.qW(130));
 			}
 		}
 
@@ -584,7 +584,7 @@ namespace Asn1Codec
 			{
 				object error;
 				error = ex;
-				throw new PgpException((System.Exception)error, 130, CryptoHelper.qW(130));
+				throw new OpmlException((System.Exception)error, 130, CryptoHelper.qW(130));
 			}
 		}
 
@@ -607,7 +607,7 @@ namespace Asn1Codec
 			catch (System.Security.Cryptography.CryptographicException ex)
 			{
 				object error = ex;
-				throw new PgpException((System.Exception)(System.Security.Cryptography.CryptographicException)error, 130, CryptoHelper.qW(130));
+				throw new OpmlException((System.Exception)(System.Security.Cryptography.CryptographicException)error, 130, CryptoHelper.qW(130));
 			}
 		}
 
@@ -636,7 +636,7 @@ namespace Asn1Codec
 			catch (System.Exception ex)
 			{
 				object error = ex;
-				throw new PgpException((System.Exception)error, 130, CryptoHelper.qW(130));
+				throw new OpmlException((System.Exception)error, 130, CryptoHelper.qW(130));
 			}
 		}
 
@@ -659,7 +659,7 @@ namespace Asn1Codec
 					catch (System.Exception ex)
 					{
 						object error = ex;
-						throw new PgpException(error as System.Exception, 130, CryptoHelper.qW(130));
+						throw new OpmlException(error as System.Exception, 130, CryptoHelper.qW(130));
 					}
 					// The marker is hashed first and then dropped, so only the 20 digest bytes are
 					// compared.
@@ -672,7 +672,7 @@ namespace Asn1Codec
 			flag = !modified;
 			if (!flag)
 			{
-				throw new PgpException(123, "The decrypted data was modified.");
+				throw new OpmlException(123, "The decrypted data was modified.");
 			}
 			// The buffer is cleared only after a successful check; a failed check throws before
 			// this line.
@@ -685,7 +685,7 @@ namespace Asn1Codec
 			bool hasData = base.HasSink() || this.state.A.S() > 0;
 			if (!hasData)
 			{
-				throw new PgpException(113, CryptoHelper.qW(113));
+				throw new OpmlException(113, CryptoHelper.qW(113));
 			}
 			output.f(this.state.A.j(), this.state.A.S());
 		}
@@ -708,7 +708,7 @@ namespace Asn1Codec
 				((ByteBuffer2)message).i("Do not support version ");
 				((ByteBuffer2)message).S(this.Mode2);
 				((ByteBuffer2)message).O(" symmetrically encrypted integrity protected data packet.");
-				throw new PgpException(108, (message as ByteBuffer2).Q());
+				throw new OpmlException(108, (message as ByteBuffer2).Q());
 			}
 		}
 
@@ -767,7 +767,7 @@ namespace Asn1Codec
 				catch (System.Exception ex)
 				{
 					object error = ex;
-					throw new PgpException((System.Exception)error, 130, CryptoHelper.qW(130));
+					throw new OpmlException((System.Exception)error, 130, CryptoHelper.qW(130));
 				}
 			}
 			// The last 22 decrypted bytes are always held back, because they may be the trailer;
@@ -784,7 +784,7 @@ namespace Asn1Codec
 				catch (System.Security.Cryptography.CryptographicException ex)
 				{
 					object error = ex;
-					throw new PgpException((System.Exception)error, 130, CryptoHelper.qW(130));
+					throw new OpmlException((System.Exception)error, 130, CryptoHelper.qW(130));
 				}
 				// The held-back 22 bytes are moved to the front, so HasSink sees exactly the
 				// trailer once the stream ends.
@@ -825,7 +825,7 @@ namespace Asn1Codec
 				catch (System.Exception ex)
 				{
 					object error = ex;
-					throw new PgpException((System.Exception)error, 123, CryptoHelper.qW(123));
+					throw new OpmlException((System.Exception)error, 123, CryptoHelper.qW(123));
 				}
 				this.Append((byte[])encrypted, blockBytes);
 			}
@@ -859,7 +859,7 @@ namespace Asn1Codec
 			catch (System.Exception ex)
 			{
 				object error = ex;
-				throw new PgpException(error as System.Exception, 123, CryptoHelper.qW(123));
+				throw new OpmlException(error as System.Exception, 123, CryptoHelper.qW(123));
 			}
 			this.Append(((ByteBuffer2)output).j(), (output as ByteBuffer2).S());
 		}

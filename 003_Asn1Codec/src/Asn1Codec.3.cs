@@ -244,7 +244,7 @@ namespace Asn1Codec
       // An empty name can't be placed in the tree, so it fails before anything is written.
       if ((ODataClient.IsNullOrEmpty(path)))
       {
-        throw new PgpException(906, "Name cannot be empty.");
+        throw new OpmlException(906, "Name cannot be empty.");
       }
       // The lowered path is compared against "/json"; on a match those five characters are
       // dropped, and the remainder is split as usual.

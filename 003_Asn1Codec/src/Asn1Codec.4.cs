@@ -350,7 +350,7 @@ namespace Asn1Codec
             {
                 // This throws the same code as EmptyStackCode (3501) so that callers can tell an
                 // empty-stack error apart from other failures.
-                throw new PgpException(3501, "Stack is empty.");
+                throw new OpmlException(3501, "Stack is empty.");
             }
             // The top of the stack is the last item in the list, so Push, Pop and Peek all work at
             // the tail.
@@ -365,7 +365,7 @@ namespace Asn1Codec
             bool hasItems = !this.IsEmpty();
             if (!hasItems)
             {
-                throw new PgpException(3501, "Stack is empty.");
+                throw new OpmlException(3501, "Stack is empty.");
             }
             top = this.items.GetItemAt(this.GetCount() - 1);
             return top;

@@ -62,9 +62,9 @@ namespace Asn1Codec
             {
                 ParsePfx(aa);
             }
-            catch (PgpException aj)
+            catch (OpmlException aj)
             {
-                throw new PgpException(aj, "Cannot open certificate store: Invalid format or the specified password is not correct.");
+                throw new OpmlException(aj, "Cannot open certificate store: Invalid format or the specified password is not correct.");
             }
         }
         /// <summary>
@@ -362,12 +362,12 @@ namespace Asn1Codec
             }
             catch (Exception ao)
             {
-                throw (new PgpException(ao, 271, "Cannot open certificate store: The specified password is not correct."));
+                throw (new OpmlException(ao, 271, "Cannot open certificate store: The specified password is not correct."));
             }
         }
         public override void RemoveCertificates(string f)
         {
-            throw (new PgpException(BufferDefaults.UnsupportedError, "Not implemented."));
+            throw (new OpmlException(BufferDefaults.UnsupportedError, "Not implemented."));
         }
         /// <summary>
         /// Returns the first key whose localKeyId equals the given string, or null.
@@ -394,7 +394,7 @@ namespace Asn1Codec
             PrivateKeyEntry ac = FindPrivateKey(f);
             if (ac == null)
             {
-                throw (new PgpException(289, "Unable to parse private key"));
+                throw (new OpmlException(289, "Unable to parse private key"));
             }
             try
             {
@@ -423,7 +423,7 @@ namespace Asn1Codec
             }
             catch (Exception)
             {
-                throw (new PgpException(289, "Unable to parse private key"));
+                throw (new OpmlException(289, "Unable to parse private key"));
             }
         }
         private byte[] DecryptKeyBag(KeyBag f)
@@ -517,7 +517,7 @@ namespace Asn1Codec
             PrivateKeyEntry ac = FindPrivateKey(f);
             if (ac == null)
             {
-                throw (new PgpException(289, "Unable to parse private key"));
+                throw (new OpmlException(289, "Unable to parse private key"));
             }
             try
             {
@@ -587,7 +587,7 @@ namespace Asn1Codec
             }
             catch (Exception)
             {
-                throw (new PgpException(289, "Unable to parse private key"));
+                throw (new OpmlException(289, "Unable to parse private key"));
             }
         }
         /// <summary>
@@ -664,7 +664,7 @@ namespace Asn1Codec
             catch (Exception aq)
             {
                 // Any failure is turned into error 291 with the underlying message.
-                throw new PgpException(291, PgpException.GetErrorMessage(aq));
+                throw new OpmlException(291, OpmlException.GetErrorText(aq));
             }
         }
         internal sealed class ParseState

@@ -73,7 +73,7 @@ internal sealed class CertificateChoice : Asn1DateTimeReader {
     public override void Encode( BerCodec output ) {
         // Exactly one alternative must be set; if both are set, the certificate wins.
         if ( this.Certificate == null && this.ExtendedCertificate == null ) {
-            throw new PgpException( Asn1Codec.CertificateChoice.ChoiceErrorCode, "None of the choices were specified in ExtendedCertificateOrCertificate." );
+            throw new OpmlException( Asn1Codec.CertificateChoice.ChoiceErrorCode, "None of the choices were specified in ExtendedCertificateOrCertificate." );
          }
          if ( this.Certificate != null ) {
              this.Certificate.Encode( output );
@@ -112,7 +112,7 @@ internal sealed class CertificateChoice : Asn1DateTimeReader {
                     bool resolved = true;
                     this.choiceState.Value = resolved;
                 } else {
-                    throw new PgpException( 222, "Unrecognized ASN type found in ExtendedCertificateOrCertificate." );
+                    throw new OpmlException( 222, "Unrecognized ASN type found in ExtendedCertificateOrCertificate." );
                 }
             }
         }
@@ -149,7 +149,7 @@ internal sealed class CertificateSet : FilterChain {
             // The check accepts any Asn1Reader, but the cast below requires a CertificateChoice,
             // so any other item type fails at the cast.
             if (!(( this.Items.Get( i ) ) is Asn1Reader )) {
-                throw new PgpException( 222, "Type validation error in ExtendedCertificatesAndCertificates." );
+                throw new OpmlException( 222, "Type validation error in ExtendedCertificatesAndCertificates." );
             }
             ( ( CertificateChoice) this.Items.Get( i ) ).Encode( ( BerCodec ) content );
         }
@@ -184,7 +184,7 @@ internal sealed class DigestAlgorithmIdentifierSet : FilterChain {
         Object content = (Object)( new BerCodec() );
         for ( int i = 0 ; i < this.Items.Count() ; i++ ) {
             if (!(( this.Items.Get( i ) ) is DigestAlgorithmIdentifier )) {
-                throw new PgpException( 222, "Type validation error in DigestAlgorithmIdentifiers." );
+                throw new OpmlException( 222, "Type validation error in DigestAlgorithmIdentifiers." );
             }
             ( ( DigestAlgorithmIdentifier) this.Items.Get( i ) ).Encode( content as BerCodec );
         }
@@ -333,7 +333,7 @@ internal sealed class SignerInfoSet : FilterChain {
         Object content = (Object)( new BerCodec() );
         for ( int i = 0 ; i < this.Items.Count() ; i++ ) {
             if (!(( this.Items.Get( i ) ) is SignerInfo )) {
-                throw new PgpException( 222, "Type validation error in SignerInfos." );
+                throw new OpmlException( 222, "Type validation error in SignerInfos." );
             }
             ( ( SignerInfo) this.Items.Get( i ) ).Encode( content as BerCodec );
         }

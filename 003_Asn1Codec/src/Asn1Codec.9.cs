@@ -92,8 +92,8 @@ namespace Asn1Codec {
                 }
                 receiveAllMode = mode;
             } catch (System.Exception ex) {
-                string message = AtomFeed.ConcatValues<string, string>("Could not set ReceiveAll: ", PgpException.Y(ex), 522, 563) as string;
-                throw new PgpException(202, message);
+                string message = AtomFeed.ConcatValues<string, string>("Could not set ReceiveAll: ", OpmlException.GetErrorText(ex), 522, 563) as string;
+                throw new OpmlException(202, message);
             }
         }
         protected virtual int GetReplyTimeout() {
@@ -195,7 +195,7 @@ namespace Asn1Codec {
         protected override void CreateRemoteEndPoint() {
             if (remoteEndPoint == null) {
                 if (remoteAddress == null) {
-                    throw new PgpException(102, "The RemoteHost address is invalid.");
+                    throw new OpmlException(102, "The RemoteHost address is invalid.");
                 }
                 remoteEndPoint = new System.Net.IPEndPoint(remoteAddress, GetRemotePort());
             }
@@ -207,7 +207,7 @@ namespace Asn1Codec {
                 }
                 if (XPathEntry.IsSameHandle(hostState.Handle, System.IntPtr.Zero, 'ʴ', 682)) {
                     string message = "Can't create ICMP handle: " + QueryStringReader.J(567, 618);
-                    throw new PgpException(0, message);
+                    throw new OpmlException(0, message);
                 }
             } else {
                 base.Open();
@@ -253,16 +253,16 @@ namespace Asn1Codec {
                 try {
                     if (GetTypeOfService() || CanBind()) {
                         if (useIPv6) {
-                            throw new PgpException(BufferDefaults.r, "IPv6 is not supported when the UseICMPDLL configuration is set to true.");
+                            throw new OpmlException(BufferDefaults.r, "IPv6 is not supported when the UseICMPDLL configuration is set to true.");
                         }
                         SendViaIcmpDll(buffer, offset, length);
                         return;
                     }
                     if (!GetQuoteChar()) {
-                        throw new PgpException(109, "Control must be Active for this operation.");
+                        throw new OpmlException(109, "Control must be Active for this operation.");
                     }
                     if (length > GetMaxPacketSize()) {
-                        throw new PgpException(118, "Message can't be longer than MaxMessageSize.");
+                        throw new OpmlException(118, "Message can't be longer than MaxMessageSize.");
                     }
                     byte[] pseudoHeader = null;
                     int packetLength = length + 4;
@@ -300,13 +300,13 @@ namespace Asn1Codec {
         }
         private void SendViaIcmpDll(byte[] buffer, int offset, int length) {
             if (remoteAddress == null) {
-                throw new PgpException(102, "The RemoteHost address is invalid.");
+                throw new OpmlException(102, "The RemoteHost address is invalid.");
             }
             if (XPathEntry.IsSameHandle(hostState.Handle, System.IntPtr.Zero, '͖', 840)) {
-                throw new PgpException(109, "Control must be Active for this operation.");
+                throw new OpmlException(109, "Control must be Active for this operation.");
             }
             if (length > GetOutputPath()) {
-                throw new PgpException(118, "Message can't be longer than MaxMessageSize.");
+                throw new OpmlException(118, "Message can't be longer than MaxMessageSize.");
             }
             PingRequest request = new PingRequest();
             request.Data = TextCodec3.CopySegment(buffer, offset, length);
@@ -396,9 +396,9 @@ namespace Asn1Codec {
                     if (request.ReplyCount == 0) {
                         int lastError = XmlDeclaration.ReadLastError(430, 415);
                         if (lastError == IpRequestTimedOut) {
-                            request.Error = new PgpException(201, "Timeout.");
+                            request.Error = new OpmlException(201, "Timeout.");
                         } else {
-                            request.Error = new PgpException(BufferDefaults.l, nsoftware.Sys.Internal.Public.NSSystem.FormatLastError());
+                            request.Error = new OpmlException(BufferDefaults.l, nsoftware.Sys.Internal.Public.NSSystem.FormatLastError());
                         }
                     }
                     request.Done = true;
@@ -429,7 +429,7 @@ namespace Asn1Codec {
                 try {
                     ZipEntry.h<System.Net.Sockets.Socket>(socket, useIPv6 ? System.Net.Sockets.SocketOptionLevel.IPv6 : System.Net.Sockets.SocketOptionLevel.IP, System.Net.Sockets.SocketOptionName.IpTimeToLive, value, 1004, 902);
                 } catch (System.Exception ex) {
-                    throw new PgpException(BufferDefaults.l, "Could not set TimeToLive [" + PrimaryChannel.ConvertToString<object>(ex, 199, '\u008C') + "].");
+                    throw new OpmlException(BufferDefaults.l, "Could not set TimeToLive [" + PrimaryChannel.ConvertToString<object>(ex, 199, '\u008C') + "].");
                 }
             }
         }
@@ -448,7 +448,7 @@ namespace Asn1Codec {
                 try {
                     ZipEntry.h<System.Net.Sockets.Socket>(socket, useIPv6 ? System.Net.Sockets.SocketOptionLevel.IPv6 : System.Net.Sockets.SocketOptionLevel.IP, System.Net.Sockets.SocketOptionName.MulticastTimeToLive, value, 557, 583);
                 } catch (System.Exception ex) {
-                    throw new PgpException(BufferDefaults.l, "Could not set Multicast TimeToLive [" + PrimaryChannel.ConvertToString<object>(ex, 913, 'Ϛ') + "].");
+                    throw new OpmlException(BufferDefaults.l, "Could not set Multicast TimeToLive [" + PrimaryChannel.ConvertToString<object>(ex, 913, 'Ϛ') + "].");
                 }
             }
         }
@@ -489,8 +489,8 @@ namespace Asn1Codec {
                 int messageLength = data.Length - 20;
                 if (messageLength > 0) {
                     if (messageLength < 8) {
-                        PgpException error = new PgpException(119, "Message too short.");
-                        ReportMessage(error.r(), error.C());
+                        OpmlException error = new OpmlException(119, "Message too short.");
+                        ReportMessage(error.GetCode(), error.FormatMessage());
                     } else {
                         ushort receivedChecksum = QjA.A(data, 22, 850, 783);
                         ServerEventForwarder.o<System.Array, System.Array>(StreamCipherTransform.ConvertUShortToBytes(0, '˝', 727), 0, data, 22, 2, 50, 'e');

@@ -198,7 +198,7 @@ namespace Asn1Codec
 		{
 			if ((value < 0) || (value >= this.GetFieldCount()))
 			{
-				throw new PgpException(221, "Field index out of range.");
+				throw new OpmlException(221, "Field index out of range.");
 			}
 			if (this.fieldIndex != value)
 			{
@@ -273,7 +273,7 @@ namespace Asn1Codec
 				}
 				i = i + 1;
 			}
-			throw new PgpException(221, "No such field exists for this record type.");
+			throw new OpmlException(221, "No such field exists for this record type.");
 		}
 
 
@@ -621,7 +621,7 @@ namespace Asn1Codec
 					default:
 						string es;
 						es = "Unknown record type (can't parse fields).";
-						throw new PgpException(223, es);
+						throw new OpmlException(223, es);
 				}
 			}
 			return (this.fieldBuffer.r());

@@ -71,7 +71,7 @@ namespace Asn1Codec
       {
         Initialize();
       }
-      catch (PgpException)
+      catch (OpmlException)
       {
       }
     }
@@ -106,9 +106,9 @@ namespace Asn1Codec
         {
           BuildFeed();
         }
-        catch (PgpException ex)
+        catch (OpmlException ex)
         {
-          content = this.M.i(ex.C());
+          content = this.M.i(ex.FormatMessage());
         }
       }
 
@@ -327,7 +327,7 @@ namespace Asn1Codec
       if (xPath.Contains("/"))
       {
         if (!xPath.Contains("/feed/") && !xPath.Contains("/entry/"))
-          throw new PgpException(501, "Invalid property name");
+          throw new OpmlException(501, "Invalid property name");
       }
 
       string str1 = "";
@@ -355,14 +355,14 @@ namespace Asn1Codec
       }
       catch (Exception)
       {
-        throw new PgpException(501, "Invalid property name");
+        throw new OpmlException(501, "Invalid property name");
       }
       string str2 = "";
       if (StringLengthHelper.LengthOf<String>(str1, 202, 233) > 0)
       {
         QualifiedName ns = this.FindAttribute(this.PropertyWriter.attributeList, str1);
         if (ns == null)
-          throw new PgpException(501, "Invalid property name");
+          throw new OpmlException(501, "Invalid property name");
 
         str2 = ns.GetValue();
       }
@@ -449,7 +449,7 @@ namespace Asn1Codec
       {
         bool flag = new ByteEncoder(this.state.N).b();
         if (!flag)
-          throw new PgpException(BufferDefaults.t, MessageBuilder.Format<string, string, string>("Cannot find file \"", this.state.N, "\".", 664, '˹'));
+          throw new OpmlException(BufferDefaults.t, MessageBuilder.Format<string, string, string>("Cannot find file \"", this.state.N, "\".", 664, '˹'));
         this.r(this.state.N);
         this.WK(BufferDefaults.v);
         this.pv(input);
@@ -482,7 +482,7 @@ namespace Asn1Codec
       {
         bool flag = new ByteEncoder(this.state.N).b();
         if (!flag)
-          throw new PgpException(BufferDefaults.t, MessageBuilder.Format<string, string, string>("Cannot find file \"", this.state.N, "\".", 856, '̹'));
+          throw new OpmlException(BufferDefaults.t, MessageBuilder.Format<string, string, string>("Cannot find file \"", this.state.N, "\".", 856, '̹'));
         this.r(this.state.N);
         this.WK(BufferDefaults.v);
         this.pD(input);
@@ -514,7 +514,7 @@ namespace Asn1Codec
         if (xPath.Contains("/feed/"))
           xPath = xPath.Substring(StringLengthHelper.LengthOf<string>("/feed/", 47, 12));
         else
-          throw new PgpException(501, "Invalid property name");
+          throw new OpmlException(501, "Invalid property name");
       }
       this.state.Y.SetValue(xPath, manipulation);
     }
@@ -533,7 +533,7 @@ namespace Asn1Codec
       }
       catch (IOException)
       {
-        throw new PgpException(304, MessageBuilder.Format<string, string, string>("Can't write to file \"", outputFileName, "\".", 27, 'z'));
+        throw new OpmlException(304, MessageBuilder.Format<string, string, string>("Can't write to file \"", outputFileName, "\".", 27, 'z'));
       }
     }
 
@@ -618,7 +618,7 @@ namespace Asn1Codec
         }
         catch (Exception)
         {
-          throw new PgpException("Invalid feed: feed element not found.");
+          throw new OpmlException("Invalid feed: feed element not found.");
         }
 
         this.state.Y.Root(PropertyWriter.currentNode);

@@ -89,7 +89,7 @@ namespace Asn1Codec {
     /// <param name="modOp"></param>
     public void SetModOp(int modOp) {
       // Only the three Op constants, 0 to 2, are accepted.
-      if (!((modOp >= 0) && (modOp <= 2))) throw new PgpException(202, "Invalid ModOp value.");
+      if (!((modOp >= 0) && (modOp <= 2))) throw new OpmlException(202, "Invalid ModOp value.");
 
       BinaryValue self = this;
       int op = modOp;

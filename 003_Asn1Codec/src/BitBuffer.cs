@@ -171,7 +171,7 @@ namespace Asn1Codec
 			int end = offset + length;
 			if (offset < 0 || end > input.Length || offset > end)
 			{
-				throw new PgpException(199, "Argument out of range");
+				throw new OpmlException(199, "Argument out of range");
 			}
 			// An odd leading byte goes into the bit word so the remaining length is even.
 			if ((length & 1) != 0)

@@ -9,8 +9,8 @@ namespace Asn1Codec
 		#pragma warning disable 1591
 
 		protected internal jh charsetHandler = new jh(false);
-		protected internal PgpException backgroundError = null;
-		protected internal PgpException pendingError = null;
+		protected internal OpmlException backgroundError = null;
+		protected internal OpmlException pendingError = null;
 		protected internal bool disposed = false;
 
 		/// <summary>
@@ -55,7 +55,7 @@ namespace Asn1Codec
 			// A null sync object is rejected because every lock in this class and its subclasses
 			// is taken on syncRoot.
 			if( sync == null )
-			    throw new PgpException(ErrorInvalidArgument, "Synchronization object cannot be null.");
+			    throw new OpmlException(ErrorInvalidArgument, "Synchronization object cannot be null.");
 			
 			syncRoot = sync;
 		}
@@ -87,17 +87,17 @@ namespace Asn1Codec
 		public virtual void ReportError(Exception ex) 
 		{
 		  // Only the first error is kept until it is consumed. Passing null clears it, and a
-		  // non-PgpException is wrapped so callers see one exception type.
+		  // non-OpmlException is wrapped so callers see one exception type.
 		  lock(syncRoot) 
 		  { 
             if (ex == null)
                 backgroundError = null; 
             else if (backgroundError == null)
-                backgroundError = (ex is PgpException) ? (PgpException)ex : new PgpException(ex); 
+                backgroundError = (ex is OpmlException) ? (OpmlException)ex : new OpmlException(ex); 
 		  }
 		}
 
-		protected internal PgpException GetCompressionId() { return backgroundError; }
+		protected internal OpmlException GetCompressionId() { return backgroundError; }
 
 		/// <summary>
 		/// Throws any error stored from a background thread.
@@ -117,7 +117,7 @@ namespace Asn1Codec
 		  }
 		}
 
-		public void SetPendingError(PgpException value) { pendingError = value; }
+		public void SetPendingError(OpmlException value) { pendingError = value; }
 
 		/// <summary>
 		/// Each known name either returns its current value as a string when param.t() is true, or
@@ -172,7 +172,7 @@ namespace Asn1Codec
 			    OnCharset(param.C());
 			}
 			else
-			    throw new PgpException(ErrorInvalidArgument, "Unknown config property name \"" + param.j() + "\".");
+			    throw new OpmlException(ErrorInvalidArgument, "Unknown config property name \"" + param.j() + "\".");
 
 			return "";
 		}
@@ -187,10 +187,10 @@ namespace Asn1Codec
 			return this.ApplySetting(new ConfigEntry2(propstr));
 		}
 
-		public void ReportException(PgpException e)
+		public void ReportException(OpmlException e)
 		{
 			if (e != null)
-				ReportMessage(e.r(), e.C());
+				ReportMessage(e.GetCode(), e.FormatMessage());
 			else 
 				ReportMessage(0, "OK");
   
@@ -338,7 +338,7 @@ namespace Asn1Codec
 			{
 				string message = "The 'UsePlatformSecurityAPI' functionality is unavailable in current platform.";
 				if( GetAlgorithm() && !(ReadOutputBytes()) ) 
-					throw new PgpException(ErrorUnsupported, message);
+					throw new OpmlException(ErrorUnsupported, message);
 			}
 				
 			UsePlatformSecurityApi = value;

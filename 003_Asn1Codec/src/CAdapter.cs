@@ -71,7 +71,7 @@ namespace Asn1Codec
 					ResetState();
 				}
 			}
-			catch (PgpException)
+			catch (OpmlException)
 			{
 			}
 		}
@@ -191,7 +191,7 @@ namespace Asn1Codec
 		{
 			if (index < 0 || index >= requestState.Arguments.ItemCount())
 			{
-				throw new PgpException(310, "Adapter index out of range.");
+				throw new OpmlException(310, "Adapter index out of range.");
 			}
 			selectedIndex = index;
 			selectedAdapter = (AdapterDetails)requestState.Arguments.GetItem(index);
@@ -330,7 +330,7 @@ namespace Asn1Codec
 			if (BufferDefaults.GetAlgorithm())
 			{
 				string text = "This functionality is not available on Mono.";
-				throw new PgpException(BufferDefaults.r, text);
+				throw new OpmlException(BufferDefaults.r, text);
 			}
 			if (networkParameters == null)
 			{
@@ -344,7 +344,7 @@ namespace Asn1Codec
 			if (BufferDefaults.GetAlgorithm())
 			{
 				string text = "This functionality is not available on Mono.";
-				throw new PgpException(BufferDefaults.r, text);
+				throw new OpmlException(BufferDefaults.r, text);
 			}
 			// The cached list is cleared before the read, so a failed read leaves no adapters and
 			// the selection still points to the previous object.
@@ -356,7 +356,7 @@ namespace Asn1Codec
 			}
 			catch (nsoftware.Sys.Internal.Public.CSystemException ex)
 			{
-				throw new PgpException(310, "Adapter information is unavailable. Error: " + AttributeCodec.ExtractErrorMessage<Exception>(ex, 157, 207));
+				throw new OpmlException(310, "Adapter information is unavailable. Error: " + AttributeCodec.ExtractErrorMessage<Exception>(ex, 157, 207));
 			}
 			foreach (object item in (IList)adapters)
 			{
@@ -406,7 +406,7 @@ namespace Asn1Codec
 			{
 				if (requestState.Items.Count > 0)
 				{
-					throw new PgpException(132, "Request queue must be empty for this operation.");
+					throw new OpmlException(132, "Request queue must be empty for this operation.");
 				}
 				w = maxRequests;
 			}
@@ -423,11 +423,11 @@ namespace Asn1Codec
 		{
 			if (selectedAdapter == null)
 			{
-				throw new PgpException(202, "You must select an adapter before calling DHCPRelease.");
+				throw new OpmlException(202, "You must select an adapter before calling DHCPRelease.");
 			}
 			if (!selectedAdapter.DhcpEnabled)
 			{
-				throw new PgpException(202, "The selected adapter does not support DHCP.");
+				throw new OpmlException(202, "The selected adapter does not support DHCP.");
 			}
 			// The refresh after the lease call picks up the new addresses and lease times. The
 			// same adapter is kept selected by name.
@@ -438,11 +438,11 @@ namespace Asn1Codec
 		{
 			if (selectedAdapter == null)
 			{
-				throw new PgpException(202, "You must select an adapter before calling DHCPRenew.");
+				throw new OpmlException(202, "You must select an adapter before calling DHCPRenew.");
 			}
 			if (!selectedAdapter.DhcpEnabled)
 			{
-				throw new PgpException(202, "This adapter does not support DHCP.");
+				throw new OpmlException(202, "This adapter does not support DHCP.");
 			}
 			selectedAdapter.DeselectAdapter();
 			ReselectAdapterByName();
@@ -455,13 +455,13 @@ namespace Asn1Codec
 				if (BufferDefaults.GetAlgorithm())
 				{
 					string text = "This functionality is not available on Mono.";
-					throw new PgpException(BufferDefaults.r, text);
+					throw new OpmlException(BufferDefaults.r, text);
 				}
 				result = Qor.v<string, string>(address, arpAddress, 381, 'ĳ');
 			}
 			catch (nsoftware.Sys.Internal.Public.CSystemException ex)
 			{
-				throw new PgpException(BufferDefaults.l, AttributeCodec.ExtractErrorMessage<Exception>(ex, 336, 258));
+				throw new OpmlException(BufferDefaults.l, AttributeCodec.ExtractErrorMessage<Exception>(ex, 336, 258));
 			}
 			return (string)result;
 		}
@@ -483,7 +483,7 @@ namespace Asn1Codec
 				// keeps this check meaningful.
 				if (requestState.Items.Count == w)
 				{
-					throw new PgpException(131, "Request queue is full.");
+					throw new OpmlException(131, "Request queue is full.");
 				}
 				QueuedRequest request = new QueuedRequest(target, kind, ++requestCounter, wait);
 				requestState.Items.Add(request);
@@ -536,7 +536,7 @@ namespace Asn1Codec
 			}
 			catch (Exception ex)
 			{
-				PgpException error = new PgpException(ResolveErrorCode, "Could not resolve remote host: " + PgpException.Y(ex));
+				OpmlException error = new OpmlException(ResolveErrorCode, "Could not resolve remote host: " + OpmlException.GetErrorText(ex));
 				CompleteRequest(request, error);
 				return;
 			}
@@ -614,7 +614,7 @@ namespace Asn1Codec
 				Monitor.Exit(aqf);
 			}
 		}
-		private void CompleteRequest(QueuedRequest request, PgpException error)
+		private void CompleteRequest(QueuedRequest request, OpmlException error)
 		{
 			if (error != null)
 			{
@@ -789,14 +789,14 @@ namespace Asn1Codec
 		{
 			protocolName = protocol;
 		}
-		internal void ReportStatus(int requestId, PgpException error)
+		internal void ReportStatus(int requestId, OpmlException error)
 		{
 			// Status is only reported while aqc is null.
 			if (progressReporter != null && aqc == null)
 			{
 				if (error != null)
 				{
-					progressReporter.m(requestId, error.r(), error.C());
+					progressReporter.m(requestId, error.GetCode(), error.FormatMessage());
 				}
 				else
 				{

@@ -476,7 +476,7 @@ namespace Asn1Codec
 			{
 				// An unknown curve is an error only when domain parameters are present.
 				if(aa == -1)
-					throw new PgpException(280, "Error decoding key: unsupported EC curve.");
+					throw new OpmlException(280, "Error decoding key: unsupported EC curve.");
 
 				t.S = aa;
 			}
@@ -669,7 +669,7 @@ namespace Asn1Codec
 			catch(IOException)
 			{
 				string y = MessageBuilder.M<string, string, string>("Could not open file (", g, ").", 532, 'ɵ');
-				throw new PgpException(303, y);
+				throw new OpmlException(303, y);
 			}
 
 			ByteEncoder aa = new ByteEncoder(g);
@@ -687,14 +687,14 @@ namespace Asn1Codec
 			}
 			catch(IOException)
 			{
-				throw new PgpException(305, MessageBuilder.M<string, string, string>("Could not read file contents (", g, ").", 737, 'ʀ'));
+				throw new OpmlException(305, MessageBuilder.M<string, string, string>("Could not read file contents (", g, ").", 737, 'ʀ'));
 			}
 			finally { try { p.Close(); } catch(IOException) { } } // close
 
 			if(ad < ab.Length)
 			{
 				string y = MessageBuilder.M<string, string, string>("Could not read file contents: reached unexpected EOF (", g, ").", 21, 't');
-				throw new PgpException(305, y);
+				throw new OpmlException(305, y);
 			}
 
 			return ab;
@@ -795,7 +795,7 @@ namespace Asn1Codec
 				}
 				else
 				{
-					throw new PgpException(271, MessageBuilder.M<string, string, string>("Cannot open certificate store: unknown algorithm identifer \"", t, "\".", 65, ' '));
+					throw new OpmlException(271, MessageBuilder.M<string, string, string>("Cannot open certificate store: unknown algorithm identifer \"", t, "\".", 65, ' '));
 				}
 				ag = new byte[ak]; // Key
 				// When aa is set, the derivation fills an 8-byte IV. Otherwise the salt itself is
@@ -808,7 +808,7 @@ namespace Asn1Codec
 				}
 				catch(Exception am)
 				{
-					throw new PgpException(271, PgpException.Y(am));
+					throw new OpmlException(271, OpmlException.GetErrorText(am));
 				}
 				CryptoBridge.SetCipherMode(ae as SymmetricAlgorithm, Poly1305Mac.EndsWithText<string, string>(t, "CFB", 'ĸ', 'Đ') ? CipherMode.CFB : CipherMode.CBC);
 				// No padding is removed, so the output keeps any padding bytes the plaintext
@@ -837,8 +837,8 @@ namespace Asn1Codec
 				}
 				catch(Exception bs)
 				{
-					string u487 = "Cannot open certificate store: could not decrypt data (" + PgpException.Y(bs) + ").";
-					throw new PgpException(271, u487);
+					string u487 = "Cannot open certificate store: could not decrypt data (" + OpmlException.GetErrorText(bs) + ").";
+					throw new OpmlException(271, u487);
 				}
 			}
 
@@ -886,7 +886,7 @@ namespace Asn1Codec
 			else
 			{
 				string ak = MessageBuilder.M<string, string, string>("Cannot open certificate store: unknown algorithm identifer \"", t, "\".", 899, 'Ϣ');
-				throw new PgpException(271, ak);
+				throw new OpmlException(271, ak);
 			}
 			ae = new byte[aj];
 
@@ -897,7 +897,7 @@ namespace Asn1Codec
 			}
 			catch(Exception at)
 			{
-				throw new PgpException(271, PgpException.Y(at));
+				throw new OpmlException(271, OpmlException.GetErrorText(at));
 			}
 			CryptoBridge.SetCipherMode(ad as SymmetricAlgorithm, Poly1305Mac.EndsWithText<string, string>(t, "CFB", 'İ', 'Ę') ? CipherMode.CFB : CipherMode.CBC);
 			// PKCS7 padding is added, so the output is longer than g by 1 to 16 bytes.
@@ -924,8 +924,8 @@ namespace Asn1Codec
 			}
 			catch(Exception ay)
 			{
-				string az = "Could not encrypt data (" + PgpException.Y(ay) + ").";
-				throw new PgpException(271, az);
+				string az = "Could not encrypt data (" + OpmlException.GetErrorText(ay) + ").";
+				throw new OpmlException(271, az);
 			}
 
 			// On success return the result.
@@ -968,7 +968,7 @@ namespace Asn1Codec
 					}
 					catch(Exception an)
 					{
-						throw new PgpException(271, PgpException.Y(an));
+						throw new OpmlException(271, OpmlException.GetErrorText(an));
 					}
 					CryptoBridge.SetCipherMode(y as SymmetricAlgorithm, CipherMode.CBC);
 
@@ -994,14 +994,14 @@ namespace Asn1Codec
 					}
 					catch(Exception aq)
 					{
-						string ah = MessageBuilder.M<string, string, string>("Cannot open certificate store: could not decrypt data (", PgpException.Y(aq), ").", 536, 'ɹ');
-						throw new PgpException(271, ah);
+						string ah = MessageBuilder.M<string, string, string>("Cannot open certificate store: could not decrypt data (", OpmlException.GetErrorText(aq), ").", 536, 'ɹ');
+						throw new OpmlException(271, ah);
 					}
 				}
 				else
 				{
 					string au = "Cannot open certificate store: unknown algorithm identifer \"" + t + "\".";
-					throw new PgpException(271, au);
+					throw new OpmlException(271, au);
 				}
 			}
 			return g;
@@ -1304,7 +1304,7 @@ namespace Asn1Codec
 				// EC certificates need both public point coordinates. A key with only the private
 				// scalar is rejected.
 				if(at.W == null || at.i == null)
-					throw new PgpException("No EC public key.");
+					throw new OpmlException("No EC public key.");
 
 				byte[] au = (byte[])MatchAt.d(at.W, at.i, at.S);
 				Asn1IPAddressReader av = new Asn1IPAddressReader(au);
@@ -1372,7 +1372,7 @@ namespace Asn1Codec
 
 					ak = cq.GetBytes();
 				}
-				else if(ab.qA() == 3) throw new PgpException("Issue EC certificate is not supported.");
+				else if(ab.qA() == 3) throw new OpmlException("Issue EC certificate is not supported.");
 			}
 			else
 			{
@@ -1665,7 +1665,7 @@ namespace Asn1Codec
 				{
 					// RC4 and RC2 are refused when the FIPS flag is set, before any key material
 					// is used.
-					if(BufferDefaults.aqa) throw new PgpException(271, "Cannot open certificate store: RC4 is not supported in FIPS compliance mode.");
+					if(BufferDefaults.aqa) throw new OpmlException(271, "Cannot open certificate store: RC4 is not supported in FIPS compliance mode.");
 					return (byte[])Rc4Unsupported.EncryptRc4(g, ad);
 				}
 				else if(XmlName.AreEqual<string, string>(p, "1.2.840.113549.1.12.1.3", 773, 882) || XmlName.AreEqual<string, string>(p, "1.2.840.113549.1.12.1.4", 537, 622))
@@ -1674,7 +1674,7 @@ namespace Asn1Codec
 				}
 				else if(XmlName.AreEqual<string, string>(p, "1.2.840.113549.1.12.1.5", 563, 580) || XmlName.AreEqual<string, string>(p, "1.2.840.113549.1.12.1.6", 242, 133)) // RC2 disabled in fips mode
 				{
-					if(BufferDefaults.aqa) throw new PgpException(271, "Cannot open certificate store: RC2 is not supported in FIPS compliance mode.");
+					if(BufferDefaults.aqa) throw new OpmlException(271, "Cannot open certificate store: RC2 is not supported in FIPS compliance mode.");
 					return (byte[])Rc2Helper.DecryptRc2(g, ad, ae, ab);
 				}
 				else
@@ -1683,7 +1683,7 @@ namespace Asn1Codec
 			catch(Exception)
 			{
 				// Every failure, including a bad format, is reported as a wrong password.
-				throw new PgpException(271, "Cannot open certificate store: The specified password is not correct.");
+				throw new OpmlException(271, "Cannot open certificate store: The specified password is not correct.");
 			}
 		}
 
@@ -1747,7 +1747,7 @@ namespace Asn1Codec
 			catch(Exception)
 			{
 				// Any failure here is reported as a wrong password.
-				throw new PgpException(222, "The specified password is not correct.");
+				throw new OpmlException(222, "The specified password is not correct.");
 			}
 			return ad; // HMAC
 		}
@@ -2641,7 +2641,7 @@ namespace Asn1Codec
 				// check.
 				if(af <= 0 || af >= StringLengthHelper.J<string>(aa, 303, 268))
 				{
-					throw new PgpException("Bad format in SubjectAltNames");
+					throw new OpmlException("Bad format in SubjectAltNames");
 				}
 				ab = FileServer.ToLowerText<string>(TextCodec3.SubstringRange(aa, 0, af), 76, '@');
 				ac = TextCodec3.SubstringFrom(aa, af + 1);
@@ -2673,14 +2673,14 @@ namespace Asn1Codec
 				else if(TripleDesHelper.MatchStrings<string, string>(ab, "dirname", 476, 495))
 				{
 					ad = 4;
-					throw new PgpException(AtomFeed.ConcatValues<string, string>(ab, " not supported.", 435, 394));
+					throw new OpmlException(AtomFeed.ConcatValues<string, string>(ab, " not supported.", 435, 394));
 				}
 				else if(TripleDesHelper.MatchStrings<string, string>(ab, "othername", 691, 640))
 				{
-					throw new PgpException(AtomFeed.ConcatValues<string, string>(ab, " not supported.", 550, 543));
+					throw new OpmlException(AtomFeed.ConcatValues<string, string>(ab, " not supported.", 550, 543));
 				}
 				else
-					throw new PgpException(ab + " not supported.");
+					throw new OpmlException(ab + " not supported.");
 				((Asn1Reader)ae).SetTag(ad | 128);
 				p.Append(ae);
 			}
@@ -2731,7 +2731,7 @@ namespace Asn1Codec
 						y = AtomFeed.ConcatValues<string, string>(y, "rid:", 981, 1004);
 						break;
 					default:
-						throw new PgpException("SubjectAltName type is not supported.");
+						throw new OpmlException("SubjectAltName type is not supported.");
 					}
 					y = y + ab.NameText;
 				}
@@ -2818,7 +2818,7 @@ namespace Asn1Codec
 				}
 				catch(Exception)
 				{
-					throw new PgpException(280, "Could not validate key data.");
+					throw new OpmlException(280, "Could not validate key data.");
 				}
 			}
 			// DSA
@@ -2838,7 +2838,7 @@ namespace Asn1Codec
 				}
 				catch(Exception)
 				{
-					throw new PgpException(280, "Could not validate key data.");
+					throw new OpmlException(280, "Could not validate key data.");
 				}
 			}
 			// EC
@@ -2855,11 +2855,11 @@ namespace Asn1Codec
 				}
 				catch(Exception)
 				{
-					throw new PgpException(280, "Could not validate key data.");
+					throw new OpmlException(280, "Could not validate key data.");
 				}
 			}
 			else
-				throw new PgpException(280, "Unrecognized public key format.");
+				throw new OpmlException(280, "Unrecognized public key format.");
 
 			return (KeyData2)p;
 		}
@@ -2974,7 +2974,7 @@ namespace Asn1Codec
 			}
 			catch(Exception)
 			{
-				throw new PgpException(305, MessageBuilder.M<string, string, string>("Could not read file (", p.d(), ").", 532, 'ɵ'));
+				throw new OpmlException(305, MessageBuilder.M<string, string, string>("Could not read file (", p.d(), ").", 532, 'ɵ'));
 			}
 			finally
 			{
@@ -3016,7 +3016,7 @@ namespace Asn1Codec
 				}
 				catch(Exception at)
 				{
-					throw new PgpException(303, MessageBuilder.M<string, string, string>("Failed to open CSR file.(error: ", PgpException.Y(at), ")", 357, 'Ą'));
+					throw new OpmlException(303, MessageBuilder.M<string, string, string>("Failed to open CSR file.(error: ", OpmlException.GetErrorText(at), ")", 357, 'Ą'));
 				}
 			}
 			// PEM
@@ -3033,7 +3033,7 @@ namespace Asn1Codec
 				ah = CHTTPContextWrapper.IndexOfString<string, string>(g, ab, 882, '͙');
 				if(ah < ag)
 				{
-					throw new PgpException(0, MessageBuilder.M<string, string, string>("Cannot find \"", ab, "\" in the CSR string.", 190, 'ß'));
+					throw new OpmlException(0, MessageBuilder.M<string, string, string>("Cannot find \"", ab, "\" in the CSR string.", 190, 'ß'));
 				}
 				aj = TextCodec3.SubstringRange(g, ag, ah);
 				// Line breaks are removed before base64 decoding.
@@ -3047,7 +3047,7 @@ namespace Asn1Codec
 				ah = CHTTPContextWrapper.IndexOfString<string, string>(g, ad, 515, 'Ȩ');
 				if(ah < ag)
 				{
-					throw new PgpException(0, MessageBuilder.M<string, string, string>("Cannot find \"", ad, "\" in the CSR string.", 493, 'ƌ'));
+					throw new OpmlException(0, MessageBuilder.M<string, string, string>("Cannot find \"", ad, "\" in the CSR string.", 493, 'ƌ'));
 				}
 				aj = TextCodec3.SubstringRange(g, ag, ah);
 				aj = MessageBuilder.M<string, string, string>(MessageBuilder.M<string, string, string>(CHTTPContextWrapper.TrimString<string>(aj, 'ħ', 270), "\r", "", 892, '̞'), "\n", "", 727, 'ʵ');
@@ -3065,7 +3065,7 @@ namespace Asn1Codec
 			}
 			catch(Exception au)
 			{
-				throw new PgpException(0, MessageBuilder.M<string, string, string>("Failed to parse CSR ASN.1 data.(error: ", PgpException.Y(au), ")", 482, 'ƃ'));
+				throw new OpmlException(0, MessageBuilder.M<string, string, string>("Failed to parse CSR ASN.1 data.(error: ", OpmlException.GetErrorText(au), ")", 482, 'ƃ'));
 			}
 
 			try
@@ -3082,7 +3082,7 @@ namespace Asn1Codec
 			}
 			catch(Exception av)
 			{
-				throw new PgpException(0, MessageBuilder.M<string, string, string>("Failed to verify CSR signature.(error: ", PgpException.Y(av), ")", 555, 'Ɋ'));
+				throw new OpmlException(0, MessageBuilder.M<string, string, string>("Failed to verify CSR signature.(error: ", OpmlException.GetErrorText(av), ")", 555, 'Ɋ'));
 			}
 
 			// Convert to new object.
@@ -3234,7 +3234,7 @@ namespace Asn1Codec
 				}
 				catch(Exception)
 				{
-					throw new PgpException(0, "Failed to parse RSA public key.");
+					throw new OpmlException(0, "Failed to parse RSA public key.");
 				}
 			}
 			else if(p is Asn1StatusWriter)
@@ -3247,12 +3247,12 @@ namespace Asn1Codec
 				}
 				catch(Exception)
 				{
-					throw new PgpException(0, "Failed to parse DSA public key.");
+					throw new OpmlException(0, "Failed to parse DSA public key.");
 				}
 			}
 			else
 			{
-				throw new PgpException(0, "Failed to parse public key.");
+				throw new OpmlException(0, "Failed to parse public key.");
 			}
 
 			return ac;
@@ -3286,7 +3286,7 @@ namespace Asn1Codec
 				return "SHA512";
 			}
 			else
-				throw new PgpException(0, "Unknown signature Hash algorithm: " + g + ".");
+				throw new OpmlException(0, "Unknown signature Hash algorithm: " + g + ".");
 		}
 
 		// Encrypts the private key p with the password g as PKCS#8 EncryptedPrivateKeyInfo (PBES2).

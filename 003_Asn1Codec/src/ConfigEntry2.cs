@@ -149,7 +149,7 @@ namespace Asn1Codec
 			}
 			else
 			{
-				throw new PgpException(0xca, "Error parsing boolean value \"" + entryName + "\": [" + entryValue + "]");
+				throw new OpmlException(0xca, "Error parsing boolean value \"" + entryName + "\": [" + entryValue + "]");
 			}
 		}
 		public int AsInt()
@@ -168,7 +168,7 @@ namespace Asn1Codec
 			}
 			catch (Exception e)
 			{
-				throw new PgpException(0xca, "Error parsing integer value \"" + entryName + "\": [" + entryValue + "]");
+				throw new OpmlException(0xca, "Error parsing integer value \"" + entryName + "\": [" + entryValue + "]");
 			}
 		}
 		public long AsLong()
@@ -187,7 +187,7 @@ namespace Asn1Codec
 			}
 			catch (Exception e)
 			{
-				throw new PgpException(0xca, "Error parsing long value \"" + entryName + "\": [" + entryValue + "]");
+				throw new OpmlException(0xca, "Error parsing long value \"" + entryName + "\": [" + entryValue + "]");
 			}
 		}
 	}

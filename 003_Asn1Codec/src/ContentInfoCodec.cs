@@ -130,7 +130,7 @@ namespace Asn1Codec
 									flag = XmlName.AreEqual<string, string>(this.ContentField.ObjectId, "1.2.840.113549.1.7.6", 829, 842);
 									if (!flag)
 									{
-										throw new PgpException(ContentInfoTag, AtomFeed.ConcatValues<string, string>("Unrecognized Content-Type object identifier ", this.ContentField.ObjectId, 239, 214));
+										throw new OpmlException(ContentInfoTag, AtomFeed.ConcatValues<string, string>("Unrecognized Content-Type object identifier ", this.ContentField.ObjectId, 239, 214));
 									}
 									offset = this.AttributesField.DecodeWithChild(data, offset, new SubjectNameExtension());
 								}

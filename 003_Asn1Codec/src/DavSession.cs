@@ -107,7 +107,7 @@ try
 {
 Initialize();
 }
-catch(PgpException)
+catch(OpmlException)
 {
 }
 ie(0);
@@ -324,7 +324,7 @@ XmlAttribute fm = (XmlAttribute)resources.GetItem(i);
 ((TextBuilder)aa).Append(" " + fm);
 }
 }
-catch(PgpException)
+catch(OpmlException)
 {
 }
 return ((TextBuilder)aa).ToText();
@@ -342,7 +342,7 @@ internal void EnsurePropertyIndex(int aa)
 {
 if (aa < 0 || aa >= axs.ItemCount())
 {
-throw new PgpException(202, "Invalid DAVPropertyIndex.");
+throw new OpmlException(202, "Invalid DAVPropertyIndex.");
 }
 if (axs.GetItem(aa) == null)
 {
@@ -393,7 +393,7 @@ private void EnsureResourceIndex(int aa)
 {
 if (aa < 0 || aa >= GetResourceListCount())
 {
-throw new PgpException(202, "Invalid DAVResourceIndex.");
+throw new OpmlException(202, "Invalid DAVResourceIndex.");
 }
 if (clientState.F.GetItem(aa) == null)
 {
@@ -500,7 +500,7 @@ if (GetProperty(i).GetOsMajor() == aa)
 return GetProperty(i).GetEtag();
 }
 }
-throw new PgpException(ResourceNotFoundCode, "No such property: " + aa + ".");
+throw new OpmlException(ResourceNotFoundCode, "No such property: " + aa + ".");
 }
 /// <summary>
 /// Initialize clears the lock fields, the path, the depth and both lists.
@@ -614,12 +614,12 @@ lockToken = parser.GetNodeAttributes();
 }
 else
 {
-throw new PgpException(MissingLockTokenCode, "Server did not return a locktokens value.");
+throw new OpmlException(MissingLockTokenCode, "Server did not return a locktokens value.");
 }
 }
 else
 {
-throw new PgpException(UnknownServerResponseCode, "Unknown server response: " + yf() + ".");
+throw new OpmlException(UnknownServerResponseCode, "Unknown server response: " + yf() + ".");
 }
 }
 public void Unlock(string aa)
@@ -659,7 +659,7 @@ this.iy("");
 // A 207 reply means part of the operation failed, so it is reported as a server error.
 if (Wx(yf()) == "207")
 {
-throw new PgpException(ServerErrorCode, "Server error: " + yf());
+throw new OpmlException(ServerErrorCode, "Server error: " + yf());
 }
 }
 /// <summary>
@@ -736,7 +736,7 @@ this.iy("");
 }
 if (Wx(yf()) == "207")
 {
-throw new PgpException(ServerErrorCode, "Server error: " + yf());
+throw new OpmlException(ServerErrorCode, "Server error: " + yf());
 }
 }
 public void FindPropertyNames(string aa)
@@ -807,7 +807,7 @@ this.iy("");
 }
 if (Wx(yf()) == "207")
 {
-throw new PgpException(ServerErrorCode, "Server error: " + yf());
+throw new OpmlException(ServerErrorCode, "Server error: " + yf());
 }
 }
 
@@ -951,7 +951,7 @@ else
 // propertyupdate is never sent.
 if (!hasOperations)
 {
-throw new PgpException(NoPatchOperationsCode, "PatchProperties cannot be performed when no property operations are specified.");
+throw new OpmlException(NoPatchOperationsCode, "PatchProperties cannot be performed when no property operations are specified.");
 }
 ((TextBuilder)aa).Append("</" + NSP + PropertyUpdateElement + ">");
 return ((TextBuilder)aa).ToText();
@@ -1029,13 +1029,13 @@ try
 string response = TextCodec3.TrimNulTerminator(ad);
 clientState.e.OnWriteName(response);
 }
-catch (PgpException e)
+catch (OpmlException e)
 {
 Y(e);
 }
 }
 }
-catch (PgpException)
+catch (OpmlException)
 {
 }
 }

@@ -56,7 +56,7 @@ namespace Asn1Codec
                     ac = TryRegistryNameServer("SYSTEM\\CurrentControlSet\\Services\\Tcpip\\Parameters");
                     if (!ac) { TryRegistryNameServer("System\\CurrentControlSet\\Services\\VxD\\MSTCP"); }
                 }
-            } catch (PgpException ae) {
+            } catch (OpmlException ae) {
                 aa = ae;
             }
         }
@@ -102,12 +102,12 @@ namespace Asn1Codec
                 aq = aa != null && StringLengthHelper.J<string> (aa, 198, 229) != 0;
                 if (!aq) {
                     base.Server = ""; base.StatusText = ""; pendingRequestId = 0;
-                    try { SetActive (false); } catch (PgpException au) { ac = au; }
+                    try { SetActive (false); } catch (OpmlException au) { ac = au; }
                     return;
                 }
                 aq = pendingRequestId == 0;
                 if (!aq) {
-                    throw new PgpException (DefaultLimit, "Busy performing current action.");
+                    throw new OpmlException (DefaultLimit, "Busy performing current action.");
                 }
                 aq = ((CodecBase)this).o <= 0;
                 if (!aq) { pendingRequestId = RequestId; }
@@ -159,7 +159,7 @@ namespace Asn1Codec
                         // once the time is used up.
                         an = (int) (am + ((CodecBase)this).o * g - ArrayCopier.P());
                         aq = an > 0;
-                        if (!aq) { throw new PgpException (201, "Timeout."); }
+                        if (!aq) { throw new OpmlException (201, "Timeout."); }
                         WaitForData(an);
                         aq = GetQuoteChar() && pendingRequestId != 0;
                     }
@@ -227,7 +227,7 @@ namespace Asn1Codec
             try {
                 // Ids must stay in 1..32767, the same range the automatic increment keeps.
                 bool ad = aa >= 1 && !(aa > 32767);
-                if (!ad) { throw new PgpException (202, "RequestId out of range."); }
+                if (!ad) { throw new OpmlException (202, "RequestId out of range."); }
                 RequestId = aa;
             } finally { TimedLockHelper.ExitLock<object> (ac, 473, 'Ǘ'); }
         }

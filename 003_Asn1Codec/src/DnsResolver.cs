@@ -88,7 +88,7 @@ private void clearAll() {
   try {
      ((UdpSocket)this).SetConnected(true);
 
-  } catch (PgpException) {
+  } catch (OpmlException) {
   }
 }
 
@@ -119,7 +119,7 @@ public NamespaceList IsConnected() {
 public string GetRecordField(int index, string field) {
   NamespaceList records = IsConnected();
   if ((index < 0) || (index >= records.ItemCount())) {
-    throw new PgpException(ErrorInvalidRecordIndex, "Invalid record index (out of range).");
+    throw new OpmlException(ErrorInvalidRecordIndex, "Invalid record index (out of range).");
   }
   return TextCodec3.DecodeDefaultText(((DnsRecord)records.GetItem(index)).GetFieldBytesByName(field));
 }
@@ -166,7 +166,7 @@ public int GetAlgorithm() {
 
 public void SetOutBufferSize(int value) {
   if (value < 0 || value > 3) {
-    throw new PgpException(ErrorInvalidQueryType, "Invalid record source.");
+    throw new OpmlException(ErrorInvalidQueryType, "Invalid record source.");
   }
   state.i = value;
 }
@@ -225,7 +225,7 @@ private void doQuery(string q)
     if (Flag)
     {
       if (Mode == 100)
-        throw new PgpException(ErrorNoDnsServer, "Invalid QueryType.");
+        throw new OpmlException(ErrorNoDnsServer, "Invalid QueryType.");
 
       try
       {
@@ -263,7 +263,7 @@ private void doQuery(string q)
     }
 
     if (string.IsNullOrEmpty(IsFlagSet()))
-      throw new PgpException(ErrorDnsServerUnknown, "Could not determine DNS Server address. Please supply in DNSServer property.");
+      throw new OpmlException(ErrorDnsServerUnknown, "Could not determine DNS Server address. Please supply in DNSServer property.");
 
     SendStartTrail();
 
@@ -449,7 +449,7 @@ private string BuildReverseName(string address)
   }
 
   if (Message.Length == 0)
-    throw new PgpException(ErrorAddressParse, "Could not parse address <" + address + ">.");
+    throw new OpmlException(ErrorAddressParse, "Could not parse address <" + address + ">.");
   return Message;
 }
 
@@ -579,13 +579,13 @@ public override void OnDataReceived(byte[] data, string host, int port)
      if ((((CodecBase)this).o > 0) && (state.x.Length > 0)) {
       try {
         doQueryAbort();
-      } catch (PgpException) {}
+      } catch (OpmlException) {}
     }
     state.n = false;
     if ((Limit == 0) && state.g) {
       try {
         doQuery(Tag);
-      } catch (PgpException e) {
+      } catch (OpmlException e) {
         ReportError(e);
       }
     }
@@ -941,7 +941,7 @@ public void ReceiveData(byte[] h, bool b)
       {
         client.O(false, false);
       }
-      catch (PgpException)
+      catch (OpmlException)
       {
       }
     }

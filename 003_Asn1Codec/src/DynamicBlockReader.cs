@@ -114,7 +114,7 @@ namespace Asn1Codec
 						// malformed header.
 						if (repeatCount > output.Length - this.outputPosition)
 						{
-							throw new PgpException(101, "Error in file header");
+							throw new OpmlException(101, "Error in file header");
 						}
 						this.phase = 6;
 						int i = 0;
@@ -135,7 +135,7 @@ namespace Asn1Codec
 						}
 						if (repeatCount > output.Length - this.outputPosition)
 						{
-							throw new PgpException(101, "Error in file header");
+							throw new OpmlException(101, "Error in file header");
 						}
 						this.phase = 6;
 						int i = 0;
@@ -151,7 +151,7 @@ namespace Asn1Codec
 					// Symbol 16 repeats the previous length, so it cannot be the first entry.
 					if (this.outputPosition == 0)
 					{
-						throw new PgpException(101, "Error in file header");
+						throw new OpmlException(101, "Error in file header");
 					}
 					byte previous = output[this.outputPosition - 1];
 					// Symbol 16: 3 to 6 copies of the previous length, from 2 bits.
@@ -162,7 +162,7 @@ namespace Asn1Codec
 					}
 					if (repeatCount > output.Length - this.outputPosition)
 					{
-						throw new PgpException(101, "Error in file header");
+						throw new OpmlException(101, "Error in file header");
 					}
 					this.phase = 6;
 					int i = 0;
@@ -258,12 +258,12 @@ namespace Asn1Codec
 			}
 			catch (Exception ex)
 			{
-				if (ex is PgpException)
+				if (ex is OpmlException)
 				{
-					throw (PgpException)ex;
+					throw (OpmlException)ex;
 				}
 				// Any other failure while parsing is reported as a header error, code 101.
-				throw new PgpException(101, "Error in file header");
+				throw new OpmlException(101, "Error in file header");
 			}
 			return true;
 		}

@@ -180,7 +180,7 @@ namespace Asn1Codec {
         public static byte[] BuildUncompressedPoint(bool compressedPoint, byte[] x, byte[] y) {
             byte[] ret = new byte[x.Length + y.Length + 1];
             if (compressedPoint)
-                throw new PgpException("Unsupported compressed point.");
+                throw new OpmlException("Unsupported compressed point.");
             ret[0] = (byte)4;
             Buffer.BlockCopy(x, 0, ret, 1, x.Length);
             Buffer.BlockCopy(y, 0, ret, 1 + x.Length, y.Length);
@@ -198,7 +198,7 @@ namespace Asn1Codec {
                 Buffer.BlockCopy(point, pointStart + 1 + l, y, 0, l);
             }
             else {
-                throw new PgpException("Unsupported compressed point.");
+                throw new OpmlException("Unsupported compressed point.");
             }
         }
 
@@ -783,7 +783,7 @@ namespace Asn1Codec {
             var keyLength = (key.Length - 8) / (isPrivate ? 3 : 2);
 
             if (keyLength < 32)
-                throw new PgpException("Invalid CNGKey");
+                throw new OpmlException("Invalid CNGKey");
 
             int index;
             publicX = new byte[keyLength];
@@ -829,7 +829,7 @@ namespace Asn1Codec {
                 sb.Append(isPrivate ? "6" : "5");
             }
             else
-                throw new PgpException(702, "Not supported curve.");
+                throw new OpmlException(702, "Not supported curve.");
             sb.Append(TextCodec3.LongToBigEndianBytes(size, 4));
             sb.Append(getKeyFromByteArray(x, size));
             sb.Append(getKeyFromByteArray(y, size));
@@ -883,13 +883,13 @@ namespace Asn1Codec {
             if (errorCode == 0) {
             }
             else if (errorCode == 0x80090026u)
-                throw new PgpException("Inner Error: The supplied handle is invalid.");
+                throw new OpmlException("Inner Error: The supplied handle is invalid.");
             else if (errorCode == 0x80090028u || errorCode == 0x80090029u)
-                throw new PgpException("Inner Error: The buffer supplied to a function was too small.");
+                throw new OpmlException("Inner Error: The buffer supplied to a function was too small.");
             else if (errorCode == 0x80090027u)
-                throw new PgpException("Inner Error: The parameter is incorrect.");
+                throw new OpmlException("Inner Error: The parameter is incorrect.");
             else
-                throw new PgpException("Inner Error: 0x" + Convert.ToString(errorCode, 16));
+                throw new OpmlException("Inner Error: 0x" + Convert.ToString(errorCode, 16));
         }
 
         private byte[] SignHashCng(byte[] hash) {

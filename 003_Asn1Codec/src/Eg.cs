@@ -741,11 +741,11 @@ namespace Asn1Codec
             navigatorState.Data = (JsonDomNavigator) navigator;
             try
             {
-                // A PgpException during the first reset is ignored, so construction still
+                // A OpmlException during the first reset is ignored, so construction still
                 // succeeds.
                 ResetState();
             }
-            catch (PgpException)
+            catch (OpmlException)
             {
             }
         }
@@ -928,7 +928,7 @@ namespace Asn1Codec
                 {
                     // Read errors are rethrown as code 305 with the path. The stream is still
                     // closed in finally, and errors on close are ignored.
-                    throw new PgpException(305, MessageBuilder.Format<string, string, string>(
+                    throw new OpmlException(305, MessageBuilder.Format<string, string, string>(
                         "Can't read file \"", path, "\".", 659, '˲'));
                 }
             }
@@ -1019,7 +1019,7 @@ namespace Asn1Codec
                     string message =
                         MessageBuilder.Format<string, string, string>(
                             "Server returned unexpected content type \"", xA(), "\".", 15, 'n');
-                    throw new PgpException(10232, message);
+                    throw new OpmlException(10232, message);
                 }
             }
 
@@ -1044,7 +1044,7 @@ namespace Asn1Codec
                 if (navigatorState.Data.HasNode(pendingName))
                 {
                     navigatorState.Data.RequireNode(pendingName);
-                    throw new PgpException(0, navigatorState.Data.GetTrailingText());
+                    throw new OpmlException(0, navigatorState.Data.GetTrailingText());
                 }
             }
         }

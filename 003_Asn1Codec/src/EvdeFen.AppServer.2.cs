@@ -143,7 +143,7 @@ namespace Asn1Codec
 			bool flag = !this.IsComplete;
 			if (flag)
 			{
-				throw new PgpException(447, "No more data.");
+				throw new OpmlException(447, "No more data.");
 			}
 		}
 
@@ -206,7 +206,7 @@ namespace Asn1Codec
 			{
 				// Indefinite-length content is not decoded here; subclasses that need it must
 				// override DecodeContent.
-				throw new PgpException(702, "Not implemented.");
+				throw new OpmlException(702, "Not implemented.");
 			}
 			// Content is only copied once the full length is in the buffer, so a partial buffer
 			// leaves the reader waiting without consuming anything.
@@ -243,7 +243,7 @@ namespace Asn1Codec
 				flag = ((this.Tag & 31) == 31);
 				if (flag)
 				{
-					throw new PgpException(305, "Unsupported version.");
+					throw new OpmlException(305, "Unsupported version.");
 				}
 				int num2 = this.ReadByte(a, b++);
 				num++;
@@ -281,7 +281,7 @@ namespace Asn1Codec
 						flag = (num2 > 4);
 						if (flag)
 						{
-							throw new PgpException(446, "Error decoding.");
+							throw new OpmlException(446, "Error decoding.");
 						}
 						this.Length = 0;
 						// When the length bytes are not all in the buffer yet, the position goes
@@ -301,7 +301,7 @@ namespace Asn1Codec
 						flag = (this.Length < 0);
 						if (flag)
 						{
-							throw new PgpException(446, "Error decoding.");
+							throw new OpmlException(446, "Error decoding.");
 						}
 					}
 					else
@@ -353,7 +353,7 @@ namespace Asn1Codec
 				array[1] = this.ExpectedTag;
 				array[2] = " Found: ";
 				array[3] = this.Tag;
-				throw new PgpException(num2, TextValue2.JoinStrings(array, 872, '\u0379'));
+				throw new OpmlException(num2, TextValue2.JoinStrings(array, 872, '\u0379'));
 			}
 		}
 
@@ -387,7 +387,7 @@ namespace Asn1Codec
 				}
 				else
 				{
-					throw new PgpException(446, "Error decoding.");
+					throw new OpmlException(446, "Error decoding.");
 				}
 			}
 			this.IsComplete = true;
@@ -484,7 +484,7 @@ namespace Asn1Codec
 			bool flag = this.Length != 0;
 			if (flag)
 			{
-				throw new PgpException(446, "Error decoding: malformed NULL.");
+				throw new OpmlException(446, "Error decoding: malformed NULL.");
 			}
 			return b;
 		}
@@ -512,7 +512,7 @@ namespace Asn1Codec
 			bool flag = this.Length > 4 || this.Length < 1 || this.Data.Length < this.Length;
 			if (flag)
 			{
-				throw new PgpException(446, "Error decoding.");
+				throw new OpmlException(446, "Error decoding.");
 			}
 			// The accumulator starts at all ones when the first byte is negative, which
 			// sign-extends short encodings. For example, the single byte 0xFF decodes to -1.
@@ -579,7 +579,7 @@ namespace Asn1Codec
 			bool flag = this.Length == 0;
 			if (flag)
 			{
-				throw new PgpException(446, "Error decoding.");
+				throw new OpmlException(446, "Error decoding.");
 			}
 			int index = 0;
 			int remaining = this.Length;
@@ -592,7 +592,7 @@ namespace Asn1Codec
 					flag = index >= this.Length || index >= this.Data.Length;
 					if (flag)
 					{
-						throw new PgpException(446, "Error decoding.");
+						throw new OpmlException(446, "Error decoding.");
 					}
 					current = this.Data[index++] & 255;
 					// This stops the shift before the next seven bits would overflow the int,
@@ -600,7 +600,7 @@ namespace Asn1Codec
 					flag = (value & 4261412864L) != 0L;
 					if (flag)
 					{
-						throw new PgpException(446, "Error decoding: subidentifier too loong.");
+						throw new OpmlException(446, "Error decoding: subidentifier too loong.");
 					}
 					// Each byte adds its low seven bits, and a set high bit means more bytes
 					// follow. For example 0x86 0x48 gives 6*128+72 = 840.
@@ -612,7 +612,7 @@ namespace Asn1Codec
 				flag = count == 255;
 				if (flag)
 				{
-					throw new PgpException(446, TemplateFormatter.X<object, object, object>("Error decoding: MaxObjID value (", 255, ") has been reached.", 821, 842));
+					throw new OpmlException(446, TemplateFormatter.X<object, object, object>("Error decoding: MaxObjID value (", 255, ") has been reached.", 821, 842));
 				}
 				srcArray[count++] = value;
 			}

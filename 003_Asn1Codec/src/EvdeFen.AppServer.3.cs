@@ -328,7 +328,7 @@ namespace Asn1Codec
 			// was given.
 			if (outputStream == null && state.third.S() > 0 && !state.active && PemEncoder.O(state.third.Q()))
 			{
-				throw new PgpException(111, "OutputFile already exists and Overwrite is False.");
+				throw new OpmlException(111, "OutputFile already exists and Overwrite is False.");
 			}
 			state.closed = false;
 			closeInput = false;
@@ -343,7 +343,7 @@ namespace Asn1Codec
 					}
 					catch (FileNotFoundException ex)
 					{
-						throw new PgpException(305, AtomFeed.ConcatValues<string, string>("An I/O exception has occurred: ", PgpException.Y(ex), 5, 60));
+						throw new OpmlException(305, AtomFeed.ConcatValues<string, string>("An I/O exception has occurred: ", OpmlException.GetErrorText(ex), 5, 60));
 					}
 				}
 				else
@@ -380,7 +380,7 @@ namespace Asn1Codec
 					}
 					catch (FileNotFoundException ex)
 					{
-						throw new PgpException(306, AtomFeed.ConcatValues<string, string>("An I/O exception has occurred: ", PgpException.Y(ex), 381, 324));
+						throw new OpmlException(306, AtomFeed.ConcatValues<string, string>("An I/O exception has occurred: ", OpmlException.GetErrorText(ex), 381, 324));
 					}
 				}
 				else
@@ -419,7 +419,7 @@ namespace Asn1Codec
 			}
 			catch (IOException)
 			{
-				throw new PgpException(304, "Error writing data.");
+				throw new OpmlException(304, "Error writing data.");
 			}
 		}
 
@@ -454,7 +454,7 @@ namespace Asn1Codec
 				}
 				catch (IOException ex)
 				{
-					throw new PgpException(104, AtomFeed.ConcatValues<string, string>("An I/O exception has occurred: ", PgpException.Y(ex), 244, 205));
+					throw new OpmlException(104, AtomFeed.ConcatValues<string, string>("An I/O exception has occurred: ", OpmlException.GetErrorText(ex), 244, 205));
 				}
 			}
 			finally
@@ -494,7 +494,7 @@ namespace Asn1Codec
 				if (!CryptProtectData(ref input, description.Q(), ref entropyBlob, IntPtr.Zero, ref promptStruct, flags, ref output))
 				{
 					int error = XmlDeclaration.ReadLastError(620, 605);
-					throw new PgpException(109, MessageBuilder.M<string, string, string>("Cannot protect data (Error 0x", SocketInterruptedException.FormatWithPattern<string>(ref error, "X", 728, 753), ").", 465, 'ư'));
+					throw new OpmlException(109, MessageBuilder.M<string, string, string>("Cannot protect data (Error 0x", SocketInterruptedException.FormatWithPattern<string>(ref error, "X", 728, 753), ").", 465, 'ư'));
 				}
 				// This compares the whole flag value, not one bit: only a value of exactly
 				// FlagCredSync (8) returns the shared default array and not the protected bytes; 8
@@ -549,7 +549,7 @@ namespace Asn1Codec
 				if (!CryptUnprotectData(ref input, ref descriptionText, ref entropyBlob, IntPtr.Zero, ref promptStruct, flags, ref output))
 				{
 					int error = XmlDeclaration.ReadLastError(710, 759);
-					throw new PgpException(110, MessageBuilder.M<string, string, string>("Cannot unprotect data (Error 0x", SocketInterruptedException.FormatWithPattern<string>(ref error, "X", 768, 809), ").", 158, 'ÿ'));
+					throw new OpmlException(110, MessageBuilder.M<string, string, string>("Cannot unprotect data (Error 0x", SocketInterruptedException.FormatWithPattern<string>(ref error, "X", 768, 809), ").", 158, 'ÿ'));
 				}
 				// The description stored with the data is read back into the description buffer,
 				// replacing what the caller set.

@@ -9,7 +9,7 @@ namespace Asn1Codec
 	internal class CodedException : System.SystemException
 	{
 		/// <summary>
-		/// Stays -1 unless a PgpException inner or deserialized data supplies a code.
+		/// Stays -1 unless a OpmlException inner or deserialized data supplies a code.
 		/// </summary>
 		private int errorCode = -1;
 
@@ -32,13 +32,13 @@ namespace Asn1Codec
 		}
 
 		/// <summary>
-		/// Walks down the InnerException chain past every PgpException, so the stored cause is the
-		/// first non-PgpException below it, or null if the chain holds only PgpExceptions.
+		/// Walks down the InnerException chain past every OpmlException, so the stored cause is the
+		/// first non-OpmlException below it, or null if the chain holds only PgpExceptions.
 		/// </summary>
 		private static System.Exception UnwrapException(System.Exception exception)
 		{
 			System.Exception result = null;
-			while (exception != null && exception is PgpException)
+			while (exception != null && exception is OpmlException)
 			{
 				exception = SetOfWriter.GetInnerException<System.Exception>(exception, 755, '\u029E');
 			}
@@ -56,7 +56,7 @@ namespace Asn1Codec
 		{
 		}
 
-		internal CodedException(PgpException inner) : this(inner.C(), inner)
+		internal CodedException(OpmlException inner) : this(inner.C(), inner)
 		{
 		}
 
@@ -66,9 +66,9 @@ namespace Asn1Codec
 		/// </summary>
 		public CodedException(string message, System.Exception inner) : base(message, UnwrapException(inner))
 		{
-			if (inner != null && inner is PgpException)
+			if (inner != null && inner is OpmlException)
 			{
-				errorCode = ((PgpException)inner).r();
+				errorCode = ((OpmlException)inner).GetCode();
 			}
 		}
 
@@ -138,7 +138,7 @@ namespace Asn1Codec
 		private static System.Exception UnwrapException(System.Exception exception)
 		{
 			System.Exception result = null;
-			while (exception != null && exception is PgpException)
+			while (exception != null && exception is OpmlException)
 			{
 				exception = SetOfWriter.GetInnerException<System.Exception>(exception, 218, '\u00B7');
 			}
@@ -159,7 +159,7 @@ namespace Asn1Codec
 		{
 		}
 
-		internal StatusException(PgpException inner) : this(inner.C(), inner)
+		internal StatusException(OpmlException inner) : this(inner.C(), inner)
 		{
 		}
 

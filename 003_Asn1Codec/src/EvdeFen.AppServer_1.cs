@@ -150,7 +150,7 @@ namespace Asn1Codec
 		{
 			if (this.settings.J < 0)
 			{
-				throw new PgpException(105, "RandBytesLength must not be negative.");
+				throw new OpmlException(105, "RandBytesLength must not be negative.");
 			}
 			if (this.initState == NotInitialized)
 			{
@@ -188,7 +188,7 @@ namespace Asn1Codec
 				this.output.C(bytes);
 				return;
 			default:
-				throw new PgpException(101, "Unsupported algorithm.");
+				throw new OpmlException(101, "Unsupported algorithm.");
 			}
 		}
 
@@ -225,7 +225,7 @@ namespace Asn1Codec
 				this.lastValue = PemEncoder.H(bytes, 0, bytes.Length);
 				break;
 			default:
-				throw new PgpException(101, "Unsupported algorithm.");
+				throw new OpmlException(101, "Unsupported algorithm.");
 			}
 			// Clamp runs for every mode, so lastValue is always inside [q, i). Clamp also throws
 			// when min is not below max.
@@ -301,7 +301,7 @@ namespace Asn1Codec
 		{
 			if (this.settings.q >= this.settings.i)
 			{
-				throw new PgpException(105, "Min must be less than max.");
+				throw new OpmlException(105, "Min must be less than max.");
 			}
 			this.EnsureSeed();
 			if (this.mode == ModeCustomRandom)
@@ -347,7 +347,7 @@ namespace Asn1Codec
 		{
 			if (minimum >= maximum)
 			{
-				throw new PgpException(105, "Min must be less than max.");
+				throw new OpmlException(105, "Min must be less than max.");
 			}
 			int num;
 			if (value < maximum && value >= minimum)

@@ -64,7 +64,7 @@ namespace Asn1Codec {
             // Only 0 through 4 are accepted. Anything else throws and leaves the current type
             // unchanged.
             if (!(value >= 0 && value < 5)) {
-                throw new PgpException(222, "Invalid EventType enumeration.");
+                throw new OpmlException(222, "Invalid EventType enumeration.");
             }
             eventType = value;
         }

@@ -29,7 +29,7 @@ namespace Asn1Codec {
         // Checks each item before writing it. A wrong type throws error 0xde, and the outer
         // encoder has received nothing by then.
         if (!(Items.Get(i) is Asn1ObjectIdReader)) {
-          throw new PgpException(0xde, "Type validation error in ExtKeyUsage.");
+          throw new OpmlException(0xde, "Type validation error in ExtKeyUsage.");
         }
         ((Asn1ObjectIdReader)Items.Get(i)).Encode(codec);
       }

@@ -12,7 +12,7 @@ namespace Asn1Codec {
       // Any item of another type stops encoding with error 222, so no part of the list is written.
       for (int i = 0; i < Items.ItemCount(); i++) {
         if (!(Items.GetItemAt(i) is TrustStatusExtension)) {
-          throw new PgpException(222, "Type validation error in Extensions.");
+          throw new OpmlException(222, "Type validation error in Extensions.");
         }
         ((TrustStatusExtension)Items.GetItemAt(i)).Encode(inner);
       }

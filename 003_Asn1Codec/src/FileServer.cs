@@ -302,8 +302,8 @@ namespace Asn1Codec
 			}
 			catch (IOException ex)
 			{
-				string message = AtomFeed.ConcatValues<string, string>("Could not read LocalFile: ", PgpException.Y(ex), 93, 100);
-				Owner.ReportError(new PgpException(BufferDefaults.t, message));
+				string message = AtomFeed.ConcatValues<string, string>("Could not read LocalFile: ", OpmlException.GetErrorText(ex), 93, 100);
+				Owner.ReportError(new OpmlException(BufferDefaults.t, message));
 			}
 			catch (Exception)
 			{
@@ -348,10 +348,10 @@ namespace Asn1Codec
 				}
 				catch (IOException ex)
 				{
-					string message = AtomFeed.ConcatValues<string, string>("Can't write to LocalFile: ", PgpException.Y(ex), 946, 907);
+					string message = AtomFeed.ConcatValues<string, string>("Can't write to LocalFile: ", OpmlException.GetErrorText(ex), 946, 907);
 					// A write failure is raised as error 304 instead of being reported and
 					// ignored.
-					throw new PgpException(304, message);
+					throw new OpmlException(304, message);
 				}
 				break;
 			case 1:

@@ -1125,7 +1125,7 @@ namespace Asn1Codec
 				}
 				else
 				{
-					throw new PgpException(ErrorInvalidState, "Action impossible in control's present state.");
+					throw new OpmlException(ErrorInvalidState, "Action impossible in control's present state.");
 				}
 			}
 		}
@@ -1189,7 +1189,7 @@ namespace Asn1Codec
 			{
 				if (state.M == StateConnecting || state.M == StateConnected)
 				{
-					throw new PgpException(ErrorWhileConnected, "Action impossible while connected.");
+					throw new OpmlException(ErrorWhileConnected, "Action impossible while connected.");
 				}
 				if (aa != Py)
 				{
@@ -1274,20 +1274,20 @@ namespace Asn1Codec
 			{
 				if (!IsConnected2())
 				{
-					throw new PgpException(ErrorInvalidState, "StartSSL can only be invoked while the control is connected.");
+					throw new OpmlException(ErrorInvalidState, "StartSSL can only be invoked while the control is connected.");
 				}
 
 				try
 				{
 					NegotiateSsl(aa);
 				}
-				catch (PgpException e)
+				catch (OpmlException e)
 				{
 					try
 					{
 						ChangeConnection(false, false);
 					}
-					catch (PgpException)
+					catch (OpmlException)
 					{
 					}
 					throw e;
@@ -1316,12 +1316,12 @@ namespace Asn1Codec
 			{
 				if (!aa.ql())
 				{
-					throw new PgpException(ErrorNoPrivateKey, "SSLCert must have a private key.");
+					throw new OpmlException(ErrorNoPrivateKey, "SSLCert must have a private key.");
 				}
 
 				if (BufferDefaults.s && XPathEntry.IsSameHandle(aa.JS(), IntPtr.Zero, 'ȍ', 531))
 				{
-					throw new PgpException(ErrorNoX509Certificate, "SSLCert must have an X509 certificate.");
+					throw new OpmlException(ErrorNoX509Certificate, "SSLCert must have an X509 certificate.");
 				}
 			}
 			sslCertificate = aa;
@@ -1461,7 +1461,7 @@ namespace Asn1Codec
 			{
 				if (state.M != StateDisconnected)
 				{
-					throw new PgpException(ErrorInvalidState, "Action impossible in control's present state.");
+					throw new OpmlException(ErrorInvalidState, "Action impossible in control's present state.");
 				}
 				channel.ResetSocket(aa);
 			}
@@ -1485,7 +1485,7 @@ namespace Asn1Codec
 			{
 				if (state.M != StateConnected)
 				{
-					throw new PgpException(ErrorNotConnected, "Action impossible while not connected.");
+					throw new OpmlException(ErrorNotConnected, "Action impossible while not connected.");
 				}
 
 				ResetTimer();
@@ -1517,7 +1517,7 @@ namespace Asn1Codec
 		{
 			if (state.M != StateConnected)
 			{
-				throw new PgpException(ErrorNotConnected, "Action impossible while not connected.");
+				throw new OpmlException(ErrorNotConnected, "Action impossible while not connected.");
 			}
 			Pl = aa;
 			state.H = ac;
@@ -1529,7 +1529,7 @@ namespace Asn1Codec
 			{
 				if (!IsConnected2())
 				{
-					throw aqc == null ? new PgpException(ErrorConnectionClosed, "Connection closed.") : aqc;
+					throw aqc == null ? new OpmlException(ErrorConnectionClosed, "Connection closed.") : aqc;
 				}
 				StartSession();
 			}
@@ -1578,7 +1578,7 @@ namespace Asn1Codec
 				}
 				else
 				{
-					throw new PgpException(ErrorInvalidState, "Action impossible in control's present state.");
+					throw new OpmlException(ErrorInvalidState, "Action impossible in control's present state.");
 				}
 			}
 		}
@@ -1606,7 +1606,7 @@ namespace Asn1Codec
 				}
 				else
 				{
-					throw new PgpException(ErrorInvalidState, "Action impossible in control's present state.");
+					throw new OpmlException(ErrorInvalidState, "Action impossible in control's present state.");
 				}
 			}
 		}
@@ -1627,7 +1627,7 @@ namespace Asn1Codec
 				}
 				else
 				{
-					throw new PgpException(ErrorCannotSetLocalHost, "Cannot change the LocalHost at this time. A connection is in progress.");
+					throw new OpmlException(ErrorCannotSetLocalHost, "Cannot change the LocalHost at this time. A connection is in progress.");
 				}
 			}
 		}
@@ -1650,7 +1650,7 @@ namespace Asn1Codec
 				}
 				else
 				{
-					throw new PgpException(ErrorCannotSetLocalPort, "Cannot change the LocalPort at this time. A connection is in progress.");
+					throw new OpmlException(ErrorCannotSetLocalPort, "Cannot change the LocalPort at this time. A connection is in progress.");
 				}
 			}
 		}
@@ -1673,7 +1673,7 @@ namespace Asn1Codec
 				}
 				else
 				{
-					throw new PgpException(ErrorCannotSetRemoteHost, "Cannot change the RemoteHost at this time. A connection is in progress.");
+					throw new OpmlException(ErrorCannotSetRemoteHost, "Cannot change the RemoteHost at this time. A connection is in progress.");
 				}
 			}
 		}
@@ -1708,7 +1708,7 @@ namespace Asn1Codec
 				}
 				else
 				{
-					throw new PgpException(ErrorCannotSetRemotePort, "Cannot change the RemotePort at this time. A connection is in progress.");
+					throw new OpmlException(ErrorCannotSetRemotePort, "Cannot change the RemotePort at this time. A connection is in progress.");
 				}
 			}
 		}
@@ -1735,11 +1735,11 @@ namespace Asn1Codec
 				{
 					if (state.M == StateConnecting)
 					{
-						throw new PgpException(ErrorAlreadyConnecting, "Already connecting. If you want to reconnect, close the current connection first.");
+						throw new OpmlException(ErrorAlreadyConnecting, "Already connecting. If you want to reconnect, close the current connection first.");
 					}
 					if (state.M == StateConnected)
 					{
-						throw new PgpException(ErrorAlreadyConnected, "Already connected. If you want to reconnect, close the current connection first.");
+						throw new OpmlException(ErrorAlreadyConnected, "Already connected. If you want to reconnect, close the current connection first.");
 					}
 					if (haltTimeout)
 					{
@@ -1833,7 +1833,7 @@ namespace Asn1Codec
 				{
 					channel.Disconnect(aa, ac);
 				}
-				catch (PgpException e)
+				catch (OpmlException e)
 				{
 					state.M = StateDisconnected;
 					throw e;
@@ -1846,7 +1846,7 @@ namespace Asn1Codec
 						{
 							StartSession();
 						}
-						catch (PgpException e)
+						catch (OpmlException e)
 						{
 							state.M = StateDisconnected;
 							channel.Disconnect(false, false);
@@ -1886,7 +1886,7 @@ namespace Asn1Codec
 				string[] parts = TextCodec3.H(typAlgs[i], "-", true, false) as string[];
 				if (parts.Length != 2)
 				{
-					throw new PgpException(202, "Invalid TLS12SignatureAlgorithms value '" + typAlgs[i] + "'.");
+					throw new OpmlException(202, "Invalid TLS12SignatureAlgorithms value '" + typAlgs[i] + "'.");
 				}
 
 				string hash = FileServer.ToLowerText<string>(nsoftware.core.CHTTPContextWrapper.TrimString<string>(parts[0], 'ȯ', 518), 844, '̀');
@@ -1895,7 +1895,7 @@ namespace Asn1Codec
 				if (!(XmlName.AreEqual<string, string>(hash, "none", 935, 976) || XmlName.AreEqual<string, string>(hash, "md5", 532, 611) || XmlName.AreEqual<string, string>(hash, "sha1", 921, 1006) || XmlName.AreEqual<string, string>(hash, "sha224", 980, 931) || XmlName.AreEqual<string, string>(hash, "sha256", 450, 437) || XmlName.AreEqual<string, string>(hash, "sha384", 158, 233) || XmlName.AreEqual<string, string>(hash, "sha512", 553, 606) || XmlName.AreEqual<string, string>(hash, "all", 463, 440)) ||
 					!(XmlName.AreEqual<string, string>(spec, "anonymous", 639, 520) || XmlName.AreEqual<string, string>(spec, "rsa", 637, 522) || XmlName.AreEqual<string, string>(spec, "dsa", 649, 766) || XmlName.AreEqual<string, string>(spec, "ecdsa", 522, 637) || spec.Equals("all")))
 				{
-					throw new PgpException(202, "Invalid TLS12SignatureAlgorithms value '" + typAlgs[i] + "'.");
+					throw new OpmlException(202, "Invalid TLS12SignatureAlgorithms value '" + typAlgs[i] + "'.");
 				}
 			}
 			return aa;
@@ -1918,7 +1918,7 @@ namespace Asn1Codec
 			{
 				if (!TripleDesHelper.MatchStrings<string, string>("rsa_pss_sha256,rsa_pss_sha384,rsa_pss_sha512,rsa_pkcs1_sha256,rsa_pkcs1_sha384,rsa_pkcs1_sha512,ecdsa_secp256r1_sha256,ecdsa_secp384r1_sha384,ecdsa_secp521r1_sha512", algs[i], 553, 536))
 				{
-					throw new PgpException(202, MessageBuilder.Format<string, string, string>("Invalid TLS13SignatureAlgorithms value '", algs[i], "'.", 88, '9'));
+					throw new OpmlException(202, MessageBuilder.Format<string, string, string>("Invalid TLS13SignatureAlgorithms value '", algs[i], "'.", 88, '9'));
 				}
 			}
 
@@ -1943,7 +1943,7 @@ namespace Asn1Codec
 			{
 				if (!TripleDesHelper.MatchStrings<string, string>(list, typAlgs[i], 443, 394))
 				{
-					throw new PgpException(202, MessageBuilder.Format<string, string, string>("Invalid TLSSupportedGroups value '", typAlgs[i], "'.", 388, 'ǥ'));
+					throw new OpmlException(202, MessageBuilder.Format<string, string, string>("Invalid TLSSupportedGroups value '", typAlgs[i], "'.", 388, 'ǥ'));
 				}
 			}
 
@@ -2097,8 +2097,8 @@ namespace Asn1Codec
 			}
 			catch (IOException ioe)
 			{
-				string msg = AtomFeed.ConcatValues<string, string>("Could not open file: ", PgpException.Y(ioe), 423, 414);
-				throw new PgpException(BufferDefaults.t, msg);
+				string msg = AtomFeed.ConcatValues<string, string>("Could not open file: ", OpmlException.GetErrorText(ioe), 423, 414);
+				throw new OpmlException(BufferDefaults.t, msg);
 			}
 		}
 
@@ -2117,7 +2117,7 @@ namespace Asn1Codec
 				{
 					if (!channel.IsBlocking() && base.IsConnected() == 0)
 					{
-						throw new PgpException(BufferDefaults.r, "This operation cannot be performed in a non-blocking manner.");
+						throw new OpmlException(BufferDefaults.r, "This operation cannot be performed in a non-blocking manner.");
 					}
 
 					associated = base.o > 0 && base.T == 0L;
@@ -2156,8 +2156,8 @@ namespace Asn1Codec
 				}
 				catch (IOException ioe)
 				{
-					string msg = AtomFeed.ConcatValues<string, string>("Cannot read from stream: ", PgpException.Y(ioe), 503, 462);
-					throw new PgpException(305, msg);
+					string msg = AtomFeed.ConcatValues<string, string>("Cannot read from stream: ", OpmlException.GetErrorText(ioe), 503, 462);
+					throw new OpmlException(305, msg);
 				}
 			}
 			finally
@@ -2184,7 +2184,7 @@ namespace Asn1Codec
 			{
 				ChangeConnection(false, false);
 			}
-			catch (PgpException)
+			catch (OpmlException)
 			{ }
 		}
 
@@ -2240,7 +2240,7 @@ namespace Asn1Codec
 				}
 				else
 				{
-					throw new PgpException(ErrorNotConnected, "Action impossible while not connected.");
+					throw new OpmlException(ErrorNotConnected, "Action impossible while not connected.");
 				}
 			}
 		}
@@ -2258,7 +2258,7 @@ namespace Asn1Codec
 				{
 					if (state.M != StateConnected)
 					{
-						throw new PgpException(ErrorNotConnected, "Action impossible while not connected.");
+						throw new OpmlException(ErrorNotConnected, "Action impossible while not connected.");
 					}
 					int actualSize = length > bufSize ? bufSize : length;
 					channel.SendAsync(aa, pos, actualSize, action);
@@ -2546,12 +2546,12 @@ namespace Asn1Codec
 					}
 					else if (aqw[9] == 52)
 					{
-						throw new PgpException(ErrorFirewall, MessageBuilder.Format<string, string, string>("Firewall error. ", TextCodec3.fh(aqw, httpErrorEncoding), ".", 525, 'ɬ'));
+						throw new OpmlException(ErrorFirewall, MessageBuilder.Format<string, string, string>("Firewall error. ", TextCodec3.fh(aqw, httpErrorEncoding), ".", 525, 'ɬ'));
 					}
 				}
 				catch (Exception)
 				{
-					throw new PgpException(ErrorFirewall, MessageBuilder.Format<string, string, string>("Firewall error. ", TextCodec3.fh(aqw, httpErrorEncoding), ".", 146, 'ó'));
+					throw new OpmlException(ErrorFirewall, MessageBuilder.Format<string, string, string>("Firewall error. ", TextCodec3.fh(aqw, httpErrorEncoding), ".", 146, 'ó'));
 				}
 			}
 
@@ -2602,7 +2602,7 @@ namespace Asn1Codec
 			}
 			catch (Exception e)
 			{
-				throw new PgpException(0, PgpException.Y(e));
+				throw new OpmlException(0, OpmlException.GetErrorText(e));
 			}
 		}
 
@@ -2622,7 +2622,7 @@ namespace Asn1Codec
 			}
 			catch (Exception e)
 			{
-				throw new PgpException(0, PgpException.Y(e));
+				throw new OpmlException(0, OpmlException.GetErrorText(e));
 			}
 		}
 
@@ -2641,7 +2641,7 @@ namespace Asn1Codec
 			}
 			catch (Exception e)
 			{
-				throw new PgpException(0, PgpException.Y(e));
+				throw new OpmlException(0, OpmlException.GetErrorText(e));
 			}
 		}
 
@@ -2748,7 +2748,7 @@ namespace Asn1Codec
 						ChangeConnection(false, false);
 						ReportMessage(ErrorFirewall, recvLine);
 						message = TextValue2.JoinStrings(new object[] { "Firewall error while attempting digest authentication. Expected 401 or 407 but got: ", status, " ", statusDescr }, 325, 'Ŕ');
-						throw new PgpException(ErrorFirewall, message);
+						throw new OpmlException(ErrorFirewall, message);
 					}
 					lineBuffer.O();
 
@@ -2822,7 +2822,7 @@ namespace Asn1Codec
 					}
 					catch (Exception e)
 					{
-						throw new PgpException(ErrorFirewall, AtomFeed.ConcatValues<string, string>("Failed to parse trunked length: ", PgpException.Y(e), 335, 374));
+						throw new OpmlException(ErrorFirewall, AtomFeed.ConcatValues<string, string>("Failed to parse trunked length: ", OpmlException.GetErrorText(e), 335, 374));
 					}
 					break;
 				case DigestBody:
@@ -2876,7 +2876,7 @@ namespace Asn1Codec
 						ChangeConnection(false, false);
 						ReportMessage(ErrorFirewall, responseBuffer.a());
 						message = string.Concat("Firewall error after digest authentication. Expected a status code beginning with 2 but got: ", statusCode, " ", statusDescr);
-						throw new PgpException(ErrorFirewall, message);
+						throw new OpmlException(ErrorFirewall, message);
 					}
 
 					lineBuffer.O();
@@ -2924,7 +2924,7 @@ namespace Asn1Codec
 						ChangeConnection(false, false);
 						ReportMessage(ErrorFirewall, recvLine);
 						message = TextValue2.JoinStrings(new object[] { "Firewall error while attempting NTLM authentication. Expected 401 or 407 but got: ", status, " ", statusDescr }, 557, 'ȼ');
-						throw new PgpException(ErrorFirewall, message);
+						throw new OpmlException(ErrorFirewall, message);
 					}
 					lineBuffer.O();
 					state.x = CryptoHelpers.GetCharAt<string>(statusCode, 0, 108, 71) == '2' ? NtlmDone : NtlmHeaders;
@@ -3020,7 +3020,7 @@ namespace Asn1Codec
 						ChangeConnection(false, false);
 						ReportMessage(ErrorFirewall, responseBuffer.a());
 						message = string.Concat("Firewall error after NTLM authentication. Expected a status code beginning with 2 but got: ", statusCode, " ", statusDescr);
-						throw new PgpException(ErrorFirewall, message);
+						throw new OpmlException(ErrorFirewall, message);
 					}
 
 					lineBuffer.O();
@@ -3052,7 +3052,7 @@ namespace Asn1Codec
 				}
 				catch (Exception)
 				{
-					throw new PgpException(ErrorFirewall, "Firewall error. Only resolved ip addresses are accepted.");
+					throw new OpmlException(ErrorFirewall, "Firewall error. Only resolved ip addresses are accepted.");
 				}
 			}
 
@@ -3087,7 +3087,7 @@ namespace Asn1Codec
 				{
 					description = NumberBlock.JoinPair<object, object>((object)aa[1], ": <not known>", 503, 434);
 				}
-				throw new PgpException(ErrorFirewall, "Firewall error. " + (string)description + ".");
+				throw new OpmlException(ErrorFirewall, "Firewall error. " + (string)description + ".");
 			}
 		}
 
@@ -3097,9 +3097,9 @@ namespace Asn1Codec
 			{
 				SendSocks4Request();
 			}
-			catch (PgpException e)
+			catch (OpmlException e)
 			{
-				if (e.r() == ErrorFirewall)
+				if (e.GetCode() == ErrorFirewall)
 				{
 					byte[] userID = TextCodec3.EncodeDefault(Firewall.GetUser());
 					byte[] ipAddress = EncodeAddress(aqt);
@@ -3257,7 +3257,7 @@ namespace Asn1Codec
 					expected = 17;
 					break;
 				default:
-					throw new PgpException(ErrorFirewall, MessageBuilder.Format<string, string, string>("Firewall error. ", TextCodec3.TL(aqw), ".", 740, 'ʅ'));
+					throw new OpmlException(ErrorFirewall, MessageBuilder.Format<string, string, string>("Firewall error. ", TextCodec3.TL(aqw), ".", 740, 'ʅ'));
 			}
 
 			if (state.I)
@@ -3314,7 +3314,7 @@ namespace Asn1Codec
 			}
 			catch (Exception)
 			{
-				throw new PgpException(ErrorFirewall, MessageBuilder.Format<string, string, string>("Firewall error. ", TextCodec3.TL(aqw), ".", 698, '˛'));
+				throw new OpmlException(ErrorFirewall, MessageBuilder.Format<string, string, string>("Firewall error. ", TextCodec3.TL(aqw), ".", 698, '˛'));
 			}
 
 			if (StringLengthHelper.LengthOf<string>(LocalHost, 478, 509) == 0)
@@ -3351,11 +3351,11 @@ namespace Asn1Codec
 					else if (aa[1] == 255)
 					{
 						state.x = Socks5Idle;
-						throw new PgpException(ErrorFirewall, "Firewall error. Authentication method not accepted by server.");
+						throw new OpmlException(ErrorFirewall, "Firewall error. Authentication method not accepted by server.");
 					}
 					else
 					{
-						throw new PgpException(ErrorFirewall, "Firewall error. Authentication method not accepted by server.");
+						throw new OpmlException(ErrorFirewall, "Firewall error. Authentication method not accepted by server.");
 					}
 					break;
 				case Socks5Auth:
@@ -3366,7 +3366,7 @@ namespace Asn1Codec
 					}
 					else
 					{
-						throw new PgpException(ErrorFirewall, MessageBuilder.Format<string, string, string>("Firewall error. User ", Firewall.GetUser(), " not accepted.", 167, 'Æ'));
+						throw new OpmlException(ErrorFirewall, MessageBuilder.Format<string, string, string>("Firewall error. User ", Firewall.GetUser(), " not accepted.", 167, 'Æ'));
 					}
 					break;
 				case Socks5Request:
@@ -3385,7 +3385,7 @@ namespace Asn1Codec
 							status = NumberBlock.JoinPair<object, object>((object)aa[1], ": Unassigned", 780, 841);
 						}
 
-						throw new PgpException(ErrorFirewall, MessageBuilder.Format<string, string, string>("Firewall error.", (string)status, ".", 421, 'Ǆ'));
+						throw new OpmlException(ErrorFirewall, MessageBuilder.Format<string, string, string>("Firewall error.", (string)status, ".", 421, 'Ǆ'));
 					}
 					break;
 				case Socks5Reply:
@@ -3401,7 +3401,7 @@ namespace Asn1Codec
 			channel.SetIsPaused(aqs);
 		}
 
-		internal void OnRemoteDisconnect(PgpException e)
+		internal void OnRemoteDisconnect(OpmlException e)
 		{
 			if (e != null)
 			{
@@ -3464,7 +3464,7 @@ namespace Asn1Codec
 							break;
 					}
 				}
-				catch (PgpException e2)
+				catch (OpmlException e2)
 				{
 					ReportError(e2);
 
@@ -3477,7 +3477,7 @@ namespace Asn1Codec
 					{
 						channel.Disconnect(false, false);
 					}
-					catch (PgpException)
+					catch (OpmlException)
 					{
 					}
 				}
@@ -3580,7 +3580,7 @@ namespace Asn1Codec
 						}
 					}
 				}
-				catch (PgpException e)
+				catch (OpmlException e)
 				{
 					ReportError(e);
 
@@ -3593,7 +3593,7 @@ namespace Asn1Codec
 					{
 						channel.Disconnect(false, false);
 					}
-					catch (PgpException)
+					catch (OpmlException)
 					{
 					}
 				}
@@ -3603,7 +3603,7 @@ namespace Asn1Codec
 		protected virtual void OnDataReceived(byte[] aa)
 		{ }
 
-		internal void OnChannelClosed(PgpException aa)
+		internal void OnChannelClosed(OpmlException aa)
 		{
 			if (aa != null)
 			{
@@ -3613,7 +3613,7 @@ namespace Asn1Codec
 			sslState = 0;
 			if (state.M == StateConnecting)
 			{
-				FireConnected(aqc == null ? new PgpException(ErrorConnectionClosed, "Could not establish connection.") : aqc);
+				FireConnected(aqc == null ? new OpmlException(ErrorConnectionClosed, "Could not establish connection.") : aqc);
 			}
 			else if (state.M != StateDisconnected)
 			{
@@ -3625,7 +3625,7 @@ namespace Asn1Codec
 			}
 		}
 
-		internal void OnChannelError(PgpException aa)
+		internal void OnChannelError(OpmlException aa)
 		{
 			if (state.M == StateConnected)
 			{
@@ -3742,7 +3742,7 @@ namespace Asn1Codec
 									throw tlsFailed.LastError;
 								}
 							}
-							throw new PgpException(ErrorConnectionClosed, "Remote host disconnected during SSL negotiation.");
+							throw new OpmlException(ErrorConnectionClosed, "Remote host disconnected during SSL negotiation.");
 						}
 
 						if (!is_internal)
@@ -3787,7 +3787,7 @@ namespace Asn1Codec
 
 				if (!match)
 				{
-					throw new PgpException(202, MessageBuilder.Format<string, string, string>("Invalid SSLEnabledCipherSuites Value: ", list[i], ".", 137, 'è'));
+					throw new OpmlException(202, MessageBuilder.Format<string, string, string>("Invalid SSLEnabledCipherSuites Value: ", list[i], ".", 137, 'è'));
 				}
 			}
 		}
@@ -3855,7 +3855,7 @@ namespace Asn1Codec
 				{
 					channel.Disconnect(false, false);
 				}
-				catch (PgpException)
+				catch (OpmlException)
 				{
 				}
 			}
@@ -3912,7 +3912,7 @@ namespace Asn1Codec
 				{
 					ChangeConnection(false, false);
 				}
-				catch (PgpException)
+				catch (OpmlException)
 				{
 				}
 
@@ -4002,7 +4002,7 @@ namespace Asn1Codec
 			}
 		}
 
-		internal void OnSslNegotiated(PgpException aa)
+		internal void OnSslNegotiated(OpmlException aa)
 		{
 			if (base.v != null && (object)HashtableUtil.K() != (object)base.v)
 			{
@@ -4036,7 +4036,7 @@ namespace Asn1Codec
 					{
 						ChangeConnection(false, false);
 					}
-					catch (PgpException)
+					catch (OpmlException)
 					{
 					}
 				}
@@ -4053,7 +4053,7 @@ namespace Asn1Codec
 			sslState = 0;
 		}
 
-		internal void OnSslRenegotiated(PgpException aa, object ac, object ad)
+		internal void OnSslRenegotiated(OpmlException aa, object ac, object ad)
 		{
 			if (base.v != null && (object)HashtableUtil.K() != (object)base.v)
 			{
@@ -4075,7 +4075,7 @@ namespace Asn1Codec
 			}
 		}
 
-		internal void OnSslRenegotiatedDirect(PgpException aa, object ac, object ad)
+		internal void OnSslRenegotiatedDirect(OpmlException aa, object ac, object ad)
 		{
 			if (aa != null)
 			{
@@ -4089,7 +4089,7 @@ namespace Asn1Codec
 			CompleteSslRenegotiation(aa, ac, ad, true);
 		}
 
-		internal void CompleteSslRenegotiation(PgpException aa, object ac, object ad, bool verifyFlag)
+		internal void CompleteSslRenegotiation(OpmlException aa, object ac, object ad, bool verifyFlag)
 		{
 			if (aqc == null)
 			{
@@ -4102,7 +4102,7 @@ namespace Asn1Codec
 				{
 					ChangeConnection(false, false);
 				}
-				catch (PgpException)
+				catch (OpmlException)
 				{ }
 			}
 
@@ -4117,7 +4117,7 @@ namespace Asn1Codec
 				{
 					ChangeConnection(false, false);
 				}
-				catch (PgpException)
+				catch (OpmlException)
 				{ }
 			}
 
@@ -4135,7 +4135,7 @@ namespace Asn1Codec
 			OnConnectionClosed();
 		}
 
-		public void ReportStatus(string aa, PgpException ac)
+		public void ReportStatus(string aa, OpmlException ac)
 		{
 			if (fireStatusFromMainThread && base.v != null && (object)HashtableUtil.K() != (object)base.v)
 			{
@@ -4152,7 +4152,7 @@ namespace Asn1Codec
 			}
 		}
 
-		public void FireConnected(PgpException aa)
+		public void FireConnected(OpmlException aa)
 		{
 			if (base.v != null && (object)HashtableUtil.K() != (object)base.v)
 			{
@@ -4180,7 +4180,7 @@ namespace Asn1Codec
 			}
 		}
 
-		public void FireDisconnected(PgpException aa)
+		public void FireDisconnected(OpmlException aa)
 		{
 			if (base.v != null && (object)HashtableUtil.K() != (object)base.v)
 			{

@@ -1261,23 +1261,23 @@ namespace Asn1Codec
                         }
                         if (throwOnError)
                         {
-                            error = new PgpException(ProtocolErrorCode, AtomFeed.ConcatValues<string, string>("FTP protocol error: ", ResponseText, 971, 1010));
+                            error = new OpmlException(ProtocolErrorCode, AtomFeed.ConcatValues<string, string>("FTP protocol error: ", ResponseText, 971, 1010));
                         }
                         done = true;
                         break;
                     default:
                         if (throwOnError)
                         {
-                            error = new PgpException(ProtocolErrorCode, "Unexpected server response: " + ResponseText);
+                            error = new OpmlException(ProtocolErrorCode, "Unexpected server response: " + ResponseText);
                         }
                         done = true;
                         break;
                 }
             }
             responseComplete = true;
-            if (throwOnError && error is PgpException)
+            if (throwOnError && error is OpmlException)
             {
-                throw (PgpException)error;
+                throw (OpmlException)error;
             }
         }
 
@@ -1315,7 +1315,7 @@ namespace Asn1Codec
         {
             if (currentAction != 0)
             {
-                throw new PgpException(BusyErrorCode, "Busy performing current action.");
+                throw new OpmlException(BusyErrorCode, "Busy performing current action.");
             }
             if (path == null)
             {
@@ -1678,7 +1678,7 @@ namespace Asn1Codec
                             string[] fields = (string[])TextCodec3.SplitFields(arguments, "|", true, true);
                             if (fields.Length < 4)
                             {
-                                throw new PgpException(ProtocolErrorCode, "FTP protocol error: invalid server response to EPSV command.");
+                                throw new OpmlException(ProtocolErrorCode, "FTP protocol error: invalid server response to EPSV command.");
                             }
                             // The data address is the control address unless the server names one
                             if (StringLengthHelper.LengthOf<string>(fields[1], 346, 377) > 0)
@@ -1695,7 +1695,7 @@ namespace Asn1Codec
                             }
                             catch (FormatException ex)
                             {
-                                throw new PgpException(ProtocolErrorCode, MessageBuilder.Format<string, string, string>("FTP protocol error: cannot parse port (", PgpException.GetMessage(ex), ").", BufferDefaults.ConfigKey, 'ż'));
+                                throw new OpmlException(ProtocolErrorCode, MessageBuilder.Format<string, string, string>("FTP protocol error: cannot parse port (", OpmlException.GetErrorText(ex), ").", BufferDefaults.ConfigKey, 'ż'));
                             }
                         }
                         else
@@ -1703,7 +1703,7 @@ namespace Asn1Codec
                             string[] fields = (string[])TextCodec3.SplitTokens(arguments, ",", true);
                             if (fields.Length < 6)
                             {
-                                throw new PgpException(ProtocolErrorCode, "FTP protocol error: invalid server response to PASV command.");
+                                throw new OpmlException(ProtocolErrorCode, "FTP protocol error: invalid server response to PASV command.");
                             }
                             try
                             {
@@ -1715,7 +1715,7 @@ namespace Asn1Codec
                             }
                             catch (FormatException ex)
                             {
-                                throw new PgpException(ProtocolErrorCode, MessageBuilder.Format<string, string, string>("FTP protocol error: cannot parse port (", PgpException.GetMessage(ex), ").", 863, '̾'));
+                                throw new OpmlException(ProtocolErrorCode, MessageBuilder.Format<string, string, string>("FTP protocol error: cannot parse port (", OpmlException.GetErrorText(ex), ").", 863, '̾'));
                             }
 
                             if (autoSelectDataIp)
@@ -1747,7 +1747,7 @@ namespace Asn1Codec
                         {
                             dataChannel.GetHost();
                         }
-                        catch (PgpException ex)
+                        catch (OpmlException ex)
                         {
                             ReportMessage(ex.GetCode(), "Could not open a connection bound to a specific interface, trying INADDR_ANY.");
                             dataChannel.SetLocalHost("");
@@ -1824,7 +1824,7 @@ namespace Asn1Codec
             catch (Exception ex)
             {
                 dataChannel.SetState(0);
-                throw new PgpException(ex);
+                throw new OpmlException(ex);
             }
         }
 
@@ -2054,7 +2054,7 @@ namespace Asn1Codec
                 {
                     if (action != ActionAbort && action != ActionIdle)
                     {
-                        throw new PgpException(BusyErrorCode, "Busy performing current action.");
+                        throw new OpmlException(BusyErrorCode, "Busy performing current action.");
                     }
 
                     bool aborting = action == ActionAbort;
@@ -2069,9 +2069,9 @@ namespace Asn1Codec
                             WriteFtpCommand("ABOR", null, false, false);
                             abortSent = true;
                         }
-                        catch (PgpException ex)
+                        catch (OpmlException ex)
                         {
-                            ReportMessage(ProtocolErrorCode, AtomFeed.ConcatValues<string, string>("Failed to send ABOR command: ", PgpException.GetMessage(ex), 736, 729));
+                            ReportMessage(ProtocolErrorCode, AtomFeed.ConcatValues<string, string>("Failed to send ABOR command: ", OpmlException.GetErrorText(ex), 736, 729));
                             action = ActionIdle;
                         }
                     }
@@ -2090,7 +2090,7 @@ namespace Asn1Codec
                         {
                             if (deadline.CompareDates(DateValue.Create()) < 0)
                             {
-                                throw new PgpException(201, "Timeout.");
+                                throw new OpmlException(201, "Timeout.");
                             }
                             HashtableUtil.Wait(syncRoot, 20);
                         }
@@ -2112,7 +2112,7 @@ namespace Asn1Codec
                 {
                     if (IsConnected2())
                     {
-                        throw new PgpException(BusyErrorCode, "Busy performing current action.");
+                        throw new OpmlException(BusyErrorCode, "Busy performing current action.");
                     }
                     Initialize();
                     return;
@@ -2157,7 +2157,7 @@ namespace Asn1Codec
             }
             catch (FormatException ex)
             {
-                throw new PgpException(202, AtomFeed.ConcatValues<string, string>("Invalid StartByte: ", PgpException.GetMessage(ex), 271, 310));
+                throw new OpmlException(202, AtomFeed.ConcatValues<string, string>("Invalid StartByte: ", OpmlException.GetErrorText(ex), 271, 310));
             }
             dataChannel.SetBytesTransferred(offset);
 
@@ -2231,7 +2231,7 @@ namespace Asn1Codec
                                     {
                                         SendFtpCommand("QUIT");
                                     }
-                                    catch (PgpException ex)
+                                    catch (OpmlException ex)
                                     {
                                         if (ex.GetCode() == BufferDefaults.TimeoutErrorCode)
                                         {
@@ -2254,21 +2254,21 @@ namespace Asn1Codec
                         case ActionDownload:
                             if (!overwrite && localFile != null && localFile.Exists() && !appendToLocalFile)
                             {
-                                throw new PgpException(LocalFileExistsErrorCode, "LocalFile already exists and Overwrite is False.");
+                                throw new OpmlException(LocalFileExistsErrorCode, "LocalFile already exists and Overwrite is False.");
                             }
                             if (remoteFile == null || StringLengthHelper.LengthOf<string>(remoteFile, 48, 19) == 0)
                             {
-                                throw new PgpException(RemoteFileErrorCode, "Please specify a remote file for download.");
+                                throw new OpmlException(RemoteFileErrorCode, "Please specify a remote file for download.");
                             }
                             if (localFile != null)
                             {
                                 if (offset > 0L && !localFile.Exists())
                                 {
-                                    throw new PgpException(LocalFileErrorCode, "Local file does not exist and StartByte > 0");
+                                    throw new OpmlException(LocalFileErrorCode, "Local file does not exist and StartByte > 0");
                                 }
                                 if (appendToLocalFile && !localFile.Exists())
                                 {
-                                    throw new PgpException(LocalFileErrorCode, "Local file does not exist and AppendToLocalFile=True");
+                                    throw new OpmlException(LocalFileErrorCode, "Local file does not exist and AppendToLocalFile=True");
                                 }
                                 downloadStream = (BufferedStreamBase)(Stream)new OutputStreamAdapter((Stream)new FileDataSink(localFile, offset > 0L || appendToLocalFile));
                                 closeStreams = true;
@@ -2286,7 +2286,7 @@ namespace Asn1Codec
                                     SendFtpCommand("SIZE", remoteFile);
                                     Buffers[1].TotalBytes = ExponentPart.ToInt64<string>(TextCodec3.SubstringFrom(ResponseText, 4), 711, '˱');
                                 }
-                                catch (PgpException)
+                                catch (OpmlException)
                                 {
                                 }
                             }
@@ -2311,12 +2311,12 @@ namespace Asn1Codec
                             {
                                 goto case ActionStoreUnique;
                             }
-                            throw new PgpException(RemoteFileErrorCode, "Please specify a remote file for upload.");
+                            throw new OpmlException(RemoteFileErrorCode, "Please specify a remote file for upload.");
 
                         case ActionStoreUnique:
                             if (localFile == null && ReadStream == null)
                             {
-                                throw new PgpException(LocalFileErrorCode, "Please specify a local file for upload.");
+                                throw new OpmlException(LocalFileErrorCode, "Please specify a local file for upload.");
                             }
                             uploadStream = ReadStream;
                             Buffers[1].TotalBytes = 0L;
@@ -2479,15 +2479,15 @@ namespace Asn1Codec
             }
             catch (IOException ex)
             {
-                error = new PgpException(BufferDefaults.IoErrorCode, AtomFeed.ConcatValues<string, string>("Could not open LocalFile: ", PgpException.GetMessage(ex), 165, 156));
+                error = new OpmlException(BufferDefaults.IoErrorCode, AtomFeed.ConcatValues<string, string>("Could not open LocalFile: ", OpmlException.GetErrorText(ex), 165, 156));
             }
-            catch (PgpException ex)
+            catch (OpmlException ex)
             {
-                error = new PgpException((Exception)ex);
+                error = new OpmlException((Exception)ex);
             }
             catch (Exception ex)
             {
-                error = new PgpException(ex, 0, AtomFeed.ConcatValues<string, string>("Unknown error: ", PgpException.GetMessage(ex), 662, 687));
+                error = new OpmlException(ex, 0, AtomFeed.ConcatValues<string, string>("Unknown error: ", OpmlException.GetErrorText(ex), 662, 687));
             }
 
             if (error == null)
@@ -2521,9 +2521,9 @@ namespace Asn1Codec
                 }
                 catch (Exception ex)
                 {
-                    if (error as PgpException == null)
+                    if (error as OpmlException == null)
                     {
-                        error = new PgpException(ex);
+                        error = new OpmlException(ex);
                     }
                 }
             }
@@ -2585,7 +2585,7 @@ namespace Asn1Codec
                 }
                 catch (Exception ex)
                 {
-                    ReportMessage(PreserveTimeErrorCode, AtomFeed.ConcatValues<string, string>("Failed to preserve file time. Error: ", PgpException.GetMessage(ex), 556, 533));
+                    ReportMessage(PreserveTimeErrorCode, AtomFeed.ConcatValues<string, string>("Failed to preserve file time. Error: ", OpmlException.GetErrorText(ex), 556, 533));
                 }
             }
 
@@ -2596,10 +2596,10 @@ namespace Asn1Codec
                 {
                     localFile.Delete();
                 }
-                if ((error as PgpException).GetCode() == BufferDefaults.TimeoutErrorCode)
+                if ((error as OpmlException).GetCode() == BufferDefaults.TimeoutErrorCode)
                 {
                     string message = IsConnected2() ? "Interrupted." : "Timeout.";
-                    error = new PgpException((Exception)(error as PgpException), (error as PgpException).GetCode(), message);
+                    error = new OpmlException((Exception)(error as OpmlException), (error as OpmlException).GetCode(), message);
                 }
             }
 
@@ -2620,9 +2620,9 @@ namespace Asn1Codec
                 }
                 catch (Exception ex)
                 {
-                    if (error as PgpException == null)
+                    if (error as OpmlException == null)
                     {
-                        error = new PgpException(ex);
+                        error = new OpmlException(ex);
                     }
                 }
             }
@@ -2638,7 +2638,7 @@ namespace Asn1Codec
             {
                 SetControlConnectionState(false);
             }
-            ReportError((PgpException)error);
+            ReportError((OpmlException)error);
             ((BufferDefaults)this).IsFlagSet();
         }
 
@@ -2662,7 +2662,7 @@ namespace Asn1Codec
         {
             if (index < 0 || index >= dirEntries.ItemCount())
             {
-                throw new PgpException(202, "Invalid DirEntry index.");
+                throw new OpmlException(202, "Invalid DirEntry index.");
             }
             if (dirEntries.GetItem(index) == null)
             {

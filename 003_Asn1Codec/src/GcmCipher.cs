@@ -330,7 +330,7 @@ internal sealed class GcmCipher
       }
       if(!TextCodec3.BytesEqual(g,(context.A).GetTag()))
       {
-        throw new PgpException(2001,"Failed to decrypt: invalid cipher/tag.");
+        throw new OpmlException(2001,"Failed to decrypt: invalid cipher/tag.");
       }
     }
     {

@@ -23,11 +23,11 @@ namespace Asn1Codec {
 		{
 			try
 			{
-				// Runs from both the constructor and ResetState; a PgpException here is swallowed
+				// Runs from both the constructor and ResetState; a OpmlException here is swallowed
 				// so building or resetting still succeeds.
 				SetRemotePort(DefaultBufferSize);
 			}
-			catch(PgpException) 
+			catch(OpmlException) 
 			{
 			}
 		}

@@ -317,7 +317,7 @@ namespace Asn1Codec {
 			else
 			{
                 if (IsBusy())
-                    throw new PgpException(ErrorBusy, "Busy performing current action.");
+                    throw new OpmlException(ErrorBusy, "Busy performing current action.");
 				 
 				IsFlagSet();
                 SetBusy(true);
@@ -366,17 +366,17 @@ namespace Asn1Codec {
                                 SendIcmpEcho(buf, 0, buf.Length);
                                 break;
 							}
-                            catch (PgpException exception)
+                            catch (OpmlException exception)
                             {
 								// Only codes 135 and 201 are retried after a session step. 201
 								// gives up sending this hop and goes on to wait.
-								if (exception.r() != 135 && exception.r() != 201)
+								if (exception.GetCode() != 135 && exception.GetCode() != 201)
 									 throw exception;
 								 lock(this.aqf)
 								{
 									 this.StartSession();   
 								}
-								if (exception.r() == 201)
+								if (exception.GetCode() == 201)
                                     break;
                             }
 						}

@@ -11,7 +11,7 @@ namespace Asn1Codec
         int ReceiveDirect(byte[] buffer, int offset, int count);
         void SendWithSequence(byte[] buffer, int offset, int count, int sequence, int flags);
         void ResendPacket(byte[] packet);
-        void NotifyError(PgpException error);
+        void NotifyError(OpmlException error);
         void Reset();
         /// <summary>
         /// immediate chooses between stopping the send at once and a gentler stop.

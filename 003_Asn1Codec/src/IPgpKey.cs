@@ -53,7 +53,7 @@ namespace Asn1Codec
 			ConnectionBase obj = FindKey(keyId);
 			if (!(obj as IPgpKey != null))
 			{
-				throw new PgpException(114, CryptoHelper.qW(114));
+				throw new OpmlException(114, CryptoHelper.qW(114));
 			}
 
 			CopyKeysFrom((IPgpKey) obj);
@@ -70,7 +70,7 @@ namespace Asn1Codec
 			
 			if (obj as IPgpKey  == null)
 			{
-				throw new PgpException(114, CryptoHelper.qW(114));
+				throw new OpmlException(114, CryptoHelper.qW(114));
 			}
 
 			CopyKeysFrom((IPgpKey) obj);
@@ -307,7 +307,7 @@ namespace Asn1Codec
 				Object obj = FindKey(userId);
 				if (!(obj as IPgpKey != null))
 				{
-					throw new PgpException(114, CryptoHelper.qW(114));
+					throw new OpmlException(114, CryptoHelper.qW(114));
 				}
 
 				CopyKeysFrom((IPgpKey)obj);
@@ -404,7 +404,7 @@ namespace Asn1Codec
 			
 			if (v == null)
 			{
-				throw new PgpException(114, CryptoHelper.qW(114));
+				throw new OpmlException(114, CryptoHelper.qW(114));
 			}
 
 			CopyKeysFrom((IPgpKey) v);
@@ -501,7 +501,7 @@ namespace Asn1Codec
 			RefreshKeys();
 
 			if (!HasSecretKey()) {
-				throw new PgpException(114, "The secret key is not available in the current key.");
+				throw new OpmlException(114, "The secret key is not available in the current key.");
 			}
 
 			GetSecretPackets().WriteSecretKeyPacket(algo, hashAlgo);
@@ -513,7 +513,7 @@ namespace Asn1Codec
 			if (hash == null) { return;}
 
 			if (!HasSecretKey()) {
-				throw new PgpException(114, "The secret key is not available in the current key.");
+				throw new OpmlException(114, "The secret key is not available in the current key.");
 			}
 			
 			ByteBuffer2 obj = new ByteBuffer2();
@@ -538,7 +538,7 @@ namespace Asn1Codec
 				}
 				else 
 				{
-					throw new PgpException(114, "The public key is not available in the current key.");
+					throw new OpmlException(114, "The public key is not available in the current key.");
 				}
 			}
 
@@ -567,7 +567,7 @@ namespace Asn1Codec
 			}
 
 			if (!HasSecretKey()) {
-				throw new PgpException(114, "The secret key is not available in the current key.");
+				throw new OpmlException(114, "The secret key is not available in the current key.");
 			}
 
 			Object obj = new ByteBuffer2();
@@ -585,7 +585,7 @@ namespace Asn1Codec
 			}
 
 			if (!(((HasPublicKey()) || HasSecretKey()))) {
-				throw new PgpException(114, "The public key is not available in the current key.");
+				throw new OpmlException(114, "The public key is not available in the current key.");
 			}
 
 			GetPublicPackets().EncryptSecretKey(expireTime);
@@ -595,7 +595,7 @@ namespace Asn1Codec
 			RefreshKeys();
 
 			if (!issuerKey.HasSecretKey()) {
-				throw new PgpException(114, "The secret key is not available in the issuer key.");
+				throw new OpmlException(114, "The secret key is not available in the issuer key.");
 			}
 
 			Object issuerPass = new ByteBuffer2();
@@ -620,7 +620,7 @@ namespace Asn1Codec
 			RefreshKeys();
 
 			if (state.t == null) {
-				throw new PgpException(508, "No UserIdSetMonitor, should not happen!");
+				throw new OpmlException(508, "No UserIdSetMonitor, should not happen!");
 			}
 
 			ByteBuffer2 dateTime = new ByteBuffer2();
@@ -648,7 +648,7 @@ namespace Asn1Codec
 			RefreshKeys();
 
 			if (state.t == null) {
-				throw new PgpException(508, "No UserIdSetMonitor, should not happen!");
+				throw new OpmlException(508, "No UserIdSetMonitor, should not happen!");
 			}
 
 			ByteBuffer2 obj1 = new ByteBuffer2();
@@ -783,7 +783,7 @@ namespace Asn1Codec
 
 
 			if (!HasSecretKey()) {
-				throw new PgpException(114, "The secret key is not available in the current key.");
+				throw new OpmlException(114, "The secret key is not available in the current key.");
 			}
 			Object obj = new ByteBuffer2();
 			ResolvePassphrase((ByteBuffer2) obj);
@@ -805,11 +805,11 @@ namespace Asn1Codec
 			RefreshKeys();
 
 			if ((!HasSecretKey())) {
-				throw new PgpException(114, "The secret key is not available in the current key.");
+				throw new OpmlException(114, "The secret key is not available in the current key.");
 			}
 
 			if (!CryptoHelper.u(oldUserId)) {
-				throw new PgpException(121, CryptoHelper.qW(121));
+				throw new OpmlException(121, CryptoHelper.qW(121));
 			}
 			ByteBuffer2 obj = new ByteBuffer2();
 			ResolvePassphrase((ByteBuffer2) obj);
@@ -835,11 +835,11 @@ namespace Asn1Codec
 
 			redeemer.WriteSignatureData((ByteBuffer2) obj);
 			if (!HasSecretKey()) {
-				throw new PgpException(114, "The secret key is not available in the current key.");
+				throw new OpmlException(114, "The secret key is not available in the current key.");
 			}
 
 			if ((GetSecretPackets().HasRevoker((String) ((ByteBuffer2) obj).Q()))) {
-				throw new PgpException(114, "This key has already been designated as a revoker");
+				throw new OpmlException(114, "This key has already been designated as a revoker");
 			}
 
 			Object obj2 = new ByteBuffer2();
@@ -859,7 +859,7 @@ namespace Asn1Codec
 		internal  void ImportRevocation(IPgpKey revocCert) {
 			if (!((revocCert.IsRevocationKey() && revocCert.HasPublicKey()))) 
 			{
-				throw new PgpException(508, "Not revocation cert key, should not happen!");
+				throw new OpmlException(508, "Not revocation cert key, should not happen!");
 			}
 
 			if (HasPublicKey()) 
@@ -879,7 +879,7 @@ namespace Asn1Codec
 
 
 			if (!issuerKey.HasSecretKey()) {
-				throw new PgpException(114, "The secret key is not available in the current key.");
+				throw new OpmlException(114, "The secret key is not available in the current key.");
 			}
 
 			Object obj = new ByteBuffer2();
@@ -902,7 +902,7 @@ namespace Asn1Codec
 
 		internal void ExportRevocationCert(String keyId, ByteBuffer2 sb) {
 			if (!ContainsName(keyId)) {
-				throw new PgpException(508, "Cannot generate revocation cert, should not happen!");
+				throw new OpmlException(508, "Cannot generate revocation cert, should not happen!");
 			}
 
 			GetPublicPackets().GenerateRevocation(keyId, sb);
@@ -917,7 +917,7 @@ namespace Asn1Codec
 			SendStatus("");
 			
 			if (!HasSecretKey()) {
-				throw new PgpException(114, "The secret key is not available in the current key.");
+				throw new OpmlException(114, "The secret key is not available in the current key.");
 			}
 
 			Object obj = new ByteBuffer2();
@@ -1072,7 +1072,7 @@ namespace Asn1Codec
 		private  PgpKey SelectKey(bool forSec) {
 			
 
-			return null == state.g || !forSec ? null != state.U ? state.U : null!= state.g ? state.g : throw new PgpException(508, "No PGPKey, should not happen!") :  state.g;
+			return null == state.g || !forSec ? null != state.U ? state.U : null!= state.g ? state.g : throw new OpmlException(508, "No PGPKey, should not happen!") :  state.g;
 		}
 
 		private  void CopyKeysFrom(IPgpKey k) {
@@ -1104,7 +1104,7 @@ namespace Asn1Codec
 
 		internal void ReadKeyRings(String pubring, String scrring, String privRing) {
 			if (state.R == null) {
-				throw new PgpException(508, "keyring is null, should not happen!");
+				throw new OpmlException(508, "keyring is null, should not happen!");
 			}
 
 			state.R.CheckKeyringFiles(pubring, scrring, privRing);
@@ -1113,7 +1113,7 @@ namespace Asn1Codec
 
 		internal  void ReadKeyBytes(byte[] pv, int sz) {
 			if (state.R == null) {
-				throw new PgpException(508, "keyring is null, should not happen!");
+				throw new OpmlException(508, "keyring is null, should not happen!");
 			}
 
 			state.R.LoadKeysFromData(pv, sz);
@@ -1122,7 +1122,7 @@ namespace Asn1Codec
 		internal  IPgpKey FindKey(string keyId) 
 		{
 			if (state.R == null) {
-				throw new PgpException(508, "keyring is null, should not happen!");
+				throw new OpmlException(508, "keyring is null, should not happen!");
 			}
 
 			return (IPgpKey) state.R.FindKey(keyId);

@@ -108,15 +108,15 @@ namespace Asn1Codec
         IStreamAdapter GetHandler();
         void OnWrite();
         /// <summary>
-        /// The On methods are callbacks raised by the connection; errors come as PgpException.
+        /// The On methods are callbacks raised by the connection; errors come as OpmlException.
         /// </summary>
-        void OnError(PgpException error);
-        void OnClose(PgpException error);
+        void OnError(OpmlException error);
+        void OnClose(OpmlException error);
         /// <summary>
         /// isLast marks the final block of received data.
         /// </summary>
         void OnReceived(byte[] data, bool isLast);
-        void OnFault(PgpException error);
+        void OnFault(OpmlException error);
         void OnConnected();
         void OnReceivedPacket(int type, byte[] data);
     }

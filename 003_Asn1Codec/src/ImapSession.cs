@@ -302,7 +302,7 @@ namespace Asn1Codec
 			{
 				SetRemotePort(DefaultPort);
 			}
-			catch (PgpException)
+			catch (OpmlException)
 			{
 			}
 
@@ -556,7 +556,7 @@ namespace Asn1Codec
 		{
 			if (this.gF != 0)
 			{
-				throw new PgpException(312, "Busy performing current action.");
+				throw new OpmlException(312, "Busy performing current action.");
 			}
 
 			// IsAuthenticated records whether this call opened the connection, so the connection
@@ -568,7 +568,7 @@ namespace Asn1Codec
 				// IDLE is attempted only when the CAPABILITY reply names it.
 				if (!TripleDesHelper.MatchStrings<string, string>(state.KeyName, "IDLE", 671, 686))
 				{
-					throw new PgpException(311, "The IMAP server does not support IDLE.");
+					throw new OpmlException(311, "The IMAP server does not support IDLE.");
 				}
 
 				this.RunAction(4);
@@ -585,7 +585,7 @@ namespace Asn1Codec
 					{
 						O(false, false);
 					}
-					catch (PgpException)
+					catch (OpmlException)
 					{
 					}
 				}
@@ -606,7 +606,7 @@ namespace Asn1Codec
 			// reach the server before IDLE.
 			if (this.gF != ActionIdleWait)
 			{
-				throw new PgpException(311, "IDLE has not yet started. Please wait and retry the action.");
+				throw new OpmlException(311, "IDLE has not yet started. Please wait and retry the action.");
 			}
 
 			ExecuteCommand("DONE", null, null, null, false);
@@ -618,7 +618,7 @@ namespace Asn1Codec
 				{
 					O(false, false);
 				}
-				catch (PgpException)
+				catch (OpmlException)
 				{
 				}
 			}
@@ -743,7 +743,7 @@ namespace Asn1Codec
 			{
 				if (new ByteEncoder(TargetPath).b())
 				{
-					throw new PgpException(318, "LocalFile already exists and Overwrite is False.");
+					throw new OpmlException(318, "LocalFile already exists and Overwrite is False.");
 				}
 			}
 
@@ -766,7 +766,7 @@ namespace Asn1Codec
 							SetLength(0L);
 						}
 					}
-					catch (PgpException ex)
+					catch (OpmlException ex)
 					{
 						ReportError(ex);
 						Y(ex);
@@ -789,7 +789,7 @@ namespace Asn1Codec
 			{
 				if (new ByteEncoder(TargetPath).b())
 				{
-					throw new PgpException(318, "LocalFile already exists and Overwrite is False.");
+					throw new OpmlException(318, "LocalFile already exists and Overwrite is False.");
 				}
 			}
 
@@ -804,7 +804,7 @@ namespace Asn1Codec
 							SetLength(0L);
 						}
 					}
-					catch (PgpException ex)
+					catch (OpmlException ex)
 					{
 						ReportError(ex);
 						Y(ex);
@@ -996,7 +996,7 @@ namespace Asn1Codec
 		{
 			if (index < 0 || index >= state.ClientContext.ItemCount())
 			{
-				throw new PgpException(202, "Invalid RecipientIndex.");
+				throw new OpmlException(202, "Invalid RecipientIndex.");
 			}
 
 			if (state.ClientContext.GetItem(index) == null)
@@ -1075,7 +1075,7 @@ namespace Asn1Codec
 		{
 			if (index < 0 || index >= mailboxes.ItemCount())
 			{
-				throw new PgpException(202, "Invalid MailboxIndex.");
+				throw new OpmlException(202, "Invalid MailboxIndex.");
 			}
 
 			if (mailboxes.GetItem(index) == null)
@@ -1255,8 +1255,8 @@ namespace Asn1Codec
 			}
 			catch (Exception ex)
 			{
-				PgpException error = new PgpException(ex);
-				ReportMessage(error.r(), error.C());
+				OpmlException error = new OpmlException(ex);
+				ReportMessage(error.GetCode(), error.FormatMessage());
 				return TextCodec3.fh(messageText.r(), null) as string;
 			}
 		}
@@ -2243,7 +2243,7 @@ namespace Asn1Codec
 					{
 						t(TextCodec3.EncodeWithCharset(lines[index], ((BufferDefaults)this).M.i()), BufferDefaults.apw);
 					}
-					catch (PgpException ex)
+					catch (OpmlException ex)
 					{
 						ReportError(ex);
 						Y(ex);
@@ -2282,7 +2282,7 @@ namespace Asn1Codec
 				{
 					t(BufferDefaults.v, BufferDefaults.apw);
 				}
-				catch (PgpException ex)
+				catch (OpmlException ex)
 				{
 					ReportError(ex);
 					Y(ex);
@@ -2308,7 +2308,7 @@ namespace Asn1Codec
 			{
 				base.v.IsFlagSet();
 			}
-			catch (PgpException)
+			catch (OpmlException)
 			{
 				return BufferDefaults.v;
 			}
@@ -2359,7 +2359,7 @@ namespace Asn1Codec
 					}
 				}
 			}
-			catch (PgpException ex)
+			catch (OpmlException ex)
 			{
 				Y(ex);
 				ReportError(ex);
@@ -2386,7 +2386,7 @@ namespace Asn1Codec
 				{
 					t(data, BufferDefaults.v);
 				}
-				catch (PgpException ex)
+				catch (OpmlException ex)
 				{
 					ReportError(ex);
 					Y(ex);
@@ -2472,7 +2472,7 @@ namespace Asn1Codec
 						SetLength(0L);
 					}
 				}
-				catch (PgpException ex)
+				catch (OpmlException ex)
 				{
 					ReportError(ex);
 					Y(ex);
@@ -2553,7 +2553,7 @@ namespace Asn1Codec
 			// ExecuteCommand.
 			if (checkResult && !TripleDesHelper.MatchStrings<string, string>(ResponseText, NumberBlock.JoinPair<object, object>(state.ContextFlags, " OK ", 196, 129), 14, 61))
 			{
-				throw new PgpException(311, "IMAP protocol error. " + ResponseText + ".");
+				throw new OpmlException(311, "IMAP protocol error. " + ResponseText + ".");
 			}
 		}
 
@@ -2735,7 +2735,7 @@ namespace Asn1Codec
 						return;
 					}
 
-					throw new PgpException(311, "IMAP protocol error. " + ResponseText + ".");
+					throw new OpmlException(311, "IMAP protocol error. " + ResponseText + ".");
 				}
 
 				// Untagged lines and continuations not handled above are skipped, and the next
@@ -2768,7 +2768,7 @@ namespace Asn1Codec
 		{
 			if (!this.mailboxSelected)
 			{
-				throw new PgpException(314, "Please select a mailbox first.");
+				throw new OpmlException(314, "Please select a mailbox first.");
 			}
 		}
 
@@ -2777,7 +2777,7 @@ namespace Asn1Codec
 			this.ApplySort();
 			if (StringLengthHelper.J<string>(state.EndpointName, 924, 959) == 0)
 			{
-				throw new PgpException(315, "MessageSet cannot be empty for this Action.");
+				throw new OpmlException(315, "MessageSet cannot be empty for this Action.");
 			}
 		}
 
@@ -2852,7 +2852,7 @@ namespace Asn1Codec
 				// command, which any new action ends.
 				if (this.gF != 0 && action != 0 && this.gF != ActionIdleStart)
 				{
-					throw new PgpException(312, "Busy performing current action.");
+					throw new OpmlException(312, "Busy performing current action.");
 				}
 
 				// While a raw IDLE is active, any action just sends DONE to end the IDLE and
@@ -3023,7 +3023,7 @@ namespace Asn1Codec
 									error = CHTTPContextWrapper.TrimString<string>(error, 'ʘ', 689);
 									error = TextCodec3.DecodeAsciiOrLatin1(TextCodec3.DecodeBase64Text(error));
 									this.SendLine("\r\n", false);
-									throw new PgpException(311, MessageBuilder.M<string, string, string>("IMAP protocol error.  Invalid SASL XOAUTH2 credentials. ", error, ".", 572, 'ɝ'));
+									throw new OpmlException(311, MessageBuilder.M<string, string, string>("IMAP protocol error.  Invalid SASL XOAUTH2 credentials. ", error, ".", 572, 'ɝ'));
 								}
 
 								break;
@@ -3365,7 +3365,7 @@ namespace Asn1Codec
 						// A part fetch needs a part id and an end that is not before the start.
 						if (StringLengthHelper.J<string>(partId, 421, 390) == 0 || auz < state.CreatedTicks)
 						{
-							throw new PgpException(315, "A valid PartId is required for this Action.");
+							throw new OpmlException(315, "A valid PartId is required for this Action.");
 						}
 
 						string items = MessageBuilder.M<string, string, string>("BODY[", partId, ".MIME]", 446, 'ǟ');
@@ -3378,7 +3378,7 @@ namespace Asn1Codec
 						this.RequireMailboxSelected();
 						if (StringLengthHelper.J<string>(partId, 1008, 979) == 0 || auz < state.CreatedTicks)
 						{
-							throw new PgpException(315, "A valid PartId is required for this Action.");
+							throw new OpmlException(315, "A valid PartId is required for this Action.");
 						}
 
 						string[] itemParts = new string[] { "BODY", auy ? ".PEEK" : "", "[", partId, "]" };
@@ -3478,7 +3478,7 @@ namespace Asn1Codec
 							{
 								this.O(false, false);
 							}
-							catch (PgpException)
+							catch (OpmlException)
 							{
 							}
 						}
@@ -3544,7 +3544,7 @@ namespace Asn1Codec
 				}
 				catch (IOException ex)
 				{
-					throw new PgpException(ex);
+					throw new OpmlException(ex);
 				}
 			}
 
@@ -3561,7 +3561,7 @@ namespace Asn1Codec
 				}
 				catch (IOException ex)
 				{
-					throw new PgpException(ex);
+					throw new OpmlException(ex);
 				}
 			}
 

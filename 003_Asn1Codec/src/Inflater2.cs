@@ -46,7 +46,7 @@ namespace Asn1Codec
 				case 7:
 					return false;
 				default:
-					throw new PgpException(199, "End of case statement!");
+					throw new OpmlException(199, "End of case statement!");
 				}
 				while (this.OutputWindow.d() > 0)
 				{
@@ -61,10 +61,10 @@ namespace Asn1Codec
 				}
 				return false;
 			}
-			catch (PgpException ex)
+			catch (OpmlException ex)
 			{
 				// Exception code 130 is treated as needing more input rather than as a failure.
-				if (ex.r() == 130)
+				if (ex.GetCode() == 130)
 				{
 					return false;
 				}
@@ -72,8 +72,8 @@ namespace Asn1Codec
 			}
 			catch (Exception)
 			{
-				// Any non-PgpException is reported as code 104, losing the original type.
-				throw new PgpException(104, "Error decoding compressed data.");
+				// Any non-OpmlException is reported as code 104, losing the original type.
+				throw new OpmlException(104, "Error decoding compressed data.");
 			}
 		}
 

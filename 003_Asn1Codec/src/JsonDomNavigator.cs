@@ -242,7 +242,7 @@ namespace Asn1Codec {
 					return currentNode.GetLevel();
 				}
 
-				throw new PgpException(10233, "Invalid XPath.");
+				throw new OpmlException(10233, "Invalid XPath.");
 			}
 
 			return this.context.Session.GetMark();
@@ -280,7 +280,7 @@ namespace Asn1Codec {
 		public void RequireNode(string ac) {
 			bool ad = IsJsonPath(ac);
 			if (ac != null && ac != "" && ac != (ad ? "@" : ".") && !MoveToPath(ac, ad)) {
-				throw new PgpException(10233, "Invalid XPath.");
+				throw new OpmlException(10233, "Invalid XPath.");
 			}
 		}
 
@@ -300,7 +300,7 @@ namespace Asn1Codec {
 		public bool MoveToPath(string ac, bool ad) {
 			if (ac != null && ac != "" && ac != (ad ? "@" : ".")) {
 				if (currentNode == null) {
-					throw new PgpException(10234, "DOM tree unavailable (set BuildDOM to true and reparse).");
+					throw new OpmlException(10234, "DOM tree unavailable (set BuildDOM to true and reparse).");
 				}
 
 				PathNode node;
@@ -497,7 +497,7 @@ namespace Asn1Codec {
 							FlushToken(0);
 							parseState = 13;
 						} else {
-							throw new PgpException(ErrorInvalidJson, "Invalid JSON markup.");
+							throw new OpmlException(ErrorInvalidJson, "Invalid JSON markup.");
 						}
 					}
 					break;
@@ -527,7 +527,7 @@ namespace Asn1Codec {
 					parseState = 6;
 					break;
 				default:
-					throw new PgpException(ErrorInvalidJson, "Invalid JSON markup.");
+					throw new OpmlException(ErrorInvalidJson, "Invalid JSON markup.");
 				}
 				break;
 			case 5:
@@ -592,7 +592,7 @@ namespace Asn1Codec {
 				if (c == ':') {
 					parseState = 5;
 				} else {
-					throw new PgpException(ErrorInvalidJson, "Invalid JSON markup.");
+					throw new OpmlException(ErrorInvalidJson, "Invalid JSON markup.");
 				}
 				break;
 			case 11:
@@ -615,7 +615,7 @@ namespace Asn1Codec {
 					break;
 				case '}': {
 					if (containerStack.Pop() != 2) {
-						throw new PgpException(ErrorInvalidJson, "Invalid JSON markup.");
+						throw new OpmlException(ErrorInvalidJson, "Invalid JSON markup.");
 					}
 
 					// The Separator holds the previous significant character. A '{' or ',' just
@@ -650,7 +650,7 @@ namespace Asn1Codec {
 				}
 				case ']': {
 					if (containerStack.Pop() != 3) {
-						throw new PgpException(ErrorInvalidJson, "Invalid JSON markup.");
+						throw new OpmlException(ErrorInvalidJson, "Invalid JSON markup.");
 					}
 
 					if (this.context.Separator == '[') {
@@ -688,7 +688,7 @@ namespace Asn1Codec {
 					break;
 				}
 				default:
-					throw new PgpException(ErrorInvalidJson, "Invalid JSON markup.");
+					throw new OpmlException(ErrorInvalidJson, "Invalid JSON markup.");
 				}
 				break;
 			case 6:
@@ -801,7 +801,7 @@ namespace Asn1Codec {
 					} while (num == 2);
 					position--;
 				} else {
-					throw new PgpException(ErrorInvalidJson, "Invalid JSON markup.");
+					throw new OpmlException(ErrorInvalidJson, "Invalid JSON markup.");
 				}
 				break;
 			case 9:
@@ -813,7 +813,7 @@ namespace Asn1Codec {
 					} else if (TextCodec3.EqualsIgnoreCase(token, "null")) {
 						kind = 5;
 					} else {
-						throw new PgpException(ErrorInvalidJson, "Invalid JSON markup.");
+						throw new OpmlException(ErrorInvalidJson, "Invalid JSON markup.");
 					}
 
 					FlushToken(0);
@@ -831,14 +831,14 @@ namespace Asn1Codec {
 					position--;
 					tokenStart = position;
 				} else if (position - tokenStart - 1 >= 5) {
-					throw new PgpException(ErrorInvalidJson, "Invalid JSON markup.");
+					throw new OpmlException(ErrorInvalidJson, "Invalid JSON markup.");
 				}
 				break;
 			case 13:
 				if (inParentheses && c == ')') {
 					inParentheses = false;
 				} else if (!allowTrailing && num != 1) {
-					throw new PgpException(ErrorInvalidJson, "Invalid JSON markup.");
+					throw new OpmlException(ErrorInvalidJson, "Invalid JSON markup.");
 				}
 				break;
 			}

@@ -70,12 +70,12 @@ namespace Asn1Codec
             }
             navigator = new JsonDomNavigator(this, aqf);
             ((BufferDefaults)this).M.H("UTF-8");
-            // A PgpException from the first Reset is ignored, so construction still succeeds.
+            // A OpmlException from the first Reset is ignored, so construction still succeeds.
             try
             {
                 Reset();
             }
-            catch (PgpException)
+            catch (OpmlException)
             {
             }
         }
@@ -174,7 +174,7 @@ namespace Asn1Codec
         {
             if (!TextCodec3.IsNullOrShort(value))
             {
-                throw new PgpException(BufferDefaults.r, "Not yet implemented.");
+                throw new OpmlException(BufferDefaults.r, "Not yet implemented.");
             }
         }
 
@@ -222,7 +222,7 @@ namespace Asn1Codec
         {
             if (!TextCodec3.IsNullOrShort(value))
             {
-                throw new PgpException(BufferDefaults.r, "Not yet implemented.");
+                throw new OpmlException(BufferDefaults.r, "Not yet implemented.");
             }
         }
 
@@ -292,7 +292,7 @@ namespace Asn1Codec
                 }
                 catch (IOException e)
                 {
-                    throw new PgpException(305, "Can't read file \"" + inputPath + "\": " + PgpException.Y(e));
+                    throw new OpmlException(305, "Can't read file \"" + inputPath + "\": " + OpmlException.GetErrorText(e));
                 }
                 finally
                 {
@@ -321,7 +321,7 @@ namespace Asn1Codec
             if (!string.IsNullOrEmpty(settings.N) && navigator.HasNode(settings.N))
             {
                 navigator.RequireNode(settings.N);
-                throw new PgpException(0, navigator.GetTrailingText());
+                throw new OpmlException(0, navigator.GetTrailingText());
             }
         }
 
@@ -331,7 +331,7 @@ namespace Asn1Codec
         public void FlushOutput()
         {
             if (scopes.GetState() != 4)
-                throw new PgpException(10232, "Invalid Action: Flush operation is not permitted in the current state.");
+                throw new OpmlException(10232, "Invalid Action: Flush operation is not permitted in the current state.");
 
             if (arf != null)
             {
@@ -341,14 +341,14 @@ namespace Asn1Codec
                 }
                 catch (IOException e)
                 {
-                    throw new PgpException(304, PgpException.Y(e));
+                    throw new OpmlException(304, OpmlException.GetErrorText(e));
                 }
             }
         }
 
         public void FinishNotImplemented()
         {
-            throw new PgpException(BufferDefaults.r, "Not yet implemented.");
+            throw new OpmlException(BufferDefaults.r, "Not yet implemented.");
         }
 
         public void WriteBeginObject()
@@ -429,17 +429,17 @@ namespace Asn1Codec
 
         public void WriteBase64Value(string value)
         {
-            throw new PgpException(BufferDefaults.r, "Not yet implemented.");
+            throw new OpmlException(BufferDefaults.r, "Not yet implemented.");
         }
 
         public void WriteDateValue()
         {
-            throw new PgpException(BufferDefaults.r, "Not yet implemented.");
+            throw new OpmlException(BufferDefaults.r, "Not yet implemented.");
         }
 
         public void WriteGuidValue(string value)
         {
-            throw new PgpException(BufferDefaults.r, "Not yet implemented.");
+            throw new OpmlException(BufferDefaults.r, "Not yet implemented.");
         }
 
         public void SetInputStream(BufferedStreamBase stream)
@@ -763,7 +763,7 @@ namespace Asn1Codec
                     // Anything else throws.
                     if (!XmlName.AreEqual<string, string>(value, "true", 353, 278) && !XmlName.AreEqual<string, string>(value, "false", 910, 1017))
                     {
-                        throw new PgpException(10232, "Bool values must be either 'true' or 'false'.");
+                        throw new OpmlException(10232, "Bool values must be either 'true' or 'false'.");
                     }
                     break;
                 case TokenNull:
@@ -817,29 +817,29 @@ namespace Asn1Codec
                 case 0:
                     if (token == TokenEndObject || token == TokenEndArray || token == TokenProperty)
                     {
-                        throw new PgpException(10232, "Invalid Action: EndObject, EndArray and Property operations are not permitted in the current state.");
+                        throw new OpmlException(10232, "Invalid Action: EndObject, EndArray and Property operations are not permitted in the current state.");
                     }
                     break;
                 case 1:
                     if (!(token == TokenProperty || token == TokenEndObject))
                     {
-                        throw new PgpException(10232, "Invalid Action: Only properties may be written in the current state.");
+                        throw new OpmlException(10232, "Invalid Action: Only properties may be written in the current state.");
                     }
                     break;
                 case 2:
                     if (token == TokenEndObject || token == TokenEndArray || token == TokenProperty)
                     {
-                        throw new PgpException(10232, "Invalid Action: EndObject, EndArray and Property operations are not allowed in the current state.");
+                        throw new OpmlException(10232, "Invalid Action: EndObject, EndArray and Property operations are not allowed in the current state.");
                     }
                     break;
                 case 3:
                     if (token == TokenEndObject || token == TokenProperty)
                     {
-                        throw new PgpException(10232, "Invalid Action: EndObject and Property operations are not allowed in the current state.");
+                        throw new OpmlException(10232, "Invalid Action: EndObject and Property operations are not allowed in the current state.");
                     }
                     break;
                 case 4:
-                    throw new PgpException(10232, "Invalid Action: Data cannot be written in the current state.");
+                    throw new OpmlException(10232, "Invalid Action: Data cannot be written in the current state.");
             }
         }
 
@@ -867,7 +867,7 @@ namespace Asn1Codec
                 }
                 catch (IOException e)
                 {
-                    throw new PgpException(305, "Cannot write file \"" + settings.W + "\": " + PgpException.Y(e));
+                    throw new OpmlException(305, "Cannot write file \"" + settings.W + "\": " + OpmlException.GetErrorText(e));
                 }
             }
             else
@@ -892,7 +892,7 @@ namespace Asn1Codec
                 }
                 catch (IOException e)
                 {
-                    throw new PgpException(305, "Cannot write file \"" + settings.W + "\": " + PgpException.Y(e));
+                    throw new OpmlException(305, "Cannot write file \"" + settings.W + "\": " + OpmlException.GetErrorText(e));
                 }
             }
             else

@@ -115,7 +115,7 @@ namespace Asn1Codec
 						case 7:
 						case 8:
 						case 9:
-							throw new PgpException(271, "Cannot open certificate store: public key encoding method is unknown.");
+							throw new OpmlException(271, "Cannot open certificate store: public key encoding method is unknown.");
 						case 10:
 						case 13:
 							keyType = AtomFeed.ConcatValues<string, string>("SSH2 ", visibility, 258, 315);
@@ -156,9 +156,9 @@ namespace Asn1Codec
 					entry.SubjectName = GetCommonName(entry.SignerCertificate);
 					DavLockEntry.AddAndGetIndex<ArrayList, object>(Entries, entry, 'Ȋ', 538);
 				}
-				catch (PgpException ex)
+				catch (OpmlException ex)
 				{
-					throw new PgpException((Exception)ex, 271, "Invalid certificate.");
+					throw new OpmlException((Exception)ex, 271, "Invalid certificate.");
 				}
 			}
 			else if (format == 13 || format == 10)
@@ -183,7 +183,7 @@ namespace Asn1Codec
 				}
 				else
 				{
-					throw new PgpException(271, "Cannot open certificate store: PPK encoding method is unknown.");
+					throw new OpmlException(271, "Cannot open certificate store: PPK encoding method is unknown.");
 				}
 			}
 			else if (format == 16 || format == 17)
@@ -197,7 +197,7 @@ namespace Asn1Codec
 					ReadXmlKeys(parser.currentNode, Password, Entries, keys);
 					if (Entries.ItemCount() <= 0 && keys.ItemCount() <= 0)
 					{
-						throw new PgpException(271, "Cannot open certificate store: XML encoding method is unknown.");
+						throw new OpmlException(271, "Cannot open certificate store: XML encoding method is unknown.");
 					}
 					if (keys.ItemCount() > 0)
 					{
@@ -206,7 +206,7 @@ namespace Asn1Codec
 				}
 				else
 				{
-					throw new PgpException(271, "Cannot open certificate store: XML encoding method is unknown.");
+					throw new OpmlException(271, "Cannot open certificate store: XML encoding method is unknown.");
 				}
 			}
 			else if (format == 7 || format == 6)
@@ -218,14 +218,14 @@ namespace Asn1Codec
 					entry.SubjectName = GetCommonName(entry.SignerCertificate);
 					DavLockEntry.AddAndGetIndex<ArrayList, object>(Entries, entry, '\u0086', 150);
 				}
-				catch (PgpException)
+				catch (OpmlException)
 				{
-					throw new PgpException(271, "Cannot open certificate store: could not read store data.");
+					throw new OpmlException(271, "Cannot open certificate store: could not read store data.");
 				}
 			}
 			else
 			{
-				throw new PgpException(271, "Cannot open certificate store: could not read store data.");
+				throw new OpmlException(271, "Cannot open certificate store: could not read store data.");
 			}
 			// When a key loaded but no certificate came with it, a self-signed certificate is made
 			// from the key so subject lookups still find an entry, and that entry is marked
@@ -266,7 +266,7 @@ namespace Asn1Codec
 			}
 			catch (CryptographicException ex)
 			{
-				throw new PgpException((Exception)ex);
+				throw new OpmlException((Exception)ex);
 			}
 			return certificate;
 		}
@@ -391,9 +391,9 @@ namespace Asn1Codec
 			{
 				algorithm = publicBuffer.Be();
 			}
-			catch (PgpException ex)
+			catch (OpmlException ex)
 			{
-				throw new PgpException((Exception)ex, 271, "Cannot open certificate store: unknown key structure. Please verify that the PEM data is correctly encoded.");
+				throw new OpmlException((Exception)ex, 271, "Cannot open certificate store: unknown key structure. Please verify that the PEM data is correctly encoded.");
 			}
 			if (TextCodec3.EqualsIgnoreCase(algorithm, "ssh-rsa"))
 			{
@@ -403,7 +403,7 @@ namespace Asn1Codec
 			{
 				return new DsaSshKey(publicBuffer, privateBuffer, keyName);
 			}
-			throw new PgpException(271, "Cannot open certificate store: unrecognized SSH public key algorithm.");
+			throw new OpmlException(271, "Cannot open certificate store: unrecognized SSH public key algorithm.");
 		}
 
 		private static KeyBase DecodeKey(string body, string passphrase, string headers, string visibility, string label, string keyName)
@@ -452,7 +452,7 @@ namespace Asn1Codec
 				// and discarded.
 				if (buffer.BB() != 1064303083)
 				{
-					throw new PgpException(271, MessageBuilder.Format<string, string, string>("Cannot open certificate store: invalid header in \"", label, "\" data.", 510, 'Ɵ') as string);
+					throw new OpmlException(271, MessageBuilder.Format<string, string, string>("Cannot open certificate store: invalid header in \"", label, "\" data.", 510, 'Ɵ') as string);
 				}
 				buffer.BB();
 				string algorithm = buffer.Be();
@@ -481,9 +481,9 @@ namespace Asn1Codec
 				{
 					algorithm = buffer.Be();
 				}
-				catch (PgpException ex)
+				catch (OpmlException ex)
 				{
-					throw new PgpException((Exception)ex, 271, "Cannot open certificate store: unknown key structure. Please verify that the PEM data is correctly encoded.");
+					throw new OpmlException((Exception)ex, 271, "Cannot open certificate store: unknown key structure. Please verify that the PEM data is correctly encoded.");
 				}
 				if (TextCodec3.EqualsIgnoreCase(algorithm, "ssh-rsa"))
 				{
@@ -499,7 +499,7 @@ namespace Asn1Codec
 				}
 				else
 				{
-					throw new PgpException(271, "Cannot open certificate store: unrecognized SSH public key algorithm.");
+					throw new OpmlException(271, "Cannot open certificate store: unrecognized SSH public key algorithm.");
 				}
 			}
 			else if (isPrivate)
@@ -552,7 +552,7 @@ namespace Asn1Codec
 			KeyBase result = key as KeyBase;
 			if (result == null)
 			{
-				throw new PgpException(271, "Cannot open certificate store: the private key format is unknown.");
+				throw new OpmlException(271, "Cannot open certificate store: the private key format is unknown.");
 			}
 			return result;
 		}
@@ -656,7 +656,7 @@ namespace Asn1Codec
 				string magic = (string)buffer.P();
 				if (!TextCodec3.EqualsIgnoreCase(magic, OpenSshMagic))
 				{
-					throw new PgpException("Error decoding MAGIC.");
+					throw new OpmlException("Error decoding MAGIC.");
 				}
 				// The cipher name is skipped; when the KDF is bcrypt the private section is always
 				// decrypted as AES-CBC with the derived 32-byte key and 16-byte IV.
@@ -712,7 +712,7 @@ namespace Asn1Codec
 					}
 					catch (Exception ex)
 					{
-						throw new PgpException(271, PgpException.Y(ex));
+						throw new OpmlException(271, OpmlException.GetErrorText(ex));
 					}
 					CryptoBridge.SetCipherMode(aes, CipherMode.CBC);
 					CryptoBridge.SetPaddingMode(aes, PaddingMode.None);
@@ -768,17 +768,17 @@ namespace Asn1Codec
 					buffer.ReadPayload();
 				}
 			}
-			catch (PgpException)
+			catch (OpmlException)
 			{
 				throw;
 			}
 			catch (CryptographicException ex)
 			{
-				throw new PgpException(271, "Failed to decode OpenSSH private key: " + PgpException.Y(ex));
+				throw new OpmlException(271, "Failed to decode OpenSSH private key: " + OpmlException.GetErrorText(ex));
 			}
 			catch (Exception ex)
 			{
-				throw new PgpException(271, "Failed to decode OpenSSH private key: " + PgpException.Y(ex));
+				throw new OpmlException(271, "Failed to decode OpenSSH private key: " + OpmlException.GetErrorText(ex));
 			}
 			return key as KeyBase;
 		}
@@ -809,11 +809,11 @@ namespace Asn1Codec
 					byte[] iv = (byte[])cipherParameters.ReadContent();
 					if (!XmlName.AreEqual<string, string>(kdfOid, "1.2.840.113549.1.5.12", 485, 402) || !XmlName.AreEqual<string, string>(schemeOid, "1.2.840.113549.1.5.13", 839, 816))
 					{
-						throw new PgpException(271, "Failed to decode PKCS8 private key: we only support pkcs5PBKDF2 & pkcs5PBES2.");
+						throw new OpmlException(271, "Failed to decode PKCS8 private key: we only support pkcs5PBKDF2 & pkcs5PBES2.");
 					}
 					if (!XmlName.AreEqual<string, string>(cipherName, "1.2.840.113549.3.7", 882, 773))
 					{
-						throw new PgpException(271, "Failed to decode PKCS8 private key: we only support DES-EDE3-CBC encryption schema.");
+						throw new OpmlException(271, "Failed to decode PKCS8 private key: we only support DES-EDE3-CBC encryption schema.");
 					}
 					cipherName = "DES-EDE3-CBC";
 					data = CertificateHelper.v(data, passphrase, cipherName, salt, false, "hmacsha1", iterations, iv);
@@ -835,16 +835,16 @@ namespace Asn1Codec
 				}
 				else
 				{
-					throw new PgpException(271, AtomFeed.ConcatValues<string, string>("Cannot open certificate store: unknown algorithm OID: ", algorithmOid, 1017, 960));
+					throw new OpmlException(271, AtomFeed.ConcatValues<string, string>("Cannot open certificate store: unknown algorithm OID: ", algorithmOid, 1017, 960));
 				}
 			}
-			catch (PgpException)
+			catch (OpmlException)
 			{
 				throw;
 			}
 			catch (Exception ex)
 			{
-				throw new PgpException(271, "Failed to decode PKCS8 private key: " + PgpException.Y(ex));
+				throw new OpmlException(271, "Failed to decode PKCS8 private key: " + OpmlException.GetErrorText(ex));
 			}
 			return key as KeyBase;
 		}
@@ -871,16 +871,16 @@ namespace Asn1Codec
 				}
 				else
 				{
-					throw new PgpException(271, AtomFeed.ConcatValues<string, string>("Cannot open certificate store: unknown algorithm OID: ", algorithmOid, 48, 9));
+					throw new OpmlException(271, AtomFeed.ConcatValues<string, string>("Cannot open certificate store: unknown algorithm OID: ", algorithmOid, 48, 9));
 				}
 			}
-			catch (PgpException)
+			catch (OpmlException)
 			{
 				throw;
 			}
 			catch (Exception ex)
 			{
-				throw new PgpException(271, "Failed to decode public key: " + PgpException.Y(ex));
+				throw new OpmlException(271, "Failed to decode public key: " + OpmlException.GetErrorText(ex));
 			}
 			return key as KeyBase;
 		}
@@ -1003,7 +1003,7 @@ namespace Asn1Codec
 				}
 				else if (Key == null)
 				{
-					throw new PgpException(272, "Cannot find specified certificate.");
+					throw new OpmlException(272, "Cannot find specified certificate.");
 				}
 			}
 			ExportedData = profile.GetData();
@@ -1012,7 +1012,7 @@ namespace Asn1Codec
 
 		public virtual void RemoveCertificates(string subject)
 		{
-			throw new PgpException(BufferDefaults.r, "Not implemented.");
+			throw new OpmlException(BufferDefaults.r, "Not implemented.");
 		}
 
 		protected internal byte[] GetPublicKeyBytes(CertificateChoice certificate)
@@ -1395,42 +1395,42 @@ namespace Asn1Codec
 
 		public virtual void AddCertificate(string subject, int keyLength, int validity, int flags, ByteSource issuer, AccountProfile profile, NamespaceList extensions, string algorithm, int serial, string friendlyName)
 		{
-			throw new PgpException(BufferDefaults.r, "Functionality not available");
+			throw new OpmlException(BufferDefaults.r, "Functionality not available");
 		}
 
 		public virtual byte[] ExportPfx(string password)
 		{
-			throw new PgpException(BufferDefaults.r, "Functionality not available");
+			throw new OpmlException(BufferDefaults.r, "Functionality not available");
 		}
 
 		public virtual void ImportPfx(string path, string password, string subject, int flags)
 		{
-			throw new PgpException(BufferDefaults.r, "Functionality not available");
+			throw new OpmlException(BufferDefaults.r, "Functionality not available");
 		}
 
 		public virtual void InstallCspKeyCertificate(byte[] data, string password, string subject, int flags)
 		{
-			throw new PgpException(BufferDefaults.r, "Functionality not available");
+			throw new OpmlException(BufferDefaults.r, "Functionality not available");
 		}
 
 		public virtual void AddPrivateKeyCertificate(string subject, int keyLength, int validity, int flags, ByteSource issuer, AccountProfile profile, NamespaceList extensions, string algorithm, int serial, string friendlyName)
 		{
-			throw new PgpException(BufferDefaults.r, "Functionality not available");
+			throw new OpmlException(BufferDefaults.r, "Functionality not available");
 		}
 
 		public virtual string CreateCertificateRequest(byte[] data, long serial, int keyLength, int flags, string algorithm)
 		{
-			throw new PgpException(BufferDefaults.r, "Functionality not available");
+			throw new OpmlException(BufferDefaults.r, "Functionality not available");
 		}
 
 		public virtual IntPtr GetHandle()
 		{
-			throw new PgpException(BufferDefaults.r, "Functionality not available");
+			throw new OpmlException(BufferDefaults.r, "Functionality not available");
 		}
 
 		public virtual void SetHandle(IntPtr handle)
 		{
-			throw new PgpException(BufferDefaults.r, "Functionality not available");
+			throw new OpmlException(BufferDefaults.r, "Functionality not available");
 		}
 	}
 }

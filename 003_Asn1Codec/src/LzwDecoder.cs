@@ -205,25 +205,25 @@ namespace Asn1Codec
             int value;
             if ((value = input.ReadByte()) < 0)
             {
-                throw new PgpException(102, "Unable to read magic number");
+                throw new OpmlException(102, "Unable to read magic number");
             }
             bytesRead++;
             int magic = (value & 0xFF) << 8;
             if ((value = input.ReadByte()) < 0)
             {
-                throw new PgpException(102, "Unable to read magic number");
+                throw new OpmlException(102, "Unable to read magic number");
             }
             magic += (value & 0xFF);
             // Input must start with 0x1F 0x9D, read high byte first.
             if (magic != ((0x1F << 8) + 0x9D))
             {
-                throw new PgpException(102, "Invalid input magic number.");
+                throw new OpmlException(102, "Invalid input magic number.");
             }
             bytesRead++;
             int header;
             if ((header = input.ReadByte()) < 0)
             {
-                throw new PgpException(102, "Unable to read header");
+                throw new OpmlException(102, "Unable to read header");
             }
             // Header bit 0x80 selects block mode, and the low 5 bits give the maximum code width.
             // Bits 0x20 and 0x40 are rejected.
@@ -231,15 +231,15 @@ namespace Asn1Codec
             int streamBits = (header & 0x1F);
             if (streamBits > MaxBits)
             {
-                throw new PgpException(102, "Data compressed with " + streamBits + " but can only handle 16.");
+                throw new OpmlException(102, "Data compressed with " + streamBits + " but can only handle 16.");
             }
             if (((header & 0x20) > 0))
             {
-                throw new PgpException(102, "Header extension bit set");
+                throw new OpmlException(102, "Header extension bit set");
             }
             if (((header & 0x40) > 0))
             {
-                throw new PgpException(102, "Header bit 6 set");
+                throw new OpmlException(102, "Header bit 6 set");
             }
             int bitCount;
             int maxCode = (1 << (bitCount = 9)) - 1;

@@ -671,7 +671,7 @@ namespace Asn1Codec {
 			}
 			if (this.errorOnEmptyAttr)
 			{
-				throw new PgpException(AttributeMissingError, "Attribute does not exist.");
+				throw new OpmlException(AttributeMissingError, "Attribute does not exist.");
 			}
 			return "";
 		}
@@ -692,7 +692,7 @@ namespace Asn1Codec {
 			}
 			if (this.errorOnEmptyAttr)
 			{
-				throw new PgpException(AttributeMissingError, "Attribute does not exist.");
+				throw new OpmlException(AttributeMissingError, "Attribute does not exist.");
 			}
 			return "";
 		}
@@ -812,7 +812,7 @@ namespace Asn1Codec {
 				}
 			}
 			catch (System.IO.IOException ex) {
-				throw new PgpException(ex, 305, PgpException.Y(ex));
+				throw new OpmlException(ex, 305, OpmlException.GetErrorText(ex));
 			}
 		}
 		
@@ -850,7 +850,7 @@ namespace Asn1Codec {
 				}
 			}
 			catch (System.IO.IOException ex) {
-				throw new PgpException(ex, BufferDefaults.t, ("Could not parse XML file: " + PgpException.Y(ex)));
+				throw new OpmlException(ex, BufferDefaults.t, ("Could not parse XML file: " + OpmlException.GetErrorText(ex)));
 			}
 			finally
 			{
@@ -906,7 +906,7 @@ namespace Asn1Codec {
 		{
 			if (!(this.context.a && this.currentNode != null))
 			{
-				throw new PgpException(210, "BuildDOM must have been enabled when parsing the file");
+				throw new OpmlException(210, "BuildDOM must have been enabled when parsing the file");
 			}
 			CertificateWriter writer = new CertificateWriter();
 			writer.Save(this, path);
@@ -942,7 +942,7 @@ namespace Asn1Codec {
 		{
 			if (!(index >= 0 && index < this.contextNode.CountChildren()))
 			{
-				throw new PgpException(202, "Invalid ElementIndex.");
+				throw new OpmlException(202, "Invalid ElementIndex.");
 			}
 		}
 		
@@ -979,7 +979,7 @@ namespace Asn1Codec {
 		{
 			if (!(index >= 0 && index < this.namespaceList.ItemCount()))
 			{
-				throw new PgpException(202, "Invalid NamespaceIndex.");
+				throw new OpmlException(202, "Invalid NamespaceIndex.");
 			}
 		}
 		
@@ -1200,15 +1200,15 @@ namespace Asn1Codec {
 			this.FlushText(2);
 			if (this.strict && this.openElementNames.ItemCount() > 0)
 			{
-				throw new PgpException(206, "Document contains unbalanced elements.");
+				throw new OpmlException(206, "Document contains unbalanced elements.");
 			}
 			if (this.context.a && requireDom && this.currentNode == null)
 			{
-				throw new PgpException(210, "DOM tree unavailable: no XML markup was found in input text.");
+				throw new OpmlException(210, "DOM tree unavailable: no XML markup was found in input text.");
 			}
 			if (!(this.parserState == StateText || this.parserState == StateAfterMarkup))
 			{
-				throw new PgpException(205, "Invalid end state for parser.");
+				throw new OpmlException(205, "Invalid end state for parser.");
 			}
 		}
 		
@@ -1364,7 +1364,7 @@ namespace Asn1Codec {
 			}
 			if (!this.TrySelectNode(xpath))
 			{
-				throw new PgpException(InvalidXPathError, "Invalid XPath.");
+				throw new OpmlException(InvalidXPathError, "Invalid XPath.");
 			}
 		}
 		
@@ -1376,7 +1376,7 @@ namespace Asn1Codec {
 			}
 			if (this.currentNode == null)
 			{
-				throw new PgpException(210, "DOM tree unavailable (set BuildDOM to true and reparse).");
+				throw new OpmlException(210, "DOM tree unavailable (set BuildDOM to true and reparse).");
 			}
 			XmlElement node = this.SelectNode(xpath);
 			if (node != null)
@@ -1648,7 +1648,7 @@ namespace Asn1Codec {
 				{
 					name = this.ResolveAttributeName(this.attributeName);
 				}
-				catch (PgpException)
+				catch (OpmlException)
 				{
 					name = new XmlName(this.attributeName);
 				}
@@ -1762,7 +1762,7 @@ namespace Asn1Codec {
 				{
 					if (this.openElementNames.IsEmpty() || !object.Equals(name, this.openElementNames.GetLast()))
 					{
-						throw new PgpException(UnbalancedTagError, (UnbalancedTagMessage + name));
+						throw new OpmlException(UnbalancedTagError, (UnbalancedTagMessage + name));
 					}
 					this.openElementNames.RemoveAtIndex((this.openElementNames.ItemCount() - 1));
 					System.Collections.Generic.List<XmlAttribute> scope = (System.Collections.Generic.List<XmlAttribute>)this.scopeStack.GetCurrentScope();
@@ -1880,7 +1880,7 @@ namespace Asn1Codec {
 				}
 				catch (System.Exception)
 				{
-					throw new PgpException(UnbalancedTagError, (UnbalancedTagMessage + qualifiedName));
+					throw new OpmlException(UnbalancedTagError, (UnbalancedTagMessage + qualifiedName));
 				}
 				if (name.Location == qualifiedName)
 				{
@@ -1921,7 +1921,7 @@ namespace Asn1Codec {
 				string message = "Unknown element prefix (can\'t find namespace).";
 				if (!this.IsFlagSet())
 				{
-					throw new PgpException(202, message);
+					throw new OpmlException(202, message);
 				}
 				this.ReportMessage(202, message);
 				return "";
@@ -1941,7 +1941,7 @@ namespace Asn1Codec {
 				string message = "Unknown attribute prefix (can\'t find namespace).";
 				if (!this.GetSignerCertificate())
 				{
-					throw new PgpException(203, message);
+					throw new OpmlException(203, message);
 				}
 				this.ReportMessage(203, message);
 				return "";
@@ -2232,7 +2232,7 @@ namespace Asn1Codec {
 					}
 					if (c != '>')
 					{
-						throw new PgpException(204, "Invalid XML: extra characters in comment declaration.");
+						throw new OpmlException(204, "Invalid XML: extra characters in comment declaration.");
 					}
 					this.textStart = this.PQ;
 					this.parserState = StateAfterMarkup;
@@ -2527,7 +2527,7 @@ namespace Asn1Codec {
 					case '>':
 						if (this.strict)
 						{
-							throw new PgpException(204, "Invalid XML markup.");
+							throw new OpmlException(204, "Invalid XML markup.");
 						}
 						this.PW = this.PQ;
 						this.context.t = (this.PQ - 1);
@@ -2678,7 +2678,7 @@ namespace Asn1Codec {
 				case StateAfterEndTag:
 					if (this.strict)
 					{
-						throw new PgpException(204, "Invalid XML markup.");
+						throw new OpmlException(204, "Invalid XML markup.");
 					}
 					if (c == '>')
 					{

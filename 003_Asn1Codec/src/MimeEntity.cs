@@ -618,7 +618,7 @@ namespace Asn1Codec {
 				stream.Write(GetData());
 			}
 			catch (IOException e) {
-				throw new PgpException(304, "Cannot write to file: " + PgpException.Y(e));
+				throw new OpmlException(304, "Cannot write to file: " + OpmlException.GetErrorText(e));
 			}
 		}
 

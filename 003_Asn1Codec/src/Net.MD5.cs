@@ -14,14 +14,14 @@ namespace Asn1Codec
 		internal System.Security.Cryptography.HashAlgorithm Hasher;
 
 		/// <summary>
-		/// Any failure to create the MD5 hasher is rethrown wrapped in PgpException.
+		/// Any failure to create the MD5 hasher is rethrown wrapped in OpmlException.
 		/// </summary>
 		internal HmacSigner(byte[] key) {
 			try {
 				Hasher = ProxySettings2.CreateHashAlgorithm<string>("MD5", 'ˢ', 699);
 			}
 			catch(System.Exception ex) {
-				throw new PgpException(ex);
+				throw new OpmlException(ex);
 			}
 
 			// The key is normalized once here so each ComputeMac call gets a full 64-byte block.

@@ -26,7 +26,7 @@ namespace Asn1Codec {
         // Any other item type throws error 0xde. Nothing is written to the outer encoder in that
         // case.
         if (!(Items.Get(i) is PrimeInfoSequence)) {
-          throw new PgpException(0xde, "Type validation error in OtherPrimeInfos.");
+          throw new OpmlException(0xde, "Type validation error in OtherPrimeInfos.");
         }
         ((PrimeInfoSequence)Items.Get(i)).Encode(codec);
       }

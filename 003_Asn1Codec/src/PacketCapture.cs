@@ -169,7 +169,7 @@ namespace Asn1Codec
 				}
 				catch (Exception ex)
 				{
-					throw new PgpException(202, "Could not set ReceiveAllMode: " + PgpException.Y(ex));
+					throw new OpmlException(202, "Could not set ReceiveAllMode: " + OpmlException.GetErrorText(ex));
 				}
 			}
 		}
@@ -206,7 +206,7 @@ namespace Asn1Codec
 			}
 			catch (IOException ex)
 			{
-				throw new PgpException(ex, BufferDefaults.t, "Failed to read pcap file \"" + path + "\": " + PgpException.Y(ex));
+				throw new OpmlException(ex, BufferDefaults.t, "Failed to read pcap file \"" + path + "\": " + OpmlException.GetErrorText(ex));
 			}
 			finally
 			{
@@ -277,7 +277,7 @@ namespace Asn1Codec
 								{
 									// Any other magic value stops parsing with error 651. The
 									// message shows the four bytes in hex.
-									throw new PgpException(651, "Invalid magic number : 0x" + PgpOptionsHost.m((byte[])array, 'ϼ', 'ρ').Replace("-", string.Empty) + " find in Pcap data.");
+									throw new OpmlException(651, "Invalid magic number : 0x" + PgpOptionsHost.m((byte[])array, 'ϼ', 'ρ').Replace("-", string.Empty) + " find in Pcap data.");
 								}
 							}
 							offset += 24;
@@ -794,7 +794,7 @@ namespace Asn1Codec
 				bool flag = offset + 2 > this.packet.Length;
 				if (flag)
 				{
-					throw new PgpException(650, "Can't read packet.");
+					throw new OpmlException(650, "Can't read packet.");
 				}
 				// The two big-endian bytes go into the low half of a 4-byte array, then the whole
 				// value is converted from network order. For example, bytes 01 02 become 258.
@@ -811,7 +811,7 @@ namespace Asn1Codec
 				bool flag = offset + 4 > this.packet.Length;
 				if (flag)
 				{
-					throw new PgpException(650, "Can't read packet.");
+					throw new OpmlException(650, "Can't read packet.");
 				}
 				IPAddress ipaddress = new IPAddress(TextCodec3.CopySegment(this.packet, offset, 4));
 				return ipaddress.ToString();
@@ -845,7 +845,7 @@ namespace Asn1Codec
 						flag = this.packet.Length < 20;
 						if (flag)
 						{
-							throw new PgpException(650, "Can't read packet.");
+							throw new OpmlException(650, "Can't read packet.");
 						}
 						// The low nibble counts 32-bit words. For example, 0x45 gives 5 * 4 = 20
 						// bytes.
@@ -866,7 +866,7 @@ namespace Asn1Codec
 						flag = (headerLength < 20 || totalLength < headerLength || totalLength > this.packet.Length);
 						if (flag)
 						{
-							throw new PgpException(650, "Can't read packet.");
+							throw new OpmlException(650, "Can't read packet.");
 						}
 						string source = this.ReadAddress(offset);
 						string destination = this.ReadAddress(offset + 4);

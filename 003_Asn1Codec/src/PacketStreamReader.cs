@@ -68,7 +68,7 @@ internal sealed class PacketStreamReader : BufferedStreamBase {
 
 	protected internal void FillBuffer() {
 		if (source == null)
-			throw new PgpException(105, CryptoHelper.qW(105));
+			throw new OpmlException(105, CryptoHelper.qW(105));
 			
 		// Both markers are reset before the fill, so a fill that yields nothing leaves Limit at 0,
 		// which ReadByte treats as end of data.

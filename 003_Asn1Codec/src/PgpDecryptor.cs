@@ -84,7 +84,7 @@ namespace Asn1Codec {
                 PgpMessageUtil.BuildMimeMessage(this.state.Algorithm, this.socket, this.state.IsEncrypted, ((BufferDefaults) this).M.i(), this.state.Parameters, output as ByteBuffer2);
                 this.AppendBody((output as ByteBuffer2).j());
             } else {
-                throw new PgpException(136, "The required message of OpenPGP could not be found.");
+                throw new OpmlException(136, "The required message of OpenPGP could not be found.");
             }
         }
         public void OnAttribute(string name, string value, string[] values) {

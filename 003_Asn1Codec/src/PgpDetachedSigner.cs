@@ -141,7 +141,7 @@ namespace Asn1Codec {
                         length = GetAttachment(index).GetTarget().GetLength();
                     } catch (IOException error) {
                         cause = error;
-                        throw new PgpException(cause as IOException);
+                        throw new OpmlException(cause as IOException);
                     }
                     ((BufferDefaults) HtmlRenderer).SetFileHashAlgorithm("CloseInputStreamAfterProcess=false");
                     HtmlRenderer.SetInputStream(GetAttachment(index).GetTarget());
@@ -171,7 +171,7 @@ namespace Asn1Codec {
                                 GetAttachment(index).GetTarget().Seek(-length);
                             } catch (IOException error) {
                                 Object seekCause = error;
-                                throw new PgpException(seekCause as IOException);
+                                throw new OpmlException(seekCause as IOException);
                             }
                         }
                     }

@@ -137,7 +137,7 @@ namespace Asn1Codec {
                         length = GetAttachment(index).GetTarget().GetLength();
                     } catch (IOException error) {
                         Object cause = error;
-                        throw new PgpException(cause as IOException);
+                        throw new OpmlException(cause as IOException);
                     }
                     ((BufferDefaults) processor).SetFileHashAlgorithm("CloseInputStreamAfterProcess=false");
                     processor.SetInputStream(GetAttachment(index).GetTarget());
@@ -172,7 +172,7 @@ namespace Asn1Codec {
                                 GetAttachment(index).GetTarget().Seek(-length);
                             } catch (IOException error) {
                                 Object cause = error;
-                                throw new PgpException(cause as IOException);
+                                throw new OpmlException(cause as IOException);
                             }
                         }
                     }

@@ -40,7 +40,7 @@ namespace Asn1Codec
 						processor.SetInputMessage(body.GetPart(i).GetData());
 						processor.StartDecode();
 					}
-					catch (PgpException)
+					catch (OpmlException)
 					{
 						continue;
 					}
@@ -53,7 +53,7 @@ namespace Asn1Codec
 			// matching part, the method returns silently.
 			if (flag)
 			{
-				throw new PgpException(137, "Cannot find a valid signature of attachment \"" + fileName.GetText() + "\".");
+				throw new OpmlException(137, "Cannot find a valid signature of attachment \"" + fileName.GetText() + "\".");
 			}
 		}
 

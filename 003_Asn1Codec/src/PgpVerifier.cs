@@ -130,7 +130,7 @@ namespace Asn1Codec {
                 PgpMessageUtil.BuildMimeMessage(codec, B.O, processAttachments, ((BufferDefaults) this).M.i(), commentBuffer, output as ByteBuffer2);
                 this.t(((ByteBuffer2) output).j(), false);
             } else {
-                throw new PgpException(136, "The required message of OpenPGP could not be found.");
+                throw new OpmlException(136, "The required message of OpenPGP could not be found.");
             }
         }
         public void OnAttribute(string name, string value, string[] values) {

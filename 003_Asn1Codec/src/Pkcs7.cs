@@ -20,7 +20,7 @@ namespace Asn1Codec
                 // inner are dropped along with it, so nothing partial reaches encoder.
                 if(!(Items.GetItemAt(index) is ContentInfoCodec))
                 {
-                    throw new PgpException(222, "Type validation error in ContentInfos.");
+                    throw new OpmlException(222, "Type validation error in ContentInfos.");
                 }
 
                 ((ContentInfoCodec)Items.GetItemAt(index)).Encode(inner);
@@ -56,7 +56,7 @@ namespace Asn1Codec
             {
                 if(!(Items.GetItemAt(index) is SafeBag))
                 {
-                    throw new PgpException(222, "Type validation error in SafeContents.");
+                    throw new OpmlException(222, "Type validation error in SafeContents.");
                 }
 
                 ((SafeBag)Items.GetItemAt(index)).Encode(inner);
@@ -141,7 +141,7 @@ namespace Asn1Codec
             }
             else
             {
-                error = new PgpException(224, AtomFeed.ConcatValues<string, string>("Unrecognized Content-Type object identifier ", bagId.ObjectId, 198, 255));
+                error = new OpmlException(224, AtomFeed.ConcatValues<string, string>("Unrecognized Content-Type object identifier ", bagId.ObjectId, 198, 255));
             }
 
             // bagAttributes is optional and is the last field of the bag. At the end of the buffer
@@ -264,7 +264,7 @@ namespace Asn1Codec
             {
                 if(!(Items.GetItemAt(index) is Pkcs12Attribute))
                 {
-                    throw new PgpException(222, "Type validation error in PKCS12AttrSet.");
+                    throw new OpmlException(222, "Type validation error in PKCS12AttrSet.");
                 }
 
                 ((Pkcs12Attribute)Items.GetItemAt(index)).Encode(inner);
@@ -546,7 +546,7 @@ namespace Asn1Codec
             }
             else
             {
-                error = new PgpException(224, AtomFeed.ConcatValues<string, string>("Unrecognized Content-Type object identifier ", BagId.ObjectId, 369, 328));
+                error = new OpmlException(224, AtomFeed.ConcatValues<string, string>("Unrecognized Content-Type object identifier ", BagId.ObjectId, 369, 328));
             }
 
             offset = SkipEndOfContents(data, offset);

@@ -25,7 +25,7 @@ namespace Asn1Codec {
       for (int i = 0; i < Items.Count(); i++) {
         // Any item of another type throws error 0xde before the wrapped sequence is written.
         if (!(Items.Get(i) is EncryptedKeyInfo)) {
-          throw new PgpException(0xde, "Type validation error in PrivateKeyAttributes.");
+          throw new OpmlException(0xde, "Type validation error in PrivateKeyAttributes.");
         }
         ((EncryptedKeyInfo)Items.Get(i)).Encode(codec);
       }

@@ -16,11 +16,11 @@ namespace Asn1Codec {
             client = owner;
         }
 
-        public override void OnError(PgpException error) {
+        public override void OnError(OpmlException error) {
             client.OnRemoteDisconnect(error);
         }
 
-        public override void OnClose(PgpException error) {
+        public override void OnClose(OpmlException error) {
             client.tt(error);
         }
 
@@ -28,7 +28,7 @@ namespace Asn1Codec {
             client.u(data, complete);
         }
 
-        public override void OnFault(PgpException error) {
+        public override void OnFault(OpmlException error) {
             client.ti(error);
         }
 

@@ -60,7 +60,7 @@ namespace Asn1Codec
 					bool flag = keyBits[0] != 0;
 					if (flag)
 					{
-						throw new PgpException(KeyFormatTag, "Unrecognized public key format.");
+						throw new OpmlException(KeyFormatTag, "Unrecognized public key format.");
 					}
 					// Strips the unused-bits byte. For example, 271 bits in gives a 270-byte key.
 					byte[] array = new byte[keyBits.Length - 1];
@@ -86,7 +86,7 @@ namespace Asn1Codec
 							flag = XmlName.AreEqual<string, string>(this.AlgorithmHeader.Algorithm.ObjectId, "1.2.840.10045.2.1", 621, 538);
 							if (!flag)
 							{
-								throw new PgpException(KeyFormatTag, "Unrecognized public key format.");
+								throw new OpmlException(KeyFormatTag, "Unrecognized public key format.");
 							}
 							this.KeyCodec = new Asn1IPAddressReader(array);
 						}

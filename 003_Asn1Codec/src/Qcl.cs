@@ -402,7 +402,7 @@ public void DecryptStream(BufferedStreamBase input, BufferedStreamBase output) {
 System.Array iv = new byte[this.IvLength];
 int read = ((BufferedStreamBase)(input)).Read(((byte[])(iv)));
 if (read != ((byte[])(iv)).Length) {
-throw new PgpException("Can not read IV");
+throw new OpmlException("Can not read IV");
 }
 if (this.IsAesAlgorithm()) {
 this.Cipher.WriteInputBytes(((byte[])(iv)));

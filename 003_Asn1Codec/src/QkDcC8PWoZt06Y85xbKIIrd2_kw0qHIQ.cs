@@ -134,7 +134,7 @@ namespace Asn1Codec
                 buffers.Marker = owner as IExtendedWriter;
                 }
 
-            // A PgpException raised by Reset while the object is being built is swallowed, so
+            // A OpmlException raised by Reset while the object is being built is swallowed, so
             // construction always succeeds. Its fields may then be only partly reset.
             try
             {
@@ -142,7 +142,7 @@ namespace Asn1Codec
                 IsDone = false;
                 Reset();
             }
-            catch (PgpException)
+            catch (OpmlException)
             {
             }
         }
@@ -462,7 +462,7 @@ namespace Asn1Codec
             // An input with no EncryptedData element is rejected here, before any item is built.
             if (Names.r() == 0)
                 {
-                throw new PgpException(609, "Required element \"<EncryptedData>\" is missing.");
+                throw new OpmlException(609, "Required element \"<EncryptedData>\" is missing.");
                 }
 
             HashWriter.ClearArrayList<ArrayList>(buffers.SecondCounter, 738, 641);
@@ -743,7 +743,7 @@ namespace Asn1Codec
                 }
             else
                 {
-                throw new PgpException(m,
+                throw new OpmlException(m,
                     jH("Signature algorithm '{0}' is not supported.", signatureMethod));
                 }
 

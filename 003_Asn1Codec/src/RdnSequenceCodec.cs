@@ -14,7 +14,7 @@ namespace Asn1Codec
             {
                 SignerSequence entry = GetAt(index) as SignerSequence;
                 if (entry == null)
-                    throw new PgpException(222, "Type validation error in RDNSequence.");
+                    throw new OpmlException(222, "Type validation error in RDNSequence.");
                 entry.Encode(sequence);
             }
             sequence.SetTag(ExpectedTag);

@@ -169,7 +169,7 @@ namespace Asn1Codec
 				return;
 			}
 			// A non-empty token must match the value read from the certificate bytes. A
-			// PgpException while reading leaves the record unverified.
+			// OpmlException while reading leaves the record unverified.
 			if (StringLengthHelper.LengthOf<string>(record.M, 813, 782) != 0)
 			{
 				try
@@ -180,7 +180,7 @@ namespace Asn1Codec
 						return;
 					}
 				}
-				catch (PgpException)
+				catch (OpmlException)
 				{
 					return;
 				}

@@ -94,7 +94,7 @@ namespace Asn1Codec
             catch (Exception ex)
             {
                 throw new CryptographicException(NamespaceXmlWriter.JoinStrings(
-                    new string[] { "Could not create instance of ", kind, " \"", algorithmName, "\": ", PgpException.Y(ex) }, 587, 'ș'));
+                    new string[] { "Could not create instance of ", kind, " \"", algorithmName, "\": ", OpmlException.GetErrorText(ex) }, 587, 'ș'));
             }
         }
 

@@ -30,7 +30,7 @@ namespace Asn1Codec
             }
             catch (CryptographicException ex)
             {
-                throw new PgpException(ex);
+                throw new OpmlException(ex);
             }
         }
 
@@ -47,7 +47,7 @@ namespace Asn1Codec
             }
             catch (CryptographicException ex)
             {
-                throw new PgpException(ex);
+                throw new OpmlException(ex);
             }
         }
 
@@ -141,7 +141,7 @@ namespace Asn1Codec
             {
                 if (usePss)
                 {
-                    throw new PgpException(101, "Not supported.");
+                    throw new OpmlException(101, "Not supported.");
                 }
 
                 result = RsaSigner.K((RSACryptoServiceProvider)algorithm, hash, hashName, 159, '\u008B');
@@ -165,7 +165,7 @@ namespace Asn1Codec
             {
                 if (usePss)
                 {
-                    throw new PgpException(101, "Not supported.");
+                    throw new OpmlException(101, "Not supported.");
                 }
 
                 result = InputStreamAdapter.e<string, RSACryptoServiceProvider>((RSACryptoServiceProvider)algorithm, hash, hashName, signature, 476, 'ƛ');

@@ -132,7 +132,7 @@ namespace Asn1Codec {
 
       try {
         this.Reset();
-      } catch (PgpException e) { }
+      } catch (OpmlException e) { }
     }
 
     public override void OnOpenChanged(bool disposing) {
@@ -164,9 +164,9 @@ namespace Asn1Codec {
         try {
           this.BuildDocument();
         }
-        catch (PgpException ex2) {
+        catch (OpmlException ex2) {
           ex1 = ex2;
-          this.data = TextCodec3.EncodeDefault(((PgpException) ex1).C());
+          this.data = TextCodec3.EncodeDefault(((OpmlException) ex1).FormatMessage());
         }
       }
 
@@ -192,7 +192,7 @@ namespace Asn1Codec {
     /// </summary>
     public void SetVersion(int value) {
       if ((value < 0) || (value > 3)) {
-        throw new PgpException(InvalidVersionError, "Invalid RSS version.");
+        throw new OpmlException(InvalidVersionError, "Invalid RSS version.");
       }
 
       this.o.O = value;
@@ -216,7 +216,7 @@ namespace Asn1Codec {
 
     internal void EnsureAttribute(int index) {
       if ((index < 0) || (index >= this.attributes.ItemCount())) {
-        throw new PgpException(InvalidIndexError, "Invalid array index.");
+        throw new OpmlException(InvalidIndexError, "Invalid array index.");
       }
 
       if (this.attributes.GetItem(index) == null) {
@@ -258,7 +258,7 @@ namespace Asn1Codec {
 
     void CheckItemIndex(int index) {
       if ((index < 0) || (index >= this.o.N.ItemCount())) {
-        throw new PgpException(InvalidIndexError, "Invalid array index.");
+        throw new OpmlException(InvalidIndexError, "Invalid array index.");
       }
     }
 
@@ -274,7 +274,7 @@ namespace Asn1Codec {
       if ((value == TextKind) || (value == NumberKind)) {
         this.valueFormat = value;
       } else {
-        throw new PgpException(202, "Invalid value for ValueFormat.");
+        throw new OpmlException(202, "Invalid value for ValueFormat.");
       }
     }
 
@@ -366,14 +366,14 @@ namespace Asn1Codec {
       FeedElement element1 = (FeedElement) pw1.FindElement(textArray1[PartName]);
 
       if (element1 == null) {
-        throw new PgpException(InvalidPropertyError, MessageBuilder.Format<string, string, string>("Invalid property name (", path, ").", 966, 'Χ'));
+        throw new OpmlException(InvalidPropertyError, MessageBuilder.Format<string, string, string>("Invalid property name (", path, ").", 966, 'Χ'));
       }
 
       if (StringLengthHelper.LengthOf<string>(textArray1[PartAttribute], 721, 754) > 0) {
         string text1 = element1.GetChildValue(textArray1[PartAttribute]) as string;
 
         if (text1 == null) {
-          throw new PgpException(InvalidPropertyError, "Invalid attribute name (" + path + ").");
+          throw new OpmlException(InvalidPropertyError, "Invalid attribute name (" + path + ").");
         }
         return text1;
       }
@@ -395,7 +395,7 @@ namespace Asn1Codec {
       FeedElement element1 = (FeedElement) pw1.FindElement(textArray1[PartName]);
 
       if (element1 == null) {
-        throw new PgpException(InvalidPropertyError, MessageBuilder.Format<string, string, string>("Invalid property name (", path, ").", 294, 'Ň'));
+        throw new OpmlException(InvalidPropertyError, MessageBuilder.Format<string, string, string>("Invalid property name (", path, ").", 294, 'Ň'));
       }
 
       if (StringLengthHelper.LengthOf<string>(textArray1[PartAttribute], 718, 749) > 0) {
@@ -434,7 +434,7 @@ namespace Asn1Codec {
       this.LoadBytes(atomMessage);
 
       if (this.o.D && TextCodec3.EqualsIgnoreCase(this.xA(), "application/atom+xml")) {
-        throw new PgpException(InvalidVersionError, "Cannot parse Atom data.");
+        throw new OpmlException(InvalidVersionError, "Cannot parse Atom data.");
       }
 
       this.ParseDocument();
@@ -459,7 +459,7 @@ namespace Asn1Codec {
     /// </summary>
     public void InsertItem(int index, string title, string link, string description) {
       if ((index < 0) || ((this.GetItemCount() > 0) && (index >= this.GetItemCount()))) {
-        throw new PgpException(202, "Index must be between 0 and ItemCount.");
+        throw new OpmlException(202, "Index must be between 0 and ItemCount.");
       }
 
       this.o.N.InsertItem(new FeedItem(title, link, description), index);
@@ -565,7 +565,7 @@ namespace Asn1Codec {
           nA1.j(buffer1, 0, num1);
         }
       } catch (IOException) {
-        throw new PgpException(305, MessageBuilder.Format<string, string, string>("Can't read file \"", path, "\".", 380, 'ĝ'));
+        throw new OpmlException(305, MessageBuilder.Format<string, string, string>("Can't read file \"", path, "\".", 380, 'ĝ'));
       } finally {
         if (stream1 != null) {
           try {
@@ -588,7 +588,7 @@ namespace Asn1Codec {
         stream1 = (BufferedStreamBase) (Stream) new OutputStreamAdapter(new FileDataSink(path));
         stream1.Write(this.M.i(this.GetContent()));
       } catch (IOException) {
-        throw new PgpException(304, MessageBuilder.Format<string, string, string>("Can't write to file \"", path, "\".", 137, 'è'));
+        throw new OpmlException(304, MessageBuilder.Format<string, string, string>("Can't write to file \"", path, "\".", 137, 'è'));
       } finally {
         if (stream1 != null) {
           try {
@@ -604,14 +604,14 @@ namespace Asn1Codec {
       }
 
       if (!TripleDesHelper.MatchStrings<string, string>(FileServer.ToLowerText<string>(path, 849, '͝'), "item", 916, 935)) {
-        throw new PgpException(InvalidPropertyError, MessageBuilder.Format<string, string, string>("Invalid property name (", path, ").", 25, 'x'));
+        throw new OpmlException(InvalidPropertyError, MessageBuilder.Format<string, string, string>("Invalid property name (", path, ").", 25, 'x'));
       }
 
       int num1 = -1;
 
       if (StringLengthHelper.LengthOf<string>(path, 799, 828) > 4) {
         if (CryptoHelpers.GetCharAt<string>(path, 4, 576, 619) != '[') {
-          throw new PgpException(InvalidPropertyError, MessageBuilder.Format<string, string, string>("Invalid property name (", path, ").", 423, 'ǆ'));
+          throw new OpmlException(InvalidPropertyError, MessageBuilder.Format<string, string, string>("Invalid property name (", path, ").", 423, 'ǆ'));
         }
 
         num1 = RequestOptions.FindIndex<string, string>(path, "]", 4, 'ˁ', 'ʱ');
@@ -621,7 +621,7 @@ namespace Asn1Codec {
         num1 = KeyStoreEntry.LookupTableIndex<string>(TextCodec3.SubstringRange(path, 5, num1), '¹', 204) - 1;
       }
       else {
-        throw new PgpException(InvalidIndexError, "Invalid array index.");
+        throw new OpmlException(InvalidIndexError, "Invalid array index.");
       }
 
       return (FeedElement) this.o.N.GetItem(num1);

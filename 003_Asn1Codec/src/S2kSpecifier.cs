@@ -40,27 +40,27 @@ namespace Asn1Codec {
         /// </summary>
         public int Read(byte[] data, int offset) {
             if(null == data || offset < 0 || data.Length <= offset)
-                throw(new Asn1Codec.PgpException(105, Asn1Codec.CryptoHelper.qW(105)));
+                throw(new Asn1Codec.OpmlException(105, Asn1Codec.CryptoHelper.qW(105)));
             int count = 1;
             this.state.Position = data[offset++] & 0xff;
             // A type byte is never below zero, so every type reads a hash id.
             if(!(this.state.Position < S2kSpecifier.SimpleS2k)) {
                 if(data.Length <= offset)
-                    throw(new Asn1Codec.PgpException(105, Asn1Codec.CryptoHelper.qW(105)));
+                    throw(new Asn1Codec.OpmlException(105, Asn1Codec.CryptoHelper.qW(105)));
                 ++count;
                 this.hashAlgorithm = data[offset++] & 0xff;
             } //if
             // Both salted types, and any type above 1, carry a salt.
             if(!(this.state.Position < S2kSpecifier.SaltedS2k)) {
                 if(data.Length - offset < 8)
-                    throw(new Asn1Codec.PgpException(105, Asn1Codec.CryptoHelper.qW(105)));
+                    throw(new Asn1Codec.OpmlException(105, Asn1Codec.CryptoHelper.qW(105)));
                 count += 8;
                 this.state.Primary.X(Asn1Codec.TextCodec3.CopySegment(data, offset, 8), 8);
                 offset += 8;
             } //if
             if(S2kSpecifier.IteratedSaltedS2k == this.state.Position) {
                 if(data.Length <= offset)
-                    throw(new Asn1Codec.PgpException(105, Asn1Codec.CryptoHelper.qW(105)));
+                    throw(new Asn1Codec.OpmlException(105, Asn1Codec.CryptoHelper.qW(105)));
                 ++count;
                 // Only the encoded count byte is kept; it is expanded each time it is used.
                 int iterations = data[offset] & 0xff;

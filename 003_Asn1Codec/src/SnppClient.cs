@@ -79,7 +79,7 @@ namespace Asn1Codec
 				// A failure to set the default port is ignored so construction still succeeds.
 				SetRemotePort(444);
 			}
-			catch (PgpException)
+			catch (OpmlException)
 			{
 			}
 			ResetFields();
@@ -191,7 +191,7 @@ namespace Asn1Codec
 				}
 				if (flag)
 				{
-					throw new PgpException(321, MessageBuilder.M<string, string, string>("SNPP protocol error. ", ResponseText, ".", 397, 'Ǭ'));
+					throw new OpmlException(321, MessageBuilder.M<string, string, string>("SNPP protocol error. ", ResponseText, ".", 397, 'Ǭ'));
 				}
 				Flush();
 			}
@@ -201,7 +201,7 @@ namespace Asn1Codec
 		{
 			if (StringLengthHelper.J(pagerId, 928, 899) == 0)
 			{
-				throw new PgpException(ErrorCodeMissingPager, "Please specify a pagerId.");
+				throw new OpmlException(ErrorCodeMissingPager, "Please specify a pagerId.");
 			}
 			SetPassword(AtomFeed.ConcatValues("PAGE ", pagerId, 5, 60));
 			// Single-line mode uses MESS. Otherwise DATA is sent, followed by the text and a
@@ -245,13 +245,13 @@ namespace Asn1Codec
 						SetPassword(AtomFeed.ConcatValues("CALL ", callId, 65, 120));
 					}
 				}
-				catch (PgpException ex)
+				catch (OpmlException ex)
 				{
 					try
 					{
 						ForceDisconnect();
 					}
-					catch (PgpException)
+					catch (OpmlException)
 					{
 					}
 					throw ex;
@@ -304,7 +304,7 @@ namespace Asn1Codec
 				// meanwhile gets error 323 instead of waiting.
 				if (currentAction != 0)
 				{
-					throw new PgpException(323, "Busy performing current action.");
+					throw new OpmlException(323, "Busy performing current action.");
 				}
 				ReadOutputBytes();
 				currentAction = aa;
@@ -353,7 +353,7 @@ namespace Asn1Codec
 								{
 									O(false, false);
 								}
-								catch (PgpException)
+								catch (OpmlException)
 								{
 								}
 							}
@@ -393,9 +393,9 @@ namespace Asn1Codec
 			{
 				SetRemoteHost(aa);
 			}
-			catch (PgpException ex)
+			catch (OpmlException ex)
 			{
-				PgpException ex2 = ex;
+				OpmlException ex2 = ex;
 				throw ex2;
 			}
 		}
@@ -466,7 +466,7 @@ namespace Asn1Codec
 			}
 			else
 			{
-				Y(new PgpException(322, "Error communicating with server."));
+				Y(new OpmlException(322, "Error communicating with server."));
 			}
 		}
 
@@ -478,7 +478,7 @@ namespace Asn1Codec
 			}
 			else
 			{
-				Y(new PgpException(322, "Error communicating with server."));
+				Y(new OpmlException(322, "Error communicating with server."));
 			}
 		}
 

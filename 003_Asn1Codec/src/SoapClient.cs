@@ -75,7 +75,7 @@ namespace Asn1Codec {
                 this.parser.SetBuildDom(true);
                 this.SetParameterCount(0);
             }
-            catch (PgpException) {
+            catch (OpmlException) {
             }
             this.O(false);
         }
@@ -179,7 +179,7 @@ namespace Asn1Codec {
                     return parameter.CloneText();
                 }
             }
-            throw new PgpException(ParameterNotFoundError, "The requested parameter was not found.");
+            throw new OpmlException(ParameterNotFoundError, "The requested parameter was not found.");
         }
 
         public void AddNamespace(string prefix, string uri) {
@@ -280,7 +280,7 @@ namespace Asn1Codec {
         private void SetParameterCount(int count) {
             if (count < 0)
             {
-                throw new PgpException(202, "SOAPParamCount must be greater than or equal to 0.");
+                throw new OpmlException(202, "SOAPParamCount must be greater than or equal to 0.");
             }
             this.parameters.TruncateTo(count);
         }
@@ -496,7 +496,7 @@ namespace Asn1Codec {
             else {
                 lock (aqf) {
                     if (this.context.Q != OperationReset) {
-                        throw new PgpException(BusyErrorCode, "Busy performing current operation.");
+                        throw new OpmlException(BusyErrorCode, "Busy performing current operation.");
                     }
                     xo();
                     this.context.Q = operation;
@@ -509,8 +509,8 @@ namespace Asn1Codec {
                                 try {
                                     WL(2);
                                 }
-                                catch (PgpException ex) {
-                                    if (ex.r() == 151 && nsoftware.core.CHTTPContextWrapper.IndexOfString<string, string>(base.xA(), "xml", 180, '\u009F') >= 0) {
+                                catch (OpmlException ex) {
+                                    if (ex.GetCode() == 151 && nsoftware.core.CHTTPContextWrapper.IndexOfString<string, string>(base.xA(), "xml", 180, '\u009F') >= 0) {
                                         WK(yH());
                                         ParseFault();
                                     }
@@ -533,8 +533,8 @@ namespace Asn1Codec {
                                 try {
                                     WL(2);
                                 }
-                                catch (PgpException ex) {
-                                    if (ex.r() == 151 && nsoftware.core.CHTTPContextWrapper.IndexOfString<string, string>(base.xA(), "xml", 752, '˛') >= 0) {
+                                catch (OpmlException ex) {
+                                    if (ex.GetCode() == 151 && nsoftware.core.CHTTPContextWrapper.IndexOfString<string, string>(base.xA(), "xml", 752, '˛') >= 0) {
                                         WK(yH());
                                         ParseFault();
                                     }
@@ -547,7 +547,7 @@ namespace Asn1Codec {
                                 break;
                         }
                     }
-                    catch (PgpException ex) {
+                    catch (OpmlException ex) {
                         WK(BufferDefaults.v);
                         ReportError(ex);
                     }
@@ -589,10 +589,10 @@ namespace Asn1Codec {
 
         protected internal void WriteRequest() {
             if (methodName.Length == 0) {
-                throw new PgpException(MissingMethodNameError, "No method name. Please specify a valid MethodName.");
+                throw new OpmlException(MissingMethodNameError, "No method name. Please specify a valid MethodName.");
             }
             if (context.K.Length == 0) {
-                throw new PgpException(MissingMethodUriError, "No method URI. Please specify a valid MethodURI.");
+                throw new OpmlException(MissingMethodUriError, "No method URI. Please specify a valid MethodURI.");
             }
             if (TextCodec3.IsNullOrShort(xj())) {
                 this.Wy(GetContentType());
@@ -704,7 +704,7 @@ namespace Asn1Codec {
 
             if (this.parser.HasXPathNode("/Envelope/Body/Fault")) {
                 this.parser.ValidateXPath("/Envelope/Body/Fault");
-                throw new PgpException(SoapFaultError, "SOAP Fault. See the FaultCode or FaultString property for details.");
+                throw new OpmlException(SoapFaultError, "SOAP Fault. See the FaultCode or FaultString property for details.");
             }
             this.SetParameterCount(0);
             if (!(this.parser.HasXPathTarget("/Envelope/Body/[1]"))) {

@@ -77,7 +77,7 @@ namespace Asn1Codec {
 		protected bool HasData;
 		protected bool IsClosing;
 		protected System.Threading.Thread ReceiveThread;
-		protected PgpException LastError;
+		protected OpmlException LastError;
 		protected bool IsSuspended;
 		protected bool ResumePending;
 		protected bool KeepOpen;
@@ -522,9 +522,9 @@ namespace Asn1Codec {
 				
 				if ( open && this.ActiveSocket != null ) {
 					if ( RdnSequenceListWriter.IsSocketConnected( (Socket) ActiveSocket, 'ʫ', 'ˮ') )
-						throw new PgpException( PortControl, "Already connected. If you want to reconnect, close the current connection first." );
+						throw new OpmlException( PortControl, "Already connected. If you want to reconnect, close the current connection first." );
 					else
-						throw new PgpException( ErrorBusy, "Already connecting. If you want to reconnect, close the current connection first." );
+						throw new OpmlException( ErrorBusy, "Already connecting. If you want to reconnect, close the current connection first." );
 				}
 				
 				// A non-zero host timeout makes the open wait until it is connected.
@@ -556,13 +556,13 @@ namespace Asn1Codec {
 						// in the meantime counts as a dropped connection.
 						while(this.IsConnecting()==false) {
 							if( this.ActiveSocket == null ) {
-								throw new PgpException( ErrorTimeout, "Connection dropped by remote host." );
+								throw new OpmlException( ErrorTimeout, "Connection dropped by remote host." );
 							}
 							this.Host.StartSession();
 						}
 					}
 				}
-				catch( PgpException efLast ) {
+				catch( OpmlException efLast ) {
 					error=efLast;
 					
 					// This is evaluated before ResetState, which may change the state. OnClose
@@ -572,7 +572,7 @@ namespace Asn1Codec {
 					if(notify==true) {
 						this.OnClose( this.LastError );
 					}
-					throw (PgpException)error;
+					throw (OpmlException)error;
 				}
 			}
 			else {
@@ -599,7 +599,7 @@ namespace Asn1Codec {
 			try{
 				// Only the check is made under the lock. The send itself runs outside it.
 				if( this.ActiveSocket == null ) {
-					throw new PgpException( ErrorNotConnected, "Action impossible while not connected." );
+					throw new OpmlException( ErrorNotConnected, "Action impossible while not connected." );
 				}
 			}
 			finally{
@@ -628,7 +628,7 @@ namespace Asn1Codec {
 				if(allowed==false) {
 					this.OnBlocked();
 					
-					throw new PgpException( 135, "Operation would block." );
+					throw new OpmlException( 135, "Operation would block." );
 				}
 				
 				Blocked = false;
@@ -903,7 +903,7 @@ namespace Asn1Codec {
 			
 			Host.ReportProgress( 0 );
 			
-			OnError( (PgpException) null );
+			OnError( (OpmlException) null );
 			
 			
 			if( ActiveSocket != null ) {
@@ -912,7 +912,7 @@ namespace Asn1Codec {
 		}
 
 		/// <summary>Called when the connection attempt failed</summary>
-		protected void FailWith ( PgpException error ) {
+		protected void FailWith ( OpmlException error ) {
 			if( waitMode == 0 ) {
 				// Only the first connect error is kept for the waiting caller.
 				if( Host.ConnectError == null ) {
@@ -1184,11 +1184,11 @@ namespace Asn1Codec {
 
 		
 		/// <summary>Called when a connection attempt completed, with the error if it failed</summary>
-		public virtual void OnError( PgpException error ) {
+		public virtual void OnError( OpmlException error ) {
 		}
 
 		/// <summary>Called when a connection transitions from open to a closed state</summary>
-		public virtual void OnClose( PgpException error ) {
+		public virtual void OnClose( OpmlException error ) {
 
 		}
 
@@ -1197,7 +1197,7 @@ namespace Asn1Codec {
 		}
 
 		/// <summary>Called when a connection fault occurs</summary>
-		public virtual void OnFault( PgpException error ) {
+		public virtual void OnFault( OpmlException error ) {
 		}
 
 		/// <summary>Called when the connection is connected</summary>
@@ -1241,7 +1241,7 @@ namespace Asn1Codec {
 		}
 
 		/// <summary>Method called when an error is encountered in the connection</summary>
-		public void NotifyError( PgpException error ) {
+		public void NotifyError( OpmlException error ) {
 
 		}
 

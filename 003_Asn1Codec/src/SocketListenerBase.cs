@@ -129,7 +129,7 @@ namespace Asn1Codec
 				{
 					// Local endpoint changes are refused while bound, because the socket already
 					// owns the port.
-					throw new PgpException(106, "Cannot change LocalPort when Listening is true.");
+					throw new OpmlException(106, "Cannot change LocalPort when Listening is true.");
 				}
 				base.SetLocalPort(port);
 			}
@@ -148,7 +148,7 @@ namespace Asn1Codec
 				bool flag = IsListening;
 				if (flag)
 				{
-					throw new PgpException(107, "Cannot change LocalHost when Listening is true.");
+					throw new OpmlException(107, "Cannot change LocalHost when Listening is true.");
 				}
 				LocalHost = host;
 				SocketEnvironment.sM(TextCodec3.NullToEmptyText(host));
@@ -271,7 +271,7 @@ namespace Asn1Codec
 				{
 					if (Dw() == null)
 					{
-						throw new PgpException(FirewallClient.c, "A valid certificate is required before the server can be activated.");
+						throw new OpmlException(FirewallClient.c, "A valid certificate is required before the server can be activated.");
 					}
 					K(((BufferDefaults)this).GetHeaders(), GetSslAlgorithmList());
 				}
@@ -330,13 +330,13 @@ namespace Asn1Codec
 					string message = "Could not create server socket";
 					if (error != null)
 					{
-						message = MessageBuilder.M<string, string, string>(message, ": ", PgpException.Y(error), 907, 'Ϫ');
+						message = MessageBuilder.M<string, string, string>(message, ": ", OpmlException.GetErrorText(error), 907, 'Ϫ');
 					}
 					else
 					{
 						message = AtomFeed.ConcatValues<string, string>(message, ".", 490, 467);
 					}
-					throw new PgpException((error is SocketException) ? PgpException.d(error) : 0, message);
+					throw new OpmlException((error is SocketException) ? OpmlException.GetErrorCode(error) : 0, message);
 				}
 				try
 				{
@@ -369,8 +369,8 @@ namespace Asn1Codec
 				catch (Exception ex)
 				{
 					I = null;
-					string text = AtomFeed.ConcatValues<string, string>("Could not configure server socket: ", PgpException.Y(ex), 1004, 981);
-					throw new PgpException((ex is SocketException) ? PgpException.d(ex) : 0, text);
+					string text = AtomFeed.ConcatValues<string, string>("Could not configure server socket: ", OpmlException.GetErrorText(ex), 1004, 981);
+					throw new OpmlException((ex is SocketException) ? OpmlException.GetErrorCode(ex) : 0, text);
 				}
 				if (portSettings.T != null && portSettings.T.Length > 0)
 				{
@@ -393,14 +393,14 @@ namespace Asn1Codec
 					}
 					catch (Exception ex)
 					{
-						int errorCode = PgpException.d(ex);
-						string message = AtomFeed.ConcatValues<string, string>("Could not bind server socket: ", PgpException.Y(ex), 670, 679);
+						int errorCode = OpmlException.GetErrorCode(ex);
+						string message = AtomFeed.ConcatValues<string, string>("Could not bind server socket: ", OpmlException.GetErrorText(ex), 670, 679);
 						// With no range, or once it is used up, the bind error is fatal. Otherwise
 						// the next port is tried and the failure is only reported.
 						if (portSettings.T == null || portSettings.T.Length == 0 || (this.currentPort = NextPort(portSettings.T, this.currentPort)) == -1)
 						{
 							I = null;
-							throw new PgpException(errorCode, message);
+							throw new OpmlException(errorCode, message);
 						}
 						port = this.currentPort;
 						ReportMessage(errorCode, message);
@@ -418,7 +418,7 @@ namespace Asn1Codec
 						BR();
 					}
 				}
-				catch (PgpException)
+				catch (OpmlException)
 				{
 					Stop();
 					throw;
@@ -611,7 +611,7 @@ namespace Asn1Codec
 								catch (Exception)
 								{
 								}
-								string message = AtomFeed.ConcatValues<string, string>("Listening error: ", PgpException.Y(ex), 56, 1);
+								string message = AtomFeed.ConcatValues<string, string>("Listening error: ", OpmlException.GetErrorText(ex), 56, 1);
 								ReportMessage(0, message);
 								ReportError(ex);
 							}
@@ -630,7 +630,7 @@ namespace Asn1Codec
 				}
 				catch (Exception ex)
 				{
-					ReportMessage(0, PgpException.Y(ex));
+					ReportMessage(0, OpmlException.GetErrorText(ex));
 				}
 			}
 			object exitLock;

@@ -370,7 +370,7 @@ namespace Asn1Codec
             {
                 return "NTLM";
             }
-            throw new PgpException(0x3ed, "Unknown GSSAPI Mechanism: " + oid);
+            throw new OpmlException(0x3ed, "Unknown GSSAPI Mechanism: " + oid);
         }
         /// <summary>
         /// Reads a 32-bit count of mechanisms, then that many BER-encoded OIDs, and returns the
@@ -402,7 +402,7 @@ namespace Asn1Codec
                 }
             }
             // Reached when the list is empty or no entry is allowed by the mask.
-            throw new PgpException(0x3ed, "Could not agree on GSSAPI Mechanism.");
+            throw new OpmlException(0x3ed, "Could not agree on GSSAPI Mechanism.");
         }
         /// <summary>
         /// Example: ("group14", "sha1") gives "diffie-hellman-group14-sha1".
@@ -502,7 +502,7 @@ namespace Asn1Codec
             // was null, the message is built by joining a null array.
             if (list.Count == 0)
             {
-                throw new PgpException(0x3ed, "There were no known " + kind + " algorithms in algorithm list \"" + TextCodec3.JoinWithSeparator(requested, ",") + "\". Please use one of the following algorithms: \"" + TextCodec3.JoinWithSeparator(supported, ",") + "\".");
+                throw new OpmlException(0x3ed, "There were no known " + kind + " algorithms in algorithm list \"" + TextCodec3.JoinWithSeparator(requested, ",") + "\". Please use one of the following algorithms: \"" + TextCodec3.JoinWithSeparator(supported, ",") + "\".");
             }
             return (string[]) list.ToArray(typeof(string));
         }

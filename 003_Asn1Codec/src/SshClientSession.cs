@@ -354,8 +354,8 @@ namespace Asn1Codec
 				{
 					if (!IsConnected2())
 					{
-						OnError(PgpException.CodeOf(ex), PgpException.MessageOf(ex));
-						OnReconnectFailed(PgpException.CodeOf(ex), PgpException.MessageOf(ex), retryCount + 1, remaining);
+						OnError(OpmlException.GetErrorCode(ex), OpmlException.GetErrorText(ex));
+						OnReconnectFailed(OpmlException.GetErrorCode(ex), OpmlException.GetErrorText(ex), retryCount + 1, remaining);
 					}
 					throw new CryptoException(ex);
 				}
@@ -426,7 +426,7 @@ namespace Asn1Codec
 			{
 				if (error != null)
 				{
-					OnError(PgpException.CodeOf(error), PgpException.MessageOf(error));
+					OnError(OpmlException.GetErrorCode(error), OpmlException.GetErrorText(error));
 					ResetSessionState();
 				}
 				lock (syncRoot)
@@ -664,7 +664,7 @@ namespace Asn1Codec
 						{
 							throw new CryptoException(ex);
 						}
-						throw new CryptoException(ex, SshClientSession.ConnectFailed, "SSH connection failed: " + PgpException.MessageOf(ex));
+						throw new CryptoException(ex, SshClientSession.ConnectFailed, "SSH connection failed: " + OpmlException.GetErrorText(ex));
 					}
 				}
 				else
@@ -779,7 +779,7 @@ namespace Asn1Codec
 				}
 				catch (Exception ex)
 				{
-					throw new CryptoException(SshClientSession.KexEcdhFailed, PgpException.MessageOf(ex));
+					throw new CryptoException(SshClientSession.KexEcdhFailed, OpmlException.GetErrorText(ex));
 				}
 				if (secret == null || secret.Length == 0)
 				{
@@ -878,7 +878,7 @@ namespace Asn1Codec
 			}
 			catch (CryptographicException ex)
 			{
-				throw new CryptoException(SshClientSession.KexEcdhFailed, PgpException.MessageOf(ex));
+				throw new CryptoException(SshClientSession.KexEcdhFailed, OpmlException.GetErrorText(ex));
 			}
 		}
 
@@ -900,7 +900,7 @@ namespace Asn1Codec
 			}
 			catch (CryptographicException ex)
 			{
-				throw new CryptoException(KexGroupFailed, "Cannot set diffie-hellman group: " + PgpException.MessageOf(ex));
+				throw new CryptoException(KexGroupFailed, "Cannot set diffie-hellman group: " + OpmlException.GetErrorText(ex));
 			}
 			SetLocalExchangeValue(new BigNumber(CryptoBridge.GenerateRandomBytes(bits / 8)));
 			this.LogMessage("Sending Diffie-Hellman group exchange init message. Server selected safe prime with order of " + bits + " bits.");
@@ -1554,7 +1554,7 @@ namespace Asn1Codec
 			}
 			catch (Exception ex)
 			{
-				this.LogMessage("Failed to parse signed host key: " + PgpException.MessageOf(ex));
+				this.LogMessage("Failed to parse signed host key: " + OpmlException.GetErrorText(ex));
 				result["Result"] = "False";
 			}
 			return result;

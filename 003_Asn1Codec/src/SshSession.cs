@@ -573,7 +573,7 @@ namespace Asn1Codec
         {
             if (!(certificate == null || certificate.ql()))
             {
-                throw new PgpException(223, "SSHCert must have a private key.");
+                throw new OpmlException(223, "SSHCert must have a private key.");
             }
             this.state.input = certificate;
         }
@@ -582,7 +582,7 @@ namespace Asn1Codec
         {
             if (!IsValidVersion(version))
             {
-                throw new PgpException(ErrorBadVersion, AtomFeed.ConcatValues<string, string>("Unrecognized remote SSH version string format: ", version, 42, 19));
+                throw new OpmlException(ErrorBadVersion, AtomFeed.ConcatValues<string, string>("Unrecognized remote SSH version string format: ", version, 42, 19));
             }
             this.RemoteVersion = version;
         }
@@ -626,7 +626,7 @@ namespace Asn1Codec
                     {
                         this.CloseChannelIfNeeded((ArmorStates)idleChannels.GetItemAt(i));
                     }
-                    catch (PgpException ex)
+                    catch (OpmlException ex)
                     {
                         this.Y(ex);
                     }
@@ -661,7 +661,7 @@ namespace Asn1Codec
                 }
                 catch (Exception ex)
                 {
-                    this.ReportMessage(PgpException.d(ex), PgpException.Y(ex));
+                    this.ReportMessage(OpmlException.GetErrorCode(ex), OpmlException.GetErrorText(ex));
                 }
             }
             finally
@@ -1064,7 +1064,7 @@ namespace Asn1Codec
             }
             catch (Exception ex)
             {
-                string message = AtomFeed.ConcatValues<string, string>("Error encrypting packet: ", PgpException.Y(ex), 963, 1018);
+                string message = AtomFeed.ConcatValues<string, string>("Error encrypting packet: ", OpmlException.GetErrorText(ex), 963, 1018);
                 try
                 {
                     this.O(false, false);
@@ -1077,7 +1077,7 @@ namespace Asn1Codec
                         HashtableUtil.K(this.aqf);
                     }
                 }
-                throw new PgpException(ex, ErrorEncryption, message);
+                throw new OpmlException(ex, ErrorEncryption, message);
             }
             lock (this.aqf)
             {
@@ -1095,8 +1095,8 @@ namespace Asn1Codec
                     {
                         this.state.isReady = false;
                     }
-                    string message = AtomFeed.ConcatValues<string, string>("Error sending packet: ", PgpException.Y(ex), 544, 537);
-                    throw new PgpException(ex, ErrorSendFailed, message);
+                    string message = AtomFeed.ConcatValues<string, string>("Error sending packet: ", OpmlException.GetErrorText(ex), 544, 537);
+                    throw new OpmlException(ex, ErrorSendFailed, message);
                 }
                 this.state.bufferSize++;
                 this.state.isReady = false;
@@ -1139,7 +1139,7 @@ namespace Asn1Codec
                     this.BR();
                     if (!this.IsConnected2())
                     {
-                        throw new PgpException(ErrorNotConnected, "Encountered error while waiting for packet: remote end disconnected.");
+                        throw new OpmlException(ErrorNotConnected, "Encountered error while waiting for packet: remote end disconnected.");
                     }
                 }
                 try
@@ -1182,7 +1182,7 @@ namespace Asn1Codec
                 string foundAlgorithm = reader.Be();
                 if (StringLengthHelper.LengthOf<string>(algorithm, 532, 567) > 0 && !XmlName.AreEqual<string, string>(algorithm, foundAlgorithm, 23, 96))
                 {
-                    throw new PgpException(ErrorSignatureVerification, NamespaceXmlWriter.JoinStrings(new string[] { "Cannot verify signature: found public key algorithm \"", foundAlgorithm, "\" while parsing signature blob; expected \"", algorithm, "\"." }, 397, 'ǟ'));
+                    throw new OpmlException(ErrorSignatureVerification, NamespaceXmlWriter.JoinStrings(new string[] { "Cannot verify signature: found public key algorithm \"", foundAlgorithm, "\" while parsing signature blob; expected \"", algorithm, "\"." }, 397, 'ǟ'));
                 }
                 rawSignature = reader.ReadPayload();
             }
@@ -1410,7 +1410,7 @@ namespace Asn1Codec
             }
             catch (CryptographicException ex)
             {
-                throw new PgpException(ErrorSigning, "Cannot sign data: " + PgpException.Y(ex));
+                throw new OpmlException(ErrorSigning, "Cannot sign data: " + OpmlException.GetErrorText(ex));
             }
         }
 
@@ -1424,7 +1424,7 @@ namespace Asn1Codec
                     this.BR();
                     if (!this.IsConnected2() || channel.QU())
                     {
-                        throw new PgpException(ErrorNotConnected, "Cannot send channel data: remote end disconnected before adjusting window.");
+                        throw new OpmlException(ErrorNotConnected, "Cannot send channel data: remote end disconnected before adjusting window.");
                     }
                 }
                 lock (this.aqf)
@@ -1581,7 +1581,7 @@ namespace Asn1Codec
                 {
                     break;
                 }
-                PgpException error = new PgpException(ErrorBadVersion, AtomFeed.ConcatValues<string, string>("Unrecognized remote SSH version string format: ", line, 542, 551));
+                OpmlException error = new OpmlException(ErrorBadVersion, AtomFeed.ConcatValues<string, string>("Unrecognized remote SSH version string format: ", line, 542, 551));
                 if (this.AcceptAnyVersion)
                 {
                     throw error;
@@ -1669,7 +1669,7 @@ namespace Asn1Codec
             }
             catch (CryptographicException ex)
             {
-                throw new PgpException(ErrorKeyGeneration, AtomFeed.ConcatValues<string, string>("Cannot generate X: ", PgpException.Y(ex), 902, 959));
+                throw new OpmlException(ErrorKeyGeneration, AtomFeed.ConcatValues<string, string>("Cannot generate X: ", OpmlException.GetErrorText(ex), 902, 959));
             }
             this.SetLocalExchangeValue(new BigNumber2(CryptoBridge.GenerateRandomBytes(bits / 8)));
         }
@@ -1749,7 +1749,7 @@ namespace Asn1Codec
         {
             if (!this.IsConnected2())
             {
-                throw new PgpException(ErrorNotConnected, "Action impossible while not connected.");
+                throw new OpmlException(ErrorNotConnected, "Action impossible while not connected.");
             }
             lock (this.aqf)
             {
@@ -1760,7 +1760,7 @@ namespace Asn1Codec
                 {
                     if (!this.IsConnected2())
                     {
-                        throw new PgpException(ErrorNotConnected, "Other end disconnected during key negotiation.");
+                        throw new OpmlException(ErrorNotConnected, "Other end disconnected during key negotiation.");
                     }
                     this.BR();
                 }
@@ -1811,7 +1811,7 @@ namespace Asn1Codec
             }
             catch (CryptographicException ex)
             {
-                throw new PgpException(ErrorExchangeHash, AtomFeed.ConcatValues<string, string>("Failed to generate exchange hash: ", PgpException.Y(ex), 76, 117));
+                throw new OpmlException(ErrorExchangeHash, AtomFeed.ConcatValues<string, string>("Failed to generate exchange hash: ", OpmlException.GetErrorText(ex), 76, 117));
             }
             if (this.ExchangeHash == null)
             {
@@ -1887,7 +1887,7 @@ namespace Asn1Codec
             }
             catch (CryptographicException ex)
             {
-                throw new PgpException(ErrorKeyCalculation, string.Concat(new object[] { "Failed to calculate key '", letter, "': ", PgpException.Y(ex) }));
+                throw new OpmlException(ErrorKeyCalculation, string.Concat(new object[] { "Failed to calculate key '", letter, "': ", OpmlException.GetErrorText(ex) }));
             }
         }
 
@@ -1966,7 +1966,7 @@ namespace Asn1Codec
             }
             catch (CryptographicException ex)
             {
-                throw new PgpException(ErrorKeyGeneration, "Error calculating encryption keyset: " + PgpException.Y(ex));
+                throw new OpmlException(ErrorKeyGeneration, "Error calculating encryption keyset: " + OpmlException.GetErrorText(ex));
             }
         }
 
@@ -1980,7 +1980,7 @@ namespace Asn1Codec
             {
                 if (BufferDefaults.aqa)
                 {
-                    throw new PgpException(BufferDefaults.r, MessageBuilder.Format<string, string, string>("Could not create symmetric algorithm: ", cipherName, ". Not supported in FIPS mode.", 225, '\u0080'));
+                    throw new OpmlException(BufferDefaults.r, MessageBuilder.Format<string, string, string>("Could not create symmetric algorithm: ", cipherName, ". Not supported in FIPS mode.", 225, '\u0080'));
                 }
                 if (direction == 0)
                 {
@@ -2132,7 +2132,7 @@ namespace Asn1Codec
             }
             catch (CryptographicException ex)
             {
-                throw new PgpException(ErrorKeyGeneration, "Error calculating decryption keyset: " + PgpException.Y(ex));
+                throw new OpmlException(ErrorKeyGeneration, "Error calculating decryption keyset: " + OpmlException.GetErrorText(ex));
             }
         }
 
@@ -2247,7 +2247,7 @@ namespace Asn1Codec
         {
             if (!this.IsConnected2())
             {
-                throw new PgpException(ErrorNotConnected, "Action impossible while not connected.");
+                throw new OpmlException(ErrorNotConnected, "Action impossible while not connected.");
             }
             string channelType = channel.X();
             PacketBuffer packet = CreatePacket(90);
@@ -2282,7 +2282,7 @@ namespace Asn1Codec
                         break;
                     }
                     Qmj.c<object, Hashtable>(this.Channels, channel.W(), '}', '#');
-                    throw new PgpException(ErrorChannelOpen, "Could not open channel.");
+                    throw new OpmlException(ErrorChannelOpen, "Could not open channel.");
             }
         }
 
@@ -2299,7 +2299,7 @@ namespace Asn1Codec
                 index = (index + 1) % this.GetMaxChannelCount();
                 if (index == this.NextChannelIndex)
                 {
-                    throw new PgpException(ErrorChannelOpen, "No channels available.");
+                    throw new OpmlException(ErrorChannelOpen, "No channels available.");
                 }
             }
             this.NextChannelIndex = index;
@@ -2318,7 +2318,7 @@ namespace Asn1Codec
                 index = (index + 1) % this.GetMaxChannelCount();
                 if (index == this.NextChannelIndex)
                 {
-                    throw new PgpException(ErrorChannelOpen, "No channels available.");
+                    throw new OpmlException(ErrorChannelOpen, "No channels available.");
                 }
             }
             this.NextChannelIndex = index;
@@ -2362,7 +2362,7 @@ namespace Asn1Codec
         {
             if (!XmlAttribute.HasKey<object, Hashtable>(this.Channels, channelId, 762, 'ʘ'))
             {
-                throw new PgpException(ErrorInvalidChannelId, "Invalid channel id.");
+                throw new OpmlException(ErrorInvalidChannelId, "Invalid channel id.");
             }
             return (ArmorStates)HashtableUtil.d(this.Channels, channelId);
         }
@@ -2376,7 +2376,7 @@ namespace Asn1Codec
                 {
                     return null;
                 }
-                throw new PgpException(ErrorInvalidChannelMessage, "Received channel message with an invalid channel id.");
+                throw new OpmlException(ErrorInvalidChannelMessage, "Received channel message with an invalid channel id.");
             }
             ArmorStates channel = (ArmorStates)HashtableUtil.d(this.Channels, channelId);
             if (consumeWindow)
@@ -2429,7 +2429,7 @@ namespace Asn1Codec
             string selected = this.NegotiateAlgorithm(local, remote);
             if (selected == null)
             {
-                throw new PgpException(ErrorNegotiationFailed, NamespaceXmlWriter.JoinStrings(new string[] { "Could not negotiate ", description, " algorithm. Remote host supports the following algorithms: \"", TextCodec3.JoinWithSeparator(remote, ","), "\"." }, 705, 'ʓ'));
+                throw new OpmlException(ErrorNegotiationFailed, NamespaceXmlWriter.JoinStrings(new string[] { "Could not negotiate ", description, " algorithm. Remote host supports the following algorithms: \"", TextCodec3.JoinWithSeparator(remote, ","), "\"." }, 705, 'ʓ'));
             }
             this.LogMessage(NamespaceXmlWriter.JoinStrings(new string[] { "Selected ", description, " algorithm: \"", selected, "\"." }, 947, 'ϡ'));
             return selected;
@@ -2491,7 +2491,7 @@ namespace Asn1Codec
                     }
                     else if (this.KexState != KexStateIdle)
                     {
-                        throw new PgpException(13003, "Received unexpected message SSH_MSG_KEXINIT during kex exchange.");
+                        throw new OpmlException(13003, "Received unexpected message SSH_MSG_KEXINIT during kex exchange.");
                     }
                     this.ReadAlgorithmList(packet);
                     this.KexState = KexStateNegotiated;
@@ -2500,7 +2500,7 @@ namespace Asn1Codec
                     {
                         if (this.KexState != KexStateAwaitingNewKeys)
                         {
-                            throw new PgpException(13003, "Received unexpected message SSH_MSG_NEWKEYS.");
+                            throw new OpmlException(13003, "Received unexpected message SSH_MSG_NEWKEYS.");
                         }
                         this.ReceiveNewKeys();
                         if (this.RekeyRequested)
@@ -2552,7 +2552,7 @@ namespace Asn1Codec
                             channel.m(this.GetDefaultChannelIdleTimeout());
                             channel.X(ArrayCopier.P() + channel.K() * g);
                         }
-                        catch (PgpException ex)
+                        catch (OpmlException ex)
                         {
                             this.Y(ex);
                         }
@@ -2716,7 +2716,7 @@ namespace Asn1Codec
             }
             catch (Exception ex)
             {
-                throw new PgpException(ex, ErrorPacketVerification, AtomFeed.ConcatValues<string, string>("Packet processing failed: ", PgpException.Y(ex), 958, 903));
+                throw new OpmlException(ex, ErrorPacketVerification, AtomFeed.ConcatValues<string, string>("Packet processing failed: ", OpmlException.GetErrorText(ex), 958, 903));
             }
             this.state.depth += count;
             if (this.IsDecryptorGcm())
@@ -2734,7 +2734,7 @@ namespace Asn1Codec
                     }
                     catch (Exception ex)
                     {
-                        throw new PgpException(ErrorPacketVerification, AtomFeed.ConcatValues<string, string>("Packet decryption failed: ", PgpException.Y(ex), 233, 208));
+                        throw new OpmlException(ErrorPacketVerification, AtomFeed.ConcatValues<string, string>("Packet decryption failed: ", OpmlException.GetErrorText(ex), 233, 208));
                     }
                 }
             }
@@ -2791,7 +2791,7 @@ namespace Asn1Codec
                         long packetLength = (long)TextCodec3.ReadInt32At(this.readBuffer, 0) + 4 + (this.IsDecryptorGcm() ? 16 : 0);
                         if (packetLength < this.state.depth || packetLength < PacketHeaderSize || packetLength > (long)Math.Max(ReadBufferSize, this.MaxPacketSize) + ReadBufferSize)
                         {
-                            throw new PgpException(ErrorPacketVerification, TemplateFormatter.X<object, object, object>("SSH packet verification failed: invalid packet length (", (object)packetLength, ").", 867, 796));
+                            throw new OpmlException(ErrorPacketVerification, TemplateFormatter.X<object, object, object>("SSH packet verification failed: invalid packet length (", (object)packetLength, ").", 867, 796));
                         }
                         this.state.index = (int)packetLength;
                         if (this.logDebug)
@@ -2846,7 +2846,7 @@ namespace Asn1Codec
                         {
                             if (expectedMac[i] != this.receivedMac[i])
                             {
-                                throw new PgpException(ErrorPacketVerification, TemplateFormatter.X<object, object, object>("SSH packet verification failed: HMAC mismatch (sequence number ", (object)this.state.outputCount, ").", 867, 796));
+                                throw new OpmlException(ErrorPacketVerification, TemplateFormatter.X<object, object, object>("SSH packet verification failed: HMAC mismatch (sequence number ", (object)this.state.outputCount, ").", 867, 796));
                             }
                         }
                     }
@@ -2878,7 +2878,7 @@ namespace Asn1Codec
                             }
                             if (error != null)
                             {
-                                throw new PgpException(ErrorCompression, error);
+                                throw new OpmlException(ErrorCompression, error);
                             }
                             this.state.isComplete = true;
                         }
@@ -2914,7 +2914,7 @@ namespace Asn1Codec
             }
             catch (Exception ex)
             {
-                this.DD(ex is PgpException ? (PgpException)ex : new PgpException(ex));
+                this.DD(ex is OpmlException ? (OpmlException)ex : new OpmlException(ex));
             }
         }
 

@@ -12,7 +12,7 @@ namespace Asn1Codec {
       // Any item of another type throws error 222 before the outer tag is written.
       for (int i = 0; i < Items.ItemCount(); i++) {
         if (!(Items.GetItemAt(i) is SubjectAltNameExtension)) {
-          throw new PgpException(222, "Type validation error in Extensions.");
+          throw new OpmlException(222, "Type validation error in Extensions.");
         }
         ((SubjectAltNameExtension)Items.GetItemAt(i)).Encode(inner);
       }

@@ -25,7 +25,7 @@ namespace Asn1Codec {
         case 7: {
           string[] parts = TextCodec3.SplitString(NameText, ".");
           if (parts.Length != 4) {
-            throw new PgpException(AtomFeed.ConcatValues(NameText, " not supported", 764, 709));
+            throw new OpmlException(AtomFeed.ConcatValues(NameText, " not supported", 764, 709));
           }
           byte[] address = new byte[4];
           address[0] = (byte)(KeyStoreEntry.LookupTableIndex(parts[0], '\u0245', 560) & 255);
@@ -36,7 +36,7 @@ namespace Asn1Codec {
           break;
         }
         default:
-          throw new PgpException("SubjectAltName:" + ExpectedTag + " not supported.");
+          throw new OpmlException("SubjectAltName:" + ExpectedTag + " not supported.");
       }
       codec.WriteEncoded(inner.EncodeValue());
     }
@@ -69,7 +69,7 @@ namespace Asn1Codec {
           element = new Asn1BytesReader();
           break;
         default:
-          throw new PgpException("SubjectAltName:" + type + " not supported.");
+          throw new OpmlException("SubjectAltName:" + type + " not supported.");
       }
       // The context-specific bit 128 is added back to the low bits, so a later Encode uses the
       // decoded form.
@@ -92,7 +92,7 @@ namespace Asn1Codec {
       } else if (type == 7) {
         // A type 7 value must be exactly four bytes; its octets are joined with dots.
         if (element.Data.Length != 4) {
-          throw new PgpException(446, "Error decoding.");
+          throw new OpmlException(446, "Error decoding.");
         }
         object[] octets = new object[7];
         octets[0] = element.Data[0] & 255;

@@ -133,7 +133,7 @@ namespace Asn1Codec
 			bool matches = type == valueType;
 			if (!matches)
 			{
-				throw new PgpException(111, "The value type is not match.");
+				throw new OpmlException(111, "The value type is not match.");
 			}
 		}
 
@@ -400,12 +400,12 @@ namespace Asn1Codec
 				byte first = data[offset++];
 				if (!CryptoHelper.vv(first, 7))
 				{
-					throw new PgpException(105, CryptoHelper.qW(105));
+					throw new OpmlException(105, CryptoHelper.qW(105));
 				}
 				Packet packet = CreateValue(first);
 				if (packet == null)
 				{
-					throw new PgpException(107, CryptoHelper.qW(107));
+					throw new OpmlException(107, CryptoHelper.qW(107));
 				}
 				bool more;
 				do
@@ -414,7 +414,7 @@ namespace Asn1Codec
 					{
 						if (offset >= end)
 						{
-							throw new PgpException(105, CryptoHelper.qW(105));
+							throw new OpmlException(105, CryptoHelper.qW(105));
 						}
 						header[0] = data[offset++];
 					}
@@ -425,7 +425,7 @@ namespace Asn1Codec
 					int count = Packet.ReadLength(header, packet.GetEnabled(), true);
 					if (count < 0 || count > header.Length - 1 || count > end - offset)
 					{
-						throw new PgpException(105, CryptoHelper.qW(105));
+						throw new OpmlException(105, CryptoHelper.qW(105));
 					}
 					for (int index = 0; index < count; index++)
 					{
@@ -441,7 +441,7 @@ namespace Asn1Codec
 					{
 						if (bodyLength < 0 || bodyLength > end - offset)
 						{
-							throw new PgpException(105, CryptoHelper.qW(105));
+							throw new OpmlException(105, CryptoHelper.qW(105));
 						}
 						body.j(TextCodec3.CopySegment(data, offset, bodyLength));
 						offset += bodyLength;
@@ -466,12 +466,12 @@ namespace Asn1Codec
 			byte first = (byte) (value & 255);
 			if (!CryptoHelper.vv(first, 7))
 			{
-				throw new PgpException(105, CryptoHelper.qW(105));
+				throw new OpmlException(105, CryptoHelper.qW(105));
 			}
 			packet = CreateValue(first);
 			if (packet == null)
 			{
-				throw new PgpException(107, CryptoHelper.qW(107));
+				throw new OpmlException(107, CryptoHelper.qW(107));
 			}
 			DavLockEntry.AddAndGetIndex<System.Collections.ArrayList, object>(list, packet, 'ɞ', 590);
 			byte[] header = new byte[5];
@@ -485,7 +485,7 @@ namespace Asn1Codec
 					value = source.ReadByte();
 					if (value < 0)
 					{
-						throw new PgpException(105, CryptoHelper.qW(105));
+						throw new OpmlException(105, CryptoHelper.qW(105));
 					}
 					header[0] = (byte) value;
 				}
@@ -499,7 +499,7 @@ namespace Asn1Codec
 					value = source.ReadByte();
 					if (value < 0)
 					{
-						throw new PgpException(105, CryptoHelper.qW(105));
+						throw new OpmlException(105, CryptoHelper.qW(105));
 					}
 					header[index + 1] = (byte) value;
 				}
@@ -518,7 +518,7 @@ namespace Asn1Codec
 						value = source.Read(chunk, buffered.GetVersion());
 						if (value < buffered.GetVersion())
 						{
-							throw new PgpException(105, CryptoHelper.qW(105));
+							throw new OpmlException(105, CryptoHelper.qW(105));
 						}
 						buffered.SetChunkLength(remaining - buffered.GetVersion() - literal.ComputeBodyLength(chunk));
 						remaining = literal.ComputeBodyLength(chunk);
@@ -534,7 +534,7 @@ namespace Asn1Codec
 						value = source.Read(chunk, (remaining != -1) && (remaining < 131072) ? remaining : 131072);
 						if (value <= 0)
 						{
-							throw new PgpException(105, CryptoHelper.qW(105));
+							throw new OpmlException(105, CryptoHelper.qW(105));
 						}
 						body.f(chunk, value);
 						remaining -= value;
@@ -559,7 +559,7 @@ namespace Asn1Codec
 							{
 								break;
 							}
-							throw new PgpException(105, CryptoHelper.qW(105));
+							throw new OpmlException(105, CryptoHelper.qW(105));
 						}
 					}
 				}

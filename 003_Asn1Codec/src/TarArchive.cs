@@ -34,7 +34,7 @@ namespace Asn1Codec{
 		private bool permissionsAllowed;
 		internal string tempFilePath;
 		private long archiveTimestamp;
-		internal PgpException pendingException;
+		internal OpmlException pendingException;
 		internal UnixCompressor gzipWriter;
 		internal ArchiveCompressor bzipWriter;
 		private XmlCanonicalWriter.ItemList extraData;
@@ -102,7 +102,7 @@ namespace Asn1Codec{
 					ag = ag * 8 + (al - 48);
 				}
 				else if (al != 32 && al != (byte)0) {
-					throw new PgpException(103, "A numeric field in the header contains non-numeric data. The file entry starts at pos:" + ac + ", off=" + ad);
+					throw new OpmlException(103, "A numeric field in the header contains non-numeric data. The file entry starts at pos:" + ac + ", off=" + ad);
 				}
 				aj++;
 			}
@@ -380,7 +380,7 @@ namespace Asn1Codec{
 		
 		public void SetPermissionsAllowed(bool ac) {
 			if (ac) {
-				throw new PgpException(131, "Tar permissions not supported in .NET.");
+				throw new OpmlException(131, "Tar permissions not supported in .NET.");
 			}
 			this.permissionsAllowed = ac;
 		}
@@ -435,7 +435,7 @@ namespace Asn1Codec{
 			ae.SetUncompressedSize(ah.end);
 			ae.SetCompressedSize(ah.end);
 			if (!(an is BufferedStreamBase) && !am.Exists()) {
-				throw new PgpException(111, "File not found: " + ag);
+				throw new OpmlException(111, "File not found: " + ag);
 			}
 			byte[] ap = BuildHeader(ah);
 			if (ad != null) {
@@ -600,7 +600,7 @@ namespace Asn1Codec{
 					ae.end = ag.Length;
 				}
 				if (!new ByteEncoder(ac).Exists()) {
-					throw new PgpException(111, "File not found: " + ac);
+					throw new OpmlException(111, "File not found: " + ac);
 				}
 				byte[] ah;
 				long aj;
@@ -756,7 +756,7 @@ namespace Asn1Codec{
 			try {
 				this.WaitForData(0);
 			}
-			catch(PgpException ae) {
+			catch(OpmlException ae) {
 				this.pendingException = ae;
 			}
 		}
@@ -768,7 +768,7 @@ namespace Asn1Codec{
 			try {
 				this.WaitForData(0);
 			}
-			catch(PgpException ae) {
+			catch(OpmlException ae) {
 				this.pendingException = ae;
 			}
 		}
@@ -876,16 +876,16 @@ namespace Asn1Codec{
 					try {
 						ae = this.ReadHeader(ac);
 					}
-					catch(PgpException ag) {
-						this.ConfirmAction(ag.GetMessageText(), ag.GetCode(), this.headerList.ItemCount(), "");
+					catch(OpmlException ag) {
+						this.ConfirmAction(ag.FormatMessage(), ag.GetCode(), this.headerList.ItemCount(), "");
 					}
 				}
 				if (!(ae is HeaderBuffer || (ac = this.NextHeaderOffset(ac, 0)) == -1)) {
 					try {
 						ae = this.ReadHeader(ac);
 					}
-					catch(PgpException ah) {
-						this.ConfirmAction(ah.GetMessageText(), ah.GetCode(), this.headerList.ItemCount(), "");
+					catch(OpmlException ah) {
+						this.ConfirmAction(ah.FormatMessage(), ah.GetCode(), this.headerList.ItemCount(), "");
 					}
 				}
 				if (ae == null) {
@@ -998,7 +998,7 @@ namespace Asn1Codec{
 				ad.isReady = ae == 76;
 				this.tarStream.Seek(ac + 100);
 				if (this.tarStream.ReadBlock(ad.buffer, 0, 8) < 8) {
-					throw new PgpException(103, "Unable to read Tar headers.");
+					throw new OpmlException(103, "Unable to read Tar headers.");
 				}
 				if (ae == 76) {
 					this.tarStream.Seek(ad.start);
@@ -1173,7 +1173,7 @@ namespace Asn1Codec{
 		}
 		
 		private void ApplyPermissions(int ac) {
-			throw new PgpException(131, "Tar permissions are not supported in .NET.");
+			throw new OpmlException(131, "Tar permissions are not supported in .NET.");
 		}
     }
 }

@@ -361,13 +361,13 @@ namespace Asn1Codec
             byte[] array = (byte[])TextCodec3.EncodeDefault(value);
             if (array.Length != 3)
             {
-                throw new PgpException(129, "Invalid tar permissions format. Must be three digits from 0 to 7.");
+                throw new OpmlException(129, "Invalid tar permissions format. Must be three digits from 0 to 7.");
             }
             for (int i = 0; i < 3; i++)
             {
                 if (array[i] < 48 || array[i] > 55)
                 {
-                    throw new PgpException(129, "Invalid tar permissions format. Must be three digits from 0 to 7.");
+                    throw new OpmlException(129, "Invalid tar permissions format. Must be three digits from 0 to 7.");
                 }
             }
             // Only the mode bytes are replaced; every other part of the entry state keeps its

@@ -175,7 +175,7 @@ internal class TextCodec3 : ProtocolConstants {
         return TextCodec3.RunByteCodecTransform(s, i, length, encode, 76);
     }
     /// <summary>
-    /// Codec failures are swallowed: a PgpException gives an empty array, never an exception. The
+    /// Codec failures are swallowed: a OpmlException gives an empty array, never an exception. The
     /// encode flag is passed to SetLineBreak, so it controls line breaking in the output.
     /// </summary>
     internal static byte[] RunByteCodecTransform(byte[] s, int i, int length, bool encode, int lineLength) {
@@ -188,7 +188,7 @@ internal class TextCodec3 : ProtocolConstants {
         try {
             base64.Decode();
         }
-        catch(PgpException)
+        catch(OpmlException)
         {
             return ProtocolConstants.EmptyBytes;
         }
@@ -207,7 +207,7 @@ internal class TextCodec3 : ProtocolConstants {
         return TextCodec3.EncodeRangeWithMode(m, s, 0, s.Length);
     }
     /// <summary>
-    /// Like the decode paths, a PgpException here gives an empty array.
+    /// Like the decode paths, a OpmlException here gives an empty array.
     /// </summary>
     internal static byte[] EncodeRangeWithMode(int m, byte[] s, int i, int length) {
         var base64 = new StreamCodec(null, new object());
@@ -217,7 +217,7 @@ internal class TextCodec3 : ProtocolConstants {
         try {
             base64.IsFlagSet();
         }
-        catch(PgpException)
+        catch(OpmlException)
         {
             return ProtocolConstants.EmptyBytes;
         }
@@ -259,7 +259,7 @@ internal class TextCodec3 : ProtocolConstants {
         try {
             base64.Decode();
         }
-        catch(PgpException)
+        catch(OpmlException)
         {
             return ProtocolConstants.EmptyBytes;
         }
@@ -306,12 +306,12 @@ internal class TextCodec3 : ProtocolConstants {
             var n = KeyStoreEntry.LookupTableIndex<System.String>(s, '\u03AE', 987);
             if (n >= 0) return n;
         } catch (System.Exception e) {
-            message = AtomFeed.ConcatValues<System.String, System.String>("Error parsing positive integer: ", PgpException.GetMessage(e), 246, 207);
+            message = AtomFeed.ConcatValues<System.String, System.String>("Error parsing positive integer: ", OpmlException.GetErrorText(e), 246, 207);
         }
-        throw new PgpException ( 202, message );
+        throw new OpmlException ( 202, message );
     }
     /// <summary>
-    /// The input is trimmed before parsing, so " 42 " gives 42. Any failure throws PgpException
+    /// The input is trimmed before parsing, so " 42 " gives 42. Any failure throws OpmlException
     /// 202.
     /// </summary>
     internal static int ParseIntOrThrow(System.String s) {
@@ -319,7 +319,7 @@ internal class TextCodec3 : ProtocolConstants {
             return KeyStoreEntry.LookupTableIndex<System.String>(nsoftware.core.CHTTPContextWrapper.TrimString<System.String>(s, '\u0138', 273), '\u00B5', 192);
         }
         catch (System.Exception e) {
-            throw new PgpException ( 202, AtomFeed.ConcatValues<System.String, System.String>("Error parsing integer: ", PgpException.GetMessage(e), 597, 620) );
+            throw new OpmlException ( 202, AtomFeed.ConcatValues<System.String, System.String>("Error parsing integer: ", OpmlException.GetErrorText(e), 597, 620) );
         }
     }
     /// <summary>
@@ -382,7 +382,7 @@ internal class TextCodec3 : ProtocolConstants {
             return (StringLengthHelper.LengthOf<System.String>(str,837,870) < 2) ? AtomFeed.ConcatValues<System.String, System.String>("0", str, 95, 102) : str;
         }
         catch (System.Exception) {
-            throw new PgpException(202, "Invalid argument.");
+            throw new OpmlException(202, "Invalid argument.");
         }
     }
     internal static System.String FormatHexBytes(byte[] s) {
@@ -853,7 +853,7 @@ internal class TextCodec3 : ProtocolConstants {
             return TextCodec2.DecodeBytes<System.Text.Encoding>(encoding, s, i, length, '\u00A2', '\u00C8');
         }
         catch (System.Exception e) {
-            throw new PgpException ( e );
+            throw new OpmlException ( e );
         }
     }
     protected static System.String ResolveCharsetName(System.String c) {
@@ -934,7 +934,7 @@ internal class TextCodec3 : ProtocolConstants {
             return TextCodec3.DecodeWithNamedCharset(s, 0, s.Length, encoding);
         }
         catch (System.Exception e) {
-            throw new PgpException ( e );
+            throw new OpmlException ( e );
         }
     }
     internal static System.String DecodeDefaultText(byte[] bytes) {
@@ -978,7 +978,7 @@ internal class TextCodec3 : ProtocolConstants {
             return AesDecryptStream.EncodeString<System.Text.Encoding, System.String>(EncodingLookup.GetEncoding<System.String>(TextCodec3.ResolveCharsetName(s1), 266, 341), s, '\u0342', 811);
         }
         catch (System.Exception e) {
-            throw new PgpException ( e );
+            throw new OpmlException ( e );
         }
     }
     internal static byte[] EncodeDefault(System.String s) {

@@ -130,7 +130,7 @@ namespace Asn1Codec
 			{
 				this.CloseStreams();
 			}
-			catch (PgpException)
+			catch (OpmlException)
 			{
 			}
 			this.outputBuffer.O();
@@ -150,7 +150,7 @@ namespace Asn1Codec
 					this.WriteEndElement();
 				}
 			}
-			catch (PgpException ex2)
+			catch (OpmlException ex2)
 			{
 				ex = ex2;
 			}
@@ -183,7 +183,7 @@ namespace Asn1Codec
 				}
 				catch (IOException ex)
 				{
-					throw new PgpException(ex);
+					throw new OpmlException(ex);
 				}
 			}
 		}
@@ -335,7 +335,7 @@ namespace Asn1Codec
 			}
 			if (!flag)
 			{
-				throw new PgpException(402, "Invalid XML name: \"" + aa + "\".");
+				throw new OpmlException(402, "Invalid XML name: \"" + aa + "\".");
 			}
 		}
 
@@ -410,7 +410,7 @@ namespace Asn1Codec
 					}
 					catch (IOException)
 					{
-						throw new PgpException(306, "Cannot open file \"" + this.outputPath + "\".");
+						throw new OpmlException(306, "Cannot open file \"" + this.outputPath + "\".");
 					}
 				}
 				else if (this.baseStream != null)
@@ -434,7 +434,7 @@ namespace Asn1Codec
 			case 2:
 				if (this.openElements.IsEmpty())
 				{
-					throw new PgpException(401, "No elements are currently open.");
+					throw new OpmlException(401, "No elements are currently open.");
 				}
 				if (this.settings.D == 1 || this.settings.D == 3)
 				{
@@ -451,13 +451,13 @@ namespace Asn1Codec
 			case 3:
 				if (this.settings.D != 1 && this.settings.D != 3)
 				{
-					throw new PgpException(401, "Attributes cannot be written at this time.");
+					throw new OpmlException(401, "Attributes cannot be written at this time.");
 				}
 				break;
 			case 4:
 				if (this.openElements.IsEmpty())
 				{
-					throw new PgpException(401, "Can't write content text here.");
+					throw new OpmlException(401, "Can't write content text here.");
 				}
 				if (this.settings.D == 1 || this.settings.D == 3)
 				{
@@ -482,7 +482,7 @@ namespace Asn1Codec
 			case 7:
 				if (this.settings.D != 0 && this.settings.D != 2)
 				{
-					throw new PgpException(401, "Cannot write an XML declaration at this time.");
+					throw new OpmlException(401, "Cannot write an XML declaration at this time.");
 				}
 				break;
 			case 8:
@@ -534,7 +534,7 @@ namespace Asn1Codec
 					}
 					if (i == 0 && !ad)
 					{
-						throw new PgpException(401, "The prefix \"" + aa + "\" cannot be mapped to namespace \"" + ac + "\" because it has already been mapped to \"" + (obj as XmlAttribute).GetOsMajor() + "\".");
+						throw new OpmlException(401, "The prefix \"" + aa + "\" cannot be mapped to namespace \"" + ac + "\" because it has already been mapped to \"" + (obj as XmlAttribute).GetOsMajor() + "\".");
 					}
 					return null;
 				}
@@ -598,7 +598,7 @@ namespace Asn1Codec
 				}
 				catch (IOException ex)
 				{
-					throw new PgpException(ex);
+					throw new OpmlException(ex);
 				}
 			}
 			this.outputBuffer.K(aa);

@@ -54,13 +54,13 @@ namespace Asn1Codec
 		{
 			if (this.Modulus == null)
 			{
-				throw new PgpException(280, "RSA key data contained no modulus.");
+				throw new OpmlException(280, "RSA key data contained no modulus.");
 			}
 			// At least one exponent must exist; a key with only a public exponent yields just
 			// KeyObject, and one with only a private exponent yields just KeyHandle.
 			if (this.PublicExponent == null && this.PrivateExponent == null)
 			{
-				throw new PgpException(280, "RSA key data contained no public or private values.");
+				throw new OpmlException(280, "RSA key data contained no public or private values.");
 			}
 			try
 			{
@@ -104,7 +104,7 @@ namespace Asn1Codec
 			}
 			catch (Exception)
 			{
-				throw new PgpException(280, "Could not validate RSA key data.");
+				throw new OpmlException(280, "Could not validate RSA key data.");
 			}
 		}
 
@@ -157,7 +157,7 @@ namespace Asn1Codec
 			}
 			catch (Exception)
 			{
-				throw new PgpException(280, "Error decoding key: password was incorrect.");
+				throw new OpmlException(280, "Error decoding key: password was incorrect.");
 			}
 			object obj = codec.ReadContent();
 			// A constructed element here holds the algorithm identifier; it is read past, and an
@@ -181,7 +181,7 @@ namespace Asn1Codec
 			// else is an unrecognised layout.
 			if ((codec.GetIdentifier() & 2) != 2)
 			{
-				throw new PgpException(280, "Unknown ASN.1 format for RSA key.");
+				throw new OpmlException(280, "Unknown ASN.1 format for RSA key.");
 			}
 			try
 			{
@@ -199,7 +199,7 @@ namespace Asn1Codec
 			}
 			catch (Exception)
 			{
-				throw new PgpException(280, "Error decoding key: password was incorrect.");
+				throw new OpmlException(280, "Error decoding key: password was incorrect.");
 			}
 			this.BuildKey(provider);
 		}
@@ -217,7 +217,7 @@ namespace Asn1Codec
 			}
 			catch (Exception)
 			{
-				throw new PgpException(280, "Error decoding key: password was incorrect.");
+				throw new OpmlException(280, "Error decoding key: password was incorrect.");
 			}
 			if ((codec.GetIdentifier() & 16) == 16)
 			{
@@ -238,7 +238,7 @@ namespace Asn1Codec
 			}
 			if ((codec.GetIdentifier() & 2) != 2)
 			{
-				throw new PgpException(280, "Unknown ASN.1 format for RSA key.");
+				throw new OpmlException(280, "Unknown ASN.1 format for RSA key.");
 			}
 			try
 			{
@@ -247,7 +247,7 @@ namespace Asn1Codec
 			}
 			catch (Exception)
 			{
-				throw new PgpException(280, "Error decoding key: password was incorrect.");
+				throw new OpmlException(280, "Error decoding key: password was incorrect.");
 			}
 			this.BuildKey(provider);
 		}
@@ -272,7 +272,7 @@ namespace Asn1Codec
 			}
 			catch (Exception)
 			{
-				throw new PgpException(280, "Error decoding key: password was incorrect.");
+				throw new OpmlException(280, "Error decoding key: password was incorrect.");
 			}
 			this.BuildKey(provider);
 		}
@@ -288,7 +288,7 @@ namespace Asn1Codec
 			}
 			catch (Exception)
 			{
-				throw new PgpException(280, "Error decoding key: password was incorrect.");
+				throw new OpmlException(280, "Error decoding key: password was incorrect.");
 			}
 			this.BuildKey(provider);
 		}
@@ -308,7 +308,7 @@ namespace Asn1Codec
 			}
 			catch (Exception)
 			{
-				throw new PgpException(280, "Error decoding key: password was incorrect.");
+				throw new OpmlException(280, "Error decoding key: password was incorrect.");
 			}
 			this.BuildKey(provider);
 		}
@@ -348,7 +348,7 @@ namespace Asn1Codec
 			}
 			catch (Exception)
 			{
-				throw new PgpException(280, "Error decoding key: password was incorrect.");
+				throw new OpmlException(280, "Error decoding key: password was incorrect.");
 			}
 			this.BuildKey(provider);
 		}
@@ -374,11 +374,11 @@ namespace Asn1Codec
 		{
 			if (this.Prime == null || this.SubPrime == null || this.Generator == null)
 			{
-				throw new PgpException(280, "DSA key data is missing one or more parameters.");
+				throw new OpmlException(280, "DSA key data is missing one or more parameters.");
 			}
 			if (this.PublicValue == null && this.PrivateValue == null)
 			{
-				throw new PgpException(280, "DSA key data contained no public or private values.");
+				throw new OpmlException(280, "DSA key data contained no public or private values.");
 			}
 			// This runs after the null checks above, so PrivateValue is non-null whenever
 			// PublicValue is null here.
@@ -402,7 +402,7 @@ namespace Asn1Codec
 			}
 			catch (Exception)
 			{
-				throw new PgpException(280, "Could not validate DSA key data.");
+				throw new OpmlException(280, "Could not validate DSA key data.");
 			}
 		}
 
@@ -445,7 +445,7 @@ namespace Asn1Codec
 				}
 				catch (Exception)
 				{
-					throw new PgpException(280, "Error decoding key: password was incorrect.");
+					throw new OpmlException(280, "Error decoding key: password was incorrect.");
 				}
 				object obj = paramsReader.ReadContent();
 				if ((paramsReader.GetIdentifier() & 16) == 16)
@@ -459,7 +459,7 @@ namespace Asn1Codec
 				}
 				if ((paramsReader.GetIdentifier() & 2) != 2)
 				{
-					throw new PgpException(280, "Unknown ASN.1 format for DSA key.");
+					throw new OpmlException(280, "Unknown ASN.1 format for DSA key.");
 				}
 				this.Prime = new BigNumber2(1, (byte[])obj);
 				this.SubPrime = new BigNumber2(1, paramsReader.ReadContent());
@@ -474,7 +474,7 @@ namespace Asn1Codec
 				}
 				if ((keyReader.GetIdentifier() & 2) != 2)
 				{
-					throw new PgpException(280, "Unknown ASN.1 format for DSA key.");
+					throw new OpmlException(280, "Unknown ASN.1 format for DSA key.");
 				}
 				// If another element follows, the first integer is the public value and the second
 				// the private value; a single integer is taken as the private value.
@@ -484,14 +484,14 @@ namespace Asn1Codec
 					obj = keyReader.ReadContent();
 					if ((keyReader.GetIdentifier() & 2) != 2)
 					{
-						throw new PgpException(280, "Unknown ASN.1 format for DSA key.");
+						throw new OpmlException(280, "Unknown ASN.1 format for DSA key.");
 					}
 				}
 				this.PrivateValue = new BigNumber2(1, obj as byte[]);
 			}
 			catch (Exception)
 			{
-				throw new PgpException(280, "Error decoding key: password was incorrect.");
+				throw new OpmlException(280, "Error decoding key: password was incorrect.");
 			}
 			this.ValidateDsaKey(provider);
 		}
@@ -519,7 +519,7 @@ namespace Asn1Codec
 				}
 				catch (Exception)
 				{
-					throw new PgpException(280, "Error decoding key: password was incorrect.");
+					throw new OpmlException(280, "Error decoding key: password was incorrect.");
 				}
 				if ((paramsReader.GetIdentifier() & 16) == 16)
 				{
@@ -530,7 +530,7 @@ namespace Asn1Codec
 				}
 				if ((paramsReader.GetIdentifier() & 2) != 2)
 				{
-					throw new PgpException(280, "Unknown ASN.1 format for DSA key.");
+					throw new OpmlException(280, "Unknown ASN.1 format for DSA key.");
 				}
 				this.Prime = new BigNumber2(1, obj as byte[]);
 				this.SubPrime = new BigNumber2(1, paramsReader.ReadContent());
@@ -546,13 +546,13 @@ namespace Asn1Codec
 				}
 				if ((keyReader.GetIdentifier() & 2) != 2)
 				{
-					throw new PgpException(280, "Unknown ASN.1 format for DSA key.");
+					throw new OpmlException(280, "Unknown ASN.1 format for DSA key.");
 				}
 				this.PublicValue = new BigNumber2(1, obj as byte[]);
 			}
 			catch (Exception)
 			{
-				throw new PgpException(280, "Error decoding key: password was incorrect.");
+				throw new OpmlException(280, "Error decoding key: password was incorrect.");
 			}
 			this.ValidateDsaKey(provider);
 		}
@@ -576,7 +576,7 @@ namespace Asn1Codec
 			}
 			catch (Exception)
 			{
-				throw new PgpException(280, "Error decoding key: password was incorrect.");
+				throw new OpmlException(280, "Error decoding key: password was incorrect.");
 			}
 			this.ValidateDsaKey(provider);
 		}
@@ -599,7 +599,7 @@ namespace Asn1Codec
 			}
 			catch (Exception)
 			{
-				throw new PgpException(280, "Error decoding key: password was incorrect.");
+				throw new OpmlException(280, "Error decoding key: password was incorrect.");
 			}
 			this.ValidateDsaKey(provider);
 		}

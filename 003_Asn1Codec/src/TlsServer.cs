@@ -64,7 +64,7 @@ namespace Asn1Codec
                 {
                     gm(3);
                 }
-                catch (PgpException)
+                catch (OpmlException)
                 {
                 }
             }
@@ -177,7 +177,7 @@ namespace Asn1Codec
                 {
                     Activate(false);
                 }
-                catch (PgpException)
+                catch (OpmlException)
                 {
                 }
             }
@@ -624,7 +624,7 @@ namespace Asn1Codec
             }
             if (found == null)
             {
-                throw new PgpException(126, "Invalid connectionID.");
+                throw new OpmlException(126, "Invalid connectionID.");
             }
             connection = (FirewallClient) found;
             return (FirewallClient) (object) connection;

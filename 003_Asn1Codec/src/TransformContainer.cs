@@ -238,7 +238,7 @@ namespace Asn1Codec
 				// must not be null.
 				if (this.tag.Length <= 0)
 				{
-                    throw new PgpException("Tag must be specified.");
+                    throw new OpmlException("Tag must be specified.");
 				}
 
 				string protoError		= "Failed to decrypt: invalid cipher/tag.";
@@ -247,7 +247,7 @@ namespace Asn1Codec
 				// the same error as a wrong tag.
 				if (this.tagLength/8 != this.tag.Length)
 				{
-                    throw new PgpException(2001, protoError);
+                    throw new OpmlException(2001, protoError);
 				}
 
 				byte[] encData		= new byte[length];
@@ -264,7 +264,7 @@ namespace Asn1Codec
 				{
                         if (tag[i] != this.tag[i])
                         {
-                                throw new PgpException(2001, protoError);
+                                throw new OpmlException(2001, protoError);
                         }
 				}
 

@@ -455,7 +455,7 @@ namespace Asn1Codec
 				catch (Exception ex)
 				{
 					Exception ex2 = ex;
-					throw new PgpException(BufferDefaults.l, AtomFeed.PadLeft("Could not set TimetoLive: ", PgpException.Y(ex2), 542, 551));
+					throw new OpmlException(BufferDefaults.l, AtomFeed.PadLeft("Could not set TimetoLive: ", OpmlException.GetErrorText(ex2), 542, 551));
 				}
 			}
 		}
@@ -487,7 +487,7 @@ namespace Asn1Codec
 				catch (Exception ex)
 				{
 					Exception ex2 = ex;
-					throw new PgpException(BufferDefaults.l, AtomFeed.PadLeft("Could not set QOSFlags: ", PgpException.Y(ex2), 837, 892));
+					throw new OpmlException(BufferDefaults.l, AtomFeed.PadLeft("Could not set QOSFlags: ", OpmlException.GetErrorText(ex2), 837, 892));
 				}
 			}
 		}
@@ -516,7 +516,7 @@ namespace Asn1Codec
 				{
 					if (GetQuoteChar())
 					{
-						throw new PgpException(ErrAlreadyActive, "Control is already Active.");
+						throw new OpmlException(ErrAlreadyActive, "Control is already Active.");
 					}
 					Open();
 				}
@@ -676,7 +676,7 @@ namespace Asn1Codec
 					return iPAddress;
 				}
 			}
-			throw new PgpException(ErrNoLinkLocal, "Could not find a valid IPv6 link local address.");
+			throw new OpmlException(ErrNoLinkLocal, "Could not find a valid IPv6 link local address.");
 		}
 
 		protected virtual bool CanBind()
@@ -700,13 +700,13 @@ namespace Asn1Codec
 				if (flag)
 				{
 					object obj = "The RemoteHost address is invalid.";
-					throw new PgpException(ErrRemoteHostInvalid, (string)obj);
+					throw new OpmlException(ErrRemoteHostInvalid, (string)obj);
 				}
 				flag = (remotePort == 0);
 				if (flag)
 				{
 					object obj = "RemotePort can't be zero. Please specify a valid service port number.";
-					throw new PgpException(ErrRemotePortZero, (string) obj);
+					throw new OpmlException(ErrRemotePortZero, (string) obj);
 				}
 				remoteEndPoint = new IPEndPoint(remoteAddress, remotePort);
 			}
@@ -820,7 +820,7 @@ namespace Asn1Codec
 			{
 				Exception ex2 = ex;
 				CloseSocket();
-				throw new PgpException(ex2);
+				throw new OpmlException(ex2);
 			}
 		}
 
@@ -854,7 +854,7 @@ namespace Asn1Codec
 			{
 				if (active)
 				{
-					throw new PgpException(ErrPropertyChange, "Cannot change the property while control is Active.");
+					throw new OpmlException(ErrPropertyChange, "Cannot change the property while control is Active.");
 				}
 				this.state.w = value;
 			}
@@ -877,7 +877,7 @@ namespace Asn1Codec
 			{
 				if (active)
 				{
-					throw new PgpException(112, "Cannot change the MaxPacketSize while control is Active.");
+					throw new OpmlException(112, "Cannot change the MaxPacketSize while control is Active.");
 				}
 				maxPacketSize = value;
 			}
@@ -904,12 +904,12 @@ namespace Asn1Codec
 					flag = !state.G;
 					if (flag)
 					{
-						throw new PgpException(ErrWouldBlock, "Operation would block.");
+						throw new OpmlException(ErrWouldBlock, "Operation would block.");
 					}
 					flag = !active;
 					if (flag)
 					{
-						throw new PgpException(109, "Control must be Active for this operation.");
+						throw new OpmlException(109, "Control must be Active for this operation.");
 					}
 					try
 					{
@@ -922,14 +922,14 @@ namespace Asn1Codec
 					catch (Exception ex)
 					{
 						Exception ex2 = ex;
-						flag = !(ex2 is SocketException) || PgpException.d(ex2) != 10035;
+						flag = !(ex2 is SocketException) || OpmlException.GetErrorCode(ex2) != 10035;
 						if (!flag)
 						{
 							NotationPacket.S(writableCallback, socket, 446, 'ƥ');
-							throw new PgpException(ErrWouldBlock, "Operation would block.");
+							throw new OpmlException(ErrWouldBlock, "Operation would block.");
 						}
 						this.state.G = true;
-						throw new PgpException(ex2);
+						throw new OpmlException(ex2);
 					}
 				}
 				finally
@@ -1005,8 +1005,8 @@ namespace Asn1Codec
 					catch (Exception ex)
 					{
 						Exception ex2 = ex;
-						string message = AtomFeed.PadLeft("Could not set DontRoute: ", PgpException.Y(ex2), 323, 378);
-						throw new PgpException(BufferDefaults.l, message);
+						string message = AtomFeed.PadLeft("Could not set DontRoute: ", OpmlException.GetErrorText(ex2), 323, 378);
+						throw new OpmlException(BufferDefaults.l, message);
 					}
 				}
 				this.state.A = value;
@@ -1063,8 +1063,8 @@ namespace Asn1Codec
 					catch (Exception ex)
 					{
 						Exception ex2 = ex;
-						IComparable comparable = AtomFeed.PadLeft("Could not set InBufferSize: ", PgpException.Y(ex2), 118, 79);
-						throw new PgpException(BufferDefaults.l, (string) comparable);
+						IComparable comparable = AtomFeed.PadLeft("Could not set InBufferSize: ", OpmlException.GetErrorText(ex2), 118, 79);
+						throw new OpmlException(BufferDefaults.l, (string) comparable);
 					}
 				}
 				base.F = value;
@@ -1099,8 +1099,8 @@ namespace Asn1Codec
 					catch (Exception ex)
 					{
 						Exception ex2 = ex;
-						string arg = AtomFeed.PadLeft("Could not set OutBufferSize: ", PgpException.Y(ex2), 1000, 977);
-						throw new PgpException(BufferDefaults.l, arg);
+						string arg = AtomFeed.PadLeft("Could not set OutBufferSize: ", OpmlException.GetErrorText(ex2), 1000, 977);
+						throw new OpmlException(BufferDefaults.l, arg);
 					}
 				}
 				this.state.Y = value;
@@ -1124,7 +1124,7 @@ namespace Asn1Codec
 			{
 				if (active)
 				{
-					throw new PgpException(107, "Cannot change the LocalHost while control is Active.");
+					throw new OpmlException(107, "Cannot change the LocalHost while control is Active.");
 				}
 				resolveId++;
 				localAddress = null;
@@ -1193,7 +1193,7 @@ namespace Asn1Codec
 					catch (Exception ex)
 					{
 						Exception ex2 = ex;
-						aqc = new PgpException(ex2);
+						aqc = new OpmlException(ex2);
 					}
 					HashtableUtil.K(aqf);
 				}
@@ -1233,7 +1233,7 @@ namespace Asn1Codec
 			{
 				if (active)
 				{
-					throw new PgpException(106, "Cannot change the LocalPort at this time. A connection is in progress.");
+					throw new OpmlException(106, "Cannot change the LocalPort at this time. A connection is in progress.");
 				}
 				localEndPoint = null;
 				this.state.f = port;
@@ -1274,7 +1274,7 @@ namespace Asn1Codec
 				bool flag = active && state.w;
 				if (flag)
 				{
-					throw new PgpException(101, "Cannot change the RemoteHost at this time. A connection is in progress.");
+					throw new OpmlException(101, "Cannot change the RemoteHost at this time. A connection is in progress.");
 				}
 				resolveId++;
 				remoteAddress = null;
@@ -1371,14 +1371,14 @@ namespace Asn1Codec
 						flag = (remoteAddress == null);
 						if (flag)
 						{
-							throw new PgpException(ErrRemoteHostInvalid, AtomFeed.PadLeft(useIPv6 ? "IPv6 address" : "Address", " not found for specified host.", 997, 988));
+							throw new OpmlException(ErrRemoteHostInvalid, AtomFeed.PadLeft(useIPv6 ? "IPv6 address" : "Address", " not found for specified host.", 997, 988));
 						}
 						remoteHost = remoteAddress.ToString();
 					}
 					catch (Exception ex)
 					{
 						Exception ex2 = ex;
-						aqc = new PgpException(ex2);
+						aqc = new OpmlException(ex2);
 					}
 					HashtableUtil.K(aqf);
 				}
@@ -1408,7 +1408,7 @@ namespace Asn1Codec
 				bool flag = active && state.w;
 				if (flag)
 				{
-					throw new PgpException(100, "Cannot change the RemotePort at this time. A connection is in progress.");
+					throw new OpmlException(100, "Cannot change the RemotePort at this time. A connection is in progress.");
 				}
 				remoteEndPoint = null;
 				remotePort = port;
@@ -1473,8 +1473,8 @@ namespace Asn1Codec
 				catch (Exception ex)
 				{
 					Exception ex2 = ex;
-					Exception ex3 = new PgpException(ex2);
-					ReportMessage((ex3 as PgpException).r(), (ex3 as PgpException).C());
+					Exception ex3 = new OpmlException(ex2);
+					ReportMessage((ex3 as OpmlException).GetCode(), (ex3 as OpmlException).FormatMessage());
 				}
 			}
 		}

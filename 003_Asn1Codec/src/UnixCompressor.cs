@@ -180,7 +180,7 @@ namespace Asn1Codec
 				catch (IOException)
 				{
 				}
-				throw new PgpException(ex);
+				throw new OpmlException(ex);
 			}
 			// A fresh source restarts entry numbering and header parsing.
 			state.J = 0;
@@ -193,7 +193,7 @@ namespace Asn1Codec
 			{
 				OpenSource();
 			}
-			catch (PgpException)
+			catch (OpmlException)
 			{
 			}
 			// Open failures are swallowed here. A missing or closed source, or one with nothing
@@ -252,7 +252,7 @@ namespace Asn1Codec
 				}
 				catch (IOException ex)
 				{
-					throw new PgpException(ex);
+					throw new OpmlException(ex);
 				}
 				finally
 				{
@@ -476,7 +476,7 @@ namespace Asn1Codec
 				}
 				catch (IOException)
 				{
-					throw new PgpException(112, "Unable to write to specified archive file.");
+					throw new OpmlException(112, "Unable to write to specified archive file.");
 				}
 			}
 			BufferedStreamBase input = state.X;
@@ -488,7 +488,7 @@ namespace Asn1Codec
 				}
 				catch (IOException)
 				{
-					throw new PgpException(111, "File " + entryName + " not found.");
+					throw new OpmlException(111, "File " + entryName + " not found.");
 				}
 			}
 			try
@@ -505,7 +505,7 @@ namespace Asn1Codec
 			}
 			catch (IOException ex)
 			{
-				throw new PgpException(150, ex.Message);
+				throw new OpmlException(150, ex.Message);
 			}
 			finally
 			{
@@ -546,12 +546,12 @@ namespace Asn1Codec
 					ExtractEntry();
 				}
 			}
-			catch (PgpException ex)
+			catch (OpmlException ex)
 			{
 				// Only a failure after at least one entry was read, with code 102, is treated as
 				// trailing data after the last entry; the warning carries the count of entries
 				// read so far. Any other failure, or a 102 on the first entry, is rethrown.
-				if (state.J > 0 && ex.r() == 102)
+				if (state.J > 0 && ex.GetCode() == 102)
 				{
 					ConfirmAction("Trailing garbage data detected.", 154, state.J, "");
 				}
@@ -750,7 +750,7 @@ namespace Asn1Codec
 				{
 				}
 				fileSource = null;
-				throw new PgpException(ex);
+				throw new OpmlException(ex);
 			}
 		}
 
@@ -846,7 +846,7 @@ namespace Asn1Codec
 			{
 				// Failure to open either side is reported as a missing archive, even when the
 				// target could not be created.
-				throw new PgpException(119, "Archive file " + fileName + " was not found.");
+				throw new OpmlException(119, "Archive file " + fileName + " was not found.");
 			}
 			try
 			{
@@ -862,7 +862,7 @@ namespace Asn1Codec
 			}
 			catch (IOException ex)
 			{
-				throw new PgpException(ex);
+				throw new OpmlException(ex);
 			}
 			finally
 			{
@@ -887,7 +887,7 @@ namespace Asn1Codec
 		{
 			if (compressionMethod == 1)
 			{
-				throw new PgpException(BufferDefaults.r, "Append is not supported by the UnixCompress compression method.");
+				throw new OpmlException(BufferDefaults.r, "Append is not supported by the UnixCompress compression method.");
 			}
 			// Appending needs a file; in-memory archive bytes cannot be extended.
 			if (archiveData != null && archiveData.Length != 0)
@@ -1025,7 +1025,7 @@ namespace Asn1Codec
 			}
 			catch (Exception ex)
 			{
-				throw new PgpException(ex);
+				throw new OpmlException(ex);
 			}
 			finally
 			{

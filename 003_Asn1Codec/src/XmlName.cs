@@ -227,7 +227,7 @@ namespace Asn1Codec
 
 		/// <summary>
 		/// Maps a digest OID to its lower-case hash name. Any OID outside the six listed ones
-		/// throws PgpException, so callers cannot get back an empty or default name.
+		/// throws OpmlException, so callers cannot get back an empty or default name.
 		/// </summary>
 		public static string HashNameFromOid(string a)
 		{
@@ -256,7 +256,7 @@ namespace Asn1Codec
 			{
 				if (!XmlName.AreEqual<string, string>(a, ObjectIds.Sha224Oid, 805, 850))
 				{
-					throw new PgpException("Unknown hash oid:" + a);
+					throw new OpmlException("Unknown hash oid:" + a);
 				}
 				val = "sha224";
 			}
@@ -294,7 +294,7 @@ namespace Asn1Codec
 			{
 				if (!TextCodec3.EqualsIgnoreCase(a, "sha224"))
 				{
-					throw new PgpException(AtomFeed.ConcatValues<string, string>("Unknown hash oid:", a, 986, 995));
+					throw new OpmlException(AtomFeed.ConcatValues<string, string>("Unknown hash oid:", a, 986, 995));
 				}
 				val = ObjectIds.Sha224Oid;
 			}
@@ -491,7 +491,7 @@ namespace Asn1Codec
 			{
 				if (!(Items.G(i) is Asn1Reader))
 				{
-					throw new PgpException(222, "Type validation error in SetOfAttributeValues.");
+					throw new OpmlException(222, "Type validation error in SetOfAttributeValues.");
 				}
 				((Asn1Reader)Items.G(i)).Encode(val);
 			}
@@ -552,7 +552,7 @@ namespace Asn1Codec
 			{
 				if (!(Items.G(i) is EncryptedKeyInfo))
 				{
-					throw new PgpException(222, "Type validation error in SetOfAttributeValues.");
+					throw new OpmlException(222, "Type validation error in SetOfAttributeValues.");
 				}
 				((EncryptedKeyInfo)Items.G(i)).Encode(val);
 			}
@@ -605,7 +605,7 @@ namespace Asn1Codec
 			{
 				if (!(Items.G(i) is SequenceEncoder))
 				{
-					throw new PgpException(222, "Type validation error in RDNSequence.");
+					throw new OpmlException(222, "Type validation error in RDNSequence.");
 				}
 				((SequenceEncoder)Items.G(i)).Encode(val);
 			}
@@ -669,7 +669,7 @@ namespace Asn1Codec
 			{
 				if (!(Items.G(i) is RdnSequenceWriter))
 				{
-					throw new PgpException(222, "Type validation error in RDNSequence.");
+					throw new OpmlException(222, "Type validation error in RDNSequence.");
 				}
 				((RdnSequenceWriter)Items.G(i)).Encode(val);
 			}

@@ -29,7 +29,7 @@ namespace Asn1Codec
 			}
 			catch(Exception e)
 			{
-				throw new PgpException(e);
+				throw new OpmlException(e);
 			}
 			finally
 			{
@@ -155,7 +155,7 @@ namespace Asn1Codec
 			}
 			catch(Exception e)
 			{
-				throw new PgpException(e);
+				throw new OpmlException(e);
 			}
 			// The stream is opened here and LoadFrom is told to close it, so it is closed even
 			// when reading fails.
@@ -176,7 +176,7 @@ namespace Asn1Codec
 			}
 			catch(Exception e)
 			{
-				throw new PgpException(e);
+				throw new OpmlException(e);
 			}
 			finally
 			{
@@ -195,7 +195,7 @@ namespace Asn1Codec
 			// A short read or a wrong byte both fail here before any tree data is read.
 			if(result != header.Length || header[0] != CertificateWriter.SignatureFirst || header[1] != CertificateWriter.SignatureSecond)
 			{
-				throw new PgpException(204, "Invalid signature found in file");
+				throw new OpmlException(204, "Invalid signature found in file");
 			}
 		}
 		
@@ -229,7 +229,7 @@ namespace Asn1Codec
 			int num = ReadInt(stream);
 			if(num < 0)
 			{
-				throw new PgpException(204, "Invalid count found in file");
+				throw new OpmlException(204, "Invalid count found in file");
 			}
 			NamespaceList entries = new NamespaceList();
 			for(int i = 0; i < num; ++i)
@@ -259,7 +259,7 @@ namespace Asn1Codec
 			int count = ReadInt(stream);
 			if(count < 0)
 			{
-				throw new PgpException(204, "Invalid length found in file");
+				throw new OpmlException(204, "Invalid length found in file");
 			}
 			string result;
 			if(count == 0)
@@ -334,7 +334,7 @@ namespace Asn1Codec
 				int read = stream.ReadRange(intBuffer, total, 4 - total);
 				if(read <= 0)
 				{
-					throw new PgpException(204, "Unexpected end of file");
+					throw new OpmlException(204, "Unexpected end of file");
 				}
 				total += read;
 			}

@@ -34,7 +34,7 @@ namespace Asn1Codec {
           // The last header byte may match either the high CRC byte or the high byte of the
           // modification time, so both are accepted.
           if (check != crcByte && check != timeByte) {
-            throw new PgpException(105, "The password supplied is incorrect.");
+            throw new OpmlException(105, "The password supplied is incorrect.");
           }
         }
         Keys.UpdateKeys((byte)(value ^ Keys.GetKeyStreamByte()));

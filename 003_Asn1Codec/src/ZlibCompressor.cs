@@ -94,7 +94,7 @@ namespace Asn1Codec {
 			while (!inputStream.IsIdle()) {
 				if (DeflateChunk((ByteBuffer3)o) <= 0){
 					if (!inputStream.IsIdle())
-						throw new PgpException(199, "Unable to deflate all input.");
+						throw new OpmlException(199, "Unable to deflate all input.");
 				}
 			}
 			
