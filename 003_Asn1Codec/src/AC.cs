@@ -15,35 +15,35 @@ namespace Asn1Codec {
 		private const int StateResponse = 2;
 		private const int StatePropstat = 3;
 		private const int StateProp = 4;
-		TextBuilder hrefText;
-		TextBuilder statusText;
-		TextBuilder displayName;
-		TextBuilder contentLanguage;
-		TextBuilder contentLength;
-		TextBuilder contentTypeText;
-		TextBuilder lastModified;
+		TextBuilder2 hrefText;
+		TextBuilder2 statusText;
+		TextBuilder2 displayName;
+		TextBuilder2 contentLanguage;
+		TextBuilder2 contentLength;
+		TextBuilder2 contentTypeText;
+		TextBuilder2 lastModified;
 		bool isCollection;
 		int propertyStart;
 		ByteBuffer3 responseText;
-		NamespaceList attributeValues;
+		EntryList attributeValues;
 		XmlEncryptor.ContextState context;
 
 		internal DavResponseParser(DavSession session, object config) : base(null, config) {
 			context = new XmlEncryptor.ContextState();
-			hrefText = new TextBuilder();
-			statusText = new TextBuilder();
-			pendingEntity = new TextBuilder();
-			displayName = new TextBuilder();
-			contentLanguage = new TextBuilder();
-			contentLength = new TextBuilder();
-			contentTypeText = new TextBuilder();
-			lastModified = new TextBuilder();
+			hrefText = new TextBuilder2();
+			statusText = new TextBuilder2();
+			pendingEntity = new TextBuilder2();
+			displayName = new TextBuilder2();
+			contentLanguage = new TextBuilder2();
+			contentLength = new TextBuilder2();
+			contentTypeText = new TextBuilder2();
+			lastModified = new TextBuilder2();
 			isCollection = false;
 			pendingStart = 0;
 			propertyStart = -1;
-			pendingAttributes = new NamespaceList();
-			attributeValues = new NamespaceList();
-			pendingNamespaces = new NamespaceList();
+			pendingAttributes = new EntryList();
+			attributeValues = new EntryList();
+			pendingNamespaces = new EntryList();
 			object owner = session;
 			context.keyInfo = (DavSession)owner;
 			SetBuildDom(false);
@@ -69,7 +69,7 @@ namespace Asn1Codec {
 		}
 
 		string BuildAttributeText() {
-			TextBuilder builder = new TextBuilder();
+			TextBuilder2 builder = new TextBuilder2();
 
 			for (int i = 0; i < pendingAttributes.ItemCount(); i++) {
 				try {
@@ -88,7 +88,7 @@ namespace Asn1Codec {
 					Y(ex);
 				}
 			}
-			pendingNamespaces = (NamespaceList)ArrayListCloner.CloneArrayList<ArrayList>(attributeList, 334, 294);
+			pendingNamespaces = (EntryList)ArrayListCloner.CloneArrayList<ArrayList>(attributeList, 334, 294);
 			return builder.ToText() as string;
 		}
 
@@ -114,7 +114,7 @@ namespace Asn1Codec {
 						pendingStart = StateResponse;
 						context.keyInfo.ClearProperties();
 						responseText = new ByteBuffer3();
-						hrefText = new TextBuilder();
+						hrefText = new TextBuilder2();
 						responseText.O("<").O(qualifiedName).O(BuildAttributeText()).O(">");
 					} else {
 						pendingEnd++;
@@ -126,7 +126,7 @@ namespace Asn1Codec {
 					} else if (key == "DAV:propstat") {
 						pendingStart = StatePropstat;
 						propertyStart = context.keyInfo.GetPropertyCount();
-						statusText = new TextBuilder();
+						statusText = new TextBuilder2();
 						return;
 					}
 					pendingEnd++;
@@ -151,18 +151,18 @@ namespace Asn1Codec {
 			if (pendingEnd == 0) {
 				if (context.keyInfo.J) {
 					if (key == "DAV:displayname") {
-						context.encryptor = new TextBuilder();
+						context.encryptor = new TextBuilder2();
 					} else if (key == "DAV:getcontentlanguage") {
-						context.encryptor = new TextBuilder();
+						context.encryptor = new TextBuilder2();
 					} else if (key == "DAV:getcontentlength") {
-						context.encryptor = new TextBuilder();
+						context.encryptor = new TextBuilder2();
 					} else if (key == "DAV:getcontenttype") {
-						context.encryptor = new TextBuilder();
+						context.encryptor = new TextBuilder2();
 					} else if (key == "DAV:getlastmodified") {
-						context.encryptor = new TextBuilder();
+						context.encryptor = new TextBuilder2();
 					}
 				} else {
-					context.decryptor = new TextBuilder();
+					context.decryptor = new TextBuilder2();
 					context.decryptor.Append("<").Append(qualifiedName).Append(BuildAttributeText()).Append(isEmpty ? "/>" : ">");
 				}
 			}
@@ -209,14 +209,14 @@ namespace Asn1Codec {
 						}
 					}
 
-					displayName = new TextBuilder();
-					contentLanguage = new TextBuilder();
-					contentLength = new TextBuilder();
-					contentTypeText = new TextBuilder();
-					lastModified = new TextBuilder();
+					displayName = new TextBuilder2();
+					contentLanguage = new TextBuilder2();
+					contentLength = new TextBuilder2();
+					contentTypeText = new TextBuilder2();
+					lastModified = new TextBuilder2();
 					isCollection = false;
 					propertyStart = -1;
-					statusText = new TextBuilder();
+					statusText = new TextBuilder2();
 					return;
 				case StateProp:
 					break;
@@ -289,7 +289,7 @@ namespace Asn1Codec {
 			}
 		}
 
-		public override void OnCharacterEntity(string name, TextBuilder output) {
+		public override void OnCharacterEntity(string name, TextBuilder2 output) {
 			output.SetLength(0);
 
 			if (name == "lt") {
@@ -348,7 +348,7 @@ namespace Asn1Codec {
 		}
 
 		public override void OnDirective(string prefix, string uri) {
-			NamespaceList resources = context.keyInfo.GetResources();
+			EntryList resources = context.keyInfo.GetResources();
 			bool found = false;
 			for (int k = 0; k < resources.ItemCount(); k++) {
 				if (((XmlAttribute)resources.GetItemAt(k)).GetOsMajor() == uri) {
@@ -399,7 +399,7 @@ namespace Asn1Codec {
 		internal const int FormUrlEncoded = 0;
 		internal const int Multipart = 1;
 		internal const int PlainText = 2;
-		NamespaceList fields;
+		EntryList fields;
 		PreferredHashPacket.RequestState state;
 
 		public MultipartFormRequest2(object owner, object config) : base(owner, config) {
@@ -409,7 +409,7 @@ namespace Asn1Codec {
 			int encoding = 0;
 			state.S = encoding;
 
-			fields = new NamespaceList();
+			fields = new EntryList();
 
 			state.V = null;
 
@@ -455,13 +455,13 @@ namespace Asn1Codec {
 		}
 
 		string BuildQueryString() {
-			var builder = new TextBuilder();
+			var builder = new TextBuilder2();
 			for (int o = 0; o < GetFieldCount(); o++) {
 				TextPart field;
 				field = GetField(o);
-				builder.Append(TextCodec3.O(3, field.GetName()));
+				builder.Append(PemEncodingHelper.O(3, field.GetName()));
 				builder.Append('=');
-				builder.Append(TextCodec3.O(3, field.GetContentType()));
+				builder.Append(PemEncodingHelper.O(3, field.GetContentType()));
 				if (!(o >= GetFieldCount() - 1)) {
 					builder.Append('&');
 				}
@@ -474,7 +474,7 @@ namespace Asn1Codec {
 			RunRequest(mode);
 		}
 
-		protected internal override string Dp(ConfigEntry2 setting) {
+		protected internal override string Dp(IConfigReader setting) {
 			if (setting.X("usePlatformURLEncoder")) {
 				if (setting.t()) {
 					return "false";
@@ -536,20 +536,20 @@ namespace Asn1Codec {
 					return;
 				}
 
-				NamespaceList parts;
+				EntryList parts;
 				TextPart part;
 
 				switch (state.S) {
 				case 0:
-					WK(TextCodec3.EncodeDefault(BuildQueryString()));
+					WK(PemEncodingHelper.EncodeDefault(BuildQueryString()));
 					WL(2);
 					break;
 				case 1:
 					state.V.qK(5);
-					parts = (NamespaceList)state.V.aq();
+					parts = (EntryList)state.V.aq();
 					for (int p = 0; p < GetFieldCount(); p++) {
 						part = GetField(p);
-						part.SetData(TextCodec3.EncodeDefault(part.GetContentType()));
+						part.SetData(PemEncodingHelper.EncodeDefault(part.GetContentType()));
 						part.SetEncodingIndex(0);
 						part.SetHeaderText("Content-Disposition: form-data; name=\"" + part.GetName() + "\"\r\n");
 						parts.Add(part);
@@ -613,9 +613,9 @@ namespace Asn1Codec {
 			}
 		}
 
-		public NamespaceList GetFields() {
+		public EntryList GetFields() {
 			var list = fields;
-			return list as NamespaceList;
+			return list as EntryList;
 		}
 
 		public int GetFieldCount() {
@@ -705,7 +705,7 @@ namespace Asn1Codec {
 		}
 
 		internal sealed class SslConfig {
-			internal AccountProfile options;
+			internal TableInfo2 options;
 			internal X509Store certStore;
 			internal string certName;
 		}

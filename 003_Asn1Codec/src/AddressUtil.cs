@@ -2,19 +2,19 @@ namespace Asn1Codec
 {
 	internal sealed class AddressUtil
 	{
-		public static string GenerateToken(BufferDefaults settings)
+		public static string GenerateToken(SessionBase settings)
 		{
 			string result = AddressUtil.BuildToken(settings, 6);
 			return result;
 		}
 
-		public static string BuildToken(BufferDefaults settings, int count)
+		public static string BuildToken(SessionBase settings, int count)
 		{
 			// The seed mixes the settings object's hash with a fresh object's hash, so repeated
 			// calls with the same settings can differ.
 			long num = ArrayCopier.P() + TimeZoneComponent.ComputeHash<object>(settings, '̊', '̵') + TimeZoneComponent.ComputeHash<object>(new object(), 'Σ', 'Μ');
-			byte[] array = TextCodec3.EncodeAsciiOrLatin1Bytes(TemplateFormatter.X<object, object, object>("", (object)TimeZoneComponent.ComputeHash<object>(settings, '\u0089', '¶'), (object)num, 745, 662));
-			string result = TextCodec3.DecodeAsciiOrLatin1(TextCodec3.P(8, TextCodec3.P(count, array))) as string;
+			byte[] array = PemEncodingHelper.EncodeAsciiOrLatin1Bytes(TemplateFormatter.X<object, object, object>("", (object)TimeZoneComponent.ComputeHash<object>(settings, '\u0089', '¶'), (object)num, 745, 662));
+			string result = PemEncodingHelper.DecodeAsciiOrLatin1(PemEncodingHelper.P(8, PemEncodingHelper.P(count, array))) as string;
 			return result;
 		}
 
@@ -28,14 +28,14 @@ namespace Asn1Codec
 				int start = nsoftware.core.CHTTPContextWrapper.IndexOfString<string, string>(domain, "<", 778, '̡') + 1;
 				if (start > 0)
 				{
-					int end = RequestOptions.FindIndex<string, string>(domain, ">", start, 'Ĭ', 'Ŝ');
+					int end = ArticleInfo.FindIndex<string, string>(domain, ">", start, 'Ĭ', 'Ŝ');
 					if (end > start)
 					{
-						domain = TextCodec3.SubstringRange(domain, start, end);
+						domain = PemEncodingHelper.SubstringRange(domain, start, end);
 					}
 					else
 					{
-						domain = TextCodec3.SubstringFrom(domain, start);
+						domain = PemEncodingHelper.SubstringFrom(domain, start);
 					}
 				}
 			}
@@ -45,7 +45,7 @@ namespace Asn1Codec
 				int atIndex = nsoftware.core.CHTTPContextWrapper.IndexOfString<string, string>(domain, "@", 277, 'ľ');
 				if (atIndex > 0)
 				{
-					domain = TextCodec3.SubstringFrom(domain, atIndex);
+					domain = PemEncodingHelper.SubstringFrom(domain, atIndex);
 				}
 				else
 				{

@@ -21,10 +21,10 @@ internal class AesCipher2 : SymmetricAlgorithmBase {
         this.PaddingValue = System.Security.Cryptography.PaddingMode.None;
     }
     public override void GenerateKey() {
-        this.D(CryptoBridge.GenerateRandomBytes((this.KeySizeValue / 8)));
+        this.D(CryptoHelper.GenerateRandomBytes((this.KeySizeValue / 8)));
     }
     public override void GenerateIV() {
-        this.v(CryptoBridge.GenerateRandomBytes((this.FeedbackSizeValue / 8)));
+        this.v(CryptoHelper.GenerateRandomBytes((this.FeedbackSizeValue / 8)));
     }
     public override System.Security.Cryptography.ICryptoTransform CreateDecryptor(byte[] key, byte[] iv) {
         // Decryption and encryption use separate transform classes but receive identical key, IV,
@@ -38,7 +38,7 @@ internal class AesCipher2 : SymmetricAlgorithmBase {
     }
     internal sealed class CipherState {
         internal CipherState() {}
-        internal EllipticCurve config;
+        internal EcCurve config;
         internal int length;
     }
 }

@@ -43,14 +43,14 @@ namespace Asn1Codec
         {
             // KeySizeValue is in bits, so dividing by 8 gives the byte count; with the default 256
             // this draws 32 random bytes.
-            this.SetKey(CryptoBridge.GenerateRandomBytes(this.KeySizeValue / 8));
+            this.SetKey(CryptoHelper.GenerateRandomBytes(this.KeySizeValue / 8));
         }
 
         public override void GenerateIV()
         {
             // The IV length follows FeedbackSizeValue, which the constructor sets to 128 bits,
             // giving 16 bytes, one block.
-            this.SetIV(CryptoBridge.GenerateRandomBytes(this.FeedbackSizeValue / 8));
+            this.SetIV(CryptoHelper.GenerateRandomBytes(this.FeedbackSizeValue / 8));
         }
 
         public override void SetKey(byte[] A_0)

@@ -18,7 +18,7 @@ namespace Asn1Codec
 		internal ByteBuffer2 outputBuffer;
 		internal ExtensionChecks rawStream;
 		internal int flags;
-		protected internal abstract void WriteFields(NamespaceList fields);
+		protected internal abstract void WriteFields(EntryList fields);
 		/// <summary>
 		/// Every buffer must exist before ClearFields runs, because it resets each one.
 		/// </summary>
@@ -38,9 +38,9 @@ namespace Asn1Codec
 			buffers.TempBuffer = new ByteBuffer2();
 			buffers.ScratchBuffer = new ByteBuffer2();
 			payload = new ByteBuffer2();
-			buffers.EntryList = new NamespaceList();
-			buffers.SourceStream = new FormVariableList();
-			buffers.TargetStream = new FormVariableList();
+			buffers.EntryList = new EntryList();
+			buffers.SourceStream = new StringList();
+			buffers.TargetStream = new StringList();
 			ClearFields();
 		}
 		public void SetContentType(string value)
@@ -168,17 +168,17 @@ namespace Asn1Codec
 		{
 			AddHeaderField(buffers.EntryList, name, value, valueType);
 		}
-		public NamespaceList GetParameters()
+		public EntryList GetParameters()
 		{
 			object parameters = buffers.EntryList;
-			return (NamespaceList)parameters;
+			return (EntryList)parameters;
 		}
 		/// <summary>
 		/// Replaces the current custom parameters rather than adding to them.
 		/// </summary>
-		public void AppendParameters(NamespaceList parameters)
+		public void AppendParameters(EntryList parameters)
 		{
-			HashWriter.ClearArrayList<ArrayList>(buffers.EntryList, 420, 455);
+			TableInfoCollection.ClearArrayList<ArrayList>(buffers.EntryList, 420, 455);
 			for (int index = 0; index < parameters.ItemCount(); index++)
 			{
 				DavLockEntry.AddAndGetIndex<ArrayList, object>(buffers.EntryList, parameters.GetItemAt(index), 'ē', 259);
@@ -214,12 +214,12 @@ namespace Asn1Codec
 			string result;
 			if (payload.S() > 0)
 			{
-				PemEncoder.Y(payload.Q(), output);
+				SignatureCryptoHelper.Y(payload.Q(), output);
 				result = output.Q();
 			}
 			else
 			{
-				NamespaceList fields = new NamespaceList();
+				EntryList fields = new EntryList();
 				WriteFields(fields);
 				if (buffers.SecondaryBuffer.S() > 0)
 				{
@@ -266,25 +266,25 @@ namespace Asn1Codec
 				{
 					encoded = new ByteBuffer2();
 					// The iv and tag bytes are stored raw and encoded only when they are emitted.
-					PemEncoder.W(buffers.TempBuffer.j(), 0, buffers.TempBuffer.S(), encoded);
+					SignatureCryptoHelper.W(buffers.TempBuffer.j(), 0, buffers.TempBuffer.S(), encoded);
 					AddHeaderField(fields, "iv", encoded.Q(), 2);
 				}
 				if (buffers.ScratchBuffer.S() > 0)
 				{
 					encoded = new ByteBuffer2();
-					PemEncoder.W(buffers.ScratchBuffer.j(), 0, buffers.ScratchBuffer.S(), encoded);
+					SignatureCryptoHelper.W(buffers.ScratchBuffer.j(), 0, buffers.ScratchBuffer.S(), encoded);
 					AddHeaderField(fields, "tag", encoded.Q(), 2);
 				}
 				for (int index = 0; index < buffers.EntryList.ItemCount(); index++)
 				{
-					KeyDerivationParameters parameter = (KeyDerivationParameters)buffers.EntryList.GetItemAt(index);
+					StringPair parameter = (StringPair)buffers.EntryList.GetItemAt(index);
 					AddHeaderField(fields, parameter.GetPassword(), parameter.GetSalt(), parameter.GetIterationCount());
 				}
 				JsonStreamWriter writer = new JsonStreamWriter(this, this);
 				writer.WriteBeginObject();
 				for (int index = 0; index < fields.ItemCount(); index++)
 				{
-					KeyDerivationParameters field = (KeyDerivationParameters)fields.GetItemAt(index);
+					StringPair field = (StringPair)fields.GetItemAt(index);
 					writer.WritePropertyWithValue(field.GetPassword(), field.GetSalt(), field.GetIterationCount());
 				}
 				writer.WriteEndObject();
@@ -306,16 +306,16 @@ namespace Asn1Codec
 			else
 			{
 				object text = PrimaryChannel.ConvertToString<object>(this, 953, 'ϲ');
-				PemEncoder.f((string)text, target);
+				SignatureCryptoHelper.f((string)text, target);
 			}
 		}
 		/// <summary>
 		/// The value type is stored with the entry and passed unchanged to the JSON writer.
 		/// Standard string fields use 2 and crit uses 1.
 		/// </summary>
-		public static void AddHeaderField(NamespaceList fields, string name, string value, int valueType)
+		public static void AddHeaderField(EntryList fields, string name, string value, int valueType)
 		{
-			KeyDerivationParameters field = new KeyDerivationParameters();
+			StringPair field = new StringPair();
 			field.SetPassword(name);
 			field.SetSalt(value);
 			field.SetIterationCount(valueType);
@@ -336,7 +336,7 @@ namespace Asn1Codec
 			buffers.TempBuffer.K();
 			buffers.ScratchBuffer.K();
 			payload.K();
-			HashWriter.ClearArrayList<ArrayList>(buffers.EntryList, 308, 343);
+			TableInfoCollection.ClearArrayList<ArrayList>(buffers.EntryList, 308, 343);
 			buffers.SourceStream.K();
 			buffers.TargetStream.K();
 		}
@@ -406,7 +406,7 @@ namespace Asn1Codec
 		/// <summary>
 		/// Adds each dot-separated segment of a compact token to parts, in order.
 		/// </summary>
-		public static void SplitOnDot(string text, FormVariableList parts)
+		public static void SplitOnDot(string text, StringList parts)
 		{
 			QueryStringReader reader = new QueryStringReader();
 			reader.f(text, ".");
@@ -420,7 +420,7 @@ namespace Asn1Codec
 		/// Appends the whole stream to the target. An IOException is rethrown as error 113 with the
 		/// original message.
 		/// </summary>
-		public static void ReadStreamInto(BufferedStreamBase source, ByteBuffer2 target)
+		public static void ReadStreamInto(StreamAdapter source, ByteBuffer2 target)
 		{
 			int count = 0;
 			byte[] chunk = new byte[BufferSize];
@@ -436,11 +436,11 @@ namespace Asn1Codec
 				throw new OpmlException(113, AtomFeed.ConcatValues<string, string>("An I/O exception has occurred: ", OpmlException.GetErrorText(ex), 202, 243));
 			}
 		}
-		public static EcKeyPair ParseCompact(ByteSource certificate)
+		public static EcKeyMaterial ParseCompact(ByteSource certificate)
 		{
-			EcKeyPair key = new EcKeyPair();
-			object parameters = EciesTransform.ConvertCertificateToKey(certificate);
-			key.SetParameters((CertificateInfo2)parameters);
+			EcKeyMaterial key = new EcKeyMaterial();
+			object parameters = SecureMessageProcessor.ConvertCertificateToKey(certificate);
+			key.SetParameters((EccParameters)parameters);
 			return key;
 		}
 	}
@@ -448,7 +448,7 @@ namespace Asn1Codec
 
 namespace Asn1Codec
 {
-	internal sealed class PasswordKeyDeriver : BufferDefaults
+	internal sealed class PasswordKeyDeriver : SessionBase
 	{
 		public const int Pbkdf1Mode = 0;
 		public const int Pbkdf2Mode = 1;
@@ -551,7 +551,7 @@ namespace Asn1Codec
 				ByteBuffer2 copy = new ByteBuffer2();
 				copy.f(state.Value.j(), state.Value.S());
 				state.Value.K();
-				PemEncoder.e(copy.j(), copy.S(), state.Value);
+				SignatureCryptoHelper.e(copy.j(), copy.S(), state.Value);
 			}
 			object value = state.Value.j();
 			return (byte[])value;
@@ -585,7 +585,7 @@ namespace Asn1Codec
 				{
 					Pbkdf2KeyDerivation derivation = new Pbkdf2KeyDerivation();
 					// The key size is passed in bits here.
-					state.Value.u(derivation.Pbkdf2(CryptoBridge.CreateKeyedHashAlgorithm(GetHashAlgorithmName(hashAlgorithm)), password.j(), state.Name.j(), state.Index, state.Count));
+					state.Value.u(derivation.Pbkdf2(CryptoHelper.CreateKeyedHashAlgorithm(GetHashAlgorithmName(hashAlgorithm)), password.j(), state.Name.j(), state.Index, state.Count));
 				}
 				else
 				{
@@ -605,7 +605,7 @@ namespace Asn1Codec
 		/// setting is assigned. An assignment returns an empty string; unknown names go to the base
 		/// class.
 		/// </summary>
-		protected internal override string ApplySetting(ConfigEntry2 setting)
+		protected internal override string ApplySetting(IConfigReader setting)
 		{
 			object result;
 			if (setting.X("EncodeKey"))
@@ -749,14 +749,14 @@ namespace Asn1Codec
 
 namespace Asn1Codec
 {
-	internal sealed class Poly1305Processor : BufferDefaults
+	internal sealed class Poly1305Processor : SessionBase
 	{
 		private const int TagSizeBits = 128;
 		private const int StateInitial = 0;
 		private const int StateUpdating = 1;
 		private const int StateFinished = 2;
 		protected internal IPairReader progressListener;
-		protected internal BufferedStreamBase inputStream;
+		protected internal StreamAdapter inputStream;
 		protected internal ByteBuffer2 inputBuffer;
 		protected internal ExtensionChecks outputStream;
 		private int state;
@@ -816,12 +816,12 @@ namespace Asn1Codec
 				if (verifying && !sizeDiffers)
 				{
 					M.x.K();
-					PemEncoder.e(copy.j(), copy.S(), M.x);
+					SignatureCryptoHelper.e(copy.j(), copy.S(), M.x);
 				}
 				else if (!verifying && sizeDiffers)
 				{
 					M.x.K();
-					PemEncoder.S(copy.Q(), M.x);
+					SignatureCryptoHelper.S(copy.Q(), M.x);
 				}
 			}
 			object value = M.x.j();
@@ -868,11 +868,11 @@ namespace Asn1Codec
 						count = inputStream.Read(chunk);
 						if (count > 0)
 						{
-							ProcessBlock(TextCodec3.CopySegment(chunk, 0, count), false);
+							ProcessBlock(PemEncodingHelper.CopySegment(chunk, 0, count), false);
 						}
 						AdvanceProgress((long)count);
 					} while (count > 0);
-					ProcessBlock(BufferDefaults.v, true);
+					ProcessBlock(SessionBase.v, true);
 				}
 				catch (IOException ex)
 				{
@@ -952,11 +952,11 @@ namespace Asn1Codec
 		{
 			Initialize();
 		}
-		public void SetInputStream(BufferedStreamBase stream)
+		public void SetInputStream(StreamAdapter stream)
 		{
 			inputStream = stream;
 		}
-		protected internal override string ApplySetting(ConfigEntry2 setting)
+		protected internal override string ApplySetting(IConfigReader setting)
 		{
 			object result;
 			if (setting.X("MacSize") && setting.t())
@@ -1019,7 +1019,7 @@ namespace Asn1Codec
 					fromFile = true;
 					try
 					{
-						inputStream = new FileBackedStream(inputBuffer.Q());
+						inputStream = new FileStreamReader(inputBuffer.Q());
 					}
 					catch (FileNotFoundException ex)
 					{
@@ -1028,7 +1028,7 @@ namespace Asn1Codec
 				}
 				else
 				{
-					inputStream = new MemoryBackedStream(outputStream.t());
+					inputStream = new ByteStream2(outputStream.t());
 				}
 			}
 			else
@@ -1039,7 +1039,7 @@ namespace Asn1Codec
 			{
 				if (fromFile)
 				{
-					totalLength = PemEncoder.X(inputBuffer.Q());
+					totalLength = SignatureCryptoHelper.X(inputBuffer.Q());
 				}
 				else
 				{

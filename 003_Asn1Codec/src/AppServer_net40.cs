@@ -151,7 +151,7 @@ namespace Asn1Codec
 		
 		public string Substring(int start, int end)
 		{
-			return KeyCertificate.T<StringBuilder>(builder.Text, start, end, 153, '\u0093') as string;
+			return PgpRevocation.T<StringBuilder>(builder.Text, start, end, 153, '\u0093') as string;
 		}
 		
 		public int IndexOf(string value)

@@ -14,7 +14,7 @@ namespace Asn1Codec
     {
         private int blockSize;
 
-        private BufferedStreamBase inputStream;
+        private StreamAdapter inputStream;
 
         private byte[] inputData;
         private CertificateHolder.CertificateRecord entry;
@@ -45,7 +45,7 @@ namespace Asn1Codec
             this.listener = (ArchiveSinkBase)comp;
         }
 
-        protected internal override string ApplySetting(ConfigEntry2 setting)
+        protected internal override string ApplySetting(IConfigReader setting)
         {
             if (setting.Matches("writetoprogressevent"))
             {
@@ -102,7 +102,7 @@ namespace Asn1Codec
             this.entry.Name = this.GetRelativePath(value);
         }
 
-        public void SetInputStream(BufferedStreamBase value)
+        public void SetInputStream(StreamAdapter value)
         {
             this.inputStream = value;
         }
@@ -131,14 +131,14 @@ namespace Asn1Codec
 
         public void LoadBuffer(byte[] value)
         {
-            MemoryBackedStream stream;
+            ByteStream2 stream;
             if (this.IsBusy())
             {
                 this.ThrowError(125, "Component is busy.");
             }
 
             base.GetCompressionId();
-            stream = new MemoryBackedStream(value);
+            stream = new ByteStream2(value);
             // The source bytes are kept so that GetHeaders can return them. A null value leaves
             // GetHeaders returning an empty array.
             this.inputData = value;
@@ -161,13 +161,13 @@ namespace Asn1Codec
             return result;
         }
 
-        public void SetArchiveStream(BufferedStreamBase value)
+        public void SetArchiveStream(StreamAdapter value)
         {
             this.archiveStream = value;
             this.ProcessPending();
         }
 
-        public void SetOutputStream(BufferedStreamBase value)
+        public void SetOutputStream(StreamAdapter value)
         {
             this.destinationStream = value;
         }
@@ -220,9 +220,9 @@ namespace Asn1Codec
         public void GetFileHashAlgorithm(
         )
         {
-            ((BufferDefaults)this).IsFlagSet();
+            ((SessionBase)this).IsFlagSet();
             this.EnsureReader();
-            ((BufferDefaults)this).IsFlagSet();
+            ((SessionBase)this).IsFlagSet();
             this.Cancelled = false;
             // Extracts every remaining entry. IsFlagSet opens the reader when needed and reports
             // whether a next entry exists.
@@ -387,7 +387,7 @@ namespace Asn1Codec
         private void Compress(bool append)
         {
             this.lastOffset = 0;
-            BufferedStreamBase source = this.inputStream;
+            StreamAdapter source = this.inputStream;
             object target = this.destinationStream;
             EncodingStream encoder = null;
             try
@@ -406,19 +406,19 @@ namespace Asn1Codec
                     this.CheckOutputFile(append);
                     if (source == null)
                     {
-                        source = new FileBackedStream(entry.Name);
+                        source = new FileStreamReader(entry.Name);
                     }
 
                     this.totalSize = source.GetLength();
                     this.State = 2;
                     // With no caller-supplied output stream, the archive file is opened (in append
                     // mode if append is set). An empty fileName leaves the output null.
-                    if (target as BufferedStreamBase == null)
+                    if (target as StreamAdapter == null)
                     {
-                        FileDataSink sink;
+                        FileOutputStream sink;
                         if (!("" == (this.fileName)))
                         {
-                            sink = new FileDataSink(this.fileName, append);
+                            sink = new FileOutputStream(this.fileName, append);
                         }
                         else
                         {
@@ -428,7 +428,7 @@ namespace Asn1Codec
                         target = sink;
                     }
 
-                    BufferedStreamBase output = target as BufferedStreamBase;
+                    StreamAdapter output = target as StreamAdapter;
                     IByteSink progressSink;
                     // In streaming mode the encoder pushes compressed bytes to WriteSafely.
                     // Otherwise progress carries only the offset, with no data.
@@ -464,9 +464,9 @@ namespace Asn1Codec
                     // kept open.
                     if (!(this.destinationStream != null && !(this.CloseStreamAfterCompress)))
                     {
-                        if (target as BufferedStreamBase != null)
+                        if (target as StreamAdapter != null)
                         {
-                            (target as BufferedStreamBase).Close();
+                            (target as StreamAdapter).Close();
                         }
 
                     }
@@ -475,7 +475,7 @@ namespace Asn1Codec
                     // and the flag is cleared afterwards.
                     if (this.Cancelled && this.DeleteOnAbort)
                     {
-                        new ByteEncoder(this.fileName).Delete();
+                        new FileNode(this.fileName).Delete();
                         this.Cancelled = false;
                     }
 
@@ -493,9 +493,9 @@ namespace Asn1Codec
                             source.Close();
                         }
 
-                        if (target as BufferedStreamBase != null)
+                        if (target as StreamAdapter != null)
                         {
-                            (target as BufferedStreamBase).Close();
+                            (target as StreamAdapter).Close();
                         }
 
                         if (encoder != null)
@@ -548,7 +548,7 @@ namespace Asn1Codec
                     this.NotifyPassword(entry.Index, skip);
                     // When the handler changes the name, the target path is built again from the
                     // new name.
-                    if (!(TextCodec3.EqualsIgnoreCase(entry.Name, nameBefore)))
+                    if (!(PemEncodingHelper.EqualsIgnoreCase(entry.Name, nameBefore)))
                     {
                         entryName = this.BuildEntryName();
                     }
@@ -634,10 +634,10 @@ namespace Asn1Codec
                     this.fileName = names[0];
                 }
 
-                string targetPath = new ByteEncoder(this.fileName).GetCanonicalPath();
+                string targetPath = new FileNode(this.fileName).GetCanonicalPath();
                 // The self-compression check applies only when compressing from a named file. A
                 // stream source gives an empty path, which never matches.
-                string sourcePath = null == this.inputStream ? new ByteEncoder(entry.Name).GetCanonicalPath() : "";
+                string sourcePath = null == this.inputStream ? new FileNode(entry.Name).GetCanonicalPath() : "";
                 if (targetPath == sourcePath)
                 {
                     this.ThrowError(112, "File cannot be compressed to itself.");
@@ -673,8 +673,8 @@ namespace Asn1Codec
                     }
                     else if (0 < this.fileName.Length)
                     {
-                        ByteEncoder file = new ByteEncoder(this.fileName);
-                        FileBackedStream stream = new FileBackedStream(this.fileName);
+                        FileNode file = new FileNode(this.fileName);
+                        FileStreamReader stream = new FileStreamReader(this.fileName);
                         entry.Info = new PendingBuffer(stream, file.Length);
                     }
 
@@ -901,7 +901,7 @@ namespace Asn1Codec
                 if (output.stream == null)
                 {
                     output.stream = new MemoryStream();
-                    this.writer = new ZlibWriter((BufferedStreamBase)output.stream);
+                    this.writer = new ZlibWriter((StreamAdapter)output.stream);
                     this.writer.SetHeaderEnabled(true);
                     this.writer.SetLevel(this.level);
                 }
@@ -967,7 +967,7 @@ namespace Asn1Codec
                     // The first call builds the reader over a copy of the given range. Later calls
                     // append to that same buffer, so a stream can be fed in pieces and read as it
                     // arrives.
-                    this.inputBuffer = new MemoryBufferStream(TextCodec3.CopySegment(Buffer, Position, Length));
+                    this.inputBuffer = new MemoryBufferStream(PemEncodingHelper.CopySegment(Buffer, Position, Length));
                     this.reader = new FlushingStream(this.inputBuffer);
                     this.reader.SetDecompressing(true);
                     // The reader works in raw mode, which is not the same as the writer, whose
@@ -1032,7 +1032,7 @@ namespace Asn1Codec
         internal sealed class Holder
         {
 
-            internal MemoryBackedStream Payload;
+            internal ByteStream2 Payload;
 
             internal Holder()
             {
@@ -1043,13 +1043,13 @@ namespace Asn1Codec
         internal struct ResourcePair
         {
 
-            internal NamespaceList Header;
+            internal EntryList Header;
 
             internal IStreamHandlerB Trailer;
         }
     }
 
-    internal sealed class MemoryBufferStream : BufferedStreamBase
+    internal sealed class MemoryBufferStream : StreamAdapter
     {
 
         internal int position = 0;

@@ -9,7 +9,7 @@ namespace Asn1Codec
     protected internal static int BufferSize2 = 256;
     protected internal string baseDirectory = "";
     protected internal bool overwrite;
-    protected internal NamespaceList entries = new NamespaceList();
+    protected internal EntryList entries = new EntryList();
     protected internal bool[] entryProcessed = new bool[0];
 
     protected internal string extractFolder = "";
@@ -65,8 +65,8 @@ namespace Asn1Codec
     {
       for (int i = 0; i < entries.ItemCount(); i++)
       {
-        ((TarEntry)entries.GetItem(i)).SetDataOffset(-1L);
-        ((TarEntry)entries.GetItem(i)).SetDataLength(-1L);
+        ((TarHeader)entries.GetItem(i)).SetDataOffset(-1L);
+        ((TarHeader)entries.GetItem(i)).SetDataLength(-1L);
       }
     }
 
@@ -87,7 +87,7 @@ namespace Asn1Codec
         {
           ThrowError(117, "Index out of range.");
         }
-        ((TarEntry)entries.GetItem(index)).SetName(base.GetFileNameOnly(name));
+        ((TarHeader)entries.GetItem(index)).SetName(base.GetFileNameOnly(name));
       }
       catch (System.IO.IOException ex)
       {
@@ -218,7 +218,7 @@ namespace Asn1Codec
       return baseDirectory;
     }
 
-    protected internal override string ApplySetting(ConfigEntry2 setting)
+    protected internal override string ApplySetting(IConfigReader setting)
     {
       if (setting.X("excludedattributes"))
       {
@@ -250,7 +250,7 @@ namespace Asn1Codec
       return base.ApplySetting(setting);
     }
 
-    protected internal bool WriteFile(string path, string entryName, BufferedStreamBase source, long modified, int mode)
+    protected internal bool WriteFile(string path, string entryName, StreamAdapter source, long modified, int mode)
     {
       // When path is empty or disk output is off, the write goes straight to ExtractEntry. An
       // existing directory counts as success only for a directory entry (name ending in "/"),
@@ -288,14 +288,14 @@ namespace Asn1Codec
     protected internal bool SetTypeOfService(int index)
     {
       // An entry with no source path, such as one fed from a stream, is never skipped here.
-      if (XmlName.AreEqual<string, string>(((TarEntry)entries.GetItem(index)).GetFullPath(), "", 270, 377))
+      if (XmlName.AreEqual<string, string>(((TarHeader)entries.GetItem(index)).GetFullPath(), "", 270, 377))
       {
         return false;
       }
 
       // The uid field holds the entry's attribute bits (set in CollectFiles). Any overlap with the
       // excluded mask skips the entry.
-      if ((selectionFlags & ((TarEntry)entries.GetItem(index)).GetUid()) != 0)
+      if ((selectionFlags & ((TarHeader)entries.GetItem(index)).GetUid()) != 0)
       {
         return true;
       }
@@ -304,7 +304,7 @@ namespace Asn1Codec
       // different spellings of the same file compare equal.
       if (!XmlName.AreEqual<string, string>(fileName, "", 710, 689))
       {
-        string entryPath = new FileSource2(((TarEntry)entries.GetItem(index)).GetFullPath()).xy();
+        string entryPath = new FileSource2(((TarHeader)entries.GetItem(index)).GetFullPath()).xy();
         string outputPath = new FileSource2(fileName).xy();
         if (XmlName.AreEqual<string, string>(entryPath, outputPath, 421, 466))
         {
@@ -312,17 +312,17 @@ namespace Asn1Codec
         }
       }
       
-      return IsExcluded(((TarEntry)entries.GetItem(index)).GetFullPath(), extractFolder, true);
+      return IsExcluded(((TarHeader)entries.GetItem(index)).GetFullPath(), extractFolder, true);
     }
 
     protected internal bool CheckSourceReadable(string path, int index)
     {
-      FileBackedStream stream;
-      if (((TarEntry)entries.GetItem(index)).GetReadableSource() != null)
+      FileStreamReader stream;
+      if (((TarHeader)entries.GetItem(index)).GetReadableSource() != null)
       {
         // A stream source needs an archive entry name, because there is no file path to derive one
         // from.
-        if (StringUtil.LengthOf<string>(((TarEntry)entries.GetItem(index)).GetDnTag(), 660, 695) == 0)
+        if (StringUtil.LengthOf<string>(((TarHeader)entries.GetItem(index)).GetDnTag(), 660, 695) == 0)
         {
           throw new OpmlException(124, "Must specify a compressed name when using the InputStream functionality.");
         }
@@ -344,7 +344,7 @@ namespace Asn1Codec
         }
         try
         {
-          stream = new FileBackedStream(path);
+          stream = new FileStreamReader(path);
           stream.Close();
         }
         catch (System.IO.IOException)
@@ -378,9 +378,9 @@ namespace Asn1Codec
 
       for (int i = 0; i < entries.ItemCount(); i++)
       {
-        if (XmlName.AreEqual<string, string>(((TarEntry)entries.GetItem(i)).GetDnTag(), "", 1000, 927))
+        if (XmlName.AreEqual<string, string>(((TarHeader)entries.GetItem(i)).GetDnTag(), "", 1000, 927))
         {
-          ((TarEntry)entries.GetItem(i)).SetName(GetFileNameFromPath(((TarEntry)entries.GetItem(i)).GetFullPath()));
+          ((TarHeader)entries.GetItem(i)).SetName(GetFileNameFromPath(((TarHeader)entries.GetItem(i)).GetFullPath()));
         }
 
         skipped = SetTypeOfService(i);
@@ -389,13 +389,13 @@ namespace Asn1Codec
         {
           // Stream-backed entries count their stream length toward the total. File entries use
           // their recorded data length, which GetLevel resets to -1 when the file name is set.
-          if (((TarEntry)entries.GetItem(i)).GetReadableSource() != null)
+          if (((TarHeader)entries.GetItem(i)).GetReadableSource() != null)
           {
-            totalSize += SessionKeyPacket.GetStreamLength<System.IO.Stream>(((TarEntry)entries.GetItem(i)).GetReadableSource().BaseStream, 16, 1);
+            totalSize += SessionKeyPacket.GetStreamLength<System.IO.Stream>(((TarHeader)entries.GetItem(i)).GetReadableSource().BaseStream, 16, 1);
           }
           else
           {
-            totalSize += ((TarEntry)entries.GetItem(i)).GetDataLength();
+            totalSize += ((TarHeader)entries.GetItem(i)).GetDataLength();
           }
         }
       }
@@ -446,7 +446,7 @@ namespace Asn1Codec
         }
         // Entries whose attribute bits overlap the excluded-attribute mask are skipped, even if
         // they were selected by name.
-        if ((((TarEntry)entries.GetItem(i)).GetUid() & selectionFlags) != 0)
+        if ((((TarHeader)entries.GetItem(i)).GetUid() & selectionFlags) != 0)
         {
           continue; // we don't want to process this file
         }
@@ -456,14 +456,14 @@ namespace Asn1Codec
         {
           if (GetCompressionId())
           {
-            ((TarEntry)entries.GetItem(i)).SetFullPath(GetFileNameFromPath(((TarEntry)entries.GetItem(i)).GetFullPath()));
+            ((TarHeader)entries.GetItem(i)).SetFullPath(GetFileNameFromPath(((TarHeader)entries.GetItem(i)).GetFullPath()));
           }
           ProcessEntry(i);
         }
         catch (OpmlException e)
         {
           State = 1;
-          ConfirmAction(e.FormatMessage(), e.GetCode(), i, ((TarEntry)entries.GetItem(i)).GetFullPath());
+          ConfirmAction(e.FormatMessage(), e.GetCode(), i, ((TarHeader)entries.GetItem(i)).GetFullPath());
           State = 3;
         }
         NotifyPercentDone(i);
@@ -509,11 +509,11 @@ namespace Asn1Codec
             // An entry is selected only when it matches one of the requested patterns and matches
             // none of the exclusion patterns in extractFolder. Entry names are compared unresolved
             // (resolve is false) because they are names inside the archive, not disk paths.
-            entryProcessed[i] = IsExcluded(((TarEntry)entries.GetItem(i)).GetDnTag(), patterns, false) && !IsExcluded(((TarEntry)entries.GetItem(i)).GetDnTag(), extractFolder, false);
+            entryProcessed[i] = IsExcluded(((TarHeader)entries.GetItem(i)).GetDnTag(), patterns, false) && !IsExcluded(((TarHeader)entries.GetItem(i)).GetDnTag(), extractFolder, false);
 
             if (entryProcessed[i])
             {
-              totalSize += ((TarEntry)entries.GetItem(i)).GetDataLength();
+              totalSize += ((TarHeader)entries.GetItem(i)).GetDataLength();
             }
           }
         }
@@ -521,7 +521,7 @@ namespace Asn1Codec
         {
           for (int i = 0; i < entries.ItemCount(); i++)
           {
-            totalSize += ((TarEntry)entries.GetItem(i)).GetDataLength();
+            totalSize += ((TarHeader)entries.GetItem(i)).GetDataLength();
           }
         }
 
@@ -533,7 +533,7 @@ namespace Asn1Codec
       {
         // On any failure the entry list is cleared before rethrowing, so a later run does not work
         // from a half-processed list.
-        HashWriter.ClearArrayList<System.Collections.ArrayList>(entries, 631, 532);
+        TableInfoCollection.ClearArrayList<System.Collections.ArrayList>(entries, 631, 532);
         base.GetCompressionId();
         ThrowWrapped(ex);
       }
@@ -551,7 +551,7 @@ namespace Asn1Codec
 
     // Utility methods
 
-    protected internal void CollectFiles(string path, string entryName, NamespaceList known, FileSource2 source, bool isDirectory, bool recurse)
+    protected internal void CollectFiles(string path, string entryName, EntryList known, FileSource2 source, bool isDirectory, bool recurse)
     {
       string a1, a2;
 
@@ -588,10 +588,10 @@ namespace Asn1Codec
             entryName = NumberBlock.JoinPair<object, object>(entryName, '/', 86, 19);
           }
 
-          ((TarEntry)entries.GetItem(entries.ItemCount() - 1)).SetName(entryName);
-          ((TarEntry)entries.GetItem(entries.ItemCount() - 1)).SetFullPath(path);
+          ((TarHeader)entries.GetItem(entries.ItemCount() - 1)).SetName(entryName);
+          ((TarHeader)entries.GetItem(entries.ItemCount() - 1)).SetFullPath(path);
           int long_attrs = GetFileAttributesForced(source, isDirectory);
-          ((TarEntry)entries.GetItem(entries.ItemCount() - 1)).SetUid(new EntryAttributes(long_attrs).O());
+          ((TarHeader)entries.GetItem(entries.ItemCount() - 1)).SetUid(new EntryAttributes(long_attrs).O());
         }
 
         // Each child gets a fresh FileSource2 with isDirectory recomputed, because the passed
@@ -617,7 +617,7 @@ namespace Asn1Codec
 
     protected internal virtual void AddEntry()
     {
-      DavLockEntry.AddAndGetIndex<System.Collections.ArrayList, object>(entries, new TarEntry(), 'Ͱ', 864);
+      DavLockEntry.AddAndGetIndex<System.Collections.ArrayList, object>(entries, new TarHeader(), 'Ͱ', 864);
     }
 
     private static string EnsureTrailingSeparator(string path)
@@ -633,7 +633,7 @@ namespace Asn1Codec
       return (ch == ArchiveBase.AltSeparatorChar || ch == '/') ? path : path + ArchiveBase.AltSeparatorChar;
     }
 
-    protected internal void ExtractDirectory(string pattern, string directory, string prefix, NamespaceList known)
+    protected internal void ExtractDirectory(string pattern, string directory, string prefix, EntryList known)
     {
       string dir;
       if (XmlName.AreEqual<string, string>(directory, "", 704, 695))
@@ -694,7 +694,7 @@ namespace Asn1Codec
       } // for
     }
 
-    protected internal void ExtractPath(string path, NamespaceList known)
+    protected internal void ExtractPath(string path, EntryList known)
     {
       // A path without wildcards is added directly and walked according to overwrite. A wildcard
       // path is split into a directory and a name pattern.
@@ -708,20 +708,20 @@ namespace Asn1Codec
       }
     }
 
-    private NamespaceList GetEntryPaths()
+    private EntryList GetEntryPaths()
     {
-      NamespaceList paths = new NamespaceList();
+      EntryList paths = new EntryList();
 
       for (int i = 0; i < entries.ItemCount(); i++)
       {
-        DavLockEntry.AddAndGetIndex<System.Collections.ArrayList, object>(paths, new FileSource2(((TarEntry)entries.GetItem(i)).GetFullPath()).xy(), 'ƞ', 398);
+        DavLockEntry.AddAndGetIndex<System.Collections.ArrayList, object>(paths, new FileSource2(((TarHeader)entries.GetItem(i)).GetFullPath()).xy(), 'ƞ', 398);
       }
       return paths;
     }
 
     public void SetInputString(string value)
     {
-      NamespaceList ArrList;
+      EntryList ArrList;
       if (base.IsBusy())
       {
         ThrowError(125, "Component is busy.");
@@ -758,7 +758,7 @@ namespace Asn1Codec
     public virtual void Reset()
     {
       SetFileName("");
-      HashWriter.ClearArrayList<System.Collections.ArrayList>(entries, 880, 787);
+      TableInfoCollection.ClearArrayList<System.Collections.ArrayList>(entries, 880, 787);
       SetSelectionFlags(0);
       base.SetSuppressPrompts(false);
       SetStreaming(false);
@@ -845,7 +845,7 @@ namespace Asn1Codec
           // "docs" matches "docs\" and "docs/".
           if (StringUtil.LengthOf<string>(pattern, 28, 63) <= StringUtil.LengthOf<string>(path, 773, 806))
           {
-            if (PathEquals(TextCodec3.SubstringRange(path, 0, StringUtil.LengthOf<string>(pattern, 388, 423)), pattern))
+            if (PathEquals(PemEncodingHelper.SubstringRange(path, 0, StringUtil.LengthOf<string>(pattern, 388, 423)), pattern))
             {
               return true;
             }

@@ -56,14 +56,14 @@ namespace Asn1Codec {
             session.A.SetSigningHashAlgorithm(value);
         }
 
-        public NamespaceList IsIndenting() {
+        public EntryList IsIndenting() {
             ArrayList packets = session.A.GetSignaturePackets();
-            return (NamespaceList) (object) packets;
+            return (EntryList) (object) packets;
         }
 
-        public NamespaceList GetQuoteChar() {
+        public EntryList GetQuoteChar() {
             ArrayList keys = session.A.GetEncryptionKeys();
-            return (NamespaceList) (object) keys;
+            return (EntryList) (object) keys;
         }
 
         public void GetConnectionTimeout() {
@@ -78,7 +78,7 @@ namespace Asn1Codec {
             BuildMessage(2);
         }
 
-        protected internal override string ApplySetting(ConfigEntry2 setting) {
+        protected internal override string ApplySetting(IConfigReader setting) {
             System.IComparable<string> result = "";
             if (setting.X("Comment")) {
                 if (!setting.t()) {
@@ -155,14 +155,14 @@ namespace Asn1Codec {
         }
     }
 
-    internal abstract class ArchiveBase : CodecBase {
+    internal abstract class ArchiveBase : ScriptSession {
         protected internal const int StateReady = 0;
         protected internal const int StateWorking = 1;
         protected internal const int StateFinishing = 2;
         protected internal const int StateCompleted = 3;
         protected internal const char SeparatorChar = '/';
         internal bool isOpen;
-        internal BufferedStreamBase outputStream;
+        internal StreamAdapter outputStream;
         internal string archiveName;
         internal bool isStreaming;
         internal GzipInputStream fileSource;
@@ -183,8 +183,8 @@ namespace Asn1Codec {
         protected internal bool CloseStreamAfterExtract = true;
         protected internal bool WriteToFile = true;
         protected internal bool PreserveModifiedTime = true;
-        protected internal BufferedStreamBase OutputTarget = null;
-        protected internal BufferedStreamBase ArchiveData = null;
+        protected internal StreamAdapter OutputTarget = null;
+        protected internal StreamAdapter ArchiveData = null;
         protected internal bool CheckLength = false;
         protected internal string FileHashAlgorithm = "";
         internal IBatchWriter listener = null;
@@ -202,17 +202,17 @@ namespace Asn1Codec {
             SetTimeout(0);
         }
 
-        protected internal int GetFileAttributesForced(ByteEncoder file, bool isDirectory) {
+        protected internal int GetFileAttributesForced(FileNode file, bool isDirectory) {
             int flags = GetFileAttributeFlags(file, isDirectory, true);
             return flags;
         }
 
-        protected internal int GetFileAttributes(ByteEncoder file) {
+        protected internal int GetFileAttributes(FileNode file) {
             int flags = GetFileAttributeFlags(file, false, false);
             return flags;
         }
 
-        protected internal int GetFileAttributeFlags(ByteEncoder file, bool isDirectory, bool directoryKnown) {
+        protected internal int GetFileAttributeFlags(FileNode file, bool isDirectory, bool directoryKnown) {
             int flags = 0;
             FileAttributes attributes;
             if (!directoryKnown) {
@@ -237,8 +237,8 @@ namespace Asn1Codec {
             return flags;
         }
 
-        protected internal void SetFileAttributes(ByteEncoder file, int flags) {
-            FormVariableList.M<FileSystemInfo>(new FileInfo(file.xy()), (FileAttributes) flags, BufferDefaults.t, 265);
+        protected internal void SetFileAttributes(FileNode file, int flags) {
+            StringList.M<FileSystemInfo>(new FileInfo(file.xy()), (FileAttributes) flags, SessionBase.t, 265);
         }
 
         public bool GetAlgorithm() {
@@ -298,7 +298,7 @@ namespace Asn1Codec {
                 ThrowError(125, "Component is busy.");
             }
             GetCompressionId();
-            ArchiveData = new MemoryBackedStream(data);
+            ArchiveData = new ByteStream2(data);
             fileName = "";
         }
 
@@ -381,7 +381,7 @@ namespace Asn1Codec {
         internal bool ValidateOutputFile(string[] path, int index, bool append) {
             bool proceed = false;
             string original = path[0];
-            ByteEncoder file = new ByteEncoder(path[0]);
+            FileNode file = new FileNode(path[0]);
             if (!file.b()) {
                 proceed = true;
             } else {
@@ -390,12 +390,12 @@ namespace Asn1Codec {
                 NotifyFileConfirm(path, answer);
                 proceed = !XmlName.AreEqual<string, string>(original, path[0], 875, 796) || answer[0];
             }
-            file = new ByteEncoder(path[0]);
+            file = new FileNode(path[0]);
             if (file.b() && proceed) {
                 FileInfo info = new FileInfo(path[0]);
                 if ((FileAttributeReader.q<FileSystemInfo>(info, 532, 'ȯ') & FileAttributes.ReadOnly) == FileAttributes.ReadOnly) {
                     if (OverwriteReadOnlyFiles) {
-                        EncodedText.ApplyAttributes<FileSystemInfo>(info, FileAttributeReader.q<FileSystemInfo>(info, 374, 'ō') & ~FileAttributes.ReadOnly, 922, 1006);
+                        TextPayload.ApplyAttributes<FileSystemInfo>(info, FileAttributeReader.q<FileSystemInfo>(info, 374, 'ō') & ~FileAttributes.ReadOnly, 922, 1006);
                         file.V();
                     } else {
                         proceed = false;
@@ -405,7 +405,7 @@ namespace Asn1Codec {
             }
             if (proceed && !append) {
                 try {
-                    BufferedStreamBase probe = new FileDataSink(path[0]);
+                    StreamAdapter probe = new FileOutputStream(path[0]);
                     probe.Close();
                 } catch (IOException error) {
                     ConfirmAction(AtomFeed.ConcatValues<string, string>("Unable to write file: ", OpmlException.GetErrorText(error), 749, 724), 112, index, path[0]);
@@ -445,7 +445,7 @@ namespace Asn1Codec {
         protected internal void EnsureDirectory(string path) {
             string directory = GetDirectoryName(path);
             if (directory != null && StringLengthHelper.LengthOf<string>(directory, 638, 605) != 0) {
-                if (!new ByteEncoder(directory).b()) {
+                if (!new FileNode(directory).b()) {
                     if (!CreateDirectories(directory)) {
                         ThrowError(113, "Failed to create necessary directories.");
                     }
@@ -455,7 +455,7 @@ namespace Asn1Codec {
 
         private bool CreateDirectories(string directory) {
             try {
-                string fullPath = new ByteEncoder(directory).xy();
+                string fullPath = new FileNode(directory).xy();
                 SignatureFinder.CreateDirectoryInfo<string>(DialupConnection.NormalizeValue<string>(fullPath, 449, 489), 'Ζ', 951);
             } catch (Exception) {
                 return false;
@@ -463,14 +463,14 @@ namespace Asn1Codec {
             return true;
         }
 
-        internal bool ExtractEntry(string path, string entryName, BufferedStreamBase input, long modified, int index, bool append) {
-            BufferedStreamBase output = null;
+        internal bool ExtractEntry(string path, string entryName, StreamAdapter input, long modified, int index, bool append) {
+            StreamAdapter output = null;
             if (XmlName.AreEqual<string, string>(path, "", 314, 333) && !Streaming) {
                 return false;
             }
             if (!XmlName.AreEqual<string, string>(path, "", 431, 472) && WriteToFile) {
                 if (!XmlName.AreEqual<string, string>(fileName, "", 909, 1018)) {
-                    if (XmlName.AreEqual<string, string>(new ByteEncoder(path).xy(), new ByteEncoder(fileName).xy(), 954, 973)) {
+                    if (XmlName.AreEqual<string, string>(new FileNode(path).xy(), new FileNode(fileName).xy(), 954, 973)) {
                         throw new IOException("Archive may not be overwritten when decompressing.");
                     }
                 }
@@ -480,7 +480,7 @@ namespace Asn1Codec {
                     return false;
                 }
                 path = target[0];
-                output = (BufferedStreamBase) (Stream) new OutputStreamAdapter((Stream) new FileDataSink(path, append));
+                output = (StreamAdapter) (Stream) new OutputStreamAdapter((Stream) new FileOutputStream(path, append));
             }
             try {
                 byte[] buffer = new byte[BufferSize];
@@ -510,7 +510,7 @@ namespace Asn1Codec {
                     }
                 }
                 if (totalSize == 0L) {
-                    OnData(BufferDefaults.v, entryName, 0L, 100);
+                    OnData(SessionBase.v, entryName, 0L, 100);
                 }
                 if (CheckLength && written != expected && !Cancelled) {
                     bool[] answer = new bool[1];
@@ -552,12 +552,12 @@ namespace Asn1Codec {
                 output.Close();
                 if (Cancelled && DeleteOnAbort) {
                     try {
-                        new ByteEncoder(path).V();
+                        new FileNode(path).V();
                     } catch (Exception) {
                     }
                 } else if (PreserveModifiedTime) {
                     try {
-                        bool dateSet = new ByteEncoder(path).N(modified);
+                        bool dateSet = new FileNode(path).N(modified);
                         if (!dateSet) {
                             ConfirmAction("Unable to set file date.", 128, index, path);
                         }
@@ -569,7 +569,7 @@ namespace Asn1Codec {
             return true;
         }
 
-        protected internal override string ApplySetting(ConfigEntry2 setting) {
+        protected internal override string ApplySetting(IConfigReader setting) {
             System.IEquatable<string> result;
             if (setting.X("encoding")) {
                 if (!setting.t()) {
@@ -685,7 +685,7 @@ namespace Asn1Codec {
         protected internal string GetFileNameOnly(string path) {
             int colon = CharFinder.LastIndexOfChar<string>(path, ':', 473, 'Ƃ');
             if (colon != -1) {
-                path = TextCodec3.SubstringFrom(path, colon + 1);
+                path = PemEncodingHelper.SubstringFrom(path, colon + 1);
             }
             IEnumerable result = AlgorithmIdentifierCodec.ReplaceInText<string>(path, AltSeparatorChar, '/', 464, 426);
             return (object) result as string;
@@ -695,13 +695,13 @@ namespace Asn1Codec {
             int separator = FindLastSeparatorIndex(path);
             ICloneable result;
             if (separator == 0) {
-                result = TextCodec3.SubstringRange(path, 0, 1);
+                result = PemEncodingHelper.SubstringRange(path, 0, 1);
             } else if (separator == -1) {
                 result = "";
             } else if (separator > 1 && CryptoHelpers.GetCharAt<string>(path, separator - 1, 356, 335) == ':') {
-                result = TextCodec3.SubstringRange(path, 0, separator + 1);
+                result = PemEncodingHelper.SubstringRange(path, 0, separator + 1);
             } else {
-                result = TextCodec3.SubstringRange(path, 0, separator);
+                result = PemEncodingHelper.SubstringRange(path, 0, separator);
             }
             return (object) result as string;
         }
@@ -712,7 +712,7 @@ namespace Asn1Codec {
             if (separator == -1) {
                 result = path;
             } else {
-                result = TextCodec3.SubstringFrom(path, separator + 1);
+                result = PemEncodingHelper.SubstringFrom(path, separator + 1);
             }
             return (string) (object) result;
         }
@@ -732,7 +732,7 @@ namespace Asn1Codec {
         }
 
         protected internal static int BufferSize = 4096;
-        protected internal static char AltSeparatorChar = ByteEncoder.M;
+        protected internal static char AltSeparatorChar = FileNode.M;
         protected internal static bool IsSlashSeparator = '/' == AltSeparatorChar;
     }
 }

@@ -14,7 +14,7 @@ namespace Asn1Codec
 			outputStream = null;
 			archiveState.Comment = "";
 			archiveName = "";
-			archiveState.Data = BufferDefaults.EmptyBytes;
+			archiveState.Data = SessionBase.EmptyBytes;
 			if (settings is ArchiveSettings)
 			{
 				base.listener = (ArchiveSettings)settings;
@@ -60,17 +60,17 @@ namespace Asn1Codec
 				ThrowError(125, "Component is busy.");
 			}
 			base.GetCompressionId();
-			object stream = new MemoryBackedStream(data);
+			object stream = new ByteStream2(data);
 			archiveState.Data = data;
-			SetSourceStream(stream as BufferedStreamBase);
+			SetSourceStream(stream as StreamAdapter);
 		}
 
 		public byte[] GetFileName()
 		{
-			return (archiveState.Data == null) ? BufferDefaults.EmptyBytes : archiveState.Data;
+			return (archiveState.Data == null) ? SessionBase.EmptyBytes : archiveState.Data;
 		}
 
-		protected internal override string ApplySetting(ConfigEntry2 setting)
+		protected internal override string ApplySetting(IConfigReader setting)
 		{
 			if (setting.IsNamed("writetoprogressevent"))
 			{
@@ -103,17 +103,17 @@ namespace Asn1Codec
 			return c == '/' || c == '\\';
 		}
 
-		public void SetSourceStream(BufferedStreamBase stream)
+		public void SetSourceStream(StreamAdapter stream)
 		{
 			outputStream = stream;
 		}
 
-		public void SetTargetStream(BufferedStreamBase stream)
+		public void SetTargetStream(StreamAdapter stream)
 		{
 			targetStream = stream;
 		}
 
-		public void SetWorkStream(BufferedStreamBase stream)
+		public void SetWorkStream(StreamAdapter stream)
 		{
 			workStream = stream;
 		}
@@ -135,24 +135,24 @@ namespace Asn1Codec
 				return;
 			}
 			// A supplied work stream is used instead of opening the archive file.
-			BufferedStreamBase archive = workStream;
+			StreamAdapter archive = workStream;
 			if (archive == null)
 			{
 				try
 				{
-					archive = new FileDataSink(fileName);
+					archive = new FileOutputStream(fileName);
 				}
 				catch (IOException)
 				{
 					throw new OpmlException(112, "Unable to write to specified archive file.");
 				}
 			}
-			BufferedStreamBase input = outputStream;
+			StreamAdapter input = outputStream;
 			if (input == null)
 			{
 				try
 				{
-					input = new FileBackedStream(archiveName);
+					input = new FileStreamReader(archiveName);
 				}
 				catch (IOException)
 				{
@@ -215,7 +215,7 @@ namespace Asn1Codec
 				string name = GetFileNameFromPath(fileName);
 				if (Poly1305Mac.EndsWithText<string, string>(name, ".Z", '\u0015', '='))
 				{
-					name = TextCodec3.SubstringRange(name, 0, StringFinder.LastIndexOf<string, string>(name, ".Z", '\u01E8', 489));
+					name = PemEncodingHelper.SubstringRange(name, 0, StringFinder.LastIndexOf<string, string>(name, ".Z", '\u01E8', 489));
 				}
 				else
 				{
@@ -224,20 +224,20 @@ namespace Asn1Codec
 				// An output name that was already set takes precedence over the derived one.
 				archiveName = ((StringLengthHelper.LengthOf<string>(archiveName, 868, 839) != 0) ? archiveName : name);
 			}
-			BufferedStreamBase input = targetStream;
-			BufferedStreamBase output = null;
+			StreamAdapter input = targetStream;
+			StreamAdapter output = null;
 			try
 			{
 				if (input == null)
 				{
-					input = new FileBackedStream(fileName);
+					input = new FileStreamReader(fileName);
 				}
 				// When WriteToFile is off, the output is null and the decoded data goes only to
 				// the listener.
 				if (WriteToFile)
 				{
 					EnsureDirectory(archiveName);
-					output = new FileDataSink(archiveName);
+					output = new FileOutputStream(archiveName);
 				}
 			}
 			catch (IOException ex)
@@ -294,7 +294,7 @@ namespace Asn1Codec
 			Cancelled = false;
 			isOpen = false;
 			outputStream = null;
-			archiveState.Data = BufferDefaults.EmptyBytes;
+			archiveState.Data = SessionBase.EmptyBytes;
 			archiveName = "";
 			archiveState.Comment = "";
 		}

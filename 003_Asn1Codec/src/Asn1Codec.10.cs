@@ -134,10 +134,10 @@ namespace Asn1Codec
 			object output;
 			try
 			{
-				algorithm = CryptoHelper.S(algorithmId);
-				CryptoHelper.P(algorithm as System.Security.Cryptography.SymmetricAlgorithm, System.Security.Cryptography.CipherMode.CFB);
-				CryptoHelper.K(algorithm as System.Security.Cryptography.SymmetricAlgorithm, System.Security.Cryptography.PaddingMode.None);
-				this.Reserved = CryptoHelper.O(algorithm as System.Security.Cryptography.SymmetricAlgorithm) / 8;
+				algorithm = CryptoHelper4.S(algorithmId);
+				CryptoHelper4.P(algorithm as System.Security.Cryptography.SymmetricAlgorithm, System.Security.Cryptography.CipherMode.CFB);
+				CryptoHelper4.K(algorithm as System.Security.Cryptography.SymmetricAlgorithm, System.Security.Cryptography.PaddingMode.None);
+				this.Reserved = CryptoHelper4.O(algorithm as System.Security.Cryptography.SymmetricAlgorithm) / 8;
 				this.Transform = MemoryBufferStream.CreateDecryptorTransform<System.Security.Cryptography.SymmetricAlgorithm>((System.Security.Cryptography.SymmetricAlgorithm)algorithm, key, new byte[this.Reserved], 667, 726);
 				// The prefix is one block of random bytes plus two check bytes; with a 16-byte
 				// block this is 18 bytes, and up to 32 bytes are read so the check always has
@@ -152,12 +152,12 @@ namespace Asn1Codec
 					read = ReadChunk((byte[])prefix, available);
 					// available is capped at what was actually read, so a short stream ends in the
 					// "No enought data." error instead of reading past the buffer.
-					available = CryptoHelper.vb(available, read);
+					available = CryptoHelper4.vb(available, read);
 				}
 				else
 				{
-					available = CryptoHelper.vb(available, this.GetOsMajor());
-					CryptoHelper.A(this.GetDnTag(), 0, (byte[])prefix, 0, available);
+					available = CryptoHelper4.vb(available, this.GetOsMajor());
+					CryptoHelper4.A(this.GetDnTag(), 0, (byte[])prefix, 0, available);
 				}
 				flag = available >= headerLength;
 				if (!flag)
@@ -179,7 +179,7 @@ namespace Asn1Codec
 				// The cipher is rebuilt with an IV taken from the ciphertext prefix starting at
 				// offset 2, one block long, so the content after the prefix decrypts against that
 				// resynchronised state rather than continuing the first transform.
-				this.Transform = MemoryBufferStream.CreateDecryptorTransform<System.Security.Cryptography.SymmetricAlgorithm>((System.Security.Cryptography.SymmetricAlgorithm)algorithm, key, TextCodec3.CopySegment(prefix as byte[], 2, this.Reserved), 743, 682);
+				this.Transform = MemoryBufferStream.CreateDecryptorTransform<System.Security.Cryptography.SymmetricAlgorithm>((System.Security.Cryptography.SymmetricAlgorithm)algorithm, key, PemEncodingHelper.CopySegment(prefix as byte[], 2, this.Reserved), 743, 682);
 				this.buffers.A.X((byte[])prefix, available);
 				// Bytes after the prefix are kept so the streaming path can decrypt them ahead of
 				// later chunks.
@@ -194,7 +194,7 @@ namespace Asn1Codec
 			catch (System.Exception ex)
 			{
 				object error = ex;
-				throw new OpmlException((System.Exception)error, 130, CryptoHelper.qW(130));
+				throw new OpmlException((System.Exception)error, 130, CryptoHelper4.qW(130));
 			}
 		}
 
@@ -210,7 +210,7 @@ namespace Asn1Codec
 			catch (System.Exception ex)
 			{
 				object error = ex;
-				throw new OpmlException((System.Exception)error, 130, CryptoHelper.qW(130));
+				throw new OpmlException((System.Exception)error, 130, CryptoHelper4.qW(130));
 			}
 		}
 
@@ -218,15 +218,15 @@ namespace Asn1Codec
 		{
 			try
 			{
-				object algorithm = CryptoHelper.S(algorithmId);
-				CryptoHelper.P(algorithm as System.Security.Cryptography.SymmetricAlgorithm, System.Security.Cryptography.CipherMode.CFB);
-				CryptoHelper.K(algorithm as System.Security.Cryptography.SymmetricAlgorithm, System.Security.Cryptography.PaddingMode.None);
-				this.Reserved = CryptoHelper.O(algorithm as System.Security.Cryptography.SymmetricAlgorithm) / 8;
+				object algorithm = CryptoHelper4.S(algorithmId);
+				CryptoHelper4.P(algorithm as System.Security.Cryptography.SymmetricAlgorithm, System.Security.Cryptography.CipherMode.CFB);
+				CryptoHelper4.K(algorithm as System.Security.Cryptography.SymmetricAlgorithm, System.Security.Cryptography.PaddingMode.None);
+				this.Reserved = CryptoHelper4.O(algorithm as System.Security.Cryptography.SymmetricAlgorithm) / 8;
 				object prefix = new ByteBuffer2();
 				// A random block plus two bytes is generated, then the last two bytes are
 				// overwritten with copies of the two before them, matching the check that
 				// VerifyHeader performs.
-				CryptoHelper.a(prefix as ByteBuffer2, this.Reserved + 2);
+				CryptoHelper4.a(prefix as ByteBuffer2, this.Reserved + 2);
 				((ByteBuffer2)prefix).j((prefix as ByteBuffer2).S() - 1, (prefix as ByteBuffer2).jL(((ByteBuffer2)prefix).S() - 3));
 				((ByteBuffer2)prefix).j((prefix as ByteBuffer2).S() - 2, ((ByteBuffer2)prefix).jL((prefix as ByteBuffer2).S() - 4));
 				this.buffers.A.jX(prefix as ByteBuffer2);
@@ -234,13 +234,13 @@ namespace Asn1Codec
 				this.buffers.B.u(this.Transform.TransformFinalBlock(this.buffers.A.j(), 0, this.buffers.A.S()));
 				// As in VerifyHeader, the second transform takes its IV from the encrypted prefix
 				// at offset 2, so both directions stay in step.
-				this.Transform = CryptoTransformFactory.a<System.Security.Cryptography.SymmetricAlgorithm>(algorithm as System.Security.Cryptography.SymmetricAlgorithm, key, TextCodec3.CopySegment(this.buffers.B.j(), 2, this.Reserved), 327, 322);
+				this.Transform = CryptoTransformFactory.a<System.Security.Cryptography.SymmetricAlgorithm>(algorithm as System.Security.Cryptography.SymmetricAlgorithm, key, PemEncodingHelper.CopySegment(this.buffers.B.j(), 2, this.Reserved), 327, 322);
 			}
 			catch (System.Exception ex)
 			{
 				object error;
 				error = ex;
-				throw new OpmlException((System.Exception)error, 130, CryptoHelper.qW(130));
+				throw new OpmlException((System.Exception)error, 130, CryptoHelper4.qW(130));
 			}
 		}
 
@@ -255,7 +255,7 @@ namespace Asn1Codec
 			{
 				object error;
 				error = ex;
-				throw new OpmlException(error as System.Exception, 130, CryptoHelper.qW(130));
+				throw new OpmlException(error as System.Exception, 130, CryptoHelper4.qW(130));
 			}
 		}
 
@@ -297,7 +297,7 @@ namespace Asn1Codec
 					{
 						((ByteBuffer2)decrypted).u(this.Transform.TransformFinalBlock(this.Writer.j(), 0, this.Writer.S()));
 						this.Writer.K();
-						CryptoHelper.A(((ByteBuffer2)decrypted).j(), 0, this.Bytes, this.BufferCount, (decrypted as ByteBuffer2).S());
+						CryptoHelper4.A(((ByteBuffer2)decrypted).j(), 0, this.Bytes, this.BufferCount, (decrypted as ByteBuffer2).S());
 						this.BufferCount += ((ByteBuffer2)decrypted).S();
 					}
 					else
@@ -310,7 +310,7 @@ namespace Asn1Codec
 				catch (System.Exception ex)
 				{
 					error = ex;
-					throw new OpmlException(error as System.Exception, 130, CryptoHelper.qW(130));
+					throw new OpmlException(error as System.Exception, 130, CryptoHelper4.qW(130));
 				}
 			}
 		}
@@ -338,12 +338,12 @@ namespace Asn1Codec
 				catch (System.Exception ex)
 				{
 					error = ex;
-					throw new OpmlException((System.Exception)error, 123, CryptoHelper.qW(123));
+					throw new OpmlException((System.Exception)error, 123, CryptoHelper4.qW(123));
 				}
 				this.Append((byte[])encrypted, blockBytes);
 			}
 			this.BufferCount = this.BufferCount - blockBytes;
-			CryptoHelper.A(this.Bytes, blockBytes, this.Bytes, 0, this.BufferCount);
+			CryptoHelper4.A(this.Bytes, blockBytes, this.Bytes, 0, this.BufferCount);
 		}
 
 		protected internal override void OnFlushFinal()
@@ -363,7 +363,7 @@ namespace Asn1Codec
 			catch (System.Exception ex)
 			{
 				object error = ex;
-				throw new OpmlException(error as System.Exception, 123, CryptoHelper.qW(123));
+				throw new OpmlException(error as System.Exception, 123, CryptoHelper4.qW(123));
 			}
 			this.Append(((ByteBuffer2)output).j(), ((ByteBuffer2)output).S());
 		}
@@ -374,7 +374,7 @@ namespace Asn1Codec
 			bool hasData = this.HasSink() || this.buffers.B.S() > 0;
 			if (!hasData)
 			{
-				throw new OpmlException(113, CryptoHelper.qW(113));
+				throw new OpmlException(113, CryptoHelper4.qW(113));
 			}
 			output.f(this.buffers.B.j(), this.buffers.B.S());
 		}
@@ -403,7 +403,7 @@ namespace Asn1Codec
 			}
 			else
 			{
-				CryptoHelper.Dk(this.GetDnTag(), this.GetOsMajor(), this.Output);
+				CryptoHelper4.Dk(this.GetDnTag(), this.GetOsMajor(), this.Output);
 			}
 			text = this.Output.Q();
 			return (object)text as string;
@@ -507,10 +507,10 @@ namespace Asn1Codec
 			object output;
 			try
 			{
-				algorithm = CryptoHelper.S(algorithmId);
-				CryptoHelper.P(algorithm as System.Security.Cryptography.SymmetricAlgorithm, System.Security.Cryptography.CipherMode.CFB);
-				CryptoHelper.K(algorithm as System.Security.Cryptography.SymmetricAlgorithm, System.Security.Cryptography.PaddingMode.None);
-				this.Total = CryptoHelper.O(algorithm as System.Security.Cryptography.SymmetricAlgorithm) / 8;
+				algorithm = CryptoHelper4.S(algorithmId);
+				CryptoHelper4.P(algorithm as System.Security.Cryptography.SymmetricAlgorithm, System.Security.Cryptography.CipherMode.CFB);
+				CryptoHelper4.K(algorithm as System.Security.Cryptography.SymmetricAlgorithm, System.Security.Cryptography.PaddingMode.None);
+				this.Total = CryptoHelper4.O(algorithm as System.Security.Cryptography.SymmetricAlgorithm) / 8;
 				this.cipher = MemoryBufferStream.CreateDecryptorTransform<System.Security.Cryptography.SymmetricAlgorithm>((System.Security.Cryptography.SymmetricAlgorithm)algorithm, key, new byte[this.Total], 786, 863);
 				header = new ByteBuffer2();
 				headerLength = this.Total + 2;
@@ -521,12 +521,12 @@ namespace Asn1Codec
 				{
 					read = 0;
 					read = this.ReadChunk(prefix as byte[], available);
-					available = CryptoHelper.vb(available, read);
+					available = CryptoHelper4.vb(available, read);
 				}
 				else
 				{
-					available = CryptoHelper.vb(available, this.HasReceiver());
-					CryptoHelper.A(this.GetCritical(), 0, prefix as byte[], 0, available);
+					available = CryptoHelper4.vb(available, this.HasReceiver());
+					CryptoHelper4.A(this.GetCritical(), 0, prefix as byte[], 0, available);
 				}
 				flag = available >= headerLength;
 				if (!flag)
@@ -543,8 +543,8 @@ namespace Asn1Codec
 				{
 					throw new OpmlException(130, "The key is invalid.");
 				}
-				this.hasher = CryptoHelper.V(2);
-				CryptoHelper.Dx(this.hasher, (header as ByteBuffer2).j(), headerLength);
+				this.hasher = CryptoHelper4.V(2);
+				CryptoHelper4.Dx(this.hasher, (header as ByteBuffer2).j(), headerLength);
 				this.Trailer.jX((ByteBuffer2)header);
 				this.Trailer.jT(headerLength);
 				flag = !base.HasReceiver();
@@ -557,7 +557,7 @@ namespace Asn1Codec
 			catch (System.Exception ex)
 			{
 				object error = ex;
-				throw new OpmlException(error as System.Exception, 130, CryptoHelper.qW(130));
+				throw new OpmlException(error as System.Exception, 130, CryptoHelper4.qW(130));
 			}
 		}
 
@@ -574,7 +574,7 @@ namespace Asn1Codec
 				// The last 22 bytes of plaintext form the trailer: two marker bytes followed by a
 				// 20-byte digest. Hashing stops 20 bytes before the end so the marker is included
 				// in the hash and the digest itself is not.
-				CryptoHelper.Do(this.hasher, output.j(), output.S() - 20);
+				CryptoHelper4.Do(this.hasher, output.j(), output.S() - 20);
 				this.decrypted.X(output.jM(output.S() - 22), 22);
 				// The trailer is moved into decrypted for HasSink to check, and removed from the
 				// returned plaintext.
@@ -584,7 +584,7 @@ namespace Asn1Codec
 			{
 				object error;
 				error = ex;
-				throw new OpmlException((System.Exception)error, 130, CryptoHelper.qW(130));
+				throw new OpmlException((System.Exception)error, 130, CryptoHelper4.qW(130));
 			}
 		}
 
@@ -592,22 +592,22 @@ namespace Asn1Codec
 		{
 			try
 			{
-				object algorithm = CryptoHelper.S(algorithmId);
-				CryptoHelper.P(algorithm as System.Security.Cryptography.SymmetricAlgorithm, System.Security.Cryptography.CipherMode.CFB);
-				CryptoHelper.K(algorithm as System.Security.Cryptography.SymmetricAlgorithm, System.Security.Cryptography.PaddingMode.None);
-				this.Total = CryptoHelper.O(algorithm as System.Security.Cryptography.SymmetricAlgorithm) / 8;
+				object algorithm = CryptoHelper4.S(algorithmId);
+				CryptoHelper4.P(algorithm as System.Security.Cryptography.SymmetricAlgorithm, System.Security.Cryptography.CipherMode.CFB);
+				CryptoHelper4.K(algorithm as System.Security.Cryptography.SymmetricAlgorithm, System.Security.Cryptography.PaddingMode.None);
+				this.Total = CryptoHelper4.O(algorithm as System.Security.Cryptography.SymmetricAlgorithm) / 8;
 				object header = new ByteBuffer2();
-				CryptoHelper.a(header as ByteBuffer2, this.Total + 2);
+				CryptoHelper4.a(header as ByteBuffer2, this.Total + 2);
 				((ByteBuffer2)header).j((header as ByteBuffer2).S() - 1, (header as ByteBuffer2).jL((header as ByteBuffer2).S() - 3));
 				(header as ByteBuffer2).j((header as ByteBuffer2).S() - 2, ((ByteBuffer2)header).jL((header as ByteBuffer2).S() - 4));
 				this.Trailer.jX((ByteBuffer2)header);
 				this.cipher = CryptoTransformFactory.a<System.Security.Cryptography.SymmetricAlgorithm>(algorithm as System.Security.Cryptography.SymmetricAlgorithm, key, new byte[this.Total], 400, 405);
-				this.hasher = CryptoHelper.V(2);
+				this.hasher = CryptoHelper4.V(2);
 			}
 			catch (System.Security.Cryptography.CryptographicException ex)
 			{
 				object error = ex;
-				throw new OpmlException((System.Exception)(System.Security.Cryptography.CryptographicException)error, 130, CryptoHelper.qW(130));
+				throw new OpmlException((System.Exception)(System.Security.Cryptography.CryptographicException)error, 130, CryptoHelper4.qW(130));
 			}
 		}
 
@@ -618,25 +618,25 @@ namespace Asn1Codec
 				this.SetupCipher(key, offset, algorithmId);
 				// The hash input order is prefix, then data, then the two marker bytes, and this
 				// must match the order the reader hashes in, or verification fails.
-				CryptoHelper.Dx(this.hasher, this.Trailer.j(), this.Trailer.S());
-				CryptoHelper.Dx(this.hasher, data, length);
+				CryptoHelper4.Dx(this.hasher, this.Trailer.j(), this.Trailer.S());
+				CryptoHelper4.Dx(this.hasher, data, length);
 				System.Array marker = new byte[2];
 				((byte[])marker)[0] = 211;
 				((byte[])marker)[1] = 20;
-				CryptoHelper.Do(this.hasher, marker as byte[], 2);
+				CryptoHelper4.Do(this.hasher, marker as byte[], 2);
 				object packet = new ByteBuffer2();
 				(packet as ByteBuffer2).f(this.Trailer.j(), this.Trailer.S());
 				((ByteBuffer2)packet).f(data, length);
 				((ByteBuffer2)packet).f((byte[])marker, 2);
 				// The digest is appended after the marker, so the plaintext ends with the 22 bytes
 				// the reader looks for.
-				CryptoHelper.N(this.hasher, packet as ByteBuffer2);
+				CryptoHelper4.N(this.hasher, packet as ByteBuffer2);
 				this.state.A.u(this.cipher.TransformFinalBlock((packet as ByteBuffer2).j(), 0, ((ByteBuffer2)packet).S()));
 			}
 			catch (System.Exception ex)
 			{
 				object error = ex;
-				throw new OpmlException((System.Exception)error, 130, CryptoHelper.qW(130));
+				throw new OpmlException((System.Exception)error, 130, CryptoHelper4.qW(130));
 			}
 		}
 
@@ -654,18 +654,18 @@ namespace Asn1Codec
 				{
 					try
 					{
-						CryptoHelper.Do(this.hasher, this.decrypted.j(), this.decrypted.S() - 20);
+						CryptoHelper4.Do(this.hasher, this.decrypted.j(), this.decrypted.S() - 20);
 					}
 					catch (System.Exception ex)
 					{
 						object error = ex;
-						throw new OpmlException(error as System.Exception, 130, CryptoHelper.qW(130));
+						throw new OpmlException(error as System.Exception, 130, CryptoHelper4.qW(130));
 					}
 					// The marker is hashed first and then dropped, so only the 20 digest bytes are
 					// compared.
 					this.decrypted.jT(2);
 					digest = new ByteBuffer2();
-					CryptoHelper.N(this.hasher, digest as ByteBuffer2);
+					CryptoHelper4.N(this.hasher, digest as ByteBuffer2);
 					modified = !((ByteBuffer2)digest).u(this.decrypted.j(), this.decrypted.S());
 				}
 			}
@@ -681,11 +681,11 @@ namespace Asn1Codec
 
 		protected internal override void WriteBody(ByteBuffer2 output)
 		{
-			Packet.WriteNumber(output, this.Mode2, 1);
+			OpenPgpPacket.WriteNumber(output, this.Mode2, 1);
 			bool hasData = base.HasSink() || this.state.A.S() > 0;
 			if (!hasData)
 			{
-				throw new OpmlException(113, CryptoHelper.qW(113));
+				throw new OpmlException(113, CryptoHelper4.qW(113));
 			}
 			output.f(this.state.A.j(), this.state.A.S());
 		}
@@ -694,7 +694,7 @@ namespace Asn1Codec
 		{
 			// Only version 1 is accepted; any other value throws error 108 before the body is
 			// read.
-			this.Mode2 = ((Packet)this).ReadNumber(1);
+			this.Mode2 = ((OpenPgpPacket)this).ReadNumber(1);
 			object message;
 			bool unsupported = !(this.Mode2 == 1);
 			if (!unsupported)
@@ -730,7 +730,7 @@ namespace Asn1Codec
 			flag = read <= 0;
 			if (!flag)
 			{
-				CryptoHelper.A(chunk as byte[], 0, this.state.B, this.pendingLength, read);
+				CryptoHelper4.A(chunk as byte[], 0, this.state.B, this.pendingLength, read);
 				this.pendingLength += read;
 			}
 			flag = this.pendingLength <= 0;
@@ -755,7 +755,7 @@ namespace Asn1Codec
 						flag = blockBytes >= this.pendingLength;
 						if (!flag)
 						{
-							CryptoHelper.A(this.state.B, blockBytes, this.state.B, 0, this.pendingLength - blockBytes);
+							CryptoHelper4.A(this.state.B, blockBytes, this.state.B, 0, this.pendingLength - blockBytes);
 							this.pendingLength -= blockBytes;
 						}
 						else
@@ -767,7 +767,7 @@ namespace Asn1Codec
 				catch (System.Exception ex)
 				{
 					object error = ex;
-					throw new OpmlException((System.Exception)error, 130, CryptoHelper.qW(130));
+					throw new OpmlException((System.Exception)error, 130, CryptoHelper4.qW(130));
 				}
 			}
 			// The last 22 decrypted bytes are always held back, because they may be the trailer;
@@ -775,16 +775,16 @@ namespace Asn1Codec
 			flag = this.decrypted.S() <= 22;
 			if (!flag)
 			{
-				CryptoHelper.A(this.decrypted.j(), 0, this.Bytes, this.BufferCount, this.decrypted.S() - 22);
+				CryptoHelper4.A(this.decrypted.j(), 0, this.Bytes, this.BufferCount, this.decrypted.S() - 22);
 				this.BufferCount += this.decrypted.S() - 22;
 				try
 				{
-					CryptoHelper.Dx(this.hasher, this.decrypted.j(), this.decrypted.S() - 22);
+					CryptoHelper4.Dx(this.hasher, this.decrypted.j(), this.decrypted.S() - 22);
 				}
 				catch (System.Security.Cryptography.CryptographicException ex)
 				{
 					object error = ex;
-					throw new OpmlException((System.Exception)error, 130, CryptoHelper.qW(130));
+					throw new OpmlException((System.Exception)error, 130, CryptoHelper4.qW(130));
 				}
 				// The held-back 22 bytes are moved to the front, so HasSink sees exactly the
 				// trailer once the stream ends.
@@ -819,18 +819,18 @@ namespace Asn1Codec
 				{
 					// Plaintext is hashed before it is encrypted, and only the bytes that are
 					// encrypted in this call, so each byte is hashed exactly once.
-					CryptoHelper.Dx(this.hasher, (byte[])source, blockBytes);
+					CryptoHelper4.Dx(this.hasher, (byte[])source, blockBytes);
 					this.cipher.TransformBlock((byte[])source, 0, blockBytes, (byte[])encrypted, 0);
 				}
 				catch (System.Exception ex)
 				{
 					object error = ex;
-					throw new OpmlException((System.Exception)error, 123, CryptoHelper.qW(123));
+					throw new OpmlException((System.Exception)error, 123, CryptoHelper4.qW(123));
 				}
 				this.Append((byte[])encrypted, blockBytes);
 			}
 			this.BufferCount = available - blockBytes;
-			CryptoHelper.A((byte[])source, blockBytes, this.Bytes, 0, this.BufferCount);
+			CryptoHelper4.A((byte[])source, blockBytes, this.Bytes, 0, this.BufferCount);
 		}
 
 		protected internal override void OnFlushFinal()
@@ -846,20 +846,20 @@ namespace Asn1Codec
 					(remaining as ByteBuffer2).f(this.Bytes, this.BufferCount);
 					// Bytes that are still buffered are hashed here because FlushBuffer skipped
 					// them as a partial block.
-					CryptoHelper.Dx(this.hasher, this.Bytes, this.BufferCount);
+					CryptoHelper4.Dx(this.hasher, this.Bytes, this.BufferCount);
 				}
 				marker = new byte[2];
 				((byte[])marker)[0] = 211;
 				((byte[])marker)[1] = 20;
-				CryptoHelper.Do(this.hasher, marker as byte[], 2);
+				CryptoHelper4.Do(this.hasher, marker as byte[], 2);
 				((ByteBuffer2)remaining).f(marker as byte[], 2);
-				CryptoHelper.N(this.hasher, remaining as ByteBuffer2);
+				CryptoHelper4.N(this.hasher, remaining as ByteBuffer2);
 				(output as ByteBuffer2).u(this.cipher.TransformFinalBlock(((ByteBuffer2)remaining).j(), 0, (remaining as ByteBuffer2).S()));
 			}
 			catch (System.Exception ex)
 			{
 				object error = ex;
-				throw new OpmlException(error as System.Exception, 123, CryptoHelper.qW(123));
+				throw new OpmlException(error as System.Exception, 123, CryptoHelper4.qW(123));
 			}
 			this.Append(((ByteBuffer2)output).j(), (output as ByteBuffer2).S());
 		}
@@ -884,7 +884,7 @@ namespace Asn1Codec
 			}
 			else
 			{
-				CryptoHelper.Dk(this.GetCritical(), this.HasReceiver(), this.Output);
+				CryptoHelper4.Dk(this.GetCritical(), this.HasReceiver(), this.Output);
 			}
 			text = this.Output.Q();
 			return (string)(object)text;

@@ -49,16 +49,16 @@ namespace Asn1Codec
 		/// </summary>
 		public void Parse(string a)
 		{
-			object obj = new NamespaceList();
+			object obj = new EntryList();
 			object obj2 = new LineReader2(a, " ;");
 			while (((LineReader2)obj2).O())
 			{
 				IEnumerable<char> enumerable = ((LineReader2)obj2).P();
 				enumerable = CHTTPContextWrapper.TrimString<string>((string)((object)enumerable), 'Κ', 947);
-				DavLockEntry.AddAndGetIndex<ArrayList, object>(((object)obj) as NamespaceList, (string)((object)enumerable), ',', 60);
+				DavLockEntry.AddAndGetIndex<ArrayList, object>(((object)obj) as EntryList, (string)((object)enumerable), ',', 60);
 			}
 			FileInfoParser parser = this;
-			Array array = (string[])ListConverter.B<Type, ArrayList>(((object)obj) as NamespaceList, typeof(string), 'ƣ', 511);
+			Array array = (string[])ListConverter.B<Type, ArrayList>(((object)obj) as EntryList, typeof(string), 'ƣ', 511);
 			parser.fields.Items = (string[])array;
 			FileInfoParser parser2 = this;
 			IEnumerable<char> enumerable2 = a;
@@ -102,13 +102,13 @@ namespace Asn1Codec
 			{
 				IComparable<string> comparable = ((LineReader2)obj).P();
 				object obj2 = fields.Items[num];
-				if (TextCodec3.EqualsIgnoreCase((string)obj2, "filename"))
+				if (PemEncodingHelper.EqualsIgnoreCase((string)obj2, "filename"))
 				{
 					FileInfoParser parser = this;
 					IEnumerable<char> enumerable = ((object)comparable) as string;
 					parser.fields.Suffix = ((object)enumerable) as string;
 				}
-				else if (TextCodec3.EqualsIgnoreCase(obj2 as string, "filetime"))
+				else if (PemEncodingHelper.EqualsIgnoreCase(obj2 as string, "filetime"))
 				{
 					if (StringLengthHelper.J<string>(fileTime, 503, 468) > 0)
 					{
@@ -116,7 +116,7 @@ namespace Asn1Codec
 					}
 					fileTime = AtomFeed.ConcatValues<string, string>(fileTime, (string)((object)comparable), 519, 574);
 				}
-				else if (TextCodec3.EqualsIgnoreCase(obj2 as string, "filesize"))
+				else if (PemEncodingHelper.EqualsIgnoreCase(obj2 as string, "filesize"))
 				{
 					size = ExponentPart.F<string>(((object)comparable) as string, 441, 'Ə');
 				}
@@ -214,7 +214,7 @@ namespace Asn1Codec
 		/// </summary>
 		public bool Matches(string z)
 		{
-			bool result = TextCodec3.EqualsIgnoreCase(z, filter);
+			bool result = PemEncodingHelper.EqualsIgnoreCase(z, filter);
 			return result;
 		}
 	}
@@ -263,10 +263,10 @@ namespace Asn1Codec
 		/// <summary>
 		/// Uses ';' as the value separator, so within a value only quoted ';' survive.
 		/// </summary>
-		public static NamespaceList ParseCookieHeader(string d)
+		public static EntryList ParseCookieHeader(string d)
 		{
 			ArrayList result = Cookie2.ParseCookies(d, ';');
-			return result as NamespaceList;
+			return result as EntryList;
 		}
 		/// <summary>
 		/// Percent-decodes d as ASCII/Latin-1 bytes into a buffer set up with charset f; every
@@ -275,7 +275,7 @@ namespace Asn1Codec
 		/// </summary>
 		private static string DecodeExtended(string d, string f, string g)
 		{
-			Array array = TextCodec3.EncodeAsciiOrLatin1Bytes(d);
+			Array array = PemEncodingHelper.EncodeAsciiOrLatin1Bytes(d);
 			object obj = new ByteBuffer3();
 			((ByteBuffer3)obj).f(f);
 			for (int i = 0; i < ((byte[])array).Length; )
@@ -297,9 +297,9 @@ namespace Asn1Codec
 		/// Separators inside double quotes are ignored because the quote flag toggles on each '"'.
 		/// Null or empty input yields an empty list.
 		/// </summary>
-		public static NamespaceList ParseCookies(string d, char f)
+		public static EntryList ParseCookies(string d, char f)
 		{
-			IList list = new NamespaceList();
+			IList list = new EntryList();
 			int num = 0;
 			int num2 = 0;
 			int num3 = 0;
@@ -343,7 +343,7 @@ namespace Asn1Codec
 						if (c == f && !flag)
 						{
 							cloneable2 = Cookie2.Trim((char[])obj, num2, num3, true, true);
-							((NamespaceList)list).AddItem(new Cookie2((string)((object)cloneable), (string)((object)cloneable2)));
+							((EntryList)list).AddItem(new Cookie2((string)((object)cloneable), (string)((object)cloneable2)));
 							num2 = num3 + 1;
 							num = 0;
 						}
@@ -357,16 +357,16 @@ namespace Asn1Codec
 			if (num == 1)
 			{
 				cloneable2 = Cookie2.Trim((char[])obj, num2, num3, true, true);
-				((NamespaceList)list).AddItem(new Cookie2((string)((object)cloneable), (string)((object)cloneable2)));
+				((EntryList)list).AddItem(new Cookie2((string)((object)cloneable), (string)((object)cloneable2)));
 			}
 			string text = "";
 			string text2 = "";
 			string text3 = "";
 			object obj2 = null;
 			num3 = 0;
-			while (num3 < ((NamespaceList)list).ItemCount())
+			while (num3 < ((EntryList)list).ItemCount())
 			{
-				object obj3 = (Cookie2)((NamespaceList)list).GetItem(num3);
+				object obj3 = (Cookie2)((EntryList)list).GetItem(num3);
 				cloneable = ((Cookie2)obj3).GetName();
 				cloneable2 = ((Cookie2)obj3).GetValue();
 				// A name containing "*0" at index > 0 starts a continuation run: for "title*0*",
@@ -375,9 +375,9 @@ namespace Asn1Codec
 				int num5 = CHTTPContextWrapper.IndexOfString<string, string>((string)((object)cloneable), "*0", 548, 'ȏ');
 				if (num5 > 0)
 				{
-					text = TextCodec3.SubstringRange((string)((object)cloneable), 0, num5 + 1);
+					text = PemEncodingHelper.SubstringRange((string)((object)cloneable), 0, num5 + 1);
 					obj2 = (Cookie2)obj3;
-					((Cookie2)obj3).SetName(TextCodec3.SubstringRange((string)((object)cloneable), 0, num5));
+					((Cookie2)obj3).SetName(PemEncodingHelper.SubstringRange((string)((object)cloneable), 0, num5));
 				}
 				// A trailing '*' marks a charset-encoded value of the form charset'language'data,
 				// e.g. "utf-8'en'%41b" gives charset "utf-8", language "en" and data "%41b". If
@@ -389,15 +389,15 @@ namespace Asn1Codec
 					// were already renamed above.
 					if (num5 < 0)
 					{
-						((Cookie2)obj3).SetName(TextCodec3.SubstringRange((string)((object)cloneable), 0, StringLengthHelper.J<string>((string)((object)cloneable), 870, 837) - 1));
+						((Cookie2)obj3).SetName(PemEncodingHelper.SubstringRange((string)((object)cloneable), 0, StringLengthHelper.J<string>((string)((object)cloneable), 870, 837) - 1));
 					}
 					int num6 = BlockCipherTransform.IndexOfChar<string>((string)((object)cloneable2), '\'', 0, 540, 'Ȼ');
 					int num7 = BlockCipherTransform.IndexOfChar<string>((string)((object)cloneable2), '\'', num6 + 1, 674, 'ʅ');
 					if (num6 > 0 && num7 > num6)
 					{
-						text2 = TextCodec3.SubstringRange((string)((object)cloneable2), 0, num6);
-						text3 = TextCodec3.SubstringRange((string)((object)cloneable2), num6 + 1, num7);
-						cloneable2 = TextCodec3.SubstringFrom((string)((object)cloneable2), num7 + 1);
+						text2 = PemEncodingHelper.SubstringRange((string)((object)cloneable2), 0, num6);
+						text3 = PemEncodingHelper.SubstringRange((string)((object)cloneable2), num6 + 1, num7);
+						cloneable2 = PemEncodingHelper.SubstringFrom((string)((object)cloneable2), num7 + 1);
 						Cookie2 cookie = (Cookie2)obj3;
 						IConvertible convertible = (string)((object)text2);
 						cookie.data.Value = ((object)convertible) as string;
@@ -416,7 +416,7 @@ namespace Asn1Codec
 					if (TripleDesHelper.MatchStrings<string, string>((string)((object)cloneable), text as string, 324, 375))
 					{
 						((Cookie2)obj2).SetValue(AtomFeed.ConcatValues<string, string>(((Cookie2)obj2).GetValue(), (string)((object)cloneable2), 448, 505));
-						((NamespaceList)list).RemoveAtIndex(num3);
+						((EntryList)list).RemoveAtIndex(num3);
 					}
 					else
 					{
@@ -430,9 +430,9 @@ namespace Asn1Codec
 			// Decoding runs only after all continuation pieces are joined, because a percent
 			// escape may be split across pieces.
 			num3 = 0;
-			while (num3 < ((NamespaceList)list).ItemCount())
+			while (num3 < ((EntryList)list).ItemCount())
 			{
-				object obj3 = (Cookie2)((NamespaceList)list).GetItem(num3);
+				object obj3 = (Cookie2)((EntryList)list).GetItem(num3);
 				if (((Cookie2)obj3).isEncoded)
 				{
 					((Cookie2)obj3).Decode();
@@ -440,9 +440,9 @@ namespace Asn1Codec
 				num3++;
 			}
 			object result = list;
-			return (NamespaceList)result;
+			return (EntryList)result;
 		}
-		public static bool ContainsName(NamespaceList d, string f)
+		public static bool ContainsName(EntryList d, string f)
 		{
 			int num = 0;
 			while (num < d.ItemCount())
@@ -460,7 +460,7 @@ namespace Asn1Codec
 		/// Returns "" when no record matches, which cannot be told apart from a record whose value
 		/// is empty; use ContainsName to check.
 		/// </summary>
-		public static string FindValue(NamespaceList d, string f)
+		public static string FindValue(EntryList d, string f)
 		{
 			int num = 0;
 			while (num < d.ItemCount())
@@ -514,7 +514,7 @@ namespace Asn1Codec
 
 		public bool MatchesName(string d)
 		{
-			bool result = TextCodec3.EqualsIgnoreCase(d, name);
+			bool result = PemEncodingHelper.EqualsIgnoreCase(d, name);
 			return result;
 		}
 

@@ -24,7 +24,7 @@ namespace Asn1Codec
         /// </summary>
         public byte[] GetOsMajor() 
     {
-      return (byte[])TextCodec3.EncodeUtf8Bytes(cdc.T.Q());
+      return (byte[])PemEncodingHelper.EncodeUtf8Bytes(cdc.T.Q());
     }
 
   
@@ -148,14 +148,14 @@ namespace Asn1Codec
         /// Sorting first keeps pairs that share a path prefix next to each other, so OpenPath can
         /// reuse the open segments instead of reopening the same container.
         /// </summary>
-        public byte[] Serialize(NamespaceList pairs) 
+        public byte[] Serialize(EntryList pairs) 
     {
       // The whole result is one root object; with no pairs the output is just "{}".
       BeginObject();
       if (pairs.ItemCount() > 0)
       {
         this.SortByName(pairs);
-        NamespaceList openSegments = new NamespaceList();
+        EntryList openSegments = new EntryList();
         for (int index = 0; index < pairs.ItemCount(); index++)
         {
           NameValuePair pair = (NameValuePair)pairs.GetItemAt(index);
@@ -204,7 +204,7 @@ namespace Asn1Codec
         /// Bubble sort with an early exit once a pass makes no swap. Equal names are never swapped,
         /// so pairs with the same name keep their input order. The list is reordered in place.
         /// </summary>
-        private void SortByName(NamespaceList pairs) 
+        private void SortByName(EntryList pairs) 
     {
       if (pairs == null || pairs.ItemCount() <= 1)
         return;
@@ -235,7 +235,7 @@ namespace Asn1Codec
         /// Turns a slash-separated name into the JSON nesting for the next value. It reuses the
         /// leading segments it shares with the previous name and opens the rest.
         /// </summary>
-        private void OpenPath(string path, NamespaceList openSegments) 
+        private void OpenPath(string path, EntryList openSegments) 
     {
       string[] parts;
       int depth;
@@ -250,9 +250,9 @@ namespace Asn1Codec
       // dropped, and the remainder is split as usual.
       if ((TripleDesHelper.MatchStrings<string, string>(FileServer.ToLowerText<string>(path, 345, 'ŕ'), "/json", 417, 402)))
       {
-        path = TextCodec3.SubstringFrom(path, 5);
+        path = PemEncodingHelper.SubstringFrom(path, 5);
       }
-      parts = (string[])TextCodec3.SplitString(path, "/");
+      parts = (string[])PemEncodingHelper.SplitString(path, "/");
       // Counts how many leading segments match the open ones, ignoring case. With "a/b" open and
       // "a/c" next, depth ends at 1.
       for (depth = 0; depth < openSegments.ItemCount() && depth < parts.Length; depth++)
@@ -364,7 +364,7 @@ namespace Asn1Codec
         private static int DetectKind(string name, bool isNested) 
     {
       int closeIndex, kind;
-      if (!TextCodec3.IsNullOrShort(name) && CryptoHelpers.GetCharAt<string>(name, 0, 538, 561) == '[')
+      if (!PemEncodingHelper.IsNullOrShort(name) && CryptoHelpers.GetCharAt<string>(name, 0, 538, 561) == '[')
       {
         closeIndex = EntryAttributes.T<string>(name, ']', 511, 'Ǧ');
         if (closeIndex > 0)
@@ -448,7 +448,7 @@ namespace Asn1Codec
 
     internal sealed class ReadState
     {
-        internal BufferedStreamBase source;
+        internal StreamAdapter source;
   
         internal int offset;
   
@@ -586,7 +586,7 @@ namespace Asn1Codec
         public int GetNetVersion() 
     {
       int kind;
-      if (!(TextCodec3.IsNullOrShort(edmType)))
+      if (!(PemEncodingHelper.IsNullOrShort(edmType)))
       {
         if (nsoftware.core.CHTTPContextWrapper.IndexOfString<string, string>(edmType, "Edm.Double", 820, '̟') >= 0 || nsoftware.core.CHTTPContextWrapper.IndexOfString<string, string>(edmType, "Edm.Float", 367, 'ń') >= 0 || nsoftware.core.CHTTPContextWrapper.IndexOfString<string, string>(edmType, "Edm.Int", 756, '˟') >= 0)
         {
@@ -643,7 +643,7 @@ namespace Asn1Codec
       elementText = "";
       relationshipData.q = "";
       typeName = "";
-      ownerList = new NamespaceList();
+      ownerList = new EntryList();
       currentIndex = 0;
       relationshipData.J = true;
       containsTarget = false;
@@ -671,7 +671,7 @@ namespace Asn1Codec
       elementText = "";
       relationshipData.q = "";
       typeName = "";
-      ownerList = new NamespaceList();
+      ownerList = new EntryList();
       currentIndex = 0;
       relationshipData.J = true;
       containsTarget = false;
@@ -707,7 +707,7 @@ namespace Asn1Codec
           // relative to it again.
           parser.ValidateXPath("..");
         }
-        HashWriter.ClearArrayList<System.Collections.ArrayList>(ownerList, 707, 672);
+        TableInfoCollection.ClearArrayList<System.Collections.ArrayList>(ownerList, 707, 672);
         // XPath positions start at 1, and the loop stops at the first index that has no
         // ReferentialConstraint.
         for (int index = 1; parser.HasXPathTarget("ReferentialConstraint[" + index++ + "]"); )

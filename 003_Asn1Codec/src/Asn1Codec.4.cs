@@ -169,7 +169,7 @@ namespace Asn1Codec
         
         public static string DecodeKey(byte[] key)
         {
-            return TextCodec3.DecodeAsciiOrLatin1(StreamCodec.EncodeHexBytes(key, true)) as string;
+            return PemEncodingHelper.DecodeAsciiOrLatin1(StreamCodec.EncodeHexBytes(key, true)) as string;
         }
         
         public bool KeyEquals(byte[] other)
@@ -276,7 +276,7 @@ namespace Asn1Codec
         {
             CacheEntry oldest = null;
             System.Collections.IEnumerator keys = (System.Collections.IEnumerator)HashtableUtil.X((System.Collections.IDictionary)(this.entries));
-            NamespaceList expired = new NamespaceList();
+            EntryList expired = new EntryList();
             while (keys.MoveNext())
             {
                 string keyText = (string)keys.Current;
@@ -383,7 +383,7 @@ namespace Asn1Codec
         
         public void Clear()
         {
-            HashWriter.ClearArrayList<System.Collections.ArrayList>(this.items, 886, 789);
+            TableInfoCollection.ClearArrayList<System.Collections.ArrayList>(this.items, 886, 789);
         }
         
         /// <summary>
@@ -395,7 +395,7 @@ namespace Asn1Codec
             return this.items.GetItemAt(this.GetCount() - depth - 1);
         }
         
-        private NamespaceList items = new NamespaceList();
+        private EntryList items = new EntryList();
 
         internal sealed class StackFrame
         {

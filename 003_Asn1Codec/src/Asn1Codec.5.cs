@@ -18,8 +18,8 @@ namespace Asn1Codec
             keyEntries = new DocumentProperties.ExtraState();
             SourcePath = "";
             {
-                Object obj1 = new NamespaceList();
-                keyEntries.Extras = (obj1 as NamespaceList);
+                Object obj1 = new EntryList();
+                keyEntries.Extras = (obj1 as EntryList);
             }
         }
         /// <summary>
@@ -29,13 +29,13 @@ namespace Asn1Codec
         public override void OpenStore(int f, byte[] aa, string ac)
         {
             Comment = ac;
-            ExportBuffer = TextCodec3.CopyBytesOrEmpty(aa);
+            ExportBuffer = PemEncodingHelper.CopyBytesOrEmpty(aa);
             KeyFormat = f;
             // Format 2 means the bytes are a file path, possibly NUL-terminated; an unreadable or
             // empty file leaves the store empty without error.
             if (f == 2)
             {
-                Object ad = CertificateHelper.ReadFileAsDer(TextCodec3.TrimNulTerminator(aa));
+                Object ad = CertificateHelper.ReadFileAsDer(PemEncodingHelper.TrimNulTerminator(aa));
                 if ((byte[])ad != null && ((byte[])ad).Length != 0)
                 {
                     aa = (byte[])ad;
@@ -54,9 +54,9 @@ namespace Asn1Codec
             }
             // Input with only ASCII bytes is taken as PEM text and decoded to DER first; binary
             // DER always contains non-ASCII bytes.
-            if (!TextCodec3.HasNonAsciiByte(aa))
+            if (!PemEncodingHelper.HasNonAsciiByte(aa))
             {
-                aa = TextCodec3.DecodePemText(1, aa);
+                aa = PemEncodingHelper.DecodePemText(1, aa);
             }
             try
             {
@@ -153,7 +153,7 @@ namespace Asn1Codec
         /// Returns the first matching attribute's first value as text, or "" when none is found or
         /// the value has an unexpected tag.
         /// </summary>
-        private string GetAttributeValue(NamespaceList f, string aa)
+        private string GetAttributeValue(EntryList f, string aa)
         {
             for (int ac = 0;ac < f.ItemCount();ac++)
             {
@@ -167,7 +167,7 @@ namespace Asn1Codec
                         // integer, so key and certificate IDs compare as the same string.
                         if (XmlName.AreEqual<string, string>(aa, "1.2.840.113549.1.9.21", 658, 647) && (((Asn1Reader)ae).ExpectedTag == 4))
                         {
-                            Object aj = (("" + TextCodec3.ReadInt32((((byte[])ag)), 0, ((byte[])ag).Length)));
+                            Object aj = (("" + PemEncodingHelper.ReadInt32((((byte[])ag)), 0, ((byte[])ag).Length)));
                             return ((aj) as string);
                         }
                         else
@@ -176,11 +176,11 @@ namespace Asn1Codec
                             // characters removed.
                             if (XmlName.AreEqual<string, string>(aa, "1.2.840.113549.1.9.20", 156, 244) && (((Asn1Reader)ae).ExpectedTag == 30))
                             {
-                                Object ah = (TextCodec3.DecodeWithCharset(((byte[])ag), "UTF-16BE"));
+                                Object ah = (PemEncodingHelper.DecodeWithCharset(((byte[])ag), "UTF-16BE"));
 
                                 while ((StringLengthHelper.LengthOf<string>((((ah) as string)), 979, 990) > 0) && (CryptoHelpers.GetCharAt<string>(((ah) as string), (StringLengthHelper.LengthOf<string>(((ah) as string), 944, 906) - 1), 187, 455) == 0))
                                 {
-                                    ah = TextCodec3.SubstringRange((((ah) as string)), 0, StringLengthHelper.LengthOf<string>((((ah) as string)), 1013, 980) - 1);
+                                    ah = PemEncodingHelper.SubstringRange((((ah) as string)), 0, StringLengthHelper.LengthOf<string>((((ah) as string)), 1013, 980) - 1);
                                 }
                                 return (System.Convert.ToString(ah));
                             }
@@ -213,7 +213,7 @@ namespace Asn1Codec
                         }
                     }
                     // A public key match is checked for every entry in addition to the name test.
-                    if (TextCodec3.BytesEqual(aa, this.GetPublicKeyBytes((((SignerEntry)ae).SignerCertificate))))
+                    if (PemEncodingHelper.BytesEqual(aa, this.GetPublicKeyBytes((((SignerEntry)ae).SignerCertificate))))
                     {
                         ac = ((SignerEntry)ae);
                     }
@@ -321,7 +321,7 @@ namespace Asn1Codec
                 // OIDs .1 and .2 are RC4 and take no IV; they are refused when FIPS mode is on.
                 if (XmlName.AreEqual<string, string>(aa, "1.2.840.113549.1.12.1.1", 158, 219) || XmlName.AreEqual<string, string>(aa, "1.2.840.113549.1.12.1.2", 166, 12))
                 {
-                    if (BufferDefaults.FipsMode)
+                    if (SessionBase.FipsMode)
                     {
                         throw (new System.Security.Cryptography.CryptographicException("Error decrypting. RC4 is not supported in FIPS compliance mode."));
                     }
@@ -331,9 +331,9 @@ namespace Asn1Codec
                 {
                     if (XmlName.AreEqual<string, string>(aa, "1.2.840.113549.1.12.1.3", 243, 131) || XmlName.AreEqual<string, string>(aa, "1.2.840.113549.1.12.1.4", 115, 29))
                     {
-                        Object am = CryptoBridge.CreateSymmetricAlgorithm("3des");
-                        CryptoBridge.SetPaddingMode((((SymmetricAlgorithm)am)), (System.Security.Cryptography.PaddingMode.PKCS7));
-                        CryptoBridge.SetCipherMode((((SymmetricAlgorithm)am)), (System.Security.Cryptography.CipherMode.CBC));
+                        Object am = CryptoHelper.CreateSymmetricAlgorithm("3des");
+                        CryptoHelper.SetPaddingMode((((SymmetricAlgorithm)am)), (System.Security.Cryptography.PaddingMode.PKCS7));
+                        CryptoHelper.SetCipherMode((((SymmetricAlgorithm)am)), (System.Security.Cryptography.CipherMode.CBC));
                         al = MemoryBufferStream.CreateDecryptorTransform<SymmetricAlgorithm>(((SymmetricAlgorithm)am), (((byte[])(aj))), (((byte[])(ak))), 69, 8);
                         return (((((ICryptoTransform)al)).TransformFinalBlock(f, 0, f.Length)));
                     }
@@ -341,12 +341,12 @@ namespace Asn1Codec
                     {
                         if (XmlName.AreEqual<string, string>(aa, "1.2.840.113549.1.12.1.5", 898, 778) || XmlName.AreEqual<string, string>(aa, "1.2.840.113549.1.12.1.6", 754, 969))
                         {
-                            Object an = CryptoBridge.CreateSymmetricAlgorithm("rc2");
-                            CryptoBridge.SetPaddingMode((((SymmetricAlgorithm)an)), System.Security.Cryptography.PaddingMode.PKCS7);
-                            CryptoBridge.SetCipherMode((SymmetricAlgorithm)an, System.Security.Cryptography.CipherMode.CBC);
+                            Object an = CryptoHelper.CreateSymmetricAlgorithm("rc2");
+                            CryptoHelper.SetPaddingMode((((SymmetricAlgorithm)an)), System.Security.Cryptography.PaddingMode.PKCS7);
+                            CryptoHelper.SetCipherMode((SymmetricAlgorithm)an, System.Security.Cryptography.CipherMode.CBC);
                             // For RC2 the bit count also goes to SetFeedbackSize, so 40-bit (.6)
                             // and 128-bit (.5) variants differ here and in key length.
-                            CryptoBridge.SetFeedbackSize((SymmetricAlgorithm)an, ad);
+                            CryptoHelper.SetFeedbackSize((SymmetricAlgorithm)an, ad);
                             al = (((((SymmetricAlgorithm)an)).CreateDecryptor((((byte[])(aj))), (byte[])(ak))));
                             return (((((ICryptoTransform)al)).TransformFinalBlock(f, 0, f.Length)));
                         }
@@ -355,7 +355,7 @@ namespace Asn1Codec
                             // An unrecognised encryption OID gives an empty array instead of
                             // throwing; in DecryptContent this fails the BER check and triggers
                             // the password retry.
-                            return (BufferDefaults.EmptyBytes);
+                            return (SessionBase.EmptyBytes);
                         }
                     }
                 }
@@ -367,7 +367,7 @@ namespace Asn1Codec
         }
         public override void RemoveCertificates(string f)
         {
-            throw (new OpmlException(BufferDefaults.UnsupportedError, "Not implemented."));
+            throw (new OpmlException(SessionBase.UnsupportedError, "Not implemented."));
         }
         /// <summary>
         /// Returns the first key whose localKeyId equals the given string, or null.
@@ -404,7 +404,7 @@ namespace Asn1Codec
                 if (XmlName.AreEqual<string, string>(SourcePath, "1.2.840.113549.1.1.1", 88, 165))
                 {
                     System.Collections.Generic.IEnumerable<char> ag;
-                    ag = TextCodec3.DecodeDefaultText(TextCodec3.EncodePem(((ad) as byte[]), "RSA PRIVATE KEY"));
+                    ag = PemEncodingHelper.DecodeDefaultText(PemEncodingHelper.EncodePem(((ad) as byte[]), "RSA PRIVATE KEY"));
                     return (((ag) as string));
                 }
                 else
@@ -412,7 +412,7 @@ namespace Asn1Codec
                     if (XmlName.AreEqual<string, string>(SourcePath, "1.2.840.10040.4.1", 213, 277))
                     {
                         System.Collections.Generic.IEnumerable<char> ah;
-                        ah = TextCodec3.DecodeDefaultText(TextCodec3.EncodePem(((byte[])ad), "DSA PRIVATE KEY"));
+                        ah = PemEncodingHelper.DecodeDefaultText(PemEncodingHelper.EncodePem(((byte[])ad), "DSA PRIVATE KEY"));
                         return (((ah) as string));
                     }
                     else
@@ -444,19 +444,19 @@ namespace Asn1Codec
             // octets, dropping any other fields.
             if (XmlName.AreEqual<string, string>(SourcePath, "1.2.840.113549.1.1.1", 172, 89))
             {
-                Object ah = TextCodec3.CopyBytesOrEmpty(((EncryptedDataInfo)ff).trailer.Data);
+                Object ah = PemEncodingHelper.CopyBytesOrEmpty(((EncryptedDataInfo)ff).trailer.Data);
                 ff = (new EncryptedDataInfo());
                 (ff as EncryptedDataInfo).header.IntValue = 0;
                 (ff as EncryptedDataInfo).payload.Oid.Value = (SourcePath);
                 (ff as EncryptedDataInfo).trailer.Data = (ah as byte[]);
-                Object aj = TextCodec3.CopyBytesOrEmpty(((EncryptedDataInfo)ff).GetBytes());
+                Object aj = PemEncodingHelper.CopyBytesOrEmpty(((EncryptedDataInfo)ff).GetBytes());
                 return ((aj) as byte[]);
             }
             else
             {
                 if (XmlName.AreEqual<string, string>(SourcePath, "1.2.840.10040.4.1", 913, 877))
                 {
-                    return TextCodec3.CopyBytesOrEmpty((aa) as byte[]);
+                    return PemEncodingHelper.CopyBytesOrEmpty((aa) as byte[]);
                 }
                 else
                 {
@@ -599,7 +599,7 @@ namespace Asn1Codec
             for (int aa = 0;aa < Entries.ItemCount();aa++)
             {
                 Object ac = ((SignerEntry)Entries.GetItemAt(aa)).SignerCertificate;
-                f.WriteCertificateInfo(TextCodec3.EncodePem(this.GetPublicKeyBytes(((CertificateChoice)ac)), "CERTIFICATE"), KeyStoreEntry.GetCommonName((CertificateChoice)ac), base.GetSubjectName((CertificateChoice)ac), base.GetThumbprint((CertificateChoice)ac), HasPrivateKeyCertificate(((SignerEntry)Entries.GetItemAt(aa)).SubjectName));
+                f.WriteCertificateInfo(PemEncodingHelper.EncodePem(this.GetPublicKeyBytes(((CertificateChoice)ac)), "CERTIFICATE"), KeyStoreEntry.GetCommonName((CertificateChoice)ac), base.GetSubjectName((CertificateChoice)ac), base.GetThumbprint((CertificateChoice)ac), HasPrivateKeyCertificate(((SignerEntry)Entries.GetItemAt(aa)).SubjectName));
             }
         }
         /// <summary>
@@ -623,7 +623,7 @@ namespace Asn1Codec
                             ac = (SignerEntry)ae;
                         }
                     }
-                    if (TextCodec3.BytesEqual(aa, this.GetPublicKeyBytes(((SignerEntry)ae).SignerCertificate)))
+                    if (PemEncodingHelper.BytesEqual(aa, this.GetPublicKeyBytes(((SignerEntry)ae).SignerCertificate)))
                     {
                         ac = ((SignerEntry)ae);
                     }
@@ -644,7 +644,7 @@ namespace Asn1Codec
         /// Builds a new PFX with the store password; in file mode it overwrites the file from
         /// OpenStore, otherwise it replaces the in-memory buffer.
         /// </summary>
-        public override void AddCertificate(string f, int aa, int ac, int ad, ByteSource ae, AccountProfile ag, NamespaceList ah, string aj, int ak, string al)
+        public override void AddCertificate(string f, int aa, int ac, int ad, ByteSource ae, TableInfo2 ag, EntryList ah, string aj, int ak, string al)
         {
             try
             {
@@ -652,13 +652,13 @@ namespace Asn1Codec
                 if (KeyFormat == 2)
                 {
                     Object an;
-                    an = (new FileDataSink(((TextCodec3.TrimNulTerminator(ExportBuffer)))));
-                    (an as FileDataSink).Write((am as byte[]));
-                    ((FileDataSink)an).Close();
+                    an = (new FileOutputStream(((PemEncodingHelper.TrimNulTerminator(ExportBuffer)))));
+                    (an as FileOutputStream).Write((am as byte[]));
+                    ((FileOutputStream)an).Close();
                 }
                 else
                 {
-                    ExportBuffer = TextCodec3.CopyBytesOrEmpty(((am) as byte[]));
+                    ExportBuffer = PemEncodingHelper.CopyBytesOrEmpty(((am) as byte[]));
                 }
             }
             catch (Exception aq)

@@ -54,11 +54,11 @@ namespace Asn1Codec {
 		}
 
 		public override string ToString()  {
-			object sb = new TextBuilder();
-			(sb as TextBuilder).Append("");
-			if  (XmlName.AreEqual<string, string>(valueHolder.M, "xmlns", 461,  442) == false)  (sb as TextBuilder).Append(AtomFeed.ConcatValues<string, string>(":", valueHolder.M, 631, 590));
-			(sb as TextBuilder).Append(MessageBuilder.M<string, string, string>("=\"", attrName, "\"",760,'ʙ'));
-			return (string)((TextBuilder)sb).ToText();
+			object sb = new TextBuilder2();
+			(sb as TextBuilder2).Append("");
+			if  (XmlName.AreEqual<string, string>(valueHolder.M, "xmlns", 461,  442) == false)  (sb as TextBuilder2).Append(AtomFeed.ConcatValues<string, string>(":", valueHolder.M, 631, 590));
+			(sb as TextBuilder2).Append(MessageBuilder.M<string, string, string>("=\"", attrName, "\"",760,'ʙ'));
+			return (string)((TextBuilder2)sb).ToText();
 		}
 
 		// created by memberwise.
@@ -67,7 +67,7 @@ namespace Asn1Codec {
 		}
 
 		public bool MatchesValue(string name) {
-				return TextCodec3.EqualsIgnoreCase(attrName, name);
+				return PemEncodingHelper.EqualsIgnoreCase(attrName, name);
 		}
 
 		internal static void AssignTag<T0, T1>(T1 item, T0 tag, char key1, int key2) where T1: System.Windows.Forms.ListViewItem {
@@ -149,9 +149,9 @@ namespace Asn1Codec {
 		// name match
 		public bool Matches(string a)  {
 			return
-				TextCodec3.EqualsIgnoreCase(Location, a) ||
-				TextCodec3.EqualsIgnoreCase(LocalName, a) ||
-				TextCodec3.EqualsIgnoreCase(a, GetFullPath());
+				PemEncodingHelper.EqualsIgnoreCase(Location, a) ||
+				PemEncodingHelper.EqualsIgnoreCase(LocalName, a) ||
+				PemEncodingHelper.EqualsIgnoreCase(a, GetFullPath());
 		}
 
 		internal static bool AreEqual<T0, T1>(T1 a, T0 g, short h, short i) where T0: class where T1: class {

@@ -12,7 +12,7 @@ namespace Asn1Codec
 		public static byte[] DecryptRc2(byte[] data, byte[] key, byte[] iv, int keySize)
 		{
 			object transform;
-			if (!BufferDefaults.IsFipsMode)
+			if (!SessionBase.IsFipsMode)
 			{
 				SymmetricAlgorithm algorithm = new Rc2Algorithm();
 				// The key size must be set before the transform is created, since the transform is
@@ -29,7 +29,7 @@ namespace Asn1Codec
 		public static byte[] EncryptRc2(byte[] data, byte[] key, byte[] iv, int keySize)
 		{
 			IDisposable transform;
-			if (!BufferDefaults.IsFipsMode)
+			if (!SessionBase.IsFipsMode)
 			{
 				SymmetricAlgorithm algorithm = new Rc2Algorithm();
 				EncryptingWriter.SetKeySize(algorithm, keySize, '͵', '\u0379');
@@ -41,9 +41,9 @@ namespace Asn1Codec
 			throw new CryptographicException("Symmetric algorithm \"RC2\" is not supported in FIPS compliance mode.");
 		}
 
-		public static void DecryptStreamRc2(byte[] prefix, BufferedStreamBase input, BufferedStreamBase output, byte[] key, byte[] iv, int keySize, HashAlgorithm[] hashes)
+		public static void DecryptStreamRc2(byte[] prefix, StreamAdapter input, StreamAdapter output, byte[] key, byte[] iv, int keySize, HashAlgorithm[] hashes)
 		{
-			if (!BufferDefaults.IsFipsMode)
+			if (!SessionBase.IsFipsMode)
 			{
 				SymmetricAlgorithm algorithm = new Rc2Algorithm();
 				IDisposable transform = null;
@@ -111,9 +111,9 @@ namespace Asn1Codec
 			throw new CryptographicException("Symmetric algorithm \"RC2\" is not supported in FIPS compliance mode.");
 		}
 
-		public static void EncryptStreamRc2(BufferedStreamBase input, BufferedStreamBase output, byte[] key, byte[] iv, int keySize)
+		public static void EncryptStreamRc2(StreamAdapter input, StreamAdapter output, byte[] key, byte[] iv, int keySize)
 		{
-			if (!BufferDefaults.IsFipsMode)
+			if (!SessionBase.IsFipsMode)
 			{
 				SymmetricAlgorithm algorithm = new Rc2Algorithm();
 				IDisposable transform = null;
@@ -151,7 +151,7 @@ namespace Asn1Codec
 		/// </summary>
 		public static int GetRc2BlockSize(byte[] key, byte[] iv, int keySize)
 		{
-			if (!BufferDefaults.IsFipsMode)
+			if (!SessionBase.IsFipsMode)
 			{
 				IDisposable transform = null;
 				SymmetricAlgorithm algorithm = new Rc2Algorithm();
@@ -193,12 +193,12 @@ namespace Asn1Codec
 			throw new Exception("RC4 is not supported unless UseCryptoAPI is true.");
 		}
 
-		public static void EncryptStreamRc4(byte[] prefix, BufferedStreamBase input, BufferedStreamBase output, byte[] key, HashAlgorithm[] hashes)
+		public static void EncryptStreamRc4(byte[] prefix, StreamAdapter input, StreamAdapter output, byte[] key, HashAlgorithm[] hashes)
 		{
 			throw new Exception("RC4 is not supported unless UseCryptoAPI is true.");
 		}
 
-		public static void DecryptStreamRc4(BufferedStreamBase input, BufferedStreamBase output, byte[] key)
+		public static void DecryptStreamRc4(StreamAdapter input, StreamAdapter output, byte[] key)
 		{
 			throw new Exception("RC4 is not supported unless UseCryptoAPI is true.");
 		}
@@ -222,7 +222,7 @@ namespace Asn1Codec
 		public static byte[] DecryptTripleDes(byte[] data, byte[] key, byte[] iv)
 		{
 			IDisposable transform = null;
-			SymmetricAlgorithm algorithm = CryptoBridge.CreateSymmetricAlgorithm("3des");
+			SymmetricAlgorithm algorithm = CryptoHelper.CreateSymmetricAlgorithm("3des");
 			ServerEventForwarder.ApplyPadding(algorithm, PaddingMode.PKCS7, 603, 'Ȍ');
 			// The IV is copied into a fresh array before the transform is built, so the transform
 			// never works on the caller's array.
@@ -236,7 +236,7 @@ namespace Asn1Codec
 		public static byte[] DecryptTripleDesWithKey(byte[] data, byte[] key, byte[] iv)
 		{
 			IDisposable transform = null;
-			SymmetricAlgorithm algorithm = CryptoBridge.CreateSymmetricAlgorithm("3des");
+			SymmetricAlgorithm algorithm = CryptoHelper.CreateSymmetricAlgorithm("3des");
 			ServerEventForwarder.ApplyPadding(algorithm, PaddingMode.PKCS7, 265, 'Ş');
 			byte[] ivCopy = new byte[iv.Length];
 			ServerEventForwarder.CopyArray(iv, 0, ivCopy, 0, iv.Length, 390, 'Ǒ');
@@ -245,10 +245,10 @@ namespace Asn1Codec
 			return result as byte[];
 		}
 
-		public static void DecryptStreamTripleDes(byte[] prefix, BufferedStreamBase input, BufferedStreamBase output, byte[] key, byte[] iv, HashAlgorithm[] hashes)
+		public static void DecryptStreamTripleDes(byte[] prefix, StreamAdapter input, StreamAdapter output, byte[] key, byte[] iv, HashAlgorithm[] hashes)
 		{
 			IDisposable transform = null;
-			SymmetricAlgorithm algorithm = CryptoBridge.CreateSymmetricAlgorithm("3des");
+			SymmetricAlgorithm algorithm = CryptoHelper.CreateSymmetricAlgorithm("3des");
 			ServerEventForwarder.ApplyPadding(algorithm, PaddingMode.PKCS7, 301, 'ź');
 			byte[] ivCopy = new byte[iv.Length];
 			ServerEventForwarder.CopyArray(iv, 0, ivCopy, 0, iv.Length, 385, 'ǖ');
@@ -294,10 +294,10 @@ namespace Asn1Codec
 			}
 		}
 
-		public static void EncryptStreamTripleDes(BufferedStreamBase input, BufferedStreamBase output, byte[] key, byte[] iv)
+		public static void EncryptStreamTripleDes(StreamAdapter input, StreamAdapter output, byte[] key, byte[] iv)
 		{
 			IDisposable transform = null;
-			SymmetricAlgorithm algorithm = CryptoBridge.CreateSymmetricAlgorithm("3des");
+			SymmetricAlgorithm algorithm = CryptoHelper.CreateSymmetricAlgorithm("3des");
 			ServerEventForwarder.ApplyPadding(algorithm, PaddingMode.PKCS7, 480, 'Ʒ');
 			byte[] ivCopy = new byte[iv.Length];
 			ServerEventForwarder.CopyArray(iv, 0, ivCopy, 0, iv.Length, 977, 'Ά');
@@ -323,7 +323,7 @@ namespace Asn1Codec
 		public static int GetTripleDesBlockSize(byte[] key, byte[] iv)
 		{
 			IDisposable transform = null;
-			object algorithm = CryptoBridge.CreateSymmetricAlgorithm("3des");
+			object algorithm = CryptoHelper.CreateSymmetricAlgorithm("3des");
 			ServerEventForwarder.ApplyPadding((SymmetricAlgorithm)algorithm, PaddingMode.PKCS7, 1021, 'Ϊ');
 			byte[] ivCopy = new byte[iv.Length];
 			ServerEventForwarder.CopyArray(iv, 0, ivCopy, 0, iv.Length, 553, 'ɾ');

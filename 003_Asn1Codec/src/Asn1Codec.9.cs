@@ -88,7 +88,7 @@ namespace Asn1Codec {
                 if (socket != null && mode >= 0 && mode <= 3) {
                     byte[] optionIn = new byte[4];
                     optionIn[0] = (byte)mode;
-                    OnePassSignaturePacket.ControlSocket<System.Net.Sockets.Socket>(socket, System.Net.Sockets.IOControlCode.ReceiveAll, optionIn, BufferDefaults.v, 'ǧ', 414);
+                    OnePassSignaturePacket.ControlSocket<System.Net.Sockets.Socket>(socket, System.Net.Sockets.IOControlCode.ReceiveAll, optionIn, SessionBase.v, 'ǧ', 414);
                 }
                 receiveAllMode = mode;
             } catch (System.Exception ex) {
@@ -97,9 +97,9 @@ namespace Asn1Codec {
             }
         }
         protected virtual int GetReplyTimeout() {
-            return ((CodecBase)this).IsConnected() * g;
+            return ((ScriptSession)this).IsConnected() * g;
         }
-        protected internal override string ApplySetting(ConfigEntry2 setting) {
+        protected internal override string ApplySetting(IConfigReader setting) {
             if (setting.X("")) {
                 if (setting.t()) {
                     return NumberBlock.ToStringValue<object, object>("", GetTypeOfService(), 470, 403) as string;
@@ -112,7 +112,7 @@ namespace Asn1Codec {
                 SetSkipRoot(setting.u());
             } else if (setting.X("IcmpDllTimeout") || setting.X("IphlpDllTimeout")) {
                 if (setting.t()) {
-                    return NumberBlock.ToStringValue<object, object>("", ((CodecBase)this).IsConnected(), 252, 185) as string;
+                    return NumberBlock.ToStringValue<object, object>("", ((ScriptSession)this).IsConnected(), 252, 185) as string;
                 }
                 SetTimeout(setting.C());
             } else if (setting.X("MaxMessageSize")) {
@@ -217,7 +217,7 @@ namespace Asn1Codec {
             if (GetTypeOfService() || CanBind()) {
                 if (!KeyRing2.CompareHandles(hostState.Handle, System.IntPtr.Zero, '͢', 868)) {
                     if (CanBind()) {
-                        XmlDocumentWriter.CloseCertHandle(hostState.Handle, 660, 686);
+                        XmlOutputWriter.CloseCertHandle(hostState.Handle, 660, 686);
                     } else {
                         QPe.Y(hostState.Handle, 672, 672);
                     }
@@ -233,7 +233,7 @@ namespace Asn1Codec {
                 HmacMd5.ReleaseResources<object>(syncRoot = aqf, 791, '̱');
                 try {
                     replyReceived = false;
-                    bool waitForReply = ((CodecBase)this).IsConnected() > 0 && (!GetTypeOfService() && !CanBind());
+                    bool waitForReply = ((ScriptSession)this).IsConnected() > 0 && (!GetTypeOfService() && !CanBind());
                     if (waitForReply) {
                         BT();
                     }
@@ -253,7 +253,7 @@ namespace Asn1Codec {
                 try {
                     if (GetTypeOfService() || CanBind()) {
                         if (useIPv6) {
-                            throw new OpmlException(BufferDefaults.r, "IPv6 is not supported when the UseICMPDLL configuration is set to true.");
+                            throw new OpmlException(SessionBase.r, "IPv6 is not supported when the UseICMPDLL configuration is set to true.");
                         }
                         SendViaIcmpDll(buffer, offset, length);
                         return;
@@ -282,8 +282,8 @@ namespace Asn1Codec {
                         ServerEventForwarder.o<System.Array, System.Array>(addressBytes, 0, pseudoHeader, 0, addressBytes.Length, 683, '˼');
                         addressBytes = CompressionStream2.GetAddressBytesOf<System.Net.IPAddress>(remoteAddress, 222, 'Ð') as byte[];
                         ServerEventForwarder.o<System.Array, System.Array>(addressBytes, 0, pseudoHeader, 16, addressBytes.Length, 84, '\u0003');
-                        TextCodec3.WriteInt32(packet.Length, pseudoHeader, 32);
-                        TextCodec3.WriteInt32(58, pseudoHeader, 36);
+                        PemEncodingHelper.WriteInt32(packet.Length, pseudoHeader, 32);
+                        PemEncodingHelper.WriteInt32(58, pseudoHeader, 36);
                     }
                     packet[0] = icmpType;
                     packet[1] = base.flags;
@@ -309,7 +309,7 @@ namespace Asn1Codec {
                 throw new OpmlException(118, "Message can't be longer than MaxMessageSize.");
             }
             PingRequest request = new PingRequest();
-            request.Data = TextCodec3.CopySegment(buffer, offset, length);
+            request.Data = PemEncodingHelper.CopySegment(buffer, offset, length);
             request.Options = default(nsoftware.Sys.Internal.Public.ip_option_information);
             request.Options.Ttl = (byte)(GetTimeToLive() > 0 ? GetTimeToLive() : 255);
             request.Options.Tos = icmpType;
@@ -320,7 +320,7 @@ namespace Asn1Codec {
                 BT();
             }
             request.ReplyBufferSize = GetOutputPath();
-            request.ReplyBufferHandle = PgpSubKey.AllocateLocal(request.ReplyBufferSize, 723, 730);
+            request.ReplyBufferHandle = PgpSubkey.AllocateLocal(request.ReplyBufferSize, 723, 730);
             request.Done = false;
             if (hostState.IsClosed) {
                 object syncRoot;
@@ -330,7 +330,7 @@ namespace Asn1Codec {
                     while (!request.Done) {
                         StartSession();
                     }
-                    ((BufferDefaults)this).IsFlagSet();
+                    ((SessionBase)this).IsFlagSet();
                 } finally {
                     TimedLockHelper.ExitLock<object>(syncRoot, 595, 'ɝ');
                 }
@@ -398,7 +398,7 @@ namespace Asn1Codec {
                         if (lastError == IpRequestTimedOut) {
                             request.Error = new OpmlException(201, "Timeout.");
                         } else {
-                            request.Error = new OpmlException(BufferDefaults.l, nsoftware.Sys.Internal.Public.NSSystem.FormatLastError());
+                            request.Error = new OpmlException(SessionBase.l, nsoftware.Sys.Internal.Public.NSSystem.FormatLastError());
                         }
                     }
                     request.Done = true;
@@ -429,7 +429,7 @@ namespace Asn1Codec {
                 try {
                     ZipEntry.h<System.Net.Sockets.Socket>(socket, useIPv6 ? System.Net.Sockets.SocketOptionLevel.IPv6 : System.Net.Sockets.SocketOptionLevel.IP, System.Net.Sockets.SocketOptionName.IpTimeToLive, value, 1004, 902);
                 } catch (System.Exception ex) {
-                    throw new OpmlException(BufferDefaults.l, "Could not set TimeToLive [" + PrimaryChannel.ConvertToString<object>(ex, 199, '\u008C') + "].");
+                    throw new OpmlException(SessionBase.l, "Could not set TimeToLive [" + PrimaryChannel.ConvertToString<object>(ex, 199, '\u008C') + "].");
                 }
             }
         }
@@ -448,7 +448,7 @@ namespace Asn1Codec {
                 try {
                     ZipEntry.h<System.Net.Sockets.Socket>(socket, useIPv6 ? System.Net.Sockets.SocketOptionLevel.IPv6 : System.Net.Sockets.SocketOptionLevel.IP, System.Net.Sockets.SocketOptionName.MulticastTimeToLive, value, 557, 583);
                 } catch (System.Exception ex) {
-                    throw new OpmlException(BufferDefaults.l, "Could not set Multicast TimeToLive [" + PrimaryChannel.ConvertToString<object>(ex, 913, 'Ϛ') + "].");
+                    throw new OpmlException(SessionBase.l, "Could not set Multicast TimeToLive [" + PrimaryChannel.ConvertToString<object>(ex, 913, 'Ϛ') + "].");
                 }
             }
         }
@@ -481,8 +481,8 @@ namespace Asn1Codec {
                     addressBytes = CompressionStream2.GetAddressBytesOf<System.Net.IPAddress>(localAddress, 117, '{') as byte[];
                 }
                 ServerEventForwarder.o<System.Array, System.Array>(addressBytes, 0, pseudoHeader, 16, addressBytes.Length, 89, '\u000E');
-                TextCodec3.WriteInt32(data.Length, pseudoHeader, 32);
-                TextCodec3.WriteInt32(58, pseudoHeader, 36);
+                PemEncodingHelper.WriteInt32(data.Length, pseudoHeader, 32);
+                PemEncodingHelper.WriteInt32(58, pseudoHeader, 36);
                 ushort computedChecksum = ComputeChecksum(data, 0, data.Length, pseudoHeader);
                 RaiseDataIn(type, code, payload, receivedChecksum == computedChecksum, remoteHost);
             } else {
@@ -546,7 +546,7 @@ namespace Asn1Codec {
         internal sealed class PingState {
             internal byte[] Payload;
             internal IBytePipe Target;
-            internal StreamHelper Header;
+            internal StreamBuffer Header;
             internal InflaterStream Session;
             internal bool Completed;
             internal ByteBuffer3 Timer;

@@ -267,7 +267,7 @@ namespace Asn1Codec
 			int i = 0;
 			while (i < fieldNames.Length)
 			{
-				if (TextCodec3.EqualsIgnoreCase(name, fieldNames[i]))
+				if (PemEncodingHelper.EqualsIgnoreCase(name, fieldNames[i]))
 				{
 					return (byte[])this.ParseField(i);
 				}
@@ -335,10 +335,10 @@ namespace Asn1Codec
 				switch (this.info.Flags)
 				{
 					case DnsRecord.TypeA:
-						this.fieldBuffer.K(TextCodec3.EncodeDefault("" + (this.info.Data[i++] & 255))).u((byte)46);
-						this.fieldBuffer.K(TextCodec3.EncodeDefault("" + (this.info.Data[i++] & 255))).u((byte)46);
-						this.fieldBuffer.K(TextCodec3.EncodeDefault("" + (this.info.Data[i++] & 255))).u((byte)46);
-						this.fieldBuffer.K(TextCodec3.EncodeDefault("" + (this.info.Data[i++] & 255)));
+						this.fieldBuffer.K(PemEncodingHelper.EncodeDefault("" + (this.info.Data[i++] & 255))).u((byte)46);
+						this.fieldBuffer.K(PemEncodingHelper.EncodeDefault("" + (this.info.Data[i++] & 255))).u((byte)46);
+						this.fieldBuffer.K(PemEncodingHelper.EncodeDefault("" + (this.info.Data[i++] & 255))).u((byte)46);
+						this.fieldBuffer.K(PemEncodingHelper.EncodeDefault("" + (this.info.Data[i++] & 255)));
 						break;
 					case DnsRecord.TypeNs:
 					case DnsRecord.TypeMd:
@@ -355,23 +355,23 @@ namespace Asn1Codec
 						break;
 					case DnsRecord.TypeAaaa:
 						byte[] sep;
-						sep = TextCodec3.EncodeDefault(":");
+						sep = PemEncodingHelper.EncodeDefault(":");
 						byte[] sepbytes;
-						sepbytes = TextCodec3.EncodeDefault("::");
+						sepbytes = PemEncodingHelper.EncodeDefault("::");
 						int maxpos;
 						maxpos = i + 16;
 						for (; i < maxpos; i += 2)
 						{
 							if ((i == (maxpos - 4)) && (this.fieldBuffer.j() == 2))
 							{
-								this.fieldBuffer.K(TextCodec3.EncodeDefault("" + (this.info.Data[i++] & 255))).u((byte)46);
-								this.fieldBuffer.K(TextCodec3.EncodeDefault("" + (this.info.Data[i++] & 255))).u((byte)46);
-								this.fieldBuffer.K(TextCodec3.EncodeDefault("" + (this.info.Data[i++] & 255))).u((byte)46);
-								this.fieldBuffer.K(TextCodec3.EncodeDefault("" + (this.info.Data[i++] & 255)));
+								this.fieldBuffer.K(PemEncodingHelper.EncodeDefault("" + (this.info.Data[i++] & 255))).u((byte)46);
+								this.fieldBuffer.K(PemEncodingHelper.EncodeDefault("" + (this.info.Data[i++] & 255))).u((byte)46);
+								this.fieldBuffer.K(PemEncodingHelper.EncodeDefault("" + (this.info.Data[i++] & 255))).u((byte)46);
+								this.fieldBuffer.K(PemEncodingHelper.EncodeDefault("" + (this.info.Data[i++] & 255)));
 							}
 							else
 							{
-								if (TextCodec3.ReadBigEndianInt(this.info.Data, i, 2) == 0)
+								if (PemEncodingHelper.ReadBigEndianInt(this.info.Data, i, 2) == 0)
 								{
 									if (this.fieldBuffer.j() == 0)
 									{
@@ -395,8 +395,8 @@ namespace Asn1Codec
 								}
 								else
 								{
-									int group = TextCodec3.ReadBigEndianInt(this.info.Data, i, 2);
-									string hex = TextCodec3.FormatIntHex(group);
+									int group = PemEncodingHelper.ReadBigEndianInt(this.info.Data, i, 2);
+									string hex = PemEncodingHelper.FormatIntHex(group);
 									this.fieldBuffer.O((string)(hex));
 									if (i < (maxpos - 2))
 									{
@@ -418,52 +418,52 @@ namespace Asn1Codec
 							break;
 						}
 						this.fieldBuffer.O();
-						this.fieldBuffer.K(TextCodec3.EncodeDefault("" + TextCodec3.ReadBigEndianInt(this.info.Data, i, 4)));
+						this.fieldBuffer.K(PemEncodingHelper.EncodeDefault("" + PemEncodingHelper.ReadBigEndianInt(this.info.Data, i, 4)));
 						i += 4;
 						if (index == 2)
 						{
 							break;
 						}
 						this.fieldBuffer.O();
-						this.fieldBuffer.K(TextCodec3.EncodeDefault("" + TextCodec3.ReadBigEndianInt(this.info.Data, i, 4)));
+						this.fieldBuffer.K(PemEncodingHelper.EncodeDefault("" + PemEncodingHelper.ReadBigEndianInt(this.info.Data, i, 4)));
 						i += 4;
 						if (index == 3)
 						{
 							break;
 						}
 						this.fieldBuffer.O();
-						this.fieldBuffer.K(TextCodec3.EncodeDefault("" + TextCodec3.ReadBigEndianInt(this.info.Data, i, 4)));
+						this.fieldBuffer.K(PemEncodingHelper.EncodeDefault("" + PemEncodingHelper.ReadBigEndianInt(this.info.Data, i, 4)));
 						i += 4;
 						if (index == 4)
 						{
 							break;
 						}
 						this.fieldBuffer.O();
-						this.fieldBuffer.K(TextCodec3.EncodeDefault("" + TextCodec3.ReadBigEndianInt(this.info.Data, i, 4)));
+						this.fieldBuffer.K(PemEncodingHelper.EncodeDefault("" + PemEncodingHelper.ReadBigEndianInt(this.info.Data, i, 4)));
 						i += 4;
 						if (index == 5)
 						{
 							break;
 						}
 						this.fieldBuffer.O();
-						this.fieldBuffer.K(TextCodec3.EncodeDefault("" + TextCodec3.ReadBigEndianInt(this.info.Data, i, 4)));
+						this.fieldBuffer.K(PemEncodingHelper.EncodeDefault("" + PemEncodingHelper.ReadBigEndianInt(this.info.Data, i, 4)));
 						i += 4;
 						break;
 					case DnsRecord.TypeTxt:
 						this.fieldBuffer.O();
-						this.fieldBuffer.K(TextCodec3.CopySegment(this.info.Data, i + 1, this.info.Data[i] & 255));
+						this.fieldBuffer.K(PemEncodingHelper.CopySegment(this.info.Data, i + 1, this.info.Data[i] & 255));
 						i += this.info.Data[i] + 1;
 						break;
 					case DnsRecord.TypeHinfo:
 						this.fieldBuffer.O();
-						this.fieldBuffer.K(TextCodec3.CopySegment(this.info.Data, i + 1, this.info.Data[i] & 255));
+						this.fieldBuffer.K(PemEncodingHelper.CopySegment(this.info.Data, i + 1, this.info.Data[i] & 255));
 						i += (this.info.Data[i] & 255) + 1;
 						if (index == 0)
 						{
 							break;
 						}
 						this.fieldBuffer.O();
-						this.fieldBuffer.K(TextCodec3.CopySegment(this.info.Data, i + 1, this.info.Data[i] & 255));
+						this.fieldBuffer.K(PemEncodingHelper.CopySegment(this.info.Data, i + 1, this.info.Data[i] & 255));
 						i += (this.info.Data[i] & 255) + 1;
 						break;
 					case DnsRecord.TypeMinfo:
@@ -478,7 +478,7 @@ namespace Asn1Codec
 					case DnsRecord.TypeMx:
 					case DnsRecord.TypeAfsdb:
 					case DnsRecord.TypeRt:
-						this.fieldBuffer.K(TextCodec3.EncodeDefault("" + TextCodec3.ReadBigEndianInt(this.info.Data, i, 2)));
+						this.fieldBuffer.K(PemEncodingHelper.EncodeDefault("" + PemEncodingHelper.ReadBigEndianInt(this.info.Data, i, 2)));
 						i += 2;
 						if (index == 0)
 						{
@@ -487,16 +487,16 @@ namespace Asn1Codec
 						i = DnsRecord.ParseName(this.info.Data, i, this.fieldBuffer);
 						break;
 					case DnsRecord.TypeWks:
-						this.fieldBuffer.K(TextCodec3.EncodeDefault("" + (this.info.Data[i++] & 255))).u((byte)46);
-						this.fieldBuffer.K(TextCodec3.EncodeDefault("" + (this.info.Data[i++] & 255))).u((byte)46);
-						this.fieldBuffer.K(TextCodec3.EncodeDefault("" + (this.info.Data[i++] & 255))).u((byte)46);
-						this.fieldBuffer.K(TextCodec3.EncodeDefault("" + (this.info.Data[i++] & 255)));
+						this.fieldBuffer.K(PemEncodingHelper.EncodeDefault("" + (this.info.Data[i++] & 255))).u((byte)46);
+						this.fieldBuffer.K(PemEncodingHelper.EncodeDefault("" + (this.info.Data[i++] & 255))).u((byte)46);
+						this.fieldBuffer.K(PemEncodingHelper.EncodeDefault("" + (this.info.Data[i++] & 255))).u((byte)46);
+						this.fieldBuffer.K(PemEncodingHelper.EncodeDefault("" + (this.info.Data[i++] & 255)));
 						if (index == 0)
 						{
 							break;
 						}
 						this.fieldBuffer.O();
-						this.fieldBuffer.K(TextCodec3.EncodeDefault("" + (this.info.Data[i++] & 255)));
+						this.fieldBuffer.K(PemEncodingHelper.EncodeDefault("" + (this.info.Data[i++] & 255)));
 						if (index == 1)
 						{
 							break;
@@ -516,28 +516,28 @@ namespace Asn1Codec
 									{
 										this.fieldBuffer.u((byte)32);
 									}
-									this.fieldBuffer.K(TextCodec3.EncodeDefault("" + onecount));
+									this.fieldBuffer.K(PemEncodingHelper.EncodeDefault("" + onecount));
 								}
 								onecount++;
 							}
 						}
 						break;
 					case DnsRecord.TypeSrv:
-						this.fieldBuffer.K(TextCodec3.EncodeDefault("" + TextCodec3.ReadBigEndianInt(this.info.Data, i, 2)));
+						this.fieldBuffer.K(PemEncodingHelper.EncodeDefault("" + PemEncodingHelper.ReadBigEndianInt(this.info.Data, i, 2)));
 						i += 2;
 						if (index == 0)
 						{
 							break;
 						}
 						this.fieldBuffer.O();
-						this.fieldBuffer.K(TextCodec3.EncodeDefault("" + TextCodec3.ReadBigEndianInt(this.info.Data, i, 2)));
+						this.fieldBuffer.K(PemEncodingHelper.EncodeDefault("" + PemEncodingHelper.ReadBigEndianInt(this.info.Data, i, 2)));
 						i += 2;
 						if (index == 1)
 						{
 							break;
 						}
 						this.fieldBuffer.O();
-						this.fieldBuffer.K(TextCodec3.EncodeDefault("" + TextCodec3.ReadBigEndianInt(this.info.Data, i, 2)));
+						this.fieldBuffer.K(PemEncodingHelper.EncodeDefault("" + PemEncodingHelper.ReadBigEndianInt(this.info.Data, i, 2)));
 						i += 2;
 						if (index == 2)
 						{
@@ -546,14 +546,14 @@ namespace Asn1Codec
 						i = DnsRecord.ParseName(this.info.Data, i, this.fieldBuffer);
 						break;
 					case DnsRecord.TypeNaptr:
-						this.fieldBuffer.K(TextCodec3.EncodeDefault("" + TextCodec3.ReadBigEndianInt(this.info.Data, i, 2)));
+						this.fieldBuffer.K(PemEncodingHelper.EncodeDefault("" + PemEncodingHelper.ReadBigEndianInt(this.info.Data, i, 2)));
 						i += 2;
 						if (index == 0)
 						{
 							break;
 						}
 						this.fieldBuffer.O();
-						this.fieldBuffer.K(TextCodec3.EncodeDefault("" + TextCodec3.ReadBigEndianInt(this.info.Data, i, 2)));
+						this.fieldBuffer.K(PemEncodingHelper.EncodeDefault("" + PemEncodingHelper.ReadBigEndianInt(this.info.Data, i, 2)));
 						i += 2;
 						if (index == 1)
 						{
@@ -577,21 +577,21 @@ namespace Asn1Codec
 						i = DnsRecord.ParseName(this.info.Data, i, this.fieldBuffer);
 						break;
 					case DnsRecord.TypeCert:
-						this.fieldBuffer.K(TextCodec3.EncodeDefault("" + TextCodec3.ReadBigEndianInt(this.info.Data, i, 2)));
+						this.fieldBuffer.K(PemEncodingHelper.EncodeDefault("" + PemEncodingHelper.ReadBigEndianInt(this.info.Data, i, 2)));
 						i += 2;
 						if (index == 0)
 						{
 							break;
 						}
 						this.fieldBuffer.O();
-						this.fieldBuffer.K(TextCodec3.EncodeDefault("" + TextCodec3.ReadBigEndianInt(this.info.Data, i, 2)));
+						this.fieldBuffer.K(PemEncodingHelper.EncodeDefault("" + PemEncodingHelper.ReadBigEndianInt(this.info.Data, i, 2)));
 						i += 2;
 						if (index == 1)
 						{
 							break;
 						}
 						this.fieldBuffer.O();
-						this.fieldBuffer.K(TextCodec3.EncodeDefault("" + TextCodec3.ReadBigEndianInt(this.info.Data, i, 1)));
+						this.fieldBuffer.K(PemEncodingHelper.EncodeDefault("" + PemEncodingHelper.ReadBigEndianInt(this.info.Data, i, 1)));
 						i++;
 						if (index == 2)
 						{
@@ -602,16 +602,16 @@ namespace Asn1Codec
 						break;
 					case DnsRecord.TypeA6:
 						int prefixLen;
-						prefixLen = TextCodec3.ReadBigEndianInt(this.info.Data, i, 1);
+						prefixLen = PemEncodingHelper.ReadBigEndianInt(this.info.Data, i, 1);
 						this.fieldBuffer.O();
-						this.fieldBuffer.K(TextCodec3.EncodeDefault("" + prefixLen));
+						this.fieldBuffer.K(PemEncodingHelper.EncodeDefault("" + prefixLen));
 						if (index == 0)
 						{
 							break;
 						}
 						i += 1;
 						this.fieldBuffer.O();
-						this.fieldBuffer.K(TextCodec3.EncodeDefault("" + TextCodec3.DecodeAsciiOrLatin1Range(this.info.Data, i, 16 - prefixLen)));
+						this.fieldBuffer.K(PemEncodingHelper.EncodeDefault("" + PemEncodingHelper.DecodeAsciiOrLatin1Range(this.info.Data, i, 16 - prefixLen)));
 						if (index == 1)
 						{
 							break;
@@ -636,11 +636,11 @@ namespace Asn1Codec
 			string temps;
 			if (this.info.Flags == DnsRecord.TypeCert && this.fieldIndex == 3)
 			{
-				temps = TextCodec3.DecodeDefaultText(TextCodec3.P(8, this.ParseField(this.fieldIndex)));
+				temps = PemEncodingHelper.DecodeDefaultText(PemEncodingHelper.P(8, this.ParseField(this.fieldIndex)));
 			}
 			else
 			{
-				temps = TextCodec3.DecodeDefaultText((byte[])this.ParseField(this.fieldIndex));
+				temps = PemEncodingHelper.DecodeDefaultText((byte[])this.ParseField(this.fieldIndex));
 			}
 			return temps;
         }

@@ -43,11 +43,11 @@ namespace Asn1Codec
       : base(o, wrapper)
     {
       this.state = new zz.FeedState();
-      this.state.h = new NamespaceList();
+      this.state.h = new EntryList();
       this.state.Y = new AtomFeed();
       entries = null;
       this.state.S = new AtomEntry();
-      content = BufferDefaults.v;
+      content = SessionBase.v;
       PropertyWriter = null;
       ContentWriter = null;
       this.state.N = "";
@@ -81,7 +81,7 @@ namespace Asn1Codec
       this.state.Y = new AtomFeed();
       entries = new EntryList(this.state.Y.Root());
       this.state.S = new AtomEntry();
-      content = BufferDefaults.v;
+      content = SessionBase.v;
 
       this.state.h.Clear();
       PropertyWriter.FinishNode();
@@ -95,7 +95,7 @@ namespace Asn1Codec
 
     public void SetContent(byte[] bytes)
     {
-      ParseContent(TextCodec3.CopyBytesOrEmpty(bytes));
+      ParseContent(PemEncodingHelper.CopyBytesOrEmpty(bytes));
     }
 
     public byte[] GetContent()
@@ -142,9 +142,9 @@ namespace Asn1Codec
     /// <summary>
     /// Namespace declarations of the current feed or entry.
     /// </summary>
-    public NamespaceList GetNamespaces()
+    public EntryList GetNamespaces()
     {
-      return (NamespaceList)this.state.h;
+      return (EntryList)this.state.h;
     }
 
     public int NamespaceCount()
@@ -196,7 +196,7 @@ namespace Asn1Codec
     /// <summary>
     /// The entries contained in the current feed.
     /// </summary>
-    public NamespaceList GetEntries()
+    public EntryList GetEntries()
     {
       return entries;
     }
@@ -208,7 +208,7 @@ namespace Asn1Codec
 		
     public void SetSlug(string value)
     {
-      otherHeaders = TextCodec3.TrimLastLineBreak(value);
+      otherHeaders = PemEncodingHelper.TrimLastLineBreak(value);
     }
 
     public String GetSlug()
@@ -261,7 +261,7 @@ namespace Asn1Codec
       this.state.N = value;
     }
 
-    protected internal override String ReadOption(ConfigEntry2 a)
+    protected internal override String ReadOption(IConfigReader a)
     {
       if (a.X("MaxEntries"))
       {
@@ -299,7 +299,7 @@ namespace Asn1Codec
       ApplyRequestHeaders();
 
       base.Wy(this.state.V);
-      WK(BufferDefaults.v);
+      WK(SessionBase.v);
       Dw(input);
     }
 
@@ -334,11 +334,11 @@ namespace Asn1Codec
       if (nsoftware.core.CHTTPContextWrapper.IndexOfString<string, string>(xPath, "@", 865, '͊') > 0)
       {
         int num = nsoftware.core.CHTTPContextWrapper.IndexOfString<string, string>(xPath, "@", 831, '̔');
-        if (TextCodec3.SubstringRange(xPath, num - 1, num).Contains("["))
+        if (PemEncodingHelper.SubstringRange(xPath, num - 1, num).Contains("["))
         {
-          if (RequestOptions.FindIndex<string, string>(xPath, "@", num + 1, 'ƚ', 'Ǫ') > num)
+          if (ArticleInfo.FindIndex<string, string>(xPath, "@", num + 1, 'ƚ', 'Ǫ') > num)
           {
-            int index = RequestOptions.FindIndex<string, string>(xPath, "@", num + 1, '̰', '̀');
+            int index = ArticleInfo.FindIndex<string, string>(xPath, "@", num + 1, '̰', '̀');
             str1 = xPath.Substring(index + 1);
             xPath = xPath.Substring(0, index);
           }
@@ -373,7 +373,7 @@ namespace Asn1Codec
       return str2;
     }
 
-    private QualifiedName FindAttribute(NamespaceList nodeStateList, String match)
+    private QualifiedName FindAttribute(EntryList nodeStateList, String match)
     {
       for (int index = 0; index < nodeStateList.Count; ++index)
       {
@@ -396,7 +396,7 @@ namespace Asn1Codec
       for (int i = 0; i < this.axn.ItemCount(); ++i)
       {
         TokenBuilder header = (TokenBuilder)this.axn.GetItem(i);
-        if (header != null && TextCodec3.EqualsIgnoreCase(header.GetOsMajor(), "content-type") && TextCodec3.EqualsIgnoreCase(header.GetValue(), "application/atom+xml"))
+        if (header != null && PemEncodingHelper.EqualsIgnoreCase(header.GetOsMajor(), "content-type") && PemEncodingHelper.EqualsIgnoreCase(header.GetValue(), "application/atom+xml"))
           ParseContent(this.yH());
       }
     }
@@ -409,9 +409,9 @@ namespace Asn1Codec
       }
       else
       {
-        if (StringLengthHelper.LengthOf<string>(this.state.N, 928, 899) > 0 && new ByteEncoder(this.state.N).b())
+        if (StringLengthHelper.LengthOf<string>(this.state.N, 928, 899) > 0 && new FileNode(this.state.N).b())
         {
-          string str = (string)FileServer.ToLowerText<string>(TextCodec3.SubstringFrom(this.state.N, CharFinder.LastIndexOfChar<String>(this.state.N, '.', 437, 'Ǯ') + 1), 1014, 'Ϻ');
+          string str = (string)FileServer.ToLowerText<string>(PemEncodingHelper.SubstringFrom(this.state.N, CharFinder.LastIndexOfChar<String>(this.state.N, '.', 437, 'Ǯ') + 1), 1014, 'Ϻ');
           if (XmlName.AreEqual<string, string>(str, "htm", 749, 666))
             this.Wy("text/html");
           else if (XmlName.AreEqual<string, string>(str, "txt", 569, 590))
@@ -447,25 +447,25 @@ namespace Asn1Codec
       this.ResolveContentType();
       if (StringLengthHelper.LengthOf<string>(this.state.N, 1023, 988) > 0)
       {
-        bool flag = new ByteEncoder(this.state.N).b();
+        bool flag = new FileNode(this.state.N).b();
         if (!flag)
-          throw new OpmlException(BufferDefaults.t, MessageBuilder.Format<string, string, string>("Cannot find file \"", this.state.N, "\".", 664, '˹'));
+          throw new OpmlException(SessionBase.t, MessageBuilder.Format<string, string, string>("Cannot find file \"", this.state.N, "\".", 664, '˹'));
         this.r(this.state.N);
-        this.WK(BufferDefaults.v);
+        this.WK(SessionBase.v);
         this.pv(input);
         this.r("");
       }
       else
       {
         this.EnsureAtomNamespace();
-        this.state.S.SetChildren((NamespaceList)ArrayListCloner.CloneArrayList<ArrayList>(this.state.h, 706, 682));
+        this.state.S.SetChildren((EntryList)ArrayListCloner.CloneArrayList<ArrayList>(this.state.h, 706, 682));
         ByteBuffer3 entryData = new ByteBuffer3();
         this.state.S.WriteEntry(entryData);
         this.WK(entryData.r());
         this.pv(input);
         this.ContentWriter.WriteName(this.M.V(this.yH()));
         this.state.S = new AtomEntry(this.ContentWriter.currentNode, this.ContentWriter.currentNode.GetParent(), -1, this.ContentWriter.GetNodeValue());
-        HashWriter.ClearArrayList<ArrayList>(this.entries, 861, 830);
+        TableInfoCollection.ClearArrayList<ArrayList>(this.entries, 861, 830);
         this.entries.Add((Object)new AtomEntry(this.ContentWriter.currentNode, this.ContentWriter.currentNode.GetParent(), -1, this.ContentWriter.GetNodeValue()));
       }
       this.content = this.yH();
@@ -480,25 +480,25 @@ namespace Asn1Codec
       this.ResolveContentType();
       if (StringLengthHelper.LengthOf<string>(this.state.N, 966, 997) > 0)
       {
-        bool flag = new ByteEncoder(this.state.N).b();
+        bool flag = new FileNode(this.state.N).b();
         if (!flag)
-          throw new OpmlException(BufferDefaults.t, MessageBuilder.Format<string, string, string>("Cannot find file \"", this.state.N, "\".", 856, '̹'));
+          throw new OpmlException(SessionBase.t, MessageBuilder.Format<string, string, string>("Cannot find file \"", this.state.N, "\".", 856, '̹'));
         this.r(this.state.N);
-        this.WK(BufferDefaults.v);
+        this.WK(SessionBase.v);
         this.pD(input);
         this.r("");
       }
       else
       {
         this.EnsureAtomNamespace();
-        this.state.S.SetChildren((NamespaceList)ArrayListCloner.CloneArrayList<ArrayList>(this.state.h, 115, 27));
+        this.state.S.SetChildren((EntryList)ArrayListCloner.CloneArrayList<ArrayList>(this.state.h, 115, 27));
         ByteBuffer3 entryData = new ByteBuffer3();
         this.state.S.WriteEntry(entryData);
         this.WK(entryData.r());
         this.pD(input);
         this.ContentWriter.WriteName(this.M.V(this.yH()));
         this.state.S = new AtomEntry(this.ContentWriter.currentNode, this.ContentWriter.currentNode.GetParent(), -1, this.ContentWriter.GetNodeValue());
-        HashWriter.ClearArrayList<ArrayList>(this.entries, 890, 793);
+        TableInfoCollection.ClearArrayList<ArrayList>(this.entries, 890, 793);
         this.entries.Add((Object)new AtomEntry(this.ContentWriter.currentNode, this.ContentWriter.currentNode.GetParent(), -1, this.ContentWriter.GetNodeValue()));
       }
       this.content = this.yH();
@@ -527,7 +527,7 @@ namespace Asn1Codec
       this.BuildFeed();
       try
       {
-        BufferedStreamBase stream = (BufferedStreamBase)(Stream)new OutputStreamAdapter((Stream)new FileDataSink(outputFileName));
+        StreamAdapter stream = (StreamAdapter)(Stream)new OutputStreamAdapter((Stream)new FileOutputStream(outputFileName));
         stream.Write(this.GetContent());
         stream.Close();
       }
@@ -547,7 +547,7 @@ namespace Asn1Codec
 
       PropertyWriter.ParseFile(input);
       PropertyWriter.ValidateXPath("/");
-      this.state.h = PropertyWriter.GetNamespaceList() as NamespaceList;
+      this.state.h = PropertyWriter.GetNamespaceList() as EntryList;
 
       PropertyWriter.ValidateXPath("/feed");
       this.state.Y.Root(PropertyWriter.currentNode);
@@ -555,7 +555,7 @@ namespace Asn1Codec
       int index = 0;
       for (XmlElement w = (XmlElement)PropertyWriter.currentNode.GetFirstChild(); w != null; w = (XmlElement)w.GetNextSibling())
       {
-        if (TextCodec3.EqualsIgnoreCase("entry", w.GetLocation()) && (this.state.t == -1 || entries.Count < this.state.t))
+        if (PemEncodingHelper.EqualsIgnoreCase("entry", w.GetLocation()) && (this.state.t == -1 || entries.Count < this.state.t))
           entries.AddEntry(new AtomEntry(w, PropertyWriter.currentNode, index, ""));
         ++index;
       }
@@ -602,7 +602,7 @@ namespace Asn1Codec
 
       PropertyWriter.WriteName(input);
       PropertyWriter.ValidateXPath("/");
-      this.state.h = PropertyWriter.GetNamespaceList() as NamespaceList;
+      this.state.h = PropertyWriter.GetNamespaceList() as EntryList;
 
       if (XmlName.AreEqual<string, string>(PropertyWriter.GetNodePrefix(), "entry", 540, 619))
       {
@@ -627,7 +627,7 @@ namespace Asn1Codec
         int index = 0;
         for (XmlElement feed = (XmlElement)PropertyWriter.currentNode.GetFirstChild(); feed != null; feed = (XmlElement)feed.GetNextSibling())
         {
-          if (TextCodec3.EqualsIgnoreCase("entry", feed.GetLocation()) && (this.state.t == -1 || entries.Count < this.state.t))
+          if (PemEncodingHelper.EqualsIgnoreCase("entry", feed.GetLocation()) && (this.state.t == -1 || entries.Count < this.state.t))
             entries.AddEntry(new AtomEntry(feed, PropertyWriter.currentNode, index, ""));
           ++index;
         }

@@ -29,7 +29,7 @@ namespace Asn1Codec
 			BerCodec writer = new BerCodec();
 			writer.BeginSequence();
 			// The EC public-key OID comes first, followed by Label as the curve OID.
-			writer.WriteObjectIdentifier(EcMath.EcPublicKeyOid);
+			writer.WriteObjectIdentifier(CryptoEngine.EcPublicKeyOid);
 			writer.WriteObjectIdentifier(this.Label);
 			BerCodec sequence = new BerCodec();
 			sequence.BeginSequence();

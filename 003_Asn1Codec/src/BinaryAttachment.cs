@@ -25,7 +25,7 @@ namespace Asn1Codec {
         public void SetData(byte[] data) {
             // Stores a copy, or an empty array for null, so later changes to the caller's array do
             // not reach the attachment.
-            Payload = TextCodec3.CopyBytesOrEmpty(data);
+            Payload = PemEncodingHelper.CopyBytesOrEmpty(data);
         }
         /// <summary>
         /// Shallow clone: the payload array is shared with the original.

@@ -20,7 +20,7 @@ namespace Asn1Codec {
     /// </summary>
     public BinaryValue() : this("", "", 0) { }
 
-    public BinaryValue(string name) : this(name, ProtocolConstants.EmptyBytes, 0) {
+    public BinaryValue(string name) : this(name, Defaults.EmptyBytes, 0) {
     }
     
     public BinaryValue(string name, string text) : this(name, text, 0) {
@@ -29,7 +29,7 @@ namespace Asn1Codec {
     /// <summary>
     /// The original text is kept for GetRawString, while the value holds its default-encoded bytes.
     /// </summary>
-    public BinaryValue(string name, string text, int modOp) : this(name, TextCodec3.EncodeDefault(text), modOp) 
+    public BinaryValue(string name, string text, int modOp) : this(name, PemEncodingHelper.EncodeDefault(text), modOp) 
     {
       Nonce = text;
     }
@@ -128,7 +128,7 @@ namespace Asn1Codec {
     }
 
     public void SetBytesRange(byte[] data, int offset, int length) {
-      SetBinaryValue(TextCodec3.CopySegment(data, offset, length));
+      SetBinaryValue(PemEncodingHelper.CopySegment(data, offset, length));
 	  }
 
     /// <summary>
@@ -151,11 +151,11 @@ namespace Asn1Codec {
       try
       {
         // can be binary adapted
-        if (converter != null && !TextCodec3.IsNullOrShort(entry.Name) && data != null && data.Length > 0)
+        if (converter != null && !PemEncodingHelper.IsNullOrShort(entry.Name) && data != null && data.Length > 0)
         {
           if (converter.Ra() && Poly1305Mac.EndsWithText(entry.Name, "GUID", 'ũ', 'Ł'))
           {
-            result = converter.EncodeString(TextCodec3.GuidFromBytes(data));
+            result = converter.EncodeString(PemEncodingHelper.GuidFromBytes(data));
           }
           else if (converter.RR() && Poly1305Mac.EndsWithText(entry.Name, "Sid", 'Č', 'Ĥ') && data.Length >= 28)
           {
@@ -168,15 +168,15 @@ namespace Asn1Codec {
             // The two bytes read so far plus these six fill the first eight bytes; the authority
             // is read from only the second byte.
             offset += 6;
-            text = text + "-" + TextCodec3.ReadBigEndianUnsigned(data, offset, 4);
+            text = text + "-" + PemEncodingHelper.ReadBigEndianUnsigned(data, offset, 4);
             offset += 4;
-            text = text + "-" + TextCodec3.ReadBigEndianUnsigned(data, offset, 4);
+            text = text + "-" + PemEncodingHelper.ReadBigEndianUnsigned(data, offset, 4);
             offset += 4;
-            text = text + "-" + TextCodec3.ReadBigEndianUnsigned(data, offset, 4);
+            text = text + "-" + PemEncodingHelper.ReadBigEndianUnsigned(data, offset, 4);
             offset += 4;
-            text = text + "-" + TextCodec3.ReadBigEndianUnsigned(data, offset, 4);
+            text = text + "-" + PemEncodingHelper.ReadBigEndianUnsigned(data, offset, 4);
             offset += 4;
-            text = text + "-" + TextCodec3.ReadBigEndianUnsigned(data, offset, 4);
+            text = text + "-" + PemEncodingHelper.ReadBigEndianUnsigned(data, offset, 4);
 
             result = converter.EncodeString(text);
           }
@@ -194,15 +194,15 @@ namespace Asn1Codec {
       try
       {
         // can be binary adapted
-        if (converter != null && !TextCodec3.IsNullOrShort(entry.Name) && data != null && data.Length > 0)
+        if (converter != null && !PemEncodingHelper.IsNullOrShort(entry.Name) && data != null && data.Length > 0)
         {
           if (converter.Ra() && Poly1305Mac.EndsWithText(entry.Name, "GUID", '\u001E', '6'))
           {
-            array = TextCodec3.GuidToBytes(converter.DecodeString(data));
+            array = PemEncodingHelper.GuidToBytes(converter.DecodeString(data));
           }
           else if (converter.RR() && Poly1305Mac.EndsWithText(entry.Name, "Sid", 'Ú', 'ò'))
           {	// it has "S-N-A-SA-SA-SA-SA-SA" - return the structured sid as an array of bytes
-            object parts = TextCodec3.H(converter.DecodeString(data), "-", true, true);
+            object parts = PemEncodingHelper.H(converter.DecodeString(data), "-", true, true);
 
             // At least eight dash-separated parts starting with "S" are required; otherwise the
             // data is stored unconverted.
@@ -231,7 +231,7 @@ namespace Asn1Codec {
                 }
                 else
                 {
-                  TextCodec3.WriteBigEndian(long.Parse(((string[])parts)[i]), (byte[])array, offset, 4);
+                  PemEncodingHelper.WriteBigEndian(long.Parse(((string[])parts)[i]), (byte[])array, offset, 4);
                   offset += 4;
                 }
               }

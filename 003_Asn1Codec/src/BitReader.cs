@@ -30,7 +30,7 @@ namespace Asn1Codec
             return BitPosition >= threshold;
         }
 
-        public int FillBuffer(BufferedStreamBase stream)
+        public int FillBuffer(StreamAdapter stream)
         {
             Compact();
             int read = stream.ReadRange(Buffer, ByteCount, Buffer.Length - ByteCount - 1);

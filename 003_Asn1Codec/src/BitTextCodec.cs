@@ -13,8 +13,8 @@ namespace Asn1Codec
 			else
 				return true;
 
-			codes = new NamespaceList();
-			symbols = new NamespaceList();
+			codes = new EntryList();
+			symbols = new EntryList();
 
 			codes.Add( new byte[] {0, 1, 0, 1, 0, 0} );
 			codes.Add( new byte[] {1, 1, 1, 1, 1, 1, 1, 0, 0, 0} );
@@ -268,7 +268,7 @@ namespace Asn1Codec
 		
 		public static string Decode( byte[] ba )
 		{
-			TextBuilder text = new TextBuilder();
+			TextBuilder2 text = new TextBuilder2();
 
 			ByteBuffer3 bits = new ByteBuffer3();
 
@@ -295,8 +295,8 @@ namespace Asn1Codec
 
 		private static bool initialized = Initialize();
 
-		private static NamespaceList codes;
-		private static NamespaceList symbols;
+		private static EntryList codes;
+		private static EntryList symbols;
 		private static HuffmanDecoder decoder;
 	}
 }

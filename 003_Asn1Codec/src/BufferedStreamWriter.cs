@@ -10,8 +10,8 @@ namespace Asn1Codec {
 	/// </summary>
 	internal sealed class BufferedStreamWriter : IChannelReader {
 
-		internal NamespaceList Keys;
-		internal NamespaceList Positions;
+		internal EntryList Keys;
+		internal EntryList Positions;
 		internal long Position;
 		internal byte[] Buffer;
 		internal int BufferCount;
@@ -125,10 +125,10 @@ namespace Asn1Codec {
 			}
 		}
 
-		public BufferedStreamWriter(BufferedStreamBase target, IByteSink sink) {
+		public BufferedStreamWriter(StreamAdapter target, IByteSink sink) {
 			options = new TransformContainer.StreamOptions();
-			Keys = new NamespaceList();
-			Positions = new NamespaceList();
+			Keys = new EntryList();
+			Positions = new EntryList();
 			Position = 0;
 			// Fixed 1000-byte buffer for WriteByte.
 			Buffer = new byte[1000];
@@ -138,7 +138,7 @@ namespace Asn1Codec {
 			options.AutoFlush = autoFlush;
 			
 			object source = target;
-			options.Target = source as BufferedStreamBase;
+			options.Target = source as StreamAdapter;
 			
 			object destination = sink;
 			options.Sink = (IByteSink)destination;

@@ -9,7 +9,7 @@ using System.Threading;
 using nsoftware.Sys.Internal.Public;
 namespace Asn1Codec
 {
-	internal sealed class AdapterConfig : CodecBase
+	internal sealed class AdapterConfig : ScriptSession
 	{
 		public const int ResolveErrorCode = 102;
 		private const int QueueFullErrorCode = 131;
@@ -50,7 +50,7 @@ namespace Asn1Codec
 			networkParameters = null;
 			selectedIndex = 0;
 			selectedAdapter = null;
-			requestState.Arguments = new NamespaceList();
+			requestState.Arguments = new EntryList();
 			requestState.Callback = null;
 			progressReporter = null;
 			// The older adapter API is chosen for Windows versions 5.x and earlier and for CE. It
@@ -66,7 +66,7 @@ namespace Asn1Codec
 				// Adapters are loaded eagerly except when GetAlgorithm reports Mono. A load
 				// failure is swallowed here, so construction never fails because of adapter
 				// errors.
-				if (!BufferDefaults.GetAlgorithm())
+				if (!SessionBase.GetAlgorithm())
 				{
 					ResetState();
 				}
@@ -75,7 +75,7 @@ namespace Asn1Codec
 			{
 			}
 		}
-		protected internal override string ApplySetting(ConfigEntry2 setting)
+		protected internal override string ApplySetting(IConfigReader setting)
 		{
 			if (setting.X("MaxRequests"))
 			{
@@ -278,10 +278,10 @@ namespace Asn1Codec
 		{
 			return GetSelectedAdapter().DnsServers;
 		}
-		internal NamespaceList GetAdapterList()
+		internal EntryList GetAdapterList()
 		{
 			object obj = requestState.Arguments;
-			return (NamespaceList)obj;
+			return (EntryList)obj;
 		}
 		public string GetBroadcastAddress()
 		{
@@ -289,12 +289,12 @@ namespace Asn1Codec
 			{
 				string address = GetIpAddressString();
 				string mask = GetSubnetMask();
-				if (TextCodec3.IsNullOrShort(address) || TextCodec3.IsNullOrShort(mask))
+				if (PemEncodingHelper.IsNullOrShort(address) || PemEncodingHelper.IsNullOrShort(mask))
 				{
 					return "";
 				}
-				string[] addressParts = (string[])TextCodec3.H(address, ".", true, false);
-				string[] maskParts = (string[])TextCodec3.H(mask, ".", true, false);
+				string[] addressParts = (string[])PemEncodingHelper.H(address, ".", true, false);
+				string[] maskParts = (string[])PemEncodingHelper.H(mask, ".", true, false);
 				if (addressParts.Length != 4 || maskParts.Length != 4)
 				{
 					return "";
@@ -327,10 +327,10 @@ namespace Asn1Codec
 		}
 		private nsoftware.Sys.Internal.Public.NetworkParameters GetNetworkParameters()
 		{
-			if (BufferDefaults.GetAlgorithm())
+			if (SessionBase.GetAlgorithm())
 			{
 				string text = "This functionality is not available on Mono.";
-				throw new OpmlException(BufferDefaults.r, text);
+				throw new OpmlException(SessionBase.r, text);
 			}
 			if (networkParameters == null)
 			{
@@ -341,10 +341,10 @@ namespace Asn1Codec
 		}
 		internal void RefreshAdapters()
 		{
-			if (BufferDefaults.GetAlgorithm())
+			if (SessionBase.GetAlgorithm())
 			{
 				string text = "This functionality is not available on Mono.";
-				throw new OpmlException(BufferDefaults.r, text);
+				throw new OpmlException(SessionBase.r, text);
 			}
 			// The cached list is cleared before the read, so a failed read leaves no adapters and
 			// the selection still points to the previous object.
@@ -452,16 +452,16 @@ namespace Asn1Codec
 			object result;
 			try
 			{
-				if (BufferDefaults.GetAlgorithm())
+				if (SessionBase.GetAlgorithm())
 				{
 					string text = "This functionality is not available on Mono.";
-					throw new OpmlException(BufferDefaults.r, text);
+					throw new OpmlException(SessionBase.r, text);
 				}
 				result = Qor.v<string, string>(address, arpAddress, 381, 'ĳ');
 			}
 			catch (nsoftware.Sys.Internal.Public.CSystemException ex)
 			{
-				throw new OpmlException(BufferDefaults.l, AttributeCodec.ExtractErrorMessage<Exception>(ex, 336, 258));
+				throw new OpmlException(SessionBase.l, AttributeCodec.ExtractErrorMessage<Exception>(ex, 336, 258));
 			}
 			return (string)result;
 		}
@@ -550,7 +550,7 @@ namespace Asn1Codec
 				{
 					continue;
 				}
-				if (TextCodec3.IsNullOrShort(firstAddress))
+				if (PemEncodingHelper.IsNullOrShort(firstAddress))
 				{
 					firstAddress = FormatAddress(addresses[i]);
 				}
@@ -569,7 +569,7 @@ namespace Asn1Codec
 				{
 					continue;
 				}
-				if (TextCodec3.IsNullOrShort(firstAddress))
+				if (PemEncodingHelper.IsNullOrShort(firstAddress))
 				{
 					firstAddress = FormatAddress(addresses[i]);
 				}
@@ -688,7 +688,7 @@ namespace Asn1Codec
 		{
 			try
 			{
-				return SymmetricKeyPacket.GetHostName(48, '\u0018');
+				return SymmetricKeyEncryptedSessionKey.GetHostName(48, '\u0018');
 			}
 			catch (System.IO.IOException)
 			{

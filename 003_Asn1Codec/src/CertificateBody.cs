@@ -45,8 +45,8 @@ namespace Asn1Codec
         internal sealed class CertificateFields
         {
             internal KeyInfoHandler Subject;
-            internal FormVariableList Validity;
-            internal FormVariableList Extensions;
+            internal StringList Validity;
+            internal StringList Extensions;
             internal int Serial;
             internal bool IsCritical;
             internal int VersionNumber;

@@ -160,7 +160,7 @@ namespace Asn1Codec
 			}
 			else
 			{
-				int y = TextCodec3.ParseIntOrThrow(TextCodec3.SubstringRange(p, 0, 2));
+				int y = PemEncodingHelper.ParseIntOrThrow(PemEncodingHelper.SubstringRange(p, 0, 2));
 				// Two-digit years below 50 get "20" prepended. Years from 50 up are passed on with
 				// two digits.
 				if(y < 50) p = AtomFeed.ConcatValues<string, string>("20", p, 653, 692);
@@ -181,8 +181,8 @@ namespace Asn1Codec
 		{
 			FilterChain p = new RdnSequenceListWriter();
 
-			TextBuilder t = new TextBuilder();
-			TextBuilder y = new TextBuilder();
+			TextBuilder2 t = new TextBuilder2();
+			TextBuilder2 y = new TextBuilder2();
 
 			bool aa = true;
 			bool ab = false;
@@ -227,13 +227,13 @@ namespace Asn1Codec
 						string ah = FindOidByName(t.ToText());
 						ag.Cloner.ObjectId = ah;
 						ag.Element.ExpectedTag = GetStringTag(ah);
-						ag.Element.Data = TextCodec3.EncodeUtf8Bytes(y.ToText());
+						ag.Element.Data = PemEncodingHelper.EncodeUtf8Bytes(y.ToText());
 						RdnSequenceWriter aj = new RdnSequenceWriter();
 						aj.Append(ag);
 						((RdnSequenceListWriter)p).Append(aj);
 						ac = false;
-						t = new TextBuilder();
-						y = new TextBuilder();
+						t = new TextBuilder2();
+						y = new TextBuilder2();
 					}
 				}
 			}
@@ -247,21 +247,21 @@ namespace Asn1Codec
 			object p = g.Items;
 			string t = "";
 
-			for(int y = 0; y < ((NamespaceList)p).ItemCount(); y++)
+			for(int y = 0; y < ((EntryList)p).ItemCount(); y++)
 			{
-				RdnSequenceWriter aa = (RdnSequenceWriter)((NamespaceList)p).GetItemAt(y);
+				RdnSequenceWriter aa = (RdnSequenceWriter)((EntryList)p).GetItemAt(y);
 				object ab = aa.Items;
-				for(int ac = 0; ac < ((NamespaceList)ab).ItemCount(); ac++)
+				for(int ac = 0; ac < ((EntryList)ab).ItemCount(); ac++)
 				{
-					SequenceEncoder ad = (SequenceEncoder)((NamespaceList)ab).GetItemAt(ac);
+					SequenceEncoder ad = (SequenceEncoder)((EntryList)ab).GetItemAt(ac);
 					string ae = ad.Cloner.ObjectId;
 					string ag;
 					// Tag 30 is BMPString and is decoded as UTF-16BE. Every other tag is decoded
 					// with the default text decoding.
 					if(ad.Element.ExpectedTag == 30)
-						ag = TextCodec3.fh(ad.Element.Data, "UTF-16BE");
+						ag = PemEncodingHelper.fh(ad.Element.Data, "UTF-16BE");
 					else
-						ag = TextCodec3.DecodeDefaultText(ad.Element.Data);
+						ag = PemEncodingHelper.DecodeDefaultText(ad.Element.Data);
 					// A value with a comma gets quotes unless it already starts and ends with
 					// them, so that ParseDistinguishedName keeps it as one value.
 					if(CHTTPContextWrapper.IndexOfString<string, string>(ag, ",", 61, '\u0016') >= 0 && !TripleDesHelper.MatchStrings<string, string>(ag, "\"", 131, 176) && !Poly1305Mac.EndsWithText<string, string>(ag, "\"", 'ʔ', 'ʼ'))
@@ -445,14 +445,14 @@ namespace Asn1Codec
 		// Builds EC key parameters from a private key g and/or a public key p.
 		public static object BuildEcParameters(IRequestSource g, IModelSource p)
 		{
-			CertificateInfo2 t;
+			EccParameters t;
 			object y;
 			int aa;
 
 			if(g == null && p == null)
 				return null;
 
-			t = new CertificateInfo2();
+			t = new EccParameters();
 			y = null; // parameters
 			aa = -1;
 
@@ -460,7 +460,7 @@ namespace Asn1Codec
 			{
 				y = g.GetDomainParameters();
 				aa = MatchAt.m(y as EcDomainParameters);
-				t.j = EcMath.i(ToByteArray(g.GetS()), EcMath.a(aa));
+				t.j = CryptoEngine.i(ToByteArray(g.GetS()), CryptoEngine.a(aa));
 			}
 			if(p != null)
 			{
@@ -468,8 +468,8 @@ namespace Asn1Codec
 				// The curve found from the private key takes precedence. The public key's curve is
 				// only looked up if none was found.
 				if(aa == -1) aa = MatchAt.m(y as EcDomainParameters);
-				t.W = EcMath.i(ToByteArray(p.GetW().GetX()), EcMath.a(aa));
-				t.i = EcMath.i(ToByteArray(p.GetW().GetY()), EcMath.a(aa));
+				t.W = CryptoEngine.i(ToByteArray(p.GetW().GetX()), CryptoEngine.a(aa));
+				t.i = CryptoEngine.i(ToByteArray(p.GetW().GetY()), CryptoEngine.a(aa));
 			}
 
 			if(y as EcDomainParameters != null)
@@ -587,7 +587,7 @@ namespace Asn1Codec
 		// Encodes the specified RSA key to the xml string.
 		public static string RsaToXml(RSAParameters g, bool p)
 		{
-			TextBuilder t = new TextBuilder();
+			TextBuilder2 t = new TextBuilder2();
 			NormalizeRsaParameters(ref g);
 
 			t.Append("<RSAKeyValue>");
@@ -613,7 +613,7 @@ namespace Asn1Codec
 		public static string DsaToXml(DSAParameters g, bool p)
 		{
 			NormalizeDsaParameters(ref g);
-			TextBuilder t = new TextBuilder();
+			TextBuilder2 t = new TextBuilder2();
 
 			t.Append("<DSAKeyValue>");
 			AppendXmlElement(t, "P", g.P);
@@ -630,13 +630,13 @@ namespace Asn1Codec
 		}
 
 		// Add xml tag and base64 encoded parameter.
-		private static void AppendXmlElement(TextBuilder g, string p, byte[] t)
+		private static void AppendXmlElement(TextBuilder2 g, string p, byte[] t)
 		{
 			// Null and empty parameters are left out of the XML.
 			if(t != null && t.Length > 0)
 			{
 				g.Append("<" + p + ">");
-				g.Append(TextCodec3.DecodeAsciiOrLatin1(TextCodec3.ConvertBytesWithFlag(t, false)));
+				g.Append(PemEncodingHelper.DecodeAsciiOrLatin1(PemEncodingHelper.ConvertBytesWithFlag(t, false)));
 				g.Append("</" + p + ">");
 			}
 		}
@@ -661,10 +661,10 @@ namespace Asn1Codec
 		// Load file as binary data.
 		public static byte[] ReadFileBytes(string g)
 		{
-			BufferedStreamBase p = null; // stream
+			StreamAdapter p = null; // stream
 			try
 			{
-				p = new FileBackedStream(g);
+				p = new FileStreamReader(g);
 			}
 			catch(IOException)
 			{
@@ -672,7 +672,7 @@ namespace Asn1Codec
 				throw new OpmlException(303, y);
 			}
 
-			ByteEncoder aa = new ByteEncoder(g);
+			FileNode aa = new FileNode(g);
 			// The buffer is sized to the file length at open time. A shorter read reports an
 			// unexpected EOF below.
 			byte[] ab = new byte[(int)aa.A]; // expected data
@@ -711,7 +711,7 @@ namespace Asn1Codec
 			// Empty input gives an empty string. A hash failure leaves the default empty array and
 			// gives the hex of nothing.
 			if(p == null || p.Length == 0) return string.Empty;
-			t = BufferDefaults.v;
+			t = SessionBase.v;
 			try
 			{
 				// Calculate hash
@@ -720,19 +720,19 @@ namespace Asn1Codec
 			}
 			catch(Exception) {}
 
-			return TextCodec3.DecodeDefaultText(TextCodec3.O(8, (byte[])t, 0, (t as byte[]).Length));
+			return PemEncodingHelper.DecodeDefaultText(PemEncodingHelper.O(8, (byte[])t, 0, (t as byte[]).Length));
 		}
 
 		// Extracts the body of a PEM block, if g holds one.
 		protected internal static byte[] ExtractPemBody(byte[] g)
 		{
-			MatchEnumerator p = PemBlockRegex.S(TextCodec3.DecodeAsciiOrLatin1(g));
+			MatchEnumerator p = PemBlockRegex.S(PemEncodingHelper.DecodeAsciiOrLatin1(g));
 			byte[] aa;
 
 			// Group 9 holds the base64 body of the PEM block. Input that does not match is
 			// returned as raw bytes.
 			if(p.IsDone())
-				aa = EnsureLeadingZero(TextCodec3.EncodeAsciiOrLatin1Bytes(p.GetGroupValue(9)));
+				aa = EnsureLeadingZero(PemEncodingHelper.EncodeAsciiOrLatin1Bytes(p.GetGroupValue(9)));
 			else
 				aa = g;
 
@@ -744,13 +744,13 @@ namespace Asn1Codec
 		{
 			byte[] p;
 			// Data with non-ASCII bytes is returned unchanged and only ASCII text is converted.
-			if(TextCodec3.HasNonAsciiByte(g))
+			if(PemEncodingHelper.HasNonAsciiByte(g))
 			{
 				p = g;
 			}
 			else
 			{
-				g = TextCodec3.V(1, g);
+				g = PemEncodingHelper.V(1, g);
 				p = g;
 			}
 			return p;
@@ -776,7 +776,7 @@ namespace Asn1Codec
 			object ae, ag, ah;
 			string aj;
 			int ak;
-			if(t != null && !TextCodec3.EqualsIgnoreCase(t, "none"))
+			if(t != null && !PemEncodingHelper.EqualsIgnoreCase(t, "none"))
 			{
 				ae = null;
 				ag = null;
@@ -788,7 +788,7 @@ namespace Asn1Codec
 					aj = "3des";
 					ak = 24;
 				}
-				else if(TextCodec3.EqualsIgnoreCase(t, "AES-128-CBC"))
+				else if(PemEncodingHelper.EqualsIgnoreCase(t, "AES-128-CBC"))
 				{
 					aj = "aes";
 					ak = 16;
@@ -804,16 +804,16 @@ namespace Asn1Codec
 
 				try
 				{
-					ae = CryptoBridge.CreateSymmetricAlgorithm(aj); // Create a cipher
+					ae = CryptoHelper.CreateSymmetricAlgorithm(aj); // Create a cipher
 				}
 				catch(Exception am)
 				{
 					throw new OpmlException(271, OpmlException.GetErrorText(am));
 				}
-				CryptoBridge.SetCipherMode(ae as SymmetricAlgorithm, Poly1305Mac.EndsWithText<string, string>(t, "CFB", 'ĸ', 'Đ') ? CipherMode.CFB : CipherMode.CBC);
+				CryptoHelper.SetCipherMode(ae as SymmetricAlgorithm, Poly1305Mac.EndsWithText<string, string>(t, "CFB", 'ĸ', 'Đ') ? CipherMode.CFB : CipherMode.CBC);
 				// No padding is removed, so the output keeps any padding bytes the plaintext
 				// carried.
-				CryptoBridge.SetPaddingMode(ae as SymmetricAlgorithm, PaddingMode.None); // Padding
+				CryptoHelper.SetPaddingMode(ae as SymmetricAlgorithm, PaddingMode.None); // Padding
 
 				// Decrypt with a cipher
 				try
@@ -824,7 +824,7 @@ namespace Asn1Codec
 					// Only the first 8 bytes of a longer salt feed the key derivation. The full
 					// array y can still become the IV below.
 					if(y != null && y.Length > 8)
-						an.SetSalt(TextCodec3.CopySegment(y, 0, 8));
+						an.SetSalt(PemEncodingHelper.CopySegment(y, 0, 8));
 					else
 						an.SetSalt(y);
 					an.ComputeOutput(ac, (byte[])ag, null, aa);
@@ -873,12 +873,12 @@ namespace Asn1Codec
 			string ah = "";
 			int aj = 0;
 			// 3DES
-			if(TextCodec3.IsNullOrShort(t) || XmlName.AreEqual<string, string>(t, "DES-EDE3-CBC", 546, 597) || XmlName.AreEqual<string, string>(t, "3des-cbc", 835, 820) || XmlName.AreEqual<string, string>(t, "DES-EDE3-CFB", 36, 83))
+			if(PemEncodingHelper.IsNullOrShort(t) || XmlName.AreEqual<string, string>(t, "DES-EDE3-CBC", 546, 597) || XmlName.AreEqual<string, string>(t, "3des-cbc", 835, 820) || XmlName.AreEqual<string, string>(t, "DES-EDE3-CFB", 36, 83))
 			{
 				ah = "3des";
 				aj = 24;
 			}
-			else if(TextCodec3.EqualsIgnoreCase(t, "AES-128-CBC"))
+			else if(PemEncodingHelper.EqualsIgnoreCase(t, "AES-128-CBC"))
 			{
 				ah = "aes";
 				aj = 16;
@@ -893,15 +893,15 @@ namespace Asn1Codec
 			// Prepare a cipher.
 			try
 			{
-				ad = CryptoBridge.CreateSymmetricAlgorithm(ah);
+				ad = CryptoHelper.CreateSymmetricAlgorithm(ah);
 			}
 			catch(Exception at)
 			{
 				throw new OpmlException(271, OpmlException.GetErrorText(at));
 			}
-			CryptoBridge.SetCipherMode(ad as SymmetricAlgorithm, Poly1305Mac.EndsWithText<string, string>(t, "CFB", 'İ', 'Ę') ? CipherMode.CFB : CipherMode.CBC);
+			CryptoHelper.SetCipherMode(ad as SymmetricAlgorithm, Poly1305Mac.EndsWithText<string, string>(t, "CFB", 'İ', 'Ę') ? CipherMode.CFB : CipherMode.CBC);
 			// PKCS7 padding is added, so the output is longer than g by 1 to 16 bytes.
-			CryptoBridge.SetPaddingMode(ad as SymmetricAlgorithm, PaddingMode.PKCS7);
+			CryptoHelper.SetPaddingMode(ad as SymmetricAlgorithm, PaddingMode.PKCS7);
 
 			// Encipher with a cipher.
 			try
@@ -910,7 +910,7 @@ namespace Asn1Codec
 				if(aa != null) am.SetHashName(aa);
 				am.SetPassword(p);
 				if(y != null && y.Length > 8)
-					am.SetSalt(TextCodec3.CopySegment(y, 0, 8));
+					am.SetSalt(PemEncodingHelper.CopySegment(y, 0, 8));
 				else
 					am.SetSalt(y);
 				am.ComputeOutput(ab, (byte[])ae, null, false);
@@ -940,10 +940,10 @@ namespace Asn1Codec
 		{
 			// The 8 random bytes are both the salt and the DES-EDE3-CBC IV. The same bytes are
 			// written as hex in the DEK-Info header, so a reader can rebuild both.
-			byte[] y = CryptoBridge.GenerateRandomBytes(8);
+			byte[] y = CryptoHelper.GenerateRandomBytes(8);
 			byte[] aa = EncryptKey(g, t, y);
-			string ab = MessageBuilder.M<string, string, string>("Proc-Type: 4,ENCRYPTED\r\nDEK-Info: DES-EDE3-CBC,", TextCodec3.DecodeAsciiOrLatin1(TextCodec3.Q(8, y, true)), "\r\n\r\n", 158, 'ÿ');
-			return TextCodec3.J(aa, p, 5, 64, ab);
+			string ab = MessageBuilder.M<string, string, string>("Proc-Type: 4,ENCRYPTED\r\nDEK-Info: DES-EDE3-CBC,", PemEncodingHelper.DecodeAsciiOrLatin1(PemEncodingHelper.Q(8, y, true)), "\r\n\r\n", 158, 'ÿ');
+			return PemEncodingHelper.J(aa, p, 5, 64, ab);
 		}
 
 		// Decrypt a PuTTY private key.
@@ -955,7 +955,7 @@ namespace Asn1Codec
 			HashAlgorithm ad;
 			object ae;
 
-			if(t != null && !TextCodec3.EqualsIgnoreCase(t, "none"))
+			if(t != null && !PemEncodingHelper.EqualsIgnoreCase(t, "none"))
 			{
 				t = FileServer.ToLowerText<string>(t, 553, 'ȥ');
 				y = null;
@@ -964,30 +964,30 @@ namespace Asn1Codec
 				{
 					try
 					{
-						y = CryptoBridge.CreateSymmetricAlgorithm("aes");
+						y = CryptoHelper.CreateSymmetricAlgorithm("aes");
 					}
 					catch(Exception an)
 					{
 						throw new OpmlException(271, OpmlException.GetErrorText(an));
 					}
-					CryptoBridge.SetCipherMode(y as SymmetricAlgorithm, CipherMode.CBC);
+					CryptoHelper.SetCipherMode(y as SymmetricAlgorithm, CipherMode.CBC);
 
 					try
 					{
-						ab = TextCodec3.EncodeDefault(p);
+						ab = PemEncodingHelper.EncodeDefault(p);
 						ac = new byte[32]; // Key (256 bit)
-						ad = (HashAlgorithm)CryptoBridge.CreateHashAlgorithm("SHA1");
+						ad = (HashAlgorithm)CryptoHelper.CreateHashAlgorithm("SHA1");
 						// The AES-256 key is SHA1(00 00 00 00 || password) followed by the first
 						// 12 bytes of SHA1(00 00 00 01 || password). That is 20 + 12 = 32 bytes.
 						CbcCipher.TransformHashBlock<HashAlgorithm>(ad, new byte[] { 0, 0, 0, 0 }, 0, 4, ac, 0, 'ȏ', 639);
 						ReadWriteBuffer.TransformData<HashAlgorithm>(ad, ab, 0, ab.Length, 588, 637);
-						HashtableUtil.t(CryptoBridge.GetHashValue(ad), 0, ac, 0, 20);
+						HashtableUtil.t(CryptoHelper.GetHashValue(ad), 0, ac, 0, 20);
 						// The hash is reset between the two blocks, so the second digest does not
 						// carry the first one's state.
 						HashInitializer.InitializeHash<HashAlgorithm>(ad, 757, 649);
 						CbcCipher.TransformHashBlock<HashAlgorithm>(ad, new byte[] { 0, 0, 0, 1 }, 0, 4, ac, 20, 'ɺ', 522);
 						ReadWriteBuffer.TransformData<HashAlgorithm>(ad, ab, 0, ab.Length, 280, 297);
-						HashtableUtil.t(CryptoBridge.GetHashValue(ad), 0, ac, 20, 12);
+						HashtableUtil.t(CryptoHelper.GetHashValue(ad), 0, ac, 20, 12);
 						// The IV is 16 zero bytes.
 						ae = MemoryBufferStream.CreateDecryptorTransform<SymmetricAlgorithm>(y as SymmetricAlgorithm, ac, new byte[16], 448, 397);
 						g = (ae as ICryptoTransform).TransformFinalBlock(g, 0, g.Length);
@@ -1065,7 +1065,7 @@ namespace Asn1Codec
 		// ad: Certificate extensions.
 		// ae: Key length.
 		// ag: Signature algorithm.
-		public static byte[] CreatePfx(string g, int p, string t, int y, int aa, ByteSource ab, AccountProfile ac, NamespaceList ad, int ae, string ag)
+		public static byte[] CreatePfx(string g, int p, string t, int y, int aa, ByteSource ab, TableInfo2 ac, EntryList ad, int ae, string ag)
 		{
 			string ah = "1.2.840.113549.1.1.1";
 			string aj = MapSignatureAlgorithmOid(ag);
@@ -1088,24 +1088,24 @@ namespace Asn1Codec
 			}
 			if(XmlName.AreEqual<string, string>(ah, "1.2.840.113549.1.1.1", 379, 268)) // RSA
 			{
-				ak = CryptoBridge.CreateAsymmetricAlgorithm("RSA");
-				CryptoBridge.SetAsymmetricKeySize(ak as AsymmetricAlgorithm, ae);
-				an = (RSAParameters)CryptoBridge.ExportParameters(ak as AsymmetricAlgorithm, true);
+				ak = CryptoHelper.CreateAsymmetricAlgorithm("RSA");
+				CryptoHelper.SetAsymmetricKeySize(ak as AsymmetricAlgorithm, ae);
+				an = (RSAParameters)CryptoHelper.ExportParameters(ak as AsymmetricAlgorithm, true);
 				am = BuildRsaPrivateKeyInfo(an);
 				al = an;
 			}
 			else if(XmlName.AreEqual<string, string>(ah, "1.2.840.10040.4.1", 394, 509)) // DSA
 			{
-				ak = CryptoBridge.CreateAsymmetricAlgorithm("DSA");
-				CryptoBridge.SetAsymmetricKeySize(ak as AsymmetricAlgorithm, ae);
-				ao = (DSAParameters)CryptoBridge.ExportParameters(ak as AsymmetricAlgorithm, true);
+				ak = CryptoHelper.CreateAsymmetricAlgorithm("DSA");
+				CryptoHelper.SetAsymmetricKeySize(ak as AsymmetricAlgorithm, ae);
+				ao = (DSAParameters)CryptoHelper.ExportParameters(ak as AsymmetricAlgorithm, true);
 				am = BuildDsaPrivateKeyInfo(ao);
 				al = ao;
 			}
 
 			CipherKeyPair ap = new CipherKeyPair();
-			byte[] aq = CryptoBridge.GenerateRandomBytes(8);
-			CryptoBridge.FillRandomBytes(aq);
+			byte[] aq = CryptoHelper.GenerateRandomBytes(8);
+			CryptoHelper.FillRandomBytes(aq);
 			ap.AlgorithmRef.Data = aq; // Salt
 			// PKCS#12 iteration count for the key bag and certificate encryption.
 			ap.Payload.IntegerValue = 2000;
@@ -1120,7 +1120,7 @@ namespace Asn1Codec
 			Asn1BytesReader au = new Asn1BytesReader();
 			// The key bag and the end-entity certificate bag carry the same localKeyID attribute
 			// object, which pairs the key with its certificate.
-			au.Data = TextCodec3.Int32ToBytes(0x1000000);
+			au.Data = PemEncodingHelper.Int32ToBytes(0x1000000);
 			at.encryptedData.Append(au);
 
 			Pkcs12Attribute av = new Pkcs12Attribute();
@@ -1133,7 +1133,7 @@ namespace Asn1Codec
 				aw = NumberBlock.JoinPair<object, object>(aw as string, PgpDetachedSigner.GenerateRandomValue<Random>(ax, 0, 9, 'ǚ', 388), 10, 79);
 			Asn1Reader az = new Asn1Reader();
 			az.SetTag(0x1e);
-			az.Data = TextCodec3.EncodeWithCharset(aw as string, "UTF-16BE");
+			az.Data = PemEncodingHelper.EncodeWithCharset(aw as string, "UTF-16BE");
 			av.encryptedData.Append(az);
 
 			SafeBag ba = new SafeBag(); // SafeBag
@@ -1173,7 +1173,7 @@ namespace Asn1Codec
 			}
 
 			// Encrypted certificates
-			CryptoBridge.FillRandomBytes(aq);
+			CryptoHelper.FillRandomBytes(aq);
 			ap.AlgorithmRef.Data = aq; // Salt
 			SubjectNameExtension ef = new SubjectNameExtension();
 			ef.NameField.IntegerValue = 0;
@@ -1195,7 +1195,7 @@ namespace Asn1Codec
 			es.LeadingStage.A.F.SetIsValid(false);
 			// The MAC uses its own fresh 20-byte salt, independent of the bag salts.
 			aq = new byte[20];
-			CryptoBridge.FillRandomBytes(aq);
+			CryptoHelper.FillRandomBytes(aq);
 			es.TrailingStage.Data = aq; // Salt
 			// The MAC covers the encoded authenticated-safe sequence, so eq must not change after
 			// this line.
@@ -1220,7 +1220,7 @@ namespace Asn1Codec
 		// ab: Issuer certificate; if null, the certificate is self-signed.
 		// ac: Certificate extensions.
 		// ad: Signature algorithm.
-		public static EncryptedContentCodec CreateCertificate(object g, string p, int t, int y, int aa, ByteSource ab, NamespaceList ac, string ad)
+		public static EncryptedContentCodec CreateCertificate(object g, string p, int t, int y, int aa, ByteSource ab, EntryList ac, string ad)
 		{
 			string ae = "1.2.840.113549.1.1.1"; // RSA
 			string ag = MapSignatureAlgorithmOid(ad);
@@ -1230,7 +1230,7 @@ namespace Asn1Codec
 				ae = "1.2.840.10040.4.1"; // DSA
 				ag = "1.2.840.10040.4.3";
 			}
-			else if(g is CertificateInfo2)
+			else if(g is EccParameters)
 			{
 				ae = "1.2.840.10045.2.1"; // EC
 				ag = "1.2.840.10045.4.3.2";
@@ -1240,7 +1240,7 @@ namespace Asn1Codec
 			ah.IntegerValue = 2;
 			EncryptedContentCodec aj = new EncryptedContentCodec();
 			aj.Header.L.U = ah;
-			((Asn1Reader)aj.Header.S).Data = new BigNumber2(1, TextCodec3.Int32ToBytes(t)).q();
+			((Asn1Reader)aj.Header.S).Data = new BigNumber2(1, PemEncodingHelper.Int32ToBytes(t)).q();
 			// With no issuer the issuer name equals the subject, so the certificate is
 			// self-signed.
 			if(ab == null)
@@ -1300,7 +1300,7 @@ namespace Asn1Codec
 			}
 			else if(XmlName.AreEqual<string, string>(ae, "1.2.840.10045.2.1", 861, 810)) // EC
 			{
-				CertificateInfo2 at = (CertificateInfo2)g;
+				EccParameters at = (EccParameters)g;
 				// EC certificates need both public point coordinates. A key with only the private
 				// scalar is rejected.
 				if(at.W == null || at.i == null)
@@ -1316,7 +1316,7 @@ namespace Asn1Codec
 				aj.Header.U.KeyCodec = av;
 
 				Asn1ObjectIdReader ax = new Asn1ObjectIdReader();
-				ax.ObjectId = EcMath.t(at.S);
+				ax.ObjectId = CryptoEngine.t(at.S);
 
 				ag = GetEcSignatureOid(at.S);
 				aj.Header.U.AlgorithmHeader.F = ax;
@@ -1358,17 +1358,17 @@ namespace Asn1Codec
 				{
 					aj.Body.X.ObjectId = ag;
 					RSAParameters bu = (RSAParameters)GetRsaParameters(ab);
-					ak = CryptoBridge.SignWithAlgorithm(bu, aj.Header.GetBytes(), GetRsaHashName(ag));
+					ak = CryptoHelper.SignWithAlgorithm(bu, aj.Header.GetBytes(), GetRsaHashName(ag));
 				}
 				else if(ab.qA() == 2)
 				{
 					aj.Body.X.ObjectId = ag;
 					DSAParameters bw = (DSAParameters)GetDsaKeyParameters(ab);
-					object bx = CryptoBridge.SignWithAlgorithm(bw, aj.Header.GetBytes(), "SHA1");
+					object bx = CryptoHelper.SignWithAlgorithm(bw, aj.Header.GetBytes(), "SHA1");
 
 					PairSequence cq = new PairSequence();
-					((Asn1Reader)cq.Left).Data = TextCodec3.CopySegment((byte[])bx, 0, 20);
-					((Asn1Reader)cq.Right).Data = TextCodec3.CopySegment((byte[])bx, 20, 20);
+					((Asn1Reader)cq.Left).Data = PemEncodingHelper.CopySegment((byte[])bx, 0, 20);
+					((Asn1Reader)cq.Right).Data = PemEncodingHelper.CopySegment((byte[])bx, 20, 20);
 
 					ak = cq.GetBytes();
 				}
@@ -1380,29 +1380,29 @@ namespace Asn1Codec
 				{
 					aj.Body.X.ObjectId = ag;
 					RSAParameters cu = (RSAParameters)g;
-					ak = CryptoBridge.SignWithAlgorithm(cu, aj.Header.GetBytes(), GetRsaHashName(ag));
+					ak = CryptoHelper.SignWithAlgorithm(cu, aj.Header.GetBytes(), GetRsaHashName(ag));
 				}
 				else if(XmlName.AreEqual<string, string>(ae, "1.2.840.10040.4.1", 888, 783)) // DSA
 				{
 					aj.Body.X.ObjectId = ag;
 					DSAParameters ea = (DSAParameters)g;
-					object ef = CryptoBridge.SignWithAlgorithm(ea, aj.Header.GetBytes(), "SHA1");
+					object ef = CryptoHelper.SignWithAlgorithm(ea, aj.Header.GetBytes(), "SHA1");
 
 					PairSequence cq = new PairSequence();
-					((Asn1Reader)cq.Left).Data = TextCodec3.CopySegment((byte[])ef, 0, 20);
-					((Asn1Reader)cq.Right).Data = TextCodec3.CopySegment((byte[])ef, 20, 20);
+					((Asn1Reader)cq.Left).Data = PemEncodingHelper.CopySegment((byte[])ef, 0, 20);
+					((Asn1Reader)cq.Right).Data = PemEncodingHelper.CopySegment((byte[])ef, 20, 20);
 
 					ak = cq.GetBytes();
 				}
 				else if(XmlName.AreEqual<string, string>(ae, "1.2.840.10045.2.1", 112, 7)) // EC
 				{
 					aj.Body.X.ObjectId = ag;
-					CertificateInfo2 ep = (CertificateInfo2)g;
-					byte[] eq = (byte[])CryptoBridge.SignWithAlgorithm(ep, aj.Header.GetBytes(), GetEcHashName(ag));
+					EccParameters ep = (EccParameters)g;
+					byte[] eq = (byte[])CryptoHelper.SignWithAlgorithm(ep, aj.Header.GetBytes(), GetEcHashName(ag));
 
 					NamedPairSequence es = new NamedPairSequence();
-					((Asn1Reader)es.First).Data = TextCodec3.CopySegment(eq, 0, eq.Length / 2);
-					((Asn1Reader)es.Second).Data = TextCodec3.CopySegment(eq, eq.Length / 2, eq.Length / 2);
+					((Asn1Reader)es.First).Data = PemEncodingHelper.CopySegment(eq, 0, eq.Length / 2);
+					((Asn1Reader)es.Second).Data = PemEncodingHelper.CopySegment(eq, eq.Length / 2, eq.Length / 2);
 
 					ak = es.GetBytes();
 				}
@@ -1441,7 +1441,7 @@ namespace Asn1Codec
 			{
 				// RSA signature
 				RSAParameters t = (RSAParameters)GetRsaParameters(p);
-				bool aa = CryptoBridge.VerifySignature(t, g.Footer.Data, g.Header.GetBytes(), GetRsaHashName(g.Body.X.ObjectId));
+				bool aa = CryptoHelper.VerifySignature(t, g.Footer.Data, g.Header.GetBytes(), GetRsaHashName(g.Body.X.ObjectId));
 				return aa;
 			}
 			else if(p.qA() == 2) // DSA
@@ -1458,18 +1458,18 @@ namespace Asn1Codec
 				ArrayCopier.F(((Asn1Reader)aa.Right).Data, 0, ab, ((Asn1Reader)aa.Left).Data.Length, ((Asn1Reader)aa.Right).Data.Length);
 
 				// Verify the signature.
-				bool ac = CryptoBridge.VerifySignature(y, ab, g.Header.GetBytes(), "SHA1");
+				bool ac = CryptoHelper.VerifySignature(y, ab, g.Header.GetBytes(), "SHA1");
 				return ac;
 			}
 			else if(p.qA() == 3) // EC
 			{
-				CertificateInfo2 y = (CertificateInfo2)GetEcKeyParameters(p);
+				EccParameters y = (EccParameters)GetEcKeyParameters(p);
 
 				// Compose the signature.
 				ByteBuffer3 aa = new ByteBuffer3(g.Footer.Data, 1, g.Footer.Data.Length - 1);
 
 				// Verify the signature.
-				bool ac = CryptoBridge.VerifySignature(y, aa.r(), g.Header.GetBytes(), GetEcHashName(g.Body.X.ObjectId));
+				bool ac = CryptoHelper.VerifySignature(y, aa.r(), g.Header.GetBytes(), GetEcHashName(g.Body.X.ObjectId));
 				return ac;
 			}
 			else
@@ -1665,7 +1665,7 @@ namespace Asn1Codec
 				{
 					// RC4 and RC2 are refused when the FIPS flag is set, before any key material
 					// is used.
-					if(BufferDefaults.aqa) throw new OpmlException(271, "Cannot open certificate store: RC4 is not supported in FIPS compliance mode.");
+					if(SessionBase.aqa) throw new OpmlException(271, "Cannot open certificate store: RC4 is not supported in FIPS compliance mode.");
 					return (byte[])Rc4Unsupported.EncryptRc4(g, ad);
 				}
 				else if(XmlName.AreEqual<string, string>(p, "1.2.840.113549.1.12.1.3", 773, 882) || XmlName.AreEqual<string, string>(p, "1.2.840.113549.1.12.1.4", 537, 622))
@@ -1674,11 +1674,11 @@ namespace Asn1Codec
 				}
 				else if(XmlName.AreEqual<string, string>(p, "1.2.840.113549.1.12.1.5", 563, 580) || XmlName.AreEqual<string, string>(p, "1.2.840.113549.1.12.1.6", 242, 133)) // RC2 disabled in fips mode
 				{
-					if(BufferDefaults.aqa) throw new OpmlException(271, "Cannot open certificate store: RC2 is not supported in FIPS compliance mode.");
+					if(SessionBase.aqa) throw new OpmlException(271, "Cannot open certificate store: RC2 is not supported in FIPS compliance mode.");
 					return (byte[])Rc2Helper.DecryptRc2(g, ad, ae, ab);
 				}
 				else
-					return BufferDefaults.v; // Unknown algorithm
+					return SessionBase.v; // Unknown algorithm
 			}
 			catch(Exception)
 			{
@@ -1740,8 +1740,8 @@ namespace Asn1Codec
 				// The 20-byte HMAC-SHA1 key comes from the password and salt with an iteration
 				// count of 1.
 				aa = (byte[])y.DeriveKeyFill3(1, 20); // Key
-				ab = (HashAlgorithm)CryptoBridge.CreateKeyedHashAlgorithm("HMACSHA1");
-				CryptoBridge.SetHashKey(ab as KeyedHashAlgorithm, aa);
+				ab = (HashAlgorithm)CryptoHelper.CreateKeyedHashAlgorithm("HMACSHA1");
+				CryptoHelper.SetHashKey(ab as KeyedHashAlgorithm, aa);
 				ad = (byte[])Asn1DigestReader.ComputeDigest<HashAlgorithm>(ab as KeyedHashAlgorithm, g, 13, 106);
 			}
 			catch(Exception)
@@ -1818,8 +1818,8 @@ namespace Asn1Codec
 		public static string FormatSubjectName(string g)
 		{
 			string p = "";
-			NamespaceList t;
-			NamespaceList y;
+			EntryList t;
+			EntryList y;
 			ByteBuffer2 aa;
 			string ab;
 			string ac;
@@ -1827,8 +1827,8 @@ namespace Asn1Codec
 			int ae;
 			try
 			{
-				t = new NamespaceList(); // Names
-				y = new NamespaceList(); // Values
+				t = new EntryList(); // Names
+				y = new EntryList(); // Values
 
 				aa = new ByteBuffer2();
 
@@ -1843,8 +1843,8 @@ namespace Asn1Codec
 					}
 
 					ac = ReadToken(aa);
-					DavLockEntry.AddAndGetIndex<NamespaceList, object>(t, ab, 'ʪ', 698);
-					DavLockEntry.AddAndGetIndex<NamespaceList, object>(y, ac, '͞', 846);
+					DavLockEntry.AddAndGetIndex<EntryList, object>(t, ab, 'ʪ', 698);
+					DavLockEntry.AddAndGetIndex<EntryList, object>(y, ac, '͞', 846);
 
 					ad = ReadToken(aa);
 					// A missing separator counts as the end only when nothing is left. Otherwise a
@@ -1914,7 +1914,7 @@ namespace Asn1Codec
 			// O=b" becomes "O=b, CN=a".
 			if(CHTTPContextWrapper.IndexOfString<string, string>(p, g, 142, '¥') >= 0) return true;
 
-			TextBuilder t = new TextBuilder();
+			TextBuilder2 t = new TextBuilder2();
 			int y = 0; // Insert position of the current component
 			bool aa = false; // If true, inside double quotation
 			for(int ab = 0; ab < StringLengthHelper.J<string>(g, 340, 375); ab++)
@@ -2481,7 +2481,7 @@ namespace Asn1Codec
 		// Writes RSAParameters as PEM text.
 		public static string ExportRsaPublicPem(RSAParameters g)
 		{
-			return TextCodec3.DecodeDefaultText(EncodeRsaKey(g, true));
+			return PemEncodingHelper.DecodeDefaultText(EncodeRsaKey(g, true));
 		}
 
 		public static byte[] EncodeRsaKey(RSAParameters g, bool p)
@@ -2513,7 +2513,7 @@ namespace Asn1Codec
 			// Encode with PEM if requested.
 			byte[] aa;
 			if(p)
-				aa = TextCodec3.z(t.GetEncodedBytes(), "RSA " + (y ? "PRIVATE" : "PUBLIC") + " KEY");
+				aa = PemEncodingHelper.z(t.GetEncodedBytes(), "RSA " + (y ? "PRIVATE" : "PUBLIC") + " KEY");
 			else
 				aa = t.GetEncodedBytes();
 
@@ -2523,7 +2523,7 @@ namespace Asn1Codec
 		// Writes DSAParameters as PEM text.
 		public static string ExportDsaPublicPem(DSAParameters g)
 		{
-			return TextCodec3.DecodeDefaultText(EncodeDsaKey(g, true));
+			return PemEncodingHelper.DecodeDefaultText(EncodeDsaKey(g, true));
 		}
 
 		public static byte[] EncodeDsaKey(DSAParameters g, bool p)
@@ -2550,7 +2550,7 @@ namespace Asn1Codec
 			// Encode with PEM if requested.
 			byte[] aa;
 			if(p)
-				aa = TextCodec3.z(t.GetEncodedBytes(), "DSA " + (y ? "PRIVATE" : "PUBLIC") + " KEY");
+				aa = PemEncodingHelper.z(t.GetEncodedBytes(), "DSA " + (y ? "PRIVATE" : "PUBLIC") + " KEY");
 			else
 				aa = t.GetEncodedBytes();
 
@@ -2580,7 +2580,7 @@ namespace Asn1Codec
 			else
 				p.WriteUnsignedBytes(y, 3);
 
-			return TextCodec3.DecodeDefaultText(TextCodec3.z(p.GetEncodedBytes(), t ? "PRIVATE KEY" : "PUBLIC KEY"));
+			return PemEncodingHelper.DecodeDefaultText(PemEncodingHelper.z(p.GetEncodedBytes(), t ? "PRIVATE KEY" : "PUBLIC KEY"));
 		}
 
 		// Writes a DSA key as a PKCS#8 private key or a public key info in PEM format.
@@ -2618,7 +2618,7 @@ namespace Asn1Codec
 				p.WriteUnsignedBytes(ab.GetEncodedBytes(), 3);
 			}
 
-			return TextCodec3.DecodeDefaultText(TextCodec3.z(p.GetEncodedBytes(), t ? "PRIVATE KEY" : "PUBLIC KEY"));
+			return PemEncodingHelper.DecodeDefaultText(PemEncodingHelper.z(p.GetEncodedBytes(), t ? "PRIVATE KEY" : "PUBLIC KEY"));
 		}
 
 		// Parses a comma separated list of subject alternative names such as "dns:host,email:address".
@@ -2626,7 +2626,7 @@ namespace Asn1Codec
 		{
 			SubjectAltNameCollection p = new SubjectAltNameCollection();
 			// Separate by commas.
-			string[] t = (string[])TextCodec3.SplitString(g, ",");
+			string[] t = (string[])PemEncodingHelper.SplitString(g, ",");
 
 			for(int y = 0; y < t.Length; y++)
 			{
@@ -2643,8 +2643,8 @@ namespace Asn1Codec
 				{
 					throw new OpmlException("Bad format in SubjectAltNames");
 				}
-				ab = FileServer.ToLowerText<string>(TextCodec3.SubstringRange(aa, 0, af), 76, '@');
-				ac = TextCodec3.SubstringFrom(aa, af + 1);
+				ab = FileServer.ToLowerText<string>(PemEncodingHelper.SubstringRange(aa, 0, af), 76, '@');
+				ac = PemEncodingHelper.SubstringFrom(aa, af + 1);
 				ad = 0;
 				ae = new SubjectAltNameExtension();
 				ae.NameText = ac;
@@ -2849,7 +2849,7 @@ namespace Asn1Codec
 					string am = ((Asn1ObjectIdReader)g.AlgorithmHeader.F).ObjectId;
 					object an = MatchAt.N(am);
 					object ao = MatchAt.r(((Asn1Reader)t).Data, am);
-					object ap = new EcPublicKeySpec((AffinePoint)ao, (EcDomainParameters)an);
+					object ap = new EcPublicKeySpec((EcPoint)ao, (EcDomainParameters)an);
 					y = CharConverter.K("EC");
 					p = (y as CharConverter).M(ap as KeySpecBase);
 				}
@@ -2872,14 +2872,14 @@ namespace Asn1Codec
 
 			if(XmlName.AreEqual<string, string>(t, "1.2.840.113549.1.1.1", 0, 119)) // RSA
 			{
-				p = TextCodec3.z(p, "RSA PUBLIC KEY");
+				p = PemEncodingHelper.z(p, "RSA PUBLIC KEY");
 			}
 			else if(XmlName.AreEqual<string, string>(t, "1.2.840.10040.4.1", 825, 846)) // DSA
 			{
-				p = TextCodec3.z(p, "DSA PUBLIC KEY");
+				p = PemEncodingHelper.z(p, "DSA PUBLIC KEY");
 			}
 
-			return TextCodec3.DecodeDefaultText(p);
+			return PemEncodingHelper.DecodeDefaultText(p);
 		}
 
 		// Reads the extension requests from the attributes of a CSR.
@@ -2937,9 +2937,9 @@ namespace Asn1Codec
 		// Converts extensions to a list of BinaryAttachment objects.
 		// g: Extensions.
 		// Returns: The list.
-		public static NamespaceList ConvertAttributes(ExtensionCollection g)
+		public static EntryList ConvertAttributes(ExtensionCollection g)
 		{
-			NamespaceList p = new NamespaceList();
+			EntryList p = new EntryList();
 
 			for(int t = 0; t < g.Count(); t++)
 			{
@@ -2947,7 +2947,7 @@ namespace Asn1Codec
 
 				// An extension is critical only if its flag is present and its first byte is
 				// nonzero.
-				DavLockEntry.AddAndGetIndex<NamespaceList, object>(p, new BinaryAttachment(y.NameField.ObjectId, y.PolicyField.Data, y.ChainField.ReadIsValid() && y.ChainField.Data[0] != 0), 'ɤ', 628);
+				DavLockEntry.AddAndGetIndex<EntryList, object>(p, new BinaryAttachment(y.NameField.ObjectId, y.PolicyField.Data, y.ChainField.ReadIsValid() && y.ChainField.Data[0] != 0), 'ɤ', 628);
 			}
 			return p;
 		}
@@ -2955,18 +2955,18 @@ namespace Asn1Codec
 		// Reads the whole file g. Returns an empty array if the file does not exist.
 		public static byte[] ReadFileAsDer(string g)
 		{
-			ByteEncoder p = new ByteEncoder(g); // file
+			FileNode p = new FileNode(g); // file
 			// A missing file gives an empty array, not an exception.
-			if(!p.b()) return BufferDefaults.v;
+			if(!p.b()) return SessionBase.v;
 
 			ByteBuffer3 t = new ByteBuffer3();
 			byte[] y = new byte[65536]; // 64 kB
 
 			int aa = 0;
-			FileBackedStream ab = null; // stream
+			FileStreamReader ab = null; // stream
 			try
 			{
-				ab = new FileBackedStream(p);
+				ab = new FileStreamReader(p);
 				while((aa = ab.Read(y)) > 0)
 					t.j(y, 0, aa);
 
@@ -3008,11 +3008,11 @@ namespace Asn1Codec
 			ConfigTripleSequence ak;
 			// g is read as a path only if that file exists. Otherwise it is treated as PEM or DER
 			// text.
-			if(new ByteEncoder(g).b())
+			if(new FileNode(g).b())
 			{
 				try
 				{
-					g = TextCodec3.DecodeAsciiOrLatin1(ReadFileAsDer(g));
+					g = PemEncodingHelper.DecodeAsciiOrLatin1(ReadFileAsDer(g));
 				}
 				catch(Exception at)
 				{
@@ -3035,10 +3035,10 @@ namespace Asn1Codec
 				{
 					throw new OpmlException(0, MessageBuilder.M<string, string, string>("Cannot find \"", ab, "\" in the CSR string.", 190, 'ß'));
 				}
-				aj = TextCodec3.SubstringRange(g, ag, ah);
+				aj = PemEncodingHelper.SubstringRange(g, ag, ah);
 				// Line breaks are removed before base64 decoding.
 				aj = MessageBuilder.M<string, string, string>(MessageBuilder.M<string, string, string>(CHTTPContextWrapper.TrimString<string>(aj, 'Ɨ', 446), "\r", "", 702, '˜'), "\n", "", 396, 'Ǯ');
-				ae = TextCodec3.DecodeBase64Text(aj);
+				ae = PemEncodingHelper.DecodeBase64Text(aj);
 			}
 			// PEM(newer "CERTIFICATE REQUEST")
 			else if(TripleDesHelper.MatchStrings<string, string>(g, ac, 769, 816))
@@ -3049,13 +3049,13 @@ namespace Asn1Codec
 				{
 					throw new OpmlException(0, MessageBuilder.M<string, string, string>("Cannot find \"", ad, "\" in the CSR string.", 493, 'ƌ'));
 				}
-				aj = TextCodec3.SubstringRange(g, ag, ah);
+				aj = PemEncodingHelper.SubstringRange(g, ag, ah);
 				aj = MessageBuilder.M<string, string, string>(MessageBuilder.M<string, string, string>(CHTTPContextWrapper.TrimString<string>(aj, 'ħ', 270), "\r", "", 892, '̞'), "\n", "", 727, 'ʵ');
-				ae = TextCodec3.DecodeBase64Text(aj);
+				ae = PemEncodingHelper.DecodeBase64Text(aj);
 			}
 			else
 			{
-				ae = TextCodec3.EncodeAsciiOrLatin1Bytes(g);
+				ae = PemEncodingHelper.EncodeAsciiOrLatin1Bytes(g);
 			}
 
 			ak = new ConfigTripleSequence();
@@ -3074,10 +3074,10 @@ namespace Asn1Codec
 				byte[] am = al.ReadContentAt(0);
 				al = new BerCodec(am);
 				al.SeekToIndex(1);
-				byte[] an = TextCodec3.CopySegment(am, 0, al.GetPosition());
+				byte[] an = PemEncodingHelper.CopySegment(am, 0, al.GetPosition());
 				// The signature value has its leading BIT STRING byte stripped before
 				// verification.
-				if(!CryptoBridge.VerifySignature(BuildPublicKeyObject(ak.PrimaryBlock.O), CryptoBridge.StripLeadingZero(ak.TrailerBlock.Data), an, MapSignatureHashName(ak.SecondaryBlock.X.ObjectId)))
+				if(!CryptoHelper.VerifySignature(BuildPublicKeyObject(ak.PrimaryBlock.O), CryptoHelper.StripLeadingZero(ak.TrailerBlock.Data), an, MapSignatureHashName(ak.SecondaryBlock.X.ObjectId)))
 					throw new Exception("Verify Failed.");
 			}
 			catch(Exception av)
@@ -3086,7 +3086,7 @@ namespace Asn1Codec
 			}
 
 			// Convert to new object.
-			t = new ByteSource(TextCodec3.EncodeAsciiOrLatin1Bytes(ExportPublicKeyPem(ak.PrimaryBlock.O)));
+			t = new ByteSource(PemEncodingHelper.EncodeAsciiOrLatin1Bytes(ExportPublicKeyPem(ak.PrimaryBlock.O)));
 			t.r().a(true);
 			t.r().X("" + ak.PrimaryBlock.J.IntegerValue);
 			t.r().b(MapSignatureAlgorithmName(ak.SecondaryBlock.X.ObjectId));
@@ -3106,7 +3106,7 @@ namespace Asn1Codec
 				ai[5] = FormatHexBytes(ak.TrailerBlock.Data, "         ", ":", false, 16, "\n");
 				
 				string u702 = string.Concat(ai);
-				p[0] = u702.Replace("{0}", t.Jr()).Replace("{1}", TextCodec3.FormatIntHex(ak.PrimaryBlock.J.IntegerValue)).Replace("{2}", t.qV()).Replace("{3}", t.qb() + " (" + ak.PrimaryBlock.O.AlgorithmHeader.X.ObjectId + ")").Replace("{4}", string.Concat(t.qX(), "")).Replace("{5}", t.Ji() + " (" + ak.SecondaryBlock.X.ObjectId + ")");
+				p[0] = u702.Replace("{0}", t.Jr()).Replace("{1}", PemEncodingHelper.FormatIntHex(ak.PrimaryBlock.J.IntegerValue)).Replace("{2}", t.qV()).Replace("{3}", t.qb() + " (" + ak.PrimaryBlock.O.AlgorithmHeader.X.ObjectId + ")").Replace("{4}", string.Concat(t.qX(), "")).Replace("{5}", t.Ji() + " (" + ak.SecondaryBlock.X.ObjectId + ")");
 			}
 
 			return t;
@@ -3176,7 +3176,7 @@ namespace Asn1Codec
 					GcmCipher.M<string, StringBuilder>(aa, AtomFeed.ConcatValues<string, string>(p, "Exponent: ", 117, 76), '˲', 738);
 					ac = new BigNumber2(1, ((Asn1Reader)((DigestPairCodec)ab).RightItem).Data);
 					GcmCipher.M<string, StringBuilder>(aa, NumberBlock.JoinPair<object, object>((object)ac.a(), " (0x", 910, 971), 'ɛ', 587);
-					GcmCipher.M<string, StringBuilder>(aa, TextCodec3.FormatIntHex(ac.a()), '˪', 762);
+					GcmCipher.M<string, StringBuilder>(aa, PemEncodingHelper.FormatIntHex(ac.a()), '˪', 762);
 					GcmCipher.M<string, StringBuilder>(aa, ")\n", '΅', 917);
 				}
 				catch(Exception)
@@ -3298,8 +3298,8 @@ namespace Asn1Codec
 			string aa = "1.2.840.113549.1.5.12"; // PBKDF2
 			string ab = "1.2.840.113549.3.7"; // DES-EDE3-CBC
 
-			byte[] ac = CryptoBridge.GenerateRandomBytes(8); // Salt of the key derivation.
-			byte[] ad = CryptoBridge.GenerateRandomBytes(8); // IV
+			byte[] ac = CryptoHelper.GenerateRandomBytes(8); // Salt of the key derivation.
+			byte[] ad = CryptoHelper.GenerateRandomBytes(8); // IV
 
 			BerCodec ae = new BerCodec();
 			ae.WriteOctetString(ac);
@@ -3348,7 +3348,7 @@ namespace Asn1Codec
 			byte[] t = null;
 			if(TripleDesHelper.MatchStrings<string, string>(g, "RSA", 865, 848))
 			{
-				t = TextCodec3.UnwrapPemBlock(TextCodec3.EncodeAsciiOrLatin1Bytes(g), "RSA PRIVATE KEY");
+				t = PemEncodingHelper.UnwrapPemBlock(PemEncodingHelper.EncodeAsciiOrLatin1Bytes(g), "RSA PRIVATE KEY");
 				// Key
 				RsaKeyBase y = new EncryptedRsaKey(t, "");
 				RSAParameters aa = new RSAParameters();
@@ -3362,19 +3362,19 @@ namespace Asn1Codec
 				aa.InverseQ = y.Coefficient == null ? null : y.Coefficient.q();
 
 				// Convert private RSA key.
-				if(TextCodec3.IsNullOrShort(p))
+				if(PemEncodingHelper.IsNullOrShort(p))
 				{
 					return ExportRsaPublicPem(aa);
 				}
 				else
 				{
-					byte[] ab = EncryptPem(TextCodec3.UnwrapPemBlock(TextCodec3.EncodeAsciiOrLatin1Bytes(ExportRsaPublicPem(aa)), "RSA PRIVATE KEY"), "RSA PRIVATE KEY", p);
-					return TextCodec3.DecodeAsciiOrLatin1(ab);
+					byte[] ab = EncryptPem(PemEncodingHelper.UnwrapPemBlock(PemEncodingHelper.EncodeAsciiOrLatin1Bytes(ExportRsaPublicPem(aa)), "RSA PRIVATE KEY"), "RSA PRIVATE KEY", p);
+					return PemEncodingHelper.DecodeAsciiOrLatin1(ab);
 				}
 			}
 			else
 			{
-				t = TextCodec3.UnwrapPemBlock(TextCodec3.EncodeAsciiOrLatin1Bytes(g), "DSA PRIVATE KEY");
+				t = PemEncodingHelper.UnwrapPemBlock(PemEncodingHelper.EncodeAsciiOrLatin1Bytes(g), "DSA PRIVATE KEY");
 				// Key
 				DsaKeyAsn1 ac = new DsaKeyAsn1(t, "");
 				DSAParameters ad = new DSAParameters();
@@ -3385,14 +3385,14 @@ namespace Asn1Codec
 				ad.Y = ac.PublicValue == null ? null : ac.PublicValue.q();
 
 				// Convert private DSA key.
-				if(TextCodec3.IsNullOrShort(p))
+				if(PemEncodingHelper.IsNullOrShort(p))
 				{
 					return ExportDsaPublicPem(ad);
 				}
 				else
 				{
-					byte[] ae = EncryptPem(TextCodec3.UnwrapPemBlock(TextCodec3.EncodeAsciiOrLatin1Bytes(ExportDsaPublicPem(ad)), "DSA PRIVATE KEY"), "DSA PRIVATE KEY", p);
-					return TextCodec3.DecodeAsciiOrLatin1(ae);
+					byte[] ae = EncryptPem(PemEncodingHelper.UnwrapPemBlock(PemEncodingHelper.EncodeAsciiOrLatin1Bytes(ExportDsaPublicPem(ad)), "DSA PRIVATE KEY"), "DSA PRIVATE KEY", p);
+					return PemEncodingHelper.DecodeAsciiOrLatin1(ae);
 				}
 			}
 		}
@@ -3407,23 +3407,23 @@ namespace Asn1Codec
 			string aa;
 			if(TripleDesHelper.MatchStrings<string, string>(g, "RSA", 888, 841))
 			{
-				t = TextCodec3.UnwrapPemBlock(TextCodec3.EncodeAsciiOrLatin1Bytes(g), "RSA PRIVATE KEY");
+				t = PemEncodingHelper.UnwrapPemBlock(PemEncodingHelper.EncodeAsciiOrLatin1Bytes(g), "RSA PRIVATE KEY");
 			}
 			else
 			{
-				t = TextCodec3.UnwrapPemBlock(TextCodec3.EncodeAsciiOrLatin1Bytes(g), "DSA PRIVATE KEY");
+				t = PemEncodingHelper.UnwrapPemBlock(PemEncodingHelper.EncodeAsciiOrLatin1Bytes(g), "DSA PRIVATE KEY");
 			}
 
 			// Without a password the inner key DER is wrapped as "PRIVATE KEY" as it stands. With
 			// one it becomes a PBES2 EncryptedPrivateKeyInfo.
-			if(TextCodec3.IsNullOrShort(p))
+			if(PemEncodingHelper.IsNullOrShort(p))
 			{
-				aa = TextCodec3.DecodeAsciiOrLatin1(TextCodec3.z(t, "PRIVATE KEY"));
+				aa = PemEncodingHelper.DecodeAsciiOrLatin1(PemEncodingHelper.z(t, "PRIVATE KEY"));
 			}
 			else
 			{
 				y = EncryptPkcs8PrivateKey(p, t);
-				aa = TextCodec3.DecodeAsciiOrLatin1(TextCodec3.z(y, "ENCRYPTED PRIVATE KEY"));
+				aa = PemEncodingHelper.DecodeAsciiOrLatin1(PemEncodingHelper.z(y, "ENCRYPTED PRIVATE KEY"));
 			}
 
 			return aa;

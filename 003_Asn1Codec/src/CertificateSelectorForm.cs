@@ -1050,7 +1050,7 @@ internal sealed class CertificateSelectorForm : System.Windows.Forms.Form, IPayl
 							setSelectedGridItemProperties(SystemCertificatesList, value);
 							break;
 						case 2:
-							PfxFileBox.Text = TextCodec3.DecodeDefaultText(value.d());
+							PfxFileBox.Text = PemEncodingHelper.DecodeDefaultText(value.d());
 							PfxPasswordBox.Text = value.S();
 							setSystemCertProperties(2, PfxFileBox.Text, PfxPasswordBox.Text);
 							refreshCertGridList(PfxCertificatesList);
@@ -1118,7 +1118,7 @@ internal sealed class CertificateSelectorForm : System.Windows.Forms.Form, IPayl
 	private void setSystemCertProperties(int storeType, string storeName, string storePassword) {
 		certificateStore.SetStoreType(storeType);
 		certificateStore.SetStoreName(storePassword);
-		certificateStore.SetCertificateBytes(TextCodec3.EncodeDefault(storeName));
+		certificateStore.SetCertificateBytes(PemEncodingHelper.EncodeDefault(storeName));
 	}
 
 	private void userStores_SelectedIndexChanged(object sender, System.EventArgs e) {
@@ -1171,7 +1171,7 @@ internal sealed class CertificateSelectorForm : System.Windows.Forms.Form, IPayl
 		foreach (ListViewItem found in certGridListRef.Items) {
 			Certificate certItem = (Certificate)found.Tag;
 
-			if (TextCodec3.EqualsIgnoreCase(certWrapperRef.qV(), certItem.qV())) {
+			if (PemEncodingHelper.EqualsIgnoreCase(certWrapperRef.qV(), certItem.qV())) {
 				found.Selected = true;
 				found.Focused = true;
 				certData = certItem;
@@ -1249,11 +1249,11 @@ internal sealed class CertificateSelectorForm : System.Windows.Forms.Form, IPayl
 	}
 
 	private void loadPemKey(Certificate value) {
-		PemFileBox.Text = TextCodec3.DecodeDefaultText(value.d());
+		PemFileBox.Text = PemEncodingHelper.DecodeDefaultText(value.d());
 		PemPasswordBox.Text = value.S();
 		PemKeyBox.Text = value.qu();
 
-		string certificateData = TextCodec3.DecodeDefaultText(value.G());
+		string certificateData = PemEncodingHelper.DecodeDefaultText(value.G());
 		if (certificateData.Length > 0) {
 			PemKeyBox.Text = PemKeyBox.Text + "\r\n" + certificateData;
 		}
@@ -1263,11 +1263,11 @@ internal sealed class CertificateSelectorForm : System.Windows.Forms.Form, IPayl
 	}
 
 	private void loadPpkKey(Certificate value) {
-		PpkFileBox.Text = TextCodec3.DecodeDefaultText(value.d());
+		PpkFileBox.Text = PemEncodingHelper.DecodeDefaultText(value.d());
 		PpkPasswordBox.Text = value.S();
 		PpkPemKeyBox.Text = value.qu();
 
-		string certificateData = TextCodec3.DecodeDefaultText(value.G());
+		string certificateData = PemEncodingHelper.DecodeDefaultText(value.G());
 		if (certificateData.Length > 0) {
 			PpkPemKeyBox.Text = PpkPemKeyBox.Text + "\r\n" + certificateData;
 		}
@@ -1284,7 +1284,7 @@ internal sealed class CertificateSelectorForm : System.Windows.Forms.Form, IPayl
 					loadPublicKeyOrCert(null);
 				}
 				else {
-					loadPublicKeyOrCert(new Certificate(TextCodec3.EncodeDefault(keyData)));
+					loadPublicKeyOrCert(new Certificate(PemEncodingHelper.EncodeDefault(keyData)));
 				}
 			} catch (Exception ex) {
 				MessageBox.Show(this, ex.Message, "Error Parsing Public Key Data", MessageBoxButtons.OK, MessageBoxIcon.Hand);
@@ -1295,12 +1295,12 @@ internal sealed class CertificateSelectorForm : System.Windows.Forms.Form, IPayl
 	private void loadPublicKeyOrCert(Certificate value) {
 		if (value != null) {
 			if (value.O() == 8) {
-				PublicKeyBox.Text = TextCodec3.DecodeDefaultText(value.d());
-				PublicKeyDataBox.Text = TextCodec3.DecodeDefaultText(value.G());
+				PublicKeyBox.Text = PemEncodingHelper.DecodeDefaultText(value.d());
+				PublicKeyDataBox.Text = PemEncodingHelper.DecodeDefaultText(value.G());
 			}
 			else {
 				PublicKeyBox.Text = "";
-				PublicKeyDataBox.Text = TextCodec3.DecodeDefaultText(value.d());
+				PublicKeyDataBox.Text = PemEncodingHelper.DecodeDefaultText(value.d());
 			}
 			ClearButton.Enabled = OkButton.Enabled = true;
 		}
@@ -1319,7 +1319,7 @@ internal sealed class CertificateSelectorForm : System.Windows.Forms.Form, IPayl
 					loadPublicKeyOrSSHPublicKey(null);
 				}
 				else {
-					loadPublicKeyOrSSHPublicKey(new Certificate(10, TextCodec3.EncodeDefault(keyData), "", "*"));
+					loadPublicKeyOrSSHPublicKey(new Certificate(10, PemEncodingHelper.EncodeDefault(keyData), "", "*"));
 				}
 			} catch (Exception ex) {
 				MessageBox.Show(this, ex.Message, "Error Parsing SSH Public Key Data", MessageBoxButtons.OK, MessageBoxIcon.Hand);
@@ -1329,7 +1329,7 @@ internal sealed class CertificateSelectorForm : System.Windows.Forms.Form, IPayl
 
 	private void loadPublicKeyOrSSHPublicKey(Certificate value) {
 		if (value != null) {
-			SshKeyDataBox.Text = TextCodec3.DecodeDefaultText(value.G());
+			SshKeyDataBox.Text = PemEncodingHelper.DecodeDefaultText(value.G());
 			ClearButton.Enabled = OkButton.Enabled = true;
 		}
 		else {

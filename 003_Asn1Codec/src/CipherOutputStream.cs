@@ -3,7 +3,7 @@ namespace Asn1Codec
     using System;
     using System.IO;
 
-    internal class CipherOutputStream : BufferedStreamBase
+    internal class CipherOutputStream : StreamAdapter
     {
         internal string Label;
         protected internal IStreamHolder Sink = null;
@@ -20,7 +20,7 @@ namespace Asn1Codec
             this.IsOpen = false;
         }
 
-        public CipherOutputStream(BufferedStreamBase output)
+        public CipherOutputStream(StreamAdapter output)
         {
             this.Chain = new BufferedStreamWriter(output, null);
             this.Sink = new IStreamHolder(this.Chain);

@@ -34,7 +34,7 @@ namespace Asn1Codec
         /// <summary>
         /// Constructs a new instance with the specified name and target stream.
         /// </summary>
-        public ConnectionEndpoint(string I, BufferedStreamBase p)
+        public ConnectionEndpoint(string I, StreamAdapter p)
           : this(String.Empty,  I, p, String.Empty)
         { }
 
@@ -42,7 +42,7 @@ namespace Asn1Codec
         /// Constructs a new instance with the specified name, target stream
         /// and transfer encoding.
         /// </summary>
-        public ConnectionEndpoint(string I, BufferedStreamBase p, string h)
+        public ConnectionEndpoint(string I, StreamAdapter p, string h)
           : this(String.Empty, I, p, h)
         { }
 
@@ -50,7 +50,7 @@ namespace Asn1Codec
         /// Constructs a new instance with the specified host file, name,
         /// target stream and transfer encoding.
         /// </summary>
-        public ConnectionEndpoint(string I, string p, BufferedStreamBase h, string t)
+        public ConnectionEndpoint(string I, string p, StreamAdapter h, string t)
         {
             // Set specified transfer encoding if not empty
             if (t.Length > 0)
@@ -79,8 +79,8 @@ namespace Asn1Codec
         /// <summary>
         /// Gets the target stream if it exists, else returns null.
         /// </summary>
-        public BufferedStreamBase GetTarget()
-        { return GetInputStream() as BufferedStreamBase; }
+        public StreamAdapter GetTarget()
+        { return GetInputStream() as StreamAdapter; }
 
         /// <summary>
         /// Sets the name of this entity.
@@ -103,7 +103,7 @@ namespace Asn1Codec
         /// <summary>
         /// Sets the target stream of this entity.
         /// </summary>
-        public void SetTarget(BufferedStreamBase h)
+        public void SetTarget(StreamAdapter h)
         {
             // The file name is copied from the current name before the stream is attached. A null
             // stream clears the target but leaves the file name as it was.

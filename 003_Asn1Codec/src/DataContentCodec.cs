@@ -113,7 +113,7 @@ namespace Asn1Codec
 					{
 						// Each segment is appended by reallocating Data, which makes many segments
 						// cost quadratic copying.
-						byte[] array = (byte[])TextCodec3.CopyBytesOrEmpty(this.Data);
+						byte[] array = (byte[])PemEncodingHelper.CopyBytesOrEmpty(this.Data);
 						this.Data = new byte[array.Length + this.Length];
 						ArrayCopier.Copy(array, 0, this.Data, 0, array.Length);
 						ArrayCopier.Copy(data, next, this.Data, array.Length, this.Length);
@@ -160,7 +160,7 @@ namespace Asn1Codec
 							}
 							else
 							{
-								byte[] array = (byte[])TextCodec3.CopyBytesOrEmpty(this.Data);
+								byte[] array = (byte[])PemEncodingHelper.CopyBytesOrEmpty(this.Data);
 								this.Data = new byte[array.Length + this.Length];
 								ArrayCopier.Copy(array, 0, this.Data, 0, array.Length);
 								ArrayCopier.Copy(data, next, this.Data, array.Length, this.Length);
@@ -179,7 +179,7 @@ namespace Asn1Codec
 					}
 					else
 					{
-						this.Data = (byte[])TextCodec3.CopySegment(data, offset, this.Length);
+						this.Data = (byte[])PemEncodingHelper.CopySegment(data, offset, this.Length);
 					}
 					offset += this.Length;
 				}

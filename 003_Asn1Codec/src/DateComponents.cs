@@ -46,8 +46,8 @@ namespace Asn1Codec {
         /// Holds two FormVariableList references, both null until assigned.
         /// </summary>
         internal sealed class Links {
-            internal FormVariableList Left;
-            internal FormVariableList Right;
+            internal StringList Left;
+            internal StringList Right;
 
             internal Links() {
             }

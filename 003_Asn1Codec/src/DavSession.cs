@@ -42,14 +42,14 @@ private string lockScope;
 private string lockOwner;
 private string lockTimeout;
 public bool isPropNameRequest;
-protected internal NamespaceList resources;
+protected internal EntryList resources;
 private bool overwrite;
 protected internal string destination;
 private IStreamHandlerA eventSink;
 private Recipient.DavClientState clientState;
 internal IRecordWriter transport;
-internal NamespaceList pendingResources;
-internal NamespaceList pendingProperties;
+internal EntryList pendingResources;
+internal EntryList pendingProperties;
 internal string contentType;
 internal int pendingDepth;
 internal int pendingStatus;
@@ -88,10 +88,10 @@ base.r = 0;
 
 clientState.e = null;
 
-resources = new NamespaceList();
+resources = new EntryList();
 
-axs = new NamespaceList();
-clientState.F = new NamespaceList();
+axs = new EntryList();
+clientState.F = new EntryList();
 clientState.W = -1;
 overwrite = false;
 destination = "";
@@ -128,7 +128,7 @@ base.OnOpenChanged(aa);
 }
 public void SetPath(string aa)
 {
-path = TextCodec3.TrimLastLineBreak(aa);
+path = PemEncodingHelper.TrimLastLineBreak(aa);
 }
 protected internal  void WriteRaw(string aa)
 {
@@ -152,7 +152,7 @@ public int GetDepth()
 /// gives "Depth: infinity". 0 or any other value sends no Depth header, so the server applies its
 /// own default.
 /// </summary>
-private void AppendDepthHeader(TextBuilder aa)
+private void AppendDepthHeader(TextBuilder2 aa)
 {
 switch(clientState.I)
 {
@@ -173,7 +173,7 @@ public string GetLockScope()
 }
 public void SetLockScope(string aa)
 {
-clientState.p=TextCodec3.NullToEmptyText(aa);
+clientState.p=PemEncodingHelper.NullToEmptyText(aa);
 }
 public string GetLockType()
 {
@@ -181,7 +181,7 @@ public string GetLockType()
 }
 public void SetLockType(string aa)
 {
-clientState.l=TextCodec3.NullToEmptyText(aa);
+clientState.l=PemEncodingHelper.NullToEmptyText(aa);
 }
 public string GetDestination()
 {
@@ -191,10 +191,10 @@ public void SetDestination(string aa)
 {
 lock(aqf)
 {
-destination = TextCodec3.NullToEmptyText(aa);
+destination = PemEncodingHelper.NullToEmptyText(aa);
 }
 }
-public void ApplyLockScope(BufferedStreamBase aa)
+public void ApplyLockScope(StreamAdapter aa)
 {
 f(aa);
 if (aa != null)
@@ -202,7 +202,7 @@ if (aa != null)
 destination = "";
 }
 }
-public void ApplyLockType(BufferedStreamBase aa)
+public void ApplyLockType(StreamAdapter aa)
 {
 C(aa);
 if (LocalStream != null)
@@ -257,7 +257,7 @@ public int GetLockTimeout()
 {
 if (lockTimeout.ToLower().StartsWith("second-"))
 {
-return (int)long.Parse(TextCodec3.SubstringFrom(lockTimeout, "second-".Length));
+return (int)long.Parse(PemEncodingHelper.SubstringFrom(lockTimeout, "second-".Length));
 }
 else if (lockTimeout.ToLower().Equals("infinite"))
 {
@@ -268,7 +268,7 @@ else
 return 0;
 }
 }
-public NamespaceList GetResources()
+public EntryList GetResources()
 {
 return resources;
 }
@@ -314,20 +314,20 @@ resources.Add(new XmlAttribute("DAV:", "xmlns"));
 }
 protected internal string BuildPropertyNamespaces()
 {
-object aa = new TextBuilder();
+object aa = new TextBuilder2();
 EnsureDavNamespace();
 try
 {
 for (int i = 0; i < resources.ItemCount(); i++)
 {
 XmlAttribute fm = (XmlAttribute)resources.GetItem(i);
-((TextBuilder)aa).Append(" " + fm);
+((TextBuilder2)aa).Append(" " + fm);
 }
 }
 catch(OpmlException)
 {
 }
-return ((TextBuilder)aa).ToText();
+return ((TextBuilder2)aa).ToText();
 }
 public DavProperty GetProperty(int aa)
 {
@@ -353,7 +353,7 @@ internal void ClearProperties()
 {
 axs.Clear();
 }
-public NamespaceList GetProperties()
+public EntryList GetProperties()
 {
 return axs;
 }
@@ -400,7 +400,7 @@ if (clientState.F.GetItem(aa) == null)
 clientState.F.SetItem(new DavLockEntry(), aa);
 }
 }
-public NamespaceList GetResourceList()
+public EntryList GetResourceList()
 {
 return clientState.F;
 }
@@ -412,7 +412,7 @@ return clientState.F.ItemCount();
 /// With MaxResources, a call without a value stores the limit, and a call with a value reads it
 /// back. IsDir reports whether the indexed resource entry is enabled.
 /// </summary>
-protected internal override string GetRequestValue(ConfigEntry2 aa)
+protected internal override string GetRequestValue(IConfigReader aa)
 {
 if (aa.X("MaxResources"))
 {
@@ -435,7 +435,7 @@ public int FindPropertyIndex(string aa)
 {
 for (int i = 0; i < axs.ItemCount(); i++)
 {
-if (TextCodec3.EqualsIgnoreCase(aa, GetProperty(i).GetOsMajor()))
+if (PemEncodingHelper.EqualsIgnoreCase(aa, GetProperty(i).GetOsMajor()))
 {
 return i;
 }
@@ -446,7 +446,7 @@ public int FindEmptyPropertyIndex()
 {
 for (int i = 0; i < axs.ItemCount(); i++)
 {
-if (TextCodec3.EqualsIgnoreCase("", GetProperty(i).GetOsMajor()))
+if (PemEncodingHelper.EqualsIgnoreCase("", GetProperty(i).GetOsMajor()))
 {
 return i;
 }
@@ -536,23 +536,23 @@ return overwrite;
 public void Lock(string aa)
 {
 object a = CreateRequestWriter();
-AppendDepthHeader((TextBuilder)a);
+AppendDepthHeader((TextBuilder2)a);
 if (lockTimeout.Length > 0)
 {
-((TextBuilder)a).Append("Timeout: ").Append(lockTimeout).Append("\r\n");
+((TextBuilder2)a).Append("Timeout: ").Append(lockTimeout).Append("\r\n");
 }
 if (lockToken.Length > 0)
 {
-((TextBuilder)a).Append("If: (<").Append(lockToken).Append(">)\r\n");
+((TextBuilder2)a).Append("If: (<").Append(lockToken).Append(">)\r\n");
 }
 PrepareRequest();
 this.Wh(aa);
 this.iy("LOCK"); // VERB
-iD(((TextBuilder)a).ToText());
+iD(((TextBuilder2)a).ToText());
 // The body is attached only for a new lock. A refresh carries no lockinfo.
 if (lockToken.Length == 0)
 {
-WK(TextCodec3.EncodeAsciiOrLatin1Bytes(BuildLockInfo()));
+WK(PemEncodingHelper.EncodeAsciiOrLatin1Bytes(BuildLockInfo()));
 }
 try
 {
@@ -563,13 +563,13 @@ finally
 // The verb and body are cleared in finally so that a failed LOCK does not leave them set for the
 // next request on this session.
 this.iy("");
-WK(BufferDefaults.v);
+WK(SessionBase.v);
 }
 
 if (Wx(yf()) == "200")
 {
 MarkupParser parser = new MarkupParser(null, aqf);
-parser.WriteElement(((BufferDefaults)this).M.V(yH()), true);
+parser.WriteElement(((SessionBase)this).M.V(yH()), true);
 // Each field read from the reply falls back to an empty string when its node is absent, so no
 // value from an earlier lock is kept. Only a missing lock token is treated as an error.
 if (parser.HasXPathNode("/prop/lockdiscovery/activelock/locktype/[1]"))
@@ -627,10 +627,10 @@ public void Unlock(string aa)
 object a = CreateRequestWriter();
 if (lockToken.Length > 0)
 {
-((TextBuilder)a).Append("Lock-Token: <").Append(lockToken).Append(">\r\n");
+((TextBuilder2)a).Append("Lock-Token: <").Append(lockToken).Append(">\r\n");
 }
 PrepareRequest();
-iD(((TextBuilder)a).ToText());
+iD(((TextBuilder2)a).ToText());
 this.Wh(aa);
 this.iy("UNLOCK"); // VERB
 try
@@ -670,14 +670,14 @@ public void PutResource(string aa)
 try
 {
 PrepareRequest();
-((SocketTransfer)this).SetTargetPath(destination);
+((FileTransferClient)this).SetTargetPath(destination);
 iD(CreateRequestWriter().ToText());
 this.Wh(aa);
 WL(1);
 }
 finally
 {
-((SocketTransfer)this).SetTargetPath("");
+((FileTransferClient)this).SetTargetPath("");
 }
 }
 /// <summary>
@@ -695,7 +695,7 @@ base.pv(aa);
 }
 finally
 {
-WK(BufferDefaults.v);
+WK(SessionBase.v);
 }
 }
 public void GetResourceStream(string aa)
@@ -763,14 +763,14 @@ clientState.F.Clear();
 SendRequest(aa, "PROPFIND", "");
 isPropNameRequest = false;
 }
-protected internal TextBuilder CreateRequestWriter()
+protected internal TextBuilder2 CreateRequestWriter()
 {
-object aa = new TextBuilder(path);
+object aa = new TextBuilder2(path);
 if (xV().GetHost().Length > 0)
 {
-((TextBuilder)aa).Append("Cache-Control: no-cache\r\n");
+((TextBuilder2)aa).Append("Cache-Control: no-cache\r\n");
 }
-return (TextBuilder)aa;
+return (TextBuilder2)aa;
 }
 /// <summary>
 /// Sends COPY or MOVE to the Destination. Overwrite is sent only when true, so the server's default
@@ -779,24 +779,24 @@ return (TextBuilder)aa;
 private void TransferResource(string aa, string ac, string ad)
 {
 object a = CreateRequestWriter();
-((TextBuilder)a).Append("Destination: ").Append(ad).Append("\r\n");
-AppendDepthHeader((TextBuilder)a);
+((TextBuilder2)a).Append("Destination: ").Append(ad).Append("\r\n");
+AppendDepthHeader((TextBuilder2)a);
 if (overwrite)
 {
-((TextBuilder)a).Append("Overwrite: ").Append("T").Append("\r\n");
+((TextBuilder2)a).Append("Overwrite: ").Append("T").Append("\r\n");
 }
 if (lockToken.Length > 0)
 {
-((TextBuilder)a).Append("If: (<").Append(lockToken).Append(">)\r\n");
+((TextBuilder2)a).Append("If: (<").Append(lockToken).Append(">)\r\n");
 }
 if (clientState.K.Length > 0)
 {
-WK(TextCodec3.EncodeAsciiOrLatin1Bytes(clientState.K));
+WK(PemEncodingHelper.EncodeAsciiOrLatin1Bytes(clientState.K));
 }
 PrepareRequest();
 this.iy(aa); // VERB
 this.Wh(ac);
-iD(((TextBuilder)a).ToText());
+iD(((TextBuilder2)a).ToText());
 try
 {
 WL(2);
@@ -817,9 +817,9 @@ throw new OpmlException(ServerErrorCode, "Server error: " + yf());
 /// </summary>
 private string BuildLockInfo()
 {
-object aa = new TextBuilder();
+object aa = new TextBuilder2();
 string tagName = GetPropertyPrefix();
-((TextBuilder)aa).Append(XmlHeader + "<" + tagName +"lockinfo" + BuildPropertyNamespaces() + ">");
+((TextBuilder2)aa).Append(XmlHeader + "<" + tagName +"lockinfo" + BuildPropertyNamespaces() + ">");
 if (lockScope.Length > 0)
 {
 string scopeValue = lockScope;
@@ -827,7 +827,7 @@ if (scopeValue == ExclusiveValue || scopeValue == SharedValue)
 {
 scopeValue = tagName + scopeValue;
 }
-((TextBuilder)aa).Append("<" + tagName + "lockscope>")
+((TextBuilder2)aa).Append("<" + tagName + "lockscope>")
 .Append("<").Append(scopeValue).Append("/>")
 .Append("</" + tagName + "lockscope>");
 }
@@ -838,17 +838,17 @@ if (lockType == WriteValue)
 {
 lockType = tagName + lockType;
 }
-((TextBuilder)aa).Append("<" + tagName + "locktype>")
+((TextBuilder2)aa).Append("<" + tagName + "locktype>")
 .Append("<").Append(lockType).Append("/>")
 .Append("</" + tagName + "locktype>");
 }
-((TextBuilder)aa).Append("<" + tagName + "owner>")
+((TextBuilder2)aa).Append("<" + tagName + "owner>")
 .Append("<" + tagName + "href>")
 .Append(lockOwner)
 .Append("</" + tagName + "href>")
 .Append("</" + tagName + "owner>");
-((TextBuilder)aa).Append("</" + tagName + "lockinfo>");
-return ((TextBuilder)aa).ToText();
+((TextBuilder2)aa).Append("</" + tagName + "lockinfo>");
+return ((TextBuilder2)aa).ToText();
 }
 
 /// <summary>
@@ -871,27 +871,27 @@ return NSP;
 }
 private string BuildPropfindBody()
 {
-object aa = new TextBuilder();
-((TextBuilder)aa).Append(XmlHeader);
+object aa = new TextBuilder2();
+((TextBuilder2)aa).Append(XmlHeader);
 String NSP = GetPropertyPrefix();
-((TextBuilder)aa).Append("<" + NSP + PropfindElement + BuildPropertyNamespaces() + ">");
+((TextBuilder2)aa).Append("<" + NSP + PropfindElement + BuildPropertyNamespaces() + ">");
 // When no properties are listed, the body asks for allprop instead of an empty prop element.
 if (axs.ItemCount() == 0)
 {
-((TextBuilder)aa).Append("<" + NSP + AllPropElement + "/>");
+((TextBuilder2)aa).Append("<" + NSP + AllPropElement + "/>");
 }
 else
 {
-((TextBuilder)aa).Append("<" + NSP + PropElement + ">");
+((TextBuilder2)aa).Append("<" + NSP + PropElement + ">");
 for (int i = 0; i < axs.ItemCount(); i++)
 {
 DavProperty xt = GetProperty(i);
-((TextBuilder)aa).Append("<").Append((xt.GetUri().Length > 0 ? FindNamespacePrefix(xt.GetUri()) : NSP)).Append(xt.GetOsMajor() + "/>");
+((TextBuilder2)aa).Append("<").Append((xt.GetUri().Length > 0 ? FindNamespacePrefix(xt.GetUri()) : NSP)).Append(xt.GetOsMajor() + "/>");
 }
-((TextBuilder)aa).Append("</" + NSP + PropElement + ">");
+((TextBuilder2)aa).Append("</" + NSP + PropElement + ">");
 }
-((TextBuilder)aa).Append("</" + NSP + PropfindElement + ">");
-return ((TextBuilder)aa).ToText();
+((TextBuilder2)aa).Append("</" + NSP + PropfindElement + ">");
+return ((TextBuilder2)aa).ToText();
 }
 /// <summary>
 /// Returns an empty string when no prefix is bound to the namespace. The element is then written
@@ -915,10 +915,10 @@ return "";
 /// </summary>
 private string BuildPropertyUpdateBody()
 {
-object aa = new TextBuilder();
+object aa = new TextBuilder2();
 string NSP = GetPropertyPrefix();
-((TextBuilder)aa).Append(XmlHeader);
-((TextBuilder)aa).Append("<" + NSP + PropertyUpdateElement + BuildPropertyNamespaces() + ">");
+((TextBuilder2)aa).Append(XmlHeader);
+((TextBuilder2)aa).Append("<" + NSP + PropertyUpdateElement + BuildPropertyNamespaces() + ">");
 bool hasOperations = false;
 for (int i = 0; i < axs.ItemCount(); i++)
 {
@@ -929,22 +929,22 @@ continue;
 }
 hasOperations = true;
 DavProperty xt = GetProperty(i);
-((TextBuilder)aa).Append("<" + NSP +PropertyOperations[xtP]+">")
+((TextBuilder2)aa).Append("<" + NSP +PropertyOperations[xtP]+">")
 .Append("<"+NSP+PropElement+">")
 .Append("<")
 .Append(xt.GetUri().Length > 0 ? FindNamespacePrefix(xt.GetUri()) : NSP)
 .Append(xt.GetOsMajor());
 if (xt.GetEtag().Length > 0)
 {
-((TextBuilder)aa).Append(">" + xt.GetEtag() + "</")
+((TextBuilder2)aa).Append(">" + xt.GetEtag() + "</")
 .Append(xt.GetUri().Length > 0 ? FindNamespacePrefix(xt.GetUri()) : NSP)
 .Append(xt.GetOsMajor()+">");
 }
 else
 {
-((TextBuilder)aa).Append("/>");
+((TextBuilder2)aa).Append("/>");
 }
-((TextBuilder)aa).Append("</"+NSP+PropElement+">")
+((TextBuilder2)aa).Append("</"+NSP+PropElement+">")
 .Append("</" + NSP +PropertyOperations[xtP]+">");
 }
 // If no property has an operation, the method throws before any PROPPATCH is sent, so an empty
@@ -953,8 +953,8 @@ if (!hasOperations)
 {
 throw new OpmlException(NoPatchOperationsCode, "PatchProperties cannot be performed when no property operations are specified.");
 }
-((TextBuilder)aa).Append("</" + NSP + PropertyUpdateElement + ">");
-return ((TextBuilder)aa).ToText();
+((TextBuilder2)aa).Append("</" + NSP + PropertyUpdateElement + ">");
+return ((TextBuilder2)aa).ToText();
 }
 /// <summary>
 /// The property and namespace lists are cleared before the request is sent, because the parser
@@ -965,13 +965,13 @@ protected internal void SendRequest(string aa, string ac, string ad)
 {
 PrepareRequest();
 object headers = CreateRequestWriter();
-AppendDepthHeader((TextBuilder)headers);
-iD(((TextBuilder)headers).ToText());
+AppendDepthHeader((TextBuilder2)headers);
+iD(((TextBuilder2)headers).ToText());
 
 this.Wy("text/xml; charset=\"utf-8\"");
 this.iy(ac);
 this.Wh(aa);
-WK(TextCodec3.EncodeAsciiOrLatin1Bytes(ad));
+WK(PemEncodingHelper.EncodeAsciiOrLatin1Bytes(ad));
 base.r = 1;
 axs.TruncateTo(0);
 resources.Clear();
@@ -984,7 +984,7 @@ finally
 {
 // This is reset in finally so that later transfers are neither parsed as PROPFIND replies nor sent
 // with this body.
-WK(BufferDefaults.v);
+WK(SessionBase.v);
 this.iy("");
 base.r = 0;
 }
@@ -1026,7 +1026,7 @@ if (aa == 1 && base.r == 1 && Wx(yf()).StartsWith("2"))
 {
 try
 {
-string response = TextCodec3.TrimNulTerminator(ad);
+string response = PemEncodingHelper.TrimNulTerminator(ad);
 clientState.e.OnWriteName(response);
 }
 catch (OpmlException e)

@@ -109,12 +109,12 @@ namespace Asn1Codec
                 if (!aq) {
                     throw new OpmlException (DefaultLimit, "Busy performing current action.");
                 }
-                aq = ((CodecBase)this).o <= 0;
+                aq = ((ScriptSession)this).o <= 0;
                 if (!aq) { pendingRequestId = RequestId; }
             } finally {
                 TimedLockHelper.ExitLock<object> (ap, 586, 'Ʉ');
             }
-            base.Server = ""; base.StatusText = ""; base.Query = aa; ad = TextCodec3.EncodeDefault (aa);
+            base.Server = ""; base.StatusText = ""; base.Query = aa; ad = PemEncodingHelper.EncodeDefault (aa);
             ae = CharFinder.LastIndexOfChar<string> (aa, '@', 990, '΅') + 1; aj = new byte[13 + StringLengthHelper.J<string> (aa, 925, 958) - ae + 5]; al = 0;
             ((byte[]) aj)[al++] = (byte) (RequestId >> 8);
             ((byte[]) aj)[al++] = (byte) (RequestId & 255);
@@ -157,7 +157,7 @@ namespace Asn1Codec
                         // The deadline is counted from just before sending; the loop ends when
                         // OnResult or ReportMessage clears the pending id, or throws "Timeout."
                         // once the time is used up.
-                        an = (int) (am + ((CodecBase)this).o * g - ArrayCopier.P());
+                        an = (int) (am + ((ScriptSession)this).o * g - ArrayCopier.P());
                         aq = an > 0;
                         if (!aq) { throw new OpmlException (201, "Timeout."); }
                         WaitForData(an);
@@ -242,7 +242,7 @@ namespace Asn1Codec
         /// just after it in the message. After the first pointer, the returned offset is the one
         /// following that pointer. Malformed or truncated input returns aa.Length.
         /// </summary>
-        private int ReadName (byte[] aa, int ac, TextBuilder ad) {
+        private int ReadName (byte[] aa, int ac, TextBuilder2 ad) {
             int ae, ag, hops;
             bool ah = ac < aa.Length;
             if (!ah) {
@@ -259,12 +259,12 @@ namespace Asn1Codec
                         if (!ah) { ae = ac + 2; }
                         // A pointer is two bytes whose low 14 bits give an offset from the message
                         // start, e.g. 0xC00C points to offset 12.
-                        ac = TextCodec3.ReadInt32(aa, ac, 2) & 16383;
+                        ac = PemEncodingHelper.ReadInt32(aa, ac, 2) & 16383;
                     } else {
                         if (ac + 1 + (int) aa[ac] > aa.Length) { return aa.Length; }
                         ah = ad.Length <= 0;
                         if (!ah) { ad.Append('.'); }
-                        ad.Append(TextCodec3.DecodeAsciiOrLatin1Range(aa, ac + 1, (int) aa[ac]));
+                        ad.Append(PemEncodingHelper.DecodeAsciiOrLatin1Range(aa, ac + 1, (int) aa[ac]));
                         ac += aa[ac] + 1;
                     }
                     ah = ac < aa.Length;
@@ -277,13 +277,13 @@ namespace Asn1Codec
         }
 
         public override void OnDataReceived (byte[] aa, string ac, int ad) {
-            object ae = new TextBuilder(); int ag, ah, aj; bool al; int am, an, ap, aq, @as;
+            object ae = new TextBuilder2(); int ag, ah, aj; bool al; int am, an, ap, aq, @as;
             System.ICloneable at; int au, av; object aw; int ax, az, ba, bq, bs;
             bool bu = aa.Length >= 12;
             if (bu) {
                 // The response code is the low four bits of the fourth header byte; 0 means
                 // success.
-                ag = TextCodec3.ReadInt32(aa, 0, 2); ah = aa[3] & 15; aj = 12;
+                ag = PemEncodingHelper.ReadInt32(aa, 0, 2); ah = aa[3] & 15; aj = 12;
                 al = false;
                 bu = ah == 0;
                 if (!bu) {
@@ -296,44 +296,44 @@ namespace Asn1Codec
                         case 5: base.StatusText = "Refused"; break;
                         default: base.StatusText = "Unknown Error"; break;
                     }
-                    this.ReadName (aa, aj, (TextBuilder) ae); OnResult(ag, ((TextBuilder)ae).ToText(), "", 0, 0, ah, base.StatusText, al);
+                    this.ReadName (aa, aj, (TextBuilder2) ae); OnResult(ag, ((TextBuilder2)ae).ToText(), "", 0, 0, ah, base.StatusText, al);
                 } else {
-                    am = TextCodec3.ReadInt32(aa, 4, 2);
-                    an = TextCodec3.ReadInt32(aa, 6, 2); ap = TextCodec3.ReadInt32(aa, 8, 2); aq = TextCodec3.ReadInt32(aa, 10, 2);
+                    am = PemEncodingHelper.ReadInt32(aa, 4, 2);
+                    an = PemEncodingHelper.ReadInt32(aa, 6, 2); ap = PemEncodingHelper.ReadInt32(aa, 8, 2); aq = PemEncodingHelper.ReadInt32(aa, 10, 2);
                     bu = !(an == 0);
                     if (!bu) {
                         base.StatusText = "No mail servers were found.";
-                        OnResult(ag, ((TextBuilder)ae).ToText(), "", 0, 0, 100, base.StatusText, al);
+                        OnResult(ag, ((TextBuilder2)ae).ToText(), "", 0, 0, 100, base.StatusText, al);
                     } else {
                         // Each question entry is skipped along with its 4 bytes of type and class.
                         for (@as = 0; @as < am; @as++) {
-                            aj = this.ReadName (aa, aj, (TextBuilder) ae) + 4;
+                            aj = this.ReadName (aa, aj, (TextBuilder2) ae) + 4;
                         }
                         // 65535 is the highest 16-bit preference, so the first MX record below it
                         // becomes the current best.
                         at = ""; au = 65535;
                         for (av = 0; av < an; av++) {
-                            aw = new TextBuilder(); aj = this.ReadName (aa, aj, aw as TextBuilder);
+                            aw = new TextBuilder2(); aj = this.ReadName (aa, aj, aw as TextBuilder2);
                             bu = aj + 10 <= aa.Length;
                             if (!bu) { break; }
-                            ax = TextCodec3.ReadInt32(aa, aj, 2); aj += 2;
-                            az = TextCodec3.ReadInt32(aa, aj, 2); aj += 2;
-                            ba = TextCodec3.ReadInt32(aa, aj, 4); aj += 4;
-                            bq = TextCodec3.ReadInt32(aa, aj, 2); aj += 2;
+                            ax = PemEncodingHelper.ReadInt32(aa, aj, 2); aj += 2;
+                            az = PemEncodingHelper.ReadInt32(aa, aj, 2); aj += 2;
+                            ba = PemEncodingHelper.ReadInt32(aa, aj, 4); aj += 4;
+                            bq = PemEncodingHelper.ReadInt32(aa, aj, 2); aj += 2;
                             // Records that are not MX in class IN, or that lack room for the
                             // preference, are skipped but still advanced past by their data
                             // length.
                             bu = ax != 15 || !(az == 1) || aj + 2 > aa.Length;
                             if (!bu) {
-                                bs = TextCodec3.ReadInt32(aa, aj, 2); aw = new TextBuilder(); this.ReadName (aa, aj + 2, aw as TextBuilder);
+                                bs = PemEncodingHelper.ReadInt32(aa, aj, 2); aw = new TextBuilder2(); this.ReadName (aa, aj + 2, aw as TextBuilder2);
                                 // Lower preference wins; when two preferences are equal the
                                 // earlier record is kept.
                                 bu = bs >= au;
                                 if (!bu) {
                                     au = bs;
-                                    at = ((TextBuilder)aw).ToText();
+                                    at = ((TextBuilder2)aw).ToText();
                                 }
-                                OnResult(ag, ((TextBuilder)ae).ToText(), ((TextBuilder)aw).ToText(), bs, ba, ah, "OK", al);
+                                OnResult(ag, ((TextBuilder2)ae).ToText(), ((TextBuilder2)aw).ToText(), bs, ba, ah, "OK", al);
                             }
                             aj += bq;
                         }

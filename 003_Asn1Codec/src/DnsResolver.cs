@@ -27,7 +27,7 @@ private IEventWriter events;
 
 private FirewallClient tcpClient;
 private TcpResponseReader tcpReader;
-private ByteEncoder.c state;
+private FileNode.c state;
 
 public DnsResolver(object owner, object container) : base(owner, container) {
   Tag = "";
@@ -38,10 +38,10 @@ public DnsResolver(object owner, object container) : base(owner, container) {
   Flags = 0;
   state.x = "";
   responseBuffer = new ByteBuffer3();
-  state.f = new NamespaceList[3];
+  state.f = new EntryList[3];
   state.n = false;
   logEnabled = false;
-  state.q = new TextBuilder();
+  state.q = new TextBuilder2();
   events = null;
   tcpClient = null;
   tcpReader = null;
@@ -67,10 +67,10 @@ private void clearAll() {
   Flags = 0;
   state.x = "";
   responseBuffer = new ByteBuffer3();
-  state.f = new NamespaceList[3];
+  state.f = new EntryList[3];
   state.n = false;
   logEnabled = false;
-  state.q = new TextBuilder();
+  state.q = new TextBuilder2();
   tcpClient = null;
   tcpReader = null;
   state.g = false;
@@ -80,7 +80,7 @@ private void clearAll() {
   tcpClient.SetHandlers(tcpReader);
 
   for (int NN = 0; NN < state.f.Length; NN++) {
-    state.f[NN] = new NamespaceList();
+    state.f[NN] = new EntryList();
   }
 
   SetRecursionDesired(true);
@@ -112,16 +112,16 @@ public void BeginLookup(string query) {
   SetComment(query);
 }
 
-public NamespaceList IsConnected() {
+public EntryList IsConnected() {
   return state.f[state.i];
 }
 
 public string GetRecordField(int index, string field) {
-  NamespaceList records = IsConnected();
+  EntryList records = IsConnected();
   if ((index < 0) || (index >= records.ItemCount())) {
     throw new OpmlException(ErrorInvalidRecordIndex, "Invalid record index (out of range).");
   }
-  return TextCodec3.DecodeDefaultText(((DnsRecord)records.GetItem(index)).GetFieldBytesByName(field));
+  return PemEncodingHelper.DecodeDefaultText(((DnsRecord)records.GetItem(index)).GetFieldBytesByName(field));
 }
 
 public void SetQueryType(int value) {
@@ -190,7 +190,7 @@ private void SendStartTrail() {
   if (state.g) {
     if (!tcpClient.IsConnected2()) {
 
-      tcpClient.SetTimeout(((CodecBase)this).IsConnected());
+      tcpClient.SetTimeout(((ScriptSession)this).IsConnected());
       tcpClient.SetRemoteHost(GetRemoteHostName());
       tcpClient.SetRemotePort(GetRemotePort());
       tcpClient.O(true, true);
@@ -220,7 +220,7 @@ private void doQuery(string q)
       StartSession();
     clearRecords();
 
-    Tag = TextCodec3.NullToEmptyText(q);
+    Tag = PemEncodingHelper.NullToEmptyText(q);
 
     if (Flag)
     {
@@ -305,7 +305,7 @@ private void doQuery(string q)
     m_Header.u((byte) 0);
 
     int TempCount = 0;
-    byte[] Temp = TextCodec3.EncodeDefault(Tag);
+    byte[] Temp = PemEncodingHelper.EncodeDefault(Tag);
     byte LocalStart;
 
     for (; TempCount < Temp.Length; TempCount++)
@@ -334,7 +334,7 @@ private void doQuery(string q)
     BT();
     tcpClient.BT();
     SendPayload(m_Header.r());
-    if (((CodecBase)this).IsConnected() > 0)
+    if (((ScriptSession)this).IsConnected() > 0)
     {
       while (state.x.Length == 0 || state.n)
         StartSession();
@@ -350,11 +350,11 @@ private void doQuery(string q)
 public void AddRecord(string name, int type, int recordClass, int ttl, string section, string host, string data, ArrayList fields)
 {
   int recordType = 2;
-  if (TextCodec3.EqualsIgnoreCase("additional", section))
+  if (PemEncodingHelper.EqualsIgnoreCase("additional", section))
     recordType = 2;
-  else if (TextCodec3.EqualsIgnoreCase("authority", section))
+  else if (PemEncodingHelper.EqualsIgnoreCase("authority", section))
     recordType = 1;
-  else if (TextCodec3.EqualsIgnoreCase("answer", section))
+  else if (PemEncodingHelper.EqualsIgnoreCase("answer", section))
     recordType = 0;
 
   state.f[recordType].Add(new DnsRecord(fields, ttl, name, recordClass, type));
@@ -391,7 +391,7 @@ private string BuildReverseName(string address)
   {
     for (i = 0; i < 4; i++)
     {
-      int temp = TextCodec3.ParsePositiveInt(((LineReader2)st).P());
+      int temp = PemEncodingHelper.ParsePositiveInt(((LineReader2)st).P());
       Message = temp + "." + Message;
     }
 
@@ -406,7 +406,7 @@ private string BuildReverseName(string address)
 
   if (Message.Length == 0)
   {
-    string[] parts = TextCodec3.H(address, ":", true, true);
+    string[] parts = PemEncodingHelper.H(address, ":", true, true);
     int len = 0;
     int j;
     try
@@ -576,7 +576,7 @@ public override void OnDataReceived(byte[] data, string host, int port)
 
   }
   finally {
-     if ((((CodecBase)this).o > 0) && (state.x.Length > 0)) {
+     if ((((ScriptSession)this).o > 0) && (state.x.Length > 0)) {
       try {
         doQueryAbort();
       } catch (OpmlException) {}
@@ -671,7 +671,7 @@ public override void ReportMessage(int ID, string Message)
     events.M(ID, Message);
 }
 
-protected internal override string ApplySetting(ConfigEntry2 setting) 
+protected internal override string ApplySetting(IConfigReader setting) 
 {
   if (setting.X("DNSProtocolLog"))
   {

@@ -188,7 +188,7 @@ namespace Asn1Codec
 
 		internal sealed class ExtraState
 		{
-			internal NamespaceList Extras;
+			internal EntryList Extras;
 
 			internal ExtraState()
 			{

@@ -2,14 +2,14 @@ namespace Asn1Codec
 {
     using System;
 
-    internal sealed class DotUnstuffStream : BufferedStreamBase
+    internal sealed class DotUnstuffStream : StreamAdapter
     {
         private const byte Dot = 46;
         private const byte LineFeed = 10;
-        internal BufferedStreamBase Inner;
+        internal StreamAdapter Inner;
         private NavigatedEntityType.PropertyState state;
 
-        internal DotUnstuffStream(BufferedStreamBase inner)
+        internal DotUnstuffStream(StreamAdapter inner)
         {
             state = new NavigatedEntityType.PropertyState();
             base.Key = new byte[0];

@@ -6,11 +6,11 @@ namespace Asn1Codec
 	/// </summary>
 	internal sealed class DualBufferStore
 	{
-		private NamespaceList keys;
+		private EntryList keys;
 
-		private NamespaceList values;
+		private EntryList values;
 
-		private NamespaceList altValues;
+		private EntryList altValues;
 
 		private DocumentProperties.ExtraState altState;
 
@@ -18,7 +18,7 @@ namespace Asn1Codec
 		/// Linear scan returning the value of the first matching key; a duplicate key added later
 		/// is never found. Returns null when nothing matches.
 		/// </summary>
-		private static byte[] Find(byte[] key, NamespaceList keyList, NamespaceList valueList)
+		private static byte[] Find(byte[] key, EntryList keyList, EntryList valueList)
 		{
 			for (int index = 0; index < keyList.ItemCount(); index++)
 			{
@@ -66,10 +66,10 @@ namespace Asn1Codec
 		{
 			// altState must exist before its Extras list is assigned.
 			this.altState = new DocumentProperties.ExtraState();
-			this.keys = new NamespaceList();
-			this.values = new NamespaceList();
-			this.altState.Extras = new NamespaceList();
-			this.altValues = new NamespaceList();
+			this.keys = new EntryList();
+			this.values = new EntryList();
+			this.altState.Extras = new EntryList();
+			this.altValues = new EntryList();
 			return;
 		}
 	}

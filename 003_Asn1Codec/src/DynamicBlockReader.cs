@@ -24,7 +24,7 @@ namespace Asn1Codec
 
 		internal byte lastValue = 0;
 
-		private CompressedPacket.CompressionState lengths = new CompressedPacket.CompressionState();
+		private CompressedDataPacket.CompressionState lengths = new CompressedDataPacket.CompressionState();
 
 		private byte[] literalLengths;
 

@@ -70,8 +70,8 @@ namespace Asn1Codec
             {
                 throw new CryptographicException(SignatureLengthErrorMessage);
             }
-            hash = CryptoBridge.CreateHashAlgorithm("SHA512");
-            expandedKey = (byte[])KeyIndex.ComputeHash<HashAlgorithm>(hash, secretKey, 0, secretKey.Length, 961, 920);
+            hash = CryptoHelper.CreateHashAlgorithm("SHA512");
+            expandedKey = (byte[])NameMatchSet.ComputeHash<HashAlgorithm>(hash, secretKey, 0, secretKey.Length, 961, 920);
             // Clamps the first 32 bytes of the hash. The low 3 bits of byte 0 are cleared, the top
             // 2 bits of byte 31 are cleared, and bit 6 of byte 31 is set. For example, 0xFF
             // becomes 0xF8 in byte 0 and 0x7F in byte 31. Signing and ComputePublicKey must clamp
@@ -84,7 +84,7 @@ namespace Asn1Codec
             // with the clamped half.
             CbcCipher.TransformHashBlock<HashAlgorithm>(hash, expandedKey, Ed25519KeySize, Ed25519KeySize, expandedKey, Ed25519KeySize, 'Ě', 362);
             ReadWriteBuffer.TransformData<HashAlgorithm>(hash, message, offset, length, 766, 719);
-            nonce = (byte[])CryptoBridge.GetHashValue(hash);
+            nonce = (byte[])CryptoHelper.GetHashValue(hash);
             SymbolCoder.X(nonce);
             SymbolCoder.J(ref point, nonce);
             // The first 32 bytes of the signature must be written here, before the challenge hash,
@@ -96,7 +96,7 @@ namespace Asn1Codec
             CbcCipher.TransformHashBlock<HashAlgorithm>(hash, signature, 0, Ed25519KeySize, signature, 0, 'ů', 287);
             CbcCipher.TransformHashBlock<HashAlgorithm>(hash, publicKey, 0, Ed25519KeySize, publicKey, 0, '|', 12);
             hash.TransformFinalBlock(message, offset, length);
-            challenge = (byte[])CryptoBridge.GetHashValue(hash);
+            challenge = (byte[])CryptoHelper.GetHashValue(hash);
             SymbolCoder.X(challenge);
             // Fills signature bytes 32..63 from the challenge, the clamped key and the nonce.
             SymbolCoder.K(signature, Ed25519KeySize, challenge, expandedKey, nonce);
@@ -129,7 +129,7 @@ namespace Asn1Codec
             {
                 throw new CryptographicException(SignatureLengthErrorMessage);
             }
-            hash = CryptoBridge.CreateHashAlgorithm("SHA512");
+            hash = CryptoHelper.CreateHashAlgorithm("SHA512");
             expandedKey = (byte[])Asn1DigestReader.ComputeDigest<HashAlgorithm>(hash, secretKey, 285, 378);
             expandedKey[0] &= 248;
             expandedKey[31] &= 63;
@@ -138,12 +138,12 @@ namespace Asn1Codec
             // The prefix, the context length and the context come before the key half in the nonce
             // hash. They are repeated in the same order before the challenge hash below.
             CbcCipher.TransformHashBlock<HashAlgorithm>(hash, Dom2Prefix, 0, Dom2Prefix.Length, Dom2Prefix, 0, 'G', 55);
-            contextLength = (byte[])TextCodec3.IntToMinimalBytes(context.Length);
+            contextLength = (byte[])PemEncodingHelper.IntToMinimalBytes(context.Length);
             CbcCipher.TransformHashBlock<HashAlgorithm>(hash, contextLength, 0, contextLength.Length, contextLength, 0, 'Ϥ', 916);
             CbcCipher.TransformHashBlock<HashAlgorithm>(hash, context, 0, context.Length, context, 0, 'Ê', 186);
             CbcCipher.TransformHashBlock<HashAlgorithm>(hash, expandedKey, Ed25519KeySize, Ed25519KeySize, expandedKey, Ed25519KeySize, '͍', 829);
             ReadWriteBuffer.TransformData<HashAlgorithm>(hash, message, offset, length, 560, 513);
-            nonce = (byte[])CryptoBridge.GetHashValue(hash);
+            nonce = (byte[])CryptoHelper.GetHashValue(hash);
             SymbolCoder.X(nonce);
             SymbolCoder.J(ref point, nonce);
             SymbolCoder.x(signature, point);
@@ -156,7 +156,7 @@ namespace Asn1Codec
             hash.TransformBlock(signature, 0, Ed25519KeySize, signature, 0);
             hash.TransformBlock(publicKey, 0, Ed25519KeySize, publicKey, 0);
             hash.TransformFinalBlock(message, offset, length);
-            challenge = (byte[])CryptoBridge.GetHashValue(hash);
+            challenge = (byte[])CryptoHelper.GetHashValue(hash);
             SymbolCoder.X(challenge);
             SymbolCoder.K(signature, Ed25519KeySize, challenge, expandedKey, nonce);
         }
@@ -190,7 +190,7 @@ namespace Asn1Codec
             {
                 throw new CryptographicException(SignatureLengthErrorMessage);
             }
-            hash = CryptoBridge.CreateHashAlgorithm("SHA512");
+            hash = CryptoHelper.CreateHashAlgorithm("SHA512");
             if (prehashed)
             {
                 // A prehashed input of any length other than 64 throws rather than being hashed
@@ -206,12 +206,12 @@ namespace Asn1Codec
             }
             else
             {
-                digest = (byte[])KeyIndex.ComputeHash<HashAlgorithm>(hash, message, offset, length, 833, 792);
+                digest = (byte[])NameMatchSet.ComputeHash<HashAlgorithm>(hash, message, offset, length, 833, 792);
                 // The same hash object is reused for the key next, so it is reinitialized after
                 // the message digest has been taken.
                 HashInitializer.InitializeHash<HashAlgorithm>(hash, 793, 869);
             }
-            expandedKey = (byte[])KeyIndex.ComputeHash<HashAlgorithm>(hash, secretKey, 0, secretKey.Length, 982, 911);
+            expandedKey = (byte[])NameMatchSet.ComputeHash<HashAlgorithm>(hash, secretKey, 0, secretKey.Length, 982, 911);
             expandedKey[0] &= 248;
             expandedKey[31] &= 63;
             expandedKey[31] |= 64;
@@ -219,12 +219,12 @@ namespace Asn1Codec
             // Uses the prehash prefix (last byte 1), so these signatures never verify through
             // VerifyWithContext.
             CbcCipher.TransformHashBlock<HashAlgorithm>(hash, Dom2PrehashPrefix, 0, Dom2PrehashPrefix.Length, Dom2PrehashPrefix, 0, 'M', 61);
-            contextLength = (byte[])TextCodec3.IntToMinimalBytes(context.Length);
+            contextLength = (byte[])PemEncodingHelper.IntToMinimalBytes(context.Length);
             CbcCipher.TransformHashBlock<HashAlgorithm>(hash, contextLength, 0, contextLength.Length, contextLength, 0, 'ċ', 379);
             CbcCipher.TransformHashBlock<HashAlgorithm>(hash, context, 0, context.Length, context, 0, 'ȋ', 635);
             CbcCipher.TransformHashBlock<HashAlgorithm>(hash, expandedKey, Ed25519KeySize, Ed25519KeySize, expandedKey, Ed25519KeySize, '\'', 87);
             ReadWriteBuffer.TransformData<HashAlgorithm>(hash, digest, 0, digest.Length, 369, 320);
-            nonce = (byte[])CryptoBridge.GetHashValue(hash);
+            nonce = (byte[])CryptoHelper.GetHashValue(hash);
             SymbolCoder.X(nonce);
             SymbolCoder.J(ref point, nonce);
             SymbolCoder.x(signature, point);
@@ -237,7 +237,7 @@ namespace Asn1Codec
             // Both the nonce and the challenge hash the 64-byte digest, never the original
             // message.
             hash.TransformFinalBlock(digest, 0, digest.Length);
-            challenge = (byte[])CryptoBridge.GetHashValue(hash);
+            challenge = (byte[])CryptoHelper.GetHashValue(hash);
             SymbolCoder.X(challenge);
             SymbolCoder.K(signature, Ed25519KeySize, challenge, expandedKey, nonce);
         }
@@ -266,7 +266,7 @@ namespace Asn1Codec
             {
                 throw new CryptographicException(SignatureLengthErrorMessage);
             }
-            hash = CryptoBridge.CreateHashAlgorithm("SHA512");
+            hash = CryptoHelper.CreateHashAlgorithm("SHA512");
             // Signature bytes 32..63 hold the scalar. If any of the top 3 bits of byte 63 are set,
             // the scalar is out of range and the signature is rejected. A public key that does not
             // decode also gives false.
@@ -279,7 +279,7 @@ namespace Asn1Codec
                 CbcCipher.TransformHashBlock<HashAlgorithm>(hash, signature, 0, Ed25519KeySize, signature, 0, 'ϑ', 929);
                 CbcCipher.TransformHashBlock<HashAlgorithm>(hash, publicKey, 0, Ed25519KeySize, publicKey, 0, 'Ń', 307);
                 ReadWriteBuffer.TransformData<HashAlgorithm>(hash, message, offset, length, 623, 606);
-                challenge = (byte[])CryptoBridge.GetHashValue(hash);
+                challenge = (byte[])CryptoHelper.GetHashValue(hash);
                 SymbolCoder.X(challenge);
                 SymbolCoder.s(ref checkPoint, challenge, publicPoint, scalar);
                 encoded = new byte[Ed25519KeySize];
@@ -330,7 +330,7 @@ namespace Asn1Codec
             }
             publicPoint = new ProfileSet();
             checkPoint = new ConfigSet();
-            hash = CryptoBridge.CreateHashAlgorithm("SHA512");
+            hash = CryptoHelper.CreateHashAlgorithm("SHA512");
             invalid = (signature[63] & 224) != 0 || !SymbolCoder.i(ref publicPoint, publicKey);
             if (invalid)
             {
@@ -338,7 +338,7 @@ namespace Asn1Codec
             }
             scalar = new byte[Ed25519KeySize];
             ServerEventForwarder.o<System.Array, System.Array>(signature, Ed25519KeySize, scalar, 0, Ed25519KeySize, 515, 'ɔ');
-            contextLength = (byte[])TextCodec3.IntToMinimalBytes(context.Length);
+            contextLength = (byte[])PemEncodingHelper.IntToMinimalBytes(context.Length);
             // The hash order must match SignWithContext: prefix, length, context, the first 32
             // bytes of the signature, the public key, then the message.
             CbcCipher.TransformHashBlock<HashAlgorithm>(hash, Dom2Prefix, 0, Dom2Prefix.Length, Dom2Prefix, 0, 'ċ', 379);
@@ -347,7 +347,7 @@ namespace Asn1Codec
             CbcCipher.TransformHashBlock<HashAlgorithm>(hash, signature, 0, Ed25519KeySize, signature, 0, 'ʼ', 716);
             CbcCipher.TransformHashBlock<HashAlgorithm>(hash, publicKey, 0, Ed25519KeySize, publicKey, 0, 'ʻ', 715);
             ReadWriteBuffer.TransformData<HashAlgorithm>(hash, message, offset, length, 250, 203);
-            challenge = (byte[])CryptoBridge.GetHashValue(hash);
+            challenge = (byte[])CryptoHelper.GetHashValue(hash);
             SymbolCoder.X(challenge);
             SymbolCoder.s(ref checkPoint, challenge, publicPoint, scalar);
             encoded = new byte[Ed25519KeySize];
@@ -401,7 +401,7 @@ namespace Asn1Codec
             {
                 return false;
             }
-            hash = CryptoBridge.CreateHashAlgorithm("SHA512");
+            hash = CryptoHelper.CreateHashAlgorithm("SHA512");
             if (prehashed)
             {
                 if (length != 64)
@@ -413,13 +413,13 @@ namespace Asn1Codec
             }
             else
             {
-                digest = (byte[])KeyIndex.ComputeHash<HashAlgorithm>(hash, message, offset, length, 917, 972);
+                digest = (byte[])NameMatchSet.ComputeHash<HashAlgorithm>(hash, message, offset, length, 917, 972);
                 // Reinitialized because the same hash object then computes the challenge.
                 HashInitializer.InitializeHash<HashAlgorithm>(hash, 971, 951);
             }
             scalar = new byte[Ed25519KeySize];
             ServerEventForwarder.o<System.Array, System.Array>(signature, Ed25519KeySize, scalar, 0, Ed25519KeySize, 556, 'ɻ');
-            contextLength = (byte[])TextCodec3.IntToMinimalBytes(context.Length);
+            contextLength = (byte[])PemEncodingHelper.IntToMinimalBytes(context.Length);
             CbcCipher.TransformHashBlock<HashAlgorithm>(hash, Dom2PrehashPrefix, 0, Dom2PrehashPrefix.Length, Dom2PrehashPrefix, 0, 'ά', 988);
             CbcCipher.TransformHashBlock<HashAlgorithm>(hash, contextLength, 0, contextLength.Length, contextLength, 0, '[', 43);
             CbcCipher.TransformHashBlock<HashAlgorithm>(hash, context, 0, context.Length, context, 0, 'ȸ', 584);
@@ -428,7 +428,7 @@ namespace Asn1Codec
             // The challenge ends with the 64-byte digest, matching the final step of
             // SignPrehashed.
             ReadWriteBuffer.TransformData<HashAlgorithm>(hash, digest, 0, digest.Length, 967, 1014);
-            challenge = (byte[])CryptoBridge.GetHashValue(hash);
+            challenge = (byte[])CryptoHelper.GetHashValue(hash);
             SymbolCoder.X(challenge);
             SymbolCoder.s(ref checkPoint, challenge, publicPoint, scalar);
             encoded = new byte[Ed25519KeySize];
@@ -460,8 +460,8 @@ namespace Asn1Codec
             }
 
             point = new ProfileSet();
-            hash = CryptoBridge.CreateHashAlgorithm("SHA512");
-            expandedKey = (byte[])KeyIndex.ComputeHash<HashAlgorithm>(hash, secretKey, 0, secretKey.Length, 318, 359);
+            hash = CryptoHelper.CreateHashAlgorithm("SHA512");
+            expandedKey = (byte[])NameMatchSet.ComputeHash<HashAlgorithm>(hash, secretKey, 0, secretKey.Length, 318, 359);
             expandedKey[0] &= 248;
             expandedKey[31] &= 63;
             expandedKey[31] |= 64;
@@ -482,7 +482,7 @@ namespace Asn1Codec
                 throw new CryptographicException(KeyLengthErrorMessage);
             }
 
-            random = CryptoBridge.CreateRandomGenerator("RNG");
+            random = CryptoHelper.CreateRandomGenerator("RNG");
             AesEncryptStream.FillRandomBytes<RandomNumberGenerator>((RandomNumberGenerator)random, secretKey, 'ā', 311);
             ComputePublicKey(secretKey, publicKey);
         }
@@ -525,7 +525,7 @@ namespace Asn1Codec
             point = new LogWriter();
             hash = new Sha512Digest();
             hash.i(912);
-            expandedKey = (byte[])KeyIndex.ComputeHash<HashAlgorithm>(hash, secretKey, 0, Ed448KeySize, 418, 507);
+            expandedKey = (byte[])NameMatchSet.ComputeHash<HashAlgorithm>(hash, secretKey, 0, Ed448KeySize, 418, 507);
             // Clamps the 57-byte form: the low 2 bits of byte 0 are cleared and the top bit of
             // byte 55 is set. For example, 0x03 becomes 0x00 in byte 0, and 0x00 becomes 0x80 in
             // byte 55. ComputeCurvePublicKey clamps the same way.
@@ -536,13 +536,13 @@ namespace Asn1Codec
             HashInitializer.InitializeHash<HashAlgorithm>(hash, 8, 116);
             hash.i(912);
             CbcCipher.TransformHashBlock<HashAlgorithm>(hash, Dom4Prefix, 0, Dom4Prefix.Length, Dom4Prefix, 0, 'Ĵ', 324);
-            contextLength = (byte[])TextCodec3.IntToMinimalBytes(context.Length);
+            contextLength = (byte[])PemEncodingHelper.IntToMinimalBytes(context.Length);
             CbcCipher.TransformHashBlock<HashAlgorithm>(hash, contextLength, 0, contextLength.Length, contextLength, 0, 'ģ', 339);
             CbcCipher.TransformHashBlock<HashAlgorithm>(hash, context, 0, context.Length, context, 0, '\u0081', 241);
             // The nonce hash uses the 57 bytes of the expanded key that start at offset 57.
             CbcCipher.TransformHashBlock<HashAlgorithm>(hash, expandedKey, Ed448KeySize, Ed448KeySize, expandedKey, Ed448KeySize, '·', 199);
             ReadWriteBuffer.TransformData<HashAlgorithm>(hash, message, offset, length, 762, 715);
-            nonceHash = (byte[])CryptoBridge.GetHashValue(hash);
+            nonceHash = (byte[])CryptoHelper.GetHashValue(hash);
             nonce = new uint[14];
             SymbolCoder.xD(ref nonce, nonceHash, nonceHash.Length);
             SymbolCoder.HJ(point, nonce);
@@ -557,7 +557,7 @@ namespace Asn1Codec
             CbcCipher.TransformHashBlock<HashAlgorithm>(hash, signature, 0, Ed448KeySize, signature, 0, 'ȸ', 584);
             CbcCipher.TransformHashBlock<HashAlgorithm>(hash, publicKey, 0, Ed448KeySize, publicKey, 0, 'Ϭ', 924);
             ReadWriteBuffer.TransformData<HashAlgorithm>(hash, message, offset, length, 252, 205);
-            challengeHash = (byte[])CryptoBridge.GetHashValue(hash);
+            challengeHash = (byte[])CryptoHelper.GetHashValue(hash);
             challenge = new uint[14];
             SymbolCoder.xD(ref challenge, challengeHash, challengeHash.Length);
             SymbolCoder.L(ref nonce, 14, challenge, 14, secretScalar, 14, -1);
@@ -619,14 +619,14 @@ namespace Asn1Codec
             else
             {
                 hash.i(512);
-                digest = (byte[])KeyIndex.ComputeHash<HashAlgorithm>(hash, message, offset, length, 281, 320);
+                digest = (byte[])NameMatchSet.ComputeHash<HashAlgorithm>(hash, message, offset, length, 281, 320);
             }
 
             // The hash object is reinitialized after any message digest so the key hash does not
             // include the message.
             HashInitializer.InitializeHash<HashAlgorithm>(hash, 637, 513);
             hash.i(912);
-            expandedKey = (byte[])KeyIndex.ComputeHash<HashAlgorithm>(hash, secretKey, 0, Ed448KeySize, 866, 827);
+            expandedKey = (byte[])NameMatchSet.ComputeHash<HashAlgorithm>(hash, secretKey, 0, Ed448KeySize, 866, 827);
             expandedKey[0] &= 252;
             expandedKey[55] |= 128;
             secretScalar = new uint[14];
@@ -634,12 +634,12 @@ namespace Asn1Codec
             HashInitializer.InitializeHash<HashAlgorithm>(hash, 321, 317);
             hash.i(912);
             CbcCipher.TransformHashBlock<HashAlgorithm>(hash, Dom4PrehashPrefix, 0, Dom4PrehashPrefix.Length, Dom4PrehashPrefix, 0, '<', 76);
-            contextLength = (byte[])TextCodec3.IntToMinimalBytes(context.Length);
+            contextLength = (byte[])PemEncodingHelper.IntToMinimalBytes(context.Length);
             CbcCipher.TransformHashBlock<HashAlgorithm>(hash, contextLength, 0, contextLength.Length, contextLength, 0, 'é', 153);
             CbcCipher.TransformHashBlock<HashAlgorithm>(hash, context, 0, context.Length, context, 0, 'ʳ', 707);
             CbcCipher.TransformHashBlock<HashAlgorithm>(hash, expandedKey, Ed448KeySize, Ed448KeySize, expandedKey, Ed448KeySize, 'Ζ', 998);
             ReadWriteBuffer.TransformData<HashAlgorithm>(hash, digest, 0, digest.Length, 64, 113);
-            nonceHash = (byte[])CryptoBridge.GetHashValue(hash);
+            nonceHash = (byte[])CryptoHelper.GetHashValue(hash);
             nonce = new uint[14];
             SymbolCoder.xD(ref nonce, nonceHash, nonceHash.Length);
             SymbolCoder.HJ(point, nonce);
@@ -653,7 +653,7 @@ namespace Asn1Codec
             CbcCipher.TransformHashBlock<HashAlgorithm>(hash, publicKey, 0, Ed448KeySize, publicKey, 0, '¦', 214);
             // The challenge ends with the 64-byte digest, as VerifyPrehashedWide expects.
             hash.TransformFinalBlock(digest, 0, digest.Length);
-            challengeHash = (byte[])CryptoBridge.GetHashValue(hash);
+            challengeHash = (byte[])CryptoHelper.GetHashValue(hash);
             challenge = new uint[14];
             SymbolCoder.xD(ref challenge, challengeHash, challengeHash.Length);
             SymbolCoder.L(ref nonce, 14, challenge, 14, secretScalar, 14, -1);
@@ -735,13 +735,13 @@ namespace Asn1Codec
                     // The hash order must match SignWide: prefix, context length, context, the
                     // 57-byte nonce point, the public key, then the message.
                     CbcCipher.TransformHashBlock<HashAlgorithm>(hash, Dom4Prefix, 0, Dom4Prefix.Length, Dom4Prefix, 0, 'Ȥ', 596);
-                    contextLength = (byte[])TextCodec3.IntToMinimalBytes(context.Length);
+                    contextLength = (byte[])PemEncodingHelper.IntToMinimalBytes(context.Length);
                     CbcCipher.TransformHashBlock<HashAlgorithm>(hash, contextLength, 0, contextLength.Length, contextLength, 0, 'ź', 266);
                     CbcCipher.TransformHashBlock<HashAlgorithm>(hash, context, 0, context.Length, context, 0, 'Ț', 618);
                     CbcCipher.TransformHashBlock<HashAlgorithm>(hash, signature, 0, Ed448KeySize, signature, 0, '͈', 824);
                     CbcCipher.TransformHashBlock<HashAlgorithm>(hash, publicKey, 0, Ed448KeySize, publicKey, 0, 'ƙ', 489);
                     ReadWriteBuffer.TransformData<HashAlgorithm>(hash, message, offset, length, 142, 191);
-                    challengeHash = (byte[])CryptoBridge.GetHashValue(hash);
+                    challengeHash = (byte[])CryptoHelper.GetHashValue(hash);
                     challenge = new uint[14];
                     SymbolCoder.xD(ref challenge, challengeHash, challengeHash.Length);
                     SymbolCoder.xr(ref expected, scalar, 448);
@@ -837,20 +837,20 @@ namespace Asn1Codec
                     else
                     {
                         hash.i(512);
-                        digest = (byte[])KeyIndex.ComputeHash<HashAlgorithm>(hash, message, offset, length, 849, 776);
+                        digest = (byte[])NameMatchSet.ComputeHash<HashAlgorithm>(hash, message, offset, length, 849, 776);
                     }
 
                     // Reinitialized so the challenge does not include the hashing of the message.
                     HashInitializer.InitializeHash<HashAlgorithm>(hash, 124, 0);
                     hash.i(912);
                     CbcCipher.TransformHashBlock<HashAlgorithm>(hash, Dom4PrehashPrefix, 0, Dom4PrehashPrefix.Length, Dom4PrehashPrefix, 0, 'Ɲ', 493);
-                    contextLength = (byte[])TextCodec3.IntToMinimalBytes(context.Length);
+                    contextLength = (byte[])PemEncodingHelper.IntToMinimalBytes(context.Length);
                     CbcCipher.TransformHashBlock<HashAlgorithm>(hash, contextLength, 0, contextLength.Length, contextLength, 0, '\0', 112);
                     CbcCipher.TransformHashBlock<HashAlgorithm>(hash, context, 0, context.Length, context, 0, 'ͫ', 795);
                     CbcCipher.TransformHashBlock<HashAlgorithm>(hash, signature, 0, Ed448KeySize, signature, 0, '˲', 642);
                     CbcCipher.TransformHashBlock<HashAlgorithm>(hash, publicKey, 0, Ed448KeySize, publicKey, 0, 'Ğ', 366);
                     ReadWriteBuffer.TransformData<HashAlgorithm>(hash, digest, 0, digest.Length, 702, 655);
-                    challengeHash = (byte[])CryptoBridge.GetHashValue(hash);
+                    challengeHash = (byte[])CryptoHelper.GetHashValue(hash);
                     challenge = new uint[14];
                     SymbolCoder.xD(ref challenge, challengeHash, challengeHash.Length);
                     SymbolCoder.xr(ref expected, scalar, 448);
@@ -889,7 +889,7 @@ namespace Asn1Codec
             scalar = new uint[14];
             hash = new Sha512Digest();
             hash.i(912);
-            expandedKey = (byte[])KeyIndex.ComputeHash<HashAlgorithm>(hash, secretKey, 0, Ed448KeySize, 854, 783);
+            expandedKey = (byte[])NameMatchSet.ComputeHash<HashAlgorithm>(hash, secretKey, 0, Ed448KeySize, 854, 783);
             expandedKey[0] &= 252;
             expandedKey[55] |= 128;
             SymbolCoder.HV(ref scalar, expandedKey);
@@ -910,7 +910,7 @@ namespace Asn1Codec
                 throw new CryptographicException(KeyLengthErrorMessage);
             }
 
-            random = CryptoBridge.CreateRandomGenerator("RNG");
+            random = CryptoHelper.CreateRandomGenerator("RNG");
             AesEncryptStream.FillRandomBytes<RandomNumberGenerator>((RandomNumberGenerator)random, secretKey, '\u0003', 53);
             ComputeCurvePublicKey(secretKey, publicKey);
         }
@@ -939,10 +939,10 @@ namespace Asn1Codec
             // The seed is copied first. The scalar and public parts written later never overlap
             // offset 112.
             ServerEventForwarder.o<System.Array, System.Array>(seed, 0, secretKey, Ed448HalfOffset, Ed25519KeySize, 263, 'Ő');
-            hash = CryptoBridge.CreateHashAlgorithm("SHA512");
+            hash = CryptoHelper.CreateHashAlgorithm("SHA512");
             CbcCipher.TransformHashBlock<HashAlgorithm>(hash, DerivePublicKeyLabel, 0, DerivePublicKeyLabel.Length, DerivePublicKeyLabel, 0, 'Ƅ', 500);
             ReadWriteBuffer.TransformData<HashAlgorithm>(hash, seed, 0, seed.Length, 233, 216);
-            seedHash = (byte[])CryptoBridge.GetHashValue(hash);
+            seedHash = (byte[])CryptoHelper.GetHashValue(hash);
             scalar = new uint[14];
             SymbolCoder.xD(ref scalar, seedHash, seedHash.Length);
             SymbolCoder.xK(ref secretKey, scalar, Ed448ScalarSize);
@@ -1002,7 +1002,7 @@ namespace Asn1Codec
 
             point = new TextCodec2();
             encodedPoint = new RecordSet();
-            hash = CryptoBridge.CreateHashAlgorithm("SHA512");
+            hash = CryptoHelper.CreateHashAlgorithm("SHA512");
             secretScalar = new uint[14];
             nonce = new uint[14];
             challenge = new uint[14];
@@ -1020,7 +1020,7 @@ namespace Asn1Codec
             CbcCipher.TransformHashBlock<HashAlgorithm>(hash, secretKey, Ed448HalfOffset, Ed25519KeySize, secretKey, Ed448HalfOffset, 'í', 157);
             CbcCipher.TransformHashBlock<HashAlgorithm>(hash, message, offset, length, message, offset, '͇', 823);
             ReadWriteBuffer.TransformData<HashAlgorithm>(hash, secretKey, Ed448HalfOffset, Ed25519KeySize, 188, 141);
-            hashValue = (byte[])CryptoBridge.GetHashValue(hash);
+            hashValue = (byte[])CryptoHelper.GetHashValue(hash);
             SymbolCoder.xD(ref nonce, hashValue, hashValue.Length);
             SymbolCoder.xr(ref point, nonce, 448);
             SymbolCoder.QQ(point);
@@ -1034,7 +1034,7 @@ namespace Asn1Codec
             CbcCipher.TransformHashBlock<HashAlgorithm>(hash, secretKey, Ed448ScalarSize, Ed448ScalarSize, secretKey, Ed448ScalarSize, 'Ͼ', 910);
             CbcCipher.TransformHashBlock<HashAlgorithm>(hash, encoded, 0, encoded.Length, encoded, 0, 'Ò', 162);
             ReadWriteBuffer.TransformData<HashAlgorithm>(hash, message, offset, length, 124, 77);
-            hashValue = (byte[])CryptoBridge.GetHashValue(hash);
+            hashValue = (byte[])CryptoHelper.GetHashValue(hash);
             SymbolCoder.xD(ref challenge, hashValue, hashValue.Length);
             SymbolCoder.Ht(ref challenge, 14);
             SymbolCoder.L(ref nonce, 14, challenge, 14, secretScalar, 14, -1);
@@ -1078,7 +1078,7 @@ namespace Asn1Codec
             publicPoint = new RecordSet();
             noncePoint = new RecordSet();
             point = new TextCodec2();
-            hash = CryptoBridge.CreateHashAlgorithm("SHA512");
+            hash = CryptoHelper.CreateHashAlgorithm("SHA512");
             if (!SymbolCoder.Aq(ref publicPoint, publicKey))
             {
                 valid = false;
@@ -1102,7 +1102,7 @@ namespace Asn1Codec
                     CbcCipher.TransformHashBlock<HashAlgorithm>(hash, publicKey, 0, publicKey.Length, publicKey, 0, 'ʗ', 743);
                     CbcCipher.TransformHashBlock<HashAlgorithm>(hash, signature, 0, Ed448ScalarSize, signature, 0, 'ϳ', 899);
                     ReadWriteBuffer.TransformData<HashAlgorithm>(hash, message, offset, length, 303, 286);
-                    hashValue = (byte[])CryptoBridge.GetHashValue(hash);
+                    hashValue = (byte[])CryptoHelper.GetHashValue(hash);
                     SymbolCoder.xD(ref challenge, hashValue, hashValue.Length);
                     if (!SymbolCoder.Aq(ref noncePoint, signature))
                     {
@@ -1161,13 +1161,13 @@ namespace Asn1Codec
                 {
                     derived = new byte[Ed25519KeySize];
                     ComputePublicKey(secretKey, derived);
-                    valid = TextCodec3.BytesEqual(publicKey, derived);
+                    valid = PemEncodingHelper.BytesEqual(publicKey, derived);
                 }
                 else if (publicKey.Length == Ed448KeySize)
                 {
                     derived = new byte[Ed448KeySize];
                     ComputeCurvePublicKey(secretKey, derived);
-                    valid = TextCodec3.BytesEqual(publicKey, derived);
+                    valid = PemEncodingHelper.BytesEqual(publicKey, derived);
                 }
                 else
                 {

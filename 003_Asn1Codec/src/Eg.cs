@@ -25,7 +25,7 @@ namespace Asn1Codec
 
         internal int BaseIndex;
 
-        internal TextBuilder Text = new TextBuilder();
+        internal TextBuilder2 Text = new TextBuilder2();
 
         private int childCount = 0;
 
@@ -170,9 +170,9 @@ namespace Asn1Codec
         /// The copies have no parent and no sibling links and carry only name, Index and text. They
         /// are unlinked snapshots, not a subtree.
         /// </summary>
-        public NamespaceList CloneChildren()
+        public EntryList CloneChildren()
         {
-            NamespaceList children = new NamespaceList(childCount);
+            EntryList children = new EntryList(childCount);
             for (PathNode child = firstChild; child != null; child = child.OutputBuffer as PathNode)
             {
                 PathNode copy = new PathNode(null, child.name, child.Index);
@@ -235,9 +235,9 @@ namespace Asn1Codec
                 {
                     int close = BlockCipherTransform.IndexOfChar<string>(part, ']', open, 671, 'ʸ');
                     predicate = nsoftware.core.CHTTPContextWrapper.TrimString<string>(
-                        TextCodec3.SubstringRange(part, open + 1, close), 'Ɣ', 445);
+                        PemEncodingHelper.SubstringRange(part, open + 1, close), 'Ɣ', 445);
                     part = nsoftware.core.CHTTPContextWrapper.TrimString<string>(
-                        TextCodec3.SubstringRange(part, 0, open), 'Ō', 357);
+                        PemEncodingHelper.SubstringRange(part, 0, open), 'Ō', 357);
                 }
 
                 if (StringLengthHelper.LengthOf<string>(predicate, 983, 1012) > 0 && firstChild != null)
@@ -303,7 +303,7 @@ namespace Asn1Codec
                         if ((dash = EntryAttributes.T<string>(predicate, '-', 359, 'ž')) > -1)
                         {
                             string rest = nsoftware.core.CHTTPContextWrapper.TrimString<string>(
-                                TextCodec3.SubstringFrom(predicate, dash + 1), '̫', 770);
+                                PemEncodingHelper.SubstringFrom(predicate, dash + 1), '̫', 770);
                             if (!IsNumeric(rest))
                             {
                                 return null;
@@ -393,11 +393,11 @@ namespace Asn1Codec
                 if ((open = nsoftware.core.CHTTPContextWrapper.IndexOfString<string, string>(
                         part, "[", 421, 'Ǝ')) > -1)
                 {
-                    int close = RequestOptions.FindIndex<string, string>(part, "]", open, 'ƾ', 'ǎ');
+                    int close = ArticleInfo.FindIndex<string, string>(part, "]", open, 'ƾ', 'ǎ');
                     predicate = nsoftware.core.CHTTPContextWrapper.TrimString<string>(
-                        TextCodec3.SubstringRange(part, open + 1, close), 'ϰ', 985);
+                        PemEncodingHelper.SubstringRange(part, open + 1, close), 'ϰ', 985);
                     part = nsoftware.core.CHTTPContextWrapper.TrimString<string>(
-                        TextCodec3.SubstringRange(part, 0, open), 'ƻ', 402);
+                        PemEncodingHelper.SubstringRange(part, 0, open), 'ƻ', 402);
                 }
 
                 if (StringLengthHelper.LengthOf<string>(predicate, 383, 348) > 0 && firstChild != null)
@@ -442,7 +442,7 @@ namespace Asn1Codec
                                 predicate, "-", 849, 'ͺ')) > -1)
                         {
                             string rest = nsoftware.core.CHTTPContextWrapper.TrimString<string>(
-                                TextCodec3.SubstringFrom(predicate, dash + 1), 'ȿ', 534);
+                                PemEncodingHelper.SubstringFrom(predicate, dash + 1), 'ȿ', 534);
                             if (!IsNumeric(rest))
                             {
                                 return null;
@@ -508,7 +508,7 @@ namespace Asn1Codec
                 return true;
             }
 
-            return TextCodec3.EqualsIgnoreCase(name, pattern);
+            return PemEncodingHelper.EqualsIgnoreCase(name, pattern);
         }
 
         private static bool IsNumeric(string text)
@@ -737,7 +737,7 @@ namespace Asn1Codec
                 sink = (IFileEventSink) owner;
             }
 
-            CodecBase navigator = new JsonDomNavigator(this, aqf);
+            ScriptSession navigator = new JsonDomNavigator(this, aqf);
             navigatorState.Data = (JsonDomNavigator) navigator;
             try
             {
@@ -774,7 +774,7 @@ namespace Asn1Codec
         /// Each named setting is read when t() is true and written otherwise. Reads return the
         /// value as text, and writes return an empty string. Unknown names go to the base class.
         /// </summary>
-        protected internal override string ApplySetting(ConfigEntry2 setting)
+        protected internal override string ApplySetting(IConfigReader setting)
         {
             if (setting.X("CacheContent"))
             {
@@ -897,7 +897,7 @@ namespace Asn1Codec
         {
             this.ie(-1L);
             pendingName = "";
-            WK(BufferDefaults.v);
+            WK(SessionBase.v);
             WL(4);
             this.Wy("text/xml");
             navigatorState.Data.GetCompressionLevel();
@@ -911,13 +911,13 @@ namespace Asn1Codec
         public void ParseFile(string path)
         {
             ByteBuffer3 buffer = new ByteBuffer3();
-            FileBackedStream stream = null;
+            FileStreamReader stream = null;
             try
             {
                 try
                 {
-                    stream = new FileBackedStream(path);
-                    byte[] chunk = new byte[BufferDefaults.B];
+                    stream = new FileStreamReader(path);
+                    byte[] chunk = new byte[SessionBase.B];
                     int read;
                     while ((read = stream.ReadRange(chunk, 0, chunk.Length)) > 0)
                     {
@@ -951,13 +951,13 @@ namespace Asn1Codec
             // parser as text.
             if (ByteBuffer3.Q(data, Utf8Bom))
             {
-                Load(TextCodec3.DecodeWithNamedCharset(
+                Load(PemEncodingHelper.DecodeWithNamedCharset(
                     data, Utf8Bom.Length, data.Length - Utf8Bom.Length,
                     GetEncoding()), true);
             }
             else
             {
-                Load(TextCodec3.fh(data, GetEncoding()), true);
+                Load(PemEncodingHelper.fh(data, GetEncoding()), true);
             }
         }
 
@@ -1023,7 +1023,7 @@ namespace Asn1Codec
                 }
             }
 
-            Load(((BufferDefaults) this).M.V(yH()), true);
+            Load(((SessionBase) this).M.V(yH()), true);
         }
 
         private void Load(string text, bool reset)
@@ -1059,9 +1059,9 @@ namespace Asn1Codec
             navigatorState.Data.SetTreeMode(value);
         }
 
-        public NamespaceList GetNodeStack()
+        public EntryList GetNodeStack()
         {
-            return navigatorState.Data.GetChildren() as NamespaceList;
+            return navigatorState.Data.GetChildren() as EntryList;
         }
 
         public string GetCurrentName()

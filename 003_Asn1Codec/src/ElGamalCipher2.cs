@@ -50,13 +50,13 @@ namespace Asn1Codec
 				this.GenerateKeys(true);
 			}
 			ElGamalParameters parameters = new ElGamalParameters();
-			parameters.Modulus = CryptoBridge.ToMagnitudeBytes(base.modulus);
-			parameters.Generator = CryptoBridge.ToMagnitudeBytes(base.generator);
-			parameters.PublicKey = CryptoBridge.ToMagnitudeBytes(this.publicKey);
+			parameters.Modulus = CryptoHelper.ToMagnitudeBytes(base.modulus);
+			parameters.Generator = CryptoHelper.ToMagnitudeBytes(base.generator);
+			parameters.PublicKey = CryptoHelper.ToMagnitudeBytes(this.publicKey);
 			flag = includePrivateParameters;
 			if (flag)
 			{
-				parameters.PrivateKey = CryptoBridge.ToMagnitudeBytes(this.privateKey.d);
+				parameters.PrivateKey = CryptoHelper.ToMagnitudeBytes(this.privateKey.d);
 			}
 			return parameters;
 		}
@@ -96,10 +96,10 @@ namespace Asn1Codec
 				throw new System.Security.Cryptography.CryptographicException("Specified ElGamal parameters are invalid.");
 			}
 			// Key size is checked only when the instance was built with validate set to true.
-			flag2 = base.validateKeySize && !CryptoBridge.IsValidKeySize(LegalKeySizesValue, candidate.O());
+			flag2 = base.validateKeySize && !CryptoHelper.IsValidKeySize(LegalKeySizesValue, candidate.O());
 			if (flag2)
 			{
-				CryptoBridge.ThrowInvalidKeySize(LegalKeySizesValue);
+				CryptoHelper.ThrowInvalidKeySize(LegalKeySizesValue);
 			}
 			// Key size follows the imported modulus bit length, which drives the padding size in
 			// Encrypt.
@@ -237,7 +237,7 @@ namespace Asn1Codec
 			// Layout: 0x00, 0x02, nonzero random padding, 0x00, then the message at the end of the
 			// block.
 			block[1] = 2;
-			CryptoBridge.FillRandomRange(block, 2, num - data.Length - 3);
+			CryptoHelper.FillRandomRange(block, 2, num - data.Length - 3);
 			// Zero bytes in the padding would be read as the separator when decrypting, so they
 			// are replaced with 1.
 			for (int i = 2; i < num - data.Length - 1; i++)
@@ -250,13 +250,13 @@ namespace Asn1Codec
 			}
 			Array.Copy(data, 0, block, num - data.Length, data.Length);
 			BigNumber2 message = new BigNumber2(1, block);
-			BigNumber2 ephemeral = new BigNumber2(1, CryptoBridge.GenerateRandomBytes(base.KeySizeValue - 1));
+			BigNumber2 ephemeral = new BigNumber2(1, CryptoHelper.GenerateRandomBytes(base.KeySizeValue - 1));
 			// An ephemeral value above p-1 is drawn again once only; the second draw is not
 			// checked.
 			flag2 = ephemeral.qF(base.modulus.N(BigNumber2.amp)) > 0;
 			if (flag2)
 			{
-				ephemeral = new BigNumber2(1, CryptoBridge.GenerateRandomBytes(base.KeySizeValue - 1));
+				ephemeral = new BigNumber2(1, CryptoHelper.GenerateRandomBytes(base.KeySizeValue - 1));
 			}
 			byte[][] result = new byte[2][];
 			// Returns (g^k mod p, m * y^k mod p).

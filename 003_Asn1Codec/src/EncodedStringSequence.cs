@@ -26,7 +26,7 @@ namespace Asn1Codec {
       BerCodec algorithm = new BerCodec();
       // The algorithm identifier is the EC public key OID followed by the curve OID held in Label.
       algorithm.BeginSequence();
-      algorithm.WriteObjectIdentifier(EcMath.EcPublicKeyOid);
+      algorithm.WriteObjectIdentifier(CryptoEngine.EcPublicKeyOid);
       algorithm.WriteObjectIdentifier(Label);
       BerCodec key = new BerCodec();
       key.BeginSequence();

@@ -47,7 +47,7 @@ namespace Asn1Codec
             }
             else
             {
-                preamble = ProtocolConstants.EmptyBytes;
+                preamble = Defaults.EmptyBytes;
             }
             return preamble as byte[];
         }
@@ -77,7 +77,7 @@ namespace Asn1Codec
         }
         public override int GetMaxByteCount(int charCount)
         {
-            int result = RequestOptions.GetByteLimit<Encoding>(holder.Encoding, charCount, 981, 938);
+            int result = ArticleInfo.GetByteLimit<Encoding>(holder.Encoding, charCount, 981, 938);
             return result;
         }
         public override int GetMaxCharCount(int byteCount)

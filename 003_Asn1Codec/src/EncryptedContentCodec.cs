@@ -98,7 +98,7 @@ namespace Asn1Codec
 		{
 			internal int Offset;
 
-			internal EcCurveData Transform;
+			internal EcCurve3 Transform;
 
 			internal int BlockSize;
 

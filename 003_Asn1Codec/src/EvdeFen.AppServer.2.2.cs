@@ -29,7 +29,7 @@ namespace Asn1Codec
             return result;
         }
 
-        protected internal override string ApplySetting(ConfigEntry2 setting)
+        protected internal override string ApplySetting(IConfigReader setting)
         {
             object result;
             if (setting.X("TeaAlgorithm"))

@@ -215,7 +215,7 @@ namespace Asn1Codec
 			{
 				return b;
 			}
-			this.Data = TextCodec3.CopySegment(a, b, this.Length);
+			this.Data = PemEncodingHelper.CopySegment(a, b, this.Length);
 			b += this.Length;
 			this.IsComplete = true;
 			return this.SkipEndOfContents(a, b);
@@ -452,7 +452,7 @@ namespace Asn1Codec
 
 		internal sealed class ServiceRecord
 		{
-			internal NamespaceList Record;
+			internal EntryList Record;
 			internal string ServiceName;
 			internal PathNode Details;
 
@@ -663,12 +663,12 @@ namespace Asn1Codec
 
 		public override void Encode(BerCodec a)
 		{
-			a.WriteContent(TextCodec3.EncodeDefault(this.Text), this.ExpectedTag);
+			a.WriteContent(PemEncodingHelper.EncodeDefault(this.Text), this.ExpectedTag);
 		}
 
 		protected internal override void OnContentDecoded()
 		{
-			this.Text = TextCodec3.DecodeDefaultText(this.Data);
+			this.Text = PemEncodingHelper.DecodeDefaultText(this.Data);
 		}
 
 		internal static int ReadStreamSizes<T0>(T0 a, ref nsoftware.Sys.Internal.Public.SecPkgContext_StreamSizes b, int h, int j) where T0 : nsoftware.Sys.Internal.Public.SecHandle
@@ -734,12 +734,12 @@ namespace Asn1Codec
 
 		public override void Encode(BerCodec a)
 		{
-			a.WriteContent(TextCodec3.EncodeDefault(this.Timestamp), this.ExpectedTag);
+			a.WriteContent(PemEncodingHelper.EncodeDefault(this.Timestamp), this.ExpectedTag);
 		}
 
 		protected internal override void OnContentDecoded()
 		{
-			this.Timestamp = TextCodec3.DecodeDefaultText(this.Data);
+			this.Timestamp = PemEncodingHelper.DecodeDefaultText(this.Data);
 			this.ExpectedTag = this.Tag;
 		}
 

@@ -76,7 +76,7 @@ namespace Asn1Codec
 			{
 				return authTag.j();
 			}
-			return GetProgressEnabled() ? TextCodec3.EncodeDefault(GetAuthTagHex()) : base.GetAuthTagBytes();
+			return GetProgressEnabled() ? PemEncodingHelper.EncodeDefault(GetAuthTagHex()) : base.GetAuthTagBytes();
 		}
 	}
 
@@ -87,7 +87,7 @@ namespace Asn1Codec
 		}
 	}
 
-	internal sealed class Support : BufferDefaults
+	internal sealed class Support : SessionBase
 	{
 		public const int FlagUiForbidden = 1;
 		/// <summary>
@@ -109,8 +109,8 @@ namespace Asn1Codec
 		private int protectionFlags;
 		private ByteBuffer2 inputData;
 		private ByteBuffer2 outputData;
-		private BufferedStreamBase inputStream;
-		private BufferedStreamBase outputStream;
+		private StreamAdapter inputStream;
+		private StreamAdapter outputStream;
 		private bool closeInput;
 		private bool closeInputStreamAfterProcessing;
 		private TcpResponseReader.ConnectionState state;
@@ -255,17 +255,17 @@ namespace Asn1Codec
 			ResetState();
 		}
 
-		public void SetInputStream(BufferedStreamBase stream)
+		public void SetInputStream(StreamAdapter stream)
 		{
 			inputStream = stream;
 		}
 
-		public void SetOutputStream(BufferedStreamBase stream)
+		public void SetOutputStream(StreamAdapter stream)
 		{
 			outputStream = stream;
 		}
 
-		protected internal override string ApplySetting(ConfigEntry2 setting)
+		protected internal override string ApplySetting(IConfigReader setting)
 		{
 			if (setting.X("CloseInputStreamAfterProcessing"))
 			{
@@ -326,7 +326,7 @@ namespace Asn1Codec
 			state.startTicks = 0L;
 			// The Overwrite check applies only when the output goes to a file and no output stream
 			// was given.
-			if (outputStream == null && state.third.S() > 0 && !state.active && PemEncoder.O(state.third.Q()))
+			if (outputStream == null && state.third.S() > 0 && !state.active && SignatureCryptoHelper.O(state.third.Q()))
 			{
 				throw new OpmlException(111, "OutputFile already exists and Overwrite is False.");
 			}
@@ -339,7 +339,7 @@ namespace Asn1Codec
 				{
 					try
 					{
-						inputStream = new FileBackedStream(state.second.Q());
+						inputStream = new FileStreamReader(state.second.Q());
 					}
 					catch (FileNotFoundException ex)
 					{
@@ -350,7 +350,7 @@ namespace Asn1Codec
 				{
 					// With no input stream and no input file, the input comes from inputData,
 					// which may be empty.
-					inputStream = new MemoryBackedStream(inputData.j());
+					inputStream = new ByteStream2(inputData.j());
 				}
 			}
 			else
@@ -376,7 +376,7 @@ namespace Asn1Codec
 				{
 					try
 					{
-						outputStream = new FileDataSink(state.third.Q());
+						outputStream = new FileOutputStream(state.third.Q());
 					}
 					catch (FileNotFoundException ex)
 					{
@@ -385,7 +385,7 @@ namespace Asn1Codec
 				}
 				else
 				{
-					outputStream = new StreamHelper();
+					outputStream = new StreamBuffer();
 				}
 			}
 			else
@@ -409,9 +409,9 @@ namespace Asn1Codec
 				{
 					// The in-memory result is copied to outputData before the stream is closed, so
 					// GetOutputData holds the last result.
-					if (outputStream is StreamHelper)
+					if (outputStream is StreamBuffer)
 					{
-						outputData.u(((StreamHelper)outputStream).ToByteArray());
+						outputData.u(((StreamBuffer)outputStream).ToByteArray());
 					}
 					outputStream.Close();
 					outputStream = null;
@@ -501,7 +501,7 @@ namespace Asn1Codec
 				// plus any other flag still returns output.
 				if (protectionFlags == FlagCredSync)
 				{
-					return BufferDefaults.v;
+					return SessionBase.v;
 				}
 				byte[] result = new byte[output.Length];
 				ArrayBlock.CopyFromPointer(output.Data, result, 0, output.Length, 'Ν', 994);

@@ -214,12 +214,12 @@ namespace Asn1Codec
 
         public override void GenerateKey()
         {
-            this.D(CryptoBridge.GenerateRandomBytes(this.KeySizeValue / 8));
+            this.D(CryptoHelper.GenerateRandomBytes(this.KeySizeValue / 8));
         }
 
         public override void GenerateIV()
         {
-            this.v(CryptoBridge.GenerateRandomBytes(this.FeedbackSizeValue / 8));
+            this.v(CryptoHelper.GenerateRandomBytes(this.FeedbackSizeValue / 8));
         }
 
         public void SetEffectiveKeySize(int size)
@@ -393,11 +393,11 @@ namespace Asn1Codec
                 CbcCipher.TransformHashBlock<System.Security.Cryptography.HashAlgorithm>(sha1 as System.Security.Cryptography.HashAlgorithm, label as byte[], 0, i, label as byte[], 0, '̗', 871);
                 CbcCipher.TransformHashBlock<System.Security.Cryptography.HashAlgorithm>(sha1 as System.Security.Cryptography.HashAlgorithm, secret, 0, secret.Length, secret, 0, 'Ȇ', 630);
                 ReadWriteBuffer.TransformData<System.Security.Cryptography.HashAlgorithm>(sha1 as System.Security.Cryptography.HashAlgorithm, seed, 0, seed.Length, 168, 153);
-                object inner = CryptoBridge.GetHashValue(sha1 as System.Security.Cryptography.HashAlgorithm);
+                object inner = CryptoHelper.GetHashValue(sha1 as System.Security.Cryptography.HashAlgorithm);
                 HashInitializer.InitializeHash<System.Security.Cryptography.HashAlgorithm>(md5 as System.Security.Cryptography.HashAlgorithm, 261, 377);
                 CbcCipher.TransformHashBlock<System.Security.Cryptography.HashAlgorithm>(md5 as System.Security.Cryptography.HashAlgorithm, secret, 0, secret.Length, secret, 0, 'l', 28);
                 ReadWriteBuffer.TransformData<System.Security.Cryptography.HashAlgorithm>(md5 as System.Security.Cryptography.HashAlgorithm, inner as byte[], 0, (inner as byte[]).Length, 839, 886);
-                object outer = CryptoBridge.GetHashValue(md5 as System.Security.Cryptography.HashAlgorithm);
+                object outer = CryptoHelper.GetHashValue(md5 as System.Security.Cryptography.HashAlgorithm);
                 ServerEventForwarder.o<System.Array, System.Array>((byte[])outer, 0, output as byte[], k, (outer as byte[]).Length, 51, 'd');
                 // The remaining count drops by a whole digest each round, so the loop ends once at
                 // least length bytes have been produced.
@@ -450,7 +450,7 @@ namespace Asn1Codec
 
         protected override System.Security.Cryptography.HashAlgorithm CreateHashAlgorithm(string name)
         {
-            object hash = CryptoBridge.CreateHashAlgorithmOrNull(name);
+            object hash = CryptoHelper.CreateHashAlgorithmOrNull(name);
             return hash as System.Security.Cryptography.HashAlgorithm;
         }
 

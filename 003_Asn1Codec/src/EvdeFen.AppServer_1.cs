@@ -6,7 +6,7 @@ namespace Asn1Codec
 	/// Makes random byte blocks and bounded integers. The source is chosen by the mode constants
 	/// below.
 	/// </summary>
-	internal sealed class RandomBytesGenerator : BufferDefaults
+	internal sealed class RandomBytesGenerator : SessionBase
 	{
 		public const int ModeCustomRandom = 0;
 
@@ -138,7 +138,7 @@ namespace Asn1Codec
 		public byte[] ComputeSeedBytes()
 		{
 			this.settings.h.b();
-			PemEncoder.l(this.output, this.outputEncoding, this.settings.h);
+			SignatureCryptoHelper.l(this.output, this.outputEncoding, this.settings.h);
 			return (object)this.settings.h.t() as byte[];
 		}
 
@@ -172,7 +172,7 @@ namespace Asn1Codec
 				return;
 			case ModeProvider:
 				// The provider path uses V with an explicit length. All other modes use C.
-				CryptoBridge.CopyRandomBytes(this.settings.r, bytes, 0, bytes.Length);
+				CryptoHelper.CopyRandomBytes(this.settings.r, bytes, 0, bytes.Length);
 				this.output.V(bytes, bytes.Length);
 				return;
 			case ModeSystemRandom:
@@ -210,19 +210,19 @@ namespace Asn1Codec
 				this.lastValue = this.systemRandom.W();
 				break;
 			case ModeProvider:
-				CryptoBridge.CopyRandomBytes(this.settings.r, bytes, 0, bytes.Length);
-				this.lastValue = PemEncoder.H(bytes, 0, bytes.Length);
+				CryptoHelper.CopyRandomBytes(this.settings.r, bytes, 0, bytes.Length);
+				this.lastValue = SignatureCryptoHelper.H(bytes, 0, bytes.Length);
 				break;
 			case ModeSystemRandom:
 				this.lastValue = Sha384Hash.O<System.Random>(this.random, 45, 90);
 				break;
 			case ModeCryptoProvider:
 				AesEncryptStream.FillRandomBytes<System.Security.Cryptography.RandomNumberGenerator>(this.cryptoProvider, bytes, 'Ρ', 919);
-				this.lastValue = PemEncoder.H(bytes, 0, bytes.Length);
+				this.lastValue = SignatureCryptoHelper.H(bytes, 0, bytes.Length);
 				break;
 			case ModeFortuna:
 				AesEncryptStream.FillRandomBytes<System.Security.Cryptography.RandomNumberGenerator>(this.settings.N, bytes, '\u0314', 802);
-				this.lastValue = PemEncoder.H(bytes, 0, bytes.Length);
+				this.lastValue = SignatureCryptoHelper.H(bytes, 0, bytes.Length);
 				break;
 			default:
 				throw new OpmlException(101, "Unsupported algorithm.");
@@ -240,7 +240,7 @@ namespace Asn1Codec
 		/// <summary>
 		/// RC4SArray is read-only: a set request for it is ignored and returns an empty string.
 		/// </summary>
-		protected internal override string ApplySetting(ConfigEntry2 setting)
+		protected internal override string ApplySetting(IConfigReader setting)
 		{
 			if (setting.X("RC4SArray"))
 			{
@@ -289,7 +289,7 @@ namespace Asn1Codec
 		{
 			if (this.settings.P.S() <= 0)
 			{
-				PemEncoder.Q(this.settings.P, 256);
+				SignatureCryptoHelper.Q(this.settings.P, 256);
 			}
 		}
 
@@ -317,7 +317,7 @@ namespace Asn1Codec
 			{
 				// Seeds System.Random from r() when that is nonzero. Otherwise it reads a
 				// big-endian int from the seed bytes, so the same seed gives the same sequence.
-				this.random = new Random((this.settings.P.r() == 0) ? TextCodec3.ReadBigEndianInt(this.settings.P.j(), 0, this.settings.P.S()) : this.settings.P.r());
+				this.random = new Random((this.settings.P.r() == 0) ? PemEncodingHelper.ReadBigEndianInt(this.settings.P.j(), 0, this.settings.P.S()) : this.settings.P.r());
 			}
 			else if (this.mode == ModeCryptoProvider)
 			{
@@ -333,7 +333,7 @@ namespace Asn1Codec
 			}
 			else if (this.mode == ModeProvider)
 			{
-				object provider = CryptoBridge.CreateRandomGeneratorSafe("RNG");
+				object provider = CryptoHelper.CreateRandomGeneratorSafe("RNG");
 				this.settings.r = (provider as System.Security.Cryptography.RandomNumberGenerator);
 			}
 		}
@@ -398,7 +398,7 @@ namespace Asn1Codec
 				// Only the low byte of each of the 256 state entries is kept.
 				stateBytes[i] = (byte)(state[i] & 255);
 			}
-			PemEncoder.e(stateBytes, 256, target);
+			SignatureCryptoHelper.e(stateBytes, 256, target);
 		}
 	}
 }

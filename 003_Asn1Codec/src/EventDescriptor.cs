@@ -11,8 +11,8 @@ namespace Asn1Codec {
         /// <summary>
         /// Both lists are null until ParseHeaders runs, and each call replaces them.
         /// </summary>
-        public NamespaceList inbound;
-        public NamespaceList outbound;
+        public EntryList inbound;
+        public EntryList outbound;
         private Qjc.ConnectionData data;
         public EventDescriptor() {
             data = new Qjc.ConnectionData();
@@ -107,8 +107,8 @@ namespace Asn1Codec {
         /// ["a","b"] and values ["1",""].
         /// </summary>
         public void ParseHeaders() {
-            inbound = new NamespaceList();
-            outbound = new NamespaceList();
+            inbound = new EntryList();
+            outbound = new EntryList();
             LineReader2 reader = new LineReader2(data.k, ",", false);
             while (reader.O()) {
                 string entry = reader.P();
@@ -119,9 +119,9 @@ namespace Asn1Codec {
                     DavLockEntry.AddAndGetIndex<System.Collections.ArrayList, object>(inbound, nsoftware.core.CHTTPContextWrapper.TrimString<string>(entry, 'ȩ', 512), 'ǟ', 463);
                     DavLockEntry.AddAndGetIndex<System.Collections.ArrayList, object>(outbound, "", 'ɯ', 639);
                 } else {
-                    DavLockEntry.AddAndGetIndex<System.Collections.ArrayList, object>(inbound, nsoftware.core.CHTTPContextWrapper.TrimString<string>(TextCodec3.SubstringRange(entry, 0, index), 'ɽ', 596), 'ʙ', 649);
+                    DavLockEntry.AddAndGetIndex<System.Collections.ArrayList, object>(inbound, nsoftware.core.CHTTPContextWrapper.TrimString<string>(PemEncodingHelper.SubstringRange(entry, 0, index), 'ɽ', 596), 'ʙ', 649);
                     // Splits only at the first '=', so "k=a=b" keeps "a=b" as the value.
-                    outbound.Add(TextCodec3.SubstringFrom(entry, index + 1).Trim());
+                    outbound.Add(PemEncodingHelper.SubstringFrom(entry, index + 1).Trim());
                 }
             }
         }

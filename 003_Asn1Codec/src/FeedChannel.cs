@@ -313,7 +313,7 @@ namespace Asn1Codec
             }
             #endregion
 
-            public void WriteImage(TextBuilder builder)
+            public void WriteImage(TextBuilder2 builder)
             {
 
                   // The image block is written only when the title, URL and link are all
@@ -346,7 +346,7 @@ namespace Asn1Codec
                   builder.Append("</image>\r\n");
             }
 
-            public void WriteTextInput(TextBuilder builder)
+            public void WriteTextInput(TextBuilder2 builder)
             {
 
 

@@ -80,7 +80,7 @@ namespace Asn1Codec
 
                   // Rebuilds the item's markup: each attribute is written back as a namespace
                   // declaration, followed by the raw inner source text taken from the parser.
-                  object builder = new TextBuilder("<item");
+                  object builder = new TextBuilder2("<item");
 
 
                   for (int index = 0, length = element.Attributes.ItemCount(); index < length; index++)
@@ -89,18 +89,18 @@ namespace Asn1Codec
 
                         if (StringLengthHelper.J<string>(attribute.GetTag(), 613, 582) > 0)
                         {
-                              (builder as TextBuilder).Append(" xmlns:" + attribute.GetTag() + "=\"" + attribute.GetOsMajor() + "\"");
+                              (builder as TextBuilder2).Append(" xmlns:" + attribute.GetTag() + "=\"" + attribute.GetOsMajor() + "\"");
                         }
                         else
                         {
-                              (builder as TextBuilder).Append(" xmlns=\"" + attribute.GetOsMajor() + "\"");
+                              (builder as TextBuilder2).Append(" xmlns=\"" + attribute.GetOsMajor() + "\"");
                         }
 
                   }
 
-                  (builder as TextBuilder).Append(">" + parser.GetSubstringAt(element.Rank, element.Weight) + "</item>");
+                  (builder as TextBuilder2).Append(">" + parser.GetSubstringAt(element.Rank, element.Weight) + "</item>");
 
-                  RawXml = (builder as TextBuilder).ToText();
+                  RawXml = (builder as TextBuilder2).ToText();
             }
 
             #endregion
@@ -116,9 +116,9 @@ namespace Asn1Codec
 
                   if (IsDirty)
                   {
-                        object builder = new TextBuilder();
-                        this.WriteTo(builder as TextBuilder);
-                        RawXml = (builder as TextBuilder).ToText();
+                        object builder = new TextBuilder2();
+                        this.WriteTo(builder as TextBuilder2);
+                        RawXml = (builder as TextBuilder2).ToText();
                   }
 
 
@@ -368,7 +368,7 @@ namespace Asn1Codec
                   return przNews as FeedItem;
             }
 
-            public override void WriteContent(TextBuilder builder)
+            public override void WriteContent(TextBuilder2 builder)
             {
                   base.WriteContent(builder);
 

@@ -8,13 +8,13 @@ namespace Asn1Codec
 	/// Reads a numbered file series back as one stream, moving to the next file when the current
 	/// one reports no remaining length.
 	/// </summary>
-	sealed class FileReadStream2 : BufferedStreamBase
+	sealed class FileReadStream2 : StreamAdapter
 	{
-		private EllipticCurve.CurveEntry state;
+		private EcCurve.CurveEntry state;
 
 		public FileReadStream2(string path)
 		{
-			state = new EllipticCurve.CurveEntry();
+			state = new EcCurve.CurveEntry();
 			state.name = "";
 			state.flag = false;
 			state.size = 0;
@@ -62,7 +62,7 @@ namespace Asn1Codec
 					suffix = AtomFeed.ConcatValues<string, string>("0", suffix, 827, 770) as string;
 				}
 
-				path = MessageFormatter.Format<string, string, string>(TextCodec3.SubstringRange(path, 0, start), suffix, TextCodec3.SubstringFrom(path, start + width), 213, '\u00B4');
+				path = MessageFormatter.Format<string, string, string>(PemEncodingHelper.SubstringRange(path, 0, start), suffix, PemEncodingHelper.SubstringFrom(path, start + width), 213, '\u00B4');
 				state.size += 1;
 			}
 
@@ -77,7 +77,7 @@ namespace Asn1Codec
 
 			try
 			{
-				state.v = new BufferedWriteStream(new FileBackedStream(path));
+				state.v = new BufferedWriteStream(new FileStreamReader(path));
 			}
 			catch (IOException)
 			{

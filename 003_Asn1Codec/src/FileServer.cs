@@ -12,7 +12,7 @@ namespace Asn1Codec
 	{
 		private int state;
 
-		private BufferedStreamBase reader;
+		private StreamAdapter reader;
 
 		private bool waitForDisconnect;
 
@@ -46,7 +46,7 @@ namespace Asn1Codec
 				m(Owner.l());
 			}
 			W(Owner.GetResponseText());
-			if (!TextCodec3.IsNullOrShort(Owner.LocalHost))
+			if (!PemEncodingHelper.IsNullOrShort(Owner.LocalHost))
 			{
 				SetLocalHost(Owner.GetLocalHost());
 			}
@@ -83,12 +83,12 @@ namespace Asn1Codec
 			base.SetTimeout(timeout);
 		}
 
-		public void SetReader(BufferedStreamBase stream)
+		public void SetReader(StreamAdapter stream)
 		{
 			reader = stream;
 		}
 
-		public void SetWriter(BufferedStreamBase stream)
+		public void SetWriter(StreamAdapter stream)
 		{
 			FileWriter = stream;
 		}
@@ -122,12 +122,12 @@ namespace Asn1Codec
 			case 3:
 				// States 1–3 carry binary data; states 4–6 set text handling for listings.
 				gx(false);
-				SetHttpPolicy(BufferDefaults.v);
+				SetHttpPolicy(SessionBase.v);
 				break;
 			case 4:
 			case 5:
 			case 6:
-				SetHttpPolicy(BufferDefaults.apw);
+				SetHttpPolicy(SessionBase.apw);
 				gx(true);
 				break;
 			}
@@ -141,7 +141,7 @@ namespace Asn1Codec
 				// Maps level 0–9 onto 0–6 with truncation, e.g. 9 gives 6 and 5 gives 3.
 				compressor.SetLevel((int)(((double)level / 9.0) * 6.0));
 				gx(false);
-				SetHttpPolicy(BufferDefaults.v);
+				SetHttpPolicy(SessionBase.v);
 				PendingLine = null;
 			}
 			else if (compressor != null)
@@ -175,10 +175,10 @@ namespace Asn1Codec
 
 		private void DispatchLines(byte[] data, int mode)
 		{
-			string text = ((BufferDefaults)Owner).M.V(data) as string;
+			string text = ((SessionBase)Owner).M.V(data) as string;
 			if (compressor != null)
 			{
-				string[] array = TextCodec3.SplitString(text, "\r\n");
+				string[] array = PemEncodingHelper.SplitString(text, "\r\n");
 				for (int i = 0; i < array.Length; i++)
 				{
 					// A final piece without a trailing CRLF is held back and prepended to the
@@ -289,7 +289,7 @@ namespace Asn1Codec
 						}
 						BytesTransferred += count;
 						// -1 is reported as the position once the source is marked complete.
-						Owner.NotifyBytes(0, IsComplete ? (-1L) : BytesTransferred, BufferDefaults.v);
+						Owner.NotifyBytes(0, IsComplete ? (-1L) : BytesTransferred, SessionBase.v);
 						deadline = new DateValue().AddMinutes(idleMinutes);
 					}
 					flag = IsComplete && count <= 0 && deadline.CompareDates(DateValue.Create()) > 0;
@@ -303,7 +303,7 @@ namespace Asn1Codec
 			catch (IOException ex)
 			{
 				string message = AtomFeed.ConcatValues<string, string>("Could not read LocalFile: ", OpmlException.GetErrorText(ex), 93, 100);
-				Owner.ReportError(new OpmlException(BufferDefaults.t, message));
+				Owner.ReportError(new OpmlException(SessionBase.t, message));
 			}
 			catch (Exception)
 			{
@@ -344,7 +344,7 @@ namespace Asn1Codec
 				try
 				{
 					FileWriter.WriteRange(data, 0, data.Length);
-					Owner.NotifyBytes(1, BytesTransferred, BufferDefaults.v);
+					Owner.NotifyBytes(1, BytesTransferred, SessionBase.v);
 				}
 				catch (IOException ex)
 				{

@@ -8,9 +8,9 @@ namespace Asn1Codec
 	/// Writes one logical stream across numbered files when the path contains a run of '?' and a
 	/// positive size limit is set; otherwise everything goes to a single file.
 	/// </summary>
-	sealed class FileWriteStream : BufferedStreamBase
+	sealed class FileWriteStream : StreamAdapter
 	{
-		internal BufferedStreamBase Inner;
+		internal StreamAdapter Inner;
 		private long bytesWritten;
 		private ExtKeyUsageEncoder.TimeRecord splitState;
 
@@ -74,7 +74,7 @@ namespace Asn1Codec
 					suffix = AtomFeed.ConcatValues<string, string>("0", suffix, 541, 548) as string;
 				}
 
-				path = MessageFormatter.Format<string, string, string>(TextCodec3.SubstringRange(path, 0, start), suffix, TextCodec3.SubstringFrom(path, start + width), 1018, '\u039B');
+				path = MessageFormatter.Format<string, string, string>(PemEncodingHelper.SubstringRange(path, 0, start), suffix, PemEncodingHelper.SubstringFrom(path, start + width), 1018, '\u039B');
 				splitState.SequenceNumber += 1;
 			}
 
@@ -98,7 +98,7 @@ namespace Asn1Codec
 
 		public override void Write(string k)
 		{
-			Write(AesDecryptStream.EncodeString(TextCodec3.GetOsMajor(), k, '\u01E6', 399));
+			Write(AesDecryptStream.EncodeString(PemEncodingHelper.GetOsMajor(), k, '\u01E6', 399));
 		}
 
 		public override void Write(long k)

@@ -8,7 +8,7 @@ namespace Asn1Codec
 	/// </summary>
 	internal abstract class FilterChain : Asn1Reader
 	{
-		internal NamespaceList Items;
+		internal EntryList Items;
 
 		public abstract override void Encode(BerCodec codec);
 
@@ -18,7 +18,7 @@ namespace Asn1Codec
 			base()
 		{
 			this.HeaderSize = 0;
-			this.Items = new NamespaceList();
+			this.Items = new EntryList();
 			this.ExpectedTag = 49;
 			return;
 		}

@@ -5,7 +5,7 @@ using System.Net.Sockets;
 
 namespace Asn1Codec
 {
-	internal class FirewallClient : CodecBase, IDataReader, IFileSink
+	internal class FirewallClient : ScriptSession, IDataReader, IFileSink
 	{
 		public const int ErrorCannotSetRemotePort = 100;
 
@@ -225,7 +225,7 @@ namespace Asn1Codec
 			state.x = 0;
 			base.JX = 0;
 			state.y = true;
-			state.L = BufferDefaults.v;
+			state.L = SessionBase.v;
 			maxLineLength = 2048;
 			state.U = 0;
 			aqt = "";
@@ -242,9 +242,9 @@ namespace Asn1Codec
 			enabledSslStartMode = 0;
 			aqv = "";
 			Firewall = new FirewallSettings();
-			state.o = BufferDefaults.v;
+			state.o = SessionBase.v;
 			savedPaused = false;
-			state.g = BufferDefaults.v;
+			state.g = SessionBase.v;
 			digestAuth = new DigestAuthenticator();
 			state.f = "";
 			lineBuffer = new ByteBuffer3();
@@ -252,7 +252,7 @@ namespace Asn1Codec
 			PP = 0;
 			bytesReceived = 0;
 			chunked = false;
-			aqw = BufferDefaults.v;
+			aqw = SessionBase.v;
 			state.I = false;
 			base.J = null;
 			fireStatusFromMainThread = false;
@@ -318,7 +318,7 @@ namespace Asn1Codec
 				aqt = HashtableUtil.r(ac);
 				state.U = HashtableUtil.j(ac);
 			}
-			bool legacyPlatform = ConfigEntry2.T<OperatingSystem>(NotationPacket.Y(166, 139), 703, 705) != PlatformID.Win32NT
+			bool legacyPlatform = IConfigReader.T<OperatingSystem>(NotationPacket.Y(166, 139), 703, 705) != PlatformID.Win32NT
 				|| SafeBagSequence.v<Version>(ComboSelectedItemGetter.O<OperatingSystem>(NotationPacket.Y(647, 682), '\u0092', 163), 788, 827) <= 6
 				&& (SafeBagSequence.v<Version>(ComboSelectedItemGetter.O<OperatingSystem>(NotationPacket.Y(679, 650), 'Ʋ', 387), 521, 550) != 6 || Environment.OSVersion.Version.Minor <= 0);
 			if (!legacyPlatform)
@@ -336,7 +336,7 @@ namespace Asn1Codec
 			state.x = 0;
 			base.JX = 0;
 			state.y = true;
-			state.L = BufferDefaults.v;
+			state.L = SessionBase.v;
 			maxLineLength = 2048;
 			aqs = false;
 			state.U = 0;
@@ -353,9 +353,9 @@ namespace Asn1Codec
 			enabledSslStartMode = 0;
 			aqv = "";
 			Firewall = new FirewallSettings();
-			state.o = BufferDefaults.v;
+			state.o = SessionBase.v;
 			savedPaused = false;
-			state.g = BufferDefaults.v;
+			state.g = SessionBase.v;
 			digestAuth = new DigestAuthenticator();
 			state.f = "";
 			lineBuffer = new ByteBuffer3();
@@ -363,7 +363,7 @@ namespace Asn1Codec
 			PP = 0;
 			bytesReceived = 0;
 			chunked = false;
-			aqw = BufferDefaults.v;
+			aqw = SessionBase.v;
 			state.I = false;
 			fireStatusFromMainThread = false;
 			base.Q = null;
@@ -423,9 +423,9 @@ namespace Asn1Codec
 		public void Initialize(object aa)
 		{
 			i(aa);
-			if (channel != null && channel is BufferDefaults)
+			if (channel != null && channel is SessionBase)
 			{
-				((BufferDefaults)(object)channel).i(aa);
+				((SessionBase)(object)channel).i(aa);
 			}
 		}
 
@@ -503,7 +503,7 @@ namespace Asn1Codec
 			return state.p.GetUserNameText();
 		}
 
-		protected internal override string ApplySetting(ConfigEntry2 aa)
+		protected internal override string ApplySetting(IConfigReader aa)
 		{
 			if (aa.X("Domain"))
 			{
@@ -527,8 +527,8 @@ namespace Asn1Codec
 			}
 			else if (aa.X("FirewallData"))
 			{
-				if (aa.t()) return TextCodec3.DecodeDefaultText(GetOutgoingBytes());
-				SetFirewallData(TextCodec3.EncodeDefault(aa.b()));
+				if (aa.t()) return PemEncodingHelper.DecodeDefaultText(GetOutgoingBytes());
+				SetFirewallData(PemEncodingHelper.EncodeDefault(aa.b()));
 			}
 			else if (aa.X("FirewallListener"))
 			{
@@ -1079,7 +1079,7 @@ namespace Asn1Codec
 						channel.ProcessSend();
 					}
 					base.J.Run();
-					((BufferDefaults)this).IsFlagSet();
+					((SessionBase)this).IsFlagSet();
 				}
 			}
 		}
@@ -1152,12 +1152,12 @@ namespace Asn1Codec
 
 		public bool GetSslIncludeCertChain()
 		{
-			return ((BufferDefaults)this).GetHeaders() ? arc : state.j;
+			return ((SessionBase)this).GetHeaders() ? arc : state.j;
 		}
 
 		public void SetSslIncludeCertChain(bool aa)
 		{
-			if (((BufferDefaults)this).GetHeaders())
+			if (((SessionBase)this).GetHeaders())
 			{
 				arc = aa;
 			}
@@ -1319,7 +1319,7 @@ namespace Asn1Codec
 					throw new OpmlException(ErrorNoPrivateKey, "SSLCert must have a private key.");
 				}
 
-				if (BufferDefaults.s && XPathEntry.IsSameHandle(aa.JS(), IntPtr.Zero, 'ȍ', 531))
+				if (SessionBase.s && XPathEntry.IsSameHandle(aa.JS(), IntPtr.Zero, 'ȍ', 531))
 				{
 					throw new OpmlException(ErrorNoX509Certificate, "SSLCert must have an X509 certificate.");
 				}
@@ -1331,19 +1331,19 @@ namespace Asn1Codec
 		{
 			lock (aqf)
 			{
-				if (TextCodec3.EqualsIgnoreCase(aa, InternalProvider))
+				if (PemEncodingHelper.EqualsIgnoreCase(aa, InternalProvider))
 				{
-					BufferDefaults.s = false;
+					SessionBase.s = false;
 					return;
 				}
-				BufferDefaults.s = true;
-				SslProviderName = TextCodec3.NullToEmptyText(aa);
+				SessionBase.s = true;
+				SslProviderName = PemEncodingHelper.NullToEmptyText(aa);
 			}
 		}
 
 		public string GetSslProviderName()
 		{
-			if (((BufferDefaults)this).GetHeaders())
+			if (((SessionBase)this).GetHeaders())
 			{
 				return InternalProvider;
 			}
@@ -1523,7 +1523,7 @@ namespace Asn1Codec
 			state.H = ac;
 			pendingLine = null;
 			lineBuffer.O();
-			lineBuffer.f(((BufferDefaults)this).M.i());
+			lineBuffer.f(((SessionBase)this).M.i());
 			SetSocksEnabled(true);
 			while (pendingLine == null)
 			{
@@ -1545,7 +1545,7 @@ namespace Asn1Codec
 
 		public void WriteLine(string aa)
 		{
-			SendBytes(((BufferDefaults)this).M.i(AtomFeed.ConcatValues<string, string>(aa, "\r\n", 401, 424)));
+			SendBytes(((SessionBase)this).M.i(AtomFeed.ConcatValues<string, string>(aa, "\r\n", 401, 424)));
 		}
 
 		public virtual FirewallSettings GetFirewallSettings()
@@ -1596,7 +1596,7 @@ namespace Asn1Codec
 				{
 					if (aa == null)
 					{
-						state.o = BufferDefaults.v;
+						state.o = SessionBase.v;
 					}
 					else
 					{
@@ -1623,7 +1623,7 @@ namespace Asn1Codec
 				if (state.M == StateDisconnected || state.M == StateDisconnecting)
 				{
 					LocalHost = value;
-					channel.LocalHost(TextCodec3.NullToEmptyText(value));
+					channel.LocalHost(PemEncodingHelper.NullToEmptyText(value));
 				}
 				else
 				{
@@ -1669,7 +1669,7 @@ namespace Asn1Codec
 			{
 				if (state.M == StateDisconnected || state.M == StateDisconnecting)
 				{
-					aqt = TextCodec3.NullToEmptyText(aa);
+					aqt = PemEncodingHelper.NullToEmptyText(aa);
 				}
 				else
 				{
@@ -1880,10 +1880,10 @@ namespace Asn1Codec
 			{
 				return "";
 			}
-			string[] typAlgs = TextCodec3.H(aa, ",", true, false) as string[];
+			string[] typAlgs = PemEncodingHelper.H(aa, ",", true, false) as string[];
 			for (int i = 0; i < typAlgs.Length; i++)
 			{
-				string[] parts = TextCodec3.H(typAlgs[i], "-", true, false) as string[];
+				string[] parts = PemEncodingHelper.H(typAlgs[i], "-", true, false) as string[];
 				if (parts.Length != 2)
 				{
 					throw new OpmlException(202, "Invalid TLS12SignatureAlgorithms value '" + typAlgs[i] + "'.");
@@ -1913,7 +1913,7 @@ namespace Asn1Codec
 			{
 				return "";
 			}
-			string[] algs = TextCodec3.H(aa, ",", true, false) as string[];
+			string[] algs = PemEncodingHelper.H(aa, ",", true, false) as string[];
 			for (int i = 0; i < algs.Length; i++)
 			{
 				if (!TripleDesHelper.MatchStrings<string, string>("rsa_pss_sha256,rsa_pss_sha384,rsa_pss_sha512,rsa_pkcs1_sha256,rsa_pkcs1_sha384,rsa_pkcs1_sha512,ecdsa_secp256r1_sha256,ecdsa_secp384r1_sha384,ecdsa_secp521r1_sha512", algs[i], 553, 536))
@@ -1937,7 +1937,7 @@ namespace Asn1Codec
 			{
 				return "";
 			}
-			string[] typAlgs = TextCodec3.H(aa, ",", true, false) as string[];
+			string[] typAlgs = PemEncodingHelper.H(aa, ",", true, false) as string[];
 			string list = tls13 ? "ecdhe_secp256r1,ecdhe_secp384r1,ecdhe_secp521r1,ffdhe_2048,ffdhe_3072,ffdhe_4096,ffdhe_6144,ffdhe_8192" : "ecdhe_secp256r1,ecdhe_secp384r1,ecdhe_secp521r1";
 			for (int i = 0; i < typAlgs.Length; i++)
 			{
@@ -1952,7 +1952,7 @@ namespace Asn1Codec
 
 		private void DetectFirewall()
 		{
-			if (BufferDefaults.GetAlgorithm())
+			if (SessionBase.GetAlgorithm())
 			{
 				if (CanAutoDetectProxy())
 				{
@@ -1991,8 +1991,8 @@ namespace Asn1Codec
 					int colonPos = nsoftware.core.CHTTPContextWrapper.IndexOfString<string, string>(setting, ":", 492, 'Ǉ');
 					if (equalsPos > -1 && colonPos > -1 && TripleDesHelper.MatchStrings<string, string>(setting, "socks=", 794, 809))
 					{
-						host = TextCodec3.SubstringRange(setting, equalsPos + 1, colonPos);
-						port = KeyStoreEntry.LookupTableIndex<string>(nsoftware.core.CHTTPContextWrapper.TrimString<string>(TextCodec3.SubstringFrom(setting, colonPos + 1), 'ǯ', 454), '͝', 808);
+						host = PemEncodingHelper.SubstringRange(setting, equalsPos + 1, colonPos);
+						port = KeyStoreEntry.LookupTableIndex<string>(nsoftware.core.CHTTPContextWrapper.TrimString<string>(PemEncodingHelper.SubstringFrom(setting, colonPos + 1), 'ǯ', 454), '͝', 808);
 					}
 				}
 
@@ -2056,7 +2056,7 @@ namespace Asn1Codec
 		{
 			lock (aqf)
 			{
-				state.L = TextCodec3.CopyBytesOrEmpty(value);
+				state.L = PemEncodingHelper.CopyBytesOrEmpty(value);
 				if (state.M == StateConnected)
 				{
 					channel.SetSendBuffer(state.L);
@@ -2079,7 +2079,7 @@ namespace Asn1Codec
 
 		public void SetHttpPolicyRange(byte[] value, int pos, int length)
 		{
-			SetHttpPolicy(TextCodec3.CopySegment(value, pos, length));
+			SetHttpPolicy(PemEncodingHelper.CopySegment(value, pos, length));
 		}
 
 		public byte[] GetHttpPolicy()
@@ -2093,22 +2093,22 @@ namespace Asn1Codec
 			{
 				state.k = true;
 				PN = 0;
-				SendStream((BufferedStreamBase)(Stream)new InputStreamAdapter((Stream)(BufferedStreamBase)new FileBackedStream(aa)), true);
+				SendStream((StreamAdapter)(Stream)new InputStreamAdapter((Stream)(StreamAdapter)new FileStreamReader(aa)), true);
 			}
 			catch (IOException ioe)
 			{
 				string msg = AtomFeed.ConcatValues<string, string>("Could not open file: ", OpmlException.GetErrorText(ioe), 423, 414);
-				throw new OpmlException(BufferDefaults.t, msg);
+				throw new OpmlException(SessionBase.t, msg);
 			}
 		}
 
-		public void SendStream(BufferedStreamBase aa)
+		public void SendStream(StreamAdapter aa)
 		{
 			state.k = false;
 			SendStream(aa, CloseStreamAfterTransfer);
 		}
 
-		public virtual void SendStream(BufferedStreamBase aa, bool ac)
+		public virtual void SendStream(StreamAdapter aa, bool ac)
 		{
 			bool associated;
 			try
@@ -2117,7 +2117,7 @@ namespace Asn1Codec
 				{
 					if (!channel.IsBlocking() && base.IsConnected() == 0)
 					{
-						throw new OpmlException(BufferDefaults.r, "This operation cannot be performed in a non-blocking manner.");
+						throw new OpmlException(SessionBase.r, "This operation cannot be performed in a non-blocking manner.");
 					}
 
 					associated = base.o > 0 && base.T == 0L;
@@ -2173,7 +2173,7 @@ namespace Asn1Codec
 			}
 		}
 
-		public void SetStreamSink(BufferedStreamBase value)
+		public void SetStreamSink(StreamAdapter value)
 		{
 			base.Q = value;
 		}
@@ -2324,7 +2324,7 @@ namespace Asn1Codec
 				state.Q = value;
 				if (!inFixedRead)
 				{
-					DeliverFixedLength(BufferDefaults.v, false);
+					DeliverFixedLength(SessionBase.v, false);
 				}
 			}
 		}
@@ -2486,7 +2486,7 @@ namespace Asn1Codec
 		private string GetUserAgentHeader()
 		{
 			string ua = Firewall.GetLabel();
-			if (!TextCodec3.IsNullOrShort(ua))
+			if (!PemEncodingHelper.IsNullOrShort(ua))
 			{
 				return MessageBuilder.Format<string, string, string>("User-Agent: ", ua, "\r\n", 974, 'ί');
 			}
@@ -2504,14 +2504,14 @@ namespace Asn1Codec
 			}
 
 			tmp = AtomFeed.ConcatValues<string, string>(tmp, GetUserAgentHeader(), 517, 572);
-			SendToChannel(TextCodec3.EncodeDefault(PrimaryChannel.ConvertToString<object>(tmp, 269, 'ņ')));
+			SendToChannel(PemEncodingHelper.EncodeDefault(PrimaryChannel.ConvertToString<object>(tmp, 269, 'ņ')));
 
 			if (state.o.Length > 0)
 			{
 				SendToChannel(state.o);
 			}
 
-			SendToChannel(BufferDefaults.apw);
+			SendToChannel(SessionBase.apw);
 		}
 
 		private void ProcessTunnelResponse(byte[] aa, bool ac)
@@ -2546,12 +2546,12 @@ namespace Asn1Codec
 					}
 					else if (aqw[9] == 52)
 					{
-						throw new OpmlException(ErrorFirewall, MessageBuilder.Format<string, string, string>("Firewall error. ", TextCodec3.fh(aqw, httpErrorEncoding), ".", 525, 'ɬ'));
+						throw new OpmlException(ErrorFirewall, MessageBuilder.Format<string, string, string>("Firewall error. ", PemEncodingHelper.fh(aqw, httpErrorEncoding), ".", 525, 'ɬ'));
 					}
 				}
 				catch (Exception)
 				{
-					throw new OpmlException(ErrorFirewall, MessageBuilder.Format<string, string, string>("Firewall error. ", TextCodec3.fh(aqw, httpErrorEncoding), ".", 146, 'ó'));
+					throw new OpmlException(ErrorFirewall, MessageBuilder.Format<string, string, string>("Firewall error. ", PemEncodingHelper.fh(aqw, httpErrorEncoding), ".", 146, 'ó'));
 				}
 			}
 
@@ -2561,7 +2561,7 @@ namespace Asn1Codec
 			}
 			else
 			{
-				OnDataReceived(TextCodec3.CopySegment(aa, 0, len));
+				OnDataReceived(PemEncodingHelper.CopySegment(aa, 0, len));
 			}
 		}
 
@@ -2591,13 +2591,13 @@ namespace Asn1Codec
 			{
 				state.p.SetNtlmV2(noLmResponse);
 
-				authValue = TextCodec3.DecodeBase64Bytes(TextCodec3.EncodeAsciiOrLatin1Bytes(ag));
+				authValue = PemEncodingHelper.DecodeBase64Bytes(PemEncodingHelper.EncodeAsciiOrLatin1Bytes(ag));
 				sendValue = state.p.GetAuthenticationToken(aa, ac, domain, ad, ae, authValue, GetSslSessionState());
 				if (sendValue == null)
 				{
 					return "";
 				}
-				string encoded = TextCodec3.DecodeAsciiOrLatin1(TextCodec3.ToBytesOrNull(sendValue));
+				string encoded = PemEncodingHelper.DecodeAsciiOrLatin1(PemEncodingHelper.ToBytesOrNull(sendValue));
 				return MessageBuilder.Format<string, string, string>(encoded, "\r\n", "", 243, '\u0091');
 			}
 			catch (Exception e)
@@ -2616,9 +2616,9 @@ namespace Asn1Codec
 			}
 			try
 			{
-				authValue = TextCodec3.DecodeBase64Bytes(TextCodec3.EncodeAsciiOrLatin1Bytes(aa));
+				authValue = PemEncodingHelper.DecodeBase64Bytes(PemEncodingHelper.EncodeAsciiOrLatin1Bytes(aa));
 				sendValue = state.p.Decrypt(authValue, ac, ad);
-				return TextCodec3.DecodeAsciiOrLatin1(TextCodec3.ToBytesOrNull(sendValue));
+				return PemEncodingHelper.DecodeAsciiOrLatin1(PemEncodingHelper.ToBytesOrNull(sendValue));
 			}
 			catch (Exception e)
 			{
@@ -2636,7 +2636,7 @@ namespace Asn1Codec
 			try
 			{
 				byte[] sendValue = state.p.Encrypt(buffer, size, recv);
-				string retVal = TextCodec3.DecodeAsciiOrLatin1(TextCodec3.ToBytesOrNull(sendValue));
+				string retVal = PemEncodingHelper.DecodeAsciiOrLatin1(PemEncodingHelper.ToBytesOrNull(sendValue));
 				return MessageBuilder.Format<string, string, string>(retVal, "\r\n", "", 422, 'Ǆ');
 			}
 			catch (Exception e)
@@ -2653,7 +2653,7 @@ namespace Asn1Codec
 			}
 			bool[] ignored = new bool[1];
 			ProcessNtlmChallenge(aa, 0, ignored);
-			byte[] cleartext = TextCodec3.EncodeDefault(ac);
+			byte[] cleartext = PemEncodingHelper.EncodeDefault(ac);
 			byte[] ct2 = new byte[4 + cleartext.Length];
 			ct2[0] = 1;
 			ArrayCopier.F(cleartext, 0, ct2, 4, cleartext.Length);
@@ -2684,7 +2684,7 @@ namespace Asn1Codec
 			};
 			string request = TextValue2.JoinStrings(toSend, 1010, 'ϣ');
 
-			SendToChannel(TextCodec3.EncodeDefault(PrimaryChannel.ConvertToString<object>(request, 121, '2')));
+			SendToChannel(PemEncodingHelper.EncodeDefault(PrimaryChannel.ConvertToString<object>(request, 121, '2')));
 			if (state.o.Length > 0)
 			{
 				SendToChannel(state.o);
@@ -2707,7 +2707,7 @@ namespace Asn1Codec
 					GetUserAgentHeader(),
 					"\r\n"
 			}, 822, '̧');
-			SendToChannel(TextCodec3.EncodeDefault(PrimaryChannel.ConvertToString<object>(request, 655, '˄')));
+			SendToChannel(PemEncodingHelper.EncodeDefault(PrimaryChannel.ConvertToString<object>(request, 655, '˄')));
 			if (state.o.Length > 0)
 			{
 				SendToChannel(state.o);
@@ -2739,9 +2739,9 @@ namespace Asn1Codec
 				case DigestStatus:
 					recvLine = lineBuffer.a();
 					space1 = nsoftware.core.CHTTPContextWrapper.IndexOfString<string, string>(recvLine, " ", 686, 'ʅ');
-					space2 = RequestOptions.FindIndex<string, string>(recvLine, " ", space1 + 1, 'ĳ', 'Ń');
-					statusCode = TextCodec3.SubstringRange(recvLine, space1 + 1, space2);
-					statusDescr = TextCodec3.SubstringFrom(recvLine, space2 + 1);
+					space2 = ArticleInfo.FindIndex<string, string>(recvLine, " ", space1 + 1, 'ĳ', 'Ń');
+					statusCode = PemEncodingHelper.SubstringRange(recvLine, space1 + 1, space2);
+					statusDescr = PemEncodingHelper.SubstringFrom(recvLine, space2 + 1);
 					status = KeyStoreEntry.LookupTableIndex<string>(nsoftware.core.CHTTPContextWrapper.TrimString<string>(statusCode, 'Ǹ', 465), '\u008E', 251);
 					if (status != 401 && status != 407 && CryptoHelpers.GetCharAt<string>(statusCode, 0, 295, 268) != '2')
 					{
@@ -2778,27 +2778,27 @@ namespace Asn1Codec
 
 						state.x = DigestBody;
 						channel.SetIsPaused(false);
-						channel.SetSendBuffer(BufferDefaults.v);
+						channel.SetSendBuffer(SessionBase.v);
 					}
 
-					header = HeaderParser.ExtractName(recvLine);
-					value = HeaderParser.ExtractValue(recvLine);
-					if (TextCodec3.EqualsIgnoreCase(header, "Content-Length"))
+					header = HeaderCollection.ExtractName(recvLine);
+					value = HeaderCollection.ExtractValue(recvLine);
+					if (PemEncodingHelper.EqualsIgnoreCase(header, "Content-Length"))
 					{
 						PP = KeyStoreEntry.LookupTableIndex<string>(nsoftware.core.CHTTPContextWrapper.TrimString<string>(value, 'X', 113), 'Ø', 173);
 						bytesReceived = 0;
 						chunked = false;
 					}
-					else if (TextCodec3.EqualsIgnoreCase(header, "Proxy-Authenticate"))
+					else if (PemEncodingHelper.EqualsIgnoreCase(header, "Proxy-Authenticate"))
 					{
 						if (TripleDesHelper.MatchStrings<string, string>(nsoftware.core.CHTTPContextWrapper.TrimString<string>(FileServer.ToLowerText<string>(value, 581, 'ɉ'), '«', 130), "digest", 241, 194))
 						{
 							digestAuth.ParseChallenge(value);
 						}
 					}
-					else if (TextCodec3.EqualsIgnoreCase(header, "Transfer-Encoding"))
+					else if (PemEncodingHelper.EqualsIgnoreCase(header, "Transfer-Encoding"))
 					{
-						if (StringLengthHelper.LengthOf<string>(value, 808, 779) > 0 && TextCodec3.EqualsIgnoreCase(value, "Chunked"))
+						if (StringLengthHelper.LengthOf<string>(value, 808, 779) > 0 && PemEncodingHelper.EqualsIgnoreCase(value, "Chunked"))
 						{
 							chunked = true;
 						}
@@ -2812,7 +2812,7 @@ namespace Asn1Codec
 						if (PP == 0)
 						{
 							channel.SetIsPaused(false);
-							channel.SetSendBuffer(BufferDefaults.v);
+							channel.SetSendBuffer(SessionBase.v);
 							state.x = DigestSendAuth;
 						}
 						else
@@ -2847,7 +2847,7 @@ namespace Asn1Codec
 					goto case DigestSendAuth;
 				case DigestSendAuth:
 					digestAuth.SetCredentials(Firewall.GetUser(), Firewall.GetPassword());
-					digestAuth.SetRequestTarget("CONNECT", Firewall.GetTarget(), BufferDefaults.v);
+					digestAuth.SetRequestTarget("CONNECT", Firewall.GetTarget(), SessionBase.v);
 					string authorization = digestAuth.BuildAuthorizationHeader();
 					message = TextValue2.JoinStrings(new object[] {
 							"CONNECT ",
@@ -2860,16 +2860,16 @@ namespace Asn1Codec
 							GetUserAgentHeader(),
 							"\r\n"
 					}, 561, 'Ƞ');
-					SendToChannel(TextCodec3.EncodeDefault(message));
+					SendToChannel(PemEncodingHelper.EncodeDefault(message));
 					state.x = DigestFinalStatus;
 					break;
 				case DigestFinalStatus:
 					recvLine = lineBuffer.a();
 
 					space1 = nsoftware.core.CHTTPContextWrapper.IndexOfString<string, string>(recvLine, " ", 112, '[');
-					space2 = RequestOptions.FindIndex<string, string>(recvLine, " ", space1 + 1, 'm', '\u001D');
-					statusCode = TextCodec3.SubstringRange(recvLine, space1 + 1, space2);
-					statusDescr = TextCodec3.SubstringFrom(recvLine, space2 + 1);
+					space2 = ArticleInfo.FindIndex<string, string>(recvLine, " ", space1 + 1, 'm', '\u001D');
+					statusCode = PemEncodingHelper.SubstringRange(recvLine, space1 + 1, space2);
+					statusDescr = PemEncodingHelper.SubstringFrom(recvLine, space2 + 1);
 
 					if (CryptoHelpers.GetCharAt<string>(statusCode, 0, 229, 206) != '2')
 					{
@@ -2915,9 +2915,9 @@ namespace Asn1Codec
 				case NtlmStatus:
 					recvLine = lineBuffer.a();
 					space1 = nsoftware.core.CHTTPContextWrapper.IndexOfString<string, string>(recvLine, " ", 518, 'ȭ');
-					space2 = RequestOptions.FindIndex<string, string>(recvLine, " ", space1 + 1, 'Ȳ', 'ɂ');
-					statusCode = TextCodec3.SubstringRange(recvLine, space1 + 1, space2);
-					statusDescr = TextCodec3.SubstringFrom(recvLine, space2 + 1);
+					space2 = ArticleInfo.FindIndex<string, string>(recvLine, " ", space1 + 1, 'Ȳ', 'ɂ');
+					statusCode = PemEncodingHelper.SubstringRange(recvLine, space1 + 1, space2);
+					statusDescr = PemEncodingHelper.SubstringFrom(recvLine, space2 + 1);
 					status = KeyStoreEntry.LookupTableIndex<string>(nsoftware.core.CHTTPContextWrapper.TrimString<string>(statusCode, '˫', 706), '˨', 669);
 					if (status != 401 && status != 407 && CryptoHelpers.GetCharAt<string>(statusCode, 0, 959, 916) != '2')
 					{
@@ -2932,24 +2932,24 @@ namespace Asn1Codec
 				case NtlmHeaders:
 					recvLine = lineBuffer.a();
 
-					header = HeaderParser.ExtractName(recvLine);
-					value = HeaderParser.ExtractValue(recvLine);
-					if (TextCodec3.EqualsIgnoreCase(header, "Content-Length"))
+					header = HeaderCollection.ExtractName(recvLine);
+					value = HeaderCollection.ExtractValue(recvLine);
+					if (PemEncodingHelper.EqualsIgnoreCase(header, "Content-Length"))
 					{
 						PP = KeyStoreEntry.LookupTableIndex<string>(nsoftware.core.CHTTPContextWrapper.TrimString<string>(value, 'ˢ', 715), 'ώ', 955);
 						bytesReceived = 0;
 					}
-					else if (TextCodec3.EqualsIgnoreCase(header, "Proxy-Authenticate"))
+					else if (PemEncodingHelper.EqualsIgnoreCase(header, "Proxy-Authenticate"))
 					{
 						scheme = GetAuthScheme();
 						if (StringLengthHelper.LengthOf<string>(value, 86, 117) > StringLengthHelper.LengthOf<string>(scheme, 574, 541) + 1)
 						{
-							responseBuffer.G(TextCodec3.SubstringFrom(value, StringLengthHelper.LengthOf<string>(scheme, 114, 81) + 1));
+							responseBuffer.G(PemEncodingHelper.SubstringFrom(value, StringLengthHelper.LengthOf<string>(scheme, 114, 81) + 1));
 						}
 					}
-					else if (TextCodec3.EqualsIgnoreCase(header, "Transfer-Encoding"))
+					else if (PemEncodingHelper.EqualsIgnoreCase(header, "Transfer-Encoding"))
 					{
-						if (StringLengthHelper.LengthOf<string>(value, 64, 99) > 0 && TextCodec3.EqualsIgnoreCase(value, "Chunked"))
+						if (StringLengthHelper.LengthOf<string>(value, 64, 99) > 0 && PemEncodingHelper.EqualsIgnoreCase(value, "Chunked"))
 						{
 							chunked = true;
 						}
@@ -2993,7 +2993,7 @@ namespace Asn1Codec
 								GetUserAgentHeader(),
 								"\r\n"
 						}, 891, 'ͪ');
-						SendToChannel(TextCodec3.EncodeDefault(message));
+						SendToChannel(PemEncodingHelper.EncodeDefault(message));
 						chunked = false;
 						PP = bytesReceived = 0;
 						state.x = NtlmFinalStatus;
@@ -3011,9 +3011,9 @@ namespace Asn1Codec
 				case NtlmFinalStatus:
 					recvLine = lineBuffer.a();
 					space1 = nsoftware.core.CHTTPContextWrapper.IndexOfString<string, string>(recvLine, " ", 894, '͕');
-					space2 = RequestOptions.FindIndex<string, string>(recvLine, " ", space1 + 1, '˃', 'ʳ');
-					statusCode = TextCodec3.SubstringRange(recvLine, space1 + 1, space2);
-					statusDescr = TextCodec3.SubstringFrom(recvLine, space2 + 1);
+					space2 = ArticleInfo.FindIndex<string, string>(recvLine, " ", space1 + 1, '˃', 'ʳ');
+					statusCode = PemEncodingHelper.SubstringRange(recvLine, space1 + 1, space2);
+					statusDescr = PemEncodingHelper.SubstringFrom(recvLine, space2 + 1);
 
 					if (CryptoHelpers.GetCharAt<string>(statusCode, 0, 357, 334) != '2')
 					{
@@ -3056,7 +3056,7 @@ namespace Asn1Codec
 				}
 			}
 
-			byte[] user = TextCodec3.EncodeDefault(Firewall.GetUser());
+			byte[] user = PemEncodingHelper.EncodeDefault(Firewall.GetUser());
 			byte[] buffer = new byte[user.Length + 9];
 
 			buffer[0] = 4;
@@ -3101,7 +3101,7 @@ namespace Asn1Codec
 			{
 				if (e.GetCode() == ErrorFirewall)
 				{
-					byte[] userID = TextCodec3.EncodeDefault(Firewall.GetUser());
+					byte[] userID = PemEncodingHelper.EncodeDefault(Firewall.GetUser());
 					byte[] ipAddress = EncodeAddress(aqt);
 					int addressLength = ipAddress.Length;
 					byte[] buffer = new byte[8 + userID.Length + 1 + (addressLength - 2) + 1];
@@ -3139,8 +3139,8 @@ namespace Asn1Codec
 
 		private void SendSocks5Credentials()
 		{
-			byte[] user = TextCodec3.EncodeDefault(Firewall.GetUser());
-			byte[] pass = TextCodec3.EncodeDefault(Firewall.GetPassword());
+			byte[] user = PemEncodingHelper.EncodeDefault(Firewall.GetUser());
+			byte[] pass = PemEncodingHelper.EncodeDefault(Firewall.GetPassword());
 			byte[] buffer = new byte[3 + user.Length + pass.Length];
 
 			buffer[0] = 1;
@@ -3183,7 +3183,7 @@ namespace Asn1Codec
 				destAddr[0] = AddressTypeDomain;
 				destAddr[1] = domainLen;
 
-				ArrayCopier.F(TextCodec3.EncodeDefault(aa), 0, destAddr, 2, domainLen);
+				ArrayCopier.F(PemEncodingHelper.EncodeDefault(aa), 0, destAddr, 2, domainLen);
 			}
 
 			return destAddr;
@@ -3253,11 +3253,11 @@ namespace Asn1Codec
 					expected = (byte)(ipLen + 2);
 					break;
 				case 4:
-					address = AtomFeed.ConcatValues<string, string>(TextCodec3.FormatHexByte(ipLen), ":", 186, 131);
+					address = AtomFeed.ConcatValues<string, string>(PemEncodingHelper.FormatHexByte(ipLen), ":", 186, 131);
 					expected = 17;
 					break;
 				default:
-					throw new OpmlException(ErrorFirewall, MessageBuilder.Format<string, string, string>("Firewall error. ", TextCodec3.TL(aqw), ".", 740, 'ʅ'));
+					throw new OpmlException(ErrorFirewall, MessageBuilder.Format<string, string, string>("Firewall error. ", PemEncodingHelper.TL(aqw), ".", 740, 'ʅ'));
 			}
 
 			if (state.I)
@@ -3296,13 +3296,13 @@ namespace Asn1Codec
 				else if (StringLengthHelper.LengthOf<string>(aqu, 48, 19) == 0)
 				{
 					index = aa.Length - 2;
-					aqu = TextCodec3.DecodeAsciiOrLatin1Range(aa, 0, index);
+					aqu = PemEncodingHelper.DecodeAsciiOrLatin1Range(aa, 0, index);
 				}
 				else
 				{
 					for (index = 0; index < 15; index++)
 					{
-						aqu = AtomFeed.ConcatValues<string, string>(aqu, TextCodec3.FormatHexByte(aa[index]), 506, 451);
+						aqu = AtomFeed.ConcatValues<string, string>(aqu, PemEncodingHelper.FormatHexByte(aa[index]), 506, 451);
 						if (index < 14)
 						{
 							aqu = AtomFeed.ConcatValues<string, string>(aqu, ":", 1016, 961);
@@ -3314,7 +3314,7 @@ namespace Asn1Codec
 			}
 			catch (Exception)
 			{
-				throw new OpmlException(ErrorFirewall, MessageBuilder.Format<string, string, string>("Firewall error. ", TextCodec3.TL(aqw), ".", 698, '˛'));
+				throw new OpmlException(ErrorFirewall, MessageBuilder.Format<string, string, string>("Firewall error. ", PemEncodingHelper.TL(aqw), ".", 698, '˛'));
 			}
 
 			if (StringLengthHelper.LengthOf<string>(LocalHost, 478, 509) == 0)
@@ -3427,7 +3427,7 @@ namespace Asn1Codec
 					switch (Firewall.GetType())
 					{
 						case FirewallTunnel:
-							channel.SetSendBuffer(BufferDefaults.R);
+							channel.SetSendBuffer(SessionBase.R);
 							responseBuffer.O();
 							aqw = null;
 							SendTunnelRequest();
@@ -3447,18 +3447,18 @@ namespace Asn1Codec
 							SendNtlmRequest();
 							break;
 						case FirewallSocks4:
-							channel.SetSendBuffer(BufferDefaults.v);
+							channel.SetSendBuffer(SessionBase.v);
 							channel.SetBufferLimit(8);
 							SendSocks4Request();
 							break;
 						case FirewallSocks4a:
-							channel.SetSendBuffer(BufferDefaults.v);
+							channel.SetSendBuffer(SessionBase.v);
 							channel.SetBufferLimit(8);
 							SendSocks4aRequest();
 							break;
 						case FirewallSocks5:
 							state.x = Socks5Method;
-							channel.SetSendBuffer(BufferDefaults.v);
+							channel.SetSendBuffer(SessionBase.v);
 							channel.SetBufferLimit(2);
 							SendSocks5Greeting();
 							break;
@@ -3504,7 +3504,7 @@ namespace Asn1Codec
 						}
 						else
 						{
-							pendingLine = TextCodec3.fh(lineBuffer.r(), state.H);
+							pendingLine = PemEncodingHelper.fh(lineBuffer.r(), state.H);
 						}
 
 						lineBuffer.O();
@@ -3656,7 +3656,7 @@ namespace Asn1Codec
 		{
 			lock (aqf)
 			{
-				bool is_internal = ((BufferDefaults)this).GetHeaders();
+				bool is_internal = ((SessionBase)this).GetHeaders();
 				try
 				{
 					aqx = true;
@@ -3728,7 +3728,7 @@ namespace Asn1Codec
 						{
 							if (!is_internal)
 							{
-								BufferDefaults secureBase = (BufferDefaults)(object)handler;
+								SessionBase secureBase = (SessionBase)(object)handler;
 								if (secureBase.GetCompressionId() != null)
 								{
 									throw secureBase.GetCompressionId();
@@ -3766,12 +3766,12 @@ namespace Asn1Codec
 
 		public void ValidateCipherSuites(bool is_internal, string suites)
 		{
-			if (TextCodec3.EqualsIgnoreCase(nsoftware.core.CHTTPContextWrapper.TrimString<string>(suites, '¹', 144), "*"))
+			if (PemEncodingHelper.EqualsIgnoreCase(nsoftware.core.CHTTPContextWrapper.TrimString<string>(suites, '¹', 144), "*"))
 			{
 				return;
 			}
 
-			string[] list = TextCodec3.V(suites, ";", true) as string[];
+			string[] list = PemEncodingHelper.V(suites, ";", true) as string[];
 			for (int i = 0; i < list.Length; i++)
 			{
 				bool match = true;
@@ -3828,7 +3828,7 @@ namespace Asn1Codec
 						{
 							case 1:
 								sslState = 2;
-								channel.SetSendBuffer(BufferDefaults.apw);
+								channel.SetSendBuffer(SessionBase.apw);
 								channel.SetConnected(true);
 								return;
 							case 2:
@@ -3850,7 +3850,7 @@ namespace Asn1Codec
 			catch (Exception e)
 			{
 				ReportError(e);
-				FireConnected(((BufferDefaults)this).GetCompressionId());
+				FireConnected(((SessionBase)this).GetCompressionId());
 				try
 				{
 					channel.Disconnect(false, false);
@@ -3967,13 +3967,13 @@ namespace Asn1Codec
 					byte[] validHash = validCert.K();
 					if (!ag[0] && validHash.Length > 0)
 					{
-						if (TextCodec3.BytesEqual(validHash, anyCertificateHash))
+						if (PemEncodingHelper.BytesEqual(validHash, anyCertificateHash))
 						{
 							ag[0] = true;
 						}
 						else
 						{
-							ag[0] = TextCodec3.SameCertificate(validHash, incomingCertificate.K());
+							ag[0] = PemEncodingHelper.SameCertificate(validHash, incomingCertificate.K());
 						}
 					}
 				}
@@ -3983,13 +3983,13 @@ namespace Asn1Codec
 					byte[] certHash = trustedCertificate.K();
 					if (certHash.Length > 0)
 					{
-						if (TextCodec3.BytesEqual(certHash, anyCertificateHash))
+						if (PemEncodingHelper.BytesEqual(certHash, anyCertificateHash))
 						{
 							ag[0] = true;
 						}
 						else
 						{
-							ag[0] = TextCodec3.SameCertificate(certHash, incomingCertificate.K());
+							ag[0] = PemEncodingHelper.SameCertificate(certHash, incomingCertificate.K());
 						}
 					}
 				}
@@ -4281,7 +4281,7 @@ namespace Asn1Codec
 				"Request rejected because the client program and identd report different user-ids."
 			};
 
-			anyCertificateHash = TextCodec3.EncodeDefault("*");
+			anyCertificateHash = PemEncodingHelper.EncodeDefault("*");
 		}
 	}
 }

@@ -5,7 +5,7 @@ using nsoftware.core;
 
 namespace Asn1Codec
 {
-    internal sealed class FtpSession : SocketTransfer
+    internal sealed class FtpSession : FileTransferClient
     {
         private const string WhiteSpace = "\\s+";
         private const string RestOfLine = "(.*)";
@@ -109,7 +109,7 @@ namespace Asn1Codec
         private PatternMatcher as400ListingPattern;
         private PendingAction pendingActions;
         private bool synchronizeDirEvents;
-        private NamespaceList dirEntries;
+        private EntryList dirEntries;
         private bool useMlsd;
         private bool checkTotalEntry;
         private string multilineResponse;
@@ -188,7 +188,7 @@ namespace Asn1Codec
             eventSink = null;
             pendingActions = null;
             synchronizeDirEvents = true;
-            dirEntries = new NamespaceList();
+            dirEntries = new EntryList();
             calculatePercentDone = true;
             preserveFileTime = false;
             base.modeZEnabled = false;
@@ -217,7 +217,7 @@ namespace Asn1Codec
             pendingActions = new PendingAction(this, syncRoot);
             dataChannel = new FileServer(this, syncRoot);
             SetRemotePort(DefaultPort);
-            SetHttpPolicy(BufferDefaults.DefaultPolicy);
+            SetHttpPolicy(SessionBase.DefaultPolicy);
             SetEventsEnabled(true);
             currentAction = 0;
             transferType = 0;
@@ -247,7 +247,7 @@ namespace Asn1Codec
 
         private string DecodeUrlPart(string value)
         {
-            if (TextCodec3.IsNullOrShort(value))
+            if (PemEncodingHelper.IsNullOrShort(value))
             {
                 return "";
             }
@@ -274,12 +274,12 @@ namespace Asn1Codec
                 url = CHTTPContextWrapper.TrimString<string>(url, '"', 11);
                 if (TripleDesHelper.MatchStrings<string, string>(url, "ftp://", 306, 257))
                 {
-                    url = TextCodec3.SubstringFrom(url, StringLengthHelper.LengthOf<string>("", 876, 847));
+                    url = PemEncodingHelper.SubstringFrom(url, StringLengthHelper.LengthOf<string>("", 876, 847));
                     port = DefaultPort;
                 }
                 else if (TripleDesHelper.MatchStrings<string, string>(url, "ftps://", 1005, 990))
                 {
-                    url = TextCodec3.SubstringFrom(url, StringLengthHelper.LengthOf<string>("", 118, 85));
+                    url = PemEncodingHelper.SubstringFrom(url, StringLengthHelper.LengthOf<string>("", 118, 85));
                     implicitSsl = true;
                     port = ImplicitSslPort;
                 }
@@ -291,9 +291,9 @@ namespace Asn1Codec
                 if (TripleDesHelper.MatchStrings<string, string>(url, "@", 20, 37))
                 {
                     index = CHTTPContextWrapper.IndexOfString<string, string>(url, "@", 812, '̇');
-                    string credentials = TextCodec3.SubstringRange(url, 0, index);
-                    url = CHTTPContextWrapper.TrimString<string>(TextCodec3.SubstringFrom(url, index + 1), 'ǂ', 491);
-                    string[] parts = TextCodec3.SplitString(credentials, ":");
+                    string credentials = PemEncodingHelper.SubstringRange(url, 0, index);
+                    url = CHTTPContextWrapper.TrimString<string>(PemEncodingHelper.SubstringFrom(url, index + 1), 'ǂ', 491);
+                    string[] parts = PemEncodingHelper.SplitString(credentials, ":");
                     if (parts.Length != 2 && parts.Length != 1)
                     {
                         return false;
@@ -305,20 +305,20 @@ namespace Asn1Codec
                 if (TripleDesHelper.MatchStrings<string, string>(url, "/", 407, 422))
                 {
                     index = CHTTPContextWrapper.IndexOfString<string, string>(url, "/", 452, 'ǯ');
-                    string hostPart = TextCodec3.SubstringRange(url, 0, index);
-                    url = TextCodec3.SubstringFrom(url, index);
+                    string hostPart = PemEncodingHelper.SubstringRange(url, 0, index);
+                    url = PemEncodingHelper.SubstringFrom(url, index);
                     index = StringFinder.LastIndexOf<string, string>(hostPart, ":", 's', 114);
                     int bracket = StringFinder.LastIndexOf<string, string>(hostPart, "]", 'Ͽ', 1022);
                     if (index > 0 && index > bracket)
                     {
-                        string portText = TextCodec3.SubstringFrom(hostPart, index + 1);
-                        hostPart = TextCodec3.SubstringRange(hostPart, 0, index);
+                        string portText = PemEncodingHelper.SubstringFrom(hostPart, index + 1);
+                        hostPart = PemEncodingHelper.SubstringRange(hostPart, 0, index);
                         port = KeyStoreEntry.LookupTableIndex<string>(portText, 'ə', 556);
                     }
                     hostPart = CHTTPContextWrapper.TrimString<string>(hostPart, 'ͣ', 842);
                     if (TripleDesHelper.MatchStrings<string, string>(hostPart, "[", 280, 299) && Poly1305Mac.EndsWithText<string, string>(hostPart, "]", 'Ɵ', 'Ʒ'))
                     {
-                        host = TextCodec3.SubstringRange(hostPart, 1, StringLengthHelper.LengthOf<string>(hostPart, 821, 790) - 1);
+                        host = PemEncodingHelper.SubstringRange(hostPart, 1, StringLengthHelper.LengthOf<string>(hostPart, 821, 790) - 1);
                         ipv6 = true;
                     }
                     else
@@ -330,22 +330,22 @@ namespace Asn1Codec
                 if (TripleDesHelper.MatchStrings<string, string>(url, ";", 253, 204))
                 {
                     index = StringFinder.LastIndexOf<string, string>(url, ";", 'ͤ', 869);
-                    type = CHTTPContextWrapper.TrimString<string>(TextCodec3.SubstringFrom(url, index + 1), '`', 73);
-                    url = CHTTPContextWrapper.TrimString<string>(TextCodec3.SubstringRange(url, 0, index), 'ơ', 392);
+                    type = CHTTPContextWrapper.TrimString<string>(PemEncodingHelper.SubstringFrom(url, index + 1), '`', 73);
+                    url = CHTTPContextWrapper.TrimString<string>(PemEncodingHelper.SubstringRange(url, 0, index), 'ơ', 392);
                     if (!TripleDesHelper.MatchStrings<string, string>(type, "type", 252, 207))
                     {
                         return false;
                     }
-                    type = CHTTPContextWrapper.TrimString<string>(TextCodec3.SubstringFrom(type, 4), '\u0004', 45);
+                    type = CHTTPContextWrapper.TrimString<string>(PemEncodingHelper.SubstringFrom(type, 4), '\u0004', 45);
                     if (!TripleDesHelper.MatchStrings<string, string>(type, "=", 810, 793))
                     {
                         return false;
                     }
-                    type = CHTTPContextWrapper.TrimString<string>(TextCodec3.SubstringFrom(type, 1), 'ή', 903);
+                    type = CHTTPContextWrapper.TrimString<string>(PemEncodingHelper.SubstringFrom(type, 1), 'ή', 903);
                     index = CHTTPContextWrapper.IndexOfString<string, string>(type, "+", 207, 'ä');
                     if (index >= 0)
                     {
-                        type = TextCodec3.SubstringRange(type, 0, index);
+                        type = PemEncodingHelper.SubstringRange(type, 0, index);
                     }
                     type = FileServer.ToLowerText<string>(type, 312, 'Ĵ');
                 }
@@ -354,12 +354,12 @@ namespace Asn1Codec
                 if (index == 0)
                 {
                     directory = "/";
-                    file = TextCodec3.SubstringFrom(url, 1);
+                    file = PemEncodingHelper.SubstringFrom(url, 1);
                 }
                 else
                 {
-                    directory = TextCodec3.SubstringRange(url, 0, index);
-                    file = TextCodec3.SubstringFrom(url, index + 1);
+                    directory = PemEncodingHelper.SubstringRange(url, 0, index);
+                    file = PemEncodingHelper.SubstringFrom(url, index + 1);
                 }
             }
             catch (Exception)
@@ -393,7 +393,7 @@ namespace Asn1Codec
             useSslForData = value;
             if (value)
             {
-                ((BufferDefaults)this).SetFileHashAlgorithm("GracefullyShutDownSSL=true");
+                ((SessionBase)this).SetFileHashAlgorithm("GracefullyShutDownSSL=true");
             }
         }
 
@@ -531,7 +531,7 @@ namespace Asn1Codec
             PerformAction(ActionUpload);
         }
 
-        public void SetUploadStream(BufferedStreamBase stream)
+        public void SetUploadStream(StreamAdapter stream)
         {
             SetReadStream(stream);
             if (stream != null)
@@ -542,10 +542,10 @@ namespace Asn1Codec
 
         public void SetUploadBytes(byte[] data)
         {
-            SetUploadStream(new MemoryBackedStream(data));
+            SetUploadStream(new ByteStream2(data));
         }
 
-        public void SetDownloadStream(BufferedStreamBase stream)
+        public void SetDownloadStream(StreamAdapter stream)
         {
             SetLocalStream(stream);
             if (stream != null)
@@ -554,7 +554,7 @@ namespace Asn1Codec
             }
         }
 
-        protected internal override string ApplySetting(ConfigEntry2 entry)
+        protected internal override string ApplySetting(IConfigReader entry)
         {
             if (entry.IsKey("BlockConnectOnPASV") || entry.IsKey("ConnectDIFirst"))
             {
@@ -648,9 +648,9 @@ namespace Asn1Codec
             {
                 if (entry.IsQuery())
                 {
-                    return TextCodec3.JoinWithSeparator(ignorableErrors, ",");
+                    return PemEncodingHelper.JoinWithSeparator(ignorableErrors, ",");
                 }
-                ignorableErrors = TextCodec3.SplitString(entry.GetString(), ",");
+                ignorableErrors = PemEncodingHelper.SplitString(entry.GetString(), ",");
             }
             else if (entry.IsKey("IgnoreDISSLHandshakeErrors"))
             {
@@ -703,7 +703,7 @@ namespace Asn1Codec
             {
                 if (entry.IsQuery())
                 {
-                    return NumberBlock.JoinPair<object, object>("", (object)useProtWhenImplicit, BufferDefaults.IoErrorCode, 362);
+                    return NumberBlock.JoinPair<object, object>("", (object)useProtWhenImplicit, SessionBase.IoErrorCode, 362);
                 }
                 useProtWhenImplicit = entry.GetBool();
             }
@@ -751,9 +751,9 @@ namespace Asn1Codec
             {
                 if (entry.IsQuery())
                 {
-                    return TextCodec3.JoinWithSeparator(ignoredEntries, ",");
+                    return PemEncodingHelper.JoinWithSeparator(ignoredEntries, ",");
                 }
-                ignoredEntries = TextCodec3.SplitFields(entry.GetString(), ",", true, false);
+                ignoredEntries = PemEncodingHelper.SplitFields(entry.GetString(), ",", true, false);
             }
             else if (entry.IsKey("CheckTotalEntry"))
             {
@@ -1052,7 +1052,7 @@ namespace Asn1Codec
             ntListingPattern = new PatternMatcher(NtListing, 5);
             as400ListingPattern = new PatternMatcher(As400Listing, 5);
             synchronizeDirEvents = true;
-            dirEntries = new NamespaceList();
+            dirEntries = new EntryList();
             base.modeZEnabled = false;
             modeZCompressionLevel = 7;
             useMlsd = false;
@@ -1087,18 +1087,18 @@ namespace Asn1Codec
             else
             {
                 int separator = CHTTPContextWrapper.IndexOfString<string, string>(value, "|", 424, 'ƃ');
-                string[] parts = (string[])TextCodec3.SplitTokens(TextCodec3.SubstringRange(value, 0, separator), ",", true);
+                string[] parts = (string[])PemEncodingHelper.SplitTokens(PemEncodingHelper.SubstringRange(value, 0, separator), ",", true);
                 dirEntryNameIndex = KeyStoreEntry.LookupTableIndex<string>(parts[0], '\u001D', 104);
                 dirEntrySizeIndex = KeyStoreEntry.LookupTableIndex<string>(parts[1], 'Ä', 177);
                 dirEntryFileDateIndex = KeyStoreEntry.LookupTableIndex<string>(parts[2], '\u0019', 108);
-                string[] dirItem = (string[])TextCodec3.SplitTokens(parts[3], "=", true);
+                string[] dirItem = (string[])PemEncodingHelper.SplitTokens(parts[3], "=", true);
                 dirEntryDateIndex = KeyStoreEntry.LookupTableIndex<string>(dirItem[0], 'ȑ', 612);
                 dataIpFilter = "";
                 if (dirItem.Length > 1)
                 {
                     dataIpFilter = dirItem[1];
                 }
-                base.customDirPattern = new PatternMatcher(TextCodec3.SubstringFrom(value, separator + 1), 5);
+                base.customDirPattern = new PatternMatcher(PemEncodingHelper.SubstringFrom(value, separator + 1), 5);
             }
             dirEntryPattern = value;
         }
@@ -1140,7 +1140,7 @@ namespace Asn1Codec
             finally
             {
                 ReportError(null);
-                HashWriter.ClearArrayList<ArrayList>(dirEntries, 729, 698);
+                TableInfoCollection.ClearArrayList<ArrayList>(dirEntries, 729, 698);
                 maxDirEntries = previousMax;
             }
             return false;
@@ -1180,7 +1180,7 @@ namespace Asn1Codec
 
         protected internal override string DecodeText(byte[] data, int offset, int length)
         {
-            return ((BufferDefaults)this).Codec.GetString(data, offset, length);
+            return ((SessionBase)this).Codec.GetString(data, offset, length);
         }
 
         private void ReadResponse(bool acceptPreliminary)
@@ -1254,8 +1254,8 @@ namespace Asn1Codec
                         {
                             dataChannel.SetState(0);
                         }
-                        string code = TextCodec3.SubstringRange(ResponseText, 0, 3);
-                        if (TextCodec3.ContainsObject(ignorableErrors, code))
+                        string code = PemEncodingHelper.SubstringRange(ResponseText, 0, 3);
+                        if (PemEncodingHelper.ContainsObject(ignorableErrors, code))
                         {
                             throwOnError = false;
                         }
@@ -1347,7 +1347,7 @@ namespace Asn1Codec
                 {
                     end++;
                 }
-                currentDirectory = TextCodec3.SubstringRange(ResponseText, start, end);
+                currentDirectory = PemEncodingHelper.SubstringRange(ResponseText, start, end);
             }
             return currentDirectory;
         }
@@ -1368,15 +1368,15 @@ namespace Asn1Codec
             int dot = EntryAttributes.IndexOfChar<string>(value, '.', 139, '\u0092');
             if (dot > 0)
             {
-                string fraction = TextCodec3.SubstringFrom(value, dot + 1);
+                string fraction = PemEncodingHelper.SubstringFrom(value, dot + 1);
                 try
                 {
-                    milliseconds = (int)TextCodec3.ParseLongDecimal(fraction);
+                    milliseconds = (int)PemEncodingHelper.ParseLongDecimal(fraction);
                 }
                 catch (Exception)
                 {
                 }
-                value = TextCodec3.SubstringRange(value, 0, dot);
+                value = PemEncodingHelper.SubstringRange(value, 0, dot);
             }
             DateTime time = new DateTime(
                 KeyStoreEntry.LookupTableIndex<string>(ZipEntry.ExtractSubstring<string>(value, 0, 4, 218, 'æ'), 'Ȝ', 617),
@@ -1404,7 +1404,7 @@ namespace Asn1Codec
         public string ParseFileTime()
         {
             PerformAction(ActionGetFileTime);
-            string value = TextCodec3.SubstringFrom(ResponseText, 4);
+            string value = PemEncodingHelper.SubstringFrom(ResponseText, 4);
             if (fileTimeFormat != null && StringLengthHelper.LengthOf<string>(fileTimeFormat, 521, 554) > 0)
             {
                 return FormatFileTime(value);
@@ -1427,7 +1427,7 @@ namespace Asn1Codec
         public long ParseFileSize()
         {
             PerformAction(ActionGetFileSize);
-            return ExponentPart.ToInt64<string>(TextCodec3.SubstringFrom(ResponseText, 4), 720, '˦');
+            return ExponentPart.ToInt64<string>(PemEncodingHelper.SubstringFrom(ResponseText, 4), 720, '˦');
         }
 
         public void SetLoggedInFlag(bool value)
@@ -1501,16 +1501,16 @@ namespace Asn1Codec
 
         private void SetDataLogFile(int port, string portArgument, bool extended)
         {
-            if (StringLengthHelper.LengthOf<string>(((CodecBase)this).GetLevel(), 734, 765) <= 0)
+            if (StringLengthHelper.LengthOf<string>(((ScriptSession)this).GetLevel(), 734, 765) <= 0)
             {
                 return;
             }
 
-            if (!TextCodec3.IsNullOrShort(portArgument))
+            if (!PemEncodingHelper.IsNullOrShort(portArgument))
             {
                 if (extended)
                 {
-                    string[] fields = TextCodec3.SplitFields(portArgument, "|", true, true) as string[];
+                    string[] fields = PemEncodingHelper.SplitFields(portArgument, "|", true, true) as string[];
                     if (fields.Length < 4)
                     {
                         return;
@@ -1526,7 +1526,7 @@ namespace Asn1Codec
                 }
                 else
                 {
-                    string[] fields = TextCodec3.SplitTokens(portArgument, ",", true) as string[];
+                    string[] fields = PemEncodingHelper.SplitTokens(portArgument, ",", true) as string[];
                     if (fields.Length < 6)
                     {
                         return;
@@ -1546,22 +1546,22 @@ namespace Asn1Codec
                 }
             }
 
-            int dot = StringFinder.LastIndexOf<string, string>(((CodecBase)this).GetLevel(), ".", '˼', 765);
+            int dot = StringFinder.LastIndexOf<string, string>(((ScriptSession)this).GetLevel(), ".", '˼', 765);
             if (dot > 0)
             {
                 object[] parts = new object[6];
-                parts[0] = ZipEntry.ExtractSubstring<string>(((CodecBase)this).GetLevel(), 0, dot, 893, '́');
+                parts[0] = ZipEntry.ExtractSubstring<string>(((ScriptSession)this).GetLevel(), 0, dot, 893, '́');
                 parts[1] = "_";
                 parts[2] = port;
                 parts[3] = "_";
                 parts[4] = ArrayCopier.GetTimestamp();
-                parts[5] = PaddedBlock.SliceFrom<string>(((CodecBase)this).GetLevel(), dot, 'Ɍ', 535);
+                parts[5] = PaddedBlock.SliceFrom<string>(((ScriptSession)this).GetLevel(), dot, 'Ɍ', 535);
                 dataChannel.SetInputPath(TextValue2.JoinStrings(parts, 566, 'ȧ'));
             }
             else
             {
                 object[] parts = new object[5];
-                parts[0] = ((CodecBase)this).GetLevel();
+                parts[0] = ((ScriptSession)this).GetLevel();
                 parts[1] = "_";
                 parts[2] = port;
                 parts[3] = "_";
@@ -1593,8 +1593,8 @@ namespace Asn1Codec
                 dataChannel.SetSslClientCertificate(GetSslClientCertificate());
                 dataChannel.SetSslCertificate(GetSslCertificateInfo());
                 dataChannel.SetSslSessionSource(this);
-                ((BufferDefaults)dataChannel).SetFileHashAlgorithm(AtomFeed.ConcatValues<string, string>("SSLSecurityFlags=", ((BufferDefaults)this).SetFileHashAlgorithm("SSLSecurityFlags"), 28, 37));
-                ((BufferDefaults)dataChannel).SetFileHashAlgorithm(AtomFeed.ConcatValues<string, string>("SSLAlgorithmList=", ((BufferDefaults)this).SetFileHashAlgorithm("SSLAlgorithmList"), 951, 910));
+                ((SessionBase)dataChannel).SetFileHashAlgorithm(AtomFeed.ConcatValues<string, string>("SSLSecurityFlags=", ((SessionBase)this).SetFileHashAlgorithm("SSLSecurityFlags"), 28, 37));
+                ((SessionBase)dataChannel).SetFileHashAlgorithm(AtomFeed.ConcatValues<string, string>("SSLAlgorithmList=", ((SessionBase)this).SetFileHashAlgorithm("SSLAlgorithmList"), 951, 910));
                 dataChannel.GetAttributeValue(((FirewallClient)this).ReceiveAll());
                 dataChannel.SetInputString(GetPasswordString());
                 dataChannel.WriteString(base.GetSyncFlag());
@@ -1611,7 +1611,7 @@ namespace Asn1Codec
                 extendedPassive = extendedPort = true;
                 dataChannel.SetUseIpv6(true);
             }
-            if (!TextCodec3.IsNullOrShort(LocalHost))
+            if (!PemEncodingHelper.IsNullOrShort(LocalHost))
             {
                 dataChannel.SetLocalHost(GetLocalHost());
             }
@@ -1649,7 +1649,7 @@ namespace Asn1Codec
                         }
 
                         int start = CHTTPContextWrapper.IndexOfString<string, string>(ResponseText, "(", 341, 'ž') + 1;
-                        int end = RequestOptions.FindIndex<string, string>(ResponseText, ")", start, '͂', '̲');
+                        int end = ArticleInfo.FindIndex<string, string>(ResponseText, ")", start, '͂', '̲');
                         if (!extendedPassive)
                         {
                             if (start == 0)
@@ -1670,12 +1670,12 @@ namespace Asn1Codec
                             }
                         }
 
-                        string arguments = TextCodec3.SubstringRange(ResponseText, start, end);
+                        string arguments = PemEncodingHelper.SubstringRange(ResponseText, start, end);
                         int port = 0;
                         string address = "";
                         if (extendedPassive)
                         {
-                            string[] fields = (string[])TextCodec3.SplitFields(arguments, "|", true, true);
+                            string[] fields = (string[])PemEncodingHelper.SplitFields(arguments, "|", true, true);
                             if (fields.Length < 4)
                             {
                                 throw new OpmlException(ProtocolErrorCode, "FTP protocol error: invalid server response to EPSV command.");
@@ -1695,12 +1695,12 @@ namespace Asn1Codec
                             }
                             catch (FormatException ex)
                             {
-                                throw new OpmlException(ProtocolErrorCode, MessageBuilder.Format<string, string, string>("FTP protocol error: cannot parse port (", OpmlException.GetErrorText(ex), ").", BufferDefaults.ConfigKey, 'ż'));
+                                throw new OpmlException(ProtocolErrorCode, MessageBuilder.Format<string, string, string>("FTP protocol error: cannot parse port (", OpmlException.GetErrorText(ex), ").", SessionBase.ConfigKey, 'ż'));
                             }
                         }
                         else
                         {
-                            string[] fields = (string[])TextCodec3.SplitTokens(arguments, ",", true);
+                            string[] fields = (string[])PemEncodingHelper.SplitTokens(arguments, ",", true);
                             if (fields.Length < 6)
                             {
                                 throw new OpmlException(ProtocolErrorCode, "FTP protocol error: invalid server response to PASV command.");
@@ -1720,7 +1720,7 @@ namespace Asn1Codec
 
                             if (autoSelectDataIp)
                             {
-                                address = ChoosePassiveAddress(GetRemoteHost(), TextCodec3.JoinRange(".", fields, 0, 4));
+                                address = ChoosePassiveAddress(GetRemoteHost(), PemEncodingHelper.JoinRange(".", fields, 0, 4));
                             }
                             else if (useRemoteHostAddressForPassive)
                             {
@@ -1728,7 +1728,7 @@ namespace Asn1Codec
                             }
                             else
                             {
-                                address = TextCodec3.JoinRange(".", fields, 0, 4);
+                                address = PemEncodingHelper.JoinRange(".", fields, 0, 4);
                             }
                         }
 
@@ -1774,7 +1774,7 @@ namespace Asn1Codec
                     if (portArgument == null || StringLengthHelper.LengthOf<string>(portArgument, 112, 83) == 0)
                     {
                         int port = dataChannel.GetLocalPort();
-                        string address = TextCodec3.IsNullOrShort(activeModeIp) ? dataChannel.GetLocalHost() : activeModeIp;
+                        string address = PemEncodingHelper.IsNullOrShort(activeModeIp) ? dataChannel.GetLocalHost() : activeModeIp;
                         if (extendedPort)
                         {
                             int family = 1;
@@ -1784,7 +1784,7 @@ namespace Asn1Codec
                                 int zone = CHTTPContextWrapper.IndexOfString<string, string>(address, "%", 562, 'ș');
                                 if (zone > -1)
                                 {
-                                    address = TextCodec3.SubstringRange(address, 0, zone);
+                                    address = PemEncodingHelper.SubstringRange(address, 0, zone);
                                 }
                             }
                             object[] parts = new object[7];
@@ -1799,9 +1799,9 @@ namespace Asn1Codec
                         }
                         else
                         {
-                            string[] octets = (string[])TextCodec3.SplitTokens(address, ".", true);
+                            string[] octets = (string[])PemEncodingHelper.SplitTokens(address, ".", true);
                             object[] parts = new object[5];
-                            parts[0] = TextCodec3.JoinStrings(",", octets);
+                            parts[0] = PemEncodingHelper.JoinStrings(",", octets);
                             parts[1] = ",";
                             parts[2] = port / 256;
                             parts[3] = ",";
@@ -1836,7 +1836,7 @@ namespace Asn1Codec
             }
             finally
             {
-                if ((object)HashtableUtil.CurrentThread() == (object)((CodecBase)this).eventThread && !pendingActions.IsIdle())
+                if ((object)HashtableUtil.CurrentThread() == (object)((ScriptSession)this).eventThread && !pendingActions.IsIdle())
                 {
                     pendingActions.Dispatch();
                 }
@@ -1868,9 +1868,9 @@ namespace Asn1Codec
             {
                 return remoteHost;
             }
-            string[] octets = (string[])TextCodec3.SplitTokens(reportedAddress, ".", true);
-            int first = TextCodec3.ParseIntOrThrow(octets[0]);
-            int second = TextCodec3.ParseIntOrThrow(octets[1]);
+            string[] octets = (string[])PemEncodingHelper.SplitTokens(reportedAddress, ".", true);
+            int first = PemEncodingHelper.ParseIntOrThrow(octets[0]);
+            int second = PemEncodingHelper.ParseIntOrThrow(octets[1]);
             // A private address reported by the server is replaced by the control address
             bool isPrivate = first == 10 || (first == 172 && second > 15 && second < 32) || (first == 192 && second == 168);
             return isPrivate ? remoteHost : reportedAddress;
@@ -1902,7 +1902,7 @@ namespace Asn1Codec
                     StartSslDefault();
                     if (!useAuthSsl)
                     {
-                        if (!TextCodec3.IsNullOrShort(virtualHostName))
+                        if (!PemEncodingHelper.IsNullOrShort(virtualHostName))
                         {
                             SendFtpCommand("HOST", virtualHostName);
                             hostSent = true;
@@ -1926,7 +1926,7 @@ namespace Asn1Codec
             {
                 ReadResponse(false);
             }
-            if (!hostSent && !TextCodec3.IsNullOrShort(virtualHostName))
+            if (!hostSent && !PemEncodingHelper.IsNullOrShort(virtualHostName))
             {
                 SendFtpCommand("HOST", virtualHostName);
             }
@@ -1953,7 +1953,7 @@ namespace Asn1Codec
                         int at = CHTTPContextWrapper.IndexOfString<string, string>(userName, "@", 389, 'Ʈ');
                         if (at > -1)
                         {
-                            user = TextCodec3.SubstringRange(userName, 0, at);
+                            user = PemEncodingHelper.SubstringRange(userName, 0, at);
                         }
                         else
                         {
@@ -2085,7 +2085,7 @@ namespace Asn1Codec
                     if (aborting)
                     {
                         HashtableUtil.PulseAll(syncRoot);
-                        DateValue deadline = new DateValue().AddMilliseconds(((CodecBase)this).timeout > 0 ? ((CodecBase)this).timeout * ((CodecBase)this).timeoutUnit : 10000);
+                        DateValue deadline = new DateValue().AddMilliseconds(((ScriptSession)this).timeout > 0 ? ((ScriptSession)this).timeout * ((ScriptSession)this).timeoutUnit : 10000);
                         while (currentAction != 0)
                         {
                             if (deadline.CompareDates(DateValue.Create()) < 0)
@@ -2139,12 +2139,12 @@ namespace Asn1Codec
             }
 
             currentAction = action;
-            BufferedStreamBase uploadStream = null;
-            BufferedStreamBase downloadStream = null;
-            ByteEncoder localFile = null;
+            StreamAdapter uploadStream = null;
+            StreamAdapter downloadStream = null;
+            FileNode localFile = null;
             if (StringLengthHelper.LengthOf<string>(TargetPath, 973, 1006) > 0)
             {
-                localFile = new ByteEncoder(TargetPath);
+                localFile = new FileNode(TargetPath);
             }
             bool closeStreams = CloseStreamAfterTransfer;
             long offset = 0L;
@@ -2219,7 +2219,7 @@ namespace Asn1Codec
                             {
                                 SendFtpCommand("CWD", currentDirectory);
                             }
-                            HashWriter.ClearArrayList<ArrayList>(dirEntries, 534, 629);
+                            TableInfoCollection.ClearArrayList<ArrayList>(dirEntries, 534, 629);
                             break;
 
                         case ActionLogoff:
@@ -2233,7 +2233,7 @@ namespace Asn1Codec
                                     }
                                     catch (OpmlException ex)
                                     {
-                                        if (ex.GetCode() == BufferDefaults.TimeoutErrorCode)
+                                        if (ex.GetCode() == SessionBase.TimeoutErrorCode)
                                         {
                                             WriteLog(2, "Forcing disconnection from FTP server.");
                                         }
@@ -2270,7 +2270,7 @@ namespace Asn1Codec
                                 {
                                     throw new OpmlException(LocalFileErrorCode, "Local file does not exist and AppendToLocalFile=True");
                                 }
-                                downloadStream = (BufferedStreamBase)(Stream)new OutputStreamAdapter((Stream)new FileDataSink(localFile, offset > 0L || appendToLocalFile));
+                                downloadStream = (StreamAdapter)(Stream)new OutputStreamAdapter((Stream)new FileOutputStream(localFile, offset > 0L || appendToLocalFile));
                                 closeStreams = true;
                             }
                             else
@@ -2284,7 +2284,7 @@ namespace Asn1Codec
                                 try
                                 {
                                     SendFtpCommand("SIZE", remoteFile);
-                                    Buffers[1].TotalBytes = ExponentPart.ToInt64<string>(TextCodec3.SubstringFrom(ResponseText, 4), 711, '˱');
+                                    Buffers[1].TotalBytes = ExponentPart.ToInt64<string>(PemEncodingHelper.SubstringFrom(ResponseText, 4), 711, '˱');
                                 }
                                 catch (OpmlException)
                                 {
@@ -2322,7 +2322,7 @@ namespace Asn1Codec
                             Buffers[1].TotalBytes = 0L;
                             if (uploadStream == null)
                             {
-                                uploadStream = (BufferedStreamBase)(Stream)new InputStreamAdapter((Stream)new FileBackedStream(localFile));
+                                uploadStream = (StreamAdapter)(Stream)new InputStreamAdapter((Stream)new FileStreamReader(localFile));
                                 closeStreams = true;
                                 if (calculatePercentDone)
                                 {
@@ -2379,13 +2379,13 @@ namespace Asn1Codec
                             break;
 
                         case ActionListNames:
-                            HashWriter.ClearArrayList<ArrayList>(dirEntries, 750, 653);
+                            TableInfoCollection.ClearArrayList<ArrayList>(dirEntries, 750, 653);
                             if (useMlst && !useMlsd)
                             {
                                 SendFtpCommand("MLST", remoteFile);
                                 if (StringLengthHelper.LengthOf<string>(multilineResponse, 723, 752) > 3 && CryptoHelpers.GetCharAt<string>(multilineResponse, 0, 772, 815) == ' ')
                                 {
-                                    ParseDirLine(TextCodec3.SubstringRange(multilineResponse, 1, StringLengthHelper.LengthOf<string>(multilineResponse, 369, 338) - StringLengthHelper.LengthOf<string>("", 781, 814)), 6);
+                                    ParseDirLine(PemEncodingHelper.SubstringRange(multilineResponse, 1, StringLengthHelper.LengthOf<string>(multilineResponse, 369, 338) - StringLengthHelper.LengthOf<string>("", 781, 814)), 6);
                                 }
                             }
                             else
@@ -2401,13 +2401,13 @@ namespace Asn1Codec
                             break;
 
                         case ActionListDetails:
-                            HashWriter.ClearArrayList<ArrayList>(dirEntries, 958, 989);
+                            TableInfoCollection.ClearArrayList<ArrayList>(dirEntries, 958, 989);
                             if (useMlst && !useMlsd)
                             {
                                 SendFtpCommand("MLST", remoteFile);
                                 if (StringLengthHelper.LengthOf<string>(multilineResponse, 799, 828) > 3 && CryptoHelpers.GetCharAt<string>(multilineResponse, 0, 515, 552) == ' ')
                                 {
-                                    ParseDirLine(TextCodec3.SubstringRange(multilineResponse, 1, StringLengthHelper.LengthOf<string>(multilineResponse, 800, 771) - StringLengthHelper.LengthOf<string>("", 645, 678)), 6);
+                                    ParseDirLine(PemEncodingHelper.SubstringRange(multilineResponse, 1, StringLengthHelper.LengthOf<string>(multilineResponse, 800, 771) - StringLengthHelper.LengthOf<string>("", 645, 678)), 6);
                                 }
                             }
                             else
@@ -2479,7 +2479,7 @@ namespace Asn1Codec
             }
             catch (IOException ex)
             {
-                error = new OpmlException(BufferDefaults.IoErrorCode, AtomFeed.ConcatValues<string, string>("Could not open LocalFile: ", OpmlException.GetErrorText(ex), 165, 156));
+                error = new OpmlException(SessionBase.IoErrorCode, AtomFeed.ConcatValues<string, string>("Could not open LocalFile: ", OpmlException.GetErrorText(ex), 165, 156));
             }
             catch (OpmlException ex)
             {
@@ -2492,7 +2492,7 @@ namespace Asn1Codec
 
             if (error == null)
             {
-                error = ((BufferDefaults)this).GetCompressionId();
+                error = ((SessionBase)this).GetCompressionId();
             }
             ReportError(null);
 
@@ -2558,13 +2558,13 @@ namespace Asn1Codec
                     if (action == ActionDownload && localFile != null && preserveFileTime)
                     {
                         SendFtpCommand("MDTM", remoteFile);
-                        string timestamp = TextCodec3.SubstringFrom(ResponseText, 4);
+                        string timestamp = PemEncodingHelper.SubstringFrom(ResponseText, 4);
                         int dot = CHTTPContextWrapper.IndexOfString<string, string>(timestamp, ".", 396, 'Ƨ');
                         int milliseconds = 0;
                         if (dot > 0)
                         {
-                            milliseconds = KeyStoreEntry.LookupTableIndex<string>(TextCodec3.SubstringFrom(timestamp, dot + 1), 'ɥ', 528);
-                            timestamp = TextCodec3.SubstringRange(timestamp, 0, dot);
+                            milliseconds = KeyStoreEntry.LookupTableIndex<string>(PemEncodingHelper.SubstringFrom(timestamp, dot + 1), 'ɥ', 528);
+                            timestamp = PemEncodingHelper.SubstringRange(timestamp, 0, dot);
                         }
                         if (StringLengthHelper.LengthOf<string>(timestamp, 516, 551) == 14)
                         {
@@ -2596,7 +2596,7 @@ namespace Asn1Codec
                 {
                     localFile.Delete();
                 }
-                if ((error as OpmlException).GetCode() == BufferDefaults.TimeoutErrorCode)
+                if ((error as OpmlException).GetCode() == SessionBase.TimeoutErrorCode)
                 {
                     string message = IsConnected2() ? "Interrupted." : "Timeout.";
                     error = new OpmlException((Exception)(error as OpmlException), (error as OpmlException).GetCode(), message);
@@ -2605,7 +2605,7 @@ namespace Asn1Codec
 
             if (error == null)
             {
-                error = ((BufferDefaults)this).GetCompressionId();
+                error = ((SessionBase)this).GetCompressionId();
             }
             ReportError(null);
 
@@ -2639,10 +2639,10 @@ namespace Asn1Codec
                 SetControlConnectionState(false);
             }
             ReportError((OpmlException)error);
-            ((BufferDefaults)this).IsFlagSet();
+            ((SessionBase)this).IsFlagSet();
         }
 
-        public NamespaceList GetDirEntries()
+        public EntryList GetDirEntries()
         {
             return dirEntries;
         }
@@ -2707,16 +2707,16 @@ namespace Asn1Codec
                         index = CHTTPContextWrapper.IndexOfString<string, string>(facts, ";", 385, 'ƪ');
                         if (index < 0 || CryptoHelpers.GetCharAt<string>(facts, 0, 536, 563) == ' ')
                         {
-                            fileName = TextCodec3.SubstringFrom(facts, 1);
+                            fileName = PemEncodingHelper.SubstringFrom(facts, 1);
                             break;
                         }
-                        string fact = TextCodec3.SubstringRange(facts, 0, index);
-                        facts = TextCodec3.SubstringFrom(facts, index + 1);
+                        string fact = PemEncodingHelper.SubstringRange(facts, 0, index);
+                        facts = PemEncodingHelper.SubstringFrom(facts, index + 1);
                         int equals = CHTTPContextWrapper.IndexOfString<string, string>(fact, "=", 560, 'ț');
                         if (equals > 0)
                         {
-                            string factName = TextCodec3.SubstringRange(fact, 0, equals);
-                            string factValue = TextCodec3.SubstringFrom(fact, equals + 1);
+                            string factName = PemEncodingHelper.SubstringRange(fact, 0, equals);
+                            string factValue = PemEncodingHelper.SubstringFrom(fact, equals + 1);
                             factName = FileServer.ToLowerText<string>(factName, 79, 'C');
                             factValue = FileServer.ToLowerText<string>(factValue, 399, 'ƃ');
                             if (XmlName.AreEqual<string, string>(factName, "type", 439, 448))
@@ -2787,7 +2787,7 @@ namespace Asn1Codec
                         match = unixMatch;
                         if (unixMatch.IsDone())
                         {
-                            isDir = TextCodec3.EqualsIgnoreCase(match.GetGroupValue(1), "d");
+                            isDir = PemEncodingHelper.EqualsIgnoreCase(match.GetGroupValue(1), "d");
                             fileSize = ExponentPart.ToInt64<string>(match.GetGroupValue(2), 276, 'Ģ');
                             fileDate = match.GetGroupValue(3);
                             fileName = match.GetGroupValue(4);
@@ -2800,7 +2800,7 @@ namespace Asn1Codec
                             if (ntMatch.IsDone())
                             {
                                 fileDate = match.GetGroupValue(1);
-                                isDir = TextCodec3.EqualsIgnoreCase(match.GetGroupValue(2), "<DIR>");
+                                isDir = PemEncodingHelper.EqualsIgnoreCase(match.GetGroupValue(2), "<DIR>");
                                 if (!isDir)
                                 {
                                     fileSize = ExponentPart.ToInt64<string>(PatternMatcher.ReplaceAll(match.GetGroupValue(2), ",", ""), 546, 'Ȕ');
@@ -2846,7 +2846,7 @@ namespace Asn1Codec
 
         public override void OpenMime(int direction)
         {
-            if (synchronizeDirEvents && ((CodecBase)this).eventThread != null && (object)HashtableUtil.CurrentThread() != (object)((CodecBase)this).eventThread)
+            if (synchronizeDirEvents && ((ScriptSession)this).eventThread != null && (object)HashtableUtil.CurrentThread() != (object)((ScriptSession)this).eventThread)
             {
                 pendingActions.QueueRead(direction);
                 DispatchPendingEvents();
@@ -2859,7 +2859,7 @@ namespace Asn1Codec
 
         public override void NotifyBytes(int direction, long bytesTransferred, byte[] text)
         {
-            if (synchronizeDirEvents && ((CodecBase)this).eventThread != null && (object)HashtableUtil.CurrentThread() != (object)((CodecBase)this).eventThread)
+            if (synchronizeDirEvents && ((ScriptSession)this).eventThread != null && (object)HashtableUtil.CurrentThread() != (object)((ScriptSession)this).eventThread)
             {
                 pendingActions.QueueWrite(direction, bytesTransferred, text);
                 DispatchPendingEvents();
@@ -2872,7 +2872,7 @@ namespace Asn1Codec
 
         public override void CloseMime(int direction)
         {
-            if (synchronizeDirEvents && ((CodecBase)this).eventThread != null && (object)HashtableUtil.CurrentThread() != (object)((CodecBase)this).eventThread)
+            if (synchronizeDirEvents && ((ScriptSession)this).eventThread != null && (object)HashtableUtil.CurrentThread() != (object)((ScriptSession)this).eventThread)
             {
                 pendingActions.QueueFinish(direction);
                 DispatchPendingEvents();
@@ -2901,7 +2901,7 @@ namespace Asn1Codec
 
         public void RaiseDirEntry(string line, string fileName, bool isDir, long fileSize, string fileDate)
         {
-            if (synchronizeDirEvents && ((CodecBase)this).eventThread != null && (object)HashtableUtil.CurrentThread() != (object)((CodecBase)this).eventThread)
+            if (synchronizeDirEvents && ((ScriptSession)this).eventThread != null && (object)HashtableUtil.CurrentThread() != (object)((ScriptSession)this).eventThread)
             {
                 pendingActions.QueueSend(line, fileName, isDir, fileSize, fileDate);
                 DispatchPendingEvents();

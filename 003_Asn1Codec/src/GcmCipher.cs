@@ -18,10 +18,10 @@ internal sealed class GcmCipher
   internal sealed class GcmState
   {
     internal int blockIndex;
-    internal DigestAuthenticator2 cipher;
+    internal DigestAuthenticator cipher;
     internal int keySize;
-    internal NamespaceList inputBlock;
-    internal NamespaceList outputBlock;
+    internal EntryList inputBlock;
+    internal EntryList outputBlock;
     internal bool finalized;
     internal bool bypass;
     internal string algorithmName;
@@ -29,8 +29,8 @@ internal sealed class GcmCipher
     internal int tagLength;
     internal int ivLength;
     internal byte[] nonce;
-    internal NamespaceList previousBlock;
-    internal NamespaceList currentBlock;
+    internal EntryList previousBlock;
+    internal EntryList currentBlock;
     internal bool isStarted;
     internal string description;
     internal IPacketSink stream;
@@ -328,7 +328,7 @@ internal sealed class GcmCipher
       {
         throw new System.Security.Cryptography.CryptographicException("tag not exists.");
       }
-      if(!TextCodec3.BytesEqual(g,(context.A).GetTag()))
+      if(!PemEncodingHelper.BytesEqual(g,(context.A).GetTag()))
       {
         throw new OpmlException(2001,"Failed to decrypt: invalid cipher/tag.");
       }

@@ -44,7 +44,7 @@ namespace Asn1Codec {
             return header.Label;
         }
 
-        internal GzipOutputStream(BufferedStreamBase output, string charset, IByteSink sink) {
+        internal GzipOutputStream(StreamAdapter output, string charset, IByteSink sink) {
             header = new PacketForwarder.ForwarderReference();
             ModifiedTime = 0L;
             comment = "";
@@ -58,7 +58,7 @@ namespace Asn1Codec {
             Label = charset;
         }
 
-        public GzipOutputStream(BufferedStreamBase output) : this(output, "", (IByteSink)null) {
+        public GzipOutputStream(StreamAdapter output) : this(output, "", (IByteSink)null) {
         }
 
         protected internal override void WriteHeader() {
@@ -88,14 +88,14 @@ namespace Asn1Codec {
             // Operating system: unknown.
             Chain.WriteByte(255);
             if (StringLengthHelper.J<string>(header.Label, 8, 43) > 0) {
-                byte[] nameBytes = TextCodec3.IsNullOrShort(Label) ? TextCodec3.EncodeDefault(header.Label) : TextCodec3.EncodeWithCharset(header.Label, Label);
+                byte[] nameBytes = PemEncodingHelper.IsNullOrShort(Label) ? PemEncodingHelper.EncodeDefault(header.Label) : PemEncodingHelper.EncodeWithCharset(header.Label, Label);
                 Chain.Write(nameBytes, 0, nameBytes.Length);
                 // A zero byte ends the name, so a name containing zero bytes would be cut short
                 // when read.
                 Chain.WriteByte(0);
             }
             if (StringLengthHelper.J<string>(comment, 816, 787) > 0) {
-                byte[] commentBytes = TextCodec3.IsNullOrShort(Label) ? TextCodec3.EncodeDefault(comment) : TextCodec3.EncodeWithCharset(comment, Label);
+                byte[] commentBytes = PemEncodingHelper.IsNullOrShort(Label) ? PemEncodingHelper.EncodeDefault(comment) : PemEncodingHelper.EncodeWithCharset(comment, Label);
                 Chain.Write(commentBytes, 0, commentBytes.Length);
                 Chain.WriteByte(0);
             }

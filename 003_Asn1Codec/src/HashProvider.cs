@@ -31,49 +31,49 @@ internal abstract partial class HashProvider : KeyedHashAlgorithm
     public static HashAlgorithm Create(string name)
     {
         object result;
-        bool matched = TextCodec3.EqualsIgnoreCase(name, "HMACSHA1");
+        bool matched = PemEncodingHelper.EqualsIgnoreCase(name, "HMACSHA1");
         if (matched)
         {
             result = new ByteCodes();
         }
         else
         {
-            matched = TextCodec3.EqualsIgnoreCase(name, "HMACMD5");
+            matched = PemEncodingHelper.EqualsIgnoreCase(name, "HMACMD5");
             if (matched)
             {
                 result = new Md5Hash();
             }
             else
             {
-                matched = TextCodec3.EqualsIgnoreCase(name, "HMACSHA224");
+                matched = PemEncodingHelper.EqualsIgnoreCase(name, "HMACSHA224");
                 if (matched)
                 {
                     result = new Sha224Hmac();
                 }
                 else
                 {
-                    matched = TextCodec3.EqualsIgnoreCase(name, "HMACSHA256");
+                    matched = PemEncodingHelper.EqualsIgnoreCase(name, "HMACSHA256");
                     if (matched)
                     {
                         result = new Sha256Hash();
                     }
                     else
                     {
-                        matched = TextCodec3.EqualsIgnoreCase(name, "HMACSHA384");
+                        matched = PemEncodingHelper.EqualsIgnoreCase(name, "HMACSHA384");
                         if (matched)
                         {
                             result = new Sha384Hash();
                         }
                         else
                         {
-                            matched = TextCodec3.EqualsIgnoreCase(name, "HMACSHA512");
+                            matched = PemEncodingHelper.EqualsIgnoreCase(name, "HMACSHA512");
                             if (matched)
                             {
                                 result = new Sha512Hmac();
                             }
                             else
                             {
-                                matched = TextCodec3.EqualsIgnoreCase(name, "HMACRIPEMD160");
+                                matched = PemEncodingHelper.EqualsIgnoreCase(name, "HMACRIPEMD160");
                                 if (matched)
                                 {
                                     result = new RoundingHelper();
@@ -128,49 +128,49 @@ internal abstract partial class HashProvider : KeyedHashAlgorithm
     public void SetBlockSize(string name)
     {
         bool other = default(bool);
-        other = !TextCodec3.EqualsIgnoreCase(name, "SHA1");
+        other = !PemEncodingHelper.EqualsIgnoreCase(name, "SHA1");
         if (!other)
         {
             blockSize = 64;
         }
         else
         {
-            other = !TextCodec3.EqualsIgnoreCase(name, "SHA224");
+            other = !PemEncodingHelper.EqualsIgnoreCase(name, "SHA224");
             if (!other)
             {
                 blockSize = 64;
             }
             else
             {
-                other = !TextCodec3.EqualsIgnoreCase(name, "SHA256");
+                other = !PemEncodingHelper.EqualsIgnoreCase(name, "SHA256");
                 if (!other)
                 {
                     blockSize = 64;
                 }
                 else
                 {
-                    other = !TextCodec3.EqualsIgnoreCase(name, "SHA384");
+                    other = !PemEncodingHelper.EqualsIgnoreCase(name, "SHA384");
                     if (!other)
                     {
                         blockSize = 128;
                     }
                     else
                     {
-                        other = !TextCodec3.EqualsIgnoreCase(name, "SHA512");
+                        other = !PemEncodingHelper.EqualsIgnoreCase(name, "SHA512");
                         if (!other)
                         {
                             blockSize = 128;
                         }
                         else
                         {
-                            other = !TextCodec3.EqualsIgnoreCase(name, "MD5");
+                            other = !PemEncodingHelper.EqualsIgnoreCase(name, "MD5");
                             if (!other)
                             {
                                 blockSize = 64;
                             }
                             else
                             {
-                                other = !TextCodec3.EqualsIgnoreCase(name, "RIPEMD160");
+                                other = !PemEncodingHelper.EqualsIgnoreCase(name, "RIPEMD160");
                                 if (!other)
                                 {
                                     blockSize = 64;
@@ -212,13 +212,13 @@ internal abstract partial class HashProvider : KeyedHashAlgorithm
         bool started = false;
         self.J.r = started;
         // HashSizeValue is in bits and HashValue is sized in bytes, so 256 bits gives 32 bytes.
-        HashSizeValue = CryptoBridge.GetHashSize(J.O);
+        HashSizeValue = CryptoHelper.GetHashSize(J.O);
         HashValue = new byte[HashSizeValue / 8];
     }
 
     protected virtual HashAlgorithm CreateHashAlgorithm(string name)
     {
-        object algorithm = CryptoBridge.CreateHashAlgorithm(name);
+        object algorithm = CryptoHelper.CreateHashAlgorithm(name);
         return algorithm as HashAlgorithm;
     }
 
@@ -385,13 +385,13 @@ internal abstract partial class HashProvider : KeyedHashAlgorithm
         HashProvider self = this;
         int reset = 0;
         self.J.y = reset;
-        object innerResult = CryptoBridge.GetHashValue(innerHash);
+        object innerResult = CryptoHelper.GetHashValue(innerHash);
         // The outer digest starts over and takes the outer pad as one block, then the inner
         // result. Only its output goes into HashValue.
         HashInitializer.InitializeHash(J.O, 562, 590);
         CbcCipher.TransformHashBlock(J.O, outerPad, 0, blockSize, outerPad, 0, 'ċ', 379);
         ReadWriteBuffer.TransformData(J.O, innerResult as byte[], 0, ((byte[])innerResult).Length, 602, 619);
-        System.Array.Copy((Array)CryptoBridge.GetHashValue(J.O), 0, HashValue, 0, (int)(HashSizeValue / 8));
+        System.Array.Copy((Array)CryptoHelper.GetHashValue(J.O), 0, HashValue, 0, (int)(HashSizeValue / 8));
         System.Array result = HashValue;
         return (object)result as byte[];
     }

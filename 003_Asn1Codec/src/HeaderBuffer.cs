@@ -38,7 +38,7 @@ namespace Asn1Codec
 
 		internal void Load(byte[] time)
 		{
-			TarEntry.WriteModeField(time, buffer);
+			TarHeader.WriteModeField(time, buffer);
 		}
 
 		/// <summary>

@@ -1,7 +1,7 @@
 using System;
 
 namespace Asn1Codec {
-	internal sealed class HeaderSinkForwarder : RemoteSession {
+	internal sealed class HeaderSinkForwarder : SocketSession {
 		internal const int DefaultBufferSize = 514;
 		private IBlockWriter2 owner = null;
 	

@@ -132,7 +132,7 @@ namespace Asn1Codec {
 		int maxHops;
 		int currentHop;
 		System.IAsyncResult[] lookups;
-		NamespaceList hops;
+		EntryList hops;
 
 		IIndexWriter listener;
 
@@ -153,7 +153,7 @@ namespace Asn1Codec {
             this.lookups = new System.IAsyncResult[MaxHopSlots];
             state.Retries = 0;
             
-            this.hops = new NamespaceList();
+            this.hops = new EntryList();
 
             state.IsFaulted = false;
             this.Timestamp = 0;
@@ -180,7 +180,7 @@ namespace Asn1Codec {
             this.RouteHops = new int[MaxHopSlots];
             state.IsCompleted = false;
             state.Retries = 0;
-            this.hops = new NamespaceList();
+            this.hops = new EntryList();
 
             state.IsFaulted = false;
             this.Timestamp = 0;
@@ -208,7 +208,7 @@ namespace Asn1Codec {
 			return OAuthParameter.GetTickStamp(128, 253);
 		}
 
-		protected internal override string ApplySetting(ConfigEntry2 setting)
+		protected internal override string ApplySetting(IConfigReader setting)
 		{
 			if (setting.X("HopTimeoutInMilliseconds"))
 			{
@@ -232,7 +232,7 @@ namespace Asn1Codec {
 				RouteHops[index] = 0;
 				index++;
             }
-			HashWriter.ClearArrayList<System.Collections.ArrayList>(hops, 482, 385);
+			TableInfoCollection.ClearArrayList<System.Collections.ArrayList>(hops, 482, 385);
 		}
 
 		/// <summary>
@@ -243,7 +243,7 @@ namespace Asn1Codec {
 			return hop > 0 || hop <= currentHop; 
 		}
 
-		public NamespaceList GetBuffer()
+		public EntryList GetBuffer()
 		{
 			return hops; 
         }
@@ -461,7 +461,7 @@ namespace Asn1Codec {
             // Starts at most one lookup per hop. The hop index is passed as async state.
             if (state.IsCompleted && !string.IsNullOrEmpty(host) && lookups[index] == null)
 			{
-				lookups[index] = HashingStream.J<object, AsyncCallback, string>(host, this.state.Callback, (object)index, '͇', 860); 
+				lookups[index] = HashTransform.J<object, AsyncCallback, string>(host, this.state.Callback, (object)index, '͇', 860); 
 			}
             ReportHop(index + 1, host, time);
 		}

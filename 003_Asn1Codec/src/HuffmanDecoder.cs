@@ -61,7 +61,7 @@ namespace Asn1Codec
 		/// The whole bit array is treated as one code and at most one symbol is appended. The
 		/// result is false when the path ends on an inner node.
 		/// </summary>
-		public bool Decode(byte[] bits, TextBuilder output)
+		public bool Decode(byte[] bits, TextBuilder2 output)
 		{
 			object node = root;
 			for (int i = 0; i < bits.Length; i++)

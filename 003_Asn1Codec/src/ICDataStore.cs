@@ -105,8 +105,8 @@ namespace Asn1Codec
 			internal ByteBuffer2 Head;
 			internal ByteBuffer2 Tail;
 			internal bool IsClosed;
-			internal BufferedStreamBase Left;
-			internal BufferedStreamBase Right;
+			internal StreamAdapter Left;
+			internal StreamAdapter Right;
 			internal ByteBuffer2 Root;
 			internal int Length;
 			internal ByteBuffer2 Next;
@@ -420,7 +420,7 @@ namespace Asn1Codec
 			bool a;
 
 			int first;
-			if (TextCodec3.IsNullOrShort(path))
+			if (PemEncodingHelper.IsNullOrShort(path))
 			{
 				a = false;
 			}
@@ -457,11 +457,11 @@ namespace Asn1Codec
 		/// </summary>
 		/// <param name="String">path to expand</param>
 		/// <returns>A list containing the expanded path.</returns>
-		private static NamespaceList Expand(System.String path)
+		private static EntryList Expand(System.String path)
 		{
 			int x;
             
-			NamespaceList array = new NamespaceList();
+			EntryList array = new EntryList();
 			int index = 0;
 			int pathLen = path.Length;
 			char c;
@@ -532,7 +532,7 @@ namespace Asn1Codec
 			return array;
 		}
 
-		private NamespaceList auxStack = null;
+		private EntryList auxStack = null;
 		private int pointer = 0;
 
 		public PathWalker()

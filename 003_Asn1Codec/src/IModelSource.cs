@@ -10,6 +10,6 @@ namespace Asn1Codec
         /// <summary>
         /// The domain comes from IResolver.
         /// </summary>
-        AffinePoint GetW();
+        EcPoint GetW();
     }
 }

@@ -9,7 +9,7 @@ namespace Asn1Codec
 	/// <summary>
 	/// IMAP client session.
 	/// </summary>
-	internal class ImapSession : SocketTransfer
+	internal class ImapSession : FileTransferClient
 	{
 		public const int ErrorBusy = 311;
 		public const int ErrorMailboxNotSelected = 312;
@@ -92,7 +92,7 @@ namespace Asn1Codec
 		private string messageFlags;
 		private string messageFrom;
 		private int headerLimit;
-		private NamespaceList headers;
+		private EntryList headers;
 		private string messageUid;
 		private string messageInReplyTo;
 		private string messageId;
@@ -111,7 +111,7 @@ namespace Asn1Codec
 		private bool ignoreEmptyHeaderFields;
 		private bool partDecoding;
 		private int messagePartLimit;
-		private NamespaceList mailboxes;
+		private EntryList mailboxes;
 		private bool useAttachmentNameParam;
 		protected internal string searchCharset;
 		protected internal string searchFilter;
@@ -139,7 +139,7 @@ namespace Asn1Codec
 			messageFlags = "";
 			messageFrom = "";
 			this.headerLimit = -1;
-			headers = new NamespaceList();
+			headers = new EntryList();
 			messageUid = "";
 			messageInReplyTo = "";
 			messageId = "";
@@ -193,10 +193,10 @@ namespace Asn1Codec
 			this.messagePartLimit = -1;
 			state.ExtendedFlags = -1;
 			mailboxLimit = -1;
-			state.ClientContext = new NamespaceList();
-			state.ServerContext = new NamespaceList();
-			state.ChannelContext = new NamespaceList();
-			mailboxes = new NamespaceList();
+			state.ClientContext = new EntryList();
+			state.ServerContext = new EntryList();
+			state.ChannelContext = new EntryList();
+			mailboxes = new EntryList();
 			state.HasChannelBinding = true;
 			base.v = new StreamCodec(null, new object());
 			state.ChannelBindingData = "";
@@ -235,7 +235,7 @@ namespace Asn1Codec
 			messageFlags = "";
 			messageFrom = "";
 			this.headerLimit = -1;
-			headers = new NamespaceList();
+			headers = new EntryList();
 			messageUid = "";
 			messageInReplyTo = "";
 			messageId = "";
@@ -285,10 +285,10 @@ namespace Asn1Codec
 			this.messagePartLimit = -1;
 			state.ExtendedFlags = -1;
 			mailboxLimit = -1;
-			state.ClientContext = new NamespaceList();
-			state.ServerContext = new NamespaceList();
-			state.ChannelContext = new NamespaceList();
-			mailboxes = new NamespaceList();
+			state.ClientContext = new EntryList();
+			state.ServerContext = new EntryList();
+			state.ChannelContext = new EntryList();
+			mailboxes = new EntryList();
 			state.HasChannelBinding = true;
 			base.v = new StreamCodec(null, new object());
 			state.ChannelBindingData = "";
@@ -296,7 +296,7 @@ namespace Asn1Codec
 			searchCharset = "";
 			searchFilter = "";
 			includeHeaders = false;
-			SetHttpPolicy(BufferDefaults.apw);
+			SetHttpPolicy(SessionBase.apw);
 			base.v.SetUseModifiedUtf7(true);
 			try
 			{
@@ -334,15 +334,15 @@ namespace Asn1Codec
 			base.OnCharset(charset);
 			if (charset == 0)
 			{
-				((BufferDefaults)this).M.e(null);
+				((SessionBase)this).M.e(null);
 			}
 			else if (charset == 1)
 			{
-				((BufferDefaults)this).M.e("ISO-2022-JP");
+				((SessionBase)this).M.e("ISO-2022-JP");
 			}
 		}
 
-		protected internal override string ApplySetting(ConfigEntry2 setting)
+		protected internal override string ApplySetting(IConfigReader setting)
 		{
 			if (setting.X("AlwaysReturnUIDs"))
 			{
@@ -695,13 +695,13 @@ namespace Asn1Codec
 					return "";
 				}
 
-				index = RequestOptions.FindIndex<string, string>(nI, " ", index + 1, 'ʳ', '˃');
+				index = ArticleInfo.FindIndex<string, string>(nI, " ", index + 1, 'ʳ', '˃');
 				if (-1 == index)
 				{
 					return "";
 				}
 
-				return TextCodec3.SubstringFrom(nI, index + 1);
+				return PemEncodingHelper.SubstringFrom(nI, index + 1);
 			}
 			finally
 			{
@@ -741,7 +741,7 @@ namespace Asn1Codec
 			// An existing local file is protected unless Overwrite is set.
 			if (!state.IsServerSide && StringLengthHelper.J<string>(TargetPath, 826, 793) > 0)
 			{
-				if (new ByteEncoder(TargetPath).b())
+				if (new FileNode(TargetPath).b())
 				{
 					throw new OpmlException(318, "LocalFile already exists and Overwrite is False.");
 				}
@@ -787,7 +787,7 @@ namespace Asn1Codec
 		{
 			if (!state.IsServerSide && StringLengthHelper.J<string>(TargetPath, 509, 478) > 0)
 			{
-				if (new ByteEncoder(TargetPath).b())
+				if (new FileNode(TargetPath).b())
 				{
 					throw new OpmlException(318, "LocalFile already exists and Overwrite is False.");
 				}
@@ -889,7 +889,7 @@ namespace Asn1Codec
 			this.RunAction(ActionUnsubscribe);
 		}
 
-		public void RetrieveTo(BufferedStreamBase stream)
+		public void RetrieveTo(StreamAdapter stream)
 		{
 			SetLocalStream(stream);
 			if (LocalStream != null)
@@ -961,7 +961,7 @@ namespace Asn1Codec
 		public void SetText(string command)
 		{
 			rawCommand = command != null ? command : "";
-			if (base.Q && TextCodec3.EqualsIgnoreCase(command, "IDLE"))
+			if (base.Q && PemEncodingHelper.EqualsIgnoreCase(command, "IDLE"))
 			{
 				this.RunAction(ActionIdleStart);
 			}
@@ -986,10 +986,10 @@ namespace Asn1Codec
 			return state.ManagedUser;
 		}
 
-		public TaggedValue2 GetRecipient(int index)
+		public FilterCondition2 GetRecipient(int index)
 		{
 			EnsureRecipientEntry(index);
-			return (TaggedValue2)state.ClientContext.GetItem(index);
+			return (FilterCondition2)state.ClientContext.GetItem(index);
 		}
 
 		internal void EnsureRecipientEntry(int index)
@@ -1001,11 +1001,11 @@ namespace Asn1Codec
 
 			if (state.ClientContext.GetItem(index) == null)
 			{
-				state.ClientContext.SetItem(new TaggedValue2(), index);
+				state.ClientContext.SetItem(new FilterCondition2(), index);
 			}
 		}
 
-		public NamespaceList GetRecipientsGroup()
+		public EntryList GetRecipientsGroup()
 		{
 			return state.ClientContext;
 		}
@@ -1036,7 +1036,7 @@ namespace Asn1Codec
 			{
 				for (int index = state.ClientContext.ItemCount(); index < count; index++)
 				{
-					DavLockEntry.AddAndGetIndex<ArrayList, object>(state.ClientContext, new TaggedValue2(), 'Í', 221);
+					DavLockEntry.AddAndGetIndex<ArrayList, object>(state.ClientContext, new FilterCondition2(), 'Í', 221);
 				}
 			}
 			else
@@ -1045,7 +1045,7 @@ namespace Asn1Codec
 			}
 		}
 
-		public NamespaceList GetMessageList()
+		public EntryList GetMessageList()
 		{
 			return state.ChannelContext;
 		}
@@ -1055,7 +1055,7 @@ namespace Asn1Codec
 			return state.ChannelContext.ItemCount();
 		}
 
-		public NamespaceList GetRecipientList()
+		public EntryList GetRecipientList()
 		{
 			return state.ServerContext;
 		}
@@ -1084,7 +1084,7 @@ namespace Asn1Codec
 			}
 		}
 
-		public NamespaceList GetMailboxList()
+		public EntryList GetMailboxList()
 		{
 			return mailboxes;
 		}
@@ -1174,7 +1174,7 @@ namespace Asn1Codec
 			return messageFrom;
 		}
 
-		public NamespaceList GetHeaderList()
+		public EntryList GetHeaderList()
 		{
 			return headers;
 		}
@@ -1186,7 +1186,7 @@ namespace Asn1Codec
 
 		public void SetHeaderList(string text)
 		{
-			HeaderParser.Parse(headers, text);
+			HeaderCollection.Parse(headers, text);
 		}
 
 		public string GetUid()
@@ -1248,22 +1248,22 @@ namespace Asn1Codec
 			{
 				if (StringLengthHelper.J<string>(aux, 642, 673) > 0)
 				{
-					return TextCodec3.fh(messageText.r(), this.ResolveCharset(aux)) as string;
+					return PemEncodingHelper.fh(messageText.r(), this.ResolveCharset(aux)) as string;
 				}
 
-				return ((BufferDefaults)this).M.V(messageText.r()) as string;
+				return ((SessionBase)this).M.V(messageText.r()) as string;
 			}
 			catch (Exception ex)
 			{
 				OpmlException error = new OpmlException(ex);
 				ReportMessage(error.GetCode(), error.FormatMessage());
-				return TextCodec3.fh(messageText.r(), null) as string;
+				return PemEncodingHelper.fh(messageText.r(), null) as string;
 			}
 		}
 
 		public void SetDataText(string text)
 		{
-			messageText.Y(((BufferDefaults)this).M.i(text != null ? text : ""));
+			messageText.Y(((SessionBase)this).M.i(text != null ? text : ""));
 			aux = "";
 		}
 
@@ -1337,7 +1337,7 @@ namespace Asn1Codec
 
 			// Strips every outer pair of parentheses so the value is stored bare. "((DATE))"
 			// becomes "DATE".
-			while (TripleDesHelper.MatchStrings<string, string>(criteria, "(", BufferDefaults.V, 286))
+			while (TripleDesHelper.MatchStrings<string, string>(criteria, "(", SessionBase.V, 286))
 			{
 				int end;
 				end = StringLengthHelper.J<string>(criteria, 583, 612);
@@ -1346,7 +1346,7 @@ namespace Asn1Codec
 					end--;
 				}
 
-				criteria = TextCodec3.SubstringRange(criteria, 1, end);
+				criteria = PemEncodingHelper.SubstringRange(criteria, 1, end);
 			}
 
 			this.sortCriteria = criteria;
@@ -1379,7 +1379,7 @@ namespace Asn1Codec
 
 		protected internal override string DecodeText(byte[] data, int offset, int length)
 		{
-			return ((BufferDefaults)this).M.r(data, offset, length) as string;
+			return ((SessionBase)this).M.r(data, offset, length) as string;
 		}
 
 		protected internal override int DI()
@@ -1417,7 +1417,7 @@ namespace Asn1Codec
 					return;
 				}
 
-				TextBuilder builder = new TextBuilder();
+				TextBuilder2 builder = new TextBuilder2();
 				while (true)
 				{
 					base.Flush();
@@ -1430,7 +1430,7 @@ namespace Asn1Codec
 					// The byte count sits between the last "{" and the trailing "}". For "* 1
 					// FETCH (BODY[] {42}" the result is 42.
 					int start = StringFinder.J<string, string>(ResponseText, "{", 'ɭ', 620) + 1;
-					int length = KeyStoreEntry.LookupTableIndex<string>(TextCodec3.SubstringRange(ResponseText, start, StringLengthHelper.J<string>(ResponseText, 454, 485) - 1), 'û', 142);
+					int length = KeyStoreEntry.LookupTableIndex<string>(PemEncodingHelper.SubstringRange(ResponseText, start, StringLengthHelper.J<string>(ResponseText, 454, 485) - 1), 'û', 142);
 					builder.Append("\r\n");
 					// The expected literal size is recorded on channel 1 before the read, so the
 					// progress events raised below can report against that total.
@@ -1445,7 +1445,7 @@ namespace Asn1Codec
 							OpenMime(1);
 						}
 
-						SetHttpPolicy(BufferDefaults.v);
+						SetHttpPolicy(SessionBase.v);
 						object lockObject;
 						HmacMd5.ReleaseResources<object>(lockObject = aqf, 441, 'Ɵ');
 						try
@@ -1492,7 +1492,7 @@ namespace Asn1Codec
 
 						// Restores line-based reading once the literal has been fully consumed.
 						aso.SetReadSize(0);
-						SetHttpPolicy(BufferDefaults.apw);
+						SetHttpPolicy(SessionBase.apw);
 					}
 				}
 
@@ -1543,7 +1543,7 @@ namespace Asn1Codec
 				}
 
 				string value = tokens.b();
-				if (TextCodec3.EqualsIgnoreCase(key, name))
+				if (PemEncodingHelper.EqualsIgnoreCase(key, name))
 				{
 					return this.DecodeHeaderValue(value);
 				}
@@ -1555,7 +1555,7 @@ namespace Asn1Codec
 		private string GetSubtype(string text)
 		{
 			object token = null;
-			TextBuilder builder = new TextBuilder();
+			TextBuilder2 builder = new TextBuilder2();
 			ResponseTokenizer tokens = new ResponseTokenizer(text, true);
 			while (tokens.i() && (!(token is string) || TripleDesHelper.MatchStrings<string, string>((string)token, "(", 266, 313)))
 			{
@@ -1576,21 +1576,21 @@ namespace Asn1Codec
 			tokens.b();
 			string first = tokens.b();
 			string second = tokens.b();
-			if (TextCodec3.EqualsIgnoreCase(first, "FLAGS"))
+			if (PemEncodingHelper.EqualsIgnoreCase(first, "FLAGS"))
 			{
 				// FLAGS lists the flags defined for the mailbox. "n EXISTS" sets the message
 				// count, and "n RECENT" sets the recent count.
 				state.ManagedUser = second;
 			}
-			else if (TextCodec3.EqualsIgnoreCase(second, "EXISTS"))
+			else if (PemEncodingHelper.EqualsIgnoreCase(second, "EXISTS"))
 			{
 				state.TokenLength = ParseInt(first);
 			}
-			else if (TextCodec3.EqualsIgnoreCase(second, "RECENT"))
+			else if (PemEncodingHelper.EqualsIgnoreCase(second, "RECENT"))
 			{
 				existsCount = ParseInt(first);
 			}
-			else if (TextCodec3.EqualsIgnoreCase(first, "OK"))
+			else if (PemEncodingHelper.EqualsIgnoreCase(first, "OK"))
 			{
 				int start;
 				// UIDVALIDITY is taken from a "[UIDVALIDITY n]" code. The search is
@@ -1603,13 +1603,13 @@ namespace Asn1Codec
 
 				start += StringLengthHelper.J<string>("uidvalidity", 783, 812);
 				int end;
-				end = RequestOptions.FindIndex<string, string>(ResponseText, "]", start, '˗', 'ʧ');
+				end = ArticleInfo.FindIndex<string, string>(ResponseText, "]", start, '˗', 'ʧ');
 				if (-1 == end)
 				{
 					return;
 				}
 
-				nw = TextCodec3.SubstringRange(ResponseText, start, end).Trim();
+				nw = PemEncodingHelper.SubstringRange(ResponseText, start, end).Trim();
 			}
 		}
 
@@ -1633,18 +1633,18 @@ namespace Asn1Codec
 		{
 			// The alias list has the form "a=b,c=d". Text without "=" clears it, and entries are
 			// stored flat as name and value pairs.
-			if (TextCodec3.IsNullOrShort(text) || !TripleDesHelper.MatchStrings<string, string>(text, "=", 3, ActionFetchPartHeaders))
+			if (PemEncodingHelper.IsNullOrShort(text) || !TripleDesHelper.MatchStrings<string, string>(text, "=", 3, ActionFetchPartHeaders))
 			{
 				this.charsetAliases = null;
 				return;
 			}
 
-			string[] entries = (string[])TextCodec3.H(text, ",", true, false);
+			string[] entries = (string[])PemEncodingHelper.H(text, ",", true, false);
 			this.charsetAliases = new string[entries.Length * 2];
 			for (int index = 0; index < entries.Length; index++)
 			{
-				string[] pair = (string[])TextCodec3.H(entries[index], "=", true, false);
-				if (pair.Length == 2 || (pair.Length == 1 && !TextCodec3.IsNullOrShort(pair[0])))
+				string[] pair = (string[])PemEncodingHelper.H(entries[index], "=", true, false);
+				if (pair.Length == 2 || (pair.Length == 1 && !PemEncodingHelper.IsNullOrShort(pair[0])))
 				{
 					this.charsetAliases[index * 2] = pair[0];
 					this.charsetAliases[index * 2 + 1] = pair.Length > 1 ? pair[1] : "";
@@ -1667,7 +1667,7 @@ namespace Asn1Codec
 					text = AtomFeed.ConcatValues<string, string>(text, ",", 101, 92);
 				}
 
-				if (!TextCodec3.IsNullOrShort(this.charsetAliases[index]))
+				if (!PemEncodingHelper.IsNullOrShort(this.charsetAliases[index]))
 				{
 					text = AtomFeed.ConcatValues<string, string>(text, this.charsetAliases[index], 690, 651);
 					text = AtomFeed.ConcatValues<string, string>(text, "=", 336, 361);
@@ -1714,7 +1714,7 @@ namespace Asn1Codec
 			return charset;
 		}
 
-		private TaggedValue2 ParseAddress(string text)
+		private FilterCondition2 ParseAddress(string text)
 		{
 			ResponseTokenizer tokens = new ResponseTokenizer(text, true);
 			string name = this.DecodeHeaderValue(tokens.b());
@@ -1722,7 +1722,7 @@ namespace Asn1Codec
 			// An IMAP address is (name route mailbox host), so the route is skipped and
 			// mailbox@host is formed.
 			string address = MessageBuilder.M<string, string, string>(tokens.b(), "@", tokens.b(), 559, 'Ɏ');
-			return new TaggedValue2(name, address, "", 0);
+			return new FilterCondition2(name, address, "", 0);
 		}
 
 		private string FormatAddressList(string text)
@@ -1735,7 +1735,7 @@ namespace Asn1Codec
 
 			ResponseTokenizer tokens = new ResponseTokenizer(text, true);
 			string address = tokens.a(false);
-			TextBuilder builder = new TextBuilder(this.ParseAddress(address).BuildDisplayValue());
+			TextBuilder2 builder = new TextBuilder2(this.ParseAddress(address).BuildDisplayValue());
 			while (StringLengthHelper.J<string>(address = tokens.a(false), 190, 157) > 0)
 			{
 				builder.Append(", ").Append(this.ParseAddress(address).BuildDisplayValue());
@@ -1744,9 +1744,9 @@ namespace Asn1Codec
 			return builder.ToText();
 		}
 
-		private NamespaceList ParseAddressList(string text)
+		private EntryList ParseAddressList(string text)
 		{
-			NamespaceList list = new NamespaceList();
+			EntryList list = new EntryList();
 			text = this.NilToEmpty(text);
 			if (StringLengthHelper.J<string>(text, 527, 556) <= 0 || XmlName.AreEqual<string, string>(text, "()", 682, 733))
 			{
@@ -1774,26 +1774,26 @@ namespace Asn1Codec
 			messageReplyTo = this.FormatAddressList(tokens.a(false));
 			// To, Cc and Bcc recipients are tagged 0, 1 and 2 through SetCount and added to one
 			// recipient list.
-			NamespaceList to = this.ParseAddressList(tokens.a(false));
+			EntryList to = this.ParseAddressList(tokens.a(false));
 			for (int index = 0; index < to.ItemCount(); index++)
 			{
-				TaggedValue2 recipient = (TaggedValue2)to.GetItem(index);
+				FilterCondition2 recipient = (FilterCondition2)to.GetItem(index);
 				recipient.SetCount(0);
 				DavLockEntry.AddAndGetIndex<ArrayList, object>(state.ClientContext, recipient, 'Į', 318);
 			}
 
-			NamespaceList cc = this.ParseAddressList(tokens.a(false));
+			EntryList cc = this.ParseAddressList(tokens.a(false));
 			for (int index = 0; index < cc.ItemCount(); index++)
 			{
-				TaggedValue2 recipient = (TaggedValue2)cc.GetItem(index);
+				FilterCondition2 recipient = (FilterCondition2)cc.GetItem(index);
 				recipient.SetCount(1);
 				DavLockEntry.AddAndGetIndex<ArrayList, object>(state.ClientContext, recipient, 'z', 106);
 			}
 
-			NamespaceList bcc = this.ParseAddressList(tokens.a(false));
+			EntryList bcc = this.ParseAddressList(tokens.a(false));
 			for (int index = 0; index < bcc.ItemCount(); index++)
 			{
-				TaggedValue2 recipient = (TaggedValue2)bcc.GetItem(index);
+				FilterCondition2 recipient = (FilterCondition2)bcc.GetItem(index);
 				recipient.SetCount(2);
 				DavLockEntry.AddAndGetIndex<ArrayList, object>(state.ClientContext, recipient, 'A', 81);
 			}
@@ -1813,21 +1813,21 @@ namespace Asn1Codec
 			tokens.b();
 			string number = tokens.b();
 			string keyword = tokens.b();
-			if (TextCodec3.EqualsIgnoreCase(keyword, "EXISTS"))
+			if (PemEncodingHelper.EqualsIgnoreCase(keyword, "EXISTS"))
 			{
 				state.TokenLength = ParseInt(number);
 				return true;
 			}
-			else if (TextCodec3.EqualsIgnoreCase(keyword, "RECENT"))
+			else if (PemEncodingHelper.EqualsIgnoreCase(keyword, "RECENT"))
 			{
 				existsCount = ParseInt(number);
 				return true;
 			}
-			else if (TextCodec3.EqualsIgnoreCase(keyword, "EXPUNGE"))
+			else if (PemEncodingHelper.EqualsIgnoreCase(keyword, "EXPUNGE"))
 			{
 				return true;
 			}
-			else if (!TextCodec3.IsNullOrShort(expected))
+			else if (!PemEncodingHelper.IsNullOrShort(expected))
 			{
 				if (CHTTPContextWrapper.IndexOfString<string, string>(expected, keyword, 641, 'ʪ') >= 0)
 				{
@@ -1841,7 +1841,7 @@ namespace Asn1Codec
 		private void ParseBodyStructure(string text)
 		{
 			ResponseTokenizer tokens = new ResponseTokenizer(text, true);
-			HashWriter.ClearArrayList<ArrayList>(state.ServerContext, 275, 368);
+			TableInfoCollection.ClearArrayList<ArrayList>(state.ServerContext, 275, 368);
 			string token = tokens.a(false);
 			if (TripleDesHelper.MatchStrings<string, string>(token, "(", 46, 29))
 			{
@@ -1887,14 +1887,14 @@ namespace Asn1Codec
 			}
 			else
 			{
-				string contentType = TemplateFormatter.X<object, object, object>(FileServer.ToLowerText<string>(token, 378, 'Ŷ'), '/', FileServer.ToLowerText<string>(tokens.b(), BufferDefaults.r, 'ʲ'), 899, 1020) as string;
+				string contentType = TemplateFormatter.X<object, object, object>(FileServer.ToLowerText<string>(token, 378, 'Ŷ'), '/', FileServer.ToLowerText<string>(tokens.b(), SessionBase.r, 'ʲ'), 899, 1020) as string;
 				string parameters = tokens.b();
 				string contentId = NilToEmpty(tokens.b());
 				tokens.b();
 				string encoding = tokens.b();
 				long size = ParseLong(tokens.b());
 				string disposition = "";
-				if (TextCodec3.EqualsIgnoreCase(contentType, "message/rfc822"))
+				if (PemEncodingHelper.EqualsIgnoreCase(contentType, "message/rfc822"))
 				{
 					tokens.b();
 					string nested = tokens.a(false);
@@ -1925,7 +1925,7 @@ namespace Asn1Codec
 					string parameterList = "";
 					try
 					{
-						parameterList = TextCodec3.SubstringRange(parameters, 1, StringLengthHelper.J<string>(parameters, 1014, 981) - 1);
+						parameterList = PemEncodingHelper.SubstringRange(parameters, 1, StringLengthHelper.J<string>(parameters, 1014, 981) - 1);
 					}
 					catch (Exception)
 					{
@@ -1995,7 +1995,7 @@ namespace Asn1Codec
 		/// </summary>
 		private string DecodeExtendedParameter(string value)
 		{
-			if (TextCodec3.IsNullOrShort(value))
+			if (PemEncodingHelper.IsNullOrShort(value))
 			{
 				return value;
 			}
@@ -2009,16 +2009,16 @@ namespace Asn1Codec
 			// the value follows the last quote.
 			if (first != last && first != -1 && last != -1)
 			{
-				charset = TextCodec3.SubstringRange(value, 0, first);
-				value = TextCodec3.SubstringFrom(value, last + 1);
+				charset = PemEncodingHelper.SubstringRange(value, 0, first);
+				value = PemEncodingHelper.SubstringFrom(value, last + 1);
 			}
 
-			if (TextCodec3.IsNullOrShort(value))
+			if (PemEncodingHelper.IsNullOrShort(value))
 			{
 				return value;
 			}
 
-			byte[] bytes = TextCodec3.EncodeWithCharset(value, ((BufferDefaults)this).M.i());
+			byte[] bytes = PemEncodingHelper.EncodeWithCharset(value, ((SessionBase)this).M.i());
 			ByteBuffer3 decoded = new ByteBuffer3();
 			for (int index = 0; index < bytes.Length; ++index)
 			{
@@ -2027,7 +2027,7 @@ namespace Asn1Codec
 				// is.
 				if (current == '%' && index + 2 < bytes.Length)
 				{
-					decoded.u((byte)(TextCodec3.ParseHexLong(((BufferDefaults)this).M.r(bytes, index + 1, 2)) & 255L));
+					decoded.u((byte)(PemEncodingHelper.ParseHexLong(((SessionBase)this).M.r(bytes, index + 1, 2)) & 255L));
 					index += 2;
 				}
 				else
@@ -2036,7 +2036,7 @@ namespace Asn1Codec
 				}
 			}
 
-			return TextCodec3.fh(decoded.r(), charset) as string;
+			return PemEncodingHelper.fh(decoded.r(), charset) as string;
 		}
 
 		private void HandleFetch()
@@ -2080,19 +2080,19 @@ namespace Asn1Codec
 			while (StringLengthHelper.J<string>(name = tokens.b(), 120, 91) > 0)
 			{
 				string value = tokens.a(false);
-				if (partDecoding && TextCodec3.EqualsIgnoreCase(name, MessageBuilder.M<string, string, string>("BODY[", partId, ".MIME]", 758, 'ʗ')))
+				if (partDecoding && PemEncodingHelper.EqualsIgnoreCase(name, MessageBuilder.M<string, string, string>("BODY[", partId, ".MIME]", 758, 'ʗ')))
 				{
-					HeaderParser parser = new HeaderParser(value);
+					HeaderCollection parser = new HeaderCollection(value);
 					for (int index = 0; index < parser.EntryCount(); ++index)
 					{
 						string headerName = parser.GetNameAt(index);
-						if (TextCodec3.EqualsIgnoreCase(headerName, "Content-Transfer-Encoding"))
+						if (PemEncodingHelper.EqualsIgnoreCase(headerName, "Content-Transfer-Encoding"))
 						{
 							nM = parser.GetValueAt(index);
 						}
-						else if (TextCodec3.EqualsIgnoreCase(headerName, "Content-Type"))
+						else if (PemEncodingHelper.EqualsIgnoreCase(headerName, "Content-Type"))
 						{
-							NamespaceList parameters = (NamespaceList)(object)Cookie2.ParseCookieHeader(parser.GetValueAt(index));
+							EntryList parameters = (EntryList)(object)Cookie2.ParseCookieHeader(parser.GetValueAt(index));
 							for (int item = 0; item < parameters.ItemCount(); ++item)
 							{
 								Cookie2 parameter = (Cookie2)parameters.GetItem(item);
@@ -2109,7 +2109,7 @@ namespace Asn1Codec
 
 		private void HandleMimeHeaders()
 		{
-			HashWriter.ClearArrayList<ArrayList>(headers, 232, 139);
+			TableInfoCollection.ClearArrayList<ArrayList>(headers, 232, 139);
 			ResponseTokenizer tokens = new ResponseTokenizer(ResponseText);
 			tokens.b();
 			tokens.b();
@@ -2147,46 +2147,46 @@ namespace Asn1Codec
 			auw = "";
 			threadId = "";
 			messageLabels = "";
-			HashWriter.ClearArrayList<ArrayList>(headers, 754, 657);
+			TableInfoCollection.ClearArrayList<ArrayList>(headers, 754, 657);
 			messageSize = 0L;
-			state.ClientContext = new NamespaceList();
+			state.ClientContext = new EntryList();
 			string name;
 			while (StringLengthHelper.J<string>(name = tokens.b(), 992, 963) > 0)
 			{
 				string value = tokens.a(false);
-				if (TextCodec3.EqualsIgnoreCase(name, "UID"))
+				if (PemEncodingHelper.EqualsIgnoreCase(name, "UID"))
 				{
 					messageUid = value;
 				}
-				else if (TextCodec3.EqualsIgnoreCase(name, "FLAGS"))
+				else if (PemEncodingHelper.EqualsIgnoreCase(name, "FLAGS"))
 				{
 					messageFlags = NilToEmpty(value);
 				}
-				else if (TextCodec3.EqualsIgnoreCase(name, "INTERNALDATE"))
+				else if (PemEncodingHelper.EqualsIgnoreCase(name, "INTERNALDATE"))
 				{
 					state.HostName = NilToEmpty(value);
 				}
-				else if (TextCodec3.EqualsIgnoreCase(name, "RFC822.SIZE"))
+				else if (PemEncodingHelper.EqualsIgnoreCase(name, "RFC822.SIZE"))
 				{
 					state.ExpiryTicks = messageSize = ParseLong(value);
 				}
-				else if (TextCodec3.EqualsIgnoreCase(name, "ENVELOPE"))
+				else if (PemEncodingHelper.EqualsIgnoreCase(name, "ENVELOPE"))
 				{
 					this.ParseEnvelope(value);
 				}
-				else if (TextCodec3.EqualsIgnoreCase(name, "BODY") || TextCodec3.EqualsIgnoreCase(name, "BODYSTRUCTURE"))
+				else if (PemEncodingHelper.EqualsIgnoreCase(name, "BODY") || PemEncodingHelper.EqualsIgnoreCase(name, "BODYSTRUCTURE"))
 				{
 					ParseBodyStructure(value);
 				}
-				else if (TextCodec3.EqualsIgnoreCase(name, "X-GM-THRID"))
+				else if (PemEncodingHelper.EqualsIgnoreCase(name, "X-GM-THRID"))
 				{
 					threadId = NilToEmpty(value);
 				}
-				else if (TextCodec3.EqualsIgnoreCase(name, "X-GM-MSGID"))
+				else if (PemEncodingHelper.EqualsIgnoreCase(name, "X-GM-MSGID"))
 				{
 					auw = NilToEmpty(value);
 				}
-				else if (TextCodec3.EqualsIgnoreCase(name, "X-GM-LABELS"))
+				else if (PemEncodingHelper.EqualsIgnoreCase(name, "X-GM-LABELS"))
 				{
 					messageLabels = this.DecodeMailboxName(NilToEmpty(value));
 				}
@@ -2202,7 +2202,7 @@ namespace Asn1Codec
 				return;
 			}
 
-			HashWriter.ClearArrayList<ArrayList>(headers, 476, 447);
+			TableInfoCollection.ClearArrayList<ArrayList>(headers, 476, 447);
 			ResponseTokenizer tokens = new ResponseTokenizer(ResponseText);
 			tokens.b();
 			tokens.b();
@@ -2233,15 +2233,15 @@ namespace Asn1Codec
 				OpenMime(1);
 			}
 
-			string trimmed = TextCodec3.TrimLastLineBreak(text) as string;
-			string[] lines = (string[])TextCodec3.SplitString(trimmed, "\r\n");
+			string trimmed = PemEncodingHelper.TrimLastLineBreak(text) as string;
+			string[] lines = (string[])PemEncodingHelper.SplitString(trimmed, "\r\n");
 			for (int index = 0; index < lines.Length; ++index)
 			{
 				if (includeHeaders && base.GetSignerCertificate())
 				{
 					try
 					{
-						t(TextCodec3.EncodeWithCharset(lines[index], ((BufferDefaults)this).M.i()), BufferDefaults.apw);
+						t(PemEncodingHelper.EncodeWithCharset(lines[index], ((SessionBase)this).M.i()), SessionBase.apw);
 					}
 					catch (OpmlException ex)
 					{
@@ -2262,12 +2262,12 @@ namespace Asn1Codec
 					int colon = CHTTPContextWrapper.IndexOfString<string, string>(lines[index], ":", 315, 'Đ');
 					if (colon > 0)
 					{
-						name = TextCodec3.SubstringRange(value, 0, colon);
-						value = TextCodec3.SubstringFrom(value, colon + 1);
+						name = PemEncodingHelper.SubstringRange(value, 0, colon);
+						value = PemEncodingHelper.SubstringFrom(value, colon + 1);
 					}
 					else if (colon == 0 && ignoreEmptyHeaderFields)
 					{
-						name = CHTTPContextWrapper.TrimString<string>(TextCodec3.SubstringFrom(value, colon + 1), '̢', 779);
+						name = CHTTPContextWrapper.TrimString<string>(PemEncodingHelper.SubstringFrom(value, colon + 1), '̢', 779);
 						value = "";
 					}
 				}
@@ -2280,7 +2280,7 @@ namespace Asn1Codec
 			{
 				try
 				{
-					t(BufferDefaults.v, BufferDefaults.apw);
+					t(SessionBase.v, SessionBase.apw);
 				}
 				catch (OpmlException ex)
 				{
@@ -2298,11 +2298,11 @@ namespace Asn1Codec
 		{
 			if (operation == 1)
 			{
-				return TextCodec3.DecodeBase64Text(text);
+				return PemEncodingHelper.DecodeBase64Text(text);
 			}
 
 			base.v.SetActive(false);
-			base.v.SetResultBytes(((BufferDefaults)this).M.i(text));
+			base.v.SetResultBytes(((SessionBase)this).M.i(text));
 			base.v.SetOperation(operation);
 			try
 			{
@@ -2310,7 +2310,7 @@ namespace Asn1Codec
 			}
 			catch (OpmlException)
 			{
-				return BufferDefaults.v;
+				return SessionBase.v;
 			}
 
 			return (byte[])base.v.GetLevel();
@@ -2338,22 +2338,22 @@ namespace Asn1Codec
 					}
 				}
 
-				if (encoding != null && StringLengthHelper.J<string>(encoding, 669, BufferDefaults.r) > 0)
+				if (encoding != null && StringLengthHelper.J<string>(encoding, 669, SessionBase.r) > 0)
 				{
-					if (TextCodec3.EqualsIgnoreCase(encoding, "quoted-printable"))
+					if (PemEncodingHelper.EqualsIgnoreCase(encoding, "quoted-printable"))
 					{
 						data = DecodeContent(2, text);
 						// A quoted-printable line ending in "=" is a soft break, so no CRLF is
 						// restored after it.
 						appendLineBreak = !Poly1305Mac.EndsWithText<string, string>(text, "=", '9', '\u0011');
 					}
-					else if (TextCodec3.EqualsIgnoreCase(encoding, "base64"))
+					else if (PemEncodingHelper.EqualsIgnoreCase(encoding, "base64"))
 					{
 						data = DecodeContent(1, text);
 						// Base64 line breaks are not part of the data.
 						appendLineBreak = false;
 					}
-					else if (!TextCodec3.EqualsIgnoreCase(encoding, "7bit") && !TextCodec3.EqualsIgnoreCase(encoding, "8bit") && !TextCodec3.EqualsIgnoreCase(encoding, "binary"))
+					else if (!PemEncodingHelper.EqualsIgnoreCase(encoding, "7bit") && !PemEncodingHelper.EqualsIgnoreCase(encoding, "8bit") && !PemEncodingHelper.EqualsIgnoreCase(encoding, "binary"))
 					{
 						ReportMessage(ErrorProtocol, MessageBuilder.M<string, string, string>("Unknown content encoding \"", encoding, "\".", 90, ';'));
 					}
@@ -2368,14 +2368,14 @@ namespace Asn1Codec
 
 			if (data == null)
 			{
-				data = ((BufferDefaults)this).M.i(text);
+				data = ((SessionBase)this).M.i(text);
 			}
 
 			if (appendLineBreak)
 			{
 				byte[] extended = new byte[data.Length + 2];
 				ArrayCopier.F(data, 0, extended, 0, data.Length);
-				ArrayCopier.F(BufferDefaults.apw, 0, extended, data.Length, 2);
+				ArrayCopier.F(SessionBase.apw, 0, extended, data.Length, 2);
 				data = extended;
 				text = AtomFeed.ConcatValues<string, string>(text, "\r\n", 410, 419);
 			}
@@ -2384,7 +2384,7 @@ namespace Asn1Codec
 			{
 				try
 				{
-					t(data, BufferDefaults.v);
+					t(data, SessionBase.v);
 				}
 				catch (OpmlException ex)
 				{
@@ -2411,7 +2411,7 @@ namespace Asn1Codec
 			int received = 0;
 			if (Poly1305Mac.EndsWithText<string, string>(ResponseText, "}", '®', '\u0086'))
 			{
-				total = KeyStoreEntry.LookupTableIndex<string>(TextCodec3.SubstringRange(ResponseText, StringFinder.J<string, string>(ResponseText, "{", '¶', 183) + 1, StringLengthHelper.J<string>(ResponseText, 234, 201) - 1), 'È', 189);
+				total = KeyStoreEntry.LookupTableIndex<string>(PemEncodingHelper.SubstringRange(ResponseText, StringFinder.J<string, string>(ResponseText, "{", '¶', 183) + 1, StringLengthHelper.J<string>(ResponseText, 234, 201) - 1), 'È', 189);
 			}
 			else
 			{
@@ -2445,7 +2445,7 @@ namespace Asn1Codec
 				string last = tokens.r();
 				if (depth == 0)
 				{
-					if (TextCodec3.IsNullOrShort(last))
+					if (PemEncodingHelper.IsNullOrShort(last))
 					{
 						return;
 					}
@@ -2495,7 +2495,7 @@ namespace Asn1Codec
 					// counts toward the received total.
 					if (received + StringLengthHelper.J<string>(ResponseText, 900, 935) > total)
 					{
-						ResponseText = TextCodec3.SubstringRange(ResponseText, 0, total - received);
+						ResponseText = PemEncodingHelper.SubstringRange(ResponseText, 0, total - received);
 					}
 
 					received += StringLengthHelper.J<string>(ResponseText, 839, 868) + 2;
@@ -2565,10 +2565,10 @@ namespace Asn1Codec
 			// Each command gets a fresh tag from the incremented counter in ContextFlags. The
 			// server's tagged reply must start with this tag, and SendLine checks against the same
 			// counter.
-			TextBuilder builder = new TextBuilder();
+			TextBuilder2 builder = new TextBuilder2();
 			int tagNumber = state.ContextFlags + 1;
 			state.ContextFlags = tagNumber;
-			string tag = TextCodec3.FormatIntHex(tagNumber);
+			string tag = PemEncodingHelper.FormatIntHex(tagNumber);
 			builder.Append(tag).Append(' ');
 			builder.Append(command);
 			if (argument1 != null)
@@ -2588,7 +2588,7 @@ namespace Asn1Codec
 			// bytes.
 			if (literal != null)
 			{
-				int length = ((BufferDefaults)this).M.i(literal).Length;
+				int length = ((SessionBase)this).M.i(literal).Length;
 				builder.Append(" {").Append((object)length).Append("}");
 			}
 
@@ -2618,7 +2618,7 @@ namespace Asn1Codec
 				this.WriteLog(1, ResponseText);
 				this.WriteLog(0, literal);
 				base.SetText(literal);
-				this.SendBytes2(BufferDefaults.apw);
+				this.SendBytes2(SessionBase.apw);
 			}
 
 			while (awaitResponse)
@@ -2637,7 +2637,7 @@ namespace Asn1Codec
 						}
 						else
 						{
-							this.SetSearchResults(TripleDesHelper.MatchStrings<string, string>(ResponseText, "* SORT ", 109, 94) ? AlgorithmIdentifierCodec.ReplaceInText<string>(TextCodec3.SubstringFrom(ResponseText, 7), ' ', ',', 270, 372) : "");
+							this.SetSearchResults(TripleDesHelper.MatchStrings<string, string>(ResponseText, "* SORT ", 109, 94) ? AlgorithmIdentifierCodec.ReplaceInText<string>(PemEncodingHelper.SubstringFrom(ResponseText, 7), ' ', ',', 270, 372) : "");
 						}
 					}
 					else
@@ -2806,7 +2806,7 @@ namespace Asn1Codec
 			// UID is added inside the parenthesized item list. "(FLAGS)" becomes "(FLAGS UID)".
 			if (Poly1305Mac.EndsWithText<string, string>(items, ")", '\u0087', '¯'))
 			{
-				items = TextCodec3.SubstringRange(items, 0, StringLengthHelper.J<string>(items, 56, ActionDeleteMessage) - 1);
+				items = PemEncodingHelper.SubstringRange(items, 0, StringLengthHelper.J<string>(items, 56, ActionDeleteMessage) - 1);
 			}
 
 			return items + " UID)";
@@ -2897,9 +2897,9 @@ namespace Asn1Codec
 					{
 						// The raw IDLE has no time limit. The timeout is set to zero and then
 						// restored in finally, along with the thread that was released.
-						int timeout = ((CodecBase)this).IsConnected();
+						int timeout = ((ScriptSession)this).IsConnected();
 						SetTimeout(0);
-						object idleThread = ((CodecBase)this).v;
+						object idleThread = ((ScriptSession)this).v;
 						ReleaseConnection();
 						try
 						{
@@ -2983,8 +2983,8 @@ namespace Asn1Codec
 								this.ExecuteCommand("AUTHENTICATE CRAM-MD5");
 								// The CRAM-MD5 challenge is the text after the first space of the
 								// "+ challenge" line.
-								string challenge = TextCodec3.SubstringFrom(ResponseText, CHTTPContextWrapper.IndexOfString<string, string>(ResponseText, " ", 63, '\u0014') + 1);
-								string response = TextCodec3.DecodeAsciiOrLatin1(L(TextCodec3.EncodeDefault(challenge), nR, this.nn));
+								string challenge = PemEncodingHelper.SubstringFrom(ResponseText, CHTTPContextWrapper.IndexOfString<string, string>(ResponseText, " ", 63, '\u0014') + 1);
+								string response = PemEncodingHelper.DecodeAsciiOrLatin1(L(PemEncodingHelper.EncodeDefault(challenge), nR, this.nn));
 								this.SendLine(response, true);
 								break;
 							}
@@ -2995,7 +2995,7 @@ namespace Asn1Codec
 								this.SendLine(A("NTLM", nR, this.nn, GetRemoteHost(), ""), false);
 								// NTLM takes two legs: the first is sent, then the server's
 								// challenge, taken from after the first space, feeds the second.
-								this.SendLine(A("NTLM", nR, this.nn, GetRemoteHost(), TextCodec3.SubstringFrom(ResponseText, CHTTPContextWrapper.IndexOfString<string, string>(ResponseText, " ", 141, '¦'))), true);
+								this.SendLine(A("NTLM", nR, this.nn, GetRemoteHost(), PemEncodingHelper.SubstringFrom(ResponseText, CHTTPContextWrapper.IndexOfString<string, string>(ResponseText, " ", 141, '¦'))), true);
 								break;
 							}
 
@@ -3019,9 +3019,9 @@ namespace Asn1Codec
 								// before the error is thrown.
 								if (TripleDesHelper.MatchStrings<string, string>(ResponseText, "+ ", 100, 87))
 								{
-									string error = TextCodec3.SubstringFrom(ResponseText, 2);
+									string error = PemEncodingHelper.SubstringFrom(ResponseText, 2);
 									error = CHTTPContextWrapper.TrimString<string>(error, 'ʘ', 689);
-									error = TextCodec3.DecodeAsciiOrLatin1(TextCodec3.DecodeBase64Text(error));
+									error = PemEncodingHelper.DecodeAsciiOrLatin1(PemEncodingHelper.DecodeBase64Text(error));
 									this.SendLine("\r\n", false);
 									throw new OpmlException(311, MessageBuilder.M<string, string, string>("IMAP protocol error.  Invalid SASL XOAUTH2 credentials. ", error, ".", 572, 'ɝ'));
 								}
@@ -3031,11 +3031,11 @@ namespace Asn1Codec
 
 							case 5:
 							{
-								DigestAuthenticator2 digest = new DigestAuthenticator2();
+								DigestAuthenticator digest = new DigestAuthenticator();
 								digest.SetMode(1);
 								digest.SetDigestUri(AtomFeed.ConcatValues<string, string>("imap/", GetGssapiHost(), 719, 758));
 								this.ExecuteCommand("AUTHENTICATE DIGEST-MD5");
-								digest.ProcessChallenge(TextCodec3.SubstringFrom(ResponseText, CHTTPContextWrapper.IndexOfString<string, string>(ResponseText, " ", 275, 'ĸ') + 1));
+								digest.ProcessChallenge(PemEncodingHelper.SubstringFrom(ResponseText, CHTTPContextWrapper.IndexOfString<string, string>(ResponseText, " ", 275, 'ĸ') + 1));
 								string response = digest.BuildAuthorization(nR, this.nn, this.nv);
 								this.SendLine(MessageBuilder.M<string, string, string>(response, "\r\n", "", 426, 'ǈ'), false);
 								// DIGEST-MD5 sends an empty final response to the server's rspauth
@@ -3055,7 +3055,7 @@ namespace Asn1Codec
 								}
 
 								this.SendLine(A("Kerberos", nR, this.nn, servicePrincipal, ""), false);
-								this.SendLine(C(TextCodec3.SubstringFrom(ResponseText, CHTTPContextWrapper.IndexOfString<string, string>(ResponseText, " ", 1018, 'ϑ') + 1), nR), true);
+								this.SendLine(C(PemEncodingHelper.SubstringFrom(ResponseText, CHTTPContextWrapper.IndexOfString<string, string>(ResponseText, " ", 1018, 'ϑ') + 1), nR), true);
 								break;
 							}
 						}
@@ -3120,7 +3120,7 @@ namespace Asn1Codec
 					{
 						this.RequireMailboxSelected();
 						nI = "";
-						HashWriter.ClearArrayList<ArrayList>(state.ChannelContext, 697, 730);
+						TableInfoCollection.ClearArrayList<ArrayList>(state.ChannelContext, 697, 730);
 						string command = "";
 						string criteria = this.no;
 						// When sort criteria are set, the search becomes SORT, which needs a
@@ -3160,8 +3160,8 @@ namespace Asn1Codec
 							this.messageLabels = this.threadId = this.auw = state.HostName = this.messageDate = this.messageReplyTo = state.NetworkName = this.messageFrom = this.messageFlags = this.messageId = this.messageInReplyTo = this.messageUid = this.messageEncoding = this.messageContentType = state.PackageName = "";
 							SetDataText("");
 							messageSize = 0L;
-							HashWriter.ClearArrayList<ArrayList>(headers, 807, 836);
-							HashWriter.ClearArrayList<ArrayList>(state.ClientContext, 252, 159);
+							TableInfoCollection.ClearArrayList<ArrayList>(headers, 807, 836);
+							TableInfoCollection.ClearArrayList<ArrayList>(state.ClientContext, 252, 159);
 							ResponseTokenizer tokens = new ResponseTokenizer(nI);
 							// The first two tokens of "* SEARCH n n ..." are skipped, leaving only
 							// the numbers.
@@ -3286,7 +3286,7 @@ namespace Asn1Codec
 
 					case 15:
 					{
-						HashWriter.ClearArrayList<ArrayList>(mailboxes, 359, 260);
+						TableInfoCollection.ClearArrayList<ArrayList>(mailboxes, 359, 260);
 						this.ExecuteCommand("LIST \"\"", this.EncodeMailboxName(state.BindingName));
 						break;
 					}
@@ -3311,7 +3311,7 @@ namespace Asn1Codec
 
 					case 19:
 					{
-						HashWriter.ClearArrayList<ArrayList>(state.ChannelContext, 811, 840);
+						TableInfoCollection.ClearArrayList<ArrayList>(state.ChannelContext, 811, 840);
 						this.RequireMailboxSelected();
 						this.RequireMessageSet();
 						string items = GetFetchItems();
@@ -3483,7 +3483,7 @@ namespace Asn1Codec
 							}
 						}
 
-						((BufferDefaults)this).IsFlagSet();
+						((SessionBase)this).IsFlagSet();
 					}
 
 					switch (action)
@@ -3597,7 +3597,7 @@ namespace Asn1Codec
 				TokenBuilder header = (TokenBuilder)this.headers.GetItem(index);
 				if (encode)
 				{
-					text = MessageBuilder.M<string, string, string>(text, ((BufferDefaults)this).M.b(AtomFeed.ConcatValues<string, string>(header.GetOsMajor(), ": ", 879, 854), header.GetValue(), 72), "\r\n", 229, '\u0084');
+					text = MessageBuilder.M<string, string, string>(text, ((SessionBase)this).M.b(AtomFeed.ConcatValues<string, string>(header.GetOsMajor(), ": ", 879, 854), header.GetValue(), 72), "\r\n", 229, '\u0084');
 				}
 				else
 				{
@@ -3618,7 +3618,7 @@ namespace Asn1Codec
 			}
 			else if (state.IsDelegated)
 			{
-				return HeaderParser.UnfoldLines(((BufferDefaults)this).M.l(value)) as string;
+				return HeaderCollection.UnfoldLines(((SessionBase)this).M.l(value)) as string;
 			}
 
 			return value;
@@ -3799,13 +3799,13 @@ namespace Asn1Codec
 
 		private string NilToEmpty(string value)
 		{
-			return value == null || TextCodec3.EqualsIgnoreCase(value, "NIL") ? "" : value;
+			return value == null || PemEncodingHelper.EqualsIgnoreCase(value, "NIL") ? "" : value;
 		}
 
 		internal sealed class ActionState
 		{
 			internal int Action;
-			internal BufferedStreamBase Stream;
+			internal StreamAdapter Stream;
 			internal string Name;
 
 			internal ActionState()

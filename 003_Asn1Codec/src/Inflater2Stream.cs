@@ -7,7 +7,7 @@ namespace Asn1Codec
 		/// <summary>
 		/// Registers with the inflater so the stream chain it builds can reach this stream.
 		/// </summary>
-		public Inflater2Stream(BufferedStreamBase stream, Inflater2 inflater, int bufferSize, int offset, bool closeUnderlying) : base(stream, inflater, bufferSize, offset, closeUnderlying)
+		public Inflater2Stream(StreamAdapter stream, Inflater2 inflater, int bufferSize, int offset, bool closeUnderlying) : base(stream, inflater, bufferSize, offset, closeUnderlying)
 		{
 			inflater.AttachOutput(this);
 		}

@@ -101,10 +101,10 @@ namespace Asn1Codec {
     /// </summary>
     public override bool Equals(Object obj) {
       if (obj is Jid) {
-        return TextCodec3.EqualsIgnoreCase(BareJid, ((Jid)(obj)).BareJid);
+        return PemEncodingHelper.EqualsIgnoreCase(BareJid, ((Jid)(obj)).BareJid);
       }
       else if (obj is System.String) {
-        return TextCodec3.EqualsIgnoreCase(BareJid, (String)(obj));
+        return PemEncodingHelper.EqualsIgnoreCase(BareJid, (String)(obj));
       }
       else {
         return false;

@@ -5,7 +5,7 @@ using System.Globalization;
 using System;
 
 namespace Asn1Codec {
-	internal sealed class JsonDomNavigator : CodecBase {
+	internal sealed class JsonDomNavigator : ScriptSession {
 		public const int ErrorBaseCode = 10000;
 		public const int ErrorUnknownToken = 10231;
 		public const int ErrorInvalidJson = 10232;
@@ -124,7 +124,7 @@ namespace Asn1Codec {
 			GetCompressionLevel();
 		}
 
-		protected internal override string ApplySetting(ConfigEntry2 ac) {
+		protected internal override string ApplySetting(IConfigReader ac) {
 			if (ac.X("CacheContent")) {
 				if (ac.t()) {
 					return "" + GetIncludeValues();
@@ -248,8 +248,8 @@ namespace Asn1Codec {
 			return this.context.Session.GetMark();
 		}
 
-		public NamespaceList GetChildren() {
-			return ((selectedNode == null) ? new NamespaceList() : selectedNode.CloneChildren()) as NamespaceList;
+		public EntryList GetChildren() {
+			return ((selectedNode == null) ? new EntryList() : selectedNode.CloneChildren()) as EntryList;
 		}
 
 		public string GetNodeText() {
@@ -362,7 +362,7 @@ namespace Asn1Codec {
 		}
 
 		public string SliceText(int ac, int ad) {
-			return TextCodec3.SubstringRange(this.context.Path, ac, ad);
+			return PemEncodingHelper.SubstringRange(this.context.Path, ac, ad);
 		}
 
 		public string GetTrailingText() {
@@ -373,7 +373,7 @@ namespace Asn1Codec {
 			// Raw mode returns the source slice from BaseIndex when the node has no collected
 			// text.
 			if (this.useRawValues && selectedNode.Text.Length <= 0 && selectedNode.BaseIndex > selectedNode.Index) {
-				return TextCodec3.SubstringRange(this.context.Path, selectedNode.BaseIndex, selectedNode.Marker3);
+				return PemEncodingHelper.SubstringRange(this.context.Path, selectedNode.BaseIndex, selectedNode.Marker3);
 			}
 
 			return selectedNode.Text.ToText();
@@ -395,7 +395,7 @@ namespace Asn1Codec {
 				this.context.Path = this.context.Path + ac;
 			} else {
 				StringBuilder stringBuilder = new StringBuilder();
-				stringBuilder.Append(TextCodec3.SubstringFrom(this.context.Path, tokenStart - 1));
+				stringBuilder.Append(PemEncodingHelper.SubstringFrom(this.context.Path, tokenStart - 1));
 				tokenStart = 1;
 				position = stringBuilder.Length;
 				stringBuilder.Append(ac);
@@ -808,9 +808,9 @@ namespace Asn1Codec {
 				if ((num & 5) > 0) {
 					string token = CurrentToken();
 					int kind = 0;
-					if (TextCodec3.EqualsIgnoreCase(token, "true") || TextCodec3.EqualsIgnoreCase(token, "false")) {
+					if (PemEncodingHelper.EqualsIgnoreCase(token, "true") || PemEncodingHelper.EqualsIgnoreCase(token, "false")) {
 						kind = 4;
-					} else if (TextCodec3.EqualsIgnoreCase(token, "null")) {
+					} else if (PemEncodingHelper.EqualsIgnoreCase(token, "null")) {
 						kind = 5;
 					} else {
 						throw new OpmlException(ErrorInvalidJson, "Invalid JSON markup.");
@@ -879,18 +879,18 @@ namespace Asn1Codec {
 			}
 
 			if (!decodeEscapes) {
-				return TextCodec3.SubstringRange(ac, ad, ag);
+				return PemEncodingHelper.SubstringRange(ac, ad, ag);
 			}
 
 			int num = IndexOfChar('\\', ac, ad, ag);
 			if (num < 0) {
-				return TextCodec3.SubstringRange(ac, ad, ag);
+				return PemEncodingHelper.SubstringRange(ac, ad, ag);
 			}
 
-			TextBuilder val = new TextBuilder();
+			TextBuilder2 val = new TextBuilder2();
 			do {
 				if (ad < num) {
-					val.Append(TextCodec3.SubstringRange(ac, ad, num));
+					val.Append(PemEncodingHelper.SubstringRange(ac, ad, num));
 				}
 
 				num++;
@@ -926,8 +926,8 @@ namespace Asn1Codec {
 				default:
 					if (c == 'u' && num + 4 < ag) {
 						byte[] array = new byte[2];
-						array[0] = (byte)(int.Parse(TextCodec3.SubstringRange(ac, num + 1, num + 3), NumberStyles.HexNumber) & 0xFF);
-						array[1] = (byte)(int.Parse(TextCodec3.SubstringRange(ac, num + 3, num + 5), NumberStyles.HexNumber) & 0xFF);
+						array[0] = (byte)(int.Parse(PemEncodingHelper.SubstringRange(ac, num + 1, num + 3), NumberStyles.HexNumber) & 0xFF);
+						array[1] = (byte)(int.Parse(PemEncodingHelper.SubstringRange(ac, num + 3, num + 5), NumberStyles.HexNumber) & 0xFF);
 						val.Append((char)(((array[0] & 0xFF) << 8) | (array[1] & 0xFF)));
 						// ad already points past the 'u'. Adding 4 skips the hex digits.
 						ad += 4;
@@ -944,7 +944,7 @@ namespace Asn1Codec {
 			}
 			while (num >= 0);
 			if (ad < ag) {
-				val.Append(TextCodec3.SubstringRange(ac, ad, ag));
+				val.Append(PemEncodingHelper.SubstringRange(ac, ad, ag));
 			}
 
 			return val.ToText();
@@ -1031,7 +1031,7 @@ namespace Asn1Codec {
 		}
 
 		private string CurrentToken() {
-			return TextCodec3.SubstringRange(this.context.Path, tokenStart, position - 1);
+			return PemEncodingHelper.SubstringRange(this.context.Path, tokenStart, position - 1);
 		}
 
 		/// <summary>

@@ -6,7 +6,7 @@ namespace Asn1Codec
 {
     #region JsonStreamWriter
 
-    internal sealed class JsonStreamWriter : CodecBase, IMessageSink
+    internal sealed class JsonStreamWriter : ScriptSession, IMessageSink
     {
         public const int FormatNone = 0;
         public const int FormatIndented = 1;
@@ -23,7 +23,7 @@ namespace Asn1Codec
         private JsonDomNavigator navigator;
         private StringBuilder outputText;
         private string inputPath;
-        private BufferedStreamBase inputStream;
+        private StreamAdapter inputStream;
         private bool closeInputStream;
         private bool closeOutputStream;
         private bool autoFlush;
@@ -41,7 +41,7 @@ namespace Asn1Codec
         private const int TokenNull = 8;
         private const int TokenRaw = 9;
 
-        private PemEncoder.y settings;
+        private SignatureCryptoHelper.y settings;
 
         /// <summary>
         /// The owner becomes the log target only if it implements ILogSink. Otherwise all
@@ -49,7 +49,7 @@ namespace Asn1Codec
         /// </summary>
         public JsonStreamWriter(object owner, object context) : base(context)
         {
-            settings = new PemEncoder.y();
+            settings = new SignatureCryptoHelper.y();
 
             settings.s = "";
             outputText = new StringBuilder();
@@ -69,7 +69,7 @@ namespace Asn1Codec
                 settings.C = (ILogSink)owner;
             }
             navigator = new JsonDomNavigator(this, aqf);
-            ((BufferDefaults)this).M.H("UTF-8");
+            ((SessionBase)this).M.H("UTF-8");
             // A OpmlException from the first Reset is ignored, so construction still succeeds.
             try
             {
@@ -155,14 +155,14 @@ namespace Asn1Codec
             autoFlush = value;
         }
 
-        public NamespaceList GetQuoteChar()
+        public EntryList GetQuoteChar()
         {
-            return (NamespaceList)navigator.GetChildren();
+            return (EntryList)navigator.GetChildren();
         }
 
-        public NamespaceList IsFlagSet()
+        public EntryList IsFlagSet()
         {
-            return new NamespaceList();
+            return new EntryList();
         }
 
         public string GetSignerCertificate()
@@ -172,9 +172,9 @@ namespace Asn1Codec
 
         public void SetStoreName(string value)
         {
-            if (!TextCodec3.IsNullOrShort(value))
+            if (!PemEncodingHelper.IsNullOrShort(value))
             {
-                throw new OpmlException(BufferDefaults.r, "Not yet implemented.");
+                throw new OpmlException(SessionBase.r, "Not yet implemented.");
             }
         }
 
@@ -220,9 +220,9 @@ namespace Asn1Codec
 
         public void EnsureSupportedKey(string value)
         {
-            if (!TextCodec3.IsNullOrShort(value))
+            if (!PemEncodingHelper.IsNullOrShort(value))
             {
-                throw new OpmlException(BufferDefaults.r, "Not yet implemented.");
+                throw new OpmlException(SessionBase.r, "Not yet implemented.");
             }
         }
 
@@ -274,13 +274,13 @@ namespace Asn1Codec
                     navigator.GetCompressionLevel();
                     if (!string.IsNullOrEmpty(inputPath))
                     {
-                        inputStream = new FileBackedStream(inputPath);
+                        inputStream = new FileStreamReader(inputPath);
                         base.s = true;
                     }
                     else
                         base.s = closeInputStream;
 
-                    TextReader reader = (TextReader)HashtableUtil.u(inputStream, ((BufferDefaults)this).M.i());
+                    TextReader reader = (TextReader)HashtableUtil.u(inputStream, ((SessionBase)this).M.i());
                     // The input is read in chunks of up to 131072 chars, and each chunk is
                     // appended to the navigator. The whole input is never held in one buffer.
                     char[] buffer = new char[131072];
@@ -348,7 +348,7 @@ namespace Asn1Codec
 
         public void FinishNotImplemented()
         {
-            throw new OpmlException(BufferDefaults.r, "Not yet implemented.");
+            throw new OpmlException(SessionBase.r, "Not yet implemented.");
         }
 
         public void WriteBeginObject()
@@ -429,25 +429,25 @@ namespace Asn1Codec
 
         public void WriteBase64Value(string value)
         {
-            throw new OpmlException(BufferDefaults.r, "Not yet implemented.");
+            throw new OpmlException(SessionBase.r, "Not yet implemented.");
         }
 
         public void WriteDateValue()
         {
-            throw new OpmlException(BufferDefaults.r, "Not yet implemented.");
+            throw new OpmlException(SessionBase.r, "Not yet implemented.");
         }
 
         public void WriteGuidValue(string value)
         {
-            throw new OpmlException(BufferDefaults.r, "Not yet implemented.");
+            throw new OpmlException(SessionBase.r, "Not yet implemented.");
         }
 
-        public void SetInputStream(BufferedStreamBase stream)
+        public void SetInputStream(StreamAdapter stream)
         {
             inputStream = stream;
         }
 
-        public void SetOutputStream(BufferedStreamBase stream)
+        public void SetOutputStream(StreamAdapter stream)
         {
             arf = stream;
         }
@@ -482,7 +482,7 @@ namespace Asn1Codec
         /// Otherwise the value from the setting is applied and "" is returned. Names not listed
         /// here are passed to the base class.
         /// </summary>
-        protected internal override string ApplySetting(ConfigEntry2 setting)
+        protected internal override string ApplySetting(IConfigReader setting)
         {
             if (setting.X("CacheContent"))
             {
@@ -857,7 +857,7 @@ namespace Asn1Codec
                 {
                     if (!string.IsNullOrEmpty(settings.W))
                     {
-                        arf = new FileDataSink(settings.W);
+                        arf = new FileOutputStream(settings.W);
                         settings.R = true;
                     }
                     else
@@ -888,7 +888,7 @@ namespace Asn1Codec
             {
                 try
                 {
-                    arf.Write(TextCodec3.EncodeWithCharset(text, ((BufferDefaults)this).M.V()));
+                    arf.Write(PemEncodingHelper.EncodeWithCharset(text, ((SessionBase)this).M.V()));
                 }
                 catch (IOException e)
                 {
@@ -973,7 +973,7 @@ namespace Asn1Codec
 
     internal sealed class ScopeStack
     {
-        private NamespaceList frames;
+        private EntryList frames;
         private StringBuilder builder;
         private ContainerState current;
         private Support.ParseState rootState;
@@ -1176,7 +1176,7 @@ namespace Asn1Codec
         public ScopeStack()
         {
             rootState = new Support.ParseState();
-            frames = new NamespaceList();
+            frames = new EntryList();
             builder = new StringBuilder();
             current = null;
             rootState.k = 0;

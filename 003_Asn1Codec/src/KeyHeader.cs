@@ -52,7 +52,7 @@ namespace Asn1Codec
             object keyData;
             // Keys are derived again only when the password, salt or key length changes; otherwise
             // the keys from the last call are kept.
-            if ((!TextCodec3.BytesEqual(password, this.CachedSalt) || !TextCodec3.BytesEqual(salt, this.Salt)) || (this.KeyLength != strength.GetKeyBits()))
+            if ((!PemEncodingHelper.BytesEqual(password, this.CachedSalt) || !PemEncodingHelper.BytesEqual(salt, this.Salt)) || (this.KeyLength != strength.GetKeyBits()))
             {
                 deriver = new KeyDeriver(password, salt, 1000);
                 keyLength = strength.GetKeyBits();
@@ -84,7 +84,7 @@ namespace Asn1Codec
             }
             else
             {
-                salt = CryptoBridge.GenerateRandomBytes(strength.GetKeyBytes());
+                salt = CryptoHelper.GenerateRandomBytes(strength.GetKeyBytes());
             }
             this.DeriveKeys(password, salt as byte[], strength);
         }

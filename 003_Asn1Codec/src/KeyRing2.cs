@@ -15,8 +15,8 @@ namespace Asn1Codec
 		{
 			state = new DocumentProperties.ExtraState();
 			keyPacket = new ControlIndexValue();
-			object list = new NamespaceList();
-			state.Extras = list as NamespaceList;
+			object list = new EntryList();
+			state.Extras = list as EntryList;
 			keyPacket.Reset();
 		}
 
@@ -31,7 +31,7 @@ namespace Asn1Codec
 
 		public ControlIndexValue GetOsMajor()
 		{
-			Packet packet = keyPacket;
+			OpenPgpPacket packet = keyPacket;
 			return (ControlIndexValue)(object)packet;
 		}
 
@@ -44,13 +44,13 @@ namespace Asn1Codec
 		/// Appends this ring's signatures to the target in their stored order; an empty ring adds
 		/// nothing.
 		/// </summary>
-		public void CopyEntriesTo(NamespaceList target)
+		public void CopyEntriesTo(EntryList target)
 		{
 			int index = 0;
 			while (index < state.Extras.ItemCount()) 
 			{
-				object item = (Packet)state.Extras.GetItemAt(index);
-				DavLockEntry.AddAndGetIndex<ArrayList, object>(target, item as Packet, '\u020A', 538);
+				object item = (OpenPgpPacket)state.Extras.GetItemAt(index);
+				DavLockEntry.AddAndGetIndex<ArrayList, object>(target, item as OpenPgpPacket, '\u020A', 538);
 				index++;
 			}
 		}
@@ -64,8 +64,8 @@ namespace Asn1Codec
 			for (int index = 0; index < state.Extras.ItemCount(); index++)
 			{
 				object signature = new SignaturePacket();
-				Packet source = (SignaturePacket)state.Extras.GetItemAt(index);
-				((SignaturePacket)signature).Append(((SignaturePacket)source).GetDnTag(), ((Packet)source).GetOsMajor());
+				OpenPgpPacket source = (SignaturePacket)state.Extras.GetItemAt(index);
+				((SignaturePacket)signature).Append(((SignaturePacket)source).GetDnTag(), ((OpenPgpPacket)source).GetOsMajor());
 				DavLockEntry.AddAndGetIndex<ArrayList, object>(((KeyRing2)copy).state.Extras, (SignaturePacket)signature, '\u0005', 21);
 			}
 			return (KeyRing2)copy;

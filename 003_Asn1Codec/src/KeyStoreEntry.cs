@@ -4,7 +4,7 @@ using System.Security.Cryptography;
 
 namespace Asn1Codec
 {
-	internal class KeyStoreEntry : BufferDefaults, INetworkService
+	internal class KeyStoreEntry : SessionBase, INetworkService
 	{
 		protected internal KeyBase Key = null;
 
@@ -14,7 +14,7 @@ namespace Asn1Codec
 
 		protected internal int KeyFormat = 0;
 
-		protected internal NamespaceList Entries = new NamespaceList();
+		protected internal EntryList Entries = new EntryList();
 
 		protected internal string Alias = "";
 
@@ -30,7 +30,7 @@ namespace Asn1Codec
 
 		internal string SourcePath;
 
-		internal NamespaceList Identity;
+		internal EntryList Identity;
 
 		protected internal KeyStoreEntry() : base(new object())
 		{
@@ -41,7 +41,7 @@ namespace Asn1Codec
 		/// </summary>
 		public void SetPassword5(string password)
 		{
-			Password = TextCodec3.NullToEmptyText(password);
+			Password = PemEncodingHelper.NullToEmptyText(password);
 			if (XmlName.AreEqual<string, string>(Password, "*", 1015, 896))
 			{
 				Password = "";
@@ -66,7 +66,7 @@ namespace Asn1Codec
 		/// </summary>
 		private void LoadStore(int format, byte[] data)
 		{
-			string text = TextCodec3.TrimNulTerminator(data);
+			string text = PemEncodingHelper.TrimNulTerminator(data);
 			bool fromFile;
 			switch (format)
 			{
@@ -84,9 +84,9 @@ namespace Asn1Codec
 			{
 				PendingSubject = text;
 				data = CertificateHelper.ReadFileBytes(text);
-				text = TextCodec3.DecodeDefaultText(data);
+				text = PemEncodingHelper.DecodeDefaultText(data);
 			}
-			if (TextCodec3.IsNullOrShort(text))
+			if (PemEncodingHelper.IsNullOrShort(text))
 			{
 				return;
 			}
@@ -125,10 +125,10 @@ namespace Asn1Codec
 						// block as a private key.
 						visibility = ((Comment == null || !(StringLengthHelper.LengthOf<string>(Comment, 599, 628) > 0)) ? "PUBLIC" : "PRIVATE");
 					}
-					if (label != null && TextCodec3.EqualsIgnoreCase(label, "CERTIFICATE"))
+					if (label != null && PemEncodingHelper.EqualsIgnoreCase(label, "CERTIFICATE"))
 					{
 						SignerEntry entry = new SignerEntry();
-						entry.SignerCertificate = ParseCertificate(CertificateHelper.EnsureLeadingZero(TextCodec3.EncodeDefault(body)));
+						entry.SignerCertificate = ParseCertificate(CertificateHelper.EnsureLeadingZero(PemEncodingHelper.EncodeDefault(body)));
 						entry.SubjectName = GetCommonName(entry.SignerCertificate);
 						DavLockEntry.AddAndGetIndex<ArrayList, object>(Entries, entry, 'ʙ', 649);
 					}
@@ -136,9 +136,9 @@ namespace Asn1Codec
 					{
 						// Only public blocks keep their full PEM text in KeyBytes;
 						// BuildCertificate later hashes it to fill in the fingerprints.
-						if (TextCodec3.EqualsIgnoreCase(visibility, "PUBLIC"))
+						if (PemEncodingHelper.EqualsIgnoreCase(visibility, "PUBLIC"))
 						{
-							KeyBytes = TextCodec3.EncodeDefault(block);
+							KeyBytes = PemEncodingHelper.EncodeDefault(block);
 						}
 						// Every non-certificate block overwrites Key, so only the last key block
 						// in the text is kept.
@@ -169,7 +169,7 @@ namespace Asn1Codec
 					// For a one-line SSH public key, only the matched key field is kept and
 					// decoded; otherwise the whole data is used.
 					text = match.GetGroupValue(6);
-					data = TextCodec3.EncodeUtf8Bytes(text);
+					data = PemEncodingHelper.EncodeUtf8Bytes(text);
 				}
 				KeyBytes = data;
 				Key = DecodeKeyData(data, "", "", "PUBLIC", "SSH2 PUBLIC", Password);
@@ -193,7 +193,7 @@ namespace Asn1Codec
 					MarkupParser parser = new MarkupParser(null, new object());
 					parser.SetBuildDom(true);
 					parser.WriteName(text);
-					NamespaceList keys = new NamespaceList();
+					EntryList keys = new EntryList();
 					ReadXmlKeys(parser.currentNode, Password, Entries, keys);
 					if (Entries.ItemCount() <= 0 && keys.ItemCount() <= 0)
 					{
@@ -262,7 +262,7 @@ namespace Asn1Codec
 			}
 			try
 			{
-				certificate.Certificate = CertificateHelper.a(parameters, AtomFeed.ConcatValues<string, string>("CN=pem_key_", TextCodec3.GenerateGuidText(), 378, 323), 1, 0, 365, (ByteSource)null, (NamespaceList)null, "SHA1");
+				certificate.Certificate = CertificateHelper.a(parameters, AtomFeed.ConcatValues<string, string>("CN=pem_key_", PemEncodingHelper.GenerateGuidText(), 378, 323), 1, 0, 365, (ByteSource)null, (EntryList)null, "SHA1");
 			}
 			catch (CryptographicException ex)
 			{
@@ -282,7 +282,7 @@ namespace Asn1Codec
 		/// Walks the XML tree depth first. X509Data, RSAKeyValue and DSAKeyValue nodes are handled
 		/// in place and not descended into; every other node has its children searched.
 		/// </summary>
-		private static void ReadXmlKeys(XmlElement node, string keyName, NamespaceList certificates, NamespaceList keys)
+		private static void ReadXmlKeys(XmlElement node, string keyName, EntryList certificates, EntryList keys)
 		{
 			if (node == null)
 			{
@@ -295,7 +295,7 @@ namespace Asn1Codec
 				{
 					SignerEntry entry = new SignerEntry
 					{
-						SignerCertificate = ParseCertificate(TextCodec3.DecodeBase64Text(certificateNode.GetText()))
+						SignerCertificate = ParseCertificate(PemEncodingHelper.DecodeBase64Text(certificateNode.GetText()))
 					};
 					entry.SubjectName = GetCommonName(entry.SignerCertificate);
 					DavLockEntry.AddAndGetIndex<ArrayList, object>(certificates, entry, 'κ', 938);
@@ -311,27 +311,27 @@ namespace Asn1Codec
 					XmlElement child = node.GetSiblingAt(i);
 					if (child.MatchesName("Modulus"))
 					{
-						rsaParameters.Modulus = TextCodec3.DecodeBase64Text(child.GetText());
+						rsaParameters.Modulus = PemEncodingHelper.DecodeBase64Text(child.GetText());
 					}
 					else if (child.MatchesName("Exponent"))
 					{
-						rsaParameters.Exponent = TextCodec3.DecodeBase64Text(child.GetText());
+						rsaParameters.Exponent = PemEncodingHelper.DecodeBase64Text(child.GetText());
 					}
 					else if (child.MatchesName("D"))
 					{
-						rsaParameters.D = TextCodec3.DecodeBase64Text(child.GetText());
+						rsaParameters.D = PemEncodingHelper.DecodeBase64Text(child.GetText());
 					}
 					else if (child.MatchesName("P"))
 					{
-						rsaParameters.P = TextCodec3.DecodeBase64Text(child.GetText());
+						rsaParameters.P = PemEncodingHelper.DecodeBase64Text(child.GetText());
 					}
 					else if (child.MatchesName("Q"))
 					{
-						rsaParameters.Q = TextCodec3.DecodeBase64Text(child.GetText());
+						rsaParameters.Q = PemEncodingHelper.DecodeBase64Text(child.GetText());
 					}
 					else if (child.MatchesName("InverseQ"))
 					{
-						rsaParameters.InverseQ = TextCodec3.DecodeBase64Text(child.GetText());
+						rsaParameters.InverseQ = PemEncodingHelper.DecodeBase64Text(child.GetText());
 					}
 				}
 				DavLockEntry.AddAndGetIndex<ArrayList, object>(keys, new RsaKeyFromParameters(rsaParameters, keyName), 'Ɂ', 593);
@@ -344,23 +344,23 @@ namespace Asn1Codec
 					XmlElement child = node.GetSiblingAt(i);
 					if (child.MatchesName("P"))
 					{
-						dsaParameters.P = TextCodec3.DecodeBase64Text(child.GetText());
+						dsaParameters.P = PemEncodingHelper.DecodeBase64Text(child.GetText());
 					}
 					else if (child.MatchesName("Q"))
 					{
-						dsaParameters.Q = TextCodec3.DecodeBase64Text(child.GetText());
+						dsaParameters.Q = PemEncodingHelper.DecodeBase64Text(child.GetText());
 					}
 					else if (child.MatchesName("G"))
 					{
-						dsaParameters.G = TextCodec3.DecodeBase64Text(child.GetText());
+						dsaParameters.G = PemEncodingHelper.DecodeBase64Text(child.GetText());
 					}
 					else if (child.MatchesName("Y"))
 					{
-						dsaParameters.Y = TextCodec3.DecodeBase64Text(child.GetText());
+						dsaParameters.Y = PemEncodingHelper.DecodeBase64Text(child.GetText());
 					}
 					else if (child.MatchesName("X"))
 					{
-						dsaParameters.X = TextCodec3.DecodeBase64Text(child.GetText());
+						dsaParameters.X = PemEncodingHelper.DecodeBase64Text(child.GetText());
 					}
 				}
 				DavLockEntry.AddAndGetIndex<ArrayList, object>(keys, new DsaParams(dsaParameters, keyName), 'Ȥ', 564);
@@ -384,8 +384,8 @@ namespace Asn1Codec
 			string encryption = match.GetGroupValue(3);
 			string publicText = match.GetGroupValue(6);
 			string privateText = match.GetGroupValue(8);
-			PacketBuffer privateBuffer = new PacketBuffer(CertificateHelper.j(CertificateHelper.EnsureLeadingZero(TextCodec3.EncodeDefault(privateText)), passphrase, encryption));
-			PacketBuffer publicBuffer = new PacketBuffer(CertificateHelper.EnsureLeadingZero(TextCodec3.EncodeDefault(publicText)));
+			ByteBuffer privateBuffer = new ByteBuffer(CertificateHelper.j(CertificateHelper.EnsureLeadingZero(PemEncodingHelper.EncodeDefault(privateText)), passphrase, encryption));
+			ByteBuffer publicBuffer = new ByteBuffer(CertificateHelper.EnsureLeadingZero(PemEncodingHelper.EncodeDefault(publicText)));
 			string algorithm = "";
 			try
 			{
@@ -395,11 +395,11 @@ namespace Asn1Codec
 			{
 				throw new OpmlException((Exception)ex, 271, "Cannot open certificate store: unknown key structure. Please verify that the PEM data is correctly encoded.");
 			}
-			if (TextCodec3.EqualsIgnoreCase(algorithm, "ssh-rsa"))
+			if (PemEncodingHelper.EqualsIgnoreCase(algorithm, "ssh-rsa"))
 			{
 				return new RsaKeyFromComponents(publicBuffer, privateBuffer, keyName);
 			}
-			if (TextCodec3.EqualsIgnoreCase(algorithm, "ssh-dss"))
+			if (PemEncodingHelper.EqualsIgnoreCase(algorithm, "ssh-dss"))
 			{
 				return new DsaSshKey(publicBuffer, privateBuffer, keyName);
 			}
@@ -408,7 +408,7 @@ namespace Asn1Codec
 
 		private static KeyBase DecodeKey(string body, string passphrase, string headers, string visibility, string label, string keyName)
 		{
-			return DecodeKeyData(TextCodec3.EncodeDefault(body), passphrase, headers, visibility, label, keyName);
+			return DecodeKeyData(PemEncodingHelper.EncodeDefault(body), passphrase, headers, visibility, label, keyName);
 		}
 
 		/// <summary>
@@ -419,7 +419,7 @@ namespace Asn1Codec
 		{
 			byte[] iv = null;
 			string cipherName = null;
-			bool isPrivate = visibility != null && TextCodec3.EqualsIgnoreCase(visibility, "PRIVATE");
+			bool isPrivate = visibility != null && PemEncodingHelper.EqualsIgnoreCase(visibility, "PRIVATE");
 			object key = null;
 			if (headers != null && StringLengthHelper.LengthOf<string>(headers, 853, 886) > 0)
 			{
@@ -433,11 +433,11 @@ namespace Asn1Codec
 						if (value != null && StringLengthHelper.LengthOf<string>(value, 569, 538) > 0)
 						{
 							value = nsoftware.core.CHTTPContextWrapper.TrimString<string>(value, 'ˑ', 760);
-							if (TextCodec3.EqualsIgnoreCase(name, "DEK-Info"))
+							if (PemEncodingHelper.EqualsIgnoreCase(name, "DEK-Info"))
 							{
-								string[] parts = (string[])TextCodec3.V(value, ",", true);
+								string[] parts = (string[])PemEncodingHelper.V(value, ",", true);
 								cipherName = parts[0];
-								iv = (byte[])TextCodec3.V(8, TextCodec3.EncodeDefault(parts[1]));
+								iv = (byte[])PemEncodingHelper.V(8, PemEncodingHelper.EncodeDefault(parts[1]));
 							}
 						}
 					}
@@ -445,9 +445,9 @@ namespace Asn1Codec
 				}
 			}
 			data = CertificateHelper.EnsureLeadingZero(data);
-			if (TextCodec3.EqualsIgnoreCase(label, "SSH2 ENCRYPTED PRIVATE"))
+			if (PemEncodingHelper.EqualsIgnoreCase(label, "SSH2 ENCRYPTED PRIVATE"))
 			{
-				PacketBuffer buffer = new PacketBuffer(data);
+				ByteBuffer buffer = new ByteBuffer(data);
 				// SSH2 encrypted keys must start with this magic number; the next integer is read
 				// and discarded.
 				if (buffer.BB() != 1064303083)
@@ -473,9 +473,9 @@ namespace Asn1Codec
 					key = new RegistryKeyOpener(data, keyName);
 				}
 			}
-			else if (TextCodec3.EqualsIgnoreCase(label, "SSH2 PUBLIC"))
+			else if (PemEncodingHelper.EqualsIgnoreCase(label, "SSH2 PUBLIC"))
 			{
-				PacketBuffer buffer = new PacketBuffer(data);
+				ByteBuffer buffer = new ByteBuffer(data);
 				string algorithm = "";
 				try
 				{
@@ -485,11 +485,11 @@ namespace Asn1Codec
 				{
 					throw new OpmlException((Exception)ex, 271, "Cannot open certificate store: unknown key structure. Please verify that the PEM data is correctly encoded.");
 				}
-				if (TextCodec3.EqualsIgnoreCase(algorithm, "ssh-rsa"))
+				if (PemEncodingHelper.EqualsIgnoreCase(algorithm, "ssh-rsa"))
 				{
 					key = new RsaPublicKey(buffer, keyName);
 				}
-				else if (TextCodec3.EqualsIgnoreCase(algorithm, "ssh-dss"))
+				else if (PemEncodingHelper.EqualsIgnoreCase(algorithm, "ssh-dss"))
 				{
 					key = new DsaKeyFromParts(buffer, keyName);
 				}
@@ -506,44 +506,44 @@ namespace Asn1Codec
 			{
 				// PKCS#8 is used only when no DEK-Info header was found; otherwise the labels
 				// below are decrypted with that header's cipher and IV first.
-				if (cipherName == null && iv == null && (TextCodec3.EqualsIgnoreCase(label, "ENCRYPTED PRIVATE") || TextCodec3.EqualsIgnoreCase(label, "PRIVATE")))
+				if (cipherName == null && iv == null && (PemEncodingHelper.EqualsIgnoreCase(label, "ENCRYPTED PRIVATE") || PemEncodingHelper.EqualsIgnoreCase(label, "PRIVATE")))
 				{
-					key = DecodePkcs8Key(data, false, TextCodec3.EqualsIgnoreCase(label, "ENCRYPTED PRIVATE"), passphrase, keyName);
+					key = DecodePkcs8Key(data, false, PemEncodingHelper.EqualsIgnoreCase(label, "ENCRYPTED PRIVATE"), passphrase, keyName);
 				}
-				else if (TextCodec3.EqualsIgnoreCase(label, "OPENSSH PRIVATE"))
+				else if (PemEncodingHelper.EqualsIgnoreCase(label, "OPENSSH PRIVATE"))
 				{
 					key = DecodeOpenSshKey(data, passphrase, keyName);
 				}
 				else
 				{
 					data = CertificateHelper.h(data, passphrase, cipherName, iv, false);
-					if (TextCodec3.EqualsIgnoreCase(label, "RSA PRIVATE"))
+					if (PemEncodingHelper.EqualsIgnoreCase(label, "RSA PRIVATE"))
 					{
 						key = new EncryptedRsaKey(data, keyName);
 					}
-					else if (TextCodec3.EqualsIgnoreCase(label, "DSA PRIVATE"))
+					else if (PemEncodingHelper.EqualsIgnoreCase(label, "DSA PRIVATE"))
 					{
 						key = new DsaKeyAsn1(data, keyName);
 					}
-					else if (TextCodec3.EqualsIgnoreCase(label, "EC PRIVATE"))
+					else if (PemEncodingHelper.EqualsIgnoreCase(label, "EC PRIVATE"))
 					{
 						key = new CharClassifier(data, keyName);
 					}
 				}
 			}
-			else if (TextCodec3.EqualsIgnoreCase(label, "RSA PUBLIC"))
+			else if (PemEncodingHelper.EqualsIgnoreCase(label, "RSA PUBLIC"))
 			{
 				key = new RsaKeyAsn1(data, keyName);
 			}
-			else if (TextCodec3.EqualsIgnoreCase(label, "DSA PUBLIC"))
+			else if (PemEncodingHelper.EqualsIgnoreCase(label, "DSA PUBLIC"))
 			{
 				key = new DsaPrivateKeyAsn1(data, keyName);
 			}
-			else if (TextCodec3.EqualsIgnoreCase(label, "EC PUBLIC"))
+			else if (PemEncodingHelper.EqualsIgnoreCase(label, "EC PUBLIC"))
 			{
 				key = new DirectoryFactory(data, keyName);
 			}
-			else if (TextCodec3.EqualsIgnoreCase(label, "PUBLIC"))
+			else if (PemEncodingHelper.EqualsIgnoreCase(label, "PUBLIC"))
 			{
 				key = DecodePublicKey(data, keyName);
 			}
@@ -564,11 +564,11 @@ namespace Asn1Codec
 		/// </summary>
 		internal static void DeriveBcryptKey(string password, string kdfName, byte[] salt, int rounds, byte[] key, byte[] iv)
 		{
-			if (BufferDefaults.aqa)
+			if (SessionBase.aqa)
 			{
 				throw new CryptographicException("OpenSSH formatted keys are not supported in FIPS compliance mode.");
 			}
-			if (TextCodec3.EqualsIgnoreCase(kdfName, "bcrypt"))
+			if (PemEncodingHelper.EqualsIgnoreCase(kdfName, "bcrypt"))
 			{
 				byte[] output = new byte[48];
 				byte[] block = new byte[32];
@@ -579,11 +579,11 @@ namespace Asn1Codec
 				int stride = (remaining + 32 - 1) / 32;
 				int blockLength = (remaining + stride - 1) / stride;
 				int total = remaining;
-				HashAlgorithm sha512 = CryptoBridge.CreateHashAlgorithm("sha512") as HashAlgorithm;
+				HashAlgorithm sha512 = CryptoHelper.CreateHashAlgorithm("sha512") as HashAlgorithm;
 				HashInitializer.InitializeHash<HashAlgorithm>(sha512, 384, 508);
-				byte[] passwordBytes = (byte[])TextCodec3.EncodeDefault(password);
+				byte[] passwordBytes = (byte[])PemEncodingHelper.EncodeDefault(password);
 				ReadWriteBuffer.TransformData<HashAlgorithm>(sha512, passwordBytes, 0, passwordBytes.Length, 954, 907);
-				byte[] passwordHash = (byte[])CryptoBridge.GetHashValue(sha512);
+				byte[] passwordHash = (byte[])CryptoHelper.GetHashValue(sha512);
 				byte[] countSalt = new byte[salt.Length + 4];
 				HashtableUtil.t(salt, 0, countSalt, 0, salt.Length);
 				int count = 1;
@@ -597,7 +597,7 @@ namespace Asn1Codec
 					countSalt[salt.Length + 3] = (byte)(count & 255);
 					HashInitializer.InitializeHash<HashAlgorithm>(sha512, 181, 201);
 					ReadWriteBuffer.TransformData<HashAlgorithm>(sha512, countSalt, 0, countSalt.Length, 186, 139);
-					byte[] saltHash = (byte[])CryptoBridge.GetHashValue(sha512);
+					byte[] saltHash = (byte[])CryptoHelper.GetHashValue(sha512);
 					BlowfishAlgorithm.Q(passwordHash, saltHash, block);
 					ServerEventForwarder.o<Array, Array>(block, 0, temp, 0, temp.Length, 938, 'Ͻ');
 					// Round 1 is the hash already computed above; each later round rehashes the
@@ -607,7 +607,7 @@ namespace Asn1Codec
 					{
 						HashInitializer.InitializeHash<HashAlgorithm>(sha512, 735, 675);
 						ReadWriteBuffer.TransformData<HashAlgorithm>(sha512, temp, 0, temp.Length, 64, 113);
-						saltHash = (byte[])CryptoBridge.GetHashValue(sha512);
+						saltHash = (byte[])CryptoHelper.GetHashValue(sha512);
 						BlowfishAlgorithm.Q(passwordHash, saltHash, temp);
 						for (int i = 0; i < 32; i++)
 						{
@@ -652,9 +652,9 @@ namespace Asn1Codec
 				byte[] cipherKey = new byte[32];
 				byte[] iv = new byte[16];
 				int rounds = 0;
-				PacketBuffer buffer = new PacketBuffer(data);
+				ByteBuffer buffer = new ByteBuffer(data);
 				string magic = (string)buffer.P();
-				if (!TextCodec3.EqualsIgnoreCase(magic, OpenSshMagic))
+				if (!PemEncodingHelper.EqualsIgnoreCase(magic, OpenSshMagic))
 				{
 					throw new OpmlException("Error decoding MAGIC.");
 				}
@@ -662,7 +662,7 @@ namespace Asn1Codec
 				// decrypted as AES-CBC with the derived 32-byte key and 16-byte IV.
 				buffer.Be();
 				string kdfName = buffer.Be();
-				if (TextCodec3.EqualsIgnoreCase(kdfName, "none"))
+				if (PemEncodingHelper.EqualsIgnoreCase(kdfName, "none"))
 				{
 					buffer.Be();
 				}
@@ -681,41 +681,41 @@ namespace Asn1Codec
 				// the private section. An unknown type skips nothing, so the following reads would
 				// be out of position.
 				string publicKeyType = buffer.Be();
-				if (TextCodec3.EqualsIgnoreCase(publicKeyType, "ssh-rsa"))
+				if (PemEncodingHelper.EqualsIgnoreCase(publicKeyType, "ssh-rsa"))
 				{
 					buffer.ReadPayload();
 					buffer.ReadPayload();
 				}
-				else if (TextCodec3.EqualsIgnoreCase(publicKeyType, "ssh-dss"))
+				else if (PemEncodingHelper.EqualsIgnoreCase(publicKeyType, "ssh-dss"))
 				{
 					buffer.ReadPayload();
 					buffer.ReadPayload();
 					buffer.ReadPayload();
 					buffer.ReadPayload();
 				}
-				else if (TextCodec3.EqualsIgnoreCase(publicKeyType, "ecdsa-sha2-nistp256"))
+				else if (PemEncodingHelper.EqualsIgnoreCase(publicKeyType, "ecdsa-sha2-nistp256"))
 				{
 					buffer.Be();
 					buffer.ReadPayload();
 				}
-				else if (TextCodec3.EqualsIgnoreCase(publicKeyType, "ssh-ed25519"))
+				else if (PemEncodingHelper.EqualsIgnoreCase(publicKeyType, "ssh-ed25519"))
 				{
 					buffer.ReadPayload();
 				}
 				int encryptedLength = buffer.BB();
-				if (TextCodec3.EqualsIgnoreCase(kdfName, "bcrypt"))
+				if (PemEncodingHelper.EqualsIgnoreCase(kdfName, "bcrypt"))
 				{
 					SymmetricAlgorithm aes = null;
 					try
 					{
-						aes = CryptoBridge.CreateSymmetricAlgorithm("aes") as SymmetricAlgorithm;
+						aes = CryptoHelper.CreateSymmetricAlgorithm("aes") as SymmetricAlgorithm;
 					}
 					catch (Exception ex)
 					{
 						throw new OpmlException(271, OpmlException.GetErrorText(ex));
 					}
-					CryptoBridge.SetCipherMode(aes, CipherMode.CBC);
-					CryptoBridge.SetPaddingMode(aes, PaddingMode.None);
+					CryptoHelper.SetCipherMode(aes, CipherMode.CBC);
+					CryptoHelper.SetPaddingMode(aes, PaddingMode.None);
 					ICryptoTransform decryptor = (ICryptoTransform)MemoryBufferStream.CreateDecryptorTransform<SymmetricAlgorithm>(aes, cipherKey, iv, 107, 38);
 					// No padding is removed; the private section's length is expected to be a
 					// whole number of AES blocks. The decrypted bytes are then written back into
@@ -729,7 +729,7 @@ namespace Asn1Codec
 				buffer.BB();
 				buffer.BB();
 				string keyType = buffer.Be();
-				if (TextCodec3.EqualsIgnoreCase(keyType, "ssh-rsa"))
+				if (PemEncodingHelper.EqualsIgnoreCase(keyType, "ssh-rsa"))
 				{
 					// OpenSSH stores the RSA fields in the order n, e, d, iqmp, p, q, which is why
 					// InverseQ is read before P and Q.
@@ -743,7 +743,7 @@ namespace Asn1Codec
 						Q = buffer.ReadPayload()
 					}, keyName);
 				}
-				else if (TextCodec3.EqualsIgnoreCase(keyType, "ssh-dss"))
+				else if (PemEncodingHelper.EqualsIgnoreCase(keyType, "ssh-dss"))
 				{
 					key = new DsaParams(new DSAParameters
 					{
@@ -754,14 +754,14 @@ namespace Asn1Codec
 						X = buffer.ReadPayload()
 					}, keyName);
 				}
-				else if (TextCodec3.EqualsIgnoreCase(keyType, "ecdsa-sha2-nistp256"))
+				else if (PemEncodingHelper.EqualsIgnoreCase(keyType, "ecdsa-sha2-nistp256"))
 				{
 					string curveName = (string)yi.j(buffer.Be());
-					AffinePoint point = yi.r(buffer.ReadPayload(), curveName) as AffinePoint;
+					EcPoint point = yi.r(buffer.ReadPayload(), curveName) as EcPoint;
 					BigNumber2 privateValue = new BigNumber2(1, buffer.ReadPayload());
 					key = new ConnectionSetup(curveName, point, privateValue, keyName);
 				}
-				else if (TextCodec3.EqualsIgnoreCase(keyType, "ssh-ed25519"))
+				else if (PemEncodingHelper.EqualsIgnoreCase(keyType, "ssh-ed25519"))
 				{
 					buffer.ReadPayload();
 					buffer.ReadPayload();
@@ -885,12 +885,12 @@ namespace Asn1Codec
 			return key as KeyBase;
 		}
 
-		public virtual AccountProfile FindCertificate(string issuer, string serialNumber)
+		public virtual TableInfo2 FindCertificate(string issuer, string serialNumber)
 		{
 			return BuildCertificate(issuer, serialNumber, "", (byte[])null);
 		}
 
-		public virtual AccountProfile FindCertificate(string subject, byte[] publicKey)
+		public virtual TableInfo2 FindCertificate(string subject, byte[] publicKey)
 		{
 			return BuildCertificate("", "", subject, publicKey);
 		}
@@ -901,7 +901,7 @@ namespace Asn1Codec
 		/// match stops at once, a substring match counts only until a better one is found, and a
 		/// public key byte match always replaces the current choice.
 		/// </summary>
-		protected internal virtual AccountProfile BuildCertificate(string issuer, string serialNumber, string subject, byte[] publicKey)
+		protected internal virtual TableInfo2 BuildCertificate(string issuer, string serialNumber, string subject, byte[] publicKey)
 		{
 			SignerEntry found = null;
 			for (int i = 0; i < Entries.ItemCount(); i++)
@@ -924,7 +924,7 @@ namespace Asn1Codec
 						found = entry;
 						break;
 					}
-					if (TextCodec3.EqualsIgnoreCase(entrySubject, subject) || TextCodec3.EqualsIgnoreCase(CertificateHelper.FormatSubjectName(entrySubject), CertificateHelper.FormatSubjectName(subject)))
+					if (PemEncodingHelper.EqualsIgnoreCase(entrySubject, subject) || PemEncodingHelper.EqualsIgnoreCase(CertificateHelper.FormatSubjectName(entrySubject), CertificateHelper.FormatSubjectName(subject)))
 					{
 						found = entry;
 						break;
@@ -933,13 +933,13 @@ namespace Asn1Codec
 					{
 						found = entry;
 					}
-					if (TextCodec3.BytesEqual(publicKey, GetPublicKeyBytes(entry.SignerCertificate)))
+					if (PemEncodingHelper.BytesEqual(publicKey, GetPublicKeyBytes(entry.SignerCertificate)))
 					{
 						found = entry;
 					}
 				}
 			}
-			AccountProfile profile = new AccountProfile();
+			TableInfo2 profile = new TableInfo2();
 			// When public key PEM text was loaded, the profile describes that key instead of any
 			// certificate that matched. The hashes are taken over the decoded bytes whenever the
 			// text holds a PEM block.
@@ -960,7 +960,7 @@ namespace Asn1Codec
 					profile.SetTag("IdEcPublicKey");
 				}
 				byte[] encoded;
-				MatchEnumerator match = (MatchEnumerator)CertificateHelper.PemBlockRegex.S(TextCodec3.DecodeAsciiOrLatin1(KeyBytes));
+				MatchEnumerator match = (MatchEnumerator)CertificateHelper.PemBlockRegex.S(PemEncodingHelper.DecodeAsciiOrLatin1(KeyBytes));
 				if (!match.IsDone())
 				{
 					encoded = (byte[])CertificateHelper.EnsureLeadingZero(KeyBytes);
@@ -1012,12 +1012,12 @@ namespace Asn1Codec
 
 		public virtual void RemoveCertificates(string subject)
 		{
-			throw new OpmlException(BufferDefaults.r, "Not implemented.");
+			throw new OpmlException(SessionBase.r, "Not implemented.");
 		}
 
 		protected internal byte[] GetPublicKeyBytes(CertificateChoice certificate)
 		{
-			return (byte[])TextCodec3.CopyBytesOrEmpty(certificate.W());
+			return (byte[])PemEncodingHelper.CopyBytesOrEmpty(certificate.W());
 		}
 
 		protected internal string FormatNotBefore(CertificateChoice certificate)
@@ -1032,15 +1032,15 @@ namespace Asn1Codec
 			return DateValue.FormatWith(notAfter, "dd-MMM-yyyy HH:mm:ss");
 		}
 
-		protected internal NamespaceList GetExtensions(CertificateChoice certificate)
+		protected internal EntryList GetExtensions(CertificateChoice certificate)
 		{
 			if (certificate.Certificate.u.dct.M)
 			{
 				ExtensionCollection extensions = new ExtensionCollection();
 				extensions.t(certificate.Certificate.u.dct.r);
-				return (NamespaceList)CertificateHelper.ConvertAttributes(extensions);
+				return (EntryList)CertificateHelper.ConvertAttributes(extensions);
 			}
-			return new NamespaceList();
+			return new EntryList();
 		}
 
 		protected internal string GetSubjectName(CertificateChoice certificate)
@@ -1149,7 +1149,7 @@ namespace Asn1Codec
 					{
 						found = entry;
 					}
-					if (TextCodec3.BytesEqual(publicKey, GetPublicKeyBytes(entry.SignerCertificate)))
+					if (PemEncodingHelper.BytesEqual(publicKey, GetPublicKeyBytes(entry.SignerCertificate)))
 					{
 						found = entry;
 					}
@@ -1191,7 +1191,7 @@ namespace Asn1Codec
 				{
 					found = entry;
 				}
-				if (TextCodec3.BytesEqual(publicKey, GetPublicKeyBytes(entry.SignerCertificate)))
+				if (PemEncodingHelper.BytesEqual(publicKey, GetPublicKeyBytes(entry.SignerCertificate)))
 				{
 					found = entry;
 				}
@@ -1226,17 +1226,17 @@ namespace Asn1Codec
 			}
 			if (XmlName.AreEqual<string, string>(algorithm, "RSA_RSA", 907, 1020))
 			{
-				encoded = TextCodec3.z(encoded, "RSA PUBLIC KEY");
+				encoded = PemEncodingHelper.z(encoded, "RSA PUBLIC KEY");
 			}
 			else if (XmlName.AreEqual<string, string>(algorithm, "X957_DSA", 107, 28))
 			{
-				encoded = TextCodec3.z(encoded, "DSA PUBLIC KEY");
+				encoded = PemEncodingHelper.z(encoded, "DSA PUBLIC KEY");
 			}
 			else if (XmlName.AreEqual<string, string>(algorithm, "IdEcPublicKey", 748, 667))
 			{
-				encoded = TextCodec3.z(encoded, "EC PUBLIC KEY");
+				encoded = PemEncodingHelper.z(encoded, "EC PUBLIC KEY");
 			}
-			return TextCodec3.DecodeDefaultText(encoded);
+			return PemEncodingHelper.DecodeDefaultText(encoded);
 		}
 
 		public virtual string ExportPrivateKeyPem(string subject, string password)
@@ -1258,16 +1258,16 @@ namespace Asn1Codec
 				switch (GetInvalidHandle())
 				{
 				case 1:
-					encoded = TextCodec3.z(encoded, "RSA PRIVATE KEY");
+					encoded = PemEncodingHelper.z(encoded, "RSA PRIVATE KEY");
 					break;
 				case 2:
-					encoded = TextCodec3.z(encoded, "DSA PRIVATE KEY");
+					encoded = PemEncodingHelper.z(encoded, "DSA PRIVATE KEY");
 					break;
 				case 3:
-					encoded = TextCodec3.z(encoded, "EC PRIVATE KEY");
+					encoded = PemEncodingHelper.z(encoded, "EC PRIVATE KEY");
 					break;
 				}
-				return TextCodec3.DecodeDefaultText(encoded);
+				return PemEncodingHelper.DecodeDefaultText(encoded);
 			}
 			catch (Exception)
 			{
@@ -1328,7 +1328,7 @@ namespace Asn1Codec
 		/// </summary>
 		public virtual ByteSource[] GetCertificateChain(string subject)
 		{
-			NamespaceList chain = new NamespaceList();
+			EntryList chain = new EntryList();
 			CertificateChoice certificate = null;
 			for (int i = 0; i < Entries.ItemCount(); i++)
 			{
@@ -1344,13 +1344,13 @@ namespace Asn1Codec
 			}
 			if (certificate != null)
 			{
-				DavLockEntry.AddAndGetIndex<ArrayList, object>(chain, new ByteSource(TextCodec3.z(GetPublicKeyBytes(certificate), "CERTIFICATE")), '\u038B', 923);
+				DavLockEntry.AddAndGetIndex<ArrayList, object>(chain, new ByteSource(PemEncodingHelper.z(GetPublicKeyBytes(certificate), "CERTIFICATE")), '\u038B', 923);
 				AppendIssuerChain(certificate, chain);
 			}
 			return (ByteSource[])chain.ToArray(typeof(ByteSource));
 		}
 
-		private void AppendIssuerChain(CertificateChoice certificate, NamespaceList chain)
+		private void AppendIssuerChain(CertificateChoice certificate, EntryList chain)
 		{
 			string subject = GetCommonName(certificate);
 			string issuer = GetSubjectName(certificate);
@@ -1367,7 +1367,7 @@ namespace Asn1Codec
 				string entrySubject = GetCommonName(entry.SignerCertificate);
 				if (XmlName.AreEqual<string, string>(issuer, entrySubject, 865, 790))
 				{
-					ByteSource issuerCertificate = new ByteSource(TextCodec3.z(GetPublicKeyBytes(entry.SignerCertificate), "CERTIFICATE"));
+					ByteSource issuerCertificate = new ByteSource(PemEncodingHelper.z(GetPublicKeyBytes(entry.SignerCertificate), "CERTIFICATE"));
 					try
 					{
 						if (CertificateHelper.e(certificate.Certificate, issuerCertificate))
@@ -1389,48 +1389,48 @@ namespace Asn1Codec
 			for (int i = 0; i < Entries.ItemCount(); i++)
 			{
 				CertificateChoice certificate = ((SignerEntry)Entries.GetItemAt(i)).SignerCertificate;
-				store.WriteCertificateInfo(TextCodec3.z(GetPublicKeyBytes(certificate), "CERTIFICATE"), GetCommonName(certificate), GetSubjectName(certificate), GetThumbprint(certificate), false);
+				store.WriteCertificateInfo(PemEncodingHelper.z(GetPublicKeyBytes(certificate), "CERTIFICATE"), GetCommonName(certificate), GetSubjectName(certificate), GetThumbprint(certificate), false);
 			}
 		}
 
-		public virtual void AddCertificate(string subject, int keyLength, int validity, int flags, ByteSource issuer, AccountProfile profile, NamespaceList extensions, string algorithm, int serial, string friendlyName)
+		public virtual void AddCertificate(string subject, int keyLength, int validity, int flags, ByteSource issuer, TableInfo2 profile, EntryList extensions, string algorithm, int serial, string friendlyName)
 		{
-			throw new OpmlException(BufferDefaults.r, "Functionality not available");
+			throw new OpmlException(SessionBase.r, "Functionality not available");
 		}
 
 		public virtual byte[] ExportPfx(string password)
 		{
-			throw new OpmlException(BufferDefaults.r, "Functionality not available");
+			throw new OpmlException(SessionBase.r, "Functionality not available");
 		}
 
 		public virtual void ImportPfx(string path, string password, string subject, int flags)
 		{
-			throw new OpmlException(BufferDefaults.r, "Functionality not available");
+			throw new OpmlException(SessionBase.r, "Functionality not available");
 		}
 
 		public virtual void InstallCspKeyCertificate(byte[] data, string password, string subject, int flags)
 		{
-			throw new OpmlException(BufferDefaults.r, "Functionality not available");
+			throw new OpmlException(SessionBase.r, "Functionality not available");
 		}
 
-		public virtual void AddPrivateKeyCertificate(string subject, int keyLength, int validity, int flags, ByteSource issuer, AccountProfile profile, NamespaceList extensions, string algorithm, int serial, string friendlyName)
+		public virtual void AddPrivateKeyCertificate(string subject, int keyLength, int validity, int flags, ByteSource issuer, TableInfo2 profile, EntryList extensions, string algorithm, int serial, string friendlyName)
 		{
-			throw new OpmlException(BufferDefaults.r, "Functionality not available");
+			throw new OpmlException(SessionBase.r, "Functionality not available");
 		}
 
 		public virtual string CreateCertificateRequest(byte[] data, long serial, int keyLength, int flags, string algorithm)
 		{
-			throw new OpmlException(BufferDefaults.r, "Functionality not available");
+			throw new OpmlException(SessionBase.r, "Functionality not available");
 		}
 
 		public virtual IntPtr GetHandle()
 		{
-			throw new OpmlException(BufferDefaults.r, "Functionality not available");
+			throw new OpmlException(SessionBase.r, "Functionality not available");
 		}
 
 		public virtual void SetHandle(IntPtr handle)
 		{
-			throw new OpmlException(BufferDefaults.r, "Functionality not available");
+			throw new OpmlException(SessionBase.r, "Functionality not available");
 		}
 	}
 }

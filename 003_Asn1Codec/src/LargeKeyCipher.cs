@@ -15,13 +15,13 @@ internal class LargeKeyCipher:SymmetricAlgorithmBase{public LargeKeyCipher(){Leg
 	LegalBlockSizesValue=new KeySizes[]{new KeySizes(8,256*8,8)};BlockSizeValue=64;FeedbackSizeValue=64;
 	KeySizeValue=128;ModeValue=CipherMode.CBC;PaddingValue=PaddingMode.None;}
 
-	public override void GenerateKey(){this.D(CryptoBridge.GenerateRandomBytes(this.KeySizeValue/8));}
+	public override void GenerateKey(){this.D(CryptoHelper.GenerateRandomBytes(this.KeySizeValue/8));}
 	
 	/// <summary>
 	/// The IV length follows FeedbackSizeValue, not BlockSizeValue, so it stays 8 bytes even if the
 	/// block size is changed.
 	/// </summary>
-	public override void GenerateIV(){this.v(CryptoBridge.GenerateRandomBytes(this.FeedbackSizeValue/8));}
+	public override void GenerateIV(){this.v(CryptoHelper.GenerateRandomBytes(this.FeedbackSizeValue/8));}
 	
 	public override ICryptoTransform CreateDecryptor(byte[] rgbKey, byte[] rgbIV){
 		return new StateCipherTransform(rgbKey, rgbIV, this.ModeValue, this.PaddingValue);}

@@ -12,13 +12,13 @@ namespace Asn1Codec
         private string cut;
         private UnusedAsn1Type.ScratchBuffer scratch;
         // drops the entries of the given kind and adds the ones parsed from the text
-        public static void ReplaceEntries(NamespaceList list, string text, int count)
+        public static void ReplaceEntries(EntryList list, string text, int count)
         {
             // Walks backwards so that removing an entry does not shift the entries still to be
             // checked.
             for (int i = list.ItemCount() - 1; i >= 0; i--)
             {
-                if (((TaggedValue2)list.GetItemAt(i)).GetCount() == count)
+                if (((FilterCondition2)list.GetItemAt(i)).GetCount() == count)
                 {
                     list.RemoveAtIndex(i);
                 }
@@ -26,16 +26,16 @@ namespace Asn1Codec
             LineParser parser = new LineParser(text);
             while (parser.ReadNextField())
             {
-                DavLockEntry.AddAndGetIndex<ArrayList, object>(list, new TaggedValue2(parser.GetExtractedText(), parser.GetCurrentToken(), "", count), '\u0311', 769);
+                DavLockEntry.AddAndGetIndex<ArrayList, object>(list, new FilterCondition2(parser.GetExtractedText(), parser.GetCurrentToken(), "", count), '\u0311', 769);
             }
         }
         // joins the entries of the given kind with ", "
-        public static string JoinValues(NamespaceList list, int count)
+        public static string JoinValues(EntryList list, int count)
         {
-            TextBuilder builder = new TextBuilder();
+            TextBuilder2 builder = new TextBuilder2();
             for (int i = 0; i < list.ItemCount(); i++)
             {
-                TaggedValue2 entry = (TaggedValue2)list.GetItem(i);
+                FilterCondition2 entry = (FilterCondition2)list.GetItem(i);
                 if (entry.GetCount() == count)
                 {
                     // Writes ", " only between entries, never before the first one.

@@ -17,7 +17,7 @@ namespace Asn1Codec
         private static int[] hashCodes = new int[HashSize];
         private static int[] codeTable = new int[HashSize];
 
-        public static void Decompress(BufferedStreamBase input, BufferedStreamBase output, IBatchWriter writer, long totalLength)
+        public static void Decompress(StreamAdapter input, StreamAdapter output, IBatchWriter writer, long totalLength)
         {
             // The output starts with the .Z magic 0x1F 0x9D, then 0x90: block-mode flag 0x80 plus
             // a 16-bit maximum code width.
@@ -199,7 +199,7 @@ namespace Asn1Codec
             return bytes;
         }
 
-        public static void DecodeStream(BufferedStreamBase input, BufferedStreamBase output, IBatchWriter writer, long totalLength)
+        public static void DecodeStream(StreamAdapter input, StreamAdapter output, IBatchWriter writer, long totalLength)
         {
             long bytesRead = 1L;
             int value;

@@ -1,6 +1,6 @@
 namespace Asn1Codec {
 	
-	internal class MarkupParser : BufferDefaults
+	internal class MarkupParser : SessionBase
 	{
 		
 		public const int ReadBufferSize = 10000;
@@ -139,15 +139,15 @@ namespace Asn1Codec {
 		
 		private bool htmlComments;
 		
-		protected internal NamespaceList openElementNames;
+		protected internal EntryList openElementNames;
 		
 		private ScopeStack2 scopeStack;
 		
-		protected internal NamespaceList namespaceList;
+		protected internal EntryList namespaceList;
 		
 		private bool namespacesEnabled;
 		
-		protected internal NamespaceList attributeList;
+		protected internal EntryList attributeList;
 		
 		protected internal XmlElement currentNode;
 		
@@ -167,7 +167,7 @@ namespace Asn1Codec {
 		
 		private int entityStart;
 		
-		private TextBuilder attributeValue;
+		private TextBuilder2 attributeValue;
 		
 		private int elementStart;
 		
@@ -183,15 +183,15 @@ namespace Asn1Codec {
 
 		private QQW.ts context;
 		
-		internal TextBuilder pendingEntity;
+		internal TextBuilder2 pendingEntity;
 		
 		internal int pendingStart;
 		
 		internal int pendingEnd;
 		
-		internal NamespaceList pendingAttributes;
+		internal EntryList pendingAttributes;
 		
-		internal NamespaceList pendingNamespaces;
+		internal EntryList pendingNamespaces;
 		
 		static MarkupParser()
 		{
@@ -301,7 +301,7 @@ namespace Asn1Codec {
 			this.preserveWhitespace = false;
 			this.errorOnEmptyAttr = false;
 			this.PQ = 0;
-			this.attributeValue = new TextBuilder();
+			this.attributeValue = new TextBuilder2();
 			this.context.x = false;
 			this.context.V = null;
 			this.I = true;
@@ -341,7 +341,7 @@ namespace Asn1Codec {
 			}
 		}
 		
-		protected internal override string ApplySetting(ConfigEntry2 setting)
+		protected internal override string ApplySetting(IConfigReader setting)
 		{
 			if (setting.X("IgnoreBadAttributePrefixes"))
 			{
@@ -608,10 +608,10 @@ namespace Asn1Codec {
 		
 		private void InitializeCollections()
 		{
-			this.openElementNames = new NamespaceList();
+			this.openElementNames = new EntryList();
 			this.scopeStack = new ScopeStack2();
-			this.attributeList = new NamespaceList();
-			this.namespaceList = new NamespaceList();
+			this.attributeList = new EntryList();
+			this.namespaceList = new EntryList();
 			this.ResetState();
 		}
 		
@@ -685,7 +685,7 @@ namespace Asn1Codec {
 			for (int i = 0; i < this.attributeList.ItemCount(); i++)
 			{
 				QualifiedName attribute = (QualifiedName)(this.attributeList.GetItem(i));
-				if (TextCodec3.EqualsIgnoreCase(attribute.GetLocalName(), name))
+				if (PemEncodingHelper.EqualsIgnoreCase(attribute.GetLocalName(), name))
 				{
 					return attribute.GetValue();
 				}
@@ -725,7 +725,7 @@ namespace Asn1Codec {
 			return "";
 		}
 		
-		private void DetectEncoding(BufferedStreamBase stream)
+		private void DetectEncoding(StreamAdapter stream)
 		{
 			this.detectedEncoding = "";
 			bool twoByteMark = false;
@@ -757,7 +757,7 @@ namespace Asn1Codec {
 				this.detectedEncoding = "UTF-16LE";
 				twoByteMark = true;
 			}
-			if (!TextCodec3.IsNullOrShort(this.detectedEncoding))
+			if (!PemEncodingHelper.IsNullOrShort(this.detectedEncoding))
 			{
 				if (!twoByteMark)
 				{
@@ -788,16 +788,16 @@ namespace Asn1Codec {
 				header.u(value);
 			}
 			while (value != 62 && stream.GetLength() > 0);
-			string text = TextCodec3.DecodeWithCharset(header.r(), this.detectedEncoding);
+			string text = PemEncodingHelper.DecodeWithCharset(header.r(), this.detectedEncoding);
 			while (!text.EndsWith(">") && stream.GetLength() > 0)
 			{
 				header.u((byte)(stream.ReadByte() & 255));
-				text = TextCodec3.DecodeWithCharset(header.r(), this.detectedEncoding);
+				text = PemEncodingHelper.DecodeWithCharset(header.r(), this.detectedEncoding);
 			}
 			this.OnWriteName(text);
 		}
 		
-		public void ParseStream(BufferedStreamBase stream)
+		public void ParseStream(StreamAdapter stream)
 		{
 			try
 			{
@@ -822,10 +822,10 @@ namespace Asn1Codec {
 			this.context.b = "";
 			try
 			{
-				FileBackedStream file = new FileBackedStream(path);
+				FileStreamReader file = new FileStreamReader(path);
 				this.DetectEncoding(file);
 				this.SetStoreName(this.detectedEncoding);
-				reader = HashtableUtil.u((BufferedStreamBase)((System.IO.Stream)new InputStreamAdapter((System.IO.Stream)(file))), this.GetEncoding()) as System.IO.TextReader;
+				reader = HashtableUtil.u((StreamAdapter)((System.IO.Stream)new InputStreamAdapter((System.IO.Stream)(file))), this.GetEncoding()) as System.IO.TextReader;
 				char[] buffer = new char[ReadBufferSize];
 				int count;
 				while ((count = reader.Read(buffer, 0, buffer.Length)) > 0)
@@ -850,7 +850,7 @@ namespace Asn1Codec {
 				}
 			}
 			catch (System.IO.IOException ex) {
-				throw new OpmlException(ex, BufferDefaults.t, ("Could not parse XML file: " + OpmlException.GetErrorText(ex)));
+				throw new OpmlException(ex, SessionBase.t, ("Could not parse XML file: " + OpmlException.GetErrorText(ex)));
 			}
 			finally
 			{
@@ -878,7 +878,7 @@ namespace Asn1Codec {
 			reader.Load(this, text);
 		}
 		
-		public void LoadStream(BufferedStreamBase stream)
+		public void LoadStream(StreamAdapter stream)
 		{
 			CertificateReader reader = new CertificateReader();
 			reader.LoadFrom(this, stream, false);
@@ -922,7 +922,7 @@ namespace Asn1Codec {
 			return this.context.N;
 		}
 		
-		public NamespaceList GetNodeList()
+		public EntryList GetNodeList()
 		{
 			return ((this.contextNode != null) ? this.contextNode.NamespaceDeclarations : this.attributeList);
 		}
@@ -946,18 +946,18 @@ namespace Asn1Codec {
 			}
 		}
 		
-		public NamespaceList GetChildNodes()
+		public EntryList GetChildNodes()
 		{
 			System.Collections.ArrayList nodes;
 			if (this.contextNode == null)
 			{
-				nodes = new NamespaceList();
+				nodes = new EntryList();
 			}
 			else
 			{
 				nodes = this.contextNode.GetChildNodes();
 			}
-			return nodes as NamespaceList;
+			return nodes as EntryList;
 		}
 		
 		public int GetChildCount()
@@ -983,7 +983,7 @@ namespace Asn1Codec {
 			}
 		}
 		
-		public NamespaceList GetNamespaceList()
+		public EntryList GetNamespaceList()
 		{
 			return this.namespaceList;
 		}
@@ -1525,7 +1525,7 @@ namespace Asn1Codec {
 			this.textStart = this.PD;
 		}
 		
-		private void DecodeBuiltInEntity(System.Text.StringBuilder buffer, int start, int end, TextBuilder output)
+		private void DecodeBuiltInEntity(System.Text.StringBuilder buffer, int start, int end, TextBuilder2 output)
 		{
 			int length = (end - start);
 			if (length == 2 && buffer[start] == 'l' && buffer[start + 1] == 't')
@@ -1554,7 +1554,7 @@ namespace Asn1Codec {
 				{
 					if (buffer[start + 1] == 'x')
 					{
-						output.Append((char)TextCodec3.ParseHexLong(buffer.ToString((start + 2), (end - (start + 2)))));
+						output.Append((char)PemEncodingHelper.ParseHexLong(buffer.ToString((start + 2), (end - (start + 2)))));
 					}
 					else
 					{
@@ -1569,7 +1569,7 @@ namespace Asn1Codec {
 		
 		private string ResolveEntity(char terminator)
 		{
-			TextBuilder result = new TextBuilder(16);
+			TextBuilder2 result = new TextBuilder2(16);
 			if (this.context.a || this.Pv == 1)
 			{
 				this.DecodeBuiltInEntity(this.textBuffer, this.entityStart, this.context.I, result);
@@ -1667,7 +1667,7 @@ namespace Asn1Codec {
 		
 		private void StartElement(bool empty)
 		{
-			if (this.elementName.Length == 6 && TextCodec3.EqualsIgnoreCase(ScriptTag, this.elementName))
+			if (this.elementName.Length == 6 && PemEncodingHelper.EqualsIgnoreCase(ScriptTag, this.elementName))
 			{
 				this.context.Q = true;
 			}
@@ -1695,7 +1695,7 @@ namespace Asn1Codec {
 			this.tokenStart = this.PW;
 			if (!this.fragmentMode)
 			{
-				this.attributeList = new NamespaceList();
+				this.attributeList = new EntryList();
 			}
 		}
 		
@@ -1703,7 +1703,7 @@ namespace Asn1Codec {
 		{
 			this.FlushText(0);
 			string name = empty ? this.elementName : this.context.k.Atomize(this.textBuffer, this.Py, this.context.t);
-			if (this.context.Q && TextCodec3.EqualsIgnoreCase(name, ScriptTag))
+			if (this.context.Q && PemEncodingHelper.EqualsIgnoreCase(name, ScriptTag))
 			{
 				this.context.Q = false;
 			}
@@ -1814,7 +1814,7 @@ namespace Asn1Codec {
 					{
 						string name = match.GetGroupValue(1);
 						string value = match.GetGroupValue(3);
-						if (TextCodec3.EqualsIgnoreCase(name, "encoding"))
+						if (PemEncodingHelper.EqualsIgnoreCase(name, "encoding"))
 						{
 							this.detectedEncoding = value;
 						}
@@ -2900,7 +2900,7 @@ namespace Asn1Codec {
 			}
 		}
 		
-		public virtual void OnCharacterEntity(string name, TextBuilder text)
+		public virtual void OnCharacterEntity(string name, TextBuilder2 text)
 		{
 			if (this.context.V != null)
 			{

@@ -62,7 +62,7 @@ namespace Asn1Codec
                     // matches at 1..2 then 3..4 give LastEnd 2 and MatchIndex 3, which bounds the
                     // gap between them.
                     state.LastEnd = state.MatchEnd;
-                    state.MatchIndex = BufferedStreamBase.GetCaptureIndex<Capture>(state.Current, 'Ö', 232);
+                    state.MatchIndex = StreamAdapter.GetCaptureIndex<Capture>(state.Current, 'Ö', 232);
                     state.MatchEnd = state.MatchIndex + CaptureLength.GetLength<Capture>(state.Current, 889, 'ͷ');
                 }
                 else
@@ -106,30 +106,30 @@ namespace Asn1Codec
         }
         public string GetCurrentText()
         {
-            object text = TextCodec3.SubstringRange(state.Input, state.LastEnd, state.MatchIndex);
+            object text = PemEncodingHelper.SubstringRange(state.Input, state.LastEnd, state.MatchIndex);
             return (string)text;
         }
-        public void AppendMatchTo(TextBuilder builder, string replacement)
+        public void AppendMatchTo(TextBuilder2 builder, string replacement)
         {
             builder.Append(RecordDefinition.ResolveResult<Match, string>(state.Current, replacement, 1017, 'ϰ'));
         }
         public string ReplaceWith(string replacement)
         {
-            TextBuilder builder = new TextBuilder();
+            TextBuilder2 builder = new TextBuilder2();
             AppendMatchTo(builder, replacement);
             object text = builder.ToText();
             return (string)text;
         }
         public string GetRemainder()
         {
-            object text = TextCodec3.SubstringFrom(state.Input, state.MatchEnd);
+            object text = PemEncodingHelper.SubstringFrom(state.Input, state.MatchEnd);
             return text as string;
         }
         /// <summary>
         /// Output is built as the leading text, then each match's replacement in order, then the
         /// text after the last match.
         /// </summary>
-        public void ReplaceInto(TextBuilder builder, string replacement)
+        public void ReplaceInto(TextBuilder2 builder, string replacement)
         {
             Reset();
             builder.Append(GetCurrentText());
@@ -147,7 +147,7 @@ namespace Asn1Codec
         }
         public string Replace(string replacement)
         {
-            TextBuilder builder = new TextBuilder();
+            TextBuilder2 builder = new TextBuilder2();
             ReplaceInto(builder, replacement);
             object text = builder.ToText();
             return (string)text;

@@ -7,8 +7,8 @@ namespace Asn1Codec {
 		private static string[] EncodingNames;
 		private static char[] InvalidFileNameChars;
 		private static Hashtable ExtensionTypes;
-		protected internal NamespaceList HeaderList;
-		protected internal NamespaceList ExtraHeaders;			// Holds the other headers present in the message
+		protected internal EntryList HeaderList;
+		protected internal EntryList ExtraHeaders;			// Holds the other headers present in the message
 		protected internal string ContentType;					// The content type, e.g. 'application/octet-stream'
 		protected internal string ExtraParameters;				// Extra stuff after the ';' in the content-type, e.g. "charset=iso-8859-1"
 		protected internal string ContentId;					// The ID of the content
@@ -20,8 +20,8 @@ namespace Asn1Codec {
 		protected internal string SourcePath;					// The path of the file holding the content
 		protected internal string Boundary;					// The boundary delimiter (only valid if ContentType = multipart/*)
 		protected internal string Charset;						// The charset from the content-type header
-		protected internal BufferedStreamBase InputStream;		// A stream referencing the 'contents'
-		protected internal BufferedStreamBase OutputStream;		// The stream that we save the message to
+		protected internal StreamAdapter InputStream;		// A stream referencing the 'contents'
+		protected internal StreamAdapter OutputStream;		// The stream that we save the message to
 		public byte[] Data;									// The message contents
 		public int EncodingIndex;								// Index into the encoding names, or -1
 		protected internal bool IsDecoded;
@@ -32,8 +32,8 @@ namespace Asn1Codec {
 
 		// Create from a file
 		public MimeEntity(string contentFile) {
-			HeaderList = new NamespaceList();
-			ExtraHeaders = new NamespaceList();
+			HeaderList = new EntryList();
+			ExtraHeaders = new EntryList();
 			ContentType = "";
 			ExtraParameters = "";
 			ContentId = "";
@@ -47,7 +47,7 @@ namespace Asn1Codec {
 			Charset = "";
 			InputStream = null;
 			OutputStream = null;
-			Data = ProtocolConstants.EmptyBytes;
+			Data = Defaults.EmptyBytes;
 			EncodingIndex = -1;
 			IsDecoded = true;
 			bodyCodec = null;
@@ -58,9 +58,9 @@ namespace Asn1Codec {
 		}
 
 		// Create from a content stream
-		public MimeEntity(BufferedStreamBase contentStream) {
-			HeaderList = new NamespaceList();
-			ExtraHeaders = new NamespaceList();
+		public MimeEntity(StreamAdapter contentStream) {
+			HeaderList = new EntryList();
+			ExtraHeaders = new EntryList();
 			ContentType = "";
 			ExtraParameters = "";
 			ContentId = "";
@@ -74,7 +74,7 @@ namespace Asn1Codec {
 			Charset = "";
 			InputStream = null;
 			OutputStream = null;
-			Data = ProtocolConstants.EmptyBytes;
+			Data = Defaults.EmptyBytes;
 			EncodingIndex = -1;
 			IsDecoded = true;
 			bodyCodec = null;
@@ -85,9 +85,9 @@ namespace Asn1Codec {
 		}
 
 		// Create from a content stream and transfer encoding
-		public MimeEntity(BufferedStreamBase contentStream, string transferEncoding) {
-			HeaderList = new NamespaceList();
-			ExtraHeaders = new NamespaceList();
+		public MimeEntity(StreamAdapter contentStream, string transferEncoding) {
+			HeaderList = new EntryList();
+			ExtraHeaders = new EntryList();
 			ContentType = "";
 			ExtraParameters = "";
 			ContentId = "";
@@ -101,7 +101,7 @@ namespace Asn1Codec {
 			Charset = "";
 			InputStream = null;
 			OutputStream = null;
-			Data = ProtocolConstants.EmptyBytes;
+			Data = Defaults.EmptyBytes;
 			EncodingIndex = -1;
 			IsDecoded = true;
 			bodyCodec = null;
@@ -125,8 +125,8 @@ namespace Asn1Codec {
 
 		// Create from header text, encoding and byte array
 		public MimeEntity(string headers, int encoding, byte[] contentBytes) {
-			HeaderList = new NamespaceList();
-			ExtraHeaders = new NamespaceList();
+			HeaderList = new EntryList();
+			ExtraHeaders = new EntryList();
 			ContentType = "";
 			ExtraParameters = "";
 			ContentId = "";
@@ -140,7 +140,7 @@ namespace Asn1Codec {
 			Charset = "";
 			InputStream = null;
 			OutputStream = null;
-			Data = ProtocolConstants.EmptyBytes;
+			Data = Defaults.EmptyBytes;
 			EncodingIndex = -1;
 			IsDecoded = true;
 			bodyCodec = null;
@@ -161,8 +161,8 @@ namespace Asn1Codec {
 
 		// Create from no filename or byte array
 		public MimeEntity(bool storeFully, IBodyCodec storageController) {
-			HeaderList = new NamespaceList();
-			ExtraHeaders = new NamespaceList();
+			HeaderList = new EntryList();
+			ExtraHeaders = new EntryList();
 			ContentType = "";
 			ExtraParameters = "";
 			ContentId = "";
@@ -176,7 +176,7 @@ namespace Asn1Codec {
 			Charset = "";
 			InputStream = null;
 			OutputStream = null;
-			Data = ProtocolConstants.EmptyBytes;
+			Data = Defaults.EmptyBytes;
 			EncodingIndex = -1;
 			IsDecoded = true;
 			bodyCodec = null;
@@ -217,8 +217,8 @@ namespace Asn1Codec {
 			int v;
 			v = dispo.IndexOf(';');
 			if (v > 0) {
-				ContentDisposition = TextCodec3.SubstringRange(dispo, 0, v);
-				SetDispositionParameters(TextCodec3.SubstringFrom(dispo, v + 1));
+				ContentDisposition = PemEncodingHelper.SubstringRange(dispo, 0, v);
+				SetDispositionParameters(PemEncodingHelper.SubstringFrom(dispo, v + 1));
 			}
 			else
 				ContentDisposition = dispo;
@@ -234,16 +234,16 @@ namespace Asn1Codec {
 		/// </summary>
 		public void SetDispositionParameters(string cd) {
 			DispositionParameters = "";
-			NamespaceList v = (NamespaceList)Cookie2.ParseCookieHeader(cd);
+			EntryList v = (EntryList)Cookie2.ParseCookieHeader(cd);
 
 			for (int i = 0; i < v.ItemCount(); i++) {
 				Cookie2 param = (Cookie2)v.GetItem(i);
 				if (param.MatchesName("filename")) {
-					FileName = HeaderParser.UnfoldLines(param.GetValue());
+					FileName = HeaderCollection.UnfoldLines(param.GetValue());
 					FileName = NormalizeFileName(FileName);
 				}
 				else if (param.MatchesName("name")) {
-					Name = HeaderParser.UnfoldLines(param.GetValue());
+					Name = HeaderCollection.UnfoldLines(param.GetValue());
 				}
 				else {
 					if (DispositionParameters.Length > 0)
@@ -262,7 +262,7 @@ namespace Asn1Codec {
 		/// length stays the same. For example, "a/b:c" becomes "a_b_c".
 		/// </summary>
 		public static string SanitizeFileName(string fileName) {
-			TextBuilder sb = new TextBuilder(fileName);
+			TextBuilder2 sb = new TextBuilder2(fileName);
 			for (int i = 0; i < sb.Length; i++) {
 				char ch = sb[i];
 				bool invalid = false;
@@ -300,8 +300,8 @@ namespace Asn1Codec {
 		public virtual void SetContentType(string contentType) {
 			int nIndex = 0;
 			if ((nIndex = contentType.IndexOf(';')) > 0) {
-				ContentType = TextCodec3.SubstringRange(contentType, 0, nIndex);
-				ParseHeaderParameters(TextCodec3.SubstringFrom(contentType, nIndex + 1));
+				ContentType = PemEncodingHelper.SubstringRange(contentType, 0, nIndex);
+				ParseHeaderParameters(PemEncodingHelper.SubstringFrom(contentType, nIndex + 1));
 			}
 			else
 				ContentType = contentType;
@@ -324,12 +324,12 @@ namespace Asn1Codec {
 			ExtraParameters = "";
 			Charset = "";
 
-			NamespaceList v = (NamespaceList)Cookie2.ParseCookieHeader(parameters);
+			EntryList v = (EntryList)Cookie2.ParseCookieHeader(parameters);
 
 			for (int i = 0; i < v.ItemCount(); i++) {
 				Cookie2 param = (Cookie2)v.GetItem(i);
 				if (param.MatchesName("name")) {
-					Name = HeaderParser.UnfoldLines(param.GetValue());
+					Name = HeaderCollection.UnfoldLines(param.GetValue());
 				}
 				else if (param.MatchesName("boundary")) {
 					Boundary = param.GetValue();
@@ -365,7 +365,7 @@ namespace Asn1Codec {
 			TransferEncoding = encoding;
 			EncodingIndex = -1;
 			for (int i = 0; i < EncodingNames.Length; i++) {
-				if (TextCodec3.EqualsIgnoreCase(EncodingNames[i], encoding)) {
+				if (PemEncodingHelper.EqualsIgnoreCase(EncodingNames[i], encoding)) {
 					EncodingIndex = i;
 					break;
 				}
@@ -389,7 +389,7 @@ namespace Asn1Codec {
 				try {
 					// A file name that ends in '.' looks up the empty string. That finds no entry
 					// and falls to octet-stream.
-					string[] types = (string[])ExtensionTypes[TextCodec3.SubstringFrom(fileName, dotLoc + 1).ToLower()];
+					string[] types = (string[])ExtensionTypes[PemEncodingHelper.SubstringFrom(fileName, dotLoc + 1).ToLower()];
 					if (types != null) {
 						SetContentType(types[0]);
 						SetTransferEncoding(types[1]);
@@ -420,11 +420,11 @@ namespace Asn1Codec {
 			return Name;
 		}
 
-		public void SetParts(NamespaceList parts) {
+		public void SetParts(EntryList parts) {
 			SetPartsAndHeaders(parts, true);
 		}
 
-		public void SetPartsAndHeaders(NamespaceList parts, bool applyHeaders) {
+		public void SetPartsAndHeaders(EntryList parts, bool applyHeaders) {
 			ProcessParts(parts, applyHeaders, false);
 		}
 
@@ -432,7 +432,7 @@ namespace Asn1Codec {
 		/// Clears both header lists, then keeps every header in its given order. The Content-*
 		/// fields are applied only when applyHeaders is true, so false just stores the raw headers.
 		/// </summary>
-		public virtual void ProcessParts(NamespaceList parts, bool applyHeaders, bool includeMimeVersion) {
+		public virtual void ProcessParts(EntryList parts, bool applyHeaders, bool includeMimeVersion) {
 			ExtraHeaders.Clear();
 			HeaderList.Clear();
 			for (int i = 0; i < parts.ItemCount(); i++) {
@@ -461,20 +461,20 @@ namespace Asn1Codec {
 		/// Headers are rebuilt only when the list is empty. Once filled, later changes to the
 		/// fields do not show until the list is cleared.
 		/// </summary>
-		public NamespaceList GetHeaders() {
+		public EntryList GetHeaders() {
 			if (HeaderList.ItemCount() == 0)
 				BuildHeaders();
 			return HeaderList;
 		}
 
 		public void SetHeaderText(string text) {
-			NamespaceList v = new NamespaceList();
-			HeaderParser.Parse(v, text);
+			EntryList v = new EntryList();
+			HeaderCollection.Parse(v, text);
 			SetParts(v);
 		}
 
 		public string GetHeaderText() {
-			return HeaderParser.ToHeaderText(GetHeaders());
+			return HeaderCollection.ToHeaderText(GetHeaders());
 		}
 
 		public void LoadFromFile(string filePath) {
@@ -490,7 +490,7 @@ namespace Asn1Codec {
 				// encoding are cleared. That lets the file-name guess below run even when force is
 				// false.
 				if (Data.Length > 0) {
-					Data = ProtocolConstants.EmptyBytes;
+					Data = Defaults.EmptyBytes;
 					TransferEncoding = "";
 					ContentType = "";
 				}
@@ -498,7 +498,7 @@ namespace Asn1Codec {
 				// before or when force is true. Otherwise a content type or transfer encoding set
 				// earlier is kept.
 				if (force || (TransferEncoding.Length == 0 && ContentType.Length == 0)) {
-					string fileName = new ByteEncoder(filePath).d();
+					string fileName = new FileNode(filePath).d();
 					// A file source defaults to base64 (index 2). ApplyFileName may then replace
 					// this with the encoding from the extension table.
 					SetEncodingIndex(2);
@@ -515,11 +515,11 @@ namespace Asn1Codec {
 		}
 
 		public void SetDataRange(byte[] contents, int offset, int length) {
-			SetData(TextCodec3.CopySegment(contents, offset, length));
+			SetData(PemEncodingHelper.CopySegment(contents, offset, length));
 		}
 
 		public void SetData(byte[] value) {
-			Data = value != null ? value : ProtocolConstants.EmptyBytes;
+			Data = value != null ? value : Defaults.EmptyBytes;
 
 			// Bytes replace a file source, so the file-derived name, disposition, file name, type
 			// and encoding are reset here. That lets the content sniffing below run. SourcePath
@@ -571,7 +571,7 @@ namespace Asn1Codec {
 			if (!IsDecoded && bodyCodec != null) {
 				bodyCodec.f(this, refreshSize);
 				IsDecoded = true;
-				if (TextCodec3.IsNullOrShort(Charset))
+				if (PemEncodingHelper.IsNullOrShort(Charset))
 					Charset = bodyCodec.Dc();
 				bodyCodec = null;
 				DecodedSize = 0;
@@ -596,7 +596,7 @@ namespace Asn1Codec {
 				}
 			}
 			else if (SourcePath.Length > 0) {
-				return (int)new ByteEncoder(SourcePath).A;
+				return (int)new FileNode(SourcePath).A;
 			}
 			else if (Data != null && Data.Length > 0)
 				return Data.Length;
@@ -606,13 +606,13 @@ namespace Asn1Codec {
 				return 0;
 		}
 
-		public void SetInputStream(BufferedStreamBase stream) {
+		public void SetInputStream(StreamAdapter stream) {
 			InputStream = stream;
 			if (TransferEncoding.Length == 0)
 				SetEncodingIndex(2);
 		}
 
-		public void WriteTo(BufferedStreamBase stream) {
+		public void WriteTo(StreamAdapter stream) {
 			OutputStream = stream;
 			try {
 				stream.Write(GetData());
@@ -627,7 +627,7 @@ namespace Asn1Codec {
 		/// name="f"; charset=x.
 		/// </summary>
 		protected internal virtual string BuildContentTypeParameters() {
-			TextBuilder sb = new TextBuilder();
+			TextBuilder2 sb = new TextBuilder2();
 			if (Boundary.Length > 0) {
 				// When the codec's flag is set, the boundary is written without quotes. Otherwise
 				// it is quoted.
@@ -658,7 +658,7 @@ namespace Asn1Codec {
 		protected internal virtual string BuildDispositionParameters() {
 			var name = Name;
 			var filename = FileName;
-			TextBuilder sb = new TextBuilder();
+			TextBuilder2 sb = new TextBuilder2();
 
 			if (name.Length > 0) {
 				sb.Append("name=\"" + name + "\"");
@@ -710,11 +710,11 @@ namespace Asn1Codec {
 				HeaderList.AddItem((TokenBuilder)ExtraHeaders.GetItem(i));
 		}
 
-		public BufferedStreamBase GetInputStream() {
+		public StreamAdapter GetInputStream() {
 			return InputStream;
 		}
 
-		public BufferedStreamBase GetOutputStream() {
+		public StreamAdapter GetOutputStream() {
 			return OutputStream;
 		}
 
@@ -731,10 +731,10 @@ namespace Asn1Codec {
 		/// set.
 		/// </summary>
 		public override string Describe() {
-			if (TextCodec3.IsNullOrShort(Charset) && GetOptionFlag()) {
+			if (PemEncodingHelper.IsNullOrShort(Charset) && GetOptionFlag()) {
 				byte[] data = GetData();
 				if (data != null && data.Length > 0)
-					return TextCodec3.DecodeFirstSupported(data);
+					return PemEncodingHelper.DecodeFirstSupported(data);
 			}
 			return Charset;
 		}

@@ -9,11 +9,11 @@ internal class MimeMessage : SmtpMailer {
     private IRecordCounter listener;
     private MimeEncoder mimeCodec;
     private string mimeHeaders;
-    private NamespaceList attachments;
+    private EntryList attachments;
     private int messageTextEncoding;
     private Support.ParseState state;
     internal bool IsOpen;
-    internal ByteBuffer eventSink;
+    internal ByteBuffer6 eventSink;
     public MimeMessage(object i, object d) : base(i, d) {
         state = new Support.ParseState();
         bool m;
@@ -22,7 +22,7 @@ internal class MimeMessage : SmtpMailer {
         mimeHeaders = "";
         isQueued = false;
         queueFolder = null;
-        attachments = new NamespaceList();
+        attachments = new EntryList();
         messageTextEncoding = 1;
         isTracing = false;
         m = !(i is IRecordCounter);
@@ -37,7 +37,7 @@ internal class MimeMessage : SmtpMailer {
         this.mimeHeaders = "";
         this.isQueued = false;
         this.queueFolder = null;
-        this.attachments = new NamespaceList();
+        this.attachments = new EntryList();
         this.messageTextEncoding = 1;
         this.isTracing = false;
         this.mimeCodec = new MimeEncoder(null, this.aqf);
@@ -132,7 +132,7 @@ internal class MimeMessage : SmtpMailer {
         if (!d) {
             throw new CryptoException(166, "Busy performing current action.");
         }
-        this.AppendAttachment(new ConnectionEndpoint(y, "", (BufferedStreamBase)null, ""));
+        this.AppendAttachment(new ConnectionEndpoint(y, "", (StreamAdapter)null, ""));
     }
 
     public override void SendMessage() {
@@ -156,7 +156,7 @@ internal class MimeMessage : SmtpMailer {
     protected internal override void ClearSession() {
         bool I = this.attachments == null;
         if (!I) {
-            HashWriter.ClearArrayList<ArrayList>(this.attachments, 163, 192);
+            TableInfoCollection.ClearArrayList<ArrayList>(this.attachments, 163, 192);
         }
         base.ClearSession();
     }
@@ -209,7 +209,7 @@ internal class MimeMessage : SmtpMailer {
         }
         else if (l) {
             this.queueFolder = FileSource2.m("ipw", "tmp");
-            this.mimeCodec.u(TextCodec3.EncodeDefault(this.queueFolder.xU()));
+            this.mimeCodec.u(PemEncodingHelper.EncodeDefault(this.queueFolder.xU()));
             this.mimeCodec.qK(3);
             this.mimeHeaders = this.mimeCodec.ae();
             this.SetMessageText("\r\nThis is a message encoded in MIME format.\r\n\r\n");
@@ -220,7 +220,7 @@ internal class MimeMessage : SmtpMailer {
             this.mimeHeaders = this.mimeCodec.ae();
             // The preamble is the text shown by readers that do not understand MIME. The encoded
             // parts follow it.
-            this.SetMessageText(AtomFeed.ConcatValues<string, string>("\r\nThis is a message encoded in MIME format.\r\n\r\n", TextCodec3.fh(this.mimeCodec.aU(), ((BufferDefaults)this).M.V()), 906, 947));
+            this.SetMessageText(AtomFeed.ConcatValues<string, string>("\r\nThis is a message encoded in MIME format.\r\n\r\n", PemEncodingHelper.fh(this.mimeCodec.aU(), ((SessionBase)this).M.V()), 906, 947));
         }
         this.isQueued = true;
     }
@@ -311,9 +311,9 @@ internal class MimeMessage : SmtpMailer {
         this.attachments.SetItem(new ConnectionEndpoint(), c);
     }
 
-    public NamespaceList GetLevel() {
+    public EntryList GetLevel() {
         object h = this.attachments;
-        return (NamespaceList) h;
+        return (EntryList) h;
     }
 
     public int GetConnectionTimeout() {
@@ -341,7 +341,7 @@ internal class MimeMessage : SmtpMailer {
     public string GetPasswordString() {
         var e = string.Empty;
         try {
-            e = TextCodec3.fh(this.mimeCodec.qF(0), ((BufferDefaults)this).M.V());
+            e = PemEncodingHelper.fh(this.mimeCodec.qF(0), ((SessionBase)this).M.V());
         } catch (CryptoException) {
             e = "";
         }
@@ -356,21 +356,21 @@ internal class MimeMessage : SmtpMailer {
         // ISO-2022-JP text gets transfer encoding 0 regardless of MessageTextEncoding. Other
         // charsets use the configured encoding, and an empty charset adds no charset parameter.
         var M = "ISO-2022-JP";
-        k = !TextCodec3.EqualsIgnoreCase(M, ((BufferDefaults)this).M.V());
+        k = !PemEncodingHelper.EqualsIgnoreCase(M, ((SessionBase)this).M.V());
         if (!k) {
             this.mimeCodec.u(0 , 0);
-            this.mimeCodec.S(0 , "charset=\"" + ((BufferDefaults)this).M.V() +"\"");
+            this.mimeCodec.S(0 , "charset=\"" + ((SessionBase)this).M.V() +"\"");
         }
         else {
-            k = StringUtil.LengthOf<string>(((BufferDefaults)this).M.V(), 499, 464) <= 0;
+            k = StringUtil.LengthOf<string>(((SessionBase)this).M.V(), 499, 464) <= 0;
             if (!k) {
-                this.mimeCodec.S(0 , "charset=\"" + ((BufferDefaults)this).M.V() +"\"");
+                this.mimeCodec.S(0 , "charset=\"" + ((SessionBase)this).M.V() +"\"");
             }
             this.mimeCodec.u(0 , this.messageTextEncoding);
         }
         this.mimeCodec.r(0 , "text/plain");
         // A null body stores BufferDefaults.v instead of encoding a null string.
-        this.mimeCodec.G(0 , V == null ? BufferDefaults.v : ((BufferDefaults)this).M.i(V));
+        this.mimeCodec.G(0 , V == null ? SessionBase.v : ((SessionBase)this).M.i(V));
     }
 
     public override void OnMessageEvent(string iK, int I, string K, string P) {
@@ -429,23 +429,23 @@ internal class MimeMessage : SmtpMailer {
 internal sealed class FormDataPart : MimeEntity {
     private string partName;
     private DeflateWrapper.Holder content;
-    public FormDataPart() : this("", "", default(BufferedStreamBase), (byte[]) null) {
+    public FormDataPart() : this("", "", default(StreamAdapter), (byte[]) null) {
     }
 
-    public FormDataPart(string x, string M) : this(x, M, default(BufferedStreamBase), (byte[]) null) {
+    public FormDataPart(string x, string M) : this(x, M, default(StreamAdapter), (byte[]) null) {
     }
 
-    public FormDataPart(string l, BufferedStreamBase c) : this(l, "", c, (byte[]) null) {
+    public FormDataPart(string l, StreamAdapter c) : this(l, "", c, (byte[]) null) {
     }
 
-    public FormDataPart(string P, byte[] g) : this(P, "", default(BufferedStreamBase), g) {
+    public FormDataPart(string P, byte[] g) : this(P, "", default(StreamAdapter), g) {
     }
 
     /// <summary>
     /// When both are given, a non-empty byte array takes priority over the stream. A file name ct
     /// is loaded first, so later content overrides it.
     /// </summary>
-    public FormDataPart(string KN, string ct, BufferedStreamBase h, byte[] B) {
+    public FormDataPart(string KN, string ct, StreamAdapter h, byte[] B) {
         this.content = new DeflateWrapper.Holder();
         this.content.Payload = null;
         this.partName = "";
@@ -487,9 +487,9 @@ internal sealed class FormDataPart : MimeEntity {
     /// Content set from bytes is held in an internal stream and is not exposed here. The result is
     /// default in that case.
     /// </summary>
-    public BufferedStreamBase GetContent() {
-        object F = this.content.Payload != null ? default(BufferedStreamBase) : this.GetInputStream();
-        return F as BufferedStreamBase;
+    public StreamAdapter GetContent() {
+        object F = this.content.Payload != null ? default(StreamAdapter) : this.GetInputStream();
+        return F as StreamAdapter;
     }
 
     public void SetFileName3(string c) {
@@ -499,7 +499,7 @@ internal sealed class FormDataPart : MimeEntity {
         this.SetContentDisposition("form-data");
     }
 
-    public void SetContentStream(BufferedStreamBase b) {
+    public void SetContentStream(StreamAdapter b) {
         this.SetInputStream(b);
     }
 
@@ -515,7 +515,7 @@ internal sealed class FormDataPart : MimeEntity {
         this.ReleaseContent();
         bool M = G == null || !(J > 0);
         if (!M) {
-            this.content.Payload = new MemoryBackedStream(G , ck , J);
+            this.content.Payload = new ByteStream2(G , ck , J);
             this.SetInputStream(this.content.Payload);
         }
     }
@@ -528,7 +528,7 @@ internal sealed class FormDataPart : MimeEntity {
             } catch (Exception) {
             }
             object f = null;
-            this.content.Payload = f as MemoryBackedStream;
+            this.content.Payload = f as ByteStream2;
         }
     }
 
@@ -753,13 +753,13 @@ internal sealed class FirewallSettings : ConnectionBase {
             i = new StreamCodec(null,new object());
             (i as StreamCodec).operation = 1;
             ((StreamCodec)i).SetLineLength(65535);
-            ((StreamCodec)i).SetInputBytes(TextCodec3.EncodeDefault(this.Hash + ":" + this.password));
+            ((StreamCodec)i).SetInputBytes(PemEncodingHelper.EncodeDefault(this.Hash + ":" + this.password));
             // An encoding failure is ignored, and whatever is in the output buffer is used.
             try {
                 (i as StreamCodec).Process(2);
             } catch (CryptoException) {
             }
-            this.authorization = TextCodec3.DecodeAsciiOrLatin1(((StreamCodec)i).GetBuffer());
+            this.authorization = PemEncodingHelper.DecodeAsciiOrLatin1(((StreamCodec)i).GetBuffer());
         }
     }
 
@@ -812,9 +812,9 @@ internal sealed class TextPart : MimeEntity {
     /// header list is cleared after the base sets the type.
     /// </summary>
     public override void SetContentType(string p) {
-        this.needsEncoding = TextCodec3.IsNullOrShort(p);
+        this.needsEncoding = PemEncodingHelper.IsNullOrShort(p);
         base.SetContentType(p);
-        HashWriter.ClearArrayList<ArrayList>(this.HeaderList, 818, 849);
+        TableInfoCollection.ClearArrayList<ArrayList>(this.HeaderList, 818, 849);
     }
 
     /// <summary>

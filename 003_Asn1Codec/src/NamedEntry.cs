@@ -8,7 +8,7 @@ namespace Asn1Codec
 	/// <summary>
 	/// Adds no behaviour of its own; each constructor forwards unchanged to TarEntry.
 	/// </summary>
-	internal sealed class NamedEntry : TarEntry
+	internal sealed class NamedEntry : TarHeader
 	{
 		public NamedEntry()
 		{
@@ -22,7 +22,7 @@ namespace Asn1Codec
 		{
 		}
 
-		public NamedEntry(string name, BufferedStreamBase content) : base(name, content)
+		public NamedEntry(string name, StreamAdapter content) : base(name, content)
 		{
 		}
 	}

@@ -54,7 +54,7 @@ namespace Asn1Codec {
     }
     [StructLayout(LayoutKind.Auto)]
     internal struct ContentState {
-      internal JwsParts Header;
+      internal JwsContext Header;
       internal ByteBuffer2 Body;
       internal ByteBuffer2 Footer;
       internal ByteBuffer2 Prefix;
@@ -63,7 +63,7 @@ namespace Asn1Codec {
       internal ByteSource Source;
       internal long Position;
       internal bool IsFinal;
-      internal BufferedStreamBase Cursor;
+      internal StreamAdapter Cursor;
       internal bool IsClosed;
       internal int Count;
       internal bool IsDirty;

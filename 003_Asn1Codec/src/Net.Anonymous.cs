@@ -12,13 +12,13 @@ namespace Asn1Codec
 		private EcDomainParameters domainParameters;
 		private EncodedValue.PointData keyData = new EncodedValue.PointData();
 
-		public PublicKeyContainer(AffinePoint point, EcDomainParameters parameters, string curveName) {
+		public PublicKeyContainer(EcPoint point, EcDomainParameters parameters, string curveName) {
 			keyData.Point = point;
 			domainParameters = parameters;
 			keyData.CurveName = curveName;
 		}
 
-		public AffinePoint GetW() {
+		public EcPoint GetW() {
 			return keyData.Point;
 		}
 

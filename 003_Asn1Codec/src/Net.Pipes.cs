@@ -8,7 +8,7 @@ namespace Asn1Codec
 {
   internal sealed class ConnectionSetup : MatchAt
   {
-    public ConnectionSetup(string keyName, AffinePoint publicPoint, BigNumber2 privateScalar, string curveName)
+    public ConnectionSetup(string keyName, EcPoint publicPoint, BigNumber2 privateScalar, string curveName)
     {
       // The key name is normalized before storing, so lookups should use the normalized form.
       KeyName = MatchAt.NormalizeName(keyName);

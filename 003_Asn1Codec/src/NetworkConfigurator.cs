@@ -3,7 +3,7 @@ using System.Net.Sockets;
 using nsoftware.Sys.Internal.Public;
 
 namespace Asn1Codec {
-internal sealed class NetworkConfigurator : TarEntry {
+internal sealed class NetworkConfigurator : TarHeader {
 
 	public NetworkConfigurator() : base() { }
 
@@ -11,7 +11,7 @@ internal sealed class NetworkConfigurator : TarEntry {
 
 	public NetworkConfigurator(string name, string value) : base(name, value) { }
 
-	public NetworkConfigurator(string name, BufferedStreamBase stream) : base(name, stream) { }
+	public NetworkConfigurator(string name, StreamAdapter stream) : base(name, stream) { }
 
 	internal static void ConfigureDecompression<T0>(T0 request, DecompressionMethods methods, int key, short check)
 	                     where T0 : HttpWebRequest

@@ -46,7 +46,7 @@ namespace Asn1Codec
 			string text = string.Concat(new object[] { authzid, '\0', user, '\0', password });
 			if (this.mode != -1)
 			{
-				text = TextCodec3.X(this.mode, text);
+				text = PemEncodingHelper.X(this.mode, text);
 			}
 			return text;
 		}

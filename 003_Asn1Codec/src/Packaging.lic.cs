@@ -344,11 +344,11 @@ namespace Asn1Codec
 	}
 	internal interface INetworkService
 	{
-		void AddCertificate(string storeName, int storeType, int flags, int keyUsage, ByteSource certificate, AccountProfile profile, NamespaceList extensions, string subject, int validity, string password);
+		void AddCertificate(string storeName, int storeType, int flags, int keyUsage, ByteSource certificate, TableInfo2 profile, EntryList extensions, string subject, int validity, string password);
 		void CopyCertificates(CertificateStore2 store);
 		void RemoveCertificates(string subject);
-		AccountProfile FindCertificate(string storeName, byte[] thumbprint);
-		AccountProfile FindCertificate(string storeName, string subject);
+		TableInfo2 FindCertificate(string storeName, byte[] thumbprint);
+		TableInfo2 FindCertificate(string storeName, string subject);
 		byte[] ExportPfx(string password);
 		ByteSource[] GetCertificateChain(string subject);
 		nint GetHandle();
@@ -361,7 +361,7 @@ namespace Asn1Codec
 		KeyData2 ExportPublicKey(string subject, byte[] thumbprint);
 		void ImportPfx(string fileName, string password, string storeName, int flags);
 		void InstallCspKeyCertificate(byte[] data, string password, string storeName, int flags);
-		void AddPrivateKeyCertificate(string storeName, int storeType, int flags, int keyUsage, ByteSource certificate, AccountProfile profile, NamespaceList extensions, string subject, int validity, string password);
+		void AddPrivateKeyCertificate(string storeName, int storeType, int flags, int keyUsage, ByteSource certificate, TableInfo2 profile, EntryList extensions, string subject, int validity, string password);
 		void OpenStore(int storeType, byte[] data, string storeName);
 		void CloseStore();
 		void SetHandle(nint handle);
@@ -395,7 +395,7 @@ namespace Asn1Codec
 	}
 	internal interface IPermissionChecker
 	{
-		bool IsQueued(ByteEncoder encoder, string name);
+		bool IsQueued(FileNode encoder, string name);
 	}
 	internal interface IPathHandler
 	{
@@ -823,7 +823,7 @@ namespace Asn1Codec
 								}
 								// Random filler is drawn on every padded call but used only by
 								// ISO10126.
-								byte[] D7 = CryptoBridge.GenerateRandomBytes(inputBlockSize);
+								byte[] D7 = CryptoHelper.GenerateRandomBytes(inputBlockSize);
 								int testVar44 = inputCount;
 								while (testVar44 < inputCount + missingBits)
 								{

@@ -74,7 +74,7 @@ namespace Asn1Codec
 		public PacketCapture(object sink, object parent) : base(parent)
 		{
 			this.recordState = new ChunkTypes.m();
-			this.packet = BufferDefaults.v;
+			this.packet = SessionBase.v;
 			this.receiveAllMode = 1;
 			base.owner = null;
 			// The owner is set only when sink implements IChunkSink. For any other sink it stays
@@ -89,7 +89,7 @@ namespace Asn1Codec
 
 		private void ResetState()
 		{
-			this.packet = BufferDefaults.v;
+			this.packet = SessionBase.v;
 			this.receiveAllMode = 1;
 			// ResetState puts the parse state back to the global header and clears the buffered
 			// data, so the next file starts fresh.
@@ -105,7 +105,7 @@ namespace Asn1Codec
 			this.ResetState();
 		}
 
-		protected internal override string ApplySetting(ConfigEntry2 setting)
+		protected internal override string ApplySetting(IConfigReader setting)
 		{
 			bool flag = !setting.X("ReceiveAllMode");
 			string result;
@@ -161,7 +161,7 @@ namespace Asn1Codec
 					if (flag)
 					{
 						byte[] optionValue = (byte[])yi.O(mode, 965, 'Ϻ');
-						int ioControl = base.socket.IOControl(-1744830463, optionValue, BufferDefaults.v);
+						int ioControl = base.socket.IOControl(-1744830463, optionValue, SessionBase.v);
 					}
 					// The field is updated only after IOControl succeeds. A failure keeps the old
 					// mode and is rethrown as error 202.
@@ -181,7 +181,7 @@ namespace Asn1Codec
 			{
 				this.ReportItem(items[index].ToString());
 			}
-			((BufferDefaults)this).IsFlagSet();
+			((SessionBase)this).IsFlagSet();
 		}
 
 		public void ReadPcapFile(string path)
@@ -191,7 +191,7 @@ namespace Asn1Codec
 			{
 				// The file is read in 10000-byte pieces. Each piece is appended to pendingData and
 				// parsed at once, so records are found even when they cross piece boundaries.
-				stream = new InputStreamAdapter((Stream)new FileBackedStream(path));
+				stream = new InputStreamAdapter((Stream)new FileStreamReader(path));
 				this.pendingData = new ByteBuffer3();
 				byte[] array = new byte[10000];
 				checked
@@ -206,7 +206,7 @@ namespace Asn1Codec
 			}
 			catch (IOException ex)
 			{
-				throw new OpmlException(ex, BufferDefaults.t, "Failed to read pcap file \"" + path + "\": " + OpmlException.GetErrorText(ex));
+				throw new OpmlException(ex, SessionBase.t, "Failed to read pcap file \"" + path + "\": " + OpmlException.GetErrorText(ex));
 			}
 			finally
 			{
@@ -270,7 +270,7 @@ namespace Asn1Codec
 								if (!flag)
 								{
 									PacketCapture capture2 = this;
-									PacketBuffer buffer = new PacketBuffer();
+									ByteBuffer buffer = new ByteBuffer();
 									capture2.recordState.X = buffer;
 								}
 								else
@@ -326,7 +326,7 @@ namespace Asn1Codec
 								// EtherType. The next two bytes then tell Novell raw (FF FF) from
 								// SNAP (AA AA) from plain LLC; all three are reported as error
 								// 652.
-								flag = TextCodec3.ReadLittleEndianUnsigned((byte[])array, 0, 2) > 1500L;
+								flag = PemEncodingHelper.ReadLittleEndianUnsigned((byte[])array, 0, 2) > 1500L;
 								if (!flag)
 								{
 									Array left = data.d(offset + 14, offset + 16);
@@ -368,7 +368,7 @@ namespace Asn1Codec
 								// no stale frame is left in it.
 								this.packet = data.d(offset + 14, offset + this.recordState.ame);
 								this.ParsePacket();
-								this.packet = BufferDefaults.v;
+								this.packet = SessionBase.v;
 							}
 							// Non-IP frames are skipped by their full record length too, so the
 							// next record header is found in either case.
@@ -784,7 +784,7 @@ namespace Asn1Codec
 		{
 			this.packet = data;
 			this.ParsePacket();
-			this.packet = BufferDefaults.v;
+			this.packet = SessionBase.v;
 		}
 
 		private int ReadUInt16(int offset)
@@ -813,7 +813,7 @@ namespace Asn1Codec
 				{
 					throw new OpmlException(650, "Can't read packet.");
 				}
-				IPAddress ipaddress = new IPAddress(TextCodec3.CopySegment(this.packet, offset, 4));
+				IPAddress ipaddress = new IPAddress(PemEncodingHelper.CopySegment(this.packet, offset, 4));
 				return ipaddress.ToString();
 			}
 		}

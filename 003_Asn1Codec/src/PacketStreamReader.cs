@@ -6,14 +6,14 @@ namespace Asn1Codec {
 /// Serves bytes from a 128 KiB buffer that is refilled from the compressed packet whenever the read
 /// position reaches the limit.
 /// </summary>
-internal sealed class PacketStreamReader : BufferedStreamBase {
+internal sealed class PacketStreamReader : StreamAdapter {
 	protected internal int Position3;
 	protected internal int Limit;
 	protected internal byte[] buffer = new byte[131072];
 
-	private CompressedPacket source = null;
+	private CompressedDataPacket source = null;
 
-	internal PacketStreamReader(CompressedPacket packet) {
+	internal PacketStreamReader(CompressedDataPacket packet) {
 		source = packet;
 	}
 
@@ -68,7 +68,7 @@ internal sealed class PacketStreamReader : BufferedStreamBase {
 
 	protected internal void FillBuffer() {
 		if (source == null)
-			throw new OpmlException(105, CryptoHelper.qW(105));
+			throw new OpmlException(105, CryptoHelper4.qW(105));
 			
 		// Both markers are reset before the fill, so a fill that yields nothing leaves Limit at 0,
 		// which ReadByte treats as end of data.

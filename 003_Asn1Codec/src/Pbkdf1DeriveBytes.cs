@@ -30,7 +30,7 @@ internal sealed class Pbkdf1DeriveBytes : KeyDerivationBase{
 	if(cbReturn<0){throw new ArgumentOutOfRangeException("Argument cannot be neagtive (cbReturn).");}
 		byte[] p = new byte[cbReturn];
 		
-		HashAlgorithm hash = CryptoBridge.CreateHashAlgorithm(settings.M);
+		HashAlgorithm hash = CryptoHelper.CreateHashAlgorithm(settings.M);
 		byte[] rgbCounter = new byte[4];
 		int cb = hash.HashSize/8;
 		int iter = 0;for (int pos=0; pos < cbReturn; iter++) {

@@ -50,14 +50,14 @@ public static byte[] DeriveKeyBytesCore(int iterations,string hashName,string pa
 	{Pbkdf2KeyDerivation pbkdf2=new Pbkdf2KeyDerivation();
 		pbkdf2.SetAlgorithmName(hashName);
 		pbkdf2.SetKeyLength(length*8);
-		pbkdf2.SetPassword(TextCodec3.EncodeDefault(password));
+		pbkdf2.SetPassword(PemEncodingHelper.EncodeDefault(password));
 		pbkdf2.SetIterations(iterations);
 		pbkdf2.SetSalt(salt);
 		return pbkdf2.DeriveKeyBytes();}
 
-	HashAlgorithm hash=CryptoBridge.CreateHashAlgorithm(hashName);
+	HashAlgorithm hash=CryptoHelper.CreateHashAlgorithm(hashName);
 	byte[] passwordBytes=EmptyBytes;
-	if(password!=null&&password.Length>0)passwordBytes=TextCodec3.EncodeDefault(password);
+	if(password!=null&&password.Length>0)passwordBytes=PemEncodingHelper.EncodeDefault(password);
 	if(salt==null)salt=EmptyBytes;
 	byte[] output=new byte[length];
 	byte[] digest=EmptyBytes;

@@ -39,7 +39,7 @@ namespace Asn1Codec
 			info.IsFatal = false;
 			entrySize = 0L;
 			info.Position = 0L;
-			data = BufferDefaults.v;
+			data = SessionBase.v;
 			info.Source = "";
 			session = owner;
 			info.Payload = payload;

@@ -28,16 +28,16 @@ namespace Asn1Codec {
         public void SetStoreName(string value) {
             this.socket.SetSigningHashAlgorithm(value);
         }
-        public NamespaceList DeleteMessage() {
+        public EntryList DeleteMessage() {
             object value = this.socket.GetSignaturePackets();
-            return value as NamespaceList;
+            return value as EntryList;
         }
-        public NamespaceList GetOutputPath() {
-            return (NamespaceList) this.socket.GetEncryptionKeys();
+        public EntryList GetOutputPath() {
+            return (EntryList) this.socket.GetEncryptionKeys();
         }
-        public NamespaceList GetPasswordString() {
+        public EntryList GetPasswordString() {
             object value = this.socket.GetKeyRingList();
-            return (NamespaceList) value;
+            return (EntryList) value;
         }
         public void GetBacklog() {
             this.ProcessMessage();
@@ -48,7 +48,7 @@ namespace Asn1Codec {
         public void ReadOutputBytes() {
             this.ProcessMessage();
         }
-        protected internal override string ApplySetting(ConfigEntry2 setting) {
+        protected internal override string ApplySetting(IConfigReader setting) {
             bool notMatched = !setting.X("processAttachments");
             if (!notMatched) {
                 notMatched = !setting.t();
@@ -81,7 +81,7 @@ namespace Asn1Codec {
             this.state.Algorithm.d();
             bool notFound = !PgpMessageUtil.HasValidSignature(this.state.Algorithm);
             if (!notFound) {
-                PgpMessageUtil.BuildMimeMessage(this.state.Algorithm, this.socket, this.state.IsEncrypted, ((BufferDefaults) this).M.i(), this.state.Parameters, output as ByteBuffer2);
+                PgpMessageUtil.BuildMimeMessage(this.state.Algorithm, this.socket, this.state.IsEncrypted, ((SessionBase) this).M.i(), this.state.Parameters, output as ByteBuffer2);
                 this.AppendBody((output as ByteBuffer2).j());
             } else {
                 throw new OpmlException(136, "The required message of OpenPGP could not be found.");

@@ -45,13 +45,13 @@ namespace Asn1Codec {
         public void SetText(string value) {
             HtmlRenderer.SetSigningHashAlgorithm(value);
         }
-        public NamespaceList IsIndenting() {
+        public EntryList IsIndenting() {
             object value = HtmlRenderer.GetSignaturePackets();
-            return value as NamespaceList;
+            return value as EntryList;
         }
-        public NamespaceList GetHeaders() {
+        public EntryList GetHeaders() {
             object value = HtmlRenderer.GetEncryptionKeys();
-            return value as NamespaceList;
+            return value as EntryList;
         }
         public void EnsureStarted() {
             this.Execute(1);
@@ -62,7 +62,7 @@ namespace Asn1Codec {
         public void GetHost() {
             this.Execute(2);
         }
-        protected internal override string ApplySetting(ConfigEntry2 setting) {
+        protected internal override string ApplySetting(IConfigReader setting) {
             bool notMatched = !setting.X("processAttachments");
             if (!notMatched) {
                 notMatched = !setting.t();
@@ -105,7 +105,7 @@ namespace Asn1Codec {
         }
         private void ProcessMessage(int mode) {
             object buffer = new ByteBuffer2();
-            ((ByteBuffer2) buffer).u(((BufferDefaults) this).M.i(this.GetPlainText()));
+            ((ByteBuffer2) buffer).u(((SessionBase) this).M.i(this.GetPlainText()));
             HtmlRenderer.SetInputStream(null);
             HtmlRenderer.SetPublicKeyringPath((string) null);
             HtmlRenderer.SetInputMessage((buffer as ByteBuffer2).j());
@@ -143,11 +143,11 @@ namespace Asn1Codec {
                         cause = error;
                         throw new OpmlException(cause as IOException);
                     }
-                    ((BufferDefaults) HtmlRenderer).SetFileHashAlgorithm("CloseInputStreamAfterProcess=false");
+                    ((SessionBase) HtmlRenderer).SetFileHashAlgorithm("CloseInputStreamAfterProcess=false");
                     HtmlRenderer.SetInputStream(GetAttachment(index).GetTarget());
                     HtmlRenderer.SetPublicKeyringPath((string) null);
                 }
-                HtmlRenderer.SetInputMessage(BufferDefaults.v);
+                HtmlRenderer.SetInputMessage(SessionBase.v);
                 HtmlRenderer.SetSigningAlgorithm(null);
                 test = mode != 1 && mode != 2;
                 if (!test) {
@@ -157,14 +157,14 @@ namespace Asn1Codec {
                     } else {
                         HtmlRenderer.StartClearSign();
                     }
-                    GetAttachment(index).SetTarget(new MemoryBackedStream(HtmlRenderer.GetOutputMessage()));
+                    GetAttachment(index).SetTarget(new ByteStream2(HtmlRenderer.GetOutputMessage()));
                     GetAttachment(index).S(((string) GetAttachment(index).i()) + ".pgp");
                 } else {
                     test = !(mode == 0);
                     if (!test) {
                         HtmlRenderer.SetUseMemoryMode(true);
                         HtmlRenderer.StartSign();
-                        base.GetHost().Add(new ConnectionEndpoint(((string) GetAttachment(index).i()) + ".sig", new MemoryBackedStream(HtmlRenderer.GetOutputMessage())));
+                        base.GetHost().Add(new ConnectionEndpoint(((string) GetAttachment(index).i()) + ".sig", new ByteStream2(HtmlRenderer.GetOutputMessage())));
                         test = !fromStream;
                         if (!test) {
                             try {

@@ -46,13 +46,13 @@ namespace Asn1Codec {
         public void QueueMessage(string value) {
             processor.SetSigningHashAlgorithm(value);
         }
-        public NamespaceList IsConnected() {
+        public EntryList IsConnected() {
             object value = processor.GetSignaturePackets();
-            return (NamespaceList) value;
+            return (EntryList) value;
         }
-        public NamespaceList GetCompressionLevel() {
+        public EntryList GetCompressionLevel() {
             object value = processor.GetEncryptionKeys();
-            return (NamespaceList) value;
+            return (EntryList) value;
         }
         public void GetLevel() {
             this.Execute(1);
@@ -63,7 +63,7 @@ namespace Asn1Codec {
         public void GetQuoteChar() {
             this.Execute(2);
         }
-        protected internal override string ApplySetting(ConfigEntry2 setting) {
+        protected internal override string ApplySetting(IConfigReader setting) {
             bool notMatched = !setting.X("processAttachments");
             if (!notMatched) {
                 notMatched = !setting.t();
@@ -106,7 +106,7 @@ namespace Asn1Codec {
         }
         private void ProcessMessage(int mode) {
             object buffer = new ByteBuffer2();
-            ((ByteBuffer2) buffer).u(((BufferDefaults) this).M.i(this.GetPasswordString()));
+            ((ByteBuffer2) buffer).u(((SessionBase) this).M.i(this.GetPasswordString()));
             processor.SetInputStream(null);
             processor.SetPublicKeyringPath((string) null);
             processor.SetInputMessage(((ByteBuffer2) buffer).j());
@@ -139,11 +139,11 @@ namespace Asn1Codec {
                         Object cause = error;
                         throw new OpmlException(cause as IOException);
                     }
-                    ((BufferDefaults) processor).SetFileHashAlgorithm("CloseInputStreamAfterProcess=false");
+                    ((SessionBase) processor).SetFileHashAlgorithm("CloseInputStreamAfterProcess=false");
                     processor.SetInputStream(GetAttachment(index).GetTarget());
                     processor.SetPublicKeyringPath((string) null);
                 }
-                processor.SetInputMessage(BufferDefaults.v);
+                processor.SetInputMessage(SessionBase.v);
                 processor.SetSigningAlgorithm(null);
                 test = mode != 1 && mode != 2;
                 if (!test) {
@@ -154,7 +154,7 @@ namespace Asn1Codec {
                         processor.StartClearSign();
                     }
                     object fileName = GetAttachment(index).i();
-                    GetAttachment(index).SetTarget(new MemoryBackedStream(processor.GetOutputMessage()));
+                    GetAttachment(index).SetTarget(new ByteStream2(processor.GetOutputMessage()));
                     GetAttachment(index).S(((string) fileName) + ".pgp");
                     test = !(GetAttachment(index).u() == (string) fileName);
                     if (!test) {
@@ -165,7 +165,7 @@ namespace Asn1Codec {
                     if (!test) {
                         processor.SetUseMemoryMode(true);
                         processor.StartSign();
-                        base.GetLevel().Add(new ConnectionEndpoint(((string) GetAttachment(index).i()) + ".sig", new MemoryBackedStream(processor.GetOutputMessage())));
+                        base.GetLevel().Add(new ConnectionEndpoint(((string) GetAttachment(index).i()) + ".sig", new ByteStream2(processor.GetOutputMessage())));
                         test = !fromStream;
                         if (!test) {
                             try {

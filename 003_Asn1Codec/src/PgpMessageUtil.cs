@@ -21,7 +21,7 @@ namespace Asn1Codec
 		{
 			bool flag = false;
 			ByteBuffer2 s = new ByteBuffer2();
-			CryptoHelper.AppendEncoded(data, data.Length, s);
+			CryptoHelper4.AppendEncoded(data, data.Length, s);
 			processor.AddSignatureFile(s.GetText());
 			s.SetBytes(fileName.GetBytes(), fileName.GetLength());
 			s.Truncate(fileName.GetLength() - 4);
@@ -272,7 +272,7 @@ namespace Asn1Codec
 		public static int DetectMessageKind(byte[] data, ByteBuffer2 fileName)
 		{
             ByteBuffer2 s = new ByteBuffer2();
-			s.SetText(TextCodec3.DecodeDefaultText(data));
+			s.SetText(PemEncodingHelper.DecodeDefaultText(data));
 			s.Trim();
 			int num2;
 			// IndexOf presumably yields -1 when absent, so an END marker with no BEGIN also passes
@@ -297,9 +297,9 @@ namespace Asn1Codec
 				else
 				{
 					// Reading data[0] requires non-empty data.
-					if (!CryptoHelper.IsInvalidPacketHeader(data[0]))
+					if (!CryptoHelper4.IsInvalidPacketHeader(data[0]))
 					{
-						int num = CryptoHelper.GetPacketTag(data[0]);
+						int num = CryptoHelper4.GetPacketTag(data[0]);
 						if (num == 2 && fileName.EndsWith(".sig"))
 						{
 							num2 = 2;

@@ -75,16 +75,16 @@ namespace Asn1Codec {
         public void SetStoreName(string value) {
             B.O.SetSigningHashAlgorithm(value);
         }
-        public NamespaceList GetTargetPath() {
-            return (NamespaceList) B.O.GetSignaturePackets();
+        public EntryList GetTargetPath() {
+            return (EntryList) B.O.GetSignaturePackets();
         }
-        public NamespaceList GetSignerCertificate() {
+        public EntryList GetSignerCertificate() {
             object value = B.O.GetEncryptionKeys();
-            return value as NamespaceList;
+            return value as EntryList;
         }
-        public NamespaceList IsIndenting() {
+        public EntryList IsIndenting() {
             object value = B.O.GetKeyRingList();
-            return value as NamespaceList;
+            return value as EntryList;
         }
         public void GetHeaders() {
             this.ProcessMessage();
@@ -95,7 +95,7 @@ namespace Asn1Codec {
         public void GetOutputPath() {
             this.ProcessMessage();
         }
-        protected internal override string ApplySetting(ConfigEntry2 setting) {
+        protected internal override string ApplySetting(IConfigReader setting) {
             bool notMatched = !setting.X("processAttachments");
             if (!notMatched) {
                 notMatched = !setting.t();
@@ -127,7 +127,7 @@ namespace Asn1Codec {
             codec.d();
             bool notFound = !PgpMessageUtil.HasValidSignature(codec);
             if (!notFound) {
-                PgpMessageUtil.BuildMimeMessage(codec, B.O, processAttachments, ((BufferDefaults) this).M.i(), commentBuffer, output as ByteBuffer2);
+                PgpMessageUtil.BuildMimeMessage(codec, B.O, processAttachments, ((SessionBase) this).M.i(), commentBuffer, output as ByteBuffer2);
                 this.t(((ByteBuffer2) output).j(), false);
             } else {
                 throw new OpmlException(136, "The required message of OpenPGP could not be found.");

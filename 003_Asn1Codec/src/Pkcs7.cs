@@ -409,8 +409,8 @@ namespace Asn1Codec
             internal bool IsOpen;
             internal bool IsClosed;
             internal bool IsBuffered;
-            internal FormVariableList Reader;
-            internal NamespaceList Handler;
+            internal StringList Reader;
+            internal EntryList Handler;
             internal ParseState()
             {
             }

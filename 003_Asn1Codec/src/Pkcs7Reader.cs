@@ -8,7 +8,7 @@ namespace Asn1Codec {
 		// Overridden Methods
 		public override void OpenStore(int type, byte[] storeData, string storePassword) {
 			if (type == 11) {
-				FileSource2 fs = new FileSource2(TextCodec3.TrimNulTerminator(storeData));
+				FileSource2 fs = new FileSource2(PemEncodingHelper.TrimNulTerminator(storeData));
 				if (fs.IsOpen()) {
 					ByteBuffer2 ms = new ByteBuffer2();
 					// Reads the file in 64 KiB chunks until Read returns zero, then replaces
@@ -16,7 +16,7 @@ namespace Asn1Codec {
 					byte[] buf = new byte[65536];
 					int n = 0;
 					try {
-						FileBackedStream f = new FileBackedStream(fs);
+						FileStreamReader f = new FileStreamReader(fs);
 						while((n = f.Read(buf)) > 0) {
 							ms.Write(buf, 0, n);
 						}
@@ -28,12 +28,12 @@ namespace Asn1Codec {
 					}
 					storeData = ms.ToArray();
 				} else {
-					throw new CryptoException(BufferDefaults.FileOpenErrorCode, "Could not open file (" + fs.GetFileName() + ").");
+					throw new CryptoException(SessionBase.FileOpenErrorCode, "Could not open file (" + fs.GetFileName() + ").");
 				}
 			}
 
-			byte[] header = TextCodec3.EncodeAsciiOrLatin1Bytes("-----BEGIN PKCS7-----");
-			byte[] footer = TextCodec3.EncodeAsciiOrLatin1Bytes("-----END PKCS7-----");
+			byte[] header = PemEncodingHelper.EncodeAsciiOrLatin1Bytes("-----BEGIN PKCS7-----");
+			byte[] footer = PemEncodingHelper.EncodeAsciiOrLatin1Bytes("-----END PKCS7-----");
 			// PEM is detected only when the header sits at byte 0. A leading BOM or whitespace
 			// makes the data go to the binary parser unchanged.
 			if (ByteBuffer2.CompareBytes(header, 0, storeData, 0, header.Length)) {
@@ -45,7 +45,7 @@ namespace Asn1Codec {
 				// ends on the last payload byte. Length is end-start+1.
 				end--;
 				while((end >= 0) && (storeData[end] == 13 || storeData[end] == 10)) end--;
-				storeData = TextCodec3.DecodeBase64Bytes(TextCodec3.CopySegment(storeData, start, end-start+1));
+				storeData = PemEncodingHelper.DecodeBase64Bytes(PemEncodingHelper.CopySegment(storeData, start, end-start+1));
 			}
 
 			initFromP7B(storeData);
@@ -76,20 +76,20 @@ namespace Asn1Codec {
 		/// is picked. A keyId equal to the certificate's key bytes always wins, and the last such
 		/// match is kept.
 		/// </summary>
-		public override AccountProfile FindCertificate(string attr, byte[] keyId) {
+		public override TableInfo2 FindCertificate(string attr, byte[] keyId) {
 			SignerEntry locp = null;
 			for (int j=0; j<Entries.Count; j++) {
 				SignerEntry cp = (SignerEntry)Entries[j];
 				string s = GetCommonName(cp.SignerCertificate);
 				if (attr == "*") locp = cp;
-				else if (TextCodec3.EqualsIgnoreCase(s, attr) || TextCodec3.EqualsIgnoreCase(CertificateHelper.FormatSubjectName(s), CertificateHelper.FormatSubjectName(attr))) locp = cp;
+				else if (PemEncodingHelper.EqualsIgnoreCase(s, attr) || PemEncodingHelper.EqualsIgnoreCase(CertificateHelper.FormatSubjectName(s), CertificateHelper.FormatSubjectName(attr))) locp = cp;
 				else if (locp == null && (s.ToLower().IndexOf(attr.ToLower()) > -1 || CertificateHelper.FormatSubjectName(s).ToLower().IndexOf(CertificateHelper.FormatSubjectName(attr.ToLower())) > -1)) locp = cp;
 
-				if (TextCodec3.BytesEqual(keyId, GetPublicKeyBytes(cp.SignerCertificate))) {
+				if (PemEncodingHelper.BytesEqual(keyId, GetPublicKeyBytes(cp.SignerCertificate))) {
 					locp = cp;
 				}
 			}
-			AccountProfile m = new AccountProfile();
+			TableInfo2 m = new TableInfo2();
 			if (locp != null) {
 				Alias = GetCommonName(locp.SignerCertificate);
 				byte[] storedata = GetPublicKeyBytes(locp.SignerCertificate);

@@ -74,7 +74,7 @@ namespace Asn1Codec
         }
         private static int WordIndex(int bit)
         {
-            return CryptoBridge.UnsignedShiftInt(bit, 6);
+            return CryptoHelper.UnsignedShiftInt(bit, 6);
         }
 
         private static long BitMask(int bit)
@@ -143,7 +143,7 @@ namespace Asn1Codec
                             return candidate;
                         }
                     }
-                    clear = CryptoBridge.UnsignedShiftLong(clear, 1);
+                    clear = CryptoHelper.UnsignedShiftLong(clear, 1);
                     offset += (long)2;
                 }
             }

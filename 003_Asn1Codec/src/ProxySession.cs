@@ -53,8 +53,8 @@ namespace Asn1Codec {
             internal bool IsEncrypted;
             internal bool IsComplete;
             internal string Title;
-            internal NamespaceList Owner;
-            internal TextBuilder Handler;
+            internal EntryList Owner;
+            internal TextBuilder2 Handler;
             internal string Location;
             internal string Tag;
             internal byte[] Data;

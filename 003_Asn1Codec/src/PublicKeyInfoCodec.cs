@@ -132,7 +132,7 @@ namespace Asn1Codec
 
 			internal int Index;
 
-			internal NamespaceList Marker;
+			internal EntryList Marker;
 		}
 	}
 }

@@ -10,16 +10,16 @@ namespace Asn1Codec
     internal sealed class XmlNamespaceScope
     {
         private int elementId;
-        private FormVariableList defaultNamespaces;
+        private StringList defaultNamespaces;
         private DateComponents.Links namespaces;
         public XmlNamespaceScope()
         {
             namespaces = new DateComponents.Links();
-            Object elementList = new FormVariableList();
-            namespaces.Left = (FormVariableList) elementList;
-            defaultNamespaces = new FormVariableList();
-            Object usedList = new FormVariableList();
-            namespaces.Right = (FormVariableList) usedList;
+            Object elementList = new StringList();
+            namespaces.Left = (StringList) elementList;
+            defaultNamespaces = new StringList();
+            Object usedList = new StringList();
+            namespaces.Right = (StringList) usedList;
             Reset();
         }
         public void Reset()
@@ -42,14 +42,14 @@ namespace Asn1Codec
         /// The element's own declarations are copied. Defaults only take values that are not set
         /// yet, so the first value given for a key is kept.
         /// </summary>
-        public void ApplyNamespaces(KeyIndex index)
+        public void ApplyNamespaces(NameMatchSet index)
         {
             index.CopyValuesTo(namespaces.Left);
             index.AddMissingValues(defaultNamespaces);
         }
         public bool ContainsNamespace(string name, ByteBuffer2 value)
         {
-            bool found = KeyIndex.TryLookup(namespaces.Left, defaultNamespaces, name, value);
+            bool found = NameMatchSet.TryLookup(namespaces.Left, defaultNamespaces, name, value);
             return found;
         }
         public bool HasNamespace(string name)
@@ -106,7 +106,7 @@ namespace Asn1Codec
         /// <summary>
         /// The target is cleared first, so afterwards it holds only this scope's used namespaces.
         /// </summary>
-        public void CopyNamespacesTo(FormVariableList target)
+        public void CopyNamespacesTo(StringList target)
         {
             target.K();
             int index = 0;
@@ -248,7 +248,7 @@ namespace Asn1Codec
         /// The attribute must be found through the node and its value must equal the parsed value
         /// exactly.
         /// </summary>
-        public bool MatchesName(KeyIndex node)
+        public bool MatchesName(NameMatchSet node)
         {
             Object value = new ByteBuffer2();
             bool matched = node.TryMatchPrefix(attributeName.Q(), (ByteBuffer2)value) && (value as ByteBuffer2).jj(attributeValue.Q());
@@ -259,7 +259,7 @@ namespace Asn1Codec
         /// matches "ns:item" but not "xitem". The prefix must not be empty, since the suffix has to
         /// be strictly shorter.
         /// </summary>
-        public bool MatchesPath(KeyIndex node)
+        public bool MatchesPath(NameMatchSet node)
         {
 
             if (path.jj(node.GetPayload()))
@@ -336,7 +336,7 @@ namespace Asn1Codec
         }
         internal sealed class PathSnapshot
         {
-            internal BufferedStreamBase payload;
+            internal StreamAdapter payload;
             internal long version;
             internal PathSnapshot()
             {
@@ -346,7 +346,7 @@ namespace Asn1Codec
     internal sealed class NamespaceCursor
     {
         private int stepCount;
-        private PgpKey.PacketSlot slot;
+        private PgpKeyRing.PacketSlot slot;
         private ByteBuffer2 nameFilter = new ByteBuffer2();
         public NamespaceCursor()
         {
@@ -366,23 +366,23 @@ namespace Asn1Codec
             int index = slot.r;
             return index;
         }
-        public KeyIndex GetCurrent()
+        public NameMatchSet GetCurrent()
         {
             Object current = slot.O;
-            return current as KeyIndex;
+            return current as NameMatchSet;
         }
-        public KeyIndex GetLast()
+        public NameMatchSet GetLast()
         {
             Object last = slot.F;
-            return (KeyIndex) last;
+            return (NameMatchSet) last;
         }
         public void SetIndex(int index)
         {
             slot.r = index;
         }
-        public void SetCurrent(KeyIndex node)
+        public void SetCurrent(NameMatchSet node)
         {
-            slot.O = node as KeyIndex;
+            slot.O = node as NameMatchSet;
         }
         public void AddName(string name)
         {
@@ -393,9 +393,9 @@ namespace Asn1Codec
         /// next step. A step's [n] depth is checked against the second count when the step has a
         /// name, and against the first when it does not.
         /// </summary>
-        public void Advance(KeyIndex node)
+        public void Advance(NameMatchSet node)
         {
-            slot.F = node as KeyIndex;
+            slot.F = node as NameMatchSet;
             stepCount++;
             if (((ByteBuffer2)nameFilter).S() > 0 && NameMatches(node, ((ByteBuffer2) nameFilter).Q()))
             {
@@ -406,7 +406,7 @@ namespace Asn1Codec
         /// The node must be the child just seen by Advance. Then every part the step has, whether
         /// name, position or attribute, must hold.
         /// </summary>
-        public bool Matches(KeyIndex node, NamespacePath step)
+        public bool Matches(NameMatchSet node, NamespacePath step)
         {
             if (slot.F != node)
             {
@@ -433,7 +433,7 @@ namespace Asn1Codec
             }
             return true;
         }
-        private bool NameMatches(KeyIndex node, string name)
+        private bool NameMatches(NameMatchSet node, string name)
         {
             Object expected = new ByteBuffer2();
             (expected as ByteBuffer2).i(name);
@@ -482,16 +482,16 @@ namespace Asn1Codec
         private const int ResultInvalid = 1;
         private int mode;
         private ByteBuffer2 rawPath;
-        private NamespaceList steps;
+        private EntryList steps;
         public NamespaceResolver()
         {
             resolverState = new PgpContainer.ResolverState();
             rawPath = new ByteBuffer2();
             var path = new NamespacePath();
             resolverState.Q = (NamespacePath) path;
-            steps = new NamespaceList();
-            var cursors = new NamespaceList();
-            resolverState.j = cursors as NamespaceList;
+            steps = new EntryList();
+            var cursors = new EntryList();
+            resolverState.j = cursors as EntryList;
             Reset();
         }
         public void Reset()
@@ -499,7 +499,7 @@ namespace Asn1Codec
             mode = 0;
             rawPath.K();
             resolverState.Q.Reset();
-            HashWriter.ClearArrayList<ArrayList>(steps, 400, 499);
+            TableInfoCollection.ClearArrayList<ArrayList>(steps, 400, 499);
             resolverState.j.Clear();
         }
         public string GetRawPath()
@@ -573,7 +573,7 @@ namespace Asn1Codec
         /// In path mode only the newest cursor is checked. A match on a step that is not the last
         /// pushes a cursor for the next step, rooted at this node, and returns false.
         /// </summary>
-        public bool Matches(KeyIndex node)
+        public bool Matches(NameMatchSet node)
         {
             if (mode == 3)
             {
@@ -634,7 +634,7 @@ namespace Asn1Codec
         /// name that matches the root. When a step 0 name does not match, no cursor is added and
         /// nothing below can match.
         /// </summary>
-        public void Update(KeyIndex parent, KeyIndex node)
+        public void Update(NameMatchSet parent, NameMatchSet node)
         {
             if (mode != 2)
             {
@@ -642,7 +642,7 @@ namespace Asn1Codec
             }
             if (parent == null)
             {
-                HashWriter.ClearArrayList<ArrayList>(resolverState.j, 101, 6);
+                TableInfoCollection.ClearArrayList<ArrayList>(resolverState.j, 101, 6);
                 Object cursor = new NamespaceCursor();
                 ((NamespaceCursor) cursor).SetCurrent(node);
                 Object first;

@@ -2,7 +2,7 @@ using System;
 
 
 namespace Asn1Codec {
-internal sealed class EncryptedItem : PipeBase, System.ICloneable {
+internal sealed class EncryptedItem : XmlAlgorithmMapper, System.ICloneable {
 public bool IsEncryptedKey;
 public ByteBuffer2 Id = new ByteBuffer2();
 public ByteBuffer2 DigestAlgorithm = new ByteBuffer2();
@@ -13,7 +13,7 @@ public ByteBuffer2 CipherValue = new ByteBuffer2();
 public ByteBuffer2 MimeType = new ByteBuffer2();
 public ByteBuffer2 MgfAlgorithm = new ByteBuffer2();
 public ByteBuffer2 OaepParams = new ByteBuffer2();
-public FormVariableList ReferenceUris = new FormVariableList();
+public StringList ReferenceUris = new StringList();
 public ByteBuffer2 KeyName = new ByteBuffer2();
 public EncryptedItem() : base() {
 this.Reset();
@@ -40,7 +40,7 @@ if (isKey) {
 else {
 ((ByteBuffer2)rootPath).i("/EncryptedData{0}");
 }
-BufferDefaults parser = new MarkupParser(null, new object());
+SessionBase parser = new MarkupParser(null, new object());
 ((object)parser as MarkupParser).SetBuildDom(true);
 ((object)parser as MarkupParser).WriteName(xml);
 this.X(((MarkupParser)(object)parser), this.jH((((ByteBuffer2)rootPath) as ByteBuffer2).Q(), ""), "Id", this.Id);
@@ -91,10 +91,10 @@ if (this.Type.S() > 0) {
 }
 output.O(this.P("<{0} {1}", ((ByteBuffer2)tagName).Q(), ((ByteBuffer2)idAttribute).Q()));
 if (((ByteBuffer2)typeAttribute).S() == 0) {
-output.O(this.jH("xmlns='{0}'", PipeBase.Q));
+output.O(this.jH("xmlns='{0}'", XmlAlgorithmMapper.Q));
 }
 else {
-output.O(this.P("xmlns='{0}' {1}", PipeBase.Q, ((ByteBuffer2)typeAttribute).Q()));
+output.O(this.P("xmlns='{0}' {1}", XmlAlgorithmMapper.Q, ((ByteBuffer2)typeAttribute).Q()));
 }
 if (!this.IsEncryptedKey && this.MimeType.S() > 0) {
 output.O(this.jH(" MimeType=\"{0}\"", this.MimeType.Q()));
@@ -104,21 +104,21 @@ if (this.EncryptionAlgorithm.S() > 0) {
 if (this.IsEncryptedKey) {
 object algorithm = new ByteBuffer2();
 ((ByteBuffer2)algorithm).i(this.EncryptionAlgorithm.Q());
-if (PipeBase.jO(((ByteBuffer2)algorithm).Q(), PipeBase.Ki)) {
-if (PipeBase.jO(this.DigestAlgorithm.Q(), "") || PipeBase.jO(this.DigestAlgorithm.Q(), PipeBase.E)) {
-(((ByteBuffer2)algorithm) as ByteBuffer2).i(PipeBase.KV);
+if (XmlAlgorithmMapper.jO(((ByteBuffer2)algorithm).Q(), XmlAlgorithmMapper.Ki)) {
+if (XmlAlgorithmMapper.jO(this.DigestAlgorithm.Q(), "") || XmlAlgorithmMapper.jO(this.DigestAlgorithm.Q(), XmlAlgorithmMapper.E)) {
+(((ByteBuffer2)algorithm) as ByteBuffer2).i(XmlAlgorithmMapper.KV);
 }
-if (this.MgfAlgorithm.S() > 0 && !PipeBase.jO(this.MgfAlgorithm.Q(), "")) {
-(((ByteBuffer2)algorithm) as ByteBuffer2).i(PipeBase.KV);
+if (this.MgfAlgorithm.S() > 0 && !XmlAlgorithmMapper.jO(this.MgfAlgorithm.Q(), "")) {
+(((ByteBuffer2)algorithm) as ByteBuffer2).i(XmlAlgorithmMapper.KV);
 }
 }
 output.O(this.jH("<EncryptionMethod Algorithm=\"{0}\">", ((ByteBuffer2)algorithm).Q()));
-if (this.DigestAlgorithm.S() > 0 && !PipeBase.jO(this.DigestAlgorithm.Q(), PipeBase.QK)) {
+if (this.DigestAlgorithm.S() > 0 && !XmlAlgorithmMapper.jO(this.DigestAlgorithm.Q(), XmlAlgorithmMapper.QK)) {
 output.O(this.P("<ds:DigestMethod xmlns:ds=\"{0}\" Algorithm=\"{1}\"/>", "http://www.w3.org/2000/09/xmldsig#", this.DigestAlgorithm.Q()));
 }
-if (this.MgfAlgorithm.S() > 0 && !PipeBase.jO(this.MgfAlgorithm.Q(), "")) {
+if (this.MgfAlgorithm.S() > 0 && !XmlAlgorithmMapper.jO(this.MgfAlgorithm.Q(), "")) {
 object mgf = new ByteBuffer2();
-(((ByteBuffer2)mgf) as ByteBuffer2).i(this.P("<xenc11:MGF xmlns:xenc11=\"{0}\" Algorithm=\"{1}\"/>", PipeBase.K, this.MgfAlgorithm.Q()));
+(((ByteBuffer2)mgf) as ByteBuffer2).i(this.P("<xenc11:MGF xmlns:xenc11=\"{0}\" Algorithm=\"{1}\"/>", XmlAlgorithmMapper.K, this.MgfAlgorithm.Q()));
 output.O(((ByteBuffer2)mgf).Q());
 }
 if (this.OaepParams.S() > 0) {
@@ -161,7 +161,7 @@ output.O(this.CipherValue.Q());
 this.WriteEndTag(output);
 }
 public object Clone() {
-PipeBase copy = new EncryptedItem();
+XmlAlgorithmMapper copy = new EncryptedItem();
 (((object)copy) as EncryptedItem).Id.i(this.Id.Q());
 (((EncryptedItem)(object)(copy))).EncryptionAlgorithm.i(this.EncryptionAlgorithm.Q());
 (((object)copy) as EncryptedItem).DigestAlgorithm.i(this.DigestAlgorithm.Q());
@@ -193,7 +193,7 @@ return ((EncryptedItem)(object)(result));
 
 internal sealed class ElementFinder : NamespaceXmlWriter {
 private bool inEncryptedData;
-public void FindEncryptedElements(FormVariableList dataElements, FormVariableList keyElements) {
+public void FindEncryptedElements(StringList dataElements, StringList keyElements) {
 this.r("Finding all <EncryptedData> and <EncryptedKey> elements.");
 this.prefixNames.K();
 this.uriNames.K();
@@ -226,16 +226,16 @@ index++;
 this.r("Finished finding all <EncryptedData> and <EncryptedKey> elements.");
 }
 protected internal override void DispatchNode(int nodeType, string text, string qualifiedName, string localName, string namespaceUri) {
-this.jA(Asn1Codec.TextCodec3.EncodeUtf8Bytes((string)(text)).Length, 0);
+this.jA(Asn1Codec.PemEncodingHelper.EncodeUtf8Bytes((string)(text)).Length, 0);
 if (nodeType == 2) {
-if (this.CheckNamespace(localName, "EncryptedData", PipeBase.Q)) {
+if (this.CheckNamespace(localName, "EncryptedData", XmlAlgorithmMapper.Q)) {
 this.inEncryptedData = false;
 this.prefixNames.O(text);
 this.currentPrefix.j(this.prefixNames.Q());
 this.prefixNames.K();
 return;
 }
-else if (this.CheckNamespace(localName, "EncryptedKey", PipeBase.Q)) {
+else if (this.CheckNamespace(localName, "EncryptedKey", XmlAlgorithmMapper.Q)) {
 this.isNamespaceOpen = false;
 this.uriNames.O(text);
 this.currentNamespace.j(this.uriNames.Q());
@@ -247,8 +247,8 @@ return;
 }
 }
 if (nodeType == 1) {
-bool isData = this.CheckNamespace(localName, "EncryptedData", PipeBase.Q);
-bool isKey = this.CheckNamespace(localName, "EncryptedKey", PipeBase.Q);
+bool isData = this.CheckNamespace(localName, "EncryptedData", XmlAlgorithmMapper.Q);
+bool isKey = this.CheckNamespace(localName, "EncryptedKey", XmlAlgorithmMapper.Q);
 if (isData) {
 this.inEncryptedData = true;
 this.prefixNames.O(text);
@@ -265,8 +265,8 @@ return;
 }
 }
 object current = this.PeekElement();
-object currentName = ((current is KeyIndex) ? ((KeyIndex)current).GetPayload() : "");
-bool isCipherValueText = this.inEncryptedData && !this.isNamespaceOpen && nodeType == 0 && this.CheckNamespace((string)(currentName), "CipherValue", PipeBase.Q);
+object currentName = ((current is NameMatchSet) ? ((NameMatchSet)current).GetPayload() : "");
+bool isCipherValueText = this.inEncryptedData && !this.isNamespaceOpen && nodeType == 0 && this.CheckNamespace((string)(currentName), "CipherValue", XmlAlgorithmMapper.Q);
 if (this.inEncryptedData && !isCipherValueText) {
 this.prefixNames.O(text);
 }
@@ -277,21 +277,21 @@ this.uriNames.O(text);
 }
 
 internal class KeyInfoHandler : TransformSettings, IKeyedWriter {
-internal NamespaceList XmlSource;
+internal EntryList XmlSource;
 internal ByteSource Writer;
-internal FormVariableList Keys;
+internal StringList Keys;
 internal EncryptingWriter KeyResolver;
 internal ByteBuffer2 Algorithm;
-internal FormVariableList Names;
+internal StringList Names;
 internal ExtensionChecks DataBuffer;
 internal ByteBuffer2 OutputText;
-internal FormVariableList Nodes;
+internal StringList Nodes;
 internal ByteBuffer2 Digest;
 internal ByteBuffer2 Cipher;
 internal bool IsEncrypted;
 internal bool IsDone;
 internal ByteSource Result;
-internal NamespaceList Input;
+internal EntryList Input;
 public KeyInfoHandler(object owner, object options) : base(owner,options) {
 }
 public virtual void SetKeyInfo(string id, int type, string mimeType) {
@@ -322,7 +322,7 @@ return ((object)cipherValue) as string;
 }
 }
 
-internal class AlgorithmBase : PipeBase {
+internal class AlgorithmBase : XmlAlgorithmMapper {
 internal NamespaceXmlWriter Handler;
 internal AesCipher Cipher;
 internal int IvLength;
@@ -332,11 +332,11 @@ protected internal ByteBuffer2 Algorithm = new ByteBuffer2();
 public AlgorithmBase(object owner, object options) : base(owner,options) {
 }
 protected internal bool IsAesAlgorithm() {
-bool result = PipeBase.jO(this.Algorithm.Q(), PipeBase.KW) || PipeBase.jO(this.Algorithm.Q(), PipeBase.KS) || PipeBase.jO(this.Algorithm.Q(), PipeBase.Kb) || this.IsRsaAlgorithm();
+bool result = XmlAlgorithmMapper.jO(this.Algorithm.Q(), XmlAlgorithmMapper.KW) || XmlAlgorithmMapper.jO(this.Algorithm.Q(), XmlAlgorithmMapper.KS) || XmlAlgorithmMapper.jO(this.Algorithm.Q(), XmlAlgorithmMapper.Kb) || this.IsRsaAlgorithm();
 return result;
 }
 protected internal bool IsRsaAlgorithm() {
-bool result = PipeBase.jO(this.Algorithm.Q(), PipeBase.KO) || PipeBase.jO(this.Algorithm.Q(), PipeBase.Ka) || PipeBase.jO(this.Algorithm.Q(), PipeBase.KP);
+bool result = XmlAlgorithmMapper.jO(this.Algorithm.Q(), XmlAlgorithmMapper.KO) || XmlAlgorithmMapper.jO(this.Algorithm.Q(), XmlAlgorithmMapper.Ka) || XmlAlgorithmMapper.jO(this.Algorithm.Q(), XmlAlgorithmMapper.KP);
 return result;
 }
 }
@@ -352,7 +352,7 @@ public void StartDecryption(NamespaceXmlWriter handler, ExtensionChecks key, str
 this.Handler = handler;
 this.Result.K();
 if (handler != null) {
-this.X(((PipeBase)(handler)).a());
+this.X(((XmlAlgorithmMapper)(handler)).a());
 }
 this.Algorithm.i(algorithm);
 this.ivBuffer.b();
@@ -363,10 +363,10 @@ this.State = 0;
 if (this.IsAesAlgorithm()) {
 this.Cipher = new AesCipher(null, new object());
 int keySize = 128;
-if (this.jF(this.Algorithm.Q(), PipeBase.KS)) {
+if (this.jF(this.Algorithm.Q(), XmlAlgorithmMapper.KS)) {
 keySize = 192;
 }
-if (this.jF(this.Algorithm.Q(), PipeBase.Kb)) {
+if (this.jF(this.Algorithm.Q(), XmlAlgorithmMapper.Kb)) {
 keySize = 256;
 }
 this.Cipher.SetKeySize(keySize);
@@ -379,7 +379,7 @@ this.Cipher.SetAuthTagLength(128);
 this.Cipher.SetCipherMode(6);
 }
 }
-else if (PipeBase.jO(this.Algorithm.Q(), PipeBase.Kt)) {
+else if (XmlAlgorithmMapper.jO(this.Algorithm.Q(), XmlAlgorithmMapper.Kt)) {
 this.secondaryCipher = new ClampHelper(null, new object());
 this.secondaryCipher.WriteIvBytes(key.t());
 this.IvLength = 8;
@@ -392,33 +392,33 @@ this.IvLength = 8;
 }
 public void PushText(string text) {
 object codec = new StreamCodec(null, aqf);
-(((StreamCodec)(codec)) as StreamCodec).SetResultBytes(Asn1Codec.TextCodec3.EncodeDefault(((string)(text))));
+(((StreamCodec)(codec)) as StreamCodec).SetResultBytes(Asn1Codec.PemEncodingHelper.EncodeDefault(((string)(text))));
 ((StreamCodec)(codec)).SetOperation(1);
 (((StreamCodec)(codec)) as StreamCodec).IsFlagSet();
 this.inputBuffer.W((((StreamCodec)(codec)) as StreamCodec).GetLevel());
 this.ProcessBuffered(false);
 }
-public void DecryptStream(BufferedStreamBase input, BufferedStreamBase output) {
+public void DecryptStream(StreamAdapter input, StreamAdapter output) {
 System.Array iv = new byte[this.IvLength];
-int read = ((BufferedStreamBase)(input)).Read(((byte[])(iv)));
+int read = ((StreamAdapter)(input)).Read(((byte[])(iv)));
 if (read != ((byte[])(iv)).Length) {
 throw new OpmlException("Can not read IV");
 }
 if (this.IsAesAlgorithm()) {
 this.Cipher.WriteInputBytes(((byte[])(iv)));
-this.Cipher.SetInputStream(((BufferedStreamBase)(input)));
+this.Cipher.SetInputStream(((StreamAdapter)(input)));
 this.Cipher.SetOutputStream(output);
 this.Cipher.Decrypt();
 }
-else if (PipeBase.jO(this.Algorithm.Q(), PipeBase.Kt)) {
+else if (XmlAlgorithmMapper.jO(this.Algorithm.Q(), XmlAlgorithmMapper.Kt)) {
 this.secondaryCipher.WriteInputBytes((((byte[])(iv))));
-this.secondaryCipher.SetInputStream(((BufferedStreamBase)(input)));
+this.secondaryCipher.SetInputStream(((StreamAdapter)(input)));
 this.secondaryCipher.SetOutputStream(output);
 this.secondaryCipher.Decrypt();
 }
 else {
 this.context.Parameters.WriteInputBytes((((byte[])(iv))));
-this.context.Parameters.SetInputStream(((BufferedStreamBase)(input)));
+this.context.Parameters.SetInputStream(((StreamAdapter)(input)));
 this.context.Parameters.SetOutputStream(output);
 this.context.Parameters.Decrypt();
 }
@@ -459,7 +459,7 @@ private void SetIv(byte[] iv) {
 if (this.IsAesAlgorithm()) {
 this.Cipher.WriteInputBytes(iv);
 }
-else if (PipeBase.jO(this.Algorithm.Q(), PipeBase.Kt)) {
+else if (XmlAlgorithmMapper.jO(this.Algorithm.Q(), XmlAlgorithmMapper.Kt)) {
 this.secondaryCipher.WriteInputBytes(iv);
 }
 else {
@@ -471,7 +471,7 @@ object plain = null;
 if (this.IsAesAlgorithm()) {
 plain = this.Cipher.DecryptBytes(((byte[])(data)), isFinal);
 }
-else if (PipeBase.jO(this.Algorithm.Q(), PipeBase.Kt)) {
+else if (XmlAlgorithmMapper.jO(this.Algorithm.Q(), XmlAlgorithmMapper.Kt)) {
 plain = this.secondaryCipher.DecryptBytes(((byte[])(data)), isFinal);
 }
 else {
@@ -480,16 +480,16 @@ plain = this.context.Parameters.DecryptBytes(((byte[])(data)), isFinal);
 if (((byte[])plain).Length > 0) {
 this.LogDecrypted(((byte[])(plain)) as byte[]);
 if (this.Handler != null) {
-this.Handler.WriteRawText(0, Asn1Codec.TextCodec3.DecodeDefaultText(((byte[])(plain)) as byte[]));
+this.Handler.WriteRawText(0, Asn1Codec.PemEncodingHelper.DecodeDefaultText(((byte[])(plain)) as byte[]));
 }
 else {
-this.Result.O(Asn1Codec.TextCodec3.DecodeDefaultText(((byte[])plain)));
+this.Result.O(Asn1Codec.PemEncodingHelper.DecodeDefaultText(((byte[])plain)));
 }
 }
 }
 private void LogDecrypted(byte[] data) {
 if (this.a() != null && this.a().GetLogLevel() == 3) {
-this.context.Agreement.O(Asn1Codec.TextCodec3.DecodeDefaultText(((byte[])(data))));
+this.context.Agreement.O(Asn1Codec.PemEncodingHelper.DecodeDefaultText(((byte[])(data))));
 }
 }
 }
@@ -499,10 +499,10 @@ private int currentDataIndex;
 private bool inEncryptedKey;
 private SymmetricDecryptor decryptor;
 private EntityType.TypeState state;
-public void Start(KeyInfoHandler handler, NamespaceList dataItems, NamespaceList keyItems, ExtensionChecks key, ByteSource certificate) {
+public void Start(KeyInfoHandler handler, EntryList dataItems, EntryList keyItems, ExtensionChecks key, ByteSource certificate) {
 lastNode = handler;
 defaultNamespace = dataItems;
-this.state.list = ((NamespaceList)(keyItems));
+this.state.list = ((EntryList)(keyItems));
 this.namespaceTable = key;
 this.state.owner = (((ByteSource)(certificate)) as ByteSource);
 this.currentDataIndex = -1;
@@ -518,21 +518,21 @@ this.LogDecryptedXml();
 }
 private void LogDecryptedXml() {
 this.bufferText.K();
-((PipeBase)(this)).W("Decrypted XML:");
-((PipeBase)(this)).W(this.bufferText.Q());
+((XmlAlgorithmMapper)(this)).W("Decrypted XML:");
+((XmlAlgorithmMapper)(this)).W(this.bufferText.Q());
 }
 protected internal override void DispatchNode(int nodeType, string text, string qualifiedName, string localName, string namespaceUri) {
 bool skip = false;
 if (nodeType == 1) {
-if (this.CheckNamespace(localName, "EncryptedKey", PipeBase.Q)) {
+if (this.CheckNamespace(localName, "EncryptedKey", XmlAlgorithmMapper.Q)) {
 this.inEncryptedKey = true;
 }
-if (this.CheckNamespace(localName, "EncryptedData", PipeBase.Q)) {
+if (this.CheckNamespace(localName, "EncryptedData", XmlAlgorithmMapper.Q)) {
 this.state.flag = true;
 this.r("Found EncryptedData element start tag, starting to decrypt.");
 this.BeginEncryptedData();
 }
-if (this.CheckNamespace(localName, "CipherValue", PipeBase.Q)) {
+if (this.CheckNamespace(localName, "CipherValue", XmlAlgorithmMapper.Q)) {
 if (this.state.flag) {
 if (!this.inEncryptedKey) {
 this.hasDeclaration = true;
@@ -549,15 +549,15 @@ if (this.inEncryptedKey || this.state.flag) {
 skip = true;
 }
 if (nodeType == 2) {
-if (this.CheckNamespace(localName, "EncryptedKey", PipeBase.Q)) {
+if (this.CheckNamespace(localName, "EncryptedKey", XmlAlgorithmMapper.Q)) {
 this.inEncryptedKey = false;
 }
-if (this.CheckNamespace(localName, "EncryptedData", PipeBase.Q)) {
+if (this.CheckNamespace(localName, "EncryptedData", XmlAlgorithmMapper.Q)) {
 this.state.flag = false;
 this.FinishEncryptedData();
 this.r("Found EncryptedData element end tag, decrypt succeeded.");
 }
-if (this.CheckNamespace(localName, "CipherValue", PipeBase.Q)) {
+if (this.CheckNamespace(localName, "CipherValue", XmlAlgorithmMapper.Q)) {
 if (this.state.flag) {
 if (!this.inEncryptedKey) {
 this.hasDeclaration = false;
@@ -572,7 +572,7 @@ base.DispatchNode(nodeType, text, qualifiedName, localName, namespaceUri);
 private void BeginEncryptedData() {
 object id = new ByteBuffer2();
 ((ByteBuffer2)(id)).i(this.GetAttributeValueByName("Id"));
-PipeBase dataItem = this.FindEncryptedData(((ByteBuffer2)(id)).Q());
+XmlAlgorithmMapper dataItem = this.FindEncryptedData(((ByteBuffer2)(id)).Q());
 object keyItem = this.FindEncryptedKey(((EncryptedItem)(dataItem)).Id.Q());
 System.IConvertible algorithm = this.t(((EncryptedItem)(dataItem)).EncryptionAlgorithm.Q());
 object digestAlgorithm = new ByteBuffer2();
@@ -588,7 +588,7 @@ this.lastNode.SetDigestAlgorithm(((EncryptedItem)keyItem).KeyInfo.keyName.Q());
 else if (((EncryptedItem)(dataItem)).KeyInfo.keyName.S() > 0) {
 this.lastNode.SetDigestAlgorithm(((EncryptedItem)(dataItem)).KeyInfo.keyName.Q());
 }
-this.lastNode.SetKeyInfo(((EncryptedItem)(dataItem)).Id.Q(), ((PipeBase)(this)).b(((EncryptedItem)(dataItem)).Type.Q()), ((object)dataItem as EncryptedItem).MimeType.Q());
+this.lastNode.SetKeyInfo(((EncryptedItem)(dataItem)).Id.Q(), ((XmlAlgorithmMapper)(this)).b(((EncryptedItem)(dataItem)).Type.Q()), ((object)dataItem as EncryptedItem).MimeType.Q());
 if (keyItem == null) {
 this.decryptor.StartDecryption(this, this.namespaceTable, ((string)(algorithm) as string));
 }
@@ -598,39 +598,39 @@ object encryptedKey = new ExtensionChecks();
 bool useOaep = false;
 ((ExtensionChecks)(encryptedKey)).X(((EncryptedItem)(keyItem)).CipherValue.Q());
 ((ExtensionChecks)(encryptedKey)).H();
-if (this.P(PipeBase.Ki, ((EncryptedItem)(keyItem)).EncryptionAlgorithm.Q()) == 0 || this.P(PipeBase.KV, ((EncryptedItem)(keyItem)).EncryptionAlgorithm.Q()) == 0) {
+if (this.P(XmlAlgorithmMapper.Ki, ((EncryptedItem)(keyItem)).EncryptionAlgorithm.Q()) == 0 || this.P(XmlAlgorithmMapper.KV, ((EncryptedItem)(keyItem)).EncryptionAlgorithm.Q()) == 0) {
 this.r("Using OAEP.");
 useOaep = true;
 }
-object rsa = new RsaTransform(null, new object());
+object rsa = new CmsProcessor(null, new object());
 this.r("Starting to decrypt SymmetricKey using input Cert. Algorithm: RSA.");
-(((RsaTransform)(rsa)) as RsaTransform).SetUseOaep(useOaep);
+(((CmsProcessor)(rsa)) as CmsProcessor).SetUseOaep(useOaep);
 if (useOaep) {
 object mgf = new ByteBuffer2();
 this.H(((EncryptedItem)(keyItem)).MgfAlgorithm.Q(), ((ByteBuffer2)(mgf)));
 if (((ByteBuffer2)(mgf)).S() == 0) {
 this.H("http://www.w3.org/2009/xmlenc11#mgf1sha1", ((ByteBuffer2)(mgf)));
 }
-((RsaTransform)(rsa)).SetHashAlgorithmName(((ByteBuffer2)(mgf)).Q());
+((CmsProcessor)(rsa)).SetHashAlgorithmName(((ByteBuffer2)(mgf)).Q());
 if (((EncryptedItem)(keyItem)).OaepParams.S() > 0) {
 object oaepParams = new ByteBuffer2();
 object encodedParams = new ByteBuffer2();
 ((ByteBuffer2)(oaepParams)).O(((EncryptedItem)(keyItem)).OaepParams.Q());
 ((ByteBuffer2)(oaepParams)).a();
-PemEncoder.e(((ByteBuffer2)(oaepParams)).j(), ((ByteBuffer2)(oaepParams)).S(), ((ByteBuffer2)(encodedParams)));
-((RsaTransform)(rsa)).SetOaepParams(((ByteBuffer2)(encodedParams)).Q());
+SignatureCryptoHelper.e(((ByteBuffer2)(oaepParams)).j(), ((ByteBuffer2)(oaepParams)).S(), ((ByteBuffer2)(encodedParams)));
+((CmsProcessor)(rsa)).SetOaepParams(((ByteBuffer2)(encodedParams)).Q());
 }
 }
-((RsaTransform)(rsa)).SetInputData(((ExtensionChecks)(encryptedKey)).t());
+((CmsProcessor)(rsa)).SetInputData(((ExtensionChecks)(encryptedKey)).t());
 if (((ByteBuffer2)(digestAlgorithm)).S() > 0) {
-((RsaTransform)(rsa)).SetHashType(((PipeBase)(this)).P(((ByteBuffer2)(digestAlgorithm)).Q()));
+((CmsProcessor)(rsa)).SetHashType(((XmlAlgorithmMapper)(this)).P(((ByteBuffer2)(digestAlgorithm)).Q()));
 }
 else {
-((RsaTransform)(rsa)).SetHashType(((PipeBase)(this)).P("SHA1"));
+((CmsProcessor)(rsa)).SetHashType(((XmlAlgorithmMapper)(this)).P("SHA1"));
 }
-((RsaTransform)(rsa)).SetSignerCertificate(this.state.owner);
-((RsaTransform)(rsa)).EncryptStream();
-((ExtensionChecks)(symmetricKey)).C(((RsaTransform)(rsa)).GetOaepLabel());
+((CmsProcessor)(rsa)).SetSignerCertificate(this.state.owner);
+((CmsProcessor)(rsa)).EncryptStream();
+((ExtensionChecks)(symmetricKey)).C(((CmsProcessor)(rsa)).GetOaepLabel());
 this.r("SymmetricKey decrypted.");
 this.decryptor.StartDecryption(this, ((ExtensionChecks)(symmetricKey)),((string)(algorithm)));
 }
@@ -645,7 +645,7 @@ private EncryptedItem FindEncryptedData(string id) {
 int index = 0;
 while (index < this.defaultNamespace.ItemCount()) {
 System.ICloneable item = (EncryptedItem)this.defaultNamespace.GetItemAt(index);
-if (((BufferDefaults)this).SetInputString(id) > 0 && this.P(id, ((EncryptedItem)(item)).Id.Q()) == 0) {
+if (((SessionBase)this).SetInputString(id) > 0 && this.P(id, ((EncryptedItem)(item)).Id.Q()) == 0) {
 this.currentDataIndex = index;
 return ((EncryptedItem)item) as EncryptedItem;
 }
@@ -658,7 +658,7 @@ return ((EncryptedItem)this.defaultNamespace.GetItemAt(this.currentDataIndex));
 return null;
 }
 private EncryptedItem FindEncryptedKey(string dataId) {
-if (((BufferDefaults)this).SetInputString(dataId) == 0) {
+if (((SessionBase)this).SetInputString(dataId) == 0) {
 if (this.state.index + 1 < this.state.list.ItemCount()) {
 this.state.index = (((int)(((int)(++this.state.index)))));
 return ((EncryptedItem)this.state.list.GetItemAt(this.state.index));
@@ -667,7 +667,7 @@ return null;
 }
 int index = 0;
 while (index < this.state.list.ItemCount()) {
-PipeBase item = ((EncryptedItem)this.state.list.GetItemAt(index));
+XmlAlgorithmMapper item = ((EncryptedItem)this.state.list.GetItemAt(index));
 if (((EncryptedItem)(item)).ReferenceUris.V(dataId) != -1) {
 return ((EncryptedItem)(item)) as EncryptedItem;
 }
@@ -680,7 +680,7 @@ base.FinishDocument();
 this.lastNode.FinishDocument();
 }
 protected internal override void WriteRawText(int type, string text) {
-if (((PipeBase)(this)).a() != null && ((PipeBase)(this)).a().GetLogLevel() == 3) {
+if (((XmlAlgorithmMapper)(this)).a() != null && ((XmlAlgorithmMapper)(this)).a().GetLogLevel() == 3) {
 this.bufferText.O(text);
 }
 this.lastNode.WriteRawText(type, text);

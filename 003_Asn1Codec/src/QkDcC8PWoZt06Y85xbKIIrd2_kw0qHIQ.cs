@@ -4,9 +4,9 @@ namespace Asn1Codec
 {
     internal sealed class EncryptedKeyInserter : NamespaceXmlWriter
     {
-        private FormVariableList xpaths = null;
+        private StringList xpaths = null;
         private PatternMatcher.Y context;
-        public void Insert(KeyInfoHandler encryptor, FormVariableList encryptedKeys, FormVariableList xpathList)
+        public void Insert(KeyInfoHandler encryptor, StringList encryptedKeys, StringList xpathList)
         {
             context.O = encryptor;
             context.F = encryptedKeys;
@@ -38,8 +38,8 @@ namespace Asn1Codec
 
         private void WriteResultLog()
         {
-            ((PipeBase)this).W("Encrypted XML with encrypted keys:");
-            ((PipeBase)this).W(context.v.Q());
+            ((XmlAlgorithmMapper)this).W("Encrypted XML with encrypted keys:");
+            ((XmlAlgorithmMapper)this).W(context.v.Q());
             // The buffer is emptied after logging so the next Insert call starts with an empty
             // log.
             context.v.K();
@@ -49,7 +49,7 @@ namespace Asn1Codec
         {
             // Progress advances by the UTF-8 byte length of each node name, not by its character
             // count.
-            jA(TextCodec3.EncodeUtf8Bytes(name).Length, 0);
+            jA(PemEncodingHelper.EncodeUtf8Bytes(name).Length, 0);
             base.DispatchNode(nodeType, name, namespaceUri, prefix, value);
             // A "/" entry in the XPath list takes precedence over all others. Only its key is then
             // written, straight after the first opening element, and no other XPath is checked.
@@ -69,7 +69,7 @@ namespace Asn1Codec
                 object element = PeekElement();
                 // This cast assumes the top of the element stack is a KeyIndex. Any other object
                 // there makes the cast yield null and the call throw.
-                if ((element as KeyIndex).GetIsActive())
+                if ((element as NameMatchSet).GetIsActive())
                     {
                     // The key is found by the position of the current namespace text in the XPath
                     // list. The XPath and encrypted-key lists must therefore stay aligned index
@@ -93,7 +93,7 @@ namespace Asn1Codec
         {
             // Inserted text is copied into the result log only at log level 3. It is forwarded to
             // the encryptor at every level.
-            if (((PipeBase)this).a() != null && ((PipeBase)this).a().GetLogLevel() == 3)
+            if (((XmlAlgorithmMapper)this).a() != null && ((XmlAlgorithmMapper)this).a().GetLogLevel() == 3)
                 {
                 context.v.O(text);
                 }
@@ -104,28 +104,28 @@ namespace Asn1Codec
     internal sealed class XmlEncryptor : KeyInfoHandler, IExtendedWriter, IKeyedWriter
     {
         private ByteBuffer2 encryptedKeyXPath = new ByteBuffer2();
-        private FormVariableList encryptedKeys = null;
+        private StringList encryptedKeys = null;
         private ByteBuffer2 rsaHashAlgorithm = null;
         private ElGamalCipher.CipherBuffers buffers = new ElGamalCipher.CipherBuffers();
         public XmlEncryptor(Object owner, Object state)
             : base(owner, state)
         {
-            Names = new FormVariableList();
-            buffers.KeyBuffer = new FormVariableList();
+            Names = new StringList();
+            buffers.KeyBuffer = new StringList();
             DataBuffer = new ExtensionChecks();
             OutputText = new ByteBuffer2();
             encryptedKeyXPath = new ByteBuffer2();
-            Nodes = new FormVariableList();
-            encryptedKeys = new FormVariableList();
+            Nodes = new StringList();
+            encryptedKeys = new StringList();
             buffers.InputBuffer = new ByteBuffer2();
             Digest = new ByteBuffer2();
             rsaHashAlgorithm = new ByteBuffer2();
             Cipher = new ByteBuffer2();
             buffers.OutputBuffer = new ByteBuffer2();
-            buffers.FirstCounter = new NamespaceList();
-            Input = new NamespaceList();
-            buffers.SecondCounter = new NamespaceList();
-            buffers.ThirdCounter = new NamespaceList();
+            buffers.FirstCounter = new EntryList();
+            Input = new EntryList();
+            buffers.SecondCounter = new EntryList();
+            buffers.ThirdCounter = new EntryList();
             buffers.Marker = null;
             // Events are forwarded only when the owner implements IExtendedWriter. For any other
             // owner the handlers below do nothing.
@@ -199,9 +199,9 @@ namespace Asn1Codec
             Result = value;
         }
 
-        public NamespaceList PeekElement()
+        public EntryList PeekElement()
         {
-            return (NamespaceList)buffers.FirstCounter;
+            return (EntryList)buffers.FirstCounter;
         }
 
         public byte[] IsClosed()
@@ -209,9 +209,9 @@ namespace Asn1Codec
             return (Byte[])DataBuffer.t();
         }
 
-        public NamespaceList GetLastText()
+        public EntryList GetLastText()
         {
-            return (NamespaceList)Input;
+            return (EntryList)Input;
         }
 
         public void SetDataBytes(byte[] value)
@@ -352,32 +352,32 @@ namespace Asn1Codec
             // before being cleared below.
             if (buffers.KeyBuffer == null)
                 {
-                buffers.KeyBuffer = new FormVariableList();
+                buffers.KeyBuffer = new StringList();
                 }
 
             if (Names == null)
                 {
-                Names = new FormVariableList();
+                Names = new StringList();
                 }
 
             if (buffers.FirstCounter == null)
                 {
-                buffers.FirstCounter = new NamespaceList();
+                buffers.FirstCounter = new EntryList();
                 }
 
             if (Input == null)
                 {
-                Input = new NamespaceList();
+                Input = new EntryList();
                 }
 
             if (buffers.SecondCounter == null)
                 {
-                buffers.SecondCounter = new NamespaceList();
+                buffers.SecondCounter = new EntryList();
                 }
 
             if (buffers.ThirdCounter == null)
                 {
-                buffers.ThirdCounter = new NamespaceList();
+                buffers.ThirdCounter = new EntryList();
                 }
 
             if (DataBuffer == null)
@@ -392,12 +392,12 @@ namespace Asn1Codec
 
             if (Nodes == null)
                 {
-                Nodes = new FormVariableList();
+                Nodes = new StringList();
                 }
 
             if (encryptedKeys == null)
                 {
-                encryptedKeys = new FormVariableList();
+                encryptedKeys = new StringList();
                 }
 
             if (encryptedKeyXPath == null)
@@ -440,10 +440,10 @@ namespace Asn1Codec
             rsaHashAlgorithm.i("SHA1");
             Cipher.i("SHA1");
             buffers.OutputBuffer.K();
-            HashWriter.ClearArrayList<ArrayList>(buffers.FirstCounter, 667, 760);
-            HashWriter.ClearArrayList<ArrayList>(Input, 914, 1009);
-            HashWriter.ClearArrayList<ArrayList>(buffers.SecondCounter, 208, 179);
-            HashWriter.ClearArrayList<ArrayList>(buffers.ThirdCounter, 550, 581);
+            TableInfoCollection.ClearArrayList<ArrayList>(buffers.FirstCounter, 667, 760);
+            TableInfoCollection.ClearArrayList<ArrayList>(Input, 914, 1009);
+            TableInfoCollection.ClearArrayList<ArrayList>(buffers.SecondCounter, 208, 179);
+            TableInfoCollection.ClearArrayList<ArrayList>(buffers.ThirdCounter, 550, 581);
             DataBuffer.b();
             OutputText.K();
             encryptedKeyXPath.K();
@@ -456,7 +456,7 @@ namespace Asn1Codec
             ElementFinder finder = new ElementFinder();
             H(5);
             Ad(20);
-            finder.X(((PipeBase)this).a());
+            finder.X(((XmlAlgorithmMapper)this).a());
             finder.CopyStateFrom(this);
             finder.FindEncryptedElements(Names, buffers.KeyBuffer);
             // An input with no EncryptedData element is rejected here, before any item is built.
@@ -465,8 +465,8 @@ namespace Asn1Codec
                 throw new OpmlException(609, "Required element \"<EncryptedData>\" is missing.");
                 }
 
-            HashWriter.ClearArrayList<ArrayList>(buffers.SecondCounter, 738, 641);
-            HashWriter.ClearArrayList<ArrayList>(buffers.ThirdCounter, 228, 135);
+            TableInfoCollection.ClearArrayList<ArrayList>(buffers.SecondCounter, 738, 641);
+            TableInfoCollection.ClearArrayList<ArrayList>(buffers.ThirdCounter, 228, 135);
             H(25);
             Ad(40);
             for (Int32 i = 0; i < Names.r(); i++)
@@ -504,9 +504,9 @@ namespace Asn1Codec
             // to 95.
             SetProgressMin(5);
             SetProgressMax(70);
-            writer.X(((PipeBase)this).a());
+            writer.X(((XmlAlgorithmMapper)this).a());
             writer.CopyStateFrom(this);
-            ((XmlDocumentWriter)writer).AppendValueText(buffers.InputBuffer.Q());
+            ((XmlOutputWriter)writer).AppendValueText(buffers.InputBuffer.Q());
             writer.SetEncryptionMethod(Cipher.Q());
             // The value passed here is the RSA hash setting, and the MGF1 setting goes in as the
             // encryption method. Keep these pairings together when changing them.
@@ -520,7 +520,7 @@ namespace Asn1Codec
             SetProgressMin(75);
             SetProgressMax(95);
             SetTrackProgress(true);
-            inserter.X(((PipeBase)this).a());
+            inserter.X(((XmlAlgorithmMapper)this).a());
             inserter.AppendBufferText(buffers.InputBuffer.Q());
             inserter.Insert(this, encryptedKeys, Nodes);
         }
@@ -531,12 +531,12 @@ namespace Asn1Codec
             H(60);
             Ad(95);
             SetTrackProgress(true);
-            processor.X(((PipeBase)this).a());
+            processor.X(((XmlAlgorithmMapper)this).a());
             processor.CopyStateFrom(this);
             processor.Start(this, buffers.SecondCounter, buffers.ThirdCounter, DataBuffer, Result);
         }
 
-        protected internal override String ParseTransformElement(ConfigEntry2 setting)
+        protected internal override String ParseTransformElement(IConfigReader setting)
         {
             if (setting.X("KeyName"))
                 {
@@ -691,7 +691,7 @@ namespace Asn1Codec
         }
     }
 
-    internal sealed class SignatureValueCalculator : PipeBase
+    internal sealed class SignatureValueCalculator : XmlAlgorithmMapper
     {
         private const Int32 NoMethod = -1;
         private const Int32 RsaMethod = 0;
@@ -703,9 +703,9 @@ namespace Asn1Codec
             // Signs only the canonicalized SignedInfo. The canonicalization method and both flags
             // must match the values the verifier uses.
             ByteBuffer2 signedInfo = new ByteBuffer2();
-            RsaTransform rsa = new RsaTransform(null, new Object());
+            CmsProcessor rsa = new CmsProcessor(null, new Object());
             HandleReader dsa = new HandleReader(null, new Object());
-            HashingStream hmac = new HashingStream(null, new Object());
+            HashTransform hmac = new HashTransform(null, new Object());
             IIntStore transforms = new TransformChain();
 
             Int32 method = NoMethod;
@@ -717,7 +717,7 @@ namespace Asn1Codec
             signedInfo.i((transforms as TransformChain).GetResult());
 
             // The bytes that get signed are the UTF-8 encoding of the canonical SignedInfo text.
-            Byte[] data = (Byte[])TextCodec3.EncodeUtf8Bytes((String)signedInfo.Q());
+            Byte[] data = (Byte[])PemEncodingHelper.EncodeUtf8Bytes((String)signedInfo.Q());
             // Known signature-method URIs are checked in order, and any unknown method throws
             // before key material is used.
             if (jO(signatureMethod, Qi))
@@ -754,14 +754,14 @@ namespace Asn1Codec
                 rsa.ComputeHash();
                 // Each branch converts its raw signature bytes to text in the same way, so the
                 // output format does not depend on the algorithm.
-                signatureValue.i(TextCodec3.DecodeAsciiOrLatin1(TextCodec3.ConvertBytesWithFlag(rsa.GetSignatureValue(), false)));
+                signatureValue.i(PemEncodingHelper.DecodeAsciiOrLatin1(PemEncodingHelper.ConvertBytesWithFlag(rsa.GetSignatureValue(), false)));
                 }
             else if (method == DsaMethod)
                 {
                 dsa.S(certificate);
                 dsa.b(data);
                 dsa.bh();
-                signatureValue.i(TextCodec3.DecodeAsciiOrLatin1(TextCodec3.ConvertBytesWithFlag(dsa.G(), false)));
+                signatureValue.i(PemEncodingHelper.DecodeAsciiOrLatin1(PemEncodingHelper.ConvertBytesWithFlag(dsa.G(), false)));
                 }
             else if (method == HmacMethod)
                 {
@@ -778,7 +778,7 @@ namespace Asn1Codec
                     }
 
                 hmac.Process();
-                signatureValue.i(TextCodec3.DecodeAsciiOrLatin1(TextCodec3.ConvertBytesWithFlag(hmac.GetSignerCertificate(), false)));
+                signatureValue.i(PemEncodingHelper.DecodeAsciiOrLatin1(PemEncodingHelper.ConvertBytesWithFlag(hmac.GetSignerCertificate(), false)));
                 }
 
             r(jH("Signature value: {0}", signatureValue.Q()));

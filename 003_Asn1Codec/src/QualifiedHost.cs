@@ -18,7 +18,7 @@ namespace Asn1Codec {
 		public QualifiedHost() : this("", "", "") {
 		}
 
-		public NamespaceList Fields = new NamespaceList();
+		public EntryList Fields = new EntryList();
 		public QualifiedHost(string prefix, string host, string suffix) {
 			Host = host;
 			Suffix = suffix;

@@ -99,7 +99,7 @@ namespace Asn1Codec
 
 		public override string ToString()
 		{
-			TextBuilder builder = new TextBuilder();
+			TextBuilder2 builder = new TextBuilder2();
 			if (prefix.Length > 0)
 			{
 				builder.Append(prefix + ":");

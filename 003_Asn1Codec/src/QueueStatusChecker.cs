@@ -13,7 +13,7 @@ namespace Asn1Codec
 			internal int Count;
 		}
 
-		public bool IsQueued(ByteEncoder a, string z)
+		public bool IsQueued(FileNode a, string z)
 		{
 			// A file counts as queued only when its name ends in ".queued".
 			bool result = Poly1305Mac.EndsWithText(z, ".queued", 'Υ', '\u038D');

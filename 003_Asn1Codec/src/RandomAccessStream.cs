@@ -51,7 +51,7 @@ namespace Asn1Codec
         {
         }
 
-        internal RandomAccessStream(ByteEncoder source, string mode)
+        internal RandomAccessStream(FileNode source, string mode)
         {
             this.Open(source.xy(), mode);
         }
@@ -145,7 +145,7 @@ namespace Asn1Codec
                     line.u((byte)value);
                 }
             }
-            return TextCodec3.DecodeDefaultText(line.r()) as string;
+            return PemEncodingHelper.DecodeDefaultText(line.r()) as string;
         }
 
         /// <summary>

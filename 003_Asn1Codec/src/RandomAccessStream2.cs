@@ -87,7 +87,7 @@ namespace Asn1Codec {
     /// end of stream.
     /// </summary>
     public string ReadLine() {
-      ByteBuffer buffer = new ByteBuffer();
+      ByteBuffer6 buffer = new ByteBuffer6();
       int current = -1;
       while ((current = BagObjectId.ReadStreamByte<Stream>(stream, 129, '\u00FE')) != -1) {
         if (current == 13) {

@@ -4,7 +4,7 @@ namespace Asn1Codec {
     /// seeks, length and position all throw NotSupportedException.
     /// </summary>
     internal sealed class ReadAdapter : System.IO.Stream {
-        private BufferedStreamBase target;
+        private StreamAdapter target;
 
         public override bool CanRead {
             get {
@@ -42,7 +42,7 @@ namespace Asn1Codec {
             }
         }
 
-        internal ReadAdapter(BufferedStreamBase stream) {
+        internal ReadAdapter(StreamAdapter stream) {
             target = stream;
         }
 

@@ -6,17 +6,17 @@ namespace Asn1Codec {
     /// Pushback layer: bytes written here are read back first, before any byte from the wrapped
     /// reader.
     /// </summary>
-    internal sealed class ReadWriteBuffer : BufferedStreamBase
+    internal sealed class ReadWriteBuffer : StreamAdapter
     {
         private byte[] pushback;
         private int pending;
         private Support.ParseState readState = new Support.ParseState();
-        internal ReadWriteBuffer(BufferedStreamBase rdr) : this(rdr,1024) {
+        internal ReadWriteBuffer(StreamAdapter rdr) : this(rdr,1024) {
         }
         /// <summary>
         /// bufferSize caps how many bytes may be pending at once; more throws when copied in.
         /// </summary>
-        internal ReadWriteBuffer(BufferedStreamBase cbr, int bufferSize) : base(cbr) {
+        internal ReadWriteBuffer(StreamAdapter cbr, int bufferSize) : base(cbr) {
             pushback = new byte[bufferSize];
             this.readState.k = 0;
             this.pending = 0;

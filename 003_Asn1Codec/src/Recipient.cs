@@ -99,7 +99,7 @@ namespace Asn1Codec
 
             internal DavResponseParser Target;
 
-            internal NamespaceList Parent;
+            internal EntryList Parent;
 
             internal int
             Size;

@@ -23,7 +23,7 @@ namespace Asn1Codec
 		{
 			internal byte[] Bytes;
 
-			internal BufferedStreamBase Origin;
+			internal StreamAdapter Origin;
 
 			internal long Offset;
 
@@ -41,7 +41,7 @@ namespace Asn1Codec
 		public RecordBuffer()
 		{
 			record = new RecordData();
-			record.s = new TextBuilder();
+			record.s = new TextBuilder2();
 			record.b = "";
 			record.o = "";
 			record.r = "";
@@ -58,7 +58,7 @@ namespace Asn1Codec
 		/// </summary>
 		public void Reset()
 		{
-			record.s = new TextBuilder();
+			record.s = new TextBuilder2();
 		}
 
 		public string GetTitle()

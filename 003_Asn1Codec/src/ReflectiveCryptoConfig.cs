@@ -337,13 +337,13 @@ namespace Asn1Codec
         /// </summary>
         public override void GenerateKey()
         {
-             SetKey(CryptoBridge.GenerateRandomBytes(KeySizeValue / 8));
+             SetKey(CryptoHelper.GenerateRandomBytes(KeySizeValue / 8));
         }
 
         public override void GenerateIV()
         {
             // FeedbackSizeValue is 64, so the IV is 8 bytes.
-            v(CryptoBridge.GenerateRandomBytes(FeedbackSizeValue / 8));
+            v(CryptoHelper.GenerateRandomBytes(FeedbackSizeValue / 8));
         }
 
         /// <summary>

@@ -26,7 +26,7 @@ namespace Asn1Codec
         {
             try
             {
-                return CryptoBridge.GetAsymmetricKeySize(algorithm);
+                return CryptoHelper.GetAsymmetricKeySize(algorithm);
             }
             catch (CryptographicException ex)
             {
@@ -42,7 +42,7 @@ namespace Asn1Codec
         {
             try
             {
-                CryptoBridge.SetAsymmetricKeySize(algorithm, size);
+                CryptoHelper.SetAsymmetricKeySize(algorithm, size);
                 keySize = size;
             }
             catch (CryptographicException ex)

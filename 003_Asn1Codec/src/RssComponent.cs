@@ -37,7 +37,7 @@ namespace Asn1Codec {
     static System.Collections.Hashtable itemRules;
 
     FeedChannel channel;
-    NamespaceList attributes;
+    EntryList attributes;
     string xmlProlog;
     byte[] data;
 
@@ -106,13 +106,13 @@ namespace Asn1Codec {
       o = new Block16CipherTransform.PlaceholderP();
 
       this.channel = new FeedChannel();
-      this.attributes = new NamespaceList();
+      this.attributes = new EntryList();
 
-      o.N = new NamespaceList();
+      o.N = new EntryList();
       o.Y = -1;
       o.O = 0;
       this.xmlProlog = "";
-      this.data = BufferDefaults.v;
+      this.data = SessionBase.v;
 
       this.isDirty = false;
 
@@ -150,7 +150,7 @@ namespace Asn1Codec {
     /// </summary>
     /// <param name="MessageText">The RSS document text.</param>
     public void SetContent(string MessageText) {
-      this.data = TextCodec3.EncodeDefault(MessageText);
+      this.data = PemEncodingHelper.EncodeDefault(MessageText);
       this.ParseDocument();
     }
 
@@ -166,7 +166,7 @@ namespace Asn1Codec {
         }
         catch (OpmlException ex2) {
           ex1 = ex2;
-          this.data = TextCodec3.EncodeDefault(((OpmlException) ex1).FormatMessage());
+          this.data = PemEncodingHelper.EncodeDefault(((OpmlException) ex1).FormatMessage());
         }
       }
 
@@ -227,7 +227,7 @@ namespace Asn1Codec {
     /// <summary>
     ///  Access all of the additional channel attributes at once.
     /// </summary>
-    public NamespaceList GetAttributes() {
+    public EntryList GetAttributes() {
       return this.attributes;
     }
 
@@ -245,7 +245,7 @@ namespace Asn1Codec {
     /// <summary>
     ///  Access the internal ArrayList of RSS item elements.
     /// </summary>
-    public NamespaceList GetItems() {
+    public EntryList GetItems() {
       return this.o.N;
     }
 
@@ -285,7 +285,7 @@ namespace Asn1Codec {
       return this.valueFormat;
     }
 
-    protected internal override string ApplySetting(ConfigEntry2 e) {
+    protected internal override string ApplySetting(IConfigReader e) {
       if (e.X("ValueFormat")) {
         if (e.t()) {
           return NumberBlock.JoinPair<object, object>("", this.GetValueFormat(), 819, 886) as string;
@@ -336,8 +336,8 @@ namespace Asn1Codec {
         num1 = 0;
       }
       else {
-        textArray1[PartElement] = TextCodec3.SubstringRange(path, 0, num1);
-        path = TextCodec3.SubstringFrom(path, num1 + 1);
+        textArray1[PartElement] = PemEncodingHelper.SubstringRange(path, 0, num1);
+        path = PemEncodingHelper.SubstringFrom(path, num1 + 1);
       }
 
       num1 = nsoftware.core.CHTTPContextWrapper.IndexOfString<string, string>(path, "@", 658, 'ʹ');
@@ -346,8 +346,8 @@ namespace Asn1Codec {
         textArray1[PartAttribute] = "";
       }
       else {
-        textArray1[PartName] = TextCodec3.SubstringRange(path, 0, num1);
-        textArray1[PartAttribute] = TextCodec3.SubstringFrom(path, num1 + 1);
+        textArray1[PartName] = PemEncodingHelper.SubstringRange(path, 0, num1);
+        textArray1[PartAttribute] = PemEncodingHelper.SubstringFrom(path, num1 + 1);
       }
 
       return textArray1;
@@ -413,7 +413,7 @@ namespace Asn1Codec {
     /// </summary>
     public void LoadBytes(string s) {
       this.Dk(s);
-      this.data = TextCodec3.CopyBytesOrEmpty(this.yH());
+      this.data = PemEncodingHelper.CopyBytesOrEmpty(this.yH());
     }
 
     /// <summary>
@@ -424,7 +424,7 @@ namespace Asn1Codec {
 
       base.pD(s);
 
-      this.data = TextCodec3.CopyBytesOrEmpty(this.yH());
+      this.data = PemEncodingHelper.CopyBytesOrEmpty(this.yH());
     }
 
     /// <summary>
@@ -433,7 +433,7 @@ namespace Asn1Codec {
     public void LoadAtom(string atomMessage) {
       this.LoadBytes(atomMessage);
 
-      if (this.o.D && TextCodec3.EqualsIgnoreCase(this.xA(), "application/atom+xml")) {
+      if (this.o.D && PemEncodingHelper.EqualsIgnoreCase(this.xA(), "application/atom+xml")) {
         throw new OpmlException(InvalidVersionError, "Cannot parse Atom data.");
       }
 
@@ -517,11 +517,11 @@ namespace Asn1Codec {
     public override void Reset() {
       this.channel.Reset();
 
-      HashWriter.ClearArrayList<System.Collections.ArrayList>(this.o.N, 747, 648);
-      this.data = BufferDefaults.v;
+      TableInfoCollection.ClearArrayList<System.Collections.ArrayList>(this.o.N, 747, 648);
+      this.data = SessionBase.v;
 
       this.o.O = 3;
-      HashWriter.ClearArrayList<System.Collections.ArrayList>(this.attributes, 746, 649);
+      TableInfoCollection.ClearArrayList<System.Collections.ArrayList>(this.attributes, 746, 649);
 
       this.o.b.FinishNode();
       this.o.b.SetBuildDom(true);
@@ -553,11 +553,11 @@ namespace Asn1Codec {
     /// </summary>
     public void LoadFromFile(string path) {
       ByteBuffer3 nA1 = new ByteBuffer3();
-      BufferedStreamBase stream1 = null;
+      StreamAdapter stream1 = null;
 
       try {
-        stream1 = (BufferedStreamBase) (Stream) new InputStreamAdapter(new FileBackedStream(path));
-        byte[] buffer1 = new byte[BufferDefaults.B];
+        stream1 = (StreamAdapter) (Stream) new InputStreamAdapter(new FileStreamReader(path));
+        byte[] buffer1 = new byte[SessionBase.B];
 
         int num1 = 0;
 
@@ -582,10 +582,10 @@ namespace Asn1Codec {
     ///  Save the contents of the document to a local file.
     /// </summary>
     public void SaveToFile(string path) {
-      BufferedStreamBase stream1 = null;
+      StreamAdapter stream1 = null;
 
       try {
-        stream1 = (BufferedStreamBase) (Stream) new OutputStreamAdapter(new FileDataSink(path));
+        stream1 = (StreamAdapter) (Stream) new OutputStreamAdapter(new FileOutputStream(path));
         stream1.Write(this.M.i(this.GetContent()));
       } catch (IOException) {
         throw new OpmlException(304, MessageBuilder.Format<string, string, string>("Can't write to file \"", path, "\".", 137, 'è'));
@@ -599,7 +599,7 @@ namespace Asn1Codec {
     }
 
     FeedElement ResolveElement(string path) {
-      if (TextCodec3.EqualsIgnoreCase(path, "channel")) {
+      if (PemEncodingHelper.EqualsIgnoreCase(path, "channel")) {
         return this.channel;
       }
 
@@ -614,11 +614,11 @@ namespace Asn1Codec {
           throw new OpmlException(InvalidPropertyError, MessageBuilder.Format<string, string, string>("Invalid property name (", path, ").", 423, 'ǆ'));
         }
 
-        num1 = RequestOptions.FindIndex<string, string>(path, "]", 4, 'ˁ', 'ʱ');
+        num1 = ArticleInfo.FindIndex<string, string>(path, "]", 4, 'ˁ', 'ʱ');
       }
 
       if (num1 > -1) {
-        num1 = KeyStoreEntry.LookupTableIndex<string>(TextCodec3.SubstringRange(path, 5, num1), '¹', 204) - 1;
+        num1 = KeyStoreEntry.LookupTableIndex<string>(PemEncodingHelper.SubstringRange(path, 5, num1), '¹', 204) - 1;
       }
       else {
         throw new OpmlException(InvalidIndexError, "Invalid array index.");
@@ -633,7 +633,7 @@ namespace Asn1Codec {
     /// </summary>
     void BuildDocument() {
       object obj1 = (this.o.O != 0) ? MessageBuilder.Format<string, string, string>("version=\"", versionNames[this.o.O], "\"", 799, ';') : "";
-      TextBuilder builder1 = new TextBuilder();
+      TextBuilder2 builder1 = new TextBuilder2();
       int num2;
       XmlAttribute attribute1;
       if (XmlName.AreEqual<string, string>(this.channel.ItemCount(), "", 547, 596)) {
@@ -685,7 +685,7 @@ namespace Asn1Codec {
       this.channel.WriteEnd(builder1);
       builder1.Append("");
 
-      this.data = TextCodec3.EncodeDefault(builder1.ToText());
+      this.data = PemEncodingHelper.EncodeDefault(builder1.ToText());
       this.isDirty = false;
     }
 
@@ -703,12 +703,12 @@ namespace Asn1Codec {
       num2 = nsoftware.core.CHTTPContextWrapper.IndexOfString<string, string>(text1, "encoding=\"", 507, 'ǐ');
       num2 = (num2 > 0) ? (num2 + 10) : num2;
 
-      if ((num1 >= 0) && (num2 > 0) && (num2 < RequestOptions.FindIndex<string, string>(text1, ">", num1, '´', 'Ä'))) {
-        this.M.H(TextCodec3.SubstringRange(text1, num2, RequestOptions.FindIndex<string, string>(text1, "\"", num2, 'ɲ', 'Ȃ')));
+      if ((num1 >= 0) && (num2 > 0) && (num2 < ArticleInfo.FindIndex<string, string>(text1, ">", num1, '´', 'Ä'))) {
+        this.M.H(PemEncodingHelper.SubstringRange(text1, num2, ArticleInfo.FindIndex<string, string>(text1, "\"", num2, 'ɲ', 'Ȃ')));
         text1 = (string) this.M.V(this.data);
       }
 
-      obj2 = TextCodec3.CopyBytesOrEmpty(this.data);
+      obj2 = PemEncodingHelper.CopyBytesOrEmpty(this.data);
 
       this.Reset();
 
@@ -716,7 +716,7 @@ namespace Asn1Codec {
 
       if ((text1 != null) && (StringLengthHelper.LengthOf<string>(text1, 103, 68) > 0)) {
         if (TripleDesHelper.MatchStrings<string, string>(text1, "ȹƇƑ", 409, 426)) {
-          text1 = TextCodec3.SubstringFrom(text1, StringLengthHelper.LengthOf<string>("", 5, 38));
+          text1 = PemEncodingHelper.SubstringFrom(text1, StringLengthHelper.LengthOf<string>("", 5, 38));
         }
 
         this.o.b.WriteName(text1);
@@ -747,14 +747,14 @@ namespace Asn1Codec {
         string text1 = (string) node1.GetLocation();
         FeedElement pw1 = null;
 
-        if (TextCodec3.EqualsIgnoreCase(text1, "channel")) {
+        if (PemEncodingHelper.EqualsIgnoreCase(text1, "channel")) {
           this.channel.ParseNode(this.o.b, node1, false);
           this.LoadChildren(this.channel, node1);
-        } else if (TextCodec3.EqualsIgnoreCase(text1, "image")) {
+        } else if (PemEncodingHelper.EqualsIgnoreCase(text1, "image")) {
           this.LoadChildren(this.channel, node1);
-        } else if (TextCodec3.EqualsIgnoreCase(text1, "textInput")) {
+        } else if (PemEncodingHelper.EqualsIgnoreCase(text1, "textInput")) {
           this.LoadChildren(this.channel, node1);
-        } else if (TextCodec3.EqualsIgnoreCase(text1, "item")) {
+        } else if (PemEncodingHelper.EqualsIgnoreCase(text1, "item")) {
           pw1 = new FeedItem(this.o.b, node1, false);
 
           if ((this.o.Y == -1) || (this.o.N.ItemCount() < this.o.Y)) {

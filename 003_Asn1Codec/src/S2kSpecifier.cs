@@ -31,7 +31,7 @@ namespace Asn1Codec {
             int count = 96; this.state.Count = count;
             this.state.Primary.K();
             // Fills the salt with 8 bytes; types 1 and 3 always carry exactly 8.
-            Asn1Codec.CryptoHelper.a(this.state.Primary, 8);
+            Asn1Codec.CryptoHelper4.a(this.state.Primary, 8);
         }
 
         /// <summary>
@@ -40,27 +40,27 @@ namespace Asn1Codec {
         /// </summary>
         public int Read(byte[] data, int offset) {
             if(null == data || offset < 0 || data.Length <= offset)
-                throw(new Asn1Codec.OpmlException(105, Asn1Codec.CryptoHelper.qW(105)));
+                throw(new Asn1Codec.OpmlException(105, Asn1Codec.CryptoHelper4.qW(105)));
             int count = 1;
             this.state.Position = data[offset++] & 0xff;
             // A type byte is never below zero, so every type reads a hash id.
             if(!(this.state.Position < S2kSpecifier.SimpleS2k)) {
                 if(data.Length <= offset)
-                    throw(new Asn1Codec.OpmlException(105, Asn1Codec.CryptoHelper.qW(105)));
+                    throw(new Asn1Codec.OpmlException(105, Asn1Codec.CryptoHelper4.qW(105)));
                 ++count;
                 this.hashAlgorithm = data[offset++] & 0xff;
             } //if
             // Both salted types, and any type above 1, carry a salt.
             if(!(this.state.Position < S2kSpecifier.SaltedS2k)) {
                 if(data.Length - offset < 8)
-                    throw(new Asn1Codec.OpmlException(105, Asn1Codec.CryptoHelper.qW(105)));
+                    throw(new Asn1Codec.OpmlException(105, Asn1Codec.CryptoHelper4.qW(105)));
                 count += 8;
-                this.state.Primary.X(Asn1Codec.TextCodec3.CopySegment(data, offset, 8), 8);
+                this.state.Primary.X(Asn1Codec.PemEncodingHelper.CopySegment(data, offset, 8), 8);
                 offset += 8;
             } //if
             if(S2kSpecifier.IteratedSaltedS2k == this.state.Position) {
                 if(data.Length <= offset)
-                    throw(new Asn1Codec.OpmlException(105, Asn1Codec.CryptoHelper.qW(105)));
+                    throw(new Asn1Codec.OpmlException(105, Asn1Codec.CryptoHelper4.qW(105)));
                 ++count;
                 // Only the encoded count byte is kept; it is expanded each time it is used.
                 int iterations = data[offset] & 0xff;
@@ -87,15 +87,15 @@ namespace Asn1Codec {
             Asn1Codec.ByteBuffer2 input = new Asn1Codec.ByteBuffer2();
             if(!(this.state.Position < S2kSpecifier.SaltedS2k))
                 input.jX(this.state.Primary);
-            Asn1Codec.CryptoHelper.j(input, passphrase);
+            Asn1Codec.CryptoHelper4.j(input, passphrase);
             Asn1Codec.ByteBuffer2 digest = new Asn1Codec.ByteBuffer2();
             // Each round hashes one more leading zero byte than the last, so the digests differ;
             // rounds continue until at least keyBits bits exist.
             for(int preload = 0; digest.S() * 8 < keyBits; ++preload) {
-                Object hash = Asn1Codec.CryptoHelper.V(this.hashAlgorithm);
+                Object hash = Asn1Codec.CryptoHelper4.V(this.hashAlgorithm);
                 byte[] zeros = new byte[preload];
-                Asn1Codec.CryptoHelper.Dx((System.Security.Cryptography.HashAlgorithm)hash, zeros, preload);
-                Asn1Codec.CryptoHelper.Dx((System.Security.Cryptography.HashAlgorithm)hash, input.j(), input.S());
+                Asn1Codec.CryptoHelper4.Dx((System.Security.Cryptography.HashAlgorithm)hash, zeros, preload);
+                Asn1Codec.CryptoHelper4.Dx((System.Security.Cryptography.HashAlgorithm)hash, input.j(), input.S());
                 if(S2kSpecifier.IteratedSaltedS2k == this.state.Position) {
                     // Count byte c expands to (16 + low 4 bits) shifted left by (high 4 bits + 6);
                     // for c = 96 that is 16<<12 = 65536.
@@ -106,11 +106,11 @@ namespace Asn1Codec {
                     // total.
                     for(remaining -= input.S(); remaining > 0;
                             remaining -= (input.S() > remaining) ? remaining : input.S())
-                        Asn1Codec.CryptoHelper.Y((System.Security.Cryptography.HashAlgorithm)hash, input.j(), 0,
+                        Asn1Codec.CryptoHelper4.Y((System.Security.Cryptography.HashAlgorithm)hash, input.j(), 0,
                             (input.S() > remaining) ? remaining : input.S());
                 }
-                Asn1Codec.CryptoHelper.Do(hash as System.Security.Cryptography.HashAlgorithm, Asn1Codec.ProtocolConstants.EmptyBytes, 0);
-                Asn1Codec.CryptoHelper.N(hash as System.Security.Cryptography.HashAlgorithm, digest);
+                Asn1Codec.CryptoHelper4.Do(hash as System.Security.Cryptography.HashAlgorithm, Asn1Codec.Defaults.EmptyBytes, 0);
+                Asn1Codec.CryptoHelper4.N(hash as System.Security.Cryptography.HashAlgorithm, digest);
             }
             // Rounds keyBits up to whole bytes, e.g. 129 bits gives 17 bytes, and drops the
             // surplus digest bytes.
@@ -132,11 +132,11 @@ namespace Asn1Codec {
             else return "Unknown S2K!!!";
             if(!(this.state.Position < S2kSpecifier.SimpleS2k)) {
                 this.state.Secondary.O(", Hash: ");
-                this.state.Secondary.O(Asn1Codec.CryptoHelper.qc(this.hashAlgorithm));
+                this.state.Secondary.O(Asn1Codec.CryptoHelper4.qc(this.hashAlgorithm));
             }
             if(!(this.state.Position < S2kSpecifier.SaltedS2k)) {
                 this.state.Secondary.O(", Salt: ");
-                Asn1Codec.CryptoHelper.Dk(this.state.Primary.j(), this.state.Primary.S(), this.state.Secondary);
+                Asn1Codec.CryptoHelper4.Dk(this.state.Primary.j(), this.state.Primary.S(), this.state.Secondary);
             }
             if(S2kSpecifier.IteratedSaltedS2k == this.state.Position) {
                 this.state.Secondary.O(", Count: ");

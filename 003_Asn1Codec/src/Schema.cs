@@ -38,7 +38,7 @@ namespace Asn1Codec
 				internal int toRole;
 				internal string elementText;
 				internal string typeName;
-				internal NamespaceList ownerList;
+				internal EntryList ownerList;
 
 				protected internal string ResolveName(string t)
 				{

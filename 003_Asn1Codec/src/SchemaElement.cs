@@ -5,7 +5,7 @@ namespace Asn1Codec
 		//used when parsing the CSDL
 		internal class EntityType : EdmxElement
 		{
-				NamespaceList properties;
+				EntryList properties;
 
 				/// <summary>
 				/// Collects Property children in document order, numbering from 1 and stopping at
@@ -14,7 +14,7 @@ namespace Asn1Codec
 				public EntityType(string parentSchema, MarkupParser node, int valueFlags) 
 						: base(parentSchema, node, valueFlags)
 				{
-						properties = new NamespaceList();
+						properties = new EntryList();
 						int index;
 
 						string tmpPath = node.GetCurrentXPath();
@@ -33,9 +33,9 @@ namespace Asn1Codec
 				/// Hides the base member of the same name and returns the property list, not the
 				/// long description text.
 				/// </summary>
-				public new NamespaceList GetLongDescription()
+				public new EntryList GetLongDescription()
 				{
-						NamespaceList retVal = properties;
+						EntryList retVal = properties;
 						return retVal;
 				}
 		}
@@ -44,7 +44,7 @@ namespace Asn1Codec
 		internal sealed class NavigatedEntityType : EntityType
 		{
 				string[] key = null;
-				NamespaceList navProps = new NamespaceList();
+				EntryList navProps = new EntryList();
 
 				public NavigatedEntityType(string parentSchema, MarkupParser node, int valueFlags) 
 						: base(parentSchema, node, valueFlags)
@@ -54,7 +54,7 @@ namespace Asn1Codec
 						string tmpPath = node.GetCurrentXPath();
 
 						int i;
-						NamespaceList keyList = new NamespaceList();
+						EntryList keyList = new EntryList();
 						for (index = 1; node.TrySelectNode(tmpPath + "/Key/PropertyRef[" + index + "]"); index++)
 						{
 								keyList.Add(node.GetAttributeValueByName("Name"));
@@ -64,11 +64,11 @@ namespace Asn1Codec
 						// must allow for a null result from GetKeyNames.
 						if (keyList.ItemCount() > 0)
 						{
-								key = new String[((NamespaceList) keyList).ItemCount()];
+								key = new String[((EntryList) keyList).ItemCount()];
 
-								for (i = 0; i < ((NamespaceList) keyList).ItemCount(); i++)
+								for (i = 0; i < ((EntryList) keyList).ItemCount(); i++)
 								{
-										key[i] = (String) ((NamespaceList) keyList).GetItemAt(i);
+										key[i] = (String) ((EntryList) keyList).GetItemAt(i);
 								}
 						}
 
@@ -91,9 +91,9 @@ namespace Asn1Codec
 						return retVal;
 				}
 
-				public NamespaceList GetNavigationProperties()
+				public EntryList GetNavigationProperties()
 				{
-						NamespaceList retVal = navProps;
+						EntryList retVal = navProps;
 						return retVal;
 				}
 

@@ -49,7 +49,7 @@ namespace Asn1Codec
 			}
 			// Fills the caller's array directly, not the 4-byte field, so any length works; an
 			// empty array is allowed.
-			CryptoBridge.CopyRandomBytes(rngSource.h, buffer, 0, buffer.Length);
+			CryptoHelper.CopyRandomBytes(rngSource.h, buffer, 0, buffer.Length);
 		}
 
 		public override double NextDouble()
@@ -64,7 +64,7 @@ namespace Asn1Codec
 		public SecureRandom()
 		{
 			rngSource = new BaseXmlWriter.RngSource();
-			rngSource.h = CryptoBridge.CreateRandomGeneratorSafe("RNG") as RandomNumberGenerator;
+			rngSource.h = CryptoHelper.CreateRandomGeneratorSafe("RNG") as RandomNumberGenerator;
 			// Four bytes is exactly one Int32 or UInt32 sample for Next and NextDouble.
 			buffer = new byte[4];
 		}

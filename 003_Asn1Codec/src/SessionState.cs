@@ -9,7 +9,7 @@ namespace Asn1Codec {
 	/// </summary>
 	internal sealed class SessionState : ConnectionBase {
 		public int Index;
-		public NamespaceList Storage = new NamespaceList();
+		public EntryList Storage = new EntryList();
 		public ByteBuffer2 Options2 = new ByteBuffer2();
 		public SessionState() {
 			// Explicitly restates the int default of zero.

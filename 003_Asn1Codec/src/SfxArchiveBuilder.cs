@@ -16,7 +16,7 @@ namespace Asn1Codec
 		[StructLayout(LayoutKind.Auto)]
 		internal struct ResourceRecord
 		{
-			internal BufferedStreamBase Owner;
+			internal StreamAdapter Owner;
 
 			internal int Offset;
 
@@ -417,7 +417,7 @@ namespace Asn1Codec
 				{
 					LogDebug("m_RequireAdminPrivs is true");
 					LogDebug("Updating manifest");
-					byte[] array = TextCodec3.EncodeAsciiOrLatin1Bytes(AdminManifest);
+					byte[] array = PemEncodingHelper.EncodeAsciiOrLatin1Bytes(AdminManifest);
 					// Resource type 24 is RT_MANIFEST and name 1 is the manifest an executable
 					// uses, so replacing it makes the program request administrator rights when
 					// started.
@@ -491,7 +491,7 @@ namespace Asn1Codec
 			}
 			catch (IOException ex)
 			{
-				throw new CryptoException(BufferDefaults.t, AttributeCodec.ExtractErrorMessage<global::System.Exception>(ex, 957, 1007));
+				throw new CryptoException(SessionBase.t, AttributeCodec.ExtractErrorMessage<global::System.Exception>(ex, 957, 1007));
 			}
 		}
 

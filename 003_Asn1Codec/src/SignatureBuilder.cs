@@ -4,7 +4,7 @@ namespace Asn1Codec {
 	/// from them. The public buffers are read and written directly by the finder and appender, so
 	/// their contents are the shared state.
 	/// </summary>
-	internal sealed class SignatureBuilder : PipeBase {
+	internal sealed class SignatureBuilder : XmlAlgorithmMapper {
 		private ByteBuffer2 tempBuffer = new ByteBuffer2();
 		public ByteBuffer2 signatureId = new ByteBuffer2();
 		public ByteBuffer2 canonicalizationMethod = new ByteBuffer2();
@@ -12,7 +12,7 @@ namespace Asn1Codec {
 		public ByteBuffer2 signatureValue = new ByteBuffer2();
 		public ByteBuffer2 signatureXml = new ByteBuffer2();
 		public ByteBuffer2 inclusiveNamespaces = new ByteBuffer2();
-		public NamespaceList references = new NamespaceList();
+		public EntryList references = new EntryList();
 		public KeyInfoBuilder signatureWriter = new KeyInfoBuilder();
 		#region ctor
 		public SignatureBuilder() {
@@ -91,9 +91,9 @@ namespace Asn1Codec {
 			xml.O(jH("<ds:CanonicalizationMethod Algorithm=\"{0}\"></ds:CanonicalizationMethod>", canonicalization.Q()));
 			xml.O(jH("<ds:SignatureMethod Algorithm=\"{0}\"></ds:SignatureMethod>", method.Q()));
 			for (int index = 0; index < references.ItemCount(); index++) {
-				var reference = references.GetItemAt(index) as SignatureReference;
-				var transforms = new FormVariableList();
-				var prefixLists = new FormVariableList();
+				var reference = references.GetItemAt(index) as SignatureInfoBuilder;
+				var transforms = new StringList();
+				var prefixLists = new StringList();
 				var digestMethod = new ByteBuffer2();
 				W(reference.P(), ",", transforms);
 				C(reference.l(), ",", prefixLists);
@@ -105,7 +105,7 @@ namespace Asn1Codec {
 				N(reference.b(), digestMethod);
 				// An empty URI signs the whole document. A URI flagged by e() is written as given,
 				// and any other URI is treated as an element id and gets a leading '#'.
-				if (((BufferDefaults)this).SetInputString(reference.O()) > 0) {
+				if (((SessionBase)this).SetInputString(reference.O()) > 0) {
 					if (reference.e()) xml.O(jH("<ds:Reference URI=\"{0}\">", reference.O()));
 					else xml.O(jH("<ds:Reference URI=\"#{0}\">", reference.O()));
 				}
@@ -145,7 +145,7 @@ namespace Asn1Codec {
 		public void LogReferences() {
 			r(jS("{0} references in the signature:", references.ItemCount()));
 			for (int index = 0; index < references.ItemCount(); index++) {
-				var reference = references.GetItemAt(index) as SignatureReference;
+				var reference = references.GetItemAt(index) as SignatureInfoBuilder;
 				r(jS("Reference {0}:", index));
 				r(jc("XMLElement      =", reference.Y()));
 				r(jc("URI             =", reference.O()));
@@ -171,7 +171,7 @@ namespace Asn1Codec {
 				// move it.
 				parser.ValidateXPath(signedInfoPath);
 				if (!jO(GetLocalNameAt(parser, index), "Reference")) continue;
-				var reference = new SignatureReference();
+				var reference = new SignatureInfoBuilder();
 				var referencePath = new ByteBuffer2();
 				var uri = new ByteBuffer2();
 				var digestMethod = new ByteBuffer2();

@@ -180,7 +180,7 @@ namespace Asn1Codec
             return num == InvalidId;
         }
 
-        protected internal override void WriteFields(NamespaceList p1)
+        protected internal override void WriteFields(EntryList p1)
         {
             // Writes the current name under "alg"; an invalid id writes an empty string here, not
             // an omitted field.

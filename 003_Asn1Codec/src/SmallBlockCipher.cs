@@ -14,12 +14,12 @@ internal class SmallBlockCipher:SymmetricAlgorithmBase{public SmallBlockCipher()
 	
 	public override void GenerateKey(){
 		// The key length follows the current KeySizeValue, 8 bytes by default.
-		this.D(CryptoBridge.GenerateRandomBytes(this.KeySizeValue/8));}
+		this.D(CryptoHelper.GenerateRandomBytes(this.KeySizeValue/8));}
 	
 	public override void GenerateIV(){
 		// The IV length is taken from the feedback size, 8 bytes, which matches the one allowed
 		// block size.
-		this.v(CryptoBridge.GenerateRandomBytes(this.FeedbackSizeValue/8));}
+		this.v(CryptoHelper.GenerateRandomBytes(this.FeedbackSizeValue/8));}
 	
 	public override ICryptoTransform CreateDecryptor(byte[] rgbKey, byte[] rgbIV){
 		return new KeyedCipherTransform(rgbKey, rgbIV, ModeValue, PaddingValue);}

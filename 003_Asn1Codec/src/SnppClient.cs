@@ -9,7 +9,7 @@ namespace Asn1Codec
 	/// SNPP paging client. Each public operation runs as one numbered action, and only one action
 	/// may run at a time.
 	/// </summary>
-	internal sealed class SnppClient : SocketTransfer
+	internal sealed class SnppClient : FileTransferClient
 	{
 		public const int ErrorCodeInvalid = 321;
 
@@ -72,7 +72,7 @@ namespace Asn1Codec
 			{
 				channel = (IDataChannel)aa;
 			}
-			SetHttpPolicy(BufferDefaults.apw);
+			SetHttpPolicy(SessionBase.apw);
 			gx(true);
 			try
 			{
@@ -94,7 +94,7 @@ namespace Asn1Codec
 			base.SetHandlers(aa);
 		}
 
-		protected internal override string ApplySetting(ConfigEntry2 aa)
+		protected internal override string ApplySetting(IConfigReader aa)
 		{
 			string result;
 			if (aa.X("SingleLineMessage"))
@@ -357,7 +357,7 @@ namespace Asn1Codec
 								{
 								}
 							}
-							((BufferDefaults)this).IsFlagSet();
+							((SessionBase)this).IsFlagSet();
 						}
 					}
 					finally

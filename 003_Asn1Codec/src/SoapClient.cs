@@ -37,7 +37,7 @@ namespace Asn1Codec {
         private string encodingStyle;
         private string methodName;
         private string soapAction;
-        private NamespaceList parameters;
+        private EntryList parameters;
         private string methodNamespacePrefix;
         private string methodAttributes;
         private MarkupParser parser;
@@ -58,7 +58,7 @@ namespace Asn1Codec {
             this.context.K = "";
             this.soapAction = "";
             this.context.h = SoapVersion11;
-            this.parameters = new NamespaceList();
+            this.parameters = new EntryList();
             this.methodNamespacePrefix = "m";
             this.context.L = "encodingStyle";
             this.methodAttributes = "";
@@ -89,10 +89,10 @@ namespace Asn1Codec {
         }
 
         public string GetPayload() {
-            return TextCodec3.TrimNulTerminator(xW());
+            return PemEncodingHelper.TrimNulTerminator(xW());
         }
 
-        protected internal override string ApplySetting(ConfigEntry2 setting) {
+        protected internal override string ApplySetting(IConfigReader setting) {
             if (setting.X("IgnoreBadAttributePrefixes") || setting.X("IgnoreBadElementPrefixes") || setting.X("CacheContent") || setting.X("PreserveWhitespace"))
             {
                 return parser.ApplySetting(setting);
@@ -173,7 +173,7 @@ namespace Asn1Codec {
         // 
         public string GetParameterValue(string name) {
             for (int index = 0; index < parameters.ItemCount(); index++) {
-                EncodedText parameter = (EncodedText)this.parameters.GetItem(index);
+                TextPayload parameter = (TextPayload)this.parameters.GetItem(index);
                 if (parameter.GetText() == name)
                 {
                     return parameter.CloneText();
@@ -187,11 +187,11 @@ namespace Asn1Codec {
         }
 
         public void AddParameter(string name, string value) {
-            this.parameters.Add(new EncodedText(name, value));
+            this.parameters.Add(new TextPayload(name, value));
         }
 
         public void AddBinaryParameter(string name, byte[] data, int length) {
-            this.parameters.Add(new EncodedText(name, data, length));
+            this.parameters.Add(new TextPayload(name, data, length));
         }
 
         public int GetOperationState() {
@@ -260,16 +260,16 @@ namespace Asn1Codec {
             return parser.GetNodeValue();
         }
 
-        public NamespaceList GetChildNodes() {
+        public EntryList GetChildNodes() {
             object namespaces = this.parser.GetNamespaceList();
-            return namespaces as NamespaceList;
+            return namespaces as EntryList;
         }
 
         public int GetNodeCount() {
             return parser.GetNamespaceCount();
         }
 
-        public NamespaceList GetParameters() {
+        public EntryList GetParameters() {
             return parameters;
         }
 
@@ -285,7 +285,7 @@ namespace Asn1Codec {
             this.parameters.TruncateTo(count);
         }
 
-        public void AddParameterItem(EncodedText item) {
+        public void AddParameterItem(TextPayload item) {
             this.parameters.Add(item);
         }
 
@@ -310,7 +310,7 @@ namespace Asn1Codec {
             {
                 return "";
             }
-            EncodedText first = (EncodedText)parameters.GetItem(0);
+            TextPayload first = (TextPayload)parameters.GetItem(0);
             return first != null ? first.CloneText() : "";
         }
 
@@ -332,11 +332,11 @@ namespace Asn1Codec {
 
         public string GetRawResponse() {
             object response = this.yH();
-            return TextCodec3.TrimNulTerminator((response as byte[]).Length != 0 ? (byte[])response : xW());
+            return PemEncodingHelper.TrimNulTerminator((response as byte[]).Length != 0 ? (byte[])response : xW());
         }
 
         public void SetRequestData(string data) {
-            WK(data != null ? TextCodec3.EncodeUtf8Bytes(data) : BufferDefaults.v);
+            WK(data != null ? PemEncodingHelper.EncodeUtf8Bytes(data) : SessionBase.v);
         }
 
         public int GetParamStyle() {
@@ -355,12 +355,12 @@ namespace Asn1Codec {
             parser.SetOptions(value);
         }
 
-        public NamespaceList GetChildList() {
-            return (NamespaceList)parser.GetNodeList();
+        public EntryList GetChildList() {
+            return (EntryList)parser.GetNodeList();
         }
 
-        public NamespaceList GetAttributes() {
-            return (NamespaceList)parser.GetChildNodes();
+        public EntryList GetAttributes() {
+            return (EntryList)parser.GetChildNodes();
         }
 
         public int GetNodeType() {
@@ -460,7 +460,7 @@ namespace Asn1Codec {
         }
 
         private static string EscapeXml(string text, bool escapeQuotes) {
-            TextBuilder result = new TextBuilder();
+            TextBuilder2 result = new TextBuilder2();
             for (int i = 0; i < text.Length; i++) {
                 char current = text[i];
                 switch (current) {
@@ -521,7 +521,7 @@ namespace Asn1Codec {
                                 }
                                 break;
                             case OperationInvoke:
-                                WK(BufferDefaults.v);
+                                WK(SessionBase.v);
                                 this.parser.CompleteNode();
                                 this.SetParameterCount(0);
                                 WL(4);
@@ -540,7 +540,7 @@ namespace Asn1Codec {
                                     }
                                     throw ex;
                                 }
-                                WK(BufferDefaults.v);
+                                WK(SessionBase.v);
                                 break;
                             case OperationProcessFault:
                                 ParseFault();
@@ -548,7 +548,7 @@ namespace Asn1Codec {
                         }
                     }
                     catch (OpmlException ex) {
-                        WK(BufferDefaults.v);
+                        WK(SessionBase.v);
                         ReportError(ex);
                     }
                 }
@@ -566,7 +566,7 @@ namespace Asn1Codec {
             }
         }
 
-        protected internal override void WriteHeaders(TextBuilder headers) {
+        protected internal override void WriteHeaders(TextBuilder2 headers) {
             if (GetSoapVersion() == SoapVersion11) {
                 headers.Append("SOAPAction: " + soapAction + "\r\n");
             }
@@ -576,7 +576,7 @@ namespace Asn1Codec {
             string envelopeNamespace = GetEnvelopeNamespace();
             for (int i = 0; i < GetChildNodes().ItemCount(); ++i) {
                 XmlAttribute declaration = (XmlAttribute)GetChildNodes().GetItemAt(i);
-                if (TextCodec3.EqualsIgnoreCase(envelopeNamespace, declaration.GetOsMajor())) {
+                if (PemEncodingHelper.EqualsIgnoreCase(envelopeNamespace, declaration.GetOsMajor())) {
                     return declaration.GetTag();
                 }
             }
@@ -584,7 +584,7 @@ namespace Asn1Codec {
         }
 
         protected internal void AddParameterWithType(string name, string attributes, string value) {
-            AddParameterItem(new EncodedText(name, value, attributes));
+            AddParameterItem(new TextPayload(name, value, attributes));
         }
 
         protected internal void WriteRequest() {
@@ -594,7 +594,7 @@ namespace Asn1Codec {
             if (context.K.Length == 0) {
                 throw new OpmlException(MissingMethodUriError, "No method URI. Please specify a valid MethodURI.");
             }
-            if (TextCodec3.IsNullOrShort(xj())) {
+            if (PemEncodingHelper.IsNullOrShort(xj())) {
                 this.Wy(GetContentType());
             }
 
@@ -641,7 +641,7 @@ namespace Asn1Codec {
             request.O(">");
 
             for (int i = 0; i < parameters.ItemCount(); ++i) {
-                EncodedText parameter = (EncodedText)parameters.GetItem(i);
+                TextPayload parameter = (TextPayload)parameters.GetItem(i);
                 if (parameter == null) {
                     continue;
                 }
@@ -717,7 +717,7 @@ namespace Asn1Codec {
                     break;
                 }
 
-                TextBuilder attributes = new TextBuilder();
+                TextBuilder2 attributes = new TextBuilder2();
                 bool first = true;
                 for (int i = 0; i < this.parser.attributeList.ItemCount(); i++) {
                     QualifiedName attribute = (QualifiedName)this.parser.attributeList.GetItem(i);
@@ -727,7 +727,7 @@ namespace Asn1Codec {
                     attributes.Append(attribute.GetLocalName()).Append("=\"").Append(attribute.GetValue()).Append("\"");
                     first = false;
                 }
-                parameters.Add(new EncodedText(this.parser.GetNodePrefix(), this.parser.GetNodeAttributes(), attributes.ToText()));
+                parameters.Add(new TextPayload(this.parser.GetNodePrefix(), this.parser.GetNodeAttributes(), attributes.ToText()));
             }
         }
 
@@ -883,7 +883,7 @@ namespace Asn1Codec {
             internal ArrayList Items;
             internal string Key;
             internal int Index;
-            internal NamespaceList Arguments;
+            internal EntryList Arguments;
             internal WaitCallback Callback;
 
             internal RequestState() {

@@ -3,7 +3,7 @@ using System.Net.Sockets;
 
 namespace Asn1Codec {
     /// <summary>TCP/IP-based ClientConnection using the System.Net.Sockets.Socket class.</summary>
-	internal abstract class SocketChannelBase:BufferDefaults,IByteStream {
+	internal abstract class SocketChannelBase:SessionBase,IByteStream {
 
 		public const int PortDefault			= 100;
 		public const int PortAlt		= 101;
@@ -46,7 +46,7 @@ namespace Asn1Codec {
 		protected const int ModeRead = 0;
 		protected const int ModeWrite = 1;
 		protected const int ModeBoth = 2;
-		protected CodecBase Host;
+		protected ScriptSession Host;
 		protected System.Net.Sockets.Socket ActiveSocket;
 		protected System.Net.Sockets.Socket BaseSocket;
 
@@ -107,7 +107,7 @@ namespace Asn1Codec {
 
 
 		/// <summary>Creates a new ClientConnection object using the specified objects.</summary>
-		public SocketChannelBase( CodecBase host, System.Net.Sockets.Socket socket, object owner ): base(owner){
+		public SocketChannelBase( ScriptSession host, System.Net.Sockets.Socket socket, object owner ): base(owner){
 			options = new SymmetricAlgorithmBase.ChannelOptions();
 			Host = null;
 			this.ActiveSocket = null;
@@ -147,7 +147,7 @@ namespace Asn1Codec {
 			options.Busy = false;
 			// An empty delimiter turns off delimited reads. ReadAvailable then hands on all
 			// buffered data.
-			options.Delimiter = BufferDefaults.EmptyBuffer as byte[];
+			options.Delimiter = SessionBase.EmptyBuffer as byte[];
 			options.SslFlag = false;
 			options.Overflow = false;
 

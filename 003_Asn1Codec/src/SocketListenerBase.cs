@@ -33,7 +33,7 @@ namespace Asn1Codec
 
 		internal long BytesTransferred;
 
-		internal BufferedStreamBase FileWriter;
+		internal StreamAdapter FileWriter;
 
 		internal string PendingLine;
 
@@ -67,7 +67,7 @@ namespace Asn1Codec
 		{
 		}
 
-		protected internal override string ApplySetting(ConfigEntry2 setting)
+		protected internal override string ApplySetting(IConfigReader setting)
 		{
 			string result;
 			if (setting.X("BindExclusively"))
@@ -151,7 +151,7 @@ namespace Asn1Codec
 					throw new OpmlException(107, "Cannot change LocalHost when Listening is true.");
 				}
 				LocalHost = host;
-				SocketEnvironment.sM(TextCodec3.NullToEmptyText(host));
+				SocketEnvironment.sM(PemEncodingHelper.NullToEmptyText(host));
 			}
 			finally
 			{
@@ -273,7 +273,7 @@ namespace Asn1Codec
 					{
 						throw new OpmlException(FirewallClient.c, "A valid certificate is required before the server can be activated.");
 					}
-					K(((BufferDefaults)this).GetHeaders(), GetSslAlgorithmList());
+					K(((SessionBase)this).GetHeaders(), GetSslAlgorithmList());
 				}
 				IPAddress iPAddress = null;
 				string localHost = GetLocalHost();
@@ -437,14 +437,14 @@ namespace Asn1Codec
 		/// </summary>
 		private static int NextPort(string portRange, int lastPort)
 		{
-			string[] array = TextCodec3.V(portRange, ",", true);
+			string[] array = PemEncodingHelper.V(portRange, ",", true);
 			for (int i = 0; i < array.Length; i++)
 			{
 				if (array[i].Length == 0)
 				{
 					continue;
 				}
-				string[] bounds = TextCodec3.V(array[i], "-", true);
+				string[] bounds = PemEncodingHelper.V(array[i], "-", true);
 				int low = 0;
 				int high = 0;
 				try

@@ -1,6 +1,6 @@
 namespace Asn1Codec
 {
-    internal sealed class SourceReadStream : BufferedStreamBase
+    internal sealed class SourceReadStream : StreamAdapter
     {
         private BitInputBuffer bits = null;
         private InputRefiller refiller = null;

@@ -213,11 +213,11 @@ namespace Asn1Codec
         }
         public static bool IsGroupExchangeKex(string name)
         {
-            return (TextCodec3.EqualsIgnoreCase(name, KexGroupExchangeSha1) || TextCodec3.EqualsIgnoreCase(name, KexGroupExchangeSha256));
+            return (PemEncodingHelper.EqualsIgnoreCase(name, KexGroupExchangeSha1) || PemEncodingHelper.EqualsIgnoreCase(name, KexGroupExchangeSha256));
         }
         public static bool IsEcdhKex(string name)
         {
-            return ((TextCodec3.EqualsIgnoreCase(name, "ecdh-sha2-nistp256") || TextCodec3.EqualsIgnoreCase(name, "ecdh-sha2-nistp384")) || TextCodec3.EqualsIgnoreCase(name, "ecdh-sha2-nistp521"));
+            return ((PemEncodingHelper.EqualsIgnoreCase(name, "ecdh-sha2-nistp256") || PemEncodingHelper.EqualsIgnoreCase(name, "ecdh-sha2-nistp384")) || PemEncodingHelper.EqualsIgnoreCase(name, "ecdh-sha2-nistp521"));
         }
         /// <summary>
         /// "none" always comes first so that NegotiateAlgorithm can pick it when the peer sends an
@@ -377,7 +377,7 @@ namespace Asn1Codec
         /// first one allowed by the mask. An allowed match ends the read early, so any OIDs after
         /// it stay unread in the packet.
         /// </summary>
-        public static string NegotiateGssMechanism(PacketBuffer packet, int mask)
+        public static string NegotiateGssMechanism(ByteBuffer packet, int mask)
         {
             int count = packet.ReadUInt32();
             // Zero means no restriction: all mask bits are set, so Kerberos (bit 1) and NTLM (bit
@@ -420,7 +420,7 @@ namespace Asn1Codec
             BerCodec codec = new BerCodec();
             codec.WriteObjectIdentifier(oid);
             byte[] buffer = codec.GetEncodedBytes();
-            return ("gss-" + group + "-" + hash + "-" + TextCodec3.DecodeDefaultText(TextCodec3.TransformBytes(1, buffer)));
+            return ("gss-" + group + "-" + hash + "-" + PemEncodingHelper.DecodeDefaultText(PemEncodingHelper.TransformBytes(1, buffer)));
         }
         /// <summary>
         /// Splits on commas and passes the parts to the matching Negotiate method. The order of the
@@ -428,27 +428,27 @@ namespace Asn1Codec
         /// </summary>
         public static string[] ParseCompressionList(string list)
         {
-            string[] names = TextCodec3.SplitText(list, ",", true);
+            string[] names = PemEncodingHelper.SplitText(list, ",", true);
             return NegotiateCompression(names);
         }
         public static string[] ParseCipherList(string list)
         {
-            string[] names = TextCodec3.SplitText(list, ",", true);
+            string[] names = PemEncodingHelper.SplitText(list, ",", true);
             return NegotiateCipher(names);
         }
         public static string[] ParseKeyExchangeList(string list)
         {
-            string[] names = TextCodec3.SplitText(list, ",", true);
+            string[] names = PemEncodingHelper.SplitText(list, ",", true);
             return NegotiateKeyExchange(names);
         }
         public static string[] ParseMacList(string list)
         {
-            string[] names = TextCodec3.SplitText(list, ",", true);
+            string[] names = PemEncodingHelper.SplitText(list, ",", true);
             return NegotiateMac(names);
         }
         public static string[] ParsePublicKeyList(string list)
         {
-            string[] names = TextCodec3.SplitText(list, ",", true);
+            string[] names = PemEncodingHelper.SplitText(list, ",", true);
             return NegotiatePublicKey(names);
         }
         public static string[] NegotiateCompression(string[] requested)
@@ -486,7 +486,7 @@ namespace Asn1Codec
                     string str = requested[i];
                     for (int j = 0; j < supported.Length; j++)
                     {
-                        if (TextCodec3.EqualsIgnoreCase(str, supported[j]))
+                        if (PemEncodingHelper.EqualsIgnoreCase(str, supported[j]))
                         {
                             list.Add(supported[j]);
                             break;
@@ -494,7 +494,7 @@ namespace Asn1Codec
                     }
                 }
             }
-            else if (TextCodec3.EqualsIgnoreCase("none", supported[0]))
+            else if (PemEncodingHelper.EqualsIgnoreCase("none", supported[0]))
             {
                 list.Add("none");
             }
@@ -502,7 +502,7 @@ namespace Asn1Codec
             // was null, the message is built by joining a null array.
             if (list.Count == 0)
             {
-                throw new OpmlException(0x3ed, "There were no known " + kind + " algorithms in algorithm list \"" + TextCodec3.JoinWithSeparator(requested, ",") + "\". Please use one of the following algorithms: \"" + TextCodec3.JoinWithSeparator(supported, ",") + "\".");
+                throw new OpmlException(0x3ed, "There were no known " + kind + " algorithms in algorithm list \"" + PemEncodingHelper.JoinWithSeparator(requested, ",") + "\". Please use one of the following algorithms: \"" + PemEncodingHelper.JoinWithSeparator(supported, ",") + "\".");
             }
             return (string[]) list.ToArray(typeof(string));
         }

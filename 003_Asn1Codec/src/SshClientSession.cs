@@ -102,11 +102,11 @@ namespace Asn1Codec
 
 		internal bool verbose;
 
-		private DsaKeyWrapper.PemSection options;
+		private DsaKeyData.PemSection options;
 
 		public SshClientSession(object owner, object eventSink) : base(owner, (Socket)null, eventSink)
 		{
-			options = new DsaKeyWrapper.PemSection();
+			options = new DsaKeyData.PemSection();
 			options.Content = "";
 			if (owner is IGroupWriter)
 			{
@@ -275,14 +275,14 @@ namespace Asn1Codec
 		{
 			options.Header = caKey;
 			string[] algorithms = (string[])base.HandleRetry();
-			NamespaceList ordered = new NamespaceList();
-			if (!TextCodec3.IsNullOrShort(caKey))
+			EntryList ordered = new EntryList();
+			if (!PemEncodingHelper.IsNullOrShort(caKey))
 			{
 				ordered.Add("ssh-rsa-cert-v01@openssh.com");
 			}
 			for (int i = 0; i < algorithms.Length; i++)
 			{
-				if (!TextCodec3.EqualsIgnoreCase(algorithms[i], "ssh-rsa-cert-v01@openssh.com"))
+				if (!PemEncodingHelper.EqualsIgnoreCase(algorithms[i], "ssh-rsa-cert-v01@openssh.com"))
 				{
 					ordered.Add(algorithms[i]);
 				}
@@ -302,9 +302,9 @@ namespace Asn1Codec
 
 		public string GetFingerprintHashAlgorithm()
 		{
-			if (TextCodec3.IsNullOrShort(options.Content))
+			if (PemEncodingHelper.IsNullOrShort(options.Content))
 			{
-				return BufferDefaults.Sha256Available ? "SHA256" : "MD5";
+				return SessionBase.Sha256Available ? "SHA256" : "MD5";
 			}
 			return options.Content;
 		}
@@ -388,7 +388,7 @@ namespace Asn1Codec
 				catch (Exception ex)
 				{
 					retryCount++;
-					if (ex is CryptoException && ((CryptoException)ex).GetCode() == BufferDefaults.FatalErrorCode)
+					if (ex is CryptoException && ((CryptoException)ex).GetCode() == SessionBase.FatalErrorCode)
 					{
 						reconnectEnabled = false;
 						retryCount = 0;
@@ -552,10 +552,10 @@ namespace Asn1Codec
 			}
 			else if (setting.NameIs("UpdateTerminalSize") && !setting.IsQuery())
 			{
-				string[] parts = TextCodec3.SplitString(setting.GetValue(), ",");
+				string[] parts = PemEncodingHelper.SplitString(setting.GetValue(), ",");
 				if (parts.Length == 4)
 				{
-					UpdateTerminalSize(GetChannel(parts[0]), (int)TextCodec3.ParseLongDecimal(parts[1]), (int)TextCodec3.ParseLongDecimal(parts[2]), CompareText(parts[3], "true") == 0);
+					UpdateTerminalSize(GetChannel(parts[0]), (int)PemEncodingHelper.ParseLongDecimal(parts[1]), (int)PemEncodingHelper.ParseLongDecimal(parts[2]), CompareText(parts[3], "true") == 0);
 				}
 			}
 			else if (setting.NameIs("SignedSSHCert"))
@@ -684,7 +684,7 @@ namespace Asn1Codec
 			authenticated = false;
 			ResetSessionState();
 			serverHostKey = null;
-			SetHttpPolicy(BufferDefaults.DefaultPolicy);
+			SetHttpPolicy(SessionBase.DefaultPolicy);
 			EnableReceiving(true);
 			this.OpenConnection(true, true);
 			base.OnConnected();
@@ -750,12 +750,12 @@ namespace Asn1Codec
 			return SshSession.FindCommonAlgorithm(clientAlgorithms, serverAlgorithms);
 		}
 
-		public override void SetSessionId(BigNumber value)
+		public override void SetSessionId(BigNumber2 value)
 		{
 			base.SessionIdValue = value;
 		}
 
-		public override void SetKeySet(BigNumber value)
+		public override void SetKeySet(BigNumber2 value)
 		{
 			RemoteCookie = value;
 		}
@@ -785,7 +785,7 @@ namespace Asn1Codec
 				{
 					throw new CryptoException(SshClientSession.KexEcdhFailed, "Cannot compute ECDH shared secret.");
 				}
-				LocalCookie = new BigNumber(1, secret);
+				LocalCookie = new BigNumber2(1, secret);
 			}
 			else
 			{
@@ -818,7 +818,7 @@ namespace Asn1Codec
 			serverKexInit = data;
 		}
 
-		protected internal override void ReadAlgorithmList(PacketBuffer packet)
+		protected internal override void ReadAlgorithmList(ByteBuffer packet)
 		{
 			base.ReadAlgorithmList(packet);
 			if (SshAlgorithms.IsGroupExchangeKex(base.KexAlgorithm))
@@ -842,7 +842,7 @@ namespace Asn1Codec
 		protected internal void SendDhGroupInit()
 		{
 			this.LogMessage("Sending Diffie-Hellman Group key exchange initialization request.");
-			PacketBuffer packet = SshSession.CreatePacket(34);
+			ByteBuffer packet = SshSession.CreatePacket(34);
 			packet.WriteInt(SshSession.DefaultBufferSize);
 			packet.WriteInt(this.preferredDhGroupBits);
 			packet.WriteInt(8192);
@@ -854,25 +854,25 @@ namespace Asn1Codec
 			this.LogMessage("Sending ECDH key exchange initialization request.");
 			try
 			{
-				PacketBuffer packet = SshSession.CreatePacket(30);
-				AgreementCalculator agreement = (AgreementCalculator)CryptoBridge.CreateAsymmetricAlgorithm("ecdh");
+				ByteBuffer packet = SshSession.CreatePacket(30);
+				AgreementCalculator agreement = (AgreementCalculator)CryptoHelper.CreateAsymmetricAlgorithm("ecdh");
 				if (base.KexAlgorithm == "ecdh-sha2-nistp256")
 				{
 					agreement.SetCurve(0);
-					ExchangeHashAlgorithm = CryptoBridge.CreateHashAlgorithm("SHA256");
+					ExchangeHashAlgorithm = CryptoHelper.CreateHashAlgorithm("SHA256");
 				}
 				else if (base.KexAlgorithm == "ecdh-sha2-nistp384")
 				{
 					agreement.SetCurve(1);
-					ExchangeHashAlgorithm = CryptoBridge.CreateHashAlgorithm("SHA384");
+					ExchangeHashAlgorithm = CryptoHelper.CreateHashAlgorithm("SHA384");
 				}
 				else if (base.KexAlgorithm == "ecdh-sha2-nistp521")
 				{
 					agreement.SetCurve(2);
-					ExchangeHashAlgorithm = CryptoBridge.CreateHashAlgorithm("SHA512");
+					ExchangeHashAlgorithm = CryptoHelper.CreateHashAlgorithm("SHA512");
 				}
 				base.Keys = agreement.GenerateKeyPair(true);
-				base.SessionIdValue = new BigNumber(AgreementCalculator.EncodePoint(false, base.Keys.PublicX, base.Keys.PublicY));
+				base.SessionIdValue = new BigNumber2(AgreementCalculator.EncodePoint(false, base.Keys.PublicX, base.Keys.PublicY));
 				packet.WritePayload(base.SessionIdValue.ToByteArray());
 				WritePacket(packet, true);
 			}
@@ -882,50 +882,50 @@ namespace Asn1Codec
 			}
 		}
 
-		protected internal void HandleDhGroupReply(PacketBuffer packet)
+		protected internal void HandleDhGroupReply(ByteBuffer packet)
 		{
-			DhPrime = new BigNumber(1, packet.ReadPayload());
-			DhGenerator = new BigNumber(1, packet.ReadPayload());
+			DhPrime = new BigNumber2(1, packet.ReadPayload());
+			DhGenerator = new BigNumber2(1, packet.ReadPayload());
 			int bits = DhPrime.BitLength();
 			try
 			{
 				if (base.KexAlgorithm == SshAlgorithms.KexGroupExchangeSha256)
 				{
-					ExchangeHashAlgorithm = CryptoBridge.CreateHashAlgorithm("SHA256");
+					ExchangeHashAlgorithm = CryptoHelper.CreateHashAlgorithm("SHA256");
 				}
 				else
 				{
-					ExchangeHashAlgorithm = CryptoBridge.CreateHashAlgorithm("SHA1");
+					ExchangeHashAlgorithm = CryptoHelper.CreateHashAlgorithm("SHA1");
 				}
 			}
 			catch (CryptographicException ex)
 			{
 				throw new CryptoException(KexGroupFailed, "Cannot set diffie-hellman group: " + OpmlException.GetErrorText(ex));
 			}
-			SetLocalExchangeValue(new BigNumber(CryptoBridge.GenerateRandomBytes(bits / 8)));
+			SetLocalExchangeValue(new BigNumber2(CryptoHelper.GenerateRandomBytes(bits / 8)));
 			this.LogMessage("Sending Diffie-Hellman group exchange init message. Server selected safe prime with order of " + bits + " bits.");
 			packet = SshSession.CreatePacket(32);
 			packet.WritePayload(base.SessionIdValue.ToByteArray());
 			WritePacket(packet, true);
 		}
 
-		protected internal void HandleDhReply(PacketBuffer packet)
+		protected internal void HandleDhReply(ByteBuffer packet)
 		{
 			this.LogMessage("Verifying server's Diffie-Hellman key exchange response.");
 			byte[] hostKeyBlob = packet.ReadPayload();
 			SetServerHostKeyBlob(hostKeyBlob);
-			byte[] caKey = BufferDefaults.EmptyBytes;
+			byte[] caKey = SessionBase.EmptyBytes;
 			bool signedKeyValid = false;
 			string certSubject = "";
 			string certIssuer = "";
 			Certificate hostKey = null;
 
-			if (TextCodec3.EqualsIgnoreCase(HostKeyAlgorithm, "ssh-rsa-cert-v01@openssh.com"))
+			if (PemEncodingHelper.EqualsIgnoreCase(HostKeyAlgorithm, "ssh-rsa-cert-v01@openssh.com"))
 			{
 				Hashtable parsed = ParseSignedHostKey(hostKeyBlob);
 				hostKey = new Certificate(10, (byte[])parsed["HostKey"], "", "");
 				caKey = (byte[])parsed["CAKey"];
-				signedKeyValid = TextCodec3.EqualsIgnoreCase("true", (string)parsed["Result"]);
+				signedKeyValid = PemEncodingHelper.EqualsIgnoreCase("true", (string)parsed["Result"]);
 			}
 			else if (SshSession.IsX509Algorithm(HostKeyAlgorithm))
 			{
@@ -955,16 +955,16 @@ namespace Asn1Codec
 				string fingerprint = serverHostKey.GetFingerprint(GetFingerprintHashAlgorithm());
 				if (acceptedFingerprints != null && acceptedFingerprints.Length > 0)
 				{
-					string[] fingerprints = TextCodec3.Split(acceptedFingerprints, ",", true, false);
+					string[] fingerprints = PemEncodingHelper.Split(acceptedFingerprints, ",", true, false);
 					for (int i = 0; fingerprints != null && i < fingerprints.Length; i++)
 					{
-						accept[0] = accept[0] | TextCodec3.EqualsIgnoreCase(fingerprint, fingerprints[i]);
+						accept[0] = accept[0] | PemEncodingHelper.EqualsIgnoreCase(fingerprint, fingerprints[i]);
 					}
 				}
 
-				if (!accept[0] && signedKeyValid && caKey.Length > 0 && !TextCodec3.IsNullOrShort(options.Header))
+				if (!accept[0] && signedKeyValid && caKey.Length > 0 && !PemEncodingHelper.IsNullOrShort(options.Header))
 				{
-					if (TextCodec3.BytesEqual(caKey, ParseSignedCert(options.Header, null)))
+					if (PemEncodingHelper.BytesEqual(caKey, ParseSignedCert(options.Header, null)))
 					{
 						accept[0] = true;
 					}
@@ -993,7 +993,7 @@ namespace Asn1Codec
 				this.LogMessage("Verified server's host key matched original.");
 			}
 
-			SetKeySet(new BigNumber(1, packet.ReadPayload()));
+			SetKeySet(new BigNumber2(1, packet.ReadPayload()));
 			byte[] signature = packet.ReadPayload();
 			ComputeExchangeHash();
 			string signatureAlgorithm = HostKeyAlgorithm == "ssh-rsa-cert-v01@openssh.com" ? "ssh-rsa" : HostKeyAlgorithm;
@@ -1029,35 +1029,35 @@ namespace Asn1Codec
 			{
 				list = sigAlgorithms + list;
 			}
-			string[] names = TextCodec3.Split(list, ",", true, true);
+			string[] names = PemEncodingHelper.Split(list, ",", true, true);
 			for (int i = 0; i < names.Length; i++)
 			{
 				string name = names[i].Trim();
-				bool listEmpty = TextCodec3.IsNullOrShort(sigAlgorithms);
-				if ((listEmpty || TextCodec3.EqualsIgnoreCase(name, "ssh-rsa")) && GetKeyType() == 1)
+				bool listEmpty = PemEncodingHelper.IsNullOrShort(sigAlgorithms);
+				if ((listEmpty || PemEncodingHelper.EqualsIgnoreCase(name, "ssh-rsa")) && GetKeyType() == 1)
 				{
 					return "ssh-rsa";
 				}
-				if ((listEmpty || TextCodec3.EqualsIgnoreCase(name, "ssh-dss")) && GetKeyType() == 2)
+				if ((listEmpty || PemEncodingHelper.EqualsIgnoreCase(name, "ssh-dss")) && GetKeyType() == 2)
 				{
 					return "ssh-dss";
 				}
-				if ((listEmpty || TextCodec3.EqualsIgnoreCase(name, "ecdsa-sha2-nistp256") || TextCodec3.EqualsIgnoreCase(name, "ecdsa-sha2-nistp384") || TextCodec3.EqualsIgnoreCase(name, "ecdsa-sha2-nistp521")) && GetKeyType() == 3)
+				if ((listEmpty || PemEncodingHelper.EqualsIgnoreCase(name, "ecdsa-sha2-nistp256") || PemEncodingHelper.EqualsIgnoreCase(name, "ecdsa-sha2-nistp384") || PemEncodingHelper.EqualsIgnoreCase(name, "ecdsa-sha2-nistp521")) && GetKeyType() == 3)
 				{
-					PacketBuffer keyBlob = new PacketBuffer(BuildRsaOrDsaBlob());
+					ByteBuffer keyBlob = new ByteBuffer(BuildRsaOrDsaBlob());
 					return keyBlob.ReadString();
 				}
-				if (TextCodec3.EqualsIgnoreCase(name, "x509v3-sign-rsa") && GetKeyType() == 1 && !GetClientCertificate().IsHardwareKey())
+				if (PemEncodingHelper.EqualsIgnoreCase(name, "x509v3-sign-rsa") && GetKeyType() == 1 && !GetClientCertificate().IsHardwareKey())
 				{
 					return "x509v3-sign-rsa";
 				}
-				if (TextCodec3.EqualsIgnoreCase(name, "x509v3-sign-dss") && GetKeyType() == 2 && !GetClientCertificate().IsHardwareKey())
+				if (PemEncodingHelper.EqualsIgnoreCase(name, "x509v3-sign-dss") && GetKeyType() == 2 && !GetClientCertificate().IsHardwareKey())
 				{
 					return "x509v3-sign-dss";
 				}
 			}
 
-			if (TextCodec3.IsNullOrShort(sigAlgorithms))
+			if (PemEncodingHelper.IsNullOrShort(sigAlgorithms))
 			{
 				throw new CryptoException(1032, "Can not find a valid client signing algorithm.");
 			}
@@ -1068,7 +1068,7 @@ namespace Asn1Codec
 		{
 			this.RequestService("ssh-userauth");
 			this.LogMessage("Authenticating user for service \"" + service + "\".");
-			PacketBuffer request = SshSession.CreatePacket(50);
+			ByteBuffer request = SshSession.CreatePacket(50);
 			request.WriteString(userName, "UTF-8");
 			request.WriteString(service, "US-ASCII");
 			if (useNone)
@@ -1082,7 +1082,7 @@ namespace Asn1Codec
 			}
 
 			this.LogMessage("Requesting user's authentication mechanism list from SSH host.");
-			PacketBuffer response = SendAndWait(request, new byte[] { 52, 51 });
+			ByteBuffer response = SendAndWait(request, new byte[] { 52, 51 });
 			string methods = "";
 			if (GetMessageType(response) != 52)
 			{
@@ -1094,7 +1094,7 @@ namespace Asn1Codec
 
 			while (GetMessageType(response) != 52)
 			{
-				string[] available = TextCodec3.SplitString(methods, ",");
+				string[] available = PemEncodingHelper.SplitString(methods, ",");
 				string method = "Anonymous";
 				request = SshSession.CreatePacket(50);
 				request.WriteString(userName, "UTF-8");
@@ -1107,21 +1107,21 @@ namespace Asn1Codec
 					{
 						string[] token = new string[] { this.DecodeBytesToString(response.ToArray()) };
 						OnCustomPrompt(token);
-						request = new PacketBuffer();
+						request = new ByteBuffer();
 						request.WriteInt(0);
 						request.WriteByte(0);
 						request.WriteRaw(EncodeStringToBytes(token[0]));
-						response = SendAndWait(request, BufferDefaults.EmptyBytes);
+						response = SendAndWait(request, SessionBase.EmptyBytes);
 					}
 					while (GetMessageType(response) != 52 && GetMessageType(response) != 51);
 				}
-				else if (TextCodec3.ContainsObject(available, "publickey") && GetKeyType() != 0 && !attempted[3])
+				else if (PemEncodingHelper.ContainsObject(available, "publickey") && GetKeyType() != 0 && !attempted[3])
 				{
 					method = "Public key";
 					this.LogMessage("Attempting public key authentication.");
-					byte[] keyBlob = BufferDefaults.EmptyBytes;
+					byte[] keyBlob = SessionBase.EmptyBytes;
 					string algorithm = "";
-					if (!TextCodec3.IsNullOrShort(options.Footer))
+					if (!PemEncodingHelper.IsNullOrShort(options.Footer))
 					{
 						string[] certAlgorithm = new string[1];
 						keyBlob = ParseSignedCert(options.Footer, certAlgorithm);
@@ -1150,7 +1150,7 @@ namespace Asn1Codec
 						request.WriteBoolean(true);
 						request.WriteString(algorithm);
 						request.WritePayload(keyBlob);
-						PacketBuffer signedData = new PacketBuffer();
+						ByteBuffer signedData = new ByteBuffer();
 						signedData.WritePayload(GetExchangeHash());
 						signedData.WriteRaw(request.GetBytesFrom(5));
 						this.SignAndAppend(request, signedData.ToArray(), algorithm);
@@ -1165,7 +1165,7 @@ namespace Asn1Codec
 						attempted[3] = true;
 					}
 				}
-				else if (BufferDefaults.GssapiAvailable && TextCodec3.ContainsObject(available, "gssapi-with-mic") && GetSessionMode() == 5 && !attempted[5])
+				else if (SessionBase.GssapiAvailable && PemEncodingHelper.ContainsObject(available, "gssapi-with-mic") && GetSessionMode() == 5 && !attempted[5])
 				{
 					method = "GSS-API with MIC";
 					this.LogMessage("Attempting GSS-API with MIC authentication.");
@@ -1221,7 +1221,7 @@ namespace Asn1Codec
 								this.LogMessage("Acquiring client Kerberos credentials with service principal '" + servicePrincipal + "'.");
 							}
 
-							PacketBuffer micData = new PacketBuffer();
+							ByteBuffer micData = new ByteBuffer();
 							micData.WritePayload(GetExchangeHash());
 							micData.WriteMessageCode(50);
 							micData.WriteString(userName, "UTF-8");
@@ -1272,7 +1272,7 @@ namespace Asn1Codec
 						attempted[5] = true;
 					}
 				}
-				else if (TextCodec3.ContainsObject(available, "password") && password != null && password.Length > 0 && !attempted[2])
+				else if (PemEncodingHelper.ContainsObject(available, "password") && password != null && password.Length > 0 && !attempted[2])
 				{
 					method = "Password";
 					this.LogMessage("Attempting password authentication.");
@@ -1308,7 +1308,7 @@ namespace Asn1Codec
 						attempted[2] = true;
 					}
 				}
-				else if (TextCodec3.ContainsObject(available, "keyboard-interactive") && !attempted[4])
+				else if (PemEncodingHelper.ContainsObject(available, "keyboard-interactive") && !attempted[4])
 				{
 					method = "Keyboard-Interactive";
 					this.LogMessage("Attempting keyboard-interactive authentication.");
@@ -1384,7 +1384,7 @@ namespace Asn1Codec
 		{
 			int channelId = channel.GetId();
 			this.LogMessage("Attempting to open " + terminal + " terminal for channel [" + channelId + "].");
-			PacketBuffer request = SshSession.CreatePacket(98);
+			ByteBuffer request = SshSession.CreatePacket(98);
 			request.WriteInt(channel.GetRemoteId());
 			request.WriteString("pty-req");
 			request.WriteBoolean(true);
@@ -1394,7 +1394,7 @@ namespace Asn1Codec
 			request.WriteInt(pixels ? width : 0);
 			request.WriteInt(pixels ? height : 0);
 			request.WriteString(modes);
-			PacketBuffer response = SendAndWait(request, new byte[] { 99, 100 });
+			ByteBuffer response = SendAndWait(request, new byte[] { 99, 100 });
 			if (GetMessageType(response) == 100)
 			{
 				throw new CryptoException(1033, "Could not open " + terminal + " terminal for channel [" + channelId + "].");
@@ -1406,7 +1406,7 @@ namespace Asn1Codec
 		{
 			int channelId = channel.GetId();
 			this.LogMessage("Attempting to update terminal size for channel [" + channelId + "].");
-			PacketBuffer request = SshSession.CreatePacket(98);
+			ByteBuffer request = SshSession.CreatePacket(98);
 			request.WriteInt(channel.GetRemoteId());
 			request.WriteString("window-change");
 			request.WriteBoolean(false);
@@ -1421,14 +1421,14 @@ namespace Asn1Codec
 		protected internal void StartService(ArmorStates channel, string service, string parameter)
 		{
 			string description = "";
-			if (TextCodec3.EqualsIgnoreCase(service, "subsystem") && parameter != null && parameter.Length > 0)
+			if (PemEncodingHelper.EqualsIgnoreCase(service, "subsystem") && parameter != null && parameter.Length > 0)
 			{
 				description = description + parameter + " ";
 			}
 			description = description + service;
 			int channelId = channel.GetId();
 			this.LogMessage("Attempting to start service \"" + description + "\" on channel [" + channelId + "].");
-			PacketBuffer request = SshSession.CreatePacket(98);
+			ByteBuffer request = SshSession.CreatePacket(98);
 			request.WriteInt(channel.GetRemoteId());
 			request.WriteString(service);
 			request.WriteBoolean(true);
@@ -1436,7 +1436,7 @@ namespace Asn1Codec
 			{
 				request.WriteString(parameter, GetEncoding());
 			}
-			PacketBuffer response = SendAndWait(request, new byte[] { 99, 100 });
+			ByteBuffer response = SendAndWait(request, new byte[] { 99, 100 });
 			if (GetMessageType(response) == 100)
 			{
 				throw new CryptoException(1033, "Channel request failed: could not start \"" + description + "\".");
@@ -1444,7 +1444,7 @@ namespace Asn1Codec
 			this.LogMessage("Successfully started service \"" + description + "\" on channel [" + channelId + "].");
 		}
 
-		protected internal override bool HandleUserAuthMessage(PacketBuffer packet)
+		protected internal override bool HandleUserAuthMessage(ByteBuffer packet)
 		{
 			if (KexState != 4)
 			{
@@ -1469,24 +1469,24 @@ namespace Asn1Codec
 		{
 			try
 			{
-				if (TextCodec3.IsNullOrShort(signedCert))
+				if (PemEncodingHelper.IsNullOrShort(signedCert))
 				{
-					return BufferDefaults.EmptyBytes;
+					return SessionBase.EmptyBytes;
 				}
-				string[] parts = TextCodec3.Split(signedCert, " ", true, false);
+				string[] parts = PemEncodingHelper.Split(signedCert, " ", true, false);
 				if (parts.Length != 3)
 				{
-					return BufferDefaults.EmptyBytes;
+					return SessionBase.EmptyBytes;
 				}
 				if (algorithm != null && algorithm.Length > 0)
 				{
 					algorithm[0] = parts[0];
 				}
-				return TextCodec3.DecodeBase64Text(parts[1]);
+				return PemEncodingHelper.DecodeBase64Text(parts[1]);
 			}
 			catch (Exception)
 			{
-				return BufferDefaults.EmptyBytes;
+				return SessionBase.EmptyBytes;
 			}
 		}
 
@@ -1500,11 +1500,11 @@ namespace Asn1Codec
 		{
 			Hashtable result = new Hashtable();
 			result["HostKey"] = keyBytes;
-			result["CAKey"] = BufferDefaults.EmptyBytes;
+			result["CAKey"] = SessionBase.EmptyBytes;
 			result["Result"] = "True";
 			try
 			{
-				PacketBuffer reader = new PacketBuffer(keyBytes);
+				ByteBuffer reader = new ByteBuffer(keyBytes);
 				reader.ReadString();
 				reader.ReadPayload();
 				byte[] exponent = reader.ReadPayload();
@@ -1519,11 +1519,11 @@ namespace Asn1Codec
 				reader.ReadPayload();
 				reader.ReadPayload();
 				byte[] caKey = reader.ReadPayload();
-				PacketBuffer caReader = new PacketBuffer(caKey);
+				ByteBuffer caReader = new ByteBuffer(caKey);
 				caReader.ReadString();
 				byte[] caExponent = caReader.ReadPayload();
 				byte[] caModulus = caReader.ReadPayload();
-				long now = TextCodec3.UnixTimeSeconds();
+				long now = PemEncodingHelper.UnixTimeSeconds();
 				if (now < validAfter || now > validBefore)
 				{
 					this.LogMessage("The server host key is expired.(valid after: " + FormatUnixTime(validAfter) + "  valid before: " + FormatUnixTime(validBefore) + ").");
@@ -1535,17 +1535,17 @@ namespace Asn1Codec
 					reader.Rewind();
 					byte[] signedData = reader.ReadBytes(signedLength);
 					byte[] signatureBlob = reader.ReadPayload();
-					PacketBuffer signatureReader = new PacketBuffer(signatureBlob);
+					ByteBuffer signatureReader = new ByteBuffer(signatureBlob);
 					signatureReader.ReadString();
 					byte[] signature = signatureReader.ReadPayload();
 					RSAParameters caParameters = new RSAParameters() { Exponent = caExponent, Modulus = caModulus };
-					if (!CryptoBridge.VerifySignature(caParameters, signature, signedData, "SHA1"))
+					if (!CryptoHelper.VerifySignature(caParameters, signature, signedData, "SHA1"))
 					{
 						this.LogMessage("Failed to verify signed host key.");
 						result["Result"] = "False";
 					}
 				}
-				PacketBuffer hostKey = new PacketBuffer();
+				ByteBuffer hostKey = new ByteBuffer();
 				hostKey.WriteString("ssh-rsa");
 				hostKey.WritePayload(exponent);
 				hostKey.WritePayload(modulus);
@@ -1560,7 +1560,7 @@ namespace Asn1Codec
 			return result;
 		}
 
-		private bool HandleKexMessage(PacketBuffer packet)
+		private bool HandleKexMessage(ByteBuffer packet)
 		{
 			if (SshAlgorithms.IsGroupExchangeKex(base.KexAlgorithm))
 			{
@@ -1671,7 +1671,7 @@ namespace Asn1Codec
 			}
 		}
 
-		protected internal override void OnChannelData(ArmorStates channel, PacketBuffer data)
+		protected internal override void OnChannelData(ArmorStates channel, ByteBuffer data)
 		{
 			if (channelEvents != null)
 			{
@@ -1679,7 +1679,7 @@ namespace Asn1Codec
 			}
 		}
 
-		protected internal override void OnChannelRequest(ArmorStates channel, string requestType, PacketBuffer data, bool[] accept)
+		protected internal override void OnChannelRequest(ArmorStates channel, string requestType, ByteBuffer data, bool[] accept)
 		{
 			if (channelEvents != null)
 			{
@@ -1687,7 +1687,7 @@ namespace Asn1Codec
 			}
 		}
 
-		protected internal override void OnChannelExtendedData(ArmorStates channel, string dataType, PacketBuffer data)
+		protected internal override void OnChannelExtendedData(ArmorStates channel, string dataType, ByteBuffer data)
 		{
 			if (channelEvents != null)
 			{

@@ -109,7 +109,7 @@ namespace Asn1Codec
         protected internal byte[] ServerIv;
         protected internal string ServerMacName;
         protected internal byte[] ServerMacKey;
-        protected internal CertificateInfo2 Keys;
+        protected internal EccParameters Keys;
         public string ServerCompression;
         private ICryptoTransform decryptor;
         private byte[] readBuffer;
@@ -144,11 +144,11 @@ namespace Asn1Codec
         protected internal abstract void ReceiveNewKeys();
         protected internal abstract string NegotiateAlgorithm(string[] local, string[] remote);
         protected internal abstract void OnChannelEof(ArmorStates channel);
-        protected internal abstract void OnChannelData(ArmorStates channel, PacketBuffer packet);
+        protected internal abstract void OnChannelData(ArmorStates channel, ByteBuffer packet);
         protected internal abstract void OnSignature(string channelId, string channelType, byte[] data, bool[] accepted);
         protected internal abstract void OnChannelClosed(ArmorStates channel);
-        protected internal abstract void OnChannelRequest(ArmorStates channel, string requestType, PacketBuffer packet, bool[] handled);
-        protected internal abstract void OnChannelExtendedData(ArmorStates channel, string requestType, PacketBuffer packet);
+        protected internal abstract void OnChannelRequest(ArmorStates channel, string requestType, ByteBuffer packet, bool[] handled);
+        protected internal abstract void OnChannelExtendedData(ArmorStates channel, string requestType, ByteBuffer packet);
         protected internal abstract void LogMessage(string message);
 
         public static bool IsValidVersion(string version)
@@ -163,14 +163,14 @@ namespace Asn1Codec
         public SshSession(object owner, Socket socket, object context) : base(owner, socket, context)
         {
             this.state = new TransformSettings.CryptoState();
-            this.state.processors = new NamespaceList();
+            this.state.processors = new EntryList();
             this.AcceptAnyVersion = true;
             this.RemoteVersion = null;
             this.KexAlgorithm = "";
             this.HostKeyAlgorithm = "";
             this.Channels = new Hashtable();
             this.NextChannelIndex = 0;
-            this.MaxWindowSize = BufferDefaults.D;
+            this.MaxWindowSize = SessionBase.D;
             this.MaxPacketSize = 32768;
             this.KexState = KexStateIdle;
             this.RekeyRequested = false;
@@ -238,15 +238,15 @@ namespace Asn1Codec
             this.state.hmacAlgorithm = null;
             this.OutMacLength = 0;
             this.InMacLength = 0;
-            this.receivedMac = BufferDefaults.v;
+            this.receivedMac = SessionBase.v;
             this.InMacIndex = 0;
             this.state.bufferSize = 0;
             this.state.outputCount = 0;
             this.compressor = null;
-            this.compressBuffer = BufferDefaults.v;
+            this.compressBuffer = SessionBase.v;
             this.compressHeaderSent = false;
             this.state.reader = null;
-            this.state.buffer = BufferDefaults.v;
+            this.state.buffer = SessionBase.v;
             this.state.isComplete = false;
             this.state.isOpen = false;
             this.bugCompatibleHmac = false;
@@ -266,14 +266,14 @@ namespace Asn1Codec
 
         private void Initialize()
         {
-            this.state.processors = new NamespaceList();
+            this.state.processors = new EntryList();
             this.AcceptAnyVersion = true;
             this.RemoteVersion = null;
             this.KexAlgorithm = "";
             this.HostKeyAlgorithm = "";
             this.Channels = new Hashtable();
             this.NextChannelIndex = 0;
-            this.MaxWindowSize = BufferDefaults.D;
+            this.MaxWindowSize = SessionBase.D;
             this.MaxPacketSize = 32768;
             this.KexState = KexStateIdle;
             this.RekeyRequested = false;
@@ -340,15 +340,15 @@ namespace Asn1Codec
             this.state.hmacAlgorithm = null;
             this.OutMacLength = 0;
             this.InMacLength = 0;
-            this.receivedMac = BufferDefaults.v;
+            this.receivedMac = SessionBase.v;
             this.InMacIndex = 0;
             this.state.bufferSize = 0;
             this.state.outputCount = 0;
             this.compressor = null;
-            this.compressBuffer = BufferDefaults.v;
+            this.compressBuffer = SessionBase.v;
             this.compressHeaderSent = false;
             this.state.reader = null;
-            this.state.buffer = BufferDefaults.v;
+            this.state.buffer = SessionBase.v;
             this.state.isComplete = false;
             this.state.isOpen = false;
             this.bugCompatibleHmac = false;
@@ -391,27 +391,27 @@ namespace Asn1Codec
 
         public string GetFingerprintHashAlgorithm()
         {
-            return TextCodec3.JoinStrings(",", this.state.names);
+            return PemEncodingHelper.JoinStrings(",", this.state.names);
         }
 
         public string GetSessionMode()
         {
-            return TextCodec3.JoinStrings(",", this.cipherAlgorithms);
+            return PemEncodingHelper.JoinStrings(",", this.cipherAlgorithms);
         }
 
         public string GetKexAlgorithmList()
         {
-            return TextCodec3.JoinStrings(",", this.kexAlgorithms);
+            return PemEncodingHelper.JoinStrings(",", this.kexAlgorithms);
         }
 
         public string GetMacAlgorithmList()
         {
-            return TextCodec3.JoinStrings(",", this.macAlgorithms);
+            return PemEncodingHelper.JoinStrings(",", this.macAlgorithms);
         }
 
         public string GetPublicKeyAlgorithmList()
         {
-            return TextCodec3.JoinStrings(",", this.publicKeyAlgorithms);
+            return PemEncodingHelper.JoinStrings(",", this.publicKeyAlgorithms);
         }
 
         public string[] GetGssapiMechanisms()
@@ -511,27 +511,27 @@ namespace Asn1Codec
 
         public void SetCompressionAlgorithms(string algorithms)
         {
-            this.SetCompressionAlgorithmArray(TextCodec3.V(algorithms, ",", true));
+            this.SetCompressionAlgorithmArray(PemEncodingHelper.V(algorithms, ",", true));
         }
 
         public void SetCipherAlgorithms(string algorithms)
         {
-            this.SetCipherAlgorithmArray(TextCodec3.V(algorithms, ",", true));
+            this.SetCipherAlgorithmArray(PemEncodingHelper.V(algorithms, ",", true));
         }
 
         public void SetKexAlgorithms(string algorithms)
         {
-            this.SetKexAlgorithmArray(TextCodec3.V(algorithms, ",", true));
+            this.SetKexAlgorithmArray(PemEncodingHelper.V(algorithms, ",", true));
         }
 
         public void SetMacAlgorithms(string algorithms)
         {
-            this.SetMacAlgorithmArray(TextCodec3.V(algorithms, ",", true));
+            this.SetMacAlgorithmArray(PemEncodingHelper.V(algorithms, ",", true));
         }
 
         public void SetPublicKeyAlgorithms(string algorithms)
         {
-            this.SetPublicKeyAlgorithmArray(TextCodec3.V(algorithms, ",", true));
+            this.SetPublicKeyAlgorithmArray(PemEncodingHelper.V(algorithms, ",", true));
         }
 
         public void SetMaxChannelCount(int count)
@@ -610,7 +610,7 @@ namespace Asn1Codec
             lock (this.aqf)
             {
                 IEnumerator keys = (IEnumerator)HashtableUtil.X(this.Channels);
-                NamespaceList idleChannels = new NamespaceList();
+                EntryList idleChannels = new EntryList();
                 long now = ArrayCopier.P();
                 while (keys.MoveNext())
                 {
@@ -653,7 +653,7 @@ namespace Asn1Codec
                     }
                     else
                     {
-                        PacketBuffer packet = CreatePacket(80);
+                        ByteBuffer packet = CreatePacket(80);
                         packet.yp("keepalive@openssh.com");
                         packet.yy(true);
                         this.SendPacket(packet);
@@ -670,7 +670,7 @@ namespace Asn1Codec
             }
         }
 
-        protected internal override string ApplySetting(ConfigEntry2 entry)
+        protected internal override string ApplySetting(IConfigReader entry)
         {
             if (entry.X("X"))
             {
@@ -848,7 +848,7 @@ namespace Asn1Codec
                 }
                 this.state.isDirty = entry.u();
             }
-            else if (entry.X("RecordLength") && !TextCodec3.IsNullOrShort(entry.O()))
+            else if (entry.X("RecordLength") && !PemEncodingHelper.IsNullOrShort(entry.O()))
             {
                 if (entry.t())
                 {
@@ -937,7 +937,7 @@ namespace Asn1Codec
 
         public void SendRawMessage(string channelId, int messageType, byte[] payload)
         {
-            PacketBuffer packet = CreatePacket((byte)messageType);
+            ByteBuffer packet = CreatePacket((byte)messageType);
             if (!XmlName.AreEqual<string, string>(channelId, "", 248, 143))
             {
                 ArmorStates channel = this.GetChannel(channelId);
@@ -947,9 +947,9 @@ namespace Asn1Codec
             this.SendPacket(packet);
         }
 
-        public static PacketBuffer CreatePacket(byte messageType)
+        public static ByteBuffer CreatePacket(byte messageType)
         {
-            PacketBuffer packet = new PacketBuffer();
+            ByteBuffer packet = new ByteBuffer();
             packet.yk(0);
             packet.ym(0);
             packet.yN(messageType);
@@ -960,7 +960,7 @@ namespace Asn1Codec
         {
         }
 
-        protected internal void SendPacket(PacketBuffer packet)
+        protected internal void SendPacket(ByteBuffer packet)
         {
             this.WritePacket(packet, false);
         }
@@ -970,7 +970,7 @@ namespace Asn1Codec
             return this.KexState == KexStateComplete;
         }
 
-        protected internal void WritePacket(PacketBuffer packet, bool duringKeyExchange)
+        protected internal void WritePacket(ByteBuffer packet, bool duringKeyExchange)
         {
             lock (this.aqf)
             {
@@ -1015,10 +1015,10 @@ namespace Asn1Codec
                 }
                 if (this.IsEncryptorGcm())
                 {
-                    total = 4 + TextCodec3.RoundUpToMultiple(IdeaAlgorithm.I(length + 4, 16, 665, 'ˌ'), this.state.width) + 16;
+                    total = 4 + PemEncodingHelper.RoundUpToMultiple(IdeaAlgorithm.I(length + 4, 16, 665, 'ˌ'), this.state.width) + 16;
                     padding = total - length - 16;
                     output = new byte[total];
-                    TextCodec3.WriteLittleEndian(total - 4 - 16, output, 0, 4);
+                    PemEncodingHelper.WriteLittleEndian(total - 4 - 16, output, 0, 4);
                     output[4] = (byte)padding;
                     if (this.compressor != null)
                     {
@@ -1028,15 +1028,15 @@ namespace Asn1Codec
                     {
                         packet.B(5, length - 5, output, 5);
                     }
-                    CryptoBridge.FillRandomRange(output, total - padding - 16, padding);
+                    CryptoHelper.FillRandomRange(output, total - padding - 16, padding);
                     ((StringFinder)this.state.transform).A(this.WriteIv, output, 0, output.Length, output, 0);
                 }
                 else
                 {
-                    total = TextCodec3.RoundUpToMultiple(IdeaAlgorithm.I(length + 4, 16, 836, '̑'), this.state.width);
+                    total = PemEncodingHelper.RoundUpToMultiple(IdeaAlgorithm.I(length + 4, 16, 836, '̑'), this.state.width);
                     padding = total - length;
                     output = new byte[total + this.OutMacLength];
-                    TextCodec3.WriteLittleEndian(total - 4, output, 0, 4);
+                    PemEncodingHelper.WriteLittleEndian(total - 4, output, 0, 4);
                     output[4] = (byte)padding;
                     if (this.compressor != null)
                     {
@@ -1046,15 +1046,15 @@ namespace Asn1Codec
                     {
                         packet.B(5, length - 5, output, 5);
                     }
-                    CryptoBridge.FillRandomRange(output, total - padding, padding);
+                    CryptoHelper.FillRandomRange(output, total - padding, padding);
                     if (this.state.macAlgorithm != null)
                     {
                         HashInitializer.InitializeHash<HashAlgorithm>(this.state.macAlgorithm, 116, 8);
-                        byte[] sequence = (byte[])TextCodec3.Int32ToBytes(this.state.bufferSize);
+                        byte[] sequence = (byte[])PemEncodingHelper.Int32ToBytes(this.state.bufferSize);
                         CbcCipher.TransformHashBlock<HashAlgorithm>(this.state.macAlgorithm, sequence, 0, sequence.Length, sequence, 0, 'Ř', 296);
                         CbcCipher.TransformHashBlock<HashAlgorithm>(this.state.macAlgorithm, output, 0, total, output, 0, '̥', 853);
                         ReadWriteBuffer.TransformData<HashAlgorithm>(this.state.macAlgorithm, new byte[0], 0, 0, 612, 597);
-                        ArrayCopier.F(CryptoBridge.GetHashValue(this.state.macAlgorithm), 0, output, total, this.OutMacLength);
+                        ArrayCopier.F(CryptoHelper.GetHashValue(this.state.macAlgorithm), 0, output, total, this.OutMacLength);
                     }
                     if (this.state.transform != null)
                     {
@@ -1130,7 +1130,7 @@ namespace Asn1Codec
             }
         }
 
-        protected internal PacketBuffer ReceivePacket()
+        protected internal ByteBuffer ReceivePacket()
         {
             lock (this.aqf)
             {
@@ -1144,7 +1144,7 @@ namespace Asn1Codec
                 }
                 try
                 {
-                    return (PacketBuffer)this.state.processors.GetItem(0);
+                    return (ByteBuffer)this.state.processors.GetItem(0);
                 }
                 finally
                 {
@@ -1156,7 +1156,7 @@ namespace Asn1Codec
         protected internal void Disconnect(int reasonCode, string description)
         {
             this.LogMessage(TextValue2.JoinStrings(new object[] { "Disconnecting: [", reasonCode, "] ", description }, 706, '˓'));
-            PacketBuffer packet = CreatePacket(1);
+            ByteBuffer packet = CreatePacket(1);
             packet.yk(reasonCode);
             packet.yp(description);
             packet.yp("");
@@ -1171,7 +1171,7 @@ namespace Asn1Codec
 
         protected internal bool VerifySignatureWithKey(ByteSource key, string algorithm, byte[] signature, byte[] data)
         {
-            PacketBuffer reader = new PacketBuffer(signature);
+            ByteBuffer reader = new ByteBuffer(signature);
             byte[] rawSignature = null;
             if (this.state.isOpen)
             {
@@ -1188,9 +1188,9 @@ namespace Asn1Codec
             }
             object keyParameters = GetKeyParameters(key, true);
             string hashName = "SHA1";
-            if (keyParameters is CertificateInfo2)
+            if (keyParameters is EccParameters)
             {
-                CertificateInfo2 ecKey = (CertificateInfo2)keyParameters;
+                EccParameters ecKey = (EccParameters)keyParameters;
                 if (ecKey.S == 0)
                 {
                     hashName = "SHA256";
@@ -1203,13 +1203,13 @@ namespace Asn1Codec
                 {
                     hashName = "SHA521";
                 }
-                PacketBuffer signatureReader = new PacketBuffer(rawSignature);
+                ByteBuffer signatureReader = new ByteBuffer(rawSignature);
                 ByteBuffer3 encoded = new ByteBuffer3();
-                encoded.K(EcMath.i(signatureReader.ReadPayload(), EcMath.a(ecKey.S)));
-                encoded.K(EcMath.i(signatureReader.ReadPayload(), EcMath.a(ecKey.S)));
+                encoded.K(CryptoEngine.i(signatureReader.ReadPayload(), CryptoEngine.a(ecKey.S)));
+                encoded.K(CryptoEngine.i(signatureReader.ReadPayload(), CryptoEngine.a(ecKey.S)));
                 rawSignature = encoded.r();
             }
-            return CryptoBridge.VerifySignature(keyParameters, rawSignature, data, hashName);
+            return CryptoHelper.VerifySignature(keyParameters, rawSignature, data, hashName);
         }
 
         private static byte[] ToUnsignedBytes(BigNumber2 value)
@@ -1221,12 +1221,12 @@ namespace Asn1Codec
             byte[] bytes = value.q();
             if (bytes[0] == 0)
             {
-                bytes = TextCodec3.CopySegment(bytes, 1, bytes.Length - 1);
+                bytes = PemEncodingHelper.CopySegment(bytes, 1, bytes.Length - 1);
             }
             return bytes;
         }
 
-        private static void WriteMpInt(PacketBuffer packet, byte[] value)
+        private static void WriteMpInt(ByteBuffer packet, byte[] value)
         {
             if (value[0] > 127)
             {
@@ -1324,7 +1324,7 @@ namespace Asn1Codec
             return dsa;
         }
 
-        protected internal void SignData(PacketBuffer packet, byte[] data, string algorithmName)
+        protected internal void SignData(ByteBuffer packet, byte[] data, string algorithmName)
         {
             try
             {
@@ -1334,9 +1334,9 @@ namespace Asn1Codec
                 try
                 {
                     keyParameters = GetKeyParameters(this.state.input, false);
-                    if (keyParameters is CertificateInfo2)
+                    if (keyParameters is EccParameters)
                     {
-                        CertificateInfo2 ecKey = (CertificateInfo2)keyParameters;
+                        EccParameters ecKey = (EccParameters)keyParameters;
                         if (ecKey.S == 0)
                         {
                             hashName = "SHA256";
@@ -1350,19 +1350,19 @@ namespace Asn1Codec
                             hashName = "SHA521";
                         }
                     }
-                    signature = CryptoBridge.SignWithAlgorithm(keyParameters, data, hashName);
-                    if (keyParameters is CertificateInfo2)
+                    signature = CryptoHelper.SignWithAlgorithm(keyParameters, data, hashName);
+                    if (keyParameters is EccParameters)
                     {
-                        PacketBuffer encoded = new PacketBuffer();
+                        ByteBuffer encoded = new ByteBuffer();
                         int half = signature.Length / 2;
-                        encoded.WritePayload(CryptoBridge.PrependSignByte(TextCodec3.CopySegment(signature, 0, half)));
-                        encoded.WritePayload(CryptoBridge.PrependSignByte(TextCodec3.CopySegment(signature, half, half)));
+                        encoded.WritePayload(CryptoHelper.PrependSignByte(PemEncodingHelper.CopySegment(signature, 0, half)));
+                        encoded.WritePayload(CryptoHelper.PrependSignByte(PemEncodingHelper.CopySegment(signature, half, half)));
                         signature = encoded.V();
                     }
                 }
                 catch (CharLookup ex)
                 {
-                    if (!BufferDefaults.s)
+                    if (!SessionBase.s)
                     {
                         throw;
                     }
@@ -1382,11 +1382,11 @@ namespace Asn1Codec
                 string keyType = "";
                 if (keyParameters is RSAParameters)
                 {
-                    keyType = TextCodec3.IsNullOrShort(algorithmName) ? "ssh-rsa" : algorithmName;
+                    keyType = PemEncodingHelper.IsNullOrShort(algorithmName) ? "ssh-rsa" : algorithmName;
                 }
-                else if (keyParameters is CertificateInfo2)
+                else if (keyParameters is EccParameters)
                 {
-                    CertificateInfo2 ecKey = (CertificateInfo2)keyParameters;
+                    EccParameters ecKey = (EccParameters)keyParameters;
                     if (ecKey.S == 0)
                     {
                         keyType = "ecdsa-sha2-nistp256";
@@ -1402,7 +1402,7 @@ namespace Asn1Codec
                 }
                 else
                 {
-                    keyType = TextCodec3.IsNullOrShort(algorithmName) ? "ssh-dss" : algorithmName;
+                    keyType = PemEncodingHelper.IsNullOrShort(algorithmName) ? "ssh-dss" : algorithmName;
                 }
                 packet.yk(StringLengthHelper.LengthOf<string>(keyType, 696, 667) + signature.Length + 8);
                 packet.yp(keyType);
@@ -1431,7 +1431,7 @@ namespace Asn1Codec
                 {
                     int chunk = ClampHelper.d(count - sent, channel.N() - 48, 'Ͽ', 982);
                     chunk = (int)EcdhKeyExchange.MinOfLongs(chunk, channel.P(), 'ȓ', 571);
-                    PacketBuffer packet = CreatePacket(94);
+                    ByteBuffer packet = CreatePacket(94);
                     packet.yk(channel.a());
                     packet.m(data, offset + sent, chunk);
                     this.SendPacket(packet);
@@ -1450,10 +1450,10 @@ namespace Asn1Codec
             this.SendChannelData(channel, data, 0, data.Length);
         }
 
-        protected internal PacketBuffer WaitForMessage(byte[] messageTypes)
+        protected internal ByteBuffer WaitForMessage(byte[] messageTypes)
         {
             this.waitingForMessage = true;
-            PacketBuffer packet = null;
+            ByteBuffer packet = null;
             lock (this.aqf)
             {
                 try
@@ -1487,19 +1487,19 @@ namespace Asn1Codec
             return packet;
         }
 
-        protected internal PacketBuffer WaitForMessage(byte messageType)
+        protected internal ByteBuffer WaitForMessage(byte messageType)
         {
             return this.WaitForMessage(new byte[] { messageType });
         }
 
-        protected internal PacketBuffer SendAndWait(PacketBuffer packet, byte messageType)
+        protected internal ByteBuffer SendAndWait(ByteBuffer packet, byte messageType)
         {
             return this.SendAndWait(packet, new byte[] { messageType });
         }
 
-        protected internal PacketBuffer SendAndWait(PacketBuffer packet, byte[] messageTypes)
+        protected internal ByteBuffer SendAndWait(ByteBuffer packet, byte[] messageTypes)
         {
-            PacketBuffer reply;
+            ByteBuffer reply;
             lock (this.aqf)
             {
                 this.SendPacket(packet);
@@ -1524,9 +1524,9 @@ namespace Asn1Codec
             this.OutMacLength = 0;
             this.InMacLength = 0;
             this.InMacIndex = 0;
-            this.compressBuffer = BufferDefaults.v;
-            this.state.buffer = BufferDefaults.v;
-            this.receivedMac = BufferDefaults.v;
+            this.compressBuffer = SessionBase.v;
+            this.state.buffer = SessionBase.v;
+            this.receivedMac = SessionBase.v;
             this.compressor = null;
             this.state.reader = null;
             this.compressHeaderSent = false;
@@ -1552,8 +1552,8 @@ namespace Asn1Codec
             this.RemoteKexInit = null;
             this.ServerHostKeyBlob = null;
             this.NextChannelIndex = 0;
-            KeyDerivationParameters.ClearHashtable<Hashtable>(this.Channels, '\u0344', '̈');
-            HashWriter.ClearArrayList<ArrayList>(this.state.processors, 992, 899);
+            StringPair.ClearHashtable<Hashtable>(this.Channels, '\u0344', '̈');
+            TableInfoCollection.ClearArrayList<ArrayList>(this.state.processors, 992, 899);
             this.St();
             this.ExchangeVersions();
             this.BeginKeyExchange();
@@ -1564,7 +1564,7 @@ namespace Asn1Codec
             this.SetServerVersion(this.RemoteVersion);
             this.LogMessage(MessageBuilder.Format<string, string, string>("Sending local version: \"", this.RemoteVersion, "\".", 689, 'ː'));
             this.gz(this.RemoteVersion);
-            this.SetHttpPolicy(BufferDefaults.apw);
+            this.SetHttpPolicy(SessionBase.apw);
             this.gx(true);
             string line = null;
             string received = "";
@@ -1591,26 +1591,26 @@ namespace Asn1Codec
             this.LogMessage("Read remote version string: \"" + line + "\".");
             this.SetClientVersion(received);
             this.gx(false);
-            this.SetHttpPolicy(BufferDefaults.v);
+            this.SetHttpPolicy(SessionBase.v);
         }
 
         protected internal void SendAlgorithmList()
         {
             this.LogMessage("Preparing algorithm negotiation.");
-            PacketBuffer packet = CreatePacket(20);
+            ByteBuffer packet = CreatePacket(20);
             packet.yc(16);
-            packet.yp(TextCodec3.JoinWithSeparator(this.kexAlgorithms, ","));
-            packet.yp(TextCodec3.JoinWithSeparator(this.publicKeyAlgorithms, ","));
-            packet.yp(TextCodec3.JoinWithSeparator(this.cipherAlgorithms, ","));
-            packet.yp(TextCodec3.JoinWithSeparator(this.cipherAlgorithms, ","));
-            packet.yp(TextCodec3.JoinWithSeparator(this.macAlgorithms, ","));
-            packet.yp(TextCodec3.JoinWithSeparator(this.macAlgorithms, ","));
-            packet.yp(TextCodec3.JoinWithSeparator(this.state.names, ","));
-            packet.yp(TextCodec3.JoinWithSeparator(this.state.names, ","));
+            packet.yp(PemEncodingHelper.JoinWithSeparator(this.kexAlgorithms, ","));
+            packet.yp(PemEncodingHelper.JoinWithSeparator(this.publicKeyAlgorithms, ","));
+            packet.yp(PemEncodingHelper.JoinWithSeparator(this.cipherAlgorithms, ","));
+            packet.yp(PemEncodingHelper.JoinWithSeparator(this.cipherAlgorithms, ","));
+            packet.yp(PemEncodingHelper.JoinWithSeparator(this.macAlgorithms, ","));
+            packet.yp(PemEncodingHelper.JoinWithSeparator(this.macAlgorithms, ","));
+            packet.yp(PemEncodingHelper.JoinWithSeparator(this.state.names, ","));
+            packet.yp(PemEncodingHelper.JoinWithSeparator(this.state.names, ","));
             packet.yp("");
             packet.yp("");
             packet.yy(false);
-            packet.WritePayload(BufferDefaults.v);
+            packet.WritePayload(SessionBase.v);
             this.SetClientKexInit(packet.b(5));
             this.KexState = KexStateIdle;
             this.LogMessage("Sending local enabled algorithm list.");
@@ -1657,21 +1657,21 @@ namespace Asn1Codec
                     this.DhPrime = new BigNumber2("FFFFFFFFFFFFFFFFC90FDAA22168C234C4C6628B80DC1CD129024E088A67CC74020BBEA63B139B22514A08798E3404DDEF9519B3CD3A431B302B0A6DF25F14374FE1356D6D51C245E485B576625E7EC6F44C42E9A637ED6B0BFF5CB6F406B7EDEE386BFB5A899FA5AE9F24117C4B1FE649286651ECE65381FFFFFFFFFFFFFFFF", 16);
                     this.DhGenerator = new BigNumber2("2", 10);
                     bits = 1024;
-                    this.ExchangeHashAlgorithm = CryptoBridge.CreateHashAlgorithm("SHA1");
+                    this.ExchangeHashAlgorithm = CryptoHelper.CreateHashAlgorithm("SHA1");
                 }
                 else if (XmlName.AreEqual<string, string>(this.KexAlgorithm, SshAlgorithms.KexGroup14Sha1, 812, 859))
                 {
                     this.DhPrime = new BigNumber2("FFFFFFFFFFFFFFFFC90FDAA22168C234C4C6628B80DC1CD129024E088A67CC74020BBEA63B139B22514A08798E3404DDEF9519B3CD3A431B302B0A6DF25F14374FE1356D6D51C245E485B576625E7EC6F44C42E9A637ED6B0BFF5CB6F406B7EDEE386BFB5A899FA5AE9F24117C4B1FE649286651ECE45B3DC2007CB8A163BF0598DA48361C55D39A69163FA8FD24CF5F83655D23DCA3AD961C62F356208552BB9ED529077096966D670C354E4ABC9804F1746C08CA18217C32905E462E36CE3BE39E772C180E86039B2783A2EC07A28FB5C55DF06F4C52C9DE2BCBF6955817183995497CEA956AE515D2261898FA051015728E5A8AACAA68FFFFFFFFFFFFFFFF", 16);
                     this.DhGenerator = new BigNumber2("2", 10);
                     bits = 2048;
-                    this.ExchangeHashAlgorithm = CryptoBridge.CreateHashAlgorithm("SHA1");
+                    this.ExchangeHashAlgorithm = CryptoHelper.CreateHashAlgorithm("SHA1");
                 }
             }
             catch (CryptographicException ex)
             {
                 throw new OpmlException(ErrorKeyGeneration, AtomFeed.ConcatValues<string, string>("Cannot generate X: ", OpmlException.GetErrorText(ex), 902, 959));
             }
-            this.SetLocalExchangeValue(new BigNumber2(CryptoBridge.GenerateRandomBytes(bits / 8)));
+            this.SetLocalExchangeValue(new BigNumber2(CryptoHelper.GenerateRandomBytes(bits / 8)));
         }
 
         public void SetLocalExchangeValue(BigNumber2 value)
@@ -1680,17 +1680,17 @@ namespace Asn1Codec
             this.SetSessionId(this.DhGenerator.K(this.LocalExchangeValue, this.DhPrime));
         }
 
-        protected internal virtual void ReadAlgorithmList(PacketBuffer packet)
+        protected internal virtual void ReadAlgorithmList(ByteBuffer packet)
         {
             this.LogMessage("Reading remote enabled algorithm list.");
             this.SetServerKexInit(packet.V());
             packet.yq(16);
-            string[] remoteKex = TextCodec3.SplitString(packet.Be(), ",");
-            string[] remoteHostKey = TextCodec3.SplitString(packet.Be(), ",");
+            string[] remoteKex = PemEncodingHelper.SplitString(packet.Be(), ",");
+            string[] remoteHostKey = PemEncodingHelper.SplitString(packet.Be(), ",");
             this.KexAlgorithm = this.NegotiateOrThrow(this.kexAlgorithms, remoteKex, "key exchange");
             this.HostKeyAlgorithm = this.NegotiateOrThrow(this.publicKeyAlgorithms, remoteHostKey, "server host key");
-            this.ClientCipherName = this.NegotiateOrThrow(this.cipherAlgorithms, TextCodec3.SplitString(packet.Be(), ","), "client encryption");
-            this.ServerCipherName = this.NegotiateOrThrow(this.cipherAlgorithms, TextCodec3.SplitString(packet.Be(), ","), "server encryption");
+            this.ClientCipherName = this.NegotiateOrThrow(this.cipherAlgorithms, PemEncodingHelper.SplitString(packet.Be(), ","), "client encryption");
+            this.ServerCipherName = this.NegotiateOrThrow(this.cipherAlgorithms, PemEncodingHelper.SplitString(packet.Be(), ","), "server encryption");
             if (this.IsGcmCipher(this.ClientCipherName))
             {
                 packet.Be();
@@ -1698,7 +1698,7 @@ namespace Asn1Codec
             }
             else
             {
-                this.ClientMacName = this.NegotiateOrThrow(this.macAlgorithms, TextCodec3.SplitString(packet.Be(), ","), "client MAC");
+                this.ClientMacName = this.NegotiateOrThrow(this.macAlgorithms, PemEncodingHelper.SplitString(packet.Be(), ","), "client MAC");
             }
             if (this.IsGcmCipher(this.ServerCipherName))
             {
@@ -1707,17 +1707,17 @@ namespace Asn1Codec
             }
             else
             {
-                this.ServerMacName = this.NegotiateOrThrow(this.macAlgorithms, TextCodec3.SplitString(packet.Be(), ","), "server MAC");
+                this.ServerMacName = this.NegotiateOrThrow(this.macAlgorithms, PemEncodingHelper.SplitString(packet.Be(), ","), "server MAC");
             }
-            this.ClientCompression = this.NegotiateOrThrow(this.state.names, TextCodec3.SplitString(packet.Be(), ","), "client compression");
-            this.ServerCompression = this.NegotiateOrThrow(this.state.names, TextCodec3.SplitString(packet.Be(), ","), "server compression");
+            this.ClientCompression = this.NegotiateOrThrow(this.state.names, PemEncodingHelper.SplitString(packet.Be(), ","), "client compression");
+            this.ServerCompression = this.NegotiateOrThrow(this.state.names, PemEncodingHelper.SplitString(packet.Be(), ","), "server compression");
             packet.Be();
             packet.Be();
             this.KeyAlgorithmMismatch = false;
             bool guessFollows = packet.G();
             if (guessFollows)
             {
-                if (!(TextCodec3.EqualsIgnoreCase(this.KexAlgorithm, remoteKex[0]) && TextCodec3.EqualsIgnoreCase(this.HostKeyAlgorithm, remoteHostKey[0])))
+                if (!(PemEncodingHelper.EqualsIgnoreCase(this.KexAlgorithm, remoteKex[0]) && PemEncodingHelper.EqualsIgnoreCase(this.HostKeyAlgorithm, remoteHostKey[0])))
                 {
                     this.KeyAlgorithmMismatch = true;
                 }
@@ -1770,13 +1770,13 @@ namespace Asn1Codec
         private string StripVersionPrefix(string version)
         {
             int index = nsoftware.core.CHTTPContextWrapper.IndexOfString<string, string>(GeneralSettings.A<string>(version, 'Ô', 138), "SSH-", 857, 'Ͳ');
-            return index > 0 ? TextCodec3.SubstringFrom(version, index) : version;
+            return index > 0 ? PemEncodingHelper.SubstringFrom(version, index) : version;
         }
 
         protected internal void ComputeExchangeHash()
         {
             this.ComputeKeys();
-            PacketBuffer buffer = new PacketBuffer();
+            ByteBuffer buffer = new ByteBuffer();
             buffer.yp(this.StripVersionPrefix(this.LocalIdentification));
             buffer.yp(this.StripVersionPrefix(this.RemoteIdentification));
             buffer.WritePayload(this.LocalKexInit);
@@ -1865,7 +1865,7 @@ namespace Asn1Codec
                 byte[] key = new byte[length];
                 byte[] hash = this.GetSessionId();
                 byte[] secret = this.LocalCookie.q();
-                PacketBuffer buffer = new PacketBuffer();
+                ByteBuffer buffer = new ByteBuffer();
                 buffer.WritePayload(secret);
                 buffer.j(hash);
                 buffer.yN((byte)letter);
@@ -1875,7 +1875,7 @@ namespace Asn1Codec
                 ArrayCopier.F(digest, 0, key, 0, filled);
                 while (filled < key.Length)
                 {
-                    buffer = new PacketBuffer();
+                    buffer = new ByteBuffer();
                     buffer.WritePayload(secret);
                     buffer.j(hash);
                     buffer.S(key, 0, filled);
@@ -1897,7 +1897,7 @@ namespace Asn1Codec
             {
                 this.WriteIv = null;
                 this.state.transform = this.CreateCipherTransform(cipherName, 1, key, iv);
-                this.state.width = CryptoBridge.GetOutputBlockSize(this.state.transform);
+                this.state.width = CryptoHelper.GetOutputBlockSize(this.state.transform);
                 if (XmlName.AreEqual<string, string>(cipherName, "arcfour128", 44, 91) || XmlName.AreEqual<string, string>(cipherName, "arcfour256", 48, 71))
                 {
                     try
@@ -1915,8 +1915,8 @@ namespace Asn1Codec
                 }
                 else
                 {
-                    string[] parts = TextCodec3.SplitString(macName, "-");
-                    string hashName = TextCodec3.F("", parts, 0, 2);
+                    string[] parts = PemEncodingHelper.SplitString(macName, "-");
+                    string hashName = PemEncodingHelper.F("", parts, 0, 2);
                     if (XmlName.AreEqual<string, string>(hashName, "hmacsha2", 812, 859))
                     {
                         if (parts.Length >= 3 && !XmlName.AreEqual<string, string>(parts[2], "256", 637, 522))
@@ -1933,7 +1933,7 @@ namespace Asn1Codec
                     {
                         try
                         {
-                            this.state.macAlgorithm = CryptoBridge.CreateKeyedHashAlgorithmScoped(hashName, true) as KeyedHashAlgorithm;
+                            this.state.macAlgorithm = CryptoHelper.CreateKeyedHashAlgorithmScoped(hashName, true) as KeyedHashAlgorithm;
                         }
                         catch (Exception)
                         {
@@ -1941,10 +1941,10 @@ namespace Asn1Codec
                     }
                     if (this.state.macAlgorithm == null)
                     {
-                        this.state.macAlgorithm = CryptoBridge.CreateKeyedHashAlgorithm(hashName) as KeyedHashAlgorithm;
+                        this.state.macAlgorithm = CryptoHelper.CreateKeyedHashAlgorithm(hashName) as KeyedHashAlgorithm;
                     }
-                    CryptoBridge.SetHashKey(this.state.macAlgorithm, macKey);
-                    this.OutMacLength = CryptoBridge.GetHashSize(this.state.macAlgorithm);
+                    CryptoHelper.SetHashKey(this.state.macAlgorithm, macKey);
+                    this.OutMacLength = CryptoHelper.GetHashSize(this.state.macAlgorithm);
                     int truncated = nsoftware.core.CHTTPContextWrapper.IndexOfString<string, string>(macName, "-96", 464, 'ǻ');
                     if (truncated > -1)
                     {
@@ -1978,9 +1978,9 @@ namespace Asn1Codec
             ICryptoTransform transform;
             if (Poly1305Mac.EndsWithText<string, string>(cipherName, "-gcm@openssh.com", 'Η', 'ο') && TripleDesHelper.MatchStrings<string, string>(cipherName, "aes", 888, 843))
             {
-                if (BufferDefaults.aqa)
+                if (SessionBase.aqa)
                 {
-                    throw new OpmlException(BufferDefaults.r, MessageBuilder.Format<string, string, string>("Could not create symmetric algorithm: ", cipherName, ". Not supported in FIPS mode.", 225, '\u0080'));
+                    throw new OpmlException(SessionBase.r, MessageBuilder.Format<string, string, string>("Could not create symmetric algorithm: ", cipherName, ". Not supported in FIPS mode.", 225, '\u0080'));
                 }
                 if (direction == 0)
                 {
@@ -1996,12 +1996,12 @@ namespace Asn1Codec
             {
                 if (Poly1305Mac.EndsWithText<string, string>(cipherName, "-ctr", 'd', 'L'))
                 {
-                    cipherName = TextCodec3.SubstringRange(cipherName, 0, StringLengthHelper.LengthOf<string>(cipherName, 914, 945) - 4);
+                    cipherName = PemEncodingHelper.SubstringRange(cipherName, 0, StringLengthHelper.LengthOf<string>(cipherName, 914, 945) - 4);
                     if ((object)CryptoProvider.GetCurrentProvider() is DefaultCryptoProvider)
                     {
                         try
                         {
-                            algorithm = CryptoBridge.CreateSymmetricAlgorithmScoped(cipherName, true) as SymmetricAlgorithm;
+                            algorithm = CryptoHelper.CreateSymmetricAlgorithmScoped(cipherName, true) as SymmetricAlgorithm;
                         }
                         catch (Exception)
                         {
@@ -2009,9 +2009,9 @@ namespace Asn1Codec
                     }
                     if (algorithm == null)
                     {
-                        algorithm = CryptoBridge.CreateSymmetricAlgorithm(cipherName) as SymmetricAlgorithm;
+                        algorithm = CryptoHelper.CreateSymmetricAlgorithm(cipherName) as SymmetricAlgorithm;
                     }
-                    CryptoBridge.SetCipherMode(algorithm, CipherMode.ECB);
+                    CryptoHelper.SetCipherMode(algorithm, CipherMode.ECB);
                     transformIv = null;
                     counterMode = true;
                 }
@@ -2021,7 +2021,7 @@ namespace Asn1Codec
                     {
                         try
                         {
-                            algorithm = CryptoBridge.CreateSymmetricAlgorithmScoped(cipherName, true) as SymmetricAlgorithm;
+                            algorithm = CryptoHelper.CreateSymmetricAlgorithmScoped(cipherName, true) as SymmetricAlgorithm;
                         }
                         catch (Exception)
                         {
@@ -2029,11 +2029,11 @@ namespace Asn1Codec
                     }
                     if (algorithm == null)
                     {
-                        algorithm = CryptoBridge.CreateSymmetricAlgorithm(cipherName) as SymmetricAlgorithm;
+                        algorithm = CryptoHelper.CreateSymmetricAlgorithm(cipherName) as SymmetricAlgorithm;
                     }
-                    CryptoBridge.SetCipherMode(algorithm, CipherMode.CBC);
+                    CryptoHelper.SetCipherMode(algorithm, CipherMode.CBC);
                 }
-                CryptoBridge.SetPaddingMode(algorithm, PaddingMode.None);
+                CryptoHelper.SetPaddingMode(algorithm, PaddingMode.None);
                 if (direction == 0)
                 {
                     if (counterMode)
@@ -2062,7 +2062,7 @@ namespace Asn1Codec
             {
                 this.ReadIv = null;
                 this.decryptor = this.CreateCipherTransform(cipherName, 0, key, iv);
-                this.state.offset = CryptoBridge.GetOutputBlockSize(this.decryptor);
+                this.state.offset = CryptoHelper.GetOutputBlockSize(this.decryptor);
                 if (XmlName.AreEqual<string, string>(cipherName, "arcfour128", 441, 462) || XmlName.AreEqual<string, string>(cipherName, "arcfour256", 53, 66))
                 {
                     try
@@ -2080,8 +2080,8 @@ namespace Asn1Codec
                 }
                 else
                 {
-                    string[] parts = TextCodec3.SplitString(macName, "-");
-                    string hashName = TextCodec3.F("", parts, 0, 2);
+                    string[] parts = PemEncodingHelper.SplitString(macName, "-");
+                    string hashName = PemEncodingHelper.F("", parts, 0, 2);
                     if (XmlName.AreEqual<string, string>(hashName, "hmacsha2", 942, 985))
                     {
                         if (parts.Length >= 3 && !XmlName.AreEqual<string, string>(parts[2], "256", 585, 574))
@@ -2098,7 +2098,7 @@ namespace Asn1Codec
                     {
                         try
                         {
-                            this.state.hmacAlgorithm = CryptoBridge.CreateKeyedHashAlgorithmScoped(hashName, true) as KeyedHashAlgorithm;
+                            this.state.hmacAlgorithm = CryptoHelper.CreateKeyedHashAlgorithmScoped(hashName, true) as KeyedHashAlgorithm;
                         }
                         catch (Exception)
                         {
@@ -2106,10 +2106,10 @@ namespace Asn1Codec
                     }
                     if (this.state.hmacAlgorithm == null)
                     {
-                        this.state.hmacAlgorithm = CryptoBridge.CreateKeyedHashAlgorithm(hashName) as KeyedHashAlgorithm;
+                        this.state.hmacAlgorithm = CryptoHelper.CreateKeyedHashAlgorithm(hashName) as KeyedHashAlgorithm;
                     }
-                    CryptoBridge.SetHashKey(this.state.hmacAlgorithm, macKey);
-                    this.InMacLength = CryptoBridge.GetHashSize(this.state.hmacAlgorithm);
+                    CryptoHelper.SetHashKey(this.state.hmacAlgorithm, macKey);
+                    this.InMacLength = CryptoHelper.GetHashSize(this.state.hmacAlgorithm);
                     int truncated = nsoftware.core.CHTTPContextWrapper.IndexOfString<string, string>(macName, "-96", 979, 'ϸ');
                     if (truncated > -1)
                     {
@@ -2163,14 +2163,14 @@ namespace Asn1Codec
         {
             for (int offset = counter.Length - 4; offset > 0; offset -= 4)
             {
-                long value = TextCodec3.ReadLittleEndianUnsigned(counter, offset, 4);
+                long value = PemEncodingHelper.ReadLittleEndianUnsigned(counter, offset, 4);
                 value++;
                 if (value <= 4294967295L)
                 {
-                    TextCodec3.WriteLittleEndian(value, counter, offset, 4);
+                    PemEncodingHelper.WriteLittleEndian(value, counter, offset, 4);
                     return;
                 }
-                TextCodec3.WriteLittleEndian(0L, counter, offset, 4);
+                PemEncodingHelper.WriteLittleEndian(0L, counter, offset, 4);
             }
         }
 
@@ -2185,7 +2185,7 @@ namespace Asn1Codec
 
         protected internal byte[] BuildRsaOrDsaBlob()
         {
-            PacketBuffer blob = new PacketBuffer();
+            ByteBuffer blob = new ByteBuffer();
             object keyParameters = GetKeyParameters(this.state.input, true);
             if (keyParameters is RSAParameters)
             {
@@ -2194,9 +2194,9 @@ namespace Asn1Codec
                 blob.WritePayload(new BigNumber2(1, rsa.Exponent).q());
                 blob.WritePayload(new BigNumber2(1, rsa.Modulus).q());
             }
-            else if (keyParameters is CertificateInfo2)
+            else if (keyParameters is EccParameters)
             {
-                yh.S((CertificateInfo2)keyParameters, blob);
+                yh.S((EccParameters)keyParameters, blob);
             }
             else
             {
@@ -2212,7 +2212,7 @@ namespace Asn1Codec
 
         protected internal byte[] GetHostKeyBlob(string algorithm)
         {
-            if (TextCodec3.EqualsIgnoreCase("ssh-rsa", algorithm) || TextCodec3.EqualsIgnoreCase("ssh-dss", algorithm) || this.GetKeyType() == 3)
+            if (PemEncodingHelper.EqualsIgnoreCase("ssh-rsa", algorithm) || PemEncodingHelper.EqualsIgnoreCase("ssh-dss", algorithm) || this.GetKeyType() == 3)
             {
                 return this.BuildRsaOrDsaBlob();
             }
@@ -2250,19 +2250,19 @@ namespace Asn1Codec
                 throw new OpmlException(ErrorNotConnected, "Action impossible while not connected.");
             }
             string channelType = channel.X();
-            PacketBuffer packet = CreatePacket(90);
+            ByteBuffer packet = CreatePacket(90);
             packet.yp(channelType);
             packet.yk(channel.S());
             packet.yk(channel.b());
             packet.yk(channel.t());
-            if (TextCodec3.EqualsIgnoreCase(channelType, "direct-tcpip") || TextCodec3.EqualsIgnoreCase(channelType, "forwarded-tcpip"))
+            if (PemEncodingHelper.EqualsIgnoreCase(channelType, "direct-tcpip") || PemEncodingHelper.EqualsIgnoreCase(channelType, "forwarded-tcpip"))
             {
                 packet.yp((string)args[0]);
                 packet.yk((int)args[1]);
                 packet.yp((string)args[2]);
                 packet.yk((int)args[3]);
             }
-            PacketBuffer reply = this.SendAndWait(packet, new byte[] { 91, 92 });
+            ByteBuffer reply = this.SendAndWait(packet, new byte[] { 91, 92 });
             switch (GetMessageType(reply))
             {
                 case 91:
@@ -2310,7 +2310,7 @@ namespace Asn1Codec
             return channel;
         }
 
-        protected internal virtual void AcceptChannelOpen(PacketBuffer packet)
+        protected internal virtual void AcceptChannelOpen(ByteBuffer packet)
         {
             int index = this.NextChannelIndex;
             while (HashtableUtil.d(this.Channels, NumberBlock.JoinPair<object, object>("", (object)index, 650, 719)) != null)
@@ -2340,7 +2340,7 @@ namespace Asn1Codec
             else
             {
                 ArmorStates channel = this.CreateChannel(this, channelType, NumberBlock.JoinPair<object, object>("", (object)index, 619, 558));
-                channel.O(this.NextChannelIndex, BufferDefaults.D, BufferDefaults.B);
+                channel.O(this.NextChannelIndex, SessionBase.D, SessionBase.B);
                 channel.r(senderChannel, initialWindow, maxPacket);
                 HashtableUtil.Y(this.Channels, NumberBlock.JoinPair<object, object>("", (object)index, 791, 850), channel);
                 packet = CreatePacket(91);
@@ -2367,7 +2367,7 @@ namespace Asn1Codec
             return (ArmorStates)HashtableUtil.d(this.Channels, channelId);
         }
 
-        protected internal ArmorStates GetMessageChannel(PacketBuffer packet, bool consumeWindow)
+        protected internal ArmorStates GetMessageChannel(ByteBuffer packet, bool consumeWindow)
         {
             string channelId = NumberBlock.JoinPair<object, object>("", (object)packet.BB(), 925, 984);
             if (!XmlAttribute.HasKey<object, Hashtable>(this.Channels, channelId, 825, '͛'))
@@ -2394,7 +2394,7 @@ namespace Asn1Codec
         protected internal void SendWindowAdjust(ArmorStates channel)
         {
             int increment = this.MaxWindowSize - channel.b();
-            PacketBuffer packet = CreatePacket(93);
+            ByteBuffer packet = CreatePacket(93);
             packet.yk(channel.a());
             packet.yk(increment);
             this.SendPacket(packet);
@@ -2418,7 +2418,7 @@ namespace Asn1Codec
         protected internal void RequestService(string serviceName)
         {
             this.LogMessage(MessageBuilder.Format<string, string, string>("Requesting service: \"", serviceName, "\".", 826, '͛'));
-            PacketBuffer packet = CreatePacket(5);
+            ByteBuffer packet = CreatePacket(5);
             packet.yp(serviceName);
             this.SendAndWait(packet, (byte)6);
             this.LogMessage(MessageBuilder.Format<string, string, string>("Service request \"", serviceName, "\" accepted.", ErrorCode1005, 'Ό'));
@@ -2429,7 +2429,7 @@ namespace Asn1Codec
             string selected = this.NegotiateAlgorithm(local, remote);
             if (selected == null)
             {
-                throw new OpmlException(ErrorNegotiationFailed, NamespaceXmlWriter.JoinStrings(new string[] { "Could not negotiate ", description, " algorithm. Remote host supports the following algorithms: \"", TextCodec3.JoinWithSeparator(remote, ","), "\"." }, 705, 'ʓ'));
+                throw new OpmlException(ErrorNegotiationFailed, NamespaceXmlWriter.JoinStrings(new string[] { "Could not negotiate ", description, " algorithm. Remote host supports the following algorithms: \"", PemEncodingHelper.JoinWithSeparator(remote, ","), "\"." }, 705, 'ʓ'));
             }
             this.LogMessage(NamespaceXmlWriter.JoinStrings(new string[] { "Selected ", description, " algorithm: \"", selected, "\"." }, 947, 'ϡ'));
             return selected;
@@ -2441,7 +2441,7 @@ namespace Asn1Codec
             {
                 for (int j = 0; j < remote.Length; j++)
                 {
-                    if (TextCodec3.EqualsIgnoreCase(local[i], remote[j]))
+                    if (PemEncodingHelper.EqualsIgnoreCase(local[i], remote[j]))
                     {
                         return local[i];
                     }
@@ -2450,7 +2450,7 @@ namespace Asn1Codec
             return null;
         }
 
-        public static int GetMessageType(PacketBuffer packet)
+        public static int GetMessageType(ByteBuffer packet)
         {
             return packet.m(0);
         }
@@ -2460,7 +2460,7 @@ namespace Asn1Codec
             channel.r(increment);
         }
 
-        protected internal virtual bool HandleUserAuthMessage(PacketBuffer packet)
+        protected internal virtual bool HandleUserAuthMessage(ByteBuffer packet)
         {
             ArmorStates channel = null;
             this.NextKeepAliveTicks = ArrayCopier.P() + this.GetKeepAliveInterval() * 1000;
@@ -2527,7 +2527,7 @@ namespace Asn1Codec
                         int position = packet.e();
                         string requestName = packet.Be();
                         bool wantReply = packet.G();
-                        if (TextCodec3.EqualsIgnoreCase(requestName, "keepalive@openssh.com"))
+                        if (PemEncodingHelper.EqualsIgnoreCase(requestName, "keepalive@openssh.com"))
                         {
                             if (wantReply)
                             {
@@ -2645,8 +2645,8 @@ namespace Asn1Codec
                         string requestType = packet.Be();
                         bool wantReply = packet.G();
                         bool[] handled = new bool[1];
-                        bool isKeepAlive = TextCodec3.EqualsIgnoreCase(requestType, "keepalive@openssh.com");
-                        if (this.state.isFinal && TextCodec3.EqualsIgnoreCase(requestType, "winadj@putty.projects.tartarus.org"))
+                        bool isKeepAlive = PemEncodingHelper.EqualsIgnoreCase(requestType, "keepalive@openssh.com");
+                        if (this.state.isFinal && PemEncodingHelper.EqualsIgnoreCase(requestType, "winadj@putty.projects.tartarus.org"))
                         {
                             this.rekeyThreshold = 0L;
                         }
@@ -2660,7 +2660,7 @@ namespace Asn1Codec
                         }
                         if (wantReply)
                         {
-                            PacketBuffer reply = handled[0] ? CreatePacket(99) : CreatePacket(100);
+                            ByteBuffer reply = handled[0] ? CreatePacket(99) : CreatePacket(100);
                             reply.yk(channel.a());
                             channel.j(reply);
                         }
@@ -2684,7 +2684,7 @@ namespace Asn1Codec
                 {
                     try
                     {
-                        PacketBuffer queued = (PacketBuffer)this.state.processors.GetItem(0);
+                        ByteBuffer queued = (ByteBuffer)this.state.processors.GetItem(0);
                         if (!this.HandleUserAuthMessage(queued))
                         {
                             return;
@@ -2788,7 +2788,7 @@ namespace Asn1Codec
                         {
                             continue;
                         }
-                        long packetLength = (long)TextCodec3.ReadInt32At(this.readBuffer, 0) + 4 + (this.IsDecryptorGcm() ? 16 : 0);
+                        long packetLength = (long)PemEncodingHelper.ReadInt32At(this.readBuffer, 0) + 4 + (this.IsDecryptorGcm() ? 16 : 0);
                         if (packetLength < this.state.depth || packetLength < PacketHeaderSize || packetLength > (long)Math.Max(ReadBufferSize, this.MaxPacketSize) + ReadBufferSize)
                         {
                             throw new OpmlException(ErrorPacketVerification, TemplateFormatter.X<object, object, object>("SSH packet verification failed: invalid packet length (", (object)packetLength, ").", 867, 796));
@@ -2837,11 +2837,11 @@ namespace Asn1Codec
                     if (this.state.hmacAlgorithm != null)
                     {
                         HashInitializer.InitializeHash<HashAlgorithm>(this.state.hmacAlgorithm, 336, 300);
-                        byte[] sequence = (byte[])TextCodec3.Int32ToBytes(this.state.outputCount);
+                        byte[] sequence = (byte[])PemEncodingHelper.Int32ToBytes(this.state.outputCount);
                         CbcCipher.TransformHashBlock<HashAlgorithm>(this.state.hmacAlgorithm, sequence, 0, sequence.Length, sequence, 0, 'å', 149);
                         CbcCipher.TransformHashBlock<HashAlgorithm>(this.state.hmacAlgorithm, this.readBuffer, 0, this.state.index, this.readBuffer, 0, 'K', 59);
-                        ReadWriteBuffer.TransformData<HashAlgorithm>(this.state.hmacAlgorithm, BufferDefaults.v, 0, 0, 202, 251);
-                        byte[] expectedMac = (byte[])CryptoBridge.GetHashValue(this.state.hmacAlgorithm);
+                        ReadWriteBuffer.TransformData<HashAlgorithm>(this.state.hmacAlgorithm, SessionBase.v, 0, 0, 202, 251);
+                        byte[] expectedMac = (byte[])CryptoHelper.GetHashValue(this.state.hmacAlgorithm);
                         for (int i = 0; i < this.InMacLength; i++)
                         {
                             if (expectedMac[i] != this.receivedMac[i])
@@ -2851,7 +2851,7 @@ namespace Asn1Codec
                         }
                     }
                     this.state.outputCount++;
-                    byte[] payload = TextCodec3.CopySegment(this.readBuffer, 5, this.state.index - 5 - this.readBuffer[4] - (this.IsDecryptorGcm() ? 16 : 0));
+                    byte[] payload = PemEncodingHelper.CopySegment(this.readBuffer, 5, this.state.index - 5 - this.readBuffer[4] - (this.IsDecryptorGcm() ? 16 : 0));
                     int payloadOffset = 0;
                     if (this.state.reader != null)
                     {
@@ -2888,10 +2888,10 @@ namespace Asn1Codec
                         {
                             inflated += this.state.reader.Inflate(this.state.buffer, inflated, this.state.buffer.Length - inflated);
                         } while (this.state.reader.GetAvailableOutput() > 0);
-                        payload = TextCodec3.CopySegment(this.state.buffer, 0, inflated);
+                        payload = PemEncodingHelper.CopySegment(this.state.buffer, 0, inflated);
                     }
                     this.readState = ReadStateStart;
-                    PacketBuffer received = new PacketBuffer(payload);
+                    ByteBuffer received = new ByteBuffer(payload);
                     received.GetSequence();
                     this.LogPacket(received, false);
                     if (!this.HandleUserAuthMessage(received))
@@ -2933,14 +2933,14 @@ namespace Asn1Codec
             return XmlName.AreEqual<string, string>(cipherName, "aes128-gcm@openssh.com", FirewallClient.c, 365) || XmlName.AreEqual<string, string>(cipherName, "aes256-gcm@openssh.com", 615, 528);
         }
 
-        private void LogPacket(PacketBuffer packet, bool outgoing)
+        private void LogPacket(ByteBuffer packet, bool outgoing)
         {
             if (!this.logPackets)
             {
                 return;
             }
-            TextBuilder line = new TextBuilder();
-            TextBuilder printable = new TextBuilder();
+            TextBuilder2 line = new TextBuilder2();
+            TextBuilder2 printable = new TextBuilder2();
             line.Append("[SSH] ");
             line.Append(outgoing ? "Outgoing" : "Incoming");
             line.Append(" packet type ");
@@ -2998,7 +2998,7 @@ namespace Asn1Codec
                 while (index < paddedLength)
                 {
                     line.Append("\r\n");
-                    line.Append(TextCodec3.j((long)index, 4, true));
+                    line.Append(PemEncodingHelper.j((long)index, 4, true));
                     line.Append("  ");
                     printable.SetLength(0);
                     for (int column = 0; column < 16; column++, index++)
@@ -3007,7 +3007,7 @@ namespace Asn1Codec
                         if (index < length)
                         {
                             byte value = raw[start + index];
-                            line.Append(TextCodec3.j((long)value, 1, true));
+                            line.Append(PemEncodingHelper.j((long)value, 1, true));
                             character = (value >= 32 && value <= 126) ? (char)value : '.';
                         }
                         else
@@ -3044,14 +3044,14 @@ namespace Asn1Codec
 
         private string ToHex(byte[] data, int offset, int count)
         {
-            TextBuilder text = new TextBuilder();
+            TextBuilder2 text = new TextBuilder2();
             int index = offset;
             int end = ClampHelper.d(data.Length, offset + count, 'Ħ', 271);
             while (index < end)
             {
                 for (int column = 0; column < 16 && index < data.Length; column++, index++)
                 {
-                    text.Append(TextCodec3.j((long)data[index], 1, true));
+                    text.Append(PemEncodingHelper.j((long)data[index], 1, true));
                     text.Append(" ");
                 }
                 text.Append("\r\n");
@@ -3061,11 +3061,11 @@ namespace Asn1Codec
 
         protected internal static bool IsX509Algorithm(string algorithm)
         {
-            if (TextCodec3.IsNullOrShort(algorithm))
+            if (PemEncodingHelper.IsNullOrShort(algorithm))
             {
                 return false;
             }
-            return TextCodec3.EqualsIgnoreCase(algorithm, "x509v3-sign-rsa") || TextCodec3.EqualsIgnoreCase(algorithm, "x509v3-sign-dss");
+            return PemEncodingHelper.EqualsIgnoreCase(algorithm, "x509v3-sign-rsa") || PemEncodingHelper.EqualsIgnoreCase(algorithm, "x509v3-sign-dss");
         }
 
         public override void OnDisconnected(int code, string description)
@@ -3085,7 +3085,7 @@ namespace Asn1Codec
         {
         }
 
-        protected internal virtual void OnChannelRequest(ArmorStates channel, PacketBuffer packet)
+        protected internal virtual void OnChannelRequest(ArmorStates channel, ByteBuffer packet)
         {
         }
 

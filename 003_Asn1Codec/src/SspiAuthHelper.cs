@@ -27,7 +27,7 @@ namespace Asn1Codec {
 			/// </summary>
 			public static string ResolveUserName(object handle, object flags) {
 				object result = ReadUserName(handle);
-				if (TextCodec3.IsNullOrShort(result as string)) {
+				if (PemEncodingHelper.IsNullOrShort(result as string)) {
 					result = ReadHandleString(flags);
 				}
         return (result as string);
@@ -37,7 +37,7 @@ namespace Asn1Codec {
 			/// Writes a parameter log, requests the next token, and hands the updated credential
 			/// and context handles back through the ref parameters.
 			/// </summary>
-			public static byte[] GetAuthToken(string auth, string remoteHostname, string user, string domain, string password, byte[] inToken, bool serverSide, ref object credentials, ref object securityContext, object schannelContext, bool channelBindingEnabled, int flags, TextBuilder log) {
+			public static byte[] GetAuthToken(string auth, string remoteHostname, string user, string domain, string password, byte[] inToken, bool serverSide, ref object credentials, ref object securityContext, object schannelContext, bool channelBindingEnabled, int flags, TextBuilder2 log) {
 				log.Append("Getting authentication token (System SSPI).").Append("\r\n");
 				byte[] token;
 				try {
@@ -69,7 +69,7 @@ namespace Asn1Codec {
 					// The context handle is tried before the credentials handle when resolving the
 					// user.
 					object systemUser = ResolveUserName(sctxHandle, credHandle);
-					if (!TextCodec3.IsNullOrShort(systemUser as string)) {
+					if (!PemEncodingHelper.IsNullOrShort(systemUser as string)) {
 						log.Append("\tSystem User: ").Append(systemUser as string).Append("\r\n");
 					}
 					// The handles are written back only after a successful request; if anything
@@ -104,7 +104,7 @@ namespace Asn1Codec {
 
 			public static string ReadUserName(object handle) {
 				object nsHandle = (SecHandle)handle;
-				object result = Packet.QueryContextNames<SecHandle>((SecHandle)nsHandle, 6, 27);
+				object result = OpenPgpPacket.QueryContextNames<SecHandle>((SecHandle)nsHandle, 6, 27);
 				return result as string;
 			}
 
@@ -144,9 +144,9 @@ namespace Asn1Codec {
 		  internal int ContextFlags;
 		  internal IRecordBuilder SecurityStatus;
 		  internal int ExtendedFlags;
-		  internal NamespaceList ClientContext;
-		  internal NamespaceList ServerContext;
-		  internal NamespaceList ChannelContext;
+		  internal EntryList ClientContext;
+		  internal EntryList ServerContext;
+		  internal EntryList ChannelContext;
 		  internal bool HasChannelBinding;
 		  internal string ChannelBindingData;
 	  }

@@ -9,7 +9,7 @@ namespace Asn1Codec
 	/// </summary>
 	internal sealed class StaticTable
 	{
-		private NamespaceList entries = new NamespaceList();
+		private EntryList entries = new EntryList();
 
 		internal StaticTable()
 		{
@@ -20,7 +20,7 @@ namespace Asn1Codec
 		{
 			// The list is cleared first so that calling Populate again rebuilds the same 62
 			// entries instead of appending to them.
-			HashWriter.ClearArrayList<ArrayList>(entries, 864, 771);
+			TableInfoCollection.ClearArrayList<ArrayList>(entries, 864, 771);
 			// Slot 0 is a blank placeholder so that the real entries start at index 1. Both
 			// searches below skip it.
 			DavLockEntry.AddAndGetIndex<ArrayList, object>(entries, new HeaderField("", ""), 'ɧ', 631);

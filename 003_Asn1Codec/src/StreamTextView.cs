@@ -4,13 +4,13 @@ namespace Asn1Codec {
     /// <summary>
     /// Memory stream whose ToString decodes the whole contents with the OS-default encoding.
     /// </summary>
-    internal sealed class StreamTextView : BufferedStreamBase
+    internal sealed class StreamTextView : StreamAdapter
     {
         internal StreamTextView() : base() {
         }
         public override string ToString() {
             byte[] data = ToArray() as byte[];
-            return  TextCodec2.DecodeBytes<Encoding>(TextCodec3.GetOsMajor(),data,0,data.Length,'Ý','·') as string;
+            return  TextCodec2.DecodeBytes<Encoding>(PemEncodingHelper.GetOsMajor(),data,0,data.Length,'Ý','·') as string;
         }
     }
 }

@@ -8,7 +8,7 @@ namespace Asn1Codec
    /// <summary>
    /// Constructors only forward their arguments to TarEntry.
    /// </summary>
-   internal sealed class StringLengthHelper : TarEntry
+   internal sealed class StringLengthHelper : TarHeader
    {
       public StringLengthHelper() 
       {
@@ -19,7 +19,7 @@ namespace Asn1Codec
       public StringLengthHelper(string z, string aa) : base(z, aa)
       {
       }
-      public StringLengthHelper(string z, BufferedStreamBase aa) : base(z, aa)
+      public StringLengthHelper(string z, StreamAdapter aa) : base(z, aa)
       {
       }
       internal sealed class ParseState
@@ -29,7 +29,7 @@ namespace Asn1Codec
          internal ByteSource Anchor;
          internal long Position;
          internal bool IsClosed;
-         internal BufferedStreamBase Origin;
+         internal StreamAdapter Origin;
          internal bool IsPending;
          internal bool IsAborted;
          /// <summary>

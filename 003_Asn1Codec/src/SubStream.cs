@@ -4,7 +4,7 @@ namespace Asn1Codec {
   /// <summary>
   /// The entry stream
   /// </summary>
-  internal sealed class SubStream : BufferedStreamBase {
+  internal sealed class SubStream : StreamAdapter {
     internal DataSource Source = null;
     internal long Position2;
     internal long End;

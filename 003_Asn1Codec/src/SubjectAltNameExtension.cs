@@ -20,10 +20,10 @@ namespace Asn1Codec {
         case 1:
         case 2:
         case 6:
-          inner.WriteRawBytes(TextCodec3.EncodeDefault(NameText));
+          inner.WriteRawBytes(PemEncodingHelper.EncodeDefault(NameText));
           break;
         case 7: {
-          string[] parts = TextCodec3.SplitString(NameText, ".");
+          string[] parts = PemEncodingHelper.SplitString(NameText, ".");
           if (parts.Length != 4) {
             throw new OpmlException(AtomFeed.ConcatValues(NameText, " not supported", 764, 709));
           }
@@ -88,7 +88,7 @@ namespace Asn1Codec {
         while (length < value.Length && value[length] != 0) {
           length++;
         }
-        NameText = TextCodec3.DecodeWithDefaultEncoding(value, 0, length);
+        NameText = PemEncodingHelper.DecodeWithDefaultEncoding(value, 0, length);
       } else if (type == 7) {
         // A type 7 value must be exactly four bytes; its octets are joined with dots.
         if (element.Data.Length != 4) {
@@ -104,7 +104,7 @@ namespace Asn1Codec {
         octets[6] = element.Data[3] & 255;
         NameText = TextValue2.JoinStrings(octets, 53, '$');
       } else {
-        NameText = TextCodec3.DecodeDefaultText(element.Data);
+        NameText = PemEncodingHelper.DecodeDefaultText(element.Data);
       }
       Offset = element.Offset;
       Length = element.Length;

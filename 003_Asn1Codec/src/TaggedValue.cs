@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 namespace Asn1Codec
 {
-	internal class TaggedValue : Packet
+	internal class TaggedValue : OpenPgpPacket
 	{
 		protected internal const int TypeNone = 0;
 		protected internal const int TypeString = 1;
@@ -36,7 +36,7 @@ namespace Asn1Codec
 		{
 			CheckType(1);
 			textBuffer.K();
-			CryptoHelper.Q(textBuffer, base.GetDnTag(), 0, GetOsMajor());
+			CryptoHelper4.Q(textBuffer, base.GetDnTag(), 0, GetOsMajor());
 			return textBuffer.Q() as string;
 		}
 
@@ -44,7 +44,7 @@ namespace Asn1Codec
 		{
 			object buffer = new ByteBuffer2();
 			CheckType(1);
-			CryptoHelper.j(buffer as ByteBuffer2, text);
+			CryptoHelper4.j(buffer as ByteBuffer2, text);
 			Append(((ByteBuffer2) buffer).j(), ((ByteBuffer2) buffer).S());
 			MarkIdle();
 		}
@@ -53,14 +53,14 @@ namespace Asn1Codec
 		{
 			CheckType(2);
 			ResetOffset();
-			return (HasMore()) ? ReadFourByteLength() : CryptoHelper.P();
+			return (HasMore()) ? ReadFourByteLength() : CryptoHelper4.P();
 		}
 
 		public void SetTimestamp(long time)
 		{
 			object buffer = new ByteBuffer2();
 			CheckType(2);
-			Packet.WriteTime(buffer as ByteBuffer2, time);
+			OpenPgpPacket.WriteTime(buffer as ByteBuffer2, time);
 			Append(((ByteBuffer2) buffer).j(), ((ByteBuffer2) buffer).S());
 			MarkIdle();
 		}
@@ -76,7 +76,7 @@ namespace Asn1Codec
 		{
 			object buffer = new ByteBuffer2();
 			CheckType(6);
-			Packet.WriteNumber(buffer as ByteBuffer2, seconds, 4);
+			OpenPgpPacket.WriteNumber(buffer as ByteBuffer2, seconds, 4);
 			Append(((ByteBuffer2) buffer).j(), ((ByteBuffer2) buffer).S());
 			MarkIdle();
 		}
@@ -157,7 +157,7 @@ namespace Asn1Codec
 				case 2:
 				{
 					Output.O("Time: ");
-					CryptoHelper.Dw(GetTimestamp(), "dd-MMM-yyyy HH:mm:ss", Output);
+					CryptoHelper4.Dw(GetTimestamp(), "dd-MMM-yyyy HH:mm:ss", Output);
 					break;
 				}
 				case 6:
@@ -169,13 +169,13 @@ namespace Asn1Codec
 				case 3:
 				{
 					Output.O("KeyId: ");
-					CryptoHelper.Dk(this.GetDnTag(), 8, Output);
+					CryptoHelper4.Dk(this.GetDnTag(), 8, Output);
 					break;
 				}
 				case 4:
 				{
 					Output.O("Bytes: ");
-					CryptoHelper.Dk(GetBytes(), Process(), Output);
+					CryptoHelper4.Dk(GetBytes(), Process(), Output);
 					break;
 				}
 				case 5:
@@ -212,7 +212,7 @@ namespace Asn1Codec
 		}
 	}
 	
-	internal sealed class CredentialValue : Packet
+	internal sealed class CredentialValue : OpenPgpPacket
 	{
 		public CredentialValue()
 		{
@@ -237,7 +237,7 @@ namespace Asn1Codec
 		}
 	}
 	
-	internal sealed class ControlIndexValue : Packet
+	internal sealed class ControlIndexValue : OpenPgpPacket
 	{
 		public ControlIndexValue()
 		{
@@ -265,21 +265,21 @@ namespace Asn1Codec
 	
 	internal sealed class ValueSerializer
 	{
-		public static Packet CreateValue(byte first)
+		public static OpenPgpPacket CreateValue(byte first)
 		{
-			bool newFormat = CryptoHelper.vv(first, 6);
-			int tag = CryptoHelper.qi(first);
+			bool newFormat = CryptoHelper4.vv(first, 6);
+			int tag = CryptoHelper4.qi(first);
 			bool known = tag > 0 && tag < 20;
 			if (!known)
 			{
 				return null;
 			}
-			Packet packet = null;
+			OpenPgpPacket packet = null;
 			switch (tag)
 			{
 				case 1:
 				{
-					packet = new PublicKeyEncryptedSessionKeyPacket();
+					packet = new EncryptedSessionKeyPacket();
 					break;
 				}
 				case 11:
@@ -289,12 +289,12 @@ namespace Asn1Codec
 				}
 				case 8:
 				{
-					packet = new CompressedPacket();
+					packet = new CompressedDataPacket();
 					break;
 				}
 				case 3:
 				{
-					packet = new SymmetricKeyPacket();
+					packet = new SymmetricKeyEncryptedSessionKey();
 					break;
 				}
 				case 4:
@@ -364,7 +364,7 @@ namespace Asn1Codec
 				}
 				default:
 				{
-					packet = new Packet();
+					packet = new OpenPgpPacket();
 					packet.SetTag(tag);
 					break;
 				}
@@ -373,21 +373,21 @@ namespace Asn1Codec
 			return packet;
 		}
 
-		public static bool IsEmpty(Packet packet)
+		public static bool IsEmpty(OpenPgpPacket packet)
 		{
 			bool empty = packet.GetOsMajor() <= 0;
 			return empty;
 		}
 
-		public static void DecodeAll(NamespaceList list, byte[] data, int length)
+		public static void DecodeAll(EntryList list, byte[] data, int length)
 		{
 			DecodeRange(list, data, 0, length);
 		}
 
-		public static void DecodeRange(NamespaceList list, byte[] data, int offset, int length)
+		public static void DecodeRange(EntryList list, byte[] data, int offset, int length)
 		{
 			int end = offset + length;
-			bool valid = data != null && !(CryptoHelper.b(data) < end);
+			bool valid = data != null && !(CryptoHelper4.b(data) < end);
 			if (!valid)
 			{
 				return;
@@ -398,14 +398,14 @@ namespace Asn1Codec
 			{
 				body.K();
 				byte first = data[offset++];
-				if (!CryptoHelper.vv(first, 7))
+				if (!CryptoHelper4.vv(first, 7))
 				{
-					throw new OpmlException(105, CryptoHelper.qW(105));
+					throw new OpmlException(105, CryptoHelper4.qW(105));
 				}
-				Packet packet = CreateValue(first);
+				OpenPgpPacket packet = CreateValue(first);
 				if (packet == null)
 				{
-					throw new OpmlException(107, CryptoHelper.qW(107));
+					throw new OpmlException(107, CryptoHelper4.qW(107));
 				}
 				bool more;
 				do
@@ -414,7 +414,7 @@ namespace Asn1Codec
 					{
 						if (offset >= end)
 						{
-							throw new OpmlException(105, CryptoHelper.qW(105));
+							throw new OpmlException(105, CryptoHelper4.qW(105));
 						}
 						header[0] = data[offset++];
 					}
@@ -422,31 +422,31 @@ namespace Asn1Codec
 					{
 						header[0] = first;
 					}
-					int count = Packet.ReadLength(header, packet.GetEnabled(), true);
+					int count = OpenPgpPacket.ReadLength(header, packet.GetEnabled(), true);
 					if (count < 0 || count > header.Length - 1 || count > end - offset)
 					{
-						throw new OpmlException(105, CryptoHelper.qW(105));
+						throw new OpmlException(105, CryptoHelper4.qW(105));
 					}
 					for (int index = 0; index < count; index++)
 					{
 						header[index + 1] = data[offset++];
 					}
-					int bodyLength = Packet.ReadLength(header, packet.GetEnabled(), false);
+					int bodyLength = OpenPgpPacket.ReadLength(header, packet.GetEnabled(), false);
 					if (!(packet.GetEnabled() || bodyLength >= 0))
 					{
-						body.j(TextCodec3.CopySegment(data, offset, end - offset));
+						body.j(PemEncodingHelper.CopySegment(data, offset, end - offset));
 						offset = end;
 					}
 					else
 					{
 						if (bodyLength < 0 || bodyLength > end - offset)
 						{
-							throw new OpmlException(105, CryptoHelper.qW(105));
+							throw new OpmlException(105, CryptoHelper4.qW(105));
 						}
-						body.j(TextCodec3.CopySegment(data, offset, bodyLength));
+						body.j(PemEncodingHelper.CopySegment(data, offset, bodyLength));
 						offset += bodyLength;
 					}
-					more = packet.GetEnabled() && Packet.IsPartialLength(header[0]);
+					more = packet.GetEnabled() && OpenPgpPacket.IsPartialLength(header[0]);
 				}
 				while (more);
 				packet.Append(body.j(), body.S());
@@ -454,9 +454,9 @@ namespace Asn1Codec
 			}
 		}
 
-		public static void DecodeStream(IHashSource source, NamespaceList list)
+		public static void DecodeStream(IHashSource source, EntryList list)
 		{
-			Packet packet = null;
+			OpenPgpPacket packet = null;
 			int value = 0;
 			value = source.ReadByte();
 			if (value <= 0)
@@ -464,14 +464,14 @@ namespace Asn1Codec
 				return;
 			}
 			byte first = (byte) (value & 255);
-			if (!CryptoHelper.vv(first, 7))
+			if (!CryptoHelper4.vv(first, 7))
 			{
-				throw new OpmlException(105, CryptoHelper.qW(105));
+				throw new OpmlException(105, CryptoHelper4.qW(105));
 			}
 			packet = CreateValue(first);
 			if (packet == null)
 			{
-				throw new OpmlException(107, CryptoHelper.qW(107));
+				throw new OpmlException(107, CryptoHelper4.qW(107));
 			}
 			DavLockEntry.AddAndGetIndex<System.Collections.ArrayList, object>(list, packet, 'ɞ', 590);
 			byte[] header = new byte[5];
@@ -485,7 +485,7 @@ namespace Asn1Codec
 					value = source.ReadByte();
 					if (value < 0)
 					{
-						throw new OpmlException(105, CryptoHelper.qW(105));
+						throw new OpmlException(105, CryptoHelper4.qW(105));
 					}
 					header[0] = (byte) value;
 				}
@@ -493,24 +493,24 @@ namespace Asn1Codec
 				{
 					header[0] = first;
 				}
-				int count = Packet.ReadLength(header, packet.GetEnabled(), true);
+				int count = OpenPgpPacket.ReadLength(header, packet.GetEnabled(), true);
 				for (int index = 0; index < count; index++)
 				{
 					value = source.ReadByte();
 					if (value < 0)
 					{
-						throw new OpmlException(105, CryptoHelper.qW(105));
+						throw new OpmlException(105, CryptoHelper4.qW(105));
 					}
 					header[index + 1] = (byte) value;
 				}
-				int remaining = Packet.ReadLength(header, packet.GetEnabled(), false);
+				int remaining = OpenPgpPacket.ReadLength(header, packet.GetEnabled(), false);
 				if (packet.IsBuffered())
 				{
 					BufferedPacket buffered = (BufferedPacket) packet;
 					buffered.SetReceiver(source);
 					if (packet.GetEnabled())
 					{
-						buffered.SetConfigFlag(Packet.IsPartialLength(header[0]));
+						buffered.SetConfigFlag(OpenPgpPacket.IsPartialLength(header[0]));
 					}
 					if (packet.GetTag2() == 11)
 					{
@@ -518,7 +518,7 @@ namespace Asn1Codec
 						value = source.Read(chunk, buffered.GetVersion());
 						if (value < buffered.GetVersion())
 						{
-							throw new OpmlException(105, CryptoHelper.qW(105));
+							throw new OpmlException(105, CryptoHelper4.qW(105));
 						}
 						buffered.SetChunkLength(remaining - buffered.GetVersion() - literal.ComputeBodyLength(chunk));
 						remaining = literal.ComputeBodyLength(chunk);
@@ -534,7 +534,7 @@ namespace Asn1Codec
 						value = source.Read(chunk, (remaining != -1) && (remaining < 131072) ? remaining : 131072);
 						if (value <= 0)
 						{
-							throw new OpmlException(105, CryptoHelper.qW(105));
+							throw new OpmlException(105, CryptoHelper4.qW(105));
 						}
 						body.f(chunk, value);
 						remaining -= value;
@@ -559,17 +559,17 @@ namespace Asn1Codec
 							{
 								break;
 							}
-							throw new OpmlException(105, CryptoHelper.qW(105));
+							throw new OpmlException(105, CryptoHelper4.qW(105));
 						}
 					}
 				}
-				more = !packet.IsBuffered() && packet.GetEnabled() && Packet.IsPartialLength(header[0]);
+				more = !packet.IsBuffered() && packet.GetEnabled() && OpenPgpPacket.IsPartialLength(header[0]);
 			}
 			while (more);
 			packet.Append(body.j(), body.S());
 		}
 
-		public static void EncodeAll(NamespaceList list, ByteBuffer2 output)
+		public static void EncodeAll(EntryList list, ByteBuffer2 output)
 		{
 			bool present = !(list == null);
 			if (!present)
@@ -579,12 +579,12 @@ namespace Asn1Codec
 			EncodeRange(list, 0, list.ItemCount(), output);
 		}
 
-		public static void EncodeRange(NamespaceList list, int start, int end, ByteBuffer2 output)
+		public static void EncodeRange(EntryList list, int start, int end, ByteBuffer2 output)
 		{
 			object body = new ByteBuffer2();
 			for (int index = start; list != null && index < end; index++)
 			{
-				Packet packet = (Packet) list.GetItemAt(index);
+				OpenPgpPacket packet = (OpenPgpPacket) list.GetItemAt(index);
 				int tag = 128;
 				((body as ByteBuffer2)).X(packet.GetDnTag(), packet.GetOsMajor());
 				if (packet.GetEnabled())
@@ -592,7 +592,7 @@ namespace Asn1Codec
 					tag |= 64;
 					tag |= packet.GetTag2() & 63;
 					output.b((byte) (tag & 255));
-					Packet.WriteLength(output, ((body as ByteBuffer2)).S(), false);
+					OpenPgpPacket.WriteLength(output, ((body as ByteBuffer2)).S(), false);
 				}
 				else
 				{
@@ -613,7 +613,7 @@ namespace Asn1Codec
 						size = 1;
 					}
 					output.b((byte) (tag & 255));
-					CryptoHelper.Dh(output, ((body as ByteBuffer2)).S(), size);
+					CryptoHelper4.Dh(output, ((body as ByteBuffer2)).S(), size);
 				}
 				output.f(((body as ByteBuffer2)).j(), ((body as ByteBuffer2)).S());
 			}

@@ -29,7 +29,7 @@ namespace Asn1Codec{
 		private const int TimeFieldLength = 12;
 		private const int ChecksumFieldLength = 8;
 		internal DataSource tarStream;
-		internal NamespaceList headerList;
+		internal EntryList headerList;
 		private bool useBzip2;
 		private bool permissionsAllowed;
 		internal string tempFilePath;
@@ -70,7 +70,7 @@ namespace Asn1Codec{
 				}
 			}
 			foreach(object ag in this.extraData.Items) {
-				((ByteEncoder)ag).Delete();
+				((FileNode)ag).Delete();
 			}
 			this.extraData.Items.Clear();
 		}
@@ -165,7 +165,7 @@ namespace Asn1Codec{
 			if (ah.Length > ae.Length - 1) {
 				throw new System.IO.IOException("Value too large");
 			}
-			Array.Copy(TextCodec3.EncodeDefault(ah), 0, ae, ae.Length - 1 - ah.Length, ah.Length);
+			Array.Copy(PemEncodingHelper.EncodeDefault(ah), 0, ae, ae.Length - 1 - ah.Length, ah.Length);
 			return ae;
 		}
 		
@@ -179,7 +179,7 @@ namespace Asn1Codec{
 			if (ag.Length > 6) {
 				throw new System.IO.IOException("Checksum too large");
 			}
-			Array.Copy(TextCodec3.EncodeDefault(ag), 0, ad, 6 - ag.Length, ag.Length);
+			Array.Copy(PemEncodingHelper.EncodeDefault(ag), 0, ad, 6 - ag.Length, ag.Length);
 			return ad;
 		}
 		
@@ -207,11 +207,11 @@ namespace Asn1Codec{
 		}
 		
 		private byte[] EncodeName(string ac) {
-			if (TextCodec3.IsNullOrShort(this.Encoding)) {
-				return TextCodec3.EncodeDefault(ac);
+			if (PemEncodingHelper.IsNullOrShort(this.Encoding)) {
+				return PemEncodingHelper.EncodeDefault(ac);
 			}
 			else {
-				return TextCodec3.EncodeWithCharset(ac, this.Encoding);
+				return PemEncodingHelper.EncodeWithCharset(ac, this.Encoding);
 			}
 		}
 		
@@ -268,9 +268,9 @@ namespace Asn1Codec{
 			return ao;
 		}
 		
-		public NamespaceList PrepareEntries() {
+		public EntryList PrepareEntries() {
 			System.Collections.ArrayList ac = base.entries;
-			return ac as NamespaceList;
+			return ac as EntryList;
 		}
 		
 		protected internal override void OnCompleted() {
@@ -280,7 +280,7 @@ namespace Asn1Codec{
 			else if (this.sourceStream == null) {
 				this.tarStream.Flush();
 				this.hasPassword = true;
-				ByteEncoder ac = new ByteEncoder(this.fileName);
+				FileNode ac = new FileNode(this.fileName);
 				this.archiveTimestamp = ac.LastModified();
 			}
 		}
@@ -304,7 +304,7 @@ namespace Asn1Codec{
 				this.tarStream.Seek(0);
 			}
 			else {
-				ByteEncoder ac = new ByteEncoder((this.isOpen2 || this.useBzip2) ? this.tempFilePath : this.fileName);
+				FileNode ac = new FileNode((this.isOpen2 || this.useBzip2) ? this.tempFilePath : this.fileName);
 				this.tarStream = new DataSource(ac, "r");
 				if ((this.State != 1) && (this.archiveTimestamp != ac.LastModified())) {
 					try {
@@ -317,11 +317,11 @@ namespace Asn1Codec{
 			}
 		}
 		
-		public void SetSourceStream(BufferedStreamBase ac) {
+		public void SetSourceStream(StreamAdapter ac) {
 			this.sourceStream = ac;
 		}
 		
-		public void SetTargetStream(BufferedStreamBase ac) {
+		public void SetTargetStream(StreamAdapter ac) {
 			this.targetStream = ac;
 		}
 		
@@ -331,7 +331,7 @@ namespace Asn1Codec{
 				ac = false;
 			}
 			else {
-				ByteEncoder ad = new ByteEncoder(this.fileName);
+				FileNode ad = new FileNode(this.fileName);
 				ac = !(this.archiveTimestamp == ad.LastModified());
 			}
 			return ac;
@@ -385,7 +385,7 @@ namespace Asn1Codec{
 			this.permissionsAllowed = ac;
 		}
 		
-		private void WriteEntry(int ac, BufferedStreamBase ad) {
+		private void WriteEntry(int ac, StreamAdapter ad) {
 			StringLengthHelper ae = (StringLengthHelper)base.entries.GetItem(ac);
 			string ag = ae.GetFilePath();
 			HeaderBuffer ah = new HeaderBuffer();
@@ -409,7 +409,7 @@ namespace Asn1Codec{
 			if (!al[0]) {
 				return;
 			}
-			ByteEncoder am = new ByteEncoder(ag);
+			FileNode am = new FileNode(ag);
 			object an = ae.GetInputStream();
 			object ao = ae.GetPermissions();
 			if (ao as byte[] != null) {
@@ -421,8 +421,8 @@ namespace Asn1Codec{
 				ah.isLocked = true;
 				ah.size = am.LastModified();
 			}
-			else if (an as BufferedStreamBase != null) {
-				ah.end = ((BufferedStreamBase)an).GetLength();
+			else if (an as StreamAdapter != null) {
+				ah.end = ((StreamAdapter)an).GetLength();
 				ah.size = TimeConverter.ToMillis(ae.GetModifiedDate());
 			}
 			else {
@@ -434,7 +434,7 @@ namespace Asn1Codec{
 			}
 			ae.SetUncompressedSize(ah.end);
 			ae.SetCompressedSize(ah.end);
-			if (!(an is BufferedStreamBase) && !am.Exists()) {
+			if (!(an is StreamAdapter) && !am.Exists()) {
 				throw new OpmlException(111, "File not found: " + ag);
 			}
 			byte[] ap = BuildHeader(ah);
@@ -450,10 +450,10 @@ namespace Asn1Codec{
 			byte[] aq = new byte[ArchiveBase.BufferSize];
 			int ar = 0;
 			int @as = 0;
-			if (an as BufferedStreamBase == null) {
-				an = new FileBackedStream(ag);
+			if (an as StreamAdapter == null) {
+				an = new FileStreamReader(ag);
 			}
-			while((ar = ((BufferedStreamBase)an).ReadRange(aq, 0, ArchiveBase.BufferSize)) != -1 && !this.Cancelled) {
+			while((ar = ((StreamAdapter)an).ReadRange(aq, 0, ArchiveBase.BufferSize)) != -1 && !this.Cancelled) {
 				this.lastOffset += ar;
 				if (!this.Streaming) {
 					this.ReportProgress((byte[])null, 0, this.fileName, this.lastOffset);
@@ -467,7 +467,7 @@ namespace Asn1Codec{
 				@as = 512 - (@as + ar) % 512;
 				this.WaitForData(0);
 			}
-			((BufferedStreamBase)an).Close();
+			((StreamAdapter)an).Close();
 			if (@as == 512) {
 				@as = 0;
 			}
@@ -492,10 +492,10 @@ namespace Asn1Codec{
 			else {
 				ac = this.GetFileNameFromPath(ac);
 				if (ac.EndsWith(".tar.gz")) {
-					ad = TextCodec3.SubstringRange(ac, 0, (ac).Length - 3);
+					ad = PemEncodingHelper.SubstringRange(ac, 0, (ac).Length - 3);
 				}
 				else if (ac.EndsWith(".tgz")) {
-					ad = TextCodec3.SubstringRange(ac, 0, (ac).Length - 4) + ".tar";
+					ad = PemEncodingHelper.SubstringRange(ac, 0, (ac).Length - 4) + ".tar";
 				}
 				else {
 					ad = (string)ac + ".temp.tar";
@@ -519,8 +519,8 @@ namespace Asn1Codec{
 				this.CompleteEntries();
 				this.PrepareRun();
 				this.State = 2;
-				ByteEncoder ad = ByteEncoder.CreateTempFile("ipwz", "tmp");
-				BufferedStreamBase ae = new FileDataSink(ad);
+				FileNode ad = FileNode.CreateTempFile("ipwz", "tmp");
+				StreamAdapter ae = new FileOutputStream(ad);
 				this.tarStream.Seek(0);
 				byte[] ag = new byte[1024];
 				for (int ah = 0; ah < base.entries.ItemCount(); ah++) {
@@ -556,8 +556,8 @@ namespace Asn1Codec{
 				}
 				ae.Close();
 				this.IsFlagSet();
-				new ByteEncoder(this.fileName).Delete();
-				ad.RenameTo(new ByteEncoder(this.fileName));
+				new FileNode(this.fileName).Delete();
+				ad.RenameTo(new FileNode(this.fileName));
 				this.tarStream = new DataSource(this.fileName, "r");
 				this.State = 1;
 				this.CompleteEntries();
@@ -580,7 +580,7 @@ namespace Asn1Codec{
 			this.Cancelled = false;
 			try {
 				this.lastOffset = 0;
-				this.totalSize = new ByteEncoder(ac).Length;
+				this.totalSize = new FileNode(ac).Length;
 				if (!(this.State == 1 && !this.HasArchiveChanged())) {
 					this.CompleteEntries();
 				}
@@ -588,7 +588,7 @@ namespace Asn1Codec{
 				this.tarStream = new DataSource(this.fileName, "rw");
 				HeaderBuffer ae = new HeaderBuffer();
 				ae.label = ad;
-				ByteEncoder ag = new ByteEncoder(ac);
+				FileNode ag = new FileNode(ac);
 				ae.size = ag.LastModified();
 				if (ae.size < 0) {
 					ae.size = 0;
@@ -599,7 +599,7 @@ namespace Asn1Codec{
 				else {
 					ae.end = ag.Length;
 				}
-				if (!new ByteEncoder(ac).Exists()) {
+				if (!new FileNode(ac).Exists()) {
 					throw new OpmlException(111, "File not found: " + ac);
 				}
 				byte[] ah;
@@ -622,7 +622,7 @@ namespace Asn1Codec{
 				if (this.GetFileNameOnly(ac)) {
 					return;
 				}
-				BufferedStreamBase am = new FileBackedStream(ac);
+				StreamAdapter am = new FileStreamReader(ac);
 				byte[] an = new byte[ArchiveBase.BufferSize];
 				int ao;
 				while ((ao = am.ReadRange(an, 0, ArchiveBase.BufferSize)) != -1 && !this.Cancelled) {
@@ -680,7 +680,7 @@ namespace Asn1Codec{
 						return;
 					}
 					this.State = 2;
-					BufferedStreamBase ad;
+					StreamAdapter ad;
 					if (this.targetStream != null) {
 						ad = this.targetStream;
 					}
@@ -689,7 +689,7 @@ namespace Asn1Codec{
 							ad = null;
 						}
 						else {
-							ad = new FileDataSink(this.fileName);
+							ad = new FileOutputStream(this.fileName);
 						}
 					}
 					if (this.isOpen2) {
@@ -707,7 +707,7 @@ namespace Asn1Codec{
 					}
 					for (int ae = 0; ae < base.entries.ItemCount(); ae++) {
 						if (base.entryProcessed[ae] && !this.Cancelled) {
-							this.WriteEntry(ae, (BufferedStreamBase)ac);
+							this.WriteEntry(ae, (StreamAdapter)ac);
 						}
 					}
 					if (this.extraData.Count > 0) {
@@ -715,21 +715,21 @@ namespace Asn1Codec{
 						for (int ah = 0; ah < this.extraData.Count; ah++) {
 							ag[ah] = (byte)0;
 						}
-						if (ac as BufferedStreamBase != null) {
-							(ac as BufferedStreamBase).WriteRange(ag, 0, this.extraData.Count);
+						if (ac as StreamAdapter != null) {
+							(ac as StreamAdapter).WriteRange(ag, 0, this.extraData.Count);
 						}
 						if (!this.isOpen2 && !this.useBzip2 && this.Streaming) {
 							this.ReportProgress(ag, this.extraData.Count, this.GetFileName(), this.lastOffset);
 						}
 					}
-					if (ac as BufferedStreamBase != null && (this.isOpen2 || this.useBzip2 || this.targetStream == null || this.CloseStreamAfterCompress)) {
-						(ac as BufferedStreamBase).Close();
+					if (ac as StreamAdapter != null && (this.isOpen2 || this.useBzip2 || this.targetStream == null || this.CloseStreamAfterCompress)) {
+						(ac as StreamAdapter).Close();
 					}
 				}
 				catch(Exception aj) {
 					try {
-						if (ac as BufferedStreamBase != null && (this.isOpen2 || this.useBzip2 || this.targetStream == null || this.CloseStreamAfterCompress)) {
-							(ac as BufferedStreamBase).Close();
+						if (ac as StreamAdapter != null && (this.isOpen2 || this.useBzip2 || this.targetStream == null || this.CloseStreamAfterCompress)) {
+							(ac as StreamAdapter).Close();
 						}
 					} catch(Exception al) {
 					}
@@ -740,7 +740,7 @@ namespace Asn1Codec{
 				}
 				if (this.Cancelled) {
 					try {
-						new ByteEncoder(this.fileName).Delete();
+						new FileNode(this.fileName).Delete();
 					}
 					catch(Exception am) {
 					}
@@ -773,14 +773,14 @@ namespace Asn1Codec{
 			}
 		}
 		
-		private ByteEncoder NewTempFile(string ac, string ad) {
-			ByteEncoder ae = null;
-			if (TextCodec3.IsNullOrShort(this.GetTempPath())) {
-				ae = ByteEncoder.CreateTempFile(ac, ad);
+		private FileNode NewTempFile(string ac, string ad) {
+			FileNode ae = null;
+			if (PemEncodingHelper.IsNullOrShort(this.GetTempPath())) {
+				ae = FileNode.CreateTempFile(ac, ad);
 			}
 			else {
-				ByteEncoder ag = new ByteEncoder(this.GetTempPath());
-				ae = ByteEncoder.CreateTempFile(ac, ad, ag);
+				FileNode ag = new FileNode(this.GetTempPath());
+				ae = FileNode.CreateTempFile(ac, ad, ag);
 			}
 			this.extraData.Items.Add(ae);
 			return ae;
@@ -791,12 +791,12 @@ namespace Asn1Codec{
 		}
 		
 		private void DecompressToTemp() {
-			ByteEncoder ac = this.NewTempFile("tmp", ".tmp");
+			FileNode ac = this.NewTempFile("tmp", ".tmp");
 			this.tempFilePath = ac.GetPath();
 			this.pendingException = null;
-			BufferedStreamBase ad = this.sourceStream;
+			StreamAdapter ad = this.sourceStream;
 			if (ad == null) {
-				ad = new FileBackedStream(this.fileName);
+				ad = new FileStreamReader(this.fileName);
 			}
 			if (this.isOpen2) {
 				CallbackSink ae = new CallbackSink(this);
@@ -866,7 +866,7 @@ namespace Asn1Codec{
 			else {
 				this.tarStream = new DataSource(this.fileName, "r");
 			}
-			this.headerList = new NamespaceList();
+			this.headerList = new EntryList();
 			if (this.tarStream.Length == 0) {
 				ac = -1;
 			}
@@ -895,7 +895,7 @@ namespace Asn1Codec{
 					ad = ae.label;
 				}
 				else {
-					if (!TextCodec3.IsNullOrShort(ad)) {
+					if (!PemEncodingHelper.IsNullOrShort(ad)) {
 						ae.label = ad;
 						ad = null;
 					}
@@ -947,11 +947,11 @@ namespace Asn1Codec{
 		
 		private string DecodeName(byte[] ac) {
 			Object ad;
-			if (TextCodec3.IsNullOrShort(this.Encoding)) {
-				ad = TextCodec3.DecodeDefaultText(ac);
+			if (PemEncodingHelper.IsNullOrShort(this.Encoding)) {
+				ad = PemEncodingHelper.DecodeDefaultText(ac);
 			}
 			else {
-				ad = TextCodec3.DecodeWithCharset(ac, this.Encoding);
+				ad = PemEncodingHelper.DecodeWithCharset(ac, this.Encoding);
 			}
 			return (String)(ad);
 		}
@@ -1022,7 +1022,7 @@ namespace Asn1Codec{
 				if (this.sourceStream == null && "".Equals(this.fileName)) {
 					this.ThrowError(119, "A valid archive filename must be specified.");
 				}
-				if (this.sourceStream == null && !new ByteEncoder(this.fileName).Exists()) {
+				if (this.sourceStream == null && !new FileNode(this.fileName).Exists()) {
 					this.ThrowError(119, "Archive does not exist. Please specify a valid archive filename.");
 				}
 				try {
@@ -1042,7 +1042,7 @@ namespace Asn1Codec{
 			}
 		}
 		
-		protected internal override string ApplySetting(ConfigEntry2 ac) {
+		protected internal override string ApplySetting(IConfigReader ac) {
 			object ad;
 			if (ac.NameEquals("setfilepermissions")) {
 				if (ac.IsQuery()) {
@@ -1126,7 +1126,7 @@ namespace Asn1Codec{
 			HeaderBuffer ad = (HeaderBuffer)this.headerList.GetItemAt(ac);
 			if (ad.isLocked) {
 				string ae = base.baseDirectory + ((StringLengthHelper)base.entries.GetItem(ac)).GetFilePath();
-				ByteEncoder ag = new ByteEncoder(ae);
+				FileNode ag = new FileNode(ae);
 				ag.MakeDirectories();
 				if (!ag.IsDirectory()) {
 					this.ThrowError(113, "Failed to create necessary directories.");
@@ -1140,7 +1140,7 @@ namespace Asn1Codec{
 			}
 			else {
 				object ah = new SubStream(this.tarStream, ad.start, ad.end);
-				this.WriteFile(((StringLengthHelper)base.entries.GetItem(ac)).GetFilePath(), ((StringLengthHelper)base.entries.GetItem(ac)).GetEntryName(), (BufferedStreamBase)ah, ad.size * 1000, ac);
+				this.WriteFile(((StringLengthHelper)base.entries.GetItem(ac)).GetFilePath(), ((StringLengthHelper)base.entries.GetItem(ac)).GetEntryName(), (StreamAdapter)ah, ad.size * 1000, ac);
 			}
 			if (this.permissionsAllowed) {
 				this.ApplyPermissions(ac);

@@ -3,7 +3,7 @@ using System.IO;
 using System.Security.Cryptography.X509Certificates;
 namespace Asn1Codec
 {
-	internal sealed class TextXmlWriter : CodecBase
+	internal sealed class TextXmlWriter : ScriptSession
 	{
 		public TextXmlWriter(object aa, object ac) : base(ac)
 		{
@@ -99,7 +99,7 @@ namespace Asn1Codec
 			return this.openElements.GetCount();
 		}
 
-		protected internal override string ApplySetting(ConfigEntry2 setting)
+		protected internal override string ApplySetting(IConfigReader setting)
 		{
 			if (setting.X("CloseStream"))
 			{
@@ -164,7 +164,7 @@ namespace Asn1Codec
 			}
 		}
 
-		public void SetBaseStream(BufferedStreamBase aa)
+		public void SetBaseStream(StreamAdapter aa)
 		{
 			this.baseStream = aa;
 			if (this.baseStream != null)
@@ -404,7 +404,7 @@ namespace Asn1Codec
 				{
 					try
 					{
-						this.activeStream = new OutputStreamAdapter(new FileDataSink(this.outputPath));
+						this.activeStream = new OutputStreamAdapter(new FileOutputStream(this.outputPath));
 						this.ari = true;
 						this.hasOutput = false;
 					}
@@ -675,9 +675,9 @@ namespace Asn1Codec
 
 		private string outputPath;
 
-		private BufferedStreamBase baseStream;
+		private StreamAdapter baseStream;
 
-		private BufferedStreamBase activeStream;
+		private StreamAdapter activeStream;
 
 		private ByteBuffer3 outputBuffer;
 

@@ -232,7 +232,7 @@ namespace Asn1Codec
 			{
 				// The unused-bit count is read but not checked.
 				byte unusedBits = (obj as byte[])[0];
-				codec = new BerCodec(TextCodec3.CopySegment(obj as byte[], 1, ((byte[])obj).Length - 1));
+				codec = new BerCodec(PemEncodingHelper.CopySegment(obj as byte[], 1, ((byte[])obj).Length - 1));
 				codec.ExtractContent();
 				obj = codec.ReadContent();
 			}
@@ -258,7 +258,7 @@ namespace Asn1Codec
 		{
 			try
 			{
-				PacketBuffer buffer = new PacketBuffer(data);
+				ByteBuffer buffer = new ByteBuffer(data);
 				buffer.BB();
 				// This source stores the values in a different order from the ASN.1 forms: public
 				// exponent, private exponent, modulus, coefficient, then the second and first
@@ -279,7 +279,7 @@ namespace Asn1Codec
 	}
 	internal sealed class RsaPublicKey : RsaKeyBase
 	{
-		public RsaPublicKey(PacketBuffer publicData, string provider)
+		public RsaPublicKey(ByteBuffer publicData, string provider)
 		{
 			try
 			{
@@ -295,7 +295,7 @@ namespace Asn1Codec
 	}
 	internal sealed class RsaKeyFromComponents : RsaKeyBase
 	{
-		public RsaKeyFromComponents(PacketBuffer publicData, PacketBuffer privateData, string provider)
+		public RsaKeyFromComponents(ByteBuffer publicData, ByteBuffer privateData, string provider)
 		{
 			try
 			{
@@ -541,7 +541,7 @@ namespace Asn1Codec
 				if ((keyReader.GetIdentifier() & 3) == 3)
 				{
 					byte unusedBits = (obj as byte[])[0];
-					keyReader = new BerCodec(TextCodec3.CopySegment(obj as byte[], 1, ((byte[])obj).Length - 1));
+					keyReader = new BerCodec(PemEncodingHelper.CopySegment(obj as byte[], 1, ((byte[])obj).Length - 1));
 					obj = keyReader.ReadContent();
 				}
 				if ((keyReader.GetIdentifier() & 2) != 2)
@@ -561,7 +561,7 @@ namespace Asn1Codec
 	{
 		public DsaKeyFromSequence(byte[] data, string provider)
 		{
-			PacketBuffer buffer = new PacketBuffer(data);
+			ByteBuffer buffer = new ByteBuffer(data);
 			try
 			{
 				// Two leading values are skipped before the parameters. The order here is prime,
@@ -588,7 +588,7 @@ namespace Asn1Codec
 	}
 	internal sealed class DsaKeyFromParts : DsaKeyBase
 	{
-		public DsaKeyFromParts(PacketBuffer publicData, string provider)
+		public DsaKeyFromParts(ByteBuffer publicData, string provider)
 		{
 			try
 			{

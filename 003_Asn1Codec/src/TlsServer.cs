@@ -20,7 +20,7 @@ namespace Asn1Codec
         protected internal IBlockSender CommandSink;
         protected internal EntryCache ConnectionFilter;
         public Hashtable Connections;
-        public NamespaceList ConnectionIds;
+        public EntryList ConnectionIds;
         private byte[] requestBuffer;
         private int defaultTimeout;
         private int connectionBacklog;
@@ -39,8 +39,8 @@ namespace Asn1Codec
             ConnectionFilter = new EntryCache();
             Mode = 1024;
             Connections = new Hashtable();
-            ConnectionIds = new NamespaceList();
-            requestBuffer = BufferDefaults.v;
+            ConnectionIds = new EntryList();
+            requestBuffer = SessionBase.v;
             base.Enabled = false;
             defaultTimeout = 0;
             connectionSettings.Offset = 0;
@@ -83,18 +83,18 @@ namespace Asn1Codec
             ConnectionFilter = new EntryCache();
             Mode = 1024;
             this.Connections = new Hashtable();
-            ConnectionIds = new NamespaceList();
-            requestBuffer = BufferDefaults.v;
+            ConnectionIds = new EntryList();
+            requestBuffer = SessionBase.v;
             base.Enabled = false;
             defaultTimeout = 0;
             connectionSettings.Offset = 0;
             connectionSettings.Count = 2048;
             SetTimeout(0);
             // Buffer settings are applied only on OS major version 6 or later.
-            if (ProtocolConstants.GetOsMajor() >= 6)
+            if (Defaults.GetOsMajor() >= 6)
             {
                 SetProgressForwarding(65536);
-                SetDataForwarding(BufferDefaults.B);
+                SetDataForwarding(SessionBase.B);
             }
             UseDefaultAddress = false;
             AllowFallback = true;
@@ -116,7 +116,7 @@ namespace Asn1Codec
             GetConnection(connectionId).SendFromFile(fileName);
         }
         
-        public void SendMessage(object connectionId, BufferedStreamBase stream)
+        public void SendMessage(object connectionId, StreamAdapter stream)
         {
             GetConnection(connectionId).SetStreamSink(stream);
         }
@@ -126,7 +126,7 @@ namespace Asn1Codec
             GetConnection(connectionId).SendBytes(data);
         }
         
-        public void SendRaw(object connectionId, BufferedStreamBase stream)
+        public void SendRaw(object connectionId, StreamAdapter stream)
         {
             GetConnection(connectionId).Rm(stream);
         }
@@ -134,7 +134,7 @@ namespace Asn1Codec
         public void SendLineAsBytes(object connectionId, string text)
         {
             // CRLF is appended so the client receives the text as one complete line.
-            GetConnection(connectionId).SendBytes(((BufferDefaults) this).M.i(AtomFeed.ConcatValues<string, string>(text, "\r\n", 71, 126)));
+            GetConnection(connectionId).SendBytes(((SessionBase) this).M.i(AtomFeed.ConcatValues<string, string>(text, "\r\n", 71, 126)));
         }
         
         public void CloseConnection(object connectionId)
@@ -196,7 +196,7 @@ namespace Asn1Codec
                 }
                 // Iterates over a copy because closing a connection can remove it from
                 // Connections, which would invalidate an enumerator over the live table.
-                snapshot = (Hashtable) AccountProfile.CloneTable<Hashtable>(Connections, 853, 806);
+                snapshot = (Hashtable) TableInfo2.CloneTable<Hashtable>(Connections, 853, 806);
                 enumerator = HashtableUtil.X((IDictionary) (Hashtable) snapshot);
                 while (((IEnumerator) enumerator).MoveNext())
                 {
@@ -216,7 +216,7 @@ namespace Asn1Codec
                 }
                 // The id list is cleared last, once the table is empty, so a later start begins
                 // with no stale ids.
-                HashWriter.ClearArrayList(ConnectionIds, 482, 385);
+                TableInfoCollection.ClearArrayList(ConnectionIds, 482, 385);
             }
             finally
             {
@@ -228,7 +228,7 @@ namespace Asn1Codec
         public void RefreshConnection(object connectionId)
         {
             IFileSink connection = GetConnection(connectionId);
-            ((object) connection as FirewallClient).StartSsl(((CodecBase) (FirewallClient) (object) connection).IsConnected());
+            ((object) connection as FirewallClient).StartSsl(((ScriptSession) (FirewallClient) (object) connection).IsConnected());
         }
         
         public void FlushConnection(object connectionId)
@@ -251,7 +251,7 @@ namespace Asn1Codec
         /// Handles settings by name: a query returns the current value as a string, otherwise the
         /// value is stored and "" is returned; unknown names go to the base class.
         /// </summary>
-        protected internal override string ApplySetting(ConfigEntry2 setting)
+        protected internal override string ApplySetting(IConfigReader setting)
         {
             if (setting.X("MaxConnections"))
             {
@@ -484,12 +484,12 @@ namespace Asn1Codec
                 (connection as FirewallClient).SetProgressForwarding(GetInBufferSize());
                 (connection as FirewallClient).gi(GetCloseStreamAfterTransfer());
                 ((FirewallClient) connection).SetMaxTransferRate(GetMaxTransferRate());
-                (connection as FirewallClient).OnCharset(((BufferDefaults) this).GetSignerCertificate());
-                ((BufferDefaults) (connection as FirewallClient)).SetStoreName(GetEncoding());
+                (connection as FirewallClient).OnCharset(((SessionBase) this).GetSignerCertificate());
+                ((SessionBase) (connection as FirewallClient)).SetStoreName(GetEncoding());
                 ((FirewallClient) connection).SetFileHashAlgorithm(GetCompressionLevel());
-                (connection as FirewallClient).SetComment(((CodecBase) this).GetOutputPath());
+                (connection as FirewallClient).SetComment(((ScriptSession) this).GetOutputPath());
                 (connection as FirewallClient).SetText(GetResponseText());
-                ((BufferDefaults) (connection as FirewallClient)).SetOverwrite(aqg);
+                ((SessionBase) (connection as FirewallClient)).SetOverwrite(aqg);
                 (connection as FirewallClient).SetSslProvider(GetSslProviderName());
                 ((FirewallClient) connection).SetSslCipherStrength(GetSslCipherStrength());
                 (connection as FirewallClient).gB(GetSslAlgorithmList());
@@ -532,11 +532,11 @@ namespace Asn1Codec
                 // Culture settings are applied only when a name is configured; an unknown culture
                 // name throws, and the empty catch lets the connection proceed with the thread's
                 // default culture.
-                if (!TextCodec3.IsNullOrShort(((CodecBase) this).GetOutputPath()))
+                if (!PemEncodingHelper.IsNullOrShort(((ScriptSession) this).GetOutputPath()))
                 {
-                    QSk.S<System.Threading.Thread, System.Globalization.CultureInfo>(QjA.f(286, 'ġ'), new CultureInfo(((CodecBase) this).GetOutputPath()), 'Y', 97);
+                    QSk.S<System.Threading.Thread, System.Globalization.CultureInfo>(QjA.f(286, 'ġ'), new CultureInfo(((ScriptSession) this).GetOutputPath()), 'Y', 97);
                 }
-                if (!TextCodec3.IsNullOrShort(GetCompressionLevel()))
+                if (!PemEncodingHelper.IsNullOrShort(GetCompressionLevel()))
                 {
                     RecordPair.E<System.Globalization.CultureInfo, System.Threading.Thread>(QjA.f(783, '̰'), new CultureInfo(GetCompressionLevel()), '¾', 162);
                 }
@@ -545,7 +545,7 @@ namespace Asn1Codec
             connection = (SocketConnection) state;
             // Each connection supplies its own lock object, so connections do not block one
             // another here.
-            syncRoot = ((BufferDefaults) (connection as SocketConnection)).GetPasswordString();
+            syncRoot = ((SessionBase) (connection as SocketConnection)).GetPasswordString();
             object lockObject;
             HmacMd5.ReleaseResources(lockObject = syncRoot, 527, 'ȩ');
             try
@@ -611,7 +611,7 @@ namespace Asn1Codec
         protected internal FirewallClient GetConnection(object connectionId)
         {
             object found = null;
-            CodecBase connection;
+            ScriptSession connection;
             object lockObject;
             HmacMd5.ReleaseResources(lockObject = aqf, 81, 'w');
             try
@@ -660,7 +660,7 @@ namespace Asn1Codec
             {
                 return true;
             }
-            string[] entries = TextCodec3.SplitString(allowedClients, ",");
+            string[] entries = PemEncodingHelper.SplitString(allowedClients, ",");
             for (int index = 0; index < entries.Length; index++)
             {
                 string entry = (string) (object) nsoftware.core.CHTTPContextWrapper.TrimString<string>(entries[index], 'ɺ', 595);
@@ -834,7 +834,7 @@ namespace Asn1Codec
         internal override void WaitForData(int timeout)
         {
             base.WaitForData(timeout);
-            object snapshot = (Hashtable) AccountProfile.CloneTable<Hashtable>(Connections, 930, 977);
+            object snapshot = (Hashtable) TableInfo2.CloneTable<Hashtable>(Connections, 930, 977);
             object enumerator = HashtableUtil.X((IDictionary) (snapshot as Hashtable));
             while ((enumerator as IEnumerator).MoveNext())
             {

@@ -20,11 +20,11 @@ namespace Asn1Codec {
     public const int Aborted = 10;
 
     public int MessageType = 0;
-    public byte[] Payload = ProtocolConstants.EmptyBytes;
+    public byte[] Payload = Defaults.EmptyBytes;
     /// <summary>
     /// Reads the fields in the same order ToBytes writes them.
     /// </summary>
-    internal TokenBuffer(PacketBuffer reader) {
+    internal TokenBuffer(ByteBuffer reader) {
       MessageType = reader.ReadInt32();
       int payloadSize = reader.ReadInt32();
       Payload = reader.ReadBytes(payloadSize);

@@ -3,7 +3,7 @@ namespace Asn1Codec
 	/// <summary>
 	/// Same buffer with integers encoded by SecondaryChannel, giving the other byte order.
 	/// </summary>
-	internal sealed class TypedPacketBuffer:PacketBuffer
+	internal sealed class TypedPacketBuffer:ByteBuffer
 	{
         internal TypedPacketBuffer()
         {

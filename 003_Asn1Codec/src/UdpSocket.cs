@@ -8,7 +8,7 @@ using System.Collections;
 
 namespace Asn1Codec
 {
-	internal class UdpSocket : CodecBase
+	internal class UdpSocket : ScriptSession
 	{
 		public const int ErrAlreadyActive = 104;
 		public const int ErrLocalPortChange = 106;
@@ -66,8 +66,8 @@ namespace Asn1Codec
 			localHost = "";
 			state.f = 0;
 			active = false;
-			base.F = ProtocolConstants.GetOsMajor() < 6 ? 65536 : 0;
-			state.Y = ProtocolConstants.GetOsMajor() < 6 ? 65536 : 0;
+			base.F = Defaults.GetOsMajor() < 6 ? 65536 : 0;
+			state.Y = Defaults.GetOsMajor() < 6 ? 65536 : 0;
 			enabled = true;
 			state.w = false;
 			state.A = false;
@@ -113,8 +113,8 @@ namespace Asn1Codec
 			localHost = "";
 			this.state.f = 0;
 			active = false;
-			base.F = ProtocolConstants.GetOsMajor() < 6 ? 65536 : 0;
-			this.state.Y = ProtocolConstants.GetOsMajor() < 6 ? 65536 : 0;
+			base.F = Defaults.GetOsMajor() < 6 ? 65536 : 0;
+			this.state.Y = Defaults.GetOsMajor() < 6 ? 65536 : 0;
 			enabled = true;
 			this.state.w = false;
 			this.state.A = false;
@@ -148,7 +148,7 @@ namespace Asn1Codec
 			}
 		}
 
-		protected internal override string ApplySetting(ConfigEntry2 entry)
+		protected internal override string ApplySetting(IConfigReader entry)
 		{
 			string result;
 			if (entry.X("MaxPacketSize"))
@@ -198,12 +198,12 @@ namespace Asn1Codec
 				string result5;
 				if (!entry.t())
 				{
-					((CodecBase)this).SetActive(entry.u());
+					((ScriptSession)this).SetActive(entry.u());
 					result5 = "";
 				}
 				else
 				{
-					result5 = NumberBlock.ToStringValue<object, object>(string.Empty, ((CodecBase)this).ReadOutputBytes(), 257, 324);
+					result5 = NumberBlock.ToStringValue<object, object>(string.Empty, ((ScriptSession)this).ReadOutputBytes(), 257, 324);
 				}
 				result = result5;
 			}
@@ -282,27 +282,27 @@ namespace Asn1Codec
 			{
 				if (!entry.t())
 				{
-					if (TextCodec3.EqualsIgnoreCase(entry.W(), "BestEffort"))
+					if (PemEncodingHelper.EqualsIgnoreCase(entry.W(), "BestEffort"))
 					{
 						qosTrafficType = 0;
 					}
-					else if (TextCodec3.EqualsIgnoreCase(entry.W(), "Background"))
+					else if (PemEncodingHelper.EqualsIgnoreCase(entry.W(), "Background"))
 					{
 						qosTrafficType = 1;
 					}
-					else if (TextCodec3.EqualsIgnoreCase(entry.W(), "ExcellentEffort"))
+					else if (PemEncodingHelper.EqualsIgnoreCase(entry.W(), "ExcellentEffort"))
 					{
 						qosTrafficType = 2;
 					}
-					else if (TextCodec3.EqualsIgnoreCase(entry.W(), "AudioVideo"))
+					else if (PemEncodingHelper.EqualsIgnoreCase(entry.W(), "AudioVideo"))
 					{
 						qosTrafficType = 3;
 					}
-					else if (TextCodec3.EqualsIgnoreCase(entry.W(), "Voice"))
+					else if (PemEncodingHelper.EqualsIgnoreCase(entry.W(), "Voice"))
 					{
 						qosTrafficType = 4;
 					}
-					else if (TextCodec3.EqualsIgnoreCase(entry.W(), "Control"))
+					else if (PemEncodingHelper.EqualsIgnoreCase(entry.W(), "Control"))
 					{
 						qosTrafficType = 5;
 					}
@@ -450,12 +450,12 @@ namespace Asn1Codec
 			{
 				try
 				{
-					ZipEntry.h(socket, (AesDecryptStream.GetAddressFamily(socket, BufferDefaults.t, 'ģ') == AddressFamily.InterNetworkV6) ? SocketOptionLevel.IPv6 : SocketOptionLevel.IP, SocketOptionName.IpTimeToLive, value, 1007, 901);
+					ZipEntry.h(socket, (AesDecryptStream.GetAddressFamily(socket, SessionBase.t, 'ģ') == AddressFamily.InterNetworkV6) ? SocketOptionLevel.IPv6 : SocketOptionLevel.IP, SocketOptionName.IpTimeToLive, value, 1007, 901);
 				}
 				catch (Exception ex)
 				{
 					Exception ex2 = ex;
-					throw new OpmlException(BufferDefaults.l, AtomFeed.PadLeft("Could not set TimetoLive: ", OpmlException.GetErrorText(ex2), 542, 551));
+					throw new OpmlException(SessionBase.l, AtomFeed.PadLeft("Could not set TimetoLive: ", OpmlException.GetErrorText(ex2), 542, 551));
 				}
 			}
 		}
@@ -487,7 +487,7 @@ namespace Asn1Codec
 				catch (Exception ex)
 				{
 					Exception ex2 = ex;
-					throw new OpmlException(BufferDefaults.l, AtomFeed.PadLeft("Could not set QOSFlags: ", OpmlException.GetErrorText(ex2), 837, 892));
+					throw new OpmlException(SessionBase.l, AtomFeed.PadLeft("Could not set QOSFlags: ", OpmlException.GetErrorText(ex2), 837, 892));
 				}
 			}
 		}
@@ -721,7 +721,7 @@ namespace Asn1Codec
 			}
 			else
 			{
-				result = SymmetricKeyPacket.GetHostName(149, '½');
+				result = SymmetricKeyEncryptedSessionKey.GetHostName(149, '½');
 			}
 			return result as string;
 		}
@@ -1006,7 +1006,7 @@ namespace Asn1Codec
 					{
 						Exception ex2 = ex;
 						string message = AtomFeed.PadLeft("Could not set DontRoute: ", OpmlException.GetErrorText(ex2), 323, 378);
-						throw new OpmlException(BufferDefaults.l, message);
+						throw new OpmlException(SessionBase.l, message);
 					}
 				}
 				this.state.A = value;
@@ -1064,7 +1064,7 @@ namespace Asn1Codec
 					{
 						Exception ex2 = ex;
 						IComparable comparable = AtomFeed.PadLeft("Could not set InBufferSize: ", OpmlException.GetErrorText(ex2), 118, 79);
-						throw new OpmlException(BufferDefaults.l, (string) comparable);
+						throw new OpmlException(SessionBase.l, (string) comparable);
 					}
 				}
 				base.F = value;
@@ -1100,7 +1100,7 @@ namespace Asn1Codec
 					{
 						Exception ex2 = ex;
 						string arg = AtomFeed.PadLeft("Could not set OutBufferSize: ", OpmlException.GetErrorText(ex2), 1000, 977);
-						throw new OpmlException(BufferDefaults.l, arg);
+						throw new OpmlException(SessionBase.l, arg);
 					}
 				}
 				this.state.Y = value;
@@ -1147,7 +1147,7 @@ namespace Asn1Codec
 				else
 				{
 					IsFlagSet();
-					RequestOptions.a(localHost, localResolveCallback, resolveId, 499, 465);
+					ArticleInfo.a(localHost, localResolveCallback, resolveId, 499, 465);
 					while (localAddress == null)
 					{
 						WaitForData(100);
@@ -1496,7 +1496,7 @@ namespace Asn1Codec
 						{
 							SocketFlags receiveFlags = SocketFlags.None;
 							num = LzmaDecoder.k(socket, result, ref receiveFlags, ref sourceEndPoint, ref iPPacketInformation, '̌', 793);
-							destinationAddress = ArmoredStream.GetPacketAddress(ref iPPacketInformation, 402, 462);
+							destinationAddress = ArmorStream.GetPacketAddress(ref iPPacketInformation, 402, 462);
 						}
 						else
 						{

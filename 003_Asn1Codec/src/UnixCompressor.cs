@@ -46,7 +46,7 @@ namespace Asn1Codec
 			compressionMethod = 0;
 			state.X = null;
 			archiveData = null;
-			inputData = BufferDefaults.v;
+			inputData = SessionBase.v;
 			suggestCompressedName = false;
 			fileComment = "";
 			state.F = "";
@@ -97,7 +97,7 @@ namespace Asn1Codec
 			{
 				return fileSource.GetTrailerCrc();
 			}
-			ByteEncoder file = new ByteEncoder(GetPasswordString());
+			FileNode file = new FileNode(GetPasswordString());
 			if (file.b())
 			{
 				return file.A;
@@ -126,7 +126,7 @@ namespace Asn1Codec
 				ThrowError(125, "Component is busy.");
 			}
 			base.GetCompressionId();
-			BufferedStreamBase stream = new MemoryBackedStream(data);
+			StreamAdapter stream = new ByteStream2(data);
 			inputData = data;
 			SetStream(stream);
 		}
@@ -135,7 +135,7 @@ namespace Asn1Codec
 		{
 			if (inputData == null)
 			{
-				return BufferDefaults.v;
+				return SessionBase.v;
 			}
 			return inputData;
 		}
@@ -161,11 +161,11 @@ namespace Asn1Codec
 				}
 				else if (fileName.Length > 0)
 				{
-					fileSource = new GzipInputStream(new FileBackedStream(fileName));
+					fileSource = new GzipInputStream(new FileStreamReader(fileName));
 				}
 				else if (archiveData != null && archiveData.Length > 0)
 				{
-					fileSource = new GzipInputStream(new MemoryBackedStream(archiveData));
+					fileSource = new GzipInputStream(new ByteStream2(archiveData));
 				}
 			}
 			catch (IOException ex)
@@ -201,7 +201,7 @@ namespace Asn1Codec
 			return fileSource != null && !((InflaterStream)fileSource).Closed && fileSource.CanReadMore();
 		}
 
-		protected internal override string ApplySetting(ConfigEntry2 setting)
+		protected internal override string ApplySetting(IConfigReader setting)
 		{
 			if (setting.X("writetoprogressevent"))
 			{
@@ -306,17 +306,17 @@ namespace Asn1Codec
 			return TimeConverter.e(lastModifiedTime);
 		}
 
-		public void SetStream(BufferedStreamBase stream)
+		public void SetStream(StreamAdapter stream)
 		{
 			state.X = stream;
 		}
 
-		public void SetInputStream(BufferedStreamBase stream)
+		public void SetInputStream(StreamAdapter stream)
 		{
 			dws = stream;
 		}
 
-		public void SetOutputStream(BufferedStreamBase stream)
+		public void SetOutputStream(StreamAdapter stream)
 		{
 			base.U = stream;
 		}
@@ -332,9 +332,9 @@ namespace Asn1Codec
 			{
 				ThrowError(125, "Component is busy.");
 			}
-			BufferedStreamBase output = base.U;
+			StreamAdapter output = base.U;
 			GzipOutputStream writer = null;
-			BufferedStreamBase input = state.X;
+			StreamAdapter input = state.X;
 			try
 			{
 				if (!ExecuteOperation())
@@ -345,8 +345,8 @@ namespace Asn1Codec
 				// before it is read. Stream input has no path, so it is never blocked.
 				if (fileName != "")
 				{
-					string archivePath = new ByteEncoder(fileName).xy();
-					string sourcePath = input != null ? "" : new ByteEncoder(entryName).xy();
+					string archivePath = new FileNode(fileName).xy();
+					string sourcePath = input != null ? "" : new FileNode(entryName).xy();
 					if (archivePath == sourcePath)
 					{
 						ThrowError(112, "File cannot be compressed to itself.");
@@ -362,7 +362,7 @@ namespace Asn1Codec
 				// progress. If the stream's length cannot be read, 0 is used.
 				if (input == null)
 				{
-					totalSize = new ByteEncoder(entryName).A;
+					totalSize = new FileNode(entryName).A;
 				}
 				else
 				{
@@ -378,14 +378,14 @@ namespace Asn1Codec
 				State = 2;
 				if (output == null)
 				{
-					output = fileName != "" ? new FileDataSink(fileName) : null;
+					output = fileName != "" ? new FileOutputStream(fileName) : null;
 				}
 				// When streaming is on, compressed bytes go to WriteSafely and from there to
 				// progress events, instead of per-block progress reports.
 				writer = new GzipOutputStream(output, Encoding, Streaming ? (IByteSink)this : null);
 				if (input == null)
 				{
-					input = new FileBackedStream(entryName);
+					input = new FileStreamReader(entryName);
 				}
 				if (state.F == "")
 				{
@@ -397,7 +397,7 @@ namespace Asn1Codec
 				// no timestamp.
 				if (state.X == null)
 				{
-					writer.SetModifiedTime(new ByteEncoder(entryName).j());
+					writer.SetModifiedTime(new FileNode(entryName).j());
 				}
 				writer.SetBlockSize(CompressionLevel);
 				byte[] buffer = new byte[ArchiveBase.BufferSize];
@@ -424,7 +424,7 @@ namespace Asn1Codec
 				// reset so later calls are not seen as cancelled.
 				if (Cancelled && DeleteOnAbort)
 				{
-					new ByteEncoder(fileName).V();
+					new FileNode(fileName).V();
 					Cancelled = false;
 				}
 				State = 1;
@@ -467,24 +467,24 @@ namespace Asn1Codec
 
 		private void CompressUnix()
 		{
-			BufferedStreamBase output = base.U;
+			StreamAdapter output = base.U;
 			if (output == null)
 			{
 				try
 				{
-					output = new FileDataSink(fileName);
+					output = new FileOutputStream(fileName);
 				}
 				catch (IOException)
 				{
 					throw new OpmlException(112, "Unable to write to specified archive file.");
 				}
 			}
-			BufferedStreamBase input = state.X;
+			StreamAdapter input = state.X;
 			if (input == null)
 			{
 				try
 				{
-					input = new FileBackedStream(entryName);
+					input = new FileStreamReader(entryName);
 				}
 				catch (IOException)
 				{
@@ -528,14 +528,14 @@ namespace Asn1Codec
 
 		public void ExtractAll()
 		{
-			((BufferDefaults)this).IsFlagSet();
+			((SessionBase)this).IsFlagSet();
 			if (compressionMethod == 1)
 			{
 				ExtractUnix();
 				return;
 			}
 			OpenSource();
-			((BufferDefaults)this).IsFlagSet();
+			((SessionBase)this).IsFlagSet();
 			try
 			{
 				// Each pass reads the next header and extracts one entry, so a file holding
@@ -591,7 +591,7 @@ namespace Asn1Codec
 			try
 			{
 				lastOffset = 0L;
-				totalSize = new ByteEncoder(fileName).A;
+				totalSize = new FileNode(fileName).A;
 				OpenSource();
 				PrepareEntry();
 				State = 3;
@@ -607,7 +607,7 @@ namespace Asn1Codec
 				{
 					if (directoryPath != "")
 					{
-						new ByteEncoder(directoryPath).xf();
+						new FileNode(directoryPath).xf();
 					}
 					string target = directoryPath.Length > 0 ? directoryPath + entryName : entryName;
 					// A false result means the entry was not written; it is drained the same way
@@ -655,7 +655,7 @@ namespace Asn1Codec
 			}
 		}
 
-		private void SkipEntry(BufferedStreamBase source, int reserved)
+		private void SkipEntry(StreamAdapter source, int reserved)
 		{
 			byte[] buffer = new byte[ArchiveBase.BufferSize];
 			while (source.ReadRange(buffer, 0, buffer.Length) > 0 && !Cancelled)
@@ -728,7 +728,7 @@ namespace Asn1Codec
 					state.F = fileSource.GetFileName();
 					// If the stored name is missing or too short, an archive-derived name is used
 					// only when the option is enabled.
-					if (TextCodec3.IsNullOrShort(state.F) && suggestCompressedName)
+					if (PemEncodingHelper.IsNullOrShort(state.F) && suggestCompressedName)
 					{
 						state.F = GetCompressedName();
 					}
@@ -765,7 +765,7 @@ namespace Asn1Codec
 			compressionMethod = 0;
 			state.X = null;
 			archiveData = null;
-			inputData = BufferDefaults.v;
+			inputData = SessionBase.v;
 			fileComment = "";
 			entryName = "";
 			state.F = "";
@@ -821,8 +821,8 @@ namespace Asn1Codec
 			{
 				PrepareEntry();
 			}
-			BufferedStreamBase source = null;
-			BufferedStreamBase target = null;
+			StreamAdapter source = null;
+			StreamAdapter target = null;
 			bool closeSource = true;
 			try
 			{
@@ -834,13 +834,13 @@ namespace Asn1Codec
 				}
 				else if (fileName != "")
 				{
-					source = new FileBackedStream(fileName);
+					source = new FileStreamReader(fileName);
 				}
 				else
 				{
-					source = new MemoryBackedStream(archiveData);
+					source = new ByteStream2(archiveData);
 				}
-				target = new FileDataSink(directoryPath + entryName);
+				target = new FileOutputStream(directoryPath + entryName);
 			}
 			catch (IOException)
 			{
@@ -887,7 +887,7 @@ namespace Asn1Codec
 		{
 			if (compressionMethod == 1)
 			{
-				throw new OpmlException(BufferDefaults.r, "Append is not supported by the UnixCompress compression method.");
+				throw new OpmlException(SessionBase.r, "Append is not supported by the UnixCompress compression method.");
 			}
 			// Appending needs a file; in-memory archive bytes cannot be extended.
 			if (archiveData != null && archiveData.Length != 0)
@@ -908,16 +908,16 @@ namespace Asn1Codec
 			{
 				return;
 			}
-			BufferedStreamBase output = null;
+			StreamAdapter output = null;
 			GzipOutputStream writer = null;
-			BufferedStreamBase input = state.X;
+			StreamAdapter input = state.X;
 			try
 			{
 				lastOffset = 0L;
 				if (fileName != "")
 				{
-					string archivePath = new ByteEncoder(fileName).xy();
-					string sourcePath = input != null ? "" : new ByteEncoder(entryName).xy();
+					string archivePath = new FileNode(fileName).xy();
+					string sourcePath = input != null ? "" : new FileNode(entryName).xy();
 					if (archivePath == sourcePath)
 					{
 						ThrowError(112, "File cannot be compressed to itself.");
@@ -925,7 +925,7 @@ namespace Asn1Codec
 				}
 				if (input == null)
 				{
-					totalSize = new ByteEncoder(entryName).A;
+					totalSize = new FileNode(entryName).A;
 				}
 				else
 				{
@@ -941,11 +941,11 @@ namespace Asn1Codec
 				State = 2;
 				// Opening in append mode adds a new gzip member after the existing ones, and
 				// extraction reads them back as separate entries.
-				output = fileName != "" ? new FileDataSink(fileName, true) : null;
+				output = fileName != "" ? new FileOutputStream(fileName, true) : null;
 				writer = new GzipOutputStream(output, Encoding, Streaming ? (IByteSink)this : null);
 				if (input == null)
 				{
-					input = new FileBackedStream(entryName);
+					input = new FileStreamReader(entryName);
 				}
 				if (state.F == "")
 				{
@@ -955,7 +955,7 @@ namespace Asn1Codec
 				writer.SetFileName(state.F);
 				if (state.X == null)
 				{
-					writer.SetModifiedTime(new ByteEncoder(entryName).j());
+					writer.SetModifiedTime(new FileNode(entryName).j());
 				}
 				writer.SetBlockSize(CompressionLevel);
 				byte[] buffer = new byte[ArchiveBase.BufferSize];
@@ -975,7 +975,7 @@ namespace Asn1Codec
 				output.Close();
 				if (Cancelled && DeleteOnAbort)
 				{
-					new ByteEncoder(fileName).V();
+					new FileNode(fileName).V();
 					Cancelled = false;
 				}
 				State = 1;

@@ -5,10 +5,10 @@ namespace Asn1Codec {
     internal sealed class ValueLookup
     {
         public static byte[] LookupBytes(string a, string b) {
-            return  (TextCodec3.EncodeWithCharset(a,b) as byte[]);
+            return  (PemEncodingHelper.EncodeWithCharset(a,b) as byte[]);
         }
         public static string LookupText(byte[] a, string b) {
-            return  (TextCodec3.fh(a,b) as string);
+            return  (PemEncodingHelper.fh(a,b) as string);
         }
     }
 }

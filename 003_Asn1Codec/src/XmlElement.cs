@@ -16,11 +16,11 @@ namespace Asn1Codec {
 		// parent node.
 		private XmlElement parent;
 		// attribute nodes.
-		internal NamespaceList Attributes;
+		internal EntryList Attributes;
 		// namespace declaration nodes.
-		internal NamespaceList NamespaceDeclarations;
+		internal EntryList NamespaceDeclarations;
 		// child node list.
-		internal NamespaceList ChildCache;
+		internal EntryList ChildCache;
 
 		internal string Text; // raw text.
 		internal int Ordinal; // attribute node num.
@@ -40,14 +40,14 @@ namespace Asn1Codec {
 		private RecordSet.Selection links = new RecordSet.Selection();
 
 		public XmlElement() {
-			Attributes = new NamespaceList(); // attribute node object list.
-			NamespaceDeclarations = new NamespaceList(); // namespace declaration object list.
+			Attributes = new EntryList(); // attribute node object list.
+			NamespaceDeclarations = new EntryList(); // namespace declaration object list.
 			nodeName = new XmlName();
 			links.IsActive = true;
 			Text = "";
 		}
 
-		public XmlElement(XmlElement parent, string name, string prefix, string uri, string val, NamespaceList attr, NamespaceList child, int attrnum, int chnum) {
+		public XmlElement(XmlElement parent, string name, string prefix, string uri, string val, EntryList attr, EntryList child, int attrnum, int chnum) {
 			this.parent = parent; // pointer to parent node.
 			nodeName = new XmlName(uri, val, name, prefix);
 			links.IsActive = true;
@@ -58,7 +58,7 @@ namespace Asn1Codec {
 			Text = "";
 		}
 
-		internal XmlElement(XmlElement parent, XmlName el, NamespaceList attr, NamespaceList child, int attrnum, int chnum) {
+		internal XmlElement(XmlElement parent, XmlName el, EntryList attr, EntryList child, int attrnum, int chnum) {
 			this.parent = parent;
 			nodeName = el;
 			links.IsActive = false;
@@ -146,9 +146,9 @@ namespace Asn1Codec {
 		}
 
 		// convert linked list to array by pointer.
-		public NamespaceList GetChildNodes() {
+		public EntryList GetChildNodes() {
 			if (ChildCache == null) {
-				ChildCache = new NamespaceList(childCount); // build on demand. 
+				ChildCache = new EntryList(childCount); // build on demand. 
 				ConnectionBase a = links.Slot3;
 				while (a != null) {
 					DavLockEntry.AddAndGetIndex<System.Collections.ArrayList, object>(ChildCache, (XmlElement)a, 'ǋ', 475);
@@ -201,18 +201,18 @@ namespace Asn1Codec {
 				string predtxt = "";
 
 				if ((lGblTermPos = nsoftware.core.CHTTPContextWrapper.IndexOfString<string, string>(expr, "[", 723, '˸')) > -1)	{
-					lLclTermPos = RequestOptions.FindIndex<string, string>(expr, "]", lGblTermPos, '̄', 'ʹ');
-					predtxt = nsoftware.core.CHTTPContextWrapper.TrimString<string>(TextCodec3.SubstringRange(expr, lGblTermPos + 1, lLclTermPos), 'ű', 344);
-					expr = nsoftware.core.CHTTPContextWrapper.TrimString<string>(TextCodec3.SubstringRange(expr, 0, lGblTermPos), '̍', 804);
+					lLclTermPos = ArticleInfo.FindIndex<string, string>(expr, "]", lGblTermPos, '̄', 'ʹ');
+					predtxt = nsoftware.core.CHTTPContextWrapper.TrimString<string>(PemEncodingHelper.SubstringRange(expr, lGblTermPos + 1, lLclTermPos), 'ű', 344);
+					expr = nsoftware.core.CHTTPContextWrapper.TrimString<string>(PemEncodingHelper.SubstringRange(expr, 0, lGblTermPos), '̍', 804);
 				}
 
 				// prefix:name
 				if ((lGblTermPos = nsoftware.core.CHTTPContextWrapper.IndexOfString<string, string>(expr, ":", 958, 'Ε')) != -1)	{
-					string afname = GetAttributeValue(nsoftware.core.CHTTPContextWrapper.TrimString<string>(TextCodec3.SubstringRange(expr, 0, lGblTermPos), '̟', 822));
+					string afname = GetAttributeValue(nsoftware.core.CHTTPContextWrapper.TrimString<string>(PemEncodingHelper.SubstringRange(expr, 0, lGblTermPos), '̟', 822));
 					if (StringLengthHelper.J<string>(afname, 515, 544) == 0) return null;
 					else if (Poly1305Mac.EndsWithText<string, string>(afname, "/", '̠', '̈') == false) // "/" in name string
 						afname = AtomFeed.ConcatValues<string, string>(afname, "/", 700, 645);
-					expr = AtomFeed.ConcatValues<string, string>(afname, nsoftware.core.CHTTPContextWrapper.TrimString<string>(TextCodec3.SubstringFrom(expr, lGblTermPos + 1), '\u0017', 62), 492, 469);
+					expr = AtomFeed.ConcatValues<string, string>(afname, nsoftware.core.CHTTPContextWrapper.TrimString<string>(PemEncodingHelper.SubstringFrom(expr, lGblTermPos + 1), '\u0017', 62), 492, 469);
 				}
 
 				if  ((fstrTokenProc == true) && (StringLengthHelper.J<string>(expr, 951, 916) > 0) && (MatchesName(expr) == false)) return null;
@@ -237,8 +237,8 @@ namespace Asn1Codec {
 					// attribute predicate, ex:node[@id=144]
 					else if (TripleDesHelper.MatchStrings<string, string>(predtxt, "@", 156, 175) == true) {
 						string av1 = "",av2 = "";
-						if ((lGblTermPos = RequestOptions.FindIndex<string, string>(predtxt, "=", 1, '̹', '͉')) > 1) {
-							av1 = nsoftware.core.CHTTPContextWrapper.TrimString<string>(TextCodec3.SubstringRange(predtxt, 1, lGblTermPos), 'ƌ', 421);
+						if ((lGblTermPos = ArticleInfo.FindIndex<string, string>(predtxt, "=", 1, '̹', '͉')) > 1) {
+							av1 = nsoftware.core.CHTTPContextWrapper.TrimString<string>(PemEncodingHelper.SubstringRange(predtxt, 1, lGblTermPos), 'ƌ', 421);
 							lGblTermPos++;
 							lLclTermPos = StringLengthHelper.J<string>(predtxt, 613, 582) - 1;
 							char chr = CryptoHelpers.GetCharAt<string>(predtxt, lLclTermPos, 516, 559);
@@ -249,9 +249,9 @@ namespace Asn1Codec {
 							if (chr == '"' || chr == '\'') {
 								while (CryptoHelpers.GetCharAt<string>(predtxt, lLclTermPos, 809, 770) == chr) lLclTermPos--;
 							}
-							av2 = nsoftware.core.CHTTPContextWrapper.TrimString<string>(TextCodec3.SubstringRange(predtxt, lGblTermPos, lLclTermPos + 1), 'Û', 242);
+							av2 = nsoftware.core.CHTTPContextWrapper.TrimString<string>(PemEncodingHelper.SubstringRange(predtxt, lGblTermPos, lLclTermPos + 1), 'Û', 242);
 						}
-						else av1 = nsoftware.core.CHTTPContextWrapper.TrimString<string>(TextCodec3.SubstringFrom(predtxt, 1), 'ɴ', 605);
+						else av1 = nsoftware.core.CHTTPContextWrapper.TrimString<string>(PemEncodingHelper.SubstringFrom(predtxt, 1), 'ɴ', 605);
 						if (fstrTokenProc == false) {
 							fnode = links.Slot3;
 							while (fnode != null) {
@@ -265,7 +265,7 @@ namespace Asn1Codec {
 					else if (TripleDesHelper.MatchStrings<string, string>(predtxt, "last()", 208, 227) == true) {
 						lLclTermPos = 0;
 						if ((lGblTermPos = nsoftware.core.CHTTPContextWrapper.IndexOfString<string, string>(predtxt, "-", 766, '˕')) > -1) {
-							string ost = nsoftware.core.CHTTPContextWrapper.TrimString<string>(TextCodec3.SubstringFrom(predtxt, lGblTermPos + 1), 'ȋ', 546);
+							string ost = nsoftware.core.CHTTPContextWrapper.TrimString<string>(PemEncodingHelper.SubstringFrom(predtxt, lGblTermPos + 1), 'ȋ', 546);
 							if  (IsDigits(ost) == true)  lLclTermPos = ParseDigits(ost);
 							else return null;
 						}
@@ -330,8 +330,8 @@ namespace Asn1Codec {
 			int ab;
 			ConnectionBase offs; // pointer
 			if (gf >= 0) {
-				afx = TextCodec3.SubstringRange(vstrArg1, 0, gf);
-				vstrArg1 = TextCodec3.SubstringFrom(vstrArg1, gf + 1);
+				afx = PemEncodingHelper.SubstringRange(vstrArg1, 0, gf);
+				vstrArg1 = PemEncodingHelper.SubstringFrom(vstrArg1, gf + 1);
 			}
 			ab = 0;
 			while (ab < NamespaceDeclarations.ItemCount())   {

@@ -270,29 +270,29 @@ namespace Asn1Codec
 		public static string OidFromHashName(string a)
 		{
 			string val;
-			if (TextCodec3.EqualsIgnoreCase(a, "md5"))
+			if (PemEncodingHelper.EqualsIgnoreCase(a, "md5"))
 			{
 				val = Md5Oid;
 			}
-			else if (TextCodec3.EqualsIgnoreCase(a, "sha1"))
+			else if (PemEncodingHelper.EqualsIgnoreCase(a, "sha1"))
 			{
 				val = Sha1Oid;
 			}
-			else if (TextCodec3.EqualsIgnoreCase(a, "sha256"))
+			else if (PemEncodingHelper.EqualsIgnoreCase(a, "sha256"))
 			{
 				val = ObjectIds.Sha256Oid;
 			}
-			else if (TextCodec3.EqualsIgnoreCase(a, "sha384"))
+			else if (PemEncodingHelper.EqualsIgnoreCase(a, "sha384"))
 			{
 				val = ObjectIds.Sha384Oid;
 			}
-			else if (TextCodec3.EqualsIgnoreCase(a, "sha512"))
+			else if (PemEncodingHelper.EqualsIgnoreCase(a, "sha512"))
 			{
 				val = ObjectIds.Sha512Oid;
 			}
 			else
 			{
-				if (!TextCodec3.EqualsIgnoreCase(a, "sha224"))
+				if (!PemEncodingHelper.EqualsIgnoreCase(a, "sha224"))
 				{
 					throw new OpmlException(AtomFeed.ConcatValues<string, string>("Unknown hash oid:", a, 986, 995));
 				}

@@ -18,10 +18,10 @@ namespace Asn1Codec
 
 		public void Save(MarkupParser zipArchive, string zipFile)
 		{
-			BufferedStreamBase stream = null;
+			StreamAdapter stream = null;
 			try
 			{
-				stream = (BufferedStreamBase)ByteEncoder.N(zipFile, FileMode.Create, 
+				stream = (StreamAdapter)FileNode.N(zipFile, FileMode.Create, 
 				                                      FileAccess.ReadWrite, FileShare.Read);
 				WriteSignature(stream);
 				object centralDirectory = zipArchive.currentNode;
@@ -41,11 +41,11 @@ namespace Asn1Codec
 			}
 		}
 		
-		public void Complete(MarkupParser zipArchive, BufferedStreamBase stream)
+		public void Complete(MarkupParser zipArchive, StreamAdapter stream)
 		{
 		}
 		
-		private void WriteSignature(BufferedStreamBase stream)
+		private void WriteSignature(StreamAdapter stream)
 		{
 	        byte[] header = new byte[]{SignatureFirst,SignatureSecond};
 			
@@ -56,7 +56,7 @@ namespace Asn1Codec
 		/// The child count is written before the children and must match the number of elements the
 		/// sibling walk visits, because the reader loops exactly that many times.
 		/// </summary>
-		private void WriteElement(BufferedStreamBase stream, XmlElement dir)
+		private void WriteElement(StreamAdapter stream, XmlElement dir)
 		{
 			WriteString(stream, dir.GetLocation());
 			WriteString(stream, dir.GetOsMajor());
@@ -82,13 +82,13 @@ namespace Asn1Codec
 			}				
         }
         
-		private void WriteAttribute(BufferedStreamBase stream, XmlAttribute entry)
+		private void WriteAttribute(StreamAdapter stream, XmlAttribute entry)
 		{
 			WriteString(stream, entry.GetTag());			
 			WriteString(stream, entry.GetOsMajor());
 		}
 		
-		private void WriteName(BufferedStreamBase stream, QualifiedName info)
+		private void WriteName(StreamAdapter stream, QualifiedName info)
 		{
 			string dir = info.GetPrefix();
 			// A prefix is joined to the local name with ':' so the reader can split it back at the
@@ -110,7 +110,7 @@ namespace Asn1Codec
         /// Null and empty both write a length of 0 and read back as "", so null cannot be
         /// round-tripped.
         /// </summary>
-        private void WriteString(BufferedStreamBase stream, string s)
+        private void WriteString(StreamAdapter stream, string s)
         {
             if(s == null || s.Length == 0)
             {
@@ -121,13 +121,13 @@ namespace Asn1Codec
 	        // The prefix holds the character count, not the encoded byte count; the reader treats
 	        // it as a byte count, so both agree only when each character encodes to one byte.
 	        WriteInt(stream, s.Length);
-			byte[] bytes = TextCodec3.EncodeDefault(s);
+			byte[] bytes = PemEncodingHelper.EncodeDefault(s);
 			stream.WriteRange(bytes, 0, bytes.Length);
         }
         
-        private void WriteInt(BufferedStreamBase stream, int count)
+        private void WriteInt(StreamAdapter stream, int count)
         {
-        	byte[] bytes = TextCodec3.Int32ToBytes(count);
+        	byte[] bytes = PemEncodingHelper.Int32ToBytes(count);
 			stream.WriteRange(bytes, 0, bytes.Length);							
         }
 
@@ -147,10 +147,10 @@ namespace Asn1Codec
 	
 		public void Load(MarkupParser zipArchive, string zipFile)
 		{
-			BufferedStreamBase stream = null;
+			StreamAdapter stream = null;
 			try
 			{
-				stream = (BufferedStreamBase)ByteEncoder.N(zipFile, FileMode.Open, 
+				stream = (StreamAdapter)FileNode.N(zipFile, FileMode.Open, 
 				                                      FileAccess.Read, FileShare.Read);
 			}
 			catch(Exception e)
@@ -163,7 +163,7 @@ namespace Asn1Codec
 		}
 		
 		
-		public void LoadFrom(MarkupParser zipArchive, BufferedStreamBase stream, bool close)
+		public void LoadFrom(MarkupParser zipArchive, StreamAdapter stream, bool close)
 		{
 			try
 			{
@@ -188,7 +188,7 @@ namespace Asn1Codec
 			}
 		}
 
-		private void ReadSignature(BufferedStreamBase stream)
+		private void ReadSignature(StreamAdapter stream)
 		{
 	        byte[] header = new byte[2];
 	        int result = stream.ReadRange(header, 0, header.Length);
@@ -200,7 +200,7 @@ namespace Asn1Codec
 		}
 		
 		
-		private XmlElement ReadElement(BufferedStreamBase stream, MarkupParser zipArchive, XmlElement parent)
+		private XmlElement ReadElement(StreamAdapter stream, MarkupParser zipArchive, XmlElement parent)
 		{
 			string path = ReadString(stream);
 						
@@ -224,14 +224,14 @@ namespace Asn1Codec
 			return dir;
 		}
 		
-		private NamespaceList ReadNamespaces(BufferedStreamBase stream, MarkupParser zipArchive)
+		private EntryList ReadNamespaces(StreamAdapter stream, MarkupParser zipArchive)
 		{
 			int num = ReadInt(stream);
 			if(num < 0)
 			{
 				throw new OpmlException(204, "Invalid count found in file");
 			}
-			NamespaceList entries = new NamespaceList();
+			EntryList entries = new EntryList();
 			for(int i = 0; i < num; ++i)
 			{
 				entries.Add(ReadName(stream, zipArchive));
@@ -239,7 +239,7 @@ namespace Asn1Codec
 			return entries;
 		}
 		
-		private QualifiedName ReadName(BufferedStreamBase stream, MarkupParser zipArchive)
+		private QualifiedName ReadName(StreamAdapter stream, MarkupParser zipArchive)
 		{
 			string n = ReadString(stream);			
 			string e = ReadString(stream);
@@ -252,7 +252,7 @@ namespace Asn1Codec
 			return entry;
 		}
 		
-		private string ReadString(BufferedStreamBase stream)
+		private string ReadString(StreamAdapter stream)
 		{
 			// A negative length is rejected; a length larger than the data left stops at end of
 			// stream and decodes only the bytes read.
@@ -284,7 +284,7 @@ namespace Asn1Codec
 			        remaining -= read;
 			    }
 			    byte[] bytes = buffer.ToArray();
-				result = TextCodec3.DecodeWithDefaultEncoding(bytes, 0, bytes.Length);
+				result = PemEncodingHelper.DecodeWithDefaultEncoding(bytes, 0, bytes.Length);
 			}
 			return result;
 		}
@@ -298,8 +298,8 @@ namespace Asn1Codec
 			string d = "";
 			if(i > 0)
 			{
-				d = TextCodec3.SubstringRange(s1, 0, i);
-				s = TextCodec3.SubstringFrom(s1, i + 1);
+				d = PemEncodingHelper.SubstringRange(s1, 0, i);
+				s = PemEncodingHelper.SubstringFrom(s1, i + 1);
 			}			
 			
 		    RegisterName(d, s2);
@@ -324,7 +324,7 @@ namespace Asn1Codec
 			knownNames.Add(new XmlAttribute(n, e));
 		}
 		
-		private int ReadInt(BufferedStreamBase stream)
+		private int ReadInt(StreamAdapter stream)
 		{
 			int total = 0;
 			// Loops because a single read may return fewer than four bytes; end of stream before
@@ -338,7 +338,7 @@ namespace Asn1Codec
 				}
 				total += read;
 			}
-			int i = TextCodec3.ReadInt32(intBuffer, 0, 4);
+			int i = PemEncodingHelper.ReadInt32(intBuffer, 0, 4);
 			return i;
 		}
 		
@@ -346,7 +346,7 @@ namespace Asn1Codec
 		/// Shared scratch buffer; one reader must not be used by more than one load at a time.
 		/// </summary>
 		byte[] intBuffer = new byte[4];
-		NamespaceList knownNames = new NamespaceList();
+		EntryList knownNames = new EntryList();
 
 		internal static string GetCertificateSubject<T0>(T0 certificate, int code, char check) where T0 : X509Certificate
 		{
@@ -372,7 +372,7 @@ namespace Asn1Codec
 			internal string CurrentName;
 			internal int Count;
 			internal string[] Names;
-			internal NamespaceList Attributes;
+			internal EntryList Attributes;
 			internal System.Collections.Hashtable Table;
 			internal string Value;
 			internal bool IsReady;
@@ -381,8 +381,8 @@ namespace Asn1Codec
 			internal string[] Values;
 			internal IDocumentSink Handle;
 			internal bool IsEmpty;
-			internal BufferedStreamBase InputStream;
-			internal BufferedStreamBase OutputStream;
+			internal StreamAdapter InputStream;
+			internal StreamAdapter OutputStream;
 			internal bool IsCancelled;
 			internal int Index;
 		}

@@ -2,11 +2,11 @@ namespace Asn1Codec
 {
 	internal sealed class ZipCrypto
 	{
-		private HashingStream.HashWords keys;
+		private HashTransform.HashWords keys;
 
 		public ZipCrypto()
 		{
-			this.keys = new HashingStream.HashWords();
+			this.keys = new HashTransform.HashWords();
 			this.keys.Word0 = 0u;
 			this.keys.Word1 = 0u;
 			this.keys.Word2 = 0u;
@@ -14,7 +14,7 @@ namespace Asn1Codec
 
 		public ZipCrypto(byte[] key)
 		{
-			this.keys = new HashingStream.HashWords();
+			this.keys = new HashTransform.HashWords();
 			this.keys.Word0 = 0u;
 			this.keys.Word1 = 0u;
 			this.keys.Word2 = 0u;

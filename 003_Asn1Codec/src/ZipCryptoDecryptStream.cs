@@ -1,8 +1,8 @@
 namespace Asn1Codec {
   // Decryption
-  internal sealed class ZipCryptoDecryptStream : BufferedStreamBase {
+  internal sealed class ZipCryptoDecryptStream : StreamAdapter {
     // the source
-    internal BufferedStreamBase Inner = null;
+    internal StreamAdapter Inner = null;
     // the decryption engine
     internal ZipCrypto Keys = null;
     internal long Crc;
@@ -11,7 +11,7 @@ namespace Asn1Codec {
     /// <summary>The constructor </summary>
     /// <param name="source">The source stream</param>
     /// <param name="password">The password in plain text</param>
-    public ZipCryptoDecryptStream(BufferedStreamBase source, byte[] password, long crc, long modTime) {
+    public ZipCryptoDecryptStream(StreamAdapter source, byte[] password, long crc, long modTime) {
       // The 12-byte encryption header is consumed here, so the first ReadByte returns the first
       // byte of entry data.
       Inner = source;

@@ -8,8 +8,8 @@ namespace Asn1Codec {
 	/// </summary>
 	internal sealed class ZipStreamAdapter : IChannelReader {
 		internal long SavedOffset;
-		internal NamespaceList MarkNames;
-		internal NamespaceList MarkOffsets;
+		internal EntryList MarkNames;
+		internal EntryList MarkOffsets;
 		private RandomAccessStream stream;
 		private ProxySettings.ProxyHolder settings;
 		public void SetAutoFlush(bool enabled) {
@@ -20,7 +20,7 @@ namespace Asn1Codec {
 			settings = new ProxySettings.ProxyHolder();
 			bool value = false; settings.s = value;
 			SavedOffset = 0L;
-			MarkNames = new NamespaceList(); MarkOffsets = new NamespaceList();
+			MarkNames = new EntryList(); MarkOffsets = new EntryList();
 			stream = target;
 		}
 
@@ -115,10 +115,10 @@ namespace Asn1Codec {
 			internal Http2Connection ProxyOptions;
 			internal int Port;
 			internal string Address;
-			internal NamespaceList Headers;
+			internal EntryList Headers;
 			internal string Label;
 			internal ByteBuffer3 Handler;
-			internal StreamHelper Policy;
+			internal StreamBuffer Policy;
 			internal byte[] Token;
 			internal bool IsCompressed;
 			internal ByteBuffer3 Fallback;

@@ -30,7 +30,7 @@ namespace Asn1Codec {
 		public ZipWriter(RandomAccessStream stream, CoderBase coder, string encodingName) {
 			ZipWriter writer = this; ZipOutputStream output = new ZipOutputStream(new ZipStreamAdapter(stream), coder, encodingName); writer.holder.r = output;
 		}
-		public ZipWriter(BufferedStreamBase stream, CoderBase coder, string encodingName) {
+		public ZipWriter(StreamAdapter stream, CoderBase coder, string encodingName) {
 			ZipWriter writer = this; ZipOutputStream output = new ZipOutputStream(new BufferedStreamWriter(stream, null), coder, encodingName); writer.holder.r = output;
 		}
 		public void PutEntry(ZipEntry entry) {

@@ -17,10 +17,10 @@ namespace Asn1Codec {
 			Header = (byte[])tmp;
 		}
 		
-		public ZlibWriter(BufferedStreamBase n) : base(n) {
+		public ZlibWriter(StreamAdapter n) : base(n) {
 		}
 		
-		public ZlibWriter(BufferedStreamBase n, bool p) : base(n) {
+		public ZlibWriter(StreamAdapter n, bool p) : base(n) {
 			SetLastBlock(p);
 		}
 

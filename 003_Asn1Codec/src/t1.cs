@@ -87,11 +87,11 @@ namespace Asn1Codec {
     }
 
     public override void GenerateKey() {
-      SetKeyBytes(CryptoBridge.GenerateRandomBytes(KeySizeValue / 8));
+      SetKeyBytes(CryptoHelper.GenerateRandomBytes(KeySizeValue / 8));
     }
     public override void GenerateIV() {
       // FeedbackSizeValue is 128, so this yields a 16-byte IV.
-      SetIVBytes(CryptoBridge.GenerateRandomBytes(FeedbackSizeValue / 8));
+      SetIVBytes(CryptoHelper.GenerateRandomBytes(FeedbackSizeValue / 8));
     }
 
     public override ICryptoTransform CreateDecryptor(
@@ -651,12 +651,12 @@ namespace Asn1Codec {
       catch (CryptographicException) { }
     }
     public override void GenerateKey() {
-      SetKeyBytes(CryptoBridge.GenerateRandomBytes(KeySizeValue / 8));
+      SetKeyBytes(CryptoHelper.GenerateRandomBytes(KeySizeValue / 8));
     }
 
     public override void GenerateIV() {
       /* 12 random bytes: a 96-bit IV */
-      SetIVBytes(CryptoBridge.GenerateRandomBytes(12));
+      SetIVBytes(CryptoHelper.GenerateRandomBytes(12));
     }
 
     public override ICryptoBlockTransform CreateEncryptorInternal(byte[] key, byte[] iv,
@@ -673,7 +673,7 @@ namespace Asn1Codec {
     }
 
     internal sealed class StreamOptions {
-      internal BufferedStreamBase Buffer;
+      internal StreamAdapter Buffer;
       internal IByteSink Sink;
       internal bool Enabled;
 
