@@ -4,7 +4,7 @@ namespace Asn1Codec
 	using System.Security.Cryptography;
 	using System.Collections.Concurrent;
 
-	internal class TransformContainer : AeadCipher
+	internal partial class TransformContainer : AeadCipher
 	{
 		/// <summary>
 		/// AES-GCM encryption.

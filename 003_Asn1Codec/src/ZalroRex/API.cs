@@ -199,13 +199,13 @@ namespace ZalroRex
 		private Dictionary<string, string> configs = new Dictionary<string, string>();
 	}
 	/// <summary>
-	/// Start takes a silent flag and returns whether it succeeded; Started reports the current
+	/// Start takes a silent flag and returns whether it succeeded; IsListening reports the current
 	/// state.
 	/// </summary>
 	public interface IListener
 	{
-		bool Enable { get; }
-		bool Started { get; }
+		bool IsAvailable { get; }
+		bool IsListening { get; }
 		bool Start(bool silent);
 		void Stop();
 	}
