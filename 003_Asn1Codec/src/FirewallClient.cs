@@ -5,7 +5,7 @@ using System.Net.Sockets;
 
 namespace Asn1Codec
 {
-	internal class FirewallClient : CodecBase, IDataReader, IFileSink
+	internal class FirewallClient : ScriptSession, IDataReader, IFileSink
 	{
 		public const int ErrorCannotSetRemotePort = 100;
 
@@ -225,7 +225,7 @@ namespace Asn1Codec
 			state.x = 0;
 			base.JX = 0;
 			state.y = true;
-			state.L = BufferDefaults.v;
+			state.L = SessionBase.v;
 			maxLineLength = 2048;
 			state.U = 0;
 			aqt = "";
@@ -242,9 +242,9 @@ namespace Asn1Codec
 			enabledSslStartMode = 0;
 			aqv = "";
 			Firewall = new FirewallSettings();
-			state.o = BufferDefaults.v;
+			state.o = SessionBase.v;
 			savedPaused = false;
-			state.g = BufferDefaults.v;
+			state.g = SessionBase.v;
 			digestAuth = new DigestAuthenticator();
 			state.f = "";
 			lineBuffer = new ByteBuffer3();
@@ -252,7 +252,7 @@ namespace Asn1Codec
 			PP = 0;
 			bytesReceived = 0;
 			chunked = false;
-			aqw = BufferDefaults.v;
+			aqw = SessionBase.v;
 			state.I = false;
 			base.J = null;
 			fireStatusFromMainThread = false;
@@ -318,7 +318,7 @@ namespace Asn1Codec
 				aqt = HashtableUtil.r(ac);
 				state.U = HashtableUtil.j(ac);
 			}
-			bool legacyPlatform = ConfigEntry2.T<OperatingSystem>(NotationPacket.Y(166, 139), 703, 705) != PlatformID.Win32NT
+			bool legacyPlatform = IConfigReader.T<OperatingSystem>(NotationPacket.Y(166, 139), 703, 705) != PlatformID.Win32NT
 				|| SafeBagSequence.v<Version>(ComboSelectedItemGetter.O<OperatingSystem>(NotationPacket.Y(647, 682), '\u0092', 163), 788, 827) <= 6
 				&& (SafeBagSequence.v<Version>(ComboSelectedItemGetter.O<OperatingSystem>(NotationPacket.Y(679, 650), 'Ʋ', 387), 521, 550) != 6 || Environment.OSVersion.Version.Minor <= 0);
 			if (!legacyPlatform)
@@ -336,7 +336,7 @@ namespace Asn1Codec
 			state.x = 0;
 			base.JX = 0;
 			state.y = true;
-			state.L = BufferDefaults.v;
+			state.L = SessionBase.v;
 			maxLineLength = 2048;
 			aqs = false;
 			state.U = 0;
@@ -353,9 +353,9 @@ namespace Asn1Codec
 			enabledSslStartMode = 0;
 			aqv = "";
 			Firewall = new FirewallSettings();
-			state.o = BufferDefaults.v;
+			state.o = SessionBase.v;
 			savedPaused = false;
-			state.g = BufferDefaults.v;
+			state.g = SessionBase.v;
 			digestAuth = new DigestAuthenticator();
 			state.f = "";
 			lineBuffer = new ByteBuffer3();
@@ -363,7 +363,7 @@ namespace Asn1Codec
 			PP = 0;
 			bytesReceived = 0;
 			chunked = false;
-			aqw = BufferDefaults.v;
+			aqw = SessionBase.v;
 			state.I = false;
 			fireStatusFromMainThread = false;
 			base.Q = null;
@@ -423,9 +423,9 @@ namespace Asn1Codec
 		public void Initialize(object aa)
 		{
 			i(aa);
-			if (channel != null && channel is BufferDefaults)
+			if (channel != null && channel is SessionBase)
 			{
-				((BufferDefaults)(object)channel).i(aa);
+				((SessionBase)(object)channel).i(aa);
 			}
 		}
 
@@ -503,7 +503,7 @@ namespace Asn1Codec
 			return state.p.GetUserNameText();
 		}
 
-		protected internal override string ApplySetting(ConfigEntry2 aa)
+		protected internal override string ApplySetting(IConfigReader aa)
 		{
 			if (aa.X("Domain"))
 			{
@@ -527,8 +527,8 @@ namespace Asn1Codec
 			}
 			else if (aa.X("FirewallData"))
 			{
-				if (aa.t()) return TextCodec3.DecodeDefaultText(GetOutgoingBytes());
-				SetFirewallData(TextCodec3.EncodeDefault(aa.b()));
+				if (aa.t()) return PemEncodingHelper.DecodeDefaultText(GetOutgoingBytes());
+				SetFirewallData(PemEncodingHelper.EncodeDefault(aa.b()));
 			}
 			else if (aa.X("FirewallListener"))
 			{
@@ -1079,7 +1079,7 @@ namespace Asn1Codec
 						channel.ProcessSend();
 					}
 					base.J.Run();
-					((BufferDefaults)this).IsFlagSet();
+					((SessionBase)this).IsFlagSet();
 				}
 			}
 		}
@@ -1125,7 +1125,7 @@ namespace Asn1Codec
 				}
 				else
 				{
-					throw new PgpException(ErrorInvalidState, "Action impossible in control's present state.");
+					throw new OpmlException(ErrorInvalidState, "Action impossible in control's present state.");
 				}
 			}
 		}
@@ -1152,12 +1152,12 @@ namespace Asn1Codec
 
 		public bool GetSslIncludeCertChain()
 		{
-			return ((BufferDefaults)this).GetHeaders() ? arc : state.j;
+			return ((SessionBase)this).GetHeaders() ? arc : state.j;
 		}
 
 		public void SetSslIncludeCertChain(bool aa)
 		{
-			if (((BufferDefaults)this).GetHeaders())
+			if (((SessionBase)this).GetHeaders())
 			{
 				arc = aa;
 			}
@@ -1189,7 +1189,7 @@ namespace Asn1Codec
 			{
 				if (state.M == StateConnecting || state.M == StateConnected)
 				{
-					throw new PgpException(ErrorWhileConnected, "Action impossible while connected.");
+					throw new OpmlException(ErrorWhileConnected, "Action impossible while connected.");
 				}
 				if (aa != Py)
 				{
@@ -1274,20 +1274,20 @@ namespace Asn1Codec
 			{
 				if (!IsConnected2())
 				{
-					throw new PgpException(ErrorInvalidState, "StartSSL can only be invoked while the control is connected.");
+					throw new OpmlException(ErrorInvalidState, "StartSSL can only be invoked while the control is connected.");
 				}
 
 				try
 				{
 					NegotiateSsl(aa);
 				}
-				catch (PgpException e)
+				catch (OpmlException e)
 				{
 					try
 					{
 						ChangeConnection(false, false);
 					}
-					catch (PgpException)
+					catch (OpmlException)
 					{
 					}
 					throw e;
@@ -1316,12 +1316,12 @@ namespace Asn1Codec
 			{
 				if (!aa.ql())
 				{
-					throw new PgpException(ErrorNoPrivateKey, "SSLCert must have a private key.");
+					throw new OpmlException(ErrorNoPrivateKey, "SSLCert must have a private key.");
 				}
 
-				if (BufferDefaults.s && XPathEntry.IsSameHandle(aa.JS(), IntPtr.Zero, 'ȍ', 531))
+				if (SessionBase.s && XPathEntry.IsSameHandle(aa.JS(), IntPtr.Zero, 'ȍ', 531))
 				{
-					throw new PgpException(ErrorNoX509Certificate, "SSLCert must have an X509 certificate.");
+					throw new OpmlException(ErrorNoX509Certificate, "SSLCert must have an X509 certificate.");
 				}
 			}
 			sslCertificate = aa;
@@ -1331,19 +1331,19 @@ namespace Asn1Codec
 		{
 			lock (aqf)
 			{
-				if (TextCodec3.EqualsIgnoreCase(aa, InternalProvider))
+				if (PemEncodingHelper.EqualsIgnoreCase(aa, InternalProvider))
 				{
-					BufferDefaults.s = false;
+					SessionBase.s = false;
 					return;
 				}
-				BufferDefaults.s = true;
-				SslProviderName = TextCodec3.NullToEmptyText(aa);
+				SessionBase.s = true;
+				SslProviderName = PemEncodingHelper.NullToEmptyText(aa);
 			}
 		}
 
 		public string GetSslProviderName()
 		{
-			if (((BufferDefaults)this).GetHeaders())
+			if (((SessionBase)this).GetHeaders())
 			{
 				return InternalProvider;
 			}
@@ -1461,7 +1461,7 @@ namespace Asn1Codec
 			{
 				if (state.M != StateDisconnected)
 				{
-					throw new PgpException(ErrorInvalidState, "Action impossible in control's present state.");
+					throw new OpmlException(ErrorInvalidState, "Action impossible in control's present state.");
 				}
 				channel.ResetSocket(aa);
 			}
@@ -1485,7 +1485,7 @@ namespace Asn1Codec
 			{
 				if (state.M != StateConnected)
 				{
-					throw new PgpException(ErrorNotConnected, "Action impossible while not connected.");
+					throw new OpmlException(ErrorNotConnected, "Action impossible while not connected.");
 				}
 
 				ResetTimer();
@@ -1517,19 +1517,19 @@ namespace Asn1Codec
 		{
 			if (state.M != StateConnected)
 			{
-				throw new PgpException(ErrorNotConnected, "Action impossible while not connected.");
+				throw new OpmlException(ErrorNotConnected, "Action impossible while not connected.");
 			}
 			Pl = aa;
 			state.H = ac;
 			pendingLine = null;
 			lineBuffer.O();
-			lineBuffer.f(((BufferDefaults)this).M.i());
+			lineBuffer.f(((SessionBase)this).M.i());
 			SetSocksEnabled(true);
 			while (pendingLine == null)
 			{
 				if (!IsConnected2())
 				{
-					throw aqc == null ? new PgpException(ErrorConnectionClosed, "Connection closed.") : aqc;
+					throw aqc == null ? new OpmlException(ErrorConnectionClosed, "Connection closed.") : aqc;
 				}
 				StartSession();
 			}
@@ -1545,7 +1545,7 @@ namespace Asn1Codec
 
 		public void WriteLine(string aa)
 		{
-			SendBytes(((BufferDefaults)this).M.i(AtomFeed.ConcatValues<string, string>(aa, "\r\n", 401, 424)));
+			SendBytes(((SessionBase)this).M.i(AtomFeed.ConcatValues<string, string>(aa, "\r\n", 401, 424)));
 		}
 
 		public virtual FirewallSettings GetFirewallSettings()
@@ -1578,7 +1578,7 @@ namespace Asn1Codec
 				}
 				else
 				{
-					throw new PgpException(ErrorInvalidState, "Action impossible in control's present state.");
+					throw new OpmlException(ErrorInvalidState, "Action impossible in control's present state.");
 				}
 			}
 		}
@@ -1596,7 +1596,7 @@ namespace Asn1Codec
 				{
 					if (aa == null)
 					{
-						state.o = BufferDefaults.v;
+						state.o = SessionBase.v;
 					}
 					else
 					{
@@ -1606,7 +1606,7 @@ namespace Asn1Codec
 				}
 				else
 				{
-					throw new PgpException(ErrorInvalidState, "Action impossible in control's present state.");
+					throw new OpmlException(ErrorInvalidState, "Action impossible in control's present state.");
 				}
 			}
 		}
@@ -1623,11 +1623,11 @@ namespace Asn1Codec
 				if (state.M == StateDisconnected || state.M == StateDisconnecting)
 				{
 					LocalHost = value;
-					channel.LocalHost(TextCodec3.NullToEmptyText(value));
+					channel.LocalHost(PemEncodingHelper.NullToEmptyText(value));
 				}
 				else
 				{
-					throw new PgpException(ErrorCannotSetLocalHost, "Cannot change the LocalHost at this time. A connection is in progress.");
+					throw new OpmlException(ErrorCannotSetLocalHost, "Cannot change the LocalHost at this time. A connection is in progress.");
 				}
 			}
 		}
@@ -1650,7 +1650,7 @@ namespace Asn1Codec
 				}
 				else
 				{
-					throw new PgpException(ErrorCannotSetLocalPort, "Cannot change the LocalPort at this time. A connection is in progress.");
+					throw new OpmlException(ErrorCannotSetLocalPort, "Cannot change the LocalPort at this time. A connection is in progress.");
 				}
 			}
 		}
@@ -1669,11 +1669,11 @@ namespace Asn1Codec
 			{
 				if (state.M == StateDisconnected || state.M == StateDisconnecting)
 				{
-					aqt = TextCodec3.NullToEmptyText(aa);
+					aqt = PemEncodingHelper.NullToEmptyText(aa);
 				}
 				else
 				{
-					throw new PgpException(ErrorCannotSetRemoteHost, "Cannot change the RemoteHost at this time. A connection is in progress.");
+					throw new OpmlException(ErrorCannotSetRemoteHost, "Cannot change the RemoteHost at this time. A connection is in progress.");
 				}
 			}
 		}
@@ -1708,7 +1708,7 @@ namespace Asn1Codec
 				}
 				else
 				{
-					throw new PgpException(ErrorCannotSetRemotePort, "Cannot change the RemotePort at this time. A connection is in progress.");
+					throw new OpmlException(ErrorCannotSetRemotePort, "Cannot change the RemotePort at this time. A connection is in progress.");
 				}
 			}
 		}
@@ -1735,11 +1735,11 @@ namespace Asn1Codec
 				{
 					if (state.M == StateConnecting)
 					{
-						throw new PgpException(ErrorAlreadyConnecting, "Already connecting. If you want to reconnect, close the current connection first.");
+						throw new OpmlException(ErrorAlreadyConnecting, "Already connecting. If you want to reconnect, close the current connection first.");
 					}
 					if (state.M == StateConnected)
 					{
-						throw new PgpException(ErrorAlreadyConnected, "Already connected. If you want to reconnect, close the current connection first.");
+						throw new OpmlException(ErrorAlreadyConnected, "Already connected. If you want to reconnect, close the current connection first.");
 					}
 					if (haltTimeout)
 					{
@@ -1833,7 +1833,7 @@ namespace Asn1Codec
 				{
 					channel.Disconnect(aa, ac);
 				}
-				catch (PgpException e)
+				catch (OpmlException e)
 				{
 					state.M = StateDisconnected;
 					throw e;
@@ -1846,7 +1846,7 @@ namespace Asn1Codec
 						{
 							StartSession();
 						}
-						catch (PgpException e)
+						catch (OpmlException e)
 						{
 							state.M = StateDisconnected;
 							channel.Disconnect(false, false);
@@ -1880,13 +1880,13 @@ namespace Asn1Codec
 			{
 				return "";
 			}
-			string[] typAlgs = TextCodec3.H(aa, ",", true, false) as string[];
+			string[] typAlgs = PemEncodingHelper.H(aa, ",", true, false) as string[];
 			for (int i = 0; i < typAlgs.Length; i++)
 			{
-				string[] parts = TextCodec3.H(typAlgs[i], "-", true, false) as string[];
+				string[] parts = PemEncodingHelper.H(typAlgs[i], "-", true, false) as string[];
 				if (parts.Length != 2)
 				{
-					throw new PgpException(202, "Invalid TLS12SignatureAlgorithms value '" + typAlgs[i] + "'.");
+					throw new OpmlException(202, "Invalid TLS12SignatureAlgorithms value '" + typAlgs[i] + "'.");
 				}
 
 				string hash = FileServer.ToLowerText<string>(nsoftware.core.CHTTPContextWrapper.TrimString<string>(parts[0], 'ȯ', 518), 844, '̀');
@@ -1895,7 +1895,7 @@ namespace Asn1Codec
 				if (!(XmlName.AreEqual<string, string>(hash, "none", 935, 976) || XmlName.AreEqual<string, string>(hash, "md5", 532, 611) || XmlName.AreEqual<string, string>(hash, "sha1", 921, 1006) || XmlName.AreEqual<string, string>(hash, "sha224", 980, 931) || XmlName.AreEqual<string, string>(hash, "sha256", 450, 437) || XmlName.AreEqual<string, string>(hash, "sha384", 158, 233) || XmlName.AreEqual<string, string>(hash, "sha512", 553, 606) || XmlName.AreEqual<string, string>(hash, "all", 463, 440)) ||
 					!(XmlName.AreEqual<string, string>(spec, "anonymous", 639, 520) || XmlName.AreEqual<string, string>(spec, "rsa", 637, 522) || XmlName.AreEqual<string, string>(spec, "dsa", 649, 766) || XmlName.AreEqual<string, string>(spec, "ecdsa", 522, 637) || spec.Equals("all")))
 				{
-					throw new PgpException(202, "Invalid TLS12SignatureAlgorithms value '" + typAlgs[i] + "'.");
+					throw new OpmlException(202, "Invalid TLS12SignatureAlgorithms value '" + typAlgs[i] + "'.");
 				}
 			}
 			return aa;
@@ -1913,12 +1913,12 @@ namespace Asn1Codec
 			{
 				return "";
 			}
-			string[] algs = TextCodec3.H(aa, ",", true, false) as string[];
+			string[] algs = PemEncodingHelper.H(aa, ",", true, false) as string[];
 			for (int i = 0; i < algs.Length; i++)
 			{
 				if (!TripleDesHelper.MatchStrings<string, string>("rsa_pss_sha256,rsa_pss_sha384,rsa_pss_sha512,rsa_pkcs1_sha256,rsa_pkcs1_sha384,rsa_pkcs1_sha512,ecdsa_secp256r1_sha256,ecdsa_secp384r1_sha384,ecdsa_secp521r1_sha512", algs[i], 553, 536))
 				{
-					throw new PgpException(202, MessageBuilder.Format<string, string, string>("Invalid TLS13SignatureAlgorithms value '", algs[i], "'.", 88, '9'));
+					throw new OpmlException(202, MessageBuilder.Format<string, string, string>("Invalid TLS13SignatureAlgorithms value '", algs[i], "'.", 88, '9'));
 				}
 			}
 
@@ -1937,13 +1937,13 @@ namespace Asn1Codec
 			{
 				return "";
 			}
-			string[] typAlgs = TextCodec3.H(aa, ",", true, false) as string[];
+			string[] typAlgs = PemEncodingHelper.H(aa, ",", true, false) as string[];
 			string list = tls13 ? "ecdhe_secp256r1,ecdhe_secp384r1,ecdhe_secp521r1,ffdhe_2048,ffdhe_3072,ffdhe_4096,ffdhe_6144,ffdhe_8192" : "ecdhe_secp256r1,ecdhe_secp384r1,ecdhe_secp521r1";
 			for (int i = 0; i < typAlgs.Length; i++)
 			{
 				if (!TripleDesHelper.MatchStrings<string, string>(list, typAlgs[i], 443, 394))
 				{
-					throw new PgpException(202, MessageBuilder.Format<string, string, string>("Invalid TLSSupportedGroups value '", typAlgs[i], "'.", 388, 'ǥ'));
+					throw new OpmlException(202, MessageBuilder.Format<string, string, string>("Invalid TLSSupportedGroups value '", typAlgs[i], "'.", 388, 'ǥ'));
 				}
 			}
 
@@ -1952,7 +1952,7 @@ namespace Asn1Codec
 
 		private void DetectFirewall()
 		{
-			if (BufferDefaults.GetAlgorithm())
+			if (SessionBase.GetAlgorithm())
 			{
 				if (CanAutoDetectProxy())
 				{
@@ -1991,8 +1991,8 @@ namespace Asn1Codec
 					int colonPos = nsoftware.core.CHTTPContextWrapper.IndexOfString<string, string>(setting, ":", 492, 'Ǉ');
 					if (equalsPos > -1 && colonPos > -1 && TripleDesHelper.MatchStrings<string, string>(setting, "socks=", 794, 809))
 					{
-						host = TextCodec3.SubstringRange(setting, equalsPos + 1, colonPos);
-						port = KeyStoreEntry.LookupTableIndex<string>(nsoftware.core.CHTTPContextWrapper.TrimString<string>(TextCodec3.SubstringFrom(setting, colonPos + 1), 'ǯ', 454), '͝', 808);
+						host = PemEncodingHelper.SubstringRange(setting, equalsPos + 1, colonPos);
+						port = KeyStoreEntry.LookupTableIndex<string>(nsoftware.core.CHTTPContextWrapper.TrimString<string>(PemEncodingHelper.SubstringFrom(setting, colonPos + 1), 'ǯ', 454), '͝', 808);
 					}
 				}
 
@@ -2056,7 +2056,7 @@ namespace Asn1Codec
 		{
 			lock (aqf)
 			{
-				state.L = TextCodec3.CopyBytesOrEmpty(value);
+				state.L = PemEncodingHelper.CopyBytesOrEmpty(value);
 				if (state.M == StateConnected)
 				{
 					channel.SetSendBuffer(state.L);
@@ -2079,7 +2079,7 @@ namespace Asn1Codec
 
 		public void SetHttpPolicyRange(byte[] value, int pos, int length)
 		{
-			SetHttpPolicy(TextCodec3.CopySegment(value, pos, length));
+			SetHttpPolicy(PemEncodingHelper.CopySegment(value, pos, length));
 		}
 
 		public byte[] GetHttpPolicy()
@@ -2093,22 +2093,22 @@ namespace Asn1Codec
 			{
 				state.k = true;
 				PN = 0;
-				SendStream((BufferedStreamBase)(Stream)new InputStreamAdapter((Stream)(BufferedStreamBase)new FileBackedStream(aa)), true);
+				SendStream((StreamAdapter)(Stream)new InputStreamAdapter((Stream)(StreamAdapter)new FileStreamReader(aa)), true);
 			}
 			catch (IOException ioe)
 			{
-				string msg = AtomFeed.ConcatValues<string, string>("Could not open file: ", PgpException.Y(ioe), 423, 414);
-				throw new PgpException(BufferDefaults.t, msg);
+				string msg = AtomFeed.ConcatValues<string, string>("Could not open file: ", OpmlException.GetErrorText(ioe), 423, 414);
+				throw new OpmlException(SessionBase.t, msg);
 			}
 		}
 
-		public void SendStream(BufferedStreamBase aa)
+		public void SendStream(StreamAdapter aa)
 		{
 			state.k = false;
 			SendStream(aa, CloseStreamAfterTransfer);
 		}
 
-		public virtual void SendStream(BufferedStreamBase aa, bool ac)
+		public virtual void SendStream(StreamAdapter aa, bool ac)
 		{
 			bool associated;
 			try
@@ -2117,7 +2117,7 @@ namespace Asn1Codec
 				{
 					if (!channel.IsBlocking() && base.IsConnected() == 0)
 					{
-						throw new PgpException(BufferDefaults.r, "This operation cannot be performed in a non-blocking manner.");
+						throw new OpmlException(SessionBase.r, "This operation cannot be performed in a non-blocking manner.");
 					}
 
 					associated = base.o > 0 && base.T == 0L;
@@ -2156,8 +2156,8 @@ namespace Asn1Codec
 				}
 				catch (IOException ioe)
 				{
-					string msg = AtomFeed.ConcatValues<string, string>("Cannot read from stream: ", PgpException.Y(ioe), 503, 462);
-					throw new PgpException(305, msg);
+					string msg = AtomFeed.ConcatValues<string, string>("Cannot read from stream: ", OpmlException.GetErrorText(ioe), 503, 462);
+					throw new OpmlException(305, msg);
 				}
 			}
 			finally
@@ -2173,7 +2173,7 @@ namespace Asn1Codec
 			}
 		}
 
-		public void SetStreamSink(BufferedStreamBase value)
+		public void SetStreamSink(StreamAdapter value)
 		{
 			base.Q = value;
 		}
@@ -2184,7 +2184,7 @@ namespace Asn1Codec
 			{
 				ChangeConnection(false, false);
 			}
-			catch (PgpException)
+			catch (OpmlException)
 			{ }
 		}
 
@@ -2240,7 +2240,7 @@ namespace Asn1Codec
 				}
 				else
 				{
-					throw new PgpException(ErrorNotConnected, "Action impossible while not connected.");
+					throw new OpmlException(ErrorNotConnected, "Action impossible while not connected.");
 				}
 			}
 		}
@@ -2258,7 +2258,7 @@ namespace Asn1Codec
 				{
 					if (state.M != StateConnected)
 					{
-						throw new PgpException(ErrorNotConnected, "Action impossible while not connected.");
+						throw new OpmlException(ErrorNotConnected, "Action impossible while not connected.");
 					}
 					int actualSize = length > bufSize ? bufSize : length;
 					channel.SendAsync(aa, pos, actualSize, action);
@@ -2324,7 +2324,7 @@ namespace Asn1Codec
 				state.Q = value;
 				if (!inFixedRead)
 				{
-					DeliverFixedLength(BufferDefaults.v, false);
+					DeliverFixedLength(SessionBase.v, false);
 				}
 			}
 		}
@@ -2486,7 +2486,7 @@ namespace Asn1Codec
 		private string GetUserAgentHeader()
 		{
 			string ua = Firewall.GetLabel();
-			if (!TextCodec3.IsNullOrShort(ua))
+			if (!PemEncodingHelper.IsNullOrShort(ua))
 			{
 				return MessageBuilder.Format<string, string, string>("User-Agent: ", ua, "\r\n", 974, 'ί');
 			}
@@ -2504,14 +2504,14 @@ namespace Asn1Codec
 			}
 
 			tmp = AtomFeed.ConcatValues<string, string>(tmp, GetUserAgentHeader(), 517, 572);
-			SendToChannel(TextCodec3.EncodeDefault(PrimaryChannel.ConvertToString<object>(tmp, 269, 'ņ')));
+			SendToChannel(PemEncodingHelper.EncodeDefault(PrimaryChannel.ConvertToString<object>(tmp, 269, 'ņ')));
 
 			if (state.o.Length > 0)
 			{
 				SendToChannel(state.o);
 			}
 
-			SendToChannel(BufferDefaults.apw);
+			SendToChannel(SessionBase.apw);
 		}
 
 		private void ProcessTunnelResponse(byte[] aa, bool ac)
@@ -2546,12 +2546,12 @@ namespace Asn1Codec
 					}
 					else if (aqw[9] == 52)
 					{
-						throw new PgpException(ErrorFirewall, MessageBuilder.Format<string, string, string>("Firewall error. ", TextCodec3.fh(aqw, httpErrorEncoding), ".", 525, 'ɬ'));
+						throw new OpmlException(ErrorFirewall, MessageBuilder.Format<string, string, string>("Firewall error. ", PemEncodingHelper.fh(aqw, httpErrorEncoding), ".", 525, 'ɬ'));
 					}
 				}
 				catch (Exception)
 				{
-					throw new PgpException(ErrorFirewall, MessageBuilder.Format<string, string, string>("Firewall error. ", TextCodec3.fh(aqw, httpErrorEncoding), ".", 146, 'ó'));
+					throw new OpmlException(ErrorFirewall, MessageBuilder.Format<string, string, string>("Firewall error. ", PemEncodingHelper.fh(aqw, httpErrorEncoding), ".", 146, 'ó'));
 				}
 			}
 
@@ -2561,7 +2561,7 @@ namespace Asn1Codec
 			}
 			else
 			{
-				OnDataReceived(TextCodec3.CopySegment(aa, 0, len));
+				OnDataReceived(PemEncodingHelper.CopySegment(aa, 0, len));
 			}
 		}
 
@@ -2591,18 +2591,18 @@ namespace Asn1Codec
 			{
 				state.p.SetNtlmV2(noLmResponse);
 
-				authValue = TextCodec3.DecodeBase64Bytes(TextCodec3.EncodeAsciiOrLatin1Bytes(ag));
+				authValue = PemEncodingHelper.DecodeBase64Bytes(PemEncodingHelper.EncodeAsciiOrLatin1Bytes(ag));
 				sendValue = state.p.GetAuthenticationToken(aa, ac, domain, ad, ae, authValue, GetSslSessionState());
 				if (sendValue == null)
 				{
 					return "";
 				}
-				string encoded = TextCodec3.DecodeAsciiOrLatin1(TextCodec3.ToBytesOrNull(sendValue));
+				string encoded = PemEncodingHelper.DecodeAsciiOrLatin1(PemEncodingHelper.ToBytesOrNull(sendValue));
 				return MessageBuilder.Format<string, string, string>(encoded, "\r\n", "", 243, '\u0091');
 			}
 			catch (Exception e)
 			{
-				throw new PgpException(0, PgpException.Y(e));
+				throw new OpmlException(0, OpmlException.GetErrorText(e));
 			}
 		}
 
@@ -2616,13 +2616,13 @@ namespace Asn1Codec
 			}
 			try
 			{
-				authValue = TextCodec3.DecodeBase64Bytes(TextCodec3.EncodeAsciiOrLatin1Bytes(aa));
+				authValue = PemEncodingHelper.DecodeBase64Bytes(PemEncodingHelper.EncodeAsciiOrLatin1Bytes(aa));
 				sendValue = state.p.Decrypt(authValue, ac, ad);
-				return TextCodec3.DecodeAsciiOrLatin1(TextCodec3.ToBytesOrNull(sendValue));
+				return PemEncodingHelper.DecodeAsciiOrLatin1(PemEncodingHelper.ToBytesOrNull(sendValue));
 			}
 			catch (Exception e)
 			{
-				throw new PgpException(0, PgpException.Y(e));
+				throw new OpmlException(0, OpmlException.GetErrorText(e));
 			}
 		}
 
@@ -2636,12 +2636,12 @@ namespace Asn1Codec
 			try
 			{
 				byte[] sendValue = state.p.Encrypt(buffer, size, recv);
-				string retVal = TextCodec3.DecodeAsciiOrLatin1(TextCodec3.ToBytesOrNull(sendValue));
+				string retVal = PemEncodingHelper.DecodeAsciiOrLatin1(PemEncodingHelper.ToBytesOrNull(sendValue));
 				return MessageBuilder.Format<string, string, string>(retVal, "\r\n", "", 422, 'Ǆ');
 			}
 			catch (Exception e)
 			{
-				throw new PgpException(0, PgpException.Y(e));
+				throw new OpmlException(0, OpmlException.GetErrorText(e));
 			}
 		}
 
@@ -2653,7 +2653,7 @@ namespace Asn1Codec
 			}
 			bool[] ignored = new bool[1];
 			ProcessNtlmChallenge(aa, 0, ignored);
-			byte[] cleartext = TextCodec3.EncodeDefault(ac);
+			byte[] cleartext = PemEncodingHelper.EncodeDefault(ac);
 			byte[] ct2 = new byte[4 + cleartext.Length];
 			ct2[0] = 1;
 			ArrayCopier.F(cleartext, 0, ct2, 4, cleartext.Length);
@@ -2684,7 +2684,7 @@ namespace Asn1Codec
 			};
 			string request = TextValue2.JoinStrings(toSend, 1010, 'ϣ');
 
-			SendToChannel(TextCodec3.EncodeDefault(PrimaryChannel.ConvertToString<object>(request, 121, '2')));
+			SendToChannel(PemEncodingHelper.EncodeDefault(PrimaryChannel.ConvertToString<object>(request, 121, '2')));
 			if (state.o.Length > 0)
 			{
 				SendToChannel(state.o);
@@ -2707,7 +2707,7 @@ namespace Asn1Codec
 					GetUserAgentHeader(),
 					"\r\n"
 			}, 822, '̧');
-			SendToChannel(TextCodec3.EncodeDefault(PrimaryChannel.ConvertToString<object>(request, 655, '˄')));
+			SendToChannel(PemEncodingHelper.EncodeDefault(PrimaryChannel.ConvertToString<object>(request, 655, '˄')));
 			if (state.o.Length > 0)
 			{
 				SendToChannel(state.o);
@@ -2739,16 +2739,16 @@ namespace Asn1Codec
 				case DigestStatus:
 					recvLine = lineBuffer.a();
 					space1 = nsoftware.core.CHTTPContextWrapper.IndexOfString<string, string>(recvLine, " ", 686, 'ʅ');
-					space2 = RequestOptions.FindIndex<string, string>(recvLine, " ", space1 + 1, 'ĳ', 'Ń');
-					statusCode = TextCodec3.SubstringRange(recvLine, space1 + 1, space2);
-					statusDescr = TextCodec3.SubstringFrom(recvLine, space2 + 1);
+					space2 = ArticleInfo.FindIndex<string, string>(recvLine, " ", space1 + 1, 'ĳ', 'Ń');
+					statusCode = PemEncodingHelper.SubstringRange(recvLine, space1 + 1, space2);
+					statusDescr = PemEncodingHelper.SubstringFrom(recvLine, space2 + 1);
 					status = KeyStoreEntry.LookupTableIndex<string>(nsoftware.core.CHTTPContextWrapper.TrimString<string>(statusCode, 'Ǹ', 465), '\u008E', 251);
 					if (status != 401 && status != 407 && CryptoHelpers.GetCharAt<string>(statusCode, 0, 295, 268) != '2')
 					{
 						ChangeConnection(false, false);
 						ReportMessage(ErrorFirewall, recvLine);
 						message = TextValue2.JoinStrings(new object[] { "Firewall error while attempting digest authentication. Expected 401 or 407 but got: ", status, " ", statusDescr }, 325, 'Ŕ');
-						throw new PgpException(ErrorFirewall, message);
+						throw new OpmlException(ErrorFirewall, message);
 					}
 					lineBuffer.O();
 
@@ -2778,27 +2778,27 @@ namespace Asn1Codec
 
 						state.x = DigestBody;
 						channel.SetIsPaused(false);
-						channel.SetSendBuffer(BufferDefaults.v);
+						channel.SetSendBuffer(SessionBase.v);
 					}
 
-					header = HeaderParser.ExtractName(recvLine);
-					value = HeaderParser.ExtractValue(recvLine);
-					if (TextCodec3.EqualsIgnoreCase(header, "Content-Length"))
+					header = HeaderCollection.ExtractName(recvLine);
+					value = HeaderCollection.ExtractValue(recvLine);
+					if (PemEncodingHelper.EqualsIgnoreCase(header, "Content-Length"))
 					{
 						PP = KeyStoreEntry.LookupTableIndex<string>(nsoftware.core.CHTTPContextWrapper.TrimString<string>(value, 'X', 113), 'Ø', 173);
 						bytesReceived = 0;
 						chunked = false;
 					}
-					else if (TextCodec3.EqualsIgnoreCase(header, "Proxy-Authenticate"))
+					else if (PemEncodingHelper.EqualsIgnoreCase(header, "Proxy-Authenticate"))
 					{
 						if (TripleDesHelper.MatchStrings<string, string>(nsoftware.core.CHTTPContextWrapper.TrimString<string>(FileServer.ToLowerText<string>(value, 581, 'ɉ'), '«', 130), "digest", 241, 194))
 						{
 							digestAuth.ParseChallenge(value);
 						}
 					}
-					else if (TextCodec3.EqualsIgnoreCase(header, "Transfer-Encoding"))
+					else if (PemEncodingHelper.EqualsIgnoreCase(header, "Transfer-Encoding"))
 					{
-						if (StringLengthHelper.LengthOf<string>(value, 808, 779) > 0 && TextCodec3.EqualsIgnoreCase(value, "Chunked"))
+						if (StringLengthHelper.LengthOf<string>(value, 808, 779) > 0 && PemEncodingHelper.EqualsIgnoreCase(value, "Chunked"))
 						{
 							chunked = true;
 						}
@@ -2812,7 +2812,7 @@ namespace Asn1Codec
 						if (PP == 0)
 						{
 							channel.SetIsPaused(false);
-							channel.SetSendBuffer(BufferDefaults.v);
+							channel.SetSendBuffer(SessionBase.v);
 							state.x = DigestSendAuth;
 						}
 						else
@@ -2822,7 +2822,7 @@ namespace Asn1Codec
 					}
 					catch (Exception e)
 					{
-						throw new PgpException(ErrorFirewall, AtomFeed.ConcatValues<string, string>("Failed to parse trunked length: ", PgpException.Y(e), 335, 374));
+						throw new OpmlException(ErrorFirewall, AtomFeed.ConcatValues<string, string>("Failed to parse trunked length: ", OpmlException.GetErrorText(e), 335, 374));
 					}
 					break;
 				case DigestBody:
@@ -2847,7 +2847,7 @@ namespace Asn1Codec
 					goto case DigestSendAuth;
 				case DigestSendAuth:
 					digestAuth.SetCredentials(Firewall.GetUser(), Firewall.GetPassword());
-					digestAuth.SetRequestTarget("CONNECT", Firewall.GetTarget(), BufferDefaults.v);
+					digestAuth.SetRequestTarget("CONNECT", Firewall.GetTarget(), SessionBase.v);
 					string authorization = digestAuth.BuildAuthorizationHeader();
 					message = TextValue2.JoinStrings(new object[] {
 							"CONNECT ",
@@ -2860,23 +2860,23 @@ namespace Asn1Codec
 							GetUserAgentHeader(),
 							"\r\n"
 					}, 561, 'Ƞ');
-					SendToChannel(TextCodec3.EncodeDefault(message));
+					SendToChannel(PemEncodingHelper.EncodeDefault(message));
 					state.x = DigestFinalStatus;
 					break;
 				case DigestFinalStatus:
 					recvLine = lineBuffer.a();
 
 					space1 = nsoftware.core.CHTTPContextWrapper.IndexOfString<string, string>(recvLine, " ", 112, '[');
-					space2 = RequestOptions.FindIndex<string, string>(recvLine, " ", space1 + 1, 'm', '\u001D');
-					statusCode = TextCodec3.SubstringRange(recvLine, space1 + 1, space2);
-					statusDescr = TextCodec3.SubstringFrom(recvLine, space2 + 1);
+					space2 = ArticleInfo.FindIndex<string, string>(recvLine, " ", space1 + 1, 'm', '\u001D');
+					statusCode = PemEncodingHelper.SubstringRange(recvLine, space1 + 1, space2);
+					statusDescr = PemEncodingHelper.SubstringFrom(recvLine, space2 + 1);
 
 					if (CryptoHelpers.GetCharAt<string>(statusCode, 0, 229, 206) != '2')
 					{
 						ChangeConnection(false, false);
 						ReportMessage(ErrorFirewall, responseBuffer.a());
 						message = string.Concat("Firewall error after digest authentication. Expected a status code beginning with 2 but got: ", statusCode, " ", statusDescr);
-						throw new PgpException(ErrorFirewall, message);
+						throw new OpmlException(ErrorFirewall, message);
 					}
 
 					lineBuffer.O();
@@ -2915,16 +2915,16 @@ namespace Asn1Codec
 				case NtlmStatus:
 					recvLine = lineBuffer.a();
 					space1 = nsoftware.core.CHTTPContextWrapper.IndexOfString<string, string>(recvLine, " ", 518, 'ȭ');
-					space2 = RequestOptions.FindIndex<string, string>(recvLine, " ", space1 + 1, 'Ȳ', 'ɂ');
-					statusCode = TextCodec3.SubstringRange(recvLine, space1 + 1, space2);
-					statusDescr = TextCodec3.SubstringFrom(recvLine, space2 + 1);
+					space2 = ArticleInfo.FindIndex<string, string>(recvLine, " ", space1 + 1, 'Ȳ', 'ɂ');
+					statusCode = PemEncodingHelper.SubstringRange(recvLine, space1 + 1, space2);
+					statusDescr = PemEncodingHelper.SubstringFrom(recvLine, space2 + 1);
 					status = KeyStoreEntry.LookupTableIndex<string>(nsoftware.core.CHTTPContextWrapper.TrimString<string>(statusCode, '˫', 706), '˨', 669);
 					if (status != 401 && status != 407 && CryptoHelpers.GetCharAt<string>(statusCode, 0, 959, 916) != '2')
 					{
 						ChangeConnection(false, false);
 						ReportMessage(ErrorFirewall, recvLine);
 						message = TextValue2.JoinStrings(new object[] { "Firewall error while attempting NTLM authentication. Expected 401 or 407 but got: ", status, " ", statusDescr }, 557, 'ȼ');
-						throw new PgpException(ErrorFirewall, message);
+						throw new OpmlException(ErrorFirewall, message);
 					}
 					lineBuffer.O();
 					state.x = CryptoHelpers.GetCharAt<string>(statusCode, 0, 108, 71) == '2' ? NtlmDone : NtlmHeaders;
@@ -2932,24 +2932,24 @@ namespace Asn1Codec
 				case NtlmHeaders:
 					recvLine = lineBuffer.a();
 
-					header = HeaderParser.ExtractName(recvLine);
-					value = HeaderParser.ExtractValue(recvLine);
-					if (TextCodec3.EqualsIgnoreCase(header, "Content-Length"))
+					header = HeaderCollection.ExtractName(recvLine);
+					value = HeaderCollection.ExtractValue(recvLine);
+					if (PemEncodingHelper.EqualsIgnoreCase(header, "Content-Length"))
 					{
 						PP = KeyStoreEntry.LookupTableIndex<string>(nsoftware.core.CHTTPContextWrapper.TrimString<string>(value, 'ˢ', 715), 'ώ', 955);
 						bytesReceived = 0;
 					}
-					else if (TextCodec3.EqualsIgnoreCase(header, "Proxy-Authenticate"))
+					else if (PemEncodingHelper.EqualsIgnoreCase(header, "Proxy-Authenticate"))
 					{
 						scheme = GetAuthScheme();
 						if (StringLengthHelper.LengthOf<string>(value, 86, 117) > StringLengthHelper.LengthOf<string>(scheme, 574, 541) + 1)
 						{
-							responseBuffer.G(TextCodec3.SubstringFrom(value, StringLengthHelper.LengthOf<string>(scheme, 114, 81) + 1));
+							responseBuffer.G(PemEncodingHelper.SubstringFrom(value, StringLengthHelper.LengthOf<string>(scheme, 114, 81) + 1));
 						}
 					}
-					else if (TextCodec3.EqualsIgnoreCase(header, "Transfer-Encoding"))
+					else if (PemEncodingHelper.EqualsIgnoreCase(header, "Transfer-Encoding"))
 					{
-						if (StringLengthHelper.LengthOf<string>(value, 64, 99) > 0 && TextCodec3.EqualsIgnoreCase(value, "Chunked"))
+						if (StringLengthHelper.LengthOf<string>(value, 64, 99) > 0 && PemEncodingHelper.EqualsIgnoreCase(value, "Chunked"))
 						{
 							chunked = true;
 						}
@@ -2993,7 +2993,7 @@ namespace Asn1Codec
 								GetUserAgentHeader(),
 								"\r\n"
 						}, 891, 'ͪ');
-						SendToChannel(TextCodec3.EncodeDefault(message));
+						SendToChannel(PemEncodingHelper.EncodeDefault(message));
 						chunked = false;
 						PP = bytesReceived = 0;
 						state.x = NtlmFinalStatus;
@@ -3011,16 +3011,16 @@ namespace Asn1Codec
 				case NtlmFinalStatus:
 					recvLine = lineBuffer.a();
 					space1 = nsoftware.core.CHTTPContextWrapper.IndexOfString<string, string>(recvLine, " ", 894, '͕');
-					space2 = RequestOptions.FindIndex<string, string>(recvLine, " ", space1 + 1, '˃', 'ʳ');
-					statusCode = TextCodec3.SubstringRange(recvLine, space1 + 1, space2);
-					statusDescr = TextCodec3.SubstringFrom(recvLine, space2 + 1);
+					space2 = ArticleInfo.FindIndex<string, string>(recvLine, " ", space1 + 1, '˃', 'ʳ');
+					statusCode = PemEncodingHelper.SubstringRange(recvLine, space1 + 1, space2);
+					statusDescr = PemEncodingHelper.SubstringFrom(recvLine, space2 + 1);
 
 					if (CryptoHelpers.GetCharAt<string>(statusCode, 0, 357, 334) != '2')
 					{
 						ChangeConnection(false, false);
 						ReportMessage(ErrorFirewall, responseBuffer.a());
 						message = string.Concat("Firewall error after NTLM authentication. Expected a status code beginning with 2 but got: ", statusCode, " ", statusDescr);
-						throw new PgpException(ErrorFirewall, message);
+						throw new OpmlException(ErrorFirewall, message);
 					}
 
 					lineBuffer.O();
@@ -3052,11 +3052,11 @@ namespace Asn1Codec
 				}
 				catch (Exception)
 				{
-					throw new PgpException(ErrorFirewall, "Firewall error. Only resolved ip addresses are accepted.");
+					throw new OpmlException(ErrorFirewall, "Firewall error. Only resolved ip addresses are accepted.");
 				}
 			}
 
-			byte[] user = TextCodec3.EncodeDefault(Firewall.GetUser());
+			byte[] user = PemEncodingHelper.EncodeDefault(Firewall.GetUser());
 			byte[] buffer = new byte[user.Length + 9];
 
 			buffer[0] = 4;
@@ -3087,7 +3087,7 @@ namespace Asn1Codec
 				{
 					description = NumberBlock.JoinPair<object, object>((object)aa[1], ": <not known>", 503, 434);
 				}
-				throw new PgpException(ErrorFirewall, "Firewall error. " + (string)description + ".");
+				throw new OpmlException(ErrorFirewall, "Firewall error. " + (string)description + ".");
 			}
 		}
 
@@ -3097,11 +3097,11 @@ namespace Asn1Codec
 			{
 				SendSocks4Request();
 			}
-			catch (PgpException e)
+			catch (OpmlException e)
 			{
-				if (e.r() == ErrorFirewall)
+				if (e.GetCode() == ErrorFirewall)
 				{
-					byte[] userID = TextCodec3.EncodeDefault(Firewall.GetUser());
+					byte[] userID = PemEncodingHelper.EncodeDefault(Firewall.GetUser());
 					byte[] ipAddress = EncodeAddress(aqt);
 					int addressLength = ipAddress.Length;
 					byte[] buffer = new byte[8 + userID.Length + 1 + (addressLength - 2) + 1];
@@ -3139,8 +3139,8 @@ namespace Asn1Codec
 
 		private void SendSocks5Credentials()
 		{
-			byte[] user = TextCodec3.EncodeDefault(Firewall.GetUser());
-			byte[] pass = TextCodec3.EncodeDefault(Firewall.GetPassword());
+			byte[] user = PemEncodingHelper.EncodeDefault(Firewall.GetUser());
+			byte[] pass = PemEncodingHelper.EncodeDefault(Firewall.GetPassword());
 			byte[] buffer = new byte[3 + user.Length + pass.Length];
 
 			buffer[0] = 1;
@@ -3183,7 +3183,7 @@ namespace Asn1Codec
 				destAddr[0] = AddressTypeDomain;
 				destAddr[1] = domainLen;
 
-				ArrayCopier.F(TextCodec3.EncodeDefault(aa), 0, destAddr, 2, domainLen);
+				ArrayCopier.F(PemEncodingHelper.EncodeDefault(aa), 0, destAddr, 2, domainLen);
 			}
 
 			return destAddr;
@@ -3253,11 +3253,11 @@ namespace Asn1Codec
 					expected = (byte)(ipLen + 2);
 					break;
 				case 4:
-					address = AtomFeed.ConcatValues<string, string>(TextCodec3.FormatHexByte(ipLen), ":", 186, 131);
+					address = AtomFeed.ConcatValues<string, string>(PemEncodingHelper.FormatHexByte(ipLen), ":", 186, 131);
 					expected = 17;
 					break;
 				default:
-					throw new PgpException(ErrorFirewall, MessageBuilder.Format<string, string, string>("Firewall error. ", TextCodec3.TL(aqw), ".", 740, 'ʅ'));
+					throw new OpmlException(ErrorFirewall, MessageBuilder.Format<string, string, string>("Firewall error. ", PemEncodingHelper.TL(aqw), ".", 740, 'ʅ'));
 			}
 
 			if (state.I)
@@ -3296,13 +3296,13 @@ namespace Asn1Codec
 				else if (StringLengthHelper.LengthOf<string>(aqu, 48, 19) == 0)
 				{
 					index = aa.Length - 2;
-					aqu = TextCodec3.DecodeAsciiOrLatin1Range(aa, 0, index);
+					aqu = PemEncodingHelper.DecodeAsciiOrLatin1Range(aa, 0, index);
 				}
 				else
 				{
 					for (index = 0; index < 15; index++)
 					{
-						aqu = AtomFeed.ConcatValues<string, string>(aqu, TextCodec3.FormatHexByte(aa[index]), 506, 451);
+						aqu = AtomFeed.ConcatValues<string, string>(aqu, PemEncodingHelper.FormatHexByte(aa[index]), 506, 451);
 						if (index < 14)
 						{
 							aqu = AtomFeed.ConcatValues<string, string>(aqu, ":", 1016, 961);
@@ -3314,7 +3314,7 @@ namespace Asn1Codec
 			}
 			catch (Exception)
 			{
-				throw new PgpException(ErrorFirewall, MessageBuilder.Format<string, string, string>("Firewall error. ", TextCodec3.TL(aqw), ".", 698, '˛'));
+				throw new OpmlException(ErrorFirewall, MessageBuilder.Format<string, string, string>("Firewall error. ", PemEncodingHelper.TL(aqw), ".", 698, '˛'));
 			}
 
 			if (StringLengthHelper.LengthOf<string>(LocalHost, 478, 509) == 0)
@@ -3351,11 +3351,11 @@ namespace Asn1Codec
 					else if (aa[1] == 255)
 					{
 						state.x = Socks5Idle;
-						throw new PgpException(ErrorFirewall, "Firewall error. Authentication method not accepted by server.");
+						throw new OpmlException(ErrorFirewall, "Firewall error. Authentication method not accepted by server.");
 					}
 					else
 					{
-						throw new PgpException(ErrorFirewall, "Firewall error. Authentication method not accepted by server.");
+						throw new OpmlException(ErrorFirewall, "Firewall error. Authentication method not accepted by server.");
 					}
 					break;
 				case Socks5Auth:
@@ -3366,7 +3366,7 @@ namespace Asn1Codec
 					}
 					else
 					{
-						throw new PgpException(ErrorFirewall, MessageBuilder.Format<string, string, string>("Firewall error. User ", Firewall.GetUser(), " not accepted.", 167, 'Æ'));
+						throw new OpmlException(ErrorFirewall, MessageBuilder.Format<string, string, string>("Firewall error. User ", Firewall.GetUser(), " not accepted.", 167, 'Æ'));
 					}
 					break;
 				case Socks5Request:
@@ -3385,7 +3385,7 @@ namespace Asn1Codec
 							status = NumberBlock.JoinPair<object, object>((object)aa[1], ": Unassigned", 780, 841);
 						}
 
-						throw new PgpException(ErrorFirewall, MessageBuilder.Format<string, string, string>("Firewall error.", (string)status, ".", 421, 'Ǆ'));
+						throw new OpmlException(ErrorFirewall, MessageBuilder.Format<string, string, string>("Firewall error.", (string)status, ".", 421, 'Ǆ'));
 					}
 					break;
 				case Socks5Reply:
@@ -3401,7 +3401,7 @@ namespace Asn1Codec
 			channel.SetIsPaused(aqs);
 		}
 
-		internal void OnRemoteDisconnect(PgpException e)
+		internal void OnRemoteDisconnect(OpmlException e)
 		{
 			if (e != null)
 			{
@@ -3427,7 +3427,7 @@ namespace Asn1Codec
 					switch (Firewall.GetType())
 					{
 						case FirewallTunnel:
-							channel.SetSendBuffer(BufferDefaults.R);
+							channel.SetSendBuffer(SessionBase.R);
 							responseBuffer.O();
 							aqw = null;
 							SendTunnelRequest();
@@ -3447,24 +3447,24 @@ namespace Asn1Codec
 							SendNtlmRequest();
 							break;
 						case FirewallSocks4:
-							channel.SetSendBuffer(BufferDefaults.v);
+							channel.SetSendBuffer(SessionBase.v);
 							channel.SetBufferLimit(8);
 							SendSocks4Request();
 							break;
 						case FirewallSocks4a:
-							channel.SetSendBuffer(BufferDefaults.v);
+							channel.SetSendBuffer(SessionBase.v);
 							channel.SetBufferLimit(8);
 							SendSocks4aRequest();
 							break;
 						case FirewallSocks5:
 							state.x = Socks5Method;
-							channel.SetSendBuffer(BufferDefaults.v);
+							channel.SetSendBuffer(SessionBase.v);
 							channel.SetBufferLimit(2);
 							SendSocks5Greeting();
 							break;
 					}
 				}
-				catch (PgpException e2)
+				catch (OpmlException e2)
 				{
 					ReportError(e2);
 
@@ -3477,7 +3477,7 @@ namespace Asn1Codec
 					{
 						channel.Disconnect(false, false);
 					}
-					catch (PgpException)
+					catch (OpmlException)
 					{
 					}
 				}
@@ -3504,7 +3504,7 @@ namespace Asn1Codec
 						}
 						else
 						{
-							pendingLine = TextCodec3.fh(lineBuffer.r(), state.H);
+							pendingLine = PemEncodingHelper.fh(lineBuffer.r(), state.H);
 						}
 
 						lineBuffer.O();
@@ -3580,7 +3580,7 @@ namespace Asn1Codec
 						}
 					}
 				}
-				catch (PgpException e)
+				catch (OpmlException e)
 				{
 					ReportError(e);
 
@@ -3593,7 +3593,7 @@ namespace Asn1Codec
 					{
 						channel.Disconnect(false, false);
 					}
-					catch (PgpException)
+					catch (OpmlException)
 					{
 					}
 				}
@@ -3603,7 +3603,7 @@ namespace Asn1Codec
 		protected virtual void OnDataReceived(byte[] aa)
 		{ }
 
-		internal void OnChannelClosed(PgpException aa)
+		internal void OnChannelClosed(OpmlException aa)
 		{
 			if (aa != null)
 			{
@@ -3613,7 +3613,7 @@ namespace Asn1Codec
 			sslState = 0;
 			if (state.M == StateConnecting)
 			{
-				FireConnected(aqc == null ? new PgpException(ErrorConnectionClosed, "Could not establish connection.") : aqc);
+				FireConnected(aqc == null ? new OpmlException(ErrorConnectionClosed, "Could not establish connection.") : aqc);
 			}
 			else if (state.M != StateDisconnected)
 			{
@@ -3625,7 +3625,7 @@ namespace Asn1Codec
 			}
 		}
 
-		internal void OnChannelError(PgpException aa)
+		internal void OnChannelError(OpmlException aa)
 		{
 			if (state.M == StateConnected)
 			{
@@ -3656,7 +3656,7 @@ namespace Asn1Codec
 		{
 			lock (aqf)
 			{
-				bool is_internal = ((BufferDefaults)this).GetHeaders();
+				bool is_internal = ((SessionBase)this).GetHeaders();
 				try
 				{
 					aqx = true;
@@ -3728,7 +3728,7 @@ namespace Asn1Codec
 						{
 							if (!is_internal)
 							{
-								BufferDefaults secureBase = (BufferDefaults)(object)handler;
+								SessionBase secureBase = (SessionBase)(object)handler;
 								if (secureBase.GetCompressionId() != null)
 								{
 									throw secureBase.GetCompressionId();
@@ -3742,7 +3742,7 @@ namespace Asn1Codec
 									throw tlsFailed.LastError;
 								}
 							}
-							throw new PgpException(ErrorConnectionClosed, "Remote host disconnected during SSL negotiation.");
+							throw new OpmlException(ErrorConnectionClosed, "Remote host disconnected during SSL negotiation.");
 						}
 
 						if (!is_internal)
@@ -3766,12 +3766,12 @@ namespace Asn1Codec
 
 		public void ValidateCipherSuites(bool is_internal, string suites)
 		{
-			if (TextCodec3.EqualsIgnoreCase(nsoftware.core.CHTTPContextWrapper.TrimString<string>(suites, '¹', 144), "*"))
+			if (PemEncodingHelper.EqualsIgnoreCase(nsoftware.core.CHTTPContextWrapper.TrimString<string>(suites, '¹', 144), "*"))
 			{
 				return;
 			}
 
-			string[] list = TextCodec3.V(suites, ";", true) as string[];
+			string[] list = PemEncodingHelper.V(suites, ";", true) as string[];
 			for (int i = 0; i < list.Length; i++)
 			{
 				bool match = true;
@@ -3787,7 +3787,7 @@ namespace Asn1Codec
 
 				if (!match)
 				{
-					throw new PgpException(202, MessageBuilder.Format<string, string, string>("Invalid SSLEnabledCipherSuites Value: ", list[i], ".", 137, 'è'));
+					throw new OpmlException(202, MessageBuilder.Format<string, string, string>("Invalid SSLEnabledCipherSuites Value: ", list[i], ".", 137, 'è'));
 				}
 			}
 		}
@@ -3828,7 +3828,7 @@ namespace Asn1Codec
 						{
 							case 1:
 								sslState = 2;
-								channel.SetSendBuffer(BufferDefaults.apw);
+								channel.SetSendBuffer(SessionBase.apw);
 								channel.SetConnected(true);
 								return;
 							case 2:
@@ -3850,12 +3850,12 @@ namespace Asn1Codec
 			catch (Exception e)
 			{
 				ReportError(e);
-				FireConnected(((BufferDefaults)this).GetCompressionId());
+				FireConnected(((SessionBase)this).GetCompressionId());
 				try
 				{
 					channel.Disconnect(false, false);
 				}
-				catch (PgpException)
+				catch (OpmlException)
 				{
 				}
 			}
@@ -3912,7 +3912,7 @@ namespace Asn1Codec
 				{
 					ChangeConnection(false, false);
 				}
-				catch (PgpException)
+				catch (OpmlException)
 				{
 				}
 
@@ -3967,13 +3967,13 @@ namespace Asn1Codec
 					byte[] validHash = validCert.K();
 					if (!ag[0] && validHash.Length > 0)
 					{
-						if (TextCodec3.BytesEqual(validHash, anyCertificateHash))
+						if (PemEncodingHelper.BytesEqual(validHash, anyCertificateHash))
 						{
 							ag[0] = true;
 						}
 						else
 						{
-							ag[0] = TextCodec3.SameCertificate(validHash, incomingCertificate.K());
+							ag[0] = PemEncodingHelper.SameCertificate(validHash, incomingCertificate.K());
 						}
 					}
 				}
@@ -3983,13 +3983,13 @@ namespace Asn1Codec
 					byte[] certHash = trustedCertificate.K();
 					if (certHash.Length > 0)
 					{
-						if (TextCodec3.BytesEqual(certHash, anyCertificateHash))
+						if (PemEncodingHelper.BytesEqual(certHash, anyCertificateHash))
 						{
 							ag[0] = true;
 						}
 						else
 						{
-							ag[0] = TextCodec3.SameCertificate(certHash, incomingCertificate.K());
+							ag[0] = PemEncodingHelper.SameCertificate(certHash, incomingCertificate.K());
 						}
 					}
 				}
@@ -4002,7 +4002,7 @@ namespace Asn1Codec
 			}
 		}
 
-		internal void OnSslNegotiated(PgpException aa)
+		internal void OnSslNegotiated(OpmlException aa)
 		{
 			if (base.v != null && (object)HashtableUtil.K() != (object)base.v)
 			{
@@ -4036,7 +4036,7 @@ namespace Asn1Codec
 					{
 						ChangeConnection(false, false);
 					}
-					catch (PgpException)
+					catch (OpmlException)
 					{
 					}
 				}
@@ -4053,7 +4053,7 @@ namespace Asn1Codec
 			sslState = 0;
 		}
 
-		internal void OnSslRenegotiated(PgpException aa, object ac, object ad)
+		internal void OnSslRenegotiated(OpmlException aa, object ac, object ad)
 		{
 			if (base.v != null && (object)HashtableUtil.K() != (object)base.v)
 			{
@@ -4075,7 +4075,7 @@ namespace Asn1Codec
 			}
 		}
 
-		internal void OnSslRenegotiatedDirect(PgpException aa, object ac, object ad)
+		internal void OnSslRenegotiatedDirect(OpmlException aa, object ac, object ad)
 		{
 			if (aa != null)
 			{
@@ -4089,7 +4089,7 @@ namespace Asn1Codec
 			CompleteSslRenegotiation(aa, ac, ad, true);
 		}
 
-		internal void CompleteSslRenegotiation(PgpException aa, object ac, object ad, bool verifyFlag)
+		internal void CompleteSslRenegotiation(OpmlException aa, object ac, object ad, bool verifyFlag)
 		{
 			if (aqc == null)
 			{
@@ -4102,7 +4102,7 @@ namespace Asn1Codec
 				{
 					ChangeConnection(false, false);
 				}
-				catch (PgpException)
+				catch (OpmlException)
 				{ }
 			}
 
@@ -4117,7 +4117,7 @@ namespace Asn1Codec
 				{
 					ChangeConnection(false, false);
 				}
-				catch (PgpException)
+				catch (OpmlException)
 				{ }
 			}
 
@@ -4135,7 +4135,7 @@ namespace Asn1Codec
 			OnConnectionClosed();
 		}
 
-		public void ReportStatus(string aa, PgpException ac)
+		public void ReportStatus(string aa, OpmlException ac)
 		{
 			if (fireStatusFromMainThread && base.v != null && (object)HashtableUtil.K() != (object)base.v)
 			{
@@ -4152,7 +4152,7 @@ namespace Asn1Codec
 			}
 		}
 
-		public void FireConnected(PgpException aa)
+		public void FireConnected(OpmlException aa)
 		{
 			if (base.v != null && (object)HashtableUtil.K() != (object)base.v)
 			{
@@ -4180,7 +4180,7 @@ namespace Asn1Codec
 			}
 		}
 
-		public void FireDisconnected(PgpException aa)
+		public void FireDisconnected(OpmlException aa)
 		{
 			if (base.v != null && (object)HashtableUtil.K() != (object)base.v)
 			{
@@ -4281,7 +4281,7 @@ namespace Asn1Codec
 				"Request rejected because the client program and identd report different user-ids."
 			};
 
-			anyCertificateHash = TextCodec3.EncodeDefault("*");
+			anyCertificateHash = PemEncodingHelper.EncodeDefault("*");
 		}
 	}
 }

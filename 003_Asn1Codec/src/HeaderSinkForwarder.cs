@@ -1,7 +1,7 @@
 using System;
 
 namespace Asn1Codec {
-	internal sealed class HeaderSinkForwarder : RemoteSession {
+	internal sealed class HeaderSinkForwarder : SocketSession {
 		internal const int DefaultBufferSize = 514;
 		private IBlockWriter2 owner = null;
 	
@@ -23,11 +23,11 @@ namespace Asn1Codec {
 		{
 			try
 			{
-				// Runs from both the constructor and ResetState; a PgpException here is swallowed
+				// Runs from both the constructor and ResetState; a OpmlException here is swallowed
 				// so building or resetting still succeeds.
 				SetRemotePort(DefaultBufferSize);
 			}
-			catch(PgpException) 
+			catch(OpmlException) 
 			{
 			}
 		}
