@@ -29,7 +29,7 @@ namespace Ciphers
 			}
 		}
 
-		public long GetChecksum()
+		public long GetValue()
 		{
 			// The result packs SumB into the high 16 bits and SumA into the low 16 bits. For
 			// example, A=1 and B=0 give 1, the value for empty input.
@@ -39,7 +39,7 @@ namespace Ciphers
 
 		public byte[] ToBytes()
 		{
-			long num = GetChecksum();
+			long num = GetValue();
 			byte[] array = new byte[4];
 			for (int i = 0; i < 4; i++)
 			{

@@ -23,7 +23,7 @@ internal sealed class BufferedZipSink : IChannelReader
 		this.verbose = b;
 	}
 
-	public BufferedZipSink(StreamWrapper b, IArchiveHost e)
+	public BufferedZipSink(StreamWrapper b, Asn1Codec.IArchiveCallback e)
 	{
 		issuerState = new MaskGenerationAlgorithm.IssuerState();
 		entryNames = new ObjectList();
@@ -47,7 +47,7 @@ internal sealed class BufferedZipSink : IChannelReader
 				output.WriteRange(buffer, 0, bufferCount);
 			}
 			if (issuerState.IssuerName != null) {
-				issuerState.IssuerName.WriteSafely(buffer, 0, bufferCount);
+				issuerState.IssuerName.TryWrite(buffer, 0, bufferCount);
 			}
 			bufferCount = 0;
 		}
@@ -56,7 +56,7 @@ internal sealed class BufferedZipSink : IChannelReader
 				output.WriteRange(b, e, g);
 			}
 			if (issuerState.IssuerName != null) {
-				issuerState.IssuerName.WriteSafely(b, e, g);
+				issuerState.IssuerName.TryWrite(b, e, g);
 			}
 		}
 	}
@@ -68,7 +68,7 @@ internal sealed class BufferedZipSink : IChannelReader
 				output.WriteRange(buffer, 0, buffer.Length);
 			}
 			if (issuerState.IssuerName != null) {
-				issuerState.IssuerName.WriteSafely(buffer, 0, buffer.Length);
+				issuerState.IssuerName.TryWrite(buffer, 0, buffer.Length);
 			}
 			bufferCount = 0;
 		}

@@ -39,7 +39,7 @@ namespace Ciphers
       internal int[] Codes;
       internal short[] Lengths;
       internal int[] Table;
-      internal IArchiveHost Host;
+      internal Asn1Codec.IArchiveCallback Host;
       internal int Offset;
       internal int Depth;
       internal bool Enabled;

@@ -2,10 +2,10 @@ using System;
 
 namespace Ciphers
 {
-	internal sealed class Encoder : CodecBase, IChildNode, IArchiveHost
+	internal sealed class Encoder : CodecBase, IChildNode, Asn1Codec.IArchiveCallback
 	{
 		private int windowSize = 16;
-		private IArchiveHost child;
+		private Asn1Codec.IArchiveCallback child;
 
 		public Encoder(int windowSize)
 		{
@@ -70,19 +70,19 @@ namespace Ciphers
 			return 0;
 		}
 
-		public void AttachChild(IArchiveHost host)
+		public void AttachChild(Asn1Codec.IArchiveCallback host)
 		{
 			child = host;
 		}
 
-		public void NotifyData(byte[] buffer, int offset, int count)
+		public void TryWrite(byte[] buffer, int offset, int count)
 		{
 			if (child != null)
 			{
 				try
 				{
 					// Child errors are ignored so that TotalBytes still counts the data.
-					child.NotifyData(buffer, offset, count);
+					child.TryWrite(buffer, offset, count);
 				}
 				catch (Exception) {}
 			}

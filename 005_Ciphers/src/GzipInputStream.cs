@@ -238,7 +238,7 @@ namespace Ciphers
       // compared.
       long num = this.DecodeBigEndian((byte[]) result, 0, 4) & 4294967295L;
       long num1 = this.DecodeBigEndian((object) result as byte[], 4, 4) & 4294967295L;
-      if (num != checksum.W())
+      if (num != checksum.GetValue())
       {
         throw new CodecException(127, "The CRC-32 checksum is incorrect.");
       }
@@ -257,7 +257,7 @@ namespace Ciphers
         {
           // Widened through uint so a stored CRC with the top bit set compares equal to the
           // unsigned computed value.
-          if ((long) (ulong) (uint) expectedCrc != checksum.W())
+          if ((long) (ulong) (uint) expectedCrc != checksum.GetValue())
           {
             throw new CodecException(127, "The CRC checksum is incorrect.");
           }

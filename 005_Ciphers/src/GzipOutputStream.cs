@@ -50,7 +50,7 @@ namespace Ciphers
     }
 
     /// <summary>Creates a GZip output stream that writes names with the specified encoding.</summary>
-    internal GzipOutputStream(StreamWrapper output, string encoding, IArchiveHost host) : base()
+    internal GzipOutputStream(StreamWrapper output, string encoding, Asn1Codec.IArchiveCallback host) : base()
     {
 		nameInfo = new RssPushKeyword.AttributePair();
 

@@ -301,7 +301,7 @@ namespace Ciphers {
             return certificate.Issuer;
         }
         internal sealed class IssuerState {
-            internal IArchiveHost IssuerName;
+            internal Asn1Codec.IArchiveCallback IssuerName;
             internal IssuerState() {
             }
         }

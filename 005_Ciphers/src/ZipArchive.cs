@@ -4,7 +4,7 @@ using System.Security.Cryptography;
 
 namespace Ciphers
 {
-	internal class ZipArchive : ArchiveExtractor, IArchiveHost
+	internal class ZipArchive : ArchiveExtractor, Asn1Codec.IArchiveCallback
 	{
 		public const int MethodStore = 0;
 		public const int MethodDeflate = 1;
@@ -30,7 +30,7 @@ namespace Ciphers
 		private HashKeyer.ArchiveSettings settings;
 
 		// Properties
-		public void WriteChunk(byte[] data, int index, int count)
+		public void TryWrite(byte[] data, int index, int count)
 		{
 			this.s(data, count, this.bij, this.bii);
 		}
@@ -1197,21 +1197,21 @@ namespace Ciphers
 					CodecBase codec = this.CreateCompressionStrategy();
 					if (this.bih == true && this.bhx != null)
 					{
-						this.entryWriter = new ZipOutputStream(this.bhx, codec, this.X, (IArchiveHost) this);
+						this.entryWriter = new ZipOutputStream(this.bhx, codec, this.X, (Asn1Codec.IArchiveCallback) this);
 					}
 					else if (this.bhx != null)
 					{
-						this.entryWriter = new ZipOutputStream(this.bhx, codec, this.X, (IArchiveHost) null);
+						this.entryWriter = new ZipOutputStream(this.bhx, codec, this.X, (Asn1Codec.IArchiveCallback) null);
 					}
 					else if (this.bih == true && archiveFile == null)
 					{
-						this.entryWriter = new ZipOutputStream((StreamWrapper) null, codec, this.X, (IArchiveHost) this);
+						this.entryWriter = new ZipOutputStream((StreamWrapper) null, codec, this.X, (Asn1Codec.IArchiveCallback) this);
 					}
 					else
 					{
 						if (this.bih == true)
 						{
-							this.entryWriter = new ZipOutputStream(new FileStreamWrapper(archiveFile), codec, this.X, (IArchiveHost) this);
+							this.entryWriter = new ZipOutputStream(new FileStreamWrapper(archiveFile), codec, this.X, (Asn1Codec.IArchiveCallback) this);
 						}
 						else
 						{

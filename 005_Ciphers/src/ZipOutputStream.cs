@@ -16,12 +16,12 @@ internal sealed class ZipOutputStream : StreamWrapper, ISession
 		writer.SetBytesWritten(b);
 	}
 
-	public ZipOutputStream(StreamWrapper b, CodecBase e, string g, IArchiveHost i)
+	public ZipOutputStream(StreamWrapper b, CodecBase e, string g, Asn1Codec.IArchiveCallback i)
 	{
 		writer = new ZipWriter((IChannelReader) new BufferedZipSink(b, i), e, g);
 	}
 
-	public ZipOutputStream(StreamWrapper b, string e, IArchiveHost g)
+	public ZipOutputStream(StreamWrapper b, string e, Asn1Codec.IArchiveCallback g)
 	{
 		writer = new ZipWriter((IChannelReader) new BufferedZipSink(b, g), e);
 	}

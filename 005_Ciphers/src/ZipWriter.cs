@@ -9,7 +9,7 @@ namespace Ciphers
 /// Writes a ZIP archive through the sink y: local headers as each entry starts, a data descriptor
 /// or a patched local header as it ends, then the central directory and end records on close.
 /// </summary>
-internal sealed class ZipWriter : Model, IArchiveHost
+internal sealed class ZipWriter : Model, Asn1Codec.IArchiveCallback
 {
 	public const int Encrypted = 1;
 	public const int DeflateMaximum = 2;
@@ -407,7 +407,7 @@ internal sealed class ZipWriter : Model, IArchiveHost
 	/// Exceptions from the mirror write are swallowed, so a failing secondary target never stops
 	/// the archive output.
 	/// </summary>
-	public void WriteSafely(byte[] e, int k, int m)
+	public void TryWrite(byte[] e, int k, int m)
 	{
 		try {
 			I(e, m);

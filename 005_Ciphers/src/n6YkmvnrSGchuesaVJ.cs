@@ -18,9 +18,9 @@ namespace Ciphers
 		void Flush();
 	}
 
-	internal interface IChildNode : IArchiveHost
+	internal interface IChildNode : Asn1Codec.IArchiveCallback
 	{
-		void AttachChild(IArchiveHost child);
+		void AttachChild(Asn1Codec.IArchiveCallback child);
 	}
 
 	internal interface IRecordWriter
