@@ -197,20 +197,20 @@ public static object BuildRsaParameters(RsaKeyInfo privateKey,RsaPublicKey publi
 	return null;
     RSAParameters parameters=new RSAParameters();
     if(publicKey!=null){
-	parameters.Modulus = BigNumberToBytes(publicKey.@is());
-	parameters.Exponent = BigNumberToBytes(publicKey.iq());
+	parameters.Modulus = BigNumberToBytes(publicKey.GetModulus());
+	parameters.Exponent = BigNumberToBytes(publicKey.GetExponent());
     }
     if(privateKey!=null){
-	parameters.Modulus = BigNumberToBytes(privateKey.@is());
-	parameters.D = BigNumberToBytes(privateKey.iL());
+	parameters.Modulus = BigNumberToBytes(privateKey.GetModulus());
+	parameters.D = BigNumberToBytes(privateKey.GetPrivateExponent());
 	if(privateKey is global::RsaPrivateKey){
 	    global::RsaPrivateKey fullKey=(global::RsaPrivateKey)privateKey;
-	    parameters.Exponent=BigNumberToBytes(fullKey.iN());
-	    parameters.P=BigNumberToBytes(fullKey.im());
-	    parameters.Q=BigNumberToBytes(fullKey.iA());
-	    parameters.DP=BigNumberToBytes(fullKey.iX());
-	    parameters.DQ=BigNumberToBytes(fullKey.ih());
-	    parameters.InverseQ=BigNumberToBytes(fullKey.iW());
+	    parameters.Exponent=BigNumberToBytes(fullKey.GetPublicExponent());
+	    parameters.P=BigNumberToBytes(fullKey.GetPrime1());
+	    parameters.Q=BigNumberToBytes(fullKey.GetPrime2());
+	    parameters.DP=BigNumberToBytes(fullKey.GetExponent1());
+	    parameters.DQ=BigNumberToBytes(fullKey.GetExponent2());
+	    parameters.InverseQ=BigNumberToBytes(fullKey.GetCoefficient());
 	}
     } return parameters;
 }
@@ -227,10 +227,10 @@ public static object BuildDsaParameters(DsaEncodedKeyBase privateKey,DsaPublicKe
 	return null;
     object algorithmParameters=null;
     DSAParameters parameters=new DSAParameters();
-    if(publicKey!=null){  parameters.Y=BigNumberToBytes(publicKey.vk());  algorithmParameters=publicKey.vT();  }
-    if(privateKey!=null){  parameters.X=BigNumberToBytes(privateKey.vf());  algorithmParameters=privateKey.vT();  }
-    if(algorithmParameters is DsaPrivateKey){  parameters.P=BigNumberToBytes(((DsaPrivateKey)algorithmParameters).id());
-	parameters.G=BigNumberToBytes(((DsaPrivateKey)algorithmParameters).iz());  parameters.Q=BigNumberToBytes(((DsaPrivateKey)algorithmParameters).iB());  }
+    if(publicKey!=null){  parameters.Y=BigNumberToBytes(publicKey.GetPublicValue());  algorithmParameters=publicKey.GetKeyParameters();  }
+    if(privateKey!=null){  parameters.X=BigNumberToBytes(privateKey.GetPublicValue());  algorithmParameters=privateKey.GetKeyParameters();  }
+    if(algorithmParameters is DsaPrivateKey){  parameters.P=BigNumberToBytes(((DsaPrivateKey)algorithmParameters).GetPrime());
+	parameters.G=BigNumberToBytes(((DsaPrivateKey)algorithmParameters).GetGenerator());  parameters.Q=BigNumberToBytes(((DsaPrivateKey)algorithmParameters).GetSubPrime());  }
     return parameters;
 }
 public static object GetEcParametersFromKey(Certificate cert){
@@ -246,11 +246,11 @@ public static object BuildEcParameters(EcEncodedKeyBase privateKey,global::EcKey
 	return null;
     EccParameters parameters=new EccParameters();
     object curve=null;
-    if(privateKey!=null){  parameters.i = BigNumberToBytes(privateKey.vv());
-	curve=privateKey.vo();  }
-    if(publicKey!=null){  parameters.d = BigNumberToBytes(publicKey.vi().GetX());
-	parameters.f = BigNumberToBytes(publicKey.vi().GetY());
-	curve=publicKey.vo();  }
+    if(privateKey!=null){  parameters.i = BigNumberToBytes(privateKey.GetPrivateValue());
+	curve=privateKey.GetDomainParameters();  }
+    if(publicKey!=null){  parameters.d = BigNumberToBytes(publicKey.GetPublicPoint().GetX());
+	parameters.f = BigNumberToBytes(publicKey.GetPublicPoint().GetY());
+	curve=publicKey.GetDomainParameters();  }
     if((EcDomainParameters)curve!=null){
 	parameters.I=EcKeyBase.GetCurveBits((EcDomainParameters)curve);
 	if(parameters.I==-1)

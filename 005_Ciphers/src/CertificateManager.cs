@@ -425,18 +425,18 @@ namespace Ciphers
             // ssh-rsa
             writer.WriteString("ssh-rsa");
             RsaPublicKey rsaKey = (RsaPublicKey)state.Source.Ja();
-            writer.WriteBlock(rsaKey.iq().Yd());
-            writer.WriteBlock(rsaKey.@is().Yd());
+            writer.WriteBlock(rsaKey.GetExponent().Yd());
+            writer.WriteBlock(rsaKey.GetModulus().Yd());
           }
           else if (state.Source.JY() == 2)
           {
             // dsa
             writer.WriteString("");
             DsaPublicKey dsaKey = (DsaPublicKey)state.Source.Ja();
-            writer.WriteBlock(dsaKey.vT().id().Yd());
-            writer.WriteBlock(dsaKey.vT().iB().Yd());
-            writer.WriteBlock(dsaKey.vT().iz().Yd());
-            writer.WriteBlock(dsaKey.vk().Yd());
+            writer.WriteBlock(dsaKey.GetKeyParameters().GetPrime().Yd());
+            writer.WriteBlock(dsaKey.GetKeyParameters().GetSubPrime().Yd());
+            writer.WriteBlock(dsaKey.GetKeyParameters().GetGenerator().Yd());
+            writer.WriteBlock(dsaKey.GetPublicValue().Yd());
           }
 
           if (format == "SSH2PUBLICKEY")

@@ -724,24 +724,24 @@ namespace Ciphers
                 // exponent seed the signer.
                 if (this.Encode(this.certificateSubject, this.context.Data).Length > 0)
                 {
-                    parameters.Modulus = ToBytes(est.@is());
-                    parameters.Exponent = ToBytes(est.iq());
+                    parameters.Modulus = ToBytes(est.GetModulus());
+                    parameters.Exponent = ToBytes(est.GetExponent());
                 }
                 // This runs after the public-key step, so when a private key is found its modulus
                 // and exponent replace the ones taken from the public certificate.
                 if (this.Contains(this.context.Key.GetLocation()))
                 {
-                    parameters.Modulus = ToBytes(rsakey.@is());
-                    parameters.D = ToBytes(rsakey.iL());
+                    parameters.Modulus = ToBytes(rsakey.GetModulus());
+                    parameters.D = ToBytes(rsakey.GetPrivateExponent());
                     if (rsakey is global::RsaPrivateKey)
                     {
                         global::RsaPrivateKey fullKey = rsakey as global::RsaPrivateKey;
-                        parameters.Exponent = ToBytes(fullKey.iN());
-                        parameters.P = ToBytes(fullKey.im());
-                        parameters.Q = ToBytes(fullKey.iA());
-                        parameters.DP = ToBytes(fullKey.iX());
-                        parameters.DQ = ToBytes(fullKey.ih());
-                        parameters.InverseQ = ToBytes(fullKey.iW());
+                        parameters.Exponent = ToBytes(fullKey.GetPublicExponent());
+                        parameters.P = ToBytes(fullKey.GetPrime1());
+                        parameters.Q = ToBytes(fullKey.GetPrime2());
+                        parameters.DP = ToBytes(fullKey.GetExponent1());
+                        parameters.DQ = ToBytes(fullKey.GetExponent2());
+                        parameters.InverseQ = ToBytes(fullKey.GetCoefficient());
                     }
                 }
                 PaddedRsaAlgorithm signer = new PaddedRsaAlgorithm();

@@ -88,7 +88,7 @@ namespace Ciphers {
             /// Builds the DER public key structure: a SEQUENCE of the algorithm identifier and a
             /// BIT STRING that wraps the SEQUENCE of modulus and exponent.
             /// </summary>
-            public byte[] EncodePublicKey() {
+            public byte[] GetEncoded() {
                 BerStream algorithm = new BerStream();
                 // The algorithm identifier is the RSA OID followed by a NULL parameter.
                 algorithm.WriteObjectIdentifier(AlgorithmOids.RsaOid);
@@ -150,15 +150,15 @@ namespace Ciphers {
                 secondHolder.snapshot = keySpec_.GetSecondValue();
             }
 
-            public CipherKey GetSecondValue() {
+            public CipherKey GetPrivateExponent() {
                 return secondHolder.snapshot;
             }
 
-            public CipherKey GetFirstValueOf() {
+            public CipherKey GetModulus() {
                 return firstValue;
             }
 
-            public byte[] EncodePrivateKey() {
+            public byte[] GetEncoded() {
                 return null;
             }
 
@@ -174,15 +174,15 @@ namespace Ciphers {
                     return false;
                 }
                 RsaKeyInfo other = (RsaKeyInfo)obj_;
-                return AesKeyDeriver.ObjectsEqual<object, object>(other.GetFirstValueOf(), firstValue, '\u03EB', 1007)
-                    && AesKeyDeriver.ObjectsEqual<object, object>(other.GetSecondValue(), secondHolder.snapshot, '\u01F9', 509);
+                return AesKeyDeriver.ObjectsEqual<object, object>(other.GetModulus(), firstValue, '\u03EB', 1007)
+                    && AesKeyDeriver.ObjectsEqual<object, object>(other.GetPrivateExponent(), secondHolder.snapshot, '\u01F9', 509);
             }
         }
 
         /// <summary>
         /// RSA private key holding all eight parts, able to write the DER private key structure.
         /// </summary>
-        private sealed class RsaFullPrivateKeyEncoder : RsaPrivateKey, RsaKeyInfo, AsymmetricKeyHandle, IEncodable, IKeyData {
+        private sealed class RsaFullPrivateKeyEncoder : global::RsaPrivateKey, RsaKeyInfo, AsymmetricKeyHandle, IEncodable, IKeyData {
             private CipherKey publicExponent;
             private CipherKey privateExponent;
             private CipherKey exponent1;
@@ -234,7 +234,7 @@ namespace Ciphers {
                 return publicExponent;
             }
 
-            public CipherKey GetModulusOf() {
+            public CipherKey GetModulus() {
                 return keyParts.Primary;
             }
 
@@ -242,7 +242,7 @@ namespace Ciphers {
             /// Builds the DER private key structure: a SEQUENCE holding version 0, the algorithm
             /// identifier, and an OCTET STRING that wraps the RSA private key SEQUENCE.
             /// </summary>
-            public byte[] EncodeFullPrivateKey() {
+            public byte[] GetEncoded() {
                 BerStream algorithm = new BerStream();
                 algorithm.WriteObjectIdentifier(AlgorithmOids.RsaOid);
                 algorithm.WriteNull();
@@ -282,11 +282,11 @@ namespace Ciphers {
             /// on the other key's values, so a null there throws instead of returning false.
             /// </summary>
             public override bool Equals(object obj_) {
-                if (!(obj_ is RsaPrivateKey)) {
+                if (!(obj_ is global::RsaPrivateKey)) {
                     return false;
                 }
-                RsaPrivateKey other = (RsaPrivateKey)obj_;
-                return AesKeyDeriver.ObjectsEqual<object, object>(other.GetModulusOf(), keyParts.Primary, '\u0254', 592)
+                global::RsaPrivateKey other = (global::RsaPrivateKey)obj_;
+                return AesKeyDeriver.ObjectsEqual<object, object>(other.GetModulus(), keyParts.Primary, '\u0254', 592)
                     && AesKeyDeriver.ObjectsEqual<object, object>(other.GetPrivateExponent(), privateExponent, '\u010D', 265)
                     && AesKeyDeriver.ObjectsEqual<object, object>(other.GetPublicExponent(), publicExponent, '\u01A3', 423)
                     && AesKeyDeriver.ObjectsEqual<object, object>(other.GetPrime1(), keyParts.Secondary, '\u00E3', 231)

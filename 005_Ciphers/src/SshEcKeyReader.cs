@@ -52,11 +52,11 @@ namespace Ciphers
 			{
 				return;
 			}
-			int num = EcKeyBase.GetCurveBits(ki.vo());
+			int num = EcKeyBase.GetCurveBits(ki.GetDomainParameters());
 			string value = EcKeyBase.OidToCurveName(EccAlgorithmImpl.l(num));
 			buffer.WriteString("ecdsa-sha2-" + value);
 			buffer.WriteString(value);
-			buffer.WriteBlock(EcKeyBase.BuildEcdsaBlob(EcKeyBase.ToUnsignedBytes(ki.vi().GetX()), EcKeyBase.ToUnsignedBytes(ki.vi().GetY()), num));
+			buffer.WriteBlock(EcKeyBase.BuildEcdsaBlob(EcKeyBase.ToUnsignedBytes(ki.GetPublicPoint().GetX()), EcKeyBase.ToUnsignedBytes(ki.GetPublicPoint().GetY()), num));
 		}
 
 		public static void WriteEcdsaPublicKey(EccParameters ecDomainParameters, PacketBuffer buffer)

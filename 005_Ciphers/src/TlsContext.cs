@@ -410,17 +410,17 @@ namespace Ciphers
             }
             RSAParameters result = default(RSAParameters);
             RsaKeyInfo keyInfo = (RsaKeyInfo)certificate.JW();
-            result.Modulus = this.ToUnsignedBytes(keyInfo.@is());
-            result.D = this.ToUnsignedBytes(keyInfo.iL());
-            RsaPrivateKey privateKey = keyInfo as RsaPrivateKey;
+            result.Modulus = this.ToUnsignedBytes(keyInfo.GetModulus());
+            result.D = this.ToUnsignedBytes(keyInfo.GetPrivateExponent());
+            global::RsaPrivateKey privateKey = keyInfo as global::RsaPrivateKey;
             if (privateKey != null)
             {
-                result.Exponent = this.ToUnsignedBytes(privateKey.iN());
-                result.P = this.ToUnsignedBytes(privateKey.im());
-                result.Q = this.ToUnsignedBytes(privateKey.iA());
-                result.DP = this.ToUnsignedBytes(privateKey.iX());
-                result.DQ = this.ToUnsignedBytes(privateKey.ih());
-                result.InverseQ = this.ToUnsignedBytes(privateKey.iW());
+                result.Exponent = this.ToUnsignedBytes(privateKey.GetPublicExponent());
+                result.P = this.ToUnsignedBytes(privateKey.GetPrime1());
+                result.Q = this.ToUnsignedBytes(privateKey.GetPrime2());
+                result.DP = this.ToUnsignedBytes(privateKey.GetExponent1());
+                result.DQ = this.ToUnsignedBytes(privateKey.GetExponent2());
+                result.InverseQ = this.ToUnsignedBytes(privateKey.GetCoefficient());
             }
             return result;
         }
@@ -439,8 +439,8 @@ namespace Ciphers
             RSAParameters result = default(RSAParameters);
             if (publicKey != null)
             {
-                result.Modulus = this.ToUnsignedBytes(publicKey.@is());
-                result.Exponent = this.ToUnsignedBytes(publicKey.iq());
+                result.Modulus = this.ToUnsignedBytes(publicKey.GetModulus());
+                result.Exponent = this.ToUnsignedBytes(publicKey.GetExponent());
             }
             return result;
         }
@@ -456,15 +456,15 @@ namespace Ciphers
             object domain = null;
             if (key != null)
             {
-                result.X = this.ToUnsignedBytes(key.vf());
-                domain = key.vT();
+                result.X = this.ToUnsignedBytes(key.GetPublicValue());
+                domain = key.GetKeyParameters();
             }
             DsaPrivateKey domainParameters = domain as DsaPrivateKey;
             if (domainParameters != null)
             {
-                result.P = this.ToUnsignedBytes(domainParameters.id());
-                result.G = this.ToUnsignedBytes(domainParameters.iz());
-                result.Q = this.ToUnsignedBytes(domainParameters.iB());
+                result.P = this.ToUnsignedBytes(domainParameters.GetPrime());
+                result.G = this.ToUnsignedBytes(domainParameters.GetGenerator());
+                result.Q = this.ToUnsignedBytes(domainParameters.GetSubPrime());
             }
             return result;
         }
@@ -481,13 +481,13 @@ namespace Ciphers
                 throw new CodecException(278, "No DSA Public Key Available");
             }
             DSAParameters result = default(DSAParameters);
-            result.Y = this.ToUnsignedBytes(publicKey.vk());
-            DsaPrivateKey domainParameters = publicKey.vT() as DsaPrivateKey;
+            result.Y = this.ToUnsignedBytes(publicKey.GetPublicValue());
+            DsaPrivateKey domainParameters = publicKey.GetKeyParameters() as DsaPrivateKey;
             if (domainParameters != null)
             {
-                result.P = this.ToUnsignedBytes(domainParameters.id());
-                result.G = this.ToUnsignedBytes(domainParameters.iz());
-                result.Q = this.ToUnsignedBytes(domainParameters.iB());
+                result.P = this.ToUnsignedBytes(domainParameters.GetPrime());
+                result.G = this.ToUnsignedBytes(domainParameters.GetGenerator());
+                result.Q = this.ToUnsignedBytes(domainParameters.GetSubPrime());
             }
             return result;
         }
