@@ -46,7 +46,7 @@ BlockEncryptor.q(ago, X, b.h);
 }
 }
 }
-internal class TransformHost : AeadAlgorithmBase
+internal partial class TransformHost : AeadAlgorithmBase
 {
 internal sealed class CbcEncryptor : EncryptionModeBase, IAuthenticatedTransform
 {
@@ -377,7 +377,7 @@ F += ago.Length;
 F %= 64;
 }
 }
-internal class AeadCipher : AeadAlgorithmBase
+internal partial class AeadCipher : AeadAlgorithmBase
 {
 internal sealed class AeadDecryptor : EncryptionModeBase, IAuthenticatedTransform
 {

@@ -143,15 +143,15 @@ namespace Ciphers
 			return this.counter.P;
 		}//GetCounterValue
 
-		public override IAuthenticatedTransform CreateDecryptorCore(byte[] key, byte[] nonce, byte[] aad)
+		public override IAuthenticatedTransform CreateEncryptorCore(byte[] key, byte[] nonce, byte[] aad)
 		{
 			return new Ciphers.AeadCipher.AeadDecryptor(key, nonce, aad, base.s(), (long)this.counter.P) as IAuthenticatedTransform;
-		}//CreateDecryptorCore
+		}//CreateEncryptorCore
 
-		public override IAuthenticatedTransform CreateEncryptorCore(byte[] key, byte[] nonce, byte[] aad, byte[] tag)
+		public override IAuthenticatedTransform CreateDecryptorCore(byte[] key, byte[] nonce, byte[] aad, byte[] tag)
 		{
 			return new Ciphers.AeadCipher.AeadEncryptor(key, nonce, aad, tag, (long)this.counter.P);
-		}//CreateEncryptorCore
+		}//CreateDecryptorCore
 
 		internal static System.Net.EndPoint GetLocalEndPoint<T0>(T0 socket, short check1, char check2) where T0 : System.Net.Sockets.Socket
 		{

@@ -1,0 +1,68 @@
+using System.Security.Cryptography;
+
+namespace Ciphers
+{
+	/// <summary>
+	/// AES-GCM (the transforms are CbcEncryptor and AuthenticatedDecryptor), and call helpers.
+	/// </summary>
+	internal partial class TransformHost
+	{
+		public TransformHost()
+		{
+			LegalBlockSizesValue = new KeySizes[]
+			{
+				new KeySizes(128, 128, 0)
+			};
+			LegalKeySizesValue = new KeySizes[]
+			{
+				new KeySizes(128, 256, 64)
+			};
+			ahj = new KeySizes[]
+			{
+				new KeySizes(96, 128, 8)
+			};
+			KeySizeValue = 128;
+			BlockSizeValue = 128;
+			FeedbackSizeValue = 128;
+			n(128);
+		}
+
+		public override void GenerateKey()
+		{
+			f(CryptoBridge.GenerateRandomBytes(KeySizeValue / 8));
+		}
+
+		public override void GenerateIV()
+		{
+			// a 12-byte nonce needs no GHASH of the counter block
+			T(CryptoBridge.GenerateRandomBytes(12));
+		}
+
+		public override IAuthenticatedTransform CreateEncryptorCore(byte[] key, byte[] nonce, byte[] aad)
+		{
+			return new CbcEncryptor(key, nonce, aad, s());
+		}
+
+		public override IAuthenticatedTransform CreateDecryptorCore(byte[] key, byte[] nonce, byte[] aad, byte[] tag)
+		{
+			return new AuthenticatedDecryptor(key, nonce, aad, tag);
+		}
+
+		internal static bool h<T0, T1>(T0 text, T1 suffix, int key1, int key2) where T0 : class where T1 : class
+		{
+			return ((string)(object)text).EndsWith((string)(object)suffix);
+		}
+
+		internal static bool HasSuffix<T0, T1>(T0 text, T1 suffix, int key1, int key2) where T0 : class where T1 : class
+		{
+			return ((string)(object)text).EndsWith((string)(object)suffix);
+		}
+
+		internal sealed class EncoderOptions
+		{
+			internal bool HeaderWritten;
+			internal int ModelOrder;
+			internal int MemorySize;
+		}
+	}
+}
