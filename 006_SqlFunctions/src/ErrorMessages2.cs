@@ -80,6 +80,7 @@ namespace SqlFunctions
 		/// Translates only for the Japanese culture. Any other culture, or a message with no entry,
 		/// is returned unchanged.
 		/// </summary>
+		string ITranslator.v(string culture, string text) { return Localize(culture, text); }
 		public string Localize(string culture, string message)
 		{
 			string result = message;

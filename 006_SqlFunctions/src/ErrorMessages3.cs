@@ -86,6 +86,7 @@ namespace SqlFunctions
 			return new MySQLException(500, exception.Message, exception);
 		}
 
+		string ITranslator.v(string culture, string text) { return TranslateKey(culture, text); }
 		public string TranslateKey(string culture, string key)
 		{
 			string result = key;

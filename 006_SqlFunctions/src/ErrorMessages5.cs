@@ -135,6 +135,7 @@ namespace SqlFunctions
         /// Returns the text unchanged unless the culture equals the Japanese culture and a
         /// translation exists for that exact text. A null culture throws here.
         /// </summary>
+        string ITranslator.v(string culture, string text) { return Translate(culture, text); }
         public string Translate(string culture, string text)
         {
             var result = text;

@@ -139,6 +139,7 @@ namespace SqlFunctions
         /// <param name="c">Culture in which the message is displayed.</param>
         /// <param name="e">Localized string key, also the default text.</param>
         /// <returns>The localized message, or the key when none is found.</returns>
+        string ITranslator.v(string culture, string text) { return Translate(culture, text); }
         public string Translate(string c, string e)
         {
             string txt = e;

@@ -1080,6 +1080,7 @@ namespace SqlFunctions
 			this.translations.Replace("Wrong interval specified.", "Wrong interval specified.");
 			this.translations.Replace("Invalid dataTypes for Function NEGATE.", "Invalid dataTypes for Function NEGATE.");
 		}
+		string ITranslator.v(string culture, string text) { return Localize(culture, text); }
 		public string Localize(string c, string e)
 		{
 			string result = e;

@@ -10,6 +10,7 @@ namespace SqlFunctions
 			this.translations.Replace("The url must begin with http:// or https://", "URLは http:// または https:// から始まる必要があります。");
 		}
 
+		string ITranslator.v(string culture, string text) { return Localize(culture, text); }
 		public string Localize(string culture, string message)
 		{
 			string result = message;

@@ -25,6 +25,7 @@ internal sealed class LocalizedMessages : ITranslator {
 	/// Returns the message unchanged for any culture other than Localizer.JapaneseCulture or when
 	/// no translation exists; a null culture throws.
 	/// </summary>
+	string ITranslator.v(string culture, string text) { return Localize(culture, text); }
 	public string Localize(string culture, string message) {
 		string result = message;
 		bool japanese = culture.Equals(Localizer.JapaneseCulture);

@@ -6,23 +6,31 @@ namespace SqlFunctions
     /// </summary>
 	internal sealed class MemoryBuffer : StreamWrapper
 	{
-        public long GetLength()
+        public long n()
         {
             long v = this.innerStream.Length;
             return v;
         }
 
-        public byte[] ToByteArray2()
+        public byte[] S()
         {
             byte[] v = ToByteArray();
             return v;
         }
 
-        public void Reset()
+        public void g()
         {
             // Empties the stream, so the next write starts at offset 0.
             this.innerStream.Position = 0;
             this.innerStream.SetLength(0);
         }
+
+        public void pj(int value) { Write(value); }
+
+        public void pj(byte[] data) { Write(data); }
+
+        public void sd(byte[] data, int offset, int count) { WriteRange(data, offset, count); }
+
+        public byte[] GetBytes() { return ToByteArray(); }
 	}
 }

@@ -76,6 +76,7 @@ namespace SqlFunctions
       this.messages.Replace("The [{0}] cache table is locked.", "The [{0}] cache table is locked.");
     }
 
+    string ITranslator.v(string culture, string text) { return Translate(culture, text); }
     public string Translate(string culture, string key)
     {
       string result = key;

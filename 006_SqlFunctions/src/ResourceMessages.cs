@@ -44,6 +44,7 @@ namespace SqlFunctions
 			this.map.Replace("The data type {0} is not supported in DDL statement.", "The data type {0} is not supported in DDL statement.");
 		}
 
+        string ITranslator.v(string culture, string text) { return Localize(culture, text); }
         public String Localize(String lang, String text)
 		{
             String val = text;
