@@ -48,6 +48,11 @@ namespace SqlFunctions
             return v;
         }
 
+        // Names the callers use for GetValue and PutValue.
+        public object Get(object key) { return GetValue(key); }
+        public object Put(object key, object value) { return PutValue(key, value); }
+        public object a(object key, object value) { return PutValue(key, value); }
+
         public int GetCount()
         {
             int v = this.Count;

@@ -151,7 +151,7 @@ internal class FileHandle {
         name = name.Substring((slash + 1));
         int backslash = name.LastIndexOf('\\');
         name = name.Substring((backslash + 1));
-        if (filter.ce(this, name))         accepted.Add(name);
+        if (filter.Matches(this, name))         accepted.Add(name);
       }
       names = new String[accepted.Count];
       for (int i = 0; i < names.Length; ++i) 

@@ -124,6 +124,21 @@ namespace SqlFunctions
             return v;
         }
 
+        // Names the callers use for the members above.
+        public static bool n(string str1, string str2) { return EqualsIgnoreCase(str1, str2); }
+        public static bool AreEqual(string str1, string str2) { return EqualsIgnoreCase(str1, str2); }
+        public static bool IsEqual(string str1, string str2) { return EqualsIgnoreCase(str1, str2); }
+        public static bool Matches(string str1, string str2) { return EqualsIgnoreCase(str1, str2); }
+        public static string h(string s, int start, int end) { return SliceOf(s, start, end); }
+        public static string Slice(string s, int start, int end) { return SliceOf(s, start, end); }
+        public static string Substring(string s, int start, int end) { return SliceOf(s, start, end); }
+        public static string u(string s, int start) { return TailOf(s, start); }
+        public static string Substring(string s, int start) { return TailOf(s, start); }
+        public static string[] t(string s, string token) { return Split(s, token); }
+        internal static byte[] GetBytes(string str) { return GetDefaultBytes(str); }
+        public static string g(string s) { return OrEmpty(s); }
+        public static string g(TextBuilder sb, int start) { return SubstringFrom(sb, start); }
+
         public static bool EqualsIgnoreCase(string str1, string str2)
         {
             bool v = CompareIgnoreCase(str1, str2) == 0;

@@ -138,6 +138,14 @@ namespace SqlFunctions
             return v;
         }
 
+        // TO is the name the callers use for the appends.
+        public TextBuilder TO(string value) => Append(value);
+        public TextBuilder TO(char value) => AppendChar(value);
+        public TextBuilder TO(TextBuilder value) => AppendBuilder(value);
+        public TextBuilder TO(object value) => AppendObject(value);
+        public TextBuilder Append(char value) => AppendChar(value);
+        public TextBuilder Append(object value) => AppendObject(value);
+
         /// <summary>
         /// Appends a character to this instance.
         /// </summary>
