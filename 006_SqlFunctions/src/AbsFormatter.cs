@@ -7,7 +7,7 @@ namespace SqlFunctions
 	internal class AbsFormatter : FormatterBase, 
 		RssFormatterBase
 	{
-		public string GetInfo()
+		public string Info()
 		{
 			string result = "<mirorel:info title='[rss:attr | " + Utilities.GetTypeName(this) + "()]' desc='Returns the absolute value of the numeric attribute value.'><ns prefix=Math             name=http://www.melmetro.com/formatters/math /><output desc='The absolute value of the specified attribute value.'/></mirorel:info>";
 			return result;

@@ -12,7 +12,7 @@ using EvdeFen.Sql.Adapters.InMemory;
 
 namespace SqlFunctions {
 internal class AbsFunction  : FunctionBase, RssFormatterBase {
-   public string GetHelpXml() {
+   public string Info() {
       return "<mirorel:info title='ABS ( numeric_expression )' desc='Returns the absolute (positive) value of the specified numeric expression.'><ns prefix=SqlMath        name=http://www.formatters.example/formatters/string /><input name='numeric_expression' desc='The expression of an indeterminate numeric data type except for the bit data type.' required='true' /><output desc='The absolute (positive) value of the specified numeric expression.' xs:type='double'/></mirorel:info>";
    }
 

@@ -12,7 +12,7 @@ using EvdeFen.Sql.Adapters.InMemory;
 
 namespace SqlFunctions {
 internal class AcosFunction  : FunctionBase, RssFormatterBase {
-   public string GetHelpXml() {
+   public string Info() {
       return "<mirorel:info title='ACOS ( float_expression )' desc='Returns the arc cosine, the angle in radians whose cosine is the specified float expression.'><ns prefix=SqlMath        name=http://www.formatters.example/formatters/string /><input name='float_expression' desc='The float expression that specifies the cosine of the angle to be returned. Values outside the range from -1 to 1 return null.' req=true /><output desc='The angle in radians.' xs:type='double'/></mirorel:info>";
    }
 

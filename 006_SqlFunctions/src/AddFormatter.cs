@@ -7,7 +7,7 @@ namespace SqlFunctions
 	internal class AddFormatter : FormatterBase, 
 		RssFormatterBase
 	{
-		public string GetInfo()
+		public string Info()
 		{
 			string result = "<mirorel:info title='[rss:attr | " + Utilities.GetTypeName(this) + "([value])]' desc='Returns the sum of the numeric attribute value and the value specified by the parameter.'><ns prefix=Math             name=http://www.melmetro.com/formatters/math /><input name='value' desc='The optional numeric value to add to the specified attribute value. Default is 1.' default='1'/><output desc='Result of adding the specified parameter value to the attribute value.'/></mirorel:info>";
 			return result;

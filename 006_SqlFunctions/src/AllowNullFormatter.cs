@@ -7,7 +7,7 @@ namespace SqlFunctions
 	internal class AllowNullFormatter : SingleValueFormatterBase, 
 		RssFormatterBase
 	{
-		public string GetInfo()
+		public string Info()
 		{
 			string result = "<mirorel:info title='[rss:attr | allownull()]' desc='Returns NULL if the attribute does not exist or the value if it does.'><ns prefix=String         name=http://www.melmetro.com/formatters/string /><output desc='Returns NULL if the attribute does not exist or the value if it does.'/></mirorel:info>";
 			return result;

@@ -8,7 +8,7 @@ namespace SqlFunctions {
     #endregion 
     
     internal class AnchorFormatter : FormatterBase, RssFormatterBase {
-        public string Describe() {
+        public string Info() {
             string description = "<mirorel:info title='[rss:attr | " + Utilities.GetTypeName(this) + "(url)]' desc='Creates a named anchor.'><ns prefix=HTML             name=http://www.melmetro.com/formatters/html /><input name='url' desc='The location of the resource.' required='true' /> <output desc='The named anchor.' /></mirorel:info>";
             return description;
         }

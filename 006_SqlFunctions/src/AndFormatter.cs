@@ -7,7 +7,7 @@ namespace SqlFunctions
 	internal class AndFormatter : FormatterBase, 
 		RssFormatterBase
 	{
-		public string GetInfo()
+		public string Info()
 		{
 			string result = "<mirorel:info title='[rss:attr | and(value)]' desc='Returns the AND of two values.  The values provided on each side must be 1/0, yes/no or true/false.'><ns prefix=Math             name=http://www.melmetro.com/formatters/math /><input name='value' desc='The boolean value to compare by.' required='true' /><output desc='The binary AND of the two inputs.'/></mirorel:info>";
 			return result;

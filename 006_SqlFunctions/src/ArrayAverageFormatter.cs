@@ -6,7 +6,7 @@ namespace SqlFunctions
 	[Serializable]
 	internal class ArrayAverageFormatter : RssFormatterBase
 	{
-		public string GetInfo()
+		public string Info()
 		{
 			string result = "<mirorel:info title='[rss:attr | arrayaverage]' desc='Returns the average of the attribute array elements.'><ns prefix=String         name=http://www.melmetro.com/formatters/string /><output desc='A double value.'/></mirorel:info>";
 			return result;

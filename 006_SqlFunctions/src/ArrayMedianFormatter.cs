@@ -6,7 +6,7 @@ namespace SqlFunctions
 	[Serializable]
 	internal class ArrayMedianFormatter : RssFormatterBase
 	{
-		public string GetInfo()
+		public string Info()
 		{
 			string result = "<mirorel:info title='[rss:attr | arraymedian]' desc='Returns the median of the attribute array elements.'><ns prefix=String         name=http://www.melmetro.com/formatters/string /><output desc='A double value.'/></mirorel:info>";
 			return result;

@@ -6,7 +6,7 @@ namespace SqlFunctions
 	[Serializable]
 	internal class ArraySumFormatter : RssFormatterBase
 	{
-		public string GetInfo()
+		public string Info()
 		{
 			string result = "<mirorel:info title='[rss:attr | arraysum]' desc='Returns the sum of the attribute array elements.'><ns prefix=String         name=http://www.melmetro.com/formatters/string /><output desc='A double value.'/></mirorel:info>";
 			return result;

@@ -11,7 +11,7 @@ using EvdeFen.Sql.Adapters.InMemory;
 
 namespace SqlFunctions {
 internal class AsciiFunction  : FunctionBase, RssFormatterBase {
-   public string GetHelpXml() {
+   public string Info() {
       return "<mirorel:info title='ASCII(character_expression)' desc='Returns the ASCII code value of the left-most character of the character expression.'><ns prefix=SqlString         name=http://www.formatters.example/formatters/string /><input name='character_expression' desc='The character expression.' req='true' /><output desc='The ASCII code value of the left-most character of the character expression.' xs:type='int'/></mirorel:info>";
    }
 

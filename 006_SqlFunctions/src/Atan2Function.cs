@@ -12,7 +12,7 @@ using EvdeFen.Sql.Adapters.InMemory;
 
 namespace SqlFunctions {
 internal class Atan2Function  : FunctionBase, RssFormatterBase {
-   public string GetHelpXml() {
+   public string Info() {
       return "<mirorel:info title='ATN2 ( float_expression1 , float_expression2 )' desc='Returns the angle in radians between the positive x-axis and the ray from the origin to the point (y, x) where x and y are the values of the two specified float expressions.'><ns prefix=SqlMath        name=http://www.formatters.example/formatters/string /><input name='float_expression1' desc='The float expression that is the y-coordinate.' required='true' /><input name='float_expression2' desc='The float expression that is the x-coordinate.' required='true' /><output desc='The angle in radians between the two coordinates.' xs:type='double'/></mirorel:info>";
    }
 

@@ -12,7 +12,7 @@ using EvdeFen.Sql.Adapters.InMemory;
 
 namespace SqlFunctions {
 internal class AtanFunction  : FunctionBase, RssFormatterBase {
-   public string GetHelpXml() {
+   public string Info() {
       return "<mirorel:info title='ATAN ( float_expression )' desc='Returns the arc tangent, the angle in radians whose tangent is the specified float expression.'><ns prefix=SqlMath        name=http://www.formatters.example/formatters/string /><input name='float_expression' desc='The float expression that specifies the tangent of the angle to be returned.' required='true' /><output desc='The angle in radians.' xs:type='double'/></mirorel:info>";
    }
 

@@ -22,7 +22,7 @@ internal sealed class AttributeFunction : RssFormatterBase
         throw LocalizedMessages.CreateError("mirorel:evaluation", "The value of the attribute could not be accessed: The attribute does not exist.", new object[0]);
     }
 
-    public String GetInfo()
+    public String Info()
     {
         String returnValue = "<mirorel:info title='[item.attr]' descr='Gets the value of the attribute specified.'/>";
         return returnValue;

@@ -7,7 +7,7 @@ namespace SqlFunctions
 	internal class Base64EncodeFormatter : FormatterBase, 
 		RssFormatterBase
 	{
-		public string GetInfo()
+		public string Info()
 		{
 			string result = "<mirorel:info title = '[rss:attr | base64encode()]' desc='Converts the attribute value to a base 64 encoded string.'><ns prefix=String         name=http://www.melmetro.com/formatters/string /><output desc='The result of base 64 encoding.'/></mirorel:info>";
 			return result;

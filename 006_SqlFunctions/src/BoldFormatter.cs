@@ -7,7 +7,7 @@ namespace SqlFunctions {
     #endregion 
     
     internal class BoldFormatter : FormatterBase, RssFormatterBase {
-        public string Describe() {
+        public string Info() {
             string description = "<mirorel:info title='[rss:attr | " + Utilities.GetTypeName(this) + "()]' desc='Renders the text represented by the attribute value in bold typeface.'><ns prefix=HTML             name=http://www.melmetro.com/formatters/html /><output desc='The text rendered in bold typeface.' /></mirorel:info>";
             return description;
         }

@@ -8,7 +8,7 @@ namespace SqlFunctions
 	// @returns The string true/false or iftrue/iffalse as described.
 	// </summary>
 	internal class BooleanFormatter : ExtendedFormatterBase, RssFormatterBase {
-		public string GetDescription() { return "<mirorel:info title='[rss:attr | " + Utilities.GetTypeName(this) + "([iftrue][, iffalse])]' desc='Checks the attribute value and returns true (or iftrue) if true and false (or iffalse) if false.'>" +
+		public string Info() { return "<mirorel:info title='[rss:attr | " + Utilities.GetTypeName(this) + "([iftrue][, iffalse])]' desc='Checks the attribute value and returns true (or iftrue) if true and false (or iffalse) if false.'>" +
 				"<ns prefix=String         name=http://www.formatters.example/formatters/string />" +
 				"<input name='iftrue' desc='The optional value returned if the attribute value is true.' default= 'true' />" +
 				"<input name='iffalse' desc='The optional value returned if the attribute value is false.' default= 'false' />" +

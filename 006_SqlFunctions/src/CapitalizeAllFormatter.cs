@@ -7,7 +7,7 @@ namespace SqlFunctions
 	internal class CapitalizeAllFormatter : FormatterBase, 
 		RssFormatterBase
 	{
-		public string GetInfo()
+		public string Info()
 		{
 			string result = "<mirorel:info title='[rss:attr | capitalizeall()]' desc='Returns the original attribute value with the first character of all words capitalized.'><ns prefix=String         name=http://www.melmetro.com/formatters/string /><output desc='The attribute value with the first letter of all words capitalized.'/></mirorel:info>";
 			return result;

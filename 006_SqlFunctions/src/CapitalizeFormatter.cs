@@ -7,7 +7,7 @@ namespace SqlFunctions
 	internal class CapitalizeFormatter : FormatterBase, 
 		RssFormatterBase
 	{
-		public string GetInfo()
+		public string Info()
 		{
 			string result = "<mirorel:info title='[rss:attr | capitalize()]' desc='Returns the original attribute value with only its first character capitalized.'><ns prefix=String         name=http://www.melmetro.com/formatters/string /><output desc='The attribute value with its first letter capitalized.'/></mirorel:info>";
 			return result;

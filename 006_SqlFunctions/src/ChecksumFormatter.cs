@@ -7,7 +7,7 @@ namespace SqlFunctions
 	internal class ChecksumFormatter : FormatterBase, 
 		RssFormatterBase
 	{
-		public string GetInfo()
+		public string Info()
 		{
 			string result = "<mirorel:info title='[rss:attr | checksum([type])]' desc='Returns the checksum of the attribute value and the type specified by the parameter.'><ns prefix=Math             name=http://www.melmetro.com/formatters/math /><input name='type' desc='The optional checksum type to calculate the specified attribute value. Default is GS1-128.' default='GS1-128'/><output desc='Result of checksum the specified parameter type to the attribute value.'/></mirorel:info>";
 			return result;

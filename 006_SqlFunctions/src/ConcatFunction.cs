@@ -12,7 +12,7 @@ using EvdeFen.Sql.Adapters.InMemory;
 namespace SqlFunctions {
 internal class ConcatFunction  : FunctionBase, RssFormatterBase {
 
-   public string GetHelpXml() {
+   public string Info() {
       return "<mirorel:info title='CONCAT(string_value1, string_value2 [, string_valueN])' desc='Returns the string that is the concatenation of two or more string values.'><ns prefix=SqlString         name=http://www.formatters.example/formatters/string /><input name='string_value1' desc='The first string to be concatenated.' req=true/><input name='string_value2' desc='The second string to be concatenated.' req=true/><input name='*' desc='The optional additional strings to be concatenated.' /><output desc='The concatenated string.' /></mirorel:info>";
    }
    /// <summary>

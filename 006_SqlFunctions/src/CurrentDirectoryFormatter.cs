@@ -8,7 +8,7 @@ namespace SqlFunctions
 	// @returns The current working directory.
 	// </summary>
 	internal class CurrentDirectoryFormatter : RssFormatterBase {
-		public string GetDescription() { return "<mirorel:info title='[rss:attr | getcwd()]' desc='Returns the current working directory.'>" +
+		public string Info() { return "<mirorel:info title='[rss:attr | getcwd()]' desc='Returns the current working directory.'>" +
 				"<ns prefix='Path'           name='http://www.formatters.example/formatters/path' />" +
 				"<output desc='The current working directory.'/>" +
 				"</mirorel:info>"; }

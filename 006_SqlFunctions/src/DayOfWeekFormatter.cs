@@ -4,7 +4,7 @@ using System.Data.CData.MySQL;
     using System.Transactions;
 
     internal class DayOfWeekFormatter : FormatterBase, RssFormatterBase {
-        public string Describe() {
+        public string Info() {
             string description = "<mirorel:info title='[rss:attr | " + Utilities.GetTypeName(this) + "([inputformat])]' desc='Returns the day of the week as an integer where Monday is 0 and Sunday is 6.'><ns prefix='Date'           name=http://www.melmetro.com/formatters/date /><input name='inputformat' desc='The optional input format specifier. Default is autodetected.'/><output desc='The day of the week as an integer.' /></mirorel:info>";
             return description;
         }

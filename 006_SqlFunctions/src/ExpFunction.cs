@@ -6,7 +6,7 @@ namespace SqlFunctions
 	/// </summary>
 	internal class ExpFunction : FunctionBase, RssFormatterBase
 	{
-		public string GetHelpXml()
+		public string Info()
 		{
 			string text = "<mirorel:info title='EXP ( float_expression )' desc='Returns the exponential value of the specified float expression. For example, EXP(LOG(20)) is 20.'><ns prefix=SqlMath        name=http://www.melmetro.com/formatters/string /><input name='float_expression' desc='The float expression.' req=true /><output desc='The exponent of the float expression.' xs:type='float''/></mirorel:info>";
 			return text;

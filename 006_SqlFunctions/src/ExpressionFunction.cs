@@ -8,7 +8,7 @@ namespace SqlFunctions
 	/// </summary>
 	internal class ExpressionFunction : FunctionBase, RssFormatterBase
 	{
-		public string GetHelpXml()
+		public string Info()
 		{
 			string text = "<mirorel:info title='EXPR ( expression )' desc='Evaluates the expression.'><ns prefix=SqlMath        name=http://www.melmetro.com/formatters/string /><input name='expression' desc='The expression. Operators allowed are +, -, *, /, ==, !=, >, <, >=, and <=.' required='true' /><output desc='The value of the expression.' xs:type='string'/></mirorel:info>";
 			return text;

@@ -7,7 +7,7 @@ namespace SqlFunctions {
 	/// </summary>
 	internal class FileSizeFormatter2 : FormatterBase, RssFormatterBase {
 
-		public string GetDescription() {
+		public string Info() {
 			string info = "<mirorel:info title='[rss:attr | " + Utilities.GetTypeName(this) + "([bytes])]' desc='Returns a readable, formatted size.'>";
 		    info += "  <input name='bytes' desc='The optional size in bytes.'/>";
 			info += "  <output desc='The formatted size.'/>";
@@ -16,7 +16,7 @@ namespace SqlFunctions {
 			return info;
 		}
 
-		public override string Evaluate(string value, string[] parameters) {
+		public override string Format(string value, string[] parameters) {
 
 			string result = "";
 			double size;

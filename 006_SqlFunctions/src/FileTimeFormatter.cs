@@ -8,7 +8,7 @@ namespace SqlFunctions
 	// @returns The filetime converted to a valid datetime string.
 	// </summary>
 	internal class FileTimeFormatter : FormatterBase, RssFormatterBase {
-		public string GetDescription() { return "<mirorel:info title='[rss:attr | fromfiletime([outputformat])]' desc='Converts a valid file time to a valid datetime value formatted as specified by the parameter if one was provided.'>" +
+		public string Info() { return "<mirorel:info title='[rss:attr | fromfiletime([outputformat])]' desc='Converts a valid file time to a valid datetime value formatted as specified by the parameter if one was provided.'>" +
 				"<ns prefix='Date'           name=http://www.formatters.example/formatters/date />" +
 				"<input name='outputformat' desc='The optional output format specifier. Valid specifiers include d (short date pattern), D (long date pattern), f (long date/short time pattern), F (long date/time pattern), g (general short date/time pattern), G (general short date/long time pattern), r or R (RFC1123 pattern), s (sortable date/time pattern), t (short time pattern), T (long time pattern), file (Windows file time), MM/dd/yy, etc.' />" +
 				"<output desc='The filetime converted to a valid datetime string.'/>" +
@@ -18,7 +18,7 @@ namespace SqlFunctions
 		/// Only the first argument is read as the output format; extra arguments are ignored. A
 		/// missing argument passes null to Format.
 		/// </summary>
-		public override string Evaluate(string value, string[] args) {
+		public override string Format(string value, string[] args) {
 			try	{
 				// The second argument is the fallback DateValue taken from the current moment for
 				// ParseConfigValue.

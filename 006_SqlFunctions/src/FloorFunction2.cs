@@ -7,7 +7,7 @@ namespace SqlFunctions
 	/// </summary>
 	internal class FloorFunction2 : FunctionBase, RssFormatterBase
 	{
-		public string GetHelpXml()
+		public string Info()
 		{
 			string text = "<mirorel:info title='FLOOR ( numeric_expression )' desc='Returns the largest integer less than or equal to the numeric expression.'><ns prefix=SqlMath        name=http://www.melmetro.com/formatters/string /><input name='numeric_expression' desc='The expression of an indeterminate numeric data type except for the bit data type.' required='true' /><output desc='The largest integer less than or equal to the specified number.' xs:type='int'/></mirorel:info>";
 			return text;

@@ -7,7 +7,7 @@ namespace SqlFunctions
 	/// </summary>
 	internal class FormatFunction2 : FunctionBase, RssFormatterBase
 	{
-		public string GetHelpXml()
+		public string Info()
 		{
 			string text = "<mirorel:info title='FORMAT(value, format)' desc='Returns the value formatted with the specified format.'><ns prefix=SqlString         name=http://www.melmetro.com/formatters/string /><input name='value' desc='The string to format.' req='true' /><input name='format' desc='The string specifying the syntax of the date format.' req='true'/><output desc='The formatted string.'/></mirorel:info>";
 			return text;

@@ -11,7 +11,7 @@ namespace SqlFunctions
 	// @returns Google-o-meter chart pointing to the specified attr value.
 	// </summary>
 	internal class GoogleMeterFormatter : RssFormatterBase {
-		public string GetDescription() { return "<mirorel:info title='[rss:attr | googlemeter([label][, integer_width][, integer_height])]' desc='Returns a Google-o-meter chart pointing to the specified attribute value.'>" +
+		public string Info() { return "<mirorel:info title='[rss:attr | googlemeter([label][, integer_width][, integer_height])]' desc='Returns a Google-o-meter chart pointing to the specified attribute value.'>" +
 				"<ns prefix='Graphic'    name='http://www.formatters.example/formatters/graphics' />" +
 				"<input name='label'  desc='The optional chart label.' default='' />" +
 				"<input name='width'  desc='The optional width of the chart. Default is 400.' default='400' />" +

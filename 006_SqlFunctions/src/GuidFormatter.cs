@@ -8,7 +8,7 @@ namespace SqlFunctions
 	// @returns The new GUID.
 	// </summary>
 	internal class GuidFormatter : ExtendedFormatterBase, RssFormatterBase {
-		public string GetDescription() { return "<mirorel:info title='[rss:attr | guid([printslashes])]' desc='Returns a new GUID.  If true is specified as a parameter, the slashes will be included.'>" +
+		public string Info() { return "<mirorel:info title='[rss:attr | guid([printslashes])]' desc='Returns a new GUID.  If true is specified as a parameter, the slashes will be included.'>" +
 				"<ns prefix=Miscellaneous    name=http://www.formatters.example/formatters/misc />" +
 				"<input name='printslashes' desc='The optional boolean value specifying whether to include slashes in the new GUID.' default='False'/>" +
 				"<output desc='The new GUID.'/>" +

@@ -7,13 +7,13 @@ namespace SqlFunctions
 	// @returns The result of HTML encoding.
 	// </summary>
 	internal class HtmlEncodeFormatter : FormatterBase, RssFormatterBase {
-		public string GetDescription() { return "<mirorel:info title = '[rss:attr | htmlencode([escapespaces])]' desc='Converts the attribute value to an HTML-encoded string.'>" +
+		public string Info() { return "<mirorel:info title = '[rss:attr | htmlencode([escapespaces])]' desc='Converts the attribute value to an HTML-encoded string.'>" +
 				"<ns prefix=HTML             name=http://www.formatters.example/formatters/html />" +
 				"<input name='escapespaces' desc='The optional boolean value specifying whether or not to encode spaces in the value. The default value is false.'/>" +
 				"<output desc='The result of HTML encoding.'/>" +
 				"</mirorel:info>"; }
 
-		public override string Evaluate(string value, string[] args) {
+		public override string Format(string value, string[] args) {
 			if (Utilities.IsNullOrEmpty(value))
 				return "";
 

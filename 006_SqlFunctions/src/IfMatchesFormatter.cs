@@ -9,7 +9,7 @@ namespace SqlFunctions
 	// @returns The string true/false or ifmatch/ifnotmatch depending on if the Attr value matches the parameter value.
 	// </summary>
 	internal class IfMatchesFormatter : FormatterBase, RssFormatterBase {
-		public string GetDescription() { return "<mirorel:info title='[rss:attr | ifmatches(value[, ifmatch][, ifnotmatch])]' desc='Returns true (or ifmatch) if the attribute value matches the first parameter, otherwise false (or ifnotmatch).'>" +
+		public string Info() { return "<mirorel:info title='[rss:attr | ifmatches(value[, ifmatch][, ifnotmatch])]' desc='Returns true (or ifmatch) if the attribute value matches the first parameter, otherwise false (or ifnotmatch).'>" +
 				"<ns prefix=String         name=http://www.formatters.example/formatters/string />" +
 				"<input name='value'      desc='The value that will be compared with the attribute value.' required='true' />" +
 				"<input name='ifmatch'    desc='The optional value returned if the attribute value matches the parameter value.' default='true'  />" +
@@ -17,7 +17,7 @@ namespace SqlFunctions
 				"<output desc='The result of the match.'/>" +
 				"</mirorel:info>"; }
 
-		public override string Evaluate(string value, string[] args) {
+		public override string Format(string value, string[] args) {
 			string ifMatch = "true";
 			string ifNotMatch = "false";
 			// The pattern argument is required. The return values come from positions 1 and 2 when

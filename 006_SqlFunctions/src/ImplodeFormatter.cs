@@ -8,7 +8,7 @@ namespace SqlFunctions
 	// @returns All the values of the attribute concatenated using the separator.
 	// </summary>
 	internal class ImplodeFormatter : RssFormatterBase {
-		public string GetDescription() { return "<mirorel:info title='[rss:attr | " + Utilities.GetTypeName(this) + "([separator])]' desc='Implodes multiple values to a string separated by a separator.'>" +
+		public string Info() { return "<mirorel:info title='[rss:attr | " + Utilities.GetTypeName(this) + "([separator])]' desc='Implodes multiple values to a string separated by a separator.'>" +
 				"<ns prefix=String         name=http://www.formatters.example/formatters/string />" +
 				"<input name='separator' desc='The optional separator.' default=' ' />" +
 				"<output desc='All the values of the attribute concatenated using the separator.'/>.'" +

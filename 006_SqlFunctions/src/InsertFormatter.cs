@@ -4,14 +4,14 @@ namespace SqlFunctions
 {
 	// <summary> Inserts the specified string at the specified index. </summary>
 	internal class InsertFormatter : FormatterBase, RssFormatterBase {
-		public string GetDescription() { return "<mirorel:info title='[rss:attr | insert(integer_index, string)]' desc='Inserts the specified string at the specified index.'>" +
+		public string Info() { return "<mirorel:info title='[rss:attr | insert(integer_index, string)]' desc='Inserts the specified string at the specified index.'>" +
 				"<ns prefix=String         name=http://www.formatters.example/formatters/string />" +
 				"<input name='index' desc='The zero-based index of the position in the original value where the new string should be inserted.' required='true' />" +
 				"<input name='string' desc='The string to insert into the original value.' required='true' />" +
 				"<output desc='The updated string.'/>" +
 				"</mirorel:info>"; }
 
-		public override string Evaluate(string value, string[] args)	{
+		public override string Format(string value, string[] args)	{
 			// Both the index and the text are required.
 			if (args.Length < 2) throw new NamedException(Utilities.GetTypeName(this), "Not enough arguments.");
 			// get the integer index.

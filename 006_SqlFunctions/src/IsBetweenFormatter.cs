@@ -12,7 +12,7 @@ namespace SqlFunctions
 	// @returns The string true/false or ifbetween/ifnotbetween as described.
 	// </summary>
 	internal class IsBetweenFormatter : FormatterBase, RssFormatterBase {
-		public string GetDescription() { return "<mirorel:info title='[rss:attr | isbetween(integer_lowvalue, integer_highvalue[, ifbetween][, ifnotbetween])]' desc='Returns true (or ifbetween) if the attribute value is greater than or equal to the first parameter value and less than or equal to the second parameter value, false (or ifnotbetween) otherwise.'>" +
+		public string Info() { return "<mirorel:info title='[rss:attr | isbetween(integer_lowvalue, integer_highvalue[, ifbetween][, ifnotbetween])]' desc='Returns true (or ifbetween) if the attribute value is greater than or equal to the first parameter value and less than or equal to the second parameter value, false (or ifnotbetween) otherwise.'>" +
 				"<ns prefix=Math             name=http://www.formatters.example/formatters/math />" +
 				"<input name='lowvalue' desc='The lower bound of the range to check.' required='true' />" +
 				"<input name='highvalue' desc='The higher bound of the range to check.' required='true' />" +
@@ -25,7 +25,7 @@ namespace SqlFunctions
 		/// Both bounds are required. The two optional return strings are read from positions 2 and
 		/// 3.
 		/// </summary>
-		public override string Evaluate(string value, string[] args) {
+		public override string Format(string value, string[] args) {
 			if (args.Length < 2)
 				throw new NamedException(Utilities.GetTypeName(this), "You must set two parameters.");
 

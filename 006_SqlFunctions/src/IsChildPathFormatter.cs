@@ -10,7 +10,7 @@ namespace SqlFunctions
 	// @returns The string true/false or ifchild/ifnotchild as described.
 	// </summary>
 	internal class IsChildPathFormatter : FormatterBase, RssFormatterBase {
-		public string GetDescription() { return "<mirorel:info title='[rss:attr | " + Utilities.GetTypeName(this) + "(path[, ifchild][, ifnotchild])]' desc='Returns true (or ifchild) if the parameter value is a child of the path represented by the attribute value, false (or ifnotchild) otherwise.'>" +
+		public string Info() { return "<mirorel:info title='[rss:attr | " + Utilities.GetTypeName(this) + "(path[, ifchild][, ifnotchild])]' desc='Returns true (or ifchild) if the parameter value is a child of the path represented by the attribute value, false (or ifnotchild) otherwise.'>" +
 				"<ns prefix='Path'           name='http://www.formatters.example/formatters/path' />" +
 				"<input name='path' desc='The path to compare with the path represented by the attribute value.' required='true' />" +
 				"<input name='ifchild'    desc='The optional value returned if the parameter value is a child of the path represented by the attribute value.' default='true'  />" +
@@ -21,7 +21,7 @@ namespace SqlFunctions
 		/// <summary>
 		/// The path argument is required. The result strings are read after the comparison.
 		/// </summary>
-		public override string Evaluate(string value, string[] args) {
+		public override string Format(string value, string[] args) {
 			if(args.Length < 1) throw new NamedException(Utilities.GetTypeName(this), "You must set one parameter.");
 
 			FileHandle parent = new FileHandle(value);

@@ -9,14 +9,14 @@ namespace SqlFunctions
 	// @returns The string true/false or ifnum/ifnotnum as described.
 	// </summary>
 	internal class IsDigitFormatter : FormatterBase, RssFormatterBase {
-		public string GetDescription() { return "<mirorel:info title='[rss:attr | " + Utilities.GetTypeName(this) + "([ifnum][, ifnotnum])]' desc='Returns true (or ifnum) if all characters in the attribute value are digits and there is at least one character, false (or ifnotnum) otherwise.'>" +
+		public string Info() { return "<mirorel:info title='[rss:attr | " + Utilities.GetTypeName(this) + "([ifnum][, ifnotnum])]' desc='Returns true (or ifnum) if all characters in the attribute value are digits and there is at least one character, false (or ifnotnum) otherwise.'>" +
 				"<ns prefix=String         name=http://www.formatters.example/formatters/string />" +
 				"<input name='ifnum' desc='The optional value returned if the attribute value is numeric.' default= 'true' />" +
 				"<input name='ifnotnum' desc='The optional value returned if the attribute value is not numeric.' default= 'false' />" +
 				"<output desc='The string true/false or ifnum/ifnotnum as described.'/>" +
 				"</mirorel:info>"; }
 
-		public override string Evaluate(string value, string[] args) {
+		public override string Format(string value, string[] args) {
 			string ifNum = args != null && args.Length > 0 ? args[0] : "true";
 			string ifNotNum = args != null && args.Length > 1 ? args[1] : "false";
 

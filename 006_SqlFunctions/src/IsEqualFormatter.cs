@@ -11,7 +11,7 @@ namespace SqlFunctions
 	// @returns The string true/false or ifequal/ifnotequal as described.
 	// </summary>
 	internal class IsEqualFormatter : FormatterBase, RssFormatterBase {
-		public string GetDescription() { return "<mirorel:info title='[rss:attr | isequal(value[, ifequal][, ifnotequal])]' desc='Returns true (or ifequal) if the attribute value is equal to the parameter value, false (or ifnotequal) otherwise.'>" +
+		public string Info() { return "<mirorel:info title='[rss:attr | isequal(value[, ifequal][, ifnotequal])]' desc='Returns true (or ifequal) if the attribute value is equal to the parameter value, false (or ifnotequal) otherwise.'>" +
 				"<ns prefix=Math             name=http://www.formatters.example/formatters/math />" +
 				"<input name='value' desc='The numeric value to compare with the attribute value.' required='true' />" +
 				"<input name='ifequal'    desc='The optional value returned if the attribute value is equal to the parameter value.' default='true'  />" +
@@ -19,7 +19,7 @@ namespace SqlFunctions
 				"<output desc='The string true/false or ifequal/ifnotequal as described.'/>" +
 				"</mirorel:info>"; }
 
-		public override string Evaluate(string value, string[] args) {
+		public override string Format(string value, string[] args) {
 			if(args.Length < 1) throw new NamedException(Utilities.GetTypeName(this), "You must set one parameter.");
 
 

@@ -10,7 +10,7 @@ namespace SqlFunctions
 	// @returns The string true/false or ifgreater/ifnotgreater as described.
 	// </summary>
 	internal class IsGreaterFormatter : FormatterBase, RssFormatterBase {
-		public string GetDescription() { return "<mirorel:info title='[rss:attr | " + Utilities.GetTypeName(this) + "(value[, ifgreater][, ifnotgreater])]' desc='Returns true (or ifgreater) if the attribute value is greater than the parameter value, false (or ifnotgreater) otherwise.'>" +
+		public string Info() { return "<mirorel:info title='[rss:attr | " + Utilities.GetTypeName(this) + "(value[, ifgreater][, ifnotgreater])]' desc='Returns true (or ifgreater) if the attribute value is greater than the parameter value, false (or ifnotgreater) otherwise.'>" +
 				"<ns prefix=Math             name=http://www.formatters.example/formatters/math />" +
 				"<input name='value' desc='The numeric value to compare with the attribute value.' required='true' />" +
 				"<input name='ifgreater'    desc='The optional value returned if the attribute value is greater than the parameter value.' default='true'  />" +
@@ -19,7 +19,7 @@ namespace SqlFunctions
 				"</mirorel:info>"; }
 
 
-		public override string Evaluate(string value, string[] args) {
+		public override string Format(string value, string[] args) {
 			// Only a missing limit is rejected. Empty args throws here before the null checks
 			// further down are reached.
 			if (args.Length < 1) throw new NamedException(Utilities.GetTypeName(this), "You must set one parameter.");

@@ -9,7 +9,7 @@ namespace SqlFunctions
 	// @returns The string true/false or ifless/ifnotless as described.
 	// </summary>
 	internal class IsLessFormatter : FormatterBase, RssFormatterBase {
-		public string GetDescription() { return "<mirorel:info title='[rss:attr | " + Utilities.GetTypeName(this) + "(value[, ifless][, ifnotless])]' desc='Returns true (or ifless) if the attribute value is less than the parameter value, false (or ifnotless) otherwise.'>" +
+		public string Info() { return "<mirorel:info title='[rss:attr | " + Utilities.GetTypeName(this) + "(value[, ifless][, ifnotless])]' desc='Returns true (or ifless) if the attribute value is less than the parameter value, false (or ifnotless) otherwise.'>" +
 				"<ns prefix=Math             name=http://www.formatters.example/formatters/math />" +
 				"<input name='value' desc='The numeric value to compare with the attribute value.' required='true' />" +
 				"<input name='ifless'    desc='The optional value returned if the attribute value is less than the parameter value.' default='true'  />" +
@@ -17,7 +17,7 @@ namespace SqlFunctions
 				"<output desc='The string true/false or ifless/ifnotless as described.'/>" +
 				"</mirorel:info>"; }
 
-		public override string Evaluate(string value, string[] args) {
+		public override string Format(string value, string[] args) {
 			// A limit argument is required. Values that do not parse compare as 0.0.
 			if(args.Length < 1) throw new NamedException(Utilities.GetTypeName(this), "You must set one parameter.");
 

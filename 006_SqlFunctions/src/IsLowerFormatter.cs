@@ -10,14 +10,14 @@ namespace SqlFunctions
 	// @returns The string true/false or iflower/ifnotlower as described.
 	// </summary>
 	internal class IsLowerFormatter : FormatterBase, RssFormatterBase {
-		public string GetDescription() { return "<mirorel:info title='[rss:attr | islower([iflower][, ifnotlower])]'desc='Returns true (or iflower) if all letters in the attribute value are lowercase and there is at least one character that is a letter, false (or ifnotlower) otherwise.'>" +
+		public string Info() { return "<mirorel:info title='[rss:attr | islower([iflower][, ifnotlower])]'desc='Returns true (or iflower) if all letters in the attribute value are lowercase and there is at least one character that is a letter, false (or ifnotlower) otherwise.'>" +
 				"<ns prefix=String         name=http://www.formatters.example/formatters/string />" +
 				"<input name='iflower' desc='The optional value returned if the attribute value is lowercase.' default= 'true' />" +
 				"<input name='ifnotlower' desc='The optional value returned if the attribute value is not lowercase.' default= 'false' />" +
 				"<output desc='The string true/false or iflower/ifnotlower as described.'/>" +
 				"</mirorel:info>"; }
 
-		public override string Evaluate(string value, string[] args) {
+		public override string Format(string value, string[] args) {
 			string ifLower = args != null && args.Length > 0 ? args[0] : "true";
 			string ifNotLower = args != null && args.Length > 1 ? args[1] : "false";
 

@@ -7,7 +7,7 @@ namespace SqlFunctions {
     #endregion 
     
     internal class ItalicFormatter : FormatterBase, RssFormatterBase {
-        public string Describe() {
+        public string Info() {
             string description = "<mirorel:info title='[rss:attr | " + Utilities.GetTypeName(this) + "()]' desc='Renders the text represented by the attribute value in italics.'><ns prefix=HTML             name=http://www.melmetro.com/formatters/html /><output desc='The text rendered in italic typeface.' /></mirorel:info>";
             return description;
         }

@@ -10,7 +10,7 @@ internal class JsonExtractFunction2 : FunctionBase, RssFormatterBase, Collection
 
  internal JsonNodeTree rootNode;
 
- public string GetMetadata() {
+ public string Info() {
   string metadata = "<mirorel:info title='JSON_EXTRACT(json, jsonpath)' desc='Selects a value in json according to the JSONPath expression. The JSONPath must be a string constant. Returns the value in JSON string format.'><ns prefix=SqlString         name=http://www.melmetro.com/formatters/string /><input name='json' desc='The JSON document to extract.' required='true'/><input name='jsonpath' desc='The JSONPath used to select the nodes. The value of the nodes selected will be returned in a token-separated list.' required='true'/><output desc='Selects a value in JSON according to the JSONPath expression. The jsonpath parameter must be a string constant. Returns the value in JSON string format.' xsi:type='string'/></mirorel:info>";
   return metadata;
  }

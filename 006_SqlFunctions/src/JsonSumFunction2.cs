@@ -6,7 +6,7 @@ namespace SqlFunctions {
 ///<summary>This will return the sum of items.</summary>
 internal class JsonSumFunction2 : FunctionBase, RssFormatterBase {
 
- public string GetMetadata() {
+ public string Info() {
   string metadata = "<mirorel:info title='JSON_SUM(json, jsonpath)' desc='Compute the summary value in json according to the JSONPath expression. Return value is numeric or null.'><ns prefix=SqlString         name=http://www.melmetro.com/formatters/string /><input name='json' desc='The JSON document to compute.' required='true'/><input name='jsonpath' desc='The JSONPath used to select the nodes, [x], [2..], [..8] or [1..12] are accepted.'/><output desc='Compute the summary value in json according to the JSONPath expression. Return value is numeric or null.' xsi:type='string'/></mirorel:info>";
   return metadata;
  }

@@ -11,13 +11,13 @@ namespace SqlFunctions
 	// </summary>
 	internal class KeywordHighlighter : FormatterBase, RssFormatterBase
 	{
-		public string GetDescription() { return "<mirorel:info title='[rss:attr | " + Utilities.GetTypeName(this) + "(keyword)]' desc='Highlights occurrences of the specified keyword for easier viewing.'>" +
+		public string Info() { return "<mirorel:info title='[rss:attr | " + Utilities.GetTypeName(this) + "(keyword)]' desc='Highlights occurrences of the specified keyword for easier viewing.'>" +
 				"<ns prefix=HTML             name=http://www.formatters.example/formatters/html />" +
 				"<input name='keyword' desc='The keyword to highlight.' required='true'/>" +
 				"<output desc='The highlighted HTML string.' /></mirorel:info>"; }
 
 
-		public override string Evaluate(string value, string[] args) {
+		public override string Format(string value, string[] args) {
 			if(args.Length < 1) throw new NamedException(Utilities.GetTypeName(this), "You must set one parameter.");
 			// An empty keyword returns the input unchanged, without escaping.
 			if(Utilities.IsNullOrEmpty(args[0])) return value;

@@ -6,7 +6,7 @@ namespace SqlFunctions {
 ///<summary>This will remove any leading blanks from a string.</summary>
 internal class LTrimFunction : FunctionBase, RssFormatterBase {
 
- public string GetMetadata() {
+ public string Info() {
   string metadata = "<mirorel:info title='LTRIM(character_expression)' desc='Returns the character expression with leading blanks removed.'><ns prefix=String         name=http://www.melmetro.com/formatters/string /><input name='character_expression' desc='The character expression.' req='true'/><output desc='The character expression with leading blanks removed.'/></mirorel:info>";
   return metadata;
  }

@@ -6,7 +6,7 @@ namespace SqlFunctions {
 ///<summary>This will return the leftmost characters of a string.</summary>
 internal class LeftFunction : FunctionBase, RssFormatterBase {
 
- public string GetMetadata() {
+ public string Info() {
   string metadata = "<mirorel:info title='LEFT ( character_expression , integer_expression )' desc='Returns the specified number of characters counting from the left of the specified string.'><ns prefix=SqlString         name=http://www.melmetro.com/formatters/string /><input name='character_expression' desc='The character expression.' required='true' /><input name='integer_expression' desc='The positive integer that specifies how many characters will be returned counting from the left of character_expression.' required='true' /><output desc='The substring.'/></mirorel:info>";
   return metadata;
  }

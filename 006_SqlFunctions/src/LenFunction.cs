@@ -2,7 +2,7 @@ namespace SqlFunctions {
 ///<summary>This will return the length of a string.</summary>
 internal class LenFunction : FunctionBase, RssFormatterBase {
 
- public string GetMetadata() {
+ public string Info() {
   string metadata = "<mirorel:info title='LEN(string_expression)' desc='Returns the number of characters of the specified string expression.'><ns prefix=SqlString         name=http://www.melmetro.com/formatters/string /><input name='string_expression' desc='The string expression.' req='true'/><output desc='The number of characters of the specified string expression.' xs:type='int'/></mirorel:info>";
   return metadata;
  }

@@ -7,7 +7,7 @@ namespace SqlFunctions {
 	/// </summary>
 	internal class LettersOnlyFormatter : FormatterBase, RssFormatterBase {
 
-		public string GetDescription() {
+		public string Info() {
 			string info = "<mirorel:info title='[rss:attr | " + Utilities.GetTypeName(this) + "()]' desc='Returns only the letters in a string.'>";
 			info += "<ns prefix=String         name=http://www.scriptvendor.example/formatters/string />";
 			info += "<output desc='A string of letters.'/>";
@@ -16,7 +16,7 @@ namespace SqlFunctions {
 			return info;
 		}
 
-		public override string Evaluate(string value, string[] parameters) {
+		public override string Format(string value, string[] parameters) {
 
 			string result = "";
 			char[] chars = value.ToCharArray();

@@ -8,7 +8,7 @@ namespace SqlFunctions {
     #endregion 
     
     internal class LinkFormatter : FormatterBase, RssFormatterBase {
-        public string Describe() {
+        public string Info() {
             string description = "<mirorel:info title='[rss:attr | " + Utilities.GetTypeName(this) + "(url)]' desc='Creates a link to the resource specified by the parameter. The text represented by the attribute value is displayed as a hyperlink.'><ns prefix=HTML             name=http://www.melmetro.com/formatters/html /><input name='url' desc='The location of the resource.' required='true' /> <output desc='The text represented by the attribute value displayed as a hyperlink.' /></mirorel:info>";
             return description;
         }

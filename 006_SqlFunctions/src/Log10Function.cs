@@ -6,7 +6,7 @@ namespace SqlFunctions {
 ///<summary>This will return the base-10 logarithm of a number.</summary>
 internal class Log10Function : FunctionBase, RssFormatterBase {
 
- public string GetMetadata() {
+ public string Info() {
   string metadata = "<mirorel:info title='LOG10 ( float_expression )' desc='Returns the base-10 logarithm of the specified float expression.'><ns prefix=SqlMath        name=http://www.melmetro.com/formatters/string /><input name='float_expression' desc='The expression of type float.' required='true' /><output desc='The base 10 logarithm of the specified float expression.' xs:type='double'/></mirorel:info>";
   return metadata;
  }

@@ -3,7 +3,7 @@ using System.Data.CData.MySQL;
     using System.Transactions;
 
     internal class MonthNameFormatter : FormatterBase, RssFormatterBase {
-        public string Describe() {
+        public string Info() {
             string description = "<mirorel:info title='[rss:attr | " + Utilities.GetTypeName(this) + "()]' desc='Returns the name of the month for the numeric value specified by the attribute value.'><ns prefix='Date'           name=http://www.melmetro.com/formatters/date /><output desc='The name of the month.' /></mirorel:info>";
             return description;
         }

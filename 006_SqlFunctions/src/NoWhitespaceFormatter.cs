@@ -8,7 +8,7 @@ namespace SqlFunctions {
 	/// </summary>
 	internal class NoWhitespaceFormatter : FormatterBase, RssFormatterBase {
 
-		public string GetDescription() {
+		public string Info() {
 			string info = "<mirorel:info title='[rss:attr | nowhitespace() ]' desc='Removes the white space from the string represented by the atttribute value.'>";
 			info += "<ns prefix=String         name=http://www.scriptvendor.example/formatters/string />";
 			info += "<output desc='The string without the space.'/>";
@@ -17,7 +17,7 @@ namespace SqlFunctions {
 			return info;
 		}
 
-		public override string Evaluate(string value, string[] parameters) {
+		public override string Format(string value, string[] parameters) {
 			
 			// The pattern \s+ removes spaces, tabs and line breaks alike, and an empty value comes
 			// back empty. Multiline and IgnoreCase do not change what \s matches.

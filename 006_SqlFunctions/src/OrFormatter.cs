@@ -7,7 +7,7 @@ namespace SqlFunctions {
 	/// </summary>
 	internal class OrFormatter : FormatterBase, RssFormatterBase {
 
-		public string GetDescription() {
+		public string Info() {
 			string info = "<mirorel:info title='[rss:attr | or(value)]' desc='Returns the OR of two values.  The values provided on each side must be 1/0, yes/no or true/false.'>";
 			info += "<ns prefix=Math             name=http://www.scriptvendor.example/formatters/math />";
 			info += "<input name='value' desc='The boolean value to compare by.' required='true' />";
@@ -17,7 +17,7 @@ namespace SqlFunctions {
 			return info;
 		}
 
-		public override string Evaluate(string value, string[] parameters) {
+		public override string Format(string value, string[] parameters) {
 
 			// Only the first parameter is read, and any extra ones are ignored.
 			if (parameters.Length < 1) {

@@ -8,7 +8,7 @@ namespace SqlFunctions {
 	/// </summary>
 	internal class PathCombineFormatter : FormatterBase, RssFormatterBase {
 
-		public string GetDescription() {
+		public string Info() {
 			string info = "<mirorel:info title='[rss:attr | pathcombine(path)]' desc='Combines two path strings.'>";
 			info += "<ns prefix='Path'           name='http://www.scriptvendor.example/formatters/path' />";
 			info += "<input name='path' desc='The path to be combined with the path represented by the attribute value.' required='true'/>";
@@ -18,7 +18,7 @@ namespace SqlFunctions {
 			return info;
 		}
 
-		public override string Evaluate(string value, string[] parameters) {
+		public override string Format(string value, string[] parameters) {
 			
 			if (parameters.Length < 1) {
 				throw new NamedException(Utilities.GetTypeName(this), "You must set one parameter.");

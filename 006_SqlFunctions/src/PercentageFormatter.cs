@@ -8,7 +8,7 @@ namespace SqlFunctions {
 	/// </summary>
 	internal class PercentageFormatter : FormatterBase, RssFormatterBase {
 
-		public string GetDescription() {
+		public string Info() {
 			string info = "<mirorel:info title='[rss:attr | percentage([integer_count])]' desc='Returns the numeric value formatted as a percentage.'>";
 			info += "<ns prefix=String         name=http://www.scriptvendor.example/formatters/string />";
 			info += "<input name='count' desc='The optional number that indicates how many places to the right of the decimal are displayed.' default='2'/>";
@@ -18,7 +18,7 @@ namespace SqlFunctions {
 			return info;
 		}
 
-		public override string Evaluate(string value, string[] parameters) {
+		public override string Format(string value, string[] parameters) {
 			int decimals = 2;
 
 			if (parameters != null && parameters.Length > 0) {

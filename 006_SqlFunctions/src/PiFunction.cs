@@ -2,7 +2,7 @@ namespace SqlFunctions {
     using System;
 
     internal class PiFunction : FunctionBase, RssFormatterBase {
-        public string GetInfo() {
+        public string Info() {
             string info = "<mirorel:info title='PI ( )' desc='Returns the constant value of pi.'><ns prefix=SqlMath        name=http://www.sqlfunctions.example/formatters/string /><output desc='The constant value of pi.' xs:type='double'/></mirorel:info>";
             return info;
         }

@@ -7,7 +7,7 @@ namespace SqlFunctions {
 	/// </summary>
 	internal class PlatformFormatter : ExtendedFormatterBase, RssFormatterBase {
 
-		public string GetDescription() {
+		public string Info() {
 			string info = "<mirorel:info title='platform([detail])' desc='Returns various aspects of the current runtime.'>";
 			info += "<input name='detail' desc='The optional information sought about the platform. If detail is not specified, Java or .NET is returned. The allowed values are osname, osversion, version, username.' values='osname, osversion, version, username'/>";
 			info += "<output desc='The platform information.'/>";

@@ -2,7 +2,7 @@ namespace SqlFunctions {
     using System;
 
     internal class PowerFunction : FunctionBase, RssFormatterBase {
-        public string GetInfo() {
+        public string Info() {
             string info = "<mirorel:info title='POWER ( float_expression , y )' desc='Returns the value of the specified expression raised to the specified power.'><ns prefix=SqlMath        name=http://www.sqlfunctions.example/formatters/string /><input name='float_expression' desc='The float expression.' required='true' /><input name='y' desc='The power to raise float_expression to.' required='true' /><output desc='The value of the specified expression raised to the specified power.' xs:type='double'/></mirorel:info>";
             return info;
         }

@@ -7,7 +7,7 @@ namespace SqlFunctions {
 	/// </summary>
 	internal class PrintFormatter : RssFormatterBase {
 
-		public string GetDescription() {
+		public string Info() {
 			string info = "<mirorel:info title='[rss:attr | print([delim])]' desc='Returns a string with all the values of the attribute concatenated using the specified delimiter.'>";
 			info += "<ns prefix=String         name=http://www.scriptvendor.example/formatters/string />";
 			info += "<input name='delim' desc='The optional delimiter to separate values with. Default is a comma.' default=','/>";

@@ -11,7 +11,7 @@ namespace SqlFunctions
 	// @returns QR Code that encodes the specified attribute value.
 	// </summary>
 	internal class QrCodeFormatter : RssFormatterBase {
-		public string GetDescription() { return "<mirorel:info title='[rss:attr | googleqrcode([integer_width][, integer_height][, encoding])]' desc='Returns a QR code that encodes the attribute value.'>" +
+		public string Info() { return "<mirorel:info title='[rss:attr | googleqrcode([integer_width][, integer_height][, encoding])]' desc='Returns a QR code that encodes the attribute value.'>" +
 				"<ns prefix='Graphic'    name='http://www.formatters.example/formatters/graphics' />" +
 				"<input name='width'  desc='The optional width of the output. Default is 400.' default='400' />" +
 				"<input name='height' desc='The optional height of the output. Default is 600.' default='600' />" +

@@ -1,6 +1,6 @@
 namespace SqlFunctions {
     internal class RadiansFunction : FunctionBase, RssFormatterBase {
-        public string GetInfo() {
+        public string Info() {
             string info = "<mirorel:info title='RADIANS ( float_expression )' desc='Returns the angle in radians of the angle in degrees.'><ns prefix=SqlMath        name=http://www.sqlfunctions.example/formatters/string /><input name='float_expression' desc='The degrees of the angle as a float expression.' required='true' /><output desc='The angle in radians.' xs:type='double'/></mirorel:info>";
             return info;
         }

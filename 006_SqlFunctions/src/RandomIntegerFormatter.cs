@@ -7,7 +7,7 @@ namespace SqlFunctions {
 	/// </summary>
     internal class RandomIntegerFormatter : ExtendedFormatterBase, RssFormatterBase {
 
-		public string GetDescription() {
+		public string Info() {
 			string info = "<mirorel:info title='[rss:attr | " + Utilities.GetTypeName(this) + "([integer_value])]' desc='Returns a random integer between 0 and the parameter value.'>";
 			info += "<ns prefix=Math             name=http://www.scriptvendor.example/formatters/math />";
 			info += "<input name='value' desc='The optional value that limits the highest possible random integer. Default is 100.' default='100' />";

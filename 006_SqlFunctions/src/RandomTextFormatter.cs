@@ -7,7 +7,7 @@ namespace SqlFunctions {
 	/// </summary>
 	internal class RandomTextFormatter : ExtendedFormatterBase, RssFormatterBase {
 
-		public string GetDescription() {
+		public string Info() {
 			string info = "<mirorel:info title='[ rss:attr | randomtext([integer_count])]' desc='Returns random text for the specified amount of characters.'>";
 			info += "<ns prefix=Miscellaneous    name=http://www.scriptvendor.example/formatters/misc />";
 			info += "<input name='count' desc='The optional number of characters to return. The default is 8.' default='8'/>";

@@ -8,7 +8,7 @@ namespace SqlFunctions {
 	/// </summary>
 	internal class RegexReplaceFormatter : FormatterBase, RssFormatterBase {
 
-		public string GetDescription() {
+		public string Info() {
 			string info = "<mirorel:info title='[rss:attr | regexreplace(search, replacewith[, integer_startat])]' desc='Replaces all occurrences of the regular expression pattern found in the attribute value with replacewith.'>";
 			info += "<ns prefix=String         name=http://www.scriptvendor.example/formatters/string />";
 			info += "<input name='search'        desc='The regular expression to search with.'   required=true />";
@@ -20,7 +20,7 @@ namespace SqlFunctions {
 			return info;
 		}
 
-		public override string Evaluate(string value, string[] parameters) {
+		public override string Format(string value, string[] parameters) {
 
 			string result = value;
 

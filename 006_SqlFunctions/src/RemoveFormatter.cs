@@ -7,7 +7,7 @@ namespace SqlFunctions {
 	/// </summary>
 	internal class RemoveFormatter : FormatterBase, RssFormatterBase {
 
-		public string GetDescription() {
+		public string Info() {
 			string info = "<mirorel:info title='[rss:attr | remove(integer_index[, integer_count])]' desc='Deletes characters from the attribute value; begins at the zero-based index specified by the first parameter.'>";
 			info += "<ns prefix=String         name=http://www.scriptvendor.example/formatters/string />";
 			info += "<input name='index' desc='The position to begin deleting the characters.' required='true' />";
@@ -19,7 +19,7 @@ namespace SqlFunctions {
 			return info;
 		}
 
-		public override string Evaluate(string value, string[] parameters) {
+		public override string Format(string value, string[] parameters) {
 			
 			if (parameters.Length < 1) {
 				throw new NamedException(Utilities.GetTypeName(this), "You must set at least one parameter.");

@@ -7,7 +7,7 @@ namespace SqlFunctions {
 	/// </summary>
 	internal class ReplaceFormatter : FormatterBase, RssFormatterBase {
 
-		public string GetDescription() {
+		public string Info() {
 			string info = "<mirorel:info title='[rss:attr | replace(oldvalue, newvalue[, ishex])]' desc='Replaces all occurrences of the first parameter in the string represented by the attribute value with the value of the second parameter.'>";
 			info += "<ns prefix=String         name=http://www.scriptvendor.example/formatters/string />";
 			info += "<input name='oldvalue' desc='The string to be replaced.' required='true' />";
@@ -20,7 +20,7 @@ namespace SqlFunctions {
 			return info;
 		}
 
-		public override string Evaluate(string value, string[] parameters) {
+		public override string Format(string value, string[] parameters) {
 			
 			// Both the old value and the new value are required.
 			if (parameters.Length < 2) {

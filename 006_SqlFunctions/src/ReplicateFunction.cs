@@ -2,7 +2,7 @@ namespace SqlFunctions {
     using System;
 
     internal class ReplicateFunction : FunctionBase, RssFormatterBase {
-        public string GetInfo() {
+        public string Info() {
             string info = "<mirorel:info title='REPLICATE ( string_expression ,integer_expression ) ' desc='Repeats the string value the specified number of times.'><ns prefix=SqlString         name=http://www.sqlfunctions.example/formatters/string /><input name='string_expression' desc='The string to replicate.' req='true' /><input name='integer_expression' desc='The repeat count.' req='true' /><output desc='The replicated string.'/></mirorel:info>";
             return info;
         }

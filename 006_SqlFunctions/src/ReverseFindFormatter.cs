@@ -7,7 +7,7 @@ namespace SqlFunctions {
 	/// </summary>
 	internal class ReverseFindFormatter : FormatterBase, RssFormatterBase {
 
-		public string GetDescription() {
+		public string Info() {
 			string info = "<mirorel:info title='[rss:attr | rfind(substring[, integer_startindex]) ]' desc='Returns the highest zero-based index at which the substring is found in the attribute value.'>";
 			info += "<ns prefix=String         name=http://www.scriptvendor.example/formatters/string />";
 			info += "<input name='substring' desc='The string to search for in the original value.' required='true' />";
@@ -19,7 +19,7 @@ namespace SqlFunctions {
 			return info;
 		}
 
-		public override string Evaluate(string value, string[] parameters) {
+		public override string Format(string value, string[] parameters) {
 
 			if (parameters.Length < 1) {
 				throw new NamedException(Utilities.GetTypeName(this), "You must set at least one parameter.");

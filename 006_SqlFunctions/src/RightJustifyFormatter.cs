@@ -7,7 +7,7 @@ namespace SqlFunctions {
 	/// </summary>
 	internal class RightJustifyFormatter : FormatterBase, RssFormatterBase {
 
-		public string GetDescription() {
+		public string Info() {
 			string info = "<mirorel:info title='[rss:attr | rjust(integer_width[, character])]' desc='Returns the right-justified attribute value in a string of length specified by the second parameter. Padding is done using the fillchar specified by the first parameter.'>";
 			info += "<ns prefix=String         name=http://www.scriptvendor.example/formatters/string />";
 			info += "<input name='width'     desc='The total width of the output string.' required='true'/>";
@@ -19,7 +19,7 @@ namespace SqlFunctions {
 			return info;
 		}
 
-		public override string Evaluate(string value, string[] parameters) {
+		public override string Format(string value, string[] parameters) {
 			
 			if (parameters.Length < 1) {
 				throw new NamedException(Utilities.GetTypeName(this), "You must set at least one parameter.");

@@ -7,7 +7,7 @@ namespace SqlFunctions {
 	/// </summary>
 	internal class RightSplitFormatter : FormatterBase, RssFormatterBase {
 
-		public string GetDescription() {
+		public string Info() {
 			string info = "<mirorel:info title='[rss:attr | rsplit(delimiter, integer_index)]' desc='Splits the string represented by the attribute value into tokens delimited with the first parameter and returns the token at the index specified by the second parameter; counts from the right.'>";
 			info += "<ns prefix=String         name=http://www.scriptvendor.example/formatters/string />";
 			info += "<input name='delimiter' desc='The string used as a separator for splitting the string into tokens.' required='true' />";
@@ -18,7 +18,7 @@ namespace SqlFunctions {
 			return info;
 		}
 
-		public override string Evaluate(string value, string[] parameters) {
+		public override string Format(string value, string[] parameters) {
 
 			if (parameters.Length < 2) {
 				throw new NamedException(Utilities.GetTypeName(this), "You must set two paramters.");

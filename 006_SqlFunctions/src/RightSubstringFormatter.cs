@@ -8,7 +8,7 @@ namespace SqlFunctions {
 	/// </summary>
 	internal class RightSubstringFormatter : FormatterBase, RssFormatterBase {
 
-		public string GetDescription() {
+		public string Info() {
 			string info = "<mirorel:info title='[rss:attr | substring(integer_index[, integer_length])]' desc='Returns a substring of the attribute value; starts at the index specified by the parameter and counts to the right.'>";
 			info += "<ns prefix=String         name=http://www.scriptvendor.example/formatters/string />";
 			info += "<input name='index' desc='The zero-based index at which the substring starts from the right.' required='true' />";
@@ -20,7 +20,7 @@ namespace SqlFunctions {
 			return info;
 		}
 
-		public override string Evaluate(string value, string[] parameters) {
+		public override string Format(string value, string[] parameters) {
 
 			if (parameters.Length < 1) {
 				throw new NamedException(Utilities.GetTypeName(this), "You must set one parameter.");

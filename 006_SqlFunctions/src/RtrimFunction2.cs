@@ -4,7 +4,7 @@ namespace SqlFunctions {
     internal class RtrimFunction2 : FunctionBase, RssFormatterBase {
         private static TrimEndFormatter trimEndFormatter = new TrimEndFormatter();
 
-        public string GetInfo() {
+        public string Info() {
             string info = "<mirorel:info title='RTRIM(character_expression)' desc='Returns the character expression after it removes trailing blanks.'><ns prefix=SqlString         name=http://www.sqlfunctions.example/formatters/string /><input name='character_expression' desc='The character expression.' req='true'/><output desc='The character expression with no trailing blanks.'/></mirorel:info>";
             return info;
         }

@@ -6,7 +6,7 @@ namespace SqlFunctions {
 	/// </summary>
 	internal class S3LinkFormatter : ExtendedFormatterBase, RssFormatterBase {
 
-		public string GetDescription() {
+		public string Info() {
 			string info = "<mirorel:info title='[ rss:attr | s3link(sharedkey, accesskey, bucket, path) ]' desc='Retrieves the link required for S3.'>";
 			info += "<ns prefix=Miscellaneous    name=http://www.scriptvendor.example/formatters/misc />";
 			info += "<input name=sharedkey   desc='The shared key used to access Amazon.' required=true />";

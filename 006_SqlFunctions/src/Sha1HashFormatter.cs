@@ -8,7 +8,7 @@ namespace SqlFunctions {
 	/// </summary>
 	internal class Sha1HashFormatter : FormatterBase, RssFormatterBase {
 
-		public string GetDescription() {
+		public string Info() {
 			string info = "<mirorel:info title='[rss:attr | sha1hash([converttobase64])]' desc='Computes the SHA-1 hash of the attribute value.'>";
 			info += "<input name='encodetobase64' desc='The optional boolean value that specifies whether to convert the result into a base 64 encoded string. Default is true.' values='true, false' def='true' />";
 			info += "<ns prefix=Miscellaneous    name=http://www.scriptvendor.example/formatters/misc />";
@@ -19,7 +19,7 @@ namespace SqlFunctions {
 			return info;
 		}
 
-		public override string Evaluate(string value, string[] parameters) {
+		public override string Format(string value, string[] parameters) {
 
 			string text = value;
 

@@ -13,7 +13,7 @@ namespace SqlFunctions {
 	/// </summary>
 	internal class RteFormatter : RssFormatterBase
 	{
-		public string GetDescriptionXml()
+		public string Info()
 		{
 			string text = "<mirorel:info title='[rss:attr | yuirte([id][, type][, content][, integer_height][, integer_width][, editor][, title][, imgpath])]' desc='Creates a Rich Text Editor (RTE) UI element.'><ns prefix=HTML             name=http://www.melmetro.com/formatters/html /><input name=id desc='The optional unique Id for the RTE element. Default is &apos;editor&apos;.' default='editor'/><input name=type desc='The optional type of RTE to create. Specify either simple or advanced.' default=''/><input name=content desc='The optional starting content to be rendered inside the RTE.' default=''/><input name=height desc='The optional height of the RTE. Default is 300.' default='300'/><input name=width desc='The optional width of the RTE. Default is 600.' default='600'/><input name=editor desc='The optional boolean value specifying whether the RTE should have a code view.' default=''/><input name=title desc='The optional title of the RTE.' default=''/><input name='imgpath' desc='The optional image path of the RTE. Default is &apos;.&apos;.' default='.'/><output desc='YUI splitbutton element.'/></mirorel:info>";
 			return text;

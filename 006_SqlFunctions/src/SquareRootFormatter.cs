@@ -7,7 +7,7 @@ namespace SqlFunctions {
 	/// </summary>
 	internal class SquareRootFormatter : FormatterBase, RssFormatterBase {
 
-		public string GetDescription() {
+		public string Info() {
 			string info = "<mirorel:info title='[rss:attr | " + Utilities.GetTypeName(this) + "()]' desc='Returns the square root of the numeric attribute value.'>";
 			info += "<ns prefix=Math             name=http://www.scriptvendor.example/formatters/math />";
 			info += "<output desc='The square root of the attribute value.'/>";
@@ -16,7 +16,7 @@ namespace SqlFunctions {
 			return info;
 		}
 
-		public override string Evaluate(string value, string[] parameters) {
+		public override string Format(string value, string[] parameters) {
 
 			// An unparsable value counts as 0. A negative value gives NaN.
 			string result = Utilities.DoubleToString(Math.Sqrt(Utilities.ParseDouble(value, 0)));

@@ -7,7 +7,7 @@ namespace SqlFunctions {
 	/// </summary>
 	internal class StripHtmlFormatter : FormatterBase, RssFormatterBase {
 
-		public string GetDescription() {
+		public string Info() {
 			string info = "<mirorel:info title='[rss:attr | " + Utilities.GetTypeName(this) + "()]' desc='Returns the string with any HTML markup removed.'>";
 			info += "<ns prefix=String         name=http://www.scriptvendor.example/formatters/string />";
 			info += "<output desc='Returns the original string with any HTML markup removed.'/>";
@@ -16,7 +16,7 @@ namespace SqlFunctions {
 			return info;
 		}
 
-		public override string Evaluate(string value, string[] parameters) {
+		public override string Format(string value, string[] parameters) {
 			
 			string result = value;
 

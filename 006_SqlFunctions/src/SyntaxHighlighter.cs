@@ -14,7 +14,7 @@ namespace SqlFunctions
 		private Regex argumentValuePattern;
 		private NameValueCollection colors;
 		
-		public string GetDescription() { return "<mirorel:info title='[rss:attr | " + Utilities.GetTypeName(this) + "()]' desc='Colorizes MIRORELScript for easier viewing.'>" +
+		public string Info() { return "<mirorel:info title='[rss:attr | " + Utilities.GetTypeName(this) + "()]' desc='Colorizes MIRORELScript for easier viewing.'>" +
 				"<ns prefix=HTML             name=http://www.formatters.example/formatters/html />" +
 				"<output desc='The colorized HTML string.' /></mirorel:info>"; }
 
@@ -24,7 +24,7 @@ namespace SqlFunctions
 		/// where the previous match ended, so the trailing text after the final tag is appended
 		/// after the loop.
 		/// </summary>
-		public override string Evaluate(string value, string[] args) {
+		public override string Format(string value, string[] args) {
 			string result = "";
 			int last = 0;
 			foreach (Match match in tagPattern.Matches(value)) {

@@ -8,7 +8,7 @@ namespace SqlFunctions {
 	/// </summary>
 	internal class TanFunction2 : FunctionBase, RssFormatterBase {
 		
-		public string GetDescription() {
+		public string Info() {
 			string info = "<mirorel:info title=\'TAN ( float_expression )\' desc=\'Returns the tangent of the input expression.\'>" +
 				"<ns prefix=SqlMath        name=http://www.formatters.example/formatters/st" +
 				"ring /><input name=\'float_expression\' desc=\'The expression of type float.\' required=\'tr" +

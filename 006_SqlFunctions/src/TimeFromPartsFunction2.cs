@@ -9,7 +9,7 @@ namespace SqlFunctions {
 	/// <remarks>This expression is useful for creating a time value from its constituent parts.</remarks>
 	internal class TimeFromPartsFunction2 : FunctionBase, RssFormatterBase {
 		
-		public string GetDescription() {
+		public string Info() {
 			string info = "<mirorel:info title=\'TIMEFROMPARTS(integer_hour, integer_minute, integer_seconds, integer_f" +
 				"ractions, integer_precision)\' desc=\'Returns the time value for the specified time an" +
 				"d with the specified precision.\'><ns prefix=SqlDate         name=http://www.fo" +

@@ -10,7 +10,7 @@ namespace SqlFunctions {
     #endregion 
     
     internal class ToFileNameFormatter : FormatterBase, RssFormatterBase {
-        public string Describe() {
+        public string Info() {
             string description = "<mirorel:info title='[rss:attr | tofilename()]' desc='Converts the attribute value to a valid file name. Replaces invalid characters with an underscore (_).'><ns prefix='Path'           name='http://www.melmetro.com/formatters/path' /><output desc='A valid file name.'/></mirorel:info>";
             return description;
         }

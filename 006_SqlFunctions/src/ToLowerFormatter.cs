@@ -9,7 +9,7 @@ namespace SqlFunctions {
     #endregion 
     
     internal class ToLowerFormatter : FormatterBase, RssFormatterBase {
-        public string Describe() {
+        public string Info() {
             string description = "<mirorel:info title='[rss:attr | tolower()]' desc='Returns the string represented by the attribute value with all characters converted to lowercase.'><ns prefix=String         name=http://www.melmetro.com/formatters/string /><output desc='A lowercase version of the attribute value.'/></mirorel:info>";
             return description;
         }

@@ -7,7 +7,7 @@ namespace SqlFunctions {
 		/// <summary>
 		/// Gets the info of the function.
 		/// </summary>
-		public string GetDescription() {
+		public string Info() {
 			string info = "<mirorel:info title=\'TOSTRING(string_value1)\' desc=\'Converts the value of this instance" +
 				" to its equivalent string representation.\'><ns prefix=SqlString         " +
 				"name=http://www.formatters.example/formatters/string /><input name=\'string_value1\' desc=\'The string " +

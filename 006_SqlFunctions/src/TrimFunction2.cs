@@ -11,7 +11,7 @@ namespace SqlFunctions {
 		/// </summary>
 		private static TrimFormatter formatter = new TrimFormatter();
 		
-		public string GetDescription() {
+		public string Info() {
 			string info = "<mirorel:info title=\'TRIM(character_expression)\' desc=\'Returns the character expression w" +
 				"ith leading and trailing blanks removed.\'><ns prefix=SqlString         name=" +
 				"http://www.formatters.example/formatters/string /><input name=\'character_expression\' desc=\'The " +

@@ -8,7 +8,7 @@ namespace SqlFunctions {
 	/// </summary>
 	internal class UnicodeFunction2 : FunctionBase, RssFormatterBase {
 		
-		public string GetDescription() {
+		public string Info() {
 			string info = "<mirorel:info title=\'UNICODE(ncharacter_expression)\' desc=\'Returns the integer value def" +
 				"ined by the Unicode standard of the first character of the input expression.\'><ns" +
 				" prefix=SqlString         name=http://www.formatters.example/formatters/strin" +

@@ -6,7 +6,7 @@ namespace SqlFunctions {
 	/// </summary>
 	internal class UpperFunction2 : FunctionBase, RssFormatterBase {
 		
-		public string GetDescription() {
+		public string Info() {
 			string info = "<mirorel:info title=\'UPPER ( character_expression )\' desc=\'Returns the character express" +
 				"ion with lowercase character data converted to uppercase.\'><ns prefix=SqlStr" +
 				"ing         name=http://www.formatters.example/formatters/string /><input name=\'char" +

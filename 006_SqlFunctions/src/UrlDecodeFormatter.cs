@@ -3,7 +3,7 @@ using System.Data.CData.MySQL;
     using System.Transactions;
 
     internal class UrlDecodeFormatter : FormatterBase, RssFormatterBase {
-        public string Describe() {
+        public string Info() {
             string description = "<mirorel:info title='[rss:attr | urldecode()]' desc='Converts the attribute value to a URL decoded string.'><ns prefix=HTML             name=http://www.melmetro.com/formatters/html /><output desc='The result of URL decoding.'/></mirorel:info>";
             return description;
         }

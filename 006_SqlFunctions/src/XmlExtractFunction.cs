@@ -8,7 +8,7 @@ namespace SqlFunctions {
 		
 		private static XPathFlattenFormatter flattener = new XPathFlattenFormatter();
 		
-		public string GetDescription() {
+		public string Info() {
 			string info = "<mirorel:info title=\'XML_EXTRACT(xml, xpath [, separator])\' desc=\'Extracts an XML documen" +
 				"t using the specified XPath to flatten the XML. A comma is used to separate the" +
 				" outputs by default, but this can be changed by specifying the third paramete" +

@@ -6,7 +6,7 @@ namespace SqlFunctions {
 		
 		private static YearFormatter formatter = new YearFormatter();
 		
-		public string GetDescription() {
+		public string Info() {
 			string info = "<mirorel:info title=\'YEAR(date)\' desc=\'Returns the integer that specifies the year of the s" +
 				"pecified date.\'><ns prefix=SqlDate         name=http://www.formatters.example/form" +
 				"atters/string /><input name=\'date\' desc=\'The datetime string.\' req=true/><output desc=\'T" +

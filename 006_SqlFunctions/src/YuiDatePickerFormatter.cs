@@ -15,7 +15,7 @@ namespace SqlFunctions
         /// Describes the formatter and its input parameters.
         /// </summary>
         /// <returns></returns>
-        public string GetInfo()
+        public string Info()
         {
             var info = "<mirorel:info title='[rss:attr | yuidatepicker(id[, label][, startdate][, callback][, imgpath])]' desc='Creates a date picker UI element.'>";
             info += "<ns prefix=HTML             name=http://www.melmetro.com/formatters/html />";
