@@ -629,6 +629,9 @@ namespace SqlFunctions {
 			}
 		}
 		
+		void IClientEvents.NotifyMessage(string g) { OnText(g); }
+		void IClientEvents.ValidateServerCertificate(byte[] g, string l, string p, string q, bool[] u) { OnPayload(g, l, p, q, u); }
+
 		public virtual void OnPayload(byte[] g, string l, string p, string q, bool[] u) {
 			bool z = this.handler == null;
 			if ((!(z))) {
@@ -908,6 +911,14 @@ namespace SqlFunctions {
 			}
 		}
 		
+		void IClientListener.OnConnected(int e, string h) { OnMessage(e, h); }
+		void IClientListener.OnConnectionStatus(string e, int h, string i) { OnData(e, h, i); }
+		void IClientListener.OnDataIn(byte[] e, bool h) { OnBytes(e, h); }
+		void IClientListener.OnReadyToSend() { OnComplete(); }
+		void IClientListener.OnDisconnected(int e, string h) { OnStatus(e, h); }
+		void IClientEvents.NotifyMessage(string e) { OnText(e); }
+		void IClientEvents.ValidateServerCertificate(byte[] e, string h, string i, string l, bool[] m) { OnRecord(e, h, i, l, m); }
+
 		/// <summary>
 		/// Forwards client events to the handler; they are dropped when the handler is null.
 		/// </summary>

@@ -502,7 +502,7 @@ namespace SqlFunctions
 			bool flag = owner != null;
 			if (flag)
 			{
-				owner.s(text);
+				owner.NotifyMessage(text);
 			}
 		}
 
@@ -521,7 +521,7 @@ namespace SqlFunctions
 				{
 					alertmessage = "[" + ByteUtils.wt((int)alerttype) + "] " + alertmessage;
 				}
-				owner.s(cert, clientCert.tt(), clientCert.tS(), alertmessage, certErrorResponse);
+				owner.ValidateServerCertificate(cert, clientCert.tt(), clientCert.tS(), alertmessage, certErrorResponse);
 				state = certErrorResponse[0];
 			}
 			else
