@@ -15,8 +15,8 @@ namespace nsoftware
 			namespace Public
 			{
 				/// <summary>
-				/// Binds the ICMP echo API per platform: Win32NT uses icmp, and WinCE uses
-				/// iphlpapi.
+				/// Binds the ICMP echo API per platform: Win32NT uses icmp (as does Unix, where the
+				/// icmp stand-in is mapped in), and WinCE uses iphlpapi.
 				/// </summary>
 				[EditorBrowsable(EditorBrowsableState.Never)]
 				public sealed class CICMPDLL
@@ -49,14 +49,15 @@ namespace nsoftware
 					public static extern int IcmpSendEchoCE(IntPtr handle, int destAddress, byte[] requestData, short requestSize, ref ip_option_information options, IntPtr replyBuffer, int replySize, int timeout);
 
 					/// <summary>
-					/// Picks the import by Environment.OSVersion.Platform. Any other platform gets
-					/// a SystemException instead of a failed library load.
+					/// Picks the import by Environment.OSVersion.Platform. Any other platform than
+					/// Win32NT, Unix and WinCE gets a SystemException instead of a failed library load.
 					/// </summary>
 					public static IntPtr IcmpCreateFile()
 					{
 						switch (Environment.OSVersion.Platform)
 						{
 							case PlatformID.Win32NT:
+							case PlatformID.Unix:
 								return CICMPDLL.IcmpCreateFileNT();
 							case PlatformID.WinCE:
 								return CICMPDLL.IcmpCreateFileCE();
@@ -73,6 +74,7 @@ namespace nsoftware
 						switch (Environment.OSVersion.Platform)
 						{
 							case PlatformID.Win32NT:
+							case PlatformID.Unix:
 								return CICMPDLL.IcmpCloseHandleNT(handle);
 							case PlatformID.WinCE:
 								return CICMPDLL.IcmpCloseHandleCE(handle);
@@ -90,6 +92,7 @@ namespace nsoftware
 						switch (Environment.OSVersion.Platform)
 						{
 							case PlatformID.Win32NT:
+							case PlatformID.Unix:
 								return CICMPDLL.IcmpSendEchoNT(handle, destAddress, requestData, requestSize, ref options, replyBuffer, replySize, timeout);
 							case PlatformID.WinCE:
 								return CICMPDLL.IcmpSendEchoCE(handle, destAddress, requestData, requestSize, ref options, replyBuffer, replySize, timeout);

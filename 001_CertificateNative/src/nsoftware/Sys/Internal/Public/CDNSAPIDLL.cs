@@ -199,9 +199,9 @@ namespace nsoftware.Sys.Internal.Public {
 			IntPtr pResults = IntPtr.Zero;
 			IntPtr pRecord = IntPtr.Zero;
 
-			// Only NT-family Windows is accepted; any other platform throws before the native
-			// call.
-			if (Environment.OSVersion.Platform != PlatformID.Win32NT)
+			// Only NT-family Windows, and Unix where the dnsapi stand-in is mapped in, are
+			// accepted; any other platform throws before the native call.
+			if (Environment.OSVersion.Platform != PlatformID.Win32NT && Environment.OSVersion.Platform != PlatformID.Unix)
 				throw new NotSupportedException();
 
 			ArrayList records = new ArrayList();

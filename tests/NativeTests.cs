@@ -1,0 +1,72 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Net;
+using System.Runtime.InteropServices;
+using System.Text;
+using nsoftware.Sys.Internal.Public;
+using Xunit;
+
+namespace MelmeTro.Tests
+{
+  /// <summary>
+  /// The native lookups of 001_CertificateNative: on Linux they run on the dnsapi/icmp stand-in
+  /// (stubs/winnet, mapped in melmetro.exe.config).
+  /// </summary>
+  public class NativeTests
+  {
+    [Fact]
+    public void DnsLookupReturnsHostsFileAddress()
+    {
+      var rows = new List<Tuple<string, int, string, ArrayList>>();
+      CDNSAPIDLL.GetDNSRecords("localhost", 1, (name, type, ttl, length, section, value, info, fields) =>
+        rows.Add(Tuple.Create(name, type, section, fields)));
+
+      Assert.NotEmpty(rows);
+      Assert.All(rows, r => Assert.Equal(1, r.Item2));
+      Assert.Contains(rows, r => r.Item1 == "localhost" && r.Item3 == "Answer" && (string)r.Item4[0] == "127.0.0.1");
+    }
+
+    [Fact]
+    public void DnsCacheTableListsEachEntryWithPaddedLabels()
+    {
+      string table = CDNSAPIDLL.DnsGetCacheDataTable();
+
+      Assert.Contains("localhost\r\n----------------------------------------\r\n", table);
+      Assert.Contains("Record Name . . . . . : localhost\r\n", table);
+      Assert.Contains("Record Type . . . . . : 1(A)\r\n", table);
+      Assert.Contains("Section . . . . . . . : Answer\r\n", table);
+      Assert.Contains("A Record  . . . . . . : 127.0.0.1" + Environment.NewLine, table);
+    }
+
+    [Fact]
+    public void PingLoopbackEchoesData()
+    {
+      IntPtr handle = CICMPDLL.IcmpCreateFile();
+      Assert.NotEqual(IntPtr.Zero, handle);
+      Assert.NotEqual(new IntPtr(-1), handle);
+      byte[] data = Encoding.ASCII.GetBytes("melmetro echo");
+      int size = Marshal.SizeOf(typeof(icmp_echo_reply)) + data.Length + 8;
+      IntPtr buffer = Marshal.AllocHGlobal(size);
+      try
+      {
+        var options = new ip_option_information { Ttl = 64 };
+        int destination = BitConverter.ToInt32(IPAddress.Loopback.GetAddressBytes(), 0);
+        int count = CICMPDLL.IcmpSendEcho(handle, destination, data, (short)data.Length, ref options, buffer, size, 2000);
+
+        Assert.Equal(1, count);
+        var reply = (icmp_echo_reply)Marshal.PtrToStructure(buffer, typeof(icmp_echo_reply));
+        Assert.Equal(0, reply.Status);
+        Assert.Equal("127.0.0.1", new IPAddress((long)(uint)reply.Address).ToString());
+        byte[] echoed = new byte[reply.DataSize];
+        Marshal.Copy(reply.Data, echoed, 0, echoed.Length);
+        Assert.Equal(data, echoed);
+      }
+      finally
+      {
+        Marshal.FreeHGlobal(buffer);
+        Assert.True(CICMPDLL.IcmpCloseHandle(handle));
+      }
+    }
+  }
+}
