@@ -28,6 +28,16 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void DnsLookupErrorCarriesNativeCode()
+    {
+      // The resolver refuses a query with no name (ERROR_INVALID_PARAMETER, 87).
+      var e = Assert.Throws<Exception>(() => CDNSAPIDLL.GetDNSRecords(null, 1, null));
+
+      Assert.StartsWith("[87] ", e.Message);
+      Assert.True(e.Message.Length > 5);
+    }
+
+    [Fact]
     public void DnsCacheTableListsEachEntryWithPaddedLabels()
     {
       string table = CDNSAPIDLL.DnsGetCacheDataTable();
