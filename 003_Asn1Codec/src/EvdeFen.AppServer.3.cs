@@ -76,7 +76,7 @@ namespace Asn1Codec
 			{
 				return authTag.j();
 			}
-			return GetProgressEnabled() ? TextCodec3.EncodeDefault(GetAuthTagHex()) : base.GetAuthTagBytes();
+			return GetProgressEnabled() ? PemEncodingHelper.EncodeDefault(GetAuthTagHex()) : base.GetAuthTagBytes();
 		}
 	}
 
@@ -87,7 +87,7 @@ namespace Asn1Codec
 		}
 	}
 
-	internal sealed class Support : BufferDefaults
+	internal sealed class Support : SessionBase
 	{
 		public const int FlagUiForbidden = 1;
 		/// <summary>
@@ -109,8 +109,8 @@ namespace Asn1Codec
 		private int protectionFlags;
 		private ByteBuffer2 inputData;
 		private ByteBuffer2 outputData;
-		private BufferedStreamBase inputStream;
-		private BufferedStreamBase outputStream;
+		private StreamAdapter inputStream;
+		private StreamAdapter outputStream;
 		private bool closeInput;
 		private bool closeInputStreamAfterProcessing;
 		private TcpResponseReader.ConnectionState state;
@@ -255,17 +255,17 @@ namespace Asn1Codec
 			ResetState();
 		}
 
-		public void SetInputStream(BufferedStreamBase stream)
+		public void SetInputStream(StreamAdapter stream)
 		{
 			inputStream = stream;
 		}
 
-		public void SetOutputStream(BufferedStreamBase stream)
+		public void SetOutputStream(StreamAdapter stream)
 		{
 			outputStream = stream;
 		}
 
-		protected internal override string ApplySetting(ConfigEntry2 setting)
+		protected internal override string ApplySetting(IConfigReader setting)
 		{
 			if (setting.X("CloseInputStreamAfterProcessing"))
 			{
@@ -326,9 +326,9 @@ namespace Asn1Codec
 			state.startTicks = 0L;
 			// The Overwrite check applies only when the output goes to a file and no output stream
 			// was given.
-			if (outputStream == null && state.third.S() > 0 && !state.active && PemEncoder.O(state.third.Q()))
+			if (outputStream == null && state.third.S() > 0 && !state.active && SignatureCryptoHelper.O(state.third.Q()))
 			{
-				throw new PgpException(111, "OutputFile already exists and Overwrite is False.");
+				throw new OpmlException(111, "OutputFile already exists and Overwrite is False.");
 			}
 			state.closed = false;
 			closeInput = false;
@@ -339,18 +339,18 @@ namespace Asn1Codec
 				{
 					try
 					{
-						inputStream = new FileBackedStream(state.second.Q());
+						inputStream = new FileStreamReader(state.second.Q());
 					}
 					catch (FileNotFoundException ex)
 					{
-						throw new PgpException(305, AtomFeed.ConcatValues<string, string>("An I/O exception has occurred: ", PgpException.Y(ex), 5, 60));
+						throw new OpmlException(305, AtomFeed.ConcatValues<string, string>("An I/O exception has occurred: ", OpmlException.GetErrorText(ex), 5, 60));
 					}
 				}
 				else
 				{
 					// With no input stream and no input file, the input comes from inputData,
 					// which may be empty.
-					inputStream = new MemoryBackedStream(inputData.j());
+					inputStream = new ByteStream2(inputData.j());
 				}
 			}
 			else
@@ -376,16 +376,16 @@ namespace Asn1Codec
 				{
 					try
 					{
-						outputStream = new FileDataSink(state.third.Q());
+						outputStream = new FileOutputStream(state.third.Q());
 					}
 					catch (FileNotFoundException ex)
 					{
-						throw new PgpException(306, AtomFeed.ConcatValues<string, string>("An I/O exception has occurred: ", PgpException.Y(ex), 381, 324));
+						throw new OpmlException(306, AtomFeed.ConcatValues<string, string>("An I/O exception has occurred: ", OpmlException.GetErrorText(ex), 381, 324));
 					}
 				}
 				else
 				{
-					outputStream = new StreamHelper();
+					outputStream = new StreamBuffer();
 				}
 			}
 			else
@@ -409,9 +409,9 @@ namespace Asn1Codec
 				{
 					// The in-memory result is copied to outputData before the stream is closed, so
 					// GetOutputData holds the last result.
-					if (outputStream is StreamHelper)
+					if (outputStream is StreamBuffer)
 					{
-						outputData.u(((StreamHelper)outputStream).ToByteArray());
+						outputData.u(((StreamBuffer)outputStream).ToByteArray());
 					}
 					outputStream.Close();
 					outputStream = null;
@@ -419,7 +419,7 @@ namespace Asn1Codec
 			}
 			catch (IOException)
 			{
-				throw new PgpException(304, "Error writing data.");
+				throw new OpmlException(304, "Error writing data.");
 			}
 		}
 
@@ -454,7 +454,7 @@ namespace Asn1Codec
 				}
 				catch (IOException ex)
 				{
-					throw new PgpException(104, AtomFeed.ConcatValues<string, string>("An I/O exception has occurred: ", PgpException.Y(ex), 244, 205));
+					throw new OpmlException(104, AtomFeed.ConcatValues<string, string>("An I/O exception has occurred: ", OpmlException.GetErrorText(ex), 244, 205));
 				}
 			}
 			finally
@@ -494,14 +494,14 @@ namespace Asn1Codec
 				if (!CryptProtectData(ref input, description.Q(), ref entropyBlob, IntPtr.Zero, ref promptStruct, flags, ref output))
 				{
 					int error = XmlDeclaration.ReadLastError(620, 605);
-					throw new PgpException(109, MessageBuilder.M<string, string, string>("Cannot protect data (Error 0x", SocketInterruptedException.FormatWithPattern<string>(ref error, "X", 728, 753), ").", 465, 'ư'));
+					throw new OpmlException(109, MessageBuilder.M<string, string, string>("Cannot protect data (Error 0x", SocketInterruptedException.FormatWithPattern<string>(ref error, "X", 728, 753), ").", 465, 'ư'));
 				}
 				// This compares the whole flag value, not one bit: only a value of exactly
 				// FlagCredSync (8) returns the shared default array and not the protected bytes; 8
 				// plus any other flag still returns output.
 				if (protectionFlags == FlagCredSync)
 				{
-					return BufferDefaults.v;
+					return SessionBase.v;
 				}
 				byte[] result = new byte[output.Length];
 				ArrayBlock.CopyFromPointer(output.Data, result, 0, output.Length, 'Ν', 994);
@@ -549,7 +549,7 @@ namespace Asn1Codec
 				if (!CryptUnprotectData(ref input, ref descriptionText, ref entropyBlob, IntPtr.Zero, ref promptStruct, flags, ref output))
 				{
 					int error = XmlDeclaration.ReadLastError(710, 759);
-					throw new PgpException(110, MessageBuilder.M<string, string, string>("Cannot unprotect data (Error 0x", SocketInterruptedException.FormatWithPattern<string>(ref error, "X", 768, 809), ").", 158, 'ÿ'));
+					throw new OpmlException(110, MessageBuilder.M<string, string, string>("Cannot unprotect data (Error 0x", SocketInterruptedException.FormatWithPattern<string>(ref error, "X", 768, 809), ").", 158, 'ÿ'));
 				}
 				// The description stored with the data is read back into the description buffer,
 				// replacing what the caller set.

@@ -1,4 +1,3 @@
-using rsbsvc;
 
 namespace kwo170n
 {
@@ -22,6 +21,11 @@ namespace kwo170n
 			double value = nvi.b.g(args[0], 0.0);
 			double exponent = nvi.b.g(args[1], 0.0);
 			return Raw.d(value, exponent, 499, 'Ƴ');
+		}
+
+		internal static double i(double value, int key, int check)
+		{
+			return System.Math.Ceiling(value);
 		}
 	}
 }

@@ -1,12 +1,11 @@
 using System;
-using System.PluggableServices.Formatters;
 
 namespace MelmeTro.Formatters
 {
 	/// <summary>
 	/// SQRT returns the square root as text.
 	/// </summary>
-	public class SqrtFormatter : function, MIRORELFormatter
+	public partial class SqrtFormatter : function, MIRORELFormatter
 	{
 
 		public string Info()

@@ -6,7 +6,7 @@ namespace MelmeTro.help.odata
   /// Help page for the CacheLocation setting. It writes one fixed HTML block and nothing in it
   /// depends on the request.
   /// </summary>
-  internal sealed class CalviLia_p_CacheLocation_rst : Asn1Codec.KeywordBase, Asn1Codec.IMirorelPage
+  internal sealed partial class CalviLia_p_CacheLocation_rst : Asn1Codec.KeywordBase, Asn1Codec.IMirorelPage
   {
 
     
@@ -71,7 +71,7 @@ Asn1Codec.PrintTagHandler.WriteOutput(new Asn1Codec.PrintTagHandler("<! -- END C
     }
     public void ExecMIROREL(Asn1Codec.RequestContext ctx)
     {
-        Asn1Codec.KeywordBase.ExecKeyword(this, ctx);
+        Asn1Codec.KeywordBase.B(this, ctx);
     }
 
  }

@@ -19,7 +19,7 @@ namespace MelmeTro.help.odata {
  /// expand, separator, list, range and recurse parameters and the _attr, _index, _value, _count and
  /// _separator attributes the loop sets.
  /// </summary>
- internal sealed class pg_RSBenum_rst : Asn1Codec.KeywordBase, Asn1Codec.IMirorelPage {
+ internal sealed partial class pg_RSBenum_rst : Asn1Codec.KeywordBase, Asn1Codec.IMirorelPage {
 
  public  pg_RSBenum_rst() : base(null, null, null, "*") { }
  protected internal override void Exec (Asn1Codec.RequestContext ctx) {
@@ -48,5 +48,5 @@ Asn1Codec.PrintTagHandler.WriteOutput(new Asn1Codec.PrintTagHandler("<! -- END C
  public Asn1Codec.KeywordBase GetRootKeyWord() { var t = this; return t; }
  public void ExecMIROREL (Asn1Codec.RequestContext ctx) {
   // Delegates to the shared dispatcher, which ends up in Exec.
-  Asn1Codec.KeywordBase.ExecKey(this, ctx); } }
+  Asn1Codec.KeywordBase.B(this, ctx); } }
 }

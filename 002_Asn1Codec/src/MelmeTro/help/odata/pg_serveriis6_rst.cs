@@ -6,7 +6,7 @@ namespace MelmeTro.help.odata {
   /// Help page describing hosting on IIS 6. Besides the IIS 5 steps it adds a section on granting
   /// folder permissions to the application pool identity.
   /// </summary>
-  sealed class pg_serveriis6_rst : KeywordBase, IMirorelPage {
+  sealed partial class pg_serveriis6_rst : KeywordBase, IMirorelPage {
     
     public pg_serveriis6_rst() : base(null, null, null, "*") {}
     
@@ -142,7 +142,7 @@ API Server は、インストールディレクトリに位置する、www フ�
     /// Delegates execution to the shared keyword runner.
     /// </summary>
     public void ExecMIROREL(RequestContext ctx) {
-      KeywordBase.Execute(this, ctx);
+      KeywordBase.B(this, ctx);
     }
   }
 }
