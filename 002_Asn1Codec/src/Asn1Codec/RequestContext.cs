@@ -32,6 +32,7 @@ namespace Asn1Codec
 		public DiagnosticLogger config = null;
 
 		private readonly MirorelRequestHandler host;
+		private FormatterLoader registry = new FormatterLoader();
 		private Hashtable items = new Hashtable();
 		private Hashtable objects = new Hashtable();
 		private Stack sources = new Stack();
@@ -46,6 +47,9 @@ namespace Asn1Codec
 			inputBuffer = input;
 			source = output;
 			resultStack.Push(host.GetConfigPath());
+			// Types are found through the imports of the request, then the host's assemblies.
+			ProxySettings types = new ReflectionResolver(host.GetRequestHandle(), host.GetErrorContext());
+			this.output.T = new ImportResolver(types, host.GetRequestHandle());
 
 			FeedElement inputItem = new FeedElement(InputItemName);
 			FeedElement metaItem = new FeedElement(MetaItemName);
@@ -63,6 +67,32 @@ namespace Asn1Codec
 		public CatalogPath GetRouteTable()
 		{
 			return host.GetRequestHandle();
+		}
+
+		/// <summary>Resolves the type names of operations, formatters and compiled scripts.</summary>
+		public ProxySettings GetWriter()
+		{
+			return output.T;
+		}
+
+		public SessionOptions GetOutputSettings()
+		{
+			return output;
+		}
+
+		public MIRORELFormatter GetFormatter(string name)
+		{
+			return registry.GetFormatter(name, this);
+		}
+
+		public MIRORELItemFormatter GetItemFormatter(string name)
+		{
+			return registry.GetItemFormatter(name, this);
+		}
+
+		public MIRORELFeedFormatter GetFeedFormatter(string name)
+		{
+			return registry.GetFeedFormatter(name, this);
 		}
 
 		public FeedElement FindItem(string name)
@@ -151,13 +181,10 @@ namespace Asn1Codec
 				objects.Remove(name.ToLower());
 		}
 
-		/// <summary>Runs an operation found by its name (fileListDir).</summary>
+		/// <summary>Runs an operation found by its name (fileListDir) in the request's types.</summary>
 		public void RunOperation(string name, FeedElement input, DateBound callback, FeedElement output, FeedElement meta)
 		{
-			MIRORELOperation operation = MIRORELEngine.CreateOperation(name, host.GetServiceName());
-			if (operation == null)
-				throw new MIRORELException("mirorel:call", "Unknown operation: " + name);
-			ExecuteOperation(operation, input, callback, output, meta);
+			ExecuteOperation(registry.GetOperation(name, this), input, callback, output, meta);
 		}
 
 		/// <summary>

@@ -30,6 +30,9 @@ namespace Asn1Codec
 		/// <summary>The format keywords in force, innermost first.</summary>
 		public ObjectStack2 Formats = new ObjectStack2();
 
+		/// <summary>The type names of the request resolve through it (imports, then the host's assemblies).</summary>
+		public ProxySettings T = null;
+
 		/// <summary>The key of the connector catalog cache.</summary>
 		public string K = null;
 
