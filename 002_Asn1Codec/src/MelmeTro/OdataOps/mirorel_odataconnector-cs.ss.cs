@@ -199,7 +199,7 @@ namespace MelmeTro.OdataOps
     /// <summary>
     /// Opeartion that supports saving the schema of an OData resource.
     /// </summary>
-    public class SaveSchema : MIRORELOperation
+    public partial class SaveSchema : MIRORELOperation
     {
         /// <summary>
         /// Returns a description of this function or service.
