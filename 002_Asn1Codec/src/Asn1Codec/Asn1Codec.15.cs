@@ -518,6 +518,7 @@ namespace Asn1Codec {
 	}
 
 	internal interface FileService : MelmeTro.MIRORELFileService {
+		/// <summary>Moves a file (the move operation calls it).</summary>
 		void CopyTo(string source, string destination, string flags);
 		void Rename(string path, string flags);
 		void ReplaceFile(string path, string flags);
@@ -525,6 +526,7 @@ namespace Asn1Codec {
 		bool FileExists(string path, string flags);
 		string ReadText(string path, string flags);
 		string GetMimeType(string path);
+		/// <summary>Copies a file (the copy operation calls it).</summary>
 		void MoveTo(string source, string destination, string flags);
 	}
 

@@ -91,7 +91,7 @@ namespace Asn1Codec
 			return result;
 		}
 
-		public void CopyTo(string c, string d, string e)
+		public void MoveTo(string c, string d, string e)
 		{
 			bool overwrite = true;
 			if (StringIndexer.N<string, string>(e, "f", 39, 87) < 0)
@@ -135,7 +135,7 @@ namespace Asn1Codec
 			return result;
 		}
 
-		public void MoveTo(string c, string d, string e)
+		public void CopyTo(string c, string d, string e)
 		{
 			string source = this.ResolvePath(c);
 			string dest = this.ResolvePath(d);

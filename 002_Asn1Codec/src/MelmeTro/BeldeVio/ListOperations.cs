@@ -43,8 +43,8 @@ namespace MelmeTro.BeldeVio {
 						mirorelContext.SetOutput("mirorel:info" , (string)Asn1Codec.MirorelSupport.ConvertToText(opInfo));
 					if (listsource){
 						string source = "";
-						for (  int j = 0; j < opInfo.inputs.asc(); j++){
-							string line = ((Asn1Codec.CompileOptions)opInfo.inputs.v(j)).Owner;
+						for (  int j = 0; j < opInfo.inputs.GetCount(); j++){
+							string line = ((Asn1Codec.CompileOptions)opInfo.inputs.GetAt(j)).Owner;
 							if (Asn1Codec.ColumnOrdinalComparer.IsDifferentText<string, string>(line, "", 551, 586))
 								source = source + " " + line;
 						}

@@ -72,7 +72,7 @@ namespace MelmeTro.FileOps
 
                 SourcePath = source;
 
-                int lastSlash = IndexFinder.o(SourcePath, FileItem.Separator);
+                int lastSlash = SourcePath.LastIndexOf(FileItem.Separator);
                 if (lastSlash != -1) { SourcePath = ByteConverter.Substring(SourcePath, 0, lastSlash); }
 
                 try
@@ -111,7 +111,7 @@ namespace MelmeTro.FileOps
             {
                 String dest = destination;
 
-                int lastSlash = IndexFinder.o(dest, FileItem.Separator);
+                int lastSlash = dest.LastIndexOf(FileItem.Separator);
                 if (lastSlash != -1) { dest = ByteConverter.Substring(dest, 0, lastSlash); }
                 try
                 {

@@ -72,8 +72,8 @@ namespace MelmeTro.FileOps
             {
                 byte[] dataEnc = MelmeTro.AppOps.GetAPIRequestLogs.EncodeBytes(KeyStoreWrapper.GetEncoding(enc), data);
                 OutputStream cc = (OutputStream)((MIRORELFileService)fs).OpenWrite(fileName, fopenMode, truncate);
-                cc.u(dataEnc);
-                cc.y();
+                cc.Write(dataEnc);
+                cc.Flush();
             }
             catch (IOException e)
             {
