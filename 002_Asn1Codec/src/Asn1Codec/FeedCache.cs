@@ -43,7 +43,7 @@ namespace Asn1Codec {
         public FeedCache(RequestContext c, string name, MelmeTro.MIRORELOperation op) {
             object o;
 
-            o = new SSN(op);
+            o = new OperationInvoker(op);
             this.source = (StoreBase)o;
         }
         private bool IsSameItem(FeedElement first, FeedElement second, bool keyExists) {

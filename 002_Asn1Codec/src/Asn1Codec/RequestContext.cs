@@ -134,6 +134,13 @@ namespace Asn1Codec
 
 		public FeedElement PopItem() { return metas.Count == 0 ? null : (FeedElement)metas.Pop(); }
 
+		/// <summary>The request's own meta item, under the ones of the operations it calls.</summary>
+		public FeedElement GetCurrentItem()
+		{
+			object[] stack = metas.ToArray();
+			return stack.Length == 0 ? null : (FeedElement)stack[stack.Length - 1];
+		}
+
 		public void PushOperation(object writer) { operations.Push(writer); }
 
 		public object PopOperation() { return operations.Pop(); }
@@ -181,17 +188,27 @@ namespace Asn1Codec
 				objects.Remove(name.ToLower());
 		}
 
+		public MIRORELOperation GetOperation(string name)
+		{
+			return registry.GetOperation(name, this);
+		}
+
 		/// <summary>Runs an operation found by its name (fileListDir) in the request's types.</summary>
 		public void RunOperation(string name, FeedElement input, DateBound callback, FeedElement output, FeedElement meta)
 		{
-			ExecuteOperation(registry.GetOperation(name, this), input, callback, output, meta);
+			Execute(new OperationInvoker(name), input, callback, output, meta);
+		}
+
+		public void ExecuteOperation(MIRORELOperation operation, FeedElement input, DateBound callback, FeedElement output, FeedElement meta)
+		{
+			Execute(new OperationInvoker(operation), input, callback, output, meta);
 		}
 
 		/// <summary>
-		/// Runs an operation with the given items on top of the stacks. The OperationContext takes the
-		/// writer off the operation stack; with no callback the current writer is pushed again for it.
+		/// Runs an operation with the given items on top of the stacks. The invoker takes the writer
+		/// off the operation stack; with no callback the current writer is pushed again for it.
 		/// </summary>
-		public void ExecuteOperation(MIRORELOperation operation, FeedElement input, DateBound callback, FeedElement output, FeedElement meta)
+		private void Execute(OperationInvoker invoker, FeedElement input, DateBound callback, FeedElement output, FeedElement meta)
 		{
 			if (output != null)
 				PushSource(output);
@@ -202,7 +219,7 @@ namespace Asn1Codec
 			PushOperation(callback != null ? callback : operations.Peek());
 			try
 			{
-				operation.Exec(new OperationContext(this));
+				invoker.Run(this, false);
 			}
 			finally
 			{
@@ -311,7 +328,10 @@ namespace Asn1Codec
 						output.o = "console";
 				}
 				else if (name == "@infocon")
+				{
+					output.Format = "info";
 					output.o = "infocon";
+				}
 				else if (name == "@ctable")
 					output.TableFormat = true;
 				else if (name == "@csize")

@@ -509,7 +509,7 @@ namespace Asn1Codec
 			}
 		}
 
-		public void EmitItem(RequestContext context, FeedElement item)
+		public void WriteEntry(RequestContext context, FeedElement item)
 		{
 			// Items are forwarded only when a writer was captured during Invoke. Before that, or
 			// with no previous operation, they are dropped.
@@ -522,7 +522,7 @@ namespace Asn1Codec
 				if (current != top)
 					(current as FeedElement).CopyAttributes(top);
 
-				parentWriter.EmitItem(context, item);
+				parentWriter.WriteEntry(context, item);
 			}
 		}
 	}
@@ -747,7 +747,7 @@ namespace Asn1Codec
 
 			}
 		}
-		public virtual void EmitItem(RequestContext context, FeedElement item)
+		public virtual void WriteEntry(RequestContext context, FeedElement item)
 		{
 			// The source item is detached and refilled with each emitted item, then detached again
 			// after forwarding. The same object is reused for every item.
@@ -763,7 +763,7 @@ namespace Asn1Codec
 			// block.
 			callerContext.PushItem((FeedElement)current);
 			state.Pushed = true;
-			parentWriter.EmitItem(callerContext, sourceItem);
+			parentWriter.WriteEntry(callerContext, sourceItem);
 			sourceItem.SetOwner(null);
 
 			if (page.GetRootKeyWord() != null && page.GetRootKeyWord().GetCache() != null)
@@ -932,14 +932,14 @@ namespace Asn1Codec
 			}
 		}
 
-		public override void EmitItem(RequestContext context, FeedElement item)
+		public override void WriteEntry(RequestContext context, FeedElement item)
 		{
 			// Every item is counted, including items emitted when no writer was captured.
 			itemCount++;
 
 			if (parentWriter != null)
 			{
-				parentWriter.EmitItem(context, item);
+				parentWriter.WriteEntry(context, item);
 			}
 
 			if (page.GetRootKeyWord() != null && page.GetRootKeyWord().GetCache() != null)

@@ -6,6 +6,9 @@ namespace Asn1Codec
 		/// <summary>The output format: console, html, json, jsonp, rss, atom, csv, infocon, ...</summary>
 		public string o = null;
 
+		/// <summary>"info" when the request asks for the operation's info instead of running it.</summary>
+		public string Format = null;
+
 		/// <summary>@jsonp: the name of the callback the JSON is wrapped in.</summary>
 		public string c = null;
 

@@ -25,7 +25,9 @@ namespace MelmeTro
     {
       RequestContext request = ((OperationContext)context).GetSource();
       request.ExecuteOperation(operation, null, writer, null, null);
-      writer.CompleteRequest(request);
+      // A request for the info is answered by the info itself; no feed is written.
+      if (request.output.Format != "info")
+        writer.CompleteRequest(request);
       ran = true;
     }
   }

@@ -60,8 +60,8 @@ namespace MelmeTro
     }
 
     /// <summary>
-    /// Calls an operation by its name: the help flag (@infocon) prints its info, otherwise it runs
-    /// with the inputs and its items go to the response stream.
+    /// Calls an operation by its name: it runs with the inputs and its items go to the response
+    /// stream, or with the help flag (@infocon) its info is written instead.
     /// </summary>
     public void Call(string name)
     {
@@ -71,18 +71,17 @@ namespace MelmeTro
         throw new MIRORELException("mirorel:call", "Unknown operation: " + name);
       }
 
+      bool ran = false;
+      Run(operation, ref ran);
+      if (ran)
+        return;
+      // Without the runtime, the help flag still gets the operation's info as it stands.
       if (input.ContainsKey("@infocon"))
       {
         Write(operation.Info() + "\n");
         return;
       }
-
-      bool ran = false;
-      Run(operation, ref ran);
-      if (!ran)
-      {
-        throw new MIRORELException("mirorel:call", "The runtime that runs operations is not in this build; " + name + " cannot run.");
-      }
+      throw new MIRORELException("mirorel:call", "The runtime that runs operations is not in this build; " + name + " cannot run.");
     }
 
     /// <summary>Creates the runtime's request context for the inputs (MIRORELEngine.Run.cs).</summary>
