@@ -7,7 +7,7 @@ namespace nsoftware.Sys.Internal.Public
 	/// A CryptoAPI provider context (CryptAcquireContext) opened for a provider name, as the S/MIME
 	/// and certificate code hands it to the crypt32 calls.
 	/// </summary>
-	public sealed class SMIMECryptProv
+	public class SMIMECryptProv
 	{
 		private IntPtr handle = IntPtr.Zero;
 

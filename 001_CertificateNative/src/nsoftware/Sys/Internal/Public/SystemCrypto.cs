@@ -19,7 +19,7 @@ namespace nsoftware.Sys.Internal.Public
 	/// <summary>
 	/// A block of unmanaged memory handed to crypt32 as a CRYPT_BLOB; it is freed with the object.
 	/// </summary>
-	public sealed class CAPIBlob
+	public class CAPIBlob
 	{
 		private IntPtr data = IntPtr.Zero;
 		private int size = 0;
