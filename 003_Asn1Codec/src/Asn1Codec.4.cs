@@ -169,7 +169,7 @@ namespace Asn1Codec
         
         public static string DecodeKey(byte[] key)
         {
-            return TextCodec3.DecodeAsciiOrLatin1(StreamCodec.EncodeHexBytes(key, true)) as string;
+            return PemEncodingHelper.DecodeAsciiOrLatin1(StreamCodec.EncodeHexBytes(key, true)) as string;
         }
         
         public bool KeyEquals(byte[] other)
@@ -276,7 +276,7 @@ namespace Asn1Codec
         {
             CacheEntry oldest = null;
             System.Collections.IEnumerator keys = (System.Collections.IEnumerator)HashtableUtil.X((System.Collections.IDictionary)(this.entries));
-            NamespaceList expired = new NamespaceList();
+            EntryList expired = new EntryList();
             while (keys.MoveNext())
             {
                 string keyText = (string)keys.Current;
@@ -350,7 +350,7 @@ namespace Asn1Codec
             {
                 // This throws the same code as EmptyStackCode (3501) so that callers can tell an
                 // empty-stack error apart from other failures.
-                throw new PgpException(3501, "Stack is empty.");
+                throw new OpmlException(3501, "Stack is empty.");
             }
             // The top of the stack is the last item in the list, so Push, Pop and Peek all work at
             // the tail.
@@ -365,7 +365,7 @@ namespace Asn1Codec
             bool hasItems = !this.IsEmpty();
             if (!hasItems)
             {
-                throw new PgpException(3501, "Stack is empty.");
+                throw new OpmlException(3501, "Stack is empty.");
             }
             top = this.items.GetItemAt(this.GetCount() - 1);
             return top;
@@ -383,7 +383,7 @@ namespace Asn1Codec
         
         public void Clear()
         {
-            HashWriter.ClearArrayList<System.Collections.ArrayList>(this.items, 886, 789);
+            TableInfoCollection.ClearArrayList<System.Collections.ArrayList>(this.items, 886, 789);
         }
         
         /// <summary>
@@ -395,7 +395,7 @@ namespace Asn1Codec
             return this.items.GetItemAt(this.GetCount() - depth - 1);
         }
         
-        private NamespaceList items = new NamespaceList();
+        private EntryList items = new EntryList();
 
         internal sealed class StackFrame
         {

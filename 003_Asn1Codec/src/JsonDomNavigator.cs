@@ -5,7 +5,7 @@ using System.Globalization;
 using System;
 
 namespace Asn1Codec {
-	internal sealed class JsonDomNavigator : CodecBase {
+	internal sealed class JsonDomNavigator : ScriptSession {
 		public const int ErrorBaseCode = 10000;
 		public const int ErrorUnknownToken = 10231;
 		public const int ErrorInvalidJson = 10232;
@@ -124,7 +124,7 @@ namespace Asn1Codec {
 			GetCompressionLevel();
 		}
 
-		protected internal override string ApplySetting(ConfigEntry2 ac) {
+		protected internal override string ApplySetting(IConfigReader ac) {
 			if (ac.X("CacheContent")) {
 				if (ac.t()) {
 					return "" + GetIncludeValues();
@@ -242,14 +242,14 @@ namespace Asn1Codec {
 					return currentNode.GetLevel();
 				}
 
-				throw new PgpException(10233, "Invalid XPath.");
+				throw new OpmlException(10233, "Invalid XPath.");
 			}
 
 			return this.context.Session.GetMark();
 		}
 
-		public NamespaceList GetChildren() {
-			return ((selectedNode == null) ? new NamespaceList() : selectedNode.CloneChildren()) as NamespaceList;
+		public EntryList GetChildren() {
+			return ((selectedNode == null) ? new EntryList() : selectedNode.CloneChildren()) as EntryList;
 		}
 
 		public string GetNodeText() {
@@ -280,7 +280,7 @@ namespace Asn1Codec {
 		public void RequireNode(string ac) {
 			bool ad = IsJsonPath(ac);
 			if (ac != null && ac != "" && ac != (ad ? "@" : ".") && !MoveToPath(ac, ad)) {
-				throw new PgpException(10233, "Invalid XPath.");
+				throw new OpmlException(10233, "Invalid XPath.");
 			}
 		}
 
@@ -300,7 +300,7 @@ namespace Asn1Codec {
 		public bool MoveToPath(string ac, bool ad) {
 			if (ac != null && ac != "" && ac != (ad ? "@" : ".")) {
 				if (currentNode == null) {
-					throw new PgpException(10234, "DOM tree unavailable (set BuildDOM to true and reparse).");
+					throw new OpmlException(10234, "DOM tree unavailable (set BuildDOM to true and reparse).");
 				}
 
 				PathNode node;
@@ -362,7 +362,7 @@ namespace Asn1Codec {
 		}
 
 		public string SliceText(int ac, int ad) {
-			return TextCodec3.SubstringRange(this.context.Path, ac, ad);
+			return PemEncodingHelper.SubstringRange(this.context.Path, ac, ad);
 		}
 
 		public string GetTrailingText() {
@@ -373,7 +373,7 @@ namespace Asn1Codec {
 			// Raw mode returns the source slice from BaseIndex when the node has no collected
 			// text.
 			if (this.useRawValues && selectedNode.Text.Length <= 0 && selectedNode.BaseIndex > selectedNode.Index) {
-				return TextCodec3.SubstringRange(this.context.Path, selectedNode.BaseIndex, selectedNode.Marker3);
+				return PemEncodingHelper.SubstringRange(this.context.Path, selectedNode.BaseIndex, selectedNode.Marker3);
 			}
 
 			return selectedNode.Text.ToText();
@@ -395,7 +395,7 @@ namespace Asn1Codec {
 				this.context.Path = this.context.Path + ac;
 			} else {
 				StringBuilder stringBuilder = new StringBuilder();
-				stringBuilder.Append(TextCodec3.SubstringFrom(this.context.Path, tokenStart - 1));
+				stringBuilder.Append(PemEncodingHelper.SubstringFrom(this.context.Path, tokenStart - 1));
 				tokenStart = 1;
 				position = stringBuilder.Length;
 				stringBuilder.Append(ac);
@@ -497,7 +497,7 @@ namespace Asn1Codec {
 							FlushToken(0);
 							parseState = 13;
 						} else {
-							throw new PgpException(ErrorInvalidJson, "Invalid JSON markup.");
+							throw new OpmlException(ErrorInvalidJson, "Invalid JSON markup.");
 						}
 					}
 					break;
@@ -527,7 +527,7 @@ namespace Asn1Codec {
 					parseState = 6;
 					break;
 				default:
-					throw new PgpException(ErrorInvalidJson, "Invalid JSON markup.");
+					throw new OpmlException(ErrorInvalidJson, "Invalid JSON markup.");
 				}
 				break;
 			case 5:
@@ -592,7 +592,7 @@ namespace Asn1Codec {
 				if (c == ':') {
 					parseState = 5;
 				} else {
-					throw new PgpException(ErrorInvalidJson, "Invalid JSON markup.");
+					throw new OpmlException(ErrorInvalidJson, "Invalid JSON markup.");
 				}
 				break;
 			case 11:
@@ -615,7 +615,7 @@ namespace Asn1Codec {
 					break;
 				case '}': {
 					if (containerStack.Pop() != 2) {
-						throw new PgpException(ErrorInvalidJson, "Invalid JSON markup.");
+						throw new OpmlException(ErrorInvalidJson, "Invalid JSON markup.");
 					}
 
 					// The Separator holds the previous significant character. A '{' or ',' just
@@ -650,7 +650,7 @@ namespace Asn1Codec {
 				}
 				case ']': {
 					if (containerStack.Pop() != 3) {
-						throw new PgpException(ErrorInvalidJson, "Invalid JSON markup.");
+						throw new OpmlException(ErrorInvalidJson, "Invalid JSON markup.");
 					}
 
 					if (this.context.Separator == '[') {
@@ -688,7 +688,7 @@ namespace Asn1Codec {
 					break;
 				}
 				default:
-					throw new PgpException(ErrorInvalidJson, "Invalid JSON markup.");
+					throw new OpmlException(ErrorInvalidJson, "Invalid JSON markup.");
 				}
 				break;
 			case 6:
@@ -801,19 +801,19 @@ namespace Asn1Codec {
 					} while (num == 2);
 					position--;
 				} else {
-					throw new PgpException(ErrorInvalidJson, "Invalid JSON markup.");
+					throw new OpmlException(ErrorInvalidJson, "Invalid JSON markup.");
 				}
 				break;
 			case 9:
 				if ((num & 5) > 0) {
 					string token = CurrentToken();
 					int kind = 0;
-					if (TextCodec3.EqualsIgnoreCase(token, "true") || TextCodec3.EqualsIgnoreCase(token, "false")) {
+					if (PemEncodingHelper.EqualsIgnoreCase(token, "true") || PemEncodingHelper.EqualsIgnoreCase(token, "false")) {
 						kind = 4;
-					} else if (TextCodec3.EqualsIgnoreCase(token, "null")) {
+					} else if (PemEncodingHelper.EqualsIgnoreCase(token, "null")) {
 						kind = 5;
 					} else {
-						throw new PgpException(ErrorInvalidJson, "Invalid JSON markup.");
+						throw new OpmlException(ErrorInvalidJson, "Invalid JSON markup.");
 					}
 
 					FlushToken(0);
@@ -831,14 +831,14 @@ namespace Asn1Codec {
 					position--;
 					tokenStart = position;
 				} else if (position - tokenStart - 1 >= 5) {
-					throw new PgpException(ErrorInvalidJson, "Invalid JSON markup.");
+					throw new OpmlException(ErrorInvalidJson, "Invalid JSON markup.");
 				}
 				break;
 			case 13:
 				if (inParentheses && c == ')') {
 					inParentheses = false;
 				} else if (!allowTrailing && num != 1) {
-					throw new PgpException(ErrorInvalidJson, "Invalid JSON markup.");
+					throw new OpmlException(ErrorInvalidJson, "Invalid JSON markup.");
 				}
 				break;
 			}
@@ -879,18 +879,18 @@ namespace Asn1Codec {
 			}
 
 			if (!decodeEscapes) {
-				return TextCodec3.SubstringRange(ac, ad, ag);
+				return PemEncodingHelper.SubstringRange(ac, ad, ag);
 			}
 
 			int num = IndexOfChar('\\', ac, ad, ag);
 			if (num < 0) {
-				return TextCodec3.SubstringRange(ac, ad, ag);
+				return PemEncodingHelper.SubstringRange(ac, ad, ag);
 			}
 
-			TextBuilder val = new TextBuilder();
+			TextBuilder2 val = new TextBuilder2();
 			do {
 				if (ad < num) {
-					val.Append(TextCodec3.SubstringRange(ac, ad, num));
+					val.Append(PemEncodingHelper.SubstringRange(ac, ad, num));
 				}
 
 				num++;
@@ -926,8 +926,8 @@ namespace Asn1Codec {
 				default:
 					if (c == 'u' && num + 4 < ag) {
 						byte[] array = new byte[2];
-						array[0] = (byte)(int.Parse(TextCodec3.SubstringRange(ac, num + 1, num + 3), NumberStyles.HexNumber) & 0xFF);
-						array[1] = (byte)(int.Parse(TextCodec3.SubstringRange(ac, num + 3, num + 5), NumberStyles.HexNumber) & 0xFF);
+						array[0] = (byte)(int.Parse(PemEncodingHelper.SubstringRange(ac, num + 1, num + 3), NumberStyles.HexNumber) & 0xFF);
+						array[1] = (byte)(int.Parse(PemEncodingHelper.SubstringRange(ac, num + 3, num + 5), NumberStyles.HexNumber) & 0xFF);
 						val.Append((char)(((array[0] & 0xFF) << 8) | (array[1] & 0xFF)));
 						// ad already points past the 'u'. Adding 4 skips the hex digits.
 						ad += 4;
@@ -944,7 +944,7 @@ namespace Asn1Codec {
 			}
 			while (num >= 0);
 			if (ad < ag) {
-				val.Append(TextCodec3.SubstringRange(ac, ad, ag));
+				val.Append(PemEncodingHelper.SubstringRange(ac, ad, ag));
 			}
 
 			return val.ToText();
@@ -1031,7 +1031,7 @@ namespace Asn1Codec {
 		}
 
 		private string CurrentToken() {
-			return TextCodec3.SubstringRange(this.context.Path, tokenStart, position - 1);
+			return PemEncodingHelper.SubstringRange(this.context.Path, tokenStart, position - 1);
 		}
 
 		/// <summary>

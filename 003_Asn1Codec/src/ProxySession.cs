@@ -16,11 +16,11 @@ namespace Asn1Codec {
             client = owner;
         }
 
-        public override void OnError(PgpException error) {
+        public override void OnError(OpmlException error) {
             client.OnRemoteDisconnect(error);
         }
 
-        public override void OnClose(PgpException error) {
+        public override void OnClose(OpmlException error) {
             client.tt(error);
         }
 
@@ -28,7 +28,7 @@ namespace Asn1Codec {
             client.u(data, complete);
         }
 
-        public override void OnFault(PgpException error) {
+        public override void OnFault(OpmlException error) {
             client.ti(error);
         }
 
@@ -53,8 +53,8 @@ namespace Asn1Codec {
             internal bool IsEncrypted;
             internal bool IsComplete;
             internal string Title;
-            internal NamespaceList Owner;
-            internal TextBuilder Handler;
+            internal EntryList Owner;
+            internal TextBuilder2 Handler;
             internal string Location;
             internal string Tag;
             internal byte[] Data;

@@ -1,13 +1,12 @@
 using System;
 using System.Linq;
-using System.PluggableServices.Formatters;
 
 namespace MelmeTro.Formatters
 {
 	/// <summary>
 	/// RIGHT returns the last num characters of a string.
 	/// </summary>
-	public class right : function, MIRORELFormatter
+	public partial class right : function, MIRORELFormatter
 	{
 
 		public string Info()

@@ -6,7 +6,7 @@ namespace MelmeTro.help.odata
     /// Serves the Japanese help page for the FirewallType option, including a table of proxy types
     /// and their default ports.
     /// </summary>
-    internal sealed class CalviLia_p_FirewallType_rst : Asn1Codec.KeywordBase, Asn1Codec.IMirorelPage
+    internal sealed partial class CalviLia_p_FirewallType_rst : Asn1Codec.KeywordBase, Asn1Codec.IMirorelPage
     {
         public CalviLia_p_FirewallType_rst() : base(null, null, null, "*")
         {
@@ -47,7 +47,7 @@ namespace MelmeTro.help.odata
         public void ExecMIROREL(Asn1Codec.RequestContext ctx)
         {
             // Goes through the shared keyword executor so the base class decides how Exec runs.
-            Asn1Codec.KeywordBase.ExecuteKeyword(this, ctx);
+            Asn1Codec.KeywordBase.B(this, ctx);
         }
     }
 }
