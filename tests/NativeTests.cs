@@ -20,11 +20,31 @@ namespace MelmeTro.Tests
     {
       var rows = new List<Tuple<string, int, string, ArrayList>>();
       CDNSAPIDLL.GetDNSRecords("localhost", 1, (name, type, ttl, length, section, value, info, fields) =>
-        rows.Add(Tuple.Create(name, type, section, fields)));
+      {
+        Assert.Null(value);
+        Assert.Null(info);
+        rows.Add(Tuple.Create(name, type, section, fields));
+      });
 
       Assert.NotEmpty(rows);
       Assert.All(rows, r => Assert.Equal(1, r.Item2));
       Assert.Contains(rows, r => r.Item1 == "localhost" && r.Item3 == "Answer" && (string)r.Item4[0] == "127.0.0.1");
+    }
+
+    [Fact]
+    public void DnsCacheTableCallbackGetsTextInsteadOfFieldList()
+    {
+      var values = new List<string>();
+      string table = CDNSAPIDLL.DnsGetCacheDataTable((name, type, ttl, length, section, value, info, fields) =>
+      {
+        Assert.Null(fields);
+        Assert.StartsWith("\r\nRecord Name . . . . . : " + name + "\r\n", info);
+        if (name == "localhost")
+          values.Add(value);
+      });
+
+      Assert.Contains("127.0.0.1", values);
+      Assert.Contains("localhost", table);
     }
 
     [Fact]
