@@ -283,14 +283,14 @@ namespace Asn1Codec
 		{
 			FeedElement input = FindItem(InputItemName);
 			FeedElement meta = PeekItem();
-			ArrayList names = new ArrayList(input.GetAttributeHash().Keys);
+			ObjectStack2 names = input.FindMatchingItems("*");
 			bool formatSet = false;
-			foreach (string attr in names)
+			for (int index = 0; index < names.GetCount(); index++)
 			{
-				string name = attr;
+				string name = (string)names.GetAt(index);
 				if (!name.StartsWith("@"))
 					continue;
-				string value = input.GetValue(name);
+				string value = (string)input.FindValues(name, true).GetAt(0);
 
 				if (name == "@format")
 				{
