@@ -45,7 +45,7 @@ namespace Asn1Codec {
 		/// which the item stores them.
 		/// </summary>
 		private void process(FeedElement item) {
-			object attrNames = item.GetAttrNames(null, false);
+			object attrNames = item.SelectItems(null, false);
 			string[] names = new String[((ObjectStack2)attrNames).GetCount()];
 
 			for (int i = 0; i < ((ObjectStack2)attrNames).GetCount(); i++) {
@@ -63,7 +63,7 @@ namespace Asn1Codec {
 							if (((ParseState) Utilities2.ParseEndpoint(columnName)) == null)
 								continue;
 
-							data.Name = data.Name + "\n" + qFormat(columnName) + " : " + joinValues(item.GetAttr(columnName, true));
+							data.Name = data.Name + "\n" + qFormat(columnName) + " : " + joinValues(item.FindValues(columnName, true));
 					}
 		
 			} else {
@@ -83,7 +83,7 @@ namespace Asn1Codec {
 
             data.Format.Add(columnName);
             data.Label = data.Label + qFormat(((ParseState)metadata).Source);
-            data.Name = data.Name + qFormat(joinValues(item.GetAttr(columnName, true)));
+            data.Name = data.Name + qFormat(joinValues(item.FindValues(columnName, true)));
 
             rowsRead++;
           }
@@ -97,7 +97,7 @@ namespace Asn1Codec {
 
 							data.Format.Add(columnName);
 							data.Label = data.Label + qFormat(((ParseState)metadata).Source);
-							data.Name = data.Name + qFormat(joinValues(item.GetAttr(columnName, true)));
+							data.Name = data.Name + qFormat(joinValues(item.FindValues(columnName, true)));
 
 							rowsRead++;
 						}
@@ -106,7 +106,7 @@ namespace Asn1Codec {
         } else {
           for (int i = 0; i < data.Format.GetCount(); i++) {
             string columnName = (string)data.Format.GetAt(i);
-            data.Name = data.Name + qFormat(joinValues(item.GetAttr(columnName, true)));
+            data.Name = data.Name + qFormat(joinValues(item.FindValues(columnName, true)));
           }
         }
 		}

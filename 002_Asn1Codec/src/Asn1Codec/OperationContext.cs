@@ -619,7 +619,7 @@ namespace Asn1Codec {
 				// With CopyOutput, the callback gets a clone, so the clear in the finally block
 				// cannot change what was written.
 				if (myevent.output.CopyOutput) {
-					object resolvedItem = FeedElement.Clone ((FeedElement)(item), true);
+					object resolvedItem = FeedElement.CloneItem ((FeedElement)(item), true);
 					item = (FeedElement) (resolvedItem);
 				}
 				callback.WriteEntry (myevent, ((FeedElement)(item)));

@@ -283,7 +283,7 @@ namespace Asn1Codec
 		{
 			FeedElement input = FindItem(InputItemName);
 			FeedElement meta = PeekItem();
-			ObjectStack2 names = input.FindMatchingItems("*");
+			ObjectStack2 names = input.SelectItems(null, false);
 			bool formatSet = false;
 			for (int index = 0; index < names.GetCount(); index++)
 			{
