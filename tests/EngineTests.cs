@@ -142,6 +142,22 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void OperationInLibdirIsFoundByItsName()
+    {
+      string lib = P("lib");
+      Directory.CreateDirectory(lib);
+      var parameters = new System.CodeDom.Compiler.CompilerParameters(new[] { Melmetro.Exe }, Path.Combine(lib, "acme.dll"));
+      var compiled = new Microsoft.CSharp.CSharpCodeProvider().CompileAssemblyFromSource(parameters,
+        "namespace Acme.EchoOps { public class Say : MelmeTro.MIRORELOperation {" +
+        " public string Info() { return \"<mirorel:info desc='Says what it is given.'><input name='text'/></mirorel:info>\"; }" +
+        " public void Exec(MelmeTro.MIRORELContext context) { context.SetOutput(\"text\", context.GetInput(\"text\")); context.PushItem(); } } }");
+      Assert.Empty(compiled.Errors);
+      var r = Melmetro.Run("echoSay", "-@libdir", lib, "--help");
+      Assert.Equal(0, r.code);
+      Assert.Contains("Says what it is given.", r.output);
+    }
+
+    [Fact]
     public void ListOperationsNamesTheFileOperations()
     {
       var r = Melmetro.Run("mirorelListOperations", "-mask", "*ListDir");
