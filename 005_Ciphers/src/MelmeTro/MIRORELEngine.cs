@@ -59,6 +59,21 @@ namespace MelmeTro
       SetUp();
     }
 
+    /// <summary>The context operations run in; made for the inputs given so far when there is none yet.</summary>
+    public MIRORELContext GetContext()
+    {
+      if (context == null)
+        SetUp();
+      if (context == null)
+        throw new MIRORELException("mirorel:context", "The runtime that runs operations is not in this build.");
+      return context;
+    }
+
+    public MIRORELItem CreateItem()
+    {
+      return GetContext().CreateItem();
+    }
+
     /// <summary>
     /// Calls an operation by its name: it runs with the inputs and its items go to the response
     /// stream, or with the help flag (@infocon) its info is written instead.
