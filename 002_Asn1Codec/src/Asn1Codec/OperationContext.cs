@@ -51,7 +51,7 @@ namespace Asn1Codec {
 			}
 
 			// The response writer is taken off the request's operation stack. It is null when the
-			// popped object is not an IResponseWriter, and PushItem then throws.
+			// popped object is not a DateBound, and PushItem then throws.
 			callback = evt.PopOperation () as DateBound;
 		}
 
