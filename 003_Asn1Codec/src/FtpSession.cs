@@ -5,7 +5,7 @@ using nsoftware.core;
 
 namespace Asn1Codec
 {
-    internal sealed class FtpSession : SocketTransfer
+    internal sealed partial class FtpSession : SocketTransfer
     {
         private const string WhiteSpace = "\\s+";
         private const string RestOfLine = "(.*)";

@@ -54,10 +54,10 @@ namespace Asn1Codec
     internal protected BerCodec parent = null;
     internal bool isLenient = true;
     internal int lengthOffset = 0x0;
-    private Cur.ParseState seekState;
+    private SafeBag.ParseState seekState;
 
     internal BerCodec(byte[] p, int z, BerCodec ac) {
-	   seekState = new Cur.ParseState();
+	   seekState = new SafeBag.ParseState();
 
 	   buffer = p;
 	   position = 0;
@@ -69,12 +69,12 @@ namespace Asn1Codec
 	   isLenient = true;
 	   lengthOffset = 0;
 
-	   seekState.h = 0;
-	   seekState.d = 0;
+	   seekState.Offset = 0;
+	   seekState.Count = 0;
     }
 
     internal BerCodec(byte[] p, int z) {
-	   seekState = new Cur.ParseState();
+	   seekState = new SafeBag.ParseState();
 
 	   buffer = p;
 	   position = 0;
@@ -84,12 +84,12 @@ namespace Asn1Codec
 	   isLenient = true;
 	   lengthOffset = 0;
 
-	   seekState.h = 0;
-	   seekState.d = 0;
+	   seekState.Offset = 0;
+	   seekState.Count = 0;
     }
 
     internal BerCodec(byte[] p) {
-	   seekState = new Cur.ParseState();
+	   seekState = new SafeBag.ParseState();
 
 	   buffer = p;
 	   position = 0;
@@ -98,8 +98,8 @@ namespace Asn1Codec
 	   isLenient = true;
 	   lengthOffset = 0;
 
-	   seekState.h = 0;
-	   seekState.d = 0;
+	   seekState.Offset = 0;
+	   seekState.Count = 0;
     }
 
     internal void Reset()
@@ -109,8 +109,8 @@ namespace Asn1Codec
 	   identifier = 0;
 	   parent = null;
 	   position = 0;
-	   seekState.h = 0;
-	   seekState.d = 0;
+	   seekState.Offset = 0;
+	   seekState.Count = 0;
 	   bufferLength = 0;
 	   tag = 0;
 	   contentLength = 0;
@@ -220,8 +220,8 @@ namespace Asn1Codec
 	   ArrayCopier2.CopyArray(buffer, position, byteArray, 0, contentLength);
 	   buffer = byteArray;
 	   bufferLength = contentLength;
-	   seekState.d = 0;
-	   seekState.h = position = 0;
+	   seekState.Count = 0;
+	   seekState.Offset = position = 0;
     }
 
     /// <summary>
@@ -254,12 +254,12 @@ namespace Asn1Codec
 
 		  SeekTag(1);
 
-		  byteArray = new byte[seekState.h];
+		  byteArray = new byte[seekState.Offset];
 
 		  ArrayCopier2.CopyArray(buffer, 0, byteArray, 0, byteArray.Length);
 		  Compact();
-		  seekState.h = position;
-		  seekState.d = 0;
+		  seekState.Offset = position;
+		  seekState.Count = 0;
 
 		  tag = 0;
 		  contentLength = 0;
@@ -661,29 +661,29 @@ namespace Asn1Codec
     internal void SeekTag(int p)
     {
 
-	   if (p < seekState.d)
+	   if (p < seekState.Count)
 	   {
-          seekState.h = 0;
-          seekState.d = 0;
+          seekState.Offset = 0;
+          seekState.Count = 0;
 	   }
-	   position = seekState.h;
-	   while (seekState.d < p)
+	   position = seekState.Offset;
+	   while (seekState.Count < p)
 	   {
 		  ReadHeader();
 		  position += contentLength;
-          seekState.d = seekState.d + 1;
+          seekState.Count = seekState.Count + 1;
 	   }
-	   seekState.h = position;
+	   seekState.Offset = position;
     }
 
     internal BerCodec()
     {
-	   seekState = new Cur.ParseState();
+	   seekState = new SafeBag.ParseState();
 
 	   buffer = SessionBase.EmptyBytes;
 	   position = 0;
-	   seekState.h = 0;
-	   seekState.d = 0;
+	   seekState.Offset = 0;
+	   seekState.Count = 0;
 	   bufferLength = 0;
 	   tag = 0;
 	   contentLength = 0;

@@ -13,7 +13,7 @@ namespace Asn1Codec
 	internal sealed class CharBuilder2
 	{
 		private char[] buffer;	//may grow as needed
-		private Cur.ParseState state;
+		private SafeBag.ParseState state;
 
 
 		/// <summary>
@@ -26,13 +26,13 @@ namespace Asn1Codec
 		/// </summary>
 		/// <param name="capacity">the initial capacity of the builder.</param>
 		public CharBuilder2( int capacity ) {
-			this.state = new Cur.ParseState();
+			this.state = new SafeBag.ParseState();
 			buffer = null;
 			// The length is kept in h and the capacity in d.
-			state.h = 0;
-			state.d = 0;
+			state.Offset = 0;
+			state.Count = 0;
 			buffer = new char[capacity];
-			state.d = capacity;
+			state.Count = capacity;
 		}
 
 		/// <summary>
@@ -40,14 +40,14 @@ namespace Asn1Codec
 		/// needs to grow.
 		/// </summary>
 		private void Grow() {
-			state.d *= 2;
+			state.Count *= 2;
 			// Doubling past int.MaxValue wraps negative, so the size is held at int.MaxValue
 			// instead.
-			if( state.d < 0 ) {
-				state.d = int.MaxValue;
+			if( state.Count < 0 ) {
+				state.Count = int.MaxValue;
 			}
-			char[] node = new char[state.d];
-			Array.Copy( buffer, 0, node, 0, state.h );
+			char[] node = new char[state.Count];
+			Array.Copy( buffer, 0, node, 0, state.Offset );
 			buffer = node;
 		}
 
@@ -56,10 +56,10 @@ namespace Asn1Codec
 		/// </summary>
 		/// <param name="newval">the new char to append</param>
 		public void Append( char newval ) {
-			buffer[state.h++] = newval;
+			buffer[state.Offset++] = newval;
 			// The buffer grows once it is full, so Append always has a free slot; a builder of 16
 			// grows to 32 on the 16th char.
-			if( state.h == state.d ) {
+			if( state.Offset == state.Count ) {
 				Grow();
 			}
 		}
@@ -67,18 +67,18 @@ namespace Asn1Codec
 		/// <summary>
 		/// Gets the current length of the string builder.
 		/// </summary>
-		public int Length { get { return state.h; } }
+		public int Length { get { return state.Offset; } }
 
 		/// <summary>
 		/// Resets the string builder to its empty state.
 		/// </summary>
-		public void Clear() { state.h = 0; }
+		public void Clear() { state.Offset = 0; }
 
 		/// <summary>
 		/// Returns the current string builder as a String.
 		/// </summary>
 		/// <returns>the String</returns>
-		public override string ToString() { return (new string(buffer, 0, state.h)); }
+		public override string ToString() { return (new string(buffer, 0, state.Offset)); }
 
 		/// <summary>
 		/// Gets a String starting at the specified start
@@ -94,8 +94,8 @@ namespace Asn1Codec
 			if( start < 0 ) {
 				start = 0;
 			}
-			if( end > state.h ) {
-				end = state.h;
+			if( end > state.Offset ) {
+				end = state.Offset;
 			}
 			// An empty or reversed range gives an empty string instead of throwing.
 			if( end <= start ) {

@@ -3,7 +3,7 @@ using System;
 namespace Asn1Codec
 {
 	/// <summary>
-	/// Collection codec for Cur items, written as tag 48.
+	/// Collection codec for SafeBag items, written as tag 48.
 	/// </summary>
 	internal sealed class SafeContentsCodec : Asn1SetCodec
 	{
@@ -23,11 +23,11 @@ namespace Asn1Codec
 				{
 					// The items are checked as they are encoded, and the first wrong-typed item
 					// throws before anything reaches chew.
-					if (!(M.PeekItem(num) is Cur))
+					if (!(M.PeekItem(num) is SafeBag))
 					{
 						throw new OpmlException(222, "Type validation error in SafeContents.");
 					}
-					var Yummy=((Cur)M.PeekItem(num));
+					var Yummy=((SafeBag)M.PeekItem(num));
 					Yummy.WriteTo(Yumm);
 					num++;
 				}
@@ -39,7 +39,7 @@ namespace Asn1Codec
 
 		protected internal override BerReader CreateItem()
 		{
-			var bOk = new Cur();
+			var bOk = new SafeBag();
 			return bOk;
 		}
 		internal static void ApplyMultiline<T0>(T0 textBox, Boolean multiline, Char seed, Int16 check) where T0 : System.Windows.Forms.TextBoxBase
