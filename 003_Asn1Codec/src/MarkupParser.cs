@@ -1,6 +1,6 @@
 namespace Asn1Codec {
 	
-	internal class MarkupParser : BufferDefaults
+	internal class MarkupParser : SessionBase
 	{
 		
 		public const int ReadBufferSize = 10000;
@@ -139,15 +139,15 @@ namespace Asn1Codec {
 		
 		private bool htmlComments;
 		
-		protected internal NamespaceList openElementNames;
+		protected internal EntryList openElementNames;
 		
 		private ScopeStack2 scopeStack;
 		
-		protected internal NamespaceList namespaceList;
+		protected internal EntryList namespaceList;
 		
 		private bool namespacesEnabled;
 		
-		protected internal NamespaceList attributeList;
+		protected internal EntryList attributeList;
 		
 		protected internal XmlElement currentNode;
 		
@@ -167,7 +167,7 @@ namespace Asn1Codec {
 		
 		private int entityStart;
 		
-		private TextBuilder attributeValue;
+		private TextBuilder2 attributeValue;
 		
 		private int elementStart;
 		
@@ -183,15 +183,15 @@ namespace Asn1Codec {
 
 		private QQW.ts context;
 		
-		internal TextBuilder pendingEntity;
+		internal TextBuilder2 pendingEntity;
 		
 		internal int pendingStart;
 		
 		internal int pendingEnd;
 		
-		internal NamespaceList pendingAttributes;
+		internal EntryList pendingAttributes;
 		
-		internal NamespaceList pendingNamespaces;
+		internal EntryList pendingNamespaces;
 		
 		static MarkupParser()
 		{
@@ -301,7 +301,7 @@ namespace Asn1Codec {
 			this.preserveWhitespace = false;
 			this.errorOnEmptyAttr = false;
 			this.PQ = 0;
-			this.attributeValue = new TextBuilder();
+			this.attributeValue = new TextBuilder2();
 			this.context.x = false;
 			this.context.V = null;
 			this.I = true;
@@ -341,7 +341,7 @@ namespace Asn1Codec {
 			}
 		}
 		
-		protected internal override string ApplySetting(ConfigEntry2 setting)
+		protected internal override string ApplySetting(IConfigReader setting)
 		{
 			if (setting.X("IgnoreBadAttributePrefixes"))
 			{
@@ -608,10 +608,10 @@ namespace Asn1Codec {
 		
 		private void InitializeCollections()
 		{
-			this.openElementNames = new NamespaceList();
+			this.openElementNames = new EntryList();
 			this.scopeStack = new ScopeStack2();
-			this.attributeList = new NamespaceList();
-			this.namespaceList = new NamespaceList();
+			this.attributeList = new EntryList();
+			this.namespaceList = new EntryList();
 			this.ResetState();
 		}
 		
@@ -671,7 +671,7 @@ namespace Asn1Codec {
 			}
 			if (this.errorOnEmptyAttr)
 			{
-				throw new PgpException(AttributeMissingError, "Attribute does not exist.");
+				throw new OpmlException(AttributeMissingError, "Attribute does not exist.");
 			}
 			return "";
 		}
@@ -685,14 +685,14 @@ namespace Asn1Codec {
 			for (int i = 0; i < this.attributeList.ItemCount(); i++)
 			{
 				QualifiedName attribute = (QualifiedName)(this.attributeList.GetItem(i));
-				if (TextCodec3.EqualsIgnoreCase(attribute.GetLocalName(), name))
+				if (PemEncodingHelper.EqualsIgnoreCase(attribute.GetLocalName(), name))
 				{
 					return attribute.GetValue();
 				}
 			}
 			if (this.errorOnEmptyAttr)
 			{
-				throw new PgpException(AttributeMissingError, "Attribute does not exist.");
+				throw new OpmlException(AttributeMissingError, "Attribute does not exist.");
 			}
 			return "";
 		}
@@ -725,7 +725,7 @@ namespace Asn1Codec {
 			return "";
 		}
 		
-		private void DetectEncoding(BufferedStreamBase stream)
+		private void DetectEncoding(StreamAdapter stream)
 		{
 			this.detectedEncoding = "";
 			bool twoByteMark = false;
@@ -757,7 +757,7 @@ namespace Asn1Codec {
 				this.detectedEncoding = "UTF-16LE";
 				twoByteMark = true;
 			}
-			if (!TextCodec3.IsNullOrShort(this.detectedEncoding))
+			if (!PemEncodingHelper.IsNullOrShort(this.detectedEncoding))
 			{
 				if (!twoByteMark)
 				{
@@ -788,16 +788,16 @@ namespace Asn1Codec {
 				header.u(value);
 			}
 			while (value != 62 && stream.GetLength() > 0);
-			string text = TextCodec3.DecodeWithCharset(header.r(), this.detectedEncoding);
+			string text = PemEncodingHelper.DecodeWithCharset(header.r(), this.detectedEncoding);
 			while (!text.EndsWith(">") && stream.GetLength() > 0)
 			{
 				header.u((byte)(stream.ReadByte() & 255));
-				text = TextCodec3.DecodeWithCharset(header.r(), this.detectedEncoding);
+				text = PemEncodingHelper.DecodeWithCharset(header.r(), this.detectedEncoding);
 			}
 			this.OnWriteName(text);
 		}
 		
-		public void ParseStream(BufferedStreamBase stream)
+		public void ParseStream(StreamAdapter stream)
 		{
 			try
 			{
@@ -812,7 +812,7 @@ namespace Asn1Codec {
 				}
 			}
 			catch (System.IO.IOException ex) {
-				throw new PgpException(ex, 305, PgpException.Y(ex));
+				throw new OpmlException(ex, 305, OpmlException.GetErrorText(ex));
 			}
 		}
 		
@@ -822,10 +822,10 @@ namespace Asn1Codec {
 			this.context.b = "";
 			try
 			{
-				FileBackedStream file = new FileBackedStream(path);
+				FileStreamReader file = new FileStreamReader(path);
 				this.DetectEncoding(file);
 				this.SetStoreName(this.detectedEncoding);
-				reader = HashtableUtil.u((BufferedStreamBase)((System.IO.Stream)new InputStreamAdapter((System.IO.Stream)(file))), this.GetEncoding()) as System.IO.TextReader;
+				reader = HashtableUtil.u((StreamAdapter)((System.IO.Stream)new InputStreamAdapter((System.IO.Stream)(file))), this.GetEncoding()) as System.IO.TextReader;
 				char[] buffer = new char[ReadBufferSize];
 				int count;
 				while ((count = reader.Read(buffer, 0, buffer.Length)) > 0)
@@ -850,7 +850,7 @@ namespace Asn1Codec {
 				}
 			}
 			catch (System.IO.IOException ex) {
-				throw new PgpException(ex, BufferDefaults.t, ("Could not parse XML file: " + PgpException.Y(ex)));
+				throw new OpmlException(ex, SessionBase.t, ("Could not parse XML file: " + OpmlException.GetErrorText(ex)));
 			}
 			finally
 			{
@@ -878,7 +878,7 @@ namespace Asn1Codec {
 			reader.Load(this, text);
 		}
 		
-		public void LoadStream(BufferedStreamBase stream)
+		public void LoadStream(StreamAdapter stream)
 		{
 			CertificateReader reader = new CertificateReader();
 			reader.LoadFrom(this, stream, false);
@@ -906,7 +906,7 @@ namespace Asn1Codec {
 		{
 			if (!(this.context.a && this.currentNode != null))
 			{
-				throw new PgpException(210, "BuildDOM must have been enabled when parsing the file");
+				throw new OpmlException(210, "BuildDOM must have been enabled when parsing the file");
 			}
 			CertificateWriter writer = new CertificateWriter();
 			writer.Save(this, path);
@@ -922,7 +922,7 @@ namespace Asn1Codec {
 			return this.context.N;
 		}
 		
-		public NamespaceList GetNodeList()
+		public EntryList GetNodeList()
 		{
 			return ((this.contextNode != null) ? this.contextNode.NamespaceDeclarations : this.attributeList);
 		}
@@ -942,22 +942,22 @@ namespace Asn1Codec {
 		{
 			if (!(index >= 0 && index < this.contextNode.CountChildren()))
 			{
-				throw new PgpException(202, "Invalid ElementIndex.");
+				throw new OpmlException(202, "Invalid ElementIndex.");
 			}
 		}
 		
-		public NamespaceList GetChildNodes()
+		public EntryList GetChildNodes()
 		{
 			System.Collections.ArrayList nodes;
 			if (this.contextNode == null)
 			{
-				nodes = new NamespaceList();
+				nodes = new EntryList();
 			}
 			else
 			{
 				nodes = this.contextNode.GetChildNodes();
 			}
-			return nodes as NamespaceList;
+			return nodes as EntryList;
 		}
 		
 		public int GetChildCount()
@@ -979,11 +979,11 @@ namespace Asn1Codec {
 		{
 			if (!(index >= 0 && index < this.namespaceList.ItemCount()))
 			{
-				throw new PgpException(202, "Invalid NamespaceIndex.");
+				throw new OpmlException(202, "Invalid NamespaceIndex.");
 			}
 		}
 		
-		public NamespaceList GetNamespaceList()
+		public EntryList GetNamespaceList()
 		{
 			return this.namespaceList;
 		}
@@ -1200,15 +1200,15 @@ namespace Asn1Codec {
 			this.FlushText(2);
 			if (this.strict && this.openElementNames.ItemCount() > 0)
 			{
-				throw new PgpException(206, "Document contains unbalanced elements.");
+				throw new OpmlException(206, "Document contains unbalanced elements.");
 			}
 			if (this.context.a && requireDom && this.currentNode == null)
 			{
-				throw new PgpException(210, "DOM tree unavailable: no XML markup was found in input text.");
+				throw new OpmlException(210, "DOM tree unavailable: no XML markup was found in input text.");
 			}
 			if (!(this.parserState == StateText || this.parserState == StateAfterMarkup))
 			{
-				throw new PgpException(205, "Invalid end state for parser.");
+				throw new OpmlException(205, "Invalid end state for parser.");
 			}
 		}
 		
@@ -1364,7 +1364,7 @@ namespace Asn1Codec {
 			}
 			if (!this.TrySelectNode(xpath))
 			{
-				throw new PgpException(InvalidXPathError, "Invalid XPath.");
+				throw new OpmlException(InvalidXPathError, "Invalid XPath.");
 			}
 		}
 		
@@ -1376,7 +1376,7 @@ namespace Asn1Codec {
 			}
 			if (this.currentNode == null)
 			{
-				throw new PgpException(210, "DOM tree unavailable (set BuildDOM to true and reparse).");
+				throw new OpmlException(210, "DOM tree unavailable (set BuildDOM to true and reparse).");
 			}
 			XmlElement node = this.SelectNode(xpath);
 			if (node != null)
@@ -1525,7 +1525,7 @@ namespace Asn1Codec {
 			this.textStart = this.PD;
 		}
 		
-		private void DecodeBuiltInEntity(System.Text.StringBuilder buffer, int start, int end, TextBuilder output)
+		private void DecodeBuiltInEntity(System.Text.StringBuilder buffer, int start, int end, TextBuilder2 output)
 		{
 			int length = (end - start);
 			if (length == 2 && buffer[start] == 'l' && buffer[start + 1] == 't')
@@ -1554,7 +1554,7 @@ namespace Asn1Codec {
 				{
 					if (buffer[start + 1] == 'x')
 					{
-						output.Append((char)TextCodec3.ParseHexLong(buffer.ToString((start + 2), (end - (start + 2)))));
+						output.Append((char)PemEncodingHelper.ParseHexLong(buffer.ToString((start + 2), (end - (start + 2)))));
 					}
 					else
 					{
@@ -1569,7 +1569,7 @@ namespace Asn1Codec {
 		
 		private string ResolveEntity(char terminator)
 		{
-			TextBuilder result = new TextBuilder(16);
+			TextBuilder2 result = new TextBuilder2(16);
 			if (this.context.a || this.Pv == 1)
 			{
 				this.DecodeBuiltInEntity(this.textBuffer, this.entityStart, this.context.I, result);
@@ -1648,7 +1648,7 @@ namespace Asn1Codec {
 				{
 					name = this.ResolveAttributeName(this.attributeName);
 				}
-				catch (PgpException)
+				catch (OpmlException)
 				{
 					name = new XmlName(this.attributeName);
 				}
@@ -1667,7 +1667,7 @@ namespace Asn1Codec {
 		
 		private void StartElement(bool empty)
 		{
-			if (this.elementName.Length == 6 && TextCodec3.EqualsIgnoreCase(ScriptTag, this.elementName))
+			if (this.elementName.Length == 6 && PemEncodingHelper.EqualsIgnoreCase(ScriptTag, this.elementName))
 			{
 				this.context.Q = true;
 			}
@@ -1695,7 +1695,7 @@ namespace Asn1Codec {
 			this.tokenStart = this.PW;
 			if (!this.fragmentMode)
 			{
-				this.attributeList = new NamespaceList();
+				this.attributeList = new EntryList();
 			}
 		}
 		
@@ -1703,7 +1703,7 @@ namespace Asn1Codec {
 		{
 			this.FlushText(0);
 			string name = empty ? this.elementName : this.context.k.Atomize(this.textBuffer, this.Py, this.context.t);
-			if (this.context.Q && TextCodec3.EqualsIgnoreCase(name, ScriptTag))
+			if (this.context.Q && PemEncodingHelper.EqualsIgnoreCase(name, ScriptTag))
 			{
 				this.context.Q = false;
 			}
@@ -1762,7 +1762,7 @@ namespace Asn1Codec {
 				{
 					if (this.openElementNames.IsEmpty() || !object.Equals(name, this.openElementNames.GetLast()))
 					{
-						throw new PgpException(UnbalancedTagError, (UnbalancedTagMessage + name));
+						throw new OpmlException(UnbalancedTagError, (UnbalancedTagMessage + name));
 					}
 					this.openElementNames.RemoveAtIndex((this.openElementNames.ItemCount() - 1));
 					System.Collections.Generic.List<XmlAttribute> scope = (System.Collections.Generic.List<XmlAttribute>)this.scopeStack.GetCurrentScope();
@@ -1814,7 +1814,7 @@ namespace Asn1Codec {
 					{
 						string name = match.GetGroupValue(1);
 						string value = match.GetGroupValue(3);
-						if (TextCodec3.EqualsIgnoreCase(name, "encoding"))
+						if (PemEncodingHelper.EqualsIgnoreCase(name, "encoding"))
 						{
 							this.detectedEncoding = value;
 						}
@@ -1880,7 +1880,7 @@ namespace Asn1Codec {
 				}
 				catch (System.Exception)
 				{
-					throw new PgpException(UnbalancedTagError, (UnbalancedTagMessage + qualifiedName));
+					throw new OpmlException(UnbalancedTagError, (UnbalancedTagMessage + qualifiedName));
 				}
 				if (name.Location == qualifiedName)
 				{
@@ -1921,7 +1921,7 @@ namespace Asn1Codec {
 				string message = "Unknown element prefix (can\'t find namespace).";
 				if (!this.IsFlagSet())
 				{
-					throw new PgpException(202, message);
+					throw new OpmlException(202, message);
 				}
 				this.ReportMessage(202, message);
 				return "";
@@ -1941,7 +1941,7 @@ namespace Asn1Codec {
 				string message = "Unknown attribute prefix (can\'t find namespace).";
 				if (!this.GetSignerCertificate())
 				{
-					throw new PgpException(203, message);
+					throw new OpmlException(203, message);
 				}
 				this.ReportMessage(203, message);
 				return "";
@@ -2232,7 +2232,7 @@ namespace Asn1Codec {
 					}
 					if (c != '>')
 					{
-						throw new PgpException(204, "Invalid XML: extra characters in comment declaration.");
+						throw new OpmlException(204, "Invalid XML: extra characters in comment declaration.");
 					}
 					this.textStart = this.PQ;
 					this.parserState = StateAfterMarkup;
@@ -2527,7 +2527,7 @@ namespace Asn1Codec {
 					case '>':
 						if (this.strict)
 						{
-							throw new PgpException(204, "Invalid XML markup.");
+							throw new OpmlException(204, "Invalid XML markup.");
 						}
 						this.PW = this.PQ;
 						this.context.t = (this.PQ - 1);
@@ -2678,7 +2678,7 @@ namespace Asn1Codec {
 				case StateAfterEndTag:
 					if (this.strict)
 					{
-						throw new PgpException(204, "Invalid XML markup.");
+						throw new OpmlException(204, "Invalid XML markup.");
 					}
 					if (c == '>')
 					{
@@ -2900,7 +2900,7 @@ namespace Asn1Codec {
 			}
 		}
 		
-		public virtual void OnCharacterEntity(string name, TextBuilder text)
+		public virtual void OnCharacterEntity(string name, TextBuilder2 text)
 		{
 			if (this.context.V != null)
 			{

@@ -5,12 +5,11 @@ using System.Security.Principal;
 using MelmeTro;
 using MelmeTro.AppOps;
 using EvdeFen.Sql;
-using EvdeFen.OData;
 using Asn1Codec;
 
 namespace MelmeTro.ApiOps
 {
-public class Delete : ConnectionBase3, MIRORELOperation
+public partial class Delete : ConnectionBase3, MIRORELOperation
 {
 	public string Info()
 	{
