@@ -5,6 +5,8 @@ using MelmeTro;
 namespace Asn1Codec {
 
     internal sealed class FirstTag : ElementBase {
+		void ElementBase.Execute(RequestContext http_res) { this.EmitChildren(http_res); }
+		void ElementBase.Compile(CodeBuilder writer) { this.CompileNode(writer); }
 
         private PathNode2 m_rst_info;
 
@@ -453,6 +455,8 @@ namespace Asn1Codec {
     }
 
     internal sealed class ImportTag : ElementBase {
+		void ElementBase.Execute(RequestContext http_res) { this.EmitImport(http_res); }
+		void ElementBase.Compile(CodeBuilder writer) { this.CompileImport(writer); }
 
         private FormatParser m_lib_expr;
         protected internal PathNode2 context;
@@ -551,6 +555,8 @@ namespace Asn1Codec {
     }
 
     internal sealed class IncludeCTag : ElementBase {
+		void ElementBase.Execute(RequestContext http_res) { this.EmitInclude(http_res); }
+		void ElementBase.Compile(CodeBuilder writer) { this.CompileInclude(writer); }
 
         private PathNode2 m_rst_info;
         private FormatParser m_file_expr;

@@ -661,6 +661,11 @@ namespace Asn1Codec
 	public abstract class CipherRecordSink
 
 		: CipherEventSource {
+		void CipherEventSource.OnItemChangedWithIndex(byte[] data, string name, string type, string value, int offset, int length) { this.OnRecordData(data, name, type, value, offset, length); }
+		void CipherEventSource.OnItemChanged(byte[] data, string name, string type, string value, bool final) { this.OnRecordComplete(data, name, type, value, final); }
+		void CipherEventSource.OnCodeChanged(int code, string description) { this.OnStatus(code, description); }
+		void CipherEventSource.OnNamedChanged(string name, int index, string value, int count) { this.OnItem(name, index, value, count); }
+		void CipherEventSource.OnNameChanged(string message) { this.OnLog(message); }
 		/// <summary>
 		/// Every handler is empty, so a subclass overrides only the events it needs and the rest
 		/// are ignored.

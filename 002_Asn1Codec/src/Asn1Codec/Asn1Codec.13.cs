@@ -1257,6 +1257,7 @@ namespace Asn1Codec {
   /// HandleProgress does nothing unless a subclass overrides it.
   /// </summary>
   public abstract class ProtocolHandlerBase : IScriptHandler {
+    void IScriptHandler.HandleMessage(int opType, string data) { this.HandleProgress(opType, data); }
     public virtual void HandleProgress(int opType, string data) {}
   }
 }

@@ -214,6 +214,7 @@ namespace Asn1Codec {
 		}
 	}
 	internal sealed class BreakStatement : ElementBase {
+		void ElementBase.Compile(CodeBuilder c) { this.Visit(c); }
 		private PathNode2 node;
 		public BreakStatement(PathNode2 c){
 			node = c;
@@ -241,6 +242,8 @@ namespace Asn1Codec {
 		}
 	}
 	internal sealed class CachedFeedCall : StoreBase {
+		void StoreBase.Load(string c) { this.SetCacheKey(c); }
+		void StoreBase.Execute(RequestContext c, bool d) { this.Replay(c, d); }
 		private string cacheKey="";
 		private string baseUrl="";
 		private FtpSession.ScratchHolder scratch=new FtpSession.ScratchHolder();

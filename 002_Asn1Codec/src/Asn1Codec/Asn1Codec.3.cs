@@ -122,6 +122,7 @@ internal sealed class JsonWriter4
     }
 internal sealed class ThrowElement : ElementBase
     {
+        void ElementBase.Compile(CodeBuilder c) { this.Accept(c); }
         private PathNode2 node;
         // mirorel:throw is a simulation of the language keyword throw, however write in the context of a mirorel script, class MIRORELException would be thrown.
         //attr declaration for this keyword
@@ -224,6 +225,8 @@ internal sealed class ThrowElement : ElementBase
     }
     internal sealed class TryElement : ElementBase, IConditional
     {
+        void IConditional.Apply(PathNode2 c) { this.AddChild(c); }
+        void ElementBase.Compile(CodeBuilder c) { this.Accept(c); }
         private ObjectStack2 catches;
         private PathNode2 node;
         private FinallyStatement finallyBlock = null;
@@ -391,6 +394,7 @@ internal sealed class ThrowElement : ElementBase
     }
 internal sealed class UnsetElement : ElementBase
     {
+        void ElementBase.Compile(CodeBuilder d) { this.Accept(d); }
         private FormatParser item;
         private FormatParser ns;
         private FeedWriterBase.ReaderContext context = new FeedWriterBase.ReaderContext();
@@ -536,6 +540,7 @@ internal sealed class UnsetElement : ElementBase
     }
 internal sealed class ValidateElement : ElementBase
     {
+        void ElementBase.Compile(CodeBuilder c) { this.Accept(c); }
         protected internal PathNode2 context;
         protected internal FormatParser itemName = null;
         protected internal FormatParser attrName = null;

@@ -12,6 +12,15 @@ namespace Asn1Codec
     /// </summary>
     internal sealed class BufferedOutput : BufferSinkBase
     {
+        void BufferSinkBase.SetFinal(bool enabled) { this.SetFlag(enabled); }
+        void BufferSinkBase.Write(byte[] data, int offset, int count) { this.WriteThrough(data, offset, count); }
+        void BufferSinkBase.SetLevel(int value) { this.BufferByte(value); }
+        void BufferSinkBase.Begin() { this.CompleteStream(); }
+        void BufferSinkBase.End() { this.FlushTarget(); }
+        void BufferSinkBase.SetName(string name) { this.WriteTextEntry(name); }
+        bool BufferSinkBase.HasEntry(string name) { return this.TrySeekEntry(name); }
+        void BufferSinkBase.Flush() { this.SeekToStart(); }
+        bool BufferSinkBase.IsFinished() { return this.IsSinkOnly(); }
         /// <summary>
         /// Positions holds entry names and Sizes the matching stream lengths; both lists grow
         /// together so an index in one finds its pair in the other.

@@ -11,6 +11,7 @@ namespace Asn1Codec
 {
   sealed class CacheKeyword : ElementBase
 	{
+		void ElementBase.Execute(RequestContext x) { this.Prepare(x); }
 		private static readonly int UNKNOWN          = 0;
 
 		internal long DurationMinutes;

@@ -7,6 +7,9 @@ namespace Asn1Codec
 /// </summary>
 public abstract class CertificateObserver : CertificateListener
 {
+    void CertificateListener.OnCertificate(byte[] data, string source, int length) { this.ProcessBytes(data, source, length); }
+    void CertificateListener.OnError(int code, string message) { this.ProcessMessage(code, message); }
+    void CertificateListener.OnComplete() { this.ProcessComplete(); }
     public virtual void ProcessBytes(byte[] data, string source, int length)
     {
     }

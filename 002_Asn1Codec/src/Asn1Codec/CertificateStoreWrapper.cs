@@ -14,6 +14,8 @@ namespace Asn1Codec
 {
     public class CertificateStoreWrapper: ProgressListener3, IDisposable
 	{
+        void ProgressListener3.OnError(int code, string message) { this.OnLogMessage(code, message); }
+        void ProgressListener3.OnProgress(long bytesProcessed, int percent) { this.OnLogProgress(bytesProcessed, percent); }
         public const int Unset = 0;
         public const int Pending = 1;
         public const int Active = 2;

@@ -539,6 +539,8 @@ public class SessionClient2 : IPayloadSink, IDisposable
 /// </summary>
 public abstract class RecordListenerBase2 : ConnectionListener2
 {
+        void ConnectionListener2.OnError(int code, string message) { this.OnNotice(code, message); }
+        void ConnectionListener2.OnResponse(int code, string name, string value, int first, int second, int third, string text, bool flag) { this.OnRecord(code, name, value, first, second, third, text, flag); }
         public virtual void OnNotice(int code, string message){}
         public virtual void OnRecord(int code, string name, string value, int first, int second, int third, string text, bool flag){}
 
@@ -750,6 +752,7 @@ public class ConnectionClient : IBoundsSink, IDisposable
 /// </summary>
 public abstract class CollectionHelperBase : LayoutRef
 {
+        void LayoutRef.OnError(int code, string message) { this.OnEvent(code, message); }
         public virtual void OnEvent(int code, string message){}
 
         protected CollectionHelperBase() {}
@@ -1036,6 +1039,8 @@ public class NistTimeClient2 : ILabelSink, IDisposable
 /// </summary>
 public abstract class ResponseListenerBase : IListener
 {
+        void IListener.OnError(int code, string message) { this.OnResponse(code, message); }
+        void IListener.OnComplete(int code) { this.OnClose(code); }
         public virtual void OnResponse(int code, string message){}
         public virtual void OnClose(int code){}
 

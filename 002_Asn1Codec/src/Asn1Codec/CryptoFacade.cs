@@ -12,6 +12,8 @@ namespace Asn1Codec
 	/// </summary>
 	public class CryptoFacade : CryptoBase, IDisposable
 	{
+		void CryptoBase.OnError(int code, string message) { this.NotifyMessage(code, message); }
+		void CryptoBase.OnProgress(long current, int total) { this.NotifyProgress(current, total); }
 		/// <summary>
 		/// Operation codes 0 to 8. Nothing in this class reads them, so callers that compare
 		/// against them rely on these exact values staying stable.

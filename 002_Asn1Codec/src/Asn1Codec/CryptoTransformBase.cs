@@ -5,6 +5,9 @@ namespace Asn1Codec
 {
     public abstract class CryptoTransformBase : CryptoHostBase
     {
+        void CryptoHostBase.OnError(int c, string d) { this.OnStatus(c, d); }
+        void CryptoHostBase.OnHeader(string c, string d, string e) { this.OnFailure(c, d, e); }
+        void CryptoHostBase.OnParameter(string c, string d) { this.OnNotice(c, d); }
         public virtual void OnStatus(int c, string d) { }
         public virtual void OnFailure(string c, string d, string e) { }
         public virtual void OnNotice(string c, string d) { }

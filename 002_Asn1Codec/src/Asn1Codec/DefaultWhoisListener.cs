@@ -6,6 +6,10 @@ namespace Asn1Codec
     /// </summary>
     public abstract class DefaultWhoisListener : WhoisListener
     {
+        void WhoisListener.OnConnected(int hostIdx, string info) { this.HandleStatus(hostIdx, info); }
+        void WhoisListener.OnConnectionStatus(string msg, int hostIdx, string info) { this.HandleData(msg, hostIdx, info); }
+        void WhoisListener.OnDisconnected(int hostIdx, string info) { this.HandleWarning(hostIdx, info); }
+        void WhoisListener.OnError(int hostIdx, string info) { this.HandleMessage(hostIdx, info); }
         public virtual void HandleStatus(int hostIdx, string info)
         {
 

@@ -4,6 +4,8 @@ namespace Asn1Codec {
     using MelmeTro;
 
     internal sealed class FileFeedReader : StoreBase {
+        void StoreBase.Load(string name) { this.SetFileName(name); }
+        void StoreBase.Execute(RequestContext c, bool is_default) { this.ReadAndSend(c, is_default); }
         private string fileName = "";
         private FeedParser parser = null;
 

@@ -3,6 +3,8 @@ namespace Asn1Codec {
     using MelmeTro;
 
     internal sealed class FinallyStatement : ElementBase {
+        void ElementBase.Execute(RequestContext c) { this.ExecuteChildren(c); }
+        void ElementBase.Compile(CodeBuilder c) { this.WriteChildren(c); }
         private PathNode2 node;
 
         public FinallyStatement(PathNode2 c) {

@@ -7,6 +7,8 @@ namespace Asn1Codec
 	/// <summary>Provides support for computing hash and HMAC values.</summary>
 	public class HashAlgorithmWrapper : IProgressListener2, IDisposable
 	{
+		void IProgressListener2.OnError(int code, string message) { this.NotifyStatus(code, message); }
+		void IProgressListener2.OnProgress(long elapsed, int percentDone) { this.NotifyProgress(elapsed, percentDone); }
 		/// <summary>Represents the SHA-1 hashing algorithm.</summary>
 		public const int Sha1 = 0;
 		/// <summary>Represents the SHA-224 hashing algorithm.</summary>

@@ -11,6 +11,7 @@ namespace Asn1Codec
 {
     internal class IfStatement : ElementBase, IConditional
     {
+        void IConditional.Apply(PathNode2 node) { this.SetElse(node); }
         /// <summary>
         ///     Name of the attribute to examine.
         /// </summary>

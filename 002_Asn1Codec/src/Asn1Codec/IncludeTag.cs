@@ -3,6 +3,8 @@ namespace Asn1Codec {
     using System.Collections;
     using MelmeTro;
     internal sealed class IncludeTag : ElementBase {
+        void ElementBase.Execute(RequestContext scriptProcess) { this.Run(scriptProcess); }
+        void ElementBase.Compile(CodeBuilder w) { this.WriteTo(w); }
         private PathNode2 node;
         private ObjectHashtable cache = new ObjectHashtable();
         private SspiNameResolver.IncludeState state = new SspiNameResolver.IncludeState();

@@ -2,6 +2,7 @@ namespace Asn1Codec
 {
 	internal sealed class InputFieldKeyWord : ResponseWriter3
 	{
+		FeedElement ResponseWriter3.Parse(RequestContext c, HttpRequestWrapper d) { return this.PopulateInput(c, d); }
 		public FeedElement PopulateInput(RequestContext c, HttpRequestWrapper d)
 		{
 			FeedElement data = (FeedElement)c.GetOrAddItem("_input");

@@ -10,6 +10,11 @@ namespace Asn1Codec
 	/// </summary>
 	internal sealed class JsonConverter : ItemFormatter, IItemWriter
 	{
+		void IItemWriter.WriteStart(string c) { this.AppendText(c); }
+		void IItemWriter.WriteEnd(string c) { this.ProcessText(c); }
+		void IItemWriter.WriteIndexed(int c, string d) { this.Fail(c, d); }
+		void IItemWriter.WriteText(string c) { this.IgnoreText(c); }
+		void IItemWriter.WriteComment(string c) { this.StartElement(c); }
 		private MelmeTro.core.CloseHttpConnection.CloseFailureInfo state = new MelmeTro.core.CloseHttpConnection.CloseFailureInfo();
 
 		private static string JsonTag = "json";

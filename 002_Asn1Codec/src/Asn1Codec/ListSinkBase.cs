@@ -10,6 +10,8 @@ namespace Asn1Codec {
 	/// methods.
 	/// </summary>
 	public abstract class ListSinkBase : ConnectionHandle2 {
+		void ConnectionHandle2.OnError(int code, string message) { this.OnStatus(code, message); }
+		void ConnectionHandle2.OnEndpoint(int code, string message, int detailCode, string detail, bool flag) { this.OnStatusDetailed(code, message, detailCode, detail, flag); }
 
 
         public virtual void OnStatus(int code, string message) {}

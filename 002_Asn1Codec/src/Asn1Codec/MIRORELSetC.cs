@@ -7,6 +7,7 @@ namespace Asn1Codec
 	/// </summary>
 	internal class SetElement : ElementBase
 	{
+		void ElementBase.Compile(CodeBuilder builder) { this.Generate(builder); }
 		private FormatParser mAttr;
 		private FormatParser mCopyFrom;
 		private FormatParser mItem;

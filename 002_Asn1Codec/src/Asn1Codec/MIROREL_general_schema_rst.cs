@@ -3,6 +3,8 @@ using System;
 
 namespace Asn1Codec {
 internal sealed class EnumKeyword : ElementBase, IConditional {
+     void IConditional.Apply(PathNode2 child) { this.AttachExecutor(child); }
+     void ElementBase.Compile(CodeBuilder builder) { this.WriteTo(builder); }
      private const string SuffixKey = "_suffix";
      private const string AttrKey = "_attr";
      private const string ValueKey = "_value";

@@ -11,6 +11,7 @@ namespace Asn1Codec;
 /// </summary>
 internal sealed class MapDirective : ElementBase
 {
+  void ElementBase.Compile(CodeBuilder c) { this.WriteTo(c); }
   private AppScope scope = new AppScope();
   private FormatParser target;
   internal ObjectHashtable mappings = (ObjectHashtable) null;

@@ -8,6 +8,8 @@ namespace Asn1Codec;
 /// </summary>
 internal sealed class MatchDirective : ElementBase, IConditional
 {
+  void IConditional.Apply(PathNode2 c) { this.SetElse(c); }
+  void ElementBase.Compile(CodeBuilder c) { this.WriteTo(c); }
   private DsaSigner.RegexHolder regexHolder = new DsaSigner.RegexHolder();
   private const int ExactMatch = 0;
   private const int GlobMatch = 1;

@@ -6,6 +6,20 @@ namespace Asn1Codec
 	/// </summary>
 	public abstract class MessageHandler : IConnectionHandler
 	{
+		void IConnectionHandler.OnConnected(int code, string text) { this.ReceiveCodeText(code, text); }
+		void IConnectionHandler.OnConnectionStatus(string name, int code, string text) { this.ReceiveNameCodeText(name, code, text); }
+		void IConnectionHandler.OnDisconnected(int code, string message) { this.ReceiveErrorMessage(code, message); }
+		void IConnectionHandler.OnEndTransfer(int code) { this.ReceiveStatusCode(code); }
+		void IConnectionHandler.OnError(int code, string text) { this.ReceiveNotice(code, text); }
+		void IConnectionHandler.OnHeader(string key, string value) { this.ReceiveKeyValue(key, value); }
+		void IConnectionHandler.OnLog(int index, string name, string value) { this.ReceiveRecord(index, name, value); }
+		void IConnectionHandler.OnRedirect(string name, bool[] flags) { this.ReceiveFlagList(name, flags); }
+		void IConnectionHandler.OnSetCookie(string method, string path, string version, string host, string contentType, bool secure) { this.ReceiveRequestDetails(method, path, version, host, contentType, secure); }
+		void IConnectionHandler.OnSslServerAuthentication(byte[] data, string name, string contentType, string encoding, bool[] flags) { this.ReceivePayload(data, name, contentType, encoding, flags); }
+		void IConnectionHandler.OnSslStatus(string name) { this.ReceiveName(name); }
+		void IConnectionHandler.OnStartTransfer(int id) { this.ReceiveIdentifier(id); }
+		void IConnectionHandler.OnStatus(string tag, int code, string value) { this.ReceiveTaggedValue(tag, code, value); }
+		void IConnectionHandler.OnTransfer(int kind, long ticks, int offset) { this.ReceiveTimestamp(kind, ticks, offset); }
 		#region Methods (14) 
 
 		public virtual void ReceiveCodeText(int code, string text) { }

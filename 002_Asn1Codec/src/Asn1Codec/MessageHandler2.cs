@@ -15,6 +15,22 @@ namespace Asn1Codec
     /// </summary>
     public abstract class MessageHandler2 : ISettingsOwner
 	{
+        void ISettingsOwner.OnConnected(int sessionId, string info) { this.OnCodeText(sessionId, info); }
+        void ISettingsOwner.OnConnectionStatus(string serverType, int apiVersion, string standards) { this.OnNameCount(serverType, apiVersion, standards); }
+        void ISettingsOwner.OnDisconnected(int connectionId, string filename) { this.OnIndexText(connectionId, filename); }
+        void ISettingsOwner.OnEndTransfer(int connectionId) { this.OnIndex(connectionId); }
+        void ISettingsOwner.OnError(int connectionId, string catalog) { this.OnTagText(connectionId, catalog); }
+        void ISettingsOwner.OnResource(string catalog, string schema, string table, string query) { this.OnQuadFields(catalog, schema, table, query); }
+        void ISettingsOwner.OnHeader(string statement, string expression) { this.OnPair(statement, expression); }
+        void ISettingsOwner.OnParameter(string statement, string expression) { this.OnLabelValue(statement, expression); }
+        void ISettingsOwner.OnLog(int connectionId, string catalog, string linkedStatement) { this.OnIdText(connectionId, catalog, linkedStatement); }
+        void ISettingsOwner.OnRedirect(string statement, bool[] visibleColumns) { this.OnFlags(statement, visibleColumns); }
+        void ISettingsOwner.OnSetCookie(string catalog, string schema, string table, string query, string cube, bool includeIfValid) { this.OnSixFields(catalog, schema, table, query, cube, includeIfValid); }
+        void ISettingsOwner.OnSSLServerAuthentication(byte[] xmlarray, string catalog, string schema, string table, bool[] visibleColumns) { this.OnPayload(xmlarray, catalog, schema, table, visibleColumns); }
+        void ISettingsOwner.OnSSLStatus(string query) { this.OnName(query); }
+        void ISettingsOwner.OnStartTransfer(int connectionId) { this.OnCode(connectionId); }
+        void ISettingsOwner.OnStatus(string query, int iterations, string columns) { this.OnNameIndex(query, iterations, columns); }
+        void ISettingsOwner.OnTransfer(int connectionId, long rowCount, int columnCount, byte[] metadata) { this.OnBinaryRecord(connectionId, rowCount, columnCount, metadata); }
         public virtual void OnCodeText(int sessionId, string info)
         {
         }

@@ -10,6 +10,8 @@ namespace Asn1Codec {
 	/// paging on it.
 	/// </summary>
 sealed internal class MirorelCallKeyword : ElementBase, IConditional, DateBound {
+		void DateBound.WriteEntry(RequestContext j, FeedElement ac) { this.EmitItem(j, ac); }
+		void ElementBase.Compile(CodeBuilder j) { this.GenerateCode(j); }
 
 	/// <summary>
 	/// Page size used when a page is requested without a usable pagesize; Initialize writes the

@@ -3,6 +3,10 @@ using System;
 namespace Asn1Codec
 {
 	public abstract class NativeBufferBase : IBufferOwner {
+					void IBufferOwner.OnError(int code, string message) { this.Notify(code, message); }
+					void IBufferOwner.OnProgress(long size, int offset, int count, bool[] flags) { this.ConfigureBuffer(size, offset, count, flags); }
+					void IBufferOwner.OnNotify(string name, bool value) { this.SetFlag(name, value); }
+					void IBufferOwner.OnLog(string name) { this.Reset(name); }
 					
 		public virtual void Notify(int code, string message){}
 		public virtual void ConfigureBuffer(long size, int

@@ -157,6 +157,7 @@ namespace Asn1Codec {
 		}
 	}
 	internal sealed class PrintTagHandler : ElementBase {
+		void ElementBase.Compile(CodeBuilder w) { this.Emit(w); }
 		private const int ChunkSize = 32768;
 		private TextBuilder content = new TextBuilder();
 		internal bool printToFeed = false;

@@ -5,6 +5,19 @@ namespace Asn1Codec
 	/// </summary>
 	public abstract class ProtocolEventsBase : IEventSink4
 	{
+		void IEventSink4.OnConnected(int code, string message) { this.OnAlert(code, message); }
+		void IEventSink4.OnConnectionStatus(string name, int code, string message) { this.OnCode(name, code, message); }
+		void IEventSink4.OnDisconnected(int code, string message) { this.OnPrompt(code, message); }
+		void IEventSink4.OnError(int code, string message) { this.OnSessionInfo(code, message); }
+		void IEventSink4.OnReceived(int index, string name, int count, string first, string second, byte[] data) { this.OnRecordSet(index, name, count, first, second, data); }
+		void IEventSink4.OnLog(int index, string name, string value) { this.OnRecordField(index, name, value); }
+		void IEventSink4.OnRequest(int index, string name, int count, string value) { this.OnRowUpdate(index, name, count, value); }
+		void IEventSink4.OnResponse(int index, string name, int count, string value) { this.OnRowDelete(index, name, count, value); }
+		void IEventSink4.OnConfirm(int code, string message, int status, string detail, bool[] flags) { this.OnLoginResult(code, message, status, detail, flags); }
+		void IEventSink4.OnWarning(int direction, string name) { this.OnTransferStart(direction, name); }
+		void IEventSink4.OnInfo(int direction, string name) { this.OnTransferEnd(direction, name); }
+		void IEventSink4.OnSSLServerAuthentication(byte[] data, string first, string second, string third, bool[] flags) { this.OnBlockTransfer(data, first, second, third, flags); }
+		void IEventSink4.OnSSLStatus(string message) { this.OnLogMessage(message); }
 		public virtual void OnAlert(int code, string message)
 		{
 		}

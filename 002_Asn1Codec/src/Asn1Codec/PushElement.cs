@@ -14,6 +14,8 @@ namespace Asn1Codec
   /// </summary>
   internal sealed class PushElement : ElementBase
   {
+		void ElementBase.Execute(RequestContext context) { this.Emit(context); }
+		void ElementBase.Compile(CodeBuilder builder) { this.Serialize(builder); }
 
     /// <summary>
     /// Parses the element's attributes. item and title are matched case-insensitively. desc, meta

@@ -10,6 +10,7 @@ namespace Asn1Codec {
     /// CryptoWrapperException. The owner receives status callbacks.
     /// </summary>
     public class RandomGenerator : IRandomSource, IDisposable {
+		void IRandomSource.OnError(int code, string message) { this.NotifyStatus(code, message); }
 
         public const int GeneratorIsaac = 0;
         public const int GeneratorMsCryptoApi = 1;

@@ -8,6 +8,21 @@ namespace Asn1Codec
 /// </summary>
 public abstract class RecordObserver : RecordListener
 {
+    void RecordListener.OnConnected(int index, string name) { this.OnRecordStart(index, name); }
+    void RecordListener.OnConnectionStatus(string name, int type, string description) { this.OnColumnInfo(name, type, description); }
+    void RecordListener.OnItem(string name, string type, string direction, string defaultValue, string description, string owner) { this.OnParameterInfo(name, type, direction, defaultValue, description, owner); }
+    void RecordListener.OnDisconnected(int code, string message) { this.OnWarning(code, message); }
+    void RecordListener.OnEndTransfer(int count) { this.OnRowCount(count); }
+    void RecordListener.OnHeader(string name, string message) { this.OnNotice(name, message); }
+    void RecordListener.OnLog(int code, string name, string value) { this.OnResultInfo(code, name, value); }
+    void RecordListener.OnRedirect(string name, bool[] flags) { this.OnNullFlags(name, flags); }
+    void RecordListener.OnParameter(string tag, string value) { this.OnTagValue(tag, value); }
+    void RecordListener.OnSetCookie(string catalog, string schema, string table, string type, string description, bool isView) { this.OnTableInfo(catalog, schema, table, type, description, isView); }
+    void RecordListener.OnSSLServerAuthentication(byte[] data, string name, string type, string encoding, bool[] flags) { this.OnBlob(data, name, type, encoding, flags); }
+    void RecordListener.OnSSLStatus(string text) { this.OnMessageText(text); }
+    void RecordListener.OnStartTransfer(int status) { this.OnStatusCode(status); }
+    void RecordListener.OnStatus(string name, int code, string detail) { this.OnDetail(name, code, detail); }
+    void RecordListener.OnTransfer(int index, long offset, int length, byte[] data) { this.OnBinaryChunk(index, offset, length, data); }
     public virtual void OnRecordStart(int index, string name)
     {
     }

@@ -7,6 +7,11 @@ namespace Asn1Codec {
 	/// Every callback is an empty virtual, so a subclass overrides only the notifications it needs.
 	/// </summary>
 	public abstract class RecordSinkBase : IKeyStoreListener {
+		void IKeyStoreListener.OnCertificate(byte[] data, string name, string type, string value, int code, int index) { this.OnRecordData(data, name, type, value, code, index); }
+		void IKeyStoreListener.OnCertificateEntry(byte[] data, string name, string type, string value, bool flag) { this.OnRecordDataFlagged(data, name, type, value, flag); }
+		void IKeyStoreListener.OnError(int code, string message) { this.OnRecordCount(code, message); }
+		void IKeyStoreListener.OnKeyStatus(string name, int code, string text, int index) { this.OnRecordText(name, code, text, index); }
+		void IKeyStoreListener.OnLog(string name) { this.OnRecordName(name); }
 
 
         public virtual void OnRecordData(byte[] data, string name, string type, string value, int code, int index) {}

@@ -5,6 +5,10 @@ namespace Asn1Codec
 {
 	internal sealed class RenderKeyWord : ElementBase, IConditional, DateBound
 	{
+		void DateBound.WriteEntry(RequestContext f, FeedElement j) { this.OnItemRendered(f, j); }
+		void IConditional.Apply(PathNode2 f) { this.AddSection(f); }
+		void ElementBase.Execute(RequestContext f) { this.Render(f); }
+		void ElementBase.Compile(CodeBuilder f) { this.WriteTo(f); }
 		private PathNode2 node;
 
 		private FormatParser template;

@@ -7,6 +7,14 @@ namespace Asn1Codec {
 	/// use.
 	/// </summary>
 	public abstract class ResourceSinkBase : ResourceBase2 {
+		void ResourceBase2.OnConnectionStatus(string name, int code, string text) { this.OnTextRecord(name, code, text); }
+		void ResourceBase2.OnEndTransfer(int index) { this.OnIndexRecord(index); }
+		void ResourceBase2.OnError(int index, string text) { this.OnIndexedTextRecord(index, text); }
+		void ResourceBase2.OnPITrail(int index, string text) { this.OnIndexedRecordText(index, text); }
+		void ResourceBase2.OnSSLServerAuthentication(byte[] data, string name, string type, string value, bool[] flags) { this.OnBytesFlags(data, name, type, value, flags); }
+		void ResourceBase2.OnSSLStatus(string message) { this.OnTextMessage(message); }
+		void ResourceBase2.OnStartTransfer(int index) { this.OnIndexMessage(index); }
+		void ResourceBase2.OnTransfer(int index, long value, int code) { this.OnIndexedNumberRecord(index, value, code); }
 
 
         public virtual void OnTextRecord(string name, int code, string text) {}

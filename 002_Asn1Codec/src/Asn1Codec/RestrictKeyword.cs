@@ -6,6 +6,8 @@ using System.Web;
 
 namespace Asn1Codec {
 internal sealed class RestrictKeyword : ElementBase, IConditional { 
+        void IConditional.Apply(PathNode2 c) { this.AttachElse(c); }
+        void ElementBase.Execute(RequestContext c) { this.Apply(c); }
         
         // Mode for this restrict statement.
         public const int TopLevel = 0;

@@ -753,6 +753,8 @@ namespace Asn1Codec
 
 		internal sealed class PageWorker : IResponseWriter, CursorOptions
 		{
+			void CursorOptions.SetPosition(int status) { this.OnStatusChanged(status); }
+			void DateBound.WriteEntry(RequestContext context, FeedElement element) { this.HandleRequest(context, element); }
 			public PageWorker(ThreadedPagedQuery query)
 			{
 				this.owner = new ResourceAddress.AddressScope();

@@ -306,6 +306,7 @@ namespace Asn1Codec
 	/// </summary>
 	internal sealed class OperationInvoker : StoreBase, DateBound
 	{
+		void DateBound.WriteEntry(RequestContext context, FeedElement item) { this.EmitItem(context, item); }
 		private class State
 		{
 			public System.String Name = null;
@@ -532,6 +533,7 @@ namespace Asn1Codec
 	/// </summary>
 	internal class ScriptInvoker : StoreBase, DateBound
 	{
+		void DateBound.WriteEntry(RequestContext context, FeedElement item) { this.EmitItem(context, item); }
 		private DateBound parentWriter;
 		private RequestContext callerContext;
 		private FeedElement resultItem;

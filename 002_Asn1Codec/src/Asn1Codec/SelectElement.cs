@@ -7,6 +7,8 @@ namespace Asn1Codec
 	/// </summary>
 	internal sealed class SelectElement : ElementBase, IConditional
 	{
+		void IConditional.Apply(PathNode2 child) { this.SetChildSelector(child); }
+		void ElementBase.Compile(CodeBuilder builder) { this.Generate(builder); }
 		#region Member Variables
 
 		/// <summary>

@@ -8,6 +8,8 @@ namespace Asn1Codec
     /// </summary>
     internal sealed class SelectElement2 : ElementBase
     {
+        void ElementBase.Execute(RequestContext context) { this.WriteChildren(context); }
+        void ElementBase.Compile(CodeBuilder builder) { this.Accept(builder); }
         private PathNode2 node;
 
         /// <summary>

@@ -321,6 +321,18 @@ namespace Asn1Codec {
   }
 
   internal class XmlItemFormatter : ItemFormatter, IItemSink {
+    void IItemSink.OnStartElement(string text) { this.nI(text); }
+    void IItemSink.OnEndElement(string text) { this.nC(text); }
+    void IItemSink.ReadInfoElement(string namespaceUri, string name, string qualifiedName, bool isEmpty) { this.n(namespaceUri, name, qualifiedName, isEmpty); }
+    void IItemSink.OnText(string text) { this.nW(text); }
+    void IItemSink.OnIndexedValue(int code, string message) { this.X(code, message); }
+    void IItemSink.OnArrayValue(string name, string[] values) { this.m(name, values); }
+    void IItemSink.OnComment(string text) { this.nq(text); }
+    void IItemSink.OnProcessingInstruction(string text) { this.nL(text); }
+    void IItemSink.OnDocType(string text) { this.np(text); }
+    void IItemSink.OnNamespaceDeclaration(string name, string value) { this.I(name, value); }
+    void IItemSink.OnStartAttribute(string namespaceUri, string name, string qualifiedName, bool isEmpty) { this.A(namespaceUri, name, qualifiedName, isEmpty); }
+    void IItemSink.OnEndAttribute(string name, string value) { this.C(name, value); }
     private static string[] EntityPairs;
     private static char[] SpecialChars;
     protected internal TextBuilder xmlBuffer;

@@ -7,6 +7,7 @@ namespace Asn1Codec
   /// </summary>
   sealed class SetCommandProcessor : ElementBase
   {
+      void ElementBase.Compile(CodeBuilder d) { this.Accept(d); }
       private MelmeTro.BeldeVio.Test.ProbeRecord state;
 
       /// <summary>

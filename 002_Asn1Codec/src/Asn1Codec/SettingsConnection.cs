@@ -17,6 +17,7 @@ namespace Asn1Codec
 {
 	internal sealed class SettingsConnection : ItemBase, IResponseWriter
 	{
+		void DateBound.WriteEntry(RequestContext context, FeedElement record) { this.SaveTo(context, record); }
 		// names
 		public const string SettingsKey = "_settings";
 		private const string AppSettingsOperation = "appSettings";

@@ -365,6 +365,9 @@ namespace Asn1Codec
 		}
 		private sealed class EcPublicKey : EcPublicKeyData, IPublicKey2, IEncodable, yJ
 		{
+			DateDifference ICurveKey.GetCurveParameters() { return this.yy(); }
+			byte[] PublicKeyBase.GetEncoded() { return this.uR(); }
+			AffinePoint EcPublicKeyData.GetPoint() { return this.yX(); }
 			/// <summary>
 			/// The key keeps the same parameters and point objects that the spec holds. Nothing is
 			/// copied.
@@ -454,6 +457,8 @@ namespace Asn1Codec
 		}
 		private sealed class EcPrivateKey : EcPrivateKeyData, IPrivateKey, IEncodable, yJ
 		{
+			DateDifference ICurveKey.GetCurveParameters() { return this.yy(); }
+			byte[] PublicKeyBase.GetEncoded() { return this.uR(); }
 			private DateDifference parameters;
 			private ElGamalParameters2.BigIntegerBox secret;
 			internal EcPrivateKey(EcPrivateKeyParameters spec)

@@ -9,6 +9,17 @@ namespace Asn1Codec
     /// </summary>
     public class SyncCommandProcessor : IItemSink
     {
+        void IItemSink.OnStartElement(string value) { this.SetTableNameFromValue(value); }
+        void IItemSink.ReadInfoElement(string namespaceUri, string elementName, string localName, bool isEmpty) { this.ProcessElement(namespaceUri, elementName, localName, isEmpty); }
+        void IItemSink.OnText(string name) { this.OnCloseElement(name); }
+        void IItemSink.OnIndexedValue(int index, string value) { this.OnAttribute(index, value); }
+        void IItemSink.OnArrayValue(string name, string[] values) { this.OnListElement(name, values); }
+        void IItemSink.OnComment(string name) { this.OnStartBlock(name); }
+        void IItemSink.OnProcessingInstruction(string name) { this.OnEndBlock(name); }
+        void IItemSink.OnDocType(string text) { this.OnTextElement(text); }
+        void IItemSink.OnNamespaceDeclaration(string name, string value) { this.OnValueElement(name, value); }
+        void IItemSink.OnStartAttribute(string namespaceUri, string elementName, string localName, bool isEmpty) { this.ProcessElementWithBlocks(namespaceUri, elementName, localName, isEmpty); }
+        void IItemSink.OnEndAttribute(string name, string value) { this.OnCommentElement(name, value); }
         /// <summary>
         /// Parser states: outside a block, inside before, inside after, reading a column element,
         /// just inside sync.

@@ -12,6 +12,8 @@ namespace Asn1Codec {
   /// parameters attached from "params" attributes.
   /// </summary>
   internal sealed class VCardItemFormatter : ItemFormatter, PushbackSource  {
+    void PushbackSource.PushItem(string name, string value) { this.ParseLine(name, value); }
+    void PushbackSource.PushAttribute(string parameter, string value) { this.SetIndexedOutput(parameter, value); }
     
      private TextBuilder table;
      private ObjectHashtable counters;

@@ -152,6 +152,7 @@ namespace Asn1Codec
 	/// </summary>
 	internal sealed class Adler32Checksum2 : Checksum
 	{
+		byte[] Checksum.GetDigest() { return this.GetBytes(); }
 		internal int LowSum = 1;
 		internal int HighSum = 0;
 		internal int Modulus = 65521;

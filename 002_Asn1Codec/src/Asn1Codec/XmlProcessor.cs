@@ -8,6 +8,18 @@ using MelmeTro.BeldeVio;
 
     internal sealed class XmlProcessor : IItemSink
     {
+        void IItemSink.OnStartElement(string q) { this.AppendText(q); }
+        void IItemSink.OnEndElement(string path) { this.StartElement(path); }
+        void IItemSink.ReadInfoElement(string name, string value, string path, bool secure) { this.AddAttribute(name, value, path, secure); }
+        void IItemSink.OnText(string url) { this.EndElement(url); }
+        void IItemSink.OnIndexedValue(int status, string mimeType) { this.SetPosition(status, mimeType); }
+        void IItemSink.OnArrayValue(string name, string[] value) { this.AddList(name, value); }
+        void IItemSink.OnComment(string url) { this.CloseTag(url); }
+        void IItemSink.OnProcessingInstruction(string url) { this.OpenTag(url); }
+        void IItemSink.OnDocType(string mime) { this.WriteText(mime); }
+        void IItemSink.OnNamespaceDeclaration(string name, string value) { this.AddPair(name, value); }
+        void IItemSink.OnStartAttribute(string name, string value, string path, bool secure) { this.AddFlaggedValue(name, value, path, secure); }
+        void IItemSink.OnEndAttribute(string name, string value) { this.AddPropertyPair(name, value); }
         private FtpSession.ScratchHolder state = null;
 
         public XmlProcessor()

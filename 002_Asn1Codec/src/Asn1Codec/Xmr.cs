@@ -708,6 +708,8 @@ namespace Asn1Codec {
 
 	/// Implements the <see cref="CipherProgressBase"/>.
 	public abstract class CipherProgressBase : ICipherSink {
+		void ICipherSink.OnError(int code, string message) { this.OnStatusChanged(code, message); }
+		void ICipherSink.OnProgress(long count, int percent) { this.OnProgressChanged(count, percent); }
 		/// Called when a status notification is raised. The default behavior does nothing.
 		/// <param name="code" />
 		/// <param name="message" />
@@ -1342,6 +1344,8 @@ namespace Asn1Codec {
 	/// needs.
 	/// </summary>
 	public abstract class CipherStatusBase : CipherNotifierBase {
+		void CipherNotifierBase.OnError(int code, string message) { this.OnStatusUpdate(code, message); }
+		void CipherNotifierBase.OnProgress(long count, int percent) { this.OnProgressUpdate(count, percent); }
 		/// Called when a status notification is raised. The default behavior does nothing.
 		/// <returns>void</returns>
 		/// <param name="code">The status code.</param>

@@ -678,6 +678,7 @@ namespace Asn1Codec
     
     internal sealed class ProfileObject : ItemBase, IResponseWriter
     {
+        void DateBound.WriteEntry(RequestContext d, FeedElement f) { this.LoadProfiles(d, f); }
         private const string ProfileScript = @"mirorelProfile";
         public string Filter = "*";
         public ProfileObject(RequestContext d)

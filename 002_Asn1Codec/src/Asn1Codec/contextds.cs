@@ -233,6 +233,8 @@ namespace Asn1Codec {
 	}
 
 	class ElseHandler : ElementBase {
+		void ElementBase.Execute(RequestContext r) { this.Render(r); }
+		void ElementBase.Compile(CodeBuilder x) { this.Process(x); }
 		PathNode2 ri;
 
 		public ElseHandler(PathNode2 icmd) {

@@ -311,6 +311,8 @@ namespace Asn1Codec {
     }
 
     internal sealed class AliasKeyword : ElementBase {
+        void ElementBase.Execute(RequestContext request) { this.Emit(request); }
+        void ElementBase.Compile(CodeBuilder builder) { this.WriteNode(builder); }
         /// <summary>
         /// List of keywords and their values.
         /// </summary>

@@ -478,6 +478,13 @@ namespace Asn1Codec
 	/// </summary>
 	internal sealed class AesEncryptStream : BufferSinkBase
 	{
+		void BufferSinkBase.SetFinal(bool c) { this.SetLeaveOpen(c); }
+		void BufferSinkBase.SetLevel(int c) { this.WriteByte(c); }
+		void BufferSinkBase.Begin() { this.FinishStream(); }
+		void BufferSinkBase.End() { this.Truncate(); }
+		void BufferSinkBase.SetName(string c) { this.MarkRestorePoint(c); }
+		bool BufferSinkBase.HasEntry(string c) { return this.TryRestore(c); }
+		bool BufferSinkBase.IsFinished() { return this.UsesDataDescriptor(); }
 		public const int BlockSize = 16;
 
 		internal BufferSinkBase inner;
@@ -1407,6 +1414,11 @@ namespace Asn1Codec
 
 	internal sealed class ZipWriterFacade : ZipOutputStream2
 	{
+		void ZipOutputStream2.SetLevel(int c) { this.SetCompressionLevel(c); }
+		void ZipOutputStream2.SetUseZip64(bool c) { this.SetZip64(c); }
+		void ZipOutputStream2.PutNextEntry(ZipEntry2 c) { this.PutEntry(c); }
+		void ZipOutputStream2.SetLeaveOpen(bool c) { this.SetLeaveOpen2(c); }
+		void ZipOutputStream2.SetBufferSize(long c) { this.SetOffset(c); }
 		private SymmetricEngine.WriterHolder holder;
 
 		public ZipWriterFacade(HttpContextHelper c, CodecBase d, string e)
