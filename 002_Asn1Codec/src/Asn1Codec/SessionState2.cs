@@ -8,18 +8,18 @@ namespace Asn1Codec
 	internal sealed class SessionState2 : Frame
 	{
 		private byte[] buffer;
-		private Cur.ParseState state;
+		private SafeBag.ParseState state;
 		public void SetFirstValue(int value)
 		{
 			SessionState2 self = this;
 			int first = value;
-			self.state.h = first;
+			self.state.Offset = first;
 		}
 		public void SetSecondValue(int value)
 		{
 			SessionState2 self = this;
 			int second = value;
-			self.state.d = second;
+			self.state.Count = second;
 		}
 		public void SetBuffer(byte[] value)
 		{
@@ -27,12 +27,12 @@ namespace Asn1Codec
 		}
 		public int GetFirstValue()
 		{
-			int first = this.state.h;
+			int first = this.state.Offset;
 			return first;
 		}
 		public int GetSecondValue()
 		{
-			int second = this.state.d;
+			int second = this.state.Count;
 			return second;
 		}
 		public byte[] GetBuffer()
@@ -43,8 +43,8 @@ namespace Asn1Codec
 		public override byte[] Serialize()
 		{
 			object writer = new PacketBuffer();
-			(writer as PacketBuffer).WriteInt32(this.state.h);
-			(writer as PacketBuffer).WriteInt32(this.state.d);
+			(writer as PacketBuffer).WriteInt32(this.state.Offset);
+			(writer as PacketBuffer).WriteInt32(this.state.Count);
 			System.Array result;
 			// A null buffer writes nothing, so the payload is exactly the two Int32 values.
 			bool isEmpty = buffer == null;
@@ -66,10 +66,10 @@ namespace Asn1Codec
 			SessionState2 self = this;
 			bool noRemaining;
 			int first = (reader as PacketBuffer).ReadInt32();
-			self.state.h = first;
+			self.state.Offset = first;
 			SessionState2 other = this;
 			int second = (reader as PacketBuffer).ReadInt32();
-			other.state.d = second;
+			other.state.Count = second;
 			// Any bytes after the two values become the buffer; with none left it keeps its
 			// previous value rather than being cleared.
 			noRemaining = ((PacketBuffer)reader).GetRemaining() <= 0;
@@ -80,11 +80,11 @@ namespace Asn1Codec
 		}
 		public SessionState2()
 		{
-			this.state = new Cur.ParseState();
+			this.state = new SafeBag.ParseState();
 			int first = 0;
-			this.state.h = first;
+			this.state.Offset = first;
 			int second = 0;
-			this.state.d = second;
+			this.state.Count = second;
 			buffer = null;
 		}
 	}

@@ -14,7 +14,7 @@ namespace Asn1Codec
 
 		public abstract object Evaluate(object[] parameters);
 
-		private Cur.ParseState info = new Cur.ParseState();
+		private SafeBag.ParseState info = new SafeBag.ParseState();
 
 		/// <summary>
 		/// The return type and the maximum argument count are kept in the info object rather than
@@ -25,11 +25,11 @@ namespace Asn1Codec
 			this.name = name;
 			global::Asn1Codec.SqlFunction self = this;
 			int dataType = returnDataType;
-			self.info.h = dataType;
+			self.info.Offset = dataType;
 			this.minArgs = minArgs;
 			global::Asn1Codec.SqlFunction target = this;
 			int maximum = maxArgs;
-			target.info.d = maximum;
+			target.info.Count = maximum;
 		}
 
 		public string GetName()
@@ -40,13 +40,13 @@ namespace Asn1Codec
 
 		public int GetReturnDataType()
 		{
-			int value = info.h;
+			int value = info.Offset;
 			return value;
 		}
 
 		public int GetMaxArgs()
 		{
-			int value = info.d;
+			int value = info.Count;
 			return value;
 		}
 

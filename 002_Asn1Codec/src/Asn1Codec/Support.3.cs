@@ -275,15 +275,15 @@ namespace Asn1Codec {
 		private byte[] buffer;
 		internal BufferedStream(StreamAdapter inner) : this(inner, 1024) {
 		}
-		private Cur.ParseState state = new Cur.ParseState();
+		private SafeBag.ParseState state = new SafeBag.ParseState();
 		/// <summary>
 		/// Starts with h = 0 and d = 0, so reads go straight to the inner stream until something is
 		/// written.
 		/// </summary>
 		internal BufferedStream(StreamAdapter inner, int size) : base((System.IO.Stream)inner) {
 			buffer = new byte[size];
-			state.h = 0;
-			state.d = 0;
+			state.Offset = 0;
+			state.Count = 0;
 		}
 		/// <summary>
 		/// Bytes written into this wrapper are read back before anything from the inner stream, so
@@ -291,7 +291,7 @@ namespace Asn1Codec {
 		/// </summary>
 		public override int ReadByte() {
 			int value;
-			bool empty = state.d <= 0;
+			bool empty = state.Count <= 0;
 			if (!empty) {
 				value = this.ReadBuffered();
 			} else {
@@ -301,7 +301,7 @@ namespace Asn1Codec {
 		}
 		public override int ReadBlock(byte[] target, int offset, int count) {
 			int read;
-			bool empty = state.d <= 0;
+			bool empty = state.Count <= 0;
 			if (!empty) {
 				read = ReadBufferedBlock(target, offset, count);
 			} else {
@@ -314,7 +314,7 @@ namespace Asn1Codec {
 		/// buffered + 10 inner gives 13.
 		/// </summary>
 		public override int ReadLength() {
-			int length = state.d + base.ReadLength();
+			int length = state.Count + base.ReadLength();
 			return length;
 		}
 		/// <summary>
@@ -322,9 +322,9 @@ namespace Asn1Codec {
 		/// unread bytes left.
 		/// </summary>
 		private int ReadBuffered() {
-			state.d = state.d - 1;
-			int index = state.h;
-			state.h = index + 1;
+			state.Count = state.Count - 1;
+			int index = state.Offset;
+			state.Offset = index + 1;
 			return buffer[index];
 		}
 		/// <summary>
@@ -332,10 +332,10 @@ namespace Asn1Codec {
 		/// returns 4 and leaves the inner stream untouched.
 		/// </summary>
 		private int ReadBufferedBlock(byte[] target, int offset, int count) {
-			count = MelmeTro.help.odata.pg_apiformathtml_rst.MinimumOf(state.d, count, 174, '\u0092');
-			ArrayCopier.s<System.Array, System.Array>(buffer, state.h, target, offset, count, '̠', 812);
-			state.h = state.h + count;
-			state.d = state.d - count;
+			count = MelmeTro.help.odata.pg_apiformathtml_rst.MinimumOf(state.Count, count, 174, '\u0092');
+			ArrayCopier.s<System.Array, System.Array>(buffer, state.Offset, target, offset, count, '̠', 812);
+			state.Offset = state.Offset + count;
+			state.Count = state.Count - count;
 			return count;
 		}
 		public int WriteByte2(int value) {
@@ -352,10 +352,10 @@ namespace Asn1Codec {
 			// Moves the unread bytes (d of them, starting at h) to the front before appending. The
 			// unread bytes plus count must fit in the fixed buffer size, 1024 by default, which
 			// never grows.
-			ArrayCopier.s<System.Array, System.Array>(buffer, state.h, buffer, 0, state.d, '˙', 725);
-			state.h = 0;
-			ArrayCopier.s<System.Array, System.Array>(data, offset, buffer, state.d, count, 'ʥ', 681);
-			state.d = state.d + count;
+			ArrayCopier.s<System.Array, System.Array>(buffer, state.Offset, buffer, 0, state.Count, '˙', 725);
+			state.Offset = 0;
+			ArrayCopier.s<System.Array, System.Array>(data, offset, buffer, state.Count, count, 'ʥ', 681);
+			state.Count = state.Count + count;
 			return count;
 		}
 	}

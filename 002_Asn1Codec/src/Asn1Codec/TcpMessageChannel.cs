@@ -7,12 +7,12 @@ namespace Asn1Codec {
     public TcpMessageChannel(DnsClient client, ProxySocket socket) {
       this.client = client;
       this.socket = socket;
-      state.h = 0;
-      state.d = 0;
+      state.Offset = 0;
+      state.Count = 0;
     }
     public void SendMessage(byte[] message) {
-      state.h = 0;
-      state.d = 0;
+      state.Offset = 0;
+      state.Count = 0;
       ByteBuilder frame = new ByteBuilder();
       frame.AppendByte((byte) ((message.Length >> 8) & 0xff));
       frame.AppendByte((byte) (message.Length & 0xff));
@@ -29,20 +29,20 @@ namespace Asn1Codec {
     }
     public void WriteExtBytes(byte[] data, bool isLast) {
       int offset = 0;
-      while (state.d < 2 && offset < data.Length) {
-        state.d++;
-        state.h |= (0xff & data[offset] & 0xff) << (8 * (2 - state.d));
+      while (state.Count < 2 && offset < data.Length) {
+        state.Count++;
+        state.Offset |= (0xff & data[offset] & 0xff) << (8 * (2 - state.Count));
         offset++;
       }
-      if (state.d == 2 && offset < data.Length) {
+      if (state.Count == 2 && offset < data.Length) {
         if (offset > 0) {
           byte[] rest = new byte[data.Length - offset];
           Array.Copy(data, offset, rest, 0, rest.Length);
           data = rest;
         }
         client.OnDataReceived (data, socket.GetRemoteHost(), socket.GetRemotePort ());
-        state.h -= data.Length;
-        if (state.h <= 0) {
+        state.Offset -= data.Length;
+        if (state.Offset <= 0) {
           try {
             socket.ProcessConnection(false, false);
           }
@@ -60,7 +60,7 @@ namespace Asn1Codec {
     }
     private DnsClient client;
     private ProxySocket socket;
-    private Cur.ParseState state = new Cur.ParseState();
+    private SafeBag.ParseState state = new SafeBag.ParseState();
   }
   internal sealed class DnsResourceRecord : KeyBase {
     public const int TypeA = 1;
