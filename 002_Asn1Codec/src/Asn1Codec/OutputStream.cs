@@ -7,7 +7,8 @@ namespace Asn1Codec
     /// <summary>
     /// Byte stream base of the codec, archive and crypto streams: reads and writes go to the
     /// wrapped System.IO.Stream unless a subclass overrides them. Reads return -1 at the end of
-    /// the data, not 0.
+    /// the data, not 0. It is StreamAdapter under the names its callers use (Available =
+    /// ReadLength, Read = ReadBlock, Write = WriteRange/WriteString/WriteLong/WriteChar).
     /// </summary>
     internal class OutputStream
     {
@@ -68,15 +69,16 @@ namespace Asn1Codec
             return this.Available() <= 0;
         }
 
-        public virtual long Seek(long position)
+        /// <summary>Moves count bytes on (back when negative) and returns the new position.</summary>
+        public virtual long Seek(long count)
         {
-            return this.o.Seek(position, SeekOrigin.Begin);
+            return this.o.Seek(count, SeekOrigin.Current);
         }
 
-        /// <summary>Moves count bytes on (back when negative) and returns count.</summary>
+        /// <summary>Moves count bytes on and returns count.</summary>
         public virtual long Skip(long count)
         {
-            this.o.Seek(count, SeekOrigin.Current);
+            this.Seek(count);
             return count;
         }
 
@@ -110,14 +112,15 @@ namespace Asn1Codec
             this.WriteByte(value);
         }
 
+        /// <summary>Only the low byte of the value is written, as with Write(char).</summary>
         public virtual void Write(long value)
         {
-            this.Write(value.ToString());
+            this.WriteByte((int)value);
         }
 
         public virtual void Write(char value)
         {
-            this.Write(value.ToString());
+            this.WriteByte(value);
         }
 
         public virtual void Write(string value)
@@ -149,7 +152,7 @@ namespace Asn1Codec
         public int n(byte[] buffer, int offset, int count) { return this.Read(buffer, offset, count); }
         public int j(byte[] buffer) { return this.Read(buffer); }
         public int j() { return this.Available(); }
-        public long A(long count) { return this.Skip(count); }
+        public long A(long count) { return this.Seek(count); }
         public bool A() { return this.CanSeek(); }
         public byte[] O() { return this.ToArray(); }
         public void X() { this.Flush(); }
