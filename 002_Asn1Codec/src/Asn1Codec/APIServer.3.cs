@@ -527,7 +527,7 @@ namespace Asn1Codec {
         
         internal sealed class PrimaryKeyEntry {
             
-            internal Asn1Name Key;
+            internal BigNumber Key;
             
             internal DateDifference Label;
             

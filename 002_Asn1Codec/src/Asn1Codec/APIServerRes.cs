@@ -664,9 +664,9 @@ namespace Asn1Codec {
         }
 
         internal sealed class IncludeArgs {
-            internal Asn1Name primaryRule;
-            internal Asn1Name secondaryRule;
-            internal Asn1Name fallbackRule;
+            internal BigNumber primaryRule;
+            internal BigNumber secondaryRule;
+            internal BigNumber fallbackRule;
 
             internal IncludeArgs() {
             }

@@ -506,11 +506,11 @@ namespace Asn1Codec {
 	}
 
 	internal interface RsaPublicKey2 : IPublicKey2, PublicKeyBase, KeyParameterBase {
-		Asn1Name GetPublicExponent();
+		BigNumber GetPublicExponent();
 	}
 
 	internal interface KeyParameterBase {
-		Asn1Name GetModulus();
+		BigNumber GetModulus();
 	}
 
 	internal interface PublicKeyBase {
@@ -543,22 +543,22 @@ namespace Asn1Codec {
 	}
 
 	internal interface DsaPublicKey : DsaKeyBase3, IPublicKey2, PublicKeyBase {
-		Asn1Name GetY();
+		BigNumber GetY();
 	}
 
 	internal interface DsaDomainParameters {
-		Asn1Name GetP();
-		Asn1Name GetQ();
-		Asn1Name GetG();
+		BigNumber GetP();
+		BigNumber GetQ();
+		BigNumber GetG();
 	}
 
 	internal interface RsaCrtKey : RsaPrivateKey2, PrivateKeyBase, PublicKeyBase, KeyParameterBase {
-		Asn1Name GetPublicExponent();
-		Asn1Name GetPrimeP();
-		Asn1Name GetPrimeQ();
-		Asn1Name GetExponentP();
-		Asn1Name GetExponentQ();
-		Asn1Name GetCoefficient();
+		BigNumber GetPublicExponent();
+		BigNumber GetPrimeP();
+		BigNumber GetPrimeQ();
+		BigNumber GetExponentP();
+		BigNumber GetExponentQ();
+		BigNumber GetCoefficient();
 	}
 
 	internal interface EcPublicKeyData : IPublicKey2, PublicKeyBase, ICurveKey {
@@ -566,15 +566,15 @@ namespace Asn1Codec {
 	}
 
 	internal interface EcPrivateKeyData : PrivateKeyBase, PublicKeyBase, ICurveKey {
-		Asn1Name GetD();
+		BigNumber GetD();
 	}
 
 	internal interface DsaPrivateKey2 : DsaKeyBase3, PrivateKeyBase, PublicKeyBase {
-		Asn1Name GetX();
+		BigNumber GetX();
 	}
 
 	internal interface RsaPrivateKey2 : PrivateKeyBase, PublicKeyBase, KeyParameterBase {
-		Asn1Name GetPrivateExponent();
+		BigNumber GetPrivateExponent();
 	}
 
 	internal interface DsaKeyBase3 {

@@ -14,6 +14,8 @@ namespace Asn1Codec
         public static readonly BigNumber ZERO = new BigNumber(BigInteger.Zero);
         public static readonly BigNumber ONE = new BigNumber(BigInteger.One);
         public static readonly BigNumber geq = ONE;
+        public static readonly BigNumber cnk = ONE;
+        public static readonly BigNumber X = ZERO;
 
         private readonly BigInteger value;
 
@@ -50,6 +52,12 @@ namespace Asn1Codec
             }
             while (!IsProbablePrime(candidate, certainty, random));
             this.value = candidate;
+        }
+
+        /// <summary>A random number in [0, 2^bitLength).</summary>
+        public BigNumber(int bitLength, Random random)
+        {
+            this.value = RandomBits(bitLength, random);
         }
 
         private static BigInteger RandomBits(int bitLength, Random random)
@@ -105,13 +113,17 @@ namespace Asn1Codec
 
         public static BigNumber valueOf(long number) { return new BigNumber(new BigInteger(number)); }
         public static BigNumber l(long number) { return valueOf(number); }
+        public static BigNumber v(long number) { return valueOf(number); }
 
         public BigNumber add(BigNumber other) { return new BigNumber(this.value + other.value); }
         public BigNumber i(BigNumber other) { return this.add(other); }
+        public BigNumber J(BigNumber other) { return this.add(other); }
         public BigNumber subtract(BigNumber other) { return new BigNumber(this.value - other.value); }
         public BigNumber d(BigNumber other) { return this.subtract(other); }
+        public BigNumber S(BigNumber other) { return this.subtract(other); }
         public BigNumber multiply(BigNumber other) { return new BigNumber(this.value * other.value); }
         public BigNumber g(BigNumber other) { return this.multiply(other); }
+        public BigNumber h(BigNumber other) { return this.multiply(other); }
         /// <summary>The non-negative remainder modulo m.</summary>
         public BigNumber mod(BigNumber modulus)
         {
@@ -119,6 +131,7 @@ namespace Asn1Codec
             return new BigNumber(r.Sign < 0 ? r + modulus.value : r);
         }
         public BigNumber F(BigNumber modulus) { return this.mod(modulus); }
+        public BigNumber e(BigNumber modulus) { return this.mod(modulus); }
         public BigNumber modPow(BigNumber exponent, BigNumber modulus)
         {
             if (exponent.value.Sign < 0)
@@ -128,6 +141,7 @@ namespace Asn1Codec
             return new BigNumber(BigInteger.ModPow(this.mod(modulus).value, exponent.value, modulus.value));
         }
         public BigNumber c(BigNumber exponent, BigNumber modulus) { return this.modPow(exponent, modulus); }
+        public BigNumber v(BigNumber exponent, BigNumber modulus) { return this.modPow(exponent, modulus); }
         /// <summary>The inverse modulo m, by the extended Euclidean algorithm.</summary>
         public BigNumber modInverse(BigNumber modulus)
         {
@@ -148,7 +162,9 @@ namespace Asn1Codec
         public BigNumber Y(BigNumber modulus) { return this.modInverse(modulus); }
         public BigNumber pow(int exponent) { return new BigNumber(BigInteger.Pow(this.value, exponent)); }
         public BigNumber T(int exponent) { return this.pow(exponent); }
+        public BigNumber i(int exponent) { return this.pow(exponent); }
         public BigNumber P(int bits) { return new BigNumber(this.value << bits); }
+        public BigNumber gv(int bits) { return this.P(bits); }
 
         public int bitLength()
         {
@@ -163,14 +179,19 @@ namespace Asn1Codec
         }
         public int BitLength() { return this.bitLength(); }
         public int d() { return this.bitLength(); }
+        public int U() { return this.bitLength(); }
         public bool hi(int bit) { return !((this.value >> bit) & BigInteger.One).IsZero; }
+        public bool gm(int bit) { return this.hi(bit); }
         public bool hr(int certainty) { return IsProbablePrime(BigInteger.Abs(this.value), certainty, new Random()); }
+        public bool gp(int certainty) { return this.hr(certainty); }
         public int Signum() { return this.value.Sign; }
-        public int HH() { return (int)(this.value & uint.MaxValue); }
+        public int HH() { return (int)(uint)(this.value & uint.MaxValue); }
+        public int J() { return this.HH(); }
 
         public int compareTo(BigNumber other) { return this.value.CompareTo(other.value); }
         public int CompareTo(BigNumber other) { return this.compareTo(other); }
         public int hV(BigNumber other) { return this.compareTo(other); }
+        public int gy(BigNumber other) { return this.compareTo(other); }
         int IComparable.CompareTo(object other) { return this.compareTo((BigNumber)other); }
         public override bool Equals(object other)
         {
@@ -187,8 +208,25 @@ namespace Asn1Codec
             return little;
         }
         public byte[] HE() { return this.ToByteArray(); }
+        public byte[] v() { return this.ToByteArray(); }
 
         public override string ToString() { return this.value.ToString(CultureInfo.InvariantCulture); }
         public string ToString(string format) { return this.value.ToString(format, CultureInfo.InvariantCulture); }
+
+        /// <summary>The digits in base 2 to 36, lower case, with a leading minus when negative.</summary>
+        public string ToRadixString(int radix)
+        {
+            if (this.value.IsZero) return "0";
+            BigInteger v = BigInteger.Abs(this.value);
+            System.Text.StringBuilder digits = new System.Text.StringBuilder();
+            while (v > 0)
+            {
+                int digit = (int)(v % radix);
+                digits.Insert(0, (char)(digit < 10 ? '0' + digit : 'a' + digit - 10));
+                v /= radix;
+            }
+            if (this.value.Sign < 0) digits.Insert(0, '-');
+            return digits.ToString();
+        }
     }
 }

@@ -455,7 +455,7 @@ namespace Asn1Codec
 		{
 			internal AffinePoint Session;
 
-			internal Asn1Name Options;
+			internal BigNumber Options;
 
 			internal ReaderState()
 			{

@@ -860,8 +860,8 @@ namespace Asn1Codec
 			System.Security.Cryptography.ICspAsymmetricAlgorithm iCspAsymmetricAlgorithm = new System.Security.Cryptography.RSACryptoServiceProvider((System.Security.Cryptography.CspParameters)obj8);
 			System.Security.Cryptography.RSAParameters rSAParameters = StreamSink.ExportRsaParameters<System.Security.Cryptography.RSA>(iCspAsymmetricAlgorithm as System.Security.Cryptography.RSACryptoServiceProvider, false, 'Ƴ', 'ƃ');
 			AsnValue keyValue = new SubjectPublicKeyInfo();
-			(keyValue as SubjectPublicKeyInfo).AlgorithmElement.contents = new Asn1Name(1, rSAParameters.Modulus).ToByteArray();
-			(keyValue as SubjectPublicKeyInfo).ParametersElement.contents = new Asn1Name(1, rSAParameters.Exponent).ToByteArray();
+			(keyValue as SubjectPublicKeyInfo).AlgorithmElement.contents = new BigNumber(1, rSAParameters.Modulus).ToByteArray();
+			(keyValue as SubjectPublicKeyInfo).ParametersElement.contents = new BigNumber(1, rSAParameters.Exponent).ToByteArray();
 			object encoded = (keyValue as SubjectPublicKeyInfo).GetBytes();
 			object obj9 = new byte[(encoded as byte[]).Length + 1];
 			ArrayCopier.Copy<System.Array, System.Array>((byte[])encoded, 0, (byte[])obj9, 1, ((byte[])encoded).Length, 'ƣ', 431);

@@ -457,14 +457,14 @@ namespace Asn1Codec
 					BerStream t_n = new BerStream((Byte[])t_array);
 					// The DSA parameters p, q and g come from the key info's parameters sequence.
 					// The public value y is read from the key bytes.
-					Asn1Name t_p = new Asn1Name(1, (t_n as BerStream).ReadContentBytes());
+					BigNumber t_p = new BigNumber(1, (t_n as BerStream).ReadContentBytes());
 					System.Array t_d = ByteStringField.ExtractPublicKey(t_cERT_PUBLIC_KEY_INFO, 544, 621);
 					t_n = new BerStream((Byte[])t_d);
 					(t_n as BerStream).TrimToContent();
-					Asn1Name t_j1 = new Asn1Name(1, t_n.ReadContentBytes());
-					Asn1Name t_j2 = new Asn1Name(1, t_n.ReadContentBytes());
-					Asn1Name t_j3 = new Asn1Name(1, t_n.ReadContentBytes());
-					DsaPublicKeySpec t_k = new DsaPublicKeySpec(t_p as Asn1Name, t_j1 as Asn1Name, t_j2 as Asn1Name, t_j3 as Asn1Name);
+					BigNumber t_j1 = new BigNumber(1, t_n.ReadContentBytes());
+					BigNumber t_j2 = new BigNumber(1, t_n.ReadContentBytes());
+					BigNumber t_j3 = new BigNumber(1, t_n.ReadContentBytes());
+					DsaPublicKeySpec t_k = new DsaPublicKeySpec(t_p as BigNumber, t_j1 as BigNumber, t_j2 as BigNumber, t_j3 as BigNumber);
 					Object t_tempJService = AsymmetricKeyFactory.Create("DSA");
 					t_null = (t_tempJService as AsymmetricKeyFactory).CreatePublicKey(t_k);
 					IPublicKey2 t_temiTrust = (IPublicKey2)t_null;
@@ -613,15 +613,15 @@ namespace Asn1Codec
                             throw new MimeCodecException(280, "The certificate could not be decoded: corrupt RSA key blob.");
                         }
                         int unit_size_bytes = chunklen / 2;
-                        object iB = new Asn1Name(1, ReadReversed(byteArray, 16, 4));
-                        object iB2 = new Asn1Name(1, ReadReversed(byteArray, 20, unit_size_bytes * 2));
-                        object iB3 = new Asn1Name(1, ReadReversed(byteArray, 20 + unit_size_bytes * 2, unit_size_bytes));
-                        object iB4 = new Asn1Name(1, ReadReversed(byteArray, 20 + unit_size_bytes * 3, unit_size_bytes));
-                        object iB5 = new Asn1Name(1, ReadReversed(byteArray, 20 + unit_size_bytes * 4, unit_size_bytes));
-                        object iB6 = new Asn1Name(1, ReadReversed(byteArray, 20 + unit_size_bytes * 5, unit_size_bytes));
-                        object iB7 = new Asn1Name(1, ReadReversed(byteArray, 20 + unit_size_bytes * 6, unit_size_bytes));
-                        object iB8 = new Asn1Name(1, ReadReversed(byteArray, 20 + unit_size_bytes * 7, unit_size_bytes * 2));
-                        sequenceAsn = new RsaCrtKeySpec(iB2 as Asn1Name, iB as Asn1Name, iB8 as Asn1Name, iB3 as Asn1Name, iB4 as Asn1Name, iB5 as Asn1Name, iB6 as Asn1Name, iB7 as Asn1Name);
+                        object iB = new BigNumber(1, ReadReversed(byteArray, 16, 4));
+                        object iB2 = new BigNumber(1, ReadReversed(byteArray, 20, unit_size_bytes * 2));
+                        object iB3 = new BigNumber(1, ReadReversed(byteArray, 20 + unit_size_bytes * 2, unit_size_bytes));
+                        object iB4 = new BigNumber(1, ReadReversed(byteArray, 20 + unit_size_bytes * 3, unit_size_bytes));
+                        object iB5 = new BigNumber(1, ReadReversed(byteArray, 20 + unit_size_bytes * 4, unit_size_bytes));
+                        object iB6 = new BigNumber(1, ReadReversed(byteArray, 20 + unit_size_bytes * 5, unit_size_bytes));
+                        object iB7 = new BigNumber(1, ReadReversed(byteArray, 20 + unit_size_bytes * 6, unit_size_bytes));
+                        object iB8 = new BigNumber(1, ReadReversed(byteArray, 20 + unit_size_bytes * 7, unit_size_bytes * 2));
+                        sequenceAsn = new RsaCrtKeySpec(iB2 as BigNumber, iB as BigNumber, iB8 as BigNumber, iB3 as BigNumber, iB4 as BigNumber, iB5 as BigNumber, iB6 as BigNumber, iB7 as BigNumber);
                         keyFactory = AsymmetricKeyFactory.Create("RSA");
                     }
                     else if (t_algorithm == 2)
@@ -633,11 +633,11 @@ namespace Asn1Codec
                         {
                             throw new MimeCodecException(280, "The certificate could not be decoded: corrupt DSA key blob.");
                         }
-                        object iB3 = new Asn1Name(1, ReadReversed(byteArray, 16, t_bitlen / 8));
-                        object iB4 = new Asn1Name(1, ReadReversed(byteArray, 16 + chunklen, 20));
-                        object pMinusOne = new Asn1Name(1, ReadReversed(byteArray, 36 + chunklen, chunklen));
-                        object iB7 = new Asn1Name(1, ReadReversed(byteArray, 36 + chunklen * 2, 20));
-                        sequenceAsn = new DsaPrivateKeySpec(iB7 as Asn1Name, iB3 as Asn1Name, iB4 as Asn1Name, pMinusOne as Asn1Name);
+                        object iB3 = new BigNumber(1, ReadReversed(byteArray, 16, t_bitlen / 8));
+                        object iB4 = new BigNumber(1, ReadReversed(byteArray, 16 + chunklen, 20));
+                        object pMinusOne = new BigNumber(1, ReadReversed(byteArray, 36 + chunklen, chunklen));
+                        object iB7 = new BigNumber(1, ReadReversed(byteArray, 36 + chunklen * 2, 20));
+                        sequenceAsn = new DsaPrivateKeySpec(iB7 as BigNumber, iB3 as BigNumber, iB4 as BigNumber, pMinusOne as BigNumber);
                         keyFactory = AsymmetricKeyFactory.Create("DSA");
                     }
                     // Any key type other than RSA or DSA leaves keyFactory null, and the method

@@ -420,7 +420,7 @@ public static System.Security.Cryptography.AsymmetricAlgorithm CreateAsymmetricA
 		throw new System.Security.Cryptography.CryptographicException(string.Concat("Algorithm \"", (object) j as string, "\" cannot be used to for public-key data decryption."));
 	}	
 	
-		public static byte[] ToUnsignedByteArray(Asn1Name c) {
+		public static byte[] ToUnsignedByteArray(BigNumber c) {
 		System.Array d = StripLeadingZero(c.v());
 		return (byte[]) d;
 	}	
@@ -437,7 +437,7 @@ public static System.Security.Cryptography.AsymmetricAlgorithm CreateAsymmetricA
 		return ( ((e) as byte[]) );
 	}	
 	
-	public static byte[] ToSignedByteArray(Asn1Name c) {
+	public static byte[] ToSignedByteArray(BigNumber c) {
 		object d = AddLeadingZero(c.v());
 		return ( ((d) as byte[]) );
 	}	
@@ -587,20 +587,20 @@ public static System.Security.Cryptography.AsymmetricAlgorithm CreateAsymmetricA
 	}	
 	
 	/// <summary>
-	/// Recursive search on Asn1Name values, halving j while j.gm(0) holds; only candidates with
+	/// Recursive search on BigNumber values, halving j while j.gm(0) holds; only candidates with
 	/// gp(20) true are returned, and null means none was found in range.
 	/// </summary>
-	private static Asn1Name FindRootInRange(Asn1Name c, Asn1Name d, Asn1Name e, Asn1Name j) {
+	private static BigNumber FindRootInRange(BigNumber c, BigNumber d, BigNumber e, BigNumber j) {
 		object l = e.N(j);
-		object p = Asn1Name.v(2L);
-		if (( !global::MelmeTro.MIRORELDataCollection.ValuesEqual<object, object>(l as Asn1Name, Asn1Name.cnk, 1, 126) )) {
-			if (( (c.gy((Asn1Name) l) > 0 || ((Asn1Name) l).gy(d) > 0) )) {
+		object p = BigNumber.v(2L);
+		if (( !global::MelmeTro.MIRORELDataCollection.ValuesEqual<object, object>(l as BigNumber, BigNumber.cnk, 1, 126) )) {
+			if (( (c.gy((BigNumber) l) > 0 || ((BigNumber) l).gy(d) > 0) )) {
 				return null;
 			} else {
-				return (Asn1Name) l;
+				return (BigNumber) l;
 			}
 		} else if (j.gm(0)) {
-			return FindRootInRange(c, d, Asn1Name.cnk.S(e).h(j).e(p as Asn1Name).J(e), (j.h((Asn1Name) p)));
+			return FindRootInRange(c, d, BigNumber.cnk.S(e).h(j).e(p as BigNumber).J(e), (j.h((BigNumber) p)));
 		}
 		c = e.S(c).e(j).J(c);
 		if (( (c.gy(d) == 1) )) {
@@ -620,16 +620,16 @@ public static System.Security.Cryptography.AsymmetricAlgorithm CreateAsymmetricA
 	/// searches from c itself and returns the result only if a second search from that result finds
 	/// nothing; a null result ends the search.
 	/// </summary>
-	public static Asn1Name FindRandomRoot(Asn1Name c, Asn1Name d, Asn1Name e, Asn1Name j, System.Random l) {
+	public static BigNumber FindRandomRoot(BigNumber c, BigNumber d, BigNumber e, BigNumber j, System.Random l) {
 		object p;
 		int s = 0;
 		while (true) {
 			if ((s = s + 1) == 16) {
 				object v = c;
-				p = FindRootInRange((Asn1Name) v, d, e, j);
-				if (( ((p as Asn1Name) != null) )) {
-					if (( (FindRootInRange(( (p as Asn1Name) ), d, e, j) == null) )) {
-						return (Asn1Name) p;
+				p = FindRootInRange((BigNumber) v, d, e, j);
+				if (( ((p as BigNumber) != null) )) {
+					if (( (FindRootInRange(( (p as BigNumber) ), d, e, j) == null) )) {
+						return (BigNumber) p;
 					}
 				} else {
 					return null;
@@ -639,17 +639,17 @@ public static System.Security.Cryptography.AsymmetricAlgorithm CreateAsymmetricA
 			do {
 				// Rejection sampling: redraws until the value is within d - c so the start is
 				// uniform over the range.
-				p = new Asn1Name(((Asn1Name) z).U(), l);
-			} while (( (((Asn1Name) p).gy((Asn1Name) z) > 0) ));
-			p = (p as Asn1Name).J(c);
-			object ac = (p as Asn1Name).J(j.h(Asn1Name.v((long) d.U())));
+				p = new BigNumber(((BigNumber) z).U(), l);
+			} while (( (((BigNumber) p).gy((BigNumber) z) > 0) ));
+			p = (p as BigNumber).J(c);
+			object ac = (p as BigNumber).J(j.h(BigNumber.v((long) d.U())));
 			// The search window is capped at the upper bound d.
-			if (( (((Asn1Name) ac).gy(d) > 0) )) {
+			if (( (((BigNumber) ac).gy(d) > 0) )) {
 				ac = d;
 			}
-			p = FindRootInRange((Asn1Name) p, (Asn1Name) ac, e, j);
-			if (( (((Asn1Name) p) != null) )) {
-				return (Asn1Name) p;
+			p = FindRootInRange((BigNumber) p, (BigNumber) ac, e, j);
+			if (( (((BigNumber) p) != null) )) {
+				return (BigNumber) p;
 			}
 		}
 	}	

@@ -21,11 +21,11 @@ namespace Asn1Codec
         private static byte[] ripemd160Prefix;
         private static byte[] md5Sha1Prefix;
         private static byte[] noPrefix;
-        private Asn1Name modulus;
-        private Asn1Name privateExponent;
-        private Asn1Name primeQ;
-        private Asn1Name exponentP;
-        private Asn1Name exponentQ;
+        private BigNumber modulus;
+        private BigNumber privateExponent;
+        private BigNumber primeQ;
+        private BigNumber exponentP;
+        private BigNumber exponentQ;
         private bool enforceKeySizes;
         private IncludeCTag.IncludeArgs keyParts;
         private static byte[] GetDigestInfoPrefix(HashAlgorithm hash)
@@ -163,7 +163,7 @@ namespace Asn1Codec
             {
                 throw new CryptographicException("RSA parameters not set (public key data missing).");
             }
-            Asn1Name value = new Asn1Name(1, data);
+            BigNumber value = new BigNumber(1, data);
             byte[] result = CryptoHelper3.ToUnsignedByteArray(value.v(keyParts.primaryRule, modulus));
             if (result.Length < KeySizeValue / 8)
             {
@@ -179,30 +179,30 @@ namespace Asn1Codec
             {
                 throw new CryptographicException("RSA parameters not set (private key data missing).");
             }
-            Asn1Name value = new Asn1Name(1, data);
-            Asn1Name unblind = null;
+            BigNumber value = new BigNumber(1, data);
+            BigNumber unblind = null;
             if (modulus != null && keyParts.primaryRule != null)
             {
                 RandomNumberGenerator rng = new RNGCryptoServiceProvider();
                 int modulusLength = (modulus.U() + 7) / 8;
-                Asn1Name blinding;
+                BigNumber blinding;
                 do
                 {
-                    blinding = new Asn1Name(1, CryptoHelper3.GetRandomBytes(rng, modulusLength)).e(modulus);
+                    blinding = new BigNumber(1, CryptoHelper3.GetRandomBytes(rng, modulusLength)).e(modulus);
                 }
-                while (blinding.gy(Asn1Name.cnk) <= 0);
+                while (blinding.gy(BigNumber.cnk) <= 0);
                 unblind = blinding.z(modulus);
                 value = value.h(blinding.v(keyParts.primaryRule, modulus)).e(modulus);
             }
             byte[] result = null;
             if (exponentP != null && exponentQ != null && keyParts.secondaryRule != null && primeQ != null && keyParts.fallbackRule != null)
             {
-                Asn1Name partP = value.v(exponentP, keyParts.secondaryRule);
-                Asn1Name partQ = value.v(exponentQ, primeQ);
-                Asn1Name difference = partP.S(partQ);
-                Asn1Name coefficient = difference.h(keyParts.fallbackRule).e(keyParts.secondaryRule);
-                Asn1Name product = primeQ.h(coefficient);
-                Asn1Name combined = partQ.J(product);
+                BigNumber partP = value.v(exponentP, keyParts.secondaryRule);
+                BigNumber partQ = value.v(exponentQ, primeQ);
+                BigNumber difference = partP.S(partQ);
+                BigNumber coefficient = difference.h(keyParts.fallbackRule).e(keyParts.secondaryRule);
+                BigNumber product = primeQ.h(coefficient);
+                BigNumber combined = partQ.J(product);
                 if (unblind != null)
                 {
                     combined = combined.h(unblind).e(modulus);
@@ -213,7 +213,7 @@ namespace Asn1Codec
             {
                 if (privateExponent != null && modulus != null)
                 {
-                    Asn1Name plain = value.v(privateExponent, modulus);
+                    BigNumber plain = value.v(privateExponent, modulus);
                     if (unblind != null)
                     {
                         plain = plain.h(unblind).e(modulus);
@@ -618,15 +618,15 @@ namespace Asn1Codec
         }
         public override void ImportParameters(RSAParameters parameters)
         {
-            Asn1Name modulusValue = null;
-            Asn1Name exponentValue = null;
-            Asn1Name privateValue = null;
+            BigNumber modulusValue = null;
+            BigNumber exponentValue = null;
+            BigNumber privateValue = null;
             if (parameters.Modulus == null)
             {
                 throw new CryptographicException("Missing RSA parameter: Modulus.");
             }
-            modulusValue = new Asn1Name(1, parameters.Modulus);
-            if (MelmeTro.MIRORELDataCollection.ValuesEqual<object, object>(modulusValue, Asn1Name.X, 801, 862))
+            modulusValue = new BigNumber(1, parameters.Modulus);
+            if (MelmeTro.MIRORELDataCollection.ValuesEqual<object, object>(modulusValue, BigNumber.X, 801, 862))
             {
                 throw new CryptographicException("Invalid RSA parameter: Modulus cannot be zero.");
             }
@@ -636,16 +636,16 @@ namespace Asn1Codec
             }
             if (parameters.Exponent != null)
             {
-                exponentValue = new Asn1Name(1, parameters.Exponent);
-                if (MelmeTro.MIRORELDataCollection.ValuesEqual<object, object>(exponentValue, Asn1Name.X, 781, 882))
+                exponentValue = new BigNumber(1, parameters.Exponent);
+                if (MelmeTro.MIRORELDataCollection.ValuesEqual<object, object>(exponentValue, BigNumber.X, 781, 882))
                 {
                     throw new CryptographicException("Invalid RSA parameter: Exponent cannot be zero.");
                 }
             }
             if (parameters.D != null)
             {
-                privateValue = new Asn1Name(1, parameters.D);
-                if (MelmeTro.MIRORELDataCollection.ValuesEqual<object, object>(privateValue, Asn1Name.X, 510, 385))
+                privateValue = new BigNumber(1, parameters.D);
+                if (MelmeTro.MIRORELDataCollection.ValuesEqual<object, object>(privateValue, BigNumber.X, 510, 385))
                 {
                     throw new CryptographicException("Invalid RSA paramete: D cannot be zero.");
                 }
@@ -660,37 +660,37 @@ namespace Asn1Codec
             privateExponent = privateValue;
             if (parameters.P != null && parameters.P.Length > 0)
             {
-                keyParts.secondaryRule = new Asn1Name(1, parameters.P);
+                keyParts.secondaryRule = new BigNumber(1, parameters.P);
             }
             if (parameters.Q != null && parameters.Q.Length > 0)
             {
-                primeQ = new Asn1Name(1, parameters.Q);
+                primeQ = new BigNumber(1, parameters.Q);
             }
             if (parameters.DP != null && parameters.DP.Length > 0)
             {
-                exponentP = new Asn1Name(1, parameters.DP);
+                exponentP = new BigNumber(1, parameters.DP);
             }
             else
             {
                 if (privateExponent != null && keyParts.secondaryRule != null)
                 {
-                    exponentP = privateExponent.e(keyParts.secondaryRule.S(Asn1Name.cnk));
+                    exponentP = privateExponent.e(keyParts.secondaryRule.S(BigNumber.cnk));
                 }
             }
             if (parameters.DQ != null && parameters.DQ.Length > 0)
             {
-                exponentQ = new Asn1Name(1, parameters.DQ);
+                exponentQ = new BigNumber(1, parameters.DQ);
             }
             else
             {
                 if (privateExponent != null && primeQ != null)
                 {
-                    exponentQ = privateExponent.e(primeQ.S(Asn1Name.cnk));
+                    exponentQ = privateExponent.e(primeQ.S(BigNumber.cnk));
                 }
             }
             if (parameters.InverseQ != null && parameters.InverseQ.Length > 0)
             {
-                keyParts.fallbackRule = new Asn1Name(1, parameters.InverseQ);
+                keyParts.fallbackRule = new BigNumber(1, parameters.InverseQ);
             }
             else
             {
@@ -1120,29 +1120,29 @@ namespace Asn1Codec
         }
         private void GenerateKeyPairFromRange()
         {
-            keyParts.primaryRule = new Asn1Name("65537");
+            keyParts.primaryRule = new BigNumber("65537");
             SecureRandom2 random = new SecureRandom2();
-            Asn1Name two = Asn1Name.v(2L);
-            Asn1Name factor = Asn1Name.v(182L);
-            Asn1Name lowerBound = factor.gv(KeySizeValue / 2 - 8);
-            Asn1Name upperBound = (two.i(KeySizeValue / 2)).S(Asn1Name.cnk);
-            keyParts.secondaryRule = CryptoHelper3.FindRandomRoot(lowerBound, upperBound, Asn1Name.X, Asn1Name.cnk, random);
+            BigNumber two = BigNumber.v(2L);
+            BigNumber factor = BigNumber.v(182L);
+            BigNumber lowerBound = factor.gv(KeySizeValue / 2 - 8);
+            BigNumber upperBound = (two.i(KeySizeValue / 2)).S(BigNumber.cnk);
+            keyParts.secondaryRule = CryptoHelper3.FindRandomRoot(lowerBound, upperBound, BigNumber.X, BigNumber.cnk, random);
             do
             {
-                primeQ = new Asn1Name(KeySizeValue / 2, 100, random);
+                primeQ = new BigNumber(KeySizeValue / 2, 100, random);
                 if (keyParts.secondaryRule.gy(primeQ) < 0)
                 {
-                    Asn1Name previousP = keyParts.secondaryRule;
-                    Asn1Name previousQ = primeQ;
+                    BigNumber previousP = keyParts.secondaryRule;
+                    BigNumber previousQ = primeQ;
                     keyParts.secondaryRule = previousQ;
                     primeQ = previousP;
                 }
                 modulus = keyParts.secondaryRule.h(primeQ);
             }
             while (modulus.U() != KeySizeValue);
-            Asn1Name pMinusOne = keyParts.secondaryRule.S(Asn1Name.cnk);
-            Asn1Name qMinusOne = primeQ.S(Asn1Name.cnk);
-            Asn1Name phi = pMinusOne.h(qMinusOne);
+            BigNumber pMinusOne = keyParts.secondaryRule.S(BigNumber.cnk);
+            BigNumber qMinusOne = primeQ.S(BigNumber.cnk);
+            BigNumber phi = pMinusOne.h(qMinusOne);
             privateExponent = keyParts.primaryRule.z(phi);
             exponentP = keyParts.primaryRule.z(pMinusOne);
             exponentQ = keyParts.primaryRule.z(qMinusOne);
@@ -1150,25 +1150,25 @@ namespace Asn1Codec
         }
         private void GenerateKeyPair()
         {
-            keyParts.primaryRule = new Asn1Name("65537");
+            keyParts.primaryRule = new BigNumber("65537");
             SecureRandom2 random = new SecureRandom2();
             while (true)
             {
-                keyParts.secondaryRule = new Asn1Name(KeySizeValue / 2, 100, random);
-                primeQ = new Asn1Name(KeySizeValue / 2, 100, random);
+                keyParts.secondaryRule = new BigNumber(KeySizeValue / 2, 100, random);
+                primeQ = new BigNumber(KeySizeValue / 2, 100, random);
                 if (keyParts.secondaryRule.gy(primeQ) < 0)
                 {
-                    Asn1Name previousP = keyParts.secondaryRule;
-                    Asn1Name previousQ = primeQ;
+                    BigNumber previousP = keyParts.secondaryRule;
+                    BigNumber previousQ = primeQ;
                     keyParts.secondaryRule = previousQ;
                     primeQ = previousP;
                 }
                 modulus = keyParts.secondaryRule.h(primeQ);
                 if (modulus.U() == KeySizeValue)
                 {
-                    Asn1Name pMinusOne = keyParts.secondaryRule.S(Asn1Name.cnk);
-                    Asn1Name qMinusOne = primeQ.S(Asn1Name.cnk);
-                    Asn1Name phi = pMinusOne.h(qMinusOne);
+                    BigNumber pMinusOne = keyParts.secondaryRule.S(BigNumber.cnk);
+                    BigNumber qMinusOne = primeQ.S(BigNumber.cnk);
+                    BigNumber phi = pMinusOne.h(qMinusOne);
                     privateExponent = keyParts.primaryRule.z(phi);
                     exponentP = keyParts.primaryRule.z(pMinusOne);
                     exponentQ = keyParts.primaryRule.z(qMinusOne);

@@ -95,8 +95,8 @@ internal abstract class ElGamalAlgorithmBase : AsymmetricAlgorithm {
     // Private members
     //
 
-    internal Asn1Name Modulus;
-    internal Asn1Name PrivateKey;
+    internal BigNumber Modulus;
+    internal BigNumber PrivateKey;
 }
 }
 namespace Asn1Codec {
@@ -174,11 +174,11 @@ internal sealed class ElGamalProvider : ElGamalAlgorithmBase {
     /// Imports an ElGamal key from the specified ElGamal parameters.
     /// </summary>
     public override void ImportParameters (ElGamalParameters2 parameters) {
-        Asn1Name prime = null;
+        BigNumber prime = null;
         // Parameters are valid only when the prime, generator and public value are all present and
         // the prime is nonzero. The private value is optional, so a public-only key can be
         // imported.
-        bool flag1 = (parameters.Modulus != null && (prime = new Asn1Name(1, parameters.Modulus)).J() != 0 && parameters.Generator != null && parameters.PublicValue != null);
+        bool flag1 = (parameters.Modulus != null && (prime = new BigNumber(1, parameters.Modulus)).J() != 0 && parameters.Generator != null && parameters.PublicValue != null);
         
         if (!flag1) {
             throw new CryptographicException("Specified ElGamal parameters are invalid.");
@@ -193,10 +193,10 @@ internal sealed class ElGamalProvider : ElGamalAlgorithmBase {
         // EncryptPayload and DecryptPayload size their blocks from it.
         KeySizeValue = prime.U();
         state.Parent = prime;
-        Modulus = new Asn1Name(1, parameters.Generator);
-        if (parameters.PublicValue != null) publicValue = new Asn1Name(1, parameters.PublicValue);
+        Modulus = new BigNumber(1, parameters.Generator);
+        if (parameters.PublicValue != null) publicValue = new BigNumber(1, parameters.PublicValue);
         // A null private value leaves the PrivateKey field as it was before the import.
-        if (parameters.PrivateValue != null) PrivateKey = new Asn1Name(1, parameters.PrivateValue);
+        if (parameters.PrivateValue != null) PrivateKey = new BigNumber(1, parameters.PrivateValue);
     }
 
 
@@ -250,12 +250,12 @@ internal sealed class ElGamalProvider : ElGamalAlgorithmBase {
         // Byte length of the prime, rounded up. For example, a 1024-bit prime gives (1024 + 7) / 8
         // = 128 bytes.
         int cbMax = (state.Parent.U() + 7) / 8;
-        Asn1Name c1 = new Asn1Name(1, rgb[0]);
-        Asn1Name c2 = new Asn1Name(1, rgb[1]);
+        BigNumber c1 = new BigNumber(1, rgb[0]);
+        BigNumber c2 = new BigNumber(1, rgb[1]);
 
         // Combines c1 with an exponent derived from the prime and the private key, reduced mod the
         // prime. Multiplying by c2 mod the prime below then yields the padded message block.
-        Asn1Name m = c1.v(state.Parent.S(Asn1Name.cnk).S(PrivateKey), state.Parent);
+        BigNumber m = c1.v(state.Parent.S(BigNumber.cnk).S(PrivateKey), state.Parent);
         m = m.h(c2).e(state.Parent);
         byte[] cb = m.v();
         if (cb.Length > cbMax) {
@@ -313,12 +313,12 @@ internal sealed class ElGamalProvider : ElGamalAlgorithmBase {
             }
         }
         Clock.c(rgb, 0, pb, cbMax - rgb.Length, rgb.Length);
-        Asn1Name p = new Asn1Name(1, pb);
-        Asn1Name k = new Asn1Name(1, CryptoHelper3.GenerateRandomBytes(KeySizeValue - 1));
+        BigNumber p = new BigNumber(1, pb);
+        BigNumber k = new BigNumber(1, CryptoHelper3.GenerateRandomBytes(KeySizeValue - 1));
         // If the random k compares above the bound derived from the prime, it is drawn once more.
         // The second draw is not checked again.
-        if (k.gy(state.Parent.S(Asn1Name.cnk)) > 0) {
-            k = new Asn1Name(1, CryptoHelper3.GenerateRandomBytes(KeySizeValue - 1));
+        if (k.gy(state.Parent.S(BigNumber.cnk)) > 0) {
+            k = new BigNumber(1, CryptoHelper3.GenerateRandomBytes(KeySizeValue - 1));
         }
 
         byte[][] result = new byte[2][];
@@ -326,7 +326,7 @@ internal sealed class ElGamalProvider : ElGamalAlgorithmBase {
         // the public value raised to k, all mod the prime. DecryptPayload expects exactly this
         // two-element order.
         result[0] = Modulus.v(k, state.Parent).v();
-        Asn1Name s = publicValue.v(k, state.Parent);
+        BigNumber s = publicValue.v(k, state.Parent);
         result[1] = p.h(s).e(state.Parent).v();
         return(result);
     }
@@ -350,24 +350,24 @@ internal sealed class ElGamalProvider : ElGamalAlgorithmBase {
         // Otherwise GetNBitDiv supplies a shorter length.
         int nbitDiv = KeySizeValue - 1;
         if (!strong) nbitDiv = GetNBitDiv(KeySizeValue);
-        Asn1Name divByMinMin = new Asn1Name(nbitDiv, 100, rnd);
+        BigNumber divByMinMin = new BigNumber(nbitDiv, 100, rnd);
 
-        state.Parent = new Asn1Name(KeySizeValue, 100, rnd);
-        Asn1Name divByMin;
-        Asn1Name divByMax;
+        state.Parent = new BigNumber(KeySizeValue, 100, rnd);
+        BigNumber divByMin;
+        BigNumber divByMax;
         // Candidate generators are drawn until neither of the two powers below equals 1 mod the
         // prime.
         do {
-            Modulus = new Asn1Name(KeySizeValue / 2, rnd);
-            divByMin = Modulus.v(new Asn1Name(2, rnd), state.Parent);
+            Modulus = new BigNumber(KeySizeValue / 2, rnd);
+            divByMin = Modulus.v(new BigNumber(2, rnd), state.Parent);
             divByMax = Modulus.v(divByMinMin, state.Parent);
         }
         while (divByMin.J() == 1 || divByMax.J() == 1);
         // The private key is redrawn until it compares below the bound derived from the prime.
         do {
-            PrivateKey = new Asn1Name(KeySizeValue, rnd);
+            PrivateKey = new BigNumber(KeySizeValue, rnd);
         }
-        while (PrivateKey.gy(state.Parent.S(Asn1Name.cnk)) >= 0);
+        while (PrivateKey.gy(state.Parent.S(BigNumber.cnk)) >= 0);
         // The public value is the generator raised to the private key, mod the prime.
         publicValue = Modulus.v(PrivateKey, state.Parent);
     }
@@ -409,7 +409,7 @@ internal sealed class ElGamalProvider : ElGamalAlgorithmBase {
     // private members
     //
 
-    private Asn1Name publicValue;
+    private BigNumber publicValue;
     private JsonDocumentWriter.ScopeEntry state;
 
     /// <summary>
@@ -476,7 +476,7 @@ namespace Asn1Codec {
 
         [StructLayout(LayoutKind.Auto)]
         internal struct BigIntegerBox {
-            internal Asn1Name Value;
+            internal BigNumber Value;
         }
     }
 }

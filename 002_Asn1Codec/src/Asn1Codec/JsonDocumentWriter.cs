@@ -9,7 +9,7 @@ namespace Asn1Codec
 	{
 		internal sealed class ScopeEntry
 		{
-			internal Asn1Name Parent;
+			internal BigNumber Parent;
 
 			internal bool IsRoot;
 		}

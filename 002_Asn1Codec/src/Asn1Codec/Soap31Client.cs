@@ -314,8 +314,8 @@ namespace Asn1Codec
         [StructLayout(LayoutKind.Auto)]
         internal struct AttributePair
         {
-            internal Asn1Name First;
-            internal Asn1Name Second;
+            internal BigNumber First;
+            internal BigNumber Second;
             internal int Index;
         }
     }

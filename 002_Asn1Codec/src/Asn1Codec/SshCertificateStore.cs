@@ -794,7 +794,7 @@ namespace Asn1Codec
 				{
 					string curveOid = EcKeyBase.CurveNameToOid(buffer.ReadDefaultString());
 					AffinePoint point = (AffinePoint)EcKeyBase.DecodePoint(buffer.ReadLengthPrefixedBytes(), curveOid);
-					Asn1Name privateValue = new Asn1Name(1, buffer.ReadLengthPrefixedBytes());
+					BigNumber privateValue = new BigNumber(1, buffer.ReadLengthPrefixedBytes());
 					key = new EcKeyFromParts(curveOid, point, privateValue, passphrase);
 				}
 				else if (ByteConverter.EqualsOrdinalIgnoreCase(keyType, "ssh-ed25519"))
@@ -1125,7 +1125,7 @@ namespace Asn1Codec
 		protected internal String GetThumbprint(CertificateChoice certificate)
 		{
 			byte[] serial = certificate.GeneralChoice.Body.SerialNumber.contents;
-			string text = MelmeTro.unauth_rst.NormalizeName<string>(new Asn1Name(1, serial).ToRadixString(16), 544, 630);
+			string text = MelmeTro.unauth_rst.NormalizeName<string>(new BigNumber(1, serial).ToRadixString(16), 544, 630);
 			for (int length = ValueHelper.MeasureStringLength<string>(text, 147, 134); length < serial.Length * 2; length++)
 			{
 				text = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("0", text, 753, 'ˈ');

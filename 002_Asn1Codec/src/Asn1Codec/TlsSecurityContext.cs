@@ -69,7 +69,7 @@ namespace Asn1Codec
         try
         {
           RSAParameters rsaparameters = (this.IsClient ? this.GetPublicRsaParameters(this.PeerCertificate) : this.GetPrivateRsaParameters(this.Certificate));
-          num = new Asn1Name(1, rsaparameters.Modulus).U();
+          num = new BigNumber(1, rsaparameters.Modulus).U();
           return num;
         }
         catch (Exception)
@@ -253,7 +253,7 @@ namespace Asn1Codec
           try
           {
             RSAParameters rsaparameters = this.GetPrivateRsaParameters(this.Certificate);
-            return (new Asn1Name(1, rsaparameters.Modulus).U() > 512);
+            return (new BigNumber(1, rsaparameters.Modulus).U() > 512);
           }
           catch (CryptographicException)
           {
@@ -523,13 +523,13 @@ namespace Asn1Codec
       throw new MimeCodecException(278, "No DSA Public Key Available");
     }
 
-    private byte[] ToUnsignedBytes(Asn1Name number)
+    private byte[] ToUnsignedBytes(BigNumber number)
     {
       if (number == null)
       {
         return null;
       }
-      return TlsSecurityContext.StripLeadingZero(new Asn1Name(1, number.v()).v());
+      return TlsSecurityContext.StripLeadingZero(new BigNumber(1, number.v()).v());
     }
 
     public bool IsClient = true;

@@ -506,14 +506,14 @@ namespace Asn1Codec
                     rsaKey.DecodeAll(info.Signature.P);
                     // Each value is built with sign 1, so the stored big-endian bytes are read as
                     // non-negative integers.
-                    Asn1Name modulus = new Asn1Name(1, rsaKey.Algorithm.P);
-                    Asn1Name publicExponent = new Asn1Name(1, rsaKey.PrivateKey.P);
-                    Asn1Name privateExponent = new Asn1Name(1, rsaKey.Attributes.P);
-                    Asn1Name prime1 = new Asn1Name(1, rsaKey.PublicKey.P);
-                    Asn1Name prime2 = new Asn1Name(1, rsaKey.Parameters.P);
-                    Asn1Name exponent1 = new Asn1Name(1, rsaKey.Extras.P);
-                    Asn1Name exponent2 = new Asn1Name(1, rsaKey.Checksum.P);
-                    Asn1Name coefficient = new Asn1Name(1, rsaKey.Trailer.P);
+                    BigNumber modulus = new BigNumber(1, rsaKey.Algorithm.P);
+                    BigNumber publicExponent = new BigNumber(1, rsaKey.PrivateKey.P);
+                    BigNumber privateExponent = new BigNumber(1, rsaKey.Attributes.P);
+                    BigNumber prime1 = new BigNumber(1, rsaKey.PublicKey.P);
+                    BigNumber prime2 = new BigNumber(1, rsaKey.Parameters.P);
+                    BigNumber exponent1 = new BigNumber(1, rsaKey.Extras.P);
+                    BigNumber exponent2 = new BigNumber(1, rsaKey.Checksum.P);
+                    BigNumber coefficient = new BigNumber(1, rsaKey.Trailer.P);
                     RsaCrtKeySpec rsaSpec = new RsaCrtKeySpec(modulus, publicExponent, privateExponent, prime1, prime2, exponent1, exponent2, coefficient);
                     AsymmetricKeyFactory rsaFactory = (AsymmetricKeyFactory)AsymmetricKeyFactory.Create("RSA");
                     return rsaFactory.CreatePrivateKey((IKeySpec)rsaSpec) as PrivateKeyBase;
@@ -524,10 +524,10 @@ namespace Asn1Codec
                     dsaParameters.DecodeAll(info.SerialNumber.J.GetBytes());
                     ShortParser privateValue = new ShortParser();
                     privateValue.DecodeAll(info.Signature.P);
-                    Asn1Name x = new Asn1Name(1, privateValue.contents);
-                    Asn1Name p = new Asn1Name(1, dsaParameters.Left.P);
-                    Asn1Name q = new Asn1Name(1, dsaParameters.Middle.P);
-                    Asn1Name g = new Asn1Name(1, dsaParameters.Right.P);
+                    BigNumber x = new BigNumber(1, privateValue.contents);
+                    BigNumber p = new BigNumber(1, dsaParameters.Left.P);
+                    BigNumber q = new BigNumber(1, dsaParameters.Middle.P);
+                    BigNumber g = new BigNumber(1, dsaParameters.Right.P);
                     DsaPrivateKeySpec dsaSpec = new DsaPrivateKeySpec(x, p, q, g);
                     AsymmetricKeyFactory dsaFactory = (AsymmetricKeyFactory)AsymmetricKeyFactory.Create("DSA");
                     return dsaFactory.CreatePrivateKey((IKeySpec)dsaSpec) as PrivateKeyBase;

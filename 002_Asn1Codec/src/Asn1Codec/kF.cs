@@ -899,9 +899,9 @@ namespace Asn1Codec
 
 	internal class AsnBigInteger : AsnValue
 	{
-		public Asn1Name ToBigInteger()
+		public BigNumber ToBigInteger()
 		{
-			return new Asn1Name(1, contents);
+			return new BigNumber(1, contents);
 		}
 
         public AsnBigInteger()
