@@ -419,7 +419,7 @@ namespace Asn1Codec
 			Object t_tempJKey = ReadPublicKey(cert);
 
 			if((IPublicKey2)t_tempJKey != null)
-                tempArray = ((IPublicKey2)t_tempJKey).uR();
+                tempArray = ((IPublicKey2)t_tempJKey).GetEncoded();
 
 			Object t_temiTrust = (Byte[])tempArray;
 			return t_temiTrust as byte[];
@@ -529,7 +529,7 @@ namespace Asn1Codec
 			Object t_temiTrust = GetPrivateKey(t_key, t_source);
 			if ((t_temiTrust as PrivateKeyBase) != null)
 			{
-				t_array = (t_temiTrust as PrivateKeyBase).uR();
+				t_array = (t_temiTrust as PrivateKeyBase).GetEncoded();
 			}
 			// The label is chosen from the held certificate handle, not from the key that was
 			// looked up by t_key.

@@ -365,6 +365,7 @@ namespace Asn1Codec
 		}
 		private sealed class EcPublicKey : EcPublicKeyData, IPublicKey2, IEncodable, yJ
 		{
+			byte[] IEncodable.GetEncoded() { return this.uR(); }
 			DateDifference ICurveKey.GetCurveParameters() { return this.yy(); }
 			byte[] PublicKeyBase.GetEncoded() { return this.uR(); }
 			AffinePoint EcPublicKeyData.GetPoint() { return this.yX(); }
@@ -457,6 +458,7 @@ namespace Asn1Codec
 		}
 		private sealed class EcPrivateKey : EcPrivateKeyData, IPrivateKey, IEncodable, yJ
 		{
+			byte[] IEncodable.GetEncoded() { return this.uR(); }
 			DateDifference ICurveKey.GetCurveParameters() { return this.yy(); }
 			byte[] PublicKeyBase.GetEncoded() { return this.uR(); }
 			private DateDifference parameters;

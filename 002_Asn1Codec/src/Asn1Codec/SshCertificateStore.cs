@@ -1293,7 +1293,7 @@ namespace Asn1Codec
 
 			if ((IPublicKey2)publicKey != null)
 			{
-				encoded = ((IPublicKey2)publicKey).Encode();
+				encoded = ((IPublicKey2)publicKey).GetEncoded();
 			}
 
 			if (MelmeTro.unauth_rst.StringsEqual<string, string>(algorithm, "RSA_RSA", 235, 150))
@@ -1326,7 +1326,7 @@ namespace Asn1Codec
 				PrivateKeyBase privateKey = key as PrivateKeyBase;
 				if (privateKey != null)
 				{
-					encoded = privateKey.Encode();
+					encoded = privateKey.GetEncoded();
 				}
 
 				// This uses GetKeyType, which reads CurrentKey. Unknown types return the encoding

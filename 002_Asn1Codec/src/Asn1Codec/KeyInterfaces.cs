@@ -1,0 +1,15 @@
+namespace Asn1Codec
+{
+    /// <summary>
+    /// A key with an encoded form (SubjectPublicKeyInfo for public keys, PKCS#8 for private keys).
+    /// </summary>
+    internal interface IEncodable
+    {
+        byte[] GetEncoded();
+    }
+
+    /// <summary>A public key of the RSA, DSA and EC key classes.</summary>
+    internal interface IPublicKey2 : IEncodable
+    {
+    }
+}
