@@ -472,14 +472,14 @@ internal sealed class AggregateOperator : BaseOperator, IAggregate
 		Debug.Assert(!(operand == null));
 		operand.Prepare(compilation);
 		// COUNT and COUNT_BIG are matched first because they alone may take '*'.
-		bool other = !Utilities.EqualsIgnoreCase__(Name(), AggregateFunction.Count);
+		bool other = !Utilities.EqualsIgnoreCase__(Name(), nLk.Count);
 		if (!other)
 		{
 			this.accumulator = new AggregateOperator.CountAccumulator();
 		}
 		else
 		{
-			other = !Utilities.EqualsIgnoreCase__(Name(), AggregateFunction.CountBig);
+			other = !Utilities.EqualsIgnoreCase__(Name(), nLk.CountBig);
 			if (!other)
 			{
 				this.accumulator = new AggregateOperator.CountBigAccumulator();
@@ -493,56 +493,56 @@ internal sealed class AggregateOperator : BaseOperator, IAggregate
 				{
 					throw new Exception(RvB.J<string, string, string>("Aggregate function ", EdE.F<string>(Name(), 1020, 'ρ'), " cannot contain '*' argument", '«', 157));
 				}
-				other = !Utilities.EqualsIgnoreCase__(Name(), AggregateFunction.Avg);
+				other = !Utilities.EqualsIgnoreCase__(Name(), nLk.Avg);
 				if (!other)
 				{
 					this.accumulator = new AggregateOperator.AverageAccumulator(operand.GetTargetMetaData(-1));
 				}
 				else
 				{
-					other = !Utilities.EqualsIgnoreCase__(Name(), AggregateFunction.Var);
+					other = !Utilities.EqualsIgnoreCase__(Name(), nLk.Var);
 					if (!other)
 					{
 						this.accumulator = new AggregateOperator.SampleVarianceAccumulator(operand.GetTargetMetaData(-1));
 					}
 					else
 					{
-						other = !Utilities.EqualsIgnoreCase__(Name(), AggregateFunction.VarP);
+						other = !Utilities.EqualsIgnoreCase__(Name(), nLk.VarP);
 						if (!other)
 						{
 							this.accumulator = new AggregateOperator.PopulationVarianceAccumulator(operand.GetTargetMetaData(-1));
 						}
 						else
 						{
-							other = !Utilities.EqualsIgnoreCase__(Name(), AggregateFunction.StDev);
+							other = !Utilities.EqualsIgnoreCase__(Name(), nLk.StDev);
 							if (!other)
 							{
 								this.accumulator = new AggregateOperator.SampleStdDevAccumulator(operand.GetTargetMetaData(-1));
 							}
 							else
 							{
-								other = !Utilities.EqualsIgnoreCase__(Name(), AggregateFunction.StDevP);
+								other = !Utilities.EqualsIgnoreCase__(Name(), nLk.StDevP);
 								if (!other)
 								{
 									this.accumulator = new AggregateOperator.PopulationStdDevAccumulator(operand.GetTargetMetaData(-1));
 								}
 								else
 								{
-									other = !Utilities.EqualsIgnoreCase__(Name(), AggregateFunction.Min);
+									other = !Utilities.EqualsIgnoreCase__(Name(), nLk.Min);
 									if (!other)
 									{
 										this.accumulator = new AggregateOperator.MinAccumulator(operand.GetTargetMetaData(-1));
 									}
 									else
 									{
-										other = !Utilities.EqualsIgnoreCase__(Name(), AggregateFunction.Max);
+										other = !Utilities.EqualsIgnoreCase__(Name(), nLk.Max);
 										if (!other)
 										{
 											this.accumulator = new AggregateOperator.MaxAccumulator(operand.GetTargetMetaData(-1));
 										}
 										else
 										{
-											other = !Utilities.EqualsIgnoreCase__(Name(), AggregateFunction.Sum);
+											other = !Utilities.EqualsIgnoreCase__(Name(), nLk.Sum);
 											if (!other)
 											{
 												this.accumulator = new AggregateOperator.SumAccumulator(operand.GetTargetMetaData(-1));

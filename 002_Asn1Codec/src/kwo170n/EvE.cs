@@ -5,13 +5,13 @@ using execmodel;
 namespace kwo170n
 {
 
-public class AggregateFunction : nvi
+public class nLk : nvi
 {
-	protected AggregateFunction(string name, int resultType) : base(name, resultType, 1, 1)
+	protected nLk(string name, int resultType) : base(name, resultType, 1, 1)
 	{
 	}
 
-	protected AggregateFunction(string name) : base(name, -99, 1, 1)
+	protected nLk(string name) : base(name, -99, 1, 1)
 	{
 	}
 
@@ -92,23 +92,23 @@ public class AggregateFunction : nvi
 	public static string CountBig = "COUNT_BIG";
 }
 
-internal sealed class CountFunction : AggregateFunction
+internal sealed class CountFunction : nLk
 {
-	public CountFunction() : base(AggregateFunction.Count, 11)
+	public CountFunction() : base(nLk.Count, 11)
 	{
 	}
 }
 
-internal sealed class CountBigFunction : AggregateFunction
+internal sealed class CountBigFunction : nLk
 {
-	public CountBigFunction() : base(AggregateFunction.CountBig, 12)
+	public CountBigFunction() : base(nLk.CountBig, 12)
 	{
 	}
 }
 
-internal sealed class SumFunction : AggregateFunction
+internal sealed class SumFunction : nLk
 {
-	public SumFunction() : base(AggregateFunction.Sum)
+	public SumFunction() : base(nLk.Sum)
 	{
 	}
 
@@ -158,9 +158,9 @@ internal sealed class SumFunction : AggregateFunction
 	}
 }
 
-internal class AverageFunction : AggregateFunction
+internal class AverageFunction : nLk
 {
-	public AverageFunction() : base(AggregateFunction.Avg)
+	public AverageFunction() : base(nLk.Avg)
 	{
 	}
 
@@ -182,7 +182,7 @@ internal class AverageFunction : AggregateFunction
 
 internal sealed class StdDevFunction : AverageFunction
 {
-	public StdDevFunction() : base(AggregateFunction.StDev)
+	public StdDevFunction() : base(nLk.StDev)
 	{
 	}
 }

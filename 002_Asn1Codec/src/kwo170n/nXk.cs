@@ -13,5 +13,10 @@ namespace kwo170n
             object date = nvi.b.C(c[0], new EHa());
             return ((EHa)date).yW();
         }
+
+        internal static string Y<T0>(T0 value, int key, int check)
+        {
+            return ((object)value).ToString();
+        }
     }
 }
