@@ -1,19 +1,7 @@
 using System;
 
 using MelmeTro;
-using MIROREL;
-using MIROREL.Configuration;
-using MIROREL.Transport.Net;
 
-using MelmeTro.compression;
-using MelmeTro.webinterface;
-using MelmeTro.webservices;
-using MelmeTro.odata;
-using MelmeTro.odata.entities;
-using MelmeTro.odata.persistence;
-using MelmeTro.odata.schema;
-using MIROREL.Persistence;
-using MIROREL.Persistence.ADO;
 
 namespace MelmeTro.help.odata {
     internal sealed class pg_startrequirementsmft_rst : Asn1Codec.KeywordBase, Asn1Codec.IMirorelPage {
@@ -54,7 +42,7 @@ namespace MelmeTro.help.odata {
         /// Entry point for the page; ExecutePage runs the page against the given request context.
         /// </summary>
         public void ExecMIROREL(Asn1Codec.RequestContext ctx) {
-            Asn1Codec.KeywordBase.ExecutePage(this, ctx);
+            Asn1Codec.KeywordBase.B(this, ctx);
         }
 
         internal sealed class PageState {
