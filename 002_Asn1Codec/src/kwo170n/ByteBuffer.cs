@@ -8,7 +8,7 @@ namespace kwo170n {
     /// room. state.l is the capacity Clear shrinks back to, or -1 to keep whatever array is
     /// current.
     /// </summary>
-    internal class ByteBuffer
+    internal class Fpd
     {
         // Fields
         public static byte[] Empty = new byte[0];
@@ -20,29 +20,29 @@ namespace kwo170n {
         private bool trace;
 
         // Methods
-        public ByteBuffer()
+        public Fpd()
         {
             this.buffer = new byte[0x100];
             this.state.l = -1;
             this.encoding = "utf-8";
         }
 
-        public ByteBuffer(int capacity)
+        public Fpd(int capacity)
         {
             this.buffer = new byte[capacity];
             this.state.l = capacity;
             this.encoding = "utf-8";
         }
 
-        public ByteBuffer(string s) : this(Epn.ur(s))
+        public Fpd(string s) : this(Epn.ur(s))
         {
         }
 
-        public ByteBuffer(byte[] buf) : this(buf, 0, buf.Length)
+        public Fpd(byte[] buf) : this(buf, 0, buf.Length)
         {
         }
 
-        public ByteBuffer(byte[] buf, int index, int length)
+        public Fpd(byte[] buf, int index, int length)
         {
             this.buffer = new byte[0x100];
             this.state.l = -1;
@@ -55,7 +55,7 @@ namespace kwo170n {
             this.trace = enabled;
         }
 
-        public ByteBuffer SetEncoding(string name)
+        public Fpd SetEncoding(string name)
         {
             this.encoding = name;
             return this;
@@ -72,7 +72,7 @@ namespace kwo170n {
             }
         }
 
-        public ByteBuffer Set(byte[] data, int offset, int length)
+        public Fpd Set(byte[] data, int offset, int length)
         {
             // The data fits only if strictly shorter than the array. Otherwise a fresh array of
             // exactly length bytes replaces it, which leaves no spare room.
@@ -82,54 +82,54 @@ namespace kwo170n {
             }
             else
             {
-                this.buffer = ByteBuffer.Slice(data, offset, length);
+                this.buffer = Fpd.Slice(data, offset, length);
             }
             this.state.A = length;
             return this;
         }
 
-        public ByteBuffer Set(byte[] data, int length)
+        public Fpd Set(byte[] data, int length)
         {
             return this.Set(data, 0, length);
         }
 
-        public ByteBuffer Set(byte[] data)
+        public Fpd Set(byte[] data)
         {
             return this.Set(data, data.Length);
         }
 
-        public ByteBuffer Set(string text)
+        public Fpd Set(string text)
         {
             return this.Set(Epn.RZ(text, this.encoding));
         }
 
-        public ByteBuffer SetOrAppend(byte[] data)
+        public Fpd SetOrAppend(byte[] data)
         {
             return (this.state.A == 0) ? this.Set(data) : this.Append(data);
         }
 
-        public ByteBuffer SetOrAppend(byte[] data, int start, int end)
+        public Fpd SetOrAppend(byte[] data, int start, int end)
         {
             return (this.state.A == 0) ? this.Set(data, start, end) : this.Append(data, start, end);
         }
 
-        public ByteBuffer Append(ByteBuffer other)
+        public Fpd Append(Fpd other)
         {
             this.Append(other.ToArray());
             return this;
         }
 
-        public ByteBuffer Append(string text)
+        public Fpd Append(string text)
         {
             return this.Append(Epn.RZ(text, this.encoding));
         }
 
-        public ByteBuffer Append(byte[] data)
+        public Fpd Append(byte[] data)
         {
             return this.Append(data, 0, data.Length);
         }
 
-        public ByteBuffer Append(byte[] data, int start, int end)
+        public Fpd Append(byte[] data, int start, int end)
         {
             int length;
             // A null array is ignored and the buffer is left unchanged. end is an exclusive index,
@@ -144,14 +144,14 @@ namespace kwo170n {
             return this;
         }
 
-        public ByteBuffer Append(byte nextByte)
+        public Fpd Append(byte nextByte)
         {
             this.EnsureCapacity(1);
             this.buffer[this.state.A++] = nextByte;
             return this;
         }
 
-        public ByteBuffer Remove(int start, int end)
+        public Fpd Remove(int start, int end)
         {
             // An invalid or empty range is ignored with no exception thrown. end is exclusive, and
             // the bytes after end shift left.
@@ -163,12 +163,12 @@ namespace kwo170n {
             return this;
         }
 
-        public ByteBuffer RemoveFrom(int start)
+        public Fpd RemoveFrom(int start)
         {
             return this.Remove(start, this.state.A);
         }
 
-        public ByteBuffer ReplaceAll(byte[] oldBytes, byte[] newBytes, int start)
+        public Fpd ReplaceAll(byte[] oldBytes, byte[] newBytes, int start)
         {
             // A start outside [0, Length) leaves the buffer unchanged. An empty oldBytes makes
             // IndexOf return -1, so the loop never starts.
@@ -201,7 +201,7 @@ namespace kwo170n {
             return this;
         }
 
-        public ByteBuffer ReplaceAll(byte[] oldBytes, byte[] newBytes)
+        public Fpd ReplaceAll(byte[] oldBytes, byte[] newBytes)
         {
             return this.ReplaceAll(oldBytes, newBytes, 0);
         }
@@ -262,7 +262,7 @@ namespace kwo170n {
 
         public static int IndexOf(byte[] data, byte[] pattern, int start)
         {
-            return ByteBuffer.IndexOf(data, pattern, start, data.Length);
+            return Fpd.IndexOf(data, pattern, start, data.Length);
         }
 
         public static int IndexOf(byte[] data, byte[] pattern, int start, int end)
@@ -301,22 +301,22 @@ namespace kwo170n {
 
         public static int IndexOf(byte[] data, byte[] pattern)
         {
-            return ByteBuffer.IndexOf(data, pattern, 0, data.Length);
+            return Fpd.IndexOf(data, pattern, 0, data.Length);
         }
 
         public int IndexOf(byte[] pattern, int start)
         {
-            return ByteBuffer.IndexOf(this.buffer, pattern, start, this.state.A);
+            return Fpd.IndexOf(this.buffer, pattern, start, this.state.A);
         }
 
         public int IndexOf(byte[] pattern, int start, int end)
         {
-            return ByteBuffer.IndexOf(this.buffer, pattern, start, end);
+            return Fpd.IndexOf(this.buffer, pattern, start, end);
         }
 
         public int IndexOf(byte[] pattern)
         {
-            return ByteBuffer.IndexOf(this.buffer, pattern, 0, this.state.A);
+            return Fpd.IndexOf(this.buffer, pattern, 0, this.state.A);
         }
 
         public static int LastIndexOf(byte[] data, byte[] pattern, int start, int stop)
@@ -355,19 +355,19 @@ namespace kwo170n {
 
         public static int LastIndexOf(byte[] data, byte[] pattern)
         {
-            return ByteBuffer.LastIndexOf(data, pattern, data.Length - 1, -1);
+            return Fpd.LastIndexOf(data, pattern, data.Length - 1, -1);
         }
 
         public int LastIndexOf(byte[] pattern, int start)
         {
             // Searches the whole array from start, not just the used length, so stale bytes past
             // Length() can match.
-            return ByteBuffer.LastIndexOf(this.buffer, pattern, start, -1);
+            return Fpd.LastIndexOf(this.buffer, pattern, start, -1);
         }
 
         public int LastIndexOf(byte[] pattern)
         {
-            return ByteBuffer.LastIndexOf(this.buffer, pattern, this.state.A - 1, -1);
+            return Fpd.LastIndexOf(this.buffer, pattern, this.state.A - 1, -1);
         }
 
         /// <summary>
@@ -606,6 +606,179 @@ namespace kwo170n {
                 PrintBits(value);
                 Rda.H<string>(" ", 428, 488);
             }
+        }
+
+        public Fpd m(string text)
+        {
+            return this.Set(text);
+        }
+
+        public Fpd m(byte[] data)
+        {
+            return this.Set(data);
+        }
+
+        public Fpd SR(byte[] data)
+        {
+            return this.Set(data);
+        }
+
+        public Fpd g(byte[] data, int length)
+        {
+            return this.Set(data, length);
+        }
+
+        public Fpd SN(Fpd other)
+        {
+            return this.Set(other.ToArray());
+        }
+
+        public Fpd S(string text)
+        {
+            return this.Append(text);
+        }
+
+        public Fpd S(byte[] data)
+        {
+            return this.Append(data);
+        }
+
+        public Fpd u(byte[] data, int length)
+        {
+            return this.Append(data, 0, length);
+        }
+
+        public Fpd SA(byte value)
+        {
+            return this.Append(value);
+        }
+
+        public Fpd SD(char value)
+        {
+            return this.Append(value.ToString());
+        }
+
+        public Fpd T(long value)
+        {
+            return this.Append(value.ToString());
+        }
+
+        /// <summary>
+        /// Appends the text URL-escaped, as form values are written.
+        /// </summary>
+        public Fpd Dc(string text)
+        {
+            return this.Append(Uri.EscapeDataString(text ?? ""));
+        }
+
+        public Fpd uu(int count, char value)
+        {
+            return this.Append(new string(value, Math.Max(count, 0)));
+        }
+
+        public Fpd ul(byte[] data, int length)
+        {
+            return this.Append(Convert.ToBase64String(data, 0, length));
+        }
+
+        public Fpd D()
+        {
+            this.Clear();
+            return this;
+        }
+
+        public string i()
+        {
+            return this.GetString();
+        }
+
+        public byte[] w()
+        {
+            return this.ToArray();
+        }
+
+        public byte[] Sm(int start)
+        {
+            return this.GetRange(start);
+        }
+
+        public int O()
+        {
+            return this.Length();
+        }
+
+        public byte Sp(int index)
+        {
+            return this.ByteAt(index);
+        }
+
+        /// <summary>
+        /// Keeps the bytes from start up to, not including, end.
+        /// </summary>
+        public Fpd H(int start, int end)
+        {
+            return this.Set(this.GetRange(start, end));
+        }
+
+        /// <summary>
+        /// Drops the first count bytes.
+        /// </summary>
+        public Fpd Sk(int count)
+        {
+            return this.Remove(0, count);
+        }
+
+        public Fpd Sz(int count)
+        {
+            return this.Remove(0, count);
+        }
+
+        /// <summary>
+        /// Cuts the content to its first length bytes.
+        /// </summary>
+        public Fpd SI(int length)
+        {
+            return this.RemoveFrom(length);
+        }
+
+        public Fpd C()
+        {
+            return this.Set(this.GetString().Trim());
+        }
+
+        public Fpd uy(string search, string replacement)
+        {
+            return this.Set(this.GetString().Replace(search, replacement));
+        }
+
+        public bool Sc(string text)
+        {
+            return this.GetString() == (text ?? "");
+        }
+
+        public bool Sj(string text)
+        {
+            return string.Equals(this.GetString(), text, StringComparison.OrdinalIgnoreCase);
+        }
+
+        public bool Sv(string text)
+        {
+            return StartsWith(this.ToArray(), Epn.RZ(text, this.encoding));
+        }
+
+        public bool SW(string text)
+        {
+            return EndsWith(this.ToArray(), Epn.RZ(text, this.encoding));
+        }
+
+        public int So(string text)
+        {
+            return this.IndexOf(Epn.RZ(text, this.encoding));
+        }
+
+        public bool X(byte[] data, int length)
+        {
+            return AreEqual(this.ToArray(), Slice(data, 0, length));
         }
     }
 }

@@ -3,7 +3,7 @@ using System;
 namespace kwo170n
 {
 	/// <summary>
-	/// The clock: the current time in milliseconds since 1970-01-01 UTC.
+	/// The clock (the current time in milliseconds since 1970-01-01 UTC) and array copying.
 	/// </summary>
 	internal static class E
 	{
@@ -12,6 +12,11 @@ namespace kwo170n
 		public static long T()
 		{
 			return (DateTime.UtcNow.Ticks - Epoch) / TimeSpan.TicksPerMillisecond;
+		}
+
+		public static void T(Array source, int sourceIndex, Array destination, int destinationIndex, int length)
+		{
+			Array.Copy(source, sourceIndex, destination, destinationIndex, length);
 		}
 	}
 }

@@ -94,5 +94,42 @@ namespace kwo170n
 			}
 			return defaultValue;
 		}
+
+		/// <summary>
+		/// The system's default ANSI code page, as code page 0 selects.
+		/// </summary>
+		private static System.Text.Encoding DefaultEncoding()
+		{
+			return System.Text.Encoding.GetEncoding(0);
+		}
+
+		public static byte[] ur(string text)
+		{
+			return DefaultEncoding().GetBytes(text);
+		}
+
+		public static string up(byte[] data)
+		{
+			return DefaultEncoding().GetString(data);
+		}
+
+		/// <summary>
+		/// A null or empty charset falls back to the default code page; an unknown name throws.
+		/// </summary>
+		public static byte[] RZ(string text, string charset)
+		{
+			return string.IsNullOrEmpty(charset) ? ur(text) : System.Text.Encoding.GetEncoding(charset).GetBytes(text);
+		}
+
+		public static string J(byte[] data, int offset, int count, string charset)
+		{
+			System.Text.Encoding encoding = string.IsNullOrEmpty(charset) ? DefaultEncoding() : System.Text.Encoding.GetEncoding(charset);
+			return encoding.GetString(data, offset, count);
+		}
+
+		public static string Qw(byte[] data, string charset)
+		{
+			return J(data, 0, data.Length, charset);
+		}
 	}
 }
