@@ -27,7 +27,7 @@ namespace kwo170n
 			{
 				throw nXj.f("Function", nXj.S("You must provide a positive number for the characters to count.", new object[0]), new object[0]);
 			}
-			return Ek.M(text as string, FFC.j(0, aR.h<string>((string)text, '\u009B', 'þ') - count, 602, 553), ((string)text).Length);
+			return Ek.M(text as string, System.Math.Max(0, aR.h<string>((string)text, '\u009B', 'þ') - count), ((string)text).Length);
 		}
 	}
 }

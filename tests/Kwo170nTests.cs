@@ -1,0 +1,50 @@
+using System;
+using Xunit;
+
+namespace MelmeTro.Tests
+{
+  /// <summary>The SQL functions and template formatters of namespace kwo170n, called directly.</summary>
+  public class Kwo170nTests
+  {
+    [Fact]
+    public void RightGivesTheLastCharacters()
+    {
+      Assert.Equal("llo", new kwo170n.nCR().kF(new object[] { "hello", 3 }));
+    }
+
+    [Fact]
+    public void RightWithACountLongerThanTheTextGivesTheWholeText()
+    {
+      Assert.Equal("hi", new kwo170n.nCR().kF(new object[] { "hi", 5 }));
+    }
+
+    [Fact]
+    public void SqlFunctionRejectsAWrongArgumentCount()
+    {
+      var e = Assert.Throws<MIRORELException>(() => new kwo170n.nBZ().kF(new object[] { 1, 2 }));
+      Assert.Equal("You must set one parameter.", e.Message);
+    }
+
+    [Fact]
+    public void AcosAndAsinOfOne()
+    {
+      Assert.Equal(0.0, (double)new kwo170n.nOk().kF(new object[] { 1 }), 6);
+      Assert.Equal(Math.PI / 2, (double)new kwo170n.AsinFunction().kF(new object[] { 1 }), 6);
+    }
+
+    [Fact]
+    public void IndexOfFormatterClampsTheStartIndex()
+    {
+      var indexOf = new kwo170n.ETi();
+      Assert.Equal("5", indexOf.lW(new[] { "abcabc" }, new[] { "c", "9" }));
+      Assert.Equal("2", indexOf.lW(new[] { "abcabc" }, new[] { "c", "-3" }));
+    }
+
+    [Fact]
+    public void TanFormatterTakesThePipedValueAsItsArgument()
+    {
+      string result = new kwo170n.EEE().lW(new[] { "1" }, new string[0]);
+      Assert.Equal(Math.Tan(1), double.Parse(result), 6);
+    }
+  }
+}
