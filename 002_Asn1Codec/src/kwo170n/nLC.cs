@@ -1,0 +1,28 @@
+namespace kwo170n
+{
+	/// <summary>
+	/// A result set: a cursor over rows with their column metadata.
+	/// </summary>
+	public interface nLC
+	{
+		bool Next();
+
+		bool Previous();
+
+		bool Absolute(int row);
+
+		void AddNextPageWatcher(nTL watcher);
+
+		ESn[] GetMetadata();
+
+		int GetColumnCount();
+
+		object GetValue(int column);
+
+		object GetValue(int column, int type);
+
+		int GetRowsAffected();
+
+		void Close();
+	}
+}
