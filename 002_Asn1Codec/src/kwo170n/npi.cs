@@ -1,0 +1,13 @@
+namespace kwo170n
+{
+	/// <summary>
+	/// Log messages of the data provider, with their arguments filled in.
+	/// </summary>
+	internal static class npi
+	{
+		internal static string E(string format, object[] args)
+		{
+			return EHQ.S(null, format, args);
+		}
+	}
+}

@@ -1,0 +1,18 @@
+namespace kwo170n
+{
+	/// <summary>
+	/// Messages and errors of the data provider, with their arguments filled in.
+	/// </summary>
+	internal static class npu
+	{
+		internal static string f(string format, object[] args)
+		{
+			return EHQ.S(null, format, args);
+		}
+
+		internal static ua T(string code, string format, object[] args)
+		{
+			return EHQ.r(null, code, format, args);
+		}
+	}
+}
