@@ -432,6 +432,21 @@ namespace kwo170n
 				default: return "";
 			}
 		}
+
+		internal static System.Security.Cryptography.ICryptoTransform I<T0>(T0 algorithm, byte[] key, byte[] iv, int k1, int k2) where T0 : System.Security.Cryptography.SymmetricAlgorithm
+		{
+			return algorithm.CreateDecryptor(key, iv);
+		}
+
+		/// <summary>
+		/// The writer state of RpE: its stack of open containers and the text written so far.
+		/// </summary>
+		internal sealed class h
+		{
+			internal Rdj G;
+
+			internal System.Text.StringBuilder f;
+		}
 	}
 }
 
