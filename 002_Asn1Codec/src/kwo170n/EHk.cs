@@ -1,0 +1,10 @@
+namespace kwo170n
+{
+	/// <summary>
+	/// The operator code EHF, EHR and EHE report.
+	/// </summary>
+	internal interface EHk
+	{
+		int oq();
+	}
+}
