@@ -3,7 +3,7 @@ namespace kwo170n
 	/// <summary>
 	/// A script item: named attributes with their values, as nET implements it.
 	/// </summary>
-	internal interface ZC
+	public interface ZC
 	{
 		void IV();
 

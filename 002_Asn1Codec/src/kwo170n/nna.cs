@@ -5,7 +5,7 @@ namespace kwo170n
 	/// <summary>
 	/// An item of the script engine: named attributes with one or more values each.
 	/// </summary>
-	internal interface nna
+	public interface nna
 	{
 		void f(bool value);
 

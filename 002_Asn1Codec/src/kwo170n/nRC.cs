@@ -1,0 +1,10 @@
+namespace kwo170n
+{
+	/// <summary>
+	/// Receives the items of a result one by one.
+	/// </summary>
+	public interface nRC
+	{
+		void kx(nna item);
+	}
+}
