@@ -2,8 +2,6 @@ using System;
 using System.Data;
 using System.Minip;
 using System.Minip.Win32;
-using reees43l;
-using RMH;
 
 namespace kwo170n
 {

@@ -1,4 +1,3 @@
-using Lv;
 using System;
 using System.Collections;
 namespace kwo170n

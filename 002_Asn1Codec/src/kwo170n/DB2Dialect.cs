@@ -1,5 +1,3 @@
-using nqET69;
-using rsz82j;
 
 namespace kwo170n
 {

@@ -1,5 +1,4 @@
 using dbops.DB2DataAccess;
-using DPW.DSU;
 using RHn; using iUn.kJC;
 #pragma warning disable 1591
 

@@ -1,5 +1,3 @@
-using dia;
-using DPW.DSU;
 
 #pragma warning disable 1591
 

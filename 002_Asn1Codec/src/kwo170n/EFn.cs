@@ -1,6 +1,4 @@
 using RHn; using kwo170n;
-using DPW.DSU;
-using dia;
 using System;
 
 #pragma warning disable 1591

@@ -1,10 +1,5 @@
 using kwo170n;
-using dL;
-using DPW.DSU;
-using dia;
 using System;
-using dqO0QfeJpOd.R3RLhbjnPysZh;
-using R9Xb.ELlWeYspCTxw;
 
 #region Using directives
 

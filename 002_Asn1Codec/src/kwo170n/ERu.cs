@@ -1,8 +1,5 @@
-using DPW.DSU;
-using dia;
 
 using System;
-using R9Xb.ELlWeYspCTxw;
 
 #pragma warning disable 1591
 

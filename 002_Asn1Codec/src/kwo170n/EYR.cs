@@ -1,7 +1,5 @@
 using kwo170n;
 using MelmeTro;
-using SSBS;
-using SSService;
 using System.Security.Principal;
 using System.Data.SqlTypes;
 

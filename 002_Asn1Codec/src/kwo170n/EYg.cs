@@ -1,8 +1,6 @@
 using System;
 using kwo170n;
 using MelmeTro;
-using SSBS;
-using SSService;
 using System.IO;
 using System.Collections;
 using System.Security.Principal;

@@ -1,6 +1,5 @@
 using System;
 using kwo170n;
-using Rkn;
 
 namespace kwo170n
 {

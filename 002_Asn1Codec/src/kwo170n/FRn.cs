@@ -1,8 +1,6 @@
 using System;
 using System.IO;
 using System.Collections;
-using kwo14u;
-using kwo15S;
 
 namespace kwo170n
 {

@@ -1,9 +1,3 @@
-using ns14;
-using ns146;
-using ns160;
-using ns163;
-using ns34;
-using RnC;
 using System;
 using System.Collections;
 using System.IO;

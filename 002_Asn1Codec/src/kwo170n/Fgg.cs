@@ -1,9 +1,4 @@
-using bhp;
 using MelmeTro;
-using RsaK;
-using Rjg;
-using Rld;
-using Ffq;
 
 namespace kwo170n {
 	internal sealed class Fgg : FRM {

@@ -1,10 +1,5 @@
 using System;
-using bhp;
 using MelmeTro;
-using RsaK;
-using Rjg;
-using Rld;
-using Ffq;
 using System.Security.Cryptography;
 
 namespace kwo170n {

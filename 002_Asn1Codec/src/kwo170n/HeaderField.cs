@@ -1,4 +1,3 @@
-using Lv;
 namespace kwo170n
 {
 	internal sealed class HeaderField

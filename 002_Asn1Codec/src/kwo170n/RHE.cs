@@ -1,7 +1,6 @@
 using MelmeTro.Data.MelmeTro.Data.Schema;
 using System;
 using System.Runtime.CompilerServices;
-using Rcws6ud0;
 namespace kwo170n
 {
 	/// <summary>

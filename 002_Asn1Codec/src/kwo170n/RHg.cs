@@ -1,6 +1,5 @@
 using MelmeTro.Data.MelmeTro.Data.Schema;
 using System;
-using ehx7GWCJ;
 using MelmeTro.Data;
 using MelmeTro.Data.Schema;
 namespace kwo170n

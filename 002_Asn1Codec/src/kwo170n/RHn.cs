@@ -1,11 +1,7 @@
 using MelmeTro.Data.MelmeTro.Data.Schema;
-using IekGu3gd;
 using System.Data.Common;
 using System.Data.SqlTypes;
 using System.Collections;
-using ikyi8g80;
-using bozs6Tjr;
-using Gxug6wd;
 using Test.ExcludedClass;
 namespace kwo170n
 {

@@ -1,6 +1,5 @@
 using System.Runtime.CompilerServices;
 using System.Security.Cryptography;
-using EvdeFenSchema;
 using MelmeTro.AppOps;
 using MelmeTro.OdataOps;
 using System.Web;

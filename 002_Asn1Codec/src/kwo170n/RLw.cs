@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.CompilerServices;
 using System.Security.Cryptography;
-using EvdeFenSchema;
 using System.Xml.Serialization;
 using MelmeTro.AppOps;
 using MelmeTro.OdataOps;

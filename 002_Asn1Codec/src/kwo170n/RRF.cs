@@ -1,5 +1,4 @@
 using MelmeTro.ApiOps;
-using RSSProxies;
 namespace kwo170n
 {
 	/// <summary>

@@ -1,5 +1,4 @@
 using MelmeTro.ApiOps;
-using RSSProxies;
 using System;
 using System.Security.Cryptography;
 using System.Xml;

@@ -1,4 +1,3 @@
-using npR;
 using System;
 using System.IO;
 namespace kwo170n

@@ -1,4 +1,3 @@
-using npR;
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;

@@ -1,4 +1,3 @@
-using npR;
 using System.Text;
 namespace kwo170n
 {

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Net.Sockets;
-using nkS;
 
 namespace kwo170n
 {

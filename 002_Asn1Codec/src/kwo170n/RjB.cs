@@ -1,10 +1,5 @@
 using System.Collections;
 using EvdeFen.DDP;
-using kwo192Y;
-using kwo199P;
-using kwo49L;
-using kx0A;
-using nbb3;
 using MelmeTro.CollectionsOps.GetAccounts;
 using MelmeTro.DynamicArrays;
 using MelmeTro.JsonOpsCommon.DeleteAccounts;

@@ -1,6 +1,5 @@
 namespace kwo170n;
 
-using RZv;
 
 internal sealed class RjC : Rjj
 {

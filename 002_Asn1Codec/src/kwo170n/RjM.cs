@@ -1,7 +1,5 @@
 namespace kwo170n;
 
-using RZv;
-using hgg;
 using System;
 using System.Runtime.InteropServices;
 

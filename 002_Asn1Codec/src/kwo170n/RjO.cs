@@ -1,12 +1,6 @@
 using MelmeTro.DynamicArrays;
-using kwo199P;
-using kwo0m3;
-using kwo49L;
-using kwo232P;
-using kwo192Y;
 using System.Data.Common;
 using MelmeTro.WebServicesUtils.CallWebService;
-using kx0A;
 using MelmeTro.FlatFilesOps.Exists;
 using MelmeTro.JsonOpsCommon.DeleteAccounts;
 

@@ -2,8 +2,6 @@ using System;
 using System.Collections;
 using System.Minip.Win32;
 using kwo170n;
-using reees43l;
-using RMH;
 
 namespace kwo170n
 {

@@ -1,4 +1,3 @@
-using FRp;
 
 namespace kwo170n
 {

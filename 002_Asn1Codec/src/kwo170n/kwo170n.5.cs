@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Specialized;
 using System.Data.Common;
 using System.Threading;
-using Ck;
 using execmodel;
 using execmodel.cs;
 namespace kwo170n

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using evdefen.sp;
-using RET;
 
 namespace kwo170n
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using MelmeTro;
-using ROX;
 namespace kwo170n
 {
 	/// <summary>

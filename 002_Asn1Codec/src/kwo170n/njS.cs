@@ -1,6 +1,5 @@
 using System;
 using MelmeTro;
-using ROX;
 namespace kwo170n
 {
 	/// <summary>

@@ -1,7 +1,6 @@
 namespace kwo170n {
 using System;
 using System.Collections;
-using FFM;
 /// <summary>
 /// Collects text found under watched element paths into per-path lists, recording any error text
 /// raised while collecting.
