@@ -5,7 +5,7 @@ namespace kwo170n
 	/// <summary>
 	/// The clock (the current time in milliseconds since 1970-01-01 UTC) and array copying.
 	/// </summary>
-	internal static class E
+	internal static partial class E
 	{
 		private static readonly long Epoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).Ticks;
 

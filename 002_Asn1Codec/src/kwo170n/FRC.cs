@@ -6,5 +6,13 @@ namespace kwo170n
 		{
 			return ((string)(object)text).EndsWith((string)(object)suffix);
 		}
+
+		/// <summary>
+		/// A list of names, held by nLH.
+		/// </summary>
+		internal sealed class akr
+		{
+			internal ng<string> T;
+		}
 	}
 }

@@ -1,6 +1,6 @@
 namespace kwo170n
 {
-	internal static class RTp
+	internal static partial class RTp
 	{
 		internal static double A(double y, double x, int key, int check)
 		{

@@ -6,7 +6,7 @@ namespace kwo170n
 	/// A one-way cursor over an ArrayList. Count is read on each call, so items added while
 	/// reading are still reached.
 	/// </summary>
-	public class a
+	public partial class a
 	{
 		private ArrayList list;
 

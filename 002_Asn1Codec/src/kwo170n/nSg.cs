@@ -4,7 +4,7 @@ namespace kwo170n
 	/// Visitor over the parts of a parsed SQL statement: tables, expressions, columns and
 	/// conditions. Each part's WG passes itself to the matching kt.
 	/// </summary>
-	internal interface nSg
+	public interface nSg
 	{
 		void kt(EgF table);
 

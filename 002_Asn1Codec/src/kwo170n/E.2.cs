@@ -1,0 +1,15 @@
+namespace kwo170n
+{
+	internal static partial class E
+	{
+		/// <summary>
+		/// The event sink and its forwarder, held by EYw.
+		/// </summary>
+		internal sealed class A
+		{
+			internal EaE Q;
+
+			internal RaH f;
+		}
+	}
+}

@@ -1,0 +1,19 @@
+namespace kwo170n
+{
+	internal static partial class FYj
+	{
+		/// <summary>
+		/// The transform, the output stream and two counters, held by RwF.
+		/// </summary>
+		internal sealed class o
+		{
+			internal System.Security.Cryptography.ICryptoTransform W;
+
+			internal int h;
+
+			internal RdX jtv;
+
+			internal int r;
+		}
+	}
+}

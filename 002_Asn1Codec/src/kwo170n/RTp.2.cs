@@ -1,0 +1,15 @@
+namespace kwo170n
+{
+	internal static partial class RTp
+	{
+		/// <summary>
+		/// Two lists, held by Rdk.
+		/// </summary>
+		internal sealed class ain
+		{
+			internal Rdj Y;
+
+			internal Rdj v;
+		}
+	}
+}

@@ -1,0 +1,27 @@
+namespace kwo170n
+{
+	public partial class a
+	{
+		/// <summary>
+		/// The key packet, its list of parts and its buffer, held by FRQ.
+		/// </summary>
+		internal sealed class q
+		{
+			internal FFR T;
+
+			internal Rdj amt;
+
+			internal Fpd x;
+		}
+
+		/// <summary>
+		/// The engine and its state, held by FTi.
+		/// </summary>
+		internal sealed class W
+		{
+			internal RZg t;
+
+			internal FTM v;
+		}
+	}
+}
