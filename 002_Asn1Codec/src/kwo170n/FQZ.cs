@@ -1,0 +1,10 @@
+namespace kwo170n
+{
+	internal static class FQZ
+	{
+		internal static bool x<T0>(T0 path, int key, int check)
+		{
+			return System.IO.File.Exists((string)(object)path);
+		}
+	}
+}

@@ -1,0 +1,10 @@
+namespace kwo170n
+{
+	internal static class RMS
+	{
+		internal static bool N<T0, T1>(T0 left, T1 right, int key, int check)
+		{
+			return string.Equals((string)(object)left, (string)(object)right);
+		}
+	}
+}
