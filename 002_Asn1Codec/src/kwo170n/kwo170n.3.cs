@@ -20,42 +20,42 @@ namespace kwo170n {
                 throw EkS.f(Epn.FA(this), "Eight parameters are required.", new object[0]);
             }
             try {
-                year = aR.h<string>(args[0], '4', 'R');
+                year = System.Convert.ToInt32(args[0]);
             } catch (Exception) {
                 throw EkS.f(Epn.FA(this), "Year is not a valid value.", new object[0]);
             }
             try {
-                month = aR.h<string>(args[1], 'Φ', 'π');
+                month = System.Convert.ToInt32(args[1]);
             } catch (Exception) {
                 throw EkS.f(Epn.FA(this), "Month is not a valid value.", new object[0]);
             }
             try {
-                day = aR.h<string>(args[2], '(', 'N');
+                day = System.Convert.ToInt32(args[2]);
             } catch (Exception) {
                 throw EkS.f(Epn.FA(this), "Day is not a valid value.", new object[0]);
             }
             try {
-                hour = aR.h<string>(args[3], '³', 'Õ');
+                hour = System.Convert.ToInt32(args[3]);
             } catch (Exception) {
                 throw EkS.f(Epn.FA(this), "Hour is not a valid value.", new object[0]);
             }
             try {
-                minute = aR.h<string>(args[4], 'Á', '§');
+                minute = System.Convert.ToInt32(args[4]);
             } catch (Exception) {
                 throw EkS.f(Epn.FA(this), "Minutes is not a valid value.", new object[0]);
             }
             try {
-                second = aR.h<string>(args[5], '\u000F', 'i');
+                second = System.Convert.ToInt32(args[5]);
             } catch (Exception) {
                 throw EkS.f(Epn.FA(this), "Seconds is not a valid value.", new object[0]);
             }
             try {
-                fraction = aR.h<string>(args[6], 'ç', '\u0081');
+                fraction = System.Convert.ToInt32(args[6]);
             } catch (Exception) {
                 throw EkS.f(Epn.FA(this), "Fraction is not valid.", new object[0]);
             }
             try {
-                precision = aR.h<string>(args[7], 'ͽ', '̛');
+                precision = System.Convert.ToInt32(args[7]);
             } catch (Exception) {
                 throw EkS.f(Epn.FA(this), "Precision parameter is not valid.", new object[0]);
             }
@@ -109,37 +109,37 @@ namespace kwo170n {
                 throw EkS.f(Epn.FA(this), "You must set seven parameters.", new object[0]);
             }
             try {
-                year = aR.h<string>(args[0], 'ʅ', 'ˣ');
+                year = System.Convert.ToInt32(args[0]);
             } catch (Exception) {
                 throw EkS.f(Epn.FA(this), "Year is not a valid value.", new object[0]);
             }
             try {
-                month = aR.h<string>(args[1], '\u0015', 's');
+                month = System.Convert.ToInt32(args[1]);
             } catch (Exception) {
                 throw EkS.f(Epn.FA(this), "Month is not a valid value.", new object[0]);
             }
             try {
-                day = aR.h<string>(args[2], 'ͼ', '̚');
+                day = System.Convert.ToInt32(args[2]);
             } catch (Exception) {
                 throw EkS.f(Epn.FA(this), "Day is not a valid value.", new object[0]);
             }
             try {
-                hour = aR.h<string>(args[3], '\u009F', 'ù');
+                hour = System.Convert.ToInt32(args[3]);
             } catch (Exception) {
                 throw EkS.f(Epn.FA(this), "Hour is not a valid value.", new object[0]);
             }
             try {
-                minute = aR.h<string>(args[4], '\u0083', 'å');
+                minute = System.Convert.ToInt32(args[4]);
             } catch (Exception) {
                 throw EkS.f(Epn.FA(this), "Minutes is not a valid value.", new object[0]);
             }
             try {
-                second = aR.h<string>(args[5], 'Ν', 'ϻ');
+                second = System.Convert.ToInt32(args[5]);
             } catch (Exception) {
                 throw EkS.f(Epn.FA(this), "Seconds is not a valid value.", new object[0]);
             }
             try {
-                millisecond = aR.h<string>(args[6], 'Ŀ', 'ř');
+                millisecond = System.Convert.ToInt32(args[6]);
             } catch (Exception) {
                 throw EkS.f(Epn.FA(this), "Milliseconds are not a valid value.", new object[0]);
             }
