@@ -1,3 +1,4 @@
+using Eii = nsoftware.Sys.Internal.Public.SecHandle;
 namespace kwo170n
 {
     using System;

@@ -1,3 +1,4 @@
+using Eii = nsoftware.Sys.Internal.Public.SecHandle;
 using System;
 using MelmeTro.FeedOps.Diff;
 using kwo170n;

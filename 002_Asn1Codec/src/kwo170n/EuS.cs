@@ -1,3 +1,4 @@
+using Eii = nsoftware.Sys.Internal.Public.SecHandle;
 using System;
 using System.Security.Cryptography;
 using System.Runtime.CompilerServices;
