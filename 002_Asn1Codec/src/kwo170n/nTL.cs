@@ -1,0 +1,10 @@
+namespace kwo170n
+{
+	/// <summary>
+	/// Watches a paged result: Un is called before each next page is read.
+	/// </summary>
+	internal interface nTL
+	{
+		void Un();
+	}
+}
