@@ -9,7 +9,7 @@ namespace MelmeTro {
   /// Template page: looks for an ".rst" template for the request and runs it with the target page
   /// set as the "_master" content, or falls back to a plain script, a compiled page or a procedure.
   /// </summary>
-  public class MIRORELTemplate : System.Web.UI.Page, System.Web.SessionState.IRequiresSessionState {
+  public partial class MIRORELTemplate : System.Web.UI.Page, System.Web.SessionState.IRequiresSessionState {
     MIRORELEngine eng;
     internal Asn1Codec.ObjectHashtable param;
 

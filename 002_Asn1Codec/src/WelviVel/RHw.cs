@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 namespace WelviVel
 {
-	sealed class RHw
+	sealed partial class RHw
 	{
 		public const string y = "\r\n";
 		const char OpenParen = '(';

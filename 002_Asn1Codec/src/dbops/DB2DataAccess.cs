@@ -13,7 +13,7 @@ using Asn1Codec;
 
 namespace dbops
 {
-	public class DB2DataAccess : RealDbDataAccess
+	public partial class DB2DataAccess : RealDbDataAccess
 	{
 		#region  Fields
 
@@ -453,7 +453,7 @@ namespace dbops
 
 		#region  Other Types
 
-		internal sealed class Db2DdlModifier : RealDbModifier
+		internal sealed partial class Db2DdlModifier : RealDbModifier
 		{
 			#region  Fields
 

@@ -13,7 +13,7 @@ namespace dbops
 	/// PostgreSQL adapter over RealDbDataAccess. Connect must run before the metadata calls,
 	/// because it sets databaseName and whether MERGE is used.
 	/// </summary>
-	public class PostGreSQLDataAccess : RealDbDataAccess
+	public partial class PostGreSQLDataAccess : RealDbDataAccess
 	{
 		private const string dbDriverName = "Npgsql";
 
@@ -547,7 +547,7 @@ namespace dbops
 			return result;
 		}
 
-		internal sealed class PostgreSqlDdlModifier : RealDbModifier {
+		internal sealed partial class PostgreSqlDdlModifier : RealDbModifier {
 			/// <summary>
 			/// Both precision and scale are capped at 31 when building decimal columns.
 			/// </summary>

@@ -289,7 +289,7 @@ namespace dbops {
                     || provider.Equals(System_Data_SQLite, StringComparison.OrdinalIgnoreCase));
         }
 
-		internal sealed class SqliteModifier : RealDbModifier
+		internal sealed partial class SqliteModifier : RealDbModifier
 		{
 			public SqliteModifier(bool convertOnDataConversion, bool convertTypedParameters)
 				: base(convertOnDataConversion, convertTypedParameters)

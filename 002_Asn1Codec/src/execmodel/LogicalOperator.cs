@@ -5,7 +5,7 @@ using EvdeFen;
 
 namespace execmodel
 {
-	public abstract class LogicalOperator : BinaryFunc, IOperator, IProjectedSqlCollection
+	public abstract partial class LogicalOperator : BinaryFunc, IOperator, IProjectedSqlCollection
     {
         internal SqlCondition Condition = null;
         internal SqlCriteria Criteria = null;

@@ -1339,7 +1339,7 @@ namespace execmodel
         /// <summary>
         /// Collection of the operands fed by a single source table.
         /// </summary>
-        public class SourceList : TypedList<IPlugOperand>, ISourceList
+        public partial class SourceList : TypedList<IPlugOperand>, ISourceList
         {
             private int externalLength;
 

@@ -2,7 +2,7 @@ namespace execmodel
 {
     using EvdeFen.Sql;
 
-    public class ServerSourcePath : SourcePath, IPlugOperand, IOperand, IOperator, IProjectedSqlCollection, IValue
+    public partial class ServerSourcePath : SourcePath, IPlugOperand, IOperand, IOperator, IProjectedSqlCollection, IValue
     {
         public ServerSourcePath(SqlFormulaColumn column, IOperator parentOperator, SqlTable sourceTable) : base(column, parentOperator, sourceTable)
         {

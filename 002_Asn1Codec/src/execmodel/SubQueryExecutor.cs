@@ -12,7 +12,7 @@ using Asn1Codec;
 namespace execmodel
 {
 	/// <summary> Base abstract class for creation of EXIST or IN predicates </summary>
-	public abstract class SubQueryExecutor : ExpressionSourceColumn
+	public abstract partial class SubQueryExecutor : ExpressionSourceColumn
 	{
 		/// <summary>
 		/// Runs the sub-query through this executor, passing parameters and the correlation map

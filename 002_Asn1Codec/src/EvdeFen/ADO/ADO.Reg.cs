@@ -26,7 +26,7 @@ namespace EvdeFen.ADO {
 
   }
 
-  public abstract class ADODataAdapterImpl : DbDataAdapter {
+  public abstract partial class ADODataAdapterImpl : DbDataAdapter {
 
     #region Private Methods
 

@@ -10,7 +10,7 @@ namespace EvdeFen.Functions
 	/// » DAYOFYEAR ( date )
 	/// </code>
 	/// </summary>
-	public class DAYOFYEAR: DbFunction
+	public partial class DAYOFYEAR: DbFunction
 	{
 		/// <summary>
 		/// Takes exactly one date argument.

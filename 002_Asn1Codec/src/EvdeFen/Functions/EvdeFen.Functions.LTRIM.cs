@@ -5,7 +5,7 @@ using MelmeTro;
 
 namespace EvdeFen.Functions
 {
-    public class LTRIM : DbFunction
+    public partial class LTRIM : DbFunction
     {
         public LTRIM() : base("LTRIM", Types.String, 1, 1) { }
 

@@ -10,7 +10,7 @@ namespace EvdeFen.Functions
 	/// SELECT SOUNDEX(string)
 	/// </code>
 	/// </summary>
-	public class SOUNDEX : DbFunction
+	public partial class SOUNDEX : DbFunction
 	{
 		public SOUNDEX() : base("SOUNDEX", DbType.String, 1, 1) { }
 

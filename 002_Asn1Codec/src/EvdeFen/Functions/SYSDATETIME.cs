@@ -10,7 +10,7 @@ namespace EvdeFen.Functions
 	/// SELECT * FROM Customers WHERE Birthday = SYSDATETIME()
 	/// </code>
 	/// </summary>
-	public class SYSDATETIME : DbFunction
+	public partial class SYSDATETIME : DbFunction
 	{
 		/// <summary>
 		/// Constructor for the class <b>SYSDATETIME</b>.

@@ -7,7 +7,7 @@ namespace EvdeFen.Sql
 	/// <summary>
 	/// Object that stores user schema values.
 	/// </summary>
-	public sealed class SchemaInfo
+	public sealed partial class SchemaInfo
 	{
 		public readonly string _catalogName;
 		public readonly string _schemaName;

@@ -524,7 +524,7 @@ namespace EvdeFen.Sql
     // DbOption Class
     // AdoNet compatible Connection Option class
     //
-    public sealed class DbOption
+    public sealed partial class DbOption
     {
         //
         // Options Properties

@@ -7,7 +7,7 @@ using Asn1Codec;
 
 namespace MelmeTro.ApiOps
 {
-public class CallStackKeeper : MIRORELOperation
+public partial class CallStackKeeper : MIRORELOperation
 {
 	private const	int		OPERATION_TYPE_GETSP			= 0;
 	private const	int		OPERATION_TYPE_GETSPPARAMETER	= 1;

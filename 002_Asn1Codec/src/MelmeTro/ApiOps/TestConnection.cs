@@ -3,7 +3,7 @@ using Asn1Codec;
 
 namespace MelmeTro.ApiOps
 {
-public class TestConnection : ConnectionBase3, MIRORELOperation
+public partial class TestConnection : ConnectionBase3, MIRORELOperation
 {
 	public string Info()
 	{

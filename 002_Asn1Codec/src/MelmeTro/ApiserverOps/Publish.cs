@@ -5,7 +5,7 @@ using System.Runtime.CompilerServices;
 using System.Security;
 using Asn1Codec;
 namespace MelmeTro.ApiserverOps {
-	public class Publish:MIRORELOperation {
+	public partial class Publish:MIRORELOperation {
 
 		public string Info()
 		{

@@ -18,7 +18,7 @@ using Asn1Codec;
 namespace MelmeTro.Formatters {
     #region Base Classes (Core)
 
-    public class Core {
+    public partial class Core {
         //////////////////////////////// Header XMLNS ///////////////////////////////////
         public const string FPATHNS    = "<ns prefix='Path'           name=http://www.melmetro.com/formatters/path />";
         public const string FDATENS    = "<ns prefix='Date'           name=http://www.melmetro.com/formatters/date />";

@@ -13,7 +13,7 @@ namespace MelmeTro.OdataOps
     /// <summary>
     /// Lists the data columns of one table, sorted by name and taken from its schema info.
     /// </summary>
-    public class ListSchemaColumns : MIRORELOperation
+    public partial class ListSchemaColumns : MIRORELOperation
     {
         public String Info()
         {

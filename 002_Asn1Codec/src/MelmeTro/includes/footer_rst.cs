@@ -6,7 +6,7 @@ using System.Text.RegularExpressions;
 using nsoftware.Sys.Internal.Public;
 
 namespace MelmeTro.includes{
-  internal sealed class footer_rst : Asn1Codec.KeywordBase, Asn1Codec.IMirorelPage{
+  internal sealed partial class footer_rst : Asn1Codec.KeywordBase, Asn1Codec.IMirorelPage{
     public footer_rst() : base(((string)(null)), ((string)(null)), ((string)(null)), "*") {
     }
     protected internal override void Exec(Asn1Codec.RequestContext ctx){

@@ -1,5 +1,5 @@
 namespace MelmeTro.pub {
-	internal sealed class api_swagger_rst : Asn1Codec.KeywordBase, Asn1Codec.IMirorelPage {
+	internal sealed partial class api_swagger_rst : Asn1Codec.KeywordBase, Asn1Codec.IMirorelPage {
 		
 		public 			api_swagger_rst() : base((string)null, (string)null, (string)null, "*") {
 		}

@@ -12,7 +12,7 @@ namespace MelmeTro.help.odata
     /// Help page for the fileMove operation; it has no inputs of its own and writes the same fixed
     /// HTML on every request.
     /// </summary>
-    internal sealed class pg_op_filemove_rst : KeywordBase, IMirorelPage
+    internal sealed partial class pg_op_filemove_rst : KeywordBase, IMirorelPage
 	{
 		/// <summary>
 		/// The base is given three nulls and "*", the same arguments every page in this file

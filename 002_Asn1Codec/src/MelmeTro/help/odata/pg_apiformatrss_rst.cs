@@ -10,7 +10,7 @@ namespace MelmeTro.help.odata
 	/// Help page for the RSS output format. Each Exec writes its HTML as a fixed sequence of
 	/// fragments, so the order of the WriteOutput calls is the order of the markup in the response.
 	/// </summary>
-	sealed class pg_apiformatrss_rst : KeywordBase, IMirorelPage
+	sealed partial class pg_apiformatrss_rst : KeywordBase, IMirorelPage
 	{
 		/// <summary>
 		/// The base is given null for its first three arguments and "*" for the fourth; the other

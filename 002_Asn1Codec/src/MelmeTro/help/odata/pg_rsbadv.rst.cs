@@ -7,7 +7,7 @@ namespace MelmeTro.help.odata{
     /// The Advanced help page tells how to extend resource schemas; its text is in Japanese while
     /// its heading is in English.
     /// </summary>
-    internal sealed class MirorelAdvancedHelpPage : KeywordBase, IMirorelPage {
+    internal sealed partial class MirorelAdvancedHelpPage : KeywordBase, IMirorelPage {
 
         /// <summary>
         /// These base arguments match those of the other help pages.

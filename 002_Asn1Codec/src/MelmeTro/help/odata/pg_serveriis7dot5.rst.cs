@@ -8,7 +8,7 @@ namespace MelmeTro.help.odata {
     /// <summary>
     /// Keyword type that corresponds to the static text of the RST file
     /// </summary>
-    internal sealed class pg_serveriis7dot5_rst : KeywordBase, IMirorelPage {
+    internal sealed partial class pg_serveriis7dot5_rst : KeywordBase, IMirorelPage {
         /// <summary>
         /// The base constructor receives three nulls and "*"; what those arguments mean is decided
         /// by KeywordBase, so keep them identical across these help pages unless KeywordBase

@@ -1,0 +1,9 @@
+namespace EvdeFen.Functions
+{
+    partial class LTRIM
+    {
+        internal static decimal ParseDecimal<T0>(object text, int key1, int key2) {
+            return decimal.Parse((string)text);
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace MelmeTro.Formatters
+{
+    partial class Core
+    {
+        internal static void P<T0>(object response, int key1, int key2) {
+            ((System.Web.HttpResponse)response).ClearContent();
+        }
+    }
+}
