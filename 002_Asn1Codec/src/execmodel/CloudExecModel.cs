@@ -11,7 +11,7 @@ namespace execmodel
     /// Caches right-side join rows. With scope evaluators it keeps them in a hash keyed by join
     /// key, and otherwise it keeps them in a plain list read in insertion order.
     /// </summary>
-    public class RowCache : TypedList<IRow>
+    public partial class RowCache : TypedList<IRow>
     {
         private int currentIndex;
         private int maxSize;
