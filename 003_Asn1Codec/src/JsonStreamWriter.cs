@@ -6,7 +6,7 @@ namespace Asn1Codec
 {
     #region JsonStreamWriter
 
-    internal sealed class JsonStreamWriter : CodecBase, IMessageSink
+    internal sealed class JsonStreamWriter : ScriptSession, IMessageSink
     {
         public const int FormatNone = 0;
         public const int FormatIndented = 1;
@@ -23,7 +23,7 @@ namespace Asn1Codec
         private JsonDomNavigator navigator;
         private StringBuilder outputText;
         private string inputPath;
-        private BufferedStreamBase inputStream;
+        private StreamAdapter inputStream;
         private bool closeInputStream;
         private bool closeOutputStream;
         private bool autoFlush;
@@ -41,7 +41,7 @@ namespace Asn1Codec
         private const int TokenNull = 8;
         private const int TokenRaw = 9;
 
-        private PemEncoder.y settings;
+        private SignatureCryptoHelper.y settings;
 
         /// <summary>
         /// The owner becomes the log target only if it implements ILogSink. Otherwise all
@@ -49,7 +49,7 @@ namespace Asn1Codec
         /// </summary>
         public JsonStreamWriter(object owner, object context) : base(context)
         {
-            settings = new PemEncoder.y();
+            settings = new SignatureCryptoHelper.y();
 
             settings.s = "";
             outputText = new StringBuilder();
@@ -69,13 +69,13 @@ namespace Asn1Codec
                 settings.C = (ILogSink)owner;
             }
             navigator = new JsonDomNavigator(this, aqf);
-            ((BufferDefaults)this).M.H("UTF-8");
-            // A PgpException from the first Reset is ignored, so construction still succeeds.
+            ((SessionBase)this).M.H("UTF-8");
+            // A OpmlException from the first Reset is ignored, so construction still succeeds.
             try
             {
                 Reset();
             }
-            catch (PgpException)
+            catch (OpmlException)
             {
             }
         }
@@ -155,14 +155,14 @@ namespace Asn1Codec
             autoFlush = value;
         }
 
-        public NamespaceList GetQuoteChar()
+        public EntryList GetQuoteChar()
         {
-            return (NamespaceList)navigator.GetChildren();
+            return (EntryList)navigator.GetChildren();
         }
 
-        public NamespaceList IsFlagSet()
+        public EntryList IsFlagSet()
         {
-            return new NamespaceList();
+            return new EntryList();
         }
 
         public string GetSignerCertificate()
@@ -172,9 +172,9 @@ namespace Asn1Codec
 
         public void SetStoreName(string value)
         {
-            if (!TextCodec3.IsNullOrShort(value))
+            if (!PemEncodingHelper.IsNullOrShort(value))
             {
-                throw new PgpException(BufferDefaults.r, "Not yet implemented.");
+                throw new OpmlException(SessionBase.r, "Not yet implemented.");
             }
         }
 
@@ -220,9 +220,9 @@ namespace Asn1Codec
 
         public void EnsureSupportedKey(string value)
         {
-            if (!TextCodec3.IsNullOrShort(value))
+            if (!PemEncodingHelper.IsNullOrShort(value))
             {
-                throw new PgpException(BufferDefaults.r, "Not yet implemented.");
+                throw new OpmlException(SessionBase.r, "Not yet implemented.");
             }
         }
 
@@ -274,13 +274,13 @@ namespace Asn1Codec
                     navigator.GetCompressionLevel();
                     if (!string.IsNullOrEmpty(inputPath))
                     {
-                        inputStream = new FileBackedStream(inputPath);
+                        inputStream = new FileStreamReader(inputPath);
                         base.s = true;
                     }
                     else
                         base.s = closeInputStream;
 
-                    TextReader reader = (TextReader)HashtableUtil.u(inputStream, ((BufferDefaults)this).M.i());
+                    TextReader reader = (TextReader)HashtableUtil.u(inputStream, ((SessionBase)this).M.i());
                     // The input is read in chunks of up to 131072 chars, and each chunk is
                     // appended to the navigator. The whole input is never held in one buffer.
                     char[] buffer = new char[131072];
@@ -292,7 +292,7 @@ namespace Asn1Codec
                 }
                 catch (IOException e)
                 {
-                    throw new PgpException(305, "Can't read file \"" + inputPath + "\": " + PgpException.Y(e));
+                    throw new OpmlException(305, "Can't read file \"" + inputPath + "\": " + OpmlException.GetErrorText(e));
                 }
                 finally
                 {
@@ -321,7 +321,7 @@ namespace Asn1Codec
             if (!string.IsNullOrEmpty(settings.N) && navigator.HasNode(settings.N))
             {
                 navigator.RequireNode(settings.N);
-                throw new PgpException(0, navigator.GetTrailingText());
+                throw new OpmlException(0, navigator.GetTrailingText());
             }
         }
 
@@ -331,7 +331,7 @@ namespace Asn1Codec
         public void FlushOutput()
         {
             if (scopes.GetState() != 4)
-                throw new PgpException(10232, "Invalid Action: Flush operation is not permitted in the current state.");
+                throw new OpmlException(10232, "Invalid Action: Flush operation is not permitted in the current state.");
 
             if (arf != null)
             {
@@ -341,14 +341,14 @@ namespace Asn1Codec
                 }
                 catch (IOException e)
                 {
-                    throw new PgpException(304, PgpException.Y(e));
+                    throw new OpmlException(304, OpmlException.GetErrorText(e));
                 }
             }
         }
 
         public void FinishNotImplemented()
         {
-            throw new PgpException(BufferDefaults.r, "Not yet implemented.");
+            throw new OpmlException(SessionBase.r, "Not yet implemented.");
         }
 
         public void WriteBeginObject()
@@ -429,25 +429,25 @@ namespace Asn1Codec
 
         public void WriteBase64Value(string value)
         {
-            throw new PgpException(BufferDefaults.r, "Not yet implemented.");
+            throw new OpmlException(SessionBase.r, "Not yet implemented.");
         }
 
         public void WriteDateValue()
         {
-            throw new PgpException(BufferDefaults.r, "Not yet implemented.");
+            throw new OpmlException(SessionBase.r, "Not yet implemented.");
         }
 
         public void WriteGuidValue(string value)
         {
-            throw new PgpException(BufferDefaults.r, "Not yet implemented.");
+            throw new OpmlException(SessionBase.r, "Not yet implemented.");
         }
 
-        public void SetInputStream(BufferedStreamBase stream)
+        public void SetInputStream(StreamAdapter stream)
         {
             inputStream = stream;
         }
 
-        public void SetOutputStream(BufferedStreamBase stream)
+        public void SetOutputStream(StreamAdapter stream)
         {
             arf = stream;
         }
@@ -482,7 +482,7 @@ namespace Asn1Codec
         /// Otherwise the value from the setting is applied and "" is returned. Names not listed
         /// here are passed to the base class.
         /// </summary>
-        protected internal override string ApplySetting(ConfigEntry2 setting)
+        protected internal override string ApplySetting(IConfigReader setting)
         {
             if (setting.X("CacheContent"))
             {
@@ -763,7 +763,7 @@ namespace Asn1Codec
                     // Anything else throws.
                     if (!XmlName.AreEqual<string, string>(value, "true", 353, 278) && !XmlName.AreEqual<string, string>(value, "false", 910, 1017))
                     {
-                        throw new PgpException(10232, "Bool values must be either 'true' or 'false'.");
+                        throw new OpmlException(10232, "Bool values must be either 'true' or 'false'.");
                     }
                     break;
                 case TokenNull:
@@ -817,29 +817,29 @@ namespace Asn1Codec
                 case 0:
                     if (token == TokenEndObject || token == TokenEndArray || token == TokenProperty)
                     {
-                        throw new PgpException(10232, "Invalid Action: EndObject, EndArray and Property operations are not permitted in the current state.");
+                        throw new OpmlException(10232, "Invalid Action: EndObject, EndArray and Property operations are not permitted in the current state.");
                     }
                     break;
                 case 1:
                     if (!(token == TokenProperty || token == TokenEndObject))
                     {
-                        throw new PgpException(10232, "Invalid Action: Only properties may be written in the current state.");
+                        throw new OpmlException(10232, "Invalid Action: Only properties may be written in the current state.");
                     }
                     break;
                 case 2:
                     if (token == TokenEndObject || token == TokenEndArray || token == TokenProperty)
                     {
-                        throw new PgpException(10232, "Invalid Action: EndObject, EndArray and Property operations are not allowed in the current state.");
+                        throw new OpmlException(10232, "Invalid Action: EndObject, EndArray and Property operations are not allowed in the current state.");
                     }
                     break;
                 case 3:
                     if (token == TokenEndObject || token == TokenProperty)
                     {
-                        throw new PgpException(10232, "Invalid Action: EndObject and Property operations are not allowed in the current state.");
+                        throw new OpmlException(10232, "Invalid Action: EndObject and Property operations are not allowed in the current state.");
                     }
                     break;
                 case 4:
-                    throw new PgpException(10232, "Invalid Action: Data cannot be written in the current state.");
+                    throw new OpmlException(10232, "Invalid Action: Data cannot be written in the current state.");
             }
         }
 
@@ -857,7 +857,7 @@ namespace Asn1Codec
                 {
                     if (!string.IsNullOrEmpty(settings.W))
                     {
-                        arf = new FileDataSink(settings.W);
+                        arf = new FileOutputStream(settings.W);
                         settings.R = true;
                     }
                     else
@@ -867,7 +867,7 @@ namespace Asn1Codec
                 }
                 catch (IOException e)
                 {
-                    throw new PgpException(305, "Cannot write file \"" + settings.W + "\": " + PgpException.Y(e));
+                    throw new OpmlException(305, "Cannot write file \"" + settings.W + "\": " + OpmlException.GetErrorText(e));
                 }
             }
             else
@@ -888,11 +888,11 @@ namespace Asn1Codec
             {
                 try
                 {
-                    arf.Write(TextCodec3.EncodeWithCharset(text, ((BufferDefaults)this).M.V()));
+                    arf.Write(PemEncodingHelper.EncodeWithCharset(text, ((SessionBase)this).M.V()));
                 }
                 catch (IOException e)
                 {
-                    throw new PgpException(305, "Cannot write file \"" + settings.W + "\": " + PgpException.Y(e));
+                    throw new OpmlException(305, "Cannot write file \"" + settings.W + "\": " + OpmlException.GetErrorText(e));
                 }
             }
             else
@@ -973,7 +973,7 @@ namespace Asn1Codec
 
     internal sealed class ScopeStack
     {
-        private NamespaceList frames;
+        private EntryList frames;
         private StringBuilder builder;
         private ContainerState current;
         private Support.ParseState rootState;
@@ -1176,7 +1176,7 @@ namespace Asn1Codec
         public ScopeStack()
         {
             rootState = new Support.ParseState();
-            frames = new NamespaceList();
+            frames = new EntryList();
             builder = new StringBuilder();
             current = null;
             rootState.k = 0;

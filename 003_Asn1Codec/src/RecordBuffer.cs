@@ -23,7 +23,7 @@ namespace Asn1Codec
 		{
 			internal byte[] Bytes;
 
-			internal BufferedStreamBase Origin;
+			internal StreamAdapter Origin;
 
 			internal long Offset;
 
@@ -41,7 +41,7 @@ namespace Asn1Codec
 		public RecordBuffer()
 		{
 			record = new RecordData();
-			record.s = new TextBuilder();
+			record.s = new TextBuilder2();
 			record.b = "";
 			record.o = "";
 			record.r = "";
@@ -58,7 +58,7 @@ namespace Asn1Codec
 		/// </summary>
 		public void Reset()
 		{
-			record.s = new TextBuilder();
+			record.s = new TextBuilder2();
 		}
 
 		public string GetTitle()
@@ -169,7 +169,7 @@ namespace Asn1Codec
 				return;
 			}
 			// A non-empty token must match the value read from the certificate bytes. A
-			// PgpException while reading leaves the record unverified.
+			// OpmlException while reading leaves the record unverified.
 			if (StringLengthHelper.LengthOf<string>(record.M, 813, 782) != 0)
 			{
 				try
@@ -180,7 +180,7 @@ namespace Asn1Codec
 						return;
 					}
 				}
-				catch (PgpException)
+				catch (OpmlException)
 				{
 					return;
 				}

@@ -651,5 +651,10 @@ namespace kwo170n
 				this.listener.qt(position, totalbyteToSend);
 			}
 		}
+
+		internal static bool K<T0, T1>(T0 text, T1 prefix, int key, int check)
+		{
+			return ((string)(object)text).StartsWith((string)(object)prefix);
+		}
 	}
 }
