@@ -1,12 +1,6 @@
 using System;
 using System.Collections.Generic;
 
-using MelmeTro.@public.ds;
-using MelmeTro.@public.dsProvider.SQL;
-using MelmeTro.@public.sqlParser;
-using MelmeTro.@public.sqlParser.sqlNodes;
-using MelmeTro.@public.exceptions;
-using MelmeTro.@public.enums;
 
 using MelmeTro.sqlParser;
 

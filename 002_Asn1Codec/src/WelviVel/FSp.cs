@@ -1,3 +1,4 @@
+using kwo170n;
 namespace WelviVel
 {
     using System;

@@ -1,3 +1,4 @@
+using kwo170n;
 using System.Data.Common;
 using System.Runtime.InteropServices;
 using System.Xml.Serialization;

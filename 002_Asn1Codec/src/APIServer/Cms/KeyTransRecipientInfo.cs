@@ -1,3 +1,4 @@
+using kwo170n;
 using System.Security.Cryptography.X509Certificates;
 
 namespace APIServer.Cms

@@ -1,3 +1,4 @@
+using kwo170n;
 namespace mirorel.data
 {
 	/// <summary>
