@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Xml.Serialization;
 using MelmeTro.AppOps;
-using nsoftware.IPWorks;
 using EvdeFen.Sql;
 using MelmeTro.Formatters;
 using Asn1Codec;

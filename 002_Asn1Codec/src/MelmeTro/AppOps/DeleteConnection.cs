@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Serialization;
 using MelmeTro.AppOps;
-using nsoftware.IPWorks;
 using Asn1Codec;
 namespace MelmeTro.AppOps
 {

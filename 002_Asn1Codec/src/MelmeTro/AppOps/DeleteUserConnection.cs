@@ -1,7 +1,6 @@
 using System;
 using System.Xml.Serialization;
 using MelmeTro.AppOps;
-using nsoftware.IPWorks;
 using EvdeFen.Sql;
 using Asn1Codec;
 namespace MelmeTro.AppOps

@@ -1,7 +1,6 @@
 using System;
 using MelmeTro.AppOps;
 using EvdeFen.Sql;
-using nsoftware.IPWorks;
 using Asn1Codec;
 
 namespace MelmeTro.AppOps
