@@ -14,7 +14,7 @@ namespace MelmeTro
         /// Saves a stored-procedure script either as a .mirorel file in the public API folder or as a
         /// row in the app_scripts table, depending on whether a scripts connection is configured.
         /// </summary>
-        public class SaveSPSchema : MIRORELOperation
+        public partial class SaveSPSchema : MIRORELOperation
         {
             public string Info()
             {

@@ -361,7 +361,7 @@ namespace MelmeTro
     /// <summary>
     /// Code Behind.
     /// </summary>
-    internal sealed class status_rst : Asn1Codec.KeywordBase, Asn1Codec.IMirorelPage
+    internal sealed partial class status_rst : Asn1Codec.KeywordBase, Asn1Codec.IMirorelPage
     {
         /// <summary>
         /// Composes the status screen: the config include, then the summary and chart side by side,

@@ -201,7 +201,7 @@ using System.Diagnostics.CodeAnalysis;
 [SuppressMessage("Microsoft.Security", "CA2109")]
 
 
-  internal sealed class publish_rst : KeywordBase, IMirorelPage
+  internal sealed partial class publish_rst : KeywordBase, IMirorelPage
   {
     
     /// <summary>
