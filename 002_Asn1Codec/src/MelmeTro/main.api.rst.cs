@@ -2,7 +2,7 @@ using EvdeFen.Sql;
 
 namespace MelmeTro {
     /// <summary>Provides compiled RSS Keyword Source code.</summary>
-    internal sealed class api_rst : Asn1Codec.KeywordBase, Asn1Codec.IMirorelPage { 
+    internal sealed partial class api_rst : Asn1Codec.KeywordBase, Asn1Codec.IMirorelPage { 
 
         #region Constructor
 

@@ -13,7 +13,7 @@ namespace dbops
 {
     /// Oracle data access implementation.
     /// 
-    public class OracleDataAccess
+    public partial class OracleDataAccess
     :
         RealDbDataAccess
     {

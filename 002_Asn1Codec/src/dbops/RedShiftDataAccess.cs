@@ -15,7 +15,7 @@ using Asn1Codec;
 namespace dbops
 {
     // Implementation of the RealDbDataAccess object
-    public class RedShiftDataAccess : RealDbDataAccess
+    public partial class RedShiftDataAccess : RealDbDataAccess
     {
         // Provider name.
         private const string PROVIDER = "Npgsql";

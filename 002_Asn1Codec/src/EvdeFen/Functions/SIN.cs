@@ -3,7 +3,7 @@ using System;
 
 namespace EvdeFen.Functions
 {
-	public class SIN : DbFunction
+	public partial class SIN : DbFunction
 	{
 		public SIN() : base("SIN", 8, 1, 1) { }
 

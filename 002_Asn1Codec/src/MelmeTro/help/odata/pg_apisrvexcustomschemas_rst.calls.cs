@@ -5,5 +5,9 @@ namespace MelmeTro.help.odata
         internal static System.Web.HttpCookieCollection GetCookies<T0>(object request, int key1, int key2) {
             return ((System.Web.HttpRequest)request).Cookies;
         }
+
+        internal static System.Web.HttpCookieCollection a<T0>(object request, int key1, int key2) {
+            return ((System.Web.HttpRequest)request).Cookies;
+        }
     }
 }
