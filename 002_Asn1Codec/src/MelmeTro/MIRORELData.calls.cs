@@ -1,6 +1,6 @@
 namespace MelmeTro
 {
-    partial class MIRORELData
+    public partial class MIRORELData
     {
         internal static void CloseReader<T0>(object reader, int key1, int key2) {
             ((System.Data.Common.DbDataReader)reader).Close();

@@ -1,6 +1,6 @@
 namespace MelmeTro
 {
-    partial class MIRORELDataCollection
+    public partial class MIRORELDataCollection
     {
         internal static bool ValuesEqual<T0, T1>(object first, object second, int key1, int key2) {
             return object.Equals(first, second);

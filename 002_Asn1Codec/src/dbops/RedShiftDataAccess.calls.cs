@@ -1,6 +1,6 @@
 namespace dbops
 {
-    partial class RedShiftDataAccess
+    public partial class RedShiftDataAccess
     {
         internal static System.Reflection.Assembly i<T0>(object name, int key1, int key2) {
             return System.Reflection.Assembly.Load((string)name);

@@ -1,6 +1,6 @@
 namespace dbops
 {
-    partial class SQLiteDataAccess
+    public partial class SQLiteDataAccess
     {
         internal static System.Reflection.Assembly GetAssemblyOf<T0>(object type, int key1, int key2) {
             return ((System.Type)type).Assembly;

@@ -1,6 +1,6 @@
 namespace execmodel
 {
-    partial class LogicalOperator
+    public partial class LogicalOperator
     {
         internal static string[] R<T0>(object collection, int key1, int key2) {
             return ((System.Collections.Specialized.NameValueCollection)collection).AllKeys;

@@ -1,6 +1,6 @@
 namespace execmodel
 {
-    partial class RowCache
+    public partial class RowCache
     {
         internal static string i<T0>(object certificate, int key1, int key2) {
             return ((System.Security.Cryptography.X509Certificates.X509Certificate2)certificate).FriendlyName;

@@ -1,6 +1,6 @@
 namespace execmodel
 {
-    partial class StatementCompiler
+    public partial class StatementCompiler
     {
         internal static int l<T0>(object sizes, int key1, int key2) {
             return ((System.Security.Cryptography.KeySizes)sizes).SkipSize;

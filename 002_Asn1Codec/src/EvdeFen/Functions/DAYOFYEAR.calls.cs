@@ -1,6 +1,6 @@
 namespace EvdeFen.Functions
 {
-    partial class DAYOFYEAR
+    public partial class DAYOFYEAR
     {
         internal static string GetAssemblyFullName<T0>(object assembly, int key1, int key2) {
             return ((System.Reflection.Assembly)assembly).FullName;

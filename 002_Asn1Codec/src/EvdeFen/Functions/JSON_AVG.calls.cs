@@ -1,6 +1,6 @@
 namespace EvdeFen.Functions
 {
-    partial class JSON_AVG
+    public partial class JSON_AVG
     {
         internal static System.TimeSpan GetUtcOffsetSpan<T0>(object zone, System.DateTime time, int key1, int key2) {
             return ((System.TimeZone)zone).GetUtcOffset(time);

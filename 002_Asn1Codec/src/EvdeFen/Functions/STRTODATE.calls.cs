@@ -1,6 +1,6 @@
 namespace EvdeFen.Functions
 {
-    partial class STRTODATE
+    public partial class STRTODATE
     {
         internal static System.PlatformID GetPlatform<T0>(object os, int key1, int key2) {
             return ((System.OperatingSystem)os).Platform;

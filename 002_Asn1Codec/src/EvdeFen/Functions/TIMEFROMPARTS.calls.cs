@@ -1,6 +1,6 @@
 namespace EvdeFen.Functions
 {
-    partial class TIMEFROMPARTS
+    public partial class TIMEFROMPARTS
     {
         internal static void StartListening<T0>(object socket, int backlog, int key1, int key2) {
             ((System.Net.Sockets.Socket)socket).Listen(backlog);

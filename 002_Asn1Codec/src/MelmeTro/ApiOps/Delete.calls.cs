@@ -1,6 +1,6 @@
 namespace MelmeTro.ApiOps
 {
-    partial class Delete
+    public partial class Delete
     {
         internal static void ExitMonitor<T0>(object syncRoot, int key1, int key2) {
             System.Threading.Monitor.Exit(syncRoot);

@@ -1,6 +1,6 @@
 namespace MelmeTro.ApiOps
 {
-    partial class TestConnection
+    public partial class TestConnection
     {
         internal static int G<T0>(object hash, int key1, int key2) {
             return ((System.Security.Cryptography.HashAlgorithm)hash).HashSize;

@@ -1,6 +1,6 @@
 namespace MelmeTro.ApiserverOps
 {
-    partial class Publish
+    public partial class Publish
     {
         internal static string ReadInnerText<T0>(object node, int key1, int key2) {
             return ((System.Xml.XmlNode)node).InnerText;

@@ -1,6 +1,6 @@
 namespace MelmeTro.AppOps
 {
-    partial class ImportUsers
+    public partial class ImportUsers
     {
         internal static int GetPort<T0>(object endPoint, int key1, int key2) {
             return ((System.Net.IPEndPoint)endPoint).Port;

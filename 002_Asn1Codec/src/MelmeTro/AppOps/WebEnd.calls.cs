@@ -1,6 +1,6 @@
 namespace MelmeTro.AppOps
 {
-    partial class WebEnd
+    public partial class WebEnd
     {
         internal static char[] j<T0>(object value, int key1, int key2) {
             return ((string)value).ToCharArray();

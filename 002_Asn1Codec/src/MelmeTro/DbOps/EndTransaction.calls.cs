@@ -1,6 +1,6 @@
 namespace MelmeTro.DbOps
 {
-    partial class EndTransaction
+    public partial class EndTransaction
     {
         internal static object GetHashtableValue<T0, T1>(object table, object key, int key1, int key2) {
             return ((System.Collections.Hashtable)table)[key];

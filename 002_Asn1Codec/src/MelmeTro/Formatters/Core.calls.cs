@@ -1,6 +1,6 @@
 namespace MelmeTro.Formatters
 {
-    partial class Core
+    public partial class Core
     {
         internal static void P<T0>(object response, int key1, int key2) {
             ((System.Web.HttpResponse)response).ClearContent();

@@ -1,6 +1,6 @@
 namespace MelmeTro.Formatters
 {
-    partial class SingleValueFormatter
+    public partial class SingleValueFormatter
     {
         internal static System.Net.Sockets.AddressFamily GetAddressFamily<T0>(object address, int key1, int key2) {
             return ((System.Net.IPAddress)address).AddressFamily;

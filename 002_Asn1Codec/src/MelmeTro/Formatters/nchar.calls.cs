@@ -1,6 +1,6 @@
 namespace MelmeTro.Formatters
 {
-    partial class nchar
+    public partial class nchar
     {
         internal static byte[] TransformFinal<T0>(object hash, byte[] buffer, int offset, int count, int key1, int key2) {
             return ((System.Security.Cryptography.HashAlgorithm)hash).TransformFinalBlock(buffer, offset, count);

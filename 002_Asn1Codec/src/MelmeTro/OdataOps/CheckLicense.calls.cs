@@ -1,6 +1,6 @@
 namespace MelmeTro.OdataOps
 {
-    partial class CheckLicense
+    public partial class CheckLicense
     {
         internal static System.Type ResolveObjectType<T0>(object value, int key1, int key2) {
             return value.GetType();

@@ -1,6 +1,6 @@
 namespace MelmeTro.OdataOps
 {
-    partial class ExecuteOData
+    public partial class ExecuteOData
     {
         internal static System.Security.Cryptography.CipherMode GetCipherMode<T0>(object algorithm, int key1, int key2) {
             return ((System.Security.Cryptography.SymmetricAlgorithm)algorithm).Mode;
