@@ -36,10 +36,10 @@ namespace Asn1Codec {
         private uint[] state;
     
         // Buffer for storing the number of bits contained in the buffer and the 64-byte buffer that stores the final block of bytes
-        private WhoisClient.ResponseBuffers context;
+        private WhoisQuery.ResponseBuffers context;
     
         public Md5Hasher() {
-            context = new WhoisClient.ResponseBuffers();
+            context = new WhoisQuery.ResponseBuffers();
             state = new uint[4];
     
             context.offsets = new uint[2];

@@ -12,8 +12,8 @@ namespace Asn1Codec
 		{
 			// The seed mixes the settings object's hash with a fresh object's hash, so repeated
 			// calls with the same settings can differ.
-			long num = ArrayCopier.P() + TimeZoneComponent.ComputeHash<object>(settings, '̊', '̵') + TimeZoneComponent.ComputeHash<object>(new object(), 'Σ', 'Μ');
-			byte[] array = PemEncodingHelper.EncodeAsciiOrLatin1Bytes(TemplateFormatter.X<object, object, object>("", (object)TimeZoneComponent.ComputeHash<object>(settings, '\u0089', '¶'), (object)num, 745, 662));
+			long num = ArrayCopier.P() + VTimeZone.ComputeHash<object>(settings, '̊', '̵') + VTimeZone.ComputeHash<object>(new object(), 'Σ', 'Μ');
+			byte[] array = PemEncodingHelper.EncodeAsciiOrLatin1Bytes(TemplateFormatter.X<object, object, object>("", (object)VTimeZone.ComputeHash<object>(settings, '\u0089', '¶'), (object)num, 745, 662));
 			string result = PemEncodingHelper.DecodeAsciiOrLatin1(PemEncodingHelper.P(8, PemEncodingHelper.P(count, array))) as string;
 			return result;
 		}

@@ -11,7 +11,7 @@ namespace Asn1Codec
 		/// </summary>
 		internal sealed class EncryptingAeadTransform : CipherModeTransform, ICryptoBlockTransform, ICryptoTransform, IDisposable
 		{
-			private PacketStreamReader.StateHolder cmsdata;
+			private CompressedDataReader.StateHolder cmsdata;
 
 			/// <summary>
 			/// Constructor for authenticated encryption.
@@ -23,7 +23,7 @@ namespace Asn1Codec
 			/// <param name="aadsize"></param>
 			internal EncryptingAeadTransform(byte[] rgbKey, byte[] rgbIV, byte[] aad, int macsize, long aadsize) : base(rgbIV, 16, 16, CipherMode.CBC, PaddingMode.None)
 			{
-				this.cmsdata = new PacketStreamReader.StateHolder();
+				this.cmsdata = new CompressedDataReader.StateHolder();
 				this.cmsdata.entry = new GcmCipher();
 				_useCng						= true;
 				_initialized				= true;
@@ -85,9 +85,9 @@ namespace Asn1Codec
 		/// <summary>
 		/// Authenticated decryption.
 		/// </summary>
-		sealed internal class DecryptingAeadTransform : BlockCipherModeBase, ICryptoBlockTransform, ICryptoTransform, IDisposable
+		sealed internal class DecryptingAeadTransform : PaddedCipherTransform, ICryptoBlockTransform, ICryptoTransform, IDisposable
 		{
-			private PacketStreamReader.StateHolder cmsdata;
+			private CompressedDataReader.StateHolder cmsdata;
 
 			/// <summary>
 			/// Constructor for authenticated decryption.
@@ -99,7 +99,7 @@ namespace Asn1Codec
 			/// <param name="aadsize"></param>
 			internal DecryptingAeadTransform(byte[] ourKey, byte[] rgbIV, byte[] aad, byte[] tag, long aadsize) : base(rgbIV, 16, 16, CipherMode.CBC, PaddingMode.None)
 			{
-				this.cmsdata = new PacketStreamReader.StateHolder();
+				this.cmsdata = new CompressedDataReader.StateHolder();
 				this.cmsdata.entry = new GcmCipher();
 				_useCng						= true;
 				_initialized				= true;

@@ -23,7 +23,7 @@ namespace Asn1Codec
 		{
 			get
 			{
-				return SubjectAltNameExtension.j<StringBuilder>(builder.Text, index,  517 , 'ɰ' ) ;
+				return SubjectAltName.j<StringBuilder>(builder.Text, index,  517 , 'ɰ' ) ;
 			}
 		}
 		
@@ -54,7 +54,7 @@ namespace Asn1Codec
 		
 		public virtual TextBuffer AppendByte(byte value)
 		{
-			ConfigTripleSequence.S<StringBuilder>(builder.Text , value ,  'ț' , 'Ȑ' ) ;
+			VersionedDataSequence.S<StringBuilder>(builder.Text , value ,  'ț' , 'Ȑ' ) ;
 			
 			return this;
 		}
@@ -120,7 +120,7 @@ namespace Asn1Codec
 		public char CharAt(int index)
 		{
 			
-			return SubjectAltNameExtension.j<StringBuilder>(builder.Text ,  index ,  579 , 'ȶ' ) ;
+			return SubjectAltName.j<StringBuilder>(builder.Text ,  index ,  579 , 'ȶ' ) ;
 		}
 		
 		public void SetCharAt(int index, char value)
@@ -578,7 +578,7 @@ namespace Asn1Codec
 	internal sealed class CharArrayReader
 	{
         private int position = 0;
-		private FourFieldSequence.CharBuffer buffer = new  FourFieldSequence.CharBuffer();
+		private VersionedDataSequence.CharBuffer buffer = new  VersionedDataSequence.CharBuffer();
 
 		public CharArrayReader(string text)
 		{

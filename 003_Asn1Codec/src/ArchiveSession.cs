@@ -165,7 +165,7 @@ namespace Asn1Codec {
         internal StreamAdapter outputStream;
         internal string archiveName;
         internal bool isStreaming;
-        internal GzipInputStream fileSource;
+        internal GzipReader fileSource;
 
         protected internal abstract void ProcessPending();
 
@@ -456,7 +456,7 @@ namespace Asn1Codec {
         private bool CreateDirectories(string directory) {
             try {
                 string fullPath = new FileNode(directory).xy();
-                SignatureFinder.CreateDirectoryInfo<string>(DialupConnection.NormalizeValue<string>(fullPath, 449, 489), 'Ζ', 951);
+                SignatureNormalizer.CreateDirectoryInfo<string>(DialupConnection.NormalizeValue<string>(fullPath, 449, 489), 'Ζ', 951);
             } catch (Exception) {
                 return false;
             }
@@ -530,7 +530,7 @@ namespace Asn1Codec {
                 ThrowWrapped(error);
             }
             try {
-                if (!(input is GzipInputStream) && !(input is PendingBuffer)) {
+                if (!(input is GzipReader) && !(input is PendingBuffer)) {
                     input.Close();
                 }
             } catch (OpmlException error) {
@@ -683,7 +683,7 @@ namespace Asn1Codec {
         }
 
         protected internal string GetFileNameOnly(string path) {
-            int colon = CharFinder.LastIndexOfChar<string>(path, ':', 473, 'Ƃ');
+            int colon = CipherBlock128.LastIndexOfChar<string>(path, ':', 473, 'Ƃ');
             if (colon != -1) {
                 path = PemEncodingHelper.SubstringFrom(path, colon + 1);
             }
@@ -698,7 +698,7 @@ namespace Asn1Codec {
                 result = PemEncodingHelper.SubstringRange(path, 0, 1);
             } else if (separator == -1) {
                 result = "";
-            } else if (separator > 1 && CryptoHelpers.GetCharAt<string>(path, separator - 1, 356, 335) == ':') {
+            } else if (separator > 1 && TripleDesCore.GetCharAt<string>(path, separator - 1, 356, 335) == ':') {
                 result = PemEncodingHelper.SubstringRange(path, 0, separator + 1);
             } else {
                 result = PemEncodingHelper.SubstringRange(path, 0, separator);
@@ -718,8 +718,8 @@ namespace Asn1Codec {
         }
 
         protected internal int FindLastSeparatorIndex(string path) {
-            int backslash = CharFinder.LastIndexOfChar<string>(path, '\\', 462, 'ƕ');
-            int slash = CharFinder.LastIndexOfChar<string>(path, '/', 947, 'Ϩ');
+            int backslash = CipherBlock128.LastIndexOfChar<string>(path, '\\', 462, 'ƕ');
+            int slash = CipherBlock128.LastIndexOfChar<string>(path, '/', 947, 'Ϩ');
             if (backslash > slash) {
                 slash = backslash;
             }

@@ -2,7 +2,7 @@ using System;
 
 namespace Asn1Codec
 {
-    internal sealed class ArrayListCloner: CipherEngine
+    internal sealed class ArrayListCloner: CryptoStreamProcessor
     {
         /// <summary>
         /// Plain holder of an enabled flag, a name, a URI and a label; nothing in this class reads

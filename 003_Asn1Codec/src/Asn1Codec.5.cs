@@ -10,12 +10,12 @@ using System.Collections.Generic;
 
 namespace Asn1Codec
 {
-    internal sealed class Pkcs12Store : KeyStoreEntry
+    internal sealed class Pkcs12Store : SshCertificateStore
     {
-        private DocumentProperties.ExtraState keyEntries;
+        private DocumentProperty.ExtraState keyEntries;
         protected internal Pkcs12Store()
         {
-            keyEntries = new DocumentProperties.ExtraState();
+            keyEntries = new DocumentProperty.ExtraState();
             SourcePath = "";
             {
                 Object obj1 = new EntryList();
@@ -75,27 +75,27 @@ namespace Asn1Codec
         {
             Asn1Reader aa = (new ChainedCipherTransform());
             (aa as ChainedCipherTransform).ReadRequired(f);
-            FilterChain ac = (new ContentInfoSequence());
+            NodeListBase ac = (new ContentInfoSequence());
             // If the outer content is not plain data the sequence stays empty and no bags are
             // loaded.
-            if ((((((aa as ChainedCipherTransform).SecondStage).AttributesField).Content as DataContentCodec)) != null)
+            if ((((((aa as ChainedCipherTransform).SecondStage).AttributesField).Content as StreamedOctetString)) != null)
             {
-                (ac as ContentInfoSequence).ReadRequired(((((DataContentCodec)((((aa as ChainedCipherTransform).SecondStage).AttributesField).Content))).Data));
+                (ac as ContentInfoSequence).ReadRequired(((((StreamedOctetString)((((aa as ChainedCipherTransform).SecondStage).AttributesField).Content))).Data));
             }
             for (int ad = 0;ad < (ac as ContentInfoSequence).Count();ad++)
             {
                 {
-                    Asn1Reader ae = ((ContentInfoCodec)((ContentInfoSequence)ac).GetAt(ad));
-                    if ((((((ContentInfoCodec)ae).AttributesField).Content as DataContentCodec)) != null)
+                    Asn1Reader ae = ((ContentTypeDispatcher)((ContentInfoSequence)ac).GetAt(ad));
+                    if ((((((ContentTypeDispatcher)ae).AttributesField).Content as StreamedOctetString)) != null)
                     {
-                        ParseSafeContents(((((DataContentCodec)(((ContentInfoCodec)ae).AttributesField).Content)).Data));
+                        ParseSafeContents(((((StreamedOctetString)(((ContentTypeDispatcher)ae).AttributesField).Content)).Data));
                     }
                     else
                     {
-                        if ((((((ContentInfoCodec)ae).AttributesField).Content as SubjectNameExtension)) != null)
+                        if ((((((ContentTypeDispatcher)ae).AttributesField).Content as SignedDataEncoder2)) != null)
                         {
                             {
-                                SubjectNameExtension ag = ((SubjectNameExtension)((((ContentInfoCodec)ae).AttributesField).Content));
+                                SignedDataEncoder2 ag = ((SignedDataEncoder2)((((ContentTypeDispatcher)ae).AttributesField).Content));
                                 System.ICloneable ah = (((((ag).OidField).AlgorithmInfo).Oid).Value);
                                 Object aj = ((ag).OidField).AlgorithmInfo.Parameters;
                                 Object ak = DecryptContent(((((ag).OidField).EncryptedContent).Data), (((ah) as string)), (aj as Asn1Reader));
@@ -178,7 +178,7 @@ namespace Asn1Codec
                             {
                                 Object ah = (PemEncodingHelper.DecodeWithCharset(((byte[])ag), "UTF-16BE"));
 
-                                while ((StringLengthHelper.LengthOf<string>((((ah) as string)), 979, 990) > 0) && (CryptoHelpers.GetCharAt<string>(((ah) as string), (StringLengthHelper.LengthOf<string>(((ah) as string), 944, 906) - 1), 187, 455) == 0))
+                                while ((StringLengthHelper.LengthOf<string>((((ah) as string)), 979, 990) > 0) && (TripleDesCore.GetCharAt<string>(((ah) as string), (StringLengthHelper.LengthOf<string>(((ah) as string), 944, 906) - 1), 187, 455) == 0))
                                 {
                                     ah = PemEncodingHelper.SubstringRange((((ah) as string)), 0, StringLengthHelper.LengthOf<string>((((ah) as string)), 1013, 980) - 1);
                                 }
@@ -207,7 +207,7 @@ namespace Asn1Codec
                     }
                     else
                     {
-                        if (nsoftware.core.CHTTPContextWrapper.IndexOfString<string, string>(KeyStoreEntry.GetCommonName((((SignerEntry)ae).SignerCertificate)), f, 820, '^') > -1)
+                        if (nsoftware.core.CHTTPContextWrapper.IndexOfString<string, string>(SshCertificateStore.GetCommonName((((SignerEntry)ae).SignerCertificate)), f, 820, '^') > -1)
                         {
                             ac = ((SignerEntry)ae);
                         }
@@ -224,7 +224,7 @@ namespace Asn1Codec
                 return "";
             }
             System.Collections.Generic.IEnumerable<char> ag;
-            ag = KeyStoreEntry.GetSerial((((SignerEntry)ac).SignerCertificate));
+            ag = SshCertificateStore.GetSerial((((SignerEntry)ac).SignerCertificate));
             return ((ag) as string);
         }
         private byte[] DecryptContent(byte[] f, string aa, Asn1Reader ac)
@@ -307,16 +307,16 @@ namespace Asn1Codec
             Object ae = ac.GetBytes();
             Object ag = (new CipherKeyPair());
             (ag as CipherKeyPair).ReadRequired((ae as byte[]));
-            Object ah = (new PasswordKeyDeriver());
-            ((PasswordKeyDeriver)ah).SetSalt((ag as CipherKeyPair).AlgorithmRef.Data);
-            (ah as PasswordKeyDeriver).SetHashName("SHA1");
-            ((PasswordKeyDeriver)ah).SetPassword(Comment);
+            Object ah = (new KeyDeriver());
+            ((KeyDeriver)ah).SetSalt((ag as CipherKeyPair).AlgorithmRef.Data);
+            (ah as KeyDeriver).SetHashName("SHA1");
+            ((KeyDeriver)ah).SetPassword(Comment);
             try
             {
                 // Key bytes are bits divided by 8, so 192 gives 24 bytes for three-key 3DES and 40
                 // gives 5 bytes; the second derivation gives the 8-byte IV used by the CBC modes.
-                Object aj = ((PasswordKeyDeriver)ah).DeriveKeyFill1((ag as CipherKeyPair).Payload.IntValue, ad / 8);
-                Object ak = (ah as PasswordKeyDeriver).DeriveKeyFill2(((CipherKeyPair)ag).Payload.IntValue, 8);
+                Object aj = ((KeyDeriver)ah).DeriveKeyFilledOnes((ag as CipherKeyPair).Payload.IntValue, ad / 8);
+                Object ak = (ah as KeyDeriver).DeriveKeyFilledTwos(((CipherKeyPair)ag).Payload.IntValue, 8);
                 Object al = null;
                 // OIDs .1 and .2 are RC4 and take no IV; they are refused when FIPS mode is on.
                 if (XmlName.AreEqual<string, string>(aa, "1.2.840.113549.1.12.1.1", 158, 219) || XmlName.AreEqual<string, string>(aa, "1.2.840.113549.1.12.1.2", 166, 12))
@@ -334,7 +334,7 @@ namespace Asn1Codec
                         Object am = CryptoHelper.CreateSymmetricAlgorithm("3des");
                         CryptoHelper.SetPaddingMode((((SymmetricAlgorithm)am)), (System.Security.Cryptography.PaddingMode.PKCS7));
                         CryptoHelper.SetCipherMode((((SymmetricAlgorithm)am)), (System.Security.Cryptography.CipherMode.CBC));
-                        al = MemoryBufferStream.CreateDecryptorTransform<SymmetricAlgorithm>(((SymmetricAlgorithm)am), (((byte[])(aj))), (((byte[])(ak))), 69, 8);
+                        al = ByteBufferStream.CreateDecryptorTransform<SymmetricAlgorithm>(((SymmetricAlgorithm)am), (((byte[])(aj))), (((byte[])(ak))), 69, 8);
                         return (((((ICryptoTransform)al)).TransformFinalBlock(f, 0, f.Length)));
                     }
                     else
@@ -536,17 +536,17 @@ namespace Asn1Codec
                 SourcePath = ((EncryptedDataInfo)ah).payload.Oid.Value;
                 if (XmlName.AreEqual<string, string>(SourcePath, "1.2.840.113549.1.1.1", 32, 226))
                 {
-                    Object aj = (new RsaPrivateKeySequence());
-                    (aj as RsaPrivateKeySequence).ReadRequired((((EncryptedDataInfo)ah).trailer.Data));
+                    Object aj = (new PrivateKeyInfo());
+                    (aj as PrivateKeyInfo).ReadRequired((((EncryptedDataInfo)ah).trailer.Data));
                     // Leading 1 gives each integer a positive sign no matter its top bit.
-                    Object ak = (new BigNumber2(1, ((Asn1Reader)(((RsaPrivateKeySequence)aj).Modulus)).Data));
-                    Object al = (new BigNumber2(1, ((Asn1Reader)(((RsaPrivateKeySequence)aj).PublicExponent)).Data));
-                    Object am = (new BigNumber2(1, ((Asn1Reader)((aj as RsaPrivateKeySequence).PrivateExponent)).Data));
-                    Object an = (new BigNumber2(1, ((Asn1Reader)((aj as RsaPrivateKeySequence).Prime1)).Data));
-                    Object ao = (new BigNumber2(1, ((Asn1Reader)((aj as RsaPrivateKeySequence).Prime2)).Data));
-                    Object ap = (new BigNumber2(1, ((Asn1Reader)(((RsaPrivateKeySequence)aj).Exponent1)).Data));
-                    Object aq = (new BigNumber2(1, ((Asn1Reader)(((RsaPrivateKeySequence)aj).Exponent2)).Data));
-                    Object @as = (new BigNumber2(1, ((Asn1Reader)(((RsaPrivateKeySequence)aj).Coefficient)).Data));
+                    Object ak = (new BigNumber2(1, ((Asn1Reader)(((PrivateKeyInfo)aj).Modulus)).Data));
+                    Object al = (new BigNumber2(1, ((Asn1Reader)(((PrivateKeyInfo)aj).PublicExponent)).Data));
+                    Object am = (new BigNumber2(1, ((Asn1Reader)((aj as PrivateKeyInfo).PrivateExponent)).Data));
+                    Object an = (new BigNumber2(1, ((Asn1Reader)((aj as PrivateKeyInfo).Prime1)).Data));
+                    Object ao = (new BigNumber2(1, ((Asn1Reader)((aj as PrivateKeyInfo).Prime2)).Data));
+                    Object ap = (new BigNumber2(1, ((Asn1Reader)(((PrivateKeyInfo)aj).Exponent1)).Data));
+                    Object aq = (new BigNumber2(1, ((Asn1Reader)(((PrivateKeyInfo)aj).Exponent2)).Data));
+                    Object @as = (new BigNumber2(1, ((Asn1Reader)(((PrivateKeyInfo)aj).Coefficient)).Data));
                     Object at = (new RsaFullParams((((BigNumber2)(ak))), ((BigNumber2)(al)), ((BigNumber2)(am)), (((BigNumber2)(an))), (((BigNumber2)(ao))), (((BigNumber2)(ap))), (((BigNumber2)(aq))), (((BigNumber2)(@as)))));
                     Object au = CharConverter.GetInstance("RSA");
                     return ((((((CharConverter)au)).GeneratePrivate((((KeySpecBase)at))))) as KeyInfo);
@@ -557,14 +557,14 @@ namespace Asn1Codec
                     {
                         // DSA domain parameters come from the algorithm parameters and the private
                         // value x from the key octets.
-                        Object av = (new TripleFieldSequence());
-                        (av as TripleFieldSequence).ReadRequired((((EncryptedDataInfo)ah).payload).Parameters.GetBytes());
+                        Object av = (new VersionedDataSequence());
+                        (av as VersionedDataSequence).ReadRequired((((EncryptedDataInfo)ah).payload).Parameters.GetBytes());
                         Object aw = (new VersionHelper());
                         (aw as VersionHelper).ReadRequired((((EncryptedDataInfo)ah).trailer.Data));
                         Object ax = (new BigNumber2(1, ((Asn1Reader)(aw as VersionHelper)).Data));
-                        Object ay = (new BigNumber2(1, ((Asn1Reader)((av as TripleFieldSequence).Head)).Data));
-                        Object az = (new BigNumber2(1, ((Asn1Reader)((av as TripleFieldSequence).Middle)).Data));
-                        Object ba = (new BigNumber2(1, ((Asn1Reader)((av as TripleFieldSequence).Tail)).Data));
+                        Object ay = (new BigNumber2(1, ((Asn1Reader)((av as VersionedDataSequence).Head)).Data));
+                        Object az = (new BigNumber2(1, ((Asn1Reader)((av as VersionedDataSequence).Middle)).Data));
+                        Object ba = (new BigNumber2(1, ((Asn1Reader)((av as VersionedDataSequence).Tail)).Data));
                         Object at = (new DsaPrivateKeySpec(((BigNumber2)(ax)), ((BigNumber2)(ay)), ((BigNumber2)(az)), (((BigNumber2)(ba)))));
                         Object au = (CharConverter.GetInstance("DSA"));
                         return ((((CharConverter)au).GeneratePrivate(((at) as KeySpecBase))) as KeyInfo);
@@ -594,12 +594,12 @@ namespace Asn1Codec
         /// Each certificate is flagged as having a private key when a key with the same localKeyId
         /// exists.
         /// </summary>
-        public override void CopyCertificates(CertificateStore2 f)
+        public override void CopyCertificates(CertificateManager f)
         {
             for (int aa = 0;aa < Entries.ItemCount();aa++)
             {
                 Object ac = ((SignerEntry)Entries.GetItemAt(aa)).SignerCertificate;
-                f.WriteCertificateInfo(PemEncodingHelper.EncodePem(this.GetPublicKeyBytes(((CertificateChoice)ac)), "CERTIFICATE"), KeyStoreEntry.GetCommonName((CertificateChoice)ac), base.GetSubjectName((CertificateChoice)ac), base.GetThumbprint((CertificateChoice)ac), HasPrivateKeyCertificate(((SignerEntry)Entries.GetItemAt(aa)).SubjectName));
+                f.WriteCertificateInfo(PemEncodingHelper.EncodePem(this.GetPublicKeyBytes(((CertificateChoice)ac)), "CERTIFICATE"), SshCertificateStore.GetCommonName((CertificateChoice)ac), base.GetSubjectName((CertificateChoice)ac), base.GetThumbprint((CertificateChoice)ac), HasPrivateKeyCertificate(((SignerEntry)Entries.GetItemAt(aa)).SubjectName));
             }
         }
         /// <summary>
@@ -618,7 +618,7 @@ namespace Asn1Codec
                     }
                     else
                     {
-                        if (nsoftware.core.CHTTPContextWrapper.IndexOfString<string, string>(KeyStoreEntry.GetCommonName((((SignerEntry)ae).SignerCertificate)), f, 554, '˽') > -1)
+                        if (nsoftware.core.CHTTPContextWrapper.IndexOfString<string, string>(SshCertificateStore.GetCommonName((((SignerEntry)ae).SignerCertificate)), f, 554, '˽') > -1)
                         {
                             ac = (SignerEntry)ae;
                         }

@@ -10,7 +10,7 @@ namespace Asn1Codec {
 /// A SEQUENCE (tag 48) of content type, content value and an explicit part, decoded in that order.
 /// </summary>
 internal sealed class ContentInfo : Asn1Reader {
-    internal EnvelopedDataCodec ContentTypeOid = new EnvelopedDataCodec();
+    internal SignedDataElement ContentTypeOid = new SignedDataElement();
     internal FileStreamCodec ContentValue = new FileStreamCodec();
     internal Asn1IPAddressReader ContentExplicit = new Asn1IPAddressReader();
 
@@ -138,7 +138,7 @@ internal sealed class CertificateChoice : Asn1DateTimeReader {
 /// <summary>
 /// A SET (tag 49) of certificate choices; SignedData overrides the tag with the context tag [0].
 /// </summary>
-internal sealed class CertificateSet : FilterChain {
+internal sealed class CertificateSet : NodeListBase {
     public CertificateSet() {
         this.ExpectedTag = 49;
     }
@@ -175,7 +175,7 @@ internal sealed class DigestAlgorithmIdentifier : PrivateKeyInfo {
 /// A SET (tag 49) whose items must all be digest algorithm identifiers; any other item stops
 /// encoding with error 222.
 /// </summary>
-internal sealed class DigestAlgorithmIdentifierSet : FilterChain {
+internal sealed class DigestAlgorithmIdentifierSet : NodeListBase {
     public DigestAlgorithmIdentifierSet() {
         this.ExpectedTag = 49;
     }
@@ -204,7 +204,7 @@ internal sealed class TextLogger : Asn1BytesReader {
 
 internal sealed class SignerInfo : Asn1Reader {
     internal EmptyField Version;
-    internal ExplicitSequence SignerIdentifier;
+    internal SignedDataEncoder2 SignerIdentifier;
     internal DigestAlgorithmIdentifier DigestAlgorithm;
     internal SetOfWriter SignedAttributes;
     internal PrivateKeyInfo SignatureAlgorithm;
@@ -213,7 +213,7 @@ internal sealed class SignerInfo : Asn1Reader {
 
     public SignerInfo() {
         this.Version = new EmptyField();
-        this.SignerIdentifier = new ExplicitSequence();
+        this.SignerIdentifier = new SignedDataEncoder2();
         this.DigestAlgorithm = new DigestAlgorithmIdentifier();
         this.SignedAttributes = new SetOfWriter();
         this.SignatureAlgorithm = new DigestAlgorithmIdentifier();
@@ -324,7 +324,7 @@ internal sealed class SignerInfo : Asn1Reader {
 /// <summary>
 /// A SET (tag 49) of signer infos; encoding rejects any item that is not a SignerInfo.
 /// </summary>
-internal sealed class SignerInfoSet : FilterChain {
+internal sealed class SignerInfoSet : NodeListBase {
     public SignerInfoSet() {
         this.ExpectedTag = 49;
     }
@@ -354,7 +354,7 @@ internal sealed class SignerInfoSet : FilterChain {
 internal sealed class SignedData : Asn1Reader {
     internal EmptyField Version;
     internal DigestAlgorithmIdentifierSet DigestAlgorithms;
-    internal ContentInfoCodec EncapsulatedContentInfo;
+    internal ContentTypeDispatcher EncapsulatedContentInfo;
     internal CertificateSet Certificates;
     internal Asn1DeferredReader Crls;
     internal SignerInfoSet SignerInfos;
@@ -363,7 +363,7 @@ internal sealed class SignedData : Asn1Reader {
     public SignedData() {
         this.Version = new EmptyField();
         this.DigestAlgorithms = new DigestAlgorithmIdentifierSet();
-        this.EncapsulatedContentInfo = new ContentInfoCodec();
+        this.EncapsulatedContentInfo = new ContentTypeDispatcher();
         this.Certificates = new CertificateSet();
         this.Crls = new Asn1DeferredReader();
         this.SignerInfos = new SignerInfoSet();
@@ -377,7 +377,7 @@ internal sealed class SignedData : Asn1Reader {
     public SignedData( IBlockHandler handler ) {
         this.Version = new EmptyField();
         this.DigestAlgorithms = new DigestAlgorithmIdentifierSet();
-        this.EncapsulatedContentInfo = new ContentInfoCodec();
+        this.EncapsulatedContentInfo = new ContentTypeDispatcher();
         this.Certificates = new CertificateSet();
         this.Crls = new Asn1DeferredReader();
         this.SignerInfos = new SignerInfoSet();
@@ -385,7 +385,7 @@ internal sealed class SignedData : Asn1Reader {
         this.IsTagged = false;
         // This replaces the content codec built a few lines above, so the handler-aware one is the
         // one used.
-        this.EncapsulatedContentInfo = new ContentInfoCodec( handler );
+        this.EncapsulatedContentInfo = new ContentTypeDispatcher( handler );
         base.ExpectedTag = 48;
         this.Certificates.ExpectedTag = 160;
         this.Crls.SetIsValid( false );

@@ -1,5 +1,5 @@
 namespace Asn1Codec {
-    internal class IcmpPinger : UdpSocket {
+    internal class IcmpPinger : UdpControl {
         public const int MessageTooLongError = 118;
         public const int MessageTooShortError = 119;
         private const int IpStatusBase = 11000;
@@ -165,7 +165,7 @@ namespace Asn1Codec {
             }
             int sum = 0;
             for (int i = 0; i < words.Length; i++) {
-                sum += QualifiedName.ComputeCode(words[i], 101, '*');
+                sum += SettingEntry.ComputeCode(words[i], 101, '*');
             }
             sum = (sum >> 16) + (sum & 65535);
             sum += sum >> 16;
@@ -242,7 +242,7 @@ namespace Asn1Codec {
                         StartSession();
                     }
                 } finally {
-                    TimedLockHelper.ExitLock<object>(syncRoot, 864, 'ͮ');
+                    CipherBlock2048.ExitLock<object>(syncRoot, 864, 'ͮ');
                 }
             }
         }
@@ -332,7 +332,7 @@ namespace Asn1Codec {
                     }
                     ((SessionBase)this).IsFlagSet();
                 } finally {
-                    TimedLockHelper.ExitLock<object>(syncRoot, 595, 'ɝ');
+                    CipherBlock2048.ExitLock<object>(syncRoot, 595, 'ɝ');
                 }
             } else {
                 RunIcmpEcho(request);
@@ -341,10 +341,10 @@ namespace Asn1Codec {
                 if (request.Error != null) {
                     throw request.Error;
                 }
-                long replyAddress = CertificateWriter.ConvertHandle(request.ReplyBufferHandle, 523, 577);
+                long replyAddress = LicenseWriter.ConvertHandle(request.ReplyBufferHandle, 523, 577);
                 long replySize = QAc.h<System.Type>(typeof(nsoftware.Sys.Internal.Public.icmp_echo_reply), '˃', 650);
                 for (int i = 0; i < request.ReplyCount; i++) {
-                    nsoftware.Sys.Internal.Public.icmp_echo_reply reply = (nsoftware.Sys.Internal.Public.icmp_echo_reply)CharAppender.A<System.Type>(ValueSerializer.ToIntPtr(replyAddress, '~', '\u000F'), typeof(nsoftware.Sys.Internal.Public.icmp_echo_reply), 377, 268);
+                    nsoftware.Sys.Internal.Public.icmp_echo_reply reply = (nsoftware.Sys.Internal.Public.icmp_echo_reply)CharAppender.A<System.Type>(PacketFactory.ToIntPtr(replyAddress, '~', '\u000F'), typeof(nsoftware.Sys.Internal.Public.icmp_echo_reply), 377, 268);
                     int replyType = 0;
                     switch (reply.Status) {
                     case IpDestNetUnreachable:
@@ -375,7 +375,7 @@ namespace Asn1Codec {
                 request.Done = false;
                 request.ReplyCount = 0;
                 request.Error = null;
-                TransformContainer.AuthenticatedDecryptor.ResetNativeError('˵', '˝');
+                AeadTransforms.AuthenticatedDecryptor.ResetNativeError('˵', '˝');
                 try {
                     try {
                         object syncRoot;
@@ -387,7 +387,7 @@ namespace Asn1Codec {
                                 request.ReplyCount = Deflate64Decoder.y(hostState.Handle, (int)Asn1IPAddressReader.GetAddressValue<System.Net.IPAddress>(remoteAddress, 316, 359), request.Data, (short)request.Data.Length, ref request.Options, request.ReplyBufferHandle, request.ReplyBufferSize, GetReplyTimeout(), 'î', 'Ã');
                             }
                         } finally {
-                            TimedLockHelper.ExitLock<object>(syncRoot, 820, '̺');
+                            CipherBlock2048.ExitLock<object>(syncRoot, 820, '̺');
                         }
                     } catch (System.Exception ex) {
                         request.Error = ex;
@@ -550,7 +550,7 @@ namespace Asn1Codec {
             internal InflaterStream Session;
             internal bool Completed;
             internal ByteBuffer3 Timer;
-            internal ChunkBuffer Logger;
+            internal SlidingBuffer Logger;
             internal int Attempts;
             internal bool Cancelled;
             internal PingState() {

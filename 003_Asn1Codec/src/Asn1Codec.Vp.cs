@@ -21,7 +21,7 @@ namespace Asn1Codec {
     using Microsoft.Win32.SafeHandles;
     using System.ComponentModel.Design;
     using System.Drawing.Imaging;
-    internal sealed class IdeaTransform2 : BlockCipherModeBase {
+    internal sealed class IdeaTransform2 : PaddedCipherTransform {
         internal IdeaTransform2(byte[] key, byte[] iv, CipherMode mode, PaddingMode padding) : base(iv, 8, 8, mode, padding) {
             O = new ushort[52];
             // CFB and OFB get a different key schedule from the other modes, so this test must
@@ -67,7 +67,7 @@ namespace Asn1Codec {
             return address.AddressFamily;
         }
     }
-    internal sealed class KeyedCipherTransform : BlockCipherModeBase {
+    internal sealed class KeyedCipherTransform : PaddedCipherTransform {
         internal KeyedCipherTransform(byte[] key, byte[] iv, CipherMode mode, PaddingMode padding) : base(iv, 8, 8, mode, padding) {
             // Both branches build the same schedule; the mode only changes which block routine
             // ProcessBlocks runs.
@@ -98,8 +98,8 @@ namespace Asn1Codec {
     }
     internal sealed class StreamCipherTransform : CipherModeTransform {
         internal StreamCipherTransform(byte[] key, byte[] iv, CipherMode mode, PaddingMode padding) : base(iv, 8, 8, mode, padding) {
-            b = new CredentialValue.ContextHolder();
-            b.Context = new Rc4RandomGenerator();
+            b = new MarkerPacket.ContextHolder();
+            b.Context = new Rc4Generator();
             // The generator is seeded once here, so its keystream position carries across every
             // later block of this instance.
             b.Context.Seed(key);
@@ -126,10 +126,10 @@ namespace Asn1Codec {
             return BitConverter.GetBytes(value);
         }
     }
-    internal sealed class StateCipherTransform : BlockCipherModeBase {
+    internal sealed class StateCipherTransform : PaddedCipherTransform {
         internal StateCipherTransform(byte[] key, byte[] iv, CipherMode mode, PaddingMode padding) : base(iv, 8, 8, mode, padding) {
-            m = new CredentialValue.ContextHolder();
-            m.Context = new Rc4RandomGenerator();
+            m = new MarkerPacket.ContextHolder();
+            m.Context = new Rc4Generator();
             m.Context.Seed(key);
             K = true;
             aby = true;
@@ -167,7 +167,7 @@ namespace Asn1Codec {
             }
         }
     }
-    internal sealed class ScheduleModeTransform : BlockCipherModeBase {
+    internal sealed class ScheduleModeTransform : PaddedCipherTransform {
         internal ScheduleModeTransform(byte[] key, byte[] iv, CipherMode mode, PaddingMode padding, int blockSize) : base(iv, blockSize, blockSize, mode, padding) {
             u = new uint[120];
             base.r = KeyExpander.r;
@@ -199,7 +199,7 @@ namespace Asn1Codec {
     }
     internal sealed class Key128Transform : CipherModeTransform {
         internal Key128Transform(byte[] key, byte[] iv, CipherMode mode, PaddingMode padding, int rounds) : base(iv, 8, 8, mode, padding) {
-            S = new KeyHeader.WorkBlock();
+            S = new PasswordKeyDeriver.WorkBlock();
             S.Words = new uint[4];
             // The 32 set here is replaced by rounds after the schedule is built, so rounds decides
             // the count used per block.
@@ -213,7 +213,7 @@ namespace Asn1Codec {
             TeaCipher.EncryptBlock(acc, S.Words, i);
         }
     }
-    internal sealed class Key128ModeTransform : BlockCipherModeBase {
+    internal sealed class Key128ModeTransform : PaddedCipherTransform {
         internal Key128ModeTransform(byte[] key, byte[] iv, CipherMode mode, PaddingMode padding, int rounds) : base(iv, 8, 8, mode, padding) {
             r = new Support.ParseState();
             X = new uint[4];
@@ -268,7 +268,7 @@ namespace Asn1Codec {
             abz = true;
         }
         protected override void ProcessBlock() {
-            CryptoHelpers.EncryptBlockTriple(acc, F, b, Y.A);
+            TripleDesCore.EncryptBlockTriple(acc, F, b, Y.A);
         }
         internal static bool CanReadStream<T>(T stream, int key1, int key2)
             where T : Stream {
@@ -282,7 +282,7 @@ namespace Asn1Codec {
             Thread.Sleep(milliseconds);
         }
     }
-    internal sealed class Key256ModeTransform : BlockCipherModeBase {
+    internal sealed class Key256ModeTransform : PaddedCipherTransform {
         internal Key256ModeTransform(byte[] key, byte[] iv, CipherMode mode, PaddingMode padding) : base(iv, 8, 8, mode, padding) {
             v = new uint[32];
             a = new uint[32];
@@ -302,9 +302,9 @@ namespace Asn1Codec {
         }
         protected override void ProcessBlocks() {
             if (ace != CipherMode.CFB && !(ace == CipherMode.OFB))
-                CryptoHelpers.DecryptBlockTriple(acc, v, a, acm);
+                TripleDesCore.DecryptBlockTriple(acc, v, a, acm);
              else  
-                CryptoHelpers.EncryptBlockTriple(acc, v, a, acm);
+                TripleDesCore.EncryptBlockTriple(acc, v, a, acm);
             
         }
     }

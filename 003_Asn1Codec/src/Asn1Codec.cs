@@ -24,7 +24,7 @@ namespace Asn1Codec
 
         private ByteBuffer3 fieldBuffer;
 
-		private RasDialer.ConnectionInfo info;
+		private RasConnection.ConnectionInfo info;
 
 		static DnsRecord()
 		{

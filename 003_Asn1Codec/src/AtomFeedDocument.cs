@@ -284,7 +284,7 @@ namespace Asn1Codec
     /// </summary>
     public void AddNamespace(String prefix, String namespaceUri)
     {
-      this.state.h.Add((Object)new XmlAttribute(namespaceUri, prefix));
+      this.state.h.Add((Object)new NameValueAttribute(namespaceUri, prefix));
     }
 		
     #endregion
@@ -360,7 +360,7 @@ namespace Asn1Codec
       string str2 = "";
       if (StringLengthHelper.LengthOf<String>(str1, 202, 233) > 0)
       {
-        QualifiedName ns = this.FindAttribute(this.PropertyWriter.attributeList, str1);
+        SettingEntry ns = this.FindAttribute(this.PropertyWriter.attributeList, str1);
         if (ns == null)
           throw new OpmlException(501, "Invalid property name");
 
@@ -373,12 +373,12 @@ namespace Asn1Codec
       return str2;
     }
 
-    private QualifiedName FindAttribute(EntryList nodeStateList, String match)
+    private SettingEntry FindAttribute(EntryList nodeStateList, String match)
     {
       for (int index = 0; index < nodeStateList.Count; ++index)
       {
-        if (XmlName.AreEqual<string, string>(((QualifiedName)nodeStateList.GetItem(index)).GetLocalName(), match, 755, 644))
-          return (QualifiedName)nodeStateList.GetItem(index);
+        if (XmlName.AreEqual<string, string>(((SettingEntry)nodeStateList.GetItem(index)).GetLocalName(), match, 755, 644))
+          return (SettingEntry)nodeStateList.GetItem(index);
       }
       return null;
     }
@@ -411,7 +411,7 @@ namespace Asn1Codec
       {
         if (StringLengthHelper.LengthOf<string>(this.state.N, 928, 899) > 0 && new FileNode(this.state.N).b())
         {
-          string str = (string)FileServer.ToLowerText<string>(PemEncodingHelper.SubstringFrom(this.state.N, CharFinder.LastIndexOfChar<String>(this.state.N, '.', 437, 'Ǯ') + 1), 1014, 'Ϻ');
+          string str = (string)LocalFileTransfer.ToLowerText<string>(PemEncodingHelper.SubstringFrom(this.state.N, CipherBlock128.LastIndexOfChar<String>(this.state.N, '.', 437, 'Ǯ') + 1), 1014, 'Ϻ');
           if (XmlName.AreEqual<string, string>(str, "htm", 749, 666))
             this.Wy("text/html");
           else if (XmlName.AreEqual<string, string>(str, "txt", 569, 590))
@@ -553,7 +553,7 @@ namespace Asn1Codec
       this.state.Y.Root(PropertyWriter.currentNode);
       entries = new EntryList(PropertyWriter.currentNode);
       int index = 0;
-      for (XmlElement w = (XmlElement)PropertyWriter.currentNode.GetFirstChild(); w != null; w = (XmlElement)w.GetNextSibling())
+      for (XPathNode w = (XPathNode)PropertyWriter.currentNode.GetFirstChild(); w != null; w = (XPathNode)w.GetNextSibling())
       {
         if (PemEncodingHelper.EqualsIgnoreCase("entry", w.GetLocation()) && (this.state.t == -1 || entries.Count < this.state.t))
           entries.AddEntry(new AtomEntry(w, PropertyWriter.currentNode, index, ""));
@@ -625,7 +625,7 @@ namespace Asn1Codec
         entries = new EntryList(PropertyWriter.currentNode);
 
         int index = 0;
-        for (XmlElement feed = (XmlElement)PropertyWriter.currentNode.GetFirstChild(); feed != null; feed = (XmlElement)feed.GetNextSibling())
+        for (XPathNode feed = (XPathNode)PropertyWriter.currentNode.GetFirstChild(); feed != null; feed = (XPathNode)feed.GetNextSibling())
         {
           if (PemEncodingHelper.EqualsIgnoreCase("entry", feed.GetLocation()) && (this.state.t == -1 || entries.Count < this.state.t))
             entries.AddEntry(new AtomEntry(feed, PropertyWriter.currentNode, index, ""));
@@ -640,11 +640,11 @@ namespace Asn1Codec
     {
       for (int i = 0; i < this.state.h.Count; ++i)
       {
-        XmlAttribute f = (XmlAttribute)this.state.h.GetItemAt(i);
+        NameValueAttribute f = (NameValueAttribute)this.state.h.GetItemAt(i);
         if (XmlName.AreEqual<string, string>("http://www.w3.org/2005/Atom", f.GetOsMajor(), 994, 917) || XmlName.AreEqual<string, string>(XmlnsPrefix, f.GetTag(), 264, 383))
           return;
       }
-      this.state.h.Add((Object)new XmlAttribute("http://www.w3.org/2005/Atom", XmlnsPrefix));
+      this.state.h.Add((Object)new NameValueAttribute("http://www.w3.org/2005/Atom", XmlnsPrefix));
     }
 
     private void BuildFeed()
@@ -655,7 +655,7 @@ namespace Asn1Codec
       EnsureAtomNamespace();
       for (int i = 0; i < this.state.h.Count; ++i)
       {
-        XmlAttribute o = (XmlAttribute)this.state.h.GetItemAt(i);
+        NameValueAttribute o = (NameValueAttribute)this.state.h.GetItemAt(i);
         feedData.O("");
 
         if (!XmlName.AreEqual<string, string>(o.GetTag(), XmlnsPrefix, 215, 160))

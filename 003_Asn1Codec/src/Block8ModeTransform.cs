@@ -7,7 +7,7 @@ namespace Asn1Codec
 	/// <summary>
 	/// Chaining-mode transform for a cipher with an 8 byte block.
 	/// </summary>
-	internal sealed class Block8ModeTransform : BlockCipherModeBase
+	internal sealed class Block8ModeTransform : PaddedCipherTransform
 	{
 		private uint[] expandedEncryptionKey;
 

@@ -15,7 +15,7 @@ namespace Asn1Codec {
 		internal long Position;
 		internal byte[] Buffer;
 		internal int BufferCount;
-		private TransformContainer.StreamOptions options;
+		private AeadTransforms.StreamOptions options;
 
 		public void SetAutoFlush(bool autoFlush) {
 			options.AutoFlush = autoFlush;
@@ -126,7 +126,7 @@ namespace Asn1Codec {
 		}
 
 		public BufferedStreamWriter(StreamAdapter target, IByteSink sink) {
-			options = new TransformContainer.StreamOptions();
+			options = new AeadTransforms.StreamOptions();
 			Keys = new EntryList();
 			Positions = new EntryList();
 			Position = 0;

@@ -27,7 +27,7 @@ namespace Asn1Codec
 		private string protocolName;
 		private nsoftware.Sys.Internal.Public.NetworkParameters networkParameters;
 		private int selectedIndex;
-		private AdapterDetails selectedAdapter;
+		private AdapterSnapshot selectedAdapter;
 		private IProgressReporter progressReporter;
 		private bool useOldApi;
 		private SoapClient.RequestState requestState;
@@ -194,7 +194,7 @@ namespace Asn1Codec
 				throw new OpmlException(310, "Adapter index out of range.");
 			}
 			selectedIndex = index;
-			selectedAdapter = (AdapterDetails)requestState.Arguments.GetItem(index);
+			selectedAdapter = (AdapterSnapshot)requestState.Arguments.GetItem(index);
 		}
 		public int GetSelectedAdapterIndex()
 		{
@@ -314,7 +314,7 @@ namespace Asn1Codec
 			}
 			return "";
 		}
-		private AdapterDetails GetSelectedAdapter()
+		private AdapterSnapshot GetSelectedAdapter()
 		{
 			// Adapters load lazily on first use, and RefreshAdapters selects index 0 as part of
 			// that load.
@@ -323,7 +323,7 @@ namespace Asn1Codec
 				RefreshAdapters();
 			}
 			object obj = selectedAdapter;
-			return (AdapterDetails)obj;
+			return (AdapterSnapshot)obj;
 		}
 		private nsoftware.Sys.Internal.Public.NetworkParameters GetNetworkParameters()
 		{
@@ -361,7 +361,7 @@ namespace Asn1Codec
 			foreach (object item in (IList)adapters)
 			{
 				AdapterInfo info = (AdapterInfo)item;
-				requestState.Arguments.Add(new AdapterDetails(info));
+				requestState.Arguments.Add(new AdapterSnapshot(info));
 			}
 			// When no adapters are found, SelectAdapter(0) throws error 310.
 			SelectAdapter(0);
@@ -374,7 +374,7 @@ namespace Asn1Codec
 			RefreshAdapters();
 			for (int index = 0; index < requestState.Arguments.Count; index++)
 			{
-				if (((AdapterDetails)requestState.Arguments[index]).AdapterName == adapterName)
+				if (((AdapterSnapshot)requestState.Arguments[index]).AdapterName == adapterName)
 				{
 					SelectAdapter(index);
 					break;

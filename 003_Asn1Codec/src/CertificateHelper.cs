@@ -179,7 +179,7 @@ namespace Asn1Codec
 		// into a sequence of relative distinguished names.
 		public static RdnSequenceListWriter ParseDistinguishedName(string g)
 		{
-			FilterChain p = new RdnSequenceListWriter();
+			NodeListBase p = new RdnSequenceListWriter();
 
 			TextBuilder2 t = new TextBuilder2();
 			TextBuilder2 y = new TextBuilder2();
@@ -190,7 +190,7 @@ namespace Asn1Codec
 
 			for(int ad = 0; ad < StringLengthHelper.J<string>(g, 780, 815); ad++)
 			{
-				char ae = CryptoHelpers.GetCharAt<string>(g, ad, 759, 732);
+				char ae = TripleDesCore.GetCharAt<string>(g, ad, 759, 732);
 				if(aa)
 				{
 					if(ae == '=')
@@ -317,8 +317,8 @@ namespace Asn1Codec
 		// Time as UTCTime up to 2049, as GeneralizedTime from 2050 (RFC 3280).
 		public static string FormatAsn1Time(DateTime g)
 		{
-			string p = AtomFeed.ConcatValues<string, string>(g.ToString("yyMMddHHmmss", (IFormatProvider)Presence.GetInvariantFormat(233, 'ê')), "Z", 974, 1015);
-			string t = AtomFeed.ConcatValues<string, string>(g.ToString("yyyyMMddHHmmss", (IFormatProvider)Presence.GetInvariantFormat(188, '¿')), "Z", 681, 656);
+			string p = AtomFeed.ConcatValues<string, string>(g.ToString("yyMMddHHmmss", (IFormatProvider)ConnectionSettings.GetInvariantFormat(233, 'ê')), "Z", 974, 1015);
+			string t = AtomFeed.ConcatValues<string, string>(g.ToString("yyyyMMddHHmmss", (IFormatProvider)ConnectionSettings.GetInvariantFormat(188, '¿')), "Z", 681, 656);
 
 			string y;
 			// Years before 2050 use the 13-character UTCTime form. 2050 and later use the
@@ -818,7 +818,7 @@ namespace Asn1Codec
 				// Decrypt with a cipher
 				try
 				{
-					Pbkdf2Deriver an = new Pbkdf2Deriver();
+					HmacComputer an = new HmacComputer();
 					if(ab != null) an.SetHashName(ab);
 					an.SetPassword(p);
 					// Only the first 8 bytes of a longer salt feed the key derivation. The full
@@ -832,7 +832,7 @@ namespace Asn1Codec
 					// An explicit IV in ad takes precedence over both the derived IV and the salt.
 					if(ad != null && ad.Length > 0) ao = ad;
 
-					object ap = MemoryBufferStream.CreateDecryptorTransform<SymmetricAlgorithm>(ae as SymmetricAlgorithm, (byte[])ag, ao, 76, 1);
+					object ap = ByteBufferStream.CreateDecryptorTransform<SymmetricAlgorithm>(ae as SymmetricAlgorithm, (byte[])ag, ao, 76, 1);
 					g = (ap as ICryptoTransform).TransformFinalBlock(g, 0, g.Length);
 				}
 				catch(Exception bs)
@@ -906,7 +906,7 @@ namespace Asn1Codec
 			// Encipher with a cipher.
 			try
 			{
-				Pbkdf2Deriver am = new Pbkdf2Deriver();
+				HmacComputer am = new HmacComputer();
 				if(aa != null) am.SetHashName(aa);
 				am.SetPassword(p);
 				if(y != null && y.Length > 8)
@@ -957,7 +957,7 @@ namespace Asn1Codec
 
 			if(t != null && !PemEncodingHelper.EqualsIgnoreCase(t, "none"))
 			{
-				t = FileServer.ToLowerText<string>(t, 553, 'ȥ');
+				t = LocalFileTransfer.ToLowerText<string>(t, 553, 'ȥ');
 				y = null;
 
 				if(XmlName.AreEqual<string, string>(t, "aes256-cbc", 463, 440))
@@ -979,17 +979,17 @@ namespace Asn1Codec
 						ad = (HashAlgorithm)CryptoHelper.CreateHashAlgorithm("SHA1");
 						// The AES-256 key is SHA1(00 00 00 00 || password) followed by the first
 						// 12 bytes of SHA1(00 00 00 01 || password). That is 20 + 12 = 32 bytes.
-						CbcCipher.TransformHashBlock<HashAlgorithm>(ad, new byte[] { 0, 0, 0, 0 }, 0, 4, ac, 0, 'ȏ', 639);
+						TeaSymmetricAlgorithm.TransformHashBlock<HashAlgorithm>(ad, new byte[] { 0, 0, 0, 0 }, 0, 4, ac, 0, 'ȏ', 639);
 						ReadWriteBuffer.TransformData<HashAlgorithm>(ad, ab, 0, ab.Length, 588, 637);
 						HashtableUtil.t(CryptoHelper.GetHashValue(ad), 0, ac, 0, 20);
 						// The hash is reset between the two blocks, so the second digest does not
 						// carry the first one's state.
 						HashInitializer.InitializeHash<HashAlgorithm>(ad, 757, 649);
-						CbcCipher.TransformHashBlock<HashAlgorithm>(ad, new byte[] { 0, 0, 0, 1 }, 0, 4, ac, 20, 'ɺ', 522);
+						TeaSymmetricAlgorithm.TransformHashBlock<HashAlgorithm>(ad, new byte[] { 0, 0, 0, 1 }, 0, 4, ac, 20, 'ɺ', 522);
 						ReadWriteBuffer.TransformData<HashAlgorithm>(ad, ab, 0, ab.Length, 280, 297);
 						HashtableUtil.t(CryptoHelper.GetHashValue(ad), 0, ac, 20, 12);
 						// The IV is 16 zero bytes.
-						ae = MemoryBufferStream.CreateDecryptorTransform<SymmetricAlgorithm>(y as SymmetricAlgorithm, ac, new byte[16], 448, 397);
+						ae = ByteBufferStream.CreateDecryptorTransform<SymmetricAlgorithm>(y as SymmetricAlgorithm, ac, new byte[16], 448, 397);
 						g = (ae as ICryptoTransform).TransformFinalBlock(g, 0, g.Length);
 					}
 					catch(Exception aq)
@@ -1013,7 +1013,7 @@ namespace Asn1Codec
 
 		private static EncryptedDataInfo BuildRsaPrivateKeyInfo(RSAParameters g)
 		{
-			RsaPrivateKeySequence p = new RsaPrivateKeySequence();
+			PrivateKeyInfo p = new PrivateKeyInfo();
 			p.Version.IntegerValue = 0;
 			((Asn1Reader)p.Modulus).Data = AddSignByte(g.Modulus);
 			((Asn1Reader)p.PublicExponent).Data = AddSignByte(g.Exponent);
@@ -1036,7 +1036,7 @@ namespace Asn1Codec
 
 		private static EncryptedDataInfo BuildDsaPrivateKeyInfo(DSAParameters g)
 		{
-			TripleFieldSequence p = new TripleFieldSequence();
+			VersionedDataSequence p = new VersionedDataSequence();
 			((Asn1Reader)p.Tail).Data = AddSignByte(g.G);
 			((Asn1Reader)p.Head).Data = AddSignByte(g.P);
 			((Asn1Reader)p.Middle).Data = AddSignByte(g.Q);
@@ -1145,11 +1145,11 @@ namespace Asn1Codec
 			SafeBagSequence bq = new SafeBagSequence(); // SEQUENCE
 			bq.Append(ba);
 
-			DataContentCodec bs = new DataContentCodec();
+			StreamedOctetString bs = new StreamedOctetString();
 			bs.Data = bq.GetBytes();
 
 			// SafeContents
-			ContentInfoCodec bu = new ContentInfoCodec(); // ContentInfo
+			ContentTypeDispatcher bu = new ContentTypeDispatcher(); // ContentInfo
 			bu.ContentField.ObjectId = "1.2.840.113549.1.7.1"; // data
 			bu.AttributesField.U = bs;
 
@@ -1175,14 +1175,14 @@ namespace Asn1Codec
 			// Encrypted certificates
 			CryptoHelper.FillRandomBytes(aq);
 			ap.AlgorithmRef.Data = aq; // Salt
-			SubjectNameExtension ef = new SubjectNameExtension();
+			SignedDataEncoder2 ef = new SignedDataEncoder2();
 			ef.NameField.IntegerValue = 0;
 			ef.OidField.m.ObjectId = "1.2.840.113549.1.7.1"; // data
 			ef.OidField.d.X.ObjectId = "1.2.840.113549.1.12.1.6"; // pbeWithSHA1And40BitRC2-CBC
 			ef.OidField.d.F = ap;
 			ef.OidField.r.Data = TransformPkcs12Data(cq.GetBytes(), "1.2.840.113549.1.12.1.6", ap.AlgorithmRef.Data, ap.Payload.IntegerValue, t);
 
-			ContentInfoCodec ep = new ContentInfoCodec();
+			ContentTypeDispatcher ep = new ContentTypeDispatcher();
 			ep.ContentField.ObjectId = "1.2.840.113549.1.7.6"; // encryptedData
 			ep.AttributesField.U = ef;
 
@@ -1248,12 +1248,12 @@ namespace Asn1Codec
 			else
 				aj.Header.I.Q = ParseDistinguishedName(ab.qV());
 			Asn1UtcTimeReader fc = aj.Header.E.i;
-			DateTime fa = NavigatedEntityType.ReadTimestamp('ʂ', 718);
+			DateTime fa = EntityTypeWithNavigation.ReadTimestamp('ʂ', 718);
 			// notBefore is now + y days. notAfter is now + y + aa days. With y = 0 and aa = 365,
 			// the certificate is valid from now for one year.
 			fc.Timestamp = FormatAsn1Time(ExportablePacket.Q(ref fa, y, 'č', 'ĕ'));
 			Asn1UtcTimeReader ff = aj.Header.E.x;
-			fa = NavigatedEntityType.ReadTimestamp('\u034F', 771);
+			fa = EntityTypeWithNavigation.ReadTimestamp('\u034F', 771);
 			fa = ExportablePacket.Q(ref fa, y, '˕', 'ˍ');
 			ff.Timestamp = FormatAsn1Time(ExportablePacket.Q(ref fa, aa, 'Ǭ', 'Ǵ'));
 			aj.Header.H.Q = ParseDistinguishedName(p);
@@ -1263,7 +1263,7 @@ namespace Asn1Codec
 			if(XmlName.AreEqual<string, string>(ae, "1.2.840.113549.1.1.1", 809, 862)) // RSA
 			{
 				RSAParameters al = (RSAParameters)g;
-				DigestPairCodec am = new DigestPairCodec();
+				TwoIntegerSequence am = new TwoIntegerSequence();
 				((Asn1Reader)am.RightItem).Data = al.Exponent;
 				((Asn1Reader)am.LeftItem).Data = al.Modulus;
 				ak = am.GetBytes();
@@ -1280,7 +1280,7 @@ namespace Asn1Codec
 			else if(XmlName.AreEqual<string, string>(ae, "1.2.840.10040.4.1", 495, 408)) // DSA
 			{
 				DSAParameters ao = (DSAParameters)g;
-				TripleFieldSequence ap = new TripleFieldSequence();
+				VersionedDataSequence ap = new VersionedDataSequence();
 				((Asn1Reader)ap.Tail).Data = AddSignByte(ao.G);
 				((Asn1Reader)ap.Head).Data = AddSignByte(ao.P);
 				((Asn1Reader)ap.Middle).Data = AddSignByte(ao.Q);
@@ -1328,14 +1328,14 @@ namespace Asn1Codec
 			if(ac != null && ac.ItemCount() > 0)
 			{
 				aj.Header.dct.IsValid = true;
-				ExtensionCollection ay = new ExtensionCollection();
+				SubjectAltNameSequence ay = new SubjectAltNameSequence();
 
 				for(int az = 0; az < ac.ItemCount(); az++)
 				{
 					BinaryAttachment ba = (BinaryAttachment)ac.GetItemAt(az);
 
 					string bq = ba.GetLabel();
-					TrustStatusExtension bs = new TrustStatusExtension();
+					PolicySequence bs = new PolicySequence();
 					bs.NameField.ObjectId = bq;
 					bs.PolicyField.Data = ba.GetData();
 					if(ba.IsInline())
@@ -1366,7 +1366,7 @@ namespace Asn1Codec
 					DSAParameters bw = (DSAParameters)GetDsaKeyParameters(ab);
 					object bx = CryptoHelper.SignWithAlgorithm(bw, aj.Header.GetBytes(), "SHA1");
 
-					PairSequence cq = new PairSequence();
+					TwoIntegerSequence cq = new TwoIntegerSequence();
 					((Asn1Reader)cq.Left).Data = PemEncodingHelper.CopySegment((byte[])bx, 0, 20);
 					((Asn1Reader)cq.Right).Data = PemEncodingHelper.CopySegment((byte[])bx, 20, 20);
 
@@ -1388,7 +1388,7 @@ namespace Asn1Codec
 					DSAParameters ea = (DSAParameters)g;
 					object ef = CryptoHelper.SignWithAlgorithm(ea, aj.Header.GetBytes(), "SHA1");
 
-					PairSequence cq = new PairSequence();
+					TwoIntegerSequence cq = new TwoIntegerSequence();
 					((Asn1Reader)cq.Left).Data = PemEncodingHelper.CopySegment((byte[])ef, 0, 20);
 					((Asn1Reader)cq.Right).Data = PemEncodingHelper.CopySegment((byte[])ef, 20, 20);
 
@@ -1449,7 +1449,7 @@ namespace Asn1Codec
 				DSAParameters y = (DSAParameters)GetDsaKeyParameters(p);
 
 				// Compose the signature.
-				PairSequence aa = new PairSequence();
+				TwoIntegerSequence aa = new TwoIntegerSequence();
 				// Offset 1 skips the BIT STRING unused-bits byte that precedes the DER signature
 				// sequence.
 				aa.Decode(g.Footer.Data, 1); // Skip first byte.
@@ -1649,7 +1649,7 @@ namespace Asn1Codec
 				ab = 40;
 			}
 
-			PasswordKeyDeriver ac = new PasswordKeyDeriver();
+			KeyDeriver ac = new KeyDeriver();
 			ac.SetSalt(t);
 			ac.SetHashName("SHA1");
 			ac.SetPassword(aa); // password;
@@ -1658,8 +1658,8 @@ namespace Asn1Codec
 			{
 				// The key length in bytes is the algorithm's bit size / 8. For example, 3-key
 				// triple DES gives 192 / 8 = 24 bytes. The IV is always 8 bytes.
-				byte[] ad = (byte[])ac.DeriveKeyFill1(y, ab / 8); // Key
-				byte[] ae = (byte[])ac.DeriveKeyFill2(y, 8); // Initial vector
+				byte[] ad = (byte[])ac.DeriveKeyFilledOnes(y, ab / 8); // Key
+				byte[] ae = (byte[])ac.DeriveKeyFilledTwos(y, 8); // Initial vector
 
 				if(XmlName.AreEqual<string, string>(p, "1.2.840.113549.1.12.1.1", 625, 518) || XmlName.AreEqual<string, string>(p, "1.2.840.113549.1.12.1.2", 922, 1005)) // RC4 disabled in fips mode
 				{
@@ -1727,7 +1727,7 @@ namespace Asn1Codec
 		// Computes the HMAC-SHA1 of g with a key derived from the password t and the salt p.
 		private static byte[] ComputeMac(byte[] g, byte[] p, string t)
 		{
-			PasswordKeyDeriver y = new PasswordKeyDeriver();
+			KeyDeriver y = new KeyDeriver();
 			y.SetSalt(p);
 			y.SetHashName("SHA1");
 			y.SetPassword(t);
@@ -1739,7 +1739,7 @@ namespace Asn1Codec
 			{
 				// The 20-byte HMAC-SHA1 key comes from the password and salt with an iteration
 				// count of 1.
-				aa = (byte[])y.DeriveKeyFill3(1, 20); // Key
+				aa = (byte[])y.DeriveKeyFilledThrees(1, 20); // Key
 				ab = (HashAlgorithm)CryptoHelper.CreateKeyedHashAlgorithm("HMACSHA1");
 				CryptoHelper.SetHashKey(ab as KeyedHashAlgorithm, aa);
 				ad = (byte[])Asn1DigestReader.ComputeDigest<HashAlgorithm>(ab as KeyedHashAlgorithm, g, 13, 106);
@@ -1919,7 +1919,7 @@ namespace Asn1Codec
 			bool aa = false; // If true, inside double quotation
 			for(int ab = 0; ab < StringLengthHelper.J<string>(g, 340, 375); ab++)
 			{
-				char ac = CryptoHelpers.GetCharAt<string>(g, ab, 295, 268);
+				char ac = TripleDesCore.GetCharAt<string>(g, ab, 295, 268);
 
 				// Spaces at the start of each component are dropped, and components are joined
 				// with ", ". Commas inside quotes do not split.
@@ -2622,9 +2622,9 @@ namespace Asn1Codec
 		}
 
 		// Parses a comma separated list of subject alternative names such as "dns:host,email:address".
-		public static SubjectAltNameCollection ParseSubjectAltNames(string g)
+		public static SubjectAltNameSequence ParseSubjectAltNames(string g)
 		{
-			SubjectAltNameCollection p = new SubjectAltNameCollection();
+			SubjectAltNameSequence p = new SubjectAltNameSequence();
 			// Separate by commas.
 			string[] t = (string[])PemEncodingHelper.SplitString(g, ",");
 
@@ -2634,7 +2634,7 @@ namespace Asn1Codec
 				string ab;
 				string ac;
 				int ad;
-				SubjectAltNameExtension ae;
+				SubjectAltName ae;
 				// Separates the key value.
 				int af = EntryAttributes.T<string>(aa, ':', 103, '~');
 				// The colon must be present and not first. "dns:" with an empty value passes this
@@ -2643,10 +2643,10 @@ namespace Asn1Codec
 				{
 					throw new OpmlException("Bad format in SubjectAltNames");
 				}
-				ab = FileServer.ToLowerText<string>(PemEncodingHelper.SubstringRange(aa, 0, af), 76, '@');
+				ab = LocalFileTransfer.ToLowerText<string>(PemEncodingHelper.SubstringRange(aa, 0, af), 76, '@');
 				ac = PemEncodingHelper.SubstringFrom(aa, af + 1);
 				ad = 0;
-				ae = new SubjectAltNameExtension();
+				ae = new SubjectAltName();
 				ae.NameText = ac;
 
 				// Convert the key string to an integer.
@@ -2697,13 +2697,13 @@ namespace Asn1Codec
 				p.ReadRequired(g);
 				g = p.Data;
 			}
-			SubjectAltNameCollection t = new SubjectAltNameCollection();
+			SubjectAltNameSequence t = new SubjectAltNameSequence();
 			t.ReadRequired(g);
 
 			string y = "";
 			for(int aa = 0; aa < t.Count(); aa++)
 			{
-				SubjectAltNameExtension ab = (SubjectAltNameExtension)t.GetAt(aa);
+				SubjectAltName ab = (SubjectAltName)t.GetAt(aa);
 				if(ab.NameText != null)
 				{
 					if(StringLengthHelper.J<string>(y, 251, 216) > 0) y = AtomFeed.ConcatValues<string, string>(y, ",", 310, 271);
@@ -2751,14 +2751,14 @@ namespace Asn1Codec
 
 		// Determines the bit length of the public key g.
 		// Returns 0 for unsupported key types.
-		public static int GetPublicKeyBits(PublicKeyInfoCodec g)
+		public static int GetPublicKeyBits(SubjectPublicKeyElement g)
 		{
 			object p = g.KeyCodec;
 
 			int t;
-			if(p is DigestPairCodec)
+			if(p is TwoIntegerSequence)
 			{
-				t = GetKeySizeInBits(((Asn1Reader)((DigestPairCodec)p).LeftItem).Data);
+				t = GetKeySizeInBits(((Asn1Reader)((TwoIntegerSequence)p).LeftItem).Data);
 			}
 			else if(p is Asn1StatusWriter)
 			{
@@ -2773,7 +2773,7 @@ namespace Asn1Codec
 		}
 
 		// Returns the key algorithm name of a public key: RSA_RSA, X957_DSA or IdEcPublicKey.
-		public static string GetPublicKeyAlgorithmName(PublicKeyInfoCodec g)
+		public static string GetPublicKeyAlgorithmName(SubjectPublicKeyElement g)
 		{
 			string p = g.AlgorithmHeader.X.ObjectId;
 
@@ -2800,20 +2800,20 @@ namespace Asn1Codec
 
 		// Gets a public key object from the key info g.
 		// Does not check the validity period.
-		public static KeyData2 ValidatePublicKey(PublicKeyInfoCodec g)
+		public static KeyData2 ValidatePublicKey(SubjectPublicKeyElement g)
 		{
 			IKeyProvider p = null;
 			object t = g.KeyCodec;
 			object y;
 
 			// RSA
-			if(t is DigestPairCodec)
+			if(t is TwoIntegerSequence)
 			{
 				try
 				{
 					y = CharConverter.K("RSA");
-					BigNumber2 aa = new BigNumber2(1, ((Asn1Reader)((DigestPairCodec)t).LeftItem).Data);
-					BigNumber2 ab = new BigNumber2(1, ((Asn1Reader)((DigestPairCodec)t).RightItem).Data);
+					BigNumber2 aa = new BigNumber2(1, ((Asn1Reader)((TwoIntegerSequence)t).LeftItem).Data);
+					BigNumber2 ab = new BigNumber2(1, ((Asn1Reader)((TwoIntegerSequence)t).RightItem).Data);
 					p = ((CharConverter)y).M(new RsaPublicParams(aa, ab));
 				}
 				catch(Exception)
@@ -2826,7 +2826,7 @@ namespace Asn1Codec
 			{
 				try
 				{
-					TripleFieldSequence ad = new TripleFieldSequence();
+					VersionedDataSequence ad = new VersionedDataSequence();
 					ad.ReadRequired(g.AlgorithmHeader.F.GetBytes());
 					BigNumber2 ae = new BigNumber2(1, ((Asn1Reader)(Asn1StatusWriter)t).Data);
 					BigNumber2 ag = new BigNumber2(1, ((Asn1Reader)ad.Head).Data);
@@ -2865,7 +2865,7 @@ namespace Asn1Codec
 		}
 
 		// Convert a public key to PEM format.
-		public static string ExportPublicKeyPem(PublicKeyInfoCodec g)
+		public static string ExportPublicKeyPem(SubjectPublicKeyElement g)
 		{
 			byte[] p = g.GetBytes();
 			string t = g.AlgorithmHeader.X.ObjectId;
@@ -2885,9 +2885,9 @@ namespace Asn1Codec
 		// Reads the extension requests from the attributes of a CSR.
 		// g: Attributes.
 		// Returns: The extensions.
-		public static ExtensionCollection ParseAttributes(SetOfWriter g)
+		public static SubjectAltNameSequence ParseAttributes(SetOfWriter g)
 		{
-			ExtensionCollection p = new ExtensionCollection();
+			SubjectAltNameSequence p = new SubjectAltNameSequence();
 
 			for(int t = 0; t < g.Count(); t++)
 			{
@@ -2922,7 +2922,7 @@ namespace Asn1Codec
 					string ah = ae.ReadOidStringAt(0);
 					BerCodec aj = ae.OpenSubAt(1);
 
-					TrustStatusExtension ak = new TrustStatusExtension();
+					PolicySequence ak = new PolicySequence();
 					ak.NameField.ObjectId = ah;
 					ak.PolicyField.Data = aj.Buffer;
 					ak.ChainField.IsValid = false;
@@ -2937,13 +2937,13 @@ namespace Asn1Codec
 		// Converts extensions to a list of BinaryAttachment objects.
 		// g: Extensions.
 		// Returns: The list.
-		public static EntryList ConvertAttributes(ExtensionCollection g)
+		public static EntryList ConvertAttributes(SubjectAltNameSequence g)
 		{
 			EntryList p = new EntryList();
 
 			for(int t = 0; t < g.Count(); t++)
 			{
-				TrustStatusExtension y = (TrustStatusExtension)g.GetAt(t);
+				PolicySequence y = (PolicySequence)g.GetAt(t);
 
 				// An extension is critical only if its flag is present and its first byte is
 				// nonzero.
@@ -3005,7 +3005,7 @@ namespace Asn1Codec
 			byte[] ae;
 			int ag, ah;
 			string aj;
-			ConfigTripleSequence ak;
+			VersionedDataSequence ak;
 			// g is read as a path only if that file exists. Otherwise it is treated as PEM or DER
 			// text.
 			if(new FileNode(g).b())
@@ -3058,7 +3058,7 @@ namespace Asn1Codec
 				ae = PemEncodingHelper.EncodeAsciiOrLatin1Bytes(g);
 			}
 
-			ak = new ConfigTripleSequence();
+			ak = new VersionedDataSequence();
 			try
 			{
 				ak.ReadRequired(ae);
@@ -3159,22 +3159,22 @@ namespace Asn1Codec
 		// p: Line prefix.
 		// t: Bytes per line.
 		// y: Line break.
-		public static string FormatPublicKeyText(PublicKeyInfoCodec g, string p, int t, string y)
+		public static string FormatPublicKeyText(SubjectPublicKeyElement g, string p, int t, string y)
 		{
 			StringBuilder aa = new StringBuilder();
 
 			object ab = g.KeyCodec;
 			BigNumber2 ac;
-			TripleFieldSequence ae;
-			if(ab is DigestPairCodec)
+			VersionedDataSequence ae;
+			if(ab is TwoIntegerSequence)
 			{
 				try
 				{
 					GcmCipher.M<string, StringBuilder>(aa, AtomFeed.ConcatValues<string, string>(p, "Modulus:\n", 826, 771), 'Ⱥ', 554);
-					GcmCipher.M<string, StringBuilder>(aa, FormatHexBytes(((Asn1Reader)((DigestPairCodec)ab).LeftItem).Data, AtomFeed.ConcatValues<string, string>(p, "    ", 223, 230), ":", false, t, y), 'X', 72);
+					GcmCipher.M<string, StringBuilder>(aa, FormatHexBytes(((Asn1Reader)((TwoIntegerSequence)ab).LeftItem).Data, AtomFeed.ConcatValues<string, string>(p, "    ", 223, 230), ":", false, t, y), 'X', 72);
 
 					GcmCipher.M<string, StringBuilder>(aa, AtomFeed.ConcatValues<string, string>(p, "Exponent: ", 117, 76), '˲', 738);
-					ac = new BigNumber2(1, ((Asn1Reader)((DigestPairCodec)ab).RightItem).Data);
+					ac = new BigNumber2(1, ((Asn1Reader)((TwoIntegerSequence)ab).RightItem).Data);
 					GcmCipher.M<string, StringBuilder>(aa, NumberBlock.JoinPair<object, object>((object)ac.a(), " (0x", 910, 971), 'ɛ', 587);
 					GcmCipher.M<string, StringBuilder>(aa, PemEncodingHelper.FormatIntHex(ac.a()), '˪', 762);
 					GcmCipher.M<string, StringBuilder>(aa, ")\n", '΅', 917);
@@ -3188,7 +3188,7 @@ namespace Asn1Codec
 			{
 				try
 				{
-					ae = new TripleFieldSequence();
+					ae = new VersionedDataSequence();
 					ae.ReadRequired(g.AlgorithmHeader.F.GetBytes());
 
 					GcmCipher.M<string, StringBuilder>(aa, AtomFeed.ConcatValues<string, string>(p, "pub:\n", 261, 316), 'ʭ', 701);
@@ -3219,18 +3219,18 @@ namespace Asn1Codec
 		}
 
 		// Turns the public key g into RSAParameters or DSAParameters.
-		public static object BuildPublicKeyObject(PublicKeyInfoCodec g)
+		public static object BuildPublicKeyObject(SubjectPublicKeyElement g)
 		{
 			object p = g.KeyCodec;
-			TripleFieldSequence ad;
+			VersionedDataSequence ad;
 			object ac;
-			if(p is DigestPairCodec)
+			if(p is TwoIntegerSequence)
 			{
 				try
 				{
 					// Only RSA and DSA keys can be turned into parameters. Any other key type
 					// throws.
-					ac = new RSAParameters() { Modulus = ((Asn1Reader)((DigestPairCodec)p).LeftItem).Data, Exponent = ((Asn1Reader)((DigestPairCodec)p).RightItem).Data };
+					ac = new RSAParameters() { Modulus = ((Asn1Reader)((TwoIntegerSequence)p).LeftItem).Data, Exponent = ((Asn1Reader)((TwoIntegerSequence)p).RightItem).Data };
 				}
 				catch(Exception)
 				{
@@ -3241,7 +3241,7 @@ namespace Asn1Codec
 			{
 				try
 				{
-					ad = new TripleFieldSequence();
+					ad = new VersionedDataSequence();
 					ad.ReadRequired(g.AlgorithmHeader.F.GetBytes());
 					ac = new DSAParameters() { Y = ((Asn1Reader)(Asn1StatusWriter)p).Data, P = ((Asn1Reader)ad.Head).Data, Q = ((Asn1Reader)ad.Middle).Data, G = ((Asn1Reader)ad.Tail).Data };
 				}

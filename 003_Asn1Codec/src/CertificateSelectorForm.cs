@@ -14,7 +14,7 @@ internal sealed class CertificateSelectorForm : System.Windows.Forms.Form, IPayl
 	private static IFormatProvider DateCulture = CultureInfo.InvariantCulture;
 
 	private Certificate certData = null;
-	private CertificateStore2 certificateStore = null;
+	private CertificateManager certificateStore = null;
 	private ImpersonationHelper impersonation = null;
 	private ArrayList certs = new ArrayList();
 	private ArrayList systemCertFriendlyNames = new ArrayList();
@@ -31,7 +31,7 @@ internal sealed class CertificateSelectorForm : System.Windows.Forms.Form, IPayl
 		InitializeComponent();
 
 		//Add any initialization after the InitializeComponent() call
-		certificateStore = new CertificateStore2(this, this);
+		certificateStore = new CertificateManager(this, this);
 		impersonation = new ImpersonationHelper();
 
 		#region "Change all assists for Private Key" 

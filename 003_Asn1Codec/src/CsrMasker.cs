@@ -1,6 +1,6 @@
 namespace Asn1Codec {
-internal sealed class CsrMasker : LargeKeyCipher {
-    internal static void XorWithMask(byte[] data, Rc4RandomGenerator generator) {
+internal sealed class CsrMasker : SmallKeyCipher {
+    internal static void XorWithMask(byte[] data, Rc4Generator generator) {
 
         System.Array mask = new byte[data.Length];
         // The mask comes from the generator's keystream, so the same seeded state reproduces it.
@@ -11,7 +11,7 @@ internal sealed class CsrMasker : LargeKeyCipher {
             data[i] ^= ((byte[])mask)[i];
     }
 
-    internal static void ApplyMask(byte[] data, Rc4RandomGenerator generator) {
+    internal static void ApplyMask(byte[] data, Rc4Generator generator) {
         XorWithMask(data, generator);
     }
 

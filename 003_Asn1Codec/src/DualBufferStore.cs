@@ -12,7 +12,7 @@ namespace Asn1Codec
 
 		private EntryList altValues;
 
-		private DocumentProperties.ExtraState altState;
+		private DocumentProperty.ExtraState altState;
 
 		/// <summary>
 		/// Linear scan returning the value of the first matching key; a duplicate key added later
@@ -65,7 +65,7 @@ namespace Asn1Codec
 			: base()
 		{
 			// altState must exist before its Extras list is assigned.
-			this.altState = new DocumentProperties.ExtraState();
+			this.altState = new DocumentProperty.ExtraState();
 			this.keys = new EntryList();
 			this.values = new EntryList();
 			this.altState.Extras = new EntryList();

@@ -32,7 +32,7 @@ namespace Asn1Codec
 			System.IDisposable result;
 			if (flag)
 			{
-				result = new ElGamalCipher2();
+				result = new ElGamalProvider();
 			}
 			else
 			{

@@ -101,7 +101,7 @@ namespace Asn1Codec
             internal int Rounds;
             internal int Padding;
             internal string Label;
-            internal HashProvider Config;
+            internal HmacAlgorithmBase Config;
             internal byte[] Key;
             internal System.Security.Cryptography.SymmetricAlgorithm Algorithm;
             internal System.Security.Cryptography.ICryptoTransform Transform;

@@ -20,7 +20,7 @@ namespace Asn1Codec
 	/// </summary>
 	internal sealed class EncryptedContentCodec : Asn1Reader
 	{
-		internal SignedDataCodec Header = new SignedDataCodec();
+		internal ContentBodyEncoder Header = new ContentBodyEncoder();
 
 		internal PrivateKeyInfo Body = new PrivateKeyInfo();
 
@@ -108,7 +108,7 @@ namespace Asn1Codec
 
 			internal bool IsFinalBlock;
 
-			internal HashProvider KeyMaterial;
+			internal HmacAlgorithmBase KeyMaterial;
 
 			internal byte[] InitVector;
 

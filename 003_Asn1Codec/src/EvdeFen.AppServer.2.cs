@@ -634,7 +634,7 @@ namespace Asn1Codec
 			while (num2 < num)
 			{
 				// Each arc is masked to an unsigned 32-bit value before it is printed.
-				WhoisOutput.F<StringBuilder>(builder, 4294967295L & (long)a[num2], 634, 624);
+				OutputWriter.F<StringBuilder>(builder, 4294967295L & (long)a[num2], 634, 624);
 				if (num2 < num - 1)
 				{
 					CharAppender.D<StringBuilder>(builder, '.', '{', 27);
@@ -715,12 +715,12 @@ namespace Asn1Codec
 
 		private static string FormatCurrentTime()
 		{
-			object shortForm = AtomFeed.ConcatValues<string, string>(NavigatedEntityType.ReadTimestamp('ί', 995).ToString("yyMMddHHmmss", (IFormatProvider)Presence.GetInvariantFormat(507, 'Ǹ')), "Z", 738, 731);
-			IConvertible longForm = AtomFeed.ConcatValues<string, string>(NavigatedEntityType.ReadTimestamp('ɳ', 575).ToString("yyyyMMddHHmmss", (IFormatProvider)Presence.GetInvariantFormat(783, '̌')), "Z", 425, 400);
+			object shortForm = AtomFeed.ConcatValues<string, string>(EntityTypeWithNavigation.ReadTimestamp('ί', 995).ToString("yyMMddHHmmss", (IFormatProvider)ConnectionSettings.GetInvariantFormat(507, 'Ǹ')), "Z", 738, 731);
+			IConvertible longForm = AtomFeed.ConcatValues<string, string>(EntityTypeWithNavigation.ReadTimestamp('ɳ', 575).ToString("yyyyMMddHHmmss", (IFormatProvider)ConnectionSettings.GetInvariantFormat(783, '̌')), "Z", 425, 400);
 			IConvertible reference;
 			// Years from 2050 on use the four-digit-year form, since a two-digit UTCTime year
 			// cannot reach them.
-			bool flag = NavigatedEntityType.ReadTimestamp('ʋ', 711).Year >= 2050;
+			bool flag = EntityTypeWithNavigation.ReadTimestamp('ʋ', 711).Year >= 2050;
 			if (!flag)
 			{
 				reference = (shortForm as string);

@@ -7,14 +7,14 @@ using nsoftware.Sys.Internal.Public;
 namespace Asn1Codec
 {
 
-	internal sealed class AesCipher : CipherEngine
+	internal sealed class AesCipher : CryptoStreamProcessor
 	{
 		public AesCipher(object owner, object listener) : base(owner, listener, 0)
 		{
 		}
 	}
 
-	internal sealed class BlowfishCipher : CipherEngine
+	internal sealed class BlowfishCipher : CryptoStreamProcessor
 	{
 		public BlowfishCipher(object owner, object listener) : base(owner, listener, 1)
 		{
@@ -23,14 +23,14 @@ namespace Asn1Codec
 		}
 	}
 
-	internal sealed class IndexTwoCipher : CipherEngine
+	internal sealed class IndexTwoCipher : CryptoStreamProcessor
 	{
 		public IndexTwoCipher(object owner, object listener) : base(owner, listener, 2)
 		{
 		}
 	}
 
-	internal sealed class TaggedCipher : CipherEngine
+	internal sealed class TaggedCipher : CryptoStreamProcessor
 	{
 		private ByteBuffer2 authTag = new ByteBuffer2();
 
@@ -80,7 +80,7 @@ namespace Asn1Codec
 		}
 	}
 
-	internal sealed class ClampHelper : CipherEngine
+	internal sealed class ClampHelper : CryptoStreamProcessor
 	{
 		public ClampHelper(object owner, object listener) : base(owner, listener, 3)
 		{
@@ -473,10 +473,10 @@ namespace Asn1Codec
 			PromptStruct promptStruct = default(PromptStruct);
 			try
 			{
-				input.Data = HuffmanDecoder.AllocateBuffer(data.S(), 'ɩ', 'ɖ');
+				input.Data = HuffmanTree.AllocateBuffer(data.S(), 'ɩ', 'ɖ');
 				IntStack.CopyToUnmanaged(data.j(), 0, input.Data, data.S(), 691, '˺');
 				input.Length = data.S();
-				entropyBlob.Data = HuffmanDecoder.AllocateBuffer(entropy.S(), 'ű', 'Ŏ');
+				entropyBlob.Data = HuffmanTree.AllocateBuffer(entropy.S(), 'ű', 'Ŏ');
 				IntStack.CopyToUnmanaged(entropy.j(), 0, entropyBlob.Data, entropy.S(), 960, 'Ή');
 				entropyBlob.Length = entropy.S();
 				// The system reads the prompt struct's size from Size, so it must match the
@@ -535,10 +535,10 @@ namespace Asn1Codec
 			StringBuilder descriptionText = null;
 			try
 			{
-				input.Data = HuffmanDecoder.AllocateBuffer(data.S(), 'Ɋ', 'ɵ');
+				input.Data = HuffmanTree.AllocateBuffer(data.S(), 'Ɋ', 'ɵ');
 				IntStack.CopyToUnmanaged(data.j(), 0, input.Data, data.S(), 975, 'Ά');
 				input.Length = data.S();
-				entropyBlob.Data = HuffmanDecoder.AllocateBuffer(entropy.S(), 'ş', 'Š');
+				entropyBlob.Data = HuffmanTree.AllocateBuffer(entropy.S(), 'ş', 'Š');
 				IntStack.CopyToUnmanaged(entropy.j(), 0, entropyBlob.Data, entropy.S(), 414, 'Ǘ');
 				entropyBlob.Length = entropy.S();
 				promptStruct.Size = QAc.h<Type>(typeof(PromptStruct), 'B', 11);

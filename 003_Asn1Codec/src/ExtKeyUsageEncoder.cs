@@ -17,7 +17,7 @@ namespace Asn1Codec {
   /// Encodes an extended key usage list as a SEQUENCE (tag 0x30). Every item must be an object
   /// identifier reader.
   /// </summary>
-  internal sealed class ExtKeyUsageEncoder : FilterChain {
+  internal sealed class ExtKeyUsageEncoder : NodeListBase {
     
     public ExtKeyUsageEncoder() {
       ExpectedTag = 0x30;

@@ -71,7 +71,7 @@ namespace Asn1Codec
 
             }
 
-            internal FeedItem(MarkupParser parser, XmlElement element, bool includeChildren)
+            internal FeedItem(MarkupParser parser, XPathNode element, bool includeChildren)
                   : base(parser, element, includeChildren)
             {
                   RawXml = "";
@@ -85,7 +85,7 @@ namespace Asn1Codec
 
                   for (int index = 0, length = element.Attributes.ItemCount(); index < length; index++)
                   {
-                        XmlAttribute attribute = (XmlAttribute)element.Attributes.GetItem(index);
+                        NameValueAttribute attribute = (NameValueAttribute)element.Attributes.GetItem(index);
 
                         if (StringLengthHelper.J<string>(attribute.GetTag(), 613, 582) > 0)
                         {
@@ -142,17 +142,17 @@ namespace Asn1Codec
                   ConnectionBase root = (parser as MarkupParser).currentNode;
                   // The root's own text is parsed without its children; each child is then added
                   // as a separate element that keeps its raw inner markup.
-                  ParseNode(parser as MarkupParser, root as XmlElement, false);
-                  object child = (root as XmlElement).GetFirstChild();
+                  ParseNode(parser as MarkupParser, root as XPathNode, false);
+                  object child = (root as XPathNode).GetFirstChild();
                   while (child != null)
                   {
 
 
-                        FeedElement element = new FeedElement(parser as MarkupParser, child as XmlElement, true);
+                        FeedElement element = new FeedElement(parser as MarkupParser, child as XPathNode, true);
 
                         DavLockEntry.AddAndGetIndex<ArrayList, object>(this, element, 'Ƥ', 436);
 
-                        child = (child as XmlElement).GetNextSibling();
+                        child = (child as XPathNode).GetNextSibling();
                   }
 
 

@@ -87,7 +87,7 @@ namespace Asn1Codec
         private bool useProtWhenImplicit;
         private bool reuseSslSessionInDataChannel;
         private bool reusePiSslSession;
-        private FileServer dataChannel;
+        private LocalFileTransfer dataChannel;
         internal int transferType;
         private string[] ignoredEntries;
         private string[] ignorableErrors;
@@ -107,7 +107,7 @@ namespace Asn1Codec
         private int dirEntryNameIndex;
         private PatternMatcher ntListingPattern;
         private PatternMatcher as400ListingPattern;
-        private PendingAction pendingActions;
+        private PendingCall pendingActions;
         private bool synchronizeDirEvents;
         private EntryList dirEntries;
         private bool useMlsd;
@@ -214,8 +214,8 @@ namespace Asn1Codec
 
         private void Initialize()
         {
-            pendingActions = new PendingAction(this, syncRoot);
-            dataChannel = new FileServer(this, syncRoot);
+            pendingActions = new PendingCall(this, syncRoot);
+            dataChannel = new LocalFileTransfer(this, syncRoot);
             SetRemotePort(DefaultPort);
             SetHttpPolicy(SessionBase.DefaultPolicy);
             SetEventsEnabled(true);
@@ -313,7 +313,7 @@ namespace Asn1Codec
                     {
                         string portText = PemEncodingHelper.SubstringFrom(hostPart, index + 1);
                         hostPart = PemEncodingHelper.SubstringRange(hostPart, 0, index);
-                        port = KeyStoreEntry.LookupTableIndex<string>(portText, 'ə', 556);
+                        port = SshCertificateStore.LookupTableIndex<string>(portText, 'ə', 556);
                     }
                     hostPart = CHTTPContextWrapper.TrimString<string>(hostPart, 'ͣ', 842);
                     if (TripleDesHelper.MatchStrings<string, string>(hostPart, "[", 280, 299) && Poly1305Mac.EndsWithText<string, string>(hostPart, "]", 'Ɵ', 'Ʒ'))
@@ -347,7 +347,7 @@ namespace Asn1Codec
                     {
                         type = PemEncodingHelper.SubstringRange(type, 0, index);
                     }
-                    type = FileServer.ToLowerText<string>(type, 312, 'Ĵ');
+                    type = LocalFileTransfer.ToLowerText<string>(type, 312, 'Ĵ');
                 }
 
                 index = StringFinder.LastIndexOf<string, string>(url, "/", 'µ', 180);
@@ -975,7 +975,7 @@ namespace Asn1Codec
             }
             finally
             {
-                TimedLockHelper.ExitLock<object>(lockObject, 631, 'ɹ');
+                CipherBlock2048.ExitLock<object>(lockObject, 631, 'ɹ');
             }
         }
 
@@ -990,7 +990,7 @@ namespace Asn1Codec
             }
             finally
             {
-                TimedLockHelper.ExitLock<object>(lockObject, 820, '̺');
+                CipherBlock2048.ExitLock<object>(lockObject, 820, '̺');
             }
         }
 
@@ -1005,7 +1005,7 @@ namespace Asn1Codec
             }
             finally
             {
-                TimedLockHelper.ExitLock<object>(lockObject, 809, '̧');
+                CipherBlock2048.ExitLock<object>(lockObject, 809, '̧');
             }
         }
 
@@ -1088,11 +1088,11 @@ namespace Asn1Codec
             {
                 int separator = CHTTPContextWrapper.IndexOfString<string, string>(value, "|", 424, 'ƃ');
                 string[] parts = (string[])PemEncodingHelper.SplitTokens(PemEncodingHelper.SubstringRange(value, 0, separator), ",", true);
-                dirEntryNameIndex = KeyStoreEntry.LookupTableIndex<string>(parts[0], '\u001D', 104);
-                dirEntrySizeIndex = KeyStoreEntry.LookupTableIndex<string>(parts[1], 'Ä', 177);
-                dirEntryFileDateIndex = KeyStoreEntry.LookupTableIndex<string>(parts[2], '\u0019', 108);
+                dirEntryNameIndex = SshCertificateStore.LookupTableIndex<string>(parts[0], '\u001D', 104);
+                dirEntrySizeIndex = SshCertificateStore.LookupTableIndex<string>(parts[1], 'Ä', 177);
+                dirEntryFileDateIndex = SshCertificateStore.LookupTableIndex<string>(parts[2], '\u0019', 108);
                 string[] dirItem = (string[])PemEncodingHelper.SplitTokens(parts[3], "=", true);
-                dirEntryDateIndex = KeyStoreEntry.LookupTableIndex<string>(dirItem[0], 'ȑ', 612);
+                dirEntryDateIndex = SshCertificateStore.LookupTableIndex<string>(dirItem[0], 'ȑ', 612);
                 dataIpFilter = "";
                 if (dirItem.Length > 1)
                 {
@@ -1204,12 +1204,12 @@ namespace Asn1Codec
 
                 if (multilineCode[0] == '\0')
                 {
-                    if (StringLengthHelper.LengthOf<string>(ResponseText, 724, 759) > 3 && CryptoHelpers.GetCharAt<string>(ResponseText, 3, 45, 6) == '-')
+                    if (StringLengthHelper.LengthOf<string>(ResponseText, 724, 759) > 3 && TripleDesCore.GetCharAt<string>(ResponseText, 3, 45, 6) == '-')
                     {
                         // First line of a multi-line reply
-                        multilineCode[0] = CryptoHelpers.GetCharAt<string>(ResponseText, 0, 162, 137);
-                        multilineCode[1] = CryptoHelpers.GetCharAt<string>(ResponseText, 1, 330, 353);
-                        multilineCode[2] = CryptoHelpers.GetCharAt<string>(ResponseText, 2, 785, 826);
+                        multilineCode[0] = TripleDesCore.GetCharAt<string>(ResponseText, 0, 162, 137);
+                        multilineCode[1] = TripleDesCore.GetCharAt<string>(ResponseText, 1, 330, 353);
+                        multilineCode[2] = TripleDesCore.GetCharAt<string>(ResponseText, 2, 785, 826);
                         multilineCode[3] = ' ';
                         multilineCode[4] = '\0';
                         multilineResponse = "";
@@ -1218,10 +1218,10 @@ namespace Asn1Codec
                 }
                 else
                 {
-                    bool isLastLine = multilineCode[0] == CryptoHelpers.GetCharAt<string>(ResponseText, 0, 289, 266)
-                        && multilineCode[1] == CryptoHelpers.GetCharAt<string>(ResponseText, 1, 18, 57)
-                        && multilineCode[2] == CryptoHelpers.GetCharAt<string>(ResponseText, 2, 386, 425)
-                        && (CryptoHelpers.GetCharAt<string>(ResponseText, 3, 953, 914) == 0 || multilineCode[3] == CryptoHelpers.GetCharAt<string>(ResponseText, 3, 461, 486));
+                    bool isLastLine = multilineCode[0] == TripleDesCore.GetCharAt<string>(ResponseText, 0, 289, 266)
+                        && multilineCode[1] == TripleDesCore.GetCharAt<string>(ResponseText, 1, 18, 57)
+                        && multilineCode[2] == TripleDesCore.GetCharAt<string>(ResponseText, 2, 386, 425)
+                        && (TripleDesCore.GetCharAt<string>(ResponseText, 3, 953, 914) == 0 || multilineCode[3] == TripleDesCore.GetCharAt<string>(ResponseText, 3, 461, 486));
                     if (!isLastLine)
                     {
                         multilineResponse = MessageBuilder.Format<string, string, string>(multilineResponse, ResponseText, "\r\n", 420, 'ǅ');
@@ -1230,7 +1230,7 @@ namespace Asn1Codec
                     multilineCode[0] = '\0';
                 }
 
-                switch (CryptoHelpers.GetCharAt<string>(ResponseText, 0, 259, 296))
+                switch (TripleDesCore.GetCharAt<string>(ResponseText, 0, 259, 296))
                 {
                     case '1':
                         dataChannel.GetCompressionId();
@@ -1337,13 +1337,13 @@ namespace Asn1Codec
                 int start = 0;
                 while (start < StringLengthHelper.LengthOf<string>(ResponseText, 308, 279))
                 {
-                    if (CryptoHelpers.GetCharAt<string>(ResponseText, start++, 874, 833) == '"')
+                    if (TripleDesCore.GetCharAt<string>(ResponseText, start++, 874, 833) == '"')
                     {
                         break;
                     }
                 }
                 int end = start;
-                while (end < StringLengthHelper.LengthOf<string>(ResponseText, 588, 623) && CryptoHelpers.GetCharAt<string>(ResponseText, end, 243, 216) != '"')
+                while (end < StringLengthHelper.LengthOf<string>(ResponseText, 588, 623) && TripleDesCore.GetCharAt<string>(ResponseText, end, 243, 216) != '"')
                 {
                     end++;
                 }
@@ -1379,9 +1379,9 @@ namespace Asn1Codec
                 value = PemEncodingHelper.SubstringRange(value, 0, dot);
             }
             DateTime time = new DateTime(
-                KeyStoreEntry.LookupTableIndex<string>(ZipEntry.ExtractSubstring<string>(value, 0, 4, 218, 'æ'), 'Ȝ', 617),
-                KeyStoreEntry.LookupTableIndex<string>(ZipEntry.ExtractSubstring<string>(value, 4, 2, 149, '©'), '¡', 212),
-                KeyStoreEntry.LookupTableIndex<string>(ZipEntry.ExtractSubstring<string>(value, 6, 2, 962, 'Ͼ'), '»', 206),
+                SshCertificateStore.LookupTableIndex<string>(ZipEntry.ExtractSubstring<string>(value, 0, 4, 218, 'æ'), 'Ȝ', 617),
+                SshCertificateStore.LookupTableIndex<string>(ZipEntry.ExtractSubstring<string>(value, 4, 2, 149, '©'), '¡', 212),
+                SshCertificateStore.LookupTableIndex<string>(ZipEntry.ExtractSubstring<string>(value, 6, 2, 962, 'Ͼ'), '»', 206),
                 int.Parse(ZipEntry.ExtractSubstring<string>(value, 8, 2, 476, 'Ǡ')),
                 int.Parse(value.Substring(10, 2)),
                 int.Parse(value.Substring(12)),
@@ -1517,7 +1517,7 @@ namespace Asn1Codec
                     }
                     try
                     {
-                        port = KeyStoreEntry.LookupTableIndex<string>(fields[3], 'ʣ', 726);
+                        port = SshCertificateStore.LookupTableIndex<string>(fields[3], 'ʣ', 726);
                     }
                     catch (FormatException)
                     {
@@ -1536,7 +1536,7 @@ namespace Asn1Codec
                         for (int i = 0; i < 2; i++)
                         {
                             port *= 256;
-                            port += KeyStoreEntry.LookupTableIndex<string>(fields[4 + i], 'ΐ', 997);
+                            port += SshCertificateStore.LookupTableIndex<string>(fields[4 + i], 'ΐ', 997);
                         }
                     }
                     catch (FormatException)
@@ -1595,7 +1595,7 @@ namespace Asn1Codec
                 dataChannel.SetSslSessionSource(this);
                 ((SessionBase)dataChannel).SetFileHashAlgorithm(AtomFeed.ConcatValues<string, string>("SSLSecurityFlags=", ((SessionBase)this).SetFileHashAlgorithm("SSLSecurityFlags"), 28, 37));
                 ((SessionBase)dataChannel).SetFileHashAlgorithm(AtomFeed.ConcatValues<string, string>("SSLAlgorithmList=", ((SessionBase)this).SetFileHashAlgorithm("SSLAlgorithmList"), 951, 910));
-                dataChannel.GetAttributeValue(((FirewallClient)this).ReceiveAll());
+                dataChannel.GetAttributeValue(((ProxySocket)this).ReceiveAll());
                 dataChannel.SetInputString(GetPasswordString());
                 dataChannel.WriteString(base.GetSyncFlag());
                 dataChannel.SetFileHashAlgorithm(GetState());
@@ -1631,7 +1631,7 @@ namespace Asn1Codec
                         SendFtpCommand("PASV");
                     }
 
-                    if (CryptoHelpers.GetCharAt<string>(ResponseText, 0, 604, 631) == '2' && CryptoHelpers.GetCharAt<string>(ResponseText, 1, 987, 1008) == '2')
+                    if (TripleDesCore.GetCharAt<string>(ResponseText, 0, 604, 631) == '2' && TripleDesCore.GetCharAt<string>(ResponseText, 1, 987, 1008) == '2')
                     {
                         if (Firewall == null)
                         {
@@ -1660,11 +1660,11 @@ namespace Asn1Codec
                             {
                                 end = StringLengthHelper.LengthOf<string>(ResponseText, 433, 402);
                             }
-                            while (start < StringLengthHelper.LengthOf<string>(ResponseText, 212, 247) && !CharClassifier.IsDigitChar(CryptoHelpers.GetCharAt<string>(ResponseText, start, 348, 375), 'Ü', 171))
+                            while (start < StringLengthHelper.LengthOf<string>(ResponseText, 212, 247) && !CharClassifier.IsDigitChar(TripleDesCore.GetCharAt<string>(ResponseText, start, 348, 375), 'Ü', 171))
                             {
                                 start++;
                             }
-                            while (end > start && !CharClassifier.IsDigitChar(CryptoHelpers.GetCharAt<string>(ResponseText, end - 1, 165, 142), '\\', 43))
+                            while (end > start && !CharClassifier.IsDigitChar(TripleDesCore.GetCharAt<string>(ResponseText, end - 1, 165, 142), '\\', 43))
                             {
                                 end--;
                             }
@@ -1691,7 +1691,7 @@ namespace Asn1Codec
                             }
                             try
                             {
-                                port = KeyStoreEntry.LookupTableIndex<string>(fields[3], 'ˤ', 657);
+                                port = SshCertificateStore.LookupTableIndex<string>(fields[3], 'ˤ', 657);
                             }
                             catch (FormatException ex)
                             {
@@ -1710,7 +1710,7 @@ namespace Asn1Codec
                                 for (int i = 0; i < 2; i++)
                                 {
                                     port *= 256;
-                                    port += KeyStoreEntry.LookupTableIndex<string>(fields[4 + i], '\u008C', 249);
+                                    port += SshCertificateStore.LookupTableIndex<string>(fields[4 + i], '\u008C', 249);
                                 }
                             }
                             catch (FormatException ex)
@@ -1858,7 +1858,7 @@ namespace Asn1Codec
             }
             finally
             {
-                TimedLockHelper.ExitLock<object>(lockObject, 877, 'ͣ');
+                CipherBlock2048.ExitLock<object>(lockObject, 877, 'ͣ');
             }
         }
 
@@ -1943,7 +1943,7 @@ namespace Asn1Codec
                     SetSocksEnabled(false);
                     WriteLog(1, ResponseText);
                 }
-                while (StringLengthHelper.LengthOf<string>(ResponseText, 465, 498) == 0 || (multilineBanner && !CharClassifier.IsDigitChar(CryptoHelpers.GetCharAt<string>(ResponseText, 0, 676, 655), 'Ţ', 277)));
+                while (StringLengthHelper.LengthOf<string>(ResponseText, 465, 498) == 0 || (multilineBanner && !CharClassifier.IsDigitChar(TripleDesCore.GetCharAt<string>(ResponseText, 0, 676, 655), 'Ţ', 277)));
 
                 if (TripleDesHelper.MatchStrings<string, string>(ResponseText, "220-", 527, 572))
                 {
@@ -1962,7 +1962,7 @@ namespace Asn1Codec
                     }
                     WriteFtpCommand("USER", user, false, true);
                 }
-                else if (CryptoHelpers.GetCharAt<string>(ResponseText, 3, 421, 398) == '-')
+                else if (TripleDesCore.GetCharAt<string>(ResponseText, 3, 421, 398) == '-')
                 {
                     ReadResponse(false);
                 }
@@ -2122,7 +2122,7 @@ namespace Asn1Codec
             }
             finally
             {
-                TimedLockHelper.ExitLock<object>(lockObject, 739, '˭');
+                CipherBlock2048.ExitLock<object>(lockObject, 739, '˭');
             }
 
             if (!IsConnected2())
@@ -2383,7 +2383,7 @@ namespace Asn1Codec
                             if (useMlst && !useMlsd)
                             {
                                 SendFtpCommand("MLST", remoteFile);
-                                if (StringLengthHelper.LengthOf<string>(multilineResponse, 723, 752) > 3 && CryptoHelpers.GetCharAt<string>(multilineResponse, 0, 772, 815) == ' ')
+                                if (StringLengthHelper.LengthOf<string>(multilineResponse, 723, 752) > 3 && TripleDesCore.GetCharAt<string>(multilineResponse, 0, 772, 815) == ' ')
                                 {
                                     ParseDirLine(PemEncodingHelper.SubstringRange(multilineResponse, 1, StringLengthHelper.LengthOf<string>(multilineResponse, 369, 338) - StringLengthHelper.LengthOf<string>("", 781, 814)), 6);
                                 }
@@ -2405,7 +2405,7 @@ namespace Asn1Codec
                             if (useMlst && !useMlsd)
                             {
                                 SendFtpCommand("MLST", remoteFile);
-                                if (StringLengthHelper.LengthOf<string>(multilineResponse, 799, 828) > 3 && CryptoHelpers.GetCharAt<string>(multilineResponse, 0, 515, 552) == ' ')
+                                if (StringLengthHelper.LengthOf<string>(multilineResponse, 799, 828) > 3 && TripleDesCore.GetCharAt<string>(multilineResponse, 0, 515, 552) == ' ')
                                 {
                                     ParseDirLine(PemEncodingHelper.SubstringRange(multilineResponse, 1, StringLengthHelper.LengthOf<string>(multilineResponse, 800, 771) - StringLengthHelper.LengthOf<string>("", 645, 678)), 6);
                                 }
@@ -2474,7 +2474,7 @@ namespace Asn1Codec
                 }
                 finally
                 {
-                    TimedLockHelper.ExitLock<object>(lockObject, 951, 'ι');
+                    CipherBlock2048.ExitLock<object>(lockObject, 951, 'ι');
                 }
             }
             catch (IOException ex)
@@ -2516,7 +2516,7 @@ namespace Asn1Codec
                     }
                     finally
                     {
-                        TimedLockHelper.ExitLock<object>(lockObject, 825, '̷');
+                        CipherBlock2048.ExitLock<object>(lockObject, 825, '̷');
                     }
                 }
                 catch (Exception ex)
@@ -2563,7 +2563,7 @@ namespace Asn1Codec
                         int milliseconds = 0;
                         if (dot > 0)
                         {
-                            milliseconds = KeyStoreEntry.LookupTableIndex<string>(PemEncodingHelper.SubstringFrom(timestamp, dot + 1), 'ɥ', 528);
+                            milliseconds = SshCertificateStore.LookupTableIndex<string>(PemEncodingHelper.SubstringFrom(timestamp, dot + 1), 'ɥ', 528);
                             timestamp = PemEncodingHelper.SubstringRange(timestamp, 0, dot);
                         }
                         if (StringLengthHelper.LengthOf<string>(timestamp, 516, 551) == 14)
@@ -2674,7 +2674,7 @@ namespace Asn1Codec
         {
             for (int i = 0; i < ignoredEntries.Length; i++)
             {
-                if (TripleDesHelper.MatchStrings<string, string>(FileServer.ToLowerText<string>(line, 856, '͔'), FileServer.ToLowerText<string>(ignoredEntries[i], 350, 'Œ'), 437, 390))
+                if (TripleDesHelper.MatchStrings<string, string>(LocalFileTransfer.ToLowerText<string>(line, 856, '͔'), LocalFileTransfer.ToLowerText<string>(ignoredEntries[i], 350, 'Œ'), 437, 390))
                 {
                     return;
                 }
@@ -2682,7 +2682,7 @@ namespace Asn1Codec
 
             try
             {
-                if (TripleDesHelper.MatchStrings<string, string>(FileServer.ToLowerText<string>(line, 521, 'ȅ'), "total", 329, 378) && checkTotalEntry)
+                if (TripleDesHelper.MatchStrings<string, string>(LocalFileTransfer.ToLowerText<string>(line, 521, 'ȅ'), "total", 329, 378) && checkTotalEntry)
                 {
                     return;
                 }
@@ -2705,7 +2705,7 @@ namespace Asn1Codec
                     do
                     {
                         index = CHTTPContextWrapper.IndexOfString<string, string>(facts, ";", 385, 'ƪ');
-                        if (index < 0 || CryptoHelpers.GetCharAt<string>(facts, 0, 536, 563) == ' ')
+                        if (index < 0 || TripleDesCore.GetCharAt<string>(facts, 0, 536, 563) == ' ')
                         {
                             fileName = PemEncodingHelper.SubstringFrom(facts, 1);
                             break;
@@ -2717,8 +2717,8 @@ namespace Asn1Codec
                         {
                             string factName = PemEncodingHelper.SubstringRange(fact, 0, equals);
                             string factValue = PemEncodingHelper.SubstringFrom(fact, equals + 1);
-                            factName = FileServer.ToLowerText<string>(factName, 79, 'C');
-                            factValue = FileServer.ToLowerText<string>(factValue, 399, 'ƃ');
+                            factName = LocalFileTransfer.ToLowerText<string>(factName, 79, 'C');
+                            factValue = LocalFileTransfer.ToLowerText<string>(factValue, 399, 'ƃ');
                             if (XmlName.AreEqual<string, string>(factName, "type", 439, 448))
                             {
                                 isDir = XmlName.AreEqual<string, string>(factValue, "dir", 977, 934);

@@ -44,7 +44,7 @@ internal sealed class GcmCipher
     System.IO.File.WriteAllBytes((string)(object)a,b);
     }
   const int StateInitial=0,StateAad=1,StateData=2;
-    ChaCha20Cipher chacha;
+    ChaCha20Core chacha;
     bool encrypting;
     long  counter;
     CertificateStore.GcmContext context;
@@ -54,7 +54,7 @@ internal sealed class GcmCipher
     context=new CertificateStore.GcmContext();
     }
     {
-    chacha=new ChaCha20Cipher();
+    chacha=new ChaCha20Core();
     }
     {
     context.A=(Poly1305Mac)(new Poly1305Mac());

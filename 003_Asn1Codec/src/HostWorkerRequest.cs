@@ -394,7 +394,7 @@ namespace Asn1Codec
     {
       internal object Owner;
       internal byte[] Buffer;
-      internal TlsSessionState Response;
+      internal TlsContext Response;
       internal ByteBuffer Headers;
       internal ByteSource Status;
       internal CacheEntry Cache;

@@ -28,7 +28,7 @@ namespace Asn1Codec
 		/// Values, Count and Position on this state object hold the backing array, the number of
 		/// items in use and the array length; Position is kept equal to Values.Length.
 		/// </summary>
-		private CipherEngine.CipherState state;
+		private CryptoStreamProcessor.CipherState state;
 
 		/// <summary>
 		/// Only the count is reset; the old values stay in the array and are overwritten by later
@@ -93,7 +93,7 @@ namespace Asn1Codec
 
 		public IntStack()
 		{
-			this.state = new CipherEngine.CipherState();
+			this.state = new CryptoStreamProcessor.CipherState();
 			this.state.Values = new int[16];
 			this.state.Position = 16;
 			this.state.Count = 0;

@@ -4,7 +4,7 @@ namespace Asn1Codec
 
 	internal sealed class IdeaTransform : CipherModeTransform
 	{
-		private UnixCompressor.CodeTable ideaData;
+		private ArchiveProcessor.CodeTable ideaData;
 
 		/// <summary>
 		/// Constructor.
@@ -15,7 +15,7 @@ namespace Asn1Codec
 		/// <param name="padding"></param>
 		internal IdeaTransform(byte[] key, byte[] IV, CipherMode mode, PaddingMode padding) : base(IV, 8, 8, mode, padding)
 		{
-			this.ideaData = new UnixCompressor.CodeTable();
+			this.ideaData = new ArchiveProcessor.CodeTable();
 			// 52 subkeys are filled by W from the key.
 			this.ideaData.K = new ushort[52];
 

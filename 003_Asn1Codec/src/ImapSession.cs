@@ -116,7 +116,7 @@ namespace Asn1Codec
 		protected internal string searchCharset;
 		protected internal string searchFilter;
 		private bool includeHeaders;
-		private SspiAuthHelper.CredentialState state;
+		private SspiTokenHelper2.CredentialState state;
 
 		/// <summary>
 		/// Creates a new IMAP instance.
@@ -323,7 +323,7 @@ namespace Asn1Codec
 		{
 			if (mechanism == 6)
 			{
-				((FirewallClient)this).UseSystemSspi = true;
+				((ProxySocket)this).UseSystemSspi = true;
 			}
 
 			base.SetStatus(mechanism);
@@ -1012,12 +1012,12 @@ namespace Asn1Codec
 
 		public string GetFirstHeader()
 		{
-			return LineParser.JoinValues(state.ClientContext, 0);
+			return HeaderParser.JoinValues(state.ClientContext, 0);
 		}
 
 		public string GetSecondHeader()
 		{
-			return LineParser.JoinValues(state.ClientContext, 1);
+			return HeaderParser.JoinValues(state.ClientContext, 1);
 		}
 
 		public int GetRecipientTotal()
@@ -1341,7 +1341,7 @@ namespace Asn1Codec
 			{
 				int end;
 				end = StringLengthHelper.J<string>(criteria, 583, 612);
-				if (CryptoHelpers.GetCharAt<string>(criteria, end - 1, 986, 1009) == ')')
+				if (TripleDesCore.GetCharAt<string>(criteria, end - 1, 986, 1009) == ')')
 				{
 					end--;
 				}
@@ -1430,7 +1430,7 @@ namespace Asn1Codec
 					// The byte count sits between the last "{" and the trailing "}". For "* 1
 					// FETCH (BODY[] {42}" the result is 42.
 					int start = StringFinder.J<string, string>(ResponseText, "{", 'ɭ', 620) + 1;
-					int length = KeyStoreEntry.LookupTableIndex<string>(PemEncodingHelper.SubstringRange(ResponseText, start, StringLengthHelper.J<string>(ResponseText, 454, 485) - 1), 'û', 142);
+					int length = SshCertificateStore.LookupTableIndex<string>(PemEncodingHelper.SubstringRange(ResponseText, start, StringLengthHelper.J<string>(ResponseText, 454, 485) - 1), 'û', 142);
 					builder.Append("\r\n");
 					// The expected literal size is recorded on channel 1 before the read, so the
 					// progress events raised below can report against that total.
@@ -1482,7 +1482,7 @@ namespace Asn1Codec
 						}
 						finally
 						{
-							TimedLockHelper.ExitLock<object>(lockObject, 626, 'ɼ');
+							CipherBlock2048.ExitLock<object>(lockObject, 626, 'ɼ');
 						}
 
 						if (this.gF != 19)
@@ -1508,7 +1508,7 @@ namespace Asn1Codec
 		{
 			try
 			{
-				return KeyStoreEntry.LookupTableIndex<string>(text, '4', 65);
+				return SshCertificateStore.LookupTableIndex<string>(text, '4', 65);
 			}
 			catch (Exception)
 			{
@@ -1595,7 +1595,7 @@ namespace Asn1Codec
 				int start;
 				// UIDVALIDITY is taken from a "[UIDVALIDITY n]" code. The search is
 				// case-insensitive, and it reads up to the closing "]".
-				start = CHTTPContextWrapper.IndexOfString<string, string>(FileServer.ToLowerText<string>(ResponseText, 123, 'w'), "uidvalidity", 89, 'r');
+				start = CHTTPContextWrapper.IndexOfString<string, string>(LocalFileTransfer.ToLowerText<string>(ResponseText, 123, 'w'), "uidvalidity", 89, 'r');
 				if (-1 == start)
 				{
 					return;
@@ -1887,7 +1887,7 @@ namespace Asn1Codec
 			}
 			else
 			{
-				string contentType = TemplateFormatter.X<object, object, object>(FileServer.ToLowerText<string>(token, 378, 'Ŷ'), '/', FileServer.ToLowerText<string>(tokens.b(), SessionBase.r, 'ʲ'), 899, 1020) as string;
+				string contentType = TemplateFormatter.X<object, object, object>(LocalFileTransfer.ToLowerText<string>(token, 378, 'Ŷ'), '/', LocalFileTransfer.ToLowerText<string>(tokens.b(), SessionBase.r, 'ʲ'), 899, 1020) as string;
 				string parameters = tokens.b();
 				string contentId = NilToEmpty(tokens.b());
 				tokens.b();
@@ -1917,7 +1917,7 @@ namespace Asn1Codec
 
 					// A message/rfc822 whose body is a single part has that body numbered as ".1".
 					// A multipart body uses the parent id as its prefix.
-					string nestedPart = StringLengthHelper.J<string>(nested, 711, 740) > 1 && CryptoHelpers.GetCharAt<string>(nested, 1, 171, 128) != CryptoHelpers.GetCharAt<string>("(", 0, 673, 650) ? AtomFeed.ConcatValues<string, string>(partNumber, ".1", 9, 48) : partNumber;
+					string nestedPart = StringLengthHelper.J<string>(nested, 711, 740) > 1 && TripleDesCore.GetCharAt<string>(nested, 1, 171, 128) != TripleDesCore.GetCharAt<string>("(", 0, 673, 650) ? AtomFeed.ConcatValues<string, string>(partNumber, ".1", 9, 48) : partNumber;
 					ParseBodyPart(nested, nestedPart, "");
 				}
 				else
@@ -2257,7 +2257,7 @@ namespace Asn1Codec
 				string value = lines[index];
 				// A line that starts with whitespace is a folded continuation, so it keeps an
 				// empty name and is appended to the previous header.
-				if (!CharClassifier.j(CryptoHelpers.GetCharAt<string>(lines[index], 0, 868, 847), '̟', 871))
+				if (!CharClassifier.j(TripleDesCore.GetCharAt<string>(lines[index], 0, 868, 847), '̟', 871))
 				{
 					int colon = CHTTPContextWrapper.IndexOfString<string, string>(lines[index], ":", 315, 'Đ');
 					if (colon > 0)
@@ -2411,7 +2411,7 @@ namespace Asn1Codec
 			int received = 0;
 			if (Poly1305Mac.EndsWithText<string, string>(ResponseText, "}", '®', '\u0086'))
 			{
-				total = KeyStoreEntry.LookupTableIndex<string>(PemEncodingHelper.SubstringRange(ResponseText, StringFinder.J<string, string>(ResponseText, "{", '¶', 183) + 1, StringLengthHelper.J<string>(ResponseText, 234, 201) - 1), 'È', 189);
+				total = SshCertificateStore.LookupTableIndex<string>(PemEncodingHelper.SubstringRange(ResponseText, StringFinder.J<string, string>(ResponseText, "{", '¶', 183) + 1, StringLengthHelper.J<string>(ResponseText, 234, 201) - 1), 'È', 189);
 			}
 			else
 			{
@@ -2422,7 +2422,7 @@ namespace Asn1Codec
 				bool quoted = false;
 				for (int index = 0; index < StringLengthHelper.J<string>(ResponseText, 77, 110); ++index)
 				{
-					char current = CryptoHelpers.GetCharAt<string>(ResponseText, index, 461, 486);
+					char current = TripleDesCore.GetCharAt<string>(ResponseText, index, 461, 486);
 					if (current == '"')
 					{
 						quoted = !quoted;
@@ -2451,7 +2451,7 @@ namespace Asn1Codec
 					}
 
 					int position = StringFinder.J<string, string>(ResponseText, last, '_', 94);
-					if (position > 0 && CryptoHelpers.GetCharAt<string>(ResponseText, position - 1, 681, 642) == '"')
+					if (position > 0 && TripleDesCore.GetCharAt<string>(ResponseText, position - 1, 681, 642) == '"')
 					{
 						ResponseText = last;
 					}
@@ -2880,7 +2880,7 @@ namespace Asn1Codec
 			}
 			finally
 			{
-				TimedLockHelper.ExitLock<object>(lockObject, 89, 'W');
+				CipherBlock2048.ExitLock<object>(lockObject, 89, 'W');
 			}
 
 			try
@@ -3003,7 +3003,7 @@ namespace Asn1Codec
 							case 4:
 							{
 								this.ExecuteCommand("AUTHENTICATE PLAIN");
-								NullSeparatedAuthenticator plain = new NullSeparatedAuthenticator();
+								PlainAuthenticator plain = new PlainAuthenticator();
 								plain.SetMode(1);
 								this.SendLine(plain.BuildAuthorization(nR, this.nn, this.nv), true);
 								break;
@@ -3767,7 +3767,7 @@ namespace Asn1Codec
 			// MessageInfoLimit follows the same rule: -1 means no limit, and 0 stores nothing.
 			if (state.ExtendedFlags == -1 || (state.ExtendedFlags > 0 && GetMessageLimitCount() < state.ExtendedFlags))
 			{
-				state.ChannelContext.AddItem(new LogEntry(uid, subject, date, from, flags, size, messageIdentifier, thread, labels));
+				state.ChannelContext.AddItem(new RecordEntry(uid, subject, date, from, flags, size, messageIdentifier, thread, labels));
 			}
 
 			if (state.SecurityStatus != null && !quietMessageInfo)
@@ -3780,7 +3780,7 @@ namespace Asn1Codec
 		{
 			if (this.messagePartLimit == -1 || (this.messagePartLimit > 0 && GetMessageCount() < this.messagePartLimit))
 			{
-				state.ServerContext.AddItem(new ConfigEntry(partIdentifier, size, contentType, name, encoding, parameters, parentSubtype, contentId, disposition));
+				state.ServerContext.AddItem(new ServiceRecord(partIdentifier, size, contentType, name, encoding, parameters, parentSubtype, contentId, disposition));
 			}
 
 			if (state.SecurityStatus != null && !quietMessageInfo)

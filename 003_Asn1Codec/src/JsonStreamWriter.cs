@@ -20,7 +20,7 @@ namespace Asn1Codec
         public const int PropertyAction = 4;
 
         // Private members.
-        private JsonDomNavigator navigator;
+        private JsonTextReader navigator;
         private StringBuilder outputText;
         private string inputPath;
         private StreamAdapter inputStream;
@@ -68,7 +68,7 @@ namespace Asn1Codec
             {
                 settings.C = (ILogSink)owner;
             }
-            navigator = new JsonDomNavigator(this, aqf);
+            navigator = new JsonTextReader(this, aqf);
             ((SessionBase)this).M.H("UTF-8");
             // A OpmlException from the first Reset is ignored, so construction still succeeds.
             try
@@ -400,7 +400,7 @@ namespace Asn1Codec
                     break;
                 case 4:
                     token = TokenBool;
-                    value = nsoftware.core.CHTTPContextWrapper.TrimString<string>(FileServer.ToLowerText<string>(value, 719, '˃'), 'F', 111);
+                    value = nsoftware.core.CHTTPContextWrapper.TrimString<string>(LocalFileTransfer.ToLowerText<string>(value, 719, '˃'), 'F', 111);
                     break;
                 case 5:
                     token = TokenNull;

@@ -4,12 +4,12 @@ using nsoftware.Sys.Internal.Public;
 namespace Asn1Codec{
 
   internal sealed class KerberosClient {
-    private SignerSequence.KerberosContext context;
+    private SignedDataEncoder2.KerberosContext context;
 
     public KerberosClient() {
       // Every instance method passes context.KerberosTicket along, so it must be non-null once
       // construction finishes.
-      this.context = new SignerSequence.KerberosContext();
+      this.context = new SignedDataEncoder2.KerberosContext();
       Kerberos initial = null;
       this.context.KerberosTicket = initial;
       this.context.KerberosTicket = new Kerberos();
@@ -28,7 +28,7 @@ namespace Asn1Codec{
       return result;
     }
     public static void RaiseAlert() {
-      ConfigTripleSequence.ClearCredentialCache('\u01DF', 423);
+      VersionedDataSequence.ClearCredentialCache('\u01DF', 423);
     }
     public static int ReadCount() {
       int count = RdnSequenceWriter.QueryNativeStatus(544, '\u024F');
@@ -73,11 +73,11 @@ namespace Asn1Codec{
     }
     public byte[] ReadTicket(byte[] data) {
       // A result that is not a byte array becomes null here, so callers must check for null.
-      object ticket = ExtensionCollection.SignData(this.context.KerberosTicket, data, 654, 720);
+      object ticket = SubjectAltNameSequence.SignData(this.context.KerberosTicket, data, 654, 720);
       return ticket as byte[];
     }
     public void SendTicket(byte[] data, byte[] signature) {
-      KerberosAuthExtension.VerifyKerberosSignature(this.context.KerberosTicket, data, signature, '\u03E9', 899);
+      SignedDataEncoder2.VerifyKerberosSignature(this.context.KerberosTicket, data, signature, '\u03E9', 899);
     }
     public string LookupPrincipal(string name) {
       // The cast throws InvalidCastException when the lookup returns a non-string, unlike GetRealm
@@ -90,7 +90,7 @@ namespace Asn1Codec{
       /// <summary>
       /// The constructor leaves Batches null until a caller assigns a list.
       /// </summary>
-      internal System.Collections.Generic.List<System.Collections.Generic.List<XmlAttribute>> Batches;
+      internal System.Collections.Generic.List<System.Collections.Generic.List<NameValueAttribute>> Batches;
       internal PendingBatches() {
       }
     }

@@ -8,13 +8,13 @@ namespace Asn1Codec
 	/// </summary>
 	internal sealed class KeyRing2 : ConnectionBase, System.ICloneable
 	{
-		private ControlIndexValue keyPacket;
-		private DocumentProperties.ExtraState state;
+		private DsaKeyPacket keyPacket;
+		private DocumentProperty.ExtraState state;
 
 		public KeyRing2()
 		{
-			state = new DocumentProperties.ExtraState();
-			keyPacket = new ControlIndexValue();
+			state = new DocumentProperty.ExtraState();
+			keyPacket = new DsaKeyPacket();
 			object list = new EntryList();
 			state.Extras = list as EntryList;
 			keyPacket.Reset();
@@ -24,15 +24,15 @@ namespace Asn1Codec
 		/// Appends the given key's tag and body to the packet reset in the constructor, so calling
 		/// this twice adds to the existing content.
 		/// </summary>
-		internal void ImportKey(ControlIndexValue key)
+		internal void ImportKey(DsaKeyPacket key)
 		{
 			keyPacket.Append(key.GetDnTag(), key.GetOsMajor());
 		}
 
-		public ControlIndexValue GetOsMajor()
+		public DsaKeyPacket GetOsMajor()
 		{
 			OpenPgpPacket packet = keyPacket;
-			return (ControlIndexValue)(object)packet;
+			return (DsaKeyPacket)(object)packet;
 		}
 
 		public void AddEntry(SignaturePacket signature)

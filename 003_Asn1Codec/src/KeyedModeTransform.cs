@@ -3,7 +3,7 @@ namespace Asn1Codec
 	using System;
 	using System.Security.Cryptography;
 
-	internal sealed class KeyedModeTransform : BlockCipherModeBase
+	internal sealed class KeyedModeTransform : PaddedCipherTransform
 	{
 		private DataSource.KeyState ourBlowfish;
 		private int expandedKeyLength;

@@ -141,7 +141,7 @@ namespace Asn1Codec {
 		
 		protected internal EntryList openElementNames;
 		
-		private ScopeStack2 scopeStack;
+		private NamespaceScopeStack scopeStack;
 		
 		protected internal EntryList namespaceList;
 		
@@ -149,9 +149,9 @@ namespace Asn1Codec {
 		
 		protected internal EntryList attributeList;
 		
-		protected internal XmlElement currentNode;
+		protected internal XPathNode currentNode;
 		
-		protected internal XmlElement contextNode;
+		protected internal XPathNode contextNode;
 		
 		private string extraNameChars;
 
@@ -512,7 +512,7 @@ namespace Asn1Codec {
 			{
 				string prefix = value.Substring(0, index);
 				string uri = value.Substring((index + 1));
-				XmlAttribute declaration = new XmlAttribute(uri, prefix);
+				NameValueAttribute declaration = new NameValueAttribute(uri, prefix);
 				if (this.namespacesEnabled)
 				{
 					this.namespaceList.Add(declaration);
@@ -609,7 +609,7 @@ namespace Asn1Codec {
 		private void InitializeCollections()
 		{
 			this.openElementNames = new EntryList();
-			this.scopeStack = new ScopeStack2();
+			this.scopeStack = new NamespaceScopeStack();
 			this.attributeList = new EntryList();
 			this.namespaceList = new EntryList();
 			this.ResetState();
@@ -637,7 +637,7 @@ namespace Asn1Codec {
 			this.contextNode = null;
 			this.attributeList.Clear();
 			this.namespaceList.Clear();
-			this.context.k = new NameTable();
+			this.context.k = new StringInternPool();
 			this.textBuffer = new System.Text.StringBuilder();
 			this.SetStoreName("utf-8");
 		}
@@ -649,13 +649,13 @@ namespace Asn1Codec {
 		
 		internal string GetAttributeNameAt(int index)
 		{
-			QualifiedName attribute = (QualifiedName)(this.attributeList.GetItem(index));
+			SettingEntry attribute = (SettingEntry)(this.attributeList.GetItem(index));
 			return attribute.GetLocalName();
 		}
 		
 		internal string GetAttributeValueAt(int index)
 		{
-			QualifiedName attribute = (QualifiedName)(this.attributeList.GetItem(index));
+			SettingEntry attribute = (SettingEntry)(this.attributeList.GetItem(index));
 			return attribute.GetValue();
 		}
 		
@@ -663,7 +663,7 @@ namespace Asn1Codec {
 		{
 			for (int i = 0; i < this.attributeList.ItemCount(); i++)
 			{
-				QualifiedName attribute = (QualifiedName)(this.attributeList.GetItem(i));
+				SettingEntry attribute = (SettingEntry)(this.attributeList.GetItem(i));
 				if (attribute.GetLocalName() == name)
 				{
 					return attribute.GetValue();
@@ -684,7 +684,7 @@ namespace Asn1Codec {
 			}
 			for (int i = 0; i < this.attributeList.ItemCount(); i++)
 			{
-				QualifiedName attribute = (QualifiedName)(this.attributeList.GetItem(i));
+				SettingEntry attribute = (SettingEntry)(this.attributeList.GetItem(i));
 				if (PemEncodingHelper.EqualsIgnoreCase(attribute.GetLocalName(), name))
 				{
 					return attribute.GetValue();
@@ -874,13 +874,13 @@ namespace Asn1Codec {
 		
 		public void LoadText(string text)
 		{
-			CertificateReader reader = new CertificateReader();
+			LicenseReader reader = new LicenseReader();
 			reader.Load(this, text);
 		}
 		
 		public void LoadStream(StreamAdapter stream)
 		{
-			CertificateReader reader = new CertificateReader();
+			LicenseReader reader = new LicenseReader();
 			reader.LoadFrom(this, stream, false);
 		}
 		
@@ -908,7 +908,7 @@ namespace Asn1Codec {
 			{
 				throw new OpmlException(210, "BuildDOM must have been enabled when parsing the file");
 			}
-			CertificateWriter writer = new CertificateWriter();
+			LicenseWriter writer = new LicenseWriter();
 			writer.Save(this, path);
 		}
 		
@@ -929,13 +929,13 @@ namespace Asn1Codec {
 		
 		internal void AddAttribute(string localName, string namespaceUri, string prefix, string value)
 		{
-			this.attributeList.Add(new QualifiedName(localName, namespaceUri, prefix, value));
+			this.attributeList.Add(new SettingEntry(localName, namespaceUri, prefix, value));
 		}
 		
-		public XmlElement GetElementAt(int index)
+		public XPathNode GetElementAt(int index)
 		{
 			this.CheckElementIndex(index);
-			return this.contextNode.GetSiblingAt(index) as XmlElement;
+			return this.contextNode.GetSiblingAt(index) as XPathNode;
 		}
 		
 		internal void CheckElementIndex(int index)
@@ -969,10 +969,10 @@ namespace Asn1Codec {
 			return this.contextNode.CountChildren();
 		}
 		
-		public XmlAttribute GetNamespaceAt(int index)
+		public NameValueAttribute GetNamespaceAt(int index)
 		{
 			this.CheckNamespaceIndex(index);
-			return (XmlAttribute)(this.namespaceList.GetItem(index));
+			return (NameValueAttribute)(this.namespaceList.GetItem(index));
 		}
 		
 		internal void CheckNamespaceIndex(int index)
@@ -1325,7 +1325,7 @@ namespace Asn1Codec {
 			return (this.SelectNode(xpath) != null);
 		}
 		
-		public XmlElement SelectNode(string xpath)
+		public XPathNode SelectNode(string xpath)
 		{
 			if (xpath == this.context.b && TripleDesHelper.MatchStrings<string, string>(this.context.b, "/", 818, 769))
 			{
@@ -1338,7 +1338,7 @@ namespace Asn1Codec {
 				absolute = true;
 				xpath = xpath.Substring(1);
 			}
-			XmlElement node;
+			XPathNode node;
 			if (absolute || this.contextNode == null)
 			{
 				node = this.currentNode;
@@ -1378,7 +1378,7 @@ namespace Asn1Codec {
 			{
 				throw new OpmlException(210, "DOM tree unavailable (set BuildDOM to true and reparse).");
 			}
-			XmlElement node = this.SelectNode(xpath);
+			XPathNode node = this.SelectNode(xpath);
 			if (node != null)
 			{
 				this.contextNode = node;
@@ -1621,7 +1621,7 @@ namespace Asn1Codec {
 					prefix = this.attributeName.Substring((index + 1));
 				}
 				string uri = this.GetCurrentName();
-				XmlAttribute declaration = new XmlAttribute(uri, prefix);
+				NameValueAttribute declaration = new NameValueAttribute(uri, prefix);
 				if (this.namespacesEnabled)
 				{
 					this.namespaceList.Add(declaration);
@@ -1629,7 +1629,7 @@ namespace Asn1Codec {
 				this.scopeStack.AddAttribute(declaration);
 				for (int i = 0; i < this.attributeList.ItemCount(); i++)
 				{
-					QualifiedName attribute = (QualifiedName)(this.attributeList.GetItemAt(i));
+					SettingEntry attribute = (SettingEntry)(this.attributeList.GetItemAt(i));
 					if (attribute != null && prefix == attribute.GetPrefix())
 					{
 						attribute.SetNamespaceUri(uri);
@@ -1685,7 +1685,7 @@ namespace Asn1Codec {
 				this.OnStartElement(name.Directory, name.LocalName, this.elementName, empty);
 				if (this.context.a)
 				{
-					this.currentNode = new XmlElement(this.currentNode, name, this.attributeList, this.namespaceList, this.elementStart, this.PQ);
+					this.currentNode = new XPathNode(this.currentNode, name, this.attributeList, this.namespaceList, this.elementStart, this.PQ);
 				}
 			}
 			else
@@ -1751,7 +1751,7 @@ namespace Asn1Codec {
 							}
 						}
 					}
-					XmlElement parent = this.currentNode.GetParent() as XmlElement;
+					XPathNode parent = this.currentNode.GetParent() as XPathNode;
 					if (parent != null)
 					{
 						parent.AppendChild(this.currentNode);
@@ -1765,7 +1765,7 @@ namespace Asn1Codec {
 						throw new OpmlException(UnbalancedTagError, (UnbalancedTagMessage + name));
 					}
 					this.openElementNames.RemoveAtIndex((this.openElementNames.ItemCount() - 1));
-					System.Collections.Generic.List<XmlAttribute> scope = (System.Collections.Generic.List<XmlAttribute>)this.scopeStack.GetCurrentScope();
+					System.Collections.Generic.List<NameValueAttribute> scope = (System.Collections.Generic.List<NameValueAttribute>)this.scopeStack.GetCurrentScope();
 					if (scope != null)
 					{
 						for (int i = 0; i < scope.Count; i++)
@@ -1824,7 +1824,7 @@ namespace Asn1Codec {
 						}
 						else
 						{
-							this.attributeList.Add(new QualifiedName(name, "", "", value));
+							this.attributeList.Add(new SettingEntry(name, "", "", value));
 						}
 					}
 					while (match.Advance());
@@ -1915,7 +1915,7 @@ namespace Asn1Codec {
 		
 		private string LookupElementNamespace(string prefix)
 		{
-			XmlAttribute declaration = (XmlAttribute)this.scopeStack.FindAttribute(prefix);
+			NameValueAttribute declaration = (NameValueAttribute)this.scopeStack.FindAttribute(prefix);
 			if (declaration == null)
 			{
 				string message = "Unknown element prefix (can\'t find namespace).";
@@ -1935,7 +1935,7 @@ namespace Asn1Codec {
 			{
 				return "";
 			}
-			XmlAttribute declaration = (XmlAttribute)this.scopeStack.FindAttribute(prefix);
+			NameValueAttribute declaration = (NameValueAttribute)this.scopeStack.FindAttribute(prefix);
 			if (declaration == null)
 			{
 				string message = "Unknown attribute prefix (can\'t find namespace).";

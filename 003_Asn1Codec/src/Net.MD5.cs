@@ -8,7 +8,7 @@ using System.Windows.Forms;
 
 namespace Asn1Codec
 {
-	internal sealed class HmacSigner : HmacHelper {
+	internal sealed class HmacSigner : HmacUtil {
 		internal byte[] KeyBytes;
 
 		internal System.Security.Cryptography.HashAlgorithm Hasher;
@@ -25,11 +25,11 @@ namespace Asn1Codec
 			}
 
 			// The key is normalized once here so each ComputeMac call gets a full 64-byte block.
-			KeyBytes = HmacHelper.NormalizeKey(Hasher, key);
+			KeyBytes = HmacUtil.NormalizeKey(Hasher, key);
 		}
 
 		public byte[] ComputeMac(byte[] data) {
-			return HmacHelper.ComputeHmac(Hasher, KeyBytes, data);
+			return HmacUtil.ComputeHmac(Hasher, KeyBytes, data);
 		}
 
 		internal static DialogResult ShowMessageBox<T0, T1>(T1 text, T0 caption, MessageBoxButtons buttons, MessageBoxIcon icon, short key, char salt) where T0 : class where T1 : class {

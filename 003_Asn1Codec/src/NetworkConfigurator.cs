@@ -37,7 +37,7 @@ internal sealed class NetworkConfigurator : TarHeader {
 	                     where T1 : class
 	{
 		// Runs before the gate, so entry 405 changes even when the lookup is skipped.
-		ByteCodes.SharedBytes[405] = (byte)((ByteCodes.SharedBytes[405] | check) & 193);
+		HmacSha12.SharedBytes[405] = (byte)((HmacSha12.SharedBytes[405] | check) & 193);
 		if (((key ^ check) - 45) == 0) {
 			// A host of any class other than string throws InvalidCastException here.
 			CDNSAPIDLL.GetDNSRecords((string)(object)host, recordType, callback);

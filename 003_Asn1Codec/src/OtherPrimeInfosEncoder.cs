@@ -14,7 +14,7 @@ namespace Asn1Codec {
   /// <summary>
   /// Encodes the list of additional RSA primes as a SEQUENCE of PrimeInfoSequence items.
   /// </summary>
-  internal sealed class OtherPrimeInfosEncoder : FilterChain {
+  internal sealed class OtherPrimeInfosEncoder : NodeListBase {
     
     public OtherPrimeInfosEncoder() {
       ExpectedTag = 0x30;
@@ -25,10 +25,10 @@ namespace Asn1Codec {
       for (int i = 0; i < Items.Count(); i++) {
         // Any other item type throws error 0xde. Nothing is written to the outer encoder in that
         // case.
-        if (!(Items.Get(i) is PrimeInfoSequence)) {
+        if (!(Items.Get(i) is VersionedDataSequence)) {
           throw new OpmlException(0xde, "Type validation error in OtherPrimeInfos.");
         }
-        ((PrimeInfoSequence)Items.Get(i)).Encode(codec);
+        ((VersionedDataSequence)Items.Get(i)).Encode(codec);
       }
       codec.SetTag(ExpectedTag);
       encoder.WriteEncoded(codec.EncodeValue());
@@ -38,7 +38,7 @@ namespace Asn1Codec {
     /// Decoded list elements are created as PrimeInfoSequence.
     /// </summary>
     protected internal override Asn1Reader CreateLink() {
-      PrimeInfoSequence primeInfo = new PrimeInfoSequence();
+      VersionedDataSequence primeInfo = new VersionedDataSequence();
       return primeInfo;
     }
     internal static void CloseReader<T0>(T0 reader, int key1, int key2) where T0 : System.IO.TextReader {

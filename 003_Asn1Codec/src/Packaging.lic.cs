@@ -345,7 +345,7 @@ namespace Asn1Codec
 	internal interface INetworkService
 	{
 		void AddCertificate(string storeName, int storeType, int flags, int keyUsage, ByteSource certificate, TableInfo2 profile, EntryList extensions, string subject, int validity, string password);
-		void CopyCertificates(CertificateStore2 store);
+		void CopyCertificates(CertificateManager store);
 		void RemoveCertificates(string subject);
 		TableInfo2 FindCertificate(string storeName, byte[] thumbprint);
 		TableInfo2 FindCertificate(string storeName, string subject);

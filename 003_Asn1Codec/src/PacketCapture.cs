@@ -11,7 +11,7 @@ namespace Asn1Codec
 	/// file read in chunks. Each IPv4 header is decoded and handed to the owner; frames that are
 	/// not IP are reported through ReportMessage.
 	/// </summary>
-	internal sealed class PacketCapture : UdpSocket
+	internal sealed class PacketCapture : UdpControl
 	{
 		private const int ErrReadPacket = 650;
 
@@ -255,7 +255,7 @@ namespace Asn1Codec
 							if (!flag)
 							{
 								PacketCapture capture = this;
-								TypedPacketBuffer typedBuffer = new TypedPacketBuffer();
+								BigEndianBuffer typedBuffer = new BigEndianBuffer();
 								capture.recordState.X = typedBuffer;
 							}
 							else

@@ -3,7 +3,7 @@ namespace Asn1Codec
 	/// <summary>
 	/// Symmetric encryption class.
 	/// </summary>
-	internal sealed class PayloadParameter : CipherEngine
+	internal sealed class PayloadParameter : CryptoStreamProcessor
 	{
 		/// <summary>
 		/// Create or initialize a new instance of <see cref="T:Asn1Codec.PayloadParameter" />.

@@ -2,7 +2,7 @@ namespace Asn1Codec {
     using MelmeTro;
     using System.Security.Cryptography;
 
-    internal sealed class PgpDecryptor : Pop3Client, IDocumentWriter {
+    internal sealed class PgpDecryptor : Pop3Session, IDocumentWriter {
         private IPackWriter writer;
         private PrivateKeyEntry.KeyDescriptor state;
         public PgpDecryptor(object owner, object context) : base(owner, context) {

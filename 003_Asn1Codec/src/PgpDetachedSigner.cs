@@ -164,7 +164,7 @@ namespace Asn1Codec {
                     if (!test) {
                         HtmlRenderer.SetUseMemoryMode(true);
                         HtmlRenderer.StartSign();
-                        base.GetHost().Add(new ConnectionEndpoint(((string) GetAttachment(index).i()) + ".sig", new ByteStream2(HtmlRenderer.GetOutputMessage())));
+                        base.GetHost().Add(new AttachmentRecord(((string) GetAttachment(index).i()) + ".sig", new ByteStream2(HtmlRenderer.GetOutputMessage())));
                         test = !fromStream;
                         if (!test) {
                             try {

@@ -3,11 +3,11 @@ namespace Asn1Codec {
     using System;
     using System.IO;
 
-    internal sealed class PgpEncoder : MimeMessage, IDocumentWriter {
+    internal sealed class PgpEncoder : MailMessage, IDocumentWriter {
         private PgpProcessor processor;
-        private OperationRunner.Completion completion;
+        private OperationDispatcher.Completion completion;
         public PgpEncoder(object owner, object context) : base(owner, context) {
-            completion = new OperationRunner.Completion();
+            completion = new OperationDispatcher.Completion();
             eventSink = new ByteBuffer2();
             bool notEmitter;
             object none = null;
@@ -165,7 +165,7 @@ namespace Asn1Codec {
                     if (!test) {
                         processor.SetUseMemoryMode(true);
                         processor.StartSign();
-                        base.GetLevel().Add(new ConnectionEndpoint(((string) GetAttachment(index).i()) + ".sig", new ByteStream2(processor.GetOutputMessage())));
+                        base.GetLevel().Add(new AttachmentRecord(((string) GetAttachment(index).i()) + ".sig", new ByteStream2(processor.GetOutputMessage())));
                         test = !fromStream;
                         if (!test) {
                             try {

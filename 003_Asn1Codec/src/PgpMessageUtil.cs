@@ -200,7 +200,7 @@ namespace Asn1Codec
 						}
 						// Plain parts are copied unchanged. Decoded parts are rebuilt with the
 						// original headers and encoding.
-						DavLockEntry.AddAndGetIndex<ArrayList, object>(result.GetParts(), num4 == 0 ? body.GetPart(i) : new MimeEntity(s.GetText(), num2, array), 'ɿ', 623);
+						DavLockEntry.AddAndGetIndex<ArrayList, object>(result.GetParts(), num4 == 0 ? body.GetPart(i) : new MimePart(s.GetText(), num2, array), 'ɿ', 623);
 						// Decrypted attachments lose a trailing ".pgp" or ".gpg" from both file
 						// name and name, for example "x.doc.gpg" becomes "x.doc".
 						if (num4 == 1 && flag)

@@ -4,7 +4,7 @@ namespace Asn1Codec
     /// The outer SEQUENCE (tag 48, 0x30) of ContentInfo entries. Encoding checks every item's type
     /// before writing it, and decoding creates one ContentInfoCodec per element.
     /// </summary>
-    internal sealed class ContentInfoSequence : FilterChain
+    internal sealed class ContentInfoSequence : NodeListBase
     {
         public ContentInfoSequence()
         {
@@ -18,12 +18,12 @@ namespace Asn1Codec
             {
                 // Writing stops at the first item of the wrong type. Items already written to
                 // inner are dropped along with it, so nothing partial reaches encoder.
-                if(!(Items.GetItemAt(index) is ContentInfoCodec))
+                if(!(Items.GetItemAt(index) is ContentTypeDispatcher))
                 {
                     throw new OpmlException(222, "Type validation error in ContentInfos.");
                 }
 
-                ((ContentInfoCodec)Items.GetItemAt(index)).Encode(inner);
+                ((ContentTypeDispatcher)Items.GetItemAt(index)).Encode(inner);
             }
 
             // Children are gathered in a separate codec first so the outer length can be computed
@@ -34,7 +34,7 @@ namespace Asn1Codec
 
         protected internal override Asn1Reader CreateLink()
         {
-            return new ContentInfoCodec();
+            return new ContentTypeDispatcher();
         }
     }
 
@@ -42,7 +42,7 @@ namespace Asn1Codec
     /// SafeContents: a SEQUENCE of SafeBag elements. It is checked and encoded the same way as
     /// ContentInfoSequence.
     /// </summary>
-    internal sealed class SafeBagSequence : FilterChain
+    internal sealed class SafeBagSequence : NodeListBase
     {
         public SafeBagSequence()
         {
@@ -250,7 +250,7 @@ namespace Asn1Codec
     /// <summary>
     /// A SET (tag 49) of bag attributes. Every element must be a Pkcs12Attribute when encoded.
     /// </summary>
-    internal sealed class Pkcs12AttributeSet : FilterChain
+    internal sealed class Pkcs12AttributeSet : NodeListBase
     {
         public Pkcs12AttributeSet()
         {
@@ -563,7 +563,7 @@ namespace Asn1Codec
         [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto)]
         internal struct HashState
         {
-            internal JsonDomNavigator Data;
+            internal JsonTextReader Data;
         }
     }
 }

@@ -2,7 +2,7 @@ using System;
 
 namespace Asn1Codec {
 // internal
-	internal sealed class Pkcs7Reader : KeyStoreEntry, INetworkService {
+	internal sealed class Pkcs7Reader : SshCertificateStore, INetworkService {
 		protected internal Pkcs7Reader() {}
 
 		// Overridden Methods
@@ -52,7 +52,7 @@ namespace Asn1Codec {
 		}
 
 		private void initFromP7B(byte[] p7b) {
-			ContentInfoCodec obo = new ContentInfoCodec();
+			ContentTypeDispatcher obo = new ContentTypeDispatcher();
 			obo.ReadRequired(p7b);
 
 			// Only SignedData content is accepted. Any other PKCS#7 content type fails with 271.
@@ -122,8 +122,8 @@ namespace Asn1Codec {
 		/**
 		 * Create a PKCS7 data structure from scratch.
 		 */
-		public static ContentInfoCodec ReadOutputBytes() {
-			ContentInfoCodec p7b = new ContentInfoCodec();
+		public static ContentTypeDispatcher ReadOutputBytes() {
+			ContentTypeDispatcher p7b = new ContentTypeDispatcher();
 			p7b.AttributesField = new OptionalChild();
 			SignedData sd = new SignedData();
 			p7b.AttributesField.Child = sd;
@@ -140,7 +140,7 @@ namespace Asn1Codec {
 		/**
 		 * Add a cert (in binary form, usually .cer) to a new PKCS7 data structure.
 		 */
-		public static void AddCertificate(ContentInfoCodec p7b, byte[] cert) {
+		public static void AddCertificate(ContentTypeDispatcher p7b, byte[] cert) {
 			if (p7b.AttributesField == null) {
 				p7b.AttributesField = new OptionalChild();
 			}

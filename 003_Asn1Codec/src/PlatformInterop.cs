@@ -80,7 +80,7 @@ namespace Asn1Codec {
 			int pass = 0;
 			int high, low;
 			byte[] selectBytes = RcpSession.ProbeBuffer;
-			byte[] exitBytes = ByteCodes.Table;
+			byte[] exitBytes = HmacSha12.Table;
 			int state = 3;
 			while (true) {
 				switch (state) {

@@ -39,23 +39,23 @@ namespace Asn1Codec {
 			return name as string;
 		}
 
-		public XmlAttribute AddField(string fieldValue, string fieldName) {
-			ConnectionBase field = new XmlAttribute(fieldName, fieldValue);
+		public NameValueAttribute AddField(string fieldValue, string fieldName) {
+			ConnectionBase field = new NameValueAttribute(fieldName, fieldValue);
 
-			DavLockEntry.AddAndGetIndex<System.Collections.ArrayList, object>(Fields, (object) field as XmlAttribute, '̲', 802);
+			DavLockEntry.AddAndGetIndex<System.Collections.ArrayList, object>(Fields, (object) field as NameValueAttribute, '̲', 802);
 
-			object result = (XmlAttribute) field;
-			return result as XmlAttribute;
+			object result = (NameValueAttribute) field;
+			return result as NameValueAttribute;
 		}
 
-		public XmlAttribute FindField(string name) {
+		public NameValueAttribute FindField(string name) {
 			// Searches from the end, so the most recently added field with a matching name wins.
 			int i = (Fields.ItemCount() - 1);
 			while (i >= 0) {
-				ConnectionBase field = (XmlAttribute) Fields.GetItemAt(i);
+				ConnectionBase field = (NameValueAttribute) Fields.GetItemAt(i);
 
-				if (XmlName.AreEqual<string, string>(((object) field as XmlAttribute).GetTag(), name, 995, 916)) {
-					return (XmlAttribute) field;
+				if (XmlName.AreEqual<string, string>(((object) field as NameValueAttribute).GetTag(), name, 995, 916)) {
+					return (NameValueAttribute) field;
 				}
 
 				i--;

@@ -63,7 +63,7 @@ namespace Asn1Codec
 
         public void Close()
         {
-            ProgressSink.CloseStream<Stream>(this.holder.Stream, 'ν', 'ξ');
+            SecondaryForwarder.CloseStream<Stream>(this.holder.Stream, 'ν', 'ξ');
         }
 
         public long GetPosition()
@@ -174,7 +174,7 @@ namespace Asn1Codec
         {
             try
             {
-                DotUnstuffingStream.ResizeStream<Stream>(this.holder.Stream, length, 106, 12);
+                DotStuffedFileReader.ResizeStream<Stream>(this.holder.Stream, length, 106, 12);
             }
             catch (Exception ex)
             {

@@ -41,7 +41,7 @@ namespace Asn1Codec {
     }
 
     public void Close() {
-      ProgressSink.CloseStream<Stream>(stream, '\u01B7', '\u01B4');
+      SecondaryForwarder.CloseStream<Stream>(stream, '\u01B7', '\u01B4');
     }
 
     public long Position() {
@@ -123,7 +123,7 @@ namespace Asn1Codec {
     }
 
     public void SetLength(long newLength) {
-      DotUnstuffingStream.ResizeStream<Stream>(stream, newLength, 914, 1012);
+      DotStuffedFileReader.ResizeStream<Stream>(stream, newLength, 914, 1012);
     }
 
     public void WriteByte(int b) {

@@ -1,6 +1,6 @@
 namespace Asn1Codec
 {
-    internal sealed class RdnSequenceCodec : FilterChain
+    internal sealed class RdnSequenceCodec : NodeListBase
     {
         public RdnSequenceCodec()
         {
@@ -12,7 +12,7 @@ namespace Asn1Codec
             BerCodec sequence = new BerCodec();
             for (int index = 0; index < Count(); index++)
             {
-                SignerSequence entry = GetAt(index) as SignerSequence;
+                SignedDataEncoder2 entry = GetAt(index) as SignedDataEncoder2;
                 if (entry == null)
                     throw new OpmlException(222, "Type validation error in RDNSequence.");
                 entry.Encode(sequence);
@@ -23,7 +23,7 @@ namespace Asn1Codec
 
         protected internal override Asn1Reader CreateLink()
         {
-            return new SignerSequence();
+            return new SignedDataEncoder2();
         }
 
         internal sealed class RdnEntryState

@@ -97,7 +97,7 @@ namespace Asn1Codec
             internal int
             Index;
 
-            internal DavResponseParser Target;
+            internal MultiStatusHandler Target;
 
             internal EntryList Parent;
 

@@ -8,7 +8,7 @@ namespace Asn1Codec
     using System.Security.Cryptography;
 
     internal sealed class ReflectiveCryptoConfig :
-        CryptoProvider
+        CryptoProviderBase2
     {
         /// <summary>
         /// Names whose first character is not an upper-case letter get that character replaced
@@ -18,7 +18,7 @@ namespace Asn1Codec
         {
             char first;
 
-            first = CryptoHelpers.GetCharAt(name, 0, 442, 401);
+            first = TripleDesCore.GetCharAt(name, 0, 442, 401);
             switch (StatusException.IsUpperLetter(first, 596, 582))
             {
                 case false:
@@ -107,7 +107,7 @@ namespace Asn1Codec
             string empty = "";
             this.providerName = empty;
             this.providerState = null;
-            this.providerState = CryptoProvider.CreateFromType(DnsClientBase.ResolveType(name, 58, 'v'));
+            this.providerState = CryptoProviderBase2.CreateFromType(UdpRequestBase.ResolveType(name, 58, 'v'));
             this.providerName = name;
         }
         public override string ProviderName()
@@ -236,7 +236,7 @@ namespace Asn1Codec
             int pass = 0;
             int state = 1;
             char[] table1 = ArrayCopier.Ht;
-            byte[] table2 = ByteCodes.m;
+            byte[] table2 = HmacSha12.m;
             int[] table3 = CimdMessage.ErrorTextTable;
             char[] table4 = Key128Transform.E;
             char[] table5 = TokenBuilder.CharTable;

@@ -5,7 +5,7 @@ namespace Asn1Codec
 /// <summary>
 /// HMAC over RIPEMD160 with a 64-byte block.
 /// </summary>
-internal sealed class RoundingHelper : HashProvider
+internal sealed class RoundingHelper : HmacAlgorithmBase
 {
     public RoundingHelper() : this(default(byte[]))
     {

@@ -23,7 +23,7 @@ namespace Asn1Codec
         String principalName;
         IntPtr authData;
 
-        SequencePairCodec.HandshakeState state = new SequencePairCodec.HandshakeState();
+        TwoIntegerSequence.HandshakeState state = new TwoIntegerSequence.HandshakeState();
 
         // This destructor will run only if the Dispose method
         // does not get called.

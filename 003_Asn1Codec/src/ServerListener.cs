@@ -74,7 +74,7 @@ namespace Asn1Codec {
         W.M.Sq("RequestClientCert=" + requestClientCert);
         // Resolves the application directory from the location of this assembly; startup is
         // aborted below if the result fails the check.
-        string appDir = CryptoHelpers.GetPathPart<FileSystemInfo>(DirectoryFactory.v<DirectoryInfo>(SourceReadStream.GetParentDirectory<string>(AssemblyProvider.T<System.Reflection.Assembly>(EncryptingWriter.ResolveAssembly<Type>(typeof(ServerListener), 57, 41), 744, 674), 817, 878), '\u01E2', '\u01A9'), 494, 453);
+        string appDir = TripleDesCore.GetPathPart<FileSystemInfo>(DirectoryFactory.v<DirectoryInfo>(SourceReadStream.GetParentDirectory<string>(AssemblyProvider.T<System.Reflection.Assembly>(EncryptionWriter.ResolveAssembly<Type>(typeof(ServerListener), 57, 41), 744, 674), 817, 878), '\u01E2', '\u01A9'), 494, 453);
         if (!ExtensionChecks.F<string>(appDir, 24, 'U')) {
           throw new Exception("Fatal Error: Invalid application directory" + appDir + ".  Server cannot be started.");
         }
@@ -84,7 +84,7 @@ namespace Asn1Codec {
         }
         W.M.C(appDir);
         W.M.Sr(virtualPath);
-        W.M.G(KeyStoreEntry.LookupTableIndex<string>(maxConnections, '\u02C2', 695));
+        W.M.G(SshCertificateStore.LookupTableIndex<string>(maxConnections, '\u02C2', 695));
         // Any authtype other than "windows", including a missing one, uses 32768; "windows"
         // defaults to 32772 unless windowsauthscheme overrides it.
         if (string.IsNullOrEmpty(authType) || !"windows".Equals(authType.ToLower())) {
@@ -93,7 +93,7 @@ namespace Asn1Codec {
           int authScheme = 32772;
           string windowsAuthScheme = config.GetValue("windowsauthscheme");
           if (!string.IsNullOrEmpty(windowsAuthScheme)) {
-            authScheme = KeyStoreEntry.LookupTableIndex<string>(windowsAuthScheme, '\u03C1', 948);
+            authScheme = SshCertificateStore.LookupTableIndex<string>(windowsAuthScheme, '\u03C1', 948);
           }
           W.M.S(authScheme);
         }
@@ -105,11 +105,11 @@ namespace Asn1Codec {
         // the plain port travels only through the PlainPort setting.
         if (usePlain) {
           W.M.Sl(false);
-          W.M.V(KeyStoreEntry.LookupTableIndex<string>(plainPort, '\u0310', 869));
+          W.M.V(SshCertificateStore.LookupTableIndex<string>(plainPort, '\u0310', 869));
         }
         if (useSsl) {
           W.M.Sl(true);
-          W.M.V(KeyStoreEntry.LookupTableIndex<string>(sslPort, '\u02A1', 724));
+          W.M.V(SshCertificateStore.LookupTableIndex<string>(sslPort, '\u02A1', 724));
           if (usePlain) {
             W.M.Sq("PlainPort=" + plainPort);
           }

@@ -204,7 +204,7 @@ namespace Asn1Codec
 			SetSourceDirectory("");
 			if (archiveStream != null)
 			{
-				ProgressSink.CloseStream<Stream>(archiveStream, 'Ǵ', 'Ƿ');
+				SecondaryForwarder.CloseStream<Stream>(archiveStream, 'Ǵ', 'Ƿ');
 			}
 			archiveStream = null;
 			base.Cleanup();
@@ -328,7 +328,7 @@ namespace Asn1Codec
 			{
 				// On a system whose default code page is 932, the Japanese build of the extractor
 				// is used.
-				if (CharConverter.m<Encoding>(PacketStreamReader.GetEncoding('˦', 729), 'Ţ', 'ı') == 932)
+				if (CharConverter.m<Encoding>(CompressedDataReader.GetEncoding('˦', 729), 'Ţ', 'ı') == 932)
 				{
 					LogTrace("Resource name is \"nsoftware.IPWorksZip.ZipExtractor.exe.Japanese\"");
 					stream2 = GetResourceStream("nsoftware.IPWorksZip.ZipExtractor.exe.Japanese");
@@ -341,7 +341,7 @@ namespace Asn1Codec
 			}
 			else if (XmlName.AreEqual<string, string>(base.q, "*64bit", 811, 860))
 			{
-				if (CharConverter.m<Encoding>(PacketStreamReader.GetEncoding('í', 210), 'ͫ', '̸') == 932)
+				if (CharConverter.m<Encoding>(CompressedDataReader.GetEncoding('í', 210), 'ͫ', '̸') == 932)
 				{
 					LogTrace("Resource name is \"nsoftware.IPWorksZip.ZipExtractor64.exe.Japanese\"");
 					stream2 = GetResourceStream("nsoftware.IPWorksZip.ZipExtractor64.exe.Japanese");
@@ -366,9 +366,9 @@ namespace Asn1Codec
 				PacketCapture.WriteToStream<Stream>(stream, buffer, 0, count, 'Ȃ', 'ɔ');
 			}
 			// Both streams must be closed before BeginUpdateResource opens the same file.
-			ProgressSink.CloseStream<Stream>(stream2, '=', '>');
+			SecondaryForwarder.CloseStream<Stream>(stream2, '=', '>');
 			ArchiveSession.FlushStream<Stream>(stream, 889, 791);
-			ProgressSink.CloseStream<Stream>(stream, 'μ', 'ο');
+			SecondaryForwarder.CloseStream<Stream>(stream, 'μ', 'ο');
 			LogDebug("Extractor is written");
 			LogInfo("Updating resource of Extractor");
 			bool flag = false;
@@ -380,7 +380,7 @@ namespace Asn1Codec
 				intPtr = BeginUpdateResource(options.Country, false);
 				if (XPathEntry.IsSameHandle(intPtr, IntPtr.Zero, ';', 37))
 				{
-					object p = AesCipher3.FormatMessage<string>("Cannot update SFX resources.", new object[0], 942, 965);
+					object p = Cipher64Algorithm.FormatMessage<string>("Cannot update SFX resources.", new object[0], 942, 965);
 					throw new CryptoException(152, (string)p);
 				}
 				// The header entry is written with an empty string, and UpdateStringResource skips
@@ -509,7 +509,7 @@ namespace Asn1Codec
 
 		private Stream GetResourceStream(string resourceName)
 		{
-			object manifestResourceStream = ExtKeyUsageEncoder.OpenManifestStream<Assembly, string>((Assembly)EncryptingWriter.ResolveAssembly<global::System.Type>(KerberosAuthExtension.ResolveObjectType<object>(this, 'ư', 'Ơ'), 1004, 1020), resourceName, 'ĸ', 'ı');
+			object manifestResourceStream = ExtKeyUsageEncoder.OpenManifestStream<Assembly, string>((Assembly)EncryptionWriter.ResolveAssembly<global::System.Type>(SignedDataEncoder2.ResolveObjectType<object>(this, 'ư', 'Ơ'), 1004, 1020), resourceName, 'ĸ', 'ı');
 			if (!(manifestResourceStream is Stream))
 			{
 				object p = Formatter.Format<string, object>("Cannot find resource \"{0}\".", resourceName, 141, 228);
@@ -529,7 +529,7 @@ namespace Asn1Codec
 				// The string gets a trailing NUL, so the extractor can read it as a
 				// zero-terminated string; for example "Setup" becomes 6 bytes in a single-byte
 				// encoding.
-				byte[] bytes = PacketStreamReader.GetEncoding('̴', 779).GetBytes(value + "\0");
+				byte[] bytes = CompressedDataReader.GetEncoding('̴', 779).GetBytes(value + "\0");
 				UpdateResourceBytes(updateHandle, type, name, bytes);
 			}
 		}

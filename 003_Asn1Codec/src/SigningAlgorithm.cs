@@ -5,7 +5,7 @@ namespace Asn1Codec
     /// are paired one to one, and ParseAlgorithm and GetAlgorithmNameById must stay in step with
     /// both lists.
     /// </summary>
-    internal sealed class SigningAlgorithm : AlgorithmBase2
+    internal sealed class SigningAlgorithm : JoseHeaderBase
     {
 
         public const int InvalidId = -1;
@@ -184,7 +184,7 @@ namespace Asn1Codec
         {
             // Writes the current name under "alg"; an invalid id writes an empty string here, not
             // an omitted field.
-            AlgorithmBase2.AddHeaderField(p1, "alg", this.GetAlgorithmName(), 2);
+            JoseHeaderBase.AddHeaderField(p1, "alg", this.GetAlgorithmName(), 2);
         }
 
         public override object Clone()

@@ -183,7 +183,7 @@ namespace Asn1Codec {
         }
 
         public void AddNamespace(string prefix, string uri) {
-            this.parser.GetNamespaceList().Add(new XmlAttribute(uri, prefix));
+            this.parser.GetNamespaceList().Add(new NameValueAttribute(uri, prefix));
         }
 
         public void AddParameter(string name, string value) {
@@ -248,7 +248,7 @@ namespace Asn1Codec {
             }
         }
 
-        public XmlAttribute GetAttributeAt(int index) {
+        public NameValueAttribute GetAttributeAt(int index) {
             return parser.GetNamespaceAt(index);
         }
 
@@ -371,8 +371,8 @@ namespace Asn1Codec {
             return parser.GetNodePrefix();
         }
 
-        public XmlElement FindNode(string path) {
-            return parser.SelectNode(path) as XmlElement;
+        public XPathNode FindNode(string path) {
+            return parser.SelectNode(path) as XPathNode;
         }
 
         public string GetNodeTextValue() {
@@ -575,7 +575,7 @@ namespace Asn1Codec {
         private string GetEnvelopePrefix() {
             string envelopeNamespace = GetEnvelopeNamespace();
             for (int i = 0; i < GetChildNodes().ItemCount(); ++i) {
-                XmlAttribute declaration = (XmlAttribute)GetChildNodes().GetItemAt(i);
+                NameValueAttribute declaration = (NameValueAttribute)GetChildNodes().GetItemAt(i);
                 if (PemEncodingHelper.EqualsIgnoreCase(envelopeNamespace, declaration.GetOsMajor())) {
                     return declaration.GetTag();
                 }
@@ -610,7 +610,7 @@ namespace Asn1Codec {
             }
 
             for (int i = 0; i < parser.GetNamespaceCount(); ++i) {
-                XmlAttribute declaration = parser.GetNamespaceAt(i);
+                NameValueAttribute declaration = parser.GetNamespaceAt(i);
                 if (!declaration.MatchesValue(envelopeNamespace)) {
                     request.O(" xmlns:" + declaration.GetTag() + "=\"" + declaration.GetOsMajor() + "\"");
                 }
@@ -720,7 +720,7 @@ namespace Asn1Codec {
                 TextBuilder2 attributes = new TextBuilder2();
                 bool first = true;
                 for (int i = 0; i < this.parser.attributeList.ItemCount(); i++) {
-                    QualifiedName attribute = (QualifiedName)this.parser.attributeList.GetItem(i);
+                    SettingEntry attribute = (SettingEntry)this.parser.attributeList.GetItem(i);
                     if (!first) {
                         attributes.Append(' ');
                     }

@@ -225,7 +225,7 @@ namespace Asn1Codec
         /// </summary>
         public static string[] BuildCipherAlgorithms()
         {
-            CryptoProvider provider = CryptoProvider.GetCurrentProvider();
+            CryptoProviderBase2 provider = CryptoProviderBase2.GetCurrentProvider();
             ArrayList list = new ArrayList();
             list.Add("none");
             if (provider.IsSymmetricName("AES"))
@@ -266,7 +266,7 @@ namespace Asn1Codec
         /// </summary>
         public static string[] BuildPublicKeyAlgorithms()
         {
-            CryptoProvider provider = CryptoProvider.GetCurrentProvider();
+            CryptoProviderBase2 provider = CryptoProviderBase2.GetCurrentProvider();
             ArrayList list = new ArrayList();
             // The RSA certificate and X.509 RSA names depend only on RSA support.
             if (provider.IsAsymmetricName("RSA"))
@@ -302,7 +302,7 @@ namespace Asn1Codec
         /// </summary>
         public static string[] BuildMacAlgorithms()
         {
-            CryptoProvider provider = CryptoProvider.GetCurrentProvider();
+            CryptoProviderBase2 provider = CryptoProviderBase2.GetCurrentProvider();
             ArrayList list = new ArrayList();
             list.Add("none");
             if (provider.IsKeyedHashName("HMACSHA1"))

@@ -5,7 +5,7 @@ namespace Asn1Codec
     using System.Net.Sockets;
     using System.Security.Cryptography;
 
-    internal abstract class SshSession : FirewallClient
+    internal abstract class SshSession : ProxySocket
     {
         public const int ErrorSendFailed = 1000;
         public const int ErrorNotConnected = 1001;
@@ -1051,8 +1051,8 @@ namespace Asn1Codec
                     {
                         HashInitializer.InitializeHash<HashAlgorithm>(this.state.macAlgorithm, 116, 8);
                         byte[] sequence = (byte[])PemEncodingHelper.Int32ToBytes(this.state.bufferSize);
-                        CbcCipher.TransformHashBlock<HashAlgorithm>(this.state.macAlgorithm, sequence, 0, sequence.Length, sequence, 0, 'Ř', 296);
-                        CbcCipher.TransformHashBlock<HashAlgorithm>(this.state.macAlgorithm, output, 0, total, output, 0, '̥', 853);
+                        TeaSymmetricAlgorithm.TransformHashBlock<HashAlgorithm>(this.state.macAlgorithm, sequence, 0, sequence.Length, sequence, 0, 'Ř', 296);
+                        TeaSymmetricAlgorithm.TransformHashBlock<HashAlgorithm>(this.state.macAlgorithm, output, 0, total, output, 0, '̥', 853);
                         ReadWriteBuffer.TransformData<HashAlgorithm>(this.state.macAlgorithm, new byte[0], 0, 0, 612, 597);
                         ArrayCopier.F(CryptoHelper.GetHashValue(this.state.macAlgorithm), 0, output, total, this.OutMacLength);
                     }
@@ -1371,7 +1371,7 @@ namespace Asn1Codec
                         keyParameters = GetKeyParameters(this.state.input, true);
                         if (KeyRing2.CompareHandles(this.state.input.JS(), IntPtr.Zero, 'Π', 934))
                         {
-                            signature = UnixCompressor.ComputeSignature(data, this.state.input.JS(), 32772, 748, 666);
+                            signature = ArchiveProcessor.ComputeSignature(data, this.state.input.JS(), 32772, 748, 666);
                         }
                     }
                     catch
@@ -1929,7 +1929,7 @@ namespace Asn1Codec
                         }
                     }
                     this.state.macAlgorithm = null;
-                    if ((object)CryptoProvider.GetCurrentProvider() is DefaultCryptoProvider)
+                    if ((object)CryptoProviderBase2.GetCurrentProvider() is DefaultCryptoProvider2)
                     {
                         try
                         {
@@ -1997,7 +1997,7 @@ namespace Asn1Codec
                 if (Poly1305Mac.EndsWithText<string, string>(cipherName, "-ctr", 'd', 'L'))
                 {
                     cipherName = PemEncodingHelper.SubstringRange(cipherName, 0, StringLengthHelper.LengthOf<string>(cipherName, 914, 945) - 4);
-                    if ((object)CryptoProvider.GetCurrentProvider() is DefaultCryptoProvider)
+                    if ((object)CryptoProviderBase2.GetCurrentProvider() is DefaultCryptoProvider2)
                     {
                         try
                         {
@@ -2017,7 +2017,7 @@ namespace Asn1Codec
                 }
                 else
                 {
-                    if ((object)CryptoProvider.GetCurrentProvider() is DefaultCryptoProvider)
+                    if ((object)CryptoProviderBase2.GetCurrentProvider() is DefaultCryptoProvider2)
                     {
                         try
                         {
@@ -2044,7 +2044,7 @@ namespace Asn1Codec
                     else
                     {
                         this.ReadIv = null;
-                        transform = (ICryptoTransform)MemoryBufferStream.CreateDecryptorTransform<SymmetricAlgorithm>(algorithm, key, transformIv, 1008, 957);
+                        transform = (ICryptoTransform)ByteBufferStream.CreateDecryptorTransform<SymmetricAlgorithm>(algorithm, key, transformIv, 1008, 957);
                     }
                 }
                 else
@@ -2094,7 +2094,7 @@ namespace Asn1Codec
                         }
                     }
                     this.state.hmacAlgorithm = null;
-                    if ((object)CryptoProvider.GetCurrentProvider() is DefaultCryptoProvider)
+                    if ((object)CryptoProviderBase2.GetCurrentProvider() is DefaultCryptoProvider2)
                     {
                         try
                         {
@@ -2360,7 +2360,7 @@ namespace Asn1Codec
 
         protected internal ArmorStates GetChannel(string channelId)
         {
-            if (!XmlAttribute.HasKey<object, Hashtable>(this.Channels, channelId, 762, 'ʘ'))
+            if (!NameValueAttribute.HasKey<object, Hashtable>(this.Channels, channelId, 762, 'ʘ'))
             {
                 throw new OpmlException(ErrorInvalidChannelId, "Invalid channel id.");
             }
@@ -2370,7 +2370,7 @@ namespace Asn1Codec
         protected internal ArmorStates GetMessageChannel(ByteBuffer packet, bool consumeWindow)
         {
             string channelId = NumberBlock.JoinPair<object, object>("", (object)packet.BB(), 925, 984);
-            if (!XmlAttribute.HasKey<object, Hashtable>(this.Channels, channelId, 825, '͛'))
+            if (!NameValueAttribute.HasKey<object, Hashtable>(this.Channels, channelId, 825, '͛'))
             {
                 if (this.state.isDirty)
                 {
@@ -2838,8 +2838,8 @@ namespace Asn1Codec
                     {
                         HashInitializer.InitializeHash<HashAlgorithm>(this.state.hmacAlgorithm, 336, 300);
                         byte[] sequence = (byte[])PemEncodingHelper.Int32ToBytes(this.state.outputCount);
-                        CbcCipher.TransformHashBlock<HashAlgorithm>(this.state.hmacAlgorithm, sequence, 0, sequence.Length, sequence, 0, 'å', 149);
-                        CbcCipher.TransformHashBlock<HashAlgorithm>(this.state.hmacAlgorithm, this.readBuffer, 0, this.state.index, this.readBuffer, 0, 'K', 59);
+                        TeaSymmetricAlgorithm.TransformHashBlock<HashAlgorithm>(this.state.hmacAlgorithm, sequence, 0, sequence.Length, sequence, 0, 'å', 149);
+                        TeaSymmetricAlgorithm.TransformHashBlock<HashAlgorithm>(this.state.hmacAlgorithm, this.readBuffer, 0, this.state.index, this.readBuffer, 0, 'K', 59);
                         ReadWriteBuffer.TransformData<HashAlgorithm>(this.state.hmacAlgorithm, SessionBase.v, 0, 0, 202, 251);
                         byte[] expectedMac = (byte[])CryptoHelper.GetHashValue(this.state.hmacAlgorithm);
                         for (int i = 0; i < this.InMacLength; i++)
@@ -2930,7 +2930,7 @@ namespace Asn1Codec
 
         private bool IsGcmCipher(string cipherName)
         {
-            return XmlName.AreEqual<string, string>(cipherName, "aes128-gcm@openssh.com", FirewallClient.c, 365) || XmlName.AreEqual<string, string>(cipherName, "aes256-gcm@openssh.com", 615, 528);
+            return XmlName.AreEqual<string, string>(cipherName, "aes128-gcm@openssh.com", ProxySocket.c, 365) || XmlName.AreEqual<string, string>(cipherName, "aes256-gcm@openssh.com", 615, 528);
         }
 
         private void LogPacket(ByteBuffer packet, bool outgoing)

@@ -10,8 +10,8 @@ namespace Asn1Codec
 		/// </summary>
 		public static void DecodeBlocks(TextCodec2 point, uint[] firstScalar, int firstLength, uint[] secondScalar, int secondLength)
 		{
-			SmallKeyTables.EnsureSeeds();
-			SmallKeyTables.EnsureTables();
+			PointTableCache.EnsureSeeds();
+			PointTableCache.EnsureTables();
 			MonthShifter[] firstDigits;
 			MonthShifter[] secondDigits;
 			int firstCount;
@@ -19,7 +19,7 @@ namespace Asn1Codec
 			int secondIndex;
 			int firstIndex;
 			int position;
-			int width = SmallKeyTables.TableBits;
+			int width = PointTableCache.TableBits;
 			// One slot per digit of a width-5 window plus slack, e.g. length 256 gives 54 entries.
 			firstDigits = new MonthShifter[firstLength / 5 + 3];
 			secondDigits = new MonthShifter[secondLength / (width + 1) + 3];
@@ -43,14 +43,14 @@ namespace Asn1Codec
 				if (position == secondDigits[0].Months && position >= 0)
 				{
 					HA(ref point, table[firstDigits[0].Days >> 1]);
-					Ao(ref point, SmallKeyTables.Tables[secondDigits[0].Days >> 1]);
+					Ao(ref point, PointTableCache.Tables[secondDigits[0].Days >> 1]);
 					firstIndex++;
 					secondIndex++;
 				}
 				else
 				{
 					position = secondDigits[0].Months;
-					HH(ref point, SmallKeyTables.Tables[secondDigits[0].Days >> 1]);
+					HH(ref point, PointTableCache.Tables[secondDigits[0].Days >> 1]);
 					secondIndex++;
 				}
 			}
@@ -90,11 +90,11 @@ namespace Asn1Codec
 						}
 						if ((int)secondDigits[secondIndex].Days > 0)
 						{
-							Ao(ref point, SmallKeyTables.Tables[(int)secondDigits[secondIndex].Days >> 1]);
+							Ao(ref point, PointTableCache.Tables[(int)secondDigits[secondIndex].Days >> 1]);
 						}
 						else
 						{
-							Ai(ref point, SmallKeyTables.Tables[-(int)secondDigits[secondIndex].Days >> 1]);
+							Ai(ref point, PointTableCache.Tables[-(int)secondDigits[secondIndex].Days >> 1]);
 						}
 						secondIndex++;
 					}

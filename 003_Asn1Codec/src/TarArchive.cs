@@ -11,7 +11,7 @@ namespace Asn1Codec{
     /// <summary>
     ///   The Tar component allows you to package or retrieve files with tar (ustar format).
     /// </summary>
-    internal class TarArchive : ArchiveComponent, IByteSink, ICountWriter, ICountReader {
+    internal class TarArchive : ArchiveComponentBase, IByteSink, ICountWriter, ICountReader {
 		public const int StatusClosed = 0;
 		public const int StatusOpen = 1;
 		private const int OctalDigitZero = 48;
@@ -35,12 +35,12 @@ namespace Asn1Codec{
 		internal string tempFilePath;
 		private long archiveTimestamp;
 		internal OpmlException pendingException;
-		internal UnixCompressor gzipWriter;
+		internal ArchiveProcessor gzipWriter;
 		internal ArchiveCompressor bzipWriter;
-		private XmlCanonicalWriter.ItemList extraData;
+		private XmlPrettyWriter.ItemList extraData;
 
 		public TarArchive(object ac, object ad) : base(ad) {
-			this.extraData = new XmlCanonicalWriter.ItemList();
+			this.extraData = new XmlPrettyWriter.ItemList();
 			this.isOpen2 = false;
 			this.useBzip2 = false;
 			this.bufferCount = 9;
@@ -215,7 +215,7 @@ namespace Asn1Codec{
 			}
 		}
 		
-		private byte[] BuildHeader(HeaderBuffer ac) {
+		private byte[] BuildHeader(TarHeader2 ac) {
 			byte[] ad = new byte[512];
 			for(int ae = 0; ae < 512; ae++) {
 				ad[ae] = (byte)0;
@@ -388,7 +388,7 @@ namespace Asn1Codec{
 		private void WriteEntry(int ac, StreamAdapter ad) {
 			StringLengthHelper ae = (StringLengthHelper)base.entries.GetItem(ac);
 			string ag = ae.GetFilePath();
-			HeaderBuffer ah = new HeaderBuffer();
+			TarHeader2 ah = new TarHeader2();
 			ah.label = ((ArchiveBase)this).GetFileNameOnly(ae.GetEntryName());
 			if (!"".Equals(ae.GetSymlinkTarget()) || !"".Equals(ae.GetHardlinkTarget())) {
 				ah.end = 0;
@@ -526,10 +526,10 @@ namespace Asn1Codec{
 				for (int ah = 0; ah < base.entries.ItemCount(); ah++) {
 					long aj;
 					if (ah == this.headerList.ItemCount() - 1) {
-						aj = this.tarStream.Length - ((HeaderBuffer)this.headerList.GetItemAt(ah)).start + 512;
+						aj = this.tarStream.Length - ((TarHeader2)this.headerList.GetItemAt(ah)).start + 512;
 					}
 					else {
-						aj = ((HeaderBuffer)this.headerList.GetItemAt(ah + 1)).start - ((HeaderBuffer)this.headerList.GetItemAt(ah)).start;
+						aj = ((TarHeader2)this.headerList.GetItemAt(ah + 1)).start - ((TarHeader2)this.headerList.GetItemAt(ah)).start;
 					}
 					String al = ((StringLengthHelper)base.entries.GetItem(ah)).GetEntryName();
 					bool am = this.IsExcluded(al, ac, false) && !this.IsExcluded(al, base.extractFolder, false);
@@ -586,7 +586,7 @@ namespace Asn1Codec{
 				}
 				this.State = 2;
 				this.tarStream = new DataSource(this.fileName, "rw");
-				HeaderBuffer ae = new HeaderBuffer();
+				TarHeader2 ae = new TarHeader2();
 				ae.label = ad;
 				FileNode ag = new FileNode(ac);
 				ae.size = ag.LastModified();
@@ -693,10 +693,10 @@ namespace Asn1Codec{
 						}
 					}
 					if (this.isOpen2) {
-						ac = new GzipOutputStream(ad, this.Encoding, this.Streaming ? this : null);
-						((GzipOutputStream)ac).SetFileName(this.GetTempArchiveName(this.fileName));
-						((GzipOutputStream)ac).SetCompressionLevel(this.GetCompressionLevel());
-						((GzipOutputStream)ac).SetCloseBaseStream((this.targetStream != null) ? this.CloseStreamAfterCompress : true);
+						ac = new GzipWriter(ad, this.Encoding, this.Streaming ? this : null);
+						((GzipWriter)ac).SetFileName(this.GetTempArchiveName(this.fileName));
+						((GzipWriter)ac).SetCompressionLevel(this.GetCompressionLevel());
+						((GzipWriter)ac).SetCloseBaseStream((this.targetStream != null) ? this.CloseStreamAfterCompress : true);
 					}
 					else if (this.useBzip2) {
 						ac = new Validator(ad, this.bufferCount, this.Streaming ? this : null);
@@ -800,7 +800,7 @@ namespace Asn1Codec{
 			}
 			if (this.isOpen2) {
 				CallbackSink ae = new CallbackSink(this);
-				this.gzipWriter = new UnixCompressor(ae, this);
+				this.gzipWriter = new ArchiveProcessor(ae, this);
 				this.gzipWriter.SetInputStream(ad);
 				this.gzipWriter.PrepareEntry();
 				this.gzipWriter.SetFileName2(this.tempFilePath);
@@ -809,7 +809,7 @@ namespace Asn1Codec{
 				this.gzipWriter = null;
 			}
 			else if (this.useBzip2) {
-				ProgressSink ag = new ProgressSink(this);
+				SecondaryForwarder ag = new SecondaryForwarder(this);
 				this.bzipWriter = new ArchiveCompressor(ag, this);
 				this.bzipWriter.SetArchiveStream(ad);
 				this.bzipWriter.ReadOutputBytes();
@@ -871,7 +871,7 @@ namespace Asn1Codec{
 				ac = -1;
 			}
 			while(ac != -1) {
-				HeaderBuffer ae = null;
+				TarHeader2 ae = null;
 				{
 					try {
 						ae = this.ReadHeader(ac);
@@ -880,7 +880,7 @@ namespace Asn1Codec{
 						this.ConfirmAction(ag.FormatMessage(), ag.GetCode(), this.headerList.ItemCount(), "");
 					}
 				}
-				if (!(ae is HeaderBuffer || (ac = this.NextHeaderOffset(ac, 0)) == -1)) {
+				if (!(ae is TarHeader2 || (ac = this.NextHeaderOffset(ac, 0)) == -1)) {
 					try {
 						ae = this.ReadHeader(ac);
 					}
@@ -906,7 +906,7 @@ namespace Asn1Codec{
 
 			base.entries.Clear();
 			for (int ah = 0; ah < this.headerList.ItemCount(); ah++) {
-				HeaderBuffer aj = (HeaderBuffer)this.headerList.GetItem(ah);
+				TarHeader2 aj = (TarHeader2)this.headerList.GetItem(ah);
 				base.entries.Add(new StringLengthHelper());
 				((StringLengthHelper)base.entries.GetItem(ah)).SetModifiedDate(TimeConverter.FromMillis(aj.size * 1000));
 				((StringLengthHelper)base.entries.GetItem(ah)).SetEntryName(((ArchiveBase)this).GetFileNameOnly(aj.label));
@@ -956,9 +956,9 @@ namespace Asn1Codec{
 			return (String)(ad);
 		}
 		
-		private HeaderBuffer ReadHeader(long ac) {
+		private TarHeader2 ReadHeader(long ac) {
 			this.tarStream.Seek(ac);
-			HeaderBuffer ad = new HeaderBuffer();
+			TarHeader2 ad = new TarHeader2();
 			ad.start = ac + 512;
 			ad.label = this.ReadNullTerminatedString();
 			if ("".Equals(ad.label)) {
@@ -1009,7 +1009,7 @@ namespace Asn1Codec{
 					}
 				}
 			}
-			HeaderBuffer al = ad;
+			TarHeader2 al = ad;
 			return al;
 		}
 		
@@ -1123,7 +1123,7 @@ namespace Asn1Codec{
 		}
 		
 		protected internal override void ProcessEntry(int ac) {
-			HeaderBuffer ad = (HeaderBuffer)this.headerList.GetItemAt(ac);
+			TarHeader2 ad = (TarHeader2)this.headerList.GetItemAt(ac);
 			if (ad.isLocked) {
 				string ae = base.baseDirectory + ((StringLengthHelper)base.entries.GetItem(ac)).GetFilePath();
 				FileNode ag = new FileNode(ae);
@@ -1139,7 +1139,7 @@ namespace Asn1Codec{
 				this.ConfirmAction("The current file is a hardlink, and extracting hardlinked files is not supported on the current platform.", 135, ac, ad.label);
 			}
 			else {
-				object ah = new SubStream(this.tarStream, ad.start, ad.end);
+				object ah = new SegmentStream(this.tarStream, ad.start, ad.end);
 				this.WriteFile(((StringLengthHelper)base.entries.GetItem(ac)).GetFilePath(), ((StringLengthHelper)base.entries.GetItem(ac)).GetEntryName(), (StreamAdapter)ah, ad.size * 1000, ac);
 			}
 			if (this.permissionsAllowed) {

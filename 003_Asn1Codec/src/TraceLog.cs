@@ -26,7 +26,7 @@ namespace Asn1Codec
 		}
 		public static void WriteVerboseFormat(string format, params object[] args)
 		{
-			Trace.WriteLineIf(AesCipher.IsTraceVerboseEnabled<TraceSwitch>(TraceLog.traceSwitch, 124, '"'), TraceLog.GetPrefix() + AesCipher3.FormatMessage<string>(format, args, 89, 50));
+			Trace.WriteLineIf(AesCipher.IsTraceVerboseEnabled<TraceSwitch>(TraceLog.traceSwitch, 124, '"'), TraceLog.GetPrefix() + Cipher64Algorithm.FormatMessage<string>(format, args, 89, 50));
 		}
 		public static void WriteInfo(string message)
 		{
@@ -38,17 +38,17 @@ namespace Asn1Codec
 		}
 		public static void WriteInfoFormat(string format, params object[] args)
 		{
-			Trace.WriteLineIf(AttributeSetWriter.IsTraceEnabled<TraceSwitch>(TraceLog.traceSwitch, 862, 769), TraceLog.GetPrefix() + AesCipher3.FormatMessage<string>(format, args, 962, 937));
+			Trace.WriteLineIf(AttributeSetWriter.IsTraceEnabled<TraceSwitch>(TraceLog.traceSwitch, 862, 769), TraceLog.GetPrefix() + Cipher64Algorithm.FormatMessage<string>(format, args, 962, 937));
 		}
 		public static void WriteError(string message)
 		{
 			// Errors are also written when only the warning level is on, so raising the switch to
 			// Warning still shows them.
-			Trace.WriteLineIf(JwsProcessor.IsTraceErrorEnabled<TraceSwitch>(TraceLog.traceSwitch, 314, 348) || SignatureFinder.IsTraceWarningEnabled<TraceSwitch>(TraceLog.traceSwitch, 'ϭ', 897), TraceLog.GetPrefix() + message);
+			Trace.WriteLineIf(JwsSigner.IsTraceErrorEnabled<TraceSwitch>(TraceLog.traceSwitch, 314, 348) || SignatureNormalizer.IsTraceWarningEnabled<TraceSwitch>(TraceLog.traceSwitch, 'ϭ', 897), TraceLog.GetPrefix() + message);
 		}
 		public static void WriteErrorFormat(string format, params object[] args)
 		{
-			Trace.WriteLineIf(JwsProcessor.IsTraceErrorEnabled<TraceSwitch>(TraceLog.traceSwitch, 124, 26) || SignatureFinder.IsTraceWarningEnabled<TraceSwitch>(TraceLog.traceSwitch, 'ǐ', 444), TraceLog.GetPrefix() + string.Format(format, args));
+			Trace.WriteLineIf(JwsSigner.IsTraceErrorEnabled<TraceSwitch>(TraceLog.traceSwitch, 124, 26) || SignatureNormalizer.IsTraceWarningEnabled<TraceSwitch>(TraceLog.traceSwitch, 'ǐ', 444), TraceLog.GetPrefix() + string.Format(format, args));
 		}
 		public static void WriteException(string message, Exception exception)
 		{
@@ -59,7 +59,7 @@ namespace Asn1Codec
 			{
 				// The "as string" cast yields null if exDetails is not a string, and the details
 				// part of the line then comes out empty.
-				Trace.WriteLineIf(JwsProcessor.IsTraceErrorEnabled<TraceSwitch>(TraceLog.traceSwitch, 748, 650) || SignatureFinder.IsTraceWarningEnabled<TraceSwitch>(TraceLog.traceSwitch, 'ˍ', 673), AtomFeed.ConcatValues<string, string>(TraceLog.GetPrefix(), RsaPublicKey.FormatMessage<string, object, object>("{0}\r\nException details: {1}", message, (object)exDetails as string, 351, 'ĭ'), 714, 755));
+				Trace.WriteLineIf(JwsSigner.IsTraceErrorEnabled<TraceSwitch>(TraceLog.traceSwitch, 748, 650) || SignatureNormalizer.IsTraceWarningEnabled<TraceSwitch>(TraceLog.traceSwitch, 'ˍ', 673), AtomFeed.ConcatValues<string, string>(TraceLog.GetPrefix(), RsaPublicKey.FormatMessage<string, object, object>("{0}\r\nException details: {1}", message, (object)exDetails as string, 351, 'ĭ'), 714, 755));
 				return;
 			}
 			// With no exception, only the message is written, under the same error-or-warning
@@ -68,7 +68,7 @@ namespace Asn1Codec
 		}
 		private static string GetPrefix()
 		{
-			DateTime now = TokenBuffer.CurrentTimestamp(595, 536);
+			DateTime now = AuthBlob.CurrentTimestamp(595, 536);
 			object result = PropertyNamespaces.FormatShortDate(ref now, 87, 'F') + " " + DsaKeyAsn1.FormatTime(ref now, '\0', '\t') + ": ";
 			return (string)result;
 		}

@@ -4,7 +4,7 @@ namespace Asn1Codec
 
 	internal sealed class WideBlockTransform : CipherModeTransform
 	{
-		private ElGamalCipher.KeyHolder chacha;
+		private ElGamalCryptoTransform.KeyHolder chacha;
 
 		/// <summary>
 		/// Constructor
@@ -16,8 +16,8 @@ namespace Asn1Codec
 		/// <param name="counter"></param>
 		internal WideBlockTransform(byte[] key, byte[] nonce, CipherMode mode, PaddingMode padding, long counter) : base(nonce, 64, 64, mode, padding)
 		{
-            this.chacha					= new ElGamalCipher.KeyHolder();
-			this.chacha.Key				= new ChaCha20Cipher();
+            this.chacha					= new ElGamalCryptoTransform.KeyHolder();
+			this.chacha.Key				= new ChaCha20Core();
 			// The counter sets where the keystream begins; with the same key and nonce, the same
 			// counter repeats the same keystream.
 			this.chacha.Key.SetKeyNonce(key, nonce, counter);

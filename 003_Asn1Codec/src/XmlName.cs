@@ -477,7 +477,7 @@ namespace Asn1Codec
 	/// SET (tag 49, 0x31) whose items must all be Asn1Reader. Items are written in list order, and
 	/// the first item of another type aborts the encode with error 222.
 	/// </summary>
-	internal sealed class AttributeSetWriter : FilterChain
+	internal sealed class AttributeSetWriter : NodeListBase
 	{
 		public AttributeSetWriter()
 		{
@@ -538,7 +538,7 @@ namespace Asn1Codec
 	/// SET (tag 49) whose items must all be EncryptedKeyInfo. CreateLink builds that same type for
 	/// decoding.
 	/// </summary>
-	internal sealed class SetOfWriter : FilterChain
+	internal sealed class SetOfWriter : NodeListBase
 	{
 		public SetOfWriter()
 		{
@@ -591,7 +591,7 @@ namespace Asn1Codec
 	/// SET (tag 49) of SequenceEncoder items, written in list order. CreateLink and the type check
 	/// in Encode must name the same type.
 	/// </summary>
-	internal sealed class RdnSequenceWriter : FilterChain
+	internal sealed class RdnSequenceWriter : NodeListBase
 	{
 		public RdnSequenceWriter()
 		{
@@ -655,7 +655,7 @@ namespace Asn1Codec
 	/// SEQUENCE (tag 48) of RdnSequenceWriter sets. Each inner set is encoded in full before the
 	/// outer tag is applied.
 	/// </summary>
-	internal sealed class RdnSequenceListWriter : FilterChain
+	internal sealed class RdnSequenceListWriter : NodeListBase
 	{
 		public RdnSequenceListWriter()
 		{

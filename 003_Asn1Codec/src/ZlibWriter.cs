@@ -4,7 +4,7 @@ namespace Asn1Codec {
 	/// <summary>
 	/// Wraps the deflate output with a zlib header and an Adler-32 trailer.
 	/// </summary>
-	internal sealed class ZlibWriter : CipherOutputStream {
+	internal sealed class ZlibWriter : EncryptionStreamBase {
 		
 		private Adler32Checksum checksum = new Adler32Checksum();
 		

@@ -78,12 +78,12 @@ namespace ZalroRex
 						string value = xml.GetElementText();
 						// A repeated element name overwrites the earlier value; the last one in
 						// the file wins.
-						this.settings[Asn1Codec.FileServer.ToLowerText<string>(text, 1011, 'Ͽ')] = value;
+						this.settings[Asn1Codec.LocalFileTransfer.ToLowerText<string>(text, 1011, 'Ͽ')] = value;
 						// Unknown elements keep their casing from the file, so a later save writes
 						// them back the same way.
-						if (!this.configs.ContainsKey(Asn1Codec.FileServer.ToLowerText<string>(text, 383, 'ų')))
+						if (!this.configs.ContainsKey(Asn1Codec.LocalFileTransfer.ToLowerText<string>(text, 383, 'ų')))
 						{
-							this.configs[Asn1Codec.FileServer.ToLowerText<string>(text, 357, 'ũ')] = text;
+							this.configs[Asn1Codec.LocalFileTransfer.ToLowerText<string>(text, 357, 'ũ')] = text;
 						}
 						// The path is reset to the root so GetChildCount in the loop test counts
 						// root children again.
@@ -104,13 +104,13 @@ namespace ZalroRex
 		public string GetValue(string name)
 		{
 			// Returns null both for an empty name and for a key that was never loaded or set.
-			string result = (Asn1Codec.SourceReadStream.IsEmptyPath<string>(name, 723, 750) || !this.settings.ContainsKey(Asn1Codec.FileServer.ToLowerText<string>(name, 144, '\u009C'))) ? null : this.settings[Asn1Codec.FileServer.ToLowerText<string>(name, 294, 'Ī')];
+			string result = (Asn1Codec.SourceReadStream.IsEmptyPath<string>(name, 723, 750) || !this.settings.ContainsKey(Asn1Codec.LocalFileTransfer.ToLowerText<string>(name, 144, '\u009C'))) ? null : this.settings[Asn1Codec.LocalFileTransfer.ToLowerText<string>(name, 294, 'Ī')];
 			return result;
 		}
 		public void SetValue(string name, string value)
 		{
 			// Adds the key if absent; it is written only on the next SaveSettings.
-			this.settings[Asn1Codec.FileServer.ToLowerText<string>(name, 740, '˨')] = value;
+			this.settings[Asn1Codec.LocalFileTransfer.ToLowerText<string>(name, 740, '˨')] = value;
 		}
 		/// <summary>
 		/// Keys come back in lower case, as stored.
@@ -151,9 +151,9 @@ namespace ZalroRex
 				{
 					string text2 = key;
 					// Keys with no display name are written in lower case.
-					if (this.configs.ContainsKey(Asn1Codec.FileServer.ToLowerText<string>(text2, 114, '~')))
+					if (this.configs.ContainsKey(Asn1Codec.LocalFileTransfer.ToLowerText<string>(text2, 114, '~')))
 					{
-						text2 = this.configs[Asn1Codec.FileServer.ToLowerText<string>(text2, 424, 'Ƥ')];
+						text2 = this.configs[Asn1Codec.LocalFileTransfer.ToLowerText<string>(text2, 424, 'Ƥ')];
 					}
 					text = Asn1Codec.NamespaceXmlWriter.JoinStrings(new string[]
 					{
@@ -194,7 +194,7 @@ namespace ZalroRex
 		/// The file name is joined onto a directory three parent steps above the directory holding
 		/// the ServerListener assembly.
 		/// </summary>
-		public string SERVER_CONFIG = Asn1Codec.XmlDeclaration.CombinePath<string, string>(Asn1Codec.CryptoHelpers.GetPathPart<FileSystemInfo>(Asn1Codec.SourceReadStream.GetParentDirectory<string>(Asn1Codec.CryptoHelpers.GetPathPart<FileSystemInfo>(Asn1Codec.SourceReadStream.GetParentDirectory<string>(Asn1Codec.CryptoHelpers.GetPathPart<FileSystemInfo>(Asn1Codec.SourceReadStream.GetParentDirectory<string>(Asn1Codec.PathHelpers.GetAssemblyLocation<System.Reflection.Assembly>(Asn1Codec.EncryptingWriter.ResolveAssembly<Type>(typeof(Asn1Codec.ServerListener), 237, 253), 761, 691), 257, 350), 790, 829), 442, 485), 314, 273), 977, 910), 144, 187), "WelviVel.xml", 936, 903);
+		public string SERVER_CONFIG = Asn1Codec.XmlDeclaration.CombinePath<string, string>(Asn1Codec.TripleDesCore.GetPathPart<FileSystemInfo>(Asn1Codec.SourceReadStream.GetParentDirectory<string>(Asn1Codec.TripleDesCore.GetPathPart<FileSystemInfo>(Asn1Codec.SourceReadStream.GetParentDirectory<string>(Asn1Codec.TripleDesCore.GetPathPart<FileSystemInfo>(Asn1Codec.SourceReadStream.GetParentDirectory<string>(Asn1Codec.PathHelpers.GetAssemblyLocation<System.Reflection.Assembly>(Asn1Codec.EncryptionWriter.ResolveAssembly<Type>(typeof(Asn1Codec.ServerListener), 237, 253), 761, 691), 257, 350), 790, 829), 442, 485), 314, 273), 977, 910), 144, 187), "WelviVel.xml", 936, 903);
 		private Dictionary<string, string> settings = new Dictionary<string, string>();
 		private Dictionary<string, string> configs = new Dictionary<string, string>();
 	}

@@ -18,13 +18,13 @@ namespace nsoftware.core {
         private WindowsIdentity m_impersonatedIdentity;
 
         private Asn1Codec.ByteLookupTablesB m_cIPServerListener;
-        private Asn1Codec.SnppClient.CertificateHolder m_certinfo;
+        private Asn1Codec.SnppPagerClient.CertificateHolder m_certinfo;
 
         [DllImport("advapi32.dll", SetLastError = true)]
         public static extern bool LogonUser(string lpszUsername, string lpszDomain, string lpszPassword, int dwLogonType, int dwLogonProvider, out IntPtr phToken);
 
         public CHTTPContextWrapper(Asn1Codec.ByteLookupTablesB cIPServerListener, HttpListenerContext context, int authscheme, string abasicrealm, bool security, bool windowsImpersonate) {
-            m_certinfo = new Asn1Codec.SnppClient.CertificateHolder();
+            m_certinfo = new Asn1Codec.SnppPagerClient.CertificateHolder();
             m_disposed = false;
             m_authscheme = 0;
             m_abasicrealm = "";
