@@ -5,7 +5,7 @@ using nsoftware.core;
 
 namespace Asn1Codec
 {
-    internal sealed class FtpSession : FileTransferClient
+    internal sealed partial class FtpSession : FileTransferClient
     {
         private const string WhiteSpace = "\\s+";
         private const string RestOfLine = "(.*)";
