@@ -86,11 +86,11 @@ namespace Asn1Codec
 			return PrimaryChannel.ConvertToString<object>(new BigNumber2(this, Factor) as BigNumber2, 304, '\u017B') as string;
 		}
 
-		internal sealed class TextBuffer
+		internal sealed class TextBuilder
 		{
 			internal StringBuilder Text;
 
-			internal TextBuffer()
+			internal TextBuilder()
 			{
 			}
 		}

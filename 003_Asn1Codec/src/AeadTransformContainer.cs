@@ -9,7 +9,7 @@ namespace Asn1Codec
 		/// <summary>
 		/// Authenticated encryption.
 		/// </summary>
-		internal sealed class EncryptingAeadTransform : CipherModeTransform, ICryptoBlockTransform, ICryptoTransform, IDisposable
+		internal sealed class EncryptingAeadTransform : EncryptModeBase, ICryptoBlockTransform, ICryptoTransform, IDisposable
 		{
 			private CompressedDataReader.StateHolder cmsdata;
 

@@ -48,7 +48,7 @@ namespace Asn1Codec {
             return request.GetFilePath();
         }
     }
-    internal sealed class IntKeyTransform : CipherModeTransform {
+    internal sealed class IntKeyTransform : EncryptModeBase {
         internal IntKeyTransform(byte[] key, byte[] iv, CipherMode mode, PaddingMode padding) : base(iv, 8, 8, mode, padding) {
             T = new BerReader.IntKeyHolder();
             T.T = (int[]) Rc2Algorithm.Q(key);
@@ -96,7 +96,7 @@ namespace Asn1Codec {
             nsoftware.Sys.Internal.Public.CSystemTime.SetSystemTime(time);
         }
     }
-    internal sealed class StreamCipherTransform : CipherModeTransform {
+    internal sealed class StreamCipherTransform : EncryptModeBase {
         internal StreamCipherTransform(byte[] key, byte[] iv, CipherMode mode, PaddingMode padding) : base(iv, 8, 8, mode, padding) {
             b = new MarkerPacket.ContextHolder();
             b.Context = new Rc4Generator();
@@ -147,7 +147,7 @@ namespace Asn1Codec {
             return encoding.GetCharCount(bytes, index, count);
         }
     }
-    internal sealed class ScheduleTransform : CipherModeTransform {
+    internal sealed class ScheduleTransform : EncryptModeBase {
         internal ScheduleTransform(byte[] key, byte[] iv, CipherMode mode, PaddingMode padding, int blockSize) : base(iv, blockSize, blockSize, mode, padding) {
             I = new uint[120];
             // acj and W are set twice. Only the values from the next two lines, blockSize and h's
@@ -197,7 +197,7 @@ namespace Asn1Codec {
             return collection.GetKey(index);
         }
     }
-    internal sealed class Key128Transform : CipherModeTransform {
+    internal sealed class Key128Transform : EncryptModeBase {
         internal Key128Transform(byte[] key, byte[] iv, CipherMode mode, PaddingMode padding, int rounds) : base(iv, 8, 8, mode, padding) {
             S = new PasswordKeyDeriver.WorkBlock();
             S.Words = new uint[4];
@@ -246,7 +246,7 @@ namespace Asn1Codec {
             return nsoftware.Sys.Internal.Public.WinSSL.CryptAcquireCertificatePrivateKey(certContext, flags, ref keyHandle, ref keySpec, ref callerFree);
         }
     }
-    internal sealed class Key256Transform : CipherModeTransform {
+    internal sealed class Key256Transform : EncryptModeBase {
         internal Key256Transform(byte[] key, byte[] iv, CipherMode mode, PaddingMode padding) : base(iv, 8, 8, mode, padding) {
             Y = new KeyedBlockTransform.PlaceholderCf();
             F = new uint[32];
@@ -308,7 +308,7 @@ namespace Asn1Codec {
             
         }
     }
-    internal sealed class BlockCipherTransform : CipherModeTransform {
+    internal sealed class BlockCipherTransform : EncryptModeBase {
         /// <summary>
         /// This cipher works on 16-byte blocks, unlike the 8-byte transforms above.
         /// </summary>

@@ -7,7 +7,7 @@ namespace Asn1Codec
 	/// <summary>
 	/// Transform for a cipher with an 8 byte block.
 	/// </summary>
-	internal sealed class Block8KeyedTransform : CipherModeTransform
+	internal sealed class Block8KeyedTransform : EncryptModeBase
 	{
 		private SetOfWriter.UintBuffer desCng;
 

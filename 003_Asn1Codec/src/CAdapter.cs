@@ -334,7 +334,7 @@ namespace Asn1Codec
 			}
 			if (networkParameters == null)
 			{
-				networkParameters = UInt32KeyCipher.GetNetworkParameters(414, 428);
+				networkParameters = AesEncryptor.GetNetworkParameters(414, 428);
 			}
 			object obj = networkParameters;
 			return obj as nsoftware.Sys.Internal.Public.NetworkParameters;

@@ -1011,7 +1011,7 @@ namespace Asn1Codec
 		//  CSR
 		// ======================================================================================
 
-		private static EncryptedDataInfo BuildRsaPrivateKeyInfo(RSAParameters g)
+		private static EncryptedContentInfo BuildRsaPrivateKeyInfo(RSAParameters g)
 		{
 			PrivateKeyInfo p = new PrivateKeyInfo();
 			p.Version.IntegerValue = 0;
@@ -1026,7 +1026,7 @@ namespace Asn1Codec
 			((Asn1Reader)p.Coefficient).Data = AddSignByte(g.InverseQ);
 
 			p.OtherPrimes.IsValid = false;
-			EncryptedDataInfo t = new EncryptedDataInfo();
+			EncryptedContentInfo t = new EncryptedContentInfo();
 			t.header.IntegerValue = 0;
 			t.payload.X.ObjectId = "1.2.840.113549.1.1.1";
 			t.trailer.Data = p.GetBytes();
@@ -1034,7 +1034,7 @@ namespace Asn1Codec
 			return t;
 		}
 
-		private static EncryptedDataInfo BuildDsaPrivateKeyInfo(DSAParameters g)
+		private static EncryptedContentInfo BuildDsaPrivateKeyInfo(DSAParameters g)
 		{
 			VersionedDataSequence p = new VersionedDataSequence();
 			((Asn1Reader)p.Tail).Data = AddSignByte(g.G);
@@ -1044,7 +1044,7 @@ namespace Asn1Codec
 			VersionHelper t = new VersionHelper();
 			((Asn1Reader)t).Data = AddSignByte(g.X);
 
-			EncryptedDataInfo y = new EncryptedDataInfo();
+			EncryptedContentInfo y = new EncryptedContentInfo();
 			y.header.IntegerValue = 0;
 			y.payload.X.ObjectId = "1.2.840.10040.4.1"; // DSA
 			y.payload.F = p;
@@ -1103,7 +1103,7 @@ namespace Asn1Codec
 				al = ao;
 			}
 
-			CipherKeyPair ap = new CipherKeyPair();
+			TwoIntegerSequence ap = new TwoIntegerSequence();
 			byte[] aq = CryptoHelper.GenerateRandomBytes(8);
 			CryptoHelper.FillRandomBytes(aq);
 			ap.AlgorithmRef.Data = aq; // Salt
@@ -1113,7 +1113,7 @@ namespace Asn1Codec
 			KeyBag @as = new KeyBag();
 			@as.r.X.ObjectId = "1.2.840.113549.1.12.1.3"; // pbeWithSHAAnd3-KeyTripleDES-CBC
 			@as.r.F = ap;
-			@as.T.Data = TransformPkcs12Data(((EncryptedDataInfo)am).GetBytes(), "1.2.840.113549.1.12.1.3", ap.AlgorithmRef.Data, ap.Payload.IntegerValue, t);
+			@as.T.Data = TransformPkcs12Data(((EncryptedContentInfo)am).GetBytes(), "1.2.840.113549.1.12.1.3", ap.AlgorithmRef.Data, ap.Payload.IntegerValue, t);
 
 			Pkcs12Attribute at = new Pkcs12Attribute();
 			at.algorithm.ObjectId = "1.2.840.113549.1.9.21"; // localKeyID
@@ -1142,7 +1142,7 @@ namespace Asn1Codec
 			ba.attributeSet.Append(at); // localKeyID
 			ba.attributeSet.Append(av); // friendlyName
 
-			SafeBagSequence bq = new SafeBagSequence(); // SEQUENCE
+			SubjectAltNameSequence bq = new SubjectAltNameSequence(); // SEQUENCE
 			bq.Append(ba);
 
 			StreamedOctetString bs = new StreamedOctetString();
@@ -1157,7 +1157,7 @@ namespace Asn1Codec
 
 			NetworkAdapterHelper bx = new NetworkAdapterHelper();
 			bx.Data = bw.GetBytes(); // Client certificate
-			SafeBagSequence cq = new SafeBagSequence(); // SEQUENCE
+			SubjectAltNameSequence cq = new SubjectAltNameSequence(); // SEQUENCE
 			AddCertificateBag(cq, at, bx);
 			// Certificates from the issuer's chain are added without a localKeyID, so only the new
 			// certificate is tied to the key.
@@ -1709,9 +1709,9 @@ namespace Asn1Codec
 		}
 
 		// Adds a certificate bag with the certificate t to g.
-		private static void AddCertificateBag(SafeBagSequence g, Pkcs12Attribute p, NetworkAdapterHelper t)
+		private static void AddCertificateBag(SubjectAltNameSequence g, Pkcs12Attribute p, NetworkAdapterHelper t)
 		{
-			CertificateBag y = new CertificateBag();
+			CertificateBagChoice y = new CertificateBagChoice();
 			y.BagId.ObjectId = "1.2.840.113549.1.9.22.1"; // x509Certificate
 			y.BagValue.U = t;
 
@@ -2891,7 +2891,7 @@ namespace Asn1Codec
 
 			for(int t = 0; t < g.Count(); t++)
 			{
-				EncryptedKeyInfo y = (EncryptedKeyInfo)g.GetAt(t);
+				SignedDataEncoder2 y = (SignedDataEncoder2)g.GetAt(t);
 
 				string aa = y.algorithm.ObjectId;
 				if(!XmlName.AreEqual<string, string>(aa, "1.2.840.113549.1.9.14", 49, 70))

@@ -2,7 +2,7 @@ namespace Asn1Codec
 {
 	using System.Security.Cryptography;
 
-	internal sealed class IdeaTransform : CipherModeTransform
+	internal sealed class IdeaTransform : EncryptModeBase
 	{
 		private ArchiveProcessor.CodeTable ideaData;
 

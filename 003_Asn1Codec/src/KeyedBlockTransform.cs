@@ -2,7 +2,7 @@ namespace Asn1Codec
 {
 	using System.Security.Cryptography;
 
-	internal sealed class KeyedBlockTransform : CipherModeTransform
+	internal sealed class KeyedBlockTransform : EncryptModeBase
 	{
 		private ArchiveStates.KeyHolder8 ourBlowfish;
 		private uint[] subKeys;

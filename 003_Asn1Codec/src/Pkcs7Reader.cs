@@ -56,10 +56,10 @@ namespace Asn1Codec {
 			obo.ReadRequired(p7b);
 
 			// Only SignedData content is accepted. Any other PKCS#7 content type fails with 271.
-			if (!(obo.AttributesField.Child is SignedData)) {
+			if (!(obo.AttributesField.Child is SignedDataSequence)) {
 				throw new CryptoException(271, "Blob is not a correct PKCS7 structure.");
 			}
-			SignedData asq = (SignedData)obo.AttributesField.Child;
+			SignedDataSequence asq = (SignedDataSequence)obo.AttributesField.Child;
 
 			for (int j=0; j<asq.Certificates.Size(); j++) {
 				SignerEntry cp = new SignerEntry();
@@ -125,7 +125,7 @@ namespace Asn1Codec {
 		public static ContentTypeDispatcher ReadOutputBytes() {
 			ContentTypeDispatcher p7b = new ContentTypeDispatcher();
 			p7b.AttributesField = new OptionalChild();
-			SignedData sd = new SignedData();
+			SignedDataSequence sd = new SignedDataSequence();
 			p7b.AttributesField.Child = sd;
 			// Inner content type id-data with its content marked invalid, which makes a
 			// certificates-only SignedData.
@@ -144,9 +144,9 @@ namespace Asn1Codec {
 			if (p7b.AttributesField == null) {
 				p7b.AttributesField = new OptionalChild();
 			}
-			SignedData sd = (SignedData)p7b.AttributesField.Child;
+			SignedDataSequence sd = (SignedDataSequence)p7b.AttributesField.Child;
 			if (sd == null) {
-				sd = new SignedData();
+				sd = new SignedDataSequence();
 				p7b.AttributesField.Child = sd;
 				sd.EncapsulatedContentInfo.ContentField.Value = "1.2.840.113549.1.7.1";
 				sd.EncapsulatedContentInfo.ContentField.SetIsValid(false);

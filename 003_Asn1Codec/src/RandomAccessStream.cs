@@ -190,7 +190,7 @@ namespace Asn1Codec
         /// </summary>
         public void WriteByte(int value)
         {
-            ReadAheadStream.PutByte<Stream>(this.holder.Stream, (byte)value, 'Ȣ', 577);
+            BufferedStream.PutByte<Stream>(this.holder.Stream, (byte)value, 'Ȣ', 577);
         }
 
         public void Write(byte[] buffer)

@@ -127,7 +127,7 @@ namespace Asn1Codec {
     }
 
     public void WriteByte(int b) {
-      ReadAheadStream.PutByte<Stream>(stream, (byte)b, '\u0353', 816);
+      BufferedStream.PutByte<Stream>(stream, (byte)b, '\u0353', 816);
     }
 
     public void Write(byte[] b) {

@@ -2,7 +2,7 @@ namespace Asn1Codec
 {
 	using System.Security.Cryptography;
 
-	internal sealed class WideBlockTransform : CipherModeTransform
+	internal sealed class WideBlockTransform : EncryptModeBase
 	{
 		private ElGamalCryptoTransform.KeyHolder chacha;
 

@@ -550,11 +550,11 @@ namespace Asn1Codec
 			BerCodec val = new BerCodec();
 			for (int i = 0; i < Items.Q(); i++)
 			{
-				if (!(Items.G(i) is EncryptedKeyInfo))
+				if (!(Items.G(i) is SignedDataEncoder2))
 				{
 					throw new OpmlException(222, "Type validation error in SetOfAttributeValues.");
 				}
-				((EncryptedKeyInfo)Items.G(i)).Encode(val);
+				((SignedDataEncoder2)Items.G(i)).Encode(val);
 			}
 			val.SetTag(ExpectedTag);
 			b.WriteEncoded(val.EncodeValue());
@@ -562,7 +562,7 @@ namespace Asn1Codec
 
 		protected internal override Asn1Reader CreateLink()
 		{
-			return new EncryptedKeyInfo();
+			return new SignedDataEncoder2();
 		}
 
 		internal sealed class UintBuffer
