@@ -36,6 +36,18 @@ namespace Asn1Codec
 			// Only R is used, whatever the mode.
 			Block8Engine.R(_buff, this.desCng.Words);
 		}
+
+		/// <summary>
+		/// Holds the listener's server component; M stays null until the owner assigns it.
+		/// </summary>
+		internal sealed class PlaceholderCw
+		{
+			internal GatewayClient M;
+
+			internal PlaceholderCw()
+			{
+			}
+		}
 	}
 }
 

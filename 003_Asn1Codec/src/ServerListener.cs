@@ -13,6 +13,7 @@ namespace Asn1Codec {
     private bool listening;
     private bool gatewayStarted;
     private string serverFingerprint;
+    private Block8KeyedTransform.PlaceholderCw W;
 
     public ServerListener() {
       this.W = new Block8KeyedTransform.PlaceholderCw();
