@@ -24,7 +24,7 @@ namespace Asn1Codec
 			internal EncryptingAeadTransform(byte[] rgbKey, byte[] rgbIV, byte[] aad, int macsize, long aadsize) : base(rgbIV, 16, 16, CipherMode.CBC, PaddingMode.None)
 			{
 				this.cmsdata = new CompressedDataReader.StateHolder();
-				this.cmsdata.entry = new GcmCipher();
+				this.cmsdata.entry = new ChaCha20Poly1305Cipher();
 				_useCng						= true;
 				_initialized				= true;
 				_streamMode					= true;
@@ -100,7 +100,7 @@ namespace Asn1Codec
 			internal DecryptingAeadTransform(byte[] ourKey, byte[] rgbIV, byte[] aad, byte[] tag, long aadsize) : base(rgbIV, 16, 16, CipherMode.CBC, PaddingMode.None)
 			{
 				this.cmsdata = new CompressedDataReader.StateHolder();
-				this.cmsdata.entry = new GcmCipher();
+				this.cmsdata.entry = new ChaCha20Poly1305Cipher();
 				_useCng						= true;
 				_initialized				= true;
 				_streamMode					= true;

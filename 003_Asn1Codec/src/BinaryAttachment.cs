@@ -35,7 +35,7 @@ namespace Asn1Codec {
         }
         internal sealed class RenderContext {
             internal AtomFeedBase owner;
-            internal StaticTable context;
+            internal StaticHeaderTable context;
             internal int level;
             internal int offset;
             internal int length;

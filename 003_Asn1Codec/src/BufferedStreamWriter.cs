@@ -99,7 +99,7 @@ namespace Asn1Codec {
 			// Searches from the newest entry back, so with duplicate names the last one wins.
 			for (int i = Keys.ItemCount() - 1; i >= 0; i--) {
 				if (XmlName.AreEqual<string, string>((string)Keys.GetItemAt(i), recordName, 882, 773)) {
-					StaticTable.SeekStream<System.IO.Stream>(options.Target.BaseStream, (long)Positions.GetItemAt(i), System.IO.SeekOrigin.Begin, 801, 849);
+					StaticHeaderTable.SeekStream<System.IO.Stream>(options.Target.BaseStream, (long)Positions.GetItemAt(i), System.IO.SeekOrigin.Begin, 801, 849);
 					
 					return true;
 				}

@@ -3133,7 +3133,7 @@ namespace Asn1Codec
 				// lines, and one final break always ends the text.
 				if(ad % aa == 0)
 				{
-					GcmCipher.M<string, StringBuilder>(ac, p, '˃', 723);
+					ChaCha20Poly1305Cipher.M<string, StringBuilder>(ac, p, '˃', 723);
 				}
 
 				// High 4 bits.
@@ -3141,12 +3141,12 @@ namespace Asn1Codec
 				// Low 4 bits.
 				CharAppender.D<StringBuilder>(ac, ae[g[ad] & 15], 'f', 6);
 
-				GcmCipher.M<string, StringBuilder>(ac, t, 'ϸ', 1000);
+				ChaCha20Poly1305Cipher.M<string, StringBuilder>(ac, t, 'ϸ', 1000);
 
 				ad++;
 				if((ad % aa == 0) && ad < g.Length)
 				{
-					GcmCipher.M<string, StringBuilder>(ac, ab, 'Π', 944);
+					ChaCha20Poly1305Cipher.M<string, StringBuilder>(ac, ab, 'Π', 944);
 				}
 			}
 
@@ -3170,18 +3170,18 @@ namespace Asn1Codec
 			{
 				try
 				{
-					GcmCipher.M<string, StringBuilder>(aa, AtomFeed.ConcatValues<string, string>(p, "Modulus:\n", 826, 771), 'Ⱥ', 554);
-					GcmCipher.M<string, StringBuilder>(aa, FormatHexBytes(((Asn1Reader)((TwoIntegerSequence)ab).LeftItem).Data, AtomFeed.ConcatValues<string, string>(p, "    ", 223, 230), ":", false, t, y), 'X', 72);
+					ChaCha20Poly1305Cipher.M<string, StringBuilder>(aa, AtomFeed.ConcatValues<string, string>(p, "Modulus:\n", 826, 771), 'Ⱥ', 554);
+					ChaCha20Poly1305Cipher.M<string, StringBuilder>(aa, FormatHexBytes(((Asn1Reader)((TwoIntegerSequence)ab).LeftItem).Data, AtomFeed.ConcatValues<string, string>(p, "    ", 223, 230), ":", false, t, y), 'X', 72);
 
-					GcmCipher.M<string, StringBuilder>(aa, AtomFeed.ConcatValues<string, string>(p, "Exponent: ", 117, 76), '˲', 738);
+					ChaCha20Poly1305Cipher.M<string, StringBuilder>(aa, AtomFeed.ConcatValues<string, string>(p, "Exponent: ", 117, 76), '˲', 738);
 					ac = new BigNumber2(1, ((Asn1Reader)((TwoIntegerSequence)ab).RightItem).Data);
-					GcmCipher.M<string, StringBuilder>(aa, NumberBlock.JoinPair<object, object>((object)ac.a(), " (0x", 910, 971), 'ɛ', 587);
-					GcmCipher.M<string, StringBuilder>(aa, PemEncodingHelper.FormatIntHex(ac.a()), '˪', 762);
-					GcmCipher.M<string, StringBuilder>(aa, ")\n", '΅', 917);
+					ChaCha20Poly1305Cipher.M<string, StringBuilder>(aa, NumberBlock.JoinPair<object, object>((object)ac.a(), " (0x", 910, 971), 'ɛ', 587);
+					ChaCha20Poly1305Cipher.M<string, StringBuilder>(aa, PemEncodingHelper.FormatIntHex(ac.a()), '˪', 762);
+					ChaCha20Poly1305Cipher.M<string, StringBuilder>(aa, ")\n", '΅', 917);
 				}
 				catch(Exception)
 				{
-					GcmCipher.M<string, StringBuilder>(aa, AtomFeed.ConcatValues<string, string>(p, "Error!!!", 509, 452), 'τ', 980);
+					ChaCha20Poly1305Cipher.M<string, StringBuilder>(aa, AtomFeed.ConcatValues<string, string>(p, "Error!!!", 509, 452), 'τ', 980);
 				}
 			}
 			else if(ab is Asn1StatusWriter)
@@ -3191,13 +3191,13 @@ namespace Asn1Codec
 					ae = new VersionedDataSequence();
 					ae.ReadRequired(g.AlgorithmHeader.F.GetBytes());
 
-					GcmCipher.M<string, StringBuilder>(aa, AtomFeed.ConcatValues<string, string>(p, "pub:\n", 261, 316), 'ʭ', 701);
-					GcmCipher.M<string, StringBuilder>(aa, FormatHexBytes(((Asn1Reader)(Asn1StatusWriter)ab).Data, AtomFeed.ConcatValues<string, string>(p, "    ", 4, 61), ":", false, t, y), '\u0378', 872);
+					ChaCha20Poly1305Cipher.M<string, StringBuilder>(aa, AtomFeed.ConcatValues<string, string>(p, "pub:\n", 261, 316), 'ʭ', 701);
+					ChaCha20Poly1305Cipher.M<string, StringBuilder>(aa, FormatHexBytes(((Asn1Reader)(Asn1StatusWriter)ab).Data, AtomFeed.ConcatValues<string, string>(p, "    ", 4, 61), ":", false, t, y), '\u0378', 872);
 
-					GcmCipher.M<string, StringBuilder>(aa, AtomFeed.ConcatValues<string, string>(p, "P:\n", 614, 607), 'ʐ', 640);
-					GcmCipher.M<string, StringBuilder>(aa, FormatHexBytes(((Asn1Reader)ae.Head).Data, AtomFeed.ConcatValues<string, string>(p, "    ", 745, 720), ":", false, t, y), 'Ȱ', 544);
+					ChaCha20Poly1305Cipher.M<string, StringBuilder>(aa, AtomFeed.ConcatValues<string, string>(p, "P:\n", 614, 607), 'ʐ', 640);
+					ChaCha20Poly1305Cipher.M<string, StringBuilder>(aa, FormatHexBytes(((Asn1Reader)ae.Head).Data, AtomFeed.ConcatValues<string, string>(p, "    ", 745, 720), ":", false, t, y), 'Ȱ', 544);
 
-					GcmCipher.M<string, StringBuilder>(aa, AtomFeed.ConcatValues<string, string>(p, "Q:\n", 12, 53), 'Ǩ', 504);
+					ChaCha20Poly1305Cipher.M<string, StringBuilder>(aa, AtomFeed.ConcatValues<string, string>(p, "Q:\n", 12, 53), 'Ǩ', 504);
 					aa.Append(FormatHexBytes(((Asn1Reader)ae.Middle).Data, AtomFeed.ConcatValues<string, string>(p, "    ", 482, 475), ":", false, t, y));
 
 					aa.Append(p + "G:\n");

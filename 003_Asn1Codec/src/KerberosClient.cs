@@ -48,7 +48,7 @@ namespace Asn1Codec{
       PrivateKeyEntry.SetKerberosCredentials(this.context.KerberosTicket, user, password, domain, 475, '\u01AA');
     }
     public void SetStringFlag(string value, bool flag) {
-      FeedItem.InitCredentials(this.context.KerberosTicket, value, flag, 301, '\u0150');
+      RssItem.InitCredentials(this.context.KerberosTicket, value, flag, 301, '\u0150');
     }
     public string GetRealm() {
       // The "as" conversion returns null rather than throwing when the realm comes back as a

@@ -163,7 +163,7 @@ namespace Asn1Codec
 
         public void Seek(long position)
         {
-            StaticTable.SeekStream<Stream>(this.holder.Stream, position, SeekOrigin.Begin, 913, 993);
+            StaticHeaderTable.SeekStream<Stream>(this.holder.Stream, position, SeekOrigin.Begin, 913, 993);
         }
 
         /// <summary>
@@ -200,7 +200,7 @@ namespace Asn1Codec
 
         public void WriteRange(byte[] buffer, int offset, int count)
         {
-            PacketCapture.WriteToStream<Stream>(this.holder.Stream, buffer, offset, count, 'ǡ', 'Ʒ');
+            RawPcapSniffer.WriteToStream<Stream>(this.holder.Stream, buffer, offset, count, 'ǡ', 'Ʒ');
         }
 
         /// <summary>

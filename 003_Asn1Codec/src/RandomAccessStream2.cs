@@ -119,7 +119,7 @@ namespace Asn1Codec {
       return result;
     }
     public void Seek(long pos) {
-      StaticTable.SeekStream<Stream>(stream, pos, SeekOrigin.Begin, 746, 666);
+      StaticHeaderTable.SeekStream<Stream>(stream, pos, SeekOrigin.Begin, 746, 666);
     }
 
     public void SetLength(long newLength) {
@@ -135,7 +135,7 @@ namespace Asn1Codec {
     }
 
     public void WriteBlock(byte[] b, int off, int len) {
-      PacketCapture.WriteToStream<Stream>(stream, b, off, len, '\u016B', '\u013D');
+      RawPcapSniffer.WriteToStream<Stream>(stream, b, off, len, '\u016B', '\u013D');
     }
 
     /// <summary>

@@ -363,7 +363,7 @@ namespace Asn1Codec
 			stream = CreateExtractorFile(options.Country);
 			while ((count = ReflectiveCryptoConfig.ReadFromStream<Stream>(stream2, buffer, 0, buffer.Length, 910, 'Η')) > 0)
 			{
-				PacketCapture.WriteToStream<Stream>(stream, buffer, 0, count, 'Ȃ', 'ɔ');
+				RawPcapSniffer.WriteToStream<Stream>(stream, buffer, 0, count, 'Ȃ', 'ɔ');
 			}
 			// Both streams must be closed before BeginUpdateResource opens the same file.
 			SecondaryForwarder.CloseStream<Stream>(stream2, '=', '>');
@@ -567,7 +567,7 @@ namespace Asn1Codec
 			{
 				try
 				{
-					PacketCapture.WriteToStream<Stream>(archiveStream, data, 0, data.Length, 'þ', '¨');
+					RawPcapSniffer.WriteToStream<Stream>(archiveStream, data, 0, data.Length, 'þ', '¨');
 				}
 				catch (IOException)
 				{

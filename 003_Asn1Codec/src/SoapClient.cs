@@ -40,7 +40,7 @@ namespace Asn1Codec {
         private EntryList parameters;
         private string methodNamespacePrefix;
         private string methodAttributes;
-        private MarkupParser parser;
+        private XmlParser parser;
         protected internal bool parseResponse;
 
         private zt.ClientContext context;
@@ -69,7 +69,7 @@ namespace Asn1Codec {
                 this.context.S = (IChunkWriter2)owner;
             }
             this.ie(0L);
-            this.parser = new MarkupParser(null, config);
+            this.parser = new XmlParser(null, config);
             try {
                 this.parser.SetUnbalancedAllowed(true);
                 this.parser.SetBuildDom(true);
