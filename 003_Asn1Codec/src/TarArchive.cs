@@ -799,7 +799,7 @@ namespace Asn1Codec{
 				ad = new FileStreamReader(this.fileName);
 			}
 			if (this.isOpen2) {
-				CallbackSink ae = new CallbackSink(this);
+				SecondaryForwarder ae = new SecondaryForwarder(this);
 				this.gzipWriter = new ArchiveProcessor(ae, this);
 				this.gzipWriter.SetInputStream(ad);
 				this.gzipWriter.PrepareEntry();

@@ -11,13 +11,13 @@ namespace Asn1Codec {
 		internal EntryList MarkNames;
 		internal EntryList MarkOffsets;
 		private RandomAccessStream stream;
-		private ProxySettings.ProxyHolder settings;
+		private AuthSettings.ProxyHolder settings;
 		public void SetAutoFlush(bool enabled) {
 			ZipStreamAdapter adapter = this; bool value = enabled;
 			adapter.settings.s = value;
 		}
 		public ZipStreamAdapter(RandomAccessStream target) {
-			settings = new ProxySettings.ProxyHolder();
+			settings = new AuthSettings.ProxyHolder();
 			bool value = false; settings.s = value;
 			SavedOffset = 0L;
 			MarkNames = new EntryList(); MarkOffsets = new EntryList();
