@@ -3,12 +3,11 @@ using System.Data.Common;
 using System.Security.Principal;
 using MelmeTro.AppOps;
 using EvdeFen.Sql;
-using EvdeFen.OData;
 using Asn1Codec;
 
 namespace MelmeTro.ApiOps
 {
-public class Update : ConnectionBase3, MIRORELOperation
+public partial class Update : ConnectionBase3, MIRORELOperation
 {
 	public string Info()
 	{

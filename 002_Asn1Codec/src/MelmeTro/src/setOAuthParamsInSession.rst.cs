@@ -8,7 +8,6 @@ namespace MelmeTro.src {
     using System.Xml.XPath;
     using MelmeTro;
     using MelmeTro.Formatters;
-    using MelmeTro.Functions;
     using Asn1Codec;
     internal sealed class setOAuthParamsInSession_rst : KeywordBase, IMirorelPage {
         private static ContextAction paramAction;
@@ -39,7 +38,7 @@ namespace MelmeTro.src {
             return root;
         }
         public void ExecMIROREL(RequestContext ctx) {
-            KeywordBase.Exec(this, ctx);
+            KeywordBase.B(this, ctx);
         }
         private static void StoreParam(RequestContext ctx1) {
             // Each input is stored as session key "oauthparam:" plus its name. A name sent again

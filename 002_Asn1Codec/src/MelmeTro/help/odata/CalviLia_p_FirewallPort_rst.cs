@@ -4,7 +4,7 @@ namespace MelmeTro.help.odata
     /// Serves the Japanese help page for the FirewallPort option as one fixed block of markup; the
     /// page has no inputs and nothing in it varies per request.
     /// </summary>
-    internal sealed class CalviLia_p_FirewallPort_rst : Asn1Codec.KeywordBase, Asn1Codec.IMirorelPage
+    internal sealed partial class CalviLia_p_FirewallPort_rst : Asn1Codec.KeywordBase, Asn1Codec.IMirorelPage
     {
         public CalviLia_p_FirewallPort_rst() : base(null, null, null, "*")
         {
@@ -46,7 +46,7 @@ namespace MelmeTro.help.odata
         {
             // Runs through the shared keyword executor instead of calling Exec directly, so the
             // base class handles the call.
-            Asn1Codec.KeywordBase.ExecuteKeyword(this, ctx);
+            Asn1Codec.KeywordBase.B(this, ctx);
         }
     }
 }
