@@ -448,7 +448,7 @@ namespace Asn1Codec
 
 namespace Asn1Codec
 {
-	internal sealed class PasswordKeyDeriver : SessionBase
+	internal sealed partial class PasswordKeyDeriver : SessionBase
 	{
 		public const int Pbkdf1Mode = 0;
 		public const int Pbkdf2Mode = 1;
