@@ -364,7 +364,7 @@ namespace Asn1Codec
 			string text3 = "";
 			object obj2 = null;
 			num3 = 0;
-			while (num3 < ((EntryList)list).ItemCount())
+			while (num3 < ((EntryList)list).GetCount())
 			{
 				object obj3 = (Cookie2)((EntryList)list).GetItem(num3);
 				cloneable = ((Cookie2)obj3).GetName();
@@ -430,7 +430,7 @@ namespace Asn1Codec
 			// Decoding runs only after all continuation pieces are joined, because a percent
 			// escape may be split across pieces.
 			num3 = 0;
-			while (num3 < ((EntryList)list).ItemCount())
+			while (num3 < ((EntryList)list).GetCount())
 			{
 				object obj3 = (Cookie2)((EntryList)list).GetItem(num3);
 				if (((Cookie2)obj3).isEncoded)
@@ -445,7 +445,7 @@ namespace Asn1Codec
 		public static bool ContainsName(EntryList d, string f)
 		{
 			int num = 0;
-			while (num < d.ItemCount())
+			while (num < d.GetCount())
 			{
 				object obj = (Cookie2)d.GetItem(num);
 				if (((Cookie2)obj).MatchesName(f))
@@ -463,7 +463,7 @@ namespace Asn1Codec
 		public static string FindValue(EntryList d, string f)
 		{
 			int num = 0;
-			while (num < d.ItemCount())
+			while (num < d.GetCount())
 			{
 				object obj = (Cookie2)d.GetItem(num);
 				if ((obj as Cookie2).MatchesName(f))

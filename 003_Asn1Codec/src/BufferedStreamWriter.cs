@@ -97,9 +97,9 @@ namespace Asn1Codec {
 			// Saves the current end so Rewind can return here after reading the entry.
 			Position = RandomAccessStream.ReadPosition<System.IO.Stream>(options.Target.BaseStream, 276, 'Ł');
 			// Searches from the newest entry back, so with duplicate names the last one wins.
-			for (int i = Keys.ItemCount() - 1; i >= 0; i--) {
-				if (XmlName.AreEqual<string, string>((string)Keys.GetItemAt(i), recordName, 882, 773)) {
-					StaticHeaderTable.SeekStream<System.IO.Stream>(options.Target.BaseStream, (long)Positions.GetItemAt(i), System.IO.SeekOrigin.Begin, 801, 849);
+			for (int i = Keys.GetCount() - 1; i >= 0; i--) {
+				if (XmlName.AreEqual<string, string>((string)Keys.PeekItem(i), recordName, 882, 773)) {
+					StaticHeaderTable.SeekStream<System.IO.Stream>(options.Target.BaseStream, (long)Positions.PeekItem(i), System.IO.SeekOrigin.Begin, 801, 849);
 					
 					return true;
 				}

@@ -247,13 +247,13 @@ namespace Asn1Codec
 			object p = g.Items;
 			string t = "";
 
-			for(int y = 0; y < ((EntryList)p).ItemCount(); y++)
+			for(int y = 0; y < ((EntryList)p).GetCount(); y++)
 			{
-				RdnSequenceWriter aa = (RdnSequenceWriter)((EntryList)p).GetItemAt(y);
+				RdnSequenceWriter aa = (RdnSequenceWriter)((EntryList)p).PeekItem(y);
 				object ab = aa.Items;
-				for(int ac = 0; ac < ((EntryList)ab).ItemCount(); ac++)
+				for(int ac = 0; ac < ((EntryList)ab).GetCount(); ac++)
 				{
-					SequenceEncoder ad = (SequenceEncoder)((EntryList)ab).GetItemAt(ac);
+					SequenceEncoder ad = (SequenceEncoder)((EntryList)ab).PeekItem(ac);
 					string ae = ad.Cloner.ObjectId;
 					string ag;
 					// Tag 30 is BMPString and is decoded as UTF-16BE. Every other tag is decoded
@@ -1325,14 +1325,14 @@ namespace Asn1Codec
 
 			// Add extensions.
 
-			if(ac != null && ac.ItemCount() > 0)
+			if(ac != null && ac.GetCount() > 0)
 			{
 				aj.Header.dct.IsValid = true;
 				SubjectAltNameSequence ay = new SubjectAltNameSequence();
 
-				for(int az = 0; az < ac.ItemCount(); az++)
+				for(int az = 0; az < ac.GetCount(); az++)
 				{
-					BinaryAttachment ba = (BinaryAttachment)ac.GetItemAt(az);
+					BinaryAttachment ba = (BinaryAttachment)ac.PeekItem(az);
 
 					string bq = ba.GetLabel();
 					PolicySequence bs = new PolicySequence();
@@ -1859,43 +1859,43 @@ namespace Asn1Codec
 					}
 				}
 
-				for(ae = 0; ae < t.ItemCount(); ae++)
+				for(ae = 0; ae < t.GetCount(); ae++)
 				{
-					if(TripleDesHelper.MatchStrings<string, string>((string)t.GetItemAt(ae), "S", 910, 956))
+					if(TripleDesHelper.MatchStrings<string, string>((string)t.PeekItem(ae), "S", 910, 956))
 					{
-						t.SetItem("ST", ae);
+						t.InsertAtIndex("ST", ae);
 					}
 				}
 
 				// Bubble sort on the parallel name and value lists, by name and then by value. The
 				// two lists are swapped together so they stay paired.
-				for(ae = 0; ae < t.ItemCount(); ae++)
+				for(ae = 0; ae < t.GetCount(); ae++)
 				{
-					for(int af = (t.ItemCount() - 1); af > ae; af--)
+					for(int af = (t.GetCount() - 1); af > ae; af--)
 					{
-						string ag = t.GetItemAt(af - 1) as string;
-						string ah = t.GetItemAt(af) as string;
+						string ag = t.PeekItem(af - 1) as string;
+						string ah = t.PeekItem(af) as string;
 
-						string ai = y.GetItemAt(af - 1) as string;
-						string aj = y.GetItemAt(af) as string;
+						string ai = y.PeekItem(af - 1) as string;
+						string aj = y.PeekItem(af) as string;
 
 						if(ServerEventBase.x<string, string>(ag, ah, '͠', 807) > 0 ||
 						   (ServerEventBase.x<string, string>(ag, ah, 'ʃ', 708) == 0 && ServerEventBase.x<string, string>(ai, aj, '˩', 686) > 0))
 						{
-							t.SetItem(ah, af - 1);
-							y.SetItem(aj, af - 1);
-							t.SetItem(ag, af);
-							y.SetItem(ai, af);
+							t.InsertAtIndex(ah, af - 1);
+							y.InsertAtIndex(aj, af - 1);
+							t.InsertAtIndex(ag, af);
+							y.InsertAtIndex(ai, af);
 						}
 					}
 				}
 
-				for(ae = 0; ae < t.ItemCount(); ae++)
+				for(ae = 0; ae < t.GetCount(); ae++)
 				{
 					if(StringLengthHelper.J<string>(p, 307, 272) > 0)
 						p = AtomFeed.ConcatValues<string, string>(p, ",", 449, 504);
 
-					p = p + t.GetItemAt(ae) + "=" + y.GetItemAt(ae);
+					p = p + t.PeekItem(ae) + "=" + y.PeekItem(ae);
 				}
 			}
 			catch(Exception)

@@ -20,7 +20,7 @@ namespace Asn1Codec
 		/// </summary>
 		private static byte[] Find(byte[] key, EntryList keyList, EntryList valueList)
 		{
-			for (int index = 0; index < keyList.ItemCount(); index++)
+			for (int index = 0; index < keyList.GetCount(); index++)
 			{
 				if (ByteBuffer3.j(key, (byte[])keyList.GetItem(index)))
 				{

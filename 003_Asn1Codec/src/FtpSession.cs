@@ -1131,7 +1131,7 @@ namespace Asn1Codec
                 {
                     StartSession();
                     GetCompressionLevel();
-                    return dirEntries.ItemCount() > 0;
+                    return dirEntries.GetCount() > 0;
                 }
                 catch (Exception)
                 {
@@ -2649,7 +2649,7 @@ namespace Asn1Codec
 
         public int GetDirEntryCount()
         {
-            return dirEntries.ItemCount();
+            return dirEntries.GetCount();
         }
 
         public ConnectionRecord GetDirEntry(int index)
@@ -2660,13 +2660,13 @@ namespace Asn1Codec
 
         internal void EnsureDirEntry(int index)
         {
-            if (index < 0 || index >= dirEntries.ItemCount())
+            if (index < 0 || index >= dirEntries.GetCount())
             {
                 throw new OpmlException(202, "Invalid DirEntry index.");
             }
             if (dirEntries.GetItem(index) == null)
             {
-                dirEntries.SetItem(new ConnectionRecord(), index);
+                dirEntries.InsertAtIndex(new ConnectionRecord(), index);
             }
         }
 
@@ -2908,7 +2908,7 @@ namespace Asn1Codec
             }
             else
             {
-                if (maxDirEntries == -1 || (maxDirEntries > 0 && dirEntries.ItemCount() < maxDirEntries))
+                if (maxDirEntries == -1 || (maxDirEntries > 0 && dirEntries.GetCount() < maxDirEntries))
                 {
                     ConnectionRecord entry = new ConnectionRecord(line, fileName, isDir, fileSize, fileDate);
                     dirEntries.AddItem(entry);

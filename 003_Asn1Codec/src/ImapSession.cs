@@ -994,14 +994,14 @@ namespace Asn1Codec
 
 		internal void EnsureRecipientEntry(int index)
 		{
-			if (index < 0 || index >= state.ClientContext.ItemCount())
+			if (index < 0 || index >= state.ClientContext.GetCount())
 			{
 				throw new OpmlException(202, "Invalid RecipientIndex.");
 			}
 
 			if (state.ClientContext.GetItem(index) == null)
 			{
-				state.ClientContext.SetItem(new FilterCondition2(), index);
+				state.ClientContext.InsertAtIndex(new FilterCondition2(), index);
 			}
 		}
 
@@ -1022,7 +1022,7 @@ namespace Asn1Codec
 
 		public int GetRecipientTotal()
 		{
-			return state.ClientContext.ItemCount();
+			return state.ClientContext.GetCount();
 		}
 
 		public void ResizeRecipients(int count)
@@ -1032,9 +1032,9 @@ namespace Asn1Codec
 				return;
 			}
 
-			if (count > state.ClientContext.ItemCount())
+			if (count > state.ClientContext.GetCount())
 			{
-				for (int index = state.ClientContext.ItemCount(); index < count; index++)
+				for (int index = state.ClientContext.GetCount(); index < count; index++)
 				{
 					DavLockEntry.AddAndGetIndex<ArrayList, object>(state.ClientContext, new FilterCondition2(), 'Í', 221);
 				}
@@ -1052,7 +1052,7 @@ namespace Asn1Codec
 
 		public int GetMessageLimitCount()
 		{
-			return state.ChannelContext.ItemCount();
+			return state.ChannelContext.GetCount();
 		}
 
 		public EntryList GetRecipientList()
@@ -1062,7 +1062,7 @@ namespace Asn1Codec
 
 		public int GetMessageCount()
 		{
-			return state.ServerContext.ItemCount();
+			return state.ServerContext.GetCount();
 		}
 
 		public NamedValue GetMailbox(int index)
@@ -1073,14 +1073,14 @@ namespace Asn1Codec
 
 		internal void EnsureMailboxEntry(int index)
 		{
-			if (index < 0 || index >= mailboxes.ItemCount())
+			if (index < 0 || index >= mailboxes.GetCount())
 			{
 				throw new OpmlException(202, "Invalid MailboxIndex.");
 			}
 
 			if (mailboxes.GetItem(index) == null)
 			{
-				mailboxes.SetItem(new NamedValue(), index);
+				mailboxes.InsertAtIndex(new NamedValue(), index);
 			}
 		}
 
@@ -1091,7 +1091,7 @@ namespace Asn1Codec
 
 		public int GetMailboxCount()
 		{
-			return mailboxes.ItemCount();
+			return mailboxes.GetCount();
 		}
 
 		public void ResizeMailboxes(int count)
@@ -1101,9 +1101,9 @@ namespace Asn1Codec
 				return;
 			}
 
-			if (count > mailboxes.ItemCount())
+			if (count > mailboxes.GetCount())
 			{
-				for (int index = mailboxes.ItemCount(); index < count; index++)
+				for (int index = mailboxes.GetCount(); index < count; index++)
 				{
 					DavLockEntry.AddAndGetIndex<ArrayList, object>(mailboxes, new NamedValue(), 'Ζ', 902);
 				}
@@ -1775,7 +1775,7 @@ namespace Asn1Codec
 			// To, Cc and Bcc recipients are tagged 0, 1 and 2 through SetCount and added to one
 			// recipient list.
 			EntryList to = this.ParseAddressList(tokens.a(false));
-			for (int index = 0; index < to.ItemCount(); index++)
+			for (int index = 0; index < to.GetCount(); index++)
 			{
 				FilterCondition2 recipient = (FilterCondition2)to.GetItem(index);
 				recipient.SetCount(0);
@@ -1783,7 +1783,7 @@ namespace Asn1Codec
 			}
 
 			EntryList cc = this.ParseAddressList(tokens.a(false));
-			for (int index = 0; index < cc.ItemCount(); index++)
+			for (int index = 0; index < cc.GetCount(); index++)
 			{
 				FilterCondition2 recipient = (FilterCondition2)cc.GetItem(index);
 				recipient.SetCount(1);
@@ -1791,7 +1791,7 @@ namespace Asn1Codec
 			}
 
 			EntryList bcc = this.ParseAddressList(tokens.a(false));
-			for (int index = 0; index < bcc.ItemCount(); index++)
+			for (int index = 0; index < bcc.GetCount(); index++)
 			{
 				FilterCondition2 recipient = (FilterCondition2)bcc.GetItem(index);
 				recipient.SetCount(2);
@@ -2093,7 +2093,7 @@ namespace Asn1Codec
 						else if (PemEncodingHelper.EqualsIgnoreCase(headerName, "Content-Type"))
 						{
 							EntryList parameters = (EntryList)(object)Cookie2.ParseCookieHeader(parser.GetValueAt(index));
-							for (int item = 0; item < parameters.ItemCount(); ++item)
+							for (int item = 0; item < parameters.GetCount(); ++item)
 							{
 								Cookie2 parameter = (Cookie2)parameters.GetItem(item);
 								if (parameter.MatchesName("charset"))
@@ -3200,7 +3200,7 @@ namespace Asn1Codec
 						this.RequireMailboxSelected();
 						// The appended message is the current headers, a blank line, then the body
 						// text. With no headers, only the body is sent.
-						string message = AtomFeed.ConcatValues<string, string>(headers.ItemCount() > 0 ? AtomFeed.ConcatValues<string, string>(this.BuildHeaderText(true), "\r\n", 994, 987) : "", this.GetDataText(), 732, 741);
+						string message = AtomFeed.ConcatValues<string, string>(headers.GetCount() > 0 ? AtomFeed.ConcatValues<string, string>(this.BuildHeaderText(true), "\r\n", 994, 987) : "", this.GetDataText(), 732, 741);
 						string flags = null;
 						if (messageFlags != null && StringLengthHelper.J<string>(messageFlags, 873, 842) > 0)
 						{
@@ -3592,7 +3592,7 @@ namespace Asn1Codec
 		internal string BuildHeaderText(bool encode)
 		{
 			string text = "";
-			for (int index = 0; index < headers.ItemCount(); index++)
+			for (int index = 0; index < headers.GetCount(); index++)
 			{
 				TokenBuilder header = (TokenBuilder)this.headers.GetItem(index);
 				if (encode)
@@ -3718,11 +3718,11 @@ namespace Asn1Codec
 			// A header line with no name continues the previous header unless the limit has been
 			// passed. A new header is added only while fewer than headerLimit are stored, and -1
 			// means no limit.
-			if (StringLengthHelper.J<string>(name, 238, 205) == 0 && !(this.headerLimit != -1 && headers.ItemCount() > this.headerLimit))
+			if (StringLengthHelper.J<string>(name, 238, 205) == 0 && !(this.headerLimit != -1 && headers.GetCount() > this.headerLimit))
 			{
-				((TokenBuilder)this.headers.GetLast()).AppendSpaced(value, unchanged);
+				((TokenBuilder)this.headers.GetLastItem()).AppendSpaced(value, unchanged);
 			}
-			else if (this.headerLimit == -1 || this.headers.ItemCount() < this.headerLimit)
+			else if (this.headerLimit == -1 || this.headers.GetCount() < this.headerLimit)
 			{
 				this.headers.AddItem(new TokenBuilder(name, value));
 			}

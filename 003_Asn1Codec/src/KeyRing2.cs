@@ -47,9 +47,9 @@ namespace Asn1Codec
 		public void CopyEntriesTo(EntryList target)
 		{
 			int index = 0;
-			while (index < state.Extras.ItemCount()) 
+			while (index < state.Extras.GetCount()) 
 			{
-				object item = (OpenPgpPacket)state.Extras.GetItemAt(index);
+				object item = (OpenPgpPacket)state.Extras.PeekItem(index);
 				DavLockEntry.AddAndGetIndex<ArrayList, object>(target, item as OpenPgpPacket, '\u020A', 538);
 				index++;
 			}
@@ -61,10 +61,10 @@ namespace Asn1Codec
 			((KeyRing2)copy).ImportKey(keyPacket);
 			// Each signature is rebuilt into a new packet from its tag and body, so the copy does
 			// not share signature packets with this ring.
-			for (int index = 0; index < state.Extras.ItemCount(); index++)
+			for (int index = 0; index < state.Extras.GetCount(); index++)
 			{
 				object signature = new SignaturePacket();
-				OpenPgpPacket source = (SignaturePacket)state.Extras.GetItemAt(index);
+				OpenPgpPacket source = (SignaturePacket)state.Extras.PeekItem(index);
 				((SignaturePacket)signature).Append(((SignaturePacket)source).GetDnTag(), ((OpenPgpPacket)source).GetOsMajor());
 				DavLockEntry.AddAndGetIndex<ArrayList, object>(((KeyRing2)copy).state.Extras, (SignaturePacket)signature, '\u0005', 21);
 			}

@@ -50,9 +50,9 @@ namespace Asn1Codec {
 
 		public NameValueAttribute FindField(string name) {
 			// Searches from the end, so the most recently added field with a matching name wins.
-			int i = (Fields.ItemCount() - 1);
+			int i = (Fields.GetCount() - 1);
 			while (i >= 0) {
-				ConnectionBase field = (NameValueAttribute) Fields.GetItemAt(i);
+				ConnectionBase field = (NameValueAttribute) Fields.PeekItem(i);
 
 				if (XmlName.AreEqual<string, string>(((object) field as NameValueAttribute).GetTag(), name, 995, 916)) {
 					return (NameValueAttribute) field;

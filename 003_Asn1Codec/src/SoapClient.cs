@@ -172,7 +172,7 @@ namespace Asn1Codec {
         // Returns the value of the parameter, specified by the name.
         // 
         public string GetParameterValue(string name) {
-            for (int index = 0; index < parameters.ItemCount(); index++) {
+            for (int index = 0; index < parameters.GetCount(); index++) {
                 TextPayload parameter = (TextPayload)this.parameters.GetItem(index);
                 if (parameter.GetText() == name)
                 {
@@ -274,7 +274,7 @@ namespace Asn1Codec {
         }
 
         public int GetParameterCount() {
-            return parameters.ItemCount();
+            return parameters.GetCount();
         }
 
         private void SetParameterCount(int count) {
@@ -306,7 +306,7 @@ namespace Asn1Codec {
         }
 
         public string GetFirstParameterValue() {
-            if (parameters.ItemCount() == 0)
+            if (parameters.GetCount() == 0)
             {
                 return "";
             }
@@ -574,8 +574,8 @@ namespace Asn1Codec {
 
         private string GetEnvelopePrefix() {
             string envelopeNamespace = GetEnvelopeNamespace();
-            for (int i = 0; i < GetChildNodes().ItemCount(); ++i) {
-                NameValueAttribute declaration = (NameValueAttribute)GetChildNodes().GetItemAt(i);
+            for (int i = 0; i < GetChildNodes().GetCount(); ++i) {
+                NameValueAttribute declaration = (NameValueAttribute)GetChildNodes().PeekItem(i);
                 if (PemEncodingHelper.EqualsIgnoreCase(envelopeNamespace, declaration.GetOsMajor())) {
                     return declaration.GetTag();
                 }
@@ -640,7 +640,7 @@ namespace Asn1Codec {
             }
             request.O(">");
 
-            for (int i = 0; i < parameters.ItemCount(); ++i) {
+            for (int i = 0; i < parameters.GetCount(); ++i) {
                 TextPayload parameter = (TextPayload)parameters.GetItem(i);
                 if (parameter == null) {
                     continue;
@@ -711,7 +711,7 @@ namespace Asn1Codec {
                 return;
             }
 
-            int count = this.parser.GetChildNodes().ItemCount();
+            int count = this.parser.GetChildNodes().GetCount();
             for (int index = 1; index <= count; index++) {
                 if (!(this.parser.HasXPathTarget("/Envelope/Body/[1]/[" + index + "]"))) {
                     break;
@@ -719,7 +719,7 @@ namespace Asn1Codec {
 
                 TextBuilder2 attributes = new TextBuilder2();
                 bool first = true;
-                for (int i = 0; i < this.parser.attributeList.ItemCount(); i++) {
+                for (int i = 0; i < this.parser.attributeList.GetCount(); i++) {
                     SettingEntry attribute = (SettingEntry)this.parser.attributeList.GetItem(i);
                     if (!first) {
                         attributes.Append(' ');

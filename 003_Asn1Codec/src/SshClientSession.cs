@@ -287,10 +287,10 @@ namespace Asn1Codec
 					ordered.Add(algorithms[i]);
 				}
 			}
-			algorithms = new string[ordered.ItemCount()];
-			for (int i = 0; i < ordered.ItemCount(); i++)
+			algorithms = new string[ordered.GetCount()];
+			for (int i = 0; i < ordered.GetCount(); i++)
 			{
-				algorithms[i] = (string)ordered.GetItemAt(i);
+				algorithms[i] = (string)ordered.PeekItem(i);
 			}
 			this.SetHostKeyAlgorithms(algorithms);
 		}

@@ -620,11 +620,11 @@ namespace Asn1Codec
                         DavLockEntry.AddAndGetIndex<ArrayList, object>(idleChannels, channel, 'ʲ', 674);
                     }
                 }
-                for (int i = 0; i < idleChannels.ItemCount(); i++)
+                for (int i = 0; i < idleChannels.GetCount(); i++)
                 {
                     try
                     {
-                        this.CloseChannelIfNeeded((ArmorStates)idleChannels.GetItemAt(i));
+                        this.CloseChannelIfNeeded((ArmorStates)idleChannels.PeekItem(i));
                     }
                     catch (OpmlException ex)
                     {
@@ -1134,7 +1134,7 @@ namespace Asn1Codec
         {
             lock (this.aqf)
             {
-                while (this.state.processors.ItemCount() == 0)
+                while (this.state.processors.GetCount() == 0)
                 {
                     this.BR();
                     if (!this.IsConnected2())
@@ -2680,7 +2680,7 @@ namespace Asn1Codec
         {
             lock (this.aqf)
             {
-                while (this.state.processors.ItemCount() > 0)
+                while (this.state.processors.GetCount() > 0)
                 {
                     try
                     {

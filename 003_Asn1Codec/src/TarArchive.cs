@@ -523,13 +523,13 @@ namespace Asn1Codec{
 				StreamAdapter ae = new FileOutputStream(ad);
 				this.tarStream.Seek(0);
 				byte[] ag = new byte[1024];
-				for (int ah = 0; ah < base.entries.ItemCount(); ah++) {
+				for (int ah = 0; ah < base.entries.GetCount(); ah++) {
 					long aj;
-					if (ah == this.headerList.ItemCount() - 1) {
-						aj = this.tarStream.Length - ((TarHeader2)this.headerList.GetItemAt(ah)).start + 512;
+					if (ah == this.headerList.GetCount() - 1) {
+						aj = this.tarStream.Length - ((TarHeader2)this.headerList.PeekItem(ah)).start + 512;
 					}
 					else {
-						aj = ((TarHeader2)this.headerList.GetItemAt(ah + 1)).start - ((TarHeader2)this.headerList.GetItemAt(ah)).start;
+						aj = ((TarHeader2)this.headerList.PeekItem(ah + 1)).start - ((TarHeader2)this.headerList.PeekItem(ah)).start;
 					}
 					String al = ((StringLengthHelper)base.entries.GetItem(ah)).GetEntryName();
 					bool am = this.IsExcluded(al, ac, false) && !this.IsExcluded(al, base.extractFolder, false);
@@ -705,7 +705,7 @@ namespace Asn1Codec{
 					else {
 						ac = ad;
 					}
-					for (int ae = 0; ae < base.entries.ItemCount(); ae++) {
+					for (int ae = 0; ae < base.entries.GetCount(); ae++) {
 						if (base.entryProcessed[ae] && !this.Cancelled) {
 							this.WriteEntry(ae, (StreamAdapter)ac);
 						}
@@ -877,7 +877,7 @@ namespace Asn1Codec{
 						ae = this.ReadHeader(ac);
 					}
 					catch(OpmlException ag) {
-						this.ConfirmAction(ag.FormatMessage(), ag.GetCode(), this.headerList.ItemCount(), "");
+						this.ConfirmAction(ag.FormatMessage(), ag.GetCode(), this.headerList.GetCount(), "");
 					}
 				}
 				if (!(ae is TarHeader2 || (ac = this.NextHeaderOffset(ac, 0)) == -1)) {
@@ -885,7 +885,7 @@ namespace Asn1Codec{
 						ae = this.ReadHeader(ac);
 					}
 					catch(OpmlException ah) {
-						this.ConfirmAction(ah.FormatMessage(), ah.GetCode(), this.headerList.ItemCount(), "");
+						this.ConfirmAction(ah.FormatMessage(), ah.GetCode(), this.headerList.GetCount(), "");
 					}
 				}
 				if (ae == null) {
@@ -905,7 +905,7 @@ namespace Asn1Codec{
 			}
 
 			base.entries.Clear();
-			for (int ah = 0; ah < this.headerList.ItemCount(); ah++) {
+			for (int ah = 0; ah < this.headerList.GetCount(); ah++) {
 				TarHeader2 aj = (TarHeader2)this.headerList.GetItem(ah);
 				base.entries.Add(new StringLengthHelper());
 				((StringLengthHelper)base.entries.GetItem(ah)).SetModifiedDate(TimeConverter.FromMillis(aj.size * 1000));
@@ -1123,7 +1123,7 @@ namespace Asn1Codec{
 		}
 		
 		protected internal override void ProcessEntry(int ac) {
-			TarHeader2 ad = (TarHeader2)this.headerList.GetItemAt(ac);
+			TarHeader2 ad = (TarHeader2)this.headerList.PeekItem(ac);
 			if (ad.isLocked) {
 				string ae = base.baseDirectory + ((StringLengthHelper)base.entries.GetItem(ac)).GetFilePath();
 				FileNode ag = new FileNode(ae);

@@ -64,9 +64,9 @@ namespace Asn1Codec {
 		/// </summary>
 		public bool ContainsEntry(string name) {
 			SavedOffset = stream.GetPosition();
-			for (int index = MarkNames.ItemCount() - 1; index >= 0; index--) {
-				if (XmlName.AreEqual<string, string>((string)MarkNames.GetItemAt(index), name, 561, 582)) {
-					stream.Seek((long)MarkOffsets.GetItemAt(index));
+			for (int index = MarkNames.GetCount() - 1; index >= 0; index--) {
+				if (XmlName.AreEqual<string, string>((string)MarkNames.PeekItem(index), name, 561, 582)) {
+					stream.Seek((long)MarkOffsets.PeekItem(index));
 					return true;
 				}
 			}
