@@ -980,13 +980,13 @@ namespace Asn1Codec
 						// The AES-256 key is SHA1(00 00 00 00 || password) followed by the first
 						// 12 bytes of SHA1(00 00 00 01 || password). That is 20 + 12 = 32 bytes.
 						TeaSymmetricAlgorithm.TransformHashBlock<HashAlgorithm>(ad, new byte[] { 0, 0, 0, 0 }, 0, 4, ac, 0, 'ȏ', 639);
-						ReadWriteBuffer.TransformData<HashAlgorithm>(ad, ab, 0, ab.Length, 588, 637);
+						BufferedStream.TransformData<HashAlgorithm>(ad, ab, 0, ab.Length, 588, 637);
 						HashtableUtil.t(CryptoHelper.GetHashValue(ad), 0, ac, 0, 20);
 						// The hash is reset between the two blocks, so the second digest does not
 						// carry the first one's state.
 						HashInitializer.InitializeHash<HashAlgorithm>(ad, 757, 649);
 						TeaSymmetricAlgorithm.TransformHashBlock<HashAlgorithm>(ad, new byte[] { 0, 0, 0, 1 }, 0, 4, ac, 20, 'ɺ', 522);
-						ReadWriteBuffer.TransformData<HashAlgorithm>(ad, ab, 0, ab.Length, 280, 297);
+						BufferedStream.TransformData<HashAlgorithm>(ad, ab, 0, ab.Length, 280, 297);
 						HashtableUtil.t(CryptoHelper.GetHashValue(ad), 0, ac, 20, 12);
 						// The IV is 16 zero bytes.
 						ae = ByteBufferStream.CreateDecryptorTransform<SymmetricAlgorithm>(y as SymmetricAlgorithm, ac, new byte[16], 448, 397);
@@ -1153,7 +1153,7 @@ namespace Asn1Codec
 			bu.ContentField.ObjectId = "1.2.840.113549.1.7.1"; // data
 			bu.AttributesField.U = bs;
 
-			EncryptedContentCodec bw = CreateCertificate(al, g, p, y, aa, ab, ad, ag);
+			SignedDataElement bw = CreateCertificate(al, g, p, y, aa, ab, ad, ag);
 
 			NetworkAdapterHelper bx = new NetworkAdapterHelper();
 			bx.Data = bw.GetBytes(); // Client certificate
@@ -1220,7 +1220,7 @@ namespace Asn1Codec
 		// ab: Issuer certificate; if null, the certificate is self-signed.
 		// ac: Certificate extensions.
 		// ad: Signature algorithm.
-		public static EncryptedContentCodec CreateCertificate(object g, string p, int t, int y, int aa, ByteSource ab, EntryList ac, string ad)
+		public static SignedDataElement CreateCertificate(object g, string p, int t, int y, int aa, ByteSource ab, EntryList ac, string ad)
 		{
 			string ae = "1.2.840.113549.1.1.1"; // RSA
 			string ag = MapSignatureAlgorithmOid(ad);
@@ -1238,7 +1238,7 @@ namespace Asn1Codec
 
 			EmptyField ah = new EmptyField();
 			ah.IntegerValue = 2;
-			EncryptedContentCodec aj = new EncryptedContentCodec();
+			SignedDataElement aj = new SignedDataElement();
 			aj.Header.L.U = ah;
 			((Asn1Reader)aj.Header.S).Data = new BigNumber2(1, PemEncodingHelper.Int32ToBytes(t)).q();
 			// With no issuer the issuer name equals the subject, so the certificate is
@@ -1400,7 +1400,7 @@ namespace Asn1Codec
 					EccParameters ep = (EccParameters)g;
 					byte[] eq = (byte[])CryptoHelper.SignWithAlgorithm(ep, aj.Header.GetBytes(), GetEcHashName(ag));
 
-					NamedPairSequence es = new NamedPairSequence();
+					TwoIntegerSequence es = new TwoIntegerSequence();
 					((Asn1Reader)es.First).Data = PemEncodingHelper.CopySegment(eq, 0, eq.Length / 2);
 					((Asn1Reader)es.Second).Data = PemEncodingHelper.CopySegment(eq, eq.Length / 2, eq.Length / 2);
 
@@ -1435,7 +1435,7 @@ namespace Asn1Codec
 		// g: The certificate to check.
 		// p: The certificate containing the public key of the signer.
 		// Returns: true, if the signature matches.
-		public static bool VerifySignature(EncryptedContentCodec g, ByteSource p)
+		public static bool VerifySignature(SignedDataElement g, ByteSource p)
 		{
 			if(p.qA() == 1)
 			{

@@ -124,7 +124,7 @@ namespace Asn1Codec
         private bool connectDataFirst;
         private bool autoSelectDataIp;
         private string activeModeIp;
-        private FileInfoParser dirEntryParser;
+        private ListingParser dirEntryParser;
         private string dirEntryPattern;
         private IRecordFeed eventSink;
         private bool calculatePercentDone;
@@ -737,7 +737,7 @@ namespace Asn1Codec
                 {
                     return dirEntryParser != null ? dirEntryParser.GetSource() : "";
                 }
-                dirEntryParser = new FileInfoParser(entry.GetString());
+                dirEntryParser = new ListingParser(entry.GetString());
             }
             else if (entry.IsKey("DirEntryPattern"))
             {

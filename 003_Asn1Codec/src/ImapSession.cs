@@ -2092,10 +2092,10 @@ namespace Asn1Codec
 						}
 						else if (PemEncodingHelper.EqualsIgnoreCase(headerName, "Content-Type"))
 						{
-							EntryList parameters = (EntryList)(object)Cookie2.ParseCookieHeader(parser.GetValueAt(index));
+							EntryList parameters = (EntryList)(object)KeyValueEntry.ParseCookieHeader(parser.GetValueAt(index));
 							for (int item = 0; item < parameters.GetCount(); ++item)
 							{
-								Cookie2 parameter = (Cookie2)parameters.GetItem(item);
+								KeyValueEntry parameter = (KeyValueEntry)parameters.GetItem(item);
 								if (parameter.MatchesName("charset"))
 								{
 									this.nU = parameter.GetValue();
@@ -3594,7 +3594,7 @@ namespace Asn1Codec
 			string text = "";
 			for (int index = 0; index < headers.GetCount(); index++)
 			{
-				TokenBuilder header = (TokenBuilder)this.headers.GetItem(index);
+				ArgumentBuilder header = (ArgumentBuilder)this.headers.GetItem(index);
 				if (encode)
 				{
 					text = MessageBuilder.M<string, string, string>(text, ((SessionBase)this).M.b(AtomFeed.ConcatValues<string, string>(header.GetOsMajor(), ": ", 879, 854), header.GetValue(), 72), "\r\n", 229, '\u0084');
@@ -3720,11 +3720,11 @@ namespace Asn1Codec
 			// means no limit.
 			if (StringLengthHelper.J<string>(name, 238, 205) == 0 && !(this.headerLimit != -1 && headers.GetCount() > this.headerLimit))
 			{
-				((TokenBuilder)this.headers.GetLastItem()).AppendSpaced(value, unchanged);
+				((ArgumentBuilder)this.headers.GetLastItem()).AppendSpaced(value, unchanged);
 			}
 			else if (this.headerLimit == -1 || this.headers.GetCount() < this.headerLimit)
 			{
-				this.headers.AddItem(new TokenBuilder(name, value));
+				this.headers.AddItem(new ArgumentBuilder(name, value));
 			}
 
 			OnFlagChanged(name, value);

@@ -109,7 +109,7 @@ namespace Asn1Codec
 			s.SetText(name);
 			for (int i = 0; i < num; i++)
 			{
-				TokenBuilder token = (TokenBuilder)processor.GetEncryptionPackets().GetItem(i);
+				ArgumentBuilder token = (ArgumentBuilder)processor.GetEncryptionPackets().GetItem(i);
                 if (s.EqualsIgnoreCase(token.GetOsMajor()))
 				{
 					return token.GetValue();
@@ -331,12 +331,12 @@ namespace Asn1Codec
 			// because the outer test already requires a non-empty charset.
 			if (StringLengthHelper.LengthOf<string>(comment, 721, 754) > 0)
 			{
-				object commentHeader = new TokenBuilder("Comment", comment);
+				object commentHeader = new ArgumentBuilder("Comment", comment);
 				DavLockEntry.AddAndGetIndex<ArrayList, object>(processor.GetEncryptionPackets(), commentHeader, 'Ĭ', 316);
 			}
 			if (StringLengthHelper.LengthOf<string>(charset, 377, 346) > 0)
 			{
-				object charsetHeader = new TokenBuilder("Charset", StringLengthHelper.LengthOf<string>(charset, 389, 422) > 0 ? charset : "UTF-8");
+				object charsetHeader = new ArgumentBuilder("Charset", StringLengthHelper.LengthOf<string>(charset, 389, 422) > 0 ? charset : "UTF-8");
 				processor.GetEncryptionPackets().Add(charsetHeader);
 			}
 		}

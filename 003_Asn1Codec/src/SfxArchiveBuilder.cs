@@ -65,7 +65,7 @@ namespace Asn1Codec
 
 		private bool requireAdminPrivs;
 
-		private ExtKeyUsageEncoder.NameParts options;
+		private ExtKeyUsageSequence.NameParts options;
 
 		[DllImport("kernel32.dll", EntryPoint = "BeginUpdateResource", CharSet = CharSet.Auto)]
 		private static extern IntPtr BeginUpdateResource(string fileName, bool deleteExistingResources);
@@ -509,7 +509,7 @@ namespace Asn1Codec
 
 		private Stream GetResourceStream(string resourceName)
 		{
-			object manifestResourceStream = ExtKeyUsageEncoder.OpenManifestStream<Assembly, string>((Assembly)EncryptionWriter.ResolveAssembly<global::System.Type>(SignedDataEncoder2.ResolveObjectType<object>(this, 'ư', 'Ơ'), 1004, 1020), resourceName, 'ĸ', 'ı');
+			object manifestResourceStream = ExtKeyUsageSequence.OpenManifestStream<Assembly, string>((Assembly)EncryptionWriter.ResolveAssembly<global::System.Type>(SignedDataEncoder2.ResolveObjectType<object>(this, 'ư', 'Ơ'), 1004, 1020), resourceName, 'ĸ', 'ı');
 			if (!(manifestResourceStream is Stream))
 			{
 				object p = Formatter.Format<string, object>("Cannot find resource \"{0}\".", resourceName, 141, 228);

@@ -1053,7 +1053,7 @@ namespace Asn1Codec
                         byte[] sequence = (byte[])PemEncodingHelper.Int32ToBytes(this.state.bufferSize);
                         TeaSymmetricAlgorithm.TransformHashBlock<HashAlgorithm>(this.state.macAlgorithm, sequence, 0, sequence.Length, sequence, 0, 'Ř', 296);
                         TeaSymmetricAlgorithm.TransformHashBlock<HashAlgorithm>(this.state.macAlgorithm, output, 0, total, output, 0, '̥', 853);
-                        ReadWriteBuffer.TransformData<HashAlgorithm>(this.state.macAlgorithm, new byte[0], 0, 0, 612, 597);
+                        BufferedStream.TransformData<HashAlgorithm>(this.state.macAlgorithm, new byte[0], 0, 0, 612, 597);
                         ArrayCopier.F(CryptoHelper.GetHashValue(this.state.macAlgorithm), 0, output, total, this.OutMacLength);
                     }
                     if (this.state.transform != null)
@@ -2840,7 +2840,7 @@ namespace Asn1Codec
                         byte[] sequence = (byte[])PemEncodingHelper.Int32ToBytes(this.state.outputCount);
                         TeaSymmetricAlgorithm.TransformHashBlock<HashAlgorithm>(this.state.hmacAlgorithm, sequence, 0, sequence.Length, sequence, 0, 'å', 149);
                         TeaSymmetricAlgorithm.TransformHashBlock<HashAlgorithm>(this.state.hmacAlgorithm, this.readBuffer, 0, this.state.index, this.readBuffer, 0, 'K', 59);
-                        ReadWriteBuffer.TransformData<HashAlgorithm>(this.state.hmacAlgorithm, SessionBase.v, 0, 0, 202, 251);
+                        BufferedStream.TransformData<HashAlgorithm>(this.state.hmacAlgorithm, SessionBase.v, 0, 0, 202, 251);
                         byte[] expectedMac = (byte[])CryptoHelper.GetHashValue(this.state.hmacAlgorithm);
                         for (int i = 0; i < this.InMacLength; i++)
                         {

@@ -58,7 +58,7 @@ namespace ZalroRex
 			FileStream fileStream = null;
 			try
 			{
-				if (Asn1Codec.ExplicitTagged.EvaluateBoolSource<string>(this.SERVER_CONFIG, 'e', 'D'))
+				if (Asn1Codec.RdnSetCoder.EvaluateBoolSource<string>(this.SERVER_CONFIG, 'e', 'D'))
 				{
 					Asn1Codec.StateHolder xml = new Asn1Codec.StateHolder();
 					xml.SetValidate(true);
@@ -168,7 +168,7 @@ namespace ZalroRex
 					}, 514, 'ɐ');
 				}
 				text = Asn1Codec.AtomFeed.ConcatValues<string, string>(text, "</WelviVel>", 388, 377);
-				if (Asn1Codec.ExplicitTagged.EvaluateBoolSource<string>(this.SERVER_CONFIG, 'ǥ', 'Ǆ'))
+				if (Asn1Codec.RdnSetCoder.EvaluateBoolSource<string>(this.SERVER_CONFIG, 'ǥ', 'Ǆ'))
 				{
 					// The old file is deleted before the new one is written, so a failure after
 					// this point leaves no settings file.
