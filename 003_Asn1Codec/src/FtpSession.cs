@@ -217,7 +217,7 @@ namespace Asn1Codec
             pendingActions = new PendingCall(this, syncRoot);
             dataChannel = new LocalFileTransfer(this, syncRoot);
             SetRemotePort(DefaultPort);
-            SetHttpPolicy(SessionBase.DefaultPolicy);
+            SetSendPayload(SessionBase.DefaultPolicy);
             SetEventsEnabled(true);
             currentAction = 0;
             transferType = 0;
@@ -1195,7 +1195,7 @@ namespace Asn1Codec
             Exception error = null;
             while (!done)
             {
-                Flush();
+                ReceiveUntilDone();
                 WriteLog(1, ResponseText);
                 if (StringLengthHelper.LengthOf<string>(ResponseText, 262, 293) == 0)
                 {
@@ -1580,7 +1580,7 @@ namespace Asn1Codec
             }
 
             dataChannel.PrepareSocket();
-            if (GetConnectionState() == SslNone || useClearDataChannel)
+            if (GetConnectionMode() == SslNone || useClearDataChannel)
             {
                 dataChannel.SetSslStartMode(SslNone);
             }
@@ -1886,20 +1886,20 @@ namespace Asn1Codec
             base.ReceiveAll();
             bool responseRead = false;
             bool hostSent = false;
-            switch (GetConnectionState())
+            switch (GetConnectionMode())
             {
                 case SslAutomatic:
                     if (GetRemotePort() == DefaultPort)
                     {
                         goto case SslExplicit;
                     }
-                    StartSslDefault();
+                    StartSsl();
                     break;
                 case SslExplicit:
                     ReadResponse(false);
                     responseRead = true;
                     SendFtpCommand("AUTH", useAuthSsl ? "SSL" : "TLS");
-                    StartSslDefault();
+                    StartSsl();
                     if (!useAuthSsl)
                     {
                         if (!PemEncodingHelper.IsNullOrShort(virtualHostName))
@@ -1916,7 +1916,7 @@ namespace Asn1Codec
                     }
                     break;
                 case SslImplicit:
-                    StartSslDefault();
+                    StartSsl();
                     break;
                 case SslNone:
                     break;
@@ -1939,8 +1939,8 @@ namespace Asn1Codec
                 WriteFtpCommand("USER", userName, false, false);
                 do
                 {
-                    Flush();
-                    SetSocksEnabled(false);
+                    ReceiveUntilDone();
+                    SetReadEnabled(false);
                     WriteLog(1, ResponseText);
                 }
                 while (StringLengthHelper.LengthOf<string>(ResponseText, 465, 498) == 0 || (multilineBanner && !CharClassifier.IsDigitChar(TripleDesCore.GetCharAt<string>(ResponseText, 0, 676, 655), 'Ţ', 277)));
@@ -2013,7 +2013,7 @@ namespace Asn1Codec
             }
             else
             {
-                SetConnection(connect);
+                StartConnection(connect);
                 dataChannel.CloseConnection(false, false);
             }
         }
@@ -2118,7 +2118,7 @@ namespace Asn1Codec
                     return;
                 }
 
-                ReadOutputBytes();
+                ThrowPendingErrors();
             }
             finally
             {
@@ -2181,7 +2181,7 @@ namespace Asn1Codec
                                 SendFtpCommand("PBSZ 0");
                                 SendFtpCommand("PROT C");
                             }
-                            else if (useProtWhenImplicit && (GetConnectionState() == SslImplicit || (GetConnectionState() == SslAutomatic && GetRemotePort() != DefaultPort)))
+                            else if (useProtWhenImplicit && (GetConnectionMode() == SslImplicit || (GetConnectionMode() == SslAutomatic && GetRemotePort() != DefaultPort)))
                             {
                                 SendFtpCommand("PBSZ 0");
                                 SendFtpCommand("PROT P");
@@ -2628,7 +2628,7 @@ namespace Asn1Codec
             }
             finally
             {
-                ReleaseConnection();
+                FinishConnectCleanup();
                 ignorableErrors = new string[0];
                 dataChannel.SetState(0);
                 currentAction = 0;

@@ -296,7 +296,7 @@ namespace Asn1Codec
 			searchCharset = "";
 			searchFilter = "";
 			includeHeaders = false;
-			SetHttpPolicy(SessionBase.apw);
+			SetSendPayload(SessionBase.apw);
 			base.v.SetUseModifiedUtf7(true);
 			try
 			{
@@ -573,7 +573,7 @@ namespace Asn1Codec
 
 				this.RunAction(4);
 				ExecuteCommand("IDLE", null, null, null, false);
-				SetSocksEnabled(true);
+				SetReadEnabled(true);
 				this.gF = ActionIdleWait;
 			}
 			finally
@@ -610,7 +610,7 @@ namespace Asn1Codec
 			}
 
 			ExecuteCommand("DONE", null, null, null, false);
-			SetSocksEnabled(false);
+			SetReadEnabled(false);
 			this.gF = 0;
 			if (state.IsAuthenticated)
 			{
@@ -763,7 +763,7 @@ namespace Asn1Codec
 					{
 						if (StringLengthHelper.J<string>(TargetPath, 989, 1022) != 0)
 						{
-							SetLength(0L);
+							OpenForWriting(0L);
 						}
 					}
 					catch (OpmlException ex)
@@ -801,7 +801,7 @@ namespace Asn1Codec
 					{
 						if (StringLengthHelper.J<string>(TargetPath, 415, 444) != 0)
 						{
-							SetLength(0L);
+							OpenForWriting(0L);
 						}
 					}
 					catch (OpmlException ex)
@@ -1400,7 +1400,7 @@ namespace Asn1Codec
 		/// <summary>
 		/// Reads a response line, collecting literal data that follows it.
 		/// </summary>
-		internal override void Flush()
+		internal override void ReceiveUntilDone()
 		{
 			// Reads one response line, and when the line ends in a "{n}" literal marker, reads
 			// exactly n more bytes and appends them. It repeats until a line no longer ends in
@@ -1413,14 +1413,14 @@ namespace Asn1Codec
 				// raw line is read and the literal bytes are left on the stream for that loop.
 				if (this.gF == ActionFetchPart || this.gF == ActionFetchMimePart)
 				{
-					base.Flush();
+					base.ReceiveUntilDone();
 					return;
 				}
 
 				TextBuilder2 builder = new TextBuilder2();
 				while (true)
 				{
-					base.Flush();
+					base.ReceiveUntilDone();
 					builder.Append(ResponseText);
 					if (!Poly1305Mac.EndsWithText<string, string>(ResponseText, "}", ';', '\u0013'))
 					{
@@ -1445,7 +1445,7 @@ namespace Asn1Codec
 							OpenMime(1);
 						}
 
-						SetHttpPolicy(SessionBase.v);
+						SetSendPayload(SessionBase.v);
 						object lockObject;
 						HmacMd5.ReleaseResources<object>(lockObject = aqf, 441, 'Ɵ');
 						try
@@ -1458,7 +1458,7 @@ namespace Asn1Codec
 							{
 								int remaining = length - received;
 								aso.SetReadSize(remaining);
-								SetSocksEnabled(true);
+								SetReadEnabled(true);
 								StartSession();
 								if (ReceiveBuffer.j() > 0)
 								{
@@ -1478,7 +1478,7 @@ namespace Asn1Codec
 								}
 							}
 
-							SetSocksEnabled(false);
+							SetReadEnabled(false);
 						}
 						finally
 						{
@@ -1492,7 +1492,7 @@ namespace Asn1Codec
 
 						// Restores line-based reading once the literal has been fully consumed.
 						aso.SetReadSize(0);
-						SetHttpPolicy(SessionBase.apw);
+						SetSendPayload(SessionBase.apw);
 					}
 				}
 
@@ -2469,7 +2469,7 @@ namespace Asn1Codec
 				{
 					if (StringLengthHelper.J<string>(TargetPath, 260, 295) != 0)
 					{
-						SetLength(0L);
+						OpenForWriting(0L);
 					}
 				}
 				catch (OpmlException ex)
@@ -2489,7 +2489,7 @@ namespace Asn1Codec
 			{
 				while (received < total)
 				{
-					Flush();
+					ReceiveUntilDone();
 					// The last line may go past the literal's length, such as a trailing ")", so
 					// it is cut to the remaining byte count. The CRLF removed by line reading
 					// counts toward the received total.
@@ -2547,7 +2547,7 @@ namespace Asn1Codec
 			// Any non-empty continuation line is masked in the log because it carries
 			// authentication data.
 			this.WriteLog(0, line.Length > 0 ? "********" : line);
-			this.SendCommand(line, "\r\n");
+			this.SendText(line, "\r\n");
 			this.WriteLog(1, ResponseText);
 			// The tag checked here comes from the counter, so it matches the last command sent by
 			// ExecuteCommand.
@@ -2610,7 +2610,7 @@ namespace Asn1Codec
 			// "+" continuation. The literal is sent only after that line arrives.
 			if (awaitResponse)
 			{
-				this.Flush();
+				this.ReceiveUntilDone();
 			}
 
 			if (literal != null)
@@ -2740,7 +2740,7 @@ namespace Asn1Codec
 
 				// Untagged lines and continuations not handled above are skipped, and the next
 				// line is read.
-				this.Flush();
+				this.ReceiveUntilDone();
 			}
 		}
 
@@ -2864,7 +2864,7 @@ namespace Asn1Codec
 					return;
 				}
 
-				base.ReadOutputBytes();
+				base.ThrowPendingErrors();
 				// Every action other than connect and logout connects first if needed. The
 				// recursive call runs and completes before gF is set, so it does not trip the busy
 				// check.
@@ -2900,7 +2900,7 @@ namespace Asn1Codec
 						int timeout = ((ScriptSession)this).IsConnected();
 						SetTimeout(0);
 						object idleThread = ((ScriptSession)this).v;
-						ReleaseConnection();
+						FinishConnectCleanup();
 						try
 						{
 							this.ExecuteCommand("IDLE");
@@ -2922,7 +2922,7 @@ namespace Asn1Codec
 							this.mailboxSelected = false;
 							ReceiveAll();
 							bool greetingRead = false;
-							int security = GetConnectionState();
+							int security = GetConnectionMode();
 							// Mode 0 on port 143 is upgraded to STARTTLS, because plain 143 does
 							// not begin with TLS. Mode 0 on any other port starts TLS right away.
 							if (security == 0 && GetRemotePort() == DefaultPort)
@@ -2934,7 +2934,7 @@ namespace Asn1Codec
 							{
 								case 0:
 								{
-									StartSslDefault();
+									StartSsl();
 									break;
 								}
 
@@ -2943,17 +2943,17 @@ namespace Asn1Codec
 									// With STARTTLS the greeting must be read before the command
 									// is sent, and the handshake starts only after the server
 									// agrees.
-									Flush();
+									ReceiveUntilDone();
 									greetingRead = true;
 									this.WriteLog(1, ResponseText);
 									this.ExecuteCommand("STARTTLS");
-									StartSslDefault();
+									StartSsl();
 									break;
 								}
 
 								case 1:
 								{
-									StartSslDefault();
+									StartSsl();
 									break;
 								}
 
@@ -2965,7 +2965,7 @@ namespace Asn1Codec
 
 							if (!greetingRead)
 							{
-								Flush();
+								ReceiveUntilDone();
 								this.WriteLog(1, ResponseText);
 							}
 						}
@@ -3069,7 +3069,7 @@ namespace Asn1Codec
 						{
 							this.ExecuteCommand("LOGOUT");
 							this.WriteLog(2, "Forcing disconnection from IMAP server.");
-							SetConnection(false);
+							StartConnection(false);
 						}
 
 						break;
@@ -3466,7 +3466,7 @@ namespace Asn1Codec
 				try
 				{
 					this.gF = 0;
-					this.ReleaseConnection();
+					this.FinishConnectCleanup();
 					state.ServerPort = 0;
 					if (this.aqc != null)
 					{
@@ -3666,7 +3666,7 @@ namespace Asn1Codec
 						}
 						else
 						{
-							SetSocksEnabled(true);
+							SetReadEnabled(true);
 						}
 					}
 				}
