@@ -126,7 +126,7 @@ namespace Asn1Codec
         private string activeModeIp;
         private ListingParser dirEntryParser;
         private string dirEntryPattern;
-        private IRecordFeed eventSink;
+        private IJobSink eventSink;
         private bool calculatePercentDone;
         private bool preserveFileTime;
         private int modeZCompressionLevel;
@@ -205,9 +205,9 @@ namespace Asn1Codec
 
         public override void SetHandlers(object handlers)
         {
-            if (handlers is IRecordFeed)
+            if (handlers is IJobSink)
             {
-                eventSink = (IRecordFeed)handlers;
+                eventSink = (IJobSink)handlers;
             }
             base.SetHandlers(handlers);
         }

@@ -413,7 +413,7 @@ namespace Asn1Codec
       internal EntryList Stream;
       internal long Length;
       internal string Query;
-      internal IByteStream Session;
+      internal IBufferStream Session;
       internal IFileSink Lock;
 
       internal RequestState()

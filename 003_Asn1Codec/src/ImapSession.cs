@@ -204,9 +204,9 @@ namespace Asn1Codec
 			searchCharset = "";
 			searchFilter = "";
 			includeHeaders = false;
-			if (owner is IRecordBuilder)
+			if (owner is IEventSink)
 			{
-				state.SecurityStatus = (IRecordBuilder)owner;
+				state.SecurityStatus = (IEventSink)owner;
 			}
 
 			ResetMembers();
@@ -311,9 +311,9 @@ namespace Asn1Codec
 
 		public override void SetHandlers(object handler)
 		{
-			if (handler is IRecordBuilder)
+			if (handler is IEventSink)
 			{
-				state.SecurityStatus = (IRecordBuilder)handler;
+				state.SecurityStatus = (IEventSink)handler;
 			}
 
 			base.SetHandlers(handler);

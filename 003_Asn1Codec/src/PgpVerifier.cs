@@ -46,7 +46,7 @@ namespace Asn1Codec {
             internal byte[] Data;
             internal SecureHandle Handle;
             internal nsoftware.Sys.Internal.Public.SecHandle SecurityHandle;
-            internal IByteStream Stream;
+            internal IBufferStream Stream;
             internal IFileSink Sink;
             internal SessionContext() :
             base() {
