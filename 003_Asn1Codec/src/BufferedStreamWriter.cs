@@ -15,7 +15,7 @@ namespace Asn1Codec {
 		internal long Position;
 		internal byte[] Buffer;
 		internal int BufferCount;
-		private TransformContainer.StreamOptions options;
+		private AeadTransforms.StreamOptions options;
 
 		public void SetAutoFlush(bool autoFlush) {
 			options.AutoFlush = autoFlush;
@@ -97,9 +97,9 @@ namespace Asn1Codec {
 			// Saves the current end so Rewind can return here after reading the entry.
 			Position = RandomAccessStream.ReadPosition<System.IO.Stream>(options.Target.BaseStream, 276, 'Ł');
 			// Searches from the newest entry back, so with duplicate names the last one wins.
-			for (int i = Keys.ItemCount() - 1; i >= 0; i--) {
-				if (XmlName.AreEqual<string, string>((string)Keys.GetItemAt(i), recordName, 882, 773)) {
-					StaticTable.SeekStream<System.IO.Stream>(options.Target.BaseStream, (long)Positions.GetItemAt(i), System.IO.SeekOrigin.Begin, 801, 849);
+			for (int i = Keys.GetCount() - 1; i >= 0; i--) {
+				if (XmlName.AreEqual<string, string>((string)Keys.PeekItem(i), recordName, 882, 773)) {
+					StaticHeaderTable.SeekStream<System.IO.Stream>(options.Target.BaseStream, (long)Positions.PeekItem(i), System.IO.SeekOrigin.Begin, 801, 849);
 					
 					return true;
 				}
@@ -126,7 +126,7 @@ namespace Asn1Codec {
 		}
 
 		public BufferedStreamWriter(StreamAdapter target, IByteSink sink) {
-			options = new TransformContainer.StreamOptions();
+			options = new AeadTransforms.StreamOptions();
 			Keys = new EntryList();
 			Positions = new EntryList();
 			Position = 0;

@@ -116,7 +116,7 @@ namespace Asn1Codec
 		protected internal string searchCharset;
 		protected internal string searchFilter;
 		private bool includeHeaders;
-		private SspiAuthHelper.CredentialState state;
+		private SspiTokenHelper2.CredentialState state;
 
 		/// <summary>
 		/// Creates a new IMAP instance.
@@ -204,9 +204,9 @@ namespace Asn1Codec
 			searchCharset = "";
 			searchFilter = "";
 			includeHeaders = false;
-			if (owner is IRecordBuilder)
+			if (owner is IEventSink)
 			{
-				state.SecurityStatus = (IRecordBuilder)owner;
+				state.SecurityStatus = (IEventSink)owner;
 			}
 
 			ResetMembers();
@@ -296,7 +296,7 @@ namespace Asn1Codec
 			searchCharset = "";
 			searchFilter = "";
 			includeHeaders = false;
-			SetHttpPolicy(SessionBase.apw);
+			SetSendPayload(SessionBase.apw);
 			base.v.SetUseModifiedUtf7(true);
 			try
 			{
@@ -311,9 +311,9 @@ namespace Asn1Codec
 
 		public override void SetHandlers(object handler)
 		{
-			if (handler is IRecordBuilder)
+			if (handler is IEventSink)
 			{
-				state.SecurityStatus = (IRecordBuilder)handler;
+				state.SecurityStatus = (IEventSink)handler;
 			}
 
 			base.SetHandlers(handler);
@@ -323,7 +323,7 @@ namespace Asn1Codec
 		{
 			if (mechanism == 6)
 			{
-				((FirewallClient)this).UseSystemSspi = true;
+				((ProxySocket)this).UseSystemSspi = true;
 			}
 
 			base.SetStatus(mechanism);
@@ -573,7 +573,7 @@ namespace Asn1Codec
 
 				this.RunAction(4);
 				ExecuteCommand("IDLE", null, null, null, false);
-				SetSocksEnabled(true);
+				SetReadEnabled(true);
 				this.gF = ActionIdleWait;
 			}
 			finally
@@ -610,7 +610,7 @@ namespace Asn1Codec
 			}
 
 			ExecuteCommand("DONE", null, null, null, false);
-			SetSocksEnabled(false);
+			SetReadEnabled(false);
 			this.gF = 0;
 			if (state.IsAuthenticated)
 			{
@@ -763,7 +763,7 @@ namespace Asn1Codec
 					{
 						if (StringLengthHelper.J<string>(TargetPath, 989, 1022) != 0)
 						{
-							SetLength(0L);
+							OpenForWriting(0L);
 						}
 					}
 					catch (OpmlException ex)
@@ -801,7 +801,7 @@ namespace Asn1Codec
 					{
 						if (StringLengthHelper.J<string>(TargetPath, 415, 444) != 0)
 						{
-							SetLength(0L);
+							OpenForWriting(0L);
 						}
 					}
 					catch (OpmlException ex)
@@ -994,14 +994,14 @@ namespace Asn1Codec
 
 		internal void EnsureRecipientEntry(int index)
 		{
-			if (index < 0 || index >= state.ClientContext.ItemCount())
+			if (index < 0 || index >= state.ClientContext.GetCount())
 			{
 				throw new OpmlException(202, "Invalid RecipientIndex.");
 			}
 
 			if (state.ClientContext.GetItem(index) == null)
 			{
-				state.ClientContext.SetItem(new FilterCondition2(), index);
+				state.ClientContext.InsertAtIndex(new FilterCondition2(), index);
 			}
 		}
 
@@ -1012,17 +1012,17 @@ namespace Asn1Codec
 
 		public string GetFirstHeader()
 		{
-			return LineParser.JoinValues(state.ClientContext, 0);
+			return HeaderParser.JoinValues(state.ClientContext, 0);
 		}
 
 		public string GetSecondHeader()
 		{
-			return LineParser.JoinValues(state.ClientContext, 1);
+			return HeaderParser.JoinValues(state.ClientContext, 1);
 		}
 
 		public int GetRecipientTotal()
 		{
-			return state.ClientContext.ItemCount();
+			return state.ClientContext.GetCount();
 		}
 
 		public void ResizeRecipients(int count)
@@ -1032,9 +1032,9 @@ namespace Asn1Codec
 				return;
 			}
 
-			if (count > state.ClientContext.ItemCount())
+			if (count > state.ClientContext.GetCount())
 			{
-				for (int index = state.ClientContext.ItemCount(); index < count; index++)
+				for (int index = state.ClientContext.GetCount(); index < count; index++)
 				{
 					DavLockEntry.AddAndGetIndex<ArrayList, object>(state.ClientContext, new FilterCondition2(), 'Í', 221);
 				}
@@ -1052,7 +1052,7 @@ namespace Asn1Codec
 
 		public int GetMessageLimitCount()
 		{
-			return state.ChannelContext.ItemCount();
+			return state.ChannelContext.GetCount();
 		}
 
 		public EntryList GetRecipientList()
@@ -1062,7 +1062,7 @@ namespace Asn1Codec
 
 		public int GetMessageCount()
 		{
-			return state.ServerContext.ItemCount();
+			return state.ServerContext.GetCount();
 		}
 
 		public NamedValue GetMailbox(int index)
@@ -1073,14 +1073,14 @@ namespace Asn1Codec
 
 		internal void EnsureMailboxEntry(int index)
 		{
-			if (index < 0 || index >= mailboxes.ItemCount())
+			if (index < 0 || index >= mailboxes.GetCount())
 			{
 				throw new OpmlException(202, "Invalid MailboxIndex.");
 			}
 
 			if (mailboxes.GetItem(index) == null)
 			{
-				mailboxes.SetItem(new NamedValue(), index);
+				mailboxes.InsertAtIndex(new NamedValue(), index);
 			}
 		}
 
@@ -1091,7 +1091,7 @@ namespace Asn1Codec
 
 		public int GetMailboxCount()
 		{
-			return mailboxes.ItemCount();
+			return mailboxes.GetCount();
 		}
 
 		public void ResizeMailboxes(int count)
@@ -1101,9 +1101,9 @@ namespace Asn1Codec
 				return;
 			}
 
-			if (count > mailboxes.ItemCount())
+			if (count > mailboxes.GetCount())
 			{
-				for (int index = mailboxes.ItemCount(); index < count; index++)
+				for (int index = mailboxes.GetCount(); index < count; index++)
 				{
 					DavLockEntry.AddAndGetIndex<ArrayList, object>(mailboxes, new NamedValue(), 'Ζ', 902);
 				}
@@ -1341,7 +1341,7 @@ namespace Asn1Codec
 			{
 				int end;
 				end = StringLengthHelper.J<string>(criteria, 583, 612);
-				if (CryptoHelpers.GetCharAt<string>(criteria, end - 1, 986, 1009) == ')')
+				if (TripleDesCore.GetCharAt<string>(criteria, end - 1, 986, 1009) == ')')
 				{
 					end--;
 				}
@@ -1400,7 +1400,7 @@ namespace Asn1Codec
 		/// <summary>
 		/// Reads a response line, collecting literal data that follows it.
 		/// </summary>
-		internal override void Flush()
+		internal override void ReceiveUntilDone()
 		{
 			// Reads one response line, and when the line ends in a "{n}" literal marker, reads
 			// exactly n more bytes and appends them. It repeats until a line no longer ends in
@@ -1413,14 +1413,14 @@ namespace Asn1Codec
 				// raw line is read and the literal bytes are left on the stream for that loop.
 				if (this.gF == ActionFetchPart || this.gF == ActionFetchMimePart)
 				{
-					base.Flush();
+					base.ReceiveUntilDone();
 					return;
 				}
 
 				TextBuilder2 builder = new TextBuilder2();
 				while (true)
 				{
-					base.Flush();
+					base.ReceiveUntilDone();
 					builder.Append(ResponseText);
 					if (!Poly1305Mac.EndsWithText<string, string>(ResponseText, "}", ';', '\u0013'))
 					{
@@ -1430,7 +1430,7 @@ namespace Asn1Codec
 					// The byte count sits between the last "{" and the trailing "}". For "* 1
 					// FETCH (BODY[] {42}" the result is 42.
 					int start = StringFinder.J<string, string>(ResponseText, "{", 'ɭ', 620) + 1;
-					int length = KeyStoreEntry.LookupTableIndex<string>(PemEncodingHelper.SubstringRange(ResponseText, start, StringLengthHelper.J<string>(ResponseText, 454, 485) - 1), 'û', 142);
+					int length = SshCertificateStore.LookupTableIndex<string>(PemEncodingHelper.SubstringRange(ResponseText, start, StringLengthHelper.J<string>(ResponseText, 454, 485) - 1), 'û', 142);
 					builder.Append("\r\n");
 					// The expected literal size is recorded on channel 1 before the read, so the
 					// progress events raised below can report against that total.
@@ -1445,7 +1445,7 @@ namespace Asn1Codec
 							OpenMime(1);
 						}
 
-						SetHttpPolicy(SessionBase.v);
+						SetSendPayload(SessionBase.v);
 						object lockObject;
 						HmacMd5.ReleaseResources<object>(lockObject = aqf, 441, 'Ɵ');
 						try
@@ -1458,7 +1458,7 @@ namespace Asn1Codec
 							{
 								int remaining = length - received;
 								aso.SetReadSize(remaining);
-								SetSocksEnabled(true);
+								SetReadEnabled(true);
 								StartSession();
 								if (ReceiveBuffer.j() > 0)
 								{
@@ -1478,11 +1478,11 @@ namespace Asn1Codec
 								}
 							}
 
-							SetSocksEnabled(false);
+							SetReadEnabled(false);
 						}
 						finally
 						{
-							TimedLockHelper.ExitLock<object>(lockObject, 626, 'ɼ');
+							CipherBlock2048.ExitLock<object>(lockObject, 626, 'ɼ');
 						}
 
 						if (this.gF != 19)
@@ -1492,7 +1492,7 @@ namespace Asn1Codec
 
 						// Restores line-based reading once the literal has been fully consumed.
 						aso.SetReadSize(0);
-						SetHttpPolicy(SessionBase.apw);
+						SetSendPayload(SessionBase.apw);
 					}
 				}
 
@@ -1508,7 +1508,7 @@ namespace Asn1Codec
 		{
 			try
 			{
-				return KeyStoreEntry.LookupTableIndex<string>(text, '4', 65);
+				return SshCertificateStore.LookupTableIndex<string>(text, '4', 65);
 			}
 			catch (Exception)
 			{
@@ -1595,7 +1595,7 @@ namespace Asn1Codec
 				int start;
 				// UIDVALIDITY is taken from a "[UIDVALIDITY n]" code. The search is
 				// case-insensitive, and it reads up to the closing "]".
-				start = CHTTPContextWrapper.IndexOfString<string, string>(FileServer.ToLowerText<string>(ResponseText, 123, 'w'), "uidvalidity", 89, 'r');
+				start = CHTTPContextWrapper.IndexOfString<string, string>(LocalFileTransfer.ToLowerText<string>(ResponseText, 123, 'w'), "uidvalidity", 89, 'r');
 				if (-1 == start)
 				{
 					return;
@@ -1775,7 +1775,7 @@ namespace Asn1Codec
 			// To, Cc and Bcc recipients are tagged 0, 1 and 2 through SetCount and added to one
 			// recipient list.
 			EntryList to = this.ParseAddressList(tokens.a(false));
-			for (int index = 0; index < to.ItemCount(); index++)
+			for (int index = 0; index < to.GetCount(); index++)
 			{
 				FilterCondition2 recipient = (FilterCondition2)to.GetItem(index);
 				recipient.SetCount(0);
@@ -1783,7 +1783,7 @@ namespace Asn1Codec
 			}
 
 			EntryList cc = this.ParseAddressList(tokens.a(false));
-			for (int index = 0; index < cc.ItemCount(); index++)
+			for (int index = 0; index < cc.GetCount(); index++)
 			{
 				FilterCondition2 recipient = (FilterCondition2)cc.GetItem(index);
 				recipient.SetCount(1);
@@ -1791,7 +1791,7 @@ namespace Asn1Codec
 			}
 
 			EntryList bcc = this.ParseAddressList(tokens.a(false));
-			for (int index = 0; index < bcc.ItemCount(); index++)
+			for (int index = 0; index < bcc.GetCount(); index++)
 			{
 				FilterCondition2 recipient = (FilterCondition2)bcc.GetItem(index);
 				recipient.SetCount(2);
@@ -1887,7 +1887,7 @@ namespace Asn1Codec
 			}
 			else
 			{
-				string contentType = TemplateFormatter.X<object, object, object>(FileServer.ToLowerText<string>(token, 378, 'Ŷ'), '/', FileServer.ToLowerText<string>(tokens.b(), SessionBase.r, 'ʲ'), 899, 1020) as string;
+				string contentType = TemplateFormatter.X<object, object, object>(LocalFileTransfer.ToLowerText<string>(token, 378, 'Ŷ'), '/', LocalFileTransfer.ToLowerText<string>(tokens.b(), SessionBase.r, 'ʲ'), 899, 1020) as string;
 				string parameters = tokens.b();
 				string contentId = NilToEmpty(tokens.b());
 				tokens.b();
@@ -1917,7 +1917,7 @@ namespace Asn1Codec
 
 					// A message/rfc822 whose body is a single part has that body numbered as ".1".
 					// A multipart body uses the parent id as its prefix.
-					string nestedPart = StringLengthHelper.J<string>(nested, 711, 740) > 1 && CryptoHelpers.GetCharAt<string>(nested, 1, 171, 128) != CryptoHelpers.GetCharAt<string>("(", 0, 673, 650) ? AtomFeed.ConcatValues<string, string>(partNumber, ".1", 9, 48) : partNumber;
+					string nestedPart = StringLengthHelper.J<string>(nested, 711, 740) > 1 && TripleDesCore.GetCharAt<string>(nested, 1, 171, 128) != TripleDesCore.GetCharAt<string>("(", 0, 673, 650) ? AtomFeed.ConcatValues<string, string>(partNumber, ".1", 9, 48) : partNumber;
 					ParseBodyPart(nested, nestedPart, "");
 				}
 				else
@@ -2092,10 +2092,10 @@ namespace Asn1Codec
 						}
 						else if (PemEncodingHelper.EqualsIgnoreCase(headerName, "Content-Type"))
 						{
-							EntryList parameters = (EntryList)(object)Cookie2.ParseCookieHeader(parser.GetValueAt(index));
-							for (int item = 0; item < parameters.ItemCount(); ++item)
+							EntryList parameters = (EntryList)(object)KeyValueEntry.ParseCookieHeader(parser.GetValueAt(index));
+							for (int item = 0; item < parameters.GetCount(); ++item)
 							{
-								Cookie2 parameter = (Cookie2)parameters.GetItem(item);
+								KeyValueEntry parameter = (KeyValueEntry)parameters.GetItem(item);
 								if (parameter.MatchesName("charset"))
 								{
 									this.nU = parameter.GetValue();
@@ -2257,7 +2257,7 @@ namespace Asn1Codec
 				string value = lines[index];
 				// A line that starts with whitespace is a folded continuation, so it keeps an
 				// empty name and is appended to the previous header.
-				if (!CharClassifier.j(CryptoHelpers.GetCharAt<string>(lines[index], 0, 868, 847), '̟', 871))
+				if (!CharClassifier.j(TripleDesCore.GetCharAt<string>(lines[index], 0, 868, 847), '̟', 871))
 				{
 					int colon = CHTTPContextWrapper.IndexOfString<string, string>(lines[index], ":", 315, 'Đ');
 					if (colon > 0)
@@ -2411,7 +2411,7 @@ namespace Asn1Codec
 			int received = 0;
 			if (Poly1305Mac.EndsWithText<string, string>(ResponseText, "}", '®', '\u0086'))
 			{
-				total = KeyStoreEntry.LookupTableIndex<string>(PemEncodingHelper.SubstringRange(ResponseText, StringFinder.J<string, string>(ResponseText, "{", '¶', 183) + 1, StringLengthHelper.J<string>(ResponseText, 234, 201) - 1), 'È', 189);
+				total = SshCertificateStore.LookupTableIndex<string>(PemEncodingHelper.SubstringRange(ResponseText, StringFinder.J<string, string>(ResponseText, "{", '¶', 183) + 1, StringLengthHelper.J<string>(ResponseText, 234, 201) - 1), 'È', 189);
 			}
 			else
 			{
@@ -2422,7 +2422,7 @@ namespace Asn1Codec
 				bool quoted = false;
 				for (int index = 0; index < StringLengthHelper.J<string>(ResponseText, 77, 110); ++index)
 				{
-					char current = CryptoHelpers.GetCharAt<string>(ResponseText, index, 461, 486);
+					char current = TripleDesCore.GetCharAt<string>(ResponseText, index, 461, 486);
 					if (current == '"')
 					{
 						quoted = !quoted;
@@ -2451,7 +2451,7 @@ namespace Asn1Codec
 					}
 
 					int position = StringFinder.J<string, string>(ResponseText, last, '_', 94);
-					if (position > 0 && CryptoHelpers.GetCharAt<string>(ResponseText, position - 1, 681, 642) == '"')
+					if (position > 0 && TripleDesCore.GetCharAt<string>(ResponseText, position - 1, 681, 642) == '"')
 					{
 						ResponseText = last;
 					}
@@ -2469,7 +2469,7 @@ namespace Asn1Codec
 				{
 					if (StringLengthHelper.J<string>(TargetPath, 260, 295) != 0)
 					{
-						SetLength(0L);
+						OpenForWriting(0L);
 					}
 				}
 				catch (OpmlException ex)
@@ -2489,7 +2489,7 @@ namespace Asn1Codec
 			{
 				while (received < total)
 				{
-					Flush();
+					ReceiveUntilDone();
 					// The last line may go past the literal's length, such as a trailing ")", so
 					// it is cut to the remaining byte count. The CRLF removed by line reading
 					// counts toward the received total.
@@ -2547,7 +2547,7 @@ namespace Asn1Codec
 			// Any non-empty continuation line is masked in the log because it carries
 			// authentication data.
 			this.WriteLog(0, line.Length > 0 ? "********" : line);
-			this.SendCommand(line, "\r\n");
+			this.SendText(line, "\r\n");
 			this.WriteLog(1, ResponseText);
 			// The tag checked here comes from the counter, so it matches the last command sent by
 			// ExecuteCommand.
@@ -2610,7 +2610,7 @@ namespace Asn1Codec
 			// "+" continuation. The literal is sent only after that line arrives.
 			if (awaitResponse)
 			{
-				this.Flush();
+				this.ReceiveUntilDone();
 			}
 
 			if (literal != null)
@@ -2740,7 +2740,7 @@ namespace Asn1Codec
 
 				// Untagged lines and continuations not handled above are skipped, and the next
 				// line is read.
-				this.Flush();
+				this.ReceiveUntilDone();
 			}
 		}
 
@@ -2864,7 +2864,7 @@ namespace Asn1Codec
 					return;
 				}
 
-				base.ReadOutputBytes();
+				base.ThrowPendingErrors();
 				// Every action other than connect and logout connects first if needed. The
 				// recursive call runs and completes before gF is set, so it does not trip the busy
 				// check.
@@ -2880,7 +2880,7 @@ namespace Asn1Codec
 			}
 			finally
 			{
-				TimedLockHelper.ExitLock<object>(lockObject, 89, 'W');
+				CipherBlock2048.ExitLock<object>(lockObject, 89, 'W');
 			}
 
 			try
@@ -2900,7 +2900,7 @@ namespace Asn1Codec
 						int timeout = ((ScriptSession)this).IsConnected();
 						SetTimeout(0);
 						object idleThread = ((ScriptSession)this).v;
-						ReleaseConnection();
+						FinishConnectCleanup();
 						try
 						{
 							this.ExecuteCommand("IDLE");
@@ -2922,7 +2922,7 @@ namespace Asn1Codec
 							this.mailboxSelected = false;
 							ReceiveAll();
 							bool greetingRead = false;
-							int security = GetConnectionState();
+							int security = GetConnectionMode();
 							// Mode 0 on port 143 is upgraded to STARTTLS, because plain 143 does
 							// not begin with TLS. Mode 0 on any other port starts TLS right away.
 							if (security == 0 && GetRemotePort() == DefaultPort)
@@ -2934,7 +2934,7 @@ namespace Asn1Codec
 							{
 								case 0:
 								{
-									StartSslDefault();
+									StartSsl();
 									break;
 								}
 
@@ -2943,17 +2943,17 @@ namespace Asn1Codec
 									// With STARTTLS the greeting must be read before the command
 									// is sent, and the handshake starts only after the server
 									// agrees.
-									Flush();
+									ReceiveUntilDone();
 									greetingRead = true;
 									this.WriteLog(1, ResponseText);
 									this.ExecuteCommand("STARTTLS");
-									StartSslDefault();
+									StartSsl();
 									break;
 								}
 
 								case 1:
 								{
-									StartSslDefault();
+									StartSsl();
 									break;
 								}
 
@@ -2965,7 +2965,7 @@ namespace Asn1Codec
 
 							if (!greetingRead)
 							{
-								Flush();
+								ReceiveUntilDone();
 								this.WriteLog(1, ResponseText);
 							}
 						}
@@ -3003,7 +3003,7 @@ namespace Asn1Codec
 							case 4:
 							{
 								this.ExecuteCommand("AUTHENTICATE PLAIN");
-								NullSeparatedAuthenticator plain = new NullSeparatedAuthenticator();
+								PlainAuthenticator plain = new PlainAuthenticator();
 								plain.SetMode(1);
 								this.SendLine(plain.BuildAuthorization(nR, this.nn, this.nv), true);
 								break;
@@ -3069,7 +3069,7 @@ namespace Asn1Codec
 						{
 							this.ExecuteCommand("LOGOUT");
 							this.WriteLog(2, "Forcing disconnection from IMAP server.");
-							SetConnection(false);
+							StartConnection(false);
 						}
 
 						break;
@@ -3200,7 +3200,7 @@ namespace Asn1Codec
 						this.RequireMailboxSelected();
 						// The appended message is the current headers, a blank line, then the body
 						// text. With no headers, only the body is sent.
-						string message = AtomFeed.ConcatValues<string, string>(headers.ItemCount() > 0 ? AtomFeed.ConcatValues<string, string>(this.BuildHeaderText(true), "\r\n", 994, 987) : "", this.GetDataText(), 732, 741);
+						string message = AtomFeed.ConcatValues<string, string>(headers.GetCount() > 0 ? AtomFeed.ConcatValues<string, string>(this.BuildHeaderText(true), "\r\n", 994, 987) : "", this.GetDataText(), 732, 741);
 						string flags = null;
 						if (messageFlags != null && StringLengthHelper.J<string>(messageFlags, 873, 842) > 0)
 						{
@@ -3466,7 +3466,7 @@ namespace Asn1Codec
 				try
 				{
 					this.gF = 0;
-					this.ReleaseConnection();
+					this.FinishConnectCleanup();
 					state.ServerPort = 0;
 					if (this.aqc != null)
 					{
@@ -3592,9 +3592,9 @@ namespace Asn1Codec
 		internal string BuildHeaderText(bool encode)
 		{
 			string text = "";
-			for (int index = 0; index < headers.ItemCount(); index++)
+			for (int index = 0; index < headers.GetCount(); index++)
 			{
-				TokenBuilder header = (TokenBuilder)this.headers.GetItem(index);
+				ArgumentBuilder header = (ArgumentBuilder)this.headers.GetItem(index);
 				if (encode)
 				{
 					text = MessageBuilder.M<string, string, string>(text, ((SessionBase)this).M.b(AtomFeed.ConcatValues<string, string>(header.GetOsMajor(), ": ", 879, 854), header.GetValue(), 72), "\r\n", 229, '\u0084');
@@ -3666,7 +3666,7 @@ namespace Asn1Codec
 						}
 						else
 						{
-							SetSocksEnabled(true);
+							SetReadEnabled(true);
 						}
 					}
 				}
@@ -3718,13 +3718,13 @@ namespace Asn1Codec
 			// A header line with no name continues the previous header unless the limit has been
 			// passed. A new header is added only while fewer than headerLimit are stored, and -1
 			// means no limit.
-			if (StringLengthHelper.J<string>(name, 238, 205) == 0 && !(this.headerLimit != -1 && headers.ItemCount() > this.headerLimit))
+			if (StringLengthHelper.J<string>(name, 238, 205) == 0 && !(this.headerLimit != -1 && headers.GetCount() > this.headerLimit))
 			{
-				((TokenBuilder)this.headers.GetLast()).AppendSpaced(value, unchanged);
+				((ArgumentBuilder)this.headers.GetLastItem()).AppendSpaced(value, unchanged);
 			}
-			else if (this.headerLimit == -1 || this.headers.ItemCount() < this.headerLimit)
+			else if (this.headerLimit == -1 || this.headers.GetCount() < this.headerLimit)
 			{
-				this.headers.AddItem(new TokenBuilder(name, value));
+				this.headers.AddItem(new ArgumentBuilder(name, value));
 			}
 
 			OnFlagChanged(name, value);
@@ -3767,7 +3767,7 @@ namespace Asn1Codec
 			// MessageInfoLimit follows the same rule: -1 means no limit, and 0 stores nothing.
 			if (state.ExtendedFlags == -1 || (state.ExtendedFlags > 0 && GetMessageLimitCount() < state.ExtendedFlags))
 			{
-				state.ChannelContext.AddItem(new LogEntry(uid, subject, date, from, flags, size, messageIdentifier, thread, labels));
+				state.ChannelContext.AddItem(new RecordEntry(uid, subject, date, from, flags, size, messageIdentifier, thread, labels));
 			}
 
 			if (state.SecurityStatus != null && !quietMessageInfo)
@@ -3780,7 +3780,7 @@ namespace Asn1Codec
 		{
 			if (this.messagePartLimit == -1 || (this.messagePartLimit > 0 && GetMessageCount() < this.messagePartLimit))
 			{
-				state.ServerContext.AddItem(new ConfigEntry(partIdentifier, size, contentType, name, encoding, parameters, parentSubtype, contentId, disposition));
+				state.ServerContext.AddItem(new ServiceRecord(partIdentifier, size, contentType, name, encoding, parameters, parentSubtype, contentId, disposition));
 			}
 
 			if (state.SecurityStatus != null && !quietMessageInfo)

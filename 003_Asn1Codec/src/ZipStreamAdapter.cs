@@ -11,13 +11,13 @@ namespace Asn1Codec {
 		internal EntryList MarkNames;
 		internal EntryList MarkOffsets;
 		private RandomAccessStream stream;
-		private ProxySettings.ProxyHolder settings;
+		private AuthSettings.ProxyHolder settings;
 		public void SetAutoFlush(bool enabled) {
 			ZipStreamAdapter adapter = this; bool value = enabled;
 			adapter.settings.s = value;
 		}
 		public ZipStreamAdapter(RandomAccessStream target) {
-			settings = new ProxySettings.ProxyHolder();
+			settings = new AuthSettings.ProxyHolder();
 			bool value = false; settings.s = value;
 			SavedOffset = 0L;
 			MarkNames = new EntryList(); MarkOffsets = new EntryList();
@@ -64,9 +64,9 @@ namespace Asn1Codec {
 		/// </summary>
 		public bool ContainsEntry(string name) {
 			SavedOffset = stream.GetPosition();
-			for (int index = MarkNames.ItemCount() - 1; index >= 0; index--) {
-				if (XmlName.AreEqual<string, string>((string)MarkNames.GetItemAt(index), name, 561, 582)) {
-					stream.Seek((long)MarkOffsets.GetItemAt(index));
+			for (int index = MarkNames.GetCount() - 1; index >= 0; index--) {
+				if (XmlName.AreEqual<string, string>((string)MarkNames.PeekItem(index), name, 561, 582)) {
+					stream.Seek((long)MarkOffsets.PeekItem(index));
 					return true;
 				}
 			}
