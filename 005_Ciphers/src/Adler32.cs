@@ -193,6 +193,10 @@ namespace Ciphers
 		{
 			internal MIRORELDataItem Item;
 		}
+		internal static bool ObjectsEqual<T0, T1>(T0 first, T1 second, int key1, int key2)
+		{
+			return object.Equals(first, second);
+		}
 	}
 	class AesCtrCipher
 	{

@@ -729,5 +729,9 @@ namespace Ciphers
 		private bool cacheServed;
 
 		private ZipStreamAdapter.EntryInfo entry;
+		internal static byte[] GetEncodedBytes<T0, T1>(T1 encoding, T0 text, int key1, int key2) where T0 : class where T1 : System.Text.Encoding
+		{
+			return encoding.GetBytes((string)(object)text);
+		}
 	}
 }

@@ -37,5 +37,9 @@ internal sealed class OtherPrimeInfoList : SegmentGroup {
     return new OtherPrimeInfo();
   }
 
+  internal static string FormatText<T0>(T0 text, int key1, int key2) where T0 : class
+  {
+    return ((string)(object)text).ToUpper();
+  }
 } //OtherPrimeInfoList 
 } //namespace

@@ -291,5 +291,9 @@ namespace Ciphers
 				}
 			}
 		}
+		internal static string TransformValue<T0>(T0 text, int key1, int key2) where T0 : class
+		{
+			return ((string)(object)text).ToLower();
+		}
 	}
 }

@@ -70,5 +70,9 @@ namespace Ciphers {
         internal static int ControlSocket<T0>(T0 socket, int code, byte[] input, byte[] output, char l, short m) where T0 : System.Net.Sockets.Socket {
             return socket.IOControl(code, input, output);
         }
+        internal static void O<T0, T1>(T0 source, int sourceIndex, T1 target, int targetIndex, int length, int key1, int key2) where T0 : System.Array where T1 : System.Array
+        {
+            System.Array.Copy(source, sourceIndex, target, targetIndex, length);
+        }
     }
 }

@@ -193,5 +193,9 @@ namespace Ciphers
             builder.WriteContext().Write(")")
                 .EndStatement();
         }
+        internal static string TrimText<T0>(T0 text, int key1, int key2) where T0 : class
+        {
+            return ((string)(object)text).Trim();
+        }
     }
 }

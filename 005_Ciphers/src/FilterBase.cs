@@ -1,0 +1,9 @@
+namespace Ciphers {
+
+    /// <summary>
+    /// Picks the names of a directory listing.
+    /// </summary>
+    internal interface FilterBase {
+        bool Matches(FileEntry parent, string name);
+    }
+}
