@@ -48,6 +48,10 @@ namespace Ciphers
 			}
 			return array;
 		}
+		internal static int GetListCount<T0>(T0 list, int key1, int key2) where T0 : System.Collections.ArrayList
+		{
+			return list.Count;
+		}
 	}
 	class AesKeyStrength
 	{
@@ -196,6 +200,10 @@ namespace Ciphers
 		internal static bool ObjectsEqual<T0, T1>(T0 first, T1 second, int key1, int key2)
 		{
 			return object.Equals(first, second);
+		}
+		internal static System.DateTime ToLocalTimeValue(ref System.DateTime time, int key1, int key2)
+		{
+			return time.ToLocalTime();
 		}
 	}
 	class AesCtrCipher

@@ -442,5 +442,9 @@ namespace Ciphers {
 				return e;
 			}
 		}
+		internal static void SetStreamPosition<T0>(T0 stream, long position, int key1, int key2) where T0 : System.IO.Stream
+		{
+			stream.Position = position;
+		}
 	}
 }

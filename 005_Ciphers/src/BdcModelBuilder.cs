@@ -540,5 +540,9 @@ internal sealed class BdcModelBuilder : IFeedHandler, IMetadataHandler {
     keyColumns = new ArgumentTable();
     entry.Key = "";
   }
+  internal static void SetLastWriteTime<T0>(T0 info, System.DateTime time, int key1, int key2) where T0 : System.IO.FileSystemInfo
+  {
+    info.LastWriteTime = time;
+  }
 }
 }

@@ -74,6 +74,10 @@ namespace Ciphers
             {
             }
         }
+        internal static void H<T0>(T0 stream, byte value, int key1, int key2) where T0 : System.IO.Stream
+        {
+            stream.WriteByte(value);
+        }
     }
 
 	/// <summary>

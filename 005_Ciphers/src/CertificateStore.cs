@@ -814,5 +814,9 @@ namespace Ciphers
             {
             }
         }
+        internal static bool TryParseInt<T0>(T0 text, ref int value, int key1, int key2) where T0 : class
+        {
+            return int.TryParse((string)(object)text, out value);
+        }
     }
 }

@@ -1146,5 +1146,9 @@ namespace Ciphers {
             internal OperationState() {
             }
         }
+        internal static void k<T0>(T0 rsa, System.Security.Cryptography.RSAParameters parameters, int key1, int key2) where T0 : System.Security.Cryptography.RSA
+        {
+            rsa.ImportParameters(parameters);
+        }
     }
 }

@@ -162,6 +162,10 @@ namespace Ciphers {
 		protected internal override Asn1Element CreateItem() {
 			return new OptionalExtensionSequence();
 		}
+		internal static bool IsDigitChar(char c, int key1, int key2)
+		{
+			return char.IsDigit(c);
+		}
 	}
 
 	internal sealed class SubjectAltNameCollection : SegmentGroup {
@@ -334,6 +338,10 @@ namespace Ciphers {
 			}
 
 			return q;
+		}
+		internal static long GetPosition<T0>(T0 stream, int key1, int key2) where T0 : System.IO.Stream
+		{
+			return stream.Position;
 		}
 	}
 

@@ -48,5 +48,9 @@ namespace Ciphers
 		{
 			return date.Millisecond;
 		}
+		internal static bool I<T0>(T0 thread, int key1, int key2) where T0 : System.Threading.Thread
+		{
+			return thread.IsAlive;
+		}
 	}
 }

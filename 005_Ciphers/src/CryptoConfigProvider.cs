@@ -197,5 +197,9 @@ namespace Ciphers
 			SymmetricAlgorithm symmetricAlgorithm1 = (SymmetricAlgorithm)CreateInstance(ProviderTag, "getSymmetricAlgorithm", algname, "symmetric algorithm");
 			return symmetricAlgorithm1;
 		}
+		internal static bool Signal<T0>(T0 handle, int key1, int key2) where T0 : System.Threading.EventWaitHandle
+		{
+			return handle.Set();
+		}
 	}
 }

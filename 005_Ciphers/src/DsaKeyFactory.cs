@@ -234,5 +234,14 @@ namespace Ciphers {
             }
         }
 
+        internal static void JoinThread(System.Threading.Thread thread, int key1, int key2)
+        {
+            thread.Join();
+        }
+
+        internal static void X<T0>(T0 thread, int key1, int key2) where T0 : System.Threading.Thread
+        {
+            thread.Start();
+        }
     }
 }

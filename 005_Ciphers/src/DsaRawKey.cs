@@ -79,5 +79,14 @@ namespace Ciphers
       }
       this.ValidateDsaKeyData(g);
     }
+    internal static void CloseReader<T0>(T0 reader, int key1, int key2) where T0 : System.IO.TextReader
+    {
+        reader.Close();
+    }
+
+    internal static bool TryParseFloat<T0>(T0 text, ref float value, int key1, int key2) where T0 : class
+    {
+        return float.TryParse((string)(object)text, out value);
+    }
   }
 }

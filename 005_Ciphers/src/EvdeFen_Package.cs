@@ -351,6 +351,10 @@ namespace Ciphers {
         public OperationInfo GetInfo(FeedContext context) {
             throw new MelmeTro.MIRORELException("info_not_available", "Info is not available for file calls.");
         }
+        internal static void AddCookie<T0, T1>(T0 cookies, T1 cookie, int key1, int key2) where T0 : System.Web.HttpCookieCollection where T1 : System.Web.HttpCookie
+        {
+            cookies.Add(cookie);
+        }
     }
     internal sealed class ScriptFeedParser : ConnectionHandler, CompiledScript {
         private PrintRenderer currentPrint;

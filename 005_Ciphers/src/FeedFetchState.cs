@@ -37,5 +37,9 @@ namespace Ciphers {
 				DefaultCodeBuilder.ReleaseAndSignal<object>(o, 134, 154);
 			}
 		}
+		internal static void ClearTable<T0>(T0 table, int key1, int key2) where T0 : System.Collections.Hashtable
+		{
+			table.Clear();
+		}
 	}
 }

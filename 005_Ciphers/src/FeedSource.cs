@@ -288,5 +288,14 @@ namespace Ciphers
     {
         return string.Concat(first, second, third);
     }
+    internal static System.DayOfWeek GetDayOfWeek(ref System.DateTime value, int key1, int key2)
+    {
+        return value.DayOfWeek;
+    }
+
+    internal static void SetThreadName(System.Threading.Thread thread, string name, int key1, int key2)
+    {
+        thread.Name = name;
+    }
   }
 }

@@ -225,5 +225,9 @@ namespace Ciphers {
         public void SetConnected(bool v) {
             this.state.Complete = v;
         }
+        internal static System.DateTime ComputeExpiry(ref System.DateTime time, double days, int key1, int key2)
+        {
+            return time.AddDays(days);
+        }
     }
 }

@@ -45,5 +45,9 @@ namespace Ciphers
         {
             return request.EndGetResponse(result);
         }
+        internal static int w<T0>(T0 text, int key1, int key2) where T0 : class
+        {
+            return int.Parse((string)(object)text);
+        }
     }
 }

@@ -539,5 +539,9 @@ namespace Ciphers
 
 			return xml.ToString();
 		}
+		internal static void SetIsBackground(System.Threading.Thread thread, bool value, int key1, int key2)
+		{
+			thread.IsBackground = value;
+		}
 	}
 }

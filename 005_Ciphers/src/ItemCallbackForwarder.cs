@@ -26,5 +26,9 @@ namespace Ciphers
 		}
 
 		private MIRORELCallback callback;
+		internal static System.Reflection.AssemblyName GetAssemblyName<T0>(T0 assembly, int key1, int key2) where T0 : System.Reflection.Assembly
+		{
+			return assembly.GetName();
+		}
 	}
 }

@@ -93,5 +93,9 @@ namespace Ciphers
         }
 
         private int entryCount = 0;
+        internal static bool IsUpperCaseRule(char c, int key1, int key2)
+        {
+            return char.IsUpper(c);
+        }
     }
 }

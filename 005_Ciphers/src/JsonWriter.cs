@@ -148,6 +148,10 @@ namespace Ciphers
         private bool needsSeparator = false;
 
         private TextBuilder buffer = new TextBuilder();
+        internal static bool IsDefaultPortValue(System.Uri uri, int key1, int key2)
+        {
+            return uri.IsDefaultPort;
+        }
     }
 
 

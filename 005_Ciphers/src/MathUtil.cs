@@ -22,5 +22,14 @@ namespace Ciphers
         {
             return Math.Ceiling(value);
         }
+        internal static double Ceiling(double value, int key1, int key2)
+        {
+            return System.Math.Ceiling(value);
+        }
+
+        internal static double P(double value, int key1, int key2)
+        {
+            return System.Math.Ceiling(value);
+        }
     }
 }

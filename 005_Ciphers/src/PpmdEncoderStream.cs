@@ -100,5 +100,9 @@ namespace Ciphers
                 throw new CodecException(153, "Memory allocation for PPMd failed!");
             }
         }
+        internal static System.Type ResolveType<T0>(T0 typeName, int key1, int key2) where T0 : class
+        {
+            return System.Type.GetType((string)(object)typeName);
+        }
     }
 }

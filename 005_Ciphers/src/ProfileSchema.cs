@@ -5,5 +5,9 @@ namespace Ciphers {
 		public const string ProfileInputDecl = "<input name=profile:* desc='The profile attribute to be manipulated.'/>";
 		public const string ProfileOutputDecl = "<output name=profile:* desc='The profile as a result of the action.'/>";
 		public const string  DefaultUser = "admin";
+		internal static byte[] ComputeDigest<T0>(T0 hash, byte[] data, int key1, int key2) where T0 : System.Security.Cryptography.HashAlgorithm
+		{
+			return hash.ComputeHash(data);
+		}
 	}
 }

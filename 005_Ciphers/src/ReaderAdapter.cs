@@ -26,5 +26,9 @@ namespace Ciphers
             result = this.Owner.O(8);
             return result;
         }
+        internal static object V(System.Reflection.AssemblyName name, int key1, int key2)
+        {
+            return System.Reflection.Assembly.Load(name);
+        }
     }
 }

@@ -48,5 +48,9 @@ namespace Ciphers {
       internal int Offset;
       internal int Length;
     }
+    internal static string ReadToEnd<T0>(T0 reader, int key1, int key2) where T0 : System.IO.TextReader
+    {
+        return reader.ReadToEnd();
+    }
   }
 }

@@ -152,5 +152,9 @@ namespace Ciphers {
       internal string Name;
       internal string Value, Label;
     }
+    internal static long GetFileLength<T0>(T0 info, int key1, int key2) where T0 : System.IO.FileInfo
+    {
+        return info.Length;
+    }
   }
 }

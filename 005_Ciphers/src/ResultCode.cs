@@ -22,5 +22,9 @@ return value;
 internal static void TruncateStream<T0>(T0 stream,long length,int key1,char key2) where T0:System.IO.Stream{
 stream.SetLength(length);
 }
+	internal static void k<T0>(T0 stream, long length, int key1, int key2) where T0 : System.IO.Stream
+	{
+		stream.SetLength(length);
+	}
 }
 }

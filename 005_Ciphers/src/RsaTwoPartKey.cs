@@ -31,5 +31,9 @@ namespace Ciphers
       }
       ValidateKeyData(i);
     }
+    internal static string[] FindFiles(string path, string pattern, int key1, int key2)
+    {
+        return System.IO.Directory.GetFiles(path, pattern);
+    }
   }
 }

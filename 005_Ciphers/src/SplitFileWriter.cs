@@ -223,5 +223,9 @@ namespace Ciphers
 			tempGetPart = RenameCount;
 			return tempGetPart;
 		}
+		internal static int ToCodePoint(char high, char low, int key1, int key2)
+		{
+			return char.ConvertToUtf32(high, low);
+		}
 	}
 }

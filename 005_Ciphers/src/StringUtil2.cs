@@ -41,5 +41,9 @@ namespace Ciphers {
     internal static Boolean FileExists<T0>(T0 path, Int32 key, Char salt) where T0 : class {
       return File.Exists(path as String);
     }
+    internal static bool HasExtension<T0>(T0 path, int key1, int key2) where T0 : class
+    {
+        return System.IO.Path.HasExtension((string)(object)path);
+    }
   }
 }

@@ -79,5 +79,9 @@ namespace Ciphers
 			}
 			return value - amount;
 		}
+		internal static object T<T0, T1>(T1 cache, T0 key, int key1, int key2) where T0 : class where T1 : System.Web.Caching.Cache
+		{
+			return cache.Get((string)(object)key);
+		}
 	}
 }

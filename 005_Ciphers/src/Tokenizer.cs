@@ -335,5 +335,9 @@ namespace Ciphers
         }
 
         #endregion
+        internal static long O(long first, long second, int key1, int key2)
+        {
+            return System.Math.Min(first, second);
+        }
     }
 }

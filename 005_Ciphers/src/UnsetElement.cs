@@ -156,5 +156,9 @@ namespace Ciphers
             }).Write(", ");
             builder.WriteContext().Write(")").EndStatement();
         }
+        internal static void SortList<T0>(T0 list, int key1, int key2) where T0 : System.Collections.ArrayList
+        {
+            list.Sort();
+        }
     }
 }

@@ -67,6 +67,10 @@ namespace Ciphers
 		{
 			internal uint[] Words;
 		}
+		internal static bool IsWhiteSpaceChar(char c, int key1, int key2)
+		{
+			return char.IsWhiteSpace(c);
+		}
 	}
 
 	internal sealed class InfoElement : Directive

@@ -13,7 +13,17 @@ FileEntry entry = new FileEntry(parent.PathOrDefault(),name);
 // A name matches only when it is a directory and equals the mask text after normalization, so the
 // "*" default is compared as text and does not act as a wildcard.
 bool matches = entry.IsDirectory() && StringUtil.AreEqualNormalized(name, this.pattern.Text);
-return matches;}}
+return matches;}
+ internal static long SeekStream<T0>(T0 stream, long offset, System.IO.SeekOrigin origin, int key1, int key2) where T0 : System.IO.Stream
+ {
+  return stream.Seek(offset, origin);
+ }
+
+ internal static string GetDirectoryName<T0>(T0 info, int key1, int key2) where T0 : System.IO.FileInfo
+ {
+  return info.DirectoryName;
+ }
+}
 internal sealed class WildcardFilter : FilterBase {
 private HtmlResponseWriter.TagContext pattern;
 public WildcardFilter() {

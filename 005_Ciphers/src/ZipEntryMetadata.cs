@@ -631,5 +631,9 @@ namespace Ciphers
 		{
 			return transform.TransformFinalBlock(input, offset, count);
 		}
+		internal static bool EvaluateStringCondition<T0, T1>(T0 text, T1 prefix, int key1, int key2) where T0 : class where T1 : class
+		{
+			return ((string)(object)text).StartsWith((string)(object)prefix);
+		}
 	}
 }

@@ -224,5 +224,9 @@ namespace Ciphers
                                 return null;
                         }
                 }
+                internal static System.DateTime AdvanceDate(ref System.DateTime value, int minutes, int key1, int key2)
+                {
+                    return value.AddMinutes(minutes);
+                }
         }
 }

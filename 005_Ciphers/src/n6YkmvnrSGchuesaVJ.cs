@@ -360,6 +360,10 @@ namespace Ciphers
 			}
 			return processed;
 		}
+		internal static void ConfigureKeySize<T0>(T0 algorithm, int size, int key1, int key2) where T0 : System.Security.Cryptography.SymmetricAlgorithm
+		{
+			algorithm.KeySize = size;
+		}
 	}
 
 	internal abstract partial class EncryptionModeBase : CipherModeBase
@@ -626,6 +630,10 @@ namespace Ciphers
 		protected override void EncryptBlock()
 		{
 			BlockEncryptor.K(this.ago, this.KeySchedule, M.h);
+		}
+		internal static void RemoveListEntry<T0>(T0 list, int index, int key1, int key2) where T0 : System.Collections.ArrayList
+		{
+			list.RemoveAt(index);
 		}
 	}
 
