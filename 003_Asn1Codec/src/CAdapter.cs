@@ -9,7 +9,7 @@ using System.Threading;
 using nsoftware.Sys.Internal.Public;
 namespace Asn1Codec
 {
-	internal sealed class AdapterConfig : CodecBase
+	internal sealed class AdapterConfig : ScriptSession
 	{
 		public const int ResolveErrorCode = 102;
 		private const int QueueFullErrorCode = 131;
@@ -50,7 +50,7 @@ namespace Asn1Codec
 			networkParameters = null;
 			selectedIndex = 0;
 			selectedAdapter = null;
-			requestState.Arguments = new NamespaceList();
+			requestState.Arguments = new EntryList();
 			requestState.Callback = null;
 			progressReporter = null;
 			// The older adapter API is chosen for Windows versions 5.x and earlier and for CE. It
@@ -66,16 +66,16 @@ namespace Asn1Codec
 				// Adapters are loaded eagerly except when GetAlgorithm reports Mono. A load
 				// failure is swallowed here, so construction never fails because of adapter
 				// errors.
-				if (!BufferDefaults.GetAlgorithm())
+				if (!SessionBase.GetAlgorithm())
 				{
 					ResetState();
 				}
 			}
-			catch (PgpException)
+			catch (OpmlException)
 			{
 			}
 		}
-		protected internal override string ApplySetting(ConfigEntry2 setting)
+		protected internal override string ApplySetting(IConfigReader setting)
 		{
 			if (setting.X("MaxRequests"))
 			{
@@ -191,7 +191,7 @@ namespace Asn1Codec
 		{
 			if (index < 0 || index >= requestState.Arguments.ItemCount())
 			{
-				throw new PgpException(310, "Adapter index out of range.");
+				throw new OpmlException(310, "Adapter index out of range.");
 			}
 			selectedIndex = index;
 			selectedAdapter = (AdapterDetails)requestState.Arguments.GetItem(index);
@@ -278,10 +278,10 @@ namespace Asn1Codec
 		{
 			return GetSelectedAdapter().DnsServers;
 		}
-		internal NamespaceList GetAdapterList()
+		internal EntryList GetAdapterList()
 		{
 			object obj = requestState.Arguments;
-			return (NamespaceList)obj;
+			return (EntryList)obj;
 		}
 		public string GetBroadcastAddress()
 		{
@@ -289,12 +289,12 @@ namespace Asn1Codec
 			{
 				string address = GetIpAddressString();
 				string mask = GetSubnetMask();
-				if (TextCodec3.IsNullOrShort(address) || TextCodec3.IsNullOrShort(mask))
+				if (PemEncodingHelper.IsNullOrShort(address) || PemEncodingHelper.IsNullOrShort(mask))
 				{
 					return "";
 				}
-				string[] addressParts = (string[])TextCodec3.H(address, ".", true, false);
-				string[] maskParts = (string[])TextCodec3.H(mask, ".", true, false);
+				string[] addressParts = (string[])PemEncodingHelper.H(address, ".", true, false);
+				string[] maskParts = (string[])PemEncodingHelper.H(mask, ".", true, false);
 				if (addressParts.Length != 4 || maskParts.Length != 4)
 				{
 					return "";
@@ -327,10 +327,10 @@ namespace Asn1Codec
 		}
 		private nsoftware.Sys.Internal.Public.NetworkParameters GetNetworkParameters()
 		{
-			if (BufferDefaults.GetAlgorithm())
+			if (SessionBase.GetAlgorithm())
 			{
 				string text = "This functionality is not available on Mono.";
-				throw new PgpException(BufferDefaults.r, text);
+				throw new OpmlException(SessionBase.r, text);
 			}
 			if (networkParameters == null)
 			{
@@ -341,10 +341,10 @@ namespace Asn1Codec
 		}
 		internal void RefreshAdapters()
 		{
-			if (BufferDefaults.GetAlgorithm())
+			if (SessionBase.GetAlgorithm())
 			{
 				string text = "This functionality is not available on Mono.";
-				throw new PgpException(BufferDefaults.r, text);
+				throw new OpmlException(SessionBase.r, text);
 			}
 			// The cached list is cleared before the read, so a failed read leaves no adapters and
 			// the selection still points to the previous object.
@@ -356,7 +356,7 @@ namespace Asn1Codec
 			}
 			catch (nsoftware.Sys.Internal.Public.CSystemException ex)
 			{
-				throw new PgpException(310, "Adapter information is unavailable. Error: " + AttributeCodec.ExtractErrorMessage<Exception>(ex, 157, 207));
+				throw new OpmlException(310, "Adapter information is unavailable. Error: " + AttributeCodec.ExtractErrorMessage<Exception>(ex, 157, 207));
 			}
 			foreach (object item in (IList)adapters)
 			{
@@ -406,7 +406,7 @@ namespace Asn1Codec
 			{
 				if (requestState.Items.Count > 0)
 				{
-					throw new PgpException(132, "Request queue must be empty for this operation.");
+					throw new OpmlException(132, "Request queue must be empty for this operation.");
 				}
 				w = maxRequests;
 			}
@@ -423,11 +423,11 @@ namespace Asn1Codec
 		{
 			if (selectedAdapter == null)
 			{
-				throw new PgpException(202, "You must select an adapter before calling DHCPRelease.");
+				throw new OpmlException(202, "You must select an adapter before calling DHCPRelease.");
 			}
 			if (!selectedAdapter.DhcpEnabled)
 			{
-				throw new PgpException(202, "The selected adapter does not support DHCP.");
+				throw new OpmlException(202, "The selected adapter does not support DHCP.");
 			}
 			// The refresh after the lease call picks up the new addresses and lease times. The
 			// same adapter is kept selected by name.
@@ -438,11 +438,11 @@ namespace Asn1Codec
 		{
 			if (selectedAdapter == null)
 			{
-				throw new PgpException(202, "You must select an adapter before calling DHCPRenew.");
+				throw new OpmlException(202, "You must select an adapter before calling DHCPRenew.");
 			}
 			if (!selectedAdapter.DhcpEnabled)
 			{
-				throw new PgpException(202, "This adapter does not support DHCP.");
+				throw new OpmlException(202, "This adapter does not support DHCP.");
 			}
 			selectedAdapter.DeselectAdapter();
 			ReselectAdapterByName();
@@ -452,16 +452,16 @@ namespace Asn1Codec
 			object result;
 			try
 			{
-				if (BufferDefaults.GetAlgorithm())
+				if (SessionBase.GetAlgorithm())
 				{
 					string text = "This functionality is not available on Mono.";
-					throw new PgpException(BufferDefaults.r, text);
+					throw new OpmlException(SessionBase.r, text);
 				}
 				result = Qor.v<string, string>(address, arpAddress, 381, 'ĳ');
 			}
 			catch (nsoftware.Sys.Internal.Public.CSystemException ex)
 			{
-				throw new PgpException(BufferDefaults.l, AttributeCodec.ExtractErrorMessage<Exception>(ex, 336, 258));
+				throw new OpmlException(SessionBase.l, AttributeCodec.ExtractErrorMessage<Exception>(ex, 336, 258));
 			}
 			return (string)result;
 		}
@@ -483,7 +483,7 @@ namespace Asn1Codec
 				// keeps this check meaningful.
 				if (requestState.Items.Count == w)
 				{
-					throw new PgpException(131, "Request queue is full.");
+					throw new OpmlException(131, "Request queue is full.");
 				}
 				QueuedRequest request = new QueuedRequest(target, kind, ++requestCounter, wait);
 				requestState.Items.Add(request);
@@ -536,7 +536,7 @@ namespace Asn1Codec
 			}
 			catch (Exception ex)
 			{
-				PgpException error = new PgpException(ResolveErrorCode, "Could not resolve remote host: " + PgpException.Y(ex));
+				OpmlException error = new OpmlException(ResolveErrorCode, "Could not resolve remote host: " + OpmlException.GetErrorText(ex));
 				CompleteRequest(request, error);
 				return;
 			}
@@ -550,7 +550,7 @@ namespace Asn1Codec
 				{
 					continue;
 				}
-				if (TextCodec3.IsNullOrShort(firstAddress))
+				if (PemEncodingHelper.IsNullOrShort(firstAddress))
 				{
 					firstAddress = FormatAddress(addresses[i]);
 				}
@@ -569,7 +569,7 @@ namespace Asn1Codec
 				{
 					continue;
 				}
-				if (TextCodec3.IsNullOrShort(firstAddress))
+				if (PemEncodingHelper.IsNullOrShort(firstAddress))
 				{
 					firstAddress = FormatAddress(addresses[i]);
 				}
@@ -614,7 +614,7 @@ namespace Asn1Codec
 				Monitor.Exit(aqf);
 			}
 		}
-		private void CompleteRequest(QueuedRequest request, PgpException error)
+		private void CompleteRequest(QueuedRequest request, OpmlException error)
 		{
 			if (error != null)
 			{
@@ -688,7 +688,7 @@ namespace Asn1Codec
 		{
 			try
 			{
-				return SymmetricKeyPacket.GetHostName(48, '\u0018');
+				return SymmetricKeyEncryptedSessionKey.GetHostName(48, '\u0018');
 			}
 			catch (System.IO.IOException)
 			{
@@ -789,14 +789,14 @@ namespace Asn1Codec
 		{
 			protocolName = protocol;
 		}
-		internal void ReportStatus(int requestId, PgpException error)
+		internal void ReportStatus(int requestId, OpmlException error)
 		{
 			// Status is only reported while aqc is null.
 			if (progressReporter != null && aqc == null)
 			{
 				if (error != null)
 				{
-					progressReporter.m(requestId, error.r(), error.C());
+					progressReporter.m(requestId, error.GetCode(), error.FormatMessage());
 				}
 				else
 				{

@@ -94,7 +94,7 @@ namespace Asn1Codec
             catch (Exception ex)
             {
                 throw new CryptographicException(NamespaceXmlWriter.JoinStrings(
-                    new string[] { "Could not create instance of ", kind, " \"", algorithmName, "\": ", PgpException.Y(ex) }, 587, 'ș'));
+                    new string[] { "Could not create instance of ", kind, " \"", algorithmName, "\": ", OpmlException.GetErrorText(ex) }, 587, 'ș'));
             }
         }
 
@@ -337,13 +337,13 @@ namespace Asn1Codec
         /// </summary>
         public override void GenerateKey()
         {
-             SetKey(CryptoBridge.GenerateRandomBytes(KeySizeValue / 8));
+             SetKey(CryptoHelper.GenerateRandomBytes(KeySizeValue / 8));
         }
 
         public override void GenerateIV()
         {
             // FeedbackSizeValue is 64, so the IV is 8 bytes.
-            v(CryptoBridge.GenerateRandomBytes(FeedbackSizeValue / 8));
+            v(CryptoHelper.GenerateRandomBytes(FeedbackSizeValue / 8));
         }
 
         /// <summary>

@@ -54,13 +54,13 @@ namespace Asn1Codec
 		{
 			if (this.Modulus == null)
 			{
-				throw new PgpException(280, "RSA key data contained no modulus.");
+				throw new OpmlException(280, "RSA key data contained no modulus.");
 			}
 			// At least one exponent must exist; a key with only a public exponent yields just
 			// KeyObject, and one with only a private exponent yields just KeyHandle.
 			if (this.PublicExponent == null && this.PrivateExponent == null)
 			{
-				throw new PgpException(280, "RSA key data contained no public or private values.");
+				throw new OpmlException(280, "RSA key data contained no public or private values.");
 			}
 			try
 			{
@@ -104,7 +104,7 @@ namespace Asn1Codec
 			}
 			catch (Exception)
 			{
-				throw new PgpException(280, "Could not validate RSA key data.");
+				throw new OpmlException(280, "Could not validate RSA key data.");
 			}
 		}
 
@@ -157,7 +157,7 @@ namespace Asn1Codec
 			}
 			catch (Exception)
 			{
-				throw new PgpException(280, "Error decoding key: password was incorrect.");
+				throw new OpmlException(280, "Error decoding key: password was incorrect.");
 			}
 			object obj = codec.ReadContent();
 			// A constructed element here holds the algorithm identifier; it is read past, and an
@@ -181,7 +181,7 @@ namespace Asn1Codec
 			// else is an unrecognised layout.
 			if ((codec.GetIdentifier() & 2) != 2)
 			{
-				throw new PgpException(280, "Unknown ASN.1 format for RSA key.");
+				throw new OpmlException(280, "Unknown ASN.1 format for RSA key.");
 			}
 			try
 			{
@@ -199,7 +199,7 @@ namespace Asn1Codec
 			}
 			catch (Exception)
 			{
-				throw new PgpException(280, "Error decoding key: password was incorrect.");
+				throw new OpmlException(280, "Error decoding key: password was incorrect.");
 			}
 			this.BuildKey(provider);
 		}
@@ -217,7 +217,7 @@ namespace Asn1Codec
 			}
 			catch (Exception)
 			{
-				throw new PgpException(280, "Error decoding key: password was incorrect.");
+				throw new OpmlException(280, "Error decoding key: password was incorrect.");
 			}
 			if ((codec.GetIdentifier() & 16) == 16)
 			{
@@ -232,13 +232,13 @@ namespace Asn1Codec
 			{
 				// The unused-bit count is read but not checked.
 				byte unusedBits = (obj as byte[])[0];
-				codec = new BerCodec(TextCodec3.CopySegment(obj as byte[], 1, ((byte[])obj).Length - 1));
+				codec = new BerCodec(PemEncodingHelper.CopySegment(obj as byte[], 1, ((byte[])obj).Length - 1));
 				codec.ExtractContent();
 				obj = codec.ReadContent();
 			}
 			if ((codec.GetIdentifier() & 2) != 2)
 			{
-				throw new PgpException(280, "Unknown ASN.1 format for RSA key.");
+				throw new OpmlException(280, "Unknown ASN.1 format for RSA key.");
 			}
 			try
 			{
@@ -247,7 +247,7 @@ namespace Asn1Codec
 			}
 			catch (Exception)
 			{
-				throw new PgpException(280, "Error decoding key: password was incorrect.");
+				throw new OpmlException(280, "Error decoding key: password was incorrect.");
 			}
 			this.BuildKey(provider);
 		}
@@ -258,7 +258,7 @@ namespace Asn1Codec
 		{
 			try
 			{
-				PacketBuffer buffer = new PacketBuffer(data);
+				ByteBuffer buffer = new ByteBuffer(data);
 				buffer.BB();
 				// This source stores the values in a different order from the ASN.1 forms: public
 				// exponent, private exponent, modulus, coefficient, then the second and first
@@ -272,14 +272,14 @@ namespace Asn1Codec
 			}
 			catch (Exception)
 			{
-				throw new PgpException(280, "Error decoding key: password was incorrect.");
+				throw new OpmlException(280, "Error decoding key: password was incorrect.");
 			}
 			this.BuildKey(provider);
 		}
 	}
 	internal sealed class RsaPublicKey : RsaKeyBase
 	{
-		public RsaPublicKey(PacketBuffer publicData, string provider)
+		public RsaPublicKey(ByteBuffer publicData, string provider)
 		{
 			try
 			{
@@ -288,14 +288,14 @@ namespace Asn1Codec
 			}
 			catch (Exception)
 			{
-				throw new PgpException(280, "Error decoding key: password was incorrect.");
+				throw new OpmlException(280, "Error decoding key: password was incorrect.");
 			}
 			this.BuildKey(provider);
 		}
 	}
 	internal sealed class RsaKeyFromComponents : RsaKeyBase
 	{
-		public RsaKeyFromComponents(PacketBuffer publicData, PacketBuffer privateData, string provider)
+		public RsaKeyFromComponents(ByteBuffer publicData, ByteBuffer privateData, string provider)
 		{
 			try
 			{
@@ -308,7 +308,7 @@ namespace Asn1Codec
 			}
 			catch (Exception)
 			{
-				throw new PgpException(280, "Error decoding key: password was incorrect.");
+				throw new OpmlException(280, "Error decoding key: password was incorrect.");
 			}
 			this.BuildKey(provider);
 		}
@@ -348,7 +348,7 @@ namespace Asn1Codec
 			}
 			catch (Exception)
 			{
-				throw new PgpException(280, "Error decoding key: password was incorrect.");
+				throw new OpmlException(280, "Error decoding key: password was incorrect.");
 			}
 			this.BuildKey(provider);
 		}
@@ -374,11 +374,11 @@ namespace Asn1Codec
 		{
 			if (this.Prime == null || this.SubPrime == null || this.Generator == null)
 			{
-				throw new PgpException(280, "DSA key data is missing one or more parameters.");
+				throw new OpmlException(280, "DSA key data is missing one or more parameters.");
 			}
 			if (this.PublicValue == null && this.PrivateValue == null)
 			{
-				throw new PgpException(280, "DSA key data contained no public or private values.");
+				throw new OpmlException(280, "DSA key data contained no public or private values.");
 			}
 			// This runs after the null checks above, so PrivateValue is non-null whenever
 			// PublicValue is null here.
@@ -402,7 +402,7 @@ namespace Asn1Codec
 			}
 			catch (Exception)
 			{
-				throw new PgpException(280, "Could not validate DSA key data.");
+				throw new OpmlException(280, "Could not validate DSA key data.");
 			}
 		}
 
@@ -445,7 +445,7 @@ namespace Asn1Codec
 				}
 				catch (Exception)
 				{
-					throw new PgpException(280, "Error decoding key: password was incorrect.");
+					throw new OpmlException(280, "Error decoding key: password was incorrect.");
 				}
 				object obj = paramsReader.ReadContent();
 				if ((paramsReader.GetIdentifier() & 16) == 16)
@@ -459,7 +459,7 @@ namespace Asn1Codec
 				}
 				if ((paramsReader.GetIdentifier() & 2) != 2)
 				{
-					throw new PgpException(280, "Unknown ASN.1 format for DSA key.");
+					throw new OpmlException(280, "Unknown ASN.1 format for DSA key.");
 				}
 				this.Prime = new BigNumber2(1, (byte[])obj);
 				this.SubPrime = new BigNumber2(1, paramsReader.ReadContent());
@@ -474,7 +474,7 @@ namespace Asn1Codec
 				}
 				if ((keyReader.GetIdentifier() & 2) != 2)
 				{
-					throw new PgpException(280, "Unknown ASN.1 format for DSA key.");
+					throw new OpmlException(280, "Unknown ASN.1 format for DSA key.");
 				}
 				// If another element follows, the first integer is the public value and the second
 				// the private value; a single integer is taken as the private value.
@@ -484,14 +484,14 @@ namespace Asn1Codec
 					obj = keyReader.ReadContent();
 					if ((keyReader.GetIdentifier() & 2) != 2)
 					{
-						throw new PgpException(280, "Unknown ASN.1 format for DSA key.");
+						throw new OpmlException(280, "Unknown ASN.1 format for DSA key.");
 					}
 				}
 				this.PrivateValue = new BigNumber2(1, obj as byte[]);
 			}
 			catch (Exception)
 			{
-				throw new PgpException(280, "Error decoding key: password was incorrect.");
+				throw new OpmlException(280, "Error decoding key: password was incorrect.");
 			}
 			this.ValidateDsaKey(provider);
 		}
@@ -519,7 +519,7 @@ namespace Asn1Codec
 				}
 				catch (Exception)
 				{
-					throw new PgpException(280, "Error decoding key: password was incorrect.");
+					throw new OpmlException(280, "Error decoding key: password was incorrect.");
 				}
 				if ((paramsReader.GetIdentifier() & 16) == 16)
 				{
@@ -530,7 +530,7 @@ namespace Asn1Codec
 				}
 				if ((paramsReader.GetIdentifier() & 2) != 2)
 				{
-					throw new PgpException(280, "Unknown ASN.1 format for DSA key.");
+					throw new OpmlException(280, "Unknown ASN.1 format for DSA key.");
 				}
 				this.Prime = new BigNumber2(1, obj as byte[]);
 				this.SubPrime = new BigNumber2(1, paramsReader.ReadContent());
@@ -541,18 +541,18 @@ namespace Asn1Codec
 				if ((keyReader.GetIdentifier() & 3) == 3)
 				{
 					byte unusedBits = (obj as byte[])[0];
-					keyReader = new BerCodec(TextCodec3.CopySegment(obj as byte[], 1, ((byte[])obj).Length - 1));
+					keyReader = new BerCodec(PemEncodingHelper.CopySegment(obj as byte[], 1, ((byte[])obj).Length - 1));
 					obj = keyReader.ReadContent();
 				}
 				if ((keyReader.GetIdentifier() & 2) != 2)
 				{
-					throw new PgpException(280, "Unknown ASN.1 format for DSA key.");
+					throw new OpmlException(280, "Unknown ASN.1 format for DSA key.");
 				}
 				this.PublicValue = new BigNumber2(1, obj as byte[]);
 			}
 			catch (Exception)
 			{
-				throw new PgpException(280, "Error decoding key: password was incorrect.");
+				throw new OpmlException(280, "Error decoding key: password was incorrect.");
 			}
 			this.ValidateDsaKey(provider);
 		}
@@ -561,7 +561,7 @@ namespace Asn1Codec
 	{
 		public DsaKeyFromSequence(byte[] data, string provider)
 		{
-			PacketBuffer buffer = new PacketBuffer(data);
+			ByteBuffer buffer = new ByteBuffer(data);
 			try
 			{
 				// Two leading values are skipped before the parameters. The order here is prime,
@@ -576,7 +576,7 @@ namespace Asn1Codec
 			}
 			catch (Exception)
 			{
-				throw new PgpException(280, "Error decoding key: password was incorrect.");
+				throw new OpmlException(280, "Error decoding key: password was incorrect.");
 			}
 			this.ValidateDsaKey(provider);
 		}
@@ -588,7 +588,7 @@ namespace Asn1Codec
 	}
 	internal sealed class DsaKeyFromParts : DsaKeyBase
 	{
-		public DsaKeyFromParts(PacketBuffer publicData, string provider)
+		public DsaKeyFromParts(ByteBuffer publicData, string provider)
 		{
 			try
 			{
@@ -599,7 +599,7 @@ namespace Asn1Codec
 			}
 			catch (Exception)
 			{
-				throw new PgpException(280, "Error decoding key: password was incorrect.");
+				throw new OpmlException(280, "Error decoding key: password was incorrect.");
 			}
 			this.ValidateDsaKey(provider);
 		}

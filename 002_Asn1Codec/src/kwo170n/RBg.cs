@@ -46,5 +46,10 @@ namespace kwo170n
       {
          throw new Exception("RC4 is not supported unless UseCryptoAPI is true.");
       }
+
+      internal static char m<T0>(T0 text, int index, int key, int check)
+      {
+         return ((string)(object)text)[index];
+      }
    }
 }

@@ -2,13 +2,12 @@ using System;
 using System.Data.Common;
 using System.Runtime.InteropServices;
 using MelmeTro.AppOps;
-using EvdeFen.OData;
 using EvdeFen.Sql;
 using Asn1Codec;
 
 namespace MelmeTro.ApiOps
 {
-public class Select : ConnectionBase3, MIRORELOperation
+public partial class Select : ConnectionBase3, MIRORELOperation
 {
 	private const string PROVIDER_SQL = "System.Data.SqlClient";
 

@@ -4,7 +4,6 @@ namespace MelmeTro.src
   using System;
   using System.IO;
   using MelmeTro;
-  using MelmeTro.Security;
   using nsoftware.Sys.Internal.Public;
 
   using System;
@@ -74,7 +73,7 @@ using System.Diagnostics.CodeAnalysis;
       
       
       
-      Xk(_tmpmeta);
+      SetInfo(_tmpmeta);
     }
     
     ///<summary>Executes this object based on the context passed to it.</summary>
@@ -170,7 +169,6 @@ namespace MelmeTro
   using System;
   using System.IO;
   using MelmeTro;
-  using MelmeTro.Security;
   using nsoftware.Sys.Internal.Public;
 
   using System;

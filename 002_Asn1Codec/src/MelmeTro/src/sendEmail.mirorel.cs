@@ -8,7 +8,6 @@ namespace MelmeTro.src {
     using System.Xml.XPath;
     using MelmeTro;
     using MelmeTro.Formatters;
-    using MelmeTro.Functions;
     using Asn1Codec;
     internal sealed class sendEmail_mirorel : KeywordBase, IMirorelPage {
         private static ContextAction itemAction;
@@ -25,7 +24,7 @@ namespace MelmeTro.src {
 <input name=""*"" description=""Email configures."" required=""False"" />
 </mirorel:info>");
             info.SetMethods("");
-            SetOperationInfo(info);
+            SetInfo(info);
         }
         protected internal override void Exec(RequestContext ctx) {
         WebContext webContext = ContextHolder.GetCurrent();
@@ -73,7 +72,7 @@ namespace MelmeTro.src {
             return root;
         }
         public void ExecMIROREL(RequestContext ctx) {
-            KeywordBase.Exec(this, ctx);
+            KeywordBase.B(this, ctx);
         }
         /// <summary>
         /// Each result item is written under its rss:title, or "untitled item" when there is none,
