@@ -78,6 +78,12 @@ namespace Ciphers
         {
             stream.WriteByte(value);
         }
+        internal sealed class Poly1305State
+        {
+            internal byte[] Buffer;
+            internal uint[] Pad;
+            internal byte[] Tag;
+        }
     }
 
 	/// <summary>

@@ -779,5 +779,10 @@ namespace Ciphers {
         public void SetKeepWhitespace(bool value) {
             this.state.K = value;
         }
+        internal sealed class ChunkBuffer
+        {
+            internal byte[] Bytes;
+            internal uint[] Words;
+        }
     }
 }

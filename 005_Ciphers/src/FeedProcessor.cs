@@ -240,5 +240,9 @@ internal sealed class FeedProcessor : IMetadataHandler {
             throw e;
         }
     }
+    internal sealed class FeedState
+    {
+        internal TextScanner Target;
+    }
 }
 }

@@ -71,6 +71,12 @@ namespace Ciphers {
     }
 
     #endregion
+    internal sealed class I
+    {
+        internal ConnectionHandler K;
+        internal byte[] V;
+        internal int b;
+    }
   }
 
   #endregion

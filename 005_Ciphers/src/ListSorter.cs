@@ -79,5 +79,10 @@ namespace Ciphers
                 default: k = 0; j = 7; break;
             }
         }
+        internal sealed class State
+        {
+            internal FormatTemplate ItemTemplate;
+            internal EnumCallback Handler;
+        }
     }
 }

@@ -18,5 +18,12 @@ namespace Ciphers
         {
             stream.WriteRawOctets(this.Value, this.Tag);
         }
+        internal sealed class ListPair
+        {
+            internal System.Collections.ArrayList A;
+            internal System.Collections.ArrayList P;
+            internal ObjectList First;
+            internal ObjectList Second;
+        }
     }
 }

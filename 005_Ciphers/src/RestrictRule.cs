@@ -436,5 +436,11 @@ internal sealed class RestrictRule : Directive, ICallNode {
     public void SetScriptText(string query) {
         this._va.Value = query;
     }
+    internal sealed class RestrictScope
+    {
+        internal OperationInfo Formatter;
+        internal TextBuilder Primary;
+        internal TextBuilder Secondary;
+    }
 }
 }

@@ -16,5 +16,10 @@ namespace Ciphers
 
         public override void Encode(BerStream stream) =>
             stream.WriteRawOctets(this.Value, this.Tag);
+        internal sealed class SlotInfo
+        {
+            internal int[] Offsets;
+            internal CipherKey Owner;
+        }
     }
 }
