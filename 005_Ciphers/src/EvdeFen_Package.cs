@@ -779,7 +779,7 @@ namespace Ciphers {
         public void SetKeepWhitespace(bool value) {
             this.state.K = value;
         }
-        internal sealed class ChunkBuffer
+        internal struct ChunkBuffer
         {
             internal byte[] Bytes;
             internal uint[] Words;

@@ -18,7 +18,7 @@ namespace Ciphers
         {
             stream.WriteRawOctets(this.Value, this.Tag);
         }
-        internal sealed class ListPair
+        internal struct ListPair
         {
             internal System.Collections.ArrayList A;
             internal System.Collections.ArrayList P;

@@ -36,7 +36,7 @@ public bool Matches(FileEntry parent,string name) {
 FileEntry entry = new FileEntry(parent.PathOrDefault(),name);
 // A name matches only when it has an extension and equals the mask text after normalization.
 bool matches = entry.HasExtension() && StringUtil.AreEqualNormalized(name, pattern.Text);return matches;}
- internal sealed class EngineSession
+ internal struct EngineSession
  {
   internal MelmeTro.MIRORELEngine Engine;
   internal ArgumentTable Provider;
