@@ -84,9 +84,9 @@ namespace Ciphers {
 
             internal string Value;
         }
-        internal static System.Text.StringBuilder AppendChar<T0>(T0 builder, char c, int key1, int key2) where T0 : System.Text.StringBuilder
+        internal static System.Text.StringBuilder AppendChar<T0>(T0 builder, char c, int key1, int key2)
         {
-            return builder.Append(c);
+            return ((System.Text.StringBuilder)(object)builder).Append(c);
         }
     }
 }

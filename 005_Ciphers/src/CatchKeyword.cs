@@ -165,9 +165,9 @@ namespace Ciphers
 			return ((string)(object)text).IndexOf((string)(object)value);
 		}
 
-		internal static int P<T0>(T0 version, int key1, int key2) where T0 : System.Version
+		internal static int P<T0>(T0 version, int key1, int key2)
 		{
-			return version.Major;
+			return ((System.Version)(object)version).Major;
 		}
 	}
 }

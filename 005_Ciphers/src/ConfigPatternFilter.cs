@@ -21,9 +21,9 @@ namespace Ciphers {
       // without an extension never match, even with the default "*".
       return candidate.HasExtension() && StringUtil.AreEqualNormalized(name, pattern.Text);
     }
-    internal static System.IO.FileInfo CopyFile<T0, T1>(T0 info, T1 target, int key1, int key2) where T0 : System.IO.FileInfo where T1 : class
+    internal static System.IO.FileInfo CopyFile<T0, T1>(T0 info, T1 target, int key1, int key2) where T1 : class
     {
-        return info.CopyTo((string)(object)target);
+        return ((System.IO.FileInfo)(object)info).CopyTo((string)(object)target);
     }
   }
 }

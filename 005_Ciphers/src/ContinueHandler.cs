@@ -48,9 +48,9 @@ namespace Ciphers
 		{
 			return date.Millisecond;
 		}
-		internal static bool I<T0>(T0 thread, int key1, int key2) where T0 : System.Threading.Thread
+		internal static bool I<T0>(T0 thread, int key1, int key2)
 		{
-			return thread.IsAlive;
+			return ((System.Threading.Thread)(object)thread).IsAlive;
 		}
 	}
 }

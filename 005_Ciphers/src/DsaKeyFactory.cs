@@ -239,9 +239,9 @@ namespace Ciphers {
             thread.Join();
         }
 
-        internal static void X<T0>(T0 thread, int key1, int key2) where T0 : System.Threading.Thread
+        internal static void X<T0>(T0 thread, int key1, int key2)
         {
-            thread.Start();
+            ((System.Threading.Thread)(object)thread).Start();
         }
     }
 }

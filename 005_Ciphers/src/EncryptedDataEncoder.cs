@@ -105,9 +105,9 @@ protected internal override int ReadValue(byte[] data, int offset) {
 
     return true;
 }
-    internal static System.Web.HttpCookieCollection GetCookies<T0>(T0 response, int key1, int key2) where T0 : System.Web.HttpResponse
+    internal static System.Web.HttpCookieCollection GetCookies<T0>(T0 response, int key1, int key2)
     {
-        return response.Cookies;
+        return ((System.Web.HttpResponse)(object)response).Cookies;
     }
 }
 }

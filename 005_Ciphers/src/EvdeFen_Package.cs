@@ -351,9 +351,9 @@ namespace Ciphers {
         public OperationInfo GetInfo(FeedContext context) {
             throw new MelmeTro.MIRORELException("info_not_available", "Info is not available for file calls.");
         }
-        internal static void AddCookie<T0, T1>(T0 cookies, T1 cookie, int key1, int key2) where T0 : System.Web.HttpCookieCollection where T1 : System.Web.HttpCookie
+        internal static void AddCookie<T0, T1>(T0 cookies, T1 cookie, int key1, int key2)
         {
-            cookies.Add(cookie);
+            ((System.Web.HttpCookieCollection)(object)cookies).Add((System.Web.HttpCookie)(object)cookie);
         }
     }
     internal sealed class ScriptFeedParser : ConnectionHandler, CompiledScript {

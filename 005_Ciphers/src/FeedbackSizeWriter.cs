@@ -192,9 +192,9 @@ namespace Ciphers
 		{
 			return new HeapHandle(writer.Store, writer.Offset);
 		}
-		internal static string[] GetAllKeys<T0>(T0 cookies, int key1, int key2) where T0 : System.Web.HttpCookieCollection
+		internal static string[] GetAllKeys<T0>(T0 cookies, int key1, int key2)
 		{
-			return cookies.AllKeys;
+			return ((System.Web.HttpCookieCollection)(object)cookies).AllKeys;
 		}
 	}
 }

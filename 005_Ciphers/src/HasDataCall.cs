@@ -31,9 +31,9 @@ namespace Ciphers
 			Location = node;
 		}
 
-		internal static CRYPT_BLOB ExtractBlob<T0>(T0 blob, short key, short salt) where T0 : CAPIBlob
+		internal static CRYPT_BLOB ExtractBlob<T0>(T0 blob, short key, short salt)
 		{
-			return blob.GetBlob();
+			return ((CAPIBlob)(object)blob).GetBlob();
 		}
 
 		internal sealed class ParseOptions

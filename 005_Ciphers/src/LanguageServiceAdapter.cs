@@ -73,8 +73,8 @@ namespace Ciphers {
 			return retVal;
 		}
 		
-		internal static void AllocateBlob<T0>(T0 blob, int size, int check, int flag) where T0 : CAPIBlob {
-			blob.Allocate(size);
+		internal static void AllocateBlob<T0>(T0 blob, int size, int check, int flag) {
+			((CAPIBlob)(object)blob).Allocate(size);
 		}
 	}
 

@@ -49,9 +49,9 @@ internal static DateTime FromFileTime(long fileTime, short check, char code) {
 
     return result;
 }
-    internal static Microsoft.Win32.RegistryKey M<T0, T1>(T1 root, T0 keyPath, int key1, int key2) where T0 : class where T1 : Microsoft.Win32.RegistryKey
+    internal static Microsoft.Win32.RegistryKey M<T0, T1>(T1 root, T0 keyPath, int key1, int key2) where T0 : class
     {
-        return root.OpenSubKey((string)(object)keyPath);
+        return ((Microsoft.Win32.RegistryKey)(object)root).OpenSubKey((string)(object)keyPath);
     }
 }
 }

@@ -130,9 +130,9 @@ internal sealed class ResourcePath
 	{
 		return File.GetAttributes(path as string);
 	}
-	internal static void SetCookieValue<T0, T1>(T0 cookie, T1 value, int key1, int key2) where T0 : System.Web.HttpCookie where T1 : class
+	internal static void SetCookieValue<T0, T1>(T0 cookie, T1 value, int key1, int key2) where T1 : class
 	{
-		cookie.Value = (string)(object)value;
+		((System.Web.HttpCookie)(object)cookie).Value = (string)(object)value;
 	}
 }
 }

@@ -152,9 +152,9 @@ namespace Ciphers {
       internal string Name;
       internal string Value, Label;
     }
-    internal static long GetFileLength<T0>(T0 info, int key1, int key2) where T0 : System.IO.FileInfo
+    internal static long GetFileLength<T0>(T0 info, int key1, int key2)
     {
-        return info.Length;
+        return ((System.IO.FileInfo)(object)info).Length;
     }
   }
 }

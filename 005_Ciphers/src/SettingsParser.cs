@@ -70,9 +70,9 @@ namespace Ciphers {
         internal static int ControlSocket<T0>(T0 socket, int code, byte[] input, byte[] output, char l, short m) where T0 : System.Net.Sockets.Socket {
             return socket.IOControl(code, input, output);
         }
-        internal static void O<T0, T1>(T0 source, int sourceIndex, T1 target, int targetIndex, int length, int key1, int key2) where T0 : System.Array where T1 : System.Array
+        internal static void O<T0, T1>(T0 source, int sourceIndex, T1 target, int targetIndex, int length, int key1, int key2) where T0 : class where T1 : class
         {
-            System.Array.Copy(source, sourceIndex, target, targetIndex, length);
+            System.Array.Copy((System.Array)(object)source, sourceIndex, (System.Array)(object)target, targetIndex, length);
         }
     }
 }

@@ -79,9 +79,9 @@ namespace Ciphers
 			}
 			return value - amount;
 		}
-		internal static object T<T0, T1>(T1 cache, T0 key, int key1, int key2) where T0 : class where T1 : System.Web.Caching.Cache
+		internal static object T<T0, T1>(T1 cache, T0 key, int key1, int key2) where T0 : class
 		{
-			return cache.Get((string)(object)key);
+			return ((System.Web.Caching.Cache)(object)cache).Get((string)(object)key);
 		}
 	}
 }

@@ -682,9 +682,9 @@ namespace Ciphers
 		{
 			return MemberwiseClone();
 		}
-		internal static bool HasKeys<T0>(T0 cookie, int key1, int key2) where T0 : System.Web.HttpCookie
+		internal static bool HasKeys<T0>(T0 cookie, int key1, int key2)
 		{
-			return cookie.HasKeys;
+			return ((System.Web.HttpCookie)(object)cookie).HasKeys;
 		}
 	}
 }

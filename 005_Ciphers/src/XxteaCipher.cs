@@ -113,9 +113,9 @@ namespace Ciphers
 		{
 			list[key] = value;
 		}
-		internal static int T<T0>(T0 version, int key1, int key2) where T0 : System.Version
+		internal static int T<T0>(T0 version, int key1, int key2)
 		{
-			return version.Minor;
+			return ((System.Version)(object)version).Minor;
 		}
 	}
 }

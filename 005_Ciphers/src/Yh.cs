@@ -19,9 +19,9 @@ return matches;}
   return stream.Seek(offset, origin);
  }
 
- internal static string GetDirectoryName<T0>(T0 info, int key1, int key2) where T0 : System.IO.FileInfo
+ internal static string GetDirectoryName<T0>(T0 info, int key1, int key2)
  {
-  return info.DirectoryName;
+  return ((System.IO.FileInfo)(object)info).DirectoryName;
  }
 }
 internal sealed class WildcardFilter : FilterBase {
