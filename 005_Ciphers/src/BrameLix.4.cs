@@ -486,5 +486,13 @@ internal sealed class MirorelSelectWriter : Directive, ICallNode
                 l.Outdent().Write("}").NewLine();
             }
         }
+        void Directive.Compile(CodeBuilder builder)
+        {
+            Emit(builder);
+        }
+        void ICallNode.AddChild(FeedNode child)
+        {
+            SetChild(child);
+        }
     }
 }

@@ -62,5 +62,14 @@ namespace Ciphers
 		{
 			return BitConverter.GetBytes(value);
 		}
+		void Directive.Execute(FeedContext context)
+		{
+			ExecuteBreak(context);
+		}
+
+		void Directive.Compile(CodeBuilder builder)
+		{
+			Accept(builder);
+		}
 	}
 }

@@ -733,5 +733,9 @@ namespace Ciphers
 		{
 			return encoding.GetBytes((string)(object)text);
 		}
+		void Directive.Execute(FeedContext context)
+		{
+			ProcessCacheEntry(context);
+		}
 	}
 }

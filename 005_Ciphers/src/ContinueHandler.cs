@@ -52,5 +52,14 @@ namespace Ciphers
 		{
 			return ((System.Threading.Thread)(object)thread).IsAlive;
 		}
+		void Directive.Execute(FeedContext context)
+		{
+			Process(context);
+		}
+
+		void Directive.Compile(CodeBuilder builder)
+		{
+			Emit(builder);
+		}
 	}
 }

@@ -30,7 +30,7 @@ namespace Ciphers
 				Directive directive = child.tag as Directive;
 				if (directive != null)
 				{
-					directive.Process(context);
+					directive.Execute(context);
 				}
 			}
 		}
@@ -58,7 +58,7 @@ namespace Ciphers
 				Directive directive = child.tag as Directive;
 				if (directive != null)
 				{
-					directive.Emit(builder);
+					directive.Compile(builder);
 				}
 			}
 		}
@@ -71,6 +71,15 @@ namespace Ciphers
 		internal static DbCommand CreateDbCommand<T0>(T0 connection, int seed1, short seed2) where T0 : DbConnection
 		{
 			return connection.CreateCommand();
+		}
+		void Directive.Execute(FeedContext context)
+		{
+			Process(context);
+		}
+
+		void Directive.Compile(CodeBuilder builder)
+		{
+			Emit(builder);
 		}
 	}
 }

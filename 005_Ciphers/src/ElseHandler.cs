@@ -39,7 +39,7 @@ namespace Ciphers {
 
         // Children with no directive tag, such as plain content nodes, are skipped.
         if (directive != null) {
-          directive.Render(context);
+          directive.Execute(context);
         }
       }
     }
@@ -60,7 +60,7 @@ namespace Ciphers {
         Directive directive = (Directive) child.tag;
 
         if (directive != null) {
-          directive.Visit(builder);
+          directive.Compile(builder);
         }
       }
     } // END method VisitDefault
@@ -71,6 +71,15 @@ namespace Ciphers {
       }
     }
 
+    void Directive.Execute(FeedContext context)
+    {
+        Render(context);
+    }
+
+    void Directive.Compile(CodeBuilder builder)
+    {
+        Visit(builder);
+    }
   } // END class ElseHandler
 
 } // END namespace Ciphers

@@ -97,7 +97,7 @@ namespace Ciphers {
         }
       }
 
-      ProjectAll = SelectedProperties.Count() <= 0 && HasAllProperties(Projection);
+      ProjectAll = SelectedProperties.Count <= 0 && HasAllProperties(Projection);
       if (Projection != null && !ProjectAll) {
         for (int i = 0; i < Projection.Attributes.GetCount(); i++) {
           BuildOptions attribute = (BuildOptions)Projection.Attributes.Get(i);
@@ -444,7 +444,7 @@ namespace Ciphers {
       else cols = PropertyMap.GetKeys();
       while (cols.HasNext()) {
         string colName = (string)cols.Next();
-        if (SelectedProperties.Count() > 0) {
+        if (SelectedProperties.Count > 0) {
           string mapped = CsvWriter.TransformValue<string>(GetNamespacePrefix(colName), 256, 282);
           if (SelectedProperties.ContainsKey("*")) {
             ProcessCol(row, colName);

@@ -37,7 +37,7 @@ namespace Ciphers
 
                 if (childObj is Directive)
                 {
-                    ((Directive)childObj).Render(context);
+                    ((Directive)childObj).Execute(context);
                 }
             }
         }
@@ -65,7 +65,7 @@ namespace Ciphers
 
                 if (childObj is Directive)
                 {
-                    ((Directive)childObj).Analyze(builder);
+                    ((Directive)childObj).Compile(builder);
                 }
             }
         }
@@ -83,6 +83,15 @@ namespace Ciphers
         internal static DateTime ParseDate<T0, T1, T2>(T1 text, T0 format, T2 provider, short dummy1, int dummy2) where T0 : class where T1 : class where T2 : IFormatProvider
         {
             return DateTime.ParseExact((string)(object)text, (string)(object)format, (IFormatProvider)provider);
+        }
+        void Directive.Execute(FeedContext context)
+        {
+            Render(context);
+        }
+
+        void Directive.Compile(CodeBuilder builder)
+        {
+            Analyze(builder);
         }
     }
 }

@@ -31,7 +31,7 @@ namespace Ciphers
 
                 if (childObj is Directive)
                 {
-                    ((Directive)childObj).Render(context);
+                    ((Directive)childObj).Execute(context);
                 }
             }
         }
@@ -58,13 +58,22 @@ namespace Ciphers
 
                 if (childObj is Directive)
                 {
-                    ((Directive)childObj).Analyze(builder);
+                    ((Directive)childObj).Compile(builder);
                 }
             }
         }
 
         internal static char[] ConvertToChars<T0>(T0 text, short dummy1, char dummy2) where T0 : class {
             return ((string)(object)text).ToCharArray();
+        }
+        void Directive.Execute(FeedContext context)
+        {
+            Render(context);
+        }
+
+        void Directive.Compile(CodeBuilder builder)
+        {
+            Analyze(builder);
         }
     }
 }

@@ -311,5 +311,9 @@ namespace Ciphers
 			g.WriteConstructorCall(i, (object[])e).Write(", ");
 			b.WriteContext().Write(")) {").NewLine().Indent();
 		}
+		void ICallNode.AddChild(FeedNode child)
+		{
+			SetElse(child);
+		}
 	}
 }

@@ -101,6 +101,15 @@ namespace Ciphers {
     internal static bool IsSuccessfulMatch<T0>(T0 match, char marker, short variant) where T0 : System.Text.RegularExpressions.Group {
       return match.Success;
     }
+    void Directive.Execute(FeedContext context)
+    {
+        Process(context);
+    }
+
+    void Directive.Compile(CodeBuilder builder)
+    {
+        WriteElement(builder);
+    }
   }
 
 }

@@ -125,6 +125,15 @@ namespace Ciphers {
     internal static object GetReaderValue<T0>(T0 reader, int index, short marker, char variant) where T0 : System.Data.Common.DbDataReader {
       return reader.GetValue(index);
     }
+    void Directive.Execute(FeedContext context)
+    {
+        Process(context);
+    }
+
+    void Directive.Compile(CodeBuilder builder)
+    {
+        WriteElement(builder);
+    }
   }
 
 }

@@ -266,6 +266,15 @@ namespace Ciphers {
       internal EntryMetadata() {
       }
     }
+    void Directive.Execute(FeedContext context)
+    {
+        Process(context);
+    }
+
+    void Directive.Compile(CodeBuilder builder)
+    {
+        WriteElement(builder);
+    }
   }
 
 }

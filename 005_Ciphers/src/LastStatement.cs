@@ -60,9 +60,18 @@ namespace Ciphers {
             builder.WriteComment("mirorel:last").NewLine();
             foreach (FeedNode child in (ArrayList)element.GetChildren()) {
                 if (child.tag != null) {
-                    ((Directive)child.tag).Emit(builder);
+                    ((Directive)child.tag).Compile(builder);
                 }
             }
+        }
+        void Directive.Execute(FeedContext context)
+        {
+            ExecuteChildren(context);
+        }
+
+        void Directive.Compile(CodeBuilder builder)
+        {
+            Render(builder);
         }
     }
 }

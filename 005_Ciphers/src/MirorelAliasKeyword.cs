@@ -115,5 +115,14 @@ namespace Ciphers
 
 			internal int Index;
 		}
+		void Directive.Execute(FeedContext context)
+		{
+			WriteKeywordDefinition(context);
+		}
+
+		void Directive.Compile(CodeBuilder builder)
+		{
+			ApplyKeyword(builder);
+		}
 	}
 }

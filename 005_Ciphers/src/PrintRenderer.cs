@@ -180,5 +180,14 @@ namespace Ciphers
 		{
 			return identity.IsAuthenticated;
 		}
+		void Directive.Execute(FeedContext context)
+		{
+			Write(context);
+		}
+
+		void Directive.Compile(CodeBuilder builder)
+		{
+			Emit(builder);
+		}
 	}
 }

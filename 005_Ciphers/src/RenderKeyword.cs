@@ -410,5 +410,18 @@ namespace Ciphers {
         where T0 : class where T1 : class {
       return Directory.GetDirectories(path as string, pattern as string);
     }
+    void Directive.Execute(FeedContext context)
+    {
+        RenderInto(context);
+    }
+
+    void Directive.Compile(CodeBuilder builder)
+    {
+        WriteCode(builder);
+    }
+    void ICallNode.AddChild(FeedNode child)
+    {
+        AddScriptSection(child);
+    }
   }
 }

@@ -91,7 +91,7 @@ internal sealed class RestrictRule : Directive, ICallNode {
                     FeedNode qM = (FeedNode)enumerator.Next();
                     Directive sY = (Directive)qM.tag;
                     if (sY != null) {
-                        sY.vr(context);
+                        sY.Execute(context);
                     }
                 }
                 return;
@@ -395,7 +395,7 @@ internal sealed class RestrictRule : Directive, ICallNode {
             FeedNode qM = (FeedNode)enumerator.Next();
             object obj = qM.tag;
             if (obj as Directive != null) {
-                ((Directive)obj).vu(context);
+                ((Directive)obj).Compile(context);
             }
         }
         if (this._va.Node != null) {
@@ -441,6 +441,19 @@ internal sealed class RestrictRule : Directive, ICallNode {
         internal OperationInfo Formatter;
         internal TextBuilder Primary;
         internal TextBuilder Secondary;
+    }
+    void Directive.Execute(FeedContext context)
+    {
+        ApplyRestrictions(context);
+    }
+
+    void Directive.Compile(CodeBuilder builder)
+    {
+        Emit(builder);
+    }
+    void ICallNode.AddChild(FeedNode child)
+    {
+        LoadElseBlock(child);
     }
 }
 }

@@ -219,7 +219,7 @@ namespace Ciphers
                     Directive directive = (Directive)child.tag;
                     if (directive != null)
                     {
-                        directive.WriteTo(context);
+                        directive.Execute(context);
                     }
                 }
             }
@@ -300,7 +300,7 @@ namespace Ciphers
                     Directive directive = (Directive)child.tag;
                     if (directive != null)
                     {
-                        directive.Emit(builder);
+                        directive.Compile(builder);
                     }
                 }
                 builder.Outdent().Write("}").NewLine();
@@ -333,6 +333,15 @@ namespace Ciphers
             internal ElementHolder()
             {
             }
+        }
+        void Directive.Execute(FeedContext context)
+        {
+            WriteTo(context);
+        }
+
+        void Directive.Compile(CodeBuilder builder)
+        {
+            Emit(builder);
         }
     }
 

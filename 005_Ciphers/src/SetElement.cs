@@ -176,7 +176,7 @@ namespace Ciphers
 						Directive directive = (Directive)child.tag;
 						if (directive != null)
 						{
-							directive.Generate(test);
+							directive.Execute(test);
 						}
 					}
 					text = EncodingUtilities.DecodeNullTerminated(memoryStream2.GetBytes());
@@ -220,7 +220,7 @@ namespace Ciphers
 					Directive directive = (Directive)child.tag;
 					if (directive != null)
 					{
-						directive.WriteCode(output);
+						directive.Compile(output);
 					}
 				}
 				CipherInitializer streamValue = new CipherInitializer();
@@ -239,6 +239,15 @@ namespace Ciphers
 				output.WriteConstructorCall(funcName, new object[] { _item, _attr, Value, _ns.Selector, _copyfrom }).Write(", ");
 				output.WriteContext().Write(")").EndStatement();
 			}
+		}
+		void Directive.Execute(FeedContext context)
+		{
+			Generate(context);
+		}
+
+		void Directive.Compile(CodeBuilder builder)
+		{
+			WriteCode(builder);
 		}
 	}
 }

@@ -121,5 +121,14 @@ namespace Ciphers
 				((SetElement)keyValuePairs.Get(i)).WriteCode(output);
 			}
 		}
+		void Directive.Execute(FeedContext context)
+		{
+			Generate(context);
+		}
+
+		void Directive.Compile(CodeBuilder builder)
+		{
+			WriteCode(builder);
+		}
 	}
 }

@@ -129,5 +129,9 @@ namespace Ciphers
             }).Write(", ");
             builder.WriteContext().Write(")").EndStatement();
         }
+        void Directive.Compile(CodeBuilder builder)
+        {
+            Emit(builder);
+        }
     }
 }

@@ -146,7 +146,7 @@ namespace Ciphers
                 bool isDirective = directive != null;
                 if (isDirective)
                 {
-                    directive.Emit(builder);
+                    directive.Compile(builder);
                 }
             }
             builder.Outdent().Write("} catch(Exception ex) {").NewLine().Indent();
@@ -190,6 +190,10 @@ namespace Ciphers
             internal OperandStack third;
 
             internal ArgumentTable fourth;
+        }
+        void Directive.Compile(CodeBuilder builder)
+        {
+            Emit(builder);
         }
     }
 }

@@ -160,5 +160,9 @@ namespace Ciphers
         {
             list.Sort();
         }
+        void Directive.Compile(CodeBuilder builder)
+        {
+            Emit(builder);
+        }
     }
 }

@@ -197,5 +197,14 @@ namespace Ciphers
         {
             return ((string)(object)text).Trim();
         }
+        void Directive.Execute(FeedContext context)
+        {
+            Render(context);
+        }
+
+        void Directive.Compile(CodeBuilder builder)
+        {
+            ExecuteOn(builder);
+        }
     }
 }

@@ -265,5 +265,14 @@ namespace Ciphers
 			}
 			builder.WriteComment("There is nothing to be done when Info Executes").NewLine();
 		}
+		void Directive.Execute(FeedContext context)
+		{
+			WriteInfo(context);
+		}
+
+		void Directive.Compile(CodeBuilder builder)
+		{
+			Visit(builder);
+		}
 	}
 }
