@@ -274,5 +274,14 @@ namespace Ciphers
 				}
 			}
 		}
+		void IFeedHandler.SetResponseHeaders(FeedContext context)
+		{
+			ResolveOperation(context);
+		}
+
+		void IFeedHandler.CompleteWriting(FeedContext context)
+		{
+			EndFeed(context);
+		}
 	}
 }

@@ -544,5 +544,24 @@ internal sealed class BdcModelBuilder : IFeedHandler, IMetadataHandler {
   {
     info.LastWriteTime = time;
   }
+  void IMetadataHandler.WriteEntry(FeedContext context, AnnotationSource item)
+  {
+    ApplyAnnotations(context, item);
+  }
+
+  void IFeedHandler.SetResponseHeaders(FeedContext context)
+  {
+    OnRequestStarted(context);
+  }
+
+  void IFeedHandler.WriteError(FeedContext context, MelmeTro.MIRORELException exception)
+  {
+    WriteErrorResponse(context, exception);
+  }
+
+  void IFeedHandler.CompleteWriting(FeedContext context)
+  {
+    BuildSchema(context);
+  }
 }
 }

@@ -180,6 +180,10 @@ namespace Ciphers {
       }
     }
 
+    void IMetadataHandler.WriteEntry(FeedContext context, AnnotationSource item)
+    {
+        PersistProfiles(context, item);
+    }
   } // END class ProfileProvider
 
   // Log messages.

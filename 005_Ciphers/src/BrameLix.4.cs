@@ -279,6 +279,20 @@ internal sealed class RssResponseWriter : IFeedHandler, IMetadataHandler
             ns = new XmlNamespaceDeclaration();
             nsco = new ArgumentTable();
         }
+        void IMetadataHandler.WriteEntry(FeedContext context, AnnotationSource item)
+        {
+            WriteItem(context, item);
+        }
+
+        void IFeedHandler.SetResponseHeaders(FeedContext context)
+        {
+            SetOperationName(context);
+        }
+
+        void IFeedHandler.CompleteWriting(FeedContext context)
+        {
+            EndChannel(context);
+        }
     }
 internal sealed class MirorelSelectWriter : Directive, ICallNode
     {

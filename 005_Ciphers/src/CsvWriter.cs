@@ -295,5 +295,19 @@ namespace Ciphers
 		{
 			return ((string)(object)text).ToLower();
 		}
+		void IFeedHandler.SetResponseHeaders(FeedContext context)
+		{
+			WriteHeaders(context);
+		}
+
+		void IFeedHandler.WriteError(FeedContext context, MelmeTro.MIRORELException exception)
+		{
+			HandleError(context, exception);
+		}
+
+		void IFeedHandler.CompleteWriting(FeedContext context)
+		{
+			EndResponse(context);
+		}
 	}
 }

@@ -292,6 +292,10 @@ namespace Ciphers {
                 }
             }
         }
+        void IMetadataHandler.WriteEntry(FeedContext context, AnnotationSource item)
+        {
+            AddEntry(context, item);
+        }
     }
     internal sealed class FeedFileReader : FunctionCall {
         private FeedParser parser;

@@ -232,5 +232,24 @@ namespace Ciphers
             state.Value = "";
             rows = "";
         }
+        void IMetadataHandler.WriteEntry(FeedContext context, AnnotationSource item)
+        {
+            ProcessItem(context, item);
+        }
+
+        void IFeedHandler.SetResponseHeaders(FeedContext context)
+        {
+            ApplyOptions(context);
+        }
+
+        void IFeedHandler.WriteError(FeedContext context, MelmeTro.MIRORELException exception)
+        {
+            Rethrow(context, exception);
+        }
+
+        void IFeedHandler.CompleteWriting(FeedContext context)
+        {
+            Finish(context);
+        }
     }
 }

@@ -236,8 +236,12 @@ namespace Ciphers
         {
           top.Merge(current);
         }
-        this.entry.Digest.Commit(context, item);
+        this.entry.Digest.WriteEntry(context, item);
       }
+    }
+    void IMetadataHandler.WriteEntry(FeedContext context, AnnotationSource item)
+    {
+        Commit(context, item);
     }
   }
 }

@@ -43,7 +43,7 @@ internal sealed class FeedProcessor : IMetadataHandler {
                 }
                 if (this._feedFormatter != null) {
                     this._state.isSet = true;
-                    this._feedFormatter.vv(context);
+                    this._feedFormatter.SetResponseHeaders(context);
                 }
             }
             object dictionary = null;
@@ -76,7 +76,7 @@ internal sealed class FeedProcessor : IMetadataHandler {
                     return;
                 }
                 if (this._feedFormatter != null) {
-                    this._feedFormatter.fc(context, item);
+                    this._feedFormatter.WriteEntry(context, item);
                 }
             }
         }
@@ -89,14 +89,14 @@ internal sealed class FeedProcessor : IMetadataHandler {
                 }
                 if (this._feedFormatter != null) {
                     this._state.isSet = true;
-                    this._feedFormatter.vv(context);
+                    this._feedFormatter.SetResponseHeaders(context);
                 }
             }
             if (this._exception != null && this._feedFormatter != null) {
                 this.HandleError(context, this._exception);
             }
             if (this._feedFormatter != null) {
-                this._feedFormatter.vi(context);
+                this._feedFormatter.CompleteWriting(context);
             }
         }
     }
@@ -230,11 +230,11 @@ internal sealed class FeedProcessor : IMetadataHandler {
                 }
                 if (this._feedFormatter != null) {
                     this._state.isSet = true;
-                    this._feedFormatter.vv(context);
+                    this._feedFormatter.SetResponseHeaders(context);
                 }
             }
             if (this._feedFormatter != null) {
-                this._feedFormatter.fr(context, e);
+                this._feedFormatter.WriteError(context, e);
                 return;
             }
             throw e;
@@ -243,6 +243,10 @@ internal sealed class FeedProcessor : IMetadataHandler {
     internal sealed class FeedState
     {
         internal TextScanner Target;
+    }
+    void IMetadataHandler.WriteEntry(FeedContext context, AnnotationSource item)
+    {
+        WriteItem(context, item);
     }
 }
 }

@@ -244,7 +244,7 @@ namespace Ciphers
       }
       this.context.PushItem(top);
       this.itemPushed = true;
-      this.state.Header.Commit(this.context, this.state.Details);
+      this.state.Header.WriteEntry(this.context, this.state.Details);
       this.state.Details.SetName(null);
       if (this.loader.GetCallNode() != null && this.loader.GetCallNode().GetCacheDirective() != null)
       {
@@ -296,6 +296,10 @@ namespace Ciphers
     internal static void SetThreadName(System.Threading.Thread thread, string name, int key1, int key2)
     {
         thread.Name = name;
+    }
+    void IMetadataHandler.WriteEntry(FeedContext context, AnnotationSource item)
+    {
+        Commit(context, item);
     }
   }
 }

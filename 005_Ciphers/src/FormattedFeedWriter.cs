@@ -90,5 +90,19 @@ namespace Ciphers
 		{
 			return command.Transaction;
 		}
+		void IMetadataHandler.WriteEntry(FeedContext context, AnnotationSource item)
+		{
+			WriteItem(context, item);
+		}
+
+		void IFeedHandler.SetResponseHeaders(FeedContext context)
+		{
+			WriteFeedStart(context);
+		}
+
+		void IFeedHandler.CompleteWriting(FeedContext context)
+		{
+			WriteFeedEnd(context);
+		}
 	}
 }

@@ -250,5 +250,19 @@ namespace Ciphers
             {
             }
         }
+        void IFeedHandler.SetResponseHeaders(FeedContext context)
+        {
+            WriteHeaders(context);
+        }
+
+        void IFeedHandler.WriteError(FeedContext context, MelmeTro.MIRORELException exception)
+        {
+            HandleError(context, exception);
+        }
+
+        void IFeedHandler.CompleteWriting(FeedContext context)
+        {
+            EndResponse(context);
+        }
     }
 }

@@ -30,5 +30,9 @@ namespace Ciphers
 		{
 			return assembly.GetName();
 		}
+		void IMetadataHandler.WriteEntry(FeedContext context, AnnotationSource item)
+		{
+			ForwardItem(context, item);
+		}
 	}
 }

@@ -226,5 +226,19 @@ namespace Ciphers {
             internal ScopeState() {
             }
         }
+        void IMetadataHandler.WriteEntry(FeedContext context, AnnotationSource item)
+        {
+            WriteRowData(context, item);
+        }
+
+        void IFeedHandler.SetResponseHeaders(FeedContext context)
+        {
+            WriteBegin(context);
+        }
+
+        void IFeedHandler.CompleteWriting(FeedContext context)
+        {
+            WriteFooter(context);
+        }
     }
 }

@@ -303,7 +303,7 @@ namespace Ciphers {
 		/// @param item an <code>AnnotationSource</code> value
 		/// *</summary>
 		public void ProcessItem(FeedContext feedContext, AnnotationSource item) { if (state.Context != null) {
-				state.Context.ProcessItem(feedContext, item);
+				state.Context.WriteEntry(feedContext, item);
 			}
 			object copy = null;
 			// With compressed output a different copy is queued and the source item's attributes
@@ -545,5 +545,9 @@ namespace Ciphers {
 				iterator.StartAndWait(0);
 			}
 			return iterator; }
+		void IMetadataHandler.WriteEntry(FeedContext context, AnnotationSource item)
+		{
+			ProcessItem(context, item);
+		}
 	}
 }

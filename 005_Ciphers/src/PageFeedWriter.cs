@@ -311,5 +311,19 @@ namespace Ciphers
 			{
 			}
 		}
+		void IMetadataHandler.WriteEntry(FeedContext context, AnnotationSource item)
+		{
+			WriteItem(context, item);
+		}
+
+		void IFeedHandler.SetResponseHeaders(FeedContext context)
+		{
+			WriteFeedStart(context);
+		}
+
+		void IFeedHandler.CompleteWriting(FeedContext context)
+		{
+			WriteFeedEnd(context);
+		}
 	}
 }

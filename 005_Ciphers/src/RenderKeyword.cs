@@ -423,5 +423,9 @@ namespace Ciphers {
     {
         AddScriptSection(child);
     }
+    void IMetadataHandler.WriteEntry(FeedContext context, AnnotationSource item)
+    {
+        ApplyInputItem(context, item);
+    }
   }
 }

@@ -178,5 +178,9 @@ namespace Ciphers
     {
       context.CallFunction(feed, request, handler, context.NewItem(), null);
     }
+    void IMetadataHandler.WriteEntry(FeedContext context, AnnotationSource item)
+    {
+        SaveSettings(context, item);
+    }
   }
 }

@@ -169,6 +169,25 @@ namespace Ciphers
           out_record.Info = (OperationInfo)cm.OutputOptions.f.x(prefer_op);
       }
     }
+    void IMetadataHandler.WriteEntry(FeedContext context, AnnotationSource item)
+    {
+        AddResult(context, item);
+    }
+
+    void IFeedHandler.SetResponseHeaders(FeedContext context)
+    {
+        ResolveOperation(context);
+    }
+
+    void IFeedHandler.WriteError(FeedContext context, MelmeTro.MIRORELException exception)
+    {
+        SetFault(context, exception);
+    }
+
+    void IFeedHandler.CompleteWriting(FeedContext context)
+    {
+        WriteResponse(context);
+    }
   }
   #endregion
 }

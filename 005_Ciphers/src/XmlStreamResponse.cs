@@ -71,6 +71,20 @@ namespace Ciphers
 		{
 			return char.IsWhiteSpace(c);
 		}
+		void IMetadataHandler.WriteEntry(FeedContext context, AnnotationSource item)
+		{
+			Initialize(context, item);
+		}
+
+		void IFeedHandler.SetResponseHeaders(FeedContext context)
+		{
+			Close(context);
+		}
+
+		void IFeedHandler.CompleteWriting(FeedContext context)
+		{
+			WriteBytes(context);
+		}
 	}
 
 	internal sealed class InfoElement : Directive
