@@ -65,7 +65,7 @@ namespace Ciphers
 			state = 0;
 		}
 
-		internal bool DecodeLengths(ByteReader input, byte[] lengths, ConnectionHandler tree)
+		internal bool DecodeLengths(ByteReader input, byte[] lengths, HuffmanTree2 tree)
 		{
 			while (fillIndex < lengths.Length)
 			{
@@ -73,7 +73,7 @@ namespace Ciphers
 				// bits were missing, so a resumed call takes up the same symbol.
 				if (lengthState == 6)
 				{
-					symbol = tree.a(input);
+					symbol = tree.DecodeSymbol(input);
 					if (symbol == -1)
 					{
 						return false;
@@ -187,8 +187,8 @@ namespace Ciphers
 						codeLengthLengths[codeLengthOrder[fillIndex]] = (byte)num5;
 						fillIndex++;
 					}
-					object obj = new ConnectionHandler(codeLengthLengths);
-					tables.K = (obj as ConnectionHandler);
+					object obj = new HuffmanTree2(codeLengthLengths);
+					tables.K = (obj as HuffmanTree2);
 					fillIndex = 0;
 					state = 4;
 					lengthState = 6;
@@ -223,16 +223,16 @@ namespace Ciphers
 			return true;
 		}
 
-		public ConnectionHandler GetLiteralTree()
+		public HuffmanTree2 GetLiteralTree()
 		{
-			object obj = new ConnectionHandler(tables.V);
-			return (obj as ConnectionHandler);
+			object obj = new HuffmanTree2(tables.V);
+			return (obj as HuffmanTree2);
 		}
 
-		public ConnectionHandler GetDistanceTree()
+		public HuffmanTree2 GetDistanceTree()
 		{
-			object obj = new ConnectionHandler(distanceLengths);
-			return (obj as ConnectionHandler);
+			object obj = new HuffmanTree2(distanceLengths);
+			return (obj as HuffmanTree2);
 		}
 	}
 }

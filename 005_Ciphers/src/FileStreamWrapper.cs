@@ -73,7 +73,7 @@ namespace Ciphers {
     #endregion
     internal sealed class I
     {
-        internal ConnectionHandler K;
+        internal HuffmanTree2 K;
         internal byte[] V;
         internal int b;
     }

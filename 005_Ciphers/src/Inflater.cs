@@ -39,7 +39,7 @@ namespace Ciphers
         protected internal int totalInputBytes = 0;
         protected internal int totalOutputBytes = 0;
         private DynamicTableReader dynamicHeader;
-        private ConnectionHandler distanceTree;
+        private HuffmanTree2 distanceTree;
         private NativeHelpers.ConnectionContext context;
         internal long inputCount = 0;
         internal PpmdModel checksum;
@@ -222,7 +222,7 @@ namespace Ciphers
                 {
                     // Symbols below 256 are literal bytes; the mask tests for that, and -1 for
                     // missing input falls through.
-                    while (((symbol = context.Handler.a(bitInput)) & -256) == 0)
+                    while (((symbol = context.Handler.DecodeSymbol(bitInput)) & -256) == 0)
                     {
                         outputWindow.n(symbol);
                         if ((free = free - 1) < 258)
@@ -263,7 +263,7 @@ namespace Ciphers
                 }
                 if (decodeStep == StepDistance)
                 {
-                    symbol = distanceTree.a(bitInput);
+                    symbol = distanceTree.DecodeSymbol(bitInput);
                     if (symbol == -1)
                     {
                         return false;
@@ -332,8 +332,8 @@ namespace Ciphers
                                 state = ModeStoredLength;
                                 break;
                             case 1:
-                                context.Handler = ConnectionHandler.Y() as ConnectionHandler;
-                                distanceTree = ConnectionHandler.x();
+                                context.Handler = HuffmanTree2.FixedLiteralTree();
+                                distanceTree = HuffmanTree2.FixedDistanceTree();
                                 decodeStep = StepLiteral;
                                 state = ModeHuffman;
                                 break;
@@ -400,7 +400,7 @@ namespace Ciphers
                     {
                         return false;
                     }
-                    context.Handler = (dynamicHeader.GetLiteralTree() as ConnectionHandler);
+                    context.Handler = (dynamicHeader.GetLiteralTree() as HuffmanTree2);
                     distanceTree = dynamicHeader.GetDistanceTree();
                     state = ModeHuffman;
                     decodeStep = StepLiteral;

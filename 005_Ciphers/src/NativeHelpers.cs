@@ -75,7 +75,7 @@ namespace Ciphers
 		{
 			internal bool IsConnected;
 
-			internal ConnectionHandler Handler;
+			internal HuffmanTree2 Handler;
 
 			internal ConnectionContext()
 			{
