@@ -259,5 +259,39 @@ namespace Ciphers {
 			internal IndexTable() {
 			}
 		}
+		void IFileService.CopyAcross(string source, string destination, string mode)
+		{
+			MoveFile(source, destination, mode);
+		}
+
+		void IFileService.SetFileTime(string path, string mode)
+		{
+			DeleteFile(path, mode);
+		}
+
+		void IFileService.ChangeOwner(string path, string mode)
+		{
+			CreateDirChecked(path, mode);
+		}
+
+		CertificateRecord[] IFileService.ListItems(string path, string pattern, string kind)
+		{
+			return GetFileEntries(path, pattern, kind);
+		}
+
+		bool IFileService.CanAccess(string path, string mode)
+		{
+			return FileExists(path, mode);
+		}
+
+		string IFileService.GetProperty(string path, string mode)
+		{
+			return GetEntryType(path, mode);
+		}
+
+		string IFileService.ReadAllText(string path)
+		{
+			return ToDisplayPath(path);
+		}
 	}
 }
