@@ -41,7 +41,7 @@ namespace Ciphers
 			internal bool b;
 			internal string O;
 			internal string t;
-			internal RI q;
+			internal StreamWrapper q;
 			internal bool N;
 			internal bool Y;
 			internal bool w;

@@ -53,14 +53,14 @@ namespace Ciphers {
 		private const int YencPart = 2;
 		private const int YencData = 3;
 		private int action;
-		internal RI input;
-		internal RI output;
+		internal StreamWrapper input;
+		internal StreamWrapper output;
 		private bool overwrite;
 		protected internal int format;
 		private string fileName;
 		private byte[] encodedData;
 		private byte[] decodedData;
-		private RI inputStream;
+		private StreamWrapper inputStream;
 		private bool createdOutputFile;
 		private int base64LineLength;
 		private long maxFileSize;
@@ -327,11 +327,11 @@ namespace Ciphers {
 			return options.t;
 		}
 
-		public void SetInputStream(RI stream) {
+		public void SetInputStream(StreamWrapper stream) {
 			inputStream = stream;
 		}
 
-		public void SetOutputStream(RI stream) {
+		public void SetOutputStream(StreamWrapper stream) {
 			options.q = stream;
 		}
 
@@ -874,7 +874,7 @@ namespace Ciphers {
 			return base64Alphabet[value];
 		}
 
-		private void EncodeBase64(RI source, RI target, bool wrapLines, bool pad, bool urlSafe) {
+		private void EncodeBase64(StreamWrapper source, StreamWrapper target, bool wrapLines, bool pad, bool urlSafe) {
 			byte[] block = new byte[3];
 			int column = 0;
 			while (true) {
@@ -927,7 +927,7 @@ namespace Ciphers {
 			this.DecodeBase64Stream(input, output, false);
 		}
 
-		private void DecodeBase64Stream(RI source, RI target, bool urlSafe) {
+		private void DecodeBase64Stream(StreamWrapper source, StreamWrapper target, bool urlSafe) {
 			sbyte[] quad = new sbyte[4];
 			byte[] buffer = new byte[CryptoProviderBase.BufferSize64KAlt];
 			int position = 0;
@@ -1199,7 +1199,7 @@ namespace Ciphers {
 		}
 
 		internal void EncodeYenc() {
-			RI target = output;
+			StreamWrapper target = output;
 			string[] header = new string[5];
 			header[0] = "begin ";
 			header[1] = options.O;
@@ -1509,7 +1509,7 @@ namespace Ciphers {
 			return result;
 		}
 
-		public static void ConvertStream(RI source, RI target, Transcoder owner) {
+		public static void ConvertStream(StreamWrapper source, StreamWrapper target, Transcoder owner) {
 			try {
 				byte[] buffer = new byte[4096];
 				byte[] decoded = new byte[buffer.Length / 2];
@@ -1689,7 +1689,7 @@ namespace Ciphers {
 			ByteBuffer pending = new ByteBuffer();
 			bool inBase64 = false;
 			ExecBuffer decoded = new ExecBuffer();
-			RI source = input;
+			StreamWrapper source = input;
 			bool streaming = true;
 			if (text != null) {
 				streaming = false;
