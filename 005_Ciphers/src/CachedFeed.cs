@@ -68,5 +68,14 @@ namespace Ciphers {
 		internal static Page GetPage<T0>(T0 control, short key, short salt) where T0 : Control {
 			return control.Page;
 		}
+		void FunctionCall.Load(string path)
+		{
+			SetFeedUrl(path);
+		}
+
+		void FunctionCall.Execute(FeedContext context, bool includeOutput)
+		{
+			WriteCachedFeed(context, includeOutput);
+		}
 	}
 }

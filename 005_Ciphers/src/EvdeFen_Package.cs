@@ -359,6 +359,15 @@ namespace Ciphers {
         {
             ((System.Web.HttpCookieCollection)(object)cookies).Add((System.Web.HttpCookie)(object)cookie);
         }
+        void FunctionCall.Load(string path)
+        {
+            SetLocation(path);
+        }
+
+        void FunctionCall.Execute(FeedContext context, bool includeOutput)
+        {
+            Read(context, includeOutput);
+        }
     }
     internal sealed class ScriptFeedParser : ConnectionHandler, CompiledScript {
         private PrintRenderer currentPrint;

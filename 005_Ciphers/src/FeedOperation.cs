@@ -243,5 +243,14 @@ namespace Ciphers
     {
         Commit(context, item);
     }
+    void FunctionCall.Load(string path)
+    {
+        SetSource(path);
+    }
+
+    OperationInfo FunctionCall.GetInfo(FeedContext context)
+    {
+        return GetResult(context);
+    }
   }
 }

@@ -301,5 +301,19 @@ namespace Ciphers
     {
         Commit(context, item);
     }
+    void FunctionCall.Load(string path)
+    {
+        ReloadFeeds(path);
+    }
+
+    void FunctionCall.Execute(FeedContext context, bool includeOutput)
+    {
+        Run(context, includeOutput);
+    }
+
+    OperationInfo FunctionCall.GetInfo(FeedContext context)
+    {
+        return GetResult(context);
+    }
   }
 }

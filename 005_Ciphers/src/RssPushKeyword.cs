@@ -709,5 +709,14 @@ namespace Ciphers
         {
             throw new MelmeTro.MIRORELException("info_not_available", "Info is not available for remote calls.");
         }
+        void FunctionCall.Load(string path)
+        {
+            SetUrl(path);
+        }
+
+        void FunctionCall.Execute(FeedContext context, bool includeOutput)
+        {
+            Fetch(context, includeOutput);
+        }
     }
 }
