@@ -472,7 +472,7 @@ namespace Ciphers
             }
             else if (key.Equals("hmacripemd160"))
             {
-                algorithm = new EncodingFactory();
+                algorithm = new RipemdAlgorithm();
             }
             else
             {

@@ -10,11 +10,11 @@ namespace Ciphers
 	{
 		private const string ContentType = "application/xml";
 		private TextBuilder contentsVar;
-		private EncodingFactory.FormatterHolder holder;
+		private RipemdAlgorithm.RipemdFeed holder;
 
 		public FormattedFeedWriter(MIRORELFeedFormatter formatter)
 		{
-			this.holder = new EncodingFactory.FormatterHolder();
+			this.holder = new RipemdAlgorithm.RipemdFeed();
 
 			this.holder.Formatter = null;
 			this.holder.Formatter = formatter;

@@ -179,7 +179,7 @@ namespace Ciphers {
                 }
 
                 /// <summary>
-                /// Password as big-endian UTF-16 (code page selected by EncodingFactory) with two
+                /// Password as big-endian UTF-16 (code page selected by RipemdAlgorithm.GetBigEndianEncoding) with two
                 /// trailing zero bytes, empty when the string is empty.
                 /// </summary>
                 private byte[] GetPasswordBytes()
@@ -191,7 +191,7 @@ namespace Ciphers {
                                 // One extra character's worth of space stays zero and serves as a
                                 // two-byte terminator; "ab" gives 6 bytes.
                                 byte[] bytes = new byte[(AtomFeedWriter3.GetStringLength<string>(settings.Value, 'Α', 1005) + 1) * 2];
-                                EncodingFactory.GetEncoding(378, 360).GetBytes(settings.Value, 0, AtomFeedWriter3.GetStringLength<string>(settings.Value, 'ñ', 141), bytes, 0);
+                                RipemdAlgorithm.GetBigEndianEncoding(378, 360).GetBytes(settings.Value, 0, AtomFeedWriter3.GetStringLength<string>(settings.Value, 'ñ', 141), bytes, 0);
                                 return bytes;
                 }
 

@@ -1854,7 +1854,7 @@ namespace Ciphers {
 				} else if (EncodingUtilities.EqualsOrdinalIgnoreCase(HashMd5, parts[0])) {
 					hmac = new HmacMd5(pendingBytes);
 				} else if (EncodingUtilities.EqualsOrdinalIgnoreCase(HashRipemd160, parts[0])) {
-					hmac = new EncodingFactory(pendingBytes);
+					hmac = new RipemdAlgorithm(pendingBytes);
 				} else if (EncodingUtilities.EqualsOrdinalIgnoreCase(HashShaPrefix, parts[0]) && parts.Length == 2) {
 					sizeIndex = 2;
 					if (EncodingUtilities.EqualsOrdinalIgnoreCase("224", parts[1])) {

@@ -1,0 +1,20 @@
+using System.Collections;
+
+namespace Ciphers
+{
+	/// <summary>
+	/// A list of items with index access.
+	/// </summary>
+	internal sealed class ItemList : ArrayList
+	{
+		public object Get(int index)
+		{
+			return this[index];
+		}
+
+		public int Size()
+		{
+			return Count;
+		}
+	}
+}

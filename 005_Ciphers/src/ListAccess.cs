@@ -1,0 +1,24 @@
+namespace Ciphers
+{
+	/// <summary>
+	/// Holder classes the readers and writers keep their header flags in.
+	/// </summary>
+	internal sealed class ListAccess
+	{
+		internal sealed class fs
+		{
+			internal sealed class HeaderState
+			{
+				internal bool h;
+			}
+		}
+
+		internal sealed class FieldSet
+		{
+			internal sealed class HeaderState
+			{
+				internal bool StopOnEmpty;
+			}
+		}
+	}
+}
