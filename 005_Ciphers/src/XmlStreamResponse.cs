@@ -67,6 +67,24 @@ namespace Ciphers
 		{
 			internal uint[] Words;
 		}
+		internal static bool IsWhiteSpaceChar(char c, int key1, int key2)
+		{
+			return char.IsWhiteSpace(c);
+		}
+		void IMetadataHandler.WriteEntry(FeedContext context, AnnotationSource item)
+		{
+			Initialize(context, item);
+		}
+
+		void IFeedHandler.SetResponseHeaders(FeedContext context)
+		{
+			Close(context);
+		}
+
+		void IFeedHandler.CompleteWriting(FeedContext context)
+		{
+			WriteBytes(context);
+		}
 	}
 
 	internal sealed class InfoElement : Directive
@@ -260,6 +278,15 @@ namespace Ciphers
 				builder.WriteExpression(node).NewLine();
 			}
 			builder.WriteComment("There is nothing to be done when Info Executes").NewLine();
+		}
+		void Directive.Execute(FeedContext context)
+		{
+			WriteInfo(context);
+		}
+
+		void Directive.Compile(CodeBuilder builder)
+		{
+			Visit(builder);
 		}
 	}
 }
