@@ -266,6 +266,16 @@ namespace SqlFunctions
             return value.ToString(format, invariant ? CultureInfo.InvariantCulture : CultureInfo.CurrentCulture);
         }
 
+        /// <summary>
+        /// The value in the given culture's form, or the invariant one when invariant is set.
+        /// </summary>
+        public string FormatWith(string format, bool invariant, CultureInfo culture)
+        {
+            if (string.IsNullOrEmpty(format))
+                format = Utilities.DateTimeFormat;
+            return value.ToString(format, invariant || culture == null ? CultureInfo.InvariantCulture : culture);
+        }
+
         public int CompareTo(DateValue other)
         {
             return value.CompareTo(other.value);

@@ -596,12 +596,14 @@ namespace SqlFunctions
             statement.Initialize(charsetMap, "SHOW COLLATION", logger);
             statement.Execute(result);
             while (result.Next()) {
-                int collationId =
-                    (int) result.GetValue(2, 11);
+                object collationId =
+                    result.GetValue(2, 11);
                 string collationName =
                     (string) result.GetValue(1, 16);
-                if (collationName != null) {
-                    charsetMap.AddCollation(collationId, collationName);
+                // MariaDB lists collations that belong to no single charset with a NULL id and
+                // charset; those rows are skipped like rows without a name.
+                if (collationName != null && collationId != null) {
+                    charsetMap.AddCollation((int) collationId, collationName);
                 }
             }
 

@@ -12,10 +12,14 @@ namespace SqlFunctions
     {
         private StringBuilder text = new StringBuilder();
 
-        public void Set(string value)
+        /// <summary>
+        /// Replaces the text; returns its new length.
+        /// </summary>
+        public int Set(string value)
         {
             text.Length = 0;
             text.Append(value);
+            return text.Length;
         }
 
         public void Append(string value)

@@ -137,6 +137,7 @@ namespace SqlFunctions
         public static string[] t(string s, string token) { return Split(s, token); }
         internal static byte[] GetBytes(string str) { return GetDefaultBytes(str); }
         public static string g(string s) { return OrEmpty(s); }
+        public static string SubstringFrom(string s, int start) { return TailOf(s, start); }
         public static string g(TextBuilder sb, int start) { return SubstringFrom(sb, start); }
 
         public static bool EqualsIgnoreCase(string str1, string str2)
