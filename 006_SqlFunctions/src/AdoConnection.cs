@@ -255,42 +255,42 @@ namespace SqlFunctions
         }
 
         /// <summary>
-        /// Reads or writes one setting, depending on request.V(). Timeout and FlatProcedureResults
+        /// Reads or writes one setting, depending on request.IsBareKey(). Timeout and FlatProcedureResults
         /// go to the connection itself; any other key is kept case-insensitively in the local
         /// settings table. A read of an unknown key, and every write, returns an empty string.
         /// </summary>
-        internal string GetConnectionSetting(ConfigRequest request)
+        internal string GetConnectionSetting(AttributeParser request)
         {
-            if (request.J("Timeout"))
+            if (request.NameEquals("Timeout"))
             {
-                if (request.V())
+                if (request.IsBareKey())
                 {
                     return IntToString(ActiveConnection.GetTimeout());
                 }
-                ActiveConnection.SetConnectionProperty("Timeout", request.P());
+                ActiveConnection.SetConnectionProperty("Timeout", request.GetValue());
             }
-            else if (request.J("FlatProcedureResults"))
+            else if (request.NameEquals("FlatProcedureResults"))
             {
-                if (request.V())
+                if (request.IsBareKey())
                 {
                     return ActiveConnection.IsSuppressingErrors() ? "True" : "False";
                 }
-                ActiveConnection.SetSuppressErrors(request.q());
+                ActiveConnection.SetSuppressErrors(request.AsBool());
             }
             else
             {
-                string key = Utilities.ToLowerInvariant(request.g());
+                string key = Utilities.ToLowerInvariant(request.GetName());
                 if (settings.ContainsKey(key))
                 {
-                    if (request.V())
+                    if (request.IsBareKey())
                     {
                         return (string)settings[key];
                     }
-                    settings[key] = request.J();
+                    settings[key] = request.GetRawValue();
                 }
-                else if (!request.V())
+                else if (!request.IsBareKey())
                 {
-                    settings.Add(key, request.J());
+                    settings.Add(key, request.GetRawValue());
                 }
             }
             return "";
@@ -298,7 +298,7 @@ namespace SqlFunctions
 
         internal StatementBase CreateCommand2(int kind, string sql)
         {
-            StatementBase statement = GetCommandFactory().Q(ActiveConnection, kind, sql);
+            StatementBase statement = GetCommandFactory().CreateStatement(ActiveConnection, kind, sql);
             return statement;
         }
 

@@ -471,7 +471,7 @@ namespace System.Data.CData.MySQL {
 
         public string Config(string config)
         {
-            ConfigRequest setting = new ConfigRequest(config);
+            AttributeParser setting = new AttributeParser(config);
             return GetConnectionSetting(setting);
         }
 
