@@ -1,5 +1,4 @@
 using System;
-using System.PluggableServices.Formatters;
 using execmodel;
 
 namespace MelmeTro.Formatters
@@ -8,7 +7,7 @@ namespace MelmeTro.Formatters
 	/// SMALLDATETIMEFROMPARTS builds a date-time from year, month, day, hour and minute. Seconds
 	/// are always 0.
 	/// </summary>
-	public class smalldatetimefromparts : function, MIRORELFormatter
+	public partial class smalldatetimefromparts : function, MIRORELFormatter
 	{
 
 		public string Info()

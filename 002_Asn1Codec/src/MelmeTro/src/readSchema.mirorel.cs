@@ -8,7 +8,6 @@ namespace MelmeTro.src {
     using System.Xml.XPath;
     using MelmeTro;
     using MelmeTro.Formatters;
-    using MelmeTro.Functions;
     using Asn1Codec;
     internal sealed class readSchema_mirorel : KeywordBase, IMirorelPage {
         private static ContextAction outputAction;
@@ -21,7 +20,7 @@ namespace MelmeTro.src {
 <output name=""data"" description=""""/>
 </mirorel:info>");
             info.SetMethods("");
-            SetOperationInfo(info);
+            SetInfo(info);
         }
         protected internal override void Exec(RequestContext ctx) {
         WebContext webContext = ContextHolder.GetCurrent();
@@ -75,7 +74,7 @@ namespace MelmeTro.src {
             return root;
         }
         public void ExecMIROREL(RequestContext ctx) {
-            KeywordBase.Exec(this, ctx);
+            KeywordBase.B(this, ctx);
         }
         /// <summary>
         /// Pushes the current "out" item to the response once per produced row.

@@ -9,7 +9,6 @@ namespace MelmeTro.src {
     using System.Xml.XPath;
     using MelmeTro;
     using MelmeTro.Formatters;
-    using MelmeTro.Functions;
     using Asn1Codec;
     internal sealed class saveNotifySettings_mirorel : KeywordBase, IMirorelPage {
         public saveNotifySettings_mirorel() : 
@@ -30,7 +29,7 @@ namespace MelmeTro.src {
 <input name=""SMTPSSLMode"" description="""" required=""False"" />
 </mirorel:info>");
             info.SetMethods("");
-            SetOperationInfo(info);
+            SetInfo(info);
         }
         protected internal override void Exec(RequestContext ctx) {
         WebContext webContext = ContextHolder.GetCurrent();
@@ -101,7 +100,7 @@ namespace MelmeTro.src {
             return root;
         }
         public void ExecMIROREL(RequestContext ctx) {
-            KeywordBase.Exec(this, ctx);
+            KeywordBase.B(this, ctx);
         }
         [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto)]
         internal struct NotifySettingsState {

@@ -8,7 +8,6 @@ namespace MelmeTro.src {
     using System.Xml.XPath;
     using MelmeTro;
     using MelmeTro.Formatters;
-    using MelmeTro.Functions;
     using Asn1Codec;
     internal sealed class saveSPsSchema_mirorel : KeywordBase, IMirorelPage {
         public saveSPsSchema_mirorel() : 
@@ -23,7 +22,7 @@ namespace MelmeTro.src {
 <output name=""result"" description=""""/>
 </mirorel:info>");
             info.SetMethods("");
-            SetOperationInfo(info);
+            SetInfo(info);
         }
         protected internal override void Exec(RequestContext ctx) {
         WebContext webContext = ContextHolder.GetCurrent();
@@ -110,7 +109,7 @@ namespace MelmeTro.src {
             return root;
         }
         public void ExecMIROREL(RequestContext ctx) {
-            KeywordBase.Exec(this, ctx);
+            KeywordBase.B(this, ctx);
         }
         internal sealed class SpsSchemaBuffer {
             internal ByteBuffer3 nameText;
