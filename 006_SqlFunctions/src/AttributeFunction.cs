@@ -5,7 +5,7 @@ namespace SqlFunctions
 
 internal sealed class AttributeFunction : RssFormatterBase
 {
-    public String Evaluate(String[] values, String[] args)
+    public String Format(String[] values, String[] args)
     {
         // More than one value is an array access and is rejected, with a hint to use name# or
         // name#1.

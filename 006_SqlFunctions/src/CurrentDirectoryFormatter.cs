@@ -18,7 +18,7 @@ namespace SqlFunctions
 		/// Both parameters are ignored. Only an IOException is wrapped with the type name; other
 		/// exceptions pass through unchanged.
 		/// </summary>
-		public string ReadCurrentDirectory(string[] values, string[] args) {
+		public string Format(string[] values, string[] args) {
 			try {
 				return Directory.GetCurrentDirectory();
 			}

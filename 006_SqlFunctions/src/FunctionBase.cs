@@ -18,7 +18,7 @@ internal abstract class FunctionBase  {
    /// <summary>
    /// Puts the c arguments before the e arguments. c may be null, but e must not be.
    /// </summary>
-   public string CombineAndEvaluate(string[] c, string[] e) {
+   public string Format(string[] c, string[] e) {
       ExpressionList<string> args = new ExpressionList<string>();
       if (c != null && c.Length > 0) {
          foreach (string s in c) {

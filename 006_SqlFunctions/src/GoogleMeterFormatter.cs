@@ -24,7 +24,7 @@ namespace SqlFunctions
 		/// The defaults here are 225 by 125, which differ from the 400 and 600 stated in
 		/// GetDescription. Every value in the list produces its own img tag.
 		/// </summary>
-		public string BuildMeterChart(string[] values, string[] args) {
+		public string Format(string[] values, string[] args) {
 			string result = "";
 			string width = "225";
 			string height = "125";

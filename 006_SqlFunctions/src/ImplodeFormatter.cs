@@ -18,7 +18,7 @@ namespace SqlFunctions
 		/// Values is required. A null list throws, while an empty list returns an empty string. The
 		/// separator defaults to one space and is placed only between items.
 		/// </summary>
-		public string Implode(string[] values, string[] args) {
+		public string Format(string[] values, string[] args) {
 			string separator = " ";
 			string result = "";
 

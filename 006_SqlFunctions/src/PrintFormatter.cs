@@ -18,7 +18,7 @@ namespace SqlFunctions {
 			return info;
 		}
 
-		public string Evaluate(string[] values, string[] parameters) {
+		public string Format(string[] values, string[] parameters) {
 			
 			// Unlike the single-value formatters, this one receives every value of the attribute.
 			if (values == null || values.Length < 1) {

@@ -24,7 +24,7 @@ namespace SqlFunctions
 		/// The argument order is width, height, encoding. Without arguments the image is 150 by 150
 		/// with UTF-8 encoding. One img tag is made for each value.
 		/// </summary>
-		public string BuildQrCodeImage(string[] values, string[] args) {
+		public string Format(string[] values, string[] args) {
 			string result = "";
 			string encoding = "UTF-8";
 			string width = "150";

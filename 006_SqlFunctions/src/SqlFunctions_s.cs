@@ -23,7 +23,7 @@ namespace SqlFunctions {
 		/// path. Missing or null-or-empty entries keep their defaults, except the image path and
 		/// the id.
 		/// </summary>
-		public string BuildEditorScript(string[] argNames, string[] args)
+		public string Format(string[] argNames, string[] args)
 		{
 			string html = "";
 			string id = "editor";

@@ -158,7 +158,7 @@ namespace SqlFunctions{internal
  ExtendTabsFormatter(){}}internal
  class ExpressionFormatter:RssFormatterBase{public
  string Info(){string description="<mirorel:info title='[rss:attr | expr(expression)]' desc='Evaluates the mathematical expression.'><ns prefix=String         name=http://www.formatters.example/formatters/string /><input name='expression' desc='The expression.'/><output desc='The value of the expression.'/></mirorel:info>";return description;}public
- string Evaluate(string[] values,string[] args){string expression,message;int count;string result;bool flag=args.Length>=1;if(!flag)
+ string Format(string[] values,string[] args){string expression,message;int count;string result;bool flag=args.Length>=1;if(!flag)
  {throw new NamedException(Utilities.GetTypeName(this),"You must set one parameter.");}expression=args[0];flag=!Utilities.IsNullOrEmpty(expression);if(!flag)
  {result=expression;}else
  {try
