@@ -11,7 +11,6 @@ namespace SqlFunctions
         object GetValue();
         void SetValue(object value);
         void WriteBack(object value);
-        bool Equals(DynamicValue other);
         bool IsNull();
         int Compare(DynamicValue other);
     }
