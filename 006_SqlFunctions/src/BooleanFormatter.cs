@@ -15,7 +15,7 @@ namespace SqlFunctions
 				"<output desc='The string true/false or iftrue/iffalse as described.'/>" +
 				"</mirorel:info>"; }
 
-		public override string Evaluate(string value, string[] args) {
+		public override string Format(string value, string[] args) {
 			string ifTrue = "true";
 			string ifFalse = "false";
 			// Args is used without a null check here, so a null array would throw before parsing.

@@ -18,7 +18,7 @@ namespace SqlFunctions
 		/// <summary>
 		/// The attribute value is ignored. A new GUID is generated on every call.
 		/// </summary>
-		public override string Evaluate(string value, string[] args) {
+		public override string Format(string value, string[] args) {
 			bool printSlashes = false;
 			if (args != null && args.Length > 0)
 				printSlashes = Utilities.ParseBool(args[0], false);

@@ -19,7 +19,7 @@ namespace SqlFunctions {
 			return info;
 		}
 
-		public override string Evaluate(string value, string[] parameters) {
+		public override string Format(string value, string[] parameters) {
 
 			// The attribute value is ignored, and the link is built only from the four parameters.
 			if (parameters.Length < 4) {

@@ -12,7 +12,7 @@ namespace SqlFunctions{internal
  CurrencyFormatter(){}}internal
  class CurrentDateFormatter:ExtendedFormatterBase,RssFormatterBase{public
  string Info(){string description="<mirorel:info title='[rss:attr | "+Utilities.GetTypeName(this).ToLower()+"([outputformat])]' desc='Returns the current system date and time in the format specified by the parameter if one was provided.'><ns prefix='Date'           name=http://www.formatters.example/formatters/date /><input name='outputformat' desc='The optional format specifier. Valid specifiers include d (short date pattern), D (long date pattern), f (long date/short time pattern), F (long date/time pattern), g (general short date/time pattern), G (general short date/long time pattern), r or R (RFC1123 pattern), s (sortable date/time pattern), t (short time pattern), T long time pattern), file (Windows file time), MM/dd/yy, etc.' default=' ' /><output desc='The current system date formatted as specified.'/></mirorel:info>";return description;}public
- override string Evaluate(string value,string[] args){string result=DateValue.CreateNow().Format(args!=null&&args.Length>0?args[0]:null);return result;}public
+ override string Format(string value,string[] args){string result=DateValue.CreateNow().Format(args!=null&&args.Length>0?args[0]:null);return result;}public
  CurrentDateFormatter(){}}internal
  class CurrentDateFormatterAlias:CurrentDateFormatter{public
  CurrentDateFormatterAlias(){}}internal
