@@ -25,6 +25,7 @@ using System.Windows.Forms;
 using EvdeFen.Sql;
 
 using SqlFunctions;
+using EmbeddedLicense = Asn1Codec.EmbeddedLicense;
 
 namespace System.Data.CData.MySQL {
     [Designer("System.Data.CData.MySQL.MySQLConnectionDesigner, System.Data.CData.MySQL.Designer, Version=17.0.0.0, Culture=neutral, PublicKeyToken=cdc168f89cffe9cf")]
