@@ -27,7 +27,7 @@ internal void SetDbType(DbType c) { this.SetDbTypeWithFlag(c, true);}
 internal void SetDbTypeWithFlag(DbType c, Boolean e) { this.dbType = c; this.dbTypeExplicit = e;}
 internal ParameterDirection GetDirection() { ParameterDirection c = this.direction; { return c; }}
 internal void SetDirection(ParameterDirection c) { this.direction = c;}
-internal Boolean IsNullable() { Boolean c = this.isNullable; { return c; }}
+internal Boolean GetNullable() { Boolean c = this.isNullable; { return c; }}
 internal void SetNullable(Boolean c) { this.isNullable = c;}
 internal String GetParameterName() { String c = this.parameterName; { return c; }}
 internal void SetParameterName(String c) { this.parameterName = c;}

@@ -37,7 +37,7 @@ namespace System.Data.CData.MySQL {
         }
 
         public override bool IsNullable {
-            get { return IsNullable(); }
+            get { return GetNullable(); }
             set { SetNullable(value); }
         }
 
