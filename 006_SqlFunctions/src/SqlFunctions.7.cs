@@ -11,7 +11,7 @@ namespace SqlFunctions
 {
     internal class IsSpaceFormatter : FormatterBase, RssFormatterBase
     {
-        public string GetHelp()
+        public string Info()
         {
             string info =
                 "<mirorel:info title='[rss:attr | isspace([ifspace][, ifnotspace])]' desc='Return true (or ifspace) if there are only white-space characters in the attribute value and there is at least one character, false (or ifnotspace) otherwise.'><ns prefix=String         name=http://www.formatters.example/formatters/string /><input name='ifspace' desc='The optional value returned if the attribute value is a space.' default= 'true' /><input name='ifnotspace' desc='The optional value returned if the attribute value is not a space.' default= 'false' /><output desc='The string true/false or ifspace/ifnotspace as described.'/></mirorel:info>";
@@ -51,7 +51,7 @@ namespace SqlFunctions
 
     internal class IsUpperFormatter : FormatterBase, RssFormatterBase
     {
-        public string GetHelp()
+        public string Info()
         {
             string info =
                 "<mirorel:info title='[rss:attr | isupper([ifupper][, ifnotupper])]'desc='Returns true (or ifupper) if all letters in the attribute value are uppercase and there is at least one character that is a letter, false (or ifnotupper) otherwise.'><ns prefix=String         name=http://www.formatters.example/formatters/string /><input name='ifupper' desc='The optional value returned if the attribute value is uppercase.' default= 'true' /><input name='ifnotupper' desc='The optional value returned if the attribute value is not uppercase.' default= 'false' /><output desc='The string true/false or ifupper/ifnotupper as described.'/></mirorel:info>";
@@ -94,7 +94,7 @@ namespace SqlFunctions
 
     internal class JsEscapeFormatter : FormatterBase, RssFormatterBase
     {
-        public string GetHelp()
+        public string Info()
         {
             string info =
                 "<mirorel:info title='[rss:attr | jsescape([padwithquotes])]' desc='Converts the value to a JavaScript-escaped, single-line string.'><ns prefix=String         name=http://www.formatters.example/formatters/string /><input name='padwithquotes' desc='Whether to pad quotes for the escaped value.' def='false' /><output desc='A JavaScript-escaped value.'/></mirorel:info>";
@@ -118,7 +118,7 @@ namespace SqlFunctions
 
     internal class JsonEscapeFormatter : FormatterBase, RssFormatterBase
     {
-        public string GetHelp()
+        public string Info()
         {
             string info =
                 "<mirorel:info title='[rss:attr | jsonescape()]' desc='Converts the attribute value to a JSON-escaped, single-line string.'><ns prefix=String         name=http://www.formatters.example/formatters/string /><output desc='A JSON-escaped version of the attribute value.'/></mirorel:info>";
@@ -133,7 +133,7 @@ namespace SqlFunctions
 
     internal class LeftJustifyFormatter : FormatterBase, RssFormatterBase
     {
-        public string GetHelp()
+        public string Info()
         {
             string info =
                 "<mirorel:info title='[rss:attr | " + Utilities.GetTypeName(this) + "(integer_width[, character])]' desc='Returns the attribute value left-justified in a string of length specified by the first parameter. Padding is done using the fillchar specified by the second parameter.'><ns prefix=String         name=http://www.formatters.example/formatters/string /><input name='width'     desc='The total width of the output string.' required='true'/><input name='character' desc='The optional character used for padding. The default is a space.' default=' ' /><output desc='The string left justified with the required padding.  The original string is returned if the requested width is less than length of the attribute.'/></mirorel:info>";
@@ -379,7 +379,7 @@ namespace SqlFunctions
 
     internal class SplitTokenFormatter : FormatterBase, RssFormatterBase
     {
-        public string GetHelp()
+        public string Info()
         {
             string info =
                 "<mirorel:info title='[rss:attr | " + Utilities.GetTypeName(this) + "(delimiter, integer_index)]' desc='Splits the string represented by the attribute value into tokens delimited by the first parameter and returns the token at the index specified by the second parameter; counts from the left.'><ns prefix=String         name=http://www.formatters.example/formatters/string /><input name='delimiter' desc='The string used as a separator for splitting the string into tokens.' required='true' /><input name='index' desc='The index of the token requested where the first token is at index 1.' required='true' /><output desc='The requested token.'/></mirorel:info>";
@@ -433,7 +433,7 @@ namespace SqlFunctions
 
     internal class RegexMatchFormatter : FormatterBase, RssFormatterBase
     {
-        public string GetHelp()
+        public string Info()
         {
             string info =
                 "<mirorel:info title='[rss:attr | " + Utilities.GetTypeName(this) + "(pattern[, index][, option])]' desc='Searches the string represented by the attribute value for an occurrence of the regular expression supplied in the pattern parameter.'><ns prefix=String         name=http://www.formatters.example/formatters/string /><input name='pattern' desc='The regular expression pattern to match.' required='true' /><input name='index'   desc='The optional numbered index of the match to return. The default is 0.' default='0'/><input name='option'   desc='The optional comma-separated list of regular expression options. Some of the commonly used options are IgnoreCase, Multiline, Singleline, and IgnorePatternWhitespace.' default='' /><output                     desc='The result of the regular expression match.'/></mirorel:info>";
@@ -525,7 +525,7 @@ namespace SqlFunctions
 
     internal class ModulusFormatter : FormatterBase, RssFormatterBase
     {
-        public string GetHelp()
+        public string Info()
         {
             string info =
                 "<mirorel:info title='[rss:attr | " + Utilities.GetTypeName(this) + "(value)]' desc='Returns the modulus of the numeric attribute value divided by the specified parameter value.'><ns prefix=Math             name=http://www.formatters.example/formatters/math /><input name='value' desc='The number to divide the attribute value by.' required='true' /><output desc='The modulus of the attribute value divided by the specified parameter.'/></mirorel:info>";
@@ -556,7 +556,7 @@ namespace SqlFunctions
 
     internal class PowFormatter : FormatterBase, RssFormatterBase
     {
-        public string GetHelp()
+        public string Info()
         {
             string info =
                 "<mirorel:info title='[rss:attr | " + Utilities.GetTypeName(this) + "([value])]' desc='Returns the numeric attribute value raised to the power specified by the parameter value.'><ns prefix=Math             name=http://www.formatters.example/formatters/math /><input name='value' desc='The optional power to raise the attribute value to. Default is 2.' default='2' /><output desc='Result of raising the attribute value to the specified power.'/></mirorel:info>";
@@ -590,7 +590,7 @@ namespace SqlFunctions
 
     internal class RoundFormatter : FormatterBase, RssFormatterBase
     {
-        public string GetHelp()
+        public string Info()
         {
             string info =
                 "<mirorel:info title='[rss:attr | " + Utilities.GetTypeName(this) + "([integer_value])]' desc='Returns the numeric attribute value rounded to the number of decimal places specified by the parameter.'><ns prefix=Math             name=http://www.formatters.example/formatters/math /><input name='value' desc='The optional number of decimal places. Default is 2.' default='2' /><output desc='Result of rounding the attribute value to the specified number of decimal places.'/></mirorel:info>";
@@ -630,7 +630,7 @@ namespace SqlFunctions
 
     internal class SubtractFormatter : FormatterBase, RssFormatterBase
     {
-        public string GetHelp()
+        public string Info()
         {
             string info =
                 "<mirorel:info title='[rss:attr | " + Utilities.GetTypeName(this) + "([value])]' desc='Returns the difference between the numeric attribute value and the value specified by the parameter.'><ns prefix=Math             name=http://www.formatters.example/formatters/math /><input name='value' desc='The optional numeric value to subtract the attribute value by.' default='1' /><output desc='Result of subtracting the specified parameter value from the attribute value .'/></mirorel:info>";
@@ -661,7 +661,7 @@ namespace SqlFunctions
 
     internal class Md5HashFormatter : FormatterBase, RssFormatterBase
     {
-        public string GetHelp()
+        public string Info()
         {
             string info =
                 "<mirorel:info title='[rss:attr | md5hash([converttobase64])]' desc='Computes the MD5 hash of the attribute value.'><input name='encodetobase64' desc='The optional boolean value that specifies whether to convert the result into a base 64 encoded string. Default is true.' values='true, false' def='true' /><ns prefix=Miscellaneous    name=http://www.formatters.example/formatters/misc /><output desc='The base 64 encoded MD5 hash.'/></mirorel:info>";
@@ -691,7 +691,7 @@ namespace SqlFunctions
 
     internal class MonthFormatter : FormatterBase, RssFormatterBase
     {
-        public string GetHelp()
+        public string Info()
         {
             string info =
                 "<mirorel:info title='[rss:attr | " + Utilities.GetTypeName(this) + "([inputformat])]' desc='Returns the month component expressed as a value between 1 and 12 of the date represented by the attribute value.'><ns prefix='Date'           name=http://www.formatters.example/formatters/date /><input name='inputformat' desc='The optional input format specifier. Default is autodetected.'/><output desc='The number representation of the month of the year.'/></mirorel:info>";
@@ -727,7 +727,7 @@ namespace SqlFunctions
 
     internal class MultiplyFormatter : FormatterBase, RssFormatterBase
     {
-        public string GetHelp()
+        public string Info()
         {
             string info =
                 "<mirorel:info title='[rss:attr | " + Utilities.GetTypeName(this) + "([value])]' desc='Returns the result of multiplying the numeric attribute value with the specified value of the parameter.'><ns prefix=Math             name=http://www.formatters.example/formatters/math /><input name='value' desc='The optional numeric value to multiply the numeric attribute value by. Default is 2.' default='2'/><output desc='The results of multiplying the numeric attribute value with the specified parameter value.'/></mirorel:info>";
@@ -752,7 +752,7 @@ namespace SqlFunctions
 
     internal class NotEqualsFormatter : FormatterBase, RssFormatterBase
     {
-        public string GetHelp()
+        public string Info()
         {
             string info =
                 "<mirorel:info title='[rss:attr | notequals(value[, notequals][, equals])]' desc='Compares the attribute value with the first parameter value. Returns true (or notequals) if they are not equal and false (or equals) if they are.'><ns prefix=String         name=http://www.formatters.example/formatters/string /><input name='value' desc='The string to compare with the attribute value.' required='true' /><input name='notequals'    desc='The optional value returned if the attribute value does not equal the value represented by the first parameter.' default= 'true' /><input name='equals' desc='The optional value returned if the attribute value equals the value represented by the first parameter.' default= 'false' /><output desc='The string true/false or equals/notequals as described.'/></mirorel:info>";

@@ -90,7 +90,7 @@ namespace SqlFunctions{internal
  DecimalFormatter(){}}internal
  class DefaultValueFormatter:ExtendedFormatterBase,RssFormatterBase{public
  string Info(){string description="<mirorel:info title='[rss:attr | def([notexists][, exists])]' desc='Checks for the existence of an attribute and returns the specified parameter value if it does not.'><ns prefix=String         name=http://www.formatters.example/formatters/string /><input name='notexists'    desc='The optional value to return if the attribute value does not exist.' default=''/><input name='exists' desc='The optional value to return if the original attribute exists. If not specified, the original value of the attribute is returned.'/><output desc='Returns the first parameter if the attribute does not exist, the second parameter if it does.'/></mirorel:info>";return description;}public
- override string Evaluate(string value,string[] args){string existsValue=args.Length<2?value:args[1];string result;bool exists=!(value==null);if(!exists)
+ override string Format(string value,string[] args){string existsValue=args.Length<2?value:args[1];string result;bool exists=!(value==null);if(!exists)
  {result=args.Length<1?"":args[0];}else
  {result=existsValue;}return result;}public
  DefaultValueFormatter(){}}internal
@@ -214,7 +214,7 @@ namespace SqlFunctions{internal
  FileSizeFormatterAlias(){}}internal
  class FileTimeFormatter2:ExtendedFormatterBase,RssFormatterBase{public
  string Info(){string description="<mirorel:info title='[rss:attr | "+Utilities.GetTypeName(this).ToLower()+"()]' desc='Returns the date and time for the current system file time.'><ns prefix='Date'           name=http://www.formatters.example/formatters/date /><output desc='Current system file time expressed as a date and time.'/></mirorel:info>";return description;}public
- override string Evaluate(string value,string[] args){string result=DateValue.CreateNow().Format("file");return result;}public
+ override string Format(string value,string[] args){string result=DateValue.CreateNow().Format("file");return result;}public
  FileTimeFormatter2(){}}internal
  class IndexOfFormatter:FormatterBase,RssFormatterBase{public
  string Info(){string description="<mirorel:info title='[rss:attr | "+Utilities.GetTypeName(this)+"(substring[, integer_startindex]) ]' desc='Returns the lowest zero-based index at which the substring is found in the attribute value.'><ns prefix=String         name=http://www.formatters.example/formatters/string /><input name='substring' desc='The string to search for in the attribute value.' required='true' /><input name='startindex' desc='The optional index at which to start the search.' default='0' /><output desc='The index at which the substring is found.  If the substring is not found, -1 is returned.'/></mirorel:info>";return description;}public
@@ -225,7 +225,7 @@ namespace SqlFunctions{internal
  IndexOfFormatterAlias(){}}internal
  class XPathFlattenFormatter:ExtendedFormatterBase,RssFormatterBase{public
  string Info(){string description="<mirorel:info title='[rss:attr | "+Utilities.GetTypeName(this)+"(xpath[, separator])]' desc='Uses the XPath to flatten an XML string. A comma is used to separate the outputs by default, but this can be changed by specifying the third parameter.'><input name='xpath' desc='The XPath used to select the nodes. The value of the nodes selected is output in a token-separated list.' required='true'/><input name='separator' desc='The optional token used to separate the items in the flattened response. Default is a comma (,).' default=','/><output desc='Result of adding the specified parameter value to the attribute value.'/></mirorel:info>";return description;}public
- override string Evaluate(string value,string[] args){ObjectList values=new ObjectList();string separator=",";System.Xml.XmlDocument document;System.Xml.XmlNode root;System.Xml.XmlNodeList nodes;System.Xml.XmlNode node;ObjectList rows;string csv,result;bool skip=Utilities.IsNullOrEmpty(value)||!(args.Length>0);if(!skip)
+ override string Format(string value,string[] args){ObjectList values=new ObjectList();string separator=",";System.Xml.XmlDocument document;System.Xml.XmlNode root;System.Xml.XmlNodeList nodes;System.Xml.XmlNode node;ObjectList rows;string csv,result;bool skip=Utilities.IsNullOrEmpty(value)||!(args.Length>0);if(!skip)
  {skip=args.Length<=1;if(!skip)
  {separator=args[1];}try
  {document=new System.Xml.XmlDocument();document.XmlResolver=null;document.LoadXml(value);root=document.DocumentElement;nodes=root.SelectNodes(args[0]);IEnumerator enumerator=nodes.GetEnumerator();try
