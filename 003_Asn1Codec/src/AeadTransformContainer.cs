@@ -9,9 +9,9 @@ namespace Asn1Codec
 		/// <summary>
 		/// Authenticated encryption.
 		/// </summary>
-		internal sealed class EncryptingAeadTransform : CipherModeTransform, ICryptoBlockTransform, ICryptoTransform, IDisposable
+		internal sealed class EncryptingAeadTransform : EncryptModeBase, ICryptoBlockTransform, ICryptoTransform, IDisposable
 		{
-			private PacketStreamReader.StateHolder cmsdata;
+			private CompressedDataReader.StateHolder cmsdata;
 
 			/// <summary>
 			/// Constructor for authenticated encryption.
@@ -23,8 +23,8 @@ namespace Asn1Codec
 			/// <param name="aadsize"></param>
 			internal EncryptingAeadTransform(byte[] rgbKey, byte[] rgbIV, byte[] aad, int macsize, long aadsize) : base(rgbIV, 16, 16, CipherMode.CBC, PaddingMode.None)
 			{
-				this.cmsdata = new PacketStreamReader.StateHolder();
-				this.cmsdata.entry = new GcmCipher();
+				this.cmsdata = new CompressedDataReader.StateHolder();
+				this.cmsdata.entry = new ChaCha20Poly1305Cipher();
 				_useCng						= true;
 				_initialized				= true;
 				_streamMode					= true;
@@ -85,9 +85,9 @@ namespace Asn1Codec
 		/// <summary>
 		/// Authenticated decryption.
 		/// </summary>
-		sealed internal class DecryptingAeadTransform : BlockCipherModeBase, ICryptoBlockTransform, ICryptoTransform, IDisposable
+		sealed internal class DecryptingAeadTransform : PaddedCipherTransform, ICryptoBlockTransform, ICryptoTransform, IDisposable
 		{
-			private PacketStreamReader.StateHolder cmsdata;
+			private CompressedDataReader.StateHolder cmsdata;
 
 			/// <summary>
 			/// Constructor for authenticated decryption.
@@ -99,8 +99,8 @@ namespace Asn1Codec
 			/// <param name="aadsize"></param>
 			internal DecryptingAeadTransform(byte[] ourKey, byte[] rgbIV, byte[] aad, byte[] tag, long aadsize) : base(rgbIV, 16, 16, CipherMode.CBC, PaddingMode.None)
 			{
-				this.cmsdata = new PacketStreamReader.StateHolder();
-				this.cmsdata.entry = new GcmCipher();
+				this.cmsdata = new CompressedDataReader.StateHolder();
+				this.cmsdata.entry = new ChaCha20Poly1305Cipher();
 				_useCng						= true;
 				_initialized				= true;
 				_streamMode					= true;

@@ -8,13 +8,13 @@ namespace Asn1Codec
 	/// </summary>
 	internal sealed class KeyRing2 : ConnectionBase, System.ICloneable
 	{
-		private ControlIndexValue keyPacket;
-		private DocumentProperties.ExtraState state;
+		private DsaKeyPacket keyPacket;
+		private DocumentProperty.ExtraState state;
 
 		public KeyRing2()
 		{
-			state = new DocumentProperties.ExtraState();
-			keyPacket = new ControlIndexValue();
+			state = new DocumentProperty.ExtraState();
+			keyPacket = new DsaKeyPacket();
 			object list = new EntryList();
 			state.Extras = list as EntryList;
 			keyPacket.Reset();
@@ -24,15 +24,15 @@ namespace Asn1Codec
 		/// Appends the given key's tag and body to the packet reset in the constructor, so calling
 		/// this twice adds to the existing content.
 		/// </summary>
-		internal void ImportKey(ControlIndexValue key)
+		internal void ImportKey(DsaKeyPacket key)
 		{
 			keyPacket.Append(key.GetDnTag(), key.GetOsMajor());
 		}
 
-		public ControlIndexValue GetOsMajor()
+		public DsaKeyPacket GetOsMajor()
 		{
 			OpenPgpPacket packet = keyPacket;
-			return (ControlIndexValue)(object)packet;
+			return (DsaKeyPacket)(object)packet;
 		}
 
 		public void AddEntry(SignaturePacket signature)
@@ -47,9 +47,9 @@ namespace Asn1Codec
 		public void CopyEntriesTo(EntryList target)
 		{
 			int index = 0;
-			while (index < state.Extras.ItemCount()) 
+			while (index < state.Extras.GetCount()) 
 			{
-				object item = (OpenPgpPacket)state.Extras.GetItemAt(index);
+				object item = (OpenPgpPacket)state.Extras.PeekItem(index);
 				DavLockEntry.AddAndGetIndex<ArrayList, object>(target, item as OpenPgpPacket, '\u020A', 538);
 				index++;
 			}
@@ -61,10 +61,10 @@ namespace Asn1Codec
 			((KeyRing2)copy).ImportKey(keyPacket);
 			// Each signature is rebuilt into a new packet from its tag and body, so the copy does
 			// not share signature packets with this ring.
-			for (int index = 0; index < state.Extras.ItemCount(); index++)
+			for (int index = 0; index < state.Extras.GetCount(); index++)
 			{
 				object signature = new SignaturePacket();
-				OpenPgpPacket source = (SignaturePacket)state.Extras.GetItemAt(index);
+				OpenPgpPacket source = (SignaturePacket)state.Extras.PeekItem(index);
 				((SignaturePacket)signature).Append(((SignaturePacket)source).GetDnTag(), ((OpenPgpPacket)source).GetOsMajor());
 				DavLockEntry.AddAndGetIndex<ArrayList, object>(((KeyRing2)copy).state.Extras, (SignaturePacket)signature, '\u0005', 21);
 			}

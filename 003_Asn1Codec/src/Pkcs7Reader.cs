@@ -2,7 +2,7 @@ using System;
 
 namespace Asn1Codec {
 // internal
-	internal sealed class Pkcs7Reader : KeyStoreEntry, INetworkService {
+	internal sealed class Pkcs7Reader : SshCertificateStore, INetworkService {
 		protected internal Pkcs7Reader() {}
 
 		// Overridden Methods
@@ -52,14 +52,14 @@ namespace Asn1Codec {
 		}
 
 		private void initFromP7B(byte[] p7b) {
-			ContentInfoCodec obo = new ContentInfoCodec();
+			ContentTypeDispatcher obo = new ContentTypeDispatcher();
 			obo.ReadRequired(p7b);
 
 			// Only SignedData content is accepted. Any other PKCS#7 content type fails with 271.
-			if (!(obo.AttributesField.Child is SignedData)) {
+			if (!(obo.AttributesField.Child is SignedDataSequence)) {
 				throw new CryptoException(271, "Blob is not a correct PKCS7 structure.");
 			}
-			SignedData asq = (SignedData)obo.AttributesField.Child;
+			SignedDataSequence asq = (SignedDataSequence)obo.AttributesField.Child;
 
 			for (int j=0; j<asq.Certificates.Size(); j++) {
 				SignerEntry cp = new SignerEntry();
@@ -122,10 +122,10 @@ namespace Asn1Codec {
 		/**
 		 * Create a PKCS7 data structure from scratch.
 		 */
-		public static ContentInfoCodec ReadOutputBytes() {
-			ContentInfoCodec p7b = new ContentInfoCodec();
+		public static ContentTypeDispatcher ReadOutputBytes() {
+			ContentTypeDispatcher p7b = new ContentTypeDispatcher();
 			p7b.AttributesField = new OptionalChild();
-			SignedData sd = new SignedData();
+			SignedDataSequence sd = new SignedDataSequence();
 			p7b.AttributesField.Child = sd;
 			// Inner content type id-data with its content marked invalid, which makes a
 			// certificates-only SignedData.
@@ -140,13 +140,13 @@ namespace Asn1Codec {
 		/**
 		 * Add a cert (in binary form, usually .cer) to a new PKCS7 data structure.
 		 */
-		public static void AddCertificate(ContentInfoCodec p7b, byte[] cert) {
+		public static void AddCertificate(ContentTypeDispatcher p7b, byte[] cert) {
 			if (p7b.AttributesField == null) {
 				p7b.AttributesField = new OptionalChild();
 			}
-			SignedData sd = (SignedData)p7b.AttributesField.Child;
+			SignedDataSequence sd = (SignedDataSequence)p7b.AttributesField.Child;
 			if (sd == null) {
-				sd = new SignedData();
+				sd = new SignedDataSequence();
 				p7b.AttributesField.Child = sd;
 				sd.EncapsulatedContentInfo.ContentField.Value = "1.2.840.113549.1.7.1";
 				sd.EncapsulatedContentInfo.ContentField.SetIsValid(false);

@@ -40,7 +40,7 @@ namespace Asn1Codec {
         private EntryList parameters;
         private string methodNamespacePrefix;
         private string methodAttributes;
-        private MarkupParser parser;
+        private XmlParser parser;
         protected internal bool parseResponse;
 
         private zt.ClientContext context;
@@ -69,7 +69,7 @@ namespace Asn1Codec {
                 this.context.S = (IChunkWriter2)owner;
             }
             this.ie(0L);
-            this.parser = new MarkupParser(null, config);
+            this.parser = new XmlParser(null, config);
             try {
                 this.parser.SetUnbalancedAllowed(true);
                 this.parser.SetBuildDom(true);
@@ -172,7 +172,7 @@ namespace Asn1Codec {
         // Returns the value of the parameter, specified by the name.
         // 
         public string GetParameterValue(string name) {
-            for (int index = 0; index < parameters.ItemCount(); index++) {
+            for (int index = 0; index < parameters.GetCount(); index++) {
                 TextPayload parameter = (TextPayload)this.parameters.GetItem(index);
                 if (parameter.GetText() == name)
                 {
@@ -183,7 +183,7 @@ namespace Asn1Codec {
         }
 
         public void AddNamespace(string prefix, string uri) {
-            this.parser.GetNamespaceList().Add(new XmlAttribute(uri, prefix));
+            this.parser.GetNamespaceList().Add(new NameValueAttribute(uri, prefix));
         }
 
         public void AddParameter(string name, string value) {
@@ -248,7 +248,7 @@ namespace Asn1Codec {
             }
         }
 
-        public XmlAttribute GetAttributeAt(int index) {
+        public NameValueAttribute GetAttributeAt(int index) {
             return parser.GetNamespaceAt(index);
         }
 
@@ -274,7 +274,7 @@ namespace Asn1Codec {
         }
 
         public int GetParameterCount() {
-            return parameters.ItemCount();
+            return parameters.GetCount();
         }
 
         private void SetParameterCount(int count) {
@@ -306,7 +306,7 @@ namespace Asn1Codec {
         }
 
         public string GetFirstParameterValue() {
-            if (parameters.ItemCount() == 0)
+            if (parameters.GetCount() == 0)
             {
                 return "";
             }
@@ -371,8 +371,8 @@ namespace Asn1Codec {
             return parser.GetNodePrefix();
         }
 
-        public XmlElement FindNode(string path) {
-            return parser.SelectNode(path) as XmlElement;
+        public XPathNode FindNode(string path) {
+            return parser.SelectNode(path) as XPathNode;
         }
 
         public string GetNodeTextValue() {
@@ -574,8 +574,8 @@ namespace Asn1Codec {
 
         private string GetEnvelopePrefix() {
             string envelopeNamespace = GetEnvelopeNamespace();
-            for (int i = 0; i < GetChildNodes().ItemCount(); ++i) {
-                XmlAttribute declaration = (XmlAttribute)GetChildNodes().GetItemAt(i);
+            for (int i = 0; i < GetChildNodes().GetCount(); ++i) {
+                NameValueAttribute declaration = (NameValueAttribute)GetChildNodes().PeekItem(i);
                 if (PemEncodingHelper.EqualsIgnoreCase(envelopeNamespace, declaration.GetOsMajor())) {
                     return declaration.GetTag();
                 }
@@ -610,7 +610,7 @@ namespace Asn1Codec {
             }
 
             for (int i = 0; i < parser.GetNamespaceCount(); ++i) {
-                XmlAttribute declaration = parser.GetNamespaceAt(i);
+                NameValueAttribute declaration = parser.GetNamespaceAt(i);
                 if (!declaration.MatchesValue(envelopeNamespace)) {
                     request.O(" xmlns:" + declaration.GetTag() + "=\"" + declaration.GetOsMajor() + "\"");
                 }
@@ -640,7 +640,7 @@ namespace Asn1Codec {
             }
             request.O(">");
 
-            for (int i = 0; i < parameters.ItemCount(); ++i) {
+            for (int i = 0; i < parameters.GetCount(); ++i) {
                 TextPayload parameter = (TextPayload)parameters.GetItem(i);
                 if (parameter == null) {
                     continue;
@@ -711,7 +711,7 @@ namespace Asn1Codec {
                 return;
             }
 
-            int count = this.parser.GetChildNodes().ItemCount();
+            int count = this.parser.GetChildNodes().GetCount();
             for (int index = 1; index <= count; index++) {
                 if (!(this.parser.HasXPathTarget("/Envelope/Body/[1]/[" + index + "]"))) {
                     break;
@@ -719,8 +719,8 @@ namespace Asn1Codec {
 
                 TextBuilder2 attributes = new TextBuilder2();
                 bool first = true;
-                for (int i = 0; i < this.parser.attributeList.ItemCount(); i++) {
-                    QualifiedName attribute = (QualifiedName)this.parser.attributeList.GetItem(i);
+                for (int i = 0; i < this.parser.attributeList.GetCount(); i++) {
+                    SettingEntry attribute = (SettingEntry)this.parser.attributeList.GetItem(i);
                     if (!first) {
                         attributes.Append(' ');
                     }

@@ -477,7 +477,7 @@ namespace Asn1Codec
 	/// SET (tag 49, 0x31) whose items must all be Asn1Reader. Items are written in list order, and
 	/// the first item of another type aborts the encode with error 222.
 	/// </summary>
-	internal sealed class AttributeSetWriter : FilterChain
+	internal sealed class AttributeSetWriter : NodeListBase
 	{
 		public AttributeSetWriter()
 		{
@@ -538,7 +538,7 @@ namespace Asn1Codec
 	/// SET (tag 49) whose items must all be EncryptedKeyInfo. CreateLink builds that same type for
 	/// decoding.
 	/// </summary>
-	internal sealed class SetOfWriter : FilterChain
+	internal sealed class SetOfWriter : NodeListBase
 	{
 		public SetOfWriter()
 		{
@@ -550,11 +550,11 @@ namespace Asn1Codec
 			BerCodec val = new BerCodec();
 			for (int i = 0; i < Items.Q(); i++)
 			{
-				if (!(Items.G(i) is EncryptedKeyInfo))
+				if (!(Items.G(i) is SignedDataEncoder2))
 				{
 					throw new OpmlException(222, "Type validation error in SetOfAttributeValues.");
 				}
-				((EncryptedKeyInfo)Items.G(i)).Encode(val);
+				((SignedDataEncoder2)Items.G(i)).Encode(val);
 			}
 			val.SetTag(ExpectedTag);
 			b.WriteEncoded(val.EncodeValue());
@@ -562,7 +562,7 @@ namespace Asn1Codec
 
 		protected internal override Asn1Reader CreateLink()
 		{
-			return new EncryptedKeyInfo();
+			return new SignedDataEncoder2();
 		}
 
 		internal sealed class UintBuffer
@@ -591,7 +591,7 @@ namespace Asn1Codec
 	/// SET (tag 49) of SequenceEncoder items, written in list order. CreateLink and the type check
 	/// in Encode must name the same type.
 	/// </summary>
-	internal sealed class RdnSequenceWriter : FilterChain
+	internal sealed class RdnSequenceWriter : NodeListBase
 	{
 		public RdnSequenceWriter()
 		{
@@ -655,7 +655,7 @@ namespace Asn1Codec
 	/// SEQUENCE (tag 48) of RdnSequenceWriter sets. Each inner set is encoded in full before the
 	/// outer tag is applied.
 	/// </summary>
-	internal sealed class RdnSequenceListWriter : FilterChain
+	internal sealed class RdnSequenceListWriter : NodeListBase
 	{
 		public RdnSequenceListWriter()
 		{

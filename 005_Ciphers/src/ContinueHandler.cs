@@ -48,5 +48,18 @@ namespace Ciphers
 		{
 			return date.Millisecond;
 		}
+		internal static bool I<T0>(T0 thread, int key1, int key2)
+		{
+			return ((System.Threading.Thread)(object)thread).IsAlive;
+		}
+		void Directive.Execute(FeedContext context)
+		{
+			Process(context);
+		}
+
+		void Directive.Compile(CodeBuilder builder)
+		{
+			Emit(builder);
+		}
 	}
 }

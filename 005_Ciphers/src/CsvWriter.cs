@@ -291,5 +291,23 @@ namespace Ciphers
 				}
 			}
 		}
+		internal static string TransformValue<T0>(T0 text, int key1, int key2) where T0 : class
+		{
+			return ((string)(object)text).ToLower();
+		}
+		void IFeedHandler.SetResponseHeaders(FeedContext context)
+		{
+			WriteHeaders(context);
+		}
+
+		void IFeedHandler.WriteError(FeedContext context, MelmeTro.MIRORELException exception)
+		{
+			HandleError(context, exception);
+		}
+
+		void IFeedHandler.CompleteWriting(FeedContext context)
+		{
+			EndResponse(context);
+		}
 	}
 }

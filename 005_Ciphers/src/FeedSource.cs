@@ -244,7 +244,7 @@ namespace Ciphers
       }
       this.context.PushItem(top);
       this.itemPushed = true;
-      this.state.Header.Commit(this.context, this.state.Details);
+      this.state.Header.WriteEntry(this.context, this.state.Details);
       this.state.Details.SetName(null);
       if (this.loader.GetCallNode() != null && this.loader.GetCallNode().GetCacheDirective() != null)
       {
@@ -283,6 +283,37 @@ namespace Ciphers
           feed.LoadInner(context);
         }
       }
+    }
+    internal static string ConcatParts<T0, T1, T2>(T0 first, T1 second, T2 third, int key1, int key2)
+    {
+        return string.Concat(first, second, third);
+    }
+    internal static System.DayOfWeek GetDayOfWeek(ref System.DateTime value, int key1, int key2)
+    {
+        return value.DayOfWeek;
+    }
+
+    internal static void SetThreadName(System.Threading.Thread thread, string name, int key1, int key2)
+    {
+        thread.Name = name;
+    }
+    void IMetadataHandler.WriteEntry(FeedContext context, AnnotationSource item)
+    {
+        Commit(context, item);
+    }
+    void FunctionCall.Load(string path)
+    {
+        ReloadFeeds(path);
+    }
+
+    void FunctionCall.Execute(FeedContext context, bool includeOutput)
+    {
+        Run(context, includeOutput);
+    }
+
+    OperationInfo FunctionCall.GetInfo(FeedContext context)
+    {
+        return GetResult(context);
     }
   }
 }

@@ -71,6 +71,12 @@ namespace Ciphers {
     }
 
     #endregion
+    internal sealed class I
+    {
+        internal HuffmanTree2 K;
+        internal byte[] V;
+        internal int b;
+    }
   }
 
   #endregion

@@ -1,8 +1,9 @@
+using kwo170n;
 using System;
 using System.Collections;
 namespace WelviVel
 {
-	sealed class RHw
+	sealed partial class RHw
 	{
 		public const string y = "\r\n";
 		const char OpenParen = '(';
