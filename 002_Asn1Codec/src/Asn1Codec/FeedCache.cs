@@ -104,7 +104,7 @@ namespace Asn1Codec {
                         c.PushInput(new FeedElement());
                     c.PushOperation(this);
 
-                    this.source.ReadAndSend(c, false);
+                    this.source.Execute(c, false);
 
                     // In replace state the cache file stands in only when the fetch produced no
                     // records; otherwise the related record goes in at index 0 as the channel

@@ -306,7 +306,9 @@ namespace Asn1Codec
 	/// </summary>
 	internal sealed class OperationInvoker : StoreBase, DateBound
 	{
-		void DateBound.WriteEntry(RequestContext context, FeedElement item) { this.EmitItem(context, item); }
+		void StoreBase.Load(string c) { this.SetMethodName(c); }
+		void StoreBase.Execute(RequestContext c, bool d) { this.Run(c, d); }
+		OperationInfo StoreBase.GetInfo(RequestContext c) { return this.GetOperationInfo(c); }
 		private class State
 		{
 			public System.String Name = null;
@@ -533,7 +535,9 @@ namespace Asn1Codec
 	/// </summary>
 	internal class ScriptInvoker : StoreBase, DateBound
 	{
-		void DateBound.WriteEntry(RequestContext context, FeedElement item) { this.EmitItem(context, item); }
+		void StoreBase.Load(string c) { this.SetMethodName(c); }
+		void StoreBase.Execute(RequestContext c, bool d) { this.Run(c, d); }
+		OperationInfo StoreBase.GetInfo(RequestContext c) { return this.GetOperationInfo(c); }
 		private DateBound parentWriter;
 		private RequestContext callerContext;
 		private FeedElement resultItem;
