@@ -216,6 +216,7 @@ namespace Asn1Codec
 				PushInput(input);
 			if (meta != null)
 				PushItem(meta);
+			int writers = operations.Count;
 			PushOperation(callback != null ? callback : operations.Peek());
 			try
 			{
@@ -223,6 +224,9 @@ namespace Asn1Codec
 			}
 			finally
 			{
+				// A call that fails before the invoker takes its writer leaves the writer behind.
+				while (operations.Count > writers)
+					operations.Pop();
 				if (output != null)
 					PopSource();
 				if (input != null)
