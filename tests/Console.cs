@@ -2,6 +2,9 @@ using System.Diagnostics;
 using System.IO;
 using Xunit;
 
+// Mono's test host has crashed here when several tests run melmetro.exe and native calls side by side.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace MelmeTro.Tests
 {
   /// <summary>Runs melmetro.exe as a user does, under mono, and returns what it printed.</summary>
