@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using MelmeTro;
-using MelmeTro.src.getOAuthAuthorizationURL_mirorel;
+using static MelmeTro.src.getOAuthAuthorizationURL_mirorel;
 
 namespace Asn1Codec
 {
