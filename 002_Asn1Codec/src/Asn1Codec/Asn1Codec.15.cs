@@ -209,9 +209,8 @@ namespace Asn1Codec {
 		void OnTransfer(int direction, long bytesTransferred, int percentDone);
 	}
 
-	public interface ConnectionListener {
+	public partial interface ConnectionListener {
 		void OnEndTransfer(int direction);
-		void OnError(int errorCode, string description);
 		void OnStartTransfer(int direction);
 		void OnTransfer(int direction, long bytesTransferred, int percentDone, byte[] text);
 	}
@@ -302,23 +301,6 @@ namespace Asn1Codec {
 		void OnResponse(int index, string host, string address, int port, int status, int time, string description, bool isLast);
 	}
 
-	public interface CommandBase {
-		void OnConnectionStatus(string connectionEvent, int statusCode, string description);
-		void OnEndTransfer(int direction);
-		void OnError(int errorCode, string description);
-		void OnHeader(string field, string value);
-		void OnRedirect(string location, bool[] accept);
-		void OnList(string name, string separator, string flags);
-		void OnPart(string id, string size, string type);
-		void OnMessageSummary(string id, string subject, string from, string date, string flags, long size);
-		void OnMessageInfo(string id, long size, string subject, string from, string to, string date, string flags, string part, string extra);
-		void OnPITrail(int direction, string message);
-		void OnSSLServerAuthentication(byte[] certEncoded, string certSubject, string certIssuer, string status, bool[] accept);
-		void OnSSLStatus(string message);
-		void OnStartTransfer(int direction);
-		void OnTransfer(int direction, long bytesTransferred, int percentDone, string text);
-	}
-
 	public interface IEventListener3 {
 		void OnConnected(int statusCode, string description);
 		void OnConnectionStatus(string connectionEvent, int statusCode, string description);
@@ -357,7 +339,7 @@ namespace Asn1Codec {
 		void OnTransfer(int direction, long bytesTransferred, int percentDone, byte[] text, bool endOfLine);
 	}
 
-	public interface DataSource {
+	public interface FeedListener {
 		void OnError(int errorCode, string description);
 		void OnData(int index, string name, byte[] data);
 		void OnComplete(int count);
@@ -420,11 +402,6 @@ namespace Asn1Codec {
 		void Execute(RequestContext context);
 	}
 
-	internal interface IBlockTransform {
-		void Encrypt(byte[] block);
-		void Decrypt(byte[] block);
-	}
-
 	internal interface ProgressHandler : ArchiveOptions {
 		void Report(int code, string[] values);
 	}
@@ -473,10 +450,6 @@ namespace Asn1Codec {
 		void WriteIndexed(int index, string value);
 		void WriteText(string text);
 		void WriteComment(string text);
-	}
-
-	internal interface KeyMaterial {
-		void OnError(int errorCode, string description);
 	}
 
 	internal interface BufferSinkBase {

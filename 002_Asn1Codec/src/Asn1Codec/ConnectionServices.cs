@@ -7,7 +7,7 @@ namespace Asn1Codec{
 /// Base for listeners that receive events from SessionClient2. Every handler is an empty virtual,
 /// so a subclass overrides only the events it cares about.
 /// </summary>
-public abstract class FeedListenerBase : DataSource
+public abstract class FeedListenerBase : FeedListener
 {
         public virtual void OnMessage(int code, string message){}
         public virtual void OnBlock(int code, string name, byte[] data){}
