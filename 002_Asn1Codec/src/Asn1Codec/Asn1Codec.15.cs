@@ -209,8 +209,9 @@ namespace Asn1Codec {
 		void OnTransfer(int direction, long bytesTransferred, int percentDone);
 	}
 
-	public partial interface ConnectionListener {
+	public interface IConnectionObserver {
 		void OnEndTransfer(int direction);
+		void OnError(int errorCode, string description);
 		void OnStartTransfer(int direction);
 		void OnTransfer(int direction, long bytesTransferred, int percentDone, byte[] text);
 	}

@@ -7,7 +7,7 @@ namespace Asn1Codec
   /// <summary>
   /// Connection events, on top of the members IBaseSink declares.
   /// </summary>
-  public partial interface ConnectionListener : IBaseSink
+  public interface ConnectionListener : IBaseSink
   {
     void OnConnected(int code, string description);
     void OnConnectionStatus(string connectionEvent, int code, string description);

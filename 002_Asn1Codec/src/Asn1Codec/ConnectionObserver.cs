@@ -6,8 +6,12 @@ namespace Asn1Codec
 /// Base class with empty hooks, so a listener overrides only the events it cares about and ignores
 /// the rest.
 /// </summary>
-public abstract class ConnectionObserver : ConnectionListener
+public abstract class ConnectionObserver : IConnectionObserver
 {
+    void IConnectionObserver.OnEndTransfer(int status) { this.OnStatusChanged(status); }
+    void IConnectionObserver.OnError(int code, string message) { this.OnMessage(code, message); }
+    void IConnectionObserver.OnStartTransfer(int percent) { this.OnProgress(percent); }
+    void IConnectionObserver.OnTransfer(int blockNumber, long offset, int length, byte[] data) { this.OnBlockReceived(blockNumber, offset, length, data); }
     public virtual void OnStatusChanged(int status)
     {
     }

@@ -9,6 +9,9 @@ namespace Asn1Codec{
 /// </summary>
 public abstract class FeedListenerBase : FeedListener
 {
+        void FeedListener.OnError(int code, string message) { this.OnMessage(code, message); }
+        void FeedListener.OnData(int code, string name, byte[] data) { this.OnBlock(code, name, data); }
+        void FeedListener.OnComplete(int code) { this.OnStatus(code); }
         public virtual void OnMessage(int code, string message){}
         public virtual void OnBlock(int code, string name, byte[] data){}
         public virtual void OnStatus(int code){}

@@ -11,6 +11,7 @@ namespace Asn1Codec {
 
 	/// Implements the <see cref="CipherEventsBase"/>.
 	public abstract class CipherEventsBase : ICipherListener {
+		void ICipherListener.OnError(int code, string message) { this.OnStatus(code, message); }
 		/// Called when a status notification is raised. The default behavior does nothing.
 		/// <param name="code" />
 		/// <param name="message" />
