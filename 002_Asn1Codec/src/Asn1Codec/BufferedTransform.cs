@@ -14,6 +14,8 @@ namespace Asn1Codec {
   /// in CryptoWrapperException.
   /// </summary>
   public class BufferedTransform : ProgressListener2, IDisposable {
+		void ProgressListener2.OnError(int p0, string p1) { this.NotifyProgressText(p0, p1); }
+		void ProgressListener2.OnProgress(long p0, int p1) { this.NotifyProgressCount(p0, p1); }
 		private ProgressListenerBase listener;
 		private Poly1305Stream mac;
 

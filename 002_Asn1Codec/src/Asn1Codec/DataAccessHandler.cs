@@ -11,6 +11,21 @@ using EvdeFen;
 /// events it cares about.
 /// </summary>
 public abstract class DataAccessHandler : ISessionListener {
+   void ISessionListener.OnConnected(int code, string message) { this.OnErrorRaised(code, message); }
+   void ISessionListener.OnDisconnected(int code, string message) { this.OnWarningRaised(code, message); }
+   void ISessionListener.OnEndTransfer(int code) { this.OnCodeReceived(code); }
+   void ISessionListener.OnTrace(string message) { this.OnMessageReceived(message); }
+   void ISessionListener.OnEntry(string table, string column, string oldValue, string newValue) { this.OnRecordWritten(table, column, oldValue, newValue); }
+   void ISessionListener.OnError(int index, string value) { this.OnFieldSet(index, value); }
+   void ISessionListener.OnHeader(string name, string value) { this.OnParameterBound(name, value); }
+   void ISessionListener.OnLog(int rowIndex, string key, string value) { this.OnRowUpdated(rowIndex, key, value); }
+   void ISessionListener.OnRedirect(string name, string value, bool result) { this.OnValueChecked(name, value, result); }
+   void ISessionListener.OnSetCookie(string name, string table, string mode, string owner, string state, bool flag) { this.OnTransactionBegun(name, table, mode, owner, state, flag); }
+   void ISessionListener.OnSslServerAuthentication(byte[] data, string name, string table, string column, bool[] nullFlags) { this.OnBlobLoaded(data, name, table, column, nullFlags); }
+   void ISessionListener.OnSslStatus(string name) { this.OnNameResolved(name); }
+   void ISessionListener.OnStartTransfer(int state) { this.OnStateChanged(state); }
+   void ISessionListener.OnStatus(string name, int position, string table) { this.OnIndexCreated(name, position, table); }
+   void ISessionListener.OnTransfer(int id, long offset, int length, byte[] data) { this.OnBinaryReceived(id, offset, length, data); }
    #region callbacks
 
     /// <summary>

@@ -11,6 +11,7 @@ namespace Asn1Codec {
   /// unwrapped.
   /// </summary>
   public class KeyedHash : PasswordSource, IDisposable {
+    void PasswordSource.OnError(int p0, string p1) { this.NotifyProgress(p0, p1); }
     /// <summary>
     /// Hash choices run from 0 to 9 in one range. The KDF choices below start again at 0, so Pbkdf1
     /// and HmacSha1 share the value 0 and must never be compared across kinds.

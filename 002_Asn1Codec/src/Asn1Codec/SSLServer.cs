@@ -20,6 +20,7 @@ namespace Asn1Codec {
 	/// Both callbacks do nothing by default; override the ones of interest.
 	/// </summary>
 	public abstract class ProtocolSessionBase : ICipherListener {
+		void ICipherListener.OnError(int et, string x) { this.OnStatus(et, x); }
 		public virtual void OnStatus(int et, String x) {}
 
 		public virtual void OnProgress(long position, int percent) {}

@@ -306,6 +306,9 @@ namespace Asn1Codec
 	/// </summary>
 	internal sealed class OperationInvoker : StoreBase, DateBound
 	{
+		void StoreBase.Load(string s) { this.SetMethodName(s); }
+		void StoreBase.Execute(RequestContext context, bool keepSource) { this.Run(context, keepSource); }
+		OperationInfo StoreBase.GetInfo(RequestContext context) { return this.GetOperationInfo(context); }
 		void DateBound.WriteEntry(RequestContext context, FeedElement item) { this.EmitItem(context, item); }
 		private class State
 		{
@@ -533,6 +536,9 @@ namespace Asn1Codec
 	/// </summary>
 	internal class ScriptInvoker : StoreBase, DateBound
 	{
+		void StoreBase.Load(string method) { this.SetMethodName(method); }
+		void StoreBase.Execute(RequestContext context, bool keepSource) { this.Run(context, keepSource); }
+		OperationInfo StoreBase.GetInfo(RequestContext context) { return this.GetOperationInfo(context); }
 		void DateBound.WriteEntry(RequestContext context, FeedElement item) { this.EmitItem(context, item); }
 		private DateBound parentWriter;
 		private RequestContext callerContext;

@@ -12,6 +12,7 @@ namespace Asn1Codec {
 	/// exception type from setters and operations.
 	/// </summary>
 	public class SecureClient : ClientBase, IDisposable {
+		void ClientBase.OnError(int et, string x) { this.NotifyListener(et, x); }
 		private ElGamalCryptoTransform parentControl = null;
 		
 		public SecureClient() : this(null) {}

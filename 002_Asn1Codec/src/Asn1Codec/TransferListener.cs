@@ -8,6 +8,18 @@ namespace Asn1Codec
 /// </summary>
 public abstract class TransferListener : IEventSink3
 {
+		void IEventSink3.OnConnectionStatus(string eventType, int reqID, string marker) { this.OnHeader(eventType, reqID, marker); }
+		void IEventSink3.OnEndTransfer(int id) { this.OnLineNumber(id); }
+		void IEventSink3.OnError(int reqID, string cookies) { this.OnWarning(reqID, cookies); }
+		void IEventSink3.OnFileInfo(string eventType, long timeout, long percentDone, bool wasCanceled) { this.OnRange(eventType, timeout, percentDone, wasCanceled); }
+		void IEventSink3.OnEntry(long reqID, string dataField, string strParam, string strParam1, string strParam2, string strParam3, long retAmt, long loc, string strRetData) { this.OnRecord(reqID, dataField, strParam, strParam1, strParam2, strParam3, retAmt, loc, strRetData); }
+		void IEventSink3.OnNotice(long recCount, string resultXmlRow) { this.OnOffset(recCount, resultXmlRow); }
+		void IEventSink3.OnParameter(string eventType, string message) { this.OnPair(eventType, message); }
+		void IEventSink3.OnPITrail(int reqID, string strRetData) { this.OnCode(reqID, strRetData); }
+		void IEventSink3.OnSSLServerAuthentication(byte[] emailBody, string emailSubject, string emailFrom, string emailTo, bool[] cancel) { this.OnData(emailBody, emailSubject, emailFrom, emailTo, cancel); }
+		void IEventSink3.OnSSLStatus(string errorText) { this.OnText(errorText); }
+		void IEventSink3.OnStartTransfer(int emailID) { this.OnCount(emailID); }
+		void IEventSink3.OnTransfer(int reqID, long percentDone, int lastByteReceived, byte[] content, bool wasCanceled) { this.OnBlock(reqID, percentDone, lastByteReceived, content, wasCanceled); }
 #region Methods
 public virtual void OnHeader(string eventType, Int32 reqID, string marker)
 {
