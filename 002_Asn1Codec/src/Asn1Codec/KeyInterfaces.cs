@@ -12,4 +12,9 @@ namespace Asn1Codec
     internal interface IPublicKey2 : IEncodable
     {
     }
+
+    /// <summary>A private key of the RSA, DSA and EC key classes.</summary>
+    internal interface IPrivateKey : IEncodable
+    {
+    }
 }

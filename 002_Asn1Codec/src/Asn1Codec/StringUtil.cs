@@ -109,5 +109,36 @@ namespace Asn1Codec
             }
             return all.ToArray();
         }
+
+        // Names the operations, formatters and functions call.
+        internal static bool IsNull(string text) { return text == null; }
+        internal static bool IsNullOrWhiteSpace(string text) { return string.IsNullOrWhiteSpace(text); }
+        internal static bool IsEqual(string first, string second) { return string.Equals(first, second); }
+        internal static bool EqualsText(string first, string second) { return string.Equals(first, second); }
+        /// <summary>The value, or the fallback when the value is null or empty.</summary>
+        internal static string Coalesce(string value, string fallback) { return string.IsNullOrEmpty(value) ? fallback : value; }
+        internal static string Replace(string text, string search, string replacement) { return text.Replace(search, replacement); }
+        internal static string GetClassName(object value) { return value.GetType().Name; }
+        internal static string ID(object value) { return value.GetType().Name; }
+        internal static string FunctionName(object value) { return value.GetType().Name; }
+        internal static string Convert2String(object value) { return Convert.ToString(value, CultureInfo.InvariantCulture); }
+        internal static int ParseInt(string text) { return int.Parse(text, CultureInfo.InvariantCulture); }
+        internal static bool ToBool(string text, bool defaultValue) { return rg(text, defaultValue); }
+        /// <summary>The number in the value's text, or the default when it is none.</summary>
+        internal static int ConvertToInt(object value, int defaultValue) { return rW(Convert.ToString(value, CultureInfo.InvariantCulture), defaultValue); }
+        /// <summary>The number in the value's text, or the default when it is none.</summary>
+        internal static double ToDouble(object value, double defaultValue)
+        {
+            double number;
+            return double.TryParse(Convert.ToString(value, CultureInfo.InvariantCulture), NumberStyles.Float, CultureInfo.InvariantCulture, out number) ? number : defaultValue;
+        }
+        internal static string FormatDouble(double value) { return value.ToString(CultureInfo.InvariantCulture); }
+        internal static bool IsNumeric(string text)
+        {
+            double number;
+            return double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out number);
+        }
+        internal static string[] Split(string text, string separator) { return SplitOn(text, separator, false, false); }
+        internal static string[] Split(string text, bool trim, string separator, bool dropEmpty) { return SplitOn(text, separator, trim, dropEmpty); }
     }
 }
