@@ -1,10 +1,32 @@
 namespace kwo170n
 {
 	/// <summary>
-	/// Receives a status code and text, as RLB, RaH, FBB, Rju, RYZ and RjB do.
+	/// Receives the headers, texts and status of a transfer, as RLB, RaH, FBB, Rju, RYZ and RjB do.
 	/// </summary>
 	internal interface RLQ
 	{
+		void YG(string name, string[] values);
+
 		void YI(int code, string text);
+
+		void Yd(string name, string value);
+
+		void Yj(string name, string value);
+
+		void jG(string text);
+
+		void jb(string text);
+
+		void jd(string text);
+
+		void jj(string text);
+
+		void jo(string text);
+
+		void jq(string text);
+
+		void lU(string first, string second, string third, bool flag);
+
+		void lW(string first, string second, string third, bool flag);
 	}
 }

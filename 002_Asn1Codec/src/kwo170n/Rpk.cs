@@ -1137,7 +1137,6 @@ namespace kwo170n
         internal sealed class aii
         {
             internal bool w;
-            internal Ew F;
         }
     }
 
