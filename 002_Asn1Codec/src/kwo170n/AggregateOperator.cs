@@ -160,7 +160,7 @@ internal sealed class AggregateOperator : BaseOperator, IAggregate
 		}
 
 		/// <summary>
-		/// Widens the sum type to match SumFunction.ResolveResultType: 2 becomes 11 and 10 or 11
+		/// Widens the sum type to match SumFunction.eU: 2 becomes 11 and 10 or 11
 		/// become 12.
 		/// </summary>
 		public override int GetResultType()
@@ -241,7 +241,7 @@ internal sealed class AggregateOperator : BaseOperator, IAggregate
 				baseType = base.GetResultType();
 				AverageAccumulator self = this;
 				// Type 7 is kept and every other input type yields 8, matching
-				// AverageFunction.ResolveResultType.
+				// AverageFunction.eU.
 				int resolved = baseType == 7 ? 7 : 8;
 				self.resultType.A = resolved;
 				type = this.resultType.A;
