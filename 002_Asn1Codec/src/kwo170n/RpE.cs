@@ -8,7 +8,7 @@ namespace kwo170n
     /// The stack of open containers, plus the writer state used when the stack is empty. It also
     /// holds the text helpers for numbers and escaping.
     /// </summary>
-    internal sealed class RpE
+    internal sealed partial class RpE
     {
         // Constructor
         public RpE()
@@ -238,9 +238,5 @@ namespace kwo170n
         private Rpn current;
         private int rootState;
         private ESn.h data;
-        internal sealed class q
-        {
-            internal int A;
-        }
     }
 }

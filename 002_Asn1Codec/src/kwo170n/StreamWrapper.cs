@@ -9,7 +9,7 @@ namespace kwo170n
     /// Wraps a Stream. The parameterless, string and byte-array constructors start from an empty
     /// MemoryStream.
     /// </summary>
-    internal class RdX
+    internal partial class RdX
     {
         protected internal Stream F;
 
@@ -226,15 +226,6 @@ namespace kwo170n
         public virtual void bF()
         {
             F.Close();
-        }
-
-        internal sealed class Entry
-        {
-            internal nnH Value;
-
-            internal Entry()
-            {
-            }
         }
     }
 }
