@@ -5,7 +5,7 @@ using System.Data.SqlTypes;
 
 namespace kwo170n
 {
-    internal class EYR : EYE
+    internal partial class EYR : EYE
     {
         public EYR() : this((EYi)null) { }
 
