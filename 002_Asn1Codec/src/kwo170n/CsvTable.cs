@@ -326,7 +326,7 @@ namespace kwo170n {
 
             // A line separator is appended when the data lacks one, so the last line is emitted
             // like every other line.
-            if (!FRC.F<string, string>(data, lineSeparator, 5, 63)) {
+            if (!data.EndsWith(lineSeparator)) {
                 data = FLZ.B<string, string>(data, lineSeparator, 'Ƀ', 595);
             }
 
@@ -385,7 +385,7 @@ namespace kwo170n {
             int width = -1;
 
             // As with the multi-character parser, this makes sure the last line is terminated.
-            if (!FRC.F<string, string>(data, Ega.K<object, object>("", (object)lineSeparator, 'X', '\''), 721, 747)) {
+            if (!data.EndsWith(Ega.K<object, object>("", (object)lineSeparator, 'X', '\''))) {
                 data = Ega.K<object, object>(data, (object)lineSeparator, '\u0094', 'ë');
             }
 

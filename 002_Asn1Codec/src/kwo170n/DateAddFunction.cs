@@ -42,7 +42,7 @@ namespace kwo170n
 			T(c);
 			long datepart = nvi.b.H(c[1], 0L);
 			object obj = nvi.b.C(c[2], new EHa());
-			object obj2 = (c[0] == null) ? "" : RLO.T<string>(nvi.b.w(c[0], ""), 351, 'Ÿ');
+			object obj2 = (c[0] == null) ? "" : (nvi.b.w(c[0], "")).ToLower();
 			int num = -1;
 			if (nQi.b<object, Hashtable>(DateAddFunction.datePartMap, (string)obj2, 584, 'Ɍ'))
 			{

@@ -86,7 +86,7 @@ namespace kwo170n
 			}
 			object obj = nvi.b.C(c[1], new EHa(0L));
 			object obj2 = nvi.b.C(c[2], new EHa(0L));
-			IComparable comparable = RLO.T<string>(nvi.b.w(c[0], ""), 49, '\u0016');
+			IComparable comparable = (nvi.b.w(c[0], "")).ToLower();
 			int num = -1;
 			if (nQi.b<object, Hashtable>(DateDiffFunction.datePartMap, (comparable as string), 815, '̫'))
 			{

@@ -92,9 +92,9 @@ namespace kwo170n
 			IEnumerable<char> enumerable = nvi.b.w(c[1], null);
 			object obj = nvi.b.C(enumerable as string, new EHa());
 			int num = -1;
-			if (nQi.b<object, Hashtable>(DateNameFunction.datePartMap, RLO.T<string>(nvi.b.w(c[0], null), 282, 'Ľ'), 953, 'ν'))
+			if (nQi.b<object, Hashtable>(DateNameFunction.datePartMap, (nvi.b.w(c[0], null)).ToLower(), 953, 'ν'))
 			{
-				num = (int)DateNameFunction.datePartMap.K(RLO.T<string>(nvi.b.w(c[0], null), 689, 'ʖ'));
+				num = (int)DateNameFunction.datePartMap.K((nvi.b.w(c[0], null)).ToLower());
 			}
 			switch (num)
 			{

@@ -560,5 +560,47 @@ namespace kwo170n
         {
             return CompareTo(other);
         }
+
+        public EHa(int year, int month, int day) : this(new DateTime(year, month, day))
+        {
+        }
+
+        public EHa Q(int hours)
+        {
+            return AddHours(hours);
+        }
+
+        public EHa J(int minutes)
+        {
+            return AddMinutes(minutes);
+        }
+
+        public EHa lf(long seconds)
+        {
+            value = value.AddSeconds(seconds);
+            return this;
+        }
+
+        public EHa m(long milliseconds)
+        {
+            return AddMilliseconds(milliseconds);
+        }
+
+        /// <summary>
+        /// Whole units from start to this date, truncated toward zero: unit 0 counts days, 1 hours,
+        /// 2 minutes, 3 seconds and 4 milliseconds.
+        /// </summary>
+        public long g(EHa start, int unit)
+        {
+            TimeSpan span = value - start.value;
+            switch (unit)
+            {
+                case 0: return (long)span.TotalDays;
+                case 1: return (long)span.TotalHours;
+                case 2: return (long)span.TotalMinutes;
+                case 3: return (long)span.TotalSeconds;
+                default: return (long)span.TotalMilliseconds;
+            }
+        }
     }
 }

@@ -131,5 +131,10 @@ namespace kwo170n
 		{
 			return J(data, 0, data.Length, charset);
 		}
+
+		public static string Kx(string text, string search, string replacement)
+		{
+			return text.Replace(search, replacement);
+		}
 	}
 }

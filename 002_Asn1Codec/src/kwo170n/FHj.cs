@@ -994,7 +994,7 @@ namespace kwo170n
 				B(current.WP() ? 1 : 0, output);
 				// A name ending in "/" needs the directory attribute bit 16, otherwise the rewrite
 				// stops.
-				if (FRC.F<string, string>(current.D(), "/", 389, 447) && (current.WQ() & 16) == 0)
+				if (current.D().EndsWith("/") && (current.WQ() & 16) == 0)
 				{
 					throw new System.IO.IOException("Mismatch in directory attribute.");
 				}

@@ -2,9 +2,9 @@ namespace kwo170n
 {
 	internal static class FRC
 	{
-		internal static bool F<T0, T1>(T0 text, T1 suffix, int key, int check)
+		internal static bool F<T0, T1>(T0 text, T1 other, int key, int check)
 		{
-			return ((string)(object)text).EndsWith((string)(object)suffix);
+			return string.Equals((string)(object)text, (string)(object)other);
 		}
 
 		/// <summary>

@@ -585,7 +585,7 @@ namespace kwo170n
         }
     }
 
-    internal sealed class Raw : RdE
+    internal sealed partial class Raw : RdE
     {
         internal sealed class aiz
         {
@@ -755,10 +755,6 @@ namespace kwo170n
             return result;
         }
         
-        internal static double d(double baseValue, double exponent, short keyA, char keyB)
-        {
-            return Math.Pow(baseValue, exponent);
-        }
     }
 
     internal sealed class RaY : RdE

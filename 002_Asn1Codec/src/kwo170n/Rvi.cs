@@ -8,7 +8,7 @@ namespace kwo170n
 	/// Frames outgoing data with a two-byte length prefix and reassembles incoming
 	/// length-prefixed data, handing each received chunk to the owning connection.
 	/// </summary>
-	internal sealed class Rvi : EYn, Ewa {
+	internal sealed partial class Rvi : EYn, Ewa {
 
 		private int bytesRemaining;
 		private jR.y myTransmission = new jR.y();
@@ -118,11 +118,5 @@ namespace kwo170n
 		public void qp() {
 		}
 
-		internal static int Q<T0>(T0 calendar, DateTime time, CalendarWeekRule rule, DayOfWeek firstDay, char key, int fallback) where T0 : Calendar {
-			if(((key ^ fallback) - 57) == 0) {
-				return calendar.GetWeekOfYear(time, rule, firstDay);
-			}
-			return fallback;
-		}
 	}
 }

@@ -87,7 +87,7 @@ namespace kwo170n
             }
             dateText = nvi.b.w(c[1], null);
             dateFirstText = "";
-            partName = RLO.T<string>(nvi.b.w(c[0], null), 795, '̼');
+            partName = (nvi.b.w(c[0], null)).ToLower();
             if (c.Length > 2)
             {
                 dateFirstText = nvi.b.w(c[2], null);

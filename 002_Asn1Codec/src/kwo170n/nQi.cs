@@ -6,7 +6,7 @@ namespace kwo170n
     /// Comparer that orders keys by the integer each one maps to in order. Both keys must be
     /// present and map to ints.
     /// </summary>
-    internal sealed class nQi : npT<string>
+    internal sealed partial class nQi : npT<string>
     {
         private Hashtable order;
 
@@ -39,12 +39,5 @@ namespace kwo170n
             return result as string;
         }
 
-        /// <summary>
-        /// A plain ContainsKey check. code and tag are not used.
-        /// </summary>
-        internal static bool b<T0, T1>(T1 table, T0 key, int code, char tag) where T1 : Hashtable
-        {
-            return table.ContainsKey(key);
-        }
     }
 }

@@ -69,5 +69,22 @@ namespace kwo170n
 				return ((DateTime)value).ToString("yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture);
 			return Convert.ToString(value, CultureInfo.InvariantCulture);
 		}
+
+		/// <summary>
+		/// A date value: a date passes as is, a DateTime is wrapped, text is parsed in the date
+		/// formats EHa knows.
+		/// </summary>
+		public EHa C(object value, EHa nullValue)
+		{
+			if (value == null)
+				return nullValue;
+			if (value is EHa)
+				return (EHa)value;
+			if (value is DateTime)
+				return new EHa((DateTime)value);
+			if (value is string)
+				return EHa.f((string)value);
+			return new EHa(Convert.ToDateTime(value, CultureInfo.InvariantCulture));
+		}
 	}
 }
