@@ -10,6 +10,21 @@ namespace kwo170n
     {
         private Hashtable order;
 
+        /// <summary>
+        /// Holds the keys of order, to be sorted by the integer each maps to.
+        /// </summary>
+        public nQi(Hashtable order) : base(KeysOf(order))
+        {
+            this.order = order;
+        }
+
+        private static string[] KeysOf(Hashtable order)
+        {
+            string[] keys = new string[order.Count];
+            order.Keys.CopyTo(keys, 0);
+            return keys;
+        }
+
         public override int eo(string key0, string key1)
         {
             int num = (int)Eku.S<Hashtable, object>(this.order, key0, 'ɪ', 604);
