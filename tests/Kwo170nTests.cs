@@ -46,5 +46,19 @@ namespace MelmeTro.Tests
       string result = new kwo170n.EEE().lW(new[] { "1" }, new string[0]);
       Assert.Equal(Math.Tan(1), double.Parse(result), 6);
     }
+
+    [Fact]
+    public void DateAddAddsThePartInAnyCase()
+    {
+      object result = new kwo170n.DateAddFunction().kF(new object[] { "Hour", 30, new DateTime(2024, 1, 1, 12, 0, 0) });
+      Assert.Equal(new DateTime(2024, 1, 2, 18, 0, 0), ((kwo170n.EHa)result).yI());
+    }
+
+    [Fact]
+    public void DateDiffCountsWholeUnits()
+    {
+      object hours = new kwo170n.DateDiffFunction().kF(new object[] { "hh", new DateTime(2024, 1, 1, 0, 0, 0), new DateTime(2024, 1, 2, 6, 30, 0) });
+      Assert.Equal(30L, Convert.ToInt64(hours));
+    }
   }
 }
