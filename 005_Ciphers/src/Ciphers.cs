@@ -36,6 +36,10 @@ namespace Ciphers {
 
 			return k;
 		}
+		internal static object CreateFromType<T0>(T0 type, int key1, int key2) where T0 : System.Type
+		{
+			return System.Activator.CreateInstance(type);
+		}
 	}
 
 	internal sealed class RawExtension : PssSignatureEncoder {
@@ -157,6 +161,10 @@ namespace Ciphers {
 
 		protected internal override Asn1Element CreateItem() {
 			return new OptionalExtensionSequence();
+		}
+		internal static bool IsDigitChar(char c, int key1, int key2)
+		{
+			return char.IsDigit(c);
 		}
 	}
 
@@ -330,6 +338,10 @@ namespace Ciphers {
 			}
 
 			return q;
+		}
+		internal static long GetPosition<T0>(T0 stream, int key1, int key2) where T0 : System.IO.Stream
+		{
+			return stream.Position;
 		}
 	}
 

@@ -292,6 +292,10 @@ namespace Ciphers {
                 }
             }
         }
+        void IMetadataHandler.WriteEntry(FeedContext context, AnnotationSource item)
+        {
+            AddEntry(context, item);
+        }
     }
     internal sealed class FeedFileReader : FunctionCall {
         private FeedParser parser;
@@ -350,6 +354,19 @@ namespace Ciphers {
         }
         public OperationInfo GetInfo(FeedContext context) {
             throw new MelmeTro.MIRORELException("info_not_available", "Info is not available for file calls.");
+        }
+        internal static void AddCookie<T0, T1>(T0 cookies, T1 cookie, int key1, int key2)
+        {
+            ((System.Web.HttpCookieCollection)(object)cookies).Add((System.Web.HttpCookie)(object)cookie);
+        }
+        void FunctionCall.Load(string path)
+        {
+            SetLocation(path);
+        }
+
+        void FunctionCall.Execute(FeedContext context, bool includeOutput)
+        {
+            Read(context, includeOutput);
         }
     }
     internal sealed class ScriptFeedParser : ConnectionHandler, CompiledScript {
@@ -774,6 +791,11 @@ namespace Ciphers {
         }
         public void SetKeepWhitespace(bool value) {
             this.state.K = value;
+        }
+        internal struct ChunkBuffer
+        {
+            internal byte[] Bytes;
+            internal uint[] Words;
         }
     }
 }

@@ -141,15 +141,15 @@ namespace Asn1Codec {
 		public void SetResponseHeaders(RequestContext c){
 			if(state.handle == null)
 				state.handle = c.GetCurrentItem() as FeedElement;
-			if(c.output.V.E() > 0){
-				object keyword = (KeywordBase)(c.output.V.o());
+			if(c.output.Formats.GetCount() > 0){
+				object keyword = (KeywordBase)(c.output.Formats.GetFirst());
 				if((KeywordBase)keyword != null){
 					this.operation = ((KeywordBase)keyword).x();
 				}
 			}else{
 				object opName = state.handle.nt("_opname", false);
 				if((object)opName as string != null){
-					this.operation = (OperationInfo)c.output.G.J((string)opName);
+					this.operation = (OperationInfo)c.output.Operations.Get((string)opName);
 				}
 			}			
 		}
@@ -214,6 +214,7 @@ namespace Asn1Codec {
 		}
 	}
 	internal sealed class BreakStatement : ElementBase {
+		void ElementBase.Compile(CodeBuilder c) { this.Visit(c); }
 		private PathNode2 node;
 		public BreakStatement(PathNode2 c){
 			node = c;
@@ -241,6 +242,8 @@ namespace Asn1Codec {
 		}
 	}
 	internal sealed class CachedFeedCall : StoreBase {
+		void StoreBase.Load(string c) { this.SetCacheKey(c); }
+		void StoreBase.Execute(RequestContext c, bool d) { this.Replay(c, d); }
 		private string cacheKey="";
 		private string baseUrl="";
 		private FtpSession.ScratchHolder scratch=new FtpSession.ScratchHolder();

@@ -27,10 +27,19 @@ namespace MelmeTro
     /// <summary>Operation types by name (fileListDir), built once from this assembly and the ones in libdir.</summary>
     private static Hashtable operations;
 
+    /// <summary>The home folder of the last engine made: the application's root outside a web request.</summary>
+    private static string appRoot;
+
     public MIRORELEngine(string home, string libdir)
     {
       this.home = home;
       this.libdir = libdir;
+      appRoot = home;
+    }
+
+    public static string GetAppRoot()
+    {
+      return appRoot;
     }
 
     public void SetPlatformEncodedScripts(bool value) { platformScripts = value; }
@@ -43,11 +52,16 @@ namespace MelmeTro
 
     public void SetHttpParams(HttpClientSettings settings) { http = settings; }
 
-    public void SetInput(Hashtable inputs) { input = inputs; }
+    /// <summary>Takes the inputs and sets up the request context they go into.</summary>
+    public void SetInput(Hashtable inputs)
+    {
+      input = inputs;
+      SetUp();
+    }
 
     /// <summary>
-    /// Calls an operation by its name: the help flag (@infocon) prints its info, otherwise it runs
-    /// with the inputs and its items go to the response stream.
+    /// Calls an operation by its name: it runs with the inputs and its items go to the response
+    /// stream, or with the help flag (@infocon) its info is written instead.
     /// </summary>
     public void Call(string name)
     {
@@ -57,21 +71,23 @@ namespace MelmeTro
         throw new MIRORELException("mirorel:call", "Unknown operation: " + name);
       }
 
+      bool ran = false;
+      Run(operation, ref ran);
+      if (ran)
+        return;
+      // Without the runtime, the help flag still gets the operation's info as it stands.
       if (input.ContainsKey("@infocon"))
       {
         Write(operation.Info() + "\n");
         return;
       }
-
-      bool ran = false;
-      Run(operation, ref ran);
-      if (!ran)
-      {
-        throw new MIRORELException("mirorel:call", "The runtime that runs operations is not in this build; " + name + " cannot run.");
-      }
+      throw new MIRORELException("mirorel:call", "The runtime that runs operations is not in this build; " + name + " cannot run.");
     }
 
-    /// <summary>Runs the operation through the runtime's request context (MIRORELEngine.Run.cs).</summary>
+    /// <summary>Creates the runtime's request context for the inputs (MIRORELEngine.Run.cs).</summary>
+    partial void SetUp();
+
+    /// <summary>Runs the operation in the request context (MIRORELEngine.Run.cs).</summary>
     partial void Run(MIRORELOperation operation, ref bool ran);
 
     public void Compile(string file, string encoding, string lang)
