@@ -1,6 +1,7 @@
 namespace MelmeTro { 
 
-using System; 
+using System;
+using kwo170n;
 using System.IO; 
 using System.Text;
 using System.Threading; 

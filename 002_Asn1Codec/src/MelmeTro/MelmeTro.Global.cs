@@ -104,13 +104,13 @@ namespace MelmeTro
                 builder.Append(imstream.GetLength() > 0 ? StringUtil.BytesToString(imstream.ToBytes()) : "(Empty body)");
                 builder.Append("\r\n");
 
-                _requestLogger.Log(LOG_VERBOSITY, builder.ToString());
+                _requestLogger.Info(LOG_VERBOSITY, builder.ToString());
             }
             catch (Exception ex)
             {
                 // A logging failure is written to the log and never stops the request.
                 if (_requestLogger != null)
-                    _requestLogger.Log(LOG_VERBOSITY, "LOG Request Error:" + ex.Message);
+                    _requestLogger.Info(LOG_VERBOSITY, "LOG Request Error:" + ex.Message);
             }
         }
 
@@ -131,7 +131,7 @@ namespace MelmeTro
             string s = RsaReaderKey.LookupValue<string, NameValueCollection>(ArchiveCompressor.ReadAppSettings('ʝ', 648), "RequestLog", 172, 'ä');
 
             if (!string.IsNullOrEmpty(s))
-                _requestLogger = LogChannel.Acquire(s, LOG_VERBOSITY, null);
+                _requestLogger = Logger.GetLogger(s, LOG_VERBOSITY, null);
 
             // Outside an interactive session the start event runs asynchronously, so application
             // start does not wait for it.
@@ -145,7 +145,7 @@ namespace MelmeTro
             CallEvent(MirorelRequestHandler.WebEndOperation, null);
 
             if (_requestLogger != null)
-                LogChannel.Release(_requestLogger.GetKey());
+                Logger.FreeLogger(_requestLogger.GetCategory());
         }
 
         protected void Application_Error(Object sender, EventArgs e)
@@ -176,6 +176,6 @@ namespace MelmeTro
 
         }
 
-        private static LogChannel _requestLogger = null;
+        private static Logger _requestLogger = null;
     }
 }

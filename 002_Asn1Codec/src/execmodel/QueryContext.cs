@@ -98,7 +98,7 @@ namespace execmodel
         {
             if (!IsLoggerAvailable())
                 return;
-            LogChannel.Find(logFile).Log(verbosity, message);
+            MelmeTro.Logger.GetLogger(logFile).Info(verbosity, message);
         }
 
         public static void Logout(string message)
