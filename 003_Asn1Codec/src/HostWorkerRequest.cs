@@ -394,7 +394,7 @@ namespace Asn1Codec
     {
       internal object Owner;
       internal byte[] Buffer;
-      internal TlsSessionState Response;
+      internal TlsContext Response;
       internal ByteBuffer Headers;
       internal ByteSource Status;
       internal CacheEntry Cache;
@@ -413,7 +413,7 @@ namespace Asn1Codec
       internal EntryList Stream;
       internal long Length;
       internal string Query;
-      internal IByteStream Session;
+      internal IBufferStream Session;
       internal IFileSink Lock;
 
       internal RequestState()

@@ -41,7 +41,7 @@ namespace Asn1Codec {
     }
 
     public void Close() {
-      ProgressSink.CloseStream<Stream>(stream, '\u01B7', '\u01B4');
+      SecondaryForwarder.CloseStream<Stream>(stream, '\u01B7', '\u01B4');
     }
 
     public long Position() {
@@ -119,15 +119,15 @@ namespace Asn1Codec {
       return result;
     }
     public void Seek(long pos) {
-      StaticTable.SeekStream<Stream>(stream, pos, SeekOrigin.Begin, 746, 666);
+      StaticHeaderTable.SeekStream<Stream>(stream, pos, SeekOrigin.Begin, 746, 666);
     }
 
     public void SetLength(long newLength) {
-      DotUnstuffingStream.ResizeStream<Stream>(stream, newLength, 914, 1012);
+      DotStuffedFileReader.ResizeStream<Stream>(stream, newLength, 914, 1012);
     }
 
     public void WriteByte(int b) {
-      ReadAheadStream.PutByte<Stream>(stream, (byte)b, '\u0353', 816);
+      BufferedStream.PutByte<Stream>(stream, (byte)b, '\u0353', 816);
     }
 
     public void Write(byte[] b) {
@@ -135,7 +135,7 @@ namespace Asn1Codec {
     }
 
     public void WriteBlock(byte[] b, int off, int len) {
-      PacketCapture.WriteToStream<Stream>(stream, b, off, len, '\u016B', '\u013D');
+      RawPcapSniffer.WriteToStream<Stream>(stream, b, off, len, '\u016B', '\u013D');
     }
 
     /// <summary>

@@ -10,11 +10,11 @@ namespace Ciphers
 	{
 		private const string ContentType = "application/xml";
 		private TextBuilder contentsVar;
-		private EncodingFactory.FormatterHolder holder;
+		private RipemdAlgorithm.RipemdFeed holder;
 
 		public FormattedFeedWriter(MIRORELFeedFormatter formatter)
 		{
-			this.holder = new EncodingFactory.FormatterHolder();
+			this.holder = new RipemdAlgorithm.RipemdFeed();
 
 			this.holder.Formatter = null;
 			this.holder.Formatter = formatter;
@@ -89,6 +89,20 @@ namespace Ciphers
 		internal static System.Data.Common.DbTransaction GetTransaction<T0>(T0 command, int seed, char key) where T0 : System.Data.Common.DbCommand
 		{
 			return command.Transaction;
+		}
+		void IMetadataHandler.WriteEntry(FeedContext context, AnnotationSource item)
+		{
+			WriteItem(context, item);
+		}
+
+		void IFeedHandler.SetResponseHeaders(FeedContext context)
+		{
+			WriteFeedStart(context);
+		}
+
+		void IFeedHandler.CompleteWriting(FeedContext context)
+		{
+			WriteFeedEnd(context);
 		}
 	}
 }

@@ -31,8 +31,8 @@ namespace Asn1Codec
 
 		public DiagnosticLogger config = null;
 
-		private readonly string libdir;
-		private CatalogPath routes;
+		private readonly MirorelRequestHandler host;
+		private FormatterLoader registry = new FormatterLoader();
 		private Hashtable items = new Hashtable();
 		private Hashtable objects = new Hashtable();
 		private Stack sources = new Stack();
@@ -40,12 +40,16 @@ namespace Asn1Codec
 		private Stack metas = new Stack();
 		private Stack operations = new Stack();
 
-		public RequestContext(string home, string libdir, DateBound callback, OutputStream input, OutputStream output)
+		public RequestContext(MirorelRequestHandler host, DateBound callback, OutputStream input, OutputStream output)
 		{
-			this.libdir = libdir;
+			this.host = host;
+			config = host.GetRequestSink();
 			inputBuffer = input;
 			source = output;
-			resultStack.Push(home);
+			resultStack.Push(host.GetConfigPath());
+			// Types are found through the imports of the request, then the host's assemblies.
+			ProxySettings types = new ReflectionResolver(host.GetRequestHandle(), host.GetErrorContext());
+			this.output.T = new ImportResolver(types, host.GetRequestHandle());
 
 			FeedElement inputItem = new FeedElement(InputItemName);
 			FeedElement metaItem = new FeedElement(MetaItemName);
@@ -62,14 +66,49 @@ namespace Asn1Codec
 		/// <summary>The assemblies of the library folder, where the operations and formatters are found.</summary>
 		public CatalogPath GetRouteTable()
 		{
-			if (routes == null)
-				routes = new AssemblyLoader(libdir, config);
-			return routes;
+			return host.GetRequestHandle();
+		}
+
+		/// <summary>Resolves the type names of operations, formatters and compiled scripts.</summary>
+		public ProxySettings GetWriter()
+		{
+			return output.T;
+		}
+
+		public SessionOptions GetOutputSettings()
+		{
+			return output;
+		}
+
+		public MIRORELFormatter GetFormatter(string name)
+		{
+			return registry.GetFormatter(name, this);
+		}
+
+		public MIRORELItemFormatter GetItemFormatter(string name)
+		{
+			return registry.GetItemFormatter(name, this);
+		}
+
+		public MIRORELFeedFormatter GetFeedFormatter(string name)
+		{
+			return registry.GetFeedFormatter(name, this);
 		}
 
 		public FeedElement FindItem(string name)
 		{
 			return name == null ? null : (FeedElement)items[name.ToLower()];
+		}
+
+		public FeedElement GetOrAddItem(string name)
+		{
+			FeedElement item = FindItem(name);
+			if (item == null)
+			{
+				item = new FeedElement(name);
+				items[name.ToLower()] = item;
+			}
+			return item;
 		}
 
 		public FeedElement CreateItem()
@@ -94,6 +133,13 @@ namespace Asn1Codec
 		public FeedElement PeekItem() { return metas.Count == 0 ? null : (FeedElement)metas.Peek(); }
 
 		public FeedElement PopItem() { return metas.Count == 0 ? null : (FeedElement)metas.Pop(); }
+
+		/// <summary>The request's own meta item, under the ones of the operations it calls.</summary>
+		public FeedElement GetCurrentItem()
+		{
+			object[] stack = metas.ToArray();
+			return stack.Length == 0 ? null : (FeedElement)stack[stack.Length - 1];
+		}
 
 		public void PushOperation(object writer) { operations.Push(writer); }
 
@@ -142,24 +188,30 @@ namespace Asn1Codec
 				objects.Remove(name.ToLower());
 		}
 
-		/// <summary>Runs an operation found by its name (fileListDir).</summary>
+		public MIRORELOperation GetOperation(string name)
+		{
+			return registry.GetOperation(name, this);
+		}
+
+		/// <summary>Runs an operation found by its name (fileListDir) in the request's types.</summary>
 		public void RunOperation(string name, FeedElement input, DateBound callback, FeedElement output, FeedElement meta)
 		{
-			MIRORELOperation operation = MIRORELEngine.CreateOperation(name, libdir);
-			if (operation == null)
-				throw new MIRORELException("mirorel:call", "Unknown operation: " + name);
-			ExecuteOperation(operation, input, callback, output, meta);
+			Execute(new OperationInvoker(name), input, callback, output, meta);
+		}
+
+		public void ExecuteOperation(MIRORELOperation operation, FeedElement input, DateBound callback, FeedElement output, FeedElement meta)
+		{
+			Execute(new OperationInvoker(operation), input, callback, output, meta);
 		}
 
 		/// <summary>
-		/// Runs an operation with the given items on top of the stacks. The OperationContext takes the
-		/// writer off the operation stack; with no callback the current writer is pushed again for it.
+		/// Runs an operation with the given items on top of the stacks. The invoker takes the writer
+		/// off the operation stack; with no callback the current writer is pushed again for it.
 		/// </summary>
-		public void ExecuteOperation(MIRORELOperation operation, FeedElement input, DateBound callback, FeedElement output, FeedElement meta)
+		private void Execute(OperationInvoker invoker, FeedElement input, DateBound callback, FeedElement output, FeedElement meta)
 		{
-			if (output == null)
-				output = new FeedElement();
-			PushSource(output);
+			if (output != null)
+				PushSource(output);
 			if (input != null)
 				PushInput(input);
 			if (meta != null)
@@ -167,11 +219,12 @@ namespace Asn1Codec
 			PushOperation(callback != null ? callback : operations.Peek());
 			try
 			{
-				operation.Exec(new OperationContext(this));
+				invoker.Run(this, false);
 			}
 			finally
 			{
-				PopSource();
+				if (output != null)
+					PopSource();
 				if (input != null)
 					PopResultItem();
 				if (meta != null)
@@ -212,12 +265,11 @@ namespace Asn1Codec
 		{
 			if (callback == null)
 				throw new MIRORELException("newCleanContext", "Callback can't be null.");
-			RequestContext copy = new RequestContext((string)resultStack.Peek(), libdir, callback, input, output);
+			RequestContext copy = new RequestContext(host, callback, input, output);
 			FeedElement meta = PeekItem();
 			copy.items[MetaItemName] = meta;
 			copy.PopItem();
 			copy.PushItem(meta);
-			copy.config = config;
 			foreach (DictionaryEntry entry in objects)
 				copy.objects[entry.Key] = entry.Value;
 			return copy;
@@ -227,18 +279,18 @@ namespace Asn1Codec
 		/// Reads the @ switches of the input item into the output settings; a switch the settings do
 		/// not know is taken off the input.
 		/// </summary>
-		public void ApplyInputDirectives()
+		public void ApplyFormatOptions()
 		{
 			FeedElement input = FindItem(InputItemName);
 			FeedElement meta = PeekItem();
-			ArrayList names = new ArrayList(input.GetAttributeHash().Keys);
+			ObjectStack2 names = input.SelectItems(null, false);
 			bool formatSet = false;
-			foreach (string attr in names)
+			for (int index = 0; index < names.GetCount(); index++)
 			{
-				string name = attr;
+				string name = (string)names.GetAt(index);
 				if (!name.StartsWith("@"))
 					continue;
-				string value = input.GetValue(name);
+				string value = (string)input.FindValues(name, true).GetAt(0);
 
 				if (name == "@format")
 				{
@@ -254,6 +306,17 @@ namespace Asn1Codec
 					output.o = "rss";
 				else if (name == "@atom")
 					output.o = "atom";
+				else if (name == "@jsonp" || name == "@callback")
+				{
+					output.o = "jsonp";
+					if (String.IsNullOrEmpty(value))
+						value = input.GetValue("callback");
+					if (String.IsNullOrEmpty(value))
+						value = input.GetValue("jsonp");
+					if (String.IsNullOrEmpty(value))
+						value = "jsonpResponse";
+					output.c = value;
+				}
 				else if (name == "@csv")
 					output.o = "csv";
 				else if (name == "@tsv")
@@ -265,7 +328,10 @@ namespace Asn1Codec
 						output.o = "console";
 				}
 				else if (name == "@infocon")
+				{
+					output.Format = "info";
 					output.o = "infocon";
+				}
 				else if (name == "@ctable")
 					output.TableFormat = true;
 				else if (name == "@csize")

@@ -306,6 +306,7 @@ namespace Asn1Codec
 	/// </summary>
 	internal sealed class OperationInvoker : StoreBase, DateBound
 	{
+		void DateBound.WriteEntry(RequestContext context, FeedElement item) { this.EmitItem(context, item); }
 		private class State
 		{
 			public System.String Name = null;
@@ -509,7 +510,7 @@ namespace Asn1Codec
 			}
 		}
 
-		public void EmitItem(RequestContext context, FeedElement item)
+		public void WriteEntry(RequestContext context, FeedElement item)
 		{
 			// Items are forwarded only when a writer was captured during Invoke. Before that, or
 			// with no previous operation, they are dropped.
@@ -522,7 +523,7 @@ namespace Asn1Codec
 				if (current != top)
 					(current as FeedElement).CopyAttributes(top);
 
-				parentWriter.EmitItem(context, item);
+				parentWriter.WriteEntry(context, item);
 			}
 		}
 	}
@@ -532,6 +533,7 @@ namespace Asn1Codec
 	/// </summary>
 	internal class ScriptInvoker : StoreBase, DateBound
 	{
+		void DateBound.WriteEntry(RequestContext context, FeedElement item) { this.EmitItem(context, item); }
 		private DateBound parentWriter;
 		private RequestContext callerContext;
 		private FeedElement resultItem;
@@ -747,7 +749,7 @@ namespace Asn1Codec
 
 			}
 		}
-		public virtual void EmitItem(RequestContext context, FeedElement item)
+		public virtual void WriteEntry(RequestContext context, FeedElement item)
 		{
 			// The source item is detached and refilled with each emitted item, then detached again
 			// after forwarding. The same object is reused for every item.
@@ -763,7 +765,7 @@ namespace Asn1Codec
 			// block.
 			callerContext.PushItem((FeedElement)current);
 			state.Pushed = true;
-			parentWriter.EmitItem(callerContext, sourceItem);
+			parentWriter.WriteEntry(callerContext, sourceItem);
 			sourceItem.SetOwner(null);
 
 			if (page.GetRootKeyWord() != null && page.GetRootKeyWord().GetCache() != null)
@@ -932,14 +934,14 @@ namespace Asn1Codec
 			}
 		}
 
-		public override void EmitItem(RequestContext context, FeedElement item)
+		public override void WriteEntry(RequestContext context, FeedElement item)
 		{
 			// Every item is counted, including items emitted when no writer was captured.
 			itemCount++;
 
 			if (parentWriter != null)
 			{
-				parentWriter.EmitItem(context, item);
+				parentWriter.WriteEntry(context, item);
 			}
 
 			if (page.GetRootKeyWord() != null && page.GetRootKeyWord().GetCache() != null)
