@@ -48,7 +48,7 @@ namespace Asn1Codec {
         public void ReadOutputBytes() {
             this.ProcessMessage();
         }
-        protected internal override string ApplySetting(IConfigReader setting) {
+        protected internal override string ApplyConfigProperty(IConfigReader setting) {
             bool notMatched = !setting.X("processAttachments");
             if (!notMatched) {
                 notMatched = !setting.t();
@@ -69,20 +69,20 @@ namespace Asn1Codec {
                     if (!notMatched) {
                         return this.socket.ReadConfig(setting);
                     }
-                    return base.ApplySetting(setting);
+                    return base.ApplyConfigProperty(setting);
                 }
             }
             return "";
         }
         private void ProcessMessage() {
             object output = new ByteBuffer2();
-            this.state.Algorithm.G(this.GetHeaderList());
+            this.state.Algorithm.G(this.GetHeaders());
             this.state.Algorithm.u(this.GetBodyBytes());
             this.state.Algorithm.d();
             bool notFound = !PgpMessageUtil.HasValidSignature(this.state.Algorithm);
             if (!notFound) {
                 PgpMessageUtil.BuildMimeMessage(this.state.Algorithm, this.socket, this.state.IsEncrypted, ((SessionBase) this).M.i(), this.state.Parameters, output as ByteBuffer2);
-                this.AppendBody((output as ByteBuffer2).j());
+                this.AppendBodyBytes((output as ByteBuffer2).j());
             } else {
                 throw new OpmlException(136, "The required message of OpenPGP could not be found.");
             }

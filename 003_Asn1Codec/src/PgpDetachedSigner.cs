@@ -62,7 +62,7 @@ namespace Asn1Codec {
         public void GetHost() {
             this.Execute(2);
         }
-        protected internal override string ApplySetting(IConfigReader setting) {
+        protected internal override string ApplyConfigProperty(IConfigReader setting) {
             bool notMatched = !setting.X("processAttachments");
             if (!notMatched) {
                 notMatched = !setting.t();
@@ -93,13 +93,13 @@ namespace Asn1Codec {
                         if (!notMatched) {
                             return HtmlRenderer.ReadConfig(setting);
                         }
-                        return base.ApplySetting(setting);
+                        return base.ApplyConfigProperty(setting);
                     }
                 }
             }
             return "";
         }
-        protected internal override bool ShouldUseTempFile() {
+        protected internal override bool GetPollInterval() {
             bool useTempFile = false;
             return useTempFile;
         }

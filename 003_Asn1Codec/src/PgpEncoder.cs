@@ -63,7 +63,7 @@ namespace Asn1Codec {
         public void GetQuoteChar() {
             this.Execute(2);
         }
-        protected internal override string ApplySetting(IConfigReader setting) {
+        protected internal override string ApplyConfigProperty(IConfigReader setting) {
             bool notMatched = !setting.X("processAttachments");
             if (!notMatched) {
                 notMatched = !setting.t();
@@ -94,24 +94,24 @@ namespace Asn1Codec {
                         if (!notMatched) {
                             return processor.ReadConfig(setting);
                         }
-                        return base.ApplySetting(setting);
+                        return base.ApplyConfigProperty(setting);
                     }
                 }
             }
             return "";
         }
-        protected internal override bool IsMimeEnabled() {
+        protected internal override bool UpdateDeadline() {
             bool enabled = false;
             return enabled;
         }
         private void ProcessMessage(int mode) {
             object buffer = new ByteBuffer2();
-            ((ByteBuffer2) buffer).u(((SessionBase) this).M.i(this.GetPasswordString()));
+            ((ByteBuffer2) buffer).u(((SessionBase) this).M.i(this.IsRunningOnMono()));
             processor.SetInputStream(null);
             processor.SetPublicKeyringPath((string) null);
             processor.SetInputMessage(((ByteBuffer2) buffer).j());
             PgpMessageUtil.WriteSignedOutput(processor, mode, completion.IsDone, buffer as ByteBuffer2);
-            this.SetPassword((buffer as ByteBuffer2).Q());
+            this.SetTls12SignatureAlgorithms((buffer as ByteBuffer2).Q());
         }
         private void ProcessAttachments(int mode) {
             this.ProcessMessage(mode);
