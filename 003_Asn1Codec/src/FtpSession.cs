@@ -199,17 +199,17 @@ namespace Asn1Codec
             multilineResponse = "";
             virtualHostName = "";
             dataLocalPort = 0;
-            SetHandlers(owner);
+            AssignCallbacks(owner);
             Initialize();
         }
 
-        public override void SetHandlers(object handlers)
+        public override void AssignCallbacks(object handlers)
         {
             if (handlers is IJobSink)
             {
                 eventSink = (IJobSink)handlers;
             }
-            base.SetHandlers(handlers);
+            base.AssignCallbacks(handlers);
         }
 
         private void Initialize()
@@ -236,13 +236,13 @@ namespace Asn1Codec
             ConnectToUrl("");
         }
 
-        public override void OnOpenChanged(bool disposing)
+        public override void ReleaseResources(bool disposing)
         {
             if (dataChannel != null)
             {
                 dataChannel.Dispose();
             }
-            base.OnOpenChanged(disposing);
+            base.ReleaseResources(disposing);
         }
 
         private string DecodeUrlPart(string value)
@@ -554,7 +554,7 @@ namespace Asn1Codec
             }
         }
 
-        protected internal override string ApplySetting(IConfigReader entry)
+        protected internal override string ApplyConfigProperty(IConfigReader entry)
         {
             if (entry.IsKey("BlockConnectOnPASV") || entry.IsKey("ConnectDIFirst"))
             {
@@ -917,7 +917,7 @@ namespace Asn1Codec
             }
             else
             {
-                return base.ApplySetting(entry);
+                return base.ApplyConfigProperty(entry);
             }
             return "";
         }
@@ -1169,7 +1169,7 @@ namespace Asn1Codec
                 argument = argument.Replace("\r", "").Replace("\n", "");
                 line = MessageBuilder.Format<string, string, string>(line, " ", argument, 270, 'ů');
             }
-            WriteLog(0, command == "PASS" ? command + " ********" : line);
+            OnStatus(0, command == "PASS" ? command + " ********" : line);
             responseComplete = false;
             SetText(AtomFeed.ConcatValues<string, string>(line, "\r\n", 22, 47));
             if (waitForResponse)
@@ -1196,7 +1196,7 @@ namespace Asn1Codec
             while (!done)
             {
                 ReceiveUntilDone();
-                WriteLog(1, ResponseText);
+                OnStatus(1, ResponseText);
                 if (StringLengthHelper.LengthOf<string>(ResponseText, 262, 293) == 0)
                 {
                     continue;
@@ -1749,7 +1749,7 @@ namespace Asn1Codec
                         }
                         catch (OpmlException ex)
                         {
-                            ReportMessage(ex.GetCode(), "Could not open a connection bound to a specific interface, trying INADDR_ANY.");
+                            OnErrorReported(ex.GetCode(), "Could not open a connection bound to a specific interface, trying INADDR_ANY.");
                             dataChannel.SetLocalHost("");
                             dataChannel.GetHost();
                         }
@@ -1764,7 +1764,7 @@ namespace Asn1Codec
                     }
                     else
                     {
-                        ReportMessage(ProtocolErrorCode, "Unexpected server reply.");
+                        OnErrorReported(ProtocolErrorCode, "Unexpected server reply.");
                     }
                 }
                 else
@@ -1876,7 +1876,7 @@ namespace Asn1Codec
             return isPrivate ? remoteHost : reportedAddress;
         }
 
-        internal override void OverrideProtocolVersion()
+        internal override void UpdateEffectiveMode()
         {
             protocolVersion = 3;
         }
@@ -1941,7 +1941,7 @@ namespace Asn1Codec
                 {
                     ReceiveUntilDone();
                     SetReadEnabled(false);
-                    WriteLog(1, ResponseText);
+                    OnStatus(1, ResponseText);
                 }
                 while (StringLengthHelper.LengthOf<string>(ResponseText, 465, 498) == 0 || (multilineBanner && !CharClassifier.IsDigitChar(TripleDesCore.GetCharAt<string>(ResponseText, 0, 676, 655), 'Ţ', 277)));
 
@@ -2006,7 +2006,7 @@ namespace Asn1Codec
                     parts[2] = ":";
                     parts[3] = GetRemotePort();
                     parts[4] = ".";
-                    WriteLog(2, TextValue2.JoinStrings(parts, 161, '°'));
+                    OnStatus(2, TextValue2.JoinStrings(parts, 161, '°'));
                     SetTcpKeepAlive(true);
                     StartControlConnection();
                 }
@@ -2071,7 +2071,7 @@ namespace Asn1Codec
                         }
                         catch (OpmlException ex)
                         {
-                            ReportMessage(ProtocolErrorCode, AtomFeed.ConcatValues<string, string>("Failed to send ABOR command: ", OpmlException.GetErrorText(ex), 736, 729));
+                            OnErrorReported(ProtocolErrorCode, AtomFeed.ConcatValues<string, string>("Failed to send ABOR command: ", OpmlException.GetErrorText(ex), 736, 729));
                             action = ActionIdle;
                         }
                     }
@@ -2235,7 +2235,7 @@ namespace Asn1Codec
                                     {
                                         if (ex.GetCode() == SessionBase.TimeoutErrorCode)
                                         {
-                                            WriteLog(2, "Forcing disconnection from FTP server.");
+                                            OnStatus(2, "Forcing disconnection from FTP server.");
                                         }
                                         ReportError(ex);
                                     }
@@ -2585,7 +2585,7 @@ namespace Asn1Codec
                 }
                 catch (Exception ex)
                 {
-                    ReportMessage(PreserveTimeErrorCode, AtomFeed.ConcatValues<string, string>("Failed to preserve file time. Error: ", OpmlException.GetErrorText(ex), 556, 533));
+                    OnErrorReported(PreserveTimeErrorCode, AtomFeed.ConcatValues<string, string>("Failed to preserve file time. Error: ", OpmlException.GetErrorText(ex), 556, 533));
                 }
             }
 
@@ -2836,7 +2836,7 @@ namespace Asn1Codec
             }
         }
 
-        public override void OnMessageEvent(string direction, int code, string message, string unused)
+        public override void RaiseStatus(string direction, int code, string message, string unused)
         {
             if (eventSink != null)
             {
@@ -2844,7 +2844,7 @@ namespace Asn1Codec
             }
         }
 
-        public override void OpenMime(int direction)
+        public override void OnProgress(int direction)
         {
             if (synchronizeDirEvents && ((ScriptSession)this).eventThread != null && (object)HashtableUtil.CurrentThread() != (object)((ScriptSession)this).eventThread)
             {
@@ -2857,7 +2857,7 @@ namespace Asn1Codec
             }
         }
 
-        public override void NotifyBytes(int direction, long bytesTransferred, byte[] text)
+        public override void OnDataWritten(int direction, long bytesTransferred, byte[] text)
         {
             if (synchronizeDirEvents && ((ScriptSession)this).eventThread != null && (object)HashtableUtil.CurrentThread() != (object)((ScriptSession)this).eventThread)
             {
@@ -2870,7 +2870,7 @@ namespace Asn1Codec
             }
         }
 
-        public override void CloseMime(int direction)
+        public override void OnFinished(int direction)
         {
             if (synchronizeDirEvents && ((ScriptSession)this).eventThread != null && (object)HashtableUtil.CurrentThread() != (object)((ScriptSession)this).eventThread)
             {
@@ -2883,7 +2883,7 @@ namespace Asn1Codec
             }
         }
 
-        public override void ReportMessage(int code, string message)
+        public override void OnErrorReported(int code, string message)
         {
             if (eventSink != null)
             {
@@ -2891,7 +2891,7 @@ namespace Asn1Codec
             }
         }
 
-        public override void WriteLog(int level, string message)
+        public override void OnStatus(int level, string message)
         {
             if (eventSink != null)
             {

@@ -309,24 +309,24 @@ namespace Asn1Codec
 			ExpectedCode = DefaultPort;
 		}
 
-		public override void SetHandlers(object handler)
+		public override void AssignCallbacks(object handler)
 		{
 			if (handler is IEventSink)
 			{
 				state.SecurityStatus = (IEventSink)handler;
 			}
 
-			base.SetHandlers(handler);
+			base.AssignCallbacks(handler);
 		}
 
-		public override void SetStatus(int mechanism)
+		public override void SetStage(int mechanism)
 		{
 			if (mechanism == 6)
 			{
 				((ProxySocket)this).UseSystemSspi = true;
 			}
 
-			base.SetStatus(mechanism);
+			base.SetStage(mechanism);
 		}
 
 		public override void OnCharset(int charset)
@@ -342,7 +342,7 @@ namespace Asn1Codec
 			}
 		}
 
-		protected internal override string ApplySetting(IConfigReader setting)
+		protected internal override string ApplyConfigProperty(IConfigReader setting)
 		{
 			if (setting.X("AlwaysReturnUIDs"))
 			{
@@ -512,7 +512,7 @@ namespace Asn1Codec
 					return NumberBlock.JoinPair<object, object>("", base.GetAlgorithm(), 396, 457);
 				}
 
-				SetStatus(setting.C());
+				SetStage(setting.C());
 			}
 			else if (setting.X("IncludeHeaders"))
 			{
@@ -543,7 +543,7 @@ namespace Asn1Codec
 			}
 			else
 			{
-				return base.ApplySetting(setting);
+				return base.ApplyConfigProperty(setting);
 			}
 
 			return "";
@@ -1256,7 +1256,7 @@ namespace Asn1Codec
 			catch (Exception ex)
 			{
 				OpmlException error = new OpmlException(ex);
-				ReportMessage(error.GetCode(), error.FormatMessage());
+				OnErrorReported(error.GetCode(), error.FormatMessage());
 				return PemEncodingHelper.fh(messageText.r(), null) as string;
 			}
 		}
@@ -1442,7 +1442,7 @@ namespace Asn1Codec
 						// progress events are raised.
 						if (this.gF != 19)
 						{
-							OpenMime(1);
+							OnProgress(1);
 						}
 
 						SetSendPayload(SessionBase.v);
@@ -1487,7 +1487,7 @@ namespace Asn1Codec
 
 						if (this.gF != 19)
 						{
-							CloseMime(1);
+							OnFinished(1);
 						}
 
 						// Restores line-based reading once the literal has been fully consumed.
@@ -2230,7 +2230,7 @@ namespace Asn1Codec
 			{
 				// The announced size is the header text plus the final CRLF pair.
 				Buffers[1].U = StringLengthHelper.J<string>(text, 958, 925) + 4;
-				OpenMime(1);
+				OnProgress(1);
 			}
 
 			string trimmed = PemEncodingHelper.TrimLastLineBreak(text) as string;
@@ -2290,7 +2290,7 @@ namespace Asn1Codec
 
 				written += 2;
 				WriteDebugEvent(1, written, "\r\n");
-				CloseMime(1);
+				OnFinished(1);
 			}
 		}
 
@@ -2355,7 +2355,7 @@ namespace Asn1Codec
 					}
 					else if (!PemEncodingHelper.EqualsIgnoreCase(encoding, "7bit") && !PemEncodingHelper.EqualsIgnoreCase(encoding, "8bit") && !PemEncodingHelper.EqualsIgnoreCase(encoding, "binary"))
 					{
-						ReportMessage(ErrorProtocol, MessageBuilder.M<string, string, string>("Unknown content encoding \"", encoding, "\".", 90, ';'));
+						OnErrorReported(ErrorProtocol, MessageBuilder.M<string, string, string>("Unknown content encoding \"", encoding, "\".", 90, ';'));
 					}
 				}
 			}
@@ -2480,7 +2480,7 @@ namespace Asn1Codec
 			}
 
 			Buffers[1].U = total;
-			OpenMime(1);
+			OnProgress(1);
 			if (total < 0)
 			{
 				this.WriteDecodedChunk(ResponseText, received);
@@ -2503,7 +2503,7 @@ namespace Asn1Codec
 				}
 			}
 
-			CloseMime(1);
+			OnFinished(1);
 			// Text decoding later uses the message charset for full-body fetches and the part's
 			// own charset for decoded part fetches.
 			if (this.gF == ActionFetchPart && StringLengthHelper.J<string>(messageCharset, 146, 177) > 0)
@@ -2546,9 +2546,9 @@ namespace Asn1Codec
 		{
 			// Any non-empty continuation line is masked in the log because it carries
 			// authentication data.
-			this.WriteLog(0, line.Length > 0 ? "********" : line);
+			this.OnStatus(0, line.Length > 0 ? "********" : line);
 			this.SendText(line, "\r\n");
-			this.WriteLog(1, ResponseText);
+			this.OnStatus(1, ResponseText);
 			// The tag checked here comes from the counter, so it matches the last command sent by
 			// ExecuteCommand.
 			if (checkResult && !TripleDesHelper.MatchStrings<string, string>(ResponseText, NumberBlock.JoinPair<object, object>(state.ContextFlags, " OK ", 196, 129), 14, 61))
@@ -2604,7 +2604,7 @@ namespace Asn1Codec
 				logText = tag + " " + command + " ********";
 			}
 
-			this.WriteLog(0, logText);
+			this.OnStatus(0, logText);
 			base.SetText(AtomFeed.ConcatValues<string, string>(text, "\r\n", 758, 719));
 			// When a literal is present, the first line read here is expected to be the server's
 			// "+" continuation. The literal is sent only after that line arrives.
@@ -2615,15 +2615,15 @@ namespace Asn1Codec
 
 			if (literal != null)
 			{
-				this.WriteLog(1, ResponseText);
-				this.WriteLog(0, literal);
+				this.OnStatus(1, ResponseText);
+				this.OnStatus(0, literal);
 				base.SetText(literal);
 				this.SendBytes2(SessionBase.apw);
 			}
 
 			while (awaitResponse)
 			{
-				this.WriteLog(1, ResponseText);
+				this.OnStatus(1, ResponseText);
 				if (TripleDesHelper.MatchStrings<string, string>(ResponseText, "*", 794, 809))
 				{
 					// While ApplySort has set ServerPort to ActionSort, untagged lines are read as
@@ -2822,7 +2822,7 @@ namespace Asn1Codec
 			this.PerformAction(action);
 		}
 
-		internal override void OverrideProtocolVersion()
+		internal override void UpdateEffectiveMode()
 		{
 			base.PO = 3;
 		}
@@ -2860,7 +2860,7 @@ namespace Asn1Codec
 				if (this.gF == ActionIdleStart)
 				{
 					base.SetText("DONE\r\n");
-					this.WriteLog(0, "DONE");
+					this.OnStatus(0, "DONE");
 					return;
 				}
 
@@ -2918,7 +2918,7 @@ namespace Asn1Codec
 					{
 						if (!IsConnected2())
 						{
-							this.WriteLog(2, "Connecting to IMAP server.");
+							this.OnStatus(2, "Connecting to IMAP server.");
 							this.mailboxSelected = false;
 							ReceiveAll();
 							bool greetingRead = false;
@@ -2945,7 +2945,7 @@ namespace Asn1Codec
 									// agrees.
 									ReceiveUntilDone();
 									greetingRead = true;
-									this.WriteLog(1, ResponseText);
+									this.OnStatus(1, ResponseText);
 									this.ExecuteCommand("STARTTLS");
 									StartSsl();
 									break;
@@ -2966,7 +2966,7 @@ namespace Asn1Codec
 							if (!greetingRead)
 							{
 								ReceiveUntilDone();
-								this.WriteLog(1, ResponseText);
+								this.OnStatus(1, ResponseText);
 							}
 						}
 
@@ -3068,7 +3068,7 @@ namespace Asn1Codec
 						if (IsConnected2())
 						{
 							this.ExecuteCommand("LOGOUT");
-							this.WriteLog(2, "Forcing disconnection from IMAP server.");
+							this.OnStatus(2, "Forcing disconnection from IMAP server.");
 							StartConnection(false);
 						}
 
@@ -3643,9 +3643,9 @@ namespace Asn1Codec
 			return this.messageText.r();
 		}
 
-		public override void OnReceived(byte[] data, bool last)
+		public override void RaiseDataReceived(byte[] data, bool last)
 		{
-			base.OnReceived(data, last);
+			base.RaiseDataReceived(data, last);
 			if (this.gF == ActionIdleWait)
 			{
 				if (ResponseText != null)
@@ -3681,7 +3681,7 @@ namespace Asn1Codec
 			}
 		}
 
-		public override void OnMessageEvent(string direction, int code, string text, string extra)
+		public override void RaiseStatus(string direction, int code, string text, string extra)
 		{
 			if (state.SecurityStatus != null)
 			{
@@ -3689,7 +3689,7 @@ namespace Asn1Codec
 			}
 		}
 
-		public override void OpenMime(int channel)
+		public override void OnProgress(int channel)
 		{
 			if (state.SecurityStatus != null)
 			{
@@ -3697,7 +3697,7 @@ namespace Asn1Codec
 			}
 		}
 
-		public override void CloseMime(int channel)
+		public override void OnFinished(int channel)
 		{
 			if (state.SecurityStatus != null)
 			{
@@ -3730,7 +3730,7 @@ namespace Asn1Codec
 			OnFlagChanged(name, value);
 		}
 
-		public override void WriteLog(int level, string text)
+		public override void OnStatus(int level, string text)
 		{
 			this.ReportProgress(0);
 			if (state.SecurityStatus != null)

@@ -95,7 +95,7 @@ namespace Asn1Codec {
         public void GetOutputPath() {
             this.ProcessMessage();
         }
-        protected internal override string ApplySetting(IConfigReader setting) {
+        protected internal override string ApplyConfigProperty(IConfigReader setting) {
             bool notMatched = !setting.X("processAttachments");
             if (!notMatched) {
                 notMatched = !setting.t();
@@ -115,7 +115,7 @@ namespace Asn1Codec {
                     if (!notMatched) {
                         return B.O.ReadConfig(setting);
                     }
-                    return base.ApplySetting(setting);
+                    return base.ApplyConfigProperty(setting);
                 }
             }
             return "";

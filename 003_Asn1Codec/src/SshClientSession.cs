@@ -637,7 +637,7 @@ namespace Asn1Codec
 					{
 						reconnectEnabled = true;
 					}
-					ReleaseConnection();
+					FinishConnectCleanup();
 				}
 			}
 		}
@@ -659,7 +659,7 @@ namespace Asn1Codec
 					}
 					catch (Exception ex)
 					{
-						SetConnection(false);
+						StartConnection(false);
 						if (ex is CryptoException)
 						{
 							throw new CryptoException(ex);
@@ -673,7 +673,7 @@ namespace Asn1Codec
 					{
 						reconnectEnabled = false;
 						Channels.Clear();
-						SetConnection(false);
+						StartConnection(false);
 					}
 				}
 			}
@@ -684,12 +684,12 @@ namespace Asn1Codec
 			authenticated = false;
 			ResetSessionState();
 			serverHostKey = null;
-			SetHttpPolicy(SessionBase.DefaultPolicy);
+			SetSendPayload(SessionBase.DefaultPolicy);
 			EnableReceiving(true);
 			this.OpenConnection(true, true);
 			base.OnConnected();
 			AuthenticateUser("ssh-connection");
-			ReleaseConnection();
+			FinishConnectCleanup();
 		}
 
 		public void Connect()

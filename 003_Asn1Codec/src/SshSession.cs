@@ -357,7 +357,7 @@ namespace Asn1Codec
             this.state.isDirty = false;
             this.f(false);
             this.RK(ReadBufferSize);
-            this.SetSocksEnabled(false);
+            this.SetReadEnabled(false);
             this.SetTcpNoDelay(true);
             this.SetTimeout(60);
             this.NextKeepAliveTicks = 0L;
@@ -661,7 +661,7 @@ namespace Asn1Codec
                 }
                 catch (Exception ex)
                 {
-                    this.ReportMessage(OpmlException.GetErrorCode(ex), OpmlException.GetErrorText(ex));
+                    this.OnErrorReported(OpmlException.GetErrorCode(ex), OpmlException.GetErrorText(ex));
                 }
             }
             finally
@@ -670,7 +670,7 @@ namespace Asn1Codec
             }
         }
 
-        protected internal override string ApplySetting(IConfigReader entry)
+        protected internal override string ApplyConfigProperty(IConfigReader entry)
         {
             if (entry.X("X"))
             {
@@ -890,7 +890,7 @@ namespace Asn1Codec
             }
             else
             {
-                return base.ApplySetting(entry);
+                return base.ApplyConfigProperty(entry);
             }
             return "";
         }
@@ -1564,7 +1564,7 @@ namespace Asn1Codec
             this.SetServerVersion(this.RemoteVersion);
             this.LogMessage(MessageBuilder.Format<string, string, string>("Sending local version: \"", this.RemoteVersion, "\".", 689, 'ː'));
             this.gz(this.RemoteVersion);
-            this.SetHttpPolicy(SessionBase.apw);
+            this.SetSendPayload(SessionBase.apw);
             this.gx(true);
             string line = null;
             string received = "";
@@ -1591,7 +1591,7 @@ namespace Asn1Codec
             this.LogMessage("Read remote version string: \"" + line + "\".");
             this.SetClientVersion(received);
             this.gx(false);
-            this.SetHttpPolicy(SessionBase.v);
+            this.SetSendPayload(SessionBase.v);
         }
 
         protected internal void SendAlgorithmList()
@@ -1755,7 +1755,7 @@ namespace Asn1Codec
             {
                 this.LogMessage("Beginning key exchange.");
                 this.SendAlgorithmList();
-                this.SetSocksEnabled(true);
+                this.SetReadEnabled(true);
                 while (this.KexState != KexStateComplete)
                 {
                     if (!this.IsConnected2())
@@ -2740,7 +2740,7 @@ namespace Asn1Codec
             }
         }
 
-        public override void OnReceived(byte[] data, bool flag)
+        public override void RaiseDataReceived(byte[] data, bool flag)
         {
             try
             {
@@ -3068,9 +3068,9 @@ namespace Asn1Codec
             return PemEncodingHelper.EqualsIgnoreCase(algorithm, "x509v3-sign-rsa") || PemEncodingHelper.EqualsIgnoreCase(algorithm, "x509v3-sign-dss");
         }
 
-        public override void OnDisconnected(int code, string description)
+        public override void RaiseClosed(int code, string description)
         {
-            base.OnDisconnected(code, description);
+            base.RaiseClosed(code, description);
             this.KeepAliveCount = 0;
             this.KexState = KexStateIdle;
         }
