@@ -3075,9 +3075,9 @@ namespace Asn1Codec
             this.KexState = KexStateIdle;
         }
 
-        public override void OnConnected(int code, string description)
+        public override void RaiseConnectionError(int code, string description)
         {
-            base.OnConnected(code, description);
+            base.RaiseConnectionError(code, description);
             this.KeepAliveCount = 0;
         }
 
