@@ -62,10 +62,10 @@ namespace Asn1Codec{
 			this.totalSize2 = 0;
 		}
 		
-		public override void OnOpenChanged(bool ac) {
+		public override void ReleaseResources(bool ac) {
 			{
 				try {
-					this.SetFileName(""); }
+					this.SetArchivePath(""); }
 				catch(Exception ad) {
 				}
 			}
@@ -273,7 +273,7 @@ namespace Asn1Codec{
 			return ac as EntryList;
 		}
 		
-		protected internal override void OnCompleted() {
+		protected internal override void EndOperation() {
 			if (this.isOpen2 || this.useBzip2) {
 				this.isCompressed = true;
 			}
@@ -296,7 +296,7 @@ namespace Asn1Codec{
 			this.archiveTimestamp = 0;
 		}
 		
-		protected internal override void PrepareRun() {
+		protected internal override void BeginOperation() {
 			this.hasPassword = false;
 			if (this.isCompressed) {
 			}
@@ -404,7 +404,7 @@ namespace Asn1Codec{
 				}
 				return;
 			}
-			bool[] al = new bool[]{ this.CheckSourceReadable(ag, ac) };
+			bool[] al = new bool[]{ this.ValidateEntryInput(ag, ac) };
 			this.NotifyPassword(ac, al);
 			if (!al[0]) {
 				return;
@@ -516,8 +516,8 @@ namespace Asn1Codec{
 			}
 			try {
 				this.Cancelled = false;
-				this.CompleteEntries();
-				this.PrepareRun();
+				this.Initialize();
+				this.BeginOperation();
 				this.State = 2;
 				FileNode ad = FileNode.CreateTempFile("ipwz", "tmp");
 				StreamAdapter ae = new FileOutputStream(ad);
@@ -532,7 +532,7 @@ namespace Asn1Codec{
 						aj = ((TarHeader2)this.headerList.PeekItem(ah + 1)).start - ((TarHeader2)this.headerList.PeekItem(ah)).start;
 					}
 					String al = ((StringLengthHelper)base.entries.GetItem(ah)).GetEntryName();
-					bool am = this.IsExcluded(al, ac, false) && !this.IsExcluded(al, base.extractFolder, false);
+					bool am = this.MatchesPattern(al, ac, false) && !this.MatchesPattern(al, base.extractFolder, false);
 					if (!am) {
 						this.tarStream.SkipBytes((int)aj);
 					}
@@ -560,7 +560,7 @@ namespace Asn1Codec{
 				ad.RenameTo(new FileNode(this.fileName));
 				this.tarStream = new DataSource(this.fileName, "r");
 				this.State = 1;
-				this.CompleteEntries();
+				this.Initialize();
 			}
 			catch(System.IO.IOException ap) {
 				this.ThrowWrapped(ap);
@@ -582,7 +582,7 @@ namespace Asn1Codec{
 				this.lastOffset = 0;
 				this.totalSize = new FileNode(ac).Length;
 				if (!(this.State == 1 && !this.HasArchiveChanged())) {
-					this.CompleteEntries();
+					this.Initialize();
 				}
 				this.State = 2;
 				this.tarStream = new DataSource(this.fileName, "rw");
@@ -593,7 +593,7 @@ namespace Asn1Codec{
 				if (ae.size < 0) {
 					ae.size = 0;
 				}
-				if (this.GetFileNameOnly(ac)) {
+				if (this.IsArchiveFile(ac)) {
 					ae.end = 0;
 				}
 				else {
@@ -619,7 +619,7 @@ namespace Asn1Codec{
 				if (this.Streaming) {
 					this.ReportProgress(ah, ah.Length, this.fileName, this.lastOffset);
 				}
-				if (this.GetFileNameOnly(ac)) {
+				if (this.IsArchiveFile(ac)) {
 					return;
 				}
 				StreamAdapter am = new FileStreamReader(ac);
@@ -657,7 +657,7 @@ namespace Asn1Codec{
 				}
 				this.IsFlagSet();
 				this.State = 0;
-				this.CompleteEntries();
+				this.Initialize();
 			}
 			catch(System.IO.IOException at) {
 				this.ThrowWrapped(at);
@@ -669,14 +669,14 @@ namespace Asn1Codec{
 			}
 		}
 		
-		public override void InitializeEntries() {
+		public override void Validate() {
 			if (((ArchiveBase)this).IsBusy()) {
 				this.ThrowError(125, "Component is busy.");
 			}
 			Object ac = null;
 			{
 				try {
-					if (!this.ExecuteOperation()) {
+					if (!this.RunOperation()) {
 						return;
 					}
 					this.State = 2;
@@ -786,7 +786,7 @@ namespace Asn1Codec{
 			return ae;
 		}
 		
-		protected internal override void AddEntry() {
+		protected internal override void AddNewEntry() {
 			base.entries.Add(new StringLengthHelper());
 		}
 		
@@ -829,7 +829,7 @@ namespace Asn1Codec{
 			}
 			{
 				try {
-					this.GetLevel();
+					this.GetRecordFile();
 					((ArchiveBase)this).GetCompressionId();
 					this.SetArchiveData(ac);
 					this.fileName = "";
@@ -1013,7 +1013,7 @@ namespace Asn1Codec{
 			return al;
 		}
 		
-		public override void CompleteEntries() {
+		public override void Initialize() {
 			this.Cancelled = false;
 			{
 				if (((ArchiveBase)this).IsBusy()) {
@@ -1042,7 +1042,7 @@ namespace Asn1Codec{
 			}
 		}
 		
-		protected internal override string ApplySetting(IConfigReader ac) {
+		protected internal override string ApplyConfigProperty(IConfigReader ac) {
 			object ad;
 			if (ac.NameEquals("setfilepermissions")) {
 				if (ac.IsQuery()) {
@@ -1117,7 +1117,7 @@ namespace Asn1Codec{
 				}
 			}
 			else {
-				ad = base.ApplySetting(ac);
+				ad = base.ApplyConfigProperty(ac);
 			}
 			return (string)ad;
 		}
@@ -1140,7 +1140,7 @@ namespace Asn1Codec{
 			}
 			else {
 				object ah = new SegmentStream(this.tarStream, ad.start, ad.end);
-				this.WriteFile(((StringLengthHelper)base.entries.GetItem(ac)).GetFilePath(), ((StringLengthHelper)base.entries.GetItem(ac)).GetEntryName(), (StreamAdapter)ah, ad.size * 1000, ac);
+				this.ExtractFile(((StringLengthHelper)base.entries.GetItem(ac)).GetFilePath(), ((StringLengthHelper)base.entries.GetItem(ac)).GetEntryName(), (StreamAdapter)ah, ad.size * 1000, ac);
 			}
 			if (this.permissionsAllowed) {
 				this.ApplyPermissions(ac);
