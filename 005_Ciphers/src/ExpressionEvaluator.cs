@@ -1,0 +1,118 @@
+using System;
+using System.Globalization;
+using System.IO;
+using System.Text;
+
+namespace Ciphers
+{
+	/// <summary>
+	/// Text, number, path and exception helpers the script engine and writers call.
+	/// </summary>
+	internal static class ExpressionEvaluator
+	{
+		// true when text is null or empty
+		internal static bool ld(string text)
+		{
+			return string.IsNullOrEmpty(text);
+		}
+
+		internal static bool IsNullOrEmpty(string text)
+		{
+			return string.IsNullOrEmpty(text);
+		}
+
+		internal static bool IsEmpty(string text)
+		{
+			return string.IsNullOrEmpty(text);
+		}
+
+		internal static bool EqualsIgnoreCase(string first, string second)
+		{
+			return string.Equals(first, second, StringComparison.OrdinalIgnoreCase);
+		}
+
+		// compares ignoring case
+		internal static bool ol(string first, string second)
+		{
+			return string.Equals(first, second, StringComparison.OrdinalIgnoreCase);
+		}
+
+		internal static bool FileExists(string path)
+		{
+			return File.Exists(path);
+		}
+
+		// "true" or "false" in any case; anything else gives the default
+		internal static bool ob(object value, bool defaultValue)
+		{
+			bool result;
+			return value != null && bool.TryParse(Convert.ToString(value, CultureInfo.InvariantCulture).Trim(), out result) ? result : defaultValue;
+		}
+
+		internal static bool ToBoolean(object value, bool defaultValue)
+		{
+			return ob(value, defaultValue);
+		}
+
+		internal static string Replace(string text, string oldValue, string newValue)
+		{
+			return text.Replace(oldValue, newValue);
+		}
+
+		// the integer value of text, or the default when it is not one
+		internal static int ToInt32(string text, int defaultValue)
+		{
+			int result;
+			return text != null && int.TryParse(text.Trim(), NumberStyles.Integer, CultureInfo.InvariantCulture, out result) ? result : defaultValue;
+		}
+
+		internal static int od(string text, int defaultValue)
+		{
+			return ToInt32(text, defaultValue);
+		}
+
+		// the number value of text, or the default when it is not one
+		internal static double oq(string text, double defaultValue)
+		{
+			double result;
+			return text != null && double.TryParse(text.Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out result) ? result : defaultValue;
+		}
+
+		internal static bool IsNumeric(string text)
+		{
+			double result;
+			return text != null && double.TryParse(text.Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out result);
+		}
+
+		// decodes count bytes from offset in the named encoding
+		internal static string Q(byte[] data, int offset, int count, string encoding)
+		{
+			return Encoding.GetEncoding(encoding).GetString(data, offset, count);
+		}
+
+		internal static string GetMessage(Exception exception)
+		{
+			return exception.Message;
+		}
+
+		internal static string FormatError(Exception exception)
+		{
+			return exception.Message;
+		}
+
+		internal static string GetErrorMessage(Exception exception)
+		{
+			return exception.Message;
+		}
+
+		internal static string CombinePath(string first, string second)
+		{
+			return Path.Combine(first, second);
+		}
+
+		internal static string ToLowerText(string text)
+		{
+			return text.ToLower();
+		}
+	}
+}
