@@ -6,11 +6,11 @@ namespace Ciphers {
 		
 		public string Format(string[] values, string[] parameters) {
 			if ((values.Length > 1)) {
-				throw ErrorFactory.Create("mirorel:evaluation", "An array was accessed as a value. Use name# to get the count, or name#1 to reference a value.", new object[0]);
+				throw Asn1Codec.ErrorFactory2.Create("mirorel:evaluation", "An array was accessed as a value. Use name# to get the count, or name#1 to reference a value.", new object[0]);
 			}
 			if (((values.Length <= 0) 
 						|| (values[0] == null))) {
-				throw ErrorFactory.Create("mirorel:evaluation", "The value of the attribute could not be accessed: The attribute does not exist.", new object[0]);
+				throw Asn1Codec.ErrorFactory2.Create("mirorel:evaluation", "The value of the attribute could not be accessed: The attribute does not exist.", new object[0]);
 			}
 			string fi = values[0];
 			return fi;
