@@ -311,5 +311,9 @@ namespace Ciphers
             }
             return footer;
         }
+        long IDecoder.z()
+        {
+            return GetTotalRead();
+        }
     }
 }
