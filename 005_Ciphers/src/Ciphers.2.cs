@@ -528,7 +528,7 @@ namespace Ciphers
 		internal byte[] Block = new byte[16];
 		internal int BufferedCount = 0;
 
-		public AesEncryptStream(IChannelReader output, int keyStrength, byte[] password, Qc keyDeriver)
+		public AesEncryptStream(IChannelReader output, int keyStrength, byte[] password, AesKeyDeriver keyDeriver)
 		{
 			this.OutputStream = output;
 
