@@ -1,0 +1,14 @@
+namespace Ciphers
+{
+	/// <summary>
+	/// Holder of a print keyword's collected text and the template made from it.
+	/// </summary>
+	internal sealed class SignerInfosSetEncoder
+	{
+		internal struct SetEntry
+		{
+			internal TextBuilder Identifier;
+			internal FormatTemplate Payload;
+		}
+	}
+}
