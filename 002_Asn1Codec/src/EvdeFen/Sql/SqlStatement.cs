@@ -1,0 +1,792 @@
+using System;
+using System.Collections.Generic;
+using System.Text;
+
+namespace EvdeFen.Sql
+{
+	public enum StatementType
+	{
+		UNKNOWN,
+		UNPARSED,
+		SELECT,
+		INSERT,
+		UPDATE,
+		DELETE,
+		UPSERT,
+		SP,
+		GETDELETED,
+		CACHE,
+		CHECKCACHE,
+		REPLICATE,
+		DROP,
+		CREATE,
+		ALTERTABLE,
+		RESET
+	}
+
+	/// <summary>
+	/// A parsed statement: its columns, its (first) table with the joins that follow it, its
+	/// WHERE condition and the dialect it was read with.
+	/// </summary>
+	public abstract class SqlStatement : ISqlElement, ISqlCloneable
+	{
+		protected SqlCollection<SqlColumn> _columns = new SqlCollection<SqlColumn>();
+		protected SqlTable _table;
+		protected SqlConditionNode _criteria;
+		protected SqlCollection<SqlTable> _withClause;
+		protected Dialect _dialect;
+
+		protected SqlStatement(Dialect dialect)
+		{
+			_dialect = dialect;
+		}
+
+		public SqlCollection<SqlColumn> GetColumns()
+		{
+			return _columns;
+		}
+
+		public void SetColumns(SqlCollection<SqlColumn> columns)
+		{
+			_columns = columns ?? new SqlCollection<SqlColumn>();
+		}
+
+		public SqlTable GetTable()
+		{
+			return _table;
+		}
+
+		public void SetTable(SqlTable table)
+		{
+			_table = table;
+		}
+
+		public string GetTableName()
+		{
+			return _table == null ? null : _table.GetName();
+		}
+
+		public SqlConditionNode GetCriteria()
+		{
+			return _criteria;
+		}
+
+		public void SetCriteria(SqlConditionNode criteria)
+		{
+			_criteria = criteria;
+		}
+
+		/// <summary>
+		/// ANDs a condition to the WHERE clause.
+		/// </summary>
+		public void AddCondition(SqlConditionNode condition)
+		{
+			_criteria = _criteria == null ? condition : new SqlCondition(_criteria, SqlLogicalOperator.And, condition);
+		}
+
+		/// <summary>
+		/// The common table expressions of WITH: each a table named by the CTE whose query is its body.
+		/// </summary>
+		public SqlCollection<SqlTable> GetWithClause()
+		{
+			return _withClause;
+		}
+
+		public void SetWithClause(SqlCollection<SqlTable> withClause)
+		{
+			_withClause = withClause;
+		}
+
+		public Dialect GetDialectProcessor()
+		{
+			return _dialect;
+		}
+
+		/// <summary>
+		/// The table and every table joined to it, in order; nested joins are walked into.
+		/// </summary>
+		public SqlCollection<SqlTable> GetTables()
+		{
+			SqlCollection<SqlTable> tables = new SqlCollection<SqlTable>();
+			CollectTables(_table, tables);
+			return tables;
+		}
+
+		private static void CollectTables(SqlTable table, SqlCollection<SqlTable> tables)
+		{
+			for (SqlTable current = table; current != null; current = current.GetJoin() == null ? null : current.GetJoin().GetTable())
+			{
+				tables.Add(current);
+				if (current.IsNestedJoinTable())
+				{
+					CollectTables(current.GetNestedJoin(), tables);
+				}
+			}
+		}
+
+		public SqlCollection<SqlJoin> GetJoins()
+		{
+			SqlCollection<SqlJoin> joins = new SqlCollection<SqlJoin>();
+			foreach (SqlTable table in GetTables())
+			{
+				if (table.GetJoin() != null)
+				{
+					joins.Add(table.GetJoin());
+				}
+			}
+			return joins;
+		}
+
+		public bool IsJoinQuery()
+		{
+			return GetJoins().Size() > 0;
+		}
+
+		/// <summary>
+		/// The table that a name or alias stands for; null where none does.
+		/// </summary>
+		public ISqlElement GetResolvedTable(string nameOrAlias)
+		{
+			if (nameOrAlias == null)
+			{
+				return _table;
+			}
+			foreach (SqlTable table in GetTables())
+			{
+				if (string.Equals(table.GetAlias(), nameOrAlias, StringComparison.OrdinalIgnoreCase))
+				{
+					return table;
+				}
+			}
+			foreach (SqlTable table in GetTables())
+			{
+				if (string.Equals(table.GetName(), nameOrAlias, StringComparison.OrdinalIgnoreCase))
+				{
+					return table;
+				}
+			}
+			return null;
+		}
+
+		/// <summary>
+		/// The real name of the table that a name or alias stands for; the name itself where no
+		/// table matches.
+		/// </summary>
+		public string GetResolvedTableName(string nameOrAlias)
+		{
+			SqlTable table = GetResolvedTable(nameOrAlias) as SqlTable;
+			return table == null ? nameOrAlias : table.GetValidName();
+		}
+
+		/// <summary>
+		/// The selected column that a reference (table or alias, and name or column alias) stands
+		/// for; null where none does.
+		/// </summary>
+		public ISqlElement GetResolvedColumn(string tableName, string columnName)
+		{
+			foreach (SqlColumn column in _columns)
+			{
+				if (tableName != null && column.GetTable() != null && !string.Equals(column.GetTableName(), tableName, StringComparison.OrdinalIgnoreCase) && !string.Equals(column.GetTable().GetName(), tableName, StringComparison.OrdinalIgnoreCase))
+				{
+					continue;
+				}
+				if (string.Equals(column.GetAlias(), columnName, StringComparison.OrdinalIgnoreCase) || string.Equals(column.GetColumnName(), columnName, StringComparison.OrdinalIgnoreCase))
+				{
+					return column;
+				}
+			}
+			return null;
+		}
+
+		public virtual object Clone()
+		{
+			SqlStatement copy = (SqlStatement) MemberwiseClone();
+			copy._columns = _columns.Clone();
+			copy._table = _table == null ? null : (SqlTable) _table.Clone();
+			copy._criteria = _criteria == null ? null : (SqlConditionNode) _criteria.Clone();
+			copy._withClause = _withClause == null ? null : _withClause.Clone();
+			return copy;
+		}
+
+		public abstract string ToSql();
+
+		public override string ToString()
+		{
+			return ToSql();
+		}
+
+		protected string WithSql()
+		{
+			if (_withClause == null || _withClause.Size() == 0)
+			{
+				return "";
+			}
+			StringBuilder sql = new StringBuilder("WITH ");
+			for (int i = 0; i < _withClause.Size(); i++)
+			{
+				SqlTable cte = _withClause.Get(i);
+				sql.Append(i > 0 ? ", " : "").Append(SqlTable.QuoteName(cte.GetAlias())).Append(" AS (").Append(cte.GetQuery().ToSql()).Append(')');
+			}
+			return sql.Append(' ').ToString();
+		}
+
+		internal static string JoinSql<T>(IEnumerable<T> items)
+		{
+			StringBuilder sql = new StringBuilder();
+			foreach (T item in items)
+			{
+				if (sql.Length > 0)
+				{
+					sql.Append(", ");
+				}
+				SqlExpression expr = item as SqlExpression;
+				sql.Append(expr != null ? expr.ToSql() : Convert.ToString(item));
+			}
+			return sql.ToString();
+		}
+	}
+
+	/// <summary>
+	/// A statement that gives rows: a SELECT or a UNION of them.
+	/// </summary>
+	public abstract class SqlQueryStatement : SqlStatement
+	{
+		protected SqlCollection<SqlOrderSpec> _orderBy = new SqlCollection<SqlOrderSpec>();
+		protected SqlExpression _limitExpr;
+		protected internal SqlExpression _offsetExpr;
+		protected bool _fromLast;
+
+		protected SqlQueryStatement(Dialect dialect) : base(dialect)
+		{
+		}
+
+		public SqlCollection<SqlOrderSpec> GetOrderBy()
+		{
+			return _orderBy;
+		}
+
+		public void SetOrderBy(SqlCollection<SqlOrderSpec> orderBy)
+		{
+			_orderBy = orderBy ?? new SqlCollection<SqlOrderSpec>();
+		}
+
+		public SqlExpression GetLimitExpr()
+		{
+			return _limitExpr;
+		}
+
+		public void SetLimitExpr(SqlExpression limitExpr)
+		{
+			_limitExpr = limitExpr;
+		}
+
+		public SqlExpression GetOffsetExpr()
+		{
+			return _offsetExpr;
+		}
+
+		/// <summary>
+		/// The LIMIT/TOP count, or -1 where none is given or it is a parameter not yet bound.
+		/// </summary>
+		public int GetLimit()
+		{
+			return _limitExpr != null && _limitExpr.IsEvaluatable() ? _limitExpr.Evaluate().GetValueAsInt(-1) : -1;
+		}
+
+		/// <summary>
+		/// The OFFSET count, or 0.
+		/// </summary>
+		public int GetOffset()
+		{
+			return _offsetExpr != null && _offsetExpr.IsEvaluatable() ? _offsetExpr.Evaluate().GetValueAsInt(0) : 0;
+		}
+
+		/// <summary>
+		/// True where the limit counts from the last row.
+		/// </summary>
+		public bool GetFromLast()
+		{
+			return _fromLast;
+		}
+
+		public void SetFromLast(bool fromLast)
+		{
+			_fromLast = fromLast;
+		}
+
+		public virtual SqlCollection<SqlExpression> GetGroupBy()
+		{
+			return new SqlCollection<SqlExpression>();
+		}
+
+		public virtual bool GetEachGroupBy()
+		{
+			return false;
+		}
+
+		public virtual bool IsDistinct()
+		{
+			return false;
+		}
+
+		/// <summary>
+		/// The parameters the statement names, in order of their place in the text.
+		/// </summary>
+		public abstract SqlCollection<SqlValueExpression> GetParameterList();
+
+		/// <summary>
+		/// True where the select list holds a * (of any table).
+		/// </summary>
+		public bool IsAsteriskQuery()
+		{
+			foreach (SqlColumn column in _columns)
+			{
+				if (column is SqlWildcardColumn)
+				{
+					return true;
+				}
+			}
+			return false;
+		}
+
+		/// <summary>
+		/// Visits the statement, then its tables, columns and the nodes of its WHERE clause.
+		/// </summary>
+		public void Accept(ISqlQueryVisitor visitor)
+		{
+			visitor.Visit(this);
+			foreach (SqlTable table in GetTables())
+			{
+				visitor.Visit(table);
+			}
+			foreach (SqlColumn column in _columns)
+			{
+				visitor.Visit(column);
+			}
+			VisitCondition(_criteria, visitor);
+		}
+
+		private static void VisitCondition(SqlConditionNode node, ISqlQueryVisitor visitor)
+		{
+			if (node == null)
+			{
+				return;
+			}
+			visitor.Visit(node);
+			SqlCondition condition = node as SqlCondition;
+			if (condition != null)
+			{
+				VisitCondition(condition.GetLeft(), visitor);
+				VisitCondition(condition.GetRight(), visitor);
+			}
+			else if (node is SqlConditionNot)
+			{
+				VisitCondition(((SqlConditionNot) node).GetCondition(), visitor);
+			}
+			else if (node is SqlCriteria)
+			{
+				SqlColumn left = ((SqlCriteria) node).GetLeft() as SqlColumn;
+				SqlColumn right = ((SqlCriteria) node).GetRight() as SqlColumn;
+				if (left != null)
+				{
+					visitor.Visit(left);
+				}
+				if (right != null)
+				{
+					visitor.Visit(right);
+				}
+			}
+		}
+
+		public override object Clone()
+		{
+			SqlQueryStatement copy = (SqlQueryStatement) base.Clone();
+			copy._orderBy = _orderBy.Clone();
+			copy._limitExpr = _limitExpr == null ? null : (SqlExpression) _limitExpr.Clone();
+			copy._offsetExpr = _offsetExpr == null ? null : (SqlExpression) _offsetExpr.Clone();
+			return copy;
+		}
+
+		protected string OrderLimitSql()
+		{
+			StringBuilder sql = new StringBuilder();
+			if (_orderBy.Size() > 0)
+			{
+				sql.Append(" ORDER BY ").Append(JoinSql(_orderBy));
+			}
+			if (_limitExpr != null)
+			{
+				sql.Append(" LIMIT ").Append(_limitExpr.ToSql());
+			}
+			if (_offsetExpr != null)
+			{
+				sql.Append(" OFFSET ").Append(_offsetExpr.ToSql());
+			}
+			return sql.ToString();
+		}
+	}
+
+	public class SqlSelectStatement : SqlQueryStatement
+	{
+		private SqlConditionNode _having;
+		private SqlCollection<SqlExpression> _groupBy = new SqlCollection<SqlExpression>();
+		private bool _eachGroupBy;
+		private SqlCollection<SqlValueExpression> _parameters = new SqlCollection<SqlValueExpression>();
+		private bool _distinct;
+
+		public SqlSelectStatement(Dialect dialect) : base(dialect)
+		{
+		}
+
+		public SqlSelectStatement(SqlCollection<SqlColumn> columns, SqlConditionNode having, SqlConditionNode criteria, SqlCollection<SqlOrderSpec> orderBy, SqlCollection<SqlExpression> groupBy, bool eachGroupBy, SqlTable table, SqlCollection<SqlValueExpression> parameters, bool fromLast, SqlExpression limitExpr, SqlExpression offsetExpr, bool distinct, Dialect dialect) : base(dialect)
+		{
+			SetColumns(columns);
+			_having = having;
+			_criteria = criteria;
+			SetOrderBy(orderBy);
+			SetGroupByClause(groupBy);
+			_eachGroupBy = eachGroupBy;
+			_table = table;
+			_parameters = parameters ?? new SqlCollection<SqlValueExpression>();
+			_fromLast = fromLast;
+			_limitExpr = limitExpr;
+			_offsetExpr = offsetExpr;
+			_distinct = distinct;
+		}
+
+		public SqlConditionNode GetHavingClause()
+		{
+			return _having;
+		}
+
+		public void SetHavingClause(SqlConditionNode having)
+		{
+			_having = having;
+		}
+
+		public override SqlCollection<SqlExpression> GetGroupBy()
+		{
+			return _groupBy;
+		}
+
+		public void SetGroupByClause(SqlCollection<SqlExpression> groupBy)
+		{
+			_groupBy = groupBy ?? new SqlCollection<SqlExpression>();
+		}
+
+		/// <summary>
+		/// GROUP BY EACH: every group is computed separately.
+		/// </summary>
+		public override bool GetEachGroupBy()
+		{
+			return _eachGroupBy;
+		}
+
+		public override bool IsDistinct()
+		{
+			return _distinct;
+		}
+
+		public void SetDistinct(bool distinct)
+		{
+			_distinct = distinct;
+		}
+
+		public override SqlCollection<SqlValueExpression> GetParameterList()
+		{
+			return _parameters;
+		}
+
+		internal void SetParameterList(SqlCollection<SqlValueExpression> parameters)
+		{
+			_parameters = parameters;
+		}
+
+		public override object Clone()
+		{
+			SqlSelectStatement copy = (SqlSelectStatement) base.Clone();
+			copy._having = _having == null ? null : (SqlConditionNode) _having.Clone();
+			copy._groupBy = _groupBy.Clone();
+			copy._parameters = _parameters.Clone();
+			return copy;
+		}
+
+		public override string ToSql()
+		{
+			StringBuilder sql = new StringBuilder(WithSql()).Append("SELECT ");
+			if (_distinct)
+			{
+				sql.Append("DISTINCT ");
+			}
+			sql.Append(JoinSql(_columns));
+			if (_table != null)
+			{
+				sql.Append(" FROM ").Append(_table.ToSql());
+			}
+			if (_criteria != null)
+			{
+				sql.Append(" WHERE ").Append(_criteria.ToSql());
+			}
+			if (_groupBy.Size() > 0)
+			{
+				sql.Append(_eachGroupBy ? " GROUP EACH BY " : " GROUP BY ").Append(JoinSql(_groupBy));
+			}
+			if (_having != null)
+			{
+				sql.Append(" HAVING ").Append(_having.ToSql());
+			}
+			return sql.Append(OrderLimitSql()).ToString();
+		}
+	}
+
+	/// <summary>
+	/// left UNION [ALL] right; the right side may itself be a union.
+	/// </summary>
+	public class SqlSelectUnionStatement : SqlQueryStatement
+	{
+		private SqlQueryStatement _left;
+		private SqlQueryStatement _right;
+		private string _unionType = "UNION";
+
+		public SqlSelectUnionStatement(SqlQueryStatement left, Dialect dialect) : base(dialect)
+		{
+			SetLeft(left);
+		}
+
+		public SqlQueryStatement GetLeft()
+		{
+			return _left;
+		}
+
+		private void SetLeft(SqlQueryStatement left)
+		{
+			_left = left;
+			_columns = left.GetColumns();
+			_table = left.GetTable();
+			_criteria = left.GetCriteria();
+		}
+
+		public SqlQueryStatement GetRight()
+		{
+			return _right;
+		}
+
+		public void SetRight(SqlQueryStatement right)
+		{
+			_right = right;
+		}
+
+		/// <summary>
+		/// "UNION", "UNION ALL", "INTERSECT" or "EXCEPT".
+		/// </summary>
+		public string GetUnionType()
+		{
+			return _unionType;
+		}
+
+		public void SetUnionType(string unionType)
+		{
+			_unionType = unionType;
+		}
+
+		public override SqlCollection<SqlValueExpression> GetParameterList()
+		{
+			SqlCollection<SqlValueExpression> parameters = new SqlCollection<SqlValueExpression>();
+			parameters.AddAll(_left.GetParameterList());
+			if (_right != null)
+			{
+				parameters.AddAll(_right.GetParameterList());
+			}
+			return parameters;
+		}
+
+		public override object Clone()
+		{
+			SqlSelectUnionStatement copy = (SqlSelectUnionStatement) base.Clone();
+			copy.SetLeft((SqlQueryStatement) _left.Clone());
+			copy._right = _right == null ? null : (SqlQueryStatement) _right.Clone();
+			return copy;
+		}
+
+		public override string ToSql()
+		{
+			return WithSql() + _left.ToSql() + (_right == null ? "" : " " + _unionType + " " + _right.ToSql()) + OrderLimitSql();
+		}
+	}
+
+	/// <summary>
+	/// INSERT INTO table (columns) VALUES (values) or INSERT INTO table (columns) SELECT ...; each
+	/// column holds its value as its value expression.
+	/// </summary>
+	public class SqlInsertStatement : SqlStatement
+	{
+		private SqlQueryStatement _select;
+
+		public SqlInsertStatement(Dialect dialect) : base(dialect)
+		{
+		}
+
+		/// <summary>
+		/// The query of INSERT ... SELECT; null for INSERT ... VALUES.
+		/// </summary>
+		public SqlQueryStatement GetSelect()
+		{
+			return _select;
+		}
+
+		public void SetSelect(SqlQueryStatement select)
+		{
+			_select = select;
+		}
+
+		public string[] GetColumnNames()
+		{
+			return ColumnNames(_columns);
+		}
+
+		internal static string[] ColumnNames(SqlCollection<SqlColumn> columns)
+		{
+			string[] names = new string[columns.Size()];
+			for (int i = 0; i < names.Length; i++)
+			{
+				names[i] = columns.Get(i).GetColumnName();
+			}
+			return names;
+		}
+
+		public override object Clone()
+		{
+			SqlInsertStatement copy = (SqlInsertStatement) base.Clone();
+			copy._select = _select == null ? null : (SqlQueryStatement) _select.Clone();
+			return copy;
+		}
+
+		public override string ToSql()
+		{
+			StringBuilder sql = new StringBuilder("INSERT INTO ").Append(_table.ToSql());
+			if (_columns.Size() > 0)
+			{
+				sql.Append(" (").Append(string.Join(", ", Array.ConvertAll(GetColumnNames(), SqlTable.QuoteName))).Append(')');
+			}
+			if (_select != null)
+			{
+				return sql.Append(' ').Append(_select.ToSql()).ToString();
+			}
+			SqlCollection<SqlExpression> values = new SqlCollection<SqlExpression>();
+			foreach (SqlColumn column in _columns)
+			{
+				values.Add(column.GetValueExpr());
+			}
+			return sql.Append(" VALUES (").Append(JoinSql(values)).Append(')').ToString();
+		}
+	}
+
+	/// <summary>
+	/// UPDATE table SET column = value, ... [FROM ...] [WHERE ...]; each column holds its new
+	/// value as its value expression.
+	/// </summary>
+	public class SqlUpdateStatement : SqlStatement
+	{
+		private SqlTable _fromClause;
+
+		public SqlUpdateStatement(Dialect dialect) : base(dialect)
+		{
+		}
+
+		public SqlTable GetFromClause()
+		{
+			return _fromClause;
+		}
+
+		public void SetFromClause(SqlTable fromClause)
+		{
+			_fromClause = fromClause;
+		}
+
+		public string[] GetColumnNames()
+		{
+			return SqlInsertStatement.ColumnNames(_columns);
+		}
+
+		public SqlCollection<SqlValueExpression> GetParameterList()
+		{
+			SqlCollection<SqlValueExpression> parameters = new SqlCollection<SqlValueExpression>();
+			foreach (SqlColumn column in _columns)
+			{
+				SqlParser.CollectParameters(column.GetValueExpr(), parameters);
+			}
+			SqlParser.CollectParameters(_criteria, parameters);
+			return parameters;
+		}
+
+		/// <summary>
+		/// The rows the statement changes, as a query: SELECT * FROM table [WHERE ...].
+		/// </summary>
+		public SqlQueryStatement GetSelect()
+		{
+			return SqlDeleteStatement.SelectOf(_fromClause ?? _table, _criteria, _dialect);
+		}
+
+		public override object Clone()
+		{
+			SqlUpdateStatement copy = (SqlUpdateStatement) base.Clone();
+			copy._fromClause = _fromClause == null ? null : (SqlTable) _fromClause.Clone();
+			return copy;
+		}
+
+		public override string ToSql()
+		{
+			StringBuilder sql = new StringBuilder("UPDATE ").Append(_table.ToSql()).Append(" SET ");
+			for (int i = 0; i < _columns.Size(); i++)
+			{
+				SqlColumn column = _columns.Get(i);
+				sql.Append(i > 0 ? ", " : "").Append(SqlTable.QuoteName(column.GetColumnName())).Append(" = ").Append(column.GetValueExpr().ToSql());
+			}
+			if (_fromClause != null)
+			{
+				sql.Append(" FROM ").Append(_fromClause.ToSql());
+			}
+			if (_criteria != null)
+			{
+				sql.Append(" WHERE ").Append(_criteria.ToSql());
+			}
+			return sql.ToString();
+		}
+	}
+
+	/// <summary>
+	/// DELETE FROM table [WHERE ...].
+	/// </summary>
+	public class SqlDeleteStatement : SqlStatement
+	{
+		public SqlDeleteStatement(Dialect dialect) : base(dialect)
+		{
+		}
+
+		/// <summary>
+		/// The rows the statement deletes, as a query: SELECT * FROM table [WHERE ...].
+		/// </summary>
+		public SqlQueryStatement GetSelect()
+		{
+			return SelectOf(_table, _criteria, _dialect);
+		}
+
+		internal static SqlQueryStatement SelectOf(SqlTable table, SqlConditionNode criteria, Dialect dialect)
+		{
+			SqlSelectStatement select = new SqlSelectStatement(dialect);
+			select.GetColumns().Add(new SqlWildcardColumn(null));
+			select.SetTable(table == null ? null : (SqlTable) table.Clone());
+			select.SetCriteria(criteria == null ? null : (SqlConditionNode) criteria.Clone());
+			SqlCollection<SqlValueExpression> parameters = new SqlCollection<SqlValueExpression>();
+			SqlParser.CollectParameters(criteria, parameters);
+			select.SetParameterList(parameters);
+			return select;
+		}
+
+		public override string ToSql()
+		{
+			string sql = "DELETE FROM " + _table.ToSql();
+			return _criteria == null ? sql : sql + " WHERE " + _criteria.ToSql();
+		}
+	}
+}

@@ -1,0 +1,104 @@
+using EvdeFen.Sql;
+using Xunit;
+
+namespace MelmeTro.Tests
+{
+  /// <summary>The SQL model: what the parser reads a statement into, and a statement it can't read.</summary>
+  public class SqlModelTests
+  {
+    [Fact]
+    public void SelectWithWhereAndOrderByIsReadIntoTheModel()
+    {
+      SqlParser parser = SqlParser.Parse("SELECT c.Name AS n, COUNT(*) FROM dbo.Customers c JOIN Orders o ON o.CustomerId = c.Id WHERE c.Country = 'NL' AND o.Total >= @min ORDER BY n DESC LIMIT 10");
+
+      Assert.Null(parser.GetFailedParseException());
+      Assert.Equal(StatementType.SELECT, parser.GetStatementType());
+      SqlSelectStatement select = Assert.IsType<SqlSelectStatement>(parser.GetSelect());
+
+      SqlGeneralColumn name = Assert.IsType<SqlGeneralColumn>(select.GetColumns().Get(0));
+      Assert.Equal("Name", name.GetColumnName());
+      Assert.Equal("n", name.GetAlias());
+      Assert.Equal("c", name.GetTableName());
+      SqlFormulaColumn count = Assert.IsType<SqlFormulaColumn>(select.GetColumns().Get(1));
+      Assert.Equal("COUNT", count.GetColumnName());
+      Assert.False(count.IsScalarFunction());
+
+      Assert.Equal("Customers", select.GetTableName());
+      Assert.Equal("dbo", select.GetTable().GetSchema());
+      Assert.True(select.IsJoinQuery());
+      Assert.Equal(JoinType.INNER, select.GetJoins().Get(0).GetJoinType());
+      Assert.Equal("Orders", ((SqlTable) select.GetResolvedTable("o")).GetName());
+
+      SqlCondition where = Assert.IsType<SqlCondition>(select.GetCriteria());
+      Assert.Equal(SqlLogicalOperator.And, where.GetLogicOp());
+      SqlCriteria country = Assert.IsType<SqlCriteria>(where.GetLeft());
+      Assert.Equal(ComparisonType.EQUAL, country.GetOperator());
+      Assert.Equal("NL", ((SqlValueExpression) country.GetRight()).Evaluate().GetValueAsString(null));
+      SqlCriteria total = Assert.IsType<SqlCriteria>(where.GetRight());
+      Assert.Equal(ComparisonType.BIGGER_EQUAL, total.GetOperator());
+      Assert.True(total.IsRightParameter());
+      Assert.Equal("@min", select.GetParameterList().Get(0).GetParameterName());
+
+      SqlOrderSpec order = select.GetOrderBy().Get(0);
+      Assert.Equal(SortOrder.Desc, order.GetOrder());
+      Assert.Equal("n", order.GetResolvedColumnName());
+      Assert.Equal(10, select.GetLimit());
+    }
+
+    [Fact]
+    public void ConditionOfLiteralsIsEvaluatedByTheSqlRules()
+    {
+      SqlParser parser = SqlParser.Parse("SELECT * FROM t WHERE NOT (2 + 3 * 4 BETWEEN 10 AND 13) OR NULL = NULL OR 'abc' LIKE 'a_c'");
+
+      SqlConditionNode where = parser.GetSelect().GetCriteria();
+      Assert.True(where.IsEvaluatable());
+      // 14 is outside 10..13, NULL = NULL is not true, 'abc' matches 'a_c'.
+      Assert.True(where.Evaluate().GetValueAsBool(false));
+      Assert.False(((SqlCondition) ((SqlCondition) where).GetLeft()).GetRight().Evaluate().GetValueAsBool(true));
+    }
+
+    [Fact]
+    public void TextThatIsNoStatementKeepsTheErrorAndNoStatement()
+    {
+      SqlParser parser = SqlParser.Parse("SELECT Name FROM WHERE Id = 1");
+
+      Assert.Null(parser.GetStatement());
+      Assert.Equal(StatementType.UNPARSED, parser.GetStatementType());
+      Assert.Contains("A name expected", parser.GetFailedParseException().Message);
+      Assert.Equal("SELECT Name FROM WHERE Id = 1", parser.GetOriginal());
+    }
+
+    [Fact]
+    public void UnterminatedStringIsAParseErrorNotAThrow()
+    {
+      SqlParser parser = SqlParser.Parse("SELECT * FROM t WHERE a = 'open");
+
+      Assert.NotNull(parser.GetFailedParseException());
+      Assert.Null(parser.GetSelect());
+    }
+
+    [Fact]
+    public void ModifierRewritesTheColumnsItVisits()
+    {
+      SqlParser parser = SqlParser.Parse("UPDATE t SET a = 1, b = ? WHERE id = 2");
+      Assert.True(new RenameColumns().Modify(parser));
+
+      SqlUpdateStatement update = parser.GetUpdate();
+      Assert.Equal(new[] { "A", "B" }, update.GetColumnNames());
+      Assert.Equal("ID", ((SqlColumn) ((SqlCriteria) update.GetCriteria()).GetLeft()).GetColumnName());
+      Assert.True(update.GetColumns().Get(1).IsValueParameter());
+    }
+
+    private sealed class RenameColumns : SqlModifier
+    {
+      protected override SqlColumn Visit(SqlColumn c)
+      {
+        if (c is SqlGeneralColumn)
+        {
+          return new SqlGeneralColumn(c.GetTable(), c.GetColumnName().ToUpperInvariant(), c.GetValueExpr());
+        }
+        return base.Visit(c);
+      }
+    }
+  }
+}
