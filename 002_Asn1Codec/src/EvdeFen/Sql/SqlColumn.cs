@@ -166,7 +166,7 @@ namespace EvdeFen.Sql
 	/// <summary>
 	/// OVER (PARTITION BY ... ORDER BY ...) of a window function.
 	/// </summary>
-	public class SqlOverClause : ISqlCloneable
+	public partial class SqlOverClause : ISqlCloneable
 	{
 		private readonly SqlCollection<SqlExpression> _partitionBy;
 		private readonly SqlCollection<SqlOrderSpec> _orderBy;
@@ -287,7 +287,7 @@ namespace EvdeFen.Sql
 	/// <summary>
 	/// A selected arithmetic or concatenation, e.g. a + b AS total.
 	/// </summary>
-	public class SqlOperationColumn : SqlColumn
+	public partial class SqlOperationColumn : SqlColumn
 	{
 		private SqlOperationExpression _expr;
 

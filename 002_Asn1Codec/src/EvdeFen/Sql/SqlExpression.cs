@@ -276,7 +276,7 @@ namespace EvdeFen.Sql
 	/// <summary>
 	/// A parenthesized list of expressions, as the right side of IN.
 	/// </summary>
-	public class SqlExpressionList : SqlExpression
+	public partial class SqlExpressionList : SqlExpression
 	{
 		private readonly SqlExpression[] _items;
 

@@ -9,7 +9,7 @@ namespace EvdeFen.Sql
 	/// _statement. The default Visit methods walk into a node's parts and rebuild the node only
 	/// where a part was replaced.
 	/// </summary>
-	public abstract class SqlModifier
+	public abstract partial class SqlModifier
 	{
 		public enum CLAUSE_TYPE
 		{

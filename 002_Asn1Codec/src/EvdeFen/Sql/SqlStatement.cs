@@ -198,6 +198,91 @@ namespace EvdeFen.Sql
 			return null;
 		}
 
+		/// <summary>
+		/// Visits the statement, then its tables, columns and the nodes of its WHERE clause.
+		/// </summary>
+		public void Accept(ISqlQueryVisitor visitor)
+		{
+			visitor.Visit(this);
+			foreach (SqlTable table in GetTables())
+			{
+				visitor.Visit(table);
+			}
+			foreach (SqlColumn column in _columns)
+			{
+				visitor.Visit(column);
+			}
+			VisitCondition(_criteria, visitor);
+		}
+
+		private static void VisitCondition(SqlConditionNode node, ISqlQueryVisitor visitor)
+		{
+			if (node == null)
+			{
+				return;
+			}
+			visitor.Visit(node);
+			SqlCondition condition = node as SqlCondition;
+			if (condition != null)
+			{
+				VisitCondition(condition.GetLeft(), visitor);
+				VisitCondition(condition.GetRight(), visitor);
+			}
+			else if (node is SqlConditionNot)
+			{
+				VisitCondition(((SqlConditionNot) node).GetCondition(), visitor);
+			}
+			else if (node is SqlCriteria)
+			{
+				SqlColumn left = ((SqlCriteria) node).GetLeft() as SqlColumn;
+				SqlColumn right = ((SqlCriteria) node).GetRight() as SqlColumn;
+				if (left != null)
+				{
+					visitor.Visit(left);
+				}
+				if (right != null)
+				{
+					visitor.Visit(right);
+				}
+			}
+		}
+
+		/// <summary>
+		/// The parameters the statement names, in order of their place in the text.
+		/// </summary>
+		public virtual SqlCollection<SqlValueExpression> GetParameterList()
+		{
+			SqlCollection<SqlValueExpression> parameters = new SqlCollection<SqlValueExpression>();
+			foreach (SqlColumn column in _columns)
+			{
+				SqlParser.CollectParameters(column, parameters);
+				SqlParser.CollectParameters(column.GetValueExpr(), parameters);
+			}
+			foreach (SqlTable table in GetTables())
+			{
+				if (table.IsNestedQueryTable())
+				{
+					parameters.AddAll(table.GetQuery().GetParameterList());
+				}
+				if (table.GetJoin() != null)
+				{
+					SqlParser.CollectParameters(table.GetJoin().GetCondition(), parameters);
+				}
+			}
+			SqlParser.CollectParameters(_criteria, parameters);
+			return parameters;
+		}
+
+		public string[] GetColumnNames()
+		{
+			string[] names = new string[_columns.Size()];
+			for (int i = 0; i < names.Length; i++)
+			{
+				names[i] = _columns.Get(i).GetColumnName();
+			}
+			return names;
+		}
+
 		public virtual object Clone()
 		{
 			SqlStatement copy = (SqlStatement) MemberwiseClone();
@@ -330,11 +415,6 @@ namespace EvdeFen.Sql
 		}
 
 		/// <summary>
-		/// The parameters the statement names, in order of their place in the text.
-		/// </summary>
-		public abstract SqlCollection<SqlValueExpression> GetParameterList();
-
-		/// <summary>
 		/// True where the select list holds a * (of any table).
 		/// </summary>
 		public bool IsAsteriskQuery()
@@ -347,55 +427,6 @@ namespace EvdeFen.Sql
 				}
 			}
 			return false;
-		}
-
-		/// <summary>
-		/// Visits the statement, then its tables, columns and the nodes of its WHERE clause.
-		/// </summary>
-		public void Accept(ISqlQueryVisitor visitor)
-		{
-			visitor.Visit(this);
-			foreach (SqlTable table in GetTables())
-			{
-				visitor.Visit(table);
-			}
-			foreach (SqlColumn column in _columns)
-			{
-				visitor.Visit(column);
-			}
-			VisitCondition(_criteria, visitor);
-		}
-
-		private static void VisitCondition(SqlConditionNode node, ISqlQueryVisitor visitor)
-		{
-			if (node == null)
-			{
-				return;
-			}
-			visitor.Visit(node);
-			SqlCondition condition = node as SqlCondition;
-			if (condition != null)
-			{
-				VisitCondition(condition.GetLeft(), visitor);
-				VisitCondition(condition.GetRight(), visitor);
-			}
-			else if (node is SqlConditionNot)
-			{
-				VisitCondition(((SqlConditionNot) node).GetCondition(), visitor);
-			}
-			else if (node is SqlCriteria)
-			{
-				SqlColumn left = ((SqlCriteria) node).GetLeft() as SqlColumn;
-				SqlColumn right = ((SqlCriteria) node).GetRight() as SqlColumn;
-				if (left != null)
-				{
-					visitor.Visit(left);
-				}
-				if (right != null)
-				{
-					visitor.Visit(right);
-				}
-			}
 		}
 
 		public override object Clone()
@@ -426,7 +457,7 @@ namespace EvdeFen.Sql
 		}
 	}
 
-	public class SqlSelectStatement : SqlQueryStatement
+	public partial class SqlSelectStatement : SqlQueryStatement
 	{
 		private SqlConditionNode _having;
 		private SqlCollection<SqlExpression> _groupBy = new SqlCollection<SqlExpression>();
@@ -495,6 +526,23 @@ namespace EvdeFen.Sql
 		public override SqlCollection<SqlValueExpression> GetParameterList()
 		{
 			return _parameters;
+		}
+
+		/// <summary>
+		/// Sets the FROM list: the first table, then each other table not already joined to the
+		/// ones before it, joined by a comma.
+		/// </summary>
+		public void SetTables(SqlCollection<SqlTable> tables)
+		{
+			_table = tables == null || tables.Size() == 0 ? null : tables.Get(0);
+			for (int i = 1; i < tables.Size(); i++)
+			{
+				SqlCollection<SqlTable> reached = GetTables();
+				if (reached.IndexOf(tables.Get(i)) < 0)
+				{
+					reached.Get(reached.Size() - 1).SetJoin(new SqlJoin(JoinType.COMMA, tables.Get(i), null));
+				}
+			}
 		}
 
 		internal void SetParameterList(SqlCollection<SqlValueExpression> parameters)
@@ -639,19 +687,14 @@ namespace EvdeFen.Sql
 			_select = select;
 		}
 
-		public string[] GetColumnNames()
+		public override SqlCollection<SqlValueExpression> GetParameterList()
 		{
-			return ColumnNames(_columns);
-		}
-
-		internal static string[] ColumnNames(SqlCollection<SqlColumn> columns)
-		{
-			string[] names = new string[columns.Size()];
-			for (int i = 0; i < names.Length; i++)
+			SqlCollection<SqlValueExpression> parameters = base.GetParameterList();
+			if (_select != null)
 			{
-				names[i] = columns.Get(i).GetColumnName();
+				parameters.AddAll(_select.GetParameterList());
 			}
-			return names;
+			return parameters;
 		}
 
 		public override object Clone()
@@ -703,12 +746,7 @@ namespace EvdeFen.Sql
 			_fromClause = fromClause;
 		}
 
-		public string[] GetColumnNames()
-		{
-			return SqlInsertStatement.ColumnNames(_columns);
-		}
-
-		public SqlCollection<SqlValueExpression> GetParameterList()
+		public override SqlCollection<SqlValueExpression> GetParameterList()
 		{
 			SqlCollection<SqlValueExpression> parameters = new SqlCollection<SqlValueExpression>();
 			foreach (SqlColumn column in _columns)

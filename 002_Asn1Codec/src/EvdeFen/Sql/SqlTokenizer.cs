@@ -76,7 +76,7 @@ namespace EvdeFen.Sql
 	/// Splits SQL text into tokens: names ("quoted", [bracketed] and `quoted` too), 'strings',
 	/// numbers, parameters (@name, :name, ?) and symbols. Comments (-- and /* */) are skipped.
 	/// </summary>
-	public class SqlTokenizer
+	public partial class SqlTokenizer
 	{
 		private static readonly string[] TwoCharSymbols = { "<>", "!=", "<=", ">=", "||", "==" };
 
