@@ -63,7 +63,7 @@ namespace Asn1Codec
 
         public void Close()
         {
-            ProgressSink.CloseStream<Stream>(this.holder.Stream, 'ν', 'ξ');
+            SecondaryForwarder.CloseStream<Stream>(this.holder.Stream, 'ν', 'ξ');
         }
 
         public long GetPosition()
@@ -163,7 +163,7 @@ namespace Asn1Codec
 
         public void Seek(long position)
         {
-            StaticTable.SeekStream<Stream>(this.holder.Stream, position, SeekOrigin.Begin, 913, 993);
+            StaticHeaderTable.SeekStream<Stream>(this.holder.Stream, position, SeekOrigin.Begin, 913, 993);
         }
 
         /// <summary>
@@ -174,7 +174,7 @@ namespace Asn1Codec
         {
             try
             {
-                DotUnstuffingStream.ResizeStream<Stream>(this.holder.Stream, length, 106, 12);
+                DotStuffedFileReader.ResizeStream<Stream>(this.holder.Stream, length, 106, 12);
             }
             catch (Exception ex)
             {
@@ -190,7 +190,7 @@ namespace Asn1Codec
         /// </summary>
         public void WriteByte(int value)
         {
-            ReadAheadStream.PutByte<Stream>(this.holder.Stream, (byte)value, 'Ȣ', 577);
+            BufferedStream.PutByte<Stream>(this.holder.Stream, (byte)value, 'Ȣ', 577);
         }
 
         public void Write(byte[] buffer)
@@ -200,7 +200,7 @@ namespace Asn1Codec
 
         public void WriteRange(byte[] buffer, int offset, int count)
         {
-            PacketCapture.WriteToStream<Stream>(this.holder.Stream, buffer, offset, count, 'ǡ', 'Ʒ');
+            RawPcapSniffer.WriteToStream<Stream>(this.holder.Stream, buffer, offset, count, 'ǡ', 'Ʒ');
         }
 
         /// <summary>
