@@ -89,6 +89,36 @@ namespace MelmeTro.Tests
       Assert.True(update.GetColumns().Get(1).IsValueParameter());
     }
 
+    [Fact]
+    public void CreateTableReadsTypesAndTheKeyConstraint()
+    {
+      SqlParser parser = SqlParser.Parse("CREATE TABLE IF NOT EXISTS people (id INT NOT NULL, name NVARCHAR(50), price DECIMAL(10, 2) DEFAULT 0, PRIMARY KEY (id))");
+
+      SqlCreateTableStatement create = parser.GetCreateTable();
+      Assert.Equal(StatementType.CREATE, parser.GetStatementType());
+      Assert.True(create.GetCreateIfNotExists());
+      SqlColumnDefinition id = create.GetColumnDefinitions().Get(0);
+      Assert.True(id.IsKey);
+      Assert.Equal("integer", id.GetDataTypeAsMIRORELType());
+      SqlColumnDefinition price = create.GetColumnDefinitions().Get(2);
+      Assert.Equal("10", price.ColumnSize);
+      Assert.Equal("2", price.Scale);
+      Assert.Equal("decimal", price.GetDataTypeAsMIRORELType());
+      Assert.Equal("string", create.GetColumnDefinitions().Get(1).GetDataTypeAsMIRORELType());
+    }
+
+    [Fact]
+    public void ProcedureCallNamesItsArguments()
+    {
+      SqlParser parser = SqlParser.Parse("EXEC dbo.GetOrders @customer = 'ALFKI', 5");
+
+      Assert.True(parser.IsStoredProcedure());
+      SqlExecStatement exec = parser.GetExec();
+      Assert.Equal("GetOrders", exec.GetTableName());
+      Assert.Equal(new[] { "@customer", "2" }, exec.GetColumnNames());
+      Assert.Equal("ALFKI", exec.GetColumns().Get(0).EvaluateValue().GetValueAsString(null));
+    }
+
     private sealed class RenameColumns : SqlModifier
     {
       protected override SqlColumn Visit(SqlColumn c)

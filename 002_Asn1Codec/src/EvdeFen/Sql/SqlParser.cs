@@ -39,12 +39,7 @@ namespace EvdeFen.Sql
 			try
 			{
 				Reader reader = new Reader(new SqlTokenizer(sql), dialect);
-				if (reader.IsProcedureCall())
-				{
-					parser._type = StatementType.SP;
-					return parser;
-				}
-				parser._statement = reader.ReadStatement();
+				parser._statement = reader.IsProcedureCall() ? reader.ReadProcedureCall() : reader.ReadStatement();
 				parser._type = TypeOf(parser._statement);
 			}
 			catch (Exception ex)
@@ -142,6 +137,21 @@ namespace EvdeFen.Sql
 			return _statement as SqlDeleteStatement;
 		}
 
+		public SqlExecStatement GetExec()
+		{
+			return _statement as SqlExecStatement;
+		}
+
+		public SqlCreateTableStatement GetCreateTable()
+		{
+			return _statement as SqlCreateTableStatement;
+		}
+
+		public SqlDropStatement GetDrop()
+		{
+			return _statement as SqlDropStatement;
+		}
+
 		internal void SetStatement(SqlStatement statement)
 		{
 			_statement = statement;
@@ -171,6 +181,18 @@ namespace EvdeFen.Sql
 			if (statement is SqlDeleteStatement)
 			{
 				return StatementType.DELETE;
+			}
+			if (statement is SqlExecStatement)
+			{
+				return StatementType.SP;
+			}
+			if (statement is SqlCreateTableStatement)
+			{
+				return StatementType.CREATE;
+			}
+			if (statement is SqlDropStatement)
+			{
+				return StatementType.DROP;
 			}
 			return StatementType.UNKNOWN;
 		}
@@ -245,6 +267,14 @@ namespace EvdeFen.Sql
 		}
 
 		/// <summary>
+		/// The dialect CREATE TABLE is read with where the caller names none.
+		/// </summary>
+		private sealed class StandardDialect : Dialect
+		{
+			internal static readonly StandardDialect Instance = new StandardDialect();
+		}
+
+		/// <summary>
 		/// A recursive-descent reader over the tokens of one statement.
 		/// </summary>
 		private sealed class Reader
@@ -295,7 +325,7 @@ namespace EvdeFen.Sql
 
 			private static bool IsKeyword(SqlToken token)
 			{
-				foreach (string word in new[] { "SELECT", "WITH", "INSERT", "UPDATE", "DELETE" })
+				foreach (string word in new[] { "SELECT", "WITH", "INSERT", "UPDATE", "DELETE", "CREATE", "DROP" })
 				{
 					if (token.Is(word))
 					{
@@ -325,15 +355,123 @@ namespace EvdeFen.Sql
 				{
 					statement = ReadDelete();
 				}
+				else if (first.Is("CREATE"))
+				{
+					statement = ReadCreateTable();
+				}
+				else if (first.Is("DROP"))
+				{
+					_tokens.NextToken();
+					_tokens.EnsureNextToken("TABLE");
+					bool ifExists = Accept("IF") != null;
+					if (ifExists)
+					{
+						_tokens.EnsureNextToken("EXISTS");
+					}
+					statement = new SqlDropStatement(_dialect, ReadTableName(), ifExists);
+				}
 				else
 				{
-					throw _tokens.Error("SELECT, INSERT, UPDATE or DELETE expected");
+					throw _tokens.Error("SELECT, INSERT, UPDATE, DELETE, CREATE TABLE or DROP TABLE expected");
 				}
 				if (Accept(";") == null && !_tokens.EOF())
 				{
 					throw _tokens.Error("End of statement expected");
 				}
 				return statement;
+			}
+
+			/// <summary>
+			/// EXEC[UTE] name [@p = value | value, ...], CALL name[(values)] or name.
+			/// </summary>
+			internal SqlExecStatement ReadProcedureCall()
+			{
+				bool call = Accept("CALL") != null;
+				if (!call && Accept("EXEC") == null)
+				{
+					Accept("EXECUTE");
+				}
+				SqlTable procedure = ReadTableName();
+				SqlCollection<SqlColumn> arguments = new SqlCollection<SqlColumn>();
+				bool parenthesized = Accept("(") != null;
+				if (!_tokens.EOF() && !Peek(";") && !(parenthesized && Peek(")")))
+				{
+					do
+					{
+						SqlToken token = _tokens.LookaheadToken2();
+						string name = (arguments.Size() + 1).ToString(CultureInfo.InvariantCulture);
+						if (token.Kind == SqlTokenKind.Parameter && PeekAt(1, "="))
+						{
+							name = _tokens.NextToken().Value;
+							_tokens.NextToken();
+						}
+						arguments.Add(new SqlGeneralColumn(null, name, ReadExpression()));
+					}
+					while (Accept(",") != null);
+				}
+				if (parenthesized)
+				{
+					_tokens.EnsureNextToken(")");
+				}
+				if (Accept(";") == null && !_tokens.EOF())
+				{
+					throw _tokens.Error("End of statement expected");
+				}
+				return new SqlExecStatement(_dialect, procedure, arguments);
+			}
+
+			private SqlCreateTableStatement ReadCreateTable()
+			{
+				_tokens.EnsureNextToken("CREATE");
+				_tokens.EnsureNextToken("TABLE");
+				SqlCreateTableStatement create = new SqlCreateTableStatement(_dialect);
+				if (Accept("IF") != null)
+				{
+					_tokens.EnsureNextToken("NOT");
+					_tokens.EnsureNextToken("EXISTS");
+					create.SetCreateIfNotExists(true);
+				}
+				create.SetTable(ReadTableName());
+				_tokens.EnsureNextToken("(");
+				SqlCollection<SqlColumnDefinition> definitions = new SqlCollection<SqlColumnDefinition>();
+				Dialect dialect = _dialect ?? StandardDialect.Instance;
+				do
+				{
+					if (Accept("PRIMARY") != null)
+					{
+						// PRIMARY KEY (a, b) marks the columns defined before it.
+						_tokens.EnsureNextToken("KEY");
+						_tokens.EnsureNextToken("(");
+						do
+						{
+							string key = ReadName();
+							bool found = false;
+							foreach (SqlColumnDefinition definition in definitions)
+							{
+								if (string.Equals(definition.ColumnName, key, StringComparison.OrdinalIgnoreCase))
+								{
+									definition.IsKey = true;
+									definition.IsNullable = false;
+									found = true;
+								}
+							}
+							if (!found)
+							{
+								throw _tokens.Error("The key column " + key + " is not defined");
+							}
+						}
+						while (Accept(",") != null);
+						_tokens.EnsureNextToken(")");
+					}
+					else
+					{
+						definitions.Add(dialect.ParseColumnDefinition(_tokens));
+					}
+				}
+				while (Accept(",") != null);
+				_tokens.EnsureNextToken(")");
+				create.SetColumnDefinition(definitions);
+				return create;
 			}
 
 			private SqlToken Accept(string word)
