@@ -112,14 +112,57 @@ namespace EvdeFen.Sql
 			return copy;
 		}
 
-		public IEnumerator<T> GetEnumerator()
+		public SqlCollectionEnum<T> GetEnumerator()
 		{
-			return _items.GetEnumerator();
+			return new SqlCollectionEnum<T>(_items);
+		}
+
+		IEnumerator<T> IEnumerable<T>.GetEnumerator()
+		{
+			return GetEnumerator();
 		}
 
 		IEnumerator IEnumerable.GetEnumerator()
 		{
-			return _items.GetEnumerator();
+			return GetEnumerator();
+		}
+	}
+
+	/// <summary>
+	/// Walks a SqlCollection in order.
+	/// </summary>
+	public sealed class SqlCollectionEnum<T> : IEnumerator<T>
+	{
+		private List<T>.Enumerator _inner;
+
+		internal SqlCollectionEnum(List<T> items)
+		{
+			_inner = items.GetEnumerator();
+		}
+
+		public T Current
+		{
+			get { return _inner.Current; }
+		}
+
+		object IEnumerator.Current
+		{
+			get { return _inner.Current; }
+		}
+
+		public bool MoveNext()
+		{
+			return _inner.MoveNext();
+		}
+
+		void IEnumerator.Reset()
+		{
+			((IEnumerator) _inner).Reset();
+		}
+
+		public void Dispose()
+		{
+			_inner.Dispose();
 		}
 	}
 }
