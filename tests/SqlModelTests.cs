@@ -119,6 +119,18 @@ namespace MelmeTro.Tests
       Assert.Equal("ALFKI", exec.GetColumns().Get(0).EvaluateValue().GetValueAsString(null));
     }
 
+    [Fact]
+    public void BuilderWritesTheStatementForTheDatabase()
+    {
+      SqlParser parser = SqlParser.Parse("SELECT o.[Order Id], SUM(o.Total) FROM Sales.Orders AS o WHERE o.Region IN ('N', 'S') AND o.Day >= :from GROUP BY o.[Order Id] ORDER BY 2 DESC");
+      SqlBuilder builder = SqlBuilder.CreateBuilder("MySQL");
+      builder.SetStatement(parser.GetStatement());
+
+      Assert.Equal("SELECT `o`.`Order Id`, SUM(`o`.`Total`) FROM `Sales`.`Orders` AS `o` WHERE (`o`.`Region` IN ('N', 'S') AND `o`.`Day` >= @from) GROUP BY `o`.`Order Id` ORDER BY 2 DESC", builder.Build());
+      // Written back the standard way, the text reads into the same statement.
+      Assert.Equal(parser.GetStatement().ToSql(), SqlParser.Parse(parser.GetStatement().ToSql()).GetStatement().ToSql());
+    }
+
     private sealed class RenameColumns : SqlModifier
     {
       protected override SqlColumn Visit(SqlColumn c)

@@ -6,6 +6,21 @@ namespace EvdeFen.Sql
 	/// </summary>
 	public abstract class Dialect
 	{
+		private RebuildOptions _rebuildOptions;
+
+		/// <summary>
+		/// How the database writes names and parameters; by default SQL Server's. The options are
+		/// the dialect's own, so a change to them stays with this dialect.
+		/// </summary>
+		public virtual RebuildOptions GetRebuildOptions()
+		{
+			if (_rebuildOptions == null)
+			{
+				_rebuildOptions = (RebuildOptions) RebuildOptions.SQL.Clone();
+			}
+			return _rebuildOptions;
+		}
+
 		/// <summary>
 		/// The name a name token stands for; by default its text as written, without quotes.
 		/// </summary>
@@ -114,7 +129,7 @@ namespace EvdeFen.Sql
 
 		public virtual string BuildColumnDefinition(SqlColumnDefinition column)
 		{
-			return column.ToSql();
+			return column.ToSql(SqlBuilder.Standard);
 		}
 	}
 }

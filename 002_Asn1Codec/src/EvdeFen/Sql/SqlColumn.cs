@@ -113,9 +113,9 @@ namespace EvdeFen.Sql
 			return copy;
 		}
 
-		protected string WithAlias(string sql)
+		protected string WithAlias(string sql, SqlBuilder b)
 		{
-			return _alias == null ? sql : sql + " AS " + SqlTable.QuoteName(_alias);
+			return _alias == null ? sql : sql + " AS " + b.QuoteName(_alias);
 		}
 	}
 
@@ -126,6 +126,10 @@ namespace EvdeFen.Sql
 		}
 
 		public SqlGeneralColumn(SqlTable table, string columnName) : base(table, columnName, null, null)
+		{
+		}
+
+		public SqlGeneralColumn(string columnName, SqlExpression valueExpr) : base(null, columnName, null, valueExpr)
 		{
 		}
 
@@ -141,10 +145,10 @@ namespace EvdeFen.Sql
 		{
 		}
 
-		public override string ToSql()
+		internal override string ToSql(SqlBuilder b)
 		{
-			string name = SqlTable.QuoteName(_columnName);
-			return WithAlias(_table == null ? name : SqlTable.QuoteName(_table.GetAlias()) + "." + name);
+			string name = b.QuoteName(_columnName);
+			return WithAlias(_table == null ? name : b.QuoteName(_table.GetAlias()) + "." + name, b);
 		}
 	}
 
@@ -157,9 +161,9 @@ namespace EvdeFen.Sql
 		{
 		}
 
-		public override string ToSql()
+		internal override string ToSql(SqlBuilder b)
 		{
-			return _table == null ? "*" : SqlTable.QuoteName(_table.GetAlias()) + ".*";
+			return _table == null ? "*" : b.QuoteName(_table.GetAlias()) + ".*";
 		}
 	}
 
@@ -192,16 +196,16 @@ namespace EvdeFen.Sql
 			return new SqlOverClause(_partitionBy.Clone(), _orderBy.Clone());
 		}
 
-		public string ToSql()
+		internal string ToSql(SqlBuilder b)
 		{
 			StringBuilder sql = new StringBuilder("OVER (");
 			if (_partitionBy.Size() > 0)
 			{
-				sql.Append("PARTITION BY ").Append(SqlStatement.JoinSql(_partitionBy));
+				sql.Append("PARTITION BY ").Append(SqlStatement.JoinSql(_partitionBy, b));
 			}
 			if (_orderBy.Size() > 0)
 			{
-				sql.Append(_partitionBy.Size() > 0 ? " " : "").Append("ORDER BY ").Append(SqlStatement.JoinSql(_orderBy));
+				sql.Append(_partitionBy.Size() > 0 ? " " : "").Append("ORDER BY ").Append(SqlStatement.JoinSql(_orderBy, b));
 			}
 			return sql.Append(")").ToString();
 		}
@@ -273,14 +277,14 @@ namespace EvdeFen.Sql
 			return copy;
 		}
 
-		public override string ToSql()
+		internal override string ToSql(SqlBuilder b)
 		{
-			string sql = _columnName + "(" + SqlStatement.JoinSql(_parameters) + ")";
+			string sql = _columnName + "(" + SqlStatement.JoinSql(_parameters, b) + ")";
 			if (_over != null)
 			{
-				sql += " " + _over.ToSql();
+				sql += " " + _over.ToSql(b);
 			}
-			return WithAlias(sql);
+			return WithAlias(sql, b);
 		}
 	}
 
@@ -318,9 +322,9 @@ namespace EvdeFen.Sql
 			return copy;
 		}
 
-		public override string ToSql()
+		internal override string ToSql(SqlBuilder b)
 		{
-			return WithAlias(_expr.ToSql());
+			return WithAlias(_expr.ToSql(b), b);
 		}
 	}
 
@@ -362,9 +366,9 @@ namespace EvdeFen.Sql
 			return copy;
 		}
 
-		public override string ToSql()
+		internal override string ToSql(SqlBuilder b)
 		{
-			return WithAlias(_expr.ToSql());
+			return WithAlias(_expr.ToSql(b), b);
 		}
 	}
 
@@ -392,9 +396,9 @@ namespace EvdeFen.Sql
 			return copy;
 		}
 
-		public override string ToSql()
+		internal override string ToSql(SqlBuilder b)
 		{
-			return WithAlias(_expr.ToSql());
+			return WithAlias(_expr.ToSql(b), b);
 		}
 	}
 }

@@ -106,9 +106,9 @@ namespace EvdeFen.Sql
 		/// <summary>
 		/// The definition as CREATE TABLE writes it: name type[(size[,scale])] [NOT NULL] ...
 		/// </summary>
-		internal string ToSql()
+		internal string ToSql(SqlBuilder b)
 		{
-			StringBuilder sql = new StringBuilder(SqlTable.QuoteName(ColumnName)).Append(' ').Append(DataType);
+			StringBuilder sql = new StringBuilder(b.QuoteName(ColumnName)).Append(' ').Append(DataType);
 			if (!string.IsNullOrEmpty(ColumnSize))
 			{
 				sql.Append('(').Append(ColumnSize);
@@ -174,17 +174,17 @@ namespace EvdeFen.Sql
 			_ifNotExists = ifNotExists;
 		}
 
-		public override string ToSql()
+		internal override string ToSql(SqlBuilder b)
 		{
 			StringBuilder sql = new StringBuilder("CREATE TABLE ");
 			if (_ifNotExists)
 			{
 				sql.Append("IF NOT EXISTS ");
 			}
-			sql.Append(_table.ToSql()).Append(" (");
+			sql.Append(_table.ToSql(b)).Append(" (");
 			for (int i = 0; i < _definitions.Size(); i++)
 			{
-				sql.Append(i > 0 ? ", " : "").Append(_dialect == null ? _definitions.Get(i).ToSql() : _dialect.BuildColumnDefinition(_definitions.Get(i)));
+				sql.Append(i > 0 ? ", " : "").Append(b.DialectFor(this) == null ? _definitions.Get(i).ToSql(b) : b.DialectFor(this).BuildColumnDefinition(_definitions.Get(i)));
 			}
 			return sql.Append(')').ToString();
 		}
@@ -208,9 +208,9 @@ namespace EvdeFen.Sql
 			return _ifExists;
 		}
 
-		public override string ToSql()
+		internal override string ToSql(SqlBuilder b)
 		{
-			return "DROP TABLE " + (_ifExists ? "IF EXISTS " : "") + _table.ToSql();
+			return "DROP TABLE " + (_ifExists ? "IF EXISTS " : "") + _table.ToSql(b);
 		}
 	}
 
@@ -227,9 +227,9 @@ namespace EvdeFen.Sql
 			SetColumns(arguments);
 		}
 
-		public override string ToSql()
+		internal override string ToSql(SqlBuilder b)
 		{
-			StringBuilder sql = new StringBuilder("EXEC ").Append(_table.ToSql());
+			StringBuilder sql = new StringBuilder("EXEC ").Append(_table.ToSql(b));
 			for (int i = 0; i < _columns.Size(); i++)
 			{
 				SqlColumn argument = _columns.Get(i);
@@ -238,7 +238,7 @@ namespace EvdeFen.Sql
 				{
 					sql.Append(argument.GetColumnName()).Append(" = ");
 				}
-				sql.Append(argument.GetValueExpr().ToSql());
+				sql.Append(argument.GetValueExpr().ToSql(b));
 			}
 			return sql.ToString();
 		}

@@ -84,9 +84,9 @@ namespace EvdeFen.Sql
 			return new SqlCondition((SqlConditionNode) _left.Clone(), _op, (SqlConditionNode) _right.Clone());
 		}
 
-		public override string ToSql()
+		internal override string ToSql(SqlBuilder b)
 		{
-			return "(" + _left.ToSql() + (_op == SqlLogicalOperator.And ? " AND " : " OR ") + _right.ToSql() + ")";
+			return "(" + _left.ToSql(b) + (_op == SqlLogicalOperator.And ? " AND " : " OR ") + _right.ToSql(b) + ")";
 		}
 	}
 
@@ -119,9 +119,9 @@ namespace EvdeFen.Sql
 			return new SqlConditionNot((SqlConditionNode) _condition.Clone());
 		}
 
-		public override string ToSql()
+		internal override string ToSql(SqlBuilder b)
 		{
-			return "NOT " + _condition.ToSql();
+			return "NOT " + _condition.ToSql(b);
 		}
 	}
 
@@ -376,12 +376,12 @@ namespace EvdeFen.Sql
 			return new SqlCriteria(_left == null ? null : (SqlExpression) _left.Clone(), _op, _customOp, _right == null ? null : (SqlExpression) _right.Clone(), _escape);
 		}
 
-		public override string ToSql()
+		internal override string ToSql(SqlBuilder b)
 		{
-			string sql = _left.ToSql() + " " + GetOperatorAsString();
+			string sql = _left.ToSql(b) + " " + GetOperatorAsString();
 			if (_right != null)
 			{
-				sql += " " + _right.ToSql();
+				sql += " " + _right.ToSql(b);
 			}
 			if (_escape != null)
 			{
@@ -413,9 +413,9 @@ namespace EvdeFen.Sql
 			return new SqlConditionExists((SqlQueryStatement) _query.Clone());
 		}
 
-		public override string ToSql()
+		internal override string ToSql(SqlBuilder b)
 		{
-			return "EXISTS (" + _query.ToSql() + ")";
+			return "EXISTS (" + _query.ToSql(b) + ")";
 		}
 	}
 
@@ -462,20 +462,20 @@ namespace EvdeFen.Sql
 			return new SqlConditionInSelect((SqlExpression) _left.Clone(), (SqlQueryStatement) _rightQuery.Clone(), _all, _op);
 		}
 
-		public override string ToSql()
+		internal override string ToSql(SqlBuilder b)
 		{
 			string op;
 			switch (_op)
 			{
 				case ComparisonType.IN:
-					return _left.ToSql() + " IN (" + _rightQuery.ToSql() + ")";
+					return _left.ToSql(b) + " IN (" + _rightQuery.ToSql(b) + ")";
 				case ComparisonType.NOT_IN:
-					return _left.ToSql() + " NOT IN (" + _rightQuery.ToSql() + ")";
+					return _left.ToSql(b) + " NOT IN (" + _rightQuery.ToSql(b) + ")";
 				default:
 					op = new SqlCriteria(_left, _op, null).GetOperatorAsString();
 					break;
 			}
-			return _left.ToSql() + " " + op + (_all ? " ALL (" : " ANY (") + _rightQuery.ToSql() + ")";
+			return _left.ToSql(b) + " " + op + (_all ? " ALL (" : " ANY (") + _rightQuery.ToSql(b) + ")";
 		}
 	}
 }

@@ -28,7 +28,16 @@ namespace EvdeFen.Sql
 			throw new InvalidOperationException("The expression " + ToSql() + " has no value without a row.");
 		}
 
+		/// <summary>
+		/// The node as SQL text, names and parameters written the standard way (SqlBuilder writes
+		/// them for a database).
+		/// </summary>
 		public virtual string ToSql()
+		{
+			return ToSql(SqlBuilder.Standard);
+		}
+
+		internal virtual string ToSql(SqlBuilder b)
 		{
 			return Text;
 		}
@@ -122,11 +131,11 @@ namespace EvdeFen.Sql
 			return _value;
 		}
 
-		public override string ToSql()
+		internal override string ToSql(SqlBuilder b)
 		{
 			if (_parameterName != null)
 			{
-				return _parameterName;
+				return b.Parameter(_parameterName);
 			}
 			switch (_value.GetValueType())
 			{
@@ -267,9 +276,9 @@ namespace EvdeFen.Sql
 			return new SqlOperationExpression(_operator, (SqlExpression) _left.Clone(), (SqlExpression) _right.Clone());
 		}
 
-		public override string ToSql()
+		internal override string ToSql(SqlBuilder b)
 		{
-			return "(" + _left.ToSql() + " " + GetOperatorAsString() + " " + _right.ToSql() + ")";
+			return "(" + _left.ToSql(b) + " " + GetOperatorAsString() + " " + _right.ToSql(b) + ")";
 		}
 	}
 
@@ -309,7 +318,7 @@ namespace EvdeFen.Sql
 			return new SqlExpressionList(copy);
 		}
 
-		public override string ToSql()
+		internal override string ToSql(SqlBuilder b)
 		{
 			StringBuilder sql = new StringBuilder("(");
 			for (int i = 0; i < _items.Length; i++)
@@ -318,7 +327,7 @@ namespace EvdeFen.Sql
 				{
 					sql.Append(", ");
 				}
-				sql.Append(_items[i].ToSql());
+				sql.Append(_items[i].ToSql(b));
 			}
 			return sql.Append(")").ToString();
 		}
@@ -343,9 +352,9 @@ namespace EvdeFen.Sql
 			return new SqlSubQueryExpression((SqlQueryStatement) _query.Clone());
 		}
 
-		public override string ToSql()
+		internal override string ToSql(SqlBuilder b)
 		{
-			return "(" + _query.ToSql() + ")";
+			return "(" + _query.ToSql(b) + ")";
 		}
 	}
 }

@@ -97,6 +97,14 @@ namespace EvdeFen.Sql
 			return _statement;
 		}
 
+		/// <summary>
+		/// The dialect the statement was read with; null where none was given.
+		/// </summary>
+		public Dialect GetDialect()
+		{
+			return _statement == null ? null : _statement.GetDialectProcessor();
+		}
+
 		public StatementType GetStatementType()
 		{
 			return _type;

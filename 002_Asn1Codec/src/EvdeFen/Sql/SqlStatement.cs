@@ -293,14 +293,23 @@ namespace EvdeFen.Sql
 			return copy;
 		}
 
-		public abstract string ToSql();
+		/// <summary>
+		/// The statement as SQL text, names and parameters written the standard way (SqlBuilder
+		/// writes them for a database).
+		/// </summary>
+		public string ToSql()
+		{
+			return ToSql(SqlBuilder.Standard);
+		}
+
+		internal abstract string ToSql(SqlBuilder b);
 
 		public override string ToString()
 		{
 			return ToSql();
 		}
 
-		protected string WithSql()
+		protected string WithSql(SqlBuilder b)
 		{
 			if (_withClause == null || _withClause.Size() == 0)
 			{
@@ -310,12 +319,12 @@ namespace EvdeFen.Sql
 			for (int i = 0; i < _withClause.Size(); i++)
 			{
 				SqlTable cte = _withClause.Get(i);
-				sql.Append(i > 0 ? ", " : "").Append(SqlTable.QuoteName(cte.GetAlias())).Append(" AS (").Append(cte.GetQuery().ToSql()).Append(')');
+				sql.Append(i > 0 ? ", " : "").Append(b.QuoteName(cte.GetAlias())).Append(" AS (").Append(cte.GetQuery().ToSql(b)).Append(')');
 			}
 			return sql.Append(' ').ToString();
 		}
 
-		internal static string JoinSql<T>(IEnumerable<T> items)
+		internal static string JoinSql<T>(IEnumerable<T> items, SqlBuilder b)
 		{
 			StringBuilder sql = new StringBuilder();
 			foreach (T item in items)
@@ -325,7 +334,8 @@ namespace EvdeFen.Sql
 					sql.Append(", ");
 				}
 				SqlExpression expr = item as SqlExpression;
-				sql.Append(expr != null ? expr.ToSql() : Convert.ToString(item));
+				SqlOrderSpec spec = item as SqlOrderSpec;
+				sql.Append(expr != null ? expr.ToSql(b) : spec != null ? spec.ToSql(b) : Convert.ToString(item));
 			}
 			return sql.ToString();
 		}
@@ -438,20 +448,20 @@ namespace EvdeFen.Sql
 			return copy;
 		}
 
-		protected string OrderLimitSql()
+		protected string OrderLimitSql(SqlBuilder b)
 		{
 			StringBuilder sql = new StringBuilder();
 			if (_orderBy.Size() > 0)
 			{
-				sql.Append(" ORDER BY ").Append(JoinSql(_orderBy));
+				sql.Append(" ORDER BY ").Append(JoinSql(_orderBy, b));
 			}
 			if (_limitExpr != null)
 			{
-				sql.Append(" LIMIT ").Append(_limitExpr.ToSql());
+				sql.Append(" LIMIT ").Append(_limitExpr.ToSql(b));
 			}
 			if (_offsetExpr != null)
 			{
-				sql.Append(" OFFSET ").Append(_offsetExpr.ToSql());
+				sql.Append(" OFFSET ").Append(_offsetExpr.ToSql(b));
 			}
 			return sql.ToString();
 		}
@@ -559,31 +569,31 @@ namespace EvdeFen.Sql
 			return copy;
 		}
 
-		public override string ToSql()
+		internal override string ToSql(SqlBuilder b)
 		{
-			StringBuilder sql = new StringBuilder(WithSql()).Append("SELECT ");
+			StringBuilder sql = new StringBuilder(WithSql(b)).Append("SELECT ");
 			if (_distinct)
 			{
 				sql.Append("DISTINCT ");
 			}
-			sql.Append(JoinSql(_columns));
+			sql.Append(JoinSql(_columns, b));
 			if (_table != null)
 			{
-				sql.Append(" FROM ").Append(_table.ToSql());
+				sql.Append(" FROM ").Append(_table.ToSql(b));
 			}
 			if (_criteria != null)
 			{
-				sql.Append(" WHERE ").Append(_criteria.ToSql());
+				sql.Append(" WHERE ").Append(_criteria.ToSql(b));
 			}
 			if (_groupBy.Size() > 0)
 			{
-				sql.Append(_eachGroupBy ? " GROUP EACH BY " : " GROUP BY ").Append(JoinSql(_groupBy));
+				sql.Append(_eachGroupBy ? " GROUP EACH BY " : " GROUP BY ").Append(JoinSql(_groupBy, b));
 			}
 			if (_having != null)
 			{
-				sql.Append(" HAVING ").Append(_having.ToSql());
+				sql.Append(" HAVING ").Append(_having.ToSql(b));
 			}
-			return sql.Append(OrderLimitSql()).ToString();
+			return sql.Append(OrderLimitSql(b)).ToString();
 		}
 	}
 
@@ -656,9 +666,9 @@ namespace EvdeFen.Sql
 			return copy;
 		}
 
-		public override string ToSql()
+		internal override string ToSql(SqlBuilder b)
 		{
-			return WithSql() + _left.ToSql() + (_right == null ? "" : " " + _unionType + " " + _right.ToSql()) + OrderLimitSql();
+			return WithSql(b) + _left.ToSql(b) + (_right == null ? "" : " " + _unionType + " " + _right.ToSql(b)) + OrderLimitSql(b);
 		}
 	}
 
@@ -704,23 +714,23 @@ namespace EvdeFen.Sql
 			return copy;
 		}
 
-		public override string ToSql()
+		internal override string ToSql(SqlBuilder b)
 		{
-			StringBuilder sql = new StringBuilder("INSERT INTO ").Append(_table.ToSql());
+			StringBuilder sql = new StringBuilder("INSERT INTO ").Append(_table.ToSql(b));
 			if (_columns.Size() > 0)
 			{
-				sql.Append(" (").Append(string.Join(", ", Array.ConvertAll(GetColumnNames(), SqlTable.QuoteName))).Append(')');
+				sql.Append(" (").Append(string.Join(", ", Array.ConvertAll(GetColumnNames(), b.QuoteName))).Append(')');
 			}
 			if (_select != null)
 			{
-				return sql.Append(' ').Append(_select.ToSql()).ToString();
+				return sql.Append(' ').Append(_select.ToSql(b)).ToString();
 			}
 			SqlCollection<SqlExpression> values = new SqlCollection<SqlExpression>();
 			foreach (SqlColumn column in _columns)
 			{
 				values.Add(column.GetValueExpr());
 			}
-			return sql.Append(" VALUES (").Append(JoinSql(values)).Append(')').ToString();
+			return sql.Append(" VALUES (").Append(JoinSql(values, b)).Append(')').ToString();
 		}
 	}
 
@@ -772,21 +782,21 @@ namespace EvdeFen.Sql
 			return copy;
 		}
 
-		public override string ToSql()
+		internal override string ToSql(SqlBuilder b)
 		{
-			StringBuilder sql = new StringBuilder("UPDATE ").Append(_table.ToSql()).Append(" SET ");
+			StringBuilder sql = new StringBuilder("UPDATE ").Append(_table.ToSql(b)).Append(" SET ");
 			for (int i = 0; i < _columns.Size(); i++)
 			{
 				SqlColumn column = _columns.Get(i);
-				sql.Append(i > 0 ? ", " : "").Append(SqlTable.QuoteName(column.GetColumnName())).Append(" = ").Append(column.GetValueExpr().ToSql());
+				sql.Append(i > 0 ? ", " : "").Append(b.QuoteName(column.GetColumnName())).Append(" = ").Append(column.GetValueExpr().ToSql(b));
 			}
 			if (_fromClause != null)
 			{
-				sql.Append(" FROM ").Append(_fromClause.ToSql());
+				sql.Append(" FROM ").Append(_fromClause.ToSql(b));
 			}
 			if (_criteria != null)
 			{
-				sql.Append(" WHERE ").Append(_criteria.ToSql());
+				sql.Append(" WHERE ").Append(_criteria.ToSql(b));
 			}
 			return sql.ToString();
 		}
@@ -821,10 +831,10 @@ namespace EvdeFen.Sql
 			return select;
 		}
 
-		public override string ToSql()
+		internal override string ToSql(SqlBuilder b)
 		{
-			string sql = "DELETE FROM " + _table.ToSql();
-			return _criteria == null ? sql : sql + " WHERE " + _criteria.ToSql();
+			string sql = "DELETE FROM " + _table.ToSql(b);
+			return _criteria == null ? sql : sql + " WHERE " + _criteria.ToSql(b);
 		}
 	}
 }

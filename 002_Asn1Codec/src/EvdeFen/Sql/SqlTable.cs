@@ -189,26 +189,31 @@ namespace EvdeFen.Sql
 		/// </summary>
 		public string ToSql()
 		{
-			return _join == null ? TableSql() : TableSql() + _join.ToSql();
+			return ToSql(SqlBuilder.Standard);
+		}
+
+		internal string ToSql(SqlBuilder b)
+		{
+			return _join == null ? TableSql(b) : TableSql(b) + _join.ToSql(b);
 		}
 
 		/// <summary>
 		/// The table alone, without the joins that follow it.
 		/// </summary>
-		internal string TableSql()
+		internal string TableSql(SqlBuilder b)
 		{
 			StringBuilder sql = new StringBuilder();
 			if (_query != null)
 			{
-				sql.Append('(').Append(_query.ToSql()).Append(')');
+				sql.Append('(').Append(_query.ToSql(b)).Append(')');
 			}
 			else if (_nestedJoin != null)
 			{
-				sql.Append('(').Append(_nestedJoin.ToSql()).Append(')');
+				sql.Append('(').Append(_nestedJoin.ToSql(b)).Append(')');
 			}
 			else if (_tableValueFunction != null)
 			{
-				sql.Append(_tableValueFunction.ToSql());
+				sql.Append(_tableValueFunction.ToSql(b));
 			}
 			else
 			{
@@ -217,14 +222,14 @@ namespace EvdeFen.Sql
 				{
 					if (part != null)
 					{
-						name.Append(name.Length > 0 ? "." : "").Append(QuoteName(part));
+						name.Append(name.Length > 0 ? "." : "").Append(b.QuoteName(part));
 					}
 				}
 				sql.Append(name);
 			}
 			if (_alias != null)
 			{
-				sql.Append(" AS ").Append(QuoteName(_alias));
+				sql.Append(" AS ").Append(b.QuoteName(_alias));
 			}
 			return sql.ToString();
 		}
@@ -232,23 +237,6 @@ namespace EvdeFen.Sql
 		public override string ToString()
 		{
 			return ToSql();
-		}
-
-		/// <summary>
-		/// Puts a name that is no plain identifier between brackets.
-		/// </summary>
-		internal static string QuoteName(string name)
-		{
-			if (name == null)
-			{
-				return null;
-			}
-			bool plain = name.Length > 0 && (char.IsLetter(name[0]) || name[0] == '_');
-			foreach (char c in name)
-			{
-				plain &= char.IsLetterOrDigit(c) || c == '_';
-			}
-			return plain ? name : "[" + name.Replace("]", "]]") + "]";
 		}
 	}
 
@@ -311,7 +299,7 @@ namespace EvdeFen.Sql
 			return new SqlJoin(_type, (SqlTable) _table.Clone(), _condition == null ? null : (SqlConditionNode) _condition.Clone(), _each, _outer);
 		}
 
-		public string ToSql()
+		internal string ToSql(SqlBuilder b)
 		{
 			string keyword;
 			switch (_type)
@@ -339,14 +327,14 @@ namespace EvdeFen.Sql
 					break;
 			}
 			// The joined table's own joins follow its ON condition.
-			string sql = keyword + " " + _table.TableSql();
+			string sql = keyword + " " + _table.TableSql(b);
 			if (_condition != null)
 			{
-				sql += " ON " + _condition.ToSql();
+				sql += " ON " + _condition.ToSql(b);
 			}
 			if (_table.GetJoin() != null)
 			{
-				sql += _table.GetJoin().ToSql();
+				sql += _table.GetJoin().ToSql(b);
 			}
 			return sql;
 		}
@@ -403,7 +391,12 @@ namespace EvdeFen.Sql
 
 		public override string ToString()
 		{
-			string sql = _expr.ToSql() + (_order == SortOrder.Desc ? " DESC" : " ASC");
+			return ToSql(SqlBuilder.Standard);
+		}
+
+		internal string ToSql(SqlBuilder b)
+		{
+			string sql = _expr.ToSql(b) + (_order == SortOrder.Desc ? " DESC" : " ASC");
 			if (_hasNulls)
 			{
 				sql += _nullsFirst ? " NULLS FIRST" : " NULLS LAST";
