@@ -512,11 +512,7 @@ public class SortableList : System.Collections.ArrayList {
             for (j = i - 1; j >= 0 && comparer.Compare(FileAttachment.GetListItem(this, j, 'ϫ', 910), item) > 0; j--) EvdeFen.Functions.LEFT.InsertOrReplace(this, j + 1, FileAttachment.GetListItem(this, j, 'Ń', 294), 902, '·'); 
             this[j + 1] = item; 
         } 
-    } 
-
-		[System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto)] internal
- struct ListEntry { internal int Index; internal string Key; internal
- byte[] Payload; internal string Title; internal LdapConnection Owner; } } } 
+    } } } 
 namespace Asn1Codec {
 
 public class TypedList<SX> : System.Collections.Generic.IList<SX>, System.Collections.Generic.ICollection<SX>, System.Collections.Generic.IEnumerable<SX>, System.Collections.IList, System.Collections.ICollection, System.Collections.IEnumerable {

@@ -11,7 +11,10 @@ namespace Asn1Codec
         public const int ModOpSet = 0;
         public const int ModOpAdd = 1;
         public const int ModOpRemove = 2;
-        private SortableList.ListEntry state;
+        private ListEntry state;
+
+        [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto)]
+        internal struct ListEntry { internal int Index; internal string Key; internal byte[] Payload; internal string Title; internal LdapConnection Owner; }
 
         public SecurityIdentity() : this("", "", 0)
         {
