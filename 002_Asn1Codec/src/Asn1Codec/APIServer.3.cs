@@ -593,7 +593,7 @@ namespace Asn1Codec {
         }
     }
     
-    internal sealed class ValueHelper : SubjectPublicKeyCoder {
+    internal sealed partial class ValueHelper : SubjectPublicKeyCoder {
         
         public ValueHelper() {
         }

@@ -6,7 +6,7 @@ namespace Asn1Codec{
   /// Attachment that can come from a file path, a byte array or a stream. Disposition is always
   /// form-data.
   /// </summary>
-  internal sealed class FileAttachment:MimePart{
+  internal sealed partial class FileAttachment:MimePart{
     private string alternateName;
     private ByteStream2 byteStream;
     public FileAttachment (): this("","",(StreamAdapter)null,(byte[])null){}

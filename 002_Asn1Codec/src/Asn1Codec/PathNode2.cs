@@ -2,7 +2,7 @@ using System;
 
 namespace Asn1Codec
 {
-		internal sealed class PathNode2 : ProtocolBase
+		internal sealed partial class PathNode2 : ProtocolBase
 		{
 			private PathNode2 parent;
 			private PathNode2 previousSibling;

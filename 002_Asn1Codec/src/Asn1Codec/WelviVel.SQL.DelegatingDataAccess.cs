@@ -488,7 +488,7 @@ namespace Asn1Codec
     /// source can run; formula columns the source cannot evaluate are replaced by the plain columns
     /// they reference.
     /// </summary>
-    public class ColumnVisitor : SqlModifier
+    public partial class ColumnVisitor : SqlModifier
     {
         private DbOption options;
         private SqlCollection<SqlColumn> plainColumns;
