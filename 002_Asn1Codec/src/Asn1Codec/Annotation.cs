@@ -6,7 +6,7 @@ namespace Asn1Codec
     /// <summary>
     /// A label stored between two string values.
     /// </summary>
-    internal sealed class Annotation : KeyBase
+    internal sealed partial class Annotation : KeyBase
     {
         private string label;
 
@@ -63,13 +63,5 @@ namespace Asn1Codec
         /// <summary>
         /// Returns null unless (key ^ salt) equals 90.
         /// </summary>
-        internal static string SliceText<T0>(T0 text, int start, int length, int key, char salt) where T0 : class
-        {
-            if ((key ^ salt) - 90 != 0)
-            {
-                return null;
-            }
-            return ((string)(object)text).Substring(start, length);
-        }
     }
 }

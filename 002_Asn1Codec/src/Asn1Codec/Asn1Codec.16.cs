@@ -283,7 +283,7 @@ namespace Asn1Codec
 		}
 	}
 
-	internal abstract class DecryptModeBase : CT
+	internal abstract partial class DecryptModeBase : CT
 	{
 		protected DecryptModeBase(byte[] key, int blockSize, int feedbackSize, CipherMode mode, PaddingMode padding) : base(key, blockSize, feedbackSize, mode, padding)
 		{
@@ -506,14 +506,6 @@ namespace Asn1Codec
 			return paramArray;
 		}
 
-		internal static IPAddress[] GetHostAddresses<T0>(T0 entry, short key, char check) where T0 : IPHostEntry
-		{
-			if ((key ^ check) - 23 != 0)
-			{
-				return null;
-			}
-			return entry.AddressList;
-		}
 
 		internal static Type[] GetAssemblyTypes<T0>(T0 assembly, char key, int check) where T0 : Assembly
 		{

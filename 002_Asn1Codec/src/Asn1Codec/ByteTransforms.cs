@@ -5,7 +5,7 @@ namespace Asn1Codec
 	/// <summary>
 	/// Holds one enabled flag, false after construction.
 	/// </summary>
-	internal sealed class ByteTransforms
+	internal sealed partial class ByteTransforms
 	{
 		public bool IsEnabled;
 		

@@ -7,7 +7,7 @@ namespace Asn1Codec
 	/// Holds the parsed fields and the title, stored as the columns and caption of a table
 	/// descriptor.
 	/// </summary>
-	public class ParsedTable
+	public partial class ParsedTable
 	{
 		private MelmeTro.ApiOps.GetProviderTables.TableDescriptor descriptor = new MelmeTro.ApiOps.GetProviderTables.TableDescriptor();
 

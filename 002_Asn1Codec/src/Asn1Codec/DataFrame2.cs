@@ -2,7 +2,7 @@ using System;
 
 namespace Asn1Codec
 {
-	internal sealed class DataFrame2: Frame
+	internal sealed partial class DataFrame2: Frame
 	{
 		public const int EndStreamFlag = 1;
 		public const int PaddedFlag = 8;

@@ -8,7 +8,7 @@ namespace Asn1Codec {
 	/// Wraps a DnsClient. Every OpmlException thrown by a setter or an action is rethrown wrapped
 	/// in AgentWrapperException, while plain getters let client exceptions pass through.
 	/// </summary>
-	public class DnsRecordProxy : IMessageSink, IDisposable {
+	public partial class DnsRecordProxy : IMessageSink, IDisposable {
 		/// <summary>
 		/// The record-type codes match the case labels in GetRecordTypeName and
 		/// SetRecordTypeFromName; keep all three lists in step.
@@ -522,9 +522,5 @@ namespace Asn1Codec {
 		/// Returns 4 unless the keys XOR to 122; otherwise the result is the byte read at pointer
 		/// plus offset.
 		/// </summary>
-		internal static byte ReadMarshalByte(IntPtr pointer, int offset, short key1, int key2) {
-			if ((key1 ^ key2) != 122) return 4;
-			return Marshal.ReadByte(pointer, offset);
-		}
     }
 }

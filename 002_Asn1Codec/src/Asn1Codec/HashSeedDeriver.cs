@@ -9,7 +9,7 @@ namespace Asn1Codec
     /// Mask generator: it hashes the seed followed by a 4-byte big-endian counter, starting at 0,
     /// and joins the digests until the requested length is reached.
     /// </summary>
-    internal sealed class HashSeedDeriver : MaskGeneratorBase
+    internal sealed partial class HashSeedDeriver : MaskGeneratorBase
     {
         private string _hashName;
 
@@ -140,10 +140,6 @@ namespace Asn1Codec
         /// <param name="items">the items to append</param>
         /// <param name="guardValue">unused</param>
         /// <param name="guardState">unused</param>
-        internal static void AppendCollectionRange<T0, T1>(T1 target, T0 items, short guardValue, int guardState) where T0:ICollection where T1:ArrayList
-        {
-            target.AddRange(items);
-        }
 
         /// <summary>
         /// create an instance of the given type

@@ -409,7 +409,7 @@ namespace Asn1Codec {
         }
     }
     
-    public class BridgeException : MelmeTro.MIRORELException {
+    public partial class BridgeException : MelmeTro.MIRORELException {
         
         internal sealed class ParserState {
             internal string Text;

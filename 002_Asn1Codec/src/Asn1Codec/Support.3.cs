@@ -225,7 +225,7 @@ namespace Asn1Codec {
 			return value;
 		}
 	}
-	internal sealed class AddressWriter : StreamAdapter {
+	internal sealed partial class AddressWriter : StreamAdapter {
 		internal AddressWriter() {
 		}
 		public override string ToString() {
@@ -233,9 +233,6 @@ namespace Asn1Codec {
 			System.Array data = ToArray();
 			System.IComparable<string> text = EncodingHelper.s<System.Text.Encoding>(BufferHelper.M(), (object)data as byte[], 0, ((byte[])(object)data).Length, 506, 461);
 			return (string)(object)text;
-		}
-		internal static long ToLongAddress<T0>(T0 address, int check1, short check2) where T0 : System.Net.IPAddress {
-			return address.Address;
 		}
 	}
 	internal sealed class StreamBuffer : StreamAdapter {

@@ -905,7 +905,7 @@ namespace Asn1Codec
 		}
 	}
 
-	internal sealed class HashComputer
+	internal sealed partial class HashComputer
 	{
 		public static byte[] ComputeSha1(byte[] data)
 		{
@@ -1038,9 +1038,5 @@ namespace Asn1Codec
 			return hash;
 		}
 
-		internal static int ReadInt32At(IntPtr pointer, int offset, int key1, char key2)
-		{
-			return Marshal.ReadInt32(pointer, offset);
-		}
 	}
 }

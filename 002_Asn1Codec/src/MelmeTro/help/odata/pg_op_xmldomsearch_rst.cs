@@ -5,7 +5,7 @@ namespace MelmeTro.help.odata
 /// Help page for the xmlDOMSearch operation. It documents the required xpath input, the optional
 /// uri and handle inputs, and the xpath output attribute.
 /// </summary>
-internal sealed class pg_op_xmldomsearch_rst:KeywordBase,IMirorelPage
+internal sealed partial class pg_op_xmldomsearch_rst:KeywordBase,IMirorelPage
 {
 /// <summary>
 /// Uses the same base arguments as the other help pages.

@@ -1,0 +1,9 @@
+namespace Asn1Codec
+{
+	public partial class ParsedTable
+	{
+		internal static void AddEntry<T0, T1, T2>(T0 table, T1 key, T2 value, int key1, int key2) {
+			((System.Collections.Hashtable)(object)table).Add(key, value);
+		}
+	}
+}
