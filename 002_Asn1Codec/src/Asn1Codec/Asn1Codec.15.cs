@@ -465,20 +465,6 @@ namespace Asn1Codec {
 		bool IsFinished();
 	}
 
-	internal interface ZipOutputStream2 {
-		void SetLevel(int level);
-		void SetUseZip64(bool value);
-		void PutNextEntry(ZipEntry2 entry);
-		void CloseEntry();
-		void SetLeaveOpen(bool value);
-		void Write(byte[] buffer, int offset, int count);
-		void WriteByte(int value);
-		void Finish();
-		void Close();
-		void SetComment(string comment);
-		void SetBufferSize(long size);
-	}
-
 	internal interface RsaPublicKey2 : IPublicKey2, PublicKeyBase, KeyParameterBase {
 		BigNumber GetPublicExponent();
 	}
@@ -514,10 +500,6 @@ namespace Asn1Codec {
 		void CompleteWriting(RequestContext context);
 	}
 
-	internal interface ICurveKey {
-		DateDifference GetCurveParameters();
-	}
-
 	internal interface DsaPublicKey : DsaKeyBase3, IPublicKey2, PublicKeyBase {
 		BigNumber GetY();
 	}
@@ -535,14 +517,6 @@ namespace Asn1Codec {
 		BigNumber GetExponentP();
 		BigNumber GetExponentQ();
 		BigNumber GetCoefficient();
-	}
-
-	internal interface EcPublicKeyData : IPublicKey2, PublicKeyBase, ICurveKey {
-		AffinePoint GetPoint();
-	}
-
-	internal interface EcPrivateKeyData : PrivateKeyBase, PublicKeyBase, ICurveKey {
-		BigNumber GetD();
 	}
 
 	internal interface DsaPrivateKey2 : DsaKeyBase3, PrivateKeyBase, PublicKeyBase {
@@ -881,6 +855,8 @@ namespace Asn1Codec {
 		public void Dispose() {
 			Dispose(true);
 		}
+
+		public abstract byte[] TransformFinalBlock(byte[] inputBuffer, int inputOffset, int inputCount);
 
 		public int TransformBlock(byte[] inputBuffer, int inputOffset, int inputCount, byte[] outputBuffer, int outputOffset) {
 			int result;

@@ -521,4 +521,16 @@ namespace Asn1Codec
 			}
 		}
 	}
+
+	internal interface ICurveKey {
+		DateDifference GetCurveParameters();
+	}
+
+	internal interface EcPublicKeyData : IPublicKey2, PublicKeyBase, ICurveKey {
+		AffinePoint GetPoint();
+	}
+
+	internal interface EcPrivateKeyData : PrivateKeyBase, PublicKeyBase, ICurveKey {
+		BigNumber GetD();
+	}
 }

@@ -1635,4 +1635,18 @@ namespace Asn1Codec
 			return flag;
 		}
 	}
+
+	internal interface ZipOutputStream2 {
+		void SetLevel(int level);
+		void SetUseZip64(bool value);
+		void PutNextEntry(ZipEntry2 entry);
+		void CloseEntry();
+		void SetLeaveOpen(bool value);
+		void Write(byte[] buffer, int offset, int count);
+		void WriteByte(int value);
+		void Finish();
+		void Close();
+		void SetComment(string comment);
+		void SetBufferSize(long size);
+	}
 }
