@@ -124,9 +124,20 @@ internal sealed class ThrowElement : ElementBase
     {
         void ElementBase.Compile(CodeBuilder c) { this.Accept(c); }
         private PathNode2 node;
+        /// <summary>
+        /// Auto layout lets the runtime order the three fields, so this struct must not be passed
+        /// to native code that expects a fixed layout.
+        /// </summary>
+        [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto)]
+        internal struct ZuTriple {
+          internal FormatParser First;
+          internal FormatParser Second;
+          internal FormatParser Third;
+        }
+
         // mirorel:throw is a simulation of the language keyword throw, however write in the context of a mirorel script, class MIRORELException would be thrown.
         //attr declaration for this keyword
-        private MelmeTro.help.odata.pg_publishlogs_rst.ZuTriple parts;
+        private ZuTriple parts;
         /// <summary>
         /// Attribute names are matched by exact name for code and by prefix for the others, so
         /// desc, description, mes and message all set the message; any other attribute is a syntax
@@ -531,12 +542,6 @@ internal sealed class UnsetElement : ElementBase
         }).Write(", ");
             d.WriteContextVariable().Write(")").EndStatement();
         }
-        internal sealed class UnsetState
-        {
-            internal int start;
-            internal int length;
-            internal MimeMultipartWriter source;
-        }
     }
 internal sealed class ValidateElement : ElementBase
     {
@@ -787,19 +792,6 @@ internal sealed class EventWorker
                     }
                 }
             }
-        }
-        internal sealed class WorkState
-        {
-            internal StringList root;
-            internal ByteBuffer3 left;
-            internal ByteBuffer3 right;
-            internal StringList link;
-            internal ByteBuffer3 middle;
-            internal ByteBuffer3 tail;
-            internal ByteBuffer3 head;
-            internal bool isActive;
-            internal CertificateHolder handler;
-            internal EntryList timer;
         }
     }
 internal sealed class QueuedEvent

@@ -12,12 +12,18 @@ namespace Asn1Codec
 	/// cannot be turned into a FileInfo, and most members check for that first.
 	/// </summary>
 	public class FileItem {
-		private StdevPAggregate.FileProbe probe;
+		internal sealed class FileProbe {
+		    internal System.IO.FileNotFoundException NotFoundError;
+		    internal System.IO.FileInfo File;
+		    internal string Path;
+		}
+
+		private FileProbe probe;
 	
 		// This constructor is internal. Only the local file package can construct the
 		// local file objects.
 		internal FileItem(string path) {
-			this.probe = new StdevPAggregate.FileProbe();
+			this.probe = new FileProbe();
 			
 			probe.NotFoundError = null;
 			probe.Path = path;

@@ -14,7 +14,17 @@ namespace Asn1Codec {
 		private byte[] pendingSent;
 		private Queue pendingReceives;
 		private int tickCount;
-		private MapDirective.MapWorkState state;
+		[StructLayout(LayoutKind.Auto)]
+		internal struct MapWorkState
+		{
+		  internal TraceChunkReader source;
+		  internal bool isDone;
+		  internal bool isValid;
+		  internal ArrayList items;
+		  internal System.Threading.Timer timer;
+		}
+
+		private MapWorkState state;
 
 		#endregion
 

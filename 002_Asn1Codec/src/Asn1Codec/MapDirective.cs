@@ -1,4 +1,3 @@
-using MelmeTro.src.installLicense_mirorel;
 using System.Collections;
 using System.Runtime.InteropServices;
 
@@ -12,6 +11,20 @@ namespace Asn1Codec;
 internal sealed class MapDirective : ElementBase
 {
   void ElementBase.Compile(CodeBuilder c) { this.WriteTo(c); }
+  internal sealed class AppScope
+  {
+
+      internal FormatParser InputSet;
+
+      internal FormatParser OutputSet;
+
+      internal PathNode2 Tag;
+
+      internal AppScope()
+      {
+      }
+  }
+
   private AppScope scope = new AppScope();
   private FormatParser target;
   internal ObjectHashtable mappings = (ObjectHashtable) null;
@@ -193,13 +206,4 @@ internal sealed class MapDirective : ElementBase
     internal EntryList owner = (EntryList) null;
   }
 
-  [StructLayout(LayoutKind.Auto)]
-  internal struct MapWorkState
-  {
-    internal TraceChunkReader source;
-    internal bool isDone;
-    internal bool isValid;
-    internal ArrayList items;
-    internal System.Threading.Timer timer;
-  }
 }

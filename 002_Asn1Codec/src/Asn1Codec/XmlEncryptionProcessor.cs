@@ -12,12 +12,26 @@ namespace Asn1Codec
 		private ByteBuffer3 rsaHashAlgorithm;
 		private bool useOaep;
 		private CertificateHolder encryptionKey;
-		private EventWorker.WorkState state;
+		internal sealed class WorkState
+		{
+		    internal StringList root;
+		    internal ByteBuffer3 left;
+		    internal ByteBuffer3 right;
+		    internal StringList link;
+		    internal ByteBuffer3 middle;
+		    internal ByteBuffer3 tail;
+		    internal ByteBuffer3 head;
+		    internal bool isActive;
+		    internal CertificateHolder handler;
+		    internal EntryList timer;
+		}
+
+		private WorkState state;
 
 		public XmlEncryptionProcessor(object owner, object context)
 			: base(owner, context)
 		{
-			state = new EventWorker.WorkState();
+			state = new WorkState();
 			state.root = new StringList();
 			Children = new StringList();
 			digestBytes = new ByteBuffer4();

@@ -512,12 +512,19 @@ namespace Asn1Codec
 
 		private ReportSink sink;
 
-		private UnsetElement.UnsetState state;
+		internal sealed class UnsetState
+		{
+		    internal int start;
+		    internal int length;
+		    internal MimeMultipartWriter source;
+		}
+
+		private UnsetState state;
 
 		public MultipartFormRequest(object ac, object ad)
 			: base(ac, ad)
 		{
-			state = new UnsetElement.UnsetState();
+			state = new UnsetState();
 			state.start = 0;
 			state.length = 0;
 			formVars = new EntryList();

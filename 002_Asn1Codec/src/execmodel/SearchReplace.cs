@@ -406,11 +406,6 @@ namespace Asn1Codec {
     internal sealed class StdevPAggregate : AverageAggregate {
         public StdevPAggregate() : base(EvdeFen.Functions.DummyAggregate.StdevP) { }
 
-        internal sealed class FileProbe {
-            internal System.IO.FileNotFoundException NotFoundError;
-            internal System.IO.FileInfo File;
-            internal string Path;
-        }
 
         [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto)]
         internal struct FileRecord {

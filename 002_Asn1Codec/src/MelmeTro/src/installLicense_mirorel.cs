@@ -91,18 +91,5 @@ namespace MelmeTro.src
         }
 
 
-        internal sealed class AppScope
-        {
-            
-            internal FormatParser InputSet;
-            
-            internal FormatParser OutputSet;
-            
-            internal PathNode2 Tag;
-            
-            internal AppScope()
-            {
-            }
-        }
     }
 }

@@ -65,16 +65,6 @@ namespace MelmeTro.help.odata{
           }
         }
 
-        /// <summary>
-        /// Auto layout lets the runtime order the three fields, so this struct must not be passed
-        /// to native code that expects a fixed layout.
-        /// </summary>
-        [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto)]
-        internal struct ZuTriple {
-          internal FormatParser First;
-          internal FormatParser Second;
-          internal FormatParser Third;
-        }
 
 #pragma warning restore
     }
