@@ -115,9 +115,5 @@ namespace Asn1Codec
 			return result;
 		}
 
-		internal sealed class Holder
-		{
-			internal PathNode2 Value;
-		}
 	}
 }

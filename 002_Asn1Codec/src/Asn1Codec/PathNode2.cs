@@ -20,11 +20,16 @@ namespace Asn1Codec
 			private XmlName nodeBase;
 			internal object tag;
 			internal XmlParser owner;
-			private KeyDerivation2.Holder nextSibling;
+			internal sealed class Holder
+			{
+				internal PathNode2 Value;
+			}
+
+			private Holder nextSibling;
 
 			public PathNode2()
 			{
-        nextSibling = new KeyDerivation2.Holder();
+        nextSibling = new Holder();
         nodeList = new ObjectStack2();
         textBuffer = new TextBuilder(16);
         tag = null;
@@ -37,7 +42,7 @@ namespace Asn1Codec
 	
 			public PathNode2(PathNode2 parent, string type, string name, string qname, string uri, ObjectStack2 conditions, ObjectStack2 attributes, int depth, int ordinal, XmlParser owner, int flags)
 			{
-        nextSibling = new KeyDerivation2.Holder();
+        nextSibling = new Holder();
         nodeList = new ObjectStack2();
         textBuffer = new TextBuilder(16);
         tag = null;
@@ -58,7 +63,7 @@ namespace Asn1Codec
     
 			internal PathNode2(PathNode2 parent, XmlName newnode, ObjectStack2 conditions, ObjectStack2 attributes, int depth, int ordinal, XmlParser owner, int flags)
 			{
-        nextSibling = new KeyDerivation2.Holder();
+        nextSibling = new Holder();
         nodeList = new ObjectStack2();
         textBuffer = new TextBuilder(16);
         tag = null;

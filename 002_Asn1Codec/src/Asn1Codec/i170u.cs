@@ -321,10 +321,10 @@ namespace Asn1Codec {
         /// Name of the alias.
         /// </summary>
         protected internal string AliasName;
-        private KeyDerivation2.Holder nodeHolder;
+        private PathNode2.Holder nodeHolder;
 
         public AliasKeyword(PathNode2 node) {
-            this.nodeHolder = new KeyDerivation2.Holder();
+            this.nodeHolder = new PathNode2.Holder();
             Keywords = new TypedHashtable<string, FormatParser>();
             this.AliasName = "";
             this.nodeHolder.Value = node;
@@ -343,7 +343,7 @@ namespace Asn1Codec {
         }
 
         public AliasKeyword(string aliasName, params string[] keywordPairs) {
-            this.nodeHolder = new KeyDerivation2.Holder();
+            this.nodeHolder = new PathNode2.Holder();
             Keywords = new TypedHashtable<string, FormatParser>();
             this.AliasName = "";
             this.AliasName = aliasName;
