@@ -50,24 +50,5 @@ namespace Asn1Codec
             return fourthValue;
         }
         
-        /// <summary>
-        /// This is a data holder with no logic. Its fields start unset until the caller fills them.
-        /// </summary>
-        internal sealed class KeyContext
-        {
-            internal KeyMaterial Material;
-
-            internal string Name;
-
-            internal OutputStream Algorithm;
-
-            internal ValueStack Encoding;
-
-            internal int Size;
-
-            internal KeyContext()
-            {
-            }
-        }
     }
 }

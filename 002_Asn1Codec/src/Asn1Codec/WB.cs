@@ -109,7 +109,27 @@ namespace Asn1Codec
 		char quoteChar;
 		bool hasOutput;
 
-		EncryptionKeySpec.KeyContext context = new EncryptionKeySpec.KeyContext();
+		/// <summary>
+		/// This is a data holder with no logic. Its fields start unset until the caller fills them.
+		/// </summary>
+		internal sealed class KeyContext
+		{
+		    internal KeyMaterial Material;
+
+		    internal string Name;
+
+		    internal OutputStream Algorithm;
+
+		    internal ValueStack Encoding;
+
+		    internal int Size;
+
+		    internal KeyContext()
+		    {
+		    }
+		}
+
+		KeyContext context = new KeyContext();
 
 		public XmlTextWriter(object p, object ac)
 			: base(ac)
