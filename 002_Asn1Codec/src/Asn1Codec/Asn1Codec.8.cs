@@ -881,7 +881,7 @@ namespace Asn1Codec
 		}
 	}
 
-	internal sealed class RdnSequence : Asn1SetCodec
+	internal sealed partial class RdnSequence : Asn1SetCodec
 	{
 		public RdnSequence()
 		{
@@ -908,13 +908,6 @@ namespace Asn1Codec
 			return new RelativeDistinguishedName();
 		}
 
-		[StructLayout(LayoutKind.Auto)]
-		internal struct NameValuePair
-		{
-			internal string Type;
-
-			internal string Value;
-		}
 
 		internal static double RoundUp(double value, short first, int second)
 		{

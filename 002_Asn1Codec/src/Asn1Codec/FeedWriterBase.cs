@@ -8,7 +8,7 @@ namespace Asn1Codec
 	/// Writes one RSS item. Attributes listed in ItemAttributes are skipped in the generic output
 	/// because WriteExtras writes them itself.
 	/// </summary>
-	internal class FeedWriterBase : XmlItemFormatter
+	internal partial class FeedWriterBase : XmlItemFormatter
 	{
 		protected internal ObjectStack2 ItemAttributes = new ObjectStack2();
 
@@ -76,15 +76,5 @@ namespace Asn1Codec
 			return false;
 		}
 
-		internal sealed class ReaderContext
-		{
-			internal FormatParser Source;
-
-			internal PathNode2 Target;
-
-			internal ReaderContext()
-			{
-			}
-		}
 	}
 }

@@ -4,7 +4,7 @@ namespace Asn1Codec
 	/// Holder structs that several classes keep one piece of state in (a value list, a name with a
 	/// counter, an index table with its values); the outer classes only name them.
 	/// </summary>
-	internal static partial class SmimeMessage
+	internal partial class SmimeMessage
 	{
 		/// <summary>A value list kept apart from its owner until first needed.</summary>
 		internal struct StateHolder
@@ -13,7 +13,7 @@ namespace Asn1Codec
 		}
 	}
 
-	internal static partial class OutputWindow
+	internal partial class OutputWindow
 	{
 		/// <summary>A text with a count: the encoding name or file name and its position.</summary>
 		internal struct CommandInfo
@@ -23,7 +23,7 @@ namespace Asn1Codec
 		}
 	}
 
-	internal static partial class Xba
+	internal partial class Xba
 	{
 		/// <summary>The index of names to positions and the value list of an item.</summary>
 		internal struct StorageTable

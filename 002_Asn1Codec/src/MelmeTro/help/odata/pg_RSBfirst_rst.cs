@@ -7,7 +7,7 @@ namespace MelmeTro.help.odata
 /// <summary>
 /// Help page for the mirorel:first keyword. It also declares a nested RenderState struct.
 /// </summary>
-internal sealed class pg_RSBfirst_rst : KeywordBase, IMirorelPage
+internal sealed partial class pg_RSBfirst_rst : KeywordBase, IMirorelPage
 {
   public pg_RSBfirst_rst() 
   : base(null, null, null, "*")
@@ -90,21 +90,6 @@ public void ExecMIROREL(RequestContext ctx)
 KeywordBase.B (this, ctx);
 }
 
-/// <summary>
-/// Auto layout lets the runtime order the fields, so this struct's memory layout must not be relied
-/// on.
-/// </summary>
-[System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto)]
-internal struct RenderState
-{
-/// <summary>
-/// The three FormatParser fields come first, then the Status field of type ContextAction.
-/// </summary>
-internal FormatParser Primary;
-internal FormatParser Secondary;
-internal FormatParser Tertiary;
-internal ContextAction Status;
-}
         
 
 }
