@@ -74,9 +74,6 @@ namespace Asn1Codec {
         BigNumber GetSixthChild();
     }
 
-    internal interface IBytesSource {
-        byte[] GetBytes();
-    }
 
     internal interface INodeTriple {
         BigNumber GetLeft();

@@ -58,21 +58,5 @@ namespace Asn1Codec
     {
     }
 
-    /// <summary>
-    /// Groups the request context, output coder and cache writer; fields are not set here and start
-    /// null.
-    /// </summary>
-    internal sealed class SharedState
-    {
-      internal RequestContext Target;
-
-      internal OutputStream Coder;
-
-      internal CacheWriteStream Log;
-
-      internal SharedState()
-      {
-      }
-    }
   }
 }
