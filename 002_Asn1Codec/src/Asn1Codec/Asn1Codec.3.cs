@@ -234,7 +234,7 @@ internal sealed class ThrowElement : ElementBase
             internal TypedStack<MelmeTro.MIRORELItem> items;
         }
     }
-    internal sealed class TryElement : ElementBase, IConditional
+    internal sealed partial class TryElement : ElementBase, IConditional
     {
         void IConditional.Apply(PathNode2 c) { this.AddChild(c); }
         void ElementBase.Compile(CodeBuilder c) { this.Accept(c); }
@@ -396,11 +396,6 @@ internal sealed class ThrowElement : ElementBase
                 finallyBlock.WriteChildren(c);
             }
             c.Outdent().Write("}").NewLine();
-        }
-        internal sealed class TryFilter
-        {
-            internal EvdeFen.Sql.SqlLogicalOperator Operator;
-            internal EvdeFen.Sql.SqlExpression Expression;
         }
     }
 internal sealed class UnsetElement : ElementBase

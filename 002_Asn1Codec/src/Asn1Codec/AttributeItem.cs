@@ -9,7 +9,7 @@ namespace Asn1Codec
 	/// <summary>
 	/// This object is an MelmeTro item record data in a single element in an element list.
 	/// </summary>
-	internal sealed class AttributeItem : MIRORELItem
+	internal sealed partial class AttributeItem : MIRORELItem
 	{
 		/// <summary>
 		/// Prefix.
@@ -31,15 +31,6 @@ namespace Asn1Codec
 		/// </summary>
 		private execmodel.Debug.AssertState access;
 
-		internal sealed class SqlCondition2
-		{
-			internal SqlOperationType Operation;
-			internal SqlExpression Expression;
-
-			internal SqlCondition2()
-			{
-			}
-		}
 #region Convert to map style
 
 		/// <summary>

@@ -17,7 +17,15 @@ namespace Asn1Codec
         public const string ErrorDescriptionColumn = "ErrorDescription";
 
         ApiServerConnectionBase connection;
-        OperationContext.ServiceHandles handles = new OperationContext.ServiceHandles();
+        internal sealed class ServiceHandles {
+        	internal EvdeFen.Sql.IDataAccess DataAccess;
+        	internal EvdeFen.Sql.IDataAccess Cache;
+
+        	internal ServiceHandles() {
+        	}
+        }
+
+        ServiceHandles handles = new ServiceHandles();
 
         public BulkRowsStore(ApiServerConnectionBase owner)
         {

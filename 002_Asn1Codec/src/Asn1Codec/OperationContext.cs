@@ -764,12 +764,5 @@ namespace Asn1Codec {
             return retVal as MIRORELIterator;
 		}
 
-		internal sealed class ServiceHandles {
-			internal EvdeFen.Sql.IDataAccess DataAccess;
-			internal EvdeFen.Sql.IDataAccess Cache;
-
-			internal ServiceHandles() {
-			}
-		}
 	}
 }
