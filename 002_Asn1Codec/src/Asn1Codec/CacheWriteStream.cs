@@ -9,7 +9,16 @@ using nsoftware.Sys.Internal.Public;
 namespace Asn1Codec
 {
 	internal sealed class CacheWriteStream : OutputStream {
-		private IncludeTag.IncludeArgs args=new IncludeTag.IncludeArgs();
+		internal sealed class IncludeArgs {
+		    internal ByteBuffer6 Host;
+		    internal string Path;
+		    internal string Language;
+		    internal bool IsCompiled;
+		    internal IncludeArgs() {
+		    }
+		}
+
+		private IncludeArgs args=new IncludeArgs();
 		private string cacheKey=null;
 		private RequestContext context=null;
 		private string fileName=null;

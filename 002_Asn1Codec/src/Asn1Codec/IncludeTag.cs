@@ -247,13 +247,5 @@ namespace Asn1Codec {
             m.WriteContextVariable().Write(")").EndStatement();
         }
 
-        internal sealed class IncludeArgs {
-            internal ByteBuffer6 Host;
-            internal string Path;
-            internal string Language;
-            internal bool IsCompiled;
-            internal IncludeArgs() {
-            }
-        }
     }
 }

@@ -11,10 +11,15 @@ namespace Asn1Codec
 	/// </summary>
 	internal sealed class PathEnumerator
 	{
-		private ResultTable.TableState state;
+		internal sealed class TableState {
+		  internal ObjectStack2 Context;
+		  internal int Position;
+		}
+
+		private TableState state;
 
 		public PathEnumerator() {
-			this.state = new ResultTable.TableState();
+			this.state = new TableState();
 			state.Context = null;
 			state.Position = 0;
 		}

@@ -656,10 +656,6 @@ namespace Asn1Codec {
       this.rows.Add(item);
     }
 
-    internal sealed class TableState {
-      internal ObjectStack2 Context;
-      internal int Position;
-    }
   } //END Table
 
   /// <summary>
