@@ -2,7 +2,7 @@ namespace Asn1Codec
 {
 	/// <summary>
 	/// Holder structs that several classes keep one piece of state in (a value list, a name with a
-	/// counter, an index table with its values); the outer classes only name them.
+	/// counter, an index table with its values, a buffer's length and charset); the outer classes only name them.
 	/// </summary>
 	internal partial class SmimeMessage
 	{
@@ -30,6 +30,17 @@ namespace Asn1Codec
 		{
 			internal ObjectHashtable aIndex;
 			internal ObjectStack2 al;
+		}
+	}
+
+	internal partial class StreamingCipher
+	{
+		/// <summary>A byte buffer's used length, its charset name and its flag.</summary>
+		internal struct BufferState
+		{
+			internal int y;
+			internal string f;
+			internal bool J;
 		}
 	}
 }
