@@ -35,7 +35,18 @@ namespace Asn1Codec
         /// </summary>
         private MIRORELException pendingException;
 
-        private SocketServer.ServerSettings state;
+        internal sealed class ServerSettings
+        {
+        	internal bool Enabled = false;
+
+        	internal string Name;
+
+        	internal PathNode2 Handler;
+
+        	internal ServerSettings() { }
+        }
+
+        private ServerSettings state;
 
         /// <summary>
         ///     Creates a new instance of MIRORELCatchKeyWord
@@ -47,7 +58,7 @@ namespace Asn1Codec
         /// </exception>
         public CatchStatement(PathNode2 node)
         {
-            state = new SocketServer.ServerSettings();
+            state = new ServerSettings();
             state.Enabled = false;
             errorVariableName = null;
             state.Handler = node;
@@ -201,7 +212,7 @@ namespace Asn1Codec
         /// <param name="code">Pattern of the exception code to catch.</param>
         public CatchStatement(string code)
         {
-            state = new SocketServer.ServerSettings();
+            state = new ServerSettings();
             state.Enabled = false;
             errorVariableName = null;
 

@@ -613,15 +613,5 @@ namespace Asn1Codec
 
 
 
-		internal sealed class ServerSettings
-		{
-			internal bool Enabled = false;
-
-			internal string Name;
-
-			internal PathNode2 Handler;
-
-			internal ServerSettings() { }
-		}
 	}
 }

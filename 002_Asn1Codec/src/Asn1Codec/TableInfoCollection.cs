@@ -9,7 +9,7 @@ namespace Asn1Codec
     /// Table metadata keyed by bare table name, while ordering and FindTableIndex use catalog,
     /// schema and table together.
     /// </summary>
-    public class TableInfoCollection : LookupCollection<TableInfo>
+    public partial class TableInfoCollection : LookupCollection<TableInfo>
     {
         /// <summary>
         /// Passed as nType to MatchItem to exclude hidden tables; other type values match every

@@ -233,8 +233,6 @@ namespace Asn1Codec {
 	}
 
 	class ElseHandler : ElementBase {
-		void ElementBase.Execute(RequestContext r) { this.Render(r); }
-		void ElementBase.Compile(CodeBuilder x) { this.Process(x); }
 		PathNode2 ri;
 
 		public ElseHandler(PathNode2 icmd) {
@@ -264,18 +262,18 @@ namespace Asn1Codec {
 				// Child nodes without an element, such as plain text nodes, are skipped.
 				if (cmd != null)
 				{
-					cmd.yL(r);
+					cmd.Execute(r);
 				}
 			}
 
 			return;
 		}
 
-		void ElementBase.yL(RequestContext r) {
+		void ElementBase.Execute(RequestContext r) {
 			this.Render(r);
 		}
 
-		void ElementBase.yp(CodeBuilder x) {
+		void ElementBase.Compile(CodeBuilder x) {
 			this.Process(x);
 		}
 
@@ -300,7 +298,7 @@ namespace Asn1Codec {
 				ElementBase cmd = (ElementBase)child.tag;
 				if (cmd != null)
 				{
-					cmd.yp(builder);
+					cmd.Compile(builder);
 				}
 			}
 
