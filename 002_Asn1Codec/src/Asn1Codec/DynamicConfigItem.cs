@@ -21,33 +21,33 @@ namespace Asn1Codec {
             throw new MIRORELException("mirorel:item", "CopyFrom operation is not supported by " + this.ItemName);
         }
 
-        public override string GetSingleAttr(string name, bool resolve, int index) {
+        public override string ResolveValueAt(string name, bool resolve, int index) {
             // Items here hold one value per attribute, so only index 1 is accepted; any other
             // index throws rather than returning null.
             if (index != 1) {
                 throw new MIRORELException("mirorel:item", "Invalid index, there is only a single value for the attribute " + name + " in item " + this.ItemName);
             }
 
-            return GetAttr(name, resolve);
+            return ResolveValue(name, resolve);
         }
 
-        public override int HasAttr(string name, bool resolve) {
+        public override int CountAttributeValues(string name, bool resolve) {
             // Relies on GetAttr, so on the base item this throws instead of answering 0.
-            return ((GetAttr(name, resolve) == null) ? 0 : 1);
+            return ((ResolveValue(name, resolve) == null) ? 0 : 1);
         }
 
-        public override string GetAttr(string name, bool resolve) {
+        public override string ResolveValue(string name, bool resolve) {
             throw new MIRORELException("mirorel:item", "getAttr operation is not supported by " + this.ItemName);
         }
 
-        public override ObjectStack2 GetAttrList(string name, bool resolve) {
+        public override ObjectStack2 FindValues(string name, bool resolve) {
             ObjectStack2 list = new ObjectStack2();
             string value = null;
 
             // Any failure in GetAttr, including the base "not supported" error, is swallowed and
             // reported as a missing attribute.
             try {
-                value = GetAttr(name, resolve);
+                value = ResolveValue(name, resolve);
             } catch (Exception) {}
 
             if (value != null) {
@@ -60,12 +60,12 @@ namespace Asn1Codec {
             return list;
         }
 
-        public override void SetAttrList(string name, ObjectStack2 values) {
+        public override void AssignAttributeValues(string name, ObjectStack2 values) {
             // Only the first value is written; extra values are ignored, and a null or empty list
             // writes nothing.
             if ((values != null) && (values.GetCount() > 0)) {
                 try {
-                    SetAttr(name, (string)values.GetAt(0));
+                    SetAttribute(name, (string)values.GetAt(0));
                 } catch (Exception) {}
             }
         }
@@ -73,29 +73,29 @@ namespace Asn1Codec {
         /// <summary>
         /// Same as SetAttr, but errors are swallowed silently.
         /// </summary>
-        public override void SetAttrQuietly(string name, string value) {
+        public override void AssignAttribute(string name, string value) {
             try {
-                SetAttr(name, value);
+                SetAttribute(name, value);
             } catch (Exception) {}
         }
 
-        public override ObjectStack2 GetAttrNames(string pattern, bool resolve) {
+        public override ObjectStack2 SelectItems(string pattern, bool resolve) {
             return new ObjectStack2();
         }
 
-        public override void UpdateAttr(string name, string value) {
+        public override void AddAttributeEntry(string name, string value) {
         }
 
-        public override void ApplyAttr(string name, string value) {
+        public override void ApplyAttribute(string name, string value) {
         }
 
         /// <summary>
         /// Reports failure as false instead of throwing, so callers can probe whether an item is
         /// writable.
         /// </summary>
-        public override bool TrySetAttr(string name, string value) {
+        public override bool TrySetAttribute(string name, string value) {
             try {
-                SetAttr(name, value);
+                SetAttribute(name, value);
 
                 return true;
             } catch (Exception) {
@@ -103,23 +103,23 @@ namespace Asn1Codec {
             }
         }
 
-        public override void SetAttr(string name, string value) {
+        public override void SetAttribute(string name, string value) {
             throw new MIRORELException("mirorel:item", "setAttr operation is not supported by " + this.ItemName);
         }
 
-        public override void AppendAttr(string name, string value) {
+        public override void SetAttributeValue(string name, string value) {
             throw new MIRORELException("mirorel:item", "AppendAttr operation is not supported by " + this.ItemName);
         }
 
-        public override string GetUnsetValue(string name) {
+        public override string LookupAttribute(string name) {
             return null;
         }
 
-        public override void ClearAttr(string name) {
+        public override void RemoveAttribute(string name) {
             throw new MIRORELException("mirorel:item", "ClearAttr operation is not supported by " + this.ItemName);
         }
 
-	public override ObjectHashtable CreatePayload() {
+	public override ObjectHashtable GetAttributeTable() {
             return new ObjectHashtable();
 	}
     }
@@ -140,19 +140,19 @@ namespace Asn1Codec {
             this.ItemName = HttpHeadersName; Session = ContextHolder.J();
         }
 
-        public override FeedElement CloneWithFilter(string filter, bool resolve) {
+        public override FeedElement CloneSelected(string filter, bool resolve) {
             // The clone shares the same request context and picks up a fresh Session.
             ItemBase item = new HttpHeaderItem(holder.Source);
             ((HttpHeaderItem)item).NameFilter = filter;
             return item;
         }
 
-	public override string GetAttr(string name, bool resolve) {
+	public override string ResolveValue(string name, bool resolve) {
             // With no session there is no request to read, so every attribute reads as absent.
             return ((Session == null) ? null : (Session.GetRequest().Xj(name) as string));
         }
 
-        public override ObjectStack2 GetAttrNames(string pattern, bool resolve) {
+        public override ObjectStack2 SelectItems(string pattern, bool resolve) {
             ObjectStack2 names = new ObjectStack2();
 
             if (pattern == null) {
@@ -174,7 +174,7 @@ namespace Asn1Codec {
         }
 
 
-        public override void SetAttr(string name, string value) {
+        public override void SetAttribute(string name, string value) {
             // Setting content-type also sets the output's content type, as well as writing the
             // response header below.
             if (MelmeTro.unauth_rst.StringsEqual(MelmeTro.includes.infoModal_rst.GetPathPart(name, 587, 636), "content-type", 364, 273)) {

@@ -128,7 +128,7 @@ namespace Asn1Codec
 			return clone;
 		}
 
-		public void CopyFrom(FeedElement mirorelItem, bool recursive)
+		public virtual void CopyFrom(FeedElement mirorelItem, bool recursive)
 		{
 			Name = mirorelItem.Name;
 			if (mirorelItem.IsVectorBased())

@@ -14,7 +14,7 @@ namespace Asn1Codec {
 			ItemName = ContextName;
 		}
 
-		public override void SetAttr(string name, string value) {
+		public override void SetAttribute(string name, string value) {
 			if (name.IndexOf("settings:") == -1) {
 				throw new MIRORELException("mirorel:context", "You can only change the settings using the context object.");
 			}
@@ -33,14 +33,14 @@ namespace Asn1Codec {
 		/// Filtering returns a new view over the same request context, leaving this instance's
 		/// filter unchanged.
 		/// </summary>
-		public override FeedElement CreateFiltered(string ns, bool BeClean) {
+		public override FeedElement CloneSelected(string ns, bool BeClean) {
 			SettingsContext o = new SettingsContext(ctx);
 			o.NameFilter = ns;
 
 			return o;
 		}
 
-		public override string GetAttr(string Name, bool BeClean) {
+		public override string ResolveValue(string Name, bool BeClean) {
 			
 			// Asking for the context's own name yields the fixed marker instead of an item lookup.
 			if (Name == ContextName) {
@@ -93,7 +93,7 @@ namespace Asn1Codec {
 			return cols;
 		}
 
-		public override ObjectStack2 GetAttrNames(string ns, bool BeClean) {
+		public override ObjectStack2 SelectItems(string ns, bool BeClean) {
 			if (ns == null) {
 				ns = "*";
 			}
@@ -127,14 +127,14 @@ namespace Asn1Codec {
 			ItemName = MirorelName;
 		}
 
-		public override FeedElement CreateFiltered(string ns, bool BeClean) {
+		public override FeedElement CloneSelected(string ns, bool BeClean) {
 			MirorelContext o = new MirorelContext(ctx);
 			o.ScopeFilter = ns;
 
 			return o;
 		}
 
-		public override string GetAttr(string name, bool BeClean)
+		public override string ResolveValue(string name, bool BeClean)
 		{
 			string val = null;
 			
@@ -186,7 +186,7 @@ namespace Asn1Codec {
 			return val;
 		}
 
-		public override void SetAttr(string name, string val) {
+		public override void SetAttribute(string name, string val) {
 			if (ByteConverter.EqualsOrdinalIgnoreCase(name, "templateCacheFile")) {
 				if (ctx.inputBuffer is TeeCacheStream) {
 					TeeCacheStream tplc = (TeeCacheStream)ctx.inputBuffer;
@@ -218,7 +218,7 @@ namespace Asn1Codec {
 			}
 		}
 
-		public override ObjectStack2 GetAttrNames(string ns, bool BeClean)
+		public override ObjectStack2 SelectItems(string ns, bool BeClean)
 		{
             // These are the names reported for enumeration; authuser can still be read by name.
             string[] val = new string[] { "script", "templateCacheFile", "templateCacheKey" };
@@ -374,14 +374,14 @@ namespace Asn1Codec {
                             }
                             else
                             {
-                                pc = c.CreateFiltered(name, doclose);
+                                pc = c.CloneSelected(name, doclose);
                             }
                             retstr = f.FormatItem((MIRORELItem)new AttributeItem(pc), argValues);
                         }
                         else
                         {
                             MIRORELFormatter f = function == null ? MIROREL_Eval_Formatter : (MIRORELFormatter)s.GetFormatter(function);
-                            ObjectStack2 keys = c.GetAttrList(ev.Target != null ? ev.Target + ":" + ev.Source : ev.Source, doclose) as ObjectStack2;
+                            ObjectStack2 keys = c.FindValues(ev.Target != null ? ev.Target + ":" + ev.Source : ev.Source, doclose) as ObjectStack2;
 
                             string[] padding;
 
