@@ -2,7 +2,6 @@
 
 using System;
 using MelmeTro;
-using MelmeTro.Util;
 
 #endregion
 

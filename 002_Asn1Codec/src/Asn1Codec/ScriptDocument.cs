@@ -235,7 +235,7 @@ namespace Asn1Codec {
             }
         }
 
-        public void FlushLine(string script) {
+        public void OnText(string script) {
             if (script == null || script.Length <= 0)
                 return;
             textBuffer.Append(script);
@@ -245,11 +245,11 @@ namespace Asn1Codec {
             textBuffer.SetLength(0);
         }
 
-        public void OnText(string script) {
+        public void OnEndElement(string script) {
 
         }
 
-        public void OnEndTag(string name, string uri, string localName, bool isEmpty) {
+        public void OnStartAttribute(string name, string uri, string localName, bool isEmpty) {
             PathNode2 declaringType;
 
             // Closing a tag flushes any text that is pending, then resets the buffer.
@@ -274,23 +274,23 @@ namespace Asn1Codec {
             }
         }
 
-        public void OnProcessingInstruction(string s) {
+        public void OnDocType(string s) {
 
         }
 
-        public void OnError(int i, string s) {
+        public void OnIndexedValue(int i, string s) {
 
         }
 
-        public void OnEntityReference(string s, string[] args) {
+        public void OnArrayValue(string s, string[] args) {
 
         }
 
-        public void AppendText(string script) {
+        public void OnStartElement(string script) {
             textBuffer.Append(script);
         }
 
-        public void WriteComment(string script) {
+        public void OnComment(string script) {
             PathNode2 declaringType;
 
             if (script == null || script.Length <= 0)
@@ -318,7 +318,7 @@ namespace Asn1Codec {
             hasText = true;
         }
 
-        public void WriteProcessing(string script) {
+        public void OnProcessingInstruction(string script) {
             PathNode2 declaringType;
 
             if (script == null || script.Length <= 0)
@@ -343,11 +343,11 @@ namespace Asn1Codec {
             hasText = true;
         }
 
-        public void OnAttribute(string script, string expression) {
+        public void OnNamespaceDeclaration(string script, string expression) {
 
         }
 
-        public void OnBeginTag(string script, string expression, string s, bool b) {
+        public void ReadInfoElement(string script, string expression, string s, bool b) {
             if (hasText)
                 FlushText();
 
@@ -355,7 +355,7 @@ namespace Asn1Codec {
             hasText = false;
         }
 
-        public void OnEntity(string s, string name) {
+        public void OnEndAttribute(string s, string name) {
 
         }
 

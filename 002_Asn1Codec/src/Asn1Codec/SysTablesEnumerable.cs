@@ -5,7 +5,7 @@ namespace Asn1Codec
     /// <summary>
     /// Runs the parsed statement through the connection's data access.
     /// </summary>
-    internal sealed class SysTablesEnumerable : BaseDataStatement
+    internal sealed partial class SysTablesEnumerable : BaseDataStatement
     {
         protected internal override IResultSet CreateResultSet()
         {
