@@ -2,7 +2,7 @@ using MelmeTro;
 using System;
 
 namespace Asn1Codec {
-	public sealed class ForwardingDataNode: FeedElement {
+	internal sealed class ForwardingDataNode: FeedElement {
 		private RequestContext context = null;
 		private string separator = "_";
 
@@ -16,144 +16,144 @@ namespace Asn1Codec {
 			((FeedElement)jd).SetAttribute(key, or);
 		}
 
-		public override void AddChild(FeedElement a_row_set) {
+		public override void RemoveChild(FeedElement a_row_set) {
 			object jd = this.context.PeekResultItem();
 
-			((FeedElement)jd).AddChild(a_row_set);
+			((FeedElement)jd).RemoveChild(a_row_set);
 		}
 
-		public override void SetText(string c, string intel) {
+		public override void AddAttributeEntry(string c, string intel) {
 			object jd = this.context.PeekResultItem();
 
-			((FeedElement)jd).SetText(c, intel);
+			((FeedElement)jd).AddAttributeEntry(c, intel);
 		}
 
-		public override void RemoveChild(string conformity) {
+		public override void RemoveAttribute(string conformity) {
 			object jd = this.context.PeekResultItem();
 
-			((FeedElement)jd).RemoveChild(conformity);
+			((FeedElement)jd).RemoveAttribute(conformity);
 		}
 
-		public override void ClearChildren() {
+		public override void ValidateChildren() {
 			object jd = this.context.PeekResultItem();
 
-			((FeedElement)jd).ClearChildren();
+			((FeedElement)jd).ValidateChildren();
 		}
 
-		public override FeedElement CreateChild(string path, bool o_tolerant) {
+		public override FeedElement CloneSelected(string path, bool o_tolerant) {
 			object jd = this.context.PeekResultItem();
 
-			object l = ((FeedElement)jd).CreateChild(path, o_tolerant);
+			object l = ((FeedElement)jd).CloneSelected(path, o_tolerant);
 			return (l as FeedElement);
 		}
 
-		public override void InsertChild(FeedElement c, bool keymap) {
+		public override void MergeChildren(FeedElement c, bool keymap) {
 			object jd = this.context.PeekResultItem();
 
-			((FeedElement)jd).InsertChild(c, keymap);
+			((FeedElement)jd).MergeChildren(c, keymap);
 		}
 
-		public override string GetAttributeValue(string key, bool o_tolerant) {
+		public override string ResolveValue(string key, bool o_tolerant) {
 			object jd = this.context.PeekResultItem();
-			object l = ((FeedElement)jd).GetAttributeValue(key, o_tolerant);
+			object l = ((FeedElement)jd).ResolveValue(key, o_tolerant);
 
 			return (l as string);
 		}
 
-		public override string GetTextAt(string key, bool o_tolerant, int n) {
+		public override string ResolveValueAt(string key, bool o_tolerant, int n) {
 			object jd = this.context.PeekResultItem();
 
-			object l = ((FeedElement)jd).GetTextAt(key, o_tolerant, n);
+			object l = ((FeedElement)jd).ResolveValueAt(key, o_tolerant, n);
 			return (string)(l)
 				;
 		}
 
-		public override int CountChildren(string key, bool o_tolerant) {
+		public override int CountAttributeValues(string key, bool o_tolerant) {
 			object jd = this.context.PeekResultItem();
 
-			int l = ((FeedElement)jd).CountChildren(key, o_tolerant);
+			int l = ((FeedElement)jd).CountAttributeValues(key, o_tolerant);
 			return l;
 		}
 
-		public override ObjectStack2 SelectNodes(string key, bool o_tolerant) {
+		public override ObjectStack2 FindValues(string key, bool o_tolerant) {
 			object jd = this.context.PeekResultItem();
 
-			object l = ((FeedElement)jd).SelectNodes(key, o_tolerant);
+			object l = ((FeedElement)jd).FindValues(key, o_tolerant);
 			return (l as ObjectStack2);
 		}
 
-		public override string GetChildText(string key, bool o_tolerant) {
+		public override string FindFirstValue(string key, bool o_tolerant) {
 			object jd = this.context.PeekResultItem();
 
-			object l = ((FeedElement)jd).GetChildText(key, o_tolerant);
+			object l = ((FeedElement)jd).FindFirstValue(key, o_tolerant);
 			return (string)(l)
 				;
 		}
 
-		public override ObjectStack2 GetChildNodes() {
+		public override ObjectStack2 GetChildren() {
 			object jd = this.context.PeekResultItem();
 
-			object l = ((FeedElement)jd).GetChildNodes();
+			object l = ((FeedElement)jd).GetChildren();
 			return (ObjectStack2)l;
 		}
 
-		public override string GetNodeText(string path) {
+		public override string LookupAttribute(string path) {
 			object jd = this.context.PeekResultItem();
 
-			object l = ((FeedElement)jd).GetNodeText(path);
+			object l = ((FeedElement)jd).LookupAttribute(path);
 			return (string)(l)
 				;
 		}
 
-		public override ObjectHashtable GetParentNode() {
+		public override ObjectHashtable GetAttributeTable() {
 			object jd = this.context.PeekResultItem();
 
-			object l = ((FeedElement)jd).GetParentNode();
+			object l = ((FeedElement)jd).GetAttributeTable();
 			return (l as ObjectHashtable);
 		}
 
-		public override ObjectStack2 SelectNodeList(string key, bool o_tolerant) {
+		public override ObjectStack2 SelectItems(string key, bool o_tolerant) {
 			object jd = this.context.PeekResultItem();
 
-			object l = ((FeedElement)jd).SelectNodeList(key, o_tolerant);
+			object l = ((FeedElement)jd).SelectItems(key, o_tolerant);
 			return (ObjectStack2)l;
 		}
 
-		public override void SetNodeAttribute(string key, string or) {
+		public override void ApplyAttribute(string key, string or) {
 			object jd = this.context.PeekResultItem();
 
-			((FeedElement)jd).SetNodeAttribute(key, or);
+			((FeedElement)jd).ApplyAttribute(key, or);
 		}
 
-		public override bool HasAttribute(string key, string value) {
+		public override bool TrySetAttribute(string key, string value) {
 			object jd = this.context.PeekResultItem();
 
-			bool l = ((FeedElement)jd).HasAttribute(key, value);
+			bool l = ((FeedElement)jd).TrySetAttribute(key, value);
 			return l;
 		}
 
-		public override void AppendText(string key, string or) {
+		public override void SetAttributeValue(string key, string or) {
 			object jd = this.context.PeekResultItem();
 
-			((FeedElement)jd).AppendText(key, or);
+			((FeedElement)jd).SetAttributeValue(key, or);
 		}
 
-		public override void SetNodeValue(string path, string cm) {
+		public override void AssignAttribute(string path, string cm) {
 			object jd = this.context.PeekResultItem();
 
-			((FeedElement)jd).SetNodeValue(path, cm);
+			((FeedElement)jd).AssignAttribute(path, cm);
 		}
 
-		public override void SetNodeList(string filename, ObjectStack2 o_values) {
+		public override void AssignAttributeValues(string filename, ObjectStack2 o_values) {
 			object jd = this.context.PeekResultItem();
 
-			((FeedElement)jd).SetNodeList(filename, o_values);
+			((FeedElement)jd).AssignAttributeValues(filename, o_values);
 		}
 
-		public override void ReplaceNodes(ObjectStack2 properties) {
+		public override void ReplaceChildren(ObjectStack2 properties) {
 			object jd = this.context.PeekResultItem();
 
-			((FeedElement)jd).ReplaceNodes(properties);
+			((FeedElement)jd).ReplaceChildren(properties);
 		}
 	}
 	internal sealed class PrintTagHandler : ElementBase {
