@@ -109,7 +109,7 @@ namespace Asn1Codec
 			s.SetText(name);
 			for (int i = 0; i < num; i++)
 			{
-				TokenBuilder token = (TokenBuilder)processor.GetEncryptionPackets().GetItem(i);
+				ArgumentBuilder token = (ArgumentBuilder)processor.GetEncryptionPackets().GetItem(i);
                 if (s.EqualsIgnoreCase(token.GetOsMajor()))
 				{
 					return token.GetValue();
@@ -200,7 +200,7 @@ namespace Asn1Codec
 						}
 						// Plain parts are copied unchanged. Decoded parts are rebuilt with the
 						// original headers and encoding.
-						DavLockEntry.AddAndGetIndex<ArrayList, object>(result.GetParts(), num4 == 0 ? body.GetPart(i) : new MimeEntity(s.GetText(), num2, array), 'ɿ', 623);
+						DavLockEntry.AddAndGetIndex<ArrayList, object>(result.GetParts(), num4 == 0 ? body.GetPart(i) : new MimePart(s.GetText(), num2, array), 'ɿ', 623);
 						// Decrypted attachments lose a trailing ".pgp" or ".gpg" from both file
 						// name and name, for example "x.doc.gpg" becomes "x.doc".
 						if (num4 == 1 && flag)
@@ -331,12 +331,12 @@ namespace Asn1Codec
 			// because the outer test already requires a non-empty charset.
 			if (StringLengthHelper.LengthOf<string>(comment, 721, 754) > 0)
 			{
-				object commentHeader = new TokenBuilder("Comment", comment);
+				object commentHeader = new ArgumentBuilder("Comment", comment);
 				DavLockEntry.AddAndGetIndex<ArrayList, object>(processor.GetEncryptionPackets(), commentHeader, 'Ĭ', 316);
 			}
 			if (StringLengthHelper.LengthOf<string>(charset, 377, 346) > 0)
 			{
-				object charsetHeader = new TokenBuilder("Charset", StringLengthHelper.LengthOf<string>(charset, 389, 422) > 0 ? charset : "UTF-8");
+				object charsetHeader = new ArgumentBuilder("Charset", StringLengthHelper.LengthOf<string>(charset, 389, 422) > 0 ? charset : "UTF-8");
 				processor.GetEncryptionPackets().Add(charsetHeader);
 			}
 		}

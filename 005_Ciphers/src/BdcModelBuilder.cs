@@ -540,5 +540,28 @@ internal sealed class BdcModelBuilder : IFeedHandler, IMetadataHandler {
     keyColumns = new ArgumentTable();
     entry.Key = "";
   }
+  internal static void SetLastWriteTime<T0>(T0 info, System.DateTime time, int key1, int key2) where T0 : System.IO.FileSystemInfo
+  {
+    info.LastWriteTime = time;
+  }
+  void IMetadataHandler.WriteEntry(FeedContext context, AnnotationSource item)
+  {
+    ApplyAnnotations(context, item);
+  }
+
+  void IFeedHandler.SetResponseHeaders(FeedContext context)
+  {
+    OnRequestStarted(context);
+  }
+
+  void IFeedHandler.WriteError(FeedContext context, MelmeTro.MIRORELException exception)
+  {
+    WriteErrorResponse(context, exception);
+  }
+
+  void IFeedHandler.CompleteWriting(FeedContext context)
+  {
+    BuildSchema(context);
+  }
 }
 }

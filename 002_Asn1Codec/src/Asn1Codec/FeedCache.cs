@@ -43,7 +43,7 @@ namespace Asn1Codec {
         public FeedCache(RequestContext c, string name, MelmeTro.MIRORELOperation op) {
             object o;
 
-            o = new SSN(op);
+            o = new OperationInvoker(op);
             this.source = (StoreBase)o;
         }
         private bool IsSameItem(FeedElement first, FeedElement second, bool keyExists) {
@@ -104,7 +104,7 @@ namespace Asn1Codec {
                         c.PushInput(new FeedElement());
                     c.PushOperation(this);
 
-                    this.source.ReadAndSend(c, false);
+                    this.source.Execute(c, false);
 
                     // In replace state the cache file stands in only when the fetch produced no
                     // records; otherwise the related record goes in at index 0 as the channel

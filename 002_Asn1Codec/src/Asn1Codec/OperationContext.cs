@@ -51,7 +51,7 @@ namespace Asn1Codec {
 			}
 
 			// The response writer is taken off the request's operation stack. It is null when the
-			// popped object is not an IResponseWriter, and PushItem then throws.
+			// popped object is not a DateBound, and PushItem then throws.
 			callback = evt.PopOperation () as DateBound;
 		}
 
@@ -619,7 +619,7 @@ namespace Asn1Codec {
 				// With CopyOutput, the callback gets a clone, so the clear in the finally block
 				// cannot change what was written.
 				if (myevent.output.CopyOutput) {
-					object resolvedItem = FeedElement.Clone ((FeedElement)(item), true);
+					object resolvedItem = FeedElement.CloneItem ((FeedElement)(item), true);
 					item = (FeedElement) (resolvedItem);
 				}
 				callback.WriteEntry (myevent, ((FeedElement)(item)));

@@ -306,10 +306,9 @@ namespace Asn1Codec
 	/// </summary>
 	internal sealed class OperationInvoker : StoreBase, DateBound
 	{
-		void StoreBase.Load(string s) { this.SetMethodName(s); }
-		void StoreBase.Execute(RequestContext context, bool keepSource) { this.Run(context, keepSource); }
-		OperationInfo StoreBase.GetInfo(RequestContext context) { return this.GetOperationInfo(context); }
-		void DateBound.WriteEntry(RequestContext context, FeedElement item) { this.EmitItem(context, item); }
+		void StoreBase.Load(string c) { this.SetMethodName(c); }
+		void StoreBase.Execute(RequestContext c, bool d) { this.Run(c, d); }
+		OperationInfo StoreBase.GetInfo(RequestContext c) { return this.GetOperationInfo(c); }
 		private class State
 		{
 			public System.String Name = null;
@@ -513,7 +512,7 @@ namespace Asn1Codec
 			}
 		}
 
-		public void EmitItem(RequestContext context, FeedElement item)
+		public void WriteEntry(RequestContext context, FeedElement item)
 		{
 			// Items are forwarded only when a writer was captured during Invoke. Before that, or
 			// with no previous operation, they are dropped.
@@ -526,7 +525,7 @@ namespace Asn1Codec
 				if (current != top)
 					(current as FeedElement).CopyAttributes(top);
 
-				parentWriter.EmitItem(context, item);
+				parentWriter.WriteEntry(context, item);
 			}
 		}
 	}
@@ -536,10 +535,9 @@ namespace Asn1Codec
 	/// </summary>
 	internal class ScriptInvoker : StoreBase, DateBound
 	{
-		void StoreBase.Load(string method) { this.SetMethodName(method); }
-		void StoreBase.Execute(RequestContext context, bool keepSource) { this.Run(context, keepSource); }
-		OperationInfo StoreBase.GetInfo(RequestContext context) { return this.GetOperationInfo(context); }
-		void DateBound.WriteEntry(RequestContext context, FeedElement item) { this.EmitItem(context, item); }
+		void StoreBase.Load(string c) { this.SetMethodName(c); }
+		void StoreBase.Execute(RequestContext c, bool d) { this.Run(c, d); }
+		OperationInfo StoreBase.GetInfo(RequestContext c) { return this.GetOperationInfo(c); }
 		private DateBound parentWriter;
 		private RequestContext callerContext;
 		private FeedElement resultItem;
@@ -755,7 +753,7 @@ namespace Asn1Codec
 
 			}
 		}
-		public virtual void EmitItem(RequestContext context, FeedElement item)
+		public virtual void WriteEntry(RequestContext context, FeedElement item)
 		{
 			// The source item is detached and refilled with each emitted item, then detached again
 			// after forwarding. The same object is reused for every item.
@@ -771,7 +769,7 @@ namespace Asn1Codec
 			// block.
 			callerContext.PushItem((FeedElement)current);
 			state.Pushed = true;
-			parentWriter.EmitItem(callerContext, sourceItem);
+			parentWriter.WriteEntry(callerContext, sourceItem);
 			sourceItem.SetOwner(null);
 
 			if (page.GetRootKeyWord() != null && page.GetRootKeyWord().GetCache() != null)
@@ -940,14 +938,14 @@ namespace Asn1Codec
 			}
 		}
 
-		public override void EmitItem(RequestContext context, FeedElement item)
+		public override void WriteEntry(RequestContext context, FeedElement item)
 		{
 			// Every item is counted, including items emitted when no writer was captured.
 			itemCount++;
 
 			if (parentWriter != null)
 			{
-				parentWriter.EmitItem(context, item);
+				parentWriter.WriteEntry(context, item);
 			}
 
 			if (page.GetRootKeyWord() != null && page.GetRootKeyWord().GetCache() != null)
