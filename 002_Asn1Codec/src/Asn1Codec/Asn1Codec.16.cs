@@ -4,7 +4,7 @@ using System.Reflection;
 using System.Security.Cryptography;
 namespace Asn1Codec
 {
-	internal abstract class EncryptModeBase : CT
+	internal abstract class EncryptModeBase : CipherTransformBase
 	{
 		protected EncryptModeBase(byte[] key, int blockSize, int feedbackSize, CipherMode mode, PaddingMode padding) : base(key, blockSize, feedbackSize, mode, padding)
 		{
@@ -283,7 +283,7 @@ namespace Asn1Codec
 		}
 	}
 
-	internal abstract class DecryptModeBase : CT
+	internal abstract class DecryptModeBase : CipherTransformBase
 	{
 		protected DecryptModeBase(byte[] key, int blockSize, int feedbackSize, CipherMode mode, PaddingMode padding) : base(key, blockSize, feedbackSize, mode, padding)
 		{
