@@ -1,6 +1,6 @@
 namespace kwo170n
 {
-	internal static class EFZ
+	internal static partial class EFZ
 	{
 		internal static int p<T0>(T0 table, int key, int check) where T0 : System.Collections.Hashtable
 		{

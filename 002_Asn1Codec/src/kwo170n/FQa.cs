@@ -6,5 +6,17 @@ namespace kwo170n
 		{
 			return reader.Read(buffer, offset, count);
 		}
+
+		/// <summary>
+		/// The position, the list of names and the all-settings flag, held by ETM.
+		/// </summary>
+		internal sealed class K
+		{
+			internal int k;
+
+			internal T<string> x;
+
+			internal bool y;
+		}
 	}
 }

@@ -249,7 +249,7 @@ namespace kwo170n
     * realize when there are multiple UUencoded files in the same stream of data
     * and decode them all appropriately.</p>
    */
-    internal class EQv
+    internal partial class EQv
     {
         /// <summary>
         /// Coding type numbers passed to the decode methods. Zero is rejected after decoding, and

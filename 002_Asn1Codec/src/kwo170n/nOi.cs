@@ -2,7 +2,7 @@ using System.Runtime.InteropServices;
 
 namespace kwo170n
 {
-    public class nOi : nvi
+    public partial class nOi : nvi
     {
         public nOi()
             : base("DAY", 12, 1, 1)

@@ -1,0 +1,15 @@
+namespace kwo170n
+{
+	internal static partial class EFZ
+	{
+		/// <summary>
+		/// The curve name and parameters of a key, held by Rvd.
+		/// </summary>
+		internal sealed class Y
+		{
+			internal string O;
+
+			internal RFC h;
+		}
+	}
+}

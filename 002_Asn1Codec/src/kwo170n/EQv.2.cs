@@ -1,0 +1,13 @@
+namespace kwo170n
+{
+    internal partial class EQv
+    {
+        /// <summary>
+        /// A column, held by ERY.
+        /// </summary>
+        internal sealed class R
+        {
+            internal ESn G;
+        }
+    }
+}
