@@ -4,7 +4,7 @@ namespace kwo170n
 	{
 		internal static string t<T0, T1, T2, T3>(T0 first, T1 second, T2 third, T3 fourth, int key, int check)
 		{
-			return string.Concat((string)(object)first, (string)(object)second, (string)(object)third, (string)(object)fourth);
+			return string.Concat(new object[] { first, second, third, fourth });
 		}
 	}
 }

@@ -4,7 +4,7 @@ namespace kwo170n
 	{
 		internal static string B<T0, T1>(T0 first, T1 second, int key, int check)
 		{
-			return string.Concat((string)(object)first, (string)(object)second);
+			return string.Concat(first, second);
 		}
 	}
 }

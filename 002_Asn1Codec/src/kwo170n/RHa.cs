@@ -9,7 +9,7 @@ namespace kwo170n
 
 		internal static string Q<T0>(T0 first, T0 second, T0 third, int key, int check)
 		{
-			return string.Concat((string)(object)first, (string)(object)second, (string)(object)third);
+			return string.Concat(first, second, third);
 		}
 	}
 }

@@ -4,7 +4,7 @@ namespace kwo170n
 	{
 		internal static string J<T0, T1, T2>(T0 first, T1 second, T2 third, int key, int check)
 		{
-			return string.Concat((string)(object)first, (string)(object)second, (string)(object)third);
+			return string.Concat(first, second, third);
 		}
 	}
 }
