@@ -1,0 +1,10 @@
+namespace kwo170n
+{
+	internal static class Fgp
+	{
+		internal static int K<T0>(T0 value, int key, int check)
+		{
+			return ((object)value).GetHashCode();
+		}
+	}
+}
