@@ -17,5 +17,17 @@ namespace kwo170n
 
             internal Fpd i;
         }
+
+        /// <summary>
+        /// A public value, a symmetric key and a time, held by RYn.
+        /// </summary>
+        internal sealed class Q
+        {
+            internal long H;
+
+            internal byte[] N;
+
+            internal byte[] T;
+        }
     }
 }
