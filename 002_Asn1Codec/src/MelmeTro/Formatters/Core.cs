@@ -43,6 +43,13 @@ namespace MelmeTro.Formatters {
     #region Base Classes (SingleValueFormatter)
     public abstract partial class SingleValueFormatter {
         /// <summary>
+        /// The formatter's name, as the error messages of Format name it.
+        /// </summary>
+        public string FormatID() {
+            return StringUtil.GetClassName(this);
+        }
+
+        /// <summary>
         /// Checks the formatter parameters.  This member will ensure that the Formatter has only 1 Value
         /// and performs error checking on the Core.  This class calls the derived Format method defined
         /// in the Derived object.
@@ -79,6 +86,13 @@ namespace MelmeTro.Formatters {
 
     #region Base Classes (SingleValueNotNullFormatter)
     public abstract class SingleValueNotNullFormatter {
+        /// <summary>
+        /// The formatter's name, as the error messages of Format name it.
+        /// </summary>
+        public string FormatID() {
+            return StringUtil.GetClassName(this);
+        }
+
         /// <summary>
         /// Checks the formatter parameters.  This member will ensure that the Formatter has only 1 Value
         /// and performs error checking on the Core.  This class calls the derived Format method defined

@@ -49,7 +49,7 @@ namespace MelmeTro.Formatters
                     foreach (XmlNode n in nl)
                     {
                         // for each selected node, get the string value of that node
-                        SIGN.AddToList(results, Publish.ReadInnerText(n));
+                        SIGN.AddToList<ArrayList, object>(results, Publish.ReadInnerText<XmlNode>(n, 0, 0), 0, 0);
                     }
                 }
                 catch (Exception e) { throw new LocalizedException(e.Message + " For xpath = " + param[0]); }
