@@ -1,0 +1,146 @@
+using EvdeFen.Sql;
+using Xunit;
+
+namespace MelmeTro.Tests
+{
+  /// <summary>The SQL model: what the parser reads a statement into, and a statement it can't read.</summary>
+  public class SqlModelTests
+  {
+    [Fact]
+    public void SelectWithWhereAndOrderByIsReadIntoTheModel()
+    {
+      SqlParser parser = SqlParser.Parse("SELECT c.Name AS n, COUNT(*) FROM dbo.Customers c JOIN Orders o ON o.CustomerId = c.Id WHERE c.Country = 'NL' AND o.Total >= @min ORDER BY n DESC LIMIT 10");
+
+      Assert.Null(parser.GetFailedParseException());
+      Assert.Equal(StatementType.SELECT, parser.GetStatementType());
+      SqlSelectStatement select = Assert.IsType<SqlSelectStatement>(parser.GetSelect());
+
+      SqlGeneralColumn name = Assert.IsType<SqlGeneralColumn>(select.GetColumns().Get(0));
+      Assert.Equal("Name", name.GetColumnName());
+      Assert.Equal("n", name.GetAlias());
+      Assert.Equal("c", name.GetTableName());
+      SqlFormulaColumn count = Assert.IsType<SqlFormulaColumn>(select.GetColumns().Get(1));
+      Assert.Equal("COUNT", count.GetColumnName());
+      Assert.False(count.IsScalarFunction());
+
+      Assert.Equal("Customers", select.GetTableName());
+      Assert.Equal("dbo", select.GetTable().GetSchema());
+      Assert.True(select.IsJoinQuery());
+      Assert.Equal(JoinType.INNER, select.GetJoins().Get(0).GetJoinType());
+      Assert.Equal("Orders", ((SqlTable) select.GetResolvedTable("o")).GetName());
+
+      SqlCondition where = Assert.IsType<SqlCondition>(select.GetCriteria());
+      Assert.Equal(SqlLogicalOperator.And, where.GetLogicOp());
+      SqlCriteria country = Assert.IsType<SqlCriteria>(where.GetLeft());
+      Assert.Equal(ComparisonType.EQUAL, country.GetOperator());
+      Assert.Equal("NL", ((SqlValueExpression) country.GetRight()).Evaluate().GetValueAsString(null));
+      SqlCriteria total = Assert.IsType<SqlCriteria>(where.GetRight());
+      Assert.Equal(ComparisonType.BIGGER_EQUAL, total.GetOperator());
+      Assert.True(total.IsRightParameter());
+      Assert.Equal("@min", select.GetParameterList().Get(0).GetParameterName());
+
+      SqlOrderSpec order = select.GetOrderBy().Get(0);
+      Assert.Equal(SortOrder.Desc, order.GetOrder());
+      Assert.Equal("n", order.GetResolvedColumnName());
+      Assert.Equal(10, select.GetLimit());
+    }
+
+    [Fact]
+    public void ConditionOfLiteralsIsEvaluatedByTheSqlRules()
+    {
+      SqlParser parser = SqlParser.Parse("SELECT * FROM t WHERE NOT (2 + 3 * 4 BETWEEN 10 AND 13) OR NULL = NULL OR 'abc' LIKE 'a_c'");
+
+      SqlConditionNode where = parser.GetSelect().GetCriteria();
+      Assert.True(where.IsEvaluatable());
+      // 14 is outside 10..13, NULL = NULL is not true, 'abc' matches 'a_c'.
+      Assert.True(where.Evaluate().GetValueAsBool(false));
+      Assert.False(((SqlCondition) ((SqlCondition) where).GetLeft()).GetRight().Evaluate().GetValueAsBool(true));
+    }
+
+    [Fact]
+    public void TextThatIsNoStatementKeepsTheErrorAndNoStatement()
+    {
+      SqlParser parser = SqlParser.Parse("SELECT Name FROM WHERE Id = 1");
+
+      Assert.Null(parser.GetStatement());
+      Assert.Equal(StatementType.UNPARSED, parser.GetStatementType());
+      Assert.Contains("A name expected", parser.GetFailedParseException().Message);
+      Assert.Equal("SELECT Name FROM WHERE Id = 1", parser.GetOriginal());
+    }
+
+    [Fact]
+    public void UnterminatedStringIsAParseErrorNotAThrow()
+    {
+      SqlParser parser = SqlParser.Parse("SELECT * FROM t WHERE a = 'open");
+
+      Assert.NotNull(parser.GetFailedParseException());
+      Assert.Null(parser.GetSelect());
+    }
+
+    [Fact]
+    public void ModifierRewritesTheColumnsItVisits()
+    {
+      SqlParser parser = SqlParser.Parse("UPDATE t SET a = 1, b = ? WHERE id = 2");
+      Assert.True(new RenameColumns().Modify(parser));
+
+      SqlUpdateStatement update = parser.GetUpdate();
+      Assert.Equal(new[] { "A", "B" }, update.GetColumnNames());
+      Assert.Equal("ID", ((SqlColumn) ((SqlCriteria) update.GetCriteria()).GetLeft()).GetColumnName());
+      Assert.True(update.GetColumns().Get(1).IsValueParameter());
+    }
+
+    [Fact]
+    public void CreateTableReadsTypesAndTheKeyConstraint()
+    {
+      SqlParser parser = SqlParser.Parse("CREATE TABLE IF NOT EXISTS people (id INT NOT NULL, name NVARCHAR(50), price DECIMAL(10, 2) DEFAULT 0, PRIMARY KEY (id))");
+
+      SqlCreateTableStatement create = parser.GetCreateTable();
+      Assert.Equal(StatementType.CREATE, parser.GetStatementType());
+      Assert.True(create.GetCreateIfNotExists());
+      SqlColumnDefinition id = create.GetColumnDefinitions().Get(0);
+      Assert.True(id.IsKey);
+      Assert.Equal("integer", id.GetDataTypeAsMIRORELType());
+      SqlColumnDefinition price = create.GetColumnDefinitions().Get(2);
+      Assert.Equal("10", price.ColumnSize);
+      Assert.Equal("2", price.Scale);
+      Assert.Equal("decimal", price.GetDataTypeAsMIRORELType());
+      Assert.Equal("string", create.GetColumnDefinitions().Get(1).GetDataTypeAsMIRORELType());
+    }
+
+    [Fact]
+    public void ProcedureCallNamesItsArguments()
+    {
+      SqlParser parser = SqlParser.Parse("EXEC dbo.GetOrders @customer = 'ALFKI', 5");
+
+      Assert.True(parser.IsStoredProcedure());
+      SqlExecStatement exec = parser.GetExec();
+      Assert.Equal("GetOrders", exec.GetTableName());
+      Assert.Equal(new[] { "@customer", "2" }, exec.GetColumnNames());
+      Assert.Equal("ALFKI", exec.GetColumns().Get(0).EvaluateValue().GetValueAsString(null));
+    }
+
+    [Fact]
+    public void BuilderWritesTheStatementForTheDatabase()
+    {
+      SqlParser parser = SqlParser.Parse("SELECT o.[Order Id], SUM(o.Total) FROM Sales.Orders AS o WHERE o.Region IN ('N', 'S') AND o.Day >= :from GROUP BY o.[Order Id] ORDER BY 2 DESC");
+      SqlBuilder builder = SqlBuilder.CreateBuilder("MySQL");
+      builder.SetStatement(parser.GetStatement());
+
+      Assert.Equal("SELECT `o`.`Order Id`, SUM(`o`.`Total`) FROM `Sales`.`Orders` AS `o` WHERE (`o`.`Region` IN ('N', 'S') AND `o`.`Day` >= @from) GROUP BY `o`.`Order Id` ORDER BY 2 DESC", builder.Build());
+      // Written back the standard way, the text reads into the same statement.
+      Assert.Equal(parser.GetStatement().ToSql(), SqlParser.Parse(parser.GetStatement().ToSql()).GetStatement().ToSql());
+    }
+
+    private sealed class RenameColumns : SqlModifier
+    {
+      protected override SqlColumn Visit(SqlColumn c)
+      {
+        if (c is SqlGeneralColumn)
+        {
+          return new SqlGeneralColumn(c.GetTable(), c.GetColumnName().ToUpperInvariant(), c.GetValueExpr());
+        }
+        return base.Visit(c);
+      }
+    }
+  }
+}
