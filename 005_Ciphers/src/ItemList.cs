@@ -16,5 +16,12 @@ namespace Ciphers
 		{
 			return Count;
 		}
+		internal struct ZipOptions
+		{
+			internal long I;
+			internal bool Y;
+			internal IRecordWriter f;
+			internal bool h;
+		}
 	}
 }
