@@ -1,4 +1,3 @@
-using kuf170l;
 using MelmeTro;
 
 namespace Ciphers
