@@ -10,7 +10,7 @@ bool useDecryptionSchedule;
 int rounds = 10;
 b.h = rounds;
 // CFB and OFB decrypt by running the block cipher forwards, so only those two modes take the
-// encryption schedule. ProcessBuffer repeats this same test and must stay in step with it.
+// encryption schedule. EncryptOrDecryptBlock repeats this same test and must stay in step with it.
 useDecryptionSchedule = agq != System.Security.Cryptography.CipherMode.CFB && agq != System.Security.Cryptography.CipherMode.OFB;
 if (!useDecryptionSchedule)
 {
@@ -31,7 +31,7 @@ decryptTarget.b.h = decryptRounds;
 agk = true;
 agl = true;
 }
-protected override void ProcessBuffer()
+protected override void EncryptOrDecryptBlock()
 {
 // This must match the constructor's choice, or blocks run against a schedule built for the other
 // direction.
@@ -76,7 +76,7 @@ System.Array aadArray = aad;
 self.v.t = aadArray as byte[];
 T = tagBits;
 }
-protected override void ProcessBlock()
+protected override void EncryptBlock()
 {
 ago = ApplyCbc(ago);
 }
@@ -159,7 +159,7 @@ J = iv;
 s = aad;
 O = tag;
 }
-protected override void ProcessBuffer()
+protected override void EncryptOrDecryptBlock()
 {
 ago = DecryptBlocks(ago);
 }
@@ -244,13 +244,13 @@ ahn.Words = (uint[])sbox;
 g = new uint[256];
 this.R = new uint[256];
 m = new uint[256];
-// The key expands into F and the four 256-word arrays. ProcessBlock must pass them in this same
+// The key expands into F and the four 256-word arrays. EncryptBlock must pass them in this same
 // order.
 BlowfishImpl.T(key, F, ahn.Words, g, this.R, m);
 agk = true;
 agl = true;
 }
-protected override void ProcessBlock()
+protected override void EncryptBlock()
 {
 BlowfishImpl.f(ago, F, ahn.Words, g, this.R, m);
 }
@@ -271,7 +271,7 @@ BlowfishImpl.T(key, this.I.O, this.I.V, ahb, q, this.N);
 agk = true;
 agl = true;
 }
-protected override void ProcessBuffer()
+protected override void EncryptOrDecryptBlock()
 {
 bool useDecryption = agq != System.Security.Cryptography.CipherMode.CFB && agq != System.Security.Cryptography.CipherMode.OFB;
 if (!useDecryption)
@@ -299,7 +299,7 @@ this.I.h = rounds;
 agk = true;
 agl = true;
 }
-protected override void ProcessBlock()
+protected override void EncryptBlock()
 {
 Cast5Impl.J(ago, B, agw, this.I.h);
 }
@@ -318,7 +318,7 @@ this.N = Cast5Impl.b(key, m.Q, aht);
 agk = true;
 agl = true;
 }
-protected override void ProcessBuffer()
+protected override void EncryptOrDecryptBlock()
 {
 bool useDecryption = agq != System.Security.Cryptography.CipherMode.CFB && agq != System.Security.Cryptography.CipherMode.OFB;
 if (!useDecryption)
@@ -346,7 +346,7 @@ ags = true;
 agk = true;
 agl = true;
 }
-protected override void ProcessBlock()
+protected override void EncryptBlock()
 {
 ChaCha20Core.EncryptBytes(ago, ahy, Y, agx, b);
 // b is the offset into the current 64-byte keystream block, so a call can resume mid-block. For
@@ -372,7 +372,7 @@ ags = true;
 agk = true;
 agl = true;
 }
-protected override void ProcessBuffer()
+protected override void EncryptOrDecryptBlock()
 {
 ChaCha20Core.EncryptBytes(ago, M, s, T, F);
 // This is the same keystream offset bookkeeping as on the encrypting side. After 64 bytes, F
@@ -413,7 +413,7 @@ object aadObject = aad;
 self.w.M = aadObject as byte[];
 agy = tagBits;
 }
-protected override void ProcessBlock()
+protected override void EncryptBlock()
 {
 ago = ProcessCore(ago);
 }
@@ -495,7 +495,7 @@ b = iv;
 t = aad;
 q = tag;
 }
-protected override void ProcessBuffer()
+protected override void EncryptOrDecryptBlock()
 {
 ago = DecryptBlocks(ago);
 }

@@ -47,7 +47,7 @@ namespace Ciphers
             agl = true;
         }
 
-        protected override void ProcessBlock()
+        protected override void EncryptOrDecryptBlock()
         {
             // CFB and OFB run the block cipher forward even when decrypting, so only the other
             // modes take the inverse routine here.
@@ -126,7 +126,7 @@ namespace Ciphers
             agl = true;
         }
 
-        protected override void ProcessBlock()
+        protected override void EncryptOrDecryptBlock()
         {
             IdeaCipher.CipherBlock(ago, A);
         }
@@ -171,7 +171,7 @@ namespace Ciphers
             agl = true;
         }
 
-        protected override void ProcessBlock()
+        protected override void EncryptOrDecryptBlock()
         {
             // CFB and OFB take the forward routine l even when decrypting; every other mode uses
             // H.
@@ -219,7 +219,7 @@ namespace Ciphers
             agl = true;
         }
 
-        protected override void ProcessBlock()
+        protected override void EncryptOrDecryptBlock()
         {
             // Decryption applies the same keystream mask as encryption, so no inverse schedule is
             // built.
@@ -287,7 +287,7 @@ namespace Ciphers
             agl = true;
         }
 
-        protected override void ProcessBlock()
+        protected override void EncryptOrDecryptBlock()
         {
             // Must match the choice made in the constructor: O walks the inverse schedule held in
             // y, W the forward one.

@@ -20,6 +20,6 @@ namespace Ciphers {
 		/// <summary>
 		/// Variant selects how TeaCipher processes the block; it must match the decrypting side.
 		/// </summary>
-		protected override void ApplyTransform() => TeaCipher.EncryptBlock(Block, keyWords, roundCount, variant.Value);
+		protected override void EncryptBlock() => TeaCipher.EncryptBlock(Block, keyWords, roundCount, variant.Value);
 	}
 }

@@ -26,7 +26,7 @@ namespace Ciphers {
 		/// <summary>
 		/// Each block passes through all three schedules in turn.
 		/// </summary>
-		protected override void ApplyTransform() => TeaBlockCipher.EncipherBlocks(Block, firstKey, secondKey, thirdKey);
+		protected override void EncryptBlock() => TeaBlockCipher.EncipherBlocks(Block, firstKey, secondKey, thirdKey);
 
 		internal static void AddTemplateDefinition<TGroup, TDefinition>(TGroup group, TDefinition definition, int key, short check) where TGroup: System.Web.UI.Design.TemplateGroup where TDefinition: System.Web.UI.Design.TemplateDefinition {
 			group.AddTemplateDefinition(definition);

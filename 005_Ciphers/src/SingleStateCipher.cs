@@ -13,6 +13,6 @@ namespace Ciphers {
 			CanReuse = true;
 		}
 
-		protected override void ApplyTransform() => XxteaCipher.EncryptXxtea(Block, keyBuffer.Words);
+		protected override void EncryptBlock() => XxteaCipher.EncryptXxtea(Block, keyBuffer.Words);
 	}
 }

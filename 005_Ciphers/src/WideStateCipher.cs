@@ -19,7 +19,7 @@ namespace Ciphers {
 		/// <summary>
 		/// One 16-byte block is encrypted with the expanded subkeys and tables.
 		/// </summary>
-		protected override void ApplyTransform() => TwofishImpl.Encrypt(Block, subKeys, sBoxes.Words);
+		protected override void EncryptBlock() => TwofishImpl.Encrypt(Block, subKeys, sBoxes.Words);
 
 		internal static byte[] HashBytes<THash>(THash algorithm, byte[] data, char key, int check) where THash: HashAlgorithm {
 			return algorithm.ComputeHash(data);
