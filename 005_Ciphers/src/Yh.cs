@@ -41,4 +41,8 @@ bool matches = entry.HasExtension() && StringUtil.AreEqualNormalized(name, patte
   internal MelmeTro.MIRORELEngine Engine;
   internal ArgumentTable Provider;
  }
+ internal sealed class WordBuffer
+ {
+  internal uint[] Words;
+ }
 }}
