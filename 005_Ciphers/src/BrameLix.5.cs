@@ -1,7 +1,7 @@
 using System;
 namespace Ciphers
 {
-internal sealed class KeyScheduleCipher : DecryptionModeBase
+internal sealed partial class KeyScheduleCipher : DecryptionModeBase
 {
 internal KeyScheduleCipher(byte[] key, byte[] iv, System.Security.Cryptography.CipherMode mode, System.Security.Cryptography.PaddingMode padding) : base(iv,16,16, mode, padding)
 {
@@ -48,7 +48,7 @@ BlockEncryptor.q(ago, X, b.h);
 }
 internal partial class TransformHost : AeadAlgorithmBase
 {
-internal sealed class CbcEncryptor : EncryptionModeBase, IAuthenticatedTransform
+internal sealed partial class CbcEncryptor : EncryptionModeBase, IAuthenticatedTransform
 {
 internal CbcEncryptor(byte[] key, byte[] iv, byte[] aad, int tagBits) : base(iv,16, 16, System.Security.Cryptography.CipherMode.CBC, System.Security.Cryptography.PaddingMode.None)
 {
@@ -134,7 +134,7 @@ return tag as byte[];
 }
 public void SetTag(byte[] tag) {}
 }
-internal sealed class AuthenticatedDecryptor : DecryptionModeBase, IAuthenticatedTransform
+internal sealed partial class AuthenticatedDecryptor : DecryptionModeBase, IAuthenticatedTransform
 {
 internal AuthenticatedDecryptor(byte[] key, byte[] iv, byte[] aad, byte[] tag) : base(iv,16, 16, System.Security.Cryptography.CipherMode.CBC, System.Security.Cryptography.PaddingMode.None)
 {
@@ -232,7 +232,7 @@ O = tag;
 }
 }
 }
-internal sealed class SboxCipher : EncryptionModeBase
+internal sealed partial class SboxCipher : EncryptionModeBase
 {
 internal SboxCipher(byte[] key, byte[] iv, System.Security.Cryptography.CipherMode mode, System.Security.Cryptography.PaddingMode padding) : base(iv,8, 8, mode, padding)
 {
@@ -255,7 +255,7 @@ protected override void EncryptBlock()
 BlowfishImpl.f(ago, F, ahn.Words, g, this.R, m);
 }
 }
-internal sealed class SboxCipherB : DecryptionModeBase
+internal sealed partial class SboxCipherB : DecryptionModeBase
 {
 internal SboxCipherB(byte[] key, byte[] iv, System.Security.Cryptography.CipherMode mode, System.Security.Cryptography.PaddingMode padding) : base(iv,8, 8, mode, padding)
 {
@@ -285,7 +285,7 @@ BlowfishImpl.k(ago, this.I.O, this.I.V, ahb, q, this.N);
 }
 }
 }
-internal sealed class HashKeyCipher : EncryptionModeBase
+internal sealed partial class HashKeyCipher : EncryptionModeBase
 {
 internal HashKeyCipher(byte[] key, byte[] iv, System.Security.Cryptography.CipherMode mode, System.Security.Cryptography.PaddingMode padding) : base(iv,8, 8, mode, padding)
 {
@@ -304,7 +304,7 @@ protected override void EncryptBlock()
 Cast5Impl.J(ago, B, agw, this.I.h);
 }
 }
-internal sealed class SchemaCipher : DecryptionModeBase
+internal sealed partial class SchemaCipher : DecryptionModeBase
 {
 internal SchemaCipher(byte[] key, byte[] iv, System.Security.Cryptography.CipherMode mode, System.Security.Cryptography.PaddingMode padding) : base(iv,8, 8, mode, padding)
 {
@@ -332,7 +332,7 @@ Cast5Impl.W(ago, m.Q, aht, this.N);
 }
 }
 }
-internal sealed class BlockCipher64 : EncryptionModeBase
+internal sealed partial class BlockCipher64 : EncryptionModeBase
 {
 internal BlockCipher64(byte[] key, byte[] iv, System.Security.Cryptography.CipherMode mode, System.Security.Cryptography.PaddingMode padding, long counter) : base(iv,64, 64, mode, padding)
 {
@@ -359,7 +359,7 @@ b %= 64;
 		return char.IsSurrogatePair(high, low);
 	}
 }
-internal sealed class Block64Cipher : DecryptionModeBase
+internal sealed partial class Block64Cipher : DecryptionModeBase
 {
 internal Block64Cipher(byte[] key, byte[] iv, System.Security.Cryptography.CipherMode mode, System.Security.Cryptography.PaddingMode padding, long counter) : base(iv,64, 64, mode, padding)
 {
@@ -383,7 +383,7 @@ F %= 64;
 }
 internal partial class AeadCipher : AeadAlgorithmBase
 {
-internal sealed class AeadDecryptor : EncryptionModeBase, IAuthenticatedTransform
+internal sealed partial class AeadDecryptor : EncryptionModeBase, IAuthenticatedTransform
 {
 internal AeadDecryptor(byte[] key, byte[] iv, byte[] aad, int tagBits, long counter) : base(iv,16, 16, System.Security.Cryptography.CipherMode.CBC, System.Security.Cryptography.PaddingMode.None)
 {
@@ -467,7 +467,7 @@ return tag as byte[];
 }
 public void SetTag(byte[] tag) {}
 }
-internal sealed class AeadEncryptor : DecryptionModeBase, IAuthenticatedTransform
+internal sealed partial class AeadEncryptor : DecryptionModeBase, IAuthenticatedTransform
 {
 internal AeadEncryptor(byte[] key, byte[] iv, byte[] aad, byte[] tag, long counter) : base(iv,16, 16, System.Security.Cryptography.CipherMode.CBC, System.Security.Cryptography.PaddingMode.None)
 {

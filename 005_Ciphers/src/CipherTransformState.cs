@@ -163,3 +163,132 @@ namespace Ciphers
 		}
 	}
 }
+
+namespace Ciphers
+{
+	// The key state of the transforms in BrameLix.5.cs (AES, AES-GCM, Blowfish, CAST5, ChaCha20,
+	// ChaCha20-Poly1305).
+
+	internal sealed partial class KeyScheduleCipher
+	{
+		private uint[] X;
+		private RoundCount b;
+
+		private struct RoundCount
+		{
+			internal int h;
+		}
+	}
+
+	internal partial class TransformHost
+	{
+		internal sealed partial class CbcEncryptor
+		{
+			// GCM state, nonce, associated data (v.t) and tag length in bits
+			private GcmState J;
+			private byte[] M;
+			private AssociatedData v;
+			private int T;
+
+			private struct AssociatedData
+			{
+				internal byte[] t;
+			}
+		}
+
+		internal sealed partial class AuthenticatedDecryptor
+		{
+			// GCM state, nonce, associated data and expected tag
+			private GcmState S;
+			private byte[] J;
+			private byte[] s;
+			private byte[] O;
+		}
+	}
+
+	internal sealed partial class SboxCipher
+	{
+		private OaepParameters.KeyWords ahn;
+		private uint[] F;
+		private uint[] R;
+	}
+
+	internal sealed partial class SboxCipherB
+	{
+		private SubkeyTables I;
+		private uint[] ahb;
+		private uint[] q;
+		private uint[] N;
+
+		private struct SubkeyTables
+		{
+			internal uint[] O;
+			internal uint[] V;
+		}
+	}
+
+	internal sealed partial class HashKeyCipher
+	{
+		private uint[] B;
+		private byte[] agw;
+		private RoundCount I;
+
+		private struct RoundCount
+		{
+			internal int h;
+		}
+	}
+
+	internal sealed partial class SchemaCipher
+	{
+		private PQ.hi m;
+		private byte[] aht;
+		private int N;
+	}
+
+	internal sealed partial class BlockCipher64
+	{
+		private uint[] ahy;
+		private uint[] Y;
+		private byte[] agx;
+		private int b;
+	}
+
+	internal sealed partial class Block64Cipher
+	{
+		private uint[] M;
+		private uint[] s;
+		private byte[] T;
+		private int F;
+	}
+
+	internal partial class AeadCipher
+	{
+		internal sealed partial class AeadDecryptor
+		{
+			// cipher state, nonce, key, associated data (w.M), tag length and block counter
+			private CipherContext J;
+			private byte[] M;
+			private byte[] ahz;
+			private AssociatedData w;
+			private int agy;
+			private long T;
+
+			private struct AssociatedData
+			{
+				internal byte[] M;
+			}
+		}
+
+		internal sealed partial class AeadEncryptor
+		{
+			// cipher state, nonce, key, associated data, tag and block counter
+			private CipherContext ahc;
+			private byte[] b;
+			private byte[] O;
+			private byte[] t;
+			private byte[] q;
+			private long h;
+		}
+	}
+}
