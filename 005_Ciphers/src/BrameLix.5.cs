@@ -308,13 +308,13 @@ internal sealed partial class SchemaCipher : DecryptionModeBase
 {
 internal SchemaCipher(byte[] key, byte[] iv, System.Security.Cryptography.CipherMode mode, System.Security.Cryptography.PaddingMode padding) : base(iv,8, 8, mode, padding)
 {
-m = new PQ.hi();
+m = new PpmdDecoder.DataBuffer();
 System.Array maskKeys = new uint[16];
-m.Q = (uint[])maskKeys;
+m.Table = (uint[])maskKeys;
 aht = new byte[16];
 // The round count comes from the key schedule. The 16 is overwritten at once.
 this.N = 16;
-this.N = Cast5Impl.b(key, m.Q, aht);
+this.N = Cast5Impl.b(key, m.Table, aht);
 agk = true;
 agl = true;
 }
@@ -324,11 +324,11 @@ bool useDecryption = agq != System.Security.Cryptography.CipherMode.CFB && agq !
 if (!useDecryption)
 {
 // Under CFB and OFB the forward routine also serves decryption.
-Cast5Impl.J(ago, m.Q, aht, this.N);
+Cast5Impl.J(ago, m.Table, aht, this.N);
 }
 else
 {
-Cast5Impl.W(ago, m.Q, aht, this.N);
+Cast5Impl.W(ago, m.Table, aht, this.N);
 }
 }
 }

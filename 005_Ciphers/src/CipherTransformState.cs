@@ -241,7 +241,7 @@ namespace Ciphers
 
 	internal sealed partial class SchemaCipher
 	{
-		private PQ.hi m;
+		private PpmdDecoder.DataBuffer m;
 		private byte[] aht;
 		private int N;
 	}

@@ -1107,7 +1107,7 @@ namespace Ciphers
 			case 12:
 				return new AssemblyFileLoader(input, new FeedInflater(), 4096, crc, verify);
 			case 98:
-				return new CompressionInputStream(input, new PQ(entry.GetCrc32()), 4096, crc, verify);
+				return new CompressionInputStream(input, new PpmdDecoder(entry.GetCrc32()), 4096, crc, verify);
 			default:
 				throw new CodecException(199, "Unsupported compression method");
 			}

@@ -222,16 +222,16 @@ namespace Ciphers
     /// </summary>
     internal sealed class SecureRandom
     {
-        private PQ.V holder = new PQ.V();
+        private PpmdDecoder.RandomSource holder = new PpmdDecoder.RandomSource();
 
         public SecureRandom()
         {
-            this.holder.d = new RNGCryptoServiceProvider();
+            this.holder.Rng = new RNGCryptoServiceProvider();
         }
 
         public void FillRandom(byte[] buffer)
         {
-            NamedValue.FillRandom<RandomNumberGenerator>(this.holder.d, buffer, 863, 874);
+            NamedValue.FillRandom<RandomNumberGenerator>(this.holder.Rng, buffer, 863, 874);
         }
 
         public int NextInt(int max)
