@@ -46,6 +46,20 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void CommasSeparateTheTablesOfFrom()
+    {
+      SqlSelectStatement select = (SqlSelectStatement) new SqlParser("SELECT * FROM a, b LEFT OUTER JOIN c ON c.x = b.x WHERE a.id = b.id").GetSelect();
+
+      Assert.Equal(2, select.GetTables().Size());
+      Assert.Equal("b", select.GetTables().Get(1).GetName());
+      SqlJoin join = select.GetTables().Get(1).GetJoin();
+      Assert.Equal(JoinType.LEFT, join.GetJoinType());
+      Assert.True(join.HasOuter());
+      Assert.Equal("c", select.GetResolvedTable("c").GetName());
+      Assert.True(select.IsAsteriskQuery());
+    }
+
+    [Fact]
     public void ConditionOfLiteralsIsEvaluatedByTheSqlRules()
     {
       SqlParser parser = SqlParser.Parse("SELECT * FROM t WHERE NOT (2 + 3 * 4 BETWEEN 10 AND 13) OR NULL = NULL OR 'abc' LIKE 'a_c'");

@@ -16,7 +16,7 @@ namespace EvdeFen.Sql
 		{
 			if (_rebuildOptions == null)
 			{
-				_rebuildOptions = (RebuildOptions) RebuildOptions.SQL.Clone();
+				_rebuildOptions = RebuildOptions.SQL.Clone();
 			}
 			return _rebuildOptions;
 		}

@@ -161,9 +161,9 @@ namespace EvdeFen.Sql
 			return _parameterFormat.Contains("{0}") ? _parameterFormat.Replace("{0}", bare) : _parameterFormat + bare;
 		}
 
-		public object Clone()
+		public RebuildOptions Clone()
 		{
-			return MemberwiseClone();
+			return (RebuildOptions) MemberwiseClone();
 		}
 	}
 

@@ -133,6 +133,10 @@ namespace EvdeFen.Sql
 		{
 		}
 
+		public SqlGeneralColumn(string columnName, string alias) : base(null, columnName, alias, null)
+		{
+		}
+
 		public SqlGeneralColumn(SqlTable table, string columnName, string alias) : base(table, columnName, alias, null)
 		{
 		}

@@ -181,7 +181,7 @@ namespace EvdeFen.Sql
 			{
 				sql.Append("IF NOT EXISTS ");
 			}
-			sql.Append(_table.ToSql(b)).Append(" (");
+			sql.Append(GetTable().ToSql(b)).Append(" (");
 			for (int i = 0; i < _definitions.Size(); i++)
 			{
 				sql.Append(i > 0 ? ", " : "").Append(b.DialectFor(this) == null ? _definitions.Get(i).ToSql(b) : b.DialectFor(this).BuildColumnDefinition(_definitions.Get(i)));
@@ -199,7 +199,7 @@ namespace EvdeFen.Sql
 
 		public SqlDropStatement(Dialect dialect, SqlTable table, bool ifExists) : base(dialect)
 		{
-			_table = table;
+			SetTable(table);
 			_ifExists = ifExists;
 		}
 
@@ -210,7 +210,7 @@ namespace EvdeFen.Sql
 
 		internal override string ToSql(SqlBuilder b)
 		{
-			return "DROP TABLE " + (_ifExists ? "IF EXISTS " : "") + _table.ToSql(b);
+			return "DROP TABLE " + (_ifExists ? "IF EXISTS " : "") + GetTable().ToSql(b);
 		}
 	}
 
@@ -223,13 +223,13 @@ namespace EvdeFen.Sql
 	{
 		public SqlExecStatement(Dialect dialect, SqlTable procedure, SqlCollection<SqlColumn> arguments) : base(dialect)
 		{
-			_table = procedure;
+			SetTable(procedure);
 			SetColumns(arguments);
 		}
 
 		internal override string ToSql(SqlBuilder b)
 		{
-			StringBuilder sql = new StringBuilder("EXEC ").Append(_table.ToSql(b));
+			StringBuilder sql = new StringBuilder("EXEC ").Append(GetTable().ToSql(b));
 			for (int i = 0; i < _columns.Size(); i++)
 			{
 				SqlColumn argument = _columns.Get(i);

@@ -40,23 +40,23 @@ namespace EvdeFen.Sql
 	/// </summary>
 	public class SqlCondition : SqlConditionNode
 	{
-		private SqlConditionNode _left;
+		private SqlExpression _left;
 		private readonly SqlLogicalOperator _op;
-		private SqlConditionNode _right;
+		private SqlExpression _right;
 
-		public SqlCondition(SqlConditionNode left, SqlLogicalOperator op, SqlConditionNode right)
+		public SqlCondition(SqlExpression left, SqlLogicalOperator op, SqlExpression right)
 		{
 			_left = left;
 			_op = op;
 			_right = right;
 		}
 
-		public SqlConditionNode GetLeft()
+		public SqlExpression GetLeft()
 		{
 			return _left;
 		}
 
-		public SqlConditionNode GetRight()
+		public SqlExpression GetRight()
 		{
 			return _right;
 		}
@@ -81,7 +81,7 @@ namespace EvdeFen.Sql
 
 		public override object Clone()
 		{
-			return new SqlCondition((SqlConditionNode) _left.Clone(), _op, (SqlConditionNode) _right.Clone());
+			return new SqlCondition((SqlExpression) _left.Clone(), _op, (SqlExpression) _right.Clone());
 		}
 
 		internal override string ToSql(SqlBuilder b)
@@ -92,14 +92,14 @@ namespace EvdeFen.Sql
 
 	public class SqlConditionNot : SqlConditionNode
 	{
-		private SqlConditionNode _condition;
+		private SqlExpression _condition;
 
-		public SqlConditionNot(SqlConditionNode condition)
+		public SqlConditionNot(SqlExpression condition)
 		{
 			_condition = condition;
 		}
 
-		public SqlConditionNode GetCondition()
+		public SqlExpression GetCondition()
 		{
 			return _condition;
 		}
@@ -116,7 +116,7 @@ namespace EvdeFen.Sql
 
 		public override object Clone()
 		{
-			return new SqlConditionNot((SqlConditionNode) _condition.Clone());
+			return new SqlConditionNot((SqlExpression) _condition.Clone());
 		}
 
 		internal override string ToSql(SqlBuilder b)
@@ -135,7 +135,7 @@ namespace EvdeFen.Sql
 		private readonly ComparisonType _op;
 		private readonly string _customOp;
 		private SqlExpression _right;
-		private readonly string _escape;
+		private readonly SqlExpression _escape;
 
 		public SqlCriteria(SqlExpression left, ComparisonType op, SqlExpression right) : this(left, op, null, right, null)
 		{
@@ -145,7 +145,7 @@ namespace EvdeFen.Sql
 		{
 		}
 
-		public SqlCriteria(SqlExpression left, ComparisonType op, string customOp, SqlExpression right, string escape)
+		public SqlCriteria(SqlExpression left, ComparisonType op, string customOp, SqlExpression right, SqlExpression escape)
 		{
 			_left = left;
 			_op = op;
@@ -174,7 +174,10 @@ namespace EvdeFen.Sql
 			return _customOp;
 		}
 
-		public string GetEscape()
+		/// <summary>
+		/// The ESCAPE character of LIKE, a literal; null where none is given.
+		/// </summary>
+		public SqlExpression GetEscape()
 		{
 			return _escape;
 		}
@@ -313,7 +316,7 @@ namespace EvdeFen.Sql
 				case ComparisonType.SMALLER_EQUAL:
 					return CompareValues(left, right) <= 0;
 				case ComparisonType.LIKE:
-					return Like(left.GetValueAsString(""), right.GetValueAsString(""), _escape);
+					return Like(left.GetValueAsString(""), right.GetValueAsString(""), _escape == null ? null : _escape.Evaluate().GetValueAsString(null));
 				default:
 					throw new InvalidOperationException("The operator " + GetOperatorAsString() + " can't be evaluated here.");
 			}
@@ -373,7 +376,7 @@ namespace EvdeFen.Sql
 
 		public override object Clone()
 		{
-			return new SqlCriteria(_left == null ? null : (SqlExpression) _left.Clone(), _op, _customOp, _right == null ? null : (SqlExpression) _right.Clone(), _escape);
+			return new SqlCriteria(_left == null ? null : (SqlExpression) _left.Clone(), _op, _customOp, _right == null ? null : (SqlExpression) _right.Clone(), _escape == null ? null : (SqlExpression) _escape.Clone());
 		}
 
 		internal override string ToSql(SqlBuilder b)
@@ -385,7 +388,7 @@ namespace EvdeFen.Sql
 			}
 			if (_escape != null)
 			{
-				sql += " ESCAPE " + Quote(_escape);
+				sql += " ESCAPE " + _escape.ToSql(b);
 			}
 			return sql;
 		}

@@ -76,9 +76,10 @@ namespace EvdeFen.Sql
 					columns.Set(i, Replace(columns.Get(i), Visit(columns.Get(i))));
 				}
 				_clause = CLAUSE_TYPE.TABLE;
-				if (statement.GetTable() != null)
+				SqlCollection<SqlTable> tables = statement.GetTables();
+				for (int i = 0; i < tables.Size(); i++)
 				{
-					statement.SetTable(Replace(statement.GetTable(), VisitTableTree(statement.GetTable())));
+					tables.Set(i, Replace(tables.Get(i), VisitTableTree(tables.Get(i))));
 				}
 				SqlUpdateStatement update = statement as SqlUpdateStatement;
 				if (update != null && update.GetFromClause() != null)
@@ -211,8 +212,8 @@ namespace EvdeFen.Sql
 			SqlCondition condition = node as SqlCondition;
 			if (condition != null)
 			{
-				SqlConditionNode left = Visit(condition.GetLeft());
-				SqlConditionNode right = Visit(condition.GetRight());
+				SqlExpression left = Visit(condition.GetLeft());
+				SqlExpression right = Visit(condition.GetRight());
 				if (!ReferenceEquals(left, condition.GetLeft()) || !ReferenceEquals(right, condition.GetRight()))
 				{
 					return new SqlCondition(left, condition.GetLogicOp(), right);
@@ -222,7 +223,7 @@ namespace EvdeFen.Sql
 			SqlConditionNot not = node as SqlConditionNot;
 			if (not != null)
 			{
-				SqlConditionNode inner = Visit(not.GetCondition());
+				SqlExpression inner = Visit(not.GetCondition());
 				return ReferenceEquals(inner, not.GetCondition()) ? node : new SqlConditionNot(inner);
 			}
 			SqlCriteria criteria = node as SqlCriteria;

@@ -33,9 +33,24 @@ namespace EvdeFen.Sql
 			return Parse(sql, null);
 		}
 
+		/// <summary>
+		/// Parses the text, as Parse does.
+		/// </summary>
+		public SqlParser(string sql) : this(sql, null, StatementType.UNPARSED)
+		{
+			Read(this, null);
+		}
+
 		public static SqlParser Parse(string sql, Dialect dialect)
 		{
 			SqlParser parser = new SqlParser(sql, null, StatementType.UNPARSED);
+			Read(parser, dialect);
+			return parser;
+		}
+
+		private static void Read(SqlParser parser, Dialect dialect)
+		{
+			string sql = parser._original;
 			try
 			{
 				Reader reader = new Reader(new SqlTokenizer(sql), dialect);
@@ -48,7 +63,6 @@ namespace EvdeFen.Sql
 				parser._type = StatementType.UNPARSED;
 				parser.failedParseException = ex;
 			}
-			return parser;
 		}
 
 		/// <summary>
@@ -624,10 +638,10 @@ namespace EvdeFen.Sql
 					columns.Add(ReadSelectColumn());
 				}
 				while (Accept(",") != null);
-				SqlTable table = null;
+				SqlCollection<SqlTable> tables = new SqlCollection<SqlTable>();
 				if (Accept("FROM") != null)
 				{
-					table = ReadFrom();
+					tables = ReadFrom();
 				}
 				SqlConditionNode criteria = Accept("WHERE") != null ? ReadCondition() : null;
 				SqlCollection<SqlExpression> groupBy = new SqlCollection<SqlExpression>();
@@ -643,7 +657,7 @@ namespace EvdeFen.Sql
 					while (Accept(",") != null);
 				}
 				SqlConditionNode having = Accept("HAVING") != null ? ReadCondition() : null;
-				SqlSelectStatement select = new SqlSelectStatement(columns, having, criteria, new SqlCollection<SqlOrderSpec>(), groupBy, each, table, parameters, false, limit, null, distinct, _dialect);
+				SqlSelectStatement select = new SqlSelectStatement(columns, having, criteria, new SqlCollection<SqlOrderSpec>(), groupBy, each, tables, parameters, false, limit, null, distinct, _dialect);
 				if (!(Peek("UNION") || Peek("INTERSECT") || Peek("EXCEPT")))
 				{
 					ReadOrderAndLimit(select);
@@ -652,7 +666,7 @@ namespace EvdeFen.Sql
 				{
 					CollectParameters(column, parameters);
 				}
-				foreach (SqlTable from in select.GetTables())
+				foreach (SqlTable from in select.AllTables())
 				{
 					if (from.IsNestedQueryTable())
 					{
@@ -810,26 +824,18 @@ namespace EvdeFen.Sql
 
 			// ---- FROM
 
-			private SqlTable ReadFrom()
+			/// <summary>
+			/// The tables the commas separate, each with its joins.
+			/// </summary>
+			private SqlCollection<SqlTable> ReadFrom()
 			{
-				SqlTable first = ReadTableWithJoins();
-				SqlTable last = LastOf(first);
-				while (Accept(",") != null)
+				SqlCollection<SqlTable> tables = new SqlCollection<SqlTable>();
+				do
 				{
-					SqlTable next = ReadTableWithJoins();
-					last.SetJoin(new SqlJoin(JoinType.COMMA, next, null));
-					last = LastOf(next);
+					tables.Add(ReadTableWithJoins());
 				}
-				return first;
-			}
-
-			private static SqlTable LastOf(SqlTable table)
-			{
-				while (table.GetJoin() != null)
-				{
-					table = table.GetJoin().GetTable();
-				}
-				return table;
+				while (Accept(",") != null);
+				return tables;
 			}
 
 			private SqlTable ReadTableWithJoins()
@@ -889,7 +895,7 @@ namespace EvdeFen.Sql
 						_tokens.EnsureNextToken(")");
 						return new SqlTable(null, null, null, ReadAlias(), null, null, query, null);
 					}
-					SqlTable nested = ReadFrom();
+					SqlTable nested = ReadTableWithJoins();
 					_tokens.EnsureNextToken(")");
 					return new SqlTable(null, null, null, ReadAlias(), null, nested, null, null);
 				}
@@ -1004,7 +1010,7 @@ namespace EvdeFen.Sql
 				update.SetColumns(columns);
 				if (Accept("FROM") != null)
 				{
-					update.SetFromClause(ReadFrom());
+					update.SetFromClause(ReadTableWithJoins());
 				}
 				if (Accept("WHERE") != null)
 				{
@@ -1110,15 +1116,10 @@ namespace EvdeFen.Sql
 				if (Accept("LIKE") != null)
 				{
 					SqlExpression pattern = ReadExpression();
-					string escape = null;
+					SqlExpression escape = null;
 					if (Accept("ESCAPE") != null)
 					{
-						SqlToken token = _tokens.NextToken();
-						if (token == null || token.Kind != SqlTokenKind.String)
-						{
-							throw _tokens.Error("An escape character expected");
-						}
-						escape = token.Value;
+						escape = ReadPrimary();
 					}
 					return not ? new SqlCriteria(left, ComparisonType.CUSTOM, "NOT LIKE", pattern, escape) : new SqlCriteria(left, ComparisonType.LIKE, null, pattern, escape);
 				}

@@ -31,7 +31,7 @@ namespace EvdeFen.Sql
 	public abstract class SqlStatement : ISqlElement, ISqlCloneable
 	{
 		protected SqlCollection<SqlColumn> _columns = new SqlCollection<SqlColumn>();
-		protected SqlTable _table;
+		private SqlCollection<SqlTable> _tables = new SqlCollection<SqlTable>();
 		protected SqlConditionNode _criteria;
 		protected SqlCollection<SqlTable> _withClause;
 		protected Dialect _dialect;
@@ -51,19 +51,39 @@ namespace EvdeFen.Sql
 			_columns = columns ?? new SqlCollection<SqlColumn>();
 		}
 
+		/// <summary>
+		/// The first table of FROM (the statement's table for INSERT, UPDATE, DELETE ...).
+		/// </summary>
 		public SqlTable GetTable()
 		{
-			return _table;
+			return _tables.Size() > 0 ? _tables.Get(0) : null;
 		}
 
 		public void SetTable(SqlTable table)
 		{
-			_table = table;
+			_tables = new SqlCollection<SqlTable>();
+			if (table != null)
+			{
+				_tables.Add(table);
+			}
+		}
+
+		/// <summary>
+		/// The tables of FROM, as the commas separate them; each may be followed by joins.
+		/// </summary>
+		public SqlCollection<SqlTable> GetTables()
+		{
+			return _tables;
+		}
+
+		protected void SetTableList(SqlCollection<SqlTable> tables)
+		{
+			_tables = tables ?? new SqlCollection<SqlTable>();
 		}
 
 		public string GetTableName()
 		{
-			return _table == null ? null : _table.GetName();
+			return GetTable() == null ? null : GetTable().GetName();
 		}
 
 		public SqlConditionNode GetCriteria()
@@ -103,12 +123,15 @@ namespace EvdeFen.Sql
 		}
 
 		/// <summary>
-		/// The table and every table joined to it, in order; nested joins are walked into.
+		/// The tables of FROM and every table joined to them, in order; nested joins are walked into.
 		/// </summary>
-		public SqlCollection<SqlTable> GetTables()
+		internal SqlCollection<SqlTable> AllTables()
 		{
 			SqlCollection<SqlTable> tables = new SqlCollection<SqlTable>();
-			CollectTables(_table, tables);
+			foreach (SqlTable table in _tables)
+			{
+				CollectTables(table, tables);
+			}
 			return tables;
 		}
 
@@ -127,7 +150,7 @@ namespace EvdeFen.Sql
 		public SqlCollection<SqlJoin> GetJoins()
 		{
 			SqlCollection<SqlJoin> joins = new SqlCollection<SqlJoin>();
-			foreach (SqlTable table in GetTables())
+			foreach (SqlTable table in AllTables())
 			{
 				if (table.GetJoin() != null)
 				{
@@ -145,20 +168,20 @@ namespace EvdeFen.Sql
 		/// <summary>
 		/// The table that a name or alias stands for; null where none does.
 		/// </summary>
-		public ISqlElement GetResolvedTable(string nameOrAlias)
+		public SqlTable GetResolvedTable(string nameOrAlias)
 		{
 			if (nameOrAlias == null)
 			{
-				return _table;
+				return GetTable();
 			}
-			foreach (SqlTable table in GetTables())
+			foreach (SqlTable table in AllTables())
 			{
 				if (string.Equals(table.GetAlias(), nameOrAlias, StringComparison.OrdinalIgnoreCase))
 				{
 					return table;
 				}
 			}
-			foreach (SqlTable table in GetTables())
+			foreach (SqlTable table in AllTables())
 			{
 				if (string.Equals(table.GetName(), nameOrAlias, StringComparison.OrdinalIgnoreCase))
 				{
@@ -174,7 +197,7 @@ namespace EvdeFen.Sql
 		/// </summary>
 		public string GetResolvedTableName(string nameOrAlias)
 		{
-			SqlTable table = GetResolvedTable(nameOrAlias) as SqlTable;
+			SqlTable table = GetResolvedTable(nameOrAlias);
 			return table == null ? nameOrAlias : table.GetValidName();
 		}
 
@@ -182,7 +205,7 @@ namespace EvdeFen.Sql
 		/// The selected column that a reference (table or alias, and name or column alias) stands
 		/// for; null where none does.
 		/// </summary>
-		public ISqlElement GetResolvedColumn(string tableName, string columnName)
+		public SqlColumn GetResolvedColumn(string tableName, string columnName)
 		{
 			foreach (SqlColumn column in _columns)
 			{
@@ -204,7 +227,7 @@ namespace EvdeFen.Sql
 		public void Accept(ISqlQueryVisitor visitor)
 		{
 			visitor.Visit(this);
-			foreach (SqlTable table in GetTables())
+			foreach (SqlTable table in AllTables())
 			{
 				visitor.Visit(table);
 			}
@@ -225,12 +248,12 @@ namespace EvdeFen.Sql
 			SqlCondition condition = node as SqlCondition;
 			if (condition != null)
 			{
-				VisitCondition(condition.GetLeft(), visitor);
-				VisitCondition(condition.GetRight(), visitor);
+				VisitCondition(condition.GetLeft() as SqlConditionNode, visitor);
+				VisitCondition(condition.GetRight() as SqlConditionNode, visitor);
 			}
 			else if (node is SqlConditionNot)
 			{
-				VisitCondition(((SqlConditionNot) node).GetCondition(), visitor);
+				VisitCondition(((SqlConditionNot) node).GetCondition() as SqlConditionNode, visitor);
 			}
 			else if (node is SqlCriteria)
 			{
@@ -258,7 +281,7 @@ namespace EvdeFen.Sql
 				SqlParser.CollectParameters(column, parameters);
 				SqlParser.CollectParameters(column.GetValueExpr(), parameters);
 			}
-			foreach (SqlTable table in GetTables())
+			foreach (SqlTable table in AllTables())
 			{
 				if (table.IsNestedQueryTable())
 				{
@@ -287,7 +310,7 @@ namespace EvdeFen.Sql
 		{
 			SqlStatement copy = (SqlStatement) MemberwiseClone();
 			copy._columns = _columns.Clone();
-			copy._table = _table == null ? null : (SqlTable) _table.Clone();
+			copy._tables = _tables.Clone();
 			copy._criteria = _criteria == null ? null : (SqlConditionNode) _criteria.Clone();
 			copy._withClause = _withClause == null ? null : _withClause.Clone();
 			return copy;
@@ -335,7 +358,8 @@ namespace EvdeFen.Sql
 				}
 				SqlExpression expr = item as SqlExpression;
 				SqlOrderSpec spec = item as SqlOrderSpec;
-				sql.Append(expr != null ? expr.ToSql(b) : spec != null ? spec.ToSql(b) : Convert.ToString(item));
+				SqlTable table = item as SqlTable;
+				sql.Append(expr != null ? expr.ToSql(b) : spec != null ? spec.ToSql(b) : table != null ? table.ToSql(b) : Convert.ToString(item));
 			}
 			return sql.ToString();
 		}
@@ -479,7 +503,7 @@ namespace EvdeFen.Sql
 		{
 		}
 
-		public SqlSelectStatement(SqlCollection<SqlColumn> columns, SqlConditionNode having, SqlConditionNode criteria, SqlCollection<SqlOrderSpec> orderBy, SqlCollection<SqlExpression> groupBy, bool eachGroupBy, SqlTable table, SqlCollection<SqlValueExpression> parameters, bool fromLast, SqlExpression limitExpr, SqlExpression offsetExpr, bool distinct, Dialect dialect) : base(dialect)
+		public SqlSelectStatement(SqlCollection<SqlColumn> columns, SqlConditionNode having, SqlConditionNode criteria, SqlCollection<SqlOrderSpec> orderBy, SqlCollection<SqlExpression> groupBy, bool eachGroupBy, SqlCollection<SqlTable> tables, SqlCollection<SqlValueExpression> parameters, bool fromLast, SqlExpression limitExpr, SqlExpression offsetExpr, bool distinct, Dialect dialect) : base(dialect)
 		{
 			SetColumns(columns);
 			_having = having;
@@ -487,7 +511,7 @@ namespace EvdeFen.Sql
 			SetOrderBy(orderBy);
 			SetGroupByClause(groupBy);
 			_eachGroupBy = eachGroupBy;
-			_table = table;
+			SetTableList(tables);
 			_parameters = parameters ?? new SqlCollection<SqlValueExpression>();
 			_fromLast = fromLast;
 			_limitExpr = limitExpr;
@@ -544,15 +568,7 @@ namespace EvdeFen.Sql
 		/// </summary>
 		public void SetTables(SqlCollection<SqlTable> tables)
 		{
-			_table = tables == null || tables.Size() == 0 ? null : tables.Get(0);
-			for (int i = 1; i < tables.Size(); i++)
-			{
-				SqlCollection<SqlTable> reached = GetTables();
-				if (reached.IndexOf(tables.Get(i)) < 0)
-				{
-					reached.Get(reached.Size() - 1).SetJoin(new SqlJoin(JoinType.COMMA, tables.Get(i), null));
-				}
-			}
+			SetTableList(tables);
 		}
 
 		internal void SetParameterList(SqlCollection<SqlValueExpression> parameters)
@@ -577,9 +593,9 @@ namespace EvdeFen.Sql
 				sql.Append("DISTINCT ");
 			}
 			sql.Append(JoinSql(_columns, b));
-			if (_table != null)
+			if (GetTables().Size() > 0)
 			{
-				sql.Append(" FROM ").Append(_table.ToSql(b));
+				sql.Append(" FROM ").Append(JoinSql(GetTables(), b));
 			}
 			if (_criteria != null)
 			{
@@ -620,7 +636,7 @@ namespace EvdeFen.Sql
 		{
 			_left = left;
 			_columns = left.GetColumns();
-			_table = left.GetTable();
+			SetTableList(left.GetTables());
 			_criteria = left.GetCriteria();
 		}
 
@@ -716,7 +732,7 @@ namespace EvdeFen.Sql
 
 		internal override string ToSql(SqlBuilder b)
 		{
-			StringBuilder sql = new StringBuilder("INSERT INTO ").Append(_table.ToSql(b));
+			StringBuilder sql = new StringBuilder("INSERT INTO ").Append(GetTable().ToSql(b));
 			if (_columns.Size() > 0)
 			{
 				sql.Append(" (").Append(string.Join(", ", Array.ConvertAll(GetColumnNames(), b.QuoteName))).Append(')');
@@ -772,7 +788,7 @@ namespace EvdeFen.Sql
 		/// </summary>
 		public SqlQueryStatement GetSelect()
 		{
-			return SqlDeleteStatement.SelectOf(_fromClause ?? _table, _criteria, _dialect);
+			return SqlDeleteStatement.SelectOf(_fromClause ?? GetTable(), _criteria, _dialect);
 		}
 
 		public override object Clone()
@@ -784,7 +800,7 @@ namespace EvdeFen.Sql
 
 		internal override string ToSql(SqlBuilder b)
 		{
-			StringBuilder sql = new StringBuilder("UPDATE ").Append(_table.ToSql(b)).Append(" SET ");
+			StringBuilder sql = new StringBuilder("UPDATE ").Append(GetTable().ToSql(b)).Append(" SET ");
 			for (int i = 0; i < _columns.Size(); i++)
 			{
 				SqlColumn column = _columns.Get(i);
@@ -816,7 +832,7 @@ namespace EvdeFen.Sql
 		/// </summary>
 		public SqlQueryStatement GetSelect()
 		{
-			return SelectOf(_table, _criteria, _dialect);
+			return SelectOf(GetTable(), _criteria, _dialect);
 		}
 
 		internal static SqlQueryStatement SelectOf(SqlTable table, SqlConditionNode criteria, Dialect dialect)
@@ -833,7 +849,7 @@ namespace EvdeFen.Sql
 
 		internal override string ToSql(SqlBuilder b)
 		{
-			string sql = "DELETE FROM " + _table.ToSql(b);
+			string sql = "DELETE FROM " + GetTable().ToSql(b);
 			return _criteria == null ? sql : sql + " WHERE " + _criteria.ToSql(b);
 		}
 	}

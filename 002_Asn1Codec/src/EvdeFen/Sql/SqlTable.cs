@@ -44,6 +44,13 @@ namespace EvdeFen.Sql
 		{
 		}
 
+		/// <summary>
+		/// A parenthesized join: the table the join starts at, under an alias.
+		/// </summary>
+		public SqlTable(string alias, SqlTable nestedJoin) : this(null, null, null, alias, null, nestedJoin, null, null)
+		{
+		}
+
 		public SqlTable(string catalog, string schema, string name) : this(catalog, schema, name, null)
 		{
 		}
@@ -109,6 +116,11 @@ namespace EvdeFen.Sql
 		/// <summary>
 		/// catalog.schema.name, each part between the quote characters given ('\0' for none).
 		/// </summary>
+		public string GetFullName(char quote)
+		{
+			return GetFullName(quote, quote);
+		}
+
 		public string GetFullName(char open, char close)
 		{
 			StringBuilder name = new StringBuilder();
