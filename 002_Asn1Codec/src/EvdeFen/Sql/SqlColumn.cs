@@ -161,6 +161,10 @@ namespace EvdeFen.Sql
 	/// </summary>
 	public class SqlWildcardColumn : SqlColumn
 	{
+		public SqlWildcardColumn() : this(null)
+		{
+		}
+
 		public SqlWildcardColumn(SqlTable table) : base(table, "*", null, null)
 		{
 		}

@@ -296,12 +296,12 @@ namespace EvdeFen.Sql
 			return parameters;
 		}
 
-		public string[] GetColumnNames()
+		public SqlCollection<string> GetColumnNames()
 		{
-			string[] names = new string[_columns.Size()];
-			for (int i = 0; i < names.Length; i++)
+			SqlCollection<string> names = new SqlCollection<string>();
+			foreach (SqlColumn column in _columns)
 			{
-				names[i] = _columns.Get(i).GetColumnName();
+				names.Add(column.GetColumnName());
 			}
 			return names;
 		}
@@ -500,6 +500,10 @@ namespace EvdeFen.Sql
 		private bool _distinct;
 
 		public SqlSelectStatement(Dialect dialect) : base(dialect)
+		{
+		}
+
+		public SqlSelectStatement(SqlCollection<SqlColumn> columns, SqlConditionNode having, SqlConditionNode criteria, SqlCollection<SqlOrderSpec> orderBy, SqlCollection<SqlExpression> groupBy, bool eachGroupBy, SqlTable table, SqlCollection<SqlValueExpression> parameters, bool fromLast, SqlExpression limitExpr, SqlExpression offsetExpr, bool distinct, Dialect dialect) : this(columns, having, criteria, orderBy, groupBy, eachGroupBy, table == null ? null : new SqlCollection<SqlTable> { table }, parameters, fromLast, limitExpr, offsetExpr, distinct, dialect)
 		{
 		}
 
@@ -735,7 +739,7 @@ namespace EvdeFen.Sql
 			StringBuilder sql = new StringBuilder("INSERT INTO ").Append(GetTable().ToSql(b));
 			if (_columns.Size() > 0)
 			{
-				sql.Append(" (").Append(string.Join(", ", Array.ConvertAll(GetColumnNames(), b.QuoteName))).Append(')');
+				sql.Append(" (").Append(string.Join(", ", new List<string>(GetColumnNames()).ConvertAll(b.QuoteName).ToArray())).Append(')');
 			}
 			if (_select != null)
 			{

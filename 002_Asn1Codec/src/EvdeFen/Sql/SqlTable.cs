@@ -51,6 +51,13 @@ namespace EvdeFen.Sql
 		{
 		}
 
+		/// <summary>
+		/// A sub-query in FROM, under an alias.
+		/// </summary>
+		public SqlTable(SqlQueryStatement query, string alias) : this(null, null, null, alias, null, null, query, null)
+		{
+		}
+
 		public SqlTable(string catalog, string schema, string name) : this(catalog, schema, name, null)
 		{
 		}

@@ -58,22 +58,23 @@ namespace EvdeFen.Sql
 			_dataType = DataTypeOf(_type, value);
 		}
 
-		public SqlValue(int dataType, object value) : this(dataType, value, (string) null)
+		public SqlValue(int dataType, object value) : this(dataType, value, null)
 		{
 		}
 
 		/// <summary>
-		/// A value of a column type (DATA_TYPE_*); the format, when given, is the date
-		/// format the text is read with.
+		/// A value of a column type (DATA_TYPE_*). The date format (a string) or formats (a
+		/// string[]), when given, are what a date's text is read with.
 		/// </summary>
-		public SqlValue(int dataType, object value, string format)
+		public SqlValue(int dataType, object value, object dateFormats)
 		{
 			_dataType = dataType;
 			_culture = CultureInfo.InvariantCulture;
-			if (value is string && format != null && IsDateType(dataType))
+			string[] formats = dateFormats is string ? new[] { (string) dateFormats } : dateFormats as string[];
+			if (value is string && formats != null && formats.Length > 0 && IsDateType(dataType))
 			{
 				DateTime parsed;
-				if (DateTime.TryParseExact((string) value, format, CultureInfo.InvariantCulture, DateTimeStyles.None, out parsed))
+				if (DateTime.TryParseExact((string) value, formats, CultureInfo.InvariantCulture, DateTimeStyles.None, out parsed))
 				{
 					value = parsed;
 				}
