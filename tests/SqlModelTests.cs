@@ -145,6 +145,19 @@ namespace MelmeTro.Tests
       Assert.Equal(parser.GetStatement().ToSql(), SqlParser.Parse(parser.GetStatement().ToSql()).GetStatement().ToSql());
     }
 
+    [Fact]
+    public void UpsertFromAQueryNamesItsColumnsAndKeepsTheQuery()
+    {
+      SqlParser parser = SqlParser.Parse("UPSERT INTO archive (id, total) SELECT id, total FROM orders WHERE total > ?");
+
+      Assert.Equal(StatementType.UPSERT, parser.GetStatementType());
+      SqlUpsertStatement upsert = parser.GetUpsert();
+      Assert.Equal(new[] { "id", "total" }, upsert.GetColumnNames());
+      Assert.Equal("orders", upsert.GetSelect().GetTableName());
+      Assert.Equal(1, upsert.GetParameterList().Size());
+      Assert.Null(parser.GetInsert());
+    }
+
     private sealed class RenameColumns : SqlModifier
     {
       protected override SqlColumn Visit(SqlColumn c)

@@ -35,6 +35,13 @@ namespace EvdeFen.Sql
         }
     }
 
+    public abstract partial class SqlXsertStatement
+    {
+        internal static System.Web.SessionState.HttpSessionState S<T0>(object context, int key1, char key2) {
+            return ((HttpContext)context).Session;
+        }
+    }
+
     public partial class SqlExpressionList
     {
         internal static DateTime V<T0, T1>(object text, string[] formats, object provider, DateTimeStyles styles, int key1, int key2) {

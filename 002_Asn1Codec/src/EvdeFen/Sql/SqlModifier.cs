@@ -107,7 +107,7 @@ namespace EvdeFen.Sql
 					}
 					ModifyOrderBy(select);
 				}
-				SqlInsertStatement insert = statement as SqlInsertStatement;
+				SqlXsertStatement insert = statement as SqlXsertStatement;
 				if (insert != null && insert.GetSelect() != null)
 				{
 					ModifyStatement(insert.GetSelect());

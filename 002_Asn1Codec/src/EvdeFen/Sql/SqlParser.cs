@@ -149,6 +149,16 @@ namespace EvdeFen.Sql
 			return _statement as SqlInsertStatement;
 		}
 
+		public SqlUpsertStatement GetUpsert()
+		{
+			return _statement as SqlUpsertStatement;
+		}
+
+		public SqlGetDeletedStatement GetGetDeleted()
+		{
+			return _statement as SqlGetDeletedStatement;
+		}
+
 		public SqlUpdateStatement GetUpdate()
 		{
 			return _statement as SqlUpdateStatement;
@@ -195,6 +205,14 @@ namespace EvdeFen.Sql
 			if (statement is SqlInsertStatement)
 			{
 				return StatementType.INSERT;
+			}
+			if (statement is SqlUpsertStatement)
+			{
+				return StatementType.UPSERT;
+			}
+			if (statement is SqlGetDeletedStatement)
+			{
+				return StatementType.GETDELETED;
 			}
 			if (statement is SqlUpdateStatement)
 			{
@@ -347,7 +365,7 @@ namespace EvdeFen.Sql
 
 			private static bool IsKeyword(SqlToken token)
 			{
-				foreach (string word in new[] { "SELECT", "WITH", "INSERT", "UPDATE", "DELETE", "CREATE", "DROP" })
+				foreach (string word in new[] { "SELECT", "WITH", "INSERT", "UPSERT", "UPDATE", "DELETE", "GETDELETED", "CREATE", "DROP" })
 				{
 					if (token.Is(word))
 					{
@@ -365,9 +383,22 @@ namespace EvdeFen.Sql
 				{
 					statement = ReadQuery();
 				}
-				else if (first.Is("INSERT"))
+				else if (first.Is("INSERT") || first.Is("UPSERT"))
 				{
 					statement = ReadInsert();
+				}
+				else if (first.Is("GETDELETED"))
+				{
+					_tokens.NextToken();
+					_tokens.EnsureNextToken("FROM");
+					SqlGetDeletedStatement deleted = new SqlGetDeletedStatement(_dialect);
+					SqlTable table = ReadTableName();
+					deleted.SetTable(new SqlTable(table.GetCatalog(), table.GetSchema(), table.GetName(), ReadAlias()));
+					if (Accept("WHERE") != null)
+					{
+						deleted.SetCriteria(ReadCondition());
+					}
+					statement = deleted;
 				}
 				else if (first.Is("UPDATE"))
 				{
@@ -920,11 +951,10 @@ namespace EvdeFen.Sql
 
 			// ---- INSERT, UPDATE, DELETE
 
-			private SqlInsertStatement ReadInsert()
+			private SqlXsertStatement ReadInsert()
 			{
-				_tokens.EnsureNextToken("INSERT");
+				SqlXsertStatement insert = _tokens.NextToken().Is("UPSERT") ? (SqlXsertStatement) new SqlUpsertStatement(_dialect) : new SqlInsertStatement(_dialect);
 				_tokens.EnsureNextToken("INTO");
-				SqlInsertStatement insert = new SqlInsertStatement(_dialect);
 				insert.SetTable(ReadTableName());
 				List<string> names = new List<string>();
 				if (Accept("(") != null)

@@ -693,15 +693,17 @@ namespace EvdeFen.Sql
 	}
 
 	/// <summary>
-	/// INSERT INTO table (columns) VALUES (values) or INSERT INTO table (columns) SELECT ...; each
-	/// column holds its value as its value expression.
+	/// INSERT or UPSERT: INTO table (columns) VALUES (values), or INTO table (columns) SELECT ...;
+	/// each column holds its value as its value expression.
 	/// </summary>
-	public class SqlInsertStatement : SqlStatement
+	public abstract partial class SqlXsertStatement : SqlStatement
 	{
 		private SqlQueryStatement _select;
+		private readonly string _keyword;
 
-		public SqlInsertStatement(Dialect dialect) : base(dialect)
+		protected SqlXsertStatement(Dialect dialect, string keyword) : base(dialect)
 		{
+			_keyword = keyword;
 		}
 
 		/// <summary>
@@ -729,14 +731,14 @@ namespace EvdeFen.Sql
 
 		public override object Clone()
 		{
-			SqlInsertStatement copy = (SqlInsertStatement) base.Clone();
+			SqlXsertStatement copy = (SqlXsertStatement) base.Clone();
 			copy._select = _select == null ? null : (SqlQueryStatement) _select.Clone();
 			return copy;
 		}
 
 		internal override string ToSql(SqlBuilder b)
 		{
-			StringBuilder sql = new StringBuilder("INSERT INTO ").Append(GetTable().ToSql(b));
+			StringBuilder sql = new StringBuilder(_keyword).Append(" INTO ").Append(GetTable().ToSql(b));
 			if (_columns.Size() > 0)
 			{
 				sql.Append(" (").Append(string.Join(", ", new List<string>(GetColumnNames()).ConvertAll(b.QuoteName).ToArray())).Append(')');
@@ -751,6 +753,47 @@ namespace EvdeFen.Sql
 				values.Add(column.GetValueExpr());
 			}
 			return sql.Append(" VALUES (").Append(JoinSql(values, b)).Append(')').ToString();
+		}
+	}
+
+	public class SqlInsertStatement : SqlXsertStatement
+	{
+		public SqlInsertStatement(Dialect dialect) : base(dialect, "INSERT")
+		{
+		}
+	}
+
+	/// <summary>
+	/// UPSERT: an INSERT that updates the row where its key is already there.
+	/// </summary>
+	public class SqlUpsertStatement : SqlXsertStatement
+	{
+		public SqlUpsertStatement(Dialect dialect) : base(dialect, "UPSERT")
+		{
+		}
+	}
+
+	/// <summary>
+	/// GETDELETED FROM table [WHERE ...]: the rows deleted from the table.
+	/// </summary>
+	public class SqlGetDeletedStatement : SqlStatement
+	{
+		public SqlGetDeletedStatement(Dialect dialect) : base(dialect)
+		{
+		}
+
+		/// <summary>
+		/// The query the statement's table and condition make: SELECT * FROM table [WHERE ...].
+		/// </summary>
+		public SqlQueryStatement GetSelect()
+		{
+			return SqlDeleteStatement.SelectOf(GetTable(), _criteria, _dialect);
+		}
+
+		internal override string ToSql(SqlBuilder b)
+		{
+			string sql = "GETDELETED FROM " + GetTable().ToSql(b);
+			return _criteria == null ? sql : sql + " WHERE " + _criteria.ToSql(b);
 		}
 	}
 

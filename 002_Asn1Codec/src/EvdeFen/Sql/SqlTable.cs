@@ -3,18 +3,6 @@ using System.Text;
 
 namespace EvdeFen.Sql
 {
-	public enum JoinType
-	{
-		NONE,
-		INNER,
-		LEFT,
-		RIGHT,
-		FULL,
-		CROSS,
-		NATURAL,
-		COMMA
-	}
-
 	public enum SortOrder
 	{
 		Asc,
