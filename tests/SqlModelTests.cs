@@ -158,6 +158,20 @@ namespace MelmeTro.Tests
       Assert.Null(parser.GetInsert());
     }
 
+    [Fact]
+    public void CacheStatementReadsItsOptionsAndQuery()
+    {
+      SqlCacheStatement truncate = SqlParser.Parse("CACHE WITH TRUNCATE SELECT * FROM [dbo].[Orders]").GetCache();
+      Assert.True(truncate.IsTruncate());
+      Assert.False(truncate.IsSchemaOnly());
+      Assert.Equal("Orders", truncate.GetTableName());
+      Assert.IsType<SqlSelectStatement>(truncate.GetCacheStatement());
+
+      SqlCacheStatement schema = SqlParser.Parse("CACHE SCHEMA ONLY SELECT * FROM [Orders]").GetCache();
+      Assert.True(schema.IsSchemaOnly());
+      Assert.False(schema.IsTruncate());
+    }
+
     private sealed class RenameColumns : SqlModifier
     {
       protected override SqlColumn Visit(SqlColumn c)

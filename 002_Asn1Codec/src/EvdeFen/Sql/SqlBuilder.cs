@@ -304,6 +304,11 @@ namespace EvdeFen.Sql
 			return Statement().ToSql(this);
 		}
 
+		public string Build(SqlStatement statement)
+		{
+			return statement.ToSql(this);
+		}
+
 		public string BuildTable(SqlTable table)
 		{
 			return table.ToSql(this);

@@ -149,6 +149,16 @@ namespace EvdeFen.Sql
 			return _statement as SqlInsertStatement;
 		}
 
+		public SqlCacheStatement GetCache()
+		{
+			return _statement as SqlCacheStatement;
+		}
+
+		public SqlReplicateStatement GetReplicate()
+		{
+			return _statement as SqlReplicateStatement;
+		}
+
 		public SqlUpsertStatement GetUpsert()
 		{
 			return _statement as SqlUpsertStatement;
@@ -213,6 +223,14 @@ namespace EvdeFen.Sql
 			if (statement is SqlGetDeletedStatement)
 			{
 				return StatementType.GETDELETED;
+			}
+			if (statement is SqlReplicateStatement)
+			{
+				return StatementType.REPLICATE;
+			}
+			if (statement is SqlCacheStatement)
+			{
+				return StatementType.CACHE;
 			}
 			if (statement is SqlUpdateStatement)
 			{
@@ -365,7 +383,7 @@ namespace EvdeFen.Sql
 
 			private static bool IsKeyword(SqlToken token)
 			{
-				foreach (string word in new[] { "SELECT", "WITH", "INSERT", "UPSERT", "UPDATE", "DELETE", "GETDELETED", "CREATE", "DROP" })
+				foreach (string word in new[] { "SELECT", "WITH", "INSERT", "UPSERT", "UPDATE", "DELETE", "GETDELETED", "CREATE", "DROP", "CACHE", "REPLICATE" })
 				{
 					if (token.Is(word))
 					{
@@ -377,6 +395,16 @@ namespace EvdeFen.Sql
 
 			internal SqlStatement ReadStatement()
 			{
+				SqlStatement statement = ReadStatementNoEnd();
+				if (Accept(";") == null && !_tokens.EOF())
+				{
+					throw _tokens.Error("End of statement expected");
+				}
+				return statement;
+			}
+
+			private SqlStatement ReadStatementNoEnd()
+			{
 				SqlStatement statement;
 				SqlToken first = _tokens.LookaheadToken2();
 				if (first.Is("SELECT") || first.Is("WITH") || first.Is("("))
@@ -386,6 +414,10 @@ namespace EvdeFen.Sql
 				else if (first.Is("INSERT") || first.Is("UPSERT"))
 				{
 					statement = ReadInsert();
+				}
+				else if (first.Is("CACHE") || first.Is("REPLICATE"))
+				{
+					statement = ReadCache();
 				}
 				else if (first.Is("GETDELETED"))
 				{
@@ -427,10 +459,6 @@ namespace EvdeFen.Sql
 				{
 					throw _tokens.Error("SELECT, INSERT, UPDATE, DELETE, CREATE TABLE or DROP TABLE expected");
 				}
-				if (Accept(";") == null && !_tokens.EOF())
-				{
-					throw _tokens.Error("End of statement expected");
-				}
 				return statement;
 			}
 
@@ -471,6 +499,68 @@ namespace EvdeFen.Sql
 					throw _tokens.Error("End of statement expected");
 				}
 				return new SqlExecStatement(_dialect, procedure, arguments);
+			}
+
+			/// <summary>
+			/// CACHE|REPLICATE [table] [WITH option ...] [SCHEMA ONLY] [query | GETDELETED ...].
+			/// </summary>
+			private SqlCacheStatement ReadCache()
+			{
+				SqlCacheStatement cache = _tokens.NextToken().Is("REPLICATE") ? new SqlReplicateStatement(_dialect) : new SqlCacheStatement(_dialect);
+				if (PeekName() && !Peek("SCHEMA") && !Peek("GETDELETED"))
+				{
+					SqlTable table = ReadTableName();
+					cache.SetTable(table);
+				}
+				bool with = Accept("WITH") != null;
+				while (true)
+				{
+					SqlToken word = _tokens.LookaheadToken2();
+					SqlToken next = _tokens.LookaheadToken(1);
+					if (word == null || word.Kind != SqlTokenKind.Identifier)
+					{
+						break;
+					}
+					if (word.Is("CONTINUE") && next != null && next.Is("ON") && PeekAt(2, "ERROR"))
+					{
+						_tokens.NextToken();
+						_tokens.NextToken();
+						_tokens.NextToken();
+						cache.SetContinueOnError(true);
+						continue;
+					}
+					bool two = next != null && next.Kind == SqlTokenKind.Identifier && cache.SetOption(word.Value, next.Value);
+					if (two)
+					{
+						_tokens.NextToken();
+						_tokens.NextToken();
+						continue;
+					}
+					if (with && cache.SetOption(word.Value))
+					{
+						_tokens.NextToken();
+						continue;
+					}
+					break;
+				}
+				if (Peek("SELECT") || Peek("WITH") || Peek("("))
+				{
+					cache.SetCacheStatement(ReadQuery());
+				}
+				else if (Peek("GETDELETED"))
+				{
+					cache.SetCacheStatement(ReadStatementNoEnd());
+				}
+				else if (!_tokens.EOF() && !Peek(";"))
+				{
+					throw _tokens.Error("A query expected");
+				}
+				if (cache.GetTable() == null && cache.GetCacheStatement() != null && cache.GetCacheStatement().GetTable() != null)
+				{
+					SqlTable source = cache.GetCacheStatement().GetTable();
+					cache.SetTable(new SqlTable(source.GetCatalog(), source.GetSchema(), source.GetName()));
+				}
+				return cache;
 			}
 
 			private SqlCreateTableStatement ReadCreateTable()
