@@ -131,6 +131,13 @@ namespace MelmeTro.Tests
       Assert.Equal("GetOrders", exec.GetTableName());
       Assert.Equal(new[] { "@customer", "2" }, exec.GetColumnNames());
       Assert.Equal("ALFKI", exec.GetColumns().Get(0).EvaluateValue().GetValueAsString(null));
+      Assert.Null(parser.GetCallable());
+
+      SqlParser call = SqlParser.Parse("{CALL GetOrders(?, 5)}");
+      Assert.Null(call.GetExec());
+      Assert.Equal("GetOrders", call.GetCallable().GetTableName());
+      Assert.True(call.GetCallable().GetColumns().Get(0).IsValueParameter());
+      Assert.Equal("{CALL GetOrders(?, 5)}", call.GetStatement().ToSql());
     }
 
     [Fact]

@@ -221,14 +221,38 @@ namespace EvdeFen.Sql
 	/// </summary>
 	public class SqlExecStatement : SqlStatement
 	{
-		public SqlExecStatement(Dialect dialect, SqlTable procedure, SqlCollection<SqlColumn> arguments) : base(dialect)
+		private readonly bool _callable;
+
+		public SqlExecStatement(Dialect dialect, SqlTable procedure, SqlCollection<SqlColumn> arguments) : this(dialect, procedure, arguments, false)
+		{
+		}
+
+		/// <summary>
+		/// A callable statement is one written CALL name(...) or {CALL name(...)}.
+		/// </summary>
+		public SqlExecStatement(Dialect dialect, SqlTable procedure, SqlCollection<SqlColumn> arguments, bool callable) : base(dialect)
 		{
 			SetTable(procedure);
 			SetColumns(arguments);
+			_callable = callable;
+		}
+
+		public bool IsCallable()
+		{
+			return _callable;
 		}
 
 		internal override string ToSql(SqlBuilder b)
 		{
+			if (_callable)
+			{
+				SqlCollection<SqlExpression> values = new SqlCollection<SqlExpression>();
+				foreach (SqlColumn argument in _columns)
+				{
+					values.Add(argument.GetValueExpr());
+				}
+				return "{CALL " + GetTable().ToSql(b) + "(" + JoinSql(values, b) + ")}";
+			}
 			StringBuilder sql = new StringBuilder("EXEC ").Append(GetTable().ToSql(b));
 			for (int i = 0; i < _columns.Size(); i++)
 			{

@@ -450,6 +450,11 @@ namespace EvdeFen.Sql
 			return _rightQuery;
 		}
 
+		public SqlQueryStatement GetRight()
+		{
+			return _rightQuery;
+		}
+
 		public bool IsAll()
 		{
 			return _all;

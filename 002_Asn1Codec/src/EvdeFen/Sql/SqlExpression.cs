@@ -110,6 +110,14 @@ namespace EvdeFen.Sql
 		}
 
 		/// <summary>
+		/// The parameter as the database the options are for writes it; a literal as SQL text.
+		/// </summary>
+		public string GetValueAsNamedParameter(RebuildOptions options)
+		{
+			return _parameterName == null ? ToSql() : options.FormatParameter(_parameterName);
+		}
+
+		/// <summary>
 		/// Binds a value to a parameter (or replaces a literal's value).
 		/// </summary>
 		public void UpdateValue(SqlValue value)

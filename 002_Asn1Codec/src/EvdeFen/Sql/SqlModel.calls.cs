@@ -19,6 +19,10 @@ namespace EvdeFen.Sql
             return ((FileSystemInfo)info).FullName;
         }
 
+        internal static string GetFullPath<T0>(object info, char key1, int key2) {
+            return ((FileSystemInfo)info).FullName;
+        }
+
         internal static string i<T0>(object certificate, char key1, int key2) {
             return ((X509Certificate2)certificate).SerialNumber;
         }

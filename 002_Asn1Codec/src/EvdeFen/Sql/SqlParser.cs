@@ -179,9 +179,22 @@ namespace EvdeFen.Sql
 			return _statement as SqlDeleteStatement;
 		}
 
+		/// <summary>
+		/// The procedure call written EXEC[UTE] name or as the bare name.
+		/// </summary>
 		public SqlExecStatement GetExec()
 		{
-			return _statement as SqlExecStatement;
+			SqlExecStatement exec = _statement as SqlExecStatement;
+			return exec != null && !exec.IsCallable() ? exec : null;
+		}
+
+		/// <summary>
+		/// The procedure call written CALL name(...) or {CALL name(...)}.
+		/// </summary>
+		public SqlExecStatement GetCallable()
+		{
+			SqlExecStatement exec = _statement as SqlExecStatement;
+			return exec != null && exec.IsCallable() ? exec : null;
 		}
 
 		public SqlCreateTableStatement GetCreateTable()
@@ -358,7 +371,7 @@ namespace EvdeFen.Sql
 				{
 					throw _tokens.Error("A statement expected");
 				}
-				if (first.Is("EXEC") || first.Is("EXECUTE") || first.Is("CALL"))
+				if (first.Is("EXEC") || first.Is("EXECUTE") || first.Is("CALL") || (first.Is("{") && (PeekAt(1, "CALL") || PeekAt(1, "?"))))
 				{
 					return true;
 				}
@@ -467,7 +480,17 @@ namespace EvdeFen.Sql
 			/// </summary>
 			internal SqlExecStatement ReadProcedureCall()
 			{
+				// {CALL name(...)} and {? = CALL name(...)}: the ODBC escape.
+				bool escaped = Accept("{") != null;
+				if (escaped && Accept("?") != null)
+				{
+					_tokens.EnsureNextToken("=");
+				}
 				bool call = Accept("CALL") != null;
+				if (escaped && !call)
+				{
+					throw _tokens.Error("CALL expected");
+				}
 				if (!call && Accept("EXEC") == null)
 				{
 					Accept("EXECUTE");
@@ -494,11 +517,15 @@ namespace EvdeFen.Sql
 				{
 					_tokens.EnsureNextToken(")");
 				}
+				if (escaped)
+				{
+					_tokens.EnsureNextToken("}");
+				}
 				if (Accept(";") == null && !_tokens.EOF())
 				{
 					throw _tokens.Error("End of statement expected");
 				}
-				return new SqlExecStatement(_dialect, procedure, arguments);
+				return new SqlExecStatement(_dialect, procedure, arguments, call);
 			}
 
 			/// <summary>

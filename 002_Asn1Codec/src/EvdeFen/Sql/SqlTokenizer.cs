@@ -84,6 +84,24 @@ namespace EvdeFen.Sql
 		private readonly List<SqlToken> _tokens = new List<SqlToken>();
 		private int _index;
 
+		/// <summary>
+		/// A value as an SQL literal: NULL, a number or boolean as it is, anything else between
+		/// single quotes (a quote inside doubled).
+		/// </summary>
+		public static string Quote(object value)
+		{
+			return new SqlValueExpression((SqlValue) value).ToSql();
+		}
+
+		/// <summary>
+		/// A value as an SQL literal; literals are written alike for every database the options
+		/// are for.
+		/// </summary>
+		public static string Quote(object value, RebuildOptions options)
+		{
+			return Quote(value);
+		}
+
 		public SqlTokenizer(string sql)
 		{
 			_sql = sql ?? "";
