@@ -119,6 +119,22 @@ namespace MelmeTro.Tests
       Assert.Equal("2", price.Scale);
       Assert.Equal("decimal", price.GetDataTypeAsMIRORELType());
       Assert.Equal("string", create.GetColumnDefinitions().Get(1).GetDataTypeAsMIRORELType());
+      Assert.Equal("CREATE TABLE IF NOT EXISTS people (id INT NOT NULL, name NVARCHAR(50), price DECIMAL(10,2) DEFAULT 0, PRIMARY KEY (id))", create.ToSql());
+    }
+
+    [Fact]
+    public void AlterTableReadsItsAction()
+    {
+      SqlAlterTableStatement drop = SqlParser.Parse("ALTER TABLE people DROP COLUMN IF EXISTS age, city").GetAlterTable();
+      DropColumnAction action = Assert.IsType<DropColumnAction>(drop.GetAlterTableAction());
+      Assert.True(action.HasIfExists());
+      Assert.Equal("city", action.GetColumnDefinitions().Get(1).ColumnName);
+
+      SqlParser rename = SqlParser.Parse("ALTER TABLE people RENAME COLUMN name TO full_name");
+      Assert.Equal(StatementType.ALTERTABLE, rename.GetStatementType());
+      ReNameColumnAction renamed = Assert.IsType<ReNameColumnAction>(rename.GetAlterTable().GetAlterTableAction());
+      Assert.Equal("full_name", renamed.GetNameToColumn().GetColumnName());
+      Assert.Equal("ALTER TABLE people RENAME COLUMN name TO full_name", rename.GetStatement().ToSql());
     }
 
     [Fact]

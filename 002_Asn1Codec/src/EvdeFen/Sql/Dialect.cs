@@ -1,3 +1,5 @@
+using System.Text;
+
 namespace EvdeFen.Sql
 {
 	/// <summary>
@@ -127,9 +129,159 @@ namespace EvdeFen.Sql
 			}
 		}
 
+		/// <summary>
+		/// A column of CREATE TABLE or ALTER TABLE; the key is left to BuildTableConstraint.
+		/// </summary>
 		public virtual string BuildColumnDefinition(SqlColumnDefinition column)
 		{
-			return column.ToSql(SqlBuilder.Standard);
+			return column.ToSql(SqlBuilder.Standard, false);
+		}
+
+		/// <summary>
+		/// The table constraint after the columns of CREATE TABLE: ", PRIMARY KEY (a, b)" of the
+		/// key columns; nothing where there are none.
+		/// </summary>
+		public virtual string BuildTableConstraint(SqlCollection<SqlColumnDefinition> columns)
+		{
+			SqlCollection<string> keys = new SqlCollection<string>();
+			foreach (SqlColumnDefinition column in columns)
+			{
+				if (column.IsKey)
+				{
+					keys.Add(SqlBuilder.Standard.QuoteName(column.ColumnName));
+				}
+			}
+			if (keys.Size() == 0)
+			{
+				return "";
+			}
+			return ", PRIMARY KEY (" + string.Join(", ", new System.Collections.Generic.List<string>(keys).ToArray()) + ")";
+		}
+
+		/// <summary>
+		/// Reads the action of ALTER TABLE: ADD [COLUMN] [IF NOT EXISTS] definition, ...;
+		/// ALTER COLUMN definition; DROP [COLUMN] [IF EXISTS] name, ...; RENAME COLUMN a TO b;
+		/// RENAME TO table.
+		/// </summary>
+		public virtual AlterAction ParseAlterAction(SqlTokenizer tokenizer)
+		{
+			SqlToken verb = tokenizer.NextToken();
+			if (verb == null)
+			{
+				throw tokenizer.Error("ADD, ALTER, DROP or RENAME expected");
+			}
+			bool column = Accept(tokenizer, "COLUMN");
+			SqlCollection<SqlColumnDefinition> definitions = new SqlCollection<SqlColumnDefinition>();
+			if (verb.Is("ADD"))
+			{
+				bool ifNotExists = Accept(tokenizer, "IF");
+				if (ifNotExists)
+				{
+					tokenizer.EnsureNextToken("NOT");
+					tokenizer.EnsureNextToken("EXISTS");
+				}
+				do
+				{
+					definitions.Add(ParseColumnDefinition(tokenizer));
+				}
+				while (Accept(tokenizer, ","));
+				return new AddColumnAction(definitions, ifNotExists, column);
+			}
+			if (verb.Is("ALTER"))
+			{
+				definitions.Add(ParseColumnDefinition(tokenizer));
+				return new AlterColumnAction(definitions);
+			}
+			if (verb.Is("DROP"))
+			{
+				bool ifExists = Accept(tokenizer, "IF");
+				if (ifExists)
+				{
+					tokenizer.EnsureNextToken("EXISTS");
+				}
+				do
+				{
+					SqlToken name = tokenizer.NextToken();
+					if (name == null || name.Kind != SqlTokenKind.Identifier)
+					{
+						throw tokenizer.Error("A column name expected");
+					}
+					SqlColumnDefinition definition = new SqlColumnDefinition();
+					definition.ColumnName = ParseIdentifierName(name);
+					definitions.Add(definition);
+				}
+				while (Accept(tokenizer, ","));
+				return new DropColumnAction(definitions, ifExists);
+			}
+			if (verb.Is("RENAME"))
+			{
+				if (column)
+				{
+					SqlToken source = tokenizer.NextToken();
+					tokenizer.EnsureNextToken("TO");
+					SqlToken target = tokenizer.NextToken();
+					if (source == null || target == null)
+					{
+						throw tokenizer.Error("A column name expected");
+					}
+					return new ReNameColumnAction(new SqlGeneralColumn(ParseIdentifierName(source)), new SqlGeneralColumn(ParseIdentifierName(target)));
+				}
+				tokenizer.EnsureNextToken("TO");
+				SqlToken table = tokenizer.NextToken();
+				if (table == null)
+				{
+					throw tokenizer.Error("A table name expected");
+				}
+				return new ReNameTableAction(new SqlTable(ParseIdentifierName(table)));
+			}
+			tokenizer.Reset(tokenizer.Mark() - 1);
+			throw tokenizer.Error("ADD, ALTER, DROP or RENAME expected");
+		}
+
+		/// <summary>
+		/// The action as ALTER TABLE writes it after the table's name (with a leading space).
+		/// </summary>
+		public virtual string BuildAlterAction(AlterAction action)
+		{
+			AlterTableAction columns = action as AlterTableAction;
+			StringBuilder sql = new StringBuilder();
+			switch (action.GetAlterOption())
+			{
+				case SqlAlterOptions.ADD_COLUMN:
+					sql.Append(" ADD ");
+					break;
+				case SqlAlterOptions.ALTER_COLUMN:
+					sql.Append(" ALTER COLUMN ");
+					break;
+				case SqlAlterOptions.DROP_COLUMN:
+					sql.Append(" DROP COLUMN ");
+					for (int i = 0; i < columns.GetColumnDefinitions().Size(); i++)
+					{
+						sql.Append(i > 0 ? ", " : "").Append(SqlBuilder.Standard.QuoteName(columns.GetColumnDefinitions().Get(i).ColumnName));
+					}
+					return sql.ToString();
+				case SqlAlterOptions.RENAME_COLUMN:
+					ReNameColumnAction rename = (ReNameColumnAction) action;
+					return " RENAME COLUMN " + SqlBuilder.Standard.QuoteName(rename.GetSrcColumn().GetColumnName()) + " TO " + SqlBuilder.Standard.QuoteName(rename.GetNameToColumn().GetColumnName());
+				default:
+					return " RENAME TO " + ((ReNameTableAction) action).GetNameToTable().ToSql();
+			}
+			for (int i = 0; i < columns.GetColumnDefinitions().Size(); i++)
+			{
+				sql.Append(i > 0 ? ", " : "").Append(BuildColumnDefinition(columns.GetColumnDefinitions().Get(i)));
+			}
+			return sql.ToString();
+		}
+
+		private static bool Accept(SqlTokenizer tokenizer, string word)
+		{
+			SqlToken token = tokenizer.LookaheadToken2();
+			if (token != null && token.Is(word))
+			{
+				tokenizer.NextToken();
+				return true;
+			}
+			return false;
 		}
 	}
 }

@@ -108,6 +108,14 @@ namespace EvdeFen.Sql
 		/// </summary>
 		internal string ToSql(SqlBuilder b)
 		{
+			return ToSql(b, true);
+		}
+
+		/// <summary>
+		/// With inlineKey false a key column leaves PRIMARY KEY to the table's constraint.
+		/// </summary>
+		internal string ToSql(SqlBuilder b, bool inlineKey)
+		{
 			StringBuilder sql = new StringBuilder(b.QuoteName(ColumnName)).Append(' ').Append(DataType);
 			if (!string.IsNullOrEmpty(ColumnSize))
 			{
@@ -126,11 +134,11 @@ namespace EvdeFen.Sql
 			{
 				sql.Append(" DEFAULT ").Append(DefaultValue);
 			}
-			if (IsKey)
+			if (IsKey && inlineKey)
 			{
 				sql.Append(" PRIMARY KEY");
 			}
-			else if (IsUnique)
+			else if (IsUnique && !IsKey)
 			{
 				sql.Append(" UNIQUE");
 			}
@@ -182,11 +190,12 @@ namespace EvdeFen.Sql
 				sql.Append("IF NOT EXISTS ");
 			}
 			sql.Append(GetTable().ToSql(b)).Append(" (");
+			Dialect dialect = b.DialectFor(this) ?? SqlParser.StandardDialect.Instance;
 			for (int i = 0; i < _definitions.Size(); i++)
 			{
-				sql.Append(i > 0 ? ", " : "").Append(b.DialectFor(this) == null ? _definitions.Get(i).ToSql(b) : b.DialectFor(this).BuildColumnDefinition(_definitions.Get(i)));
+				sql.Append(i > 0 ? ", " : "").Append(dialect.BuildColumnDefinition(_definitions.Get(i)));
 			}
-			return sql.Append(')').ToString();
+			return sql.Append(dialect.BuildTableConstraint(_definitions)).Append(')').ToString();
 		}
 	}
 

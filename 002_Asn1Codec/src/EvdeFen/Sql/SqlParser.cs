@@ -207,6 +207,11 @@ namespace EvdeFen.Sql
 			return _statement as SqlDropStatement;
 		}
 
+		public SqlAlterTableStatement GetAlterTable()
+		{
+			return _statement as SqlAlterTableStatement;
+		}
+
 		internal void SetStatement(SqlStatement statement)
 		{
 			_statement = statement;
@@ -264,6 +269,10 @@ namespace EvdeFen.Sql
 			if (statement is SqlDropStatement)
 			{
 				return StatementType.DROP;
+			}
+			if (statement is SqlAlterTableStatement)
+			{
+				return StatementType.ALTERTABLE;
 			}
 			return StatementType.UNKNOWN;
 		}
@@ -340,7 +349,7 @@ namespace EvdeFen.Sql
 		/// <summary>
 		/// The dialect CREATE TABLE is read with where the caller names none.
 		/// </summary>
-		private sealed class StandardDialect : Dialect
+		internal sealed class StandardDialect : Dialect
 		{
 			internal static readonly StandardDialect Instance = new StandardDialect();
 		}
@@ -396,7 +405,7 @@ namespace EvdeFen.Sql
 
 			private static bool IsKeyword(SqlToken token)
 			{
-				foreach (string word in new[] { "SELECT", "WITH", "INSERT", "UPSERT", "UPDATE", "DELETE", "GETDELETED", "CREATE", "DROP", "CACHE", "REPLICATE" })
+				foreach (string word in new[] { "SELECT", "WITH", "INSERT", "UPSERT", "UPDATE", "DELETE", "GETDELETED", "CREATE", "DROP", "ALTER", "CACHE", "REPLICATE" })
 				{
 					if (token.Is(word))
 					{
@@ -427,6 +436,20 @@ namespace EvdeFen.Sql
 				else if (first.Is("INSERT") || first.Is("UPSERT"))
 				{
 					statement = ReadInsert();
+				}
+				else if (first.Is("ALTER"))
+				{
+					_tokens.NextToken();
+					_tokens.EnsureNextToken("TABLE");
+					bool ifExists = Accept("IF") != null;
+					if (ifExists)
+					{
+						_tokens.EnsureNextToken("EXISTS");
+					}
+					SqlTable table = ReadTableName();
+					SqlAlterTableStatement alter = new SqlAlterTableStatement(_dialect, ifExists, (_dialect ?? StandardDialect.Instance).ParseAlterAction(_tokens));
+					alter.SetTable(table);
+					statement = alter;
 				}
 				else if (first.Is("CACHE") || first.Is("REPLICATE"))
 				{
