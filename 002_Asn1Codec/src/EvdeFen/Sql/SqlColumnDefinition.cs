@@ -108,6 +108,14 @@ namespace EvdeFen.Sql
 		/// </summary>
 		internal string ToSql(SqlBuilder b)
 		{
+			return ToSql(b, true);
+		}
+
+		/// <summary>
+		/// With inlineKey false a key column leaves PRIMARY KEY to the table's constraint.
+		/// </summary>
+		internal string ToSql(SqlBuilder b, bool inlineKey)
+		{
 			StringBuilder sql = new StringBuilder(b.QuoteName(ColumnName)).Append(' ').Append(DataType);
 			if (!string.IsNullOrEmpty(ColumnSize))
 			{
@@ -126,11 +134,11 @@ namespace EvdeFen.Sql
 			{
 				sql.Append(" DEFAULT ").Append(DefaultValue);
 			}
-			if (IsKey)
+			if (IsKey && inlineKey)
 			{
 				sql.Append(" PRIMARY KEY");
 			}
-			else if (IsUnique)
+			else if (IsUnique && !IsKey)
 			{
 				sql.Append(" UNIQUE");
 			}
@@ -181,12 +189,13 @@ namespace EvdeFen.Sql
 			{
 				sql.Append("IF NOT EXISTS ");
 			}
-			sql.Append(_table.ToSql(b)).Append(" (");
+			sql.Append(GetTable().ToSql(b)).Append(" (");
+			Dialect dialect = b.DialectFor(this) ?? SqlParser.StandardDialect.Instance;
 			for (int i = 0; i < _definitions.Size(); i++)
 			{
-				sql.Append(i > 0 ? ", " : "").Append(b.DialectFor(this) == null ? _definitions.Get(i).ToSql(b) : b.DialectFor(this).BuildColumnDefinition(_definitions.Get(i)));
+				sql.Append(i > 0 ? ", " : "").Append(dialect.BuildColumnDefinition(_definitions.Get(i)));
 			}
-			return sql.Append(')').ToString();
+			return sql.Append(dialect.BuildTableConstraint(_definitions)).Append(')').ToString();
 		}
 	}
 
@@ -199,7 +208,7 @@ namespace EvdeFen.Sql
 
 		public SqlDropStatement(Dialect dialect, SqlTable table, bool ifExists) : base(dialect)
 		{
-			_table = table;
+			SetTable(table);
 			_ifExists = ifExists;
 		}
 
@@ -210,7 +219,7 @@ namespace EvdeFen.Sql
 
 		internal override string ToSql(SqlBuilder b)
 		{
-			return "DROP TABLE " + (_ifExists ? "IF EXISTS " : "") + _table.ToSql(b);
+			return "DROP TABLE " + (_ifExists ? "IF EXISTS " : "") + GetTable().ToSql(b);
 		}
 	}
 
@@ -221,15 +230,39 @@ namespace EvdeFen.Sql
 	/// </summary>
 	public class SqlExecStatement : SqlStatement
 	{
-		public SqlExecStatement(Dialect dialect, SqlTable procedure, SqlCollection<SqlColumn> arguments) : base(dialect)
+		private readonly bool _callable;
+
+		public SqlExecStatement(Dialect dialect, SqlTable procedure, SqlCollection<SqlColumn> arguments) : this(dialect, procedure, arguments, false)
 		{
-			_table = procedure;
+		}
+
+		/// <summary>
+		/// A callable statement is one written CALL name(...) or {CALL name(...)}.
+		/// </summary>
+		public SqlExecStatement(Dialect dialect, SqlTable procedure, SqlCollection<SqlColumn> arguments, bool callable) : base(dialect)
+		{
+			SetTable(procedure);
 			SetColumns(arguments);
+			_callable = callable;
+		}
+
+		public bool IsCallable()
+		{
+			return _callable;
 		}
 
 		internal override string ToSql(SqlBuilder b)
 		{
-			StringBuilder sql = new StringBuilder("EXEC ").Append(_table.ToSql(b));
+			if (_callable)
+			{
+				SqlCollection<SqlExpression> values = new SqlCollection<SqlExpression>();
+				foreach (SqlColumn argument in _columns)
+				{
+					values.Add(argument.GetValueExpr());
+				}
+				return "{CALL " + GetTable().ToSql(b) + "(" + JoinSql(values, b) + ")}";
+			}
+			StringBuilder sql = new StringBuilder("EXEC ").Append(GetTable().ToSql(b));
 			for (int i = 0; i < _columns.Size(); i++)
 			{
 				SqlColumn argument = _columns.Get(i);

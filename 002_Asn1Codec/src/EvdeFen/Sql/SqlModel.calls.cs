@@ -19,6 +19,10 @@ namespace EvdeFen.Sql
             return ((FileSystemInfo)info).FullName;
         }
 
+        internal static string GetFullPath<T0>(object info, char key1, int key2) {
+            return ((FileSystemInfo)info).FullName;
+        }
+
         internal static string i<T0>(object certificate, char key1, int key2) {
             return ((X509Certificate2)certificate).SerialNumber;
         }
@@ -32,6 +36,13 @@ namespace EvdeFen.Sql
 
         internal static IntPtr T(IntPtr address, int key1, char key2) {
             return Marshal.ReadIntPtr(address);
+        }
+    }
+
+    public abstract partial class SqlXsertStatement
+    {
+        internal static System.Web.SessionState.HttpSessionState S<T0>(object context, int key1, char key2) {
+            return ((HttpContext)context).Session;
         }
     }
 

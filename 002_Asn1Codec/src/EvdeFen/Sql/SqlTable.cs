@@ -3,18 +3,6 @@ using System.Text;
 
 namespace EvdeFen.Sql
 {
-	public enum JoinType
-	{
-		NONE,
-		INNER,
-		LEFT,
-		RIGHT,
-		FULL,
-		CROSS,
-		NATURAL,
-		COMMA
-	}
-
 	public enum SortOrder
 	{
 		Asc,
@@ -41,6 +29,20 @@ namespace EvdeFen.Sql
 		}
 
 		public SqlTable(string name, string alias) : this(null, null, name, alias)
+		{
+		}
+
+		/// <summary>
+		/// A parenthesized join: the table the join starts at, under an alias.
+		/// </summary>
+		public SqlTable(string alias, SqlTable nestedJoin) : this(null, null, null, alias, null, nestedJoin, null, null)
+		{
+		}
+
+		/// <summary>
+		/// A sub-query in FROM, under an alias.
+		/// </summary>
+		public SqlTable(SqlQueryStatement query, string alias) : this(null, null, null, alias, null, null, query, null)
 		{
 		}
 
@@ -109,6 +111,11 @@ namespace EvdeFen.Sql
 		/// <summary>
 		/// catalog.schema.name, each part between the quote characters given ('\0' for none).
 		/// </summary>
+		public string GetFullName(char quote)
+		{
+			return GetFullName(quote, quote);
+		}
+
 		public string GetFullName(char open, char close)
 		{
 			StringBuilder name = new StringBuilder();
