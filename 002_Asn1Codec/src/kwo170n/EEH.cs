@@ -2,7 +2,7 @@ namespace kwo170n {
 	/// <summary>
 	/// Empty abstract root for EEp and its subclasses.
 	/// </summary>
-	public abstract class EEH {
+	public abstract partial class EEH {
 		protected EEH() { }
 	}
 }
