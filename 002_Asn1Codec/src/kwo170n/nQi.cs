@@ -6,9 +6,24 @@ namespace kwo170n
     /// Comparer that orders keys by the integer each one maps to in order. Both keys must be
     /// present and map to ints.
     /// </summary>
-    internal sealed class nQi : npT<string>
+    internal sealed partial class nQi : npT<string>
     {
         private Hashtable order;
+
+        /// <summary>
+        /// Holds the keys of order, to be sorted by the integer each maps to.
+        /// </summary>
+        public nQi(Hashtable order) : base(KeysOf(order))
+        {
+            this.order = order;
+        }
+
+        private static string[] KeysOf(Hashtable order)
+        {
+            string[] keys = new string[order.Count];
+            order.Keys.CopyTo(keys, 0);
+            return keys;
+        }
 
         public override int eo(string key0, string key1)
         {
@@ -39,12 +54,5 @@ namespace kwo170n
             return result as string;
         }
 
-        /// <summary>
-        /// A plain ContainsKey check. code and tag are not used.
-        /// </summary>
-        internal static bool b<T0, T1>(T1 table, T0 key, int code, char tag) where T1 : Hashtable
-        {
-            return table.ContainsKey(key);
-        }
     }
 }
