@@ -133,6 +133,10 @@ namespace EvdeFen.Sql
 		{
 		}
 
+		public SqlGeneralColumn(string columnName, string alias) : base(null, columnName, alias, null)
+		{
+		}
+
 		public SqlGeneralColumn(SqlTable table, string columnName, string alias) : base(table, columnName, alias, null)
 		{
 		}
@@ -157,6 +161,10 @@ namespace EvdeFen.Sql
 	/// </summary>
 	public class SqlWildcardColumn : SqlColumn
 	{
+		public SqlWildcardColumn() : this(null)
+		{
+		}
+
 		public SqlWildcardColumn(SqlTable table) : base(table, "*", null, null)
 		{
 		}
