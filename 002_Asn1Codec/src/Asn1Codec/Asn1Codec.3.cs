@@ -631,12 +631,12 @@ internal sealed class ValidateElement : ElementBase
             }
             if (e && !Utilities2.IsEmpty((object)f as string))
             { // if e is false stop here, AND there was original an attr
-                if (e && !((j as FeedElement).B((string)f) > 0))
+                if (e && !((j as FeedElement).CountValues((string)f) > 0))
                 { // if e is false stop here, AND attr does not exist
                     e = false; // then fails
                 }
                 if (e) { // if e is false stop here
-                    e = !Utilities2.IsEmpty((j as FeedElement).Y((string)f)); // if there IS an original attr, then this becomes true and validation passed
+                    e = !Utilities2.IsEmpty((j as FeedElement).GetValue((string)f)); // if there IS an original attr, then this becomes true and validation passed
                 }
             }
             if (e == false) {

@@ -388,7 +388,7 @@ namespace Asn1Codec
 			{
 				attr = prefix + ":" + attr;
 			}
-			node.AG(attr, value);
+			node.SetAttribute(attr, value);
 		}
 
 		/// <summary>
@@ -418,7 +418,7 @@ namespace Asn1Codec
 			{
 				// A non-vector node keeps multiple values as "name#n" with n counting from 1, so
 				// index 2 writes "name#3".
-				node.AG(attr + "#" + (index + 1), value);
+				node.SetAttribute(attr + "#" + (index + 1), value);
 			}
 		}
 
@@ -434,7 +434,7 @@ namespace Asn1Codec
 			{
 				throw new ReadOnlyItemException();
 			}
-			node.AG(index, value);
+			node.SetAttribute(index, value);
 		}
 
 		/// <summary>

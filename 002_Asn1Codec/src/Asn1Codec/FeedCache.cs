@@ -49,11 +49,11 @@ namespace Asn1Codec {
         private bool IsSameItem(FeedElement first, FeedElement second, bool keyExists) {
             object guid1, guid2, link1, link2;
 
-            guid1 = first.nt("rss:guid", false);
-            guid2 = second.nt("rss:guid", false);
+            guid1 = first.ResolveValue("rss:guid", false);
+            guid2 = second.ResolveValue("rss:guid", false);
 
-            link1 = first.nt("rss:link", false);
-            link2 = second.nt("rss:link", false);
+            link1 = first.ResolveValue("rss:link", false);
+            link2 = second.ResolveValue("rss:link", false);
 
             // Guids are compared whenever both items carry one; links are compared only when both
             // guids are missing and matching by link is enabled.
@@ -144,7 +144,7 @@ namespace Asn1Codec {
                 this.records.InsertItem(this.cachedRecords.GetAt(0), 0);
 
                 object statusObj = new FeedElement();
-                ((FeedElement)statusObj).AG("rss:treatas", "");
+                ((FeedElement)statusObj).SetAttribute("rss:treatas", "");
                 if (oldFeed.GetCount() > 0)
                     CountResetter.RemoveFromList<object, ArrayList>(oldFeed, 0, 306, 309);
                 // oldFeed gets a fresh status element at index 0, so its items start at index 1,
@@ -187,12 +187,12 @@ namespace Asn1Codec {
                         // file holds guid and link stubs, not full items. A new item with no
                         // usable key is never cached and will look new on every merge.
                         bool valid = false;
-                        if (theNode.Y("rss:guid") != null) {
-                            ((FeedElement)feed).An("rss:guid", theNode.Y("rss:guid"));
+                        if (theNode.GetValue("rss:guid") != null) {
+                            ((FeedElement)feed).An("rss:guid", theNode.GetValue("rss:guid"));
                             valid = true;
                         }
-                        if (theNode.Y("rss:link") != null && this.MatchByLink) {
-                            ((FeedElement)feed).An("rss:link", theNode.Y("rss:link"));
+                        if (theNode.GetValue("rss:link") != null && this.MatchByLink) {
+                            ((FeedElement)feed).An("rss:link", theNode.GetValue("rss:link"));
                             valid = true;
                         }
                         if (valid) {
@@ -307,7 +307,7 @@ namespace Asn1Codec {
             object rfServ = c.GetService("file.service");
 
             try {
-                channel.AG("mirorel:cached_date", "" + currentDate);
+                channel.SetAttribute("mirorel:cached_date", "" + currentDate);
 
                 stream = (OutputStream)((MIRORELFileService)rfServ).Open(file, "wf", true);
                 cache = new RssWriter();

@@ -41,7 +41,7 @@ namespace Asn1Codec {
 				// and the sink.
 				if (this.state.Callback == null) doFormatting(context);
 				System.Object current = context.PeekItem();
-				System.Object opname = (System.Object) ((FeedElement)current).nt("_opname", false);
+				System.Object opname = (System.Object) ((FeedElement)current).ResolveValue("_opname", false);
 				// The operation is looked up only when "_opname" holds a string, and its info
 				// attributes are written onto the item at the top of the context.
 				if (opname is System.String) this.operation = (OperationInfo) context.output.Operations.Get((System.String)opname);

@@ -61,7 +61,7 @@ internal sealed class MapDirective : ElementBase
   /// </summary>
   private static void CopyValues(string c, string d, FeedElement e, FeedElement f)
   {
-    ArrayList values = e.GetValues(c, true);
+    ArrayList values = e.FindValues(c, true);
     if (values as ObjectStack2 == null)
       return;
     for (int index = 0; index < ((ObjectStack2) values).GetCount(); ++index)

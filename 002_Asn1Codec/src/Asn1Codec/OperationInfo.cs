@@ -75,10 +75,10 @@ internal sealed class OperationInfo : IItemSink
         prefixes = new ObjectStack2();
         namespaces = new ObjectStack2();
 
-        operationName = informationTree.nt("info:operation", false);
-        title = informationTree.nt("info:operation@title", false);
-        description = informationTree.nt("info:operation@description", false);
-        methods = informationTree.nt("info:operation@methods", false);
+        operationName = informationTree.ResolveValue("info:operation", false);
+        title = informationTree.ResolveValue("info:operation@title", false);
+        description = informationTree.ResolveValue("info:operation@description", false);
+        methods = informationTree.ResolveValue("info:operation@methods", false);
 
         if (operationName == null)
         {
@@ -152,18 +152,18 @@ internal sealed class OperationInfo : IItemSink
         }
 
         // Get everything, and populate the relevant param.
-        ArrayList names = informationTree.nE(input_type, false);
-        ArrayList descriptions = informationTree.nE(input_type + "@description", false);
-        ArrayList defaults = informationTree.nE(input_type + "@default", false);
-        ArrayList nulldefaults = informationTree.nE(input_type + "@nulldefault", false);
-        ArrayList values = informationTree.nE(input_type + "@value", false);
-        ArrayList sources = informationTree.nE(input_type + "@source", false);
-        ArrayList styles = informationTree.nE(input_type + "@style", false);
-        ArrayList groups = informationTree.nE(input_type + "@group", false);
-        ArrayList datatypes = informationTree.nE(input_type + "@datatype", false);
-        ArrayList other = informationTree.nE(input_type + "@other", false);
-        ArrayList alias = informationTree.nE(input_type + "@alias", false);
-        ArrayList required = informationTree.nE(input_type + "@required", false);
+        ArrayList names = informationTree.FindValues(input_type, false);
+        ArrayList descriptions = informationTree.FindValues(input_type + "@description", false);
+        ArrayList defaults = informationTree.FindValues(input_type + "@default", false);
+        ArrayList nulldefaults = informationTree.FindValues(input_type + "@nulldefault", false);
+        ArrayList values = informationTree.FindValues(input_type + "@value", false);
+        ArrayList sources = informationTree.FindValues(input_type + "@source", false);
+        ArrayList styles = informationTree.FindValues(input_type + "@style", false);
+        ArrayList groups = informationTree.FindValues(input_type + "@group", false);
+        ArrayList datatypes = informationTree.FindValues(input_type + "@datatype", false);
+        ArrayList other = informationTree.FindValues(input_type + "@other", false);
+        ArrayList alias = informationTree.FindValues(input_type + "@alias", false);
+        ArrayList required = informationTree.FindValues(input_type + "@required", false);
 
         for (int i = 0; i < ((ObjectStack2)names).GetCount(); i++)
         {
@@ -357,7 +357,7 @@ internal sealed class OperationInfo : IItemSink
                 continue;
             }
 
-            ArrayList itemValues = item.nE(name, true);
+            ArrayList itemValues = item.FindValues(name, true);
 
             for (int v = 0; v < ((ObjectStack2)itemValues).GetCount(); v++)
             {
@@ -634,7 +634,7 @@ internal sealed class OperationInfo : IItemSink
 
             if (myContext.FindItem("") != null)
             {
-                myContext.FindItem("").AG("Content-Type", "application/xml");
+                myContext.FindItem("").SetAttribute("Content-Type", "application/xml");
             }
             myContext.output.M = PemEncodingHelper.EncodeDefault(document);
         }
@@ -649,8 +649,8 @@ internal sealed class OperationInfo : IItemSink
 
             if (myContext.FindItem("") != null)
             {
-                myContext.FindItem("").AG("Content-Type", "application/vnd.ms-excel");
-                myContext.FindItem("").AG("Content-Disposition", "attachment; filename=" + GetTitle() + ".xml");
+                myContext.FindItem("").SetAttribute("Content-Type", "application/vnd.ms-excel");
+                myContext.FindItem("").SetAttribute("Content-Disposition", "attachment; filename=" + GetTitle() + ".xml");
             }
             myContext.output.M = PemEncodingHelper.EncodeDefault(doc);
         }
@@ -661,7 +661,7 @@ internal sealed class OperationInfo : IItemSink
         }
         else if (myContext.output.o != null && myContext.output.o == "info-j")
         {
-            myContext.FindItem("").AG("Content-Type", "application/json;charset=utf-8");
+            myContext.FindItem("").SetAttribute("Content-Type", "application/json;charset=utf-8");
             string s = BuildJson();
             myContext.output.M = PemEncodingHelper.EncodeDefault(s);
         }
@@ -704,16 +704,16 @@ internal sealed class OperationInfo : IItemSink
 
             FeedElement tree = (FeedElement)myContext.PeekItem();
 
-            tree.AG("rss:title", dname);
-            tree.AG("rss:description", desc);
-            tree.AG("info:methods", methods);
-            tree.AG("info:keywords", keywords);
-            tree.AG("info:url", url);
-            tree.AG("info:treatas", treatAs);
-            tree.AG("info:properties", properties);
-            tree.AG("info:connection", connection);
-            tree.AG("info:restrictuser", restrictUser);
-            tree.AG("info:restrictrole", restrictRole);
+            tree.SetAttribute("rss:title", dname);
+            tree.SetAttribute("rss:description", desc);
+            tree.SetAttribute("info:methods", methods);
+            tree.SetAttribute("info:keywords", keywords);
+            tree.SetAttribute("info:url", url);
+            tree.SetAttribute("info:treatas", treatAs);
+            tree.SetAttribute("info:properties", properties);
+            tree.SetAttribute("info:connection", connection);
+            tree.SetAttribute("info:restrictuser", restrictUser);
+            tree.SetAttribute("info:restrictrole", restrictRole);
 
             FeedElement infoElement = (FeedElement)myContext.PeekSource();
 
@@ -721,18 +721,18 @@ internal sealed class OperationInfo : IItemSink
 
             if (outputMode == SummaryMode)
             {
-                infoElement.AG("info:type", "summary");
-                infoElement.AG("info:name", dname);
-                infoElement.AG("info:title", dname);
-                infoElement.AG("info:description", desc);
-                infoElement.AG("info:methods", methods);
-                infoElement.AG("info:keywords", keywords);
-                infoElement.AG("info:url", url);
-                infoElement.AG("info:treatas", treatAs);
-                infoElement.AG("info:properties", properties);
-                infoElement.AG("info:connection", connection);
-                infoElement.AG("info:restrictuser", restrictUser);
-                infoElement.AG("info:restrictrole", restrictRole);
+                infoElement.SetAttribute("info:type", "summary");
+                infoElement.SetAttribute("info:name", dname);
+                infoElement.SetAttribute("info:title", dname);
+                infoElement.SetAttribute("info:description", desc);
+                infoElement.SetAttribute("info:methods", methods);
+                infoElement.SetAttribute("info:keywords", keywords);
+                infoElement.SetAttribute("info:url", url);
+                infoElement.SetAttribute("info:treatas", treatAs);
+                infoElement.SetAttribute("info:properties", properties);
+                infoElement.SetAttribute("info:connection", connection);
+                infoElement.SetAttribute("info:restrictuser", restrictUser);
+                infoElement.SetAttribute("info:restrictrole", restrictRole);
 
                 ArrayListEnumerator charref = (ArrayListEnumerator)otherAttributes.GetKeyList();
 
@@ -742,7 +742,7 @@ internal sealed class OperationInfo : IItemSink
 
                     string value = (string)otherAttributes.Get(onKey);
 
-                    infoElement.AG("other:" + onKey, value);
+                    infoElement.SetAttribute("other:" + onKey, value);
                 }
 
                 myContext.NotifyOperation(infoElement);
@@ -763,22 +763,22 @@ internal sealed class OperationInfo : IItemSink
                         continue;
                     }
 
-                    infoElement.AG("info:type", "data");
-                    infoElement.AG("info:name", param.Separator);
+                    infoElement.SetAttribute("info:type", "data");
+                    infoElement.SetAttribute("info:name", param.Separator);
                     dataParams.Add(param.Separator);
-                    infoElement.AG("info:datatype", param.Filter);
-                    infoElement.AG("info:description", param.Prefix);
-                    infoElement.AG("info:required", @"" + (param.Verbose ? "true" : "false"));
-                    infoElement.AG("info:iskey", "" + param.IncludeHidden);
-                    infoElement.AG("info:isreadonly", "" + param.IsRecursive);
-                    infoElement.AG("info:normalized", "" + param.IsEnabled);
-                    infoElement.AG("info:isnullable", "" + param.IsActive);
-                    infoElement.AG("info:properties", param.Alias);
-                    infoElement.AG("info:columnsize", param.Template);
-                    infoElement.AG("info:other", param.Header);
-                    infoElement.AG("info:alias", param.Footer);
-                    infoElement.AG("info:scale", param.Root);
-                    infoElement.AG("info:references", param.Label);
+                    infoElement.SetAttribute("info:datatype", param.Filter);
+                    infoElement.SetAttribute("info:description", param.Prefix);
+                    infoElement.SetAttribute("info:required", @"" + (param.Verbose ? "true" : "false"));
+                    infoElement.SetAttribute("info:iskey", "" + param.IncludeHidden);
+                    infoElement.SetAttribute("info:isreadonly", "" + param.IsRecursive);
+                    infoElement.SetAttribute("info:normalized", "" + param.IsEnabled);
+                    infoElement.SetAttribute("info:isnullable", "" + param.IsActive);
+                    infoElement.SetAttribute("info:properties", param.Alias);
+                    infoElement.SetAttribute("info:columnsize", param.Template);
+                    infoElement.SetAttribute("info:other", param.Header);
+                    infoElement.SetAttribute("info:alias", param.Footer);
+                    infoElement.SetAttribute("info:scale", param.Root);
+                    infoElement.SetAttribute("info:references", param.Label);
 
                     if (param.Options != null && param.Options.GetCount() > 0)
                     {
@@ -787,11 +787,11 @@ internal sealed class OperationInfo : IItemSink
 
                     if (param.Pattern != null)
                     {
-                        infoElement.AG("info:default", param.Pattern);
+                        infoElement.SetAttribute("info:default", param.Pattern);
                     }
                     else
                     {
-                        infoElement.AG("info:default", (string)null);
+                        infoElement.SetAttribute("info:default", (string)null);
                     }
 
                     ArrayListEnumerator b = (ArrayListEnumerator)param.Context.GetKeyList();
@@ -800,7 +800,7 @@ internal sealed class OperationInfo : IItemSink
                     {
                         string key = (string)b.Next();
                         string value = (string)param.Context.Get(key);
-                        infoElement.AG("other:" + key, value);
+                        infoElement.SetAttribute("other:" + key, value);
                     }
 
                     myContext.NotifyOperation(infoElement);
@@ -820,16 +820,16 @@ internal sealed class OperationInfo : IItemSink
                         continue;
                     }
 
-                    infoElement.AG("info:type", "input");
-                    infoElement.AG("info:name", param.Separator);
-                    infoElement.AG("info:datatype", param.Filter);
-                    infoElement.AG("info:description", param.Prefix);
-                    infoElement.AG("info:required", @"" + (param.Verbose ? "true" : "false"));
-                    infoElement.AG("info:group", @"" + param.Suffix);
-                    infoElement.AG("info:source", param.Owner);
-                    infoElement.AG("info:style", param.Schema);
-                    infoElement.AG("info:other", param.Header);
-                    infoElement.AG("info:alias", param.Footer);
+                    infoElement.SetAttribute("info:type", "input");
+                    infoElement.SetAttribute("info:name", param.Separator);
+                    infoElement.SetAttribute("info:datatype", param.Filter);
+                    infoElement.SetAttribute("info:description", param.Prefix);
+                    infoElement.SetAttribute("info:required", @"" + (param.Verbose ? "true" : "false"));
+                    infoElement.SetAttribute("info:group", @"" + param.Suffix);
+                    infoElement.SetAttribute("info:source", param.Owner);
+                    infoElement.SetAttribute("info:style", param.Schema);
+                    infoElement.SetAttribute("info:other", param.Header);
+                    infoElement.SetAttribute("info:alias", param.Footer);
 
                     if (param.Options != null && param.Options.GetCount() > 0)
                     {
@@ -838,11 +838,11 @@ internal sealed class OperationInfo : IItemSink
 
                     if (param.Pattern != null)
                     {
-                        infoElement.AG("info:default", param.Pattern);
+                        infoElement.SetAttribute("info:default", param.Pattern);
                     }
                     else
                     {
-                        infoElement.AG("info:default", (string)null);
+                        infoElement.SetAttribute("info:default", (string)null);
                     }
 
                     ArrayListEnumerator b = (ArrayListEnumerator)param.Context.GetKeyList();
@@ -851,7 +851,7 @@ internal sealed class OperationInfo : IItemSink
                     {
                         string key = (string)b.Next();
                         string value = (string)param.Context.Get(key);
-                        infoElement.AG("other:" + key, value);
+                        infoElement.SetAttribute("other:" + key, value);
                     }
 
                     myContext.NotifyOperation(infoElement);
@@ -869,9 +869,9 @@ internal sealed class OperationInfo : IItemSink
                         string prefix = (string)prefixes.GetAt(i);
                         string namespaceURI = (string)namespaces.GetAt(i);
 
-                        infoElement.AG("info:prefix", prefix);
-                        infoElement.AG("info:namespace", namespaceURI);
-                        infoElement.AG("info:type", "namespace");
+                        infoElement.SetAttribute("info:prefix", prefix);
+                        infoElement.SetAttribute("info:namespace", namespaceURI);
+                        infoElement.SetAttribute("info:type", "namespace");
                         myContext.NotifyOperation(infoElement);
                     }
                 }
@@ -903,13 +903,13 @@ internal sealed class OperationInfo : IItemSink
                                 prefix = (string)prefixes.GetAt(0);
                         }
 
-                        infoElement.AG("info:type", "output");
-                        infoElement.AG("info:name", (prefix.Length == 0 ? "" : prefix + ":") + output_type);
-                        infoElement.AG("info:datatype", param.Filter);
-                        infoElement.AG("info:description", param.Prefix);
-                        infoElement.AG("info:columnsize", param.Template);
-                        infoElement.AG("info:other", param.Header);
-                        infoElement.AG("info:alias", param.Footer);
+                        infoElement.SetAttribute("info:type", "output");
+                        infoElement.SetAttribute("info:name", (prefix.Length == 0 ? "" : prefix + ":") + output_type);
+                        infoElement.SetAttribute("info:datatype", param.Filter);
+                        infoElement.SetAttribute("info:description", param.Prefix);
+                        infoElement.SetAttribute("info:columnsize", param.Template);
+                        infoElement.SetAttribute("info:other", param.Header);
+                        infoElement.SetAttribute("info:alias", param.Footer);
 
                         if (!Utilities2.IsEmpty(prefix))
                         {
@@ -917,13 +917,13 @@ internal sealed class OperationInfo : IItemSink
                             {
                                 if (prefix == (string)prefixes.GetAt(index))
                                 {
-                                    infoElement.AG("info:ns", (string)namespaces.GetAt(index));
+                                    infoElement.SetAttribute("info:ns", (string)namespaces.GetAt(index));
                                     break;
                                 }
                             }
 
                             if (index == prefixes.GetCount())
-                                infoElement.AG("info:ns", "http://www.melmetro.com/ns?BeldeVio/v2/anonymous/");
+                                infoElement.SetAttribute("info:ns", "http://www.melmetro.com/ns?BeldeVio/v2/anonymous/");
                         }
 
                         ArrayListEnumerator b = (ArrayListEnumerator)param.Context.GetKeyList();
@@ -932,7 +932,7 @@ internal sealed class OperationInfo : IItemSink
                         {
                             string key = (string)b.Next();
                             string value = (string)param.Context.Get(key);
-                            infoElement.AG("other:" + key, value);
+                            infoElement.SetAttribute("other:" + key, value);
                         }
 
                         myContext.NotifyOperation(infoElement);
@@ -1492,22 +1492,22 @@ internal sealed class OperationInfo : IItemSink
 
         FeedElement schema_tables = new FeedElement("pathinfo_item");
 
-        if (Utilities2.ParseFunctionArgs(tables.nt("odata:path", false), schema_tables))
+        if (Utilities2.ParseFunctionArgs(tables.ResolveValue("odata:path", false), schema_tables))
         {
             Utilities2.AppendLine("FormatAsEntry", myContext.output);
         }
 
         bool alt_txt = false;
-        string value = tables.nt("odata:postdata", false);
+        string value = tables.ResolveValue("odata:postdata", false);
 
         if (value == null)
         {
-            value = tables.nt("atom:postdata", false);
+            value = tables.ResolveValue("atom:postdata", false);
         }
 
         if (value == null)
         {
-            value = tables.nt("json:postdata", false);
+            value = tables.ResolveValue("json:postdata", false);
             alt_txt = value != null;
         }
 
@@ -1541,21 +1541,21 @@ internal sealed class OperationInfo : IItemSink
 
             if (!alias.IsRequired && !alias.IsReadOnly)
             {
-                value = postdata.nt(Utilities2.IsEmpty(param.Footer) ? param.Separator : param.Footer, false);
+                value = postdata.ResolveValue(Utilities2.IsEmpty(param.Footer) ? param.Separator : param.Footer, false);
 
                 if (value == null)
                 {
-                    value = postdata.nt(alias.Source, false);
+                    value = postdata.ResolveValue(alias.Source, false);
                 }
 
                 if (value == null)
                 {
-                    value = postdata.nt(alias.Label, false);
+                    value = postdata.ResolveValue(alias.Label, false);
                 }
 
-                if (schema_tables.Y(alias.Source) != null)
+                if (schema_tables.GetValue(alias.Source) != null)
                 {
-                    tables.An("odatapath:" + alias.Source, schema_tables.Y(alias.Source));
+                    tables.An("odatapath:" + alias.Source, schema_tables.GetValue(alias.Source));
                 }
 
                 // Check # of values expected.
@@ -1570,12 +1570,12 @@ internal sealed class OperationInfo : IItemSink
 
                 if (value == null)
                 {
-                    value = object_schema.Y(alias.Source);
+                    value = object_schema.GetValue(alias.Source);
                 }
 
                 if (value == null)
                 {
-                    value = object_schema.Y(alias.Label);
+                    value = object_schema.GetValue(alias.Label);
                 }
 
                 if (value != null)
@@ -1621,7 +1621,7 @@ internal sealed class OperationInfo : IItemSink
             }
             else if (alias.IsRequired)
             {
-                ArrayList all_values = object_schema.nE(alias.Label, true);
+                ArrayList all_values = object_schema.FindValues(alias.Label, true);
 
                 if (all_values != null)
                 {
@@ -1673,9 +1673,9 @@ internal sealed class OperationInfo : IItemSink
             }
         }
 
-        if (resource_path.Count == 1 && attr_list_parameter.Y((string)((ObjectStack2)resource_path).GetAt(0)) == null && schema_tables.nt("_defaultVALUE", false) != null)
+        if (resource_path.Count == 1 && attr_list_parameter.GetValue((string)((ObjectStack2)resource_path).GetAt(0)) == null && schema_tables.ResolveValue("_defaultVALUE", false) != null)
         {
-            tables.An("odatapath:" + ((ObjectStack2)resource_path).GetAt(0), schema_tables.nt("_defaultVALUE", false));
+            tables.An("odatapath:" + ((ObjectStack2)resource_path).GetAt(0), schema_tables.ResolveValue("_defaultVALUE", false));
         }
 
         MapInputs(myContext, attr_list_parameter, object_schema, null);
@@ -1684,27 +1684,27 @@ internal sealed class OperationInfo : IItemSink
 
         if (title.Length > 0)
         {
-            tables.AG("rss:title", title);
+            tables.SetAttribute("rss:title", title);
         }
         else
         {
-            tables.AG("rss:title", GetTitle());
+            tables.SetAttribute("rss:title", GetTitle());
         }
 
-        tables.AG("rss:description", description);
+        tables.SetAttribute("rss:description", description);
 
-        if (tables.B("rss:link") == 0)
+        if (tables.CountValues("rss:link") == 0)
         {
             if (link.Length > 0)
             {
-                tables.AG("rss:link", link);
+                tables.SetAttribute("rss:link", link);
             }
             else
             {
                 string linkel = Utilities2.GetAppUrl() + "?@html";
                 if (linkel.Length > 0)
                 {
-                    tables.AG("rss:link", linkel);
+                    tables.SetAttribute("rss:link", linkel);
                 }
             }
         }
@@ -1735,7 +1735,7 @@ internal sealed class OperationInfo : IItemSink
                 if (count == 1)
                 {
                     bSet = true;
-                    value = tableSchema.Y(alias.Label);
+                    value = tableSchema.GetValue(alias.Label);
 
                     if (param.Options != null && param.Options.GetCount() > 0)
                     {
@@ -1810,7 +1810,7 @@ internal sealed class OperationInfo : IItemSink
             }
             else if (alias.IsRequired)
             {
-                ArrayList value = tableSchema.nE(alias.Label, true);
+                ArrayList value = tableSchema.FindValues(alias.Label, true);
 
                 if (param.Verbose &&
                     (value == null || ((ObjectStack2)value).GetCount() == 0))
@@ -1873,7 +1873,7 @@ internal sealed class OperationInfo : IItemSink
                 for (int i_val = 0; i_val < allparam.GetCount(); i_val++)
                 {
                     string value = (string)allparam.GetAt(i_val);
-                    ArrayList all_values = tableSchema.nE(value, true);
+                    ArrayList all_values = tableSchema.FindValues(value, true);
 
                     if (all_values != null)
                     {
@@ -1931,34 +1931,34 @@ internal sealed class OperationInfo : IItemSink
 
         if (title.Length > 0)
         {
-            postdata.AG("rss:title", title);
+            postdata.SetAttribute("rss:title", title);
         }
         else
         {
-            postdata.AG("rss:title", GetTitle());
+            postdata.SetAttribute("rss:title", GetTitle());
         }
 
-        postdata.AG("rss:description", description);
+        postdata.SetAttribute("rss:description", description);
 
-        if (postdata.B("rss:link") == 0)
+        if (postdata.CountValues("rss:link") == 0)
         {
             if (link.Length > 0)
             {
-                postdata.AG("rss:link", link);
+                postdata.SetAttribute("rss:link", link);
             }
             else
             {
                 string linkel = Utilities2.GetAppUrl() + "?@html";
                 if (linkel.Length > 0)
                 {
-                    postdata.AG("rss:link", linkel);
+                    postdata.SetAttribute("rss:link", linkel);
                 }
             }
         }
 
-        if (postdata.B("rss:treatas") == 0 && treatAs != null)
+        if (postdata.CountValues("rss:treatas") == 0 && treatAs != null)
         {
-            postdata.AG("rss:treatas", treatAs);
+            postdata.SetAttribute("rss:treatas", treatAs);
         }
 
         for (int i = 0; i >= 0 && i < prefixes.GetCount(); i--)

@@ -153,12 +153,12 @@ namespace Asn1Codec
       if ((description != null))
       {
         // The old value is kept so the finally block below can put it back after the operation.
-        descBackup = element.item.nE("rss:description", false);
+        descBackup = element.item.FindValues("rss:description", false);
         element.item.An("rss:description", description);
       }
       if ((title != null))
       {
-        titleBackup = element.item.nE("rss:title", false);
+        titleBackup = element.item.FindValues("rss:title", false);
         element.item.An("rss:title", title);
       }
       if ((evdefen))

@@ -331,7 +331,7 @@ namespace Asn1Codec
 			for (int l = 0; l < k.GetCount(); l++)
 			{
 				string n = (string)k.GetAt(l);
-				string p = f.GetValue(n, false);
+				string p = f.ResolveValue(n, false);
 				if (l != 0)
 				{
 					j.Append('&');
@@ -1304,47 +1304,47 @@ namespace Asn1Codec
 			}
 			if (MelmeTro.unauth_rst.StringsEqual<string, string>(j, "rss", 235, 150))
 			{
-				f.FindItem("").AddHeader("Content-Type", "application/xml");
+				f.FindItem("").SetAttribute("Content-Type", "application/xml");
 			}
 			else if (MelmeTro.unauth_rst.StringsEqual<string, string>(j, "json", 998, 923) || MelmeTro.unauth_rst.StringsEqual<string, string>(j, "odata_json", 340, 297) || MelmeTro.unauth_rst.StringsEqual<string, string>(j, "dsdefault_json", 900, 1017) || MelmeTro.unauth_rst.StringsEqual<string, string>(j, "odata_action_json", 979, 942))
 			{
-				f.FindItem("").AddHeader("Content-Type", "application/json;charset=utf-8");
+				f.FindItem("").SetAttribute("Content-Type", "application/json;charset=utf-8");
 			}
 			else if (MelmeTro.unauth_rst.StringsEqual<string, string>(j, "jsonp", 769, 892))
 			{
-				f.FindItem("").AddHeader("Content-Type", "application/javascript");
+				f.FindItem("").SetAttribute("Content-Type", "application/javascript");
 			}
 			else if (MelmeTro.unauth_rst.StringsEqual<string, string>(j, "atom", 593, 556) || MelmeTro.unauth_rst.StringsEqual<string, string>(j, "odata", 319, 322) || MelmeTro.unauth_rst.StringsEqual<string, string>(j, "odata_action", 158, 227))
 			{
-				f.FindItem("").AddHeader("Content-Type", "application/atom+xml");
+				f.FindItem("").SetAttribute("Content-Type", "application/atom+xml");
 			}
 			else if (MelmeTro.unauth_rst.StringsEqual<string, string>(j, "html", 609, 540) || MelmeTro.unauth_rst.StringsEqual<string, string>(j, "phone", 968, 949) || MelmeTro.unauth_rst.StringsEqual<string, string>(j, "phoneinfo", 949, 968))
 			{
-				f.FindItem("").AddHeader("Content-Type", "text/html");
+				f.FindItem("").SetAttribute("Content-Type", "text/html");
 			}
 			else if (MelmeTro.unauth_rst.StringsEqual<string, string>(j, "csv", 842, 823))
 			{
-				f.FindItem("").AddHeader("Content-Type", "application/vnd.ms-excel");
+				f.FindItem("").SetAttribute("Content-Type", "application/vnd.ms-excel");
 			}
 			else if (MelmeTro.unauth_rst.StringsEqual<string, string>(j, "tsv", 282, 359))
 			{
-				f.FindItem("").AddHeader("Content-Type", "text/tsv");
+				f.FindItem("").SetAttribute("Content-Type", "text/tsv");
 			}
 			else if (MelmeTro.unauth_rst.StringsEqual<string, string>(j, "infoxml", 6, 123) || MelmeTro.unauth_rst.StringsEqual<string, string>(j, "dsmetadata", 384, 509) || MelmeTro.unauth_rst.StringsEqual<string, string>(j, "dsdefault", 922, 999))
 			{
-				f.FindItem("").AddHeader("Content-Type", "application/xml");
+				f.FindItem("").SetAttribute("Content-Type", "application/xml");
 			}
 			else if (MelmeTro.unauth_rst.StringsEqual<string, string>(j, "iqy", 28, 97))
 			{
-				f.FindItem("").AddHeader("Content-Type", "application/force-download");
+				f.FindItem("").SetAttribute("Content-Type", "application/force-download");
 			}
 			else if (j.Equals("wsdl"))
 			{
-				f.FindItem("").AddHeader("Content-Type", "text/xml");
+				f.FindItem("").SetAttribute("Content-Type", "text/xml");
 			}
 			else if (j.Equals("soap"))
 			{
-				f.FindItem("").AddHeader("Content-Type", "text/xml");
+				f.FindItem("").SetAttribute("Content-Type", "text/xml");
 			}
 		}
 
@@ -1359,7 +1359,7 @@ namespace Asn1Codec
 					k.Append("&");
 				}
 				string n = (string)j.GetAt(l);
-				ObjectStack2 p = (ObjectStack2)f.GetValues(n, true);
+				ObjectStack2 p = (ObjectStack2)f.FindValues(n, true);
 				for (int q = 0; q < p.GetCount(); q++)
 				{
 					if (q != 0)
@@ -1693,7 +1693,7 @@ namespace Asn1Codec
 					string aj = (string)j.GetNamespaces().Get(ad);
 					if (aj != null && (MelmeTro.unauth_rst.StringsEqual<string, string>(aj, "http://schemas.microsoft.com/ado/2007/08/dataservices", 584, 565) || MelmeTro.unauth_rst.StringsEqual<string, string>(aj, "http://docs.oasis-open.org/odata/ns/data", 408, 485)) || MelmeTro.unauth_rst.StringsEqual<string, string>(ad, "d", 196, 185) || MelmeTro.unauth_rst.StringsEqual<string, string>(ad, "data", 949, 968))
 					{
-						ObjectStack2 an = (ObjectStack2)j.GetValues(s, false);
+						ObjectStack2 an = (ObjectStack2)j.FindValues(s, false);
 						j.RemoveValue(s);
 						j.SetValue(ac, an);
 					}

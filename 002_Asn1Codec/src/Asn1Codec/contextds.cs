@@ -65,9 +65,9 @@ namespace Asn1Codec {
 						cols = cols + ",";
 					}
 					string attrName = (string)tcols.ReadAt(i);
-					int count = tableschema.B(attrName);
+					int count = tableschema.CountValues(attrName);
 					if (count <= 1) {
-						string defaultValue = tableschema.Y(attrName) as string;
+						string defaultValue = tableschema.GetValue(attrName) as string;
 						if (defaultValue == null) {
 							defaultValue = "";
 						}
@@ -438,7 +438,7 @@ namespace Asn1Codec {
 				}
 				else if (tok == 4) {
                     MIRORELFeedFormatter f = (function == null ? MIROREL_FeedItemToString_Formatter : (MIRORELFeedFormatter)s.GetFeedFormatter(function));
-                    ObjectStack2 rowset = (ObjectStack2)s.items.J(c.Y(name));
+                    ObjectStack2 rowset = (ObjectStack2)s.items.J(c.GetValue(name));
 
                     // An empty rowset is an error rather than empty output, because FeedStart
                     // needs a first row.
