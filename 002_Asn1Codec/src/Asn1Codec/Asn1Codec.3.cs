@@ -773,10 +773,10 @@ internal sealed class EventWorker
                     // cannot feed itself an endless stream of errors.
                     if (!(StringUtil.aR(MirorelRequestHandler.LogOperation) || MelmeTro.unauth_rst.StringsEqual<string , string>(MelmeTro.includes.infoModal_rst.GetPathPart<string>((c as QueuedEvent).scriptName, 565, 514), MelmeTro.includes.infoModal_rst.GetPathPart<string>(MirorelRequestHandler.LogOperation, 507, 460), 333, 304))) {
                         FeedElement o = new FeedElement();
-                        o.An("message", ParameterHandlerBase.ConcatStrings<string, string, string, string>("Exception caused when trying to execute the event ", (c as QueuedEvent).scriptName, ".\n", MimeCodecException.GetExceptionText(n as System.Exception), 'X', 113));
-                        (o as FeedElement).An("script", (c as QueuedEvent).scriptName);
-                        (o as FeedElement).An("type", "error");
-                        o.An("timestamp", DiagnosticLogger.GetTimestamp());
+                        o.SetAttributeValue("message", ParameterHandlerBase.ConcatStrings<string, string, string, string>("Exception caused when trying to execute the event ", (c as QueuedEvent).scriptName, ".\n", MimeCodecException.GetExceptionText(n as System.Exception), 'X', 113));
+                        (o as FeedElement).SetAttributeValue("script", (c as QueuedEvent).scriptName);
+                        (o as FeedElement).SetAttributeValue("type", "error");
+                        o.SetAttributeValue("timestamp", DiagnosticLogger.GetTimestamp());
                         // The error report goes back onto this same queue as an ordinary event for
                         // the logging script, with no callback, arguments or options.
                         object p = new QueuedEvent(MirorelRequestHandler.LogOperation, o, null, null, null);
@@ -858,10 +858,10 @@ internal sealed class EventDispatcher
                 // re-posted.
                 if (!(StringUtil.aR(MirorelRequestHandler.LogOperation) || MelmeTro.unauth_rst.StringsEqual<string, string>(MelmeTro.includes.infoModal_rst.GetPathPart<string>(d, 181, 130), MelmeTro.includes.infoModal_rst.GetPathPart<string>(MirorelRequestHandler.LogOperation, 610, 597), 244, 137))) {
                     FeedElement p = new FeedElement();
-                    p.An("message", ParameterHandlerBase.ConcatStrings<string, string, string, string>("Exception caused when trying to execute the event ", d, ".\n", MimeCodecException.GetExceptionText((System.Exception)n), '˦', 719));
-                    (p as FeedElement).An("script", d);
-                    (p as FeedElement).An("type", "error");
-                    (p as FeedElement).An("timestamp", DiagnosticLogger.GetTimestamp());
+                    p.SetAttributeValue("message", ParameterHandlerBase.ConcatStrings<string, string, string, string>("Exception caused when trying to execute the event ", d, ".\n", MimeCodecException.GetExceptionText((System.Exception)n), '˦', 719));
+                    (p as FeedElement).SetAttributeValue("script", d);
+                    (p as FeedElement).SetAttributeValue("type", "error");
+                    (p as FeedElement).SetAttributeValue("timestamp", DiagnosticLogger.GetTimestamp());
                     // This recursive Post is bounded: if it fails again, the script name is now
                     // the logging script and the guard above stops further reports.
                     this.Post(MirorelRequestHandler.LogOperation, p as FeedElement, f);

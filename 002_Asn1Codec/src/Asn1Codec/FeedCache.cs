@@ -188,11 +188,11 @@ namespace Asn1Codec {
                         // usable key is never cached and will look new on every merge.
                         bool valid = false;
                         if (theNode.GetValue("rss:guid") != null) {
-                            ((FeedElement)feed).An("rss:guid", theNode.GetValue("rss:guid"));
+                            ((FeedElement)feed).SetAttributeValue("rss:guid", theNode.GetValue("rss:guid"));
                             valid = true;
                         }
                         if (theNode.GetValue("rss:link") != null && this.MatchByLink) {
-                            ((FeedElement)feed).An("rss:link", theNode.GetValue("rss:link"));
+                            ((FeedElement)feed).SetAttributeValue("rss:link", theNode.GetValue("rss:link"));
                             valid = true;
                         }
                         if (valid) {

@@ -782,7 +782,7 @@ internal sealed class OperationInfo : IItemSink
 
                     if (param.Options != null && param.Options.GetCount() > 0)
                     {
-                        infoElement.An("info:value", param.Options);
+                        infoElement.SetAttributeValue("info:value", param.Options);
                     }
 
                     if (param.Pattern != null)
@@ -833,7 +833,7 @@ internal sealed class OperationInfo : IItemSink
 
                     if (param.Options != null && param.Options.GetCount() > 0)
                     {
-                        infoElement.An("info:value", param.Options);
+                        infoElement.SetAttributeValue("info:value", param.Options);
                     }
 
                     if (param.Pattern != null)
@@ -1555,7 +1555,7 @@ internal sealed class OperationInfo : IItemSink
 
                 if (schema_tables.GetValue(alias.Source) != null)
                 {
-                    tables.An("odatapath:" + alias.Source, schema_tables.GetValue(alias.Source));
+                    tables.SetAttributeValue("odatapath:" + alias.Source, schema_tables.GetValue(alias.Source));
                 }
 
                 // Check # of values expected.
@@ -1617,7 +1617,7 @@ internal sealed class OperationInfo : IItemSink
                     }
                 }
 
-                attr_list_parameter.An(alias.Source, value);
+                attr_list_parameter.SetAttributeValue(alias.Source, value);
             }
             else if (alias.IsRequired)
             {
@@ -1664,7 +1664,7 @@ internal sealed class OperationInfo : IItemSink
                         }
                     }
                 }
-                attr_list_parameter.An(alias.Label, (ObjectStack2)all_values);
+                attr_list_parameter.SetAttributeValue(alias.Label, (ObjectStack2)all_values);
             }
             else
             {
@@ -1675,12 +1675,12 @@ internal sealed class OperationInfo : IItemSink
 
         if (resource_path.Count == 1 && attr_list_parameter.GetValue((string)((ObjectStack2)resource_path).GetAt(0)) == null && schema_tables.ResolveValue("_defaultVALUE", false) != null)
         {
-            tables.An("odatapath:" + ((ObjectStack2)resource_path).GetAt(0), schema_tables.ResolveValue("_defaultVALUE", false));
+            tables.SetAttributeValue("odatapath:" + ((ObjectStack2)resource_path).GetAt(0), schema_tables.ResolveValue("_defaultVALUE", false));
         }
 
         MapInputs(myContext, attr_list_parameter, object_schema, null);
 
-        tables.An("_opname", GetTitle());
+        tables.SetAttributeValue("_opname", GetTitle());
 
         if (title.Length > 0)
         {
@@ -1805,7 +1805,7 @@ internal sealed class OperationInfo : IItemSink
 
                 if (bSet)
                 {
-                    parameters.An(alias.Label, value);
+                    parameters.SetAttributeValue(alias.Label, value);
                 }
             }
             else if (alias.IsRequired)
@@ -1859,7 +1859,7 @@ internal sealed class OperationInfo : IItemSink
                     }
                 }
 
-                parameters.An(alias.Label, (ObjectStack2)value);
+                parameters.SetAttributeValue(alias.Label, (ObjectStack2)value);
             }
             else
             {
@@ -1912,7 +1912,7 @@ internal sealed class OperationInfo : IItemSink
                         }
                     }
 
-                    parameters.An(value, (ObjectStack2)all_values);
+                    parameters.SetAttributeValue(value, (ObjectStack2)all_values);
                 }
             }
         }
@@ -1927,7 +1927,7 @@ internal sealed class OperationInfo : IItemSink
         FeedElement schema = new FeedElement("info_item");
 
         MapInputs(myContext, schema, object_schema, tag);
-        postdata.An("_opname", GetTitle());
+        postdata.SetAttributeValue("_opname", GetTitle());
 
         if (title.Length > 0)
         {
@@ -1980,10 +1980,10 @@ internal sealed class OperationInfo : IItemSink
 
     public void WriteInfoAttributes(FeedElement atomFormatter)
     {
-        atomFormatter.An("info:operation", operationName);
-        atomFormatter.An("info:operation@title", title);
-        atomFormatter.An("info:operation@description", description);
-        atomFormatter.An("info:operation@methods", methods);
+        atomFormatter.SetAttributeValue("info:operation", operationName);
+        atomFormatter.SetAttributeValue("info:operation@title", title);
+        atomFormatter.SetAttributeValue("info:operation@description", description);
+        atomFormatter.SetAttributeValue("info:operation@methods", methods);
 
         if (attributes.GetCount() == 0)
         {
@@ -1999,8 +1999,8 @@ internal sealed class OperationInfo : IItemSink
                 info_ns_uri.Add(ns_uri);
             }
 
-            atomFormatter.An("info:prefix", (ObjectStack2)info_ns_prefix);
-            atomFormatter.An("info:prefix@ns", (ObjectStack2)info_ns_uri);
+            atomFormatter.SetAttributeValue("info:prefix", (ObjectStack2)info_ns_prefix);
+            atomFormatter.SetAttributeValue("info:prefix@ns", (ObjectStack2)info_ns_uri);
 
             //
             // input
@@ -2045,18 +2045,18 @@ internal sealed class OperationInfo : IItemSink
                 input_required.Add("" + param.Verbose);
             }
 
-            atomFormatter.An("info:input@name", input_name);
-            atomFormatter.An("info:input@description", input_description);
-            atomFormatter.An("info:input@default", input_default);
-            atomFormatter.An("info:input@nulldefault", input_nulldefault);
-            atomFormatter.An("info:input@source", input_source);
-            atomFormatter.An("info:input@style", input_style);
-            atomFormatter.An("info:input@group", input_group);
-            atomFormatter.An("info:input@ds:type", input_ds_type);
-            atomFormatter.An("info:input@other", input_other);
-            atomFormatter.An("info:input@alias", input_alias);
-            atomFormatter.An("info:input@key", input_key);
-            atomFormatter.An("info:input@required", input_required);
+            atomFormatter.SetAttributeValue("info:input@name", input_name);
+            atomFormatter.SetAttributeValue("info:input@description", input_description);
+            atomFormatter.SetAttributeValue("info:input@default", input_default);
+            atomFormatter.SetAttributeValue("info:input@nulldefault", input_nulldefault);
+            atomFormatter.SetAttributeValue("info:input@source", input_source);
+            atomFormatter.SetAttributeValue("info:input@style", input_style);
+            atomFormatter.SetAttributeValue("info:input@group", input_group);
+            atomFormatter.SetAttributeValue("info:input@ds:type", input_ds_type);
+            atomFormatter.SetAttributeValue("info:input@other", input_other);
+            atomFormatter.SetAttributeValue("info:input@alias", input_alias);
+            atomFormatter.SetAttributeValue("info:input@key", input_key);
+            atomFormatter.SetAttributeValue("info:input@required", input_required);
 
             //
             // output
@@ -2079,11 +2079,11 @@ internal sealed class OperationInfo : IItemSink
                 input_alias.Add(param.Footer);
             }
 
-            atomFormatter.An("info:output", input_name);
-            atomFormatter.An("info:output@description", input_description);
-            atomFormatter.An("info:output@datatype", input_ds_type);
-            atomFormatter.An("info:output@other", input_other);
-            atomFormatter.An("info:output@alias", input_alias);
+            atomFormatter.SetAttributeValue("info:output", input_name);
+            atomFormatter.SetAttributeValue("info:output@description", input_description);
+            atomFormatter.SetAttributeValue("info:output@datatype", input_ds_type);
+            atomFormatter.SetAttributeValue("info:output@other", input_other);
+            atomFormatter.SetAttributeValue("info:output@alias", input_alias);
         }
         else
         {
@@ -2110,14 +2110,14 @@ internal sealed class OperationInfo : IItemSink
                 input_readonly.Add(param.IsRecursive ? "true" : "false");
             }
 
-            atomFormatter.An("info:attr@name", input_name);
-            atomFormatter.An("info:attr@description", input_description);
-            atomFormatter.An("info:attr@style", input_style);
-            atomFormatter.An("info:attr@xs:type", input_ds_type);
-            atomFormatter.An("info:attr@other", input_other);
-            atomFormatter.An("info:attr@alias", input_alias);
-            atomFormatter.An("info:attr@key", input_key);
-            atomFormatter.An("info:attr@readonly", input_readonly);
+            atomFormatter.SetAttributeValue("info:attr@name", input_name);
+            atomFormatter.SetAttributeValue("info:attr@description", input_description);
+            atomFormatter.SetAttributeValue("info:attr@style", input_style);
+            atomFormatter.SetAttributeValue("info:attr@xs:type", input_ds_type);
+            atomFormatter.SetAttributeValue("info:attr@other", input_other);
+            atomFormatter.SetAttributeValue("info:attr@alias", input_alias);
+            atomFormatter.SetAttributeValue("info:attr@key", input_key);
+            atomFormatter.SetAttributeValue("info:attr@readonly", input_readonly);
         }
     }
 

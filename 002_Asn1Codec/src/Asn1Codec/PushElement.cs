@@ -154,16 +154,16 @@ namespace Asn1Codec
       {
         // The old value is kept so the finally block below can put it back after the operation.
         descBackup = element.item.FindValues("rss:description", false);
-        element.item.An("rss:description", description);
+        element.item.SetAttributeValue("rss:description", description);
       }
       if ((title != null))
       {
         titleBackup = element.item.FindValues("rss:title", false);
-        element.item.An("rss:title", title);
+        element.item.SetAttributeValue("rss:title", title);
       }
       if ((evdefen))
       {
-        element.item.An("_evdefen_description", "true");
+        element.item.SetAttributeValue("_evdefen_description", "true");
       }
       object reset = null;
       if ((element.state.Tertiary != null))
@@ -186,11 +186,11 @@ namespace Asn1Codec
       {
         if ((description != null))
         {
-          element.item.An("rss:description", descBackup as ObjectStack2);
+          element.item.SetAttributeValue("rss:description", descBackup as ObjectStack2);
         }
         if ((title != null))
         {
-          element.item.An("rss:title", titleBackup as ObjectStack2);
+          element.item.SetAttributeValue("rss:title", titleBackup as ObjectStack2);
         }
         if ((reset as FeedElement != null))
         {
