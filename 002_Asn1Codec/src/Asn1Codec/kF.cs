@@ -164,7 +164,7 @@ namespace Asn1Codec
 
 	// Decrypts AES data in counter mode and checks its HMAC footer.
 	
-	internal sealed class AuthenticatedAesStream : OutputStream
+	internal sealed partial class AuthenticatedAesStream : OutputStream
 	{
 		#region Constants
 
@@ -472,14 +472,6 @@ namespace Asn1Codec
 		}
 		#endregion
 
-		internal static bool CheckSuffix<T0, T1>(T1 bufferString, 
-			T0 key, int suff, int offset) 
-			where T0 : class 
-			where T1 : class
-		{ 
-			return ((string)(object)bufferString).EndsWith(
-					(string)(object)key);
-		}
 	}
 	#endregion
 	
