@@ -245,7 +245,7 @@ namespace Asn1Codec
     /// Receives items from a db operation and stores copies with the "db:" prefix removed from
     /// attribute names.
     /// </summary>
-    internal sealed class ItemCollector2 : MIRORELCallback
+    internal sealed partial class ItemCollector2 : MIRORELCallback
     {
         ReadSchema.ReadState state;
 
