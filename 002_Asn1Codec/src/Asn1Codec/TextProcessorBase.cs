@@ -229,43 +229,43 @@ namespace Asn1Codec
         /// </summary>
         protected internal virtual string ReadConfigValue(ConnectionOptions7 option)
         {
-            if (option.M("UsePlatformSecurityAPI"))
+            if (option.MatchesName("UsePlatformSecurityAPI"))
             {
-                if (option.a())
+                if (option.IsBare())
                 {
                     return "" + UsePlatformSecurityApi;
                 }
-                UsePlatformSecurityApi = option.U();
+                UsePlatformSecurityApi = option.ParseBool();
             }
-            else if (option.M("UseManagedSecurityAPI"))
+            else if (option.MatchesName("UseManagedSecurityAPI"))
             {
-                if (option.a())
+                if (option.IsBare())
                 {
                     return "" + !UsePlatformSecurityApi;
                 }
                 // UseManagedSecurityAPI is the inverse view of the same flag, so setting either
                 // overwrites the other.
-                UsePlatformSecurityApi = !option.U();
+                UsePlatformSecurityApi = !option.ParseBool();
             }
-            else if (option.M("charset") || option.M("encoding"))
+            else if (option.MatchesName("charset") || option.MatchesName("encoding"))
             {
-                if (option.a())
+                if (option.IsBare())
                 {
                     return this.GetCharset();
                 }
-                this.SetCharset(option.w());
+                this.SetCharset(option.GetValue());
             }
-            else if (option.M("charsetmode"))
+            else if (option.MatchesName("charsetmode"))
             {
-                if (option.a())
+                if (option.IsBare())
                 {
                     return "" + this.GetBufferSize();
                 }
-                this.SetBufferSize(option.H());
+                this.SetBufferSize(option.ParseInt());
             }
             else
             {
-                throw new MimeCodecException(ErrorArgumentInvalid, "Unknown config property name \"" + option.d() + "\".");
+                throw new MimeCodecException(ErrorArgumentInvalid, "Unknown config property name \"" + option.GetName() + "\".");
             }
             return "";
 		}

@@ -275,81 +275,81 @@ namespace Asn1Codec
 
 		protected internal override string ReadConfigValue(ConnectionOptions7 option)
 		{
-			if (option.M("IgnoreBadAttributePrefixes"))
+			if (option.MatchesName("IgnoreBadAttributePrefixes"))
 			{
-				if (!option.a())
+				if (!option.IsBare())
 				{
 					return ColumnVisitor.ConcatToString<object, object>("", GetCharset(), 902, 970);
 				}
-				SetIgnoreAttributePrefixes(option.U());
+				SetIgnoreAttributePrefixes(option.ParseBool());
 			}
-			else if (option.M("IgnoreBadElementPrefixes"))
+			else if (option.MatchesName("IgnoreBadElementPrefixes"))
 			{
-				if (!option.a())
+				if (!option.IsBare())
 				{
 					return ColumnVisitor.ConcatToString<object, object>("", GetBufferSize(), 1018, 950);
 				}
-				SetKeepText(option.U());
+				SetKeepText(option.ParseBool());
 			}
-			else if (option.M("CacheContent"))
+			else if (option.MatchesName("CacheContent"))
 			{
-				if (!option.a())
+				if (!option.IsBare())
 				{
 					return ColumnVisitor.ConcatToString<object, object>("", HasContentCapture(), 854, 794);
 				}
-				SetContentCapture(option.U());
+				SetContentCapture(option.ParseBool());
 			}
-			else if (option.M("HTMLComments"))
+			else if (option.MatchesName("HTMLComments"))
 			{
-				if (!option.a())
+				if (!option.IsBare())
 				{
 					return ColumnVisitor.ConcatToString<object, object>("", htmlComments, 264, 324);
 				}
-				htmlComments = option.U();
+				htmlComments = option.ParseBool();
 			}
-			else if (option.M("ResolveXPathOnSet"))
+			else if (option.MatchesName("ResolveXPathOnSet"))
 			{
-				if (!option.a())
+				if (!option.IsBare())
 				{
 					return ColumnVisitor.ConcatToString<object, object>("", resolveXPathOnSet, 589, 513);
 				}
-				resolveXPathOnSet = option.U();
+				resolveXPathOnSet = option.ParseBool();
 			}
-			else if (option.M("CustomNamespace"))
+			else if (option.MatchesName("CustomNamespace"))
 			{
-				if (!option.a())
+				if (!option.IsBare())
 				{
 					return "";
 				}
-				AddCustomNamespaces(option.i());
+				AddCustomNamespaces(option.GetValue());
 			}
-			else if (option.M("PreserveWhitespace"))
+			else if (option.MatchesName("PreserveWhitespace"))
 			{
-				if (!option.a())
+				if (!option.IsBare())
 				{
 					return ColumnVisitor.ConcatToString<object, object>("", preserveWhitespace, 112, 60);
 				}
-				preserveWhitespace = option.U();
+				preserveWhitespace = option.ParseBool();
 			}
-			else if (option.M("ErrorOnEmptyAttr"))
+			else if (option.MatchesName("ErrorOnEmptyAttr"))
 			{
-				if (!option.a())
+				if (!option.IsBare())
 				{
 					return ColumnVisitor.ConcatToString<object, object>("", IsEnabled, 887, 827);
 				}
-				IsEnabled = option.U();
+				IsEnabled = option.ParseBool();
 			}
-			else if (option.M("HasXPath") && !option.a())
+			else if (option.MatchesName("HasXPath") && !option.IsBare())
 			{
-				return ColumnVisitor.ConcatToString<object, object>("", IsValidXPath(option.i()), 613, 553);
+				return ColumnVisitor.ConcatToString<object, object>("", IsValidXPath(option.GetValue()), 613, 553);
 			}
-			else if (option.M("CheckPendingException"))
+			else if (option.MatchesName("CheckPendingException"))
 			{
-				if (!option.a())
+				if (!option.IsBare())
 				{
 					return string.Concat("", checkPendingException);
 				}
-				checkPendingException = option.U();
+				checkPendingException = option.ParseBool();
 			}
 			else
 			{
