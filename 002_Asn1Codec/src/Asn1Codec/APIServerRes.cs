@@ -12,7 +12,7 @@ namespace Asn1Codec {
 
         public FirstTag(PathNode2 rst_elem) {
             m_rst_info = rst_elem;
-            SessionHelper.ValidateParent(m_rst_info.GetParent());
+            SessionHelper.CreateKeyword(m_rst_info.GetParent());
             bool is_valid_parent = m_rst_info.GetParent().tag is MirorelCallKeyword || m_rst_info.GetParent().tag is EnumKeyword;
             if (! is_valid_parent) {
                 throw new SourceSyntaxException("mirorel:first", "mirorel:first can only be within mirorel:call or mirorel:enum.", m_rst_info);
@@ -467,7 +467,7 @@ namespace Asn1Codec {
         public ImportTag(PathNode2 rst_elem) {
             this.context = rst_elem;
             this.m_lib = this.context.owner.LibraryPath;
-            SessionHelper.ValidateParent(rst_elem.GetParent());
+            SessionHelper.CreateKeyword(rst_elem.GetParent());
             ArrayListEnumerator cursor = (ArrayListEnumerator)this.context.conditions.CreateCursor();
             bool is_clover_attr;
             while (cursor.HasNext()) {

@@ -55,7 +55,7 @@ namespace Asn1Codec
 			this.xmlTR = xmlTR;
 			sourcePath = xmlTR.owner.bkn;
 
-			SessionHelper.Y(xmlTR.GetParent());
+			SessionHelper.CreateKeyword(xmlTR.GetParent());
 			if (string.Equals(xmlTR.GetParent().GetNamespaceValue(), "script", StringComparison.OrdinalIgnoreCase) == false) {
 				throw new SourceSyntaxException("mirorel:cache", "Only results of a script can be cached, mirorel:cache cannot be a child of " + xmlTR.GetParent().GetDotNetVersionLabel() + ".", this.xmlTR);
 			}

@@ -43,7 +43,7 @@ namespace Asn1Codec
         {
             element = node;
             matchMode.Value = 0;
-            SessionHelper.ValidateParent(element.GetParent());
+            SessionHelper.CreateKeyword(element.GetParent());
             if (!MelmeTro.unauth_rst.StringsEqual<string, string>(element.GetParent().GetDotNetVersionLabel(), "mirorel:select", 853, 808))
             {
                 throw new SourceSyntaxException("mirorel:case", MessageFormatter.Concat<string, string, string>("mirorel:case cannot be within ", element.GetParent().GetDotNetVersionLabel(), ".", 'ͱ', 861), element);

@@ -62,7 +62,7 @@ namespace Asn1Codec
             errorVariableName = null;
             state.Handler = node;
             state.Enabled = false;
-            SessionHelper.ValidateParent(state.Handler.GetParent());
+            SessionHelper.CreateKeyword(state.Handler.GetParent());
 
             bool allowed = MelmeTro.unauth_rst.StringsEqual<string, string>(state.Handler.GetParent().GetNamespaceValue(), "call", 117, 8)
                 || MelmeTro.unauth_rst.StringsEqual<string, string>(state.Handler.GetParent().GetNamespaceValue(), "try", 539, 614)

@@ -9,7 +9,7 @@ namespace Asn1Codec {
 
         public FinallyStatement(PathNode2 c) {
             this.node = c;
-            SessionHelper.Y(this.node.GetParent());
+            SessionHelper.CreateKeyword(this.node.GetParent());
 
             // mirorel:finally is allowed only directly under call, try, render or script; any other
             // parent fails when the tag is built.

@@ -25,7 +25,7 @@ namespace Asn1Codec
             string @restrictrole = "";
 
             TypedHashtable<string, string> @others = new();
-            SessionHelper.Y(pending.Handler.GetParent());
+            SessionHelper.CreateKeyword(pending.Handler.GetParent());
             ArrayListEnumerator extensions2 = (ArrayListEnumerator)pending.Handler.conditions.N();
             while (extensions2.HasNext())
             {

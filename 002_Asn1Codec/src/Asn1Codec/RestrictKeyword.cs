@@ -65,7 +65,7 @@ internal sealed class RestrictKeyword : ElementBase, IConditional {
             if (this.Mode == TopLevel)
             {
                 // test for correct location of this restrict.
-                SessionHelper.Y(hb.GetParent());
+                SessionHelper.CreateKeyword(hb.GetParent());
                 
                 if (!(hb.GetParent().tag is KeywordBase))
                 {

@@ -222,7 +222,7 @@ namespace Asn1Codec {
                 object printNode;
                 printNode = new PathNode2(declaringType, "http://www.melmetro.com/ns?BeldeVio/v2/", "mirorel:print", "mirorel", "print", new ObjectStack2(), new ObjectStack2(), -1, -1, parser, parser.lineNumber);
                 ((PathNode2)printNode).textBuffer.Append(textToPrint);
-                SessionHelper.Y((PathNode2)printNode);
+                SessionHelper.CreateKeyword((PathNode2)printNode);
 
                 declaringType.AppendChild((PathNode2)printNode);
 
@@ -262,7 +262,7 @@ namespace Asn1Codec {
             declaringType = parser.rootNode;
             try
             {
-                SessionHelper.Y(declaringType);
+                SessionHelper.CreateKeyword(declaringType);
 
                 // Clearing the handler makes sure text after a closed tag starts a new print node
                 // and is not merged into one that came before the tag.
@@ -307,7 +307,7 @@ namespace Asn1Codec {
                 // The comment text is printed back inside its delimiters, so it stays in the
                 // output.
                 printNode.textBuffer.Append("<!" + script + ">");
-                SessionHelper.Y(printNode);
+                SessionHelper.CreateKeyword(printNode);
 
                 declaringType.AppendChild(printNode);
             } catch (MIRORELException e) {
@@ -333,7 +333,7 @@ namespace Asn1Codec {
 
                 printNode = new PathNode2(declaringType, "http://www.melmetro.com/ns?BeldeVio/v2/", "mirorel:print", "mirorel", "print", new ObjectStack2(), new ObjectStack2(), -1, -1, parser, parser.lineNumber);
                 printNode.textBuffer.Append("<?" + script + "?>");
-                SessionHelper.Y(printNode);
+                SessionHelper.CreateKeyword(printNode);
 
                 declaringType.AppendChild(printNode);
             } catch (MIRORELException e) {

@@ -21,7 +21,7 @@ namespace Asn1Codec
         public SelectElement2(PathNode2 node)
         {
             this.node = node;
-            SessionHelper.Y(this.node.GetParent());
+            SessionHelper.CreateKeyword(this.node.GetParent());
             if (!MelmeTro.unauth_rst.StringsEqual<string, string>(this.node.GetParent().GetDotNetVersionLabel(), "mirorel:select", 675, 734))
             {
                 throw new SourceSyntaxException("mirorel:default", MessageFormatter.y<string, string, string>("mirorel:default cannot be a child of ", this.node.GetParent().GetDotNetVersionLabel(), ".", 'ʭ', 641), this.node);

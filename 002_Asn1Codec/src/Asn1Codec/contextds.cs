@@ -237,7 +237,7 @@ namespace Asn1Codec {
 
 		public ElseHandler(PathNode2 icmd) {
 			ri = icmd;
-			SessionHelper.Y(ri.GetParent());
+			SessionHelper.CreateKeyword(ri.GetParent());
 			// An else block is only valid directly under an if, match, call or restrict element,
 			// and it takes no attributes; both are checked when the tree is built so the error
 			// points at the source node.
