@@ -441,7 +441,7 @@ internal sealed class UnsetElement : ElementBase
             System.ICloneable j = null;
             if (d.item != null)
             {
-                h = f.TryFindItem(d.item.Render(f));
+                h = f.FindItem(d.item.Render(f));
             }
             else
             {
@@ -457,7 +457,7 @@ internal sealed class UnsetElement : ElementBase
                 int k = ResponseState.FindCharIndex<string>((string)j, '.', '͑', 'ͭ');
                 if (k != -1)
                 {
-                    h = f.TryFindItem(ByteConverter.Substring(j as string, 0, k));
+                    h = f.FindItem(ByteConverter.Substring(j as string, 0, k));
                     j = ByteConverter.SubstringFrom(j as string, k + 1);
                 }
             }
@@ -604,7 +604,7 @@ internal sealed class ValidateElement : ElementBase
             if (c.itemName != null)
             {
                 h = c.itemName.Render(d);
-                j = d.TryFindItem((string)h);
+                j = d.FindItem((string)h);
             }
             if (c.attrName != null)
             {
@@ -615,7 +615,7 @@ internal sealed class ValidateElement : ElementBase
                 if (k >= 0)
                 {
                     h = ByteConverter.Substring((object)f as string, 0, k);
-                    j = d.TryFindItem((string)h);
+                    j = d.FindItem((string)h);
                     f = ByteConverter.SubstringFrom((string)f, k + 1);
                 }
                 else if (c.itemName == null)

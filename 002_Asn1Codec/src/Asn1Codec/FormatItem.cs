@@ -46,7 +46,7 @@ namespace Asn1Codec
 							}
 							// The source template is rendered again for the lookup and for the
 							// error text, so any side effects run once per render.
-							obj3 = c.TryFindItem(this.sourceFormatter.Render(c));
+							obj3 = c.FindItem(this.sourceFormatter.Render(c));
 							if (obj3 == null)
 							{
 								throw new SourceSyntaxException("mirorel:format", string.Concat(new string[]

@@ -80,7 +80,7 @@ internal sealed class MapDirective : ElementBase
     object input = d.FindItem(c.scope.InputSet.Render(d));
     if ((FeedElement) input == null)
       throw new SourceSyntaxException("mirorel:map", MessageFormatter.Concat<string, string, string>("The input item ", c.scope.InputSet.Render(d), " could not be found.", '&', 10), c.scope.Tag);
-    object output = d.CreateNamedItem(c.target.Render(d));
+    object output = d.GetOrAddItem(c.target.Render(d));
     // The parsed map is cached and reparsed only when the map text is built at runtime.
     if (c.mapString == null || c.scope.OutputSet.IsRuntime())
     {

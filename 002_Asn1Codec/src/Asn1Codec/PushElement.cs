@@ -90,7 +90,7 @@ namespace Asn1Codec
       {
         // A named item must exist in the context. Otherwise the push fails and the message names
         // the item.
-        element.item = (context.TryFindItem(element.itemName.Render(context)));
+        element.item = (context.FindItem(element.itemName.Render(context)));
         if ((element.item == null))
         {
           throw new SourceSyntaxException("mirorel:push", MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("No such item ", element.itemName.Render(context), 784, '\u0329'), element.node);
@@ -168,7 +168,7 @@ namespace Asn1Codec
       object reset = null;
       if ((element.state.Tertiary != null))
       {
-        reset = context.TryFindItem(element.state.Tertiary.Render(context));
+        reset = context.FindItem(element.state.Tertiary.Render(context));
       }
       // A meta item is pushed only when it resolves to a FeedElement. The finally block pops it
       // under the same test, which keeps the item stack balanced.

@@ -33,7 +33,8 @@ namespace Asn1Codec
 
 		private readonly MirorelRequestHandler host;
 		private FormatterLoader registry = new FormatterLoader();
-		private Hashtable items = new Hashtable();
+		/// <summary>The request's named items, by lower-cased name.</summary>
+		public ObjectHashtable itemTable = new ObjectHashtable();
 		private Hashtable objects = new Hashtable();
 		private Stack sources = new Stack();
 		private Stack inputs = new Stack();
@@ -54,9 +55,9 @@ namespace Asn1Codec
 			FeedElement inputItem = new FeedElement(InputItemName);
 			FeedElement metaItem = new FeedElement(MetaItemName);
 			FeedElement outputItem = new FeedElement(OutputItemName);
-			items[InputItemName] = inputItem;
-			items[MetaItemName] = metaItem;
-			items[OutputItemName] = outputItem;
+			itemTable[InputItemName] = inputItem;
+			itemTable[MetaItemName] = metaItem;
+			itemTable[OutputItemName] = outputItem;
 			PushSource(outputItem);
 			PushInput(inputItem);
 			PushItem(metaItem);
@@ -97,7 +98,7 @@ namespace Asn1Codec
 
 		public FeedElement FindItem(string name)
 		{
-			return name == null ? null : (FeedElement)items[name.ToLower()];
+			return name == null ? null : (FeedElement)itemTable[name.ToLower()];
 		}
 
 		public FeedElement GetOrAddItem(string name)
@@ -106,9 +107,47 @@ namespace Asn1Codec
 			if (item == null)
 			{
 				item = new FeedElement(name);
-				items[name.ToLower()] = item;
+				itemTable[name.ToLower()] = item;
 			}
 			return item;
+		}
+
+		public ObjectHashtable GetItemTable()
+		{
+			return itemTable;
+		}
+
+		/// <summary>Drops the named item from the request.</summary>
+		public void DeleteItem(string name)
+		{
+			if (name != null)
+				itemTable.Remove(name.ToLower());
+		}
+
+		/// <summary>The first of name, name1, name2, ... that no item of the request has yet.</summary>
+		public string NextFreeName(string name)
+		{
+			string free = name;
+			for (int i = 1; FindItem(free) != null; i++)
+				free = name + i;
+			return free;
+		}
+
+		/// <summary>The stream the script writes its output to.</summary>
+		public OutputStream GetBuffer()
+		{
+			return source;
+		}
+
+		/// <summary>Sends the script's output to another stream from now on (a cache tee, a capture buffer).</summary>
+		public void SetBuffer(OutputStream buffer)
+		{
+			source = buffer;
+		}
+
+		public OutputStream GetInputBuffer()
+		{
+			return inputBuffer;
 		}
 
 		public FeedElement CreateItem()
@@ -271,7 +310,7 @@ namespace Asn1Codec
 				throw new MIRORELException("newCleanContext", "Callback can't be null.");
 			RequestContext copy = new RequestContext(host, callback, input, output);
 			FeedElement meta = PeekItem();
-			copy.items[MetaItemName] = meta;
+			copy.itemTable[MetaItemName] = meta;
 			copy.PopItem();
 			copy.PushItem(meta);
 			foreach (DictionaryEntry entry in objects)

@@ -50,7 +50,7 @@ namespace Asn1Codec {
 			// The value of a named item is rendered as a comma-separated list of its attributes in
 			// sorted order: single values as "name=value", repeated values as "name#1=a,name#2=b".
 			// Null values are written as empty, and an unknown item gives "".
-			FeedElement tableschema = (FeedElement)ctx.TryFindItem(Name);
+			FeedElement tableschema = (FeedElement)ctx.FindItem(Name);
 
 
 			string cols = "";
