@@ -481,7 +481,7 @@ internal sealed class UnsetElement : ElementBase
                 // itself stays.
                 if ((string)j != null)
                 {
-                    (h as FeedElement).ys(j as string);
+                    (h as FeedElement).RemoveAttribute(j as string);
                 }
                 else if (d.item != null)
                 {

@@ -189,7 +189,7 @@ namespace Asn1Codec
 			{
 				throw new ReadOnlyItemException();
 			}
-			node.ys(attrPrefix);
+			node.RemoveAttribute(attrPrefix);
 		}
 
 		/// <summary>
@@ -215,11 +215,11 @@ namespace Asn1Codec
 			FeedElement source = other.GetNode();
 			// Copying requires both items to be of the same kind, vector or not; XOR is true
 			// exactly when they differ.
-			if (source.h() ^ item.IsVectorItem())
+			if (source.IsHashBased() ^ item.IsVectorItem())
 			{
 				throw new MIRORELException("mirorel:item", "You can only copy from similar items.");
 			}
-			if (source.h())
+			if (source.IsHashBased())
 			{
 				// The key index and values are set first, and then the source entries are appended
 				// to the target list.
@@ -410,7 +410,7 @@ namespace Asn1Codec
 				attr = prefix + ":" + attr;
 			}
 
-			if (node.h())
+			if (node.IsHashBased())
 			{
 				node.nG(attr, value, index);
 			}
@@ -548,7 +548,7 @@ namespace Asn1Codec
 		/// </summary>
 		public bool IsVectorItem()
 		{
-			bool vector = node.h();
+			bool vector = node.IsHashBased();
 			return vector;
 		}
 

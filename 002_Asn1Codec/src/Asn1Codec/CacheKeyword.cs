@@ -201,7 +201,7 @@ namespace Asn1Codec
 						if (items.GetCount() > 0) {
 							x.PeekItem().nb((FeedElement) items.GetAt(0), false);
 							for (int n = 1; n < items.GetCount(); n++) {
-								x.PeekSource().ys("*");
+								x.PeekSource().RemoveAttribute("*");
 								x.PeekSource().nb((FeedElement) items.GetAt(n), false);
 								x.NotifyOperation(x.PeekSource());
 							}

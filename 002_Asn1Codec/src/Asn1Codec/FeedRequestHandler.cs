@@ -58,14 +58,14 @@ namespace Asn1Codec {
 			// called on the original item.
 			if (context.output.t) {
 				projected = FeedElement.x(item, false);
-				item.ys("*");
+				item.RemoveAttribute("*");
 			}
 			if (this.sink != null) {
 				// Without a projected element, the item is copied into a new element so that later
 				// changes to the item do not alter the stored row.
 				if (projected is FeedElement == false) {
 					FeedElement newp = new FeedElement();
-					if (item.h()) {
+					if (item.IsHashBased()) {
 						newp.J(true);
 					}
 					newp.nb(item, false);

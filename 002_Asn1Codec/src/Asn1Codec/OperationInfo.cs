@@ -754,7 +754,7 @@ internal sealed class OperationInfo : IItemSink
             {
                 for (int i = 0; i < attributes.GetCount(); i++)
                 {
-                    infoElement.ys("*");
+                    infoElement.RemoveAttribute("*");
 
                     CompileOptions param = (CompileOptions)attributes.GetAt(i);
 
@@ -811,7 +811,7 @@ internal sealed class OperationInfo : IItemSink
             {
                 for (int i = 0; i < inputs.GetCount(); i++)
                 {
-                    infoElement.ys("*");
+                    infoElement.RemoveAttribute("*");
 
                     CompileOptions param = (CompileOptions)inputs.GetAt(i);
 
@@ -864,7 +864,7 @@ internal sealed class OperationInfo : IItemSink
                 {
                     for (int i = 0; i < prefixes.GetCount(); i++)
                     {
-                        infoElement.ys("*");
+                        infoElement.RemoveAttribute("*");
 
                         string prefix = (string)prefixes.GetAt(i);
                         string namespaceURI = (string)namespaces.GetAt(i);
@@ -881,7 +881,7 @@ internal sealed class OperationInfo : IItemSink
                     for (int i = 0; i < outputs.GetCount(); i++)
                     {
                         int index = 0;
-                        infoElement.ys("*");
+                        infoElement.RemoveAttribute("*");
 
                         CompileOptions param = (CompileOptions)outputs.GetAt(i);
 
