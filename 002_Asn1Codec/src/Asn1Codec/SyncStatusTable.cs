@@ -5,7 +5,7 @@ using System.Data.Common;
 
 namespace Asn1Codec
 {
-	public class SyncStatusTable
+	public partial class SyncStatusTable
 	{
 		internal sealed class ColumnValue
 		{
@@ -754,10 +754,6 @@ namespace Asn1Codec
 			SqlCriteria criteria = new SqlCriteria(new SqlGeneralColumn("TableName"), ComparisonType.EQUAL, new SqlValueExpression(SqlValueType.STRING, d));
 			builder.SetCriteria(criteria);
 			return builder.Build();
-		}
-		internal static string SubstringFrom<T0>(T0 value, int start, short first, short second) where T0 : class
-		{
-			return ((string)(object)value).Substring(start);
 		}
 		internal static void DisposeStream<T0>(T0 stream, short first, int second) where T0 : System.IO.Stream
 		{
