@@ -8,7 +8,7 @@ namespace MelmeTro.help.odata {
   using nsoftware.Sys.Format;
   using Asn1Codec;
   
-  internal sealed class pg_apiformathtml_rst : KeywordBase, IMirorelPage {
+  internal sealed partial class pg_apiformathtml_rst : KeywordBase, IMirorelPage {
     public pg_apiformathtml_rst() : 
         base(null, null, null, "*") {
     }
@@ -76,12 +76,5 @@ namespace MelmeTro.help.odata {
       KeywordBase.B(this, ctx);
     }
 
-    /// <summary>
-    /// Returns the smaller of first and second. For example, 7 and 3 give 3. The third and fourth
-    /// parameters do not affect the result.
-    /// </summary>
-    internal static int MinimumOf(int first, int second, int unused, char marker) {
-      return Math.Min(first, second);
-    }
   }
 }
