@@ -7,18 +7,6 @@ namespace Asn1Codec
 	/// </summary>
 	internal sealed class DsaEncodedKey : DsaKeyBase2
 	{
-		internal sealed class ParseState
-		{
-			internal bool IsValid;
-			internal string Label;
-			internal string Header;
-			internal string Footer;
-			internal FormatParser FirstBlock;
-			internal FormatParser SecondBlock;
-			internal FormatParser ThirdBlock;
-			internal ContextAction FirstSpan;
-			internal ContextAction SecondSpan;
-		}
 		internal DsaEncodedKey(byte[] obj, string pstring)
 		{
 			try

@@ -46,7 +46,7 @@ sealed internal class MirorelCallKeyword : ElementBase, IConditional, DateBound 
 	protected internal FeedElement InputReference;
 	protected internal FormatParser InputItem;
 	protected internal int ItemCount;
-	protected internal SSh LastBlock; // last
+	protected internal LastKeyword LastBlock; // last
 
 	protected internal int ParentIndex;
 
@@ -103,7 +103,20 @@ sealed internal class MirorelCallKeyword : ElementBase, IConditional, DateBound 
 	private ContextAction onLast; // onLast delegate
 	private ErrorHandler onError; // onError delagate
 
-	private DsaEncodedKey.ParseState options;
+	internal sealed class ParseState
+	{
+		internal bool IsValid;
+		internal string Label;
+		internal string Header;
+		internal string Footer;
+		internal FormatParser FirstBlock;
+		internal FormatParser SecondBlock;
+		internal FormatParser ThirdBlock;
+		internal ContextAction FirstSpan;
+		internal ContextAction SecondSpan;
+	}
+
+	private ParseState options;
 
 	/// <summary>
 	/// Builds the keyword from its script attributes. Attributes with an empty value are skipped,
@@ -111,7 +124,7 @@ sealed internal class MirorelCallKeyword : ElementBase, IConditional, DateBound 
 	/// has been read.
 	/// </summary>
 	public MirorelCallKeyword(PathNode2 j) {
-		options = new DsaEncodedKey.ParseState();
+		options = new ParseState();
 
 		MetaVariableName = null;
 		OutputVariableName = null;
@@ -510,7 +523,7 @@ sealed internal class MirorelCallKeyword : ElementBase, IConditional, DateBound 
 		if (onLast != null) {
 			onLast.Invoke(j);
 		} else if (LastBlock != null) {
-			LastBlock.yL(j);
+			LastBlock.Execute(j);
 		}
 	}
 	
@@ -518,7 +531,7 @@ sealed internal class MirorelCallKeyword : ElementBase, IConditional, DateBound 
 		if (options.FirstSpan != null) {
 			options.FirstSpan.Invoke(j);
 		} else if (ElseBlock != null) {
-			ElseBlock.yL(j);
+			ElseBlock.Execute(j);
 		}
 	}
 	
@@ -540,7 +553,7 @@ sealed internal class MirorelCallKeyword : ElementBase, IConditional, DateBound 
 				while (((ArrayListEnumerator) cursor).HasNext()) {
 					child = (ElementBase) ((PathNode2) ((ArrayListEnumerator) cursor).Next()).tag;
 					if (child != null) {
-						child.yL(j);
+						child.Execute(j);
 					}
 				}
 			}
@@ -1009,7 +1022,7 @@ sealed internal class MirorelCallKeyword : ElementBase, IConditional, DateBound 
 			FirstBlock = (FirstTag) j.tag;
 		} else if (j.tag is SSh) {
 			ParentNode.RemoveChild(j);
-			LastBlock = (SSh) j.tag;
+			LastBlock = (LastKeyword) j.tag;
 		} else if (j.tag is FinallyStatement) {
 			if (FinallyScript == null) {
 				FinallyScript = (FinallyStatement) j.tag;
@@ -1039,7 +1052,7 @@ sealed internal class MirorelCallKeyword : ElementBase, IConditional, DateBound 
 	/// Constructor used when the call made to mirorel:call is made from a dynamic class itself.
 	/// </summary>
 	public MirorelCallKeyword(String op, String input, String output, String meta, String returnItem, String format, String feed, String page, String ignorePrefix, String user, String authToken, String httpMethod, String password, String separator, String httpHeaders, String authType, String pageSize, String workingDirectory, String fileBeingParsed, String proxyHost, String proxyPort, String proxyUser, String proxyPassword, String proxyAuthType, String proxySslType, bool silent, ContextAction first, ContextAction children, ContextAction last, ContextAction otherwise, ErrorHandler error) {
-		options = new DsaEncodedKey.ParseState();
+		options = new ParseState();
 
 		MetaVariableName = null;
 		OutputVariableName = null;
@@ -1249,7 +1262,7 @@ sealed internal class MirorelCallKeyword : ElementBase, IConditional, DateBound 
 				while (((ArrayListEnumerator) cursor).HasNext()) {
 					child = (ElementBase) ((PathNode2) ((ArrayListEnumerator) cursor).Next()).tag;
 					if (child != null) {
-						child.yp(j);
+						child.Compile(j);
 					}
 				}
 
@@ -1262,7 +1275,7 @@ sealed internal class MirorelCallKeyword : ElementBase, IConditional, DateBound 
 			// execLast
 			if (LastBlock != null) {
 				j.Write("/*@*/protected void execLast/*@*//*#, delegate#*/(MIRORELIntContext ").Write(j.DeclareContextVariable()).Write(") throws MIRORELException {").NewLine().Indent();
-				LastBlock.yp(j);
+				((ElementBase)LastBlock).Compile(j);
 				j.Outdent().Write("}").NewLine();
 				j.ReleaseContextVariable();
 			} else {
@@ -1272,7 +1285,7 @@ sealed internal class MirorelCallKeyword : ElementBase, IConditional, DateBound 
 			// execElse
 			if (ElseBlock != null) {
 				j.Write("/*@*/protected void execElse/*@*//*#, delegate#*/(MIRORELIntContext ").Write(j.DeclareContextVariable()).Write(") throws MIRORELException {").NewLine().Indent();
-				ElseBlock.yp(j);
+				ElseBlock.Compile(j);
 				j.Outdent().Write("}").NewLine();
 				j.ReleaseContextVariable();
 			} else {
@@ -1336,13 +1349,6 @@ sealed internal class MirorelCallKeyword : ElementBase, IConditional, DateBound 
 		}
 	}
 
-	internal sealed class CallState {
-		internal WebDavResource Resource;
-		internal RecordListener Listener;
-
-		internal CallState() {
-		}
-	}
 
 }
 }

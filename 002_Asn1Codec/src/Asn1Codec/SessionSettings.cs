@@ -22,7 +22,15 @@ namespace Asn1Codec
 		public const int RedirectAlways = 1;
 		public const int RedirectSameScheme = 2;
 
-		private MirorelCallKeyword.CallState state;
+		internal sealed class CallState {
+			internal WebDavResource Resource;
+			internal RecordListener Listener;
+
+			internal CallState() {
+			}
+		}
+
+		private CallState state;
 
 		public SessionSettings() : this(null)
 		{
@@ -30,7 +38,7 @@ namespace Asn1Codec
 
 		public SessionSettings(RecordListener listener)
 		{
-			state = new MirorelCallKeyword.CallState();
+			state = new CallState();
 			state.Client = null;
 			state.Listener = listener;
 			try
