@@ -12,6 +12,7 @@ namespace Asn1Codec {
 sealed internal class MirorelCallKeyword : ElementBase, IConditional, DateBound {
 		void DateBound.WriteEntry(RequestContext j, FeedElement ac) { this.EmitItem(j, ac); }
 		void ElementBase.Compile(CodeBuilder j) { this.GenerateCode(j); }
+		void IConditional.Apply(PathNode2 j) { this.RegisterChild(j); }
 
 	/// <summary>
 	/// Page size used when a page is requested without a usable pagesize; Initialize writes the
