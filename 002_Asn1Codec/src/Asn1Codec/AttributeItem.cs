@@ -121,7 +121,7 @@ namespace Asn1Codec
 			{
 				name = prefix + ":" + name;
 			}
-			node.nV(name, value);
+			node.SetAttributeValue(name, value);
 		}
 
 		/// <summary>
@@ -141,7 +141,7 @@ namespace Asn1Codec
 			{
 				name = prefix + ":" + name;
 			}
-			node.g(name, value);
+			node.AssignAttributeValues(name, value);
 		}
 
 		/// <summary>
@@ -223,10 +223,10 @@ namespace Asn1Codec
 			{
 				// The key index and values are set first, and then the source entries are appended
 				// to the target list.
-				node.x(source.P());
-				node.GI(source.N());
-				ObjectStack2 target = (ObjectStack2)node.yp();
-				ObjectStack2 values = source.yp() as ObjectStack2;
+				node.SetKeyTable(source.GetKeyTable());
+				node.SetValues(source.GetValues());
+				ObjectStack2 target = (ObjectStack2)node.GetValueList();
+				ObjectStack2 values = source.GetValueList() as ObjectStack2;
 				// Copying a vector item onto one that shares the same value list would add its
 				// entries to itself, so that case is skipped.
 				if (target != values)
@@ -239,7 +239,7 @@ namespace Asn1Codec
 			}
 			else
 			{
-				node.nb(source, true);
+				node.MergeChildren(source, true);
 			}
 		}
 
@@ -250,7 +250,7 @@ namespace Asn1Codec
 		/// <return>the index of an attribute.</return>
 		public int GetAttrIndex(string attr)
 		{
-			int index = node.w(attr);
+			int index = node.GetKeyIndex(attr);
 			return index;
 		}
 
@@ -263,7 +263,7 @@ namespace Asn1Codec
 		{
 
 			// Return the string values.
-			object value = node.nk(attr, rawValues);
+			object value = node.ResolveValue(attr, rawValues);
 			return (string)value;
 		}
 
@@ -277,7 +277,7 @@ namespace Asn1Codec
 		{
 			// Callers count values from 0, and the underlying node counts from 1, so index 0 reads
 			// value 1.
-			object value = node.Z(attr, rawValues, index + 1);
+			object value = node.ResolveValueAt(attr, rawValues, index + 1);
 
 			return value as string;
 		}
@@ -289,7 +289,7 @@ namespace Asn1Codec
 		/// <return>the value of an attribute.</return>
 		public string GetAttr(int index)
 		{
-			object value = node.Q(index);
+			object value = node.GetValueByIndex(index);
 
 			return value as string;
 		}
@@ -302,7 +302,7 @@ namespace Asn1Codec
 		/// <return>the value of an attribute.</return>
 		public string GetAttr(int index, int valueIndex)
 		{
-			object value = node.nk(index, valueIndex);
+			object value = node.GetValueByPosition(index, valueIndex);
 			return (string)value;
 		}
 
@@ -313,7 +313,7 @@ namespace Asn1Codec
 		/// <return>the count of values of an attribute.</return>
 		public int GetAttrCount(string attr)
 		{
-			int count = node.ns(attr, rawValues);
+			int count = node.CountAttributeValues(attr, rawValues);
 			return count;
 		}
 
@@ -324,7 +324,7 @@ namespace Asn1Codec
 		/// <return>the count of values of an attribute.</return>
 		public int GetAttrCount(int index)
 		{
-			int count = node.M(index);
+			int count = node.CountValuesAt(index);
 			return count;
 		}
 
@@ -359,7 +359,7 @@ namespace Asn1Codec
 
 		public string[] ListAttrs(string attrPrefix)
 		{
-			ObjectStack2 list = (ObjectStack2)node.nH(attrPrefix, rawValues);
+			ObjectStack2 list = (ObjectStack2)node.SelectItems(attrPrefix, rawValues);
 
 			string[] names = new string[list.GetCount()];
 			for (int j = 0; j < list.GetCount(); j++)
@@ -412,7 +412,7 @@ namespace Asn1Codec
 
 			if (node.IsHashBased())
 			{
-				node.nG(attr, value, index);
+				node.SetAttributeAt(attr, value, index);
 			}
 			else
 			{
@@ -434,7 +434,7 @@ namespace Asn1Codec
 			{
 				throw new ReadOnlyItemException();
 			}
-			node.SetAttribute(index, value);
+			node.SetAttributeByIndex(index, value);
 		}
 
 		/// <summary>
@@ -450,7 +450,7 @@ namespace Asn1Codec
 			{
 				throw new ReadOnlyItemException();
 			}
-			node.nG(index, value, valueIndex);
+			node.SetAttributeByPosition(index, value, valueIndex);
 		}
 
 		/// <summary>
@@ -539,7 +539,7 @@ namespace Asn1Codec
 		/// </summary>
 		public void UseVectorItem(bool value)
 		{
-			node.J(value);
+			node.SetVectorMode(value);
 		}
 
 
@@ -554,7 +554,7 @@ namespace Asn1Codec
 
 		public Hashtable GetKeyIndex()
 		{
-			IDictionary index = node.P();
+			IDictionary index = node.GetKeyTable();
 			return (Hashtable)index;
 		}
 
@@ -571,12 +571,12 @@ namespace Asn1Codec
 			{
 				table = new ObjectHashtable(index);
 			}
-			node.x(table);
+			node.SetKeyTable(table);
 		}
 
 		public ArrayList GetValues()
 		{
-			ICollection values = node.N();
+			ICollection values = node.GetValues();
 			return values as ArrayList;
 		}
 
@@ -595,7 +595,7 @@ namespace Asn1Codec
 			}
 
 			// Set the item.
-			node.GI((ObjectStack2)list);
+			node.SetValues((ObjectStack2)list);
 		}
 		#endregion
 	}

@@ -346,7 +346,7 @@ sealed internal class MirorelCallKeyword : ElementBase, IConditional, DateBound 
 		bool skip = (object) FeedFormatter == null || TemplateWriter == null;
 		if (!skip) {
 			item = j.PeekItem();
-			(item as FeedElement).An("operation", MagicAttributes.nt("_op", true));
+			(item as FeedElement).SetAttributeValue("operation", MagicAttributes.ResolveValue("_op", true));
 
 			try {
 				try {
@@ -359,7 +359,7 @@ sealed internal class MirorelCallKeyword : ElementBase, IConditional, DateBound 
 				}
 			}
 			finally {
-				(item as FeedElement).An("operation", (ObjectStack2) null);
+				(item as FeedElement).SetAttributeValue("operation", (ObjectStack2) null);
 			}
 		}
 	}
@@ -419,7 +419,7 @@ sealed internal class MirorelCallKeyword : ElementBase, IConditional, DateBound 
 					j.HandleException(ex, ac);
 				}
 			} catch (System.Exception ex) {
-				opName = j.MagicAttributes.nt("_op", true);
+				opName = j.MagicAttributes.ResolveValue("_op", true);
 				if (opName as String == null) {
 					opName = "";
 				} else {
@@ -452,7 +452,7 @@ sealed internal class MirorelCallKeyword : ElementBase, IConditional, DateBound 
 			// Publishes the cache key through the feed variable. FeedWritten is set before
 			// EmitItem so that this emit writes the item instead of saving it again.
 			if (j.FeedVariable != null) {
-				j.MagicAttributes.AG(j.FeedVariable, j.SavedFeedKey);
+				j.MagicAttributes.SetAttribute(j.FeedVariable, j.SavedFeedKey);
 				j.FeedWritten = true;
 				j.EmitItem(ac, j.OutputReference);
 			}
@@ -590,7 +590,7 @@ sealed internal class MirorelCallKeyword : ElementBase, IConditional, DateBound 
 	/// </summary>
 	protected internal void WriteItem(RequestContext j, FeedElement ac){
 		// _index is 1-based and counts all items, not only those in the current page.
-		MagicAttributes.AG("_index", ColumnVisitor.ConcatToString<object, object>("", (object) ItemCount, 307, 383));
+		MagicAttributes.SetAttribute("_index", ColumnVisitor.ConcatToString<object, object>("", (object) ItemCount, 307, 383));
 		String separator;
 		MIRORELException pending;
 
@@ -609,7 +609,7 @@ sealed internal class MirorelCallKeyword : ElementBase, IConditional, DateBound 
 				separator = "";
 			}
 			SeparatorWritten = true;
-			MagicAttributes.An("_separator", separator);
+			MagicAttributes.SetAttributeValue("_separator", separator);
 			ExecuteChildren(j);
 
 			if (!((object) FeedFormatter == null || TemplateWriter == null)) {
@@ -630,7 +630,7 @@ sealed internal class MirorelCallKeyword : ElementBase, IConditional, DateBound 
 				}
 			}
 			finally {
-				ac.ys("*");
+				ac.RemoveAttribute("*");
 				j.PopResultItem();
 				j.PopSource();
 
@@ -719,7 +719,7 @@ sealed internal class MirorelCallKeyword : ElementBase, IConditional, DateBound 
 
 		String opName = OpInput.Render(j);
 		try {
-			MagicAttributes.An("_op", opName);
+			MagicAttributes.SetAttributeValue("_op", opName);
 			Operation = Utilities2.OpenResource(j, options.Header, opName);
 		} catch (MIRORELException ex) {
 			throw new SourceSyntaxException("mirorel:call", ParameterHandlerBase.ConcatStrings<String, String, String, String>("Unable to load the operation ", opName, ".", IdentifierFormatter.GetExceptionMessage<MIRORELException>(ex, 'Á', 199), '\u0379', 848), ParentNode);
@@ -902,8 +902,8 @@ sealed internal class MirorelCallKeyword : ElementBase, IConditional, DateBound 
 				attributeNames = (inputItem as FeedElement).nH("*", true);
 				for (int attr = 0; attr < ((ObjectStack2) attributeNames).GetCount(); attr++) {
 					attributeName = (String) ((ObjectStack2) attributeNames).GetAt(attr);
-					attributeValues = (inputItem as FeedElement).nE(attributeName, true);
-					InputReference.An(attributeName, attributeValues as ObjectStack2);
+					attributeValues = (inputItem as FeedElement).FindValues(attributeName, true);
+					InputReference.SetAttributeValue(attributeName, attributeValues as ObjectStack2);
 				}
 			}
 		}
@@ -1005,7 +1005,7 @@ sealed internal class MirorelCallKeyword : ElementBase, IConditional, DateBound 
 		for (int index = 1; index < cache.GetCount(); index++) {
 			OutputReference.nb(cache.GetItem(index), false);
 			j.NotifyOperation(OutputReference);
-			OutputReference.ys("*");
+			OutputReference.RemoveAttribute("*");
 		}
 	}
 	
