@@ -462,6 +462,19 @@ namespace Asn1Codec {
   /// write operations. Writer events go to the FieldLookup listener.
   /// </summary>
   public class DataClient : IXmlListener, System.IDisposable {
+    void IXmlListener.OnCharacters(string text) { this.NotifyStart(text); }
+    void IXmlListener.OnComment(string text) { this.NotifyStop(text); }
+    void IXmlListener.OnEndElement(string namespaceUri, string element, string qualifiedName, bool isEmpty) { this.NotifyProgress(namespaceUri, element, qualifiedName, isEmpty); }
+    void IXmlListener.OnEndPrefixMapping(string prefix) { this.NotifyWarning(prefix); }
+    void IXmlListener.OnError(int code, string description) { this.NotifyCode(code, description); }
+    void IXmlListener.OnEntity(string name, string[] values) { this.NotifyBatch(name, values); }
+    void IXmlListener.OnIgnorableWhitespace(string text) { this.NotifyRead(text); }
+    void IXmlListener.OnJson(string text) { this.NotifyFlush(text); }
+    void IXmlListener.OnMeta(string text) { this.NotifyWrite(text); }
+    void IXmlListener.OnProcessingInstruction(string target, string data) { this.NotifyPair(target, data); }
+    void IXmlListener.OnStartElement(string namespaceUri, string element, string qualifiedName, bool isEmpty) { this.NotifyDetail(namespaceUri, element, qualifiedName, isEmpty); }
+    void IXmlListener.OnStartPrefixMapping(string prefix, string uri) { this.NotifyNamed(prefix, uri); }
+    void IXmlListener.OnXPath(string path) { this.NotifyEnd(path); }
     
     private FieldCollection.FieldSetRefs refs;
     /// <summary>

@@ -11,6 +11,18 @@ namespace Asn1Codec
 
 	public class ConnectorCatalog : IItemSink
 	{
+		void IItemSink.OnStartElement(string text) { this.AppendItemText(text); }
+		void IItemSink.OnEndElement(string text) { this.OnTextStart(text); }
+		void IItemSink.ReadInfoElement(string namespaceUri, string name, string qualifiedName, bool isEmpty) { this.OnElementEnd(namespaceUri, name, qualifiedName, isEmpty); }
+		void IItemSink.OnText(string text) { this.OnProcessingInstruction(text); }
+		void IItemSink.OnIndexedValue(int code, string message) { this.OnWarning(code, message); }
+		void IItemSink.OnArrayValue(string name, string[] values) { this.OnAttributes(name, values); }
+		void IItemSink.OnComment(string text) { this.OnNamespaceStart(text); }
+		void IItemSink.OnProcessingInstruction(string text) { this.OnNamespaceEnd(text); }
+		void IItemSink.OnDocType(string text) { this.OnEntityReference(text); }
+		void IItemSink.OnNamespaceDeclaration(string name, string value) { this.OnEvdeFen(name, value); }
+		void IItemSink.OnStartAttribute(string namespaceUri, string name, string qualifiedName, bool isEmpty) { this.OnElementStart(namespaceUri, name, qualifiedName, isEmpty); }
+		void IItemSink.OnEndAttribute(string name, string value) { this.OnCommentEnd(name, value); }
 		private CallInfo currentItem = null;
 		private DiagnosticLogger logger = null;
 		private string basePath = null;

@@ -12,6 +12,18 @@ namespace Asn1Codec
 	/// </summary>
 	internal sealed class FeedParser : IItemSink
 	{
+		void IItemSink.OnStartElement(string text) { this.OnStartDocument(text); }
+		void IItemSink.OnEndElement(string text) { this.OnEndDocument(text); }
+		void IItemSink.ReadInfoElement(string namespaceUri, string name, string qualifiedName, bool isEmpty) { this.OnElement(namespaceUri, name, qualifiedName, isEmpty); }
+		void IItemSink.OnText(string text) { this.OnProcessingInstruction(text); }
+		void IItemSink.OnIndexedValue(int code, string message) { this.OnError(code, message); }
+		void IItemSink.OnArrayValue(string name, string[] values) { this.OnEntityReference(name, values); }
+		void IItemSink.OnComment(string text) { this.OnWhitespace(text); }
+		void IItemSink.OnProcessingInstruction(string text) { this.OnSignificantWhitespace(text); }
+		void IItemSink.OnDocType(string text) { this.OnEndEntity(text); }
+		void IItemSink.OnNamespaceDeclaration(string name, string value) { this.OnEvdeFen(name, value); }
+		void IItemSink.OnStartAttribute(string namespaceUri, string name, string qualifiedName, bool isEmpty) { this.OnStartElement(namespaceUri, name, qualifiedName, isEmpty); }
+		void IItemSink.OnEndAttribute(string name, string value) { this.OnAttribute(name, value); }
 		const int TYPE_ATOM = 2;
 		const int TYPE_RSS = 1;
 		ObjectHashtable htMySqlFields;

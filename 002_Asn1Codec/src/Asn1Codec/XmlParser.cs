@@ -2419,7 +2419,7 @@ namespace Asn1Codec
 		{
 			if (handler != null)
 			{
-				handler.nI(text);
+				handler.OnStartElement(text);
 			}
 		}
 
@@ -2427,7 +2427,7 @@ namespace Asn1Codec
 		{
 			if (handler != null)
 			{
-				handler.C(prefix, uri);
+				handler.OnEndAttribute(prefix, uri);
 			}
 		}
 
@@ -2435,7 +2435,7 @@ namespace Asn1Codec
 		{
 			if (handler != null)
 			{
-				handler.nW(uri);
+				handler.OnText(uri);
 			}
 		}
 
@@ -2443,7 +2443,7 @@ namespace Asn1Codec
 		{
 			if (handler != null)
 			{
-				handler.nq(text);
+				handler.OnComment(text);
 			}
 		}
 
@@ -2455,7 +2455,7 @@ namespace Asn1Codec
 			{
 				string[] result = new string[1];
 				result[0] = ValueHelper2.ConvertToString<object>(value, 'ɫ', 584);
-				handler.m(name, result);
+				handler.OnArrayValue(name, result);
 				value.SetLength(0);
 				value.Append(result[0]);
 			}
@@ -2465,7 +2465,7 @@ namespace Asn1Codec
 		{
 			if (handler != null)
 			{
-				handler.A(namespaceUri, localName, tag, isEmpty);
+				handler.OnStartAttribute(namespaceUri, localName, tag, isEmpty);
 			}
 		}
 
@@ -2473,7 +2473,7 @@ namespace Asn1Codec
 		{
 			if (handler != null)
 			{
-				handler.n(namespaceUri, localName, tag, isEmpty);
+				handler.ReadInfoElement(namespaceUri, localName, tag, isEmpty);
 			}
 		}
 
@@ -2481,7 +2481,7 @@ namespace Asn1Codec
 		{
 			if (handler != null)
 			{
-				handler.np(text);
+				handler.OnDocType(text);
 			}
 		}
 
@@ -2489,7 +2489,7 @@ namespace Asn1Codec
 		{
 			if (handler != null)
 			{
-				handler.nC(comment);
+				handler.OnEndElement(comment);
 			}
 		}
 
@@ -2497,7 +2497,7 @@ namespace Asn1Codec
 		{
 			if (handler != null)
 			{
-				handler.I(target, data);
+				handler.OnNamespaceDeclaration(target, data);
 			}
 		}
 
@@ -2505,7 +2505,7 @@ namespace Asn1Codec
 		{
 			if (handler != null)
 			{
-				handler.nL(text);
+				handler.OnProcessingInstruction(text);
 			}
 		}
 
@@ -2513,7 +2513,7 @@ namespace Asn1Codec
 		{
 			if (handler != null)
 			{
-				handler.X(code, message);
+				handler.OnIndexedValue(code, message);
 			}
 		}
 
