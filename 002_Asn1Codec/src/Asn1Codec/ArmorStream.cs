@@ -9,6 +9,11 @@ namespace Asn1Codec
 	/// </summary>
 	internal sealed class ArmorStream : KeyBase, IPacketSource, IPacketWriter
 	{
+		int IPacketSource.GetAvailable() { return this.GetZeroCount(); }
+		int IPacketSource.Read(byte[] buffer, int count) { return this.ReadBytes(buffer, count); }
+		void IPacketWriter.Finish(bool close) { this.FinishArmor(close); }
+		void IPacketWriter.Flush() { this.FlushOutput(); }
+		void IPacketWriter.Write(byte[] buffer, int count) { this.WriteBytes(buffer, count); }
 		/// <summary>
 		/// "PGP MESSAGE" block.
 		/// </summary>

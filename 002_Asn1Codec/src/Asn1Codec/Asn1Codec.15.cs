@@ -80,9 +80,9 @@ namespace Asn1Codec {
 	}
 
 	internal interface IPacketWriter {
-		void SetFinal(bool isFinal);
-		void Reset();
-		void SetCount(int value);
+		void Finish(bool close);
+		void Flush();
+		void WriteByte(int value);
 		void Write(byte[] buffer, int count);
 	}
 

@@ -9,6 +9,7 @@ namespace Asn1Codec
 	/// </summary>
 	internal abstract class BufferedPacketStream : OpenPgpPacket, IPacketSource, IPacketWriter
 	{
+		int IPacketSource.GetAvailable() { return this.GetVersion(); }
 		private bool finished;
 
 		private IPacketSource source;

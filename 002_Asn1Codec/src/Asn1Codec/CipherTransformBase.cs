@@ -54,8 +54,6 @@ namespace Asn1Codec
         /// <summary>The final ciphertext-stealing step.</summary>
         protected abstract byte[] u(byte[] inputBuffer, int inputOffset, int inputCount);
 
-        public abstract byte[] TransformFinalBlock(byte[] inputBuffer, int inputOffset, int inputCount);
-
         /// <summary>Encrypts the block in ats in place; only encryptors have it.</summary>
         protected virtual void I()
         {

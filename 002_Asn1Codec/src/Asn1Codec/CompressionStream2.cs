@@ -11,6 +11,12 @@ namespace Asn1Codec
     /// </summary>
     internal sealed class CompressionStream2 : OutputStream, ZipOutputStream2
     {
+        void ZipOutputStream2.SetUseZip64(bool value) { this.SetDirty(value); }
+        void ZipOutputStream2.PutNextEntry(ZipEntry2 entry) { this.SetOptions(entry); }
+        void ZipOutputStream2.CloseEntry() { this.Close(); }
+        void ZipOutputStream2.Close() { this.Flush(); }
+        void ZipOutputStream2.SetComment(string comment) { this.WriteText(comment); }
+        void ZipOutputStream2.SetBufferSize(long size) { this.Seek(size); }
         /// <summary>
         /// Null when the parameterless constructor is used, and then every member throws until it
         /// is assigned.

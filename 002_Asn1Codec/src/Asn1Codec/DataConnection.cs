@@ -5,6 +5,18 @@ namespace Asn1Codec
 {
     public class DataConnection : ConnectionBase, IBaseSink, System.IDisposable
     {
+		void ConnectionBase.OnConnected(int code, string description) { this.Ck(code, description); }
+		void ConnectionBase.OnConnectionStatus(string connectionEvent, int code, string description) { this.ym(connectionEvent, code, description); }
+		void ConnectionBase.OnDisconnected(int code, string description) { this.Cs(code, description); }
+		void ConnectionBase.OnEndTransfer(int direction) { this.bb(direction); }
+		void ConnectionBase.OnError(int code, string description) { this.CH(code, description); }
+		void ConnectionBase.OnHeader(string field, string value) { this.CE(field, value); }
+		void ConnectionBase.OnLog(int level, string message, string logType) { this.yW(level, message, logType); }
+		void ConnectionBase.OnRedirect(string location, bool[] accept) { this.Ct(location, accept); }
+		void ConnectionBase.OnSetCookie(string name, string value, string expires, string domain, string path, bool secure) { this.D(name, value, expires, domain, path, secure); }
+		void ConnectionBase.OnStartTransfer(int direction) { this.bV(direction); }
+		void ConnectionBase.OnStatus(string version, int code, string description) { this.yI(version, code, description); }
+		void ConnectionBase.OnTransfer(int direction, long bytesTransferred, int percentDone) { this.yC(direction, bytesTransferred, percentDone); }
 		public const int AuthSchemeBasic = 0;
 		public const int AuthSchemeDigest = 1;
 		public const int AuthSchemeProprietary = 2;

@@ -14,6 +14,9 @@ namespace Asn1Codec
 	/// </summary>
 	public class JoseCryptoContext : CryptoContextBase, IDisposable
 	{
+		void CryptoContextBase.OnError(int errorCode, string description) { this.OnKeyRecordChanged(errorCode, description); }
+		void CryptoContextBase.OnHeaderParam(string name, string value, int kind) { this.OnSignatureAdded(name, value, kind); }
+		void CryptoContextBase.OnClaim(string name, string value) { this.OnSignatureChanged(name, value); }
 		/// <summary>
 		/// The CertStore* constants and the *Value constants carry the same numbers 0 to 5. The
 		/// names from GetCertStoreTypeName and SetCertStoreTypeName use the same codes, so keep all

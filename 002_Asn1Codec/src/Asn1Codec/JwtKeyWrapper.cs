@@ -9,6 +9,9 @@ namespace Asn1Codec
   /// </summary>
   public class JwtKeyWrapper : IJwsListener, IDisposable
   {
+    void IJwsListener.OnError(int errorCode, string description) { this.OnLogMessage(errorCode, description); }
+    void IJwsListener.OnHeaderParam(string name, string value, int kind) { this.OnStatusChanged(name, value, kind); }
+    void IJwsListener.OnClaim(string name, string value) { this.OnNotify(name, value); }
     #region Enums
 
     /// <summary>Value <c>0</c>: HS256 </summary>

@@ -464,7 +464,7 @@ namespace Asn1Codec
 		{
 			object data1 = null;
 			int val = 0;
-			val = source.kO();
+			val = source.ReadByte();
 			// An empty source (a value of 0 or less) adds nothing to the list.
 			if(val > 0) 
 			{
@@ -493,7 +493,7 @@ namespace Asn1Codec
 					//Copy first header octet
 					if((data1 as OpenPgpPacket).IsEnabled()) 
 					{
-						val = source.kO();
+						val = source.ReadByte();
 						if(val < 0) 
 						{
 							throw new OpmlException(105, CryptoHelper4.UR(105));		
@@ -513,7 +513,7 @@ namespace Asn1Codec
 					//Copy last header octets
 					for(int i = 0; i < partialLength; i++) 
 					{
-						val = source.kO();
+						val = source.ReadByte();
 						if(val < 0) 
 						{
 							throw new OpmlException(105, CryptoHelper4.UR(105));
@@ -547,7 +547,7 @@ namespace Asn1Codec
 							// literal data's own header can be parsed. The stream length is then
 							// the declared length minus those bytes and the value GetPacketLength
 							// gives.
-							val = source.Ly((byte[])partialBuffer, ((BufferedPacketStream)header).GetAlgorithmId());
+							val = source.Read((byte[])partialBuffer, ((BufferedPacketStream)header).GetAlgorithmId());
 							if(val < ((BufferedPacketStream)header).GetAlgorithmId()) 
 							{
 								throw new OpmlException(105, CryptoHelper4.UR(105));		
@@ -571,7 +571,7 @@ namespace Asn1Codec
 						{
 							// Reads go in blocks of at most 131072 bytes, the size of
 							// partialBuffer, so a long body never overruns it.
-							val = source.Ly(partialBuffer as byte[], (dataLength != -1 && dataLength < 131072) ? dataLength : 131072);
+							val = source.Read(partialBuffer as byte[], (dataLength != -1 && dataLength < 131072) ? dataLength : 131072);
 							if(val > 0) 
 							{
 								(out1 as ByteBuffer3).S((byte[])partialBuffer, val);		
@@ -590,7 +590,7 @@ namespace Asn1Codec
 						// loop instead of raising 105.
 						while(dataLength > 0 || dataLength == -1) 
 						{
-							val = source.Ly((byte[])partialBuffer, (dataLength != -1 && dataLength < 131072) ? dataLength : 131072);
+							val = source.Read((byte[])partialBuffer, (dataLength != -1 && dataLength < 131072) ? dataLength : 131072);
 							if(val > 0) 
 							{
 								(out1 as ByteBuffer3).S((byte[])partialBuffer, val);		

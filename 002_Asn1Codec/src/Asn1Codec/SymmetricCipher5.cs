@@ -719,6 +719,10 @@ namespace Asn1Codec
     /// </summary>
     public abstract class CipherLogBase: IStoreEvents
     {
+        void IStoreEvents.OnStatus(string name, int statusCode, string description) { this.OnWarning(name, statusCode, description); }
+        void IStoreEvents.OnError(int errorCode, string description) { this.OnStatus(errorCode, description); }
+        void IStoreEvents.OnTransfer(long bytesProcessed, int percentDone, int direction, bool[] cancel) { this.OnBlockProcessed(bytesProcessed, percentDone, direction, cancel); }
+        void IStoreEvents.OnLog(string message) { this.OnError(message); }
         public virtual void OnWarning(string c, int d, string e)
         {
         }

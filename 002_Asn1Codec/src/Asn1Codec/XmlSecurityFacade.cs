@@ -13,6 +13,10 @@ namespace Asn1Codec{
   /// Facade over XML signing and verification operations.
   /// </summary>
   public class XmlSecurityFacade : XmlSecurityBase, IDisposable {
+    void XmlSecurityBase.OnError(int errorCode, string description) { this.NotifyItem(errorCode, description); }
+    void XmlSecurityBase.OnNotify(string text, bool isFinal) { this.NotifyFlag(text, isFinal); }
+    void XmlSecurityBase.OnLog(string message) { this.NotifyText(message); }
+    void XmlSecurityBase.OnTransfer(long bytesProcessed, int percentDone, int direction, bool[] cancel) { this.NotifyBlock(bytesProcessed, percentDone, direction, cancel); }
 
     /// <summary>
     /// The Canonicalization method for canonicalizing the XML.

@@ -257,6 +257,10 @@ namespace Asn1Codec
 
 	internal sealed class ZipFileWriter : ZipArchive3, ZipOutputStream2
 	{
+		void ZipOutputStream2.SetLevel(int f) { this.SetCompressionLevel(f); }
+		void ZipOutputStream2.SetUseZip64(bool f) { this.SetZip64(f); }
+		void ZipOutputStream2.PutNextEntry(ZipEntry2 f) { this.PutEntry(f); }
+		void ZipOutputStream2.SetBufferSize(long f) { this.SetOffset(f); }
 		internal ZipWriterFacade writer;
 
 		internal HttpContextHelper zipStream = null;
@@ -481,7 +485,8 @@ namespace Asn1Codec
 		void BufferSinkBase.SetFinal(bool c) { this.SetLeaveOpen(c); }
 		void BufferSinkBase.SetLevel(int c) { this.WriteByte(c); }
 		void BufferSinkBase.Begin() { this.FinishStream(); }
-		void BufferSinkBase.End() { this.Truncate(); }
+		void BufferSinkBase.End() { this.Flush(); }
+		void BufferSinkBase.Flush() { this.Truncate(); }
 		void BufferSinkBase.SetName(string c) { this.MarkRestorePoint(c); }
 		bool BufferSinkBase.HasEntry(string c) { return this.TryRestore(c); }
 		bool BufferSinkBase.IsFinished() { return this.UsesDataDescriptor(); }
@@ -1530,6 +1535,14 @@ namespace Asn1Codec
 
 	internal sealed class ZipEntryWriteStream : BufferSinkBase
 	{
+		void BufferSinkBase.SetFinal(bool c) { this.SetLeaveOpen(c); }
+		void BufferSinkBase.SetLevel(int c) { this.WriteByte(c); }
+		void BufferSinkBase.Begin() { this.FinishStream(); }
+		void BufferSinkBase.End() { this.Flush(); }
+		void BufferSinkBase.SetName(string c) { this.MarkRestorePoint(c); }
+		bool BufferSinkBase.HasEntry(string c) { return this.TryRestore(c); }
+		void BufferSinkBase.Flush() { this.Truncate(); }
+		bool BufferSinkBase.IsFinished() { return this.UsesDataDescriptor(); }
 		private bool shouldClose;
 
 		internal long restorePosition;
