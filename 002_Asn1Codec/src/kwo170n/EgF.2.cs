@@ -1,0 +1,51 @@
+using EvdeFen.Sql;
+
+namespace kwo170n
+{
+	public partial class EgF : EEQ, EEa
+	{
+		private readonly EFL join;
+		private readonly EgF nestedJoin;
+		private readonly EFC query;
+		private readonly EFR function;
+
+		public EgF(string catalog, string schema, string name, string alias, EFL join, EgF nestedJoin, EFC query, EFR function)
+			: base(catalog, schema, name, alias, null, nestedJoin, null, null)
+		{
+			this.join = join;
+			this.nestedJoin = nestedJoin;
+			this.query = query;
+			this.function = function;
+		}
+
+		public EFL S()
+		{
+			return join;
+		}
+
+		public EgF J()
+		{
+			return nestedJoin;
+		}
+
+		public EFC u()
+		{
+			return query;
+		}
+
+		public EFR Q()
+		{
+			return function;
+		}
+
+		public void WG(nSg visitor)
+		{
+			visitor.kt(this);
+		}
+
+		public object nY()
+		{
+			return new EgF(GetCatalog(), GetSchema(), GetName(), HasAlias() ? GetAlias() : null, join == null ? null : (EFL) join.nY(), nestedJoin == null ? null : (EgF) nestedJoin.nY(), query == null ? null : (EFC) query.nY(), function == null ? null : (EFR) function.nY());
+		}
+	}
+}

@@ -1,0 +1,52 @@
+using EvdeFen.Sql;
+
+namespace kwo170n
+{
+	/// <summary>
+	/// A table of a statement: EvdeFen.Sql.SqlTable under the short names kwo170n's statement model calls.
+	/// EgF.2.cs adds that model's join (EFL), query (EFC) and table-valued function (EFR).
+	/// </summary>
+	public partial class EgF : SqlTable
+	{
+		public EgF(string name) : this(null, null, name, null)
+		{
+		}
+
+		public EgF(string name, string alias) : this(null, null, name, alias)
+		{
+		}
+
+		public EgF(string catalog, string schema, string name) : this(catalog, schema, name, null)
+		{
+		}
+
+		public EgF(string catalog, string schema, string name, string alias) : base(catalog, schema, name, alias)
+		{
+		}
+
+		public string y()
+		{
+			return GetCatalog();
+		}
+
+		public string v()
+		{
+			return GetSchema();
+		}
+
+		public string f()
+		{
+			return GetName();
+		}
+
+		public string N()
+		{
+			return GetAlias();
+		}
+
+		public string L()
+		{
+			return GetFullName();
+		}
+	}
+}
