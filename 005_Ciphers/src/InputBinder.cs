@@ -46,5 +46,9 @@ namespace Ciphers
         {
             return System.Console.OpenStandardOutput();
         }
+        AnnotationSource XmlParserBase.ParseRequest(FeedContext context, RequestReader request)
+        {
+            return BindInputs(context, request);
+        }
     }
 }

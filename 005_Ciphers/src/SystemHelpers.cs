@@ -37,5 +37,9 @@ namespace Ciphers
 		{
 			return process.Id;
 		}
+		AnnotationSource XmlParserBase.ParseRequest(FeedContext context, RequestReader request)
+		{
+			return GetFeed(context, request);
+		}
 	}
 }

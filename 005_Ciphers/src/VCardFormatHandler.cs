@@ -419,5 +419,14 @@ namespace Ciphers {
       ArgumentTable parameters = new ArgumentTable();
       this.card.owner = parameters;
     }
+    void SettingsStore.AddProperty(string name, string value)
+    {
+        ProcessLine(name, value);
+    }
+
+    void SettingsStore.AddParameter(string name, string value)
+    {
+        SetIndexedOutput(name, value);
+    }
   }
 }
