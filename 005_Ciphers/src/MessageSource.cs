@@ -1,0 +1,10 @@
+namespace Ciphers
+{
+	/// <summary>
+	/// Translates a message text into a language.
+	/// </summary>
+	internal interface MessageSource
+	{
+		string Translate(string language, string text);
+	}
+}
