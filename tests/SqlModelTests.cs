@@ -164,6 +164,15 @@ namespace MelmeTro.Tests
       builder.SetStatement(parser.GetStatement());
 
       Assert.Equal("SELECT `o`.`Order Id`, SUM(`o`.`Total`) FROM `Sales`.`Orders` AS `o` WHERE (`o`.`Region` IN ('N', 'S') AND `o`.`Day` >= @from) GROUP BY `o`.`Order Id` ORDER BY 2 DESC", builder.Build());
+      SqlBuilder limited = SqlBuilder.CreateBuilder();
+      limited.SetStatement(SqlParser.Parse("SELECT a FROM t WHERE b = @b LIMIT 5").GetStatement());
+      Assert.Equal("SELECT [a] FROM [t] WHERE [b] = @b", limited.Build());
+      RebuildOptions options = RebuildOptions.SQL.Clone();
+      options.SetUseLimit(true);
+      limited.SetBuildOptions(options);
+      Assert.EndsWith(" LIMIT 5", limited.Build());
+      Assert.False(RebuildOptions.SQL.GetUseLimit());
+
       // Written back the standard way, the text reads into the same statement.
       Assert.Equal(parser.GetStatement().ToSql(), SqlParser.Parse(parser.GetStatement().ToSql()).GetStatement().ToSql());
     }

@@ -26,6 +26,9 @@ namespace EvdeFen.Sql
 		private readonly bool _storedProcedures;
 		private bool _storesUpperCase;
 		private bool _storesLowerCase;
+		private bool _useLimit;
+		private bool _useOffset;
+		private bool _resolveParameterValues;
 
 		public RebuildOptions(string quoteFormat, string parameterFormat, bool batching, bool identity, bool describe, bool multiStatements, bool storedProcedures) : this(quoteFormat, parameterFormat, batching, identity, describe, multiStatements, storedProcedures, false)
 		{
@@ -118,6 +121,45 @@ namespace EvdeFen.Sql
 		public void SetStoresLowercaseIdentifiers(bool value)
 		{
 			_storesLowerCase = value;
+		}
+
+		/// <summary>
+		/// Whether LIMIT is written (off by default: the program applies the limit itself).
+		/// </summary>
+		public bool GetUseLimit()
+		{
+			return _useLimit;
+		}
+
+		public void SetUseLimit(bool value)
+		{
+			_useLimit = value;
+		}
+
+		/// <summary>
+		/// Whether OFFSET is written (off by default: the program skips the rows itself).
+		/// </summary>
+		public bool GetUseOffset()
+		{
+			return _useOffset;
+		}
+
+		public void SetUseOffset(bool value)
+		{
+			_useOffset = value;
+		}
+
+		/// <summary>
+		/// Whether a parameter that has a value is written as that value instead of its name.
+		/// </summary>
+		public bool GetResolveParameterValues()
+		{
+			return _resolveParameterValues;
+		}
+
+		public void SetResolveParameterValues(bool value)
+		{
+			_resolveParameterValues = value;
 		}
 
 		/// <summary>
@@ -360,6 +402,21 @@ namespace EvdeFen.Sql
 		internal string Parameter(string name)
 		{
 			return _options == null ? name : _options.FormatParameter(name);
+		}
+
+		internal bool WritesLimit()
+		{
+			return _options == null || _options.GetUseLimit();
+		}
+
+		internal bool WritesOffset()
+		{
+			return _options == null || _options.GetUseOffset();
+		}
+
+		internal bool ResolvesParameterValues()
+		{
+			return _options != null && _options.GetResolveParameterValues();
 		}
 
 		internal Dialect DialectFor(SqlStatement statement)

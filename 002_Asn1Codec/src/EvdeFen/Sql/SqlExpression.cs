@@ -141,7 +141,7 @@ namespace EvdeFen.Sql
 
 		internal override string ToSql(SqlBuilder b)
 		{
-			if (_parameterName != null)
+			if (_parameterName != null && (_value == null || !b.ResolvesParameterValues()))
 			{
 				return b.Parameter(_parameterName);
 			}

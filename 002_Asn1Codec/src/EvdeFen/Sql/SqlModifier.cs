@@ -23,6 +23,9 @@ namespace EvdeFen.Sql
 
 		protected CLAUSE_TYPE _clause;
 		protected SqlStatement _statement;
+		// The separator and the length limit a modifier that rewrites names works with.
+		protected string s;
+		protected int H;
 		private bool _changed;
 
 		protected SqlModifier()

@@ -479,11 +479,11 @@ namespace EvdeFen.Sql
 			{
 				sql.Append(" ORDER BY ").Append(JoinSql(_orderBy, b));
 			}
-			if (_limitExpr != null)
+			if (_limitExpr != null && b.WritesLimit())
 			{
 				sql.Append(" LIMIT ").Append(_limitExpr.ToSql(b));
 			}
-			if (_offsetExpr != null)
+			if (_offsetExpr != null && b.WritesOffset())
 			{
 				sql.Append(" OFFSET ").Append(_offsetExpr.ToSql(b));
 			}
