@@ -83,6 +83,19 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void ServerVariableIsAColumnNotAParameter()
+    {
+      SqlParser parser = SqlParser.Parse("SELECT @@IDENTITY AS id");
+
+      Assert.Null(parser.GetFailedParseException());
+      SqlColumn column = parser.GetSelect().GetColumns().Get(0);
+      Assert.Equal("@@IDENTITY", column.GetColumnName());
+      Assert.Equal("id", column.GetAlias());
+      Assert.Equal(0, parser.GetSelect().GetParameterList().Size());
+      Assert.Equal("SELECT @@IDENTITY AS id", parser.GetStatement().ToSql());
+    }
+
+    [Fact]
     public void UnterminatedStringIsAParseErrorNotAThrow()
     {
       SqlParser parser = SqlParser.Parse("SELECT * FROM t WHERE a = 'open");

@@ -383,9 +383,10 @@ namespace EvdeFen.Sql
 
 		internal string QuoteName(string name)
 		{
-			if (name == null)
+			if (name == null || name.StartsWith("@@", StringComparison.Ordinal))
 			{
-				return null;
+				// A server variable is written as it is.
+				return name;
 			}
 			if (_options != null)
 			{

@@ -233,6 +233,17 @@ namespace EvdeFen.Sql
 					}
 					_tokens.Add(new SqlToken(_sql.Substring(start, i - start), false, SqlTokenKind.Number, start));
 				}
+				else if (c == '@' && i + 2 < n && _sql[i + 1] == '@' && IsNameChar(_sql[i + 2]))
+				{
+					// @@IDENTITY, @@session: a server variable, read as a name.
+					int start = i;
+					i += 2;
+					while (i < n && IsNameChar(_sql[i]))
+					{
+						i++;
+					}
+					_tokens.Add(new SqlToken(_sql.Substring(start, i - start), false, SqlTokenKind.Identifier, start));
+				}
 				else if ((c == '@' || c == ':') && i + 1 < n && IsNameChar(_sql[i + 1]))
 				{
 					int start = i++;
