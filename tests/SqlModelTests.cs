@@ -83,6 +83,19 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void SelectIntoNamesTheNewTable()
+    {
+      SqlParser parser = SqlParser.Parse("SELECT * INTO tmp_copy FROM src WHERE 1=0");
+
+      SqlSelectIntoStatement into = parser.GetSelectInto();
+      Assert.Equal("tmp_copy", into.GetSelectIntoTable().GetName());
+      Assert.Null(into.GetSelectIntoDatabase());
+      Assert.Equal("src", into.GetTableName());
+      Assert.Equal("SELECT * INTO tmp_copy FROM src WHERE 1 = 0", into.ToSql());
+      Assert.Null(SqlParser.Parse("SELECT * FROM src").GetSelectInto());
+    }
+
+    [Fact]
     public void ServerVariableIsAColumnNotAParameter()
     {
       SqlParser parser = SqlParser.Parse("SELECT @@IDENTITY AS id");

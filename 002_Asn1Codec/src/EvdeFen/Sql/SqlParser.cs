@@ -144,6 +144,11 @@ namespace EvdeFen.Sql
 			return _statement as SqlQueryStatement;
 		}
 
+		public SqlSelectIntoStatement GetSelectInto()
+		{
+			return _statement as SqlSelectIntoStatement;
+		}
+
 		public SqlInsertStatement GetInsert()
 		{
 			return _statement as SqlInsertStatement;
@@ -809,6 +814,21 @@ namespace EvdeFen.Sql
 					columns.Add(ReadSelectColumn());
 				}
 				while (Accept(",") != null);
+				SqlTable into = null;
+				string database = null;
+				if (Accept("INTO") != null)
+				{
+					into = ReadTableName();
+					if (Accept("IN") != null)
+					{
+						SqlToken name = _tokens.NextToken();
+						if (name == null || name.Kind != SqlTokenKind.String)
+						{
+							throw _tokens.Error("A database name expected");
+						}
+						database = name.Value;
+					}
+				}
 				SqlCollection<SqlTable> tables = new SqlCollection<SqlTable>();
 				if (Accept("FROM") != null)
 				{
@@ -860,7 +880,7 @@ namespace EvdeFen.Sql
 				}
 				CollectParameters(select.GetLimitExpr(), parameters);
 				CollectParameters(select.GetOffsetExpr(), parameters);
-				return select;
+				return into == null ? select : new SqlSelectIntoStatement(select, into, database);
 			}
 
 			/// <summary>

@@ -523,6 +523,22 @@ namespace EvdeFen.Sql
 			_distinct = distinct;
 		}
 
+		/// <summary>
+		/// A copy sharing the other select's parts.
+		/// </summary>
+		protected SqlSelectStatement(SqlSelectStatement other) : this(other.GetColumns(), other._having, other.GetCriteria(), other.GetOrderBy(), other._groupBy, other._eachGroupBy, other.GetTables(), other._parameters, other.GetFromLast(), other.GetLimitExpr(), other.GetOffsetExpr(), other._distinct, other.GetDialectProcessor())
+		{
+			SetWithClause(other.GetWithClause());
+		}
+
+		/// <summary>
+		/// The INTO part written after the columns; none for a plain SELECT.
+		/// </summary>
+		internal virtual string IntoSql(SqlBuilder b)
+		{
+			return "";
+		}
+
 		public SqlConditionNode GetHavingClause()
 		{
 			return _having;
@@ -596,7 +612,7 @@ namespace EvdeFen.Sql
 			{
 				sql.Append("DISTINCT ");
 			}
-			sql.Append(JoinSql(_columns, b));
+			sql.Append(JoinSql(_columns, b)).Append(IntoSql(b));
 			if (GetTables().Size() > 0)
 			{
 				sql.Append(" FROM ").Append(JoinSql(GetTables(), b));
