@@ -1,7 +1,7 @@
 using System;
 namespace Ciphers
 {
-internal sealed class KeyScheduleCipher : DecryptionModeBase
+internal sealed partial class KeyScheduleCipher : DecryptionModeBase
 {
 internal KeyScheduleCipher(byte[] key, byte[] iv, System.Security.Cryptography.CipherMode mode, System.Security.Cryptography.PaddingMode padding) : base(iv,16,16, mode, padding)
 {
@@ -10,7 +10,7 @@ bool useDecryptionSchedule;
 int rounds = 10;
 b.h = rounds;
 // CFB and OFB decrypt by running the block cipher forwards, so only those two modes take the
-// encryption schedule. ProcessBuffer repeats this same test and must stay in step with it.
+// encryption schedule. EncryptOrDecryptBlock repeats this same test and must stay in step with it.
 useDecryptionSchedule = agq != System.Security.Cryptography.CipherMode.CFB && agq != System.Security.Cryptography.CipherMode.OFB;
 if (!useDecryptionSchedule)
 {
@@ -31,7 +31,7 @@ decryptTarget.b.h = decryptRounds;
 agk = true;
 agl = true;
 }
-protected override void ProcessBuffer()
+protected override void EncryptOrDecryptBlock()
 {
 // This must match the constructor's choice, or blocks run against a schedule built for the other
 // direction.
@@ -48,7 +48,7 @@ BlockEncryptor.q(ago, X, b.h);
 }
 internal partial class TransformHost : AeadAlgorithmBase
 {
-internal sealed class CbcEncryptor : EncryptionModeBase, IAuthenticatedTransform
+internal sealed partial class CbcEncryptor : EncryptionModeBase, IAuthenticatedTransform
 {
 internal CbcEncryptor(byte[] key, byte[] iv, byte[] aad, int tagBits) : base(iv,16, 16, System.Security.Cryptography.CipherMode.CBC, System.Security.Cryptography.PaddingMode.None)
 {
@@ -76,7 +76,7 @@ System.Array aadArray = aad;
 self.v.t = aadArray as byte[];
 T = tagBits;
 }
-protected override void ProcessBlock()
+protected override void EncryptBlock()
 {
 ago = ApplyCbc(ago);
 }
@@ -134,7 +134,7 @@ return tag as byte[];
 }
 public void SetTag(byte[] tag) {}
 }
-internal sealed class AuthenticatedDecryptor : DecryptionModeBase, IAuthenticatedTransform
+internal sealed partial class AuthenticatedDecryptor : DecryptionModeBase, IAuthenticatedTransform
 {
 internal AuthenticatedDecryptor(byte[] key, byte[] iv, byte[] aad, byte[] tag) : base(iv,16, 16, System.Security.Cryptography.CipherMode.CBC, System.Security.Cryptography.PaddingMode.None)
 {
@@ -159,7 +159,7 @@ J = iv;
 s = aad;
 O = tag;
 }
-protected override void ProcessBuffer()
+protected override void EncryptOrDecryptBlock()
 {
 ago = DecryptBlocks(ago);
 }
@@ -232,7 +232,7 @@ O = tag;
 }
 }
 }
-internal sealed class SboxCipher : EncryptionModeBase
+internal sealed partial class SboxCipher : EncryptionModeBase
 {
 internal SboxCipher(byte[] key, byte[] iv, System.Security.Cryptography.CipherMode mode, System.Security.Cryptography.PaddingMode padding) : base(iv,8, 8, mode, padding)
 {
@@ -244,18 +244,18 @@ ahn.Words = (uint[])sbox;
 g = new uint[256];
 this.R = new uint[256];
 m = new uint[256];
-// The key expands into F and the four 256-word arrays. ProcessBlock must pass them in this same
+// The key expands into F and the four 256-word arrays. EncryptBlock must pass them in this same
 // order.
 BlowfishImpl.T(key, F, ahn.Words, g, this.R, m);
 agk = true;
 agl = true;
 }
-protected override void ProcessBlock()
+protected override void EncryptBlock()
 {
 BlowfishImpl.f(ago, F, ahn.Words, g, this.R, m);
 }
 }
-internal sealed class SboxCipherB : DecryptionModeBase
+internal sealed partial class SboxCipherB : DecryptionModeBase
 {
 internal SboxCipherB(byte[] key, byte[] iv, System.Security.Cryptography.CipherMode mode, System.Security.Cryptography.PaddingMode padding) : base(iv,8, 8, mode, padding)
 {
@@ -271,7 +271,7 @@ BlowfishImpl.T(key, this.I.O, this.I.V, ahb, q, this.N);
 agk = true;
 agl = true;
 }
-protected override void ProcessBuffer()
+protected override void EncryptOrDecryptBlock()
 {
 bool useDecryption = agq != System.Security.Cryptography.CipherMode.CFB && agq != System.Security.Cryptography.CipherMode.OFB;
 if (!useDecryption)
@@ -285,7 +285,7 @@ BlowfishImpl.k(ago, this.I.O, this.I.V, ahb, q, this.N);
 }
 }
 }
-internal sealed class HashKeyCipher : EncryptionModeBase
+internal sealed partial class HashKeyCipher : EncryptionModeBase
 {
 internal HashKeyCipher(byte[] key, byte[] iv, System.Security.Cryptography.CipherMode mode, System.Security.Cryptography.PaddingMode padding) : base(iv,8, 8, mode, padding)
 {
@@ -299,40 +299,40 @@ this.I.h = rounds;
 agk = true;
 agl = true;
 }
-protected override void ProcessBlock()
+protected override void EncryptBlock()
 {
 Cast5Impl.J(ago, B, agw, this.I.h);
 }
 }
-internal sealed class SchemaCipher : DecryptionModeBase
+internal sealed partial class SchemaCipher : DecryptionModeBase
 {
 internal SchemaCipher(byte[] key, byte[] iv, System.Security.Cryptography.CipherMode mode, System.Security.Cryptography.PaddingMode padding) : base(iv,8, 8, mode, padding)
 {
-m = new PQ.hi();
+m = new PpmdDecoder.DataBuffer();
 System.Array maskKeys = new uint[16];
-m.Q = (uint[])maskKeys;
+m.Table = (uint[])maskKeys;
 aht = new byte[16];
 // The round count comes from the key schedule. The 16 is overwritten at once.
 this.N = 16;
-this.N = Cast5Impl.b(key, m.Q, aht);
+this.N = Cast5Impl.b(key, m.Table, aht);
 agk = true;
 agl = true;
 }
-protected override void ProcessBuffer()
+protected override void EncryptOrDecryptBlock()
 {
 bool useDecryption = agq != System.Security.Cryptography.CipherMode.CFB && agq != System.Security.Cryptography.CipherMode.OFB;
 if (!useDecryption)
 {
 // Under CFB and OFB the forward routine also serves decryption.
-Cast5Impl.J(ago, m.Q, aht, this.N);
+Cast5Impl.J(ago, m.Table, aht, this.N);
 }
 else
 {
-Cast5Impl.W(ago, m.Q, aht, this.N);
+Cast5Impl.W(ago, m.Table, aht, this.N);
 }
 }
 }
-internal sealed class BlockCipher64 : EncryptionModeBase
+internal sealed partial class BlockCipher64 : EncryptionModeBase
 {
 internal BlockCipher64(byte[] key, byte[] iv, System.Security.Cryptography.CipherMode mode, System.Security.Cryptography.PaddingMode padding, long counter) : base(iv,64, 64, mode, padding)
 {
@@ -346,7 +346,7 @@ ags = true;
 agk = true;
 agl = true;
 }
-protected override void ProcessBlock()
+protected override void EncryptBlock()
 {
 ChaCha20Core.EncryptBytes(ago, ahy, Y, agx, b);
 // b is the offset into the current 64-byte keystream block, so a call can resume mid-block. For
@@ -359,7 +359,7 @@ b %= 64;
 		return char.IsSurrogatePair(high, low);
 	}
 }
-internal sealed class Block64Cipher : DecryptionModeBase
+internal sealed partial class Block64Cipher : DecryptionModeBase
 {
 internal Block64Cipher(byte[] key, byte[] iv, System.Security.Cryptography.CipherMode mode, System.Security.Cryptography.PaddingMode padding, long counter) : base(iv,64, 64, mode, padding)
 {
@@ -372,7 +372,7 @@ ags = true;
 agk = true;
 agl = true;
 }
-protected override void ProcessBuffer()
+protected override void EncryptOrDecryptBlock()
 {
 ChaCha20Core.EncryptBytes(ago, M, s, T, F);
 // This is the same keystream offset bookkeeping as on the encrypting side. After 64 bytes, F
@@ -383,7 +383,7 @@ F %= 64;
 }
 internal partial class AeadCipher : AeadAlgorithmBase
 {
-internal sealed class AeadDecryptor : EncryptionModeBase, IAuthenticatedTransform
+internal sealed partial class AeadDecryptor : EncryptionModeBase, IAuthenticatedTransform
 {
 internal AeadDecryptor(byte[] key, byte[] iv, byte[] aad, int tagBits, long counter) : base(iv,16, 16, System.Security.Cryptography.CipherMode.CBC, System.Security.Cryptography.PaddingMode.None)
 {
@@ -413,7 +413,7 @@ object aadObject = aad;
 self.w.M = aadObject as byte[];
 agy = tagBits;
 }
-protected override void ProcessBlock()
+protected override void EncryptBlock()
 {
 ago = ProcessCore(ago);
 }
@@ -467,7 +467,7 @@ return tag as byte[];
 }
 public void SetTag(byte[] tag) {}
 }
-internal sealed class AeadEncryptor : DecryptionModeBase, IAuthenticatedTransform
+internal sealed partial class AeadEncryptor : DecryptionModeBase, IAuthenticatedTransform
 {
 internal AeadEncryptor(byte[] key, byte[] iv, byte[] aad, byte[] tag, long counter) : base(iv,16, 16, System.Security.Cryptography.CipherMode.CBC, System.Security.Cryptography.PaddingMode.None)
 {
@@ -495,7 +495,7 @@ b = iv;
 t = aad;
 q = tag;
 }
-protected override void ProcessBuffer()
+protected override void EncryptOrDecryptBlock()
 {
 ago = DecryptBlocks(ago);
 }
