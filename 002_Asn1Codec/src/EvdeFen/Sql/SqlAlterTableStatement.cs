@@ -31,7 +31,8 @@ namespace EvdeFen.Sql
 	}
 
 	/// <summary>
-	/// An action on columns given by their definitions (ADD, ALTER, DROP COLUMN).
+	/// An action on a table; ADD, ALTER and DROP COLUMN give the columns' definitions (the
+	/// renames have none).
 	/// </summary>
 	public abstract class AlterTableAction : AlterAction
 	{
@@ -107,12 +108,12 @@ namespace EvdeFen.Sql
 	/// <summary>
 	/// RENAME COLUMN source TO target.
 	/// </summary>
-	public class ReNameColumnAction : AlterAction
+	public class ReNameColumnAction : AlterTableAction
 	{
 		private readonly SqlColumn _source;
 		private readonly SqlColumn _target;
 
-		public ReNameColumnAction(SqlColumn source, SqlColumn target) : base(SqlAlterOptions.RENAME_COLUMN)
+		public ReNameColumnAction(SqlColumn source, SqlColumn target) : base(SqlAlterOptions.RENAME_COLUMN, null)
 		{
 			_source = source;
 			_target = target;
@@ -132,11 +133,11 @@ namespace EvdeFen.Sql
 	/// <summary>
 	/// RENAME TO table.
 	/// </summary>
-	public class ReNameTableAction : AlterAction
+	public class ReNameTableAction : AlterTableAction
 	{
 		private readonly SqlTable _target;
 
-		public ReNameTableAction(SqlTable target) : base(SqlAlterOptions.RENAME_TABLE)
+		public ReNameTableAction(SqlTable target) : base(SqlAlterOptions.RENAME_TABLE, null)
 		{
 			_target = target;
 		}

@@ -251,6 +251,14 @@ namespace EvdeFen.Sql
 			return _callable;
 		}
 
+		/// <summary>
+		/// The procedure's name as written, with its schema and catalog where given.
+		/// </summary>
+		public string GetSPName()
+		{
+			return GetTable().GetFullName();
+		}
+
 		internal override string ToSql(SqlBuilder b)
 		{
 			if (_callable)

@@ -14,6 +14,14 @@ namespace EvdeFen.Sql
 			_database = database;
 		}
 
+		/// <summary>
+		/// The query without its INTO part.
+		/// </summary>
+		public SqlSelectStatement GetSelectStatement()
+		{
+			return new SqlSelectStatement(GetColumns(), GetHavingClause(), GetCriteria(), GetOrderBy(), GetGroupBy(), GetEachGroupBy(), GetTables(), GetParameterList(), GetFromLast(), GetLimitExpr(), GetOffsetExpr(), IsDistinct(), GetDialectProcessor());
+		}
+
 		public SqlTable GetSelectIntoTable()
 		{
 			return _into;
