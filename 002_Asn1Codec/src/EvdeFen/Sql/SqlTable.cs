@@ -3,21 +3,6 @@ using System.Text;
 
 namespace EvdeFen.Sql
 {
-	/// <summary>
-	/// How a table joins the table before it; NONE for the first table.
-	/// </summary>
-	public enum JoinType
-	{
-		NONE,
-		INNER,
-		LEFT,
-		RIGHT,
-		FULL,
-		CROSS,
-		NATURAL,
-		COMMA
-	}
-
 	public enum SortOrder
 	{
 		Asc,
