@@ -856,6 +856,8 @@ namespace Asn1Codec {
 			Dispose(true);
 		}
 
+		public abstract byte[] TransformFinalBlock(byte[] inputBuffer, int inputOffset, int inputCount);
+
 		public int TransformBlock(byte[] inputBuffer, int inputOffset, int inputCount, byte[] outputBuffer, int outputOffset) {
 			int result;
 			// Both bounds checks use the caller's inputCount, before the rounding below.
