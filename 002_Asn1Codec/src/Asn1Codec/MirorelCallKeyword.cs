@@ -359,7 +359,7 @@ sealed internal class MirorelCallKeyword : ElementBase, IConditional, DateBound 
 				}
 			}
 			finally {
-				(item as FeedElement).SetAttributeValue("operation", (ObjectStack2) null);
+				(item as FeedElement).AssignAttributeValues("operation", (ObjectStack2) null);
 			}
 		}
 	}
@@ -903,7 +903,7 @@ sealed internal class MirorelCallKeyword : ElementBase, IConditional, DateBound 
 				for (int attr = 0; attr < ((ObjectStack2) attributeNames).GetCount(); attr++) {
 					attributeName = (String) ((ObjectStack2) attributeNames).GetAt(attr);
 					attributeValues = (inputItem as FeedElement).FindValues(attributeName, true);
-					InputReference.SetAttributeValue(attributeName, attributeValues as ObjectStack2);
+					InputReference.AssignAttributeValues(attributeName, attributeValues as ObjectStack2);
 				}
 			}
 		}

@@ -782,7 +782,7 @@ internal sealed class OperationInfo : IItemSink
 
                     if (param.Options != null && param.Options.GetCount() > 0)
                     {
-                        infoElement.SetAttributeValue("info:value", param.Options);
+                        infoElement.AssignAttributeValues("info:value", param.Options);
                     }
 
                     if (param.Pattern != null)
@@ -833,7 +833,7 @@ internal sealed class OperationInfo : IItemSink
 
                     if (param.Options != null && param.Options.GetCount() > 0)
                     {
-                        infoElement.SetAttributeValue("info:value", param.Options);
+                        infoElement.AssignAttributeValues("info:value", param.Options);
                     }
 
                     if (param.Pattern != null)
@@ -1664,7 +1664,7 @@ internal sealed class OperationInfo : IItemSink
                         }
                     }
                 }
-                attr_list_parameter.SetAttributeValue(alias.Label, (ObjectStack2)all_values);
+                attr_list_parameter.AssignAttributeValues(alias.Label, (ObjectStack2)all_values);
             }
             else
             {
@@ -1859,7 +1859,7 @@ internal sealed class OperationInfo : IItemSink
                     }
                 }
 
-                parameters.SetAttributeValue(alias.Label, (ObjectStack2)value);
+                parameters.AssignAttributeValues(alias.Label, (ObjectStack2)value);
             }
             else
             {
@@ -1912,7 +1912,7 @@ internal sealed class OperationInfo : IItemSink
                         }
                     }
 
-                    parameters.SetAttributeValue(value, (ObjectStack2)all_values);
+                    parameters.AssignAttributeValues(value, (ObjectStack2)all_values);
                 }
             }
         }
@@ -1999,8 +1999,8 @@ internal sealed class OperationInfo : IItemSink
                 info_ns_uri.Add(ns_uri);
             }
 
-            atomFormatter.SetAttributeValue("info:prefix", (ObjectStack2)info_ns_prefix);
-            atomFormatter.SetAttributeValue("info:prefix@ns", (ObjectStack2)info_ns_uri);
+            atomFormatter.AssignAttributeValues("info:prefix", (ObjectStack2)info_ns_prefix);
+            atomFormatter.AssignAttributeValues("info:prefix@ns", (ObjectStack2)info_ns_uri);
 
             //
             // input
@@ -2045,18 +2045,18 @@ internal sealed class OperationInfo : IItemSink
                 input_required.Add("" + param.Verbose);
             }
 
-            atomFormatter.SetAttributeValue("info:input@name", input_name);
-            atomFormatter.SetAttributeValue("info:input@description", input_description);
-            atomFormatter.SetAttributeValue("info:input@default", input_default);
-            atomFormatter.SetAttributeValue("info:input@nulldefault", input_nulldefault);
-            atomFormatter.SetAttributeValue("info:input@source", input_source);
-            atomFormatter.SetAttributeValue("info:input@style", input_style);
-            atomFormatter.SetAttributeValue("info:input@group", input_group);
-            atomFormatter.SetAttributeValue("info:input@ds:type", input_ds_type);
-            atomFormatter.SetAttributeValue("info:input@other", input_other);
-            atomFormatter.SetAttributeValue("info:input@alias", input_alias);
-            atomFormatter.SetAttributeValue("info:input@key", input_key);
-            atomFormatter.SetAttributeValue("info:input@required", input_required);
+            atomFormatter.AssignAttributeValues("info:input@name", input_name);
+            atomFormatter.AssignAttributeValues("info:input@description", input_description);
+            atomFormatter.AssignAttributeValues("info:input@default", input_default);
+            atomFormatter.AssignAttributeValues("info:input@nulldefault", input_nulldefault);
+            atomFormatter.AssignAttributeValues("info:input@source", input_source);
+            atomFormatter.AssignAttributeValues("info:input@style", input_style);
+            atomFormatter.AssignAttributeValues("info:input@group", input_group);
+            atomFormatter.AssignAttributeValues("info:input@ds:type", input_ds_type);
+            atomFormatter.AssignAttributeValues("info:input@other", input_other);
+            atomFormatter.AssignAttributeValues("info:input@alias", input_alias);
+            atomFormatter.AssignAttributeValues("info:input@key", input_key);
+            atomFormatter.AssignAttributeValues("info:input@required", input_required);
 
             //
             // output
@@ -2079,11 +2079,11 @@ internal sealed class OperationInfo : IItemSink
                 input_alias.Add(param.Footer);
             }
 
-            atomFormatter.SetAttributeValue("info:output", input_name);
-            atomFormatter.SetAttributeValue("info:output@description", input_description);
-            atomFormatter.SetAttributeValue("info:output@datatype", input_ds_type);
-            atomFormatter.SetAttributeValue("info:output@other", input_other);
-            atomFormatter.SetAttributeValue("info:output@alias", input_alias);
+            atomFormatter.AssignAttributeValues("info:output", input_name);
+            atomFormatter.AssignAttributeValues("info:output@description", input_description);
+            atomFormatter.AssignAttributeValues("info:output@datatype", input_ds_type);
+            atomFormatter.AssignAttributeValues("info:output@other", input_other);
+            atomFormatter.AssignAttributeValues("info:output@alias", input_alias);
         }
         else
         {
@@ -2110,14 +2110,14 @@ internal sealed class OperationInfo : IItemSink
                 input_readonly.Add(param.IsRecursive ? "true" : "false");
             }
 
-            atomFormatter.SetAttributeValue("info:attr@name", input_name);
-            atomFormatter.SetAttributeValue("info:attr@description", input_description);
-            atomFormatter.SetAttributeValue("info:attr@style", input_style);
-            atomFormatter.SetAttributeValue("info:attr@xs:type", input_ds_type);
-            atomFormatter.SetAttributeValue("info:attr@other", input_other);
-            atomFormatter.SetAttributeValue("info:attr@alias", input_alias);
-            atomFormatter.SetAttributeValue("info:attr@key", input_key);
-            atomFormatter.SetAttributeValue("info:attr@readonly", input_readonly);
+            atomFormatter.AssignAttributeValues("info:attr@name", input_name);
+            atomFormatter.AssignAttributeValues("info:attr@description", input_description);
+            atomFormatter.AssignAttributeValues("info:attr@style", input_style);
+            atomFormatter.AssignAttributeValues("info:attr@xs:type", input_ds_type);
+            atomFormatter.AssignAttributeValues("info:attr@other", input_other);
+            atomFormatter.AssignAttributeValues("info:attr@alias", input_alias);
+            atomFormatter.AssignAttributeValues("info:attr@key", input_key);
+            atomFormatter.AssignAttributeValues("info:attr@readonly", input_readonly);
         }
     }
 

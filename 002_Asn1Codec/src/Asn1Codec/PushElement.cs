@@ -186,11 +186,11 @@ namespace Asn1Codec
       {
         if ((description != null))
         {
-          element.item.SetAttributeValue("rss:description", descBackup as ObjectStack2);
+          element.item.AssignAttributeValues("rss:description", descBackup as ObjectStack2);
         }
         if ((title != null))
         {
-          element.item.SetAttributeValue("rss:title", titleBackup as ObjectStack2);
+          element.item.AssignAttributeValues("rss:title", titleBackup as ObjectStack2);
         }
         if ((reset as FeedElement != null))
         {
