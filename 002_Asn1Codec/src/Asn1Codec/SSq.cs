@@ -508,7 +508,7 @@ namespace Asn1Codec
 			}
 			finally
 			{
-				current.SetAttribute("_path", (ObjectStack2)null);
+				current.AssignAttributeValues("_path", (ObjectStack2)null);
 			}
 		}
 
