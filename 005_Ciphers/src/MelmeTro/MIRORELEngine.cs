@@ -14,8 +14,14 @@ namespace MelmeTro
   {
     private readonly string home;
     private readonly string libdir;
-    private bool platformScripts;
-    private bool platformOutput;
+    /// <summary>The name of this build, as the loggers report it: the version of the assembly.</summary>
+    public static readonly string BUILD_NAME = typeof(MIRORELEngine).Assembly.GetName().Version.ToString();
+
+    /// <summary>Scripts are read in the platform's encoding instead of UTF-8 (@platform-encoded scripts).</summary>
+    public static bool usePlatformEncodedScripts;
+
+    /// <summary>Output strings are written in the platform's encoding instead of UTF-8.</summary>
+    public static bool outputPlatformEncodedStrings;
     private Stream response;
     private Stream template;
     private HttpClientSettings http;
@@ -42,9 +48,9 @@ namespace MelmeTro
       return appRoot;
     }
 
-    public void SetPlatformEncodedScripts(bool value) { platformScripts = value; }
+    public void SetPlatformEncodedScripts(bool value) { usePlatformEncodedScripts = value; }
 
-    public void SetPlatformEncodedOutput(bool value) { platformOutput = value; }
+    public void SetPlatformEncodedOutput(bool value) { outputPlatformEncodedStrings = value; }
 
     public void SetResponseStream(Stream stream) { response = stream; }
 
@@ -118,7 +124,7 @@ namespace MelmeTro
     private void Write(string text)
     {
       if (response == null) return;
-      byte[] bytes = (platformOutput ? Encoding.Default : new UTF8Encoding(false)).GetBytes(text);
+      byte[] bytes = (outputPlatformEncodedStrings ? Encoding.Default : new UTF8Encoding(false)).GetBytes(text);
       response.Write(bytes, 0, bytes.Length);
       response.Flush();
     }
