@@ -5,7 +5,7 @@ using System.Web;
 
 namespace Asn1Codec
 {
-	/// <summary>Call proxies of the event queue: wait on and wake a monitor, the current thread.</summary>
+	/// <summary>Call proxies of the event queue (wait on and wake a monitor, the current thread) and of the input copy (keys and values of a table).</summary>
 	internal static partial class ArrayCopyHelper
 	{
 		internal static bool B(object monitor, int milliseconds)
@@ -21,6 +21,16 @@ namespace Asn1Codec
 		internal static Thread T()
 		{
 			return Thread.CurrentThread;
+		}
+
+		internal static System.Collections.IEnumerator GetKeys(System.Collections.IDictionary table)
+		{
+			return table.Keys.GetEnumerator();
+		}
+
+		internal static object GetValue(System.Collections.IDictionary table, string key)
+		{
+			return table[key];
 		}
 	}
 

@@ -126,7 +126,7 @@ internal sealed class MirorelRequestHandler {
 	
 	public static void CopyInputParams(RequestContext f, IDictionary k) {
 		object n = f.GetOrAddItem("_input");
-		(n as FeedElement).ClearAttributes("*");
+		(n as FeedElement).RemoveAttribute("*");
 		if (k != null) {
 			IEnumerator q = (IEnumerator) ArrayCopyHelper.GetKeys(k);
 			while (q.MoveNext()) {
@@ -136,10 +136,10 @@ internal sealed class MirorelRequestHandler {
 					w = StringUtil.QualifyName(w);
 				}
 				if (z is string) {
-					(n as FeedElement).AddValue(w, z as string);
+					(n as FeedElement).SetAttribute(w, z as string);
 				} else if (z is IList) {
 					foreach (object ad in (IList) z) {
-						(n as FeedElement).AddValue(MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(w, "#", 624, 'ɉ'), (string) ad);
+						(n as FeedElement).SetAttribute(MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(w, "#", 624, 'ɉ'), (string) ad);
 					}
 				}
 			}
@@ -151,7 +151,7 @@ internal sealed class MirorelRequestHandler {
 	public void SetInputItem(MIRORELContext f, MIRORELItem k) {
 		object n = ((OperationContext) f).GetSource();
 		object q = (n as RequestContext).GetOrAddItem("_input");
-		(q as FeedElement).ClearAttributes("*");
+		(q as FeedElement).RemoveAttribute("*");
 		object w = ((AttributeItem)(object) k).GetNode();
 		(q as FeedElement).CopyFrom((FeedElement) w, false);
 		(n as RequestContext).ApplyFormatOptions();
@@ -247,12 +247,12 @@ internal sealed class MirorelRequestHandler {
 
         if ((n as RequestContext).output.MapUploadValues) {
             object result = (n as RequestContext).PeekResultItem();
-            object filterMatches = (result as FeedElement).FindAttributes("up_*");
+            object filterMatches = (result as FeedElement).FindMatchingItems("up_*");
             int filterIndex = 0;
             while (filterIndex < (filterMatches as ObjectStack2).GetCount()) {
                 string name = (string)(filterMatches as ObjectStack2).ReadAt(filterIndex);
-                object value = (result as FeedElement).GetAttribute(name);
-                (result as FeedElement).AddValue(ByteConverter.SubstringFrom(name, 3), (string)value);
+                object value = (result as FeedElement).GetValue(name);
+                (result as FeedElement).SetAttribute(ByteConverter.SubstringFrom(name, 3), (string)value);
                 ++filterIndex;
             }
         }
