@@ -199,10 +199,10 @@ namespace Asn1Codec
 						// the "*" marker on the source, is copied in, and is then raised as its
 						// own operation.
 						if (items.GetCount() > 0) {
-							x.PeekItem().nb((FeedElement) items.GetAt(0), false);
+							x.PeekItem().MergeChildren((FeedElement) items.GetAt(0), false);
 							for (int n = 1; n < items.GetCount(); n++) {
 								x.PeekSource().RemoveAttribute("*");
-								x.PeekSource().nb((FeedElement) items.GetAt(n), false);
+								x.PeekSource().MergeChildren((FeedElement) items.GetAt(n), false);
 								x.NotifyOperation(x.PeekSource());
 							}
 							cached = true;

@@ -70,9 +70,9 @@ namespace Asn1Codec {
         public void WriteEntry(RequestContext c, FeedElement node) {
             object o;
 
-            // The item is pushed as the result of FeedElement.a, not as the node that was passed
+            // The item is pushed as the result of FeedElement.CloneItem, not as the node that was passed
             // in.
-            o = FeedElement.a(node, false);
+            o = FeedElement.CloneItem(node, false);
             this.records.Push((FeedElement)o);
         }
 

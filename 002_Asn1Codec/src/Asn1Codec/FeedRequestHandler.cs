@@ -54,10 +54,10 @@ namespace Asn1Codec {
 				}
 			}
 			System.Object projected = null;
-			// When this flag is set, the item is projected into a new element and then ys("*") is
+			// When this flag is set, the item is projected into a new element and then RemoveAttribute("*") is
 			// called on the original item.
 			if (context.output.t) {
-				projected = FeedElement.x(item, false);
+				projected = FeedElement.CloneItem(item, false);
 				item.RemoveAttribute("*");
 			}
 			if (this.sink != null) {
@@ -66,9 +66,9 @@ namespace Asn1Codec {
 				if (projected is FeedElement == false) {
 					FeedElement newp = new FeedElement();
 					if (item.IsHashBased()) {
-						newp.J(true);
+						newp.SetVectorMode(true);
 					}
-					newp.nb(item, false);
+					newp.MergeChildren(item, false);
 					AttributeItem inputRow = new AttributeItem(newp);
 					EvdeFen.Functions.SIGN.AddToList<System.Collections.ArrayList,System.Object>(this.sink, inputRow, 779, '̝');
 				}

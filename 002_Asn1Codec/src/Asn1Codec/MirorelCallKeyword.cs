@@ -308,12 +308,12 @@ sealed internal class MirorelCallKeyword : ElementBase, IConditional, DateBound 
 		if (!skip) {
 			if (SavedFeed.GetCount() == 0) {
 				entry = new FeedElement("mirorel:call saved feed - meta");
-				((FeedElement) entry).nb(j.PeekItem(), false);
+				((FeedElement) entry).MergeChildren(j.PeekItem(), false);
 				SavedFeed.InsertAt(0, (FeedElement) entry);
 			}
 			try {
 				entry = new FeedElement("mirorel:call saved_feed");
-				((FeedElement) entry).nb(j.PeekSource(), false);
+				((FeedElement) entry).MergeChildren(j.PeekSource(), false);
 				EvdeFen.Functions.SIGN.AddToList<System.Collections.ArrayList, object>(SavedFeed, entry as FeedElement, 1012, 'Ϣ');
 			}
 			catch (System.Exception) {
@@ -1003,7 +1003,7 @@ sealed internal class MirorelCallKeyword : ElementBase, IConditional, DateBound 
 		cache.Merge(j);
 
 		for (int index = 1; index < cache.GetCount(); index++) {
-			OutputReference.nb(cache.GetItem(index), false);
+			OutputReference.MergeChildren(cache.GetItem(index), false);
 			j.NotifyOperation(OutputReference);
 			OutputReference.RemoveAttribute("*");
 		}
