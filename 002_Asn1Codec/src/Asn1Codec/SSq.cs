@@ -684,7 +684,7 @@ namespace Asn1Codec
 
 			// The root keyword stays on the script stack for the whole run. The finally block pops
 			// it.
-			callerContext.output.Scripts.Push(page.GetRootKeyWord());
+			callerContext.output.V.Push(page.GetRootKeyWord());
 
 
 			// With keepSource the child writes into the caller's source and buffer. The finally
@@ -743,7 +743,7 @@ namespace Asn1Codec
 				{
 					callerContext.PopItem();
 				}
-				callerContext.output.Scripts.Pop();
+				callerContext.output.V.Pop();
 
 				if (keepSource == true)
 				{

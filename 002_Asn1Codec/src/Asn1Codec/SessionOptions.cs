@@ -33,6 +33,8 @@ namespace Asn1Codec
 		/// <summary>The format keywords in force, innermost first.</summary>
 		public ObjectStack2 Formats = new ObjectStack2();
 
+		/// <summary>The pages being run, the root keyword of the innermost on top; its depth bounds page recursion.</summary>
+		public TypedStack2<object> V = new TypedStack2<object>();
 		/// <summary>The type names of the request resolve through it (imports, then the host's assemblies).</summary>
 		public ProxySettings T = null;
 

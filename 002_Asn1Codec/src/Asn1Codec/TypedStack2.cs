@@ -26,6 +26,15 @@ namespace Asn1Codec
 			return result;
 		}
 
+		/// <summary>The names the pages and keywords call the page stack (SessionOptions.V) by.</summary>
+		public void K(T item) { Push(item); }
+
+		public T L() { return Pop(); }
+
+		public T o() { return Peek(); }
+
+		public int E() { return Count(); }
+
 		public T Peek()
 		{
 			T result = (T)((Object)FileAttachment.GetListItem<ArrayList>(this.items, this.count - 1, 'ñ', 148));
