@@ -17,7 +17,7 @@ namespace Asn1Codec
 
 		public const int IgnoreCaseFlag = 4;
 
-		private MelmeTro.FileOps.Copy.PatternHolder holder;
+		private PatternHolder holder;
 
 		public AlgorithmNameRegex(string pattern) : this(pattern, 0)
 		{
@@ -25,7 +25,7 @@ namespace Asn1Codec
 
 		public AlgorithmNameRegex(string pattern, int flags)
 		{
-			this.holder = new MelmeTro.FileOps.Copy.PatternHolder();
+			this.holder = new PatternHolder();
 			RegexOptions s = RegexOptions.None;
 			this.holder.Options = s;
 			this.holder.Pattern = "";
@@ -73,18 +73,18 @@ namespace Asn1Codec
 			return result;
 		}
 
-		public CipherNameMatch Match(string input)
+		public AsnNode Match(string input)
 		{
-			CipherNameMatch result;
-			result = new CipherNameMatch(input, DefaultWhoisListener.MatchAll<string, string>(input, this.holder.Pattern, this.holder.Options, 944, 1004));
-			return result as CipherNameMatch;
+			AsnNode result;
+			result = new AsnNode(input, DefaultWhoisListener.MatchAll<string, string>(input, this.holder.Pattern, this.holder.Options, 944, 1004));
+			return result as AsnNode;
 		}
 
 		public static string Replace(string input, string pattern, string replacement)
 		{
 			// Flags 0 makes the match case sensitive, with neither Singleline nor Multiline.
 			AlgorithmNameRegex regex = new AlgorithmNameRegex(pattern, 0);
-			CipherNameMatch match = regex.Match(input);
+			AsnNode match = regex.Match(input);
 			// When this check is false, the input is returned unchanged instead of going through
 			// S.
 			if (!match.i())
@@ -92,6 +92,13 @@ namespace Asn1Codec
 				return input;
 			}
 			return match.S(replacement);
+		}
+
+		internal sealed class PatternHolder
+		{
+			internal RegexOptions Options;
+
+			internal string Pattern;
 		}
 
 		internal sealed class PatternParameter

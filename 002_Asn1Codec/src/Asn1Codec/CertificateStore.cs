@@ -84,7 +84,7 @@ namespace Asn1Codec
             // Entries added during this load are measured against this count, to decide below
             // whether a placeholder certificate is needed.
             int countBefore = Entries.GetCount();
-            CipherNameMatch match = CertificateKeyExtractor.PemBlockPattern.Match(text);
+            AsnNode match = CertificateKeyExtractor.PemBlockPattern.Match(text);
             bool hasMatch = match.IsSuccess();
             if (hasMatch)
             {
@@ -179,7 +179,7 @@ namespace Asn1Codec
                     bool isSsh2 = format == 13 || format == 10;
                     if (isSsh2)
                     {
-                        CipherNameMatch sshMatch = CertificateKeyExtractor.Ssh2KeyPattern.Match(text);
+                        AsnNode sshMatch = CertificateKeyExtractor.Ssh2KeyPattern.Match(text);
                         bool hasSshMatch = sshMatch.IsSuccess();
                         if (hasSshMatch)
                         {
@@ -198,7 +198,7 @@ namespace Asn1Codec
                         bool isPpk = format == 14 || format == 15;
                         if (isPpk)
                         {
-                            CipherNameMatch ppkMatch = CertificateKeyExtractor.PpkFilePattern.Match(text);
+                            AsnNode ppkMatch = CertificateKeyExtractor.PpkFilePattern.Match(text);
                             bool hasPpkMatch = ppkMatch.IsSuccess();
                             if (hasPpkMatch)
                             {
@@ -444,7 +444,7 @@ namespace Asn1Codec
         /// Reads a PuTTY key. The private blob is decrypted with the comment passed as passphrase,
         /// and the public blob decides the algorithm. Only ssh-rsa and ssh-dss are accepted.
         /// </summary>
-        private static AsymmetricKeyBase ReadPpkKey(CipherNameMatch match, string passphrase, string password)
+        private static AsymmetricKeyBase ReadPpkKey(AsnNode match, string passphrase, string password)
         {
             string encryption = match.Group(3);
             string publicBlob = match.Group(6);
@@ -506,7 +506,7 @@ namespace Asn1Codec
             {
                 // Only the DEK-Info header is used, and it is expected to hold "cipher,hexIV". A
                 // value with no comma would make parts[1] throw.
-                CipherNameMatch match = CertificateKeyExtractor.PemHeaderPattern.Match(headers);
+                AsnNode match = CertificateKeyExtractor.PemHeaderPattern.Match(headers);
                 bool hasMatch = match.IsSuccess();
                 if (hasMatch)
                 {
@@ -1241,7 +1241,7 @@ namespace Asn1Codec
                 }
 
                 byte[] keyBytes = SessionBase.EmptyBytes;
-                CipherNameMatch match = CertificateKeyExtractor.PemBlockPattern.Match(BufferHelper.ToText(PublicKeyBytes));
+                AsnNode match = CertificateKeyExtractor.PemBlockPattern.Match(BufferHelper.ToText(PublicKeyBytes));
                 bool isPem = match.IsSuccess();
                 if (!isPem)
                 {

@@ -259,9 +259,9 @@ namespace Asn1Codec
         public static SymmetricAlgorithm CreateSymmetricAlgorithm(string name)
         {
             object match = CryptoHelper.algorithmNamePattern.S(name);
-            if ((match as CipherNameMatch).i())
+            if ((match as AsnNode).i())
             {
-                return CryptoProviderBase.GetDefaultProvider().CreateSymmetricAlgorithm((match as CipherNameMatch).F(1)) as SymmetricAlgorithm;
+                return CryptoProviderBase.GetDefaultProvider().CreateSymmetricAlgorithm((match as AsnNode).F(1)) as SymmetricAlgorithm;
             }
             throw new CryptographicException(StringFormatter.FormatMessage<string, string, string>("Symmetric algorithm \"", name, "\" is not supported.", ';', 23));
         }
@@ -269,9 +269,9 @@ namespace Asn1Codec
         public static SymmetricAlgorithm CreateSymmetricAlgorithmChecked(string name, bool fipsMode)
         {
             object match = CryptoHelper.algorithmNamePattern.S(name);
-            if ((match as CipherNameMatch).i())
+            if ((match as AsnNode).i())
             {
-                return CryptoProviderBase.CreateProvider(fipsMode).CreateSymmetricAlgorithm((match as CipherNameMatch).F(1)) as SymmetricAlgorithm;
+                return CryptoProviderBase.CreateProvider(fipsMode).CreateSymmetricAlgorithm((match as AsnNode).F(1)) as SymmetricAlgorithm;
             }
             throw new CryptographicException(StringFormatter.FormatMessage<string, string, string>("Symmetric algorithm \"", name, "\" is not supported.", '&', 10));
         }

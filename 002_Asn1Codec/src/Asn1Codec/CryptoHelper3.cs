@@ -143,7 +143,7 @@ public static int GetHashSize(System.Security.Cryptography.HashAlgorithm c) {
 	}	
 	
 	public static System.Security.Cryptography.SymmetricAlgorithm CreateSymmetricAlgorithm(string c) {
-		object d = AlgorithmPattern.d(c);
+		object d = AlgorithmPattern.Match(c);
 		// Element 1 of the match is the first regex group, the base cipher name, which is passed
 		// to the provider; size and mode groups are not used here.
 		if (( ((AsnNode) d).h() )) {
@@ -158,7 +158,7 @@ public static int GetHashSize(System.Security.Cryptography.HashAlgorithm c) {
 	/// throws CryptographicException as in the one-argument overload.
 	/// </summary>
 	public static System.Security.Cryptography.SymmetricAlgorithm CreateSymmetricAlgorithm(string c, bool d) {
-		object e = AlgorithmPattern.d(c);
+		object e = AlgorithmPattern.Match(c);
 		if (( (e as AsnNode).h() )) {
 			return ( ((CryptoProviderBase2.CreateProvider(d).CreateSymmetricAlgorithm((e as AsnNode).B(1)))) );
 		} else {
@@ -695,6 +695,6 @@ public static System.Security.Cryptography.AsymmetricAlgorithm CreateAsymmetricA
     /// Group 1 is the cipher name; groups for key size apply only after aes or arcfour, and the
     /// mode group accepts cbc or ecb after a hyphen.
     /// </summary>
-    private static CipherPattern AlgorithmPattern = new CipherPattern("((?:3|triple)?des|aes-gcm$|aes|rijndael|rc2|cast5|cast128|(?:blow|two)fish|rc4|chacha20|idea|arcfour|(?:xx|x)?tea)((?<=aes)128|192|256)?((?<=arcfour)[128|256])?(?:(?<=(?:3|triple)des)-ede)?(?:-(cbc|ecb))?", 4);
+    private static AlgorithmNameRegex AlgorithmPattern = new AlgorithmNameRegex("((?:3|triple)?des|aes-gcm$|aes|rijndael|rc2|cast5|cast128|(?:blow|two)fish|rc4|chacha20|idea|arcfour|(?:xx|x)?tea)((?<=aes)128|192|256)?((?<=arcfour)[128|256])?(?:(?<=(?:3|triple)des)-ede)?(?:-(cbc|ecb))?", 4);
     }
 }

@@ -197,7 +197,7 @@ namespace Asn1Codec
 			try
 			{
 				j = c.ToString(e, formatInfo);
-				n = AlgorithmNameRegex.o((string)j, "([+-]\\d\\d):(\\d\\d)", "$1$2");
+				n = AlgorithmNameRegex.Replace((string)j, "([+-]\\d\\d):(\\d\\d)", "$1$2");
 				return (string)n;
 			}
 			catch (Exception)

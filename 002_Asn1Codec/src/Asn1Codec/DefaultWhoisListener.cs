@@ -4,7 +4,7 @@ namespace Asn1Codec
     /// Base listener whose handlers all do nothing, so a subclass overrides only the events it
     /// needs.
     /// </summary>
-    public abstract class DefaultWhoisListener : WhoisListener
+    public abstract partial class DefaultWhoisListener : WhoisListener
     {
         void WhoisListener.OnConnected(int hostIdx, string info) { this.HandleStatus(hostIdx, info); }
         void WhoisListener.OnConnectionStatus(string msg, int hostIdx, string info) { this.HandleData(msg, hostIdx, info); }

@@ -42,7 +42,7 @@ namespace Asn1Codec
                         // Parenthesised comments are removed before comparing. For example, "1.0
                         // (produced by x)" is compared as "1.0" apart from whatever the
                         // normalising call does to the remainder.
-                        version = MelmeTro.help.odata.IfHelpPage.NormalizeValue<string>(AlgorithmNameRegex.o(version, "(\\([^\\)]*\\))", ""), 931, '\u03C1');
+                        version = MelmeTro.help.odata.IfHelpPage.NormalizeValue<string>(AlgorithmNameRegex.Replace(version, "(\\([^\\)]*\\))", ""), 931, '\u03C1');
                         break;
                     }
                 }

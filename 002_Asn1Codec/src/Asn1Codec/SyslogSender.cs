@@ -135,7 +135,7 @@ namespace Asn1Codec
 
 		public override void OnDataReceived(byte[] bytes, string remoteHost, int remotePort)
 		{
-			CipherNameMatch cVb=y_syslogRegex.S(BufferHelper.hT(bytes,Settings.P()));
+			AsnNode cVb=y_syslogRegex.Match(BufferHelper.hT(bytes,Settings.P()));
 			if(cVb.i())
 			{
 				// The pattern limits the priority to three digits, so the parse always succeeds,

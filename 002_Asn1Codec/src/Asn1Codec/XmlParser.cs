@@ -1554,7 +1554,7 @@ namespace Asn1Codec
 			if (space > -1)
 			{
 				string attributes = ByteConverter.SubstringFrom(text, space + 1);
-				AsnNode match = AttributePattern.d(attributes);
+				AsnNode match = AttributePattern.Match(attributes);
 				if (match.h())
 				{
 					do
@@ -2527,6 +2527,6 @@ namespace Asn1Codec
 
 		/// <summary>
 		///  Matches name="value" or name='value' pairs in a processing instruction.</summary>
-		private static CipherPattern AttributePattern = new CipherPattern("(\\w*)=(\"|')?((?:(?<=')[^']*)|(?:(?<=\")[^\"]*)|[\\w]*)\\2?");
+		private static AlgorithmNameRegex AttributePattern = new AlgorithmNameRegex("(\\w*)=(\"|')?((?:(?<=')[^']*)|(?:(?<=\")[^\"]*)|[\\w]*)\\2?");
 	}
 }

@@ -214,11 +214,5 @@ namespace MelmeTro.FileOps
                 }
             }
         }
-
-        internal sealed class PatternHolder
-        {
-            internal RegexOptions Options;
-            internal string Pattern;
-        }
 	}
 }
