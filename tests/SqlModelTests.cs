@@ -46,6 +46,20 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void CommasSeparateTheTablesOfFrom()
+    {
+      SqlSelectStatement select = (SqlSelectStatement) new SqlParser("SELECT * FROM a, b LEFT OUTER JOIN c ON c.x = b.x WHERE a.id = b.id").GetSelect();
+
+      Assert.Equal(2, select.GetTables().Size());
+      Assert.Equal("b", select.GetTables().Get(1).GetName());
+      SqlJoin join = select.GetTables().Get(1).GetJoin();
+      Assert.Equal(JoinType.LEFT, join.GetJoinType());
+      Assert.True(join.HasOuter());
+      Assert.Equal("c", select.GetResolvedTable("c").GetName());
+      Assert.True(select.IsAsteriskQuery());
+    }
+
+    [Fact]
     public void ConditionOfLiteralsIsEvaluatedByTheSqlRules()
     {
       SqlParser parser = SqlParser.Parse("SELECT * FROM t WHERE NOT (2 + 3 * 4 BETWEEN 10 AND 13) OR NULL = NULL OR 'abc' LIKE 'a_c'");
@@ -66,6 +80,32 @@ namespace MelmeTro.Tests
       Assert.Equal(StatementType.UNPARSED, parser.GetStatementType());
       Assert.Contains("A name expected", parser.GetFailedParseException().Message);
       Assert.Equal("SELECT Name FROM WHERE Id = 1", parser.GetOriginal());
+    }
+
+    [Fact]
+    public void SelectIntoNamesTheNewTable()
+    {
+      SqlParser parser = SqlParser.Parse("SELECT * INTO tmp_copy FROM src WHERE 1=0");
+
+      SqlSelectIntoStatement into = parser.GetSelectInto();
+      Assert.Equal("tmp_copy", into.GetSelectIntoTable().GetName());
+      Assert.Null(into.GetSelectIntoDatabase());
+      Assert.Equal("src", into.GetTableName());
+      Assert.Equal("SELECT * INTO tmp_copy FROM src WHERE 1 = 0", into.ToSql());
+      Assert.Null(SqlParser.Parse("SELECT * FROM src").GetSelectInto());
+    }
+
+    [Fact]
+    public void ServerVariableIsAColumnNotAParameter()
+    {
+      SqlParser parser = SqlParser.Parse("SELECT @@IDENTITY AS id");
+
+      Assert.Null(parser.GetFailedParseException());
+      SqlColumn column = parser.GetSelect().GetColumns().Get(0);
+      Assert.Equal("@@IDENTITY", column.GetColumnName());
+      Assert.Equal("id", column.GetAlias());
+      Assert.Equal(0, parser.GetSelect().GetParameterList().Size());
+      Assert.Equal("SELECT @@IDENTITY AS id", parser.GetStatement().ToSql());
     }
 
     [Fact]
@@ -105,6 +145,22 @@ namespace MelmeTro.Tests
       Assert.Equal("2", price.Scale);
       Assert.Equal("decimal", price.GetDataTypeAsMIRORELType());
       Assert.Equal("string", create.GetColumnDefinitions().Get(1).GetDataTypeAsMIRORELType());
+      Assert.Equal("CREATE TABLE IF NOT EXISTS people (id INT NOT NULL, name NVARCHAR(50), price DECIMAL(10,2) DEFAULT 0, PRIMARY KEY (id))", create.ToSql());
+    }
+
+    [Fact]
+    public void AlterTableReadsItsAction()
+    {
+      SqlAlterTableStatement drop = SqlParser.Parse("ALTER TABLE people DROP COLUMN IF EXISTS age, city").GetAlterTable();
+      DropColumnAction action = Assert.IsType<DropColumnAction>(drop.GetAlterTableAction());
+      Assert.True(action.HasIfExists());
+      Assert.Equal("city", action.GetColumnDefinitions().Get(1).ColumnName);
+
+      SqlParser rename = SqlParser.Parse("ALTER TABLE people RENAME COLUMN name TO full_name");
+      Assert.Equal(StatementType.ALTERTABLE, rename.GetStatementType());
+      ReNameColumnAction renamed = Assert.IsType<ReNameColumnAction>(rename.GetAlterTable().GetAlterTableAction());
+      Assert.Equal("full_name", renamed.GetNameToColumn().GetColumnName());
+      Assert.Equal("ALTER TABLE people RENAME COLUMN name TO full_name", rename.GetStatement().ToSql());
     }
 
     [Fact]
@@ -117,6 +173,13 @@ namespace MelmeTro.Tests
       Assert.Equal("GetOrders", exec.GetTableName());
       Assert.Equal(new[] { "@customer", "2" }, exec.GetColumnNames());
       Assert.Equal("ALFKI", exec.GetColumns().Get(0).EvaluateValue().GetValueAsString(null));
+      Assert.Null(parser.GetCallable());
+
+      SqlParser call = SqlParser.Parse("{CALL GetOrders(?, 5)}");
+      Assert.Null(call.GetExec());
+      Assert.Equal("GetOrders", call.GetCallable().GetTableName());
+      Assert.True(call.GetCallable().GetColumns().Get(0).IsValueParameter());
+      Assert.Equal("{CALL GetOrders(?, 5)}", call.GetStatement().ToSql());
     }
 
     [Fact]
@@ -127,8 +190,44 @@ namespace MelmeTro.Tests
       builder.SetStatement(parser.GetStatement());
 
       Assert.Equal("SELECT `o`.`Order Id`, SUM(`o`.`Total`) FROM `Sales`.`Orders` AS `o` WHERE (`o`.`Region` IN ('N', 'S') AND `o`.`Day` >= @from) GROUP BY `o`.`Order Id` ORDER BY 2 DESC", builder.Build());
+      SqlBuilder limited = SqlBuilder.CreateBuilder();
+      limited.SetStatement(SqlParser.Parse("SELECT a FROM t WHERE b = @b LIMIT 5").GetStatement());
+      Assert.Equal("SELECT [a] FROM [t] WHERE [b] = @b", limited.Build());
+      RebuildOptions options = RebuildOptions.SQL.Clone();
+      options.SetUseLimit(true);
+      limited.SetBuildOptions(options);
+      Assert.EndsWith(" LIMIT 5", limited.Build());
+      Assert.False(RebuildOptions.SQL.GetUseLimit());
+
       // Written back the standard way, the text reads into the same statement.
       Assert.Equal(parser.GetStatement().ToSql(), SqlParser.Parse(parser.GetStatement().ToSql()).GetStatement().ToSql());
+    }
+
+    [Fact]
+    public void UpsertFromAQueryNamesItsColumnsAndKeepsTheQuery()
+    {
+      SqlParser parser = SqlParser.Parse("UPSERT INTO archive (id, total) SELECT id, total FROM orders WHERE total > ?");
+
+      Assert.Equal(StatementType.UPSERT, parser.GetStatementType());
+      SqlUpsertStatement upsert = parser.GetUpsert();
+      Assert.Equal(new[] { "id", "total" }, upsert.GetColumnNames());
+      Assert.Equal("orders", upsert.GetSelect().GetTableName());
+      Assert.Equal(1, upsert.GetParameterList().Size());
+      Assert.Null(parser.GetInsert());
+    }
+
+    [Fact]
+    public void CacheStatementReadsItsOptionsAndQuery()
+    {
+      SqlCacheStatement truncate = SqlParser.Parse("CACHE WITH TRUNCATE SELECT * FROM [dbo].[Orders]").GetCache();
+      Assert.True(truncate.IsTruncate());
+      Assert.False(truncate.IsSchemaOnly());
+      Assert.Equal("Orders", truncate.GetTableName());
+      Assert.IsType<SqlSelectStatement>(truncate.GetCacheStatement());
+
+      SqlCacheStatement schema = SqlParser.Parse("CACHE SCHEMA ONLY SELECT * FROM [Orders]").GetCache();
+      Assert.True(schema.IsSchemaOnly());
+      Assert.False(schema.IsTruncate());
     }
 
     private sealed class RenameColumns : SqlModifier

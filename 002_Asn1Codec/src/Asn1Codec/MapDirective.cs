@@ -61,7 +61,7 @@ internal sealed class MapDirective : ElementBase
   /// </summary>
   private static void CopyValues(string c, string d, FeedElement e, FeedElement f)
   {
-    ArrayList values = e.GetValues(c, true);
+    ArrayList values = e.FindValues(c, true);
     if (values as ObjectStack2 == null)
       return;
     for (int index = 0; index < ((ObjectStack2) values).GetCount(); ++index)
@@ -80,7 +80,7 @@ internal sealed class MapDirective : ElementBase
     object input = d.FindItem(c.scope.InputSet.Render(d));
     if ((FeedElement) input == null)
       throw new SourceSyntaxException("mirorel:map", MessageFormatter.Concat<string, string, string>("The input item ", c.scope.InputSet.Render(d), " could not be found.", '&', 10), c.scope.Tag);
-    object output = d.CreateNamedItem(c.target.Render(d));
+    object output = d.GetOrAddItem(c.target.Render(d));
     // The parsed map is cached and reparsed only when the map text is built at runtime.
     if (c.mapString == null || c.scope.OutputSet.IsRuntime())
     {

@@ -90,7 +90,7 @@ namespace Asn1Codec
       {
         // A named item must exist in the context. Otherwise the push fails and the message names
         // the item.
-        element.item = (context.TryFindItem(element.itemName.Render(context)));
+        element.item = (context.FindItem(element.itemName.Render(context)));
         if ((element.item == null))
         {
           throw new SourceSyntaxException("mirorel:push", MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("No such item ", element.itemName.Render(context), 784, '\u0329'), element.node);
@@ -153,22 +153,22 @@ namespace Asn1Codec
       if ((description != null))
       {
         // The old value is kept so the finally block below can put it back after the operation.
-        descBackup = element.item.nE("rss:description", false);
-        element.item.An("rss:description", description);
+        descBackup = element.item.FindValues("rss:description", false);
+        element.item.SetAttributeValue("rss:description", description);
       }
       if ((title != null))
       {
-        titleBackup = element.item.nE("rss:title", false);
-        element.item.An("rss:title", title);
+        titleBackup = element.item.FindValues("rss:title", false);
+        element.item.SetAttributeValue("rss:title", title);
       }
       if ((evdefen))
       {
-        element.item.An("_evdefen_description", "true");
+        element.item.SetAttributeValue("_evdefen_description", "true");
       }
       object reset = null;
       if ((element.state.Tertiary != null))
       {
-        reset = context.TryFindItem(element.state.Tertiary.Render(context));
+        reset = context.FindItem(element.state.Tertiary.Render(context));
       }
       // A meta item is pushed only when it resolves to a FeedElement. The finally block pops it
       // under the same test, which keeps the item stack balanced.
@@ -186,11 +186,11 @@ namespace Asn1Codec
       {
         if ((description != null))
         {
-          element.item.An("rss:description", descBackup as ObjectStack2);
+          element.item.SetAttributeValue("rss:description", descBackup as ObjectStack2);
         }
         if ((title != null))
         {
-          element.item.An("rss:title", titleBackup as ObjectStack2);
+          element.item.SetAttributeValue("rss:title", titleBackup as ObjectStack2);
         }
         if ((reset as FeedElement != null))
         {

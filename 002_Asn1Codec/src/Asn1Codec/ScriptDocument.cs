@@ -234,7 +234,7 @@ namespace Asn1Codec {
                 object printNode;
                 printNode = new PathNode2(declaringType, "http://www.melmetro.com/ns?BeldeVio/v2/", "mirorel:print", "mirorel", "print", new ObjectStack2(), new ObjectStack2(), -1, -1, parser, parser.lineNumber);
                 ((PathNode2)printNode).textBuffer.Append(textToPrint);
-                SessionHelper.Y((PathNode2)printNode);
+                SessionHelper.CreateKeyword((PathNode2)printNode);
 
                 declaringType.AppendChild((PathNode2)printNode);
 
@@ -247,7 +247,7 @@ namespace Asn1Codec {
             }
         }
 
-        public void FlushLine(string script) {
+        public void OnText(string script) {
             if (script == null || script.Length <= 0)
                 return;
             textBuffer.Append(script);
@@ -257,11 +257,11 @@ namespace Asn1Codec {
             textBuffer.SetLength(0);
         }
 
-        public void OnText(string script) {
+        public void OnEndElement(string script) {
 
         }
 
-        public void OnEndTag(string name, string uri, string localName, bool isEmpty) {
+        public void OnStartAttribute(string name, string uri, string localName, bool isEmpty) {
             PathNode2 declaringType;
 
             // Closing a tag flushes any text that is pending, then resets the buffer.
@@ -274,7 +274,7 @@ namespace Asn1Codec {
             declaringType = parser.rootNode;
             try
             {
-                SessionHelper.Y(declaringType);
+                SessionHelper.CreateKeyword(declaringType);
 
                 // Clearing the handler makes sure text after a closed tag starts a new print node
                 // and is not merged into one that came before the tag.
@@ -286,23 +286,23 @@ namespace Asn1Codec {
             }
         }
 
-        public void OnProcessingInstruction(string s) {
+        public void OnDocType(string s) {
 
         }
 
-        public void OnError(int i, string s) {
+        public void OnIndexedValue(int i, string s) {
 
         }
 
-        public void OnEntityReference(string s, string[] args) {
+        public void OnArrayValue(string s, string[] args) {
 
         }
 
-        public void AppendText(string script) {
+        public void OnStartElement(string script) {
             textBuffer.Append(script);
         }
 
-        public void WriteComment(string script) {
+        public void OnComment(string script) {
             PathNode2 declaringType;
 
             if (script == null || script.Length <= 0)
@@ -319,7 +319,7 @@ namespace Asn1Codec {
                 // The comment text is printed back inside its delimiters, so it stays in the
                 // output.
                 printNode.textBuffer.Append("<!" + script + ">");
-                SessionHelper.Y(printNode);
+                SessionHelper.CreateKeyword(printNode);
 
                 declaringType.AppendChild(printNode);
             } catch (MIRORELException e) {
@@ -330,7 +330,7 @@ namespace Asn1Codec {
             hasText = true;
         }
 
-        public void WriteProcessing(string script) {
+        public void OnProcessingInstruction(string script) {
             PathNode2 declaringType;
 
             if (script == null || script.Length <= 0)
@@ -345,7 +345,7 @@ namespace Asn1Codec {
 
                 printNode = new PathNode2(declaringType, "http://www.melmetro.com/ns?BeldeVio/v2/", "mirorel:print", "mirorel", "print", new ObjectStack2(), new ObjectStack2(), -1, -1, parser, parser.lineNumber);
                 printNode.textBuffer.Append("<?" + script + "?>");
-                SessionHelper.Y(printNode);
+                SessionHelper.CreateKeyword(printNode);
 
                 declaringType.AppendChild(printNode);
             } catch (MIRORELException e) {
@@ -355,11 +355,11 @@ namespace Asn1Codec {
             hasText = true;
         }
 
-        public void OnAttribute(string script, string expression) {
+        public void OnNamespaceDeclaration(string script, string expression) {
 
         }
 
-        public void OnBeginTag(string script, string expression, string s, bool b) {
+        public void ReadInfoElement(string script, string expression, string s, bool b) {
             if (hasText)
                 FlushText();
 
@@ -367,7 +367,7 @@ namespace Asn1Codec {
             hasText = false;
         }
 
-        public void OnEntity(string s, string name) {
+        public void OnEndAttribute(string s, string name) {
 
         }
 

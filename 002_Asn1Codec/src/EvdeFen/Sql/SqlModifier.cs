@@ -23,6 +23,9 @@ namespace EvdeFen.Sql
 
 		protected CLAUSE_TYPE _clause;
 		protected SqlStatement _statement;
+		// The separator and the length limit a modifier that rewrites names works with.
+		protected string s;
+		protected int H;
 		private bool _changed;
 
 		protected SqlModifier()
@@ -76,9 +79,10 @@ namespace EvdeFen.Sql
 					columns.Set(i, Replace(columns.Get(i), Visit(columns.Get(i))));
 				}
 				_clause = CLAUSE_TYPE.TABLE;
-				if (statement.GetTable() != null)
+				SqlCollection<SqlTable> tables = statement.GetTables();
+				for (int i = 0; i < tables.Size(); i++)
 				{
-					statement.SetTable(Replace(statement.GetTable(), VisitTableTree(statement.GetTable())));
+					tables.Set(i, Replace(tables.Get(i), VisitTableTree(tables.Get(i))));
 				}
 				SqlUpdateStatement update = statement as SqlUpdateStatement;
 				if (update != null && update.GetFromClause() != null)
@@ -106,7 +110,7 @@ namespace EvdeFen.Sql
 					}
 					ModifyOrderBy(select);
 				}
-				SqlInsertStatement insert = statement as SqlInsertStatement;
+				SqlXsertStatement insert = statement as SqlXsertStatement;
 				if (insert != null && insert.GetSelect() != null)
 				{
 					ModifyStatement(insert.GetSelect());
@@ -211,8 +215,8 @@ namespace EvdeFen.Sql
 			SqlCondition condition = node as SqlCondition;
 			if (condition != null)
 			{
-				SqlConditionNode left = Visit(condition.GetLeft());
-				SqlConditionNode right = Visit(condition.GetRight());
+				SqlExpression left = Visit(condition.GetLeft());
+				SqlExpression right = Visit(condition.GetRight());
 				if (!ReferenceEquals(left, condition.GetLeft()) || !ReferenceEquals(right, condition.GetRight()))
 				{
 					return new SqlCondition(left, condition.GetLogicOp(), right);
@@ -222,7 +226,7 @@ namespace EvdeFen.Sql
 			SqlConditionNot not = node as SqlConditionNot;
 			if (not != null)
 			{
-				SqlConditionNode inner = Visit(not.GetCondition());
+				SqlExpression inner = Visit(not.GetCondition());
 				return ReferenceEquals(inner, not.GetCondition()) ? node : new SqlConditionNot(inner);
 			}
 			SqlCriteria criteria = node as SqlCriteria;

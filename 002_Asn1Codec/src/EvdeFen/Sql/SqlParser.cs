@@ -33,9 +33,24 @@ namespace EvdeFen.Sql
 			return Parse(sql, null);
 		}
 
+		/// <summary>
+		/// Parses the text, as Parse does.
+		/// </summary>
+		public SqlParser(string sql) : this(sql, null, StatementType.UNPARSED)
+		{
+			Read(this, null);
+		}
+
 		public static SqlParser Parse(string sql, Dialect dialect)
 		{
 			SqlParser parser = new SqlParser(sql, null, StatementType.UNPARSED);
+			Read(parser, dialect);
+			return parser;
+		}
+
+		private static void Read(SqlParser parser, Dialect dialect)
+		{
+			string sql = parser._original;
 			try
 			{
 				Reader reader = new Reader(new SqlTokenizer(sql), dialect);
@@ -48,7 +63,6 @@ namespace EvdeFen.Sql
 				parser._type = StatementType.UNPARSED;
 				parser.failedParseException = ex;
 			}
-			return parser;
 		}
 
 		/// <summary>
@@ -130,9 +144,34 @@ namespace EvdeFen.Sql
 			return _statement as SqlQueryStatement;
 		}
 
+		public SqlSelectIntoStatement GetSelectInto()
+		{
+			return _statement as SqlSelectIntoStatement;
+		}
+
 		public SqlInsertStatement GetInsert()
 		{
 			return _statement as SqlInsertStatement;
+		}
+
+		public SqlCacheStatement GetCache()
+		{
+			return _statement as SqlCacheStatement;
+		}
+
+		public SqlReplicateStatement GetReplicate()
+		{
+			return _statement as SqlReplicateStatement;
+		}
+
+		public SqlUpsertStatement GetUpsert()
+		{
+			return _statement as SqlUpsertStatement;
+		}
+
+		public SqlGetDeletedStatement GetGetDeleted()
+		{
+			return _statement as SqlGetDeletedStatement;
 		}
 
 		public SqlUpdateStatement GetUpdate()
@@ -145,9 +184,22 @@ namespace EvdeFen.Sql
 			return _statement as SqlDeleteStatement;
 		}
 
+		/// <summary>
+		/// The procedure call written EXEC[UTE] name or as the bare name.
+		/// </summary>
 		public SqlExecStatement GetExec()
 		{
-			return _statement as SqlExecStatement;
+			SqlExecStatement exec = _statement as SqlExecStatement;
+			return exec != null && !exec.IsCallable() ? exec : null;
+		}
+
+		/// <summary>
+		/// The procedure call written CALL name(...) or {CALL name(...)}.
+		/// </summary>
+		public SqlExecStatement GetCallable()
+		{
+			SqlExecStatement exec = _statement as SqlExecStatement;
+			return exec != null && exec.IsCallable() ? exec : null;
 		}
 
 		public SqlCreateTableStatement GetCreateTable()
@@ -158,6 +210,11 @@ namespace EvdeFen.Sql
 		public SqlDropStatement GetDrop()
 		{
 			return _statement as SqlDropStatement;
+		}
+
+		public SqlAlterTableStatement GetAlterTable()
+		{
+			return _statement as SqlAlterTableStatement;
 		}
 
 		internal void SetStatement(SqlStatement statement)
@@ -182,6 +239,22 @@ namespace EvdeFen.Sql
 			{
 				return StatementType.INSERT;
 			}
+			if (statement is SqlUpsertStatement)
+			{
+				return StatementType.UPSERT;
+			}
+			if (statement is SqlGetDeletedStatement)
+			{
+				return StatementType.GETDELETED;
+			}
+			if (statement is SqlReplicateStatement)
+			{
+				return StatementType.REPLICATE;
+			}
+			if (statement is SqlCacheStatement)
+			{
+				return StatementType.CACHE;
+			}
 			if (statement is SqlUpdateStatement)
 			{
 				return StatementType.UPDATE;
@@ -201,6 +274,10 @@ namespace EvdeFen.Sql
 			if (statement is SqlDropStatement)
 			{
 				return StatementType.DROP;
+			}
+			if (statement is SqlAlterTableStatement)
+			{
+				return StatementType.ALTERTABLE;
 			}
 			return StatementType.UNKNOWN;
 		}
@@ -277,7 +354,7 @@ namespace EvdeFen.Sql
 		/// <summary>
 		/// The dialect CREATE TABLE is read with where the caller names none.
 		/// </summary>
-		private sealed class StandardDialect : Dialect
+		internal sealed class StandardDialect : Dialect
 		{
 			internal static readonly StandardDialect Instance = new StandardDialect();
 		}
@@ -308,7 +385,7 @@ namespace EvdeFen.Sql
 				{
 					throw _tokens.Error("A statement expected");
 				}
-				if (first.Is("EXEC") || first.Is("EXECUTE") || first.Is("CALL"))
+				if (first.Is("EXEC") || first.Is("EXECUTE") || first.Is("CALL") || (first.Is("{") && (PeekAt(1, "CALL") || PeekAt(1, "?"))))
 				{
 					return true;
 				}
@@ -333,7 +410,7 @@ namespace EvdeFen.Sql
 
 			private static bool IsKeyword(SqlToken token)
 			{
-				foreach (string word in new[] { "SELECT", "WITH", "INSERT", "UPDATE", "DELETE", "CREATE", "DROP" })
+				foreach (string word in new[] { "SELECT", "WITH", "INSERT", "UPSERT", "UPDATE", "DELETE", "GETDELETED", "CREATE", "DROP", "ALTER", "CACHE", "REPLICATE" })
 				{
 					if (token.Is(word))
 					{
@@ -345,15 +422,56 @@ namespace EvdeFen.Sql
 
 			internal SqlStatement ReadStatement()
 			{
+				SqlStatement statement = ReadStatementNoEnd();
+				if (Accept(";") == null && !_tokens.EOF())
+				{
+					throw _tokens.Error("End of statement expected");
+				}
+				return statement;
+			}
+
+			private SqlStatement ReadStatementNoEnd()
+			{
 				SqlStatement statement;
 				SqlToken first = _tokens.LookaheadToken2();
 				if (first.Is("SELECT") || first.Is("WITH") || first.Is("("))
 				{
 					statement = ReadQuery();
 				}
-				else if (first.Is("INSERT"))
+				else if (first.Is("INSERT") || first.Is("UPSERT"))
 				{
 					statement = ReadInsert();
+				}
+				else if (first.Is("ALTER"))
+				{
+					_tokens.NextToken();
+					_tokens.EnsureNextToken("TABLE");
+					bool ifExists = Accept("IF") != null;
+					if (ifExists)
+					{
+						_tokens.EnsureNextToken("EXISTS");
+					}
+					SqlTable table = ReadTableName();
+					SqlAlterTableStatement alter = new SqlAlterTableStatement(_dialect, ifExists, (_dialect ?? StandardDialect.Instance).ParseAlterAction(_tokens));
+					alter.SetTable(table);
+					statement = alter;
+				}
+				else if (first.Is("CACHE") || first.Is("REPLICATE"))
+				{
+					statement = ReadCache();
+				}
+				else if (first.Is("GETDELETED"))
+				{
+					_tokens.NextToken();
+					_tokens.EnsureNextToken("FROM");
+					SqlGetDeletedStatement deleted = new SqlGetDeletedStatement(_dialect);
+					SqlTable table = ReadTableName();
+					deleted.SetTable(new SqlTable(table.GetCatalog(), table.GetSchema(), table.GetName(), ReadAlias()));
+					if (Accept("WHERE") != null)
+					{
+						deleted.SetCriteria(ReadCondition());
+					}
+					statement = deleted;
 				}
 				else if (first.Is("UPDATE"))
 				{
@@ -382,10 +500,6 @@ namespace EvdeFen.Sql
 				{
 					throw _tokens.Error("SELECT, INSERT, UPDATE, DELETE, CREATE TABLE or DROP TABLE expected");
 				}
-				if (Accept(";") == null && !_tokens.EOF())
-				{
-					throw _tokens.Error("End of statement expected");
-				}
 				return statement;
 			}
 
@@ -394,7 +508,17 @@ namespace EvdeFen.Sql
 			/// </summary>
 			internal SqlExecStatement ReadProcedureCall()
 			{
+				// {CALL name(...)} and {? = CALL name(...)}: the ODBC escape.
+				bool escaped = Accept("{") != null;
+				if (escaped && Accept("?") != null)
+				{
+					_tokens.EnsureNextToken("=");
+				}
 				bool call = Accept("CALL") != null;
+				if (escaped && !call)
+				{
+					throw _tokens.Error("CALL expected");
+				}
 				if (!call && Accept("EXEC") == null)
 				{
 					Accept("EXECUTE");
@@ -421,11 +545,77 @@ namespace EvdeFen.Sql
 				{
 					_tokens.EnsureNextToken(")");
 				}
+				if (escaped)
+				{
+					_tokens.EnsureNextToken("}");
+				}
 				if (Accept(";") == null && !_tokens.EOF())
 				{
 					throw _tokens.Error("End of statement expected");
 				}
-				return new SqlExecStatement(_dialect, procedure, arguments);
+				return new SqlExecStatement(_dialect, procedure, arguments, call);
+			}
+
+			/// <summary>
+			/// CACHE|REPLICATE [table] [WITH option ...] [SCHEMA ONLY] [query | GETDELETED ...].
+			/// </summary>
+			private SqlCacheStatement ReadCache()
+			{
+				SqlCacheStatement cache = _tokens.NextToken().Is("REPLICATE") ? new SqlReplicateStatement(_dialect) : new SqlCacheStatement(_dialect);
+				if (PeekName() && !Peek("SCHEMA") && !Peek("GETDELETED"))
+				{
+					SqlTable table = ReadTableName();
+					cache.SetTable(table);
+				}
+				bool with = Accept("WITH") != null;
+				while (true)
+				{
+					SqlToken word = _tokens.LookaheadToken2();
+					SqlToken next = _tokens.LookaheadToken(1);
+					if (word == null || word.Kind != SqlTokenKind.Identifier)
+					{
+						break;
+					}
+					if (word.Is("CONTINUE") && next != null && next.Is("ON") && PeekAt(2, "ERROR"))
+					{
+						_tokens.NextToken();
+						_tokens.NextToken();
+						_tokens.NextToken();
+						cache.SetContinueOnError(true);
+						continue;
+					}
+					bool two = next != null && next.Kind == SqlTokenKind.Identifier && cache.SetOption(word.Value, next.Value);
+					if (two)
+					{
+						_tokens.NextToken();
+						_tokens.NextToken();
+						continue;
+					}
+					if (with && cache.SetOption(word.Value))
+					{
+						_tokens.NextToken();
+						continue;
+					}
+					break;
+				}
+				if (Peek("SELECT") || Peek("WITH") || Peek("("))
+				{
+					cache.SetCacheStatement(ReadQuery());
+				}
+				else if (Peek("GETDELETED"))
+				{
+					cache.SetCacheStatement(ReadStatementNoEnd());
+				}
+				else if (!_tokens.EOF() && !Peek(";"))
+				{
+					throw _tokens.Error("A query expected");
+				}
+				if (cache.GetTable() == null && cache.GetCacheStatement() != null && cache.GetCacheStatement().GetTable() != null)
+				{
+					SqlTable source = cache.GetCacheStatement().GetTable();
+					cache.SetTable(new SqlTable(source.GetCatalog(), source.GetSchema(), source.GetName()));
+				}
+				return cache;
 			}
 
 			private SqlCreateTableStatement ReadCreateTable()
@@ -624,10 +814,25 @@ namespace EvdeFen.Sql
 					columns.Add(ReadSelectColumn());
 				}
 				while (Accept(",") != null);
-				SqlTable table = null;
+				SqlTable into = null;
+				string database = null;
+				if (Accept("INTO") != null)
+				{
+					into = ReadTableName();
+					if (Accept("IN") != null)
+					{
+						SqlToken name = _tokens.NextToken();
+						if (name == null || name.Kind != SqlTokenKind.String)
+						{
+							throw _tokens.Error("A database name expected");
+						}
+						database = name.Value;
+					}
+				}
+				SqlCollection<SqlTable> tables = new SqlCollection<SqlTable>();
 				if (Accept("FROM") != null)
 				{
-					table = ReadFrom();
+					tables = ReadFrom();
 				}
 				SqlConditionNode criteria = Accept("WHERE") != null ? ReadCondition() : null;
 				SqlCollection<SqlExpression> groupBy = new SqlCollection<SqlExpression>();
@@ -643,7 +848,7 @@ namespace EvdeFen.Sql
 					while (Accept(",") != null);
 				}
 				SqlConditionNode having = Accept("HAVING") != null ? ReadCondition() : null;
-				SqlSelectStatement select = new SqlSelectStatement(columns, having, criteria, new SqlCollection<SqlOrderSpec>(), groupBy, each, table, parameters, false, limit, null, distinct, _dialect);
+				SqlSelectStatement select = new SqlSelectStatement(columns, having, criteria, new SqlCollection<SqlOrderSpec>(), groupBy, each, tables, parameters, false, limit, null, distinct, _dialect);
 				if (!(Peek("UNION") || Peek("INTERSECT") || Peek("EXCEPT")))
 				{
 					ReadOrderAndLimit(select);
@@ -652,7 +857,7 @@ namespace EvdeFen.Sql
 				{
 					CollectParameters(column, parameters);
 				}
-				foreach (SqlTable from in select.GetTables())
+				foreach (SqlTable from in select.AllTables())
 				{
 					if (from.IsNestedQueryTable())
 					{
@@ -675,7 +880,7 @@ namespace EvdeFen.Sql
 				}
 				CollectParameters(select.GetLimitExpr(), parameters);
 				CollectParameters(select.GetOffsetExpr(), parameters);
-				return select;
+				return into == null ? select : new SqlSelectIntoStatement(select, into, database);
 			}
 
 			/// <summary>
@@ -810,26 +1015,18 @@ namespace EvdeFen.Sql
 
 			// ---- FROM
 
-			private SqlTable ReadFrom()
+			/// <summary>
+			/// The tables the commas separate, each with its joins.
+			/// </summary>
+			private SqlCollection<SqlTable> ReadFrom()
 			{
-				SqlTable first = ReadTableWithJoins();
-				SqlTable last = LastOf(first);
-				while (Accept(",") != null)
+				SqlCollection<SqlTable> tables = new SqlCollection<SqlTable>();
+				do
 				{
-					SqlTable next = ReadTableWithJoins();
-					last.SetJoin(new SqlJoin(JoinType.COMMA, next, null));
-					last = LastOf(next);
+					tables.Add(ReadTableWithJoins());
 				}
-				return first;
-			}
-
-			private static SqlTable LastOf(SqlTable table)
-			{
-				while (table.GetJoin() != null)
-				{
-					table = table.GetJoin().GetTable();
-				}
-				return table;
+				while (Accept(",") != null);
+				return tables;
 			}
 
 			private SqlTable ReadTableWithJoins()
@@ -889,7 +1086,7 @@ namespace EvdeFen.Sql
 						_tokens.EnsureNextToken(")");
 						return new SqlTable(null, null, null, ReadAlias(), null, null, query, null);
 					}
-					SqlTable nested = ReadFrom();
+					SqlTable nested = ReadTableWithJoins();
 					_tokens.EnsureNextToken(")");
 					return new SqlTable(null, null, null, ReadAlias(), null, nested, null, null);
 				}
@@ -914,11 +1111,10 @@ namespace EvdeFen.Sql
 
 			// ---- INSERT, UPDATE, DELETE
 
-			private SqlInsertStatement ReadInsert()
+			private SqlXsertStatement ReadInsert()
 			{
-				_tokens.EnsureNextToken("INSERT");
+				SqlXsertStatement insert = _tokens.NextToken().Is("UPSERT") ? (SqlXsertStatement) new SqlUpsertStatement(_dialect) : new SqlInsertStatement(_dialect);
 				_tokens.EnsureNextToken("INTO");
-				SqlInsertStatement insert = new SqlInsertStatement(_dialect);
 				insert.SetTable(ReadTableName());
 				List<string> names = new List<string>();
 				if (Accept("(") != null)
@@ -1004,7 +1200,7 @@ namespace EvdeFen.Sql
 				update.SetColumns(columns);
 				if (Accept("FROM") != null)
 				{
-					update.SetFromClause(ReadFrom());
+					update.SetFromClause(ReadTableWithJoins());
 				}
 				if (Accept("WHERE") != null)
 				{
@@ -1110,15 +1306,10 @@ namespace EvdeFen.Sql
 				if (Accept("LIKE") != null)
 				{
 					SqlExpression pattern = ReadExpression();
-					string escape = null;
+					SqlExpression escape = null;
 					if (Accept("ESCAPE") != null)
 					{
-						SqlToken token = _tokens.NextToken();
-						if (token == null || token.Kind != SqlTokenKind.String)
-						{
-							throw _tokens.Error("An escape character expected");
-						}
-						escape = token.Value;
+						escape = ReadPrimary();
 					}
 					return not ? new SqlCriteria(left, ComparisonType.CUSTOM, "NOT LIKE", pattern, escape) : new SqlCriteria(left, ComparisonType.LIKE, null, pattern, escape);
 				}

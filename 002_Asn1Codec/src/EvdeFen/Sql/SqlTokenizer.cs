@@ -84,6 +84,24 @@ namespace EvdeFen.Sql
 		private readonly List<SqlToken> _tokens = new List<SqlToken>();
 		private int _index;
 
+		/// <summary>
+		/// A value as an SQL literal: NULL, a number or boolean as it is, anything else between
+		/// single quotes (a quote inside doubled).
+		/// </summary>
+		public static string Quote(object value)
+		{
+			return new SqlValueExpression((SqlValue) value).ToSql();
+		}
+
+		/// <summary>
+		/// A value as an SQL literal; literals are written alike for every database the options
+		/// are for.
+		/// </summary>
+		public static string Quote(object value, RebuildOptions options)
+		{
+			return Quote(value);
+		}
+
 		public SqlTokenizer(string sql)
 		{
 			_sql = sql ?? "";
@@ -214,6 +232,17 @@ namespace EvdeFen.Sql
 						}
 					}
 					_tokens.Add(new SqlToken(_sql.Substring(start, i - start), false, SqlTokenKind.Number, start));
+				}
+				else if (c == '@' && i + 2 < n && _sql[i + 1] == '@' && IsNameChar(_sql[i + 2]))
+				{
+					// @@IDENTITY, @@session: a server variable, read as a name.
+					int start = i;
+					i += 2;
+					while (i < n && IsNameChar(_sql[i]))
+					{
+						i++;
+					}
+					_tokens.Add(new SqlToken(_sql.Substring(start, i - start), false, SqlTokenKind.Identifier, start));
 				}
 				else if ((c == '@' || c == ':') && i + 1 < n && IsNameChar(_sql[i + 1]))
 				{

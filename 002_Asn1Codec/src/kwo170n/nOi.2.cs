@@ -1,0 +1,33 @@
+namespace kwo170n
+{
+    public partial class nOi
+    {
+        /// <summary>
+        /// The five buffers of RZu.
+        /// </summary>
+        internal sealed class acm
+        {
+            internal Fpd L;
+
+            internal Fpd a;
+
+            internal Fpd b;
+
+            internal Fpd h;
+
+            internal Fpd i;
+        }
+
+        /// <summary>
+        /// A public value, a symmetric key and a time, held by RYn.
+        /// </summary>
+        internal sealed class Q
+        {
+            internal long H;
+
+            internal byte[] N;
+
+            internal byte[] T;
+        }
+    }
+}
