@@ -98,7 +98,7 @@ namespace Asn1Codec
 
         internal sealed class ChunkHeader
         {
-            internal IStreamFinalizer node;
+            internal InflaterStream node;
             internal ChunkHeader()
             {
             }

@@ -203,7 +203,7 @@ namespace Asn1Codec
 
 		internal byte[] Header;
 
-		internal IStreamFinalizer Profile;
+		internal InflaterStream Profile;
 
 		internal int Width;
 
