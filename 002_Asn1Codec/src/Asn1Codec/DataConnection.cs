@@ -2394,7 +2394,7 @@ namespace Asn1Codec
 		{
 			if (this.eventhandler != null)
 			{
-				this.eventhandler.fA(index, text);
+				this.eventhandler.OnConnected(index, text);
 			}
 		}
 
@@ -2402,7 +2402,7 @@ namespace Asn1Codec
 		{
 			if (this.eventhandler != null)
 			{
-				this.eventhandler.IA(code, row, message);
+				this.eventhandler.OnConnectionStatus(code, row, message);
 			}
 		}
 
@@ -2410,7 +2410,7 @@ namespace Asn1Codec
 		{
 			if (this.eventhandler != null)
 			{
-				this.eventhandler.fj(index, name);
+				this.eventhandler.OnDisconnected(index, name);
 			}
 		}
 
@@ -2418,7 +2418,7 @@ namespace Asn1Codec
 		{
 			if (this.eventhandler != null)
 			{
-				this.eventhandler.HD(action);
+				this.eventhandler.OnEndTransfer(action);
 			}
 		}
 
@@ -2426,7 +2426,7 @@ namespace Asn1Codec
 		{
 			if (this.eventhandler != null)
 			{
-				this.eventhandler.fu(index, text);
+				this.eventhandler.OnError(index, text);
 			}
 		}
 
@@ -2434,7 +2434,7 @@ namespace Asn1Codec
 		{
 			if (this.eventhandler != null)
 			{
-				this.eventhandler.fy(name, value);
+				this.eventhandler.OnHeader(name, value);
 			}
 		}
 
@@ -2442,7 +2442,7 @@ namespace Asn1Codec
 		{
 			if (this.eventhandler != null)
 			{
-				this.eventhandler.Ij(index, name, value);
+				this.eventhandler.OnLog(index, name, value);
 			}
 		}
 
@@ -2450,7 +2450,7 @@ namespace Asn1Codec
 		{
 			if (this.eventhandler != null)
 			{
-				this.eventhandler.fX(text, accept);
+				this.eventhandler.OnRedirect(text, accept);
 			}
 		}
 
@@ -2458,7 +2458,7 @@ namespace Asn1Codec
 		{
 			if (this.eventhandler != null)
 			{
-				this.eventhandler.nW(first, second, third, fourth, fifth, flag);
+				this.eventhandler.OnSetCookie(first, second, third, fourth, fifth, flag);
 			}
 		}
 
@@ -2466,7 +2466,7 @@ namespace Asn1Codec
 		{
 			if (this.eventhandler != null)
 			{
-				this.eventhandler.AO(content, first, second, third, accept);
+				this.eventhandler.OnSslServerAuthentication(content, first, second, third, accept);
 			}
 		}
 
@@ -2474,7 +2474,7 @@ namespace Asn1Codec
 		{
 			if (this.eventhandler != null)
 			{
-				this.eventhandler.Hf(text);
+				this.eventhandler.OnSslStatus(text);
 			}
 		}
 
@@ -2482,7 +2482,7 @@ namespace Asn1Codec
 		{
 			if (this.eventhandler != null)
 			{
-				this.eventhandler.HV(value);
+				this.eventhandler.OnStartTransfer(value);
 			}
 		}
 
@@ -2490,7 +2490,7 @@ namespace Asn1Codec
 		{
 			if (this.eventhandler != null)
 			{
-				this.eventhandler.Iu(name, index, value);
+				this.eventhandler.OnStatus(name, index, value);
 			}
 		}
 
@@ -2498,7 +2498,7 @@ namespace Asn1Codec
 		{
 			if (this.eventhandler != null)
 			{
-				this.eventhandler.Iy(direction, bytesTransferred, percentDone);
+				this.eventhandler.OnTransfer(direction, bytesTransferred, percentDone);
 			}
 		}
 
