@@ -10,7 +10,7 @@ namespace Asn1Codec
     /// slices, splits, big-endian numbers, PEM, and the encodings chosen by number
     /// (1 Base64, 3 URL, 6 MD5, 7 SHA-1, 8 hex, 14 Base64url).
     /// </summary>
-    internal static partial class BufferHelper
+    internal partial class BufferHelper
     {
         // Text to bytes and back.
         internal static byte[] Ux(string text) { return Encoding.UTF8.GetBytes(text); }
