@@ -704,7 +704,7 @@ namespace Asn1Codec
             // Errors are passed on only when the owner was a ClientBase. Otherwise they are
             // dropped.
             if (client != null)
-            	client.qD(code, message);
+            	client.OnError(code, message);
         }
 
     }
