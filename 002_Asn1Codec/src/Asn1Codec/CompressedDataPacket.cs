@@ -94,7 +94,7 @@ namespace Asn1Codec
 					stream = new XbN((StreamAdapter)stream);
 					break;
 				case 3:
-					stream = new InflaterStream((StreamAdapter)stream, new Inflater(), 4096, 0, false);
+					stream = new IStreamFinalizer((StreamAdapter)stream, new XTk(), 4096, 0, false);
 					break;
 				}
 				int count;
@@ -175,7 +175,7 @@ namespace Asn1Codec
 						Decompressor = new XbN((StreamAdapter)(CompressedDataReader)reader);
 						break;
 					case 3:
-						Decompressor = new InflaterStream((CompressedDataReader)reader, new Inflater(), 4096, 0, false);
+						Decompressor = new IStreamFinalizer((CompressedDataReader)reader, new XTk(), 4096, 0, false);
 						break;
 					case 0:
 						Decompressor = (CompressedDataReader)reader;

@@ -98,7 +98,7 @@ namespace Asn1Codec
 
         internal sealed class ChunkHeader
         {
-            internal InflaterStream node;
+            internal IStreamFinalizer node;
             internal ChunkHeader()
             {
             }

@@ -4,7 +4,7 @@ namespace Asn1Codec
     {
         private InflaterInput source;
 
-        public SourceStreamReader(InflaterInput source, InflaterStream finalizer)
+        public SourceStreamReader(InflaterInput source, IStreamFinalizer finalizer)
         {
             this.source = source;
             Profile = finalizer;

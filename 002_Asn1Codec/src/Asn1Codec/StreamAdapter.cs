@@ -203,7 +203,7 @@ namespace Asn1Codec
 
 		internal byte[] Header;
 
-		internal InflaterStream Profile;
+		internal IStreamFinalizer Profile;
 
 		internal int Width;
 

@@ -1149,7 +1149,7 @@ namespace Asn1Codec
                     result = new InflaterInputStream(input as StreamAdapter, new XTb(((long) (entry as ZipEntry).GetUncompressedSize())), 4096, (int)(((ZipEntry) entry).GetLocalHeaderOffset() & unchecked((long) 0xffffffff)), verifyCrc);
                     break;
                 case 12:
-                    result = new InflaterStream(input as StreamAdapter, new Inflater(), 4096, (int)(((ZipEntry) entry).GetLocalHeaderOffset() & unchecked((long) 0xffffffff)), verifyCrc);
+                    result = new IStreamFinalizer(input as StreamAdapter, new XTk(), 4096, (int)(((ZipEntry) entry).GetLocalHeaderOffset() & unchecked((long) 0xffffffff)), verifyCrc);
                     break;
                 default:
                     throw new OpmlException(199, "Unsupported compression method");
