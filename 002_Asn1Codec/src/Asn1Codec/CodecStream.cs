@@ -16,7 +16,7 @@ namespace Asn1Codec {
 		string entryName;
 
 		private StreamAdapter compressor = null;
-		private InflaterInputStream decompressor = null;
+		private InflaterStream decompressor = null;
 		private bool capturing = false;
 
 		private SlidingBuffer2 headerParser;
@@ -97,7 +97,7 @@ namespace Asn1Codec {
 			mode = value;
 		}
 
-		private InflaterInputStream CreateDecompressor(System.IO.Stream input) {
+		private InflaterStream CreateDecompressor(System.IO.Stream input) {
 			Object created, error;
 			StreamAdapter result;
 			try
@@ -114,20 +114,20 @@ namespace Asn1Codec {
 				}
 				else if (mode == CodecStream.ModeStore)
 				{
-					created = new InflaterInputStream((StreamAdapter)input);
+					created = new InflaterStream((StreamAdapter)input);
 				}
 				// An unknown mode leaves created null, and the caller gets a null stream.
 				if (created != null)
 				{
-					((InflaterInputStream)created).SetCloseUnderlying(settings.J);
+					((InflaterStream)created).SetCloseUnderlying(settings.J);
 				}
-				result = (InflaterInputStream)created;
+				result = (InflaterStream)created;
 			}
 			catch (System.IO.IOException ex) {
 					error = ex;
 					throw new OpmlException((System.Exception)error);
 			}
-			return result as InflaterInputStream;
+			return result as InflaterStream;
 
 		}
 
@@ -156,7 +156,7 @@ namespace Asn1Codec {
 					Object ignored = ex;
 				}
 			}
-			Object wrapped = new XbF((InflaterInputStream)reader);
+			Object wrapped = new XbF((InflaterStream)reader);
 			return wrapped as System.IO.Stream;
 		}
 

@@ -88,7 +88,7 @@ namespace Asn1Codec
 				switch (this.Reset())
 				{
 				case 1:
-					stream = new InflaterInputStream(stream as StreamAdapter);
+					stream = new InflaterStream(stream as StreamAdapter);
 					break;
 				case 2:
 					stream = new XbN((StreamAdapter)stream);
@@ -169,7 +169,7 @@ namespace Asn1Codec
 					switch (this.Reset())
 					{
 					case 1:
-						Decompressor = new InflaterInputStream((StreamAdapter)(CompressedDataReader)reader);
+						Decompressor = new InflaterStream((StreamAdapter)(CompressedDataReader)reader);
 						break;
 					case 2:
 						Decompressor = new XbN((StreamAdapter)(CompressedDataReader)reader);

@@ -17,4 +17,12 @@ namespace Asn1Codec
     internal interface IPrivateKey : IEncodable
     {
     }
+
+    /// <summary>
+    /// The key material a key factory makes a public or private key from (the RSA, DSA and EC
+    /// public and private key specs).
+    /// </summary>
+    internal interface IKeySpec
+    {
+    }
 }

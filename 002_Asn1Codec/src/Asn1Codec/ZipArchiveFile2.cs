@@ -1140,13 +1140,13 @@ namespace Asn1Codec
                     result = new CrcCheckStream(input as StreamAdapter, (int)((entry as ZipEntry).GetLocalHeaderOffset() & unchecked((long) 0xffffffff)), verifyCrc);
                     break;
                 case 8:
-                    result = new InflaterInputStream(input as StreamAdapter, new Inflater2(), 4096, (int)(((ZipEntry) entry).GetLocalHeaderOffset() & unchecked((long) 0xffffffff)), verifyCrc);
+                    result = new InflaterStream(input as StreamAdapter, new Inflater(), 4096, (int)(((ZipEntry) entry).GetLocalHeaderOffset() & unchecked((long) 0xffffffff)), verifyCrc);
                     break;
                 case 9:
-                    result = new InflaterInputStream(input as StreamAdapter, new LargeWindowInflater2(), 4096, (int)(((ZipEntry) entry).GetLocalHeaderOffset() & unchecked((long) 0xffffffff)), verifyCrc);
+                    result = new InflaterStream(input as StreamAdapter, new LargeWindowInflater(), 4096, (int)(((ZipEntry) entry).GetLocalHeaderOffset() & unchecked((long) 0xffffffff)), verifyCrc);
                     break;
                 case 98:
-                    result = new InflaterInputStream(input as StreamAdapter, new XTb(((long) (entry as ZipEntry).GetUncompressedSize())), 4096, (int)(((ZipEntry) entry).GetLocalHeaderOffset() & unchecked((long) 0xffffffff)), verifyCrc);
+                    result = new InflaterStream(input as StreamAdapter, new XTb(((long) (entry as ZipEntry).GetUncompressedSize())), 4096, (int)(((ZipEntry) entry).GetLocalHeaderOffset() & unchecked((long) 0xffffffff)), verifyCrc);
                     break;
                 case 12:
                     result = new IStreamFinalizer(input as StreamAdapter, new XTk(), 4096, (int)(((ZipEntry) entry).GetLocalHeaderOffset() & unchecked((long) 0xffffffff)), verifyCrc);

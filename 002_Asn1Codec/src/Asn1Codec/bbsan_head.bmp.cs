@@ -913,7 +913,7 @@ namespace Asn1Codec
 							// later changes to the caller's array do not reach the inflater. Later
 							// calls go through WriteRange.
 							this.input = new ByteBufferStream(BufferHelper.CopyRange(data, offset, count));
-							this.inflater = new InflaterInputStream(this.input);
+							this.inflater = new InflaterStream(this.input);
 							// Raw mode expects bare deflate data with no zlib header or checksum,
 							// matching what CompressRange produces.
 							this.inflater.SetRawMode(true);
@@ -968,7 +968,7 @@ namespace Asn1Codec
 				}
 				private MemoryStream output;
 				private ByteBufferStream input;
-				private InflaterInputStream inflater;
+				private InflaterStream inflater;
 				private int level;
 				private HmacRipemd160.DateContext deflaterHolder;
 		}
