@@ -7,7 +7,7 @@ using System.Data;
 using System.Data.Common;
 
 namespace MelmeTro.DbOps {
-  public class ListTables : DatabaseTypeMapper, MIRORELOperation {
+  public partial class ListTables : DatabaseTypeMapper, MIRORELOperation {
 
     public string Info() {
       return ListTablesInfo + BuildConnectionInputs("db", "") + 
