@@ -338,6 +338,11 @@ namespace kwo170n
 				get { return currentItem; }
 			}
 
+			public T i
+			{
+				get { return currentItem; }
+			}
+
 			object System.Collections.IEnumerator.Current
 			{
 				get { return this.Current; }

@@ -7,7 +7,7 @@ namespace kwo170n
 	/// <summary>
 	/// Описывает колонку, которая будет выведена в результат запроса.
 	/// </summary>
-	public sealed class EdE
+	public sealed partial class EdE
 	{
 		#region Fields
 

@@ -1,0 +1,10 @@
+namespace kwo170n
+{
+	public sealed partial class EdE
+	{
+		internal static string F<T0>(T0 value, int key, char check)
+		{
+			return ((string) (object) value).ToUpper();
+		}
+	}
+}
