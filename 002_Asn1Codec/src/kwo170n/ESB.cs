@@ -5,7 +5,7 @@ namespace kwo170n {
     /// Event data carrying the connection and result items; F and E are fixed, the other fields can
     /// be set after creation.
     /// </summary>
-    public sealed class ESB : System.EventArgs {
+    public sealed partial class ESB : System.EventArgs {
         public readonly EFX F;
         public readonly ESn[] E;
         public ESO i;
