@@ -491,6 +491,19 @@ namespace kwo170n
             return GetDateTime();
         }
 
+        public DateTime yF()
+        {
+            return GetDateTime();
+        }
+
+        /// <summary>
+        /// The value in the given format; with isDateOnly, its date alone (time of day zero).
+        /// </summary>
+        public string w(string format, bool isDateOnly)
+        {
+            return (isDateOnly ? GetDateTime().Date : GetDateTime()).ToString(format);
+        }
+
         public int ys()
         {
             return GetYear();

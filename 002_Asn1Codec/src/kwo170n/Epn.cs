@@ -136,5 +136,65 @@ namespace kwo170n
 		{
 			return text.Replace(search, replacement);
 		}
+
+		/// <summary>
+		/// The text as an int read with the culture (the current one where none is given); empty
+		/// text gives the default and text that is no number an RjR.
+		/// </summary>
+		public static int lE(string text, int defaultValue, System.Globalization.CultureInfo culture)
+		{
+			int value;
+			if (jd(text))
+			{
+				return defaultValue;
+			}
+			if (!(culture == null ? int.TryParse(text, out value) : int.TryParse(text, System.Globalization.NumberStyles.Any, culture, out value)))
+			{
+				throw new RjR("Error parsing int value [" + text + "].");
+			}
+			return value;
+		}
+
+		public static long lw(string text, long defaultValue, System.Globalization.CultureInfo culture)
+		{
+			long value;
+			if (jd(text))
+			{
+				return defaultValue;
+			}
+			if (!(culture == null ? long.TryParse(text, out value) : long.TryParse(text, System.Globalization.NumberStyles.Any, culture, out value)))
+			{
+				throw new RjR("Error parsing long value [" + text + "].");
+			}
+			return value;
+		}
+
+		public static double J(string text, double defaultValue, System.Globalization.CultureInfo culture)
+		{
+			double value;
+			if (jd(text))
+			{
+				return defaultValue;
+			}
+			if (!(culture == null ? double.TryParse(text, out value) : double.TryParse(text, System.Globalization.NumberStyles.Any, culture, out value)))
+			{
+				throw new RjR("Error parsing double value [" + text + "].");
+			}
+			return value;
+		}
+
+		public static float Z(string text, float defaultValue, System.Globalization.CultureInfo culture)
+		{
+			float value;
+			if (jd(text))
+			{
+				return defaultValue;
+			}
+			if (!(culture == null ? float.TryParse(text, out value) : float.TryParse(text, System.Globalization.NumberStyles.Any, culture, out value)))
+			{
+				throw new RjR("Error parsing float value [" + text + "].");
+			}
+			return value;
+		}
 	}
 }

@@ -4,7 +4,7 @@ namespace kwo170n {
     using System.CodeDom;
     using System.Xml.Serialization;
 
-    internal class EwT : Ewp {
+    internal partial class EwT : Ewp {
 
         private p bodyNames;
         private p headerValues;
