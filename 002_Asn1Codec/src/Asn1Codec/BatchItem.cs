@@ -61,38 +61,5 @@ namespace Asn1Codec
         {
             builder[key as string] = value;
         }
-
-        internal sealed class Options
-        {
-            internal string Code;
-
-            internal string Text;
-
-            internal string Name;
-
-            internal int Offset;
-
-            internal int Limit;
-
-            internal int Start;
-
-            internal int End;
-
-            internal string Description;
-
-            internal bool IsEnabled;
-
-            internal bool IsHidden;
-
-            internal bool IsReadOnly;
-
-            internal bool IsRequired;
-
-            internal string Title;
-
-            internal Options()
-            {
-            }
-        }
     }
 }

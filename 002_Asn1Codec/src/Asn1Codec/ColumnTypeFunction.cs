@@ -66,14 +66,5 @@ namespace Asn1Codec
 			return GetReturnDataType();
 		}
 
-		internal sealed class ColumnTypeState
-		{
-
-			internal int Index;
-
-			internal string[] Names;
-
-		}
-
 	}
 }

@@ -45,7 +45,40 @@ namespace EvdeFen.Sql
         public const int BINARY_DATA_FORMAT_STREAM = 3;
 
 
-        private Asn1Codec.BatchItem.Options _options = new Asn1Codec.BatchItem.Options();
+        internal sealed class Options
+        {
+            internal string Code;
+
+            internal string Text;
+
+            internal string Name;
+
+            internal int Offset;
+
+            internal int Limit;
+
+            internal int Start;
+
+            internal int End;
+
+            internal string Description;
+
+            internal bool IsEnabled;
+
+            internal bool IsHidden;
+
+            internal bool IsReadOnly;
+
+            internal bool IsRequired;
+
+            internal string Title;
+
+            internal Options()
+            {
+            }
+        }
+
+        private Options _options = new Options();
 
         private readonly int _ordinal;
         private readonly string _id;
@@ -967,7 +1000,16 @@ namespace EvdeFen.Sql
         private int _direction;
         private object _value;
 
-        private Asn1Codec.ColumnTypeFunction.ColumnTypeState _state = new Asn1Codec.ColumnTypeFunction.ColumnTypeState();
+        internal sealed class ColumnTypeState
+        {
+
+            internal int Index;
+
+            internal string[] Names;
+
+        }
+
+        private ColumnTypeState _state = new ColumnTypeState();
         
         /// <summary>
         /// With no data type given, the parameter is treated as varchar (16).
