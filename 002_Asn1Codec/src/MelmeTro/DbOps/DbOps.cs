@@ -78,7 +78,7 @@ BuildConnectionInputsFull("db", "", true, true, true) +
 					if (paramSizes != null && uiInputBox_rst.HasKey<Hashtable, object>((ObjectHashtable)paramSizes, key, 440, 391)) {
 						columnSize = StringUtil.ParseInt((string)((ObjectHashtable)paramSizes).Get(key));
 					}
-					cso.AddInParameter(key, cso.ConvertValue(context, value, type), type, columnSize);
+					cso.AddParameter(key, cso.ConvertValue(context, value, type), type, columnSize);
 				}
 			}
 
@@ -95,7 +95,7 @@ BuildConnectionInputsFull("db", "", true, true, true) +
 				if (paramSizes is ObjectHashtable && uiInputBox_rst.HasKey<Hashtable, object>((ObjectHashtable)paramSizes, name, 962, 1021)) {
 					columnSize = StringUtil.ParseInt((string)((ObjectHashtable)paramSizes).Get(name));
 				}
-				cso.AddOutParameter(param, type, columnSize);
+				cso.AddOutputParameter(param, type, columnSize);
 			}
 
 			cso.SetTrackingChanges(GetPushReturn(context));
@@ -287,7 +287,7 @@ BuildConnectionInputsFull("db", "", true, true, true) +
 				if (i < inParamType.Length) {
 					int type = inParamType[i];
 					object converted = cso.ConvertValue(context, value, type);
-					cso.AddTypedParameter(name, converted, type);
+					cso.AddParameter(name, converted, type);
 				} else {
 					cso.AddParameter(name, value);
 				}
@@ -387,10 +387,10 @@ BuildConnectionInputsFull("db", "", true, true, true) +
 					value = null;
 				}
 				int type = GetParamTypeCode(8, inParamType[i]);
-				cso.AddTypedParameter(inParams[i], cso.ConvertValue(context, value, type), type);
+				cso.AddParameter(inParams[i], cso.ConvertValue(context, value, type), type);
 			}
 
-			cso.SetOutputParameter("last_id", 2);
+			cso.AddOutputParameter("last_id", 2);
 			cso.SetTrackingChanges(true);
 			cso.SetConnectionOpen(false);
 

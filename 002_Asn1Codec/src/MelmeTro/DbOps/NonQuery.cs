@@ -18,11 +18,11 @@ namespace MelmeTro.DbOps {
 
     public void Exec(MIRORELContext context) {
       DbConnection2 pa = new DbConnection2(8);
-      pa.T(GetProvider(context), GetConnectionInput(context), GetUser(context), GetPassword(context));
-      pa.T(GetNormalizeQuery(context));
+      pa.SetConnectionInfo(GetProvider(context), GetConnectionInput(context), GetUser(context), GetPassword(context));
+      pa.SetAutoCommit(GetNormalizeQuery(context));
       // Runs the statement and returns the affected row count. The connection settings and the
       // normalize-query option must be set on pa before this call.
-      int changed = pa.i(context, GetQuery(context));
+      int changed = pa.ExecuteCount(context, GetQuery(context));
       context.SetOutput("result", "Success");
       // Reports the count as a string under the "rowseffected" key, spelled as clients read it.
       context.SetOutput("rowseffected", ""+changed);

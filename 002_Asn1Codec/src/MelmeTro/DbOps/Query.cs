@@ -59,11 +59,11 @@ namespace MelmeTro.DbOps
 				{
 					int type = types[i];
 					object converted = oConn.ConvertValue(pcontext, value, type);
-					oConn.i(name, converted, type);
+					oConn.AddParameter(name, converted, type);
 				}
 				else
 				{
-					oConn.r(name, value);
+					oConn.AddParameter(name, value);
 				}
 			}
 
