@@ -2,7 +2,6 @@
 
 using System;
 using MelmeTro;
-using MelmeTro.Util;
 
 #endregion
 
@@ -35,7 +34,18 @@ namespace Asn1Codec
         /// </summary>
         private MIRORELException pendingException;
 
-        private SocketServer.ServerSettings state;
+        internal sealed class ServerSettings
+        {
+        	internal bool Enabled = false;
+
+        	internal string Name;
+
+        	internal PathNode2 Handler;
+
+        	internal ServerSettings() { }
+        }
+
+        private ServerSettings state;
 
         /// <summary>
         ///     Creates a new instance of MIRORELCatchKeyWord
@@ -47,12 +57,12 @@ namespace Asn1Codec
         /// </exception>
         public CatchStatement(PathNode2 node)
         {
-            state = new SocketServer.ServerSettings();
+            state = new ServerSettings();
             state.Enabled = false;
             errorVariableName = null;
             state.Handler = node;
             state.Enabled = false;
-            SessionHelper.ValidateParent(state.Handler.GetParent());
+            SessionHelper.CreateKeyword(state.Handler.GetParent());
 
             bool allowed = MelmeTro.unauth_rst.StringsEqual<string, string>(state.Handler.GetParent().GetNamespaceValue(), "call", 117, 8)
                 || MelmeTro.unauth_rst.StringsEqual<string, string>(state.Handler.GetParent().GetNamespaceValue(), "try", 539, 614)
@@ -201,7 +211,7 @@ namespace Asn1Codec
         /// <param name="code">Pattern of the exception code to catch.</param>
         public CatchStatement(string code)
         {
-            state = new SocketServer.ServerSettings();
+            state = new ServerSettings();
             state.Enabled = false;
             errorVariableName = null;
 

@@ -479,11 +479,11 @@ namespace EvdeFen.Sql
 			{
 				sql.Append(" ORDER BY ").Append(JoinSql(_orderBy, b));
 			}
-			if (_limitExpr != null)
+			if (_limitExpr != null && b.WritesLimit())
 			{
 				sql.Append(" LIMIT ").Append(_limitExpr.ToSql(b));
 			}
-			if (_offsetExpr != null)
+			if (_offsetExpr != null && b.WritesOffset())
 			{
 				sql.Append(" OFFSET ").Append(_offsetExpr.ToSql(b));
 			}
@@ -521,6 +521,22 @@ namespace EvdeFen.Sql
 			_limitExpr = limitExpr;
 			_offsetExpr = offsetExpr;
 			_distinct = distinct;
+		}
+
+		/// <summary>
+		/// A copy sharing the other select's parts.
+		/// </summary>
+		protected SqlSelectStatement(SqlSelectStatement other) : this(other.GetColumns(), other._having, other.GetCriteria(), other.GetOrderBy(), other._groupBy, other._eachGroupBy, other.GetTables(), other._parameters, other.GetFromLast(), other.GetLimitExpr(), other.GetOffsetExpr(), other._distinct, other.GetDialectProcessor())
+		{
+			SetWithClause(other.GetWithClause());
+		}
+
+		/// <summary>
+		/// The INTO part written after the columns; none for a plain SELECT.
+		/// </summary>
+		internal virtual string IntoSql(SqlBuilder b)
+		{
+			return "";
 		}
 
 		public SqlConditionNode GetHavingClause()
@@ -596,7 +612,7 @@ namespace EvdeFen.Sql
 			{
 				sql.Append("DISTINCT ");
 			}
-			sql.Append(JoinSql(_columns, b));
+			sql.Append(JoinSql(_columns, b)).Append(IntoSql(b));
 			if (GetTables().Size() > 0)
 			{
 				sql.Append(" FROM ").Append(JoinSql(GetTables(), b));
