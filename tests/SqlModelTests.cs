@@ -83,6 +83,32 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void SelectIntoNamesTheNewTable()
+    {
+      SqlParser parser = SqlParser.Parse("SELECT * INTO tmp_copy FROM src WHERE 1=0");
+
+      SqlSelectIntoStatement into = parser.GetSelectInto();
+      Assert.Equal("tmp_copy", into.GetSelectIntoTable().GetName());
+      Assert.Null(into.GetSelectIntoDatabase());
+      Assert.Equal("src", into.GetTableName());
+      Assert.Equal("SELECT * INTO tmp_copy FROM src WHERE 1 = 0", into.ToSql());
+      Assert.Null(SqlParser.Parse("SELECT * FROM src").GetSelectInto());
+    }
+
+    [Fact]
+    public void ServerVariableIsAColumnNotAParameter()
+    {
+      SqlParser parser = SqlParser.Parse("SELECT @@IDENTITY AS id");
+
+      Assert.Null(parser.GetFailedParseException());
+      SqlColumn column = parser.GetSelect().GetColumns().Get(0);
+      Assert.Equal("@@IDENTITY", column.GetColumnName());
+      Assert.Equal("id", column.GetAlias());
+      Assert.Equal(0, parser.GetSelect().GetParameterList().Size());
+      Assert.Equal("SELECT @@IDENTITY AS id", parser.GetStatement().ToSql());
+    }
+
+    [Fact]
     public void UnterminatedStringIsAParseErrorNotAThrow()
     {
       SqlParser parser = SqlParser.Parse("SELECT * FROM t WHERE a = 'open");
@@ -164,6 +190,15 @@ namespace MelmeTro.Tests
       builder.SetStatement(parser.GetStatement());
 
       Assert.Equal("SELECT `o`.`Order Id`, SUM(`o`.`Total`) FROM `Sales`.`Orders` AS `o` WHERE (`o`.`Region` IN ('N', 'S') AND `o`.`Day` >= @from) GROUP BY `o`.`Order Id` ORDER BY 2 DESC", builder.Build());
+      SqlBuilder limited = SqlBuilder.CreateBuilder();
+      limited.SetStatement(SqlParser.Parse("SELECT a FROM t WHERE b = @b LIMIT 5").GetStatement());
+      Assert.Equal("SELECT [a] FROM [t] WHERE [b] = @b", limited.Build());
+      RebuildOptions options = RebuildOptions.SQL.Clone();
+      options.SetUseLimit(true);
+      limited.SetBuildOptions(options);
+      Assert.EndsWith(" LIMIT 5", limited.Build());
+      Assert.False(RebuildOptions.SQL.GetUseLimit());
+
       // Written back the standard way, the text reads into the same statement.
       Assert.Equal(parser.GetStatement().ToSql(), SqlParser.Parse(parser.GetStatement().ToSql()).GetStatement().ToSql());
     }

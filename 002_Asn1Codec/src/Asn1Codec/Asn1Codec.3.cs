@@ -234,7 +234,7 @@ internal sealed class ThrowElement : ElementBase
             internal TypedStack<MelmeTro.MIRORELItem> items;
         }
     }
-    internal sealed class TryElement : ElementBase, IConditional
+    internal sealed partial class TryElement : ElementBase, IConditional
     {
         void IConditional.Apply(PathNode2 c) { this.AddChild(c); }
         void ElementBase.Compile(CodeBuilder c) { this.Accept(c); }
@@ -397,11 +397,6 @@ internal sealed class ThrowElement : ElementBase
             }
             c.Outdent().Write("}").NewLine();
         }
-        internal sealed class TryFilter
-        {
-            internal EvdeFen.Sql.SqlLogicalOperator Operator;
-            internal EvdeFen.Sql.SqlExpression Expression;
-        }
     }
 internal sealed class UnsetElement : ElementBase
     {
@@ -446,7 +441,7 @@ internal sealed class UnsetElement : ElementBase
             System.ICloneable j = null;
             if (d.item != null)
             {
-                h = f.TryFindItem(d.item.Render(f));
+                h = f.FindItem(d.item.Render(f));
             }
             else
             {
@@ -462,7 +457,7 @@ internal sealed class UnsetElement : ElementBase
                 int k = ResponseState.FindCharIndex<string>((string)j, '.', '͑', 'ͭ');
                 if (k != -1)
                 {
-                    h = f.TryFindItem(ByteConverter.Substring(j as string, 0, k));
+                    h = f.FindItem(ByteConverter.Substring(j as string, 0, k));
                     j = ByteConverter.SubstringFrom(j as string, k + 1);
                 }
             }
@@ -609,7 +604,7 @@ internal sealed class ValidateElement : ElementBase
             if (c.itemName != null)
             {
                 h = c.itemName.Render(d);
-                j = d.TryFindItem((string)h);
+                j = d.FindItem((string)h);
             }
             if (c.attrName != null)
             {
@@ -620,7 +615,7 @@ internal sealed class ValidateElement : ElementBase
                 if (k >= 0)
                 {
                     h = ByteConverter.Substring((object)f as string, 0, k);
-                    j = d.TryFindItem((string)h);
+                    j = d.FindItem((string)h);
                     f = ByteConverter.SubstringFrom((string)f, k + 1);
                 }
                 else if (c.itemName == null)
@@ -636,12 +631,12 @@ internal sealed class ValidateElement : ElementBase
             }
             if (e && !Utilities2.IsEmpty((object)f as string))
             { // if e is false stop here, AND there was original an attr
-                if (e && !((j as FeedElement).B((string)f) > 0))
+                if (e && !((j as FeedElement).CountValues((string)f) > 0))
                 { // if e is false stop here, AND attr does not exist
                     e = false; // then fails
                 }
                 if (e) { // if e is false stop here
-                    e = !Utilities2.IsEmpty((j as FeedElement).Y((string)f)); // if there IS an original attr, then this becomes true and validation passed
+                    e = !Utilities2.IsEmpty((j as FeedElement).GetValue((string)f)); // if there IS an original attr, then this becomes true and validation passed
                 }
             }
             if (e == false) {
@@ -778,10 +773,10 @@ internal sealed class EventWorker
                     // cannot feed itself an endless stream of errors.
                     if (!(StringUtil.aR(MirorelRequestHandler.LogOperation) || MelmeTro.unauth_rst.StringsEqual<string , string>(MelmeTro.includes.infoModal_rst.GetPathPart<string>((c as QueuedEvent).scriptName, 565, 514), MelmeTro.includes.infoModal_rst.GetPathPart<string>(MirorelRequestHandler.LogOperation, 507, 460), 333, 304))) {
                         FeedElement o = new FeedElement();
-                        o.An("message", ParameterHandlerBase.ConcatStrings<string, string, string, string>("Exception caused when trying to execute the event ", (c as QueuedEvent).scriptName, ".\n", MimeCodecException.GetExceptionText(n as System.Exception), 'X', 113));
-                        (o as FeedElement).An("script", (c as QueuedEvent).scriptName);
-                        (o as FeedElement).An("type", "error");
-                        o.An("timestamp", DiagnosticLogger.GetTimestamp());
+                        o.SetAttributeValue("message", ParameterHandlerBase.ConcatStrings<string, string, string, string>("Exception caused when trying to execute the event ", (c as QueuedEvent).scriptName, ".\n", MimeCodecException.GetExceptionText(n as System.Exception), 'X', 113));
+                        (o as FeedElement).SetAttributeValue("script", (c as QueuedEvent).scriptName);
+                        (o as FeedElement).SetAttributeValue("type", "error");
+                        o.SetAttributeValue("timestamp", DiagnosticLogger.GetTimestamp());
                         // The error report goes back onto this same queue as an ordinary event for
                         // the logging script, with no callback, arguments or options.
                         object p = new QueuedEvent(MirorelRequestHandler.LogOperation, o, null, null, null);
@@ -863,10 +858,10 @@ internal sealed class EventDispatcher
                 // re-posted.
                 if (!(StringUtil.aR(MirorelRequestHandler.LogOperation) || MelmeTro.unauth_rst.StringsEqual<string, string>(MelmeTro.includes.infoModal_rst.GetPathPart<string>(d, 181, 130), MelmeTro.includes.infoModal_rst.GetPathPart<string>(MirorelRequestHandler.LogOperation, 610, 597), 244, 137))) {
                     FeedElement p = new FeedElement();
-                    p.An("message", ParameterHandlerBase.ConcatStrings<string, string, string, string>("Exception caused when trying to execute the event ", d, ".\n", MimeCodecException.GetExceptionText((System.Exception)n), '˦', 719));
-                    (p as FeedElement).An("script", d);
-                    (p as FeedElement).An("type", "error");
-                    (p as FeedElement).An("timestamp", DiagnosticLogger.GetTimestamp());
+                    p.SetAttributeValue("message", ParameterHandlerBase.ConcatStrings<string, string, string, string>("Exception caused when trying to execute the event ", d, ".\n", MimeCodecException.GetExceptionText((System.Exception)n), '˦', 719));
+                    (p as FeedElement).SetAttributeValue("script", d);
+                    (p as FeedElement).SetAttributeValue("type", "error");
+                    (p as FeedElement).SetAttributeValue("timestamp", DiagnosticLogger.GetTimestamp());
                     // This recursive Post is bounded: if it fails again, the script name is now
                     // the logging script and the guard above stops further reports.
                     this.Post(MirorelRequestHandler.LogOperation, p as FeedElement, f);

@@ -2,9 +2,9 @@ namespace Asn1Codec
 {
 	/// <summary>
 	/// Holder structs that several classes keep one piece of state in (a value list, a name with a
-	/// counter, an index table with its values); the outer classes only name them.
+	/// counter, an index table with its values, a buffer's length and charset); the outer classes only name them.
 	/// </summary>
-	internal static partial class SmimeMessage
+	internal partial class SmimeMessage
 	{
 		/// <summary>A value list kept apart from its owner until first needed.</summary>
 		internal struct StateHolder
@@ -13,7 +13,7 @@ namespace Asn1Codec
 		}
 	}
 
-	internal static partial class OutputWindow
+	internal partial class OutputWindow
 	{
 		/// <summary>A text with a count: the encoding name or file name and its position.</summary>
 		internal struct CommandInfo
@@ -23,13 +23,24 @@ namespace Asn1Codec
 		}
 	}
 
-	internal static partial class Xba
+	internal partial class Xba
 	{
 		/// <summary>The index of names to positions and the value list of an item.</summary>
 		internal struct StorageTable
 		{
 			internal ObjectHashtable aIndex;
 			internal ObjectStack2 al;
+		}
+	}
+
+	internal partial class StreamingCipher
+	{
+		/// <summary>A byte buffer's used length, its charset name and its flag.</summary>
+		internal struct BufferState
+		{
+			internal int y;
+			internal string f;
+			internal bool J;
 		}
 	}
 }

@@ -8,6 +8,18 @@ namespace Asn1Codec {
     /// mirorel:print nodes, and writes the finished tree out as code for a target builder.
     /// </summary>
     internal sealed class ScriptDocument : IItemSink, IMirorelPage {
+        void IItemSink.OnStartElement(string text) { this.FlushLine(text); }
+        void IItemSink.OnEndElement(string text) { this.OnText(text); }
+        void IItemSink.ReadInfoElement(string namespaceUri, string name, string qualifiedName, bool isEmpty) { this.OnEndTag(namespaceUri, name, qualifiedName, isEmpty); }
+        void IItemSink.OnText(string text) { this.OnProcessingInstruction(text); }
+        void IItemSink.OnIndexedValue(int code, string message) { this.OnError(code, message); }
+        void IItemSink.OnArrayValue(string name, string[] values) { this.OnEntityReference(name, values); }
+        void IItemSink.OnComment(string text) { this.AppendText(text); }
+        void IItemSink.OnProcessingInstruction(string text) { this.WriteComment(text); }
+        void IItemSink.OnDocType(string text) { this.WriteProcessing(text); }
+        void IItemSink.OnNamespaceDeclaration(string name, string value) { this.OnAttribute(name, value); }
+        void IItemSink.OnStartAttribute(string namespaceUri, string name, string qualifiedName, bool isEmpty) { this.OnBeginTag(namespaceUri, name, qualifiedName, isEmpty); }
+        void IItemSink.OnEndAttribute(string name, string value) { this.OnEntity(name, value); }
         public PathNode2 RootElement = null;
         public KeywordBase RootKeyWord = null;
         private string sourcePath = null;
@@ -222,7 +234,7 @@ namespace Asn1Codec {
                 object printNode;
                 printNode = new PathNode2(declaringType, "http://www.melmetro.com/ns?BeldeVio/v2/", "mirorel:print", "mirorel", "print", new ObjectStack2(), new ObjectStack2(), -1, -1, parser, parser.lineNumber);
                 ((PathNode2)printNode).textBuffer.Append(textToPrint);
-                SessionHelper.Y((PathNode2)printNode);
+                SessionHelper.CreateKeyword((PathNode2)printNode);
 
                 declaringType.AppendChild((PathNode2)printNode);
 
@@ -235,7 +247,7 @@ namespace Asn1Codec {
             }
         }
 
-        public void FlushLine(string script) {
+        public void OnText(string script) {
             if (script == null || script.Length <= 0)
                 return;
             textBuffer.Append(script);
@@ -245,11 +257,11 @@ namespace Asn1Codec {
             textBuffer.SetLength(0);
         }
 
-        public void OnText(string script) {
+        public void OnEndElement(string script) {
 
         }
 
-        public void OnEndTag(string name, string uri, string localName, bool isEmpty) {
+        public void OnStartAttribute(string name, string uri, string localName, bool isEmpty) {
             PathNode2 declaringType;
 
             // Closing a tag flushes any text that is pending, then resets the buffer.
@@ -262,7 +274,7 @@ namespace Asn1Codec {
             declaringType = parser.rootNode;
             try
             {
-                SessionHelper.Y(declaringType);
+                SessionHelper.CreateKeyword(declaringType);
 
                 // Clearing the handler makes sure text after a closed tag starts a new print node
                 // and is not merged into one that came before the tag.
@@ -274,23 +286,23 @@ namespace Asn1Codec {
             }
         }
 
-        public void OnProcessingInstruction(string s) {
+        public void OnDocType(string s) {
 
         }
 
-        public void OnError(int i, string s) {
+        public void OnIndexedValue(int i, string s) {
 
         }
 
-        public void OnEntityReference(string s, string[] args) {
+        public void OnArrayValue(string s, string[] args) {
 
         }
 
-        public void AppendText(string script) {
+        public void OnStartElement(string script) {
             textBuffer.Append(script);
         }
 
-        public void WriteComment(string script) {
+        public void OnComment(string script) {
             PathNode2 declaringType;
 
             if (script == null || script.Length <= 0)
@@ -307,7 +319,7 @@ namespace Asn1Codec {
                 // The comment text is printed back inside its delimiters, so it stays in the
                 // output.
                 printNode.textBuffer.Append("<!" + script + ">");
-                SessionHelper.Y(printNode);
+                SessionHelper.CreateKeyword(printNode);
 
                 declaringType.AppendChild(printNode);
             } catch (MIRORELException e) {
@@ -318,7 +330,7 @@ namespace Asn1Codec {
             hasText = true;
         }
 
-        public void WriteProcessing(string script) {
+        public void OnProcessingInstruction(string script) {
             PathNode2 declaringType;
 
             if (script == null || script.Length <= 0)
@@ -333,7 +345,7 @@ namespace Asn1Codec {
 
                 printNode = new PathNode2(declaringType, "http://www.melmetro.com/ns?BeldeVio/v2/", "mirorel:print", "mirorel", "print", new ObjectStack2(), new ObjectStack2(), -1, -1, parser, parser.lineNumber);
                 printNode.textBuffer.Append("<?" + script + "?>");
-                SessionHelper.Y(printNode);
+                SessionHelper.CreateKeyword(printNode);
 
                 declaringType.AppendChild(printNode);
             } catch (MIRORELException e) {
@@ -343,11 +355,11 @@ namespace Asn1Codec {
             hasText = true;
         }
 
-        public void OnAttribute(string script, string expression) {
+        public void OnNamespaceDeclaration(string script, string expression) {
 
         }
 
-        public void OnBeginTag(string script, string expression, string s, bool b) {
+        public void ReadInfoElement(string script, string expression, string s, bool b) {
             if (hasText)
                 FlushText();
 
@@ -355,7 +367,7 @@ namespace Asn1Codec {
             hasText = false;
         }
 
-        public void OnEntity(string s, string name) {
+        public void OnEndAttribute(string s, string name) {
 
         }
 
