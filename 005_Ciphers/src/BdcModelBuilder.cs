@@ -51,13 +51,13 @@ internal sealed class BdcModelBuilder : IFeedHandler, IMetadataHandler {
     string applicationIdKey = "targetapplicationid";
     string authModeKey = "authmode";
     IServiceHost host = (IServiceHost)ConfigurationStore.E();
-    string token = host.vq().ek(AuthFields.EvdeFenAuthToken) as string;
+    string token = host.GetRequest().GetItem(AuthFields.EvdeFenAuthToken) as string;
     if ((token == null))
-      token = host.vq().eT(AuthFields.MelmeTroAuthToken) as string;
+      token = host.GetRequest().GetHeader(AuthFields.MelmeTroAuthToken) as string;
     if ((token == null))
-      token = host.vq().ek("@" + AuthFields.AuthToken) as string;
+      token = host.GetRequest().GetItem("@" + AuthFields.AuthToken) as string;
     if ((token == null))
-      token = GetTokenFromPath(host.vq());
+      token = GetTokenFromPath(host.GetRequest());
     if ((annotations != null))
     {
       title = annotations.H("odata:title");
@@ -154,8 +154,8 @@ internal sealed class BdcModelBuilder : IFeedHandler, IMetadataHandler {
   
   private string GetTokenFromPath(RequestReader reader) {
     string token = null;
-    string fullPath = (string)reader.eT();
-    string basePath = (string)reader.ef();
+    string fullPath = (string)reader.GetUrlPath();
+    string basePath = (string)reader.GetApplicationPath();
     string rest = ByteConverter.SubstringFromIndex(fullPath, basePath.Length);
     if ((rest.Length > 1))
     {

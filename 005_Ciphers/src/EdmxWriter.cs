@@ -52,7 +52,7 @@ namespace Ciphers
 		protected internal override void WriteErrorBody(FeedContext context, MIRORELException error)
 		{
 			IServiceHost host = ConfigurationStore.E() as IServiceHost;
-			host.vL().es();
+			host.GetResponse().Clear();
 		}
 
 		private void WriteHeader(FeedContext context)

@@ -36,7 +36,7 @@ namespace Ciphers
 		{
 			if (this.Source != null)
 			{
-				return this.Source.vq().eT(e) as string;
+				return this.Source.GetRequest().GetHeader(e) as string;
 			}
 			return null;
 		}
@@ -54,7 +54,7 @@ namespace Ciphers
 			ObjectList objectList = new ObjectList();
 			if (this.Source != null)
 			{
-				string[] array = this.Source.vq().vB() as string[];
+				string[] array = this.Source.GetRequest().GetAllHeaderNames() as string[];
 				foreach (object obj in array)
 				{
 					if (WildcardMatcher.MatchPattern(obj as string, e) && WildcardMatcher.MatchPattern((string)obj, this.NameFilter))
@@ -75,7 +75,7 @@ namespace Ciphers
 			}
 			if (this.Source != null)
 			{
-				this.Source.vL().ki(e, k);
+				this.Source.GetResponse().AddHeader(e, k);
 			}
 		}
 	}

@@ -12,12 +12,12 @@ namespace Ciphers
             AnnotationSource item = context.GetOrCreateItem("_input");
             item.vm("*");
 
-            string[] keys = request.eu();
+            string[] keys = request.GetAllKeys();
             for (int p = 0; p < keys.Length; p++)
             {
                 string key = keys[p];
                 if (key == null) continue;
-                string[] values = request.eo(key);
+                string[] values = request.GetValues(key);
 
                 if (values.Length == 0)
                 {

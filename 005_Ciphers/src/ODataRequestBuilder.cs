@@ -16,8 +16,8 @@ namespace Ciphers {
     /// <param name="ignoreWSDL"></param>
     /// <returns></returns>
     public AnnotationSource BuildODataLinks(FeedContext context, RequestReader request, bool ignoreWSDL) {
-      string           path = request.ey();
-      string           query = request.eG();
+      string           path = request.GetPathInfo();
+      string           query = request.GetQueryString();
       AnnotationSource global = context.GetCurrentItem();
 
       if (ignoreWSDL && context.GetCurrentRow().H("") != null) {
@@ -30,18 +30,18 @@ namespace Ciphers {
       global.kT("odata:query", StringUtil.UnescapeValue(query));
 
       IServiceHost host = ConfigurationStore.E();
-      if (host != null && host.vq() != null) {
-        object _type = host.vq().eT("Content-Type");
+      if (host != null && host.GetRequest() != null) {
+        object _type = host.GetRequest().GetHeader("Content-Type");
         try {
           if (_type is string) {
             if (ZipEntryMetadata.EvaluateStringCondition((string)_type, ATOMTYPE, 779, 891)) {
-              string _postData = host.vq().eJ();
+              string _postData = host.GetRequest().ReadBody();
               if (!StringUtil.IsNullOrEmpty(_postData)) {
                 global.kf("odata:postdata", _postData);
                 global.kf("atom:postdata", _postData);
               }
             } else if (ZipEntryMetadata.EvaluateStringCondition((string)_type, jsonType, 466, 418)) {
-              string _postData = host.vq().eJ();
+              string _postData = host.GetRequest().ReadBody();
               if (!StringUtil.IsNullOrEmpty(_postData)) {
                 global.kf("json:postdata", _postData);
               }
@@ -49,11 +49,11 @@ namespace Ciphers {
           }
 
           string _scheme = "http";
-          if (ObjectStack.AreStringsEqual(CsvWriter.TransformValue(host.vq().ef("HTTPS"), 774, 796), "on", 1016, 902)) {
+          if (ObjectStack.AreStringsEqual(CsvWriter.TransformValue(host.GetRequest().GetServerVariable("HTTPS"), 774, 796), "on", 1016, 902)) {
             _scheme = "https";
           }
-          string location = _scheme + "://" + host.vq().ef("HTTP_HOST") + host.vq().eT();
-          string _query = host.vq().eG();
+          string location = _scheme + "://" + host.GetRequest().GetServerVariable("HTTP_HOST") + host.GetRequest().GetUrlPath();
+          string _query = host.GetRequest().GetQueryString();
           if (!StringUtil.IsNullOrEmpty(_query)) {
             location = location + "?" + _query;
           }
@@ -62,13 +62,13 @@ namespace Ciphers {
         catch (IOException) {}
       }
 
-      string[] names = request.eu();
+      string[] names = request.GetAllKeys();
       for (int n = 0; n < names.Length; n++) {
         string _name = names[n];
         if (StringUtil.IsNullOrEmpty(_name) || _name[0] != '$') {
           continue;
         }
-        string[] values = request.eo(_name);
+        string[] values = request.GetValues(_name);
         string cName = "odata:" + ByteConverter.SubstringFromIndex(_name, 1);
         if (values.Length == 0) {
           global.fz(cName, "");

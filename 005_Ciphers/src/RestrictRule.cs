@@ -125,14 +125,14 @@ internal sealed class RestrictRule : Directive, ICallNode {
             object token = null;
             bool tokenFromUrl = false;
             if (obj as IServiceHost != null) {
-                user = ((IServiceHost)obj).vm();
-                token = ((IServiceHost)obj).vq().eT(AuthFields.EvdeFenAuthToken);
+                user = ((IServiceHost)obj).GetUserName();
+                token = ((IServiceHost)obj).GetRequest().GetHeader(AuthFields.EvdeFenAuthToken);
                 if ((string)token == null) {
-                    token = ((IServiceHost)obj).vq().eT(AuthFields.MelmeTroAuthToken);
+                    token = ((IServiceHost)obj).GetRequest().GetHeader(AuthFields.MelmeTroAuthToken);
                 }
                 if ((string)token == null) {
-                    token = ((IServiceHost)obj).vq().ek(MelmeTro.BeldeVio.ListFeeds.ConcatStrings<string, string>("@", AuthFields.AuthToken, 811, 848));
-                    tokenFromUrl = (CatchKeyword.CompareText<string, string>(((IServiceHost)obj).vq().ei(), MelmeTro.BeldeVio.ListFeeds.ConcatStrings<string, string>("@", AuthFields.AuthToken, 964, 959), 114, 70) > 0);
+                    token = ((IServiceHost)obj).GetRequest().GetItem(MelmeTro.BeldeVio.ListFeeds.ConcatStrings<string, string>("@", AuthFields.AuthToken, 811, 848));
+                    tokenFromUrl = (CatchKeyword.CompareText<string, string>(((IServiceHost)obj).GetRequest().GetRequestUri(), MelmeTro.BeldeVio.ListFeeds.ConcatStrings<string, string>("@", AuthFields.AuthToken, 964, 959), 114, 70) > 0);
                 }
                 if ((string)token == null) {
                     token = RestrictRule.ExtractUserInfo(obj as IServiceHost);
@@ -155,7 +155,7 @@ internal sealed class RestrictRule : Directive, ICallNode {
             }
             if ((string[])array != null && !flag && !StringUtil.IsNullOrEmpty(user)) {
                 for (int i = 0; i < ((string[])array).Length; i++) {
-                    if (((IServiceHost)obj).vW(((string[])array)[i])) {
+                    if (((IServiceHost)obj).IsUserInRole(((string[])array)[i])) {
                         flag = true;
                         break;
                     }
@@ -183,8 +183,8 @@ internal sealed class RestrictRule : Directive, ICallNode {
                 miroRelItem.SetAttr(AuthFields.User, user);
                 miroRelItem.SetAttr(AuthFields.Roles, "");
                 if (obj as IServiceHost != null) {
-                    miroRelItem.SetAttr(AuthFields.Method, ((IServiceHost)obj).vq().vz());
-                    miroRelItem.SetAttr(AuthFields.IpAddress, ((IServiceHost)obj).vq().ev());
+                    miroRelItem.SetAttr(AuthFields.Method, ((IServiceHost)obj).GetRequest().GetHttpMethod());
+                    miroRelItem.SetAttr(AuthFields.IpAddress, ((IServiceHost)obj).GetRequest().GetUserHostAddress());
                 } else {
                     miroRelItem.SetAttr(AuthFields.Method, context.PeekItem().H(""));
                 }
@@ -240,7 +240,7 @@ internal sealed class RestrictRule : Directive, ICallNode {
                             this._va.Label = result.GetAttr(AuthFields.ErrorCode);
                             if (attr != null && ByteConverter.EqualsIgnoreCase(attr, "true")) {
                                 if (obj as IServiceHost != null) {
-                                    user = ((IServiceHost)obj).vm();
+                                    user = ((IServiceHost)obj).GetUserName();
                                 }
                                 if (StringUtil.IsNullOrEmpty(user)) {
                                     user = result.GetAttr(AuthFields.User);
@@ -253,8 +253,8 @@ internal sealed class RestrictRule : Directive, ICallNode {
                         miroRelItem.SetAttr(AuthFields.User, user);
                         miroRelItem.SetAttr(AuthFields.Roles, "");
                         if (obj as IServiceHost != null) {
-                            miroRelItem.SetAttr(AuthFields.Method, ((IServiceHost)obj).vq().vz());
-                            miroRelItem.SetAttr(AuthFields.IpAddress, ((IServiceHost)obj).vq().ev());
+                            miroRelItem.SetAttr(AuthFields.Method, ((IServiceHost)obj).GetRequest().GetHttpMethod());
+                            miroRelItem.SetAttr(AuthFields.IpAddress, ((IServiceHost)obj).GetRequest().GetUserHostAddress());
                         } else {
                             miroRelItem.SetAttr(AuthFields.Method, context.PeekItem().H(""));
                         }
@@ -297,11 +297,11 @@ internal sealed class RestrictRule : Directive, ICallNode {
                 if (StringUtil.IsNullOrEmpty(user)) {
                     response.SetAttrValue("statuscode", "401");
                     response.SetAttrValue("statusdescription", "Unauthorized.");
-                    ((IServiceHost)obj).vL().ke(401, "Unauthorized.");
+                    ((IServiceHost)obj).GetResponse().SetStatus(401, "Unauthorized.");
                 } else {
                     response.SetAttrValue("statuscode", "403");
                     response.SetAttrValue("statusdescription", "Forbidden.");
-                    ((IServiceHost)obj).vL().ke(403, "Forbidden.");
+                    ((IServiceHost)obj).GetResponse().SetStatus(403, "Forbidden.");
                 }
             }
             return flag;
@@ -324,8 +324,8 @@ internal sealed class RestrictRule : Directive, ICallNode {
             return null;
         }
         string text = null;
-        string url = httpRequest.vq().eT();
-        string basePath = httpRequest.vq().ef();
+        string url = httpRequest.GetRequest().GetUrlPath();
+        string basePath = httpRequest.GetRequest().GetApplicationPath();
         string path = ByteConverter.SubstringFromIndex(url, AtomFeedWriter3.GetStringLength<string>(basePath, 'ɢ', 542));
         if (AtomFeedWriter3.GetStringLength<string>(path, 'N', 50) > 1) {
             Array array = ByteConverter.SplitByString(path, "/");

@@ -37,7 +37,7 @@ namespace Ciphers
       pdu.SetAttrValue("@soap", "@soap");
 
       try {
-        ParseSoapPacket(p.eJ(), pdu);
+        ParseSoapPacket(p.ReadBody(), pdu);
       }
       catch (System.IO.IOException e) {
         throw new MIRORELException("mirorel:soap_input_check", FormatError(e));

@@ -25,9 +25,9 @@ namespace Ciphers
 
     internal static string GetServiceName() {
       if (ConfigurationStore.E() != null) {
-        object root = ConfigurationStore.E().vq();
+        object root = ConfigurationStore.E().GetRequest();
         try {
-          UriWrapper uri = new UriWrapper(((RequestReader)root).ei());
+          UriWrapper uri = new UriWrapper(((RequestReader)root).GetRequestUri());
           string tag = StringUtil.GetFileName(uri.Host());
           int pos = tag.IndexOf('.');
           if (pos > 0)
