@@ -21,7 +21,7 @@ namespace Ciphers
 		public string[] GetKeys()
 		{
 			string[] keys = new string[session.Count];
-			session.Keys.CopyTo(keys, 0);
+			((System.Collections.ICollection)session.Keys).CopyTo(keys, 0);
 			return keys;
 		}
 	}
