@@ -18,6 +18,10 @@ namespace Ciphers {
             return this[key];
         }
 
+        public object Set(object key, object value) {
+            return Put(key, value);
+        }
+
         public object K(object key, object value) {
             return Put(key, value);
         }
