@@ -46,12 +46,12 @@ namespace Ciphers
 
     public ODataSessionInfo GetInnerResult()
     {
-      return this.inner.Data.GetCallNode() as ODataSessionInfo;
+      return this.inner.Data.GetDocument();
     }
 
     public void Initialize(FeedContext context)
     {
-      this.inner.Data.Initialize(context);
+      this.inner.Data.Execute(context);
     }
 
     /// <summary>
@@ -78,8 +78,18 @@ namespace Ciphers
       catch (System.Exception)
       {
       }
-      script.GetCallNode().SetDirectory(directory);
-      script.GetCallNode().SetPath(path);
+      script.GetDocument().SetDirectory(directory);
+      script.GetDocument().SetPath(path);
+    }
+
+    ODataSessionInfo CompiledScript.GetDocument()
+    {
+      return GetInnerResult();
+    }
+
+    void CompiledScript.Execute(FeedContext context)
+    {
+      Initialize(context);
     }
   }
 }

@@ -165,7 +165,7 @@ namespace Ciphers
       this.state.Header = (IMetadataHandler)context.GetCurrentFunction();
       this.currentItem = context.GetCurrentItem();
       this.context = context;
-      this.context.OutputOptions.NodeStack.Push(this.loader.GetCallNode());
+      this.context.OutputOptions.NodeStack.Push(this.loader.GetDocument());
       // With keepStreams the child writes to the parent's streams, and the finally block copies
       // them back.
       if (keepStreams)
@@ -203,10 +203,10 @@ namespace Ciphers
       this.messages = new ObjectList();
       try
       {
-        this.loader.Initialize(child);
+        this.loader.Execute(child);
         if (this.messages != null && this.messages.GetCount() > 0)
         {
-          this.loader.GetCallNode().GetCacheDirective().StoreOutput(context, this.messages);
+          this.loader.GetDocument().GetCacheDirective().StoreOutput(context, this.messages);
         }
       }
       finally
@@ -246,10 +246,10 @@ namespace Ciphers
       this.itemPushed = true;
       this.state.Header.WriteEntry(this.context, this.state.Details);
       this.state.Details.SetName(null);
-      if (this.loader.GetCallNode() != null && this.loader.GetCallNode().GetCacheDirective() != null)
+      if (this.loader.GetDocument() != null && this.loader.GetDocument().GetCacheDirective() != null)
       {
         CacheKeywordHandler handler;
-        handler = (CacheKeywordHandler)this.loader.GetCallNode().GetCacheDirective();
+        handler = (CacheKeywordHandler)this.loader.GetDocument().GetCacheDirective();
         if (!handler.IsCacheWritten() && handler.IsMemoryCache)
         {
           // The first entry captured is the current item, followed by every committed item in
@@ -266,7 +266,7 @@ namespace Ciphers
     public OperationInfo GetResult(FeedContext context)
     {
       this.EnsureLoaded(context);
-      return this.loader.GetCallNode().GetOperationInfo() as OperationInfo;
+      return this.loader.GetDocument().GetOperationInfo() as OperationInfo;
     }
 
     /// <summary>

@@ -24,7 +24,7 @@ namespace Ciphers
 
     public override void Run(FeedContext context, bool keepStreams)
     {
-      context.OutputOptions.NodeStack.Push(this.loader.GetCallNode());
+      context.OutputOptions.NodeStack.Push(this.loader.GetDocument());
       object input;
       input = context.GetOrCreateItem("_input");
       (input as AnnotationSource).Merge(this.parameters);
@@ -40,10 +40,10 @@ namespace Ciphers
         {
           context.OutputOptions.Mode = "info";
         }
-        this.loader.Initialize(context);
+        this.loader.Execute(context);
         if (this.messages != null && this.messages.GetCount() > 0)
         {
-          this.loader.GetCallNode().GetCacheDirective().StoreOutput(context, this.messages);
+          this.loader.GetDocument().GetCacheDirective().StoreOutput(context, this.messages);
         }
       }
       finally
@@ -61,10 +61,10 @@ namespace Ciphers
       {
         this.scan.Owner.Commit(context, item);
       }
-      if (this.loader.GetCallNode() != null && this.loader.GetCallNode().GetCacheDirective() != null)
+      if (this.loader.GetDocument() != null && this.loader.GetDocument().GetCacheDirective() != null)
       {
         CacheKeywordHandler handler;
-        handler = (CacheKeywordHandler)this.loader.GetCallNode().GetCacheDirective();
+        handler = (CacheKeywordHandler)this.loader.GetDocument().GetCacheDirective();
         if (!handler.IsCacheWritten() && handler.IsMemoryCache)
         {
           // The first entry captured is the current item, followed by every committed item in

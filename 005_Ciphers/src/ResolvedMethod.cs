@@ -1,10 +1,13 @@
 namespace Ciphers
 {
 	/// <summary>
-	/// Holder of a key buffer (the callers name it inside ResolvedMethod).
+	/// A type a library found by name (TargetType); also the holder of a key buffer the callers
+	/// name inside it.
 	/// </summary>
 	internal sealed class ResolvedMethod
 	{
+		internal System.Type TargetType;
+
 		internal sealed class HashBuffer
 		{
 			internal uint[] Words;
