@@ -3,7 +3,20 @@ namespace Asn1Codec {
 internal sealed class Tokenizer: ArrayListEnumerator
 {
     private int nextPosition = -1;
-    private MelmeTro.Formatters.trim.TrimState state;
+    private TrimState state;
+
+    /// <summary>
+    /// With auto layout the runtime may reorder these fields, so the struct has no fixed memory
+    /// layout for interop.
+    /// </summary>
+    [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto)]
+    internal struct TrimState
+    {
+      internal int Position;
+      internal string Prefix;
+      internal string Suffix;
+      internal char Marker;
+    }
     private void UpdateMaxDelimiter()
     {
     char maxDelimiter;

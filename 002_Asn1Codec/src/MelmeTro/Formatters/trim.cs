@@ -22,18 +22,5 @@ namespace MelmeTro.Formatters
     {
       return aval.Trim();
     }
-
-    /// <summary>
-    /// With auto layout the runtime may reorder these fields, so the struct has no fixed memory
-    /// layout for interop.
-    /// </summary>
-    [StructLayout(LayoutKind.Auto)]
-    internal struct TrimState
-    {
-      internal int Position;
-      internal string Prefix;
-      internal string Suffix;
-      internal char Marker;
-    }
   }
 }
