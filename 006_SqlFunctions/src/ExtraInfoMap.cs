@@ -52,6 +52,7 @@ namespace SqlFunctions
         public object Get(object key) { return GetValue(key); }
         public object Put(object key, object value) { return PutValue(key, value); }
         public object a(object key, object value) { return PutValue(key, value); }
+        public ListEnumerator GetKeyList() { return GetKeys(); }
 
         public int GetCount()
         {

@@ -4,7 +4,7 @@ namespace EvdeFen.Sql
     /// Fixed snapshot of driver options, read from a DbOptionBuilder at build time. Later builder
     /// changes do not affect it, but the returned arrays are shared and not copied.
     /// </summary>
-    public sealed class DbOption
+    public sealed partial class DbOption
     {
         public readonly bool _sourceResolvesAliases;
         public readonly bool _supportsAccessMultipleIdSelect;
