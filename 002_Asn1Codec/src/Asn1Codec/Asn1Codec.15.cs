@@ -80,9 +80,9 @@ namespace Asn1Codec {
 	}
 
 	internal interface IPacketWriter {
-		void SetFinal(bool isFinal);
-		void Reset();
-		void SetCount(int value);
+		void Finish(bool close);
+		void Flush();
+		void WriteByte(int value);
 		void Write(byte[] buffer, int count);
 	}
 
@@ -855,8 +855,6 @@ namespace Asn1Codec {
 		public void Dispose() {
 			Dispose(true);
 		}
-
-		public abstract byte[] TransformFinalBlock(byte[] inputBuffer, int inputOffset, int inputCount);
 
 		public int TransformBlock(byte[] inputBuffer, int inputOffset, int inputCount, byte[] outputBuffer, int outputOffset) {
 			int result;

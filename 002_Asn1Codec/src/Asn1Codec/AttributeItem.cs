@@ -9,7 +9,7 @@ namespace Asn1Codec
 	/// <summary>
 	/// This object is an MelmeTro item record data in a single element in an element list.
 	/// </summary>
-	internal sealed class AttributeItem : MIRORELItem
+	internal sealed partial class AttributeItem : MIRORELItem
 	{
 		/// <summary>
 		/// Prefix.
@@ -31,15 +31,6 @@ namespace Asn1Codec
 		/// </summary>
 		private execmodel.Debug.AssertState access;
 
-		internal sealed class SqlCondition2
-		{
-			internal SqlOperationType Operation;
-			internal SqlExpression Expression;
-
-			internal SqlCondition2()
-			{
-			}
-		}
 #region Convert to map style
 
 		/// <summary>
@@ -397,7 +388,7 @@ namespace Asn1Codec
 			{
 				attr = prefix + ":" + attr;
 			}
-			node.AG(attr, value);
+			node.SetAttribute(attr, value);
 		}
 
 		/// <summary>
@@ -427,7 +418,7 @@ namespace Asn1Codec
 			{
 				// A non-vector node keeps multiple values as "name#n" with n counting from 1, so
 				// index 2 writes "name#3".
-				node.AG(attr + "#" + (index + 1), value);
+				node.SetAttribute(attr + "#" + (index + 1), value);
 			}
 		}
 
@@ -443,7 +434,7 @@ namespace Asn1Codec
 			{
 				throw new ReadOnlyItemException();
 			}
-			node.AG(index, value);
+			node.SetAttribute(index, value);
 		}
 
 		/// <summary>

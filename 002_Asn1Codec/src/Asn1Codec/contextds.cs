@@ -14,7 +14,7 @@ namespace Asn1Codec {
 			ItemName = ContextName;
 		}
 
-		public override void SetAttr(string name, string value) {
+		public override void SetAttribute(string name, string value) {
 			if (name.IndexOf("settings:") == -1) {
 				throw new MIRORELException("mirorel:context", "You can only change the settings using the context object.");
 			}
@@ -33,14 +33,14 @@ namespace Asn1Codec {
 		/// Filtering returns a new view over the same request context, leaving this instance's
 		/// filter unchanged.
 		/// </summary>
-		public override FeedElement CreateFiltered(string ns, bool BeClean) {
+		public override FeedElement CloneSelected(string ns, bool BeClean) {
 			SettingsContext o = new SettingsContext(ctx);
 			o.NameFilter = ns;
 
 			return o;
 		}
 
-		public override string GetAttr(string Name, bool BeClean) {
+		public override string ResolveValue(string Name, bool BeClean) {
 			
 			// Asking for the context's own name yields the fixed marker instead of an item lookup.
 			if (Name == ContextName) {
@@ -50,7 +50,7 @@ namespace Asn1Codec {
 			// The value of a named item is rendered as a comma-separated list of its attributes in
 			// sorted order: single values as "name=value", repeated values as "name#1=a,name#2=b".
 			// Null values are written as empty, and an unknown item gives "".
-			FeedElement tableschema = (FeedElement)ctx.TryFindItem(Name);
+			FeedElement tableschema = (FeedElement)ctx.FindItem(Name);
 
 
 			string cols = "";
@@ -65,9 +65,9 @@ namespace Asn1Codec {
 						cols = cols + ",";
 					}
 					string attrName = (string)tcols.ReadAt(i);
-					int count = tableschema.B(attrName);
+					int count = tableschema.CountValues(attrName);
 					if (count <= 1) {
-						string defaultValue = tableschema.Y(attrName) as string;
+						string defaultValue = tableschema.GetValue(attrName) as string;
 						if (defaultValue == null) {
 							defaultValue = "";
 						}
@@ -93,7 +93,7 @@ namespace Asn1Codec {
 			return cols;
 		}
 
-		public override ObjectStack2 GetAttrNames(string ns, bool BeClean) {
+		public override ObjectStack2 SelectItems(string ns, bool BeClean) {
 			if (ns == null) {
 				ns = "*";
 			}
@@ -127,14 +127,14 @@ namespace Asn1Codec {
 			ItemName = MirorelName;
 		}
 
-		public override FeedElement CreateFiltered(string ns, bool BeClean) {
+		public override FeedElement CloneSelected(string ns, bool BeClean) {
 			MirorelContext o = new MirorelContext(ctx);
 			o.ScopeFilter = ns;
 
 			return o;
 		}
 
-		public override string GetAttr(string name, bool BeClean)
+		public override string ResolveValue(string name, bool BeClean)
 		{
 			string val = null;
 			
@@ -186,7 +186,7 @@ namespace Asn1Codec {
 			return val;
 		}
 
-		public override void SetAttr(string name, string val) {
+		public override void SetAttribute(string name, string val) {
 			if (ByteConverter.EqualsOrdinalIgnoreCase(name, "templateCacheFile")) {
 				if (ctx.inputBuffer is TeeCacheStream) {
 					TeeCacheStream tplc = (TeeCacheStream)ctx.inputBuffer;
@@ -218,7 +218,7 @@ namespace Asn1Codec {
 			}
 		}
 
-		public override ObjectStack2 GetAttrNames(string ns, bool BeClean)
+		public override ObjectStack2 SelectItems(string ns, bool BeClean)
 		{
             // These are the names reported for enumeration; authuser can still be read by name.
             string[] val = new string[] { "script", "templateCacheFile", "templateCacheKey" };
@@ -233,13 +233,11 @@ namespace Asn1Codec {
 	}
 
 	class ElseHandler : ElementBase {
-		void ElementBase.Execute(RequestContext r) { this.Render(r); }
-		void ElementBase.Compile(CodeBuilder x) { this.Process(x); }
 		PathNode2 ri;
 
 		public ElseHandler(PathNode2 icmd) {
 			ri = icmd;
-			SessionHelper.Y(ri.GetParent());
+			SessionHelper.CreateKeyword(ri.GetParent());
 			// An else block is only valid directly under an if, match, call or restrict element,
 			// and it takes no attributes; both are checked when the tree is built so the error
 			// points at the source node.
@@ -264,18 +262,18 @@ namespace Asn1Codec {
 				// Child nodes without an element, such as plain text nodes, are skipped.
 				if (cmd != null)
 				{
-					cmd.yL(r);
+					cmd.Execute(r);
 				}
 			}
 
 			return;
 		}
 
-		void ElementBase.yL(RequestContext r) {
+		void ElementBase.Execute(RequestContext r) {
 			this.Render(r);
 		}
 
-		void ElementBase.yp(CodeBuilder x) {
+		void ElementBase.Compile(CodeBuilder x) {
 			this.Process(x);
 		}
 
@@ -300,7 +298,7 @@ namespace Asn1Codec {
 				ElementBase cmd = (ElementBase)child.tag;
 				if (cmd != null)
 				{
-					cmd.yp(builder);
+					cmd.Compile(builder);
 				}
 			}
 
@@ -376,14 +374,14 @@ namespace Asn1Codec {
                             }
                             else
                             {
-                                pc = c.CreateFiltered(name, doclose);
+                                pc = c.CloneSelected(name, doclose);
                             }
                             retstr = f.FormatItem((MIRORELItem)new AttributeItem(pc), argValues);
                         }
                         else
                         {
                             MIRORELFormatter f = function == null ? MIROREL_Eval_Formatter : (MIRORELFormatter)s.GetFormatter(function);
-                            ObjectStack2 keys = c.GetAttrList(ev.Target != null ? ev.Target + ":" + ev.Source : ev.Source, doclose) as ObjectStack2;
+                            ObjectStack2 keys = c.FindValues(ev.Target != null ? ev.Target + ":" + ev.Source : ev.Source, doclose) as ObjectStack2;
 
                             string[] padding;
 
@@ -440,7 +438,7 @@ namespace Asn1Codec {
 				}
 				else if (tok == 4) {
                     MIRORELFeedFormatter f = (function == null ? MIROREL_FeedItemToString_Formatter : (MIRORELFeedFormatter)s.GetFeedFormatter(function));
-                    ObjectStack2 rowset = (ObjectStack2)s.items.J(c.Y(name));
+                    ObjectStack2 rowset = (ObjectStack2)s.items.J(c.GetValue(name));
 
                     // An empty rowset is an error rather than empty output, because FeedStart
                     // needs a first row.
