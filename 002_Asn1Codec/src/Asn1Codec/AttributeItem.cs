@@ -338,7 +338,7 @@ namespace Asn1Codec
 
 		public string GetNamespace(string alias)
 		{
-			object value = node.yt(alias);
+			object value = node.LookupAttribute(alias);
 			return value as string;
 		}
 
@@ -486,7 +486,7 @@ namespace Asn1Codec
 			{
 				throw new ReadOnlyItemException();
 			}
-			node.AA(ns, alias);
+			node.AddAttributeEntry(ns, alias);
 		}
 
 		/// <summary>

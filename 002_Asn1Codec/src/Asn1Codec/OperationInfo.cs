@@ -346,7 +346,7 @@ internal sealed class OperationInfo : IItemSink
         string postString = "";
         bool first = true;
 
-        ObjectStack2 keys = (ObjectStack2)item.P("*");
+        ObjectStack2 keys = (ObjectStack2)item.FindMatchingItems("*");
 
         for (int i = 0; i < keys.GetCount(); i++)
         {
@@ -717,7 +717,7 @@ internal sealed class OperationInfo : IItemSink
 
             FeedElement infoElement = (FeedElement)myContext.PeekSource();
 
-            infoElement.AA("info", "http://www.melmetro.com/ns?BeldeVio/v2/info");
+            infoElement.AddAttributeEntry("info", "http://www.melmetro.com/ns?BeldeVio/v2/info");
 
             if (outputMode == SummaryMode)
             {
@@ -1488,7 +1488,7 @@ internal sealed class OperationInfo : IItemSink
     {
         FeedElement tables = (FeedElement)myContext.PeekItem();
         FeedElement postdata = (FeedElement)myContext.GetOrAddItem("_postdata");
-        postdata.c(true);
+        postdata.SetFlag(true);
 
         FeedElement schema_tables = new FeedElement("pathinfo_item");
 
@@ -1559,7 +1559,7 @@ internal sealed class OperationInfo : IItemSink
                 }
 
                 // Check # of values expected.
-                int count = object_schema.ns(alias.Source, true);
+                int count = object_schema.CountAttributeValues(alias.Source, true);
 
                 if (count > 1)
                 {
@@ -1730,7 +1730,7 @@ internal sealed class OperationInfo : IItemSink
                 bool bSet = false;
                 string value = null;
 
-                int count = tableSchema.ns(alias.Label, true);
+                int count = tableSchema.CountAttributeValues(alias.Label, true);
 
                 if (count == 1)
                 {
@@ -1863,7 +1863,7 @@ internal sealed class OperationInfo : IItemSink
             }
             else
             {
-                ObjectStack2 allparam = (ObjectStack2)tableSchema.nH(param.Separator, true);
+                ObjectStack2 allparam = (ObjectStack2)tableSchema.FindValues(param.Separator, true);
 
                 if (param.Verbose && allparam.GetCount() == 0)
                 {
@@ -1966,11 +1966,11 @@ internal sealed class OperationInfo : IItemSink
             string prefix = (string)prefixes.GetAt(i);
             string ns = (string)namespaces.GetAt(i);
 
-            tables.AA(prefix, ns);
+            tables.AddAttributeEntry(prefix, ns);
 
             if (i == 0)
             {
-                tables.a(prefix);
+                tables.AddValue(prefix);
                 currentPrefix = prefix;
             }
         }

@@ -404,7 +404,7 @@ namespace Asn1Codec
 			int index = MirorelRequestHandler.FindOperationIndex(runop);
 			if (index != -1)
 			{
-				MelmeTro.MIRORELItem inputItem = new AttributeItem((operationContext.GetInputItem() as AttributeItem).GetNode().CloneMatching("*", true));
+				MelmeTro.MIRORELItem inputItem = new AttributeItem((operationContext.GetInputItem() as AttributeItem).GetNode().CloneSelected("*", true));
 
 				MirorelRequestHandler.SetItemAt(inputItem as AttributeItem, index);
 				MelmeTro.MIRORELItem[] items = MirorelRequestHandler.GetItemsAt(index);
@@ -444,14 +444,14 @@ namespace Asn1Codec
 
 			// Attributes of the caller's result item are merged into the input before the info
 			// item is built from it.
-			state.Input.CopyAttributes(c.PeekResultItem());
+			state.Input.MergeChildren(c.PeekResultItem(), false);
 
 			FeedElement infoItem = (FeedElement)info.BuildInfoItem(state.Input, c);
 
 			// In strict mode only the attributes the info item itself produces reach the
 			// operation. Otherwise every input attribute is passed through as well.
 			if (!info.isStrict)
-				infoItem.CopyAttributes(state.Input);
+				infoItem.MergeChildren(state.Input, false);
 
 			AttributeItem infoAttributes = new AttributeItem(infoItem);
 			AttributeItem sourceAttributes = new AttributeItem(c.PeekSource());
@@ -461,7 +461,7 @@ namespace Asn1Codec
 
 			// The previous operation is popped here and kept as the writer that receives this
 			// operation's items.
-			parentWriter = c.PopOperation();
+			parentWriter = (DateBound)c.PopOperation();
 
 			if (!Utilities2.IsEmpty(prefix as System.String))
 				sourceAttributes.SetPrefix(prefix as System.String);
@@ -523,7 +523,7 @@ namespace Asn1Codec
 				// If the current item differs from the top of the stack, the top item's attributes
 				// are copied onto it before forwarding.
 				if (current != top)
-					(current as FeedElement).CopyAttributes(top);
+					(current as FeedElement).MergeChildren(top, false);
 
 				parentWriter.WriteEntry(context, item);
 			}
@@ -644,7 +644,7 @@ namespace Asn1Codec
 				{
 					Object resolved = Utilities2.ResolveFullPath(state.Parts[0]);
 
-					if (context.GetWriter().FindType(CodeBuilder.GetPackageName(resolved as System.String) + "." + CodeBuilder.GetClassName(resolved as System.String), 5) != null)
+					if (context.GetWriter().ResolveType(CodeBuilder.GetPackageName(resolved as System.String) + "." + CodeBuilder.GetClassName(resolved as System.String), 5) != null)
 					{
 						page = new CompiledPage(resolved as System.String, directory);
 					}
@@ -677,7 +677,7 @@ namespace Asn1Codec
 			sourceItem = context.PeekSource();
 			resultItem = context.PeekResultItem();
 
-			parentWriter = context.PopOperation();
+			parentWriter = (DateBound)context.PopOperation();
 			currentItem = context.PeekItem();
 
 			callerContext = context;
@@ -718,8 +718,8 @@ namespace Asn1Codec
 			// _input receives the script arguments first and the caller's result item attributes
 			// second.
 			Object inputItem = (childContext as RequestContext).GetOrAddItem("_input");
-			(inputItem as FeedElement).CopyAttributes(input);
-			(inputItem as FeedElement).CopyAttributes(resultItem);
+			(inputItem as FeedElement).MergeChildren(input, false);
+			(inputItem as FeedElement).MergeChildren(resultItem, false);
 
 			(childContext as RequestContext).ApplyFormatOptions();
 			(childContext as RequestContext).isClosed = context.isClosed;
@@ -757,20 +757,20 @@ namespace Asn1Codec
 		{
 			// The source item is detached and refilled with each emitted item, then detached again
 			// after forwarding. The same object is reused for every item.
-			sourceItem.SetOwner(null);
-			sourceItem.Assign(item, false);
+			sourceItem.Name = null;
+			sourceItem.CopyFrom(item, false);
 
 			Object current = context.GetCurrentItem();
 			Object top = context.PeekItem();
 			if (current != top)
-				(current as FeedElement).CopyAttributes((FeedElement)top);
+				(current as FeedElement).MergeChildren((FeedElement)top, false);
 
 			// Pushing the current item onto the caller sets Pushed, so Run pops it in its finally
 			// block.
 			callerContext.PushItem((FeedElement)current);
 			state.Pushed = true;
 			parentWriter.WriteEntry(callerContext, sourceItem);
-			sourceItem.SetOwner(null);
+			sourceItem.Name = null;
 
 			if (page.GetRootKeyWord() != null && page.GetRootKeyWord().GetCache() != null)
 			{
@@ -784,10 +784,10 @@ namespace Asn1Codec
 						// follows after it.
 						if (cachedItems.GetCount() == 0)
 						{
-							EvdeFen.Functions.SIGN.AddToList<ArrayList, object>(cachedItems, FeedElement.Serialize(currentItem, false), 402, (char)388);
+							EvdeFen.Functions.SIGN.AddToList<ArrayList, object>(cachedItems, FeedElement.CloneItem(currentItem, false), 402, (char)388);
 						}
 
-						EvdeFen.Functions.SIGN.AddToList<ArrayList, object>(cachedItems, FeedElement.Serialize(item, false), 355, (char)373);
+						EvdeFen.Functions.SIGN.AddToList<ArrayList, object>(cachedItems, FeedElement.CloneItem(item, false), 355, (char)373);
 					}
 				
 			}
@@ -904,21 +904,21 @@ namespace Asn1Codec
 
 		public override void Run(RequestContext context, Boolean keepSource)
 		{
-			context.output.Scripts.Push(page.GetRootKeyWord());
+			context.output.V.Push(page.GetRootKeyWord());
 			Object inputItem = context.GetOrAddItem("_input");
-			(inputItem as FeedElement).CopyAttributes(input);
+			(inputItem as FeedElement).MergeChildren(input, false);
 			cachedItems = new ObjectStack2();
 
 			try
 			{
 				// The previous operation becomes this script's writer, and this invoker takes its
 				// place so nested items arrive here.
-				parentWriter = context.PopOperation();
+				parentWriter = (DateBound)context.PopOperation();
 				context.PushOperation(this);
 
 				// An @info attribute on the caller's result item switches the whole output to the
 				// info format.
-				if (context.PeekResultItem() != null && context.PeekResultItem().GetAttribute("@info") != null)
+				if (context.PeekResultItem() != null && context.PeekResultItem().GetValue("@info") != null)
 				{
 					context.output.Format = "info";
 				}
@@ -934,7 +934,7 @@ namespace Asn1Codec
 				// The finally block restores the operation and script stacks even when the page
 				// throws.
 				context.PopOperationSafe();
-				context.output.Scripts.Pop();
+				context.output.V.Pop();
 			}
 		}
 
@@ -955,10 +955,10 @@ namespace Asn1Codec
 				{
 					if (cachedItems.GetCount() == 0)
 					{
-						EvdeFen.Functions.SIGN.AddToList<ArrayList, object>(cachedItems, FeedElement.Serialize(context.PeekItem(), false), 465, (char)455);
+						EvdeFen.Functions.SIGN.AddToList<ArrayList, object>(cachedItems, FeedElement.CloneItem(context.PeekItem(), false), 465, (char)455);
 					}
 
-					EvdeFen.Functions.SIGN.AddToList<ArrayList, object>(cachedItems, FeedElement.Serialize(item, false), 25, (char)15);
+					EvdeFen.Functions.SIGN.AddToList<ArrayList, object>(cachedItems, FeedElement.CloneItem(item, false), 25, (char)15);
 				}
 			}
 		}
