@@ -588,14 +588,14 @@ namespace Asn1Codec {
 		/// </summary>
 		public override void Close() {
 			if (source!=null) {
-				source.y();
+				source.Close();
 				source=null;
 			}
 		}
 
 		protected override void Dispose(bool disposing) {
 			if (source!=null) {
-				source.y();
+				source.Close();
 				source=null;
 			}
 			base.Dispose(disposing);
@@ -695,14 +695,14 @@ namespace Asn1Codec {
 		/// </summary>
 		public override void Close() {
 			if (target!=null) {
-				target.y();
+				target.Close();
 				target=null;
 			}
 		}
 
 		protected override void Dispose(bool disposing) {
 			if (target!=null) {
-				target.y();
+				target.Close();
 				target=null;
 			}
 			base.Dispose(disposing);
@@ -729,7 +729,7 @@ namespace Asn1Codec {
 		}
 
 		public override void Write(byte[] buffer, int offset, int count) {
-			target.A(buffer, offset, count);
+			target.Write(buffer, offset, count);
 		}
 
 		public override void WriteByte(byte value) {

@@ -146,7 +146,7 @@ namespace Asn1Codec {
                 object statusObj = new FeedElement();
                 ((FeedElement)statusObj).SetAttribute("rss:treatas", "");
                 if (oldFeed.GetCount() > 0)
-                    CountResetter.RemoveFromList<object, ArrayList>(oldFeed, 0, 306, 309);
+                    oldFeed.RemoveAt(0);
                 // oldFeed gets a fresh status element at index 0, so its items start at index 1,
                 // the same as in cachedRecords.
                 oldFeed.InsertItem((FeedElement)statusObj, 0);
@@ -330,7 +330,7 @@ namespace Asn1Codec {
                     try {
                         // Errors while closing are swallowed so they cannot hide the outcome of
                         // the write.
-                        stream.y();
+                        stream.Close();
                     } catch (Exception ex) {
                     }
                 }

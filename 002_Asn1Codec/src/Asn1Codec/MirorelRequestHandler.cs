@@ -228,7 +228,7 @@ internal sealed class MirorelRequestHandler {
         int filterNumIndex = 0;
         while (!isSoap && requestFilter is string[] && filterNumIndex < (requestFilter as string[]).Length)
         {
-            isSoap = StringUtil.ContainsText("@soap", (requestFilter as string[])[filterNumIndex]);
+            isSoap = StringUtil.AreEqual("@soap", (requestFilter as string[])[filterNumIndex]);
             
             ++filterNumIndex;
         }
@@ -240,7 +240,7 @@ internal sealed class MirorelRequestHandler {
             iUpdater = new SoapInputParser();
         }
 
-        iUpdater.PopulateInput(n as RequestContext, k);
+        iUpdater.Parse(n as RequestContext, k);
 
         (n as RequestContext).ApplyFormatOptions();
         Utilities2.ApplyServerSetting((n as RequestContext).GetOrAddItem("_input"));

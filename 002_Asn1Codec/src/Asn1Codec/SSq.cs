@@ -220,7 +220,7 @@ namespace Asn1Codec
 			// keyword is just bound to its element.
 			if (rbxKeyWord.GetParent() != null && rbxKeyWord.GetParent().tag is IConditional)
 			{
-				(rbxKeyWord.GetParent().tag as IConditional).AddChild(rbxKeyWord);
+				(rbxKeyWord.GetParent().tag as IConditional).Apply(rbxKeyWord);
 			}
 
 			return op as ElementBase;
