@@ -636,7 +636,7 @@ namespace Asn1Codec
 	}
 
 	// Per-signer data: the signer, the algorithms used and the attributes.
-	internal sealed class SignerInfoEntry : AsnValue
+	internal sealed partial class SignerInfoEntry : AsnValue
 	{
 		internal UriPathElement Version;
 		internal SequenceElement SignerIdentifier;

@@ -2,7 +2,7 @@ using System;
 
 namespace Asn1Codec
 {
-	internal class Frame
+	internal partial class Frame
 	{
 		public const int NoError = 0;
 		public const int ProtocolError = 1;
