@@ -44,10 +44,6 @@ namespace Asn1Codec
 		/// <summary>Copied from the calling request when a script runs in a request of its own.</summary>
 		public bool isClosed = false;
 
-		/// <summary>Told before each keyword runs, with the depth set by SetDepth.</summary>
-		public Executor listener = null;
-		private int depth = 0;
-
 		public RequestContext(MirorelRequestHandler host, DateBound callback, OutputStream input, OutputStream output)
 		{
 			this.host = host;
@@ -201,24 +197,6 @@ namespace Asn1Codec
 			{
 				return null;
 			}
-		}
-
-		/// <summary>Hands an item to the writer on top of the operation stack.</summary>
-		public void NotifyOperation(FeedElement item)
-		{
-			((DateBound)operations.Peek()).WriteEntry(this, item);
-		}
-
-		public void NotifyExecutor()
-		{
-			if (listener != null)
-				listener.Execute(this);
-		}
-
-		/// <summary>The depth of the keyword being run, for the listener.</summary>
-		public void SetDepth(int value)
-		{
-			depth = value;
 		}
 
 		/// <summary>A compiled script page found by its class name in the request's types.</summary>

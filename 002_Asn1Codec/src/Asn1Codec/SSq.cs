@@ -699,9 +699,9 @@ namespace Asn1Codec
 			(childContext as RequestContext).output = callerContext.output;
 
 			// Only output keys that already have an item in the caller are shared with the child.
-			for (int index = 0; index < (childContext as RequestContext).output.Keys.GetCount(); index++)
+			for (int index = 0; index < (childContext as RequestContext).output.Payload.GetCount(); index++)
 			{
-				var key = callerContext.output.Keys.ReadAt(index);
+				var key = callerContext.output.Payload.ReadAt(index);
 				if (callerContext.itemTable.Get(key as System.String) != null)
 				{
 					(childContext as RequestContext).itemTable.Put((System.String)key, callerContext.itemTable.Get(key as System.String));

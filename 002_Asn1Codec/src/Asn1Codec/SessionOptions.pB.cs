@@ -5,9 +5,6 @@ namespace Asn1Codec
 		/// <summary>The response's whole body, already encoded, when the request writes one document (info, wsdl, ...).</summary>
 		public object M = null;
 
-		/// <summary>The names of the items a script run in a request of its own shares with its caller.</summary>
-		public ObjectStack2 Keys = new ObjectStack2();
-
 		/// <summary>The extension parsed from the location of the script being run.</summary>
 		public string Extension = null;
 	}
