@@ -14,6 +14,8 @@ namespace Asn1Codec
   /// </summary>
   internal sealed class FeedFetcher : StoreBase, Tm, AlertSinkBase
   {
+    void StoreBase.Load(string text) { this.SetSourceText(text); }
+    void StoreBase.Execute(RequestContext context, bool flag) { this.Fetch(context, flag); }
     /// <summary>
     /// The source text starts empty. The fetch URL is the prefix followed by this text.
     /// </summary>

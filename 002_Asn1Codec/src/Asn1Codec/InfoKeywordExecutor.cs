@@ -2,6 +2,8 @@ namespace Asn1Codec
 {
     internal sealed class InfoKeywordExecutor : ElementBase
     {
+        void ElementBase.Execute(RequestContext c) { this.Complete(c); }
+        void ElementBase.Compile(CodeBuilder builder) { this.Execute(builder); }
         private SchemaDataAccess.PendingRequest pending;
 
         public InfoKeywordExecutor(PathNode2 node)
