@@ -5,7 +5,7 @@ using System.Text;
 
 namespace kwo170n
 {
-    sealed class BerBuffer
+    sealed partial class RdF
     {
         public const int T = 445; // Error Encoding
         public const int gem = 446; // Error Decoding
@@ -53,7 +53,7 @@ namespace kwo170n
         protected internal bool insideIndefinite; // True if parsing indefinite length encoding.
         protected internal bool endOfContents; // True if parsing end of IndefiniteLength encoding.
         private RiQ output;
-        protected internal BerBuffer parent;
+        protected internal RdF parent;
         internal bool derEncoding;
         internal int indefiniteOffset;
 
@@ -63,7 +63,7 @@ namespace kwo170n
         /// Child decoder over a shared buffer. It inherits whether the owner is inside an
         /// indefinite length element, and it reports its final position back through parent.
         /// </summary>
-        internal BerBuffer(byte[] buffer, int wrapTag, BerBuffer owner)
+        internal RdF(byte[] buffer, int wrapTag, RdF owner)
         {
             outerTag = new RpE.q();
 
@@ -90,7 +90,7 @@ namespace kwo170n
             parent = owner;
         }
 
-        internal BerBuffer(byte[] buffer, int wrapTag)
+        internal RdF(byte[] buffer, int wrapTag)
         {
             outerTag = new RpE.q();
 
@@ -115,7 +115,7 @@ namespace kwo170n
             limit = buffer.Length;
         }
 
-        internal BerBuffer(byte[] buffer)
+        internal RdF(byte[] buffer)
         {
             outerTag = new RpE.q();
 
@@ -313,22 +313,22 @@ namespace kwo170n
             }
         }
 
-        internal BerBuffer NextDecoder()
+        internal RdF NextDecoder()
         {
-            return (this.HasMoreData() ? new BerBuffer(ReadOctetString(), tag) : null);
+            return (this.HasMoreData() ? new RdF(ReadOctetString(), tag) : null);
         }
 
-        internal BerBuffer ReadNested()
+        internal RdF ReadNested()
         {
-            return (new BerBuffer(ReadOctetString(), tag));
+            return (new RdF(ReadOctetString(), tag));
         }
 
-        internal BerBuffer NestedAt(int index)
+        internal RdF NestedAt(int index)
         {
-            return (new BerBuffer(GetBytesAt(index), tag));
+            return (new RdF(GetBytesAt(index), tag));
         }
 
-        internal BerBuffer NestedAtOrNull(int index, int errorCode)
+        internal RdF NestedAtOrNull(int index, int errorCode)
         {
             try
             {
@@ -337,7 +337,7 @@ namespace kwo170n
                 {
                     return null;
                 }
-                return (new BerBuffer(bytes, tag));
+                return (new RdF(bytes, tag));
             }
             catch (RjR error)
             {
@@ -349,10 +349,10 @@ namespace kwo170n
             return null;
         }
 
-        internal BerBuffer NestedAtIfAvailable(int index)
+        internal RdF NestedAtIfAvailable(int index)
         {
             SeekSegment(index);
-            return ((position < data.Length) ? new BerBuffer(ReadOctetString(), tag) : null);
+            return ((position < data.Length) ? new RdF(ReadOctetString(), tag) : null);
         }
 
         internal int GetIntegerAt(int index)
@@ -482,13 +482,13 @@ namespace kwo170n
         /// content end. For an indefinite length it keeps the whole buffer and stops at the
         /// end-of-contents marker instead.
         /// </summary>
-        protected internal BerBuffer CreateChildDecoder()
+        protected internal RdF CreateChildDecoder()
         {
             ReadHeader();
 
 
-            BerBuffer child = null;
-            child = new BerBuffer(data, tag, this);
+            RdF child = null;
+            child = new RdF(data, tag, this);
             child.position = position;
             if (!indefiniteLength)
             {
@@ -801,7 +801,7 @@ namespace kwo170n
             segmentStart = position;
         }
 
-        internal BerBuffer()
+        internal RdF()
         {
             outerTag = new RpE.q();
 
@@ -1279,7 +1279,7 @@ namespace kwo170n
         /// <summary>
         /// A nested encoder with wrap tag 0 is appended bare, without a header of its own.
         /// </summary>
-        internal void WriteNested(BerBuffer nested)
+        internal void WriteNested(RdF nested)
         {
             try
             {
@@ -1411,7 +1411,7 @@ namespace kwo170n
                 (pending as Rdj).je(0);
                 try
                 {
-                    var decoder = new BerBuffer(message);
+                    var decoder = new RdF(message);
                     decoder.ReadHeader();
                     int contentLength = decoder.length;
                     Array contents = null;

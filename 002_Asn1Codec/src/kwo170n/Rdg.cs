@@ -4,5 +4,18 @@ namespace kwo170n
     {
         internal byte[] data;
         internal int count = 0;
+
+        // RdF (BerBuffer.cs) reads and sets the bytes as T and the count as gfd.
+        internal byte[] T
+        {
+            get { return data; }
+            set { data = value; }
+        }
+
+        internal int gfd
+        {
+            get { return count; }
+            set { count = value; }
+        }
     }
 }

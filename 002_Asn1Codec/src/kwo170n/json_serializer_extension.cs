@@ -290,7 +290,7 @@ namespace kwo170n
       return (string) text;
     }
   }
-  internal sealed class RiQ : RdX
+  internal sealed partial class RiQ : RdX
   {
     public long f()
     {

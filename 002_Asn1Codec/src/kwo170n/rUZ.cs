@@ -8,7 +8,7 @@ namespace kwo170n
 	/// text. The output format is chosen by state.q: 0 is the default writer, 2 is P(), and any
 	/// other value is v().
 	/// </summary>
-	internal sealed class RuZ : RdE
+	internal sealed partial class RuZ : RdE
 	{
 		private Fpd pValue;
 

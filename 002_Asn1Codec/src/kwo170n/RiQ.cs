@@ -1,0 +1,10 @@
+namespace kwo170n
+{
+	internal sealed partial class RiQ
+	{
+		internal static bool R<T0>(T0 text, int key, int check)
+		{
+			return string.IsNullOrEmpty((string) (object) text);
+		}
+	}
+}
