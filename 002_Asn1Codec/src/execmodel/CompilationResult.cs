@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using Asn1Codec;
 using EvdeFen.Sql;
-using MelmeTro.Formatters.sin;
 
 namespace execmodel
 {
@@ -39,6 +38,17 @@ namespace execmodel
 
     // compilation flag, postponed ordering, offset and query context
     private SinQueryState queryState;
+
+    /// <summary>
+    /// Holds the query state of the result.
+    /// </summary>
+    internal sealed class SinQueryState
+    {
+      internal bool IsActive;
+      internal bool IsVisible;
+      internal execmodel.QueryContext Context;
+      internal int Width;
+    }
 
     /// <summary>
     /// A new result is not compiled, has no postponed ordering, and has offset and limit of 0.

@@ -15,7 +15,12 @@ namespace execmodel
 	/// </summary>
 	public class PushedCriteria
 	{
-		private MelmeTro.includes.footer_rst.OptionalFlag result = new MelmeTro.includes.footer_rst.OptionalFlag();
+		private OptionalFlag result = new OptionalFlag();
+
+		internal sealed class OptionalFlag
+		{
+			internal System.Nullable<bool> Q;
+		}
 		private string chunk;
 
 		/// <summary>
@@ -296,7 +301,13 @@ namespace execmodel
         /// <summary>
         /// original and current query statements
         /// </summary>
-        private CompileOptions.StatementPair statements;
+        private StatementPair statements;
+
+        internal sealed class StatementPair
+        {
+            internal EvdeFen.Sql.SqlStatement First;
+            internal EvdeFen.Sql.SqlStatement Second;
+        }
 
 		/// <summary>
 		/// Create the context. In the constructor - it provides back-reference to formula
@@ -305,7 +316,7 @@ namespace execmodel
 		/// </summary>
 		public PushOptimizationContext(SqlStatement customQuery)
 		{
-            statements = new CompileOptions.StatementPair();
+            statements = new StatementPair();
             this.highestRank = OperationalRank.FullSupport;
             this.nonSupported = new TypedHashtable<OperationalRank, TypedList<object>>();
             this.resultInfo = EvdeFen.Sql.ResultInfo.None;

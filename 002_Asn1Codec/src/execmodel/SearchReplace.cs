@@ -158,7 +158,11 @@ namespace execmodel {
         /// are always null, and Close does nothing.
         /// </summary>
         private sealed class MetadataResultSet : EvdeFen.Sql.IResultSet {
-            private MelmeTro.help.odata.CalviLia_p_Readonly_rst.ColumnInfoHolder holder = new MelmeTro.help.odata.CalviLia_p_Readonly_rst.ColumnInfoHolder();
+            private ColumnInfoHolder holder = new ColumnInfoHolder();
+
+            private sealed class ColumnInfoHolder {
+                internal EvdeFen.Sql.ColumnInfo[] Columns;
+            }
 
             public MetadataResultSet(EvdeFen.Sql.ColumnInfo[] columns) {
                 holder.Columns = columns;
@@ -182,13 +186,17 @@ namespace execmodel {
     /// for repeats. Seen values are tracked per group instance id.
     /// </summary>
     public class DistinctOperator : UnaryFunc {
-        private Asn1Codec.Xor.G distinctState;
+        private DistinctState distinctState;
+
+        private sealed class DistinctState {
+            internal Asn1Codec.TypedHashtable<int, Asn1Codec.TypedHashtable<object, object>> s;
+        }
         private static IValue NullResult = Constant.NullValue;
         private static IRow DefaultContext = new BaseRow(0);
 
         public DistinctOperator(EvdeFen.Sql.SqlFormulaColumn sqlFormula, IOperator parent) : base("DISTINCT", parent) {
             // Maps a group instance id to the set of values already seen in that group.
-            distinctState = new Asn1Codec.Xor.G() {
+            distinctState = new DistinctState() {
                 s = new Asn1Codec.TypedHashtable<int, Asn1Codec.TypedHashtable<object, object>>()
             };
 

@@ -8,6 +8,14 @@ namespace execmodel
     /// </summary>
     public class SourcePath : SourceColumn
     {
+        /// <summary>
+        /// The data access a rowset or proxy reads its source through.
+        /// </summary>
+        internal sealed class DataAccessHolder
+        {
+            internal IDataAccess dataAccess;
+        }
+
         public SourcePath(SqlColumn feedingColumn, IOperator parentOperator, SqlTable sourceTable) : this(feedingColumn, feedingColumn.GetValueExpr(), feedingColumn.GetColumnName(), sourceTable, feedingColumn.GetAlias(), null as string, parentOperator)
         {
             object meta = feedingColumn.GetMetadata();

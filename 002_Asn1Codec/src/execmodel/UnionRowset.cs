@@ -25,7 +25,11 @@
 
    private ColumnInfo[] topColumns;
 
-   private PushOptimizationContext.ColumnInfoBuffer bottomColumns;
+   private ColumnInfoBuffer bottomColumns;
+
+   internal struct ColumnInfoBuffer {
+     internal ColumnInfo[] columns;
+   }
 
    protected override void OnClose(IResultSet table)
    {

@@ -36,16 +36,5 @@ namespace MelmeTro.Formatters
 			// separator follow the current culture.
 			return "" + Math.Sin(numeratorParsed[0]);
 		}
-
-		/// <summary>
-		/// Holds query state. Its fields are not used by Format here.
-		/// </summary>
-		internal sealed class SinQueryState
-		{
-			internal bool IsActive;
-			internal bool IsVisible;
-			internal execmodel.QueryContext Context;
-			internal int Width;
-		}
 	}
 }

@@ -109,8 +109,5 @@ T1 : class{
     internal static int GetStructSize<T0>(T0 structure, char salt1, char salt2) where T0 : nsoftware.Sys.Internal.Public.StructBase{
       return ((nsoftware.Sys.Internal.Public.StructBase)structure).dwSize;
     }
-    internal sealed class OptionalFlag{
-      internal System.Nullable<bool> Value;
-    }
   }
 }
