@@ -39,11 +39,19 @@ namespace Asn1Codec
         private const int ContextTag2 = 130;
         private byte[] filter;
         private int position;
-        private execmodel.BinaryFunc.ResultHolder result;
+        private ResultHolder result;
+
+        /// <summary>
+        /// The stream the parser builds an item into.
+        /// </summary>
+        internal sealed class ResultHolder
+        {
+            internal BerCodec Reference;
+        }
 
         internal FilterParser(byte[] filter, int position)
         {
-            result = new execmodel.BinaryFunc.ResultHolder();
+            result = new ResultHolder();
             result.Reference = null;
             this.filter = filter;
             this.position = position;
