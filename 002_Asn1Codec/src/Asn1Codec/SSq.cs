@@ -442,16 +442,17 @@ namespace Asn1Codec
 			}
 			
 
-			// Attributes of the caller's result item are merged into the input before the info
-			// item is built from it.
-			state.Input.MergeChildren(c.PeekResultItem(), false);
+			// The caller's result item becomes a child of the input, so names the input lacks are
+			// read from it, before the info item is built from the input.
+			state.Input.RemoveChild(c.PeekResultItem());
 
 			FeedElement infoItem = (FeedElement)info.BuildInfoItem(state.Input, c);
 
 			// In strict mode only the attributes the info item itself produces reach the
-			// operation. Otherwise every input attribute is passed through as well.
+			// operation. Otherwise the input becomes a child of the info item, so every input
+			// attribute is read through it as well.
 			if (!info.isStrict)
-				infoItem.MergeChildren(state.Input, false);
+				infoItem.RemoveChild(state.Input);
 
 			AttributeItem infoAttributes = new AttributeItem(infoItem);
 			AttributeItem sourceAttributes = new AttributeItem(c.PeekSource());
@@ -520,10 +521,10 @@ namespace Asn1Codec
 			{
 				FeedElement current = context.GetCurrentItem();
 				FeedElement top = context.PeekItem();
-				// If the current item differs from the top of the stack, the top item's attributes
-				// are copied onto it before forwarding.
+				// If the current item differs from the top of the stack, the top item becomes a
+				// child of it before forwarding.
 				if (current != top)
-					(current as FeedElement).MergeChildren(top, false);
+					(current as FeedElement).RemoveChild(top);
 
 				parentWriter.WriteEntry(context, item);
 			}
@@ -715,11 +716,11 @@ namespace Asn1Codec
 				(childContext as RequestContext).output.Extension = state.Parts[1];
 			}
 
-			// _input receives the script arguments first and the caller's result item attributes
-			// second.
+			// _input gets the script arguments as its first child and the caller's result item as
+			// its second, so names are read from the arguments first.
 			Object inputItem = (childContext as RequestContext).GetOrAddItem("_input");
-			(inputItem as FeedElement).MergeChildren(input, false);
-			(inputItem as FeedElement).MergeChildren(resultItem, false);
+			(inputItem as FeedElement).RemoveChild(input);
+			(inputItem as FeedElement).RemoveChild(resultItem);
 
 			(childContext as RequestContext).ApplyFormatOptions();
 			(childContext as RequestContext).isClosed = context.isClosed;
@@ -755,22 +756,22 @@ namespace Asn1Codec
 		}
 		public virtual void WriteEntry(RequestContext context, FeedElement item)
 		{
-			// The source item is detached and refilled with each emitted item, then detached again
+			// The source item is cleared and refilled with each emitted item, then cleared again
 			// after forwarding. The same object is reused for every item.
-			sourceItem.Name = null;
+			sourceItem.RemoveAttribute(null);
 			sourceItem.CopyFrom(item, false);
 
 			Object current = context.GetCurrentItem();
 			Object top = context.PeekItem();
 			if (current != top)
-				(current as FeedElement).MergeChildren((FeedElement)top, false);
+				(current as FeedElement).RemoveChild((FeedElement)top);
 
 			// Pushing the current item onto the caller sets Pushed, so Run pops it in its finally
 			// block.
 			callerContext.PushItem((FeedElement)current);
 			state.Pushed = true;
 			parentWriter.WriteEntry(callerContext, sourceItem);
-			sourceItem.Name = null;
+			sourceItem.RemoveAttribute(null);
 
 			if (page.GetRootKeyWord() != null && page.GetRootKeyWord().GetCache() != null)
 			{
@@ -780,7 +781,7 @@ namespace Asn1Codec
 					// the memory cache.
 					if (!(cache as CacheKeyword).HasCompleted() && (cache as CacheKeyword).useMemoryCache)
 					{
-						// The first cached entry is the serialized current item. Each emitted item
+						// The first cached entry is a copy of the current item. A copy of each emitted item
 						// follows after it.
 						if (cachedItems.GetCount() == 0)
 						{
@@ -906,7 +907,7 @@ namespace Asn1Codec
 		{
 			context.output.V.Push(page.GetRootKeyWord());
 			Object inputItem = context.GetOrAddItem("_input");
-			(inputItem as FeedElement).MergeChildren(input, false);
+			(inputItem as FeedElement).RemoveChild(input);
 			cachedItems = new ObjectStack2();
 
 			try
