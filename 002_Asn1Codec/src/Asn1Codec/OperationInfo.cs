@@ -1922,7 +1922,7 @@ internal sealed class OperationInfo : IItemSink
     {
         FeedElement tables = (FeedElement)myContext.PeekSource();
         FeedElement postdata = (FeedElement)myContext.PeekItem();
-        string tag = (string)myContext.output.T;
+        string tag = myContext.output.Audience;
 
         FeedElement schema = new FeedElement("info_item");
 
