@@ -964,5 +964,31 @@ namespace Asn1Codec
 			}
 		}
 	}
+	/// <summary>
+	/// A rich (template:// or .xlsx) page. This edition does not run them: making, loading or
+	/// running one raises mirorel:rich_template, as in the other runtime copies.
+	/// </summary>
+	internal sealed class TemplatePage : IMirorelPage
+	{
+		public TemplatePage(System.String path, System.String directory)
+		{
+			throw new MelmeTro.MIRORELException("mirorel:rich_template", "Not supported in this edition.");
+		}
+
+		public void Load()
+		{
+			throw new MelmeTro.MIRORELException("mirorel:rich_template", "Not supported in this edition.");
+		}
+
+		public KeywordBase GetRootKeyWord()
+		{
+			return null;
+		}
+
+		public void ExecMIROREL(RequestContext context)
+		{
+			throw new MelmeTro.MIRORELException("mirorel:rich_template", "Not supported in this edition.");
+		}
+	}
 
 }
