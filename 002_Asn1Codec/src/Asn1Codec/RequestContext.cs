@@ -205,6 +205,29 @@ namespace Asn1Codec
 			return registry.GetCompiledScript(className, this);
 		}
 
+		/// <summary>
+		/// The text the host's settings hold under the name (bytes and streams read as UTF-8), or
+		/// null where they hold nothing under it.
+		/// </summary>
+		public object ReadContent(string name)
+		{
+			string value = null;
+			ErrorInfo settings = host.GetErrorContext();
+			if (settings != null)
+			{
+				object o = settings.GetDefaultValue(name);
+				if (o is byte[])
+					value = StringUtil.cH((byte[])o);
+				else if (o is OutputStream)
+					value = StringUtil.cH(StringUtil.B((OutputStream)o));
+				else if (o is System.IO.Stream)
+					value = StringUtil.cH(StringUtil.B(new OutputStream((System.IO.Stream)o)));
+				else if (o != null)
+					value = o.ToString();
+			}
+			return value;
+		}
+
 		/// <summary>The host's services, one new instance a call.</summary>
 		public object GetService(string name)
 		{
