@@ -4,7 +4,7 @@ using MelmeTro;
 
 namespace Asn1Codec
 {
-	public sealed class AsteriskExpander
+	public sealed partial class AsteriskExpander
 	{
 		/// <summary>
 		/// Rewrites using catalog metadata; passing null for the prepared map makes the data

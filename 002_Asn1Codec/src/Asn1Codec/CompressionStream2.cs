@@ -9,7 +9,7 @@ namespace Asn1Codec
     /// Adapts the stream API onto a ZipOutputStream3 engine; every member forwards to it, so
     /// nothing here holds state of its own.
     /// </summary>
-    internal sealed class CompressionStream2 : OutputStream, ZipOutputStream2
+    internal sealed partial class CompressionStream2 : OutputStream, ZipOutputStream2
     {
         void ZipOutputStream2.SetUseZip64(bool value) { this.SetDirty(value); }
         void ZipOutputStream2.PutNextEntry(ZipEntry2 entry) { this.SetOptions(entry); }

@@ -52,12 +52,12 @@ namespace Asn1Codec
 		        if(h == -1)
 		        {
 			        isBare = true;
-			        pair.Type = IfHelpPage.NormalizeValue(e, 833, '̣');
+			        pair.Type = IfHelpPage.NormalizeValue<string>(e, 833, '̣');
 		        } else {
-			        pair.Type = IfHelpPage.NormalizeValue(ByteConverter.Substring(e, 0, h), 932, 'φ');
+			        pair.Type = IfHelpPage.NormalizeValue<string>(ByteConverter.Substring(e, 0, h), 932, 'φ');
 			        // With "name=", nothing follows the '=', so the value stays empty.
 			        if(h < e.Length - 1)
-			        	pair.Value = IfHelpPage.NormalizeValue(ByteConverter.SubstringFrom(e, h + 1), 848, '̲');
+			        	pair.Value = IfHelpPage.NormalizeValue<string>(ByteConverter.SubstringFrom(e, h + 1), 848, '̲');
 			        // The leading quote is always dropped, and the closing quote only if the value
 			        // ends with one.
 			        if(pair.Value != null && pair.Value.Length > 0 && pair.Value[0] == '"')
@@ -163,17 +163,17 @@ namespace Asn1Codec
         }
 
         public bool ParseBool() {
-	        string e = IfHelpPage.NormalizeValue(infoModal_rst.GetPathPart(pair.Value, 1018, 973), 428, 'ǎ');
+	        string e = IfHelpPage.NormalizeValue<string>(infoModal_rst.GetPathPart<string>(pair.Value, 1018, 973), 428, 'ǎ');
 	        // Only 1/yes/true and 0/no/false are accepted. Anything else throws.
 	        if(!(
-		        unauth_rst.StringsEqual(e, "1", 679, 730) ||
-		        unauth_rst.StringsEqual(e, "yes", 717, 688) ||
-		        unauth_rst.StringsEqual(e, "true", 64, 61)))
+		        unauth_rst.StringsEqual<string, string>(e, "1", 679, 730) ||
+		        unauth_rst.StringsEqual<string, string>(e, "yes", 717, 688) ||
+		        unauth_rst.StringsEqual<string, string>(e, "true", 64, 61)))
 	        {
 		        if(!(
-			        unauth_rst.StringsEqual(e, "0", 30, 99) ||
-			        unauth_rst.StringsEqual(e, "no", 386, 511) ||
-			        unauth_rst.StringsEqual(e, "false", 1008, 909)))
+			        unauth_rst.StringsEqual<string, string>(e, "0", 30, 99) ||
+			        unauth_rst.StringsEqual<string, string>(e, "no", 386, 511) ||
+			        unauth_rst.StringsEqual<string, string>(e, "false", 1008, 909)))
 		        {
 			        throw new MimeCodecException(202, "Error parsing boolean value \"" + pair.Type +
 				        "\": [" + pair.Value +
@@ -187,12 +187,12 @@ namespace Asn1Codec
         }
 
         public int ParseInt() {
-	        string e = IfHelpPage.NormalizeValue(infoModal_rst.GetPathPart(pair.Value, 276, 291), 380, 'Ğ');
+	        string e = IfHelpPage.NormalizeValue<string>(infoModal_rst.GetPathPart<string>(pair.Value, 276, 291), 380, 'Ğ');
 	        int h;
 	        try
 	        {
 			    // A "0x" prefix means the rest is read as hex.
-			    if(CalviLia_p_CacheConnection_rst.HasPrefix(e, "0x", 882, 858))
+			    if(CalviLia_p_CacheConnection_rst.HasPrefix<string, string>(e, "0x", 882, 858))
 				    h = (int)PemEncodingHelper.ParseHexLong(ByteConverter.SubstringFrom(e, 2));
 			    else
 				    h = IntParser.A(e, 'ȁ', 574);
@@ -208,14 +208,14 @@ namespace Asn1Codec
         }
 
         public long ParseLong() {
-	        string e = IfHelpPage.NormalizeValue(infoModal_rst.GetPathPart(pair.Value, 441, 398), 463, 'ƭ');
+	        string e = IfHelpPage.NormalizeValue<string>(infoModal_rst.GetPathPart<string>(pair.Value, 441, 398), 463, 'ƭ');
 	        long h;
 	        try
 	        {
-			        if(CalviLia_p_CacheConnection_rst.HasPrefix(e, "0x", 547, 523))
+			        if(CalviLia_p_CacheConnection_rst.HasPrefix<string, string>(e, "0x", 547, 523))
 						        h = PemEncodingHelper.ParseHexLongAlt(ByteConverter.SubstringFrom(e, 2));
 			        else
-						        h = EvdeFen.Functions.TOSTRING.ParseLong(e, 713, 'ˌ');
+						        h = EvdeFen.Functions.TOSTRING.ParseLong<string>(e, 713, 'ˌ');
 	        }
 	        catch(Exception)
 	        {

@@ -5,7 +5,7 @@ using MelmeTro.ApiOps;
 /// <summary>
 /// Holds the date-time value used while evaluating cron expressions.
 /// </summary>
-internal sealed class CronMoment {
+internal sealed partial class CronMoment {
   public CronMoment() {
     value.Timestamp = DistinguishedNameWrapper.GetCurrentTime(360, 'Ġ');
   }

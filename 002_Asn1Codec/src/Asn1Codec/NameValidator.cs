@@ -7,7 +7,7 @@ namespace Asn1Codec
     /// IPgpSettings.ReadProgressChunk. state.Length is the read cursor into that window, and
     /// available is how many bytes of it hold data.
     /// </summary>
-    internal sealed class NameValidator : Stream
+    internal sealed partial class NameValidator : Stream
     {
         private ColumnCollector.ColumnState state;
         private ByteBuffer3 chunk;

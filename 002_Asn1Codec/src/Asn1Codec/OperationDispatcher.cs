@@ -6,7 +6,7 @@ namespace Asn1Codec
     /// <summary>
     /// Holds one pending callback for the proxy control and runs it under the control's lock.
     /// </summary>
-    internal sealed class OperationDispatcher
+    internal sealed partial class OperationDispatcher
     {
         private const int OpMessage = 2;
         private const int OpTransmit = 3;

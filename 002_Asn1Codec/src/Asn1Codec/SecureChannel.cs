@@ -7,7 +7,7 @@ namespace Asn1Codec
 	/// OpmlException rethrows it as AgentWrapperException, so callers only need to catch that one
 	/// type. Plain getters are not wrapped, and anything they throw passes through unchanged.
 	/// </summary>
-	public class SecureChannel : ChannelBase, IBaseSink, IDisposable
+	public partial class SecureChannel : ChannelBase, IBaseSink, IDisposable
 	{
 		/// <summary>
 		/// These values must stay in step with the numbers used by GetProxyTypeName and

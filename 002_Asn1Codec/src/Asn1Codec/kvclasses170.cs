@@ -13,7 +13,7 @@ namespace Asn1Codec {
 
 
 	#endregion
-internal sealed class ObjectIdentifiers2
+internal sealed partial class ObjectIdentifiers2
 {
     #region Constants
 

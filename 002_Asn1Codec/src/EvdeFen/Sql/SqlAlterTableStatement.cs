@@ -151,7 +151,7 @@ namespace EvdeFen.Sql
 	/// <summary>
 	/// ALTER TABLE [IF EXISTS] table action.
 	/// </summary>
-	public class SqlAlterTableStatement : SqlStatement
+	public partial class SqlAlterTableStatement : SqlStatement
 	{
 		private readonly bool _ifExists;
 		private readonly AlterAction _action;

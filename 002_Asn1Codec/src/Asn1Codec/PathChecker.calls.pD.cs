@@ -1,0 +1,18 @@
+using System.IO;
+
+namespace Asn1Codec
+{
+	/// <summary>Call proxies: whether a file exists, whether a path has an extension.</summary>
+	internal static partial class PathChecker
+	{
+		internal static bool P(string path)
+		{
+			return File.Exists(path);
+		}
+
+		internal static bool IsValid<T0>(T0 path, int key1, int key2) where T0 : class
+		{
+			return Path.HasExtension((string)(object)path);
+		}
+	}
+}

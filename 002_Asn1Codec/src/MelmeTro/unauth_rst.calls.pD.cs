@@ -1,0 +1,14 @@
+namespace MelmeTro
+{
+    partial class unauth_rst
+    {
+        internal static bool StringsEqual(string first, string second) {
+            return string.Equals(first, second);
+        }
+
+        /// <summary>An encoding name in lower case.</summary>
+        internal static string NormalizeName(string value) {
+            return value.ToLower();
+        }
+    }
+}
