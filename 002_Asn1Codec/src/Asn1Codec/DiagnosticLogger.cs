@@ -71,10 +71,10 @@ internal sealed class DiagnosticLogger
     if (!MelmeTro.help.odata.CalviLia_p_CacheConnection_rst.HasPrefix<string, string>(script, "~", 283, 307))
       script = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("~/", script, 574, 'ȇ');
     FeedElement node = new FeedElement();
-    node.AddAttribute("script", script);
-    node.AddAttribute("type", d);
-    node.AddAttribute("message", e);
-    node.AddAttribute("timestamp", GetTimestamp());
+    node.SetAttributeValue("script", script);
+    node.SetAttributeValue("type", d);
+    node.SetAttributeValue("message", e);
+    node.SetAttributeValue("timestamp", GetTimestamp());
     // With no dispatcher the entry is built but not posted.
     if (this.dispatcher == null)
       return;
@@ -83,7 +83,7 @@ internal sealed class DiagnosticLogger
 
   public static string GetTimestamp()
   {
-    object timestamp = (object) new FlexDate().FormatWith("yyyy-MM-dd'T'HH:mm:ss.fff");
+    object timestamp = (object) new DateTimeValue().FormatWith("yyyy-MM-dd'T'HH:mm:ss.fff");
     return timestamp as string;
   }
 }

@@ -96,7 +96,7 @@ namespace Asn1Codec
 
 		public static string CurrentTimestamp()
 		{
-			return FlexDate.Empty().FormatWith("s");
+			return DateTimeValue.CreateNow().FormatWith("s");
 		}
 
 		public static void ThrowError(string message)
