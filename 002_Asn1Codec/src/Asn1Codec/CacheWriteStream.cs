@@ -22,6 +22,8 @@ namespace Asn1Codec
 		private string cacheKey=null;
 		private RequestContext context=null;
 		private string fileName=null;
+		// Minutes a cached entry lives; above zero the entry gets an absolute expiry.
+		private int k=0;
 		public CacheWriteStream(string c, int duration, string priority, string dependencies){
 			args.Host=new ByteBuffer6();
 			args.IsCompiled=true;
@@ -80,7 +82,7 @@ namespace Asn1Codec
 					fs = (MIRORELFileService)context.GetService("file.service");
 					try{
 						stream = (OutputStream)((MIRORELFileService)fs).OpenWrite(fileName, "wf", true);
-						((OutputStream)stream).A((byte[])t, 0, ((byte[])t).Length);
+						((OutputStream)stream).Write((byte[])t, 0, ((byte[])t).Length);
 						((OutputStream)stream).Close();
 					}catch(MIRORELException e){
 						throw new IOException(e.GetMessage());

@@ -1040,7 +1040,7 @@ public class NistTimeClient2 : ILabelSink, IDisposable
 /// <summary>
 /// Base for response listeners. Both handlers are empty virtuals.
 /// </summary>
-public abstract class ResponseListenerBase : IListener
+public abstract partial class ResponseListenerBase : IListener
 {
         void IListener.OnError(int code, string message) { this.OnResponse(code, message); }
         void IListener.OnComplete(int code) { this.OnClose(code); }

@@ -697,7 +697,7 @@ namespace Asn1Codec
         }
     }
 
-    internal sealed class DistinguishedNameWrapper : AsnValue
+    internal sealed partial class DistinguishedNameWrapper : AsnValue
     {
         public override void Encode(BerStream stream)
         {

@@ -16,7 +16,7 @@ namespace Asn1Codec
     /// Wraps the current ASP.NET request context so the scripting engine can use request, response,
     /// session and identity without touching System.Web directly.
     /// </summary>
-    internal sealed class HttpContextAdapter : WebContext {
+    internal sealed partial class HttpContextAdapter : WebContext {
         private DoubleTryParser.aar state;
 
         /// <summary>
