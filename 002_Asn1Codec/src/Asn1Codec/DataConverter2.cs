@@ -4,7 +4,7 @@ using System;
 //  to convert between certain data types.
 namespace Asn1Codec
 {
-	public class DataConverter2
+	public partial class DataConverter2
 	{
 		public const int Code0 = 0;
 		public const int Code1 = 1;

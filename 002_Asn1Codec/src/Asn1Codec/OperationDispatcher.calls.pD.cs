@@ -9,5 +9,10 @@ namespace Asn1Codec
 		{
 			return e.Message;
 		}
+
+		internal static string GetExceptionMessage<T0>(T0 d, char f, short k) where T0 : Exception
+		{
+			return d.Message;
+		}
 	}
 }

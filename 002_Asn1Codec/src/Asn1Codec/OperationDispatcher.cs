@@ -140,11 +140,6 @@ namespace Asn1Codec
             return flag;
         }
 
-        internal static string GetExceptionMessage<T0>(T0 d, char f, short k) where T0 : Exception
-        {
-            return d.Message;
-        }
-
         internal static int FindCharIndex<T0>(T0 d, char f, int k, char l, short n) where T0 : class
         {
             return (d as string).IndexOf(f, k);

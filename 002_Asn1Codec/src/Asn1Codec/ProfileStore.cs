@@ -64,7 +64,7 @@ namespace Asn1Codec
 		public ObjectHashtable LoadProfile()
 		{
 			Hashtable hashtable = null;
-			LockHandle reader = null;
+			SeekableStream reader = null;
 			try
 			{
 				try
@@ -80,17 +80,17 @@ namespace Asn1Codec
 						{
 							XmlParser xmlParser = new XmlParser(this, this);
 							xmlParser.SetBuildDomFlag(true);
-							reader = new LockHandle(this.configPath);
+							reader = new SeekableStream(this.configPath);
 							ByteBuffer6 buffer = new ByteBuffer6();
 							byte[] array = new byte[4096];
 							int count;
-							while ((count = reader.j(array)) > 0)
+							while ((count = reader.Read(array)) > 0)
 							{
 								buffer.AppendRange(array, 0, count);
 							}
 							xmlParser.AppendName(PemEncodingHelper.DecodeTrimmedNull(buffer.ToArray()));
 							xmlParser.CheckXPath("/MelmeTroGlobalProfile/");
-							for (int i = 1; i <= xmlParser.rootNode.tD(); i++)
+							for (int i = 1; i <= xmlParser.rootNode.GetChildTotal(); i++)
 							{
 								xmlParser.CheckXPath(MessageFormatter2.r<object, object, object>("/MelmeTroGlobalProfile/[", i, "]", 'ǘ', 'Ǒ'));
 								string name = (string)(object)xmlParser.GetNodeValueText();
@@ -115,7 +115,7 @@ namespace Asn1Codec
 				{
 					try
 					{
-						reader.y();
+						reader.Flush();
 					}
 					catch (Exception)
 					{
@@ -177,7 +177,7 @@ namespace Asn1Codec
 						str = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(str, "</MelmeTroGlobalProfile>", 282, 'ģ');
 						cn = new FileAccessor(this.configPath, false);
 						byte[] array = (byte[])(object)PemEncodingHelper.EncodeWithSpecialCharset(str);
-						((FileAccessor)cn).A(array, 0, array.Length);
+						((FileAccessor)cn).Write(array, 0, array.Length);
 						if (CertificateSequence.GetHttpContext('/', 6) != null)
 						{
 							SSF.s<System.Web.HttpApplicationState, string, object>(MelmeTro.AppOps.BuildConnectionString.b<System.Web.HttpContext>(CertificateSequence.GetHttpContext('Ʃ', 384), 925, 922), ProfileStore.RootElement, c, 28, '\u0001');
@@ -195,7 +195,7 @@ namespace Asn1Codec
 				{
 					try
 					{
-						((FileAccessor)cn).y();
+						((FileAccessor)cn).Close();
 					}
 					catch (Exception)
 					{

@@ -1,0 +1,13 @@
+using System.Web;
+
+namespace Asn1Codec
+{
+	/// <summary>Call proxy: store a value in the application state under a name.</summary>
+	internal static partial class SSF
+	{
+		internal static void s<T0, T1, T2>(T0 state, T1 name, T2 value, int key1, int key2) where T0 : class where T1 : class
+		{
+			((HttpApplicationState)(object)state).Set((string)(object)name, value);
+		}
+	}
+}
