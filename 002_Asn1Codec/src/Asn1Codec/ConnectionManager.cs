@@ -2,7 +2,7 @@ using System;
 
 namespace Asn1Codec
 {
-	internal sealed class ConnectionManager : DbConnectionBase
+	internal sealed partial class ConnectionManager : DbConnectionBase
 	{
 		public override DbCommandBase CreateCommand()
 		{

@@ -6,7 +6,7 @@ namespace Asn1Codec
 	/// Poly1305 one-time authenticator over 16-byte blocks. SetKey must run before any data, and a
 	/// key must be used for one message only.
 	/// </summary>
-	internal sealed class Poly1305Mac
+	internal sealed partial class Poly1305Mac
 	{
 		//block size
 		private const int QUAD_BYTE_SIZE = 128/8;
