@@ -8,7 +8,7 @@ namespace Asn1Codec {
 	/// <summary>
 	/// Common implementation for the query and the paged query commands.
 	/// </summary>
-	public abstract class CommandBase : Asn1Codec.IItemSource {
+	public abstract partial class CommandBase : Asn1Codec.IItemSource {
 
 		#region Fields and constructors
 
@@ -129,10 +129,6 @@ namespace Asn1Codec {
 			if (this.statement != null) {
 				this.engine.GetContext().SetObject("statement", this.statement);
 			}
-		}
-
-		internal static long GetTicks(ref System.DateTime value, short seed, char key) {
-			return value.Ticks;
 		}
 
 		internal static int ControlSocket<T0>(T0 socket, System.Net.Sockets.IOControlCode code, byte[] input, byte[] output, int defaultResult, char key) where T0 : System.Net.Sockets.Socket {

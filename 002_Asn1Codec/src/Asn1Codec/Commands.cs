@@ -1121,7 +1121,7 @@ namespace Asn1Codec
     /// Defaults: brackets as quotes, a space as the only delimiter, unrestricted on, so QuoteName
     /// quotes every non-empty name.
     /// </summary>
-    public class IdentifierFormatter
+    public partial class IdentifierFormatter
     {
         protected internal bool skipValidation;  //tells the inner to use quote or not.
         protected internal char[] quotePair;
@@ -1249,10 +1249,6 @@ namespace Asn1Codec
             quotePair = (char[])temp;
 
             delimiter = " ";
-        }
-        internal static string GetExceptionMessage<T0>(T0 exception, char seed, int key) where T0 : MelmeTro.MIRORELException
-        {
-            return exception.GetMessage() as string;
         }
     }
 }

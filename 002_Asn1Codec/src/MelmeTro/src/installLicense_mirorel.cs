@@ -52,7 +52,7 @@ namespace MelmeTro.src
                     // A request passes when the Referer is empty, or when it contains "://"
                     // followed by the Host header. A missing Host is treated as empty, so the
                     // check becomes "://". Any other Referer gets 403 and nothing else runs.
-                    _g0 = !Utilities2.IsEmpty(referer) && DsaSubjectKey.ContainsText<string, string>(referer, smalldatetimefromparts.ConcatPair<string, string>("://", host == null ? "" : host, 675, 'ʚ'), 429, 458);
+                    _g0 = !Utilities2.IsEmpty(referer) && DsaSubjectKey.ContainsText(referer, smalldatetimefromparts.ConcatPair<string, string>("://", host == null ? "" : host, 675, 'ʚ'), 429, 458);
                     if (!_g0)
                     {
                         hres = _curpage0.GetResponse();

@@ -223,7 +223,7 @@ namespace MelmeTro.help.odata {
 	/// Renders the help page for deploying on JBoss, using the same layout, header rule and base
 	/// arguments as the other help pages.
 	/// </summary>
-	internal sealed class pg_serverjbossmft_rst : Asn1Codec.KeywordBase, Asn1Codec.IMirorelPage  {
+	internal sealed partial class pg_serverjbossmft_rst : Asn1Codec.KeywordBase, Asn1Codec.IMirorelPage  {
 
 		public pg_serverjbossmft_rst() : base(null, null, null, "*") {}
 
@@ -317,14 +317,6 @@ namespace MelmeTro.help.odata {
 		}
 
 
-
-		/// <summary>
-		/// Both arguments are ignored. Each call creates a new empty file on disk and returns its
-		/// path, so the caller must delete it. It throws IOException if no unique name can be made.
-		/// </summary>
-		internal static string CreateTempFilePath(int key1, int key2) {
-			return System.IO.Path.GetTempFileName();
-		}
 
 		/// <summary>
 		/// Both int arguments are ignored; the result is the certificate's friendly name as stored.
