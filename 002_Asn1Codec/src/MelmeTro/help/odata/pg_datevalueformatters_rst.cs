@@ -27,7 +27,7 @@ protected internal override void Exec(RequestContext ctx) {
 	// The frame header is only added when a web context exists and output is at depth one or less,
 	// so the page is served at top level; when it is rendered nested inside another page, that
 	// page's response owns the headers.
-	if (webContext != null && ctx.output.Scope.GetDepth() <= 1) {
+	if (webContext != null && ctx.output.V.Count() <= 1) {
 		ResponseWriter response = webContext.GetResponse();
 		// SAMEORIGIN lets the help shell of the same site frame this page but blocks framing by
 		// other sites. The header has to be added before the body below is written.
