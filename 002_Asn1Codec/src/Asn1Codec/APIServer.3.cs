@@ -599,7 +599,7 @@ namespace Asn1Codec {
         }
     }
     
-    internal sealed class CommonHelper : SubjectPublicKeyCoder {
+    internal sealed partial class CommonHelper : SubjectPublicKeyCoder {
         
         public CommonHelper() {
         }

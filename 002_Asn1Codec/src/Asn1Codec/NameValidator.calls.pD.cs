@@ -10,6 +10,11 @@ namespace Asn1Codec
 			return Directory.Exists(path);
 		}
 
+		internal static bool N<T0>(T0 path, int key1, int key2) where T0 : class
+		{
+			return Directory.Exists((string)(object)path);
+		}
+
 		internal static bool Check<T0>(T0 path, int key1, int key2) where T0 : class
 		{
 			return Directory.Exists((string)(object)path);

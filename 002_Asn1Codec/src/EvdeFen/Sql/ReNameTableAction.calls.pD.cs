@@ -1,0 +1,11 @@
+namespace EvdeFen.Sql
+{
+	public partial class ReNameTableAction
+	{
+		/// <summary>Call proxy: the extension of a file name.</summary>
+		internal static string t<T0>(T0 path, int key1, int key2) where T0 : class
+		{
+			return System.IO.Path.GetExtension((string)(object)path);
+		}
+	}
+}
