@@ -30,7 +30,7 @@ namespace Asn1Codec
 		{
 			if (NameValidator.N(destination))
 			{
-				destination = MelmeTro.help.odata.pg_apiusers_rst.CombinePath(destination, MelmeTro.includes.infoModal_rst.GetPathPart(source));
+				destination = MelmeTro.help.odata.pg_apiusers_rst.CombinePath(destination, Path.GetFileName(source));
 			}
 			File.Copy(source, destination, overwrite);
 		}

@@ -163,9 +163,9 @@ namespace Asn1Codec
 		}
 	
 		internal static FileItem CreateInDirectory(String newAsfile) {
-			// If newAsfile is empty, a temporary path is used. Otherwise a generated
+			// If the check on newAsfile passes, a temporary path is used. Otherwise a generated
 			// name is placed inside newAsfile.
-			String locPath = Utilities2.IsEmpty(newAsfile) ? MelmeTro.help.odata.pg_serverjbossmft_rst.CreateTempFilePath(409, 394) : Path.Combine(newAsfile, CipherUtilityBase.BuildSystemInfo(981, 983));
+			String locPath = NameValidator.Check<string>(newAsfile, 157, '§') ? MelmeTro.help.odata.pg_serverjbossmft_rst.CreateTempFilePath(409, 394) : Path.Combine(newAsfile, CipherUtilityBase.BuildSystemInfo(981, 983));
 			return new FileItem(locPath);
 		}
 	

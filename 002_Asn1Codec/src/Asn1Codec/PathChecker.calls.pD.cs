@@ -2,7 +2,7 @@ using System.IO;
 
 namespace Asn1Codec
 {
-	/// <summary>Call proxies: whether a file exists, whether a path has an extension.</summary>
+	/// <summary>Call proxies: whether a file exists.</summary>
 	internal static partial class PathChecker
 	{
 		internal static bool P(string path)
@@ -12,7 +12,7 @@ namespace Asn1Codec
 
 		internal static bool IsValid<T0>(T0 path, int key1, int key2) where T0 : class
 		{
-			return Path.HasExtension((string)(object)path);
+			return File.Exists((string)(object)path);
 		}
 	}
 }

@@ -6,9 +6,8 @@ namespace MelmeTro
             return string.Equals(first, second);
         }
 
-        /// <summary>An encoding name in lower case.</summary>
         internal static string NormalizeName(string value) {
-            return value.ToLower();
+            return value.ToUpper();
         }
     }
 }

@@ -2,10 +2,10 @@ namespace EvdeFen.Sql
 {
 	public partial class ReNameTableAction
 	{
-		/// <summary>Call proxy: the extension of a file name.</summary>
+		/// <summary>Call proxy: the folder part of a path.</summary>
 		internal static string t<T0>(T0 path, int key1, int key2) where T0 : class
 		{
-			return System.IO.Path.GetExtension((string)(object)path);
+			return System.IO.Path.GetDirectoryName((string)(object)path);
 		}
 	}
 }
