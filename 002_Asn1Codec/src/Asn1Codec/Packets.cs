@@ -264,7 +264,7 @@ namespace Asn1Codec
 	}//End of OpaquePacket
 	
 	
-	internal sealed class DsaKeyPacket : OpenPgpPacket
+	internal sealed partial class DsaKeyPacket : OpenPgpPacket
 	{
 		public DsaKeyPacket() : base()
 		{
@@ -274,15 +274,6 @@ namespace Asn1Codec
 		internal static int ReceiveFromSocket<T0, T1>(T0 socket, T1 asyncResult, ref System.Net.EndPoint endPoint, short key1, int key2) where T0 : System.Net.Sockets.Socket where T1 : IAsyncResult
 		{
 			return socket.EndReceiveFrom(asyncResult, ref endPoint);
-		}
-
-		internal sealed class ReceiveState
-		{
-			internal Uri address;
-
-			internal ReceiveState()
-			{
-			}
 		}
 
 	}//End of DsaKeyPacket

@@ -1,6 +1,5 @@
 using EvdeFen.Sql;
 using MelmeTro;
-using MelmeTro.System;
 
 namespace Asn1Codec
 {

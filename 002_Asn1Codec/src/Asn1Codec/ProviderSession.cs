@@ -8,7 +8,7 @@ using System.Security.Cryptography.Xml;
 
 namespace Asn1Codec
 {
-	public class ProviderSession
+	public partial class ProviderSession
 	{
 		private DbProviderFactory providerFactory = null;
 		private string _poAuthProvider = "";

@@ -1,17 +1,8 @@
 using System;
 namespace Asn1Codec{
-internal sealed class UriPathElement:AsnInteger{
+internal sealed partial class UriPathElement:AsnInteger{
 public UriPathElement()
 {
-}
-internal static string GetUriPath<T0>(T0 d,short n,int p)where T0:System.Uri
-{
-bool s=((n ^ p) - 120)==0;
-if(!s)
-{
-return null;
-}
-return d.AbsolutePath;
 }
 }
 }

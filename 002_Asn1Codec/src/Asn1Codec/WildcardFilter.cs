@@ -1,5 +1,4 @@
 using MelmeTro;
-using MelmeTro.System;
 
 namespace Asn1Codec
 {
