@@ -104,7 +104,7 @@ namespace Asn1Codec
                 else if (MelmeTro.unauth_rst.StringsEqual<string, string>(ConnectionManager.ResolveUriSegment<Uri>(uriTemp, 587, 541), Uri.UriSchemeHttp, 506, 388)
                     || MelmeTro.unauth_rst.StringsEqual<string, string>(ConnectionManager.ResolveUriSegment<Uri>(uriTemp, 777, 863), Uri.UriSchemeHttps, 609, 543))
                 {
-                    service = new ContainerSigner();
+                    service = new Ciphers.HttpFileService();
                 }
                 else if (MelmeTro.unauth_rst.StringsEqual<string, string>(ConnectionManager.ResolveUriSegment<Uri>(uriTemp, 753, 679), "mscs", 969, 951)
                     || MelmeTro.unauth_rst.StringsEqual<string, string>(ConnectionManager.ResolveUriSegment<Uri>(uriTemp, 376, 302), "mscss", 364, 274))
