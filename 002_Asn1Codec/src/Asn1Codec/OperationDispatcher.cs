@@ -6,7 +6,7 @@ namespace Asn1Codec
     /// <summary>
     /// Holds one pending callback for the proxy control and runs it under the control's lock.
     /// </summary>
-    internal sealed class OperationDispatcher
+    internal sealed partial class OperationDispatcher
     {
         private const int OpMessage = 2;
         private const int OpTransmit = 3;
@@ -138,11 +138,6 @@ namespace Asn1Codec
         {
             bool flag = state.Code == 0;
             return flag;
-        }
-
-        internal static string GetExceptionMessage<T0>(T0 d, char f, short k) where T0 : Exception
-        {
-            return d.Message;
         }
 
         internal static int FindCharIndex<T0>(T0 d, char f, int k, char l, short n) where T0 : class
