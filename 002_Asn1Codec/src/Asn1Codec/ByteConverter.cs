@@ -14,7 +14,7 @@ namespace Asn1Codec
         {
             // Masking keeps only the low 32 bits of the seconds count, so the result is never
             // negative and wraps to 0 after 0xFFFFFFFF.
-            long t = ((Asn1Codec.Clock.CurrentTimeMillis() / 1000L) & 0xffffffffL);
+            long t = ((PathUtil.TicksToTime(System.DateTime.UtcNow.Ticks) / 1000L) & 0xffffffffL);
             return t;
         }
 

@@ -1,6 +1,6 @@
 namespace Asn1Codec
 {
-  internal sealed class NameValueAttribute : ProtocolBase
+  internal sealed partial class NameValueAttribute : ProtocolBase
   {
       public NameValueAttribute() : this("", "")
       {

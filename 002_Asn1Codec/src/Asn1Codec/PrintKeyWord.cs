@@ -156,7 +156,7 @@ namespace Asn1Codec {
 			((FeedElement)jd).ReplaceChildren(properties);
 		}
 	}
-	internal sealed class PrintTagHandler : ElementBase {
+	internal sealed partial class PrintTagHandler : ElementBase {
 		void ElementBase.Compile(CodeBuilder w) { this.Emit(w); }
 		private const int ChunkSize = 32768;
 		private TextBuilder content = new TextBuilder();

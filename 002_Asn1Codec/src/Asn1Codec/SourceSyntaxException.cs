@@ -15,7 +15,7 @@ namespace Asn1Codec
 			if(c != null && c.owner != null && c.owner.bkn != null){
 				location = location + 
 					"\n File: " + Utilities2.GetFileNameOnly(c.owner.bkn) + 
-					"\n Line: " + (c.E - c.owner.uX);
+					"\n Line: " + (c.flags - c.owner.uX);
 			}
 			return location;
 		}
@@ -24,7 +24,7 @@ namespace Asn1Codec
 		internal SourceSyntaxException(string c, string d, PathNode2 e) : base(c, d, SourceSyntaxException.BuildLocation(e)){
 			if(e != null && e.owner != null){
 				fileName = Utilities2.GetFileNameOnly(e.owner.bkn);
-				lineNumber = e.E - e.owner.uX;
+				lineNumber = e.flags - e.owner.uX;
 			}
 			node = e;
 		}

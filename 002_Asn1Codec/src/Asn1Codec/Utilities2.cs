@@ -46,17 +46,17 @@ namespace Asn1Codec
 
 		public static bool StartsWithText(string f, string j)
 		{
-			return StringUtil.MatchesText(f, j);
+			return StringUtil.EqualsIgnoreCase(f, j);
 		}
 
 		public static string ToComparableText(string f)
 		{
-			return StringUtil.ToComparableText(f);
+			return StringUtil.RD(f);
 		}
 
 		public static string ToCharSequence(string f)
 		{
-			return StringUtil.ToCharSequence(f);
+			return StringUtil.RJ(f);
 		}
 
 		public static string ToOperationName(string f)
@@ -305,7 +305,7 @@ namespace Asn1Codec
 					{
 						an = PemEncodingHelper.TransformDefaultToText(3, af[1]);
 					}
-					j.AddValue(MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(aj, "#", 296, 'đ'), an);
+					j.TrySetAttribute(MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(aj, "#", 296, 'đ'), an);
 				}
 			}
 		}
@@ -318,7 +318,7 @@ namespace Asn1Codec
 
 		internal static string FormatTimestamp(long f)
 		{
-			long k = PathUtil.ToTicks(f);
+			long k = PathUtil.TimeToTicks(f);
 			System.DateTime l = new System.DateTime(k);
 			return CertificateStoreManager.FormatTimestamp<string>(ref l, "yyyy-MM-dd'T'HH:mm:sszzz", 750, '˞');
 		}
@@ -326,7 +326,7 @@ namespace Asn1Codec
 		internal static string BuildQueryString(FeedElement f)
 		{
 			TextBuilder j = new TextBuilder();
-			ObjectStack2 k = (ObjectStack2)f.GetNames(null, false);
+			ObjectStack2 k = (ObjectStack2)f.SelectItems(null, false);
 			MelmeTro.Formatters.sysdatetime.SortList<System.Collections.ArrayList>(k, 'ɞ', 603);
 			for (int l = 0; l < k.GetCount(); l++)
 			{
@@ -428,7 +428,7 @@ namespace Asn1Codec
 						{
 							FeedElement ap = f.GetOrAddItem("_master");
 							f.output.Payload.Add("_master");
-							ap.SetValue("content", ad.Name);
+							ap.AssignAttribute("content", ad.Name);
 							ad.Name = aj;
 						}
 						if (af.FileExists(ad.Name, ""))
@@ -506,7 +506,7 @@ namespace Asn1Codec
 					}
 					RequestContext ad = f.CloneContext(f.PopOperation(), f.source, f.inputBuffer);
 					ad.output = SessionOptions.Clone(f.output);
-					ad.output.Domain = null;
+					ad.output.Format = null;
 					OperationContext af = new OperationContext(ad);
 					MelmeTro.MIRORELItem aj = af.CreateItem();
 					aj.SetAttr("path", s);
@@ -1209,7 +1209,7 @@ namespace Asn1Codec
 		{
 			string l = "";
 			XmlNamespaceDeclaration n = new XmlNamespaceDeclaration();
-			ObjectStack2 p = (ObjectStack2)f.GetNames(null, false);
+			ObjectStack2 p = (ObjectStack2)f.SelectItems(null, false);
 			for (int q = 0; q < p.GetCount(); q++)
 			{
 				string s = (string)p.GetAt(q);
@@ -1226,7 +1226,7 @@ namespace Asn1Codec
 						}
 						else
 						{
-							af = f.GetNamespaceUri(ad);
+							af = f.LookupAttribute(ad);
 						}
 						if (af != null)
 						{
@@ -1297,7 +1297,7 @@ namespace Asn1Codec
 			{
 				return;
 			}
-			string j = f.output.Passphrase;
+			string j = f.output.o;
 			if (j == null)
 			{
 				return;
@@ -1350,7 +1350,7 @@ namespace Asn1Codec
 
 		internal static string BuildQueryText(FeedElement f)
 		{
-			ObjectStack2 j = (ObjectStack2)f.GetNames("*", true);
+			ObjectStack2 j = (ObjectStack2)f.SelectItems("*", true);
 			TextBuilder k = new TextBuilder();
 			for (int l = 0; l < j.GetCount(); l++)
 			{
@@ -1457,7 +1457,7 @@ namespace Asn1Codec
 			try
 			{
 				k = (OutputStream)(System.IO.Stream)new System.IO.FileStream("\\debug.txt", System.IO.FileMode.Append, System.IO.FileAccess.Write);
-				k.WriteBlock(j, 0, j.Length);
+				k.Write(j, 0, j.Length);
 			}
 			catch (System.Exception)
 			{
@@ -1468,7 +1468,7 @@ namespace Asn1Codec
 				{
 					try
 					{
-						k.CloseStream();
+						k.Close();
 					}
 					catch (System.Exception)
 					{
@@ -1546,11 +1546,11 @@ namespace Asn1Codec
 					l = ResponseState.FindCharIndex<string>(aj[ac], '=', '\u0094', '¨');
 					if (l != -1)
 					{
-						j.SetValue(MelmeTro.includes.infoModal_rst.GetPathPart<string>(Annotation.SliceText<string>(aj[ac], 0, l, 975, 'Ε'), 415, 424), SyncStatusTable.SubstringFrom<string>(aj[ac], l + 1, 402, 415));
+						j.AssignAttribute(MelmeTro.includes.infoModal_rst.GetPathPart<string>(Annotation.SliceText<string>(aj[ac], 0, l, 975, 'Ε'), 415, 424), SyncStatusTable.SubstringFrom<string>(aj[ac], l + 1, 402, 415));
 					}
 					else
 					{
-						j.SetValue("_defaultVALUE", aj[ac]);
+						j.AssignAttribute("_defaultVALUE", aj[ac]);
 					}
 				}
 			}
@@ -1564,14 +1564,14 @@ namespace Asn1Codec
 			bool p = false;
 			try
 			{
-				string q = n.output.Passphrase;
+				string q = n.output.o;
 				if (!IsEmpty(q))
 				{
 					p = MelmeTro.unauth_rst.StringsEqual<string, string>(q, "phone", 130, 255);
 				}
 				if (!p)
 				{
-					p = IsMobileAgent(n.PeekItem().ReadAttribute("data:useragent"));
+					p = IsMobileAgent(n.PeekItem().GetValue("data:useragent"));
 				}
 			}
 			catch (System.Exception)
@@ -1665,7 +1665,7 @@ namespace Asn1Codec
 			{
 				if (l)
 				{
-					new FeedItemParser().ParseFeedBody(j, k, f.PeekItem(), j.IsStrict());
+					new FeedItemParser().ParseFeedBody(j, k, f.PeekItem(), j.HasFlag());
 				}
 				else
 				{
@@ -1674,11 +1674,11 @@ namespace Asn1Codec
 			}
 			catch (MelmeTro.MIRORELException n)
 			{
-				f.config.ReportError("InvalidPOSTData", n);
+				f.config.LogException("InvalidPOSTData", n);
 			}
 			try
 			{
-				ObjectStack2 p = (ObjectStack2)j.GetMatchingNames("*");
+				ObjectStack2 p = (ObjectStack2)j.FindMatchingItems("*");
 				for (int q = 0; q < p.GetCount(); q++)
 				{
 					string s = (string)p.GetAt(q);
@@ -1690,18 +1690,18 @@ namespace Asn1Codec
 						ac = ByteConverter.SubstringFrom(s, af + 1);
 						ad = ByteConverter.Substring(s, 0, af);
 					}
-					string aj = (string)j.GetNamespaces().Get(ad);
+					string aj = (string)j.GetAttributeTable().Get(ad);
 					if (aj != null && (MelmeTro.unauth_rst.StringsEqual<string, string>(aj, "http://schemas.microsoft.com/ado/2007/08/dataservices", 584, 565) || MelmeTro.unauth_rst.StringsEqual<string, string>(aj, "http://docs.oasis-open.org/odata/ns/data", 408, 485)) || MelmeTro.unauth_rst.StringsEqual<string, string>(ad, "d", 196, 185) || MelmeTro.unauth_rst.StringsEqual<string, string>(ad, "data", 949, 968))
 					{
 						ObjectStack2 an = (ObjectStack2)j.FindValues(s, false);
-						j.RemoveValue(s);
-						j.SetValue(ac, an);
+						j.RemoveAttribute(s);
+						j.AssignAttributeValues(ac, an);
 					}
 				}
 			}
 			catch (MelmeTro.MIRORELException ap)
 			{
-				f.config.ReportError("FailedToMapOdataProperties", ap);
+				f.config.LogException("FailedToMapOdataProperties", ap);
 			}
 		}
 
@@ -1913,10 +1913,10 @@ namespace Asn1Codec
 				}
 				else
 				{
-					string[] an = StringUtil.SplitValues(s, true, ',', false, true);
+					string[] an = StringUtil.x(s, true, ',', true);
 					for (int ap = 0; an != null && ap < an.Length; ap++)
 					{
-						if (StringUtil.MatchesText(q, an[ap]))
+						if (StringUtil.EqualsIgnoreCase(q, an[ap]))
 						{
 							af = q;
 							break;
@@ -1957,7 +1957,7 @@ namespace Asn1Codec
 			{
 				@as.SetAttr("Access-Control-Allow-Credentials", "true");
 			}
-			if (!StringUtil.MatchesText(p, "options"))
+			if (!StringUtil.EqualsIgnoreCase(p, "options"))
 			{
 				return false;
 			}
@@ -1982,7 +1982,7 @@ namespace Asn1Codec
 				@as.SetAttr("Vary", "Origin");
 			}
 			MelmeTro.MIRORELItem ax = f.GetItem("_context");
-			if (StringUtil.MatchesText(p, "options"))
+			if (StringUtil.EqualsIgnoreCase(p, "options"))
 			{
 				ax.SetAttr("settings:outputFormat", "raw_response_bytes");
 				return true;
@@ -2026,7 +2026,7 @@ namespace Asn1Codec
 		{
 			if (f != null)
 			{
-				f.RemoveValue("server:*");
+				f.RemoveAttribute("server:*");
 			}
 		}
 	}
