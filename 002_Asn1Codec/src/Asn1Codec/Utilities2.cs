@@ -504,7 +504,7 @@ namespace Asn1Codec
 					{
 						s = ByteConverter.SubstringFrom(s, 2);
 					}
-					RequestContext ad = f.CloneContext(f.PopOperation(), f.source, f.inputBuffer);
+					RequestContext ad = f.CloneContext((DateBound)f.PopOperation(), f.source, f.inputBuffer);
 					ad.output = SessionOptions.Clone(f.output);
 					ad.output.Format = null;
 					OperationContext af = new OperationContext(ad);

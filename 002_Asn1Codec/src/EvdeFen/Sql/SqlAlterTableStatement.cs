@@ -133,7 +133,7 @@ namespace EvdeFen.Sql
 	/// <summary>
 	/// RENAME TO table.
 	/// </summary>
-	public class ReNameTableAction : AlterTableAction
+	public partial class ReNameTableAction : AlterTableAction
 	{
 		private readonly SqlTable _target;
 
