@@ -2,9 +2,6 @@ namespace Asn1Codec
 {
 	internal sealed partial class SessionOptions
 	{
-		/// <summary>The request's trace marks ("FormatAsEntry", "ex_non_rss", ...), tab-separated.</summary>
-		public string AuthToken = null;
-
 		/// <summary>Resource calls go through the compiled script store instead of the script file store.</summary>
 		public bool AllowRedirects = false;
 
