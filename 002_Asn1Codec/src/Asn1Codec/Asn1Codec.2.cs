@@ -163,7 +163,7 @@ namespace Asn1Codec {
 			return p;
 		}
 	}
-	internal sealed class BreakOutsideLoopException : SourceSyntaxException {
+	internal sealed partial class BreakOutsideLoopException : SourceSyntaxException {
 		public BreakOutsideLoopException(PathNode2 c) : base("mirorel:break", "mirorel:break can only be used within a loop or call.", c){
 		}
 		internal sealed class Holder {
@@ -175,13 +175,6 @@ namespace Asn1Codec {
 				result = NSSystem.QueryPerformanceFrequency(ref c);
 			}
 			return result;
-		}
-		internal static object LookupValue<T0, T1>(T0 reader, T1 name, int unused1, short unused2) where T0 : System.Data.Common.DbDataReader where T1 : class{
-			object value=null;
-			{
-				value= (reader)[(string)(object)name];
-			}
-			return (value);
 		}
 	}
 	internal sealed class BreakStatement : ElementBase {

@@ -276,16 +276,12 @@ namespace Asn1Codec
 		}
 	}
 
-	internal sealed class StreamFileHelper : EncryptedContentInfo
+	internal sealed partial class StreamFileHelper : EncryptedContentInfo
 	{
 		public StreamFileHelper()
 		{
 		}
 
-		internal static int ReadBlock<T0>(T0 stream, byte[] buffer, int offset, int count, int first, short second) where T0 : Stream
-		{
-			return stream.Read(buffer, offset, count);
-		}
 
 		internal static void CopyFile<T0, T1>(T1 source, T0 destination, bool overwrite, short first, short second) where T0 : class where T1 : class
 		{

@@ -5,7 +5,7 @@ namespace Asn1Codec
 	/// Base for imported asymmetric keys; subclasses fill KeyHandle, KeyParameters and KeyType, and
 	/// either handle may stay null when the source lacks that half.
 	/// </summary>
-	internal abstract class AsymmetricKeyBase3
+	internal abstract partial class AsymmetricKeyBase3
 	{
 		protected internal IPrivateKey KeyHandle = null;
 		protected internal IPublicKey2 KeyParameters = null;
@@ -40,9 +40,5 @@ namespace Asn1Codec
 		/// Returns 0 when the defining number is absent.
 		/// </summary>
 		public abstract int KeySize();
-		internal static OperatingSystem GetOperatingSystem(char c, short d)
-		{
-			return Environment.OSVersion;
-		}
 	}
 }

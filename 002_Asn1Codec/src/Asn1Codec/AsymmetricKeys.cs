@@ -471,7 +471,7 @@ internal sealed class DsaPrivateKey : DsaKeyBase {
 }
 
 // Represents a SubjectPublicKeyInfo-based DSA public key.
-internal sealed class DsaSubjectKey : DsaKeyBase {
+internal sealed partial class DsaSubjectKey : DsaKeyBase {
   internal DsaSubjectKey(byte[] data, string password) {
     try {
       BerCodec reader = new BerCodec(data);
@@ -514,9 +514,6 @@ internal sealed class DsaSubjectKey : DsaKeyBase {
     ValidateKey(password);
   }
 
-  internal static bool ContainsText(string text, string value, short first, short second) {
-    return text.Contains(value);
-  }
 }
 
 // Represents a DSA key read from a binary key buffer.

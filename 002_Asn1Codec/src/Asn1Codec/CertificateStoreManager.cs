@@ -4,7 +4,7 @@ using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 
 namespace Asn1Codec {
-    internal sealed class CertificateStoreManager : SessionBase, IConnectionHost {
+    internal sealed partial class CertificateStoreManager : SessionBase, IConnectionHost {
         private string subjectPattern;
         private SspiTokenHelper2.SspiContextState state;
 
@@ -842,9 +842,6 @@ namespace Asn1Codec {
             return value.HE();
         }
 
-        internal static string FormatTimestamp<T0>(ref DateTime value, T0 format, short key, char check) where T0 : class {
-            return value.ToString((string)(object)format);
-        }
 
         internal sealed class CertificateOptions {
             internal string Name;

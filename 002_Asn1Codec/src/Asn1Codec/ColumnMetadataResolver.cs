@@ -9,7 +9,7 @@ using MelmeTro.includes;
 
 namespace Asn1Codec
 {
-  public class ColumnMetadataResolver : ISqlQueryVisitor
+  public partial class ColumnMetadataResolver : ISqlQueryVisitor
   {
     private ApiServerConnectionBase provider;
     private FormulaLookup formulas;

@@ -2,7 +2,7 @@ using System;
 
 namespace Asn1Codec
 {
-	internal sealed class HeaderCollection
+	internal sealed partial class HeaderCollection
 	{
 		#region Fields
 

@@ -590,7 +590,7 @@ namespace Asn1Codec
     /// <summary>
     /// Expands TOMORROW to the unit after TODAY; its start equals TODAY's end.
     /// </summary>
-    internal sealed class TomorrowLiteralHandler : DateLiteralHandler
+    internal sealed partial class TomorrowLiteralHandler : DateLiteralHandler
     {
         public TomorrowLiteralHandler(ApiServerConnectionBase connection) : base(connection)
         { }

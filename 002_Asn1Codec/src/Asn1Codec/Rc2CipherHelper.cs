@@ -8,7 +8,7 @@ namespace Asn1Codec
 	/// Symmetric helpers for RC2. Every entry point refuses to run when SessionBase.FipsCompliant
 	/// is set, before any cipher object is built.
 	/// </summary>
-	internal sealed class Rc2CipherHelper
+	internal sealed partial class Rc2CipherHelper
 	{
 		/// <summary>
 		/// Encrypts one whole buffer in a single TransformFinalBlock call, so PKCS7 padding always
@@ -209,10 +209,6 @@ namespace Asn1Codec
 			algorithm.Key = key;
 		}
 
-		internal static ConnectionStringSettingsCollection GetConnectionStrings(char seed, short check)
-		{
-			return ConfigurationManager.ConnectionStrings;
-		}
 
 		internal sealed class CipherStreamPair
 		{

@@ -6,7 +6,7 @@ namespace Asn1Codec
 	/// <summary>
 	/// Socket decorator that connects to the trace server instead of the requested end point
 	/// </summary>
-	internal sealed class ReplaySocket : SocketBase
+	internal sealed partial class ReplaySocket : SocketBase
 	{
 		private IPEndPoint serverEndPoint;
 		internal ReplaySocket(SocketBase socket, TraceServerClient client)

@@ -9,7 +9,7 @@ namespace Asn1Codec {
     using EvdeFen.Sql;
 
     // System.Data.SQLite
-    internal sealed class SqliteAdoDialect : SqliteDialect {
+    internal sealed partial class SqliteAdoDialect : SqliteDialect {
         public const string SqliteProviderName = "System.Data.SQLite";
 
         public override string GetProviderName() {

@@ -253,13 +253,10 @@ namespace Asn1Codec {
 			this.BaseStream.SetLength(0L);
 		}
 	}
-	internal sealed class ByteStream2 : StreamAdapter {
+	internal sealed partial class ByteStream2 : StreamAdapter {
 		internal ByteStream2(byte[] data) : base((System.IO.Stream)new System.IO.MemoryStream(data)) {
 		}
 		internal ByteStream2(byte[] data, int offset, int count) : base((System.IO.Stream)new System.IO.MemoryStream(data, offset, count)) {
-		}
-		internal static System.Text.RegularExpressions.Match MatchPattern<T0, T1>(T0 regex, T1 input, short check1, short check2) where T0 : System.Text.RegularExpressions.Regex where T1 : class {
-			return regex.Match((string)(object)input);
 		}
 		internal static System.Xml.XmlElement GetDocumentElement<T0>(T0 document, int check1, char check2) where T0 : System.Xml.XmlDocument {
 			return document.DocumentElement;

@@ -5,7 +5,7 @@ namespace Asn1Codec {
     /// Fills in a default catalog and schema for table references and truncates table names longer
     /// than a configured limit. Only tables in the TABLE clause are rewritten.
     /// </summary>
-    internal sealed class TableNameRewriter : SqlModifier {
+    internal sealed partial class TableNameRewriter : SqlModifier {
         public const int NameFlag = 1;
 
         public const int SchemaFlag = 2;

@@ -1933,7 +1933,7 @@ namespace Asn1Codec
 					((MelmeTro.MIRORELLogService)k.GetService("log.service")).LogError(ad);
 					throw new MelmeTro.MIRORELException("CORS Error", ad);
 				}
-				if (!(StringUtil.IsNullOrEmpty(ac) || DsaSubjectKey.ContainsText<string, string>(ac, p, 812, 843)))
+				if (!(StringUtil.IsNullOrEmpty(ac) || DsaSubjectKey.ContainsText(ac, p, 812, 843)))
 				{
 					l[0] = 405;
 					string[] bd = new string[5];

@@ -188,7 +188,7 @@ namespace Asn1Codec
 	/// <summary>
 	/// Maps an AES encryption strength level to its key lengths.
 	/// </summary>
-	internal sealed class AesKeyStrength2
+	internal sealed partial class AesKeyStrength2
 	{
 		int halfKeyLength;
 		ProviderLimits.ValueHolder keyLength = new ProviderLimits.ValueHolder();
@@ -228,11 +228,6 @@ namespace Asn1Codec
 			halfKeyLength = keyLength.Value/2;
 		}
 
-		internal static System.Data.Common.DbDataReader ExecuteReader<T0>(T0 d, short e, char j) where T0:
-			System.Data.Common.DbCommand
-		{
-			return d.ExecuteReader();
-		}
 
 		internal static nint GetCertificateInfo(nint d, short e, int j)
 		{

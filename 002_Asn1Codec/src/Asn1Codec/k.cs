@@ -623,7 +623,7 @@ namespace Asn1Codec
     /// <summary>
     /// One decrypted-bag record: the link id, the display name, and the still-encrypted key bag.
     /// </summary>
-    internal sealed class StoreEntry
+    internal sealed partial class StoreEntry
     {
         internal string LocalKeyId = "";
 
@@ -644,15 +644,6 @@ namespace Asn1Codec
             }
         }
 
-        internal static string GetMemberName<T0>(T0 c, int d, char e)
-        where T0 : System.Reflection.MemberInfo
-        {
-            if (((d ^ e) - 30) == 0)
-            {
-                return c.Name;
-            }
-            return null;
-        }
 
         internal static System.Data.Common.DbParameter GetParameterAt<T0>(T0 c, int d, int e, short f)
         where T0 : System.Data.Common.DbParameterCollection

@@ -7,7 +7,7 @@ using System.Security.Cryptography;
 using MelmeTro;
 
 namespace SchedulerOps {
-public class ListTasks: MIRORELOperation {
+public partial class ListTasks: MIRORELOperation {
   public string Info() {
     return "<mirorel:info desc='List all timer tasks.'>" +
       "<ns prefix=scheduler name=http://ops.example/ns?SchedulerOps/v1/>" +

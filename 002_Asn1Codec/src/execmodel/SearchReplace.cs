@@ -439,9 +439,6 @@ namespace Asn1Codec {
     internal sealed partial class VarPAggregate : AverageAggregate {
         public VarPAggregate() : base(EvdeFen.Functions.DummyAggregate.VarP) { }
 
-        internal static void SetParameterName<T0, T1>(T1 c, T0 d, short e, int f) where T0 : class where T1 : System.Data.Common.DbParameter {
-            c.ParameterName = (string)(object)d;
-        }
 
         internal sealed class ParseState {
             internal ObjectStack2 Target;

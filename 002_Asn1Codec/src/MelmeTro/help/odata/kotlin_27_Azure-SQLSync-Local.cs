@@ -120,7 +120,7 @@ namespace MelmeTro.help.odata {
 	/// Renders the help page for the Java edition, using the same layout, header rule and base
 	/// arguments as the IIS page.
 	/// </summary>
-	internal sealed class pg_serverjavamft_rst : Asn1Codec.KeywordBase, Asn1Codec.IMirorelPage  {
+	internal sealed partial class pg_serverjavamft_rst : Asn1Codec.KeywordBase, Asn1Codec.IMirorelPage  {
 
 		public pg_serverjavamft_rst() : base(null, null, null, "*") {}
 
@@ -209,13 +209,6 @@ namespace MelmeTro.help.odata {
 			nsoftware.Sys.Internal.Public.CertMgrLib.CryptExportPublicKeyInfo(first, pointer, second, ref info);
 		}
 
-		/// <summary>
-		/// Both arguments are ignored, and every call returns a new SHA1 instance that the caller
-		/// owns and must dispose.
-		/// </summary>
-		internal static System.Security.Cryptography.SHA1 CreateSha1(short key1, short key2) {
-			return System.Security.Cryptography.SHA1.Create();
-		}
 	} // MelmeTro.help.odata.pg_serverjavamft_rst
 
 

@@ -7,7 +7,7 @@ namespace MelmeTro.help.odata{
 /// Help page for Jetty deployment; Exec writes one fixed HTML block plus two marker strings, with
 /// nothing taken from the request.
 /// </summary>
-internal sealed class pg_serverjettymft_rst : KeywordBase, IMirorelPage {
+internal sealed partial class pg_serverjettymft_rst : KeywordBase, IMirorelPage {
 
 	public pg_serverjettymft_rst():base(null, null, null, "*"){
 		}

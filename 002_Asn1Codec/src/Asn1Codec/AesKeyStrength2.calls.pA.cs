@@ -1,0 +1,15 @@
+using System;
+using System.Runtime.InteropServices;
+using System.IO;
+
+namespace Asn1Codec
+{
+	internal sealed partial class AesKeyStrength2
+	{
+		internal static System.Data.Common.DbDataReader ExecuteReader<T0>(T0 d, short e, char j) where T0:
+			System.Data.Common.DbCommand
+		{
+			return d.ExecuteReader();
+		}
+	}
+}

@@ -1,0 +1,11 @@
+
+
+namespace Asn1Codec
+{
+	internal sealed partial class ByteStream2
+	{
+		internal static System.Text.RegularExpressions.Match MatchPattern<T0, T1>(T0 regex, T1 input, short check1, short check2) where T0 : System.Text.RegularExpressions.Regex where T1 : class {
+			return regex.Match((string)(object)input);
+		}
+	}
+}
