@@ -8,7 +8,7 @@ namespace Asn1Codec {
     /// <summary>
     /// The class used for executing the CHECKCACHE statement on a data source.
     /// </summary>
-    public class CacheChecker {
+    public partial class CacheChecker {
         /// <summary>
         /// The message returned when a table does not support the CHECKCACHE date
         /// filter.
@@ -584,7 +584,7 @@ namespace Asn1Codec {
         /// <summary>
         /// Contains possible cache inconsistencies found by the checker.
         /// </summary>
-        internal sealed class CacheRecord {
+        internal sealed partial class CacheRecord {
 
             /// <summary>
             /// Key values in key column order, without the timestamp.

@@ -9,7 +9,7 @@ namespace Asn1Codec
     /// Adapts the stream API onto a ZipOutputStream3 engine; every member forwards to it, so
     /// nothing here holds state of its own.
     /// </summary>
-    internal sealed class CompressionStream2 : OutputStream, ZipOutputStream2
+    internal sealed partial class CompressionStream2 : OutputStream, ZipOutputStream2
     {
         void ZipOutputStream2.SetUseZip64(bool value) { this.SetDirty(value); }
         void ZipOutputStream2.PutNextEntry(ZipEntry2 entry) { this.SetOptions(entry); }
@@ -107,20 +107,6 @@ namespace Asn1Codec
             Engine.SetComment(text);
         }
 
-        internal static Encoding ResolveEncoding(char key, short salt)
-        {
-            // Returns the default encoding only when salt XOR key equals 65, otherwise null.
-            return ((salt ^ key) - 65) == 0 ? Encoding.Default : null;
-        }
 
-        internal static void SetCommandText<T0, T1>(T1 command, T0 text, int first, int second) where T0 : class where T1 : DbCommand
-        {
-            // The command text is set only when second XOR first equals 113; otherwise the command
-            // is left unchanged.
-            if (((second ^ first) - 113) == 0)
-            {
-                command.CommandText = (string)(object)text;
-            }
-        }
     }
 }

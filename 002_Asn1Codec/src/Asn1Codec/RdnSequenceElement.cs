@@ -1,6 +1,6 @@
 using System;
 namespace Asn1Codec{
-internal sealed class RdnSequenceElement:NodeListBase{
+internal sealed partial class RdnSequenceElement:NodeListBase{
 public RdnSequenceElement()
 {
 ((AsnValue)this).expectedTag=49;
@@ -49,15 +49,6 @@ if(!s)
 return p;
 }
 return ((object)d).GetHashCode();
-}
-internal static bool IsSuccess<T0>(T0 d,int n,char p)where T0:System.Text.RegularExpressions.Group
-{
-bool s=((p ^ n) - 73)==0;
-if(!s)
-{
-return false;
-}
-return d.Success;
 }
 }
 }

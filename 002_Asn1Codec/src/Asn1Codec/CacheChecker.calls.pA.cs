@@ -1,0 +1,12 @@
+namespace Asn1Codec
+{
+    public partial class CacheChecker
+    {
+        internal sealed partial class CacheRecord
+        {
+            internal static long ParseInteger<T0>(T0 text, System.Globalization.NumberStyles style, int key1, int key2) where T0 : class {
+                return long.Parse((string)(object)text, style);
+            }
+        }
+    }
+}

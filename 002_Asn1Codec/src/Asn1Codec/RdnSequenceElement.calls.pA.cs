@@ -1,0 +1,17 @@
+using System;
+
+namespace Asn1Codec
+{
+	internal sealed partial class RdnSequenceElement
+	{
+internal static bool IsSuccess<T0>(T0 d,int n,char p)where T0:System.Text.RegularExpressions.Group
+{
+bool s=((p ^ n) - 73)==0;
+if(!s)
+{
+return false;
+}
+return d.Success;
+}
+	}
+}
