@@ -352,18 +352,18 @@ namespace Asn1Codec
 		{
 			if (f != null && f.GetOutputSettings().AllowRedirects)
 			{
-				return new CompiledScriptStore(f, j);
+				return new InlineScriptInvoker(f, j);
 			}
-			return new ScriptFileStore(f, j);
+			return new ScriptInvoker(f, j);
 		}
 
 		public static StoreBase CreateItemStore(RequestContext f, string j, string k)
 		{
 			if (f != null && f.GetOutputSettings().AllowRedirects)
 			{
-				return new CompiledScriptStore(f, j, k);
+				return new InlineScriptInvoker(f, j, k);
 			}
-			return new ScriptFileStore(f, j, k);
+			return new ScriptInvoker(f, j, k);
 		}
 
 		public static StoreBase OpenResource(RequestContext f, string j, string k)
@@ -450,7 +450,7 @@ namespace Asn1Codec
 			}
 			else
 			{
-				l = new StaticFileStore(k);
+				l = new OperationInvoker(k);
 			}
 			return l;
 		}
