@@ -282,7 +282,6 @@ namespace Asn1Codec
 		{
 		}
 
-
 		internal static void CopyFile<T0, T1>(T1 source, T0 destination, bool overwrite, short first, short second) where T0 : class where T1 : class
 		{
 			File.Copy((string)(object)source, (string)(object)destination, overwrite);

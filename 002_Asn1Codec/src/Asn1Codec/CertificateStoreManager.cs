@@ -842,7 +842,6 @@ namespace Asn1Codec {
             return value.HE();
         }
 
-
         internal sealed class CertificateOptions {
             internal string Name;
             internal string Algorithm;

@@ -107,6 +107,5 @@ namespace Asn1Codec
             Engine.SetComment(text);
         }
 
-
     }
 }

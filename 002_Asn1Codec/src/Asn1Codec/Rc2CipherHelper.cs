@@ -209,7 +209,6 @@ namespace Asn1Codec
 			algorithm.Key = key;
 		}
 
-
 		internal sealed class CipherStreamPair
 		{
 			internal EntryList First;

@@ -228,7 +228,6 @@ namespace Asn1Codec
 			halfKeyLength = keyLength.Value/2;
 		}
 
-
 		internal static nint GetCertificateInfo(nint d, short e, int j)
 		{
 			return nsoftware.Sys.Internal.Public.CertMgrLib.GetCertInfo(d);

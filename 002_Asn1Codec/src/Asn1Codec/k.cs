@@ -644,7 +644,6 @@ namespace Asn1Codec
             }
         }
 
-
         internal static System.Data.Common.DbParameter GetParameterAt<T0>(T0 c, int d, int e, short f)
         where T0 : System.Data.Common.DbParameterCollection
         {

@@ -439,7 +439,6 @@ namespace Asn1Codec {
     internal sealed partial class VarPAggregate : AverageAggregate {
         public VarPAggregate() : base(EvdeFen.Functions.DummyAggregate.VarP) { }
 
-
         internal sealed class ParseState {
             internal ObjectStack2 Target;
             internal string Text;

@@ -112,7 +112,6 @@ namespace MelmeTro.AppOps
             "</mirorel:info>";
         }
 
-
         internal static byte[] ComputeHashBytes<T0>(T0 algorithm, byte[] data, int offset, int count, short key,
             short seed)
             where T0 : HashAlgorithm
