@@ -11,7 +11,7 @@ namespace Asn1Codec
 	/// stream, the base directories and the request's objects. Operations see it through
 	/// OperationContext.
 	/// </summary>
-	internal sealed class RequestContext
+	internal sealed partial class RequestContext
 	{
 		public const string InputItemName = "_input";
 		public const string MetaItemName = "_meta";
