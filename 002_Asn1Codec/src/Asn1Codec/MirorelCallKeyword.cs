@@ -183,8 +183,8 @@ sealed internal class MirorelCallKeyword : ElementBase, IConditional, DateBound 
 		ParentNode = j;
 		ParentIndex = ParentNode.flags;
 
-		options.Header = (String) (object) ParentNode.owner.bko;
-		options.Footer = (String) (object) ParentNode.owner.bkn;
+		options.Header = (String) (object) ParentNode.owner.emptyText;
+		options.Footer = (String) (object) ParentNode.owner.xmlDeclaration;
 
 		ExceptionHandlers = new ObjectStack2();
 		MetaItem = new FormatParser("_meta", ParentNode); // Fail Safe
@@ -216,10 +216,10 @@ sealed internal class MirorelCallKeyword : ElementBase, IConditional, DateBound 
 				feed = Utilities2.ParseEndpoint(value);
 				// The cache name must parse as a ParseState that is neither IsRequired nor
 				// IsReadOnly; anything else is rejected at parse time.
-				if (!(feed is ParseState && !(feed as ParseState).IsRequired && !((ParseState) feed).IsReadOnly)) {
+				if (!(feed is Asn1Codec.ParseState && !(feed as Asn1Codec.ParseState).IsRequired && !((Asn1Codec.ParseState) feed).IsReadOnly)) {
 					throw new SourceSyntaxException("mirorel:call", MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<String, String>("Invalid attribute name in feed parameter of mirorel:call. Name used :", value, 297, 'Đ'), ParentNode);
 				}
-				FeedName = (feed as ParseState).Label;
+				FeedName = (feed as Asn1Codec.ParseState).Label;
 			} else if (ByteConverter.EqualsOrdinalIgnoreCase(name, "page")) {
 				PageInput = new FormatParser(value, ParentNode);
 			} else if (ByteConverter.EqualsOrdinalIgnoreCase(name, "ignoreprefix")) {
@@ -410,7 +410,7 @@ sealed internal class MirorelCallKeyword : ElementBase, IConditional, DateBound 
 						j.ReplayCache(ac);
 					}
 					if (!j.ReplayingFromCache) {
-						j.Operation.nD(ac, false);
+						j.Operation.Execute(ac, false);
 					}
 				}
 			} catch (BreakOutsideLoopException) {
@@ -471,11 +471,11 @@ sealed internal class MirorelCallKeyword : ElementBase, IConditional, DateBound 
 			}
 
 			if (j.OutputVariableName != null) {
-				ac.GetItemTable().P(j.OutputVariableName);
+				ac.GetItemTable().RemoveAndReturn(j.OutputVariableName);
 			}
 
 			if (j.MetaVariableName != null) {
-				ac.GetItemTable().P(j.MetaVariableName);
+				ac.GetItemTable().RemoveAndReturn(j.MetaVariableName);
 			}
 
 			if (j.HasInputRef) {
@@ -484,7 +484,7 @@ sealed internal class MirorelCallKeyword : ElementBase, IConditional, DateBound 
 
 			// Restores the auth token that was in effect before the call, because Initialize may
 			// have overwritten it with 'authtoken'.
-			ac.output.ctg = j.previousAuthToken;
+			ac.output.AuthToken = j.previousAuthToken;
 			if (j.connection.Password != null) {
 				ac.UnregisterHandler(j.connection);
 			}
@@ -493,12 +493,12 @@ sealed internal class MirorelCallKeyword : ElementBase, IConditional, DateBound 
 			// the call's references that Initialize registered there.
 			if (!(j.OutputItem == null || j.ItemReference == null)) {
 				itemName = Utilities2.ToItemName(j.OutputItem.Render(ac));
-				ac.GetItemTable().y(itemName, j.ItemReference);
+				ac.GetItemTable().Put(itemName, j.ItemReference);
 			}
 
 			if (!(j.MetaItem == null || j.SavedMetaReference == null)) {
 				itemName = Utilities2.ToItemName(j.MetaItem.Render(ac));
-				ac.GetItemTable().y(itemName, j.SavedMetaReference);
+				ac.GetItemTable().Put(itemName, j.SavedMetaReference);
 			}
 
 			// A pending exception is thrown only after all the cleanup above has run.
@@ -654,7 +654,7 @@ sealed internal class MirorelCallKeyword : ElementBase, IConditional, DateBound 
 		bool skip = (object) FeedFormatter == null || TemplateWriter == null;
 		if (!skip) {
 			try {
-				text = FeedFormatter.FormatItem((MelmeTro.MIRORELItem) new AttributeItem(FeedElement.a(j, false)));
+				text = FeedFormatter.FormatItem((MelmeTro.MIRORELItem) new AttributeItem(FeedElement.CloneItem(j, false)));
 				if (!Utilities2.IsEmpty(text)) {
 					TemplateWriter.u(PemEncodingHelper.EncodeDefault(text));
 				}
@@ -744,7 +744,7 @@ sealed internal class MirorelCallKeyword : ElementBase, IConditional, DateBound 
 
 		connection.Password = OpInput.Render(j);
 		// Saved so that Run's finally block can restore it.
-		previousAuthToken = j.output.ctg;
+		previousAuthToken = j.output.AuthToken;
 
 		if (UserInput != null) {
 			connection.Domain = UserInput.Render(j);
@@ -756,7 +756,7 @@ sealed internal class MirorelCallKeyword : ElementBase, IConditional, DateBound 
 
 		if (AuthTokenInput != null) {
 			connection.ProxyServer = AuthTokenInput.Render(j);
-			j.output.ctg = connection.ProxyServer;
+			j.output.AuthToken = connection.ProxyServer;
 		}
 
 		if (HttpMethodInput != null) {
@@ -824,7 +824,7 @@ sealed internal class MirorelCallKeyword : ElementBase, IConditional, DateBound 
 			}
 		}
 
-		j.B(connection);
+		j.RegisterHandler(connection);
 		if (PageInput != null) {
 			page = PageInput.Render(j);
 			// A numeric page turns paging on even when it is 0 or negative. PageSize then stays at
@@ -878,11 +878,11 @@ sealed internal class MirorelCallKeyword : ElementBase, IConditional, DateBound 
 			// unchanged.
 			prefixes = Utilities2.SplitWords(options.Label, ",");
 			if (((ObjectStack2) (object) prefixes).GetCount() > 0) {
-				OutputReference.K((ObjectStack2) (object) prefixes);
+				OutputReference.SetValues((ObjectStack2) (object) prefixes);
 			}
 		}
-		OutputReference.yL();
-		OutputReference.yk(MagicAttributes);
+		OutputReference.ValidateChildren();
+		OutputReference.RemoveChild(MagicAttributes);
 		MetaVariableName = j.NextFreeName(MetaKey);
 		MetaReference = j.GetOrAddItem(MetaVariableName);
 
@@ -899,7 +899,7 @@ sealed internal class MirorelCallKeyword : ElementBase, IConditional, DateBound 
 					throw new SourceSyntaxException("mirorel:call", MessageFormatter.y<String, String, String>("Item ", InputItem.Render(j), " used as an input item does not exist.", 'ģ', 271), ParentNode);
 				}
 
-				attributeNames = (inputItem as FeedElement).nH("*", true);
+				attributeNames = (inputItem as FeedElement).SelectItems("*", true);
 				for (int attr = 0; attr < ((ObjectStack2) attributeNames).GetCount(); attr++) {
 					attributeName = (String) ((ObjectStack2) attributeNames).GetAt(attr);
 					attributeValues = (inputItem as FeedElement).FindValues(attributeName, true);
@@ -911,15 +911,15 @@ sealed internal class MirorelCallKeyword : ElementBase, IConditional, DateBound 
 		if (OutputItem != null) {
 			itemName = Utilities2.ToItemName(OutputItem.Render(j));
 			ItemReference = j.GetOrAddItem(itemName);
-			OutputReference.yk(ItemReference);
-			j.GetItemTable().y(itemName, OutputReference);
+			OutputReference.RemoveChild(ItemReference);
+			j.GetItemTable().Put(itemName, OutputReference);
 		}
 
 		if (MetaItem != null) {
 			itemName = Utilities2.ToItemName(MetaItem.Render(j));
 			SavedMetaReference = j.GetOrAddItem(itemName);
-			MetaReference.yk(SavedMetaReference);
-			j.GetItemTable().y(itemName, MetaReference);
+			MetaReference.RemoveChild(SavedMetaReference);
+			j.GetItemTable().Put(itemName, MetaReference);
 		}
 
 		if (!(FeedName == null && !PagingEnabled)) {
@@ -949,7 +949,7 @@ sealed internal class MirorelCallKeyword : ElementBase, IConditional, DateBound 
 			HasInputRef = true;
 		}
 
-		OutputReference.yk(j.PeekResultItem());
+		OutputReference.RemoveChild(j.PeekResultItem());
 	}
 	
 	/// <summary>
@@ -967,17 +967,17 @@ sealed internal class MirorelCallKeyword : ElementBase, IConditional, DateBound 
 				ReplayingFromCache = true;
 				try {
 					meta = new FeedElement();
-					(meta as FeedElement).yk((FeedElement) cached.GetAt(0));
+					(meta as FeedElement).RemoveChild((FeedElement) cached.GetAt(0));
 					j.PushItem(meta as FeedElement);
 					for (int index = 1; index < cached.GetCount(); index++) {
 						// Each cached record is put at position 0 only while it is reported, then
 						// removed, so the records do not pile up on the output.
-						OutputReference.yp().InsertItem((FeedElement) cached.GetAt(index), 0);
+						OutputReference.GetChildren().InsertItem((FeedElement) cached.GetAt(index), 0);
 						try {
 							j.NotifyOperation(OutputReference);
 						}
 						finally {
-							OutputReference.yp().DeleteAt(0);
+							OutputReference.GetChildren().DeleteAt(0);
 						}
 					}
 				}
@@ -1021,7 +1021,7 @@ sealed internal class MirorelCallKeyword : ElementBase, IConditional, DateBound 
 		} else if (j.tag is FirstTag) {
 			ParentNode.RemoveChild(j);
 			FirstBlock = (FirstTag) j.tag;
-		} else if (j.tag is SSh) {
+		} else if (j.tag is LastKeyword) {
 			ParentNode.RemoveChild(j);
 			LastBlock = (LastKeyword) j.tag;
 		} else if (j.tag is FinallyStatement) {
@@ -1043,9 +1043,9 @@ sealed internal class MirorelCallKeyword : ElementBase, IConditional, DateBound 
 		if (FeedName != null) {
 			feed = Utilities2.ParseEndpoint(FeedName);
 			feeds = j.GetOrAddItem("_feeds");
-			(feeds as FeedElement).nZ((feed as ParseState).Source, SavedFeedKey);
+			(feeds as FeedElement).SetAttribute((feed as Asn1Codec.ParseState).Source, SavedFeedKey);
 
-			j.items.y(SavedFeedKey, SavedFeed);
+			j.globals.Put(SavedFeedKey, SavedFeed);
 		}
 	}
 	

@@ -391,5 +391,48 @@ namespace Asn1Codec
 					input.RemoveAttribute(name);
 			}
 		}
+
+		/// <summary>The item of that name, or null where there is none or the name is no item name.</summary>
+		public FeedElement TryFindItem(string name)
+		{
+			try
+			{
+				return FindItem(Utilities2.ToItemName(name));
+			}
+			catch (MIRORELException)
+			{
+				return null;
+			}
+		}
+
+		/// <summary>A user item: names starting with '_' belong to the runtime's own items.</summary>
+		public FeedElement CreateNamedItem(string name)
+		{
+			string key = Utilities2.ToItemName(name);
+			FeedElement item = FindItem(key);
+			if (item == null)
+			{
+				if (key[0] == '_')
+				{
+					throw new MIRORELException("mirorel:create_item", "Item names starting with the character '_' are reserved for internal items.Such items cannot be created.  Item name \"" + key + "\".");
+				}
+				item = new FeedElement(key);
+				itemTable[key.ToLower()] = item;
+			}
+			return item;
+		}
+
+		/// <summary>Writes the item to the writer on top of the operation stack.</summary>
+		public void NotifyOperation(FeedElement item)
+		{
+			((DateBound)operations.Peek()).WriteEntry(this, item);
+		}
+
+		/// <summary>Writes the item to the request's own writer, under all the ones called since.</summary>
+		public void NotifyTopOperation(FeedElement item)
+		{
+			object[] stack = operations.ToArray();
+			((DateBound)stack[stack.Length - 1]).WriteEntry(this, item);
+		}
 	}
 }

@@ -8,18 +8,18 @@ namespace Asn1Codec {
     /// mirorel:print nodes, and writes the finished tree out as code for a target builder.
     /// </summary>
     internal sealed class ScriptDocument : IItemSink, IMirorelPage {
-        void IItemSink.OnStartElement(string text) { this.FlushLine(text); }
-        void IItemSink.OnEndElement(string text) { this.OnText(text); }
-        void IItemSink.ReadInfoElement(string namespaceUri, string name, string qualifiedName, bool isEmpty) { this.OnEndTag(namespaceUri, name, qualifiedName, isEmpty); }
-        void IItemSink.OnText(string text) { this.OnProcessingInstruction(text); }
-        void IItemSink.OnIndexedValue(int code, string message) { this.OnError(code, message); }
-        void IItemSink.OnArrayValue(string name, string[] values) { this.OnEntityReference(name, values); }
-        void IItemSink.OnComment(string text) { this.AppendText(text); }
-        void IItemSink.OnProcessingInstruction(string text) { this.WriteComment(text); }
-        void IItemSink.OnDocType(string text) { this.WriteProcessing(text); }
-        void IItemSink.OnNamespaceDeclaration(string name, string value) { this.OnAttribute(name, value); }
-        void IItemSink.OnStartAttribute(string namespaceUri, string name, string qualifiedName, bool isEmpty) { this.OnBeginTag(namespaceUri, name, qualifiedName, isEmpty); }
-        void IItemSink.OnEndAttribute(string name, string value) { this.OnEntity(name, value); }
+        void IItemSink.OnStartElement(string text) { this.OnStartElement(text); }
+        void IItemSink.OnEndElement(string text) { this.OnEndElement(text); }
+        void IItemSink.ReadInfoElement(string namespaceUri, string name, string qualifiedName, bool isEmpty) { this.ReadInfoElement(namespaceUri, name, qualifiedName, isEmpty); }
+        void IItemSink.OnText(string text) { this.OnText(text); }
+        void IItemSink.OnIndexedValue(int code, string message) { this.OnIndexedValue(code, message); }
+        void IItemSink.OnArrayValue(string name, string[] values) { this.OnArrayValue(name, values); }
+        void IItemSink.OnComment(string text) { this.OnComment(text); }
+        void IItemSink.OnProcessingInstruction(string text) { this.OnProcessingInstruction(text); }
+        void IItemSink.OnDocType(string text) { this.OnDocType(text); }
+        void IItemSink.OnNamespaceDeclaration(string name, string value) { this.OnNamespaceDeclaration(name, value); }
+        void IItemSink.OnStartAttribute(string namespaceUri, string name, string qualifiedName, bool isEmpty) { this.OnStartAttribute(namespaceUri, name, qualifiedName, isEmpty); }
+        void IItemSink.OnEndAttribute(string name, string value) { this.OnEndAttribute(name, value); }
         public PathNode2 RootElement = null;
         public KeywordBase RootKeyWord = null;
         private string sourcePath = null;
@@ -68,12 +68,12 @@ namespace Asn1Codec {
         public void ExecMIROREL(RequestContext c) {
             try {
                 if (sourcePath != null)
-                    c.resultStack.K(sourcePath);
+                    c.resultStack.Push(sourcePath);
                 if (RootKeyWord != null)
-                    RootKeyWord.yL(c);
+                    RootKeyWord.Execute(c);
             } finally {
                 if (sourcePath != null)
-                    c.resultStack.L();
+                    c.resultStack.Pop();
             }
         }
 
@@ -403,7 +403,7 @@ namespace Asn1Codec {
                 this.sourcePath = s;
 
                 this.parser = new XmlParser(this, this);
-                parser.h(this.strict);
+                parser.SetDocumentFlag(this.strict);
                 parser.SetBuildDomFlag(true);
 
                 if (script == null)

@@ -1,7 +1,7 @@
 namespace Asn1Codec
 {
 	/// <summary>The output settings of a request, as its @ switches and its host set them.</summary>
-	internal sealed class SessionOptions
+	internal sealed partial class SessionOptions
 	{
 		/// <summary>The output format: console, html, json, jsonp, rss, atom, csv, infocon, ...</summary>
 		public string o = null;

@@ -188,6 +188,11 @@ namespace Asn1Codec
 
 		internal string emptyText;
 
+		/// <summary>The line count and position before a script's own text, after the lines put ahead of it; error lines are counted from there.</summary>
+		internal int uX;
+
+		internal int uG;
+
 		/// <summary>
 		///  When set, only tags starting with this text are parsed as markup.</summary>
 		private string allowedXPath;

@@ -31,7 +31,7 @@ namespace Asn1Codec {
         /// </summary>
         public KeywordBase(PathNode2 node) {
             element = node;
-            ArrayListEnumerator attributes = (ArrayListEnumerator)node.conditions.N();
+            ArrayListEnumerator attributes = (ArrayListEnumerator)node.conditions.CreateCursor();
             while (attributes.HasNext()) {
                 SettingEntry attribute = (SettingEntry)attributes.Next();
                 string name = attribute.GetKey();
