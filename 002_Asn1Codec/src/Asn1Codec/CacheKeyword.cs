@@ -53,7 +53,7 @@ namespace Asn1Codec
 
 			// store the XmlTransform
 			this.xmlTR = xmlTR;
-			sourcePath = xmlTR.owner.bkn;
+			sourcePath = xmlTR.owner.xmlDeclaration;
 
 			SessionHelper.CreateKeyword(xmlTR.GetParent());
 			if (string.Equals(xmlTR.GetParent().GetNamespaceValue(), "script", StringComparison.OrdinalIgnoreCase) == false) {

@@ -178,7 +178,7 @@ namespace Asn1Codec
             statement.errorItem.SetAttribute("_message", message);
             statement.errorItem.SetAttribute("_code", QuotedPrintableDecoder.GetCode<MIRORELException>(exception, 'O', 24));
             statement.errorItem.SetAttribute("_details", QuotedPrintableDecoder.GetCode<MIRORELException>(exception, '\u0012', 74));
-            statement.errorItem.SetParentItem(current);
+            statement.errorItem.RemoveChild(current);
             context.PushInput(statement.errorItem);
             return true;
         }
@@ -191,8 +191,8 @@ namespace Asn1Codec
         public static void FinishCatch(CatchStatement statement, RequestContext context)
         {
             context.PopResultItem();
-            statement.errorItem.SetParent((FeedElement)null);
-            statement.errorItem.Clear();
+            statement.errorItem.ValidateChildren();
+            statement.errorItem.RemoveAttribute("*");
         }
 
         /// <summary>

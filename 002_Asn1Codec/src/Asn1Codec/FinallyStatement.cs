@@ -36,7 +36,7 @@ namespace Asn1Codec {
                 ElementBase mapperToRun = (ElementBase)n.tag;
                 // Children with no tag are skipped, both when running and when writing code.
                 if (mapperToRun != null)
-                    mapperToRun.ExecuteChildren(c);
+                    mapperToRun.Execute(c);
             }
         }
 
@@ -59,7 +59,7 @@ namespace Asn1Codec {
                 PathNode2 n = (PathNode2)cursor.Next();
                 ElementBase mapperToRun = (ElementBase)n.tag;
                 if (mapperToRun != null)
-                    mapperToRun.WriteChildren(c);
+                    mapperToRun.Compile(c);
             }
         }
     }

@@ -29,23 +29,23 @@ namespace Asn1Codec
 				SettingEntry attribute = (SettingEntry)attributes.Next();
 				string name = attribute.GetKey();
 				string attrValue = attribute.GetValue();
-				if (unauth_rst.StringsEqual(name, "item", 135, 250))
+				if (unauth_rst.StringsEqual<string, string>(name, "item", 135, 250))
 				{
 					item = attrValue;
 				}
-				else if (unauth_rst.StringsEqual(name, "attr", 98, 31))
+				else if (unauth_rst.StringsEqual<string, string>(name, "attr", 98, 31))
 				{
 					attr = attrValue;
 				}
-				else if (unauth_rst.StringsEqual(name, "value", 426, 471))
+				else if (unauth_rst.StringsEqual<string, string>(name, "value", 426, 471))
 				{
 					value = attrValue;
 				}
-				else if (unauth_rst.StringsEqual(name, "ns", 519, 634))
+				else if (unauth_rst.StringsEqual<string, string>(name, "ns", 519, 634))
 				{
 					ns = attrValue;
 				}
-				else if (unauth_rst.StringsEqual(name, "copyfrom", 211, 174))
+				else if (unauth_rst.StringsEqual<string, string>(name, "copyfrom", 211, 174))
 				{
 					copyFrom = attrValue;
 				}
@@ -111,11 +111,11 @@ namespace Asn1Codec
 				if (dotIndex != -1)
 				{
 					FeedElement item = context.CreateNamedItem(ByteConverter.Substring(attr, 0, dotIndex)) as FeedElement;
-					item.SetAttr(ByteConverter.SubstringFrom(attr, dotIndex + 1), value);
+					item.SetAttribute(ByteConverter.SubstringFrom(attr, dotIndex + 1), value);
 				}
 				else
 				{
-					target.SetAttr(attr, value);
+					target.SetAttribute(attr, value);
 				}
 			}
 
@@ -209,10 +209,10 @@ namespace Asn1Codec
 					ElementBase element = (ElementBase)child.tag;
 					if (element != null)
 					{
-						element.Generate(builder);
+						element.Compile(builder);
 					}
 				}
-				ValueHelper2 streamVal = new ValueHelper2();
+				TextHolder streamVal = new TextHolder();
 				streamVal.Text = "streamVal";
 				builder.Write("String streamVal = Utilities.getString(memStream.toByteArray())").EndStatement();
 				builder.Write("MIRORELSetcKeyWord").Write(".Exec(");

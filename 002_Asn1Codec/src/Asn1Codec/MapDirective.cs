@@ -146,7 +146,7 @@ internal sealed class MapDirective : ElementBase
         // attribute name from the source star on, e.g. "in:foo" becomes "out:foo".
         if (destinationStar == -1)
           throw new SourceSyntaxException("mirorel:map", "If the source maps to more than one attribute, the destination cannot be a single attribute.", c.scope.Tag);
-        object attributes = ((FeedElement) input).FindAttributes(source);
+        object attributes = ((FeedElement) input).SelectItems(source, true);
         for (int index = 0; index < ((ObjectStack2) attributes).GetCount(); ++index)
         {
           string name = "";

@@ -170,7 +170,7 @@ namespace Asn1Codec {
 
 			this.content.Append(this.context.Target.textBuffer);
 
-			object f = this.context.Target.conditions.N();
+			object f = this.context.Target.conditions.CreateCursor();
 			while ((f as ArrayListEnumerator).HasNext()) {
 				object a = (SettingEntry) (f as ArrayListEnumerator).Next();
 				object c = (a as SettingEntry).GetKey();
@@ -288,15 +288,15 @@ namespace Asn1Codec {
 					", ");
 				_o_cs.WriteContextVariable().Write(")").EndStatement();
 			} else {
-				object _o_json = new ValueHelper2();
-				(_o_json as ValueHelper2).Text = _o_cs.DeclareVariable("buffer");
+				object _o_json = new TextHolder();
+				(_o_json as TextHolder).Text = _o_cs.DeclareVariable("buffer");
 
 				_o_cs.Write("String ")
-					.Write(((ValueHelper2) _o_json).Text)
+					.Write(((TextHolder) _o_json).Text)
 					.Write(" = \"\"").EndStatement();
 
 				for (int i = 0; i < this.content.Length; i += 32768) {
-					_o_cs.Write((_o_json as ValueHelper2).Text).Write(
+					_o_cs.Write((_o_json as TextHolder).Text).Write(
 						" += ").WriteStringLiteral(ByteConverter.SubstringOfBuilder(this.content, i,
 						MelmeTro.help.odata.pg_apiformathtml_rst.MinimumOf(this.content.Length, i + 32768, 283, 'ħ')
 						)).EndStatement();
@@ -305,7 +305,7 @@ namespace Asn1Codec {
 				_o_cs.Write("MIRORELPrintKeyWord.Exec(");
 
 				_o_cs.WriteConstructorCall("MIRORELPrintKeyWord", new object[] {
-					(_o_json as ValueHelper2), this.literalOutput, this.printToFeed })
+					(_o_json as TextHolder), this.literalOutput, this.printToFeed })
 					.Write(
 					", ");
 				_o_cs.WriteContextVariable().Write(")").EndStatement();

@@ -218,7 +218,7 @@ namespace Asn1Codec
           ElementBase childElement = (ElementBase)child.tag;
           if ((childElement != null))
           {
-            childElement.Emit(context);
+            childElement.Execute(context);
           }
         }
       }
@@ -295,7 +295,7 @@ namespace Asn1Codec
           ElementBase childElement = (ElementBase)child.tag;
           if ((childElement != null))
           {
-            childElement.Serialize(builder);
+            childElement.Compile(builder);
           }
         }
         builder.Outdent().Write("}").NewLine();

@@ -56,7 +56,7 @@ namespace Asn1Codec {
 			string cols = "";
 
 			if (tableschema != null) {
-				ObjectStack2 tcols = (ObjectStack2)tableschema.P("*");
+				ObjectStack2 tcols = (ObjectStack2)tableschema.SelectItems("*", false);
 
 				tcols.Sort();
 
@@ -78,7 +78,7 @@ namespace Asn1Codec {
 								cols = cols + ",";
 							}
 
-							string commandValue = tableschema.w(attrName, j) as string;
+							string commandValue = tableschema.GetValueAt(attrName, j) as string;
 							if (commandValue == null) {
 								commandValue = "";
 							}
@@ -99,7 +99,7 @@ namespace Asn1Codec {
 			}
 			ObjectStack2 arrayList = new ObjectStack2();
 
-			ArrayListEnumerator enumerator1 = (ArrayListEnumerator)ctx.GetItemTable().h();
+			ArrayListEnumerator enumerator1 = (ArrayListEnumerator)ctx.GetItemTable().GetKeyList();
 			for (; enumerator1.HasNext(); )
 			{
 				string obj = (string)enumerator1.Next();
@@ -157,7 +157,7 @@ namespace Asn1Codec {
 				string t = Utilities2.NormalizeSlashes(Utilities2.ToUrlText(script.U()));
 				val = t;
 				if (ContextHolder.J() is WebContext) {
-					string r = Utilities2.NormalizeSlashes(ctx.output.T);
+					string r = Utilities2.NormalizeSlashes(ctx.output.Audience);
 					// Under a web context the script path is shown relative to the application
 					// root when it contains the root path and is longer than it, e.g. root "/app/"
 					// and script "/app/x/y.mirorel" become "~/x/y.mirorel"; otherwise the full path is
@@ -438,7 +438,7 @@ namespace Asn1Codec {
 				}
 				else if (tok == 4) {
                     MIRORELFeedFormatter f = (function == null ? MIROREL_FeedItemToString_Formatter : (MIRORELFeedFormatter)s.GetFeedFormatter(function));
-                    ObjectStack2 rowset = (ObjectStack2)s.items.J(c.GetValue(name));
+                    ObjectStack2 rowset = (ObjectStack2)s.globals.Get(c.GetValue(name));
 
                     // An empty rowset is an error rather than empty output, because FeedStart
                     // needs a first row.
