@@ -366,7 +366,7 @@ internal sealed class ThrowElement : ElementBase
                 object f = (PathNode2)(e as ArrayListEnumerator).Next();
                 object h = (ElementBase)(f as PathNode2).tag;
                 if ((h as ElementBase) != null) {
-                    (h as ElementBase).Execute(c);
+                    (h as ElementBase).Compile(c);
                 }
             }
             // The emitted Java mirrors Execute: a non-MIRORELException is wrapped with the code

@@ -231,7 +231,7 @@ namespace Asn1Codec
 						cacheStream = tee;
 						x.SetBuffer(tee);
 					} catch(System.Exception eA) {
-						x.config.x("Could not open the cache file " + cachedFile + ".", eA);
+						x.config.LogException("Could not open the cache file " + cachedFile + ".", eA);
 					}
 				}
 			}
@@ -322,7 +322,7 @@ namespace Asn1Codec
 							cacheStream = tee;
 							x.SetBuffer(tee);
 					  } catch(System.Exception eA) {
-				      x.config.x("Could not open the cache file " + cachedFile + ".", eA);
+				      x.config.LogException("Could not open the cache file " + cachedFile + ".", eA);
 						}
 			    }
 			  }
@@ -331,7 +331,7 @@ namespace Asn1Codec
 
 		private long checkDirDependency(string fileName, FileService fs, long lastMod, bool doRecurse) {
 			long lastModAbsolute = lastMod;
-			object fileType = fs.nI(fileName, "");
+			object fileType = fs.ReadText(fileName, "");
 			if (string.Equals((string) (fileType), "file", StringComparison.OrdinalIgnoreCase) == true) {
 				long fileMod = fs.GetLastModified(fileName);
 				if (fileMod > lastModAbsolute) {
@@ -339,7 +339,7 @@ namespace Asn1Codec
 				}
 			} else {
 				if ((string.Equals((string) (fileType), "dir", StringComparison.OrdinalIgnoreCase) == true) && (doRecurse == true)) {
-					object files = fs.t(fileName, "*", "");
+					object files = fs.ListFiles(fileName, "*", "");
 					if ((files as ServerInfo[]) != null) {
 						for (int i = 0; i < ((ServerInfo[]) (files)).Length; ++i) {
 							// Only one level is scanned: files inside a dependency directory are
@@ -388,7 +388,7 @@ namespace Asn1Codec
 				ss = (OutputStream) fs.Open(cachedFile, "r", false);
 				int charsRead = 0;
 				while((charsRead = ss.j(pJ)) != -1) {
-					x.GetBuffer().A(pJ, 0, charsRead);
+					x.GetBuffer().Write(pJ, 0, charsRead);
 				}
 
 				cached = true;
@@ -526,7 +526,7 @@ namespace Asn1Codec
 					cacheStream.CloseCache();
 				}
 			} catch(System.Exception lH) {
-				x.config.x("Could not write to the cache.", ((System.Exception) (lH)));
+				x.config.LogException("Could not write to the cache.", ((System.Exception) (lH)));
 				}
 		}
 

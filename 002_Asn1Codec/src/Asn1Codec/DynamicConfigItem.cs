@@ -149,7 +149,7 @@ namespace Asn1Codec {
 
 	public override string ResolveValue(string name, bool resolve) {
             // With no session there is no request to read, so every attribute reads as absent.
-            return ((Session == null) ? null : (Session.GetRequest().Xj(name) as string));
+            return ((Session == null) ? null : (Session.GetRequest().GetHeader(name) as string));
         }
 
         public override ObjectStack2 SelectItems(string pattern, bool resolve) {
@@ -161,7 +161,7 @@ namespace Asn1Codec {
             }
 
             if (Session != null) {
-                foreach (string header in (string[])Session.GetRequest().XG()) {
+                foreach (string header in (string[])Session.GetRequest().GetAllHeaderNames()) {
                     // A header is listed only if it matches both the caller's pattern and this
                     // item's NameFilter.
                     if (WildcardMatcher.MatchPattern(header, pattern) && WildcardMatcher.MatchPattern(header, this.NameFilter)) {
@@ -177,12 +177,12 @@ namespace Asn1Codec {
         public override void SetAttribute(string name, string value) {
             // Setting content-type also sets the output's content type, as well as writing the
             // response header below.
-            if (MelmeTro.unauth_rst.StringsEqual(MelmeTro.includes.infoModal_rst.GetPathPart(name, 587, 636), "content-type", 364, 273)) {
-                holder.Source.output.P = value;
+            if (MelmeTro.unauth_rst.StringsEqual<string, string>(MelmeTro.includes.infoModal_rst.GetPathPart<string>(name, 587, 636), "content-type", 364, 273)) {
+                holder.Source.output.ProxyPassword = value;
             }
 
             if (Session != null) {
-                Session.GetResponse().Au(name, value);
+                Session.GetResponse().AddHeader(name, value);
             }
         }
     }

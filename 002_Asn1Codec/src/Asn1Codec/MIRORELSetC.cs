@@ -5,7 +5,7 @@ namespace Asn1Codec
 	/// <summary>
 	/// Sets an attribute, namespace or copy of an item.
 	/// </summary>
-	internal class SetElement : ElementBase
+	internal partial class SetElement : ElementBase
 	{
 		void ElementBase.Compile(CodeBuilder builder) { this.Generate(builder); }
 		private FormatParser mAttr;
