@@ -5,7 +5,7 @@ namespace Asn1Codec{
 /// <summary>
 /// Orders columns by ascending ordinal for sorting view columns.
 /// </summary>
-internal sealed class ColumnOrdinalComparer : IComparer<ColumnInfo> {
+internal sealed partial class ColumnOrdinalComparer : IComparer<ColumnInfo> {
 /// <summary>
 /// Compare columns based on ordinal.
 /// </summary>

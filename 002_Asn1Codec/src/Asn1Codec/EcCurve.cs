@@ -5,7 +5,7 @@ namespace Asn1Codec
     /// <summary>
     /// Curve over a field with coefficients a and b and an optional seed.
     /// </summary>
-    internal sealed class EcCurve
+    internal sealed partial class EcCurve
     {
         private ICountNode field;
         private BigNumber a;

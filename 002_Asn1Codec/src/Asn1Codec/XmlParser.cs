@@ -412,12 +412,12 @@ namespace Asn1Codec
 			{
 				EvdeFen.Functions.SIGN.AddToList<ArrayList, object>(namespaceList, ns, 1020, 'Ϫ');
 			}
-			if (ArrayCopyHelper.i(nameTable) > 0)
+			if (nameTable.GetCount() > 0)
 			{
-				IEnumerator keys = (IEnumerator)ArrayCopyHelper.v(nameTable);
+				IEnumerator keys = (IEnumerator)ArrayCopyHelper.GetKeys(nameTable);
 				while (keys.MoveNext())
 				{
-					XmlName name = (XmlName)ArrayCopyHelper.c(nameTable, (string)keys.Current);
+					XmlName name = (XmlName)ArrayCopyHelper.GetValue(nameTable, (string)keys.Current);
 					if (MelmeTro.unauth_rst.StringsEqual<string, string>(name.Prefix, prefix, 297, 340) && MelmeTro.unauth_rst.StringsEqual<string, string>(name.NamespaceUri, "", 163, 222))
 					{
 						name.NamespaceUri = uri;
@@ -645,7 +645,7 @@ namespace Asn1Codec
 		{
 			try
 			{
-				TextReader reader = new StreamReader((Stream)stream, KeyStoreWrapper.GetEncoding<string>(((TextProcessorBase)this).GetCharset(), 293, 316));
+				TextReader reader = new StreamReader((Stream)stream, KeyStoreWrapper.GetEncoding<string>(((TextProcessorBase)this).GetCharset()));
 				char[] buffer = new char[4096];
 				int count;
 				while ((count = EvdeFen.Functions.RIGHT.ReadChars<TextReader>(reader, buffer, 0, buffer.Length, 181, 168)) > 0)
@@ -1673,7 +1673,7 @@ namespace Asn1Codec
 
 		private XmlName LookupName(string tag)
 		{
-			return (XmlName)ArrayCopyHelper.c(nameTable, tag);
+			return (XmlName)ArrayCopyHelper.GetValue(nameTable, tag);
 		}
 
 		/// <summary>
@@ -1685,14 +1685,14 @@ namespace Asn1Codec
 			{
 				key = MessageFormatter.y<string, string, string>(key, ":", namespaceUri, '·', 155);
 			}
-			XmlName name = (XmlName)ArrayCopyHelper.c(nameTable, key);
+			XmlName name = (XmlName)ArrayCopyHelper.GetValue(nameTable, key);
 			if (name == null)
 			{
 				name = new XmlName(prefix, localName, namespaceUri, tag);
-				ArrayCopyHelper.F(nameTable, key, name);
+				nameTable.Put(key, name);
 				if (namespaceUri != null && ValueHelper.MeasureStringLength<string>(namespaceUri, 173, 184) > 0)
 				{
-					ArrayCopyHelper.F(nameTable, tag, name);
+					nameTable.Put(tag, name);
 				}
 			}
 			return name;
