@@ -6,7 +6,7 @@ namespace Asn1Codec
 	/// Describes one signature reference: base path, ID, digest method, transform list and
 	/// inclusive namespaces; defaults come from ResetDefaults.
 	/// </summary>
-	internal sealed class SignatureInfoBuilder : ICloneable
+	internal sealed partial class SignatureInfoBuilder : ICloneable
 	{
 		private ByteBuffer3 basePath;
 		private ByteBuffer3 referenceId;

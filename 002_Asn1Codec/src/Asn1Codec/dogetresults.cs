@@ -746,7 +746,7 @@ namespace Asn1Codec
 	/// <summary>
 	/// Represents a class that retrieves data for resultset metadata methods.
 	/// </summary>
-	internal abstract class RecordMapper
+	internal abstract partial class RecordMapper
 	{
 		public abstract FieldDescriptor[] GetFields();
 		public abstract ObjectStack2 GetValues(object record);

@@ -5,7 +5,7 @@ using MelmeTro;
 using Asn1Codec;
 
 namespace MelmeTro.Formatters {
-  public class degrees : function, MIRORELFormatter {
+  public partial class degrees : function, MIRORELFormatter {
     public string Info() {
         string info = "<mirorel:info title='DEGREES ( numeric_expression )' desc='Returns the angle in degrees for the angle specified in radians.'>"+
           "<ns prefix=SqlMath        name=http://www.melmetro.com/formatters/string />" +
