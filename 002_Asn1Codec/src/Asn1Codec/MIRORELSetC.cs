@@ -149,7 +149,7 @@ namespace Asn1Codec
 				OutputStream curStream = null;
 				try
 				{
-					ContextState memStream = new ContextState();
+					OutputStream memStream = new OutputStream();
 					curStream = context.GetBuffer();
 					context.SetBuffer(memStream);
 

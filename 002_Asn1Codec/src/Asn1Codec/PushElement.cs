@@ -116,11 +116,11 @@ namespace Asn1Codec
         object previous = null;
         try
         {
-          ContextState capture = new ContextState();
+          OutputStream capture = new OutputStream();
           previous = context.GetBuffer();
           context.SetBuffer(capture);
           element.WriteChildren(context);
-          byte[] bytes = capture.O();
+          byte[] bytes = capture.ToArray();
           if (bytes.Length > 0)
           {
             // Captured bytes are also passed on to the enclosing buffer when it is an
