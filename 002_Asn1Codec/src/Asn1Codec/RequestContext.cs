@@ -422,6 +422,39 @@ namespace Asn1Codec
 			return item;
 		}
 
+		/// <summary>
+		/// Calls a static function of the request's types with text arguments; a function whose first
+		/// parameter is a MIRORELContext gets the request's context there.
+		/// </summary>
+		public object InvokeFunction(string className, string functionName, string[] args)
+		{
+			object result = null;
+			try
+			{
+				System.Reflection.MethodInfo method = registry.GetFunction(className, functionName, args, this);
+				System.Reflection.ParameterInfo[] parameters = method.GetParameters();
+				object[] arguments = new object[parameters.Length];
+				int offset = 0;
+				if (parameters.Length >= 1 && parameters[0].ParameterType == typeof(MIRORELContext))
+				{
+					arguments[0] = new OperationContext(this);
+					offset = 1;
+				}
+				Array.Copy(args, 0, arguments, offset, args.Length);
+				result = method.Invoke(null, arguments);
+			}
+			catch (Exception ex)
+			{
+				string message = "Execute '" + className + "." + functionName + "' function failed: " + MimeCodecException.GetExceptionText(ex);
+				if (ex.InnerException != null)
+				{
+					message = message + " " + MimeCodecException.GetExceptionText(ex.InnerException);
+				}
+				throw new MIRORELException("mirorel:invoke_function", message);
+			}
+			return result;
+		}
+
 		/// <summary>Writes the item to the writer on top of the operation stack.</summary>
 		public void NotifyOperation(FeedElement item)
 		{
