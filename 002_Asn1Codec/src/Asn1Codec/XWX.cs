@@ -8,19 +8,12 @@ namespace Asn1Codec {
     /// Base listener whose two callbacks do nothing, so a subclass overrides only the reports it
     /// wants.
     /// </summary>
-    public abstract class SymmetricCipherBase2 : CipherListener {
+    public abstract partial class SymmetricCipherBase2 : CipherListener {
 		public virtual void OnStatusReport(int statusCode, string description) { }
 
 		public virtual void OnCountReport(long bytesTransferred, int percentDone) { }
 
 		protected SymmetricCipherBase2() { }
-
-		/// <summary>
-		/// seed and key are not used; the reader is closed and nothing else happens.
-		/// </summary>
-		internal static void CloseReader<T0>(T0 reader, char seed, short key) where T0 : TextReader {
-			reader.Close();
-		}
 
 		/// <summary>
 		/// Only certContext, propertyId, data and dataLength reach
