@@ -41,6 +41,9 @@ namespace Asn1Codec
 		private Stack metas = new Stack();
 		private Stack operations = new Stack();
 
+		/// <summary>Copied from the calling request when a script runs in a request of its own.</summary>
+		public bool isClosed = false;
+
 		public RequestContext(MirorelRequestHandler host, DateBound callback, OutputStream input, OutputStream output)
 		{
 			this.host = host;
@@ -194,6 +197,12 @@ namespace Asn1Codec
 			{
 				return null;
 			}
+		}
+
+		/// <summary>A compiled script page found by its class name in the request's types.</summary>
+		public IMirorelPage GetWriterFor(string className)
+		{
+			return registry.GetCompiledScript(className, this);
 		}
 
 		/// <summary>The host's services, one new instance a call.</summary>
