@@ -468,7 +468,7 @@ internal sealed class UnsetElement : ElementBase
                 // before any attribute is removed.
                 if (l as XmlNamespaceDeclaration != null)
                 {
-                    (h as FeedElement).Aj((l as XmlNamespaceDeclaration).Prefix, (l as XmlNamespaceDeclaration).NamespaceUri);
+                    (h as FeedElement).RemoveAttributeEntry((l as XmlNamespaceDeclaration).Prefix, (l as XmlNamespaceDeclaration).NamespaceUri);
                 }
                 else
                 {

@@ -122,7 +122,7 @@ namespace Asn1Codec
 			if (set.mNs != null)
 			{
 				XmlNamespaceDeclaration ns = new XmlNamespaceDeclaration(set.mNs.Render(context));
-				target.AddNamespace(ns.Prefix, ns.NamespaceUri);
+				target.AddAttributeEntry(ns.Prefix, ns.NamespaceUri);
 			}
 
 			if (set.mCopyFrom != null)
