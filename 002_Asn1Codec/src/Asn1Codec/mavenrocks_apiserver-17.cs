@@ -10,7 +10,7 @@ using MelmeTro;
 
 namespace Asn1Codec
 {
-	internal class AsnIntegerEncoder : BerReader
+	internal partial class AsnIntegerEncoder : BerReader
 	{
 		private const int MaxLength = 4;
 

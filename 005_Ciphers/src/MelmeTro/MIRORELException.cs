@@ -6,10 +6,10 @@ namespace MelmeTro
   /// The error every operation, script and engine call raises: a code (such as "file:read"),
   /// a message, and optional details.
   /// </summary>
-  public class MIRORELException : Exception
+  public partial class MIRORELException : Exception
   {
     private readonly string code;
-    private readonly string details;
+    private string details;
 
     public MIRORELException(string code, string message) : base(message)
     {
