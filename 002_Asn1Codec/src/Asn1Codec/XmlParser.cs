@@ -184,8 +184,10 @@ namespace Asn1Codec
 
 		internal int lastColumn;
 
+		/// <summary>The file the parsed script comes from; "string-data" for text given as a string.</summary>
 		internal string xmlDeclaration;
 
+		/// <summary>The folder of the parsed script, against which its relative paths resolve.</summary>
 		internal string emptyText;
 
 		/// <summary>The line count and position before a script's own text, after the lines put ahead of it; error lines are counted from there.</summary>
