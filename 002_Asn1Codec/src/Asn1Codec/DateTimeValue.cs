@@ -1,5 +1,5 @@
 using Microsoft.Win32;
-using MelmeTro.ApiOps.GetProviderTables;
+using static MelmeTro.ApiOps.GetProviderTables;
 using System;
 using System.Globalization;
 using System.Text.RegularExpressions;

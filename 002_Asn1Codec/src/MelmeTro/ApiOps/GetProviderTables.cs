@@ -4,7 +4,7 @@ using Asn1Codec;
 
 namespace MelmeTro.ApiOps
 {
-public class GetProviderTables : ConnectionBase3, MIRORELOperation
+public partial class GetProviderTables : ConnectionBase3, MIRORELOperation
 {
 	public string Info()
 	{
@@ -14,15 +14,6 @@ public class GetProviderTables : ConnectionBase3, MIRORELOperation
 	public void Exec(MIRORELContext ctx)
 	{
 		CallStackKeeper.GetTables(this, ctx);
-	}
-
-	internal sealed class TimestampHolder
-	{
-		internal DateTime Timestamp;
-
-		internal TimestampHolder()
-		{
-		}
 	}
 
 	internal sealed class TableDescriptor
