@@ -13,10 +13,10 @@ namespace Asn1Codec {
             state.O = null;
             state.kjj = null;
             node = m;
-            IEnumerable attributes = node.owner.bko;
+            IEnumerable attributes = node.owner.emptyText;
             state.kjj = attributes as string;
 
-            ArrayListEnumerator iter = (ArrayListEnumerator)node.conditions.N();
+            ArrayListEnumerator iter = (ArrayListEnumerator)node.conditions.CreateCursor();
             var resolvelocal = false;
             while (iter.HasNext()) {
                 var current = (SettingEntry)iter.Next();
@@ -175,9 +175,9 @@ namespace Asn1Codec {
 
                         // A failure while looking up a precompiled writer is swallowed so the
                         // script falls back to parsing from source.
-                        if (scriptProcess.GetWriter().AC(key, 5) != null) {
+                        if (scriptProcess.GetWriter().ResolveType(key, 5) != null) {
                             sol = scriptProcess.GetWriterFor(key);
-                            SSF.h(scriptProcess, sol, state.kjj, pathName);
+                            CompiledPage.SetLocation(scriptProcess, sol, state.kjj, pathName);
                         }
                     } catch (MIRORELException) {
                     }
