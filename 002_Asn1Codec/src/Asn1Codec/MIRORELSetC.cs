@@ -5,7 +5,7 @@ namespace Asn1Codec
 	/// <summary>
 	/// Sets an attribute, namespace or copy of an item.
 	/// </summary>
-	internal class SetElement : ElementBase
+	internal partial class SetElement : ElementBase
 	{
 		void ElementBase.Compile(CodeBuilder builder) { this.Generate(builder); }
 		private FormatParser mAttr;
@@ -29,23 +29,23 @@ namespace Asn1Codec
 				SettingEntry attribute = (SettingEntry)attributes.Next();
 				string name = attribute.GetKey();
 				string attrValue = attribute.GetValue();
-				if (unauth_rst.StringsEqual(name, "item", 135, 250))
+				if (unauth_rst.StringsEqual<string, string>(name, "item", 135, 250))
 				{
 					item = attrValue;
 				}
-				else if (unauth_rst.StringsEqual(name, "attr", 98, 31))
+				else if (unauth_rst.StringsEqual<string, string>(name, "attr", 98, 31))
 				{
 					attr = attrValue;
 				}
-				else if (unauth_rst.StringsEqual(name, "value", 426, 471))
+				else if (unauth_rst.StringsEqual<string, string>(name, "value", 426, 471))
 				{
 					value = attrValue;
 				}
-				else if (unauth_rst.StringsEqual(name, "ns", 519, 634))
+				else if (unauth_rst.StringsEqual<string, string>(name, "ns", 519, 634))
 				{
 					ns = attrValue;
 				}
-				else if (unauth_rst.StringsEqual(name, "copyfrom", 211, 174))
+				else if (unauth_rst.StringsEqual<string, string>(name, "copyfrom", 211, 174))
 				{
 					copyFrom = attrValue;
 				}
@@ -111,18 +111,18 @@ namespace Asn1Codec
 				if (dotIndex != -1)
 				{
 					FeedElement item = context.CreateNamedItem(ByteConverter.Substring(attr, 0, dotIndex)) as FeedElement;
-					item.SetAttr(ByteConverter.SubstringFrom(attr, dotIndex + 1), value);
+					item.SetAttribute(ByteConverter.SubstringFrom(attr, dotIndex + 1), value);
 				}
 				else
 				{
-					target.SetAttr(attr, value);
+					target.SetAttribute(attr, value);
 				}
 			}
 
 			if (set.mNs != null)
 			{
 				XmlNamespaceDeclaration ns = new XmlNamespaceDeclaration(set.mNs.Render(context));
-				target.AddNamespace(ns.Prefix, ns.NamespaceUri);
+				target.AddAttributeEntry(ns.Prefix, ns.NamespaceUri);
 			}
 
 			if (set.mCopyFrom != null)
@@ -149,7 +149,7 @@ namespace Asn1Codec
 				OutputStream curStream = null;
 				try
 				{
-					ContextState memStream = new ContextState();
+					OutputStream memStream = new OutputStream();
 					curStream = context.GetBuffer();
 					context.SetBuffer(memStream);
 
@@ -209,10 +209,10 @@ namespace Asn1Codec
 					ElementBase element = (ElementBase)child.tag;
 					if (element != null)
 					{
-						element.Generate(builder);
+						element.Compile(builder);
 					}
 				}
-				ValueHelper2 streamVal = new ValueHelper2();
+				TextHolder streamVal = new TextHolder();
 				streamVal.Text = "streamVal";
 				builder.Write("String streamVal = Utilities.getString(memStream.toByteArray())").EndStatement();
 				builder.Write("MIRORELSetcKeyWord").Write(".Exec(");

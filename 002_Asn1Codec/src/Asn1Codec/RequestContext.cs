@@ -11,7 +11,7 @@ namespace Asn1Codec
 	/// stream, the base directories and the request's objects. Operations see it through
 	/// OperationContext.
 	/// </summary>
-	internal sealed class RequestContext
+	internal sealed partial class RequestContext
 	{
 		public const string InputItemName = "_input";
 		public const string MetaItemName = "_meta";
@@ -422,6 +422,82 @@ namespace Asn1Codec
 				else
 					input.RemoveAttribute(name);
 			}
+		}
+
+		/// <summary>The item of that name, or null where there is none or the name is no item name.</summary>
+		public FeedElement TryFindItem(string name)
+		{
+			try
+			{
+				return FindItem(Utilities2.ToItemName(name));
+			}
+			catch (MIRORELException)
+			{
+				return null;
+			}
+		}
+
+		/// <summary>A user item: names starting with '_' belong to the runtime's own items.</summary>
+		public FeedElement CreateNamedItem(string name)
+		{
+			string key = Utilities2.ToItemName(name);
+			FeedElement item = FindItem(key);
+			if (item == null)
+			{
+				if (key[0] == '_')
+				{
+					throw new MIRORELException("mirorel:create_item", "Item names starting with the character '_' are reserved for internal items.Such items cannot be created.  Item name \"" + key + "\".");
+				}
+				item = new FeedElement(key);
+				itemTable[key.ToLower()] = item;
+			}
+			return item;
+		}
+
+		/// <summary>
+		/// Calls a static function of the request's types with text arguments; a function whose first
+		/// parameter is a MIRORELContext gets the request's context there.
+		/// </summary>
+		public object InvokeFunction(string className, string functionName, string[] args)
+		{
+			object result = null;
+			try
+			{
+				System.Reflection.MethodInfo method = registry.GetFunction(className, functionName, args, this);
+				System.Reflection.ParameterInfo[] parameters = method.GetParameters();
+				object[] arguments = new object[parameters.Length];
+				int offset = 0;
+				if (parameters.Length >= 1 && parameters[0].ParameterType == typeof(MIRORELContext))
+				{
+					arguments[0] = new OperationContext(this);
+					offset = 1;
+				}
+				Array.Copy(args, 0, arguments, offset, args.Length);
+				result = method.Invoke(null, arguments);
+			}
+			catch (Exception ex)
+			{
+				string message = "Execute '" + className + "." + functionName + "' function failed: " + MimeCodecException.GetExceptionText(ex);
+				if (ex.InnerException != null)
+				{
+					message = message + " " + MimeCodecException.GetExceptionText(ex.InnerException);
+				}
+				throw new MIRORELException("mirorel:invoke_function", message);
+			}
+			return result;
+		}
+
+		/// <summary>Writes the item to the writer on top of the operation stack.</summary>
+		public void NotifyOperation(FeedElement item)
+		{
+			((DateBound)operations.Peek()).WriteEntry(this, item);
+		}
+
+		/// <summary>Writes the item to the request's own writer, under all the ones called since.</summary>
+		public void NotifyTopOperation(FeedElement item)
+		{
+			object[] stack = operations.ToArray();
+			((DateBound)stack[stack.Length - 1]).WriteEntry(this, item);
 		}
 	}
 }
