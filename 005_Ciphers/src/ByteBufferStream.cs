@@ -61,58 +61,6 @@ namespace Ciphers {
 		}
 	}
 
-	internal sealed partial class HttpFileService: MelmeTro.MIRORELFileService {
-		private sealed partial class HttpRequestStream: Stream {
-			/// <summary>
-			/// Forces POST and opens the body stream at once, so the request headers must be set
-			/// before this.
-			/// </summary>
-			public HttpRequestStream(HttpWebRequest request) {
-				this.request = request;
-				this.request.Method = "POST";
-				requestStream = request.GetRequestStream();
-			}
-
-			protected override void Dispose(bool disposing) {
-				// The body is closed before the response is fetched; setting null keeps repeated
-				// Dispose calls from sending twice.
-				if ((disposing && requestStream != null)) {
-					requestStream.Close();
-					ExtendedCertificate.FetchResponse<WebRequest>(request, 799, 885);
-					requestStream = null;
-				}
-			}
-
-			public override int EndRead(IAsyncResult asyncResult) => requestStream.EndRead(asyncResult);
-
-			public override void EndWrite(IAsyncResult asyncResult) => requestStream.EndWrite(asyncResult);
-
-			public override void Flush() => requestStream.Flush();
-
-			public override int Read(byte[] buffer, int offset, int count) => requestStream.Read(buffer, offset, count);
-
-			public override int ReadByte() => requestStream.ReadByte();
-
-			public override long Seek(long offset, SeekOrigin origin) => requestStream.Seek(offset, origin);
-
-			public override void SetLength(long value) => requestStream.SetLength(value);
-
-			public override void Write(byte[] buffer, int offset, int count) => requestStream.Write(buffer, offset, count);
-
-			public override void WriteByte(byte value) => requestStream.WriteByte(value);
-
-			public override bool CanRead => requestStream.CanRead;
-
-			public override bool CanSeek => requestStream.CanSeek;
-
-			public override bool CanWrite => requestStream.CanWrite;
-
-			public override long Length => requestStream.Length;
-
-			public override long Position { get => requestStream.Position; set => requestStream.Position = value; }
-		}
-	}
-
 	internal sealed partial class AzureFileService: MelmeTro.MIRORELFileService {
 		private sealed partial class WrappedStream: Stream {
 			public WrappedStream(AzureFileService.StorageAccount account) {

@@ -448,7 +448,7 @@ namespace Ciphers {
             return System.Runtime.InteropServices.Marshal.ReadIntPtr(address);
         }
     }
-    internal sealed class ExtendedCertificate : Asn1Element {
+    internal sealed partial class ExtendedCertificate : Asn1Element {
         internal ExtendedCertificateInfo CertificateInfo = new ExtendedCertificateInfo();
         internal XmlElementReader Element = new XmlElementReader();
         internal CountSegment RawData = new CountSegment();

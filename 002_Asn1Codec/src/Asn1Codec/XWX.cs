@@ -576,7 +576,7 @@ namespace Asn1Codec {
   /// Second wrapper with the same surface as BlockCipher, over a SignStream engine. It offers no
   /// GCM mode, so mode code 6 is never named here and GetModeName throws for it.
   /// </summary>
-  public class SymmetricCipher2 : CipherEngineBaseAlt, IBlockCipher2, IDisposable {
+  public partial class SymmetricCipher2 : CipherEngineBaseAlt, IBlockCipher2, IDisposable {
       public const int
         ModeCbc = 0,
         ModeEcb = 1,
@@ -1030,19 +1030,6 @@ namespace Asn1Codec {
       }
     }
 
-      /// <summary>
-      /// Auto layout lets the runtime order these fields as it likes, so the struct must not be
-      /// passed to native code that expects a fixed layout.
-      /// </summary>
-      [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto)]
-      internal struct PendingState {
-        internal int Position;
-        internal string Key;
-        internal string Iv;
-        internal string Alias;
-        internal string Label;
-        internal bool Enabled;
-      }
   }
 
     /// <summary>
