@@ -3,7 +3,6 @@
 using System;
 using System.Text.RegularExpressions;
 using MelmeTro;
-using MelmeTro.Util;
 
 #endregion
 

@@ -3,7 +3,6 @@
 using System;
 using System.Data;
 using MelmeTro;
-using MelmeTro.Util;
 
 #endregion
 

@@ -5,7 +5,8 @@ namespace Asn1Codec {
 	/// mirorel:continue takes no attributes. Executing it unwinds by throwing BreakException after the
 	/// executor has been notified and the depth set from the node's flags.
 	/// </summary>
-	internal sealed class ContinueStatement : ControlFlowStatement {
+	internal sealed class ContinueStatement : ElementBase {
+		void ElementBase.Compile(CodeBuilder c) { this.GenerateCode(c); }
 
         private KeyDerivation2.Holder impl = new KeyDerivation2.Holder();
 

@@ -3,7 +3,6 @@
 using System;
 using System.Data;
 using MelmeTro;
-using MelmeTro.Util;
 
 #endregion
 
@@ -507,6 +506,6 @@ namespace Asn1Codec
             builder.WriteContextVariable().Write(")) {").NewLine().Indent();
         }
 
-        private static LruCache<string, bool> expressionCache = new LruCache<string, bool>();
+        private static SqlFunctions.LruCache<string, bool> expressionCache = new SqlFunctions.LruCache<string, bool>();
     }
 }

@@ -52,7 +52,7 @@ namespace EvdeFen.Sql
 	/// <summary>
 	/// ADD [COLUMN] [IF NOT EXISTS] definition, ...
 	/// </summary>
-	public class AddColumnAction : AlterTableAction
+	public partial class AddColumnAction : AlterTableAction
 	{
 		private readonly bool _ifNotExists;
 		private readonly bool _columnKeyword;
