@@ -133,7 +133,7 @@ internal sealed class MirorelRequestHandler {
 				string w = (string) q.Current;
 				object z = ArrayCopyHelper.GetValue(k, w as string);
 				if (Utilities2.ParseEndpoint(w) == null) {
-					w = StringUtil.QualifyName(w);
+					w = StringUtil.aF(w);
 				}
 				if (z is string) {
 					(n as FeedElement).SetAttribute(w, z as string);
