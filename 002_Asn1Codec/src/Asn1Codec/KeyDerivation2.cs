@@ -8,7 +8,7 @@ namespace Asn1Codec
 	/// Derives key material from a secret and seed with the legacy SSL and TLS expansion schemes;
 	/// output length always equals the requested length.
 	/// </summary>
-	internal sealed class KeyDerivation2
+	internal sealed partial class KeyDerivation2
 	{
 		public static byte[] DeriveWithKeyedHash(byte[] secret, byte[] seed, int length)
 		{
