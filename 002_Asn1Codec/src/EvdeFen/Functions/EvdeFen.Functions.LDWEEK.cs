@@ -7,7 +7,7 @@ using Asn1Codec;
 
 namespace EvdeFen.Functions
 {
-    public class LDWEEK : DbFunction
+    public partial class LDWEEK : DbFunction
     {
         /// <summary>
         /// Takes a date and an optional offset counted in whole weeks of seven days.
