@@ -5,7 +5,7 @@ using System.Runtime.InteropServices;
 using EvdeFen.Sql;
 
 namespace Asn1Codec {
-	public class BatchProcessor {
+	public partial class BatchProcessor {
 		public const string TempSuffix = "_TEMP";
 
 		// Logging strings
