@@ -32,6 +32,17 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void DnsLookupAsksTheServerForANameOutsideTheHostsFile()
+    {
+      // .ci/run starts dnsmasq on 127.0.0.1:5353 with this record and points WINNET_DNS_SERVER at it.
+      var rows = new List<Tuple<string, ArrayList>>();
+      CDNSAPIDLL.GetDNSRecords("melmetro.test", 1, (name, type, ttl, length, section, value, info, fields) =>
+        rows.Add(Tuple.Create(name, fields)));
+
+      Assert.Contains(rows, r => r.Item1 == "melmetro.test" && (string)r.Item2[0] == "127.0.0.2");
+    }
+
+    [Fact]
     public void DnsCacheTableCallbackGetsTextInsteadOfFieldList()
     {
       var values = new List<string>();

@@ -6,7 +6,8 @@
  * dnsapi:  DnsQuery_W, DnsRecordListFree, DnsFree, DnsGetCacheDataTable, DnsFlushResolverCache.
  *          Answers come, as on Windows, first from the hosts file (/etc/hosts, for A and AAAA
  *          unless DNS_QUERY_NO_HOSTS_FILE) and then from a wire query to the resolvers of
- *          /etc/resolv.conf (res_nquery). The client "cache" is the hosts file: it is what
+ *          /etc/resolv.conf (res_nquery), or of the one server the setting WINNET_DNS_SERVER
+ *          ("address" or "address:port", IPv4) names. The client "cache" is the hosts file: it is what
  *          DnsGetCacheDataTable lists and what DNS_QUERY_NO_WIRE_QUERY may answer from.
  *          Records are laid out as DNS_RECORDW (windns.h), strings in UTF-16.
  * icmp:    IcmpCreateFile, IcmpCloseHandle, IcmpSendEcho: an ICMP echo over an ICMP socket
@@ -285,6 +286,27 @@ static int wire_query(const char *name, uint16_t type, DnsRecord **head, DnsReco
 	memset(&st, 0, sizeof st);
 	if (res_ninit(&st) != 0)
 		return DNS_ERROR_RCODE_SERVER_FAILURE;
+	if (getenv("WINNET_DNS_SERVER") && *getenv("WINNET_DNS_SERVER")) {
+		const char *server = getenv("WINNET_DNS_SERVER"), *colon = strchr(server, ':');
+		size_t n = colon ? (size_t)(colon - server) : strlen(server);
+		char host[INET_ADDRSTRLEN];
+		struct sockaddr_in sa;
+		memset(&sa, 0, sizeof sa);
+		sa.sin_family = AF_INET;
+		sa.sin_port = htons(colon ? (uint16_t)atoi(colon + 1) : 53);
+		if (n >= sizeof host) {
+			res_nclose(&st);
+			return DNS_ERROR_RCODE_SERVER_FAILURE;
+		}
+		memcpy(host, server, n);
+		host[n] = 0;
+		if (inet_pton(AF_INET, host, &sa.sin_addr) != 1) {
+			res_nclose(&st);
+			return DNS_ERROR_RCODE_SERVER_FAILURE;
+		}
+		st.nsaddr_list[0] = sa;
+		st.nscount = 1;
+	}
 	len = res_nquery(&st, name, ns_c_in, type, answer, sizeof answer);
 	res_nclose(&st);
 	if (len < 0) {
