@@ -501,5 +501,57 @@ namespace kwo170n
 		{
 			return param;
 		}
+			// The short names the callers use for the members above.
+		public const int V = MissingFIPS;
+		public const int c = FileOpenFailed;
+		public const int s = FileCloseFailed;
+		public const int r = NotSupported;
+		protected internal const int b = Internal;
+
+		public static byte[] gfr
+		{
+			get { return Empty; }
+		}
+
+		public static byte[] U
+		{
+			get { return CrLfWord; }
+		}
+
+		public static byte[] gft
+		{
+			get { return LfWord; }
+		}
+
+		public static byte[] gfu
+		{
+			get { return CrLfCrLfWord; }
+		}
+
+		public static bool K
+		{
+			get { return useFIPS; }
+		}
+
+		public static bool l
+		{
+			get { return useManaged; }
+			set { useManaged = value; }
+		}
+
+		public static bool gfq
+		{
+			get { return UsingMono; }
+		}
+
+		public static bool i()
+		{
+			return IsMono();
+		}
+
+		public static string ys(int param)
+		{
+			return Convert(param);
+		}
 	}
 }
