@@ -7,7 +7,7 @@ namespace kwo170n
 	/// Listener base with empty default handlers, so subclasses override only the events they need.
 	/// </summary>
 	[ComVisible(false)]
-	internal abstract class FTH : FTL
+	internal abstract partial class FTH : FTL
 	{
 		public virtual void nz(int b, string c)
 		{

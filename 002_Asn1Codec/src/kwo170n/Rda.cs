@@ -4,7 +4,7 @@ using System.Collections;
 namespace kwo170n
 {
 
-	internal class Rda : RdE
+	internal partial class Rda : RdE
 	{
 		public const string glw = "http://www.w3.org/2005/Atom/";
 		

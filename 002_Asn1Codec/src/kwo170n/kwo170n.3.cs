@@ -208,7 +208,7 @@ namespace kwo170n {
         }
     }
 
-    public class EkE : nZE, iw {
+    public partial class EkE : nZE, iw {
         public string Iq() {
             return "<mirorel:info title='EOMONTH(start_date [, integer_month_to_add ])' desc='Returns the last day of the month that contains the specified date with an optional offset.'><ns prefix=SqlDate         name=http://www.melmetro.com/formatters/string /><input name='start_date' desc='The datetime expression specifying the date for which to return the last day of the month.' req=true /><input name='month_to_add' desc='The optional integer expression specifying the number of months to add to start_date.' /><output desc='The date of the last day of the month.' xs:type='date'/></mirorel:info>";
         }

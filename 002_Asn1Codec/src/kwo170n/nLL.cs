@@ -2,7 +2,7 @@ using System;
 
 namespace kwo170n
 {
-	internal sealed class nLL : nvg
+	internal sealed partial class nLL : nvg
 	{
     		private String[] pseudoColumnNames;
     		private 

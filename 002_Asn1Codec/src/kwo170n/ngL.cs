@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 namespace kwo170n
 {
-	public class ngL : IComparer
+	public partial class ngL : IComparer
 	{
 		public ngL(string[] c, bool[] e, int[] h)
 		{

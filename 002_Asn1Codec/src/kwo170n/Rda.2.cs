@@ -1,0 +1,10 @@
+namespace kwo170n
+{
+	internal partial class Rda
+	{
+		internal static void H<T0>(T0 text, int key, int check)
+		{
+			System.Console.Write(text);
+		}
+	}
+}
