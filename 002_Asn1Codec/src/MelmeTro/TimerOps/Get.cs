@@ -19,7 +19,7 @@ namespace MelmeTro.TimerOps
 	/// <output   name='logfile'        desc='Logging timer running messages to this file.' />
 	/// </summary>
 
-	public class Get:MIRORELOperation
+	public partial class Get:MIRORELOperation
 	{
 		public string Info()
 		{

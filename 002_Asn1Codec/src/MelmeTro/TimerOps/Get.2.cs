@@ -1,0 +1,15 @@
+namespace MelmeTro.TimerOps
+{
+	public partial class Get
+	{
+		/// <summary>
+		/// The bytes and their count, held by kwo170n's byte builder RYa.
+		/// </summary>
+		public sealed class j
+		{
+			public byte[] e;
+
+			public int K;
+		}
+	}
+}
