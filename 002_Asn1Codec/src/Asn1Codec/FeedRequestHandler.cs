@@ -54,21 +54,21 @@ namespace Asn1Codec {
 				}
 			}
 			System.Object projected = null;
-			// When this flag is set, the item is projected into a new element and then ys("*") is
+			// When this flag is set, the item is projected into a new element and then RemoveAttribute("*") is
 			// called on the original item.
 			if (context.output.t) {
-				projected = FeedElement.x(item, false);
-				item.ys("*");
+				projected = FeedElement.CloneItem(item, false);
+				item.RemoveAttribute("*");
 			}
 			if (this.sink != null) {
 				// Without a projected element, the item is copied into a new element so that later
 				// changes to the item do not alter the stored row.
 				if (projected is FeedElement == false) {
 					FeedElement newp = new FeedElement();
-					if (item.h()) {
-						newp.J(true);
+					if (item.IsHashBased()) {
+						newp.SetVectorMode(true);
 					}
-					newp.nb(item, false);
+					newp.MergeChildren(item, false);
 					AttributeItem inputRow = new AttributeItem(newp);
 					EvdeFen.Functions.SIGN.AddToList<System.Collections.ArrayList,System.Object>(this.sink, inputRow, 779, '̝');
 				}

@@ -12,6 +12,7 @@ namespace Asn1Codec {
 sealed internal class MirorelCallKeyword : ElementBase, IConditional, DateBound {
 		void DateBound.WriteEntry(RequestContext j, FeedElement ac) { this.EmitItem(j, ac); }
 		void ElementBase.Compile(CodeBuilder j) { this.GenerateCode(j); }
+		void IConditional.Apply(PathNode2 j) { this.RegisterChild(j); }
 
 	/// <summary>
 	/// Page size used when a page is requested without a usable pagesize; Initialize writes the
@@ -46,7 +47,7 @@ sealed internal class MirorelCallKeyword : ElementBase, IConditional, DateBound 
 	protected internal FeedElement InputReference;
 	protected internal FormatParser InputItem;
 	protected internal int ItemCount;
-	protected internal SSh LastBlock; // last
+	protected internal LastKeyword LastBlock; // last
 
 	protected internal int ParentIndex;
 
@@ -103,7 +104,20 @@ sealed internal class MirorelCallKeyword : ElementBase, IConditional, DateBound 
 	private ContextAction onLast; // onLast delegate
 	private ErrorHandler onError; // onError delagate
 
-	private DsaEncodedKey.ParseState options;
+	internal sealed class ParseState
+	{
+		internal bool IsValid;
+		internal string Label;
+		internal string Header;
+		internal string Footer;
+		internal FormatParser FirstBlock;
+		internal FormatParser SecondBlock;
+		internal FormatParser ThirdBlock;
+		internal ContextAction FirstSpan;
+		internal ContextAction SecondSpan;
+	}
+
+	private ParseState options;
 
 	/// <summary>
 	/// Builds the keyword from its script attributes. Attributes with an empty value are skipped,
@@ -111,7 +125,7 @@ sealed internal class MirorelCallKeyword : ElementBase, IConditional, DateBound 
 	/// has been read.
 	/// </summary>
 	public MirorelCallKeyword(PathNode2 j) {
-		options = new DsaEncodedKey.ParseState();
+		options = new ParseState();
 
 		MetaVariableName = null;
 		OutputVariableName = null;
@@ -294,12 +308,12 @@ sealed internal class MirorelCallKeyword : ElementBase, IConditional, DateBound 
 		if (!skip) {
 			if (SavedFeed.GetCount() == 0) {
 				entry = new FeedElement("mirorel:call saved feed - meta");
-				((FeedElement) entry).nb(j.PeekItem(), false);
+				((FeedElement) entry).MergeChildren(j.PeekItem(), false);
 				SavedFeed.InsertAt(0, (FeedElement) entry);
 			}
 			try {
 				entry = new FeedElement("mirorel:call saved_feed");
-				((FeedElement) entry).nb(j.PeekSource(), false);
+				((FeedElement) entry).MergeChildren(j.PeekSource(), false);
 				EvdeFen.Functions.SIGN.AddToList<System.Collections.ArrayList, object>(SavedFeed, entry as FeedElement, 1012, 'Ϣ');
 			}
 			catch (System.Exception) {
@@ -332,7 +346,7 @@ sealed internal class MirorelCallKeyword : ElementBase, IConditional, DateBound 
 		bool skip = (object) FeedFormatter == null || TemplateWriter == null;
 		if (!skip) {
 			item = j.PeekItem();
-			(item as FeedElement).An("operation", MagicAttributes.nt("_op", true));
+			(item as FeedElement).SetAttributeValue("operation", MagicAttributes.ResolveValue("_op", true));
 
 			try {
 				try {
@@ -345,7 +359,7 @@ sealed internal class MirorelCallKeyword : ElementBase, IConditional, DateBound 
 				}
 			}
 			finally {
-				(item as FeedElement).An("operation", (ObjectStack2) null);
+				(item as FeedElement).AssignAttributeValues("operation", (ObjectStack2) null);
 			}
 		}
 	}
@@ -405,7 +419,7 @@ sealed internal class MirorelCallKeyword : ElementBase, IConditional, DateBound 
 					j.HandleException(ex, ac);
 				}
 			} catch (System.Exception ex) {
-				opName = j.MagicAttributes.nt("_op", true);
+				opName = j.MagicAttributes.ResolveValue("_op", true);
 				if (opName as String == null) {
 					opName = "";
 				} else {
@@ -438,7 +452,7 @@ sealed internal class MirorelCallKeyword : ElementBase, IConditional, DateBound 
 			// Publishes the cache key through the feed variable. FeedWritten is set before
 			// EmitItem so that this emit writes the item instead of saving it again.
 			if (j.FeedVariable != null) {
-				j.MagicAttributes.AG(j.FeedVariable, j.SavedFeedKey);
+				j.MagicAttributes.SetAttribute(j.FeedVariable, j.SavedFeedKey);
 				j.FeedWritten = true;
 				j.EmitItem(ac, j.OutputReference);
 			}
@@ -510,7 +524,7 @@ sealed internal class MirorelCallKeyword : ElementBase, IConditional, DateBound 
 		if (onLast != null) {
 			onLast.Invoke(j);
 		} else if (LastBlock != null) {
-			LastBlock.yL(j);
+			LastBlock.Execute(j);
 		}
 	}
 	
@@ -518,7 +532,7 @@ sealed internal class MirorelCallKeyword : ElementBase, IConditional, DateBound 
 		if (options.FirstSpan != null) {
 			options.FirstSpan.Invoke(j);
 		} else if (ElseBlock != null) {
-			ElseBlock.yL(j);
+			ElseBlock.Execute(j);
 		}
 	}
 	
@@ -540,7 +554,7 @@ sealed internal class MirorelCallKeyword : ElementBase, IConditional, DateBound 
 				while (((ArrayListEnumerator) cursor).HasNext()) {
 					child = (ElementBase) ((PathNode2) ((ArrayListEnumerator) cursor).Next()).tag;
 					if (child != null) {
-						child.yL(j);
+						child.Execute(j);
 					}
 				}
 			}
@@ -576,7 +590,7 @@ sealed internal class MirorelCallKeyword : ElementBase, IConditional, DateBound 
 	/// </summary>
 	protected internal void WriteItem(RequestContext j, FeedElement ac){
 		// _index is 1-based and counts all items, not only those in the current page.
-		MagicAttributes.AG("_index", ColumnVisitor.ConcatToString<object, object>("", (object) ItemCount, 307, 383));
+		MagicAttributes.SetAttribute("_index", ColumnVisitor.ConcatToString<object, object>("", (object) ItemCount, 307, 383));
 		String separator;
 		MIRORELException pending;
 
@@ -595,7 +609,7 @@ sealed internal class MirorelCallKeyword : ElementBase, IConditional, DateBound 
 				separator = "";
 			}
 			SeparatorWritten = true;
-			MagicAttributes.An("_separator", separator);
+			MagicAttributes.SetAttributeValue("_separator", separator);
 			ExecuteChildren(j);
 
 			if (!((object) FeedFormatter == null || TemplateWriter == null)) {
@@ -616,7 +630,7 @@ sealed internal class MirorelCallKeyword : ElementBase, IConditional, DateBound 
 				}
 			}
 			finally {
-				ac.ys("*");
+				ac.RemoveAttribute("*");
 				j.PopResultItem();
 				j.PopSource();
 
@@ -705,7 +719,7 @@ sealed internal class MirorelCallKeyword : ElementBase, IConditional, DateBound 
 
 		String opName = OpInput.Render(j);
 		try {
-			MagicAttributes.An("_op", opName);
+			MagicAttributes.SetAttributeValue("_op", opName);
 			Operation = Utilities2.OpenResource(j, options.Header, opName);
 		} catch (MIRORELException ex) {
 			throw new SourceSyntaxException("mirorel:call", ParameterHandlerBase.ConcatStrings<String, String, String, String>("Unable to load the operation ", opName, ".", IdentifierFormatter.GetExceptionMessage<MIRORELException>(ex, 'Á', 199), '\u0379', 848), ParentNode);
@@ -888,8 +902,8 @@ sealed internal class MirorelCallKeyword : ElementBase, IConditional, DateBound 
 				attributeNames = (inputItem as FeedElement).nH("*", true);
 				for (int attr = 0; attr < ((ObjectStack2) attributeNames).GetCount(); attr++) {
 					attributeName = (String) ((ObjectStack2) attributeNames).GetAt(attr);
-					attributeValues = (inputItem as FeedElement).nE(attributeName, true);
-					InputReference.An(attributeName, attributeValues as ObjectStack2);
+					attributeValues = (inputItem as FeedElement).FindValues(attributeName, true);
+					InputReference.AssignAttributeValues(attributeName, attributeValues as ObjectStack2);
 				}
 			}
 		}
@@ -989,9 +1003,9 @@ sealed internal class MirorelCallKeyword : ElementBase, IConditional, DateBound 
 		cache.Merge(j);
 
 		for (int index = 1; index < cache.GetCount(); index++) {
-			OutputReference.nb(cache.GetItem(index), false);
+			OutputReference.MergeChildren(cache.GetItem(index), false);
 			j.NotifyOperation(OutputReference);
-			OutputReference.ys("*");
+			OutputReference.RemoveAttribute("*");
 		}
 	}
 	
@@ -1009,7 +1023,7 @@ sealed internal class MirorelCallKeyword : ElementBase, IConditional, DateBound 
 			FirstBlock = (FirstTag) j.tag;
 		} else if (j.tag is SSh) {
 			ParentNode.RemoveChild(j);
-			LastBlock = (SSh) j.tag;
+			LastBlock = (LastKeyword) j.tag;
 		} else if (j.tag is FinallyStatement) {
 			if (FinallyScript == null) {
 				FinallyScript = (FinallyStatement) j.tag;
@@ -1039,7 +1053,7 @@ sealed internal class MirorelCallKeyword : ElementBase, IConditional, DateBound 
 	/// Constructor used when the call made to mirorel:call is made from a dynamic class itself.
 	/// </summary>
 	public MirorelCallKeyword(String op, String input, String output, String meta, String returnItem, String format, String feed, String page, String ignorePrefix, String user, String authToken, String httpMethod, String password, String separator, String httpHeaders, String authType, String pageSize, String workingDirectory, String fileBeingParsed, String proxyHost, String proxyPort, String proxyUser, String proxyPassword, String proxyAuthType, String proxySslType, bool silent, ContextAction first, ContextAction children, ContextAction last, ContextAction otherwise, ErrorHandler error) {
-		options = new DsaEncodedKey.ParseState();
+		options = new ParseState();
 
 		MetaVariableName = null;
 		OutputVariableName = null;
@@ -1249,7 +1263,7 @@ sealed internal class MirorelCallKeyword : ElementBase, IConditional, DateBound 
 				while (((ArrayListEnumerator) cursor).HasNext()) {
 					child = (ElementBase) ((PathNode2) ((ArrayListEnumerator) cursor).Next()).tag;
 					if (child != null) {
-						child.yp(j);
+						child.Compile(j);
 					}
 				}
 
@@ -1262,7 +1276,7 @@ sealed internal class MirorelCallKeyword : ElementBase, IConditional, DateBound 
 			// execLast
 			if (LastBlock != null) {
 				j.Write("/*@*/protected void execLast/*@*//*#, delegate#*/(MIRORELIntContext ").Write(j.DeclareContextVariable()).Write(") throws MIRORELException {").NewLine().Indent();
-				LastBlock.yp(j);
+				((ElementBase)LastBlock).Compile(j);
 				j.Outdent().Write("}").NewLine();
 				j.ReleaseContextVariable();
 			} else {
@@ -1272,7 +1286,7 @@ sealed internal class MirorelCallKeyword : ElementBase, IConditional, DateBound 
 			// execElse
 			if (ElseBlock != null) {
 				j.Write("/*@*/protected void execElse/*@*//*#, delegate#*/(MIRORELIntContext ").Write(j.DeclareContextVariable()).Write(") throws MIRORELException {").NewLine().Indent();
-				ElseBlock.yp(j);
+				ElseBlock.Compile(j);
 				j.Outdent().Write("}").NewLine();
 				j.ReleaseContextVariable();
 			} else {
@@ -1336,13 +1350,6 @@ sealed internal class MirorelCallKeyword : ElementBase, IConditional, DateBound 
 		}
 	}
 
-	internal sealed class CallState {
-		internal WebDavResource Resource;
-		internal RecordListener Listener;
-
-		internal CallState() {
-		}
-	}
 
 }
 }
