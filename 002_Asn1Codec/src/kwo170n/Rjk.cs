@@ -3,7 +3,7 @@ namespace kwo170n
 	/// <summary>
 	/// Text and byte helpers: slices of strings and arrays, splitting and comparing.
 	/// </summary>
-	internal static partial class Rjk
+	internal partial class Rjk
 	{
 		/// <summary>
 		/// end is exclusive, so the length taken is end - start.
@@ -54,6 +54,35 @@ namespace kwo170n
 		internal static string[] Bv(string text, string separator)
 		{
 			return text.Split(new string[] { separator }, System.StringSplitOptions.None);
+		}
+
+		/// <summary>
+		/// Equal but for case; two nulls are equal.
+		/// </summary>
+		internal static bool Be(string left, string right)
+		{
+			return string.Equals(left, right, System.StringComparison.OrdinalIgnoreCase);
+		}
+
+		/// <summary>
+		/// The system's default text encoding.
+		/// </summary>
+		internal static System.Text.Encoding u()
+		{
+			return System.Text.Encoding.Default;
+		}
+
+		/// <summary>
+		/// The count bytes from offset read as a big-endian number.
+		/// </summary>
+		internal static int u(byte[] data, int offset, int count)
+		{
+			int value = 0;
+			for (int i = 0; i < count; i++)
+			{
+				value = (value << 8) | data[offset + i];
+			}
+			return value;
 		}
 	}
 }
