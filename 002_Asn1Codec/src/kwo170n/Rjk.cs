@@ -65,6 +65,14 @@ namespace kwo170n
 		}
 
 		/// <summary>
+		/// The text's UTF-8 bytes; null gives no bytes.
+		/// </summary>
+		internal static byte[] HP(string text)
+		{
+			return text == null ? new byte[0] : System.Text.Encoding.UTF8.GetBytes(text);
+		}
+
+		/// <summary>
 		/// The system's default text encoding.
 		/// </summary>
 		internal static System.Text.Encoding u()
