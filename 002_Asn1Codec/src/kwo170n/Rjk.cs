@@ -73,6 +73,54 @@ namespace kwo170n
 		}
 
 		/// <summary>
+		/// The low count bytes of value, big-endian.
+		/// </summary>
+		internal static byte[] BF(long value, int count)
+		{
+			byte[] result = new byte[count];
+			for (int i = count - 1; i >= 0; i--)
+			{
+				result[i] = (byte) value;
+				value >>= 8;
+			}
+			return result;
+		}
+
+		internal static byte[] g(int value, int count)
+		{
+			return BF(value, count);
+		}
+
+		internal static byte[] HH(int value)
+		{
+			return BF(value, 4);
+		}
+
+		/// <summary>
+		/// The count bytes from offset as UTF-8 text.
+		/// </summary>
+		internal static string Sc(byte[] data, int offset, int count)
+		{
+			return System.Text.Encoding.UTF8.GetString(data, offset, count);
+		}
+
+		/// <summary>
+		/// The count bytes from offset as text in the named charset.
+		/// </summary>
+		internal static string S(byte[] data, int offset, int count, string charset)
+		{
+			return System.Text.Encoding.GetEncoding(charset).GetString(data, offset, count);
+		}
+
+		/// <summary>
+		/// The text's bytes in the named charset.
+		/// </summary>
+		internal static byte[] BK(string text, string charset)
+		{
+			return System.Text.Encoding.GetEncoding(charset).GetBytes(text);
+		}
+
+		/// <summary>
 		/// The system's default text encoding.
 		/// </summary>
 		internal static System.Text.Encoding u()
