@@ -366,7 +366,7 @@ internal sealed class ThrowElement : ElementBase
                 object f = (PathNode2)(e as ArrayListEnumerator).Next();
                 object h = (ElementBase)(f as PathNode2).tag;
                 if ((h as ElementBase) != null) {
-                    (h as ElementBase).Accept(c);
+                    (h as ElementBase).Compile(c);
                 }
             }
             // The emitted Java mirrors Execute: a non-MIRORELException is wrapped with the code
@@ -468,7 +468,7 @@ internal sealed class UnsetElement : ElementBase
                 // before any attribute is removed.
                 if (l as XmlNamespaceDeclaration != null)
                 {
-                    (h as FeedElement).Aj((l as XmlNamespaceDeclaration).Prefix, (l as XmlNamespaceDeclaration).NamespaceUri);
+                    (h as FeedElement).RemoveAttributeEntry((l as XmlNamespaceDeclaration).Prefix, (l as XmlNamespaceDeclaration).NamespaceUri);
                 }
                 else
                 {

@@ -220,7 +220,7 @@ namespace Asn1Codec
 			// keyword is just bound to its element.
 			if (rbxKeyWord.GetParent() != null && rbxKeyWord.GetParent().tag is IConditional)
 			{
-				(rbxKeyWord.GetParent().tag as IConditional).AddChild(rbxKeyWord);
+				(rbxKeyWord.GetParent().tag as IConditional).Apply(rbxKeyWord);
 			}
 
 			return op as ElementBase;
@@ -404,7 +404,7 @@ namespace Asn1Codec
 			int index = MirorelRequestHandler.FindOperationIndex(runop);
 			if (index != -1)
 			{
-				MelmeTro.MIRORELItem inputItem = new AttributeItem((operationContext.GetInputItem() as AttributeItem).GetNode().CloneMatching("*", true));
+				MelmeTro.MIRORELItem inputItem = new AttributeItem((operationContext.GetInputItem() as AttributeItem).GetNode().CloneSelected("*", true));
 
 				MirorelRequestHandler.SetItemAt(inputItem as AttributeItem, index);
 				MelmeTro.MIRORELItem[] items = MirorelRequestHandler.GetItemsAt(index);
@@ -442,16 +442,17 @@ namespace Asn1Codec
 			}
 			
 
-			// Attributes of the caller's result item are merged into the input before the info
-			// item is built from it.
-			state.Input.CopyAttributes(c.PeekResultItem());
+			// The caller's result item becomes a child of the input, so names the input lacks are
+			// read from it, before the info item is built from the input.
+			state.Input.RemoveChild(c.PeekResultItem());
 
 			FeedElement infoItem = (FeedElement)info.BuildInfoItem(state.Input, c);
 
 			// In strict mode only the attributes the info item itself produces reach the
-			// operation. Otherwise every input attribute is passed through as well.
+			// operation. Otherwise the input becomes a child of the info item, so every input
+			// attribute is read through it as well.
 			if (!info.isStrict)
-				infoItem.CopyAttributes(state.Input);
+				infoItem.RemoveChild(state.Input);
 
 			AttributeItem infoAttributes = new AttributeItem(infoItem);
 			AttributeItem sourceAttributes = new AttributeItem(c.PeekSource());
@@ -461,7 +462,7 @@ namespace Asn1Codec
 
 			// The previous operation is popped here and kept as the writer that receives this
 			// operation's items.
-			parentWriter = c.PopOperation();
+			parentWriter = (DateBound)c.PopOperation();
 
 			if (!Utilities2.IsEmpty(prefix as System.String))
 				sourceAttributes.SetPrefix(prefix as System.String);
@@ -520,10 +521,10 @@ namespace Asn1Codec
 			{
 				FeedElement current = context.GetCurrentItem();
 				FeedElement top = context.PeekItem();
-				// If the current item differs from the top of the stack, the top item's attributes
-				// are copied onto it before forwarding.
+				// If the current item differs from the top of the stack, the top item becomes a
+				// child of it before forwarding.
 				if (current != top)
-					(current as FeedElement).CopyAttributes(top);
+					(current as FeedElement).RemoveChild(top);
 
 				parentWriter.WriteEntry(context, item);
 			}
@@ -644,7 +645,7 @@ namespace Asn1Codec
 				{
 					Object resolved = Utilities2.ResolveFullPath(state.Parts[0]);
 
-					if (context.GetWriter().FindType(CodeBuilder.GetPackageName(resolved as System.String) + "." + CodeBuilder.GetClassName(resolved as System.String), 5) != null)
+					if (context.GetWriter().ResolveType(CodeBuilder.GetPackageName(resolved as System.String) + "." + CodeBuilder.GetClassName(resolved as System.String), 5) != null)
 					{
 						page = new CompiledPage(resolved as System.String, directory);
 					}
@@ -677,7 +678,7 @@ namespace Asn1Codec
 			sourceItem = context.PeekSource();
 			resultItem = context.PeekResultItem();
 
-			parentWriter = context.PopOperation();
+			parentWriter = (DateBound)context.PopOperation();
 			currentItem = context.PeekItem();
 
 			callerContext = context;
@@ -699,9 +700,9 @@ namespace Asn1Codec
 			(childContext as RequestContext).output = callerContext.output;
 
 			// Only output keys that already have an item in the caller are shared with the child.
-			for (int index = 0; index < (childContext as RequestContext).output.Keys.GetCount(); index++)
+			for (int index = 0; index < (childContext as RequestContext).output.Payload.GetCount(); index++)
 			{
-				var key = callerContext.output.Keys.ReadAt(index);
+				var key = callerContext.output.Payload.ReadAt(index);
 				if (callerContext.itemTable.Get(key as System.String) != null)
 				{
 					(childContext as RequestContext).itemTable.Put((System.String)key, callerContext.itemTable.Get(key as System.String));
@@ -715,11 +716,11 @@ namespace Asn1Codec
 				(childContext as RequestContext).output.Extension = state.Parts[1];
 			}
 
-			// _input receives the script arguments first and the caller's result item attributes
-			// second.
+			// _input gets the script arguments as its first child and the caller's result item as
+			// its second, so names are read from the arguments first.
 			Object inputItem = (childContext as RequestContext).GetOrAddItem("_input");
-			(inputItem as FeedElement).CopyAttributes(input);
-			(inputItem as FeedElement).CopyAttributes(resultItem);
+			(inputItem as FeedElement).RemoveChild(input);
+			(inputItem as FeedElement).RemoveChild(resultItem);
 
 			(childContext as RequestContext).ApplyFormatOptions();
 			(childContext as RequestContext).isClosed = context.isClosed;
@@ -755,22 +756,22 @@ namespace Asn1Codec
 		}
 		public virtual void WriteEntry(RequestContext context, FeedElement item)
 		{
-			// The source item is detached and refilled with each emitted item, then detached again
+			// The source item is cleared and refilled with each emitted item, then cleared again
 			// after forwarding. The same object is reused for every item.
-			sourceItem.SetOwner(null);
-			sourceItem.Assign(item, false);
+			sourceItem.RemoveAttribute(null);
+			sourceItem.CopyFrom(item, false);
 
 			Object current = context.GetCurrentItem();
 			Object top = context.PeekItem();
 			if (current != top)
-				(current as FeedElement).CopyAttributes((FeedElement)top);
+				(current as FeedElement).RemoveChild((FeedElement)top);
 
 			// Pushing the current item onto the caller sets Pushed, so Run pops it in its finally
 			// block.
 			callerContext.PushItem((FeedElement)current);
 			state.Pushed = true;
 			parentWriter.WriteEntry(callerContext, sourceItem);
-			sourceItem.SetOwner(null);
+			sourceItem.RemoveAttribute(null);
 
 			if (page.GetRootKeyWord() != null && page.GetRootKeyWord().GetCache() != null)
 			{
@@ -780,14 +781,14 @@ namespace Asn1Codec
 					// the memory cache.
 					if (!(cache as CacheKeyword).HasCompleted() && (cache as CacheKeyword).useMemoryCache)
 					{
-						// The first cached entry is the serialized current item. Each emitted item
+						// The first cached entry is a copy of the current item. A copy of each emitted item
 						// follows after it.
 						if (cachedItems.GetCount() == 0)
 						{
-							EvdeFen.Functions.SIGN.AddToList<ArrayList, object>(cachedItems, FeedElement.Serialize(currentItem, false), 402, (char)388);
+							EvdeFen.Functions.SIGN.AddToList<ArrayList, object>(cachedItems, FeedElement.CloneItem(currentItem, false), 402, (char)388);
 						}
 
-						EvdeFen.Functions.SIGN.AddToList<ArrayList, object>(cachedItems, FeedElement.Serialize(item, false), 355, (char)373);
+						EvdeFen.Functions.SIGN.AddToList<ArrayList, object>(cachedItems, FeedElement.CloneItem(item, false), 355, (char)373);
 					}
 				
 			}
@@ -904,21 +905,21 @@ namespace Asn1Codec
 
 		public override void Run(RequestContext context, Boolean keepSource)
 		{
-			context.output.Scripts.Push(page.GetRootKeyWord());
+			context.output.V.Push(page.GetRootKeyWord());
 			Object inputItem = context.GetOrAddItem("_input");
-			(inputItem as FeedElement).CopyAttributes(input);
+			(inputItem as FeedElement).RemoveChild(input);
 			cachedItems = new ObjectStack2();
 
 			try
 			{
 				// The previous operation becomes this script's writer, and this invoker takes its
 				// place so nested items arrive here.
-				parentWriter = context.PopOperation();
+				parentWriter = (DateBound)context.PopOperation();
 				context.PushOperation(this);
 
 				// An @info attribute on the caller's result item switches the whole output to the
 				// info format.
-				if (context.PeekResultItem() != null && context.PeekResultItem().GetAttribute("@info") != null)
+				if (context.PeekResultItem() != null && context.PeekResultItem().GetValue("@info") != null)
 				{
 					context.output.Format = "info";
 				}
@@ -934,7 +935,7 @@ namespace Asn1Codec
 				// The finally block restores the operation and script stacks even when the page
 				// throws.
 				context.PopOperationSafe();
-				context.output.Scripts.Pop();
+				context.output.V.Pop();
 			}
 		}
 
@@ -955,12 +956,38 @@ namespace Asn1Codec
 				{
 					if (cachedItems.GetCount() == 0)
 					{
-						EvdeFen.Functions.SIGN.AddToList<ArrayList, object>(cachedItems, FeedElement.Serialize(context.PeekItem(), false), 465, (char)455);
+						EvdeFen.Functions.SIGN.AddToList<ArrayList, object>(cachedItems, FeedElement.CloneItem(context.PeekItem(), false), 465, (char)455);
 					}
 
-					EvdeFen.Functions.SIGN.AddToList<ArrayList, object>(cachedItems, FeedElement.Serialize(item, false), 25, (char)15);
+					EvdeFen.Functions.SIGN.AddToList<ArrayList, object>(cachedItems, FeedElement.CloneItem(item, false), 25, (char)15);
 				}
 			}
+		}
+	}
+	/// <summary>
+	/// A rich (template:// or .xlsx) page. This edition does not run them: making, loading or
+	/// running one raises mirorel:rich_template, as in the other runtime copies.
+	/// </summary>
+	internal sealed class TemplatePage : IMirorelPage
+	{
+		public TemplatePage(System.String path, System.String directory)
+		{
+			throw new MelmeTro.MIRORELException("mirorel:rich_template", "Not supported in this edition.");
+		}
+
+		public void Load()
+		{
+			throw new MelmeTro.MIRORELException("mirorel:rich_template", "Not supported in this edition.");
+		}
+
+		public KeywordBase GetRootKeyWord()
+		{
+			return null;
+		}
+
+		public void ExecMIROREL(RequestContext context)
+		{
+			throw new MelmeTro.MIRORELException("mirorel:rich_template", "Not supported in this edition.");
 		}
 	}
 

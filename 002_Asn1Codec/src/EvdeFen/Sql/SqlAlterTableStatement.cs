@@ -133,7 +133,7 @@ namespace EvdeFen.Sql
 	/// <summary>
 	/// RENAME TO table.
 	/// </summary>
-	public class ReNameTableAction : AlterTableAction
+	public partial class ReNameTableAction : AlterTableAction
 	{
 		private readonly SqlTable _target;
 
@@ -151,7 +151,7 @@ namespace EvdeFen.Sql
 	/// <summary>
 	/// ALTER TABLE [IF EXISTS] table action.
 	/// </summary>
-	public class SqlAlterTableStatement : SqlStatement
+	public partial class SqlAlterTableStatement : SqlStatement
 	{
 		private readonly bool _ifExists;
 		private readonly AlterAction _action;

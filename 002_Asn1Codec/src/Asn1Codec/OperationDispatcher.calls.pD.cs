@@ -1,0 +1,18 @@
+using System;
+
+namespace Asn1Codec
+{
+	internal sealed partial class OperationDispatcher
+	{
+		/// <summary>Call proxy: the message of an exception.</summary>
+		internal static string GetExceptionMessage(Exception e)
+		{
+			return e.Message;
+		}
+
+		internal static string GetExceptionMessage<T0>(T0 d, char f, short k) where T0 : Exception
+		{
+			return d.Message;
+		}
+	}
+}
