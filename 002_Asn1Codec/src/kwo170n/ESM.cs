@@ -1,0 +1,17 @@
+namespace kwo170n
+{
+	internal static class ESM
+	{
+		/// <summary>
+		/// The join kind, ON condition and flag of a join EFL.
+		/// </summary>
+		internal sealed class F
+		{
+			internal EEO R;
+
+			internal ERQ dsy;
+
+			internal bool h;
+		}
+	}
+}

@@ -1,0 +1,16 @@
+namespace kwo170n
+{
+	internal static class Lv
+	{
+		/// <summary>
+		/// A pair of texts: a name and its alias (or value), as ERj, EdL, RLp, RSk, Rpa and the
+		/// multicast socket keep them.
+		/// </summary>
+		internal sealed class aae
+		{
+			internal string j;
+
+			internal string t;
+		}
+	}
+}
