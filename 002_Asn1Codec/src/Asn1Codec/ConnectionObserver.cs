@@ -6,7 +6,7 @@ namespace Asn1Codec
 /// Base class with empty hooks, so a listener overrides only the events it cares about and ignores
 /// the rest.
 /// </summary>
-public abstract class ConnectionObserver : IConnectionObserver
+public abstract partial class ConnectionObserver : IConnectionObserver
 {
     void IConnectionObserver.OnEndTransfer(int status) { this.OnStatusChanged(status); }
     void IConnectionObserver.OnError(int code, string message) { this.OnMessage(code, message); }

@@ -5,7 +5,7 @@ namespace Asn1Codec
 	/// <summary>
 	/// Reads a DER private key, plain or wrapped in an algorithm identifier and octet string.
 	/// </summary>
-	internal sealed class RsaEncryptedKey : RsaKeyBase2
+	internal sealed partial class RsaEncryptedKey : RsaKeyBase2
 	{
 		public RsaEncryptedKey(byte[] obj, string pstring)
 		{

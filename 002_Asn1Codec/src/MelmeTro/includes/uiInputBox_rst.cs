@@ -5,7 +5,7 @@ namespace MelmeTro.includes {
 /// Path relative to root of 'compiled' directory:
 /// /src/includes/uiInputBox.rst
 /// </summary>
-internal sealed class uiInputBox_rst : Asn1Codec.KeywordBase, Asn1Codec.IMirorelPage   {
+internal sealed partial class uiInputBox_rst : Asn1Codec.KeywordBase, Asn1Codec.IMirorelPage   {
 	private static Asn1Codec.ContextAction otherAttributeAction;
 	
 	
@@ -104,9 +104,6 @@ internal sealed class uiInputBox_rst : Asn1Codec.KeywordBase, Asn1Codec.IMirorel
 	/// </summary>
 	private static void WriteOtherAttribute(Asn1Codec.RequestContext attributeContext)   {
 		Asn1Codec.PrintTagHandler.WriteOutput(new Asn1Codec.PrintTagHandler(@" [_attr | substring(6) | htmlencode]=""[_value | def | htmlencode]""", false, false), attributeContext);
-	}
-	internal static bool HasKey<T0, T1>(T0 table, T1 key, int code, short tag) where T0 : System.Collections.Hashtable   {
-		return table.ContainsKey((object)key);
 	}
 }
 }
