@@ -357,16 +357,6 @@ namespace Asn1Codec
 		}
 
 
-		internal sealed class ColumnHolder
-		{
-			internal ColumnHolder()
-			{
-			}
-
-
-			internal EvdeFen.Sql.ColumnInfo ColumnInfo;
-		}
-
 
 		public WordBlock BufferA = new WordBlock();
 

@@ -30,15 +30,6 @@ namespace Asn1Codec
       // True when any of the given bits is set, not only when all of them are.
       return (this.Flags & flags) > 0;
     }
-
-    internal sealed class CompilationHolder
-    {
-      internal execmodel.CompilationResult Result;
-
-      internal CompilationHolder()
-      {
-      }
-    }
   }
 
   /* Load command state object class. */

@@ -153,14 +153,6 @@ namespace Asn1Codec
             return name;
         }
 
-        internal sealed class ExecutionHandles
-        {
-            internal execmodel.ICompilationResult compilation;
-            internal execmodel.IQueriedRowset rowset;
-            internal execmodel.IDataAccessExt dataAccess;
-            internal ExecutionHandles() { }
-        }
-
         [StructLayout(LayoutKind.Auto)]
         internal struct BufferSlot
         {

@@ -482,17 +482,5 @@ namespace Asn1Codec
 			if (parts.PublicKeyInfo != null)
 				parts.PublicKeyInfo.WriteStepTextValue(name, value);
 		}
-
-		/// <summary>
-		/// Only holds a list field; no code here reads or writes it.
-		/// </summary>
-		internal sealed class StateHolder
-		{
-			internal TypedList<object> Entries;
-
-			internal StateHolder()
-			{
-			}
-		}
 	}
 }

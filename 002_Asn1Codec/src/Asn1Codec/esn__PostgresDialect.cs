@@ -222,17 +222,6 @@ namespace Asn1Codec
 		}
 		public const string RedshiftProviderName = "redshift";
 		public const string BaseProviderName = "Npgsql";
-
-		internal sealed class ColumnState
-		{
-			internal execmodel.IOperator Operator;
-			internal EvdeFen.Sql.SqlExpression Expression;
-			internal string Text;
-			internal string Alias;
-			internal EvdeFen.Sql.ColumnInfo Column;
-			internal bool IsDescending;
-			internal int Position;
-		}
 	}
 
 

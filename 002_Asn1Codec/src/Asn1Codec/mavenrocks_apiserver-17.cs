@@ -368,15 +368,6 @@ namespace Asn1Codec
 		{
 			c.WriteTaggedRaw(this.content, this.expectedTag);
 		}
-
-		internal sealed class PushContextHolder
-		{
-			internal execmodel.PushOptimizationContext Context;
-
-			internal PushContextHolder()
-			{
-			}
-		}
 	}
 
 	internal sealed class IndexOfAny2 : BerReader

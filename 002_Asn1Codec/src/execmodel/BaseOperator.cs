@@ -60,7 +60,7 @@ namespace execmodel
 
         protected BaseOperator(String name, IOperator parent) : base((Object)null)
         {
-            pairedSqlObject = new MessageSession.StateHolder();
+            pairedSqlObject = new StateHolder();
             pairedSqlObject.Entries = new TypedList<Object>();
             ParentOperator = parent;
             OperatorName = name;
@@ -91,7 +91,19 @@ namespace execmodel
 
         internal SqlFormulaColumn FormulaColumn;
 
-        private MessageSession.StateHolder pairedSqlObject;
+        private StateHolder pairedSqlObject;
+
+        /// <summary>
+        /// The SQL elements this operator was built from.
+        /// </summary>
+        internal sealed class StateHolder
+        {
+            internal TypedList<object> Entries;
+
+            internal StateHolder()
+            {
+            }
+        }
 
         public void AddSqlElement(Object sqlObject)
         {

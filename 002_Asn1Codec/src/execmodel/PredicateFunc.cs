@@ -30,7 +30,17 @@ namespace execmodel
         /// <summary>
         /// holds the target column meta data
         /// </summary>
-        private NetworkBuffer.ColumnHolder targetColType = new NetworkBuffer.ColumnHolder();
+        private ColumnHolder targetColType = new ColumnHolder();
+
+        internal sealed class ColumnHolder
+        {
+            internal ColumnHolder()
+            {
+            }
+
+
+            internal EvdeFen.Sql.ColumnInfo ColumnInfo;
+        }
 
         /// <summary>
         /// Construct the predicate function

@@ -122,7 +122,16 @@ namespace execmodel
 
         private QueryParameterCollection parameters;
         private TypedList<IPlugOperand> pushedSources;
-        private PolicyCodec.PushContextHolder pushContext = new PolicyCodec.PushContextHolder();
+        private PushContextHolder pushContext = new PushContextHolder();
+
+        internal sealed class PushContextHolder
+        {
+            internal PushOptimizationContext U;
+
+            internal PushContextHolder()
+            {
+            }
+        }
 
         #region Constructor
 

@@ -43,7 +43,18 @@ namespace execmodel
         /// as an argument to SQL query
         /// </summary>
         public abstract Asn1Codec.TextBuilder AppendIdentifier(Asn1Codec.TextBuilder collector);
-        private Asn1Codec.RedshiftDialect.ColumnState columnState;
+        private ColumnState columnState;
+
+        internal sealed class ColumnState
+        {
+            internal IOperator Operator;
+            internal EvdeFen.Sql.SqlExpression Expression;
+            internal string Text;
+            internal string Alias;
+            internal EvdeFen.Sql.ColumnInfo Column;
+            internal bool IsDescending;
+            internal int Position;
+        }
         /// <summary>
         /// The signature used to make a copy of this instance when prepares for operation
         /// </summary>
@@ -71,7 +82,7 @@ namespace execmodel
         /// </summary>
         protected SourceColumn(SqlExpression sqlFeed, SqlExpression feedingExpression, string srcColumn, SqlTable srcTable, string dstColumn, string dstTable, IOperator parentOperator)
         {
-            columnState = new Asn1Codec.RedshiftDialect.ColumnState();
+            columnState = new ColumnState();
             sourcePosition = targetPosition = writableRank = -1;
             isPrepared = false;
             columnState.IsDescending = false;

@@ -8,7 +8,16 @@
   /// </summary>
   public partial class StatementCompiler : StatementVisitor<ICompilationResult, IDataConnection>
   {
-   private Asn1Codec.ColumnOptions.CompilationHolder holder = new Asn1Codec.ColumnOptions.CompilationHolder();
+   private CompilationHolder holder = new CompilationHolder();
+
+    internal sealed class CompilationHolder
+    {
+      internal CompilationResult Result;
+
+      internal CompilationHolder()
+      {
+      }
+    }
 
    internal StatementCompiler(IDataConnection connection) : base(connection)
    {

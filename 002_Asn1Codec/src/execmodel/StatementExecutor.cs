@@ -20,7 +20,15 @@
      {
        return handles.rowset;
      }
-    private Asn1Codec.HeaderParser.ExecutionHandles handles = new Asn1Codec.HeaderParser.ExecutionHandles();
+    private ExecutionHandles handles = new ExecutionHandles();
+
+     internal sealed class ExecutionHandles
+     {
+         internal ICompilationResult compilation;
+         internal IQueriedRowset rowset;
+         internal IDataAccessExt dataAccess;
+         internal ExecutionHandles() { }
+     }
     internal StatementExecutor(IDataConnection connection, IDataAccessExt dataAccess, ICompilationResult compilationResult) : base(connection)
     {
       this.handles.dataAccess = (IDataAccessExt)dataAccess;
