@@ -410,7 +410,19 @@ namespace Asn1Codec
 	}
 	internal sealed class MimePartWriter : StreamAdapter
 	{
-		private StdevPAggregate.FileRecord part;
+		private FileRecord part;
+
+		[System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto)]
+		internal struct FileRecord {
+			internal StreamAdapter Primary;
+			internal StreamAdapter Secondary;
+			internal int Index;
+			internal string Title;
+			internal string Description;
+			internal string Alias;
+			internal QuotedPrintableDecoder Owner;
+			internal byte[] Payload;
+		}
 
 		public MimePartWriter(string directory, string headers, bool decodeQuotedPrintable, StreamAdapter mirror, StreamAdapter output, AttributeCollector collector)
 			: this(directory, headers, decodeQuotedPrintable, mirror, output, collector, null)

@@ -1,3 +1,5 @@
+using EvdeFen.Sql;
+
 namespace execmodel {
   /// <summary>
   /// Correlation values keyed by outer recordset and column, read by nested subqueries.

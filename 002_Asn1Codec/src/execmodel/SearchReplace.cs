@@ -413,19 +413,6 @@ namespace Asn1Codec {
 
     internal sealed class StdevPAggregate : AverageAggregate {
         public StdevPAggregate() : base(EvdeFen.Functions.DummyAggregate.StdevP) { }
-
-
-        [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto)]
-        internal struct FileRecord {
-            internal StreamAdapter Primary;
-            internal StreamAdapter Secondary;
-            internal int Index;
-            internal string Title;
-            internal string Description;
-            internal string Alias;
-            internal QuotedPrintableDecoder Owner;
-            internal byte[] Payload;
-        }
     }
 
     internal sealed class VarAggregate : AverageAggregate {
