@@ -88,7 +88,26 @@ namespace Asn1Codec
 		private bool cacheContent;
 		private bool unwrapArrays;
 		private IItemWriter writer;
-		private execmodel.BaseOperand.ParserCursor cursor;
+		private ParserCursor cursor;
+
+		/// <summary>
+		/// Auto layout lets the runtime reorder these fields, so this struct cannot be passed to
+		/// unmanaged code.
+		/// </summary>
+		[System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto)]
+		internal struct ParserCursor {
+			internal IntStack2 Context;
+			internal int Position;
+			internal int Length;
+			internal string Text;
+			internal int Offset;
+			internal int Size;
+			internal char Delimiter;
+			internal bool IsQuoted;
+			internal bool IsEscaped;
+			internal bool IsNull;
+			internal bool IsDone;
+		}
 
 		public JsonTextReader(object data, object callback) : base(callback)
 		{
