@@ -9,7 +9,7 @@ namespace EvdeFen.Functions
 	public abstract class DbFunction : IFunction
 	{
 
-		private global::Asn1Codec.OutputWindow.N nameInfo = new global::Asn1Codec.OutputWindow.N();
+		private global::Asn1Codec.OutputWindow.CommandInfo nameInfo = new global::Asn1Codec.OutputWindow.CommandInfo();
 
 		private readonly int minArgs;
 
