@@ -379,7 +379,7 @@ namespace Ciphers {
         public bool WrapScript;
         private bool hasPendingText;
         private string language;
-        private YBR.FormatState state;
+        private FormatState state;
         public string GetScriptKey() {
             return state.m;
         }
@@ -387,7 +387,7 @@ namespace Ciphers {
             this.state.m = key;
         }
         public ScriptFeedParser(string fileName) {
-            this.state = new YBR.FormatState();
+            this.state = new FormatState();
             this.documentNode = null;
             this.Document = null;
             this.scriptRoot = null;
@@ -407,7 +407,7 @@ namespace Ciphers {
             this.currentPrint = null;
         }
         public ScriptFeedParser(string fileName, string root) {
-            this.state = new YBR.FormatState();
+            this.state = new FormatState();
             this.documentNode = null;
             this.Document = null;
             this.scriptRoot = null;
@@ -796,6 +796,21 @@ namespace Ciphers {
         {
             internal byte[] Bytes;
             internal uint[] Words;
+        }
+    
+        /// <summary>
+        /// The parse state: the file's encoding (m), the text gathered for print (L), the script
+        /// text (Y), whether whitespace is kept (K), the package (O), the joined name parts (Q) and
+        /// the parser (p).
+        /// </summary>
+        internal sealed class FormatState {
+            internal string m;
+            internal TextBuilder L;
+            internal string Y;
+            internal bool K;
+            internal string O;
+            internal string Q;
+            internal SgmlParser p;
         }
     }
 }

@@ -132,5 +132,14 @@ namespace Ciphers {
 			parts.Group = "";
 			parts.Category = "";
 		}
+	
+		void IConnectionEvents.AddCookies(string line) {
+			AddAttributeLines(line);
+		}
+
+		void IConnectionEvents.Authorize(byte[] certificate, string subject, string issuer, string status, bool[] accept) {
+			Populate(certificate, subject, issuer, status, accept);
+		}
 	}
+
 }

@@ -270,5 +270,13 @@ namespace Ciphers {
 				throw new LocatedMirorelException("mirorel:format", "Static function " + inputs + " failed in the evaluation of " + this.formatterType.Trim() + ". The error was:\n" + CodecException.GetMessage(e), fmt.Options);
 			}
 		}
+	
+		/// <summary>The formatter's node, its parameter templates and their rendered values.</summary>
+		internal sealed class ReadState
+		{
+			internal FeedNode Options;
+			internal ObjectList Source;
+			internal string[] Parts;
+		}
 	}
 }

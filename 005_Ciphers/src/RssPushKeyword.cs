@@ -690,6 +690,16 @@ namespace Ciphers
         {
         }
 
+        void IConnectionEvents.AddCookies(string line)
+        {
+            HandleName(line);
+        }
+
+        void IConnectionEvents.Authorize(byte[] certificate, string subject, string issuer, string status, bool[] accept)
+        {
+            HandleBytes(certificate, subject, issuer, status, accept);
+        }
+
         public void HandleCount(int count)
         {
         }

@@ -236,7 +236,7 @@ namespace Ciphers
 						am2 = FileOpsState.AcquireCredentialHandle<string, nsoftware.Sys.Internal.Public.SecHandle, string>(protocols, isClient, requestClientCertificate, credentialOption, state.FirstIndex, credentialName, credentialSettings, am3, null, 718, 705);
 						credentials = new SecureHandle((nsoftware.Sys.Internal.Public.SecHandle)am2);
 						credentials.SetOptions(protocols, isClient, requestClientCertificate, credentialOption, state.FirstIndex, credentialName, credentialSettings, am3);
-						state.Session.fW(DescribeProtocols(protocols));
+						state.Session.AddCookies(DescribeProtocols(protocols));
 					}
 					catch (nsoftware.Sys.Internal.Public.NSSystemException ex)
 					{
@@ -250,7 +250,7 @@ namespace Ciphers
 				bool ag3 = !isClient;
 				if (!ag3)
 				{
-					state.Session.fW("Starting secure channel handshake.");
+					state.Session.AddCookies("Starting secure channel handshake.");
 					this.StartHandshake();
 				}
 				// Any bytes already buffered count as readable. This keeps IsEmpty and ReadBytes
@@ -332,7 +332,7 @@ namespace Ciphers
 			if (state.IsSecure && state.ThirdIndex == 0)
 			{
 				SendShutdown();
-				connection.ki(true);
+				connection.SetSinkAndReset(true);
 			}
 			result = am;
 			return result;
@@ -383,7 +383,7 @@ namespace Ciphers
 				if (isHandshaking)
 				{
 					str = "Remote end disconnected during SSL handshake.";
-					state.Session.fW(str as string);
+					state.Session.AddCookies(str as string);
 					isHandshaking = false;
 				}
 			}
@@ -394,7 +394,7 @@ namespace Ciphers
 				am.state.ThirdIndex = ai;
 				if (isHandshaking)
 				{
-					state.Session.fW(FeedSource.ConcatParts<object, object, object>("Receiving ", (object)ag, " bytes of handshake data.", 'ϱ', 931));
+					state.Session.AddCookies(FeedSource.ConcatParts<object, object, object>("Receiving ", (object)ag, " bytes of handshake data.", 'ϱ', 931));
 				}
 				// Handshake and decryption steps repeat for as long as the current step reports
 				// that more buffered data can be used. A single arrival may hold several records.
@@ -437,12 +437,12 @@ namespace Ciphers
 				bool ai4 = false;
 				am5.state.IsReady = ai4;
 			}
-			// Outside the handshake, ready data is handed to the connection. J returns how many
+			// Outside the handshake, ready data is handed to the connection. WriteBytes returns how many
 			// bytes it took, and only that many are removed from both counters and shifted out.
 			if (!isHandshaking)
 			{
 				ag2 = (state.IsOpen ? state.SecondIndex : state.ThirdIndex);
-				ag2 = connection.J(state.Token, 0, ag2);
+				ag2 = connection.WriteBytes(state.Token, 0, ag2);
 				if (state.IsOpen)
 				{
 					SecureChannel arx = this;
@@ -457,7 +457,7 @@ namespace Ciphers
 			}
 			if (state.IsSecure && state.ThirdIndex == 0)
 			{
-				connection.ki(true);
+				connection.SetSinkAndReset(true);
 			}
 		}
 
@@ -499,21 +499,21 @@ namespace Ciphers
 							object ai6 = ai5 as nsoftware.Sys.Internal.Public.NSSystemException;
 							throw new CodecException((Exception)ai6, 283, Cipher64Algorithm.GetExceptionMessage<Exception>((nsoftware.Sys.Internal.Public.NSSystemException)ai6, 'ĸ', 364));
 						}
-						connection.P(this.sendBuffer, 0, @as, 1, ag2);
+						connection.SendWithAction(this.sendBuffer, 0, @as, 1, ag2);
 						// Modes 2 and 3 report to the connection after each piece: mode 2 passes a
 						// copy of the plaintext just sent, and mode 3 passes null.
 						if (an == 2)
 						{
 							object byteArrayObject = new byte[ag2];
 							SettingsParser.O<System.Array, System.Array>(array, ai, (byte[])byteArrayObject, 0, ag2, 'Ϩ', 942);
-							connection.kk(byteArrayObject as byte[]);
+							connection.SendPending(byteArrayObject as byte[]);
 						}
 						else
 						{
 							bool cmp = an == 3;
 							if (cmp)
 							{
-								connection.kk(null);
+								connection.SendPending(null);
 							}
 						}
 						am -= ag2;
@@ -524,7 +524,7 @@ namespace Ciphers
 				else
 				{
 					// Before the channel is secured, bytes go out unencrypted.
-					connection.P(array, ai, am, an, am);
+					connection.SendWithAction(array, ai, am, an, am);
 				}
 			}
 			finally
@@ -557,7 +557,7 @@ namespace Ciphers
 				huf1 = (object)null;
 				bool ag = (state.Session != null);
 				if (ag)
-					state.Session.fW("WARNING: The ALPN extension is not supported on this system. The ALPN extension is only supported on Windows 8.1/Windows Server 2012 or later.");
+					state.Session.AddCookies("WARNING: The ALPN extension is not supported on this system. The ALPN extension is only supported on Windows 8.1/Windows Server 2012 or later.");
 			}
 			bool ag2 = (byte[])huf1 != null;
 			if (!ag2)
@@ -579,8 +579,8 @@ namespace Ciphers
 					ag3 = state.Session != null;
 					if (ag3)
 					{
-						state.Session.fW(DescribeCipherSuites(DisposalHelper.q(secBuffer, 'Ξ', 926)));
-						state.Session.fW(FeedSource.ConcatParts<object, object, object>("Sending ", (object)secBuffer.cbBuffer, " bytes of handshake data.", 'Ű', 290));
+						state.Session.AddCookies(DescribeCipherSuites(DisposalHelper.q(secBuffer, 'Ξ', 926)));
+						state.Session.AddCookies(FeedSource.ConcatParts<object, object, object>("Sending ", (object)secBuffer.cbBuffer, " bytes of handshake data.", 'Ű', 290));
 					}
 					SendBuffer(secBuffer);
 					isHandshaking = true;
@@ -632,9 +632,9 @@ namespace Ciphers
 					ag = GetHandshakeType(state.Token) == 1;
 					if (ag)
 					{
-						state.Session.fW(DescribeCipherSuites(state.Token));
-						state.Session.fW(DescribeVersion(DisposalHelper.q(secBuffer, ',', 44)));
-						state.Session.fW(DescribeSelectedCipher(DisposalHelper.q(secBuffer, 'Đ', 272)));
+						state.Session.AddCookies(DescribeCipherSuites(state.Token));
+						state.Session.AddCookies(DescribeVersion(DisposalHelper.q(secBuffer, ',', 44)));
+						state.Session.AddCookies(DescribeSelectedCipher(DisposalHelper.q(secBuffer, 'Đ', 272)));
 					}
 				}
 				else
@@ -646,12 +646,12 @@ namespace Ciphers
 						ag = this.ParseServerHello(state.Token, ref recordLength);
 						if (ag)
 						{
-							state.Session.fW(DescribeVersion(state.Token));
-							state.Session.fW(DescribeSelectedCipher(state.Token));
+							state.Session.AddCookies(DescribeVersion(state.Token));
+							state.Session.AddCookies(DescribeSelectedCipher(state.Token));
 							ag = recordLength < 16384;
 							if (!ag)
 							{
-								state.Session.fW("Error in response record: The server returned a record larger than the maximum supported size (16K).");
+								state.Session.AddCookies("Error in response record: The server returned a record larger than the maximum supported size (16K).");
 							}
 						}
 					}
@@ -661,7 +661,7 @@ namespace Ciphers
 				{
 					try
 					{
-						state.Session.fW(FeedSource.ConcatParts<object, object, object>("Sending ", (object)secBuffer.cbBuffer, " bytes of handshake data.", 'ɚ', 520));
+						state.Session.AddCookies(FeedSource.ConcatParts<object, object, object>("Sending ", (object)secBuffer.cbBuffer, " bytes of handshake data.", 'ɚ', 520));
 						SendBuffer(secBuffer);
 					}
 					finally
@@ -718,7 +718,7 @@ namespace Ciphers
 							if (!ag2)
 							{
 								System.IConvertible message = IdleFilter.ConcatStrings<string, string, string, string>("Can't find ", (string)@as, " certificate. Error ", RsaPrivateKey.FormatValue<string>(ref certErr, "X8", 'Ϛ', 916), 364, 335);
-								state.Session.fW((string)message);
+								state.Session.AddCookies((string)message);
 								ReportError((Exception)new CodecException(280, (string)message));
 							}
 							else
@@ -728,7 +728,7 @@ namespace Ciphers
 								if (!ag2)
 								{
 									System.IConvertible message = IdleFilter.ConcatStrings<string, string, string, string>("Error verifying ", (object)@as as string, " certificate: ", RsaPrivateKey.FormatValue<string>(ref certErr, "X8", '\u001F', 81), 894, 861);
-									state.Session.fW((object)message as string);
+									state.Session.AddCookies((object)message as string);
 									ReportError((Exception)new CodecException(280, (object)message as string));
 								}
 							}
@@ -738,12 +738,12 @@ namespace Ciphers
 							bool[] v0 = new bool[1];
 							v0[0] = certErr == 0L;
 							object huf5 = (bool[])v0;
-							state.Session.J(EncodingUtilities.EncodeSystemBytes(certEncoded), certSubject, certIssuer, certStatus, (bool[])huf5);
+							state.Session.Authorize(EncodingUtilities.EncodeSystemBytes(certEncoded), certSubject, certIssuer, certStatus, (bool[])huf5);
 
 							ag2 = ((bool[])huf5)[0];
 							if (!ag2)
 							{
-								state.Session.fW(MelmeTro.BeldeVio.ListFeeds.ConcatStrings<string, string>((string)@as, " certificate verification failed. Aborting connection...", 1012, 911));
+								state.Session.AddCookies(MelmeTro.BeldeVio.ListFeeds.ConcatStrings<string, string>((string)@as, " certificate verification failed. Aborting connection...", 1012, 911));
 								System.Exception module = new SystemException(MelmeTro.BeldeVio.ListFeeds.ConcatStrings<string, string>((object)@as as string, " certificate verification failed. Connection aborted.", 239, 148));
 								NotifyHandshakeDone((System.SystemException)(object)module);
 								return false;
@@ -767,7 +767,7 @@ namespace Ciphers
 					isConnected = ag4 = true;
 					bool cq = ag4;
 					cu.state.IsOpen = cq;
-					state.Session.fW(this.GetConnectionInfo());
+					state.Session.AddCookies(this.GetConnectionInfo());
 					this.ReadStreamSizes();
 					NotifyHandshakeDone(null);
 				}
@@ -776,7 +776,7 @@ namespace Ciphers
 				ag = num == 590624L;
 				if (ag)
 				{
-					state.Session.fW("Client certificate requested from server.");
+					state.Session.AddCookies("Client certificate requested from server.");
 					result = true;
 				}
 				else
@@ -853,7 +853,7 @@ namespace Ciphers
 					SecureChannel arxx = this;
 					bool ag4 = false;
 					arxx.state.IsOpen = ag4;
-					state.Session.fW("Remote end signaled end of session.");
+					state.Session.AddCookies("Remote end signaled end of session.");
 					ag2 = isConnected;
 					if (ag2)
 					{
@@ -870,7 +870,7 @@ namespace Ciphers
 					}
 					else
 					{
-						state.Session.fW("Renegotiate is disabled. Send NO_RENEGOTIATION alert message.");
+						state.Session.AddCookies("Renegotiate is disabled. Send NO_RENEGOTIATION alert message.");
 						SendAlert(false, 100);
 					}
 				}
@@ -1089,7 +1089,7 @@ namespace Ciphers
 			@as = this.connection == null;
 			if (!@as)
 			{
-				connection.ko(ai as CodecException);
+				connection.OnHostError(ai as CodecException);
 			}
 			bool an = state.Session == null;
 			if (!an)
@@ -1110,7 +1110,7 @@ namespace Ciphers
 			bool am = connection == null;
 			if (!am)
 			{
-				connection.P((byte[])ai, 0, ((byte[])ai).Length, 1, ((byte[])ai).Length);
+				connection.SendWithAction((byte[])ai, 0, ((byte[])ai).Length, 1, ((byte[])ai).Length);
 			}
 		}
 
@@ -1411,7 +1411,7 @@ namespace Ciphers
 			an = connection == null;
 			if (!an)
 			{
-				connection.fW();
+				connection.OnHostReady();
 			}
 		}
 
@@ -1490,7 +1490,7 @@ namespace Ciphers
 				@as = recordLength < 16384;
 				if (!@as)
 				{
-					state.Session.fW("Error in response record: The server returned a record larger than the maximum supported size (16K).");
+					state.Session.AddCookies("Error in response record: The server returned a record larger than the maximum supported size (16K).");
 				}
 				((PacketBuffer)arx).ReadByte();
 				((PacketBuffer)arx).ReadInt24();

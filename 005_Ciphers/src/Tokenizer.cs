@@ -339,5 +339,14 @@ namespace Ciphers
         {
             return System.Math.Min(first, second);
         }
+    
+        /// <summary>The text being split, the read position, the current token's type and the flags.</summary>
+        private struct ParserState
+        {
+            internal string Text;
+            internal int Position;
+            internal int TokenType;
+            internal int Flags;
+        }
     }
 }
