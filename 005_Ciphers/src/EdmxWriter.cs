@@ -310,6 +310,6 @@ namespace Ciphers
 
 		internal MIRORELException LastError;
 
-		private HeaderState headerState = new HeaderState();
+		private ListAccess.fs.HeaderState headerState = new ListAccess.fs.HeaderState();
 	}
 }

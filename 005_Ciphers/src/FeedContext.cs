@@ -51,6 +51,8 @@ namespace Ciphers
 		{
 			this.host = host;
 			Runtime = host.GetTransport();
+			// Types are found through the imports of the request, then the session's library.
+			OutputOptions.Proxy = new LibraryResolver(host.GetChannel());
 			Content = input;
 			BaseStream = output;
 			AnnotationSource inputItem = GetOrCreateItem(InputItemName);
@@ -60,6 +62,12 @@ namespace Ciphers
 			PushRow(inputItem);
 			PushItem(metaItem);
 			functions.Push(processor);
+		}
+
+		/// <summary>Resolves the type names of operations, formatters and compiled scripts.</summary>
+		public ResolverBase GetRenderer()
+		{
+			return OutputOptions.Proxy;
 		}
 
 		public RequestSettings GetOutputOptions()

@@ -116,5 +116,10 @@ namespace Ciphers {
             contextHolder = new ContextHolder();
             contextHolder.Context = null;
 		}
+	
+		/// <summary>Holder of the context the handler runs in.</summary>
+		private sealed class ContextHolder {
+			internal object Context;
+		}
 	}
 }

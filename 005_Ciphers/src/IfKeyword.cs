@@ -6,7 +6,7 @@ namespace Ciphers
 {
 	internal class IfKeyword : Directive, ICallNode
 	{
-		private static LruCache<string, bool> cache = new LruCache<string, bool>();
+		private static SqlFunctions.LruCache<string, bool> cache = new SqlFunctions.LruCache<string, bool>();
 		protected internal FormatTemplate attributeName;
 		protected internal FormatTemplate itemName;
 		protected internal FormatTemplate valueName;

@@ -55,7 +55,7 @@ namespace Ciphers {
       }
 
       // Namespace and prefix are rendered per call, and pass null when the attribute was absent.
-      context.GetRenderer().Declare(wLib, itsNamespaceProxy != null ? itsNamespaceProxy.Render(context) : null, itsProxies.Second != null ? itsProxies.Second.Render(context) : null);
+      context.GetRenderer().Import(wLib, itsNamespaceProxy != null ? itsNamespaceProxy.Render(context) : null, itsProxies.Second != null ? itsProxies.Second.Render(context) : null);
     }
 
     private string ResolveLibrary(FeedContext context, string lib) {

@@ -265,7 +265,7 @@ namespace Ciphers {
               groups = temp;
             }
             string compiledName = CodeBuilder.GetFileName(groups) + "." + CodeBuilder.GetClassName(groups);
-            if (context.GetRenderer().kc(compiledName, 5) != null) {
+            if (context.GetRenderer().ResolveType(compiledName, 5) != null) {
               item = context.GetTransformer(compiledName);
               ExternalFeed.ReportOutcome(context, item, impl, temp);
             }
