@@ -7,7 +7,7 @@ namespace Ciphers
 	/// </summary>
 	internal sealed class PathCursor
 	{
-		private EncodingFactory.PathState state = new EncodingFactory.PathState();
+		private PathState state = new PathState();
 
 		public void Reset()
 		{
@@ -21,7 +21,7 @@ namespace Ciphers
 		{
 			PathCursor rv = this;
 			object obj = PathCursor.ParsePath(path);
-			rv.state.T = (YxT)obj;
+			rv.state.T = (ObjectList)obj;
 			PathCursor rv2 = this;
 			int num = 0;
 			rv2.state.f = num;
@@ -37,7 +37,7 @@ namespace Ciphers
 			}
 			else
 			{
-				YxT T = this.state.T;
+				ObjectList T = this.state.T;
 				PathCursor rv = this;
 				int f;
 				int num = (f = this.state.f) + 1;
@@ -108,16 +108,16 @@ namespace Ciphers
 		/// <summary>
 		/// Splits on '.', '[' and ']'; an empty path gives an empty list.
 		/// </summary>
-		private static YxT ParsePath(string path)
+		private static ObjectList ParsePath(string path)
 		{
-			object obj = new YxT();
+			object obj = new ObjectList();
 			int num = 0;
 			int num2 = AtomFeedWriter3.GetStringLength<string>(path, '̱', 845);
 			bool flag = num2 <= 0;
 			ArrayList arrayList;
 			if (flag)
 			{
-				arrayList = (YxT)obj;
+				arrayList = (ObjectList)obj;
 			}
 			else
 			{
@@ -134,14 +134,14 @@ namespace Ciphers
 						flag = c == '.';
 						if (flag)
 						{
-							FinallyElement.AppendItem<object, ArrayList>((YxT)obj, "..", 355, 'Ħ');
+							FinallyElement.AppendItem<object, ArrayList>((ObjectList)obj, "..", 355, 'Ħ');
 						}
 						else
 						{
 							flag = num3 - num > 0;
 							if (flag)
 							{
-								FinallyElement.AppendItem<object, ArrayList>(obj as YxT, EncodingUtilities.SubstringRange(path, num, num3), 95, '\u001a');
+								FinallyElement.AppendItem<object, ArrayList>(obj as ObjectList, EncodingUtilities.SubstringRange(path, num, num3), 95, '\u001a');
 							}
 						}
 						num = num3 + 1;
@@ -150,7 +150,7 @@ namespace Ciphers
 						flag = num3 - num > 0;
 						if (flag)
 						{
-							FinallyElement.AppendItem<object, ArrayList>(obj as YxT, EncodingUtilities.SubstringRange(path, num, num3), 509, 'Ƹ');
+							FinallyElement.AppendItem<object, ArrayList>(obj as ObjectList, EncodingUtilities.SubstringRange(path, num, num3), 509, 'Ƹ');
 						}
 						// Start stays on '[' so the bracket is kept in the part.
 						num = num3;
@@ -164,11 +164,11 @@ namespace Ciphers
 						flag = c == '\'';
 						if (flag)
 						{
-							FinallyElement.AppendItem<object, ArrayList>(obj as YxT, EncodingUtilities.SubstringRange(path, num + 2, num3 - 1), 474, 'Ɵ');
+							FinallyElement.AppendItem<object, ArrayList>(obj as ObjectList, EncodingUtilities.SubstringRange(path, num + 2, num3 - 1), 474, 'Ɵ');
 						}
 						else
 						{
-							FinallyElement.AppendItem<object, ArrayList>((YxT)obj, EncodingUtilities.SubstringRange(path, num, num3 + 1), 361, 'Ĭ');
+							FinallyElement.AppendItem<object, ArrayList>((ObjectList)obj, EncodingUtilities.SubstringRange(path, num, num3 + 1), 361, 'Ĭ');
 						}
 						num = num3 + 1;
 						break;
@@ -180,11 +180,18 @@ namespace Ciphers
 				flag = num < num2;
 				if (flag)
 				{
-					(obj as YxT).Add(EncodingUtilities.SubstringFrom(path, num));
+					(obj as ObjectList).Add(EncodingUtilities.SubstringFrom(path, num));
 				}
-				arrayList = obj as YxT;
+				arrayList = obj as ObjectList;
 			}
-			return (YxT)arrayList;
+			return (ObjectList)arrayList;
+		}
+	
+		/// <summary>The parts of the path (T) and the read position (f).</summary>
+		private sealed class PathState
+		{
+			internal ObjectList T;
+			internal int f;
 		}
 	}
 }
