@@ -114,9 +114,9 @@ namespace Ciphers
 				m_state.Feed = (AnnotationSource)r.PeekItem();
 			}
 
-			if(r.OutputOptions.Sessions.GetCount() > 0)
+			if(r.OutputOptions.NodeStack.Size() > 0)
 			{
-				ODataSessionInfo session = (ODataSessionInfo)r.OutputOptions.Sessions.GetLast();
+				ODataSessionInfo session = (ODataSessionInfo)r.OutputOptions.NodeStack.Peek();
 				if(session != null)
 				{
 					m_state.Operation = (OperationInfo)session.GetOperation();
@@ -127,7 +127,7 @@ namespace Ciphers
 				string opname = m_state.Feed.GetValue("_opname", false);
 				if(opname != null)
 				{
-					m_state.Operation = (OperationInfo)r.OutputOptions.Operations.Get(opname);
+					m_state.Operation = (OperationInfo)r.OutputOptions.Parameters.Get(opname);
 				}
 			}
 		}

@@ -32,8 +32,8 @@ internal sealed class BdcModelBuilder : IFeedHandler, IMetadataHandler {
       fileName = entry.Key + ".ect";
     if ((context.GetItemByName("") != null))
       context.GetItemByName("").kT("Content-Disposition", "attachment; filename=" + fileName);
-    if ((context.OutputOptions.B.M() > 0)) {
-      ODataSessionInfo session = (ODataSessionInfo)context.OutputOptions.B.w();
+    if ((context.OutputOptions.NodeStack.Size() > 0)) {
+      ODataSessionInfo session = (ODataSessionInfo)context.OutputOptions.NodeStack.Peek();
       if ((session != null))
         entry.Lookup = session.Y() as OperationInfo;
     }
@@ -41,7 +41,7 @@ internal sealed class BdcModelBuilder : IFeedHandler, IMetadataHandler {
     {
       string operationName = annotations.fd("_opname", false);
       if ((operationName != null))
-        entry.Lookup = (OperationInfo)context.OutputOptions.f.x(operationName);
+        entry.Lookup = (OperationInfo)context.OutputOptions.Parameters.x(operationName);
     }
     
     string title = "";

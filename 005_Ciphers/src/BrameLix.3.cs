@@ -291,7 +291,7 @@ namespace Ciphers {
         result = DefaultUser;
       } else {
         if (ObjectStack.AreStringsEqual<string, string>(name, "script", 604, 546)) {
-          ODataSessionInfo info = (ODataSessionInfo) HostScope.Context.OutputOptions.Session.GetInfo();
+          ODataSessionInfo info = (ODataSessionInfo) HostScope.Context.OutputOptions.NodeStack.Peek();
           // The script path is normalized and its trailing slash removed before it is compared
           // with the application path.
           string script = StringUtil.NormalizeSeparators(StringUtil.StripTrailingSlash(info.GetScriptPath()));

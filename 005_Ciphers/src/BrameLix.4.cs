@@ -161,7 +161,7 @@ internal sealed class RssResponseWriter : IFeedHandler, IMetadataHandler
 
             if ( result != null )
             {
-                if ( result.OutputOptions.q == false )
+                if ( result.OutputOptions.GenerateItemIds == false )
                 {
                     (meta as AtomFeedWriter2).idGenerationEnabled = false;
                 }
@@ -245,9 +245,9 @@ internal sealed class RssResponseWriter : IFeedHandler, IMetadataHandler
             if ( Channel == null )
                 Channel = result.PeekItem();
 
-            if ( result.OutputOptions.B.M() > 0 )
+            if ( result.OutputOptions.NodeStack.Size() > 0 )
             {
-                ODataSessionInfo tt = (ODataSessionInfo)result.OutputOptions.B.w();
+                ODataSessionInfo tt = (ODataSessionInfo)result.OutputOptions.NodeStack.Peek();
 
                 if ( tt != null )
                 {
@@ -259,7 +259,7 @@ internal sealed class RssResponseWriter : IFeedHandler, IMetadataHandler
                 Object o2 = Channel.fd("_opname", false);
                 if ( o2 as string != null )
                 {
-                    err.Service = (OperationInfo)result.OutputOptions.f.x((string)o2);
+                    err.Service = (OperationInfo)result.OutputOptions.Parameters.x((string)o2);
                 }
             }
         }

@@ -202,7 +202,7 @@ namespace Ciphers
         {
             // Tracing happens only when R holds the exact string "debug". Any other value, or one
             // that is not a string, makes this a no-op.
-            if (context.OutputOptions.R is string && ObjectStack.AreStringsEqual<System.String, System.String>((System.String)context.OutputOptions.R, "debug", 515, 637))
+            if (context.OutputOptions.Mode is string && ObjectStack.AreStringsEqual<System.String, System.String>((System.String)context.OutputOptions.Mode, "debug", 515, 637))
             {
                 AnnotationSource row, pending, item;
                 
@@ -299,7 +299,7 @@ namespace Ciphers
         public System.Boolean Secure;
         /// <summary>
         /// Scalar fields and references such as Proxy are shared with the source. Payload goes
-        /// through CopyBytes, and Headers, Parameters and Attributes are filled into the new
+        /// through CopyBytes, and NodeStack, Parameters and SharedItems are filled into the new
         /// instance's own collections.
         /// </summary>
         public static RequestSettings Duplicate(RequestSettings source)
@@ -319,6 +319,29 @@ namespace Ciphers
             (copy as RequestSettings).Domain = source.Domain;
             
             (copy as RequestSettings).Store = source.Store;
+            
+            (copy as RequestSettings).Mode = source.Mode;
+            (copy as RequestSettings).OutputFormat = source.OutputFormat;
+            (copy as RequestSettings).GenerateItemIds = source.GenerateItemIds;
+            (copy as RequestSettings).ProjectItems = source.ProjectItems;
+            (copy as RequestSettings).TableFormat = source.TableFormat;
+            (copy as RequestSettings).ColumnWidth = source.ColumnWidth;
+            (copy as RequestSettings).UsePrefixedUpdates = source.UsePrefixedUpdates;
+            (copy as RequestSettings).FeedName = source.FeedName;
+            (copy as RequestSettings).BaseUri = source.BaseUri;
+            (copy as RequestSettings).QueryString = source.QueryString;
+            (copy as RequestSettings).SerialNumber = source.SerialNumber;
+            (copy as RequestSettings).Source = source.Source;
+            (copy as RequestSettings).AppRoot = source.AppRoot;
+            (copy as RequestSettings).AppBin = source.AppBin;
+            (copy as RequestSettings).ApplicationPath = source.ApplicationPath;
+            (copy as RequestSettings).SslConfigPath = source.SslConfigPath;
+            (copy as RequestSettings).ProxyServer = source.ProxyServer;
+            (copy as RequestSettings).ProxyPort = source.ProxyPort;
+            (copy as RequestSettings).ProxyUser = source.ProxyUser;
+            (copy as RequestSettings).ProxyPassword = source.ProxyPassword;
+            (copy as RequestSettings).ProxySsl = source.ProxySsl;
+            (copy as RequestSettings).ProxyAuto = source.ProxyAuto;
             
             (copy as RequestSettings).Payload = EncodingUtilities.CopyBytes(source.Payload);
             
@@ -370,10 +393,10 @@ namespace Ciphers
             
             (copy as RequestSettings).Secure = source.Secure;
             
-            // Headers are added one by one in index order, so the copy keeps the source's order.
-            for (System.Int32 index = 0; index < source.Headers.M(); index++)
+            // The scripts are added one by one in index order, so the copy keeps the source's order.
+            for (System.Int32 index = 0; index < source.NodeStack.M(); index++)
             {
-                ((RequestSettings)copy).Headers.E(source.Headers.g(index));
+                ((RequestSettings)copy).NodeStack.E(source.NodeStack.g(index));
             }
             
             System.Object entries;
@@ -390,7 +413,7 @@ namespace Ciphers
                 ((RequestSettings)copy).Parameters.K(key, source.Parameters.x(key));
             }
 
-            ((RequestSettings)copy).Attributes.AddAllSorted((System.Collections.ICollection)source.Attributes);
+            ((RequestSettings)copy).SharedItems.AddAllSorted((System.Collections.ICollection)source.SharedItems);
             
             return (RequestSettings)copy;
         }
@@ -399,9 +422,40 @@ namespace Ciphers
     /// New instances start open and enabled. Duplicate copies both flags from the source.
     /// </summary>
     public System.Boolean Closed = false;
-    public OperandStack Headers = new OperandStack();
+    /// <summary>The scripts being run, the innermost on top; its depth bounds script recursion.</summary>
+    public OperandStack NodeStack = new OperandStack();
+    /// <summary>The infos of the operations run, by name.</summary>
     public ArgumentTable Parameters = new ArgumentTable();
-    public ObjectList Attributes = new ObjectList();
+    /// <summary>The names of the items a script adds, which a cloned context takes over.</summary>
+    public ObjectList SharedItems = new ObjectList();
+    /// <summary>"info" when the request asks for an operation's info instead of running it; "debug" traces each step.</summary>
+    public string Mode;
+    public string OutputFormat;
+    /// <summary>Writers give each item an id of their own.</summary>
+    public System.Boolean GenerateItemIds = false;
+    /// <summary>Each item is projected into a new item before the handler receives it.</summary>
+    public System.Boolean ProjectItems = false;
+    /// <summary>@ctable: the console writes a table; @csize: the width of its columns.</summary>
+    public System.Boolean TableFormat = false;
+    public string ColumnWidth;
+    public System.Boolean UsePrefixedUpdates = false;
+    /// <summary>The feed the request runs, its base URI and query string.</summary>
+    public string FeedName;
+    public string BaseUri;
+    public string QueryString;
+    public string SerialNumber;
+    /// <summary>The name the session's log entries are written under.</summary>
+    public string Source;
+    public string AppRoot;
+    public string AppBin;
+    public string ApplicationPath;
+    public string SslConfigPath;
+    public string ProxyServer;
+    public string ProxyPort;
+    public string ProxyUser;
+    public string ProxyPassword;
+    public string ProxySsl;
+    public string ProxyAuto;
     public System.Boolean Enabled = true;
 
     public RequestSettings()

@@ -199,12 +199,12 @@ namespace Ciphers
 
         public void ApplyOptions(FeedContext smi)
         {
-            if (smi.OutputOptions.i)
+            if (smi.OutputOptions.TableFormat)
             {
                 state.Order = 1;
             }
 
-            System.Object of = smi.OutputOptions.I;
+            System.Object of = smi.OutputOptions.ColumnWidth;
             // We have to set limit Before we get to item output
             if ((string)of != null)
             {

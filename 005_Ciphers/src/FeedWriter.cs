@@ -60,8 +60,8 @@ namespace Ciphers {
       if (Source == null) Source = context.PeekItem();
       options.Method = Source.GetString("");
 
-      if (context.OutputOptions.Headers.Count() > 0) {
-        ODataSessionInfo session = (ODataSessionInfo)context.OutputOptions.Headers.Pop();
+      if (context.OutputOptions.NodeStack.Size() > 0) {
+        ODataSessionInfo session = (ODataSessionInfo)context.OutputOptions.NodeStack.Pop();
         if (session != null) Projection = session.GetOperation();
       }
       else {

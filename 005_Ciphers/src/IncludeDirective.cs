@@ -87,18 +87,18 @@ namespace Ciphers {
       if (script != null) {
         // Nesting is limited to 200 scripts on the include stack; deeper nesting is taken to be a
         // circular include and fails instead of overflowing.
-        if (context.OutputOptions.Headers.Count() > 200) {
+        if (context.OutputOptions.NodeStack.Size() > 200) {
           throw new LocatedMirorelException("mirorel:include", "Unable to include file because scripts circular references.", directive.itsState.Node);
         }
 
         // The script is pushed for the duration of its run and always popped, even when it throws,
         // so the depth count stays correct.
-        context.OutputOptions.Headers.Push(script);
+        context.OutputOptions.NodeStack.Push(script);
         try {
           script.Execute(context);
         }
         finally {
-          context.OutputOptions.Headers.Pop();
+          context.OutputOptions.NodeStack.Pop();
         }
       }
     }

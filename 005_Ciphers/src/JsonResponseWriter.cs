@@ -59,8 +59,8 @@ namespace Ciphers {
             if (Node == null) Node = context.PeekItem();
             // A pushed header takes priority over the "_opname" attribute, and the header is
             // popped, so it is used only once.
-            if (context.OutputOptions.Headers.GetCount() > 0) {
-                directive = (ODataSessionInfo)context.OutputOptions.Headers.Pop();
+            if (context.OutputOptions.NodeStack.Size() > 0) {
+                directive = (ODataSessionInfo)context.OutputOptions.NodeStack.Pop();
                 if (directive as ODataSessionInfo != null) {
                     base.Operation = ((ODataSessionInfo)directive).GetOperation();
                 }

@@ -514,7 +514,7 @@ namespace Ciphers
                 AnnotationSource rn = state.extra.getInnerItem();
                 // With this output option set, AnnotationSource.x is applied to the item before
                 // the handler receives it.
-                if (state.trailer.OutputOptions.v)
+                if (state.trailer.OutputOptions.ProjectItems)
                 {
                     rn = AnnotationSource.x(rn, true) as AnnotationSource;
                 }

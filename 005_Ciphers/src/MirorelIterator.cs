@@ -501,8 +501,8 @@ namespace Ciphers {
 					source.BaseStream) as FeedContext; clone.OutputOptions = RequestSettings.Duplicate(source.OutputOptions);
 				// Copies only those items named in the output attributes that have a value in the
 				// source.
-				clone.IsReady = source.IsReady; for (index = 0; index < clone.OutputOptions.Attributes.Y(); index++) {
-					name = (string)source.OutputOptions.Attributes.x(index); if (source.Items.x(name) != null) {
+				clone.IsReady = source.IsReady; for (index = 0; index < clone.OutputOptions.SharedItems.GetCount(); index++) {
+					name = (string)source.OutputOptions.SharedItems.Get(index); if (source.Items.x(name) != null) {
 						clone.Items.K(name, source.Items.x(name));
 					} }
 				result = clone; }

@@ -23,7 +23,7 @@ namespace Ciphers {
       if (ignoreWSDL && context.GetCurrentRow().H("") != null) {
         context.GetItemByName("_input").kT("@wsdl", (string)null);
         global.kT("odata:wsdl", "true");
-        context.OutputOptions.R = "";
+        context.OutputOptions.Mode = "";
       }
 
       global.kT("odata:path", StringUtil.UnescapeValue(path));

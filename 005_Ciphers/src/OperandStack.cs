@@ -24,6 +24,12 @@ namespace Ciphers
 			return top;
 		}
 
+		/// <summary>The top entry, left on the stack; null when the stack is empty.</summary>
+		public object Peek()
+		{
+			return Count == 0 ? null : this[Count - 1];
+		}
+
 		public int Size()
 		{
 			return Count;

@@ -28,9 +28,9 @@ namespace Ciphers
 				feedItem = context.PeekItem();
 			string title = "";
 
-			if (context.OutputOptions.Arguments.GetCount() > 0)
+			if (context.OutputOptions.NodeStack.Size() > 0)
 			{
-				var session = (ODataSessionInfo)context.OutputOptions.Arguments.Pop();
+				var session = (ODataSessionInfo)context.OutputOptions.NodeStack.Pop();
 				if (session != null)
 					scope.Formatter = session.GetOperation() as OperationInfo;
 			}
@@ -38,7 +38,7 @@ namespace Ciphers
 			{
 				title = feedItem.GetValue("_opname", false);
 				if (title != null)
-					scope.Formatter = (OperationInfo)context.OutputOptions.Operations.Get(title);
+					scope.Formatter = (OperationInfo)context.OutputOptions.Parameters.Get(title);
 			}
 
 			if ((scope.Formatter != null) && (!StringUtil.IsNullOrEmpty(scope.Formatter.Title)))

@@ -82,11 +82,11 @@ namespace Ciphers {
       try {
         CompiledScript templateItem = keyword.getTemplateItem(context);
 
-        if (context.OutputOptions.B.M() > 200) {
+        if (context.OutputOptions.NodeStack.Size() > 200) {
           throw new LocatedMirorelException("mirorel:render", "Unable to render template " +
               "because scripts circular references.", keyword.node);
         }
-        context.OutputOptions.B.E(templateItem.GetDocument());
+        context.OutputOptions.NodeStack.Push(templateItem.GetDocument());
 
         FeedContext scriptResult;
 
@@ -173,7 +173,7 @@ namespace Ciphers {
             }
           }
         } finally {
-          context.OutputOptions.B.n();
+          context.OutputOptions.NodeStack.Pop();
           try {
             keyword.RunFinally(context);
           } finally {

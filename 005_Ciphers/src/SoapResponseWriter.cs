@@ -158,15 +158,15 @@ namespace Ciphers
         Request = cm.PeekItem();
       }
 
-      if (cm.OutputOptions.B.M() > 0) {
-        ODataSessionInfo pin = (ODataSessionInfo)cm.OutputOptions.B.w();
+      if (cm.OutputOptions.NodeStack.Size() > 0) {
+        ODataSessionInfo pin = (ODataSessionInfo)cm.OutputOptions.NodeStack.Peek();
         if (pin != null)
           out_record.Info = (OperationInfo)pin.Y();
       }
       else {
         string prefer_op = Request.fd("_opname", false);
         if (prefer_op != null)
-          out_record.Info = (OperationInfo)cm.OutputOptions.f.x(prefer_op);
+          out_record.Info = (OperationInfo)cm.OutputOptions.Parameters.x(prefer_op);
       }
     }
     void IMetadataHandler.WriteEntry(FeedContext context, AnnotationSource item)

@@ -16,7 +16,7 @@ namespace Ciphers
 
 		public void WriteBytes(FeedContext context)
 		{
-			object data = context.OutputOptions.J;
+			object data = context.OutputOptions.Payload;
 			SystemException error;
 			try
 			{
