@@ -34,7 +34,7 @@ namespace Ciphers {
 			else if(CatchKeyword.CompareText(m_atts.Value, "rsbcache://local/disk/", 850, 870) != -1) {
 				path = m_atts.Value.Substring("rsbcache://local/disk/".Length);
 				mode = FeedCache.ModeWrite;
-				cache = new FeedCache((string)r.CurrentUser.GetPath(), StringUtil.UnescapeValue(path));
+				cache = new FeedCache((string)r.CurrentUser.Peek(), StringUtil.UnescapeValue(path));
 				cache.CacheMode = mode;
 				cache.Operation = FeedCache.ModeSync;
 				cache.Write(r);

@@ -432,14 +432,14 @@ namespace Ciphers {
                 // The script root is pushed for the run and popped in finally, so a failing
                 // document still restores the user's previous root.
                 if (this.scriptRoot != null) {
-                    context.CurrentUser.E(this.scriptRoot);
+                    context.CurrentUser.Push(this.scriptRoot);
                 }
                 if (this.Document != null) {
                     this.Document.vr(context);
                 }
             } finally {
                 if (this.scriptRoot != null) {
-                    context.CurrentUser.n();
+                    context.CurrentUser.Pop();
                 }
             }
         }

@@ -35,10 +35,17 @@ namespace Ciphers
 		/// <summary>The session's logger.</summary>
 		public Logger Runtime = null;
 
+		/// <summary>Base directories; relative paths are resolved against the top one.</summary>
+		public OperandStack CurrentUser = new OperandStack();
+
+		/// <summary>Credentials registered for the feeds the request calls, by feed URL without its query ("" for any).</summary>
+		public ArgumentTable Handlers = new ArgumentTable();
+
 		/// <summary>Set once the request's inputs are applied.</summary>
 		public bool IsReady = false;
 
 		private readonly FeedSession host;
+		private ExtensionLoader registry = new ExtensionLoader();
 		private ContextListener listener = null;
 		private int depth = 0;
 		private Hashtable objects = new Hashtable();
@@ -55,6 +62,11 @@ namespace Ciphers
 			OutputOptions.Proxy = new LibraryResolver(host.GetChannel());
 			Content = input;
 			BaseStream = output;
+			// The base directory is the web application's folder, or the console's application folder.
+			if (HttpContext.Current != null)
+				CurrentUser.Push(HttpContext.Current.Server.MapPath("~"));
+			else
+				CurrentUser.Push(MIRORELEngine.GetAppRoot());
 			AnnotationSource inputItem = GetOrCreateItem(InputItemName);
 			AnnotationSource metaItem = GetOrCreateItem(MetaItemName);
 			AnnotationSource outputItem = GetOrCreateItem(OutputItemName);
@@ -246,12 +258,65 @@ namespace Ciphers
 
 		public MIRORELOperation GetOperation(string name)
 		{
-			MIRORELOperation operation = MIRORELEngine.CreateOperation(name, null);
-			if (operation == null)
+			return registry.LoadOperation(name, this);
+		}
+
+		public MIRORELFormatter GetFormatter(string name)
+		{
+			return registry.LoadFormatter(name, this);
+		}
+
+		public MIRORELItemFormatter GetItemFormatter(string name)
+		{
+			return registry.LoadItemFormatter(name, this);
+		}
+
+		public MIRORELFeedFormatter GetFeedFormatter(string name)
+		{
+			return registry.LoadFeedFormatter(name, this);
+		}
+
+		/// <summary>A new instance of the compiled script of that type name.</summary>
+		public object GetTransformer(string name)
+		{
+			return registry.LoadCompiledScript(name, this);
+		}
+
+		/// <summary>The session's library of operations, formatters and compiled scripts.</summary>
+		public Library GetEngine()
+		{
+			return host.GetChannel();
+		}
+
+		/// <summary>
+		/// Calls a static function of a library class with the arguments as strings; a function
+		/// that takes the script's context first gets it.
+		/// </summary>
+		public object InvokeFunction(string className, string functionName, string[] args)
+		{
+			try
 			{
-				throw new MIRORELException("mirorel:call", "Operation [" + name + "] not found.");
+				System.Reflection.MethodInfo method = registry.LoadFunction(className, functionName, args, this);
+				System.Reflection.ParameterInfo[] parameters = method.GetParameters();
+				int count = args == null ? 0 : args.Length;
+				object[] arguments = new object[parameters.Length];
+				int offset = 0;
+				if (parameters.Length == count + 1)
+				{
+					arguments[0] = new MirorelCallContext(this);
+					offset = 1;
+				}
+				if (count > 0)
+					Array.Copy(args, 0, arguments, offset, count);
+				return method.Invoke(null, arguments);
 			}
-			return operation;
+			catch (Exception ex)
+			{
+				string message = "Execute '" + className + "." + functionName + "' function failed: " + ex.Message;
+				if (ex.InnerException != null)
+					message = message + " " + ex.InnerException.Message;
+				throw new MIRORELException("mirorel:invoke_function", message);
+			}
 		}
 
 		/// <summary>Runs an operation found by its name (with an optional query string).</summary>
@@ -310,9 +375,20 @@ namespace Ciphers
 			copy.PopItem();
 			copy.PushItem(meta);
 			copy.OutputOptions = RequestSettings.Duplicate(OutputOptions);
+			copy.Handlers = Handlers;
 			foreach (DictionaryEntry entry in objects)
 				copy.objects[entry.Key] = entry.Value;
 			return copy;
+		}
+
+		/// <summary>Registers credentials for the feed URL they name (Domain), in place of earlier ones.</summary>
+		public void RegisterHandler(ServerOptions options)
+		{
+			string url = options.Domain == null ? "" : options.Domain;
+			int query = url.IndexOf('?');
+			if (query >= 0)
+				url = url.Substring(0, query);
+			Handlers.Put(url, options);
 		}
 
 		// services and objects

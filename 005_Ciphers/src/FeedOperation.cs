@@ -184,7 +184,7 @@ namespace Ciphers
       {
         // The user's path is exposed to the operation only while it runs; the finally block clears
         // it again.
-        item.SetAttribute("_path", (string)context.CurrentUser.GetPath());
+        item.SetAttribute("_path", (string)context.CurrentUser.Peek());
         MirorelCallContext call;
         call = new MirorelCallContext(context, input, output, current, this);
         this.Invoke(operation, call);

@@ -436,14 +436,14 @@ namespace Ciphers
 
         public MelmeTro.MIRORELItem[] GetFeed(System.String xk, MelmeTro.MIRORELItem hy)
         {
-            FeedCache chp = new FeedCache(state.trailer, (System.String)state.trailer.CurrentUser.w(), xk);
+            FeedCache chp = new FeedCache(state.trailer, (System.String)state.trailer.CurrentUser.Peek(), xk);
             MelmeTro.MIRORELItem[] gaj = GetFeedItems(chp, hy, null);
             return gaj;
         }
 
         public MelmeTro.MIRORELItem[] GetFeed(System.String qgl, MelmeTro.MIRORELItem jb, MelmeTro.MIRORELItem mb)
         {
-            FeedCache chp = new FeedCache(state.trailer, (System.String)state.trailer.CurrentUser.w(), qgl);
+            FeedCache chp = new FeedCache(state.trailer, (System.String)state.trailer.CurrentUser.Peek(), qgl);
             MelmeTro.MIRORELItem[] vh = GetFeedItems(chp, jb, mb);
             return vh;
         }
@@ -566,14 +566,14 @@ namespace Ciphers
 
         public MelmeTro.MIRORELItem[] GetFeed(MelmeTro.MIRORELOperation vb, MelmeTro.MIRORELItem as_)
         {
-            FeedCache chp = new FeedCache(state.trailer, (System.String)state.trailer.CurrentUser.w(), vb);
+            FeedCache chp = new FeedCache(state.trailer, (System.String)state.trailer.CurrentUser.Peek(), vb);
             MelmeTro.MIRORELItem[] gaj = GetFeedItems(chp, as_, null);
             return gaj;
         }
 
         public MelmeTro.MIRORELItem[] GetFeed(MelmeTro.MIRORELOperation by, MelmeTro.MIRORELItem uz, MelmeTro.MIRORELItem ae)
         {
-            FeedCache chp = new FeedCache(state.trailer, (System.String)state.trailer.CurrentUser.w(), by);
+            FeedCache chp = new FeedCache(state.trailer, (System.String)state.trailer.CurrentUser.Peek(), by);
             System.Object cl = GetFeedItems(chp, uz, ae);
             return cl as MelmeTro.MIRORELItem[];
         }

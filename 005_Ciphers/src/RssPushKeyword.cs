@@ -518,10 +518,10 @@ namespace Ciphers
                 // Options are looked up by the URL without its query string, so one entry covers
                 // every query on the same path; if none matches, the entry under the empty key is
                 // used.
-                options = (ServerOptions)context.Handlers.Find(StringUtil.StripQueryString(feedUrl));
+                options = (ServerOptions)context.Handlers.Get(StringUtil.StripQueryString(feedUrl));
                 if (options == null)
                 {
-                    options = (ServerOptions)context.Handlers.Find("");
+                    options = (ServerOptions)context.Handlers.Get("");
                 }
                 this.connection.KeyProvider = new ValuePair(this, this);
                 this.connection.KeyProvider.SetTransferLimit(-1L);
