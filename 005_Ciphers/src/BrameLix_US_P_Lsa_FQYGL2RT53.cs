@@ -270,7 +270,6 @@ namespace Ciphers
         public string Host;
         public ResolverBase Proxy;
         public string UserName;
-        public string Password;
         public string Domain;
         public string Store;
         public System.Byte[] Payload;
@@ -282,7 +281,8 @@ namespace Ciphers
         public string Method;
         public System.Boolean Verbose;
         public System.Boolean Compressed;
-        public string Referer;
+        /// <summary>@jsonp: the name of the callback the JSON is wrapped in.</summary>
+        public string Callback;
         public string Accept;
         public string Cookie;
         public string Charset;
@@ -314,8 +314,6 @@ namespace Ciphers
             
             (copy as RequestSettings).UserName = source.UserName;
             
-            (copy as RequestSettings).Password = source.Password;
-            
             (copy as RequestSettings).Domain = source.Domain;
             
             (copy as RequestSettings).Store = source.Store;
@@ -336,12 +334,7 @@ namespace Ciphers
             (copy as RequestSettings).AppBin = source.AppBin;
             (copy as RequestSettings).ApplicationPath = source.ApplicationPath;
             (copy as RequestSettings).SslConfigPath = source.SslConfigPath;
-            (copy as RequestSettings).ProxyServer = source.ProxyServer;
-            (copy as RequestSettings).ProxyPort = source.ProxyPort;
-            (copy as RequestSettings).ProxyUser = source.ProxyUser;
-            (copy as RequestSettings).ProxyPassword = source.ProxyPassword;
-            (copy as RequestSettings).ProxySsl = source.ProxySsl;
-            (copy as RequestSettings).ProxyAuto = source.ProxyAuto;
+            (copy as RequestSettings).AutoDetect = source.AutoDetect;
             
             (copy as RequestSettings).Payload = EncodingUtilities.CopyBytes(source.Payload);
             
@@ -363,7 +356,7 @@ namespace Ciphers
             
             (copy as RequestSettings).Enabled = source.Enabled;
             
-            (copy as RequestSettings).Referer = source.Referer;
+            (copy as RequestSettings).Callback = source.Callback;
             
             (copy as RequestSettings).Accept = source.Accept;
             
@@ -430,6 +423,7 @@ namespace Ciphers
     public ObjectList SharedItems = new ObjectList();
     /// <summary>"info" when the request asks for an operation's info instead of running it; "debug" traces each step.</summary>
     public string Mode;
+    /// <summary>The output format: html, json, jsonp, rss, atom, csv, console, infocon, ...</summary>
     public string OutputFormat;
     /// <summary>Writers give each item an id of their own.</summary>
     public System.Boolean GenerateItemIds = false;
@@ -450,12 +444,8 @@ namespace Ciphers
     public string AppBin;
     public string ApplicationPath;
     public string SslConfigPath;
-    public string ProxyServer;
-    public string ProxyPort;
-    public string ProxyUser;
-    public string ProxyPassword;
-    public string ProxySsl;
-    public string ProxyAuto;
+    /// <summary>Whether the proxy settings are detected (proxy_auto).</summary>
+    public string AutoDetect;
     public System.Boolean Enabled = true;
 
     public RequestSettings()

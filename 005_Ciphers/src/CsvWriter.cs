@@ -205,7 +205,7 @@ namespace Ciphers
 		public void WriteHeaders(FeedContext tedDataReadQuery)
 		{
 			base.WriteHeaders(tedDataReadQuery);
-			string text = tedDataReadQuery.OutputOptions.g;
+			string text = tedDataReadQuery.OutputOptions.OutputFormat;
 			if (StringUtil.HasEntry("ex_non_rss", tedDataReadQuery.OutputOptions))
 			{
 				this.excludeNonRss = true;

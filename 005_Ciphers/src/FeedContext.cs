@@ -41,7 +41,7 @@ namespace Ciphers
 		/// <summary>Credentials registered for the feeds the request calls, by feed URL without its query ("" for any).</summary>
 		public ArgumentTable Handlers = new ArgumentTable();
 
-		/// <summary>Set once the request's inputs are applied.</summary>
+		/// <summary>A flag the script's sources carry over to the contexts they clone.</summary>
 		public bool IsReady = false;
 
 		private readonly FeedSession host;
@@ -389,6 +389,80 @@ namespace Ciphers
 			if (query >= 0)
 				url = url.Substring(0, query);
 			Handlers.Put(url, options);
+		}
+
+		/// <summary>
+		/// Reads the @ switches of the input item into the output options; a switch the options do
+		/// not know is taken off the input.
+		/// </summary>
+		public void ApplyFormatDirectives()
+		{
+			AnnotationSource input = GetOrCreateItem(InputItemName);
+			AnnotationSource meta = PeekItem();
+			ObjectList names = input.FindMatching(null, false);
+			bool formatSet = false;
+			for (int index = 0; index < names.GetCount(); index++)
+			{
+				string name = (string)names.Get(index);
+				if (!name.StartsWith("@"))
+					continue;
+				string value = input.ResolveFirstValue(name, true);
+
+				if (name == "@format")
+				{
+					formatSet = true;
+					name = "@" + value;
+				}
+
+				if (name == "@html")
+					OutputOptions.OutputFormat = "html";
+				else if (name == "@json")
+					OutputOptions.OutputFormat = "json";
+				else if (name == "@rss")
+					OutputOptions.OutputFormat = "rss";
+				else if (name == "@atom")
+					OutputOptions.OutputFormat = "atom";
+				else if (name == "@jsonp" || name == "@callback")
+				{
+					OutputOptions.OutputFormat = "jsonp";
+					if (String.IsNullOrEmpty(value))
+						value = input.GetAttributeValue("callback");
+					if (String.IsNullOrEmpty(value))
+						value = input.GetAttributeValue("jsonp");
+					if (String.IsNullOrEmpty(value))
+						value = "jsonpResponse";
+					OutputOptions.Callback = value;
+				}
+				else if (name == "@csv")
+					OutputOptions.OutputFormat = "csv";
+				else if (name == "@tsv")
+					OutputOptions.OutputFormat = "tsv";
+				else if (name == "@console")
+				{
+					// The console's own marker: its format applies unless a format switch chose another.
+					if (OutputOptions.OutputFormat == null)
+						OutputOptions.OutputFormat = "console";
+				}
+				else if (name == "@infocon")
+				{
+					OutputOptions.Mode = "info";
+					OutputOptions.OutputFormat = "infocon";
+				}
+				else if (name == "@ctable")
+					OutputOptions.TableFormat = true;
+				else if (name == "@csize")
+					OutputOptions.ColumnWidth = value;
+				else if (name == "@x-http-method")
+				{
+					string method = meta.GetAttributeValue("data:httpmethod");
+					if (method == null || String.Equals(method, "post", StringComparison.OrdinalIgnoreCase) || String.Equals(method, "get", StringComparison.OrdinalIgnoreCase))
+						meta.SetAttribute("data:httpmethod", value);
+				}
+				else if (formatSet)
+					OutputOptions.OutputFormat = value;
+				else
+					input.RemoveAttribute(name);
+			}
 		}
 
 		// services and objects

@@ -102,7 +102,7 @@ internal sealed class FeedProcessor : IMetadataHandler {
     }
     private void processInit(FeedContext context) {
         if (this._feedFormatter == null && context.Content != null) {
-            object obj = context.OutputOptions.Password;
+            object obj = context.OutputOptions.OutputFormat;
             if (obj != null && !ObjectStack.AreStringsEqual<string, string>(obj as string, "", 959, 961)) {
                 if (ObjectStack.AreStringsEqual<string, string>(obj as string, "html", 719, 689)) {
                     this._feedFormatter = new HtmlResponseWriter();
@@ -216,7 +216,7 @@ internal sealed class FeedProcessor : IMetadataHandler {
                 }
                 if (this._feedFormatter == null) {
                     this._feedFormatter = new RssResponseWriter();
-                    context.OutputOptions.Password = "rss";
+                    context.OutputOptions.OutputFormat = "rss";
                 }
                 StringUtil.SetContentType(context);
             }

@@ -71,7 +71,7 @@ namespace Ciphers
 			// A content-type header also sets the output content type, even when Source is null.
 			if (ObjectStack.AreStringsEqual<string, string>(CsvWriter.TransformValue<string>(e, 365, 375), "content-type", 340, 298))
 			{
-				this.context.OutputOptions.ContentType = k;
+				this.context.OutputOptions.cnr = k;
 			}
 			if (this.Source != null)
 			{

@@ -78,7 +78,7 @@ namespace Ciphers {
             Writer.Write("/**/");
             // The callback name comes from the referer and is filtered first; a null referer gives
             // a null name.
-            Writer.Write(CallbackName(context.OutputOptions.Referer));
+            Writer.Write(CallbackName(context.OutputOptions.Callback));
             Writer.Write("({\"data\":[");
         }
         
@@ -124,7 +124,7 @@ namespace Ciphers {
             // The error gets the same callback wrapper as a normal response, so the caller's
             // function receives it either way.
             Writer.Write("/**/");
-            Writer.Write(CallbackName(context.OutputOptions.Referer));
+            Writer.Write(CallbackName(context.OutputOptions.Callback));
             Writer.Write("(");
             base.WriteError(context, error);
             Writer.Write(")");

@@ -214,27 +214,27 @@ namespace Ciphers
             propVal = parConfig.GetValue("proxy_server");
             if (propVal != null)
             {
-                oc.OutputOptions.ProxyServer = propVal;
+                oc.OutputOptions.Charset = propVal;
             }
             propVal = parConfig.GetValue("proxy_port");
             if (propVal != null)
             {
-                oc.OutputOptions.ProxyPort = propVal;
+                oc.OutputOptions.ContentType = propVal;
             }
             propVal = parConfig.GetValue("proxy_user");
             if (propVal != null)
             {
-                oc.OutputOptions.ProxyUser = propVal;
+                oc.OutputOptions.Origin = propVal;
             }
             propVal = parConfig.GetValue("proxy_password");
             if (propVal != null)
             {
-                oc.OutputOptions.ProxyPassword = propVal;
+                oc.OutputOptions.Realm = propVal;
             }
             propVal = parConfig.GetValue("proxy_ssl");
             if (propVal != null)
             {
-                oc.OutputOptions.ProxySsl = propVal;
+                oc.OutputOptions.Boundary = propVal;
             }
             propVal = parConfig.GetValue("");
             if (propVal != null)
@@ -244,7 +244,7 @@ namespace Ciphers
             propVal = parConfig.GetValue("proxy_auto");
             if (propVal != null)
             {
-                oc.OutputOptions.ProxyAuto = propVal;
+                oc.OutputOptions.AutoDetect = propVal;
             }
             oc.OutputOptions.FeedName = _Info.Name;
             oc.OutputOptions.SerialNumber = _SerialNumber;

@@ -680,24 +680,24 @@ namespace Ciphers
 
         public void WriteResponse(FeedContext context)
         {
-            if (((context.OutputOptions.Password != null)
-                        && ObjectStack.AreStringsEqual<string, string>(context.OutputOptions.Password, "infocon", 880, 782)))
+            if (((context.OutputOptions.OutputFormat != null)
+                        && ObjectStack.AreStringsEqual<string, string>(context.OutputOptions.OutputFormat, "infocon", 880, 782)))
             {
                 string text = BuildConsoleInfo();
                 context.OutputOptions.Payload = EncodingUtilities.EncodeUtf8(text);
             }
             else
             {
-                if (((context.OutputOptions.Password != null)
-                            && ObjectStack.AreStringsEqual<string, string>(context.OutputOptions.Password, "wsdl", 788, 874)))
+                if (((context.OutputOptions.OutputFormat != null)
+                            && ObjectStack.AreStringsEqual<string, string>(context.OutputOptions.OutputFormat, "wsdl", 788, 874)))
                 {
                     string wsdl = new WsdlGenerator().BuildWsdl(this, context.GetCurrentRow());
                     context.OutputOptions.Payload = EncodingUtilities.EncodeUtf8(wsdl);
                 }
                 else
                 {
-                    if (((context.OutputOptions.Password != null)
-                                && ObjectStack.AreStringsEqual<string, string>(context.OutputOptions.Password, "googlegadgetinfo", 210, 172)))
+                    if (((context.OutputOptions.OutputFormat != null)
+                                && ObjectStack.AreStringsEqual<string, string>(context.OutputOptions.OutputFormat, "googlegadgetinfo", 210, 172)))
                     {
                         string gadget = this.BuildGadgetInfo();
                         if ((context.GetItemByName("") != null))
@@ -708,8 +708,8 @@ namespace Ciphers
                     }
                     else
                     {
-                        if (((context.OutputOptions.Password != null)
-                                    && ObjectStack.AreStringsEqual<string, string>(context.OutputOptions.Password, "iqy", 812, 850)))
+                        if (((context.OutputOptions.OutputFormat != null)
+                                    && ObjectStack.AreStringsEqual<string, string>(context.OutputOptions.OutputFormat, "iqy", 812, 850)))
                         {
                             string format = "@html";
                             if (StringUtil.HasEntry("ex_non_rss", context.OutputOptions))
@@ -727,16 +727,16 @@ namespace Ciphers
                         }
                         else
                         {
-                            if (((context.OutputOptions.Password != null)
-                                        && ObjectStack.AreStringsEqual<string, string>(context.OutputOptions.Password, "infoxml", 937, 983)))
+                            if (((context.OutputOptions.OutputFormat != null)
+                                        && ObjectStack.AreStringsEqual<string, string>(context.OutputOptions.OutputFormat, "infoxml", 937, 983)))
                             {
                                 string xml = this.BuildInfoXml();
                                 context.OutputOptions.Payload = EncodingUtilities.EncodeUtf8(xml);
                             }
                             else
                             {
-                                if (((context.OutputOptions.Password != null)
-                                            && ObjectStack.AreStringsEqual<string, string>(context.OutputOptions.Password, "info-j", 694, 712)))
+                                if (((context.OutputOptions.OutputFormat != null)
+                                            && ObjectStack.AreStringsEqual<string, string>(context.OutputOptions.OutputFormat, "info-j", 694, 712)))
                                 {
                                     context.GetItemByName("").kT("Content-Type", "application/json;charset=utf-8");
                                     string json = BuildJsonInfo();
@@ -744,8 +744,8 @@ namespace Ciphers
                                 }
                                 else
                                 {
-                                    if (((context.OutputOptions.Password != null)
-                                                && ObjectStack.AreStringsEqual<string, string>(context.OutputOptions.Password, "phoneinfo", 523, 629)))
+                                    if (((context.OutputOptions.OutputFormat != null)
+                                                && ObjectStack.AreStringsEqual<string, string>(context.OutputOptions.OutputFormat, "phoneinfo", 523, 629)))
                                     {
                                         string page = this.BuildPhoneInfo();
                                         context.OutputOptions.Payload = EncodingUtilities.EncodeUtf8(page);
