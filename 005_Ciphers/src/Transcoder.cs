@@ -2110,7 +2110,7 @@ namespace Ciphers {
 
 		public void NotifyProgress(int percent) {
 			if (progressSink != null) {
-				progressSink.h(percent);
+				progressSink.OnProgress(percent);
 			}
 		}
 
