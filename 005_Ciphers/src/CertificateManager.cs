@@ -510,7 +510,7 @@ namespace Ciphers
 
     internal void CreateCertificate(string subject, int serialNumber)
     {
-      wN store = CreateStore();
+      IRemoteStore store = CreateStore();
       try
       {
         store.Configure(subject, serialNumber, state.Limit, state.Index, null, state.Source == null ? null : state.Source.F(), ShouldSkipPlatformApi(), targetName, keyLength, state.Query);
@@ -525,7 +525,7 @@ namespace Ciphers
 
     internal void SignCertificate(string subject, int serialNumber)
     {
-      wN store = CreateStore();
+      IRemoteStore store = CreateStore();
       try
       {
         store.ApplyOptions(subject, serialNumber, state.Limit, state.Index, state.Source, null, ShouldSkipPlatformApi(), targetName, keyLength, state.Query);
@@ -551,7 +551,7 @@ namespace Ciphers
 
     internal void ImportPfx(string fileName, string password, string subject)
     {
-      wN store = CreateStore();
+      IRemoteStore store = CreateStore();
       try
       {
         store.Register(fileName, password, subject, state.Start);
@@ -823,7 +823,7 @@ namespace Ciphers
 
     internal string ExportStoreEntry(byte[] data, long serialNumber)
     {
-      wN store = (wN)state.Source.n();
+      IRemoteStore store = (IRemoteStore)state.Source.n();
       return store.Format(data, serialNumber, state.Limit, state.Index, state.Query);
     }
 
@@ -836,7 +836,7 @@ namespace Ciphers
 
     internal void ImportPkcs7(byte[] data, string password)
     {
-      wN store = CreateStore();
+      IRemoteStore store = CreateStore();
       // if PKCS#7 is PEM encoded then extract the certificates
       if (ByteBuffer.m(data, EncodingUtilities.EncodeSystemBytes("-----BEGIN PKCS7-----")))
       {
@@ -1001,7 +1001,7 @@ namespace Ciphers
     {
       state.Output = new StringWriter();
 
-      wN store = CreateStore();
+      IRemoteStore store = CreateStore();
       try
       {
         store.Attach(this);
@@ -1015,9 +1015,9 @@ namespace Ciphers
     }
 
     // returns an instance of the certificate store class for the current store type
-    private wN CreateStore()
+    private IRemoteStore CreateStore()
     {
-      wN store;
+      IRemoteStore store;
       if (state.Length == 11 || state.Length == 12)
       {
         store = new Pkcs7Signer();
@@ -1270,7 +1270,7 @@ namespace Ciphers
         throw new CodecException(288, "Cannot export certificate: " + CodecException.GetMessage(ex));
       }
 
-      wN store = (wN)state.Source.n();
+      IRemoteStore store = (IRemoteStore)state.Source.n();
       return store.GetPayload(password);
     }
 
