@@ -8,19 +8,12 @@ namespace Asn1Codec {
     /// Base listener whose two callbacks do nothing, so a subclass overrides only the reports it
     /// wants.
     /// </summary>
-    public abstract class SymmetricCipherBase2 : CipherListener {
+    public abstract partial class SymmetricCipherBase2 : CipherListener {
 		public virtual void OnStatusReport(int statusCode, string description) { }
 
 		public virtual void OnCountReport(long bytesTransferred, int percentDone) { }
 
 		protected SymmetricCipherBase2() { }
-
-		/// <summary>
-		/// seed and key are not used; the reader is closed and nothing else happens.
-		/// </summary>
-		internal static void CloseReader<T0>(T0 reader, char seed, short key) where T0 : TextReader {
-			reader.Close();
-		}
 
 		/// <summary>
 		/// Only certContext, propertyId, data and dataLength reach
@@ -583,7 +576,7 @@ namespace Asn1Codec {
   /// Second wrapper with the same surface as BlockCipher, over a SignStream engine. It offers no
   /// GCM mode, so mode code 6 is never named here and GetModeName throws for it.
   /// </summary>
-  public class SymmetricCipher2 : CipherEngineBaseAlt, IBlockCipher2, IDisposable {
+  public partial class SymmetricCipher2 : CipherEngineBaseAlt, IBlockCipher2, IDisposable {
       public const int
         ModeCbc = 0,
         ModeEcb = 1,
@@ -1037,19 +1030,6 @@ namespace Asn1Codec {
       }
     }
 
-      /// <summary>
-      /// Auto layout lets the runtime order these fields as it likes, so the struct must not be
-      /// passed to native code that expects a fixed layout.
-      /// </summary>
-      [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto)]
-      internal struct PendingState {
-        internal int Position;
-        internal string Key;
-        internal string Iv;
-        internal string Alias;
-        internal string Label;
-        internal bool Enabled;
-      }
   }
 
     /// <summary>
