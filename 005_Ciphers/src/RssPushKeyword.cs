@@ -518,10 +518,10 @@ namespace Ciphers
                 // Options are looked up by the URL without its query string, so one entry covers
                 // every query on the same path; if none matches, the entry under the empty key is
                 // used.
-                options = (ServerOptions)context.Handlers.Find(StringUtil.StripQueryString(feedUrl));
+                options = (ServerOptions)context.Handlers.Get(StringUtil.StripQueryString(feedUrl));
                 if (options == null)
                 {
-                    options = (ServerOptions)context.Handlers.Find("");
+                    options = (ServerOptions)context.Handlers.Get("");
                 }
                 this.connection.KeyProvider = new ValuePair(this, this);
                 this.connection.KeyProvider.SetTransferLimit(-1L);
@@ -688,6 +688,16 @@ namespace Ciphers
 
         public void HandleName(string name)
         {
+        }
+
+        void IConnectionEvents.AddCookies(string line)
+        {
+            HandleName(line);
+        }
+
+        void IConnectionEvents.Authorize(byte[] certificate, string subject, string issuer, string status, bool[] accept)
+        {
+            HandleBytes(certificate, subject, issuer, status, accept);
         }
 
         public void HandleCount(int count)
