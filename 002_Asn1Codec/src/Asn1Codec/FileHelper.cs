@@ -30,7 +30,7 @@ namespace Asn1Codec
 		{
 			if (NameValidator.N(destination))
 			{
-				destination = MelmeTro.help.odata.pg_apiusers_rst.CombinePath(destination, MelmeTro.includes.infoModal_rst.GetPathPart(source));
+				destination = MelmeTro.help.odata.pg_apiusers_rst.CombinePath(destination, Path.GetFileName(source));
 			}
 			File.Copy(source, destination, overwrite);
 		}
@@ -96,7 +96,7 @@ namespace Asn1Codec
 
 		public static string CurrentTimestamp()
 		{
-			return FlexDate.Empty().FormatWith("s");
+			return DateTimeValue.CreateNow().FormatWith("s");
 		}
 
 		public static void ThrowError(string message)

@@ -120,7 +120,7 @@ namespace MelmeTro.help.odata {
 	/// Renders the help page for the Java edition, using the same layout, header rule and base
 	/// arguments as the IIS page.
 	/// </summary>
-	internal sealed class pg_serverjavamft_rst : Asn1Codec.KeywordBase, Asn1Codec.IMirorelPage  {
+	internal sealed partial class pg_serverjavamft_rst : Asn1Codec.KeywordBase, Asn1Codec.IMirorelPage  {
 
 		public pg_serverjavamft_rst() : base(null, null, null, "*") {}
 
@@ -209,13 +209,6 @@ namespace MelmeTro.help.odata {
 			nsoftware.Sys.Internal.Public.CertMgrLib.CryptExportPublicKeyInfo(first, pointer, second, ref info);
 		}
 
-		/// <summary>
-		/// Both arguments are ignored, and every call returns a new SHA1 instance that the caller
-		/// owns and must dispose.
-		/// </summary>
-		internal static System.Security.Cryptography.SHA1 CreateSha1(short key1, short key2) {
-			return System.Security.Cryptography.SHA1.Create();
-		}
 	} // MelmeTro.help.odata.pg_serverjavamft_rst
 
 
@@ -223,7 +216,7 @@ namespace MelmeTro.help.odata {
 	/// Renders the help page for deploying on JBoss, using the same layout, header rule and base
 	/// arguments as the other help pages.
 	/// </summary>
-	internal sealed class pg_serverjbossmft_rst : Asn1Codec.KeywordBase, Asn1Codec.IMirorelPage  {
+	internal sealed partial class pg_serverjbossmft_rst : Asn1Codec.KeywordBase, Asn1Codec.IMirorelPage  {
 
 		public pg_serverjbossmft_rst() : base(null, null, null, "*") {}
 
@@ -317,14 +310,6 @@ namespace MelmeTro.help.odata {
 		}
 
 
-
-		/// <summary>
-		/// Both arguments are ignored. Each call creates a new empty file on disk and returns its
-		/// path, so the caller must delete it. It throws IOException if no unique name can be made.
-		/// </summary>
-		internal static string CreateTempFilePath(int key1, int key2) {
-			return System.IO.Path.GetTempFileName();
-		}
 
 		/// <summary>
 		/// Both int arguments are ignored; the result is the certificate's friendly name as stored.
