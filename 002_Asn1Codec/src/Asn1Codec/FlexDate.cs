@@ -16,6 +16,12 @@ namespace Asn1Codec
 	{
 		private static readonly DateTime epoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 
+		/// <summary>
+		/// Fixed en-US culture, as in DateValue, so names and patterns come out the same whatever
+		/// the server's culture is.
+		/// </summary>
+		private static readonly DateTimeFormatInfo formatInfo = new CultureInfo("en-US").DateTimeFormat;
+
 		private DateTime value;
 
 		public FlexDate() : this(DateTime.Now)
@@ -77,17 +83,17 @@ namespace Asn1Codec
 
 		public string FormatWith(string format)
 		{
-			return value.ToString(format);
+			return value.ToString(format, formatInfo);
 		}
 
 		public override string ToString()
 		{
-			return value.ToString();
+			return value.ToString("MM/dd/yyyy HH:mm:ss", formatInfo);
 		}
 
 		public string ToShortDateString()
 		{
-			return value.ToShortDateString();
+			return value.ToString("d", formatInfo);
 		}
 
 		public FlexDate Clone()
