@@ -3,7 +3,7 @@
 using System;
 using System.Data;
 using MelmeTro;
-using MelmeTro.Util;
+using SqlFunctions;
 
 #endregion
 

@@ -140,11 +140,6 @@ namespace Asn1Codec
             return flag;
         }
 
-        internal static int FindCharIndex<T0>(T0 d, char f, int k, char l, short n) where T0 : class
-        {
-            return (d as string).IndexOf(f, k);
-        }
-
         internal sealed class RequestContext
         {
             internal SyncStateProxy Request;

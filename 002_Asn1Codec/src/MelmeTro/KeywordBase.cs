@@ -8,7 +8,7 @@ namespace Asn1Codec {
     /// the keywords under its node; a nested script block (method="get", "post", ...) runs its
     /// body only when the request's HTTP method is one of the block's methods.
     /// </summary>
-    internal class KeywordBase : ElementBase {
+    internal partial class KeywordBase : ElementBase {
         protected internal PathNode2 element;
         protected internal string method;
         protected internal string language;

@@ -1,0 +1,13 @@
+using System.Text.RegularExpressions;
+
+namespace Asn1Codec
+{
+	internal static partial class DsaSigner
+	{
+		/// <summary>The compiled regex of a mirorel:match keyword, kept between runs.</summary>
+		internal sealed class RegexHolder
+		{
+			internal Regex Pattern;
+		}
+	}
+}
