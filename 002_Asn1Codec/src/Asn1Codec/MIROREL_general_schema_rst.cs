@@ -21,7 +21,7 @@ internal sealed class EnumKeyword : ElementBase, IConditional {
      private FormatParser item = null;
      private PathNode2 node = null;
      private FirstTag firstTag = null;
-     private SSh lastTag = null;
+     private LastKeyword lastTag = null;
      private FeedElement enumItem = null;
      private EvdeFen.Functions.HOUR.HourClosure state = new EvdeFen.Functions.HOUR.HourClosure();
 
@@ -388,9 +388,9 @@ internal sealed class EnumKeyword : ElementBase, IConditional {
           if (child.tag as FirstTag != null) {
                node.RemoveChild(child);
                firstTag = (FirstTag)child.tag;
-          } else if (child.tag as SSh != null) {
+          } else if (child.tag as LastKeyword != null) {
                node.RemoveChild(child);
-               lastTag = (SSh)child.tag;
+               lastTag = (LastKeyword)child.tag;
           }
      }
 
@@ -479,7 +479,7 @@ internal sealed class EnumKeyword : ElementBase, IConditional {
                }
                if (lastTag != null) {
                     builder.Write("/*@*/protected void execLast/*@*//*#, delegate#*/(MIRORELIntContext ").Write(builder.DeclareContextVariable()).Write(") throws MIRORELException {").NewLine().Indent();
-                    lastTag.WriteTo(builder);
+                    lastTag.Compile(builder);
                     builder.Outdent().Write("}").NewLine();
                     builder.ReleaseContextVariable();
                } else {
@@ -511,7 +511,7 @@ internal sealed class DynamicTempItem : FeedElement {
           throw new MelmeTro.MIRORELException("mirorel:item", MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("CopyFrom operation is not supported by ", TempName, 389, 'Ƽ'));
      }
 
-     public override string GetValueAt (string name, bool recursive, int index) {
+     public override string ResolveValueAt (string name, bool recursive, int index) {
           // The only valid index is 1, since a property holds a single value; any other index
           // throws.
           if (index == 1) {
@@ -521,7 +521,7 @@ internal sealed class DynamicTempItem : FeedElement {
           }
      }
 
-     public override int CountValues (string name, bool recursive) {
+     public override int CountAttributeValues (string name, bool recursive) {
           int count = 0;
           if (this.Source.GetProperty(name) != null) {
                count = 1;
@@ -529,12 +529,12 @@ internal sealed class DynamicTempItem : FeedElement {
           return count;
      }
 
-     public override string GetString (string name, bool recursive) {
+     public override string ResolveValue (string name, bool recursive) {
           string value = this.Source.GetProperty(name) as string;
           return value;
      }
 
-     public override ObjectStack2 GetNodes (string name, bool recursive) {
+     public override ObjectStack2 FindValues (string name, bool recursive) {
           ObjectStack2 nodes = new ObjectStack2();
           string value = null;
           // A failed property read is treated as no value, giving an empty list rather than an
@@ -549,7 +549,7 @@ internal sealed class DynamicTempItem : FeedElement {
           return nodes;
      }
 
-     public override void SetValues (string name, ObjectStack2 values) {
+     public override void AssignAttributeValues (string name, ObjectStack2 values) {
           // Only the first value is kept; extra values are dropped, and an empty or null list
           // changes nothing.
           if (values != null && values.GetCount() > 0) {
@@ -561,17 +561,17 @@ internal sealed class DynamicTempItem : FeedElement {
      }
 
      /// <summary>
-     /// Write failures are ignored here; TrySetValue reports them and SetValueOrThrow lets them
+     /// Write failures are ignored here; TrySetAttribute reports them and SetAttribute lets them
      /// through.
      /// </summary>
-     public override void SetValue (string name, string value) {
+     public override void AssignAttribute (string name, string value) {
           try {
                this.Source.SetProperty(name, value);
           } catch (MelmeTro.MIRORELException) {
           }
      }
 
-     public override ObjectStack2 GetList (string pattern, bool recursive) {
+     public override ObjectStack2 SelectItems (string pattern, bool recursive) {
           // A null pattern matches every property name.
           if (pattern == null) {
                pattern = "*";
@@ -587,11 +587,11 @@ internal sealed class DynamicTempItem : FeedElement {
           return result;
      }
 
-     public override void RemoveAll (string name, string value) {}
+     public override void AddAttributeEntry (string name, string value) {}
 
-     public override void Flush (string name, string value) {}
+     public override void RemoveAttributeEntry (string name, string value) {}
 
-     public override bool TrySetValue (string name, string value) {
+     public override bool TrySetAttribute (string name, string value) {
           try {
                this.Source.SetProperty(name, value);
                return true;
@@ -600,23 +600,23 @@ internal sealed class DynamicTempItem : FeedElement {
           }
      }
 
-     public override void SetValueOrThrow (string name, string value) {
+     public override void SetAttribute (string name, string value) {
           this.Source.SetProperty(name, value);
      }
 
-     public override void AppendValue (string name, string value) {
+     public override void SetAttributeValue (string name, string value) {
           throw new MelmeTro.MIRORELException("mirorel:item", MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("appendAttr operation is not supported by ", TempName, 180, '\u008D'));
      }
 
-     public override string GetLabel (string name) {
+     public override string LookupAttribute (string name) {
           return null;
      }
 
-     public override void ClearValue (string name) {
+     public override void RemoveAttribute (string name) {
           this.Source.SetProperty(name, null);
      }
 
-     public override ObjectHashtable CreateTable () {
+     public override ObjectHashtable GetAttributeTable () {
           return new ObjectHashtable();
      }
 
