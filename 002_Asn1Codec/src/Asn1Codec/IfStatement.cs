@@ -322,7 +322,7 @@ namespace Asn1Codec
 
                     if (count > 0 && expected != null)
                     {
-                        actual = item.GetAttribute(attributeName);
+                        actual = item.GetValue(attributeName);
                         result = statement.Compare(actual, expected);
                     }
                     else if (MelmeTro.unauth_rst.StringsEqual<string, string>(statement.operatorName, "null", 682, 727))
@@ -341,7 +341,7 @@ namespace Asn1Codec
                     }
                     else if (MelmeTro.unauth_rst.StringsEqual<string, string>(statement.operatorName, "hasvalue", 341, 296))
                     {
-                        actual = item.GetAttribute(attributeName);
+                        actual = item.GetValue(attributeName);
                         if (actual != null && !MelmeTro.unauth_rst.StringsEqual<string, string>(actual, "", 420, 473))
                         {
                             result = true;

@@ -28,7 +28,7 @@ namespace Asn1Codec
 
             TypedHashtable<string, string> @others = new();
             SessionHelper.CreateKeyword(pending.Handler.GetParent());
-            ArrayListEnumerator extensions2 = (ArrayListEnumerator)pending.Handler.conditions.N();
+            ArrayListEnumerator extensions2 = (ArrayListEnumerator)pending.Handler.conditions.CreateCursor();
             while (extensions2.HasNext())
             {
                 SettingEntry ext = (SettingEntry)extensions2.Next();
@@ -147,7 +147,7 @@ namespace Asn1Codec
 
                 _ = cs.Append("</mirorel:info>");
                 // The operation is named after the script file name without its path.
-                pending.Sink = new OperationInfo(Utilities2.GetFileNameOnly(pending.Handler.owner.bkn));
+                pending.Sink = new OperationInfo(Utilities2.GetFileNameOnly(pending.Handler.owner.xmlDeclaration));
                 pending.Sink.LoadFromString(cs.ToString());
             }
             catch (MelmeTro.MIRORELException re)

@@ -160,12 +160,12 @@ internal sealed class MatchDirective : ElementBase, IConditional
     {
       ElementBase child = ((PathNode2) ((ArrayListEnumerator) cursor).Next()).tag as ElementBase;
       if (child != null)
-        child.WriteTo(c);
+        child.Compile(c);
     }
     if (this.elseBranch != null)
     {
       c.Outdent().Write("} else {").NewLine().Indent();
-      this.elseBranch.WriteTo(c);
+      this.elseBranch.Compile(c);
     }
     c.Outdent().Write("}").NewLine();
   }

@@ -51,7 +51,7 @@ namespace Asn1Codec
 			this.state.Mode = null;
 			this.errorHandler = null;
 			this.node = element;
-			this.state.Text = (string)this.node.owner.bko;
+			this.state.Text = (string)this.node.owner.emptyText;
 			this.state.Formatter = new ObjectStack2();
 			obj = element.conditions.CreateCursor();
 			while ((obj as ArrayListEnumerator).HasNext())

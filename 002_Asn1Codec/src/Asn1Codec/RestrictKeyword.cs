@@ -54,7 +54,7 @@ internal sealed class RestrictKeyword : ElementBase, IConditional {
             state.Tag = null;
 
             state.Context = (hb);
-            String parm = (string)state.Context.owner.bkn;
+            String parm = (string)state.Context.owner.xmlDeclaration;
 
             state.Tag = parm;
             

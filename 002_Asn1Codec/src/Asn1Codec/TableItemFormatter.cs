@@ -11,7 +11,7 @@ namespace Asn1Codec
 		{
 			object obj = "<table>";
 			object obj2 = ((AttributeItem)((object)c)).GetNode();
-			object result7 = ((FeedElement)obj2).nH("*", false);
+			object result7 = ((FeedElement)obj2).SelectItems("*", false);
 			string[] array = new string[((ObjectStack2)result7).GetCount()];
 			for (int i = 0; i < ((ObjectStack2)result7).GetCount(); i++)
 			{
@@ -21,7 +21,7 @@ namespace Asn1Codec
 			for (int i = 0; i < array.Length; i++)
 			{
 				string obj3 = "";
-				object result7_2 = ((FeedElement)obj2).nE(array[i], false);
+				object result7_2 = ((FeedElement)obj2).FindValues(array[i], false);
 
 				if (result7_2 as ObjectStack2 != null && ((ObjectStack2)result7_2).GetCount() > 1)
 				{

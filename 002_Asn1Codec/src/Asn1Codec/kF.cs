@@ -801,7 +801,7 @@ namespace Asn1Codec
 
 	#region AsnNull class
 
-	internal sealed class AsnNull : AsnValue
+	internal sealed partial class AsnNull : AsnValue
 	{
 		public AsnNull()
 		{
@@ -828,11 +828,6 @@ namespace Asn1Codec
 			return random.NextDouble();
 		}
 
-		internal static double ParseDouble<T0>(T0 str, int j9a0sO, 
-			short tuwXlK) where T0 : class
-		{
-			return double.Parse((string)(object)str);
-		}
 	}
 			
 	#endregion
