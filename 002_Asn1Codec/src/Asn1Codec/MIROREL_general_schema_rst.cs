@@ -93,7 +93,7 @@ internal sealed class EnumKeyword : ElementBase, IConditional {
                // Setting IsEmpty here is what later makes Enumerate run the closing block, so the
                // closing block only runs when at least one pass happened.
                keyword.state.IsEmpty = true;
-               keyword.enumItem.SetValue(SeparatorKey, sep);
+               keyword.enumItem.AssignAttribute(SeparatorKey, sep);
                // A BreakException from the body ends only the current pass; the enclosing loop
                // moves on to the next value.
                keyword.RunChildren(context);
@@ -110,7 +110,7 @@ internal sealed class EnumKeyword : ElementBase, IConditional {
           // Each character of the separator splits on its own, so a separator of ",;" splits on
           // either character.
           string[] values = (string[])SqliteAdoDialect.SplitByChars<string>(text, CharArrays.ToCharArray<string>(sep, 'Α', 'ϼ'), 'ô', 135);
-          keyword.enumItem.SetValue(CountKey, ColumnVisitor.ConcatToString<object, object>("", values.Length, 332, 256));
+          keyword.enumItem.AssignAttribute(CountKey, ColumnVisitor.ConcatToString<object, object>("", values.Length, 332, 256));
           for (int index = 0; index < values.Length; index++) {
                string value = MelmeTro.help.odata.IfHelpPage.NormalizeValue<string>(values[index], 487, 'ƅ') as string;
                // Entries that are empty after normalizing are skipped, but count still reports the
@@ -119,8 +119,8 @@ internal sealed class EnumKeyword : ElementBase, IConditional {
                if (MelmeTro.unauth_rst.StringsEqual<string, string>(value, "", 572, 577)) {
                     continue;
                }
-               keyword.enumItem.SetValue(IndexKey, ColumnVisitor.ConcatToString<object, object>("", index + 1, 148, 216));
-               keyword.enumItem.SetValue(ValueKey, value);
+               keyword.enumItem.AssignAttribute(IndexKey, ColumnVisitor.ConcatToString<object, object>("", index + 1, 148, 216));
+               keyword.enumItem.AssignAttribute(ValueKey, value);
                RunIteration(keyword, context);
           }
      }
@@ -159,7 +159,7 @@ internal sealed class EnumKeyword : ElementBase, IConditional {
                // passes end by one step, so "1..3" yields 1,2,3 and "3..1" yields 3,2,1. "5..5"
                // yields 5 once.
                for (int value = start; value != end + step; value += step) {
-                    keyword.enumItem.SetValue(ValueKey, ColumnVisitor.ConcatToString<object, object>("", value, 495, 419));
+                    keyword.enumItem.AssignAttribute(ValueKey, ColumnVisitor.ConcatToString<object, object>("", value, 495, 419));
                     RunIteration(keyword, context);
                }
           } else if (ValueHelper.MeasureStringLength<string>(to, 836, 849) == 1 && ValueHelper.MeasureStringLength<string>(from, 210, 199) == 1) {
@@ -172,7 +172,7 @@ internal sealed class EnumKeyword : ElementBase, IConditional {
                // Same inclusive walk over character codes, so "a..c" yields a,b,c and "z..x"
                // yields z,y,x; each code is cast back to char before it is published.
                for (int value = first; value != last + step; value += step) {
-                    keyword.enumItem.SetValue(ValueKey, ColumnVisitor.ConcatToString<object, object>("", (char)value, 72, 4));
+                    keyword.enumItem.AssignAttribute(ValueKey, ColumnVisitor.ConcatToString<object, object>("", (char)value, 72, 4));
                     RunIteration(keyword, context);
                }
           } else {
@@ -233,8 +233,8 @@ internal sealed class EnumKeyword : ElementBase, IConditional {
           if (keyword.state.Target != null) {
                ns = keyword.state.Target.Render(context);
           }
-          keyword.enumItem.Reset();
-          keyword.enumItem.SetSource(source);
+          keyword.enumItem.ValidateChildren();
+          keyword.enumItem.RemoveChild(source);
           try {
                ObjectStack2 names = null;
                bool recursive = true;
@@ -259,25 +259,25 @@ internal sealed class EnumKeyword : ElementBase, IConditional {
                               // "name".
                               attr = ByteConverter.Substring(attr, 0, ValueHelper.MeasureStringLength<string>(attr, 957, 936) - 1);
                          }
-                         ParseState parsed = Utilities2.ParseEndpointWith(attr, source.IsCaseSensitive()) as ParseState;
+                         ParseState parsed = Utilities2.ParseEndpointWith(attr, source.HasFlag()) as ParseState;
                          if (parsed != null) {
-                              ObjectStack2 values = source.GetNodes(parsed.Label, true);
+                              ObjectStack2 values = source.FindValues(parsed.Label, true);
                               if (values != null) {
                                    for (int index = 0; index < values.GetCount(); index++) {
                                         // Each value is published as "attr#n" with n counting from
                                         // 1, matching the published index.
-                                        keyword.enumItem.SetValue(AttrKey, MessageFormatter2.Concat<object, object, object>(attr, "#", index + 1, 'Ͼ', 'Ϸ'));
-                                        keyword.enumItem.SetValue(ValueKey, (string)values.GetAt(index));
-                                        keyword.enumItem.SetValue(IndexKey, ColumnVisitor.ConcatToString<object, object>("", index + 1, 467, 415));
+                                        keyword.enumItem.AssignAttribute(AttrKey, MessageFormatter2.Concat<object, object, object>(attr, "#", index + 1, 'Ͼ', 'Ϸ'));
+                                        keyword.enumItem.AssignAttribute(ValueKey, (string)values.GetAt(index));
+                                        keyword.enumItem.AssignAttribute(IndexKey, ColumnVisitor.ConcatToString<object, object>("", index + 1, 467, 415));
                                         RunIteration(keyword, context);
                                    }
                               }
                          }
                     } else {
                          if (ns != null) {
-                              names = source.GetList(MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("@", ns, 300, 'ĕ'), recursive);
+                              names = source.SelectItems(MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("@", ns, 300, 'ĕ'), recursive);
                          } else {
-                              names = source.GetList(attr, recursive);
+                              names = source.SelectItems(attr, recursive);
                          }
                          // Attribute names are sorted so passes come in a fixed order rather than
                          // the source's own order.
@@ -298,9 +298,9 @@ internal sealed class EnumKeyword : ElementBase, IConditional {
                                    continue;
                               }
                               position++;
-                              ParseState parsed = Utilities2.ParseEndpointWith(name, source.IsCaseSensitive()) as ParseState;
+                              ParseState parsed = Utilities2.ParseEndpointWith(name, source.HasFlag()) as ParseState;
                               if (parsed != null) {
-                                   ObjectStack2 values = source.GetNodes(parsed.Label, true);
+                                   ObjectStack2 values = source.FindValues(parsed.Label, true);
                                    if (values != null) {
                                         // With expand on, a multi-valued attribute gives one pass
                                         // per value, all sharing the attribute's position as
@@ -308,10 +308,10 @@ internal sealed class EnumKeyword : ElementBase, IConditional {
                                         // joined with the separator into one pass.
                                         if (keyword.state.IsNull && values.GetCount() > 1) {
                                              for (int index = 0; index < values.GetCount(); index++) {
-                                                  keyword.enumItem.SetValueOrThrow(CountKey, ColumnVisitor.ConcatToString<object, object>("", values.GetCount(), 300, 352));
-                                                  keyword.enumItem.SetValue(AttrKey, MessageFormatter2.Concat<object, object, object>(name, "#", index + 1, 'ȅ', 'Ȍ'));
-                                                  keyword.enumItem.SetValue(ValueKey, (string)values.GetAt(index));
-                                                  keyword.enumItem.SetValue(IndexKey, ColumnVisitor.ConcatToString<object, object>("", position, 772, 840));
+                                                  keyword.enumItem.SetAttribute(CountKey, ColumnVisitor.ConcatToString<object, object>("", values.GetCount(), 300, 352));
+                                                  keyword.enumItem.AssignAttribute(AttrKey, MessageFormatter2.Concat<object, object, object>(name, "#", index + 1, 'ȅ', 'Ȍ'));
+                                                  keyword.enumItem.AssignAttribute(ValueKey, (string)values.GetAt(index));
+                                                  keyword.enumItem.AssignAttribute(IndexKey, ColumnVisitor.ConcatToString<object, object>("", position, 772, 840));
                                                   RunIteration(keyword, context);
                                              }
                                         } else {
@@ -321,10 +321,10 @@ internal sealed class EnumKeyword : ElementBase, IConditional {
                                                   }
                                                   joined = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(joined, (string)values.GetAt(index), 800, '̙');
                                              }
-                                             keyword.enumItem.SetValueOrThrow(CountKey, ColumnVisitor.ConcatToString<object, object>("", values.GetCount(), 660, 728));
-                                             keyword.enumItem.SetValueOrThrow(AttrKey, name);
-                                             keyword.enumItem.SetValueOrThrow(ValueKey, joined);
-                                             keyword.enumItem.SetValueOrThrow(IndexKey, "" + position);
+                                             keyword.enumItem.SetAttribute(CountKey, ColumnVisitor.ConcatToString<object, object>("", values.GetCount(), 660, 728));
+                                             keyword.enumItem.SetAttribute(AttrKey, name);
+                                             keyword.enumItem.SetAttribute(ValueKey, joined);
+                                             keyword.enumItem.SetAttribute(IndexKey, "" + position);
                                              RunIteration(keyword, context);
                                         }
                                    }
@@ -336,8 +336,8 @@ internal sealed class EnumKeyword : ElementBase, IConditional {
           } finally {
                // Clearing and resetting in finally keeps per-pass values from leaking into the
                // enclosing scope, even when the body throws.
-               keyword.enumItem.ClearValue(null);
-               keyword.enumItem.Reset();
+               keyword.enumItem.RemoveAttribute(null);
+               keyword.enumItem.ValidateChildren();
                context.PopSource();
                context.PopResultItem();
           }
@@ -469,7 +469,7 @@ internal sealed class EnumKeyword : ElementBase, IConditional {
                          PathNode2 child = (PathNode2)((ArrayListEnumerator)cursor).Next();
                          ElementBase element = child.tag as ElementBase;
                          if (element != null) {
-                              element.WriteTo(builder);
+                              element.Compile(builder);
                          }
                     }
                     builder.Outdent().Write("}").NewLine();
