@@ -189,7 +189,7 @@ namespace Asn1Codec
 				child.output = context.output;
 				child.items = context.items;
 				FeedElement input = (FeedElement)child.GetOrAddItem("_input");
-				input.yk(keyWord.state.Options);
+				input.RemoveChild(keyWord.state.Options);
 				flag = keyWord.state.Source == null;
 				if (!flag)
 				{
@@ -202,7 +202,7 @@ namespace Asn1Codec
 						{
 							throw new SourceSyntaxException("mirorel:render", MessageFormatter.y<string, string, string>("Item ", (string)inputNames.GetAt(i), " used as an input item does not exist.", 'c', 79), keyWord.node);
 						}
-						input.yk(inputItem);
+						input.RemoveChild(inputItem);
 					}
 				}
 				flag = keyWord.outputItems == null;
@@ -212,7 +212,7 @@ namespace Asn1Codec
 					for (int j = 0; j < outputNames.GetCount(); j++)
 					{
 						FeedElement outputItem = (FeedElement)context.CreateNamedItem((string)outputNames.GetAt(j));
-						child.itemTable.y(outputItem.V, outputItem);
+						child.itemTable.Put(outputItem.Name, outputItem);
 					}
 				}
 				try
@@ -249,7 +249,7 @@ namespace Asn1Codec
 										{
 											targetItem = (FeedElement)context.PeekSource();
 										}
-										targetItem.AG(target, PemEncodingHelper.DecodeTrimmedNull((byte[])byteArray));
+										targetItem.SetAttribute(target, PemEncodingHelper.DecodeTrimmedNull((byte[])byteArray));
 									}
 								}
 							}

@@ -372,30 +372,30 @@ internal sealed class RestrictKeyword : ElementBase, IConditional {
                 string authSchema = authScheme == null ? "Basic" : authScheme.Render(c);
                 if (StringUtil.rP(authSchema, "Basic"))
                 {
-                    response.AG("WWW-Authenticate", "Basic realm=\"EvdeFen Web Server\"");
+                    response.SetAttribute("WWW-Authenticate", "Basic realm=\"EvdeFen Web Server\"");
                 }
                 if (StringUtil.rP(authSchema, "NTLM"))
                 {
-                    response.AG("WWW-Authenticate", "NTLM");
+                    response.SetAttribute("WWW-Authenticate", "NTLM");
                 }
                 if (StringUtil.rP(authSchema, "Negotiate"))
                 {
-                    response.AG("WWW-Authenticate", "Negotiate");
+                    response.SetAttribute("WWW-Authenticate", "Negotiate");
                 }
                 if (StringUtil.rP(authSchema, "Digest"))
                 {
-                    response.AG("WWW-Authenticate", "Digest");
+                    response.SetAttribute("WWW-Authenticate", "Digest");
                 }
                 var hiddenoutput = (FeedElement)c.FindItem("_response");
                 if(Utilities2.IsEmpty(user_name))
                 {
-                    hiddenoutput.AG("statuscode", "401");
-                    hiddenoutput.AG("statusdescription", "Unauthorized."); // Unauthorized.
+                    hiddenoutput.SetAttribute("statuscode", "401");
+                    hiddenoutput.SetAttribute("statusdescription", "Unauthorized."); // Unauthorized.
                     ctx.GetResponse().AX(401, "Unauthorized.");
                 }else
                 {
-                    hiddenoutput.AG("statuscode", "403");
-                    hiddenoutput.AG("statusdescription", "Forbidden."); // Forbidden.
+                    hiddenoutput.SetAttribute("statuscode", "403");
+                    hiddenoutput.SetAttribute("statusdescription", "Forbidden."); // Forbidden.
                     ctx.GetResponse().AX(403, "Forbidden.");
                 }
             }
