@@ -172,15 +172,15 @@ internal sealed class RestrictKeyword : ElementBase, IConditional {
             if(ctx != null)
             {
                 user_name = ctx.GetUserName();
-                auth_token = ctx.GetRequest().Xj(AuthFieldNames.EvdeFenAuthToken);
+                auth_token = ctx.GetRequest().GetHeader(AuthFieldNames.EvdeFenAuthToken);
                 if(auth_token == null)
                 {
-                    auth_token = ctx.GetRequest().Xj(AuthFieldNames.MelmeTroAuthToken);
+                    auth_token = ctx.GetRequest().GetHeader(AuthFieldNames.MelmeTroAuthToken);
                 }
                 if(auth_token == null)
                 {
-                    auth_token = ctx.GetRequest().Xy(MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("@", AuthFieldNames.AuthToken, 638, 'ɇ'));
-                    IsBinaryAuth = StringIndexer.N<string, string>(ctx.GetRequest().XX(), MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("@", AuthFieldNames.AuthToken, 414, 'Ƨ'), 289, 337) > 0;
+                    auth_token = ctx.GetRequest().GetParameterValue(MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("@", AuthFieldNames.AuthToken, 638, 'ɇ'));
+                    IsBinaryAuth = StringIndexer.N<string, string>(ctx.GetRequest().GetRequestUri(), MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("@", AuthFieldNames.AuthToken, 414, 'Ƨ'), 289, 337) > 0;
                 }
                 if(auth_token == null)
                 {
@@ -239,7 +239,7 @@ internal sealed class RestrictKeyword : ElementBase, IConditional {
                 if(ctx != null)
                 {
                     businfo.SetAttr(AuthFieldNames.Method, ctx.GetRequest().Xn());
-                    businfo.SetAttr(AuthFieldNames.IpAddress, ctx.GetRequest().Xm());
+                    businfo.SetAttr(AuthFieldNames.IpAddress, ctx.GetRequest().GetUserHostAddress());
                 }else
                 {
                     businfo.SetAttr(AuthFieldNames.Method, c.GetCurrentItem().Y(""));
@@ -333,7 +333,7 @@ internal sealed class RestrictKeyword : ElementBase, IConditional {
                         if(ctx != null)
                         {
                             businfo.SetAttr(AuthFieldNames.Method, ctx.GetRequest().Xn());
-                            businfo.SetAttr(AuthFieldNames.IpAddress, ctx.GetRequest().Xm());
+                            businfo.SetAttr(AuthFieldNames.IpAddress, ctx.GetRequest().GetUserHostAddress());
                         }else
                         {
                             businfo.SetAttr(AuthFieldNames.Method, c.GetCurrentItem().Y(""));
