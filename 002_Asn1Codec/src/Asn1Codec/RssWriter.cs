@@ -1,5 +1,5 @@
 using MelmeTro;
-using MelmeTro.AppOps.Authenticate;
+using static MelmeTro.AppOps.Authenticate;
 using System;
 using System.Collections;
 

@@ -7,7 +7,7 @@ namespace MelmeTro.AppOps
   /// <summary>
   /// Application operation for Authentication.
   /// </summary>
-  public class Authenticate : MIRORELOperation
+  public partial class Authenticate : MIRORELOperation
   {
     /// <summary>
     /// Execute authentication.
