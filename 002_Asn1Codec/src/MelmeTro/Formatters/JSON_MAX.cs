@@ -4,7 +4,7 @@ using Asn1Codec;
 
 namespace MelmeTro.Formatters
 {
-  public class json_max : function, MIRORELFormatter
+  public partial class json_max : function, MIRORELFormatter
   {
     public String Info()
     {
