@@ -157,7 +157,8 @@ namespace Asn1Codec {
 			declaration = new XmlNamespaceDeclaration();
 		}
 	}
-	internal sealed class NullFeedProvider : SoapParserBase {
+	internal sealed class NullFeedProvider : ResponseWriter3 {
+		FeedElement ResponseWriter3.Parse(RequestContext c, HttpRequestWrapper d) { return this.Resolve(c, d); }
 		public FeedElement Resolve(RequestContext c, HttpRequestWrapper d){
 			FeedElement p = null;
 			return p;

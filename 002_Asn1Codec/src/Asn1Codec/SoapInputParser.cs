@@ -12,8 +12,9 @@ using MelmeTro;
 
 namespace Asn1Codec
 {
-	internal sealed class SoapInputParser : SoapParserBase
+	internal sealed class SoapInputParser : ResponseWriter3
 	{
+		FeedElement ResponseWriter3.Parse(RequestContext c, HttpRequestWrapper d) { return this.ReadSoapInput(c, d); }
 		// ==============================================================================
 		private string FormatError(Exception error)
 		{
