@@ -129,7 +129,7 @@ namespace Ciphers
         }
         public virtual byte[] ToByteArray()
         {
-            return ByteConverter.EncodeDefault(ToString());
+            return Asn1Codec.ByteConverter.EncodeDefault(ToString());
         }
         public override String ToString()
         {

@@ -610,7 +610,7 @@ namespace Asn1Codec {
         {
           try
           {
-            LockHandle reader=new LockHandle(file);
+            LockHandle reader=new LockHandle(file.GetPath());
             // The buffer is sized from the file length cast to int, so files larger than int range
             // are not handled here.
             data=new byte[(int)file.Size];
@@ -621,7 +621,7 @@ namespace Asn1Codec {
             {
               offset+=read;
             }
-            reader.y();
+            reader.Close();
             buffer.AssignAll(data);
           }
           catch(System.IO.IOException)

@@ -12,9 +12,9 @@ namespace Asn1Codec
 		internal PathNode2 node;
 		private static string BuildLocation(PathNode2 c){
 			string location = "";
-			if(c != null && c.owner != null && c.owner.bkn != null){
+			if(c != null && c.owner != null && c.owner.xmlDeclaration != null){
 				location = location + 
-					"\n File: " + Utilities2.GetFileNameOnly(c.owner.bkn) + 
+					"\n File: " + Utilities2.GetFileNameOnly(c.owner.xmlDeclaration) + 
 					"\n Line: " + (c.flags - c.owner.uX);
 			}
 			return location;
@@ -23,7 +23,7 @@ namespace Asn1Codec
 		internal int lineNumber=0;
 		internal SourceSyntaxException(string c, string d, PathNode2 e) : base(c, d, SourceSyntaxException.BuildLocation(e)){
 			if(e != null && e.owner != null){
-				fileName = Utilities2.GetFileNameOnly(e.owner.bkn);
+				fileName = Utilities2.GetFileNameOnly(e.owner.xmlDeclaration);
 				lineNumber = e.flags - e.owner.uX;
 			}
 			node = e;
