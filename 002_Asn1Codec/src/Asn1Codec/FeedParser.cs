@@ -202,7 +202,7 @@ namespace Asn1Codec
                     } else {
                         sn = nd.GetDotNetVersionLabel();
                         string sPrefix = ByteConverter.Substring(sn, 0, iColon);
-                        dr.AA(sPrefix, nd.GetText());
+                        dr.AddAttributeEntry(sPrefix, nd.GetText());
                     }
                 }
                 else
@@ -254,7 +254,7 @@ namespace Asn1Codec
 					// Attributes with a null name or a null value are skipped rather than written.
 					if (nName != null && nValue != null)
 					{
-						dr.nV(MessageFormatter.y<string, string, string>(sn, "@", nName, 'Ȯ', 514), nValue);
+						dr.SetAttributeValue(MessageFormatter.y<string, string, string>(sn, "@", nName, 'Ȯ', 514), nValue);
 					}
 					i++;
 				}
@@ -275,7 +275,7 @@ namespace Asn1Codec
 
                 if (bByTag)
                 {
-                    dr.nV(sn, ns);
+                    dr.SetAttributeValue(sn, ns);
                 }
 			}
 			catch (MIRORELException)
@@ -308,7 +308,7 @@ namespace Asn1Codec
 			string tn = c.GetNamespaceValue();
 			string cx = c.GetText();
 			// The atom namespace is added to every record before its fields.
-			op.AA("atom", "http://www.w3.org/2005/Atom/");
+			op.AddAttributeEntry("atom", "http://www.w3.org/2005/Atom/");
 
 			if(MelmeTro.unauth_rst.StringsEqual<string, string>(tn, _parms.Key, 974, 947))
 			{
@@ -346,7 +346,7 @@ namespace Asn1Codec
 	                try {
 	                    // Resets the shared record for the next entry. A failure here is ignored
 	                    // so that the next entry is still processed.
-	                    op.ys("*");
+	                    op.RemoveAttribute("*");
 	                } catch(MIRORELException) { }
 				}
 			} // Not top level, we'll let the DumpNode routine take care of things per row
@@ -385,7 +385,7 @@ namespace Asn1Codec
                 string nName = att.Name3;
                 string nValue = att.Value;
 	
-                tbl.An(MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("info:operation@", nName, 187, '\u0082'), nValue);
+                tbl.SetAttributeValue(MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("info:operation@", nName, 187, '\u0082'), nValue);
                                 
                 iX++;
             }
@@ -417,7 +417,7 @@ namespace Asn1Codec
                         string key = (string)hashIT.Next();
                         string value = (string) nh.Get(key);
 
-                        tbl.N(key, value); 
+                        tbl.SetAttributeValue(key, value); 
                     }
                 }
 				iX2++;

@@ -58,7 +58,7 @@ namespace Asn1Codec {
             } finally {
                 try {
                     if (file as OutputStream != null)
-                        ((OutputStream)file).y();
+                        ((OutputStream)file).Close();
                 } catch (IOException fe) {
                 }
             }

@@ -7,7 +7,7 @@ namespace Asn1Codec {
 	/// <summary>
 	/// Decorator that retries an item source when a request fails.
 	/// </summary>
-	public class RetryingOperation : Asn1Codec.IItemSource {
+	public partial class RetryingOperation : Asn1Codec.IItemSource {
 
 		#region Decorator methods
 
@@ -182,19 +182,6 @@ namespace Asn1Codec {
 		private TypedList<Asn1Codec.FilterCondition3> _httpExceptions;
 
 		#endregion
-
-		internal sealed class RetryState {
-			internal string Label;
-			internal RequestContext Context;
-			internal bool IsCached;
-			internal string Message;
-			internal string Key;
-			internal long Timestamp;
-			internal XmlNamespaceDeclaration Policy;
-
-			internal RetryState() {
-			}
-		}
 
 	}
 
