@@ -41,10 +41,10 @@ private void ReadProperties(FeedElement item, PathNode3 node, FeedElement attrib
         {
             continue;
         }
-        item.nV(name, value);
+        item.SetAttributeValue(name, value);
         if (StringIndexer.N<string, string>(name, ":", 210, 162) < 0 && StringUtil.rP("null", child.GetText()))
         {
-            attributes.AG(MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("null:", name, 928, 'Ι'), "true");
+            attributes.SetAttribute(MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("null:", name, 928, 'Ι'), "true");
         }
     }
 }
@@ -193,25 +193,25 @@ public virtual void SetResponseHeaders(
     this.NegotiateVersion(context);
     if (context.FindItem("") != null)
     {
-        context.FindItem("").AG("X-Powered-By", "EvdeFen API Server");
+        context.FindItem("").SetAttribute("X-Powered-By", "EvdeFen API Server");
     }
     if (context.FindItem("") != null)
     {
-        context.FindItem("").AG("Content-Type", this.ResolveContentType(context));
+        context.FindItem("").SetAttribute("Content-Type", this.ResolveContentType(context));
         // Send back the correct protocol version header.
         if (!StringUtil.aR(ServiceVersionString) && !MelmeTro.unauth_rst.StringsEqual<string, string>(ServiceVersionString, "4.0", 347, 294))
         {
-            context.FindItem("").AG("DataServiceVersion", MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(ServiceVersionString, ";", 20, '-'));
+            context.FindItem("").SetAttribute("DataServiceVersion", MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(ServiceVersionString, ";", 20, '-'));
         }
         else
         {
-            context.FindItem("").AG("OData-Version", MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(ServiceVersionString, ";", 798, '̧'));
+            context.FindItem("").SetAttribute("OData-Version", MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(ServiceVersionString, ";", 798, '̧'));
         }
     }
     // Grab tags from query.
     FeedElement query = context.GetCurrentItem();
-    EntitySetName = query.Y(TitleAnnotation);
-    DatabaseName = query.Y(ContainerAnnotation);
+    EntitySetName = query.GetValue(TitleAnnotation);
+    DatabaseName = query.GetValue(ContainerAnnotation);
     if (context.output.V.E() > 0)
     {
         KeywordBase entity = (KeywordBase)context.output.V.o();
@@ -223,7 +223,7 @@ public virtual void SetResponseHeaders(
     else
     {
         //in the case of a stored proc, we have a _opname parameter in place of the field map
-        string operationName = query.nt("_opname", false);
+        string operationName = query.ResolveValue("_opname", false);
         if (operationName != null)
         {
             this.CurrentOperation = (OperationInfo)context.output.G.J(operationName);
@@ -242,15 +242,15 @@ public virtual void WriteError(
     {
         try
         {
-            if (web.GetResponse().XV() < 400)
+            if (web.GetResponse().GetStatusCode() < 400)
             {
                 if (IsServerError)
                 {
-                    web.GetResponse().XW(500);
+                    web.GetResponse().SetStatusCode(500);
                 }
                 else
                 {
-                    web.GetResponse().XW(400);
+                    web.GetResponse().SetStatusCode(400);
                 }
             }
         }
@@ -371,7 +371,7 @@ protected internal virtual void WriteErrorBody(
         }
         else
         {
-            context.FindItem("").AG("Content-Type", "application/xml");
+            context.FindItem("").SetAttribute("Content-Type", "application/xml");
             OutputBuffer.Append("<?xml version=\"1.0\" encoding=\"UTF-8\"?>\r\n");
             OutputBuffer.Append(MessageFormatter.y<string, string, string>("<error xmlns=\"", this.GetMetadataNamespace(), "\">\r\n", 'ƻ', 407));
             OutputBuffer.Append("<code>").Append(Utilities2.XmlEscape(QuotedPrintableDecoder.e<MelmeTro.MIRORELException>(error, 'Ě', 333))).Append("</code>\r\n");
@@ -461,27 +461,27 @@ public void NegotiateVersion(
 			RequestContext context)
 {
     FeedElement headers = context.FindItem("");
-    if (!StringUtil.aR(context.GetCurrentItem().nt("odata:defaultversion", true)))
+    if (!StringUtil.aR(context.GetCurrentItem().ResolveValue("odata:defaultversion", true)))
     {
-        this.ODataVersion = this.ParseVersion(context.GetCurrentItem().nt("odata:defaultversion", true), Version4);
+        this.ODataVersion = this.ParseVersion(context.GetCurrentItem().ResolveValue("odata:defaultversion", true), Version4);
     }
     if (headers != null)
     {
-        if (!StringUtil.aR(headers.Y("OData-MaxVersion")))
+        if (!StringUtil.aR(headers.GetValue("OData-MaxVersion")))
         {
-            this.ODataVersion = this.ParseVersion(headers.Y("OData-MaxVersion"), this.ODataVersion);
+            this.ODataVersion = this.ParseVersion(headers.GetValue("OData-MaxVersion"), this.ODataVersion);
         }
-        else if (!StringUtil.aR(headers.Y("MaxDataServiceVersion")))
+        else if (!StringUtil.aR(headers.GetValue("MaxDataServiceVersion")))
         {
-            this.ODataVersion = this.ParseVersion(headers.Y("MaxDataServiceVersion"), this.ODataVersion);
+            this.ODataVersion = this.ParseVersion(headers.GetValue("MaxDataServiceVersion"), this.ODataVersion);
         }
-        else if (!StringUtil.aR(headers.Y("OData-Version")))
+        else if (!StringUtil.aR(headers.GetValue("OData-Version")))
         {
-            this.ODataVersion = this.ParseVersion(headers.Y("OData-Version"), this.ODataVersion);
+            this.ODataVersion = this.ParseVersion(headers.GetValue("OData-Version"), this.ODataVersion);
         }
-        else if (!StringUtil.aR(headers.Y("DataServiceVersion")))
+        else if (!StringUtil.aR(headers.GetValue("DataServiceVersion")))
         {
-            this.ODataVersion = this.ParseVersion(headers.Y("DataServiceVersion"), this.ODataVersion);
+            this.ODataVersion = this.ParseVersion(headers.GetValue("DataServiceVersion"), this.ODataVersion);
         }
     }
     if (this.ODataVersion >= Version4)
@@ -726,7 +726,7 @@ protected internal void WriteEntryBody(
      
      if (ODataResponseWriter.HasWildcardProjection(CurrentOperation))
      {
-        ObjectStack2 names = (ObjectStack2)entry.nH("*", false);
+        ObjectStack2 names = (ObjectStack2)entry.SelectItems("*", false);
         for (int index = 0; index < names.GetCount(); index++)
         {
             string name = (string)names.ReadAt(index);
@@ -734,7 +734,7 @@ protected internal void WriteEntryBody(
             {
                 continue;
             }
-            string value = entry.Y(name);
+            string value = entry.GetValue(name);
             if (value != null)
             {
                 // Regular property for output.
@@ -755,7 +755,7 @@ protected internal void WriteEntryBody(
         {
             CompileOptions output = (CompileOptions)CurrentOperation.outputs.ReadAt(index);
             string name = output.Separator;
-            string value = entry.Y(name);
+            string value = entry.GetValue(name);
             if (value != null)
             {
                 // Regular property for output.
@@ -788,9 +788,9 @@ protected internal void SetStatusCode(
     WebContext web = (WebContext)ContextHolder.J();
     if (web != null)
     {
-        if (web.GetResponse().XV() < 400)
+        if (web.GetResponse().GetStatusCode() < 400)
         {
-            web.GetResponse().XW(code);
+            web.GetResponse().SetStatusCode(code);
         }
     }
 }
