@@ -6,6 +6,14 @@ using MelmeTro;
 using MelmeTro.Formatters;
 using nsoftware.Sys.Internal.Public;
 namespace Asn1Codec {
+	public partial class SymmetricCipherWrapper2 {
+		internal sealed class CipherState {
+			internal bool flag;
+			internal FeedElement handle;
+			internal CipherState(){
+			}
+		}
+	}
 	internal sealed class AtomFeedWriter3 : FeedStage, DateBound {
 		public const string AtomMimeType="application/atom+xml";
 		public const int StatusCode=501;
@@ -157,17 +165,14 @@ namespace Asn1Codec {
 			declaration = new XmlNamespaceDeclaration();
 		}
 	}
-	internal sealed class NullFeedProvider : SoapParserBase {
-		public FeedElement Resolve(RequestContext c, HttpRequestWrapper d){
+	internal sealed class NullFeedProvider : ResponseWriter3 {
+		public FeedElement Parse(RequestContext c, HttpRequestWrapper d){
 			FeedElement p = null;
 			return p;
 		}
 	}
 	internal sealed partial class BreakOutsideLoopException : SourceSyntaxException {
 		public BreakOutsideLoopException(PathNode2 c) : base("mirorel:break", "mirorel:break can only be used within a loop or call.", c){
-		}
-		internal sealed class Holder {
-			internal ProtocolSettings context;
 		}
 		internal static bool TryGetFrequency(ref long c, int unused1, char unused2){
 			bool result = default(bool);

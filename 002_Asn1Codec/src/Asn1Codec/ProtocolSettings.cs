@@ -29,4 +29,12 @@ namespace Asn1Codec
             }
         }
     }
+
+    internal sealed partial class BreakOutsideLoopException
+    {
+        internal sealed class Holder
+        {
+            internal ProtocolSettings context;
+        }
+    }
 }

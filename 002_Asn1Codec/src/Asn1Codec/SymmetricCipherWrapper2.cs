@@ -4,7 +4,7 @@ using System.IO;
 namespace Asn1Codec
 {
 	/// <summary>Provides symmetric encryption and decryption.</summary>
-	public class SymmetricCipherWrapper2 : CipherBase3, IBlockCipher2, IDisposable
+	public partial class SymmetricCipherWrapper2 : CipherBase3, IBlockCipher2, IDisposable
 	{
 		/// <summary>Use Cipher Block Chaining (CBC).</summary>
 		public const int ModeCbc = 0;
@@ -758,16 +758,6 @@ namespace Asn1Codec
 			if (this.listener != null)
 			{
 				this.listener.OnProgress(elapsed, percentDone);
-			}
-		}
-
-		internal sealed class CipherState
-		{
-			internal bool flag;
-			internal FeedElement handle;
-
-			internal CipherState()
-			{
 			}
 		}
 	}
