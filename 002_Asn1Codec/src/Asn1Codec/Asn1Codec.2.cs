@@ -38,8 +38,8 @@ namespace Asn1Codec {
 			if(c != null && state.handle == null)
 				state.handle = (FeedElement)(c.GetCurrentItem());
 			if(state.handle != null){
-				state.handle.nZ("rss:generator", Utilities2.XmlEscape(GeneratorName));
-				object p = state.handle.yO();
+				state.handle.SetAttribute("rss:generator", Utilities2.XmlEscape(GeneratorName));
+				object p = state.handle.GetAttributeTable();
 				object keys = Utilities2.GetBridge((ObjectHashtable)p);
 				while(((ArrayListEnumerator)keys).HasNext()){
 					string op = (string)((ArrayListEnumerator)keys).Next();
@@ -68,14 +68,14 @@ namespace Asn1Codec {
 			}
 		}
 		private void AddNamespaces(FeedElement c){
-			System.Collections.ArrayList nsp = c.nH(null, false);
+			System.Collections.ArrayList nsp = c.SelectItems(null, false);
 			for(int i = 0;i < ( (ObjectStack2)nsp ).GetCount() ; i++){
 				string ns = (string)((ObjectStack2)nsp).GetAt(i);
 				int colon = 0;
 				if( (colon = (ns.IndexOf(':'))) != -1){
 					string p = ByteConverter.Substring(ns, 0, colon);
 					if(!p.Equals("rss") && this.namespaces.Get(p) == null){
-						string uri = (string)c.yt(p);
+						string uri = (string)c.LookupAttribute(p);
 						if(uri != null){
 							declaration.BuildDeclaration(p, uri);
 							this.namespaces.Put(p, declaration.Declaration);
@@ -136,8 +136,8 @@ namespace Asn1Codec {
 				if(c != null && state.handle == null)
 					state.handle = c.GetCurrentItem() as FeedElement;
 				if(state.handle != null){
-					state.handle.AG("rss:title", "Error code: " + IdentifierFormatter.GetExceptionMessage(e, '̉', 783));
-					state.handle.AG("rss:description", "Error : " + IdentifierFormatter.GetExceptionMessage(e, '˴', 754));
+					state.handle.SetAttribute("rss:title", "Error code: " + IdentifierFormatter.GetExceptionMessage(e, '̉', 783));
+					state.handle.SetAttribute("rss:description", "Error : " + IdentifierFormatter.GetExceptionMessage(e, '˴', 754));
 				}
 				WriteHeader(c, null);
 				state.flag = true;
@@ -150,12 +150,12 @@ namespace Asn1Codec {
 			if(state.handle == null)
 				state.handle = c.GetCurrentItem() as FeedElement;
 			if(c.output.Formats.GetCount() > 0){
-				object keyword = (KeywordBase)(c.output.Formats.GetFirst());
+				object keyword = (KeywordBase)(c.output.Formats.ReadAt(0));
 				if((KeywordBase)keyword != null){
 					this.operation = ((KeywordBase)keyword).x();
 				}
 			}else{
-				object opName = state.handle.nt("_opname", false);
+				object opName = state.handle.ResolveValue("_opname", false);
 				if((object)opName as string != null){
 					this.operation = (OperationInfo)c.output.Operations.Get((string)opName);
 				}
@@ -193,7 +193,7 @@ namespace Asn1Codec {
 		}
 		public void Execute(RequestContext c){
 			c.NotifyExecutor();
-			c.SetDepth(node.E);
+			c.SetDepth(node.flags);
 			throw new BreakOutsideLoopException(node);
 		}
 		public void Visit(CodeBuilder c){
@@ -229,11 +229,11 @@ namespace Asn1Codec {
 			string fs="";
 			int type=0;
 			if(scratch.Payload.IndexOf("rsbcache://local/mem/")!=-1){
-				saved = (ObjectStack2)(c.items.Get(scratch.Payload));
+				saved = (ObjectStack2)(c.globals.Get(scratch.Payload));
 			}else if(scratch.Payload.IndexOf("rsbcache://local/disk/")!=-1){
 				fs = ByteConverter.SubstringFrom(scratch.Payload, "rsbcache://local/disk/".Length);
 				type = FeedCache.ModeFile;
-				feed = new FeedCache((string)(c.resultStack.o()), Utilities2.ToStringOrEmpty(fs));
+				feed = new FeedCache((string)(c.resultStack.Peek()), Utilities2.ToStringOrEmpty(fs));
 				((FeedCache)feed).CacheMode = type;
 				((FeedCache)feed).State = FeedCache.StateAppend;
 				((FeedCache)feed).Merge(c);
@@ -245,11 +245,11 @@ namespace Asn1Codec {
 				if(((ObjectStack2)saved).GetCount() > 0){
 					object first = c.PeekItem();
 					object ro = c.PeekSource();
-					((FeedElement)first).nb((FeedElement)(((ObjectStack2)saved).ReadAt(0)), true);
+					((FeedElement)first).MergeChildren((FeedElement)(((ObjectStack2)saved).ReadAt(0)), true);
 					for(int i=1;i<((ObjectStack2)saved).GetCount();i++){
 						object ed = (FeedElement)(((ObjectStack2)saved).ReadAt(i));
-						((FeedElement)ro).ys("*");
-						((FeedElement)ro).nb((FeedElement)ed, true);
+						((FeedElement)ro).RemoveAttribute("*");
+						((FeedElement)ro).MergeChildren((FeedElement)ed, true);
 						c.NotifyOperation((FeedElement)ro);
 					}
 				}

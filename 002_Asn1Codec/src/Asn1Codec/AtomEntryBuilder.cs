@@ -5,6 +5,15 @@ namespace Asn1Codec
     using System.Security.Cryptography;
     using System.Text;
 
+    /// <summary>Holds the Atom document an entry builder fills.</summary>
+    internal static class ColumnFinder
+    {
+        internal sealed class AtomDocumentHolder
+        {
+            internal FeedElement Q;
+        }
+    }
+
     internal sealed class AtomEntryBuilder
     {
         public const string MirorelNamespaceDeclaration = "xmlns:x=\"http://www.feedengine.example/ns?BeldeVio/v2/anonymous/\"";
@@ -40,81 +49,81 @@ namespace Asn1Codec
 
         private void MapRssToAtom() 
         {
-            object names = item.nH("", false);
+            object names = item.SelectItems("", false);
             this.atomDocument.Q = new FeedElement();
             for (int i = 0; i < ((ObjectStack2)names).GetCount(); i++) 
             {
                 string name = (string)((ObjectStack2)names).GetAt(i);
-                this.atomDocument.Q.An(name, item.nE(name, false));
+                this.atomDocument.Q.AssignAttributeValues(name, item.FindValues(name, false));
             }
 
-            names = item.nH("", false);
+            names = item.SelectItems("", false);
             for (int i = 0; i < ((ObjectStack2)names).GetCount(); i++) 
             {
                 try 
                 {
                     string name = (string)((ObjectStack2)names).GetAt(i);
-                    ArrayList values = item.nE(name, false) as ArrayList;
+                    ArrayList values = item.FindValues(name, false) as ArrayList;
                     string field = ByteConverter.SubstringFrom(name, "rss:".Length);
                     if ((field.Equals("title"))) 
                     {
-                        if (atomDocument.Q.nE("atom:title", false) == null) 
+                        if (atomDocument.Q.FindValues("atom:title", false) == null) 
                         {
-                            atomDocument.Q.An("atom:title", values);
+                            atomDocument.Q.AssignAttributeValues("atom:title", (ObjectStack2)values);
                         }
                     }
                     else if ((field.Equals("description"))) 
                     {
                         if (!(this.IsAtomSource)) 
                         {
-                            if (atomDocument.Q.nE("atom:content", false) == null) 
+                            if (atomDocument.Q.FindValues("atom:content", false) == null) 
                             {
-                                atomDocument.Q.An("atom:content", values);
+                                atomDocument.Q.AssignAttributeValues("atom:content", (ObjectStack2)values);
                             }							
                         }
                         else 
                         {
-                            if (atomDocument.Q.nE("atom:subtitle", false) == null) 
+                            if (atomDocument.Q.FindValues("atom:subtitle", false) == null) 
                             {
-                                atomDocument.Q.An("atom:subtitle", values);
+                                atomDocument.Q.AssignAttributeValues("atom:subtitle", (ObjectStack2)values);
                             }
                         }
                     }
                     else if ((field.Equals("guid"))) 
                     {
-                        if (atomDocument.Q.nE("atom:id", false) == null) 
+                        if (atomDocument.Q.FindValues("atom:id", false) == null) 
                         {
-                            atomDocument.Q.An("atom:id", values);
+                            atomDocument.Q.AssignAttributeValues("atom:id", (ObjectStack2)values);
                         }
                     }
                     else if ((field.Equals("pubdate"))) 
                     {
-                        if (atomDocument.Q.nE("atom:updated", false) == null) 
+                        if (atomDocument.Q.FindValues("atom:updated", false) == null) 
                         {
-                            atomDocument.Q.An("atom:updated", values);
+                            atomDocument.Q.AssignAttributeValues("atom:updated", (ObjectStack2)values);
                         }
                     }
                     else if ((field.Equals("link"))) 
                     {
-                        if (atomDocument.Q.nE("atom:link@href", false) == null) 
+                        if (atomDocument.Q.FindValues("atom:link@href", false) == null) 
                         {
                             for (int t = 0; t < ((ObjectStack2)values).GetCount(); t++) 
                             {
                                 string href = (string)((ObjectStack2)values).GetAt(t);
-                                atomDocument.Q.nV("atom:link@href", href);
-                                atomDocument.Q.nV("atom:link@rel", "alternate");
+                                atomDocument.Q.SetAttributeValue("atom:link@href", href);
+                                atomDocument.Q.SetAttributeValue("atom:link@rel", "alternate");
                             }
 
-                            ArrayList enclosures = item.nE("enclosure@url", false) as ArrayList;
+                            ArrayList enclosures = item.FindValues("enclosure@url", false) as ArrayList;
                             if ((enclosures != null)) 
                             {
                                 for (int t = 0; t < ((ObjectStack2)enclosures).GetCount(); t++) 
                                 {
                                     string href = (string)((ObjectStack2)enclosures).GetAt(t);
-                                    atomDocument.Q.nV("atom:link@href", href);
-                                    atomDocument.Q.nV("atom:link@rel", "enclosure");
-                                    object length = item.w("rss:enclosure@length", t + 1);
-                                    atomDocument.Q.AG("atom:link@length#" + (t + 1), (string)length);
+                                    atomDocument.Q.SetAttributeValue("atom:link@href", href);
+                                    atomDocument.Q.SetAttributeValue("atom:link@rel", "enclosure");
+                                    object length = item.GetValueAt("rss:enclosure@length", t + 1);
+                                    atomDocument.Q.SetAttribute("atom:link@length#" + (t + 1), (string)length);
                                 }
                             }
                         }
@@ -128,7 +137,7 @@ namespace Asn1Codec
 
         private void AppendSummaryRow(string name) 
         {
-            object values = item.nE(name, false);
+            object values = item.FindValues(name, false);
             for (int i = 0; i < ((ObjectStack2)values).GetCount(); i++) 
             {
                 object value = (string)((ObjectStack2)values).GetAt(i);
@@ -139,10 +148,10 @@ namespace Asn1Codec
         private void WriteCategories(string element) 
         {
             string key = "atom:" + element;
-            ArrayList values = (System.Collections.ArrayList)atomDocument.Q.nE(key, false);
-            ArrayList terms = (System.Collections.ArrayList)atomDocument.Q.nE(key + "@term", false);
-            ArrayList schemes = (System.Collections.ArrayList)atomDocument.Q.nE(key + "@scheme", false);
-            ArrayList labels = (System.Collections.ArrayList)atomDocument.Q.nE(key + "@label", false);
+            ArrayList values = (System.Collections.ArrayList)atomDocument.Q.FindValues(key, false);
+            ArrayList terms = (System.Collections.ArrayList)atomDocument.Q.FindValues(key + "@term", false);
+            ArrayList schemes = (System.Collections.ArrayList)atomDocument.Q.FindValues(key + "@scheme", false);
+            ArrayList labels = (System.Collections.ArrayList)atomDocument.Q.FindValues(key + "@label", false);
 
             for (int t = 0; t < ((ObjectStack2)values).GetCount(); t++) 
             {
@@ -172,7 +181,7 @@ namespace Asn1Codec
 
         private void WriteAtomElement(string name) 
         {
-            object values = atomDocument.Q.nE("atom:" + name, false);
+            object values = atomDocument.Q.FindValues("atom:" + name, false);
             if ((values != null)) 
             {
                 string value = (string)((ObjectStack2)values).GetAt(0);
@@ -227,12 +236,12 @@ namespace Asn1Codec
         private void WriteLinks(string element) 
         {
             string key = "atom:" + element;
-            ArrayList hrefs = atomDocument.Q.nE(key + "@href", false) as ArrayList;
-            ArrayList rels = atomDocument.Q.nE(key + "@rel", false) as ArrayList;
-            ArrayList types = atomDocument.Q.nE(key + "@type", false) as ArrayList;
-            ArrayList hreflangs = atomDocument.Q.nE(key + "@hreflang", false) as ArrayList;
-            ArrayList titles = atomDocument.Q.nE(key + "@title", false) as ArrayList;
-            ArrayList lengths = atomDocument.Q.nE(key + "@length", false) as ArrayList;
+            ArrayList hrefs = atomDocument.Q.FindValues(key + "@href", false) as ArrayList;
+            ArrayList rels = atomDocument.Q.FindValues(key + "@rel", false) as ArrayList;
+            ArrayList types = atomDocument.Q.FindValues(key + "@type", false) as ArrayList;
+            ArrayList hreflangs = atomDocument.Q.FindValues(key + "@hreflang", false) as ArrayList;
+            ArrayList titles = atomDocument.Q.FindValues(key + "@title", false) as ArrayList;
+            ArrayList lengths = atomDocument.Q.FindValues(key + "@length", false) as ArrayList;
 
             for (int w = 0; w < ((ObjectStack2)hrefs).GetCount(); w++) 
             {
@@ -270,9 +279,9 @@ namespace Asn1Codec
         private void WritePersons(string element) 
         {
             string key = "atom:" + element;
-            ArrayList names = atomDocument.Q.nE(key + "_name", false) as ArrayList;
-            ArrayList uris = atomDocument.Q.nE(key + "_uri", false) as ArrayList;
-            ArrayList emails = atomDocument.Q.nE(key + "_email", false) as ArrayList;
+            ArrayList names = atomDocument.Q.FindValues(key + "_name", false) as ArrayList;
+            ArrayList uris = atomDocument.Q.FindValues(key + "_uri", false) as ArrayList;
+            ArrayList emails = atomDocument.Q.FindValues(key + "_email", false) as ArrayList;
             for (int q = 0; q < ((ObjectStack2)names).GetCount(); q++) 
             {
                 body.Append("<" + element + ">");
@@ -294,8 +303,8 @@ namespace Asn1Codec
         private void WriteTextConstruct(string element) 
         {
             string key = "atom:" + element;
-            string text = atomDocument.Q.nt(key, false);
-            string type = atomDocument.Q.nt(key + "@type", false);
+            string text = atomDocument.Q.ResolveValue(key, false);
+            string type = atomDocument.Q.ResolveValue(key + "@type", false);
             if ((type == null)) 
             {
                 type = "html";
@@ -313,11 +322,11 @@ namespace Asn1Codec
 
         private void WriteFields() 
         {
-            ArrayList names = item.nH(null, false);
+            ArrayList names = item.SelectItems(null, false);
             if ((UseRssItem)) 
             {
                 this.MapRssToAtom();
-                ArrayList atomNames = atomDocument.Q.nH(null, false);
+                ArrayList atomNames = atomDocument.Q.SelectItems(null, false);
 
                 for (int j = 0; j < ((ObjectStack2)atomNames).GetCount(); j++) 
                 {
@@ -329,7 +338,7 @@ namespace Asn1Codec
             bool hasCustomFields = false;
             if ((names != null)) 
             {
-                MelmeTro.Formatters.sysdatetime.M<ArrayList>(names, '\u0112', 279);
+                MelmeTro.Formatters.sysdatetime.SortList<ArrayList>(names, '\u0112', 279);
                 if (UseMetadata)
                 {
                     body.Append("<content type=\"application/xml\">\n");
@@ -377,7 +386,7 @@ namespace Asn1Codec
                             }
                             else 
                             {
-                                nsDeclaration = declaration.BuildDeclaration(prefix, item.yt(prefix));
+                                nsDeclaration = declaration.BuildDeclaration(prefix, item.LookupAttribute(prefix));
                             }
                             this.AppendSummaryRow(key);  
                             if ((!((knownNamespaces != null) && (knownNamespaces.Get(prefix) != null && ((string)knownNamespaces.Get(prefix)).Equals(nsDeclaration))))) 
@@ -394,7 +403,7 @@ namespace Asn1Codec
 
                             if ((key.IndexOf('@') == (-1))) 
                             {
-                                object values = item.nE(key, false);
+                                object values = item.FindValues(key, false);
                                 for (int z = 0; z < ((ObjectStack2)values).GetCount(); z++) 
                                 {
                                     string value = (string)((ObjectStack2)values).GetAt(z);
@@ -419,7 +428,7 @@ namespace Asn1Codec
 
             if ((!(this.IdWritten) && (this.GenerateIds) && (hasCustomFields) && !(UseRssItem))) 
             {
-                HashAlgorithm hasher = new FeedIdHasher();
+                HashAlgorithm hasher = new Sha1Hash();
                 object hash = ReplaySocket.ComputeKeyedHash<HashAlgorithm>(hasher, MelmeTro.AppOps.GetAPIRequestLogs.EncodeBytes<string, Encoding>(CryptoHelper2.SelectEncoding('\u028E', '\u02F7'), this.summaryHtml, 491, 483), 239, 229);
                 string[] attributeNames = new string[] {"isPermaLink"};
                 string[] attributeValues = new string[] {"false"};
@@ -435,7 +444,7 @@ namespace Asn1Codec
 
                 if ((!(this.IdWritten) && (this.GenerateIds))) 
                 {
-                    HashAlgorithm hasher = new FeedIdHasher();
+                    HashAlgorithm hasher = new Sha1Hash();
                     object hash = ReplaySocket.ComputeKeyedHash<HashAlgorithm>(hasher, MelmeTro.AppOps.GetAPIRequestLogs.EncodeBytes<string, Encoding>(CryptoHelper2.SelectEncoding('\u0326', '\u035F'), this.summaryHtml, 813, 805), 336, 346);
                     this.WriteElement("id", "http://www.feedengine.example/" + EvdeFen.Sql.ProxyIDataAccess.ToBase64Text((byte[])hash, 366, '\u0119'), null, null);
                 }
@@ -457,7 +466,7 @@ namespace Asn1Codec
 
         private void WriteRssElement(string name) 
         {
-            ArrayList values = item.nE("rss:" + name, false) as ArrayList;
+            ArrayList values = item.FindValues("rss:" + name, false) as ArrayList;
             string value = (string)((ObjectStack2)values).GetAt(0);
             bool handled = true;
 
@@ -469,7 +478,7 @@ namespace Asn1Codec
                 } 
                 else if ((name.Equals("description"))) 
                 {
-                    this.WriteElement("description", value, ((item.nE("_evdefen_description", true)) == null), null, null);
+                    this.WriteElement("description", value, ((item.FindValues("_evdefen_description", true)) == null), null, null);
                 } 
                 else if (name.Equals("managingeditor")) 
                 {
@@ -506,7 +515,7 @@ namespace Asn1Codec
                 else if (name.Equals("cloud@port")) 
                 {
                     string[] attributeNames = new string[] {"domain", "port", "path", "registerProcedure", "protocol"};
-                    string[] attributeValues = new string[] {item.nt("rss:cloud@domain", false), item.nt("rss:cloud@port", false), item.nt("rss:cloud@path", false), item.nt("rss:cloud@registerprocedure", false), item.nt("rss:cloud@protocol", false)};
+                    string[] attributeValues = new string[] {item.ResolveValue("rss:cloud@domain", false), item.ResolveValue("rss:cloud@port", false), item.ResolveValue("rss:cloud@path", false), item.ResolveValue("rss:cloud@registerprocedure", false), item.ResolveValue("rss:cloud@protocol", false)};
                     this.WriteElement("cloud", "", attributeNames, attributeValues);
                 } 
                 else 
@@ -527,13 +536,13 @@ namespace Asn1Codec
                 } 
                 else if (name.Equals("description")) 
                 {
-                    this.WriteElement("description", value, ((item.nE("_evdefen_description", true)) == null), null, null);
+                    this.WriteElement("description", value, ((item.FindValues("_evdefen_description", true)) == null), null, null);
                     this.ContentWritten = true;
                 } 
                 else if (name.Equals("source")) 
                 {
                     string[] attributeNames = new string[] {"url"};
-                    string[] attributeValues = new string[] {item.nt("rss:source@url", false)};
+                    string[] attributeValues = new string[] {item.ResolveValue("rss:source@url", false)};
                     if (attributeValues[0] != null)
                         this.WriteElement(name, value, attributeNames, attributeValues);
                 } 
@@ -541,9 +550,9 @@ namespace Asn1Codec
                 {
                     string[] attributeNames = new string[] {"length", "type", "url"};
                     string[] attributeValues = new string[3];
-                    object lengths = item.nE("rss:enclosure@length", false);
-                    object types = item.nE("rss:enclosure@type", false);
-                    object urls = item.nE("rss:enclosure@url", false);
+                    object lengths = item.FindValues("rss:enclosure@length", false);
+                    object types = item.FindValues("rss:enclosure@type", false);
+                    object urls = item.FindValues("rss:enclosure@url", false);
 
                     for (int t = 0; t < ((ObjectStack2)values).GetCount(); t++) 
                     {
@@ -556,7 +565,7 @@ namespace Asn1Codec
                 else if (name.Equals("guid")) 
                 {
                     string[] attributeNames = new string[] {"isPermaLink"};
-                    string[] attributeValues = new string[] {item.nt("rss:guid@ispermalink", false)};
+                    string[] attributeValues = new string[] {item.ResolveValue("rss:guid@ispermalink", false)};
                     if (attributeValues[0] == null)
                         attributeValues[0] = "false";
                     this.WriteElement(name, value, attributeNames, attributeValues);
@@ -578,7 +587,7 @@ namespace Asn1Codec
                 {
                     string[] attributeNames = new string[] {"domain"};
                     string[] attributeValues = new string[1];
-                    ArrayList domains = item.nE("rss:category@domain", false) as ArrayList;
+                    ArrayList domains = item.FindValues("rss:category@domain", false) as ArrayList;
                     for (int t = 0; t < ((ObjectStack2)values).GetCount(); t++) 
                     {
                         string category = (string)((ObjectStack2)values).GetAt(t);
@@ -589,11 +598,11 @@ namespace Asn1Codec
                 else if (name.StartsWith("image@url")) 
                 {
                     string[] imageValues = new string[5];
-                    ArrayList titles = item.nE("rss:image_title", false) as ArrayList;
-                    ArrayList links = item.nE("rss:image_link", false) as ArrayList;
-                    ArrayList widths = item.nE("rss:image_width", false) as ArrayList;
-                    ArrayList heights = item.nE("rss:image_height", false) as ArrayList;
-                    ArrayList descriptions = item.nE("rss:image_description", false) as ArrayList;
+                    ArrayList titles = item.FindValues("rss:image_title", false) as ArrayList;
+                    ArrayList links = item.FindValues("rss:image_link", false) as ArrayList;
+                    ArrayList widths = item.FindValues("rss:image_width", false) as ArrayList;
+                    ArrayList heights = item.FindValues("rss:image_height", false) as ArrayList;
+                    ArrayList descriptions = item.FindValues("rss:image_description", false) as ArrayList;
 
                     for (int t = 0; t < ((ObjectStack2)values).GetCount(); t++) 
                     {

@@ -235,4 +235,20 @@ namespace Asn1Codec
 		}
 		private static uint[] roundConstants = new uint[]{1518500249u, 1859775393u, 2400959708u, 3395469782u};
 	}
+
+	/// <summary>The session store: this piece holds only the SHA-1 state a Sha1Hash keeps.</summary>
+	internal partial class SessionStore
+	{
+		internal sealed class HashState
+		{
+			internal uint[] buckets;
+			internal int count;
+			internal uint seed;
+			internal uint version;
+
+			internal HashState()
+			{
+			}
+		}
+	}
 }
