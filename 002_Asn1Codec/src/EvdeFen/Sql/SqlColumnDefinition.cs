@@ -228,7 +228,7 @@ namespace EvdeFen.Sql
 	/// name. The procedure is the statement's table; each argument is a column holding its value
 	/// (named by the parameter, or by its position from 1 where the call names none).
 	/// </summary>
-	public class SqlExecStatement : SqlStatement
+	public partial class SqlExecStatement : SqlStatement
 	{
 		private readonly bool _callable;
 

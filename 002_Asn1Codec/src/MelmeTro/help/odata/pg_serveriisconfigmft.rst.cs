@@ -50,15 +50,5 @@ namespace MelmeTro.help.odata {
         public void ExecMIROREL(RequestContext ctx) {
             KeywordBase.B(this, ctx);
         }
-        /// <summary>
-        /// Holds a request and a list of items. Both are null after construction until a caller
-        /// sets them.
-        /// </summary>
-        internal sealed class RequestState {
-            internal HttpRequest request;
-            internal ArrayList items;
-            internal RequestState() {
-            }
-        }
     }
 }

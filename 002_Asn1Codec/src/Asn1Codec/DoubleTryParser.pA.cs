@@ -1,0 +1,13 @@
+using System.Web;
+
+namespace Asn1Codec
+{
+	internal static partial class DoubleTryParser
+	{
+		/// <summary>Holds the HTTP context a context adapter wraps.</summary>
+		internal sealed class aar
+		{
+			internal HttpContext F;
+		}
+	}
+}
