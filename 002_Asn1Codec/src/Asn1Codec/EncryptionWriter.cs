@@ -247,4 +247,14 @@ namespace Asn1Codec
             SignatureCryptoHelper.AppendInt(cipherIV, byteCount);
         }
 	}
+
+	internal sealed partial class RequestAdapter
+	{
+		internal sealed class OutputState {
+			internal NamespaceXmlWriter writer;
+			internal ConsoleOutput template;
+			internal ByteValue context;
+			internal ByteBuffer4 options;
+		}
+	}
 }

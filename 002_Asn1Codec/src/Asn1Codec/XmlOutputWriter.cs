@@ -494,4 +494,16 @@ namespace Asn1Codec
 			}
 		}
 	}
+
+	internal sealed partial class RequestAdapter
+	{
+		internal sealed class ParserState {
+			internal ByteBuffer3 Source;
+			internal bool IsDirty;
+			internal bool IsPending;
+			internal long Revision;
+			internal IWriteListener Cursor;
+			internal StreamAdapter buffer;
+		}
+	}
 }

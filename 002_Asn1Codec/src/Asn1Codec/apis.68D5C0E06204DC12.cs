@@ -70,7 +70,7 @@ namespace Asn1Codec
     /// Exposes one HttpRequest to scripts, merging parameters from several request collections and
     /// keeping query keys that were sent without a value.
     /// </summary>
-    internal sealed class RequestAdapter : HttpRequestWrapper {
+    internal sealed partial class RequestAdapter : HttpRequestWrapper {
         private MelmeTro.help.odata.pg_serveriisconfigmft_rst.RequestState state;
 
         /// <summary>
@@ -292,22 +292,6 @@ namespace Asn1Codec
         /// </summary>
         public void TransferTo(string url) {
             MultiStatusHandler.M<HttpContext>(CertificateSequence.GetHttpContext('ɳ', 602), 190, 196).Transfer(url, true);
-        }
-
-        internal sealed class ParserState {
-            internal ByteBuffer3 Source;
-            internal bool IsDirty;
-            internal bool IsPending;
-            internal long Revision;
-            internal IWriteListener Cursor;
-            internal StreamAdapter buffer;
-        }
-
-        internal sealed class OutputState {
-            internal NamespaceXmlWriter writer;
-            internal ConsoleOutput template;
-            internal ByteValue context;
-            internal ByteBuffer4 options;
         }
 
     }
