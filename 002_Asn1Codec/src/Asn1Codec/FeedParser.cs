@@ -254,7 +254,7 @@ namespace Asn1Codec
 					// Attributes with a null name or a null value are skipped rather than written.
 					if (nName != null && nValue != null)
 					{
-						dr.SetAttributeValue(MessageFormatter.y<string, string, string>(sn, "@", nName, 'Ȯ', 514), nValue);
+						dr.SetAttribute(MessageFormatter.y<string, string, string>(sn, "@", nName, 'Ȯ', 514), nValue);
 					}
 					i++;
 				}
@@ -275,7 +275,7 @@ namespace Asn1Codec
 
                 if (bByTag)
                 {
-                    dr.SetAttributeValue(sn, ns);
+                    dr.SetAttribute(sn, ns);
                 }
 			}
 			catch (MIRORELException)
@@ -385,7 +385,7 @@ namespace Asn1Codec
                 string nName = att.Name3;
                 string nValue = att.Value;
 	
-                tbl.SetAttributeValue(MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("info:operation@", nName, 187, '\u0082'), nValue);
+                tbl.AssignAttribute(MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("info:operation@", nName, 187, '\u0082'), nValue);
                                 
                 iX++;
             }

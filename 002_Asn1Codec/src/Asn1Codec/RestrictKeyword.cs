@@ -54,7 +54,7 @@ internal sealed class RestrictKeyword : ElementBase, IConditional {
             state.Tag = null;
 
             state.Context = (hb);
-            String parm = (string)state.Context.owner.bkn;
+            String parm = (string)state.Context.owner.xmlDeclaration;
 
             state.Tag = parm;
             
@@ -172,15 +172,15 @@ internal sealed class RestrictKeyword : ElementBase, IConditional {
             if(ctx != null)
             {
                 user_name = ctx.GetUserName();
-                auth_token = ctx.GetRequest().Xj(AuthFieldNames.EvdeFenAuthToken);
+                auth_token = ctx.GetRequest().GetHeader(AuthFieldNames.EvdeFenAuthToken);
                 if(auth_token == null)
                 {
-                    auth_token = ctx.GetRequest().Xj(AuthFieldNames.MelmeTroAuthToken);
+                    auth_token = ctx.GetRequest().GetHeader(AuthFieldNames.MelmeTroAuthToken);
                 }
                 if(auth_token == null)
                 {
-                    auth_token = ctx.GetRequest().Xy(MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("@", AuthFieldNames.AuthToken, 638, 'ɇ'));
-                    IsBinaryAuth = StringIndexer.N<string, string>(ctx.GetRequest().XX(), MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("@", AuthFieldNames.AuthToken, 414, 'Ƨ'), 289, 337) > 0;
+                    auth_token = ctx.GetRequest().GetParameterValue(MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("@", AuthFieldNames.AuthToken, 638, 'ɇ'));
+                    IsBinaryAuth = StringIndexer.N<string, string>(ctx.GetRequest().GetRequestUri(), MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("@", AuthFieldNames.AuthToken, 414, 'Ƨ'), 289, 337) > 0;
                 }
                 if(auth_token == null)
                 {
@@ -239,7 +239,7 @@ internal sealed class RestrictKeyword : ElementBase, IConditional {
                 if(ctx != null)
                 {
                     businfo.SetAttr(AuthFieldNames.Method, ctx.GetRequest().Xn());
-                    businfo.SetAttr(AuthFieldNames.IpAddress, ctx.GetRequest().Xm());
+                    businfo.SetAttr(AuthFieldNames.IpAddress, ctx.GetRequest().GetUserHostAddress());
                 }else
                 {
                     businfo.SetAttr(AuthFieldNames.Method, c.GetCurrentItem().Y(""));
@@ -333,7 +333,7 @@ internal sealed class RestrictKeyword : ElementBase, IConditional {
                         if(ctx != null)
                         {
                             businfo.SetAttr(AuthFieldNames.Method, ctx.GetRequest().Xn());
-                            businfo.SetAttr(AuthFieldNames.IpAddress, ctx.GetRequest().Xm());
+                            businfo.SetAttr(AuthFieldNames.IpAddress, ctx.GetRequest().GetUserHostAddress());
                         }else
                         {
                             businfo.SetAttr(AuthFieldNames.Method, c.GetCurrentItem().Y(""));
@@ -372,30 +372,30 @@ internal sealed class RestrictKeyword : ElementBase, IConditional {
                 string authSchema = authScheme == null ? "Basic" : authScheme.Render(c);
                 if (StringUtil.rP(authSchema, "Basic"))
                 {
-                    response.AG("WWW-Authenticate", "Basic realm=\"EvdeFen Web Server\"");
+                    response.SetAttribute("WWW-Authenticate", "Basic realm=\"EvdeFen Web Server\"");
                 }
                 if (StringUtil.rP(authSchema, "NTLM"))
                 {
-                    response.AG("WWW-Authenticate", "NTLM");
+                    response.SetAttribute("WWW-Authenticate", "NTLM");
                 }
                 if (StringUtil.rP(authSchema, "Negotiate"))
                 {
-                    response.AG("WWW-Authenticate", "Negotiate");
+                    response.SetAttribute("WWW-Authenticate", "Negotiate");
                 }
                 if (StringUtil.rP(authSchema, "Digest"))
                 {
-                    response.AG("WWW-Authenticate", "Digest");
+                    response.SetAttribute("WWW-Authenticate", "Digest");
                 }
                 var hiddenoutput = (FeedElement)c.FindItem("_response");
                 if(Utilities2.IsEmpty(user_name))
                 {
-                    hiddenoutput.AG("statuscode", "401");
-                    hiddenoutput.AG("statusdescription", "Unauthorized."); // Unauthorized.
+                    hiddenoutput.SetAttribute("statuscode", "401");
+                    hiddenoutput.SetAttribute("statusdescription", "Unauthorized."); // Unauthorized.
                     ctx.GetResponse().AX(401, "Unauthorized.");
                 }else
                 {
-                    hiddenoutput.AG("statuscode", "403");
-                    hiddenoutput.AG("statusdescription", "Forbidden."); // Forbidden.
+                    hiddenoutput.SetAttribute("statuscode", "403");
+                    hiddenoutput.SetAttribute("statusdescription", "Forbidden."); // Forbidden.
                     ctx.GetResponse().AX(403, "Forbidden.");
                 }
             }

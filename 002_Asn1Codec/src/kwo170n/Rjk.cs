@@ -3,7 +3,7 @@ namespace kwo170n
 	/// <summary>
 	/// Text and byte helpers: slices of strings and arrays, splitting and comparing.
 	/// </summary>
-	internal static partial class Rjk
+	internal partial class Rjk
 	{
 		/// <summary>
 		/// end is exclusive, so the length taken is end - start.
@@ -54,6 +54,91 @@ namespace kwo170n
 		internal static string[] Bv(string text, string separator)
 		{
 			return text.Split(new string[] { separator }, System.StringSplitOptions.None);
+		}
+
+		/// <summary>
+		/// Equal but for case; two nulls are equal.
+		/// </summary>
+		internal static bool Be(string left, string right)
+		{
+			return string.Equals(left, right, System.StringComparison.OrdinalIgnoreCase);
+		}
+
+		/// <summary>
+		/// The text's UTF-8 bytes; null gives no bytes.
+		/// </summary>
+		internal static byte[] HP(string text)
+		{
+			return text == null ? new byte[0] : System.Text.Encoding.UTF8.GetBytes(text);
+		}
+
+		/// <summary>
+		/// The low count bytes of value, big-endian.
+		/// </summary>
+		internal static byte[] BF(long value, int count)
+		{
+			byte[] result = new byte[count];
+			for (int i = count - 1; i >= 0; i--)
+			{
+				result[i] = (byte) value;
+				value >>= 8;
+			}
+			return result;
+		}
+
+		internal static byte[] g(int value, int count)
+		{
+			return BF(value, count);
+		}
+
+		internal static byte[] HH(int value)
+		{
+			return BF(value, 4);
+		}
+
+		/// <summary>
+		/// The count bytes from offset as UTF-8 text.
+		/// </summary>
+		internal static string Sc(byte[] data, int offset, int count)
+		{
+			return System.Text.Encoding.UTF8.GetString(data, offset, count);
+		}
+
+		/// <summary>
+		/// The count bytes from offset as text in the named charset.
+		/// </summary>
+		internal static string S(byte[] data, int offset, int count, string charset)
+		{
+			return System.Text.Encoding.GetEncoding(charset).GetString(data, offset, count);
+		}
+
+		/// <summary>
+		/// The text's bytes in the named charset.
+		/// </summary>
+		internal static byte[] BK(string text, string charset)
+		{
+			return System.Text.Encoding.GetEncoding(charset).GetBytes(text);
+		}
+
+		/// <summary>
+		/// The system's default text encoding.
+		/// </summary>
+		internal static System.Text.Encoding u()
+		{
+			return System.Text.Encoding.Default;
+		}
+
+		/// <summary>
+		/// The count bytes from offset read as a big-endian number.
+		/// </summary>
+		internal static int u(byte[] data, int offset, int count)
+		{
+			int value = 0;
+			for (int i = 0; i < count; i++)
+			{
+				value = (value << 8) | data[offset + i];
+			}
+			return value;
 		}
 	}
 }
