@@ -226,7 +226,7 @@ public virtual void SetResponseHeaders(
         string operationName = query.ResolveValue("_opname", false);
         if (operationName != null)
         {
-            this.CurrentOperation = (OperationInfo)context.output.G.J(operationName);
+            this.CurrentOperation = (OperationInfo)context.output.Operations.Get(operationName);
         }
     }
 }
