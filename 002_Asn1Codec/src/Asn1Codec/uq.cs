@@ -578,7 +578,7 @@ private double ParseVersion(string text, double fallback)
     }
     else
     {
-        version = StringUtil.J(text, fallback, StringUtil.ebw);
+        version = StringUtil.ToDouble(text, fallback);
     }
     return version;
 }
