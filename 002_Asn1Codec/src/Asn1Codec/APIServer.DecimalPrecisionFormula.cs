@@ -4,7 +4,7 @@ namespace Asn1Codec{
 /// <summary>
 /// Formula for updating the parameter column PRECISION.
 /// </summary>
-internal sealed class DecimalPrecisionFormula : IFormula {
+internal sealed partial class DecimalPrecisionFormula : IFormula {
 /// <summary>
 /// Updates the PRECISION view column.
 /// </summary>

@@ -11,5 +11,11 @@ namespace Asn1Codec
 		{
 			return d.ExecuteReader();
 		}
+
+		/// <summary>Call proxy: the input stream of an HTTP request.</summary>
+		internal static System.IO.Stream h<T0>(T0 request, int key1, int key2) where T0 : class
+		{
+			return ((System.Web.HttpRequest)(object)request).InputStream;
+		}
 	}
 }

@@ -7,7 +7,7 @@ namespace Asn1Codec
     /// <summary>
     /// Inclusive bounds check: IsAtMost and IsAtLeast each test one end.
     /// </summary>
-    internal sealed class RangeChecker
+    internal sealed partial class RangeChecker
     {
         private int minimum;
         private ProviderLimits.ValueHolder maximum;

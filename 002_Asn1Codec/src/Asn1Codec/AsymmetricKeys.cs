@@ -245,7 +245,7 @@ internal sealed class RsaPublicKey : RsaKeyBase {
 }
 
 // Represents an RSA key pair read from a binary key buffer.
-internal sealed class RsaReaderKey : RsaKeyBase {
+internal sealed partial class RsaReaderKey : RsaKeyBase {
 
   public RsaReaderKey(byte[] key, string password) : base() {
     try {

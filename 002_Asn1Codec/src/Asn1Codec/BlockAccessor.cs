@@ -6,7 +6,7 @@ namespace Asn1Codec
   /// <summary>
   /// Base class for converting to and from big and little-endian data types.
   /// </summary>
-  internal abstract class BlockAccessor
+  internal abstract partial class BlockAccessor
   {
     protected BlockAccessor()
     {

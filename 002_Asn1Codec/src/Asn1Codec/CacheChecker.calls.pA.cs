@@ -8,5 +8,10 @@ namespace Asn1Codec
                 return long.Parse((string)(object)text, style);
             }
         }
+
+        /// <summary>Call proxy: the raw URL of an HTTP request.</summary>
+        internal static string F<T0>(T0 request, int key1, int key2) where T0 : class {
+            return ((System.Web.HttpRequest)(object)request).RawUrl;
+        }
     }
 }

@@ -95,7 +95,7 @@ namespace Asn1Codec
     /// Presents several child readers as one reader with several results; every read member
     /// forwards to the child at Position.
     /// </summary>
-    internal sealed class NodeCursor : DataNode
+    internal sealed partial class NodeCursor : DataNode
     {
         public NodeCursor()
         {

@@ -6,7 +6,7 @@ namespace Asn1Codec
     /// Base for EC keys; subclasses fill PublicPoint, PrivateValue and DomainParameters, then call
     /// ValidateKey to build the provider key objects.
     /// </summary>
-    internal abstract class EcKeyBase : AsymmetricKeyBase3
+    internal abstract partial class EcKeyBase : AsymmetricKeyBase3
 	{
 		protected internal AffinePoint PublicPoint = null;
 		protected internal BigNumber2 PrivateValue = null;

@@ -22,7 +22,7 @@ namespace Asn1Codec {
 	/// <summary>
 	/// The class which provides the Icmp control.
 	/// </summary>
-	internal class IcmpSocket : UdpControl
+	internal partial class IcmpSocket : UdpControl
 	{
 		public const int MessageTooLongCode = 118;
 		public const int MessageTooShortCode = 119;

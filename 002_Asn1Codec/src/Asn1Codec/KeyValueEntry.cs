@@ -1,6 +1,6 @@
 namespace Asn1Codec
 {
-	internal sealed class KeyValueEntry
+	internal sealed partial class KeyValueEntry
 	{
 		private const int StateKey = 0;
 

@@ -4,7 +4,7 @@ namespace Asn1Codec
   /// <summary>
   /// Every handler is an empty virtual, so a subclass overrides only the notifications it needs.
   /// </summary>
-  public abstract class ProviderEventsBase : IMessageListener
+  public abstract partial class ProviderEventsBase : IMessageListener
   {
     public virtual void OnLogMessage(int code, string message)
     {

@@ -661,7 +661,7 @@ namespace Asn1Codec {
   /// <summary>
   /// Simple implementation of a data stream over the rows of a table.
   /// </summary>
-  sealed class ResultSetAdapter : IResultSet {
+  sealed partial class ResultSetAdapter : IResultSet {
     private PagedResultSet results;
 
     public ResultSetAdapter(PagedResultSet children) {

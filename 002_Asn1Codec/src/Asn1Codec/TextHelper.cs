@@ -6,7 +6,7 @@ using System.Security.Cryptography;
 
 namespace Asn1Codec
 {
-	internal sealed class TextHelper
+	internal sealed partial class TextHelper
 	{
 		/// <summary>
 		/// The token is the hash with 6 passed as the round count argument.
@@ -76,12 +76,6 @@ namespace Asn1Codec
 		
 		public TextHelper()
 		{
-		}
-		
-		internal static int GetCount<T0>(T0 c, char d, int e) where T0 : System.Collections.Specialized.NameObjectCollectionBase
-		{
-			int height = c.Count;
-			return height;
 		}
 		
 		internal static void SetRowValue<T0, T1, T2>(T2 c, T0 d, T1 e, char f, int h) where T0 : class where T2 : System.Data.DataRow

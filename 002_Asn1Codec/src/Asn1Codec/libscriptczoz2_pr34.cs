@@ -5,7 +5,7 @@ using System.Threading;
 
 namespace Asn1Codec
 {
-	internal sealed class MultiStatusHandler : XmlStreamParser
+	internal sealed partial class MultiStatusHandler : XmlStreamParser
 	{
 		private const int StateInitial = 0;
 

@@ -10,7 +10,7 @@ using Asn1Codec;
 
 namespace MelmeTro.BeldeVio
 {
-    public class DataServices : MIRORELOperation
+    public partial class DataServices : MIRORELOperation
     {
 
         public String Info()

@@ -1,0 +1,11 @@
+namespace Asn1Codec
+{
+	internal sealed partial class TextHelper
+	{
+		internal static int GetCount<T0>(T0 c, char d, int e) where T0 : System.Collections.Specialized.NameObjectCollectionBase
+		{
+			int height = c.Count;
+			return height;
+		}
+	}
+}
