@@ -999,7 +999,7 @@ namespace Asn1Codec {
     using System;
     using System.Security.Cryptography;
 
-    internal class BlockCipherProvider : CipherAlgorithmBase {
+    internal partial class BlockCipherProvider : CipherAlgorithmBase {
 
         /// <summary>
         /// Initializes a new instance of the cipher provider.

@@ -5,7 +5,7 @@ namespace Asn1Codec
 	/// <summary>
 	/// Adds a one-call way to load a document on top of the base wrapper.
 	/// </summary>
-	public class JsonDocumentWriter : JsonWriter3
+	public partial class JsonDocumentWriter : JsonWriter3
 	{
 		internal sealed class ScopeEntry
 		{
