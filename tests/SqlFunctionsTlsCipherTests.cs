@@ -8,7 +8,7 @@ namespace MelmeTro.Tests
   /// Part 006 (SqlFunctions): the stream cipher and authenticator its TLS cipher suites use, checked
   /// against the RFC 8439 test vectors and against splitting their input across calls.
   /// </summary>
-  public class MySqlProviderTests
+  public class SqlFunctionsTlsCipherTests
   {
     private static byte[] Hex(string hex)
     {
