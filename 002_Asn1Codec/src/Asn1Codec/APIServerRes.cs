@@ -307,7 +307,7 @@ namespace Asn1Codec {
         }
     }
 
-    internal sealed class NotEqualsTag : IfStatement {
+    internal sealed partial class NotEqualsTag : IfStatement {
 
         public NotEqualsTag(PathNode2 rst_elem) {
             element = rst_elem;
@@ -347,13 +347,6 @@ namespace Asn1Codec {
             bool has_attr_and_value = attrExpression != null && valueExpression != null;
             if (! has_attr_and_value) {
                 throw new SourceSyntaxException("mirorel:notequals", "Attribute 'attr' and 'value' must be specified for mirorel:notequal.", element);
-            }
-        }
-
-        internal sealed class ContextHolder {
-            internal DynamicTree nodeInfo;
-
-            internal ContextHolder() {
             }
         }
     }

@@ -5,7 +5,7 @@ using MelmeTro;
 namespace Asn1Codec
 {
 
-	internal sealed class LanguageBridge : MIRORELLanguageService
+	internal sealed partial class LanguageBridge : MIRORELLanguageService
 	{
 		private RequestContext requestContext = null;
 
@@ -83,16 +83,6 @@ namespace Asn1Codec
 		internal sealed class ServiceHolder
 		{
 			internal EcPoint Provider;
-		}
-
-		[StructLayout(LayoutKind.Auto)]
-		internal struct BufferEntry
-		{
-			internal StreamFile Owner;
-
-			internal byte[] Buffer;
-
-			internal long Offset;
 		}
 	}
 }

@@ -1,6 +1,6 @@
 namespace Asn1Codec
 {
-    internal sealed class SourceStreamReader : StreamAdapter
+    internal sealed partial class SourceStreamReader : StreamAdapter
     {
         private InflaterInput source;
 
@@ -21,19 +21,6 @@ namespace Asn1Codec
                 Profile.M();
             }
             return this.source.J(8);
-        }
-
-        internal sealed class ScanState
-        {
-            internal int Index;
-            internal bool Found;
-            internal ObjectStack2 Owner;
-            internal TextBuilder Entry;
-            internal string Name;
-
-            internal ScanState()
-            {
-            }
         }
     }
 }

@@ -7,7 +7,7 @@ namespace Asn1Codec {
     /// what operations can be done on the entity types, where those entity types will be provided in
     /// the URI space of the service and how the links between the entity types are depicted.
     /// </summary>
-    internal sealed class MetadataWriter : ODataResponseWriter {
+    internal sealed partial class MetadataWriter : ODataResponseWriter {
         public OutputStream Context;
         internal MelmeTro.MIRORELException LastError;
         private execmodel.Debug.AssertState headerState;
@@ -246,19 +246,9 @@ namespace Asn1Codec {
             }
             return typeof(ReplicateCommand);
         }
-
-        internal sealed class PendingState {
-            internal int Index;
-            internal PathSegment2 Scope;
-            internal EntryList Left;
-            internal EntryList Right;
-
-            internal PendingState() {
-            }
-        }
     }
 
-    internal sealed class AliasKeyword : ElementBase {
+    internal sealed partial class AliasKeyword : ElementBase {
         void ElementBase.Execute(RequestContext request) { this.Emit(request); }
         void ElementBase.Compile(CodeBuilder builder) { this.WriteNode(builder); }
         /// <summary>
@@ -353,14 +343,6 @@ namespace Asn1Codec {
             if ((salt ^ key) == 76) {
                 control.SuspendLayout();
             }
-        }
-
-        [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto)]
-        internal struct LayoutData {
-            internal int Offset;
-            internal int Limit;
-            internal byte[] Buffer;
-            internal HuffmanTree4 Source;
         }
     }
 }
