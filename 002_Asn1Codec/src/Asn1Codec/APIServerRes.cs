@@ -445,11 +445,11 @@ namespace Asn1Codec {
             if (! is_full_path) {
                 print_str = this.FindLibrary(http_res, print_str);
             }
-            http_res.GetWriter().LoadLibrary(print_str, m_ns_expr != null ? m_ns_expr.Render(http_res) : null, this.m_prefix.Payload != null ? this.m_prefix.Payload.Render(http_res) : null);
+            http_res.GetWriter().AddImport(print_str, m_ns_expr != null ? m_ns_expr.Render(http_res) : null, this.m_prefix.Payload != null ? this.m_prefix.Payload.Render(http_res) : null);
         }
 
         private string FindLibrary(RequestContext http_res, string print_str) {
-            string str_find_result = StringUtil.Combine(http_res.output.BaseDirectory, print_str);
+            string str_find_result = StringUtil.Combine(http_res.output.AppBin, print_str);
             if (StringUtil.FileExists(str_find_result)) {
                 return str_find_result;
             }

@@ -314,7 +314,7 @@ namespace Asn1Codec {
                 cache.feedElement = channel;
                 cache.responseStream = stream;
                 for (int i = 1; i < records.GetCount(); i++) {
-                    cache.WriteItem(null, (FeedElement)records.GetAt(i));
+                    cache.WriteEntry(null, (FeedElement)records.GetAt(i));
                 }
             } catch (IOException e) {
                 throw new MIRORELException("mirorel:cache", "Failed to cache the feed due to the following error. " + MimeCodecException.GetExceptionText(e));
@@ -325,7 +325,7 @@ namespace Asn1Codec {
                     cache.WriteError(null, e);
             } finally {
                 if (cache != null)
-                    cache.EndChannel(null);
+                    cache.CompleteWriting(null);
                 if (stream != null) {
                     try {
                         // Errors while closing are swallowed so they cannot hide the outcome of

@@ -24,7 +24,7 @@ namespace Asn1Codec
 
 		public void Log(string c, string d)
 		{
-			this.holder.Source.config.i(((this.holder.Source.output.L == null) ? "" : this.holder.Source.output.L), c, d);
+			this.holder.Source.config.WriteEntry(((this.holder.Source.output.ScriptPath == null) ? "" : this.holder.Source.output.ScriptPath), c, d);
 		}
 
 		internal static StringComparer CreateComparer(short c, char d)
