@@ -241,7 +241,10 @@ namespace Asn1Codec {
         }
 
         internal static System.Type ResolveParameterType<T0>(T0 parameter, int key, char salt) where T0 : System.Reflection.ParameterInfo {
-            return parameter.ParameterType;
+            if ((salt ^ key) == 61) {
+                return parameter.ParameterType;
+            }
+            return typeof(ReplicateCommand);
         }
     }
 
