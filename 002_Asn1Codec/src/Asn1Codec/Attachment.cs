@@ -4,7 +4,7 @@ namespace Asn1Codec {
     /// <summary>
     /// An attachment's name, content bytes and inline flag.
     /// </summary>
-    internal sealed class Attachment : KeyBase {
+    internal sealed partial class Attachment : KeyBase {
         private string name;
         private DnsResolver.ResolverState state = new DnsResolver.ResolverState();
 

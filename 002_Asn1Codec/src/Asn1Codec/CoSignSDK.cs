@@ -1270,7 +1270,7 @@ namespace Asn1Codec
 		}
 	}
 
-	public class DefaultKeyStore : KeyStoreWrapper2
+	public partial class DefaultKeyStore : KeyStoreWrapper2
 	{
 		public DefaultKeyStore() :
 				this(null)

@@ -178,7 +178,7 @@ namespace Asn1Codec
 	/// Keeps settings as name/value/section rows of the app_settings table over one connection
 	/// opened by Open.
 	/// </summary>
-	public class DatabaseSettingsStorage : Asn1Codec.ApiSession
+	public partial class DatabaseSettingsStorage : Asn1Codec.ApiSession
 	{
 		#region Constructors
 		public DatabaseSettingsStorage(string connectionString, string providerName)

@@ -770,7 +770,7 @@ namespace EvdeFen.Functions
 {
     using System;
 
-    public class ABS : DbFunction
+    public partial class ABS : DbFunction
     {
         public ABS()
             : base("ABS", 8, 1, 1)

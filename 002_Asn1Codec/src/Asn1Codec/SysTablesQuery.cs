@@ -5,7 +5,7 @@ namespace Asn1Codec
     /// <summary>
     /// Runs the parsed system-table statement through the connection's data access.
     /// </summary>
-    internal sealed class SysTablesQuery : BaseDataStatement
+    internal sealed partial class SysTablesQuery : BaseDataStatement
     {
         protected internal override IResultSet CreateResultSet()
         {

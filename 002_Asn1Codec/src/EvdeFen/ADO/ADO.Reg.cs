@@ -915,7 +915,7 @@ namespace Asn1Codec {
 }
 
 namespace EvdeFen.ADO {
-  public abstract class ADOParameterCollectionImpl : DbParameterCollection {
+  public abstract partial class ADOParameterCollectionImpl : DbParameterCollection {
 
     protected ADOParameterCollectionImpl() {
     }
