@@ -6,7 +6,7 @@ namespace Asn1Codec
 	/// Reads bytes from exactly one backing source: a random-access file, a forward stream, or a
 	/// private in-memory copy. Each method checks the file first, then the stream, then the buffer.
 	/// </summary>
-	internal sealed class DataSource
+	internal sealed partial class DataSource
 	{
 		private HttpContextHelper file;
 
@@ -296,11 +296,6 @@ namespace Asn1Codec
 				throw new IOException("End of input reached.");
 			}
 			return state.Buffer[state.Position++];
-		}
-
-		internal static System.Threading.SynchronizationContext GetSynchronizationContext(char key, short seed)
-		{
-			return System.Threading.SynchronizationContext.Current;
 		}
 
 		internal static bool ReaderHasRows<T0>(T0 reader, char key, short seed) where T0 : System.Data.Common.DbDataReader

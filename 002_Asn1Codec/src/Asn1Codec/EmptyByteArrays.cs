@@ -3,70 +3,140 @@ using System;
 namespace Asn1Codec
 {
 	/// <summary>
-	/// The base of the session classes (the part SessionBase and kwo170n Rdd play elsewhere): the error codes,
-	/// buffer sizes, byte sequences and platform switches its callers read. The instance members come with the
-	/// sessions that call them.
+	/// The base of the session classes: TextProcessorBase (the session base of the parsers) under the names its
+	/// callers use, with the release, GUI and recording members the sessions add.
 	/// </summary>
-	internal partial class EmptyByteArrays
+	internal partial class EmptyByteArrays : TextProcessorBase, IDisposable
 	{
-		public const int b = 301;
-		public const int I = 305;
-		public const int ReadErrorCode = 305;
-		public const int WriteFailedCode = 305;
-		public const int A = 702;
-		public const int NotAvailableCode = 702;
+		public const int b = ErrorIo;
+		public const int I = ErrorOpen;
+		public const int ReadErrorCode = ErrorOpen;
+		public const int WriteFailedCode = ErrorOpen;
+		public const int A = ErrorBufferFull;
+		public const int NotAvailableCode = ErrorBufferFull;
 
-		public const int m = 65536;
-		public const int BufferSize = 65536;
-		public const int DefaultSocketBufferSize = 65536;
+		public const int m = TextProcessorBase.BufferSize;
+		public new const int BufferSize = TextProcessorBase.BufferSize;
+		public const int DefaultSocketBufferSize = TextProcessorBase.BufferSize;
 
 		/// <summary>CERT_SYSTEM_STORE_CURRENT_USER, the store location the current user's stores are listed from.</summary>
 		public const int CurrentUserStoreLocation = 65536;
 
-		public static byte[] bcg = new byte[0];
-		public static byte[] W = new byte[] { 13 };
-		public static byte[] bch = new byte[] { 10 };
-		public static byte[] bci = new byte[] { 13, 10 };
-		public static string bcm = "\\";
+		public static byte[] bcg { get { return EmptyBytes; } }
+		public static byte[] Empty { get { return EmptyBytes; } }
+		public static byte[] W { get { return CrBytes; } }
+		public static byte[] bch { get { return LfBytes; } }
+		public static byte[] bci { get { return CrLfBytes; } }
+		public static string bcm { get { return PathSeparator; } }
 
-		/// <summary>The platform security API is used (false once the internal provider is chosen).</summary>
-		public static bool SslCertValid = true;
-
-		/// <summary>The FIPS compliant API is used.</summary>
-		public static bool bco = false;
-
-		/// <summary>The code runs on Mono.</summary>
-		public static bool TrustValidationEnabled = false;
-
-		public static byte[] Empty
+		public static bool SslCertValid
 		{
-			get { return bcg; }
+			get { return UsePlatformSecurityApi; }
+			set { UsePlatformSecurityApi = value; }
 		}
 
-		public static bool NativeApiAvailable
+		public static bool NativeApiAvailable { get { return UsePlatformSecurityApi; } }
+
+		public static bool bco { get { return IsLegacyMode; } }
+
+		public static bool TrustValidationEnabled { get { return IsMonoRuntime(); } }
+
+		public static bool x() { return IsMonoRuntime(); }
+
+		public static bool IsNonWindows() { return IsMonoRuntime(); }
+
+		/// <summary>The file the session's traffic is recorded to, if any.</summary>
+		internal OutputStream M;
+
+		protected internal object bcs
 		{
-			get { return SslCertValid; }
+			get { return SyncRoot; }
 		}
 
-		public static bool x()
+		protected internal MimeCodecException bcq
 		{
-			return TrustValidationEnabled;
+			get { return PendingError; }
+			set { PendingError = value; }
 		}
 
-		public static bool IsNonWindows()
+		/// <summary>The session has been released.</summary>
+		protected internal bool bcr
 		{
-			return TrustValidationEnabled;
+			get { return SkipValidation; }
+			set { SkipValidation = value; }
 		}
 
-		static EmptyByteArrays()
+		protected internal EmptyByteArrays(object syncRoot) : base(syncRoot)
 		{
-			// On Mono the platform API is used only on Windows.
-			if (Type.GetType("Mono.Runtime") != null)
+		}
+
+		~EmptyByteArrays()
+		{
+			try
 			{
-				TrustValidationEnabled = true;
-				SslCertValid = Environment.OSVersion.Platform == PlatformID.Win32NT || Environment.OSVersion.Platform == PlatformID.Win32S
-					|| Environment.OSVersion.Platform == PlatformID.Win32Windows || Environment.OSVersion.Platform == PlatformID.WinCE;
+				Dispose();
 			}
+			catch
+			{
+			}
+		}
+
+		public void Dispose()
+		{
+			try
+			{
+				// Only the first call is told to release.
+				CheckInterrupt(!bcr);
+			}
+			finally
+			{
+				bcr = true;
+				GC.SuppressFinalize(this);
+			}
+		}
+
+		/// <summary>Releases what the session holds; true on the first release only.</summary>
+		public virtual void CheckInterrupt(bool release)
+		{
+		}
+
+		public virtual void SetGuiAvailable(bool value)
+		{
+		}
+
+		public virtual bool IsGuiAvailable()
+		{
+			return false;
+		}
+
+		public void c(Exception error)
+		{
+			SetError(error);
+		}
+
+		protected internal void Z()
+		{
+			ThrowPendingErrors();
+		}
+
+		protected internal override string ReadConfigValue(ConnectionOptions7 option)
+		{
+			return ApplyOption(option);
+		}
+
+		protected internal virtual string ApplyOption(ConnectionOptions7 option)
+		{
+			return base.ReadConfigValue(option);
+		}
+
+		public override void OnError(int code, string message)
+		{
+			EmitTokenRaw(code, message);
+		}
+
+		public virtual void EmitTokenRaw(int code, string message)
+		{
+			base.OnError(code, message);
 		}
 	}
 }

@@ -657,7 +657,7 @@ namespace Asn1Codec
 				{
 					try
 					{
-						base.M.y();
+						base.M.Close();
 					}
 					catch (IOException)
 					{

@@ -3,7 +3,7 @@ using System.Runtime.InteropServices;
 
 namespace Asn1Codec
 {
-    internal sealed class HeaderParser
+    internal sealed partial class HeaderParser
     {
         private const int WAITING_SOURCE = 0;
         private const int WAITING_TARGET = 1;
@@ -151,13 +151,6 @@ namespace Asn1Codec
         public string GetName()
         {
             return name;
-        }
-
-        [StructLayout(LayoutKind.Auto)]
-        internal struct BufferSlot
-        {
-            internal int[] indices;
-            internal int count;
         }
     }
 }

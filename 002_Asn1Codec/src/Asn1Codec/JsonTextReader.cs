@@ -111,21 +111,21 @@ namespace Asn1Codec
 
 		public JsonTextReader(object data, object callback) : base(callback)
 		{
-			this.cursor.c = new IntStack2();
+			this.cursor.Context = new IntStack2();
 
 			this.tokenStack = null;
 
 			this.currentNode = null;
 			this.lastNode = null;
 
-			this.cursor.U = 0;
-			this.cursor.n = 0;
+			this.cursor.Position = 0;
+			this.cursor.Length = 0;
 
-			this.cursor.O = null;
+			this.cursor.Text = null;
 
 			this.currentPath = "";
 
-			this.cursor.S = 0;
+			this.cursor.Offset = 0;
 
 			this.GenerationNumber = 0;
 
@@ -139,18 +139,18 @@ namespace Asn1Codec
 
 			this.IsClosed = true;
 
-			this.cursor.E = '\0';
+			this.cursor.Delimiter = '\0';
 
 
-			this.cursor.L = false;
+			this.cursor.IsQuoted = false;
 
 			this.IsConnected = false;
 
-			this.cursor.q = false;
+			this.cursor.IsEscaped = false;
 
 			this.emitStructure = false;
 
-			this.cursor.W = false;
+			this.cursor.IsDone = false;
 
 			this.cacheContent = true;
 
@@ -158,7 +158,7 @@ namespace Asn1Codec
 
 			this.IsEchoEnabled = false;
 
-			this.cursor.i = false;
+			this.cursor.IsNull = false;
 
 			this.writer = null;
 
@@ -172,30 +172,30 @@ namespace Asn1Codec
 
 		private void ResetState()
 		{
-			this.cursor.E = '\0';
+			this.cursor.Delimiter = '\0';
 
-			this.cursor.S = 0;
+			this.cursor.Offset = 0;
 
-			this.cursor.U = 0;
-			this.cursor.n = 0;
+			this.cursor.Position = 0;
+			this.cursor.Length = 0;
 
-			this.cursor.L = false;
+			this.cursor.IsQuoted = false;
 
 			this.IsConnected = false;
 
 
-			this.cursor.c.Reset();
+			this.cursor.Context.Reset();
 
 			this.tokenStack = null;
 
-			this.cursor.A = 1;
+			this.cursor.Size = 1;
 
-			this.cursor.O = null;
+			this.cursor.Text = null;
 
 			this.currentNode = null;
 			this.lastNode = null;
 
-			this.r("utf-8");
+			this.SetCharset("utf-8");
 		}
 
 		public void Clear()
@@ -290,12 +290,12 @@ namespace Asn1Codec
 
 		public bool AttachCurrentThread()
 		{
-			return this.cursor.q;
+			return this.cursor.IsEscaped;
 		}
 
 		public void SetQuoted(bool value)
 		{
-			this.cursor.q = value;
+			this.cursor.IsEscaped = value;
 		}
 
 		public bool IsPending()
@@ -320,12 +320,12 @@ namespace Asn1Codec
 
 		public bool GetUseCustomAwtEventQueue()
 		{
-			return this.cursor.W;
+			return this.cursor.IsDone;
 		}
 
 		public void SetEscaped(bool value)
 		{
-			this.cursor.W = value;
+			this.cursor.IsDone = value;
 		}
 
 		public bool GetAttempts()
@@ -340,12 +340,12 @@ namespace Asn1Codec
 
 		public bool Reset()
 		{
-			return this.cursor.i;
+			return this.cursor.IsNull;
 		}
 
 		public void SetSkipFlag(bool value)
 		{
-			this.cursor.i = value;
+			this.cursor.IsNull = value;
 		}
 
 		public bool ShouldBuildDom()
@@ -586,7 +586,7 @@ namespace Asn1Codec
 
 				if ((parts.HasMoreTokens()) && (node is PathNode3))
 				{
-					node = (node as PathNode3).ResolvePath(parts, fromRoot, this.cursor.W);
+					node = (node as PathNode3).ResolvePath(parts, fromRoot, this.cursor.IsDone);
 				}
 			}
 
@@ -601,7 +601,7 @@ namespace Asn1Codec
 
 		public string SliceText(int start, int end)
 		{
-			return PemEncodingHelper.SubstringRange(this.cursor.O, start, end);
+			return PemEncodingHelper.SubstringRange(this.cursor.Text, start, end);
 		}
 
 		public string GetUnescapedText()
@@ -612,10 +612,10 @@ namespace Asn1Codec
 			{
 				text = "";
 			}
-			else if (this.cursor.i && (lastNode.Text.Length <= 0)
+			else if (this.cursor.IsNull && (lastNode.Text.Length <= 0)
 				&& (lastNode.position > lastNode.Depth))
 			{
-				text = PemEncodingHelper.SubstringRange(this.cursor.O, lastNode.position, lastNode.Tag2);
+				text = PemEncodingHelper.SubstringRange(this.cursor.Text, lastNode.position, lastNode.Tag2);
 			}
 			else 
 			{
@@ -635,13 +635,13 @@ namespace Asn1Codec
 		/// </summary>
 		public void AppendText(string text)
 		{
-			if (this.cursor.O == null)
+			if (this.cursor.Text == null)
 			{
-				this.cursor.O = text;
+				this.cursor.Text = text;
 			}
 			else if (cacheContent)
 			{
-				this.cursor.O = this.cursor.O + text;
+				this.cursor.Text = this.cursor.Text + text;
 			}
 			else
 			{
@@ -649,18 +649,18 @@ namespace Asn1Codec
 				// Without cached content, the text consumed before the current token start is
 				// discarded; A becomes 1, and U is moved to the length of the kept tail so
 				// scanning resumes there.
-				buffer.Append(PemEncodingHelper.SubstringFrom(this.cursor.O, this.cursor.A - 1));
-				this.cursor.A = 1;
-				this.cursor.U = buffer.Length;
+				buffer.Append(PemEncodingHelper.SubstringFrom(this.cursor.Text, this.cursor.Size - 1));
+				this.cursor.Size = 1;
+				this.cursor.Position = buffer.Length;
 				buffer.Append(text);
-				this.cursor.O = buffer.ToString();
+				this.cursor.Text = buffer.ToString();
 			}
 
 			// Only the characters just appended are scanned; with null text, end equals U and
 			// nothing runs.
-			int end = this.cursor.U + (text == null ? 0 : text.Length);
+			int end = this.cursor.Position + (text == null ? 0 : text.Length);
 
-			while (this.cursor.U < end)
+			while (this.cursor.Position < end)
 				Scan();
 		}
 
@@ -669,7 +669,7 @@ namespace Asn1Codec
 		/// </summary>
 		private void Scan()
 		{
-			char ch = this.cursor.O[this.cursor.U];
+			char ch = this.cursor.Text[this.cursor.Position];
 			int charClass = CharOther;
 
 			if (ch < 128)
@@ -677,13 +677,13 @@ namespace Asn1Codec
 				charClass = CharClasses[ch];
 			}
 
-			this.cursor.U++;
+			this.cursor.Position++;
 
 			int kind;
 			string top;
 			string token;
 
-			switch (this.cursor.n)
+			switch (this.cursor.Length)
 			{
 				case StateInit:
 					// A leading byte-order mark U+FEFF is skipped before anything else is read.
@@ -692,7 +692,7 @@ namespace Asn1Codec
 						break;
 					}
 
-					this.cursor.n = StateStart;
+					this.cursor.Length = StateStart;
 
 					// Any first character other than '(' is passed on to the start state; '('
 					// marks JSONP padding that must later be closed by ')'.
@@ -701,8 +701,8 @@ namespace Asn1Codec
 						goto case StateStart;
 					}
 
-					this.cursor.L = true;
-					this.cursor.A = this.cursor.U;
+					this.cursor.IsQuoted = true;
+					this.cursor.Size = this.cursor.Position;
 					break;
 
 				case StateStart:
@@ -710,12 +710,12 @@ namespace Asn1Codec
 					// so the next chunk continues the skip.
 					while (charClass == CharWhitespace)
 					{
-						if (this.cursor.U >= this.cursor.O.Length)
+						if (this.cursor.Position >= this.cursor.Text.Length)
 						{
 							return;
 						}
 
-						ch = this.cursor.O[this.cursor.U++];
+						ch = this.cursor.Text[this.cursor.Position++];
 						charClass = (ch < 128) ? CharClasses[ch] : CharOther;
 					}
 
@@ -737,12 +737,12 @@ namespace Asn1Codec
 							// IsConnected marks that the root is a primitive rather than a
 							// container, which makes the string state stop at StateEnd.
 							this.IsConnected = true;
-							this.cursor.A = this.cursor.U - 1;
+							this.cursor.Size = this.cursor.Position - 1;
 
 							// This may signify the presence of a primitive as root value.
 							if (ch == '"')
 							{
-								this.cursor.n = StateString;
+								this.cursor.Length = StateString;
 								break;
 							}
 
@@ -753,30 +753,30 @@ namespace Asn1Codec
 								// takes in the last character.
 								while (charClass == CharNumber)
 								{
-									if (this.cursor.U >= this.cursor.O.Length)
+									if (this.cursor.Position >= this.cursor.Text.Length)
 									{
-										this.cursor.U++;
+										this.cursor.Position++;
 										break;
 									}
 
-									ch = this.cursor.O[this.cursor.U++];
+									ch = this.cursor.Text[this.cursor.Position++];
 									charClass = (ch < 128) ? CharClasses[ch] : CharOther;
 								}
 
 								FlushToken(TokenValue);
-								this.cursor.n = StateEnd;
+								this.cursor.Length = StateEnd;
 								return;
 							}
 
 							while (charClass != CharWhitespace)
 							{
-								if (this.cursor.U >= this.cursor.O.Length)
+								if (this.cursor.Position >= this.cursor.Text.Length)
 								{
-									this.cursor.U++;
+									this.cursor.Position++;
 									break;
 								}
 
-								ch = this.cursor.O[this.cursor.U++];
+								ch = this.cursor.Text[this.cursor.Position++];
 								charClass = (ch < 128) ? CharClasses[ch] : CharOther;
 							}
 
@@ -790,7 +790,7 @@ namespace Asn1Codec
 							}
 
 							FlushToken(TokenValue);
-							this.cursor.n = StateEnd;
+							this.cursor.Length = StateEnd;
 							break;
 					}
 
@@ -799,16 +799,16 @@ namespace Asn1Codec
 				case StateObjectStart:
 					while (charClass == CharWhitespace)
 					{
-						if (this.cursor.U >= this.cursor.O.Length)
+						if (this.cursor.Position >= this.cursor.Text.Length)
 						{
 							return;
 						}
 
-						ch = this.cursor.O[this.cursor.U++];
+						ch = this.cursor.Text[this.cursor.Position++];
 						charClass = (ch < 128) ? CharClasses[ch] : CharOther;
 					}
 
-					this.cursor.S = 0;
+					this.cursor.Offset = 0;
 					FlushToken(TokenSpace);
 
 					switch (ch)
@@ -817,13 +817,13 @@ namespace Asn1Codec
 						// calling Scan again, so the closing brace runs through the same path as
 						// every other close.
 						case '}':
-							this.cursor.n = StateAfterValue;
-							this.cursor.U--;
+							this.cursor.Length = StateAfterValue;
+							this.cursor.Position--;
 							Scan();
 							break;
 
 						case '"':
-							this.cursor.n = StateKey;
+							this.cursor.Length = StateKey;
 							break;
 
 						default:
@@ -835,37 +835,37 @@ namespace Asn1Codec
 				case StateValueStart:
 					while (charClass == CharWhitespace)
 					{
-						if (this.cursor.U >= this.cursor.O.Length)
+						if (this.cursor.Position >= this.cursor.Text.Length)
 						{
 							return;
 						}
 
-						ch = this.cursor.O[this.cursor.U++];
+						ch = this.cursor.Text[this.cursor.Position++];
 						charClass = (ch < 128) ? CharClasses[ch] : CharOther;
 					}
 
-					this.cursor.S = 0;
+					this.cursor.Offset = 0;
 					FlushToken(TokenSpace);
 
 					// The start mark is moved one place back so that positions recorded for the
 					// value include its first character, which has already been read.
-					this.cursor.A--;
+					this.cursor.Size--;
 
 					if (buildDom)
 					{
-						currentNode.position = this.cursor.A;
+						currentNode.position = this.cursor.Size;
 					}
 
 					if (charClass == CharNumber)
 					{
-						this.cursor.n = StateNumber;
+						this.cursor.Length = StateNumber;
 						break;
 					}
 
 					switch (ch)
 					{
 						case '"':
-							this.cursor.n = StateString;
+							this.cursor.Length = StateString;
 							break;
 
 						case '{':
@@ -881,13 +881,13 @@ namespace Asn1Codec
 						// A ']' right after '[' or a comma is sent to StateAfterValue in the same
 						// way, so empty arrays close through the shared path.
 						case ']':
-							this.cursor.n = StateAfterValue;
-							this.cursor.U--;
+							this.cursor.Length = StateAfterValue;
+							this.cursor.Position--;
 							Scan();
 							break;
 
 						default:
-							this.cursor.n = StateLiteral;
+							this.cursor.Length = StateLiteral;
 							break;
 					}
 
@@ -896,12 +896,12 @@ namespace Asn1Codec
 				case StateAfterKey:
 					while (charClass == CharWhitespace)
 					{
-						if (this.cursor.U >= this.cursor.O.Length)
+						if (this.cursor.Position >= this.cursor.Text.Length)
 						{
 							return;
 						}
 
-						ch = this.cursor.O[this.cursor.U++];
+						ch = this.cursor.Text[this.cursor.Position++];
 						charClass = (ch < 128) ? CharClasses[ch] : CharOther;
 					}
 
@@ -910,7 +910,7 @@ namespace Asn1Codec
 					// Check if whitespace has punctuated the name separator (colon, ':').
 					if (ch == ':')
 					{
-						this.cursor.n = StateValueStart;
+						this.cursor.Length = StateValueStart;
 					}
 					else
 					{
@@ -922,12 +922,12 @@ namespace Asn1Codec
 				case StateAfterValue:
 					while (charClass == CharWhitespace)
 					{
-						if (this.cursor.U >= this.cursor.O.Length)
+						if (this.cursor.Position >= this.cursor.Text.Length)
 						{
 							return;
 						}
 
-						ch = this.cursor.O[this.cursor.U++];
+						ch = this.cursor.Text[this.cursor.Position++];
 						charClass = (ch < 128) ? CharClasses[ch] : CharOther;
 					}
 
@@ -942,14 +942,14 @@ namespace Asn1Codec
 							// A comma starts the next member without pushing a new container; the
 							// kind on top of the container stack decides whether a key or a value
 							// is expected next.
-							this.OpenContainer(false, this.cursor.c.Peek());
+							this.OpenContainer(false, this.cursor.Context.Peek());
 
 							break;
 
 						// Close container
 						case '}':
 
-							kind = this.cursor.c.Pop();
+							kind = this.cursor.Context.Pop();
 
 							if (kind != ContainerObject)
 							{
@@ -959,7 +959,7 @@ namespace Asn1Codec
 							// When the previous character was '{' or ',', no value was closed
 							// before the brace, so the DOM node that was opened for it is dropped
 							// by moving up to its parent.
-							if (buildDom && (this.cursor.E == '{' || this.cursor.E == ','))
+							if (buildDom && (this.cursor.Delimiter == '{' || this.cursor.Delimiter == ','))
 							{
 								// Empty property value container
 								currentNode = currentNode.GetFrameworkName();
@@ -992,9 +992,9 @@ namespace Asn1Codec
 
 							// An empty container stack means the root value has closed, so only
 							// trailing text checks remain.
-							if (this.cursor.c.Size() == 0)
+							if (this.cursor.Context.Size() == 0)
 							{
-								this.cursor.n = StateEnd;
+								this.cursor.Length = StateEnd;
 							}
 
 							break;
@@ -1002,7 +1002,7 @@ namespace Asn1Codec
 						// Close array
 						case ']':
 
-							kind = this.cursor.c.Pop();
+							kind = this.cursor.Context.Pop();
 
 							if (kind != ContainerArray)
 							{
@@ -1012,7 +1012,7 @@ namespace Asn1Codec
 							// The previous character being '[' means the array was empty, so no
 							// element was flushed and the opened node or token must be unwound
 							// here.
-							if (this.cursor.E == '[')
+							if (this.cursor.Delimiter == '[')
 							{
 								// Empty array
 								if (!emitStructure)
@@ -1043,7 +1043,7 @@ namespace Asn1Codec
 										// When arrays are unwrapped and the last element was a
 										// string, the element count on top of the stack is raised
 										// before the array token is popped.
-										if (unwrapArrays && (this.cursor.E == '"'))
+										if (unwrapArrays && (this.cursor.Delimiter == '"'))
 										{
 											tokenStack.IncrementTop();
 										}
@@ -1059,9 +1059,9 @@ namespace Asn1Codec
 								CloseValue(1);
 							}
 
-							if (this.cursor.c.Size() == 0)
+							if (this.cursor.Context.Size() == 0)
 							{
-								this.cursor.n = StateEnd;
+								this.cursor.Length = StateEnd;
 							}
 
 							break;
@@ -1075,11 +1075,11 @@ namespace Asn1Codec
 				case StateKey:
 					while (true)
 					{
-						if (this.cursor.S == 0)
+						if (this.cursor.Offset == 0)
 						{
 							if (ch == '\\')
 							{
-								this.cursor.S = 1;
+								this.cursor.Offset = 1;
 							}
 							else if (ch == '"')
 							{
@@ -1088,34 +1088,34 @@ namespace Asn1Codec
 									// Keys are taken raw when no parse flags are set, otherwise
 									// they go through DecodeValue for quote stripping and
 									// unescaping.
-									currentNode.SetName(this.GenerationNumber == 0 ? CurrentToken() : DecodeValue(this.cursor.O, this.cursor.A, this.cursor.U - 1));
+									currentNode.SetName(this.GenerationNumber == 0 ? CurrentToken() : DecodeValue(this.cursor.Text, this.cursor.Size, this.cursor.Position - 1));
 								}
 
 								FlushToken(TokenKey);
-								this.cursor.n = StateAfterKey;
+								this.cursor.Length = StateAfterKey;
 								break;
 							}
 						}
 						else
 						{
-							this.cursor.S--;
+							this.cursor.Offset--;
 
 							// Escapes.
 							if (ch == 'u')
 							{
-								this.cursor.S = 4;
+								this.cursor.Offset = 4;
 							}
 						}
 
 						// When the chunk runs out inside a key or string, the state and S are
 						// kept, so scanning resumes at the same point when the next chunk is
 						// appended.
-						if (this.cursor.U >= this.cursor.O.Length)
+						if (this.cursor.Position >= this.cursor.Text.Length)
 						{
 							return;
 						}
 
-						ch = this.cursor.O[this.cursor.U++];
+						ch = this.cursor.Text[this.cursor.Position++];
 					}
 
 					break;
@@ -1123,25 +1123,25 @@ namespace Asn1Codec
 				case StateString:
 					while (true)
 					{
-						if (this.cursor.S == 0)
+						if (this.cursor.Offset == 0)
 						{
 							if (ch == '\\')
 							{
-								this.cursor.S = 1;
+								this.cursor.Offset = 1;
 							}
 							else if (ch == '"')
 							{
 								// U is moved past the closing quote so that the token includes
 								// both quotes, then stepped back so that StateAfterValue reads the
 								// next character again.
-								this.cursor.U++;
+								this.cursor.Position++;
 								FlushToken(TokenValue);
 
 								// Primitive string as root value.
 								if (this.IsConnected)
 								{
-									this.cursor.U--;
-									this.cursor.n = StateEnd;
+									this.cursor.Position--;
+									this.cursor.Length = StateEnd;
 									return;
 								}
 
@@ -1159,33 +1159,33 @@ namespace Asn1Codec
 									CloseValue(2);
 								}
 
-								this.cursor.n = StateAfterValue;
-								this.cursor.U--;
+								this.cursor.Length = StateAfterValue;
+								this.cursor.Position--;
 
 								// The token start is reset to the quote's position, so the
 								// following FlushToken(TokenSpace) sees an empty span and emits
 								// nothing.
-								this.cursor.A = this.cursor.U;
+								this.cursor.Size = this.cursor.Position;
 								break;
 							}
 						}
 						else
 						{
-							this.cursor.S--;
+							this.cursor.Offset--;
 
 							// Escapes.
 							if (ch == 'u') 
 							{
-								this.cursor.S = 4;
+								this.cursor.Offset = 4;
 							}
 						}
 
-						if (this.cursor.U >= this.cursor.O.Length)
+						if (this.cursor.Position >= this.cursor.Text.Length)
 						{
 							return;
 						}
 
-						ch = this.cursor.O[this.cursor.U++];
+						ch = this.cursor.Text[this.cursor.Position++];
 					}
 
 					break;
@@ -1212,29 +1212,29 @@ namespace Asn1Codec
 							CloseValue(3);
 						}
 
-						this.cursor.n = StateAfterValue;
-						this.cursor.U--;
+						this.cursor.Length = StateAfterValue;
+						this.cursor.Position--;
 
-						this.cursor.A = this.cursor.U;
+						this.cursor.Size = this.cursor.Position;
 					}
 					else if (charClass == CharNumber)
 					{
 						// Advance cursor
 						do
 						{
-							if (this.cursor.U >= this.cursor.O.Length)
+							if (this.cursor.Position >= this.cursor.Text.Length)
 							{
 								return;
 							}
 
-							ch = this.cursor.O[this.cursor.U++];
+							ch = this.cursor.Text[this.cursor.Position++];
 							charClass = (ch < 128) ? CharClasses[ch] : CharOther;
 						}
 						while (charClass == CharNumber);
 
 						// The scan loop consumed the first character that is not numeric; stepping
 						// back leaves it for the next call.
-						this.cursor.U--;
+						this.cursor.Position--;
 					}
 					else 
 					{
@@ -1285,12 +1285,12 @@ namespace Asn1Codec
 							CloseValue(kind);
 						}
 
-						this.cursor.n = StateAfterValue;
-						this.cursor.U--;
+						this.cursor.Length = StateAfterValue;
+						this.cursor.Position--;
 
-						this.cursor.A = this.cursor.U;
+						this.cursor.Size = this.cursor.Position;
 					}
-					else if (this.cursor.U - this.cursor.A - 1 >= 5)
+					else if (this.cursor.Position - this.cursor.Size - 1 >= 5)
 					{
 						throw new MimeCodecException(ErrorCodeInvalidXPath, "Invalid JSON markup.");
 					}
@@ -1299,12 +1299,12 @@ namespace Asn1Codec
 
 				case StateEnd:
 					// Apply a closing ')' for a preceding JSONP padding function name
-					if (this.cursor.L && (ch == ')'))
+					if (this.cursor.IsQuoted && (ch == ')'))
 					{
-						this.cursor.L = false;
+						this.cursor.IsQuoted = false;
 					}
 					// Or invalidate as JSON text
-					else if (!(this.cursor.q || (charClass == CharWhitespace)))
+					else if (!(this.cursor.IsEscaped || (charClass == CharWhitespace)))
 					{
 						throw new MimeCodecException(ErrorCodeInvalidXPath, "Invalid JSON markup.");
 					}
@@ -1313,7 +1313,7 @@ namespace Asn1Codec
 			}
 
 			// Track current character
-			this.cursor.E = ch;
+			this.cursor.Delimiter = ch;
 		}
 
 		private int IndexOfChar(char value, string text, int start, int end)
@@ -1461,7 +1461,7 @@ namespace Asn1Codec
 		{
 			if (push)
 			{
-				this.cursor.c.Push(kind);
+				this.cursor.Context.Push(kind);
 			}
 
 			// Capture the node.
@@ -1472,7 +1472,7 @@ namespace Asn1Codec
 				{
 					// The root node is created on the first container only, under the name "json",
 					// and every later node hangs under it.
-					currentNode = new PathNode3(currentNode, RootName, this.cursor.U - 1);
+					currentNode = new PathNode3(currentNode, RootName, this.cursor.Position - 1);
 					PushToken(RootName);
 				}
 			}
@@ -1491,7 +1491,7 @@ namespace Asn1Codec
 				// Capture the object.
 				if (buildDom)
 				{
-					currentNode = new PathNode3(currentNode, this.cursor.U);
+					currentNode = new PathNode3(currentNode, this.cursor.Position);
 				}
 
 				if (emitStructure && push)
@@ -1505,14 +1505,14 @@ namespace Asn1Codec
 					PushToken(ObjectOpen); // Adding an object
 				}
 
-				this.cursor.n = StateObjectStart;
+				this.cursor.Length = StateObjectStart;
 			}
 			else 
 			{
 				// Capture the array.
 				if (buildDom)
 				{
-					currentNode = new PathNode3(currentNode, "", this.cursor.U);
+					currentNode = new PathNode3(currentNode, "", this.cursor.Position);
 				}
 
 				if (emitStructure)
@@ -1533,17 +1533,17 @@ namespace Asn1Codec
 					PushToken("");
 				}
 
-				this.cursor.n = StateValueStart;
+				this.cursor.Length = StateValueStart;
 			}
 			// The next token starts just after the opening bracket.
-			this.cursor.A = this.cursor.U;
+			this.cursor.Size = this.cursor.Position;
 		}
 
 		private void CloseValue(int kind)
 		{
 			if (buildDom)
 			{
-				currentNode.Tag2 = this.cursor.U;
+				currentNode.Tag2 = this.cursor.Position;
 
 				currentNode.SetCounter(kind);
 
@@ -1567,7 +1567,7 @@ namespace Asn1Codec
 
 		private string CurrentToken()
 		{
-			return PemEncodingHelper.SubstringRange(this.cursor.O, this.cursor.A, this.cursor.U - 1);
+			return PemEncodingHelper.SubstringRange(this.cursor.Text, this.cursor.Size, this.cursor.Position - 1);
 		}
 
 		private void FlushToken(int mode)
@@ -1578,9 +1578,9 @@ namespace Asn1Codec
 			{
 				case TokenValue:
 					// A span of one character or less holds no token text, so nothing is emitted.
-					if ((this.cursor.U - this.cursor.A > 0x0001))
+					if ((this.cursor.Position - this.cursor.Size > 0x0001))
 					{
-						value = this.GenerationNumber == 0 ? CurrentToken() : DecodeValue(this.cursor.O, this.cursor.A, this.cursor.U - 1);
+						value = this.GenerationNumber == 0 ? CurrentToken() : DecodeValue(this.cursor.Text, this.cursor.Size, this.cursor.Position - 1);
 						EmitStringValue(value);
 
 						if (!(currentNode == null))
@@ -1591,7 +1591,7 @@ namespace Asn1Codec
 					break;
 
 				case TokenSpace:
-					if ((this.cursor.U - this.cursor.A > 0x0001))
+					if ((this.cursor.Position - this.cursor.Size > 0x0001))
 					{
 						EmitNumber(CurrentToken());
 					}
@@ -1602,7 +1602,7 @@ namespace Asn1Codec
 					break;
 			}
 
-			this.cursor.A = this.cursor.U;
+			this.cursor.Size = this.cursor.Position;
 		}
 
 		private void PushToken(string token)
@@ -1681,7 +1681,7 @@ namespace Asn1Codec
 		{
 			if (writer != null)
 			{
-				writer.nu(value);
+				writer.WriteStart(value);
 			}
 		}
 
@@ -1689,7 +1689,7 @@ namespace Asn1Codec
 		{
 			if (writer != null)
 			{
-				writer.ny(value);
+				writer.WriteEnd(value);
 			}
 		}
 
@@ -1697,7 +1697,7 @@ namespace Asn1Codec
 		{
 			if (writer != null)
 			{
-				writer.y(kind, text);
+				writer.WriteIndexed(kind, text);
 			}
 		}
 
@@ -1705,7 +1705,7 @@ namespace Asn1Codec
 		{
 			if (writer != null)
 			{
-				writer.nX(value);
+				writer.WriteText(value);
 			}
 		}
 
@@ -1713,7 +1713,7 @@ namespace Asn1Codec
 		{
 			if (writer != null)
 			{
-				writer.nm(value);
+				writer.WriteComment(value);
 			}
 		}
 

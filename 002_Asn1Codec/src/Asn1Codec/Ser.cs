@@ -99,7 +99,7 @@ namespace Asn1Codec {
   }
 }
 namespace MelmeTro.BeldeVio {
-  public class ReadItem : MIRORELOperation {
+  public partial class ReadItem : MIRORELOperation {
     public string Info() {
       IEquatable<string> a = "<mirorel:info desc='Reads an mirorel item from a file.'>" + Asn1Codec.MirorelSupport.MirorelNamespaceDecl + "<input name=file desc='The path of the file from which to read the item.' required='true'/>" + "<input name=format desc='The format of the file.' values='XML,JSON,RSS,ATOM,VCARD' def='XML'/>" + "<input name=cardpropertyonly desc='Indicates whether to output vCard pre-defined properties only.' def='false'/>" + "<input name=params:* desc='Specifies parameters for a vCard properties. For example, params:tel@type=WORK.' />" + "<output name=* desc='The output varies depends on the file.'/>" + "</mirorel:info>";
       return (object)a as string;
