@@ -54,7 +54,7 @@ namespace Asn1Codec {
             string val = this.JoinValues(element.GetValues(key_name, true));
             bool is_prefix_null_or_value_null = Utilities2.IsEmpty(prefix_str) || Utilities2.IsEmpty(val);
             if (! is_prefix_null_or_value_null) {
-                val = ODataFeedWriter.FormatValue(val, prefix_str, this.scale);
+                val = ODataFeedWriter.FormatValue(val, prefix_str, this.ODataVersion);
             }
             return val;
         }
