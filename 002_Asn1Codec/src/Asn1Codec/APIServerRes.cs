@@ -51,7 +51,7 @@ namespace Asn1Codec {
 
         private string GetColumnValue(FeedElement element, string key_name) {
             string prefix_str = ToEdmType(key_name);
-            string val = this.JoinValues(element.GetValues(key_name, true));
+            string val = this.JoinValues(element.FindValues(key_name, true));
             bool is_prefix_null_or_value_null = Utilities2.IsEmpty(prefix_str) || Utilities2.IsEmpty(val);
             if (! is_prefix_null_or_value_null) {
                 val = ODataFeedWriter.FormatValue(val, prefix_str, this.ODataVersion);
