@@ -8,7 +8,7 @@ namespace Asn1Codec
 /// Wraps a TftpSession, turns its OpmlException into AgentWrapperException and forwards session
 /// events to the attached listener.
 /// </summary>
-public class DatabaseConnection : ConnectionWrapperBase, IDisposable
+public partial class DatabaseConnection : ConnectionWrapperBase, IDisposable
 {
     TftpSession session;
     RsaSplitKey.RsaKeyHolder listenerHolder;
@@ -358,17 +358,5 @@ public class DatabaseConnection : ConnectionWrapperBase, IDisposable
         }
     }
 
-    /// <summary>
-    /// Plain holder of fields with no behaviour of its own.
-    /// </summary>
-    sealed internal class ConnectionState2
-    {
-        internal TcpProxyControl Listener;
-        internal object Data;
-        internal int Code;
-        internal string Label;
-        internal string Value;
-        internal bool[] Mask;
-    }
 }
 }

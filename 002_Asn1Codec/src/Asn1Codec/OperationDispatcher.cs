@@ -140,28 +140,5 @@ namespace Asn1Codec
             return flag;
         }
 
-        internal sealed class RequestContext
-        {
-            internal SyncStateProxy Request;
-            internal CalendarEvent Response;
-            internal VTimeZone Client;
-            internal EntryList Input;
-            internal EntryList Output;
-            internal EntryList Error;
-            internal EntryList Trace;
-
-            internal string Host;
-            internal int Port;
-            internal bool UseTls;
-            internal string UserName;
-            internal string Password;
-            internal string Realm;
-            internal string Path;
-            internal string Method;
-            internal ByteBuffer3 Session;
-
-            internal ConnectionOptions Primary;
-            internal ConnectionOptions Secondary;
-        }
     }
 }

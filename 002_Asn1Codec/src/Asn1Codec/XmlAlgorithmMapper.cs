@@ -3,7 +3,7 @@ using Asn1Codec;
 
 namespace Asn1Codec
 {
-  internal class XmlAlgorithmMapper : XmlStreamParser
+  internal partial class XmlAlgorithmMapper : XmlStreamParser
   {
     // class constants
     protected internal const int ResultCode600 = 600;
@@ -725,18 +725,6 @@ namespace Asn1Codec
       {
         parser.CheckXPath(path);
         result.x(parser.h(attribute,true));
-      }
-    }
-
-    internal sealed class ScanState
-    {
-      internal int Position;
-      internal int Length;
-      internal int Level;
-      internal ContextState Node;
-
-      internal ScanState()
-      {
       }
     }
 
