@@ -5,7 +5,7 @@ using MelmeTro;
 namespace Asn1Codec {
 
 
-    internal sealed class HtmlResponseWriter : ODataFeedWriter, FeedStage, DateBound {
+    internal sealed partial class HtmlResponseWriter : ODataFeedWriter, FeedStage, DateBound {
 
         public const string ContentType = "text/html";
         private string m_inner_body;

@@ -304,7 +304,7 @@ internal sealed class DateFormatter {
 
 namespace Asn1Codec{
 
-public class ObjectHashtable : System.Collections.Hashtable { 
+public partial class ObjectHashtable : System.Collections.Hashtable { 
     public ObjectHashtable() {} 
     public ObjectHashtable(System.Collections.Hashtable source) : base(source) {} 
     public ObjectHashtable(int capacity) : base(capacity) {} 

@@ -7,7 +7,7 @@ namespace Asn1Codec;
 /// Builds log entries for script errors and messages and posts them to the log operation through
 /// the dispatcher given at construction.
 /// </summary>
-internal sealed class DiagnosticLogger
+internal sealed partial class DiagnosticLogger
 {
   public static string BuildName = MelmeTro.MIRORELEngine.BUILD_NAME;
   private EventDispatcher dispatcher = (EventDispatcher) null;

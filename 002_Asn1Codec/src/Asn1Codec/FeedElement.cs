@@ -8,7 +8,7 @@ namespace Asn1Codec
 	/// <summary>
 	/// RSS Item, this represents one item in the feed.
 	/// </summary>
-	internal class FeedElement
+	internal partial class FeedElement
 	{
 		/// <summary>
 		/// Which store is live depends on options.IsEnabled. When it is true, options.State holds

@@ -12,7 +12,7 @@ namespace Asn1Codec
 	/// AddYears days, AddMonths hours, AddHours minutes, AddMilliseconds and AddSeconds seconds,
 	/// AddTicks and AddDays milliseconds.
 	/// </summary>
-	public class FlexDate
+	public partial class FlexDate
 	{
 		private static readonly DateTime epoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 

@@ -9,7 +9,7 @@ namespace Asn1Codec {
 	/// Invokes a MIROREL operation within the script execution and does optional
 	/// paging on it.
 	/// </summary>
-sealed internal class MirorelCallKeyword : ElementBase, IConditional, DateBound {
+sealed internal partial class MirorelCallKeyword : ElementBase, IConditional, DateBound {
 		void DateBound.WriteEntry(RequestContext j, FeedElement ac) { this.EmitItem(j, ac); }
 		void ElementBase.Compile(CodeBuilder j) { this.GenerateCode(j); }
 		void IConditional.Apply(PathNode2 j) { this.RegisterChild(j); }

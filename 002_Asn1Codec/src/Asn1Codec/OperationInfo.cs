@@ -6,7 +6,7 @@ using MelmeTro;
 namespace Asn1Codec
 {
 // ---- OperationInfo class -----------
-internal sealed class OperationInfo : IItemSink
+internal sealed partial class OperationInfo : IItemSink
 {
     public static int SummaryMode;
     public static int InputMode;

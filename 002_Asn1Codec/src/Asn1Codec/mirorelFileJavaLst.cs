@@ -8,7 +8,7 @@ namespace Asn1Codec
 	/// <summary>
 	/// An ArrayList used as a stack and list. The end of the list is the top of the stack.
 	/// </summary>
-	public class ObjectStack2 : ArrayList {
+	public partial class ObjectStack2 : ArrayList {
 		public ObjectStack2() {
 		}
 

@@ -1,0 +1,7 @@
+namespace Asn1Codec {
+    internal partial class KeywordBase {
+        public OperationInfo GetOperation() {
+            return GetInfo();
+        }
+    }
+}
