@@ -11,7 +11,7 @@ namespace Asn1Codec
     /// <summary>
     ///     A simpler if that always performs a null comparison.
     /// </summary>
-    internal sealed class CheckStatement : IfStatement
+    internal sealed partial class CheckStatement : IfStatement
     {
         /// <summary>
         ///     Value to compare against null.
@@ -134,14 +134,6 @@ namespace Asn1Codec
             builder.Write("if (MIRORELCheckKeyWord.Exec(");
             builder.WriteConstructorCall("MIRORELCheckKeyWord", new object[] { itemExpression, attrExpression, operatorName, valueExpression, expressionValue, actionName, checkValue.Payload }).Write(", ");
             builder.WriteContextVariable().Write(")) {").NewLine().Indent();
-        }
-
-        [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto)]
-        internal struct FieldBundle
-        {
-            internal EntryList primary;
-            internal EntryCollection secondary;
-            internal IMetricSink tertiary;
         }
     }
 }

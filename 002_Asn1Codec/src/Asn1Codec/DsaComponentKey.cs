@@ -4,16 +4,8 @@ namespace Asn1Codec
 	/// <summary>
 	/// Reads P2, Q, G and Y, each length-prefixed, so only a public key is produced.
 	/// </summary>
-	internal sealed class DsaComponentKey : DsaKeyBase2
+	internal sealed partial class DsaComponentKey : DsaKeyBase2
 	{
-		internal sealed class KeyContext
-		{
-			internal PathNode2 Context;
-			internal FormatParser Primary;
-			internal FormatParser Secondary;
-			internal string Name;
-			internal string Tag;
-		}
 		public DsaComponentKey(PacketBuffer ds, string pstring)
 		{
 			try

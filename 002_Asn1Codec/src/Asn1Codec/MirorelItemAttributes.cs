@@ -66,8 +66,8 @@ namespace Asn1Codec
 
         protected internal override string GetKey(MIRORELItem item)
         {
-            // Items with no readable ColumnName all share the empty key, so lookups by "" can hit
-            // any of them.
+            // Items with no readable ColumnName get the empty key, which is not indexed, so they
+            // are found by position only.
             string key;
             try
             {

@@ -15,7 +15,7 @@ namespace Asn1Codec
 			{
 				c.FindItem("_input").AG("@wsdl", (string)null);
 				data.AG("odata:wsdl", "true");
-				c.output.B = "";
+				c.output.Format = "";
 			}
 			data.AG("odata:path", Utilities2.ToStringOrEmpty(variable));
 			data.AG("odata:query", Utilities2.ToStringOrEmpty(variable1));

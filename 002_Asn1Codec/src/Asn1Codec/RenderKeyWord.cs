@@ -408,8 +408,8 @@ namespace Asn1Codec
 				}
 				if (flag)
 				{
-					soi = new SZm(variable1, variable);
-					(soi as SZm).a();
+					soi = new TemplatePage(variable1, variable);
+					(soi as TemplatePage).Load();
 				}
 				else
 				{
@@ -422,7 +422,7 @@ namespace Asn1Codec
 							variable3 = variable1;
 						}
 						string variable4 = MessageFormatter.y<string, string, string>(CodeBuilder.GetPackageName(variable3), ".", CodeBuilder.GetClassName(variable3), '\u00B2', 158);
-						if (f.GetWriter().AC(variable4, 5) != null)
+						if (f.GetWriter().ResolveType(variable4, 5) != null)
 						{
 							soi = f.GetWriterFor(variable4);
 							SSF.h(f, soi as IMirorelPage, variable, variable1);

@@ -143,13 +143,13 @@ internal sealed class RestrictKeyword : ElementBase, IConditional {
                         var item = (ElementBase)((PathNode2)e.Next()).tag;
                         if (item != null)
                         {
-                            item.Apply(c);
+                            item.Execute(c);
                         }
                     }
                 }
                 else if (elseElement != null)
                 {
-                    elseElement.Apply(c);
+                    elseElement.Execute(c);
                 }
             }
         }
@@ -193,7 +193,7 @@ internal sealed class RestrictKeyword : ElementBase, IConditional {
             }
             if(auth_token == null)
             {
-                auth_token = c.output.Nonce;
+                auth_token = c.output.AuthToken;
             }
                 
             //check existing user, this skips authentication.
@@ -222,9 +222,9 @@ internal sealed class RestrictKeyword : ElementBase, IConditional {
             }
             if(ret == false)
             {
-                RequestContext ctx2 = (RequestContext)c.CloneContext(c.PopOperation(), c.source, c.inputBuffer);
+                RequestContext ctx2 = (RequestContext)c.CloneContext((DateBound)c.PopOperation(), c.source, c.inputBuffer);
                 ctx2.output = SessionOptions.Clone(c.output);
-                ctx2.output.Domain = null;
+                ctx2.output.Format = null;
                 MIRORELContext opctx = new OperationContext(ctx2);
                 string script = Utilities2.NormalizeSlashes(state.Tag);
                 string root = Utilities2.NormalizeSlashes(c.output.Audience);

@@ -6,7 +6,7 @@ namespace Asn1Codec
     /// <summary>
     /// The mirorel:default element, which holds the default branch of an mirorel:select.
     /// </summary>
-    internal sealed class SelectElement2 : ElementBase
+    internal sealed partial class SelectElement2 : ElementBase
     {
         void ElementBase.Execute(RequestContext context) { this.WriteChildren(context); }
         void ElementBase.Compile(CodeBuilder builder) { this.Accept(builder); }
@@ -42,7 +42,7 @@ namespace Asn1Codec
                 var element = (ElementBase)childNode.tag;
                 if (element != null)
                 {
-                    element.WriteChildren(context);
+                    element.Execute(context);
                 }
             }
         }
@@ -69,7 +69,7 @@ namespace Asn1Codec
                 var element = (ElementBase)childNode.tag;
                 if (element != null)
                 {
-                    element.Accept(builder);
+                    element.Compile(builder);
                 }
             }
         }
@@ -92,14 +92,6 @@ namespace Asn1Codec
             internal bool isEnd;
             internal bool isFirst;
             internal ChunkState()
-            {
-            }
-        }
-
-        internal sealed class ChunkHeader
-        {
-            internal IStreamFinalizer node;
-            internal ChunkHeader()
             {
             }
         }

@@ -16,13 +16,13 @@ namespace Asn1Codec
       /// <param name="operation">The set operation.</param>
       public SetCommandProcessor(PathNode2 operation)
       {
-          this.state.h = operation;
+          this.state.Node = operation;
 
           string item = null;
-          string name = this.state.h.GetBufferedText();
+          string name = this.state.Node.GetBufferedText();
           string schema = null;
 
-          ArrayListEnumerator attributes = (ArrayListEnumerator)this.state.h.conditions.CreateCursor();
+          ArrayListEnumerator attributes = (ArrayListEnumerator)this.state.Node.conditions.CreateCursor();
 
           while (attributes.HasNext())
           {
@@ -42,7 +42,7 @@ namespace Asn1Codec
               }
               else
               {
-                  throw new SourceSyntaxException("mirorel:setm", SZb.y<string, string, string>("Unknown attribute \"", (string)(object)name2, "\".", '˫', 711), this.state.h);
+                  throw new SourceSyntaxException("mirorel:setm", SZb.y<string, string, string>("Unknown attribute \"", (string)(object)name2, "\".", '˫', 711), this.state.Node);
               }
           }
 
@@ -53,9 +53,9 @@ namespace Asn1Codec
 
       private void SetValues(string item, string name, string schema)
       {
-          this.state.M = item;
-          this.state.t = name;
-          this.state.U = schema;
+          this.state.Name = item;
+          this.state.Text = name;
+          this.state.Value = schema;
       }
 
       /// <summary>
@@ -66,7 +66,7 @@ namespace Asn1Codec
       {
           writer.NotifyExecutor();
           // The depth is set from the element's flags before any assignment is applied.
-          writer.SetDepth(this.state.h.flags);
+          writer.SetDepth(this.state.Node.flags);
           SetCommandProcessor.ApplySetCodes(this, writer);
       }
 
@@ -90,7 +90,7 @@ namespace Asn1Codec
           {
               // Only MIRORELException is rewrapped, with the element's full text in the message.
               // Assignments applied before the failure stay applied.
-              throw new SourceSyntaxException("mirorel:setm", ParameterHandlerBase.ConcatStrings<string, string, string, string>("Failed to execute set code: \"", of.state.t, "\". Error: ", SuC.cP((MIRORELException) e), 'Ȕ', 573), of.state.h);
+              throw new SourceSyntaxException("mirorel:setm", ParameterHandlerBase.ConcatStrings<string, string, string, string>("Failed to execute set code: \"", of.state.Text, "\". Error: ", StringUtil.cP((MIRORELException) e), 'Ȕ', 573), of.state.Node);
           }
       }
 
@@ -101,7 +101,7 @@ namespace Asn1Codec
       private static ObjectStack2 ParseSetCodes(SetCommandProcessor d)
       {
           ObjectStack2 list = new ObjectStack2();
-          string[] strArray = SuC.FA(d.state.t, "\n") as string[];
+          string[] strArray = StringUtil.FA(d.state.Text, "\n") as string[];
 
           if (strArray == null)
           {
@@ -113,7 +113,7 @@ namespace Asn1Codec
               string str = strArray[k];
 
               // Lines rejected by this check are skipped and produce no SetElement.
-              if (!SuC.aR((string)str))
+              if (!StringUtil.aR((string)str))
               {
                   int index = ResponseState.FindCharIndex<string>(str, '=', 'ǝ', 'ǡ');
 
@@ -121,7 +121,7 @@ namespace Asn1Codec
                   // index means there is no '=' at all. Both reject the whole element.
                   if (index <= 0)
                   {
-                      throw new SourceSyntaxException("mirorel:setm", SZb.y<string, string, string>("Invalid set code: \"", str, "\".", '¼', 144), d.state.h);
+                      throw new SourceSyntaxException("mirorel:setm", SZb.y<string, string, string>("Invalid set code: \"", str, "\".", '¼', 144), d.state.Node);
                   }
                   
                   // Only the first '=' splits name from value, so "a=b=c" assigns "b=c" to a.
@@ -158,7 +158,7 @@ namespace Asn1Codec
                       }
                   }
 
-                  list.Add(new SetElement(d.state.M, op, val, d.state.U, null));
+                  list.Add(new SetElement(d.state.Name, op, val, d.state.Value, null));
               }
           }
           return list;
@@ -170,7 +170,7 @@ namespace Asn1Codec
       /// <param name="d">The code builder to write to.</param>
       public void Accept(CodeBuilder d)
       {
-          d.WriteCommentFor(this.state.h).NewLine();
+          d.WriteCommentFor(this.state.Node).NewLine();
 
           // Parsing runs again on each Execute or Accept call, and nothing is cached, so both
           // paths see the same text and raise the same syntax errors.
