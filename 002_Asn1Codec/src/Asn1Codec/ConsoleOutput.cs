@@ -2,14 +2,8 @@ namespace Asn1Codec
 {
     using System;
 
-    internal sealed class ConsoleOutput : CryptoStreamProcessor
+    internal sealed partial class ConsoleOutput : CryptoStreamProcessor
     {
-        internal static void WriteLineToConsole<T0>(T0 value, char key, char check) where T0 : class
-        {
-            // The cast throws if value is not a string, even though T0 only requires a class.
-            System.Console.WriteLine((string) (object) value);
-        }
-
         internal static void FlushAndClose<T0>(T0 writer, char key, char check) where T0 : System.IO.TextWriter
         {
             // Flush comes first so buffered text reaches the writer before it is closed.

@@ -36,7 +36,7 @@ namespace Asn1Codec
 			{
 			}
 			// Also reached when parts is null or empty for a parameter reference.
-			throw new Seq(Position, "Unable to convert the value [" + text + "] to a double.");
+			throw new SqlFunctions.ExpressionException(Position, "Unable to convert the value [" + text + "] to a double.");
 		}
 		public override int GetPosition()
 		{

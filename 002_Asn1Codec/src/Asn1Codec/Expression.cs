@@ -81,21 +81,21 @@ namespace Asn1Codec
 			ObjectStack3 expr = new ObjectStack3();
 			ObjectStack3 pstk = new ObjectStack3();
 			pstk.Push(SentinelValue);
-			global::Tokenizer tokenizer = new global::Tokenizer(exprString, position);
+			Tokenizer3 tokenizer = new Tokenizer3(exprString, position);
 			int depth = SentinelValue;
 			int lastToken = -1;
 			try
 			{
 				string curPart;
-				while (StringUtil.aR(curPart = tokenizer.P()) == false)
+				while (StringUtil.aR(curPart = tokenizer.NextToken()) == false)
 				{
-					switch (tokenizer.J())
+					switch (tokenizer.State())
 					{
 						case 2:
-							expr.Push(new ConstantNode(tokenizer.N(), curPart, position));
+							expr.Push(new ConstantNode(tokenizer.Position(), curPart, position));
 							break;
 						case 3:
-							expr.Push(new ValueNode(tokenizer.N(), curPart, position));
+							expr.Push(new ValueNode(tokenizer.Position(), curPart, position));
 							break;
 						case 1:
 							depth = ParseOperator(curPart, lastToken, depth);
@@ -134,9 +134,9 @@ namespace Asn1Codec
 							}
 							break;
 						default:
-							throw new Seq(tokenizer.N(), "Unknown token: " + curPart + ".");
+							throw new SqlFunctions.ExpressionException(tokenizer.Position(), "Unknown token: " + curPart + ".");
 					}
-					lastToken = tokenizer.J();
+					lastToken = tokenizer.State();
 				}
 				// Unwinds remaining operators; the last one applied becomes the root and is
 				// recorded as OperatorKind for result formatting.
@@ -146,22 +146,22 @@ namespace Asn1Codec
 					ApplyOperator(expr, depth, position);
 				}
 			}
-			catch (Seq ex)
+			catch (SqlFunctions.ExpressionException ex)
 			{
-				if (ex.GetErrorCode() == -1)
+				if (ex.GetErrorPosition() == -1)
 				{
-					ex.SetErrorCode(tokenizer.N());
+					ex.SetPosition(tokenizer.Position());
 				}
 				throw ex;
 			}
 			catch (Exception oex)
 			{
-				throw new Seq(tokenizer.N(), StringUtil.cP(oex));
+				throw new SqlFunctions.ExpressionException(tokenizer.Position(), StringUtil.cP(oex));
 			}
 			// Exactly one node must remain; leftover operands such as "1 2" fail here.
 			if (expr.Count() != FirstToken)
 			{
-				throw new Seq(-1, "Invalid expression");
+				throw new SqlFunctions.ExpressionException(-1, "Invalid expression");
 			}
 			Expression result = (Expression)expr.Pop();
 			result.OperatorKind = lastOperator;
@@ -177,7 +177,7 @@ namespace Asn1Codec
 
 			if (MelmeTro.MIRORELDataCollection.ValuesEqual<object, object>(flag, "#Error!", 748, 659) == true)
 			{
-				throw new Seq(this.GetPosition(), "Unable to evaluate the expr. Index: " + this.GetPosition() + ".");
+				throw new SqlFunctions.ExpressionException(this.GetPosition(), "Unable to evaluate the expr. Index: " + this.GetPosition() + ".");
 			}
 			else if (IsConstant() == true && IsNumber(flag) == false)
 			{
@@ -305,7 +305,7 @@ namespace Asn1Codec
 			}
 			else
 			{
-				throw new Seq(-1, "Cannot parse operator: " + part + ".");
+				throw new SqlFunctions.ExpressionException(-1, "Cannot parse operator: " + part + ".");
 			}
 		}
 		static string OperatorText(int cmd)
@@ -363,14 +363,14 @@ namespace Asn1Codec
 				case LogicalOr:
 					return "||";
 				default:
-					throw new Seq(-1, "Unknown operator index.");
+					throw new SqlFunctions.ExpressionException(-1, "Unknown operator index.");
 			}
 		}
 		static void ApplyOperator(ObjectStack3 sss, int cmd, int idx)
 		{
 			if (sss.Count() < FirstToken)
 			{
-				throw new Seq(-1, "Missing operands for " + OperatorText(cmd) + ".");
+				throw new SqlFunctions.ExpressionException(-1, "Missing operands for " + OperatorText(cmd) + ".");
 			}
 			// The first pop is the later operand, yet it goes in as lhs, so binary nodes receive
 			// operands in reverse order.
@@ -382,7 +382,7 @@ namespace Asn1Codec
 			}
 			if (sss.Count() < FirstToken)
 			{
-				throw new Seq(-1, "Missing operands for " + OperatorText(cmd) + ".");
+				throw new SqlFunctions.ExpressionException(-1, "Missing operands for " + OperatorText(cmd) + ".");
 			}
 			Expression rhs = (Expression)sss.Pop();
 			sss.Push(new BinaryExpression(cmd, lhs as Expression, rhs as Expression, idx));
@@ -399,7 +399,7 @@ namespace Asn1Codec
 			}
 			else if (arg is int)
 			{
-				return MelmeTro.AppOps.Notify.ComputeValue<object>(arg, 1019, 915);
+				return (double)MelmeTro.AppOps.Notify.ComputeValue<object>(arg, 1019, 915);
 			}
 			else
 			{

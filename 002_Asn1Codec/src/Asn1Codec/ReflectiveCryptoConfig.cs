@@ -5,7 +5,7 @@ using System.Reflection;
 using System.Windows.Forms;
 
 namespace Asn1Codec {
-	internal sealed class ReflectiveCryptoConfig : CryptoProviderBase {
+	internal sealed partial class ReflectiveCryptoConfig : CryptoProviderBase {
 		#region Class Attributes
 		private string cryptoName = "";
 		private Object _crypto = null;
@@ -96,12 +96,6 @@ namespace Asn1Codec {
 		public override System.Security.Cryptography.SymmetricAlgorithm CreateSymmetricAlgorithm(string name) {
 			object b = (SymmetricAlgorithm)CreateInstance(_crypto, "getSymmetricAlgorithm", name, "symmetric algorithm");
 			return b as SymmetricAlgorithm;
-		}
-
-		internal static bool IsAlphaCharacter(char letter, char seed, int salt)
-		{
-			bool isLetter = char.IsLetter(letter);
-			return(isLetter);
 		}
 
 		/// <summary>

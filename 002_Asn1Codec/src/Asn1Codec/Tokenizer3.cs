@@ -46,31 +46,31 @@ namespace Asn1Codec
 		{
 			this.info = new OutputWindow.CommandInfo();
 			int a = 0;
-			this.info.Flags = a;
+			this.info.a = a;
 			IComparable<string> @string = p0;
-			this.info.Source = (@string as string);
+			this.info.y = (@string as string);
 			this.position = 0;
 			this.tokenType = -1;
 			int a2 = p1;
-			this.info.Flags = a2;
+			this.info.a = a2;
 		}
 
 		public string NextToken()
 		{
 			// Null or empty source is returned as is, so callers get an empty token at once.
-			bool flag = StringUtil.IsNullOrEmpty(this.info.Source);
+			bool flag = StringUtil.IsNullOrEmpty(this.info.y);
 			if (flag)
 			{
-				return this.info.Source;
+				return this.info.y;
 			}
 			this.tokenType = -1;
 			object obj = new TextBuilder();
 			int i = 0;
-			while (this.position < this.info.Source.Length)
+			while (this.position < this.info.y.Length)
 			{
-				char c = ColumnVisitor.ReadCharAt<string>(this.info.Source, this.position, 'ª', 'Å');
+				char c = ColumnVisitor.ReadCharAt<string>(this.info.y, this.position, 'ª', 'Å');
 				bool consumed = false;
-				bool flag2 = (this.info.Flags & 1) != 0;
+				bool flag2 = (this.info.a & 1) != 0;
 				if (flag2)
 				{
 					// i tracks quoting: 0 outside, 1 in single, 2 in double, 3 and 4 after a
@@ -136,7 +136,7 @@ namespace Asn1Codec
 					bool flag5 = EcCurve.IsValidCharacter(c, 540, 'Ɏ');
 					if (!flag5)
 					{
-						flag5 = (CharClassifier.IsDigit(c, 'ͼ', 783) || c == '.' || c == '@');
+						flag5 = (CharClassifier.P(c, 'ͼ', 783) || c == '.' || c == '@');
 						if (flag5)
 						{
 							bool flag6 = this.tokenType == -1;
@@ -227,7 +227,7 @@ namespace Asn1Codec
 										{
 											// A lone '=' is rejected; the reported position is
 											// one-based.
-											throw new ParseException(this.position + 1, "Unknown operator.");
+											throw new SqlFunctions.ExpressionException(this.position + 1, "Unknown operator.");
 										}
 										break;
 									case '!':
@@ -288,7 +288,7 @@ namespace Asn1Codec
 		private bool MatchKeyword(string p0)
 		{
 			int length = ValueHelper.MeasureStringLength<string>(p0, 49, 36);
-			bool flag = ValueHelper.MeasureStringLength<string>(this.info.Source, 695, 674) < this.position + length;
+			bool flag = ValueHelper.MeasureStringLength<string>(this.info.y, 695, 674) < this.position + length;
 			bool result;
 			if (flag)
 			{
@@ -296,7 +296,7 @@ namespace Asn1Codec
 			}
 			else
 			{
-				flag = !MelmeTro.unauth_rst.StringsEqual<string, string>(MelmeTro.includes.infoModal_rst.GetPathPart<string>(ByteConverter.Substring(this.info.Source, this.position, this.position + length), 870, 849), MelmeTro.includes.infoModal_rst.GetPathPart<string>(p0, 863, 872), 310, 331);
+				flag = !MelmeTro.unauth_rst.StringsEqual<string, string>(MelmeTro.includes.infoModal_rst.GetPathPart<string>(ByteConverter.Substring(this.info.y, this.position, this.position + length), 870, 849), MelmeTro.includes.infoModal_rst.GetPathPart<string>(p0, 863, 872), 310, 331);
 				if (flag)
 				{
 					result = false;
@@ -315,7 +315,7 @@ namespace Asn1Codec
 		/// </summary>
 		private bool AppendIfNext(TextBuilder p0, char p1)
 		{
-			bool flag = this.position + 1 < ValueHelper.MeasureStringLength<string>(this.info.Source, 544, 565) && ColumnVisitor.ReadCharAt<string>(this.info.Source, this.position + 1, 'ű', 'Ğ') == p1;
+			bool flag = this.position + 1 < ValueHelper.MeasureStringLength<string>(this.info.y, 544, 565) && ColumnVisitor.ReadCharAt<string>(this.info.y, this.position + 1, 'ű', 'Ğ') == p1;
 			bool result;
 			if (flag)
 			{
@@ -342,9 +342,9 @@ namespace Asn1Codec
 					token = tokenizer.NextToken();
 				}
 			}
-			catch (ParseException obj)
+			catch (SqlFunctions.ExpressionException obj)
 			{
-				ConsoleOutput.WriteLineToConsole<string>(StringUtil.FormatException(obj), '̑', '̓');
+				ConsoleOutput.WriteLineToConsole<string>(StringUtil.GetErrorMessage(obj), '̑', '̓');
 			}
 		}
 
