@@ -1,31 +1,41 @@
 namespace Asn1Codec
 {
 	/// <summary>
-	/// The names the auth token is sent under, and the inputs and outputs of the authenticate and authorize
-	/// operations (appAuthenticate, appAuthorize) that mirorel:restrict calls.
+	/// Names used by the authentication steps: the HTTP headers and the query parameter that carry an
+	/// auth token, and the inputs and outputs of the appAuthenticate and appAuthorize operations.
 	/// </summary>
 	internal static class AuthFieldNames
 	{
-		/// <summary>The HTTP headers that carry the auth token.</summary>
-		public const string EvdeFenAuthToken = "x-evdefen-authtoken";
-		public const string MelmeTroAuthToken = "x-melmetro-authtoken";
+		internal const string EvdeFenAuthToken = "x-evdefen-authtoken";
 
-		/// <summary>The auth token; "@authtoken" in a form or the query string.</summary>
-		public const string AuthToken = "authtoken";
-		public const string AuthTokenFromUrl = "authtokenfromurl";
+		internal const string MelmeTroAuthToken = "x-melmetro-authtoken";
 
-		public const string UserName = "user";
-		public const string Password = "password";
-		public const string AuthMethod = "authmethod";
-		public const string Roles = "roles";
-		public const string Method = "method";
-		public const string IpAddress = "ipaddress";
-		public const string Script = "script";
-		public const string AllowedUsers = "allowedusers";
-		public const string AllowedRoles = "allowedroles";
+		internal const string AuthToken = "authtoken";
 
-		public const string Allow = "allow";
-		public const string ErrorMessage = "errormessage";
-		public const string ErrorCode = "errorcode";
+		internal const string AuthTokenFromUrl = "authtokenfromurl";
+
+		internal const string AuthMethod = "authmethod";
+
+		internal const string UserName = "user";
+
+		internal const string Password = "password";
+
+		internal const string Roles = "roles";
+
+		internal const string Method = "method";
+
+		internal const string IpAddress = "ipaddress";
+
+		internal const string Script = "script";
+
+		internal const string AllowedUsers = "allowedusers";
+
+		internal const string AllowedRoles = "allowedroles";
+
+		internal const string Allow = "allow";
+
+		internal const string ErrorCode = "errorcode";
+
+		internal const string ErrorMessage = "errormessage";
 	}
 }
