@@ -102,9 +102,9 @@ namespace Asn1Codec
 							if (depth > PrecedenceLimit)
 							{
 								// Pops pending operators of this tens group or tighter. For Add
-								// (41) the limit is 50, so pending * and + apply first. Power has
-								// its limit lowered to 10, so nothing is popped and ** is
-								// right-associative.
+								// (41) the limit is 50, so pending * and + apply first. The unary
+								// operators (11-13) get limit 20, lowered to 10, so nothing is
+								// popped before them; ** pops a pending ** and is left-associative.
 								int minDepth = ((depth / PrecedenceLimit) + 1) * PrecedenceLimit;
 								if (minDepth == PowerBase)
 								{
