@@ -55,7 +55,7 @@ namespace Asn1Codec
                 string opName = context.Zone.nt("_opname", false) as string;
                 if (opName != null)
                 {
-                    context.Sorter = (OperationInfo)c.output.G.J(opName);
+                    context.Sorter = (OperationInfo)c.output.Operations.Get(opName);
                 }
             }
 
@@ -186,9 +186,9 @@ namespace Asn1Codec
             try
             {
                 int i;
-                for (i = 0; i < context.Sorter.attributes.asc(); i = i + 1)
+                for (i = 0; i < context.Sorter.attributes.GetCount(); i = i + 1)
                 {
-                    CompileOptions attribute = (CompileOptions)context.Sorter.attributes.N(i);
+                    CompileOptions attribute = (CompileOptions)context.Sorter.attributes.GetAt(i);
                     if (attribute.IncludeHidden)
                     {
                         context.Unit.Put(attribute.Separator, attribute);
@@ -729,9 +729,9 @@ namespace Asn1Codec
         private void WriteParameters(string c)
         {
             int index = 0;
-            while (index < context.Sorter.attributes.asc())
+            while (index < context.Sorter.attributes.GetCount())
             {
-                CompileOptions attribute = (CompileOptions)context.Sorter.attributes.v(index);
+                CompileOptions attribute = (CompileOptions)context.Sorter.attributes.GetAt(index);
                 string typeName = this.GetTypeName(attribute);
                 this.builder.Append("                <Parameter Name=\"@").Append(attribute.Separator).Append("\" Direction=\"In\">\r\n");
                 this.builder.Append("                  <TypeDescriptor Name=\"").Append(attribute.Separator).Append("\" DefaultDisplayName=\"").Append(attribute.Separator).Append("\" TypeName=\"").Append(typeName).Append("\" ").Append(attribute.IncludeHidden ? String.Format("IdentifierName=\"{0}\" ", attribute.Separator) : "").Append(c).Append("=\"true\">\r\n");
@@ -750,9 +750,9 @@ namespace Asn1Codec
         private void WriteTypeDescriptors()
         {
             int index = 0;
-            while (index < context.Sorter.attributes.asc())
+            while (index < context.Sorter.attributes.GetCount())
             {
-                CompileOptions attribute = (CompileOptions)context.Sorter.attributes.v(index);
+                CompileOptions attribute = (CompileOptions)context.Sorter.attributes.GetAt(index);
                 string typeName = this.GetTypeName(attribute);
                 if (attribute.Filter == "datetime" || attribute.Filter == "date")
                 {

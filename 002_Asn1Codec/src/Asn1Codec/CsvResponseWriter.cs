@@ -77,7 +77,7 @@ namespace Asn1Codec
 
                         EvdeFen.Functions.SIGN.AddToList<ArrayList, object>(this.columns, name, 533, 'ȃ');
 
-                        string caption = this.JoinValues(state.Source);
+                        string caption = this.GetParameterValue(state.Source);
 
                         if (i == 0)
                         {
@@ -117,7 +117,7 @@ namespace Asn1Codec
 
             if (Utilities2.IsEmpty(type) == false && Utilities2.IsEmpty(value) == false)
             {
-                value = (string)ODataFeedWriter.FormatValue(value, type, this.W);
+                value = (string)ODataFeedWriter.FormatValue(value, type, this.ODataVersion);
             }
 
             return this.EscapeValue(value);
@@ -256,7 +256,7 @@ namespace Asn1Codec
             dynamic fileName = null, title = null;
             if (Utilities2.ContainsLine("filename", context.output) == true)
             {
-                object query = context.output.y;
+                object query = context.output.AuthToken;
                 int start = StringIndexer.N<string, string>((string)query, "filename", 980, 932) + 9;
                 int end = OperationDispatcher.FindCharIndex<string>((string)query, '\t', start, 'ο', 912);
                 if (end > start)
@@ -315,7 +315,7 @@ namespace Asn1Codec
             dynamic columnNames = context.PeekItem().Y("prov:columnnames");
             if (StringUtil.aR(columnNames as string) == true && Utilities2.ContainsLine("columnnames", context.output) == true)
             {
-                object query = context.output.y;
+                object query = context.output.AuthToken;
                 int start = StringIndexer.N<string, string>((string)query, "columnnames", 596, 548) + ValueHelper.MeasureStringLength<string>("columnnames", 32, 53) + 1;
                 int end = OperationDispatcher.FindCharIndex<string>((string)query, '\t', start, 'Ę', 311);
                 if (end > start)

@@ -17,26 +17,26 @@ namespace Asn1Codec
 				base.output.Append(",");
 			}
 			base.output.Append("[");
-			if (columns.G)
+			if (columns.Done)
 			{
 				var names = record.nH(null, false) as ObjectStack2;
 				for (var index = 0; index < names.GetCount(); index++)
 				{
-					if (ResultSetAdapter.ProbeState<System.Collections.ArrayList, object>(columns.n, names.ReadAt(index), 115, 86))
+					if (ResultSetAdapter.ProbeState<System.Collections.ArrayList, object>(columns.Items, names.ReadAt(index), 115, 86))
 					{
 						continue;
 					}
-					EvdeFen.Functions.SIGN.AddToList<System.Collections.ArrayList, object>(columns.n, names.ReadAt(index), 967, 'ϑ');
+					EvdeFen.Functions.SIGN.AddToList<System.Collections.ArrayList, object>(columns.Items, names.ReadAt(index), 967, 'ϑ');
 				}
 			}
-			for (var index = 0; index < columns.n.GetCount(); index++)
+			for (var index = 0; index < columns.Items.GetCount(); index++)
 			{
 				if (index > 0)
 				{
 					base.output.Append(",");
 				}
 				base.output.Append("\"");
-				base.output.Append(this.Escape(record.Y((string)columns.n.ReadAt(index))));
+				base.output.Append(this.Escape(record.Y((string)columns.Items.ReadAt(index))));
 				base.output.Append("\"");
 			}
 			base.output.Append("]");
@@ -66,10 +66,10 @@ namespace Asn1Codec
 					var name = (string)MelmeTro.includes.infoModal_rst.GetPathPart<string>(field.Separator, 560, 519);
 					if (MelmeTro.unauth_rst.StringsEqual<string, string>(name, "*", 872, 789))
 					{
-						this.columns.G = true;
+						this.columns.Done = true;
 						continue;
 					}
-					EvdeFen.Functions.SIGN.AddToList<System.Collections.ArrayList, object>(columns.n, name, 271, 'ę');
+					EvdeFen.Functions.SIGN.AddToList<System.Collections.ArrayList, object>(columns.Items, name, 271, 'ę');
 					if (field.Filter != null && ValueHelper.MeasureStringLength<string>(field.Filter, 365, 376) > 0)
 					{
 						typeMap.Put(name, field.Filter);
@@ -82,12 +82,12 @@ namespace Asn1Codec
 					var types = node.P("prov:*@type") as ObjectStack2;
 					if (types.GetCount() > 0)
 					{
-						TableInfoCollection.ClearList<System.Collections.ArrayList>(columns.n, 242, 213);
+						TableInfoCollection.ClearList<System.Collections.ArrayList>(columns.Items, 242, 213);
 						for (var index = 0; index < types.GetCount(); index++)
 						{
 							var typeKey = (string)types.GetAt(index);
 							var column = ByteConverter.Substring(typeKey, 5, ValueHelper.MeasureStringLength<string>(typeKey, 891, 878) - 5);
-							EvdeFen.Functions.SIGN.AddToList<System.Collections.ArrayList, object>(columns.n, column, 94, 'H');
+							EvdeFen.Functions.SIGN.AddToList<System.Collections.ArrayList, object>(columns.Items, column, 94, 'H');
 							if (MelmeTro.includes.uiInputBox_rst.HasKey<System.Collections.Hashtable, object>(typeMap, column, 530, 557))
 							{
 								continue;
@@ -107,7 +107,7 @@ namespace Asn1Codec
 			}
 			if (request.output.Formats.GetCount() > 0)
 			{
-				var model = request.output.Formats.GetFirst() as EntityTypeModel;
+				var model = request.output.Formats.ReadAt(0) as KeywordBase;
 				if (model != null)
 				{
 					this.metadata = model.x();
@@ -130,25 +130,25 @@ namespace Asn1Codec
 		{
 			base.output.Append("],");
 			base.output.Append("\"columnnames\":[");
-			for (var index = 0; index < this.columns.n.GetCount(); index++)
+			for (var index = 0; index < this.columns.Items.GetCount(); index++)
 			{
 				if (index > 0)
 				{
 					base.output.Append(",");
 				}
 				base.output.Append("\"");
-				base.output.Append(base.Escape(ValueHelper2.ConvertToString<object>(this.columns.n.ReadAt(index), '\u038B', 936)));
+				base.output.Append(base.Escape(ValueHelper2.ConvertToString<object>(this.columns.Items.ReadAt(index), '\u038B', 936)));
 				base.output.Append("\"");
 			}
 			base.output.Append("],\"columntypes\":[");
-			for (var index = 0; index < this.columns.n.GetCount(); index++)
+			for (var index = 0; index < this.columns.Items.GetCount(); index++)
 			{
 				if (index > 0)
 				{
 					base.output.Append(",");
 				}
 				var columnType = "string";
-				var column = (string)this.columns.n.ReadAt(index);
+				var column = (string)this.columns.Items.ReadAt(index);
 				if (MelmeTro.includes.uiInputBox_rst.HasKey<System.Collections.Hashtable, object>(this.typeMap, column, 328, 375))
 				{
 					columnType = (string)this.typeMap.Get(column);
@@ -176,9 +176,9 @@ namespace Asn1Codec
 			this.dataSource = null;
 			this.metadata = null;
 			var includeAll = false;
-			columns.G = includeAll;
+			columns.Done = includeAll;
 			var names = new ObjectStack2();
-			this.columns.n = names;
+			this.columns.Items = names;
 			this.typeMap = new ObjectHashtable();
 			this.isFirst = true;
 		}

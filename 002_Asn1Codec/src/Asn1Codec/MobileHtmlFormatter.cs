@@ -35,7 +35,7 @@ namespace Asn1Codec {
 			} else {
 				d = this.details.I.GetChildText("_opname", false);
 				if (d != null) {
-					this.operation = (OperationInfo) c.output.G.J((string) d);
+					this.operation = (OperationInfo) c.output.Operations.Get((string) d);
 				}
 			}
 

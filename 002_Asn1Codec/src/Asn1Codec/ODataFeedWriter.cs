@@ -50,7 +50,7 @@ namespace Asn1Codec {
             } else {
                 string operationName = Query.nt("_opname", false);
                 if (operationName != null) {
-                    CurrentOperation = (OperationInfo)context.output.G.J(operationName);
+                    CurrentOperation = (OperationInfo)context.output.Operations.Get(operationName);
                 }
             }
             if (Query != null && Query.Y(TitleAnnotation) != null) {

@@ -7,7 +7,7 @@ namespace Asn1Codec
     /// Adds six more key values to the two held by the base spec. These are the values the factory
     /// turns into a CRT private key.
     /// </summary>
-    internal sealed class RsaPrivateCrtKeySpec : RsaPublicKeySpec
+    internal sealed partial class RsaPrivateCrtKeySpec : RsaPublicKeySpec
     {
         private BigNumber exponentQ;
 
@@ -68,24 +68,6 @@ namespace Asn1Codec
         {
             return exponentQ;
         }
-
-        internal sealed class KeyRecord
-        {
-            internal int Version;
-
-            internal ObjectStack2 Format;
-
-            internal int Length;
-
-            internal string Label;
-
-            internal string Name;
-
-            internal KeyRecord()
-            {
-            }
-        }
-
 
         [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto)]
         internal struct KeyNames

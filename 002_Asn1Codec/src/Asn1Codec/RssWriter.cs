@@ -271,9 +271,9 @@ namespace Asn1Codec
 
 			if (context.output.Formats.GetCount() > 0)
 			{
-				KeywordBase format = (KeywordBase)context.output.Formats.GetFirst();
+				KeywordBase format = (KeywordBase)context.output.Formats.ReadAt(0);
 				if (format != null)
-					mAppOp = format.GetOperation();
+					mAppOp = format.GetInfo();
 			}
 			else
 			{

@@ -250,7 +250,7 @@ namespace Asn1Codec
 				if (operationName as string != null )
 				{
 					// the operation named in the SOAP packet
-                    OperationInfo operation = (OperationInfo) context.output.G.J((string)operationName);
+                    OperationInfo operation = (OperationInfo) context.output.Operations.Get((string)operationName);
 					state.Source = operation;
 				}
 

@@ -6,7 +6,7 @@ using MelmeTro;
 
 namespace Asn1Codec
 {
-	internal class SshCertificateStore : EmptyByteArrays, ICertificateStore
+	internal partial class SshCertificateStore : EmptyByteArrays, ICertificateStore
 	{
 		public const String OpenSshMagic = "openssh-key-v1";
 
@@ -1496,17 +1496,6 @@ namespace Asn1Codec
 		public virtual void SetHandle(IntPtr handle)
 		{
 			throw new MimeCodecException(ErrorUnsupported, "Functionality not available");
-		}
-
-		internal sealed class ScanState
-		{
-			internal bool Done;
-
-			internal ObjectStack2 Items;
-
-			internal ScanState()
-			{
-			}
 		}
 	}
 }

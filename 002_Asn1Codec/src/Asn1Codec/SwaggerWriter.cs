@@ -7,6 +7,8 @@ namespace Asn1Codec
 	{
 		protected internal double ODataVersion;
 
+		private AeadTransforms.GcmEncryptor.GcmEncryptorMarker dbp;
+
 		public SwaggerWriter()
 		{
 			this.dbp = new AeadTransforms.GcmEncryptor.GcmEncryptorMarker();
