@@ -6,7 +6,7 @@ namespace Asn1Codec
 	/// <summary>
 	/// Formats a HTML table from the attributes of an item.
 	/// </summary>
-	internal sealed class HtmlFeedFormatter : MIRORELFeedFormatter
+	internal sealed partial class HtmlFeedFormatter : MIRORELFeedFormatter
 	{
 
 		public string FeedEnd()
@@ -49,12 +49,6 @@ namespace Asn1Codec
 		{
 			object result2 = "<mirorel:info title='[item.*]' descr='Formats the attributes of an item as a HTML table.'/>";
 			return (string)result2;
-		}
-
-		internal sealed class FeedState
-		{
-			internal JwsSigner Template;
-			internal IEventSink2 Source;
 		}
 	}
 }

@@ -99,9 +99,9 @@ namespace Asn1Codec {
       this.output.Append(string.Format("{0}{{", this.prefix));
       this.output.Append(string.Format("\"{0}\":\"{1}\",", this.Escape("mirorel:ecode"), this.Escape(ExceptionText.e<MIRORELException>(error, '\n', 93))));
       this.output.Append(string.Format("\"{0}\":\"{1}\"", this.Escape("mirorel:emessage"), this.Escape(IdentifierFormatter.GetExceptionMessage<MIRORELException>(error, 'Ǹ', 510))));
-      if (!Utilities2.IsEmpty(ExceptionText.e<MIRORELException>(error, 'ȼ', 612)))
+      if (!Utilities2.IsEmpty(error.GetDetails()))
       {
-        this.output.Append(string.Format(",\"{0}\":\"{1}\"", this.Escape("mirorel:edetails"), this.Escape(ExceptionText.e<MIRORELException>(error, 'Ĵ', 364))));
+        this.output.Append(string.Format(",\"{0}\":\"{1}\"", this.Escape("mirorel:edetails"), this.Escape(error.GetDetails())));
       }
       this.output.Append("}");
       this.Flush(request);
