@@ -22,6 +22,7 @@ namespace Asn1Codec {
       {
         MelmeTro.Formatters.sysdatetime.M<System.Collections.ArrayList>(names, '̋', 782);
       }
+      var written = false;
       for (var index = 0; index < names.GetCount(); index++)
       {
         var name = (string)names.GetAt(index);
@@ -30,10 +31,11 @@ namespace Asn1Codec {
         {
           continue;
         }
-        if (index != 0)
+        if (written)
         {
           output.Append(",");
         }
+        written = true;
         output.Append(string.Format("\"{0}\":", this.Escape(name)));
         var values = node.nE(name, true) as ObjectStack2;
         if (values.GetCount() == 1)
