@@ -218,7 +218,7 @@ namespace Asn1Codec {
         protected internal virtual void SetResponseStatus(RequestContext context, bool failed) {
             if (failed) {
                 WebContext webContext = ContextHolder.J();
-                if (webContext == null || webContext.GetResponse().XV() < 400) {
+                if (webContext == null || webContext.GetResponse().GetStatusCode() < 400) {
                     context.FindItem("_response").AG("statuscode", "400");
                 }
             } else if (StringUtil.rP(httpMethod, "post")) {

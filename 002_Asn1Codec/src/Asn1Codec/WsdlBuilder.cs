@@ -27,7 +27,7 @@ namespace Asn1Codec
 			// use the current request to get the service name, without its extension
 			if (ContextHolder.J() != null)
 			{
-				HttpRequestWrapper request = ContextHolder.J().yf();
+				HttpRequestWrapper request = ContextHolder.J().GetRequest();
 				try
 				{
 					UriInfo uri = new UriInfo(request.GetUrlPath());
