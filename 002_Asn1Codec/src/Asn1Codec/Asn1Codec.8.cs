@@ -6,7 +6,7 @@ using System.Text;
 
 namespace Asn1Codec
 {
-	internal sealed class SafeBag : BerReader
+	internal sealed partial class SafeBag : BerReader
 	{
 		internal ContentTypeElement ContentType;
 
@@ -86,13 +86,6 @@ namespace Asn1Codec
 				Attributes.SetEmptyAllowed(false);
 			}
 			ignoreTrailing = true;
-		}
-
-		internal sealed class ParseState
-		{
-			internal int Offset;
-
-			internal int Count;
 		}
 	}
 

@@ -1,6 +1,6 @@
 namespace Asn1Codec
 {
-  internal sealed class TimeoutGuard
+  internal sealed partial class TimeoutGuard
   {
     public long StartTicks;
 

@@ -6,7 +6,7 @@ namespace Asn1Codec
 	/// <summary>
 	/// Reads a recorded trace file
 	/// </summary>
-	internal class TraceParser
+	internal partial class TraceParser
 	{
 		// Input stream
 		internal Stream baseStream = null;
@@ -49,18 +49,5 @@ namespace Asn1Codec
 			}
 			return null;
 		}
-		#region Nested types
-		internal sealed class ChunkBuffer
-		{
-			// Buffer
-			internal byte[] data = null;
-			// Length of the data
-			internal int length = 0;
-
-			internal ChunkBuffer()
-			{
-			}
-		}
-		#endregion
 	}
 }

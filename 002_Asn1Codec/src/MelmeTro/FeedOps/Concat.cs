@@ -114,7 +114,7 @@ namespace Asn1Codec
 	/// Forwards the items of one feed to the output, adding the channel title, description and link
 	/// plus feed:source. Items beyond Limit are counted but dropped.
 	/// </summary>
-	internal sealed class ItemForwarder : CallbackBase2
+	internal sealed partial class ItemForwarder : CallbackBase2
 	{
 		public object syncRoot;
 		public override void FireItem(MIRORELItem c)

@@ -1,0 +1,12 @@
+using System.Threading;
+
+namespace Asn1Codec
+{
+	internal sealed partial class ItemForwarder
+	{
+		internal static void EnterLock<T0>(T0 lockObject, char key1, int key2) where T0 : class
+		{
+			Monitor.Enter(lockObject);
+		}
+	}
+}

@@ -1,0 +1,13 @@
+using System.IO;
+
+namespace Asn1Codec
+{
+	/// <summary>Call proxies: whether a file exists.</summary>
+	internal static partial class PathChecker
+	{
+		internal static bool P<T0>(T0 path, int key1, int key2) where T0 : class
+		{
+			return File.Exists((string)(object)path);
+		}
+	}
+}
