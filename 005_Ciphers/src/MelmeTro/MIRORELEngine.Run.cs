@@ -25,9 +25,12 @@ namespace MelmeTro
     {
       RequestContext request = ((OperationContext)context).GetSource();
       request.ExecuteOperation(operation, null, writer, null, null);
-      // A request for the info is answered by the info itself; no feed is written.
+      // A request for the info is answered by the info document the operation's info made
+      // (output.M); no feed is written.
       if (request.output.Format != "info")
         writer.CompleteRequest(request);
+      else
+        new ResponseWriter2().CompleteWriting(request);
       ran = true;
     }
   }
