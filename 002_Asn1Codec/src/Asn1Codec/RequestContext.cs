@@ -259,9 +259,14 @@ namespace Asn1Codec
 				objects.Remove(name.ToLower());
 		}
 
+		/// <summary>
+		/// The operation of that name: first as the engine names them (fileListDir, mirorelGetInfo) in
+		/// this assembly and the library folder, then through the request's types.
+		/// </summary>
 		public MIRORELOperation GetOperation(string name)
 		{
-			return registry.GetOperation(name, this);
+			MIRORELOperation operation = MIRORELEngine.CreateOperation(name, host.GetServiceName());
+			return operation != null ? operation : registry.GetOperation(name, this);
 		}
 
 		/// <summary>Runs an operation found by its name (fileListDir) in the request's types.</summary>

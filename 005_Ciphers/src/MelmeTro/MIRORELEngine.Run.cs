@@ -21,10 +21,12 @@ namespace MelmeTro
       host.ApplyParameters(context, input);
     }
 
-    partial void Run(MIRORELOperation operation, ref bool ran)
+    partial void Run(string name, ref bool ran)
     {
       RequestContext request = ((OperationContext)context).GetSource();
-      request.ExecuteOperation(operation, null, writer, null, null);
+      // Run by the name it was called by, so that its info, its items' titles and its error
+      // codes carry that name (file:listdir), not the class's.
+      request.RunOperation(name, null, writer, null, null);
       // A request for the info is answered by the info document the operation's info made
       // (output.M); no feed is written.
       if (request.output.Format != "info")

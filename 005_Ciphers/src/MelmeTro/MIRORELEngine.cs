@@ -93,7 +93,7 @@ namespace MelmeTro
       }
 
       bool ran = false;
-      Run(operation, ref ran);
+      Run(name, ref ran);
       if (ran)
         return;
       // Without the runtime, the help flag still gets the operation's info as it stands.
@@ -108,8 +108,8 @@ namespace MelmeTro
     /// <summary>Creates the runtime's request context for the inputs (MIRORELEngine.Run.cs).</summary>
     partial void SetUp();
 
-    /// <summary>Runs the operation in the request context (MIRORELEngine.Run.cs).</summary>
-    partial void Run(MIRORELOperation operation, ref bool ran);
+    /// <summary>Runs the operation of that name in the request context (MIRORELEngine.Run.cs).</summary>
+    partial void Run(string name, ref bool ran);
 
     public void Compile(string file, string encoding, string lang)
     {
