@@ -269,10 +269,13 @@ namespace Asn1Codec
 			return operation != null ? operation : registry.GetOperation(name, this);
 		}
 
-		/// <summary>Runs an operation found by its name (fileListDir) in the request's types.</summary>
+		/// <summary>
+		/// Runs what the name names, as mirorel:call opens it: an operation (fileListDir), a script
+		/// or template (.rsb, .mirorel, ...), a feed URL.
+		/// </summary>
 		public void RunOperation(string name, FeedElement input, DateBound callback, FeedElement output, FeedElement meta)
 		{
-			Execute(new OperationInvoker(name), input, callback, output, meta);
+			Execute(Utilities2.OpenResource(this, null, name), input, callback, output, meta);
 		}
 
 		public void ExecuteOperation(MIRORELOperation operation, FeedElement input, DateBound callback, FeedElement output, FeedElement meta)
@@ -284,7 +287,7 @@ namespace Asn1Codec
 		/// Runs an operation with the given items on top of the stacks. The invoker takes the writer
 		/// off the operation stack; with no callback the current writer is pushed again for it.
 		/// </summary>
-		private void Execute(OperationInvoker invoker, FeedElement input, DateBound callback, FeedElement output, FeedElement meta)
+		private void Execute(StoreBase invoker, FeedElement input, DateBound callback, FeedElement output, FeedElement meta)
 		{
 			if (output != null)
 				PushSource(output);
@@ -296,7 +299,7 @@ namespace Asn1Codec
 			PushOperation(callback != null ? callback : operations.Peek());
 			try
 			{
-				invoker.Run(this, false);
+				invoker.Execute(this, false);
 			}
 			finally
 			{
