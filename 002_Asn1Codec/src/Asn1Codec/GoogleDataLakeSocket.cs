@@ -533,18 +533,11 @@ abstract class HmacAlgorithmBase : KeyedHashAlgorithm {
   }
 }
 
-sealed class HmacMd5 : HmacAlgorithmBase {
+sealed partial class HmacMd5 : HmacAlgorithmBase {
   public HmacMd5() : this(null) {
   }
 
   public HmacMd5(byte[] key) : base("MD5", key) {
-  }
-
-  internal sealed class SessionHolder {
-    internal OperationIterator sscContext;
-
-    internal SessionHolder() {
-    }
   }
 
   internal sealed class ListingOptions {

@@ -9,7 +9,7 @@ namespace Asn1Codec
 	/// <summary>
 	/// An iterator of an op call in the background thread.
 	/// </summary>
-	internal sealed class OperationIterator : IResponseWriter
+	internal sealed partial class OperationIterator : IResponseWriter
 	{
 		private const int DefaultQueueSize = 5000;
 
@@ -372,7 +372,7 @@ namespace Asn1Codec
 		public MIRORELItem ToItem()
 		{
 
-			DataNode node = (DataNode)operationState.Session.CreateItem();
+			FeedElement node = (FeedElement)operationState.Session.CreateItem();
 
 			node.An("state", "" + state);
 			node.An("isrunning", (state == StateRunning) ? "True" : "False");
@@ -459,7 +459,7 @@ namespace Asn1Codec
 			WaitForItem(-1);
 
 			RequestContext source = ((OperationContext)context).GetSource();
-			DataNode current = (DataNode)source.PeekSource();
+			FeedElement current = (FeedElement)source.PeekSource();
 			// The next record is merged into the node the context's source currently holds, and
 			// the source is then notified of it.
 			current.U(TakeNode(), false);
@@ -507,31 +507,31 @@ namespace Asn1Codec
 		/// </summary>
 		/// <param name="context">the resource object.</param>
 		/// <param name="node">the data.</param>
-		public void Dispatch(RequestContext context, DataNode node)
+		public void WriteEntry(RequestContext context, FeedElement node)
 		{
 
 			// Send the events to other listeners in the chain.
 			if (nextWriter != null)
 			{
-				nextWriter.Dispatch(context, node);
+				nextWriter.WriteEntry(context, node);
 			}
 			object copy = null;
 
-			// With a keep-alive output the record is copied one way and its attributes are then
-			// cleared from the source node. Otherwise it is copied the other way and the source
-			// node is left unchanged.
-			if (context.output != null && context.output.KeepAlive)
+			// With a projected output (output.t) the record is copied one way and its attributes
+			// are then cleared from the source node. Otherwise it is copied the other way and the
+			// source node is left unchanged.
+			if (context.output != null && context.output.t)
 			{
-				copy = DataNode.x(node, false);
+				copy = FeedElement.x(node, false);
 				node.ys("*");
 			}
 			else
 			{
-				copy = DataNode.a(node, false);
+				copy = FeedElement.a(node, false);
 			}
 
 			// Put the copy into the queue.
-			Enqueue((DataNode)copy);
+			Enqueue((FeedElement)copy);
 
 			// Notify the caller with the exception when the iterator is stopping.
 			if (state == StateStopping)
@@ -577,9 +577,9 @@ namespace Asn1Codec
 		/// The next element and remove it from the queue.
 		/// </summary>
 		/// <returns>the current object next for iteration.</returns>
-		private DataNode TakeNode()
+		private FeedElement TakeNode()
 		{
-			DataNode node = this.NextNode(true);
+			FeedElement node = this.NextNode(true);
 			return node;
 		}
 
@@ -588,7 +588,7 @@ namespace Asn1Codec
 		/// </summary>
 		/// <param name="remove">true to remove or false not.</param>
 		/// <returns>the current object next for iteration.</returns>
-		private DataNode NextNode(bool remove)
+		private FeedElement NextNode(bool remove)
 		{
 
 			// Check whether it is timeouted.
@@ -632,7 +632,7 @@ namespace Asn1Codec
 				throw (MIRORELException)next;
 			}
 
-			DataNode node = (DataNode)next;
+			FeedElement node = (FeedElement)next;
 			return node;
 		}
 
@@ -771,7 +771,7 @@ namespace Asn1Codec
 				Monitor.PulseAll(syncRoot);
 				if (stateListener != null)
 				{
-					stateListener.yb(state);
+					stateListener.SetPosition(state);
 				}
 			}
 		}
@@ -794,7 +794,7 @@ namespace Asn1Codec
 					}
 
 					// Get the underlying node of the input item.
-					DataNode input = null;
+					FeedElement input = null;
 					if (operationState.Item != null)
 					{
 						input = ((AttributeItem)operationState.Item).GetNode();
@@ -932,17 +932,6 @@ namespace Asn1Codec
 				iterator.WaitForItem(0);
 			}
 			return iterator;
-		}
-
-		[StructLayout(LayoutKind.Auto)]
-		internal struct ResumeState
-		{
-			internal byte[] Data;
-			internal XTe Source;
-			internal StreamBuffer Buffer;
-			internal ByteBuilder Builder;
-			internal int Count;
-			internal bool Done;
 		}
 	}
 }

@@ -1,6 +1,6 @@
 namespace Asn1Codec
 {
-	internal sealed class SignatureCalculator : XmlAlgorithmMapper
+	internal sealed partial class SignatureCalculator : XmlAlgorithmMapper
 	{
 		private const int NoAlgorithm = -1;
 		private const int RsaAlgorithm = 0;
