@@ -98,7 +98,7 @@ namespace Asn1Codec
 
 		internal bool IsEncrypted;
 
-		internal hb Transport;
+		internal OwnerBase Transport;
 
 		internal bool IsLoggedIn;
 

@@ -1,7 +1,7 @@
 namespace Asn1Codec
 {
 	/// <summary>Call proxies of the local address lister: the socket I/O control call and the buffer address.</summary>
-	internal static partial class CryptoWrapperException
+	internal partial class CryptoWrapperException
 	{
 		internal static int y<T0>(T0 socket, int ioControlCode, byte[] input, byte[] output, int key1, int key2) {
 			return ((System.Net.Sockets.Socket)(object)socket).IOControl(ioControlCode, input, output);

@@ -1,14 +1,4 @@
 namespace Asn1Codec {
-	internal sealed class TextBytes {
-		public static byte[] GetBytes(string text, string charset) {
-			System.Array bytes = BufferHelper.hs(text, charset);
-			return (byte[])(object)bytes;
-		}
-		public static string GetString(byte[] data, string charset) {
-			System.Collections.Generic.IEnumerable<char> text = BufferHelper.hT(data, charset);
-			return (object)text as string;
-		}
-	}
 	internal sealed class TextBuilder2 {
 		private System.Text.StringBuilder builder;
 		public int Length {

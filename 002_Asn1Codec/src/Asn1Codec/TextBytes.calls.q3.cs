@@ -1,0 +1,5 @@
+namespace Asn1Codec {
+	internal sealed partial class TextBytes {
+		public static byte[] F(string text, string charset) { return GetBytes(text, charset); }
+	}
+}
