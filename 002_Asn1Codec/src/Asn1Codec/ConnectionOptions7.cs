@@ -15,7 +15,7 @@ namespace Asn1Codec
         /// Holds one setting parsed from "name", "name=value" or "name[index]=value", keeping its
         /// name, value and optional bracket text.
         /// </summary>
-        public class ConnectionOptions7
+        public partial class ConnectionOptions7
 
         {
 	        bool isBare;
