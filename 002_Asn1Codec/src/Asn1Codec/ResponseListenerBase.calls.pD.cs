@@ -2,10 +2,10 @@ namespace Asn1Codec
 {
 	public abstract partial class ResponseListenerBase
 	{
-		/// <summary>Call proxy: a value as text.</summary>
-		internal static string s<T0>(T0 value, int key1, int key2)
+		/// <summary>Call proxy: the major number of a version.</summary>
+		internal static int s<T0>(T0 value, int key1, int key2)
 		{
-			return value.ToString();
+			return ((System.Version)(object)value).Major;
 		}
 	}
 }

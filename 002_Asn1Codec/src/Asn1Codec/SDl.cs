@@ -323,7 +323,7 @@ namespace Asn1Codec
 			return result;
 		}
 	}
-	internal sealed class LastQuarterRange : DateLiteralHandler
+	internal sealed partial class LastQuarterRange : DateLiteralHandler
 	{
 		public LastQuarterRange(ApiServerConnectionBase connection) : base(connection)
 		{

@@ -233,7 +233,7 @@ namespace Asn1Codec
 	/// SHA-224 reuses the SHA-256 compression and differs only in the starting state and the
 	/// 224-bit output length.
 	/// </summary>
-	internal sealed class Sha224Hash:Sha256Hash
+	internal sealed partial class Sha224Hash:Sha256Hash
 	{
 		public Sha224Hash()
 		{

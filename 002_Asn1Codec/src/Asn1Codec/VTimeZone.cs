@@ -6,7 +6,7 @@ namespace Asn1Codec {
     /// Holds one VTIMEZONE block with its STANDARD and DAYLIGHT sub-components, and can write it
     /// out or read it from a parsed calendar.
     /// </summary>
-    internal sealed class VTimeZone {
+    internal sealed partial class VTimeZone {
 
         [StructLayout(LayoutKind.Auto)]
         internal struct Wrapper {
