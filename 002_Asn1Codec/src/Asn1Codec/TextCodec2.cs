@@ -65,6 +65,7 @@ namespace Asn1Codec {
 		private bool requireBase64Chars;
 		private bool encodeHash;
 		internal bool[] safeCharTable;
+		private TeaDecryptor.all settings;
 
 		public TextCodec2(Object ac, Object ad)
 			: base(ad) {
