@@ -2150,7 +2150,7 @@ namespace Asn1Codec {
 					if (av == ';') {
 						Object aw = (ap as TextBuilder).ToString();
 
-						if (MelmeTro.help.odata.CalviLia_p_CacheConnection_rst.HasPrefix((string)aw, "#", 885, 861)) {
+						if (MelmeTro.help.odata.CalviLia_p_CacheConnection_rst.HasPrefix<string, string>((string)aw, "#", 885, 861)) {
 							int ax = int.Parse(((String)aw).Substring(1));
 
 							(an as TextBuilder).Append(CodePointText(ax));
@@ -2703,7 +2703,7 @@ namespace Asn1Codec {
 		}
 
 		private void RequireMarker(string ac, string ad) {
-			if (!MelmeTro.help.odata.CalviLia_p_CacheConnection_rst.HasPrefix(ac, ad, 665, 689)) {
+			if (!MelmeTro.help.odata.CalviLia_p_CacheConnection_rst.HasPrefix<string, string>(ac, ad, 665, 689)) {
 				throw new MimeCodecException(1, "Protocol error. " + ad + " not found.");
 			}
 		}
@@ -2820,7 +2820,7 @@ namespace Asn1Codec {
 							ad = 3;
 							break;
 						case 3:
-							if (MelmeTro.help.odata.CalviLia_p_CacheConnection_rst.HasPrefix(an, "=yend ", 542, 566)) {
+							if (MelmeTro.help.odata.CalviLia_p_CacheConnection_rst.HasPrefix<string, string>(an, "=yend ", 542, 566)) {
 								if (an.IndexOf(" part=") != -1) {
 									VerifyCrc(an, " pcrc32=", @as as Crc32Algorithm);
 								}
