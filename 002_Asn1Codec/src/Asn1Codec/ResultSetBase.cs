@@ -4,7 +4,7 @@ using EvdeFen;
 using EvdeFen.Sql;
 
 namespace Asn1Codec {
-  public abstract class ResultSetBase : IResultSet {
+  public abstract partial class ResultSetBase : IResultSet {
     
     protected internal BaseDataStatement Options;
     

@@ -6,11 +6,13 @@ using MelmeTro;
 
 namespace Asn1Codec
 {
-	internal sealed class RollingFileWriter : OutputStream
+	internal sealed partial class RollingFileWriter : OutputStream
     {
         private bool overwrite;
         private string fileName;
 		private global::MelmeTro.unauth_rst.TickHolder written;
+		/// <summary>The number the next rollover file gets.</summary>
+		private int s;
 
 		internal OutputStream Inner;
 		public RollingFileWriter(string path, long maxLength, bool overwriteExisting)
@@ -175,13 +177,6 @@ namespace Asn1Codec
 		{
 			int index = s;
 			return index;
-		}
-		
-		internal sealed class PendingBlock
-		{
-			internal PublicKeyPacket Header;
-			internal SignaturePacket Payload;
-			internal int Length;
 		}
 	}
 }

@@ -356,7 +356,7 @@ namespace Asn1Codec
 			return result;
 		}
 	}
-	internal sealed class ThisQuarterRange : DateLiteralHandler
+	internal sealed partial class ThisQuarterRange : DateLiteralHandler
 	{
 		public ThisQuarterRange(ApiServerConnectionBase connection) : base(connection)
 		{

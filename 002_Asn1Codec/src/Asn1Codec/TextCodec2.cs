@@ -590,7 +590,7 @@ namespace Asn1Codec {
 		}
 
 		private void Execute(int ac) {
-			lock (busyLock) {
+			lock (this.bcs) {
 				if (ReadTimeout != 0) {
 					throw new MimeCodecException(9, "Control is busy.");
 				}

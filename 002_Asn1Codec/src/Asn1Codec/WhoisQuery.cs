@@ -10,7 +10,7 @@ namespace Asn1Codec
 	/// then queries that server and collects every reply line into state.Entry. Only one lookup
 	/// runs at a time; state.Level guards it.
 	/// </summary>
-	internal sealed class WhoisQuery : FileTransferClient
+	internal sealed partial class WhoisQuery : FileTransferClient
 	{
 		public const int ErrorNoRegistrar = 125;
 

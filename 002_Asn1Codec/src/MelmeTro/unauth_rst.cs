@@ -35,14 +35,5 @@ namespace MelmeTro
         {
             KeywordBase.B(this, ctx);
         }
-
-        internal sealed class TickHolder
-        {
-            internal long Ticks;
-
-            internal TickHolder()
-            {
-            }
-        }
     }
 }
