@@ -893,7 +893,7 @@ namespace Asn1Codec {
     using System;
     using System.Security.Cryptography;
 
-    internal sealed class HmacRipemd160 : HmacBase {
+    internal sealed partial class HmacRipemd160 : HmacBase {
         //
         // Constructors
         //
@@ -901,10 +901,6 @@ namespace Asn1Codec {
         public HmacRipemd160(): this((byte[])null) {}
 
         public HmacRipemd160(byte[] key): base("RIPEMD160", key) {}
-
-        internal sealed class DateContext {
-            internal XbD Context;
-        }
     }
 }
 namespace Asn1Codec {

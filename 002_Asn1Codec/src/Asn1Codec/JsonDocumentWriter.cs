@@ -7,13 +7,6 @@ namespace Asn1Codec
 	/// </summary>
 	public partial class JsonDocumentWriter : JsonWriter3
 	{
-		internal sealed class ScopeEntry
-		{
-			internal BigNumber Parent;
-
-			internal bool IsRoot;
-		}
-
 		public JsonDocumentWriter()
 			: this((ContentHandler)null)
 		{

@@ -605,7 +605,7 @@ namespace Asn1Codec
 	}
 
 	// Token: 0x020000F6 RID: 246
-	internal sealed class QueuedFileMatcher : IFilterCheck
+	internal sealed partial class QueuedFileMatcher : IFilterCheck
 	{
 		// Token: 0x06001266 RID: 4710 RVA: 0x0004909C File Offset: 0x0004729C
 		public bool Matches(FileNode c, string cKg)
@@ -615,21 +615,6 @@ namespace Asn1Codec
 
 		public QueuedFileMatcher()
 		{
-		}
-
-		internal sealed class QueueEntry
-		{
-			internal string Name;
-
-			internal byte[] Payload;
-
-			internal byte[] Digest;
-
-			internal int Flags;
-
-			internal QueueEntry()
-			{
-			}
 		}
 	}
 
