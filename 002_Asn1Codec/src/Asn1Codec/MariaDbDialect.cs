@@ -9,7 +9,7 @@ namespace Asn1Codec {
     using EvdeFen.Sql;
 
     // MariaDB
-    internal sealed class MariaDbDialect : MySqlDialect {
+    internal sealed partial class MariaDbDialect : MySqlDialect {
         public const string MariaDbDriverName = "org.mariadb.jdbc.Driver";
         /// <summary>
         /// Only the provider name differs; the SQL rules come from MySqlDialect.

@@ -6,7 +6,7 @@ using MelmeTro;
 using EvdeFen.Sql;
 
 namespace Asn1Codec{
-  public class ReplicateCommand {
+  public partial class ReplicateCommand {
     const int DeletedLookbackYears = -28;
 
     protected internal ApiServerConnectionBase Connection;
