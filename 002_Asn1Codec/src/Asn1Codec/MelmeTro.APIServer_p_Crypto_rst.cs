@@ -8,7 +8,7 @@ namespace Asn1Codec
 	/// Encrypts written bytes block-wise into a chained stream, staging up to 10000 input blocks in
 	/// Scratch.
 	/// </summary>
-	internal sealed class EncryptingStream : StreamAdapter
+	internal sealed partial class EncryptingStream : StreamAdapter
 	{
 		private VerificationResult.TransformState cipher;
 
@@ -107,12 +107,6 @@ namespace Asn1Codec
 		{
 			this.FlushBuffer(true);
 			this.Chained.Flush();
-		}
-
-		internal static object CloneValue<T0>(T0 input, int k, short l) where T0 : ICloneable
-		{
-			object result = input.Clone();
-			return result;
 		}
 	}
 }

@@ -4,7 +4,7 @@ using System.Collections;
 
 namespace Asn1Codec
 {
-	internal class TypedValuePacket : OpenPgpPacket 
+	internal partial class TypedValuePacket : OpenPgpPacket 
 	{
 		protected internal const int TypeNone = 0;	// none
 		protected internal const int TypeString = 1;	// string
@@ -195,11 +195,6 @@ namespace Asn1Codec
 			}
 			return Builder.o();
 		}// END && ToString
-
-		internal static System.Reflection.ParameterInfo[] GetMethodParameters<T0>(T0 method, char key1, char key2) where T0 : System.Reflection.MethodBase
-		{
-			return method.GetParameters();
-		}
 		
 	}//End of TypedValuePacket
 	

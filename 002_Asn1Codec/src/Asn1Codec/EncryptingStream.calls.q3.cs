@@ -1,0 +1,13 @@
+using System;
+
+namespace Asn1Codec
+{
+	internal sealed partial class EncryptingStream
+	{
+		internal static object CloneValue<T0>(T0 input, int k, short l) where T0 : ICloneable
+		{
+			object result = input.Clone();
+			return result;
+		}
+	}
+}
