@@ -1,13 +1,14 @@
+using System.IO;
+
 namespace Asn1Codec
 {
-	/// <summary>
-	/// An output stream that collects what is written in memory; O() gives the bytes written
-	/// (the pages capture their output in one, the codecs write their results to one).
-	/// </summary>
-	internal sealed class ContextState : OutputStream
-	{
-		public ContextState()
-		{
-		}
-	}
+    /// <summary>
+    /// An output kept in memory: a page or a keyword renders into it and reads the bytes back with O().
+    /// </summary>
+    internal sealed class ContextState : OutputStream
+    {
+        public ContextState() : base(new MemoryStream())
+        {
+        }
+    }
 }

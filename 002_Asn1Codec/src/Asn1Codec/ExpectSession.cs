@@ -98,7 +98,7 @@ namespace Asn1Codec
 
 		internal bool IsEncrypted;
 
-		internal OwnerBase Transport;
+		internal hb Transport;
 
 		internal bool IsLoggedIn;
 
@@ -657,7 +657,7 @@ namespace Asn1Codec
 				{
 					try
 					{
-						base.M.y();
+						base.M.Close();
 					}
 					catch (IOException)
 					{

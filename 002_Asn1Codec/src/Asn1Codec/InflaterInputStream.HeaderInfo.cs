@@ -1,20 +1,14 @@
 namespace Asn1Codec
 {
-	internal sealed partial class InflaterInputStream
+	internal partial class InflaterInputStream
 	{
-		/// <summary>
-		/// Two names and a flag held together (ExpectSession: the thread culture, the thread UI
-		/// culture and whether a GUI is present; Relationship: its Id, Type and external flag).
-		/// </summary>
+		/// <summary>Two texts and a flag, as their holder reads them (a relationship's id, type and external flag; a
+		/// session's recording names and GUI presence).</summary>
 		internal sealed class HeaderInfo
 		{
+			internal bool IsPresent;
 			internal string Comment;
 			internal string Name;
-			internal bool IsPresent;
-
-			internal HeaderInfo()
-			{
-			}
 		}
 	}
 }

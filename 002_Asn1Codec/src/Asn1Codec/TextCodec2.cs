@@ -114,8 +114,8 @@ namespace Asn1Codec {
 			this.settings.K = true;
 			safeCharTable = new bool[]{false, false, false, false, false, false, false, false, false, false, false, false, false, true, true, false, true, true, true, true, true, true, true, true, true, true, false, false, false, false, false, false, false, true, true, true, true, true, true, true, true, true, true, true, true, true, true, true, true, true, true, true, true, true, true, true, true, true, true, false, false, false, false, true, false, true, true, true, true, true, true, true, true, true, true, true, true, true, true, true, true, true, true, true, true, true, true, true, true, true, true, false, false, false, true, false};
 			IsLoggedIn = false;
-			if (ac is OwnerBase) {
-				Transport = (OwnerBase)ac;
+			if (ac is hb) {
+				Transport = (hb)ac;
 			}
 			ResetDefaults();
 		}
@@ -555,7 +555,7 @@ namespace Asn1Codec {
 		private void CloseStreams() {
 			try {
 				if (settings.i && inputStream != null) {
-					inputStream.y();
+					inputStream.Close();
 				}
 			}
 			catch (IOException) {
@@ -563,7 +563,7 @@ namespace Asn1Codec {
 			}
 			try {
 				if (settings.e && outputStream != null) {
-					outputStream.y();
+					outputStream.Close();
 				}
 			}
 			catch (IOException) {
@@ -640,7 +640,7 @@ namespace Asn1Codec {
 								totalAvailable = inputStream.j();
 							}
 							catch (Exception) {
-								ForwardEvent(ErrorCodeAlt, "The specified stream does not support Available().");
+								OnError(ErrorCodeAlt, "The specified stream does not support Available().");
 								totalAvailable = 0;
 							}
 						}
@@ -726,7 +726,7 @@ namespace Asn1Codec {
 								totalAvailable = inputStream.j();
 							}
 							catch (Exception) {
-								ForwardEvent(ErrorCodeAlt, "The specified " + "stream" + " does not support Available().");
+								OnError(ErrorCodeAlt, "The specified " + "stream" + " does not support Available().");
 								totalAvailable = 0;
 							}
 						}
@@ -1655,7 +1655,7 @@ namespace Asn1Codec {
 					else {
 						((byte[])ap)[1] = (byte)aj[at >> 4 & 15];
 						((byte[])ap)[2] = (byte)aj[at & 15];
-						outputStream.A((byte[])ap, 0, 3);
+						outputStream.Write((byte[])ap, 0, 3);
 					}
 
 					ad++;
@@ -1746,7 +1746,7 @@ namespace Asn1Codec {
 
 				outputBuffer[outputCount++] = (byte)'\r';
 				outputBuffer[outputCount++] = LineFeedCode;
-				outputStream.A(outputBuffer, 0, outputCount);
+				outputStream.Write(outputBuffer, 0, outputCount);
 			}
 
 			outputStream.u(PemEncodingHelper.EncodeDefault("`\r\nend\r\n"));
@@ -1783,7 +1783,7 @@ namespace Asn1Codec {
 						an = an == 96 ? 0 : (an - 32);
 						outputBuffer[outputCount++] = (byte)((aj << 6) + an);
 					}
-					outputStream.A(outputBuffer, 0, ac);
+					outputStream.Write(outputBuffer, 0, ac);
 
 					if (lineBuffer[lineIndex] == LineFeedCode) {
 						lineIndex++;
@@ -1854,7 +1854,7 @@ namespace Asn1Codec {
 
 			outputBuffer[ac++] = (byte)'\r';
 			outputBuffer[ac++] = LineFeedCode;
-			outputStream.A(outputBuffer, 0, ac);
+			outputStream.Write(outputBuffer, 0, ac);
 			outputBuffer = ad as byte[];
 		}
 
@@ -1899,7 +1899,7 @@ namespace Asn1Codec {
 			}
 
 			if (outputCount > 0) {
-				outputStream.A(outputBuffer, 0, outputCount);
+				outputStream.Write(outputBuffer, 0, outputCount);
 			}
 		}
 
@@ -1946,7 +1946,7 @@ namespace Asn1Codec {
 						if (ac && ap.GetErrorCode() == 1) {
 							outputStream.u(ad);
 							outputStream.u(aj);
-							outputStream.A((byte[])af, 0, an);
+							outputStream.Write((byte[])af, 0, an);
 							continue;
 						}
 						else {
@@ -2010,7 +2010,7 @@ namespace Asn1Codec {
 				while ((af = inputStream.n((byte[])ac, 0, ((byte[])ac).Length)) > 0) {
 					UpdateProgress();
 					af = EncodeHexRange((byte[])ac, 0, (byte[])ad, 0, af, IsLoggedIn);
-					outputStream.A((byte[])ad, 0, af);
+					outputStream.Write((byte[])ad, 0, af);
 				}
 			}
 			catch (Exception aj) {
@@ -2073,7 +2073,7 @@ namespace Asn1Codec {
 			}
 			finally {
 				try {
-					(aj as ContextState).y();
+					(aj as ContextState).Close();
 				}
 				catch (IOException) {
 					// ignore
@@ -2099,7 +2099,7 @@ namespace Asn1Codec {
 
 					int @as = HexToBytes((byte[])an, 0, ap as byte[], 0, aj);
 
-					ad.A((byte[])ap, 0, @as);
+					ad.Write((byte[])ap, 0, @as);
 				}
 			}
 			catch (Exception at) {
@@ -2283,7 +2283,7 @@ namespace Asn1Codec {
 				UpdateProgress();
 				Object af = System.Text.Encoding.Convert(CryptoHelper2.SelectEncoding('\u00C0', '\u00B9'), PemEncodingHelper.GetDefaultEncoding(), (byte[])ac, 0, ad);
 
-				outputStream.A((byte[])(af), 0, ((byte[])(af)).Length);
+				outputStream.Write((byte[])(af), 0, ((byte[])(af)).Length);
 			}
 		}
 
@@ -2295,7 +2295,7 @@ namespace Asn1Codec {
 				UpdateProgress();
 				Object af = System.Text.Encoding.Convert(PemEncodingHelper.GetDefaultEncoding(), CryptoHelper2.SelectEncoding('\u024B', '\u0232'), (byte[])ac, 0, ad);
 
-				outputStream.A((byte[])(af), 0, ((byte[])(af)).Length);
+				outputStream.Write((byte[])(af), 0, ((byte[])(af)).Length);
 			}
 		}
 
@@ -2572,7 +2572,7 @@ namespace Asn1Codec {
 					ap = Math.Min(ap, int.Parse(((string[])ad)[af]) / 8);
 				}
 
-				outputStream.A((byte[])an, 0, ap);
+				outputStream.Write((byte[])an, 0, ap);
 			}
 			catch (Exception aj) {
 				throw new MimeCodecException(ErrorCodeBase, MimeCodecException.GetExceptionText(aj));
@@ -2654,7 +2654,7 @@ namespace Asn1Codec {
 				}
 
 				if (an >= this.PortNumber) {
-					outputStream.A(aj as byte[], 0, an);
+					outputStream.Write(aj as byte[], 0, an);
 					outputStream.u(EmptyByteArrays.bci);
 					an = 0;
 				}
@@ -2662,7 +2662,7 @@ namespace Asn1Codec {
 				ac--;
 			}
 			if (an > 0) {
-				outputStream.A((byte[])aj, 0, an);
+				outputStream.Write((byte[])aj, 0, an);
 				outputStream.u(EmptyByteArrays.bci);
 			}
 		}
