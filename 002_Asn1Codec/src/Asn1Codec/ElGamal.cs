@@ -1047,7 +1047,7 @@ namespace Asn1Codec {
         
         public override void GenerateIV() {
             // The IV length is the feedback size in bytes, 64 / 8 = 8, matching the block.
-            this.y(CryptoHelper3.GenerateRandomBytes(FeedbackSizeValue / 8));
+            this.SetIV(CryptoHelper3.GenerateRandomBytes(FeedbackSizeValue / 8));
         }
 
         /// <summary>
