@@ -2,8 +2,8 @@ namespace Asn1Codec
 {
 	internal partial class InflaterInputStream
 	{
-		/// <summary>Two texts and a flag, as their holder reads them (a relationship's id, type and external flag; a
-		/// session's recording names and GUI presence).</summary>
+		/// <summary>Two texts and a flag for their holder: a relationship's id, type and external flag; a session's
+		/// culture names and GUI presence.</summary>
 		internal sealed class HeaderInfo
 		{
 			internal bool IsPresent;
