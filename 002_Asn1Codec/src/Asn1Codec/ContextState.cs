@@ -10,5 +10,11 @@ namespace Asn1Codec
         public ContextState() : base(new MemoryStream())
         {
         }
+
+        /// <summary>Empties the output, so that it collects anew (a codec reuses one for each part it decodes).</summary>
+        public new void i()
+        {
+            this.o.SetLength(0);
+        }
     }
 }
