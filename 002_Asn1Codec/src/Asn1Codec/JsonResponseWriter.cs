@@ -22,6 +22,7 @@ namespace Asn1Codec {
       {
         MelmeTro.Formatters.sysdatetime.M<System.Collections.ArrayList>(names, '̋', 782);
       }
+      var written = false;
       for (var index = 0; index < names.GetCount(); index++)
       {
         var name = (string)names.GetAt(index);
@@ -30,10 +31,11 @@ namespace Asn1Codec {
         {
           continue;
         }
-        if (index != 0)
+        if (written)
         {
           output.Append(",");
         }
+        written = true;
         output.Append(string.Format("\"{0}\":", this.Escape(name)));
         var values = node.nE(name, true) as ObjectStack2;
         if (values.GetCount() == 1)
@@ -99,9 +101,9 @@ namespace Asn1Codec {
       this.output.Append(string.Format("{0}{{", this.prefix));
       this.output.Append(string.Format("\"{0}\":\"{1}\",", this.Escape("mirorel:ecode"), this.Escape(ExceptionText.e<MIRORELException>(error, '\n', 93))));
       this.output.Append(string.Format("\"{0}\":\"{1}\"", this.Escape("mirorel:emessage"), this.Escape(IdentifierFormatter.GetExceptionMessage<MIRORELException>(error, 'Ǹ', 510))));
-      if (!Utilities2.IsEmpty(ExceptionText.e<MIRORELException>(error, 'ȼ', 612)))
+      if (!Utilities2.IsEmpty(error.GetDetails()))
       {
-        this.output.Append(string.Format(",\"{0}\":\"{1}\"", this.Escape("mirorel:edetails"), this.Escape(ExceptionText.e<MIRORELException>(error, 'Ĵ', 364))));
+        this.output.Append(string.Format(",\"{0}\":\"{1}\"", this.Escape("mirorel:edetails"), this.Escape(error.GetDetails())));
       }
       this.output.Append("}");
       this.Flush(request);
