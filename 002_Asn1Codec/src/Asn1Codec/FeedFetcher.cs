@@ -12,7 +12,7 @@ namespace Asn1Codec
   /// Fetches a remote feed over HTTP, applies connection, proxy or firewall settings, and parses
   /// the response into the context. The callback methods below are left empty.
   /// </summary>
-  internal sealed class FeedFetcher : StoreBase, Tm, AlertSinkBase
+  internal sealed class FeedFetcher : StoreBase, IHttpEventSink, AlertSinkBase
   {
     void StoreBase.Load(string text) { this.SetSourceText(text); }
     void StoreBase.Execute(RequestContext context, bool flag) { this.Fetch(context, flag); }
@@ -241,7 +241,7 @@ namespace Asn1Codec
             client.hO(proxy);
           }
         }
-        ((EmptyByteArrays)client).P("useragent=MelmeTro - http://www.feedserver.example");
+        ((EmptyByteArrays)client).ReadProperty("useragent=MelmeTro - http://www.feedserver.example");
         client.iw(1);
         client.nk(4032);
         var type = context.output.Referer;
@@ -271,12 +271,12 @@ namespace Asn1Codec
         {
           client.U(url);
         }
-        client.bcp.v("UTF-8");
-        // A non-empty value from bcp.i() means the response is decoded to text before parsing.
+        client.SetCharset("UTF-8");
+        // A non-empty charset means the response is decoded to text before parsing.
         // Otherwise the raw bytes are parsed.
-        if (!MelmeTro.unauth_rst.StringsEqual<string, string>(client.bcp.i(), "", 147, 238))
+        if (!MelmeTro.unauth_rst.StringsEqual<string, string>(client.GetCharset(), "", 147, 238))
         {
-          parser.ParseText(client.bcp.P(client.Yp()));
+          parser.ParseText(client.Buffer.GetChars(client.Yp()));
         }
         else
         {
@@ -308,39 +308,39 @@ namespace Asn1Codec
     /// <summary>
     /// The client's event callbacks are intentionally empty; their notifications are ignored.
     /// </summary>
-    public void nG(int code, string text)
+    public void OnConnected(int code, string text)
     {
     }
 
-    public void V(string text, int code, string value)
+    public void OnConnectionStatus(string text, int code, string value)
     {
     }
 
-    public void nn(int code, string text)
+    public void OnDisconnected(int code, string text)
     {
     }
 
-    public void uD(int code)
+    public void OnEndTransfer(int code)
     {
     }
 
-    public void nA(int code, string text)
+    public void OnError(int code, string text)
     {
     }
 
-    public void nj(string name, string value)
+    public void OnHeader(string name, string value)
     {
     }
 
-    public void b(int code, string text, string value)
+    public void OnLog(int code, string text, string value)
     {
     }
 
-    public void nu(string text, bool[] result)
+    public void OnRedirect(string text, bool[] result)
     {
     }
 
-    public void n(string first, string second, string third, string fourth, string fifth, bool flag)
+    public void OnSetCookie(string first, string second, string third, string fourth, string fifth, bool flag)
     {
     }
 
@@ -352,15 +352,15 @@ namespace Asn1Codec
     {
     }
 
-    public void uf(int code)
+    public void OnStartTransfer(int code)
     {
     }
 
-    public void k(string text, int code, string value)
+    public void OnStatus(string text, int code, string value)
     {
     }
 
-    public void q(int code, long position, int length, byte[] data)
+    public void OnTransfer(int code, long position, int length, byte[] data)
     {
     }
 

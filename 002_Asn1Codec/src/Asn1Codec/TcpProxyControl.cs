@@ -162,7 +162,7 @@ namespace Asn1Codec
 		private bool allowWeakDhKeys;
 		private bool sslUseDefaultCredentials;
 		private bool includeCertChain;
-		private Ty eventSink;
+		private ISocketEventSink eventSink;
 		private bool proxyAuthEnabled;
 		private bool processingChunks;
 		private string errorEncoding;
@@ -389,9 +389,9 @@ namespace Asn1Codec
 		/// Sets an event sink.</summary> 
 		public virtual void SetEventSink(object ac)
 		{
-			if (ac is Ty)
+			if (ac is ISocketEventSink)
 			{
-				eventSink = (Ty)ac;
+				eventSink = (ISocketEventSink)ac;
 			}
 			if (ac is AlertSinkBase) 
 			{
@@ -1767,6 +1767,21 @@ namespace Asn1Codec
 		{
 			bool ac = false;
 			return ac;
+		}
+
+		void ISocketEvents.SetSslCertPresent(bool ac)
+		{
+			OnSslOptionChanged(ac);
+		}
+
+		bool ISocketEvents.IsSslActive()
+		{
+			return IsFirewallEnabled();
+		}
+
+		bool ISocketEvents.IsSslNegotiated()
+		{
+			return IsConnected3();
 		}
 
 		public Certificate GetServerCertificate()
@@ -4864,7 +4879,7 @@ namespace Asn1Codec
 		{
 			if (eventSink != null)
 			{
-				eventSink.I(ac, ad);
+				eventSink.OnConnected(ac, ad);
 			}
 		}
 
@@ -4872,7 +4887,7 @@ namespace Asn1Codec
 		{
 			if (eventSink != null)
 			{
-				eventSink.l(ac, ad, af);
+				eventSink.OnConnectionStatus(ac, ad, af);
 			}
 		}
 
@@ -4880,7 +4895,7 @@ namespace Asn1Codec
 		{
 			if (eventSink != null)
 			{
-				eventSink.E(ac, ad);
+				eventSink.OnDataIn(ac, ad);
 			}
 		}
 
@@ -4888,11 +4903,16 @@ namespace Asn1Codec
 		{
 		}
 
-		public override void RaiseErrorCode(int ac, string ad)
+		public override void EmitTokenRaw(int ac, string ad)
+		{
+			RaiseErrorCode(ac, ad);
+		}
+
+		public virtual void RaiseErrorCode(int ac, string ad)
 		{
 			if (eventSink != null)
 			{
-				eventSink.c(ac, ad);
+				eventSink.OnError(ac, ad);
 			}
 		}
 
@@ -4900,7 +4920,7 @@ namespace Asn1Codec
 		{
 			if (eventSink != null)
 			{
-				eventSink.q();
+				eventSink.OnReadyToSend();
 			}
 		}
 
@@ -4908,7 +4928,7 @@ namespace Asn1Codec
 		{
 			if (eventSink != null)
 			{
-				eventSink.A(ac, ad);
+				eventSink.OnDisconnected(ac, ad);
 			}
 		}
 		

@@ -663,7 +663,7 @@ namespace Asn1Codec
 		}
 	}
 
-	internal sealed class TableInfo2
+	internal sealed partial class TableInfo2
 	{
 		private byte[] data;
 
@@ -891,18 +891,6 @@ namespace Asn1Codec
 			return queue.Count;
 		}
 
-		internal sealed class ColumnFlags
-		{
-			internal int Level;
-
-			internal bool IsRequired;
-
-			internal bool IsHidden;
-
-			internal long MinValue;
-
-			internal long MaxValue;
-		}
 	}
 
 	internal sealed partial class HashComputer
