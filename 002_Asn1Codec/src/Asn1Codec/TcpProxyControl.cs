@@ -166,6 +166,18 @@ namespace Asn1Codec
 		private bool proxyAuthEnabled;
 		private bool processingChunks;
 		private string errorEncoding;
+		protected internal int remotePort;
+		protected internal int bufferSize;
+		protected internal int connectMode;
+		protected internal int firewallStartMode;
+		protected internal int connectionTimeout;
+		protected internal int connectTimeoutTicks;
+		protected internal long connectTimeoutSet;
+		protected internal int readCount;
+		protected internal int chunkSize;
+		protected internal int chunkBytesRead;
+		protected internal bool useNtlmV2Flag;
+		protected internal bool noLmResponseNtlmV1;
 
 
 		/// <summary> 
@@ -377,10 +389,10 @@ namespace Asn1Codec
 
 		public void NotifySettings(object ac) 
 		{
-			((EmptyByteArrays)this).Y(ac);
+			((EmptyByteArrays)this).SetSyncRoot(ac);
 			if (Transport2 != null && Transport2 is EmptyByteArrays)
 			{
-				((EmptyByteArrays)(object)Transport2).Y(ac);
+				((EmptyByteArrays)(object)Transport2).SetSyncRoot(ac);
 			}
 		}
 
@@ -409,7 +421,7 @@ namespace Asn1Codec
 
 		public override void CheckInterrupt(bool ac)
 		{
-			if (ac && !disposed) 
+			if (ac && !SkipValidation) 
 			{
 				try 
 				{
@@ -1408,8 +1420,8 @@ namespace Asn1Codec
 				if (TimeoutCounter > 0 && LastActivityTime > 0L && IsConnected3())
 				{
 					// Time left before the idle limit: last activity + TimeoutCounter ×
-					// StallTimeoutMs − now. At zero or below the connection is closed.
-					long ad = LastActivityTime + TimeoutCounter * StallTimeoutMs - Clock.F();
+					// TimeoutInMilliseconds − now. At zero or below the connection is closed.
+					long ad = LastActivityTime + TimeoutCounter * TimeoutInMilliseconds - Clock.F();
 					if (ad <= 0L)
 					{
 						ConnectInternal(false, false);
@@ -1422,7 +1434,7 @@ namespace Asn1Codec
 				// fire on that thread.
 				if ((object)ArrayCopyHelper.T() == (object)WorkerThread)
 				{
-					lock (syncRoot)
+					lock (SyncRoot)
 					{
 						this.Transport2.PumpAll();
 					}
@@ -1451,7 +1463,7 @@ namespace Asn1Codec
 
 		public void SetSingleLineMode(bool ac)
 		{
-			lock (syncRoot)
+			lock (SyncRoot)
 			{
 				this.singleLineMode = ac;
 				// Single-line mode pauses receiving when sending is enabled. The framing is pushed
@@ -1470,7 +1482,7 @@ namespace Asn1Codec
 
 		public void SetFirewallListener(bool ac)
 		{
-			lock (syncRoot)
+			lock (SyncRoot)
 			{
 				if (connectionState == 0 || connectionState == 3)
 				{
@@ -1549,7 +1561,7 @@ namespace Asn1Codec
 
 		public void SetFirewallStartMode(int ac)
 		{
-			lock (syncRoot)
+			lock (SyncRoot)
 			{
 				if (connectionState == 1 || connectionState == 2)
 				{
@@ -1649,7 +1661,7 @@ namespace Asn1Codec
 
 		internal void StartSslWithTimeout(int ac)
 		{
-			lock (syncRoot)
+			lock (SyncRoot)
 			{
 				if (!this.IsConnected3()) 
 				{
@@ -1713,7 +1725,7 @@ namespace Asn1Codec
 		/// Sets the provider used when authenticating SSL.</summary>
 		public void SetSslProviderName(string ac)
 		{
-			lock (syncRoot)
+			lock (SyncRoot)
 			{
 				// "Internal" selects the built-in provider and leaves the stored provider name
 				// unchanged.
@@ -1876,7 +1888,7 @@ namespace Asn1Codec
 		/// </summary>
 		public virtual void SetSocket(Socket ac)
 		{
-			lock (syncRoot)
+			lock (SyncRoot)
 			{
 				if (connectionState != 0)
 				{
@@ -1909,7 +1921,7 @@ namespace Asn1Codec
 		/// </summary> 
 		public string ReceiveLine()
 		{
-			lock (syncRoot)
+			lock (SyncRoot)
 			{
 				if (connectionState != 2)
 				{
@@ -1922,7 +1934,7 @@ namespace Asn1Codec
 				}
 				finally
 				{
-					if (isLoggingOn) 
+					if (SynchronizeEvents) 
 					{ 
 						CloseIfNotLogging();
 					}
@@ -1955,7 +1967,7 @@ namespace Asn1Codec
 			responseEncoding = ad;
 			responseLine = null;
 			lineBuffer.Clear();
-			lineBuffer.SetEncoding(dataCodec.t());
+			lineBuffer.SetEncoding(Buffer.UnixTimeSeconds());
 			SetReceiveEnabled(true);
 			// Waits until OnDataReceived supplies a reply; a close without a recorded error
 			// reports 32000.
@@ -1963,7 +1975,7 @@ namespace Asn1Codec
 			{
 				if (!IsConnected3()) 
 				{
-					throw lastError == null ? new MimeCodecException(ConnectionClosedCode, "Connection closed.") : lastError;
+					throw PendingError == null ? new MimeCodecException(ConnectionClosedCode, "Connection closed.") : PendingError;
 				}
 				WaitRemaining();
 			}
@@ -1982,7 +1994,7 @@ namespace Asn1Codec
 		/// </summary>
 		public void WriteString(string ac)
 		{
-			SendBytes(dataCodec.x(ac + "\r\n"));
+			SendBytes(Buffer.ParseIntOrZero(ac + "\r\n"));
 		}
 
 		public virtual FirewallSettings2 GetFirewallSettings()
@@ -1994,7 +2006,7 @@ namespace Asn1Codec
 
 		public virtual void SetFirewallSettings(FirewallSettings2 ac)
 		{
-			lock (syncRoot)
+			lock (SyncRoot)
 			{
 				if (connectionState == 0 || connectionState == 3)
 				{
@@ -2038,7 +2050,7 @@ namespace Asn1Codec
 		/// </summary> 
 		public void SetPayload(byte[] ac, int ad, int af)
 		{
-			lock (syncRoot)
+			lock (SyncRoot)
 			{
 				if (connectionState == 0 || connectionState == 3)
 				{
@@ -2075,7 +2087,7 @@ namespace Asn1Codec
 		/// </summary> 
 		public virtual void SetLocalHost(string ac)
 		{
-			lock (syncRoot)
+			lock (SyncRoot)
 			{
 				if (connectionState == 0 || connectionState == 3)
 				{
@@ -2095,7 +2107,7 @@ namespace Asn1Codec
 		/// </summary> 
 		public virtual string GetLocalHost()
 		{
-			lock (syncRoot)
+			lock (SyncRoot)
 			{
 				object ac = (connectionState == 2 && localHost.Length > 0) ? localHost : Transport2.GetLocalHost();
 				return Convert.ToString(ac);
@@ -2107,7 +2119,7 @@ namespace Asn1Codec
 		/// </summary> 
 		public virtual void SetLocalPort(int ac)
 		{
-			lock (syncRoot)
+			lock (SyncRoot)
 			{
 				if (connectionState == 0 || connectionState == 3)
 				{
@@ -2127,7 +2139,7 @@ namespace Asn1Codec
 		public virtual int GetLocalPort()
 		{
 			int ac;
-			lock (syncRoot)
+			lock (SyncRoot)
 			{
 				ac = (connectionState == 2 && localPort != 0) ? localPort : Transport2.GetLocalPort();
 			}
@@ -2136,7 +2148,7 @@ namespace Asn1Codec
 
 		public void SetRemoteHost(string ac)
 		{
-			lock (syncRoot)
+			lock (SyncRoot)
 			{
 				if (connectionState == 0 || connectionState == 3)
 				{
@@ -2179,7 +2191,7 @@ namespace Asn1Codec
 
 		public void SetRemotePort(int ac)
 		{
-			lock (syncRoot)
+			lock (SyncRoot)
 			{
 				if (connectionState == 0 || connectionState == 3)
 				{
@@ -2207,7 +2219,7 @@ namespace Asn1Codec
 		
 		public void Connect(bool ac)
 		{
-			lock (syncRoot)
+			lock (SyncRoot)
 			{
 				// ad selects a blocking connect when any timeout applies. ae is true only when
 				// this call starts the timer, so only it clears the timer in finally.
@@ -2241,7 +2253,7 @@ namespace Asn1Codec
 					if (ae)
 					{
 						connectTimeoutSet = 0L;
-						if (isLoggingOn)
+						if (SynchronizeEvents)
 						{
 							CloseIfNotLogging();
 						}
@@ -2542,7 +2554,7 @@ namespace Asn1Codec
 
 		public void SetReceiveEnabled(bool ac)
 		{
-			lock (syncRoot)
+			lock (SyncRoot)
 			{
 				receiveEnabled = ac;
 				if (connectionState == 2)
@@ -2563,7 +2575,7 @@ namespace Asn1Codec
 		/// </summary>
 		public void SetSslPayload(byte[] ac)
 		{
-			lock (syncRoot)
+			lock (SyncRoot)
 			{
 				base.ReceiveBuffer = PemEncodingHelper.CloneBytes(ac);
 				if (connectionState == 2)
@@ -2576,7 +2588,7 @@ namespace Asn1Codec
 		public void SetLineMode(byte[] ac, int ad, bool af)
 		{
 			bool ag;
-			lock (syncRoot)
+			lock (SyncRoot)
 			{
 				// Receiving is paused while framing changes, so no data is split under
 				// half-applied settings. The previous receive state is restored afterwards.
@@ -2649,7 +2661,7 @@ namespace Asn1Codec
 					int local36 = -1;
 					while ((local36 = ac.n(ai, 0, ai.Length)) > 0)
 					{
-						lock (syncRoot)
+						lock (SyncRoot)
 						{
 							SendRangeChunked(ai, 0, local36, 1);
 							if (readingFile)
@@ -2664,7 +2676,7 @@ namespace Asn1Codec
 					if (ae)
 					{
 						connectTimeoutSet = 0L;
-						if (isLoggingOn)
+						if (SynchronizeEvents)
 						{
 							CloseIfNotLogging();
 						}
@@ -2740,7 +2752,7 @@ namespace Asn1Codec
 			// A null buffer or a zero length sends nothing and raises no error.
 			if (ac != null && af != 0)
 			{
-				lock (syncRoot)
+				lock (SyncRoot)
 				{
 					if (connectionState == 2)
 					{
@@ -2758,7 +2770,7 @@ namespace Asn1Codec
 							if (ag)
 							{
 								connectTimeoutSet = 0L;
-								if (isLoggingOn)
+								if (SynchronizeEvents)
 								{
 									CloseIfNotLogging();
 								}
@@ -2780,7 +2792,7 @@ namespace Asn1Codec
 
 		internal void SendChunked(byte[] ac, int ad, int af, int aj, int an)
 		{
-			lock (syncRoot)
+			lock (SyncRoot)
 			{
 				while (af > 0)
 				{
@@ -2811,7 +2823,7 @@ namespace Asn1Codec
 		public int GetReadCount()
 		{
 			int ac;
-			lock (syncRoot)
+			lock (SyncRoot)
 			{
 				if (connectionState != 2)
 				{
@@ -2837,7 +2849,7 @@ namespace Asn1Codec
 
 		public void SetBufferSize(int ac)
 		{
-			lock (syncRoot)
+			lock (SyncRoot)
 			{
 				bufferSize = ac;
 				Transport2.SetMaxBufferLength(ac);
@@ -2852,7 +2864,7 @@ namespace Asn1Codec
 
 		public void SetChunkSize(int ac)
 		{
-			lock (syncRoot)
+			lock (SyncRoot)
 			{
 				chunkSize = ac;
 				// Changing the size flushes data already buffered under the old size, unless a
@@ -2878,7 +2890,7 @@ namespace Asn1Codec
 
 		public void SetUseHttpPolicyMethod(bool ac)
 		{
-			lock (syncRoot)
+			lock (SyncRoot)
 			{
 				Transport2.SetAutoReset(ac);
 			}
@@ -2886,7 +2898,7 @@ namespace Asn1Codec
 
 		public void SetLinger(bool ac)
 		{
-			lock (syncRoot)
+			lock (SyncRoot)
 			{
 				Transport2.SetLingerEnabled(ac);
 			}
@@ -2900,7 +2912,7 @@ namespace Asn1Codec
 
 		public void SetLingerTime(int ac)
 		{
-			lock (syncRoot)
+			lock (SyncRoot)
 			{
 				Transport2.SetLingerTime(ac);
 			}
@@ -2914,7 +2926,7 @@ namespace Asn1Codec
 
 		public void SetAllowWeakDhKeys(bool ac)
 		{
-			lock (syncRoot)
+			lock (SyncRoot)
 			{
 				Transport2.SetOutOfBandInline(ac);
 			}
@@ -2928,7 +2940,7 @@ namespace Asn1Codec
 
 		public void SetTcpNoDelay(bool ac)
 		{
-			lock (syncRoot)
+			lock (SyncRoot)
 			{
 				Transport2.SetDebug(ac);
 			}
@@ -2942,7 +2954,7 @@ namespace Asn1Codec
 
 		public void SetTcpKeepAlive(bool ac)
 		{
-			lock (syncRoot)
+			lock (SyncRoot)
 			{
 				Transport2.SetKeepAlive(ac);
 			}
@@ -2956,7 +2968,7 @@ namespace Asn1Codec
 
 		public void SetKeepAliveTime(int ac)
 		{
-			lock (syncRoot)
+			lock (SyncRoot)
 			{
 				Transport2.SetKeepAliveTime(ac);
 			}
@@ -2970,7 +2982,7 @@ namespace Asn1Codec
 
 		public void SetKeepAliveInterval(int ac)
 		{
-			lock (syncRoot)
+			lock (SyncRoot)
 			{
 				Transport2.SetKeepAliveInterval(ac);
 			}
@@ -2984,7 +2996,7 @@ namespace Asn1Codec
 
 		public virtual void SetInBufferSize(int ac)
 		{
-			lock (syncRoot)
+			lock (SyncRoot)
 			{
 				Transport2.SetRecvBufferSize(ac);
 			}
@@ -2998,7 +3010,7 @@ namespace Asn1Codec
 
 		public virtual void SetOutBufferSize(int ac)
 		{
-			lock (syncRoot)
+			lock (SyncRoot)
 			{
 				Transport2.SetSendBufferSize(ac);
 			}
@@ -3012,7 +3024,7 @@ namespace Asn1Codec
 
 		internal void SetMaxTransferRate(long ac)
 		{
-			lock (syncRoot)
+			lock (SyncRoot)
 			{
 				Transport2.SetTimeoutTicks(ac);
 			}
@@ -4136,7 +4148,7 @@ namespace Asn1Codec
 		internal void OnDataReceived(byte[] ac, bool ad)
 		{
 			// Once an error has been recorded, further incoming data is ignored.
-			if (this.lastError != null)
+			if (this.PendingError != null)
 			{
 				return;
 			}
@@ -4204,7 +4216,7 @@ namespace Asn1Codec
 						// replaced, or the control is disconnecting.
 						while (ld1 == Transport2.GetSocket() && connectionState != 3)
 						{
-							ArrayCopyHelper.B(syncRoot, 100);
+							ArrayCopyHelper.B(SyncRoot, 100);
 							if (connectionState == 2)
 							{
 								OnDataReceived(ac, ad);
@@ -4276,11 +4288,11 @@ namespace Asn1Codec
 			connectionPhase = 0;
 			if (connectionState == 1)
 			{
-				OnDisconnect(lastError == null ? new MimeCodecException(ConnectionClosedCode, "Could not establish connection.") : lastError);
+				OnDisconnect(PendingError == null ? new MimeCodecException(ConnectionClosedCode, "Could not establish connection.") : PendingError);
 			}
 			else if (connectionState != 0)
 			{
-				OnRemoteDisconnect(lastError);
+				OnRemoteDisconnect(PendingError);
 			}
 			if (firewallSettings != null)
 			{
@@ -4292,7 +4304,7 @@ namespace Asn1Codec
 		{
 			if (connectionState == 2)
 			{
-				v(ac);
+				SetLastError(ac);
 			}
 		}
 
@@ -4322,7 +4334,7 @@ namespace Asn1Codec
 		{
 			bool ad;
 
-			lock (syncRoot)
+			lock (SyncRoot)
 			{
 				ad = base.i();
 
@@ -4389,17 +4401,17 @@ namespace Asn1Codec
 							if (!ad)
 							{
 								SslConnection ap = (SslConnection)dk9;
-								if (((EmptyByteArrays)ap).e() != null)
+								if (((EmptyByteArrays)ap).GetError() != null)
 								{
-									throw ((EmptyByteArrays)ap).e();
+									throw ((EmptyByteArrays)ap).GetError();
 								}
 							}
 							else
 							{
 								HandshakeSession @as = (HandshakeSession)dk9;
-								if (@as.lastError != null)
+								if (@as.PendingError != null)
 								{
-									throw @as.lastError;
+									throw @as.PendingError;
 								}
 							}
 							throw new MimeCodecException(ConnectionClosedCode, "Remote host disconnected during SSL negotiation.");
@@ -4490,13 +4502,13 @@ namespace Asn1Codec
 					RestoreReceiveSettings();
 					OnDisconnect(null);
 					Transport2.SetReadEnabled(receiveEnabled);
-					ArrayCopyHelper.N(syncRoot);
+					ArrayCopyHelper.N(SyncRoot);
 				}
 			}
 			catch (Exception oe)
 			{
 				c(oe);
-				OnDisconnect(((EmptyByteArrays)this).e());
+				OnDisconnect(((EmptyByteArrays)this).GetError());
 				try
 				{
 					Transport2.ConnectCore(false, false);
@@ -4509,11 +4521,11 @@ namespace Asn1Codec
 
 		internal void WaitForDispatcher()
 		{
-			ArrayCopyHelper.N(syncRoot);
+			ArrayCopyHelper.N(SyncRoot);
 			// Polls in 20 ms steps until posted events have run or an error is recorded.
-			while (lastError == null && !dispatcher.IsIdle())
+			while (PendingError == null && !dispatcher.IsIdle())
 			{
-				ArrayCopyHelper.B(syncRoot, 20);
+				ArrayCopyHelper.B(SyncRoot, 20);
 			}
 		}
 
@@ -4555,7 +4567,7 @@ namespace Asn1Codec
 
 		public override void Interrupt()
 		{
-			lock (syncRoot)
+			lock (SyncRoot)
 			{
 				try
 				{
@@ -4667,7 +4679,7 @@ namespace Asn1Codec
 			{
 				if (ex == null)
 				{
-					RaiseStatus("SSL handshake complete.", lastError);
+					RaiseStatus("SSL handshake complete.", PendingError);
 					if (Transport2.GetHandler() != null)
 					{
 						object bh = Transport2.GetHandler().GetClientCertificate();
@@ -4687,7 +4699,7 @@ namespace Asn1Codec
 				else
 				{
 					c(ex);
-					RaiseStatus("SSL connection broken.", lastError);
+					RaiseStatus("SSL connection broken.", PendingError);
 					try
 					{
 						ConnectInternal(false, false);
@@ -4721,11 +4733,11 @@ namespace Asn1Codec
 				if (ex != null)
 				{
 					c(ex);
-					RaiseStatus("SSL connection broken.", lastError);
+					RaiseStatus("SSL connection broken.", PendingError);
 				}
 				else
 				{
-					RaiseStatus("SSL handshake complete.", lastError);
+					RaiseStatus("SSL handshake complete.", PendingError);
 				}
 				FinishSslShutdown(ex, ad, af, false);
 			}
@@ -4741,18 +4753,18 @@ namespace Asn1Codec
 			if (ex != null)
 			{
 				c(ex);
-				RaiseStatus("SSL connection broken.", lastError);
+				RaiseStatus("SSL connection broken.", PendingError);
 			}
 			else
 			{
-				RaiseStatus("SSL handshake complete.", lastError);
+				RaiseStatus("SSL handshake complete.", PendingError);
 			}
 			FinishSslShutdown(ex, ad, af, true);
 		}
 
 		internal void FinishSslShutdown(MimeCodecException ex, object ad, object af, bool er2)
 		{
-			if (lastError == null)
+			if (PendingError == null)
 			{
 				Transport2.SetEstablished(true);
 				Transport2.OnReady();
@@ -4768,7 +4780,7 @@ namespace Asn1Codec
 				}
 			}
 
-			if (lastError == null)
+			if (PendingError == null)
 			{
 				Transport2.SetEstablished(true);
 				Transport2.OnReady();
