@@ -5,7 +5,7 @@ namespace Asn1Codec {
 	/// <summary>
 	/// Runs a CHECK CACHE statement through a CacheChecker bound to this connection.
 	/// </summary>
-	internal sealed class CheckCacheCommand : BaseDataStatement {
+	internal sealed partial class CheckCacheCommand : BaseDataStatement {
 		protected internal override IResultSet CreateResultSet() {
 			CacheChecker checker;
 			object result;

@@ -124,7 +124,7 @@ namespace Asn1Codec
     /*! @class ProxyShake
      *  @brief The SHAKE256 extendable-output function.
      */
-    internal sealed class ProxyShake : ShakeBase
+    internal sealed partial class ProxyShake : ShakeBase
     {
         /*! @fn ProxyShake()
          *  @brief This is the standard SHAKE256 object constructor.
@@ -134,15 +134,6 @@ namespace Asn1Codec
             HashSizeValue = 512;
             BlockSize = 136;
             OutputBits = 256;
-        }
-
-        internal static void ResolveProxy<T0>(T0 c, ref string d, ref int e, short f, char j)
-            where T0 : class
-        {
-            // The proxy lookup runs only when f XOR j equals 117; otherwise d and e keep their
-            // values.
-            if ((f ^ j) == 117)
-                nsoftware.Sys.Internal.Public.CFLib.GetMacProxy((string)(object)c, ref d, ref e);
         }
     }
 

@@ -3366,8 +3366,8 @@ namespace Asn1Codec
 						Transport2.SetQueueBusy(false);
 						Transport2.SetPendingBuffer(EmptyByteArrays.bcg);
 					}
-					string ak = HeaderReader.GetName(ae);
-					string al = HeaderReader.GetValue(ae);
+					string ak = HeaderCollection.GetHeaderName(ae);
+					string al = HeaderCollection.GetHeaderValue(ae);
 					if (ByteConverter.EqualsOrdinalIgnoreCase(ak, "Content-Length"))
 					{
 						contentLength = int.Parse(al.Trim());
@@ -3511,8 +3511,8 @@ namespace Asn1Codec
 				case 2: // Headers of the challenge
 				{
 					ae = lineBuffer.DecodeAll();
-					string ak = HeaderReader.GetName(ae);
-					string al = HeaderReader.GetValue(ae);
+					string ak = HeaderCollection.GetHeaderName(ae);
+					string al = HeaderCollection.GetHeaderValue(ae);
 					if (ByteConverter.EqualsOrdinalIgnoreCase(ak, "Content-Length"))
 					{
 						contentLength = int.Parse(al.Trim());

@@ -3,7 +3,7 @@ using System.Runtime.InteropServices;
 using System.Security.Cryptography;
 namespace Asn1Codec
 {
-    internal sealed class WideBlockCipher : SymmetricCipherBase
+    internal sealed partial class WideBlockCipher : SymmetricCipherBase
     {
         public WideBlockCipher()
         {
@@ -75,18 +75,6 @@ namespace Asn1Codec
             internal ByteBuilder Settings;
             internal int Flags;
             internal bool IsOwned;
-        }
-        internal sealed class SecureHandleState
-        {
-            internal nsoftware.Sys.Internal.Public.SecHandle Handle;
-            internal bool IsInitialized;
-            internal int Length;
-            internal string Name;
-            internal IntPtr Pointer;
-
-            internal SecureHandleState()
-            {
-            }
         }
     }
 }

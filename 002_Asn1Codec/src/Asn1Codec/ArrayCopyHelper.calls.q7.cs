@@ -1,0 +1,34 @@
+using System.Net;
+using System.Net.Sockets;
+
+namespace Asn1Codec
+{
+	internal static partial class ArrayCopyHelper
+	{
+		/// <summary>The address of the socket's remote end.</summary>
+		internal static string U(Socket socket)
+		{
+			return ((IPEndPoint)socket.RemoteEndPoint).Address.ToString();
+		}
+
+		/// <summary>The port of the socket's remote end.</summary>
+		internal static int w(Socket socket)
+		{
+			return ((IPEndPoint)socket.RemoteEndPoint).Port;
+		}
+
+		/// <summary>The first address the host name resolves to, IPv6 or IPv4 as asked.</summary>
+		internal static string d(string host, bool ipv6)
+		{
+			AddressFamily family = ipv6 ? AddressFamily.InterNetworkV6 : AddressFamily.InterNetwork;
+			foreach (IPAddress address in Dns.GetHostAddresses(host))
+			{
+				if (address.AddressFamily == family)
+				{
+					return address.ToString();
+				}
+			}
+			throw new SocketException((int)SocketError.HostNotFound);
+		}
+	}
+}
