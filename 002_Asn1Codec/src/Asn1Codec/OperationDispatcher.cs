@@ -98,13 +98,13 @@ namespace Asn1Codec
                 switch (code)
                 {
                     case OpMessage:
-                        state.Listener.dm(state.Value);
+                        state.Listener.AddCookies(state.Value);
                         break;
                     case OpTransmit:
-                        state.Listener.i(data, state.Label, detail, state.Value, state.Mask);
+                        state.Listener.Authorize(data, state.Label, detail, state.Value, state.Mask);
                         break;
                     case OpInvoke:
-                        state.Listener.g(exception, firstArgument, secondArgument);
+                        state.Listener.OnSslShutdown(exception, firstArgument, secondArgument);
                         break;
                     case OpDispose:
                         state.Listener.OnSslHandshakeComplete(exception);
@@ -113,7 +113,7 @@ namespace Asn1Codec
                         state.Listener.OnDisconnect(exception);
                         break;
                     case OpOpen:
-                        state.Listener.D(address, exception);
+                        state.Listener.RaiseStatus(address, exception);
                         break;
                     case OpClose:
                         state.Listener.OnRemoteDisconnect(exception);

@@ -29,7 +29,7 @@ namespace Asn1Codec
 
         public override void OnReceive(byte[] data, bool last)
         {
-            transport.J.F(data, last);
+            transport.J.OnDataReceived(data, last);
         }
 
         public override void OnFailure(MimeCodecException error)
@@ -39,7 +39,7 @@ namespace Asn1Codec
 
         public override void OnDisconnect()
         {
-            transport.J.AB();
+            transport.J.RaiseConnectedIfReady();
         }
 
         public override void OnWouldBlock()
