@@ -6,7 +6,7 @@ using Asn1Codec;
 
 namespace EvdeFen.Functions
 {
-    public class LDQUARTER : DbFunction
+    public partial class LDQUARTER : DbFunction
     {
         /// <summary>
         /// Takes a date and an optional offset counted in quarters, each being three months.
