@@ -6,7 +6,7 @@ namespace Asn1Codec
     /// <summary>
     /// Statement that tries the cache first and falls back to a live select.
     /// </summary>
-    internal sealed class CachedResultTable : StandardStatement
+    internal sealed partial class CachedResultTable : StandardStatement
     {
         protected internal override IResultSet CreateResultSet()
         {

@@ -4,7 +4,7 @@ using System.Threading;
 
 namespace Asn1Codec
 {
-    internal sealed class EncodingPacketBuffer : PacketBuffer
+    internal sealed partial class EncodingPacketBuffer : PacketBuffer
     {
         internal EncodingPacketBuffer() : base()
         {

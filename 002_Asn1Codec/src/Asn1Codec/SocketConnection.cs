@@ -37,6 +37,12 @@ namespace Asn1Codec {
 		private bool drainRequested = false;
 		private bool queueBusy = false;
 		private int maxBufferLength = 2048;
+		/// <summary>The line end that splits received data; empty passes data on as it comes.</summary>
+		private byte[] bcu;
+		/// <summary>The read cursor: how many bytes a read hands on at most (0: all there are).</summary>
+		private int fP;
+		/// <summary>The CR or LF that ended the last line, -1 when none.</summary>
+		private int ff;
 		protected long idleTicks = 0;
 		protected long lastRateCheck = 0;
 		private TableInfo2.ColumnFlags flags = new TableInfo2.ColumnFlags();

@@ -64,7 +64,7 @@ namespace Asn1Codec
 		/// </summary>
 		public string GetRemoteHost()
 		{
-			lock (ipLock)
+			lock (bcs)
 			{
 				if (socket != null && socket.RemoteEndPoint != null)
 				{
@@ -80,7 +80,7 @@ namespace Asn1Codec
 		/// </summary>
 		public void SetRemoteHost(string value)
 		{
-			lock (ipLock)
+			lock (bcs)
 			{
 				if (socket != null) throw new MimeCodecException(101, "Cannot change the RemoteHost at this time. A connection is in progress.");
 
@@ -108,12 +108,12 @@ namespace Asn1Codec
 				RemoteResolveToken = new object();
 				try
 				{
-					// The lock is held while waiting, so WaitRemaining has to release ipLock for
+					// The lock is held while waiting, so WaitRemaining has to release the lock for
 					// ResolveRemoteHost to get in; it ends the loop by setting RemoteIP or
-					// peer.ResolveError and pulsing.
+					// peer.bcq and pulsing.
 					peer.Reset();
 					ThreadPool.QueueUserWorkItem(resolveRemoteCallback, RemoteResolveToken);
-					while (RemoteIP == null && peer.ResolveError == null)
+					while (RemoteIP == null && peer.bcq == null)
 						peer.WaitRemaining(); // wait for it to be resolved
 				}
 				finally
@@ -130,7 +130,7 @@ namespace Asn1Codec
 		/// </summary>
 		public int GetRemotePort()
 		{
-			lock (ipLock)
+			lock (bcs)
 			{
 				if (socket != null && socket.RemoteEndPoint != null)
 				{
@@ -146,7 +146,7 @@ namespace Asn1Codec
 		/// </summary>
 		public void SetRemotePort(int value)
 		{
-			lock(ipLock)
+			lock (bcs)
 			{
 				if (socket != null) throw new MimeCodecException(100, "Cannot change the RemotePort at this time. A connection is in progress.");
 				RemotePortVar = value;
@@ -158,7 +158,7 @@ namespace Asn1Codec
 		/// </summary>
 		public string GetLocalHost()
 		{
-			lock (ipLock)
+			lock (bcs)
 			{
 				if (socket != null && socket.LocalEndPoint != null)
 				{
@@ -177,7 +177,7 @@ namespace Asn1Codec
 		/// </summary>
 		public void SetLocalHost(string value)
 		{
-			lock (ipLock)
+			lock (bcs)
 			{
 				if (socket != null) throw new MimeCodecException(1119, "Cannot change the LocalHost at this time. A connection is in progress.");
 
@@ -198,7 +198,7 @@ namespace Asn1Codec
 				{
 					peer.Reset();
 					ThreadPool.QueueUserWorkItem(resolveLocalCallback, LocalResolveToken);
-					while (remoteAddress == null && peer.ResolveError == null)
+					while (remoteAddress == null && peer.bcq == null)
 						peer.WaitRemaining(); // wait for it to be resolved
 				}
 				finally
@@ -213,7 +213,7 @@ namespace Asn1Codec
 		/// </summary>
 		public int GetLocalPort()
 		{
-			lock (ipLock)
+			lock (bcs)
 			{
 				if (socket != null && socket.LocalEndPoint != null)
 				{
@@ -229,7 +229,7 @@ namespace Asn1Codec
 		/// </summary>
 		public void SetLocalPort(int value)
 		{
-			lock(ipLock)
+			lock (bcs)
 			{
 				if (socket != null) throw new MimeCodecException(106, "Cannot change the LocalPort at this time. A connection is in progress.");
 				LocalPortVar = value;
@@ -261,7 +261,7 @@ namespace Asn1Codec
 		/// </summary>
 		public int GetReceiveBufferLength()
 		{
-			lock (ipLock) { return buffer.Length; }
+			lock (bcs) { return buffer.Length; }
 		}
 
 		/// <summary>
@@ -269,7 +269,7 @@ namespace Asn1Codec
 		/// </summary>
 		public void ResizeReceiveBuffers(int size)
 		{
-			lock (ipLock)
+			lock (bcs)
 			{
 				if (socket != null && socket.Connected) throw new MimeCodecException(0, "Cannot change the RecvBufferSize at this time. A connection is in progress.");
 
@@ -290,7 +290,7 @@ namespace Asn1Codec
 		/// </summary>
 		public void SetRecvBufferSize(int value)
 		{
-			lock (ipLock)
+			lock (bcs)
 			{
 				if (socket != null && socket.Connected)
 				{
@@ -307,14 +307,14 @@ namespace Asn1Codec
 		/// <summary>
 		/// The size of the available system buffer space for receiving TCP data in bytes.
 		/// </summary>
-		public int GetRecvBufferSize() { lock (ipLock) { return this.RecvBufferSizeVar; } }
+		public int GetRecvBufferSize() { lock (bcs) { return this.RecvBufferSizeVar; } }
 
 		/// <summary>
 		/// The size of the available system buffer space for sending TCP data in bytes.
 		/// </summary>
 		public void SetSendBufferSize(int value)
 		{
-			lock (ipLock)
+			lock (bcs)
 			{
 				if (socket != null && socket.Connected)
 				{
@@ -329,14 +329,14 @@ namespace Asn1Codec
 		/// <summary>
 		/// The size of the available system buffer space for sending TCP data in bytes.
 		/// </summary>
-		public int GetSendBufferSize() { lock (ipLock) { return this.SendBufferSizeVar; } }
+		public int GetSendBufferSize() { lock (bcs) { return this.SendBufferSizeVar; } }
 
 		/// <summary>
 		/// Whether or not to receive OutOfBand data inline through this connection.
 		/// </summary>
 		public void SetOutOfBandInline(bool value)
 		{
-			lock (ipLock)
+			lock (bcs)
 			{
 				// Out-of-band mode is only read or written while a socket is active; outside that
 				// the setter does nothing and the getter returns false.
@@ -355,7 +355,7 @@ namespace Asn1Codec
 		/// </summary>
 		public bool GetOutOfBandInline()
 		{
-			lock (ipLock)
+			lock (bcs)
 			{
 				if (IsWaitingForData())
 					return (int)socket.GetSocketOption(SocketOptionLevel.Socket, SocketOptionName.OutOfBandInline) != 0;
@@ -368,7 +368,7 @@ namespace Asn1Codec
 		/// </summary>
 		public void SetLingerEnabled(bool value)
 		{
-			lock (ipLock)
+			lock (bcs)
 			{
 				if (socket != null && socket.Connected)
 				{
@@ -400,21 +400,21 @@ namespace Asn1Codec
 		/// </summary>
 		public bool GetLingerEnabled()
 		{
-			lock (ipLock) { return LingerOptionEna; }
+			lock (bcs) { return LingerOptionEna; }
 		}
 
 		/// <summary>
 		/// The amount of time to linger for when a disconnect event occurs.
 		/// </summary>
 		public void SetLingerTime(int LingerTime) { LingerTimeVar = LingerTime; SetLingerEnabled(LingerOptionEna); }
-		public int GetLingerTime() { lock (ipLock) { return LingerTimeVar; } }
+		public int GetLingerTime() { lock (bcs) { return LingerTimeVar; } }
 
 		/// <summary>
 		/// Whether or not to send keep alive signals to the server.
 		/// </summary>
 		public void SetKeepAlive(bool value)
 		{
-			lock (ipLock)
+			lock (bcs)
 			{
 				if (socket != null && socket.Connected)
 				{
@@ -446,7 +446,7 @@ namespace Asn1Codec
 		/// </summary>
 		public bool GetKeepAlive()
 		{
-			lock (ipLock)
+			lock (bcs)
 			{
 				return SendKeepAlives;
 			}
@@ -457,7 +457,7 @@ namespace Asn1Codec
 		/// </summary>
 		public void SetKeepAliveTime(int value)
 		{
-			lock(ipLock)
+			lock (bcs)
 			{
 				KeepAliveTimeVar = value;
 				// Any non-zero time or interval switches keep-alives on, and a switch that is
@@ -468,7 +468,7 @@ namespace Asn1Codec
 
 		public int GetKeepAliveTime()
 		{
-			lock(ipLock) { return KeepAliveTimeVar; }
+			lock (bcs) { return KeepAliveTimeVar; }
 		}
 
 		/// <summary>
@@ -476,7 +476,7 @@ namespace Asn1Codec
 		/// </summary>
 		public void SetKeepAliveInterval(int value)
 		{
-			lock (ipLock)
+			lock (bcs)
 			{
 				KeepAliveIntervalVar = value;
 				SetKeepAlive(KeepAliveTimeVar > 0 || value > 0 || SendKeepAlives);
@@ -485,7 +485,7 @@ namespace Asn1Codec
 
 		public int GetKeepAliveInterval()
 		{
-			lock(ipLock) { return KeepAliveIntervalVar; }
+			lock (bcs) { return KeepAliveIntervalVar; }
 		}
 
 		/// <summary>
@@ -493,7 +493,7 @@ namespace Asn1Codec
 		/// </summary>
 		public void SetDebug(bool value)
 		{
-			lock (ipLock)
+			lock (bcs)
 			{
 				if (socket != null && socket.Connected)
 				{
@@ -506,12 +506,12 @@ namespace Asn1Codec
 
 		public bool GetDebug()
 		{
-			lock(ipLock) { return DebugOption; }
+			lock (bcs) { return DebugOption; }
 		}
 
 		public void SetBlockingMode(bool value)
 		{
-			lock (ipLock)
+			lock (bcs)
 			{
 				if (IsWaitingForData())
 					socket.Blocking = value;
@@ -521,7 +521,7 @@ namespace Asn1Codec
 
 		public bool GetBlockingMode()
 		{
-			lock(ipLock)
+			lock (bcs)
 			{
 				if (socket != null) return socket.Connected;
 				return blockingMode;
@@ -560,9 +560,9 @@ namespace Asn1Codec
 				// Data already decoded by the handler is passed on without touching the socket.
 				// Raw socket data goes into pendingBuffer from offset 0 so the handler can decode
 				// it first.
-				if (handler.HasDecodedData())
+				if (handler.HasPendingData())
 				{
-					int n = handler.ReadDecoded(data, offset, r);
+					int n = handler.ReadDecrypted(data, offset, r);
 					peer.SendRange(1, data, offset, n);
 					writeOffset = WrapIndex(writeOffset, n);
 					established = true;
@@ -615,7 +615,7 @@ namespace Asn1Codec
 
 				while (length > 0)
 				{
-					lock (ipLock)
+					lock (bcs)
 					{
 						// A blocking send polls writability for up to 1 ms, then waits. Leaving
 						// the loop when the socket changes stops the send from writing to a new
@@ -659,7 +659,7 @@ namespace Asn1Codec
 						offset += len;
 						length -= len;
 
-						lock(ipLock) { lastRateCheck = Clock.CurrentTicks(); idleTicks += len; }
+						lock (bcs) { lastRateCheck = Clock.CurrentTicks(); idleTicks += len; }
 
 						if (!wait)
 							break;
@@ -671,7 +671,7 @@ namespace Asn1Codec
 						{
 							MimeCodecException kx = new MimeCodecException(e);
 
-							lock (ipLock)
+							lock (bcs)
 							{
 								waiting = false;
 								if (socket != null && socket.Connected)
@@ -683,7 +683,7 @@ namespace Asn1Codec
 							throw kx;
 						}
 
-						lock (ipLock)
+						lock (bcs)
 						{
 							SendState state = new SendState(socket, wait);
 							ThreadPool.QueueUserWorkItem(sendWaitCallback, state);
@@ -723,7 +723,7 @@ namespace Asn1Codec
 
 		protected override void OnOpen()
 		{
-			peer.ResolveError = null;
+			peer.bcq = null;
 
 			lineStart = readMark = writeOffset = 0;
 			connectionState = 0;
@@ -759,7 +759,7 @@ namespace Asn1Codec
 
 		private void BindAndConnect(object o)
 		{
-			lock (ipLock)
+			lock (bcs)
 			{
 				// A call queued for a socket that has since been replaced is ignored.
 				if (o != socket)
@@ -911,7 +911,7 @@ namespace Asn1Codec
 
 		private void ResolveLocalHost(object state)
 		{
-			lock (ipLock)
+			lock (bcs)
 			{
 				if (state != LocalResolveToken)
 					return;
@@ -933,17 +933,17 @@ namespace Asn1Codec
 				}
 				catch (Exception e)
 				{
-					peer.ResolveError = new MimeCodecException(e);
+					peer.bcq = new MimeCodecException(e);
 				}
 
 				LocalResolveToken = null;
-				Monitor.PulseAll(ipLock);
+				Monitor.PulseAll(bcs);
 			}
 		}
 
 		private void ResolveRemoteHost(object state)
 		{
-			lock (ipLock)
+			lock (bcs)
 			{
 				if (state != RemoteResolveToken)
 					return;
@@ -969,16 +969,16 @@ namespace Asn1Codec
 				}
 				catch (Exception e)
 				{
-					peer.ResolveError = new MimeCodecException(e);
+					peer.bcq = new MimeCodecException(e);
 				}
 
-				Monitor.PulseAll(ipLock);
+				Monitor.PulseAll(bcs);
 			}
 		}
 
 		private void OnReceiveCompleted(IAsyncResult result)
 		{
-			lock (ipLock)
+			lock (bcs)
 			{
 				try
 				{
@@ -1033,7 +1033,7 @@ namespace Asn1Codec
 			SendState sendState = (SendState)state;
 			object target = sendState.Socket;
 
-			lock (ipLock)
+			lock (bcs)
 			{
 				while (!ignoreNextBlock)
 				{
@@ -1045,7 +1045,7 @@ namespace Asn1Codec
 						// Polls for up to 1 ms, then waits on the lock for up to 10 ms so that
 						// senders and closers can run.
 						ignoreNextBlock = socket.Poll(1000, SelectMode.SelectWrite);
-						Monitor.Wait(ipLock, 10);
+						Monitor.Wait(bcs, 10);
 						if (!sendState.Pending)
 							peer.WaitFor(1);
 					}
@@ -1058,7 +1058,7 @@ namespace Asn1Codec
 				ignoreNextBlock = true;
 				if (!sendState.Pending)
 					OnDisconnect();
-				Monitor.PulseAll(ipLock);
+				Monitor.PulseAll(bcs);
 			}
 		}
 
@@ -1066,7 +1066,7 @@ namespace Asn1Codec
 		{
 			try
 			{
-				lock (ipLock)
+				lock (bcs)
 				{
 					IsResolving = false;
 
@@ -1093,7 +1093,7 @@ namespace Asn1Codec
 						Fail(pendingError);
 						pendingError = null;
 					}
-					Monitor.PulseAll(ipLock);
+					Monitor.PulseAll(bcs);
 				}
 			}
 			catch {} // ignore any errors
