@@ -58,6 +58,24 @@ namespace Asn1Codec {
 
 
         /// <summary>
+        /// The settings the TCP control hands over: client or server side, default credentials,
+        /// the minimum cipher strength, the provider (security package), the chain policy flags,
+        /// reuse of cached credentials, the chain flags and whether the whole chain is sent.
+        /// </summary>
+        public SslConnection(bool clientMode, bool useDefaultCredentials, int cipherStrength, string providerName, int securityFlags, bool reuseCredentials, int chainFlags, bool fullChain) : base(new object())
+        {
+            state = new SqlQueryRewriter.QueryState();
+            state.IsCached = clientMode;
+            authenticateRemote = useDefaultCredentials;
+            protocolFlags = cipherStrength;
+            authMode = providerName;
+            chainPolicyFlags = securityFlags;
+            state.IsReadOnly = reuseCredentials;
+            state.Limit = chainFlags;
+            fullChainRequested = fullChain;
+        }
+
+        /// <summary>
         /// The finalizer only frees the native context; its errors are swallowed because they
         /// cannot be reported from the finalizer thread.
         /// </summary>
