@@ -24,6 +24,15 @@ namespace EvdeFen.Sql
 		}
 
 		/// <summary>
+		/// The alias part written after a table: empty without an alias, else " AS " and the quoted
+		/// alias.
+		/// </summary>
+		public virtual string BuildTableAlias(SqlTable table)
+		{
+			return table.HasAlias() ? " AS " + GetRebuildOptions().QuoteIdentifierWithDot(table.GetAlias()) : "";
+		}
+
+		/// <summary>
 		/// The name a name token stands for; by default its text as written, without quotes.
 		/// </summary>
 		public virtual string ParseIdentifierName(SqlToken token)

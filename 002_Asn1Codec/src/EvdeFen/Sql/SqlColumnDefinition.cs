@@ -8,7 +8,7 @@ namespace EvdeFen.Sql
 	/// scale, and its constraints. AutoIncrement holds the text of the auto-increment clause, or
 	/// null.
 	/// </summary>
-	public class SqlColumnDefinition
+	public class SqlColumnDefinition : ISqlCloneable
 	{
 		public string ColumnName;
 		public string DataType;
@@ -19,6 +19,11 @@ namespace EvdeFen.Sql
 		public bool IsUnique;
 		public string AutoIncrement;
 		public string DefaultValue;
+
+		public object Clone()
+		{
+			return MemberwiseClone();
+		}
 
 		/// <summary>
 		/// The program's name for the column's SQL type (the names ColumnInfo gives its type codes).

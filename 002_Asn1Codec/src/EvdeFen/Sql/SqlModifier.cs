@@ -115,6 +115,17 @@ namespace EvdeFen.Sql
 				{
 					ModifyStatement(insert.GetSelect());
 				}
+				SqlCreateTableStatement create = statement as SqlCreateTableStatement;
+				if (create != null)
+				{
+					ModifyDefinitions(create.GetColumnDefinitions());
+				}
+				SqlAlterTableStatement alter = statement as SqlAlterTableStatement;
+				AlterTableAction action = alter == null ? null : alter.GetAlterTableAction() as AlterTableAction;
+				if (action != null)
+				{
+					ModifyDefinitions(action.GetColumnDefinitions());
+				}
 			}
 			finally
 			{
@@ -130,6 +141,14 @@ namespace EvdeFen.Sql
 			for (int i = 0; i < orderBy.Size(); i++)
 			{
 				orderBy.Set(i, Replace(orderBy.Get(i), Visit(orderBy.Get(i))));
+			}
+		}
+
+		private void ModifyDefinitions(SqlCollection<SqlColumnDefinition> definitions)
+		{
+			for (int i = 0; i < definitions.Size(); i++)
+			{
+				definitions.Set(i, Replace(definitions.Get(i), Visit(definitions.Get(i))));
 			}
 		}
 
@@ -174,6 +193,11 @@ namespace EvdeFen.Sql
 				_changed = true;
 			}
 			return Visit(result);
+		}
+
+		protected virtual SqlColumnDefinition Visit(SqlColumnDefinition definition)
+		{
+			return definition;
 		}
 
 		protected virtual SqlTable Visit(SqlTable table)
