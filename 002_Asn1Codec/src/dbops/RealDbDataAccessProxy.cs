@@ -101,7 +101,7 @@ namespace dbops {
             } else if (providerName != null && providerName.StartsWith("System.Data.CData.")) {
                 this.supportCatalog = true;
                 this.supportSchema = true;
-                this.expression.dataAccess = new CDATADriverDataAccess();
+                this.expression.dataAccess = new EVDEFENDriverDataAccess();
             } else {
                 this.supportCatalog = true;
                 this.supportSchema = true;

@@ -76,7 +76,7 @@ namespace dbops
             } else if (RedShiftDataAccess.ProviderEquals(providerName)) {
                 ida = new RedShiftDataAccess();
             } else if (providerName.StartsWith("System.Data.CData.")) {
-                ida = new CDATADriverDataAccess();
+                ida = new EVDEFENDriverDataAccess();
             } else {
                 ida = new GenericDataAccess(providerName);
 			}
