@@ -605,16 +605,16 @@ namespace dbops
             // as an update. That includes raw pass-through text, so a SELECT sent that way returns
             // a row count and not rows.
             bool isExecuteUpdateQuery = sqlQuery.GetQuery().GetStatement() == null
-                     || sqlQuery.GetQuery().GetStatementType() == StatementType.INSERT
-                     || sqlQuery.GetQuery().GetStatementType() == StatementType.UPDATE
-                     || sqlQuery.GetQuery().GetStatementType() == StatementType.UPSERT
-                     || sqlQuery.GetQuery().GetStatementType() == StatementType.DELETE
-                     || sqlQuery.GetQuery().GetStatementType() == StatementType.CREATE
-                     || sqlQuery.GetQuery().GetStatementType() == StatementType.ALTERTABLE
-                     || sqlQuery.GetQuery().GetStatementType() == StatementType.DROP
-                     || sqlQuery.GetQuery().GetStatementType() == StatementType.REPLICATE
-                     || sqlQuery.GetQuery().GetStatementType() == StatementType.CACHE
-                     || sqlQuery.GetQuery().GetStatementType() == StatementType.CHECKCACHE;
+                     || sqlQuery.GetQuery().GetStatementType() == EvdeFen.Sql.StatementType.INSERT
+                     || sqlQuery.GetQuery().GetStatementType() == EvdeFen.Sql.StatementType.UPDATE
+                     || sqlQuery.GetQuery().GetStatementType() == EvdeFen.Sql.StatementType.UPSERT
+                     || sqlQuery.GetQuery().GetStatementType() == EvdeFen.Sql.StatementType.DELETE
+                     || sqlQuery.GetQuery().GetStatementType() == EvdeFen.Sql.StatementType.CREATE
+                     || sqlQuery.GetQuery().GetStatementType() == EvdeFen.Sql.StatementType.ALTERTABLE
+                     || sqlQuery.GetQuery().GetStatementType() == EvdeFen.Sql.StatementType.DROP
+                     || sqlQuery.GetQuery().GetStatementType() == EvdeFen.Sql.StatementType.REPLICATE
+                     || sqlQuery.GetQuery().GetStatementType() == EvdeFen.Sql.StatementType.CACHE
+                     || sqlQuery.GetQuery().GetStatementType() == EvdeFen.Sql.StatementType.CHECKCACHE;
             if (isExecuteUpdateQuery)
             {
                 var rowsEffected = 0;
@@ -1112,8 +1112,8 @@ namespace dbops
 
                 var connectedVersions = StringUtil.Split(connectedProduct, true, ".");
                 var productVersions = StringUtil.Split(product, true, ".");
-                var connectedVersion = StringUtil.ToInt(connectedVersions[0]);
-                var productVersion = StringUtil.ToInt(productVersions[0]);
+                var connectedVersion = StringUtil.ToInt(connectedVersions[0], 0);
+                var productVersion = StringUtil.ToInt(productVersions[0], 0);
                 if (connectedVersion > productVersion)
                 {
                     return true;
@@ -1122,7 +1122,7 @@ namespace dbops
                 {
                     // The minor part is compared only when the major parts are equal. A version
                     // string with no dot throws here and is treated as unsupported.
-                    if (StringUtil.ToInt(connectedVersions[1]) >= StringUtil.ToInt(productVersions[1]))
+                    if (StringUtil.ToInt(connectedVersions[1], 0) >= StringUtil.ToInt(productVersions[1], 0))
                     {
                         return true;
                     }

@@ -33,7 +33,7 @@ namespace dbops {
 
         public string GetConnectionProperty(string name) {
             // Returns null for any setting that the proxy did not pass on.
-            return (string) this.osm_property.Get(MelmeTro.includes.infoModal_rst.GetPathPart(name, 716, 763));
+            return (string) this.osm_property.Get(MelmeTro.includes.infoModal_rst.GetPathPart<string>(name, 716, 763));
         }
 
         public void SetConnectionProperty(string name, string value) {

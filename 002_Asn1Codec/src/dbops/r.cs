@@ -238,11 +238,11 @@ namespace dbops
          object ss;
          name = MelmeTro.includes.infoModal_rst.GetPathPart<string>(providerName, 436, 387);
          // MySQL is checked before SQL Server; any other provider name falls back to SQLite rules.
-         if (DsaSubjectKey.ContainsText<string, string>(name as string, "mysql", 801, 838))
+         if (DsaSubjectKey.ContainsText(name as string, "mysql", 801, 838))
          {
             ss = RebuildOptions.MySQL;
          }else{
-            if (DsaSubjectKey.ContainsText<string, string>(name as string, "sqlserver", 656, 759))
+            if (DsaSubjectKey.ContainsText(name as string, "sqlserver", 656, 759))
                ss = RebuildOptions.SQL;
             else
                ss = RebuildOptions.SQLite;

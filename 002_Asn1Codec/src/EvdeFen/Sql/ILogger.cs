@@ -7,6 +7,8 @@ namespace EvdeFen.Sql
     {
         void Log(int messageLevel, string prefix, string message);
 
+        void Log(int messageLevel, string prefix, string message, string[] args);
+
         void CloseLog();
     }
 }

@@ -27,6 +27,7 @@ namespace EvdeFen.Sql
 		private bool _storesUpperCase;
 		private bool _storesLowerCase;
 		private bool _useLimit;
+		private bool _useTop;
 		private bool _useOffset;
 		private bool _resolveParameterValues;
 
@@ -134,6 +135,19 @@ namespace EvdeFen.Sql
 		public void SetUseLimit(bool value)
 		{
 			_useLimit = value;
+		}
+
+		/// <summary>
+		/// Whether TOP is written (off by default, as LIMIT).
+		/// </summary>
+		public bool GetUseTop()
+		{
+			return _useTop;
+		}
+
+		public void SetUseTop(bool value)
+		{
+			_useTop = value;
 		}
 
 		/// <summary>
