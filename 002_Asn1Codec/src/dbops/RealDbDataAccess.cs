@@ -1444,8 +1444,7 @@ namespace dbops
             string schemaName = null;
             string productName = null;
             var names = IntParser.SplitName(new SqlTokenizer(sql));
-            // SplitName must return at least three entries here. A procedure name with fewer parts
-            // would fail on the index before the null checks run.
+            // SplitName gives catalog, schema and name, null where the name has fewer parts.
             if (names[0] != null)
             {
                 catalogName = names[0];
