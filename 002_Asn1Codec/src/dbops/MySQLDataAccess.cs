@@ -92,6 +92,29 @@ namespace dbops
 			return GetPrimaryKeysFromResultSet(ExecuteSimpleQuery(query, queryParameterCollection), catalog, schema, table);
 		}
 
+		/// <summary>
+		/// The provider's Columns collection tells an auto-increment column by its EXTRA text, not
+		/// by is_identity, so that flag is set here.
+		/// </summary>
+		protected internal override ColumnInfo GetColumnInfo(SafeResultSet rs, TypedList<string> pKeys, string catalog, string schema, string table)
+		{
+			ColumnInfo info = base.GetColumnInfo(rs, pKeys, catalog, schema, table);
+			string extra = rs.GetString("extra", "");
+			if (extra.IndexOf("auto_increment", StringComparison.OrdinalIgnoreCase) < 0)
+			{
+				return info;
+			}
+			return new ColumnInfo(info.GetOrdinal(), info.GetId(), info.GetCatalogName(), info.GetSchemaName(), info.GetTableName(), info.GetTableAlias(), info.GetColumnName(), info.GetColumnAlias(), info.GetDataType(), info.GetColumnSize(), info.GetPrecision(), info.GetScale(), info.GetDataTypeName(), info.GetIsDbGenerated(), info.GetIsOwnedByDB(), info.GetIsHidden(), info.GetIsNullable(), info.GetIsReadonly(), info.GetIsKey(), true, info.GetDescription(), info.GetReference(), info.GetExtraInfo());
+		}
+
+		/// <summary>
+		/// The id the last INSERT on this connection generated, under the identity column's name.
+		/// </summary>
+		protected internal override string GetIdentityValueSql(string identityColumn, string catalog, string schema, string table)
+		{
+			return "SELECT LAST_INSERT_ID() AS `" + identityColumn.Replace("`", "``") + "`";
+		}
+
 		protected internal override string GetName()
 		{
 			return "MySQL";

@@ -125,6 +125,18 @@ namespace dbops
 			return (ColumnInfo[])columnInfosFromResultSet;
 		}
 
+		/// <summary>
+		/// Npgsql lists views in its own Views collection and never under Tables.
+		/// </summary>
+		protected internal override TableInfo[] GetTables(string catalog, string schema, bool isTableOnly)
+		{
+			if (isTableOnly)
+			{
+				return base.GetTables(catalog, schema, true);
+			}
+			return GetTableInfosFromResultSet(new SafeResultSet(connection.GetSchema("Views", new string[] { catalog, schema, null })), catalog, schema, false);
+		}
+
 		public override TypedList<string> GetPrimaryKeys(string catalog, string schema, string table)
 		{
 			this.Log(String.Format("Invoking getPrimaryKeys({0}, {1}, {2})", catalog, schema, table), RealDbDataAccess.VERBOSITY_INFO);
