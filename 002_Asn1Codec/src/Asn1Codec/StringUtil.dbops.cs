@@ -15,6 +15,17 @@ namespace Asn1Codec
         }
 
         internal static string ToLowerCase(string text) { return text == null ? null : text.ToLowerInvariant(); }
+        internal static string NormalizeLower(string text) { return text == null ? null : text.ToLowerInvariant(); }
+        internal static string NormalizeUpper(string text) { return text == null ? null : text.ToUpperInvariant(); }
+
+        /// <summary>The text as an int, or the default where it is none.</summary>
+        internal static int ParseInt(string text, int defaultValue) { return ToInt(text, defaultValue); }
+
+        /// <summary>Whether the first date is later than the second.</summary>
+        internal static bool ee(DateTime first, DateTime second) { return first > second; }
+
+        /// <summary>Whether the first date is earlier than the second.</summary>
+        internal static bool eI(DateTime first, DateTime second) { return first < second; }
 
         /// <summary>The parts of the text between the separators, trimmed where asked.</summary>
         internal static string[] ToStringArray(string text, bool trim, char separator) { return SplitOn(text, separator.ToString(), trim, false); }

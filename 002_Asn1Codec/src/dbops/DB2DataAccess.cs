@@ -141,7 +141,7 @@ namespace dbops
 				keyIndex[i] = keys.Get(i);
 			}
 			string mergeSql = BuildMergeStatement(BuildTableName(destination), BuildTableName(source), columnNames, keyIndex);
-			ExecuteQuery(new SQLQuery(new SqlParser(mergeSql, null, StatementType.UNKNOWN), 1), null, 0);
+			ExecuteQuery(new SQLQuery(new SqlParser(mergeSql, null, EvdeFen.Sql.StatementType.UNKNOWN), 1), null, 0);
 		}
 
 		public override SqlTable CreateTemporaryTable(SqlTable orgTable, SqlTable tempTable, bool forceNew)
@@ -153,7 +153,7 @@ namespace dbops
 			// LIKE copies the column layout of orgTable. INCLUDING IDENTITY COLUMN ATTRIBUTES
 			// keeps identity columns generating values in the copy. Without forceNew, an existing
 			// tempTable makes this CREATE fail.
-			ExecuteQuery(new SQLQuery(new SqlParser(StringUtil.Format("CREATE TABLE {0} LIKE {1} INCLUDING IDENTITY COLUMN ATTRIBUTES", new string[] { BuildTableName(tempTable), BuildTableName(orgTable) }), null, StatementType.UNKNOWN), 1), null, 0);
+			ExecuteQuery(new SQLQuery(new SqlParser(StringUtil.Format("CREATE TABLE {0} LIKE {1} INCLUDING IDENTITY COLUMN ATTRIBUTES", new string[] { BuildTableName(tempTable), BuildTableName(orgTable) }), null, EvdeFen.Sql.StatementType.UNKNOWN), 1), null, 0);
 			return tempTable;
 		}
 
@@ -336,7 +336,7 @@ namespace dbops
 			// Names that are empty, already start with a double quote, or come back unchanged from
 			// NormalizeName are passed through. Any other name is wrapped in double quotes so DB2
 			// matches it exactly instead of folding it.
-			if (!(String.IsNullOrEmpty(name) || name.StartsWith("\"") || MelmeTro.unauth_rst.StringsEqual(MelmeTro.unauth_rst.NormalizeName(name, 248, 174), name, 873, 788)))
+			if (!(String.IsNullOrEmpty(name) || name.StartsWith("\"") || MelmeTro.unauth_rst.StringsEqual<string, string>(MelmeTro.unauth_rst.NormalizeName<string>(name, 248, 174), name, 873, 788)))
 			{
 				name = "\"" + name + "\"";
 			}
@@ -375,7 +375,7 @@ namespace dbops
 			// single quote would end the literal early.
 			script.Append("  EXECUTE IMMEDIATE 'DROP TABLE {0}';\n");
 			script.Append("END\n");
-			ExecuteQuery(new SQLQuery(new SqlParser(StringUtil.Format(script.ToString(), new string[] { BuildTableName(table) }), null, StatementType.UNKNOWN), 1), new QueryParameterCollection(), 0);
+			ExecuteQuery(new SQLQuery(new SqlParser(StringUtil.Format(script.ToString(), new string[] { BuildTableName(table) }), null, EvdeFen.Sql.StatementType.UNKNOWN), 1), new QueryParameterCollection(), 0);
 		}
 
 		#endregion

@@ -303,8 +303,8 @@ namespace dbops {
 				var values = new string[]{ "", "", "" };
 				var typeCode = ConvertSQLTypeToTypeCode(typeName);
 				// When length or scale is missing or not a number, it becomes -1.
-				var lengthInt = length.ToInt(-1);
-				var scaleInt = scale.ToInt(-1);
+				var lengthInt = StringUtil.ToInt(length, -1);
+				var scaleInt = StringUtil.ToInt(scale, -1);
 				switch (typeCode)
 				{
 				case 16:
