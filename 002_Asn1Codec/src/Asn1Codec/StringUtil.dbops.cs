@@ -18,6 +18,9 @@ namespace Asn1Codec
         internal static string NormalizeLower(string text) { return text == null ? null : text.ToLowerInvariant(); }
         internal static string NormalizeUpper(string text) { return text == null ? null : text.ToUpperInvariant(); }
 
+        internal static string ExceptionToString(Exception error) { return error.Message; }
+        internal static bool GetBool(string text, bool defaultValue) { return ToBoolean(text, defaultValue); }
+
         /// <summary>The text as an int, or the default where it is none.</summary>
         internal static int ParseInt(string text, int defaultValue) { return ToInt(text, defaultValue); }
 

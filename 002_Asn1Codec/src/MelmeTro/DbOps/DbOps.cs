@@ -67,7 +67,7 @@ BuildConnectionInputsFull("db", "", true, true, true) +
 				while (((ArrayListEnumerator)enumerator).HasNext()) {
 					string key = (string)((ArrayListEnumerator)enumerator).Next();
 					string value = (string)((ObjectHashtable)inParams).Get(key);
-					if (unauth_rst.StringsEqual(NullMarker, value, 649, 756)) {
+					if (unauth_rst.StringsEqual<string, string>(NullMarker, value, 649, 756)) {
 						value = null;
 					}
 					int type = cso.GetDefaultSize();
@@ -87,7 +87,7 @@ BuildConnectionInputsFull("db", "", true, true, true) +
 			for (int i = 0; i < outParams.Length; i++) {
 				string param = outParams[i];
 				int type = cso.GetDefaultCount();
-				string name = infoModal_rst.GetPathPart(param, 907, 956);
+				string name = infoModal_rst.GetPathPart<string>(param, 907, 956);
 				if (paramTypes != null && uiInputBox_rst.HasKey<Hashtable, object>((ObjectHashtable)paramTypes, name, 853, 874)) {
 					type = (int)((Hashtable)paramTypes)[name];
 				}
@@ -200,23 +200,23 @@ BuildConnectionInputsFull("db", "", true, true, true) +
 				return null;
 			}
 			try {
-				if (unauth_rst.StringsEqual("Npgsql", cso.GetUser(), 948, 969)) {
+				if (unauth_rst.StringsEqual<string, string>("Npgsql", cso.GetUser(), 948, 969)) {
 					while (output_.Read()) {
 						if (output_.GetValue(0) != null && output_.GetValue(1) != null) {
 							string name = ValueHelper2.ConvertToString<object>(output_.GetValue(0), 'ɨ', 587);
 							string columnDefault = ValueHelper2.ConvertToString<object>(output_.GetValue(1), 'ȧ', 516);
-							if (CalviLia_p_CacheConnection_rst.HasPrefix(columnDefault, "nextval", 445, 405)) {
+							if (CalviLia_p_CacheConnection_rst.HasPrefix<string, string>(columnDefault, "nextval", 445, 405)) {
 								return name;
 							}
 						}
 					}
-				} else if (unauth_rst.StringsEqual("System.Data.SQLite", cso.GetUser(), 1006, 915)) {
+				} else if (unauth_rst.StringsEqual<string, string>("System.Data.SQLite", cso.GetUser(), 1006, 915)) {
 					while (output_.Read()) {
 						if (output_.GetValue(1) != null && output_.GetValue(2) != null && output_.GetValue(5) != null) {
 							string name = ValueHelper2.ConvertToString<object>(output_.GetValue(1), 'ʲ', 657);
 							string columnType = ValueHelper2.ConvertToString<object>(output_.GetValue(2), 'ƫ', 392);
 							string primaryKey = ValueHelper2.ConvertToString<object>(output_.GetValue(5), 'ϫ', 968);
-							if (unauth_rst.StringsEqual(primaryKey, "1", 273, 364) && StringUtil.EqualsIgnoreCase(columnType, "integer")) {
+							if (unauth_rst.StringsEqual<string, string>(primaryKey, "1", 273, 364) && StringUtil.EqualsIgnoreCase(columnType, "integer")) {
 								return name;
 							}
 						}
@@ -229,7 +229,7 @@ BuildConnectionInputsFull("db", "", true, true, true) +
 			} catch (InvalidOperationException) {
 			} finally {
 				output_.Close();
-				cso.CloseConnection();
+				cso.Close();
 			}
 			return null;
 		}
@@ -241,13 +241,13 @@ BuildConnectionInputsFull("db", "", true, true, true) +
 			if (StringUtil.IsNullOrEmpty(provider)) {
 				return null;
 			}
-			if (unauth_rst.StringsEqual("Oracle.DataAccess.Client", provider, 492, 401)) {
+			if (unauth_rst.StringsEqual<string, string>("Oracle.DataAccess.Client", provider, 492, 401)) {
 				return GetReturningId(context, cso, src);
 			}
 			string incrementQ = StringUtil.Format(NextIdReturn(context, src), new string[] { QuoteTableName(GetProvider(context), context.GetInput("TableName")) });
 			AddQueryParameters(cso, context);
 			DataNode output_;
-			if (unauth_rst.StringsEqual("Npgsql", provider, 959, 962)) {
+			if (unauth_rst.StringsEqual<string, string>("Npgsql", provider, 959, 962)) {
 				output_ = OpenReader(context, cso, incrementQ);
 			} else {
 				cso.ExecuteCount(context, GetQuery(context));
@@ -263,7 +263,7 @@ BuildConnectionInputsFull("db", "", true, true, true) +
 			} catch (InvalidOperationException) {
 			} finally {
 				output_.Close();
-				cso.CloseConnection();
+				cso.Close();
 			}
 			return null;
 		}
@@ -310,19 +310,19 @@ BuildConnectionInputsFull("db", "", true, true, true) +
 		{
 			string provider = GetProvider(context);
 
-			if (unauth_rst.StringsEqual("System.Data.CData.MySQL", provider, 435, 462)) {
+			if (unauth_rst.StringsEqual<string, string>("System.Data.CData.MySQL", provider, 435, 462)) {
 				return "SELECT LAST_INSERT_ID() AS `LAST_ID` FROM {0}";
 			}
-			if (unauth_rst.StringsEqual("Npgsql", provider, 242, 143)) {
+			if (unauth_rst.StringsEqual<string, string>("Npgsql", provider, 242, 143)) {
 				return GetQuery(context) + " RETURNING \"" + columnName + "\"";
 			}
-			if (unauth_rst.StringsEqual("System.Data.SqlClient", provider, 888, 773)) {
+			if (unauth_rst.StringsEqual<string, string>("System.Data.SqlClient", provider, 888, 773)) {
 				return "SELECT TOP 1 SCOPE_IDENTITY() AS Counter from {0}";
 			}
-			if (unauth_rst.StringsEqual("System.Data.SQLite", provider, 398, 499)) {
+			if (unauth_rst.StringsEqual<string, string>("System.Data.SQLite", provider, 398, 499)) {
 				return "SELECT last_insert_rowid()";
 			}
-			if (unauth_rst.StringsEqual("IBM.Data.DB2", provider, 924, 993)) {
+			if (unauth_rst.StringsEqual<string, string>("IBM.Data.DB2", provider, 924, 993)) {
 				return "SELECT MAX(" + columnName + ") FROM {0}";
 			}
 			return null;
@@ -334,13 +334,13 @@ BuildConnectionInputsFull("db", "", true, true, true) +
 			if (tableName == null) {
 				return null;
 			}
-			if (unauth_rst.StringsEqual("System.Data.CData.MySQL", provider, 435, 462)) {
+			if (unauth_rst.StringsEqual<string, string>("System.Data.CData.MySQL", provider, 435, 462)) {
 				return "`" + tableName.Replace("`", "``") + "`";
 			}
-			if (unauth_rst.StringsEqual("System.Data.SqlClient", provider, 888, 773)) {
+			if (unauth_rst.StringsEqual<string, string>("System.Data.SqlClient", provider, 888, 773)) {
 				return "[" + tableName.Replace("]", "]]") + "]";
 			}
-			if (unauth_rst.StringsEqual("IBM.Data.DB2", provider, 924, 993)) {
+			if (unauth_rst.StringsEqual<string, string>("IBM.Data.DB2", provider, 924, 993)) {
 				return "\"" + tableName.Replace("\"", "\"\"") + "\"";
 			}
 			return tableName;
@@ -351,20 +351,20 @@ BuildConnectionInputsFull("db", "", true, true, true) +
 		{
 			string query = null;
 			string name = tableName == null ? null : tableName.Replace("'", "''");
-			if (unauth_rst.StringsEqual("System.Data.CData.MySQL", provider, 124, 1)) {
+			if (unauth_rst.StringsEqual<string, string>("System.Data.CData.MySQL", provider, 124, 1)) {
 				query = "SELECT `COLUMN_NAME` AS `Identity_Column` FROM `INFORMATION_SCHEMA`.`KEY_COLUMN_USAGE` WHERE CONSTRAINT_NAME='PRIMARY' and TABLE_NAME='{0}'";
 				if (name != null) {
 					name = name.Replace("\\", "\\\\");
 				}
-			} else if (unauth_rst.StringsEqual("Oracle.DataAccess.Client", provider, 871, 794)) {
+			} else if (unauth_rst.StringsEqual<string, string>("Oracle.DataAccess.Client", provider, 871, 794)) {
 				query = "SELECT cols.column_name, cols.position\nFROM all_constraints cons, all_cons_columns cols\nWHERE cols.table_name = '{0}'\nAND cons.constraint_type = 'P'\nAND cons.constraint_name = cols.constraint_name\nAND cons.owner = cols.owner\nORDER BY cols.table_name, cols.position";
-			} else if (unauth_rst.StringsEqual("Npgsql", provider, 500, 393)) {
+			} else if (unauth_rst.StringsEqual<string, string>("Npgsql", provider, 500, 393)) {
 				query = "SELECT column_name, column_default FROM information_schema.columns WHERE table_name = '{0}'";
-			} else if (unauth_rst.StringsEqual("System.Data.SqlClient", provider, 46, 83)) {
+			} else if (unauth_rst.StringsEqual<string, string>("System.Data.SqlClient", provider, 46, 83)) {
 				query = "SELECT column_name AS Identity_Column FROM information_schema.columns WHERE columnproperty(object_id(table_schema + '.' + table_name), column_name,'IsIdentity') = 1 AND table_name = '{0}'";
-			} else if (unauth_rst.StringsEqual("System.Data.SQLite", provider, 330, 311)) {
+			} else if (unauth_rst.StringsEqual<string, string>("System.Data.SQLite", provider, 330, 311)) {
 				query = "pragma table_info('{0}')";
-			} else if (unauth_rst.StringsEqual("IBM.Data.DB2", provider, 747, 662)) {
+			} else if (unauth_rst.StringsEqual<string, string>("IBM.Data.DB2", provider, 747, 662)) {
 				query = "SELECT COLNAME, IDENTITY FROM SYSCAT.COLUMNS WHERE TABNAME = '{0}' AND IDENTITY = 'Y' ORDER BY COLNO";
 			}
 			return StringUtil.Format(query, new string[] { name });
@@ -383,7 +383,7 @@ BuildConnectionInputsFull("db", "", true, true, true) +
 			for (int i = 0; i < inParams.Length; i++)
 			{
 				string value = inParamVals[i];
-				if (unauth_rst.StringsEqual(NullMarker, value, 492, 401)) {
+				if (unauth_rst.StringsEqual<string, string>(NullMarker, value, 492, 401)) {
 					value = null;
 				}
 				int type = GetParamTypeCode(8, inParamType[i]);
@@ -399,7 +399,7 @@ BuildConnectionInputsFull("db", "", true, true, true) +
 				result_ = cso.ExecuteQueryCore(context, query, 5);
 
 				if (result_ is DataNode && ((DataNode)result_).GetNameCount() > 0) {
-					if (!StringUtil.IsNullOrEmpty(((DataNode)result_).GetNameAt(0)) && unauth_rst.StringsEqual(((DataNode)result_).GetNameAt(0), "last_id", 403, 494)) {
+					if (!StringUtil.IsNullOrEmpty(((DataNode)result_).GetNameAt(0)) && unauth_rst.StringsEqual<string, string>(((DataNode)result_).GetNameAt(0), "last_id", 403, 494)) {
 						return ValueHelper2.ConvertToString<object>(((DataNode)result_).GetValueAt(0), 'ƙ', 442);
 					}
 				}
