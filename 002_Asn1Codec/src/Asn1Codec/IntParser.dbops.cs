@@ -6,6 +6,15 @@ namespace Asn1Codec
     internal static partial class IntParser
     {
         /// <summary>
+        /// Whether the expression is a parameter placeholder.
+        /// </summary>
+        internal static bool B(SqlExpression expression)
+        {
+            SqlValueExpression value = expression as SqlValueExpression;
+            return value != null && value.IsParameter();
+        }
+
+        /// <summary>
         /// The dotted name at the start of the text, as three entries: catalog, schema and name,
         /// null where the name has fewer parts ("dbo.proc" gives null, "dbo", "proc").
         /// </summary>

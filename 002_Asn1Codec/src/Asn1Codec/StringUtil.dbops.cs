@@ -24,6 +24,12 @@ namespace Asn1Codec
         /// <summary>The text as an int, or the default where it is none.</summary>
         internal static int ParseInt(string text, int defaultValue) { return ToInt(text, defaultValue); }
 
+        /// <summary>The text as a date in exactly the format given (invariant culture); throws where it is not.</summary>
+        internal static DateTime eA(string text, string format) { return DateTime.ParseExact(text, format, CultureInfo.InvariantCulture); }
+
+        /// <summary>The text as a date in any format the invariant culture reads; throws where it is none.</summary>
+        internal static DateTime Fa(string text) { return DateTime.Parse(text, CultureInfo.InvariantCulture); }
+
         /// <summary>Whether the first date is later than the second.</summary>
         internal static bool ee(DateTime first, DateTime second) { return first > second; }
 
