@@ -30,6 +30,9 @@ namespace Asn1Codec
         /// <summary>The text as a date in any format the invariant culture reads; throws where it is none.</summary>
         internal static DateTime Fa(string text) { return DateTime.Parse(text, CultureInfo.InvariantCulture); }
 
+        /// <summary>The date written in the format given (invariant culture).</summary>
+        internal static string ex(DateTime value, string format) { return value.ToString(format, CultureInfo.InvariantCulture); }
+
         /// <summary>Whether the first date is later than the second.</summary>
         internal static bool ee(DateTime first, DateTime second) { return first > second; }
 
