@@ -5,7 +5,7 @@ using MelmeTro;
 namespace Asn1Codec {
 
 
-    internal sealed class HtmlResponseWriter : ODataFeedWriter, FeedStage, DateBound {
+    internal sealed partial class HtmlResponseWriter : ODataFeedWriter, FeedStage, DateBound {
 
         public const string ContentType = "text/html";
         private string m_inner_body;
@@ -51,10 +51,10 @@ namespace Asn1Codec {
 
         private string GetColumnValue(FeedElement element, string key_name) {
             string prefix_str = ToEdmType(key_name);
-            string val = this.JoinValues(element.GetValues(key_name, true));
+            string val = this.JoinValues(element.FindValues(key_name, true));
             bool is_prefix_null_or_value_null = Utilities2.IsEmpty(prefix_str) || Utilities2.IsEmpty(val);
             if (! is_prefix_null_or_value_null) {
-                val = ODataFeedWriter.FormatValue(val, prefix_str, this.scale);
+                val = ODataFeedWriter.FormatValue(val, prefix_str, this.ODataVersion);
             }
             return val;
         }
@@ -307,7 +307,7 @@ namespace Asn1Codec {
         }
     }
 
-    internal sealed class NotEqualsTag : IfStatement {
+    internal sealed partial class NotEqualsTag : IfStatement {
 
         public NotEqualsTag(PathNode2 rst_elem) {
             element = rst_elem;
@@ -347,13 +347,6 @@ namespace Asn1Codec {
             bool has_attr_and_value = attrExpression != null && valueExpression != null;
             if (! has_attr_and_value) {
                 throw new SourceSyntaxException("mirorel:notequals", "Attribute 'attr' and 'value' must be specified for mirorel:notequal.", element);
-            }
-        }
-
-        internal sealed class ContextHolder {
-            internal DynamicTree nodeInfo;
-
-            internal ContextHolder() {
             }
         }
     }
@@ -452,11 +445,11 @@ namespace Asn1Codec {
             if (! is_full_path) {
                 print_str = this.FindLibrary(http_res, print_str);
             }
-            http_res.GetWriter().LoadLibrary(print_str, m_ns_expr != null ? m_ns_expr.Render(http_res) : null, this.m_prefix.Payload != null ? this.m_prefix.Payload.Render(http_res) : null);
+            http_res.GetWriter().AddImport(print_str, m_ns_expr != null ? m_ns_expr.Render(http_res) : null, this.m_prefix.Payload != null ? this.m_prefix.Payload.Render(http_res) : null);
         }
 
         private string FindLibrary(RequestContext http_res, string print_str) {
-            string str_find_result = StringUtil.Combine(http_res.output.BaseDirectory, print_str);
+            string str_find_result = StringUtil.Combine(http_res.output.AppBin, print_str);
             if (StringUtil.FileExists(str_find_result)) {
                 return str_find_result;
             }

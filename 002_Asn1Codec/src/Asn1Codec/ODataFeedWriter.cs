@@ -50,7 +50,7 @@ namespace Asn1Codec {
             } else {
                 string operationName = Query.nt("_opname", false);
                 if (operationName != null) {
-                    CurrentOperation = (OperationInfo)context.output.G.J(operationName);
+                    CurrentOperation = (OperationInfo)context.output.Operations.Get(operationName);
                 }
             }
             if (Query != null && Query.Y(TitleAnnotation) != null) {
@@ -218,7 +218,7 @@ namespace Asn1Codec {
         protected internal virtual void SetResponseStatus(RequestContext context, bool failed) {
             if (failed) {
                 WebContext webContext = ContextHolder.J();
-                if (webContext == null || webContext.GetResponse().XV() < 400) {
+                if (webContext == null || webContext.GetResponse().GetStatusCode() < 400) {
                     context.FindItem("_response").AG("statuscode", "400");
                 }
             } else if (StringUtil.rP(httpMethod, "post")) {
