@@ -421,15 +421,15 @@ namespace dbops
 
 		protected internal override int GetTypeCode(string dataType)
 		{
-			// Maps Postgres short integer names to this layer's codes: int2 to 11, int4 to 10,
-			// int8 to 12.
+			// Maps Postgres short integer names to this layer's codes: int2 (smallint) to 10,
+			// int4 (integer) to 11, int8 (bigint) to 12.
 			if (String.Equals(dataType, "int2", StringComparison.OrdinalIgnoreCase))
 			{
-				return 11;
+				return 10;
 			}
 			if (String.Equals(dataType, "int4", StringComparison.OrdinalIgnoreCase))
 			{
-				return 10;
+				return 11;
 			}
 			if (String.Equals(dataType, "int8", StringComparison.OrdinalIgnoreCase))
 			{
