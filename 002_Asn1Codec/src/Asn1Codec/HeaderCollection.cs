@@ -128,7 +128,7 @@ namespace Asn1Codec
 				while (i < ValueHelper.MeasureStringLength<string>(httpRequest, 743, 754))
 				{
 					// Lines end at CRLF. Text after the last CRLF becomes the final line.
-					int bn = XmlNamespaceDeclaration.FindFrom<string, string>(httpRequest, "\r\n", i, 602, 546); // get @next\r\n
+					int bn = XmlNamespaceDeclaration.E<string, string>(httpRequest, "\r\n", i, 602, 546); // get @next\r\n
 					if (bn == -1)
 					{
 						int start = i;
@@ -255,7 +255,7 @@ namespace Asn1Codec
 			int j = 0;
 			while (j < line.Length)
 			{
-				int i = XmlNamespaceDeclaration.FindFrom<string, string>(line, "\r\n", j, 58, 66); // get @next carriage return, newline.
+				int i = XmlNamespaceDeclaration.E<string, string>(line, "\r\n", j, 58, 66); // get @next carriage return, newline.
 				if (i < 0)
 				{
 					ps = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(ps, BufferHelper.Substring2(line, j), 328, 'ű');

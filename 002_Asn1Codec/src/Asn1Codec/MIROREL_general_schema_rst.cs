@@ -498,7 +498,7 @@ internal sealed class EnumKeyword : ElementBase, IConditional {
 /// <summary>
 /// Exposes a SpecialItem's properties as an item in which each attribute holds at most one value.
 /// </summary>
-internal sealed class DynamicTempItem : FeedElement {
+internal sealed partial class DynamicTempItem : FeedElement {
      internal SpecialItem Source = null;
      public string TempName = "_dyntemp";
 
