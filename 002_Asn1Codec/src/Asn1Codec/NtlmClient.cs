@@ -89,6 +89,10 @@ namespace Asn1Codec {
         private bool identify;
         private Certificate channelBindings;
         private QueryJoinAnalyzer.CipherState state;
+        private int negotiatedFlags;
+        private bool isServerSide;
+        private byte[] serverSealingKeyBytes;
+        private int flagsValue;
         #endregion
 
         #region Private Support Members
