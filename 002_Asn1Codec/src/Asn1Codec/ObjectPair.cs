@@ -218,9 +218,44 @@ namespace Asn1Codec
 			return uri;
 		}
 
-		private bool UsesProxy()
+		/// <summary>
+		/// The proxy a request to the URL goes through, or null: the manual host and port, or with
+		/// auto-detect the system's proxy unless it bypasses the host.
+		/// </summary>
+		private string[] FindProxy(Uri uri)
 		{
-			return proxy != null && proxy.GetHost().Length > 0 && !proxy.GetPreferSsl();
+			if (proxy == null)
+			{
+				return null;
+			}
+			if (!proxy.GetPreferSsl())
+			{
+				return proxy.GetHost().Length > 0 ? new string[] { proxy.GetHost(), proxy.GetPort().ToString() } : null;
+			}
+			if (!HttpAuthSettings.IsProxyEnabled(false) || HttpAuthSettings.IsProxyBypassed(uri.Host, uri.Port, uri.Scheme))
+			{
+				return null;
+			}
+			// "host:port", or per scheme "http=host:port;https=host:port".
+			string server = null;
+			foreach (string entry in HttpAuthSettings.GetProxyServer(false).Split(';'))
+			{
+				int equals = entry.IndexOf('=');
+				if (equals < 0)
+				{
+					server = server ?? entry.Trim();
+				}
+				else if (entry.Substring(0, equals).Trim().Equals(uri.Scheme, StringComparison.OrdinalIgnoreCase))
+				{
+					server = entry.Substring(equals + 1).Trim();
+				}
+			}
+			if (server == null || server.Length == 0)
+			{
+				return null;
+			}
+			int colon = server.LastIndexOf(':');
+			return colon < 0 ? new string[] { server, "80" } : new string[] { server.Substring(0, colon), server.Substring(colon + 1) };
 		}
 
 		private void Exchange(string method, Uri uri, bool sendBody)
@@ -229,23 +264,24 @@ namespace Asn1Codec
 			string host = uri.Host;
 			int port = uri.Port;
 			string target = uri.PathAndQuery;
-			if (UsesProxy())
+			string[] through = FindProxy(uri);
+			if (through != null)
 			{
 				if (secure)
 				{
 					// A secure URL goes through the proxy as a tunnel.
 					FirewallSettings2 tunnel = new FirewallSettings2();
 					tunnel.SetFirewallType(FirewallTunnel);
-					tunnel.SetHost(proxy.GetHost());
-					tunnel.SetPort(proxy.GetPort());
+					tunnel.SetHost(through[0]);
+					tunnel.SetPort(int.Parse(through[1]));
 					tunnel.SetUser(proxy.GetUsername());
 					tunnel.SetPassword(proxy.GetOperatingSystemMajor());
 					SetFirewallSettings(tunnel);
 				}
 				else
 				{
-					host = proxy.GetHost();
-					port = proxy.GetPort();
+					host = through[0];
+					port = int.Parse(through[1]);
 					target = uri.AbsoluteUri;
 				}
 			}
@@ -259,7 +295,7 @@ namespace Asn1Codec
 			received.SetLength(0);
 
 			byte[] body = sendBody ? postData : EmptyByteArrays.bcg;
-			byte[] head = PemEncodingHelper.EncodeDefault(BuildRequest(method, uri, target, sendBody, body.Length));
+			byte[] head = PemEncodingHelper.EncodeDefault(BuildRequest(method, uri, target, sendBody, body.Length, through != null && !secure));
 
 			SetAttempts(timeoutSeconds);
 			UpdateStartTime();
@@ -297,7 +333,7 @@ namespace Asn1Codec
 			}
 		}
 
-		private string BuildRequest(string method, Uri uri, string target, bool sendBody, int bodyLength)
+		private string BuildRequest(string method, Uri uri, string target, bool sendBody, int bodyLength, bool viaProxy)
 		{
 			System.Text.StringBuilder request = new System.Text.StringBuilder();
 			request.Append(method).Append(' ').Append(target).Append(" HTTP/1.1\r\n");
@@ -312,7 +348,7 @@ namespace Asn1Codec
 			{
 				request.Append("Authorization: ").Append(authorization).Append("\r\n");
 			}
-			if (UsesProxy() && uri.Scheme == "http" && proxy.GetAuthorization() != null && proxy.GetAuthorization().Length > 0)
+			if (viaProxy && proxy.GetAuthorization() != null && proxy.GetAuthorization().Length > 0)
 			{
 				request.Append("Proxy-Authorization: ").Append(proxy.GetAuthorization()).Append("\r\n");
 			}
