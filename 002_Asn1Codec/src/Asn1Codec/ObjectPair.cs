@@ -25,7 +25,6 @@ namespace Asn1Codec
 		private int timeoutSeconds = 60;
 		private HttpAuthSettings proxy = null;
 		private int followRedirects = 0;
-		private int sslFlags = 0;
 		private byte[] postData = EmptyByteArrays.bcg;
 		private string contentType = "";
 		private string userAgent = "";
@@ -91,10 +90,10 @@ namespace Asn1Codec
 			followRedirects = value;
 		}
 
-		/// <summary>Certificate check flags handed to the secure connection.</summary>
-		public void nk(int flags)
+		/// <summary>The TLS versions the secure connection may use (192 TLS 1.0, 768 TLS 1.1, 3072 TLS 1.2).</summary>
+		public void nk(int protocols)
 		{
-			sslFlags = flags;
+			SetSslEnabledProtocols(protocols);
 		}
 
 		public void hQ(byte[] data)
@@ -286,7 +285,6 @@ namespace Asn1Codec
 				}
 			}
 			SetFirewallStartMode(secure ? SslStartImplicit : SslStartNone);
-			SetSslSecurityFlags(sslFlags);
 
 			statusLine = "";
 			httpVersion = "";
