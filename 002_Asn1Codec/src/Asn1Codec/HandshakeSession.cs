@@ -402,7 +402,7 @@ namespace Asn1Codec
 						call.Done = true;
 						Monitor.PulseAll(gate);
 					}
-					if (workerDone || (waitingForInput && inbound.Length == 0))
+					if (workerDone || (waitingForInput && inbound.Length == 0 && !inputClosed))
 					{
 						return;
 					}
