@@ -7,7 +7,7 @@ namespace Asn1Codec;
 /// <summary>
 /// Static helpers that inspect a parsed query's tables, join chains and join conditions.
 /// </summary>
-internal sealed class QueryJoinAnalyzer
+internal sealed partial class QueryJoinAnalyzer
 {
     /// <summary>
     /// Table name compared with the query's table name to tell a query that has no real table.
@@ -466,18 +466,4 @@ internal sealed class QueryJoinAnalyzer
         return result;
     }
 
-    internal sealed class CipherState
-    {
-        internal ICryptoTransform Transform;
-        internal string Text;
-        internal bool IsReady;
-        internal bool IsDone;
-        internal object Value;
-        internal bool IsActive;
-        internal TextBuilder Settings;
-
-        internal CipherState()
-        {
-        }
-    }
 }
