@@ -385,7 +385,7 @@ namespace Asn1Codec {
             // receive side.
             lock (state.Tag)
             {
-                checkFault();
+                ThrowPendingErrors();
                 if (inHandshake)
                 {
                     // Writing during a handshake reports WSAEWOULDBLOCK (10035) so the caller
@@ -793,7 +793,7 @@ namespace Asn1Codec {
                 // value as a verification failure that the application may still override.
                 retcode = (int)policyStatus.dwError;
                 statusText = targetName + " [" + policyStatus.dwError.ToString("X8") + "] ";
-                switch (policyStatus.dwError)
+                switch ((uint)policyStatus.dwError)
                 {
                     case 0:
                         statusText = "OK";
@@ -940,7 +940,7 @@ namespace Asn1Codec {
                 EmptyByteArrays errorSink = (object)alertSink as EmptyByteArrays;
                 if (errorSink != null)
                 {
-                    errorSink.j(wrapped.GetErrorCode(), p.Message);
+                    errorSink.OnError(wrapped.GetErrorCode(), p.Message);
                 }
             }
         }
@@ -1014,7 +1014,7 @@ namespace Asn1Codec {
             }
             catch (Exception e)
             {
-                disconnect(e);
+                reportError(e);
             }
         }
         private void disconnectCore()
@@ -1204,7 +1204,7 @@ namespace Asn1Codec {
                 }
                 // A failed handshake disconnects before the handshake-complete callback so the
                 // application sees the error with the connection already closing.
-                disconnect(wrapped);
+                reportError(wrapped);
             }
             if (alertSink != null)
             {
