@@ -1252,7 +1252,7 @@ namespace Asn1Codec {
 				bool flag2 = value < 127U;
 				if (flag2)
 				{
-					stream.u((long)value);
+					stream.u((int)value);
 				}
 				else
 				{
@@ -1279,11 +1279,11 @@ namespace Asn1Codec {
 						{
 							num4 = 266338304U;
 						}
-						stream.u((long)((value & num4) >> num5 | 128U));
+						stream.u((int)((value & num4) >> num5 | 128U));
 						num4 >>= 7;
 						num5 -= 7;
 					}
-					stream.u((long)(value & num4));
+					stream.u((int)(value & num4));
 				}
 			}
 			byte[] encoded = (byte[])stream.O();
@@ -1356,7 +1356,7 @@ namespace Asn1Codec {
 				stream.u(num | 128);
 				for (int i = num; i > 0; i--)
 				{
-					stream.u((long)(length >> 8 * i - 8 & BerStream.ByteMask));
+					stream.u((int)(length >> 8 * i - 8 & BerStream.ByteMask));
 				}
 			}
 		}

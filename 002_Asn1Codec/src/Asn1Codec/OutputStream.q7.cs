@@ -1,0 +1,11 @@
+namespace Asn1Codec
+{
+    internal partial class OutputStream
+    {
+        /// <summary>The length of what the stream holds; for a memory output, the bytes written.</summary>
+        public long S()
+        {
+            return this.o.Length;
+        }
+    }
+}
