@@ -33,6 +33,7 @@ namespace Asn1Codec
 		private string responseHeaders = "";
 		private byte[] transferredData = EmptyByteArrays.bcg;
 		private MemoryStream received = new MemoryStream();
+		private DigestAuthenticator2 digest = null;
 
 		public ObjectPair(object owner, object syncRoot) : base(owner, syncRoot)
 		{
@@ -163,11 +164,18 @@ namespace Asn1Codec
 		private void Request(string action, string url, bool sendBody)
 		{
 			string method = (httpMethod != null && httpMethod.Length > 0) ? httpMethod.ToUpper() : action;
+			digest = null;
 			for (int redirects = 0; ; redirects++)
 			{
 				Uri uri = ParseUrl(url);
 				Exchange(method, uri, sendBody);
 				string code = hB(statusLine);
+				if (code.Equals("401") && digest == null && AnswerDigest(method, uri, sendBody))
+				{
+					// The digest challenge is answered once, with the same request.
+					Exchange(method, uri, sendBody);
+					code = hB(statusLine);
+				}
 				string location = FindHeader("Location");
 				if (!code.StartsWith("3") || code.Equals("304") || code.Equals("305") || location == null || followRedirects == 0)
 				{
@@ -368,24 +376,47 @@ namespace Asn1Codec
 		}
 
 		/// <summary>
-		/// Basic credentials from the user and password, or from the URL's user part. Other schemes
-		/// need a challenge first and send nothing up front.
+		/// Basic credentials, or the answer to a digest challenge, from the user and password or
+		/// from the URL's user part. Other schemes send nothing.
 		/// </summary>
 		private string BuildAuthorization(Uri uri)
 		{
-			string name = user;
-			string secret = password;
-			if (name.Length == 0 && uri.UserInfo.Length > 0)
+			string[] credentials = Credentials(uri);
+			if (authScheme == HttpAuthSettings.AuthDigest && digest != null)
 			{
-				int colon = uri.UserInfo.IndexOf(':');
-				name = Uri.UnescapeDataString(colon < 0 ? uri.UserInfo : uri.UserInfo.Substring(0, colon));
-				secret = colon < 0 ? "" : Uri.UnescapeDataString(uri.UserInfo.Substring(colon + 1));
+				return digest.BuildAuthorizationHeader();
 			}
-			if (authScheme != HttpAuthSettings.AuthBasic || name.Length == 0)
+			if (authScheme != HttpAuthSettings.AuthBasic || credentials[0].Length == 0)
 			{
 				return "";
 			}
-			return "Basic " + Convert.ToBase64String(PemEncodingHelper.EncodeDefault(name + ":" + secret));
+			return "Basic " + Convert.ToBase64String(PemEncodingHelper.EncodeDefault(credentials[0] + ":" + credentials[1]));
+		}
+
+		private string[] Credentials(Uri uri)
+		{
+			if (user.Length == 0 && uri.UserInfo.Length > 0)
+			{
+				int colon = uri.UserInfo.IndexOf(':');
+				return new string[] { Uri.UnescapeDataString(colon < 0 ? uri.UserInfo : uri.UserInfo.Substring(0, colon)), colon < 0 ? "" : Uri.UnescapeDataString(uri.UserInfo.Substring(colon + 1)) };
+			}
+			return new string[] { user, password };
+		}
+
+		/// <summary>Takes the server's digest challenge when the scheme is digest; false when there is none to answer.</summary>
+		private bool AnswerDigest(string method, Uri uri, bool sendBody)
+		{
+			string challenge = FindHeader("WWW-Authenticate");
+			string[] credentials = Credentials(uri);
+			if (authScheme != HttpAuthSettings.AuthDigest || challenge == null || credentials[0].Length == 0 || !challenge.StartsWith("Digest", StringComparison.OrdinalIgnoreCase))
+			{
+				return false;
+			}
+			digest = new DigestAuthenticator2();
+			digest.SetCredentials(credentials[0], credentials[1]);
+			digest.SetRequestInfo(method, uri.PathAndQuery, sendBody ? postData : null);
+			digest.ParseChallenge(challenge.Substring(6).Trim());
+			return true;
 		}
 
 		/// <summary>
