@@ -75,12 +75,6 @@ namespace Asn1Codec {
     }
 
 
-    internal interface INodeTriple {
-        BigNumber GetLeft();
-        BigNumber GetMiddle();
-        BigNumber GetRight();
-    }
-
     internal interface IBranchPair : INodeHolder, IPublicKey, IBytesSource {
         BigNumber GetBranchNode();
     }

@@ -3,15 +3,8 @@ using MelmeTro.OdataOps;
 
 namespace Asn1Codec
 {
-	internal sealed class Rc4Generator : RandomNumberGenerator
+	internal sealed partial class Rc4Generator : RandomNumberGenerator
 	{
-		internal sealed class Handle
-		{
-			internal int Position;
-			
-			internal FormatContext Owner;						
-		}
-
 		private Pa.RcState state;
 		
 		public Rc4Generator()

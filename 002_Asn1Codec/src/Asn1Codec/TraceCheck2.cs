@@ -79,7 +79,7 @@ protected ParameterHandlerBase() {
 /// <summary>
 /// Command and connection events default to no-ops; overriding any subset needs no base call.
 /// </summary>
-public abstract class CommandHandlerBase : CommandBase
+public abstract partial class CommandHandlerBase : CommandBase
 {
 public virtual void OnTransactionBegin(string name, int level, string value) {
 }
@@ -117,14 +117,6 @@ internal static DbCommand CreateCommand<T0>(T0 connection, int first, int second
 // Only the connection is used; first and second have no effect on the command. The command comes
 // back unconfigured, with no text, parameters or transaction set.
 return connection.CreateCommand();
-}
-
-internal sealed class KeyState
-{
-internal byte[] KeyBytes;
-internal uint[] KeyWords;
-internal KeyState() {
-}
 }
 
 internal sealed class IndexTable

@@ -4,7 +4,7 @@ namespace Asn1Codec {
 /// A tree node holding a name, a row of values and a parent link. Its parent is kept in the scope's
 /// Parameters field.
 /// </summary>
-internal sealed class XmlNode2 {
+internal sealed partial class XmlNode2 {
 
 private string name;
 private TypedStack<XmlNode2> children;

@@ -85,7 +85,7 @@ namespace MelmeTro.Formatters {
     #endregion
 
     #region Base Classes (SingleValueNotNullFormatter)
-    public abstract class SingleValueNotNullFormatter {
+    public abstract partial class SingleValueNotNullFormatter {
         /// <summary>
         /// The formatter's name, as the error messages of Format name it.
         /// </summary>

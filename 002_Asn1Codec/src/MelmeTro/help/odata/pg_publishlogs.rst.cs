@@ -54,17 +54,6 @@ namespace MelmeTro.help.odata{
           nsoftware.Sys.Internal.Public.NSSystem.UpdateQOS(target, source, ref handle, flags, ref result);
         }
 
-        /// <summary>
-        /// Holds two ArrayLists that start as null.
-        /// </summary>
-        internal sealed class ArrayListPair {
-          internal System.Collections.ArrayList PendingItems;
-          internal System.Collections.ArrayList CompletedItems;
-
-          internal ArrayListPair() {
-          }
-        }
-
 
 #pragma warning restore
     }

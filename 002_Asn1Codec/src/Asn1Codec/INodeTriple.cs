@@ -1,0 +1,7 @@
+namespace Asn1Codec {
+    internal interface INodeTriple {
+        BigNumber GetLeft();
+        BigNumber GetMiddle();
+        BigNumber GetRight();
+    }
+}
