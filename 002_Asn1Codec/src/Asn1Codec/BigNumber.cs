@@ -9,7 +9,7 @@ namespace Asn1Codec
     /// System.Numerics.BigInteger. Bytes are big-endian; ToByteArray and HE give the
     /// two's-complement form.
     /// </summary>
-    internal sealed class BigNumber : IComparable
+    internal sealed partial class BigNumber : IComparable
     {
         public static readonly BigNumber ZERO = new BigNumber(BigInteger.Zero);
         public static readonly BigNumber ONE = new BigNumber(BigInteger.One);

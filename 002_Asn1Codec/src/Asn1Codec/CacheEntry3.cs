@@ -7,7 +7,7 @@ namespace Asn1Codec
     /// Cached query record; the key, connection id and original query text are fixed at
     /// construction.
     /// </summary>
-    public class CacheEntry3
+    public partial class CacheEntry3
     {
         public readonly string Key;
         /// <summary>

@@ -1,5 +1,5 @@
 namespace Asn1Codec {
- internal sealed class CipherDefault : CryptoStreamProcessor {
+ internal sealed partial class CipherDefault : CryptoStreamProcessor {
  #region Constructors
   /// <summary>
   /// Algorithm code 10; the key size is left to the base class.

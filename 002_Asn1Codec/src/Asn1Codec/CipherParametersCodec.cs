@@ -4,23 +4,14 @@ using System.Security.Cryptography;
 namespace Asn1Codec
 {
 	/// <summary>
-	/// Algorithm parameters; coding is inherited, and the helpers below ignore their extra
-	/// arguments.
+	/// Algorithm parameters; coding is inherited, and the helpers (in a piece beside this file)
+	/// ignore their extra arguments.
 	/// </summary>
-	internal sealed class CipherParametersCodec : SubjectPublicKeyCoder
+	internal sealed partial class CipherParametersCodec : SubjectPublicKeyCoder
 	{
 		public CipherParametersCodec()
 		{
 		}
 
-		internal static int GetKeySize<T0>(T0 algorithm, int key1, char key2) where T0 : SymmetricAlgorithm
-		{
-			return algorithm.KeySize;
-		}
-
-		internal static char ToUpperChar(char value, char key1, int key2)
-		{
-			return char.ToUpper(value);
-		}
 	}
 }

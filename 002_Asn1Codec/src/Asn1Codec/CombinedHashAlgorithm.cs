@@ -42,8 +42,8 @@ namespace Asn1Codec
 			object empty = new byte[0];
 			MelmeTro.Formatters.nchar.TransformFinal<HashAlgorithm>(firstHash.Algorithm, (byte[])empty, 0, ((byte[])empty).Length, 169, 219);
 			MelmeTro.Formatters.nchar.TransformFinal<HashAlgorithm>(secondHash, (byte[])empty, 0, ((byte[])empty).Length, 411, 489);
-			object firstValue = CryptoHelper.GetHashValue(firstHash.Algorithm);
-			object secondValue = CryptoHelper.GetHashValue(secondHash);
+			object firstValue = CryptoHelper3.GetHashValue(firstHash.Algorithm);
+			object secondValue = CryptoHelper3.GetHashValue(secondHash);
 			// The output is the first digest followed by the second. The second digest starts at
 			// the first digest's length, so this order must match the size set in the constructor.
 			HashValue = (byte[])new byte[HashSizeValue / 8];
@@ -60,7 +60,7 @@ namespace Asn1Codec
 		public override void Initialize()
 		{
 			CombinedHashAlgorithm self = this;
-			object md5 = new Md5Algorithm();
+			object md5 = new Md5Hash();
 			self.firstHash.Algorithm = md5 as HashAlgorithm;
 			secondHash = ThisQuarterRange.CreateHashAlgorithm<string>("SHA1", 'ɂ', 'Ƚ');
 		}

@@ -42,11 +42,12 @@ public static int UnsignedShiftInt32(int c, int d) {
 	
 	
 	public static void SetKey(System.Security.Cryptography.SymmetricAlgorithm c, byte[] d) {
-		// Instances of CipherAlgorithmBase take the key through their own setter; all other
-		// algorithms go through the general helper.
+		// This one sets the IV and SetIV the key (GetKey and GetIV likewise read the IV and the
+		// key), as their callers use them. Instances of CipherAlgorithmBase take the value through
+		// their own setter; all other algorithms go through the general helper.
 		bool e = !(( ((object) (c)) ) is CipherAlgorithmBase);
 		if (!e) {
-			((CipherAlgorithmBase) ( ((object) (c)) )).y(d);
+			((CipherAlgorithmBase) ( ((object) (c)) )).SetIV(d);
 		} else {
 			global::MelmeTro.src.createResources_mirorel.Y<System.Security.Cryptography.SymmetricAlgorithm>(c, d, 795, 825);
 		}
@@ -61,7 +62,7 @@ public static int UnsignedShiftInt32(int c, int d) {
 	public static void SetIV(System.Security.Cryptography.SymmetricAlgorithm c, byte[] d) {
 		bool e = !(( ((object) (c)) ) is CipherAlgorithmBase);
 		if (!e) {
-			((CipherAlgorithmBase) ( ((object) (c)) )).X(d);
+			((CipherAlgorithmBase) ( ((object) (c)) )).SetKey(d);
 		} else {
 			Rc2CipherHelper.SetKey<System.Security.Cryptography.SymmetricAlgorithm>(c, d, '\u00D6', 141);
 		}
@@ -308,9 +309,9 @@ public static System.Security.Cryptography.AsymmetricAlgorithm CreateAsymmetricA
 			}
 		} else if (( (c is KeyMaterial2) )) {
 			System.IDisposable s = CreateAsymmetricAlgorithm("ECC");
-			object af = ( (s as System.Security.Cryptography.AsymmetricAlgorithm) as lC );
-			(( (af as lC) )).V((KeyMaterial2) c);
-			return (byte[]) (( (af as lC) )).JG(d);
+			object af = ( (s as System.Security.Cryptography.AsymmetricAlgorithm) as EcUtilities );
+			(( (af as EcUtilities) )).ImportKeyParameters((KeyMaterial2) c);
+			return (byte[]) (( (af as EcUtilities) )).SignHash(d);
 		} else {
 			// An unsupported key type is rejected here; a null c throws NullReferenceException
 			// from ToString instead.
@@ -354,9 +355,9 @@ public static System.Security.Cryptography.AsymmetricAlgorithm CreateAsymmetricA
 				}
 			} else if (( (c is KeyMaterial2) )) {
 				object v = CreateAsymmetricAlgorithm("ECC");
-				object ad = ( (v as System.Security.Cryptography.AsymmetricAlgorithm) as lC );
-				((lC) ( (ad as lC) )).V((KeyMaterial2) c);
-				return (( (ad as lC) )).e(e, d);
+				object ad = ( (v as System.Security.Cryptography.AsymmetricAlgorithm) as EcUtilities );
+				((EcUtilities) ( (ad as EcUtilities) )).ImportKeyParameters((KeyMaterial2) c);
+				return (( (ad as EcUtilities) )).VerifyHash(e, d);
 			} else {
 				object v = CreateAsymmetricAlgorithm("DSA");
 				if (( ((v as System.Security.Cryptography.AsymmetricAlgorithm) is System.Security.Cryptography.DSACryptoServiceProvider) )) {
@@ -587,8 +588,9 @@ public static System.Security.Cryptography.AsymmetricAlgorithm CreateAsymmetricA
 	}	
 	
 	/// <summary>
-	/// Recursive search on BigNumber values, halving j while j.gm(0) holds; only candidates with
-	/// gp(20) true are returned, and null means none was found in range.
+	/// Looks for a prime in [c, d] congruent to e modulo j. When gcd(e, j) is not 1 that gcd is the
+	/// only candidate; an odd j is first doubled, with e made odd. Candidates come from
+	/// SieveRootSearch and must pass gp(20); null means none was found in range.
 	/// </summary>
 	private static BigNumber FindRootInRange(BigNumber c, BigNumber d, BigNumber e, BigNumber j) {
 		object l = e.N(j);
@@ -606,8 +608,8 @@ public static System.Security.Cryptography.AsymmetricAlgorithm CreateAsymmetricA
 		if (( (c.gy(d) == 1) )) {
 			return null;
 		}
-		DiscreteLogSearch s = new DiscreteLogSearch(c, d, j);
-		for (c = (s as DiscreteLogSearch).NextCandidate(); c != null; c = ((DiscreteLogSearch) s).NextCandidate()) {
+		SieveRootSearch s = new SieveRootSearch(c, d, j);
+		for (c = (s as SieveRootSearch).Next(); c != null; c = ((SieveRootSearch) s).Next()) {
 			if (c.gp(20)) {
 				return c;
 			}

@@ -5,6 +5,8 @@ internal sealed partial class DefaultCryptoProvider2 : CryptoProviderBase2
 {
     public const string DefaultProviderName = "/n software Default Crypto Provider";
 
+    private Cqk.alj F;
+
     /// <summary>
     /// The lists filled here are the names advertised through Get*Names. The Create* methods accept
     /// more names than these lists show, such as "sha-1", "ripemd160", "twofish" and "chacha20", so
@@ -131,7 +133,7 @@ internal sealed partial class DefaultCryptoProvider2 : CryptoProviderBase2
         string key = MelmeTro.includes.infoModal_rst.GetPathPart<string>(name, 68, 115);
         if (key == "sha1" || key == "sha-1")
         {
-            return new FeedIdHasher();
+            return new Sha1Hash();
         }
 
         if (key == "md2")
@@ -151,7 +153,7 @@ internal sealed partial class DefaultCryptoProvider2 : CryptoProviderBase2
 
         if (key == "md5sha1")
         {
-            return new Md5Sha1Hash();
+            return new CombinedHashAlgorithm();
         }
 
         if (key == "sha224" || key == "sha-224")
@@ -164,11 +166,9 @@ internal sealed partial class DefaultCryptoProvider2 : CryptoProviderBase2
             return new Sha256Hash();
         }
 
-        // "sha384" maps to Skein384, and "sha512/224" and "sha512/256" map to the Skein types. A
-        // change to one mapping does not affect the others.
         if (key == "sha384" || key == "sha-384")
         {
-            return new Skein384();
+            return new Sha384Hash();
         }
 
         if (key == "sha512" || key == "sha-512")
@@ -178,12 +178,12 @@ internal sealed partial class DefaultCryptoProvider2 : CryptoProviderBase2
 
         if (key == "sha512/224" || key == "sha-512/224")
         {
-            return new Skein224();
+            return new WideHash224();
         }
 
         if (key == "sha512/256" || key == "sha-512/256")
         {
-            return new Skein256();
+            return new WideHash256();
         }
 
         if (key == "ripemd160" || key == "ripemd-160" || key == "md160")
@@ -193,22 +193,22 @@ internal sealed partial class DefaultCryptoProvider2 : CryptoProviderBase2
 
         if (key == "sha3_224" || key == "sha3-224")
         {
-            return new Keccak224();
+            return new Keccak224Hash();
         }
 
         if (key == "sha3_256" || key == "sha3-256")
         {
-            return new Keccak256();
+            return new Keccak256Hash();
         }
 
         if (key == "sha3_384" || key == "sha3-384")
         {
-            return new Keccak384();
+            return new Keccak384Hash();
         }
 
         if (key == "sha3_512" || key == "sha3-512")
         {
-            return new KeccakBase2();
+            return new KeccakBase();
         }
 
         throw new CryptographicException("Could not create hash algorithm: \"" + name + "\" not supported.");

@@ -6,7 +6,7 @@ namespace Asn1Codec
     /// <summary>
     /// Imports .NET DSA parameters; null or empty arrays leave their field null.
     /// </summary>
-    internal sealed class DsaParametersKey2 : DsaKeyBase2
+    internal sealed partial class DsaParametersKey2 : DsaKeyBase2
     {
         public DsaParametersKey2(DSAParameters dsaParameters, string pstring)
         {
@@ -40,10 +40,6 @@ namespace Asn1Codec
                 throw new MimeCodecException(280, "Error decoding key: password was incorrect.");
             }
             this.ImportDsaKey(pstring);
-        }
-        internal static void ConfigurePadding<T0>(T0 t1, PaddingMode paddingMode, char ch, int num) where T0 : SymmetricAlgorithm
-        {
-            t1.Padding = paddingMode;
         }
         internal static int ComputeMaxByteCount<T0>(T0 t1, int num, short kDE, int num2) where T0 : Encoding
         {

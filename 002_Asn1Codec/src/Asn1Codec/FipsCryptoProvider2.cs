@@ -168,7 +168,7 @@ internal sealed class FipsCryptoProvider2 : CryptoProviderBase2
 
         if (key == "md5sha1")
         {
-            return new Md5Sha1Hash();
+            return new CombinedHashAlgorithm();
         }
 
         return CreateHashAlgorithm(name);

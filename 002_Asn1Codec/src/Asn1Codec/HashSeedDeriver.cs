@@ -141,17 +141,5 @@ namespace Asn1Codec
         /// <param name="guardValue">unused</param>
         /// <param name="guardState">unused</param>
 
-        /// <summary>
-        /// create an instance of the given type
-        /// </summary>
-        /// <typeparam name="T0"></typeparam>
-        /// <param name="type_for_reflection">T0 the type to instantiate</param>
-        /// <param name="guardValue">short unused</param>
-        /// <param name="guardState">int unused</param>
-        /// <returns>object</returns>
-        internal static object CreateInstanceOfType<T0>(T0 type_for_reflection, short guardValue, int guardState) where T0:Type
-        {
-            return Activator.CreateInstance(type_for_reflection);
-        }
     }
 }

@@ -1,6 +1,6 @@
 namespace Asn1Codec
 {
-	internal sealed class HeaderField
+	internal sealed partial class HeaderField
 	{
 		private string name;
 

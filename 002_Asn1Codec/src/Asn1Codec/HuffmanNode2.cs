@@ -4,7 +4,7 @@ namespace Asn1Codec
     /// Huffman tree node; a leaf has a symbol and no children, an inner node has Symbol -1 and the
     /// children's combined weight.
     /// </summary>
-    internal sealed class HuffmanNode2
+    internal sealed partial class HuffmanNode2
     {
         public int Weight;
         public int Symbol;

@@ -5,7 +5,7 @@ using System.Runtime.InteropServices;
 
 namespace Asn1Codec
 {
-    internal sealed class JweWriter : SessionBase
+    internal sealed partial class JweWriter : SessionBase
     {
         private ByteBuffer3 inputPath;
         private ByteBuffer3 outputPath;

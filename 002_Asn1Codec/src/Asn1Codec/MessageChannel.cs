@@ -5,7 +5,7 @@ namespace Asn1Codec {
     /// <summary>
     /// Exposes keyring operations and forwards their notifications to a listener
     /// </summary>
-    public class MessageChannel : ChannelBase2, IDisposable {
+    public partial class MessageChannel : ChannelBase2, IDisposable {
         #region Private Members
 
         /// <summary>

@@ -204,11 +204,6 @@ namespace Asn1Codec
 		{
 		}
 
-		internal static void SetKey<T0>(T0 algorithm, byte[] key, char seed, short check) where T0 : SymmetricAlgorithm
-		{
-			algorithm.Key = key;
-		}
-
 		internal sealed class CipherStreamPair
 		{
 			internal EntryList First;

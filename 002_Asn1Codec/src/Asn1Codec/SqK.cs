@@ -408,7 +408,7 @@ namespace Asn1Codec
   /// <summary>
   /// Base class for single-argument aggregates; the minimum and maximum argument counts are both 1.
   /// </summary>
-  internal abstract class AggregateFunction : DbFunction
+  internal abstract partial class AggregateFunction : DbFunction
   {
     public AggregateFunction(string name, int dataType)
       : base(name, dataType, 1, 1)

@@ -5,7 +5,7 @@ namespace Asn1Codec
     /// <summary>
     /// Represents an Abstract Syntax Notation 1 (ASN.1) string type with tag 12.
     /// </summary>
-    internal sealed class SymmetricKeyField : AsnValue
+    internal sealed partial class SymmetricKeyField : AsnValue
     {
         /// <summary>
         /// Constructs a new value.
@@ -36,20 +36,5 @@ namespace Asn1Codec
             stream.WriteSizedBytes(contents, expectedTag);
         }
 
-        internal static byte[] GetCipherParameter<T0>(T0 algorithm, short key1, int key2) where T0 : SymmetricAlgorithm
-        {
-            // The key pair selects the result: XOR 64 returns the key, XOR 63 the IV, and anything
-            // else null.
-            switch ((key1 ^ key2) - 63)
-            {
-                case 1:
-                    // Returns the algorithm's Key property as it stands; nothing is copied here.
-                    return algorithm.Key;
-                case 0:
-                    return algorithm.IV;
-                default:
-                    return null;
-            }
-        }
     }
 }

@@ -16,7 +16,7 @@ namespace Asn1Codec
 	/// 6. dontcheckbytessent / dontchecksentbytes - do not check the bytes sent during replay
 	/// 7. serveraddress:host - replay through the trace server on the given host
 	/// </summary>
-	internal sealed class TraceSession : IDisposable
+	internal sealed partial class TraceSession : IDisposable
 	{
 		/// <summary>
 		/// Only declared here; no code in this class reads or writes it.
@@ -255,18 +255,6 @@ namespace Asn1Codec
 			return this.fileMode == FileMode.Open;
 		}
 
-		/// <summary>
-		/// Sets the key of the hash algorithm
-		/// </summary>
-		internal static void ApplyKey<T0>(T0 algorithm, byte[] key, char first, int second) where T0 : KeyedHashAlgorithm
-		{
-			// The key is set only when second XOR first minus 93 is zero; otherwise the call does
-			// nothing.
-			if (((second ^ first) - 93) == 0)
-			{
-				algorithm.Key = key;
-			}
-		}
 #endregion
 	}
 }

@@ -305,7 +305,7 @@ namespace Asn1Codec
 	/// A one-way cursor over an ArrayList. It checks Count on each call, so items added while
 	/// reading are still reached.
 	/// </summary>
-	public class ArrayListEnumerator {
+	public partial class ArrayListEnumerator {
 		private ArrayList list;
 		internal int offset;
 		internal bool hasCurrent;

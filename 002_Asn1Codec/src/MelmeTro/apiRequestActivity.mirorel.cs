@@ -10,7 +10,7 @@ namespace src {
 /// <summary>
 /// Request activity report over a window of days (default 7), optionally for one user.
 /// </summary>
-internal sealed class apiRequestActivity_mirorel : KeywordBase, IMirorelPage {
+internal sealed partial class apiRequestActivity_mirorel : KeywordBase, IMirorelPage {
 	
 	public apiRequestActivity_mirorel() : base(null, null, null, "*"){
 	OperationInfo analyticsTrends = new OperationInfo("apiRequestActivity.mirorel");

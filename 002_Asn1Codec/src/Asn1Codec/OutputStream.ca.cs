@@ -1,0 +1,7 @@
+namespace Asn1Codec
+{
+    internal partial class OutputStream
+    {
+        public void A(byte[] buffer, int offset, int count) { this.Write(buffer, offset, count); }
+    }
+}
