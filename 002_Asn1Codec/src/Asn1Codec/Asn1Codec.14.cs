@@ -398,15 +398,6 @@ namespace Asn1Codec {
         void WriteQuoted(string p0);
     }
 
-    /// <summary>
-    /// Has the same members as IBlockCipher, including the ICryptoTransform and IDisposable bases.
-    /// Callers must dispose it.
-    /// </summary>
-    internal interface IBlockTransform : System.Security.Cryptography.ICryptoTransform, System.IDisposable {
-        byte[] GetBlock();
-        void SetBlock(byte[] p0);
-    }
-
     public interface IAuditSink : IBaseSink {
         void WriteAuditEntry(string p0, string p1, string p2, string p3);
         void WriteAuditPair(string p0, string p1);

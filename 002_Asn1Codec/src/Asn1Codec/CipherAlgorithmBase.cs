@@ -6,7 +6,7 @@ namespace Asn1Codec
     /// Base of the managed symmetric ciphers: a SymmetricAlgorithm whose key and IV are set
     /// through virtual setters that keep a copy of the caller's array.
     /// </summary>
-    internal abstract class CipherAlgorithmBase : SymmetricAlgorithm
+    internal abstract partial class CipherAlgorithmBase : SymmetricAlgorithm
     {
         public virtual void SetKey(byte[] value)
         {

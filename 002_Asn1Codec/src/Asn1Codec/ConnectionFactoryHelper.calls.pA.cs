@@ -1,6 +1,6 @@
 namespace Asn1Codec
 {
-    internal static partial class ConnectionFactoryHelper
+    internal partial class ConnectionFactoryHelper
     {
         internal static object CreateConnection<T0>(T0 factory, int key1, int key2) where T0 : System.Data.Common.DbProviderFactory {
             return factory.CreateConnection();

@@ -79,8 +79,7 @@ namespace Asn1Codec {
 
 		#region Private members
 		protected static void ValidateWeakKey(byte[] key, int offset) {
-			// The offset parameter is ignored; the key is always checked from its first byte.
-			if (MatchesWeakKey(key, 0) || MatchesSemiWeakKey(key, 0)) {
+			if (MatchesWeakKey(key, offset) || MatchesSemiWeakKey(key, offset)) {
 				throw new CryptographicException("Invalid key: too weak.");
 			}
 		}

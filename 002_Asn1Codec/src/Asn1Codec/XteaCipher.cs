@@ -1,0 +1,28 @@
+using System.Security.Cryptography;
+using Org.BouncyCastle.Crypto;
+using Org.BouncyCastle.Crypto.Engines;
+
+namespace Asn1Codec
+{
+    /// <summary>
+    /// TEA: 64-bit block, 128-bit key, 32 cycles.
+    /// </summary>
+    internal sealed class XteaCipher : EngineCipherAlgorithm
+    {
+        public XteaCipher()
+        {
+            LegalKeySizesValue = new KeySizes[] { new KeySizes(128, 128, 0) };
+            LegalBlockSizesValue = new KeySizes[] { new KeySizes(64, 64, 0) };
+            BlockSizeValue = 64;
+            FeedbackSizeValue = 64;
+            KeySizeValue = 128;
+            ModeValue = CipherMode.CBC;
+            PaddingValue = PaddingMode.None;
+        }
+
+        protected override IBlockCipher CreateEngine()
+        {
+            return new TeaEngine();
+        }
+    }
+}
