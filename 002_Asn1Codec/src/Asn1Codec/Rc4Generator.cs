@@ -60,12 +60,13 @@ namespace Asn1Codec
 		}
 
     /// <summary>
-    /// Fill an array with random bytes
+    /// Fill an array with random bytes: the keystream GetNonZeroBytes writes (the general fill
+    /// helper calls GetBytes, which would come back here).
     /// </summary>
 
 		public override void GetBytes(byte[] data)
 		{
-			GetTables.FillRandomBytes<RandomNumberGenerator>(this, data, 203, '¶');
+			GetNonZeroBytes(data);
 		}
 
 		/// <summary>

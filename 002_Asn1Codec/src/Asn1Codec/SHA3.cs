@@ -240,10 +240,10 @@ namespace Asn1Codec
             ArrayCopier.s<System.Array, System.Array>(c, 0, (byte[])f, 0, d, '\u015D', 337);
 
             // With one byte of room left, the start and end padding bits share that byte, hence
-            // 0x81.
+            // 0x81 for Keccak and 0x86 for SHA3.
             if ((d % BlockSize) > (BlockSize - 2))
             {
-                ((byte[])f)[d] = (byte)0x81;
+                ((byte[])f)[d] = (byte)((Version == KeccakBase.VersionTwo ? PadSix : PadVersionOne) | 0x80);
             }
             else if (Version == KeccakBase.VersionTwo)
             {
