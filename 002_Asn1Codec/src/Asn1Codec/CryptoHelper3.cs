@@ -461,7 +461,7 @@ public static System.Security.Cryptography.AsymmetricAlgorithm CreateAsymmetricA
 	}	
 	
 		public static int GetMaxKeySize(System.Security.Cryptography.KeySizes c) {
-		int d = global::execmodel.StatementCompiler.l<System.Security.Cryptography.KeySizes>(c, '\u01D8', '\u01DD');
+		int d = global::execmodel.StatementCompiler.ReadMaxSize<System.Security.Cryptography.KeySizes>(c, '\u01D8', '\u01DD');
 		return d;
 	}	
 	
