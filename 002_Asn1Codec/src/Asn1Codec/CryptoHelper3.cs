@@ -73,6 +73,8 @@ public static int UnsignedShiftInt32(int c, int d) {
 		return ( ((d) as byte[]) );
 	}	
 	
+		// SetFeedbackSize sets the key size, GetBlockSize reads the key size and GetKeySize the block
+		// size, as their callers use them.
 		public static void SetFeedbackSize(System.Security.Cryptography.SymmetricAlgorithm c, int d) {
 		global::MelmeTro.Formatters.patindex.SetKeySize<System.Security.Cryptography.SymmetricAlgorithm>(c, d, 936, '\u03B0');
 	}	
