@@ -27,7 +27,7 @@ namespace Asn1Codec
             }
             this.encrypting = encrypting;
             this.padding = padding;
-            blockBytes = engine.GetBlockSize();
+            int engineBytes = engine.GetBlockSize();
             IBlockCipherMode chained;
             switch (mode)
             {
@@ -72,15 +72,17 @@ namespace Asn1Codec
             ICipherParameters parameters = new KeyParameter(key);
             if (mode != CipherMode.ECB)
             {
-                if (iv == null || iv.Length < blockBytes)
+                if (iv == null || iv.Length < engineBytes)
                 {
                     throw new CryptographicException("Invalid IV.");
                 }
-                byte[] blockIV = new byte[blockBytes];
-                Buffer.BlockCopy(iv, 0, blockIV, 0, blockBytes);
+                byte[] blockIV = new byte[engineBytes];
+                Buffer.BlockCopy(iv, 0, blockIV, 0, engineBytes);
                 parameters = new ParametersWithIV(parameters, blockIV);
             }
             cipher.Init(encrypting, parameters);
+            // In CFB and OFB the unit is the feedback size, not the engine's block.
+            blockBytes = cipher.GetBlockSize();
         }
 
         public int InputBlockSize { get { return blockBytes; } }
