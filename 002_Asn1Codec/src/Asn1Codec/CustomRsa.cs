@@ -38,7 +38,7 @@ namespace Asn1Codec
             {
                 return md2Prefix;
             }
-            if (hash is FeedIdHasher)
+            if (hash is Sha1Hash)
             {
                 return sha1Prefix;
             }
@@ -50,7 +50,7 @@ namespace Asn1Codec
             {
                 return sha256Prefix;
             }
-            if (hash is Skein384)
+            if (hash is Sha384Hash)
             {
                 return sha384Prefix;
             }
@@ -58,7 +58,7 @@ namespace Asn1Codec
             {
                 return sha512Prefix;
             }
-            if (hash is Md5Sha1Hash)
+            if (hash is CombinedHashAlgorithm)
             {
                 return md5Sha1Prefix;
             }
@@ -262,12 +262,12 @@ namespace Asn1Codec
             }
             byte[] block = new byte[keyLength];
             Clock.c(decrypted, 0, block, keyLength - decrypted.Length, decrypted.Length);
-            MaskGenerator generator = new MaskGenerator();
+            HashSeedDeriver generator = new HashSeedDeriver();
             if (!PemEncodingHelper.IsNullOrZeroLength(mgfHashName))
             {
                 try
                 {
-                    generator.Q(mgfHashName);
+                    generator.SetAlgorithmName(mgfHashName);
                 }
                 catch (Exception)
                 {
@@ -275,13 +275,13 @@ namespace Asn1Codec
             }
             byte[] maskedData = new byte[keyLength - hashLength - 1];
             Clock.c(block, hashLength + 1, maskedData, 0, keyLength - hashLength - 1);
-            byte[] seedMask = (byte[])generator.A(maskedData, hashLength);
+            byte[] seedMask = (byte[])generator.DeriveBytesFromSeed(maskedData, hashLength);
             byte[] seed = new byte[hashLength];
             for (int index = 0; index < hashLength; index++)
             {
                 seed[index] = (byte)(block[index + 1] ^ seedMask[index]);
             }
-            byte[] dataMask = (byte[])generator.A(seed, maskedData.Length);
+            byte[] dataMask = (byte[])generator.DeriveBytesFromSeed(seed, maskedData.Length);
             for (int index = 0; index < maskedData.Length; index++)
             {
                 maskedData[index] ^= dataMask[index];
@@ -511,24 +511,24 @@ namespace Asn1Codec
             offset += paddingLength;
             dataBlock[offset++] = 1;
             Clock.c(data, 0, dataBlock, offset, data.Length);
-            MaskGenerator generator = new MaskGenerator();
+            HashSeedDeriver generator = new HashSeedDeriver();
             if (!PemEncodingHelper.IsNullOrZeroLength(mgfHashName))
             {
                 try
                 {
-                    generator.Q(mgfHashName);
+                    generator.SetAlgorithmName(mgfHashName);
                 }
                 catch (Exception)
                 {
                 }
             }
             byte[] seed = CryptoHelper3.GetRandomBytes(rng, hashLength);
-            byte[] dataMask = (byte[])generator.A(seed, dataBlock.Length);
+            byte[] dataMask = (byte[])generator.DeriveBytesFromSeed(seed, dataBlock.Length);
             for (int index = 0; index < dataBlock.Length; index++)
             {
                 dataBlock[index] ^= dataMask[index];
             }
-            byte[] seedMask = (byte[])generator.A(dataBlock, hashLength);
+            byte[] seedMask = (byte[])generator.DeriveBytesFromSeed(dataBlock, hashLength);
             for (int index = 0; index < hashLength; index++)
             {
                 seed[index] ^= seedMask[index];
@@ -795,15 +795,15 @@ namespace Asn1Codec
             MelmeTro.Formatters.nchar.TransformFinal(hash, salt, 0, salt.Length, 759, 645);
             digest = CacheEntry3.ComputeHash(hash, 'ƅ', 486);
             int maskedLength = encodedLength - hashValue.Length - 1;
-            MaskGenerator generator = new MaskGenerator();
+            HashSeedDeriver generator = new HashSeedDeriver();
             try
             {
-                generator.Q(mgfHashName);
+                generator.SetAlgorithmName(mgfHashName);
             }
             catch (Exception)
             {
             }
-            byte[] mask = (byte[])generator.A(digest, maskedLength);
+            byte[] mask = (byte[])generator.DeriveBytesFromSeed(digest, maskedLength);
             byte[] dataBlock = new byte[maskedLength];
             dataBlock[maskedLength - saltLength - 1] = 1;
             Clock.c(salt, 0, dataBlock, maskedLength - saltLength, saltLength);
@@ -956,15 +956,15 @@ namespace Asn1Codec
             byte[] digest = new byte[hashLength];
             Clock.c(encoded, 0, maskedBlock, 0, maskedBlock.Length);
             Clock.c(encoded, maskedBlock.Length, digest, 0, hashLength);
-            MaskGenerator generator = new MaskGenerator();
+            HashSeedDeriver generator = new HashSeedDeriver();
             try
             {
-                generator.Q(mgfHashName);
+                generator.SetAlgorithmName(mgfHashName);
             }
             catch (Exception)
             {
             }
-            byte[] mask = (byte[])generator.A(digest, maskedLength);
+            byte[] mask = (byte[])generator.DeriveBytesFromSeed(digest, maskedLength);
             byte[] dataBlock = new byte[maskedLength];
             for (int index = 0; index < maskedLength; index++)
             {

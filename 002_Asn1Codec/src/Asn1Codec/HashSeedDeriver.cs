@@ -72,12 +72,12 @@ namespace Asn1Codec
                 throw new ArgumentOutOfRangeException("Argument cannot be neagtive (cbReturn).");
             }
             uPing = new byte[readValues];
-            hashAlgorithm = CryptoHelper.CreateHashAlgorithm(this._hashName);
+            hashAlgorithm = CryptoHelper3.CreateHashAlgorithm(this._hashName);
 
             /* 4-byte big-endian counter */
             n_records_as_bytes = new byte[4];
             // Digest size in bytes; each counter value yields this many output bytes.
-            intimity_copy = CryptoHelper.GetHashSize(hashAlgorithm) / 8;
+            intimity_copy = CryptoHelper3.GetHashSize(hashAlgorithm) / 8;
             num_tasks_and_logons = 0;  //completed work units
             num_tasks_and_logons2 = 0;  // number of bytes streamed
 
@@ -93,7 +93,7 @@ namespace Asn1Codec
                 buffer_of_length_20 = new byte[rgbSeed.Length];
                 CacheEntry4.TransformBlocks<HashAlgorithm>(hashAlgorithm, rgbSeed, 0, rgbSeed.Length, buffer_of_length_20, 0, '\u03a1', 978);
                 MelmeTro.Formatters.nchar.TransformFinal<HashAlgorithm>(hashAlgorithm, n_records_as_bytes, 0, 4, 547, 593);
-                buffer_of_length_20_transformed = CryptoHelper.GetHashValue(hashAlgorithm);
+                buffer_of_length_20_transformed = CryptoHelper3.GetHashValue(hashAlgorithm);
 
                 /* test the range to ensure we don't go past the end of the buffer 
                    and copy only the bytes that are still needed

@@ -460,7 +460,7 @@ namespace Asn1Codec {
     /// <summary>
     /// An output-only sink. Reads return -1, and seeking and positioning calls do nothing.
     /// </summary>
-    public class StreamSink : StreamBase {
+    public partial class StreamSink : StreamBase {
         
         private SymmetricCipherBase.StreamHolder output = new SymmetricCipherBase.StreamHolder();
         
