@@ -5,7 +5,7 @@ using System.Security.Cryptography;
 namespace Asn1Codec
 {
 	/// <summary>
-	/// Software DSA over the BigNumber2 type. In the code M holds p, base.a holds q, generator
+	/// Software DSA over the BigNumber type. In the code M holds p, base.a holds q, generator
 	/// holds g, base.b holds y and L holds the private x.
 	/// </summary>
 	internal sealed class ManagedDsa2 : DsaAlgorithmBase
@@ -13,11 +13,11 @@ namespace Asn1Codec
 		public const int RawSignatureFormat = 0;
 		public const int DerSignatureFormat = 1;
 		private const int SubprimeBits = 160;
-		private static BigNumber2 Two = BigNumber2.v(2L);
-		private static BigNumber2 TwoPow160 = Two.i(160);
+		private static BigNumber Two = BigNumber.v(2L);
+		private static BigNumber TwoPow160 = Two.i(160);
 		private HashAlgorithm hashAlgorithm;
-		private BigNumber2 generator;
-		private BigNumber2 seed;
+		private BigNumber generator;
+		private BigNumber seed;
 		private int signatureFormat;
 		public ManagedDsa2() : this(false)
 		{
@@ -25,7 +25,7 @@ namespace Asn1Codec
 		public ManagedDsa2(bool c)
 		{
 			base.r = 0;
-			hashAlgorithm = new FeedIdHasher();
+			hashAlgorithm = new Sha1Hash();
 			M = null;
 			base.a = null;
 			generator = null;
@@ -70,20 +70,20 @@ namespace Asn1Codec
 			do
 			{
 				byte[] buf;
-				BigNumber2 j;
-				// Draws the per-signature k until 0 < k < q, assuming BigNumber2.X is zero.
+				BigNumber j;
+				// Draws the per-signature k until 0 < k < q, assuming BigNumber.X is zero.
 				do
 				{
 					buf = CryptoHelper3.GenerateRandomBytes(i);
-					j = new BigNumber2(1, buf);
+					j = new BigNumber(1, buf);
 				}
-				while (j.gy(BigNumber2.X) == 0 || j.gy(base.a) >= 0);
-				BigNumber2 obj = new BigNumber2(1, c);
+				while (j.gy(BigNumber.X) == 0 || j.gy(base.a) >= 0);
+				BigNumber obj = new BigNumber(1, c);
 				// r = (g^k mod p) mod q and s = k^-1 * (H + x*r) mod q, with the hash read as an
 				// unsigned big-endian integer.
-				BigNumber2 signatureR = generator.v(j, M).e(base.a);
-				BigNumber2 obj2 = j.z(base.a);
-				BigNumber2 obj3 = obj2.h(obj.J(L.h(signatureR))).e(base.a);
+				BigNumber signatureR = generator.v(j, M).e(base.a);
+				BigNumber obj2 = j.z(base.a);
+				BigNumber obj3 = obj2.h(obj.J(L.h(signatureR))).e(base.a);
 				byte[] array2 = CryptoHelper3.ToUnsignedByteArray(signatureR);
 				byte[] array3 = CryptoHelper3.ToUnsignedByteArray(obj3);
 				// A value that encodes shorter than q's byte length, such as one with a leading
@@ -148,34 +148,34 @@ namespace Asn1Codec
 					num = 256;
 				}
 			}
-			BigNumber2 obj = Two.i(num - 1);
-			BigNumber2 obj2 = Two.i(num).S(BigNumber2.cnk);
-			BigNumber2 obj3 = Two.i(base.KeySizeValue - 1);
-			BigNumber2 obj4 = Two.i(base.KeySizeValue).S(BigNumber2.cnk);
+			BigNumber obj = Two.i(num - 1);
+			BigNumber obj2 = Two.i(num).S(BigNumber.cnk);
+			BigNumber obj3 = Two.i(base.KeySizeValue - 1);
+			BigNumber obj4 = Two.i(base.KeySizeValue).S(BigNumber.cnk);
 			do
 			{
-				base.a = CryptoHelper3.FindRandomRoot(obj, obj2, BigNumber2.X, BigNumber2.cnk, random);
-				M = CryptoHelper3.FindRandomRoot(obj3, obj4, BigNumber2.cnk, base.a, random);
+				base.a = CryptoHelper3.FindRandomRoot(obj, obj2, BigNumber.X, BigNumber.cnk, random);
+				M = CryptoHelper3.FindRandomRoot(obj3, obj4, BigNumber.cnk, base.a, random);
 			}
 			while (M == null);
-			BigNumber2 obj5 = Two;
+			BigNumber obj5 = Two;
 			// Exponent (p-1)/q. Any base raised to it lands in the order-q subgroup, and the loop
 			// takes the first base from 2 upward that gives g > 1.
-			BigNumber2 obj6 = M.S(BigNumber2.cnk).c(base.a);
-			while (obj5.gy(M.S(BigNumber2.cnk)) < 0)
+			BigNumber obj6 = M.S(BigNumber.cnk).c(base.a);
+			while (obj5.gy(M.S(BigNumber.cnk)) < 0)
 			{
 				generator = obj5.v(obj6, M);
-				if (generator.gy(BigNumber2.cnk) > 0)
+				if (generator.gy(BigNumber.cnk) > 0)
 				{
 					break;
 				}
-				obj5 = obj5.J(BigNumber2.cnk);
+				obj5 = obj5.J(BigNumber.cnk);
 			}
 			// Private x is redrawn until 0 < x < q.
-			L = new BigNumber2(num, random);
-			while (L.gy(BigNumber2.X) <= 0 || L.gy(base.a) >= 0)
+			L = new BigNumber(num, random);
+			while (L.gy(BigNumber.X) <= 0 || L.gy(base.a) >= 0)
 			{
-				L = new BigNumber2(num, random);
+				L = new BigNumber(num, random);
 			}
 			base.b = generator.v(L, M);
 		}
@@ -194,10 +194,10 @@ namespace Asn1Codec
 				while (!flag2)
 				{
 					random.NextBytes(array);
-					seed = new BigNumber2(1, array);
+					seed = new BigNumber(1, array);
 					// U = H(seed) XOR H((seed+1) mod 2^160). Setting the top and bottom bits makes
 					// q a 160-bit odd number before the primality test.
-					byte[] array2 = CryptoHelper3.ToUnsignedByteArray(seed.J(BigNumber2.cnk).e(TwoPow160));
+					byte[] array2 = CryptoHelper3.ToUnsignedByteArray(seed.J(BigNumber.cnk).e(TwoPow160));
 					byte[] array3 = hashAlgorithm.ComputeHash(array);
 					byte[] array4 = hashAlgorithm.ComputeHash(array2);
 					byte[] array5 = new byte[20];
@@ -207,7 +207,7 @@ namespace Asn1Codec
 					}
 					array5[0] |= 128;
 					array5[19] |= 1;
-					base.a = new BigNumber2(1, array5);
+					base.a = new BigNumber(1, array5);
 					if (base.a.gp(20))
 					{
 						flag2 = true;
@@ -219,15 +219,15 @@ namespace Asn1Codec
 				// the last is cut to 63 bits to give 1023 bits.
 				int num2 = (base.KeySizeValue - 1) / 160;
 				int num3 = (base.KeySizeValue - 1) % 160;
-				BigNumber2 obj = null;
+				BigNumber obj = null;
 				base.r = 0;
 				// Tries up to 4096 counter values for one seed, then starts over with a new seed.
 				while (base.r < 4096)
 				{
 					for (int j = 0; j <= num2; j++)
 					{
-						byte[] value = CryptoHelper3.ToUnsignedByteArray(seed.J(BigNumber2.v((long)num)).J(BigNumber2.v((long)j)).e(TwoPow160));
-						BigNumber2 hashValue = new BigNumber2(1, hashAlgorithm.ComputeHash(value));
+						byte[] value = CryptoHelper3.ToUnsignedByteArray(seed.J(BigNumber.v((long)num)).J(BigNumber.v((long)j)).e(TwoPow160));
+						BigNumber hashValue = new BigNumber(1, hashAlgorithm.ComputeHash(value));
 						if (j == 0)
 						{
 							obj = hashValue;
@@ -243,9 +243,9 @@ namespace Asn1Codec
 					}
 					// X = W + 2^(L-1), then p = X - (X mod 2q) + 1. This makes p ≡ 1 mod q, so q
 					// divides p-1.
-					BigNumber2 obj2 = obj.J(Two.i(base.KeySizeValue - 1));
-					BigNumber2 obj3 = obj2.e(Two.h(base.a));
-					M = obj2.S(obj3.S(BigNumber2.cnk));
+					BigNumber obj2 = obj.J(Two.i(base.KeySizeValue - 1));
+					BigNumber obj3 = obj2.e(Two.h(base.a));
+					M = obj2.S(obj3.S(BigNumber.cnk));
 					if (M.gy(Two.i(base.KeySizeValue - 1)) >= 0 && M.gp(10))
 					{
 						flag = true;
@@ -257,21 +257,21 @@ namespace Asn1Codec
 					base.r++;
 				}
 			}
-			BigNumber2 obj4 = Two;
-			BigNumber2 obj5 = M.S(BigNumber2.cnk).c(base.a);
-			while (obj4.gy(M.S(BigNumber2.cnk)) < 0)
+			BigNumber obj4 = Two;
+			BigNumber obj5 = M.S(BigNumber.cnk).c(base.a);
+			while (obj4.gy(M.S(BigNumber.cnk)) < 0)
 			{
 				generator = obj4.v(obj5, M);
-				if (generator.gy(BigNumber2.cnk) > 0)
+				if (generator.gy(BigNumber.cnk) > 0)
 				{
 					break;
 				}
-				obj4 = obj4.J(BigNumber2.cnk);
+				obj4 = obj4.J(BigNumber.cnk);
 			}
-			L = new BigNumber2(160, random);
-			while (L.gy(BigNumber2.X) <= 0 || L.gy(base.a) >= 0)
+			L = new BigNumber(160, random);
+			while (L.gy(BigNumber.X) <= 0 || L.gy(base.a) >= 0)
 			{
-				L = new BigNumber2(160, random);
+				L = new BigNumber(160, random);
 			}
 			base.b = generator.v(L, M);
 		}
@@ -317,28 +317,28 @@ namespace Asn1Codec
 			object obj2 = null;
 			// Needs P, Q and G, both nonzero for P and Q, and at least one of Y or X. Key size is
 			// then taken from P's bit length.
-			if (c.P == null || ((obj = new BigNumber2(1, c.P)) as BigNumber2).J() == 0 || c.Q == null || ((obj2 = new BigNumber2(1, c.Q)) as BigNumber2).J() == 0 || c.G == null || (c.Y == null && c.X == null))
+			if (c.P == null || ((obj = new BigNumber(1, c.P)) as BigNumber).J() == 0 || c.Q == null || ((obj2 = new BigNumber(1, c.Q)) as BigNumber).J() == 0 || c.G == null || (c.Y == null && c.X == null))
 			{
 				throw new CryptographicException("Specified DSA parameters are invalid.");
 			}
-			if (l && !CryptoHelper3.IsValidKeySize(base.LegalKeySizesValue, ((BigNumber2)obj).U()))
+			if (l && !CryptoHelper3.IsValidKeySize(base.LegalKeySizesValue, ((BigNumber)obj).U()))
 			{
 				CryptoHelper3.ValidateKeySizes(base.LegalKeySizesValue);
 			}
-			base.KeySizeValue = (obj as BigNumber2).U();
-			M = (obj as BigNumber2);
-			base.a = (BigNumber2)obj2;
-			generator = new BigNumber2(1, c.G);
+			base.KeySizeValue = (obj as BigNumber).U();
+			M = (obj as BigNumber);
+			base.a = (BigNumber)obj2;
+			generator = new BigNumber(1, c.G);
 			if (c.Y != null)
 			{
-				base.b = new BigNumber2(1, c.Y);
+				base.b = new BigNumber(1, c.Y);
 			}
 			if (c.X != null)
 			{
-				L = new BigNumber2(1, c.X);
+				L = new BigNumber(1, c.X);
 			}
 		}
-		public byte[] SignStream(DataStream c)
+		public byte[] SignStream(Stream c)
 		{
 			byte[] result = SignHash(hashAlgorithm.ComputeHash((Stream)c));
 			return result;
@@ -441,32 +441,32 @@ namespace Asn1Codec
 				array2 = new byte[num3];
 				Clock.c(e, c.Length, array2, 0, e.Length - c.Length);
 			}
-			BigNumber2 obj = new BigNumber2(1, array);
-			BigNumber2 obj2 = new BigNumber2(1, array2);
+			BigNumber obj = new BigNumber(1, array);
+			BigNumber obj2 = new BigNumber(1, array2);
 			// r and s must each lie strictly between 0 and q.
-			if (BigNumber2.X.gy(obj) >= 0 || base.a.gy(obj) <= 0)
+			if (BigNumber.X.gy(obj) >= 0 || base.a.gy(obj) <= 0)
 			{
 				return false;
 			}
-			if (BigNumber2.X.gy(obj2) >= 0 || base.a.gy(obj2) <= 0)
+			if (BigNumber.X.gy(obj2) >= 0 || base.a.gy(obj2) <= 0)
 			{
 				return false;
 			}
-			BigNumber2 obj3 = new BigNumber2(1, c);
+			BigNumber obj3 = new BigNumber(1, c);
 			// w = s^-1 mod q, u1 = H*w mod q, u2 = r*w mod q. The signature holds when ((g^u1 *
 			// y^u2) mod p) mod q equals r.
-			BigNumber2 obj4 = obj2.z(base.a);
-			BigNumber2 obj5 = obj3.h(obj4).e(base.a);
-			BigNumber2 obj6 = obj.h(obj4).e(base.a);
-			BigNumber2 obj7 = generator.v(obj5, M);
-			BigNumber2 obj8 = base.b.v(obj6, M);
-			BigNumber2 obj9 = obj7.h(obj8).e(M).e(base.a);
+			BigNumber obj4 = obj2.z(base.a);
+			BigNumber obj5 = obj3.h(obj4).e(base.a);
+			BigNumber obj6 = obj.h(obj4).e(base.a);
+			BigNumber obj7 = generator.v(obj5, M);
+			BigNumber obj8 = base.b.v(obj6, M);
+			BigNumber obj9 = obj7.h(obj8).e(M).e(base.a);
 			return obj9.gy(obj) == 0;
 		}
 		public void ResetState()
 		{
 			base.r = 0;
-			hashAlgorithm = new FeedIdHasher();
+			hashAlgorithm = new Sha1Hash();
 			M = null;
 			base.a = null;
 			generator = null;
