@@ -18,6 +18,10 @@ namespace Asn1Codec
         public const string ChaCha20Poly1305Name = "CHACHA20-POLY1305";
         public const string InvalidName = "Invalid";
         protected byte[] Tag;
+        /// <summary>The associated data the transforms authenticate.</summary>
+        protected byte[] atm;
+        /// <summary>The tag length in bits.</summary>
+        protected int E;
         /// <summary>
         /// Must be assigned by the subclass before SetTagSize runs, because IsLegalTagSize reads
         /// it.
