@@ -5,7 +5,7 @@ namespace Asn1Codec
 	/// <summary>
 	/// PRIORITY帧
 	/// </summary>
-	internal sealed class PriorityFrame : Http2Frame
+	internal sealed partial class PriorityFrame : Http2Frame
 	{
 		/// <summary>
 		/// 依赖流ID
@@ -74,11 +74,5 @@ namespace Asn1Codec
 		/// </summary>
 		private int weight = 0;
 		
-		internal sealed class PayloadBuffers
-		{
-			internal byte[] primary;
-			
-			internal byte[] secondary;
-		}
 	}
 }
