@@ -7,6 +7,8 @@ namespace Asn1Codec
 	internal partial class FeedElement
 	{
 		public static FeedElement a(FeedElement item, bool recursive) { return CloneItem(item, recursive); }
+		public static FeedElement x(FeedElement item, bool recursive) { return CreateCopy(item, recursive); }
+		public void U(FeedElement item, bool recursive) { CopyFrom(item, recursive); }
 
 		public string Y(string attrName) { return GetValue(attrName); }
 		public string GetAttr(string attrName) { return GetValue(attrName); }
