@@ -136,7 +136,7 @@ namespace Asn1Codec
 
 			if ((feedElement != null) && (feedElement.FindAttr("rss:treatas", false) != null))
 			{
-				if (unauth_rst.StringsEqual(feedElement.GetAttrValue("rss:treatas", false), "list", 93, 32))
+				if (unauth_rst.StringsEqual<string, string>(feedElement.GetAttrValue("rss:treatas", false), "list", 93, 32))
 					WriteListInfo(resultElement);
 				feedElement.ReplaceAttr("rss:treatas", null);
 			}
