@@ -61,7 +61,7 @@ namespace Asn1Codec
         {
             void IItemSink.OnStartElement(string text) { this.AppendText(text); }
             void IItemSink.OnEndElement(string uri) { this.OnCharacters(uri); }
-            void IItemSink.ReadInfoElement(string namespaceUri, string name, string qualifiedName, bool isEmpty) { this.OnEmptyElement(namespaceUri, name, qualifiedName, isEmpty); }
+            void IItemSink.ReadInfoElement(string namespaceUri, string name, string qualifiedName, bool isEmpty) { this.OnStartElement(namespaceUri, name, qualifiedName, isEmpty); }
             void IItemSink.OnText(string text) { this.OnEntity(text); }
             void IItemSink.OnIndexedValue(int code, string message) { this.OnWarning(code, message); }
             void IItemSink.OnArrayValue(string name, string[] values) { this.OnDocType(name, values); }
@@ -69,7 +69,7 @@ namespace Asn1Codec
             void IItemSink.OnProcessingInstruction(string text) { this.OnEvdeFen(text); }
             void IItemSink.OnDocType(string text) { this.OnProcessingInstruction(text); }
             void IItemSink.OnNamespaceDeclaration(string prefix, string uri) { this.OnNamespace(prefix, uri); }
-            void IItemSink.OnStartAttribute(string namespaceUri, string name, string qualifiedName, bool isEmpty) { this.OnStartElement(namespaceUri, name, qualifiedName, isEmpty); }
+            void IItemSink.OnStartAttribute(string namespaceUri, string name, string qualifiedName, bool isEmpty) { this.OnEmptyElement(namespaceUri, name, qualifiedName, isEmpty); }
             void IItemSink.OnEndAttribute(string name, string value) { this.OnAttribute(name, value); }
 
             private FeedElement item;
