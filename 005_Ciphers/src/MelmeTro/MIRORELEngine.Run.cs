@@ -35,5 +35,15 @@ namespace MelmeTro
         new ResponseWriter2().CompleteWriting(request);
       ran = true;
     }
+
+    /// <summary>
+    /// The handler's event worker (the log entries it posts) is a foreground thread: stopped here,
+    /// the process ends when the call is done instead of when the worker idles out.
+    /// </summary>
+    partial void Release()
+    {
+      if (host != null)
+        host.ReleaseResources();
+    }
   }
 }

@@ -119,7 +119,11 @@ namespace MelmeTro
     public void Dispose()
     {
       if (response != null) response.Flush();
+      Release();
     }
+
+    /// <summary>Stops the runtime's request handler: its event worker (MIRORELEngine.Run.cs).</summary>
+    partial void Release();
 
     private void Write(string text)
     {
