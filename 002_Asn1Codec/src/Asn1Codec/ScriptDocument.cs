@@ -10,7 +10,7 @@ namespace Asn1Codec {
     internal sealed class ScriptDocument : IItemSink, IMirorelPage {
         void IItemSink.OnStartElement(string text) { this.OnStartElement(text); }
         void IItemSink.OnEndElement(string text) { this.OnEndElement(text); }
-        void IItemSink.ReadInfoElement(string namespaceUri, string name, string qualifiedName, bool isEmpty) { this.ReadInfoElement(namespaceUri, name, qualifiedName, isEmpty); }
+        void IItemSink.ReadInfoElement(string namespaceUri, string name, string qualifiedName, bool isEmpty) { this.OnEndTag(namespaceUri, name, qualifiedName, isEmpty); }
         void IItemSink.OnText(string text) { this.OnText(text); }
         void IItemSink.OnIndexedValue(int code, string message) { this.OnIndexedValue(code, message); }
         void IItemSink.OnArrayValue(string name, string[] values) { this.OnArrayValue(name, values); }
@@ -18,7 +18,7 @@ namespace Asn1Codec {
         void IItemSink.OnProcessingInstruction(string text) { this.OnProcessingInstruction(text); }
         void IItemSink.OnDocType(string text) { this.OnDocType(text); }
         void IItemSink.OnNamespaceDeclaration(string name, string value) { this.OnNamespaceDeclaration(name, value); }
-        void IItemSink.OnStartAttribute(string namespaceUri, string name, string qualifiedName, bool isEmpty) { this.OnStartAttribute(namespaceUri, name, qualifiedName, isEmpty); }
+        void IItemSink.OnStartAttribute(string namespaceUri, string name, string qualifiedName, bool isEmpty) { this.OnBeginTag(namespaceUri, name, qualifiedName, isEmpty); }
         void IItemSink.OnEndAttribute(string name, string value) { this.OnEndAttribute(name, value); }
         public PathNode2 RootElement = null;
         public KeywordBase RootKeyWord = null;
@@ -261,7 +261,7 @@ namespace Asn1Codec {
 
         }
 
-        public void OnStartAttribute(string name, string uri, string localName, bool isEmpty) {
+        public void OnEndTag(string name, string uri, string localName, bool isEmpty) {
             PathNode2 declaringType;
 
             // Closing a tag flushes any text that is pending, then resets the buffer.
@@ -359,7 +359,7 @@ namespace Asn1Codec {
 
         }
 
-        public void ReadInfoElement(string script, string expression, string s, bool b) {
+        public void OnBeginTag(string script, string expression, string s, bool b) {
             if (hasText)
                 FlushText();
 

@@ -2472,7 +2472,7 @@ namespace Asn1Codec
 		{
 			if (handler != null)
 			{
-				handler.ReadInfoElement(namespaceUri, localName, tag, isEmpty);
+				handler.OnStartAttribute(namespaceUri, localName, tag, isEmpty);
 			}
 		}
 
@@ -2480,7 +2480,7 @@ namespace Asn1Codec
 		{
 			if (handler != null)
 			{
-				handler.OnStartAttribute(namespaceUri, localName, tag, isEmpty);
+				handler.ReadInfoElement(namespaceUri, localName, tag, isEmpty);
 			}
 		}
 

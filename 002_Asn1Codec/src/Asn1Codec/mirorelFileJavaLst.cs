@@ -62,8 +62,12 @@ namespace Asn1Codec
 			this.PlaceItem(o, i);
 		}
 		
+		/// <summary>
+		/// Sets the item at the index, as every caller means (PlaceAt, the info's value trimming,
+		/// the row writers); InsertItem is the insert.
+		/// </summary>
 		public virtual void PlaceItem(object c, int d) {
-			LEFT.InsertOrReplace<ArrayList, object>((ArrayList)this, d, c, 885, 'ʹ');
+			((ArrayList)this)[d] = c;
 		}
 
 		// 
