@@ -98,13 +98,13 @@ namespace Asn1Codec
                 switch (code)
                 {
                     case OpMessage:
-                        state.Listener.dm(state.Value);
+                        state.Listener.AddCookies(state.Value);
                         break;
                     case OpTransmit:
-                        state.Listener.i(data, state.Label, detail, state.Value, state.Mask);
+                        state.Listener.Authorize(data, state.Label, detail, state.Value, state.Mask);
                         break;
                     case OpInvoke:
-                        state.Listener.g(exception, firstArgument, secondArgument);
+                        state.Listener.OnSslShutdown(exception, firstArgument, secondArgument);
                         break;
                     case OpDispose:
                         state.Listener.OnSslHandshakeComplete(exception);
@@ -113,7 +113,7 @@ namespace Asn1Codec
                         state.Listener.OnDisconnect(exception);
                         break;
                     case OpOpen:
-                        state.Listener.D(address, exception);
+                        state.Listener.RaiseStatus(address, exception);
                         break;
                     case OpClose:
                         state.Listener.OnRemoteDisconnect(exception);
@@ -140,28 +140,5 @@ namespace Asn1Codec
             return flag;
         }
 
-        internal sealed class RequestContext
-        {
-            internal SyncStateProxy Request;
-            internal CalendarEvent Response;
-            internal VTimeZone Client;
-            internal EntryList Input;
-            internal EntryList Output;
-            internal EntryList Error;
-            internal EntryList Trace;
-
-            internal string Host;
-            internal int Port;
-            internal bool UseTls;
-            internal string UserName;
-            internal string Password;
-            internal string Realm;
-            internal string Path;
-            internal string Method;
-            internal ByteBuffer3 Session;
-
-            internal ConnectionOptions Primary;
-            internal ConnectionOptions Secondary;
-        }
     }
 }
