@@ -431,7 +431,7 @@ namespace Asn1Codec
     /*! @class Keccak256Hash
      *  @brief The SHA3 hash with a 256-bit digest.
      */
-    internal sealed class Keccak256Hash : KeccakBase
+    internal sealed partial class Keccak256Hash : KeccakBase
     {
         /*! @fn Keccak256Hash()
          *  @brief This is the standard SHA3-256 object constructor.
@@ -464,11 +464,6 @@ namespace Asn1Codec
             internal long Offset;
             internal int Count;
             internal CipherSession() { }
-        }
-        internal sealed class RequestHolder
-        {
-            internal StreamAdapter Request;
-            internal RequestHolder() { }
         }
     }
 

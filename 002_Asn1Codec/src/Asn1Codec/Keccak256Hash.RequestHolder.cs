@@ -1,0 +1,11 @@
+namespace Asn1Codec
+{
+    internal sealed partial class Keccak256Hash
+    {
+        internal sealed class RequestHolder
+        {
+            internal StreamAdapter Request;
+            internal RequestHolder() { }
+        }
+    }
+}
