@@ -75,12 +75,6 @@ namespace Asn1Codec {
     }
 
 
-    internal interface INodeTriple {
-        BigNumber GetLeft();
-        BigNumber GetMiddle();
-        BigNumber GetRight();
-    }
-
     internal interface IBranchPair : INodeHolder, IPublicKey, IBytesSource {
         BigNumber GetBranchNode();
     }
@@ -402,15 +396,6 @@ namespace Asn1Codec {
         void OnErrorReported(int p0, string p1);
         void WriteRaw(string p0);
         void WriteQuoted(string p0);
-    }
-
-    /// <summary>
-    /// Has the same members as IBlockCipher, including the ICryptoTransform and IDisposable bases.
-    /// Callers must dispose it.
-    /// </summary>
-    internal interface IBlockTransform : System.Security.Cryptography.ICryptoTransform, System.IDisposable {
-        byte[] GetBlock();
-        void SetBlock(byte[] p0);
     }
 
     public interface IAuditSink : IBaseSink {
