@@ -3,7 +3,7 @@ namespace Asn1Codec {
 	/// One key/value pair produced by ConnectionStringParser; Value is null for a key given without
 	/// a value.
 	/// </summary>
-	public class ConnectionStringEntry {
+	public partial class ConnectionStringEntry {
 		public string Key;
 		public string NormalizedKey;
 		public string Value;

@@ -10,7 +10,7 @@ namespace Asn1Codec {
 	/// <summary>
 	/// Optional base with empty handlers, so subclasses override only the notices they need.
 	/// </summary>
-	public abstract class SecureSessionBase : SessionListener {
+	public abstract partial class SecureSessionBase : SessionListener {
 		public virtual void OnNotify(int et, String x) {}
 
 		protected SecureSessionBase() {}

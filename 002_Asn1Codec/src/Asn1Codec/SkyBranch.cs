@@ -226,7 +226,7 @@ namespace Asn1Codec {
 	        return ((copy as OperationNode) as Node);
 		}
 	}
-	internal sealed class WrapperNode: Node {
+	internal sealed partial class WrapperNode: Node {
 			protected internal WrapperNode(object value, Node child) : base(value, NodeKind.Wrapper) {
 	
 				this.AddChild(child);

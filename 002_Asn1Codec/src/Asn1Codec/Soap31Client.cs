@@ -200,7 +200,7 @@ namespace Asn1Codec
         }
     }
 
-    internal sealed class SetOfObjectEncoder : NodeListBase
+    internal sealed partial class SetOfObjectEncoder : NodeListBase
     {
         public SetOfObjectEncoder()
         {

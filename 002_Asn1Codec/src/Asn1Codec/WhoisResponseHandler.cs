@@ -5,7 +5,7 @@ namespace Asn1Codec
     /// All callbacks are empty, so a subclass overrides only the ones it handles and the rest are
     /// ignored.
     /// </summary>
-    public abstract class WhoisResponseHandler : FieldLookup
+    public abstract partial class WhoisResponseHandler : FieldLookup
     {
         public virtual void WriteText (string line)
         {

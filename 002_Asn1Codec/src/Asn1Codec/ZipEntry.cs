@@ -7,7 +7,7 @@ namespace Asn1Codec
     /// Metadata for one archive entry: names, sizes, method, flags, encryption mode and timestamps.
     /// A value of -1 marks a size or offset that is not yet known.
     /// </summary>
-    internal sealed class ZipEntry
+    internal sealed partial class ZipEntry
     {
         public const int MethodStore = 0;
         public const int MethodDeflate = 8;

@@ -631,7 +631,7 @@ internal sealed class RsaKeyFactory2 : AsymmetricKeyFactory
 
     #endregion
 }
-internal sealed class DsaPublicKeySpec : IKeySpec
+internal sealed partial class DsaPublicKeySpec : IKeySpec
 {
     #region Constructors
 

@@ -10,7 +10,7 @@ namespace EvdeFen.Functions
 	/// SELECT * FROM Customers WHERE Name = TAN(10)
 	/// </code>
 	/// </summary>
-	public class TAN : DbFunction
+	public partial class TAN : DbFunction
 	{
 		/// <summary>
 		/// Constructor for the class <b>TAN</b>.

@@ -9,7 +9,7 @@ namespace MelmeTro.help.odata {
 	/// "*", the same as the other help pages, and the page emits fixed HTML with no input from the
 	/// request.
 	/// </summary>
-	internal sealed class pg_serveriistls_rst : Asn1Codec.KeywordBase, Asn1Codec.IMirorelPage  {
+	internal sealed partial class pg_serveriistls_rst : Asn1Codec.KeywordBase, Asn1Codec.IMirorelPage  {
 
 		public pg_serveriistls_rst() : base(null, null, null, "*") {}
 
