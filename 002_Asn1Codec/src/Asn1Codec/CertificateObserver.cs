@@ -5,7 +5,7 @@ namespace Asn1Codec
 /// <summary>
 /// Base class with empty hooks, so an owner overrides only the callbacks it needs.
 /// </summary>
-public abstract class CertificateObserver : CertificateListener
+public abstract partial class CertificateObserver : CertificateListener
 {
     void CertificateListener.OnCertificate(byte[] data, string source, int length) { this.ProcessBytes(data, source, length); }
     void CertificateListener.OnError(int code, string message) { this.ProcessMessage(code, message); }

@@ -126,7 +126,7 @@ namespace Asn1Codec {
 
     // =========================================================================================
 
-    internal sealed class HttpHeaderItem : ItemBase {
+    internal sealed partial class HttpHeaderItem : ItemBase {
         public const string HttpHeadersName = "_httpheaders";
         private SysTablesEnumerable.SourceHolder holder;
         public string NameFilter;

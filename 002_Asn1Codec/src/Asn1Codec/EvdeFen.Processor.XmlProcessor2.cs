@@ -4,7 +4,7 @@ namespace Asn1Codec
 	/// Holds the transform options and progress state, and runs a single transform over a string
 	/// through a TransformPipe.
 	/// </summary>
-	internal class XmlTransform : NamespaceXmlWriter, ITransformOptions
+	internal partial class XmlTransform : NamespaceXmlWriter, ITransformOptions
 	{
 		protected internal bool PreserveWhitespace;
 		protected internal bool NormalizeLineEndings;

@@ -4,7 +4,7 @@ using MelmeTro.Formatters.json_max;
 
 namespace Asn1Codec
 {
-	public class TabularData
+	public partial class TabularData
 	{
 		private TypedStack<TypedStack<string>> rows;
 		private TypedStack<string> columns;

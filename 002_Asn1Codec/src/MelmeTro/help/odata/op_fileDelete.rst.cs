@@ -8,7 +8,7 @@ namespace MelmeTro.help.odata {
 	/// Help page for the fileDelete operation. It documents one required parameter and one output
 	/// attribute.
 	/// </summary>
-	internal sealed class pg_op_filedelete_rst : Asn1Codec.KeywordBase, Asn1Codec.IMirorelPage {
+	internal sealed partial class pg_op_filedelete_rst : Asn1Codec.KeywordBase, Asn1Codec.IMirorelPage {
 		public pg_op_filedelete_rst() : base(null, null, null, "*") {
 		}
 		/// <summary>

@@ -13,7 +13,7 @@ using MelmeTro.src;
 /// Help page for the mirorel:setc keyword; it only writes fixed HTML and reads nothing from the
 /// request.
 /// </summary>
-internal sealed class pg_RSBsetc_rst : Asn1Codec.KeywordBase, Asn1Codec.IMirorelPage
+internal sealed partial class pg_RSBsetc_rst : Asn1Codec.KeywordBase, Asn1Codec.IMirorelPage
 {
 	/// <summary>
 	/// The base constructor gets three nulls and "*"; this page uses none of them itself.

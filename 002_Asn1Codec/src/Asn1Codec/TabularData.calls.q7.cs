@@ -1,0 +1,16 @@
+using System;
+using System.Runtime.InteropServices;
+using CertificateNative;
+using nsoftware.Sys.Internal.Public;
+
+namespace Asn1Codec
+{
+	public partial class TabularData
+	{
+		/// <summary>The number of simple chains of a chain context (cChain, after cbSize and TrustStatus).</summary>
+		internal static int ResolveChainDepth(IntPtr chainContext, int key1, int key2)
+		{
+			return Marshal.ReadInt32(chainContext, 12);
+		}
+	}
+}
