@@ -17,6 +17,12 @@ namespace Asn1Codec
 			return ((IPEndPoint)socket.RemoteEndPoint).Port;
 		}
 
+		/// <summary>This machine's host name.</summary>
+		internal static string e()
+		{
+			return Dns.GetHostName();
+		}
+
 		/// <summary>The first address the host name resolves to, IPv6 or IPv4 as asked.</summary>
 		internal static string d(string host, bool ipv6)
 		{

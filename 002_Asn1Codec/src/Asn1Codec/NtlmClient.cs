@@ -93,6 +93,10 @@ namespace Asn1Codec {
         private bool isServerSide;
         private byte[] serverSealingKeyBytes;
         private int flagsValue;
+        /// <summary>The client's sealing key.</summary>
+        private byte[] c;
+        /// <summary>The SSPI security context, when the platform's NTLM is used.</summary>
+        private object p;
         #endregion
 
         #region Private Support Members
@@ -159,7 +163,7 @@ namespace Asn1Codec {
             clientSigningKey = null;
             serverSealingKeyBytes = null;
             serverSigningKey = null;
-            base.c = null;
+            this.c = null;
             charset = "ASCII";
             userName = "";
             state.Text = "";
@@ -170,7 +174,7 @@ namespace Asn1Codec {
             state.IsDone = false;
             newSession = true;
             state.Value = null;
-            base.p = null;
+            this.p = null;
             flagsValue = 0;
             state.IsActive = false;
             identify = false;
@@ -188,7 +192,7 @@ namespace Asn1Codec {
             clientSigningKey = null;
             serverSealingKeyBytes = null;
             serverSigningKey = null;
-            base.c = null;
+            this.c = null;
             charset = "ASCII";
             userName = "";
             state.Text = "";
@@ -199,7 +203,7 @@ namespace Asn1Codec {
             state.IsDone = false;
             newSession = true;
             state.Value = null;
-            base.p = null;
+            this.p = null;
             flagsValue = 0;
             state.IsActive = false;
             identify = false;
@@ -303,8 +307,8 @@ namespace Asn1Codec {
         }
 
         public void Dispose() {
-            if (!EmptyByteArrays.x() && (state.IsReady || state.Value != null || base.p != null)) {
-                SspiTokenHelper2.MarshalHandles(ref state.Value, ref base.p);
+            if (!EmptyByteArrays.x() && (state.IsReady || state.Value != null || this.p != null)) {
+                SspiTokenHelper2.MarshalHandles(ref state.Value, ref this.p);
             }
             MelmeTro.help.odata.CalviLia_p_Logfile_rst.SuppressFinalization<object>(this, 130, 201);
         }
@@ -343,10 +347,10 @@ namespace Asn1Codec {
                     state.IsReady) {
 
                     if (inputToken == null || inputToken.Length == 0) {
-                        SspiTokenHelper2.MarshalHandles(ref state.Value, ref base.p);
+                        SspiTokenHelper2.MarshalHandles(ref state.Value, ref this.p);
                     }
 
-                    return SspiTokenHelper2.GetAuthToken(protocol, serverString, user, domain, password, inputToken, isServerSide, ref state.Value, ref base.p, channelBindings, state.IsDone, flagsValue, state.Settings);
+                    return SspiTokenHelper2.GetAuthToken(protocol, serverString, user, domain, password, inputToken, isServerSide, ref state.Value, ref this.p, channelBindings, state.IsDone, flagsValue, state.Settings);
                 }
             }
             #endregion
@@ -393,7 +397,7 @@ namespace Asn1Codec {
         public string GetSessionKey() {
             if (!EmptyByteArrays.x() &&
                 ((ValueHelper.MeasureStringLength<string>(userName, 741, 752) == 0 && ValueHelper.MeasureStringLength<string>(password, 620, 633) == 0) || state.IsReady)) {
-                return SspiTokenHelper2.ResolveUserName(base.p, state.Value);
+                return SspiTokenHelper2.ResolveUserName(this.p, state.Value);
             } else {
                 return "";
             }
@@ -401,7 +405,7 @@ namespace Asn1Codec {
 
         public byte[] Wrap(byte[] i, int o, bool callerIsEncrypting) {
             if (!EmptyByteArrays.x() && state.IsReady) {
-                return SspiTokenHelper2.WrapMessage(base.p, callerIsEncrypting, i, o);
+                return SspiTokenHelper2.WrapMessage(this.p, callerIsEncrypting, i, o);
             } else {
                 return new byte[0];
             }
@@ -413,11 +417,11 @@ namespace Asn1Codec {
 
         private void EnsureClientTransform() {
             if (incomingTransform == null &&
-                base.c != null) {
+                this.c != null) {
 
                 RandomMasker _ig = new RandomMasker();
                 try {
-                    _ig.X(base.c);
+                    _ig.X(this.c);
                     incomingTransform = DebugRequestHandler.CreateDecryptor<System.Security.Cryptography.SymmetricAlgorithm>(_ig, 944, 'ρ');
                 } catch (CryptographicException ex) {
                     throw new MimeCodecException(ex);
@@ -449,7 +453,7 @@ namespace Asn1Codec {
         public byte[] Unwrap(byte[] i, int o, bool[] seal) {
             if (!EmptyByteArrays.x() && state.IsReady) {
                 bool wasSealed = false;
-                byte[] result = SspiTokenHelper2.UnwrapMessage(base.p, i, o, ref wasSealed);
+                byte[] result = SspiTokenHelper2.UnwrapMessage(this.p, i, o, ref wasSealed);
                 seal[0] = wasSealed;
                 return result;
             }
@@ -747,7 +751,7 @@ namespace Asn1Codec {
             // Create the sealing keys.
             if ((negotiatedFlags & FlagSeal) == FlagSeal) {
                 serverSealingKeyBytes = CreateSealingKey(sessionKey, "Client");
-                base.c = CreateSealingKey(sessionKey, "Server");
+                this.c = CreateSealingKey(sessionKey, "Server");
             }
 
             // Write domain and username.
