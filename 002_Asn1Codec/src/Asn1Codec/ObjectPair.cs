@@ -312,6 +312,15 @@ namespace Asn1Codec
 				httpEvents.OnConnectionStatus("Connecting", 0, host + ":" + port);
 			}
 			Connect(true);
+			// Without a timeout the connect does not block: wait for it to finish.
+			while (IsConnecting())
+			{
+				WaitRemaining();
+			}
+			if (!IsConnected3())
+			{
+				throw (bcq != null) ? bcq : new MimeCodecException(ConnectionClosedCode, "Could not establish connection.");
+			}
 			if (httpEvents != null)
 			{
 				httpEvents.OnConnected(0, "OK");
