@@ -7,7 +7,7 @@ namespace Asn1Codec {
   /// Wraps an XmlStreamParser held in state.F and exposes its settings, namespaces and nodes as
   /// get/set calls. Parser events go to the RecordSourceBase sink.
   /// </summary>
-  public class ConnectionOptions6 : IPathSink, System.IDisposable {
+  public partial class ConnectionOptions6 : IPathSink, System.IDisposable {
     private RecordSourceBase sink;
     private MelmeTro.core.CloseHttpConnection.CloseConnectionState state;
     /// <summary>
