@@ -142,9 +142,11 @@ namespace Asn1Codec
 			return parts[1];
 		}
 
-		public string GetResponseHeaders()
+		/// <summary>The reason phrase of a status line: "HTTP/1.1 304 Not Modified" gives "Not Modified".</summary>
+		private static string StatusText(string line)
 		{
-			return responseHeaders;
+			string[] parts = line.Split(new char[] { ' ' }, 3);
+			return parts.Length < 3 ? "" : parts[2].Trim();
 		}
 
 		protected internal override string ApplyOption(ConnectionOptions7 option)
@@ -206,8 +208,7 @@ namespace Asn1Codec
 			string status = hB(statusLine);
 			if (!status.StartsWith("2"))
 			{
-				string text = statusLine.Length > status.Length + 9 ? statusLine.Substring(statusLine.IndexOf(status) + status.Length).Trim() : "";
-				throw new MimeCodecException(HttpProtocolError, "HTTP protocol error. " + status + " " + text);
+				throw new MimeCodecException(HttpProtocolError, "HTTP protocol error. " + status + " " + StatusText(statusLine));
 			}
 		}
 
@@ -520,7 +521,7 @@ namespace Asn1Codec
 			httpVersion = statusLine.Substring(0, statusLine.IndexOf(' '));
 			int number;
 			int.TryParse(code, out number);
-			string text = statusLine.Substring(statusLine.IndexOf(code) + code.Length).Trim();
+			string text = StatusText(statusLine);
 			if (httpEvents != null)
 			{
 				httpEvents.OnStatus(httpVersion.Replace("HTTP/", ""), number, text);
