@@ -151,6 +151,7 @@ namespace Asn1Codec
 			enabledVersions = versions;
 		}
 
+		/// <summary>SslStream asks for a client certificate itself (requestClientCertificate); no store is kept.</summary>
 		public void SetCertificateRequest(SessionStore store)
 		{
 		}
