@@ -555,7 +555,7 @@ namespace SqlFunctions
                 string text = Convert.ToString(raw);
                 // Type code 17 is passed on as 17, and every other code is passed as 6. The result
                 // must be a DateValue, otherwise the cast throws InvalidCastException.
-                DateValue date = (DateValue)QueryCommand.GetConverter(true).q(text, typeCode == 17 ? 17 : 6, 0);
+                DateValue date = (DateValue)QueryCommand.GetConverter(true).ConvertValue(text, typeCode == 17 ? 17 : 6, 0);
                 DateTime result = date.ToDateTime();
                 return result;
             }
