@@ -1,0 +1,309 @@
+using System;
+using System.Collections.Generic;
+using System.Net.Sockets;
+using System.Text;
+using EvdeFen.Sql;
+using SqlFunctions;
+using Xunit;
+
+namespace MelmeTro.Tests
+{
+  /// <summary>
+  /// Part 006 (SqlFunctions): the MySQL provider's wire protocol against the local MariaDB
+  /// (127.0.0.1:3306, database melmetro_test, user melmetro / melmetro-pw with mysql_native_password).
+  /// The provider's connection and command classes are not in the build yet (their socket layer
+  /// and query planner are missing), so these tests drive the protocol classes under them
+  /// (PacketHelpers, ProtocolHelper, the packet readers and writers) as ServerConnection,
+  /// PreparedStatement and MySqlResultSet call them; the socket reads are done here in their place.
+  /// </summary>
+  public class MySqlProviderTests
+  {
+    private const string Host = "127.0.0.1";
+    private const int Port = 3306;
+    private const string Database = "melmetro_test";
+    private const string User = "melmetro";
+    private const string Password = "melmetro-pw";
+
+    // ServerConnection's client flags (763525) with 8 added because a database is named.
+    private const int ClientFlags = 763525 | 8;
+
+    /// <summary>One open session: the socket, the server's capabilities and the greeting.</summary>
+    private sealed class Session : IDisposable
+    {
+      public TcpClient Client;
+      public NetworkStream Stream;
+      public PayloadPacket Handshake = new PayloadPacket();
+      public int Capabilities;
+
+      public void Dispose()
+      {
+        try
+        {
+          PacketWriter2 quit = new PacketWriter2();
+          PacketHelpers.WriteQuitCommand(quit);
+          Send(quit.BuildHeaderedPacket(0));
+        }
+        catch (Exception)
+        {
+        }
+        Client.Close();
+      }
+
+      public void Send(byte[] packet)
+      {
+        Stream.Write(packet, 0, packet.Length);
+        Stream.Flush();
+      }
+
+      /// <summary>One packet with its 4-byte header, as the response queue hands it over.</summary>
+      public byte[] Read()
+      {
+        byte[] header = ReadExactly(4);
+        int length = header[0] | header[1] << 8 | header[2] << 16;
+        byte[] packet = new byte[4 + length];
+        Array.Copy(header, packet, 4);
+        Array.Copy(ReadExactly(length), 0, packet, 4, length);
+        return packet;
+      }
+
+      private byte[] ReadExactly(int count)
+      {
+        byte[] data = new byte[count];
+        int done = 0;
+        while (done < count)
+        {
+          int read = Stream.Read(data, done, count - done);
+          if (read <= 0)
+            throw new InvalidOperationException("The server closed the connection.");
+          done += read;
+        }
+        return data;
+      }
+    }
+
+    private static Session Open(string password, out byte[] loginResponse)
+    {
+      Session session = new Session();
+      session.Client = new TcpClient(Host, Port);
+      session.Client.ReceiveTimeout = 10000;
+      session.Stream = session.Client.GetStream();
+      byte[] greeting = session.Read();
+      PacketHelpers.ReadHandshake(greeting, greeting.Length, session.Handshake);
+      session.Capabilities = session.Handshake.GetStartIndex();
+
+      PacketWriter2 login = new PacketWriter2();
+      byte[] scramble = session.Handshake.GetPayload();
+      PacketHelpers.WriteLoginRequest(session.Handshake.GetText(), scramble, scramble.Length, session.Capabilities,
+        ClientFlags, (int)ProtocolHelper.MaxPacketSize, User, password, Database, login);
+      session.Send(login.BuildHeaderedPacket(1));
+      loginResponse = session.Read();
+      return session;
+    }
+
+    private static Session Open()
+    {
+      byte[] response;
+      Session session = Open(Password, out response);
+      Assert.Equal(0, PacketHelpers.ReadMarkerByte(response, response.Length));
+      return session;
+    }
+
+    /// <summary>COM_QUERY of a statement without a result set; returns its OK packet.</summary>
+    private static ResultSetInfo Execute(Session session, string sql)
+    {
+      PacketWriter2 query = new PacketWriter2();
+      PacketHelpers.WriteQuery(sql, null, query);
+      session.Send(query.BuildHeaderedPacket(0));
+      byte[] response = session.Read();
+      int status = PacketHelpers.ReadMarkerByte(response, response.Length);
+      if (status == 255)
+        throw new InvalidOperationException(ProtocolHelper.ReadErrorPacket(new ByteArrayReader(response), session.Capabilities, Encoding.UTF8).GetColumnName());
+      return ProtocolHelper.ReadOkPacket(new ByteArrayReader(response), session.Capabilities, Encoding.UTF8);
+    }
+
+    /// <summary>Reads column definitions up to the EOF packet that ends them.</summary>
+    private static List<ColumnMetadata> ReadColumns(Session session, int count)
+    {
+      List<ColumnMetadata> columns = new List<ColumnMetadata>();
+      for (int i = 0; i < count; i++)
+        columns.Add(ProtocolHelper.ReadColumnDefinition(new ByteArrayReader(session.Read()), Encoding.UTF8, false));
+      Assert.Equal(254, PacketHelpers.ReadMarkerByte(session.Read(), 0));
+      return columns;
+    }
+
+    /// <summary>COM_QUERY of a SELECT in the text protocol; each row's values as strings.</summary>
+    private static List<string[]> Query(Session session, string sql, out List<ColumnMetadata> columns)
+    {
+      PacketWriter2 query = new PacketWriter2();
+      PacketHelpers.WriteQuery(sql, null, query);
+      session.Send(query.BuildHeaderedPacket(0));
+      byte[] header = session.Read();
+      int count = PacketHelpers.ReadLengthEncodedInt(header, header.Length);
+      columns = ReadColumns(session, count);
+      List<string[]> rows = new List<string[]>();
+      ParameterBuffer buffer = new ParameterBuffer();
+      buffer.Allocate(count);
+      while (true)
+      {
+        byte[] row = session.Read();
+        if (PacketHelpers.ReadMarkerByte(row, row.Length) == 254 && row.Length < 13)
+          break;
+        ProtocolHelper.SetColumnOffsets(buffer, row, count);
+        string[] values = new string[count];
+        for (int i = 0; i < count; i++)
+        {
+          ColumnBuffer column = buffer.Parameters[i];
+          values[i] = column.dataLength < 0 ? null : Encoding.UTF8.GetString(row, column.dataOffset, column.dataLength);
+        }
+        rows.Add(values);
+      }
+      return rows;
+    }
+
+    /// <summary>COM_STMT_PREPARE; returns the statement id, parameter and column counts.</summary>
+    private static StatusPacket Prepare(Session session, string sql)
+    {
+      PacketWriter writer = new PacketWriter();
+      ProtocolHelper.WriteStatementPrepare(writer, sql, Encoding.UTF8);
+      session.Send(ProtocolHelper.BuildPacket(writer.ToArray(), 0));
+      byte[] response = session.Read();
+      Assert.Equal(0, ProtocolHelper.ReadPacketStatus(response));
+      StatusPacket prepared = ProtocolHelper.ReadHandshake(new ByteArrayReader(response));
+      // The parameter count comes back as the server status and the column count as the warnings.
+      if (prepared.GetServerStatus() > 0)
+        ReadColumns(session, prepared.GetServerStatus());
+      if (prepared.GetWarnings() > 0)
+        ReadColumns(session, prepared.GetWarnings());
+      return prepared;
+    }
+
+    /// <summary>COM_STMT_EXECUTE of a prepared statement with the engine's parameters.</summary>
+    private static byte[] ExecutePrepared(Session session, StatusPacket prepared, params object[] values)
+    {
+      QueryParameterCollection parameters = new QueryParameterCollection();
+      for (int i = 0; i < values.Length; i++)
+        parameters.Add(new QueryParameter("p" + i, values[i]));
+      PacketWriter execute = new PacketWriter();
+      ProtocolHelper.WriteStatementExecute(execute, prepared.GetAffectedRows(), parameters, Encoding.UTF8);
+      session.Send(ProtocolHelper.BuildPacket(execute.ToArray(), 0));
+      return session.Read();
+    }
+
+    private static void CreateTable(Session session, string table)
+    {
+      Execute(session, "DROP TABLE IF EXISTS " + table);
+      Execute(session, "CREATE TABLE " + table + " (id INT PRIMARY KEY, name VARCHAR(40))");
+      Execute(session, "INSERT INTO " + table + " VALUES (1, 'alpha'), (2, 'beta'), (3, 'gamma')");
+    }
+
+    [Fact]
+    public void HandshakeV10AndNativePasswordLoginAreAccepted()
+    {
+      using (Session session = Open())
+      {
+        Assert.Equal("mysql_native_password", session.Handshake.GetText());
+        Assert.Equal(20, session.Handshake.GetPayload().Length);
+        List<ColumnMetadata> columns;
+        List<string[]> rows = Query(session, "SELECT CURRENT_USER(), DATABASE()", out columns);
+        Assert.Single(rows);
+        Assert.StartsWith("melmetro@", rows[0][0]);
+        Assert.Equal(Database, rows[0][1]);
+      }
+    }
+
+    [Fact]
+    public void WrongPasswordIsRefusedWithTheServersAccessDeniedError()
+    {
+      byte[] response;
+      using (Session session = Open("not-the-password", out response))
+      {
+        Assert.Equal(255, PacketHelpers.ReadMarkerByte(response, response.Length));
+        ColumnDescriptor error = ProtocolHelper.ReadErrorPacket(new ByteArrayReader(response), session.Capabilities, Encoding.UTF8);
+        Assert.Equal("1045", error.GetTableName());
+        Assert.Contains("Access denied", error.GetColumnName());
+      }
+    }
+
+    [Fact]
+    public void QueryReadsColumnsAndRowsIncludingNull()
+    {
+      using (Session session = Open())
+      {
+        CreateTable(session, "mysql_rows");
+        Execute(session, "INSERT INTO mysql_rows VALUES (4, NULL)");
+        List<ColumnMetadata> columns;
+        List<string[]> rows = Query(session, "SELECT id, name FROM mysql_rows ORDER BY id", out columns);
+        Assert.Equal(new[] { "id", "name" }, columns.ConvertAll(c => c.Name).ToArray());
+        Assert.Equal("mysql_rows", columns[0].Table);
+        Assert.Equal(4, rows.Count);
+        Assert.Equal(new[] { "2", "beta" }, rows[1]);
+        Assert.Null(rows[3][1]);
+      }
+    }
+
+    [Fact]
+    public void QueryWithAParameterReturnsTheMatchingRows()
+    {
+      using (Session session = Open())
+      {
+        CreateTable(session, "mysql_param");
+        StatusPacket prepared = Prepare(session, "SELECT name FROM mysql_param WHERE id > ? ORDER BY id");
+        Assert.Equal(1, (int)prepared.GetServerStatus());
+        byte[] header = ExecutePrepared(session, prepared, 1);
+        Assert.Equal(1, PacketHelpers.ReadLengthEncodedInt(header, header.Length));
+        ReadColumns(session, 1);
+        List<string> names = new List<string>();
+        while (true)
+        {
+          byte[] row = session.Read();
+          if (PacketHelpers.ReadMarkerByte(row, row.Length) == 254 && row.Length < 13)
+            break;
+          // Binary row: 0, a one-byte NULL bitmap, then the length-prefixed text.
+          names.Add(Encoding.UTF8.GetString(row, 7, row[6]));
+        }
+        Assert.Equal(new[] { "beta", "gamma" }, names.ToArray());
+      }
+    }
+
+    [Fact]
+    public void InsertUpdateDeleteWithParametersReportTheAffectedRows()
+    {
+      using (Session session = Open())
+      {
+        CreateTable(session, "mysql_dml");
+        StatusPacket insert = Prepare(session, "INSERT INTO mysql_dml (id, name) VALUES (?, ?)");
+        byte[] response = ExecutePrepared(session, insert, 10, "delta");
+        Assert.Equal(1, ProtocolHelper.ReadOkPacket(new ByteArrayReader(response), session.Capabilities, Encoding.UTF8).GetRowCount());
+
+        StatusPacket update = Prepare(session, "UPDATE mysql_dml SET name = ? WHERE id >= ?");
+        response = ExecutePrepared(session, update, "changed", 3);
+        Assert.Equal(2, ProtocolHelper.ReadOkPacket(new ByteArrayReader(response), session.Capabilities, Encoding.UTF8).GetRowCount());
+
+        StatusPacket delete = Prepare(session, "DELETE FROM mysql_dml WHERE name = ?");
+        response = ExecutePrepared(session, delete, "changed");
+        Assert.Equal(2, ProtocolHelper.ReadOkPacket(new ByteArrayReader(response), session.Capabilities, Encoding.UTF8).GetRowCount());
+
+        List<ColumnMetadata> columns;
+        List<string[]> rows = Query(session, "SELECT id FROM mysql_dml ORDER BY id", out columns);
+        Assert.Equal(new[] { "1", "2" }, rows.ConvertAll(r => r[0]).ToArray());
+      }
+    }
+
+    [Fact]
+    public void SqlErrorComesBackWithItsCodeAndMessage()
+    {
+      using (Session session = Open())
+      {
+        PacketWriter2 query = new PacketWriter2();
+        PacketHelpers.WriteQuery("SELECT * FROM mysql_no_such_table", null, query);
+        session.Send(query.BuildHeaderedPacket(0));
+        byte[] response = session.Read();
+        Assert.Equal(255, PacketHelpers.ReadMarkerByte(response, response.Length));
+        ColumnDescriptor error = ProtocolHelper.ReadErrorPacket(new ByteArrayReader(response), session.Capabilities, Encoding.UTF8);
+        Assert.Equal("1146", error.GetTableName());
+        Assert.Equal(1146, (int)error.GetLength());
+        Assert.Contains("mysql_no_such_table", error.GetColumnName());
+      }
+    }
+  }
+}
