@@ -6,7 +6,7 @@ namespace Asn1Codec
     /// <summary>
     /// The mirorel:default element, which holds the default branch of an mirorel:select.
     /// </summary>
-    internal sealed class SelectElement2 : ElementBase
+    internal sealed partial class SelectElement2 : ElementBase
     {
         void ElementBase.Execute(RequestContext context) { this.WriteChildren(context); }
         void ElementBase.Compile(CodeBuilder builder) { this.Accept(builder); }
@@ -42,7 +42,7 @@ namespace Asn1Codec
                 var element = (ElementBase)childNode.tag;
                 if (element != null)
                 {
-                    element.WriteChildren(context);
+                    element.Execute(context);
                 }
             }
         }
@@ -69,38 +69,8 @@ namespace Asn1Codec
                 var element = (ElementBase)childNode.tag;
                 if (element != null)
                 {
-                    element.Accept(builder);
+                    element.Compile(builder);
                 }
-            }
-        }
-
-        internal sealed class ChunkState
-        {
-            internal EntryList reader;
-            internal ByteBuffer3 cursor;
-            internal ByteBuffer3 buffer;
-            internal ByteBuffer3 pending;
-            internal ByteBuffer3 current;
-            internal StreamAdapter parser;
-            internal int position;
-            internal long offset;
-            internal long length;
-            internal long limit;
-            internal int mode;
-            internal bool isOpen;
-            internal bool isDone;
-            internal bool isEnd;
-            internal bool isFirst;
-            internal ChunkState()
-            {
-            }
-        }
-
-        internal sealed class ChunkHeader
-        {
-            internal IStreamFinalizer node;
-            internal ChunkHeader()
-            {
             }
         }
 
