@@ -242,6 +242,46 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void ColumnTypesAndLongValuesAreReadAsTheServerSendsThem()
+    {
+      using (Session session = Open())
+      {
+        Execute(session, "DROP TABLE IF EXISTS mysql_types");
+        Execute(session, "CREATE TABLE mysql_types (id INT UNSIGNED NOT NULL PRIMARY KEY, note VARCHAR(400), data BLOB)");
+        string note = new string('x', 300);
+        Execute(session, "INSERT INTO mysql_types VALUES (7, '" + note + "', 'abc')");
+
+        PacketWriter2 query = new PacketWriter2();
+        PacketHelpers.WriteQuery("SELECT id, note, data FROM mysql_types", null, query);
+        session.Send(query.BuildHeaderedPacket(0));
+        byte[] header = session.Read();
+        Assert.Equal(3, PacketHelpers.ReadLengthEncodedInt(header, header.Length));
+        List<ColumnMetadata> columns = new List<ColumnMetadata>();
+        for (int i = 0; i < 3; i++)
+          columns.Add(ProtocolHelper.ReadColumnDefinition(new ByteArrayReader(session.Read()), Encoding.UTF8, false));
+        // The EOF packet after the column definitions, read as MySqlResultSet reads it.
+        CapabilityFlags eof = new CapabilityFlags();
+        PacketHelpers.ReadOkPacket(session.Read(), -1, eof);
+
+        Assert.Equal(503, columns[0].GetMappedType());
+        Assert.True(columns[0].IsNotNull());
+        Assert.True(columns[0].IsPrimaryKey());
+        Assert.Equal(253, columns[1].GetMappedType());
+        Assert.Equal(252, columns[2].ColumnType);
+        Assert.True(columns[2].IsBlob());
+
+        byte[] row = session.Read();
+        ParameterBuffer buffer = new ParameterBuffer();
+        buffer.Allocate(3);
+        ProtocolHelper.SetColumnOffsets(buffer, row, 3);
+        Assert.Equal("7", Encoding.ASCII.GetString(row, buffer.Parameters[0].dataOffset, buffer.Parameters[0].dataLength));
+        Assert.Equal(note, Encoding.ASCII.GetString(row, buffer.Parameters[1].dataOffset, buffer.Parameters[1].dataLength));
+        Assert.Equal("abc", Encoding.ASCII.GetString(row, buffer.Parameters[2].dataOffset, buffer.Parameters[2].dataLength));
+        PacketHelpers.ReadOkPacket(session.Read(), -1, eof);
+      }
+    }
+
+    [Fact]
     public void QueryWithAParameterReturnsTheMatchingRows()
     {
       using (Session session = Open())
