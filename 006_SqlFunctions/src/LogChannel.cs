@@ -66,7 +66,7 @@ namespace SqlFunctions
 
                     if (mLogFiles.ContainsKey(instanceKey))
                     {
-                        rLog = (LogChannel) mLogFiles.l(instanceKey);
+                        rLog = (LogChannel) mLogFiles.GetValue(instanceKey);
                         rLog.mReferenceCount++;
                         // A shared channel keeps the highest level any caller asked for.
                         if (pLogLevel > rLog.mCurrentLogLevel)
@@ -108,7 +108,7 @@ namespace SqlFunctions
 
                     if (mLogFiles.ContainsKey(instanceKey))
                     {
-                        rLog = (LogChannel) mLogFiles.l(instanceKey);
+                        rLog = (LogChannel) mLogFiles.GetValue(instanceKey);
                     }
                     else
                     {
@@ -273,7 +273,7 @@ namespace SqlFunctions
                 // The key must be the upper-cased path that Acquire stored.
                 if (!Utilities.IsNullOrEmpty(pLogKey) && mLogFiles.ContainsKey(pLogKey))
                 {
-                    LogChannel tLog = (LogChannel)mLogFiles.l(pLogKey);
+                    LogChannel tLog = (LogChannel)mLogFiles.GetValue(pLogKey);
                     tLog.mReferenceCount--;
 
                     if (tLog != null && tLog.mReferenceCount == 0)
@@ -284,7 +284,7 @@ namespace SqlFunctions
                         tLog.WaitForWorker();
 
                         if (mLogFiles.ContainsKey(pLogKey))
-                            mLogFiles.g(pLogKey);
+                            mLogFiles.TakeValue(pLogKey);
                     }
                 }
             }
