@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data.CData.MySQL;
 using System.Net.Sockets;
 using System.Text;
 using EvdeFen.Sql;
@@ -194,6 +195,29 @@ namespace MelmeTro.Tests
       Execute(session, "DROP TABLE IF EXISTS " + table);
       Execute(session, "CREATE TABLE " + table + " (id INT PRIMARY KEY, name VARCHAR(40))");
       Execute(session, "INSERT INTO " + table + " VALUES (1, 'alpha'), (2, 'beta'), (3, 'gamma')");
+    }
+
+    [Fact]
+    public void ConnectionStringGivesTheServerSettings()
+    {
+      MySQLConnectionStringBuilder settings = new MySQLConnectionStringBuilder(
+        "Server=127.0.0.1; Port=3306; User=melmetro; Password='pa;ss=word'; Database=melmetro_test; Timeout=15");
+      Assert.Equal("127.0.0.1", settings.Server);
+      Assert.Equal("3306", settings.Port);
+      Assert.Equal("melmetro", settings.User);
+      Assert.Equal("pa;ss=word", settings.Password);
+      Assert.Equal("melmetro_test", settings.Database);
+      Assert.Equal(15, settings.Timeout);
+
+      MySQLConnectionStringBuilder copy = new MySQLConnectionStringBuilder(settings.ConnectionString);
+      Assert.Equal("pa;ss=word", copy.Password);
+      Assert.Equal("melmetro_test", copy.Database);
+    }
+
+    [Fact]
+    public void ConnectionStringRefusesAnUnknownKey()
+    {
+      Assert.Throws<ArgumentException>(() => new MySQLConnectionStringBuilder("Server=127.0.0.1;Colour=blue"));
     }
 
     [Fact]

@@ -14,7 +14,7 @@ namespace SqlFunctions {
             }
             // A separator is added only when the text does not already end in ';', so pairs join
             // as "a=1;b=2".
-            if (builder.W() > 0 && builder.S(builder.W() - 1) != ';') {
+            if (builder.GetLength() > 0 && builder.CharAt(builder.GetLength() - 1) != ';') {
                 builder.TO(";");
             }
             // A literal '=' in a key is doubled, matching the way the parser reads "==" inside a

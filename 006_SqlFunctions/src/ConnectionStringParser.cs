@@ -47,7 +47,7 @@ namespace SqlFunctions {
                 return null;
             }
             ConnectionStringToken token = new ConnectionStringToken();
-            buffer.h(0);
+            buffer.SetLength(0);
             int state = StateStart;
             int length = this.text.Length;
             char ch = '\0';
@@ -93,7 +93,7 @@ namespace SqlFunctions {
                         if (!IsValidKey(token.Key, pairSeparator)) {
                             throw ErrorFactory.W("ConnectionStringException", "Invalid connection string key name [{0}]", new object[] { token.Key });
                         }
-                        buffer.h(0);
+                        buffer.SetLength(0);
                         state = StateValueStart;
                     }
                     break;
@@ -242,24 +242,24 @@ namespace SqlFunctions {
             return ErrorFactory.W("ConnectionStringException", "Invalid connection string syntax at index [{0}]", new object[] { position });
         }
         private static string TrimTrailing(TextBuilder builder) {
-            int end = builder.W();
-            while (0 < end && char.IsWhiteSpace(builder.S(end - 1))) {
+            int end = builder.GetLength();
+            while (0 < end && char.IsWhiteSpace(builder.CharAt(end - 1))) {
                 end--;
             }
-            return StringUtil.u(builder, 0, end);
+            return builder.Substring(0, end);
         }
         private static string ExtractValue(TextBuilder builder, bool trim) {
-            int end = builder.W();
+            int end = builder.GetLength();
             int start = 0;
             if (trim) {
-                while (start < end && char.IsWhiteSpace(builder.S(start))) {
+                while (start < end && char.IsWhiteSpace(builder.CharAt(start))) {
                     start++;
                 }
-                while (0 < end && char.IsWhiteSpace(builder.S(end - 1))) {
+                while (0 < end && char.IsWhiteSpace(builder.CharAt(end - 1))) {
                     end--;
                 }
             }
-            return StringUtil.u(builder, start, end);
+            return builder.Substring(start, end - start);
         }
         private static bool IsValidKey(string key, char separator) {
             // A key must be non-empty, must not start with the separator or whitespace, and must
