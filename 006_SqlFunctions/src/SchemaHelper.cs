@@ -10,7 +10,7 @@ using System.Transactions;
 using EvdeFen.Sql;
 
 namespace SqlFunctions {
-  internal class SchemaHelper {
+  internal partial class SchemaHelper {
     static SchemaHelper() {
       SchemaHelper.SafeValuePattern = new Regex("^[^\"'=;\\s\\p{Cc}]*$", RegexOptions.Compiled);
       SchemaHelper.TypeMap = new Dictionary<string, Type>();
@@ -186,7 +186,7 @@ namespace SqlFunctions {
           break;
         }
         if (token.Key != null && !map.ContainsKey(token.Key)) {
-          map.Set(token.Key, (token.Value == null) ? "" : token.Value);
+          map.PutValue(token.Key, (token.Value == null) ? "" : token.Value);
         }
       }
       return map;
@@ -244,36 +244,6 @@ namespace SqlFunctions {
           }
         }
       }
-    }
-    public static long CountAffectedRows(IResultSet resultSet) {
-      long num;
-      if (resultSet is ResultSetBase) {
-        num = ((ResultSetBase)resultSet).GetPageIndex();
-      } else {
-        num = resultSet.GetRowsAffected();
-      }
-      return num;
-    }
-    public static void LogPageSuccess(CacheDataConnection connection, string nextPage, long count, long startTime) {
-      TextBuilder builder = new TextBuilder();
-      builder.Append(MessageCatalog.Format("Page successful: {0} results ({1} ms).", new object[] { count, SystemHelper.NowUnixMillis() - startTime }));
-      if (nextPage != null) {
-        builder.Append(" ").Append(MessageCatalog.Format("NextPage: [{0}].", new object[] { nextPage }));
-      }
-      connection.SetAttribute(builder.ToString(), 2);
-    }
-    public static void LogQueryExecution(CacheDataConnection connection, SqlParser parser, int behavior, long count, long startTime) {
-      TextBuilder builder = new TextBuilder();
-      builder.Append(MessageCatalog.Format("Executed query: [{0}].", new object[] { parser.GetOriginal() }));
-      if (CacheFlags.HasBitTwo(behavior)) {
-        builder.Append(" ").Append(MessageCatalog.Format("Mode: [Schema Only].", new object[0]));
-      }
-      if (parser.GetSelect() != null && count >= 0L) {
-        builder.Append(" ").Append(MessageCatalog.Format("Success: {0} results ({1} ms).", new object[] { count, SystemHelper.NowUnixMillis() - startTime }));
-      } else {
-        builder.Append(" ").Append(MessageCatalog.Format("Success: ({0} ms).", new object[] { SystemHelper.NowUnixMillis() - startTime }));
-      }
-      connection.SetAttribute(builder.ToString(), 1);
     }
     public static QueryParameter FindParameterByName(QueryParameterCollection parameters, string name) {
       for (int i = 0; i < parameters.Size(); i++) {
@@ -440,164 +410,6 @@ namespace SqlFunctions {
       ColumnInfo[] array2 = array;
       return array2;
     }
-    public static ColumnInfoCollection WrapColumns(IDataConnection connection, string catalog, string schema, string table) {
-      ColumnInfoCollection result = new ColumnInfoCollection(SchemaHelper.GetColumnsOrThrow(connection, catalog, schema, table));
-      return result;
-    }
-    public static TableInfo GetTableInfo(ElementFactory context, string table, bool includeViews) {
-      TableInfo result = SchemaHelper.FindTableInfo((IDataConnection)context.GetProperty("connection"), null, null, table, includeViews, false);
-      return result;
-    }
-    public static TableInfo FindTableInfo(IDataConnection connection, string catalog, string schema, string table, bool includeViews, bool refresh) {
-      TableInfoList tables = new TableInfoList();
-      TableInfoList views = new TableInfoList();
-      if (connection is CacheDataConnection) {
-        CacheDataConnection cacheConnection = (CacheDataConnection)connection;
-        return cacheConnection.GetTableInfo(catalog, schema, table, includeViews, refresh);
-      }
-      try {
-        tables = new TableInfoList(connection.GetTables(catalog, schema, table));
-        views = (includeViews ? new TableInfoList(connection.GetViews(catalog, schema, table)) : new TableInfoList());
-      } catch (Exception ex) {
-        throw new NamedException("ListTables", Utilities.GetMessage(ex));
-      }
-      if (!tables.ContainsTable(table) && (!includeViews || !views.ContainsTable(table))) {
-        throw ErrorFactory.CreateException("ListTables", "A table could not be found that matches {0}.", new object[] { table });
-      }
-      if (tables.ContainsTable(table) && views.ContainsTable(table)) {
-        throw ErrorFactory.CreateException("ListTables", "Only one table was requested, yet information for multiple tables was returned when searching for {0}", new object[] { table });
-      }
-      if (tables.ContainsTable(table)) {
-        return tables.TableNamed(table);
-      }
-      return views.TableNamed(table);
-    }
-    public static string BuildScript(TableInfo table, ColumnInfo[] columns, Binding settings, string getOperation, string postOperation, string mergeOperation, string deleteOperation, string getDeletedOperation, bool sanitizeNames) {
-      string text = Utilities.SanitizeIdentifier(table.GetTableName());
-      TextBuilder attributes = new TextBuilder();
-      SchemaHelper.AppendTableOtherAttributes(table, attributes);
-      TextBuilder script = new TextBuilder(columns.Length * 200);
-      TextBuilder pseudoColumns = new TextBuilder();
-      script.Append("");
-      script.Append("  <mirorel:info title=\"" + text + "\" description=\"" + table.GetRemark() + "\"" + attributes.ToString() + ">\r\n");
-      ColumnInfo[] array = columns;
-      for (int j = 0; j < array.Length; j++) {
-        ColumnInfo columnInfo = array[j];
-        bool flag = false;
-        try {
-          flag = Utilities.ParseBool(columnInfo.GetExtraInfo("IsPseudoColumn"), false);
-        } catch (Exception) {
-        }
-        if (!flag) {
-          script.Append("    " + SchemaHelper.BuildColumnElement(columnInfo, table.GetTableType(), attributes, sanitizeNames, flag) + "\r\n");
-        } else {
-          pseudoColumns.Append("    " + SchemaHelper.BuildColumnElement(columnInfo, table.GetTableType(), attributes, sanitizeNames, flag) + "\r\n");
-        }
-      }
-      script.Append(pseudoColumns);
-      script.Append("\r\n    <input name=\"Rows@Next\"            desc=\"Identifier for the next page of results. Do not set this value manually.\" />\r\n");
-      script.Append("  </mirorel:info>\r\n\r\n");
-      if (settings != null) {
-        string[] array2 = settings.GetNames();
-        for (int j = 0; j < array2.Length; j++) {
-          string text2 = array2[j];
-          string text3 = "NULL";
-          try {
-            text3 = settings.GetValue(text2);
-          } catch (NamedException) {
-          }
-          script.Append("  <mirorel:set attr=\"").Append(text2).Append("\" value=\"")
-            .Append(text3)
-            .Append("\" />\r\n");
-        }
-      }
-      script.Append(SchemaHelper.BuildMethodScript("GET", getOperation));
-      if (!Utilities.EqualsIgnoreCase(table.GetTableType(), "VIEW")) {
-        script.Append(SchemaHelper.BuildMethodScript("POST", postOperation));
-        script.Append(SchemaHelper.BuildMethodScript("MERGE", mergeOperation));
-        script.Append(SchemaHelper.BuildMethodScript("DELETE", deleteOperation));
-        script.Append(SchemaHelper.BuildMethodScript("GETDELETED", getDeletedOperation));
-      }
-      script.Append("</mirorel:script>");
-      return script.ToString();
-    }
-    private static string BuildColumnElement(ColumnInfo column, string tableType, TextBuilder attributes, bool sanitizeName, bool isPseudoColumn) {
-      string text = SqlMetadataHelper.TypeCodeToName(column.GetDataType());
-      string text2 = (column.GetIsKey() ? " key=\"true\"" : "");
-      string text3 = "";
-      string text4 = SchemaHelper.BuildSizeAttributes(column);
-      string text5 = SchemaHelper.BuildReadonlyAttribute(column, tableType);
-      SchemaHelper.AppendColumnOtherAttributes(column, attributes);
-      string format = "<" + ((!isPseudoColumn) ? "attr" : "input") + " name=\"{0}\" xs:type=\"{1}\"{2}{3}{4}{5} description=\"{6}\"{7}/>";
-      return string.Format(format, new object[] {
-        sanitizeName ? Utilities.SanitizeIdentifier(column.GetColumnName()) : column.GetColumnName(),
-        text,
-        text2,
-        text3,
-        text4,
-        text5,
-        Utilities.EscapeXml(column.GetDescription()),
-        attributes.ToString()
-      });
-    }
-    private static string BuildSizeAttributes(ColumnInfo column) {
-      string text = "";
-      if (column.GetDataType() != 12 && column.GetDataType() != 5 && column.GetDataType() != 6 && column.GetDataType() != 3 && column.GetDataType() != 11 && column.GetDataType() != 10 && column.GetDataType() != 2) {
-        if (column.GetDataType() != 7 && column.GetDataType() != 8 && column.GetDataType() != 15) {
-          text = " columnsize=\"" + column.GetColumnSize() + "\"";
-        } else {
-          text = string.Concat(new object[] {
-            " columnsize=\"",
-            column.GetPrecision(),
-            "\"  scale=\"",
-            column.GetScale(),
-            "\""
-          });
-        }
-      }
-      return text;
-    }
-    private static string BuildReadonlyAttribute(ColumnInfo column, string tableType) {
-      string text = "";
-      if (!Utilities.EqualsIgnoreCase(tableType, "VIEW")) {
-        if (column.GetIsReadonly()) {
-          text = " readonly=\"true\"";
-        } else {
-          text = " readonly=\"false\"";
-        }
-      }
-      return text;
-    }
-    private static void AppendColumnOtherAttributes(ColumnInfo column, TextBuilder builder) {
-      builder.SetLength(0);
-      ListEnumerator enumerator = column.GetExtraInfo().q();
-      while (enumerator.HasMore()) {
-        string text = (string)enumerator.NextItem();
-        if (text.ToLower().StartsWith("other:")) {
-          string text2 = (string)column.GetExtraInfo().l(text);
-          builder.Append(" " + text.ToLower() + "=\"" + Utilities.EscapeXml(text2) + "\"");
-        }
-      }
-    }
-    private static void AppendTableOtherAttributes(TableInfo table, TextBuilder builder) {
-      builder.SetLength(0);
-      ListEnumerator enumerator = table.GetExtraInfo().q();
-      while (enumerator.HasMore()) {
-        string text = (string)enumerator.NextItem();
-        if (text.ToLower().StartsWith("other:")) {
-          string text2 = (string)table.GetExtraInfo().l(text);
-          builder.Append(" " + text.ToLower() + "=\"" + Utilities.EscapeXml(text2) + "\"");
-        }
-      }
-    }
-    private static string BuildMethodScript(string method, string operation) {
-      string result = "";
-      if (!Utilities.IsNullOrEmpty(method) && !Utilities.IsNullOrEmpty(operation)) {
-        result = string.Format("\r\n  <mirorel:script method=\"{0}\">\r\n    <mirorel:call op=\"{1}\">\r\n      <mirorel:push/>\r\n    </mirorel:call>\r\n  </mirorel:script>\r\n", method, operation);
-      }
-      return result;
-    }
-
     private static Regex SafeValuePattern;
 
     private static Dictionary<string, Type> TypeMap;
