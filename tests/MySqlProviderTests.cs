@@ -221,6 +221,19 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void ParametersAreFoundByNameWithOrWithoutTheirAtSign()
+    {
+      MySQLParameterCollection parameters = new MySQLParameterCollection();
+      parameters.Add("@Id", 7);
+      parameters.Add("name", "alpha");
+      Assert.Equal(7, parameters["id"].Value);
+      Assert.Equal("alpha", parameters["@NAME"].Value);
+      Assert.Equal(System.Data.DbType.Int32, parameters["id"].DbType);
+      Assert.Equal(System.Data.DbType.String, parameters[1].DbType);
+      Assert.Throws<IndexOutOfRangeException>(() => parameters["missing"]);
+    }
+
+    [Fact]
     public void HandshakeV10AndNativePasswordLoginAreAccepted()
     {
       using (Session session = Open())
