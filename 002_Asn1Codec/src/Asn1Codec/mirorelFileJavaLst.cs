@@ -62,8 +62,12 @@ namespace Asn1Codec
 			this.PlaceItem(o, i);
 		}
 		
+		/// <summary>
+		/// Sets the item at the index, as every caller means (PlaceAt, the info's value trimming,
+		/// the row writers); InsertItem is the insert.
+		/// </summary>
 		public virtual void PlaceItem(object c, int d) {
-			LEFT.InsertOrReplace<ArrayList, object>((ArrayList)this, d, c, 885, 'ʹ');
+			((ArrayList)this)[d] = c;
 		}
 
 		// 
@@ -305,7 +309,7 @@ namespace Asn1Codec
 	/// A one-way cursor over an ArrayList. It checks Count on each call, so items added while
 	/// reading are still reached.
 	/// </summary>
-	public class ArrayListEnumerator {
+	public partial class ArrayListEnumerator {
 		private ArrayList list;
 		internal int offset;
 		internal bool hasCurrent;
