@@ -367,6 +367,25 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void OkPacketCarriesLargeRowCountsAndTheInsertId()
+    {
+      using (Session session = Open())
+      {
+        Execute(session, "DROP TABLE IF EXISTS mysql_counts");
+        Execute(session, "CREATE TABLE mysql_counts (id INT AUTO_INCREMENT PRIMARY KEY, n INT)");
+        // 300 needs the two-byte length-encoded form, 70000 the three-byte one.
+        Assert.Equal(300, Execute(session, "INSERT INTO mysql_counts (n) SELECT seq FROM seq_1_to_300").GetRowCount());
+        Assert.Equal(70000, Execute(session, "INSERT INTO mysql_counts (n) SELECT seq FROM seq_1_to_70000").GetRowCount());
+        // The last insert id comes back as the column count.
+        int insertId = Execute(session, "INSERT INTO mysql_counts (n) VALUES (0)").GetColumnCount();
+        List<ColumnMetadata> columns;
+        Assert.Equal(Query(session, "SELECT LAST_INSERT_ID()", out columns)[0][0], insertId.ToString());
+        Assert.True(insertId > 70300);
+        Assert.Equal(70301, Execute(session, "DELETE FROM mysql_counts").GetRowCount());
+      }
+    }
+
+    [Fact]
     public void SqlErrorComesBackWithItsCodeAndMessage()
     {
       using (Session session = Open())
