@@ -7,6 +7,14 @@ namespace SqlFunctions
 	{
 		public static DbOptionBuilder optionBuilder = new DbOptionBuilder();
 
+		/// <summary>
+		/// The same options; most callers read them under this name.
+		/// </summary>
+		public static DbOptionBuilder Config
+		{
+			get { return optionBuilder; }
+		}
+
 		public static TypedHashtable<string, Type> typeMap = new TypedHashtable<string, Type>();
 
 		public static TypedHashtable<string, Type> typeAliasMap = new TypedHashtable<string, Type>();
