@@ -17,7 +17,7 @@ namespace SqlFunctions
             foreach (Exception e in exceptions) {
                 // A separator goes in only once something has been written, so there is no leading
                 // newline; an empty list gives an empty message.
-                if (message.W()>0) message.TO(Utilities.NewLine);
+                if (message.GetLength()>0) message.TO(Utilities.NewLine);
                 message.TO(Utilities.GetMessage(e));
             }
             return message.ToString();

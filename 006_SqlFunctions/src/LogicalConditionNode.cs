@@ -46,7 +46,7 @@ namespace SqlFunctions
             {
                 // Only And and Or are handled. Any other operator triggers an assertion and, if
                 // that returns, gives Unknown.
-                Assertions.B(false, "Not expected logical operator " + condition.GetLogicOp());
+                Assertions.Assert(false, "Not expected logical operator " + condition.GetLogicOp());
                 result = TruthValue.Unknown;
             }
             return result;

@@ -28,7 +28,7 @@ namespace SqlFunctions
 		{
 		}
 
-		internal ProviderException(AuthException exception) : this(exception.GetMessageText(), exception)
+		internal ProviderException(AuthException exception) : this(exception.GetDescription(), exception)
 		{
 		}
 

@@ -84,7 +84,7 @@ namespace SqlFunctions {
           }
           if ((tokenKind == 2)) {
             // A leading dot gets a zero. For example, ".5" becomes "0.5".
-            if ((ch == '.' && builder.W() == 0)) {
+            if ((ch == '.' && builder.GetLength() == 0)) {
               builder.TO('0');
             }
             builder.TO(ch);
@@ -99,7 +99,7 @@ namespace SqlFunctions {
           }
           // "true" and "false" are recognized only at the start of a token, case-insensitively,
           // and become "1" or "0". Within a token, letters are just appended.
-          if ((builder.W() > 0)) {
+          if ((builder.GetLength() > 0)) {
             builder.TO(ch);
           }
           else if (MatchKeyword("true")) {

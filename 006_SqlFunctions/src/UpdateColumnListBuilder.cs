@@ -28,7 +28,7 @@ namespace SqlFunctions
           }
           if (_valueIsNull)
           {
-            if (_out.Length() > 0)
+            if (_out.GetLength() > 0)
               _out.Append(",");
             _out.Append(col.GetColumnName());
           }

@@ -257,7 +257,7 @@ namespace SqlFunctions
 			mElements.Clear();
 			mLastElement = null;
 
-			Output.h(0);
+			Output.SetLength(0);
 		} // Reset
 
 
@@ -373,7 +373,7 @@ namespace SqlFunctions
 		{
 			// The builder is cleared first, so each call rebuilds the whole text and repeated
 			// calls give the same result.
-			Output.h(0);
+			Output.SetLength(0);
 
 			if (mIncludeXMLDeclaration)
 				Output.TO("<?xml version=\"1.0\" encoding=\"utf-8\"?>");

@@ -181,7 +181,7 @@ namespace SqlFunctions
 			string tValue;
 
 			// Each element starts on a new line unless it is the first thing in the builder.
-			if (pBuilder.W() > 0)
+			if (pBuilder.GetLength() > 0)
 				pBuilder.TO("\r\n");
 
 			pBuilder.TO(pPadding).TO("<");
