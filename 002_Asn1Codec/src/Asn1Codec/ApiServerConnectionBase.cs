@@ -6,7 +6,7 @@ namespace Asn1Codec {
     /// <summary>
     /// Abstract data connection providing common methods for DataSources to implement.
     /// </summary>
-    public abstract class ApiServerConnectionBase : EvdeFen.Sql.IDataConnection, ConnectionBase4 {
+    public abstract partial class ApiServerConnectionBase : EvdeFen.Sql.IDataConnection, ConnectionBase4 {
 
         public static object SyncLock = new object();
 
@@ -202,10 +202,8 @@ namespace Asn1Codec {
         /// </summary>
         private SqlCacheManager cacheManager;
 
-        private TypedHashtable<string, object> properties;
         private FormatSettings formatSettings;
         private EvdeFen.Sql.ILogger logger;
-        private string connectionId;
         private ResultSetWrapper activeSession;
         private BulkRowsStore bulkRowsStore;
         private dbops.RealDbDataContextFactory contextFactory;
@@ -1132,60 +1130,12 @@ namespace Asn1Codec {
             activeSession = null;
         }
 
-        public TypedList<string> ListConnectionPropertyNames() {
-            TypedList<string> names = new TypedList<string>();
-            ArrayListEnumerator keys = (ArrayListEnumerator)properties.GetKeyList();
-            while (keys.HasNext()) {
-                string name = (string)keys.Next();
-                names.Add(name);
-            }
-            return names;
-        }
-
         public void SetConnectionProperty(string name, string value) {
             // Once connected, only names starting with "_" (or a null name) can still be set.
             // Every other property is frozen until close.
             if (!IsConnected() || name == null || MelmeTro.help.odata.CalviLia_p_CacheConnection_rst.HasPrefix<string, string>(name, "_", 756, 732)) {
                 StoreConnectionProperty(name, value);
             }
-        }
-
-        public string GetConnectionProperty(string name) {
-            object value = GetRawConnectionProperty(name);
-            string text;
-            if (value is string) {
-                text = (string)value;
-            }
-            else {
-                text = null;
-            }
-            return text;
-        }
-
-        public object GetRawConnectionProperty(string name) {
-            // A stored property always wins. "_userconnection" and "_defaultlocation" are computed
-            // only when no property of that name exists.
-            string key = StringUtil.RD(name);
-            if (MelmeTro.includes.uiInputBox_rst.HasKey<System.Collections.Hashtable, object>(properties, key, 683, 660)) {
-                return properties.Get2(key);
-            }
-            if (StringUtil.rP("_userconnection", name)) {
-                return connectionId;
-            }
-            if (StringUtil.rP("_defaultlocation", name)) {
-                // "_defaultlocation" falls back to a path built from the connection id when
-                // Location is empty. If building it fails, the empty or null Location is returned.
-                string location = GetConnectionProperty("Location");
-                if (!(location != null && location.Length > 0)) {
-                    try {
-                        location = new FileItem(GetConnectionId()).GetFullName();
-                    }
-                    catch (Exception) {
-                    }
-                }
-                return location;
-            }
-            return null;
         }
 
         public bool GetConnectionBool(string name, bool defaultValue) {
@@ -1381,11 +1331,6 @@ namespace Asn1Codec {
                 node = dataAccess;
             }
             return (EvdeFen.Sql.IDataAccess)node;
-        }
-
-        public string GetConnectionId() {
-            string id = connectionId;
-            return id;
         }
 
         public EvdeFen.Sql.IFunctionResolver GetFunctionResolver() {

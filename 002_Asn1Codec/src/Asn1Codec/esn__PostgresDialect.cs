@@ -229,7 +229,7 @@ namespace Asn1Codec
 	/// Renames use MySQL's RENAME TABLE form, but identifiers are quoted with double quotes rather
 	/// than backticks.
 	/// </summary>
-	internal sealed class MySqlDialect2 : MySqlDialect
+	internal sealed partial class MySqlDialect2 : MySqlDialect
 	{
 		public override string GetProviderName()
 		{
@@ -262,15 +262,6 @@ namespace Asn1Codec
 		protected internal override ConnectionProvider Resolve()
 		{
 			return new MySqlDialect2();
-		}
-
-		internal sealed class RenameState
-		{
-			internal ObjectStack2 Column;
-			internal ObjectHashtable Table;
-			internal string Name;
-			internal OperationInfo Source;
-			internal ContextAction Index;
 		}
 	}
 

@@ -131,17 +131,9 @@ namespace dbops
       }
    }
 
-   public class GenericDataAccess : RealDbDataAccess
+   public partial class GenericDataAccess : RealDbDataAccess
    {
       private const string ProviderNameProperty = "providername";
-
-      internal sealed class ProviderState
-      {
-         internal ISettingsOwner Owner;
-         internal ProviderState()
-         {
-         }
-      }
 
       public GenericDataAccess(string providerName)
       {
