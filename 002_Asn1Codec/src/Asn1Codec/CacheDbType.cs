@@ -11,6 +11,7 @@ namespace Asn1Codec
     Oracle,
     SQLite,
     PostgreSql,
-    Other
+    Other,
+    Redshift
   }
 }

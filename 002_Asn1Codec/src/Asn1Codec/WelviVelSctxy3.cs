@@ -123,7 +123,7 @@ namespace Asn1Codec
             {
                 SqlCollection<SqlColumnDefinition> sqlColumnDefinitionArray_1 = new SqlCollection<SqlColumnDefinition>();
                 tokenizer.NextToken();
-                _ = sqlColumnDefinitionArray_1.Add(ParseColumnDefinition(tokenizer));
+                sqlColumnDefinitionArray_1.Add(ParseColumnDefinition(tokenizer));
                 return new AddColumnAction(sqlColumnDefinitionArray_1, false, false);
             }
             if (object.Equals(sqlToken, "ALTER"))
@@ -155,7 +155,7 @@ namespace Asn1Codec
                             columnDefinition.ColumnSize = datatypeDefinition.GetSizes()[0];
                         }
 
-                        _ = sqlColumnDefinitionArray_2.Add(columnDefinition);
+                        sqlColumnDefinitionArray_2.Add(columnDefinition);
                         return new AlterColumnAction(sqlColumnDefinitionArray_2);
                     }
                 }
@@ -169,7 +169,7 @@ namespace Asn1Codec
                 {
                     ColumnName = DataTypeHelper.GetIdentifierName(sqlToken, this)
                 };
-                _ = sqlColumnDefinition.Add(sqlColumnDefinition2);
+                sqlColumnDefinition.Add(sqlColumnDefinition2);
                 return new DropColumnAction(sqlColumnDefinition, false);
             }
             else if (object.Equals(sqlToken, "RENAME"))

@@ -1,0 +1,13 @@
+using System;
+
+namespace Asn1Codec
+{
+    internal static partial class StringUtil
+    {
+        /// <summary>The bytes a base64 text stands for.</summary>
+        internal static byte[] cB(string text) { return Convert.FromBase64String(text); }
+
+        /// <summary>An unquoted SQL name as the database folds it: in upper case.</summary>
+        internal static string NormalizeIdentifier(string name) { return name == null ? null : name.ToUpperInvariant(); }
+    }
+}
