@@ -8,7 +8,7 @@ namespace Asn1Codec {
 	/// Write is called once per result set. It prepares the schema first, then runs the chosen
 	/// writer, and cleans up the backup last.
 	/// </summary>
-	internal class CommandTimeoutSetter : IBulkTransfer {
+	internal partial class CommandTimeoutSetter : IBulkTransfer {
 		public const int ModeDefault = 0;
 		/// <summary>
 		/// Update/Insert: Update existing records in the target table and insert any new data into the target table. Only relevant if the schema being imported has defined primary keys.

@@ -6,7 +6,7 @@ namespace Asn1Codec
 	using System.Collections;
 	using MelmeTro;
 	
-	internal sealed  class DnsClient : DnsResolver
+	internal sealed partial class DnsClient : DnsResolver
 	{
 		
 		protected internal const int ErrorInvalidQueryType = 223;

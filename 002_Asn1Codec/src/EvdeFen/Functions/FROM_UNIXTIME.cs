@@ -24,7 +24,7 @@ namespace EvdeFen.Functions {
     /// the value is read as seconds, otherwise as milliseconds.
     /// 
     /// </example>
-    public class FROM_UNIXTIME : DbFunction {
+    public partial class FROM_UNIXTIME : DbFunction {
     
     /// <summary>
     /// Name of the function used from within a query. (Or other expression)

@@ -11,7 +11,7 @@ namespace MelmeTro.help.odata {
 /// This help page is a keyword that renders static HTML. It implements IMirorelPage so it can be run as
 /// a page of its own through ExecMIROREL.
 /// </summary>
-internal sealed class pg_datevalueformatters_rst: KeywordBase, IMirorelPage {
+internal sealed partial class pg_datevalueformatters_rst: KeywordBase, IMirorelPage {
 /// <summary>
 /// Only the last base argument is set, to "*"; the other three are null.
 /// </summary>
