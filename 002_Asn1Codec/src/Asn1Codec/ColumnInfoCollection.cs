@@ -1,7 +1,6 @@
 namespace Asn1Codec {
 	using EvdeFen.Sql;
 	using MelmeTro;
-	using MelmeTro.help.odata.pg_serveriis8dot5_rst;
 	public class ColumnInfoCollection : LookupCollection<EvdeFen.Sql.ColumnInfo> {
 		public ColumnInfoCollection(EvdeFen.Sql.ColumnInfo[] columns) : base(columns) {
 		}

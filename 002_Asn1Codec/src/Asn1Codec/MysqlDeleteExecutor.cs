@@ -157,7 +157,7 @@ namespace Asn1Codec {
 	/// <summary>
 	/// Backs up a table by copying its rows into a temporary table.
 	/// </summary>
-	internal sealed class TableMergeBackup : BackupManagerBase {
+	internal sealed partial class TableMergeBackup : BackupManagerBase {
 		public TableMergeBackup(RealDbDataAccess dataAccess, ILogger logger) : base(dataAccess, logger) {
 		}
 
@@ -214,26 +214,5 @@ namespace Asn1Codec {
 			}
 		}
 
-		internal sealed class ConnectionSettings {
-			internal bool IsOpen;
-			internal object Owner;
-			internal byte[] RawData;
-			internal bool IsLocked;
-			internal CertificateHolder Filter;
-			internal CacheEntry ErrorLog;
-			internal bool IsChecked;
-			internal string Text;
-			internal byte[] Checksum;
-			internal byte[] Buffer;
-			internal int Count;
-			internal bool IsEnabled;
-			internal bool IsVisible;
-			internal bool IsDirty;
-			internal EntryList Scope;
-			internal string Key;
-			internal string Caption;
-			internal long StartTicks;
-			internal long ElapsedTicks;
-		}
 	}
 }

@@ -6,7 +6,7 @@ using System.Security.Cryptography;
 
 namespace MelmeTro.FileOps
 {
-    public class Read : MIRORELOperation
+    public partial class Read : MIRORELOperation
     {
         #region MIRORELOperation Members
 
