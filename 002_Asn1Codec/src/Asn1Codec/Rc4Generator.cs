@@ -3,15 +3,8 @@ using MelmeTro.OdataOps;
 
 namespace Asn1Codec
 {
-	internal sealed class Rc4Generator : RandomNumberGenerator
+	internal sealed partial class Rc4Generator : RandomNumberGenerator
 	{
-		internal sealed class Handle
-		{
-			internal int Position;
-			
-			internal FormatContext Owner;						
-		}
-
 		private Pa.RcState state;
 		
 		public Rc4Generator()
@@ -67,12 +60,13 @@ namespace Asn1Codec
 		}
 
     /// <summary>
-    /// Fill an array with random bytes
+    /// Fill an array with random bytes: the keystream GetNonZeroBytes writes (the general fill
+    /// helper calls GetBytes, which would come back here).
     /// </summary>
 
 		public override void GetBytes(byte[] data)
 		{
-			GetTables.FillRandomBytes<RandomNumberGenerator>(this, data, 203, '¶');
+			GetNonZeroBytes(data);
 		}
 
 		/// <summary>

@@ -240,10 +240,10 @@ namespace Asn1Codec
             ArrayCopier.s<System.Array, System.Array>(c, 0, (byte[])f, 0, d, '\u015D', 337);
 
             // With one byte of room left, the start and end padding bits share that byte, hence
-            // 0x81.
+            // 0x81 for Keccak and 0x86 for SHA3.
             if ((d % BlockSize) > (BlockSize - 2))
             {
-                ((byte[])f)[d] = (byte)0x81;
+                ((byte[])f)[d] = (byte)((Version == KeccakBase.VersionTwo ? PadSix : PadVersionOne) | 0x80);
             }
             else if (Version == KeccakBase.VersionTwo)
             {
@@ -431,7 +431,7 @@ namespace Asn1Codec
     /*! @class Keccak256Hash
      *  @brief The SHA3 hash with a 256-bit digest.
      */
-    internal sealed class Keccak256Hash : KeccakBase
+    internal sealed partial class Keccak256Hash : KeccakBase
     {
         /*! @fn Keccak256Hash()
          *  @brief This is the standard SHA3-256 object constructor.
@@ -464,11 +464,6 @@ namespace Asn1Codec
             internal long Offset;
             internal int Count;
             internal CipherSession() { }
-        }
-        internal sealed class RequestHolder
-        {
-            internal StreamAdapter Request;
-            internal RequestHolder() { }
         }
     }
 

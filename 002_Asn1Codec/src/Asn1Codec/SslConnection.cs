@@ -58,6 +58,24 @@ namespace Asn1Codec {
 
 
         /// <summary>
+        /// The settings the TCP control hands over: client or server side, default credentials,
+        /// the minimum cipher strength, the provider (security package), the chain policy flags,
+        /// reuse of cached credentials, the chain flags and whether the whole chain is sent.
+        /// </summary>
+        public SslConnection(bool clientMode, bool useDefaultCredentials, int cipherStrength, string providerName, int securityFlags, bool reuseCredentials, int chainFlags, bool fullChain) : base(new object())
+        {
+            state = new SqlQueryRewriter.QueryState();
+            state.IsCached = clientMode;
+            authenticateRemote = useDefaultCredentials;
+            protocolFlags = cipherStrength;
+            authMode = providerName;
+            chainPolicyFlags = securityFlags;
+            state.IsReadOnly = reuseCredentials;
+            state.Limit = chainFlags;
+            fullChainRequested = fullChain;
+        }
+
+        /// <summary>
         /// The finalizer only frees the native context; its errors are swallowed because they
         /// cannot be reported from the finalizer thread.
         /// </summary>
@@ -367,7 +385,7 @@ namespace Asn1Codec {
             // receive side.
             lock (state.Tag)
             {
-                checkFault();
+                ThrowPendingErrors();
                 if (inHandshake)
                 {
                     // Writing during a handshake reports WSAEWOULDBLOCK (10035) so the caller
@@ -775,7 +793,7 @@ namespace Asn1Codec {
                 // value as a verification failure that the application may still override.
                 retcode = (int)policyStatus.dwError;
                 statusText = targetName + " [" + policyStatus.dwError.ToString("X8") + "] ";
-                switch (policyStatus.dwError)
+                switch ((uint)policyStatus.dwError)
                 {
                     case 0:
                         statusText = "OK";
@@ -922,7 +940,7 @@ namespace Asn1Codec {
                 EmptyByteArrays errorSink = (object)alertSink as EmptyByteArrays;
                 if (errorSink != null)
                 {
-                    errorSink.j(wrapped.GetErrorCode(), p.Message);
+                    errorSink.OnError(wrapped.GetErrorCode(), p.Message);
                 }
             }
         }
@@ -996,7 +1014,7 @@ namespace Asn1Codec {
             }
             catch (Exception e)
             {
-                disconnect(e);
+                reportError(e);
             }
         }
         private void disconnectCore()
@@ -1186,7 +1204,7 @@ namespace Asn1Codec {
                 }
                 // A failed handshake disconnects before the handshake-complete callback so the
                 // application sees the error with the connection already closing.
-                disconnect(wrapped);
+                reportError(wrapped);
             }
             if (alertSink != null)
             {
