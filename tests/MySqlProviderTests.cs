@@ -12,10 +12,11 @@ namespace MelmeTro.Tests
   /// <summary>
   /// Part 006 (SqlFunctions): the MySQL provider's wire protocol against the local MariaDB
   /// (127.0.0.1:3306, database melmetro_test, user melmetro / melmetro-pw with mysql_native_password).
-  /// The provider's connection and command classes are not in the build yet (their socket layer
-  /// and query planner are missing), so these tests drive the protocol classes under them
-  /// (PacketHelpers, ProtocolHelper, the packet readers and writers) as ServerConnection,
-  /// PreparedStatement and MySqlResultSet call them; the socket reads are done here in their place.
+  /// The provider's connection and command classes are not in the build yet (the socket client over
+  /// the channel, its TLS layer and the query planner are missing), so these tests drive the classes
+  /// under them: the socket channel (SocketChannel, the transport ProxiedSocketClient uses) and the
+  /// protocol classes (PacketHelpers, ProtocolHelper, the packet readers and writers) as
+  /// ServerConnection, PreparedStatement and MySqlResultSet call them.
   /// </summary>
   public class MySqlProviderTests
   {
@@ -28,13 +29,67 @@ namespace MelmeTro.Tests
     // ServerConnection's client flags (763525) with 8 added because a database is named.
     private const int ClientFlags = 763525 | 8;
 
-    /// <summary>One open session: the socket, the server's capabilities and the greeting.</summary>
+    /// <summary>
+    /// The channel's events as the socket client receives them; Wait blocks on the shared lock as
+    /// the client's wait loop does, and delivers queued events with Reset.
+    /// </summary>
+    private sealed class Channel : SocketChannel
+    {
+      public readonly object Lock;
+      public bool Connected;
+      public AuthException ConnectError;
+      public bool Closed;
+      public AuthException CloseError;
+      public readonly List<byte[]> Pieces = new List<byte[]>();
+      public readonly List<bool> Lines = new List<bool>();
+
+      public Channel(object syncRoot) : base(null, null, syncRoot)
+      {
+        Lock = syncRoot;
+      }
+
+      public override void OnFault(AuthException error) { ConnectError = error; Connected = error == null; }
+      public override void OnCancel(AuthException error) { Closed = true; CloseError = error; }
+      public override void OnData(byte[] data, bool last) { Pieces.Add(data); Lines.Add(last); }
+      public override void OnClose(AuthException error) { CloseError = error; }
+      public override void OnConnected() { }
+      public override void OnDisconnected() { }
+      public override void OnFrame(int code, byte[] data) { }
+
+      public void Wait(Func<bool> done)
+      {
+        DateTime deadline = DateTime.UtcNow.AddSeconds(10);
+        lock (Lock)
+        {
+          while (!done())
+          {
+            if (DateTime.UtcNow > deadline)
+              throw new TimeoutException("The channel did not deliver in time.");
+            System.Threading.Monitor.Wait(Lock, 20);
+            Reset();
+          }
+        }
+      }
+
+      public static Channel Connect(string host, int port)
+      {
+        Channel channel = new Channel(new object());
+        channel.SetTitle(host);
+        channel.SetOrdinal(port);
+        channel.SetModes(true, true);
+        channel.Wait(() => channel.Connected || channel.ConnectError != null);
+        return channel;
+      }
+    }
+
+    /// <summary>One open session: the channel, the server's capabilities and the greeting.</summary>
     private sealed class Session : IDisposable
     {
-      public TcpClient Client;
-      public NetworkStream Stream;
+      public Channel Channel;
       public PayloadPacket Handshake = new PayloadPacket();
       public int Capabilities;
+      private readonly List<byte> received = new List<byte>();
+      private int taken;
 
       public void Dispose()
       {
@@ -47,37 +102,37 @@ namespace MelmeTro.Tests
         catch (Exception)
         {
         }
-        Client.Close();
+        Channel.SetModes(false, false);
       }
 
       public void Send(byte[] packet)
       {
-        Stream.Write(packet, 0, packet.Length);
-        Stream.Flush();
+        Channel.WriteBuffer(packet, 0, packet.Length);
       }
 
       /// <summary>One packet with its 4-byte header, as the response queue hands it over.</summary>
       public byte[] Read()
       {
-        byte[] header = ReadExactly(4);
+        byte[] header = Take(4);
         int length = header[0] | header[1] << 8 | header[2] << 16;
         byte[] packet = new byte[4 + length];
         Array.Copy(header, packet, 4);
-        Array.Copy(ReadExactly(length), 0, packet, 4, length);
+        Array.Copy(Take(length), 0, packet, 4, length);
         return packet;
       }
 
-      private byte[] ReadExactly(int count)
+      private byte[] Take(int count)
       {
-        byte[] data = new byte[count];
-        int done = 0;
-        while (done < count)
+        Channel.Wait(() =>
         {
-          int read = Stream.Read(data, done, count - done);
-          if (read <= 0)
+          for (; taken < Channel.Pieces.Count; taken++)
+            received.AddRange(Channel.Pieces[taken]);
+          if (received.Count < count && Channel.Closed)
             throw new InvalidOperationException("The server closed the connection.");
-          done += read;
-        }
+          return received.Count >= count;
+        });
+        byte[] data = received.GetRange(0, count).ToArray();
+        received.RemoveRange(0, count);
         return data;
       }
     }
@@ -85,9 +140,8 @@ namespace MelmeTro.Tests
     private static Session Open(string password, out byte[] loginResponse)
     {
       Session session = new Session();
-      session.Client = new TcpClient(Host, Port);
-      session.Client.ReceiveTimeout = 10000;
-      session.Stream = session.Client.GetStream();
+      session.Channel = Channel.Connect(Host, Port);
+      Assert.Null(session.Channel.ConnectError);
       byte[] greeting = session.Read();
       PacketHelpers.ReadHandshake(greeting, greeting.Length, session.Handshake);
       session.Capabilities = session.Handshake.GetStartIndex();
@@ -400,6 +454,85 @@ namespace MelmeTro.Tests
         Assert.Equal(1146, (int)error.GetLength());
         Assert.Contains("mysql_no_such_table", error.GetColumnName());
       }
+    }
+
+    [Fact]
+    public void ChannelReportsTheServersCloseAfterQuit()
+    {
+      using (Session session = Open())
+      {
+        PacketWriter2 quit = new PacketWriter2();
+        PacketHelpers.WriteQuitCommand(quit);
+        session.Send(quit.BuildHeaderedPacket(0));
+        session.Channel.Wait(() => session.Channel.Closed);
+        Assert.Null(session.Channel.CloseError);
+        Assert.Null(session.Channel.GetValue());
+      }
+    }
+
+    [Fact]
+    public void ChannelReportsARefusedConnect()
+    {
+      System.Net.Sockets.TcpListener listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+      listener.Start();
+      int port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+      listener.Stop();
+      Channel channel = Channel.Connect(Host, port);
+      Assert.False(channel.Connected);
+      Assert.NotNull(channel.ConnectError);
+      Assert.Throws<AuthException>(() => channel.WriteBuffer(new byte[1], 0, 1));
+    }
+
+    /// <summary>Sends the bytes from a local listener through a channel set up by setUp; returns the pieces.</summary>
+    private static List<KeyValuePair<string, bool>> Receive(string text, Action<Channel> setUp)
+    {
+      System.Net.Sockets.TcpListener listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+      listener.Start();
+      try
+      {
+        Channel channel = new Channel(new object());
+        setUp(channel);
+        channel.SetTitle(Host);
+        channel.SetOrdinal(((System.Net.IPEndPoint)listener.LocalEndpoint).Port);
+        channel.SetModes(true, true);
+        using (TcpClient peer = listener.AcceptTcpClient())
+        {
+          byte[] data = Encoding.ASCII.GetBytes(text);
+          peer.GetStream().Write(data, 0, data.Length);
+        }
+        channel.Wait(() => channel.Closed);
+        List<KeyValuePair<string, bool>> pieces = new List<KeyValuePair<string, bool>>();
+        for (int i = 0; i < channel.Pieces.Count; i++)
+          pieces.Add(new KeyValuePair<string, bool>(Encoding.ASCII.GetString(channel.Pieces[i]), channel.Lines[i]));
+        return pieces;
+      }
+      finally
+      {
+        listener.Stop();
+      }
+    }
+
+    [Fact]
+    public void ChannelSplitsLinesAtTheEndOfLineBytesAndHandsOverTheRestAtClose()
+    {
+      List<KeyValuePair<string, bool>> pieces = Receive("one\r\ntwo\r\nthr", c => c.SetData(new byte[] { 13, 10 }));
+      Assert.Equal(new[] { "one", "two", "thr" }, pieces.ConvertAll(p => p.Key).ToArray());
+      Assert.Equal(new[] { true, true, false }, pieces.ConvertAll(p => p.Value).ToArray());
+    }
+
+    [Fact]
+    public void ChannelCutsALineLongerThanTheMaximumLength()
+    {
+      List<KeyValuePair<string, bool>> pieces = Receive("abcdefg\r\n", c => { c.SetData(new byte[] { 13, 10 }); c.SetWidth(4); });
+      Assert.Equal(new[] { "abcd", "efg" }, pieces.ConvertAll(p => p.Key).ToArray());
+      Assert.Equal(new[] { false, true }, pieces.ConvertAll(p => p.Value).ToArray());
+    }
+
+    [Fact]
+    public void ChannelInSingleLineModeEndsLinesAtLineFeedWithOrWithoutCarriageReturn()
+    {
+      List<KeyValuePair<string, bool>> pieces = Receive("a\nb\r\n", c => c.SetDeleted(true));
+      Assert.Equal(new[] { "a", "b" }, pieces.ConvertAll(p => p.Key).ToArray());
     }
   }
 }
