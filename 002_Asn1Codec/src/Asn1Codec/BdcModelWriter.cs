@@ -4,7 +4,7 @@ namespace Asn1Codec
     using MelmeTro;
 
 
-    internal sealed class BdcModelWriter : FeedStage, DateBound
+    internal sealed partial class BdcModelWriter : FeedStage, DateBound
     {
         private TextBuilder builder;
 

@@ -243,7 +243,7 @@ namespace Asn1Codec
     }
   }
 
-  internal sealed class CastFunction : DbFunction
+  internal sealed partial class CastFunction : DbFunction
   {
     public const string FunctionName = "CAST"; // name
 
@@ -349,13 +349,6 @@ namespace Asn1Codec
       }
 
       return SqlMetadataHelper.ResolveTypeCode(name);
-    }
-
-    [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto)]
-    internal struct ColumnBuffer
-    {
-      internal List<NamespaceDeclaration> Columns;
-      internal List<List<NamespaceDeclaration>> Groups;
     }
 
     /// <summary>

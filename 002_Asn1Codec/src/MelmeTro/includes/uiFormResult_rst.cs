@@ -5,7 +5,7 @@ namespace MelmeTro.includes {
 /// Path relative to root of 'compiled' directory:
 /// /src/includes/uiFormResult.rst
 /// </summary>
-internal sealed class uiFormResult_rst : Asn1Codec.KeywordBase, Asn1Codec.IMirorelPage   {
+internal sealed partial class uiFormResult_rst : Asn1Codec.KeywordBase, Asn1Codec.IMirorelPage   {
 	/// <summary>
 	/// Dismissible result box with no inputs; it starts hidden and the close button only hides it,
 	/// so client script can reuse it by filling &lt;content&gt;.
@@ -30,13 +30,6 @@ internal sealed class uiFormResult_rst : Asn1Codec.KeywordBase, Asn1Codec.IMiror
 	}
 	public void ExecMIROREL(Asn1Codec.RequestContext ctx)   {
 		Asn1Codec.KeywordBase.B(this, ctx);
-	}
-	[System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto)]
-	internal struct FormResultState   {
-		internal Asn1Codec.StringInternPool.Entry[] Buffers;
-		internal int Position;
-		internal int Count;
-		internal int Offset;
 	}
 }
 }
