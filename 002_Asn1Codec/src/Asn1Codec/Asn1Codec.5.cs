@@ -9,7 +9,7 @@ namespace Asn1Codec {
 	/// A result set instantiated by the command to fulfill the query.
 	/// It contains a collection of MIRORELItems, read one page at a time.
 	/// </summary> 
-	public class PagedResultSet : ResultSetBase, EvdeFen.Sql.INextPageWatcher, EvdeFen.Sql.IPageResult {
+	public partial class PagedResultSet : ResultSetBase, EvdeFen.Sql.INextPageWatcher, EvdeFen.Sql.IPageResult {
 		//~ Constants ------------------------------------------------------------------------------
 
 		private const int DataTypeBinary = 1;

@@ -192,22 +192,22 @@ int end = 0;
 string predicate = String.@Empty;
 if ((index = StringIndexer.Find(step, @"[", 234, 154)) > -1)
 {
-end = XmlNamespaceDeclaration.FindFrom(step, @"]", index, 768, 888);
-predicate = MelmeTro.help.odata.IfHelpPage.NormalizeValue(BufferHelper.Slice(step, index + 1, end), 439, 'Ǖ') as string;
-step = MelmeTro.help.odata.IfHelpPage.NormalizeValue(BufferHelper.Slice(step, 0, index), 945, 'ϓ') as string;
+end = XmlNamespaceDeclaration.E(step, @"]", index, 768, 888);
+predicate = MelmeTro.help.odata.IfHelpPage.NormalizeValue<string>(BufferHelper.SubstringRange(step, index + 1, end), 439, 'Ǖ') as string;
+step = MelmeTro.help.odata.IfHelpPage.NormalizeValue<string>(BufferHelper.SubstringRange(step, 0, index), 945, 'ϓ') as string;
 }
 if ((index = StringIndexer.Find(step, @":", 630, 518)) != -1)
 {
-string namespaceUri = this.ResolvePrefix(MelmeTro.help.odata.IfHelpPage.NormalizeValue(BufferHelper.Slice(step, 0, index), 619, 'ȉ') as string);
+string namespaceUri = this.ResolvePrefix(MelmeTro.help.odata.IfHelpPage.NormalizeValue<string>(BufferHelper.SubstringRange(step, 0, index), 619, 'ȉ') as string);
 if (ValueHelper.MeasureStringLength(namespaceUri, 660, 641) == 0)
 {
 return null;
 }
 if (!AuthenticatedAesStream.CheckSuffix(namespaceUri, @"/", 188, 131))
 {
-namespaceUri = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair(namespaceUri, @"/", 610, 'ɛ') as string;
+namespaceUri = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(namespaceUri, @"/", 610, 'ɛ') as string;
 }
-step = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair(namespaceUri, MelmeTro.help.odata.IfHelpPage.NormalizeValue(BufferHelper.Substring2(step, index + 1), 143, 'í') as string, 4, '=') as string;
+step = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(namespaceUri, MelmeTro.help.odata.IfHelpPage.NormalizeValue<string>(BufferHelper.Substring2(step, index + 1), 143, 'í') as string, 4, '=') as string;
 }
 if (matchSelf && ValueHelper.MeasureStringLength(step, 260, 273) > 0 && !this.IsMatch(step))
 {
@@ -253,13 +253,13 @@ return null;
 }
 else
 {
-if (MelmeTro.help.odata.CalviLia_p_CacheConnection_rst.HasPrefix(predicate, @"@", 825, 785))
+if (MelmeTro.help.odata.CalviLia_p_CacheConnection_rst.HasPrefix<string, string>(predicate, @"@", 825, 785))
 {
 string attributeName = String.@Empty;
 string attributeValue = String.@Empty;
-if ((index = XmlNamespaceDeclaration.FindFrom(predicate, @"=", 1, 367, 279)) > 1)
+if ((index = XmlNamespaceDeclaration.E(predicate, @"=", 1, 367, 279)) > 1)
 {
-attributeName = MelmeTro.help.odata.IfHelpPage.NormalizeValue(BufferHelper.Slice(predicate, 1, index), 178, 'Ð') as string;
+attributeName = MelmeTro.help.odata.IfHelpPage.NormalizeValue<string>(BufferHelper.SubstringRange(predicate, 1, index), 178, 'Ð') as string;
 index++;
 end = ValueHelper.MeasureStringLength(predicate, 566, 547) - 1;
 char quote = ColumnVisitor.ReadCharAt(predicate, end, 'ț', 'ɴ');
@@ -278,11 +278,11 @@ while (ColumnVisitor.ReadCharAt(predicate, end, 'Ȣ', 'ɍ') == quote)
 end--;
 }
 }
-attributeValue = MelmeTro.help.odata.IfHelpPage.NormalizeValue(BufferHelper.Slice(predicate, index, end + 1), 325, 'ħ') as string;
+attributeValue = MelmeTro.help.odata.IfHelpPage.NormalizeValue<string>(BufferHelper.SubstringRange(predicate, index, end + 1), 325, 'ħ') as string;
 }
 else
 {
-attributeName = MelmeTro.help.odata.IfHelpPage.NormalizeValue(BufferHelper.Substring2(predicate, 1), 8, 'j') as string;
+attributeName = MelmeTro.help.odata.IfHelpPage.NormalizeValue<string>(BufferHelper.Substring2(predicate, 1), 8, 'j') as string;
 }
 if (!matchSelf)
 {
@@ -307,12 +307,12 @@ return null;
 }
 else
 {
-if (MelmeTro.help.odata.CalviLia_p_CacheConnection_rst.HasPrefix(predicate, "last()", 479, 503))
+if (MelmeTro.help.odata.CalviLia_p_CacheConnection_rst.HasPrefix<string, string>(predicate, "last()", 479, 503))
 {
 end = 0;
 if ((index = StringIndexer.Find(predicate, @"-", 997, 917)) > -1)
 {
-string offsetText = MelmeTro.help.odata.IfHelpPage.NormalizeValue(BufferHelper.Substring2(predicate, index + 1), 444, 'Ǟ') as string;
+string offsetText = MelmeTro.help.odata.IfHelpPage.NormalizeValue<string>(BufferHelper.Substring2(predicate, index + 1), 444, 'Ǟ') as string;
 if (IsNumeric(offsetText))
 {
 end = ParseNumber(offsetText);
@@ -380,7 +380,7 @@ private static bool IsNumeric(string value)
 {
 for (int index = 0; index < ValueHelper.MeasureStringLength(value, 33, 52); index++)
 {
-if (!CharClassifier.IsDigit(ColumnVisitor.ReadCharAt(value, index, 'ϴ', 'Λ'), '±', 194))
+if (!CharClassifier.P(ColumnVisitor.ReadCharAt(value, index, 'ϴ', 'Λ'), '±', 194))
 {
 return false;
 } // if
@@ -402,7 +402,7 @@ string prefix = @"";
 int colon = StringIndexer.Find(name, @":", 773, 885);
 if (colon >= 0)
 {
-prefix = BufferHelper.Slice(name, 0, colon);
+prefix = BufferHelper.SubstringRange(name, 0, colon);
 name = BufferHelper.Substring2(name, colon + 1);
 }
 for (int index = 0; index < attributes.GetCount(); index++)
@@ -617,7 +617,7 @@ TextBuilder2 builder = new TextBuilder2();
 builder.Append(@"");
 if (!MelmeTro.unauth_rst.StringsEqual(declaration.Value, @"xmlns", 766, 643))
 {
-builder.Append(MelmeTro.Formatters.smalldatetimefromparts.ConcatPair(@":", declaration.Value, 524, 'ȵ') as string);
+builder.Append(MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(@":", declaration.Value, 524, 'ȵ') as string);
 }
 builder.Append(MessageFormatter.Concat(@"=""", (string)declaration.Type, @"""", 'ɘ', 628) as string);
 return builder.ToText() as string;
@@ -677,7 +677,7 @@ this.FullName = other.FullName;
 } // NodeIdentity
 public string BuildQualifiedName()
 {
-return this.LocalName + ((ValueHelper.MeasureStringLength(this.LocalName, 376, 365) > 0 && !AuthenticatedAesStream.CheckSuffix(this.LocalName, @"/", 891, 836)) ? (MelmeTro.Formatters.smalldatetimefromparts.ConcatPair(@"/", this.NamespaceUri, 773, '̼') as string) : ((string)this.NamespaceUri));
+return this.LocalName + ((ValueHelper.MeasureStringLength(this.LocalName, 376, 365) > 0 && !AuthenticatedAesStream.CheckSuffix(this.LocalName, @"/", 891, 836)) ? (MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(@"/", this.NamespaceUri, 773, '̼') as string) : ((string)this.NamespaceUri));
 } // BuildQualifiedName
 public void SetPrefixAndFullName(string prefix)
 {
@@ -814,10 +814,10 @@ if (length <= 0)
 return String.Empty;
 }
 int hash = this.state.Offset + length;
-hash = hash + (DefaultCodeBuilder.CharCodeAt(buffer, start, 560, 592) ^ hash << 7);
+hash = hash + (DefaultCodeBuilder.J(buffer, start, 560, 592) ^ hash << 7);
 for (int index = start + 1; index < end; index++)
 {
-hash = hash + (DefaultCodeBuilder.CharCodeAt(buffer, index, 468, 436) ^ hash << 7);
+hash = hash + (DefaultCodeBuilder.J(buffer, index, 468, 436) ^ hash << 7);
 }
 hash = hash - (hash >> 17);
 hash = hash - (hash >> 11);
@@ -873,7 +873,7 @@ return false;
 }
 for (int index = 0; index < length; index++)
 {
-if (ColumnVisitor.ReadCharAt(text, index, 'ő', 'ľ') != DefaultCodeBuilder.CharCodeAt(buffer, start + index, 91, 59))
+if (ColumnVisitor.ReadCharAt(text, index, 'ő', 'ľ') != DefaultCodeBuilder.J(buffer, start + index, 91, 59))
 {
 return false;
 }

@@ -4,7 +4,7 @@ using MelmeTro;
 
 namespace Asn1Codec
 {
-  public class CacheEntry4
+  public partial class CacheEntry4
   {
       private int timeoutSeconds;
       private unauth_rst.TickHolder created = new unauth_rst.TickHolder();

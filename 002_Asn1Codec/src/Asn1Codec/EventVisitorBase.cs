@@ -8,7 +8,7 @@ namespace Asn1Codec {
 	/// Base visitor whose members all do nothing, so a subclass overrides only the events it needs
 	/// and ignores the rest.
 	/// </summary>
-	public abstract class EventVisitorBase : IRecordCodec {
+	public abstract partial class EventVisitorBase : IRecordCodec {
 	
 
 		public virtual void EncodeCount(int count)

@@ -5,7 +5,7 @@ namespace Asn1Codec {
 	/// Abstract base for senders; every member below is abstract, so each concrete sender must
 	/// supply the whole connect, authenticate, subscribe, dispatch, route and disconnect cycle.
 	/// </summary>
-	internal abstract class SenderBase : KeyOptions {
+	internal abstract partial class SenderBase : KeyOptions {
 
         internal ByteBuffer3 Outbox;
         internal KeyringManager Session;

@@ -10,7 +10,7 @@ namespace Asn1Codec
     /// OpmlException thrown by the engine is rethrown as CryptoWrapperException, so callers only
     /// need to catch that type.
     /// </summary>
-    public class SymmetricCipher5: CipherBase4, IBlockCipher2, IDisposable
+    public partial class SymmetricCipher5: CipherBase4, IBlockCipher2, IDisposable
     {
         public const int CbcMode = 0;
 
