@@ -779,7 +779,7 @@ namespace Asn1Codec {
 	/// A helper class that packs bits into a growable byte buffer.
 	/// </summary>
 	///
-	internal  sealed class BitWriter2
+	internal  sealed partial class BitWriter2
 	{
 		protected internal byte[] buffer;
 		internal int readPosition = 0;

@@ -1,5 +1,5 @@
 namespace Asn1Codec{
-internal sealed class ExplicitElement:AsnValue{
+internal sealed partial class ExplicitElement:AsnValue{
 internal AsnValue Inner=null;
 public ExplicitElement()
 {

@@ -40,7 +40,7 @@ namespace Asn1Codec
 		
 		public virtual long Seek(long n)
 		{
-			long o = execmodel.ScalarSubQuery.SeekStream(this.BaseStream, n, SeekOrigin.Current, 'á', 206);
+			long o = execmodel.ScalarSubQuery.SeekStream<Stream>(this.BaseStream, n, SeekOrigin.Current, 'á', 206);
 			return o;
 		}
 		
@@ -113,7 +113,7 @@ namespace Asn1Codec
 			bool n = this.BaseStream == null;
 			if (!n)
 			{
-				Guard.l(this.BaseStream, 767, 741);
+				Guard.Close(this.BaseStream, 767, 741);
 			}
 		}
 		

@@ -5,6 +5,8 @@ namespace Asn1Codec
 {
 	internal sealed class TextAccumulator : KeyBase
 	{
+		private String u;
+
 		private String _mode;
 
 

@@ -2,7 +2,7 @@ using System.IO;
 using System;
 namespace Asn1Codec
 {
-    public class ChunkWriter
+    public partial class ChunkWriter
     {
         public string Label;
         public string Description;
