@@ -63,11 +63,11 @@ namespace Asn1Codec
             for (int i = value.Length; i < MaxWords; i++)
                 value.Words[i] = 0;
         }
-        public static BigNumber2 FromLInt(BigNumber3 value)
+        public static BigNumber FromLInt(BigNumber3 value)
         {
             throw new System.Security.Cryptography.CryptographicException("LintToBigInteger is not implement!");
         }
-        public static void ToLInt(BigNumber2 value, BigNumber3 result)
+        public static void ToLInt(BigNumber value, BigNumber3 result)
         {
             throw new System.Security.Cryptography.CryptographicException("BigIntegerToLInt is not implement!");
         }

@@ -915,7 +915,7 @@ namespace Asn1Codec
 	/// Wraps either an RSACryptoServiceProvider or a PaddedRsaAlgorithm and sends each operation to
 	/// the matching calls.
 	/// </summary>
-	internal sealed class RsaWrapper
+	internal sealed partial class RsaWrapper
 	{
 		private AsymmetricAlgorithm algorithm = null;
 		private ProviderLimits.ValueHolder keySize = new ProviderLimits.ValueHolder();

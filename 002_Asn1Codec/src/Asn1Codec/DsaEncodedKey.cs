@@ -5,7 +5,7 @@ namespace Asn1Codec
 	/// <summary>
 	/// Reads a DER DSA private key, plain or wrapped in an algorithm identifier.
 	/// </summary>
-	internal sealed class DsaEncodedKey : DsaKeyBase2
+	internal sealed partial class DsaEncodedKey : DsaKeyBase2
 	{
 		internal DsaEncodedKey(byte[] obj, string pstring)
 		{
@@ -71,10 +71,6 @@ namespace Asn1Codec
 				throw new MimeCodecException(280, "Error decoding key: password was incorrect.");
 			}
 			this.ImportDsaKey(pstring);
-		}
-		internal static ICryptoTransform CreateTransform<T0>(T0 t1, byte[] byte2, byte[] byte3, int num, char ch) where T0 : SymmetricAlgorithm
-		{
-			return t1.CreateEncryptor(byte2, byte3);
 		}
 	}
 }

@@ -177,6 +177,9 @@ namespace Asn1Codec
 		[DllImport("ncrypt.dll", EntryPoint = "NCryptDeriveKey", CharSet = CharSet.Unicode)]
 		private static extern uint NCryptDeriveKey(IntPtr sharedSecret, string kdf, ref KdfBufferDesc parameterList, byte[] derivedKey, int derivedKeyLength, out int result, int flags);
 
+		[DllImport("ncrypt.dll", EntryPoint = "NCryptFreeObject", CharSet = CharSet.Unicode)]
+		private static extern uint J(IntPtr handle);
+
 		public static CurveParameters GetCurveParameters(int curve)
 		{
 			switch (curve)
@@ -447,7 +450,7 @@ namespace Asn1Codec
 
 		public override void ImportKeyParameters(KeyMaterial2 parameters)
 		{
-			if (parameters.PrivateValue == null || new BigNumber2(1, parameters.PrivateValue).J() == 0 || parameters.PublicValue == null || new BigNumber2(1, parameters.PublicValue).J() == 0)
+			if (parameters.PrivateValue == null || new BigNumber(1, parameters.PrivateValue).Signum() == 0 || parameters.PublicValue == null || new BigNumber(1, parameters.PublicValue).Signum() == 0)
 			{
 				throw new CryptographicException("Specified ECC parameters are invalid.");
 			}
@@ -472,13 +475,13 @@ namespace Asn1Codec
 
 		public byte[] SignData(byte[] data)
 		{
-			HashAlgorithm hash = new FeedIdHasher();
+			HashAlgorithm hash = new Sha1Hash();
 			return SignHash(ReplaySocket.ComputeKeyedHash<HashAlgorithm>(hash, data, 75, 65));
 		}
 
 		public bool VerifyData(byte[] data, byte[] signature)
 		{
-			HashAlgorithm hash = new FeedIdHasher();
+			HashAlgorithm hash = new Sha1Hash();
 			return VerifyHash(ReplaySocket.ComputeKeyedHash<HashAlgorithm>(hash, data, 311, 317), signature);
 		}
 

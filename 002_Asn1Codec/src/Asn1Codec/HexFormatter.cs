@@ -4,7 +4,7 @@ namespace Asn1Codec
     using execmodel;
     using MelmeTro;
 
-    internal sealed class HexFormatter : TarEntryHeader
+    internal sealed partial class HexFormatter : TarEntryHeader
     {
         public HexFormatter()
         {
@@ -23,13 +23,6 @@ namespace Asn1Codec
         public HexFormatter(string name, OutputStream stream)
             : base(name, stream)
         {
-        }
-
-        internal static string ToBaseString(long value, int toBase, int first, int second)
-        {
-            // toBase must be 2, 8, 10 or 16, or ArgumentException is thrown. Other bases render
-            // negatives as two's complement, so -1 in base 16 is "ffffffffffffffff".
-            return Convert.ToString(value, toBase);
         }
 
         #region Nested Types

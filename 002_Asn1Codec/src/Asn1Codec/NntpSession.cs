@@ -3,7 +3,7 @@ using System.Collections;
 
 namespace Asn1Codec
 {
-	internal sealed class NntpSession : FileTransferClient
+	internal sealed partial class NntpSession : FileTransferClient
     {
         public const int ProtocolErrorCode = 181;
         public const int ConnectionErrorCode = 182;

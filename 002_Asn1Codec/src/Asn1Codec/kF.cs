@@ -836,7 +836,7 @@ namespace Asn1Codec
 
 	// ASN.1 INTEGER of up to four content bytes.
 	
-	internal class AsnInteger : AsnValue
+	internal partial class AsnInteger : AsnValue
 	{
 		#region constants
         private const int MaxContentLength = 4;
@@ -873,11 +873,6 @@ namespace Asn1Codec
 
             for (i = 0; i < contentLength; i++)
                 value = (value << 8) | this.contents[i] & 0xff;
-        }
-		
-        internal static byte[] GetIntegerBytes(int x, int num, short u)
-        {
-            return System.BitConverter.GetBytes(x);
         }
     }
 	#endregion

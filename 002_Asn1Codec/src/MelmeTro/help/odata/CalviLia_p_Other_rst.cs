@@ -7,7 +7,7 @@ namespace MelmeTro.help.odata {
     /// Help page for the Other option, which documents the semicolon-separated name=value
     /// connection parameters.
     /// </summary>
-    internal sealed class CalviLia_p_Other_rst : KeywordBase, IMirorelPage {
+    internal sealed partial class CalviLia_p_Other_rst : KeywordBase, IMirorelPage {
         public CalviLia_p_Other_rst() : base(null, null, null, "*") {}
         protected internal override void Exec(RequestContext ctx) {
             WebContext webContext = ContextHolder.GetCurrent();
