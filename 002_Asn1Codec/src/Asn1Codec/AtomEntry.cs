@@ -12,7 +12,7 @@ namespace Asn1Codec
     using EvdeFen;
     using MelmeTro;
 
-    internal class AtomEntry : KeyBase
+    internal partial class AtomEntry : KeyBase
     {
         public const string AtomNamespace = "http://www.w3.org/2005/Atom/";
 
@@ -73,8 +73,6 @@ namespace Asn1Codec
         // Detects changes to member data.
         public bool IsDirty = true;
         private string m_raw;
-
-        internal static char[] SymbolChars;
 
         internal string Fragment;
 

@@ -5,9 +5,8 @@ namespace Asn1Codec
 		/// <summary>
 		/// SEQUENCE (tag 48) of identifiers; any other item type throws code 222.
 		/// </summary>
-		internal sealed class ExtKeyUsageCodec : Asn1SetCodec
+		internal sealed partial class ExtKeyUsageCodec : Asn1SetCodec
 		{
-				internal static byte[] ExtKeyUsageTable;
 				public ExtKeyUsageCodec()
 				{
 						expectedTag = 48;

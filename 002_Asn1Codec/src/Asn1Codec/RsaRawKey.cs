@@ -4,9 +4,8 @@ namespace Asn1Codec
 	/// <summary>
 	/// Reads a binary blob whose fields come in the order e, d, n, coefficient, q, p.
 	/// </summary>
-	internal sealed class RsaRawKey : RsaKeyBase2
+	internal sealed partial class RsaRawKey : RsaKeyBase2
 	{
-		internal static byte[] CachedBytes;
 		public RsaRawKey(byte[] obj, string pstring)
 		{
 			try

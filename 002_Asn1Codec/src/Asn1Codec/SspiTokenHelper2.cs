@@ -59,8 +59,8 @@ namespace Asn1Codec
                     log.Append("Input token - ");
                     NtlmClient.LogToken(inputToken, log);
                 }
-                // Casting a null boxed handle to the SecHandle value type throws, so credentials,
-                // context and schannelContext must be non-null here.
+                // A null handle casts to a null SecHandle: the token call then makes new
+                // credentials and a new context, and a null schannel context adds no bindings.
                 SecHandle secHandle = (SecHandle)credentials;
                 SecHandle secHandle2 = (SecHandle)context;
                 SecHandle secHandle3 = (SecHandle)schannelContext;

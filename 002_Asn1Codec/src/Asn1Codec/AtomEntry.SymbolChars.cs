@@ -1,0 +1,7 @@
+namespace Asn1Codec
+{
+    internal partial class AtomEntry
+    {
+        internal static char[] SymbolChars;
+    }
+}
