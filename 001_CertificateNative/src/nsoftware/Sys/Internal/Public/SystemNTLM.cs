@@ -47,7 +47,6 @@ namespace nsoftware.Sys.Internal.Public
 		private const int SECPKG_CRED_OUTBOUND = 2;
 		private const uint SECURITY_NATIVE_DREP = 0x10;
 		private const uint SEC_WINNT_AUTH_IDENTITY_UNICODE = 2;
-		private const uint SECBUFFER_EMPTY = 0;
 		private const uint SECBUFFER_DATA = 1;
 		private const uint SECBUFFER_TOKEN = 2;
 		private const uint SECBUFFER_PADDING = 9;
