@@ -17,9 +17,10 @@ namespace MelmeTro.Tests
       Directory.CreateDirectory(Path.Combine(dir, "sub"));
     }
 
-    /// <summary>The operations' runtime (002 Asn1Codec: RequestContext, FeedElement, the writers and keywords it
-    /// runs through) does not compile yet, so the engine finds no built operation to run.</summary>
-    const string RuntimePathOut = "the runtime that runs operations is not in the build yet (issue 14)";
+
+    /// <summary>BeldeVio's ListOperations, GetInfo and ListFormatters need the connector catalog (ConnectorCatalog)
+    /// and the formatter list, whose files do not compile yet.</summary>
+    const string IntrospectionOut = "the introspection operations are not in the build yet (issue 14)";
 
     public void Dispose()
     {
@@ -28,7 +29,7 @@ namespace MelmeTro.Tests
 
     private string P(string name) { return Path.Combine(dir, name); }
 
-    [Fact(Skip = RuntimePathOut)]
+    [Fact]
     public void ListDirListsTheFolder()
     {
       var r = Melmetro.Run("fileListDir", "-path", dir);
@@ -37,7 +38,7 @@ namespace MelmeTro.Tests
       Assert.Contains("sub", r.output);
     }
 
-    [Fact(Skip = RuntimePathOut)]
+    [Fact]
     public void ListDirOnlyFilesLeavesOutDirectories()
     {
       var r = Melmetro.Run("fileListDir", "-path", dir, "-fileordir", "files");
@@ -46,7 +47,7 @@ namespace MelmeTro.Tests
       Assert.DoesNotContain("(directory)", r.output);
     }
 
-    [Fact(Skip = RuntimePathOut)]
+    [Fact]
     public void ReadGivesTheFileText()
     {
       var r = Melmetro.Run("fileRead", "-file", P("a.txt"));
@@ -54,7 +55,7 @@ namespace MelmeTro.Tests
       Assert.Contains("second line", r.output);
     }
 
-    [Fact(Skip = RuntimePathOut)]
+    [Fact]
     public void ReadLineGivesEachLine()
     {
       var r = Melmetro.Run("fileReadLine", "-file", P("a.txt"));
@@ -63,7 +64,7 @@ namespace MelmeTro.Tests
       Assert.Contains("second line", r.output);
     }
 
-    [Fact(Skip = RuntimePathOut)]
+    [Fact]
     public void CreateWritesTheFile()
     {
       var r = Melmetro.Run("fileCreate", "-file", P("new.txt"), "-data", "hello");
@@ -71,7 +72,7 @@ namespace MelmeTro.Tests
       Assert.Equal("hello", File.ReadAllText(P("new.txt")));
     }
 
-    [Fact(Skip = RuntimePathOut)]
+    [Fact]
     public void MakeDirMakesTheFolder()
     {
       var r = Melmetro.Run("fileMakeDir", "-path", P("made"));
@@ -79,7 +80,7 @@ namespace MelmeTro.Tests
       Assert.True(Directory.Exists(P("made")));
     }
 
-    [Fact(Skip = RuntimePathOut)]
+    [Fact]
     public void CopyKeepsTheSource()
     {
       var r = Melmetro.Run("fileCopy", "-source", P("a.txt"), "-destination", P("b.txt"));
@@ -88,7 +89,7 @@ namespace MelmeTro.Tests
       Assert.Equal(File.ReadAllText(P("a.txt")), File.ReadAllText(P("b.txt")));
     }
 
-    [Fact(Skip = RuntimePathOut)]
+    [Fact]
     public void MoveTakesTheSourceAway()
     {
       var r = Melmetro.Run("fileMove", "-source", P("a.txt"), "-destination", P("c.txt"));
@@ -97,7 +98,7 @@ namespace MelmeTro.Tests
       Assert.True(File.Exists(P("c.txt")));
     }
 
-    [Fact(Skip = RuntimePathOut)]
+    [Fact]
     public void DeleteRemovesTheFile()
     {
       var r = Melmetro.Run("fileDelete", "-file", P("a.txt"));
@@ -105,7 +106,7 @@ namespace MelmeTro.Tests
       Assert.False(File.Exists(P("a.txt")));
     }
 
-    [Fact(Skip = RuntimePathOut)]
+    [Fact]
     public void HelpPrintsTheOperationInfo()
     {
       var r = Melmetro.Run("fileListDir", "--help");
@@ -113,9 +114,9 @@ namespace MelmeTro.Tests
       Assert.Contains("Lists the files and directories in the specified path.", r.output);
     }
 
-    [Theory(Skip = RuntimePathOut)]
+    [Theory]
     [InlineData("-@json", "{")]
-    [InlineData("-@html", "<html")]
+    [InlineData("-@html", "<table>")]
     [InlineData("-@rss", "<rss")]
     [InlineData("-@atom", "<feed")]
     [InlineData("-@ctable", "name")]
@@ -136,7 +137,7 @@ namespace MelmeTro.Tests
       Assert.Contains("Unknown operation: fileNoSuchOperation", r.error);
     }
 
-    [Fact(Skip = RuntimePathOut)]
+    [Fact]
     public void MissingFileIsAnError()
     {
       var r = Melmetro.Run("fileRead", "-file", P("missing.txt"));
@@ -161,7 +162,7 @@ namespace MelmeTro.Tests
       Assert.Contains("Says what it is given.", r.output);
     }
 
-    [Fact(Skip = RuntimePathOut)]
+    [Fact(Skip = IntrospectionOut)]
     public void ListOperationsNamesTheFileOperations()
     {
       var r = Melmetro.Run("mirorelListOperations", "-mask", "*ListDir");
@@ -169,7 +170,7 @@ namespace MelmeTro.Tests
       Assert.Contains("ListDir", r.output);
     }
 
-    [Fact(Skip = RuntimePathOut)]
+    [Fact(Skip = IntrospectionOut)]
     public void GetInfoDescribesAnOperation()
     {
       var r = Melmetro.Run("mirorelGetInfo", "-name", "fileListDir");
@@ -177,7 +178,7 @@ namespace MelmeTro.Tests
       Assert.Contains("path", r.output);
     }
 
-    [Fact(Skip = RuntimePathOut)]
+    [Fact(Skip = IntrospectionOut)]
     public void ListFormattersListsFormatters()
     {
       var r = Melmetro.Run("mirorelListFormatters");

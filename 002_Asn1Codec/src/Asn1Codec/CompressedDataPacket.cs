@@ -2,13 +2,9 @@ using System;
 
 namespace Asn1Codec
 {
-	internal sealed class CompressedDataPacket : BufferedPacketStream
+	internal sealed partial class CompressedDataPacket : BufferedPacketStream
 	{
 		private byte algorithm;
-
-		internal StreamAdapter Decompressor;
-
-		internal StreamAdapter Compressor;
 
 		public CompressedDataPacket()
 		{

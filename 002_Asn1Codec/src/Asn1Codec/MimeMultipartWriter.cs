@@ -8,7 +8,7 @@ using MelmeTro;
 using System.Security;
 namespace Asn1Codec
 {
-    sealed class MimeMultipartWriter : ScriptSession 
+    sealed partial class MimeMultipartWriter : ScriptSession 
     {
         internal void WriteMessage(StreamAdapter input, long length)
         {
@@ -165,19 +165,6 @@ namespace Asn1Codec
             needsLeadingNewline = value;
         }
 
-        public const int GeneralError = 3;
-        public const int ReadFileError = 4;
-        public const int WriteFileError = 5;
-        public const int StreamError = 6;
-        public const int InvalidPartIndex = 280;
-        public const int UnknownMimeVersion = 281;
-        public const int MissingBoundary = 282;
-        public const int InvalidEncoding = 283;
-        public const int Busy = 284;
-        public const int OpenFileError = 286;
-        public const int PartIndexOutOfRange = 287;
-        public const int TempFileError = 289;
-        public const int SeekRequired = 290;
         public bool IsStateIdle() { return state.Flags == ActionNone; } 
         public void RunAction(int action) { PerformAction(action); }
         protected internal const int ActionNone = 0;

@@ -1410,7 +1410,7 @@ namespace Asn1Codec
 		///  Ends an attribute name/value pair, or a namespace declaration.</summary>
 		private void EndAttribute()
 		{
-			if (IsClosed && MelmeTro.help.odata.CalviLia_p_CacheConnection_rst.HasPrefix<string, string>(attributeName, "", 1019, 979))
+			if (IsClosed && MelmeTro.help.odata.CalviLia_p_CacheConnection_rst.HasPrefix<string, string>(attributeName, "xmlns", 1019, 979))
 			{
 				string prefix = "";
 				int colon = ResponseState.FindCharIndex<string>(attributeName, ':', 'ά', 'ΐ');

@@ -6,8 +6,9 @@ namespace MelmeTro.help.odata
             return ((System.IO.FileInfo)info).FullName;
         }
 
+        /// <summary>The folder a file is in: its callers (FileItem.GetFullName) create or test that folder.</summary>
         internal static string GetFileFullName<T0>(object info, int key1, int key2) {
-            return ((System.IO.FileSystemInfo)info).FullName;
+            return ((System.IO.FileInfo)info).DirectoryName;
         }
 
         internal static string GetParentDirectory<T0>(object path, int key1, int key2) {
