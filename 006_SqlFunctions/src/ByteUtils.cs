@@ -226,9 +226,9 @@ namespace SqlFunctions
             return GetBytes(text, encodingName);
         }
 
-        public static byte[] FM(string text, string encodingName)
+        public static byte[] FM(string text, Encoding encoding)
         {
-            return wk(encodingName) ? Utf8.GetBytes(text) : GetBytes(text, encodingName);
+            return encoding.GetBytes(text);
         }
 
         public static Encoding W()

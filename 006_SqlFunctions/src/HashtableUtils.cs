@@ -100,9 +100,9 @@ namespace SqlFunctions
 
         // ---- streams, hosts and sockets ----
 
-        public static TextReader X(Stream stream, string encodingName)
+        public static TextReader X(Stream stream, Encoding encoding)
         {
-            return string.IsNullOrEmpty(encodingName) ? new StreamReader(stream) : new StreamReader(stream, Encoding.GetEncoding(encodingName));
+            return new StreamReader(stream, encoding);
         }
 
         public static string g()
