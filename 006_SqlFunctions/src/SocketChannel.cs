@@ -303,10 +303,11 @@ namespace SqlFunctions
             int from;
             lock (syncRoot)
             {
+                // A connect still under way is dropped too: it no longer matches the generation.
                 current = socket;
                 socket = null;
                 readyToSend = false;
-                from = generation;
+                from = ++generation;
             }
             if (current == null)
                 return;
@@ -322,11 +323,6 @@ namespace SqlFunctions
             }
             current.Close();
             Post(delegate { OnCancel(null); }, from);
-            lock (syncRoot)
-            {
-                if (from == generation)
-                    generation++;
-            }
         }
 
         // ---- reading ----
