@@ -534,5 +534,36 @@ namespace MelmeTro.Tests
       List<KeyValuePair<string, bool>> pieces = Receive("a\nb\r\n", c => c.SetDeleted(true));
       Assert.Equal(new[] { "a", "b" }, pieces.ConvertAll(p => p.Key).ToArray());
     }
+
+    [Fact]
+    public void ChannelHoldsIncomingDataWhileReadingIsPausedAndDeliversItAfter()
+    {
+      System.Net.Sockets.TcpListener listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+      listener.Start();
+      try
+      {
+        Channel channel = new Channel(new object());
+        channel.SetRetained(false);
+        channel.SetTitle(Host);
+        channel.SetOrdinal(((System.Net.IPEndPoint)listener.LocalEndpoint).Port);
+        channel.SetModes(true, true);
+        using (TcpClient peer = listener.AcceptTcpClient())
+        {
+          peer.GetStream().Write(new byte[] { 1, 2, 3 }, 0, 3);
+          channel.Wait(() => channel.Connected);
+          System.Threading.Thread.Sleep(300);
+          lock (channel.Lock)
+            Assert.Empty(channel.Pieces);
+          channel.SetRetained(true);
+          channel.Wait(() => channel.Pieces.Count > 0);
+          Assert.Equal(new byte[] { 1, 2, 3 }, channel.Pieces[0]);
+        }
+        channel.Wait(() => channel.Closed);
+      }
+      finally
+      {
+        listener.Stop();
+      }
+    }
   }
 }
