@@ -59,7 +59,7 @@ namespace MelmeTro.BeldeVio
                     sr.Close();
                     ScriptDocument script = new ScriptDocument((string)null);
                     script.Parse(null, name as string, code, null, null);
-                    object rinfo = script.RootKeyWord.Evaluate();
+                    object rinfo = script.RootKeyWord.GetInfo();
                     ((OperationInfo)rinfo).nameFilter = context.GetInput("mask");
                     ((OperationInfo)rinfo).WriteResponse(request);
                 }
@@ -103,7 +103,7 @@ namespace MelmeTro.BeldeVio
                             {
                                 ScriptDocument script = new ScriptDocument((string)null);
                                 script.Parse(null, name as string, Convert.ToString(dr["script"]), null, null);
-                                object rinfo = script.RootKeyWord.Evaluate();
+                                object rinfo = script.RootKeyWord.GetInfo();
                                 ((OperationInfo)rinfo).nameFilter = context.GetInput("mask");
                                 ((OperationInfo)rinfo).WriteResponse(request);
                                 dbConnection.Close();
@@ -182,7 +182,7 @@ namespace MelmeTro.BeldeVio
 
                     if (sc != null && sc.RootKeyWord != null)
                     {
-                        object scriptinfo = sc.RootKeyWord.Evaluate();
+                        object scriptinfo = sc.RootKeyWord.GetInfo();
                         if (scriptinfo is OperationInfo == false)
                         {
                             scriptinfo = new OperationInfo(Utilities2.GetFileNameOnly(context.MapPath((string)name)));
