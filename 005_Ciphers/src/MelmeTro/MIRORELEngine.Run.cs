@@ -18,6 +18,9 @@ namespace MelmeTro
         host = new MirorelRequestHandler(home, libdir);
       writer = new FeedRequestHandler(null);
       context = host.CreateContext(writer, null, response == null ? null : new OutputStream(response));
+      // The context takes the writer off the request's operation stack for its own items; the
+      // request keeps it under the operations it runs, for what they write to it (info items).
+      ((OperationContext)context).GetSource().PushOperation(writer);
       host.ApplyParameters(context, input);
     }
 
