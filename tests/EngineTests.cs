@@ -18,10 +18,6 @@ namespace MelmeTro.Tests
     }
 
 
-    /// <summary>BeldeVio's ListOperations, GetInfo and ListFormatters need the connector catalog (ConnectorCatalog)
-    /// and the formatter list, whose files do not compile yet.</summary>
-    const string IntrospectionOut = "the introspection operations are not in the build yet (issue 14)";
-
     public void Dispose()
     {
       Directory.Delete(dir, true);
@@ -162,7 +158,7 @@ namespace MelmeTro.Tests
       Assert.Contains("Says what it is given.", r.output);
     }
 
-    [Fact(Skip = IntrospectionOut)]
+    [Fact]
     public void ListOperationsNamesTheFileOperations()
     {
       var r = Melmetro.Run("mirorelListOperations", "-mask", "*ListDir");
@@ -170,7 +166,7 @@ namespace MelmeTro.Tests
       Assert.Contains("ListDir", r.output);
     }
 
-    [Fact(Skip = IntrospectionOut)]
+    [Fact]
     public void GetInfoDescribesAnOperation()
     {
       var r = Melmetro.Run("mirorelGetInfo", "-name", "fileListDir");
@@ -178,7 +174,7 @@ namespace MelmeTro.Tests
       Assert.Contains("path", r.output);
     }
 
-    [Fact(Skip = IntrospectionOut)]
+    [Fact]
     public void ListFormattersListsFormatters()
     {
       var r = Melmetro.Run("mirorelListFormatters");
