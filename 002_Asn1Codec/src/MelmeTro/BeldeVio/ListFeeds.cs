@@ -44,7 +44,7 @@ namespace MelmeTro.BeldeVio {
 				}
 			}
 
-			Connector = ((Asn1Codec.RequestContext)opCtx).output.T;
+			Connector = ((Asn1Codec.RequestContext)opCtx).output.Audience;
 
 			listFiles(path as string);
 		}
