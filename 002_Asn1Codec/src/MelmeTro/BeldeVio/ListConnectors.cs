@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 
 namespace MelmeTro.BeldeVio {
-	public class ListConnectors : MIRORELOperation {
+	public partial class ListConnectors : MIRORELOperation {
 		string connectorMask = "*";
 		string opNameMask = "*";
 		string infoFile = null;

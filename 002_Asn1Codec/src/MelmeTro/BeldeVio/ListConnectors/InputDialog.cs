@@ -2,7 +2,9 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 
-namespace MelmeTro.BeldeVio.ListConnectors
+namespace MelmeTro.BeldeVio
+{
+partial class ListConnectors
 {
   class InputDialog : System.Windows.Forms.Form
   {
@@ -89,4 +91,5 @@ namespace MelmeTro.BeldeVio.ListConnectors
     }
     #endregion
   }
+}
 }

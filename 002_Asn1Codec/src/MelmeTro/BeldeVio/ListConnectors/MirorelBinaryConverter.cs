@@ -3,7 +3,9 @@ using System.ComponentModel;
 using System.Globalization;
 using MelmeTro.Utils;
 
-namespace MelmeTro.BeldeVio.ListConnectors
+namespace MelmeTro.BeldeVio
+{
+partial class ListConnectors
 {
   /// <summary>
   /// Property-grid converter that routes string values through MirorelUtil using mode 1 in both
@@ -55,4 +57,5 @@ namespace MelmeTro.BeldeVio.ListConnectors
     {
     }
   }
+}
 }

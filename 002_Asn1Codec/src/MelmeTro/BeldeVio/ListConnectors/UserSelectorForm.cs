@@ -6,7 +6,9 @@ using System.Resources;
 using System.Windows.Forms;
 using MelmeTro;
 
-namespace MelmeTro.BeldeVio.ListConnectors
+namespace MelmeTro.BeldeVio
+{
+partial class ListConnectors
 {
 	internal sealed class UserSelectorForm : System.Windows.Forms.Form
 	{
@@ -174,4 +176,5 @@ namespace MelmeTro.BeldeVio.ListConnectors
 		#endregion
 		#endregion
   }
+}
 }
