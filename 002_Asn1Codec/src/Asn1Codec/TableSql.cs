@@ -43,7 +43,7 @@ namespace Asn1Codec {
 			var builder = new System.Text.StringBuilder();
 		    // Bracketed full name lets names with spaces or the backup suffix's parentheses parse.
 		    builder.Append("DROP TABLE ").Append(table.GetFullName('[', ']'));
-		    EvdeFen.Sql.SQLQuery query = new EvdeFen.Sql.SQLQuery(EvdeFen.Sql.SqlParser.Parse(builder.ToString()), true);
+		    EvdeFen.Sql.SQLQuery query = new EvdeFen.Sql.SQLQuery(EvdeFen.Sql.SqlParser.Parse(builder.ToString()), 1);
 		    EvdeFen.Sql.IResultSet result = null;
 		    try
 		    {
@@ -74,7 +74,7 @@ namespace Asn1Codec {
 		      query = new EvdeFen.Sql.SQLQuery(EvdeFen.Sql.SqlParser.Parse("ALTER TABLE " + 
                                         table.GetFullName('[', ']') + 
                                         " RENAME TO [" + 
-                                        newTable.GetName() + "]"),true);
+                                        newTable.GetName() + "]"),1);
 		      result = access.ExecuteQuery(query, new EvdeFen.Sql.QueryParameterCollection(), 0);
 		    }
 		    finally
@@ -97,7 +97,7 @@ namespace Asn1Codec {
       		try
       		{
      			query = new EvdeFen.Sql.SQLQuery(EvdeFen.Sql.SqlParser.Parse("DELETE FROM " + 
-                                        table.GetFullName('[', ']')), true);
+                                        table.GetFullName('[', ']')), 1);
       			result = access.ExecuteQuery(query, new EvdeFen.Sql.QueryParameterCollection(), 0);
       		}
       		finally
@@ -120,7 +120,7 @@ namespace Asn1Codec {
       		{
 		        // SELECT * copies by column position, so both tables need matching column order
 		        // and compatible types.
-		        query = new EvdeFen.Sql.SQLQuery(EvdeFen.Sql.SqlParser.Parse("INSERT INTO " + target.GetFullName('[', ']') + " SELECT * FROM " + source.GetFullName('[', ']')), true);
+		        query = new EvdeFen.Sql.SQLQuery(EvdeFen.Sql.SqlParser.Parse("INSERT INTO " + target.GetFullName('[', ']') + " SELECT * FROM " + source.GetFullName('[', ']')), 1);
 		        result = access.ExecuteQuery(query, new EvdeFen.Sql.QueryParameterCollection(), 0);
 		    }
 		    finally
