@@ -1,7 +1,6 @@
 namespace Asn1Codec {
 using System;
 using MelmeTro;
-using MelmeTro.help.odata.pg_serveriis8dot5_rst;
 /// <summary>
 /// Reads a connection string one entry per NextEntry call, keeping its position between calls. The
 /// default separator is ';'.

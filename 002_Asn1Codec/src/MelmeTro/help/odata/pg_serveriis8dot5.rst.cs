@@ -8,7 +8,7 @@ namespace MelmeTro.help.odata {
     /// <summary>
     /// Keyword type that corresponds to the static text of the RST file
     /// </summary>
-    internal sealed class pg_serveriis8dot5_rst : KeywordBase, IMirorelPage {
+    internal sealed partial class pg_serveriis8dot5_rst : KeywordBase, IMirorelPage {
         /// <summary>
         /// Same base arguments as the other help pages: three nulls and "*".
         /// </summary>
@@ -54,16 +54,6 @@ namespace MelmeTro.help.odata {
         /// </summary>
         public void ExecMIROREL(RequestContext ctx) {
             KeywordBase.B(this, ctx);
-        }
-        /// <summary>
-        /// Holds a source builder and a delimiter character. The constructor sets nothing, so
-        /// Source starts null and Delimiter starts as '\0' until a caller assigns them.
-        /// </summary>
-        internal sealed class ParseState {
-            internal TextBuilder Source;
-            internal char Delimiter;
-            internal ParseState() {
-            }
         }
         /// <summary>
         /// Two function tables plus a loaded flag. After construction both tables are null and
