@@ -5,7 +5,7 @@ using System.Reflection;
 namespace Asn1Codec
 {
 	/// <summary>The assemblies an AssemblyLoader has searched, each once, and the types found in them.</summary>
-	internal sealed class ComponentDisposer
+	internal sealed partial class ComponentDisposer
 	{
 		private readonly DiagnosticLogger logger;
 		private readonly List<OperationResult> results = new List<OperationResult>();

@@ -314,7 +314,7 @@ namespace Asn1Codec
     }
 
 
-    public abstract class ConnectionProvider
+    public abstract partial class ConnectionProvider
     {
         public const string ColumnNameKey = "COLUMN_NAME";
         private static TypedHashtable<string, ConnectionProvider> Providers = new TypedHashtable<string, ConnectionProvider>();
