@@ -9,6 +9,9 @@ namespace Asn1Codec
   {
     Memory,
     File,
-    Stream
+    Stream,
+    General,
+    Aggregate,
+    Wildcard
   }
 }

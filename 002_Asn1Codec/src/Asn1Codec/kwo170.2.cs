@@ -4,9 +4,6 @@ namespace Asn1Codec
 {
     public partial class ChunkWriter
     {
-        public string Label;
-        public string Description;
-        public ChunkSource Payload;
         internal static void WriteChunks<T0>(T0 stream, byte[] buffer, int offset, int count, int key1, int key2) where T0 : Stream
         {
             stream.Write(buffer, offset, count);
