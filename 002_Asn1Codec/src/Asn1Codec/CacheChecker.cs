@@ -600,20 +600,6 @@ namespace Asn1Codec {
                 return ;
             }
 
-            /// <summary>
-            /// Holds the table being checked.
-            /// </summary>
-            internal sealed class TableHolder {
-
-                /// <summary>
-                /// The table being checked.
-                /// </summary>
-                internal EvdeFen.Sql.SqlTable Table;
-                
-                internal TableHolder() {
-                    return ;
-                }
-            }
         }
     }
 }

@@ -323,7 +323,7 @@ namespace Asn1Codec
 			return (SqlColumn)result;
 		}
 	}
-	internal sealed class ClauseScopedModifier : SqlModifier
+	internal sealed partial class ClauseScopedModifier : SqlModifier
 	{
 		private SqlTable table;
 
@@ -404,10 +404,6 @@ namespace Asn1Codec
 			return (SqlConditionNode)result;
 		}
 
-		internal sealed class ModifierState
-		{
-			internal JsonWriter State;
-		}
 	}
 	internal sealed class AggregateErrorException : MelmeTro.MIRORELException
 	{
