@@ -30,5 +30,13 @@ namespace EvdeFen.Sql
                 default: return "varchar";
             }
         }
+
+        /// <summary>
+        /// A table that is neither a nested query nor a nested join and has no joins of its own.
+        /// </summary>
+        public static bool IsSimpleTable(SqlTable table)
+        {
+            return !table.IsNestedQueryTable() && !table.IsNestedJoinTable() && !table.HasJoin();
+        }
     }
 }
