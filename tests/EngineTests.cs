@@ -181,5 +181,25 @@ namespace MelmeTro.Tests
       Assert.Equal(0, r.code);
       Assert.NotEqual("", r.output.Trim());
     }
+
+    [Fact]
+    public void GetInfoOfOneTypeListsOnlyThatType()
+    {
+      var r = Melmetro.Run("mirorelGetInfo", "-name", "fileListDir", "-type", "input");
+      Assert.Equal(0, r.code);
+      Assert.Contains("info:name            : path", r.output);
+      Assert.DoesNotContain(": namespace", r.output);
+      Assert.DoesNotContain(": summary", r.output);
+    }
+
+    [Fact]
+    public void ListFormattersOfOneTypeLeavesOutTheOthers()
+    {
+      var r = Melmetro.Run("mirorelListFormatters", "-type", "item");
+      Assert.Equal(0, r.code);
+      Assert.Contains("mirorel:type         : Item", r.output);
+      Assert.DoesNotContain(": Attribute", r.output);
+      Assert.DoesNotContain(": Feed", r.output);
+    }
   }
 }
