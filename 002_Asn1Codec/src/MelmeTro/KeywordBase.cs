@@ -75,6 +75,11 @@ namespace Asn1Codec {
             if (keyword.restriction != null) {
                 keyword.restriction.Execute(context);
             }
+            // A request for the info (@infocon, @info) is answered with the script's mirorel:info; the body does not run.
+            if (context.output.Format == "info" && keyword.GetInfo() != null) {
+                keyword.GetInfo().WriteResponse(context);
+                return;
+            }
             try {
                 keyword.Exec(context);
             } catch (MIRORELException ex) {
@@ -175,7 +180,17 @@ namespace Asn1Codec {
             this.path = path;
         }
 
+        /// <summary>The info of the page, or of the mirorel:info keyword directly under the script node.</summary>
         public OperationInfo GetInfo() {
+            if (info == null && element != null) {
+                ArrayListEnumerator cursor = (ArrayListEnumerator)((ObjectStack2)element.GetDescendants()).CreateCursor();
+                while (info == null && cursor.HasNext()) {
+                    InfoKeywordExecutor keyword = ((PathNode2)cursor.Next()).tag as InfoKeywordExecutor;
+                    if (keyword != null) {
+                        info = keyword.GetResult();
+                    }
+                }
+            }
             return info;
         }
 

@@ -87,7 +87,8 @@ namespace MelmeTro
     public void Call(string name)
     {
       MIRORELOperation operation = FindOperation(name);
-      if (operation == null)
+      // A script file is opened by the runtime, as mirorel:call opens it.
+      if (operation == null && !File.Exists(name))
       {
         throw new MIRORELException("mirorel:call", "Unknown operation: " + name);
       }
