@@ -61,8 +61,10 @@ namespace Asn1Codec
 			itemTable[InputItemName] = inputItem;
 			itemTable[MetaItemName] = metaItem;
 			itemTable[OutputItemName] = outputItem;
+			// The output item reads through to the input, and is the default item of both stacks.
+			outputItem.RemoveChild(inputItem);
 			PushSource(outputItem);
-			PushInput(inputItem);
+			PushInput(outputItem);
 			PushItem(metaItem);
 			operations.Push(callback);
 		}
