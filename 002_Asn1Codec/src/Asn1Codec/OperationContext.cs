@@ -50,8 +50,8 @@ namespace Asn1Codec {
 				metaItem.SetWritable(true);
 			}
 
-			// The response writer is taken off the request's operation stack. It is null when the
-			// popped object is not a DateBound, and PushItem then throws.
+			// The response writer is the one on top of the request's operation stack. It is null when
+			// that object is not a DateBound, and PushItem then throws.
 			callback = evt.PopOperation () as DateBound;
 		}
 

@@ -187,7 +187,8 @@ namespace Asn1Codec
 
 		public void PushOperation(object writer) { operations.Push(writer); }
 
-		public object PopOperation() { return operations.Pop(); }
+		/// <summary>The writer on top, left on the stack: whoever pushed it takes it off (PopOperationSafe).</summary>
+		public object PopOperation() { return operations.Peek(); }
 
 		public object PopOperationSafe()
 		{
@@ -286,8 +287,8 @@ namespace Asn1Codec
 		}
 
 		/// <summary>
-		/// Runs an operation with the given items on top of the stacks. The invoker takes the writer
-		/// off the operation stack; with no callback the current writer is pushed again for it.
+		/// Runs an operation with the given items on top of the stacks. The invoker writes to the writer
+		/// on top of the operation stack; with no callback the current writer is pushed again for it.
 		/// </summary>
 		private void Execute(StoreBase invoker, FeedElement input, DateBound callback, FeedElement output, FeedElement meta)
 		{
@@ -305,7 +306,7 @@ namespace Asn1Codec
 			}
 			finally
 			{
-				// A call that fails before the invoker takes its writer leaves the writer behind.
+				// The writer pushed for the invoker comes off again, as do any a failed call left behind.
 				while (operations.Count > writers)
 					operations.Pop();
 				if (output != null)

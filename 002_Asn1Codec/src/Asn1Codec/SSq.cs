@@ -460,8 +460,7 @@ namespace Asn1Codec
 			FeedElement current = c.PeekItem();
 			Object prefix = info.GetCurrentPrefix();
 
-			// The previous operation is popped here and kept as the writer that receives this
-			// operation's items.
+			// The previous operation is kept as the writer that receives this operation's items.
 			parentWriter = (DateBound)c.PopOperation();
 
 			if (!Utilities2.IsEmpty(prefix as System.String))
@@ -912,8 +911,8 @@ namespace Asn1Codec
 
 			try
 			{
-				// The previous operation becomes this script's writer, and this invoker takes its
-				// place so nested items arrive here.
+				// The previous operation becomes this script's writer, and this invoker goes on top
+				// of it so nested items arrive here.
 				parentWriter = (DateBound)context.PopOperation();
 				context.PushOperation(this);
 
