@@ -1,0 +1,179 @@
+using System;
+using System.IO;
+using Xunit;
+
+namespace MelmeTro.Tests
+{
+  /// <summary>Script files run from the console: each test writes a small script into its own folder and runs it.</summary>
+  public class ScriptTests : IDisposable
+  {
+    private readonly string dir;
+
+    public ScriptTests()
+    {
+      dir = Path.Combine(Path.GetTempPath(), "melmetro-script-" + Guid.NewGuid().ToString("N"));
+      Directory.CreateDirectory(Path.Combine(dir, "files"));
+      File.WriteAllText(Path.Combine(dir, "files", "one.txt"), "1");
+      File.WriteAllText(Path.Combine(dir, "files", "two.log"), "2");
+      File.WriteAllText(Path.Combine(dir, "files", "Err.txt"), "3");
+    }
+
+    public void Dispose()
+    {
+      Directory.Delete(dir, true);
+    }
+
+    private string Script(string name, string text)
+    {
+      string path = Path.Combine(dir, name);
+      File.WriteAllText(path, text);
+      return path;
+    }
+
+    [Fact]
+    public void SetSubstitutesAnInputFromTheCommandLine()
+    {
+      string s = Script("greet.mirorel",
+        "<mirorel:set attr=\"greeting\" value=\"Hello [name]\"/>\n" +
+        "<mirorel:set attr=\"short\" value=\"[name | lower]\"/>\n" +
+        "<mirorel:push/>\n");
+      var r = Melmetro.Run(s, "-name", "Ann");
+      Assert.Equal(0, r.code);
+      Assert.Contains("Hello Ann", r.output);
+      Assert.Contains("ann", r.output);
+    }
+
+    [Fact]
+    public void HelpPrintsTheScriptsInfoWithoutRunningIt()
+    {
+      string s = Script("info.mirorel",
+        "<mirorel:info title=\"Greet\" desc=\"Says hello to a name.\">\n" +
+        "  <input name=\"name\" desc=\"Who to greet.\"/>\n" +
+        "</mirorel:info>\n" +
+        "<mirorel:set attr=\"greeting\" value=\"Hello [name]\"/>\n" +
+        "<mirorel:push/>\n");
+      var r = Melmetro.Run(s, "--help");
+      Assert.Equal(0, r.code);
+      Assert.Contains("Says hello to a name.", r.output);
+      Assert.Contains("Who to greet.", r.output);
+      Assert.DoesNotContain("Hello", r.output);
+    }
+
+    [Fact]
+    public void CallTakesTheSetInputsAndPushesAllButTheEqualItem()
+    {
+      // The help page's mirorel:equals example: every file but the one named is pushed.
+      string s = Script("list.mirorel",
+        "<mirorel:set attr=\"path\" value=\"[dir]\"/>\n" +
+        "<mirorel:call op=\"fileListDir\">\n" +
+        "  <mirorel:equals attr=\"file:name\" value=\"Err.txt\">\n" +
+        "  <mirorel:else>\n" +
+        "    <mirorel:push/>\n" +
+        "  </mirorel:else>\n" +
+        "  </mirorel:equals>\n" +
+        "</mirorel:call>\n");
+      var r = Melmetro.Run(s, "-dir", Path.Combine(dir, "files"));
+      Assert.Equal(0, r.code);
+      Assert.Contains("one.txt", r.output);
+      Assert.Contains("two.log", r.output);
+      Assert.DoesNotContain("Err.txt", r.output);
+      Assert.DoesNotContain("list.mirorel", r.output);
+    }
+
+    [Fact]
+    public void IfRunsItsBodyOrItsElse()
+    {
+      string s = Script("if.mirorel",
+        "<mirorel:if attr=\"n\" value=\"2\" operator=\"greaterthan\">\n" +
+        "  <mirorel:set attr=\"size\" value=\"big\"/>\n" +
+        "<mirorel:else>\n" +
+        "  <mirorel:set attr=\"size\" value=\"small\"/>\n" +
+        "</mirorel:else>\n" +
+        "</mirorel:if>\n" +
+        "<mirorel:push/>\n");
+      var big = Melmetro.Run(s, "-n", "5");
+      var small = Melmetro.Run(s, "-n", "1");
+      Assert.Equal(0, big.code);
+      Assert.Contains("big", big.output);
+      Assert.Equal(0, small.code);
+      Assert.Contains("small", small.output);
+      Assert.DoesNotContain("big", small.output);
+    }
+
+    [Fact]
+    public void EnumWalksAListAndARange()
+    {
+      string s = Script("enum.mirorel",
+        "<mirorel:set attr=\"colors\" value=\"violet,indigo,blue\"/>\n" +
+        "<mirorel:enum list=\"[colors]\" separator=\",\">\n" +
+        "  <mirorel:set attr=\"out.color#\" value=\"[_index]:[_value]\"/>\n" +
+        "</mirorel:enum>\n" +
+        "<mirorel:enum range=\"c..a\">\n" +
+        "  <mirorel:set attr=\"out.letter#\" value=\"[_value]\"/>\n" +
+        "</mirorel:enum>\n" +
+        "<mirorel:push item=\"out\"/>\n");
+      var r = Melmetro.Run(s);
+      Assert.Equal(0, r.code);
+      Assert.Contains("1:violet", r.output);
+      Assert.Contains("3:blue", r.output);
+      Assert.Matches("c[\\s\\S]*b[\\s\\S]*a", r.output.Substring(r.output.IndexOf("letter")));
+    }
+
+    [Fact]
+    public void CatchTakesAThrownErrorAndAFailedCall()
+    {
+      string s = Script("try.mirorel",
+        "<mirorel:try>\n" +
+        "  <mirorel:throw code=\"myerror\" description=\"thedescription\"/>\n" +
+        "  <mirorel:catch code=\"myerror\">\n" +
+        "    <mirorel:set attr=\"out.thrown\" value=\"[_code]: [_description]\"/>\n" +
+        "  </mirorel:catch>\n" +
+        "</mirorel:try>\n" +
+        "<mirorel:set attr=\"path\" value=\"[dir]\"/>\n" +
+        "<mirorel:try>\n" +
+        "  <mirorel:call op=\"fileListDir\"/>\n" +
+        "  <mirorel:catch code=\"*\">\n" +
+        "    <mirorel:set attr=\"out.failed\" value=\"[_code]\"/>\n" +
+        "  </mirorel:catch>\n" +
+        "</mirorel:try>\n" +
+        "<mirorel:push item=\"out\"/>\n");
+      var r = Melmetro.Run(s, "-dir", Path.Combine(dir, "none"));
+      Assert.Equal(0, r.code);
+      Assert.Contains("myerror: thedescription", r.output);
+      Assert.Contains("file:listdir", r.output);
+    }
+
+    [Fact]
+    public void PushAfterACallReachesTheOutput()
+    {
+      string s = Script("after.mirorel",
+        "<mirorel:set attr=\"path\" value=\"[dir]\"/>\n" +
+        "<mirorel:call op=\"fileListDir\">\n" +
+        "  <mirorel:first><mirorel:set attr=\"out.first\" value=\"found [file:name]\"/></mirorel:first>\n" +
+        "</mirorel:call>\n" +
+        "<mirorel:push item=\"out\"/>\n");
+      var r = Melmetro.Run(s, "-dir", Path.Combine(dir, "files"));
+      Assert.Equal(0, r.code);
+      Assert.Contains("found ", r.output);
+    }
+
+    [Fact]
+    public void ScriptErrorsExitWithOne()
+    {
+      var unknown = Melmetro.Run(Script("bad.mirorel", "<mirorel:bogus attr=\"x\"/>\n"));
+      Assert.Equal(1, unknown.code);
+      Assert.Contains("bogus", unknown.error);
+
+      string failing = Script("fail.mirorel",
+        "<mirorel:set attr=\"path\" value=\"[dir]\"/>\n" +
+        "<mirorel:call op=\"fileListDir\"><mirorel:push/></mirorel:call>\n");
+      var r = Melmetro.Run(failing, "-dir", Path.Combine(dir, "none"));
+      Assert.Equal(1, r.code);
+      Assert.Contains("file:listdir", r.error);
+
+      var missing = Melmetro.Run(Path.Combine(dir, "nosuch.mirorel"));
+      Assert.Equal(1, missing.code);
+      Assert.Contains("Unknown operation", missing.error);
+    }
+  }
+}
