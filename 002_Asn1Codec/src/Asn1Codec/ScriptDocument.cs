@@ -247,14 +247,9 @@ namespace Asn1Codec {
             }
         }
 
+        /// <summary>Whitespace ahead of a tag: kept, and printed only once a line of text follows it.</summary>
         public void OnText(string script) {
-            if (script == null || script.Length <= 0)
-                return;
             textBuffer.Append(script);
-            AddPrint(textBuffer.ToString());
-            hasText = true;
-            // The buffer is cleared only after the text has been handed to AddPrint.
-            textBuffer.SetLength(0);
         }
 
         public void OnEndElement(string script) {
@@ -298,8 +293,15 @@ namespace Asn1Codec {
 
         }
 
+        /// <summary>Text (the parser's character data): printed, after any whitespace kept before it.</summary>
         public void OnStartElement(string script) {
+            if (script == null || script.Length <= 0)
+                return;
             textBuffer.Append(script);
+            AddPrint(textBuffer.ToString());
+            hasText = true;
+            // The buffer is cleared only after the text has been handed to AddPrint.
+            textBuffer.SetLength(0);
         }
 
         public void OnComment(string script) {
