@@ -138,16 +138,16 @@ namespace Asn1Codec
 			return free;
 		}
 
-		/// <summary>The stream the script writes its output to.</summary>
+		/// <summary>The stream the script writes its output to (mirorel:print writes to it through GetInputBuffer).</summary>
 		public OutputStream GetBuffer()
 		{
-			return source;
+			return inputBuffer;
 		}
 
 		/// <summary>Sends the script's output to another stream from now on (a cache tee, a capture buffer).</summary>
 		public void SetBuffer(OutputStream buffer)
 		{
-			source = buffer;
+			inputBuffer = buffer;
 		}
 
 		public OutputStream GetInputBuffer()
