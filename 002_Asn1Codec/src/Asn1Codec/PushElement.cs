@@ -154,16 +154,16 @@ namespace Asn1Codec
       {
         // The old value is kept so the finally block below can put it back after the operation.
         descBackup = element.item.FindValues("rss:description", false);
-        element.item.SetAttributeValue("rss:description", description);
+        element.item.AssignAttribute("rss:description", description);
       }
       if ((title != null))
       {
         titleBackup = element.item.FindValues("rss:title", false);
-        element.item.SetAttributeValue("rss:title", title);
+        element.item.AssignAttribute("rss:title", title);
       }
       if ((evdefen))
       {
-        element.item.SetAttributeValue("_evdefen_description", "true");
+        element.item.AssignAttribute("_evdefen_description", "true");
       }
       object reset = null;
       if ((element.state.Tertiary != null))
