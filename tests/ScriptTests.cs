@@ -158,6 +158,22 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void PushTakesItsTitleAndItsBodyAsDescription()
+    {
+      // The help page's mirorel:push example: the body of the push becomes the item's description.
+      string s = Script("push.mirorel",
+        "<mirorel:set attr=\"path\" value=\"[dir]\"/>\n" +
+        "<mirorel:call op=\"fileListDir?mask=*.log\">\n" +
+        "  <mirorel:push title=\"[file:name]\">Log [file:name] pushed.</mirorel:push>\n" +
+        "</mirorel:call>\n");
+      var r = Melmetro.Run(s, "-dir", Path.Combine(dir, "files"));
+      Assert.Equal(0, r.code);
+      Assert.Contains("Log two.log pushed.", r.output);
+      Assert.Matches("rss:title\\s*: two.log\\s", r.output);
+      Assert.DoesNotContain("one.txt", r.output);
+    }
+
+    [Fact]
     public void ScriptErrorsExitWithOne()
     {
       var unknown = Melmetro.Run(Script("bad.mirorel", "<mirorel:bogus attr=\"x\"/>\n"));
