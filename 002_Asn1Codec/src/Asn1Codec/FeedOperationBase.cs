@@ -56,18 +56,18 @@ namespace Asn1Codec
 				{
 					if((p.ToLower() == "basic".ToLower()))
 					{
-						v.SocketHandle = ahT.K;
+						v.SocketHandle = 0;
 					}
 					else if((p.ToLower() == "digest".ToLower()))
 					{
-						(v as ConnectionSettings7).SocketHandle = ahT.G;
+						(v as ConnectionSettings7).SocketHandle = 1;
 					}
 					else if((p as string).ToLower() == "ntlm".ToLower())
 					{
-						v.SocketHandle = ahT.ddc;
+						v.SocketHandle = 4;
 					}
 				}
-				j.B(v);
+				j.RegisterHandler(v);
 			}
 		}
 		/// <summary>
@@ -171,7 +171,7 @@ namespace Asn1Codec
 			var k = ((OperationContext)f).GetSource();
 			var n = k.CloneContext(new CacheItemSink(j), null, null);
 			var o = k.GetOrAddItem("_input");
-			(o as FeedElement).nb(k.PeekResultItem(), true);
+			(o as FeedElement).MergeChildren(k.PeekResultItem(), true);
 			var p = new OperationContext(n as RequestContext);
 			return p;
 		}

@@ -47,19 +47,19 @@ public class ItemComparer : IComparer
                     {
                         case Date:
                         {
-                            if (SqlFrameClause.TryParseDate(a1 as string, ref d1, 289, 296) && SqlFrameClause.TryParseDate((string) a2, ref d2, 28, 21))
+                            if (DateTime.TryParse(a1 as string, out d1) && DateTime.TryParse((string) a2, out d2))
                             {
                                 ret = DateTime.Compare(d1, d2);
                             }
                             else
                             {
-                                if (SqlFrameClause.TryParseDate(a1 as string, ref d1, 289, 296))
+                                if (DateTime.TryParse(a1 as string, out d1))
                                 {
                                     ret = 1;
                                 }
                                 else
                                 {
-                                    if (SqlFrameClause.TryParseDate((string) a2, ref d2, 28, 21))
+                                    if (DateTime.TryParse((string) a2, out d2))
                                     {
                                         ret = -1;
                                     }
@@ -86,7 +86,7 @@ public class ItemComparer : IComparer
 
                         case Numeric:
                         {
-                            if (CipherBase2.TryParseValue(a1 as string, ref f1, 72, 26) && CipherBase2.TryParseValue((string) a2, ref f2, 477, 399))
+                            if (float.TryParse(a1 as string, out f1) && float.TryParse((string) a2, out f2))
                             {
                                 if (f1 > f2)
                                 {
@@ -106,13 +106,13 @@ public class ItemComparer : IComparer
                             }
                             else
                             {
-                                if (CipherBase2.TryParseValue(a1 as string, ref f1, 72, 26))
+                                if (float.TryParse(a1 as string, out f1))
                                 {
                                     ret = 1;
                                 }
                                 else
                                 {
-                                    if (CipherBase2.TryParseValue((string) a2, ref f2, 477, 399))
+                                    if (float.TryParse((string) a2, out f2))
                                     {
                                         ret =  -1;
                                     }

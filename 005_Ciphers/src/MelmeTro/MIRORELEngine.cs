@@ -87,7 +87,8 @@ namespace MelmeTro
     public void Call(string name)
     {
       MIRORELOperation operation = FindOperation(name);
-      if (operation == null)
+      // A name that is no operation may be a feed URL: the runtime opens it (MIRORELEngine.Run.cs).
+      if (operation == null && name.IndexOf("://") < 0)
       {
         throw new MIRORELException("mirorel:call", "Unknown operation: " + name);
       }

@@ -46,7 +46,7 @@ namespace MelmeTro.FeedOps
 				{
 					try
 					{
-						j = Asn1Codec.NumberParser.u<string>((string) n, 651, 763);
+						j = long.Parse((string) n);
 					}
 					catch(Exception)
 					{

@@ -21,7 +21,7 @@ namespace MelmeTro.FeedOps {
 			try {
 				String[] feeds = new String[1];
 				String feedpath = context.GetMetaItem().GetAttr("_path");
-				int timeout = (int) NumberParser.ParseLong(context.GetInput("timeout"), 905, 1017);
+				int timeout = (int) NamespaceParser.ParseLong(context.GetInput("timeout"));
             IConvertible i = context.GetInput("cachefile");
 				String[] xq = (String[])feeds;
 				xq[0] = (String) context.GetInput("feed");
@@ -52,19 +52,19 @@ namespace MelmeTro.FeedOps {
 				ca.Merge(ro);
 				
 				FeedElement result = (FeedElement) ((AttributeItem) context.GetMetaItem()).GetNode();
-				result.ClearAttributes("*");
+				result.RemoveAttribute("*");
 
 				FeedElement _item = (FeedElement) ca.GetItem(0);
-				result.CopyAttributes(_item, false);
+				result.MergeChildren(_item, false);
 				
 				for (int j = 1; j < ca.GetCount(); j++) {
 					FeedElement item = (FeedElement) ro.PeekSource();
-					item.CopyAttributes((FeedElement) ca.GetItem(j), false);
+					item.MergeChildren((FeedElement) ca.GetItem(j), false);
 					ro.NotifyOperation(item);
 				}
             
-				object ecode = _item.GetAttribute("mirorel:ecode");
-				IComparable emessage = (String) _item.GetAttribute("mirorel:emessage");
+				object ecode = _item.GetValue("mirorel:ecode");
+				IComparable emessage = (String) _item.GetValue("mirorel:emessage");
 				if (ecode != null || emessage != null) {
 					if (ecode == null)
 						ecode = "feed:get";

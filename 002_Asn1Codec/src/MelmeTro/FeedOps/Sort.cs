@@ -111,7 +111,7 @@ public class Sort : FeedOperationBase, MIRORELOperation, MIRORELCallback
             }
 
             Object sc = new ItemComparer((string[]) sort1, (bool[]) asc, (int[]) defs);
-            PushPromiseFrame.SortItems<IComparer, ArrayList>(items, (ItemComparer) sc, 486, '\u01D9');
+            items.InsertionSort((ItemComparer) sc);
 
             for (int i = 0; i < items.CountItems(); ++i)
             {
