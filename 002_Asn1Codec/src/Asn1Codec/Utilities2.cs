@@ -331,7 +331,7 @@ namespace Asn1Codec
 			for (int l = 0; l < k.GetCount(); l++)
 			{
 				string n = (string)k.GetAt(l);
-				string p = f.ResolveValue(n, false);
+				string p = f.FindFirstValue(n, false);
 				if (l != 0)
 				{
 					j.Append('&');
