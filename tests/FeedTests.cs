@@ -1,0 +1,125 @@
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using Xunit;
+
+namespace MelmeTro.Tests
+{
+  /// <summary>Feed URLs and feed operations from the console, each test serving its own feed on 127.0.0.1.</summary>
+  public class FeedTests
+  {
+    const string Rss = "<?xml version=\"1.0\"?><rss version=\"2.0\"><channel><title>News</title><link>http://example.com/</link>"
+      + "<description>d</description><item><title>Beta</title><link>http://example.com/b</link><guid>b</guid></item>"
+      + "<item><title>Alpha</title><link>http://example.com/a</link><guid>a</guid></item></channel></rss>";
+
+    const string Atom = "<?xml version=\"1.0\"?><feed xmlns=\"http://www.w3.org/2005/Atom\"><title>A</title><id>urn:f</id>"
+      + "<entry><title>Gamma</title><id>urn:g</id><summary>third</summary></entry></feed>";
+
+    /// <summary>Serves the pages (path -> body) over HTTP until disposed; Url is its base.</summary>
+    sealed class Server : System.IDisposable
+    {
+      readonly HttpListener listener = new HttpListener();
+      public readonly string Url;
+
+      public Server(params string[] pathsAndBodies)
+      {
+        var probe = new TcpListener(IPAddress.Loopback, 0);
+        probe.Start();
+        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        Url = "http://127.0.0.1:" + port + "/";
+        listener.Prefixes.Add(Url);
+        listener.Start();
+        new Thread(() =>
+        {
+          while (listener.IsListening)
+          {
+            HttpListenerContext c;
+            try { c = listener.GetContext(); } catch { return; }
+            string body = null;
+            for (int i = 0; i < pathsAndBodies.Length; i += 2)
+              if (c.Request.Url.AbsolutePath == "/" + pathsAndBodies[i]) body = pathsAndBodies[i + 1];
+            c.Response.StatusCode = body == null ? 404 : 200;
+            byte[] bytes = Encoding.UTF8.GetBytes(body ?? "not found");
+            c.Response.OutputStream.Write(bytes, 0, bytes.Length);
+            c.Response.Close();
+          }
+        }) { IsBackground = true }.Start();
+      }
+
+      public void Dispose() { listener.Close(); }
+    }
+
+    [Fact]
+    public void FeedUrlWritesItsItemsInEachFormat()
+    {
+      using (var s = new Server("feed.rss", Rss))
+      {
+        var r = Melmetro.Run(s.Url + "feed.rss");
+        Assert.Equal(0, r.code);
+        Assert.Matches(@"rss:title\s+: Beta", r.output);
+        Assert.Matches(@"rss:title\s+: Alpha", r.output);
+
+        r = Melmetro.Run(s.Url + "feed.rss", "-@json");
+        Assert.Equal(0, r.code);
+        Assert.Contains("\"rss:title\":\"Alpha\"", r.output);
+
+        r = Melmetro.Run(s.Url + "feed.rss", "-@rss");
+        Assert.Equal(0, r.code);
+        Assert.Contains("<title>Beta</title>", r.output);
+
+        r = Melmetro.Run(s.Url + "feed.rss", "-@atom");
+        Assert.Equal(0, r.code);
+        Assert.Contains("<feed xmlns=\"http://www.w3.org/2005/Atom\"", r.output);
+      }
+    }
+
+    [Fact]
+    public void FeedSortOrdersTheItems()
+    {
+      using (var s = new Server("feed.rss", Rss))
+      {
+        var r = Melmetro.Run("feedSort", "-feed", s.Url + "feed.rss", "-sort", "rss:title", "-@json");
+        Assert.Equal(0, r.code);
+        Assert.True(r.output.IndexOf("Alpha") < r.output.IndexOf("Beta"), r.output);
+      }
+    }
+
+    [Fact]
+    public void FeedConcatTakesRepeatedFeeds()
+    {
+      using (var s = new Server("feed.rss", Rss, "feed.atom", Atom))
+      {
+        var r = Melmetro.Run("feedConcat", "-feed", s.Url + "feed.rss", "-feed", s.Url + "feed.atom", "-@json");
+        Assert.Equal(0, r.code);
+        Assert.Contains("\"rss:title\":\"Beta\"", r.output);
+        Assert.Contains("\"atom:title\":\"Gamma\"", r.output);
+        Assert.Contains("\"feed:source\":\"" + s.Url + "feed.atom\"", r.output);
+      }
+    }
+
+    [Fact]
+    public void UnreachableUrlIsAnError()
+    {
+      var probe = new TcpListener(IPAddress.Loopback, 0);
+      probe.Start();
+      int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+      probe.Stop();
+      var r = Melmetro.Run("http://127.0.0.1:" + port + "/feed.rss");
+      Assert.Equal(1, r.code);
+      Assert.Contains("mirorel:remote_feed_call", r.error);
+    }
+
+    [Fact]
+    public void PageThatIsNotAFeedIsAnError()
+    {
+      using (var s = new Server("page.html", "<!DOCTYPE html><html><head><meta charset=\"utf-8\"><title>x</title></head><body><p>Hi<br></p></body></html>"))
+      {
+        var r = Melmetro.Run(s.Url + "page.html");
+        Assert.Equal(1, r.code);
+        Assert.Contains("Could not parse the incoming feed", r.error);
+      }
+    }
+  }
+}
