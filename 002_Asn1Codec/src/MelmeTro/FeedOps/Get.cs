@@ -60,7 +60,7 @@ namespace MelmeTro.FeedOps {
 				for (int j = 1; j < ca.GetCount(); j++) {
 					FeedElement item = (FeedElement) ro.PeekSource();
 					item.MergeChildren((FeedElement) ca.GetItem(j), false);
-					ro.NotifyOperation(item);
+					context.PushItem();
 				}
             
 				object ecode = _item.GetValue("mirorel:ecode");
