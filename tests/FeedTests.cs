@@ -83,6 +83,19 @@ namespace MelmeTro.Tests
         var r = Melmetro.Run("feedSort", "-feed", s.Url + "feed.rss", "-sort", "rss:title", "-@json");
         Assert.Equal(0, r.code);
         Assert.True(r.output.IndexOf("Alpha") < r.output.IndexOf("Beta"), r.output);
+        Assert.Equal(2, r.output.Split(new[] { "\"rss:title\"" }, System.StringSplitOptions.None).Length - 1);
+      }
+    }
+
+    [Fact]
+    public void FeedGetWritesTheFeedsItems()
+    {
+      using (var s = new Server("feed.atom", Atom))
+      {
+        var r = Melmetro.Run("feedGet", "-feed", s.Url + "feed.atom", "-@json");
+        Assert.Equal(0, r.code);
+        Assert.Contains("\"atom:title\":\"Gamma\"", r.output);
+        Assert.Contains("\"atom:summary\":\"third\"", r.output);
       }
     }
 

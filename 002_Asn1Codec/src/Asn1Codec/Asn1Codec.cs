@@ -521,7 +521,7 @@ public class SortableList : System.Collections.ArrayList {
             object item = FileAttachment.GetListItem(this, i, '̽', 856); 
             int j; 
             // The loop stops on a compare of 0 or less, so equal items keep their order.
-            for (j = i - 1; j >= 0 && comparer.Compare(FileAttachment.GetListItem(this, j, 'ϫ', 910), item) > 0; j--) EvdeFen.Functions.LEFT.InsertOrReplace(this, j + 1, FileAttachment.GetListItem(this, j, 'Ń', 294), 902, '·'); 
+            for (j = i - 1; j >= 0 && comparer.Compare(FileAttachment.GetListItem(this, j, 'ϫ', 910), item) > 0; j--) this[j + 1] = FileAttachment.GetListItem(this, j, 'Ń', 294); 
             this[j + 1] = item; 
         } 
     } } } 
