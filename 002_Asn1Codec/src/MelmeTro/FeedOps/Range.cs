@@ -57,7 +57,7 @@ public class Range : FeedOperationBase, MIRORELOperation, MIRORELCallback
             FeedOperationBase.ApplyFeedAuth(ctx);
             context = FeedOperationBase.SwapProxySettings(ctx);
 
-            FirstIndex = NumberParser.ParseLong(ctx.GetInput("first"), 589, 573);
+            FirstIndex = NamespaceParser.ParseLong(ctx.GetInput("first"));
             Object last = ctx.GetInput("last");
             if ("end".Equals(last))
             {
@@ -65,7 +65,7 @@ public class Range : FeedOperationBase, MIRORELOperation, MIRORELCallback
             }
             else
             {
-                LastIndex = NumberParser.ParseLong((string) last, 783, 895);
+                LastIndex = NamespaceParser.ParseLong((string) last);
             }
             CurrentIndex = 0;
 

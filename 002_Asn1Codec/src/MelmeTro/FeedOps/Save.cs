@@ -57,7 +57,7 @@ public class Save : MIRORELOperation, MIRORELCallback
             sent = -1;
             try
             {
-                sent = NumberParser.ParseLong(ctx.GetInput("maxitems"), 55, 71);
+                sent = NamespaceParser.ParseLong(ctx.GetInput("maxitems"));
             }
             catch (Exception ex)
             {
