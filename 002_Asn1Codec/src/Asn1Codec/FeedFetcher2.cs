@@ -30,7 +30,7 @@ namespace Asn1Codec
 				}
 				
 				object rsbctx = ((OperationContext)ownerContext).GetSource();
-				((RequestContext)rsbctx).ApplyConnectionSettings(fcreq); // Set the authentication parameters for http connection.
+				((RequestContext)rsbctx).RegisterHandler(fcreq); // Set the authentication parameters for http connection.
 			}
 			base.ExecuteCall();
 		}

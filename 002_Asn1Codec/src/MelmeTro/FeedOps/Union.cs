@@ -68,7 +68,7 @@ namespace MelmeTro.FeedOps
 			} 
 			fetchers[0].ExecuteCall();
 
-			DnsClient.WaitSignal<System.Threading.EventWaitHandle>(fetchers[0].completed, '͈', 828);
+			fetchers[0].completed.Set();
 			if (parallel) WaitForAll(fetchers);
 			for (n= 0 ; n <  fetchers.Length ; n++) 
 			{
@@ -142,9 +142,9 @@ namespace MelmeTro.FeedOps
 			}
 			EvdeFen.Functions.SIGN.AddToList<System.Collections.ArrayList, object>(hash.Sources, currentSource, 589, 'ɛ'); // This stores the source feed url
 			FeedElement channel = ((OperationContext)Context).GetSource().PeekItem();
-			string title = channel.GetAttribute("rss:title", false) == null? "" : channel.GetAttribute("rss:title", false);
-			string description = channel.GetAttribute("rss:description", false) == null? "" : channel.GetAttribute("rss:description", false);
-			string link = channel.GetAttribute("rss:link", false) == null? "" : channel.GetAttribute("rss:link", false);
+			string title = channel.FindFirstValue("rss:title", false) == null? "" : channel.FindFirstValue("rss:title", false);
+			string description = channel.FindFirstValue("rss:description", false) == null? "" : channel.FindFirstValue("rss:description", false);
+			string link = channel.FindFirstValue("rss:link", false) == null? "" : channel.FindFirstValue("rss:link", false);
 			EvdeFen.Functions.SIGN.AddToList<System.Collections.ArrayList, object>(hash.Descriptions, description, 758, 'ˠ'); // This stores the source feed description
 			hash.Links.Add(link);  // This stores the source feed link
 			hash.Titles.Add(title);   // This stores the source feed title
