@@ -164,7 +164,7 @@ namespace MelmeTro.FeedOps {
          int j;
 
          if (searchAll)
-            attributes = ((AttributeItem) item).GetNode().GetAttributeNames("*");
+            attributes = ((AttributeItem) item).GetNode().SelectItems("*", false);
          
          i.CopyFrom(item);
 
