@@ -54,7 +54,7 @@ return ("<mirorel:info desc='Joins the items of the feeds.'><ns prefix='feed' na
 			if (usePar) {
 				// dG.Items must not be read until the worker signals completion. A worker failure
 				// is rethrown here as a feed:join error, so no partial join is produced.
-				AeadAlgorithm.WaitForSignal(dG.completed, 'ə', 629);
+				dG.completed.WaitOne();
 				if (dG.error != null) {
 					throw JoinHelpers.WrapException(dG.error);
 				}
