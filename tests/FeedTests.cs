@@ -112,6 +112,89 @@ namespace MelmeTro.Tests
       }
     }
 
+    const string Rss2 = "<?xml version=\"1.0\"?><rss version=\"2.0\"><channel><title>Other</title><link>http://example.com/</link>"
+      + "<description>d2</description><item><title>Alpha</title><link>http://example.com/a</link><guid>a</guid></item></channel></rss>";
+
+    [Fact]
+    public void FeedUnionCommonAndDiffCompareFeeds()
+    {
+      using (var s = new Server("feed.rss", Rss, "other.rss", Rss2))
+      {
+        var r = Melmetro.Run("feedUnion", "-feed", s.Url + "feed.rss", "-feed", s.Url + "other.rss", "-@json");
+        Assert.Equal(0, r.code);
+        Assert.Contains("\"feed:count\":\"2\"", r.output);
+
+        r = Melmetro.Run("feedCommon", "-feed", s.Url + "feed.rss", "-feed", s.Url + "other.rss", "-@json");
+        Assert.Equal(0, r.code);
+        Assert.Contains("Alpha", r.output);
+        Assert.DoesNotContain("Beta", r.output);
+
+        r = Melmetro.Run("feedDiff", "-feed", s.Url + "feed.rss", "-base", s.Url + "other.rss", "-@json");
+        Assert.Equal(0, r.code);
+        Assert.Contains("Beta", r.output);
+        Assert.DoesNotContain("Alpha", r.output);
+      }
+    }
+
+    [Fact]
+    public void FeedRangeSearchAndJoinSelectItems()
+    {
+      using (var s = new Server("feed.rss", Rss, "other.rss", Rss2))
+      {
+        var r = Melmetro.Run("feedRange", "-feed", s.Url + "feed.rss", "-first", "1", "-last", "1", "-@json");
+        Assert.Equal(0, r.code);
+        Assert.Contains("Alpha", r.output);
+        Assert.DoesNotContain("Beta", r.output);
+
+        r = Melmetro.Run("feedSearch", "-feed", s.Url + "feed.rss", "-query", "beta", "-@json");
+        Assert.Equal(0, r.code);
+        Assert.Contains("\"feed:match\":\"rss:title\"", r.output);
+        Assert.DoesNotContain("Alpha", r.output);
+
+        r = Melmetro.Run("feedJoin", "-master", s.Url + "feed.rss", "-detail", s.Url + "other.rss", "-jointype", "Inner Join",
+          "-master:attr", "rss:guid", "-detail:attr", "rss:guid", "-@json");
+        Assert.Equal(0, r.code);
+        Assert.Contains("\"rss:title_detail\":\"Alpha\"", r.output);
+        Assert.DoesNotContain("Beta", r.output);
+      }
+    }
+
+    [Fact]
+    public void FeedSaveWritesTheFeedToAFile()
+    {
+      using (var s = new Server("feed.rss", Rss))
+      {
+        string file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "feedsave-" + System.Guid.NewGuid() + ".xml");
+        try
+        {
+          var r = Melmetro.Run("feedSave", "-feed", s.Url + "feed.rss", "-file", file);
+          Assert.Equal(0, r.code);
+          Assert.Matches(@"feed:items\s+: 2", r.output);
+          Assert.Contains("<title>Alpha</title>", System.IO.File.ReadAllText(file));
+        }
+        finally
+        {
+          System.IO.File.Delete(file);
+        }
+      }
+    }
+
+    [Fact]
+    public void NoLocalRefusesALocalFeed()
+    {
+      var r = Melmetro.Run("feedGet", "-feed", "/tmp/feed.rss", "-nolocal", "true");
+      Assert.Equal(1, r.code);
+      Assert.Contains("feed:access_to_local_feed_denied", r.error);
+    }
+
+    [Fact]
+    public void MissingFeedInputIsAnError()
+    {
+      var r = Melmetro.Run("feedGet");
+      Assert.Equal(1, r.code);
+      Assert.Contains("The attribute feed is required by feedGet", r.error);
+    }
+
     [Fact]
     public void UnreachableUrlIsAnError()
     {
