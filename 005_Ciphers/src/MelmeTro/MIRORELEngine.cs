@@ -87,8 +87,8 @@ namespace MelmeTro
     public void Call(string name)
     {
       MIRORELOperation operation = FindOperation(name);
-      // A script file is opened by the runtime, as mirorel:call opens it.
-      if (operation == null && !File.Exists(name))
+      // A script file or a feed URL is opened by the runtime, as mirorel:call opens them.
+      if (operation == null && !File.Exists(name) && name.IndexOf("://") < 0)
       {
         throw new MIRORELException("mirorel:call", "Unknown operation: " + name);
       }
