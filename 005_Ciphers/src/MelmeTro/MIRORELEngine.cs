@@ -87,7 +87,8 @@ namespace MelmeTro
     public void Call(string name)
     {
       MIRORELOperation operation = FindOperation(name);
-      if (operation == null)
+      // A script file or a feed URL is opened by the runtime, as mirorel:call opens them.
+      if (operation == null && !File.Exists(name) && name.IndexOf("://") < 0)
       {
         throw new MIRORELException("mirorel:call", "Unknown operation: " + name);
       }
