@@ -31,7 +31,7 @@ public class CloseHttpConnection: MIRORELOperation
 
 	internal sealed class CloseConnectionState
 	{
-		internal Asn1Codec.XmlStreamParser Parser;
+		internal Asn1Codec.XmlParser Parser;
 
 		internal CloseConnectionState()
 		{

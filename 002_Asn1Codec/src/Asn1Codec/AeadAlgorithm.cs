@@ -4,7 +4,7 @@ using System.Security.Cryptography;
 namespace Asn1Codec
 {
     //Abstract base class for the AES-GCM and ChaCha20-Poly1305 algorithms
-    internal abstract class AeadAlgorithm : CipherAlgorithmBase
+    internal abstract partial class AeadAlgorithm : CipherAlgorithmBase
     {
         /// <summary>
         /// Ids 0 and 1 must match CreateById and GetAlgorithmName; id 2 and InvalidName mark an

@@ -4,7 +4,7 @@ using System.Collections;
 
 namespace Asn1Codec {
   /// <summary>
-  /// Wraps an XmlStreamParser held in state.F and exposes its settings, namespaces and nodes as
+  /// Wraps an XmlParser held in state.F and exposes its settings, namespaces and nodes as
   /// get/set calls. Parser events go to the RecordSourceBase sink.
   /// </summary>
   public partial class ConnectionOptions6 : IPathSink, System.IDisposable {
@@ -28,8 +28,8 @@ namespace Asn1Codec {
       try {
         // The adapter passes itself for both constructor arguments. It implements IPathSink, and
         // its virtual forwarding methods below relay the parser's events to the sink.
-        SessionBase methodDelegate = new XmlStreamParser(this, this);
-        state.F = (XmlStreamParser)methodDelegate;
+        SessionBase methodDelegate = new XmlParser(this, this);
+        state.F = (XmlParser)methodDelegate;
         // Initial parser settings: BuildDom, KeepWhitespace and RootClosed are all on.
         state.F.SetBuildDom(true);
         state.F.SetKeepWhitespace(true);

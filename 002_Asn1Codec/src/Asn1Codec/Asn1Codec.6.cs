@@ -64,7 +64,7 @@ namespace Asn1Codec
             this.content = content;
         }
 
-        public RssElement(XmlStreamParser parser, XPathNode node, bool withChildren)
+        public RssElement(XmlParser parser, XPathNode node, bool withChildren)
         {
             this.ReadFrom(parser, node, withChildren);
         }
@@ -73,7 +73,7 @@ namespace Asn1Codec
         /// Children of image and textinput blocks get an "image/" or "textInput/" name prefix, so
         /// channel paths such as "image/url" find them through a flat child list.
         /// </summary>
-        protected internal void ReadFrom(XmlStreamParser parser, XPathNode node, bool withChildren)
+        protected internal void ReadFrom(XmlParser parser, XPathNode node, bool withChildren)
         {
             this.name = node.GetFullName();
             object parent = node.GetParent();
@@ -911,7 +911,7 @@ namespace Asn1Codec
         /// Rebuilds the item's XML text from the source: each namespace declaration on the node is
         /// written on the &lt;item&gt; tag, so a prefix-free one becomes xmlns="...".
         /// </summary>
-        internal RssItem(XmlStreamParser parser, XPathNode node, bool withChildren) : base(parser, node, withChildren)
+        internal RssItem(XmlParser parser, XPathNode node, bool withChildren) : base(parser, node, withChildren)
         {
             this.guidPermaLink = new execmodel.Debug.AssertState();
             this.Text = "";
@@ -961,7 +961,7 @@ namespace Asn1Codec
         public void ParseXml(string xml)
         {
             this.Reset();
-            XmlStreamParser parser = new XmlStreamParser(this, new object());
+            XmlParser parser = new XmlParser(this, new object());
             parser.BuildStructure(xml, true);
             XPathNode root = (XPathNode) parser.rootNode;
             this.ReadFrom(parser, root, false);

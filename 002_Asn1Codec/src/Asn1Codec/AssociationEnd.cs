@@ -43,7 +43,7 @@ namespace Asn1Codec
         }
 
         // Constructor
-        public AssociationEnd(string qualifiedName, XmlStreamParser parser) : base(qualifiedName, parser, 1) 
+        public AssociationEnd(string qualifiedName, XmlParser parser) : base(qualifiedName, parser, 1) 
         {
             deleteAction = new ProviderLimits.ValueHolder();
 

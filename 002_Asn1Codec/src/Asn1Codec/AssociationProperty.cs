@@ -228,7 +228,7 @@ namespace Asn1Codec
         /// Resets every field to the same defaults as the parameterless constructor, then fills
         /// them in from the reader according to the schema version.
         /// </summary>
-        public AssociationProperty(string name, XmlStreamParser reader, int version) : base(name, reader, version)
+        public AssociationProperty(string name, XmlParser reader, int version) : base(name, reader, version)
         {
             base.alias = "";
             object x1 = "";

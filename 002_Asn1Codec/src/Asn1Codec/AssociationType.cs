@@ -13,7 +13,7 @@ namespace Asn1Codec
         private Document.PageNode firstEnd = new Document.PageNode();
 
         // Constructor
-        public AssociationType(string qualifiedName, XmlStreamParser parser) : base(qualifiedName, parser, 1) 
+        public AssociationType(string qualifiedName, XmlParser parser) : base(qualifiedName, parser, 1) 
         {
             System.Collections.Generic.IEnumerable<char> current = parser.GetCurrentName();
             // Each end constructor reads attributes from wherever the parser is positioned, so the

@@ -794,7 +794,7 @@ namespace Asn1Codec
 
         public virtual void LoadFromXml(string raw)
         {
-            XmlStreamParser document = new XmlStreamParser(this, new object());
+            XmlParser document = new XmlParser(this, new object());
 
             document.ParseNumber(AtomNamespace);
 

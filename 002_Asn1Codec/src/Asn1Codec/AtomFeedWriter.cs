@@ -17,8 +17,8 @@ namespace Asn1Codec
 
 		private AtomEntry currentEntry;
 		private byte[] output;
-		protected internal XmlStreamParser PrimaryNavigator;
-		protected internal XmlStreamParser SecondaryNavigator;
+		protected internal XmlParser PrimaryNavigator;
+		protected internal XmlParser SecondaryNavigator;
 		private String filePath;
 		private String slug;
 		private String title;
@@ -46,8 +46,8 @@ namespace Asn1Codec
 			}
 
 			iT(0);
-			PrimaryNavigator=new XmlStreamParser(this,context);
-			SecondaryNavigator=new XmlStreamParser(this,context);
+			PrimaryNavigator=new XmlParser(this,context);
+			SecondaryNavigator=new XmlParser(this,context);
 			Settings.P("UTF-8");
 
 			try

@@ -52,7 +52,7 @@ namespace Asn1Codec {
             } else {
                 rootPath.Assign("/EncryptedKey{0}");
             }
-            XmlStreamParser parser = new XmlStreamParser(null, new object());
+            XmlParser parser = new XmlParser(null, new object());
             parser.SetBuildDom(true);
             parser.WriteText(xml);
             CopyOptionalString(parser, FormatWithOne(rootPath.GetText(), ""), "Id", ElementId);

@@ -1183,7 +1183,7 @@ namespace Asn1Codec
       else
       {
         IcsReader reader = new IcsReader();
-        XmlStreamParser parser = new XmlStreamParser(this.sink, new object());
+        XmlParser parser = new XmlParser(this.sink, new object());
         parser.SetBuildDom(true);
         parser.SetBuildCache(true);
         parser.WriteText(BufferHelper.UI(this.Qo()));
@@ -1219,7 +1219,7 @@ namespace Asn1Codec
     /// Fills the event fields from one component node at path ad. Node names other than the four
     /// known kinds leave the fields cleared and return early.
     /// </summary>
-    private void ParseComponent(XmlStreamParser ac, string ad)
+    private void ParseComponent(XmlParser ac, string ad)
     {
       IcsReader reader = new IcsReader();
       this.context.Primary = new ConnectionOptions();
@@ -1321,7 +1321,7 @@ namespace Asn1Codec
       string ceq1 = this.ConvertToXml(ac);
       if (this.debugTrace)
         this.OnDataChunk(0, 0L, BufferHelper.UL(ceq1));
-      XmlStreamParser parser = new XmlStreamParser(this.sink, new object());
+      XmlParser parser = new XmlParser(this.sink, new object());
       parser.SetBuildCache(true);
       parser.SetBuildDom(true);
       parser.WriteText(ceq1);

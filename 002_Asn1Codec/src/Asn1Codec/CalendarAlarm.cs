@@ -173,7 +173,7 @@ namespace Asn1Codec
 		/// Reads each child of path. The ACTION text is matched against AUDIO, DISPLAY and EMAIL,
 		/// and anything else, including a missing value, becomes 0.
 		/// </summary>
-		public void Load(XmlStreamParser parser, string path)
+		public void Load(XmlParser parser, string path)
 		{
 			IcsReader reader = new IcsReader();
 			string action = reader.a(parser, path, "/ACTION");

@@ -217,7 +217,7 @@ namespace Asn1Codec
                                 bool hasXmlKey = StringIndexer.Find<string, string>(text, "DSAKeyValue", 73, 57) >= 0 || StringIndexer.Find<string, string>(text, "RSAKeyValue", 836, 820) >= 0 || StringIndexer.Find<string, string>(text, "X509Data", 640, 752) >= 0;
                                 if (hasXmlKey)
                                 {
-                                    XmlStreamParser parser = new XmlStreamParser(null, new object());
+                                    XmlParser parser = new XmlParser(null, new object());
                                     parser.SetBuildDom(true);
                                     parser.WriteText(text);
                                     EntryList keys = new EntryList();

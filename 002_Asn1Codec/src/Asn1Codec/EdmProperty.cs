@@ -43,7 +43,7 @@ namespace Asn1Codec
             return !MelmeTro.help.odata.CalviLia_p_CacheConnection_rst.HasPrefix<string, string>((description as string), "Edm.", 339, 379);
         }
 
-        public EdmProperty(string name, XmlStreamParser reader, int version) : base(name, reader, version)
+        public EdmProperty(string name, XmlParser reader, int version) : base(name, reader, version)
         {
             this.attributeText = "";
             this.nullable = true;

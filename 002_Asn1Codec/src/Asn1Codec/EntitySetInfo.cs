@@ -11,7 +11,7 @@ namespace Asn1Codec
         {
         }
 
-        public EntitySetInfo(string name, XmlStreamParser reader, int version) : base(name, reader, version)
+        public EntitySetInfo(string name, XmlParser reader, int version) : base(name, reader, version)
         {
             this.entityType = reader.FindAttribute("EntityType");
         }

@@ -16,7 +16,7 @@ namespace Asn1Codec
         }
 
         // Constructor
-        public EntityType(string qualifiedName, XmlStreamParser parser, int kind) : base(qualifiedName, parser, kind) 
+        public EntityType(string qualifiedName, XmlParser parser, int kind) : base(qualifiedName, parser, kind) 
         {
             // Properties
             System.Collections.Generic.IEnumerable<char> current = parser.GetCurrentName();

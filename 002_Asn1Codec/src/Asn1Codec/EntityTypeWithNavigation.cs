@@ -22,7 +22,7 @@ namespace Asn1Codec
         }
 
         // Constructor
-        public EntityTypeWithNavigation(string qualifiedName, XmlStreamParser parser, int kind) : base(qualifiedName, parser, kind) 
+        public EntityTypeWithNavigation(string qualifiedName, XmlParser parser, int kind) : base(qualifiedName, parser, kind) 
         {
             // Reset here because the base constructor leaves the field unset; null then means no
             // key was declared.

@@ -48,7 +48,7 @@ namespace Asn1Codec
 			IsParsed = false;
 		}
 		
-		public void ParseKeyInfo (XmlTransform ac, XmlStreamParser ad, string af, string aj, CertificateHolder an, bool ap)
+		public void ParseKeyInfo (XmlTransform ac, XmlParser ad, string af, string aj, CertificateHolder an, bool ap)
 		{
 			//get attributes from the XML data
 			this.ReportWarning("Parsing KeyInfo element:");

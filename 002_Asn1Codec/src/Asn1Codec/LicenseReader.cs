@@ -17,7 +17,7 @@ namespace Asn1Codec
 
 		private MelmeTro.OdataOps.InstallLicense.ByteHolder lengthBuffer;
 
-		public void Load(XmlStreamParser parser, string path)
+		public void Load(XmlParser parser, string path)
 		{
 			StreamAdapter stream = null;
 			try
@@ -31,7 +31,7 @@ namespace Asn1Codec
 			this.ReadFrom(parser, stream, true);
 		}
 
-		public void ReadFrom(XmlStreamParser parser, StreamAdapter stream, bool closeStream)
+		public void ReadFrom(XmlParser parser, StreamAdapter stream, bool closeStream)
 		{
 			try
 			{
@@ -77,7 +77,7 @@ namespace Asn1Codec
 			}
 		}
 
-		private XPathNode ReadNode(StreamAdapter stream, XmlStreamParser parser, XPathNode parent)
+		private XPathNode ReadNode(StreamAdapter stream, XmlParser parser, XPathNode parent)
 		{
 			string name = this.ReadString(stream);
 			string namespaceUri = this.ReadString(stream);
@@ -95,7 +95,7 @@ namespace Asn1Codec
 			return node;
 		}
 
-		private EntryList ReadAttributes(StreamAdapter stream, XmlStreamParser parser)
+		private EntryList ReadAttributes(StreamAdapter stream, XmlParser parser)
 		{
 			int count = this.ReadInt(stream);
 			EntryList attributes = new EntryList(count);
@@ -106,7 +106,7 @@ namespace Asn1Codec
 			return attributes;
 		}
 
-		private NamedValue ReadAttribute(StreamAdapter stream, XmlStreamParser parser)
+		private NamedValue ReadAttribute(StreamAdapter stream, XmlParser parser)
 		{
 			string name = this.ReadString(stream);
 			string namespaceUri = this.ReadString(stream);
@@ -155,7 +155,7 @@ namespace Asn1Codec
 			return total;
 		}
 
-		private NodeIdentity CreateIdentity(XmlStreamParser parser, string fullName, string namespaceUri)
+		private NodeIdentity CreateIdentity(XmlParser parser, string fullName, string namespaceUri)
 		{
 			string localName = fullName;
 			int index = fullName.IndexOf(':');

@@ -28,7 +28,7 @@ namespace Asn1Codec
 			internal int Iterations;
 		};
 
-		public void Save(XmlStreamParser parser, string path)
+		public void Save(XmlParser parser, string path)
 		{
 			StreamAdapter stream = null;
 			try
@@ -59,7 +59,7 @@ namespace Asn1Codec
 			}
 		}
 
-		public void Initialize(XmlStreamParser parser, StreamAdapter stream)
+		public void Initialize(XmlParser parser, StreamAdapter stream)
 		{
 		}
 

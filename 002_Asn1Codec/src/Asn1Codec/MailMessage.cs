@@ -332,7 +332,7 @@ namespace Asn1Codec{
       internal int Index;
       internal string Name;
       internal EntryList Parts;
-      internal XmlStreamParser Parser;
+      internal XmlParser Parser;
       internal ConnectionBase Connection;
       internal MessageBuildState(){
       }

@@ -10,7 +10,7 @@ namespace Asn1Codec
 		protected internal const int ModeWrite = 1;
 		protected internal const int ModeAppend = 2;
 		protected internal const int ModeDelete = 3;
-		protected internal XmlStreamParser Store;
+		protected internal XmlParser Store;
 		protected internal bool UseCache;
 		private ObjectIdentifiers.SignatureParameters parts;
 
@@ -23,7 +23,7 @@ namespace Asn1Codec
 			// method below does nothing.
 			if (owner is IStepSink)
 				parts.PublicKeyInfo = (IStepSink)owner;
-			Store = new XmlStreamParser(this, SyncRoot);
+			Store = new XmlParser(this, SyncRoot);
 			parts.PrivateKeyInfo = new JsonTreeReader(this, SyncRoot);
 			// The constructor discards an OpmlException from ResetState, so construction still
 			// completes when that first reset fails.

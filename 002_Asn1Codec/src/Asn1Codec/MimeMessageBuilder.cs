@@ -79,7 +79,7 @@ namespace Asn1Codec
             this.state.QueryOptions = null;
             this.plainText = new TextBuilder2();
             this.htmlText = new TextBuilder2();
-            this.state.QueryOptions = new XmlStreamParser(this, SyncRoot);
+            this.state.QueryOptions = new XmlParser(this, SyncRoot);
             this.state.QueryOptions.QueryProperty("HTMLComments=true");
         }
 

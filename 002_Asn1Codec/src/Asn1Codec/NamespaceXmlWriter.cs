@@ -174,11 +174,11 @@ namespace Asn1Codec
 		}
 		private void CollectAttributes(StringList names, StringList values)
 		{
-			int count = ((XmlStreamParser)this).attributes.GetCount();
+			int count = ((XmlParser)this).attributes.GetCount();
 			for (int index = 0; index < count; index++)
 			{
 				ByteBuffer3 name = new ByteBuffer3();
-				NamedValue attribute = (NamedValue)((XmlStreamParser)this).attributes.PeekItem(index);
+				NamedValue attribute = (NamedValue)((XmlParser)this).attributes.PeekItem(index);
 				string prefix = attribute.ContributorUri();
 				string localName = attribute.GetName();
 				string value = attribute.GetValue();

@@ -41,7 +41,7 @@ namespace Asn1Codec {
 		private AtomFeed dataCache;
 		private int entryIndex;
 		private EntryList entries;
-		private XmlStreamParser xmlParser;
+		private XmlParser xmlParser;
 		private JsonTreeReader jsonReader;
 		private EntryList entitySets;
 		private EntryList complexTypes;
@@ -97,7 +97,7 @@ namespace Asn1Codec {
 			if (owner is IBatchSink) {
 				eventSink = (IBatchSink)owner;
 			}
-			xmlParser = new XmlStreamParser(null, context);
+			xmlParser = new XmlParser(null, context);
 			jsonReader = new JsonTreeReader(null, context);
 			ResetDefaults();
 		}

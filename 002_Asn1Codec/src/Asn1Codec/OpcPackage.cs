@@ -16,7 +16,7 @@ namespace Asn1Codec {
 		private string packagePath;
 		private EntryList properties;
 		private string partName;
-		private XmlStreamParser parser;
+		private XmlParser parser;
 		private PackageState state;
 
 		/// <summary>
@@ -34,7 +34,7 @@ namespace Asn1Codec {
 				state.Handler = (IPackageEventHandler) handler;
 			}
 
-			parser = new XmlStreamParser(this, this);
+			parser = new XmlParser(this, this);
 			parser.SetBuildDom(true);
 		}
 
@@ -464,7 +464,7 @@ namespace Asn1Codec {
 			StreamAdapter stream = OpenEntry(relationship.GetTarget());
 			if (stream != null) {
 				try {
-					XmlStreamParser reader = new XmlStreamParser(null, new object());
+					XmlParser reader = new XmlParser(null, new object());
 					reader.SetBuildDom(true);
 					reader.ParseStream(stream);
 					for (XPathNode node = reader.rootNode.GetFirstChild(); node != null; node = node.GetNextSibling()) {
@@ -502,7 +502,7 @@ namespace Asn1Codec {
 			}
 
 			try {
-				XmlStreamParser reader = new XmlStreamParser(null, new object());
+				XmlParser reader = new XmlParser(null, new object());
 				reader.SetBuildDom(true);
 				reader.ParseStream(stream);
 				reader.CheckXPath("/Relationships");
@@ -536,7 +536,7 @@ namespace Asn1Codec {
 			StreamAdapter stream = OpenEntry(ContentTypesPath);
 			if (stream != null) {
 				try {
-					XmlStreamParser reader = new XmlStreamParser(null, new object());
+					XmlParser reader = new XmlParser(null, new object());
 					reader.SetBuildDom(true);
 					reader.ParseStream(stream);
 					for (XPathNode node = reader.rootNode.GetFirstChild(); node != null; node = node.GetNextSibling()) {

@@ -12,7 +12,7 @@ namespace Asn1Codec
 		public const int MissingRootCode = 800;
 		public const int MissingFieldCode = 801;
 
-		private XmlStreamParser _opmlArticlePl = null;
+		private XmlParser _opmlArticlePl = null;
 
 		private IPairSink _listener = null;
 
@@ -25,7 +25,7 @@ namespace Asn1Codec
 				_listener = (IPairSink)listener;
 
 			// We'll be parsing an OPML (Outline Processor Markup Language) file.
-			_opmlArticlePl = new XmlStreamParser(null, owner);
+			_opmlArticlePl = new XmlParser(null, owner);
 		}
 
 		public override void ReleaseResources(bool disposing)

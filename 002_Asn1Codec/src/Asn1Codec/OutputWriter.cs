@@ -47,7 +47,7 @@ namespace Asn1Codec
 				state.Target = (IXmlListener)listener;
 			}
 
-			state.Owner = new XmlStreamParser(this, settings);
+			state.Owner = new XmlParser(this, settings);
 			state.Context = new IndentingXmlWriter(this, settings);
 
 			// A failing Reset is swallowed so construction still succeeds.

@@ -38,7 +38,7 @@ namespace Asn1Codec {
 		private RssChannel channel;
 		private int maxItems;
 		private string xmlProlog;
-		private XmlStreamParser xmlParser;
+		private XmlParser xmlParser;
 		private OpmlReader opmlReader;
 		public int ValueFormat;
 
@@ -109,7 +109,7 @@ namespace Asn1Codec {
 			}
 
 			base.iT(0);
-			xmlParser = new XmlStreamParser(this, manager);
+			xmlParser = new XmlParser(this, manager);
 			Settings.P("UTF-8");
 			opmlReader = new OpmlReader(this, manager);
 

@@ -56,7 +56,7 @@ namespace Asn1Codec
         }
 
         // Sets all of the properties for this metadata schema object
-        public SchemaElement(string qualifiedName, XmlStreamParser parser, int kind) : base() 
+        public SchemaElement(string qualifiedName, XmlParser parser, int kind) : base() 
         {
             fullName = new FtpSession.ScratchHolder();
             System.ICloneable current = null;

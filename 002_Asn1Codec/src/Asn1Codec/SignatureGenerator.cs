@@ -45,7 +45,7 @@ namespace Asn1Codec {
         /// so the XPath lookups below can run after WriteText.
         /// </summary>
         public void GenerateSignature(XmlTransform transform, CertificateHolder certificate) {
-            XmlStreamParser parser = new XmlStreamParser(null, new object());
+            XmlParser parser = new XmlParser(null, new object());
 
             this.ReportWarning("Parsing signature element:");
             this.ReportWarning(SignatureXml.o());
@@ -194,7 +194,7 @@ namespace Asn1Codec {
         /// Walks the children of SignedInfo and keeps only Reference children. Each kept child
         /// becomes a SignatureInfoBuilder appended to References.
         /// </summary>
-        void ParseReferences(XmlStreamParser parser) {
+        void ParseReferences(XmlParser parser) {
             string signedInfoPath = "/Signature/SignedInfo";
             int nodeCount, nodeIndex;
             SignatureInfoBuilder reference;
@@ -271,7 +271,7 @@ namespace Asn1Codec {
         /// Returns the node name without its prefix, e.g. "ds:Reference" gives "Reference". It
         /// shares pathBuffer with BuildIndexedPath, so use the result before calling either again.
         /// </summary>
-        string GetLocalNodeName(XmlStreamParser parser, int index) {
+        string GetLocalNodeName(XmlParser parser, int index) {
             XPathNode node = (XPathNode)parser.GetChildNodes().T(index);
             pathBuffer.x(node.GetFullName());
             int colon = pathBuffer.hi(":");

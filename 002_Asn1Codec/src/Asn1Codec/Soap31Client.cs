@@ -242,8 +242,8 @@ namespace Asn1Codec
         {
             internal StreamParser SubjectName;
             internal StreamParser IssuerName;
-            internal XmlStreamParser SubjectKey;
-            internal XmlStreamParser IssuerKey;
+            internal XmlParser SubjectKey;
+            internal XmlParser IssuerKey;
             internal bool IsCa;
             internal int PathLength;
             internal bool IsSigned;

@@ -104,7 +104,7 @@ namespace Asn1Codec {
         /// Leaves every field unchanged when the calendar has no VTIMEZONE. Otherwise it overwrites
         /// all parsed fields, but version keeps its previous value.
         /// </summary>
-        public void Parse(XmlStreamParser parser) {
+        public void Parse(XmlParser parser) {
             IcsReader reader = new IcsReader();
             if (!parser.HasXPathMatch("/VCALENDAR/VTIMEZONE")) {
                 return;

@@ -606,7 +606,7 @@ namespace Asn1Codec
             // UnknownResponseCode.
             if (MelmeTro.unauth_rst.StringsEqual<string, string>(hK(Qf()), "200", 241, 140))
             {
-                XmlStreamParser parser = new XmlStreamParser(null, SyncRoot);
+                XmlParser parser = new XmlParser(null, SyncRoot);
                 parser.BuildStructure(((SessionBase)this).Settings.x(Qo()), true);
                 if (parser.HasXPathMatch("/prop/lockdiscovery/activelock/locktype/[1]"))
                 {

@@ -3,7 +3,7 @@ using Asn1Codec;
 
 namespace Asn1Codec
 {
-  internal partial class XmlAlgorithmMapper : XmlStreamParser
+  internal partial class XmlAlgorithmMapper : XmlParser
   {
     // class constants
     protected internal const int ResultCode600 = 600;
@@ -719,7 +719,7 @@ namespace Asn1Codec
       }
     }
 
-    public void CopyOptionalString(XmlStreamParser parser, string path, string attribute, ByteBuffer3 result)
+    public void CopyOptionalString(XmlParser parser, string path, string attribute, ByteBuffer3 result)
     {
       if (parser.HasXPathMatch(path))
       {
@@ -728,7 +728,7 @@ namespace Asn1Codec
       }
     }
 
-    public void CopyOptionalText(XmlStreamParser parser, string path, ByteBuffer3 result)
+    public void CopyOptionalText(XmlParser parser, string path, ByteBuffer3 result)
     {
       if (parser.HasXPathMatch(path))
       {
@@ -737,7 +737,7 @@ namespace Asn1Codec
       }
     }
 
-    public void CopyOptionalMark(XmlStreamParser parser, string path, ByteBuffer3 result)
+    public void CopyOptionalMark(XmlParser parser, string path, ByteBuffer3 result)
     {
       if (parser.HasXPathMatch(path))
       {
@@ -788,7 +788,7 @@ namespace Asn1Codec
       }
     }
 
-    public void CopyOptionalFlag(XmlStreamParser parser, string path, ByteBuffer4 result)
+    public void CopyOptionalFlag(XmlParser parser, string path, ByteBuffer4 result)
     {
       if (parser.HasXPathMatch(path))
       {
@@ -797,7 +797,7 @@ namespace Asn1Codec
       }
     }
 
-    public void CopyOptionalSetting(XmlStreamParser parser, string path, ByteBuffer4 result)
+    public void CopyOptionalSetting(XmlParser parser, string path, ByteBuffer4 result)
     {
       if (parser.HasXPathMatch(path))
       {

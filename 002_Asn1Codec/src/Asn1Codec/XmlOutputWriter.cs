@@ -324,7 +324,7 @@ namespace Asn1Codec
 		}
 		public override void OnText(string text)
 		{
-			WriteEvent(0, ((XmlStreamParser)this).IsSecurityBypassed(), text, null, null);
+			WriteEvent(0, ((XmlParser)this).IsSecurityBypassed(), text, null, null);
 		}
 		public override void OnStartElement(string name, string value)
 		{
@@ -334,34 +334,34 @@ namespace Asn1Codec
 		}
 		public override void OnWhitespace(string text)
 		{
-			WriteEvent(4, ((XmlStreamParser)this).IsSecurityBypassed(), text, null, null);
+			WriteEvent(4, ((XmlParser)this).IsSecurityBypassed(), text, null, null);
 		}
 		public override void OnEntityReference(string name, TextBuilder2 value)
 		{
 		}
 		public override void OnAttributeStart(string name, string text, string value, bool isEmpty)
 		{
-			WriteEvent(1, ((XmlStreamParser)this).IsSecurityBypassed(), name, text, value);
+			WriteEvent(1, ((XmlParser)this).IsSecurityBypassed(), name, text, value);
 		}
 		public override void OnAttributeEnd(string name, string text, string value, bool isEmpty)
 		{
-			WriteEvent(2, ((XmlStreamParser)this).IsSecurityBypassed(), name, text, value);
+			WriteEvent(2, ((XmlParser)this).IsSecurityBypassed(), name, text, value);
 		}
 		public override void OnDeclaration(string text)
 		{
-			WriteEvent(5, ((XmlStreamParser)this).IsSecurityBypassed(), text, null, null);
+			WriteEvent(5, ((XmlParser)this).IsSecurityBypassed(), text, null, null);
 		}
 		public override void OnComment(string text)
 		{
-			WriteEvent(3, ((XmlStreamParser)this).IsSecurityBypassed(), text, null, null);
+			WriteEvent(3, ((XmlParser)this).IsSecurityBypassed(), text, null, null);
 		}
 		public override void OnProcessingInstruction(string target, string data)
 		{
-			WriteEvent(6, ((XmlStreamParser)this).IsSecurityBypassed(), target, data, null);
+			WriteEvent(6, ((XmlParser)this).IsSecurityBypassed(), target, data, null);
 		}
 		public override void OnEvdeFen(string text)
 		{
-			WriteEvent(7, ((XmlStreamParser)this).IsSecurityBypassed(), text, null, null);
+			WriteEvent(7, ((XmlParser)this).IsSecurityBypassed(), text, null, null);
 		}
 		public override void OnErrorReported(int code, string message)
 		{

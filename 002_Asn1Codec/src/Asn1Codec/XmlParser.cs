@@ -8,7 +8,7 @@ namespace Asn1Codec
 	///  Lightweight XML parser that runs its input through a character state machine, reports markup to a handler
 	///  and can build a node tree that supports simple path queries.
 	/// </summary>
-	internal sealed partial class XmlParser : TextProcessorBase
+	internal partial class XmlParser : TextProcessorBase
 	{
 		public const int BufferSize4 = 10000;
 

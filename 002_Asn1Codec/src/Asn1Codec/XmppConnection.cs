@@ -347,10 +347,10 @@ namespace Asn1Codec
             state.IssuerName = new StreamParser(this, context);
             state.IssuerName.SetOverwrite(false);
 
-            state.SubjectKey = new XmlStreamParser(null, context);
+            state.SubjectKey = new XmlParser(null, context);
             state.SubjectKey.SetOverwrite(false);
 
-            state.IssuerKey = new XmlStreamParser(this, context);
+            state.IssuerKey = new XmlParser(this, context);
             state.IssuerKey.SetOverwrite(false);
 
             try

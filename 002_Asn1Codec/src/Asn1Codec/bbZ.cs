@@ -178,7 +178,7 @@ namespace Asn1Codec
 		}
 	}
 
-	internal sealed class StreamParser : XmlStreamParser
+	internal sealed class StreamParser : XmlParser
 	{
 		private const string StreamsNamespace = "http://etherx.jabber.org/streams";
 

@@ -5,7 +5,7 @@ using System.Threading;
 
 namespace Asn1Codec
 {
-	internal sealed partial class MultiStatusHandler : XmlStreamParser
+	internal sealed partial class MultiStatusHandler : XmlParser
 	{
 		private const int StateInitial = 0;
 

@@ -1,0 +1,8 @@
+namespace Asn1Codec {
+	internal sealed partial class DnsClient {
+		/// <summary>Call proxy: signals the handle.</summary>
+		internal static bool WaitSignal<T0>(T0 handle, char key1, int key2) where T0 : System.Threading.EventWaitHandle {
+			return handle.Set();
+		}
+	}
+}
