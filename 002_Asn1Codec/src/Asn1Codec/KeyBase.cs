@@ -239,6 +239,40 @@ namespace Asn1Codec
 
 		internal StreamAdapter Stream;
 
+		internal string Name;
+
+		internal long Duration;
+
+		internal string d;
+
+		internal bool isReady;
+
+		internal string Y;
+
+		internal int e;
+
+		internal int J;
+
+		internal string H;
+
+		internal string M;
+
+		internal string r;
+
+		internal int o;
+
+		internal string I;
+
+		internal string c;
+
+		internal string x;
+
+		internal EntryList y;
+
+		internal int OV;
+
+		internal byte[] P;
+
 		/// <summary>
 		/// The copy is shallow: arrays, lists and buffers stay shared between the original and the
 		/// clone.
