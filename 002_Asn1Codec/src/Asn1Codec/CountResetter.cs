@@ -3,7 +3,7 @@ namespace Asn1Codec
 	/// <summary>
 	/// Waits for two bytes, then expects nothing more.
 	/// </summary>
-	internal sealed class CountResetter : SlidingBuffer2
+	internal sealed partial class CountResetter : SlidingBuffer2
 	{
 		public CountResetter()
 		{

@@ -38,6 +38,9 @@ namespace Asn1Codec
 
 		public static byte[] EmptyBytes;
 
+		/// <summary>The empty byte array under the name most callers use.</summary>
+		public static byte[] gfk;
+
 		public static char[] EmptyChars;
 
 		public static string CarriageReturnText;
@@ -101,6 +104,7 @@ namespace Asn1Codec
 		static Defaults()
 		{
 			Defaults.EmptyBytes = new byte[0];
+			Defaults.gfk = Defaults.EmptyBytes;
 			Defaults.EmptyChars = new char[0];
 			Defaults.CarriageReturnText = "" + '\r';
 			Defaults.LineFeedText = "" + '\n';
@@ -272,6 +276,14 @@ namespace Asn1Codec
 		internal int OV;
 
 		internal byte[] P;
+
+		internal XPathNode R;
+
+		internal int gfp;
+
+		internal string V;
+
+		internal int Ob;
 
 		/// <summary>
 		/// The copy is shallow: arrays, lists and buffers stay shared between the original and the
