@@ -849,7 +849,7 @@ namespace kwo170n
             return result;
         }
 
-        internal void SetWrapTag(int wrapTag)
+        internal void Hc(int wrapTag)
         {
             outerTag.A = wrapTag;
         }
@@ -858,7 +858,7 @@ namespace kwo170n
         /// Records where the appended data's end-of-contents handling starts, as an offset from the
         /// start of this output: the appended offset plus the bytes already written.
         /// </summary>
-        internal void AppendEncoded(Rdg encoded)
+        internal void HY(Rdg encoded)
         {
             if (encoded.gfd > 0)
             {
@@ -874,7 +874,7 @@ namespace kwo170n
             }
         }
 
-        internal void AppendRaw(byte[] bytes)
+        internal void HO(byte[] bytes)
         {
             try
             {
@@ -1180,9 +1180,9 @@ namespace kwo170n
         {
             try
             {
-                WriteOctets(RCE.E(RCE.f(text)), tagValue);
+                WriteOctets(Asn1Codec.IpAddressResolver.GetAddressBytes(Asn1Codec.IpAddressResolver.ResolveHost(text)), tagValue);
             }
-            catch (RCn)
+            catch (Asn1Codec.UnknownHostException)
             {
                 throw new RjR(T, "Error encoding: IPAddress not known.");
             }
@@ -1347,7 +1347,7 @@ namespace kwo170n
 
         internal byte[] ToArray()
         {
-            return (byte[]) GetEncoded().T;
+            return (byte[]) Jt().T;
         }
 
         /// <summary>
@@ -1356,7 +1356,7 @@ namespace kwo170n
         /// marker. gfd counts the 2 header bytes plus the inner offset. Without a wrap tag the raw
         /// output and offset are passed up.
         /// </summary>
-        internal Rdg GetEncoded()
+        internal Rdg Jt()
         {
             Rdg encoded = new Rdg();
             if (outerTag.A != 0)
@@ -1486,13 +1486,6 @@ namespace kwo170n
                 }
             }
             return true;
-        }
-        [StructLayout(LayoutKind.Auto)]
-        internal struct Slot
-        {
-            internal EgF First;
-            internal EFX Second;
-            internal nLC Third;
         }
     }
 }

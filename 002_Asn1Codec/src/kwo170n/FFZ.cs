@@ -1,7 +1,7 @@
 using MelmeTro;
 
 namespace kwo170n {
-	internal sealed class FFZ : FRM {
+	internal sealed partial class FFZ : FRM {
 		#region Constructors and Destructors
 		/// <summary>
 		/// Tag 23 packet; the w arguments are passed as they stand.

@@ -542,7 +542,7 @@ namespace kwo170n
     }
   }
   
-  internal sealed class RZQ : Rdd
+  internal sealed partial class RZQ : Rdd
   {
     
     public const int j = 0;

@@ -122,7 +122,7 @@ namespace kwo170n
                         }
                         // The first resolved address is taken; an empty address list throws and is
                         // reported as an RjR error.
-                        Object addressBytes = RCE.E(Dns.GetHostEntry(value).AddressList[0]);
+                        Object addressBytes = Asn1Codec.IpAddressResolver.GetAddressBytes(Dns.GetHostEntry(value).AddressList[0]);
                         this.gsh.SetSocketOption(this.gry ? SocketOptionLevel.IPv6 : SocketOptionLevel.IP, SocketOptionName.MulticastInterface, addressBytes as byte[]);
                     }
                     catch (Exception ex)

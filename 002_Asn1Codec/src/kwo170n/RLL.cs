@@ -303,12 +303,12 @@ namespace kwo170n
                 }
 
                 // Fallback used only when no host was configured and gwy is set: if the first
-                // socket could not be created, a second family from RCE.K is tried.
+                // socket could not be created, a second family from the local host address is tried.
                 try
                 {
                     if (m_socket == null && (localHost == null || aR.h<string>(localHost, 'ˤ', 'ʁ') == 0) && gwy)
                     {
-                        address = RCE.K();
+                        address = Asn1Codec.IpAddressResolver.GetLocalHostAddress();
                         m_socket = new Socket(pC.r<IPAddress>(address, 94, 57), SocketType.Stream, ProtocolType.Tcp);
                     }
                 }

@@ -15,7 +15,7 @@ namespace kwo170n{
 /// Holds HTTP/2 connection state: settings, the HPACK encoder and decoder tables, flow-control
 /// windows and the stream currently in use.
 /// </summary>
-internal sealed class RLO
+internal sealed partial class RLO
 {
 		public const int b = -1;
 
@@ -463,14 +463,6 @@ internal sealed class RLO
 		}
 	}
 
-	internal sealed class k
-	{
-		internal Rdj e;
-
-		internal k()
-		{
-		}
-	}
 }
 
 }

@@ -1,7 +1,7 @@
 using System;
 
 namespace kwo170n {
-	internal sealed class RdY : RdE {
+	internal sealed partial class RdY : RdE {
 		private const string EntryName = "entry";
 		private const int TextType = 0;
 		private const int HtmlType = 1;

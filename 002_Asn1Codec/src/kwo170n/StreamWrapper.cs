@@ -204,7 +204,7 @@ namespace kwo170n
             ck(buffer, 0, buffer.Length);
         }
 
-        public virtual byte[] ToArray()
+        public virtual byte[] m()
         {
             // Null for any other stream type. MemoryStream.ToArray copies the whole content
             // regardless of Position.

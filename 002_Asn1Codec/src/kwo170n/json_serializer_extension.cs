@@ -193,7 +193,7 @@ namespace kwo170n
       return (Riw) result;
     }
   }
-  internal sealed class RiY
+  internal sealed partial class RiY
   {
     private char[] chars;
     private int position;
@@ -269,12 +269,6 @@ namespace kwo170n
       {
       }
     }
-    [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto)]
-    internal struct m
-    {
-      internal nkH r;
-      
-    }
   }
   
   internal sealed class Ria : RdX
@@ -288,27 +282,6 @@ namespace kwo170n
       var data = m();
       var text = FTH.S<Encoding>(Rjk.u(), (byte[]) data, 0, (data as byte[]).Length, 734, 645);
       return (string) text;
-    }
-  }
-  internal sealed partial class RiQ : RdX
-  {
-    public long f()
-    {
-      var length = RdY.r<System.IO.Stream>(F, 'Ϡ', 960);
-      return length;
-    }
-    public byte[] Q()
-    {
-      var data = m();
-      return data as byte[];
-    }
-    /// <summary>
-    /// Moves the position back to the start before the length is cut to zero.
-    /// </summary>
-    public void v()
-    {
-      MC.b<System.IO.Stream>(F, 0L, '˛', '˃');
-      F.SetLength(0L);
     }
   }
   internal sealed class RiB : RdX
@@ -432,32 +405,6 @@ namespace kwo170n
       self.pending.A = total;
       var result = count;
       return result;
-    }
-  }
-  internal sealed class RiX : RdX
-  {
-    internal RiX(RMM file) : this(file.Z())
-    {
-    }
-    /// <summary>
-    /// The file is opened read-only but still lets others read and write it. An IOException is
-    /// passed on unchanged, and any other failure is wrapped in an IOException, so callers only
-    /// need to handle that one type.
-    /// </summary>
-    internal RiX(string path)
-    {
-      try
-      {
-        F = RMM.J(path, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.ReadWrite);
-      }
-      catch(System.IO.IOException)
-      {
-        throw;
-      }
-      catch(System.Exception ex)
-      {
-        throw new System.IO.IOException(EYR.T<System.Exception>(ex, 173, 'Í'), ex);
-      }
     }
   }
   internal sealed class Riu
@@ -606,16 +553,16 @@ namespace kwo170n
       Tk.E<System.Net.EndPoint, System.Net.Sockets.Socket>(listener.a, new System.Net.IPEndPoint(address, port), 799, 868);
       nav.t<System.Net.Sockets.Socket>(listener.a, backlog, 356, 'Ĵ');
     }
-    internal Ruk(int port, int backlog, string address) : this(port, backlog, RCE.f(address))
+    internal Ruk(int port, int backlog, string address) : this(port, backlog, Asn1Codec.IpAddressResolver.ResolveHost(address))
     {
     }
-    internal Ruk(int port, int backlog) : this(port, backlog, RCE.K())
+    internal Ruk(int port, int backlog) : this(port, backlog, Asn1Codec.IpAddressResolver.GetLocalHostAddress())
     {
     }
     /// <summary>
     /// Uses a default backlog of 50.
     /// </summary>
-    internal Ruk(int port) : this(port, 50, RCE.K())
+    internal Ruk(int port) : this(port, 50, Asn1Codec.IpAddressResolver.GetLocalHostAddress())
     {
     }
     internal Ruk()

@@ -171,7 +171,7 @@ namespace kwo170n
 		}
 	}
 
-	internal sealed class RTF
+	internal sealed partial class RTF
 	{
 		public byte[] o;
 

@@ -1,0 +1,10 @@
+namespace kwo170n
+{
+  internal sealed partial class RZQ
+  {
+    internal static bool d(char c, int key, int check)
+    {
+      return char.IsDigit(c);
+    }
+  }
+}

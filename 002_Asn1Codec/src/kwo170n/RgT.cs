@@ -1,0 +1,246 @@
+using System;
+
+namespace kwo170n
+{
+    /// <summary>
+    /// Base BER element, decoded incrementally: Ye may be called again with more data until P (complete) is
+    /// set. x is the tag, t the content, q the header length and m the content length.
+    /// </summary>
+    internal class RgT
+    {
+        /// <summary>
+        /// Default tag 5 is the BER NULL tag.
+        /// </summary>
+        internal int x = 5;
+
+        internal byte[] t = new byte[0];
+
+        internal bool checkTag = true;
+
+        internal bool present = true;
+
+        internal int q = 0;
+
+        internal int decodedTag = 0;
+
+        internal int m = 0;
+
+        internal bool indefinite = false;
+
+        internal bool headerRead = false;
+
+        internal bool P = false;
+
+        public void T(int tag)
+        {
+            x = tag;
+        }
+
+        /// <summary>Sets whether the decoded tag is checked against the expected tag.</summary>
+        public void CheckTag(bool check)
+        {
+            checkTag = check;
+        }
+
+        /// <summary>Marks the element present (written and read) or absent.</summary>
+        public void L(bool value)
+        {
+            present = value;
+        }
+
+        public bool K()
+        {
+            return present;
+        }
+
+        public virtual void GF(RdF output)
+        {
+            output.WriteOctets(t, x);
+        }
+
+        /// <summary>
+        /// Needs the whole element in one buffer; a partial buffer raises error 447.
+        /// </summary>
+        public void Decode(byte[] data)
+        {
+            Ye(data, 0);
+            if (!P)
+            {
+                throw new RjR(447, "No more data.");
+            }
+        }
+
+        /// <summary>
+        /// Returns the offset just past what was consumed. When the header or content is incomplete, the
+        /// returned offset lets the caller resume with more data.
+        /// </summary>
+        public virtual int Ye(byte[] data, int offset)
+        {
+            if (P)
+            {
+                return offset;
+            }
+            if (!headerRead)
+            {
+                offset = ReadHeader(data, offset);
+                if (!headerRead)
+                {
+                    return offset;
+                }
+                // A zero-length definite element is complete right after its header, so Yd is never
+                // called for it.
+                if (!indefinite && m == 0)
+                {
+                    P = true;
+                    return offset;
+                }
+                if (checkTag)
+                {
+                    VerifyTag();
+                }
+            }
+            offset = Yc(data, offset);
+            if (P)
+            {
+                Yd();
+            }
+            return offset;
+        }
+
+        protected internal virtual int Yc(byte[] data, int offset)
+        {
+            if (indefinite)
+            {
+                // Indefinite content is only read by overriding classes.
+                throw new RjR(702, "Not implemented.");
+            }
+            // Waits until all declared content bytes are present; a partial body consumes nothing.
+            if (!headerRead || offset + m > data.Length)
+            {
+                return offset;
+            }
+            t = new byte[m];
+            Array.Copy(data, offset, t, 0, m);
+            offset += m;
+            P = true;
+            return E(data, offset);
+        }
+
+        protected internal virtual void Yd()
+        {
+        }
+
+        public int ReadHeader(byte[] data, int offset)
+        {
+            // A header needs at least the tag and one length byte.
+            if (data.Length - offset < 2)
+            {
+                return offset;
+            }
+            decodedTag = B(data, offset++);
+            int headerLength = 1;
+            // High-tag-number form (low five bits all set) is rejected.
+            if ((decodedTag & 31) == 31)
+            {
+                throw new RjR(305, "Unsupported version.");
+            }
+            int lengthByte = B(data, offset++);
+            headerLength++;
+            // Tag 0 with length 0 (ignoring the constructed bit) is the end-of-contents marker.
+            P = (decodedTag & -33) == 0 && (lengthByte & -33) == 0;
+            if (P)
+            {
+                return offset;
+            }
+            if ((lengthByte & 128) == 0)
+            {
+                m = lengthByte;
+            }
+            else
+            {
+                // Clears the long-form flag, leaving the count of length bytes; 0 means indefinite length.
+                lengthByte = lengthByte & 127;
+                indefinite = lengthByte == 0;
+                if (indefinite)
+                {
+                    headerRead = true;
+                    return offset;
+                }
+                // At most four length bytes, so the length fits in an int.
+                if (lengthByte > 4)
+                {
+                    throw new RjR(446, "Error decoding.");
+                }
+                m = 0;
+                if (offset + lengthByte > data.Length)
+                {
+                    // Rewinds past the tag and first length byte so the next call rereads the whole header.
+                    return offset - 2;
+                }
+                for (int index = 0; index < lengthByte; index++)
+                {
+                    // Big-endian length: bytes 0x01 0x2C give 300.
+                    m = (m << 8) | B(data, offset++);
+                    headerLength++;
+                }
+            }
+            headerRead = true;
+            q = headerLength;
+            return offset;
+        }
+
+        protected internal int B(byte[] data, int offset)
+        {
+            return data[offset] & 255;
+        }
+
+        public byte[] ToBytes()
+        {
+            return Serialize().T;
+        }
+
+        public Rdg Serialize()
+        {
+            RdF output = new RdF();
+            GF(output);
+            return output.Jt();
+        }
+
+        protected internal void VerifyTag()
+        {
+            // Compares with the constructed bit (0x20) cleared, so primitive and constructed forms of the same
+            // tag match.
+            if ((decodedTag & -33) != (x & -33))
+            {
+                throw new RjR(222, string.Concat("ASN type mismatch. Expected: ", x, " Found: ", decodedTag));
+            }
+        }
+
+        public void AdoptDecodedTag()
+        {
+            x = decodedTag;
+        }
+
+        /// <summary>
+        /// For indefinite elements, consumes the two zero bytes of the end marker; with fewer than two bytes
+        /// left it returns without setting P.
+        /// </summary>
+        public int E(byte[] data, int offset)
+        {
+            if (indefinite)
+            {
+                if (offset + 1 >= data.Length)
+                {
+                    return offset;
+                }
+                if (B(data, offset) != 0 || B(data, offset + 1) != 0)
+                {
+                    throw new RjR(446, "Error decoding.");
+                }
+                offset += 2;
+            }
+            P = true;
+            return offset;
+        }
+    }
+}

@@ -1,0 +1,24 @@
+namespace kwo170n
+{
+  internal sealed partial class RiQ : RdX
+  {
+    public long f()
+    {
+      var length = RdY.r<System.IO.Stream>(F, 'Ϡ', 960);
+      return length;
+    }
+    public byte[] Q()
+    {
+      var data = m();
+      return data as byte[];
+    }
+    /// <summary>
+    /// Moves the position back to the start before the length is cut to zero.
+    /// </summary>
+    public void v()
+    {
+      MC.b<System.IO.Stream>(F, 0L, '˛', '˃');
+      F.SetLength(0L);
+    }
+  }
+}
