@@ -888,7 +888,7 @@ namespace kwo170n
 
         internal void WriteOctetString(byte[] bytes)
         {
-            WriteOctets(bytes, 4);
+            O(bytes, 4);
         }
 
         internal void WriteUnsignedInteger(int value)
@@ -936,12 +936,12 @@ namespace kwo170n
 
         internal void WriteBytes(byte[] bytes, int tagValue)
         {
-            WriteOctets(bytes, tagValue);
+            O(bytes, tagValue);
         }
 
         internal void WriteIpAddress(byte[] bytes)
         {
-            WriteOctets(bytes, 4);
+            O(bytes, 4);
         }
 
         internal void WriteIpAddress(string text)
@@ -1105,7 +1105,7 @@ namespace kwo170n
             }
         }
 
-        internal void WriteOctets(byte[] bytes, int tagValue)
+        internal void O(byte[] bytes, int tagValue)
         {
             if (bytes == null)
             {
@@ -1164,7 +1164,7 @@ namespace kwo170n
             var padded = new byte[bytes.Length + 1];
             padded[0] = 0;
             Array.Copy(bytes, 0, padded, 1, bytes.Length);
-            WriteOctets(padded, tagValue);
+            O(padded, tagValue);
         }
 
         internal void WriteBitString(byte[] bytes, int tagValue)
@@ -1173,14 +1173,14 @@ namespace kwo170n
             {
                 throw new RjR(T, "Error encoding.");
             }
-            WriteOctets(bytes, tagValue);
+            O(bytes, tagValue);
         }
 
         internal void WriteIpAddress(string text, int tagValue)
         {
             try
             {
-                WriteOctets(Asn1Codec.IpAddressResolver.GetAddressBytes(Asn1Codec.IpAddressResolver.ResolveHost(text)), tagValue);
+                O(Asn1Codec.IpAddressResolver.GetAddressBytes(Asn1Codec.IpAddressResolver.ResolveHost(text)), tagValue);
             }
             catch (Asn1Codec.UnknownHostException)
             {

@@ -4,7 +4,7 @@ namespace kwo170n
 {
     /// <summary>
     /// Base BER element, decoded incrementally: Ye may be called again with more data until P (complete) is
-    /// set. x is the tag, t the content, q the header length and m the content length.
+    /// set. x is the tag, t the content, q the header length, m the content length and M an indefinite length.
     /// </summary>
     internal class RgT
     {
@@ -25,7 +25,7 @@ namespace kwo170n
 
         internal int m = 0;
 
-        internal bool indefinite = false;
+        internal bool M = false;
 
         internal bool headerRead = false;
 
@@ -37,7 +37,7 @@ namespace kwo170n
         }
 
         /// <summary>Sets whether the decoded tag is checked against the expected tag.</summary>
-        public void CheckTag(bool check)
+        public void B(bool check)
         {
             checkTag = check;
         }
@@ -55,7 +55,7 @@ namespace kwo170n
 
         public virtual void GF(RdF output)
         {
-            output.WriteOctets(t, x);
+            output.O(t, x);
         }
 
         /// <summary>
@@ -89,7 +89,7 @@ namespace kwo170n
                 }
                 // A zero-length definite element is complete right after its header, so Yd is never
                 // called for it.
-                if (!indefinite && m == 0)
+                if (!M && m == 0)
                 {
                     P = true;
                     return offset;
@@ -109,7 +109,7 @@ namespace kwo170n
 
         protected internal virtual int Yc(byte[] data, int offset)
         {
-            if (indefinite)
+            if (M)
             {
                 // Indefinite content is only read by overriding classes.
                 throw new RjR(702, "Not implemented.");
@@ -158,10 +158,10 @@ namespace kwo170n
             }
             else
             {
-                // Clears the long-form flag, leaving the count of length bytes; 0 means indefinite length.
+                // Clears the long-form flag, leaving the count of length bytes; 0 means M length.
                 lengthByte = lengthByte & 127;
-                indefinite = lengthByte == 0;
-                if (indefinite)
+                M = lengthByte == 0;
+                if (M)
                 {
                     headerRead = true;
                     return offset;
@@ -216,18 +216,18 @@ namespace kwo170n
             }
         }
 
-        public void AdoptDecodedTag()
+        public void v()
         {
             x = decodedTag;
         }
 
         /// <summary>
-        /// For indefinite elements, consumes the two zero bytes of the end marker; with fewer than two bytes
+        /// For M elements, consumes the two zero bytes of the end marker; with fewer than two bytes
         /// left it returns without setting P.
         /// </summary>
         public int E(byte[] data, int offset)
         {
-            if (indefinite)
+            if (M)
             {
                 if (offset + 1 >= data.Length)
                 {
