@@ -7,7 +7,7 @@ namespace kwo170n
 	/// Wraps an Fkk block cipher behind string and integer setters; every RjR raised by Fkk is
 	/// rethrown as FpO so callers see one exception type.
 	/// </summary>
-	internal class Fwa : FEv, FnT, IDisposable
+	internal partial class Fwa : FEv, FnT, IDisposable
 	{
 		/// <summary>
 		/// Cipher mode codes, matching the names returned by P and accepted by i; 6 is never used,
@@ -650,11 +650,6 @@ namespace kwo170n
 			{
 				this.listener.qt(position, totalbyteToSend);
 			}
-		}
-
-		internal static bool K<T0, T1>(T0 text, T1 prefix, int key, int check)
-		{
-			return ((string)(object)text).StartsWith((string)(object)prefix);
 		}
 	}
 }

@@ -48,6 +48,11 @@ namespace kwo170n
 			return base.Count;
 		}
 
+		public int K()
+		{
+			return base.Count;
+		}
+
 		/// <summary>
 		/// The keys are copied into a new list, so the cursor stays valid if the table changes.
 		/// </summary>
