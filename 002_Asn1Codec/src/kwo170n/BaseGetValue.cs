@@ -730,7 +730,7 @@ namespace kwo170n
 				}
 				// Input that produces no statement at all is reported as an error.
 				if ((tClosures as ng<EFX>).h() == 0)
-					throw (tTokenizer as EgS).m(EdS.D("Empty statement.", new object[0]));
+					throw (tTokenizer as EgS).m(Asn1Codec.ErrorFactory2.Format("Empty statement.", new object[0]));
 			}
 			var taststyl = (tClosures as ng<EFX>).p(typeof(EFX));
 			return (EFX[])taststyl;

@@ -100,7 +100,7 @@ namespace kwo170n
                 // columns against a 2-column SELECT throws.
                 if (dpg.v() > 0 && state.Q.nt().v() != dpg.v())
                 {
-                    throw parser.m(EdS.D("SQL column count does not match.", new object[0]));
+                    throw parser.m(Asn1Codec.ErrorFactory2.Format("SQL column count does not match.", new object[0]));
                 }
 
                 for (int index = 0; index < dpg.v(); index++)
@@ -108,7 +108,7 @@ namespace kwo170n
                     // "*" is rejected on either side because columns are matched by position.
                     if (Fkj.Q<string, string>(dpg.u(index).f(), "*", 160, 154) || Fkj.Q<string, string>(state.Q.nt().u(index).f(), "*", 12, 54))
                     {
-                        throw EdS.y("QueryException", "Column name '*' cannot be used for INSERT-SELECT query.", new object[0]);
+                        throw Asn1Codec.ErrorFactory2.Y("QueryException", "Column name '*' cannot be used for INSERT-SELECT query.", new object[0]);
                     }
                 }
             }
@@ -171,7 +171,7 @@ namespace kwo170n
             // An empty table name means the statement ended after INTO.
             if (Epn.jd(parts[2]))
             {
-                throw parser.m(EdS.D("Expected table name but statement ended prematurely.", new object[0]));
+                throw parser.m(Asn1Codec.ErrorFactory2.Format("Expected table name but statement ended prematurely.", new object[0]));
             }
 
             dpa = parts[2];
@@ -200,12 +200,12 @@ namespace kwo170n
         {
             if (!EwT.t<object, object>(parser.S(), "VALUES", 123, 70))
             {
-                throw parser.m(EdS.D("Expected 'VALUES'. Found: {0}", new object[] { parser.K() }));
+                throw parser.m(Asn1Codec.ErrorFactory2.Format("Expected 'VALUES'. Found: {0}", new object[] { parser.K() }));
             }
 
             if (!EwT.t<object, object>(parser.S(), "(", 113, 76))
             {
-                throw parser.m(EdS.D("Expected '('. Found: {0}", new object[] { parser.K() }));
+                throw parser.m(Asn1Codec.ErrorFactory2.Format("Expected '('. Found: {0}", new object[] { parser.K() }));
             }
 
             int index = 0;
@@ -214,7 +214,7 @@ namespace kwo170n
                 ERT value = (ERT)Edd.N(parser, this);
                 if (value == null)
                 {
-                    throw parser.m(EdS.D("Expected value but statement ended prematurely.", new object[0]));
+                    throw parser.m(Asn1Codec.ErrorFactory2.Format("Expected value but statement ended prematurely.", new object[0]));
                 }
 
                 // A bare column name in VALUES is stored as a literal of its name.
@@ -225,7 +225,7 @@ namespace kwo170n
 
                 if (index >= dpg.v())
                 {
-                    throw parser.m(EdS.D("VALUE clause has more values than the column list.", new object[0]));
+                    throw parser.m(Asn1Codec.ErrorFactory2.Format("VALUE clause has more values than the column list.", new object[0]));
                 }
 
                 EFg column = (EFg)dpg.u(index);
@@ -245,7 +245,7 @@ namespace kwo170n
             parser.u(Egd.g.G);
             if (index < dpg.v())
             {
-                throw parser.m(EdS.D("VALUE clause has fewer values than the column list.", new object[0]));
+                throw parser.m(Asn1Codec.ErrorFactory2.Format("VALUE clause has fewer values than the column list.", new object[0]));
             }
         }
 

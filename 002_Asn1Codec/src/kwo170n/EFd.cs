@@ -68,12 +68,12 @@ namespace kwo170n
             // These checks give a clear message before the table name is parsed.
             if (next.L())
             {
-                throw parser.m(EdS.D("Expected table name but statement ended prematurely.", new object[0]));
+                throw parser.m(Asn1Codec.ErrorFactory2.Format("Expected table name but statement ended prematurely.", new object[0]));
             }
 
             if (EwT.t<object, object>(next, "WHERE", 210, 239))
             {
-                throw parser.m(EdS.D("Expected table name before WHERE keyword.", new object[0]));
+                throw parser.m(Asn1Codec.ErrorFactory2.Format("Expected table name before WHERE keyword.", new object[0]));
             }
 
             string[] parts = (string[])Edd.L(parser, f());

@@ -55,7 +55,7 @@ namespace kwo170n {
       // The check runs after the optional clause, so "DROP TABLE IF EXISTS" with no name still
       // reports a missing table name.
       if ((p as Egd).L()) {
-        throw tokenStream.m(EdS.D("Expected table name but statement ended prematurely."));
+        throw tokenStream.m(Asn1Codec.ErrorFactory2.Format("Expected table name but statement ended prematurely."));
       }
 
       //Obtain origin-qualified table name, the method return an array of three strings =>

@@ -65,7 +65,7 @@ namespace kwo170n {
       Array accessorStringArray;
       accessorStringArray = Edd.L(tokenStream, this.doz);
       if (null == ((string[])(accessorStringArray))[2] || 0 == aR.h<string>(((string[])(accessorStringArray))[2], 'Ͻ', 'Θ')) {
-        throw tokenStream.m(EdS.D("Expected stored procedure name but statement ended prematurely."));
+        throw tokenStream.m(Asn1Codec.ErrorFactory2.Format("Expected stored procedure name but statement ended prematurely."));
       }
       this.dpa=((string[])(accessorStringArray))[2];
       this.dpb = new EgF(((string[])(accessorStringArray))[0], //Database name

@@ -136,7 +136,7 @@ public class ERR : ERE {
 		} else {
 			// Any keyword other than ADD, DROP, ALTER or RENAME throws with the token in the
 			// message.
-			throw stream.m(EdS.D("Unrecognized keyword: {0}", new object[] { stream.g().G }));
+			throw stream.m(Asn1Codec.ErrorFactory2.Format("Unrecognized keyword: {0}", new object[] { stream.g().G }));
 		}
 	}
 }

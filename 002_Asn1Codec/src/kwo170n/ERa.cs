@@ -20,7 +20,7 @@ namespace kwo170n
             Egd result = (Egd)parser.S();
             if(result.L() == false)
             {
-                throw EdS.y("QueryException", "Unexpected token encountered: [{0}].",
+                throw Asn1Codec.ErrorFactory2.Y("QueryException", "Unexpected token encountered: [{0}].",
                     new object[] { result.G });
             }
         }

@@ -18,7 +18,7 @@ public class ERd : ERE {
 	string[] qualifiers = Edd.L(stream,this.doz);
 	// A missing name part throws instead of building a table with a null name.
 	if (qualifiers[2] == null || 0 == aR.h<string>(qualifiers[2], 'Ϸ', 'Β')) {
-		throw stream.m(EdS.D("Expected stored procedure name but statement ended prematurely.", new object[0]));
+		throw stream.m(Asn1Codec.ErrorFactory2.Format("Expected stored procedure name but statement ended prematurely.", new object[0]));
 	}
 	this.dpa = qualifiers[2];
 	this.dpb = new EgF(qualifiers[0],qualifiers[1],this.dpa,this.dpa);
@@ -34,7 +34,7 @@ public class ERd : ERE {
 			if (param is EgM) {
 				this.dpc.Add(param as EgM);
 			} else {
-				throw stream.m(EdS.D("Expected '?' but found: {0}.", new object[] { stream.K().G }));
+				throw stream.m(Asn1Codec.ErrorFactory2.Format("Expected '?' but found: {0}.", new object[] { stream.K().G }));
 			}
 		}
 		if (stream.g().Equals(",")) {

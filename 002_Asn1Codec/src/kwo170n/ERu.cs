@@ -54,7 +54,7 @@ namespace kwo170n {
       if (((Egd)p).L()) {
         // The peeked token is tested for end of statement before the name is read, so a bare
         // "CREATE TABLE" gives this message and not a failure further on.
-        throw tokenStream.m(EdS.D("Expected table name but statement ended prematurely."));
+        throw tokenStream.m(Asn1Codec.ErrorFactory2.Format("Expected table name but statement ended prematurely."));
       }
       //Obtain origin-qualified table name, the method return an array of three strings =>
       //Database name, Database Owner and Table name, so we get the Table Name that would be in position [2] of the array

@@ -71,7 +71,7 @@ namespace kwo170n
             // the lookup below only runs for known types.
             if (nQi.b<object, Hashtable>(DataTypes(), localObject1 as string, 912, 'Δ') == false)
             {
-                throw EdS.y("QueryException", "The value [{0}] is not valid as a data type.",
+                throw Asn1Codec.ErrorFactory2.Y("QueryException", "The value [{0}] is not valid as a data type.",
                     new object[] { localObject1 });
             }
             return (DataTypes().e((localObject1 as string)) as string);

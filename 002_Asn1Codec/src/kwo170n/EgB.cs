@@ -128,7 +128,7 @@ namespace kwo170n
             var isTableFound = r(dataColumn.no().N(), _physicalTables);
             if (!isTableFound)
             {
-                throw EdS.y(V, "No table found with the alias '{0}'.", new Object[]
+                throw Asn1Codec.ErrorFactory2.Y(V, "No table found with the alias '{0}'.", new Object[]
                                                                         {
                                                                             dataColumn.no().N()
                                                                         });

@@ -81,7 +81,7 @@ namespace kwo170n
 
                 if (!result)
                 {
-                    throw EdS.y(EgB.V, "No table found with the alias '{0}'.", new Object[]
+                    throw Asn1Codec.ErrorFactory2.Y(EgB.V, "No table found with the alias '{0}'.", new Object[]
                                                                                    {
                                                                                        left.no().N()
                                                                                    });
@@ -92,7 +92,7 @@ namespace kwo170n
 
                 if (!result)
                 {
-                    throw EdS.y(EgB.V, "No table found with the alias '{0}'.", new Object[]
+                    throw Asn1Codec.ErrorFactory2.Y(EgB.V, "No table found with the alias '{0}'.", new Object[]
                                                                                    {
                                                                                        right.no().N()
                                                                                    });
