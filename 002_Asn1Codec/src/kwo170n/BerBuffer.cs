@@ -1167,7 +1167,7 @@ namespace kwo170n
             O(padded, tagValue);
         }
 
-        internal void WriteBitString(byte[] bytes, int tagValue)
+        internal void E(byte[] bytes, int tagValue)
         {
             if (bytes == null || bytes.Length == 0 || bytes[0] > 7)
             {

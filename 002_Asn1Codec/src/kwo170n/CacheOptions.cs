@@ -354,7 +354,7 @@ namespace kwo170n
 					flag = nQi.b<object, Hashtable>(values, key, 537, 'ȝ');
 					if (!flag)
 					{
-						values.t(key, Epn.jl(arg));
+						values.t(key, Asn1Codec.StringUtil.aI(arg));
 					}
 				}
 				token = tokenizer.Q();

@@ -243,16 +243,16 @@ namespace kwo170n {
             return String.Format("Provider={0};Data Source={1};", provider, database);
         }
         protected internal String GetDatabase(ZS input) {
-            Object value = Epn.jl(input.Rx("database"));
+            Object value = Asn1Codec.StringUtil.aI(input.Rx("database"));
             return (String) value;
         }
         protected internal String GetProvider(ZS input) {
             // The provider input wins over driver; driver is used only when Epn.jd reports
             // provider as empty.
-            return Epn.jd(input.Rx("provider")) ? Epn.jl(input.Rx("driver")) : Epn.jl(input.Rx("provider"));
+            return Epn.jd(input.Rx("provider")) ? Asn1Codec.StringUtil.aI(input.Rx("driver")) : Asn1Codec.StringUtil.aI(input.Rx("provider"));
         }
         protected internal String GetConnectionString(ZS input) {
-            Object value = Epn.jl(input.Rx("conn"));
+            Object value = Asn1Codec.StringUtil.aI(input.Rx("conn"));
             return (String) value;
         }
         protected internal String GetUser(ZS input) {
@@ -264,7 +264,7 @@ namespace kwo170n {
             return (String) value;
         }
         protected internal String GetQuery(ZS input) {
-            Object value = Epn.jl(input.Rx("query"));
+            Object value = Asn1Codec.StringUtil.aI(input.Rx("query"));
             return (String) value;
         }
         protected internal String GetTransactionId(ZS input) {
@@ -287,11 +287,11 @@ namespace kwo170n {
             return ResolveDataType(databaseKind, (String)input.Rx("returnvaluetype"));
         }
         protected internal String GetQueryName(ZS input) {
-            Object value = Epn.jl(input.Rx("queryname"));
+            Object value = Asn1Codec.StringUtil.aI(input.Rx("queryname"));
             return (String) value;
         }
         protected internal String GetProcedureName(ZS input) {
-            Object value = Epn.jl(input.Rx(DatabaseOperationBase.AttrProcedure));
+            Object value = Asn1Codec.StringUtil.aI(input.Rx(DatabaseOperationBase.AttrProcedure));
             return (String) value;
         }
         protected internal String[] GetSort(ZS input) {
@@ -323,7 +323,7 @@ namespace kwo170n {
             return value;
         }
         protected internal string GetTable(ZS input) {
-            Object value = Epn.jl(input.Rx(DatabaseOperationBase.AttrTable));
+            Object value = Asn1Codec.StringUtil.aI(input.Rx(DatabaseOperationBase.AttrTable));
             return (String) value;
         }
         protected internal String GetSchema(ZS input) {
@@ -508,10 +508,10 @@ namespace kwo170n {
                         String key = ((String[]) names)[i].Substring(prefix.Length + 1);
                         Object value = input.Rx(((String[]) names)[i]);
 
-                        // With normalize, both key and value pass through Epn.jl first. Without
+                        // With normalize, both key and value pass through the trim (Asn1Codec.StringUtil.aI) first. Without
                         // it, the value is stored exactly as read.
                         if(normalize)
-                            values.R(Epn.jl(key).ToLower(), Epn.jl((String) value));
+                            values.R(Asn1Codec.StringUtil.aI(key).ToLower(), Asn1Codec.StringUtil.aI((String) value));
                         else
                             values.R(key.ToLower(), (String) value);
                     }

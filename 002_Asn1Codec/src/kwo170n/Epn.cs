@@ -21,6 +21,15 @@ namespace kwo170n
 			return string.IsNullOrEmpty(text);
 		}
 
+		/// <summary>
+		/// Whether the text reads as a number, as an index in a path does.
+		/// </summary>
+		public static bool Kg(string text)
+		{
+			double value;
+			return double.TryParse(text, out value);
+		}
+
 		public static bool Fb(string left, string right)
 		{
 			return string.Equals(left, right);

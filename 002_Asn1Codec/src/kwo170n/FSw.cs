@@ -3,7 +3,7 @@ using System;
 using System.IO;
 using System.Runtime.InteropServices;
 
-internal sealed class FSw
+internal sealed partial class FSw
 	:FRk, FRE
 {
 internal const int jjn=0;

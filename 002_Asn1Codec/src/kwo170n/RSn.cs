@@ -4,7 +4,7 @@ namespace kwo170n
 	/// Values set before a linked object is attached are kept locally; once attached, every setter
 	/// writes through to it and every getter reads from it.
 	/// </summary>
-	internal sealed class RSn
+	internal sealed partial class RSn
 	{
 		private RdZ linked;
 

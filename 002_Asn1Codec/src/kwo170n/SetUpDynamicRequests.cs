@@ -17,7 +17,7 @@ namespace kwo170n {
         public override string xk(string name, bool flag) {
             int index = 1;
             if (!Epn.jd(name)) {
-                string[] parts = (string[])Epn.Kf(name, true, '#');
+                string[] parts = (string[])Asn1Codec.StringUtil.SplitTrimmed(name, true, '#');
                 name = parts[0];
                 if (parts.Length > 1) {
                     try {

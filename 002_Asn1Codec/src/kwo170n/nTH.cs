@@ -1056,7 +1056,7 @@ namespace kwo170n
             bool result;
             if (!Epn.jd(authProperties))
             {
-                string[] array = Epn.Kf(authProperties, true, ',');
+                string[] array = Asn1Codec.StringUtil.SplitTrimmed(authProperties, true, ',');
                 foreach (string text in array)
                 {
                     if (this.ReadProperty(text).Trim().Length > 0)

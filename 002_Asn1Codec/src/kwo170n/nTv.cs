@@ -503,7 +503,7 @@ namespace kwo170n
 									// The DELETEBY keys are joined in brackets. For example,
 									// "id,name" becomes "[id], [name]" in the SELECT. With no keys
 									// the table's known columns are used instead.
-									object keys = Epn.Kf(deleteBy as string, true, ',');
+									object keys = Asn1Codec.StringUtil.SplitTrimmed(deleteBy as string, true, ',');
 
 									for (int i = 0; i < (keys as string[]).Length; i++)
 									{

@@ -111,7 +111,7 @@ namespace kwo170n {
     /// Splits the text on commas and ORs the bit for each listed mode into y.
     /// </summary>
     public void f(string b) {
-      string[] array = Epn.Kf(b, true, ',');
+      string[] array = Asn1Codec.StringUtil.SplitTrimmed(b, true, ',');
       for (int index = 0; index < ((string[])array).Length; ++index) {
         object obj = array[index];
         this.v(obj as string);
