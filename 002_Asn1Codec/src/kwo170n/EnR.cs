@@ -38,6 +38,11 @@ public class EnR : nZE, iw {
         return ret;
         
     }
+
+    internal static System.Security.Cryptography.HashAlgorithm Q<T0>(T0 name, int key, int check)
+    {
+        return System.Security.Cryptography.HashAlgorithm.Create((string)(object)name);
+    }
 }
 
 }

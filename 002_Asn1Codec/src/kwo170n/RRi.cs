@@ -5,6 +5,11 @@ namespace kwo170n
 	internal sealed class RRi
 	{
 
+		internal static void N<T0, T1>(T0 source, T1 target, int count, int key, int check)
+		{
+			Array.Copy((Array)(object)source, (Array)(object)target, count);
+		}
+
 		/// <summary>
 		/// Object identifiers for RSA encryption, DSA and EC public keys, used in the key encodings
 		/// below.

@@ -21,5 +21,10 @@ namespace kwo170n
 			double value = nvi.b.g(args[0], 0.0);
 			return nad.g(value, 706, 'ʦ');
 		}
+
+		internal static string A(int key, int check)
+		{
+			return System.Environment.NewLine;
+		}
 	}
 }

@@ -1,6 +1,6 @@
 namespace kwo170n
 {
-	internal sealed class nLF : nLk
+	internal sealed partial class nLF : nLk
 	{
 		/// <summary>
 		/// AVG keeps the running value as its first argument converted to double, defaulting to

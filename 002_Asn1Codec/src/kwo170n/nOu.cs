@@ -2,6 +2,8 @@ namespace kwo170n
 {
     public class nOu : nvi
     {
+        private nOi dcg;
+
         public nOu() : 
             base("DAYOFMONTH", 12, 1, 1)
         {
