@@ -1,0 +1,17 @@
+namespace kwo170n
+{
+	internal sealed partial class EQE
+	{
+		/// <summary>
+		/// Holder of two buffers and a number its owner keeps behind one field.
+		/// </summary>
+		internal sealed class W
+		{
+			internal Fpd O;
+
+			internal Fpd V;
+
+			internal int q;
+		}
+	}
+}
