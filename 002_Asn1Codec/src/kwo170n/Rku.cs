@@ -1,0 +1,13 @@
+namespace kwo170n
+{
+	internal sealed partial class Rku
+	{
+		/// <summary>
+		/// Holder of a protocol engine its owner keeps behind one field.
+		/// </summary>
+		internal sealed class v
+		{
+			internal RTk K;
+		}
+	}
+}

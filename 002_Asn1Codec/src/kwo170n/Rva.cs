@@ -1,0 +1,15 @@
+namespace kwo170n
+{
+	internal sealed partial class Rva
+	{
+		/// <summary>
+		/// Holder of an owned flag and a mutex its owner keeps behind one field.
+		/// </summary>
+		internal sealed class aic
+		{
+			internal bool a;
+
+			internal System.Threading.Mutex b;
+		}
+	}
+}

@@ -1,0 +1,13 @@
+namespace kwo170n
+{
+	internal sealed partial class Tu
+	{
+		/// <summary>
+		/// Holder of a buffer its owner keeps behind one field.
+		/// </summary>
+		internal sealed class aau
+		{
+			internal Fpd w;
+		}
+	}
+}
