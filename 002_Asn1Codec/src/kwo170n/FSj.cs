@@ -522,7 +522,7 @@ namespace kwo170n
 
 		public string yI()
 		{
-			return Rjk.HD(Rjk.K(8, this.trailerBytes));
+			return Asn1Codec.PemEncodingHelper.DecodeAsciiText(Rjk.K(8, this.trailerBytes));
 		}
 
 		/// <summary>

@@ -602,7 +602,7 @@ using System.Security.Cryptography.X509Certificates;
             {
                 // ggt guards this so the header block is hashed only once, even though xV runs
                 // once per chunk.
-                this.UpdateDigest(Rjk.Hr(FLZ.B<string, string>(this.headers, "\r\n\r\n", 'ľ', 302)));
+                this.UpdateDigest(Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(FLZ.B<string, string>(this.headers, "\r\n\r\n", 'ľ', 302)));
                 this.ggt = true;
             }
             data = Rjk.S(data, idx, length);
@@ -759,7 +759,7 @@ using System.Security.Cryptography.X509Certificates;
                 return text1;
             }
         }
-        return Rjk.HD(data);
+        return Asn1Codec.PemEncodingHelper.DecodeAsciiText(data);
     }
     
     /// <summary>
@@ -875,7 +875,7 @@ using System.Security.Cryptography.X509Certificates;
         }
         else
         {
-            text1 = Rjk.HD(data);
+            text1 = Asn1Codec.PemEncodingHelper.DecodeAsciiText(data);
         }
         Rdj list1 = new Rdj();
         string[] text2 = new string[1];

@@ -596,7 +596,7 @@ namespace kwo170n
             {
             }
 
-            return FLZ.B<string, string>("boundary", Rjk.HD(hasher.P()), 'ɝ', 589);
+            return FLZ.B<string, string>("boundary", Asn1Codec.PemEncodingHelper.DecodeAsciiText(hasher.P()), 'ɝ', 589);
         }
     }
 }

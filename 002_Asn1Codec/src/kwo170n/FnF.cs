@@ -74,14 +74,14 @@ namespace kwo170n
 				mac.E(key);
 				mac.i(data);
 				mac.vc();
-				result.m(Rjk.HD(Rjk.B(mac.O(), false)));
+				result.m(Asn1Codec.PemEncodingHelper.DecodeAsciiText(Rjk.B(mac.O(), false)));
 			}
 			else if (algorithm == DsaAlgorithm)
 			{
 				dsa.H(key);
 				dsa.i(data);
 				dsa.Wv();
-				result.m(Rjk.HD(Rjk.B(dsa.J(), false)));
+				result.m(Asn1Codec.PemEncodingHelper.DecodeAsciiText(Rjk.B(dsa.J(), false)));
 			}
 			else if (algorithm == RsaAlgorithm)
 			{
@@ -96,7 +96,7 @@ namespace kwo170n
 				}
 				rsa.yx();
 
-				result.m(Rjk.HD(Rjk.B(rsa.a(), false)));
+				result.m(Asn1Codec.PemEncodingHelper.DecodeAsciiText(Rjk.B(rsa.a(), false)));
 			}
 
 			VF(wD("Signature value: {0}", result.i()));

@@ -17,8 +17,8 @@ namespace kwo170n
         public static string NewId(Rdd source, int length)
         {
             long seed = RMO.v() + source.GetHashCode() + new object().GetHashCode();
-            object bytes = Rjk.Hr("" + source.GetHashCode() + seed);
-            object text = Rjk.HD(Rjk.K(8, Rjk.K(length, (byte[])bytes)));
+            object bytes = Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin("" + source.GetHashCode() + seed);
+            object text = Asn1Codec.PemEncodingHelper.DecodeAsciiText(Rjk.K(8, Rjk.K(length, (byte[])bytes)));
             return text as string;
         }
 

@@ -1868,7 +1868,7 @@ namespace kwo170n {
                             case AuthCramMd5: {
                                 SendCommand("AUTHENTICATE CRAM-MD5");
                                 string challenge = Rjk.BI(base.b, base.b.IndexOf(" ") + 1);
-                                string response = Rjk.HD(D(Rjk.HP(challenge), fo, password));
+                                string response = Asn1Codec.PemEncodingHelper.DecodeAsciiText(D(Rjk.HP(challenge), fo, password));
                                 SendAuthResponse(response, true);
                                 break;
                             }
@@ -1892,7 +1892,7 @@ namespace kwo170n {
                                 if (base.b.StartsWith("+ ")) {
                                     string detail = Rjk.BI(base.b, 2);
                                     detail = detail.Trim();
-                                    detail = Rjk.HD(Rjk.P(detail));
+                                    detail = Asn1Codec.PemEncodingHelper.DecodeAsciiText(Rjk.P(detail));
                                     SendAuthResponse("\r\n", false);
                                     throw new RjR(ErrorProtocol, "IMAP protocol error.  Invalid SASL XOAUTH2 credentials. " + detail + ".");
                                 }

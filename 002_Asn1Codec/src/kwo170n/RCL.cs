@@ -338,7 +338,7 @@ namespace kwo170n {
           '\'');
       } else if (property.y("ExportedCert")) {
         return
-          Rjk.HD(
+          Asn1Codec.PemEncodingHelper.DecodeAsciiText(
             Rjk.HV(state.S) ?
             Rjk.K(8, state.S) :
             state.S);
@@ -791,7 +791,7 @@ namespace kwo170n {
         byte[] data,
         String password) {
       RYF store = CreateStore();
-      if (RYa.D(data, Rjk.Hr("-----BEGIN PKCS7-----"))) {
+      if (RYa.D(data, Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin("-----BEGIN PKCS7-----"))) {
         RYd pkcs7 = new RYd();
         pkcs7.ch(12, data, "");
         data = pkcs7.P();
@@ -1148,10 +1148,10 @@ namespace kwo170n {
           "";
         if (Fkj.Q<String, string>(format, "PKCS1", 881, 843) ||
             Fkj.Q<String, string>(format, "PEM", 203, 241)) {
-          return Rjk.Hr(RSv.vg(certificate.DQ(), password));
+          return Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(RSv.vg(certificate.DQ(), password));
         }
         if (Fkj.Q<String, string>(format, "PKCS8", 362, 336)) {
-          return Rjk.Hr(RSv.vA(certificate.DQ(), password));
+          return Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(RSv.vA(certificate.DQ(), password));
         }
 
         if (aR.h<String>(format, '̶', '͓') > 0 &&

@@ -581,7 +581,7 @@ namespace kwo170n
       }
       else if (parse.y("TransferText") && parse.a())
       {
-        ret = Rjk.HD(m_data.N);
+        ret = Asn1Codec.PemEncodingHelper.DecodeAsciiText(m_data.N);
       }
       else if (parse.y("HTMLComments"))
       {

@@ -56,11 +56,11 @@ namespace kwo170n
 
 		protected internal const int F = 587;
 
-		protected internal static byte[] guk = Rjk.Hr("220");
+		protected internal static byte[] guk = Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin("220");
 
-		protected internal static byte[] gul = Rjk.Hr("250");
+		protected internal static byte[] gul = Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin("250");
 
-		protected internal static byte[] I = Rjk.Hr("");
+		protected internal static byte[] I = Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin("");
 
 		private int currentAction;
 
@@ -1050,10 +1050,10 @@ namespace kwo170n
 								this.Z("AUTH LOGIN");
 								encoder.u(Rjk.HP(settings.d));
 								encoder.vu(2);
-								this.Z(Rjk.HD(encoder.P()));
+								this.Z(Asn1Codec.PemEncodingHelper.DecodeAsciiText(encoder.P()));
 								encoder.u(Rjk.HP(settings.u));
 								encoder.vu(2);
-								SendHiddenCommand(Rjk.HD(encoder.P()), "********");
+								SendHiddenCommand(Asn1Codec.PemEncodingHelper.DecodeAsciiText(encoder.P()), "********");
 							}
 							break;
 						}
@@ -1061,7 +1061,7 @@ namespace kwo170n
 						{
 							this.Z("AUTH CRAM-MD5");
 							string challenge = Rjk.BI(b, MelmeTro.OdataOps.DeleteTable.t<string, string>(b, " ", 746, 672) + 1);
-							this.Z(Rjk.HD(D(Rjk.HP(challenge), settings.d, settings.u)));
+							this.Z(Asn1Codec.PemEncodingHelper.DecodeAsciiText(D(Rjk.HP(challenge), settings.d, settings.u)));
 							break;
 						}
 						case 2:
@@ -1090,7 +1090,7 @@ namespace kwo170n
 							{
 								string detail = Rjk.BI(b, 4);
 								detail = SE.V<string>(detail, 927, 943);
-								detail = Rjk.HD(Rjk.P(detail));
+								detail = Asn1Codec.PemEncodingHelper.DecodeAsciiText(Rjk.P(detail));
 								SendRawLine("\r\n");
 								throw new RjR(161, RvB.J<string, string, string>("SMTP protocol error.  Invalid SASL XOAUTH2 credentials. ", detail, ".", 'ʽ', 651));
 							}
@@ -1474,7 +1474,7 @@ namespace kwo170n
 				}
 				catch (RjR)
 				{
-					text = Rjk.HD(messageBytes);
+					text = Asn1Codec.PemEncodingHelper.DecodeAsciiText(messageBytes);
 				}
 			}
 			else

@@ -225,7 +225,7 @@ namespace kwo170n
 				catch (RjR)
 				{
 				}
-				this.settings.v = Rjk.HD(((Rpi)encoder).P());
+				this.settings.v = Asn1Codec.PemEncodingHelper.DecodeAsciiText(((Rpi)encoder).P());
 			}
 		}
 

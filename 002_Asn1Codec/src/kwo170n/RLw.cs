@@ -54,7 +54,7 @@ namespace kwo170n
 
 		private static string DecodeValue(string text, string encoding, string lang)
 		{
-			byte[] bytes = (byte[])Rjk.Hr(text);
+			byte[] bytes = (byte[])Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(text);
 			RYa buffer = new RYa();
 			buffer.T(encoding);
 			int position = 0;

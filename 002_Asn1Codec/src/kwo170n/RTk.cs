@@ -1359,7 +1359,7 @@ namespace kwo170n
                         }
                         else
                         {
-                            string headerLine = Rjk.HD(line) as string;
+                            string headerLine = Asn1Codec.PemEncodingHelper.DecodeAsciiText(line) as string;
                             string name = RjM.v(headerLine) as string;
                             string value = RjM.g(headerLine) as string;
                             this.E(name, value);

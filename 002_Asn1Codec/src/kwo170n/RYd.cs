@@ -48,8 +48,8 @@ namespace kwo170n
             }
             // PEM-armoured P7B input is detected by an exact byte-prefix match at offset 0.
             // Leading whitespace or a BOM makes the data fall through to DER parsing.
-            array = Rjk.Hr("-----BEGIN PKCS7-----");
-            array2 = Rjk.Hr("-----END PKCS7-----");
+            array = Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin("-----BEGIN PKCS7-----");
+            array2 = Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin("-----END PKCS7-----");
             if (RYa.r((byte[]) array, 0, storeData, 0, ((byte[]) array).Length))
             {
                 num2 = ((byte[]) array).Length;

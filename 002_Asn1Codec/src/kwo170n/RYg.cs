@@ -1179,7 +1179,7 @@ namespace kwo170n
 				byte[] decodeData = Rdd.gfr;
 				// The fingerprints are taken over the decoded key, using RSv.fD for plain data and
 				// RSv.fW when an armored block is found.
-				RjS sshHeader = (RjS)RSv.gqy.D(Rjk.HD(m_publicKeyBlob));
+				RjS sshHeader = (RjS)RSv.gqy.D(Asn1Codec.PemEncodingHelper.DecodeAsciiText(m_publicKeyBlob));
 				if (!sshHeader.i())
 				{
 					decodeData = RSv.fD(m_publicKeyBlob);

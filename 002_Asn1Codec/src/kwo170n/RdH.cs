@@ -1164,11 +1164,11 @@ namespace kwo170n
         /// <summary>
         /// Byte array containing a whitespace delimiter.
         /// </summary>
-        protected internal static byte[] o = Rjk.Hr(" ");
+        protected internal static byte[] o = Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(" ");
         
         /// <summary>
         /// Byte array containing a hyphen delimiter.
         /// </summary>
-        protected internal static byte[] W = Rjk.Hr("-");
+        protected internal static byte[] W = Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin("-");
     }
 }

@@ -2863,13 +2863,13 @@ namespace kwo170n
             try
             {
                 state.K.P(noLmResponse);
-                byte[] challenge = Rjk.u(Rjk.Hr(ah));
+                byte[] challenge = Rjk.u(Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(ah));
                 byte[] token = state.K.T(ab, ac, ghw, ae, af, challenge, this.ChannelBindingData());
                 if (token == null)
                 {
                     return "";
                 }
-                string encoded = Rjk.HD(Rjk.r(token));
+                string encoded = Asn1Codec.PemEncodingHelper.DecodeAsciiText(Rjk.r(token));
                 return jO.G<string, string, string>(encoded, "\r\n", "", 123, 'd');
             }
             catch (Exception error)
@@ -2886,9 +2886,9 @@ namespace kwo170n
             }
             try
             {
-                byte[] token = Rjk.u(Rjk.Hr(ab));
+                byte[] token = Rjk.u(Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(ab));
                 byte[] response = state.K.Q(token, ac, ae);
-                return Rjk.HD(Rjk.r(response));
+                return Asn1Codec.PemEncodingHelper.DecodeAsciiText(Rjk.r(response));
             }
             catch (Exception error)
             {
@@ -2905,7 +2905,7 @@ namespace kwo170n
             try
             {
                 byte[] response = state.K.i(ab, ac, ae);
-                string encoded = Rjk.HD(Rjk.r(response));
+                string encoded = Asn1Codec.PemEncodingHelper.DecodeAsciiText(Rjk.r(response));
                 return jO.G<string, string, string>(encoded, "\r\n", "", 612, 'ɻ');
             }
             catch (Exception error)

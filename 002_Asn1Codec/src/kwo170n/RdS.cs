@@ -570,7 +570,7 @@ namespace kwo170n
 				{
 					Record(Rjk.HP("\r\nexpect -exact \""));
 					RecordEscaped(Rjk.S(data, start, length));
-					RecordEscaped(Rjk.Hr(err));
+					RecordEscaped(Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(err));
 					Record(Rjk.HP("\"\r\n"));
 
 					break;
@@ -580,7 +580,7 @@ namespace kwo170n
 				{
 					Record(Rjk.HP("\r\nsend -nonewline \""));
 					RecordEscaped(Rjk.S(data, start, length));
-					RecordEscaped(Rjk.Hr(err));
+					RecordEscaped(Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(err));
 					Record(Rjk.HP("\"\r\n"));
 					
 					break;

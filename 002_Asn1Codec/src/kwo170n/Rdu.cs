@@ -648,7 +648,7 @@ namespace kwo170n
             // goes out with just the If header, which refreshes the existing lock.
             if (state.W.Length == 0)
             {
-                bc(Rjk.Hr(BuildLockBody()));
+                bc(Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(BuildLockBody()));
             }
             try
             {
@@ -902,7 +902,7 @@ namespace kwo170n
             // with whatever body is currently set.
             if (state.Q.Length > 0)
             {
-                bc(Rjk.Hr(state.Q));
+                bc(Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(state.Q));
             }
             this.Fa();
             Um(method);
@@ -1072,7 +1072,7 @@ namespace kwo170n
             bz("text/xml; charset=\"utf-8\"");
             Um(method);
             bs(url);
-            bc(Rjk.Hr(body));
+            bc(Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(body));
             // Marks that a property query is in flight, so the transfer callback feeds received
             // body data to the XML parser. The finally block always resets it to 0, so later plain
             // requests are never parsed.

@@ -449,7 +449,7 @@ namespace kwo170n
                         // The array lets the listener overturn the verdict. A failed check can be
                         // accepted, and a passed one can be rejected.
                         bool[] accept = new bool[] { result == 0 };
-                        m_State.c.j(Rjk.Hr(chainPem), subject, issuer, statusText, accept);
+                        m_State.c.j(Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(chainPem), subject, issuer, statusText, accept);
                         if (!accept[0]) {
                             m_State.c.nU(party + " certificate verification failed. Aborting connection...");
                             Exception error = new SystemException(party + " certificate verification failed. Connection aborted.");
@@ -484,7 +484,7 @@ namespace kwo170n
                 throw new Exception();
             }
             byte[] pem = Rjk.r(Rjk.J(encoded), "CERTIFICATE");
-            return Rjk.HD(pem);
+            return Asn1Codec.PemEncodingHelper.DecodeAsciiText(pem);
         }
 
         /// <summary>
@@ -930,7 +930,7 @@ namespace kwo170n
             for (int index = 0; index < protocols.Length; index++) {
                 if (protocols[index].Length <= 255) {
                     protocolList.uP((byte)(protocols[index].Length & 255));
-                    protocolList.uu(Rjk.Hr(protocols[index]));
+                    protocolList.uu(Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(protocols[index]));
                 }
             }
             byte[] list = protocolList.r();
@@ -981,7 +981,7 @@ namespace kwo170n
                             if (m_State.X.Length > 0) {
                                 m_State.X = m_State.X + ",";
                             }
-                            m_State.X = m_State.X + Rjk.HD(reader.uh(nameLength));
+                            m_State.X = m_State.X + Asn1Codec.PemEncodingHelper.DecodeAsciiText(reader.uh(nameLength));
                             listLength -= nameLength + 1;
                         }
                     } else {

@@ -18,6 +18,11 @@ namespace kwo170n
 			return text.Substring(start);
 		}
 
+		internal static bool ca(string text)
+		{
+			return string.IsNullOrEmpty(text);
+		}
+
 		/// <summary>
 		/// A copy of count bytes of data from offset.
 		/// </summary>

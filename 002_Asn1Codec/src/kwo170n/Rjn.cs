@@ -186,7 +186,7 @@ internal sealed class Rjn : Rjk {
       for (int k = 0; k < aR.h<string>(text, 'Ʊ', 'ǔ'); k++) {
         char v = RBg.m<string>(text, k, 'ŵ', 'Ź');
         if (v == ' ' || v == '\t' || v == '\r' || v == '\n') {
-          column = Fold(output, Rjk.Hr(b.B()), column, maxLength);
+          column = Fold(output, Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(b.B()), column, maxLength);
           // The whitespace character starts the next word, so folding places it at the head of the
           // continuation line.
           b = new Riw(Ega.K<object, object>((object)v, "", '¸', 'Ç'));
@@ -195,7 +195,7 @@ internal sealed class Rjn : Rjk {
         }
       }
 
-      Fold(output, Rjk.Hr(b.B()), column, maxLength);
+      Fold(output, Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(b.B()), column, maxLength);
 
     } else {
       RYa d = new RYa();
@@ -218,8 +218,8 @@ internal sealed class Rjn : Rjk {
         d.J(Rdn.X);
       }
 
-      byte[] head = Rjk.Hr(RvB.J<string, string, string>("=?", charset, "?B?", 'ź', 332));
-      byte[] tail = Rjk.Hr("?=");
+      byte[] head = Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(RvB.J<string, string, string>("=?", charset, "?B?", 'ź', 332));
+      byte[] tail = Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin("?=");
       int tailLen = head.Length + tail.Length;
       // Converts the line budget into raw bytes: room left after "=?charset?B?", "?=" and 4 spare
       // bytes, times 3/4 for base64 growth. For a 76 limit and "ISO-2022-JP": (76-4-17)*3/4 = 41.
@@ -358,7 +358,7 @@ internal sealed class Rjn : Rjk {
     buf = buf + next; // must flush this
     WriteWord(d, buf.ToString(), prevPrev, state, lineLength);
 
-    return Rjk.HD(d.D());
+    return Asn1Codec.PemEncodingHelper.DecodeAsciiText(d.D());
   }
 
   internal string i(string text) {
@@ -429,7 +429,7 @@ internal sealed class Rjn : Rjk {
           encoded = nLF.n<string>(encoded, '_', ' ', 'ĝ', 'Ň');
         }
 
-        decoder.X(Rjk.Hr(encoded));
+        decoder.X(Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(encoded));
 
         decoder.vp(d0);
         decoder.vu(1);
@@ -472,7 +472,7 @@ internal sealed class Rjn : Rjk {
 
       s = s + 3;
       try {
-        n = n + Rjk.BO(Rjk.Hr(Rjk.Sk(d, i, s)), "ISO-2022-JP");
+        n = n + Rjk.BO(Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(Rjk.Sk(d, i, s)), "ISO-2022-JP");
       } catch (Exception) {
       }
     }
@@ -538,8 +538,8 @@ internal sealed class Rjn : Rjk {
 
     int s = 0;
     int o;
-    byte[] dot = Rjk.Hr(".");
-    byte[] newlineDot = Rjk.Hr("\n.");
+    byte[] dot = Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(".");
+    byte[] newlineDot = Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin("\n.");
     RYa l = new RYa();
 
     if (c.Z(dot) == 0) {

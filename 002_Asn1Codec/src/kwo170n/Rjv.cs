@@ -1424,7 +1424,7 @@ public override void Yk(byte[] theContent, bool endOfLine)
                     }
 
                     // convert header line to text.
-                    string line = Rjk.HD(theContent);
+                    string line = Asn1Codec.PemEncodingHelper.DecodeAsciiText(theContent);
 
                     // Get header name.
                     string headerName = RjM.v(line);
@@ -1731,8 +1731,8 @@ public void m(string name, string value, string rawValue)
 }
 
 // Constants.
-protected internal static byte[] j = Rjk.Hr("+");
-protected internal static byte[] hnt = Rjk.Hr("STLS\r\n");
+protected internal static byte[] j = Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin("+");
+protected internal static byte[] hnt = Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin("STLS\r\n");
 
 }
 

@@ -174,7 +174,7 @@ namespace kwo170n
                     }
                 }
                 else
-                    request.m(Rjk.Hr("time?"));
+                    request.m(Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin("time?"));
                 this.P(true);
                 this.N(request.D());
                 Monitor.Enter(sync = ((Rdd)this).A);

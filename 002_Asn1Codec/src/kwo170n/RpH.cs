@@ -845,7 +845,7 @@ namespace kwo170n
             {
                 // A null response means there is no token to send; the bind request then omits the
                 // SASL credentials field.
-                ldapState.V = Rjk.u(Rjk.Hr(response));
+                ldapState.V = Rjk.u(Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(response));
             }
             else
             {
@@ -1174,7 +1174,7 @@ namespace kwo170n
             dumper.u(data);
             dumper.vp(8);
             dumper.J();
-            return Rjk.HD(dumper.P());
+            return Asn1Codec.PemEncodingHelper.DecodeAsciiText(dumper.P());
         }
 
         private void LogOperation(string name, int messageId, Fpd log)
@@ -1616,11 +1616,11 @@ namespace kwo170n
                 byte[] value = Rdd.gfr;
                 if (tokens.K())
                 {
-                    decoder.X(Rjk.Hr(tokens.E()));
+                    decoder.X(Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(tokens.E()));
                     decoder.vu(1);
                     value = decoder.u();
                 }
-                oids.u(Rjk.Hr(oid));
+                oids.u(Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(oid));
                 values.u(value);
             }
         }
@@ -1635,10 +1635,10 @@ namespace kwo170n
             {
                 encoder.u((byte[])values.i(index));
                 encoder.vu(2);
-                text.Fz(Rjk.HD((byte[])oids.i(index)));
+                text.Fz(Asn1Codec.PemEncodingHelper.DecodeAsciiText((byte[])oids.i(index)));
                 text.Fz(' ');
                 byte[] encoded = encoder.P();
-                text.Fz(encoded.Length > 0 ? Rjk.HD(encoded) : "-");
+                text.Fz(encoded.Length > 0 ? Asn1Codec.PemEncodingHelper.DecodeAsciiText(encoded) : "-");
             }
             return text.B();
         }
@@ -2264,9 +2264,9 @@ namespace kwo170n
         {
         }
 
-        private static byte[] PagedResultsOid = Rjk.Hr("1.2.840.113556.1.4.319");
-        private static byte[] SortRequestOid = Rjk.Hr("1.2.840.113556.1.4.473");
-        private static byte[] StartTlsOid = Rjk.Hr("1.3.6.1.4.1.1466.20037");
+        private static byte[] PagedResultsOid = Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin("1.2.840.113556.1.4.319");
+        private static byte[] SortRequestOid = Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin("1.2.840.113556.1.4.473");
+        private static byte[] StartTlsOid = Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin("1.3.6.1.4.1.1466.20037");
     }
 }
 #pragma warning restore 1591

@@ -119,13 +119,13 @@ namespace kwo170n
 			// always written.
 			if (aR.h<string>(matchingRule, 'µ', 'Ð') > 0)
 			{
-				filter.O(Rjk.Hr(matchingRule), ContextTag1);
+				filter.O(Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(matchingRule), ContextTag1);
 			}
 			if (aR.h<string>(type, 'ť', 'Ā') > 0)
 			{
-				filter.O(Rjk.Hr(type), ContextTag2);
+				filter.O(Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(type), ContextTag2);
 			}
-			filter.O(Rjk.Hr(value), 131);
+			filter.O(Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(value), 131);
 			filter.w(dnAttributes, 132);
 			filter.Hc(FilterExtensibleMatch);
 		}

@@ -1612,16 +1612,16 @@ namespace kwo170n
                 header[3] = reference;
                 header[4] = (byte)partCount;
                 header[5] = (byte)(part + 1);
-                result.S(Rjk.HD(Rjk.K(8, header)));
+                result.S(Asn1Codec.PemEncodingHelper.DecodeAsciiText(Rjk.K(8, header)));
                 result.S(",");
                 if (state.aa)
                 {
                     byte[] packed = PackSeptets(text, offset, length, fillBits);
-                    result.S(Rjk.HD(Rjk.K(8, packed)));
+                    result.S(Asn1Codec.PemEncodingHelper.DecodeAsciiText(Rjk.K(8, packed)));
                 }
                 else
                 {
-                    result.S(Rjk.HD(Rjk.B(8, data, offset, length)));
+                    result.S(Asn1Codec.PemEncodingHelper.DecodeAsciiText(Rjk.B(8, data, offset, length)));
                 }
                 if (part != partCount - 1)
                 {
@@ -2378,7 +2378,7 @@ namespace kwo170n
             if (state.z != null && aR.h<string>(state.z, 'ά', 'ω') > 0)
             {
                 ((RdS)this).O();
-                while (state.O.Z(Rjk.Hr(state.z)) < 0)
+                while (state.O.Z(Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(state.z)) < 0)
                 {
                     tK();
                 }

@@ -1936,13 +1936,13 @@ namespace kwo170n
 			NW("context.Tls13_ServerTrafficSecret", (byte[])(object)ah);
 			hyv.P = RwO.L(((RwO)ae).fx(), hyv.hxl, RwX.hxb, (object)ab as byte[], ac ? RwX.pQ : RwX.pp);
 			NW("context.Tls13_ExportSecret", hyv.P);
-			hyv.n = RwO.y((ae as RwO).fx(), (byte[])(object)af, Rjk.Hr("key"), Rdd.gfr, (ae as RwO).a(), ac ? RwX.pQ : RwX.pp);
+			hyv.n = RwO.y((ae as RwO).fx(), (byte[])(object)af, Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin("key"), Rdd.gfr, (ae as RwO).a(), ac ? RwX.pQ : RwX.pp);
 			NW("context.Tls13_ClientTrafficKey", hyv.n);
-			hyv.U = RwO.y((ae as RwO).fx(), (byte[])(object)af, Rjk.Hr("iv"), Rdd.gfr, ((RwO)ae).u(), ac ? RwX.pQ : RwX.pp);
+			hyv.U = RwO.y((ae as RwO).fx(), (byte[])(object)af, Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin("iv"), Rdd.gfr, ((RwO)ae).u(), ac ? RwX.pQ : RwX.pp);
 			NW("context.Tls13_ClientTrafficIV", hyv.U);
-			hyv.q = RwO.y((ae as RwO).fx(), (object)ah as byte[], Rjk.Hr("key"), Rdd.gfr, (ae as RwO).a(), ac ? RwX.pQ : RwX.pp);
+			hyv.q = RwO.y((ae as RwO).fx(), (object)ah as byte[], Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin("key"), Rdd.gfr, (ae as RwO).a(), ac ? RwX.pQ : RwX.pp);
 			NW("context.Tls13_ServerTrafficKey", hyv.q);
-			hyv.t = RwO.y(((RwO)ae).fx(), (object)ah as byte[], Rjk.Hr("iv"), Rdd.gfr, ((RwO)ae).u(), ac ? RwX.pQ : RwX.pp);
+			hyv.t = RwO.y(((RwO)ae).fx(), (object)ah as byte[], Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin("iv"), Rdd.gfr, ((RwO)ae).u(), ac ? RwX.pQ : RwX.pp);
 			NW("context.Tls13_ServerTrafficIV", hyv.t);
 		}
 		private void r(Rvp q, int z)
@@ -2909,13 +2909,13 @@ namespace kwo170n
 			NW("Tls13_ClientHandshakeTrafficSecret", ao as byte[]);
 			aq = RwO.L((z as RwO).fx(), (byte[])(object)al, ah ? RwX.hwy : RwX.hxg, am as byte[], ah ? RwX.pQ : RwX.pp);
 			NW("Tls13_ServerHandshakeTrafficSecret", (byte[])aq);
-			ar = RwO.y(((RwO)z).fx(), (byte[])ao, Rjk.Hr("key"), Rdd.gfr, (z as RwO).a(), ah ? RwX.pQ : RwX.pp);
+			ar = RwO.y(((RwO)z).fx(), (byte[])ao, Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin("key"), Rdd.gfr, (z as RwO).a(), ah ? RwX.pQ : RwX.pp);
 			NW("Tls13_ClientHandshakeKey", (object)ar as byte[]);
-			@as = RwO.y(((RwO)z).fx(), (byte[])ao, Rjk.Hr("iv"), Rdd.gfr, (z as RwO).u(), ah ? RwX.pQ : RwX.pp);
+			@as = RwO.y(((RwO)z).fx(), (byte[])ao, Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin("iv"), Rdd.gfr, (z as RwO).u(), ah ? RwX.pQ : RwX.pp);
 			NW("Tls13_ClientHandshakeIV", (object)@as as byte[]);
-			at = RwO.y(((RwO)z).fx(), aq as byte[], Rjk.Hr("key"), Rdd.gfr, (z as RwO).a(), ah ? RwX.pQ : RwX.pp);
+			at = RwO.y(((RwO)z).fx(), aq as byte[], Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin("key"), Rdd.gfr, (z as RwO).a(), ah ? RwX.pQ : RwX.pp);
 			NW("Tls13_ServerHandshakeKey", (byte[])at);
-			ax = RwO.y((z as RwO).fx(), aq as byte[], Rjk.Hr("iv"), Rdd.gfr, ((RwO)z).u(), ah ? RwX.pQ : RwX.pp);
+			ax = RwO.y((z as RwO).fx(), aq as byte[], Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin("iv"), Rdd.gfr, ((RwO)z).u(), ah ? RwX.pQ : RwX.pp);
 			NW("Tls13_ServerHandshakeIV", (byte[])ax);
 			ay = RwO.L(((RwO)z).fx(), (byte[])(object)al, RwX.pi, (byte[])(object)ae, ah ? RwX.pQ : RwX.pp);
 			hzm.M.hxl = RwO.N((z as RwO).fx(), ah ? (object)al as byte[] : (object)ay as byte[], (byte[])(object)ab);
@@ -3321,7 +3321,7 @@ namespace kwo170n
 				{
 					hzf = FLZ.B<string, string>(hzf, ",", '¾', 174);
 				}
-				hzf = Rjk.HD(q.uh(af));
+				hzf = Asn1Codec.PemEncodingHelper.DecodeAsciiText(q.uh(af));
 				ae -= af + 1;
 				L2: ;
 				al = ae > 0;
@@ -4495,7 +4495,7 @@ namespace kwo170n
 					else
 					{
 						((Rvp)z).uP((byte)(aR.h<string>(((string[])(object)az)[af], 'ɖ', 'ȳ') & 255));
-						((Rvp)z).uu(Rjk.Hr(((object)az as string[])[af]));
+						((Rvp)z).uu(Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(((object)az as string[])[af]));
 					}
 					af++;
 					L10: ;
@@ -5371,7 +5371,7 @@ namespace kwo170n
 			{
 				af = FLZ.B<string, string>((object)af as string, "\r\n", 'ȵ', 549);
 			}
-			af = FLZ.B<string, string>((string)(object)af, Rjk.HD(Rjk.r((byte[])al, "CERTIFICATE")), 'ò', 226);
+			af = FLZ.B<string, string>((string)(object)af, Asn1Codec.PemEncodingHelper.DecodeAsciiText(Rjk.r((byte[])al, "CERTIFICATE")), 'ò', 226);
 			ah++;
 			L1: ;
 			ba = ah < z.v();
@@ -5561,7 +5561,7 @@ namespace kwo170n
 				ff((string)ax);
 				this.T(I, (string)ax);
 			}
-			ay = this.f(Rjk.Hr((object)af as string), q, ab, (string)(object)ac);
+			ay = this.f(Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin((object)af as string), q, ab, (string)(object)ac);
 			ba = ay;
 			if (!ba)
 			{
@@ -6272,11 +6272,11 @@ namespace kwo170n
 					System.Collections.IDictionary af = new System.Collections.Hashtable();
 					ah.f.v = (object)af as System.Collections.Hashtable;
 					((object)q as RCL).ihw = true;
-					((object)q as RCL).K(Rjk.Hr("Root"));
+					((object)q as RCL).K(Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin("Root"));
 					((object)q as RCL).O(1);
 					((object)q as RCL).yo();
 					((RCL)(object)q).yt();
-					((RCL)(object)q).K(Rjk.Hr("Root"));
+					((RCL)(object)q).K(Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin("Root"));
 					((object)q as RCL).O(0);
 				}
 				z = new Rdj();

@@ -347,7 +347,7 @@ namespace kwo170n
 
         public string Ke()
 		{
-			object val = Rjk.HD(this.ReadField());
+			object val = Asn1Codec.PemEncodingHelper.DecodeAsciiText(this.ReadField());
 			return ((string)val);
 		}
 
@@ -399,7 +399,7 @@ namespace kwo170n
 			{
 				this.gri = c;
 			}
-			this.D(i, Rjk.Hr(c));
+			this.D(i, Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(c));
 		}
 
 		public void y(int i, int j)
@@ -423,7 +423,7 @@ namespace kwo170n
 			}
 			string val2 = (b < 16) ? "0" : "";
 			val2 = val2 + Rjk.HL(b);
-			this.uu(Rjk.Hr(val2));
+			this.uu(Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(val2));
 			this.uP(3);
 		}
 
@@ -498,7 +498,7 @@ namespace kwo170n
 			}
 			else
 			{
-				result = Rjk.HK(Rjk.HD(b));
+				result = Rjk.HK(Asn1Codec.PemEncodingHelper.DecodeAsciiText(b));
 			}
 			return result;
 		}

@@ -90,7 +90,7 @@ namespace kwo170n
           contentHeaders.Add(new RLj("Content-Type", "text/plain; charset=\"iso-8859-1\""));
           contentHeaders.Add(new RLj("Content-Transfer-Encoding", "8bit"));
         }
-        byte[] content = new RYa().m(Rjk.Hr(this.component.fu(contentHeaders))).m(Rdd.U).m(SmimeProcessor.ReadAll(input)).D();
+        byte[] content = new RYa().m(Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(this.component.fu(contentHeaders))).m(Rdd.U).m(SmimeProcessor.ReadAll(input)).D();
         byte[] encrypted = this.EncryptContent(content);
         // Runs after encryption but is given the plaintext entity, not the ciphertext.
         this.component.fz(content);
@@ -215,7 +215,7 @@ namespace kwo170n
           (message as RpB).QM(4);
           RYa buffer = new RYa();
           buffer.J((message as RpB).ux());
-          byte[] boundary = Rjk.Hr((message as RpB).uY());
+          byte[] boundary = Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin((message as RpB).uY());
           // The signed region starts just past the first boundary marker and its trailing CRLF,
           // and stops before the CRLF and "--" that precede the next marker, so the hash covers
           // exactly the first part's bytes.
@@ -225,7 +225,7 @@ namespace kwo170n
         }
         else
         {
-          signedContent = new RYa().m(Rjk.Hr((message as RpB).pL(0).i())).m(Rdd.U).m(SmimeProcessor.ReadAll(input)).D();
+          signedContent = new RYa().m(Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin((message as RpB).pL(0).i())).m(Rdd.U).m(SmimeProcessor.ReadAll(input)).D();
         }
         this.component.fz(signedContent);
         byte[] digest = null;
@@ -276,7 +276,7 @@ namespace kwo170n
             }
           }
         }
-        byte[] signature = ECk.Q(signedContent, digest, this.component.jha.AP(), this.component.jgf, Rjk.Hr(this.component.F), this.component.jge);
+        byte[] signature = ECk.Q(signedContent, digest, this.component.jha.AP(), this.component.jgf, Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(this.component.F), this.component.jge);
         bool writeDetached = this.component.jge;
         if (writeDetached)
         {
@@ -288,7 +288,7 @@ namespace kwo170n
           // The flag selects raw signature bytes or base64 text, matching the transfer encoding
           // set on the second part.
           result.m(this.component.jgc ? signature : Rjk.v(signature, 0, signature.Length));
-          result.m(Rjk.Hr("\r\n--" + (message as RpB).uY() + "--\r\n"));
+          result.m(Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin("\r\n--" + (message as RpB).uY() + "--\r\n"));
           output.jY(result.D());
           this.component.fE((message as RpB).ua());
         }
@@ -413,7 +413,7 @@ namespace kwo170n
           {
             // Rebuilds the exact signed bytes: part 0 headers, separator, then body, as they were
             // hashed at signing time.
-            byte[] signedContent = new RYa().J(Rjk.Hr((message as RpB).pL(0).i())).m(Rdd.U).m((message as RpB).pS(0)).D();
+            byte[] signedContent = new RYa().J(Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin((message as RpB).pL(0).i())).m(Rdd.U).m((message as RpB).pS(0)).D();
             length = signedContent.Length;
             byte[] signature = (message as RpB).pL(1).Z() as byte[];
             failed = !ECk.F(ref verifyParameters, flags, signature, signedContent, length, storeHandle);
@@ -461,12 +461,12 @@ namespace kwo170n
           {
             byte[] certificate = ((RSS)this.component.jgp.i(i)).S();
             RYa buffer = new RYa().J(certificate);
-            byte[] beginMarker = Rjk.Hr("-----BEGIN CERTIFICATE-----");
+            byte[] beginMarker = Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin("-----BEGIN CERTIFICATE-----");
             int beginIndex = buffer.Z(beginMarker);
             bool hasBegin = beginIndex != -1;
             if (hasBegin)
             {
-              byte[] endMarker = Rjk.Hr("-----END CERTIFICATE-----");
+              byte[] endMarker = Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin("-----END CERTIFICATE-----");
               int endIndex = buffer.Z(endMarker);
               bool hasEnd = endIndex != -1;
               if (hasEnd)
@@ -494,7 +494,7 @@ namespace kwo170n
             certificates[i] = IntPtr.Zero;
           }
         }
-        byte[] result = ECk.H(Rjk.Hr(this.component.jgs), content, certificates, this.component.b, provider);
+        byte[] result = ECk.H(Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(this.component.jgs), content, certificates, this.component.b, provider);
         return result;
       }
       private void DecryptEnvelope(byte[] data, Stream output)
@@ -611,7 +611,7 @@ namespace kwo170n
         bool hasHeaders = bodyStart >= 2;
         if (hasHeaders)
         {
-          this.component.fE(Rjk.HD(buffer.f(0, bodyStart - 2)));
+          this.component.fE(Asn1Codec.PemEncodingHelper.DecodeAsciiText(buffer.f(0, bodyStart - 2)));
         }
         byte[] body = buffer.Tc(bodyStart) as byte[];
         output.Write(body, 0, body.Length);

@@ -636,7 +636,7 @@ namespace kwo170n
 			if (value != null && value.Length > 0)
 			{
 				sb.Fz(RvB.J("<", name, ">", '\u022C', 538));
-				sb.Fz(Rjk.HD(Rjk.B(value, false)));
+				sb.Fz(Asn1Codec.PemEncodingHelper.DecodeAsciiText(Rjk.B(value, false)));
 				sb.Fz(RvB.J("</", name, ">", '\u0260', 598));
 			}
 		}
@@ -723,13 +723,13 @@ namespace kwo170n
 		// Decodes RE_ENCODED_DATA encoded data to binary ASN.1 .
 		protected internal static byte[] decodeASN1(byte[] base64)
 		{
-			RjS m = (RjS)REGEX_ENCODED_DATA.D(Rjk.HD(base64));
+			RjS m = (RjS)REGEX_ENCODED_DATA.D(Asn1Codec.PemEncodingHelper.DecodeAsciiText(base64));
 			if (!m.i())
 			{
 				return base64;
 			}
 
-			byte[] asn1Data = decodeASN1_NoNewLine(Rjk.Hr(m.r(GROUP_ENCODED_DATA)));
+			byte[] asn1Data = decodeASN1_NoNewLine(Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(m.r(GROUP_ENCODED_DATA)));
 			return asn1Data;
 		}
 
@@ -916,7 +916,7 @@ namespace kwo170n
 		{
 			byte[] salt = (byte[])EZd.yR(8);			
 			byte[] encrypted = writeEncryptedData(data, sPassword, salt);
-			String dekInfo = RvB.J("Proc-Type: 4,ENCRYPTED\r\nDEK-Info: DES-EDE3-CBC,", Rjk.HD(Rjk.y(8, salt, true)), "\r\n\r\n", '\u000B', 61);
+			String dekInfo = RvB.J("Proc-Type: 4,ENCRYPTED\r\nDEK-Info: DES-EDE3-CBC,", Asn1Codec.PemEncodingHelper.DecodeAsciiText(Rjk.y(8, salt, true)), "\r\n\r\n", '\u000B', 61);
 			byte[] encoded = (byte[])Rjk.C(encrypted, pemType, 5, 64, dekInfo);
 
 			return encoded;
@@ -2843,7 +2843,7 @@ namespace kwo170n
 			{
 				try
 				{
-					csCsrInfo = Rjk.HD(readPemData(csCsrInfo));
+					csCsrInfo = Asn1Codec.PemEncodingHelper.DecodeAsciiText(readPemData(csCsrInfo));
 				}
 				catch (Exception e)
 				{
@@ -2888,7 +2888,7 @@ namespace kwo170n
 			}
 			else
 			{
-				data1 = Rjk.Hr(csCsrInfo);
+				data1 = Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(csCsrInfo);
 			}
 
 			RMw ci = new RMw();
@@ -2918,7 +2918,7 @@ namespace kwo170n
 			{
 				throw new RjR(0, RvB.J("Failed to verify CSR signature.(error: ", RjR.P(e), ")", '\u031E', 808));
 			}
-			RSS subject = new RSS(Rjk.Hr(convSubjPKInfo(ci.F.E)));
+			RSS subject = new RSS(Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(convSubjPKInfo(ci.F.E)));
 
 			subject.K().aG(true);
 
@@ -3159,7 +3159,7 @@ namespace kwo170n
 
 			if (FRH.f(key, "RSA", 1023, '\u03A0'))
 			{
-				keyData = Rjk.BT(Rjk.Hr(key), "RSA PRIVATE KEY");
+				keyData = Rjk.BT(Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(key), "RSA PRIVATE KEY");
 				RSp privateKeySequence = new RSp(keyData, "");
 				RSAParameters key1 = default(RSAParameters);
 				key1.Exponent = ((RSH)privateKeySequence).t == null ? null : ((RSH)privateKeySequence).t.ys();
@@ -3176,13 +3176,13 @@ namespace kwo170n
 				}
 				else 
 				{
-					byte[] blob = writeEncrypted(Rjk.BT(Rjk.Hr(convKeyBlobToPKCS1(key1)), "RSA PRIVATE KEY"), "RSA PRIVATE KEY", sPassword);
-					Ret = Rjk.HD(blob);
+					byte[] blob = writeEncrypted(Rjk.BT(Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(convKeyBlobToPKCS1(key1)), "RSA PRIVATE KEY"), "RSA PRIVATE KEY", sPassword);
+					Ret = Asn1Codec.PemEncodingHelper.DecodeAsciiText(blob);
 				}
 			}
 			else
 			{
-				keyData = Rjk.BT(Rjk.Hr(key), "DSA PRIVATE KEY");
+				keyData = Rjk.BT(Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(key), "DSA PRIVATE KEY");
 
 				MIROREL privateKeySequence2 = new MIROREL(keyData, "");
 				DSAParameters key2 = default(DSAParameters);
@@ -3198,8 +3198,8 @@ namespace kwo170n
 				}
 				else
 				{
-					byte[] blob = writeEncrypted(Rjk.BT(Rjk.Hr(convKeyBlobToPKCS1(key2)), "DSA PRIVATE KEY"), "DSA PRIVATE KEY", sPassword);
-					Ret = Rjk.HD(blob);
+					byte[] blob = writeEncrypted(Rjk.BT(Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(convKeyBlobToPKCS1(key2)), "DSA PRIVATE KEY"), "DSA PRIVATE KEY", sPassword);
+					Ret = Asn1Codec.PemEncodingHelper.DecodeAsciiText(blob);
 				}
 			}
 			return Ret;
@@ -3210,22 +3210,22 @@ namespace kwo170n
 			byte[] key1 = null;
 			if (FRH.f(key, "RSA", 63, '`'))
 			{
-				key1 = Rjk.BT(Rjk.Hr(key), "RSA PRIVATE KEY");
+				key1 = Rjk.BT(Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(key), "RSA PRIVATE KEY");
 			}
 			else
 			{
-				key1 = Rjk.BT(Rjk.Hr(key), "DSA PRIVATE KEY");
+				key1 = Rjk.BT(Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(key), "DSA PRIVATE KEY");
 			}
 
 			String blob;
 			if (Rjk.ca(sPassword))
 			{
-				blob = Rjk.HD(Rjk.r(key1, "PRIVATE KEY"));
+				blob = Asn1Codec.PemEncodingHelper.DecodeAsciiText(Rjk.r(key1, "PRIVATE KEY"));
 			}
 			else
 			{
 				byte[] encrypted = encryptPkcs8Key(sPassword, key1);
-				blob = Rjk.HD(Rjk.r(encrypted, "ENCRYPTED PRIVATE KEY"));
+				blob = Asn1Codec.PemEncodingHelper.DecodeAsciiText(Rjk.r(encrypted, "ENCRYPTED PRIVATE KEY"));
 			}
 			return blob;
 		}
