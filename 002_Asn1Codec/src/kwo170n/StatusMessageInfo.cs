@@ -108,5 +108,13 @@ namespace kwo170n
 		private string _MessageCode;
 
 		private EdY.adl _Message;
+
+		private int R;
+
+		private int cpo;
+
+		private string j;
+
+		private string F;
 	}
 }
