@@ -676,6 +676,42 @@ namespace kwo170n
 			return this.Lookup(key);
 		}
 
+		// The short names the callers use for the getters above.
+		public string Q(ESS key)
+		{
+			return GetString(key);
+		}
+
+		public string L(ESS key, string defaultValue)
+		{
+			return GetString(key, defaultValue);
+		}
+
+		public string[] J(ESS key)
+		{
+			return GetStrings(key);
+		}
+
+		public string[] i(ESS key, string[] defaultValue)
+		{
+			return GetStrings(key, defaultValue);
+		}
+
+		public bool i(ESS key)
+		{
+			return GetBool(key);
+		}
+
+		public bool f(ESS key, bool defaultValue)
+		{
+			return GetBool(key, defaultValue);
+		}
+
+		public int v(ESS key)
+		{
+			return GetInt(key);
+		}
+
 		public ESg ToIndexInfo()
 		{
 			return new ESg(this);
