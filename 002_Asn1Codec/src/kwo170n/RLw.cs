@@ -65,7 +65,7 @@ namespace kwo170n
 				// copied as they are.
 				if (b == '%')
 				{
-					b = Rpi.u(bytes, position);
+					b = Asn1Codec.TextCodec2.ParseHexByte(bytes, position);
 					position += 2;
 				}
 				buffer.a(b);

@@ -272,7 +272,7 @@ namespace kwo170n
 							}
 							else
 							{
-								current = Rpi.u(this.state.cpp, this.position);
+								current = Asn1Codec.TextCodec2.ParseHexByte(this.state.cpp, this.position);
 								this.position += 2;
 							}
 						}
