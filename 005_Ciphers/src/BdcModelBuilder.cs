@@ -9,7 +9,7 @@ internal sealed class BdcModelBuilder : IFeedHandler, IMetadataHandler {
   private TextBuilder output;
   private KeyValueMap<string,string> settings;
   private ArgumentTable keyColumns;
-  private MelmeTro.FeedOps.Diff.Record.CachedEntry entry;
+  private CachedEntry entry;
   
   public void OnRequestStarted(FeedContext context) {
   }
@@ -532,7 +532,7 @@ internal sealed class BdcModelBuilder : IFeedHandler, IMetadataHandler {
   }
   
   public BdcModelBuilder() {
-    entry = new MelmeTro.FeedOps.Diff.Record.CachedEntry();
+    entry = new CachedEntry();
     annotations = null;
     output = new TextBuilder();
     settings = new KeyValueMap<string,string>();
@@ -562,6 +562,12 @@ internal sealed class BdcModelBuilder : IFeedHandler, IMetadataHandler {
   void IFeedHandler.CompleteWriting(FeedContext context)
   {
     BuildSchema(context);
+  }
+  
+  /// <summary>The entity the model is built for: its name and the operation that reads it.</summary>
+  private sealed class CachedEntry {
+    internal string Key;
+    internal OperationInfo Lookup;
   }
 }
 }

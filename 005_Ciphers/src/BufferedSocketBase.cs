@@ -50,13 +50,13 @@ namespace Ciphers {
         protected bool sinkClosing;
         protected IElement sink;
         protected byte[] sinkBuffer;
-        private MirorelCallKeyword.CallState callState;
+        private CallState callState;
         internal int iterations;
         internal int callbackTag;
         internal System.AsyncCallback readCallback;
 
         public BufferedSocketBase(ScriptSession session, System.Net.Sockets.Socket pending, object lockObject) : base(lockObject) {
-            callState = new MirorelCallKeyword.CallState();
+            callState = new CallState();
             host = null;
             socket = null;
             pendingSocket = null;
@@ -999,6 +999,16 @@ namespace Ciphers {
 
         public void SetHasData(bool value) {
             hasData = value;
+        }
+
+        /// <summary>The flags U and Y, the connect mode O (0 blocking), the rate limit j and its window start t, and cqz (a closing detach ends the stream).</summary>
+        private sealed class CallState {
+            internal bool u;
+            internal bool Y;
+            internal int O;
+            internal long j;
+            internal long t;
+            internal bool cqz;
         }
 
         internal sealed class ReadState {

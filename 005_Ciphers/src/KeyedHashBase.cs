@@ -15,7 +15,7 @@ namespace Ciphers
         private bool hashing;
         private string hashName;
         private byte[] innerKey;
-        private MelmeTro.FileOps.ListDir.HashState state;
+        private HashState state;
         public static System.Security.Cryptography.HashAlgorithm CreateDefault()
         {
             return CreateNamed("HMAC");
@@ -277,6 +277,16 @@ namespace Ciphers
             ArrayUtil.m(CryptoBridge.GetHashValue(state.secondaryHash), 0, HashValue, 0, HashSizeValue / 8);
 
             return HashValue;
+        }
+
+        /// <summary>The inner and outer digests, the block being filled (keyBytes, bufferLength) and the outer pad (hashBuffer).</summary>
+        private struct HashState
+        {
+            internal System.Security.Cryptography.HashAlgorithm primaryHash;
+            internal System.Security.Cryptography.HashAlgorithm secondaryHash;
+            internal byte[] keyBytes;
+            internal byte[] hashBuffer;
+            internal int bufferLength;
         }
     }
 }

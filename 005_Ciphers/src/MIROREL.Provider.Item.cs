@@ -1,17 +1,16 @@
 using System;
 using System.Collections;
 using MelmeTro;
-using MelmeTro.FeedOps.Diff;
 using MelmeTro.FeedOps;
 
 namespace Ciphers
 {
     internal sealed class ItemAttributes
     {
-        private Record.MatchState _Items;
+        private MatchState _Items;
         public ItemAttributes(bool caseSens)
         {
-            this._Items = new Record.MatchState();
+            this._Items = new MatchState();
             Hashtable itemTable = new ArgumentTable();
             this._Items.Items = (ArgumentTable) itemTable;
             ObjectList namesList = null;
@@ -412,6 +411,14 @@ namespace Ciphers
                 str.AppendString(" \r\n");
             }
             return (String) MIRORELItemSorter.ConvertToString<object>(str, 331, 340);
+        }
+
+        /// <summary>The item's attributes (name to value list), their names in order and whether names are case-sensitive.</summary>
+        private sealed class MatchState
+        {
+            internal ArgumentTable Items;
+            internal ObjectList Names;
+            internal bool Done;
         }
     }
 }
