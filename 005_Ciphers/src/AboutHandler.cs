@@ -33,7 +33,7 @@ namespace Ciphers {
     /// Returns a fresh handler over the same request context; only the path filter differs, so
     /// derived views never share state with this one.
     /// </summary>
-    public override AnnotationSource Derive(string filter, bool flag) {
+    public override AnnotationSource CloneWithValues(string filter, bool flag) {
       AnnotationSource result;
       AboutHandler handler = new AboutHandler(this.Request);
 
@@ -43,7 +43,7 @@ namespace Ciphers {
       return result;
     }
 
-    public override string GetAttr(string name, bool flag) {
+    public override string ResolveValue(string name, bool flag) {
       string value;
 
       if(ByteConverter.EqualsIgnoreCase(name, "nodeid")) {
@@ -100,7 +100,7 @@ namespace Ciphers {
     /// The pattern is normalised but not applied: the full allowed-name list is always returned,
     /// and it is the shared instance field, not a copy.
     /// </summary>
-    public override ObjectList GetAttrNames(string pattern, bool flag) {
+    public override ObjectList FindMatching(string pattern, bool flag) {
       ObjectList names;
 
       if(pattern == null) {
@@ -115,7 +115,7 @@ namespace Ciphers {
     /// <summary>
     /// Setting is ignored without error, so every attribute here is read-only.
     /// </summary>
-    public override void SetAttrValue(string name, string value) {
+    public override void AppendValue(string name, string value) {
     }
   }
 }

@@ -173,7 +173,7 @@ namespace Ciphers
 		/// </summary>
 		/// <param name="Src">Items to copy from.</param>
 		/// <param name="copyChildren">Decides copying children or not.</param>
-		public void CopyFrom(AnnotationSource Src, bool copyChildren)
+		public virtual void CopyFrom(AnnotationSource Src, bool copyChildren)
 		{
 			this.Name = Src.Name;
 			if (Src.IsVector())

@@ -22,14 +22,14 @@ namespace Ciphers {
     }
 
     // Creates a copy limited to the given pattern.
-    public override AnnotationSource CreateScoped(string pattern, bool flag) {
+    public override AnnotationSource CloneWithValues(string pattern, bool flag) {
       SessionProvider scoped = new SessionProvider();
       scoped.Pattern = pattern;
       return scoped as AnnotationSource;
     }
 
     // Get the matching session property value based on the name.
-    public override string GetAttr(string name, bool flag) {
+    public override string ResolveValue(string name, bool flag) {
       if (this.host != null && this.host.GetSession() != null) {
         return this.host.GetSession().GetValue(CsvWriter.TransformValue<string>(name, 813, 823)) as string;
       }
@@ -39,7 +39,7 @@ namespace Ciphers {
     }
 
     // Get all the matching session properties.
-    public override ObjectList GetAttrNames(string pattern, bool flag) {
+    public override ObjectList FindMatching(string pattern, bool flag) {
       if (pattern == null) pattern = "*";
 
       ObjectList sess = new ObjectList();
@@ -56,7 +56,7 @@ namespace Ciphers {
     }
 
     // Populate the matching parameter object.
-    public override void SetAttrValue(string name, string value) {
+    public override void AppendValue(string name, string value) {
       if (this.host != null && this.host.GetSession() != null) {
         this.host.GetSession().SetValue(CsvWriter.TransformValue<string>(name, 753, 747), value);
       } else {
@@ -92,16 +92,16 @@ namespace Ciphers {
     }
 
     // Creates a copy limited to the given pattern.
-    public override AnnotationSource CreateScoped(string pattern, bool flag) {
+    public override AnnotationSource CloneWithValues(string pattern, bool flag) {
       ProfileProvider scoped = new ProfileProvider(Target);
       scoped.Pattern = pattern;
       return (AnnotationSource) scoped;
     }
 
     // Get the matching profile property value.
-    public override string GetAttr(string name, bool flag) {
+    public override string ResolveValue(string name, bool flag) {
       AnnotationSource cmd = Target.NewItem();
-      cmd.SetAttrValue("action", "get");
+      cmd.AppendValue("action", "get");
       AnnotationSource input = Target.NewItem();
       AnnotationSource output = Target.NewItem();
       // Pass this instance along as the handler.
@@ -112,15 +112,15 @@ namespace Ciphers {
     }
 
     // Replace the profile property with the value.
-    public override void SetAttrValue(string name, string value) {
+    public override void AppendValue(string name, string value) {
       AnnotationSource cmd = Target.NewItem();
       // A null value deletes the entry; any other value, including an empty string, updates it.
       if (value == null) {
-        cmd.SetAttrValue("action", "delete");
-        cmd.SetAttrValue(MelmeTro.BeldeVio.ListFeeds.ConcatStrings<string, string>("profile:", name, 482, 409), "");
+        cmd.AppendValue("action", "delete");
+        cmd.AppendValue(MelmeTro.BeldeVio.ListFeeds.ConcatStrings<string, string>("profile:", name, 482, 409), "");
       } else {
-        cmd.SetAttrValue("action", "update");
-        cmd.SetAttrValue(MelmeTro.BeldeVio.ListFeeds.ConcatStrings<string, string>("profile:", name, 9, 114), value);
+        cmd.AppendValue("action", "update");
+        cmd.AppendValue(MelmeTro.BeldeVio.ListFeeds.ConcatStrings<string, string>("profile:", name, 9, 114), value);
       }
       AnnotationSource input = Target.NewItem();
       AnnotationSource output = Target.NewItem();
@@ -129,7 +129,7 @@ namespace Ciphers {
     }
 
     // Get all the matching profile properties.
-    public override ObjectList GetAttrNames(string pattern, bool flag) {
+    public override ObjectList FindMatching(string pattern, bool flag) {
       ObjectList profile = new ObjectList();
 
       if (pattern == null) pattern = "*";
@@ -141,7 +141,7 @@ namespace Ciphers {
       // list is empty.
       try {
         AnnotationSource configCmd = Target.NewItem();
-        configCmd.SetAttrValue("action", "get");
+        configCmd.AppendValue("action", "get");
         AnnotationSource input = Target.NewItem();
         AnnotationSource output = Target.NewItem();
         // Pass this instance along as the handler.
@@ -201,13 +201,13 @@ namespace Ciphers {
     }
 
     // Log configuration has only one instance.
-    public override AnnotationSource CreateScoped(string pattern, bool flag) {
+    public override AnnotationSource CloneWithValues(string pattern, bool flag) {
       LogProvider self = this;
       return (AnnotationSource) self;
     }
 
     // Get the matching log property value based on the name.
-    public override string GetAttr(string name, bool flag) {
+    public override string ResolveValue(string name, bool flag) {
       object message;
       if (ObjectStack.AreStringsEqual<string, string>(CsvWriter.TransformValue<string>(name, 250, 224), "info", 468, 426)) {
         message = this.infoMessage;
@@ -222,7 +222,7 @@ namespace Ciphers {
     }
 
     // Populate the matching parameter object.
-    public override void SetAttrValue(string name, string value) {
+    public override void AppendValue(string name, string value) {
       // The logger is fetched lazily from the host on the first set.
       if (logWriter == null) {
         logWriter = host.Runtime;
@@ -245,7 +245,7 @@ namespace Ciphers {
     }
 
     // Return all the log properties.
-    public override ObjectList GetAttrNames(string pattern, bool flag) {
+    public override ObjectList FindMatching(string pattern, bool flag) {
       ObjectList log = new ObjectList();
       FinallyElement.AppendItem<object, ArrayList>(log, "error", 583, 'Ȃ');
       FinallyElement.AppendItem<object, ArrayList>(log, "info", 239, 'ª');
@@ -270,14 +270,14 @@ namespace Ciphers {
     }
 
     // Creates a copy limited to the given pattern.
-    public override AnnotationSource CreateScoped(string pattern, bool flag) {
+    public override AnnotationSource CloneWithValues(string pattern, bool flag) {
       CacheProvider scoped = new CacheProvider(HostScope.Context);
       scoped.Pattern = pattern;
       return (AnnotationSource) scoped;
     }
 
     // Get the matching MIROREL property value based on the name.
-    public override string GetAttr(string name, bool flag) {
+    public override string ResolveValue(string name, bool flag) {
       string result = null;
       // Returns the host's authenticated user when it is non-empty, otherwise DefaultUser.
       if (ByteConverter.EqualsIgnoreCase(name, "authuser")) {
@@ -327,7 +327,7 @@ namespace Ciphers {
     }
 
     // Populate the matching parameter object.
-    public override void SetAttrValue(string name, string value) {
+    public override void AppendValue(string name, string value) {
       if (ByteConverter.EqualsIgnoreCase(name, "templateCacheFile")) {
         if (HostScope.Context.BaseStream is ProtectedCacheStream) {
           ProtectedCacheStream stream = (ProtectedCacheStream) HostScope.Context.BaseStream;
@@ -358,7 +358,7 @@ namespace Ciphers {
     }
 
     // Get all the MIROREL properties.
-    public override ObjectList GetAttrNames(string pattern, bool flag) {
+    public override ObjectList FindMatching(string pattern, bool flag) {
       ObjectList mirorel = new ObjectList();
       // authuser can be read but is not listed here.
       string [] names = {"script", "templateCacheFile", "templateCacheKey"};
@@ -388,7 +388,7 @@ namespace Ciphers {
     public const string ContextKey = "_context";
     public string Filter = "*";
 
-    public override void SetAttrValue(string name, string value) {
+    public override void AppendValue(string name, string value) {
       // Names must start with "settings:". Anything else is rejected before the prefix is
       // stripped.
       if (CatchKeyword.CompareText<string, string>(name, "settings:", 507, 463) == -1) {
@@ -411,14 +411,14 @@ namespace Ciphers {
     }
 
     // Creates a copy limited to the given pattern.
-    public override AnnotationSource CreateScoped(string pattern, bool flag) {
+    public override AnnotationSource CloneWithValues(string pattern, bool flag) {
       ContextProvider scoped = new ContextProvider(this.Cache);
       scoped.Filter = pattern;
       return (AnnotationSource) scoped;
     }
 
     // Get the matching context property value based on the name.
-    public override string GetAttr(string name, bool flag) {
+    public override string ResolveValue(string name, bool flag) {
       // Reading the provider's own key yields the marker "CONTEXT" instead of an item lookup.
       if (ObjectStack.AreStringsEqual<string, string>(name, ContextKey, 846, 816)) {
         return "CONTEXT";
@@ -457,7 +457,7 @@ namespace Ciphers {
     }
 
     // Get all the matching context properties.
-    public override ObjectList GetAttrNames(string pattern, bool flag) {
+    public override ObjectList FindMatching(string pattern, bool flag) {
       if (pattern == null) pattern = "*";
 
       ObjectList context = new ObjectList();

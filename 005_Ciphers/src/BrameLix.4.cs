@@ -21,7 +21,7 @@ internal sealed class RssResponseWriter : IFeedHandler, IMetadataHandler
 
         TextBuilder writer;
 
-        MelmeTro.FileOps.Move.MoveState err;
+        MoveState err;
 
         XmlNamespaceDeclaration ns;
         ArgumentTable nsco;
@@ -265,7 +265,7 @@ internal sealed class RssResponseWriter : IFeedHandler, IMetadataHandler
         }
 
         public RssResponseWriter(){
-            err = new MelmeTro.FileOps.Move.MoveState();
+            err = new MoveState();
             header_written = false;
             Channel = (AnnotationSource)null;
             OutputStream = null;
@@ -293,6 +293,12 @@ internal sealed class RssResponseWriter : IFeedHandler, IMetadataHandler
         {
             EndChannel(context);
         }
+
+    /// <summary>The operation whose info the response writes.</summary>
+    private struct MoveState
+    {
+        internal OperationInfo Service;
+    }
     }
 internal sealed class MirorelSelectWriter : Directive, ICallNode
     {

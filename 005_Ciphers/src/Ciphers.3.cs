@@ -83,7 +83,7 @@ namespace Ciphers
 	}
 	internal sealed class UserAuthAsyncResult : AsyncOperationResult
 	{
-		private MelmeTro.BeldeVio.AuthenticateUser.ErrorHolder f;
+		private ErrorHolder f;
 
 		internal static char[] DelimiterChars;
 
@@ -94,7 +94,7 @@ namespace Ciphers
 		public UserAuthAsyncResult(object g, AsyncCallback i)
 			: base(g, i)
 		{
-			f = new MelmeTro.BeldeVio.AuthenticateUser.ErrorHolder();
+			f = new ErrorHolder();
 			result = null;
 		}
 

@@ -26,7 +26,7 @@ namespace Ciphers {
     private const string Underscores = "___";
     private IServiceHost host;
 
-    public override AnnotationSource Derive(string filter, bool flag) {
+    public override AnnotationSource CloneWithValues(string filter, bool flag) {
       CookieHandler handler = new CookieHandler(this.Item);
 
       handler.CookieNameFilter = filter;
@@ -35,7 +35,7 @@ namespace Ciphers {
       return result;
     }
 
-    public override string GetAttr(string name, bool flag) {
+    public override string ResolveValue(string name, bool flag) {
       string cookieName = "";
       string key = name;
       string value = "";
@@ -68,7 +68,7 @@ namespace Ciphers {
       return value;
     }
 
-    public override ObjectList GetAttrNames(string pattern, bool flag) {
+    public override ObjectList FindMatching(string pattern, bool flag) {
       ObjectList names;
 
       if(pattern == null) {
@@ -113,7 +113,7 @@ namespace Ciphers {
     /// Writes go to the response cookies: an existing response cookie is updated in place,
     /// otherwise a new one is created and added.
     /// </summary>
-    public override void SetAttrValue(string name, string value) {
+    public override void AppendValue(string name, string value) {
       string cookieName = "";
       string key = name;
       HttpContext context = ContentWrapper.GetCurrentContext(916, 'Ϧ') as HttpContext;

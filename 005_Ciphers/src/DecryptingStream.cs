@@ -7,9 +7,9 @@ sealed class DecryptingStream : StreamWrapper {
 private StreamWrapper source;
 private int bufferIndex;
 private byte[] plainBuffer;
-private MelmeTro.FeedOps.HttpProxySettings.CryptoState state;
+private CryptoState state;
 public DecryptingStream(StreamWrapper input, byte[] password, long length) {
-    state = new MelmeTro.FeedOps.HttpProxySettings.CryptoState();
+    state = new CryptoState();
     Cipher = null;
     state.transform = null;
     Position = 0L;
@@ -176,5 +176,11 @@ bool FillBuffer() {
     }
     return true;
 }
+
+  /// <summary>The decrypting transform and how many encrypted bytes were read.</summary>
+  private sealed class CryptoState {
+    internal ICryptoTransform transform;
+    internal int offset;
+  }
 }
 }

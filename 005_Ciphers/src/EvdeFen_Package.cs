@@ -1,6 +1,5 @@
 namespace Ciphers {
     using MelmeTro;
-    using MelmeTro.DataOps;
     using MelmeTro.FeedOps;
 
     using System;

@@ -11,11 +11,11 @@ namespace Ciphers
 
     private string basePath;
 
-    private MelmeTro.FeedOps.Common.CommonScratch inner;
+    private CommonScratch inner;
 
     public ExternalFeed(string path, string basePath)
     {
-      this.inner = new MelmeTro.FeedOps.Common.CommonScratch();
+      this.inner = new CommonScratch();
       this.inner.Data = null;
       this.path = path;
       this.basePath = basePath;
@@ -90,6 +90,13 @@ namespace Ciphers
     void CompiledScript.Execute(FeedContext context)
     {
       Initialize(context);
+    }
+
+    /// <summary>The name of the compiled script the feed runs and the script once found.</summary>
+    private sealed class CommonScratch
+    {
+      internal string FeedName;
+      internal CompiledScript Data;
     }
   }
 }

@@ -2,7 +2,6 @@ using System.IO;
 using MelmeTro;
 
 using MelmeTro.FeedOps;
-using MelmeTro.AppOps.Compile;
 
 namespace Ciphers {
 	/// <summary>

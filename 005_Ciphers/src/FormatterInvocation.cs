@@ -1,7 +1,6 @@
 using System;
 
 using MelmeTro;
-using MelmeTro.FileOps.Read;
 
 namespace Ciphers {
 	/// <summary>

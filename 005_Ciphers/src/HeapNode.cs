@@ -97,7 +97,7 @@ namespace Ciphers {
             return handle;
         }
         public void Attach(HeapHandle handle, int size) {
-            object node = HeapHandle.F(handle);
+            object node = HeapHandle.ToBlockHeader(handle);
             InsertAfter((HeapNodeView)node);
             (node as HeapNodeView).WriteValue(4294967295L);
             (node as HeapNodeView).M(size);

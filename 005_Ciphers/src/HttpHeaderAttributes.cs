@@ -25,14 +25,14 @@ namespace Ciphers
 		/// The copy shares the same context, so writes through it still update the output content
 		/// type.
 		/// </summary>
-		public override AnnotationSource WithNameFilter(string e, bool k)
+		public override AnnotationSource CloneWithValues(string e, bool k)
 		{
 			HttpHeaderAttributes filtered = new HttpHeaderAttributes(this.context);
 			filtered.NameFilter = e;
 			return filtered;
 		}
 
-		public override string GetAttr(string e, bool k)
+		public override string ResolveValue(string e, bool k)
 		{
 			if (this.Source != null)
 			{
@@ -45,7 +45,7 @@ namespace Ciphers
 		/// A name must match both the requested pattern, defaulting to "*", and this instance's
 		/// NameFilter.
 		/// </summary>
-		public override ObjectList GetAttrNames(string e, bool k)
+		public override ObjectList FindMatching(string e, bool k)
 		{
 			if (e == null)
 			{
@@ -66,7 +66,7 @@ namespace Ciphers
 			return objectList as ObjectList;
 		}
 
-		public override void SetAttrValue(string e, string k)
+		public override void AppendValue(string e, string k)
 		{
 			// A content-type header also sets the output content type, even when Source is null.
 			if (ObjectStack.AreStringsEqual<string, string>(CsvWriter.TransformValue<string>(e, 365, 375), "content-type", 340, 298))

@@ -10,7 +10,7 @@ namespace Ciphers
 	{
 		private int count;
 
-		private MirorelEnumKeyword.RangeState state;
+		private RangeState state;
 
 		public void Reset()
 		{
@@ -54,12 +54,19 @@ namespace Ciphers
 
 		public IntStack()
 		{
-			this.state = new MirorelEnumKeyword.RangeState();
+			this.state = new RangeState();
 			int[] m = new int[16];
 			this.state.Positions = m;
 			int i = 16;
 			this.state.Index = i;
 			this.count = 0;
+		}
+
+		/// <summary>The stack's values and their capacity.</summary>
+		private sealed class RangeState
+		{
+			internal int[] Positions;
+			internal int Index;
 		}
 	}
 }

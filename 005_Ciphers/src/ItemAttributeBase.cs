@@ -22,33 +22,33 @@ internal FeedContext Info;
 /// Returns 1 when GetAttr yields a value and 0 when it yields null; any exception from GetAttr
 /// propagates.
 /// </summary>
-public override int HasAttr(string e, bool k){
+public override int CountValuesFor(string e, bool k){
 	int n = 1;
-	if (GetAttr(e, k) == null)
+	if (ResolveValue(e, k) == null)
 	{
 		n = 0;
 	}
 	return n;
 }
-public override ObjectList GetAttrNames(string e, bool k){
+public override ObjectList FindMatching(string e, bool k){
 	return new ObjectList();
 }
-public override void ReserveAttr(string e, string k){
+public override void PutAttribute(string e, string k){
 }
-public override void FlushAttr(string e, string k){
+public override void ClearAttribute(string e, string k){
 }
-public override ArgumentTable NewAttrTable(){
+public override ArgumentTable GetAttributes(){
 	return new ArgumentTable();
 }
 public string DynamicTempName = "_dyntemp";
 /// <summary>
 /// Only index 1 is accepted, since each attribute holds a single value; any other index throws.
 /// </summary>
-public override string GetAttrAtIndex(string e, bool k, int n){
+public override string ResolveValueAt(string e, bool k, int n){
 	object o;
 	if (n == 1)
 	{
-		o = GetAttr(e, k);
+		o = ResolveValue(e, k);
 	}
 	else
 	{
@@ -59,22 +59,22 @@ public override string GetAttrAtIndex(string e, bool k, int n){
 public override void CopyFrom(AnnotationSource e, bool k){
 	throw new MIRORELException("mirorel:item", ListFeeds.ConcatStrings<string, string>("CopyFrom operation is not supported by ", this.DynamicTempName, 813, 854));
 }
-public override string GetAttr(string e, bool k){
+public override string ResolveValue(string e, bool k){
 	throw new MIRORELException("mirorel:item", ListFeeds.ConcatStrings<string, string>("getAttr operation is not supported by ", this.DynamicTempName, 828, 839));
 }
-public override void SetAttrValue(string e, string k){
+public override void AppendValue(string e, string k){
 	throw new MIRORELException("mirorel:item", ListFeeds.ConcatStrings<string, string>("setAttr operation is not supported by ", this.DynamicTempName, 14, 117));
 }
 /// <summary>
 /// Returns a one-element list holding the value, or null when GetAttr throws or the value is not a
 /// string.
 /// </summary>
-public override ObjectList GetAttrList(string e, bool k){
+public override ObjectList ResolveValues(string e, bool k){
 	ArrayList arrayList = new ObjectList();
 	object value = null;
 	try
 	{
-		value = GetAttr(e, k);
+		value = ResolveValue(e, k);
 	}
 	catch (Exception)
 	{
@@ -93,12 +93,12 @@ public override ObjectList GetAttrList(string e, bool k){
 /// Only the first element is written; a null or empty list writes nothing, and errors are
 /// swallowed.
 /// </summary>
-public override void SetAttrList(string e, ObjectList k){
+public override void SetAttribute(string e, ObjectList k){
 	if (k != null && k.GetCount() > 0)
 	{
 		try
 		{
-			SetAttrValue(e, (string)k.ItemAt(0));
+			AppendValue(e, (string)k.ItemAt(0));
 		}
 		catch (Exception)
 		{
@@ -108,25 +108,25 @@ public override void SetAttrList(string e, ObjectList k){
 /// <summary>
 /// Unlike SetAttrValue, failures here are silently ignored.
 /// </summary>
-public override void SetAttr(string e, string k){
+public override void SetAttribute(string e, string k){
 	try
 	{
-		SetAttrValue(e, k);
+		AppendValue(e, k);
 	}
 	catch (Exception)
 	{
 	}
 }
-public override void AppendAttr(string e, string k){
+public override void ReplaceAttribute(string e, string k){
 	throw new MIRORELException("mirorel:item", ListFeeds.ConcatStrings<string, string>("AppendAttr operation is not supported by ", this.DynamicTempName, 127, 4));
 }
 /// <summary>
 /// Reports whether SetAttrValue completed without throwing.
 /// </summary>
-public override bool TrySetAttr(string e, string k){
+public override bool TryAddAttribute(string e, string k){
 	try
 	{
-		SetAttrValue(e, k);
+		AppendValue(e, k);
 		return true;
 	}
 	catch (Exception)
@@ -137,11 +137,11 @@ public override bool TrySetAttr(string e, string k){
 /// <summary>
 /// Always returns null, regardless of the name.
 /// </summary>
-public override string GetAttrOrNull(string e){
+public override string GetAttribute(string e){
 	string value = null;
 	return value;
 }
-public override void ClearAttr(string e){
+public override void RemoveAttribute(string e){
 	throw new MIRORELException("mirorel:item", ListFeeds.ConcatStrings<string, string>("ClearAttr operation is not supported by ", this.DynamicTempName, 342, 301));
 }
     }

@@ -1408,7 +1408,7 @@ namespace Ciphers
 		{
 			if (jsonSink != null)
 			{
-				jsonSink.fk(value);
+				jsonSink.AppendText(value);
 			}
 		}
 
@@ -1416,7 +1416,7 @@ namespace Ciphers
 		{
 			if (jsonSink != null)
 			{
-				jsonSink.fo(value);
+				jsonSink.EndValue(value);
 			}
 		}
 
@@ -1424,7 +1424,7 @@ namespace Ciphers
 		{
 			if (jsonSink != null)
 			{
-				jsonSink.i(code, message);
+				jsonSink.SetError(code, message);
 			}
 		}
 
@@ -1432,7 +1432,7 @@ namespace Ciphers
 		{
 			if (jsonSink != null)
 			{
-				jsonSink.fi(value);
+				jsonSink.OnEndTag(value);
 			}
 		}
 
@@ -1440,7 +1440,7 @@ namespace Ciphers
 		{
 			if (jsonSink != null)
 			{
-				jsonSink.fv(value);
+				jsonSink.OnStartTag(value);
 			}
 		}
 	}

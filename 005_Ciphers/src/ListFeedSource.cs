@@ -6,18 +6,18 @@ namespace Ciphers
   /// </summary>
   internal sealed class ListFeedSource : FeedSource
   {
-    private MelmeTro.BeldeVio.ListFeeds.ScanState scan;
+    private ScanState scan;
 
     public ListFeedSource(FeedContext owner, string path, string basePath) : base(owner, path, basePath)
     {
-      this.scan = new MelmeTro.BeldeVio.ListFeeds.ScanState();
+      this.scan = new ScanState();
       this.scan.Position = 0;
       this.scan.Owner = null;
     }
 
     public ListFeedSource(FeedContext owner, string path) : base(owner, path)
     {
-      this.scan = new MelmeTro.BeldeVio.ListFeeds.ScanState();
+      this.scan = new ScanState();
       this.scan.Position = 0;
       this.scan.Owner = null;
     }
@@ -76,6 +76,13 @@ namespace Ciphers
           FinallyElement.AppendItem<object, System.Collections.ArrayList>(this.messages, AnnotationSource.Capture(item, false), 110, '+');
         }
       }
+    }
+
+    /// <summary>How many items were listed and the handler that takes each one.</summary>
+    private sealed class ScanState
+    {
+      internal int Position;
+      internal IMetadataHandler Owner;
     }
   }
 }

@@ -16,9 +16,6 @@ inputCount=memorySize;
 internal sealed class DataBuffer{
 internal uint[] Table;
 }
-internal sealed class RandomSource{
-internal RNGCryptoServiceProvider Rng;
-}
 /// <summary>
 /// Header is 16 bits. The low 4 bits hold order - 1 and the next 8 bits hold size - 1. For example,
 /// 0x0135 gives order 6 and size 20.

@@ -22,7 +22,7 @@ namespace Ciphers {
     /// <summary>
     /// The filter is ignored; every derived view exposes the same request.
     /// </summary>
-    public override AnnotationSource Derive(string filter, bool flag) {
+    public override AnnotationSource CloneWithValues(string filter, bool flag) {
       AnnotationSource result;
       RequestHandler handler = new RequestHandler();
 
@@ -31,7 +31,7 @@ namespace Ciphers {
       return result;
     }
 
-    public override string GetAttr(string name, bool flag) {
+    public override string ResolveValue(string name, bool flag) {
       string prefix = "";
       string key = name;
       object value = null;
@@ -106,13 +106,13 @@ namespace Ciphers {
       return (string)value;
     }
 
-    public override ObjectList GetAttrList(string name, bool flag) {
+    public override ObjectList ResolveValues(string name, bool flag) {
       ObjectList list;
 
       // "form:" names return every value of a multi-valued field; all other names fall back to the
       // base single-value behaviour.
       list = this.Holder == null || this.Holder.GetRequest() == null || name == null || !ZipEntryMetadata.EvaluateStringCondition<string, string>(ExpressionEvaluator.ToLowerText(name), "form:", 159, 238)
-      ?base.GetAttrList(name, flag)
+      ?base.ResolveValues(name, flag)
       :this.FindFormValues(ByteConverter.SubstringFromIndex(name, 5));
 
       return list;
@@ -122,7 +122,7 @@ namespace Ciphers {
     /// Listed names are grouped query string, then form, then server variables, then "body", each
     /// filtered by the pattern. Auth and other names are never listed.
     /// </summary>
-    public override ObjectList GetAttrNames(string pattern, bool flag) {
+    public override ObjectList FindMatching(string pattern, bool flag) {
       ObjectList names;
       string attr;
 
@@ -178,7 +178,7 @@ namespace Ciphers {
       return names;
     }
 
-    public override void SetAttrValue(string name, string value) {
+    public override void AppendValue(string name, string value) {
       string prefix = "";
       string key = name;
       int colon = DotIndexFinder.IndexOf<string>(name, ':', 986, 956);

@@ -23,7 +23,7 @@ namespace Ciphers {
       this.DynamicTempName = ResponseName;
     }
 
-    public override AnnotationSource Derive(string filter, bool flag) {
+    public override AnnotationSource CloneWithValues(string filter, bool flag) {
       ResponseHandler handler = new ResponseHandler(this.context);
 
       handler.Filter = filter;
@@ -32,7 +32,7 @@ namespace Ciphers {
       return result;
     }
 
-    public override string GetAttr(string name, bool flag) {
+    public override string ResolveValue(string name, bool flag) {
       string prefix = "";
       string key = name;
       object value = null;
@@ -61,7 +61,7 @@ namespace Ciphers {
     /// <summary>
     /// The pattern is accepted but not applied, so all four names are always listed.
     /// </summary>
-    public override ObjectList GetAttrNames(string pattern, bool flag) {
+    public override ObjectList FindMatching(string pattern, bool flag) {
       ObjectList names;
 
       if(pattern == null) {
@@ -82,7 +82,7 @@ namespace Ciphers {
       return names;
     }
 
-    public override void SetAttrValue(string name, string value) {
+    public override void AppendValue(string name, string value) {
       string prefix = "";
       string key = name;
       int colon = DotIndexFinder.IndexOf<string>(name, ':', 822, 848);

@@ -12,7 +12,7 @@ internal sealed class RestrictRule : Directive, ICallNode {
     private FeedNode _parent;
     private FormatTemplate _feed;
     private FormatTemplate _authToken;
-    private MirorelEnumKeyword.EnumContext _va;
+    private EnumContext _va;
     public RestrictRule(FeedNode parent) {
         this.LocalOnly = true;
         this.Mode = 0;
@@ -454,6 +454,16 @@ internal sealed class RestrictRule : Directive, ICallNode {
     void ICallNode.AddChild(FeedNode child)
     {
         LoadElseBlock(child);
+    }
+
+    /// <summary>The role and separator templates, the feed name, the error kind and label, and the else branch.</summary>
+    private struct EnumContext {
+        internal FormatTemplate Item;
+        internal FormatTemplate Separator;
+        internal string Kind;
+        internal string Label;
+        internal string Value;
+        internal Directive Node;
     }
 }
 }

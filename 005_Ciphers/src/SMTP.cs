@@ -148,7 +148,7 @@ namespace Ciphers
         public FeedSession Host = null;
         private string label;
         private System.Threading.Thread thread;
-        private MelmeTro.FeedOps.Sort.SortState workerState;
+        private WorkerState workerState;
         /// <summary>
         /// The queue list is created here and shared with the worker, and both lock on that same
         /// list.
@@ -245,6 +245,13 @@ namespace Ciphers
         internal struct StateHolder
         {
             internal CipherKey snapshot;
+        }
+
+        /// <summary>The worker that runs the queued events and the list they are queued in.</summary>
+        private struct WorkerState
+        {
+            internal EventWorker State;
+            internal ObjectList Tokens;
         }
     }
 }

@@ -13,9 +13,9 @@ namespace Ciphers {
 			private bool disposed;
 			private bool option;
 			private int mode;
-			private MelmeTro.FeedOps.Join.JoinState state;
+			private JoinState state;
 			public SecureHandle(SecHandle handle) {
-				this.state = new MelmeTro.FeedOps.Join.JoinState();
+				this.state = new JoinState();
 				secHandle=null;
 				disposed=false;
 				secHandle=handle;
@@ -112,5 +112,16 @@ namespace Ciphers {
 			internal static AsymmetricAlgorithm GetPrivateKey<T0>(T0 certificate, short key, char check) where T0 : X509Certificate2 {
 						return certificate.PrivateKey;
 					}
+
+			/// <summary>The options SetOptions keeps and Equals compares (with option and mode).</summary>
+			private sealed class JoinState
+			{
+				internal int attempts;
+				internal bool isActive;
+				internal bool isCompleted;
+				internal string label;
+				internal string target;
+				internal IntPtr handle;
+			}
 		}
 }

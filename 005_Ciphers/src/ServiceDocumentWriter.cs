@@ -1,6 +1,5 @@
 using System.Web;
 using MelmeTro;
-using MelmeTro.XmlExtension;
 
 namespace Ciphers
 {

@@ -19,12 +19,12 @@ namespace Ciphers
       DynamicTempName = DefaultSettingsName;
     }
 
-    public override AnnotationSource Clone(string name, bool recursive)
+    public override AnnotationSource CloneWithValues(string name, bool recursive)
     {
       return new SettingsStore2(Info);
     }
 
-    public override string GetAttr(string name, bool recursive)
+    public override string ResolveValue(string name, bool recursive)
     {
       int index = 1;
       if (!ExpressionEvaluator.ld(name))
@@ -43,20 +43,20 @@ namespace Ciphers
         }
       }
 
-      return GetAttrAtIndex(name, recursive, index);
+      return ResolveValueAt(name, recursive, index);
     }
 
-    public override string GetAttrAtIndex(string name, bool recursive, int index)
+    public override string ResolveValueAt(string name, bool recursive, int index)
     {
       return Fetch(Info, this).Q("settings:" + name, index);
     }
 
-    public override ObjectList GetAttrList(string name, bool recursive)
+    public override ObjectList ResolveValues(string name, bool recursive)
     {
       ObjectList list;
       try
       {
-        list = Fetch(Info, this).GetAttrList("settings:" + name, recursive);
+        list = Fetch(Info, this).ResolveValues("settings:" + name, recursive);
       }
       catch (MIRORELException)
       {
@@ -65,11 +65,11 @@ namespace Ciphers
       return list;
     }
 
-    public override void SetAttrValue(string name, string value)
+    public override void AppendValue(string name, string value)
     {
       AnnotationSource request = Info.NewItem();
-      request.SetAttrValue("action", "SET");
-      request.SetAttrValue("settings:" + name, value);
+      request.AppendValue("action", "SET");
+      request.AppendValue("settings:" + name, value);
       lock (syncRoot)
       {
         Call(Info, SettingsFeedName, request, this);
@@ -77,7 +77,7 @@ namespace Ciphers
       }
     }
 
-    public override ObjectList GetAttrNames(string name, bool recursive)
+    public override ObjectList FindMatching(string name, bool recursive)
     {
       ObjectList names = new ObjectList();
       if (ExpressionEvaluator.ld(name))
@@ -102,7 +102,7 @@ namespace Ciphers
       return names;
     }
 
-    public override void ClearAttr(string name)
+    public override void RemoveAttribute(string name)
     {
       if (name.IndexOf(':') > -1)
       {
@@ -110,8 +110,8 @@ namespace Ciphers
       }
 
       AnnotationSource request = Info.NewItem();
-      request.SetAttrValue("action", "DELETE");
-      request.SetAttrValue("settings:" + name, "");
+      request.AppendValue("action", "DELETE");
+      request.AppendValue("settings:" + name, "");
       lock (syncRoot)
       {
         Call(Info, SettingsFeedName, request, this);
@@ -122,7 +122,7 @@ namespace Ciphers
     public override void CopyFrom(AnnotationSource source, bool recursive)
     {
       AnnotationSource request = Info.NewItem();
-      request.SetAttrValue("action", "SET");
+      request.AppendValue("action", "SET");
 
       foreach (object attr in source.U("*"))
       {
@@ -130,7 +130,7 @@ namespace Ciphers
         for (int i = 0; i < source.w(attrName); i++)
         {
           string value = source.Q(attrName, i + 1);
-          request.SetAttrValue("settings:" + attrName + "#", value);
+          request.AppendValue("settings:" + attrName + "#", value);
         }
       }
 
@@ -141,7 +141,7 @@ namespace Ciphers
       }
     }
 
-    public override int HasAttr(string name, bool recursive)
+    public override int CountValuesFor(string name, bool recursive)
     {
       return Fetch(Info, this).w("settings:" + name);
     }
@@ -168,7 +168,7 @@ namespace Ciphers
       lock (syncRoot)
       {
         AnnotationSource request = context.NewItem();
-        request.SetAttrValue("action", cache == null ? "GET" : "GETIFNEW");
+        request.AppendValue("action", cache == null ? "GET" : "GETIFNEW");
         Call(context, SettingsFeedName, request, handler);
       }
       return cache;

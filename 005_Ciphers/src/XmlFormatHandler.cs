@@ -313,6 +313,6 @@ namespace Ciphers {
 		public void FireStartPrefixMapping(string prefix, string uri) {
 		}
 		
-		private MelmeTro.BeldeVio.AuthenticateUser.ErrorHolder errorHolder = new MelmeTro.BeldeVio.AuthenticateUser.ErrorHolder();
+		private ErrorHolder errorHolder = new ErrorHolder();
 	}
 }

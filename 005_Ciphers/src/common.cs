@@ -222,7 +222,7 @@ namespace Ciphers
     /// </summary>
     internal sealed class SecureRandom
     {
-        private PpmdDecoder.RandomSource holder = new PpmdDecoder.RandomSource();
+        private RandomSource holder = new RandomSource();
 
         public SecureRandom()
         {
@@ -286,6 +286,12 @@ namespace Ciphers
             internal ParseState()
             {
             }
+        }
+
+        /// <summary>The random number generator the bytes are drawn from.</summary>
+        private sealed class RandomSource
+        {
+            internal RNGCryptoServiceProvider Rng;
         }
     }
 
