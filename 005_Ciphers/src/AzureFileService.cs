@@ -118,11 +118,6 @@ namespace Ciphers {
 				throw new MIRORELException("mscs:FileService", "Append mode is not supported at this time.");
 			}
 		}
-		internal sealed class ValueHolder {
-			internal ulong Value;
-			internal ValueHolder() {
-			}
-		}
 		internal sealed class StorageAccount {
 			private const String StorageDomainSuffix = ".core.windows.net";
 			private bool isAzureHost;
@@ -275,7 +270,7 @@ namespace Ciphers {
 			public const String PublicAccessHeader = "x-ms-prop-publicaccess";
 			public const String DateHeader = "x-ms-date";
 			private StorageAccount account;
-			private Cookie.RequestResponse webRequest;
+			private RequestResponse webRequest;
 			public StorageRequest(StorageAccount b) {
 				account = b;
 				CreateRequest();
@@ -440,6 +435,11 @@ namespace Ciphers {
 				}
 				Exception e = new MIRORELException("rd:FileService", String.Format("({0}) {1}", code, message));
 				return e;
+			}
+			/// <summary>The request being made and the response it got.</summary>
+			private struct RequestResponse {
+				internal HttpWebResponse Response;
+				internal HttpWebRequest Request;
 			}
 		}
 		internal static void SetStreamPosition<T0>(T0 stream, long position, int key1, int key2) where T0 : System.IO.Stream

@@ -16,7 +16,7 @@ namespace Ciphers
 
 		private ObjectList columns;
 
-		private ExtendedCertificate.ResponseState state;
+		private ResponseState state;
 
 		private void WriteRow(AnnotationSource m)
 		{
@@ -192,7 +192,7 @@ namespace Ciphers
 
 		public CsvWriter()
 		{
-			this.state = new ExtendedCertificate.ResponseState();
+			this.state = new ResponseState();
 			this.Delimiter = ',';
 			this.state.Data = new TextBuilder();
 			this.excludeNonRss = false;
@@ -308,6 +308,13 @@ namespace Ciphers
 		void IFeedHandler.CompleteWriting(FeedContext context)
 		{
 			EndResponse(context);
+		}
+
+		/// <summary>The text written so far and how many rows it holds.</summary>
+		private sealed class ResponseState
+		{
+			internal TextBuilder Data;
+			internal int Count;
 		}
 	}
 }

@@ -95,12 +95,6 @@ namespace Ciphers
     public override object Clone() { object copy = this.MemberwiseClone();
     return copy;
     } 
-    [System.Runtime.InteropServices.StructLayout (System.Runtime.InteropServices.LayoutKind.Auto)]
-    internal struct RequestResponse
-    {
-      internal System.Net.HttpWebResponse Response;
-      internal System.Net.HttpWebRequest Request;
-    }
   } 
   internal sealed class ValuePair : PairBase
   {

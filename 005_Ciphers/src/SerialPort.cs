@@ -490,12 +490,6 @@ namespace Ciphers {
         internal static System.Net.WebResponse FetchResponse<T0>(T0 request, int key, short salt) where T0 : System.Net.WebRequest {
             return request.GetResponse();
         }
-        internal sealed class ResponseState {
-            internal TextBuilder Data;
-            internal int Count;
-            internal ResponseState() {
-            }
-        }
     }
     internal sealed class CertificateChoice : Asn1GenericElement {
         public const int ChoiceErrorCode = 226;
