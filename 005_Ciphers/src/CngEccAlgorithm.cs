@@ -1075,7 +1075,7 @@ namespace Ciphers
 			return "";
 		}
 
-		public override string KeyExchangeName
+		public override string KeyExchangeAlgorithm
 		{
 			get
 			{
@@ -1083,7 +1083,7 @@ namespace Ciphers
 			}
 		}
 
-		public override string SignatureName
+		public override string SignatureAlgorithm
 		{
 			get
 			{

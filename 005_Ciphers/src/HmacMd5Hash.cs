@@ -9,7 +9,7 @@ namespace Ciphers
 		{
 		}
 
-		protected override HashAlgorithm CreateTransform (string name)
+		protected override HashAlgorithm CreateHashAlgorithm (string name)
 		{
 			ICryptoTransform transform = CryptoBridge.CreateHashAlgorithm (name);
 			return (HashAlgorithm)transform;
