@@ -114,5 +114,33 @@ namespace Ciphers
 		{
 			return text.ToLower();
 		}
+
+		// the text as a JSON string literal: quoted, with quotes, backslashes and control characters escaped
+		internal static string lt(string text)
+		{
+			StringBuilder builder = new StringBuilder(text.Length + 2);
+			builder.Append('"');
+			foreach (char c in text)
+			{
+				switch (c)
+				{
+					case '"': builder.Append("\\\""); break;
+					case '\\': builder.Append("\\\\"); break;
+					case '\b': builder.Append("\\b"); break;
+					case '\f': builder.Append("\\f"); break;
+					case '\n': builder.Append("\\n"); break;
+					case '\r': builder.Append("\\r"); break;
+					case '\t': builder.Append("\\t"); break;
+					default:
+						if (c < ' ')
+							builder.Append("\\u").Append(((int)c).ToString("x4"));
+						else
+							builder.Append(c);
+						break;
+				}
+			}
+			builder.Append('"');
+			return builder.ToString();
+		}
 	}
 }
