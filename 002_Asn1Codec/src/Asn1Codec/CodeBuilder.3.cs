@@ -4,11 +4,11 @@ namespace Asn1Codec
     {
         /// <summary>
         /// Writes the source text of a script node as a comment (its twin in 005 is WriteExpression);
-        /// the node's text is the parser's input from its offset for its length.
+        /// the node's text is the parser's input from its start tag to the end of its end tag.
         /// </summary>
         public CodeBuilder WriteCommentFor(PathNode2 node)
         {
-            return this.WriteComment(node.owner.GetNodeSubstring(node.ordinal, node.cachedValue));
+            return this.WriteComment(node.owner.GetNodeSubstring(node.depth, node.index));
         }
     }
 }

@@ -225,6 +225,24 @@ namespace Asn1Codec
             throw new MIRORELException("mirorel:compile", "The " + feature + " is not support in " + this.GetLanguageName() + ".");
         }
 
+        /// <summary>An empty language selects the default builder, "aspx" and "asp.net" ASPX, "jsp" JSP; any other name throws.</summary>
+        public static CodeBuilder CreateBuilder(string language)
+        {
+            if (string.IsNullOrEmpty(language))
+            {
+                return new DefaultCodeBuilder();
+            }
+            if (ByteConverter.EqualsOrdinalIgnoreCase(language, "aspx") || ByteConverter.EqualsOrdinalIgnoreCase(language, "asp.net"))
+            {
+                return new AspxCodeBuilder();
+            }
+            if (ByteConverter.EqualsOrdinalIgnoreCase(language, "jsp"))
+            {
+                return new JspCodeBuilder();
+            }
+            throw new MIRORELException("mirorel:compile", "Unsupported compile language: " + language + ".");
+        }
+
         public static string GetPackageName(string path)
         {
             return BuildPackageName(path, false);

@@ -42,9 +42,9 @@ namespace Asn1Codec
                     {
                         this.output.Append("null");
                     }
-                    else if (arg is string)
+                    else if (arg is string || arg is FormatParser)
                     {
-                        string text = (string)arg;
+                        string text = arg.ToString();
                         // These two texts are written as calls, so the generated code evaluates them.
                         if (text == "getFileBeingParsed()" || text == "getWorkingDirectory()")
                         {

@@ -405,7 +405,7 @@ namespace Asn1Codec {
                 this.sourcePath = s;
 
                 this.parser = new XmlParser(this, this);
-                parser.SetDocumentFlag(this.strict);
+                parser.SetHtmlCaching(this.strict);
                 parser.SetBuildDomFlag(true);
 
                 if (script == null)

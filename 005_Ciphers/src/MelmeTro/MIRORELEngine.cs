@@ -114,7 +114,7 @@ namespace MelmeTro
 
     public void Compile(string file, string encoding, string lang)
     {
-      throw new MIRORELException("engine:compile", "Cannot compile: " + file);
+      Write(((Asn1Codec.OperationContext)GetContext()).GetSource().Render(file, encoding, lang));
     }
 
     public void Dispose()
