@@ -1,0 +1,80 @@
+using System;
+using System.IO;
+using Xunit;
+
+namespace MelmeTro.Tests
+{
+  /// <summary>-@compile: the console writes the code the code builders make of a script, without running it.</summary>
+  public class CompileTests : IDisposable
+  {
+    private readonly string dir;
+
+    public CompileTests()
+    {
+      dir = Path.Combine(Path.GetTempPath(), "melmetro-compile-" + Guid.NewGuid().ToString("N"));
+      Directory.CreateDirectory(dir);
+    }
+
+    public void Dispose()
+    {
+      Directory.Delete(dir, true);
+    }
+
+    private string Script(string name, string text)
+    {
+      string path = Path.Combine(dir, name);
+      File.WriteAllText(path, text);
+      return path;
+    }
+
+    [Fact]
+    public void CompileWritesThePageClassWithACallPerKeyword()
+    {
+      string s = Script("small.mirorel",
+        "<mirorel:set attr=\"path\" value=\"[dir]\"/>\n" +
+        "<mirorel:call op=\"fileListDir\">\n" +
+        "  <mirorel:push/>\n" +
+        "</mirorel:call>\n");
+      var r = Melmetro.Run(s, "-@compile", "-dir", dir);
+      Assert.Equal(0, r.code);
+      Assert.Contains("public class small_mirorel extends MIRORELRootKeyWord", r.output);
+      Assert.Contains("protected void exec(MIRORELIntContext ctx)", r.output);
+      // Each keyword's source text goes before its call, as a comment.
+      Assert.Contains("//<mirorel:set attr=\\\"path\\\" value=\\\"[dir]\\\"/>", r.output);
+      Assert.Contains("MIRORELSetKeyWord.Exec(new MIRORELSetKeyWord(null, \"path\", \"[dir]\", null, null), ctx);", r.output);
+      Assert.Contains("MIRORELCallKeyWord.Exec(new MIRORELCallKeyword(\"fileListDir\", null, null, \"_meta\"", r.output);
+      Assert.Contains("MIRORELPushKeyWord.Exec(new MIRORELPushKeyWord(", r.output);
+      // The script is compiled, not run: the folder's listing is not written.
+      Assert.DoesNotContain("small.mirorel", r.output);
+    }
+
+    [Fact]
+    public void CatchUnderTheScriptGoesIntoProcessException()
+    {
+      string s = Script("guarded.mirorel",
+        "<mirorel:set attr=\"a\" value=\"1\"/>\n" +
+        "<mirorel:catch code=\"*\">\n" +
+        "  <mirorel:set attr=\"err\" value=\"[_code]\"/>\n" +
+        "</mirorel:catch>\n");
+      var r = Melmetro.Run(s, "-@compile");
+      Assert.Equal(0, r.code);
+      string exec = r.output.Substring(0, r.output.IndexOf("processException", StringComparison.Ordinal));
+      Assert.Contains("new MIRORELSetKeyWord(null, \"a\", \"1\"", exec);
+      Assert.DoesNotContain("MIRORELCatchKeyWord", exec);
+      string handler = r.output.Substring(exec.Length);
+      Assert.Contains("new MIRORELCatchKeyWord(\"*\")", handler);
+      Assert.Contains("new MIRORELSetKeyWord(null, \"err\", \"[_code]\"", handler);
+      Assert.Contains("if(!caughtEx) throw exr;", handler);
+    }
+
+    [Fact]
+    public void ALanguageNoBuilderKnowsIsAnError()
+    {
+      string s = Script("small.mirorel", "<mirorel:set attr=\"a\" value=\"1\"/>\n");
+      var r = Melmetro.Run(s, "-@compile", "-@compile-lang", "csharp");
+      Assert.Equal(1, r.code);
+      Assert.Contains("Unsupported compile language: csharp.", r.error);
+      Assert.Equal("", r.output);
+    }
+  }
+}
