@@ -349,7 +349,7 @@ namespace Ciphers
     /// Downloads a feed over HTTP and parses it into the current context; connection events are
     /// received but ignored.
     /// </summary>
-    internal sealed class RemoteFeedSource : FunctionCall, IConnectionEvents
+    internal sealed class RemoteFeedSource : FunctionCall, Logger, IConnectionEvents
     {
         private string url;
         private FeedParser parser;

@@ -93,11 +93,15 @@ namespace Ciphers
 
 		internal bool isQuiet;
 
+		internal global::Ciphers.QN eventSink;
+
 		internal int expectTimeoutMs;
 
 		internal int sendDelay;
 
 		internal bool isLogged;
+
+		internal global::Ciphers.NtlmAuthenticator matchState;
 
 		internal bool isCompleted;
 
@@ -106,6 +110,8 @@ namespace Ciphers
 		internal bool isStarted;
 
 		internal bool isAborted;
+
+		internal global::Ciphers.OperationDispatcher eventHandler;
 
 		internal bool isSuspended;
 
