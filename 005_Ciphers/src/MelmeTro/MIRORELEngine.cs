@@ -87,7 +87,8 @@ namespace MelmeTro
     public void Call(string name)
     {
       MIRORELOperation operation = FindOperation(name);
-      if (operation == null)
+      // A script file or a feed URL is opened by the runtime, as mirorel:call opens them.
+      if (operation == null && !File.Exists(name) && name.IndexOf("://") < 0)
       {
         throw new MIRORELException("mirorel:call", "Unknown operation: " + name);
       }
@@ -113,7 +114,7 @@ namespace MelmeTro
 
     public void Compile(string file, string encoding, string lang)
     {
-      throw new MIRORELException("engine:compile", "Cannot compile: " + file);
+      Write(((Asn1Codec.OperationContext)GetContext()).GetSource().Render(file, encoding, lang));
     }
 
     public void Dispose()
