@@ -9,6 +9,11 @@ namespace kwo170n
 	internal static class Epn
 	{
 		/// <summary>
+		/// The line separator put between joined messages.
+		/// </summary>
+		public static string dyp = Environment.NewLine;
+
+		/// <summary>
 		/// The short name of the object's class, as used for error codes.
 		/// </summary>
 		public static string FA(object o)
