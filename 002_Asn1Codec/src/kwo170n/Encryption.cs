@@ -202,7 +202,7 @@ namespace kwo170n
                 }
 
                 cipherValue.L(data.R.u(), outputDataLength);
-                cipherValueB64Content.m(Asn1Codec.PemEncodingHelper.DecodeAsciiText(Rjk.B(cipherValue.u(), false)));
+                cipherValueB64Content.m(Asn1Codec.PemEncodingHelper.DecodeAsciiText(Asn1Codec.BufferHelper.EncodeBase64(cipherValue.u(), false)));
 
                 // The bytes just encoded are dropped from the pending buffer; any leftover 1 or 2
                 // bytes stay at its front for the next call.
@@ -610,7 +610,7 @@ namespace kwo170n
                 rsaEncryption.vb();
                 FpS cipherValue = new FpS();
                 cipherValue.vv(rsaEncryption.Q());
-                cipherValueB64Content.m(Asn1Codec.PemEncodingHelper.DecodeAsciiText(Rjk.B(cipherValue.u(), false)));
+                cipherValueB64Content.m(Asn1Codec.PemEncodingHelper.DecodeAsciiText(Asn1Codec.BufferHelper.EncodeBase64(cipherValue.u(), false)));
 
                 VF("SymmetricKey encrypted.");
                 VV(wD("Cipher value: {0}", cipherValueB64Content.i()));

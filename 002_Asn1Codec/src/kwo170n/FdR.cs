@@ -48,7 +48,7 @@ using System.Security.Cryptography.X509Certificates;
         byte[] buffer;
         if (this.digestAlgorithm != 0)
         {
-            buffer = Rjk.B(this.mic, false);
+            buffer = Asn1Codec.BufferHelper.EncodeBase64(this.mic, false);
         }
         else
         {
@@ -62,7 +62,7 @@ using System.Security.Cryptography.X509Certificates;
         byte[] buffer;
         if (this.digestAlgorithm == 0)
         {
-            buffer = Rjk.B(this.mic, false);
+            buffer = Asn1Codec.BufferHelper.EncodeBase64(this.mic, false);
         }
         else
         {

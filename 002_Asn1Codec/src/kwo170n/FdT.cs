@@ -1042,7 +1042,7 @@ namespace kwo170n
             object result;
             try
             {
-                result = Rjk.B(this.l, false);
+                result = Asn1Codec.BufferHelper.EncodeBase64(this.l, false);
             }
             catch (Exception)
             {

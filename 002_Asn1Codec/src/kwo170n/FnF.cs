@@ -74,14 +74,14 @@ namespace kwo170n
 				mac.E(key);
 				mac.i(data);
 				mac.vc();
-				result.m(Asn1Codec.PemEncodingHelper.DecodeAsciiText(Rjk.B(mac.O(), false)));
+				result.m(Asn1Codec.PemEncodingHelper.DecodeAsciiText(Asn1Codec.BufferHelper.EncodeBase64(mac.O(), false)));
 			}
 			else if (algorithm == DsaAlgorithm)
 			{
 				dsa.H(key);
 				dsa.i(data);
 				dsa.Wv();
-				result.m(Asn1Codec.PemEncodingHelper.DecodeAsciiText(Rjk.B(dsa.J(), false)));
+				result.m(Asn1Codec.PemEncodingHelper.DecodeAsciiText(Asn1Codec.BufferHelper.EncodeBase64(dsa.J(), false)));
 			}
 			else if (algorithm == RsaAlgorithm)
 			{
@@ -96,7 +96,7 @@ namespace kwo170n
 				}
 				rsa.yx();
 
-				result.m(Asn1Codec.PemEncodingHelper.DecodeAsciiText(Rjk.B(rsa.a(), false)));
+				result.m(Asn1Codec.PemEncodingHelper.DecodeAsciiText(Asn1Codec.BufferHelper.EncodeBase64(rsa.a(), false)));
 			}
 
 			VF(wD("Signature value: {0}", result.i()));

@@ -15,7 +15,7 @@ namespace kwo170n
 			object message = "user=" + user + '\u0001' + "auth=" + token + '\u0001' + '\u0001';
 			if (base.T != -1)
 			{
-				message = Asn1Codec.PemEncodingHelper.DecodeAsciiText(Rjk.B(Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(message as string), false));
+				message = Asn1Codec.PemEncodingHelper.DecodeAsciiText(Asn1Codec.BufferHelper.EncodeBase64(Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(message as string), false));
 			}
 			return message as string;
 		}

@@ -636,7 +636,7 @@ namespace kwo170n
 			if (value != null && value.Length > 0)
 			{
 				sb.Fz(RvB.J("<", name, ">", '\u022C', 538));
-				sb.Fz(Asn1Codec.PemEncodingHelper.DecodeAsciiText(Rjk.B(value, false)));
+				sb.Fz(Asn1Codec.PemEncodingHelper.DecodeAsciiText(Asn1Codec.BufferHelper.EncodeBase64(value, false)));
 				sb.Fz(RvB.J("</", name, ">", '\u0260', 598));
 			}
 		}

@@ -412,7 +412,7 @@ namespace kwo170n
                 if(keys.J.K() > 0)
                     (hmac as RZd).N(keys.J.u());
                 (hmac as RZd).yx();
-                (computed as Fpd).m(Asn1Codec.PemEncodingHelper.DecodeAsciiText(Rjk.B(((RZd)hmac).a(), false)));
+                (computed as Fpd).m(Asn1Codec.PemEncodingHelper.DecodeAsciiText(Asn1Codec.BufferHelper.EncodeBase64(((RZd)hmac).a(), false)));
 
                 // Both RSA and DSA failures and HMAC mismatches raise error 604. HMAC uses a
                 // different message because it does not involve a certificate.
