@@ -27,6 +27,67 @@ namespace kwo170n
 		}
 
 		/// <summary>
+		/// The text as a quoted JSON string, escaped as the JSON writers escape it ("</" keeps its
+		/// slash escaped); null or empty text gives "".
+		/// </summary>
+		public static string jn(string text)
+		{
+			if (text == null || text.Length == 0)
+			{
+				return "\"\"";
+			}
+			System.Text.StringBuilder builder = new System.Text.StringBuilder(text.Length + 4);
+			char current = '\0';
+			builder.Append('"');
+			for (int index = 0; index < text.Length; index++)
+			{
+				char previous = current;
+				current = text[index];
+				switch (current)
+				{
+					case '"':
+					case '\\':
+						builder.Append('\\').Append(current);
+						break;
+					case '/':
+						if (previous == '<')
+						{
+							builder.Append('\\');
+						}
+						builder.Append(current);
+						break;
+					case '\b':
+						builder.Append("\\b");
+						break;
+					case '\t':
+						builder.Append("\\t");
+						break;
+					case '\n':
+						builder.Append("\\n");
+						break;
+					case '\f':
+						builder.Append("\\f");
+						break;
+					case '\r':
+						builder.Append("\\r");
+						break;
+					default:
+						if (current < ' ' || (current >= 128 && current < 160) || (current >= 8192 && current < 8448))
+						{
+							builder.Append("\\u").Append(((int)current).ToString("x4"));
+						}
+						else
+						{
+							builder.Append(current);
+						}
+						break;
+				}
+			}
+			builder.Append('"');
+			return builder.ToString();
+		}
+
+		/// <summary>
 		/// Whether the text reads as a number, as an index in a path does.
 		/// </summary>
 		public static bool Kg(string text)
