@@ -7,7 +7,7 @@ using System.Windows.Forms;
 
 namespace Asn1Codec {
 
-internal sealed class CertificateSelectorForm : System.Windows.Forms.Form, IPayloadWriter {
+internal sealed class CertificateSelectorForm : System.Windows.Forms.Form, CertificateLogger {
 
 	private const string DateFormat = "dd-MMM-yyyy HH:mm:ss";
 
@@ -984,22 +984,22 @@ internal sealed class CertificateSelectorForm : System.Windows.Forms.Form, IPayl
 		}
 	}
 
-	void IPayloadWriter.v(byte[] certEncoded, string certSubject, string certIssuer, string certSerialNumber, int certKeyLength, int certType) {
+	void CertificateLogger.OnItemChangedWithIndex(byte[] certEncoded, string certSubject, string certIssuer, string certSerialNumber, int certKeyLength, int certType) {
 	}
 
-	void IPayloadWriter.U(byte[] certEncoded, string certSubject, string certIssuer, string certSerialNumber, bool hasPrivateKey) {
+	void CertificateLogger.OnItemChanged(byte[] certEncoded, string certSubject, string certIssuer, string certSerialNumber, bool hasPrivateKey) {
 		if (!_fPrivateKey || hasPrivateKey) {
-			certs.Add(new Certificate(certificateStore.GetStoreType(), certificateStore.GetCompressionId(), certificateStore.IsFlagSet(), certSubject));
+			certs.Add(new Certificate(certificateStore.GetStoreType(), certificateStore.GetError(), certificateStore.GetStoreName(), certSubject));
 		}
 	}
 
-	void IPayloadWriter.p(string name, int number, string value, int flags) {
+	void CertificateLogger.OnNamedChanged(string name, int number, string value, int flags) {
 	}
 
-	void IPayloadWriter.p(int code, string description) {
+	void CertificateLogger.OnCodeChanged(int code, string description) {
 	}
 
-	void IPayloadWriter.q(string certStore) {
+	void CertificateLogger.OnNameChanged(string certStore) {
 		systemCertFriendlyNames.Add(certStore);
 	}
 
@@ -1118,7 +1118,7 @@ internal sealed class CertificateSelectorForm : System.Windows.Forms.Form, IPayl
 	private void setSystemCertProperties(int storeType, string storeName, string storePassword) {
 		certificateStore.SetStoreType(storeType);
 		certificateStore.SetStoreName(storePassword);
-		certificateStore.SetCertificateBytes(PemEncodingHelper.EncodeDefault(storeName));
+		certificateStore.SetStoreData(PemEncodingHelper.EncodeDefault(storeName));
 	}
 
 	private void userStores_SelectedIndexChanged(object sender, System.EventArgs e) {
@@ -1137,7 +1137,7 @@ internal sealed class CertificateSelectorForm : System.Windows.Forms.Form, IPayl
 
 		certs.Clear();
 
-		certificateStore.ExportCertificates();
+		certificateStore.SerializeCertificateChain();
 
 		foreach (Certificate curr in certs) {
 			ListViewItem createdGridItem = new ListViewItem();
@@ -1159,7 +1159,7 @@ internal sealed class CertificateSelectorForm : System.Windows.Forms.Form, IPayl
 		ListView gridList = sender as ListView;
 		if (gridList != null && gridList.SelectedItems.Count > 0) {
 			certData = (Certificate)gridList.SelectedItems[0].Tag;
-			certificateStore.SetCurrentCertificate(certData);
+			certificateStore.SetCertificate(certData);
 			ClearButton.Enabled = OkButton.Enabled = true;
 		}
 	}
