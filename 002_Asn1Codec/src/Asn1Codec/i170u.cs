@@ -244,7 +244,7 @@ namespace Asn1Codec {
             if ((salt ^ key) == 61) {
                 return parameter.ParameterType;
             }
-            return null;
+            return typeof(ReplicateCommand);
         }
     }
 
