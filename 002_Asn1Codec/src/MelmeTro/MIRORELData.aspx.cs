@@ -28,18 +28,18 @@ namespace MelmeTro {
 
       Asn1Codec.RequestContext l = ((Asn1Codec.OperationContext)eng.context).GetSource();
 
-      string contentFile = Asn1Codec.Utilities2.ResolveAppPath(l, Context.Request.FilePath);
+      string contentFile = Asn1Codec.Utilities2.ResolveAppPath(l, Context.Request.AppRelativeCurrentExecutionFilePath);
       if (File.Exists(contentFile)) {
         eng.Call(contentFile);
       }
       else {
-        string classns = Context.Request.FilePath.Replace("~/", "");
+        string classns = Context.Request.AppRelativeCurrentExecutionFilePath.Replace("~/", "");
 
         string classname = Asn1Codec.CodeBuilder.GetClassName(classns);
 
         // A compiled class is looked up as package plus "." plus class name, both taken from the
         // path with "~/" removed.
-        if (l.GetWriter().FindCompiled(string.Concat(Asn1Codec.CodeBuilder.GetPackageName(classns), ".", classname), 5) != null) {
+        if (l.GetWriter().ResolveType(string.Concat(Asn1Codec.CodeBuilder.GetPackageName(classns), ".", classname), 5) != null) {
           eng.Call(string.Concat("compiled://", classns));
         }
         else {

@@ -28,7 +28,7 @@ namespace MelmeTro {
 
       Asn1Codec.RequestContext l = ((Asn1Codec.OperationContext)eng.context).GetSource();
 
-      string path = Context.Request.FilePath;
+      string path = Context.Request.AppRelativeCurrentExecutionFilePath;
       // Only paths beginning with "~/port/" are resolved up front; the same call is made again
       // later if no file or compiled page matches.
       if (path != null && path.StartsWith("~/port/")) {
@@ -75,17 +75,17 @@ namespace MelmeTro {
       // Cleared here so it is set only when the request turns out to be a procedure alias below.
       l.output.ScriptPath = null;
 
-      string contentFile = Asn1Codec.Utilities2.ResolveAppPath(l, Context.Request.FilePath);
+      string contentFile = Asn1Codec.Utilities2.ResolveAppPath(l, Context.Request.AppRelativeCurrentExecutionFilePath);
 
       if (File.Exists(contentFile)) {
         eng.Call(contentFile);
       }
       else {
-        string classns = Context.Request.FilePath.Replace("~/", "");
+        string classns = Context.Request.AppRelativeCurrentExecutionFilePath.Replace("~/", "");
 
         string classname = Asn1Codec.CodeBuilder.GetClassName(classns);
 
-        if (l.GetWriter().FindCompiled(Asn1Codec.CodeBuilder.GetPackageName(classns) + "." + classname, 5) != null) {
+        if (l.GetWriter().ResolveType(Asn1Codec.CodeBuilder.GetPackageName(classns) + "." + classname, 5) != null) {
           eng.Call("compiled://" + classns);
         }
         else {

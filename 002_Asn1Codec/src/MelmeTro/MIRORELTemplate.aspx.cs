@@ -70,7 +70,7 @@ namespace MelmeTro {
 
           eng.Call(contentCmd);
         }
-        else if (l.GetWriter().FindCompiled(string.Concat(Asn1Codec.CodeBuilder.GetPackageName(templateName), "._rst"), 5) != null) {
+        else if (l.GetWriter().ResolveType(string.Concat(Asn1Codec.CodeBuilder.GetPackageName(templateName), "._rst"), 5) != null) {
           Asn1Codec.FeedElement currentTemplate = l.GetOrAddItem("_master");
           l.output.Templates.Add("_master");
 
@@ -82,7 +82,7 @@ namespace MelmeTro {
         }
       }
       else {
-        if (l.GetWriter().FindCompiled(string.Concat(Asn1Codec.CodeBuilder.GetPackageName(templateName), "._rst"), 5) != null) {
+        if (l.GetWriter().ResolveType(string.Concat(Asn1Codec.CodeBuilder.GetPackageName(templateName), "._rst"), 5) != null) {
           Asn1Codec.FeedElement currentTemplate = l.GetOrAddItem("_master");
           l.output.Templates.Add("_master");
 
@@ -96,7 +96,7 @@ namespace MelmeTro {
           currentTemplate.SetAttribute("content", relativePath);
           eng.Call(contentCmd);
         }
-        else if (l.GetWriter().FindCompiled(string.Concat(Asn1Codec.CodeBuilder.GetPackageName(relativePath), ".", Asn1Codec.CodeBuilder.GetClassName(relativePath)), 5) != null) {
+        else if (l.GetWriter().ResolveType(string.Concat(Asn1Codec.CodeBuilder.GetPackageName(relativePath), ".", Asn1Codec.CodeBuilder.GetClassName(relativePath)), 5) != null) {
           eng.Call(string.Concat("compiled://", relativePath));
         }
         else {

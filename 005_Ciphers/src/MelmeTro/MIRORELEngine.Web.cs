@@ -1,0 +1,45 @@
+using System;
+using System.Web;
+using Asn1Codec;
+
+namespace MelmeTro
+{
+  /// <summary>What the ASP.NET hosts (MIRORELDataCollection, MIRORELData, MIRORELTemplate) call on the engine.</summary>
+  public partial class MIRORELEngine
+  {
+    /// <summary>Takes the inputs from the request's query, form and body, as the runtime parses them.</summary>
+    public void SetInput(HttpRequest request)
+    {
+      SetUp();
+      host.ProcessResponse(context, new RequestAdapter(request));
+    }
+
+    /// <summary>Adds the request's OData path and query; the handler also asks for the service description.</summary>
+    public void SetOdataInput(HttpRequest request, bool handler = false)
+    {
+      host.ProcessRequest(context, new RequestAdapter(request), handler);
+    }
+
+    /// <summary>Posts the request to the access log operation (appSetRequestLogs).</summary>
+    public void LogRequest()
+    {
+      HttpContext http = HttpContext.Current;
+      if (host == null || http == null || host.GetHostBridge() == null) return;
+      FeedElement node = new FeedElement();
+      node.SetAttributeValue("url", http.Request.RawUrl);
+      node.SetAttributeValue("script", http.Request.AppRelativeCurrentExecutionFilePath);
+      node.SetAttributeValue("timestamp", DiagnosticLogger.GetTimestamp());
+      node.SetAttributeValue("method", http.Request.HttpMethod);
+      node.SetAttributeValue("user", http.User == null || http.User.Identity == null ? "" : http.User.Identity.Name);
+      node.SetAttributeValue("remoteip", http.Request.UserHostAddress);
+      node.SetAttributeValue("bytes", http.Request.ContentLength.ToString());
+      host.GetHostBridge().Post(MirorelRequestHandler.AccessLogOperation, node, null);
+    }
+
+    public void LogException(string message, Exception e)
+    {
+      if (host != null && host.GetRequestSink() != null)
+        host.GetRequestSink().LogException(message, e);
+    }
+  }
+}
