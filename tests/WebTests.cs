@@ -1,0 +1,100 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using Xunit;
+
+namespace MelmeTro.Tests
+{
+  /// <summary>
+  /// The shipped site (site/web.config) with melmetro.exe in its bin, served over HTTP on 127.0.0.1 by the
+  /// xsp4 stand-in (stubs/xsp4, built here with mcs): requests reach the program's handler and page.
+  /// </summary>
+  public class WebTests : IDisposable
+  {
+    private readonly string dir;
+    private readonly int port;
+    private readonly Process server;
+
+    public WebTests()
+    {
+      string repo = AppDomain.CurrentDomain.BaseDirectory;
+      while (!File.Exists(Path.Combine(repo, "site", "web.config")))
+        repo = Path.GetDirectoryName(repo.TrimEnd(Path.DirectorySeparatorChar));
+      dir = Path.Combine(Path.GetTempPath(), "melmetro-web-" + Guid.NewGuid().ToString("N"));
+      Directory.CreateDirectory(Path.Combine(dir, "bin"));
+      Directory.CreateDirectory(Path.Combine(dir, "files"));
+      File.Copy(Path.Combine(repo, "site", "web.config"), Path.Combine(dir, "web.config"));
+      File.Copy(Melmetro.Exe, Path.Combine(dir, "bin", "melmetro.exe"));
+      foreach (string dll in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory, "*.dll"))
+        File.Copy(dll, Path.Combine(dir, "bin", Path.GetFileName(dll)));
+      File.WriteAllText(Path.Combine(dir, "files", "one.txt"), "1");
+      string script = "<mirorel:set attr=\"path\" value=\"[dir]\"/>\n<mirorel:call op=\"fileListDir\">\n  <mirorel:push/>\n</mirorel:call>\n";
+      File.WriteAllText(Path.Combine(dir, "list.rsd"), script);
+      File.WriteAllText(Path.Combine(dir, "list.rsc"), script);
+
+      string host = Path.Combine(dir, "xsp4.exe");
+      using (Process mcs = Process.Start(new ProcessStartInfo("mcs", "-r:System.Web \"-out:" + host + "\" \"" + Path.Combine(repo, "stubs", "xsp4", "xsp4.cs") + "\"") { UseShellExecute = false }))
+        mcs.WaitForExit();
+
+      TcpListener free = new TcpListener(IPAddress.Loopback, 0);
+      free.Start();
+      port = ((IPEndPoint)free.LocalEndpoint).Port;
+      free.Stop();
+      server = Process.Start(new ProcessStartInfo("mono", "\"" + host + "\" --address 127.0.0.1 --port " + port + " --root \"" + dir + "\"")
+      {
+        UseShellExecute = false,
+        RedirectStandardOutput = true,
+      });
+      // The host prints its address once it listens.
+      server.StandardOutput.ReadLine();
+    }
+
+    public void Dispose()
+    {
+      if (!server.HasExited) server.Kill();
+      server.WaitForExit();
+      Directory.Delete(dir, true);
+    }
+
+    private (int status, string body) Get(string path)
+    {
+      var request = (HttpWebRequest)WebRequest.Create("http://127.0.0.1:" + port + path);
+      request.Timeout = 120000;
+      try
+      {
+        using (var response = (HttpWebResponse)request.GetResponse())
+        using (var reader = new StreamReader(response.GetResponseStream()))
+          return ((int)response.StatusCode, reader.ReadToEnd());
+      }
+      catch (WebException e) when (e.Response != null)
+      {
+        using (var reader = new StreamReader(e.Response.GetResponseStream()))
+          return ((int)((HttpWebResponse)e.Response).StatusCode, reader.ReadToEnd());
+      }
+    }
+
+    [Fact]
+    public void TheDataHandlerRunsTheScriptTheUrlNamesWithTheQueryAsInput()
+    {
+      var r = Get("/list.rsd?dir=" + Uri.EscapeDataString(Path.Combine(dir, "files")));
+      Assert.Equal(200, r.status);
+      Assert.Contains("<file:name>one.txt</file:name>", r.body);
+    }
+
+    [Fact]
+    public void TheDataPageAnswersInTheFormTheQueryAsksFor()
+    {
+      var r = Get("/list.rsc?@json&dir=" + Uri.EscapeDataString(Path.Combine(dir, "files")));
+      Assert.Equal(200, r.status);
+      Assert.Contains("\"file:name\":\"one.txt\"", r.body);
+    }
+
+    [Fact]
+    public void TheDataHandlerAnswersNotFoundForAScriptThatIsNotThere()
+    {
+      Assert.Equal(404, Get("/none.rsd").status);
+    }
+  }
+}
