@@ -87,7 +87,7 @@ public class Xsp4Host : MarshalByRefObject
   /// <summary>Runs one request through ASP.NET in the site's application domain.</summary>
   public Answer Process(string verb, string path, string query, List<string[]> headers, byte[] body, string remote, string local, int port)
   {
-    Worker worker = new Worker(path.TrimStart('/'), query, verb, headers, body, remote, local, port);
+    Worker worker = new Worker(path, query, verb, headers, body, remote, local, port);
     HttpRuntime.ProcessRequest(worker);
     worker.Done.WaitOne();
     worker.Answer.Body = worker.Output.ToArray();
@@ -104,14 +104,15 @@ public class Xsp4Host : MarshalByRefObject
     public readonly ManualResetEvent Done = new ManualResetEvent(false);
     public readonly Answer Answer = new Answer();
     public readonly MemoryStream Output = new MemoryStream();
-    private readonly string verb, remote, local;
+    private readonly string path, verb, remote, local;
     private readonly List<string[]> headers;
     private readonly byte[] body;
     private readonly int port;
 
-    public Worker(string page, string query, string verb, List<string[]> headers, byte[] body, string remote, string local, int port)
-      : base(page, query, TextWriter.Null)
+    public Worker(string path, string query, string verb, List<string[]> headers, byte[] body, string remote, string local, int port)
+      : base(path.TrimStart('/'), query, TextWriter.Null)
     {
+      this.path = path;
       this.verb = verb;
       this.headers = headers;
       this.body = body;
@@ -120,6 +121,11 @@ public class Xsp4Host : MarshalByRefObject
       this.port = port;
     }
 
+    // The whole path names the file: SimpleWorkerRequest alone takes what follows a page's first '/' as path info.
+    public override string GetUriPath() { return path; }
+    public override string GetFilePath() { return path; }
+    public override string GetPathInfo() { return ""; }
+    public override string GetFilePathTranslated() { return Path.Combine(HttpRuntime.AppDomainAppPath, path.TrimStart('/')); }
     public override string GetHttpVerbName() { return verb; }
     public override string GetRemoteAddress() { return remote; }
     public override string GetLocalAddress() { return local; }
