@@ -81,6 +81,7 @@ namespace MelmeTro.Tests
       var r = Get("/list.rsd?dir=" + Uri.EscapeDataString(Path.Combine(dir, "files")));
       Assert.Equal(200, r.status);
       Assert.Contains("<file:name>one.txt</file:name>", r.body);
+      Assert.Contains("<data:httpmethod>get</data:httpmethod>", r.body);
     }
 
     [Fact]

@@ -9,9 +9,9 @@ namespace Asn1Codec
             }
         }
 
-        /// <summary>Call proxy: the raw URL of an HTTP request.</summary>
+        /// <summary>Call proxy: the HTTP method of a request (its callers compare it with "post" and "options").</summary>
         internal static string F<T0>(T0 request, int key1, int key2) where T0 : class {
-            return ((System.Web.HttpRequest)(object)request).RawUrl;
+            return ((System.Web.HttpRequest)(object)request).HttpMethod;
         }
     }
 }

@@ -24,7 +24,7 @@ namespace Asn1Codec
 
     string GetHeader(string name);
 
-    string GetRawUrl();
+    string GetHttpMethod();
 
     string GetRequestUri();
 

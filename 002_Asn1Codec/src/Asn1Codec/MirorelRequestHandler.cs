@@ -164,7 +164,7 @@ internal sealed class MirorelRequestHandler {
 		object w = ContextHolder.GetCurrent();
 		if (w is WebContext && ((WebContext) w).GetRequest() != null) {
 			UpdateMetaLink(q as RequestContext);
-			IComparable z = MelmeTro.includes.infoModal_rst.GetPathPart<string>(((WebContext) w).GetRequest().GetRawUrl(), 660, 675);
+			IComparable z = MelmeTro.includes.infoModal_rst.GetPathPart<string>(((WebContext) w).GetRequest().GetHttpMethod(), 660, 675);
 			object ac = ((WebContext) w).GetRequest().GetHeader("X-HTTP-Method");
 			if (ByteConverter.EqualsOrdinalIgnoreCase(z as string, "post") && (string)ac != null) {
 				(q as RequestContext).PeekItem().SetAttribute("data:httpmethod", MelmeTro.includes.infoModal_rst.GetPathPart<string>((string)ac, 921, 942));

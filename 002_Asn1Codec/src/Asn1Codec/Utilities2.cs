@@ -1889,7 +1889,7 @@ namespace Asn1Codec
 				return false;
 			}
 			HttpRequestWrapper n = (HttpRequestWrapper)ContextHolder.Current().GetRequest();
-			string p = n.GetRawUrl();
+			string p = n.GetHttpMethod();
 			string q = n.GetHeader("Origin");
 			string s = j.GetAttr("CORSAllowOrigin");
 			string ac = j.GetAttr("CORSAllowMethods");

@@ -252,7 +252,7 @@ namespace Asn1Codec
                 }
             }
         }
-        public string GetRawUrl() {
+        public string GetHttpMethod() {
             return CacheChecker.F<HttpRequest>(state.request, '\u0091', 138);
         }
         public string GetFormValue(string name) {
