@@ -3,8 +3,8 @@
  * Mono.Security.Protocol.Tls, which Mono.Security no longer has. Same command line
  * (--address, --port, --root; HTTP only), and the site runs in ASP.NET's own runtime
  * (System.Web.Hosting), reading web.config and loading bin/ as xsp4 does. Build with
- *   mcs -r:System.Web -out:stubs/xsp4/xsp4.exe stubs/xsp4/xsp4.cs
- * and run: mono stubs/xsp4/xsp4.exe --address 127.0.0.1 --port 8080 --root site
+ *   mcs -r:System.Web -out:bin/xsp4.exe stubs/xsp4/xsp4.cs
+ * and run: mono bin/xsp4.exe --address 127.0.0.1 --port 8080 --root site
  * (it copies itself into <root>/bin, where ASP.NET loads its host class from).
  */
 using System;
@@ -39,7 +39,7 @@ public class Xsp4Host : MarshalByRefObject
     }
     root = Path.GetFullPath(root);
     Directory.CreateDirectory(Path.Combine(root, "bin"));
-    File.Copy(typeof(Xsp4Host).Assembly.Location, Path.Combine(root, "bin", "xsp4.exe"), true);
+    File.Copy(typeof(Xsp4Host).Assembly.Location, Path.Combine(root, "bin", Path.GetFileName(typeof(Xsp4Host).Assembly.Location)), true);
     Xsp4Host host = (Xsp4Host)ApplicationHost.CreateApplicationHost(typeof(Xsp4Host), "/", root);
     HttpListener listener = new HttpListener();
     listener.Prefixes.Add("http://" + address + ":" + port + "/");
