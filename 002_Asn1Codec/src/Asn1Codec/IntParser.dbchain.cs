@@ -27,5 +27,17 @@ namespace Asn1Codec
                 tokenizer.NextToken();
             }
         }
+
+        /// <summary>
+        /// Adds to joins every join that follows table along its join chain, in order.
+        /// </summary>
+        internal static void T(SqlCollection<SqlJoin> joins, SqlTable table)
+        {
+            while (table != null && table.HasJoin())
+            {
+                joins.Add(table.GetJoin());
+                table = table.GetJoin().GetTable();
+            }
+        }
     }
 }

@@ -4,6 +4,9 @@ namespace Asn1Codec
 {
     internal static partial class StringUtil
     {
+        /// <summary>The line end written between lines and messages.</summary>
+        internal static readonly string ebs = Environment.NewLine;
+
         /// <summary>The bytes a base64 text stands for.</summary>
         internal static byte[] cB(string text) { return Convert.FromBase64String(text); }
 

@@ -224,7 +224,7 @@ namespace EvdeFen.Sql
 	/// </summary>
 	public class SqlFormulaColumn : SqlColumn
 	{
-		private static readonly string[] Aggregates = { "COUNT", "SUM", "AVG", "MIN", "MAX", "COUNT_BIG", "STDEV", "VAR", "GROUP_CONCAT" };
+		internal static readonly string[] Aggregates = { "COUNT", "SUM", "AVG", "MIN", "MAX", "COUNT_BIG", "STDEV", "VAR", "GROUP_CONCAT" };
 
 		private SqlCollection<SqlExpression> _parameters;
 		private SqlOverClause _over;

@@ -141,6 +141,10 @@ namespace EvdeFen.Sql
 		{
 		}
 
+		public SqlCriteria(SqlExpression left, string customOp, SqlExpression right) : this(left, ComparisonType.CUSTOM, customOp, right, null)
+		{
+		}
+
 		public SqlCriteria(SqlExpression left, ComparisonType op, string customOp, SqlExpression right) : this(left, op, customOp, right, null)
 		{
 		}

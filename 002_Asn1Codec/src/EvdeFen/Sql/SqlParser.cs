@@ -106,6 +106,16 @@ namespace EvdeFen.Sql
 			return _original;
 		}
 
+		/// <summary>
+		/// Rewrites the statement by the steps option selects; a step that fails leaves the
+		/// statement as the steps before it made it.
+		/// </summary>
+		public void Normalize(NormalizationOption option)
+		{
+			_statement = new Asn1Codec.SqlQueryRewriter().Normalize(option, _statement);
+			_type = TypeOf(_statement);
+		}
+
 		public SqlStatement GetStatement()
 		{
 			return _statement;

@@ -559,6 +559,12 @@ namespace EvdeFen.Sql
 			_groupBy = groupBy ?? new SqlCollection<SqlExpression>();
 		}
 
+		public void SetGroupByClause(SqlCollection<SqlExpression> groupBy, bool eachGroupBy)
+		{
+			SetGroupByClause(groupBy);
+			_eachGroupBy = eachGroupBy;
+		}
+
 		/// <summary>
 		/// GROUP BY EACH: every group is computed separately.
 		/// </summary>

@@ -46,6 +46,20 @@ namespace EvdeFen.Sql
 		{
 		}
 
+		/// <summary>
+		/// A sub-query in FROM, under a name and an alias.
+		/// </summary>
+		public SqlTable(SqlQueryStatement query, string name, string alias) : this(null, null, name, alias, null, null, query, null)
+		{
+		}
+
+		/// <summary>
+		/// A table-valued function in FROM.
+		/// </summary>
+		public SqlTable(SqlFormulaColumn tableValueFunction) : this(null, null, null, null, null, null, null, tableValueFunction)
+		{
+		}
+
 		public SqlTable(string catalog, string schema, string name) : this(catalog, schema, name, null)
 		{
 		}

@@ -34,6 +34,21 @@ namespace EvdeFen.Sql
         /// <summary>
         /// A table that is neither a nested query nor a nested join and has no joins of its own.
         /// </summary>
+        /// <summary>
+        /// Whether name is one of the aggregate functions (COUNT, SUM, AVG, ...), ignoring case.
+        /// </summary>
+        public static bool IsKnownAggragation(string name)
+        {
+            foreach (string aggregate in SqlFormulaColumn.Aggregates)
+            {
+                if (string.Equals(aggregate, name, System.StringComparison.OrdinalIgnoreCase))
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
         public static bool IsSimpleTable(SqlTable table)
         {
             return !table.IsNestedQueryTable() && !table.IsNestedJoinTable() && !table.HasJoin();
