@@ -432,7 +432,7 @@ namespace Asn1Codec {
 			return (column.GetDataType() != cached.GetDataType())? 2 : 0;
 		}
 
-		protected internal virtual int CompareColumnSize(ColumnInfo column, ColumnInfo cached) {
+		protected internal virtual int CompareColumns(ColumnInfo column, ColumnInfo cached) {
 			// Only data type 16 is compared by size, and only growth counts. An incoming size of
 			// 50 against a cached 100 yields 0, so the cached column never shrinks.
 			return (column.GetDataType() == 16 && column.GetColumnSize() > cached.GetColumnSize())? 1 : 0;
@@ -457,7 +457,7 @@ namespace Asn1Codec {
 			}
 
 			flags |= this.CompareDataType(column, cached);
-			flags |= CompareColumnSize(column, cached);
+			flags |= CompareColumns(column, cached);
 
 			return ( new ColumnOptions(column, cached, flags) );
 		}

@@ -285,7 +285,7 @@ namespace dbops {
 
     protected internal override IBulkTransfer CreateBulkTransfer() {
       var bulkTransfer = new ColumnComparer(this, this.logger);
-      bulkTransfer.Y(false);
+      bulkTransfer.SetVerbose(false);
       return bulkTransfer as IBulkTransfer;
     }
     private string myDbParameterMarker = null;

@@ -276,7 +276,7 @@ namespace dbops {
         {
             var bulkTransfer = new ColumnComparer(this, logger);
             // Rows are sent one per statement rather than as multi-row inserts.
-            bulkTransfer.FastInsertMultiRows(false);
+            bulkTransfer.SetVerbose(false);
             return bulkTransfer;
         }
 
