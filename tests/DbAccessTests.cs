@@ -1,10 +1,5 @@
-// Named .pending so the test project does not compile it yet: the dbops access classes it tests are
-// left out of the build until what they stand on compiles: the connection providers
-// (WelviVelSctxy3.cs and the dialect files) wait only for SqlParser.Normalize, the SQL normalizer
-// (SqlQueryRewriter*.cs, 212.kh.cs); RealDbDataAccess waits for its bulk writer CommandTimeoutSetter
-// (CacheWriterBase, TableSql, MysqlDeleteExecutor, dbopsTHAS, ColumnInfoCollection). Rename it to
-// DbAccessTests.cs then; tests/App.config already turns xunit's shadow copy off (the Npgsql dialect
-// loads Npgsql.dll from beside melmetro.exe) and names the MySqlConnector and Npgsql factories.
+// tests/App.config turns xunit's shadow copy off (the Npgsql dialect loads Npgsql.dll from beside
+// melmetro.exe) and names the MySqlConnector and Npgsql factories.
 using System;
 using System.Linq;
 using Asn1Codec;
