@@ -415,7 +415,7 @@ BuildConnectionInputsFull("db", "", true, true, true) +
 	}
 
 
-	public class ListColumns: DatabaseTypeMapper, MIRORELOperation {
+	public partial class ListColumns: DatabaseTypeMapper, MIRORELOperation {
 
 		public string Info() {
 
