@@ -1,0 +1,162 @@
+using Xunit;
+
+namespace MelmeTro.Tests
+{
+  /// <summary>
+  /// The db operations from the console against the local MariaDB (127.0.0.1:3306) and PostgreSQL
+  /// (127.0.0.1:5432): database melmetro_test, user melmetro / melmetro-pw, tables of their own.
+  /// The connection is given as DbOps' Info() documents it: -driver (the ADO.NET provider name) and -conn.
+  /// </summary>
+  public class DbOpsTests
+  {
+    const string PgConn = "Host=127.0.0.1;Port=5432;Database=melmetro_test;UserName=melmetro;Password=melmetro-pw;";
+    const string MyConn = "Server=127.0.0.1;Port=3306;Database=melmetro_test;User ID=melmetro;Password=melmetro-pw;";
+    const string Pg = "Npgsql";
+    const string My = "MySql.Data.MySqlClient";
+
+    static (int code, string output, string error) Db(string op, string driver, string conn, params string[] rest)
+    {
+      var args = new string[rest.Length + 5];
+      args[0] = op; args[1] = "-driver"; args[2] = driver; args[3] = "-conn"; args[4] = conn;
+      rest.CopyTo(args, 5);
+      return Melmetro.Run(args);
+    }
+
+    static void Schema(string driver, string conn, params string[] statements)
+    {
+      foreach (var sql in statements)
+      {
+        var r = Db("dbNonQuery", driver, conn, "-query", sql);
+        Assert.True(r.code == 0, sql + ": " + r.output + r.error);
+      }
+    }
+
+    static void PgPets()
+    {
+      Schema(Pg, PgConn, "DROP VIEW IF EXISTS dbops_old_pets", "DROP TABLE IF EXISTS dbops_pets", "DROP FUNCTION IF EXISTS dbops_count_older(integer)",
+        "CREATE TABLE dbops_pets (id INTEGER PRIMARY KEY, name VARCHAR(40) NOT NULL, age INTEGER)",
+        "INSERT INTO dbops_pets VALUES (1, 'Rex', 3), (2, 'Tom', 7), (3, 'Kit', 1)",
+        "CREATE VIEW dbops_old_pets AS SELECT name FROM dbops_pets WHERE age > 2",
+        "CREATE FUNCTION dbops_count_older(min_age integer) RETURNS integer AS 'SELECT count(*)::integer FROM dbops_pets WHERE age > min_age' LANGUAGE sql");
+    }
+
+    static void MyPets()
+    {
+      Schema(My, MyConn, "DROP VIEW IF EXISTS dbops_old_pets", "DROP TABLE IF EXISTS dbops_pets",
+        "CREATE TABLE dbops_pets (id INT PRIMARY KEY, name VARCHAR(40) NOT NULL, age INT)",
+        "INSERT INTO dbops_pets VALUES (1, 'Rex', 3), (2, 'Tom', 7), (3, 'Kit', 1)",
+        "CREATE VIEW dbops_old_pets AS SELECT name FROM dbops_pets WHERE age > 2");
+    }
+
+    [Fact]
+    public void PostgresQueryTakesAParameter()
+    {
+      PgPets();
+      var r = Db("dbQuery", Pg, PgConn, "-query", "SELECT name FROM dbops_pets WHERE age > @age ORDER BY name",
+        "-paramname", "age", "-paramvalue", "2", "-paramtype", "integer");
+      Assert.True(r.code == 0, r.output + r.error);
+      Assert.Contains("Rex", r.output);
+      Assert.Contains("Tom", r.output);
+      Assert.DoesNotContain("Kit", r.output);
+    }
+
+    [Fact]
+    public void MariaDbQueryTakesAParameter()
+    {
+      MyPets();
+      var r = Db("dbQuery", My, MyConn, "-query", "SELECT name FROM dbops_pets WHERE name = @name", "-paramname", "name", "-paramvalue", "Kit");
+      Assert.True(r.code == 0, r.output + r.error);
+      Assert.Contains("db:name", r.output);
+      Assert.Contains("Kit", r.output);
+      Assert.DoesNotContain("Rex", r.output);
+    }
+
+    [Fact]
+    public void PostgresInsertUpdateDeleteReportRowsChanged()
+    {
+      PgPets();
+      Assert.Matches(@"rowseffected\s*:\s*1", Db("dbNonQuery", Pg, PgConn, "-query", "INSERT INTO dbops_pets VALUES (4, 'Max', 9)").output);
+      Assert.Matches(@"rowseffected\s*:\s*2", Db("dbNonQuery", Pg, PgConn, "-query", "UPDATE dbops_pets SET age = age + 1 WHERE age > 5").output);
+      Assert.Matches(@"rowseffected\s*:\s*3", Db("dbNonQuery", Pg, PgConn, "-query", "DELETE FROM dbops_pets WHERE age > 2").output);
+      Assert.Contains("Kit", Db("dbQuery", Pg, PgConn, "-query", "SELECT name FROM dbops_pets").output);
+    }
+
+    [Fact]
+    public void MariaDbInsertUpdateDeleteReportRowsChanged()
+    {
+      MyPets();
+      Assert.Matches(@"rowseffected\s*:\s*1", Db("dbNonQuery", My, MyConn, "-query", "INSERT INTO dbops_pets VALUES (4, 'Max', 9)").output);
+      Assert.Matches(@"rowseffected\s*:\s*2", Db("dbNonQuery", My, MyConn, "-query", "UPDATE dbops_pets SET age = age + 1 WHERE age > 5").output);
+      Assert.Matches(@"rowseffected\s*:\s*3", Db("dbNonQuery", My, MyConn, "-query", "DELETE FROM dbops_pets WHERE age > 2").output);
+      var r = Db("dbQuery", My, MyConn, "-query", "SELECT name FROM dbops_pets");
+      Assert.Contains("Kit", r.output);
+      Assert.DoesNotContain("Max", r.output);
+    }
+
+    [Fact]
+    public void PostgresListsTablesAndViews()
+    {
+      PgPets();
+      var tables = Db("dbListTables", Pg, PgConn);
+      Assert.True(tables.code == 0, tables.output + tables.error);
+      Assert.Matches(@"db:name\s*:\s*dbops_pets", tables.output);
+      var views = Db("dbListViews", Pg, PgConn);
+      Assert.True(views.code == 0, views.output + views.error);
+      Assert.Matches(@"db:name\s*:\s*dbops_old_pets", views.output);
+    }
+
+    [Fact]
+    public void MariaDbListsTablesAndViews()
+    {
+      MyPets();
+      var tables = Db("dbListTables", My, MyConn);
+      Assert.True(tables.code == 0, tables.output + tables.error);
+      Assert.Matches(@"db:name\s*:\s*dbops_pets", tables.output);
+      var views = Db("dbListViews", My, MyConn);
+      Assert.True(views.code == 0, views.output + views.error);
+      Assert.Matches(@"db:name\s*:\s*dbops_old_pets", views.output);
+    }
+
+    [Fact]
+    public void PostgresListsFunctionsAndTheirParameters()
+    {
+      PgPets();
+      var sps = Db("dbListSPs", Pg, PgConn);
+      Assert.True(sps.code == 0, sps.output + sps.error);
+      Assert.Matches(@"db:name\s*:\s*dbops_count_older", sps.output);
+      var ps = Db("dbListSPsParameters", Pg, PgConn, "-sp", "dbops_count_older");
+      Assert.True(ps.code == 0, ps.output + ps.error);
+      Assert.Matches(@"db:parameter_name\s*:\s*min_age", ps.output);
+      Assert.Matches(@"db:parameter_mode\s*:\s*IN", ps.output);
+    }
+
+    [Fact]
+    public void BadSqlExitsOneWithTheDatabasesError()
+    {
+      var r = Db("dbQuery", Pg, PgConn, "-query", "SELEC nonsense");
+      Assert.Equal(1, r.code);
+      Assert.Contains("syntax error", r.output + r.error);
+      r = Db("dbNonQuery", My, MyConn, "-query", "UPDATE no_such_table_here SET a = 1");
+      Assert.Equal(1, r.code);
+      Assert.Contains("no_such_table_here", r.output + r.error);
+    }
+
+    [Fact]
+    public void RefusedConnectionExitsOne()
+    {
+      var r = Db("dbQuery", Pg, "Host=127.0.0.1;Port=1;Database=melmetro_test;UserName=melmetro;Password=melmetro-pw;", "-query", "SELECT 1");
+      Assert.Equal(1, r.code);
+      Assert.Contains("db:query", r.output + r.error);
+      r = Db("dbListTables", My, "Server=127.0.0.1;Port=1;Database=melmetro_test;User ID=melmetro;Password=melmetro-pw;");
+      Assert.Equal(1, r.code);
+    }
+
+    [Fact]
+    public void MissingQueryExitsOne()
+    {
+      var r = Db("dbQuery", My, MyConn);
+      Assert.Equal(1, r.code);
+      Assert.Contains("query", r.output + r.error);
+    }
+  }
+}
