@@ -131,6 +131,25 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void SqliteRunsOnMonosProviderWhenSystemDataSqliteIsMissing()
+    {
+      string file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "melmetro-dbops-" + System.Guid.NewGuid().ToString("N") + ".sqlite");
+      try
+      {
+        string conn = "Data Source=" + file;
+        Schema("System.Data.SQLite", conn, "CREATE TABLE pets (id INTEGER, name TEXT)", "INSERT INTO pets VALUES (1, 'Rex'), (2, 'Tom')");
+        var r = Db("dbQuery", "System.Data.SQLite", conn, "-query", "SELECT name FROM pets WHERE id = @id", "-paramname", "id", "-paramvalue", "2", "-paramtype", "integer");
+        Assert.True(r.code == 0, r.output + r.error);
+        Assert.Contains("Tom", r.output);
+        Assert.DoesNotContain("Rex", r.output);
+      }
+      finally
+      {
+        System.IO.File.Delete(file);
+      }
+    }
+
+    [Fact]
     public void BadSqlExitsOneWithTheDatabasesError()
     {
       var r = Db("dbQuery", Pg, PgConn, "-query", "SELEC nonsense");
