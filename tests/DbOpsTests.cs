@@ -178,4 +178,44 @@ namespace MelmeTro.Tests
       Assert.Contains("query", r.output + r.error);
     }
   }
+
+  /// <summary>
+  /// The SQL normalizer the SQL Server dialect runs before it builds a SELECT (SqlParser.Normalize):
+  /// no SQL Server runs here, so the statements are normalized directly.
+  /// </summary>
+  public class SqlNormalizeTests
+  {
+    static string Normalize(string sql, EvdeFen.Sql.NormalizationOptions option)
+    {
+      var parser = EvdeFen.Sql.SqlParser.Parse(sql);
+      parser.Normalize(new EvdeFen.Sql.NormalizationOptionBuilder().Config(option, true).Build());
+      return parser.GetStatement().ToSql();
+    }
+
+    [Fact]
+    public void SelectOverAQueryIsMergedUnderTheQuerysAlias()
+    {
+      Assert.Equal("SELECT q.a FROM t AS q WHERE (q.b = 1 AND q.a > 2)",
+        Normalize("SELECT q.a FROM (SELECT t.a FROM t WHERE t.b = 1) q WHERE q.a > 2", EvdeFen.Sql.NormalizationOptions.TableExprWithQuery));
+      Assert.Equal("SELECT a, b FROM t AS q WHERE q.a = 1",
+        Normalize("SELECT * FROM (SELECT a, b FROM t) q WHERE q.a = 1", EvdeFen.Sql.NormalizationOptions.TableExprWithQuery));
+    }
+
+    [Fact]
+    public void JoinedQueryBecomesItsTableWithItsCriteriaInTheJoin()
+    {
+      Assert.Equal("SELECT x.a, q.c FROM x AS x INNER JOIN t AS q ON (x.id = q.id AND q.b = 1)",
+        Normalize("SELECT x.a, q.c FROM x JOIN (SELECT t.c, t.id FROM t WHERE t.b = 1) q ON x.id = q.id", EvdeFen.Sql.NormalizationOptions.TableExprWithQuery));
+    }
+
+    [Fact]
+    public void DistinctInnerQueryIsLeftAsItIs()
+    {
+      const string sql = "SELECT q.a FROM (SELECT DISTINCT t.a FROM t) q";
+      var parser = EvdeFen.Sql.SqlParser.Parse(sql);
+      string before = parser.GetStatement().ToSql();
+      parser.Normalize(new EvdeFen.Sql.NormalizationOptionBuilder().Config(EvdeFen.Sql.NormalizationOptions.TableExprWithQuery, true).Build());
+      Assert.Equal(before, parser.GetStatement().ToSql());
+    }
+  }
 }

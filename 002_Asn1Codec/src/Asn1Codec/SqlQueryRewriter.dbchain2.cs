@@ -66,40 +66,66 @@ namespace Asn1Codec {
 		}
 
 		/// <summary>
-		/// Merges the nested query of table, the FROM table of query, into query: the outer columns
-		/// and conditions are mapped onto the inner query's columns, the inner table becomes the FROM
-		/// table (keeping the outer joins), and each clause the outer query lacks is taken from the
+		/// Re-qualifies an expression of the nested query from its own table's alias to the alias
+		/// the nested query has in the outer query.
+		/// </summary>
+		static SqlExpression RealiasExpression(SqlExpression expression, SqlTable innerTable, SqlTable table) {
+			if (expression == null) {
+				return null;
+			}
+			TableAliasRewriter rewriter = new TableAliasRewriter(new SqlTable(innerTable.GetAlias(), table.GetAlias()));
+			rewriter.TryRewrite(expression);
+			return rewriter.GetRewritten();
+		}
+
+		/// <summary>
+		/// Merges the nested query of table, the FROM table of query, into query: the inner table
+		/// takes the nested query's alias, so the outer references stay valid, and the inner
+		/// columns and clauses are re-qualified to it; the outer columns and conditions are mapped
+		/// onto the inner query's columns, and each clause the outer query lacks is taken from the
 		/// inner one. CanMergeQueries has decided that this is possible.
 		/// </summary>
 		static SqlQueryStatement RewriteSelectOverQuery(SqlSelectStatement query, SqlTable table) {
 			SqlQueryStatement inner = table.GetQuery();
 			SqlTable innerTable = inner.GetTable();
 
-			SqlCollection<SqlColumn> columns = RetargetColumns(query.GetColumns(), table);
-			SqlConditionNode criteria = AndClonedCondition(inner.GetCriteria(), (SqlConditionNode)RetargetExpression(query.GetCriteria(), table));
+			SqlQueryStatement innerCopy = (SqlQueryStatement)inner.Clone();
+			innerCopy.SetColumns(RebindColumns(table));
+			SqlTable curTable = new SqlTable(innerCopy, table.GetName(), table.GetAlias());
+
+			SqlCollection<SqlColumn> columns = RetargetColumns(query.GetColumns(), curTable);
+			SqlConditionNode criteria = AndClonedCondition((SqlConditionNode)RealiasExpression(inner.GetCriteria(), innerTable, table), (SqlConditionNode)RetargetExpression(query.GetCriteria(), curTable));
 
 			SqlJoin join = table.GetJoin();
 			if (join != null) {
-				join = new SqlJoin(join.GetJoinType(), join.GetTable(), (SqlConditionNode)RetargetExpression(join.GetCondition(), table), join.IsEach(), join.HasOuter());
+				join = new SqlJoin(join.GetJoinType(), join.GetTable(), (SqlConditionNode)RetargetExpression(join.GetCondition(), curTable), join.IsEach(), join.HasOuter());
 			}
-			SqlTable from = new SqlTable(innerTable.GetCatalog(), innerTable.GetSchema(), innerTable.GetName(), innerTable.GetAlias(), join ?? innerTable.GetJoin(), innerTable.GetNestedJoin(), innerTable.GetQuery(), innerTable.GetTableValueFunction());
+			SqlTable from = new SqlTable(innerTable.GetCatalog(), innerTable.GetSchema(), innerTable.GetName(), table.GetAlias(), join ?? innerTable.GetJoin(), innerTable.GetNestedJoin(), innerTable.GetQuery(), innerTable.GetTableValueFunction());
 
-			SqlCollection<SqlExpression> groupBy = inner.GetGroupBy();
+			SqlCollection<SqlExpression> groupBy = new SqlCollection<SqlExpression>();
 			if (query.GetGroupBy().Size() > 0) {
-				groupBy = new SqlCollection<SqlExpression>();
 				foreach (SqlExpression expression in query.GetGroupBy()) {
-					groupBy.Add(RetargetExpression(expression, table));
+					groupBy.Add(RetargetExpression(expression, curTable));
+				}
+			} else {
+				foreach (SqlExpression expression in inner.GetGroupBy()) {
+					groupBy.Add(RealiasExpression(expression, innerTable, table));
 				}
 			}
-			SqlConditionNode having = inner is SqlSelectStatement ? ((SqlSelectStatement)inner).GetHavingClause() : null;
+			SqlConditionNode having = null;
 			if (query.GetHavingClause() != null) {
-				having = (SqlConditionNode)RetargetExpression(query.GetHavingClause(), table);
+				having = (SqlConditionNode)RetargetExpression(query.GetHavingClause(), curTable);
+			} else if (inner is SqlSelectStatement) {
+				having = (SqlConditionNode)RealiasExpression(((SqlSelectStatement)inner).GetHavingClause(), innerTable, table);
 			}
-			SqlCollection<SqlOrderSpec> orderBy = inner.GetOrderBy();
+			SqlCollection<SqlOrderSpec> orderBy = new SqlCollection<SqlOrderSpec>();
 			if (query.GetOrderBy().Size() > 0) {
-				orderBy = new SqlCollection<SqlOrderSpec>();
 				foreach (SqlOrderSpec spec in query.GetOrderBy()) {
-					orderBy.Add(new SqlOrderSpec(RetargetExpression(spec.GetExpr(), table), spec.GetOrder(), spec.IsNullsFirst(), spec.HasNulls()));
+					orderBy.Add(new SqlOrderSpec(RetargetExpression(spec.GetExpr(), curTable), spec.GetOrder(), spec.IsNullsFirst(), spec.HasNulls()));
+				}
+			} else {
+				foreach (SqlOrderSpec spec in inner.GetOrderBy()) {
+					orderBy.Add(new SqlOrderSpec(RealiasExpression(spec.GetExpr(), innerTable, table), spec.GetOrder(), spec.IsNullsFirst(), spec.HasNulls()));
 				}
 			}
 			SqlExpression limitExpr = (SqlExpression)(query.GetLimitExpr() ?? inner.GetLimitExpr());
@@ -129,12 +155,7 @@ namespace Asn1Codec {
 			SqlTable curTable = new SqlTable(innerCopy, joined.GetName(), joined.GetAlias());
 			SqlCollection<SqlColumn> columns = RetargetColumns(select.GetColumns(), curTable);
 
-			SqlConditionNode innerCriteria = null;
-			if (inner.GetCriteria() != null) {
-				TableAliasRewriter aliasRewriter = new TableAliasRewriter(new SqlTable(innerTable.GetAlias(), joined.GetAlias()));
-				aliasRewriter.TryRewrite(inner.GetCriteria());
-				innerCriteria = (SqlConditionNode)aliasRewriter.GetRewritten();
-			}
+			SqlConditionNode innerCriteria = (SqlConditionNode)RealiasExpression(inner.GetCriteria(), innerTable, joined);
 			SqlConditionNode condition = AndConditions(join.GetCondition(), innerCriteria);
 
 			SqlTable newJoined = new SqlTable(innerTable.GetCatalog(), innerTable.GetSchema(), innerTable.GetName(), joined.GetAlias(), joined.GetJoin(), innerTable.GetNestedJoin(), null, innerTable.GetTableValueFunction());

@@ -159,13 +159,13 @@ namespace EvdeFen.Sql
 	/// <summary>
 	/// table.* or *.
 	/// </summary>
-	public class SqlWildcardColumn : SqlColumn
+	public class SqlWildcardColumn : SqlGeneralColumn
 	{
 		public SqlWildcardColumn() : this(null)
 		{
 		}
 
-		public SqlWildcardColumn(SqlTable table) : base(table, "*", null, null)
+		public SqlWildcardColumn(SqlTable table) : base(table, "*")
 		{
 		}
 
