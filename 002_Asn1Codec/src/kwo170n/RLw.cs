@@ -54,7 +54,7 @@ namespace kwo170n
 
 		private static string DecodeValue(string text, string encoding, string lang)
 		{
-			byte[] bytes = (byte[])Rjk.Hr(text);
+			byte[] bytes = (byte[])Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(text);
 			RYa buffer = new RYa();
 			buffer.T(encoding);
 			int position = 0;
@@ -65,7 +65,7 @@ namespace kwo170n
 				// copied as they are.
 				if (b == '%')
 				{
-					b = Rpi.u(bytes, position);
+					b = Asn1Codec.TextCodec2.ParseHexByte(bytes, position);
 					position += 2;
 				}
 				buffer.a(b);
