@@ -173,7 +173,7 @@ namespace SqlFunctions
                 {
                     keyList.TO(",");
                 }
-                keyList.TO(FormatIdentifier(columns.GetAt(keyIndexes[i])));
+                keyList.TO(FormatValue(columns.GetAt(keyIndexes[i])));
                 i++;
             }
 
@@ -184,7 +184,7 @@ namespace SqlFunctions
                 {
                     updateList.TO(",");
                 }
-                updateList.TO(FormatIdentifier(column)).TO("=").TO("excluded.").TO(FormatIdentifier(column));
+                updateList.TO(FormatValue(column)).TO("=").TO("excluded.").TO(FormatValue(column));
             }
 
             return "INSERT INTO " + target + " SELECT * FROM " + source + " ON CONFLICT (" + keyList + ") DO UPDATE SET " + updateList.ToString();

@@ -16,7 +16,7 @@ namespace SqlFunctions
             return "Community.CsharpSqlite.SQLiteClient.SqliteConnection";
         }
 
-        private static Dialect SharedDialect = new SqliteSqlDialect();
+        private static Dialect SharedDialect = new Asn1Codec.SqliteDialectPlain();
         public override Dialect GetDialect()
         {
             return SharedDialect;

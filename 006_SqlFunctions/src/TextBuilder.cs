@@ -143,6 +143,7 @@ namespace SqlFunctions
         public TextBuilder TO(char value) => AppendChar(value);
         public TextBuilder TO(TextBuilder value) => AppendBuilder(value);
         public TextBuilder TO(object value) => AppendObject(value);
+        public int W() => GetLength();
         public TextBuilder Append(char value) => AppendChar(value);
         public TextBuilder Append(object value) => AppendObject(value);
 
