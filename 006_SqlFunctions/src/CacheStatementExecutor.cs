@@ -494,7 +494,7 @@ namespace SqlFunctions {
 				rs = new TransformedResultSet(outTransform, cachePs, rs);
 			}
 			try {
-				BatchResult res = da.Synchronize(rs, cacheStmt.GetTable(), Options);
+				BatchResult res = da.ExecuteBulkCopy(rs, cacheStmt.GetTable(), Options);
 
 				return BuildResult(res, Context);
 			} catch (System.Exception ex) {
@@ -548,7 +548,7 @@ namespace SqlFunctions {
 
 			
 			try {
-				BatchResult res = da.Synchronize(rs, cacheStmt.GetTable(), Options);
+				BatchResult res = da.ExecuteBulkCopy(rs, cacheStmt.GetTable(), Options);
 
 				return new EmptyDataReader(res.RowCount);
 			} catch (System.Exception ex) {

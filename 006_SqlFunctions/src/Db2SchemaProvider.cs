@@ -14,7 +14,7 @@ namespace SqlFunctions {
 		internal sealed class Db2TypeMapper : DdlTypeMapper {
 			public Db2TypeMapper(bool firstOption, bool secondOption) : base(firstOption, secondOption) {
 			}
-			protected override string[] GetColumnTypeDefinition(string typeName, string length, string scale, bool allowLongVarchar) {
+			protected override string[] BuildTypeDefinition(string typeName, string length, string scale, bool allowLongVarchar) {
 				// Slots are type name, length and scale; unused slots stay empty.
 				string [] result = new string[] { "", "", "" };
 

@@ -25,7 +25,7 @@ namespace SqlFunctions
             /// <param name="decimalDigits">the scale/precision of a decimal column</param>
             /// <param name="toTruncate">default behavior is to set a value of type STRING to the maximum column size defined by a driver.  Some drivers support creation of columns larger than this maximum, TEXT, and if true this will be used instead of attempting to fit a large string into a VARCHAR</param>
             /// <returns>the appropriate data type reference</returns>
-            protected override string[] BuildColumnTypeDefinition(string dataType, string columnSize, string decimalDigits, bool toTruncate)
+            protected override string[] BuildTypeDefinition(string dataType, string columnSize, string decimalDigits, bool toTruncate)
             {
                 string[] returnArray=new string[] { "", "", ""};
                 int type = DataAccessBase3.MapStandardSqlType(dataType);

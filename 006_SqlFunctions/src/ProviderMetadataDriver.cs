@@ -154,7 +154,7 @@ internal class ProviderMetadataDriver : DataAccessBase3, BaseSyncer
 		ExecutionOptions iPrepareStmtOptionsTemp = iPrepareStmtOptions.Clone();
 		iPrepareStmtOptionsTemp.Limit = 0;
 
-		BatchResult outputTable = capabilityHandler.Execute(inputTable, tableName, iPrepareStmtOptionsTemp);
+		BatchResult outputTable = capabilityHandler.ExecuteBulkCopy(inputTable, tableName, iPrepareStmtOptionsTemp);
 		return outputTable;
 	}
 }

@@ -62,7 +62,7 @@ namespace SqlFunctions {
         /// <param name="table">The table name.</param>
         /// <param name="options">The caching options.</param>
         /// <returns>The batch result.</returns>
-        public virtual BatchResult Execute(IResultSet resultSet, SqlTable table, ExecutionOptions options) {
+        public virtual BatchResult ExecuteBulkCopy(IResultSet resultSet, SqlTable table, ExecutionOptions options) {
             // The state is created once and kept for the life of this instance, so created,
             // truncated and backup flags carry over between calls.
             if (cacheState == null) {

@@ -260,7 +260,7 @@ namespace SqlFunctions {
 			public SqliteDdlTypeMapper(bool first, bool second) : base(first, second)
 			{
 			}
-			protected override string[] GetDdlTypes(string typeName, string length, string scale, bool allowLongText) {
+			protected override string[] BuildTypeDefinition(string typeName, string length, string scale, bool allowLongText) {
 				string[] array = new string[3];
 				array[0] = "";
 				array[1] = "";
