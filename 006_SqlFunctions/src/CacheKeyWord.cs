@@ -596,7 +596,7 @@ namespace SqlFunctions
       {
         rssItem = new RssItem(item);
         rssItem.SetOpen(true);
-        sender.cY(rssItem);
+        sender.AddRow(rssItem);
       }
     }
 

@@ -84,7 +84,7 @@ namespace SqlFunctions
             }
         }
 
-        public void Configure(Binding binding)
+        public void AddRow(Binding binding)
         {
         }
 

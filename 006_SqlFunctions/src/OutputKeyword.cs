@@ -87,7 +87,7 @@ namespace SqlFunctions
                 {
                     record = new RssItem(copy);
                 }
-                handler.cY(record);
+                handler.AddRow(record);
             }
             else if (writer != null)
             {

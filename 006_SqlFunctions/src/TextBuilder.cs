@@ -144,6 +144,7 @@ namespace SqlFunctions
         public TextBuilder TO(TextBuilder value) => AppendBuilder(value);
         public TextBuilder TO(object value) => AppendObject(value);
         public int W() => GetLength();
+        public void h(int length) => SetLength(length);
         public TextBuilder Append(char value) => AppendChar(value);
         public TextBuilder Append(object value) => AppendObject(value);
 
