@@ -849,7 +849,7 @@ namespace kwo170n
             return result;
         }
 
-        internal void SetWrapTag(int wrapTag)
+        internal void Hc(int wrapTag)
         {
             outerTag.A = wrapTag;
         }
@@ -858,7 +858,7 @@ namespace kwo170n
         /// Records where the appended data's end-of-contents handling starts, as an offset from the
         /// start of this output: the appended offset plus the bytes already written.
         /// </summary>
-        internal void AppendEncoded(Rdg encoded)
+        internal void HY(Rdg encoded)
         {
             if (encoded.gfd > 0)
             {
@@ -874,7 +874,7 @@ namespace kwo170n
             }
         }
 
-        internal void AppendRaw(byte[] bytes)
+        internal void HO(byte[] bytes)
         {
             try
             {
@@ -888,7 +888,7 @@ namespace kwo170n
 
         internal void WriteOctetString(byte[] bytes)
         {
-            WriteOctets(bytes, 4);
+            O(bytes, 4);
         }
 
         internal void WriteUnsignedInteger(int value)
@@ -936,12 +936,12 @@ namespace kwo170n
 
         internal void WriteBytes(byte[] bytes, int tagValue)
         {
-            WriteOctets(bytes, tagValue);
+            O(bytes, tagValue);
         }
 
         internal void WriteIpAddress(byte[] bytes)
         {
-            WriteOctets(bytes, 4);
+            O(bytes, 4);
         }
 
         internal void WriteIpAddress(string text)
@@ -1105,7 +1105,7 @@ namespace kwo170n
             }
         }
 
-        internal void WriteOctets(byte[] bytes, int tagValue)
+        internal void O(byte[] bytes, int tagValue)
         {
             if (bytes == null)
             {
@@ -1164,25 +1164,25 @@ namespace kwo170n
             var padded = new byte[bytes.Length + 1];
             padded[0] = 0;
             Array.Copy(bytes, 0, padded, 1, bytes.Length);
-            WriteOctets(padded, tagValue);
+            O(padded, tagValue);
         }
 
-        internal void WriteBitString(byte[] bytes, int tagValue)
+        internal void E(byte[] bytes, int tagValue)
         {
             if (bytes == null || bytes.Length == 0 || bytes[0] > 7)
             {
                 throw new RjR(T, "Error encoding.");
             }
-            WriteOctets(bytes, tagValue);
+            O(bytes, tagValue);
         }
 
         internal void WriteIpAddress(string text, int tagValue)
         {
             try
             {
-                WriteOctets(RCE.E(RCE.f(text)), tagValue);
+                O(Asn1Codec.IpAddressResolver.GetAddressBytes(Asn1Codec.IpAddressResolver.ResolveHost(text)), tagValue);
             }
-            catch (RCn)
+            catch (Asn1Codec.UnknownHostException)
             {
                 throw new RjR(T, "Error encoding: IPAddress not known.");
             }
@@ -1347,7 +1347,7 @@ namespace kwo170n
 
         internal byte[] ToArray()
         {
-            return (byte[]) GetEncoded().T;
+            return (byte[]) Jt().T;
         }
 
         /// <summary>
@@ -1356,7 +1356,7 @@ namespace kwo170n
         /// marker. gfd counts the 2 header bytes plus the inner offset. Without a wrap tag the raw
         /// output and offset are passed up.
         /// </summary>
-        internal Rdg GetEncoded()
+        internal Rdg Jt()
         {
             Rdg encoded = new Rdg();
             if (outerTag.A != 0)
@@ -1486,13 +1486,6 @@ namespace kwo170n
                 }
             }
             return true;
-        }
-        [StructLayout(LayoutKind.Auto)]
-        internal struct Slot
-        {
-            internal EgF First;
-            internal EFX Second;
-            internal nLC Third;
         }
     }
 }

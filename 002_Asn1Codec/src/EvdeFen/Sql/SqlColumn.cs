@@ -159,13 +159,13 @@ namespace EvdeFen.Sql
 	/// <summary>
 	/// table.* or *.
 	/// </summary>
-	public class SqlWildcardColumn : SqlColumn
+	public class SqlWildcardColumn : SqlGeneralColumn
 	{
 		public SqlWildcardColumn() : this(null)
 		{
 		}
 
-		public SqlWildcardColumn(SqlTable table) : base(table, "*", null, null)
+		public SqlWildcardColumn(SqlTable table) : base(table, "*")
 		{
 		}
 
@@ -224,7 +224,7 @@ namespace EvdeFen.Sql
 	/// </summary>
 	public class SqlFormulaColumn : SqlColumn
 	{
-		private static readonly string[] Aggregates = { "COUNT", "SUM", "AVG", "MIN", "MAX", "COUNT_BIG", "STDEV", "VAR", "GROUP_CONCAT" };
+		internal static readonly string[] Aggregates = { "COUNT", "SUM", "AVG", "MIN", "MAX", "COUNT_BIG", "STDEV", "VAR", "GROUP_CONCAT" };
 
 		private SqlCollection<SqlExpression> _parameters;
 		private SqlOverClause _over;
