@@ -266,7 +266,7 @@ namespace SqlFunctions {
 
       // Formulas
       if (this.formulaResolver != null) {
-        sqlColumnMetaInfo.Formula = this.formulaResolver.cd(alias);
+        sqlColumnMetaInfo.Formula = this.formulaResolver.FindFormula(alias);
         // If its not a User-Defined formula, it must be a formula that will be evaluated
         if (sqlColumnMetaInfo.Formula != null) {
           sqlColumnMetaInfo.EvaluateFormula = true;
@@ -281,7 +281,7 @@ namespace SqlFunctions {
         }
 
         // Constants
-        sqlColumnMetaInfo.SqlConstant = this.formulaResolver.ce(alias);
+        sqlColumnMetaInfo.SqlConstant = this.formulaResolver.FindValue(alias);
         if (sqlColumnMetaInfo.SqlConstant != null) {
           sqlColumnMetaInfo.EvaluateConstant = true;
         } else {
@@ -383,7 +383,7 @@ namespace SqlFunctions {
     }
 
     private void resolveSqlFormulaColumnMetaData(int position, EvdeFen.Sql.SqlColumn sqlColumn, ColumnInfoCollection columns) {
-      EvdeFen.Sql.IFormula formula = (null == this.formulaResolver) ? null : this.formulaResolver.cd(sqlColumn.GetAlias());
+      EvdeFen.Sql.IFormula formula = (null == this.formulaResolver) ? null : this.formulaResolver.FindFormula(sqlColumn.GetAlias());
 
       // Resolve the formula column (can be a native formula)
       if (formula != null) {
@@ -564,7 +564,7 @@ namespace SqlFunctions {
     }
 
     private void resolveSqlConstantColumnMetaData(int position, EvdeFen.Sql.SqlColumn sqlColumn) {
-      EvdeFen.Sql.SqlValue constant = (null == this.formulaResolver) ? null : this.formulaResolver.ce(sqlColumn.GetAlias());
+      EvdeFen.Sql.SqlValue constant = (null == this.formulaResolver) ? null : this.formulaResolver.FindValue(sqlColumn.GetAlias());
 
       if (constant != null) {
         string type = "string";

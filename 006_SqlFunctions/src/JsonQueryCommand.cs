@@ -304,7 +304,7 @@ namespace SqlFunctions {
           }
         }
       }
-      public IFormula GetFormula(string alias) {
+      public IFormula FindFormula(string alias) {
         string key = Utilities.ToLowerInvariant(alias);
         if (formulas.ContainsKey(key)) {
           return formulas.Get(key);
