@@ -717,7 +717,7 @@ namespace SqlFunctions {
 			return Convert.ToBoolean(false);
 		}
 
-		public void WriteTo(Int64 position, SeekMode mode) { }
+		public void WriteTo(Int64 position, Asn1Codec.SeekDirection mode) { }
 
 		public Int32 ReadBuffer(Byte[] buffer) {
 			return -1;

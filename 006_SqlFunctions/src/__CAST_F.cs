@@ -538,16 +538,16 @@ namespace SqlFunctions {
             return true;
         }
 
-        public void WriteTo(long offset, SeekMode origin) {
+        public void WriteTo(long offset, Asn1Codec.SeekDirection origin) {
             if (this.CanSeek()) {
                 switch (origin) {
-                    case SeekMode.Current:
+                    case Asn1Codec.SeekDirection.Current:
                         this.BaseStream.Seek(offset, System.IO.SeekOrigin.Current);
                         break;
-                    case SeekMode.Begin:
+                    case Asn1Codec.SeekDirection.Begin:
                         this.BaseStream.Seek(offset, System.IO.SeekOrigin.Begin);
                         break;
-                    case SeekMode.End:
+                    case Asn1Codec.SeekDirection.End:
                         this.BaseStream.Seek(offset, System.IO.SeekOrigin.End);
                         break;
                 }
