@@ -1,3 +1,4 @@
+using CacheDbType = Asn1Codec.CacheDbType;
 using System;
 using System.Data;
 using System.Data.Common;

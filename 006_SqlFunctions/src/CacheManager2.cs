@@ -1,3 +1,4 @@
+using CacheDbType = Asn1Codec.CacheDbType;
 using System;
 using System.IO;
 using System.Collections.Generic;
@@ -1378,24 +1379,24 @@ namespace SqlFunctions {
 
     private CacheDbType GetCacheDbType() {
       string cacheDbType = this.connection.GetConnectionProperty("cachedbtype");
-      CacheDbType dbType = CacheDbType.Generic;
+      CacheDbType dbType = CacheDbType.Other;
       if ((cacheDbType == null) || (cacheDbType.Length <= 0)) {
         return dbType;
       }
       if (StringUtil.n(cacheDbType, "MySQL")) {
-        return CacheDbType.MySQL;
+        return CacheDbType.MySql;
       }
       if (StringUtil.n(cacheDbType, "SQLServer")) {
-        return CacheDbType.SQLServer;
+        return CacheDbType.SqlServer;
       }
       if (StringUtil.n(cacheDbType, "Oracle")) {
         return CacheDbType.Oracle;
       }
       if (StringUtil.n(cacheDbType, "PostgreSQL")) {
-        return CacheDbType.Postgre;
+        return CacheDbType.PostgreSql;
       }
       if (StringUtil.n(cacheDbType, "Generic")) {
-        return CacheDbType.Generic;
+        return CacheDbType.Other;
       }
       // Cache DB type names are matched through StringUtil.n. PostgreSQL is accepted even though
       // the message does not list it.

@@ -1,3 +1,4 @@
+using CacheDbType = Asn1Codec.CacheDbType;
 using EvdeFen.Sql;
 using System;
 using System.Collections.Generic;
@@ -33,7 +34,7 @@ namespace SqlFunctions
         public static DbType TimeType = DbType.Time;
 
         public DbSession(string providerName, string connectionString, ProviderOptions options)
-            : this(providerName, connectionString, CacheDbType.Sqlite, options)
+            : this(providerName, connectionString, CacheDbType.SQLite, options)
         {
         }
 
