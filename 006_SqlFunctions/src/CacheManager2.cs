@@ -504,7 +504,7 @@ namespace SqlFunctions {
       return gRestoredSchemas;
     }
 
-    public void SetTables(string catalog, string schema, String pattern, TableInfo[] tableInfos, CacheScope type) {
+    public void SetTables(string catalog, string schema, String pattern, TableInfo[] tableInfos, ObjectKind type) {
       this.SaveTablesToCache(schemaCacheHash, catalog, schema, pattern, tableInfos, type, current_schemacacheduration);
     }
 
@@ -516,7 +516,7 @@ namespace SqlFunctions {
     /// Obtain tables. Null if none.
     /// </summary>
     /// <returns>Tables. Null if none.</returns>
-    public TableInfo[] GetTables(SchemaInfo schema, String pattern, CacheScope type) {
+    public TableInfo[] GetTables(SchemaInfo schema, String pattern, ObjectKind type) {
       TableInfo[] restoredTables = this.GetTablesFromCache(schemaCacheHash, schema, pattern, type, current_schemacacheduration);
       return restoredTables;
     }
@@ -805,7 +805,7 @@ namespace SqlFunctions {
     /// Multiple key values may be null.
     /// </summary>
     private void SaveTablesToCache(
-      string schemaName, string catalog, string schema, String pattern, TableInfo[] tableInfos, CacheScope type, int ttl) {
+      string schemaName, string catalog, string schema, String pattern, TableInfo[] tableInfos, ObjectKind type, int ttl) {
       if (tableInfos == null) {
         return;
       }
@@ -813,7 +813,7 @@ namespace SqlFunctions {
       MetadataCache cache = CreateDatabase(schemaName, this.connection);
 
       // Only Tables and Views are stored. Any other scope is ignored without a message.
-      if (type == CacheScope.Tables) {
+      if (type == ObjectKind.Table) {
         cache.StoreTables(catalog, schema, pattern, tableInfos);
 
         if (ttl == 0) {
@@ -822,7 +822,7 @@ namespace SqlFunctions {
         connection.SetAttribute(
           "Caching " + (tableInfos.Length) + " tables for " + (catalog == null ? "NULL" : catalog) + "." + (schema == null ? "NULL" : schema),
           2);
-      } else if (type == CacheScope.Views) {
+      } else if (type == ObjectKind.View) {
         cache.StoreViews(catalog, schema, pattern, tableInfos);
 
         if (ttl == 0) {
@@ -930,7 +930,7 @@ namespace SqlFunctions {
     /// </summary>
     private TableInfo[] GetTablesFromCache(
       string connCacheDbExpiration,
-      SchemaInfo schema, string pattern, CacheScope type,
+      SchemaInfo schema, string pattern, ObjectKind type,
       int ttl) {
       // A null schema skips the cache, so the caller gets null and queries the source.
       if (schema == null) {
@@ -940,7 +940,7 @@ namespace SqlFunctions {
       TableInfo[] returnTable = null;
 
       // Any scope other than Tables or Views returns null.
-      if (type == CacheScope.Tables) {
+      if (type == ObjectKind.Table) {
         if (ttl != 0) {
           returnTable = CreateDatabase(connCacheDbExpiration, this.connection).GetTables(schema.GetCatalogName(),
             schema.GetSchemaName(), pattern, ttl);
@@ -948,7 +948,7 @@ namespace SqlFunctions {
           returnTable = this.LocalCache.GetTables(schema.GetCatalogName(),
             schema.GetSchemaName(), pattern, 7200);
         }
-      } else if (type == CacheScope.Views) {
+      } else if (type == ObjectKind.View) {
         if (ttl != 0) {
           returnTable = CreateDatabase(connCacheDbExpiration, this.connection).GetViews(schema.GetCatalogName(),
             schema.GetSchemaName(), pattern, ttl);
