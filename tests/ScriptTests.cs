@@ -174,6 +174,41 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void LooseTextAndPrintReachTheConsole()
+    {
+      // The help pages' mirorel:enum / mirorel:print examples print text, not items.
+      string s = Script("print.mirorel",
+        "Hello [name]\n" +
+        "<mirorel:enum list=\"a,b\" separator=\",\">\n" +
+        "  <mirorel:print>Color [_index]: [_value]</mirorel:print>\n" +
+        "</mirorel:enum>\n");
+      var r = Melmetro.Run(s, "-name", "Ann");
+      Assert.Equal(0, r.code);
+      Assert.Contains("Hello Ann", r.output);
+      Assert.Contains("Color 1: a", r.output);
+      Assert.Contains("Color 2: b", r.output);
+    }
+
+    [Fact]
+    public void CatchGivesTheThrownDetails()
+    {
+      // The help page's mirorel:try example.
+      string s = Script("details.mirorel",
+        "<mirorel:try>\n" +
+        "  <mirorel:throw code=\"myerror\" description=\"thedescription\" details=\"Other Details.\"/>\n" +
+        "  <mirorel:catch code=\"myerror\">\n" +
+        "    <mirorel:set attr=\"mirorel:ecode\" value=\"[_code]\"/>\n" +
+        "    <mirorel:set attr=\"mirorel:emessage\" value=\"[_description]: [_details]\"/>\n" +
+        "    <mirorel:push/>\n" +
+        "  </mirorel:catch>\n" +
+        "</mirorel:try>\n");
+      var r = Melmetro.Run(s);
+      Assert.Equal(0, r.code);
+      Assert.Matches("mirorel:ecode\\s*: myerror\\s", r.output);
+      Assert.Contains("thedescription: Other Details.", r.output);
+    }
+
+    [Fact]
     public void ScriptErrorsExitWithOne()
     {
       var unknown = Melmetro.Run(Script("bad.mirorel", "<mirorel:bogus attr=\"x\"/>\n"));

@@ -177,7 +177,7 @@ namespace Asn1Codec
             statement.errorItem.SetAttribute("_description", message);
             statement.errorItem.SetAttribute("_message", message);
             statement.errorItem.SetAttribute("_code", QuotedPrintableDecoder.GetCode<MIRORELException>(exception, 'O', 24));
-            statement.errorItem.SetAttribute("_details", QuotedPrintableDecoder.GetCode<MIRORELException>(exception, '\u0012', 74));
+            statement.errorItem.SetAttribute("_details", exception.GetDetails());
             statement.errorItem.RemoveChild(current);
             context.PushInput(statement.errorItem);
             return true;

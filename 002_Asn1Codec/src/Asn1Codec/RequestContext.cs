@@ -48,8 +48,8 @@ namespace Asn1Codec
 		{
 			this.host = host;
 			config = host.GetRequestSink();
-			inputBuffer = input;
-			source = output;
+			source = input;
+			inputBuffer = output;
 			resultStack.Push(host.GetConfigPath());
 			// Types are found through the imports of the request, then the host's assemblies.
 			ProxySettings types = new ReflectionResolver(host.GetRequestHandle(), host.GetErrorContext());
@@ -302,7 +302,7 @@ namespace Asn1Codec
 			PushOperation(callback != null ? callback : operations.Peek());
 			try
 			{
-				invoker.Execute(this, false);
+				invoker.Execute(this, true);
 			}
 			finally
 			{
@@ -321,7 +321,7 @@ namespace Asn1Codec
 		/// <summary>Runs an operation on its own thread, on a copy of this request.</summary>
 		public void InvokeCallback(string name, FeedElement input, MIRORELCallback callback, FeedElement output, FeedElement meta)
 		{
-			RequestContext copy = CloneContext(new CacheItemSink(callback), inputBuffer, source);
+			RequestContext copy = CloneContext(new CacheItemSink(callback), source, inputBuffer);
 			Thread thread = new Thread(delegate() { copy.RunOperation(name, input, null, output, meta); });
 			thread.Start();
 		}

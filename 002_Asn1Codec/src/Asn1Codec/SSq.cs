@@ -492,7 +492,7 @@ namespace Asn1Codec
 					// one, it is rebuilt under this operation's service name.
 					if (QuotedPrintableDecoder.GetCode<MelmeTro.MIRORELException>(error, (char)301, 378) == null || QuotedPrintableDecoder.GetCode<MelmeTro.MIRORELException>(error, (char)110, 57).Length == 0)
 					{
-						throw new MelmeTro.MIRORELException(Utilities2.ToServiceName(state.Name), IdentifierFormatter.GetExceptionMessage<MelmeTro.MIRORELException>(error, (char)686, 680), QuotedPrintableDecoder.GetCode<MelmeTro.MIRORELException>(error, (char)885, 813));
+						throw new MelmeTro.MIRORELException(Utilities2.ToServiceName(state.Name), IdentifierFormatter.GetExceptionMessage<MelmeTro.MIRORELException>(error, (char)686, 680), error.GetDetails());
 					}
 					else
 					{

@@ -17,7 +17,9 @@ namespace MelmeTro
       if (host == null)
         host = new MirorelRequestHandler(home, libdir);
       writer = new FeedRequestHandler(null);
-      context = host.CreateContext(writer, null, response == null ? null : new OutputStream(response));
+      // The writers write the feed to the request's source, the script's text goes to its buffer: both the response.
+      OutputStream stream = response == null ? null : new OutputStream(response);
+      context = host.CreateContext(writer, stream, stream);
       // The context takes the writer off the request's operation stack for its own items; the
       // request keeps it under the operations it runs, for what they write to it (info items).
       ((OperationContext)context).GetSource().PushOperation(writer);
