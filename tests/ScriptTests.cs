@@ -209,6 +209,23 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void ToUpperReplaceAndIsNullAreFoundFromAScript()
+    {
+      string s = Script("formatters.mirorel",
+        "<mirorel:set attr=\"up\" value=\"[name | toupper]\"/>\n" +
+        "<mirorel:set attr=\"swapped\" value=\"[name | replace('n', 'N')]\"/>\n" +
+        "<mirorel:set attr=\"missing\" value=\"[nothing | isnull('none')]\"/>\n" +
+        "<mirorel:set attr=\"present\" value=\"[name | isnull('none')]\"/>\n" +
+        "<mirorel:push/>\n");
+      var r = Melmetro.Run(s, "-name", "ann");
+      Assert.Equal(0, r.code);
+      Assert.Matches("up\\s*: ANN\\s", r.output);
+      Assert.Matches("swapped\\s*: aNN\\s", r.output);
+      Assert.Matches("missing\\s*: none\\s", r.output);
+      Assert.Matches("present\\s*: ann\\s", r.output);
+    }
+
+    [Fact]
     public void ScriptErrorsExitWithOne()
     {
       var unknown = Melmetro.Run(Script("bad.mirorel", "<mirorel:bogus attr=\"x\"/>\n"));

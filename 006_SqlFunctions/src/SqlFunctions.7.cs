@@ -341,7 +341,7 @@ namespace SqlFunctions
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.TOLOWER", typeof (ToLowerFormatter));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.TOMAILTO", typeof (MailToFormatter));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.TOMONTH", typeof (MonthNameFormatter));
-                FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.TOUPPER", typeof (ToUpperFormatter));
+                FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.TOUPPER", typeof (MelmeTro.Formatters.toupper));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.TOUTC", typeof (ToUtcFormatter));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.TRIM", typeof (TrimFormatter));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.TRIMEND", typeof (TrimEndFormatter));
