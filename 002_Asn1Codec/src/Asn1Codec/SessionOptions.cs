@@ -50,7 +50,11 @@ namespace Asn1Codec
 		/// <summary>The application folder "~" stands for when no web request maps it.</summary>
 		public string Audience = null;
 
-		public string ConfigPath = null;
+		public string ConfigPath
+		{
+			get { return Audience; }
+			set { Audience = value; }
+		}
 		public string SettingsPath = null;
 		public string SerialNumber = null;
 		public string QueryString = null;

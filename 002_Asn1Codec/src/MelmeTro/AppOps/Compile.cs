@@ -14,7 +14,7 @@ namespace MelmeTro.AppOps
 			try {
 				object obj = (context as Asn1Codec.OperationContext).GetSource();
 				MIRORELFileService fileService = (Asn1Codec.FileService)(object)context.GetService("file.service");
-				this.CompileDirectory(context, (obj as Asn1Codec.RequestContext).GetOutputSettings().T, "", (Asn1Codec.FileService)fileService);
+				this.CompileDirectory(context, (obj as Asn1Codec.RequestContext).GetOutputSettings().Audience, "", (Asn1Codec.FileService)fileService);
 			} catch (Exception e) {
 				System.Runtime.InteropServices._Exception exception = e;
 				throw new MIRORELException("compile", Asn1Codec.OperationDispatcher.GetExceptionMessage((object)exception as Exception, '¢', 141));
@@ -24,13 +24,13 @@ namespace MelmeTro.AppOps
 		{
 			object obj = (context as Asn1Codec.OperationContext).GetSource();
 			IComparable comparable = new Asn1Codec.FileItem(rootPath, relativePath).GetPathOrDefault();
-			object obj2 = fileService.t((object)comparable as string, "*", "all");
+			object obj2 = fileService.ListFiles((object)comparable as string, "*", "all");
 			if (obj2 as Asn1Codec.ServerInfo[] != null) {
 				for (int i = 0; i < (obj2 as Asn1Codec.ServerInfo[]).Length; i++) {
 					object obj3 = (obj2 as Asn1Codec.ServerInfo[])[i];
 					if (unauth_rst.StringsEqual((obj3 as Asn1Codec.ServerInfo).Token, "file", 197, 184)) {
 						if (Asn1Codec.AuthenticatedAesStream.CheckSuffix((obj3 as Asn1Codec.ServerInfo).Host, ".mirorel", 401, 430) || Asn1Codec.AuthenticatedAesStream.CheckSuffix(((Asn1Codec.ServerInfo)obj3).Host, ".rst", 1015, 968) || Asn1Codec.AuthenticatedAesStream.CheckSuffix((obj3 as Asn1Codec.ServerInfo).Host, ".rsd", 550, 537) || Asn1Codec.AuthenticatedAesStream.CheckSuffix((obj3 as Asn1Codec.ServerInfo).Host, ".rsc", 174, 145)) {
-							object obj4 = new Asn1Codec.FileItem(context.GetInput("outputdirectory"), MelmeTro.Formatters.smalldatetimefromparts.ConcatPair(Asn1Codec.ItemCollector2.ReplaceText(Asn1Codec.ItemCollector2.ReplaceText(((Asn1Codec.ServerInfo)obj3).Host, ".", "_", 549, 621), "-", "_", 346, 274), ".java", 812, '̕'));
+							object obj4 = new Asn1Codec.FileItem(context.GetInput("outputdirectory"), MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(Asn1Codec.ItemCollector2.ReplaceText(Asn1Codec.ItemCollector2.ReplaceText(((Asn1Codec.ServerInfo)obj3).Host, ".", "_", 549, 621), "-", "_", 346, 274), ".java", 812, '̕'));
 							if (((Asn1Codec.FileItem)obj4).IsAccessible()) {
 								throw new Exception(Asn1Codec.MessageFormatter.y("Duplicate file detected. The file ", ((Asn1Codec.FileItem)obj4).GetDirectoryName(), " could not be written.", '¿', 147));
 							}

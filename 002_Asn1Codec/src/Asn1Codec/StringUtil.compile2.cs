@@ -1,0 +1,23 @@
+using System.IO;
+using MelmeTro;
+
+namespace Asn1Codec
+{
+    internal static partial class StringUtil
+    {
+        /// <summary>Saves the bytes to a file through the request's file service, making its folder as needed: written
+        /// over from the start when truncate is set, added at its end when append is.</summary>
+        internal static void t(MIRORELContext context, byte[] data, string path, bool truncate, bool append)
+        {
+            Stream stream = ((MIRORELFileService)context.GetService("file.service")).OpenWrite(path, append ? "fw+" : "fw", truncate);
+            try
+            {
+                stream.Write(data, 0, data.Length);
+            }
+            finally
+            {
+                stream.Close();
+            }
+        }
+    }
+}
