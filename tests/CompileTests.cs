@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Xunit;
 
 namespace MelmeTro.Tests
@@ -75,6 +76,38 @@ namespace MelmeTro.Tests
       Assert.Equal(1, r.code);
       Assert.Contains("Unsupported compile language: csharp.", r.error);
       Assert.Equal("", r.output);
+    }
+      [Fact]
+    public void AppCompileWritesAJavaFileForEachScriptUnderTheAppFolder()
+    {
+      string app = Path.Combine(dir, "app");
+      Directory.CreateDirectory(Path.Combine(app, "sub"));
+      File.WriteAllText(Path.Combine(app, "small-one.mirorel"), "<mirorel:set attr=\"a\" value=\"1\"/>\n");
+      File.WriteAllText(Path.Combine(app, "sub", "two.rsd"), "<mirorel:set attr=\"b\" value=\"2\"/>\n");
+      File.WriteAllText(Path.Combine(app, "notes.txt"), "not a script");
+      string output = Path.Combine(dir, "out");
+      // The console's app folder is the current directory, and the scripts are read from it.
+      string cwd = Directory.GetCurrentDirectory();
+      Directory.SetCurrentDirectory(app);
+      try
+      {
+        var r = Melmetro.Run("appCompile", "-outputdirectory", output, "-encoding", "utf-8");
+        Assert.Equal(0, r.code);
+        Assert.Equal(new[] { "small_one_mirorel.java", "two_rsd.java" },
+          Array.ConvertAll(Directory.GetFiles(output), f => Path.GetFileName(f)).OrderBy(f => f));
+        string code = File.ReadAllText(Path.Combine(output, "small_one_mirorel.java"));
+        Assert.Contains("public class small_one_mirorel extends MIRORELRootKeyWord", code);
+        Assert.Contains("MIRORELSetKeyWord.Exec(new MIRORELSetKeyWord(null, \"a\", \"1\", null, null), ctx);", code);
+
+        // A second run into the same folder finds the file already there and writes nothing over it.
+        r = Melmetro.Run("appCompile", "-outputdirectory", output);
+        Assert.Equal(1, r.code);
+        Assert.Contains("Duplicate file detected. The file " + Path.Combine(output, "small_one_mirorel.java") + " could not be written.", r.error);
+      }
+      finally
+      {
+        Directory.SetCurrentDirectory(cwd);
+      }
     }
   }
 }
