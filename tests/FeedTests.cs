@@ -21,6 +21,8 @@ namespace MelmeTro.Tests
     {
       readonly HttpListener listener = new HttpListener();
       public readonly string Url;
+      /// <summary>Milliseconds each answer waits before it is sent.</summary>
+      public int Delay;
 
       public Server(params string[] pathsAndBodies)
       {
@@ -40,6 +42,7 @@ namespace MelmeTro.Tests
             string body = null;
             for (int i = 0; i < pathsAndBodies.Length; i += 2)
               if (c.Request.Url.AbsolutePath == "/" + pathsAndBodies[i]) body = pathsAndBodies[i + 1];
+            Thread.Sleep(Delay);
             c.Response.StatusCode = body == null ? 404 : 200;
             byte[] bytes = Encoding.UTF8.GetBytes(body ?? "not found");
             c.Response.OutputStream.Write(bytes, 0, bytes.Length);
@@ -205,6 +208,18 @@ namespace MelmeTro.Tests
       var r = Melmetro.Run("http://127.0.0.1:" + port + "/feed.rss");
       Assert.Equal(1, r.code);
       Assert.Contains("mirorel:remote_feed_call", r.error);
+    }
+
+    [Fact]
+    public void HttpTimeoutReachesTheRequest()
+    {
+      using (var s = new Server("feed.rss", Rss) { Delay = 4000 })
+      {
+        var r = Melmetro.Run(s.Url + "feed.rss", "-@http-timeout", "1");
+        Assert.Equal(1, r.code);
+        Assert.Contains("mirorel:remote_feed_call", r.error);
+        Assert.Contains("Timeout: the response did not arrive within 1 seconds", r.error);
+      }
     }
 
     [Fact]

@@ -21,6 +21,9 @@ namespace MelmeTro
       // The context takes the writer off the request's operation stack for its own items; the
       // request keeps it under the operations it runs, for what they write to it (info items).
       ((OperationContext)context).GetSource().PushOperation(writer);
+      // The console's HTTP settings, under the empty key: they serve every URL no call set its own for.
+      if (http != null)
+        ((OperationContext)context).GetSource().RegisterHandler(new ConnectionSettings7 { Password = http.url, TimeoutSeconds = http.timeout, Host = http.method });
       host.ApplyParameters(context, input);
     }
 
