@@ -132,61 +132,7 @@ namespace Asn1Codec
             {
                 column.Scale = type.GetSizes()[1];
             }
-            while (true)
-            {
-                SqlToken token = tokenizer.LookaheadToken2();
-                if (token == null || token.Is(",") || token.Is(")"))
-                {
-                    return column;
-                }
-                tokenizer.NextToken();
-                if (token.Is("NOT"))
-                {
-                    tokenizer.EnsureNextToken("NULL");
-                    column.IsNullable = false;
-                }
-                else if (token.Is("NULL"))
-                {
-                    column.IsNullable = true;
-                }
-                else if (token.Is("PRIMARY"))
-                {
-                    tokenizer.EnsureNextToken("KEY");
-                    column.IsKey = true;
-                    column.IsNullable = false;
-                }
-                else if (token.Is("UNIQUE"))
-                {
-                    column.IsUnique = true;
-                }
-                else if (token.Is("DEFAULT"))
-                {
-                    SqlToken value = tokenizer.NextToken();
-                    if (value == null)
-                    {
-                        throw tokenizer.Error("A default value expected");
-                    }
-                    column.DefaultValue = value.Kind == SqlTokenKind.String ? SqlExpression.Quote(value.Value) : value.Value;
-                }
-                else if (token.Is("IDENTITY"))
-                {
-                    column.AutoIncrement = token.Value;
-                    if (tokenizer.LookaheadToken2() != null && tokenizer.LookaheadToken2().Is("("))
-                    {
-                        tokenizer.NextToken();
-                        string seed = tokenizer.NextToken();
-                        tokenizer.EnsureNextToken(",");
-                        string step = tokenizer.NextToken();
-                        tokenizer.EnsureNextToken(")");
-                        column.AutoIncrement += "(" + seed + "," + step + ")";
-                    }
-                }
-                else
-                {
-                    tokenizer.Reset(tokenizer.Mark() - 1);
-                    throw tokenizer.Error("A column constraint expected");
-                }
-            }
+            return Dialect.ReadColumnConstraints(tokenizer, column, false);
         }
 
         /// <summary>

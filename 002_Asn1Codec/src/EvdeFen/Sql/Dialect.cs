@@ -77,6 +77,15 @@ namespace EvdeFen.Sql
 				}
 				tokenizer.EnsureNextToken(")");
 			}
+			return ReadColumnConstraints(tokenizer, definition, true);
+		}
+
+		/// <summary>
+		/// Reads a column's constraints up to the next "," or ")": [NOT] NULL, PRIMARY KEY, UNIQUE, DEFAULT value and
+		/// IDENTITY[(seed, step)]; AUTO_INCREMENT / AUTOINCREMENT too where autoIncrementWords is set.
+		/// </summary>
+		internal static SqlColumnDefinition ReadColumnConstraints(SqlTokenizer tokenizer, SqlColumnDefinition definition, bool autoIncrementWords)
+		{
 			while (true)
 			{
 				SqlToken token = tokenizer.LookaheadToken2();
@@ -113,7 +122,7 @@ namespace EvdeFen.Sql
 					}
 					definition.DefaultValue = value.Kind == SqlTokenKind.String ? SqlExpression.Quote(value.Value) : value.Value;
 				}
-				else if (token.Is("AUTO_INCREMENT") || token.Is("AUTOINCREMENT"))
+				else if (autoIncrementWords && (token.Is("AUTO_INCREMENT") || token.Is("AUTOINCREMENT")))
 				{
 					definition.AutoIncrement = token.Value;
 				}
