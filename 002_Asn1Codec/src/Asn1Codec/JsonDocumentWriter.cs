@@ -26,13 +26,5 @@ namespace Asn1Codec
 			SetName(fileName);
 			EndDocument();
 		}
-
-		/// <summary>
-		/// Both arguments are ignored.
-		/// </summary>
-		internal static Assembly GetCallerAssembly(short seed, short salt)
-		{
-			return Assembly.GetExecutingAssembly();
-		}
 	}
 }

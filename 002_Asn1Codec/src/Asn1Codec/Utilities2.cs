@@ -1145,7 +1145,7 @@ namespace Asn1Codec
 				{
 					f = ByteConverter.SubstringFrom(f, ValueHelper.MeasureStringLength<string>(k, 433, 420));
 				}
-				if (MelmeTro.help.odata.CalviLia_p_CacheConnection_rst.HasPrefix<string, string>(f, "", 12, 36))
+				if (MelmeTro.help.odata.CalviLia_p_CacheConnection_rst.HasPrefix<string, string>(f, "/", 12, 36))
 				{
 					f = ValueHelper.MeasureStringLength<string>(f, 606, 587) > 1 ? ByteConverter.SubstringFrom(f, 1) : "";
 				}

@@ -9,7 +9,7 @@ namespace Asn1Codec
 		/// Compresses one input (file or stream) into a bzip2 archive, and extracts entries from
 		/// one. The state field holds the settings and the open reader between calls.
 		/// </summary>
-		internal sealed class ArchiveCompressor : ArchiveEngine, IArchive
+		internal sealed partial class ArchiveCompressor : ArchiveEngine, IArchive
 		{
 				private int entryIndex;
 				private byte[] inputBytes;

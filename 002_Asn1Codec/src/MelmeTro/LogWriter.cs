@@ -143,7 +143,7 @@ using System.Collections;
 			if (m_tWriter == null)
 			{
 				m_tWriter = new StreamWriter(m_sUri, true, Encoding.UTF8);
-				m_lLogFileBaseSize = new L(m_sUri).a_;
+				m_lLogFileBaseSize = new Asn1Codec.FileItem(m_sUri).Size;
 				m_lCurrentLogFileSize = 0L;
 			}
 		}
@@ -165,7 +165,7 @@ using System.Collections;
 				{
 					m_tWriter.Flush();
 					m_lCurrentLogFileSize = 0L;
-					m_lLogFileBaseSize = new L(m_sUri).a_;
+					m_lLogFileBaseSize = new Asn1Codec.FileItem(m_sUri).Size;
 				}
 			}
 		}
@@ -179,7 +179,7 @@ using System.Collections;
 			{
 				m_tWriter.Close();
 			}
-			m_lLogFileBaseSize = new L(m_sUri).a_;
+			m_lLogFileBaseSize = new Asn1Codec.FileItem(m_sUri).Size;
 			m_lCurrentLogFileSize = 0L;
 			this.m_tWriter = null;
 		}
@@ -199,7 +199,7 @@ using System.Collections;
 			if (m_lCurrentLogFileSize + m_lLogFileBaseSize >= m_lLogFileMaxSize)
 			{
 				CloseFile();
-                Epn.Q(m_sUri);
+                SqlFunctions.Utilities.BackupFile(m_sUri);
                 OpenFile();
             }
 		}

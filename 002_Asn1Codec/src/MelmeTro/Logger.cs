@@ -39,7 +39,7 @@ internal class Logger
 
 	#region Instance methods
 
-	public void SetLogEventSink(ndZ iLogEventSink)
+	public void SetLogEventSink(Asn1Codec.ILogSource iLogEventSink)
 	{
 		this.m_iLogEventSink = iLogEventSink;
 	} 
@@ -69,7 +69,7 @@ internal class Logger
 			string sUri2 = sUri;
 			if (!(sUri == null || Fwa.K<string, string>(sUri, LogEventSinkUriPrefix, '̩', 874)))
 			{
-				sUri2 = new L(sUri).Q();
+				sUri2 = new Asn1Codec.FileItem(sUri).GetPathOrDefault();
 			}
 			if (sUri2 != null && sUri2.Length > 0)
 			{
@@ -91,7 +91,7 @@ internal class Logger
 				{
 					oLogger = new MelmeTro.Logger(text, sUri2);
 					oLogger.m_nLogLevel = nLogLevel;
-					oLogger.m_lLogFileMaxSize = Epn.r(sLogFileExtension);
+					oLogger.m_lLogFileMaxSize = SqlFunctions.Utilities.ParseByteSize(sLogFileExtension);
 					oLogger.m_nRefCount = 1;
 					Logger.m_types[text] = oLogger;
 				}
@@ -112,7 +112,7 @@ internal class Logger
 			string sUri2 = sUri;
 			if (!(sUri == null || Fwa.K<string, string>(sUri, LogEventSinkUriPrefix, 'p', 51)))
 			{
-				sUri2 = new L(sUri).Q();
+				sUri2 = new Asn1Codec.FileItem(sUri).GetPathOrDefault();
 			}
 			if (sUri2 != null && sUri2.Length > 0)
 			{
@@ -193,7 +193,7 @@ internal class Logger
 		string sMessage2 = sMessage;
 		if (sArgs != null && sArgs.Length > 0)
 		{
-			sMessage2 = Epn.RO(sMessage, sArgs);
+			sMessage2 = Asn1Codec.StringUtil.FM(sMessage, sArgs);
 		}
 		StringBuilder sbData = new StringBuilder();
 		if (bAppendDate && null == m_iLogEventSink)
@@ -219,7 +219,7 @@ internal class Logger
 		}
 		if (m_iLogEventSink != null)
 		{
-			m_iLogEventSink.N(sbData.ToString(), nLogLevel);
+			m_iLogEventSink.Log(sbData.ToString(), nLogLevel);
 		}
 		if (m_bSinkLogEvents)
 		{
@@ -313,7 +313,7 @@ internal class Logger
 
 	private Thread m_oLoggerThread;
 	private LogWriter m_oLogWriter;
-    private ndZ m_iLogEventSink;
+    private Asn1Codec.ILogSource m_iLogEventSink;
     private bool m_bSinkLogEvents;
 
 	private static Hashtable m_types = new Hashtable();

@@ -64,7 +64,7 @@ namespace MelmeTro {
           // Both template branches register "_master" and set its content attribute before
           // calling, so the template can pull in the page.
           Asn1Codec.FeedElement currentTemplate = l.GetOrAddItem("_master");
-          l.output.Templates.Add("_master");
+          l.output.Payload.Add("_master");
 
           currentTemplate.SetAttribute("content", MelmeTro.includes.infoModal_rst.GetPathPart(contentFile, 954, 898));
 
@@ -72,7 +72,7 @@ namespace MelmeTro {
         }
         else if (l.GetWriter().ResolveType(string.Concat(Asn1Codec.CodeBuilder.GetPackageName(templateName), "._rst"), 5) != null) {
           Asn1Codec.FeedElement currentTemplate = l.GetOrAddItem("_master");
-          l.output.Templates.Add("_master");
+          l.output.Payload.Add("_master");
 
           currentTemplate.SetAttribute("content", MelmeTro.includes.infoModal_rst.GetPathPart(contentFile, 556, 532));
           eng.Call(string.Concat("compiled://", templateName));
@@ -84,14 +84,14 @@ namespace MelmeTro {
       else {
         if (l.GetWriter().ResolveType(string.Concat(Asn1Codec.CodeBuilder.GetPackageName(templateName), "._rst"), 5) != null) {
           Asn1Codec.FeedElement currentTemplate = l.GetOrAddItem("_master");
-          l.output.Templates.Add("_master");
+          l.output.Payload.Add("_master");
 
           currentTemplate.SetAttribute("content", relativePath);
           eng.Call(string.Concat("compiled://", templateName));
         }
         else if (contentCmd != null && File.Exists(contentCmd)) {
           Asn1Codec.FeedElement currentTemplate = l.GetOrAddItem("_master");
-          l.output.Templates.Add("_master");
+          l.output.Payload.Add("_master");
 
           currentTemplate.SetAttribute("content", relativePath);
           eng.Call(contentCmd);
@@ -131,7 +131,7 @@ namespace MelmeTro {
       Exception ex = Server.GetLastError();
       if (ex is MIRORELException) {
         MIRORELException rsbex = (MIRORELException)ex;
-        code = rsbex.Code;
+        code = rsbex.GetCode();
       }
 
       if (eng != null) {

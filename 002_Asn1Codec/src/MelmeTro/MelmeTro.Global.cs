@@ -91,17 +91,17 @@ namespace MelmeTro
                 }
                 builder.Append("\r\n");
 
-                ByteBuffer2 imstream = new ByteBuffer2();
+                ByteBuffer3 imstream = new ByteBuffer3();
                 byte[] barr = new byte[10240];
                 int bytesRead;
                 while ((bytesRead = Request.InputStream.Read(barr, 0, 10240)) > 0)
                 {
-                    imstream.AppendRange(barr, 0, bytesRead);
+                    imstream.AppendBytes(barr, bytesRead);
                 }
                 // The body has been read to the end, so it is rewound to let the handler read it
                 // again.
                 Request.InputStream.Seek(0, SeekOrigin.Begin);
-                builder.Append(imstream.GetLength() > 0 ? StringUtil.BytesToString(imstream.ToBytes()) : "(Empty body)");
+                builder.Append(imstream.GetLength() > 0 ? StringUtil.cH(imstream.ToBytes()) : "(Empty body)");
                 builder.Append("\r\n");
 
                 _requestLogger.Info(LOG_VERBOSITY, builder.ToString());

@@ -12,10 +12,13 @@ namespace MelmeTro
     /// A request context writing to the response stream, with the inputs in its input item and the
     /// @ switches in its output settings; the writer those settings choose gets the items.
     /// </summary>
+    partial void Open()
+    {
+      host = new MirorelRequestHandler(home, libdir);
+    }
+
     partial void SetUp()
     {
-      if (host == null)
-        host = new MirorelRequestHandler(home, libdir);
       writer = new FeedRequestHandler(null);
       // The writers write the feed to the request's source, the script's text goes to its buffer: both the response.
       OutputStream stream = response == null ? null : new OutputStream(response);

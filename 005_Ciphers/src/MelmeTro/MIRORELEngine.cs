@@ -41,6 +41,7 @@ namespace MelmeTro
       this.home = home;
       this.libdir = libdir;
       appRoot = home;
+      Open();
     }
 
     public static string GetAppRoot()
@@ -105,6 +106,9 @@ namespace MelmeTro
       }
       throw new MIRORELException("mirorel:call", "The runtime that runs operations is not in this build; " + name + " cannot run.");
     }
+
+    /// <summary>Makes the runtime's request handler, which reads the settings (the event operations' names) (MIRORELEngine.Run.cs).</summary>
+    partial void Open();
 
     /// <summary>Creates the runtime's request context for the inputs (MIRORELEngine.Run.cs).</summary>
     partial void SetUp();

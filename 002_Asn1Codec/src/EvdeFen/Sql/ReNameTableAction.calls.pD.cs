@@ -7,5 +7,11 @@ namespace EvdeFen.Sql
 		{
 			return System.IO.Path.GetDirectoryName((string)(object)path);
 		}
+
+		/// <summary>Call proxy: the folder part of a path.</summary>
+		internal static string GetDirectoryName<T0>(T0 path, int key1, int key2) where T0 : class
+		{
+			return System.IO.Path.GetDirectoryName((string)(object)path);
+		}
 	}
 }

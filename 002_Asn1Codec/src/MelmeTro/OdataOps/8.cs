@@ -6,15 +6,6 @@ using MelmeTro.help.odata;
 
 namespace MelmeTro.OdataOps {
     public partial class DeleteTable : ConnectionBase3, MIRORELOperation {
-
-        /// <summary>
-        /// The seed and salt arguments are not used; the result is the assembly's CodeBase.
-        /// </summary>
-        internal static string GetAssemblyCodeBase<T0>(T0 assembly, short seed, int salt)
-        where T0 : System.Reflection.Assembly {
-            object obj = assembly.CodeBase;
-            return (string)obj;
-        }
     }
 }
 

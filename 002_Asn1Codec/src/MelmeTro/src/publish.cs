@@ -36,7 +36,7 @@ using System.Diagnostics.CodeAnalysis;
 [SuppressMessage("Microsoft.Security", "CA2109")]
 
 
-  internal sealed class publish_mirorel : KeywordBase, IMirorelPage
+  internal sealed partial class publish_mirorel : KeywordBase, IMirorelPage
   {
     
     
@@ -136,16 +136,6 @@ using System.Diagnostics.CodeAnalysis;
     internal static IntPtr NextCertExtension(IntPtr c, IntPtr oid, char method, short server)
     {
       return CertLib.GetNextExtension(c, oid);
-    }
-    
-    /// <summary>
-    /// The argument must really be a string at runtime. Otherwise the cast throws
-    /// InvalidCastException, because the constraint only guarantees a reference type. The key and
-    /// check arguments are ignored.
-    /// </summary>
-    internal static string UnescapeData<T>(T a, char key, short check) where T : class
-    {
-      return Uri.UnescapeDataString((string)(object)a);
     }
     
     private static bool IsSameHost(string referer, string host)
