@@ -1289,7 +1289,7 @@ namespace Asn1Codec
 
 		internal static void SetContentType(RequestContext f)
 		{
-			if (f.FindItem("") == null)
+			if (f.FindItem(HttpHeaderItem.HttpHeadersName) == null)
 			{
 				return;
 			}
@@ -1304,47 +1304,47 @@ namespace Asn1Codec
 			}
 			if (MelmeTro.unauth_rst.StringsEqual<string, string>(j, "rss", 235, 150))
 			{
-				f.FindItem("").SetAttribute("Content-Type", "application/xml");
+				f.FindItem(HttpHeaderItem.HttpHeadersName).SetAttribute("Content-Type", "application/xml");
 			}
 			else if (MelmeTro.unauth_rst.StringsEqual<string, string>(j, "json", 998, 923) || MelmeTro.unauth_rst.StringsEqual<string, string>(j, "odata_json", 340, 297) || MelmeTro.unauth_rst.StringsEqual<string, string>(j, "dsdefault_json", 900, 1017) || MelmeTro.unauth_rst.StringsEqual<string, string>(j, "odata_action_json", 979, 942))
 			{
-				f.FindItem("").SetAttribute("Content-Type", "application/json;charset=utf-8");
+				f.FindItem(HttpHeaderItem.HttpHeadersName).SetAttribute("Content-Type", "application/json;charset=utf-8");
 			}
 			else if (MelmeTro.unauth_rst.StringsEqual<string, string>(j, "jsonp", 769, 892))
 			{
-				f.FindItem("").SetAttribute("Content-Type", "application/javascript");
+				f.FindItem(HttpHeaderItem.HttpHeadersName).SetAttribute("Content-Type", "application/javascript");
 			}
 			else if (MelmeTro.unauth_rst.StringsEqual<string, string>(j, "atom", 593, 556) || MelmeTro.unauth_rst.StringsEqual<string, string>(j, "odata", 319, 322) || MelmeTro.unauth_rst.StringsEqual<string, string>(j, "odata_action", 158, 227))
 			{
-				f.FindItem("").SetAttribute("Content-Type", "application/atom+xml");
+				f.FindItem(HttpHeaderItem.HttpHeadersName).SetAttribute("Content-Type", "application/atom+xml");
 			}
 			else if (MelmeTro.unauth_rst.StringsEqual<string, string>(j, "html", 609, 540) || MelmeTro.unauth_rst.StringsEqual<string, string>(j, "phone", 968, 949) || MelmeTro.unauth_rst.StringsEqual<string, string>(j, "phoneinfo", 949, 968))
 			{
-				f.FindItem("").SetAttribute("Content-Type", "text/html");
+				f.FindItem(HttpHeaderItem.HttpHeadersName).SetAttribute("Content-Type", "text/html");
 			}
 			else if (MelmeTro.unauth_rst.StringsEqual<string, string>(j, "csv", 842, 823))
 			{
-				f.FindItem("").SetAttribute("Content-Type", "application/vnd.ms-excel");
+				f.FindItem(HttpHeaderItem.HttpHeadersName).SetAttribute("Content-Type", "application/vnd.ms-excel");
 			}
 			else if (MelmeTro.unauth_rst.StringsEqual<string, string>(j, "tsv", 282, 359))
 			{
-				f.FindItem("").SetAttribute("Content-Type", "text/tsv");
+				f.FindItem(HttpHeaderItem.HttpHeadersName).SetAttribute("Content-Type", "text/tsv");
 			}
 			else if (MelmeTro.unauth_rst.StringsEqual<string, string>(j, "infoxml", 6, 123) || MelmeTro.unauth_rst.StringsEqual<string, string>(j, "dsmetadata", 384, 509) || MelmeTro.unauth_rst.StringsEqual<string, string>(j, "dsdefault", 922, 999))
 			{
-				f.FindItem("").SetAttribute("Content-Type", "application/xml");
+				f.FindItem(HttpHeaderItem.HttpHeadersName).SetAttribute("Content-Type", "application/xml");
 			}
 			else if (MelmeTro.unauth_rst.StringsEqual<string, string>(j, "iqy", 28, 97))
 			{
-				f.FindItem("").SetAttribute("Content-Type", "application/force-download");
+				f.FindItem(HttpHeaderItem.HttpHeadersName).SetAttribute("Content-Type", "application/force-download");
 			}
 			else if (j.Equals("wsdl"))
 			{
-				f.FindItem("").SetAttribute("Content-Type", "text/xml");
+				f.FindItem(HttpHeaderItem.HttpHeadersName).SetAttribute("Content-Type", "text/xml");
 			}
 			else if (j.Equals("soap"))
 			{
-				f.FindItem("").SetAttribute("Content-Type", "text/xml");
+				f.FindItem(HttpHeaderItem.HttpHeadersName).SetAttribute("Content-Type", "text/xml");
 			}
 		}
 

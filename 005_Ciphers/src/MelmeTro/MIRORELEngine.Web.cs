@@ -11,6 +11,9 @@ namespace MelmeTro
     public void SetInput(HttpRequest request)
     {
       SetUp();
+      // The request's headers item: what is set on it (Content-Type, ...) goes to the response's headers.
+      RequestContext source = ((OperationContext)context).GetSource();
+      source.GetItemTable()[HttpHeaderItem.HttpHeadersName] = new HttpHeaderItem(source);
       host.ProcessResponse(context, new RequestAdapter(request));
     }
 
