@@ -489,7 +489,7 @@ namespace Asn1Codec {
         }
     }
 
-    internal sealed class IncludeCTag : ElementBase {
+    internal sealed partial class IncludeCTag : ElementBase {
 		void ElementBase.Execute(RequestContext http_res) { this.EmitInclude(http_res); }
 		void ElementBase.Compile(CodeBuilder writer) { this.CompileInclude(writer); }
 

@@ -27,8 +27,8 @@ namespace Asn1Codec {
 			if (this.Connection == null) {
 				this.Connection = DatabaseConnector.CreateSqliteDatabase(context, ((CommandSettings.OperationState)obj).DatabaseFile);
 			}
-			this.Connection.c((long)-1);
-			this.Connection.o(CommandSettings.DefaultTimeout);
+			this.Connection.SetRowLimit((long)-1);
+			this.Connection.SetTimeout(CommandSettings.DefaultTimeout);
 			object obj2 = ((CommandSettings.OperationState)obj).SyncLock;
 			object @object;
 			ItemForwarder.EnterLock<object>(@object = obj2, 'Ύ', 998);
@@ -62,7 +62,7 @@ namespace Asn1Codec {
 				obj = EvdeFen.OData.ODataParser.ParseSelect(url, table, select, filter, top, skip, orderBy, keys, columnTypes);
 				object sql = DatabaseConnector.BuildSql(((EvdeFen.OData.ODataParser)obj).Statement);
 				DatabaseConnector.BindParameters(this.Connection, ((EvdeFen.OData.ODataParser)obj).ParameterNames, ((EvdeFen.OData.ODataParser)obj).ParameterValues, ((EvdeFen.OData.ODataParser)obj).ParameterTypeMap);
-				items = DatabaseConnector.ReadItems(context, this.Connection.TX((string)sql));
+				items = DatabaseConnector.ReadItems(context, this.Connection.QueryRows((string)sql));
 			} catch (Exception e2) {
 				System.Runtime.InteropServices._Exception exception = e2;
 				throw new MelmeTro.MIRORELException("Select", MimeCodecException.GetExceptionText((object)exception as Exception));
@@ -90,7 +90,7 @@ namespace Asn1Codec {
 				}
 				int num = -1;
 				if (DatabaseConnector.IsCountRequested(context)) {
-					num = this.GetCount(MelmeTro.Formatters.smalldatetimefromparts.ConcatPair(table, "/$count", 448, 'ǹ'), table, null, obj2 as string, null, null, null, null, columnTypes);
+					num = this.GetCount(MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(table, "/$count", 448, 'ǹ'), table, null, obj2 as string, null, null, null, null, columnTypes);
 					if (DatabaseConnector.IsCountOnly(context)) {
 						context.SetOutput("count", ColumnVisitor.ConcatToString<object, object>("", num, 693, 761));
 						context.PushItem();
@@ -113,7 +113,7 @@ namespace Asn1Codec {
 				}
 			} finally {
 				if (this.Connection != null) {
-					this.Connection.x();
+					this.Connection.Close();
 				}
 			}
 		}

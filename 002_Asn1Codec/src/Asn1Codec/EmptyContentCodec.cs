@@ -3,7 +3,7 @@ namespace Asn1Codec
 		/// <summary>
 		/// Primitive with no added behaviour; everything comes from AsnPrimitive.
 		/// </summary>
-		internal sealed class EmptyContentCodec : AsnPrimitive
+		internal sealed partial class EmptyContentCodec : AsnPrimitive
 		{
 				public EmptyContentCodec()
 				{

@@ -8,7 +8,7 @@ namespace Asn1Codec
     /// byte, so the same transform encrypts and decrypts. The IV, mode and padding of a stream
     /// cipher play no part.
     /// </summary>
-    internal class EncryptorWide : ICryptoTransform
+    internal partial class EncryptorWide : ICryptoTransform
     {
         private readonly Rc4Generator generator = new Rc4Generator();
 

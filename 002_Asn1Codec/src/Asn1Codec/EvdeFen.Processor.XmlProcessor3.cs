@@ -4,7 +4,7 @@ namespace Asn1Codec
 	/// Reads and writes the KeyInfo part of a signature and records whether its certificate could
 	/// be loaded.
 	/// </summary>
-	internal sealed class KeyInfoBuilder : XmlAlgorithmMapper
+	internal sealed partial class KeyInfoBuilder : XmlAlgorithmMapper
 	{
 		//true if the certificate of the key_info could be loaded
 		public bool IsParsed;

@@ -143,7 +143,7 @@ namespace Asn1Codec
 			{
                 // A missing file gives an empty store and creates its directory, so the first save
                 // has somewhere to write.
-                Asn1Codec.StringUtil.CreateDirectory(Asn1Codec.StringUtil.GetDirectoryName(filePath));
+                Asn1Codec.StringUtil.CreateDirectory(Asn1Codec.StringUtil.Ru(filePath));
 				return new Asn1Codec.IniFile();
 			}
 		}
@@ -470,7 +470,7 @@ namespace Asn1Codec
 					settings.Put(stripKeyNames ? Asn1Codec.StringUtil.ToKeyName(item) : item, ConfigurationManager.AppSettings[item]);
 			// External settings are put after AppSettings, so an external key replaces an app
 			// setting of the same name.
-			Asn1Codec.ArrayListEnumerator it1 = Asn1Codec.StringUtil.GetEnumerator<string, string>(externalSettings);
+			Asn1Codec.ArrayListEnumerator it1 = Asn1Codec.StringUtil.Fl<string, string>(externalSettings);
 			while (it1.HasNext())
 			{
 				string key = (string)it1.Next();
@@ -499,35 +499,6 @@ namespace Asn1Codec
 
 		#region Fields
 		Asn1Codec.TypedHashtable<string, string> externalSettings;
-		#endregion
-	}
-	#endregion
-	
-	#region JdbcDriverInfo
-	
-	public class JdbcDriverInfo : Asn1Codec.DriverInfo
-	{
-		#region Constructors
-		public JdbcDriverInfo(string id, string className, string urlPrefix, string urlSuffix, Asn1Codec.TypedStack<Asn1Codec.ConnectionSettings4> properties) : base(id, 1, className, properties)
-		{
-			SetUrlPrefix(urlPrefix);
-			SetUrlSuffix(urlSuffix);
-		}
-		#endregion
-		
-		#region Methods
-	    protected override void InitializeProperties()
-		{
-			throw new MelmeTro.MIRORELException("InitProperties", "Unsupported to load driver dynamically for JDBCDriverInfo.");
-		}
-		
-		protected override Asn1Codec.DriverInfo CloneDriver()
-		{
-		    // Only the driver name and class go to the constructor; every other value comes in
-		    // through CopyAllFrom.
-		    object var0 = new JdbcDriverInfo(driverName, driverClass, null, null, null).CopyAllFrom(this);
-		    return var0 as Asn1Codec.DriverInfo;
-		}
 		#endregion
 	}
 	#endregion
@@ -643,7 +614,7 @@ namespace Asn1Codec
 			{
 				// Names are normalized the same way in SetSetting, so lookups match however the
 				// caller writes the name.
-				name = Asn1Codec.StringUtil.NormalizeName(name);
+				name = Asn1Codec.StringUtil.Normalize(name);
 				object syncRoot;
 				Monitor.Enter(syncRoot = licenseLock);
 				try
@@ -787,7 +758,7 @@ namespace Asn1Codec
 		{
 			if (Asn1Codec.StringUtil.IsNullOrEmpty(name))
 				return;
-			name = Asn1Codec.StringUtil.NormalizeName(name);
+			name = Asn1Codec.StringUtil.Normalize(name);
 			object syncRoot;
 			Monitor.Enter(syncRoot = licenseLock);
 			try

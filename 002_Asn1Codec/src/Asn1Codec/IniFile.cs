@@ -421,7 +421,7 @@ namespace Asn1Codec {
             // Both an empty name and a missing file raise LocalizedException before anything is
             // opened.
             if (StringUtil.aR(path)) throw new LocalizedException("Filename must be set.");
-            if (!StringUtil.P(path)) throw new LocalizedException(MessageFormatter.y<string, string, string>("\"", path, "\" does not exist.", 'Ɠ', 447));
+            if (!StringUtil.FileExists(path)) throw new LocalizedException(MessageFormatter.y<string, string, string>("\"", path, "\" does not exist.", 'Ɠ', 447));
 
             object input = null;
             if (context == null) {

@@ -9,7 +9,7 @@ namespace Asn1Codec {
 		protected internal override void CreateSchema() {
 			object obj = DatabaseConnector.GetDbFactory(this.Connection);
 			try {
-				this.Connection.T(false);
+				this.Connection.SetAutoCommit(false);
 				object[] array = new string[][]
 				{
 				new string[]
@@ -91,14 +91,14 @@ namespace Asn1Codec {
 				object @object = MelmeTro.help.odata.pg_datevalueformatters_rst.ConcatStrings(array2[0] as string[], 87, 74);
 				IComparable<string> comparable = MessageFormatter.y("SELECT * FROM", (obj as ConnectionProvider).GetRebuildOptions().QuoteIdentifier("app_logs"), "WHERE 0=1", 'ŋ', 359);
 				try {
-					this.Connection.TX(comparable as string).qO();
+					this.Connection.QueryRows(comparable as string).Close();
 				} catch (Exception obj2) {
-					this.Connection.Tg(@object as string);
+					this.Connection.ExecuteNonQuery(@object as string);
 					this.CreateSequenceTrigger((ConnectionProvider)obj, "app_logs");
 				}
 				try {
-					this.Connection.Tg(CommandSettings.BuildIndexSql((ConnectionProvider)obj, "app_logs", "timestamp"));
-					this.Connection.Tg(CommandSettings.BuildIndexSql(obj as ConnectionProvider, "app_logs", "type"));
+					this.Connection.ExecuteNonQuery(CommandSettings.BuildIndexSql((ConnectionProvider)obj, "app_logs", "timestamp"));
+					this.Connection.ExecuteNonQuery(CommandSettings.BuildIndexSql(obj as ConnectionProvider, "app_logs", "type"));
 				} catch (Exception obj3) {
 				}
 				array2 = array;
@@ -106,11 +106,11 @@ namespace Asn1Codec {
 				comparable = MessageFormatter.y("SELECT * FROM ", (obj as ConnectionProvider).GetRebuildOptions().QuoteIdentifier("app_requests"), " WHERE 0=1", 'Ϟ', 1010);
 				IEnumerable<char> enumerable = MessageFormatter.y("SELECT time FROM ", (obj as ConnectionProvider).GetRebuildOptions().QuoteIdentifier("app_requests"), " WHERE 0=1", 'İ', 284);
 				try {
-					this.Connection.TX(comparable as string).qO();
+					this.Connection.QueryRows(comparable as string).Close();
 					try {
-						this.Connection.TX(enumerable as string).qO();
+						this.Connection.QueryRows(enumerable as string).Close();
 					} catch (Exception obj4) {
-						this.Connection.Tg(MelmeTro.help.odata.pg_datevalueformatters_rst.ConcatStrings(new string[]
+						this.Connection.ExecuteNonQuery(MelmeTro.help.odata.pg_datevalueformatters_rst.ConcatStrings(new string[]
 						{
 							"ALTER TABLE ",
 							((ConnectionProvider)obj).GetRebuildOptions().QuoteIdentifier("app_requests"),
@@ -119,7 +119,7 @@ namespace Asn1Codec {
 							" ",
 							(obj as ConnectionProvider).GetCatalogPrefix()
 						}, 853, 840) as string);
-						this.Connection.Tg(MelmeTro.help.odata.pg_datevalueformatters_rst.ConcatStrings(new string[]
+						this.Connection.ExecuteNonQuery(MelmeTro.help.odata.pg_datevalueformatters_rst.ConcatStrings(new string[]
 						{
 							"ALTER TABLE ",
 							(obj as ConnectionProvider).GetRebuildOptions().QuoteIdentifier("app_requests"),
@@ -128,7 +128,7 @@ namespace Asn1Codec {
 							" ",
 							((ConnectionProvider)obj).FormatParameter(false, 8000)
 						}, 674, 703) as string);
-						this.Connection.Tg(MelmeTro.help.odata.pg_datevalueformatters_rst.ConcatStrings(new string[]
+						this.Connection.ExecuteNonQuery(MelmeTro.help.odata.pg_datevalueformatters_rst.ConcatStrings(new string[]
 						{
 							"ALTER TABLE ",
 							(obj as ConnectionProvider).GetRebuildOptions().QuoteIdentifier("app_requests"),
@@ -139,25 +139,25 @@ namespace Asn1Codec {
 						}, 584, 597) as string);
 					}
 				} catch (Exception obj5) {
-					this.Connection.Tg(@object as string);
+					this.Connection.ExecuteNonQuery(@object as string);
 					this.CreateSequenceTrigger(obj as ConnectionProvider, "app_requests");
 				}
 				try {
-					this.Connection.Tg(CommandSettings.BuildIndexSql(obj as ConnectionProvider, "app_requests", "timestamp"));
-					this.Connection.Tg(CommandSettings.BuildIndexSql((ConnectionProvider)obj, "app_requests", "method"));
+					this.Connection.ExecuteNonQuery(CommandSettings.BuildIndexSql(obj as ConnectionProvider, "app_requests", "timestamp"));
+					this.Connection.ExecuteNonQuery(CommandSettings.BuildIndexSql((ConnectionProvider)obj, "app_requests", "method"));
 				} catch (Exception obj6) {
 				}
 			} finally {
-				this.Connection.T(true);
+				this.Connection.SetAutoCommit(true);
 			}
 		}
 		private void CreateSequenceTrigger(ConnectionProvider provider, string table) {
 			if (StringUtil.rP(provider.GetProviderNameCached(), OracleProvider)) {
-				ICloneable cloneable = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair(table, "_SEQ", 199, 'þ');
-				IEquatable<string> equatable = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair(table, "_TRG", 363, 'Œ');
+				ICloneable cloneable = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(table, "_SEQ", 199, 'þ');
+				IEquatable<string> equatable = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(table, "_TRG", 363, 'Œ');
 				IComparable<string> comparable = MessageFormatter.y("CREATE SEQUENCE ", cloneable as string, " START WITH 1 INCREMENT BY 1 NOCACHE NOCYCLE", 'Ǖ', 505);
 				try {
-					this.Connection.Tg(comparable as string);
+					this.Connection.ExecuteNonQuery(comparable as string);
 				} catch (Exception thrownObject) {
 				}
 				object @object = new string[]
@@ -172,7 +172,7 @@ namespace Asn1Codec {
 				};
 				@object = (MelmeTro.help.odata.pg_datevalueformatters_rst.ConcatStrings(@object as string[], 890, 871) as string);
 				try {
-					this.Connection.Tg(@object as string);
+					this.Connection.ExecuteNonQuery(@object as string);
 				} catch (Exception thrownObject) {
 				}
 			}

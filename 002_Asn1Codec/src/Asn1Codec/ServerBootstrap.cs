@@ -90,7 +90,7 @@ namespace Asn1Codec {
             }
             string directory = Directory.GetParent(path).FullName;
             if (!StringUtil.P(directory)) {
-                StringUtil.l(directory);
+                StringUtil.CreateDirectory(directory);
             }
             return directory;
         }
@@ -186,9 +186,9 @@ namespace Asn1Codec {
                 string configured = ConfigurationManager.AppSettings["AppDirectory"];
                 if (!StringUtil.aR(configured)) {
                     if (!StringUtil.P(configured)) {
-                        StringUtil.l(configured);
+                        StringUtil.CreateDirectory(configured);
                     }
-                    appDirectory = StringUtil.Ru(configured);
+                    appDirectory = Path.GetFullPath(configured);
                     return;
                 }
                 appDirectory = ResolveDefaultDataDirectory(context);
@@ -228,10 +228,10 @@ namespace Asn1Codec {
         private static void InitDbDirectory(MIRORELContext context, bool reload, TypedStack<string> errors) {
             if (!reload && dbDirectory != null) return;
             try {
-                string path = StringUtil.P(context.MapPath("~"), "app_data");
+                string path = Path.Combine(context.MapPath("~"), "app_data");
                 if (!StringUtil.aR(path)) {
                     if (!StringUtil.P(path)) {
-                        StringUtil.l(path);
+                        StringUtil.CreateDirectory(path);
                     }
                     dbDirectory = path;
                 }

@@ -850,7 +850,7 @@ namespace EvdeFen.Functions
 {
     using System;
 
-    public class ASCII : DbFunction
+    public partial class ASCII : DbFunction
     {
         public ASCII()
             : base("ASCII", 11, 1, 1)
@@ -916,7 +916,7 @@ namespace EvdeFen.Functions
 {
     using System;
 
-    public class ASIN : DbFunction
+    public partial class ASIN : DbFunction
     {
         public ASIN()
             : base("ASIN", 8, 1, 1)
@@ -938,17 +938,6 @@ namespace EvdeFen.Functions
             a = DbFunction.Converter.GetValueAsDouble(parameters[0], 0);
             b = Asn1Codec.MathHelper.ComputeInverse(a, 'Ȍ', 570);
             return b;
-        }
-
-        internal sealed class TextParts
-        {
-            internal string First;
-            internal string Second;
-            internal string Label;
-
-            internal TextParts()
-            {
-            }
         }
 
         internal sealed class Metadata

@@ -5,7 +5,7 @@ namespace Asn1Codec
     /// <summary>
     /// Runs the parsed statement directly through the connection's data access.
     /// </summary>
-    internal sealed class SqlQueryTable : BaseDataStatement
+    internal sealed partial class SqlQueryTable : BaseDataStatement
     {
         protected internal override IResultSet CreateResultSet()
         {

@@ -494,7 +494,7 @@ namespace Asn1Codec
     //     coefficient       INTEGER,  -- (inverse of q) mod p
     //     otherPrimeInfos   OtherPrimeInfos OPTIONAL
     // }
-    internal sealed class PrivateKeyInfo : AsnValue
+    internal sealed partial class PrivateKeyInfo : AsnValue
     {
         /// <summary>
         /// The fields map one-to-one, in order, onto the summary above: Version is version,

@@ -27,14 +27,14 @@ namespace Asn1Codec
         private bool isGroup;
 
         /// <summary>
-        /// Holds the user name (c), method (n), active flag (U) and pending new name (O).
+        /// Holds the user name (UserName), method (Role), active flag (IsActive) and pending new name (DisplayName).
         /// </summary>
         private AsnPrimitive.UserRow row;
         
         public UserAccount()
         {
             // New accounts start active, with both limits at -1 and not a group.
-            row.U = true;
+            row.IsActive = true;
             maxRequest = DefaultLimit;
             maxConcurrent = DefaultLimit;
             isGroup = false;
@@ -51,7 +51,7 @@ namespace Asn1Codec
                 throw new MIRORELException("SetUserName", "Invalid user name.");
             }
 
-            row.c = userName;
+            row.UserName = userName;
         }
 
         public void SetAuthToken(string token)
@@ -61,12 +61,12 @@ namespace Asn1Codec
 
         public void SetActive(bool active)
         {
-            row.U = active;
+            row.IsActive = active;
         }
 
         public void SetMethod(string method)
         {
-            row.n = method;
+            row.Role = method;
         }
 
         public void SetMaxRequest(int value)
@@ -90,7 +90,7 @@ namespace Asn1Codec
                 throw new MIRORELException("SetNewUserName", "Invalid user name.");
             }
             
-            row.O = userName;
+            row.DisplayName = userName;
         }
 
         public void SetIsGroup(bool value)
@@ -100,7 +100,7 @@ namespace Asn1Codec
 
         public string GetUserName()
         {
-            return row.c;
+            return row.UserName;
         }
 
         public string GetAuthToken()
@@ -110,12 +110,12 @@ namespace Asn1Codec
 
         public bool IsActive()
         {
-            return row.U;
+            return row.IsActive;
         }
 
         public string GetMethod()
         {
-            return row.n;
+            return row.Role;
         }
 
         public int GetMaxRequest()
@@ -130,7 +130,7 @@ namespace Asn1Codec
 
         public string GetNewUserName()
         {
-            return row.O;
+            return row.DisplayName;
         }
 
         public bool IsGroup()
@@ -231,7 +231,7 @@ namespace Asn1Codec
                     }
                     finally
                     {
-                        connection.x();
+                        connection.Close();
                     }
                 }
                 finally
@@ -465,7 +465,7 @@ namespace Asn1Codec
 
                     parameters.Add(new QueryParameter("method", user.GetMethod()));
                     parameters.Add(new QueryParameter("authtoken", user.GetAuthToken()));
-                    parameters.Add(new QueryParameter("active", StringUtil.RV(user.IsActive())));
+                    parameters.Add(new QueryParameter("active", StringUtil.BoolToString(user.IsActive())));
                     parameters.Add(new QueryParameter("maxrequest", 11, user.GetMaxRequest()));
                     parameters.Add(new QueryParameter("maxconcurrent", 11, user.GetMaxConcurrent()));
 
@@ -479,15 +479,15 @@ namespace Asn1Codec
                 }
                 else
                 {
-                    (storage as ApiSession).Add("User", user.GetUserName(), StringUtil.gL("|", new string[]
+                    (storage as ApiSession).Add("User", user.GetUserName(), StringUtil.Join("|", new string[]
 					{
 						user.GetMethod(),
 						user.GetAuthToken(),
-						StringUtil.RV(user.IsActive()),
+						StringUtil.BoolToString(user.IsActive()),
 						StringUtil.RG(user.GetMaxRequest()),
 						StringUtil.RG(user.GetMaxConcurrent()),
                         user.IsGroup() ? "1" : "0"
-					}, true));
+					}));
                 }
             }
             finally
@@ -637,7 +637,7 @@ namespace Asn1Codec
 
                     parameters.Add(new QueryParameter("method", user.GetMethod()));
                     parameters.Add(new QueryParameter("authtoken", user.GetAuthToken()));
-                    parameters.Add(new QueryParameter("active", StringUtil.RV(user.IsActive())));
+                    parameters.Add(new QueryParameter("active", StringUtil.BoolToString(user.IsActive())));
                     parameters.Add(new QueryParameter("maxrequest", 11, user.GetMaxRequest()));
                     parameters.Add(new QueryParameter("maxconcurrent", 11, user.GetMaxConcurrent()));
 
@@ -663,15 +663,15 @@ namespace Asn1Codec
                     // Same six-field layout as InsertUser:
                     // method|authtoken|active|maxrequest|maxconcurrent|isgroup, read back by index
                     // 0..5 in LoadAllUsers.
-                    string values = StringUtil.gL("|", new string[]
+                    string values = StringUtil.Join("|", new string[]
 					{
 						user.GetMethod(),
 						user.GetAuthToken(),
-						StringUtil.RV(user.IsActive()),
+						StringUtil.BoolToString(user.IsActive()),
 						StringUtil.RG(user.GetMaxRequest()),
 						StringUtil.RG(user.GetMaxConcurrent()),
                         user.IsGroup() ? "1" : "0"
-					}, true);
+					});
 
                     // The key is the user name, so a rename cannot be an in-place update. The old
                     // entry is removed and the new one is added under the new key with the same
@@ -730,12 +730,12 @@ namespace Asn1Codec
 
                     if (reader.GetValue(0) != null)
                     {
-                        user.row.c = ValueHelper2.ConvertToString<object>(reader.GetValue(0), 'ϑ', 1010);
+                        user.row.UserName = ValueHelper2.ConvertToString<object>(reader.GetValue(0), 'ϑ', 1010);
                     }
 
                     if (reader.GetValue(1) != null)
                     {
-                        user.row.n = ValueHelper2.ConvertToString<object>(reader.GetValue(1), '˹', 730);
+                        user.row.Role = ValueHelper2.ConvertToString<object>(reader.GetValue(1), '˹', 730);
                     }
 
                     if (reader.GetValue(2) != null)
@@ -745,7 +745,7 @@ namespace Asn1Codec
 
                     if (reader.GetValue(3) != null)
                     {
-                        user.row.U = StringUtil.rg(ValueHelper2.ConvertToString<object>(reader.GetValue(3), '˟', 764), true);
+                        user.row.IsActive = StringUtil.rg(ValueHelper2.ConvertToString<object>(reader.GetValue(3), '˟', 764), true);
                     }
 
                     if (reader.GetValue(4) != null)
@@ -824,7 +824,7 @@ namespace Asn1Codec
 
                     // In the key-value store the entry key is the user name itself. The name is
                     // not one of the pipe-separated fields.
-                    user.row.c = keyname;
+                    user.row.UserName = keyname;
 
                     string value = entries.Get2(keyname) as string;
 
@@ -844,7 +844,7 @@ namespace Asn1Codec
                             // written with only five fields loads as a non-group.
                             if (fields.Length > 0)
                             {
-                                user.row.n = fields[0];
+                                user.row.Role = fields[0];
                             }
 
                             if (fields.Length > 1)
@@ -854,7 +854,7 @@ namespace Asn1Codec
 
                             if (fields.Length > 2)
                             {
-                                user.row.U = StringUtil.rg(fields[2], true);
+                                user.row.IsActive = StringUtil.rg(fields[2], true);
                             }
 
                             if (fields.Length > 3)

@@ -312,7 +312,7 @@ namespace Asn1Codec
 		}
 	}
 
-	internal class AsnPrimitive : BerReader
+	internal partial class AsnPrimitive : BerReader
 	{
 		public AsnPrimitive()
 		{
@@ -328,18 +328,6 @@ namespace Asn1Codec
 		public override void WriteTo(BerCodec c)
 		{
 			c.WriteTaggedRaw(this.content, this.expectedTag);
-		}
-
-		[StructLayout(LayoutKind.Auto)]
-		internal struct UserRow
-		{
-			internal string UserName;
-
-			internal bool IsActive;
-
-			internal string DisplayName;
-
-			internal string Role;
 		}
 	}
 

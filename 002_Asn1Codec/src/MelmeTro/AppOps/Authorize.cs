@@ -69,7 +69,7 @@ namespace MelmeTro.AppOps
             TypedHashtable<string, string> settings = (TypedHashtable<string, string>)storage.Load("Application");
             if (settings.ContainsKey("trustedip"))
             {
-              string[] trustedIP = StringUtil.SplitList(settings.Get2("trustedip"), true, ",");
+              string[] trustedIP = StringUtil.gy(settings.Get2("trustedip"), true, ",");
               foreach (string val in trustedIP)
               {
                 // Each trusted entry may be a range "a-b", a wildcard pattern matched either way,
@@ -132,7 +132,7 @@ namespace MelmeTro.AppOps
                 allow = true;
               }
             }
-            string[] roles = StringUtil.SplitList((string)ao, true, ",");
+            string[] roles = StringUtil.gy((string)ao, true, ",");
             foreach (var role in roles)
             {
               if (StringUtil.IsNullOrEmpty(role))
@@ -321,13 +321,13 @@ namespace MelmeTro.AppOps
     {
       // Each byte array is wrapped with a leading 1 and compared with CompareTo. Ends given in
       // reverse order are swapped, as in the IPv4 case.
-      Asn1Name address = new Asn1Name(1, ip);
-      Asn1Name startAddress = new Asn1Name(1, start);
-      Asn1Name endAddress = new Asn1Name(1, end);
+      BigNumber address = new BigNumber(1, ip);
+      BigNumber startAddress = new BigNumber(1, start);
+      BigNumber endAddress = new BigNumber(1, end);
 
       if (startAddress.CompareTo(endAddress) > 0)
       {
-        Asn1Name temp = endAddress;
+        BigNumber temp = endAddress;
         endAddress = startAddress;
         startAddress = temp;
       }

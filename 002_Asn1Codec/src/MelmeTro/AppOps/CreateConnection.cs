@@ -32,7 +32,7 @@ namespace MelmeTro.AppOps {
 				TypedHashtable<string, string> connectionsRow = (TypedHashtable<string, string>)((ApiSession)provider).Load("Connections");
 				// Names are matched ignoring case, so "Sales" and "sales" count as the same
 				// connection.
-				ArrayListEnumerator connectionNames = (ArrayListEnumerator)StringUtil.GetKeyEnumerator<string, string>(connectionsRow);
+				ArrayListEnumerator connectionNames = (ArrayListEnumerator)StringUtil.Fl<string, string>(connectionsRow);
 				while (connectionNames.HasNext()) {
 					string connectionname = (string)connectionNames.Next();
 					if (StringUtil.EqualsIgnoreCase(name, connectionname)) {
@@ -40,7 +40,7 @@ namespace MelmeTro.AppOps {
 						throw new MIRORELException("CreateConnection", "The data connection \"" + name + "\" already exists.");
 					}
 				}
-				((ApiSession)provider).Add("Connections", (string)name, StringUtil.Join("|", new string[] { (string)provideName, (string)connectionstring }, true));
+				((ApiSession)provider).Add("Connections", (string)name, StringUtil.Join("|", new string[] { (string)provideName, (string)connectionstring }));
 			} catch (Exception e) {
 				throw new MIRORELException("CreateConnection", MimeCodecException.GetExceptionText(e));
 			} finally {

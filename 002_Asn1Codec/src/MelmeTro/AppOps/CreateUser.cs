@@ -43,10 +43,10 @@ namespace MelmeTro.AppOps
 					cxt.SetOutput("user", user.GetUserName());
 					cxt.SetOutput("method", user.GetMethod());
 					cxt.SetOutput("authtoken", user.GetAuthToken());
-					cxt.SetOutput("active", StringUtil.FromBool(user.IsActive()));
-					cxt.SetOutput("maxrequest", StringUtil.FromInt(user.GetMaxRequest()));
-					cxt.SetOutput("maxconcurrent", StringUtil.FromInt(user.GetMaxConcurrent()));
-					cxt.SetOutput("isgroup", StringUtil.FromBool(user.IsGroup()));
+					cxt.SetOutput("active", StringUtil.BoolToString(user.IsActive()));
+					cxt.SetOutput("maxrequest", StringUtil.RG(user.GetMaxRequest()));
+					cxt.SetOutput("maxconcurrent", StringUtil.RG(user.GetMaxConcurrent()));
+					cxt.SetOutput("isgroup", StringUtil.BoolToString(user.IsGroup()));
                     cxt.PushItem();
 				}
 				catch (Exception e)

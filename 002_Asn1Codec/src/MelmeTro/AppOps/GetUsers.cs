@@ -45,8 +45,8 @@ namespace MelmeTro.AppOps
 					skip = item.GetAttr("odata:skip");
 				}
 				// Defaults to ordering by user name ascending.
-				var orderBy = Asn1Codec.StringUtil.DefaultIfEmpty(item.GetAttr("odata:orderby"), "username asc");
-				var navigation = Asn1Codec.StringUtil.DefaultIfEmpty(item.GetAttr("odata:navigation"), "app_users");
+				var orderBy = Asn1Codec.StringUtil.rj(item.GetAttr("odata:orderby"), "username asc");
+				var navigation = Asn1Codec.StringUtil.rj(item.GetAttr("odata:navigation"), "app_users");
 				try
 				{
 					if (Asn1Codec.DatabaseConnector.IsCountRequested(context))
@@ -115,7 +115,7 @@ namespace MelmeTro.AppOps
 						}
 						try
 						{
-							users = Connection.ExecuteReader(statement) as Asn1Codec.DataNode;
+							users = Connection.QueryRows(statement) as Asn1Codec.DataNode;
 							while (users.Read())
 							{
 								var username = (System.String)users.GetValue(0);
@@ -148,8 +148,8 @@ namespace MelmeTro.AppOps
 					context.SetOutput("authtoken", user.GetAuthToken());
 					context.SetOutput("active", Asn1Codec.StringUtil.BoolToString(user.IsActive()));
 					context.SetOutput("method", user.GetMethod());
-					context.SetOutput("maxrequest", Asn1Codec.StringUtil.IntToString(user.GetMaxRequest()));
-					context.SetOutput("maxconcurrent", Asn1Codec.StringUtil.IntToString(user.GetMaxConcurrent()));
+					context.SetOutput("maxrequest", Asn1Codec.StringUtil.RG(user.GetMaxRequest()));
+					context.SetOutput("maxconcurrent", Asn1Codec.StringUtil.RG(user.GetMaxConcurrent()));
 					context.SetOutput("isgroup", Asn1Codec.StringUtil.BoolToString(user.IsGroup()));
 					// Every row repeats the number of users in the map, which includes external
 					// users and can differ from cnt.

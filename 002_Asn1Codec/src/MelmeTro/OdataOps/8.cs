@@ -32,15 +32,6 @@ namespace MelmeTro.OdataOps {
     }
 }
 
-namespace MelmeTro.OdataOps {
-    public partial class DeleteTable : ConnectionBase3, MIRORELOperation {
-
-        internal sealed class LockHolder {
-            internal System.Threading.ReaderWriterLock RwLock;
-        }
-    }
-}
-
 namespace MelmeTro.Formatters {
     public partial class odataFilterHasColumn : SingleValueNotNullFormatter,
     MIRORELFormatter {

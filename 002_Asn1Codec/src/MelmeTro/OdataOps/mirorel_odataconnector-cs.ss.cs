@@ -7,7 +7,7 @@ namespace MelmeTro.OdataOps
     /// <summary>
     /// Opeartion that supports retrieving the schema of an OData resource.
     /// </summary>
-    public class ReadSchema : MIRORELOperation
+    public partial class ReadSchema : MIRORELOperation
     {
         /// <summary>
         /// Returns a description of this function or service.

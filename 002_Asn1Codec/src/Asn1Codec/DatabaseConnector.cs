@@ -1,0 +1,221 @@
+using System;
+using System.Globalization;
+using System.IO;
+using EvdeFen.Sql;
+using MelmeTro;
+
+namespace Asn1Codec
+{
+	/// <summary>
+	/// Where the app's own data lives: the settings store (users, connections, allowed IPs), the
+	/// local SQLite databases of the data folder (app_data) and the OData helpers the AppOps
+	/// queries run through. A store named in the configuration (connection strings AppDb, AppUsers,
+	/// AppLogs, each with its provider name) is used where one is set; otherwise the settings are
+	/// the INI file app_data/settings.cfg and the logs the SQLite file app_data/app_logs.db.
+	/// </summary>
+	public static class DatabaseConnector
+	{
+		/// <summary>The provider of the local databases of the data folder.</summary>
+		private const string SqliteProvider = SqliteAdoDialect.SqliteProviderName;
+
+		private const string SettingsFile = "settings.cfg";
+
+		/// <summary>The product's major version ("EvdeFen APIServer 17.0"), which IsKind* compare.</summary>
+		private const int ProductKind = 17;
+
+		private static HybridLock settingsLock = new HybridLock();
+
+		/// <summary>The settings store: the AppDb database's app_settings table, or settings.cfg.</summary>
+		public static ApiSession CreateStorage(MIRORELContext context)
+		{
+			ServerBootstrap.Initialize(context);
+			return CreateStorage(context, ServerBootstrap.GetDbConnectionString(), ServerBootstrap.GetDbProviderName());
+		}
+
+		/// <summary>
+		/// The users store: the AppUsers database (its app_users table), or settings.cfg. The port
+		/// id only names a store in Connect mode, which this server never runs in.
+		/// </summary>
+		public static ApiSession CreateStorage(MIRORELContext context, string portId)
+		{
+			ServerBootstrap.Initialize(context);
+			return CreateStorage(context, ServerBootstrap.GetUsersConnectionString(), ServerBootstrap.GetUsersProviderName());
+		}
+
+		private static ApiSession CreateStorage(MIRORELContext context, string connectionString, string providerName)
+		{
+			if (ServerBootstrap.IsPublishEnabled())
+			{
+				return new DeploySettingsStorage(context);
+			}
+			if (!StringUtil.IsNullOrEmpty(connectionString) && !StringUtil.IsNullOrEmpty(providerName))
+			{
+				return new DatabaseSettingsStorage(connectionString, providerName);
+			}
+			return new FileSettingsStorage(Path.Combine(ServerBootstrap.GetDbDirectory(), SettingsFile), settingsLock);
+		}
+
+		public static string GetPortId(MIRORELContext context)
+		{
+			return ServerBootstrap.IsConnectEnabled() ? context.GetMetaItem().GetAttr("ds:portid") : null;
+		}
+
+		/// <summary>The AppLogs database when one is configured, else null.</summary>
+		public static DbConnection2 GetUserDatabase()
+		{
+			if (StringUtil.IsNullOrEmpty(ServerBootstrap.GetLogsConnectionString()) || StringUtil.IsNullOrEmpty(ServerBootstrap.GetLogsProviderName()))
+			{
+				return null;
+			}
+			return OpenDatabase(ServerBootstrap.GetLogsProviderName(), ServerBootstrap.GetLogsConnectionString());
+		}
+
+		/// <summary>A SQLite database file of the data folder, made on first use.</summary>
+		public static DbConnection2 CreateSqliteDatabase(MIRORELContext context, string databaseFile)
+		{
+			ServerBootstrap.Initialize(context);
+			return OpenDatabase(GetProviderName(), BuildConnectionString(ServerBootstrap.GetDbDirectory(), databaseFile));
+		}
+
+		private static DbConnection2 OpenDatabase(string providerName, string connectionString)
+		{
+			DbConnection2 connection = new DbConnection2(8);
+			connection.SetAutoCommit(false);
+			connection.SetConnectionInfo(providerName, connectionString, null, null);
+			connection.SetAutoCommit(true);
+			return connection;
+		}
+
+		public static string BuildConnectionString(string directory, string databaseFile)
+		{
+			return "Data Source=" + Path.Combine(directory, databaseFile);
+		}
+
+		public static string GetProviderName()
+		{
+			return SqliteProvider;
+		}
+
+		/// <summary>The SQL dialect of the connection's provider.</summary>
+		public static ConnectionProvider GetDbFactory(DbConnection2 connection)
+		{
+			return ConnectionProvider.Create(connection.GetUser());
+		}
+
+		/// <summary>Adds the column to the table unless a query finds it there.</summary>
+		public static void EnsureColumn(DbConnection2 connection, ConnectionProvider provider, string table, string column, string type)
+		{
+			try
+			{
+				connection.QueryRows("SELECT " + provider.GetRebuildOptions().QuoteIdentifier(column) + " FROM " + provider.GetRebuildOptions().QuoteIdentifier(table) + " WHERE 0=1").Close();
+			}
+			catch (Exception)
+			{
+				connection.ExecuteNonQuery("ALTER TABLE " + provider.GetRebuildOptions().QuoteIdentifier(table) + " ADD " + provider.GetRebuildOptions().QuoteIdentifier(column) + " " + type);
+			}
+		}
+
+		public static bool IsKindAtMost(int kind)
+		{
+			return ProductKind <= kind;
+		}
+
+		/// <summary>$count, $inlinecount=allpages or a count-only request.</summary>
+		public static bool IsCountRequested(MIRORELContext context)
+		{
+			MIRORELItem meta = context.GetMetaItem();
+			return StringUtil.ToBoolean(meta.GetAttr("odata:countonly"), false) || StringUtil.ToBoolean(meta.GetAttr("odata:count"), false) || StringUtil.EqualsIgnoreCase(meta.GetAttr("odata:inlinecount"), "allpages");
+		}
+
+		public static bool IsCountOnly(MIRORELContext context)
+		{
+			return StringUtil.ToBoolean(context.GetMetaItem().GetAttr("odata:countonly"), false);
+		}
+
+		/// <summary>The key columns the request names (odata:key).</summary>
+		public static TypedStack<string> GetKeys(MIRORELItem item)
+		{
+			TypedStack<string> keys = new TypedStack<string>();
+			for (int i = 0; i < item.GetAttrCount("odata:key"); i++)
+			{
+				keys.Add(item.GetAttr("odata:key", i));
+			}
+			return keys;
+		}
+
+		/// <summary>The SQL text of a statement, with its LIMIT and OFFSET.</summary>
+		public static string BuildSql(SqlStatement statement)
+		{
+			RebuildOptions options = new RebuildOptions("[{0}]", "@{0}", false, false, false, false, false);
+			options.SetUseLimit(true);
+			options.SetUseOffset(true);
+			SqlBuilder builder = SqlBuilder.CreateBuilder();
+			builder.SetBuildOptions(options);
+			return builder.Build(statement);
+		}
+
+		/// <summary>
+		/// Binds the parsed query's values as @1, @2, ...: as integers or dates where the column's
+		/// type says so, else as text.
+		/// </summary>
+		public static void BindParameters(DbConnection2 connection, TypedStack<SqlToken> names, TypedStack<SqlToken> values, TypedHashtable<string, string> types)
+		{
+			connection.EndConnectionUse();
+			for (int i = 0; values != null && i < values.GetCount(); i++)
+			{
+				string value = values.ReadAt(i).Value;
+				string type = types == null ? null : types.Get2(names.ReadAt(i).Value);
+				if (StringUtil.EqualsIgnoreCase(type, "int"))
+				{
+					connection.AddParameter((i + 1) + "", StringUtil.ToInt(value, 0), 2);
+				}
+				else if (StringUtil.EqualsIgnoreCase(type, "datetime"))
+				{
+					connection.AddParameter((i + 1) + "", FlexDate.TryParse(value).ToDateTime(), 5);
+				}
+				else
+				{
+					connection.AddParameter((i + 1) + "", value, 1);
+				}
+			}
+		}
+
+		public static int ExecuteCount(DbConnection2 connection, string sql, TypedStack<SqlToken> names, TypedStack<SqlToken> values, TypedHashtable<string, string> types)
+		{
+			BindParameters(connection, names, values, types);
+			DataNode reader = connection.QueryRows(sql);
+			try
+			{
+				return reader.Read() ? Convert.ToInt32(reader.GetValue(0)) : 0;
+			}
+			finally
+			{
+				reader.Close();
+			}
+		}
+
+		/// <summary>One item a row, an attribute a column.</summary>
+		public static TypedStack<MIRORELItem> ReadItems(MIRORELContext context, DataNode reader)
+		{
+			TypedStack<MIRORELItem> items = new TypedStack<MIRORELItem>();
+			try
+			{
+				while (reader.Read())
+				{
+					MIRORELItem item = context.CreateItem();
+					for (int i = 0; i < reader.GetFieldCount(); i++)
+					{
+						object value = reader.GetValue(i);
+						item.SetAttr(reader.GetName(i), value is DateTime ? ((DateTime)value).ToString("yyyy-MM-dd'T'HH:mm:ss", CultureInfo.InvariantCulture) : Convert.ToString(value, CultureInfo.InvariantCulture));
+					}
+					items.Add(item);
+				}
+			}
+			finally
+			{
+				reader.Close();
+			}
+			return items;
+		}
+	}
+}

@@ -1,0 +1,8 @@
+namespace MelmeTro.OdataOps {
+    public partial class DeleteTable {
+
+        internal sealed class LockHolder {
+            internal System.Threading.ReaderWriterLock RwLock;
+        }
+    }
+}
