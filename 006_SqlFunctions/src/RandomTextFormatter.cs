@@ -1,11 +1,11 @@
 using System;
 using SqlFunctions;
 
-namespace SqlFunctions {
+namespace MelmeTro.Formatters {
 	/// <summary>
-	/// RandomTextFormatter returns random text.
+	/// randomtext returns random text.
 	/// </summary>
-	internal class RandomTextFormatter : ExtendedFormatterBase, RssFormatterBase {
+	internal class randomtext : ExtendedFormatterBase, RssFormatterBase {
 
 		public string Info() {
 			string info = "<mirorel:info title='[ rss:attr | randomtext([integer_count])]' desc='Returns random text for the specified amount of characters.'>";

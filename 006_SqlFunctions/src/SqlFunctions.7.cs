@@ -307,7 +307,7 @@ namespace SqlFunctions
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.PRINT", typeof (PrintFormatter));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.RAND", typeof (RandomIntegerCache));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.RANDOM", typeof (RandomIntegerFormatter));
-                FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.RANDOMTEXT", typeof (RandomTextFormatter));
+                FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.RANDOMTEXT", typeof (MelmeTro.Formatters.randomtext));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.READABLESIZE", typeof (FileSizeFormatter2));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.REGEX", typeof (EmptyFormatterA));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.REGEXMATCH", typeof (EmptyFormatterB));

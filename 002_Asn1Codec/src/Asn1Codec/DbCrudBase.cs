@@ -530,7 +530,8 @@ namespace Asn1Codec {
 			}
 			finally
 			{
-				if (settings.D)
+				// A reader handed back unread keeps its connection open until the caller closes.
+				if (rbfOut != null && settings.D)
 				{
 					ReleaseConnection();
 				}
