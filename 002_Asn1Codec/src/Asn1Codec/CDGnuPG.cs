@@ -1191,7 +1191,7 @@ internal sealed class PgpKey2: KeyBase
 }
 
 
-internal abstract class KeyOptions: SessionBase
+internal abstract partial class KeyOptions: SessionBase
 {
     internal EntryList userIds;
     internal EntryList subkeys;

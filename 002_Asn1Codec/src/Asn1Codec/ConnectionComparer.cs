@@ -2,7 +2,7 @@ namespace Asn1Codec {
 	using System.Collections;
 	using System.Collections.Generic;
 	using System.Data.Common;
-	public class ConnectionComparer : IComparer {
+	public partial class ConnectionComparer : IComparer {
 		public int Compare(object x, object y) {
 			object obj = (ConnectionSettings4)x;
 			object obj2 = (ConnectionSettings4)y;
@@ -18,9 +18,6 @@ namespace Asn1Codec {
 				}
 			}
 			return result;
-		}
-		internal sealed class ComparerState {
-			internal CacheManager Settings;
 		}
 	}
 }

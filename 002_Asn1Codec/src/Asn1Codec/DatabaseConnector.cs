@@ -1,6 +1,8 @@
 using System;
 using System.Globalization;
 using System.IO;
+using System.Security.Cryptography;
+using System.Text;
 using EvdeFen.Sql;
 using MelmeTro;
 
@@ -113,6 +115,24 @@ namespace Asn1Codec
 			{
 				connection.ExecuteNonQuery("ALTER TABLE " + provider.GetRebuildOptions().QuoteIdentifier(table) + " ADD " + provider.GetRebuildOptions().QuoteIdentifier(column) + " " + type);
 			}
+		}
+
+		/// <summary>
+		/// A stored password encrypted (or decrypted) with the data protection of this machine,
+		/// or of the current user where machineScope is off, as base64 text.
+		/// </summary>
+		public static string ProtectPassword(bool encrypt, string value, bool machineScope)
+		{
+			if (StringUtil.IsNullOrEmpty(value))
+			{
+				return value;
+			}
+			DataProtectionScope scope = machineScope ? DataProtectionScope.LocalMachine : DataProtectionScope.CurrentUser;
+			if (encrypt)
+			{
+				return Convert.ToBase64String(ProtectedData.Protect(Encoding.UTF8.GetBytes(value), null, scope));
+			}
+			return Encoding.UTF8.GetString(ProtectedData.Unprotect(Convert.FromBase64String(value), null, scope));
 		}
 
 		public static bool IsKindAtMost(int kind)

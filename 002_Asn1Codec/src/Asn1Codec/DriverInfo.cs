@@ -661,7 +661,7 @@ namespace Asn1Codec
             lastInsertQuery = src.lastInsertQuery;
 
             // Name flags are merged into the existing set, not replaced.
-            ArrayListEnumerator keys = StringUtil.GetKeyEnumerator(src.nameFlags);
+            ArrayListEnumerator keys = StringUtil.Fl(src.nameFlags);
             while (keys.HasNext())
             {
                 nameFlags.Put((string)keys.Next(), true);
@@ -854,7 +854,7 @@ namespace Asn1Codec
                 ParseOther(otherProperties, strOther, GetOtherValue(props, strOther));
 
                 String otherPrefix = strOther + OtherPrefix;
-                ArrayListEnumerator keys = StringUtil.GetKeyEnumerator(props);
+                ArrayListEnumerator keys = StringUtil.Fl(props);
                 while (keys.HasNext())
                 {
                     string key = (string)keys.Next();
@@ -868,7 +868,7 @@ namespace Asn1Codec
                 {
                     CipherWriter buf = new CipherWriter();
 
-                    ArrayListEnumerator keys2 = StringUtil.GetKeyEnumerator(otherProperties);
+                    ArrayListEnumerator keys2 = StringUtil.Fl(otherProperties);
                     while (keys2.HasNext())
                     {
                         string key = (string)keys2.Next();
@@ -1265,7 +1265,7 @@ namespace Asn1Codec
                                     }
                                     else
                                     {
-                                        if (StringUtil.ToLower(providerName).StartsWith("system.data.cdata."))
+                                        if (StringUtil.NormalizeLower(providerName).StartsWith("system.data.cdata."))
                                         {
                                             // The display name is the prefix plus the last dotted
                                             // segment, so "System.Data.CData.Foo" becomes "CData
@@ -1278,7 +1278,7 @@ namespace Asn1Codec
                                             // The provider's NAME column is used as the driver
                                             // name, falling back to the invariant name when it is
                                             // empty.
-                                            DriverInfo providerDriver = new DbProviderConnectionBuilder(StringUtil.DefaultIfEmpty((string)row["NAME"], providerName), providerName);
+                                            DriverInfo providerDriver = new DbProviderConnectionBuilder(StringUtil.rj((string)row["NAME"], providerName), providerName);
 
                                             if (StringUtil.EqualsIgnoreCase(providerName, MySqlProvider))
                                             {
@@ -1606,7 +1606,7 @@ namespace Asn1Codec
         /// </summary>
         private static string BuildKey(string name, int type, String driverClass)
         {
-            return StringUtil.ToLower(string.Concat(new object[] { name, "|", type, "|", driverClass }));
+            return StringUtil.NormalizeLower(string.Concat(new object[] { name, "|", type, "|", driverClass }));
         }
 
         private static void IndexDriver(DriverInfo driverInfo)

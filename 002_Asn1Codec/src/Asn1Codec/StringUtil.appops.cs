@@ -96,5 +96,16 @@ namespace Asn1Codec
             }
             return value;
         }
+
+        internal static string GetFileName(string path)
+        {
+            return Path.GetFileName(path);
+        }
+
+        /// <summary>The value as text; "" for null.</summary>
+        internal static string GetNonNullString(object value)
+        {
+            return value == null ? "" : Convert.ToString(value, CultureInfo.InvariantCulture);
+        }
     }
 }

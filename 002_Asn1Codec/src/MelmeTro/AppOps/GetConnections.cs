@@ -18,7 +18,7 @@ namespace MelmeTro.AppOps
 			Asn1Codec.ArrayListEnumerator ee;
 			Asn1Codec.TypedHashtable<string, string> conns;
 			// An empty or missing "name" input means no filter, so every connection is pushed.
-			string connFilter = Asn1Codec.StringUtil.DefaultIfEmpty(context.GetInput("name"), "");
+			string connFilter = Asn1Codec.StringUtil.rj(context.GetInput("name"), "");
 			object storage = Asn1Codec.DatabaseConnector.CreateStorage(context);
 			try
 			{
@@ -26,12 +26,12 @@ namespace MelmeTro.AppOps
 				// Values are the raw "provider|connectionstring[|ismaster]" strings keyed by
 				// connection name.
 				conns = (Asn1Codec.TypedHashtable<string, string>)((Asn1Codec.ApiSession)storage).LoadFiltered("Connections", false);
-				ee = (Asn1Codec.ArrayListEnumerator)Asn1Codec.StringUtil.GetKeyEnumerator<string, string>(conns);
+				ee = (Asn1Codec.ArrayListEnumerator)Asn1Codec.StringUtil.Fl<string, string>(conns);
 				while (ee.HasNext())
 				{
 					string connName = (string)ee.Next();
 					string cinfo = (string)conns.Get2(connName);
-					data = (string[])Asn1Codec.StringUtil.Split(cinfo, false, '|', true);
+					data = (string[])Asn1Codec.StringUtil.x(cinfo, false, '|', true);
 					// The split happens before the filter check, so skipped entries are still
 					// parsed; a null cinfo reaches Split here for every entry.
 					if (!Asn1Codec.StringUtil.IsNullOrEmpty(connFilter) && !Asn1Codec.StringUtil.AreEqual(connFilter, connName))
@@ -84,12 +84,12 @@ namespace MelmeTro.AppOps
 				Asn1Codec.TypedHashtable<string, string> conns = (Asn1Codec.TypedHashtable<string, string>)(storage as Asn1Codec.ApiSession).LoadFiltered("Connections", false);
 				// The count covers all stored connections, not just those matching connFilter.
 				Result.Put("conncount", "" + conns.GetCount());
-				Asn1Codec.ArrayListEnumerator ee = (Asn1Codec.ArrayListEnumerator)Asn1Codec.StringUtil.GetKeyEnumerator<string, string>(conns);
+				Asn1Codec.ArrayListEnumerator ee = (Asn1Codec.ArrayListEnumerator)Asn1Codec.StringUtil.Fl<string, string>(conns);
 				while (ee.HasNext())
 				{
 					string connName = (string)ee.Next();
 					string cinfo = (string)conns.Get2(connName);
-					string[] data = (string[])Asn1Codec.StringUtil.Split(cinfo, false, '|', true);
+					string[] data = (string[])Asn1Codec.StringUtil.x(cinfo, false, '|', true);
 					if (!Asn1Codec.StringUtil.IsNullOrEmpty(connFilter) && !Asn1Codec.StringUtil.AreEqual(connFilter, connName))
 					{
 						continue;
@@ -173,7 +173,7 @@ namespace MelmeTro.AppOps
 			// is empty, the provider name itself is returned.
 			System.Object driver = Asn1Codec.DriverInfo.FindDriver(input, 2, "");
 			if ((driver as Asn1Codec.DriverInfo) != null)
-				a = Asn1Codec.StringUtil.DefaultIfEmpty(((Asn1Codec.DriverInfo)driver).GetDriverClass(), (string)a);
+				a = Asn1Codec.StringUtil.rj(((Asn1Codec.DriverInfo)driver).GetDriverClass(), (string)a);
 			return (string)a;
 		}
 		/// <summary>

@@ -1,0 +1,7 @@
+namespace Asn1Codec {
+	public partial class ConnectionComparer {
+		internal sealed class ComparerState {
+			internal CacheManager Settings;
+		}
+	}
+}
