@@ -149,7 +149,12 @@ namespace Asn1Codec {
             if (method == null || method.Trim() == "*") {
                 return true;
             }
-            string requestMethod = new FormatParser("[_request.server:REQUEST_METHOD | def('GET')]", (PathNode2)null).Render(context);
+            // The runtime keeps the request's method (X-HTTP-Method or @x-http-method applied) on the request's own meta item.
+            FeedElement meta = context.GetCurrentItem();
+            string requestMethod = meta == null ? null : meta.GetValue("data:httpmethod");
+            if (string.IsNullOrEmpty(requestMethod)) {
+                requestMethod = "GET";
+            }
             foreach (string name in method.Split(',')) {
                 if (ByteConverter.EqualsOrdinalIgnoreCase(name.Trim(), requestMethod)) {
                     return true;

@@ -15,7 +15,7 @@ namespace MelmeTro.src {
   /// connections, one handler per HTTP verb, each delegating to an app operation and echoing its
   /// output items.
   /// </summary>
-  internal sealed class connectionInfo_rsd : KeywordBase, IMirorelPage {
+  internal sealed partial class connectionInfo_rsd : KeywordBase, IMirorelPage {
 
     public connectionInfo_rsd() : base(null, null, null, "*") {
       OperationInfo operation;
@@ -120,12 +120,6 @@ namespace MelmeTro.src {
     ///  Execute this keyword.
     /// </summary>
     public void ExecMIROREL(RequestContext ctx) { KeywordBase.B(this, ctx); }
-
-    internal sealed class ContextHolder {
-      internal DnsResolver Provider;
-      internal ContextHolder() {
-      }
-    }
 
   }
 

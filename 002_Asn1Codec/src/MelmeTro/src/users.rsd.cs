@@ -19,7 +19,7 @@ namespace MelmeTro.src
             string __infoStr1 = "<mirorel:info title=\"Users\" description=\"Retrieves users that can access the API.\" treatas=\"list\" >\n<attr name=\"User\" description=\"The user identifier.\" xs:type=\"string\" required=\"False\" />\n<attr name=\"Authtoken\" description=\"The authtoken of the user.\" xs:type=\"string\" required=\"False\" />\n<attr name=\"Active\" description=\"The user active.\" xs:type=\"string\" required=\"False\" />\n<attr name=\"Privileges#\" description=\"The HTTP methods the user is allowed to access.\" xs:type=\"string\" required=\"False\" />\n<attr name=\"maxrequest\" description=\"The Max request the user is allowed to access.\" xs:type=\"string\" required=\"False\" />\n<attr name=\"maxconcurrent\" description=\"The Max concurrent that are allowed for this user.\" xs:type=\"string\" required=\"False\" />\n<attr name=\"NewUser\" description=\"The new user identifier when update user info.\" xs:type=\"string\" required=\"False\" />\n</mirorel:info>";
             __info1.LoadFromString(__infoStr1);
             __info1.SetMethods("get, post, put,merge,patch, delete");
-            Header(__info1);
+            SetInfo(__info1);
         }
 
         protected internal override void Exec(RequestContext ctx)
@@ -28,7 +28,7 @@ namespace MelmeTro.src
             WebContext webCtx = ContextHolder.GetCurrent();
             // This is the same referer-against-host gate as the request list. It blocks cross-site
             // calls to the create, update and delete methods as well as to reads.
-            if (webCtx != null && ctx.output.Scripts.GetCount() <= 1)
+            if (webCtx != null && ctx.output.V.E() <= 1)
             {
                 HttpRequestWrapper req = webCtx.GetRequest();
                 if (req != null)
@@ -52,7 +52,7 @@ namespace MelmeTro.src
             }
             // 5 Http Headers
             WebContext resCtx = ContextHolder.GetCurrent();
-            if (resCtx != null && ctx.output.Scripts.GetCount() <= 1)
+            if (resCtx != null && ctx.output.V.E() <= 1)
             {
                 ResponseWriter restHeader = resCtx.GetResponse();
                 restHeader.AddHeader("X-Frame-Options", "SAMEORIGIN");

@@ -17,7 +17,7 @@ namespace MelmeTro.src
             string __infoStr1 = "<mirorel:info title=\"Request Users\" description=\"Retrieves request Users for the application.\" treatas=\"list\" >\n<input name=\"includeExternalUsers\" description=\"\" default=\"false\" xs:type=\"string\" required=\"False\" />\n<input name=\"externalUsersFilter\" description=\"\" xs:type=\"string\" required=\"False\" />\n<attr name=\"UserName\" description=\"The name of user.\" xs:type=\"string\" required=\"False\" />\n<attr name=\"AuthToken\" description=\"The authToken of user.\" xs:type=\"string\" required=\"False\" />\n<attr name=\"Active\" description=\"The user active.\" xs:type=\"string\" required=\"False\" />\n<attr name=\"Privileges\" description=\"The privileges of user.\" xs:type=\"string\" required=\"False\" />\n<attr name=\"maxrequest\" description=\"The max count of request that the user can access API.\" xs:type=\"string\" required=\"False\" />\n<attr name=\"maxconcurrent\" description=\"The max concurrent of request that the user can access API.\" xs:type=\"string\" required=\"False\" />\n</mirorel:info>";
             __info1.LoadFromString(__infoStr1);
             __info1.SetMethods("get");
-            Header(__info1);
+            SetInfo(__info1);
         }
 
         protected internal override void Exec(RequestContext ctx)
@@ -26,7 +26,7 @@ namespace MelmeTro.src
             WebContext webCtx = ContextHolder.GetCurrent();
             // Same-site check. It applies only at the top level of a web request, and a nested
             // include skips it.
-            if (webCtx != null && ctx.output.Scripts.GetCount() <= 1)
+            if (webCtx != null && ctx.output.V.E() <= 1)
             {
                 HttpRequestWrapper req = webCtx.GetRequest();
                 if (req != null)
@@ -51,7 +51,7 @@ namespace MelmeTro.src
             // 5 Http Headers
             WebContext resCtx = ContextHolder.GetCurrent();
             // The context is read again here, but it is the same object that the check above used.
-            if (resCtx != null && ctx.output.Scripts.GetCount() <= 1)
+            if (resCtx != null && ctx.output.V.E() <= 1)
             {
                 ResponseWriter restHeader = resCtx.GetResponse();
                 restHeader.AddHeader("X-Frame-Options", "SAMEORIGIN");
