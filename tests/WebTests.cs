@@ -60,18 +60,37 @@ namespace MelmeTro.Tests
 
     private (int status, string body) Get(string path)
     {
+      return Send("GET", path, null, null).Item1;
+    }
+
+    // The admin resources answer only requests whose Referer names this host (their cross-site check).
+    private (int status, string body) Admin(string method, string path, string form)
+    {
+      return Send(method, path, form, "http://127.0.0.1:" + port + "/admin.rst").Item1;
+    }
+
+    private ((int status, string body), string type) Send(string method, string path, string form, string referer)
+    {
       var request = (HttpWebRequest)WebRequest.Create("http://127.0.0.1:" + port + path);
       request.Timeout = 120000;
+      request.Method = method;
+      if (referer != null) request.Referer = referer;
+      if (form != null)
+      {
+        byte[] data = System.Text.Encoding.UTF8.GetBytes(form);
+        request.ContentType = "application/x-www-form-urlencoded";
+        using (Stream body = request.GetRequestStream()) body.Write(data, 0, data.Length);
+      }
       try
       {
         using (var response = (HttpWebResponse)request.GetResponse())
         using (var reader = new StreamReader(response.GetResponseStream()))
-          return ((int)response.StatusCode, reader.ReadToEnd());
+          return (((int)response.StatusCode, reader.ReadToEnd()), response.ContentType);
       }
       catch (WebException e) when (e.Response != null)
       {
         using (var reader = new StreamReader(e.Response.GetResponseStream()))
-          return ((int)((HttpWebResponse)e.Response).StatusCode, reader.ReadToEnd());
+          return (((int)((HttpWebResponse)e.Response).StatusCode, reader.ReadToEnd()), e.Response.ContentType);
       }
     }
 
@@ -90,6 +109,45 @@ namespace MelmeTro.Tests
       var r = Get("/list.rsc?@json&dir=" + Uri.EscapeDataString(Path.Combine(dir, "files")));
       Assert.Equal(200, r.status);
       Assert.Contains("\"file:name\":\"one.txt\"", r.body);
+    }
+
+    [Fact]
+    public void AFeedGoesOutWithTheContentTypeOfItsFormat()
+    {
+      string query = "?dir=" + Uri.EscapeDataString(Path.Combine(dir, "files"));
+      Assert.StartsWith("application/json", Send("GET", "/list.rsd" + query + "&@json", null, null).type);
+      Assert.Equal("application/atom+xml", Send("GET", "/list.rsd" + query + "&@atom", null, null).type);
+      Assert.Equal("application/xml", Send("GET", "/list.rsd" + query, null, null).type);
+    }
+
+    [Fact]
+    public void TheUsersResourceCreatesAUserWithATokenAndListsIt()
+    {
+      var created = Admin("POST", "/src/users.rsd?@json", "User=alice&Privileges%231=GET");
+      Assert.Equal(200, created.status);
+      Assert.Matches("\"authtoken\":\"[0-9A-Za-z]{20}\"", created.body);
+      var listed = Admin("GET", "/src/users.rsd?@json", null);
+      Assert.Contains("\"username\":\"alice\"", listed.body);
+      Assert.Contains("\"privileges\":\"GET\"", created.body);
+    }
+
+    [Fact]
+    public void TheAdminResourcesRefuseARequestFromAnotherSite()
+    {
+      Assert.Equal(403, Get("/src/users.rsd?@json").status);
+      Assert.Equal(403, Send("GET", "/src/connectionInfo.rsd?@json", null, "http://elsewhere.example/admin.rst").Item1.status);
+    }
+
+    [Fact]
+    public void TheConnectionAndAllowedIPResourcesKeepWhatTheyAreGiven()
+    {
+      string conn = "Server=127.0.0.1;Port=3306;Database=melmetro_test;User ID=melmetro;Password=melmetro-pw;";
+      Admin("POST", "/src/connectionInfo.rsd?@json", "Name=mdb&ProviderName=MySql.Data.MySqlClient&ConnectionString=" + Uri.EscapeDataString(conn));
+      var connections = Admin("GET", "/src/connectionInfo.rsd?@json", null);
+      Assert.Contains("\"name\":\"mdb\"", connections.body);
+      Assert.Contains("\"providername\":\"MySql.Data.MySqlClient\"", connections.body);
+      Admin("POST", "/src/allowedIPs.rsd?@json", "IPAddress=10.1.2.3");
+      Assert.Contains("\"ipaddress\":\"10.1.2.3\"", Admin("GET", "/src/allowedIPs.rsd?@json", null).body);
     }
 
     [Fact]
