@@ -3,7 +3,7 @@ namespace Asn1Codec {
 	using System.Collections;
 	using System.Collections.Generic;
 	using System.Data.Common;
-	public abstract class CommandSettings {
+	public abstract partial class CommandSettings {
 		public class OperationState {
 			public string DatabaseFile;
 			public bool IsReady = true;

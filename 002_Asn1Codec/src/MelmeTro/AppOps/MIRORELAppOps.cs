@@ -185,7 +185,7 @@ namespace MelmeTro.AppOps
             }
             catch (Exception ex)
             {
-				throw new MIRORELException("appapirequestlogs", StringUtil.DescribeException(ex));
+				throw new MIRORELException("appapirequestlogs", MimeCodecException.GetExceptionText(ex));
             }
             finally
             {
@@ -196,7 +196,7 @@ namespace MelmeTro.AppOps
                 }
                 catch (Exception ex)
                 {
-					throw new MIRORELException("appapirequestlogs", StringUtil.DescribeException(ex));
+					throw new MIRORELException("appapirequestlogs", MimeCodecException.GetExceptionText(ex));
                 }
                 m_transactionUtil.EndTrans();
             }
@@ -391,7 +391,7 @@ namespace MelmeTro.AppOps
             }
             catch (Exception e)
             {
-				throw new MIRORELException("apprequestlogs", StringUtil.DescribeException(e));
+				throw new MIRORELException("apprequestlogs", MimeCodecException.GetExceptionText(e));
             }
             finally
             {
@@ -402,7 +402,7 @@ namespace MelmeTro.AppOps
                 }
                 catch (Exception e)
                 {
-					throw new MIRORELException("apprequestlogs", StringUtil.DescribeException(e));
+					throw new MIRORELException("apprequestlogs", MimeCodecException.GetExceptionText(e));
                 }
 
                 m_transactionUtil.EndTrans();
