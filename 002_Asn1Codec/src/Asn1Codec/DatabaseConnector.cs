@@ -88,6 +88,23 @@ namespace Asn1Codec
 			return connection;
 		}
 
+		/// <summary>The AppDb database (app_scripts, app_settings) when one is configured, else null.</summary>
+		public static DbConnection2 CreateLocalDatabase()
+		{
+			if (StringUtil.IsNullOrEmpty(ServerBootstrap.GetDbConnectionString()) || StringUtil.IsNullOrEmpty(ServerBootstrap.GetDbProviderName()))
+			{
+				return null;
+			}
+			return OpenDatabase(ServerBootstrap.GetDbProviderName(), ServerBootstrap.GetDbConnectionString());
+		}
+
+		/// <summary>The folder of the API scripts (~/api/).</summary>
+		public static string GetPublicPath(MIRORELContext context)
+		{
+			ServerBootstrap.Initialize(context);
+			return ServerBootstrap.GetApiDirectory();
+		}
+
 		public static string BuildConnectionString(string directory, string databaseFile)
 		{
 			return "Data Source=" + Path.Combine(directory, databaseFile);
@@ -211,6 +228,27 @@ namespace Asn1Codec
 			finally
 			{
 				reader.Close();
+			}
+		}
+
+		/// <summary>
+		/// Writes each row as an output item, a column an attribute, with the total count where
+		/// one was counted.
+		/// </summary>
+		public static void WriteRowsLimited(MIRORELContext context, DataNode reader, int count)
+		{
+			TypedStack<MIRORELItem> items = ReadItems(context, reader);
+			foreach (MIRORELItem item in items)
+			{
+				foreach (string name in item.ListAttrs())
+				{
+					context.SetOutput(name, item.GetAttr(name));
+				}
+				if (count > 0)
+				{
+					context.SetOutput("count", count + "");
+				}
+				context.PushItem();
 			}
 		}
 

@@ -107,5 +107,20 @@ namespace Asn1Codec
         {
             return value == null ? "" : Convert.ToString(value, CultureInfo.InvariantCulture);
         }
+
+        internal static string GetFileNameWithoutExtension(string path)
+        {
+            return Path.GetFileNameWithoutExtension(path);
+        }
+
+        internal static string GetExtension(string path)
+        {
+            return Path.GetExtension(path);
+        }
+
+        internal static string[] GetFiles(string directory, string pattern)
+        {
+            return Directory.GetFiles(directory, pattern);
+        }
     }
 }

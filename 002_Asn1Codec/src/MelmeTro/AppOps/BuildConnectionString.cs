@@ -83,9 +83,9 @@ namespace MelmeTro.AppOps
           for (int i = 0; i < attrs.Length; i++)
           {
             object attr = context.GetInput(attrs[i]);
-            conn.AddProperty(attrs[i], (string)attr);
+            conn.Append(attrs[i], (string)attr);
           }
-          context.SetOutput("ConnectionString", conn.ToConnectionString());
+          context.SetOutput("ConnectionString", conn.Build());
         }
         context.PushItem();
       }

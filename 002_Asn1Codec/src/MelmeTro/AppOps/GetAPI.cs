@@ -59,7 +59,7 @@ namespace MelmeTro.AppOps
 					}
 				} else {
 					string sql = "SELECT name FROM app_scripts";
-					DataNode cb = ((DbConnection2)provider).ExecuteQuery(sql);
+					DataNode cb = ((DbConnection2)provider).QueryRows(sql);
 					if (cb != null) {
 						try {
 							int iName = -1;

@@ -41,7 +41,7 @@ namespace MelmeTro.AppOps
         {
             try
             {
-                this.F(Context);
+                this.EnsureInitialized(Context);
                 TypedHashtable<string, string> _typemaps = new TypedHashtable<string, string>();
                 _typemaps.Put("timestamp", "datetime");
                 _typemaps.Put("id", "int");
@@ -62,7 +62,7 @@ namespace MelmeTro.AppOps
                         ODataParser _parser = ODataParser.ParseSelect("app_requests/$count", "app_requests", (string)null, (string)_odatafilter, (string)null, (string)null,
                                 (string)null, (TypedStack<string>)null, _typemaps as TypedHashtable<string, string>);
                         object _countsql = PrepareStatement(((ODataParser)_parser).Statement);
-                        _count = DatabaseConnector.ExecuteCount(A, (string)_countsql, ((ODataParser)_parser).ParameterNames,
+                        _count = DatabaseConnector.ExecuteCount(Connection, (string)_countsql, ((ODataParser)_parser).ParameterNames,
                             ((ODataParser)_parser).ParameterValues, ((ODataParser)_parser).ParameterTypeMap);
 
                         if (DatabaseConnector.IsCountOnly(Context))
@@ -83,8 +83,8 @@ namespace MelmeTro.AppOps
                     ODataParser _parser = ODataParser.ParseSelect((string)_datasource, "app_requests", _odataselect as string, (string)_odatafilter,
                         (string)_odatatop, (string)_odataskip, (string)_odataorderby, (TypedStack<string>)_orderbylist, _typemaps as TypedHashtable<string, string>);
                     object _selectsql = PrepareStatement((_parser as ODataParser).Statement);
-                    DatabaseConnector.BindParameters(A, (_parser as ODataParser).ParameterNames, ((ODataParser)_parser).ParameterValues, ((ODataParser)_parser).ParameterTypeMap);
-                    DatabaseConnector.WriteRowsLimited(Context, A.TX((string)_selectsql), _count);
+                    DatabaseConnector.BindParameters(Connection, (_parser as ODataParser).ParameterNames, ((ODataParser)_parser).ParameterValues, ((ODataParser)_parser).ParameterTypeMap);
+                    DatabaseConnector.WriteRowsLimited(Context, Connection.QueryRows((string)_selectsql), _count);
                 }
                 catch (Exception e)
                 {
@@ -93,7 +93,7 @@ namespace MelmeTro.AppOps
             }
             finally
             {
-                A.x();
+                Connection.Close();
             }
         }
 
