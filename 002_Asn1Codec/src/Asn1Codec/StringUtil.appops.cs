@@ -122,5 +122,22 @@ namespace Asn1Codec
         {
             return Directory.GetFiles(directory, pattern);
         }
+
+        /// <summary>The web request the context runs in (its "http.service").</summary>
+        internal static MelmeTro.MIRORELHttpService GetWebHost(MelmeTro.MIRORELContext context)
+        {
+            return (MelmeTro.MIRORELHttpService)context.GetService("http.service");
+        }
+
+        internal static bool IsInteger(string text)
+        {
+            int value;
+            return int.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out value);
+        }
+
+        internal static string GetStackTrace(Exception e)
+        {
+            return e.StackTrace;
+        }
     }
 }

@@ -10,7 +10,7 @@ using System.Net.Sockets;
 using System.Web;
 namespace MelmeTro.AppOps
 {
-	public class WebStart : OperationHelper, MIRORELOperation
+	public partial class WebStart : OperationHelper, MIRORELOperation
 	{
 		public string Info()
 		{
@@ -53,7 +53,7 @@ namespace MelmeTro.AppOps
 			// the drivers are initialized.
 			if (ServerBootstrap.IsServerInstalled())
 			{
-				ServerBootstrap.SetUsersConnection(DatabaseConnector.BuildConnectionString(ServerBootstrap.GetDbDirectory(), "app_users.db"), DatabaseConnector.GetProviderName());
+				ServerBootstrap.SetUsersConnection(DatabaseConnector.GetProviderName(), DatabaseConnector.BuildConnectionString(ServerBootstrap.GetDbDirectory(), "app_users.db"));
 				DriverInfo.SetDiscoveryEnabled(true);
 			}			
 			else if (ServerBootstrap.IsConnectEnabled() || ServerBootstrap.IsDataSyncEnabled())
@@ -208,10 +208,6 @@ namespace MelmeTro.AppOps
 					miroRelLogService.LogError("Can't call " + "OData".ToLower() + "WebStart: " + StringUtil.GetMessage(value10));
 				}
 			}
-		}
-		internal static void SetDialOptions<T0>(T0 extensions, int options, int seed, int check) where T0 : RASDIALEXTENSIONS
-		{
-			extensions.dwfOptions = options;
 		}
 	}
 }
