@@ -45,7 +45,7 @@ namespace MelmeTro.AppOps
 				throw new MelmeTro.MIRORELException("ImportUsers", "User List does not exist");
 			}
 			try{
-				Asn1Codec.ServerBootstrap.SetUsersConnection(user_string, user_provider);
+				Asn1Codec.ServerBootstrap.SetUsersConnection(user_provider, user_string);
 			}catch(System.Exception){
 				throw new MelmeTro.MIRORELException("ImportUsers", "Error establishing connection with User database: " + user_string); 
 			}
@@ -53,7 +53,7 @@ namespace MelmeTro.AppOps
 			try
 			{
 				//Read CSV line by line
-				string usrList = Asn1Codec.StringUtil.ReadFile(userlist);
+				string usrList = Asn1Codec.StringUtil.Q(userlist);
 				
 				// Lines are split on CRLF only, so a file with bare LF endings comes through as a
 				// single row naming one user.
@@ -114,8 +114,8 @@ namespace MelmeTro.AppOps
 				// splitting the file leaves without the outputs being set.
 				throw new MelmeTro.MIRORELException("ImportUsers", Asn1Codec.MimeCodecException.GetExceptionText(ex));
 			}
-			context.SetOutput("successfulImports", successfulImports);
-			context.SetOutput("failedImports", failedImports);
+			context.SetOutput("successfulImports", successfulImports.ToString());
+			context.SetOutput("failedImports", failedImports.ToString());
 			context.PushItem();
 		}
 
