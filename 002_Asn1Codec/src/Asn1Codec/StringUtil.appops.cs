@@ -139,5 +139,12 @@ namespace Asn1Codec
         {
             return e.StackTrace;
         }
+
+        /// <summary>The date the text gives in the format, or the fallback where it gives none.</summary>
+        internal static DateTime gA(string text, DateTime fallback, string format)
+        {
+            DateTime value;
+            return DateTime.TryParseExact(text, format, CultureInfo.InvariantCulture, DateTimeStyles.None, out value) ? value : fallback;
+        }
     }
 }

@@ -2,7 +2,7 @@ using System;
 
 namespace Asn1Codec
 {
-    internal sealed class UsageStats
+    internal sealed partial class UsageStats
     {
         public string Label = null;
         public int GetCount = 0;
@@ -22,12 +22,6 @@ namespace Asn1Codec
             }
 
             return _parts;
-        }
-
-        internal sealed class QueryParts
-        {
-            internal execmodel.ColumnList Columns;
-            internal TypedHashtable<execmodel.IOperator, EvdeFen.Sql.SqlOrderSpec> Ordering;
         }
     }
 }

@@ -32,7 +32,7 @@ namespace MelmeTro.AppOps
         {
             try
             {
-                this.F(Context);
+                this.EnsureInitialized(Context);
 
                 string _user = (string)Context.GetInput("user");
                 int _days = StringUtil.rW(Context.GetInput("days"), 7);
@@ -53,16 +53,16 @@ namespace MelmeTro.AppOps
                 }
                 _sql = smalldatetimefromparts.ConcatPair<string, string>(_sql as string, " GROUP BY [script], [method] ORDER BY [script]", 81, 'h');
 
-                A.i("starttime", (object)StringUtil.gA(_starttime.FormatWith(_datespec), _starttime.ToDateTime(), _datespec), 5);
+                Connection.AddParameter("starttime", (object)StringUtil.gA(_starttime.FormatWith(_datespec), _starttime.ToDateTime(), _datespec), 5);
                 if (!StringUtil.aR(_user))
                 {
-                    A.r("user", (object)_user);
+                    Connection.AddParameter("user", (object)_user);
                 }
 
                 DataNode _localdata = null;
                 try
                 {
-                    _localdata = A.TX(_sql as string);
+                    _localdata = Connection.QueryRows(_sql as string);
                     while (_localdata.Read())
                     {
                         if (_localdata.GetValue(0) == null)
@@ -126,19 +126,19 @@ namespace MelmeTro.AppOps
                 }
                 for (int _i = 0; _i < _days; _i++)
                 {
-                    A.Oe();
-                    A.i("starttime", (object)StringUtil.gA(_starttime.FormatWith(_datespec), _starttime.ToDateTime(), _datespec), 5);
+                    Connection.EndConnectionUse();
+                    Connection.AddParameter("starttime", (object)StringUtil.gA(_starttime.FormatWith(_datespec), _starttime.ToDateTime(), _datespec), 5);
                     _starttime.AddYears(1);
-                    A.i("endtime", (object)StringUtil.gA(_starttime.FormatWith(_datespec), _starttime.ToDateTime(), _datespec), 5);
+                    Connection.AddParameter("endtime", (object)StringUtil.gA(_starttime.FormatWith(_datespec), _starttime.ToDateTime(), _datespec), 5);
                     if (!StringUtil.aR(_user))
                     {
-                        A.r("user", (object)_user);
+                        Connection.AddParameter("user", (object)_user);
                     }
 
                     _localdata = null;
                     try
                     {
-                        _localdata = A.TX(_sql as string);
+                        _localdata = Connection.QueryRows(_sql as string);
                         while (_localdata.Read())
                         {
                             if (_localdata.GetValue(0) == null)
@@ -177,9 +177,9 @@ namespace MelmeTro.AppOps
                     UsageStats _activity = _urilist.Get2((string)((ArrayListEnumerator)_uris).Next());
 
                     Context.SetOutput("table", ((UsageStats)_activity).Label);
-                    Context.SetOutput("activity", StringUtil.FW(",", FormatCounts((_activity as UsageStats).SuccessCounts, ((UsageStats)_activity).FailureCounts)));
+                    Context.SetOutput("activity", StringUtil.Join(",", FormatCounts((_activity as UsageStats).SuccessCounts, ((UsageStats)_activity).FailureCounts)));
 
-                    Context.SetOutput("methods", StringUtil.FW(",", FormatCounts(new int[] { ((UsageStats)_activity).GetCount,
+                    Context.SetOutput("methods", StringUtil.Join(",", FormatCounts(new int[] { ((UsageStats)_activity).GetCount,
                                                                                         (_activity as UsageStats).PostCount,
                                                                                         ((UsageStats)_activity).PutCount, 
                                                                                         (_activity as UsageStats).DeleteCount}, null)));
@@ -196,7 +196,7 @@ namespace MelmeTro.AppOps
             }
             finally
             {
-                A.x();
+                Connection.Close();
             }
         }
 
