@@ -25,7 +25,10 @@ namespace MelmeTro.Tests
       dir = Path.Combine(Path.GetTempPath(), "melmetro-web-" + Guid.NewGuid().ToString("N"));
       Directory.CreateDirectory(Path.Combine(dir, "bin"));
       Directory.CreateDirectory(Path.Combine(dir, "files"));
-      File.Copy(Path.Combine(repo, "site", "web.config"), Path.Combine(dir, "web.config"));
+      File.Copy(Path.Combine(repo, "site", "Global.asax"), Path.Combine(dir, "Global.asax"));
+      // The site as shipped, with the request log MelmeTro.Global keeps when the RequestLog setting names a file.
+      File.WriteAllText(Path.Combine(dir, "web.config"), File.ReadAllText(Path.Combine(repo, "site", "web.config")).Replace("<configuration>",
+        "<configuration>\n  <appSettings><add key=\"RequestLog\" value=\"" + Path.Combine(dir, "requests.log") + "\" /></appSettings>"));
       File.Copy(Melmetro.Exe, Path.Combine(dir, "bin", "melmetro.exe"));
       foreach (string dll in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory, "*.dll"))
         File.Copy(dll, Path.Combine(dir, "bin", Path.GetFileName(dll)));
@@ -49,6 +52,12 @@ namespace MelmeTro.Tests
       });
       // The host prints its address once it listens.
       server.StandardOutput.ReadLine();
+      // The first request starts the application: appWebStart runs beside it and makes the store's
+      // databases (app_data); admin requests made while it does so can meet a half-made store.
+      Get("/none.rsd");
+      for (int i = 0; i < 100 && !File.Exists(Path.Combine(dir, "app_data", "app_logs.db")); i++)
+        System.Threading.Thread.Sleep(100);
+      System.Threading.Thread.Sleep(1000);
     }
 
     public void Dispose()
@@ -69,12 +78,13 @@ namespace MelmeTro.Tests
       return Send(method, path, form, "http://127.0.0.1:" + port + "/admin.rst").Item1;
     }
 
-    private ((int status, string body), string type) Send(string method, string path, string form, string referer)
+    private ((int status, string body), string type) Send(string method, string path, string form, string referer, string cookie = null)
     {
       var request = (HttpWebRequest)WebRequest.Create("http://127.0.0.1:" + port + path);
       request.Timeout = 120000;
       request.Method = method;
       if (referer != null) request.Referer = referer;
+      if (cookie != null) request.Headers.Add("Cookie", cookie);
       if (form != null)
       {
         byte[] data = System.Text.Encoding.UTF8.GetBytes(form);
@@ -109,6 +119,22 @@ namespace MelmeTro.Tests
       var r = Get("/list.rsc?@json&dir=" + Uri.EscapeDataString(Path.Combine(dir, "files")));
       Assert.Equal(200, r.status);
       Assert.Contains("\"file:name\":\"one.txt\"", r.body);
+    }
+
+    [Fact]
+    public void TheApplicationLogsEachRequestWithItsCookieMasked()
+    {
+      Assert.Equal(200, Send("GET", "/list.rsd?dir=" + Uri.EscapeDataString(Path.Combine(dir, "files")), null, null, "secret=42").Item1.status);
+      string log = Path.Combine(dir, "requests.log"), text = "";
+      for (int i = 0; i < 50 && !text.Contains("Cookie:"); i++)
+      {
+        System.Threading.Thread.Sleep(100);
+        if (File.Exists(log)) using (var reader = new StreamReader(new FileStream(log, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))) text = reader.ReadToEnd();
+      }
+      Assert.Contains("Request from: 127.0.0.1", text);
+      Assert.Contains("GET http://127.0.0.1:" + port + "/list.rsd", text);
+      Assert.Contains("Cookie: ***", text);
+      Assert.DoesNotContain("secret=42", text);
     }
 
     [Fact]

@@ -352,6 +352,7 @@ namespace Asn1Codec
 			if (callback == null)
 				throw new MIRORELException("newCleanContext", "Callback can't be null.");
 			RequestContext copy = new RequestContext(host, callback, input, output);
+			copy.output.ConfigPath = this.output.ConfigPath;
 			FeedElement meta = PeekItem();
 			copy.itemTable[MetaItemName] = meta;
 			copy.PopItem();
