@@ -176,6 +176,41 @@ namespace MelmeTro.Tests
       Assert.Contains("\"ipaddress\":\"10.1.2.3\"", Admin("GET", "/src/allowedIPs.rsd?@json", null).body);
     }
 
+    // A GET from the given local address (127.0.0.x all reach the loopback), with the user's auth token.
+    private int ApiStatus(string from, string token)
+    {
+      using (var client = new TcpClient(new IPEndPoint(IPAddress.Parse(from), 0)))
+      {
+        client.Connect(IPAddress.Loopback, port);
+        var stream = client.GetStream();
+        byte[] head = System.Text.Encoding.ASCII.GetBytes("GET /api.rsc HTTP/1.0\r\nHost: 127.0.0.1:" + port + "\r\n"
+          + (token == null ? "" : "x-melmetro-authtoken: " + token + "\r\n") + "\r\n");
+        stream.Write(head, 0, head.Length);
+        string status = new StreamReader(stream).ReadLine();
+        return int.Parse(status.Split(' ')[1]);
+      }
+    }
+
+    [Fact]
+    public void TheApiAnswersARequestWithoutAKnownTokenUnauthorized()
+    {
+      Assert.Equal(401, ApiStatus("127.0.0.1", null));
+      Assert.Equal(401, ApiStatus("127.0.0.1", "not-a-token"));
+    }
+
+    [Fact]
+    public void TheApiForbidsAUsersTokenFromAnAddressNotAllowedUntilItIsAllowed()
+    {
+      string created = Admin("POST", "/src/users.rsd?@json", "User=bob&Privileges%231=GET").body;
+      string token = System.Text.RegularExpressions.Regex.Match(created, "\"authtoken\":\"([^\"]+)\"").Groups[1].Value;
+      Assert.Equal(403, ApiStatus("127.0.0.2", token));
+      int local = ApiStatus("127.0.0.1", token);
+      Assert.True(local != 401 && local != 403, "from the loopback address the token passes: " + local);
+      Admin("POST", "/src/allowedIPs.rsd?@json", "IPAddress=127.0.0.2");
+      int allowed = ApiStatus("127.0.0.2", token);
+      Assert.True(allowed != 401 && allowed != 403, "once the address is allowed the token passes: " + allowed);
+    }
+
     [Fact]
     public void TheDataHandlerAnswersNotFoundForAScriptThatIsNotThere()
     {

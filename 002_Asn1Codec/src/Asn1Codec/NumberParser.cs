@@ -7,7 +7,7 @@ namespace Asn1Codec
   /// the source row or, when it has no position, is evaluated here as a formula or constant. Source
   /// failures are rethrown as MIRORELException with the source's message text.
   /// </summary>
-  public class NumberParser : ResultSetBase, IPageResult
+  public partial class NumberParser : ResultSetBase, IPageResult
   {
     protected internal IResultSet Source;
     protected internal ColumnSlot[] ColumnSlots;

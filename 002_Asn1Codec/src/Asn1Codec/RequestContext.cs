@@ -343,7 +343,12 @@ namespace Asn1Codec
 				if (input != null)
 					PopResultItem();
 			}
-			return feed.GetItems();
+			// The feed's first record is its channel (the meta item it was merged under); the items follow it.
+			ObjectStack2 records = feed.GetItems();
+			ObjectStack2 items = new ObjectStack2();
+			for (int index = 1; index < records.GetCount(); index++)
+				items.Add(records.ReadAt(index));
+			return items;
 		}
 
 		/// <summary>A new request on the same base directory, sharing this one's meta item and objects.</summary>

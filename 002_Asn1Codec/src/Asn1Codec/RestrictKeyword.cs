@@ -270,7 +270,7 @@ internal sealed class RestrictKeyword : ElementBase, IConditional {
                     
                     if(ctx != null)
                     {
-                        var headers = (FeedElement)c.FindItem("");
+                        var headers = (FeedElement)c.FindItem(HttpHeaderItem.HttpHeadersName);
                         string authorization = headers.Y("Authorization");
                         if(authorization != null && ValueHelper.MeasureStringLength<string>(authorization, 1015, 994) > 0) // Authorization: Basic <credentials>
                         {
@@ -400,6 +400,11 @@ internal sealed class RestrictKeyword : ElementBase, IConditional {
                 }
             }
             return ret;
+        }
+
+        // The script the statement guards: a compiled page's name is known only once its location is set.
+        public void SetScriptName(string p_text) {
+            state.Tag = p_text;
         }
 
         // Get the message returned by the authorization feed.

@@ -73,7 +73,16 @@ namespace Asn1Codec {
                 return;
             }
             if (keyword.restriction != null) {
-                keyword.restriction.Execute(context);
+                // A page's allow directive (top level): the page runs only for an authorized request;
+                // the check answers the others (401/403).
+                RestrictKeyword allow = keyword.restriction as RestrictKeyword;
+                if (allow != null && allow.Mode == RestrictKeyword.TopLevel) {
+                    if (!allow.IsDenied(context)) {
+                        return;
+                    }
+                } else {
+                    keyword.restriction.Execute(context);
+                }
             }
             // A request for the info (@infocon, @info) is answered with the script's mirorel:info; the body does not run.
             if (context.output.Format == "info" && keyword.GetInfo() != null) {
@@ -183,6 +192,11 @@ namespace Asn1Codec {
 
         public void SetPath(string path) {
             this.path = path;
+            // The page's allow directive was made in its constructor, before the page knew its name.
+            RestrictKeyword allow = restriction as RestrictKeyword;
+            if (allow != null) {
+                allow.SetScriptName(path);
+            }
         }
 
         /// <summary>The info of the page, or of the mirorel:info keyword directly under the script node.</summary>

@@ -11,10 +11,20 @@ namespace MelmeTro
     public void SetInput(HttpRequest request)
     {
       SetUp();
-      // The request's headers item: what is set on it (Content-Type, ...) goes to the response's headers.
+      // The request's web items: its headers (what is set on it, Content-Type, ..., goes to the
+      // response's headers), the response (status, redirect, ...) and the runtime's own (the user);
+      // listed in the output's Payload, so the requests a script runs in take them too.
       RequestContext source = ((OperationContext)context).GetSource();
-      source.GetItemTable()[HttpHeaderItem.HttpHeadersName] = new HttpHeaderItem(source);
+      AddItem(source, HttpHeaderItem.HttpHeadersName, new HttpHeaderItem(source));
+      AddItem(source, ResponseObject.ResponseName, new ResponseObject(source));
+      AddItem(source, MirorelContext.MirorelName, new MirorelContext(source));
       host.ProcessResponse(context, new RequestAdapter(request));
+    }
+
+    private static void AddItem(RequestContext request, string name, FeedElement item)
+    {
+      request.GetItemTable()[name] = item;
+      request.output.Payload.Add(name);
     }
 
     /// <summary>Adds the request's OData path and query; the handler also asks for the service description.</summary>
