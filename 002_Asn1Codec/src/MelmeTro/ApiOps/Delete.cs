@@ -5,6 +5,7 @@ using System.Security.Principal;
 using MelmeTro;
 using MelmeTro.AppOps;
 using EvdeFen.Sql;
+using EvdeFen.OData;
 using Asn1Codec;
 
 namespace MelmeTro.ApiOps

@@ -1,6 +1,7 @@
 using System.Data.Common;
 using MelmeTro.AppOps;
 using EvdeFen.Sql;
+using EvdeFen.OData;
 using Asn1Codec;
 
 namespace MelmeTro.ApiOps

@@ -2,6 +2,7 @@ using System;
 using System.Data.Common;
 using MelmeTro.AppOps;
 using EvdeFen.Sql;
+using EvdeFen.OData;
 using Asn1Codec;
 
 namespace MelmeTro.ApiOps

@@ -3,6 +3,7 @@ using System.Data.Common;
 using System.Runtime.InteropServices;
 using MelmeTro.AppOps;
 using EvdeFen.Sql;
+using EvdeFen.OData;
 using Asn1Codec;
 
 namespace MelmeTro.ApiOps

@@ -3,6 +3,7 @@ using System.Data.Common;
 using System.Security.Principal;
 using MelmeTro.AppOps;
 using EvdeFen.Sql;
+using EvdeFen.OData;
 using Asn1Codec;
 
 namespace MelmeTro.ApiOps
