@@ -1863,7 +1863,7 @@ internal sealed partial class OperationInfo : IItemSink
             }
             else
             {
-                ObjectStack2 allparam = (ObjectStack2)tableSchema.FindValues(param.Separator, true);
+                ObjectStack2 allparam = (ObjectStack2)tableSchema.FindMatchingItems(param.Separator);
 
                 if (param.Verbose && allparam.GetCount() == 0)
                 {
