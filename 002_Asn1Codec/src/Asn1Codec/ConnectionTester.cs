@@ -230,7 +230,7 @@ namespace Asn1Codec
 		internal static QueryParameterCollection GetParameterCollection(MIRORELContext ctx, DataObjCallBack callBack)
 		{
 			QueryParameterCollection parameters = new QueryParameterCollection();
-			foreach (string name in ctx.GetInputItem().ListAttrs("param:"))
+			foreach (string name in ctx.GetInputItem().ListAttrs("param:*"))
 			{
 				string bare = name.Substring("param:".Length);
 				QueryParameter parameter = new QueryParameter(bare, ctx.GetInput(name));
@@ -269,20 +269,35 @@ namespace Asn1Codec
 		}
 
 		/// <summary>
-		/// Pushes each item the operation gives, its "db:" names without the prefix.
+		/// Keeps the "db:" outputs of each item an operation fires, without the prefix.
+		/// </summary>
+		private sealed class ResultCollector : MIRORELCallback
+		{
+			internal System.Collections.Generic.List<string[][]> Items = new System.Collections.Generic.List<string[][]>();
+
+			public void FireItem(MIRORELItem item)
+			{
+				System.Collections.Generic.List<string[]> outputs = new System.Collections.Generic.List<string[]>();
+				foreach (string name in item.ListAttrs("db:*"))
+				{
+					outputs.Add(new string[] { name.Substring(3), item.GetAttr(name) });
+				}
+				Items.Add(outputs.ToArray());
+			}
+		}
+
+		/// <summary>
+		/// Runs the operation and pushes each item it gives.
 		/// </summary>
 		private static void PushResults(MIRORELContext ctx, string operation, MIRORELItem input)
 		{
-			MIRORELItem[] items = ctx.GetFeed(operation, input);
-			foreach (MIRORELItem item in items)
+			ResultCollector results = new ResultCollector();
+			ctx.Call(operation, input, results);
+			foreach (string[][] item in results.Items)
 			{
-				foreach (string name in item.ListAttrs())
+				foreach (string[] output in item)
 				{
-					if (name.StartsWith("rss:", StringComparison.Ordinal))
-					{
-						continue;
-					}
-					ctx.SetOutput(name.StartsWith("db:", StringComparison.Ordinal) ? name.Substring(3) : name, item.GetAttr(name));
+					ctx.SetOutput(output[0], output[1]);
 				}
 				ctx.PushItem();
 			}
@@ -301,8 +316,9 @@ namespace Asn1Codec
 		{
 			MIRORELItem input = DbInput(ctx, connectionString, providerName);
 			input.SetAttr("query", query);
+			input.SetAttr("returnrows", "NO");
 			AddParameters(input, parameters);
-			PushResults(ctx, "dbNonQuery", input);
+			PushResults(ctx, "dbQuery", input);
 		}
 
 		internal static void DoInsert(ConnectionBase3 operation, MIRORELContext ctx, string connectionString, string query, QueryParameterCollection parameters, string providerName)
@@ -330,6 +346,7 @@ namespace Asn1Codec
 			for (int i = 0; i < parameters.Size(); i++)
 			{
 				input.SetAttr("inparam:" + parameters.Get(i).GetName(), parameters.Get(i).GetValueAsString());
+				input.SetAttr("paramtype:" + parameters.Get(i).GetName(), SqlMetadataHelper.TypeNameFromCode(parameters.Get(i).GetDataType()));
 			}
 			PushResults(ctx, "dbCall", input);
 		}
