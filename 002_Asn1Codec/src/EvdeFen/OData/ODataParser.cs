@@ -85,6 +85,11 @@ namespace EvdeFen.OData
 			}
 			if (!count)
 			{
+				// Without $orderby the rows come in key order, so $skip pages stay stable.
+				if (StringUtil.IsNullOrEmpty(orderBy) && keys != null && keys.GetCount() > 0)
+				{
+					orderBy = string.Join(",", keys.ToArray(typeof(string)) as string[]);
+				}
 				if (!StringUtil.IsNullOrEmpty(orderBy))
 				{
 					sql.Append(" ORDER BY ").Append(parser.OrderList(orderBy));
@@ -95,7 +100,8 @@ namespace EvdeFen.OData
 				}
 				if (!StringUtil.IsNullOrEmpty(skip))
 				{
-					sql.Append(" OFFSET ").Append(Count(skip, "$skip"));
+					// MySQL takes OFFSET only after a LIMIT.
+					sql.Append(StringUtil.IsNullOrEmpty(top) ? " LIMIT " + int.MaxValue : "").Append(" OFFSET ").Append(Count(skip, "$skip"));
 				}
 			}
 			parser.Statement = Read(sql.ToString());
