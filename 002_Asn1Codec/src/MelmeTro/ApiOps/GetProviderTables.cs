@@ -15,16 +15,6 @@ public partial class GetProviderTables : ConnectionBase3, MIRORELOperation
 	{
 		CallStackKeeper.GetTables(this, ctx);
 	}
-
-	internal sealed class TableDescriptor
-	{
-		internal FieldValue[] Columns;
-		internal string Caption;
-
-		internal TableDescriptor()
-		{
-		}
-	}
 }
 
 }
