@@ -1,6 +1,8 @@
 using System;
 using System.Globalization;
 using System.IO;
+using System.Security.Cryptography;
+using System.Text;
 using EvdeFen.Sql;
 using MelmeTro;
 
@@ -86,6 +88,23 @@ namespace Asn1Codec
 			return connection;
 		}
 
+		/// <summary>The AppDb database (app_scripts, app_settings) when one is configured, else null.</summary>
+		public static DbConnection2 CreateLocalDatabase()
+		{
+			if (StringUtil.IsNullOrEmpty(ServerBootstrap.GetDbConnectionString()) || StringUtil.IsNullOrEmpty(ServerBootstrap.GetDbProviderName()))
+			{
+				return null;
+			}
+			return OpenDatabase(ServerBootstrap.GetDbProviderName(), ServerBootstrap.GetDbConnectionString());
+		}
+
+		/// <summary>The folder of the API scripts (~/api/).</summary>
+		public static string GetPublicPath(MIRORELContext context)
+		{
+			ServerBootstrap.Initialize(context);
+			return ServerBootstrap.GetApiDirectory();
+		}
+
 		public static string BuildConnectionString(string directory, string databaseFile)
 		{
 			return "Data Source=" + Path.Combine(directory, databaseFile);
@@ -113,6 +132,24 @@ namespace Asn1Codec
 			{
 				connection.ExecuteNonQuery("ALTER TABLE " + provider.GetRebuildOptions().QuoteIdentifier(table) + " ADD " + provider.GetRebuildOptions().QuoteIdentifier(column) + " " + type);
 			}
+		}
+
+		/// <summary>
+		/// A stored password encrypted (or decrypted) with the data protection of this machine,
+		/// or of the current user where machineScope is off, as base64 text.
+		/// </summary>
+		public static string ProtectPassword(bool encrypt, string value, bool machineScope)
+		{
+			if (StringUtil.IsNullOrEmpty(value))
+			{
+				return value;
+			}
+			DataProtectionScope scope = machineScope ? DataProtectionScope.LocalMachine : DataProtectionScope.CurrentUser;
+			if (encrypt)
+			{
+				return Convert.ToBase64String(ProtectedData.Protect(Encoding.UTF8.GetBytes(value), null, scope));
+			}
+			return Encoding.UTF8.GetString(ProtectedData.Unprotect(Convert.FromBase64String(value), null, scope));
 		}
 
 		public static bool IsKindAtMost(int kind)
@@ -191,6 +228,27 @@ namespace Asn1Codec
 			finally
 			{
 				reader.Close();
+			}
+		}
+
+		/// <summary>
+		/// Writes each row as an output item, a column an attribute, with the total count where
+		/// one was counted.
+		/// </summary>
+		public static void WriteRowsLimited(MIRORELContext context, DataNode reader, int count)
+		{
+			TypedStack<MIRORELItem> items = ReadItems(context, reader);
+			foreach (MIRORELItem item in items)
+			{
+				foreach (string name in item.ListAttrs())
+				{
+					context.SetOutput(name, item.GetAttr(name));
+				}
+				if (count > 0)
+				{
+					context.SetOutput("count", count + "");
+				}
+				context.PushItem();
 			}
 		}
 
