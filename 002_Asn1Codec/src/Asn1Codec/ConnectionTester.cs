@@ -292,7 +292,7 @@ namespace Asn1Codec
 		private static void PushResults(MIRORELContext ctx, string operation, MIRORELItem input)
 		{
 			ResultCollector results = new ResultCollector();
-			ctx.Call(operation, input, results);
+			ctx.Call(operation, input, results, ctx.CreateItem(), ctx.CreateItem());
 			foreach (string[][] item in results.Items)
 			{
 				foreach (string[] output in item)
