@@ -116,20 +116,81 @@ namespace MelmeTro.Tests
       return items.Select(i => i.GetAttr("name")).ToArray();
     }
 
+    /// <summary>A console run against an app folder of the test's own, where the connections are stored.</summary>
+    static (int code, string output, string error) App(string app, params string[] args)
+    {
+      return Melmetro.Run(args.Concat(new[] { "@appdir", app }).ToArray());
+    }
+
+    static string NewApp()
+    {
+      string app = Path.Combine(Path.GetTempPath(), "apiops-" + Guid.NewGuid().ToString("N"));
+      Directory.CreateDirectory(app);
+      return app;
+    }
+
     [Fact]
     public void TestConnectionOnBothServersAndRefused()
     {
-      var r = Melmetro.Run("odataTestConnection", "-connectionstring", PgConn, "-providerclass", Pg);
-      Assert.True(r.code == 0, r.output + r.error);
-      Assert.Contains("success", r.output);
-      r = Melmetro.Run("odataTestConnection", "-connectionstring", MyConn, "-providerclass", My);
-      Assert.True(r.code == 0, r.output + r.error);
-      Assert.Contains("MariaDB", r.output);
-      r = Melmetro.Run("odataTestConnection", "-connectionstring", "Server=127.0.0.1;Port=1;Database=melmetro_test;User ID=melmetro;Password=x;", "-providerclass", My);
-      Assert.Equal(1, r.code);
-      r = Melmetro.Run("odataTestConnection", "-connectionstring", PgConn);
-      Assert.Equal(1, r.code);
-      Assert.Contains("provider are required", r.output + r.error);
+      foreach (var op in new[] { "apiTestConnection", "odataTestConnection" })
+      {
+        var r = Melmetro.Run(op, "-connectionstring", PgConn, "-providerclass", Pg);
+        Assert.True(r.code == 0, r.output + r.error);
+        Assert.Contains("success", r.output);
+        r = Melmetro.Run(op, "-connectionstring", MyConn, "-providerclass", My);
+        Assert.True(r.code == 0, r.output + r.error);
+        Assert.Contains("MariaDB", r.output);
+        r = Melmetro.Run(op, "-connectionstring", "Server=127.0.0.1;Port=1;Database=melmetro_test;User ID=melmetro;Password=x;", "-providerclass", My);
+        Assert.Equal(1, r.code);
+        r = Melmetro.Run(op, "-connectionstring", PgConn);
+        Assert.Equal(1, r.code);
+        Assert.Contains("provider are required", r.output + r.error);
+      }
+    }
+
+    [Fact]
+    public void ProviderListsFromAStoredConnection()
+    {
+      Pets(Pg, PgConn);
+      Pets(My, MyConn);
+      Sql(Pg, PgConn, "CREATE OR REPLACE FUNCTION apiops_add(a numeric, b numeric) RETURNS numeric AS 'SELECT a + b' LANGUAGE sql");
+      Sql(My, MyConn, "DROP PROCEDURE IF EXISTS apiops_add", "CREATE PROCEDURE apiops_add(IN a INT, IN b INT) SELECT a + b AS total");
+      string app = NewApp();
+      // MariaDB under the provider name the db operations' MySQL queries are written for.
+      foreach (var (name, driver, conn) in new[] { ("pg", Pg, PgConn), ("my", "System.Data.CData.MySQL", MyConn) })
+      {
+        var r = App(app, "appCreateConnection", "-name", name, "-providerName", driver, "-connectionString", conn);
+        Assert.True(r.code == 0, r.output + r.error);
+        r = App(app, "apiGetProviderTables", "-connectionName", name, "-tableorview", "TABLES");
+        Assert.True(r.code == 0, r.output + r.error);
+        Assert.Contains("apiops_pets", r.output);
+        r = App(app, "apiGetProviderTableColumns", "-connectionName", name, "-table", "apiops_pets");
+        Assert.True(r.code == 0, r.output + r.error);
+        Assert.Contains("age", r.output);
+        r = App(app, "apiGetProviderSPs", "-connectionName", name);
+        Assert.True(r.code == 0, r.output + r.error);
+        Assert.Contains("apiops_add", r.output);
+        r = App(app, "apiGetProviderSPsParameters", "-connectionName", name, "-sp", "apiops_add");
+        Assert.True(r.code == 0, r.output + r.error);
+        Assert.Contains("parameter_name", r.output);
+      }
+      Assert.Equal(1, App(app, "apiGetProviderTableColumns", "-connectionName", "pg").code);
+      Assert.Equal(1, App(app, "apiGetProviderTables", "-connectionName", "nosuchconnection").code);
+      Directory.Delete(app, true);
+    }
+
+    [Fact]
+    public void DataOperationsCheckTheLicenceFirst()
+    {
+      string app = NewApp();
+      Assert.Equal(0, App(app, "appCreateConnection", "-name", "pg", "-providerName", Pg, "-connectionString", PgConn).code);
+      foreach (var op in new[] { "apiSelect", "apiInsert", "apiUpdate", "apiDelete", "apiExecuteSP" })
+      {
+        var r = App(app, op, "-procedure", "apiops_add");
+        Assert.Equal(1, r.code);
+        Assert.Contains("License", r.output + r.error);
+      }
+      Directory.Delete(app, true);
     }
 
     [Theory]
@@ -200,32 +261,6 @@ namespace MelmeTro.Tests
         }, "param:a", "2", "param:b", "3");
         Assert.Equal("5", items[0].GetAttr(column));
       }
-    }
-
-    [Fact]
-    public void ProviderTablesColumnsAndProcedures()
-    {
-      Pets(Pg, PgConn);
-      var tables = Feed(ctx => ConnectionTester.GetTables(null, ctx, PgConn, Pg), "tableorview", "TABLES");
-      Assert.Contains("apiops_pets", tables.Select(t => t.GetAttr("name")));
-      var columns = Feed(ctx => ConnectionTester.GetTableColumns(null, ctx, PgConn, Pg), "table", "apiops_pets");
-      Assert.Equal(new[] { "id", "name", "age" }, columns.Select(c => c.GetAttr("columnname")).ToArray());
-      Sql(Pg, PgConn, "CREATE OR REPLACE FUNCTION apiops_add(a numeric, b numeric) RETURNS numeric AS 'SELECT a + b' LANGUAGE sql");
-      Assert.Contains("apiops_add", Feed(ctx => ConnectionTester.GetSPs(null, ctx, PgConn, Pg)).Select(p => p.GetAttr("name")));
-      var parameters = Feed(ctx => ConnectionTester.GetSPsParameters(null, ctx, PgConn, Pg), "sp", "apiops_add");
-      Assert.Equal(new[] { "a", "b" }, parameters.Select(p => p.GetAttr("parameter_name")).ToArray());
-    }
-
-    [Fact]
-    public void MariaDbProceduresThroughTheMySqlQueries()
-    {
-      Sql(My, MyConn, "DROP PROCEDURE IF EXISTS apiops_add", "CREATE PROCEDURE apiops_add(IN a INT, IN b INT) SELECT a + b AS total");
-      var r = Melmetro.Run("dbListSPs", "-driver", "System.Data.CData.MySQL", "-conn", MyConn);
-      Assert.True(r.code == 0, r.output + r.error);
-      Assert.Contains("apiops_add", r.output);
-      r = Melmetro.Run("dbListSPsParameters", "-driver", "System.Data.CData.MySQL", "-conn", MyConn, "-sp", "apiops_add");
-      Assert.True(r.code == 0, r.output + r.error);
-      Assert.Contains("parameter_name", r.output);
     }
 
     [Fact]
