@@ -79,6 +79,18 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void AUserStoredWithoutMethodsReadsBackFieldByField()
+    {
+      string token = Token(App(dir, "appCreateUser", "-user", "gus", "-@json").output);
+
+      var r = App(dir, "appGetUsers", "-username", "gus", "-@json");
+      Assert.Contains("\"method\":\"\"", r.output);
+      Assert.Contains("\"authtoken\":\"" + token + "\"", r.output);
+      Assert.Contains("\"active\":\"true\"", r.output);
+      Assert.Contains("\"maxrequest\":\"-1\"", r.output);
+    }
+
+    [Fact]
     public void ConnectionsAreCreatedListedAndDeleted()
     {
       var r = App(dir, "appCreateConnection", "-name", "maria", "-providerName", "MySql.Data.MySqlClient",

@@ -834,7 +834,8 @@ namespace Asn1Codec
                     if (value != null)
                     {
 
-                        string[] fields = StringUtil.x(value, false, '|', true);
+                        // Empty fields are kept, so each field stays at its position (an empty method stays the first).
+                        string[] fields = StringUtil.Split(value, '|');
 
                         if (fields != null)
                         {
