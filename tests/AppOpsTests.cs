@@ -146,7 +146,7 @@ namespace MelmeTro.Tests
 
       r = App(dir, "appGetAppLogs", "-filter", "type eq", "-@json");
       Assert.Equal(1, r.code);
-      Assert.Contains("$filter", r.error);
+      Assert.Contains("ODataSelect", r.error);
     }
 
     [Fact]
