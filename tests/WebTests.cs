@@ -183,7 +183,7 @@ namespace MelmeTro.Tests
       {
         client.Connect(IPAddress.Loopback, port);
         var stream = client.GetStream();
-        byte[] head = System.Text.Encoding.ASCII.GetBytes("GET /api.rsc HTTP/1.0\r\nHost: 127.0.0.1:" + port + "\r\n"
+        byte[] head = System.Text.Encoding.ASCII.GetBytes("GET /api.rsc/people HTTP/1.0\r\nHost: 127.0.0.1:" + port + "\r\n"
           + (token == null ? "" : "x-melmetro-authtoken: " + token + "\r\n") + "\r\n");
         stream.Write(head, 0, head.Length);
         string status = new StreamReader(stream).ReadLine();

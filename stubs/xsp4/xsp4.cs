@@ -121,11 +121,26 @@ public class Xsp4Host : MarshalByRefObject
       this.port = port;
     }
 
-    // The whole path names the file: SimpleWorkerRequest alone takes what follows a page's first '/' as path info.
+    // As xsp does, the file is the path up to its first segment with an extension and the rest is
+    // path info (/api.rsc/$metadata: the page api.rsc, path info /$metadata); SimpleWorkerRequest
+    // alone takes what follows a page's first '/' as path info.
     public override string GetUriPath() { return path; }
-    public override string GetFilePath() { return path; }
-    public override string GetPathInfo() { return ""; }
-    public override string GetFilePathTranslated() { return Path.Combine(HttpRuntime.AppDomainAppPath, path.TrimStart('/')); }
+    public override string GetFilePath() { return path.Substring(0, FileEnd()); }
+    public override string GetPathInfo() { return path.Substring(FileEnd()); }
+    public override string GetFilePathTranslated() { return Path.Combine(HttpRuntime.AppDomainAppPath, GetFilePath().TrimStart('/')); }
+
+    private int FileEnd()
+    {
+      int start = 0;
+      while (start < path.Length)
+      {
+        int end = path.IndexOf('/', start + 1);
+        if (end < 0) break;
+        if (path.IndexOf('.', start, end - start) >= 0) return end;
+        start = end;
+      }
+      return path.Length;
+    }
     public override string GetHttpVerbName() { return verb; }
     public override string GetRemoteAddress() { return remote; }
     public override string GetLocalAddress() { return local; }
