@@ -91,6 +91,14 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void WebStartMakesTheUsersDatabaseOfTheDataFolder()
+    {
+      var r = App(dir, "appWebStart");
+      Assert.True(r.code == 0, r.output + r.error);
+      Assert.True(new FileInfo(Path.Combine(dir, "app_data", "app_users.db")).Length > 0);
+    }
+
+    [Fact]
     public void ConnectionsAreCreatedListedAndDeleted()
     {
       var r = App(dir, "appCreateConnection", "-name", "maria", "-providerName", "MySql.Data.MySqlClient",
