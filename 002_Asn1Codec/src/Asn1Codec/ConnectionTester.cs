@@ -1,5 +1,4 @@
 using System;
-using EvdeFen.OData;
 using EvdeFen.Sql;
 using MelmeTro;
 
