@@ -26,6 +26,7 @@ namespace Asn1Codec
         internal static long CurrentMilliseconds() { return F(); }
         internal static long GetMilliseconds() { return F(); }
         internal static long CurrentMillis() { return F(); }
+        internal static long CurrentTimeMillis() { return F(); }
 
         internal static Type Y<T>(T member, int key1, int key2) where T : MemberInfo
         {

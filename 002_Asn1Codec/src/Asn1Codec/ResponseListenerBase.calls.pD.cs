@@ -7,5 +7,11 @@ namespace Asn1Codec
 		{
 			return ((System.Version)(object)value).Major;
 		}
+
+		/// <summary>The response is not to be cached anywhere.</summary>
+		internal static void SetNoCacheHeaders(System.Web.HttpResponse response)
+		{
+			response.Cache.SetCacheability(System.Web.HttpCacheability.NoCache);
+		}
 	}
 }

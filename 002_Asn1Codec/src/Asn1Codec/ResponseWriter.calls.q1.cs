@@ -9,6 +9,8 @@ namespace Asn1Codec
 
     public static int XV(this ResponseWriter response) { return response.GetStatusCode(); }
 
+    public static void SetStatus(this ResponseWriter response, int code) { response.SetStatusCode(code); }
+
     public static void Redirect(this ResponseWriter response, string location) { response.SetRedirectLocation(location); }
 
     public static void WriteFile(this ResponseWriter response, string path) { response.WriteFileAndFlush(path); }

@@ -33,7 +33,7 @@ namespace Asn1Codec
 		}
 
 		//==============================================================================
-		override public FeedElement CloneAsItem(string name, bool flag)
+		override public FeedElement CloneSelected(string name, bool flag)
 		{
 			object clone = new SettingsConnection(requestContext) ;
 
@@ -42,7 +42,7 @@ namespace Asn1Codec
 
 		//==============================================================================
 		// the name may carry an index after '#', e.g. name#2
-		override public string GetAttr(string name, bool flag)
+		override public string ResolveValue(string name, bool flag)
 		{
 			int index = 1 ;
 
@@ -65,13 +65,13 @@ namespace Asn1Codec
 				}
 			}
 
-			string value = GetSingleAttr(name, flag, index);
+			string value = ResolveValueAt(name, flag, index);
 
 			return (value);
 		}
 
 		//==============================================================================
-		public override string GetSingleAttr(string name, bool flag, int index)
+		public override string ResolveValueAt(string name, bool flag, int index)
 		{
 			object value = GetSettings(requestContext, this).w("settings:" + name, index);
 
@@ -79,13 +79,13 @@ namespace Asn1Codec
 		}
 
 		//==============================================================================
-		override public ObjectStack2 GetAttrList(string name, bool flag)
+		override public ObjectStack2 FindValues(string name, bool flag)
 		{
 			object result;
 
 			try
 			{
-				result = GetSettings(requestContext, this).GetAttrList("settings:" + name, flag);
+				result = GetSettings(requestContext, this).FindValues("settings:" + name, flag);
 			}
 			catch (MelmeTro.MIRORELException)
 			{
@@ -96,7 +96,7 @@ namespace Asn1Codec
 		}
 
 		//==============================================================================
-		override public void SetAttr(string name, string value)
+		override public void SetAttribute(string name, string value)
 		{
 			object update = requestContext.CreateItem() ;
 
@@ -118,7 +118,7 @@ namespace Asn1Codec
         }
 
 		//==============================================================================
-		override public ObjectStack2 GetAttrNames(string name, bool flag)
+		override public ObjectStack2 SelectItems(string name, bool flag)
 		{
 			ObjectStack2 names = new ObjectStack2() ;
 			ObjectStack2 keys = null ;
@@ -149,7 +149,7 @@ namespace Asn1Codec
 			return (names);
 		}
 
-		override public void ClearAttr(string name)
+		override public void RemoveAttribute(string name)
 		{
 			// only a single attribute can be cleared at a time
 			if ( name.IndexOf(':') > -1 )
@@ -216,7 +216,7 @@ namespace Asn1Codec
         }
 
 		//==============================================================================
-		override public int HasAttr(string name, bool flag)
+		override public int CountAttributeValues(string name, bool flag)
 		{
 			int count = GetSettings(requestContext, this).B("settings:" + name);
 

@@ -3,7 +3,7 @@ using System.Collections;
 
 namespace Asn1Codec
 {
-	public class TypedStack2<T>
+	public partial class TypedStack2<T>
 	{
 		public void Push(T item)
 		{

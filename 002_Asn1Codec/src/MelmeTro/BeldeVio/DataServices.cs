@@ -7,6 +7,7 @@ using System.Security;
 using System.Web;
 using MelmeTro;
 using Asn1Codec;
+using HttpRequestWrapper = Asn1Codec.HttpRequestWrapper;
 
 namespace MelmeTro.BeldeVio
 {
