@@ -25,9 +25,9 @@ namespace Asn1Codec {
         
         internal long Counter;
         
-        public abstract IBlockCipher CreateAeadEncryptor(byte[] array, byte[] array2, byte[] array3);
+        public abstract IBlockTransform CreateAeadEncryptor(byte[] array, byte[] array2, byte[] array3);
         
-        public abstract IBlockCipher CreateAeadDecryptor(byte[] array, byte[] array2, byte[] array3, byte[] array4);
+        public abstract IBlockTransform CreateAeadDecryptor(byte[] array, byte[] array2, byte[] array3, byte[] array4);
         
         public virtual void SetAssociatedData(byte[] array) {
             this.AssociatedData = ((byte[])EncryptingStream.CloneValue<Array>(array, 674, 741));
@@ -108,14 +108,14 @@ namespace Asn1Codec {
             return ((ICryptoTransform)obj);
         }
         
-        public IBlockCipher NewEncryptor(byte[] array, byte[] array2, byte[] array3) {
+        public IBlockTransform NewEncryptor(byte[] array, byte[] array2, byte[] array3) {
             IDisposable disposable = CreateAeadEncryptor(array, array2, array3);
-            return ((IBlockCipher)disposable);
+            return ((IBlockTransform)disposable);
         }
         
-        public IBlockCipher NewDecryptor(byte[] array, byte[] array2, byte[] array3) {
+        public IBlockTransform NewDecryptor(byte[] array, byte[] array2, byte[] array3) {
             object obj = CreateAeadDecryptor(array, array2, array3, Nonce);
-            return ((IBlockCipher)obj);
+            return ((IBlockTransform)obj);
         }
         
         public static AeadCipher CreateAesGcm() {

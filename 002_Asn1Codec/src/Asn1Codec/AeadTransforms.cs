@@ -31,16 +31,16 @@ namespace Asn1Codec {
             SetIVBytes(CryptoHelper.GenerateRandomBytes(12));
         }
         
-        public override IBlockCipher CreateAeadEncryptor(byte[] key, byte[] iv, byte[] associatedData) {
+        public override IBlockTransform CreateAeadEncryptor(byte[] key, byte[] iv, byte[] associatedData) {
             object encryptor = new AeadTransforms.GcmEncryptor(key, iv, associatedData, GetTagLength());
-            return ((IBlockCipher)encryptor);
+            return ((IBlockTransform)encryptor);
         }
         
-        public override IBlockCipher CreateAeadDecryptor(byte[] key, byte[] iv, byte[] associatedData, byte[] tag) {
+        public override IBlockTransform CreateAeadDecryptor(byte[] key, byte[] iv, byte[] associatedData, byte[] tag) {
             // The tag is checked at its configured length, so encryption and decryption must agree
             // on it.
             object decryptor = new AeadTransforms.GcmDecryptor(key, iv, associatedData, tag, this.GetTagLength());
-            return ((decryptor as IBlockCipher));
+            return ((decryptor as IBlockTransform));
         }
         
         internal sealed class GcmState {

@@ -37,14 +37,14 @@ namespace Asn1Codec
         public override void GenerateIV()
         { this.SetIVBytes(CryptoHelper.GenerateRandomBytes(12)); }
 
-        public override IBlockCipher CreateAeadEncryptor(byte[] rgbKey, byte[] rgbIv, byte[] rgbAAD)
-        { return (IBlockCipher)(ICryptoTransform)new CcmEncryptor(rgbKey, rgbIv, rgbAAD, this.GetTagLength(), Counter); }
+        public override IBlockTransform CreateAeadEncryptor(byte[] rgbKey, byte[] rgbIv, byte[] rgbAAD)
+        { return (IBlockTransform)(ICryptoTransform)new CcmEncryptor(rgbKey, rgbIv, rgbAAD, this.GetTagLength(), Counter); }
 
         /// <summary>
         /// The decryptor is given the expected tag instead of a tag length.
         /// </summary>
-        public override IBlockCipher CreateAeadDecryptor(byte[] rgbKey, byte[] rgbIV, byte[] rgbAAD, byte[] rgbTag)
-        { return (IBlockCipher)(ICryptoTransform)new CcmDecryptor(rgbKey, rgbIV, rgbAAD, rgbTag, Counter); }
+        public override IBlockTransform CreateAeadDecryptor(byte[] rgbKey, byte[] rgbIV, byte[] rgbAAD, byte[] rgbTag)
+        { return (IBlockTransform)(ICryptoTransform)new CcmDecryptor(rgbKey, rgbIV, rgbAAD, rgbTag, Counter); }
 
         #endregion
 

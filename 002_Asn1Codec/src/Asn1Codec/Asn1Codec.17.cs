@@ -4,175 +4,175 @@ namespace Asn1Codec
 {
     /// <summary>
     /// Decrypting counterpart of the streaming cipher base. Subclasses supply
-    /// TransformCurrentBlockPadded, which works in place on the fwa block buffer; fvy is the block
-    /// size in bytes and fwb carries the chaining register between calls.
+    /// C, which works in place on the ats block buffer; atq is the block
+    /// size in bytes and att carries the chaining register between calls.
     /// </summary>
-    internal abstract class PaddedCipherTransform : StreamingCipher {
+    internal abstract class PaddedCipherTransform : CipherTransformBase {
         protected PaddedCipherTransform(byte[] iv, int inputBlockSize, int outputBlockSize, System.Security.Cryptography.CipherMode mode, System.Security.Cryptography.PaddingMode padding) : base(iv, inputBlockSize, outputBlockSize, mode, padding) {
         }
         /// <summary>
-        /// Each block is copied into fwa, transformed and copied out. count is expected to be a
-        /// multiple of fvy, since the loop always consumes a whole block and stops only when count
+        /// Each block is copied into ats, transformed and copied out. count is expected to be a
+        /// multiple of atq, since the loop always consumes a whole block and stops only when count
         /// drops to zero or below.
         /// </summary>
-        protected override void DecryptCbcBlocks(byte[] input, int inputOffset, int count, byte[] output, int outputOffset) {
+        protected override void G(byte[] input, int inputOffset, int count, byte[] output, int outputOffset) {
             while (count > 0) {
-                Array.Copy(input, inputOffset, fwa, 0, fvy);
-                inputOffset += fvy;
-                TransformCurrentBlockPadded();
-                Array.Copy(fwa, 0, output, outputOffset, fvy);
-                outputOffset += fvy;
-                count -= fvy;
+                Array.Copy(input, inputOffset, ats, 0, atq);
+                inputOffset += atq;
+                C();
+                Array.Copy(ats, 0, output, outputOffset, atq);
+                outputOffset += atq;
+                count -= atq;
             }
         }
         /// <summary>
-        /// Full-block feedback decryption. The register in fwb is XORed into the transformed block,
+        /// Full-block feedback decryption. The register in att is XORed into the transformed block,
         /// then replaced by the ciphertext just read, so the next block chains on this block's
         /// ciphertext and not on its plaintext.
         /// </summary>
-        protected override void DecryptCfbBlocks(byte[] input, int inputOffset, int count, byte[] output, int outputOffset) {
+        protected override void n(byte[] input, int inputOffset, int count, byte[] output, int outputOffset) {
             while (count > 0) {
-                Array.Copy(input, inputOffset, fwa, 0, fvy);
-                TransformCurrentBlockPadded();
-                for (int i = 0; i < fvy; i++) {
-                    fwa[i] ^= fwb[i];
-                    // The ciphertext byte has to be saved into fwb only after fwb[i] has been used
+                Array.Copy(input, inputOffset, ats, 0, atq);
+                C();
+                for (int i = 0; i < atq; i++) {
+                    ats[i] ^= att[i];
+                    // The ciphertext byte has to be saved into att only after att[i] has been used
                     // in the XOR above; swapping the two lines would XOR with the wrong register.
-                    fwb[i] = input[inputOffset++];
+                    att[i] = input[inputOffset++];
                 }
-                Array.Copy(fwa, 0, output, outputOffset, fvy);
-                outputOffset += fvy;
-                count -= fvy;
+                Array.Copy(ats, 0, output, outputOffset, atq);
+                outputOffset += atq;
+                count -= atq;
             }
         }
         /// <summary>
-        /// Keystream mode. fwa starts from the saved register and is transformed again on each
+        /// Keystream mode. ats starts from the saved register and is transformed again on each
         /// pass, so the keystream depends only on the IV and never on the data.
         /// </summary>
-        protected override void DecryptOfbBlocks(byte[] input, int inputOffset, int count, byte[] output, int outputOffset) {
-            Array.Copy(fwb, 0, fwa, 0, fvy);
+        protected override void A(byte[] input, int inputOffset, int count, byte[] output, int outputOffset) {
+            Array.Copy(att, 0, ats, 0, atq);
             while (count > 0) {
-                TransformCurrentBlockPadded();
+                C();
                 // length is the smaller of the bytes left and the block size, so a short final
                 // piece uses only part of the last keystream block.
-                int length = MelmeTro.help.odata.pg_apiformathtml_rst.MinimumOf(count, fvy, 806, '̚');
+                int length = MelmeTro.help.odata.pg_apiformathtml_rst.MinimumOf(count, atq, 806, '̚');
                 for (int i = 0; i < length; i++) {
-                    output[outputOffset++] = (byte)(fwa[i] ^ input[inputOffset++]);
+                    output[outputOffset++] = (byte)(ats[i] ^ input[inputOffset++]);
                     count--;
                 }
             }
-            // The last keystream block goes back into fwb so that a later call carries on the same
+            // The last keystream block goes back into att so that a later call carries on the same
             // stream.
-            Array.Copy(fwa, 0, fwb, 0, fvy);
+            Array.Copy(ats, 0, att, 0, atq);
         }
         /// <summary>
-        /// One byte per step, with a shift register of fvy bytes. Each step transforms the
+        /// One byte per step, with a shift register of atq bytes. Each step transforms the
         /// register, XORs byte 0 into one output byte, then shifts the register left by one byte.
         /// </summary>
-        protected override void DecryptCtsBlocks(byte[] input, int inputOffset, int count, byte[] output, int outputOffset) {
-            Array.Copy(fwb, 0, fwa, 0, fvy);
-            byte[] previous = new byte[fvy];
+        protected override void j(byte[] input, int inputOffset, int count, byte[] output, int outputOffset) {
+            Array.Copy(att, 0, ats, 0, atq);
+            byte[] previous = new byte[atq];
             while (count > 0) {
-                Array.Copy(fwa, 0, previous, 0, fvy);
-                TransformCurrentBlockPadded();
-                output[outputOffset++] = (byte)(fwa[0] ^ input[inputOffset++]);
+                Array.Copy(ats, 0, previous, 0, atq);
+                C();
+                output[outputOffset++] = (byte)(ats[0] ^ input[inputOffset++]);
                 count--;
                 // Byte 0 of the transformed register moves into the last position before the
-                // shift. The copy below rewrites positions 0 to fvy-2 from the saved register and
+                // shift. The copy below rewrites positions 0 to atq-2 from the saved register and
                 // leaves this byte in place.
-                fwa[fvy - 1] = fwa[0];
-                Array.Copy(previous, 1, fwa, 0, fvy - 1);
+                ats[atq - 1] = ats[0];
+                Array.Copy(previous, 1, ats, 0, atq - 1);
             }
-            Array.Copy(fwa, 0, fwb, 0, fvy);
+            Array.Copy(ats, 0, att, 0, atq);
         }
         /// <summary>
         /// Eight-bit feedback decryption: like the loop above, but the byte fed back into the
         /// register is the ciphertext byte, not the transformed byte.
         /// </summary>
-        protected override void DecryptCfb8Blocks(byte[] input, int inputOffset, int count, byte[] output, int outputOffset) {
-            Array.Copy(fwb, 0, fwa, 0, fvy);
-            byte[] previous = new byte[fvy];
+        protected override void y(byte[] input, int inputOffset, int count, byte[] output, int outputOffset) {
+            Array.Copy(att, 0, ats, 0, atq);
+            byte[] previous = new byte[atq];
             while (count > 0) {
-                Array.Copy(fwa, 0, previous, 0, fvy);
-                TransformCurrentBlockPadded();
-                // The output is computed before fwa[fvy - 1] is overwritten. With fvy = 1 both
+                Array.Copy(ats, 0, previous, 0, atq);
+                C();
+                // The output is computed before ats[atq - 1] is overwritten. With atq = 1 both
                 // indices point to the same byte, so this order is required.
-                byte value = (byte)(fwa[0] ^ input[inputOffset]);
-                fwa[fvy - 1] = input[inputOffset++];
+                byte value = (byte)(ats[0] ^ input[inputOffset]);
+                ats[atq - 1] = input[inputOffset++];
                 output[outputOffset++] = value;
                 count--;
-                Array.Copy(previous, 1, fwa, 0, fvy - 1);
+                Array.Copy(previous, 1, ats, 0, atq - 1);
             }
-            Array.Copy(fwa, 0, fwb, 0, fvy);
+            Array.Copy(ats, 0, att, 0, atq);
         }
         /// <summary>
-        /// In this loop the input bytes replace the transformed bytes in fwa, so each new block is
+        /// In this loop the input bytes replace the transformed bytes in ats, so each new block is
         /// built from the previous block's ciphertext.
         /// </summary>
-        protected override void DecryptOfb8Blocks(byte[] input, int inputOffset, int count, byte[] output, int outputOffset) {
-            Array.Copy(fwb, 0, fwa, 0, fvy);
+        protected override void u(byte[] input, int inputOffset, int count, byte[] output, int outputOffset) {
+            Array.Copy(att, 0, ats, 0, atq);
             while (count > 0) {
-                TransformCurrentBlockPadded();
-                int length = MelmeTro.help.odata.pg_apiformathtml_rst.MinimumOf(count, fvy, 557, 'ȑ');
+                C();
+                int length = MelmeTro.help.odata.pg_apiformathtml_rst.MinimumOf(count, atq, 557, 'ȑ');
                 for (int i = 0; i < length; i++) {
-                    byte value = (byte)(fwa[i] ^ input[inputOffset]);
-                    fwa[i] = input[inputOffset++];
+                    byte value = (byte)(ats[i] ^ input[inputOffset]);
+                    ats[i] = input[inputOffset++];
                     output[outputOffset++] = value;
                     count--;
                 }
             }
-            Array.Copy(fwa, 0, fwb, 0, fvy);
+            Array.Copy(ats, 0, att, 0, atq);
         }
         /// <summary>
-        /// Used when A is set: the whole input is processed as one buffer of count bytes. fwa is
+        /// Used when A is set: the whole input is processed as one buffer of count bytes. ats is
         /// reallocated to exactly count bytes, so any later block step sees the new length.
         /// </summary>
-        protected override void ProcessSingleBlock(byte[] input, int inputOffset, int count, byte[] output, int outputOffset) {
-            if (fwa == null || fwa.Length != count) {
-                fwa = new byte[count];
+        protected override void X(byte[] input, int inputOffset, int count, byte[] output, int outputOffset) {
+            if (ats == null || ats.Length != count) {
+                ats = new byte[count];
             }
-            Array.Copy(input, inputOffset, fwa, 0, count);
-            TransformCurrentBlockPadded();
-            Array.Copy(fwa, 0, output, outputOffset, count);
+            Array.Copy(input, inputOffset, ats, 0, count);
+            C();
+            Array.Copy(ats, 0, output, outputOffset, count);
         }
         /// <summary>
-        /// Final step for ciphertext stealing. fwe holds the leftover byte count after K has
-        /// processed the leading full blocks, and the result is written + fwe bytes long.
+        /// Final step for ciphertext stealing. aty holds the leftover byte count after K has
+        /// processed the leading full blocks, and the result is written + aty bytes long.
         /// </summary>
-        protected override byte[] DecryptCtsFinal(byte[] input, int inputOffset, int count) {
-            byte[] buffer = new byte[count + fwe];
-            int written = K(input, inputOffset, count, buffer, 0);
+        protected override byte[] u(byte[] input, int inputOffset, int count) {
+            byte[] buffer = new byte[count + aty];
+            int written = S(input, inputOffset, count, buffer, 0);
             // The check comes after K has already run, so the earlier blocks are processed even
             // when the tail turns out too short for stealing.
-            if (fwe <= fvy) {
+            if (aty <= atq) {
                 throw new System.Exception("CTS require the cipher text to be longer than one block.");
             }
-            // fwb is saved here because the last block is decrypted using the tail bytes as the
+            // att is saved here because the last block is decrypted using the tail bytes as the
             // register, and the real register is put back before the next-to-last block.
-            byte[] savedIv = new byte[fvy];
-            Array.Copy(fwb, 0, savedIv, 0, fvy);
+            byte[] savedIv = new byte[atq];
+            Array.Copy(att, 0, savedIv, 0, atq);
             // The register becomes the partial final ciphertext, zero-padded to one block.
-            // Example: with fvy = 16 and fwe = 20, 4 bytes are copied and 12 are zeroed.
-            Array.Copy(f, fvy, fwb, 0, fwe - fvy);
-            for (int i = fwe - fvy; i < fvy; i++) {
-                fwb[i] = 0;
+            // Example: with atq = 16 and aty = 20, 4 bytes are copied and 12 are zeroed.
+            Array.Copy(atx, atq, att, 0, aty - atq);
+            for (int i = aty - atq; i < atq; i++) {
+                att[i] = 0;
             }
-            byte[] lastBlock = new byte[fvy];
-            DecryptCfbBlocks(f, 0, fvy, lastBlock, 0);
-            Array.Copy(savedIv, 0, fwb, 0, fvy);
-            byte[] joined = new byte[fvy];
-            Array.Copy(f, fvy, joined, 0, fwe - fvy);
+            byte[] lastBlock = new byte[atq];
+            n(atx, 0, atq, lastBlock, 0);
+            Array.Copy(savedIv, 0, att, 0, atq);
+            byte[] joined = new byte[atq];
+            Array.Copy(atx, atq, joined, 0, aty - atq);
             // The next-to-last ciphertext is rebuilt from the partial final bytes plus the stolen
-            // tail of the decrypted last block. With fvy = 16 and fwe = 20, that is 4 + 12 bytes.
-            Array.Copy(lastBlock, fwe - fvy, joined, fwe - fvy, 2 * fvy - fwe);
-            byte[] penultimate = new byte[fvy];
-            DecryptCfbBlocks(joined, 0, fvy, penultimate, 0);
-            byte[] result = new byte[written + fwe];
+            // tail of the decrypted last block. With atq = 16 and aty = 20, that is 4 + 12 bytes.
+            Array.Copy(lastBlock, aty - atq, joined, aty - atq, 2 * atq - aty);
+            byte[] penultimate = new byte[atq];
+            n(joined, 0, atq, penultimate, 0);
+            byte[] result = new byte[written + aty];
             Array.Copy(buffer, 0, result, 0, written);
             Array.Copy(penultimate, 0, result, written, penultimate.Length);
-            // Only fwe - fvy bytes of the last block are output; the rest were the stolen bytes
+            // Only aty - atq bytes of the last block are output; the rest were the stolen bytes
             // used above.
-            Array.Copy(lastBlock, 0, result, written + penultimate.Length, fwe - fvy);
+            Array.Copy(lastBlock, 0, result, written + penultimate.Length, aty - atq);
             return result;
         }
         /// <summary>
@@ -188,24 +188,24 @@ namespace Asn1Codec
             byte[] result;
             // When A is set, padding and mode handling are skipped and the input is processed as
             // one buffer of count bytes.
-            if (A) {
+            if (atw) {
                 result = new byte[count];
-                ProcessSingleBlock(input, inputOffset, count, result, 0);
-            } else if (fwc == System.Security.Cryptography.CipherMode.CTS) {
-                result = DecryptCtsFinal(input, inputOffset, count);
+                X(input, inputOffset, count, result, 0);
+            } else if (atu == System.Security.Cryptography.CipherMode.CTS) {
+                result = u(input, inputOffset, count);
             } else {
                 // CFB and OFB can end on a partial block, so they skip the whole-block length
                 // check and the padding removal below.
-                if (fwc != System.Security.Cryptography.CipherMode.CFB && fwc != System.Security.Cryptography.CipherMode.OFB) {
-                    if (count % fvy != 0) {
+                if (atu != System.Security.Cryptography.CipherMode.CFB && atu != System.Security.Cryptography.CipherMode.OFB) {
+                    if (count % atq != 0) {
                         throw new System.Exception("Length must be a multiple of InputBlockSize.");
                     }
                 }
                 byte[] decrypted = new byte[count];
-                this.J(input, inputOffset, count, decrypted, 0);
-                if (fwc != System.Security.Cryptography.CipherMode.CFB && fwc != System.Security.Cryptography.CipherMode.OFB) {
+                this.o(input, inputOffset, count, decrypted, 0);
+                if (atu != System.Security.Cryptography.CipherMode.CFB && atu != System.Security.Cryptography.CipherMode.OFB) {
                     int padLength = 0;
-                    switch (fwd) {
+                    switch (atv) {
                     case System.Security.Cryptography.PaddingMode.PKCS7:
                     case System.Security.Cryptography.PaddingMode.ANSIX923:
                     case System.Security.Cryptography.PaddingMode.ISO10126:
@@ -251,58 +251,58 @@ namespace Asn1Codec
             // 10 is only a default; the round count returned by ExpandKey replaces it.
             int rounds = 10;
             KeyRounds.Value = rounds;
-            if (fwc == System.Security.Cryptography.CipherMode.CFB || fwc == System.Security.Cryptography.CipherMode.OFB) {
+            if (atu == System.Security.Cryptography.CipherMode.CFB || atu == System.Security.Cryptography.CipherMode.OFB) {
                 int expanded = AesEngine.ExpandKey(key, RoundKeys, new uint[64]);
                 KeyRounds.Value = expanded;
             } else {
                 int expanded = AesEngine.ExpandKey(key, new uint[64], RoundKeys);
                 KeyRounds.Value = expanded;
             }
-            fvw = true;
-            fvx = true;
+            ato = true;
+            atp = true;
         }
-        protected override void TransformCurrentBlockPadded() {
-            if (fwc == System.Security.Cryptography.CipherMode.CFB || fwc == System.Security.Cryptography.CipherMode.OFB) {
-                AesEngine.EncryptBlock(fwa, RoundKeys, KeyRounds.Value);
+        protected override void C() {
+            if (atu == System.Security.Cryptography.CipherMode.CFB || atu == System.Security.Cryptography.CipherMode.OFB) {
+                AesEngine.EncryptBlock(ats, RoundKeys, KeyRounds.Value);
             } else {
-                AesEngine.DecryptBlock(fwa, RoundKeys, KeyRounds.Value);
+                AesEngine.DecryptBlock(ats, RoundKeys, KeyRounds.Value);
             }
         }
     }
 
     internal partial class AeadTransforms : AeadCipher {
-        internal sealed partial class GcmEncryptor : BlockTransformBase, IBlockCipher, System.Security.Cryptography.ICryptoTransform, System.IDisposable {
+        internal sealed partial class GcmEncryptor : EncryptModeBase, IBlockTransform, System.Security.Cryptography.ICryptoTransform, System.IDisposable {
             /// <summary>
             /// Whole-message transform: A is set, so the final block is passed through in one call.
             /// The base mode and padding values are not used by the GCM path.
             /// </summary>
             internal GcmEncryptor(byte[] key, byte[] iv, byte[] associatedData, int tagBitLength) : base(iv, 16, 16, System.Security.Cryptography.CipherMode.CBC, System.Security.Cryptography.PaddingMode.None) {
-                F = new KeyScheduleState();
+                F = new HashState();
                 y = null;
                 h = null;
                 // Default tag length of 96 bits, replaced by tagBitLength.
                 P = 96;
-                fvw = true;
-                fvx = true;
-                A = true;
-                F.tableWords = new uint[64];
+                ato = true;
+                atp = true;
+                atw = true;
+                F.State = new uint[64];
                 y = iv;
                 h = associatedData;
                 P = tagBitLength;
-                F.position = AesEngine.ExpandKey(key, F.tableWords, new uint[64]);
+                F.Index = AesEngine.ExpandKey(key, F.State, new uint[64]);
             }
             public override void ResetNonce(byte[] iv, byte[] associatedData, int tagBitLength) {
                 y = iv;
                 h = associatedData;
                 P = tagBitLength;
             }
-            protected override void TransformCurrentBlock() {
-                fwa = ProcessGcmBlock(fwa);
+            protected override void I() {
+                ats = ProcessGcmBlock(ats);
             }
             protected byte[] ProcessGcmBlock(byte[] block) {
                 // The GCM state is set up and fed the IV and associated data only once; after that
                 // blockLength reads 2 and later calls continue the same message.
-                if (F.blockLength != 2) {
+                if (F.Offset != 2) {
                     GcmEngine.Initialize(F);
                     GcmEngine.ProcessAad(F, y);
                     GcmEngine.ProcessCiphertext(F, h);
@@ -323,7 +323,7 @@ namespace Asn1Codec
                 // here and read back through GetBlock.
                 byte[] tag = new byte[P / 8];
                 GcmEngine.Finish(F, tag);
-                F.output = tag;
+                F.ByteBuffer = tag;
                 return result;
             }
             public override byte[] TransformFinalBlock(byte[] input, int inputOffset, int count) {
@@ -331,7 +331,7 @@ namespace Asn1Codec
                 return result;
             }
             public byte[] GetBlock() {
-                byte[] tag = F.output;
+                byte[] tag = F.ByteBuffer;
                 return tag;
             }
             /// <summary>
@@ -340,23 +340,23 @@ namespace Asn1Codec
             public void SetBlock(byte[] tag) {
             }
         }
-        internal sealed partial class GcmDecryptor : PaddedCipherTransform, IBlockCipher, System.Security.Cryptography.ICryptoTransform, System.IDisposable {
+        internal sealed partial class GcmDecryptor : PaddedCipherTransform, IBlockTransform, System.Security.Cryptography.ICryptoTransform, System.IDisposable {
             internal GcmDecryptor(byte[] key, byte[] iv, byte[] associatedData, byte[] tag, int tagBitLength) : base(iv, 16, 16, System.Security.Cryptography.CipherMode.CBC, System.Security.Cryptography.PaddingMode.None) {
-                b.q = new KeyScheduleState();
+                b.q = new HashState();
                 b.A = null;
                 H = null;
                 B = null;
                 // Default expected tag length of 96 bits until tagBitLength replaces it.
                 L = 96;
-                fvw = true;
-                fvx = true;
-                A = true;
-                b.q.tableWords = new uint[64];
+                ato = true;
+                atp = true;
+                atw = true;
+                b.q.State = new uint[64];
                 b.A = iv;
                 H = associatedData;
                 B = tag;
                 L = tagBitLength;
-                b.q.position = AesEngine.ExpandKey(key, b.q.tableWords, new uint[64]);
+                b.q.Index = AesEngine.ExpandKey(key, b.q.State, new uint[64]);
             }
             public override void SetAuthParameters(byte[] iv, byte[] associatedData, byte[] tag, int tagBitLength) {
                 b.A = iv;
@@ -364,11 +364,11 @@ namespace Asn1Codec
                 B = tag;
                 L = tagBitLength;
             }
-            protected override void TransformCurrentBlockPadded() {
-                fwa = ProcessGcmBlockDecrypt(fwa);
+            protected override void C() {
+                ats = ProcessGcmBlockDecrypt(ats);
             }
             protected byte[] ProcessGcmBlockDecrypt(byte[] block) {
-                if (b.q.blockLength != 2) {
+                if (b.q.Offset != 2) {
                     GcmEngine.Initialize(b.q);
                     GcmEngine.ProcessAad(b.q, b.A);
                     GcmEngine.ProcessCiphertext(b.q, H);
@@ -425,19 +425,19 @@ namespace Asn1Codec
         }
     }
 
-    internal sealed partial class BlowfishTransform : BlockTransformBase {
+    internal sealed partial class BlowfishTransform : EncryptModeBase {
         internal BlowfishTransform(byte[] key, byte[] iv, System.Security.Cryptography.CipherMode mode, System.Security.Cryptography.PaddingMode padding) : base(iv, 8, 8, mode, padding) {
             S = new uint[18];
             O = new uint[256];
             G = new uint[256];
             j = new uint[256];
             i = new uint[256];
-            BlowfishAlgorithm.N(key, S, O, G, j, i);
-            fvw = true;
-            fvx = true;
+            XC.w(key, S, O, G, j, i);
+            ato = true;
+            atp = true;
         }
-        protected override void TransformCurrentBlock() {
-            BlowfishAlgorithm.E(fwa, S, O, G, j, i);
+        protected override void I() {
+            XC.v(ats, S, O, G, j, i);
         }
     }
 
@@ -449,30 +449,30 @@ namespace Asn1Codec
             V.m = new uint[256];
             p = new uint[256];
             l = new uint[256];
-            BlowfishAlgorithm.N(key, V.F, V.h, V.m, p, l);
-            fvw = true;
-            fvx = true;
+            XC.w(key, V.F, V.h, V.m, p, l);
+            ato = true;
+            atp = true;
         }
-        protected override void TransformCurrentBlockPadded() {
-            if (fwc == System.Security.Cryptography.CipherMode.CFB || fwc == System.Security.Cryptography.CipherMode.OFB) {
-                BlowfishAlgorithm.E(fwa, V.F, V.h, V.m, p, l);
+        protected override void C() {
+            if (atu == System.Security.Cryptography.CipherMode.CFB || atu == System.Security.Cryptography.CipherMode.OFB) {
+                XC.v(ats, V.F, V.h, V.m, p, l);
             } else {
-                BlowfishAlgorithm.t(fwa, V.F, V.h, V.m, p, l);
+                XC.DecryptBlock(ats, V.F, V.h, V.m, p, l);
             }
         }
     }
 
-    internal sealed partial class Block8Transform : BlockTransformBase {
+    internal sealed partial class Block8Transform : EncryptModeBase {
         internal Block8Transform(byte[] key, byte[] iv, System.Security.Cryptography.CipherMode mode, System.Security.Cryptography.PaddingMode padding) : base(iv, 8, 8, mode, padding) {
             w = new uint[16];
             S = new byte[16];
             a = 16;
             a = Block8Core.g(key, w, S);
-            fvw = true;
-            fvx = true;
+            ato = true;
+            atp = true;
         }
-        protected override void TransformCurrentBlock() {
-            Block8Core.e(fwa, w, S, a);
+        protected override void I() {
+            Block8Core.e(ats, w, S, a);
         }
     }
 
@@ -485,29 +485,29 @@ namespace Asn1Codec
             q.Value = rounds;
             int expanded = Block8Core.g(key, K, h);
             q.Value = expanded;
-            fvw = true;
-            fvx = true;
+            ato = true;
+            atp = true;
         }
-        protected override void TransformCurrentBlockPadded() {
-            if (fwc == System.Security.Cryptography.CipherMode.CFB || fwc == System.Security.Cryptography.CipherMode.OFB) {
-                Block8Core.e(fwa, K, h, q.Value);
+        protected override void C() {
+            if (atu == System.Security.Cryptography.CipherMode.CFB || atu == System.Security.Cryptography.CipherMode.OFB) {
+                Block8Core.e(ats, K, h, q.Value);
             } else {
-                Block8Core.h(fwa, K, h, q.Value);
+                Block8Core.h(ats, K, h, q.Value);
             }
         }
     }
 
     internal sealed partial class AeadWrappers : AeadCipher {
-        internal sealed partial class CcmEncryptor : BlockTransformBase, IBlockCipher, System.Security.Cryptography.ICryptoTransform, System.IDisposable {
+        internal sealed partial class CcmEncryptor : EncryptModeBase, IBlockTransform, System.Security.Cryptography.ICryptoTransform, System.IDisposable {
             /// <summary>
             /// The tag length and counter are passed to the cipher object, and errors during setup
             /// are swallowed, so a bad key or nonce shows up only on later calls.
             /// </summary>
             internal CcmEncryptor(byte[] key, byte[] iv, byte[] associatedData, int tagLength, long counter) : base(iv, 16, 16, System.Security.Cryptography.CipherMode.CBC, System.Security.Cryptography.PaddingMode.None) {
                 H = new ChaCha20Poly1305Cipher();
-                fvw = true;
-                fvx = true;
-                A = true;
+                ato = true;
+                atp = true;
+                atw = true;
                 try {
                     H.Initialize(key, iv, associatedData, null, tagLength, counter, true);
                 } catch (System.Exception) {
@@ -516,8 +516,8 @@ namespace Asn1Codec
             public override void ResetNonce(byte[] iv, byte[] associatedData, int tagLength) {
                 H.Setup(iv, associatedData, null, tagLength);
             }
-            protected override void TransformCurrentBlock() {
-                fwa = H.Encrypt(fwa);
+            protected override void I() {
+                ats = H.Encrypt(ats);
             }
             public override byte[] TransformFinalBlock(byte[] input, int inputOffset, int count) {
                 byte[] result = H.ProcessBlock(input, inputOffset, count);
@@ -532,12 +532,12 @@ namespace Asn1Codec
                 throw new OpmlException("Encrypt can not set tag.");
             }
         }
-        internal sealed partial class CcmDecryptor : PaddedCipherTransform, IBlockCipher, System.Security.Cryptography.ICryptoTransform, System.IDisposable {
+        internal sealed partial class CcmDecryptor : PaddedCipherTransform, IBlockTransform, System.Security.Cryptography.ICryptoTransform, System.IDisposable {
             internal CcmDecryptor(byte[] key, byte[] iv, byte[] associatedData, byte[] tag, long counter) : base(iv, 16, 16, System.Security.Cryptography.CipherMode.CBC, System.Security.Cryptography.PaddingMode.None) {
                 b = new ChaCha20Poly1305Cipher();
-                fvw = true;
-                fvx = true;
-                A = true;
+                ato = true;
+                atp = true;
+                atw = true;
                 try {
                     // The tag length is always 16 here, whatever tag is supplied; errors during
                     // setup are swallowed as in the encryptor.
@@ -548,8 +548,8 @@ namespace Asn1Codec
             public override void SetAuthParameters(byte[] iv, byte[] associatedData, byte[] tag, int tagLength) {
                 b.Setup(iv, associatedData, tag, tagLength);
             }
-            protected override void TransformCurrentBlockPadded() {
-                fwa = b.Decrypt(fwa);
+            protected override void C() {
+                ats = b.Decrypt(ats);
             }
             public override byte[] TransformFinalBlock(byte[] input, int inputOffset, int count) {
                 byte[] result = b.ProcessBlock(input, inputOffset, count);
@@ -565,7 +565,7 @@ namespace Asn1Codec
         }
     }
 
-    internal sealed partial class Block64Transform : BlockTransformBase {
+    internal sealed partial class Block64Transform : EncryptModeBase {
         /// <summary>
         /// Uses a 64-byte block to match the stream cipher's keystream block. A is set, so the
         /// final call processes the input in one piece.
@@ -573,12 +573,12 @@ namespace Asn1Codec
         internal Block64Transform(byte[] key, byte[] iv, System.Security.Cryptography.CipherMode mode, System.Security.Cryptography.PaddingMode padding, long counter) : base(iv, 64, 64, mode, padding) {
             E = new ChaCha20Core();
             E.SetKeyNonce(key, iv, counter);
-            A = true;
-            fvw = true;
-            fvx = true;
+            atw = true;
+            ato = true;
+            atp = true;
         }
-        protected override void TransformCurrentBlock() {
-            E.Update(fwa);
+        protected override void I() {
+            E.Update(ats);
         }
     }
 
@@ -586,15 +586,123 @@ namespace Asn1Codec
         internal Block64PaddedTransform(byte[] key, byte[] iv, System.Security.Cryptography.CipherMode mode, System.Security.Cryptography.PaddingMode padding, long counter) : base(iv, 64, 64, mode, padding) {
             q = new ChaCha20Core();
             q.SetKeyNonce(key, iv, counter);
-            A = true;
-            fvw = true;
-            fvx = true;
+            atw = true;
+            ato = true;
+            atp = true;
         }
         /// <summary>
         /// The same call serves both directions, because a stream cipher's XOR is its own inverse.
         /// </summary>
-        protected override void TransformCurrentBlockPadded() {
-            q.Process(fwa);
+        protected override void C() {
+            q.Process(ats);
+        }
+    }
+
+    // The fields of the transforms above.
+    internal sealed partial class Aes128Transform
+    {
+        /// <summary>The round count AesEngine.ExpandKey gives and the schedule the mode needs.</summary>
+        private ProviderLimits.ValueHolder KeyRounds;
+        private uint[] RoundKeys;
+    }
+
+    internal partial class AeadTransforms
+    {
+        internal sealed partial class GcmEncryptor
+        {
+            /// <summary>F the GCM state, y the nonce, h the associated data, P the tag length in bits.</summary>
+            private HashState F;
+            private new byte[] y;
+            private byte[] h;
+            private int P;
+        }
+
+        internal sealed partial class GcmDecryptor
+        {
+            /// <summary>b the GCM state and nonce, H the associated data, B the expected tag, L its length in bits.</summary>
+            private GcmHolder b = new GcmHolder();
+            private byte[] H;
+            private byte[] B;
+            private int L;
+
+            private sealed class GcmHolder
+            {
+                internal HashState q;
+                internal byte[] A;
+            }
+        }
+    }
+
+    internal sealed partial class BlowfishTransform
+    {
+        /// <summary>The P-array and the four S-boxes XC.w fills.</summary>
+        private new uint[] S;
+        private uint[] O;
+        private new uint[] G;
+        private new uint[] j;
+        private uint[] i;
+    }
+
+    internal sealed partial class BlowfishPaddedTransform
+    {
+        /// <summary>The P-array and the first two S-boxes (in V), and the last two S-boxes.</summary>
+        private MelmeTro.help.odata.pg_notificationscd_rst.aqc V;
+        private uint[] p;
+        private uint[] l;
+    }
+
+    internal sealed partial class Block8Transform
+    {
+        /// <summary>The masking subkeys, the rotation subkeys and the round count Block8Core.g gives.</summary>
+        private uint[] w;
+        private new byte[] S;
+        private int a;
+    }
+
+    internal sealed partial class Block8PaddedTransform
+    {
+        /// <summary>The round count, the masking subkeys and the rotation subkeys Block8Core.g gives.</summary>
+        private ProviderLimits.ValueHolder q;
+        private uint[] K;
+        private byte[] h;
+    }
+
+    internal sealed partial class AeadWrappers
+    {
+        internal sealed partial class CcmEncryptor
+        {
+            private ChaCha20Poly1305Cipher H;
+        }
+
+        internal sealed partial class CcmDecryptor
+        {
+            private ChaCha20Poly1305Cipher b;
+        }
+    }
+
+    internal sealed partial class Block64Transform
+    {
+        private ChaCha20Core E;
+    }
+
+    internal sealed partial class Block64PaddedTransform
+    {
+        private ChaCha20Core q;
+    }
+}
+
+namespace MelmeTro.help.odata
+{
+    internal sealed partial class pg_notificationscd_rst
+    {
+        /// <summary>
+        /// The P-array (F) and the first two S-boxes (h, m) of an Asn1Codec.BlowfishPaddedTransform.
+        /// </summary>
+        internal sealed class aqc
+        {
+            internal uint[] F;
+            internal uint[] h;
+            internal uint[] m;
         }
     }
 }

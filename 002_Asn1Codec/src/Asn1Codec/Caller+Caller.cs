@@ -18,20 +18,20 @@ namespace Asn1Codec {
 		/// nonce. index -1 lets IncrementCounter count down without reaching zero for a very long
 		/// time.
 		/// </summary>
-		internal static void Initialize(KeyScheduleState state) {
-			state.digest = new byte[16];
-			state.key = new byte[16];
-			state.iv = new byte[16];
-			state.tag = new byte[16];
-			state.counter = 0u;
-			state.blockLength = 0;
-			state.isFinal = true;
-			state.bitCount = 0UL;
-			state.totalLength = 0UL;
-			state.wordBuffer = new ulong[16];
-			state.stateWords = new ulong[16];
-			state.output = null;
-			state.index = -1;
+		internal static void Initialize(HashState state) {
+			state.Message = new byte[16];
+			state.Digest = new byte[16];
+			state.Pad = new byte[16];
+			state.Block = new byte[16];
+			state.Counter = 0u;
+			state.Offset = 0;
+			state.IsFirstBlock = true;
+			state.BitLength = 0UL;
+			state.TotalBits = 0UL;
+			state.WordBuffer = new ulong[16];
+			state.LongBuffer = new ulong[16];
+			state.ByteBuffer = null;
+			state.Rounds = -1;
 			GenerateTables(state);
 		}
 
@@ -40,17 +40,17 @@ namespace Asn1Codec {
 		/// fills indices 4, 2 and 1 by repeated one-bit shifts, and builds the remaining entries as
 		/// XORs of those, so entry n is the product for nibble n.
 		/// </summary>
-		private static void GenerateTables(KeyScheduleState state) {
+		private static void GenerateTables(HashState state) {
 			byte[] block = new byte[16];
-			AesEngine.EncryptBlock(block, state.tableWords, state.position);
+			AesEngine.EncryptBlock(block, state.State, state.Index);
 			ulong upper = ReadUInt32(block, 0);
 			ulong lower = ReadUInt32(block, 4);
 			ulong carry, high = (upper << 32) | lower;
 			upper = ReadUInt32(block, 8);
 			lower = ReadUInt32(block, 12);
 			ulong low = (upper << 32) | lower;
-			state.wordBuffer[8] = low;
-			state.stateWords[8] = high;
+			state.WordBuffer[8] = low;
+			state.LongBuffer[8] = high;
 			int i = 4;
 			// Each pass halves i, so it runs for i = 4, 2, 1. Each shift step folds the dropped
 			// low bit back into the high word.
@@ -58,17 +58,17 @@ namespace Asn1Codec {
 				carry = (low & 1) * 3774873600UL;
 				low = (high << 63) | (low >> 1);
 				high = (high >> 1) ^ (carry << 32);
-				state.wordBuffer[i] = low;
-				state.stateWords[i] = high;
+				state.WordBuffer[i] = low;
+				state.LongBuffer[i] = high;
 			}
 			// Combines the power-of-two entries: for example, entry 6 is entry 4 XOR entry 2.
 			// Index 0 stays zero.
 			for(i = 2; i <= 8; i *= 2) {
-				low = state.wordBuffer[i];
-				high = state.stateWords[i];
+				low = state.WordBuffer[i];
+				high = state.LongBuffer[i];
 				for(int j = 0; j < i; j++) {
-					state.wordBuffer[i + j] = low ^ state.wordBuffer[j];
-					state.stateWords[i + j] = high ^ state.stateWords[j];
+					state.WordBuffer[i + j] = low ^ state.WordBuffer[j];
+					state.LongBuffer[i + j] = high ^ state.LongBuffer[j];
 				}
 			}
 		}
@@ -78,11 +78,11 @@ namespace Asn1Codec {
 		/// block. Whole 16-byte blocks go straight through only when no partial block is pending;
 		/// leftover bytes wait in tag until 16 have gathered.
 		/// </summary>
-		public static void ProcessAad(KeyScheduleState state, byte[] data) {
-			if(state.blockLength != 0) {
+		public static void ProcessAad(HashState state, byte[] data) {
+			if(state.Offset != 0) {
 				throw new System.Security.Cryptography.CryptographicException("Invalid call.");
 			}
-			if(!(state.counter >= 0u && state.counter < 16u)) {
+			if(!(state.Counter >= 0u && state.Counter < 16u)) {
 				throw new System.Security.Cryptography.CryptographicException("Invalid arguments.");
 			}
 			if(data == null) {
@@ -90,31 +90,31 @@ namespace Asn1Codec {
 			}
 			// More than 12 bytes in total means the input cannot be used directly as the counter
 			// block.
-			if(data.Length + state.counter > 12) {
-				state.isFinal = false;
+			if(data.Length + state.Counter > 12) {
+				state.IsFirstBlock = false;
 			}
 			int i = 0, source = 0;
-			if(state.counter == 0u) {
+			if(state.Counter == 0u) {
 				for(i = 0; i < (data.Length & ~0x0F); i += 16) {
 					for(int b = 0; b < 16; b++) {
-						state.digest[b] ^= data[i + b];
+						state.Message[b] ^= data[i + b];
 					}
-					MultiplyH(state, state.digest);
-					state.bitCount += 128UL;
+					MultiplyH(state, state.Message);
+					state.BitLength += 128UL;
 				}
 				source += i;
 			}
 			for(; i < data.Length; i++) {
-				state.tag[state.counter] = data[source];
+				state.Block[state.Counter] = data[source];
 				source++;
-				state.counter++;
-				if(state.counter == 16u) {
+				state.Counter++;
+				if(state.Counter == 16u) {
 					for(int b = 0; b < 16; b++) {
-						state.digest[b] ^= state.tag[b];
+						state.Message[b] ^= state.Block[b];
 					}
-					MultiplyH(state, state.digest);
-					state.counter = 0u;
-					state.bitCount += 128UL;
+					MultiplyH(state, state.Message);
+					state.Counter = 0u;
+					state.BitLength += 128UL;
 				}
 			}
 		}
@@ -125,47 +125,47 @@ namespace Asn1Codec {
 		/// other length is hashed with its bit length. The result is copied to iv for the tag mask,
 		/// and the hash and counts are reset for the next phase.
 		/// </summary>
-		public static void ProcessCiphertext(KeyScheduleState state, byte[] data) {
-			if(!(state.counter <= 16u && state.counter >= 0u)) {
+		public static void ProcessCiphertext(HashState state, byte[] data) {
+			if(!(state.Counter <= 16u && state.Counter >= 0u)) {
 				throw new System.Security.Cryptography.CryptographicException("Invalid arguments.");
 			}
-			if(state.blockLength == 0) {
-				if(state.isFinal && state.counter == 12u) {
-					Array.Copy(state.tag, 0, state.key, 0, 12);
-					state.key[12] = 0;
-					state.key[13] = 0;
-					state.key[14] = 0;
-					state.key[15] = 1;
+			if(state.Offset == 0) {
+				if(state.IsFirstBlock && state.Counter == 12u) {
+					Array.Copy(state.Block, 0, state.Digest, 0, 12);
+					state.Digest[12] = 0;
+					state.Digest[13] = 0;
+					state.Digest[14] = 0;
+					state.Digest[15] = 1;
 				} else {
-					for(int b = 0; b < state.counter; b++) {
-						state.digest[b] ^= state.tag[b];
+					for(int b = 0; b < state.Counter; b++) {
+						state.Message[b] ^= state.Block[b];
 					}
-					if(state.counter != 0u) {
+					if(state.Counter != 0u) {
 						// Only the bytes actually present are counted: 5 pending bytes add 40
 						// bits.
-						state.bitCount += state.counter * 8u;
-						MultiplyH(state, state.digest);
+						state.BitLength += state.Counter * 8u;
+						MultiplyH(state, state.Message);
 					}
 					for(int b = 0; b < 8; b++) {
-						state.tag[b] = 0;
+						state.Block[b] = 0;
 					}
-					WriteUInt32((uint)(state.bitCount >> 32), state.tag, 8);
-					WriteUInt32((uint)state.bitCount, state.tag, 12);
+					WriteUInt32((uint)(state.BitLength >> 32), state.Block, 8);
+					WriteUInt32((uint)state.BitLength, state.Block, 12);
 					for(int b = 0; b < 16; b++) {
-						state.digest[b] ^= state.tag[b];
+						state.Message[b] ^= state.Block[b];
 					}
-					MultiplyH(state, state.digest);
-					Array.Copy(state.digest, 0, state.key, 0, 16);
-					state.digest = new byte[16];
+					MultiplyH(state, state.Message);
+					Array.Copy(state.Message, 0, state.Digest, 0, 16);
+					state.Message = new byte[16];
 				}
-				Array.Copy(state.key, 0, state.iv, 0, 16);
-				state.tag = new byte[16];
-				state.counter = 0u;
-				state.bitCount = 0UL;
-				state.blockLength = 1;
+				Array.Copy(state.Digest, 0, state.Pad, 0, 16);
+				state.Block = new byte[16];
+				state.Counter = 0u;
+				state.BitLength = 0UL;
+				state.Offset = 1;
 			}
 			// A call after data blocks have started (blockLength 2) lands here and throws.
-			if(!(state.blockLength == 1 && state.counter < 16u)) {
+			if(!(state.Offset == 1 && state.Counter < 16u)) {
 				throw new System.Security.Cryptography.CryptographicException("Invalid arguments.");
 			}
 			if(data == null) {
@@ -173,24 +173,24 @@ namespace Asn1Codec {
 			}
 			int i, source = 0;
 			i = 0;
-			if(state.counter == 0u) {
+			if(state.Counter == 0u) {
 				for(i = 0; i < (data.Length & ~0x0F); i += 16) {
 					for(int b = 0; b < 16; b++) {
-						state.digest[b] ^= data[i + b];
+						state.Message[b] ^= data[i + b];
 					}
-					MultiplyH(state, state.digest);
-					state.bitCount += 128UL;
+					MultiplyH(state, state.Message);
+					state.BitLength += 128UL;
 				}
 				source += i;
 			}
 			for(; i < data.Length; i++) {
-				state.digest[state.counter] ^= data[source];
+				state.Message[state.Counter] ^= data[source];
 				source++;
-				state.counter++;
-				if(state.counter == 16u) {
-					MultiplyH(state, state.digest);
-					state.counter = 0u;
-					state.bitCount += 128UL;
+				state.Counter++;
+				if(state.Counter == 16u) {
+					MultiplyH(state, state.Message);
+					state.Counter = 0u;
+					state.BitLength += 128UL;
 				}
 			}
 		}
@@ -200,24 +200,24 @@ namespace Asn1Codec {
 		/// first call closes the associated-data phase and makes the first keystream block. cipher
 		/// must be at least as long as plain.
 		/// </summary>
-		public static void TransformBlocks(KeyScheduleState state, byte[] plain, byte[] cipher, bool encrypt) {
-			if(!(state.counter <= 16u && state.counter >= 0u)) {
+		public static void TransformBlocks(HashState state, byte[] plain, byte[] cipher, bool encrypt) {
+			if(!(state.Counter <= 16u && state.Counter >= 0u)) {
 				throw new System.Security.Cryptography.CryptographicException("Invalid arguments.");
 			}
-			if(state.blockLength == 1) {
-				if(state.counter != 0u) {
-					state.bitCount += state.counter * 8u;
-					MultiplyH(state, state.digest);
+			if(state.Offset == 1) {
+				if(state.Counter != 0u) {
+					state.BitLength += state.Counter * 8u;
+					MultiplyH(state, state.Message);
 				}
 				// The counter is stepped before the first keystream block, so the block whose
 				// counter ends in 1 stays unused and only masks the tag in Finish.
 				IncrementCounter(state);
-				Array.Copy(state.key, 0, state.tag, 0, 16);
-				AesEngine.EncryptBlock(state.tag, state.tableWords, state.position);
-				state.counter = 0u;
-				state.blockLength = 2;
+				Array.Copy(state.Digest, 0, state.Block, 0, 16);
+				AesEngine.EncryptBlock(state.Block, state.State, state.Index);
+				state.Counter = 0u;
+				state.Offset = 2;
 			}
-			if(state.blockLength != 2) {
+			if(state.Offset != 2) {
 				throw new System.Security.Cryptography.CryptographicException("Invalid arguments.");
 			}
 			if(plain == null) {
@@ -226,30 +226,30 @@ namespace Asn1Codec {
 			int i = 0;
 			// Whole blocks take the fast path only when the previous call ended on a block
 			// boundary.
-			if(state.counter == 0u) {
+			if(state.Counter == 0u) {
 				if(encrypt) {
 					for(i = 0; i < (plain.Length & ~0x0F); i += 16) {
 						for(int b = 0; b < 16; b++) {
-							cipher[i + b] = (byte)(plain[i + b] ^ state.tag[b]);
-							state.digest[b] ^= cipher[i + b];
+							cipher[i + b] = (byte)(plain[i + b] ^ state.Block[b]);
+							state.Message[b] ^= cipher[i + b];
 						}
-						state.totalLength += 128UL;
-						MultiplyH(state, state.digest);
+						state.TotalBits += 128UL;
+						MultiplyH(state, state.Message);
 						IncrementCounter(state);
-						Array.Copy(state.key, 0, state.tag, 0, 16);
-						AesEngine.EncryptBlock(state.tag, state.tableWords, state.position);
+						Array.Copy(state.Digest, 0, state.Block, 0, 16);
+						AesEngine.EncryptBlock(state.Block, state.State, state.Index);
 					}
 				} else {
 					for(i = 0; i < (plain.Length & ~0x0F); i += 16) {
 						for(int b = 0; b < 16; b++) {
-							state.digest[b] ^= cipher[i + b];
-							plain[i + b] = (byte)(cipher[i + b] ^ state.tag[b]);
+							state.Message[b] ^= cipher[i + b];
+							plain[i + b] = (byte)(cipher[i + b] ^ state.Block[b]);
 						}
-						state.totalLength += 128UL;
-						MultiplyH(state, state.digest);
+						state.TotalBits += 128UL;
+						MultiplyH(state, state.Message);
 						IncrementCounter(state);
-						Array.Copy(state.key, 0, state.tag, 0, 16);
-						AesEngine.EncryptBlock(state.tag, state.tableWords, state.position);
+						Array.Copy(state.Digest, 0, state.Block, 0, 16);
+						AesEngine.EncryptBlock(state.Block, state.State, state.Index);
 					}
 				}
 			}
@@ -257,22 +257,22 @@ namespace Asn1Codec {
 			for(; i < plain.Length; i++) {
 				// The next keystream block is made only when another byte needs it, so a call that
 				// ends exactly on a boundary leaves counter at 16 for Finish.
-				if(state.counter == 16u) {
-					state.totalLength += 128UL;
-					MultiplyH(state, state.digest);
+				if(state.Counter == 16u) {
+					state.TotalBits += 128UL;
+					MultiplyH(state, state.Message);
 					IncrementCounter(state);
-					Array.Copy(state.key, 0, state.tag, 0, 16);
-					AesEngine.EncryptBlock(state.tag, state.tableWords, state.position);
-					state.counter = 0u;
+					Array.Copy(state.Digest, 0, state.Block, 0, 16);
+					AesEngine.EncryptBlock(state.Block, state.State, state.Index);
+					state.Counter = 0u;
 				}
 				if(encrypt) {
-					cipher[i] = (byte)(plain[i] ^ state.tag[state.counter]);
+					cipher[i] = (byte)(plain[i] ^ state.Block[state.Counter]);
 					value = cipher[i];
 				} else {
 					value = cipher[i];
-					plain[i] = (byte)(cipher[i] ^ state.tag[state.counter]);
+					plain[i] = (byte)(cipher[i] ^ state.Block[state.Counter]);
 				}
-				state.digest[state.counter++] ^= value;
+				state.Message[state.Counter++] ^= value;
 			}
 		}
 
@@ -281,33 +281,33 @@ namespace Asn1Codec {
 		/// result gets a truncated tag. blockLength returns to 0, so a further data call fails
 		/// until the state is reinitialized.
 		/// </summary>
-		public static void Finish(KeyScheduleState state, byte[] result) {
-			if(!(state.counter <= 16u && state.counter >= 0u)) {
+		public static void Finish(HashState state, byte[] result) {
+			if(!(state.Counter <= 16u && state.Counter >= 0u)) {
 				throw new System.Security.Cryptography.CryptographicException("Invalid arguments.");
 			}
-			if(state.blockLength != 2) {
+			if(state.Offset != 2) {
 				throw new System.Security.Cryptography.CryptographicException("Invalid arguments.");
 			}
-			if(state.counter != 0u) {
-				state.totalLength += state.counter * 8u;
-				MultiplyH(state, state.digest);
+			if(state.Counter != 0u) {
+				state.TotalBits += state.Counter * 8u;
+				MultiplyH(state, state.Message);
 			}
 			// The length block holds the associated-data bit count in the first 8 bytes and the
 			// data bit count in the last 8 bytes.
-			WriteUInt32((uint)(state.bitCount >> 32), state.tag, 0);
-			WriteUInt32((uint)state.bitCount, state.tag, 4);
-			WriteUInt32((uint)(state.totalLength >> 32), state.tag, 8);
-			WriteUInt32((uint)state.totalLength, state.tag, 12);
+			WriteUInt32((uint)(state.BitLength >> 32), state.Block, 0);
+			WriteUInt32((uint)state.BitLength, state.Block, 4);
+			WriteUInt32((uint)(state.TotalBits >> 32), state.Block, 8);
+			WriteUInt32((uint)state.TotalBits, state.Block, 12);
 			for(int b = 0; b < 16; b++) {
-				state.digest[b] ^= state.tag[b];
+				state.Message[b] ^= state.Block[b];
 			}
-			MultiplyH(state, state.digest);
-			Array.Copy(state.iv, 0, state.tag, 0, 16);
-			AesEngine.EncryptBlock(state.tag, state.tableWords, state.position);
+			MultiplyH(state, state.Message);
+			Array.Copy(state.Pad, 0, state.Block, 0, 16);
+			AesEngine.EncryptBlock(state.Block, state.State, state.Index);
 			for(int b = 0; b < 16 && b < result.Length; b++) {
-				result[b] = (byte)(state.tag[b] ^ state.digest[b]);
+				result[b] = (byte)(state.Block[b] ^ state.Message[b]);
 			}
-			state.blockLength = 0;
+			state.Offset = 0;
 		}
 
 		private static ulong ReadUInt32(byte[] buffer, int offset) {
@@ -331,11 +331,11 @@ namespace Asn1Codec {
 		/// last byte to the first, using the 16-entry tables built by GenerateTables. The result is
 		/// written back big-endian, high word first.
 		/// </summary>
-		private static void MultiplyH(KeyScheduleState state, byte[] block) {
+		private static void MultiplyH(HashState state, byte[] block) {
 			byte lowNibble = (byte)(block[15] & 15);
 			byte highNibble;
-			ulong low = state.wordBuffer[lowNibble];
-			ulong high = state.stateWords[lowNibble];
+			ulong low = state.WordBuffer[lowNibble];
+			ulong high = state.LongBuffer[lowNibble];
 			uint remainder;
 			for(int i = 15; i >= 0; i--) {
 				lowNibble = (byte)(block[i] & 15);
@@ -345,15 +345,15 @@ namespace Asn1Codec {
 					low = (high << 60) | (low >> 4);
 					high >>= 4;
 					high ^= ReductionTable[remainder] << 48;
-					low ^= state.wordBuffer[lowNibble];
-					high ^= state.stateWords[lowNibble];
+					low ^= state.WordBuffer[lowNibble];
+					high ^= state.LongBuffer[lowNibble];
 				}
 				remainder = (uint)(low & 15UL);
 				low = (high << 60) | (low >> 4);
 				high >>= 4;
 				high ^= ReductionTable[remainder] << 48;
-				low ^= state.wordBuffer[highNibble];
-				high ^= state.stateWords[highNibble];
+				low ^= state.WordBuffer[highNibble];
+				high ^= state.LongBuffer[highNibble];
 			}
 			WriteUInt32((uint)(high >> 32), block, 0);
 			WriteUInt32((uint)high, block, 4);
@@ -365,13 +365,13 @@ namespace Asn1Codec {
 		/// Steps only the last four bytes as a big-endian counter, wrapping within them. It throws
 		/// once index reaches zero.
 		/// </summary>
-		private static void IncrementCounter(KeyScheduleState state) {
-			if(state.index == 0) {
+		private static void IncrementCounter(HashState state) {
+			if(state.Rounds == 0) {
 				throw new System.Security.Cryptography.CryptographicException("Too many blocks.");
 			}
-			state.index--;
+			state.Rounds--;
 			for(int i = 15; i >= 12; i--) {
-				if(++state.key[i] != 0) {
+				if(++state.Digest[i] != 0) {
 					break;
 				}
 			}

@@ -775,7 +775,7 @@ namespace Asn1Codec
                 return (byte[])(object)ad;
             }
             System.Array aj = (ac as ICryptoTransform).TransformFinalBlock(SessionBase.EmptyBytes, 0, 0);
-            ad = TlsConstants.Concat((byte[])(object)ad, (object)aj as byte[], ((IBlockCipher)(object)(ac as ICryptoTransform)).GetBlock());
+            ad = TlsConstants.Concat((byte[])(object)ad, (object)aj as byte[], ((IBlockTransform)(object)(ac as ICryptoTransform)).GetBlock());
             return (object)ad as byte[];
         }
 

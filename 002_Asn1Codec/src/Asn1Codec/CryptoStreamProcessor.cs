@@ -1331,7 +1331,7 @@ namespace Asn1Codec
 						throw new OpmlException(128, "No AuthTag found!");
 					}
 					count -= tagSize;
-					((IBlockCipher)(object)CryptoTransform).SetBlock(pendingData.vv(count));
+					((IBlockTransform)(object)CryptoTransform).SetBlock(pendingData.vv(count));
 				}
 				try
 				{
@@ -1353,7 +1353,7 @@ namespace Asn1Codec
 				if (!skip)
 				{
 					authTag.l();
-					tag = (byte[])((IBlockCipher)(object)CryptoTransform).GetBlock();
+					tag = (byte[])((IBlockTransform)(object)CryptoTransform).GetBlock();
 					skip = !ReadCompleted;
 					if (!skip)
 					{
