@@ -258,27 +258,27 @@ namespace Asn1Codec
         /// </summary>
         public static SymmetricAlgorithm CreateSymmetricAlgorithm(string name)
         {
-            object match = CryptoHelper.algorithmNamePattern.S(name);
+            object match = CryptoHelper.algorithmNamePattern.Match(name);
             if ((match as AsnNode).i())
             {
-                return CryptoProviderBase.GetDefaultProvider().CreateSymmetricAlgorithm((match as AsnNode).F(1)) as SymmetricAlgorithm;
+                return CryptoProviderBase2.GetDefaultProvider().CreateSymmetricAlgorithm((match as AsnNode).F(1)) as SymmetricAlgorithm;
             }
             throw new CryptographicException(StringFormatter.FormatMessage<string, string, string>("Symmetric algorithm \"", name, "\" is not supported.", ';', 23));
         }
 
         public static SymmetricAlgorithm CreateSymmetricAlgorithmChecked(string name, bool fipsMode)
         {
-            object match = CryptoHelper.algorithmNamePattern.S(name);
+            object match = CryptoHelper.algorithmNamePattern.Match(name);
             if ((match as AsnNode).i())
             {
-                return CryptoProviderBase.CreateProvider(fipsMode).CreateSymmetricAlgorithm((match as AsnNode).F(1)) as SymmetricAlgorithm;
+                return CryptoProviderBase2.CreateProvider(fipsMode).CreateSymmetricAlgorithm((match as AsnNode).F(1)) as SymmetricAlgorithm;
             }
             throw new CryptographicException(StringFormatter.FormatMessage<string, string, string>("Symmetric algorithm \"", name, "\" is not supported.", '&', 10));
         }
 
         public static RandomNumberGenerator CreateRandomNumberGenerator(string name)
         {
-            return (RandomNumberGenerator)CryptoProviderBase.GetDefaultProvider().CreateRandomNumberGenerator(name);
+            return (RandomNumberGenerator)CryptoProviderBase2.GetDefaultProvider().CreateRandomNumberGenerator(name);
         }
 
         /// <summary>
@@ -290,7 +290,7 @@ namespace Asn1Codec
             object generator = null;
             try
             {
-                generator = CryptoProviderBase.GetDefaultProvider().CreateRandomNumberGenerator(name);
+                generator = CryptoProviderBase2.GetDefaultProvider().CreateRandomNumberGenerator(name);
             }
             catch (CryptographicException)
             {
@@ -300,12 +300,12 @@ namespace Asn1Codec
 
         public static HashAlgorithm CreateHashAlgorithm(string name)
         {
-            return (HashAlgorithm)CryptoProviderBase.GetDefaultProvider().CreateHashAlgorithm(name);
+            return (HashAlgorithm)CryptoProviderBase2.GetDefaultProvider().CreateHashAlgorithm(name);
         }
 
         public static HashAlgorithm CreateHashProvider(string name)
         {
-            return (HashAlgorithm)CryptoProviderBase.GetDefaultProvider().CreateMd5HashAlgorithm(name);
+            return (HashAlgorithm)CryptoProviderBase2.GetDefaultProvider().CreateDefaultHashAlgorithm(name);
         }
 
         public static byte[] ComputeHashRange(string hashName, byte[] data, int offset, int count)
@@ -320,17 +320,17 @@ namespace Asn1Codec
 
         public static KeyedHashAlgorithm CreateKeyedHashAlgorithm(string name)
         {
-            return (KeyedHashAlgorithm)CryptoProviderBase.GetDefaultProvider().CreateKeyedHashAlgorithm(name);
+            return (KeyedHashAlgorithm)CryptoProviderBase2.GetDefaultProvider().CreateKeyedHashAlgorithm(name);
         }
 
         public static KeyedHashAlgorithm CreateKeyedHashAlgorithmChecked(string name, bool fipsMode)
         {
-            return CryptoProviderBase.CreateProvider(fipsMode).CreateKeyedHashAlgorithm(name) as KeyedHashAlgorithm;
+            return CryptoProviderBase2.CreateProvider(fipsMode).CreateKeyedHashAlgorithm(name) as KeyedHashAlgorithm;
         }
 
         public static AsymmetricAlgorithm CreateAsymmetricAlgorithm(string name)
         {
-            return (AsymmetricAlgorithm)CryptoProviderBase.GetDefaultProvider().CreateAsymmetricAlgorithm(name);
+            return (AsymmetricAlgorithm)CryptoProviderBase2.GetDefaultProvider().CreateAsymmetricAlgorithm(name);
         }
 
         public static byte[] GenerateRandomBytes(int count)
