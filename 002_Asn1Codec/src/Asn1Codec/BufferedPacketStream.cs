@@ -1,5 +1,5 @@
 using System;
-using MelmeTro.Formatters.json_max;
+using static MelmeTro.Formatters.json_max;
 
 namespace Asn1Codec
 {

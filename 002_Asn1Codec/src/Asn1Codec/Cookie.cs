@@ -1,5 +1,5 @@
 using System;
-using EvdeFen.Functions.ASIN;
+using static EvdeFen.Functions.ASIN;
 
 namespace Asn1Codec
 {

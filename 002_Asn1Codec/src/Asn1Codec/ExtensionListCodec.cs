@@ -1,5 +1,5 @@
 using System;
-using execmodel.Debug;
+using static execmodel.Debug;
 
 namespace Asn1Codec
 {

@@ -18,7 +18,7 @@ using System.Windows.Forms;
 using System.Xml.Serialization;
 using Microsoft.Win32;
 using MelmeTro;
-using MelmeTro.includes.settingsUsersForm_rst;
+using static MelmeTro.includes.settingsUsersForm_rst;
 using MelmeTro.system;
 
 namespace Asn1Codec

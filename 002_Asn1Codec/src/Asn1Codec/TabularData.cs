@@ -1,6 +1,6 @@
 using System;
 using MelmeTro;
-using MelmeTro.Formatters.json_max;
+using static MelmeTro.Formatters.json_max;
 
 namespace Asn1Codec
 {
