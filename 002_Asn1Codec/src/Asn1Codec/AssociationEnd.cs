@@ -62,11 +62,11 @@ namespace Asn1Codec
 
             System.ICloneable multiplicityText = parser.FindAttribute("Multiplicity");
             // 1, 0..1, *, 0..*
-            if (ODataRequestClient.v(multiplicityText as string, "1")) 
+            if (ODataRequestClient.EqualsIgnoreCase(multiplicityText as string, "1")) 
             {
                 multiplicity = 1;
             }
-            else if (ODataRequestClient.v(multiplicityText as string, "*")) 
+            else if (ODataRequestClient.EqualsIgnoreCase(multiplicityText as string, "*")) 
             {
                 multiplicity = 2;
             }
@@ -79,7 +79,7 @@ namespace Asn1Codec
             if (parser.SelectAndSetNode(parser.GetCurrentName() + "/OnDelete"))
             {
                 System.IComparable action = parser.FindAttribute("Action");
-                if (ODataRequestClient.v(action as string, "Cascade")) 
+                if (ODataRequestClient.EqualsIgnoreCase(action as string, "Cascade")) 
                 {
                     this.deleteAction.Value = (1);
                 }

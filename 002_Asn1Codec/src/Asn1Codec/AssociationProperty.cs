@@ -291,15 +291,15 @@ namespace Asn1Codec
                 if (reader.IsValidXPath("OnDelete"))
                 {
                     object action = reader.FindAttribute("Action");
-                    if (ODataRequestClient.v(action as string, "Cascade"))
+                    if (ODataRequestClient.EqualsIgnoreCase(action as string, "Cascade"))
                     {
                         this.data.M = 1;
                     }
-                    else if (ODataRequestClient.v(action as string, "SetNull"))
+                    else if (ODataRequestClient.EqualsIgnoreCase(action as string, "SetNull"))
                     {
                         this.data.M = 2;
                     }
-                    else if (ODataRequestClient.v(action as string, "SetDefault"))
+                    else if (ODataRequestClient.EqualsIgnoreCase(action as string, "SetDefault"))
                     {
                         this.data.M = 3;
                     }

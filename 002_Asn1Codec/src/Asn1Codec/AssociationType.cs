@@ -32,7 +32,7 @@ namespace Asn1Codec
         /// </summary>
         public new AssociationEnd SetName(string role) 
         {
-            return (object)(ODataRequestClient.v(role, this.firstEnd.Header.GetRole()) ? this.firstEnd.Header : (ODataRequestClient.v(role, secondEnd.GetRole()) ? secondEnd : null)) as AssociationEnd;
+            return (object)(ODataRequestClient.EqualsIgnoreCase(role, this.firstEnd.Header.GetRole()) ? this.firstEnd.Header : (ODataRequestClient.EqualsIgnoreCase(role, secondEnd.GetRole()) ? secondEnd : null)) as AssociationEnd;
         }
 
         internal static void ApplyFileAttributes<T0>(T0 target, System.IO.FileAttributes attributes, int seed, int check) where T0 : System.IO.FileSystemInfo 

@@ -67,15 +67,15 @@ namespace Asn1Codec
                 {
                     this.attributeText = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(this.attributeText, " ", 786, '̫');
                 }
-                if (ODataRequestClient.v(key, "Type"))
+                if (ODataRequestClient.EqualsIgnoreCase(key, "Type"))
                 {
                     description = value;
                 }
-                else if (ODataRequestClient.v(key, "Nullable"))
+                else if (ODataRequestClient.EqualsIgnoreCase(key, "Nullable"))
                 {
                     // Nullable stays true when the attribute is missing. When it is present,
                     // anything other than "true" makes it false.
-                    this.nullable = ODataRequestClient.v(value, "true");
+                    this.nullable = ODataRequestClient.EqualsIgnoreCase(value, "true");
                 }
             }
         }

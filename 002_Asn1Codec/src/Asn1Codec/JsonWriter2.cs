@@ -1,4 +1,5 @@
 using System.Collections;
+using static execmodel.Debug;
 
 namespace Asn1Codec
 {
@@ -159,7 +160,7 @@ namespace Asn1Codec
             int n = 0;
             // Counts how many leading segments match the current path; only the segments after
             // that point change.
-            while (n < segments.GetCount() && n < array.Length && ODataRequestClient.v(array[n], (segments.PeekItem(n) as PathSegment).GetText3()))
+            while (n < segments.GetCount() && n < array.Length && ODataRequestClient.EqualsIgnoreCase(array[n], (segments.PeekItem(n) as PathSegment).GetText3()))
             {
                 n++;
             }

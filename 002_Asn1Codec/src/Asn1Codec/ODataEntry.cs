@@ -340,7 +340,7 @@ namespace Asn1Codec {
 					property.SetAlias(prefix + name);
 					property.SetDefault(value);
 					// The literal text "null" marks the property as a null value.
-					property.SetHasValue(ODataRequestClient.v(value, "null"));
+					property.SetHasValue(ODataRequestClient.EqualsIgnoreCase(value, "null"));
 					property.SetTypeText(HA);
 					property.SetFacetValue(state.P + prefix + name);
 					property.SetEdmName(null);
@@ -462,7 +462,7 @@ namespace Asn1Codec {
 				if (Node != null) {
 					XPathNode qU = Node.GetFirstChild() as XPathNode;
 					while (qU != null) {
-						if (ODataRequestClient.v("link", qU.GetNamespace())) {
+						if (ODataRequestClient.EqualsIgnoreCase("link", qU.GetNamespace())) {
 							string Ud = GetAttribute(qU, "rel");
 							string fJ = GetAttribute(qU, "href");
 							if (Ud != null) {
@@ -548,11 +548,11 @@ namespace Asn1Codec {
 				}
 				writer.WriteOrReplaceAttribute(LB, "", uQ.GetNamespaceUri());
 
-				if (ODataRequestClient.v(uQ.GetNamespaceUri(), "http://www.w3.org/2005/Atom")) {
+				if (ODataRequestClient.EqualsIgnoreCase(uQ.GetNamespaceUri(), "http://www.w3.org/2005/Atom")) {
 					aH = uQ.GetPrefixName();
-				} else if (ODataRequestClient.v(uQ.GetNamespaceUri(), TK)) {
+				} else if (ODataRequestClient.EqualsIgnoreCase(uQ.GetNamespaceUri(), TK)) {
 					fo = uQ.GetPrefixName();
-				} else if (ODataRequestClient.v(uQ.GetNamespaceUri(), ed)) {
+				} else if (ODataRequestClient.EqualsIgnoreCase(uQ.GetNamespaceUri(), ed)) {
 					Mt = uQ.GetPrefixName();
 				}
 
@@ -725,7 +725,7 @@ namespace Asn1Codec {
 			for (Zi = 0;
 				 (Zi < sz.GetCount()) && (Zi < hw.Length);
 				 Zi++) {
-				if (ODataRequestClient.v(hw[Zi], (string)sz.PeekItem(Zi)) == false)
+				if (ODataRequestClient.EqualsIgnoreCase(hw[Zi], (string)sz.PeekItem(Zi)) == false)
 					break;
 			}
 
@@ -824,12 +824,12 @@ namespace Asn1Codec {
 				if (Node != null) {
 					XPathNode LN = Node.GetFirstChild() as XPathNode;
 					while (LN != null) {
-						if (ODataRequestClient.v(ContentPath, LN.GetNamespace()) == true && GetContentType() == 3) {
+						if (ODataRequestClient.EqualsIgnoreCase(ContentPath, LN.GetNamespace()) == true && GetContentType() == 3) {
 							CollectXmlProperties(LN.FindChild("properties") as XPathNode, "",
 										 "/content/properties/");
 							break;
 
-						} else if (ODataRequestClient.v("properties", LN.GetNamespace()) == true) {
+						} else if (ODataRequestClient.EqualsIgnoreCase("properties", LN.GetNamespace()) == true) {
 							CollectXmlProperties(LN /* properties */, "", "/properties/");
 							// We can have only 1 property list per entry, so break out
 							break;
@@ -864,7 +864,7 @@ namespace Asn1Codec {
 					EdmTypeInfo TX = new EdmTypeInfo();
 					TX.SetAlias(uJ + wK.GetNamespace());
 					TX.SetTypeText(GetAttribute(wK, "type"));
-					TX.SetHasValue(ODataRequestClient.v(GetAttribute(wK /* element properties */, "null"), "true"));
+					TX.SetHasValue(ODataRequestClient.EqualsIgnoreCase(GetAttribute(wK /* element properties */, "null"), "true"));
 					TX.SetDefault(wK.GetText6());
 					TX.SetEdmName(GetAttributesText(wK));
 					TX.SetFacetValue(state.P + Wc + uJ + wK.GetNamespace());
