@@ -78,7 +78,7 @@ if (StringUtil.aR(this.text)) {
 
 result = this.text;
 } else {
-result = StringUtil.at(this.text);
+result = Utilities2.XmlEscape(this.text);
 }
 return result;
 }
@@ -157,7 +157,7 @@ for (i = 0; i < this.GetAttributeNames().GetCount(); i++) {
 string attributeName = (string)state.First.ReadAt(i);
 string attributeValue = (string)attributeValues.ReadAt(i);
 if (!StringUtil.aR(attributeValue)) {
-attributeValue = StringUtil.at(attributeValue);
+attributeValue = Utilities2.XmlEscape(attributeValue);
 }
 
 
