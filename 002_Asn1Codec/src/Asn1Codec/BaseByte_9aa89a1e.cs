@@ -505,7 +505,7 @@ namespace Asn1Codec {
         }
     }
 
-    internal sealed class EncryptedDataDecryptor : NamespaceXmlWriter {
+    internal sealed partial class EncryptedDataDecryptor : NamespaceXmlWriter {
         private XmlSecurityHandler handler;
         private EntryList dataElements;
         private ByteBuffer4 symmetricKey;

@@ -32,7 +32,7 @@ public abstract class FeedListenerBase : FeedListener
 /// <summary>
 /// Base for listeners that receive events from ConnectionClient. Every handler is an empty virtual.
 /// </summary>
-public abstract class RecordListenerBase2 : ConnectionListener2
+public abstract partial class RecordListenerBase2 : ConnectionListener2
 {
         void ConnectionListener2.OnError(int code, string message) { this.OnNotice(code, message); }
         void ConnectionListener2.OnResponse(int code, string name, string value, int first, int second, int third, string text, bool flag) { this.OnRecord(code, name, value, first, second, third, text, flag); }

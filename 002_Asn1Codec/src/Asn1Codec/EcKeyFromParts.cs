@@ -3,7 +3,7 @@ using System;
 namespace Asn1Codec 
 {
 
-	internal sealed class EcKeyFromParts : EcKeyBase 
+	internal sealed partial class EcKeyFromParts : EcKeyBase 
 	{
 		/// <summary>
 		/// The curve name must be known; either part may be null, but not both.

@@ -16,7 +16,7 @@ namespace Asn1Codec
 /// Wraps another result set. It runs a callback on each row that Next reads, and reports to another
 /// callback on failure and on Close.
 /// </summary>
-internal sealed class ProxyResultSet : IResultSet  {
+internal sealed partial class ProxyResultSet : IResultSet  {
     private Action<IResultSet> rowHandler = null;
 
     private DigestChallenge.CompletionState state;

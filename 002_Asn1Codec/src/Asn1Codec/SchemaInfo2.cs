@@ -534,7 +534,7 @@ namespace Asn1Codec {
                 row[SchemaInfo2.AllowDBNullField] = column.GetIsNullable();
                 // An integer ProviderType from the column's extra info takes precedence; when it
                 // is missing or not a number, the column's own data type code is used.
-                int providerType = StringUtil.ParseIntOrDefault(column.GetExtraInfo(SchemaInfo2.ProviderTypeField), column.GetDataType());
+                int providerType = StringUtil.ToInt(column.GetExtraInfo(SchemaInfo2.ProviderTypeField), column.GetDataType());
                 row[SchemaInfo2.ProviderTypeField] = providerType;
                 row[SchemaInfo2.NumericScaleField] = column.GetScale();
                 row[SchemaInfo2.NumericPrecisionField] = column.GetPrecision();
@@ -563,7 +563,7 @@ namespace Asn1Codec {
                 precision = GetPrecisionOf(dataType, size);
             }
             else {
-                size = ParameterBinder.ParseInt(sizeText);
+                size = StringUtil.ParseInt(sizeText);
                 // For codes 10, 11 and 12 a given size counts one more than the digits, so
                 // precision is size minus one; for example size 11 gives precision 10.
                 precision = AdjustForLength(dataType, size);
@@ -573,7 +573,7 @@ namespace Asn1Codec {
                 scale = GetScaleOf(dataType);
             }
             else {
-                scale = ParameterBinder.ParseInt(scaleText);
+                scale = StringUtil.ParseInt(scaleText);
             }
             // Scale is capped at precision, so decimal with size 4 and no scale gives precision 4
             // and scale 4 rather than the default 6.

@@ -3,7 +3,7 @@ using System.Collections;
 using System.IO;
 namespace Asn1Codec
 {
-	internal sealed class SettingEntry : ProtocolBase
+	internal sealed partial class SettingEntry : ProtocolBase
 	{
 		internal string Name3;
 		internal string Category;

@@ -5,7 +5,7 @@ namespace MelmeTro.Formatters
   /// <summary>
   /// Returns the current date as specified by the parameter if provided.
   /// </summary>
-  public class now : SingleValueFormatter, MIRORELFormatter
+  public partial class now : SingleValueFormatter, MIRORELFormatter
   {
     public string Info()
     {
