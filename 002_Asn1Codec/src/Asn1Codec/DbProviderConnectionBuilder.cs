@@ -157,7 +157,7 @@ namespace Asn1Codec
               }
               else if (attribute is DefaultValueAttribute)
               {
-                dp.Category = StringUtil.GetNonNullString(((DefaultValueAttribute)attribute).Value);
+                dp.Category = StringUtil.ToText(((DefaultValueAttribute)attribute).Value);
               }
             }
           }
