@@ -11,7 +11,7 @@ namespace Asn1Codec
     internal abstract class EngineCipherAlgorithm : CipherAlgorithmBase
     {
         /// <summary>A new, uninitialised engine for one transform.</summary>
-        protected abstract IBlockCipher CreateEngine();
+        protected abstract Org.BouncyCastle.Crypto.IBlockCipher CreateEngine();
 
         public override void GenerateKey()
         {

@@ -19,7 +19,7 @@ namespace Asn1Codec
         private readonly bool encrypting;
         private readonly PaddingMode padding;
 
-        internal EngineCipherTransform(IBlockCipher engine, bool encrypting, byte[] key, byte[] iv, CipherMode mode, PaddingMode padding, int feedbackBits)
+        internal EngineCipherTransform(Org.BouncyCastle.Crypto.IBlockCipher engine, bool encrypting, byte[] key, byte[] iv, CipherMode mode, PaddingMode padding, int feedbackBits)
         {
             if (key == null)
             {

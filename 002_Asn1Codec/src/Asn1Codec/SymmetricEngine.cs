@@ -22,7 +22,7 @@ namespace Asn1Codec
             PaddingValue = PaddingMode.None;
         }
 
-        protected override IBlockCipher CreateEngine()
+        protected override Org.BouncyCastle.Crypto.IBlockCipher CreateEngine()
         {
             return new BlockEngine();
         }
@@ -31,7 +31,7 @@ namespace Asn1Codec
         /// One 16-byte block through AesCore with the schedule its ExpandKey makes for the
         /// direction the transform runs.
         /// </summary>
-        private sealed class BlockEngine : IBlockCipher
+        private sealed class BlockEngine : Org.BouncyCastle.Crypto.IBlockCipher
         {
             private readonly uint[] roundKeys = new uint[64];
             private readonly uint[] inverseKeys = new uint[64];

@@ -8,7 +8,7 @@ namespace Asn1Codec
     /// One 8-byte block through TripleDesCore. A 16-byte key gives two DES keys (the first is used
     /// again as the third); a 24-byte key gives three.
     /// </summary>
-    internal sealed class TripleDesBlock : IBlockCipher
+    internal sealed class TripleDesBlock : Org.BouncyCastle.Crypto.IBlockCipher
     {
         private readonly byte[] block = new byte[8];
         private uint[] firstKeys;

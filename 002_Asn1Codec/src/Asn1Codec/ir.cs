@@ -22,7 +22,7 @@ namespace Asn1Codec
         }
 
         /// <summary>The engine runs at the block size set when the transform is made.</summary>
-        protected override IBlockCipher CreateEngine()
+        protected override Org.BouncyCastle.Crypto.IBlockCipher CreateEngine()
         {
             return new RijndaelEngine(BlockSizeValue);
         }

@@ -20,7 +20,7 @@ namespace Asn1Codec
             PaddingValue = PaddingMode.None;
         }
 
-        protected override IBlockCipher CreateEngine()
+        protected override Org.BouncyCastle.Crypto.IBlockCipher CreateEngine()
         {
             return new IdeaEngine();
         }

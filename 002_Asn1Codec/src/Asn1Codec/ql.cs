@@ -25,7 +25,7 @@ namespace Asn1Codec
         }
 
         /// <summary>The engine runs at the block size set when the transform is made.</summary>
-        protected override IBlockCipher CreateEngine()
+        protected override Org.BouncyCastle.Crypto.IBlockCipher CreateEngine()
         {
             return new BlockEngine(BlockSizeValue / 8);
         }
@@ -106,7 +106,7 @@ namespace Asn1Codec
             }
         }
 
-        private sealed class BlockEngine : IBlockCipher
+        private sealed class BlockEngine : Org.BouncyCastle.Crypto.IBlockCipher
         {
             private readonly byte[] block;
             private readonly uint[] key = new uint[4];
