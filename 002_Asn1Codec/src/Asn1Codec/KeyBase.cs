@@ -10,7 +10,7 @@ using MelmeTro;
 
 namespace Asn1Codec
 {
-	internal class Defaults
+	public class Defaults
 	{
 		public const string Empty = "";
 
@@ -145,7 +145,7 @@ namespace Asn1Codec
 		}
 	}
 
-	internal abstract class KeyBase : Defaults, ICloneable
+	public abstract class KeyBase : Defaults, ICloneable
 	{
 		internal long ArticleNumber;
 
