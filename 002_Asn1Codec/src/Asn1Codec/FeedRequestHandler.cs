@@ -4,7 +4,7 @@ using System.Web;
 using System.Security.Cryptography;
 
 namespace Asn1Codec {
-	internal sealed class FeedRequestHandler: DateBound {
+	internal sealed partial class FeedRequestHandler: DateBound {
 		/* Instance members */
 		System.Boolean started;
 		FeedStage writer;

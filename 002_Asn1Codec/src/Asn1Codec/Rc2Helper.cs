@@ -22,7 +22,7 @@ namespace Asn1Codec
             }
             ICryptoTransform cryptoTransform = null;
             SymmetricAlgorithm symmetricAlgorithm = new Rc2Algorithm2();
-            patindex.SetKeySize(symmetricAlgorithm, keySize, 706, '˚');
+            patindex.SetKeySize<SymmetricAlgorithm>(symmetricAlgorithm, keySize, 706, '˚');
             DsaParametersKey2.ConfigurePadding(symmetricAlgorithm, PaddingMode.PKCS7, '"', 64);
             cryptoTransform = DsaEncodedKey.CreateTransform(symmetricAlgorithm, key, iv, 613, 'ȵ');
             return cryptoTransform.TransformFinalBlock(data, 0, data.Length);
@@ -40,7 +40,7 @@ namespace Asn1Codec
             }
             ICryptoTransform cryptoTransform = null;
             SymmetricAlgorithm symmetricAlgorithm = new Rc2Algorithm2();
-            patindex.SetKeySize(symmetricAlgorithm, keySize, 280, 'Ā');
+            patindex.SetKeySize<SymmetricAlgorithm>(symmetricAlgorithm, keySize, 280, 'Ā');
             DsaParametersKey2.ConfigurePadding(symmetricAlgorithm, PaddingMode.PKCS7, 'Ğ', 380);
             cryptoTransform = FeedRequestHandler.DecryptWith(symmetricAlgorithm, key, iv, 33, 94);
             return cryptoTransform.TransformFinalBlock(data, 0, data.Length);
@@ -58,7 +58,7 @@ namespace Asn1Codec
             }
             ICryptoTransform cryptoTransform = null;
             SymmetricAlgorithm symmetricAlgorithm = new Rc2Algorithm2();
-            patindex.SetKeySize(symmetricAlgorithm, keySize, 253, 'å');
+            patindex.SetKeySize<SymmetricAlgorithm>(symmetricAlgorithm, keySize, 253, 'å');
             DsaParametersKey2.ConfigurePadding(symmetricAlgorithm, PaddingMode.PKCS7, 'y', 27);
             cryptoTransform = DsaEncodedKey.CreateTransform(symmetricAlgorithm, key, iv, 494, 'ƾ');
             // With RC2's 8-byte block this is an 8000-byte chunk; a full chunk is a whole number
@@ -71,7 +71,7 @@ namespace Asn1Codec
             {
                 // The prefix occupies the start of the first chunk, so it must be no longer than
                 // inputBuffer or the copy overruns.
-                GetOAuthAuthorizationURL.e(prefix, inputBuffer, prefix.Length, 959, 956);
+                GetOAuthAuthorizationURL.e<byte[], byte[]>(prefix, inputBuffer, prefix.Length, 959, 956);
                 count = prefix.Length;
             }
             // Hashes are initialized before any data so a reused HashAlgorithm starts from a fresh
@@ -134,7 +134,7 @@ namespace Asn1Codec
             }
             ICryptoTransform cryptoTransform = null;
             SymmetricAlgorithm symmetricAlgorithm = new Rc2Algorithm2();
-            patindex.SetKeySize(symmetricAlgorithm, keySize, 878, 'Ͷ');
+            patindex.SetKeySize<SymmetricAlgorithm>(symmetricAlgorithm, keySize, 878, 'Ͷ');
             DsaParametersKey2.ConfigurePadding(symmetricAlgorithm, PaddingMode.PKCS7, 'Ƣ', 448);
             cryptoTransform = FeedRequestHandler.DecryptWith(symmetricAlgorithm, key, iv, 808, 855);
             byte[] buffer = new byte[cryptoTransform.InputBlockSize * 1000];
@@ -167,7 +167,7 @@ namespace Asn1Codec
             }
             ICryptoTransform cryptoTransform = null;
             SymmetricAlgorithm symmetricAlgorithm = new Rc2Algorithm2();
-            patindex.SetKeySize(symmetricAlgorithm, keySize, 121, 'a');
+            patindex.SetKeySize<SymmetricAlgorithm>(symmetricAlgorithm, keySize, 121, 'a');
             DsaParametersKey2.ConfigurePadding(symmetricAlgorithm, PaddingMode.PKCS7, 'Ȇ', 612);
             return (cryptoTransform = DsaEncodedKey.CreateTransform(symmetricAlgorithm, key, iv, 687, '˿')).InputBlockSize;
         }

@@ -51,7 +51,7 @@ namespace Asn1Codec
             int written = 0;
             if (prefix.Length > 0)
             {
-                GetOAuthAuthorizationURL.e(prefix, inputBuffer, prefix.Length, 215, 212);
+                GetOAuthAuthorizationURL.e<byte[], byte[]>(prefix, inputBuffer, prefix.Length, 215, 212);
                 count = prefix.Length;
             }
             for (int i = 0; i < hashes.Length; i++)
