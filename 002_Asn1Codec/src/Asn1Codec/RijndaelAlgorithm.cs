@@ -33,13 +33,13 @@ namespace Asn1Codec
 
 		public override ICryptoTransform CreateDecryptor(byte[] key, byte[] iv)
 		{
-			RijndaelDecryptor decryptor = new RijndaelDecryptor(key, iv, ModeValue, PaddingValue);
+			AesDecryptor decryptor = new AesDecryptor(key, iv, ModeValue, PaddingValue);
 			return decryptor as ICryptoTransform;
 		}
 
 		public override ICryptoTransform CreateEncryptor(byte[] key, byte[] iv)
 		{
-			RijndaelEncryptor encryptor = new RijndaelEncryptor(key, iv, ModeValue, PaddingValue);
+			AesEncryptor encryptor = new AesEncryptor(key, iv, ModeValue, PaddingValue);
 			return (ICryptoTransform)encryptor;
 		}
 
