@@ -176,10 +176,10 @@ namespace Asn1Codec
                 GetColumns(collector, ((SqlConditionInSelect) cond).GetLeft());
 
                 var value = ((SqlConditionInSelect) cond).GetRight();
-                if (value is SqlExpression)
+                if (value != null)
                 {
-                    // The right side of an IN-select is treated as a subquery expression.
-                    GetColumns(collector, ((SqlSubQueryExpression) ((SqlExpression) value)).GetQuery());
+                    // The right side of an IN-select is its subquery.
+                    GetColumns(collector, value);
                 }
             }
             else if (node is SqlCriteria)
