@@ -530,7 +530,7 @@ namespace Asn1Codec
                 object name = MelmeTro.includes.infoModal_rst.GetPathPart<string>((string)list.PeekItem(i), 857, 878);
                 if (MelmeTro.help.odata.CalviLia_p_CacheConnection_rst.HasPrefix<string, string>((string)name, "cn=", 975, 999))
                 {
-                    return WildcardMatcher2.MatchesPattern(cnName, BufferHelper.Substring2((string)name, 3), true);
+                    return WildcardMatcher3.MatchPatternFlag(cnName, BufferHelper.Substring2((string)name, 3), true);
                 }
             }
             return false;
@@ -544,11 +544,11 @@ namespace Asn1Codec
                 for (int i = 0; i < list.GetCount(); i++)
                 {
                     object name2 = MelmeTro.includes.infoModal_rst.GetPathPart<string>((string)list.PeekItem(i), 602, 621);
-                    if (MelmeTro.help.odata.CalviLia_p_CacheConnection_rst.HasPrefix<string, string>((string)name2, "dns:", 733, 757) && WildcardMatcher2.MatchesPattern(name, BufferHelper.Substring2((string)name2, 4), true))
+                    if (MelmeTro.help.odata.CalviLia_p_CacheConnection_rst.HasPrefix<string, string>((string)name2, "dns:", 733, 757) && WildcardMatcher3.MatchPatternFlag(name, BufferHelper.Substring2((string)name2, 4), true))
                     {
                         return true;
                     }
-                    else if (MelmeTro.help.odata.CalviLia_p_CacheConnection_rst.HasPrefix<string, string>((string)name2, "ip:", 549, 525) && WildcardMatcher2.MatchesPattern(name, BufferHelper.Substring2((string)name2, 3), true))
+                    else if (MelmeTro.help.odata.CalviLia_p_CacheConnection_rst.HasPrefix<string, string>((string)name2, "ip:", 549, 525) && WildcardMatcher3.MatchPatternFlag(name, BufferHelper.Substring2((string)name2, 3), true))
                     {
                         return true;
                     }
