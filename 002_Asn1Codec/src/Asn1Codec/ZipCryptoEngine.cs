@@ -45,13 +45,13 @@ namespace Asn1Codec
 
         public void UpdateKeys(byte value)
         {
-            this.keys.Low = Crc32.Update(this.keys.Low, value);
+            this.keys.Low = Crc32Algorithm.ComputeStep(this.keys.Low, value);
             this.key1 += (this.keys.Low & 255u);
             // The multiply wraps modulo 2^32 in unchecked uint arithmetic, and this is part of the
             // scheme.
             this.key1 = this.key1 * 134775813u + 1u;
             // Only the top byte of the updated middle key feeds the third key's CRC.
-            this.keys.High = Crc32.Update(this.keys.High, (byte)(this.key1 >> 24));
+            this.keys.High = Crc32Algorithm.ComputeStep(this.keys.High, (byte)(this.key1 >> 24));
         }
 
         public void UpdateKeysBytes(byte[] data)
