@@ -381,7 +381,7 @@ namespace kwo170n
 			}
 			else
 			{
-				bool valid  =  parameters.t != null && new RRM(1, parameters.t).yP() != 0 && (parameters.M != null && new RRM(1, parameters.M).yP() != 0);
+				bool valid  =  parameters.t != null && new Asn1Codec.BigNumber(1, parameters.t).yP() != 0 && (parameters.M != null && new Asn1Codec.BigNumber(1, parameters.M).yP() != 0);
 				if (!valid)
 				{
 					throw new CryptographicException("Specified ECC parameters are invalid.");

@@ -10,8 +10,8 @@ namespace kwo170n
         public const int FormatDer = 1;
         private const int SeedBits = 160;
 
-        private RRM generator;
-        private RRM seed;
+        private Asn1Codec.BigNumber generator;
+        private Asn1Codec.BigNumber seed;
         private int signatureFormat;
         private Qn.abf state;
 
@@ -83,20 +83,20 @@ namespace kwo170n
             int numSize = base.h.yk() / 8;
             while (true)
             {
-                RRM k;
-                // The nonce is redrawn until it passes both bounds checks against RRM.gdh and
+                Asn1Codec.BigNumber k;
+                // The nonce is redrawn until it passes both bounds checks against Asn1Codec.BigNumber.gdh and
                 // base.h. It is freshly drawn for every signature.
                 do
                 {
-                    k = new RRM(1, (byte[])EZd.yR(numSize));
+                    k = new Asn1Codec.BigNumber(1, (byte[])EZd.yR(numSize));
                 }
-                while (k.vh(RRM.gdh) <= 0 || k.vh(base.h) >= 0);
+                while (k.vh(Asn1Codec.BigNumber.gdh) <= 0 || k.vh(base.h) >= 0);
 
-                RRM hashValue = new RRM(1, rgbHash);
-                RRM r = this.generator.C(k, this.state.t).u(base.h);
-                RRM kInverse = k.Q(base.h);
-                RRM sum = hashValue.T(I.P(r));
-                RRM s = kInverse.P(sum).u(base.h);
+                Asn1Codec.BigNumber hashValue = new Asn1Codec.BigNumber(1, rgbHash);
+                Asn1Codec.BigNumber r = this.generator.C(k, this.state.t).u(base.h);
+                Asn1Codec.BigNumber kInverse = k.Q(base.h);
+                Asn1Codec.BigNumber sum = hashValue.T(I.P(r));
+                Asn1Codec.BigNumber s = kInverse.P(sum).u(base.h);
                 byte[] numR = EZd.yI(r);
                 byte[] numS = EZd.yI(s);
                 // The components are not padded, so a short r or s makes the whole attempt start
@@ -161,37 +161,37 @@ namespace kwo170n
                     qBits = 256;
                 }
             }
-            RRM minQ = Two.i(qBits - 1);
-            RRM maxQ = Two.i(qBits).L(RRM.gdi);
-            RRM minP = Two.i(KeySizeValue - 1);
-            RRM maxP = Two.i(KeySizeValue).L(RRM.gdi);
+            Asn1Codec.BigNumber minQ = Two.i(qBits - 1);
+            Asn1Codec.BigNumber maxQ = Two.i(qBits).L(Asn1Codec.BigNumber.gdi);
+            Asn1Codec.BigNumber minP = Two.i(KeySizeValue - 1);
+            Asn1Codec.BigNumber maxP = Two.i(KeySizeValue).L(Asn1Codec.BigNumber.gdi);
             // The pair is regenerated until the second call yields a non-null value.
             do
             {
-                base.h = EZd.y(minQ, maxQ, RRM.gdh, RRM.gdi, random);
-                this.state.t = EZd.y(minP, maxP, RRM.gdi, base.h, random);
+                base.h = EZd.y(minQ, maxQ, Asn1Codec.BigNumber.gdh, Asn1Codec.BigNumber.gdi, random);
+                this.state.t = EZd.y(minP, maxP, Asn1Codec.BigNumber.gdi, base.h, random);
             }
             while (this.state.t == null);
 
             // Candidates count up from 2 and stop at the first result that passes the check
-            // against RRM.gdi. If none does before the bound, the last computed value is kept.
-            RRM candidate = Two;
-            RRM exponent = this.state.t.L(RRM.gdi).D(base.h);
-            while (candidate.vh(this.state.t.L(RRM.gdi)) < 0)
+            // against Asn1Codec.BigNumber.gdi. If none does before the bound, the last computed value is kept.
+            Asn1Codec.BigNumber candidate = Two;
+            Asn1Codec.BigNumber exponent = this.state.t.L(Asn1Codec.BigNumber.gdi).D(base.h);
+            while (candidate.vh(this.state.t.L(Asn1Codec.BigNumber.gdi)) < 0)
             {
                 this.generator = candidate.C(exponent, this.state.t);
-                if (this.generator.vh(RRM.gdi) > 0)
+                if (this.generator.vh(Asn1Codec.BigNumber.gdi) > 0)
                 {
                     break;
                 }
-                candidate = candidate.T(RRM.gdi);
+                candidate = candidate.T(Asn1Codec.BigNumber.gdi);
             }
 
             do
             {
-                I = new RRM(qBits, random);
+                I = new Asn1Codec.BigNumber(qBits, random);
             }
-            while (I.vh(RRM.gdh) <= 0 || I.vh(base.h) >= 0);
+            while (I.vh(Asn1Codec.BigNumber.gdh) <= 0 || I.vh(base.h) >= 0);
             e = this.generator.C(I, this.state.t);
         }
 
@@ -211,8 +211,8 @@ namespace kwo170n
                 do
                 {
                     random.NextBytes(seedBytes);
-                    this.seed = new RRM(1, seedBytes);
-                    byte[] nextSeed = EZd.yI(this.seed.T(RRM.gdi).u(SeedModulus));
+                    this.seed = new Asn1Codec.BigNumber(1, seedBytes);
+                    byte[] nextSeed = EZd.yI(this.seed.T(Asn1Codec.BigNumber.gdi).u(SeedModulus));
                     byte[] firstHash = this.state.u.ComputeHash(seedBytes);
                     byte[] secondHash = this.state.u.ComputeHash(nextSeed);
                     byte[] qBytes = new byte[20];
@@ -224,7 +224,7 @@ namespace kwo170n
                     // and makes the value odd before the vP(20) test.
                     qBytes[0] |= 128;
                     qBytes[19] |= 1;
-                    base.h = new RRM(1, qBytes);
+                    base.h = new Asn1Codec.BigNumber(1, qBytes);
                 }
                 while (!base.h.vP(20));
 
@@ -235,15 +235,15 @@ namespace kwo170n
                 // and remainder = 63, so the last block keeps only its low 63 bits.
                 int blocks = (KeySizeValue - 1) / 160;
                 int remainder = (KeySizeValue - 1) % 160;
-                RRM w = null;
+                Asn1Codec.BigNumber w = null;
                 // base.D counts the attempts for the current seed. After 4096 failures the outer
                 // loop draws a fresh seed.
                 for (base.D = 0; base.D < 4096; base.D++)
                 {
                     for (int k = 0; k <= blocks; k++)
                     {
-                        byte[] block = EZd.yI(this.seed.T(RRM.v((long)offset)).T(RRM.v((long)k)).u(SeedModulus));
-                        RRM v = new RRM(1, this.state.u.ComputeHash(block));
+                        byte[] block = EZd.yI(this.seed.T(Asn1Codec.BigNumber.v((long)offset)).T(Asn1Codec.BigNumber.v((long)k)).u(SeedModulus));
+                        Asn1Codec.BigNumber v = new Asn1Codec.BigNumber(1, this.state.u.ComputeHash(block));
                         if (k == 0)
                         {
                             w = v;
@@ -257,9 +257,9 @@ namespace kwo170n
                             w = w.T(v.P(Two.i(k * 160)));
                         }
                     }
-                    RRM x = w.T(Two.i(KeySizeValue - 1));
-                    RRM c = x.u(Two.P(base.h));
-                    this.state.t = x.L(c.L(RRM.gdi));
+                    Asn1Codec.BigNumber x = w.T(Two.i(KeySizeValue - 1));
+                    Asn1Codec.BigNumber c = x.u(Two.P(base.h));
+                    this.state.t = x.L(c.L(Asn1Codec.BigNumber.gdi));
                     // The candidate is accepted only if it reaches 2^(KeySizeValue-1) and passes
                     // vP(10).
                     if (this.state.t.vh(Two.i(KeySizeValue - 1)) >= 0 && this.state.t.vP(10))
@@ -271,24 +271,24 @@ namespace kwo170n
                 }
             }
 
-            RRM candidate = Two;
-            RRM exponent = this.state.t.L(RRM.gdi).D(base.h);
-            while (candidate.vh(this.state.t.L(RRM.gdi)) < 0)
+            Asn1Codec.BigNumber candidate = Two;
+            Asn1Codec.BigNumber exponent = this.state.t.L(Asn1Codec.BigNumber.gdi).D(base.h);
+            while (candidate.vh(this.state.t.L(Asn1Codec.BigNumber.gdi)) < 0)
             {
                 this.generator = candidate.C(exponent, this.state.t);
-                if (this.generator.vh(RRM.gdi) > 0)
+                if (this.generator.vh(Asn1Codec.BigNumber.gdi) > 0)
                 {
                     break;
                 }
-                candidate = candidate.T(RRM.gdi);
+                candidate = candidate.T(Asn1Codec.BigNumber.gdi);
             }
 
             do
             {
                 // The value drawn here is always SeedBits wide, independent of the key size.
-                I = new RRM(SeedBits, random);
+                I = new Asn1Codec.BigNumber(SeedBits, random);
             }
-            while (I.vh(RRM.gdh) <= 0 || I.vh(base.h) >= 0);
+            while (I.vh(Asn1Codec.BigNumber.gdh) <= 0 || I.vh(base.h) >= 0);
             e = this.generator.C(I, this.state.t);
         }
 
@@ -333,15 +333,15 @@ namespace kwo170n
         /// </summary>
         public override void Gn(DSAParameters parameters)
         {
-            RRM num = null;
-            RRM num2 = null;
+            Asn1Codec.BigNumber num = null;
+            Asn1Codec.BigNumber num2 = null;
             bool valid = false;
             if (parameters.P != null)
             {
-                num = new RRM(1, parameters.P);
+                num = new Asn1Codec.BigNumber(1, parameters.P);
                 if (num.yP() != 0 && parameters.Q != null)
                 {
-                    num2 = new RRM(1, parameters.Q);
+                    num2 = new Asn1Codec.BigNumber(1, parameters.Q);
                     if (num2.yP() != 0 && parameters.G != null)
                     {
                         valid = parameters.Y != null || parameters.X != null;
@@ -361,16 +361,16 @@ namespace kwo170n
             KeySizeValue = num.yk();
             this.state.t = num;
             base.h = num2;
-            this.generator = new RRM(1, parameters.G);
+            this.generator = new Asn1Codec.BigNumber(1, parameters.G);
             // Y and X are each replaced only when supplied, so a value missing from parameters
             // keeps whatever was loaded before.
             if (parameters.Y != null)
             {
-                e = new RRM(1, parameters.Y);
+                e = new Asn1Codec.BigNumber(1, parameters.Y);
             }
             if (parameters.X != null)
             {
-                I = new RRM(1, parameters.X);
+                I = new Asn1Codec.BigNumber(1, parameters.X);
             }
         }
 
@@ -484,25 +484,25 @@ namespace kwo170n
                 numS = new byte[sLength];
                 Buffer.BlockCopy(rgbSignature, rgbHash.Length, numS, 0, rgbSignature.Length - rgbHash.Length);
             }
-            RRM r = new RRM(1, numR);
-            RRM s = new RRM(1, numS);
-            // r and s must each lie strictly inside the bounds set by RRM.gdh and base.h before
+            Asn1Codec.BigNumber r = new Asn1Codec.BigNumber(1, numR);
+            Asn1Codec.BigNumber s = new Asn1Codec.BigNumber(1, numS);
+            // r and s must each lie strictly inside the bounds set by Asn1Codec.BigNumber.gdh and base.h before
             // any further work is done.
-            if (!(RRM.gdh.vh(r) < 0 && base.h.vh(r) > 0))
+            if (!(Asn1Codec.BigNumber.gdh.vh(r) < 0 && base.h.vh(r) > 0))
             {
                 return false;
             }
-            if (!(RRM.gdh.vh(s) < 0 && base.h.vh(s) > 0))
+            if (!(Asn1Codec.BigNumber.gdh.vh(s) < 0 && base.h.vh(s) > 0))
             {
                 return false;
             }
-            RRM hashValue = new RRM(1, rgbHash);
-            RRM w = s.Q(base.h);
-            RRM u1 = hashValue.P(w).u(base.h);
-            RRM u2 = r.P(w).u(base.h);
-            RRM first = this.generator.C(u1, this.state.t);
-            RRM second = e.C(u2, this.state.t);
-            RRM v = first.P(second).u(this.state.t).u(base.h);
+            Asn1Codec.BigNumber hashValue = new Asn1Codec.BigNumber(1, rgbHash);
+            Asn1Codec.BigNumber w = s.Q(base.h);
+            Asn1Codec.BigNumber u1 = hashValue.P(w).u(base.h);
+            Asn1Codec.BigNumber u2 = r.P(w).u(base.h);
+            Asn1Codec.BigNumber first = this.generator.C(u1, this.state.t);
+            Asn1Codec.BigNumber second = e.C(u2, this.state.t);
+            Asn1Codec.BigNumber v = first.P(second).u(this.state.t).u(base.h);
             return v.Equals(r);
         }
 
@@ -618,11 +618,11 @@ namespace kwo170n
             }
         }
 
-        private static RRM Two = RRM.v(2L);
+        private static Asn1Codec.BigNumber Two = Asn1Codec.BigNumber.v(2L);
         /// <summary>
         /// 2^160 bounds the seed arithmetic, so seed + n wraps within 20 bytes.
         /// </summary>
-        private static RRM SeedModulus = Two.i(160);
+        private static Asn1Codec.BigNumber SeedModulus = Two.i(160);
 
     }
 }

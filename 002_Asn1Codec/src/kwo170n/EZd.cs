@@ -603,7 +603,7 @@ namespace kwo170n
         #endregion
         #region CORE - Convert RELBigInt to byte array
 
-        public static byte[] yI(RRM number)
+        public static byte[] yI(Asn1Codec.BigNumber number)
         {
             return EZd.yG(number.ys());
         }
@@ -621,7 +621,7 @@ namespace kwo170n
             return value;
         }
 
-        public static byte[] yh(RRM number)
+        public static byte[] yh(Asn1Codec.BigNumber number)
         {
             return EZd.yC(number.ys());
         }
@@ -805,23 +805,23 @@ namespace kwo170n
         /// direct result of g is not gdi it is range-checked and returned as is. Otherwise the
         /// method steps through candidates from REu and returns the first one that passes vP(20).
         /// </summary>
-        private static RRM SearchCandidate(RRM lower, RRM upper, RRM baseValue, RRM exponent)
+        private static Asn1Codec.BigNumber SearchCandidate(Asn1Codec.BigNumber lower, Asn1Codec.BigNumber upper, Asn1Codec.BigNumber baseValue, Asn1Codec.BigNumber exponent)
         {
             var x = baseValue.g(exponent);
 
-            if (!x.Equals(RRM.gdi))
+            if (!x.Equals(Asn1Codec.BigNumber.gdi))
             {
                 if (lower.vh(x) > 0 || x.vh(upper) > 0)
                     return null;
                 return x;
             }
 
-            var t2 = RRM.v(2L);
+            var t2 = Asn1Codec.BigNumber.v(2L);
 
             // When vn(0) holds for the exponent, both values are rewritten and the search recurses
             // with the exponent multiplied by 2.
             if (exponent.vn(0))
-                return SearchCandidate(lower, upper, RRM.gdi.L(baseValue).P(exponent).u(t2).T(baseValue), exponent.P(t2));
+                return SearchCandidate(lower, upper, Asn1Codec.BigNumber.gdi.L(baseValue).P(exponent).u(t2).T(baseValue), exponent.P(t2));
 
             lower = baseValue.L(lower).u(exponent).T(lower);
 
@@ -847,7 +847,7 @@ namespace kwo170n
         /// It returns that result only if nothing else is found between it and upper; otherwise it
         /// keeps drawing random starts.
         /// </summary>
-        public static RRM y(RRM lower, RRM upper, RRM baseValue, RRM exponent, System.Random random)
+        public static Asn1Codec.BigNumber y(Asn1Codec.BigNumber lower, Asn1Codec.BigNumber upper, Asn1Codec.BigNumber baseValue, Asn1Codec.BigNumber exponent, System.Random random)
         {
             int attempt = 0;
 
@@ -865,18 +865,18 @@ namespace kwo170n
                 }
 
                 var u = upper.L(lower);
-                RRM value;
+                Asn1Codec.BigNumber value;
                 // Rejection sampling: random values wider than the span (upper minus lower) are
                 // redrawn, so the start stays inside the range.
                 do
                 {
-                    value = new RRM(u.yk(), random);
+                    value = new Asn1Codec.BigNumber(u.yk(), random);
                 } while (value.vh(u) > 0);
 
                 value = value.T(lower);
                 // The window for this attempt runs from the random start. Its size is the exponent
                 // multiplied by the bit length of upper, and it is capped at upper below.
-                var r = value.T(exponent.P(RRM.v((long)upper.yk())));
+                var r = value.T(exponent.P(Asn1Codec.BigNumber.v((long)upper.yk())));
 
                 if (r.vh(upper) > 0)
                     r = upper;

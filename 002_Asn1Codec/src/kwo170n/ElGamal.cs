@@ -10,7 +10,7 @@ namespace kwo170n {
 	/// Ciphertext is always a pair of byte arrays, and subclasses must keep that shape.
 	/// </summary>
 	internal abstract class ElGamal : System.Security.Cryptography.AsymmetricAlgorithm {
-		internal RRM publicValue;
+		internal Asn1Codec.BigNumber publicValue;
 		public abstract byte[] Decrypt(byte[][] data);
 		public abstract byte[][] Encrypt(byte[] data);
 		public abstract ElGamalParameters ExportParameters(bool includePrivateParameters);

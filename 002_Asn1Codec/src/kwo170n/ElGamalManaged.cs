@@ -7,15 +7,15 @@ namespace kwo170n {
 	/// decrypt.
 	/// </summary>
 	internal sealed class ElGamalManaged : ElGamal {
-		RRM prime;
+		Asn1Codec.BigNumber prime;
 		private EQT.a keys;
 		public ElGamalManaged() : this(false) {}
 		public ElGamalManaged(bool enforceKeySize) {
 			this.keys = new EQT.a();
 			prime = null;
-			this.keys.r = default(RRM);
+			this.keys.r = default(Asn1Codec.BigNumber);
 			publicValue = null;
-			this.keys.C = default(RRM);
+			this.keys.C = default(Asn1Codec.BigNumber);
 			this.keys.I = default(bool);
 			// Kept in keys.I and checked only when parameters are imported.
 			bool c = enforceKeySize;
@@ -60,20 +60,20 @@ namespace kwo170n {
 		}
 		
 		public override void ImportParameters(ElGamalParameters parameters) {
-			RRM modulus = null;
+			Asn1Codec.BigNumber modulus = null;
 			// P, G and Y are required. X is optional.
-			if(((parameters.P != null) && new RRM(1, parameters.P).yP() != 0) && parameters.G != null && parameters.Y != null) {
-				modulus = new RRM(1, parameters.P);
+			if(((parameters.P != null) && new Asn1Codec.BigNumber(1, parameters.P).yP() != 0) && parameters.G != null && parameters.Y != null) {
+				modulus = new Asn1Codec.BigNumber(1, parameters.P);
 				if(this.keys.I && !EZd.yW(LegalKeySizesValue, modulus.yk()))
 					EZd.ym(LegalKeySizesValue);
 				// Assigning the field rather than KeySize skips the base class legal-size check.
 				KeySizeValue = modulus.yk();
 				prime = modulus;
-				this.keys.r = new RRM(1, parameters.G);
+				this.keys.r = new Asn1Codec.BigNumber(1, parameters.G);
 				if(parameters.Y != null)
-					publicValue = new RRM(1, parameters.Y);
+					publicValue = new Asn1Codec.BigNumber(1, parameters.Y);
 				if(parameters.X != null)
-					this.keys.C = new RRM(1, parameters.X);
+					this.keys.C = new Asn1Codec.BigNumber(1, parameters.X);
 				return;
 			}
 			throw new CryptographicException("Specified ElGamal parameters are invalid.");
@@ -102,9 +102,9 @@ namespace kwo170n {
 		
 		private byte[] DecryptCore(byte[][] rgb) {
 			int modulusLength;
-			RRM first;
-			RRM second;
-			RRM value;
+			Asn1Codec.BigNumber first;
+			Asn1Codec.BigNumber second;
+			Asn1Codec.BigNumber value;
 			byte[] padded;
 			string message;
 			int index;
@@ -121,9 +121,9 @@ namespace kwo170n {
 			// Bytes needed to hold the modulus, rounded up. 1024 bits gives 128 and 1025 gives
 			// 129.
 			modulusLength = (prime.yk() + 7) / 8;
-			first = new RRM(1, rgb[0]);
-			second = new RRM(1, rgb[1]);
-			value = first.C(prime.L(RRM.gdi).L(this.keys.C), prime);
+			first = new Asn1Codec.BigNumber(1, rgb[0]);
+			second = new Asn1Codec.BigNumber(1, rgb[1]);
+			value = first.C(prime.L(Asn1Codec.BigNumber.gdi).L(this.keys.C), prime);
 			value = value.P(second).u(prime);
 			padded = value.ys();
 			if(padded.Length > modulusLength) {
@@ -157,10 +157,10 @@ namespace kwo170n {
 			int modulusLength;
 			byte[] padded;
 			int index;
-			RRM message;
-			RRM ephemeral;
+			Asn1Codec.BigNumber message;
+			Asn1Codec.BigNumber ephemeral;
 			byte[][] pair;
-			RRM shared;
+			Asn1Codec.BigNumber shared;
 			byte[][] output;
 			if(rgb == null)
 				throw new ArgumentNullException("rgb");
@@ -182,10 +182,10 @@ namespace kwo170n {
 			}
 			// The message fills the tail. The byte just before it stays zero as the delimiter.
 			nFj.x<System.Array, System.Array>(rgb, 0, padded, modulusLength - rgb.Length, rgb.Length, 703, 751);
-			message = new RRM(1, padded);
-			ephemeral = new RRM(1, EZd.yR(KeySizeValue - 1));
-			if(ephemeral.vh(prime.L(RRM.gdi)) > 0)
-				ephemeral = new RRM(1, EZd.yR(KeySizeValue - 1));
+			message = new Asn1Codec.BigNumber(1, padded);
+			ephemeral = new Asn1Codec.BigNumber(1, EZd.yR(KeySizeValue - 1));
+			if(ephemeral.vh(prime.L(Asn1Codec.BigNumber.gdi)) > 0)
+				ephemeral = new Asn1Codec.BigNumber(1, EZd.yR(KeySizeValue - 1));
 			pair = new byte[2][];
 			// pair[0] comes from the generator and pair[1] from the message and public value.
 			// DecryptCore reads them in this order.
@@ -202,9 +202,9 @@ namespace kwo170n {
 		/// </summary>
 		public void ClearKeys() {
 			prime = null;
-			this.keys.r = default(RRM);
+			this.keys.r = default(Asn1Codec.BigNumber);
 			publicValue = null;
-			this.keys.C = default(RRM);
+			this.keys.C = default(Asn1Codec.BigNumber);
 		}
 		
 		private void GenerateKey(bool fullSizeSubgroup) {
@@ -212,19 +212,19 @@ namespace kwo170n {
 			int subgroupBits = KeySizeValue - 1;
 			if(!fullSizeSubgroup)
 				subgroupBits = this.SubgroupBits(KeySizeValue);
-			RRM subgroupOrder = new RRM(subgroupBits, 100, random);
-			prime = new RRM(KeySizeValue, 100, random);
-			RRM h;
-			RRM j;
+			Asn1Codec.BigNumber subgroupOrder = new Asn1Codec.BigNumber(subgroupBits, 100, random);
+			prime = new Asn1Codec.BigNumber(KeySizeValue, 100, random);
+			Asn1Codec.BigNumber h;
+			Asn1Codec.BigNumber j;
 			do {
-				this.keys.r = new RRM(KeySizeValue / 2, random);
-				h = this.keys.r.C(new RRM(2, random), prime);
+				this.keys.r = new Asn1Codec.BigNumber(KeySizeValue / 2, random);
+				h = this.keys.r.C(new Asn1Codec.BigNumber(2, random), prime);
 				j = this.keys.r.C(subgroupOrder, prime);
 			} while(h.yP() == 1 || j.yP() == 1);
 			bool tooLarge;
 			do {
-				this.keys.C = new RRM(KeySizeValue, random);
-				tooLarge = this.keys.C.vh(prime.L(RRM.gdi)) >= 0;
+				this.keys.C = new Asn1Codec.BigNumber(KeySizeValue, random);
+				tooLarge = this.keys.C.vh(prime.L(Asn1Codec.BigNumber.gdi)) >= 0;
 			} while(tooLarge);
 			// Derived from the generator, private exponent and prime, so it must be recomputed
 			// whenever any of them changes.

@@ -257,7 +257,7 @@ namespace kwo170n
 					// RSAParameters, so the packet keeps its own value regardless of the caller's
 					// InverseQ.
 					object coefficient = new Fpd();
-					((Fpd)coefficient).SR(FgL.H(new RRM(1, this.K()).Q(new RRM(1, base.H()))));
+					((Fpd)coefficient).SR(FgL.H(new Asn1Codec.BigNumber(1, this.K()).Q(new Asn1Codec.BigNumber(1, base.H()))));
 					this.f(((Fpd)coefficient).w(), ((Fpd)coefficient).O());
 					this.i(1);
 				}

@@ -428,7 +428,7 @@ internal sealed class FdS : RaM
 				throw new Fda(220, "Message digest was encrypted with unknown algorithm.");
 			}
 			byte[] serial = signerInfo.t.A.t;
-			string serialHex = EdE.F<string>(new RRM(1, serial).vi(16), 584, 'ɵ');
+			string serialHex = EdE.F<string>(new Asn1Codec.BigNumber(1, serial).vi(16), 584, 'ɵ');
 			for (int i = aR.h<string>(serialHex, ']', '8'); i < serial.Length * 2; i++)
 			{
 				serialHex = FLZ.B<string, string>("0", serialHex, 'Ƚ', 557);

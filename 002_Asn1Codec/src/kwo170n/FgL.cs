@@ -524,7 +524,7 @@ namespace kwo170n
             return key;
         }
 
-        public static byte[] H(RRM key)
+        public static byte[] H(Asn1Codec.BigNumber key)
         {
             return EZd.yI(key) as byte[];
         }

@@ -31,12 +31,12 @@ namespace kwo170n
         [StructLayout(LayoutKind.Auto)]
         internal struct Handles
         {
-            internal RRM First;
-            internal RRM Second;
-            internal RRM Third;
-            internal RRM Fourth;
-            internal RRM Fifth;
-            internal RRM Sixth;
+            internal Asn1Codec.BigNumber First;
+            internal Asn1Codec.BigNumber Second;
+            internal Asn1Codec.BigNumber Third;
+            internal Asn1Codec.BigNumber Fourth;
+            internal Asn1Codec.BigNumber Fifth;
+            internal Asn1Codec.BigNumber Sixth;
         }
     }
 }

@@ -91,7 +91,7 @@ namespace kwo170n
             internal aje() { }
             //
             internal RFZ m;
-            internal RRM W;
+            internal Asn1Codec.BigNumber W;
         }
         //
         internal sealed class ajf

@@ -703,8 +703,8 @@ namespace kwo170n {
         RSAParameters keyParameters = Rnj.e<RSA>(rsa, false, 515, 'ȱ');
 
         ROu publicKey = new ROu();
-        publicKey.w.t = new RRM(1, keyParameters.Modulus).ys();
-        publicKey.F.t = new RRM(1, keyParameters.Exponent).ys();
+        publicKey.w.t = new Asn1Codec.BigNumber(1, keyParameters.Modulus).ys();
+        publicKey.F.t = new Asn1Codec.BigNumber(1, keyParameters.Exponent).ys();
         byte[] keyData = publicKey.u();
         byte[] keyBits = new byte[keyData.Length + 1];
         nFj.x<Array, Array>(keyData, 0, keyBits, 1, keyData.Length, 997, 949);

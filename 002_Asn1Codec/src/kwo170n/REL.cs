@@ -37,11 +37,11 @@ namespace kwo170n
 
 		private static string invalidCipherTextMessage;
 
-		private RRM exponent;
+		private Asn1Codec.BigNumber exponent;
 
-		private RRM primeP;
+		private Asn1Codec.BigNumber primeP;
 
-		private RRM inverseQ;
+		private Asn1Codec.BigNumber inverseQ;
 
 		private bool checkKeySize;
 
@@ -238,7 +238,7 @@ namespace kwo170n
 			{
 				throw new System.Security.Cryptography.CryptographicException("RSA parameters not set (public key data missing).");
 			}
-			RRM value = new RRM(1, data);
+			Asn1Codec.BigNumber value = new Asn1Codec.BigNumber(1, data);
 			byte[] result = EZd.yI(value.C(exponent, keyData.T));
 			if (result.Length < KeySizeValue / 8)
 			{
@@ -254,16 +254,16 @@ namespace kwo170n
 			{
 				throw new System.Security.Cryptography.CryptographicException("RSA parameters not set (private key data missing).");
 			}
-			RRM value = new RRM(1, data);
+			Asn1Codec.BigNumber value = new Asn1Codec.BigNumber(1, data);
 			byte[] result = null;
 			if (keyData.L != null && keyData.d != null && primeP != null && keyData.x != null && inverseQ != null)
 			{
-				RRM m1 = value.C(keyData.L, primeP);
-				RRM m2 = value.C(keyData.d, keyData.x);
-				RRM difference = m1.L(m2);
-				RRM h = difference.P(inverseQ).u(primeP);
-				RRM product = keyData.x.P(h);
-				RRM sum = m2.T(product);
+				Asn1Codec.BigNumber m1 = value.C(keyData.L, primeP);
+				Asn1Codec.BigNumber m2 = value.C(keyData.d, keyData.x);
+				Asn1Codec.BigNumber difference = m1.L(m2);
+				Asn1Codec.BigNumber h = difference.P(inverseQ).u(primeP);
+				Asn1Codec.BigNumber product = keyData.x.P(h);
+				Asn1Codec.BigNumber sum = m2.T(product);
 				result = sum.ys();
 			}
 			else
@@ -705,15 +705,15 @@ namespace kwo170n
 		}
 		public override void ImportParameters(System.Security.Cryptography.RSAParameters parameters)
 		{
-			RRM modulus = null;
-			RRM publicExponent = null;
-			RRM privateExponent = null;
+			Asn1Codec.BigNumber modulus = null;
+			Asn1Codec.BigNumber publicExponent = null;
+			Asn1Codec.BigNumber privateExponent = null;
 			if (parameters.Modulus == null)
 			{
 				throw new System.Security.Cryptography.CryptographicException("Missing RSA parameter: Modulus.");
 			}
-			modulus = new RRM(1, parameters.Modulus);
-			if (EwT.t<object, object>(modulus, RRM.gdh, 233, 212))
+			modulus = new Asn1Codec.BigNumber(1, parameters.Modulus);
+			if (EwT.t<object, object>(modulus, Asn1Codec.BigNumber.gdh, 233, 212))
 			{
 				throw new System.Security.Cryptography.CryptographicException("Invalid RSA parameter: Modulus cannot be zero.");
 			}
@@ -723,16 +723,16 @@ namespace kwo170n
 			}
 			if (parameters.Exponent != null)
 			{
-				publicExponent = new RRM(1, parameters.Exponent);
-				if (EwT.t<object, object>(publicExponent, RRM.gdh, 281, 292))
+				publicExponent = new Asn1Codec.BigNumber(1, parameters.Exponent);
+				if (EwT.t<object, object>(publicExponent, Asn1Codec.BigNumber.gdh, 281, 292))
 				{
 					throw new System.Security.Cryptography.CryptographicException("Invalid RSA parameter: Exponent cannot be zero.");
 				}
 			}
 			if (parameters.D != null)
 			{
-				privateExponent = new RRM(1, parameters.D);
-				if (EwT.t<object, object>(privateExponent, RRM.gdh, 315, 262))
+				privateExponent = new Asn1Codec.BigNumber(1, parameters.D);
+				if (EwT.t<object, object>(privateExponent, Asn1Codec.BigNumber.gdh, 315, 262))
 				{
 					throw new System.Security.Cryptography.CryptographicException("Invalid RSA paramete: D cannot be zero.");
 				}
@@ -747,37 +747,37 @@ namespace kwo170n
 			this.keyData.B = privateExponent;
 			if (parameters.P != null && parameters.P.Length > 0)
 			{
-				primeP = new RRM(1, parameters.P);
+				primeP = new Asn1Codec.BigNumber(1, parameters.P);
 			}
 			if (parameters.Q != null && parameters.Q.Length > 0)
 			{
-				this.keyData.x = new RRM(1, parameters.Q);
+				this.keyData.x = new Asn1Codec.BigNumber(1, parameters.Q);
 			}
 			if (parameters.DP != null && parameters.DP.Length > 0)
 			{
-				this.keyData.L = new RRM(1, parameters.DP);
+				this.keyData.L = new Asn1Codec.BigNumber(1, parameters.DP);
 			}
 			else
 			{
 				if (keyData.B != null && primeP != null)
 				{
-					this.keyData.L = keyData.B.u(primeP.L(RRM.gdi));
+					this.keyData.L = keyData.B.u(primeP.L(Asn1Codec.BigNumber.gdi));
 				}
 			}
 			if (parameters.DQ != null && parameters.DQ.Length > 0)
 			{
-				this.keyData.d = new RRM(1, parameters.DQ);
+				this.keyData.d = new Asn1Codec.BigNumber(1, parameters.DQ);
 			}
 			else
 			{
 				if (keyData.B != null && keyData.x != null)
 				{
-					this.keyData.d = keyData.B.u(keyData.x.L(RRM.gdi));
+					this.keyData.d = keyData.B.u(keyData.x.L(Asn1Codec.BigNumber.gdi));
 				}
 			}
 			if (parameters.InverseQ != null && parameters.InverseQ.Length > 0)
 			{
-				inverseQ = new RRM(1, parameters.InverseQ);
+				inverseQ = new Asn1Codec.BigNumber(1, parameters.InverseQ);
 			}
 			else
 			{
@@ -1250,28 +1250,28 @@ namespace kwo170n
 		}
 		private void GenerateKeyPairWithBoundedPrime()
 		{
-			exponent = new RRM("65537");
+			exponent = new Asn1Codec.BigNumber("65537");
 			System.Random random = new Rgg();
-			RRM two = RRM.v(2L);
-			RRM lowerFactor = RRM.v(182L);
-			RRM lowerBound = lowerFactor.w(KeySizeValue / 2 - 8);
-			RRM upperBound = two.i(KeySizeValue / 2).L(RRM.gdi);
-			primeP = EZd.y(lowerBound, upperBound, RRM.gdh, RRM.gdi, random);
+			Asn1Codec.BigNumber two = Asn1Codec.BigNumber.v(2L);
+			Asn1Codec.BigNumber lowerFactor = Asn1Codec.BigNumber.v(182L);
+			Asn1Codec.BigNumber lowerBound = lowerFactor.w(KeySizeValue / 2 - 8);
+			Asn1Codec.BigNumber upperBound = two.i(KeySizeValue / 2).L(Asn1Codec.BigNumber.gdi);
+			primeP = EZd.y(lowerBound, upperBound, Asn1Codec.BigNumber.gdh, Asn1Codec.BigNumber.gdi, random);
 			do
 			{
-				this.keyData.x = new RRM(KeySizeValue / 2, 100, random);
+				this.keyData.x = new Asn1Codec.BigNumber(KeySizeValue / 2, 100, random);
 				if (primeP.vh(keyData.x) < 0)
 				{
-					RRM swap = primeP;
+					Asn1Codec.BigNumber swap = primeP;
 					primeP = keyData.x;
 					this.keyData.x = swap;
 				}
 				this.keyData.T = primeP.P(keyData.x);
 			}
 			while (keyData.T.yk() != KeySizeValue);
-			RRM pMinusOne = primeP.L(RRM.gdi);
-			RRM qMinusOne = keyData.x.L(RRM.gdi);
-			RRM phi = pMinusOne.P(qMinusOne);
+			Asn1Codec.BigNumber pMinusOne = primeP.L(Asn1Codec.BigNumber.gdi);
+			Asn1Codec.BigNumber qMinusOne = keyData.x.L(Asn1Codec.BigNumber.gdi);
+			Asn1Codec.BigNumber phi = pMinusOne.P(qMinusOne);
 			this.keyData.B = exponent.Q(phi);
 			this.keyData.L = exponent.Q(pMinusOne);
 			this.keyData.d = exponent.Q(qMinusOne);
@@ -1279,24 +1279,24 @@ namespace kwo170n
 		}
 		private void GenerateKeyPair()
 		{
-			exponent = new RRM("65537");
+			exponent = new Asn1Codec.BigNumber("65537");
 			System.Random random = new Rgg();
 			while (true)
 			{
-				primeP = new RRM(KeySizeValue / 2, 100, random);
-				this.keyData.x = new RRM(KeySizeValue / 2, 100, random);
+				primeP = new Asn1Codec.BigNumber(KeySizeValue / 2, 100, random);
+				this.keyData.x = new Asn1Codec.BigNumber(KeySizeValue / 2, 100, random);
 				if (primeP.vh(keyData.x) < 0)
 				{
-					RRM swap = primeP;
+					Asn1Codec.BigNumber swap = primeP;
 					primeP = keyData.x;
 					this.keyData.x = swap;
 				}
 				this.keyData.T = primeP.P(keyData.x);
 				if (keyData.T.yk() == KeySizeValue)
 				{
-					RRM pMinusOne = primeP.L(RRM.gdi);
-					RRM qMinusOne = keyData.x.L(RRM.gdi);
-					RRM phi = pMinusOne.P(qMinusOne);
+					Asn1Codec.BigNumber pMinusOne = primeP.L(Asn1Codec.BigNumber.gdi);
+					Asn1Codec.BigNumber qMinusOne = keyData.x.L(Asn1Codec.BigNumber.gdi);
+					Asn1Codec.BigNumber phi = pMinusOne.P(qMinusOne);
 					this.keyData.B = exponent.Q(phi);
 					this.keyData.L = exponent.Q(pMinusOne);
 					this.keyData.d = exponent.Q(qMinusOne);

@@ -12,11 +12,11 @@ internal sealed class REu
 
 		private const int MaxSieveLength = 32768;
 
-		private RRM limit;
+		private Asn1Codec.BigNumber limit;
 
 		private MelmeTro.BeldeVio.ListFeeds.t state;
 
-public REu(RRM start, RRM limit, RRM step)
+public REu(Asn1Codec.BigNumber start, Asn1Codec.BigNumber limit, Asn1Codec.BigNumber step)
 		{
 			state.Q = new int[PrimeCount];
 			state.w = start;
@@ -51,7 +51,7 @@ public REu(RRM start, RRM limit, RRM step)
 			}
 		}
 
-public RRM P()
+public Asn1Codec.BigNumber P()
 		{
 			int index = state.R;
 			// Skips positions marked as having a small factor.
@@ -64,7 +64,7 @@ public RRM P()
 			{
 				// When the window is used up, the start moves forward by length*step and the next
 				// window is sieved; null means limit was passed.
-				state.w = state.w.T(state.F.P(RRM.v(state.C.Length)));
+				state.w = state.w.T(state.F.P(Asn1Codec.BigNumber.v(state.C.Length)));
 				if (state.w.vh(limit) > 0)
 				{
 					return null;
@@ -74,7 +74,7 @@ public RRM P()
 				return P();
 			}
 			state.R++;
-			return state.w.T(state.F.P(RRM.v(state.R - 1)));
+			return state.w.T(state.F.P(Asn1Codec.BigNumber.v(state.R - 1)));
 		}
 
 		private void BuildSieve()
@@ -84,18 +84,18 @@ public RRM P()
 			{
 				throw new System.Security.Cryptography.CryptographicException("m_Step should not be ZERO.");
 			}
-			int length = limit.L(state.w).D(state.F).T(RRM.gdi).yP();
+			int length = limit.L(state.w).D(state.F).T(Asn1Codec.BigNumber.gdi).yP();
 			// The window is at most 32768 entries to keep memory bounded.
 			length = ((length < MaxSieveLength) ? length : MaxSieveLength);
 			state.C = new bool[length];
 			for (int i = 0; i < PrimeCount; i++)
 			{
-				RRM inverse = state.F.Q(RRM.v(state.Q[i]));
+				Asn1Codec.BigNumber inverse = state.F.Q(Asn1Codec.BigNumber.v(state.Q[i]));
 				MarkMultiples(state.C, state.Q[i], state.w, state.F, inverse.yP());
 			}
 		}
 
-		private void MarkMultiples(bool[] sieve, int prime, RRM start, RRM step, int inverse)
+		private void MarkMultiples(bool[] sieve, int prime, Asn1Codec.BigNumber start, Asn1Codec.BigNumber step, int inverse)
 		{
 			// A step with no inverse modulo this prime never hits a multiple of it, so nothing is
 			// marked.
@@ -104,10 +104,10 @@ public RRM P()
 				return;
 			}
 			// Solves start + index*step ≡ 0 (mod prime) for the first index.
-			int index = (prime - start.u(RRM.v(prime)).yP()) * inverse % prime;
+			int index = (prime - start.u(Asn1Codec.BigNumber.v(prime)).yP()) * inverse % prime;
 			// For a small start, a candidate equal to the prime itself is skipped instead of being
 			// marked as a multiple.
-			if ((start.yk() + 31) / 32 <= 1 && start.T(step.P(RRM.v(index))).yP() == prime)
+			if ((start.yk() + 31) / 32 <= 1 && start.T(step.P(Asn1Codec.BigNumber.v(index))).yP() == prime)
 			{
 				index += prime;
 			}

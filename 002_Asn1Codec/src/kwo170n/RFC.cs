@@ -12,7 +12,7 @@ namespace kwo170n {
         private int cofactor_;
         private RBM.aje holder_;
 
-        public RFC(RFZ curve, RFM generator, RRM order, int cofactor) {
+        public RFC(RFZ curve, RFM generator, Asn1Codec.BigNumber order, int cofactor) {
             this.holder_=new RBM.aje();
             this.holder_.m=null;
             generator_=null;
@@ -49,7 +49,7 @@ namespace kwo170n {
             return generator_;
         }
 
-        public RRM u() {
+        public Asn1Codec.BigNumber u() {
             return this.holder_.W;
         }
 

@@ -54,22 +54,22 @@ namespace kwo170n
 			{
 				this.values = new RiR.ajt();
 				object n = null;
-				this.values.i = n as RRM;
+				this.values.i = n as Asn1Codec.BigNumber;
 				object h = null;
-				this.values.w = h as RRM;
+				this.values.w = h as Asn1Codec.BigNumber;
 				object j = key.L();
-				this.values.i = j as RRM;
+				this.values.i = j as Asn1Codec.BigNumber;
 				object x = key.f();
-				this.values.w = x as RRM;
+				this.values.w = x as Asn1Codec.BigNumber;
 			}
 
-			public RRM jc()
+			public Asn1Codec.BigNumber jc()
 			{
 				object n = this.values.w;
-				return (RRM)n;
+				return (Asn1Codec.BigNumber)n;
 			}
 
-			public RRM je()
+			public Asn1Codec.BigNumber je()
 			{
 				return this.values.i;
 			}
@@ -129,7 +129,7 @@ namespace kwo170n
 
 		private sealed class RsaPrivateKey : RFg, RFk, RRu, RFR
 		{
-			private RRM exponent;
+			private Asn1Codec.BigNumber exponent;
 
 			private nCu.acx values;
 
@@ -137,19 +137,19 @@ namespace kwo170n
 			{
 				this.values = new nCu.acx();
 				object n = null;
-				this.values.n = n as RRM;
+				this.values.n = n as Asn1Codec.BigNumber;
 				this.exponent = null;
 				object h = key.T();
-				this.values.n = h as RRM;
+				this.values.n = h as Asn1Codec.BigNumber;
 				this.exponent = key.B();
 			}
 
-			public RRM jI()
+			public Asn1Codec.BigNumber jI()
 			{
 				return this.exponent;
 			}
 
-			public RRM je()
+			public Asn1Codec.BigNumber je()
 			{
 				return this.values.n;
 			}
@@ -187,9 +187,9 @@ namespace kwo170n
 
 		private sealed class RsaPrivateCrtKey : RFd, RFg, RFk, RRu, RFR
 		{
-			private RRM publicExponent;
+			private Asn1Codec.BigNumber publicExponent;
 
-			private RRM primeP;
+			private Asn1Codec.BigNumber primeP;
 
 			private niM.E values;
 
@@ -198,71 +198,71 @@ namespace kwo170n
 				this.values.a = null;
 				this.publicExponent = null;
 				object n = null;
-				this.values.d = n as RRM;
+				this.values.d = n as Asn1Codec.BigNumber;
 				this.primeP = null;
 				object h = null;
-				this.values.U = h as RRM;
+				this.values.U = h as Asn1Codec.BigNumber;
 				object j = null;
-				this.values.C = j as RRM;
+				this.values.C = j as Asn1Codec.BigNumber;
 				object x = null;
-				this.values.r = x as RRM;
+				this.values.r = x as Asn1Codec.BigNumber;
 				object y = null;
-				this.values.l = y as RRM;
+				this.values.l = y as Asn1Codec.BigNumber;
 				object m = key.T();
-				this.values.a = m as RRM;
+				this.values.a = m as Asn1Codec.BigNumber;
 				this.publicExponent = key.B();
 				object w = key.a();
-				this.values.d = w as RRM;
+				this.values.d = w as Asn1Codec.BigNumber;
 				this.primeP = key.L();
 				object r = key.i();
-				this.values.U = r as RRM;
+				this.values.U = r as Asn1Codec.BigNumber;
 				object s = key.f();
-				this.values.C = s as RRM;
+				this.values.C = s as Asn1Codec.BigNumber;
 				object t = key.v();
-				this.values.r = t as RRM;
+				this.values.r = t as Asn1Codec.BigNumber;
 				object v = key.y();
-				this.values.l = v as RRM;
+				this.values.l = v as Asn1Codec.BigNumber;
 			}
 
-			public RRM jR()
+			public Asn1Codec.BigNumber jR()
 			{
 				return this.values.d;
 			}
 
-			public RRM jY()
+			public Asn1Codec.BigNumber jY()
 			{
 				return this.primeP;
 			}
 
-			public RRM jk()
+			public Asn1Codec.BigNumber jk()
 			{
 				object b = this.values.U;
-				return b as RRM;
+				return b as Asn1Codec.BigNumber;
 			}
 
-			public RRM jt()
+			public Asn1Codec.BigNumber jt()
 			{
 				return this.values.C;
 			}
 
-			public RRM jU()
+			public Asn1Codec.BigNumber jU()
 			{
-				RRM w = this.values.r;
+				Asn1Codec.BigNumber w = this.values.r;
 				return w;
 			}
 
-			public RRM jW()
+			public Asn1Codec.BigNumber jW()
 			{
 				object b = this.values.l;
-				return b as RRM;
+				return b as Asn1Codec.BigNumber;
 			}
 
-			public RRM jI()
+			public Asn1Codec.BigNumber jI()
 			{
 				return this.publicExponent;
 			}
 
-			public RRM je()
+			public Asn1Codec.BigNumber je()
 			{
 				return this.values.a;
 			}

@@ -3,15 +3,15 @@ namespace kwo170n
 	internal sealed class RFL : RFv
 	{
 
-		private RRM primeQ;
+		private Asn1Codec.BigNumber primeQ;
 
-		private RRM crtCoefficient;
+		private Asn1Codec.BigNumber crtCoefficient;
 
 		/// <summary>
 		/// CRT form of the RSA private key spec: field e holds primeP, U and Y the two prime
 		/// exponents.
 		/// </summary>
-		public RFL(RRM modulus, RRM privateExponent, RRM publicExponent, RRM primeP, RRM primeQ, RRM primeExponentP, RRM primeExponentQ, RRM crtCoefficient) : base(modulus, publicExponent)
+		public RFL(Asn1Codec.BigNumber modulus, Asn1Codec.BigNumber privateExponent, Asn1Codec.BigNumber publicExponent, Asn1Codec.BigNumber primeP, Asn1Codec.BigNumber primeQ, Asn1Codec.BigNumber primeExponentP, Asn1Codec.BigNumber primeExponentQ, Asn1Codec.BigNumber crtCoefficient) : base(modulus, publicExponent)
 		{
 			// All fields are cleared first, then assigned in the order the constructor receives
 			// them.
@@ -29,35 +29,35 @@ namespace kwo170n
 			this.crtCoefficient = crtCoefficient;
 		}
 
-		public RRM a()
+		public Asn1Codec.BigNumber a()
 		{
-			RRM w = this.A;
+			Asn1Codec.BigNumber w = this.A;
 			return w;
 		}
 
-		public RRM L()
+		public Asn1Codec.BigNumber L()
 		{
 			return this.e;
 		}
 
-		public RRM i()
+		public Asn1Codec.BigNumber i()
 		{
 			return this.primeQ;
 		}
 
-		public RRM f()
+		public Asn1Codec.BigNumber f()
 		{
 			return this.U;
 		}
 
-		public RRM v()
+		public Asn1Codec.BigNumber v()
 		{
 			return this.Y;
 		}
 
-		public RRM y()
+		public Asn1Codec.BigNumber y()
 		{
-			RRM w = this.crtCoefficient;
+			Asn1Codec.BigNumber w = this.crtCoefficient;
 			return w;
 		}
 

@@ -15,9 +15,9 @@ namespace kwo170n
 		{
 			this.coordinates = new RiR.ajt();
 			object n = null;
-			this.coordinates.i = n as RRM;
+			this.coordinates.i = n as Asn1Codec.BigNumber;
 			object h = null;
-			this.coordinates.w = h as RRM;
+			this.coordinates.w = h as Asn1Codec.BigNumber;
 			this.coordinates.w = null;
 			this.coordinates.i = null;
 		}
@@ -25,34 +25,34 @@ namespace kwo170n
 		/// <summary>
 		/// Both coordinates are required; null for either throws.
 		/// </summary>
-		public RFM(RRM x, RRM y)
+		public RFM(Asn1Codec.BigNumber x, Asn1Codec.BigNumber y)
 		{
 			this.coordinates = new RiR.ajt();
 			object n = null;
-			this.coordinates.i = n as RRM;
+			this.coordinates.i = n as Asn1Codec.BigNumber;
 			object h = null;
-			this.coordinates.w = h as RRM;
+			this.coordinates.w = h as Asn1Codec.BigNumber;
 			bool j = x != null && y != null;
 			if (!j)
 			{
 				throw new System.NullReferenceException("Affine coordinate x or y is null");
 			}
 			object l = x;
-			this.coordinates.i = l as RRM;
+			this.coordinates.i = l as Asn1Codec.BigNumber;
 			object b = y;
-			this.coordinates.w = b as RRM;
+			this.coordinates.w = b as Asn1Codec.BigNumber;
 		}
 
-		public RRM y()
+		public Asn1Codec.BigNumber y()
 		{
 			object n = this.coordinates.i;
-			return n as RRM;
+			return n as Asn1Codec.BigNumber;
 		}
 
-		public RRM P()
+		public Asn1Codec.BigNumber P()
 		{
 			object n = this.coordinates.w;
-			return n as RRM;
+			return n as Asn1Codec.BigNumber;
 		}
 
 		public override bool Equals(object obj)

@@ -44,39 +44,39 @@ namespace kwo170n
 		/// </summary>
 		private sealed class DsaParameters : RFp
 		{
-			private RRM subprime;
+			private Asn1Codec.BigNumber subprime;
 
-			private RRM baseValue;
+			private Asn1Codec.BigNumber baseValue;
 
 			private nCu.acx values;
 
-			internal DsaParameters(RRM prime, RRM subprime, RRM baseValue)
+			internal DsaParameters(Asn1Codec.BigNumber prime, Asn1Codec.BigNumber subprime, Asn1Codec.BigNumber baseValue)
 			{
 				this.values = new nCu.acx();
 				object n = null;
-				this.values.n = n as RRM;
+				this.values.n = n as Asn1Codec.BigNumber;
 				this.subprime = null;
 				this.baseValue = null;
 				object h = prime;
-				this.values.n = h as RRM;
+				this.values.n = h as Asn1Codec.BigNumber;
 				this.subprime = subprime;
 				this.baseValue = baseValue;
 			}
 
-			public RRM jp()
+			public Asn1Codec.BigNumber jp()
 			{
 				return this.values.n;
 			}
 
-			public RRM jn()
+			public Asn1Codec.BigNumber jn()
 			{
 				object n = this.subprime;
-				return (RRM)n;
+				return (Asn1Codec.BigNumber)n;
 			}
 
-			public RRM jo()
+			public Asn1Codec.BigNumber jo()
 			{
-				RRM w = this.baseValue;
+				Asn1Codec.BigNumber w = this.baseValue;
 				return w;
 			}
 
@@ -84,7 +84,7 @@ namespace kwo170n
 
 		private sealed class DsaPublicKey : RFw, RFT, RRZ, RRu
 		{
-			private RRM publicValue;
+			private Asn1Codec.BigNumber publicValue;
 
 			private RXn.ajj parameters;
 
@@ -98,7 +98,7 @@ namespace kwo170n
 				this.parameters.n = h as RFp;
 			}
 
-			public RRM jd()
+			public Asn1Codec.BigNumber jd()
 			{
 				return this.publicValue;
 			}
@@ -166,7 +166,7 @@ namespace kwo170n
 
 		private sealed class DsaPrivateKey : RFj, RFT, RFk, RRu
 		{
-			private RRM privateValue;
+			private Asn1Codec.BigNumber privateValue;
 
 			private RXn.ajj parameters;
 
@@ -179,7 +179,7 @@ namespace kwo170n
 				this.parameters.n = n as RFp;
 			}
 
-			public RRM jG()
+			public Asn1Codec.BigNumber jG()
 			{
 				return this.privateValue;
 			}

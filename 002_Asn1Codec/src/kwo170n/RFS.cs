@@ -8,22 +8,22 @@ namespace kwo170n
 	internal sealed class RFS : RFn
 	{
 
-		private RRM modulus = null;
+		private Asn1Codec.BigNumber modulus = null;
 
-		private RRM publicExponent = null;
+		private Asn1Codec.BigNumber publicExponent = null;
 
-		public RFS(RRM modulus, RRM publicExponent)
+		public RFS(Asn1Codec.BigNumber modulus, Asn1Codec.BigNumber publicExponent)
 		{
 			this.modulus = modulus;
 			this.publicExponent = publicExponent;
 		}
 
-		public RRM L()
+		public Asn1Codec.BigNumber L()
 		{
 			return this.modulus;
 		}
 
-		public RRM f()
+		public Asn1Codec.BigNumber f()
 		{
 			return this.publicExponent;
 		}

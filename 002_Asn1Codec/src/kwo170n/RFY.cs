@@ -6,45 +6,45 @@ namespace kwo170n
 	internal sealed class RFY : RFn
 	{
 
-		private RRM publicValue;
+		private Asn1Codec.BigNumber publicValue;
 
-		private RRM subprime;
+		private Asn1Codec.BigNumber subprime;
 
-		private RRM baseValue;
+		private Asn1Codec.BigNumber baseValue;
 
 		private nCu.acx values;
 
-		public RFY(RRM publicValue, RRM prime, RRM subprime, RRM baseValue)
+		public RFY(Asn1Codec.BigNumber publicValue, Asn1Codec.BigNumber prime, Asn1Codec.BigNumber subprime, Asn1Codec.BigNumber baseValue)
 		{
 			this.values = new nCu.acx();
 			this.publicValue = null;
 			object n = null;
-			this.values.n = n as RRM;
+			this.values.n = n as Asn1Codec.BigNumber;
 			this.subprime = null;
 			this.baseValue = null;
 			this.publicValue = publicValue;
 			object h = prime;
-			this.values.n = h as RRM;
+			this.values.n = h as Asn1Codec.BigNumber;
 			this.subprime = subprime;
 			this.baseValue = baseValue;
 		}
 
-		public RRM K()
+		public Asn1Codec.BigNumber K()
 		{
 			return this.publicValue;
 		}
 
-		public RRM H()
+		public Asn1Codec.BigNumber H()
 		{
 			return this.values.n;
 		}
 
-		public RRM O()
+		public Asn1Codec.BigNumber O()
 		{
 			return this.subprime;
 		}
 
-		public RRM g()
+		public Asn1Codec.BigNumber g()
 		{
 			return this.baseValue;
 		}

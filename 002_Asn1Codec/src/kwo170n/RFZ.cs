@@ -10,11 +10,11 @@ namespace kwo170n {
     /// </summary>
     sealed class RFZ {
 
-        private RRM secondCoefficient;
+        private Asn1Codec.BigNumber secondCoefficient;
         private byte[] seed = null;
         private RCC.ajs holder;
 
-        public RFZ(Rgk field, RRM first, RRM second, byte[] seedBytes) {
+        public RFZ(Rgk field, Asn1Codec.BigNumber first, Asn1Codec.BigNumber second, byte[] seedBytes) {
         this.holder=new RCC.ajs();
         this.holder.Q = null;
         this.holder.T = null;
@@ -47,11 +47,11 @@ namespace kwo170n {
             return this.holder.Q;
         }
 
-        public RRM u() {
+        public Asn1Codec.BigNumber u() {
             return this.holder.T;
         }
 
-        public RRM w() {
+        public Asn1Codec.BigNumber w() {
             return this.secondCoefficient;
         }
 
@@ -98,9 +98,9 @@ namespace kwo170n {
         /// Range checks apply only to prime fields. Any other field type accepts the coefficients
         /// unchecked.
         /// </summary>
-        private static void CheckCoefficient(Rgk field, RRM coefficient, string name) {
+        private static void CheckCoefficient(Rgk field, Asn1Codec.BigNumber coefficient, string name) {
             if (field is Rgn) {
-                RRM prime = ((Rgn)field).T();
+                Asn1Codec.BigNumber prime = ((Rgn)field).T();
         // Accepts a coefficient only when the prime compares greater, so the coefficient must be
         // strictly below p. For p = 23, 22 passes and 23 fails.
         if (prime.vh(coefficient) != 1) {

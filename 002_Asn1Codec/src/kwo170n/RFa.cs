@@ -7,45 +7,45 @@ namespace kwo170n
 	internal sealed class RFa : RFn
 	{
 
-		private RRM privateValue;
+		private Asn1Codec.BigNumber privateValue;
 
-		private RRM subprime;
+		private Asn1Codec.BigNumber subprime;
 
 		private RiR.ajt values;
 
-		public RFa(RRM privateValue, RRM prime, RRM subprime, RRM baseValue)
+		public RFa(Asn1Codec.BigNumber privateValue, Asn1Codec.BigNumber prime, Asn1Codec.BigNumber subprime, Asn1Codec.BigNumber baseValue)
 		{
 			this.values = new RiR.ajt();
 			this.privateValue = null;
 			object n = null;
-			this.values.i = n as RRM;
+			this.values.i = n as Asn1Codec.BigNumber;
 			this.subprime = null;
 			object h = null;
-			this.values.w = h as RRM;
+			this.values.w = h as Asn1Codec.BigNumber;
 			this.privateValue = privateValue;
 			object j = prime;
-			this.values.i = j as RRM;
+			this.values.i = j as Asn1Codec.BigNumber;
 			this.subprime = subprime;
 			object x = baseValue;
-			this.values.w = x as RRM;
+			this.values.w = x as Asn1Codec.BigNumber;
 		}
 
-		public RRM f()
+		public Asn1Codec.BigNumber f()
 		{
 			return this.privateValue;
 		}
 
-		public RRM P()
+		public Asn1Codec.BigNumber P()
 		{
 			return this.values.i;
 		}
 
-		public RRM D()
+		public Asn1Codec.BigNumber D()
 		{
 			return this.subprime;
 		}
 
-		public RRM E()
+		public Asn1Codec.BigNumber E()
 		{
 			return this.values.w;
 		}

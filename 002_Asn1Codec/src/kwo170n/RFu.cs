@@ -10,7 +10,7 @@ namespace kwo170n {
 
         private MelmeTro.ApiOps.GetProviderSPs.K holder;
 
-        public RFu(RRM s, RFC parameters) {
+        public RFu(Asn1Codec.BigNumber s, RFC parameters) {
             holder= new MelmeTro.ApiOps.GetProviderSPs.K();
             holder.J = null;
             holder.i = null;
@@ -26,7 +26,7 @@ namespace kwo170n {
             }
         }
 
-        public RRM K() {
+        public Asn1Codec.BigNumber K() {
             return holder.J;
          }
 

@@ -6,30 +6,30 @@ namespace kwo170n
 	internal class RFv : RFn
 	{
 		private RiR.ajt values;
-		internal RRM A;
-		internal RRM e;
-		internal RRM U;
-		internal RRM Y;
+		internal Asn1Codec.BigNumber A;
+		internal Asn1Codec.BigNumber e;
+		internal Asn1Codec.BigNumber U;
+		internal Asn1Codec.BigNumber Y;
 
-		public RFv(RRM modulus, RRM publicExponent)
+		public RFv(Asn1Codec.BigNumber modulus, Asn1Codec.BigNumber publicExponent)
 		{
 			this.values = new RiR.ajt();
 			object a = null;
-			this.values.i = a as RRM;
+			this.values.i = a as Asn1Codec.BigNumber;
 			object h = null;
-			this.values.w = h as RRM;
+			this.values.w = h as Asn1Codec.BigNumber;
 			object j = modulus;
-			this.values.i = j as RRM;
+			this.values.i = j as Asn1Codec.BigNumber;
 			object n = publicExponent;
-			this.values.w = n as RRM;
+			this.values.w = n as Asn1Codec.BigNumber;
 		}
 
-		public RRM T()
+		public Asn1Codec.BigNumber T()
 		{
 			return this.values.i;
 		}
 
-		public RRM B()
+		public Asn1Codec.BigNumber B()
 		{
 			return this.values.w;
 		}

@@ -40,7 +40,7 @@ namespace kwo170n
 		/// Sieves the odd offsets after start with every small prime, so only clear bits need a
 		/// primality test.
 		/// </summary>
-		internal RRC(RRM start, int size)
+		internal RRC(Asn1Codec.BigNumber start, int size)
 		{
 			this.sieve.R = new long[RRC.WordIndex(size - 1) + 1];
 			this.sieve.v = size;
@@ -109,7 +109,7 @@ namespace kwo170n
 		/// Returns the first start+1+2k at a clear bit that passes the probabilistic test at the
 		/// given certainty, or null when none in the range passes.
 		/// </summary>
-		internal RRM B(RRM start, int certainty, System.Random random)
+		internal Asn1Codec.BigNumber B(Asn1Codec.BigNumber start, int certainty, System.Random random)
 		{
 			int offset = 1;
 			for (int word = 0; word < this.sieve.R.Length; word++)
@@ -120,7 +120,7 @@ namespace kwo170n
 				{
 					if ((bits & 1L) == 1L)
 					{
-						RRM candidate = start.T(RRM.v((long)offset));
+						Asn1Codec.BigNumber candidate = start.T(Asn1Codec.BigNumber.v((long)offset));
 						if (candidate.X(certainty, random))
 						{
 							return candidate;

@@ -26,11 +26,11 @@ namespace kwo170n
 			reader.WJ();
 			RdF fieldReader = new RdF(reader.WL());
 			fieldReader.Wa();
-			RRM prime = new RRM(1, fieldReader.WL());
+			Asn1Codec.BigNumber prime = new Asn1Codec.BigNumber(1, fieldReader.WL());
 			Rgn field = new Rgn(prime);
 			RdF curveReader = new RdF(reader.WL());
-			RRM coefficientA = new RRM(1, curveReader.WL());
-			RRM coefficientB = new RRM(1, curveReader.WL());
+			Asn1Codec.BigNumber coefficientA = new Asn1Codec.BigNumber(1, curveReader.WL());
+			Asn1Codec.BigNumber coefficientB = new Asn1Codec.BigNumber(1, curveReader.WL());
 			byte[] seed = null;
 			if (!curveReader.v())
 			{
@@ -44,8 +44,8 @@ namespace kwo170n
 			byte[] x = new byte[coordinateLength];
 			byte[] y = new byte[coordinateLength];
 			EZO.B(encodedPoint, ref x, ref y);
-			RFM generator = new RFM(new RRM(1, x), new RRM(1, y));
-			RRM order = new RRM(1, reader.WL());
+			RFM generator = new RFM(new Asn1Codec.BigNumber(1, x), new Asn1Codec.BigNumber(1, y));
+			Asn1Codec.BigNumber order = new Asn1Codec.BigNumber(1, reader.WL());
 			// The cofactor defaults to 1 when the trailing element is absent.
 			int cofactor = 1;
 			if (!reader.v())
@@ -75,7 +75,7 @@ namespace kwo170n
 			}
 			try
 			{
-				o = new RRM(1, reader.WL());
+				o = new Asn1Codec.BigNumber(1, reader.WL());
 			}
 			catch (Exception)
 			{

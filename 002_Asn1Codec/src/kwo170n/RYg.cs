@@ -916,7 +916,7 @@ namespace kwo170n
 						{
 							string curve = RSu.O(encoder.a()) as string;
 							object point = RSu.f(encoder.sc(), curve);
-							RRM privateValue = new RRM(1, encoder.sc());
+							Asn1Codec.BigNumber privateValue = new Asn1Codec.BigNumber(1, encoder.sc());
 							privateKey = new RvF(curve, point as RFM, privateValue, store);
 						}
 						else
@@ -1311,7 +1311,7 @@ namespace kwo170n
 		protected internal string GetSerialNumber(RXL certificate)
 		{
 			byte[] sn = certificate.j.Q.T.t;
-			string hex = EdE.F<string>(new RRM(1, sn).vi(16), 117, 'H');
+			string hex = EdE.F<string>(new Asn1Codec.BigNumber(1, sn).vi(16), 117, 'H');
 			int ctr = aR.h<string>(hex, 'ź', 'ğ');
 			while (ctr < sn.Length * 2)
 			{

@@ -215,7 +215,7 @@ namespace kwo170n
                 {
                     RMd rmd = new RMd();
                     rmd.u(a.y.t);
-                    return RFE.y("RSA").GM(new RFL(new RRM(1, rmd.l.t), new RRM(1, rmd.p.t), new RRM(1, rmd.Y.t), new RRM(1, rmd.d.t), new RRM(1, rmd.e.t), new RRM(1, rmd.o.t), new RRM(1, rmd.x.t), new RRM(1, rmd.b.t))) as RFk;
+                    return RFE.y("RSA").GM(new RFL(new Asn1Codec.BigNumber(1, rmd.l.t), new Asn1Codec.BigNumber(1, rmd.p.t), new Asn1Codec.BigNumber(1, rmd.Y.t), new Asn1Codec.BigNumber(1, rmd.d.t), new Asn1Codec.BigNumber(1, rmd.e.t), new Asn1Codec.BigNumber(1, rmd.o.t), new Asn1Codec.BigNumber(1, rmd.x.t), new Asn1Codec.BigNumber(1, rmd.b.t))) as RFk;
                 }
                 if (Operators.CompareString(this.keyAlgorithm, "1.2.840.10040.4.1", false) == 0)
                 {
@@ -223,7 +223,7 @@ namespace kwo170n
                     p.u(a.M.iha.u());
                     RML rml = new RML();
                     rml.u(a.y.t);
-                    return RFE.y("DSA").GM(new RFa(new RRM(1, rml.t), new RRM(1, p.F.t), new RRM(1, p.w.t), new RRM(1, p.U.t))) as RFk;
+                    return RFE.y("DSA").GM(new RFa(new Asn1Codec.BigNumber(1, rml.t), new Asn1Codec.BigNumber(1, p.F.t), new Asn1Codec.BigNumber(1, p.w.t), new Asn1Codec.BigNumber(1, p.U.t))) as RFk;
                 }
                 if (Operators.CompareString(this.keyAlgorithm, "1.2.840.10045.2.1", false) == 0)
                 {

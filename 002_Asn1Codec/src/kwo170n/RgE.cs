@@ -104,7 +104,7 @@ namespace kwo170n {
                 return holder.i;
             }
 
-            public RRM js() {
+            public Asn1Codec.BigNumber js() {
                 return holder.J;
             }
 

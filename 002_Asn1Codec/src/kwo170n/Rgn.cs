@@ -9,7 +9,7 @@ namespace kwo170n {
 
         private nCu.acx holder = new nCu.acx();
 
-        public Rgn(RRM p): base() {
+        public Rgn(Asn1Codec.BigNumber p): base() {
             this.holder.n = null;
             if (p==null) {
                 throw new NullReferenceException("P is null");
@@ -30,7 +30,7 @@ namespace kwo170n {
             return size;
         }
 
-        public RRM T() {
+        public Asn1Codec.BigNumber T() {
             return this.holder.n;
         }
 

@@ -96,23 +96,23 @@ namespace kwo170n
         }
 
         /// <summary>
-        /// This method sets the external RRM object to the same value as the
+        /// This method sets the external Asn1Codec.BigNumber object to the same value as the
         /// internal Rnv.
         /// </summary>
         /// <param name="b">Receives the converted big integer.</param>
-        /// <returns>A RRM class with the equivalent value</returns>
-        public static RRM P(Rnv b)
+        /// <returns>A Asn1Codec.BigNumber class with the equivalent value</returns>
+        public static Asn1Codec.BigNumber P(Rnv b)
         {
             throw new CryptographicException("LintToBigInteger is not implement!");
         }
 
         /// <summary>
         /// This method sets the external internal Rnv to the same value as
-        /// the RRM.
+        /// the Asn1Codec.BigNumber.
         /// </summary>
         /// <param name="b">The integer to convert.</param>
         /// <param name="c">The output value in a Rnv object.</param>
-        public static void P(RRM b, Rnv c)
+        public static void P(Asn1Codec.BigNumber b, Rnv c)
         {
             throw new CryptographicException("BigIntegerToLInt is not implement!");
         }

@@ -7,7 +7,7 @@ namespace kwo170n
 		/// <summary>
 		/// Builds a key directly from a curve name, public point and private value without parsing.
 		/// </summary>
-		public RvF(string curveName, RFM publicPoint, RRM privateValue, string password)
+		public RvF(string curveName, RFM publicPoint, Asn1Codec.BigNumber privateValue, string password)
 		{
 			e = RSu.g(curveName);
 			F = publicPoint;

@@ -29,7 +29,7 @@ namespace kwo170n
 			e = RSu.g(curveName);
 			try
 			{
-				o = new RRM(1, reader.y());
+				o = new Asn1Codec.BigNumber(1, reader.y());
 			}
 			catch (Exception)
 			{

@@ -4,14 +4,14 @@ namespace kwo170n
 {
 	internal sealed class Rvd : RFX, RFk, RRu, RFB
 	{
-		public Rvd(RRM privateValue, RFC parameters, string curveName)
+		public Rvd(Asn1Codec.BigNumber privateValue, RFC parameters, string curveName)
 		{
 			this.t = privateValue;
 			this.keyInfo.h = parameters;
 			this.keyInfo.O = curveName;
 		}
 
-		public RRM js()
+		public Asn1Codec.BigNumber js()
 		{
 			return this.t;
 		}
@@ -44,7 +44,7 @@ namespace kwo170n
 			return this.keyInfo.h;
 		}
 
-		protected internal RRM t = null;
+		protected internal Asn1Codec.BigNumber t = null;
 
 		private EFZ.Y keyInfo = new EFZ.Y();
 	}

@@ -11,8 +11,8 @@ namespace kwo170n
 		/// </summary>
 		public override byte[] Mj() { var encoded = EZO.u(false, localKey.t, localKey.M); return (byte[])encoded; }
 		public override byte[] Mb() { var encoded = Mj(); return (encoded as byte[]); }
-		public override void sq(RRM message) { }
-		public override void sG(RRM message) { }
+		public override void sq(Asn1Codec.BigNumber message) { }
+		public override void sG(Asn1Codec.BigNumber message) { }
 		public override void Ms() { }
 		/// <summary>
 		/// The mode argument is ignored; any call generates a fresh local key pair and replaces the

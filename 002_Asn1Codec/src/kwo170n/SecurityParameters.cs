@@ -135,7 +135,7 @@ namespace kwo170n
 				try
 				{
 					System.Security.Cryptography.RSAParameters rSAParameters = (!this.IsClient) ? this.GetRsaPrivateKey(this.LocalCertificate) : this.GetRsaPublicKey(this.RemoteCertificate);
-					RRM rRM = new RRM(1, rSAParameters.Modulus);
+					Asn1Codec.BigNumber rRM = new Asn1Codec.BigNumber(1, rSAParameters.Modulus);
 					result = rRM.yk();
 				}
 				catch (System.Exception)
@@ -356,7 +356,7 @@ namespace kwo170n
 				try
 				{
 					System.Security.Cryptography.RSAParameters rSAParameters = this.GetRsaPrivateKey(this.LocalCertificate);
-					result = (new RRM(1, rSAParameters.Modulus).yk() > 512);
+					result = (new Asn1Codec.BigNumber(1, rSAParameters.Modulus).yk() > 512);
 				}
 				catch (System.Security.Cryptography.CryptographicException)
 				{
@@ -636,13 +636,13 @@ namespace kwo170n
 			return (EZB)RSv.Q(certificate);
 		}
 
-		private byte[] ToUnsignedBytes(RRM value)
+		private byte[] ToUnsignedBytes(Asn1Codec.BigNumber value)
 		{
 			if (value == null)
 			{
 				return null;
 			}
-			return SecurityParameters.TrimLeadingZero(new RRM(1, value.ys()).ys());
+			return SecurityParameters.TrimLeadingZero(new Asn1Codec.BigNumber(1, value.ys()).ys());
 		}
 
 		private bool IsPssScheme(int scheme)

@@ -641,7 +641,7 @@ namespace kwo170n
 			}
 		}
 
-		private static byte[] getBytes(RRM ring)
+		private static byte[] getBytes(Asn1Codec.BigNumber ring)
 		{
 			byte[] data;
 			data = (ring == null? null : ring.ys());
@@ -1167,7 +1167,7 @@ namespace kwo170n
 			version.H = 2;
 			RXR certificate = new RXR();
 			certificate.Q.t.b = version;
-			certificate.Q.T.t = new RRM(1, Rjk.cg(serialNumber)).ys();
+			certificate.Q.T.t = new Asn1Codec.BigNumber(1, Rjk.cg(serialNumber)).ys();
 
 			if (cert == null)
 			{
@@ -2619,7 +2619,7 @@ namespace kwo170n
 
 		public static int getSubjectLength(byte[] data)
 		{
-			int len = new RRM(data).yk();
+			int len = new Asn1Codec.BigNumber(data).yk();
 			int bits = (len + 7) / 8 * 8;
 			return bits;
 		}
@@ -2666,8 +2666,8 @@ namespace kwo170n
 				try
 				{
 					RFE kf = (RFE)RFE.y("RSA");
-					RRM modulus = new RRM(1, ((ROu)pubKey).w.t);
-					RRM publicExponent = new RRM(1, ((ROu)pubKey).F.t);
+					Asn1Codec.BigNumber modulus = new Asn1Codec.BigNumber(1, ((ROu)pubKey).w.t);
+					Asn1Codec.BigNumber publicExponent = new Asn1Codec.BigNumber(1, ((ROu)pubKey).F.t);
 					pbKey = kf.Gh(new RFS(modulus, publicExponent));
 				}
 				catch (Exception)
@@ -2683,10 +2683,10 @@ namespace kwo170n
 					RMp parameters = new RMp();
 					parameters.u(subjectPKInfo.t.iha.u());
 
-					RRM y = new RRM(1, ((RgQ)pubKey).t);
-					RRM p = new RRM(1, parameters.F.t);
-					RRM q = new RRM(1, parameters.w.t);
-					RRM g = new RRM(1, parameters.U.t);
+					Asn1Codec.BigNumber y = new Asn1Codec.BigNumber(1, ((RgQ)pubKey).t);
+					Asn1Codec.BigNumber p = new Asn1Codec.BigNumber(1, parameters.F.t);
+					Asn1Codec.BigNumber q = new Asn1Codec.BigNumber(1, parameters.w.t);
+					Asn1Codec.BigNumber g = new Asn1Codec.BigNumber(1, parameters.U.t);
 					object keySpec = new RFY(y, p, q, g);
 
 					RFE kf = (RFE)RFE.y("DSA");
@@ -2997,7 +2997,7 @@ namespace kwo170n
 					EpY.j(sb, indent + "Modulus:\n", 769, '\u031F');
 					EpY.j(sb, toHexString(((ROu)pubKey).w.t, indent + "    ", ":", false, lineBreak, lineSeparator), 648, '\u0296');
 					EpY.j(sb, indent + "Exponent: ", 646, '\u0298');
-					RRM PublicExponent = new RRM(1, ((ROu)pubKey).F.t);
+					Asn1Codec.BigNumber PublicExponent = new Asn1Codec.BigNumber(1, ((ROu)pubKey).F.t);
 					EpY.j(sb, PublicExponent.yP() + " (0x", 865, '\u037F');
 					EpY.j(sb, Rjk.HL(PublicExponent.yP()), 702, '\u02A0');
 					EpY.j(sb, ")\n", 877, '\u0373');

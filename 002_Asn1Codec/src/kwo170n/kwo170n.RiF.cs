@@ -178,14 +178,14 @@ namespace kwo170n {
 					privateKey.T.H = 0;
 					// Each integer is wrapped with sign 1 so the big-endian bytes are read as
 					// positive and get a leading zero when the top bit is set.
-					privateKey.l.t = new RRM(1, parameters.Modulus).ys();
-					privateKey.p.t = new RRM(1, parameters.Exponent).ys();
-					privateKey.Y.t = new RRM(1, parameters.D).ys();
-					privateKey.d.t = new RRM(1, parameters.P).ys();
-					privateKey.e.t = new RRM(1, parameters.Q).ys();
-					privateKey.o.t = new RRM(1, parameters.DP).ys();
-					privateKey.x.t = new RRM(1, parameters.DQ).ys();
-					privateKey.b.t = new RRM(1, parameters.InverseQ).ys();
+					privateKey.l.t = new Asn1Codec.BigNumber(1, parameters.Modulus).ys();
+					privateKey.p.t = new Asn1Codec.BigNumber(1, parameters.Exponent).ys();
+					privateKey.Y.t = new Asn1Codec.BigNumber(1, parameters.D).ys();
+					privateKey.d.t = new Asn1Codec.BigNumber(1, parameters.P).ys();
+					privateKey.e.t = new Asn1Codec.BigNumber(1, parameters.Q).ys();
+					privateKey.o.t = new Asn1Codec.BigNumber(1, parameters.DP).ys();
+					privateKey.x.t = new Asn1Codec.BigNumber(1, parameters.DQ).ys();
+					privateKey.b.t = new Asn1Codec.BigNumber(1, parameters.InverseQ).ys();
 					privateKey.S.gdy = false;
 					RBa keyInfo = new RBa();
 					keyInfo.igv.H = 0;
@@ -197,11 +197,11 @@ namespace kwo170n {
 				if (RRX.K<X509Certificate2>(match, '̢', 823) is DSA) {
 					DSAParameters parameters = Ekd.t<DSA>((DSACryptoServiceProvider)RRX.K<X509Certificate2>(match, 'ǩ', 508), true, 752, '˕');
 					RMp domainParameters = new RMp();
-					domainParameters.F.t = new RRM(1, parameters.P).ys();
-					domainParameters.w.t = new RRM(1, parameters.Q).ys();
-					domainParameters.U.t = new RRM(1, parameters.G).ys();
+					domainParameters.F.t = new Asn1Codec.BigNumber(1, parameters.P).ys();
+					domainParameters.w.t = new Asn1Codec.BigNumber(1, parameters.Q).ys();
+					domainParameters.U.t = new Asn1Codec.BigNumber(1, parameters.G).ys();
 					RML privateValue = new RML();
-					privateValue.t = new RRM(1, parameters.X).ys();
+					privateValue.t = new Asn1Codec.BigNumber(1, parameters.X).ys();
 					RBa keyInfo = new RBa();
 					keyInfo.igv.H = 0;
 					keyInfo.M.x.R = "1.2.840.10040.4.1";
@@ -355,14 +355,14 @@ namespace kwo170n {
 			if (match != null) {
 				if (RRX.K<X509Certificate2>(match, 'ǽ', 488) is RSA) {
 					RSAParameters parameters = Rnj.e<RSA>((RSA)RRX.K<X509Certificate2>(match, 'ɼ', 617), true, 514, 'Ȱ');
-					RFn keyParameters = new RFL(new RRM(1, parameters.Modulus), new RRM(1, parameters.Exponent), new RRM(1, parameters.D), new RRM(1, parameters.P), new RRM(1, parameters.Q), new RRM(1, parameters.DP), new RRM(1, parameters.DQ), new RRM(1, parameters.InverseQ));
+					RFn keyParameters = new RFL(new Asn1Codec.BigNumber(1, parameters.Modulus), new Asn1Codec.BigNumber(1, parameters.Exponent), new Asn1Codec.BigNumber(1, parameters.D), new Asn1Codec.BigNumber(1, parameters.P), new Asn1Codec.BigNumber(1, parameters.Q), new Asn1Codec.BigNumber(1, parameters.DP), new Asn1Codec.BigNumber(1, parameters.DQ), new Asn1Codec.BigNumber(1, parameters.InverseQ));
 					RFE factory = RFE.y("RSA") as RFE;
 					RRu privateKey = factory.GM(keyParameters);
 					return (RFk)(object)privateKey;
 				}
 				if (RRX.K<X509Certificate2>(match, '̨', 829) is DSA) {
 					DSAParameters parameters = ((DSA)RRX.K<X509Certificate2>(match, 'Ĵ', 289)).ExportParameters(true);
-					RFn keyParameters = new RFa(new RRM(1, parameters.X), new RRM(1, parameters.P), new RRM(1, parameters.Q), new RRM(1, parameters.G));
+					RFn keyParameters = new RFa(new Asn1Codec.BigNumber(1, parameters.X), new Asn1Codec.BigNumber(1, parameters.P), new Asn1Codec.BigNumber(1, parameters.Q), new Asn1Codec.BigNumber(1, parameters.G));
 					RFE factory = RFE.y("DSA") as RFE;
 					RRu privateKey = factory.GM(keyParameters);
 					return (RFk)(object)privateKey;
@@ -388,8 +388,8 @@ namespace kwo170n {
 			if (match != null) {
 				if (aw.R<PublicKey>(ERZ.F<X509Certificate2>(match, 'ȼ', 592), 'ǀ', 'ǃ') is RSACryptoServiceProvider) {
 					RSAParameters parameters = Rnj.e<RSA>((RSACryptoServiceProvider)aw.R<PublicKey>(ERZ.F<X509Certificate2>(match, '˝', 689), 'ƙ', 'ƚ'), false, 418, 'Ɛ');
-					RRM modulus = new RRM(1, parameters.Modulus);
-					RRM exponent = new RRM(1, parameters.Exponent);
+					Asn1Codec.BigNumber modulus = new Asn1Codec.BigNumber(1, parameters.Modulus);
+					Asn1Codec.BigNumber exponent = new Asn1Codec.BigNumber(1, parameters.Exponent);
 					RFn keyParameters = new RFS(modulus, exponent);
 					RFE factory = RFE.y("RSA") as RFE;
 					object publicKey = factory.Gh(keyParameters);
@@ -397,10 +397,10 @@ namespace kwo170n {
 				}
 				if (aw.R<PublicKey>(ERZ.F<X509Certificate2>(match, '¤', 200), '>', '=') is DSACryptoServiceProvider) {
 					DSAParameters parameters = ((DSACryptoServiceProvider)match.PublicKey.Key).ExportParameters(false);
-					RRM y = new RRM(1, parameters.Y);
-					RRM p = new RRM(1, parameters.P);
-					RRM q = new RRM(1, parameters.Q);
-					RRM g = new RRM(1, parameters.G);
+					Asn1Codec.BigNumber y = new Asn1Codec.BigNumber(1, parameters.Y);
+					Asn1Codec.BigNumber p = new Asn1Codec.BigNumber(1, parameters.P);
+					Asn1Codec.BigNumber q = new Asn1Codec.BigNumber(1, parameters.Q);
+					Asn1Codec.BigNumber g = new Asn1Codec.BigNumber(1, parameters.G);
 					RFn keyParameters = new RFY(y, p, q, g);
 					RFE factory = RFE.y("DSA") as RFE;
 					object publicKey = factory.Gh(keyParameters);
@@ -581,7 +581,7 @@ namespace kwo170n {
 			certificate.Q.t.b = version;
 			// The serial is forced positive by the sign 1 wrapping, so a negative long is not
 			// written as a negative integer.
-			certificate.Q.T.t = new RRM(1, Rjk.cJ(serialNumber)).ys();
+			certificate.Q.T.t = new Asn1Codec.BigNumber(1, Rjk.cJ(serialNumber)).ys();
 			certificate.Q.j.x.R = RSv.fE(hashAlgorithm);
 			// The issuer name is taken from the certificate info most recently found, so K must be
 			// called before this method.
@@ -674,7 +674,7 @@ namespace kwo170n {
 			state.w.Close();
 		}
 
-		private static byte[] ToBytes(RRM value)
+		private static byte[] ToBytes(Asn1Codec.BigNumber value)
 		{
 			if (value == null) {
 				return null;
