@@ -2,17 +2,17 @@ namespace kwo170n {
     using System.Security.Policy;
 
     /// <summary>
-    /// TRIM hands off to one shared static Ejv, so that formatter is used by every call.
+    /// TRIM hands off to one shared static trim formatter, so that formatter is used by every call.
     /// </summary>
     public class EEg : nZE, iw {
-        private static Ejv trimFormatter = new Ejv();
+        private static MelmeTro.Formatters.trim trimFormatter = new MelmeTro.Formatters.trim();
         public override string Wq(string[] args) {
             if (args.Length != 1) {
                 throw EkS.f(Epn.FA(this), "You must set one parameter.", new object[0]);
             }
 
             // No options are passed; a null argument goes to the formatter as is.
-            return (string)trimFormatter.lW(args[0], new string[0]);
+            return (string)trimFormatter.Format(args[0], new string[0]);
         }
 
         public string Iq() {

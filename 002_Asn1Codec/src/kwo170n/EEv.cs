@@ -2,11 +2,11 @@ namespace kwo170n {
     using System.Security.Policy;
 
     /// <summary>
-    /// XML_EXTRACT: args[0] is the XML and all further arguments are passed to the shared EjL as
+    /// XML_EXTRACT: args[0] is the XML and all further arguments are passed to the shared flattenxml formatter as
     /// options.
     /// </summary>
     public class EEv : nZE, iw {
-        private static EjL flattenFormatter = new EjL();
+        private static MelmeTro.Formatters.flattenxml flattenFormatter = new MelmeTro.Formatters.flattenxml();
         public override string Wq(string[] args) {
             if (args.Length < 2) {
                 throw EkS.f("FLATTENXML", "You must set at least two parameters.", new object[0]);
@@ -20,7 +20,7 @@ namespace kwo170n {
                 newOptions[i - 1] = args[i];
             }
 
-            return (string)flattenFormatter.lW(args[0], newOptions);
+            return (string)flattenFormatter.Format(args[0], newOptions);
         }
 
         public string Iq() {

@@ -2060,27 +2060,27 @@ namespace kwo170n
 			}
 			if (hmacAlgorithm == 0)
 			{
-				fvm  =  (RkX)EZd.yj("HMACSHA1");
+				fvm  =  (Asn1Codec.HmacBase)EZd.yj("HMACSHA1");
 			}
 			else if (hmacAlgorithm == 1)
 			{
-				fvm  =  (RkX)EZd.yj("HMACSHA224");
+				fvm  =  (Asn1Codec.HmacBase)EZd.yj("HMACSHA224");
 			}
 			else if (hmacAlgorithm == 2)
 			{
-				fvm  =  (RkX)EZd.yj("HMACSHA256");
+				fvm  =  (Asn1Codec.HmacBase)EZd.yj("HMACSHA256");
 			}
 			else if (hmacAlgorithm == 3)
 			{
-				fvm  =  (RkX)EZd.yj("HMACSHA384");
+				fvm  =  (Asn1Codec.HmacBase)EZd.yj("HMACSHA384");
 			}
 			else if (hmacAlgorithm == 4)
 			{
-				fvm  =  (RkX)EZd.yj("HMACSHA512");
+				fvm  =  (Asn1Codec.HmacBase)EZd.yj("HMACSHA512");
 			}
 			else
 			{
-				fvm  =  (RkX)EZd.yj("HMACRIPEMD160");
+				fvm  =  (Asn1Codec.HmacBase)EZd.yj("HMACRIPEMD160");
 			}
 			RSn.x<HashAlgorithm>(fvm, 360, 284);
 			int macKeySize  =  EZd.yF(fvm) / 8;
@@ -2225,7 +2225,7 @@ namespace kwo170n
 			return fz == 4 || fz == 3;
 		}
 
-		private static byte[] ComputeMac(RkX mac, byte[] sharedInfo, bool appendLength)
+		private static byte[] ComputeMac(Asn1Codec.HmacBase mac, byte[] sharedInfo, bool appendLength)
 		{
 			if (sharedInfo != null)
 			{

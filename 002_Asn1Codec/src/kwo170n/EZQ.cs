@@ -12,7 +12,7 @@ namespace kwo170n
         internal PaddingMode o;
         internal byte[] E;
         internal ICryptoTransform e;
-        internal RkX fvm;
+        internal Asn1Codec.HmacBase fvm;
         internal byte[] r;
         internal bool U;
         internal byte[] F;

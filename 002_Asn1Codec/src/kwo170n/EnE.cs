@@ -2,7 +2,7 @@ using System;
 
 namespace kwo170n {
     /// <summary>
-    /// MONTH function; it checks for exactly one argument and delegates the date handling to an EjF
+    /// MONTH function; it checks for exactly one argument and delegates the date handling to the month formatter
     /// instance.
     /// </summary>
     public class EnE : nZE, iw {
@@ -18,10 +18,10 @@ namespace kwo170n {
                 throw EkS.f("MONTH", "You must set one parameter.");
             }
 
-            // An empty option array is passed; any failure to parse the date is left to EjF.
-            return A.lW(args[0], new string[0]) as string;
+            // An empty option array is passed; any failure to parse the date is left to the formatter.
+            return A.Format(args[0], new string[0]) as string;
         }
 
-        private static EjF A = new EjF();
+        private static MelmeTro.Formatters.month A = new MelmeTro.Formatters.month();
     }
 }

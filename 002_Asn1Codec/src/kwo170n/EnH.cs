@@ -1,6 +1,6 @@
 namespace kwo170n {
 /// <summary>
-/// REPLACE function; it needs exactly three arguments and delegates the replacement to an Ejg
+/// REPLACE function; it needs exactly three arguments and delegates the replacement to the replace formatter
 /// instance.
 /// </summary>
 public class EnH : nZE, iw {
@@ -14,19 +14,19 @@ public class EnH : nZE, iw {
             throw EkS.f(Epn.FA(this), "You must set three parameters.");
         }
 
-        // If any argument is null the result is null, and Ejg is not called.
+        // If any argument is null the result is null, and the formatter is not called.
         if (args[0] == null || args[1] == null || args[2] == null) {
             return null;
         } else {
-            // The pattern and replacement go to Ejg as options. The metadata says an empty pattern
+            // The pattern and replacement go to the formatter as options. The metadata says an empty pattern
             // is not allowed, but no check for it is made here.
-            return (string)F.lW(args[0], new string[] { args[1], args[2] });
+            return (string)F.Format(args[0], new string[] { args[1], args[2] });
         }
 
 
 
     }
-    private static Ejg F = new Ejg();
+    private static MelmeTro.Formatters.replace F = new MelmeTro.Formatters.replace();
 
 }
 

@@ -2,7 +2,7 @@ using System;
 
 namespace kwo170n {
 /// <summary>
-/// LTRIM function; it checks for exactly one argument and hands the trimming to an EjR instance.
+/// LTRIM function; it checks for exactly one argument and hands the trimming to the trimstart formatter.
 /// </summary>
 public class Enk : nZE, iw {
     public string Iq() {
@@ -16,10 +16,10 @@ public class Enk : nZE, iw {
         }
 
         // An empty option array is passed because LTRIM takes no options beyond the string itself.
-        return T.lW(args[0], new string[0]) as string;
+        return T.Format(args[0], new string[0]) as string;
     }
 
-    private static EjR T = new EjR();
+    private static MelmeTro.Formatters.trimstart T = new MelmeTro.Formatters.trimstart();
 }
 
 }

@@ -18,13 +18,13 @@ namespace kwo170n
 		public static byte[] w(byte[] key, byte[] seed, int length)
 		{
 			object hash = new RkZ(key);
-			byte[] result = RRR.Expand((RkX)hash, seed, length);
+			byte[] result = RRR.Expand((Asn1Codec.HmacBase)hash, seed, length);
 			return result;
 		}
 		public static byte[] Q(byte[] key, byte[] seed, int length)
 		{
 			object hash = new Rnk(key);
-			byte[] result = RRR.Expand(hash as RkX, seed, length);
+			byte[] result = RRR.Expand(hash as Asn1Codec.HmacBase, seed, length);
 			return result;
 		}
 		/// <summary>
@@ -40,10 +40,10 @@ namespace kwo170n
 			byte[] secondHalf = new byte[halfLength];
 			nFj.x<System.Array, System.Array>(key, 0, firstHalf, 0, halfLength, 895, 815);
 			nFj.x<System.Array, System.Array>(key, keyLength - halfLength, secondHalf, 0, halfLength, 320, 272);
-			RkX firstHash = new RRF(firstHalf);
+			Asn1Codec.HmacBase firstHash = new RRF(firstHalf);
 			object secondHash = new Rki(secondHalf);
 			byte[] firstBytes = RRR.Expand(firstHash, seed, length);
-			byte[] secondBytes = RRR.Expand((RkX)secondHash, seed, length);
+			byte[] secondBytes = RRR.Expand((Asn1Codec.HmacBase)secondHash, seed, length);
 			byte[] result = new byte[firstBytes.Length];
 			int index = 0;
 			while (index < result.Length)
@@ -99,7 +99,7 @@ namespace kwo170n
 		/// Each step re-hashes the previous chain value; the output block is the hash of (chain
 		/// value followed by seed).
 		/// </summary>
-		private static byte[] Expand(RkX hash, byte[] seed, int length)
+		private static byte[] Expand(Asn1Codec.HmacBase hash, byte[] seed, int length)
 		{
 			byte[] result = new byte[length];
 			byte[] current = seed;
