@@ -1,7 +1,5 @@
 using System;
 using System.Data;
-using System.Minip;
-using System.Minip.Win32;
 
 namespace kwo170n
 {

@@ -2,9 +2,6 @@ namespace kwo170n {
     using System.Collections;
 
     using MelmeTro;
-    using DrHM;
-    using DrHM.ap;
-    using DrHM.hG;
 
 
     internal class CsvTable {

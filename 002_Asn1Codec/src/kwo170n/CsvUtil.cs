@@ -4,8 +4,6 @@ namespace kwo170n {
     using System.Collections;
     using MelmeTro;
     using System.Text;
-    using DrHM;
-    using DrHM.ap;
 
     internal class CsvUtil {
         public const string NamespaceDeclaration = "<ns prefix=csv name=http://www.melmetro.com/ns?CsvOps/v2/>";

@@ -8,7 +8,6 @@ using System.Net;
 using System.Data.SqlTypes;
 using System.Net.Sockets;
 using System.Windows.Forms;
-using CoreLib;
 using System.Xml.Serialization;
 
 

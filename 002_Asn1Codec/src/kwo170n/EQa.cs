@@ -7,7 +7,6 @@ using System.Web.Configuration;
 using System.Data.SqlTypes;
 using System.Net.Sockets;
 using System.Windows.Forms;
-using CoreLib;
 using System.Xml.Serialization;
 
 namespace kwo170n

@@ -3,7 +3,6 @@ using System.Data;
 using System.Data.Common;
 using dbops;
 using System.ComponentModel;
-using evdefen.condition;
 using kExp = qxl33a4m.K2d31n.kEx;
 namespace kwo170n {
 	/// <summary>

@@ -1,10 +1,5 @@
 using System;
-using ANTLR;
-using EvdeFen.Server;
 using System.Runtime.InteropServices;
-using EvdeFen.UseCases;
-using EvdeFen.UseCases.Query;
-using EvdeFen.UseCases.FunctionHelper.Builtin;
 namespace kwo170n
 {
 	/// <summary>

@@ -1,6 +1,5 @@
 namespace kwo170n
 {
-  using XCb7C1A2;
 
   /// <summary>
   /// Listener base with empty default handlers for error (oY) and progress (ok) events; subclasses

@@ -1,7 +1,6 @@
 namespace kwo170n
 {
   using System;
-  using XCb7C1A2;
   using System.Data;
 
   /// <summary>

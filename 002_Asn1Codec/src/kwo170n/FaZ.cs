@@ -1,6 +1,5 @@
 namespace kwo170n
 {
-    using kwo170n.Ta_;
 
     /// <summary>
     /// Every handler here is a virtual no-op; raising an event with null or empty arguments has no

@@ -1,7 +1,6 @@
 namespace kwo170n
 {
   using System.Net;
-  using XCb7C1A2;
 
   /// <summary>
   /// Listener base for FjR events, with empty error and progress handlers.

@@ -3,7 +3,6 @@ namespace kwo170n
   using System;
   using System.Collections.Generic;
   using System.IO;
-  using XCb7C1A2;
 
   /// <summary>
   /// Wraps an RZv symmetric cipher engine: mode codes (jpy to jqa), padding codes (d to k), key, IV

@@ -1,6 +1,5 @@
 namespace kwo170n
 {
-  using XCb7C1A2;
 
   /// <summary>
   /// Listener base with empty handlers for an error event and two name/value events.

@@ -2,7 +2,6 @@ namespace kwo170n
 {
   using System;
   using System.Collections.Generic;
-  using XCb7C1A2;
 
   /// <summary>
   /// Wraps an RZd hash/HMAC engine. Codes 0 to 22 follow the order of the names in K() and the

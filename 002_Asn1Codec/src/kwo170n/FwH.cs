@@ -1,7 +1,5 @@
 namespace kwo170n
 {
-    using FFO;
-    using kwp170n;
     using System;
     using System.Collections.Generic;
     using System.IO;

@@ -1,6 +1,5 @@
 namespace kwo170n {
     using System;
-    using kwo;
 
     /// <summary>
     /// Runs a script named by a URI. The scheme prefix chooses where the script is loaded from.

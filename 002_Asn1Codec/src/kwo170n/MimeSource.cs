@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using MelmeTro;
-using MelmeTro.MirorelSystem;
 
 namespace kwo170n
 {

@@ -1,4 +1,3 @@
-using MelmeTro.Data.MelmeTro.Data.Schema;
 using System;
 using System.Runtime.CompilerServices;
 namespace kwo170n

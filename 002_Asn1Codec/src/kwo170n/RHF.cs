@@ -1,6 +1,4 @@
 using MelmeTro.Data;
-using MelmeTro.Data.Schema;
-using MelmeTro.Data.MelmeTro.Data.Schema;
 namespace kwo170n
 {
 	/// <summary>

@@ -1,8 +1,6 @@
 using System;
 using System.Security.Cryptography.X509Certificates;
 using MelmeTro.Data;
-using MelmeTro.Data.Schema;
-using MelmeTro.Data.MelmeTro.Data.Schema;
 using System.Runtime.CompilerServices;
 namespace kwo170n
 {

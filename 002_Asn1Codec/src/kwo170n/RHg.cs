@@ -1,7 +1,5 @@
-using MelmeTro.Data.MelmeTro.Data.Schema;
 using System;
 using MelmeTro.Data;
-using MelmeTro.Data.Schema;
 namespace kwo170n
 {
 	/// <summary>

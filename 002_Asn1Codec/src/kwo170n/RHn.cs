@@ -1,8 +1,6 @@
-using MelmeTro.Data.MelmeTro.Data.Schema;
 using System.Data.Common;
 using System.Data.SqlTypes;
 using System.Collections;
-using Test.ExcludedClass;
 namespace kwo170n
 {
 	/// <summary>

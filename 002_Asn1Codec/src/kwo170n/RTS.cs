@@ -1,5 +1,4 @@
 using System.Collections;
-using EvdeFen.msgabstractions;
 namespace kwo170n {
 	internal sealed class RTS {
 		private const int StateIdle = 0;

@@ -1,5 +1,4 @@
 using System;
-using EvdeFen.msgabstractions;
 using Microsoft.VisualBasic;
 
 namespace kwo170n {

@@ -1,5 +1,4 @@
 using System;
-using EvdeFen.msgabstractions;
 namespace kwo170n {
 	internal sealed class RTv : RdE {
 		private string key;

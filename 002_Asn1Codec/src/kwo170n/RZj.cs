@@ -7,13 +7,6 @@ using System.Runtime.Versioning;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using System.Windows.Forms;
-using evdefen.api.server;
-using evdefen.api.server.session;
-using evdefen.core;
-using evdefen.core.net;
-using evdefen.core.util;
-using evdefen.core.ObjectSerialize;
-using sun.util.resources;
 
 namespace kwo170n
 {

@@ -1,8 +1,4 @@
 using System.Collections;
-using EvdeFen.DDP;
-using MelmeTro.CollectionsOps.GetAccounts;
-using MelmeTro.DynamicArrays;
-using MelmeTro.JsonOpsCommon.DeleteAccounts;
 
 namespace kwo170n
 {

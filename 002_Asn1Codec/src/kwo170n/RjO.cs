@@ -1,8 +1,4 @@
-using MelmeTro.DynamicArrays;
 using System.Data.Common;
-using MelmeTro.WebServicesUtils.CallWebService;
-using MelmeTro.FlatFilesOps.Exists;
-using MelmeTro.JsonOpsCommon.DeleteAccounts;
 
 namespace kwo170n
 {

@@ -1,4 +1,3 @@
-using MelmeTro.DynamicArrays;
 using kwo170n;
 
 namespace kwo170n

@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using System.Minip.Win32;
 using kwo170n;
 
 namespace kwo170n

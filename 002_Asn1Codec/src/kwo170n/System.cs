@@ -1,7 +1,5 @@
 namespace kwo170n
 {
-	using BXk;
-	using fNd;
 	using System;
 	using System.Data.Common;
 

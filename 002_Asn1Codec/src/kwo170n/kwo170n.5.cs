@@ -4,7 +4,6 @@ using System.Collections.Specialized;
 using System.Data.Common;
 using System.Threading;
 using execmodel;
-using execmodel.cs;
 namespace kwo170n
 {
     public class ELF

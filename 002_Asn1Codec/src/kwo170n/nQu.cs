@@ -3,8 +3,6 @@ using System.Collections;
 using System.IO;
 using System.ComponentModel;
 using System.ComponentModel.Design;
-using evdefen.u170n.css;
-using evdefen.u170n.nabnq;
 namespace kwo170n { 
 internal class nQu : nTv {
 public nQu(nvp da) : base(da) {

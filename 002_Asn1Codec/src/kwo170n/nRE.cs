@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using evdefen.sp;
 
 namespace kwo170n
 {

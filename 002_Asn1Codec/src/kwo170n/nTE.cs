@@ -1,7 +1,5 @@
 namespace kwo170n
 {
-	using BXk;
-	using gof;
 	using System;
 	using System.Collections;
 	using System.Data.Common;

@@ -1,8 +1,5 @@
 namespace kwo170n
 {
-	using BPA;
-	using gof;
-	using HTTPClient.Components;
 	using System;
 	using System.Web;
 

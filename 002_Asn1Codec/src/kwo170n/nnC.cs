@@ -1,5 +1,4 @@
 namespace kwo170n {
-    using kwo;
 
     /// <summary>
     /// Maps a parsed element to the command object for its keyword. It only handles names that

@@ -2,9 +2,7 @@ namespace kwo170n {
     using System;
     using System.Data.Common;
     using System.Web.Hosting;
-    using nvz;
     using System.Runtime.InteropServices;
-    using nyb;
     /// <summary>
     /// Implements the system tables for a connection to a EvdeFen ADO.NET provider.
     /// </summary>
