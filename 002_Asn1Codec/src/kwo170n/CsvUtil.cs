@@ -77,9 +77,9 @@ namespace kwo170n {
                     throw new EHB("The data and file should not be both empty.");
                 }
 
-                iF fileService = GetFileService(context);
+                MIRORELFileService fileService = GetFileService(context);
 
-                using (var reader = new StreamReader(fileService.M(file, "r", false), FileEncoding)) {
+                using (var reader = new StreamReader(fileService.Open(file, "r", false), FileEncoding)) {
                     return EFX.A<TextReader>(reader, 76, 55);
                 }
             }
@@ -99,9 +99,9 @@ namespace kwo170n {
             }
 
             file = (context.Rc(file));
-            iF fileService = GetFileService(context);
+            MIRORELFileService fileService = GetFileService(context);
 
-            using (var writer = new StreamWriter(fileService.M(file, "w", true), FileEncoding)) {
+            using (var writer = new StreamWriter(fileService.Open(file, "w", true), FileEncoding)) {
                 nRv.G<string, TextWriter>(writer, data, 'ć', 'Š');
             }
         }
@@ -116,8 +116,8 @@ namespace kwo170n {
             file = (context.Rc(file));
 
             try {
-                iF fileService = GetFileService(context);
-                fileService.II(file);
+                MIRORELFileService fileService = GetFileService(context);
+                fileService.Delete(file);
             } catch (IOException e) {
                 // Only an IOException is wrapped with the file name; any other exception
                 // propagates unchanged.
@@ -224,8 +224,8 @@ namespace kwo170n {
             throw new EHB("The column name " + name + " could not be found in the data. ");
         }
 
-        public static iF GetFileService(ZS context) {
-            iF service = (iF)context.RY(FileServiceName);
+        public static MIRORELFileService GetFileService(ZS context) {
+            MIRORELFileService service = (MIRORELFileService)context.RY(FileServiceName);
 
             if (service == null) {
                 throw new EHB("The Service 'file.service' can not be found.");
