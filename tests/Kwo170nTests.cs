@@ -60,5 +60,17 @@ namespace MelmeTro.Tests
       object hours = new kwo170n.DateDiffFunction().kF(new object[] { "hh", new DateTime(2024, 1, 1, 0, 0, 0), new DateTime(2024, 1, 2, 6, 30, 0) });
       Assert.Equal(30L, Convert.ToInt64(hours));
     }
+
+    [Fact]
+    public void ReplaceFunctionReplacesEveryOccurrence()
+    {
+      Assert.Equal("a-b-c", new kwo170n.EnH().Wq(new[] { "a,b,c", ",", "-" }));
+    }
+
+    [Fact]
+    public void ReplaceFunctionGivesNullForANullArgument()
+    {
+      Assert.Null(new kwo170n.EnH().Wq(new[] { "a,b", null, "-" }));
+    }
   }
 }
