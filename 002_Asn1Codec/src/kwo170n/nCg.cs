@@ -4,7 +4,7 @@ namespace kwo170n
 	/// <summary>
 	/// RTRIM removes trailing whitespace from the text form of the argument.
 	/// </summary>
-	public class nCg : nvi
+	public partial class nCg : nvi
 	{
 		public nCg() : base("RTRIM", 16, 1, 1)
 		{
@@ -16,25 +16,5 @@ namespace kwo170n
 			return Epn.ut(nvi.b.w(args[0], null));
 		}
 
-		internal sealed class A
-		{
-			internal string f;
-
-			internal Rdj Q;
-
-			internal Riw v;
-
-			internal string p;
-
-			internal string x;
-
-			internal byte[] N;
-
-			internal string m;
-
-			internal RdX k;
-
-			internal RYQ c;
-		}
 	}
 }

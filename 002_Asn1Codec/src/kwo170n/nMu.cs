@@ -3,7 +3,7 @@ namespace kwo170n
 	/// <summary>
 	/// RADIANS multiplies degrees by pi/180, so 180 gives about 3.14159.
 	/// </summary>
-	public class nMu : nvi
+	public partial class nMu : nvi
 	{
 		public nMu() : base("RADIANS", 8, 1, 1)
 		{
@@ -16,12 +16,6 @@ namespace kwo170n
 			return value * 0.017453292519943295;
 		}
 
-		internal sealed class acs
-		{
-			internal Rui t;
-
-			internal FTT v;
-		}
 
 		internal sealed class f
 		{

@@ -1,0 +1,26 @@
+namespace kwo170n
+{
+	public partial class nCg : nvi
+	{
+		internal sealed class A
+		{
+			internal string f;
+
+			internal Rdj Q;
+
+			internal Riw v;
+
+			internal string p;
+
+			internal string x;
+
+			internal byte[] N;
+
+			internal string m;
+
+			internal RdX k;
+
+			internal RYQ c;
+		}
+	}
+}

@@ -1,0 +1,12 @@
+namespace kwo170n
+{
+	public partial class nMu : nvi
+	{
+		internal sealed class acs
+		{
+			internal Rui t;
+
+			internal FTT v;
+		}
+	}
+}
