@@ -72,5 +72,17 @@ namespace MelmeTro.Tests
     {
       Assert.Null(new kwo170n.EnH().Wq(new[] { "a,b", null, "-" }));
     }
+
+    [Fact]
+    public void RtrimKeepsLeadingSpaces()
+    {
+      Assert.Equal("  ab", new kwo170n.nCg().kF(new object[] { "  ab  " }));
+    }
+
+    [Fact]
+    public void CeilingRoundsUp()
+    {
+      Assert.Equal(2.0, Convert.ToDouble(new kwo170n.CeilingFunction().kF(new object[] { 1.2 })));
+    }
   }
 }
