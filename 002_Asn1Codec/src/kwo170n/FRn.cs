@@ -1107,7 +1107,7 @@ namespace kwo170n
 
 			// Case is folded on both sides only when FRk.izx is false, so matching is
 			// case-insensitive unless that flag is set.
-			result = FpH.Q(name, pattern);
+			result = SqlFunctions.WildcardMatcher.Match(name, pattern, false);
 			return result;
 		}
 

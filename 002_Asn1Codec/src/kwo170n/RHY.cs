@@ -687,7 +687,7 @@ namespace kwo170n
 
                 // A direct match on the entry is tried first; name resolution is done only when
                 // that fails and the entry looks like a host name.
-                if (FpH.Q(address, entry))
+                if (SqlFunctions.WildcardMatcher.Match(address, entry, false))
                 {
                     return true;
                 }

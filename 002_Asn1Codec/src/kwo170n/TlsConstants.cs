@@ -535,7 +535,7 @@ namespace kwo170n
                 string text = ((string)list.r(index)).Trim(' ');
                 if (text.StartsWith("cn="))
                 {
-                    return FpH.T(host, Rjk.BI(text, 3), true);
+                    return SqlFunctions.WildcardMatcher.Match(host, Rjk.BI(text, 3), true);
                 }
             }
             return false;
@@ -553,12 +553,12 @@ namespace kwo170n
             for (int index = 0; index < list.v(); index++)
             {
                 string text = ((string)list.r(index)).Trim(' ');
-                if (text.IndexOf("dns:") == 0 && FpH.T(host, Rjk.BI(text, 4), true))
+                if (text.IndexOf("dns:") == 0 && SqlFunctions.WildcardMatcher.Match(host, Rjk.BI(text, 4), true))
                 {
                     result = true;
                     return result;
                 }
-                if (text.IndexOf("ip:") == 0 && FpH.T(host, Rjk.BI(text, 3), true))
+                if (text.IndexOf("ip:") == 0 && SqlFunctions.WildcardMatcher.Match(host, Rjk.BI(text, 3), true))
                 {
                     result = true;
                     return result;
