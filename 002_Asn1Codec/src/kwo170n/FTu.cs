@@ -1,0 +1,11 @@
+namespace kwo170n
+{
+    /// <summary>
+    /// The events a component raises to its listener; FTZ is the adapter with empty bodies.
+    /// </summary>
+    internal interface FTu
+    {
+        void oY(int code, string message);
+        void ok(long count, int percent);
+    }
+}

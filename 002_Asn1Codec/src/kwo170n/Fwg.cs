@@ -1,0 +1,11 @@
+namespace kwo170n
+{
+	/// <summary>
+	/// The events a component raises to its listener; Fwd is the adapter with empty bodies.
+	/// </summary>
+	internal interface Fwg
+	{
+		void qx(int code, string text);
+		void qe(long amount, int value);
+	}
+}

@@ -1,0 +1,11 @@
+namespace kwo170n
+{
+	/// <summary>
+	/// The events a component raises to its listener; FwT is the adapter with empty bodies.
+	/// </summary>
+	internal interface Fwp
+	{
+		void qR(int status, string e);
+		void qY(long position, int totalbyteToSend);
+	}
+}

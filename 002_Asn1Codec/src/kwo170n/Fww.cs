@@ -1,0 +1,11 @@
+namespace kwo170n
+{
+	/// <summary>
+	/// The events a component raises to its listener; FwY is the adapter with empty bodies.
+	/// </summary>
+	internal interface Fww
+	{
+		void qk(int status, string e);
+		void qt(long position, int totalbyteToSend);
+	}
+}
