@@ -2,7 +2,7 @@ using System.Data.Common;
 
 namespace kwo170n
 {
-    internal abstract class FBC : EaE
+    internal abstract partial class FBC : EaE
     {
 
         public virtual void oG(int b)
@@ -77,15 +77,5 @@ namespace kwo170n
         {
         }
 
-        internal sealed class r
-        {
-            internal ERv<ERT> C;
-
-            internal ERv<EFL> x;
-
-            internal r() : base()
-            {
-            }
-        }
     }
 }

@@ -1,6 +1,6 @@
 namespace kwo170n
 {
-    internal abstract class FYL : FYv
+    internal abstract partial class FYL : FYv
     {
         /// <summary>
         /// Gl and xl are empty by default; FYH forwards its kb and lq calls here, so leaving them
@@ -14,13 +14,5 @@ namespace kwo170n
         {
         }
 
-        /// <summary>
-        /// Plain holder with no logic of its own; both fields start null until assigned.
-        /// </summary>
-        internal sealed class Entry
-        {
-            internal ESY[] Items;
-            internal npZ Owner;
-        }
     }
 }

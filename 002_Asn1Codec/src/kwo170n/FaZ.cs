@@ -5,7 +5,7 @@ namespace kwo170n
     /// Every handler here is a virtual no-op; raising an event with null or empty arguments has no
     /// effect unless a subclass overrides it.
     /// </summary>
-    internal abstract class FaZ : Fau
+    internal abstract partial class FaZ : Fau
     {
         public virtual void dn(string b, string c)
         {
@@ -115,17 +115,5 @@ namespace kwo170n
         {
         }
 
-        /// <summary>
-        /// Nested holder with one field; Q stays null until assigned, since the constructor sets
-        /// nothing.
-        /// </summary>
-        internal sealed class y
-        {
-            internal Fng Q;
-
-            internal y()
-            {
-            }
-        }
     }
 }

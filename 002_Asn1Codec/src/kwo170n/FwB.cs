@@ -3,7 +3,7 @@ namespace kwo170n
 	/// <summary>
 	/// Empty listener base; both notices default to doing nothing.
 	/// </summary>
-	internal abstract class FwB : FwQ
+	internal abstract partial class FwB : FwQ
 	{
 		public virtual void qU(int status, string e)
 		{
@@ -13,13 +13,5 @@ namespace kwo170n
 		{
 		}
 
-		internal sealed class x
-		{
-			internal Xj jsd;
-
-			internal Xj y;
-
-			internal bool k;
-		}
 	}
 }
