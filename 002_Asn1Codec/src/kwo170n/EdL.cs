@@ -4,7 +4,7 @@ using System.Net.Mail;
 using System.Net.Sockets;
 
 namespace kwo170n {
-    internal sealed partial class EdL : nvg
+    internal sealed class EdL : nvg
     {
         internal sealed class Yt : EdH
         {

@@ -150,7 +150,7 @@ namespace kwo170n {
     }
 
     public class nZZ : nZE, iw {
-        private static MelmeTro.Formatters.day dayFormatter = new MelmeTro.Formatters.day();
+        private static Ejk dayFormatter = new Ejk();
 
         public string Iq() {
             return "<mirorel:info title='DAY(date)' desc='Returns the integer that specifies the day component of the specified date.'><ns prefix=SqlDate         name=http://www.melmetro.com/formatters/string /><input name='date' desc='The datetime string that specifies the date.' req=true/><output desc='The integer that specifies the day of the specified date.' xs:type='int'/></mirorel:info>";
@@ -162,7 +162,7 @@ namespace kwo170n {
             }
             // The whole result depends on the shared day formatter, which is created once per
             // class and reused by every call.
-            object result = dayFormatter.Format(args[0], new string[0]);
+            object result = dayFormatter.lW(args[0], new string[0]);
             return (string) result;
         }
     }
@@ -192,7 +192,7 @@ namespace kwo170n {
     }
 
     public class Ekn : nZE, iw {
-        private static MelmeTro.Formatters.endswith endsWithFormatter = new MelmeTro.Formatters.endswith();
+        private static Ejn endsWithFormatter = new Ejn();
 
         public string Iq() {
             return "<mirorel:info title='ENDSWITH(character_expression, character_suffix)' desc='Returns 1 if character_expression ends with character_suffix; otherwise, 0.'><ns prefix=SqlString         name=http://www.melmetro.com/formatters/string /><input name='character_expression' desc='The character expression.' req='true'/><input name='character_suffix' desc='The character suffix to search for.' req='true'/><output desc='Returns 1 if character_expression ends with character_suffix; otherwise, 0.' xs:type='int'/></mirorel:info>";
@@ -204,7 +204,7 @@ namespace kwo170n {
             }
             // The extra arguments hand the formatter the suffix plus the texts to return for a
             // match and a miss, which yields the documented 1 or 0.
-            return endsWithFormatter.Format(args[0], new string[] { args[1], "1", "0" }) as string;
+            return endsWithFormatter.lW(args[0], new string[] { args[1], "1", "0" }) as string;
         }
     }
 
@@ -296,8 +296,6 @@ namespace kwo170n {
     }
 
     public partial class EkF : nZE, iw {
-        private nn<string, Asn1Codec.Expression> f;
-
         public string Iq() {
             return "<mirorel:info title='EXPR ( expression )' desc='Evaluates the expression.'><ns prefix=SqlMath        name=http://www.melmetro.com/formatters/string /><input name='expression' desc='The expression. Operators allowed are +, -, *, /, ==, !=, >, <, >=, and <=.' required='true' /><output desc='The value of the expression.' xs:type='string'/></mirorel:info>";
         }
@@ -307,14 +305,14 @@ namespace kwo170n {
                 throw EkS.f("EXPR", "You must set one parameter.", new object[0]);
             }
             string text = args[0];
-            Asn1Codec.Expression expression = null;
+            EHk expression = null;
             // Parsed expressions are cached by their exact text, so a repeated expression skips
             // parsing; texts differing only in spacing are cached separately.
             if (nQi.b<object, System.Collections.Hashtable>(f, text, 146, '\u0096')) {
                 expression = f.e(text);
             } else {
                 try {
-                    expression = Asn1Codec.Expression.Parse(text);
+                    expression = EHk.Q(text);
                     // Only expressions that parse successfully are stored, so a bad expression is
                     // reparsed and fails again on every call.
                     f.t(text, expression);
@@ -328,8 +326,8 @@ namespace kwo170n {
             E.T((Array) args, 1, (Array) arguments, 0, args.Length - 1);
             object result;
             try {
-                result = expression.Evaluate(arguments);
-            } catch (SqlFunctions.ExpressionException ex) {
+                result = expression.J(arguments);
+            } catch (EHd ex) {
                 throw new ua("EXPR", Epn.FK((Exception) ex));
             }
             // A result that is not a string comes back as null rather than raising an error.
@@ -337,7 +335,7 @@ namespace kwo170n {
         }
 
         public EkF() {
-            f = new nn<string, Asn1Codec.Expression>();
+            f = new nn<string, EHk>();
         }
     }
 

@@ -5,7 +5,7 @@ namespace kwo170n
 	/// <summary>
 	/// REPLICATE repeats text count times, for example ab and 3 give ababab.
 	/// </summary>
-	public partial class nCn : nvi
+	public class nCn : nvi
 	{
 		public nCn() : base("REPLICATE", 16, 2, 2)
 		{
