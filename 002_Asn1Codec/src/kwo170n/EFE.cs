@@ -8,7 +8,7 @@ namespace kwo170n {
   /// <summary>
   /// Grouping expression.
   /// </summary>
-  public sealed class EFE : ERT {
+  public sealed partial class EFE : ERT {
 
     private dbops.DB2DataAccess.S _group = new dbops.DB2DataAccess.S();
     /// <summary>

@@ -578,7 +578,7 @@ namespace kwo170n
 
 namespace kwo170n
 {
-	public class ESd
+	public partial class ESd
 	{
 		/// <summary>
 		/// Adds the value only when the key is absent, so the first value given for a key wins and

@@ -1,0 +1,16 @@
+namespace kwo170n
+{
+	public partial class ESd
+	{
+		/// <summary>
+		/// Holder of two texts and a level its users keep behind one field (a log listener's
+		/// connection id or path, its path, and its verbosity or length limit).
+		/// </summary>
+		internal sealed class t
+		{
+			internal string v;
+			internal string P;
+			internal int drz;
+		}
+	}
+}
