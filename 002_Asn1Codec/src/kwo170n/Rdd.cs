@@ -185,7 +185,7 @@ namespace kwo170n
 			lastException = e;
 		}
 
-		protected internal virtual string GetProperty(RTZ propertyToken)
+		protected internal virtual string dx(RTZ propertyToken)
 		{
 			if (propertyToken.y("UsePlatformSecurityAPI"))
 			{
@@ -241,18 +241,18 @@ namespace kwo170n
 		public string GetConfig(string param)
 		{
             RTZ propertyToken = new RTZ(param);
-			return GetProperty(propertyToken);
+			return dx(propertyToken);
 		}
 
 		public void RaiseError(RjR e)
 		{
 			if (e != null)
-				HandleException(e.T(), e.B());
+				YI(e.T(), e.B());
 			else
-				HandleException(0, "OK");
+				YI(0, "OK");
 		}
 
-		public virtual void HandleException(int code, string msg)
+		public virtual void YI(int code, string msg)
 		{}
 
 		public int GetLength(string s)

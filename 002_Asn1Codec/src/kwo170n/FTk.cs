@@ -1,0 +1,11 @@
+namespace kwo170n
+{
+	/// <summary>
+	/// The events a component raises to its listener; ListenerAdapter is the adapter with empty bodies.
+	/// </summary>
+	internal interface FTk
+	{
+		void ns(int code, string message);
+		void nh(long count, int value);
+	}
+}

@@ -1,0 +1,11 @@
+namespace kwo170n
+{
+	/// <summary>
+	/// The events a component raises to its listener; CryptographyEvents is the adapter with empty bodies.
+	/// </summary>
+	internal interface FjZ
+	{
+		void oV(int progress, string msg);
+		void oz(long progress, int pct);
+	}
+}
