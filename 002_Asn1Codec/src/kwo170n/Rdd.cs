@@ -6,7 +6,7 @@ namespace kwo170n
 	{
 
 		public bool featureFlag = false;
-		protected internal Rjn charset = new Rjn(false);
+		protected internal Asn1Codec.MimeHeaderCodec charset = new Asn1Codec.MimeHeaderCodec(false);
 		protected internal RjR syncException  = null;
         protected internal RjR lastException = null;
         protected internal bool disposed = false;
@@ -114,22 +114,22 @@ namespace kwo170n
 
 		public virtual void SetTransCharset(int param)
 		{
-            charset.v(param);
+            charset.ApplyMode(param);
 		}
 
 		public virtual int GetTransCharset()
 		{
-            return charset.f();
+            return charset.GetFrameworkName();
 		}
 
 		public virtual void SetCharset(string param)
 		{
-            charset.P(param);
+            charset.ParseCharsetValue(param);
 		}
 		
 		public virtual string GetCharset()
 		{
-            return charset.D() as string;
+            return charset.BuildHeaderValue() as string;
 		}
 
 		public virtual void SetException(Exception e)
