@@ -9,5 +9,13 @@ namespace kwo170n
 		{
 			return text.TrimEnd();
 		}
+
+		/// <summary>
+		/// An exception's full text (type, message and stack), as an error's details keep it.
+		/// </summary>
+		public static string Fj(System.Exception e)
+		{
+			return e.ToString();
+		}
 	}
 }

@@ -145,5 +145,22 @@ namespace kwo170n
 			}
 			return value;
 		}
+
+		/// <summary>
+		/// Bytes encoded by the text codec in the given mode (8 hex, 1 base64, ...), as the twins'
+		/// PemEncodingHelper.RunTransformAll.
+		/// </summary>
+		internal static byte[] K(int mode, byte[] data)
+		{
+			return Asn1Codec.PemEncodingHelper.RunTransformAll(mode, data);
+		}
+
+		/// <summary>
+		/// Text encoded by the text codec in the given mode, its bytes taken as UTF-8.
+		/// </summary>
+		internal static string J(int mode, string text)
+		{
+			return Asn1Codec.PemEncodingHelper.TransformUtf8Text(mode, text);
+		}
 	}
 }

@@ -33,5 +33,10 @@ namespace kwo170n
 		{
 			return GetDetails();
 		}
+
+		public void S(string details)
+		{
+			SetDetails(details);
+		}
 	}
 }
