@@ -69,7 +69,7 @@ namespace kwo170n
             }
             else
             {
-                fields = ndX.a(expression, true, " ");
+                fields = Asn1Codec.CronHelper.SplitValues(expression, true, " ");
                 // Only the first five fields are parsed and any further fields are ignored.
                 if (fields.Length < 5)
                 {
@@ -363,13 +363,13 @@ namespace kwo170n
                     }
                     else if (token == "/")
                     {
-                        if (i <= 0 || i != tokens.Count - 2 || (previous != "*" && !ndX.O(previous)))
+                        if (i <= 0 || i != tokens.Count - 2 || (previous != "*" && !Asn1Codec.CronHelper.IsInteger(previous)))
                         {
                             throw new Exception("ERROR: Syntax error near '/'.");
                         }
                         i++;
                         token = tokens[i];
-                        int step = ndX.g(token);
+                        int step = Asn1Codec.CronHelper.ParseInt(token);
                         // The step may be at most max + 1, so 60 for minutes and 13 for months.
                         if (step <= 0 || step > max + 1)
                         {
@@ -395,13 +395,13 @@ namespace kwo170n
                     else if (token == ",")
                     {
                         // A comma needs a value before it and one after it.
-                        if (i >= tokens.Count - 1 || i <= 0 || !ndX.O(previous))
+                        if (i >= tokens.Count - 1 || i <= 0 || !Asn1Codec.CronHelper.IsInteger(previous))
                         {
                             throw new Exception("ERROR: Syntax error near ','.");
                         }
                         i++;
                         token = tokens[i];
-                        int value = ndX.g(token);
+                        int value = Asn1Codec.CronHelper.ParseInt(token);
                         if (value < min || value > max)
                         {
                             throw new Exception("ERROR: Syntax error near ',', the " + value + " is over range.");
@@ -414,10 +414,10 @@ namespace kwo170n
                         {
                             throw new Exception("ERROR: Syntax error near '-'.");
                         }
-                        int from = ndX.g(previous);
+                        int from = Asn1Codec.CronHelper.ParseInt(previous);
                         i++;
                         token = tokens[i];
-                        int to = ndX.g(token);
+                        int to = Asn1Codec.CronHelper.ParseInt(token);
                         if (from > to || to < min || to > max)
                         {
                             throw new Exception("ERROR: Syntax error near '-', the " + to + " is over range.");
@@ -471,7 +471,7 @@ namespace kwo170n
                         }
                         else
                         {
-                            int value = ndX.g(previous);
+                            int value = Asn1Codec.CronHelper.ParseInt(previous);
                             // A value before L is stored plus one, so "5l" in days of week puts 6
                             // in slot 8. A bare L stores 2 for days of month and 7 for days of
                             // week.
@@ -492,18 +492,18 @@ namespace kwo170n
                         }
                         else
                         {
-                            values[size - 3] = ndX.g(previous);
+                            values[size - 3] = Asn1Codec.CronHelper.ParseInt(previous);
                         }
                     }
                     else if (token == "#")
                     {
-                        if (size != DayOfWeekSlots || i != 1 || tokens.Count != 3 || !ndX.O(previous))
+                        if (size != DayOfWeekSlots || i != 1 || tokens.Count != 3 || !Asn1Codec.CronHelper.IsInteger(previous))
                         {
                             throw new Exception("ERROR: Syntax error near '#'.");
                         }
                         i++;
                         token = tokens[i];
-                        int value = ndX.g(token);
+                        int value = Asn1Codec.CronHelper.ParseInt(token);
                         if (value <= 0 || value >= 6)
                         {
                             throw new Exception("ERROR: Syntax error near '#', the " + value + " is over range.");
@@ -521,7 +521,7 @@ namespace kwo170n
                         {
                             throw new Exception("ERROR: Syntax error near '" + token + "'.");
                         }
-                        int value = ndX.g(token);
+                        int value = Asn1Codec.CronHelper.ParseInt(token);
                         if (value < min || value > max)
                         {
                             throw new Exception("ERROR: The " + value + " is over range.");
