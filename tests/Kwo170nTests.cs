@@ -60,5 +60,29 @@ namespace MelmeTro.Tests
       object hours = new kwo170n.DateDiffFunction().kF(new object[] { "hh", new DateTime(2024, 1, 1, 0, 0, 0), new DateTime(2024, 1, 2, 6, 30, 0) });
       Assert.Equal(30L, Convert.ToInt64(hours));
     }
+
+    [Fact]
+    public void ReplaceFunctionReplacesEveryOccurrence()
+    {
+      Assert.Equal("a-b-c", new kwo170n.EnH().Wq(new[] { "a,b,c", ",", "-" }));
+    }
+
+    [Fact]
+    public void ReplaceFunctionGivesNullForANullArgument()
+    {
+      Assert.Null(new kwo170n.EnH().Wq(new[] { "a,b", null, "-" }));
+    }
+
+    [Fact]
+    public void RtrimKeepsLeadingSpaces()
+    {
+      Assert.Equal("  ab", new kwo170n.nCg().kF(new object[] { "  ab  " }));
+    }
+
+    [Fact]
+    public void CeilingRoundsUp()
+    {
+      Assert.Equal(2.0, Convert.ToDouble(new kwo170n.CeilingFunction().kF(new object[] { 1.2 })));
+    }
   }
 }
