@@ -8,7 +8,7 @@ namespace Ciphers
     /// A 64-bit-block cipher exposed through the standard algorithm interface; keys of 1 to 448
     /// bits, CBC and no padding by default.
     /// </summary>
-    class Cipher64Algorithm : CipherBase
+    partial class Cipher64Algorithm : CipherBase
     {
         public Cipher64Algorithm()
         {
@@ -50,10 +50,6 @@ namespace Ciphers
             base.SetKeyBytes(b);
         }
 
-        internal static string GetExceptionMessage<T0>(T0 b, char e, short g) where T0 : Exception
-        {
-            return b.Message;
-        }
 
         internal static int GetLastErrorCode(short b, char e)
         {

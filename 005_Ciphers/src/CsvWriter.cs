@@ -4,7 +4,7 @@ using System.Collections;
 
 namespace Ciphers
 {
-	internal sealed class CsvWriter : FeedWriter, IFeedHandler, IMetadataHandler
+	internal sealed partial class CsvWriter : FeedWriter, IFeedHandler, IMetadataHandler
 	{
 		public const string ExcelContentType = "application/vnd.ms-excel";
 
@@ -290,10 +290,6 @@ namespace Ciphers
 					this.PendingEntries.Add(text3.Trim().ToLower());
 				}
 			}
-		}
-		internal static string TransformValue<T0>(T0 text, int key1, int key2) where T0 : class
-		{
-			return ((string)(object)text).ToLower();
 		}
 		void IFeedHandler.SetResponseHeaders(FeedContext context)
 		{

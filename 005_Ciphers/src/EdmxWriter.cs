@@ -4,7 +4,7 @@ using MelmeTro;
 
 namespace Ciphers
 {
-	internal sealed class EdmxWriter : ResponseWriterBase
+	internal sealed partial class EdmxWriter : ResponseWriterBase
 	{
 		public override void EndResponse(FeedContext context)
 		{

@@ -6,7 +6,7 @@ namespace Ciphers {
     /// Children form a doubly linked list through the base fields w (next) and y (previous), and s
     /// holds the parent. childCount must change with every link and unlink.
     /// </summary>
-    internal sealed class FeedNode : CommandBase {
+    internal sealed partial class FeedNode : CommandBase {
         private ResourcePath qname;
         private FeedNode lastChild;
         internal ObjectList childList = new ObjectList();
@@ -554,12 +554,6 @@ namespace Ciphers {
         internal static string[] GetAllKeys<T0>(T0 collection, int first, char second) where T0 : NameValueCollection {
             if ((first ^ second) - 55 == 0) {
                 return collection.AllKeys;
-            }
-            return null;
-        }
-        internal static string FormatText<T0>(T0 format, object[] args, int first, short second) where T0 : class {
-            if ((second ^ first) == 0) {
-                return string.Format((string)(object)format, args);
             }
             return null;
         }

@@ -549,7 +549,7 @@ internal sealed class FormatTemplate
 		return b.GetEnumerator();
 	}
 }
-internal sealed class FormatPart
+internal sealed partial class FormatPart
 {
 	internal const int KindLiteral = 0;
 
@@ -633,13 +633,6 @@ internal sealed class FormatPart
 		return text;
 	}
 
-	internal static string ReplaceText<T0, T1, T2>(T2 b, T0 e, T1 g, short i, int k)
-		where T0 : class
-		where T1 : class
-		where T2 : class
-	{
-		return ((string)(object)b).Replace((string)(object)e, (string)(object)g);
-	}
 
 	internal static X509Certificate2 PickCertificate<T0>(T0 b, int e, int g, int i)
 		where T0 : X509Certificate2Collection

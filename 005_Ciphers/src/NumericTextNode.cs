@@ -1,7 +1,7 @@
 using System;
 namespace Ciphers
 {
- internal sealed class NumericTextNode : ExpressionNode
+ internal sealed partial class NumericTextNode : ExpressionNode
  {
   private string text;
   internal int Position;
@@ -42,10 +42,6 @@ namespace Ciphers
   public override int GetPosition()
   {
    return this.Position;
-  }
-  internal static void ApplyDetails<T0, T1>(T0 exception, T1 details, int keyA, char keyB) where T0 : MelmeTro.MIRORELException where T1 : class
-  {
-   exception.SetDetails((string)(object)details);
   }
  }
 }

@@ -7,7 +7,7 @@ namespace Ciphers
     /// Last-in-first-out stack of objects kept in a list; the top of the stack is the last list
     /// entry, so push and pop work at the end.
     /// </summary>
-    internal sealed class ObjectStack
+    internal sealed partial class ObjectStack
     {
         public const int EmptyStackErrorCode = 3501;
 
@@ -85,18 +85,6 @@ namespace Ciphers
             holder.Context = new ObjectList();
         }
 
-        internal static bool AreStringsEqual<T0, T1>(T0 first, T1 second, short key1, int key2) where T0 : class where T1 : class
-        {
-            switch ((key1 ^ key2) - 126)
-            {
-                case 0:
-                    return (first as string).Equals(second as string);
-                case 1:
-                    return (first as string) == (second as string);
-                default:
-                    return true;
-            }
-        }
 
         internal static string ToRadixString(long value, int radix, int key1, char key2)
         {

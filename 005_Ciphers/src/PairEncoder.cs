@@ -3,7 +3,7 @@ using nsoftware.Sys.Internal.Public;
 
 namespace Ciphers {
 
-class PairEncoder : Asn1Element {
+partial class PairEncoder : Asn1Element {
 internal NullParameters primaryEncoder = new NullParameters();
 internal AttributeSetOfValues secondaryEncoder = new AttributeSetOfValues();
 public PairEncoder()
@@ -49,9 +49,5 @@ internal static DateTime FromFileTime(long fileTime, short check, char code) {
 
     return result;
 }
-    internal static Microsoft.Win32.RegistryKey M<T0, T1>(T1 root, T0 keyPath, int key1, int key2) where T0 : class
-    {
-        return ((Microsoft.Win32.RegistryKey)(object)root).OpenSubKey((string)(object)keyPath);
-    }
 }
 }

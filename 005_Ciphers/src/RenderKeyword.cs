@@ -8,7 +8,7 @@ namespace Ciphers {
   /// <summary>
   ///  Instruction that renders the contents of a template or a data set.
   /// </summary>
-  internal sealed class RenderKeyword : Directive, ICallNode, IMetadataHandler {
+  internal sealed partial class RenderKeyword : Directive, ICallNode, IMetadataHandler {
     private FeedNode        node;
     private FormatTemplate  template;
     private FormatTemplate  templatedata;
@@ -402,9 +402,6 @@ namespace Ciphers {
       return capture.Length;
     }
 
-    internal static string GetUriScheme<T0>(T0 uri, int g, char l) where T0 : Uri {
-      return uri.Scheme;
-    }
 
     internal static string[] GetSubdirectories<T0, T1>(T1 path, T0 pattern, short l, char m)
         where T0 : class where T1 : class {

@@ -4,7 +4,7 @@ using System.Security.Cryptography;
 
 namespace Ciphers
 {
-    internal sealed class ValidateTag : Directive
+    internal sealed partial class ValidateTag : Directive
     {
         protected internal FeedNode host;
         protected internal FormatTemplate itemValue = null;
@@ -192,10 +192,6 @@ namespace Ciphers
             builder.WriteConstructorCall("MIRORELValidateKeyWord", new object[] { this.itemValue, this.attrValue, this.codeValue, this.messageValue }).Write(", ");
             builder.WriteContext().Write(")")
                 .EndStatement();
-        }
-        internal static string TrimText<T0>(T0 text, int key1, int key2) where T0 : class
-        {
-            return ((string)(object)text).Trim();
         }
         void Directive.Execute(FeedContext context)
         {

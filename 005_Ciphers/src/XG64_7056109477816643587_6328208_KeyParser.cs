@@ -21,7 +21,7 @@ namespace Ciphers {
     /// Base for per-algorithm key handlers; a subclass turns a key spec into a public or private
     /// key object and rejects specs of the wrong type.
     /// </summary>
-    internal abstract class KeyParser {
+    internal abstract partial class KeyParser {
         public abstract IPublicKey CreatePublicEncoder(AlgorithmParams keySpec_);
 
         public abstract AsymmetricKeyHandle CreatePrivateEncoder(AlgorithmParams keySpec_);
@@ -62,9 +62,6 @@ namespace Ciphers {
             throw new Exception("Unknown private key algorithm: " + algorithm_);
         }
 
-        internal static char GetCharAt<T0>(T0 text_, int index_, short key_, char salt_) where T0 : class {
-            return ((string)(object)text_)[index_];
-        }
 
         internal static ICryptoTransform CreateEncryptorTransform<T0>(T0 algorithm_, byte[] key_, byte[] iv_, char salt_, short seed_) where T0 : SymmetricAlgorithm {
             return algorithm_.CreateEncryptor(key_, iv_);

@@ -220,7 +220,7 @@ namespace Ciphers
     /// This wraps RNGCryptoServiceProvider, which is created once per instance and reused for every
     /// fill.
     /// </summary>
-    internal sealed class SecureRandom
+    internal sealed partial class SecureRandom
     {
         private RandomSource holder = new RandomSource();
 
@@ -256,10 +256,6 @@ namespace Ciphers
             return Encoding.GetEncoding((string) (object) name);
         }
 
-        internal static bool PointersEqual(IntPtr left, IntPtr right, int key, char check)
-        {
-            return left == right;
-        }
 
         internal static int GetReaderInt32<T0>(T0 reader, int ordinal, short key, char check)
         where T0: DbDataReader

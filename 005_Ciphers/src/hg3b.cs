@@ -239,14 +239,11 @@ namespace Ciphers {
         }
     }
     
-    internal sealed class UriPortEncoder : NumericTextSegment {
+    internal sealed partial class UriPortEncoder : NumericTextSegment {
         
         public UriPortEncoder() {
         }
         
-        static internal int GetUriPort<T0>(T0 uri, char key1, int key2) where T0 : System.Uri {
-            return uri.Port;
-        }
         
         static internal bool IsNotANumber(double value, char key1, int key2) {
             return double.IsNaN(value);

@@ -8,7 +8,7 @@ namespace Ciphers
     /// <summary>
     /// This is PBKDF2 with HMAC-SHA1. Each block is 20 bytes long.
     /// </summary>
-    internal sealed class Pbkdf2
+    internal sealed partial class Pbkdf2
     {
         internal byte[] Password = null;
         internal byte[] Salt = null;
@@ -93,14 +93,6 @@ namespace Ciphers
             return key;
         }
 
-        /// <summary>
-        /// The parameter order is first, second, third. Values that are not strings are joined as
-        /// empty. The seeds are ignored.
-        /// </summary>
-        internal static string JoinStrings<T0, T1, T2>(T0 first, T2 second, T1 third, char seedA, char seedB) where T0 : class where T1 : class where T2 : class
-        {
-            return string.Concat(first as string, second as string, third as string);
-        }
 
         /// <summary>
         /// The seeds are unused. The result and status come straight from the chain policy check.

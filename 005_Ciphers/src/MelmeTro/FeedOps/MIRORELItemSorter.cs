@@ -5,7 +5,7 @@ namespace MelmeTro.FeedOps
 	/// <summary>
 	/// Comaprator class that can sort MIRORELItems.
 	/// </summary>
-	public class MIRORELItemSorter : System.Collections.IComparer {
+	public partial class MIRORELItemSorter : System.Collections.IComparer {
 
 		public const int DATE = 1;
 		public const int TEXT_CASE_SENSITIVE = 2;
@@ -111,9 +111,6 @@ namespace MelmeTro.FeedOps
 			}
 		}
 
-		internal static string ConvertToString<T0>(T0 value, short key1, int key2) {
-			return value.ToString();
-		}
 
 		internal static int CompareStrings<T0, T1>(T1 first, T0 second, System.StringComparison comparison, short key1, int key2) where T0 : class where T1 : class {
 			return string.Compare((string)(object)first, (string)(object)second, comparison);

@@ -1,0 +1,17 @@
+using System;
+using MelmeTro;
+using System.Security;
+using System.Security.Cryptography;
+
+namespace Ciphers {
+    internal sealed partial class Pbkdf2 {
+        /// <summary>
+        /// The parameter order is first, second, third. Values that are not strings are joined as
+        /// empty. The seeds are ignored.
+        /// </summary>
+        internal static string JoinStrings<T0, T1, T2>(T0 first, T2 second, T1 third, char seedA, char seedB) where T0 : class where T1 : class where T2 : class
+        {
+            return string.Concat(first as string, second as string, third as string);
+        }
+    }
+}
