@@ -1,5 +1,5 @@
 namespace Ciphers {
-    internal abstract class BufferedSocketBase : CryptoProviderBase, IConnection {
+    internal abstract partial class BufferedSocketBase : CryptoProviderBase, IConnection {
         public const int CodeOpen = 100;
         public const int CodeClose = 101;
         public const int CodeReset = 102;
@@ -1011,11 +1011,5 @@ namespace Ciphers {
             internal bool cqz;
         }
 
-        internal sealed class ReadState {
-            internal int Position;
-            internal System.Collections.ArrayList Items;
-            internal ReadState() {
-            }
-        }
     }
 }

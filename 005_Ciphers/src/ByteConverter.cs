@@ -4,7 +4,7 @@ using System.Text;
 
 namespace Ciphers
 {
-    internal class ByteConverter : EnvironmentInfo
+    internal partial class ByteConverter : EnvironmentInfo
     {
         internal const int ModeNone = 0;
         internal const int ModeText = 1;
@@ -585,10 +585,6 @@ namespace Ciphers
         public static string SubstringFromIndex(string text, int start)
         {
             return text.Substring(start);
-        }
-        public static string Substring(string text, int start, int end)
-        {
-            return text.Substring(start, end - start);
         }
         public static bool EqualsIgnoreCase(string first, string second)
         {

@@ -5,7 +5,7 @@ namespace Ciphers
     /// Scripted "check" keyword: always uses the "hasvalue" operator, tested either on a named
     /// attribute through the inherited if-logic or on a rendered 'value' expression.
     /// </summary>
-    internal sealed class CheckNode : IfKeyword
+    internal sealed partial class CheckNode : IfKeyword
     {
         private FormatTemplate valueExpression = null;
         public CheckNode(FeedNode tm)

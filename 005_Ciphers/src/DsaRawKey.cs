@@ -11,7 +11,7 @@ namespace Ciphers
   /// Parses a BER DSA public key, taking the parameters from the algorithm identifier and the
   /// public value y.
   /// </summary>
-  internal sealed class DsaRawKey : DsaKeyBase
+  internal sealed partial class DsaRawKey : DsaKeyBase
   {
     internal DsaRawKey(byte[] e, string g)
     {
@@ -84,9 +84,5 @@ namespace Ciphers
         reader.Close();
     }
 
-    internal static bool TryParseFloat<T0>(T0 text, ref float value, int key1, int key2) where T0 : class
-    {
-        return float.TryParse((string)(object)text, out value);
-    }
   }
 }

@@ -9,7 +9,7 @@ namespace Ciphers
     /// Shared text, charset, PEM and byte-order helpers. The type holds static members and no state
     /// of its own.
     /// </summary>
-    internal class EncodingUtilities : ProtocolConstants
+    internal partial class EncodingUtilities : ProtocolConstants
     {
         internal const string Utf8Name = "UTF-8";
         internal const string EmptyName = "";
@@ -1200,11 +1200,6 @@ namespace Ciphers
             return result;
         }
 
-        internal static Encoding GetDotNetVersionString()
-        {
-            Encoding encoding = Md5Hasher.SelectEncoding(218, 'ý') as Encoding;
-            return encoding;
-        }
 
         internal static string DecodeUtf8Range(byte[] data, int offset, int count)
         {
@@ -1277,11 +1272,6 @@ namespace Ciphers
             }
         }
 
-        internal static byte[] EncodeUtf8(string text)
-        {
-            byte[] result = GetDotNetVersionString().GetBytes(text);
-            return result;
-        }
 
         internal static byte[] EncodeSystemBytes(string text)
         {

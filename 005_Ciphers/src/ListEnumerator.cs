@@ -1,7 +1,7 @@
 namespace Ciphers { 
 using System.Collections;
 
-internal class ListEnumerator {
+internal partial class ListEnumerator {
    internal string Label;
    internal string Tag;
    internal bool IsFlagged;
@@ -36,16 +36,6 @@ internal class ListEnumerator {
          hasNext=false;
       }
       return hasNext;
-   }
-   internal sealed class EnumeratorState {
-      internal FormatTemplate Head;
-      internal FormatTemplate Tail;
-      internal bool Flag;
-      internal FormatTemplate Node;
-      internal LastStatement Source;
-      internal bool Done;
-      internal EnumeratorState() {
-      }
    }
 }
 }

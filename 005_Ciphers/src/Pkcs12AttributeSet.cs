@@ -4,7 +4,7 @@ namespace Ciphers {
   /// <summary>
   /// Encodes a SET (tag 49) whose children must all be TimeAttributeValue items.
   /// </summary>
-  sealed class Pkcs12AttributeSet : SegmentGroup {
+  sealed partial class Pkcs12AttributeSet : SegmentGroup {
     public Pkcs12AttributeSet() {
       Tag = 49;
     }
@@ -32,9 +32,6 @@ namespace Ciphers {
     /// </summary>
     protected internal override Asn1Element CreateItem() {
       return new TimeAttributeValue();
-    }
-    internal static int CompareDates(DateTime first, DateTime second, char seedA, int seedB) {
-      return DateTime.Compare(first, second);
     }
   }
 }

@@ -2,20 +2,12 @@
 
 namespace Ciphers
 {
-    internal sealed class Sha256Hash : KeyedHashBase
+    internal sealed partial class Sha256Hash : KeyedHashBase
     {
         public Sha256Hash() : this(null) { }
 
         public Sha256Hash(byte[] i) : base("SHA256", i) { }
 
-        /// <summary>
-        /// Both values are boxed and joined by string.Concat, and a null value adds an empty
-        /// string.
-        /// </summary>
-        internal static string ConcatPair<TFirst, TSecond>(TFirst first, TSecond second, char key1, char key2)
-        {
-            return string.Concat((object)first, (object)second);
-        }
 
         /// <summary>
         /// The offset and length are passed by reference, so the callee's updates reach the caller.

@@ -5,11 +5,8 @@ namespace Ciphers {
   /// <summary>
   /// Static helpers pass straight through; the seed arguments are never read.
   /// </summary>
-  sealed class SystemInfoHelper : AlgorithmIdCodec {
+  sealed partial class SystemInfoHelper : AlgorithmIdCodec {
     public SystemInfoHelper() { }
-    internal static OperatingSystem GetOperatingSystem(int seedA, char seedB) {
-      return Environment.OSVersion;
-    }
     /// <summary>
     /// When true, credentials are sent with the first request instead of after a challenge.
     /// </summary>

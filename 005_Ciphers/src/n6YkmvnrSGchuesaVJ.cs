@@ -631,10 +631,6 @@ namespace Ciphers
 		{
 			BlockEncryptor.K(this.ago, this.KeySchedule, M.h);
 		}
-		internal static void RemoveListEntry<T0>(T0 list, int index, int key1, int key2) where T0 : System.Collections.ArrayList
-		{
-			list.RemoveAt(index);
-		}
 	}
 
 	internal abstract partial class DecryptionModeBase : CipherModeBase

@@ -2,7 +2,7 @@ using System.Web;
 
 namespace MelmeTro
 {
-    public class MIRORELHttpModule : IHttpModule
+    public partial class MIRORELHttpModule : IHttpModule
     {
         public MIRORELHttpModule()
         {

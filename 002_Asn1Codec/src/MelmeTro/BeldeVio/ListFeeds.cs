@@ -1,7 +1,7 @@
 using System;
 
 namespace MelmeTro.BeldeVio {
-	public class ListFeeds : MIRORELOperation {
+	public partial class ListFeeds : MIRORELOperation {
 		#region OperationDescription
 
 		public string Info(){

@@ -6,7 +6,7 @@ using Asn1Codec;
 
 namespace MelmeTro.FeedOps
 {
-public class Sort : FeedOperationBase, MIRORELOperation, MIRORELCallback
+public partial class Sort : FeedOperationBase, MIRORELOperation, MIRORELCallback
 {
     public string Info()
     {

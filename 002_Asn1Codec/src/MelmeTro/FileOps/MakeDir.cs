@@ -7,7 +7,7 @@ using System.Security.Cryptography;
 
 namespace MelmeTro.FileOps
 {
-    public class MakeDir : MIRORELOperation
+    public partial class MakeDir : MIRORELOperation
     {
         #region MIRORELOperation Members
 

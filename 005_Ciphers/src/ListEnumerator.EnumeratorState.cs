@@ -1,0 +1,16 @@
+using System.Collections;
+
+namespace Ciphers {
+    internal partial class ListEnumerator {
+   internal sealed class EnumeratorState {
+      internal FormatTemplate Head;
+      internal FormatTemplate Tail;
+      internal bool Flag;
+      internal FormatTemplate Node;
+      internal LastStatement Source;
+      internal bool Done;
+      internal EnumeratorState() {
+      }
+   }
+    }
+}
