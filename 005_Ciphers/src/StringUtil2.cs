@@ -20,6 +20,21 @@ namespace Ciphers {
       return blank;
     }
 
+    public static Boolean IsNullOrEmpty(String text) {
+      return String.IsNullOrEmpty(text);
+    }
+
+    /// <summary>
+    /// Escapes a parameter value the way StringLiteral.Unescape reads it back: a backslash is
+    /// doubled and a line break becomes backslash n.
+    /// </summary>
+    public static String EscapeValue(String text) {
+      if (text == null) {
+        return null;
+      }
+      return text.Replace("\\", "\\\\").Replace("\r\n", "\\n").Replace("\n", "\\n");
+    }
+
     public static String ToStringOrEmpty(Object value) {
       String text = value == null ? "" : MelmeTro.FeedOps.MIRORELItemSorter.ConvertToString(value, 883, 876);
       return (String)text;
