@@ -209,6 +209,23 @@ namespace Ciphers
 			}
 		}
 
+		// The names the components' config handlers call these members by.
+		public bool x(string text) { return KeyMatches(text); }
+
+		public bool n() { return IsBareKey(); }
+
+		public string H() { return GetRawValue(); }
+
+		public string l() { return GetKey(); }
+
+		public bool b() { return ParseBool(); }
+
+		public int K() { return ParseInt(); }
+
+		public long V() { return ParseLong(); }
+
+		public int M() { return GetGroupIndex(); }
+
 		internal static SymmetricAlgorithm CreateSymmetricAlgorithm<T>(T value, char delta, char xorredByConstant) where T : class
 		{
 			return SymmetricAlgorithm.Create(value as string);
