@@ -1204,6 +1204,36 @@ namespace Ciphers
             this.data.L.K(key, value);
         }
 
+        #region The names the callers use
+        // The members above under the names their callers call them by (the roles of kwo170n's ZC
+        // members, as ContextForwarder pairs them).
+        public void kT(string key, string value) { ReplaceAttribute(key, value); }
+
+        public void SetAttrValue(string key, string value) { ReplaceAttribute(key, value); }
+
+        public void kf(string key, string value) { SetAttribute(key, value); }
+
+        public void kf(string key, ObjectList value) { SetAttribute(key, value); }
+
+        public void SetValue(string key, string value) { AppendValue(key, value); }
+
+        public string H(string attrName) { return GetAttributeValue(attrName); }
+
+        public string GetString(string attrName) { return GetAttributeValue(attrName); }
+
+        public string fd(string key, bool inclChildren) { return ResolveFirstValue(key, inclChildren); }
+
+        public string GetValue(string key, bool inclChildren) { return ResolveValue(key, inclChildren); }
+
+        public string Lookup(string key, bool inclChildren) { return ResolveValue(key, inclChildren); }
+
+        public ObjectList fW(string key, bool inclChildren) { return ResolveValues(key, inclChildren); }
+
+        public ObjectList GetValues(string key, bool inclChildren) { return ResolveValues(key, inclChildren); }
+
+        public int w(string attrName) { return CountValuesOf(attrName); }
+        #endregion
+
         #region Package private methods.
         /// <summary>
         /// Returns the annotation value of the item for the given key.
