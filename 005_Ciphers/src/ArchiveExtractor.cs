@@ -25,12 +25,12 @@ internal abstract class ArchiveExtractor : ComponentBase2{
     bid=true;
   }
 
-  public override void Open(string newValue){
+  public override void SetArchiveName(string newValue){
     if(base.S()){a(125, "Component is busy.");}
     try{
       CloseEntries();
       base.H();
-      base.Open(newValue);
+      base.SetArchiveName(newValue);
     }catch(System.IO.IOException ex){O(ex);}
   }
 
@@ -135,7 +135,7 @@ internal abstract class ArchiveExtractor : ComponentBase2{
     return OutputDirectory;
   }
 
-  protected internal override string ResolveOption(ConfigEntry rt){
+  protected internal override string ResolveConfigValue(ConfigEntry rt){
     if(rt.x("excludedattributes")){
       if (rt.n()){
         return GetOptionsString();
@@ -155,7 +155,7 @@ internal abstract class ArchiveExtractor : ComponentBase2{
         SetOverwrite(rt.b());
       }
     } else {
-        return base.ResolveOption(rt);
+        return base.ResolveConfigValue(rt);
     }
     return "";
   }
@@ -232,10 +232,10 @@ internal abstract class ArchiveExtractor : ComponentBase2{
     return true;
   }
 
-  protected internal override bool Validate(){
+  protected internal override bool ProcessArchive(){
     if(base.S()){a(125, "Component is busy.");}
     base.H();
-    if(!base.Validate()){return false;}
+    if(!base.ProcessArchive()){return false;}
     return ComputeTotalSize();
   }
 
@@ -432,9 +432,9 @@ internal abstract class ArchiveExtractor : ComponentBase2{
     bht=false;
   }
 
-  public override void Close(bool rt){
+  public override void Release(bool rt){
     ResetState();
-    base.Close(rt);
+    base.Release(rt);
   }
 
     //////
@@ -557,7 +557,7 @@ internal abstract class ArchiveExtractor : ComponentBase2{
     /// 
     //////
 
-  protected internal override bool CanExtract(){return true;}
+  protected internal override bool ShouldTrackPosition(){return true;}
 
   protected internal static int BufferSize = 256;
 }

@@ -92,7 +92,7 @@ namespace Ciphers {
 			}
 		}
 
-		public virtual void Finish()	{
+		public virtual void WriteCentralDirectory()	{
 			Deflater.MarkReady();
 		    
 			while (!Deflater.IsFinishing())
@@ -115,7 +115,7 @@ namespace Ciphers {
 			Output.Close();
 		}
 
-		public virtual void CloseOutput() {
+		public virtual void Close() {
 		    Output.Open();
 		}
 

@@ -218,9 +218,9 @@ namespace Ciphers
 			return value;
 		}
 
-		public override void Open(string value)
+		public override void SetArchiveName(string value)
 		{
-			base.Open(value);
+			base.SetArchiveName(value);
 			this.memoryArchive = null;
 		}
 
@@ -264,7 +264,7 @@ namespace Ciphers
 			return (byte[]) value;
 		}
 
-		protected internal override string ResolveOption(ConfigEntry option)
+		protected internal override string ResolveConfigValue(ConfigEntry option)
 		{
 			byte[] salt;
 			string result = "";
@@ -466,7 +466,7 @@ namespace Ciphers
 			}
 			else
 			{
-				result = base.ResolveOption(option);
+				result = base.ResolveConfigValue(option);
 			}
 
 			return result;
@@ -1184,7 +1184,7 @@ namespace Ciphers
 			{
 				if (this.writeState == ZipArchive.WriteStateIdle)
 				{
-					if (this.Validate() == false)
+					if (this.ProcessArchive() == false)
 					{
 						return;
 					}
@@ -1484,7 +1484,7 @@ namespace Ciphers
 			}
 		}
 
-		protected internal override void CloseReader()
+		protected internal override void ExecuteOperation()
 		{
 			if (this.archiveWriter != null)
 			{
