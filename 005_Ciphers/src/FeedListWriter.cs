@@ -15,10 +15,23 @@ namespace Ciphers
             internal PpmdModel model;
         }
 
+        /// <summary>
+        /// The writer's running state: items written, the order, the output, the header names and
+        /// the header line.
+        /// </summary>
+        internal struct PacketInfo
+        {
+            internal int Count;
+            internal int Order;
+            internal TextBuilder Source;
+            internal ObjectList Target;
+            internal string Value;
+        }
+
         private int limit;
         private int itemCount;
         private string rows;
-        private TcpConnection.PacketInfo state;
+        private PacketInfo state;
         private void build_feed_attributes(AnnotationSource i)
         {
             System.Collections.ArrayList o = i.fB(null, false);

@@ -23,7 +23,7 @@ namespace Ciphers
 
 		private const int OpDisconnect = 8;
 
-		private ProxyConnection connection;
+		private Asn1Codec.TcpProxyControl connection;
 
 		private object syncRoot;
 
@@ -43,7 +43,7 @@ namespace Ciphers
 
 		private SchemaDefinitions.Payload payload = new SchemaDefinitions.Payload();
 
-		internal OperationDispatcher(ProxyConnection e)
+		internal OperationDispatcher(Asn1Codec.TcpProxyControl e)
 		{
 			this.connection = e;
 			this.syncRoot = e.syncRoot;

@@ -1195,11 +1195,11 @@ namespace Ciphers
 			bool ag = state.Session != null;
 			if (ag)
 			{
-				huin4 = (object)state.Session as ProxyConnection;
-				ag = huin4 as ProxyConnection == null;
+				huin4 = (object)state.Session as Asn1Codec.TcpProxyControl;
+				ag = huin4 as Asn1Codec.TcpProxyControl == null;
 				if (!ag)
 				{
-					((ProxyConnection)huin4).CloseNow();
+					((Asn1Codec.TcpProxyControl)huin4).CloseNow();
 				}
 			}
 		}
@@ -1401,11 +1401,11 @@ namespace Ciphers
 			an = state.Session == null;
 			if (!an)
 			{
-				am = (object)state.Session as ProxyConnection;
-				an = am as ProxyConnection == null;
+				am = (object)state.Session as Asn1Codec.TcpProxyControl;
+				an = am as Asn1Codec.TcpProxyControl == null;
 				if (!an)
 				{
-					((ProxyConnection)am).rK((CodecException)ai);
+					((Asn1Codec.TcpProxyControl)am).rK((CodecException)ai);
 				}
 			}
 			an = connection == null;

@@ -4,7 +4,7 @@ using System.IO;
 using System.Net.Sockets;
 namespace Ciphers
 {
-    internal class TransferSession : ProxyConnection
+    internal class TransferSession : Asn1Codec.TcpProxyControl
     {
         protected internal const int ModeIdle = 0;
 
@@ -288,7 +288,7 @@ namespace Ciphers
                     target.WriteRange(data, offset, count);
                     if (mode != 1)
                     {
-                        OnChunkReceived(count, data);
+                        OnProgress(count, data);
                     }
                 }
                 catch (IOException ex)
@@ -734,7 +734,7 @@ namespace Ciphers
         /// A complete packet arriving with an empty buffer becomes the response text directly;
         /// otherwise data is accumulated and split on the terminator.
         /// </summary>
-        public override void OnDataReceived(byte[] data, bool complete)
+        public override void RaiseDataReceived(byte[] data, bool complete)
         {
             if (ReceiveBuffer.U() == 0 && complete)
             {
@@ -758,7 +758,7 @@ namespace Ciphers
             SetReceiveEnabled(false);
         }
 
-        public override void OnChunkReceived(int count, byte[] data)
+        public override void OnProgress(int count, byte[] data)
         {
             // Progress stops accumulating once an error is recorded, so the reported total never
             // includes bytes after a failure.
@@ -778,7 +778,7 @@ namespace Ciphers
             return total > 0L && received <= total ? (int)(received * 100L / total) : -1;
         }
 
-        public override void OnResult(int code, string text)
+        public override void RaiseErrorCode(int code, string text)
         {
         }
 
