@@ -51,11 +51,11 @@ internal sealed class BdcModelBuilder : IFeedHandler, IMetadataHandler {
     string applicationIdKey = "targetapplicationid";
     string authModeKey = "authmode";
     IServiceHost host = (IServiceHost)ConfigurationStore.E();
-    string token = host.GetRequest().GetItem(AuthFields.EvdeFenAuthToken) as string;
+    string token = host.GetRequest().GetItem(Asn1Codec.AuthFieldNames.EvdeFenAuthToken) as string;
     if ((token == null))
-      token = host.GetRequest().GetHeader(AuthFields.MelmeTroAuthToken) as string;
+      token = host.GetRequest().GetHeader(Asn1Codec.AuthFieldNames.MelmeTroAuthToken) as string;
     if ((token == null))
-      token = host.GetRequest().GetItem("@" + AuthFields.AuthToken) as string;
+      token = host.GetRequest().GetItem("@" + Asn1Codec.AuthFieldNames.AuthToken) as string;
     if ((token == null))
       token = GetTokenFromPath(host.GetRequest());
     if ((annotations != null))

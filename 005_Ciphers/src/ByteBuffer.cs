@@ -403,6 +403,19 @@ namespace Ciphers
         /// <summary>
         /// Copies only the valid bytes, never the slack.
         /// </summary>
+        // The names the writers and codecs call these members by.
+        internal ByteBuffer I(byte[] value_data) { return AppendBytes(value_data); }
+
+        internal ByteBuffer I(string value_string) { return AppendText(value_string); }
+
+        internal ByteBuffer n(byte[] value_data, int srcoffset, int msglen) { return AppendRange(value_data, srcoffset, msglen); }
+
+        internal byte[] B() { return ToArray(); }
+
+        internal int U() { return GetLength(); }
+
+        internal byte[] U(int begin, int end) { return Slice(begin, end); }
+
         internal byte[] ToArray()
         {
             var result = new byte[_length];

@@ -58,6 +58,13 @@ internal class ObjectList:ArrayList {
       object item=this[index];   
       return item;
    }
+   // The names the encoders and readers call these by.
+   public object x(int index) {
+      return ItemAt(index);
+   }
+   public int Y() {
+      return GetCount();
+   }
    public object Get(int index) {
       object item=this[index];   
       return item;

@@ -126,13 +126,13 @@ internal sealed class RestrictRule : Directive, ICallNode {
             bool tokenFromUrl = false;
             if (obj as IServiceHost != null) {
                 user = ((IServiceHost)obj).GetUserName();
-                token = ((IServiceHost)obj).GetRequest().GetHeader(AuthFields.EvdeFenAuthToken);
+                token = ((IServiceHost)obj).GetRequest().GetHeader(Asn1Codec.AuthFieldNames.EvdeFenAuthToken);
                 if ((string)token == null) {
-                    token = ((IServiceHost)obj).GetRequest().GetHeader(AuthFields.MelmeTroAuthToken);
+                    token = ((IServiceHost)obj).GetRequest().GetHeader(Asn1Codec.AuthFieldNames.MelmeTroAuthToken);
                 }
                 if ((string)token == null) {
-                    token = ((IServiceHost)obj).GetRequest().GetItem(MelmeTro.BeldeVio.ListFeeds.ConcatStrings<string, string>("@", AuthFields.AuthToken, 811, 848));
-                    tokenFromUrl = (CatchKeyword.CompareText<string, string>(((IServiceHost)obj).GetRequest().GetRequestUri(), MelmeTro.BeldeVio.ListFeeds.ConcatStrings<string, string>("@", AuthFields.AuthToken, 964, 959), 114, 70) > 0);
+                    token = ((IServiceHost)obj).GetRequest().GetItem(MelmeTro.BeldeVio.ListFeeds.ConcatStrings<string, string>("@", Asn1Codec.AuthFieldNames.AuthToken, 811, 848));
+                    tokenFromUrl = (CatchKeyword.CompareText<string, string>(((IServiceHost)obj).GetRequest().GetRequestUri(), MelmeTro.BeldeVio.ListFeeds.ConcatStrings<string, string>("@", Asn1Codec.AuthFieldNames.AuthToken, 964, 959), 114, 70) > 0);
                 }
                 if ((string)token == null) {
                     token = RestrictRule.ExtractUserInfo(obj as IServiceHost);
@@ -180,24 +180,24 @@ internal sealed class RestrictRule : Directive, ICallNode {
                     feedName = ByteConverter.SubstringFromIndex(feedName, AtomFeedWriter3.GetStringLength<string>(fileName, 'ɑ', 557));
                 }
                 MIRORELItem miroRelItem = miroRelContext.CreateItem();
-                miroRelItem.SetAttr(AuthFields.User, user);
-                miroRelItem.SetAttr(AuthFields.Roles, "");
+                miroRelItem.SetAttr(Asn1Codec.AuthFieldNames.UserName, user);
+                miroRelItem.SetAttr(Asn1Codec.AuthFieldNames.Roles, "");
                 if (obj as IServiceHost != null) {
-                    miroRelItem.SetAttr(AuthFields.Method, ((IServiceHost)obj).GetRequest().GetHttpMethod());
-                    miroRelItem.SetAttr(AuthFields.IpAddress, ((IServiceHost)obj).GetRequest().GetUserHostAddress());
+                    miroRelItem.SetAttr(Asn1Codec.AuthFieldNames.Method, ((IServiceHost)obj).GetRequest().GetHttpMethod());
+                    miroRelItem.SetAttr(Asn1Codec.AuthFieldNames.IpAddress, ((IServiceHost)obj).GetRequest().GetUserHostAddress());
                 } else {
-                    miroRelItem.SetAttr(AuthFields.Method, context.PeekItem().H(""));
+                    miroRelItem.SetAttr(Asn1Codec.AuthFieldNames.Method, context.PeekItem().H(""));
                 }
-                miroRelItem.SetAttr(AuthFields.Script, feedName);
-                miroRelItem.SetAttr(AuthFields.AuthToken, (string)token);
-                miroRelItem.SetAttr(AuthFields.AllowedUsers, text);
-                miroRelItem.SetAttr(AuthFields.AllowedRoles, roles);
+                miroRelItem.SetAttr(Asn1Codec.AuthFieldNames.Script, feedName);
+                miroRelItem.SetAttr(Asn1Codec.AuthFieldNames.AuthToken, (string)token);
+                miroRelItem.SetAttr(Asn1Codec.AuthFieldNames.AllowedUsers, text);
+                miroRelItem.SetAttr(Asn1Codec.AuthFieldNames.AllowedRoles, roles);
                 object feed = miroRelContext.GetFeed(FeedSession.authorizeOperation, miroRelItem, miroRelContext.GetMetaItem());
                 if (feed is MIRORELItem[] && ((MIRORELItem[])feed).Length > 0) {
                     MIRORELItem result = ((MIRORELItem[])feed)[0];
-                    string attr = result.GetAttr(AuthFields.Allow);
-                    this._va.Kind = result.GetAttr(AuthFields.ErrorMessage);
-                    this._va.Label = result.GetAttr(AuthFields.ErrorCode);
+                    string attr = result.GetAttr(Asn1Codec.AuthFieldNames.Allow);
+                    this._va.Kind = result.GetAttr(Asn1Codec.AuthFieldNames.ErrorMessage);
+                    this._va.Label = result.GetAttr(Asn1Codec.AuthFieldNames.ErrorCode);
                     if (attr is string && ByteConverter.EqualsIgnoreCase(attr, "true")) {
                         flag = true;
                     }
@@ -227,46 +227,46 @@ internal sealed class RestrictRule : Directive, ICallNode {
                     }
                     if (!StringUtil.IsNullOrEmpty(userName) || !StringUtil.IsNullOrEmpty(token as string)) {
                         miroRelItem = miroRelContext.CreateItem();
-                        miroRelItem.SetAttr(AuthFields.User, userName);
-                        miroRelItem.SetAttr(AuthFields.Password, password);
-                        miroRelItem.SetAttr(AuthFields.AuthMethod, scheme);
-                        miroRelItem.SetAttr(AuthFields.AuthToken, token as string);
-                        miroRelItem.SetAttr(AuthFields.AuthTokenFromUrl, Sha256Hash.ConcatPair<object, object>("", tokenFromUrl, 'ɍ', 'Ⱥ'));
+                        miroRelItem.SetAttr(Asn1Codec.AuthFieldNames.UserName, userName);
+                        miroRelItem.SetAttr(Asn1Codec.AuthFieldNames.Password, password);
+                        miroRelItem.SetAttr(Asn1Codec.AuthFieldNames.AuthMethod, scheme);
+                        miroRelItem.SetAttr(Asn1Codec.AuthFieldNames.AuthToken, token as string);
+                        miroRelItem.SetAttr(Asn1Codec.AuthFieldNames.AuthTokenFromUrl, Sha256Hash.ConcatPair<object, object>("", tokenFromUrl, 'ɍ', 'Ⱥ'));
                         feed = miroRelContext.GetFeed(FeedSession.authenticateOperation, miroRelItem, miroRelContext.GetMetaItem());
                         if (feed is MIRORELItem[] && ((MIRORELItem[])feed).Length > 0) {
                             MIRORELItem result = ((MIRORELItem[])feed)[0];
-                            string attr = result.GetAttr(AuthFields.Allow);
-                            this._va.Kind = result.GetAttr(AuthFields.ErrorMessage);
-                            this._va.Label = result.GetAttr(AuthFields.ErrorCode);
+                            string attr = result.GetAttr(Asn1Codec.AuthFieldNames.Allow);
+                            this._va.Kind = result.GetAttr(Asn1Codec.AuthFieldNames.ErrorMessage);
+                            this._va.Label = result.GetAttr(Asn1Codec.AuthFieldNames.ErrorCode);
                             if (attr != null && ByteConverter.EqualsIgnoreCase(attr, "true")) {
                                 if (obj as IServiceHost != null) {
                                     user = ((IServiceHost)obj).GetUserName();
                                 }
                                 if (StringUtil.IsNullOrEmpty(user)) {
-                                    user = result.GetAttr(AuthFields.User);
+                                    user = result.GetAttr(Asn1Codec.AuthFieldNames.UserName);
                                 }
                             }
                         }
                     }
                     if (!StringUtil.IsNullOrEmpty(user) || !StringUtil.IsNullOrEmpty((string)token)) {
                         miroRelItem = miroRelContext.CreateItem();
-                        miroRelItem.SetAttr(AuthFields.User, user);
-                        miroRelItem.SetAttr(AuthFields.Roles, "");
+                        miroRelItem.SetAttr(Asn1Codec.AuthFieldNames.UserName, user);
+                        miroRelItem.SetAttr(Asn1Codec.AuthFieldNames.Roles, "");
                         if (obj as IServiceHost != null) {
-                            miroRelItem.SetAttr(AuthFields.Method, ((IServiceHost)obj).GetRequest().GetHttpMethod());
-                            miroRelItem.SetAttr(AuthFields.IpAddress, ((IServiceHost)obj).GetRequest().GetUserHostAddress());
+                            miroRelItem.SetAttr(Asn1Codec.AuthFieldNames.Method, ((IServiceHost)obj).GetRequest().GetHttpMethod());
+                            miroRelItem.SetAttr(Asn1Codec.AuthFieldNames.IpAddress, ((IServiceHost)obj).GetRequest().GetUserHostAddress());
                         } else {
-                            miroRelItem.SetAttr(AuthFields.Method, context.PeekItem().H(""));
+                            miroRelItem.SetAttr(Asn1Codec.AuthFieldNames.Method, context.PeekItem().H(""));
                         }
-                        miroRelItem.SetAttr(AuthFields.Script, feedName);
-                        miroRelItem.SetAttr(AuthFields.AllowedUsers, text);
-                        miroRelItem.SetAttr(AuthFields.AllowedRoles, roles);
+                        miroRelItem.SetAttr(Asn1Codec.AuthFieldNames.Script, feedName);
+                        miroRelItem.SetAttr(Asn1Codec.AuthFieldNames.AllowedUsers, text);
+                        miroRelItem.SetAttr(Asn1Codec.AuthFieldNames.AllowedRoles, roles);
                         feed = miroRelContext.GetFeed(FeedSession.authorizeOperation, miroRelItem, miroRelContext.GetMetaItem());
                         if (feed is MIRORELItem[] && ((MIRORELItem[])feed).Length > 0) {
                             MIRORELItem result = ((MIRORELItem[])feed)[0];
-                            string attr = result.GetAttr(AuthFields.Allow);
-                            this._va.Kind = result.GetAttr(AuthFields.ErrorMessage);
-                            this._va.Label = result.GetAttr(AuthFields.ErrorCode);
+                            string attr = result.GetAttr(Asn1Codec.AuthFieldNames.Allow);
+                            this._va.Kind = result.GetAttr(Asn1Codec.AuthFieldNames.ErrorMessage);
+                            this._va.Label = result.GetAttr(Asn1Codec.AuthFieldNames.ErrorCode);
                             if (attr is string && ByteConverter.EqualsIgnoreCase(attr, "true")) {
                                 flag = true;
                             }

@@ -530,11 +530,11 @@ namespace Ciphers
                     string headers = "";
                     if (options.Description != null)
                     {
-                        headers = Pbkdf2.JoinStrings<string, string, string>(AuthFields.EvdeFenAuthToken, ": ", options.Description, '½', 'µ');
+                        headers = Pbkdf2.JoinStrings<string, string, string>(Asn1Codec.AuthFieldNames.EvdeFenAuthToken, ": ", options.Description, '½', 'µ');
                     }
                     if (options.Description != null)
                     {
-                        headers = Pbkdf2.JoinStrings<string, string, string>(AuthFields.MelmeTroAuthToken, ": ", options.Description, 'é', 'á');
+                        headers = Pbkdf2.JoinStrings<string, string, string>(Asn1Codec.AuthFieldNames.MelmeTroAuthToken, ": ", options.Description, 'é', 'á');
                     }
                     if (options.Title != null)
                     {
