@@ -60,13 +60,13 @@ T = 96;
 agk = true;
 agl = true;
 ags = true;
-J.M = new uint[64];
+J.KeySchedule = new uint[64];
 M = iv;
 Array aadArray = aad;
 v.t = (byte[])aadArray;
 T = tagBits;
-// The expanded key goes into J.M and the returned round count into J.C.
-J.C = BlockEncryptor.ahg(key, J.M, new uint[64]);
+// The expanded key goes into J.KeySchedule and the returned round count into J.Rounds.
+J.Rounds = BlockEncryptor.ahg(key, J.KeySchedule, new uint[64]);
 }
 public void SetParameters(byte[] iv, byte[] aad, int tagBits)
 {
@@ -86,7 +86,7 @@ Array output;
 object result;
 // State 2 means payload processing has begun. The IV and associated data are absorbed only on the
 // first call, so later blocks continue the same stream.
-bool started = J.R == 2;
+bool started = J.Phase == 2;
 if (!started)
 {
 GcmMode.Reset(J);
@@ -118,7 +118,7 @@ output = ApplyCbc(input as byte[]);
 tag = new byte[T / 8];
 GcmMode.ComputeTag(J, tag as byte[]);
 // The tag is kept so GetTag can return it after the final block.
-J.B = tag as byte[];
+J.Tag = tag as byte[];
 result = output as byte[];
 return result as byte[];
 }
@@ -129,7 +129,7 @@ return result as byte[];
 }
 public byte[] GetTag()
 {
-object tag = J.B;
+object tag = J.Tag;
 return tag as byte[];
 }
 public void SetTag(byte[] tag) {}
@@ -145,13 +145,13 @@ O = null;
 agk = true;
 agl = true;
 ags = true;
-S.M = new uint[64];
+S.KeySchedule = new uint[64];
 J = iv;
 s = aad;
 O = tag;
 // This expands the key the same way as the encrypting side, since GCM uses the forward cipher in
 // both directions.
-S.C = BlockEncryptor.ahg(key, S.M, new uint[64]);
+S.Rounds = BlockEncryptor.ahg(key, S.KeySchedule, new uint[64]);
 }
 public void SetKeyMaterial(byte[] iv, byte[] aad, byte[] tag)
 {
@@ -167,7 +167,7 @@ protected byte[] DecryptBlocks(byte[] input)
 {
 object output;
 Array result;
-bool started = S.R == 2;
+bool started = S.Phase == 2;
 if (!started)
 {
 GcmMode.Reset(S);

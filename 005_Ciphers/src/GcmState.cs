@@ -3,26 +3,29 @@ using System;
 namespace Ciphers
 {
 	/// <summary>
-	/// Plain state holder. Index starts at -1 and IsEnabled at true; every other field starts at
-	/// zero or null.
+	/// The GCM state GcmMode works on: the hash, counter and block buffers, the phase (0 IV, 1
+	/// associated data, 2 payload), the bit counts, the H tables and the block cipher's key schedule
+	/// and rounds; the tag is kept after the final block. Phase starts at -1 and Has96BitIv at true;
+	/// GcmMode.Reset sets the rest.
 	/// </summary>
 	internal sealed class GcmState
     {
-        public  byte[]   Input = null;
-        public  byte[]   Output = null;
-        public  byte[]   Buffer = null;
-        public  byte[]   Iv = null;
-        public  uint     Flags = 0;
-        public  int      Length = 0;
-        public  bool     IsEnabled = true;
-        public ulong Seed = 0;
-        public ulong Mask = 0;
-        public  ulong[]  Words = null;
-        public  ulong[]  Table = null;
-        public  byte[]   Checksum = null;
-        public  uint[]   State = null;
-        public  int      Offset = 0;
-        public  int      Index = -1;
+        public  byte[]   Ghash = null;
+        public  byte[]   Counter = null;
+        public  byte[]   InitialCounter = null;
+        public  byte[]   Block = null;
+        public  byte[]   PendingData = null;
+        public  byte[]   Tag = null;
+        public  int      CounterLimit = 0;
+        public  int      Rounds = 0;
+        public  bool     Has96BitIv = true;
+        public  long     HeaderBits = 0;
+        public  long     PayloadBits = 0;
+        public  ulong[]  LowTable = null;
+        public  ulong[]  HighTable = null;
+        public  uint[]   KeySchedule = null;
+        public  int      BlockOffset = 0;
+        public  int      Phase = -1;
 
 
         public GcmState()
