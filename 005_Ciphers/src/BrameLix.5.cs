@@ -17,7 +17,7 @@ if (!useDecryptionSchedule)
 KeyScheduleCipher encryptTarget = this;
 // The schedule lands in X only through the argument position: second for encryption, third for
 // decryption. The returned round count replaces the default of 10.
-int encryptRounds = BlockEncryptor.ahg(key, X, new uint[64]);
+int encryptRounds = Asn1Codec.AesCore.ExpandKey(key, X, new uint[64]);
 encryptTarget.b.h = encryptRounds;
 }
 else
@@ -25,7 +25,7 @@ else
 KeyScheduleCipher decryptTarget = this;
 // X is passed third here so it receives the decryption schedule, and the second array is thrown
 // away.
-int decryptRounds = BlockEncryptor.ahg(key, new uint[64], X);
+int decryptRounds = Asn1Codec.AesCore.ExpandKey(key, new uint[64], X);
 decryptTarget.b.h = decryptRounds;
 }
 agk = true;
@@ -38,11 +38,11 @@ protected override void EncryptOrDecryptBlock()
 bool useDecryption = agq != System.Security.Cryptography.CipherMode.CFB && agq != System.Security.Cryptography.CipherMode.OFB;
 if (!useDecryption)
 {
-BlockEncryptor.K(ago, X, b.h);
+Asn1Codec.AesCore.EncryptBlock(ago, X, b.h);
 }
 else
 {
-BlockEncryptor.q(ago, X, b.h);
+Asn1Codec.AesCore.DecryptBlock(ago, X, b.h);
 }
 }
 }
@@ -66,7 +66,7 @@ Array aadArray = aad;
 v.t = (byte[])aadArray;
 T = tagBits;
 // The expanded key goes into J.KeySchedule and the returned round count into J.Rounds.
-J.Rounds = BlockEncryptor.ahg(key, J.KeySchedule, new uint[64]);
+J.Rounds = Asn1Codec.AesCore.ExpandKey(key, J.KeySchedule, new uint[64]);
 }
 public void SetParameters(byte[] iv, byte[] aad, int tagBits)
 {
@@ -151,7 +151,7 @@ s = aad;
 O = tag;
 // This expands the key the same way as the encrypting side, since GCM uses the forward cipher in
 // both directions.
-S.Rounds = BlockEncryptor.ahg(key, S.KeySchedule, new uint[64]);
+S.Rounds = Asn1Codec.AesCore.ExpandKey(key, S.KeySchedule, new uint[64]);
 }
 public void SetKeyMaterial(byte[] iv, byte[] aad, byte[] tag)
 {

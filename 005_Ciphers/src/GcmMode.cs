@@ -58,7 +58,7 @@ namespace Ciphers
         private static void BuildTables(GcmState b)
         {
             byte[] f = new byte[16];
-            BlockEncryptor.EncryptBlock(f, b.KeySchedule, b.Rounds);
+            Asn1Codec.AesCore.EncryptBlock(f, b.KeySchedule, b.Rounds);
 
             UInt64 hi = 0;
             UInt64 lo = 0;
@@ -248,7 +248,7 @@ namespace Ciphers
                 // counter is kept for masking the tag.
                 IncrementCounter(b);
                 Array.Copy(b.Counter, 0, b.Block, 0, 16);
-                BlockEncryptor.EncryptBlock(b.Block, b.KeySchedule, b.Rounds);
+                Asn1Codec.AesCore.EncryptBlock(b.Block, b.KeySchedule, b.Rounds);
                 b.BlockOffset = 0;
                 b.Phase = 2;
             }
@@ -276,7 +276,7 @@ namespace Ciphers
                         MultiplyH(b, b.Ghash);
                         IncrementCounter(b);
                         Array.Copy(b.Counter, 0, b.Block, 0, 16);
-                        BlockEncryptor.EncryptBlock(b.Block, b.KeySchedule, b.Rounds);
+                        Asn1Codec.AesCore.EncryptBlock(b.Block, b.KeySchedule, b.Rounds);
                     }
                 }
                 else
@@ -293,7 +293,7 @@ namespace Ciphers
                         MultiplyH(b, b.Ghash);
                         IncrementCounter(b);
                         Array.Copy(b.Counter, 0, b.Block, 0, 16);
-                        BlockEncryptor.EncryptBlock(b.Block, b.KeySchedule, b.Rounds);
+                        Asn1Codec.AesCore.EncryptBlock(b.Block, b.KeySchedule, b.Rounds);
                     }
                 }
             }
@@ -308,7 +308,7 @@ namespace Ciphers
                     MultiplyH(b, b.Ghash);
                     IncrementCounter(b);
                     Array.Copy(b.Counter, 0, b.Block, 0, 16);
-                    BlockEncryptor.EncryptBlock(b.Block, b.KeySchedule, b.Rounds);
+                    Asn1Codec.AesCore.EncryptBlock(b.Block, b.KeySchedule, b.Rounds);
                     b.BlockOffset = 0;
                 }
 
@@ -352,7 +352,7 @@ namespace Ciphers
                 b.Ghash[i] ^= b.Block[i];
             MultiplyH(b, b.Ghash);
             Array.Copy(b.InitialCounter, 0, b.Block, 0, 16);
-            BlockEncryptor.EncryptBlock(b.Block, b.KeySchedule, b.Rounds);
+            Asn1Codec.AesCore.EncryptBlock(b.Block, b.KeySchedule, b.Rounds);
 
             for (int i = 0; i < 16 && i < g.Length; i++)
                 g[i] = (byte)(b.Block[i] ^ b.Ghash[i]);

@@ -619,7 +619,7 @@ namespace Ciphers
 			this.KeySchedule = new uint[64];
 			int rounds = 10;
 			M.h = rounds;
-			rounds = BlockEncryptor.ahg(key, this.KeySchedule, new uint[64]);
+			rounds = Asn1Codec.AesCore.ExpandKey(key, this.KeySchedule, new uint[64]);
 			M.h = rounds;
 			// CanReuseTransform and CanTransformMultipleBlocks are reported as true for this
 			// cipher.
@@ -629,7 +629,7 @@ namespace Ciphers
 
 		protected override void EncryptBlock()
 		{
-			BlockEncryptor.K(this.ago, this.KeySchedule, M.h);
+			Asn1Codec.AesCore.EncryptBlock(this.ago, this.KeySchedule, M.h);
 		}
 	}
 
