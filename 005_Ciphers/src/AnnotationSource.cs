@@ -14,15 +14,15 @@ namespace Ciphers
 		#region Internal variables
 
 		/// <summary>
-		/// When vectorFlag is true data.t holds the attributes and hashItem is null; when false,
-		/// hashItem holds them and data.t is null.
+		/// When vectorFlag is true data.Attributes holds the attributes and hashItem is null; when false,
+		/// hashItem holds them and data.Attributes is null.
 		/// </summary>
 		private bool vectorFlag;
 		private Item hashItem;
 		private bool recursing = false;
 		public string Name = null;
 		/// <summary>
-		/// data.t is the ItemAttributes store, data.V the child list and data.L the annotation
+		/// data.Attributes is the ItemAttributes store, data.Items the child list and data.Arguments the annotation
 		/// table; V and L stay null until first needed.
 		/// </summary>
 		private AtomFormat.FormatContext data = default(AtomFormat.FormatContext);
@@ -67,13 +67,13 @@ namespace Ciphers
 			// ItemAttributes store; the bool argument only reaches that store's constructor and
 			// does not choose the mode.
 			this.vectorFlag = true;
-			this.data.t = null; this.hashItem = null;
+			this.data.Attributes = null; this.hashItem = null;
 			this.recursing = false;
-			this.data.V = null; this.Name = null;
-			this.data.L = null;
+			this.data.Items = null; this.Name = null;
+			this.data.Arguments = null;
 			this.Name = name;
 			if (this.vectorFlag)
-				this.data.t = new ItemAttributes(vectorBased);
+				this.data.Attributes = new ItemAttributes(vectorBased);
 			else
 				this.hashItem = new Item(vectorBased);
 		}
@@ -85,15 +85,15 @@ namespace Ciphers
 		public AnnotationSource(string name, ItemAttributes newItem)
 		{
 			this.vectorFlag = true;
-			this.data.t = null;
+			this.data.Attributes = null;
 			this.hashItem = null;
 			this.recursing = false;
-			this.data.V = null;
+			this.data.Items = null;
 			this.Name = null;
-			this.data.L = null;
+			this.data.Arguments = null;
 			this.Name = name;
 			this.vectorFlag = true;
-			this.data.t = newItem;
+			this.data.Attributes = newItem;
 		}
 		/// <summary>
 		/// Creates a new RSS item.
@@ -103,12 +103,12 @@ namespace Ciphers
 		public AnnotationSource(string name, Item newItem)
 		{
 			this.vectorFlag = true;
-			this.data.t = null;
+			this.data.Attributes = null;
 			this.hashItem = null;
 			this.recursing = false;
-			this.data.V = null;
+			this.data.Items = null;
 			this.Name = null;
-			this.data.L = null;
+			this.data.Arguments = null;
 			this.Name = name;
 			this.vectorFlag = false;
 			this.hashItem = newItem;
@@ -124,29 +124,29 @@ namespace Ciphers
 		{
 			AnnotationSource dest = null;
 			if (Src.IsVector())
-				dest = new AnnotationSource(Src.Name, ItemAttributes.Clone(Src.data.t));
+				dest = new AnnotationSource(Src.Name, ItemAttributes.Clone(Src.data.Attributes));
 			else
                 dest = new AnnotationSource(Src.Name, Item.Clone(Src.hashItem));
 			// Children are copied by reference into a new list, so the clone and the source share
 			// the child items but not the list.
-			if (copyChildren && Src.data.V != null)
+			if (copyChildren && Src.data.Items != null)
 			{
-				dest.data.V = new ObjectList();
-				for (int i = 0; i < Src.data.V.GetCount(); i++)
+				dest.data.Items = new ObjectList();
+				for (int i = 0; i < Src.data.Items.GetCount(); i++)
 				{
-					AnnotationSource ii = (AnnotationSource)Src.data.V.ItemAt(i);
-					FinallyElement.AppendItem<object, ArrayList>(dest.data.V, ii, 117, '0');
+					AnnotationSource ii = (AnnotationSource)Src.data.Items.ItemAt(i);
+					FinallyElement.AppendItem<object, ArrayList>(dest.data.Items, ii, 117, '0');
 				}
 			}
-			if (Src.data.L != null)
+			if (Src.data.Arguments != null)
 			{
 				// Annotations go through PutAttribute, so keys are normalised and entries with
 				// empty values are dropped.
-				object de = StringUtil.GetContextItem(Src.data.L);
+				object de = StringUtil.GetContextItem(Src.data.Arguments);
 				while (((ListEnumerator)de).HasNext())
 				{
 					IConvertible key = (string)((ListEnumerator)de).Next();
-					dest.PutAttribute((string)key, (string)Src.data.L.x((string)key));
+					dest.PutAttribute((string)key, (string)Src.data.Arguments.x((string)key));
 				}
 			}
             // This runs after the store is built, so the source's ordered name list overrides
@@ -187,7 +187,7 @@ namespace Ciphers
 				{
 				}
 				this.vectorFlag = true;
-				this.data.t = t;
+				this.data.Attributes = t;
 			}
 			else
 			{
@@ -199,7 +199,7 @@ namespace Ciphers
 			// The children list is assigned, not rebuilt, so both items share one list and adding
 			// a child to one adds it to the other.
 			if (copyChildren)
-				this.data.V = Src.data.V;
+				this.data.Items = Src.data.Items;
             // Annotations are not copied by this method; only the store, the children and the
             // ordered name list are.
             this.SetValues(Src.GetAttributeValues());
@@ -213,7 +213,7 @@ namespace Ciphers
 		{
 			bool vectorBased = false;
 			if (this.vectorFlag)
-				vectorBased = this.data.t.IsCaseSensitive();
+				vectorBased = this.data.Attributes.IsCaseSensitive();
 			else
 				vectorBased = this.hashItem.IsCaseSensitive();
 			AnnotationSource tempCloneVectorItem = null;
@@ -242,7 +242,7 @@ namespace Ciphers
 			// the mode.
 			bool tempVar;
 			if (this.vectorFlag)
-				tempVar = this.data.t.IsCaseSensitive();
+				tempVar = this.data.Attributes.IsCaseSensitive();
 			else
 				tempVar = this.hashItem.IsCaseSensitive();
 			return tempVar;
@@ -256,7 +256,7 @@ namespace Ciphers
 			// Changes only the case sensitivity of whichever store is active; the mode stays as it
 			// is.
 			if (this.vectorFlag)
-				this.data.t.SetCaseSensitive(vectorBased);
+				this.data.Attributes.SetCaseSensitive(vectorBased);
 			else
 				this.hashItem.SetCaseSensitive(vectorBased);
 		}
@@ -266,11 +266,11 @@ namespace Ciphers
 		/// <param name="newChild">Item to add.</param>
 		public virtual void AddChildIfMissing(AnnotationSource newChild)
 		{
-			if (this.data.V == null)
-				this.data.V = new ObjectList();
-			for (int chi = 0;chi < this.data.V.GetCount();chi++)
+			if (this.data.Items == null)
+				this.data.Items = new ObjectList();
+			for (int chi = 0;chi < this.data.Items.GetCount();chi++)
 			{
-				AnnotationSource tempChildItem = (AnnotationSource) this.data.V.Get(chi);
+				AnnotationSource tempChildItem = (AnnotationSource) this.data.Items.Get(chi);
 				// Duplicates are detected by reference, not by content; an equal but distinct item
 				// is still added.
 				if (tempChildItem == newChild)
@@ -278,7 +278,7 @@ namespace Ciphers
 					return;
 				}
 			}
-            FinallyElement.AppendItem<object, ArrayList>(this.data.V, newChild, 945, '\u03f4');
+            FinallyElement.AppendItem<object, ArrayList>(this.data.Items, newChild, 945, '\u03f4');
 		}
 		/// <summary>
 		/// Returns the family - a list of <b>AnnotationSource</b> objects of this item.
@@ -288,9 +288,9 @@ namespace Ciphers
 		{
 			// Created on demand so callers never get null; the returned list is the item's own, so
 			// changes to it change the children.
-			if (this.data.V == null)
-				this.data.V = new ObjectList();
-            ObjectList tempFamily = this.data.V;
+			if (this.data.Items == null)
+				this.data.Items = new ObjectList();
+            ObjectList tempFamily = this.data.Items;
 			return tempFamily;
 		}
 		/// <summary>
@@ -301,7 +301,7 @@ namespace Ciphers
 		{
 			// The list is stored by reference; null is allowed, and the getters create a new list
 			// later.
-			this.data.V = newNieces;
+			this.data.Items = newNieces;
 		}
 		/// <summary>
 		/// Clears the item family.
@@ -310,8 +310,8 @@ namespace Ciphers
 		{
 			// The existing list is emptied rather than replaced, so anyone holding it sees it
 			// cleared.
-			if (this.data.V != null)
-				this.data.V.Clear();
+			if (this.data.Items != null)
+				this.data.Items.Clear();
 		}
 		/// <summary>
 		/// Adds a new RSS item attribute.
@@ -321,7 +321,7 @@ namespace Ciphers
 		public virtual void ReplaceAttribute(string attributeName, string attributeValue)
 		{
 			if (this.vectorFlag)
-				this.data.t.AddValue(attributeName, attributeValue);
+				this.data.Attributes.AddValue(attributeName, attributeValue);
 			else
 				this.hashItem.SetValue(attributeName, attributeValue);
 		}
@@ -339,7 +339,7 @@ namespace Ciphers
 				tNames = FindMatching(name, false);
 			}
 			if (this.vectorFlag)
-				this.data.t.RemoveAttributes(tNames);
+				this.data.Attributes.RemoveAttributes(tNames);
 			else
 				this.hashItem.RemoveNames(tNames);
 		}
@@ -353,7 +353,7 @@ namespace Ciphers
 			object retAtHash;
 			// Only the ItemAttributes store has an attribute table; the Item store throws.
 			if (this.vectorFlag)
-				retAtHash = this.data.t.GetAttributeTable();
+				retAtHash = this.data.Attributes.GetAttributeTable();
 			else
 				throw new MelmeTro.MIRORELException("mirorelVectorItem", "The attribute hash is not available for the Vector items.");
 			return (ArgumentTable) retAtHash;
@@ -366,7 +366,7 @@ namespace Ciphers
 		{
             ArrayList retVal;
 			if (this.vectorFlag)
-				retVal = this.data.t.GetOrderedNames();
+				retVal = this.data.Attributes.GetOrderedNames();
 			else
 				retVal = this.hashItem.GetPrefixList();
 			return (ObjectList) retVal;
@@ -391,7 +391,7 @@ namespace Ciphers
 		public void SetValues(ObjectList newVal)
 		{
 			if (this.vectorFlag)
-				this.data.t.SetOrderedNames(newVal);
+				this.data.Attributes.SetOrderedNames(newVal);
 			else
 				this.hashItem.SetPrefixList(newVal);
 		}
@@ -405,18 +405,18 @@ namespace Ciphers
 			// Src must use the same storage mode as this item, because only the matching store
 			// field is read and the other one is null.
 			if (this.vectorFlag)
-				this.data.t.MergeFrom(Src.data.t);
+				this.data.Attributes.MergeFrom(Src.data.Attributes);
 			else
 				this.hashItem.MergeFrom(Src.hashItem);
 			// Children are appended without a duplicate check, unlike AddChildIfMissing.
-			if (copyChildren && Src.data.V != null)
+			if (copyChildren && Src.data.Items != null)
 			{
-				if (this.data.V == null)
-					this.data.V = new ObjectList();
-				for (int i = 0; i < Src.data.V.GetCount(); i++)
+				if (this.data.Items == null)
+					this.data.Items = new ObjectList();
+				for (int i = 0; i < Src.data.Items.GetCount(); i++)
 				{
-					AnnotationSource ii = (AnnotationSource) Src.data.V.ItemAt(i);
-					FinallyElement.AppendItem<object, ArrayList>(this.data.V, ii, 144, '\u00d5');
+					AnnotationSource ii = (AnnotationSource) Src.data.Items.ItemAt(i);
+					FinallyElement.AppendItem<object, ArrayList>(this.data.Items, ii, 144, '\u00d5');
 				}
 			}
 		}
@@ -465,7 +465,7 @@ namespace Ciphers
 			object tempAttName = null;
 			IEquatable<string> retAttr;
 			if (this.vectorFlag)
-				tempAttName = StringUtil.ParseRouteWithCase(attrName, this.data.t.IsCaseSensitive());
+				tempAttName = StringUtil.ParseRouteWithCase(attrName, this.data.Attributes.IsCaseSensitive());
 			else
 			{
 				// In Item mode the name is not parsed; the whole string, including any index
@@ -585,7 +585,7 @@ namespace Ciphers
 			bool vectorBased = false;
 
             if (this.vectorFlag)
-				vectorBased = this.data.t.IsCaseSensitive();
+				vectorBased = this.data.Attributes.IsCaseSensitive();
 			else
 				vectorBased = this.hashItem.IsCaseSensitive();
 
@@ -693,7 +693,7 @@ namespace Ciphers
 		{
 			int retVal = 0;
 			ObjectList attVals = null;
-            bool vectorBased = this.vectorFlag ? this.data.t.IsCaseSensitive() : this.hashItem.IsCaseSensitive();
+            bool vectorBased = this.vectorFlag ? this.data.Attributes.IsCaseSensitive() : this.hashItem.IsCaseSensitive();
 			if (this.vectorFlag)
 			{
 				object tempAttName = StringUtil.ParseRouteWithCase(attrName, vectorBased);
@@ -788,16 +788,16 @@ namespace Ciphers
 			{
 				this.recursing = true;
 				if (this.vectorFlag)
-					retVal = this.data.t.GetValues(aname);
+					retVal = this.data.Attributes.GetValues(aname);
 				else
 					retVal = this.hashItem.GetList(aname);
 				// Children are searched only when this item's own lookup gives no ObjectList, and
 				// the first child that gives one wins, in list order and depth first.
-				if (!(retVal is ObjectList) && inclChildren && this.data.V != null)
+				if (!(retVal is ObjectList) && inclChildren && this.data.Items != null)
 				{
-					for (int i = 0; i < this.data.V.GetCount(); i++)
+					for (int i = 0; i < this.data.Items.GetCount(); i++)
 					{
-						AnnotationSource tmp = (AnnotationSource) this.data.V.ItemAt(i);
+						AnnotationSource tmp = (AnnotationSource) this.data.Items.ItemAt(i);
                         // Each child result replaces the previous one, so a child that gives no
                         // list leaves null until a later child gives one.
                         retVal = tmp.ResolveValues(aname, inclChildren);
@@ -834,10 +834,10 @@ namespace Ciphers
 		/// <returns>List of child items.</returns>
 		public virtual ObjectList GetChildNodes() {
 			// Same lazy creation as GetChildren; both return the same list object.
-			if (this.data.V == null) {
-				this.data.V = new ObjectList();
+			if (this.data.Items == null) {
+				this.data.Items = new ObjectList();
 			}
-			ArrayList tempAL = this.data.V;
+			ArrayList tempAL = this.data.Items;
 			return tempAL as ObjectList;
 		}
 		/// <summary>
@@ -861,14 +861,14 @@ namespace Ciphers
 			if (!this.recursing) {
 				this.recursing = true;
 				if (this.vectorFlag)
-					this.data.t.CopyAttributesTo(attrName, atHash, atLevel);
+					this.data.Attributes.CopyAttributesTo(attrName, atHash, atLevel);
 				else
 					this.hashItem.CollectMatches(attrName, atHash, atLevel);
 				// atLevel doubles as the include-children switch, so the whole subtree is
 				// collected only when it is true.
-				if (atLevel && this.data.V != null) {
-					for (int i = 0; i < this.data.V.GetCount(); i++) {
-						AnnotationSource ch = (AnnotationSource) this.data.V.ItemAt(i);
+				if (atLevel && this.data.Items != null) {
+					for (int i = 0; i < this.data.Items.GetCount(); i++) {
+						AnnotationSource ch = (AnnotationSource) this.data.Items.ItemAt(i);
                         ch.CollectAttributes(attrName, atHash, atLevel);
 					}
 				}
@@ -888,7 +888,7 @@ namespace Ciphers
 			if (aname == null) {
 				aname = "*:*";
 			}
-			bool vectorBased = this.vectorFlag ? this.data.t.IsCaseSensitive() : this.hashItem.IsCaseSensitive();
+			bool vectorBased = this.vectorFlag ? this.data.Attributes.IsCaseSensitive() : this.hashItem.IsCaseSensitive();
 			object tempAttName = StringUtil.ParseRouteWithCase(aname, vectorBased);
 			object retAVals;
 			// A name the parser rejects yields an empty list, not null.
@@ -952,7 +952,7 @@ namespace Ciphers
 		/// <param name="aval"></param>
 		public void SetNamedValues(string aname, ObjectList aval)  {
 			if (this.vectorFlag) {
-				object tempAttName = StringUtil.ParseRouteWithCase(aname, this.data.t.IsCaseSensitive());
+				object tempAttName = StringUtil.ParseRouteWithCase(aname, this.data.Attributes.IsCaseSensitive());
 				// Names carrying an index or a wildcard are rejected; the parsed Text, not the raw
 				// name, is used as the key.
 				if (!(tempAttName is ParseState && !((ParseState)tempAttName).IsClosed && !((ParseState)tempAttName).IsOpen))
@@ -977,7 +977,7 @@ namespace Ciphers
 			// AppendValue.
 			bool retVal;
 			if (this.vectorFlag) {
-				retVal = this.data.t.TrySetAttribute(aname, aval, add);
+				retVal = this.data.Attributes.TrySetAttribute(aname, aval, add);
 			}else {
 				retVal = this.hashItem.AddValue(aname, aval, vindex, add);
 			}
@@ -1026,7 +1026,7 @@ namespace Ciphers
 		/// </summary>
 		/// <param name="newFamily"></param>
 		public virtual void ReplaceChildren(ObjectList newFamily) {
-			this.data.V = newFamily;
+			this.data.Items = newFamily;
 		}
 		/// <summary>
 		/// Adds an item value.
@@ -1035,7 +1035,7 @@ namespace Ciphers
 		/// <param name="value">Value to insert.</param>
 		public virtual void SetAttribute(string key, string value) {
 			if (this.vectorFlag)
-				this.data.t.SetValue(key, value);
+				this.data.Attributes.SetValue(key, value);
 			else
 				this.hashItem.SetPathValue(key, value, - 1);
 		}
@@ -1048,7 +1048,7 @@ namespace Ciphers
 		public virtual void ClearAttribute(string key, string value) {
 			// In Item mode this does nothing.
 			if (this.vectorFlag)
-				this.data.t.SetValue(key, value);
+				this.data.Attributes.SetValue(key, value);
 		}
 		/// <summary>
 		/// Sets multiple values to the specified attribute.
@@ -1057,7 +1057,7 @@ namespace Ciphers
 		/// <param name="value"></param>
 		public virtual void SetAttribute(string key, ObjectList value) {
 			if (this.vectorFlag)
-				this.data.t.SetValues(key, value);
+				this.data.Attributes.SetValues(key, value);
 			else
 				this.hashItem.SetNamedValue(key, value);
 		}
@@ -1069,7 +1069,7 @@ namespace Ciphers
 		public void SetAttributeHash(ArgumentTable ht) {
 			// Only the ItemAttributes store accepts a table; the Item store throws.
 			if (this.vectorFlag)
-				this.data.t.SetAttributeTable(ht);
+				this.data.Attributes.SetAttributeTable(ht);
 			else
 				throw new MelmeTro.MIRORELException("mirorelVectorItem", "Hashes are not supported in vector based items.");
 		}
@@ -1081,7 +1081,7 @@ namespace Ciphers
 		public override string ToString() {
 			IEquatable<string> RetVal;
 			if (this.vectorFlag)
-				RetVal = MIRORELItemSorter.ConvertToString<object>(this.data.t, 741, 762);
+				RetVal = MIRORELItemSorter.ConvertToString<object>(this.data.Attributes, 741, 762);
 			else
 				RetVal = MIRORELItemSorter.ConvertToString<object>(this.hashItem, 867, 892);
 			return (string) RetVal;
@@ -1103,10 +1103,10 @@ namespace Ciphers
 				// A mode change discards all stored attributes and starts a case-insensitive
 				// store; children and annotations are kept.
 				if (this.vectorFlag) {
-					this.data.t = new ItemAttributes(false);
+					this.data.Attributes = new ItemAttributes(false);
 					this.hashItem = null;
 				}else {
-					this.data.t = null;
+					this.data.Attributes = null;
 					this.hashItem = new Item(false);
 				}
 			}
@@ -1169,7 +1169,7 @@ namespace Ciphers
 		/// </summary>
 		/// <returns></returns>
 		public bool IsVector() {
-			// True exactly when the ItemAttributes store (data.t) is in use.
+			// True exactly when the ItemAttributes store (data.Attributes) is in use.
 			bool RetBool = this.vectorFlag;
 			return RetBool;
 		}
@@ -1184,9 +1184,9 @@ namespace Ciphers
 		public virtual ArgumentTable GetAttributes() {
 			object atHash;
 			// The annotation table is created on first access, so this never returns null.
-			if (this.data.L == null)
-				this.data.L = new ArgumentTable();
-			atHash = this.data.L;
+			if (this.data.Arguments == null)
+				this.data.Arguments = new ArgumentTable();
+			atHash = this.data.Arguments;
 			return (ArgumentTable) atHash;
 		}
 		#endregion
@@ -1198,10 +1198,10 @@ namespace Ciphers
             if (StringUtil.IsNullOrEmpty(key) || StringUtil.IsNullOrEmpty(value) || (key = StringUtil.ToIdentifier(key)) == null)
                 return;
 
-            if (this.data.L == null)
-                this.data.L = new ArgumentTable();
+            if (this.data.Arguments == null)
+                this.data.Arguments = new ArgumentTable();
 
-            this.data.L.K(key, value);
+            this.data.Arguments.K(key, value);
         }
 
         #region The names the callers use
@@ -1250,29 +1250,29 @@ namespace Ciphers
             {
                 RetVal = null;
             }
-            else if (this.data.L == null)
+            else if (this.data.Arguments == null)
             {
                 RetVal = null;
             }
             else
             {
-                RetVal = (string) this.data.L.x((string) vkey);
+                RetVal = (string) this.data.Arguments.x((string) vkey);
             }
             return RetVal;
         }
         #endregion
         public virtual void RemoveAttributeEntry(string key, string value)
         {
-            if (this.data.L == null || StringUtil.IsNullOrEmpty(key) || StringUtil.IsNullOrEmpty(value) || (key = StringUtil.ToIdentifier(key)) == null)
+            if (this.data.Arguments == null || StringUtil.IsNullOrEmpty(key) || StringUtil.IsNullOrEmpty(value) || (key = StringUtil.ToIdentifier(key)) == null)
                 return;
 
-            IComparable curValue = (string)this.data.L.x(key);
+            IComparable curValue = (string)this.data.Arguments.x(key);
 
             // The entry is removed only when its current value equals the given one; a different
             // value leaves it in place.
             if ((curValue is string) && ObjectStack.AreStringsEqual<string, string>((string)curValue, value, 148, 234))
             {
-                this.data.L.b(key);
+                this.data.Arguments.b(key);
             }
         }
 

@@ -10,7 +10,7 @@ using Asn1Codec;
 
 namespace MelmeTro.BeldeVio
 {
-    public class GetInfo : MIRORELOperation
+    public partial class GetInfo : MIRORELOperation
     {
         public void Exec(MIRORELContext context)
         {
