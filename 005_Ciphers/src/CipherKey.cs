@@ -201,6 +201,15 @@ namespace Ciphers {
             return value.Sign;
         }
 
+        // H and Yd under the names the ECC and RSA key writers call them by
+        public int GetSign() {
+            return H();
+        }
+
+        public byte[] ToByteArray() {
+            return Yd();
+        }
+
         // the low 32 bits as an int
         public int YY() {
             return (int) (uint) (value & uint.MaxValue);

@@ -50,9 +50,9 @@ namespace Ciphers
           p = "Unknown ASN.1 format for DSA key.";
           throw new CodecException(280, (string)p);
         }
-        this.PrimeP = new BigNumber(1, (object)q as byte[]);
-        PrimeQ = new BigNumber(1, ((BerStream)l).ReadContent());
-        Generator = new BigNumber(1, ((BerStream)l).ReadContent());
+        this.PrimeP = new CipherKey(1, (object)q as byte[]);
+        PrimeQ = new CipherKey(1, ((BerStream)l).ReadContent());
+        Generator = new CipherKey(1, ((BerStream)l).ReadContent());
         q = (i as BerStream).ReadContent();
         // Flag 4 marks an octet-string wrapper around the private integer.
         v = !(((i as BerStream).GetFlags() & 4) == 4);
@@ -72,7 +72,7 @@ namespace Ciphers
         v = !(i as BerStream).HasMoreData();
         if (!v)
         {
-          PublicValue = new BigNumber(1, (object)q as byte[]);
+          PublicValue = new CipherKey(1, (object)q as byte[]);
           q = (i as BerStream).ReadContent();
           v = ((i as BerStream).GetFlags() & 2) == 2;
           if (!v)
@@ -81,7 +81,7 @@ namespace Ciphers
             throw new CodecException(280, (string)p);
           }
         }
-        PrivateValue = new BigNumber(1, (byte[])(object)q);
+        PrivateValue = new CipherKey(1, (byte[])(object)q);
       }
       catch (System.Exception)
       {

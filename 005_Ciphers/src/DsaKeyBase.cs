@@ -9,15 +9,15 @@ namespace Ciphers
 {
   internal abstract class DsaKeyBase : AsymmetricKeyBase
   {
-    protected internal BigNumber PrivateValue = null;
+    protected internal CipherKey PrivateValue = null;
 
-    protected internal BigNumber PrimeP = null;
+    protected internal CipherKey PrimeP = null;
 
-    protected internal BigNumber PrimeQ = null;
+    protected internal CipherKey PrimeQ = null;
 
-    protected internal BigNumber Generator = null;
+    protected internal CipherKey Generator = null;
 
-    protected internal BigNumber PublicValue = null;
+    protected internal CipherKey PublicValue = null;
 
     protected internal DsaKeyBase()
     {

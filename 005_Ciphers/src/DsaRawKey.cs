@@ -51,9 +51,9 @@ namespace Ciphers
           p = "Unknown ASN.1 format for DSA key.";
           throw new CodecException(280, (string)(object)p);
         }
-        this.PrimeP = new BigNumber(1, (object)m as byte[]);
-        PrimeQ = new BigNumber(1, (l as BerStream).ReadContent());
-        Generator = new BigNumber(1, ((BerStream)l).ReadContent());
+        this.PrimeP = new CipherKey(1, (object)m as byte[]);
+        PrimeQ = new CipherKey(1, (l as BerStream).ReadContent());
+        Generator = new CipherKey(1, ((BerStream)l).ReadContent());
         m = ((BerStream)i).ReadContent();
         // A bit-string wrapper (flags 3) around y. Its leading unused-bits byte is dropped before
         // the integer is read.
@@ -70,7 +70,7 @@ namespace Ciphers
           p = "Unknown ASN.1 format for DSA key.";
           throw new CodecException(280, (object)p as string);
         }
-        PublicValue = new BigNumber(1, (byte[])(object)m);
+        PublicValue = new CipherKey(1, (byte[])(object)m);
       }
       catch (System.Exception)
       {

@@ -7,21 +7,21 @@ namespace Ciphers
 {
   internal abstract class RsaKeyBase : AsymmetricKeyBase
   {
-    protected internal BigNumber Modulus = null;
+    protected internal CipherKey Modulus = null;
 
-    protected internal BigNumber PublicExponent = null;
+    protected internal CipherKey PublicExponent = null;
 
-    protected internal BigNumber PrivateExponent = null;
+    protected internal CipherKey PrivateExponent = null;
 
-    protected internal BigNumber PrimeP = null;
+    protected internal CipherKey PrimeP = null;
 
-    protected internal BigNumber PrimeQ = null;
+    protected internal CipherKey PrimeQ = null;
 
-    protected internal BigNumber ExponentP = null;
+    protected internal CipherKey ExponentP = null;
 
-    protected internal BigNumber ExponentQ = null;
+    protected internal CipherKey ExponentQ = null;
 
-    protected internal BigNumber Coefficient = null;
+    protected internal CipherKey Coefficient = null;
 
     protected internal RsaKeyBase()
     {
@@ -69,12 +69,12 @@ namespace Ciphers
             {
               // Fills in missing CRT exponents from d and the primes, in the usual form d mod
               // (p-1) and d mod (q-1).
-              ExponentP = PrivateExponent.U(PrimeP.a(BigNumber.P));
+              ExponentP = PrivateExponent.U(PrimeP.a(CipherKey.P));
             }
             m = !(ExponentQ == null);
             if (!m)
             {
-              ExponentQ = PrivateExponent.U(PrimeQ.a(BigNumber.P));
+              ExponentQ = PrivateExponent.U(PrimeQ.a(CipherKey.P));
             }
             m = !(this.Coefficient == null);
             if (!m)

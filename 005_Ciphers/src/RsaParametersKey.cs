@@ -19,32 +19,32 @@ namespace Ciphers
         bool m = e.Exponent == null || !(e.Exponent.Length > 0);
         if (!m)
         {
-          PublicExponent = new BigNumber(1, e.Exponent);
+          PublicExponent = new CipherKey(1, e.Exponent);
         }
         m = e.Modulus == null || !(e.Modulus.Length > 0);
         if (!m)
         {
-          this.Modulus = new BigNumber(1, e.Modulus);
+          this.Modulus = new CipherKey(1, e.Modulus);
         }
         m = e.D == null || !(e.D.Length > 0);
         if (!m)
         {
-          PrivateExponent = new BigNumber(1, e.D);
+          PrivateExponent = new CipherKey(1, e.D);
         }
         m = e.P == null || !(e.P.Length > 0);
         if (!m)
         {
-          PrimeP = new BigNumber(1, e.P);
+          PrimeP = new CipherKey(1, e.P);
         }
         m = e.Q == null || !(e.Q.Length > 0);
         if (!m)
         {
-          PrimeQ = new BigNumber(1, e.Q);
+          PrimeQ = new CipherKey(1, e.Q);
         }
         m = e.InverseQ == null || !(e.InverseQ.Length > 0);
         if (!m)
         {
-          this.Coefficient = new BigNumber(1, e.InverseQ);
+          this.Coefficient = new CipherKey(1, e.InverseQ);
         }
       }
       catch (System.Exception)

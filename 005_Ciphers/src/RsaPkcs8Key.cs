@@ -58,14 +58,14 @@ namespace Ciphers
       }
       try
       {
-        this.Modulus = new BigNumber(1, (object)p as byte[]);
-        PublicExponent = new BigNumber(1, ((BerStream)i).ReadContent());
-        PrivateExponent = new BigNumber(1, ((BerStream)i).ReadContent());
-        PrimeP = new BigNumber(1, (i as BerStream).ReadContent());
-        PrimeQ = new BigNumber(1, ((BerStream)i).ReadContent());
-        ExponentP = new BigNumber(1, (i as BerStream).ReadContent());
-        ExponentQ = new BigNumber(1, (i as BerStream).ReadContent());
-        this.Coefficient = new BigNumber(1, ((BerStream)i).ReadContent());
+        this.Modulus = new CipherKey(1, (object)p as byte[]);
+        PublicExponent = new CipherKey(1, ((BerStream)i).ReadContent());
+        PrivateExponent = new CipherKey(1, ((BerStream)i).ReadContent());
+        PrimeP = new CipherKey(1, (i as BerStream).ReadContent());
+        PrimeQ = new CipherKey(1, ((BerStream)i).ReadContent());
+        ExponentP = new CipherKey(1, (i as BerStream).ReadContent());
+        ExponentQ = new CipherKey(1, (i as BerStream).ReadContent());
+        this.Coefficient = new CipherKey(1, ((BerStream)i).ReadContent());
       }
       catch (System.Exception)
       {

@@ -17,12 +17,12 @@ namespace Ciphers
       {
         object i = new PacketBuffer(e);
         ((PacketBuffer)i).ReadInt32();
-        PublicExponent = new BigNumber(1, (i as PacketBuffer).ReadBits());
-        PrivateExponent = new BigNumber(1, ((PacketBuffer)i).ReadBits());
-        this.Modulus = new BigNumber(1, ((PacketBuffer)i).ReadBits());
-        this.Coefficient = new BigNumber(1, (i as PacketBuffer).ReadBits());
-        PrimeQ = new BigNumber(1, (i as PacketBuffer).ReadBits());
-        PrimeP = new BigNumber(1, (i as PacketBuffer).ReadBits());
+        PublicExponent = new CipherKey(1, (i as PacketBuffer).ReadBits());
+        PrivateExponent = new CipherKey(1, ((PacketBuffer)i).ReadBits());
+        this.Modulus = new CipherKey(1, ((PacketBuffer)i).ReadBits());
+        this.Coefficient = new CipherKey(1, (i as PacketBuffer).ReadBits());
+        PrimeQ = new CipherKey(1, (i as PacketBuffer).ReadBits());
+        PrimeP = new CipherKey(1, (i as PacketBuffer).ReadBits());
       }
       catch (System.Exception)
       {

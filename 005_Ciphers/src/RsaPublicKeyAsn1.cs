@@ -57,8 +57,8 @@ namespace Ciphers
       }
       try
       {
-        this.Modulus = new BigNumber(1, (byte[])(object)k);
-        PublicExponent = new BigNumber(1, (i as BerStream).ReadContent());
+        this.Modulus = new CipherKey(1, (byte[])(object)k);
+        PublicExponent = new CipherKey(1, (i as BerStream).ReadContent());
       }
       catch (System.Exception)
       {

@@ -15,8 +15,8 @@ namespace Ciphers
     {
       try
       {
-        PublicExponent = new BigNumber(1, e.ReadBlock());
-        this.Modulus = new BigNumber(1, e.ReadBlock());
+        PublicExponent = new CipherKey(1, e.ReadBlock());
+        this.Modulus = new CipherKey(1, e.ReadBlock());
       }
       catch (System.Exception)
       {

@@ -17,12 +17,12 @@ namespace Ciphers
     {
       try
       {
-        PublicExponent = new BigNumber(1, e.ReadBlock());
-        this.Modulus = new BigNumber(1, e.ReadBlock());
-        PrivateExponent = new BigNumber(1, g.ReadBlock());
-        PrimeP = new BigNumber(1, g.ReadBlock());
-        PrimeQ = new BigNumber(1, g.ReadBlock());
-        this.Coefficient = new BigNumber(1, g.ReadBlock());
+        PublicExponent = new CipherKey(1, e.ReadBlock());
+        this.Modulus = new CipherKey(1, e.ReadBlock());
+        PrivateExponent = new CipherKey(1, g.ReadBlock());
+        PrimeP = new CipherKey(1, g.ReadBlock());
+        PrimeQ = new CipherKey(1, g.ReadBlock());
+        this.Coefficient = new CipherKey(1, g.ReadBlock());
       }
       catch (System.Exception)
       {
