@@ -6,7 +6,7 @@ using System.Security.Cryptography;
 namespace Ciphers
 {
 /// <summary>
-/// Writes a ZIP archive through the sink y: local headers as each entry starts, a data descriptor
+/// Writes a ZIP archive through the sink Output: local headers as each entry starts, a data descriptor
 /// or a patched local header as it ends, then the central directory and end records on close.
 /// </summary>
 internal sealed class ZipWriter : Model, Asn1Codec.IArchiveCallback
@@ -124,7 +124,7 @@ internal sealed class ZipWriter : Model, Asn1Codec.IArchiveCallback
 			if (e.IsStored()) {
 				k |= 1;
 			}
-			if (y.IsReady()) {
+			if (Output.IsReady()) {
 				k |= 8;
 			}
 			if (!EncodingUtilities.IsNullOrEmpty(encodingName)) {
@@ -152,8 +152,8 @@ internal sealed class ZipWriter : Model, Asn1Codec.IArchiveCallback
 
 	public void MarkRestorePoint()
 	{
-		if (y is RollbackZipSink) {
-			((RollbackZipSink) y).SetPath("restore");
+		if (Output is RollbackZipSink) {
+			((RollbackZipSink) Output).SetPath("restore");
 		}
 	}
 
@@ -164,11 +164,11 @@ internal sealed class ZipWriter : Model, Asn1Codec.IArchiveCallback
 	public void RestoreToMark()
 	{
 		currentEntry = null;
-		if (y is RollbackZipSink) {
-			if (!((RollbackZipSink) y).Exists("restore")) {
+		if (Output is RollbackZipSink) {
+			if (!((RollbackZipSink) Output).Exists("restore")) {
 				throw new CodecException(199, "Unable to restore file.");
 			}
-			((RollbackZipSink) y).SavePosition();
+			((RollbackZipSink) Output).SavePosition();
 			WriteCentralDirectory();
 		}
 		else {
@@ -196,15 +196,15 @@ internal sealed class ZipWriter : Model, Asn1Codec.IArchiveCallback
 		}
 		e.SetFileLength(bytesWritten);
 		e.SetCompressionMethod(k);
-		V(67324752);
-		M(e.GetVersionNeeded());
-		M(GetGeneralPurposeFlags(e));
-		M(e.GetEffectiveCompressionMethod());
-		V(e.GetDosTimestamp());
-		y.SetPath("descriptor");
-		V(0);
-		V(0);
-		V(0);
+		WriteInt32(67324752);
+		WriteInt16(e.GetVersionNeeded());
+		WriteInt16(GetGeneralPurposeFlags(e));
+		WriteInt16(e.GetEffectiveCompressionMethod());
+		WriteInt32(e.GetDosTimestamp());
+		Output.SetPath("descriptor");
+		WriteInt32(0);
+		WriteInt32(0);
+		WriteInt32(0);
 		byte[] m = EncodeName(e.GetFileName());
 		if (e.IsAesEncrypted()) {
 			e.AppendAesExtraData();
@@ -214,16 +214,16 @@ internal sealed class ZipWriter : Model, Asn1Codec.IArchiveCallback
 		// A changed entry gets 20 bytes of ZIP64 extra field: a 4-byte header and two 8-byte
 		// sizes, filled in when the entry closes.
 		p = e.IsChanged() ? 20 : 0;
-		M(m.Length);
-		M(o + p);
-		y.ReadChunk(m, 0, m.Length);
+		WriteInt16(m.Length);
+		WriteInt16(o + p);
+		Output.ReadChunk(m, 0, m.Length);
 		if (e.IsChanged()) {
-			y.SetPath("zip64header");
-			V(0);
-			E(0L);
-			E(0L);
+			Output.SetPath("zip64header");
+			WriteInt32(0);
+			WriteInt64(0L);
+			WriteInt64(0L);
 		}
-		y.ReadChunk(e.GetExtraData(), 0, o);
+		Output.ReadChunk(e.GetExtraData(), 0, o);
 		entryBytesWritten = 0L;
 		currentEntry = e;
 		entryState.Parameters.B();
@@ -247,12 +247,12 @@ internal sealed class ZipWriter : Model, Asn1Codec.IArchiveCallback
 					base.f.CachedNonce = e.GetSalt();
 					base.f.SetInitialized(true);
 				}
-				y = new AesEncryptStream(y, e.GetKeyStrength(), e.GetEncodedNameBytes(), base.f);
+				Output = new AesEncryptStream(Output, e.GetKeyStrength(), e.GetEncodedNameBytes(), base.f);
 				base.s = null;
 			}
 			else {
 				InitZipCrypto(e.GetEncodedNameBytes(), e.GetStreamOffset(), e.GetDosTimestamp(), e.HasDescriptor());
-				y.ReadChunk(encryptionHeader, 0, encryptionHeader.Length);
+				Output.ReadChunk(encryptionHeader, 0, encryptionHeader.Length);
 			}
 		}
 		else {
@@ -283,8 +283,8 @@ internal sealed class ZipWriter : Model, Asn1Codec.IArchiveCallback
 				e += encryptionHeader.Length;
 			}
 			else {
-				AesEncryptStream aesStream = (AesEncryptStream) y;
-				y = aesStream.Finish();
+				AesEncryptStream aesStream = (AesEncryptStream) Output;
+				Output = aesStream.Finish();
 				e += aesStream.GetPosition();
 				currentEntry.SetStreamOffset(0L);
 			}
@@ -310,47 +310,47 @@ internal sealed class ZipWriter : Model, Asn1Codec.IArchiveCallback
 	/// </summary>
 	public void WriteDataDescriptor()
 	{
-		bool descriptorFound = y.Exists("descriptor");
+		bool descriptorFound = Output.Exists("descriptor");
 		long k = currentEntry.GetCrc32();
 		entryBytesWritten = currentEntry.GetCompressedSize();
 		if (currentEntry.HasDescriptor() || !descriptorFound) {
-			V(134695760);
-			V((int) currentEntry.GetStreamOffset());
+			WriteInt32(134695760);
+			WriteInt32((int) currentEntry.GetStreamOffset());
 			if (cec) {
-				E(k);
-				E(entryBytesWritten);
+				WriteInt64(k);
+				WriteInt64(entryBytesWritten);
 			}
 			else {
-				V((int) k);
-				V((int) entryBytesWritten);
+				WriteInt32((int) k);
+				WriteInt32((int) entryBytesWritten);
 			}
 			bytesWritten += 16L;
 			if (cec) {
 				bytesWritten += 8L;
 			}
-			y.Close();
+			Output.Close();
 			currentEntry.SetWritePhase(cec ? 24 : 16);
 		}
 		else {
 			if (descriptorFound) {
-				V((int) currentEntry.GetStreamOffset());
+				WriteInt32((int) currentEntry.GetStreamOffset());
 				if (! currentEntry.IsChanged()) {
-					V((int) k);
-					V((int) entryBytesWritten);
+					WriteInt32((int) k);
+					WriteInt32((int) entryBytesWritten);
 				}
 				else {
 					// The 32-bit fields are set to 0xFFFFFFFF and the real sizes are written into
 					// the reserved ZIP64 extra field.
-					V(-1);
-					V(-1);
-					y.ClearBuffer();
-					y.Exists("zip64header");
-					M(1);
-					M(16);
-					E(entryBytesWritten);
-					E(k);
+					WriteInt32(-1);
+					WriteInt32(-1);
+					Output.ClearBuffer();
+					Output.Exists("zip64header");
+					WriteInt16(1);
+					WriteInt16(16);
+					WriteInt64(entryBytesWritten);
+					WriteInt64(k);
 				}
-				y.ClearBuffer();
+				Output.ClearBuffer();
 			}
 		}
 	}
@@ -376,7 +376,7 @@ internal sealed class ZipWriter : Model, Asn1Codec.IArchiveCallback
 					o++;
 				}
 			}
-			y.ReadChunk(e, k, m);
+			Output.ReadChunk(e, k, m);
 		}
 		else {
 			if (currentEntry.GetCompressionMethod() == 12) {
@@ -453,19 +453,19 @@ internal sealed class ZipWriter : Model, Asn1Codec.IArchiveCallback
 	/// </summary>
 	public void WriteZip64EndOfCentralDirectory(int e, int k)
 	{
-		V(101075792);
-		E(44L);
-		M(45);
-		M(45);
-		E(0L);
-		E(e);
-		E(e);
-		E(k);
-		E(bytesWritten);
-		V(117853008);
-		V(0);
-		E(bytesWritten + (long) k);
-		V(1);
+		WriteInt32(101075792);
+		WriteInt64(44L);
+		WriteInt16(45);
+		WriteInt16(45);
+		WriteInt64(0L);
+		WriteInt64(e);
+		WriteInt64(e);
+		WriteInt64(k);
+		WriteInt64(bytesWritten);
+		WriteInt32(117853008);
+		WriteInt32(0);
+		WriteInt64(bytesWritten + (long) k);
+		WriteInt32(1);
 	}
 
 	public override void WriteCentralDirectory()
@@ -484,32 +484,32 @@ internal sealed class ZipWriter : Model, Asn1Codec.IArchiveCallback
 			ZipEntryMetadata o = (ZipEntryMetadata) entryState.Algorithm.Get(m);
 			int p = 0;
 			int q = o.GetEffectiveCompressionMethod();
-			V(33639248);
-			M(o.GetVersionNeeded());
-			M(o.GetVersionNeeded());
-			M(GetGeneralPurposeFlags(o));
-			M((short) q);
-			V(o.GetDosTimestamp());
-			V((int) o.GetStreamOffset());
+			WriteInt32(33639248);
+			WriteInt16(o.GetVersionNeeded());
+			WriteInt16(o.GetVersionNeeded());
+			WriteInt16(GetGeneralPurposeFlags(o));
+			WriteInt16((short) q);
+			WriteInt32(o.GetDosTimestamp());
+			WriteInt32((int) o.GetStreamOffset());
 			long u = o.GetCrc32();
 			// Each value that overflows 32 bits writes 0xFFFFFFFF here and adds 8 bytes to the
 			// ZIP64 extra field; any such field adds a further 4-byte header.
 			if (u > ZipConstants.Max32BitValue) {
 				EnsureZip64(o);
-				V(-1);
+				WriteInt32(-1);
 				p += 8;
 			}
 			else {
-				V((int) u);
+				WriteInt32((int) u);
 			}
 			long v = o.GetCompressedSize();
 			if (v > ZipConstants.Max32BitValue) {
 				EnsureZip64(o);
-				V(-1);
+				WriteInt32(-1);
 				p += 8;
 			}
 			else {
-				V((int) v);
+				WriteInt32((int) v);
 			}
 			long z = o.GetFileLength();
 			if (z > ZipConstants.Max32BitValue) {
@@ -520,59 +520,59 @@ internal sealed class ZipWriter : Model, Asn1Codec.IArchiveCallback
 				p += 4;
 			}
 			nameBytes = EncodeName(o.GetFileName());
-			M(nameBytes.Length);
+			WriteInt16(nameBytes.Length);
 			byte[] extra = o.GetExtraData();
-			M(extra.Length + p);
+			WriteInt16(extra.Length + p);
 			byte[] comment = EncodeName(o.GetComment());
-			M(comment.Length);
-			M(0);
-			M(o.IsFolderFlagSet() ? 1 : 0);
+			WriteInt16(comment.Length);
+			WriteInt16(0);
+			WriteInt16(o.IsFolderFlagSet() ? 1 : 0);
 			// A name ending in "/" must carry the directory attribute bit 16.
 			if (TransformHost.h<string, string>(o.GetFileName(), "/", 208, 183) && (o.GetInternalFlags() & 16) == 0) {
 				throw new IOException("Mismatch in directory attribute.");
 			}
-			V((int) o.GetInternalFlags());
+			WriteInt32((int) o.GetInternalFlags());
 			if (z > ZipConstants.Max32BitValue) {
-				V(-1);
+				WriteInt32(-1);
 			}
 			else {
-				V((int) z);
+				WriteInt32((int) z);
 			}
-			y.ReadChunk(nameBytes, 0, nameBytes.Length);
+			Output.ReadChunk(nameBytes, 0, nameBytes.Length);
 			if (p > 0) {
-				M(1);
-				M(p - 4);
+				WriteInt16(1);
+				WriteInt16(p - 4);
 				if (v > ZipConstants.Max32BitValue) {
-					E(v);
+					WriteInt64(v);
 				}
 				if (u > ZipConstants.Max32BitValue) {
-					E(u);
+					WriteInt64(u);
 				}
 				if (z > ZipConstants.Max32BitValue) {
-					E(z);
+					WriteInt64(z);
 				}
 			}
-			y.ReadChunk(extra, 0, extra.Length);
-			y.ReadChunk(comment, 0, comment.Length);
+			Output.ReadChunk(extra, 0, extra.Length);
+			Output.ReadChunk(comment, 0, comment.Length);
 			k += 46 + nameBytes.Length + p + extra.Length + comment.Length;
 			m++;
 		}
 		if (cec) {
 			WriteZip64EndOfCentralDirectory(entryState.Algorithm.GetCount(), k);
 		}
-		V(101010256);
-		M(0);
-		M(0);
+		WriteInt32(101010256);
+		WriteInt16(0);
+		WriteInt16(0);
 		// Counts of 65534 or more are written as 0xFFFF, so readers fall back to the ZIP64 record.
 		int an = entryState.Algorithm.GetCount() >= 65534 ? -1 : entryState.Algorithm.GetCount();
-		M((short) an);
-		M((short) an);
-		V(k);
+		WriteInt16((short) an);
+		WriteInt16((short) an);
+		WriteInt32(k);
 		int ao = bytesWritten > ZipConstants.LargeSizeThreshold ? -1 : (int) bytesWritten;
-		V(ao);
-		M(e.Length);
-		y.ReadChunk(e, 0, e.Length);
-		y.Close();
+		WriteInt32(ao);
+		WriteInt16(e.Length);
+		Output.ReadChunk(e, 0, e.Length);
+		Output.Close();
 		// Clearing the list makes later calls here return early and PutNextEntry throw.
 		entryState.Algorithm = null;
 	}
@@ -581,6 +581,6 @@ internal sealed class ZipWriter : Model, Asn1Codec.IArchiveCallback
 	/// Open runs even if writing the directory fails, so buffered output is still flushed or the
 	/// file is cut to its end.
 	/// </summary>
-	public override void Close() { try { WriteCentralDirectory(); } finally { y.Open(); } }
+	public override void Close() { try { WriteCentralDirectory(); } finally { Output.Open(); } }
 }
 }
