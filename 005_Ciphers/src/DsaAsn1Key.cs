@@ -95,7 +95,7 @@ namespace Ciphers
     internal struct DsaKeyHeader
     {
       internal ObjectList Algorithm;
-      internal AsnBodyField Parameters;
+      internal Crc32Checksum Parameters;
     }
   }
 }

@@ -11,7 +11,7 @@ namespace Ciphers {
 		protected internal CodecBase Deflater;
 		protected internal IChannelReader Output;
 		private StreamRandom.ByteHolder buffer;
-		internal bool IsDisposed;
+		internal bool UseZip64;
 		internal AesKeyDeriver Options;
 
 		#endregion

@@ -31,7 +31,7 @@ internal sealed class ZipWriter : Model, Asn1Codec.IArchiveCallback
 
 	public void SetUseZip64(bool e)
 	{
-		cec = e;
+		UseZip64 = e;
 	}
 
 	/// <summary>
@@ -41,7 +41,7 @@ internal sealed class ZipWriter : Model, Asn1Codec.IArchiveCallback
 	/// </summary>
 	private void InitZipCrypto(byte[] e, long k, int m, bool o)
 	{
-		base.s = new ZipCryptoKeys(e);
+		base.KeyStream = new ZipCryptoKeys(e);
 		encryptionHeader = new byte[12];
 		using (RandomNumberGenerator random = RandomNumberGenerator.Create()) {
 			random.GetBytes(encryptionHeader);
@@ -56,17 +56,17 @@ internal sealed class ZipWriter : Model, Asn1Codec.IArchiveCallback
 			encryptionHeader[11] = (byte)(k >> 24);
 		}
 		for (int i = 0; i < 12; i++) {
-			byte encrypted = (byte)(encryptionHeader[i] ^ base.s.KeyStreamByte());
-			base.s.UpdateKeys(encryptionHeader[i]);
+			byte encrypted = (byte)(encryptionHeader[i] ^ base.KeyStream.KeyStreamByte());
+			base.KeyStream.UpdateKeys(encryptionHeader[i]);
 			encryptionHeader[i] = encrypted;
 		}
 	}
 
 	public ZipWriter(IChannelReader e, string k) : base(e)
 	{
-		cec = false;
+		UseZip64 = false;
 		archiveComment = "";
-		base.f = null;
+		base.Options = null;
 		currentEntry = null;
 		entryState.Algorithm = new ObjectList();
 		entryState.Parameters = new Crc32Checksum();
@@ -78,9 +78,9 @@ internal sealed class ZipWriter : Model, Asn1Codec.IArchiveCallback
 
 	public ZipWriter(IChannelReader e, CodecBase k, string m) : base(e, k)
 	{
-		cec = false;
+		UseZip64 = false;
 		archiveComment = "";
-		base.f = null;
+		base.Options = null;
 		currentEntry = null;
 		entryState.Algorithm = new ObjectList();
 		entryState.Parameters = new Crc32Checksum();
@@ -231,7 +231,7 @@ internal sealed class ZipWriter : Model, Asn1Codec.IArchiveCallback
 			case 8 : case 98 :
 			case 12 :
 			{
-				ceb.Reset();
+				Deflater.Reset();
 				break;
 			}
 		}
@@ -239,16 +239,16 @@ internal sealed class ZipWriter : Model, Asn1Codec.IArchiveCallback
 		// 12-byte header before any data.
 		if (e.IsStored()) {
 			if (e.IsAesEncrypted()) {
-				if (base.f == null) {
-					base.f = new AesKeyDeriver();
-					base.f.SetInitialized(! e.IsEncryptionPending());
+				if (base.Options == null) {
+					base.Options = new AesKeyDeriver();
+					base.Options.SetInitialized(! e.IsEncryptionPending());
 				}
 				if (e.GetSalt() != null && e.GetSalt().Length > 0) {
-					base.f.CachedNonce = e.GetSalt();
-					base.f.SetInitialized(true);
+					base.Options.CachedNonce = e.GetSalt();
+					base.Options.SetInitialized(true);
 				}
-				Output = new AesEncryptStream(Output, e.GetKeyStrength(), e.GetEncodedNameBytes(), base.f);
-				base.s = null;
+				Output = new AesEncryptStream(Output, e.GetKeyStrength(), e.GetEncodedNameBytes(), base.Options);
+				base.KeyStream = null;
 			}
 			else {
 				InitZipCrypto(e.GetEncodedNameBytes(), e.GetStreamOffset(), e.GetDosTimestamp(), e.HasDescriptor());
@@ -256,7 +256,7 @@ internal sealed class ZipWriter : Model, Asn1Codec.IArchiveCallback
 			}
 		}
 		else {
-			base.s = null;
+			base.KeyStream = null;
 		}
 	}
 
@@ -273,7 +273,7 @@ internal sealed class ZipWriter : Model, Asn1Codec.IArchiveCallback
 			base.WriteCentralDirectory();
 		}
 		long e;
-		e = currentEntry.GetCompressionMethod() == 8 || currentEntry.GetCompressionMethod() == 98 || currentEntry.GetCompressionMethod() == 12 ? ceb.GetTotalBytes() : entryBytesWritten;
+		e = currentEntry.GetCompressionMethod() == 8 || currentEntry.GetCompressionMethod() == 98 || currentEntry.GetCompressionMethod() == 12 ? Deflater.GetTotalBytes() : entryBytesWritten;
 		if (currentEntry.GetEncodedNameBytes().Length > 0 && currentEntry.IsStored()) {
 			if (!currentEntry.IsAesEncrypted()) {
 				if (currentEntry.HasDescriptor()) {
@@ -316,7 +316,7 @@ internal sealed class ZipWriter : Model, Asn1Codec.IArchiveCallback
 		if (currentEntry.HasDescriptor() || !descriptorFound) {
 			WriteInt32(134695760);
 			WriteInt32((int) currentEntry.GetStreamOffset());
-			if (cec) {
+			if (UseZip64) {
 				WriteInt64(k);
 				WriteInt64(entryBytesWritten);
 			}
@@ -325,11 +325,11 @@ internal sealed class ZipWriter : Model, Asn1Codec.IArchiveCallback
 				WriteInt32((int) entryBytesWritten);
 			}
 			bytesWritten += 16L;
-			if (cec) {
+			if (UseZip64) {
 				bytesWritten += 8L;
 			}
 			Output.Close();
-			currentEntry.SetWritePhase(cec ? 24 : 16);
+			currentEntry.SetWritePhase(UseZip64 ? 24 : 16);
 		}
 		else {
 			if (descriptorFound) {
@@ -370,8 +370,8 @@ internal sealed class ZipWriter : Model, Asn1Codec.IArchiveCallback
 			if (currentEntry.NeedsLegacyCrypt()) {
 				o = k;
 				while (o < k + m) {
-					p = (byte)(e[o] ^ base.s.KeyStreamByte());
-					base.s.UpdateKeys(e[o]);
+					p = (byte)(e[o] ^ base.KeyStream.KeyStreamByte());
+					base.KeyStream.UpdateKeys(e[o]);
 					e[o] = p;
 					o++;
 				}
@@ -396,8 +396,8 @@ internal sealed class ZipWriter : Model, Asn1Codec.IArchiveCallback
 	{
 		while (m > 0) {
 			int o = m < 1000 ? m : 1000;
-			ceb.SetInputRange(e, k, o);
-			ceb.Transform((byte[]) null, 0, 0);
+			Deflater.SetInputRange(e, k, o);
+			Deflater.Transform((byte[]) null, 0, 0);
 			k += o;
 			m -= o;
 		}
@@ -410,7 +410,7 @@ internal sealed class ZipWriter : Model, Asn1Codec.IArchiveCallback
 	public void TryWrite(byte[] e, int k, int m)
 	{
 		try {
-			I(e, m);
+			WriteEncrypted(e, m);
 		}
 		catch (Exception) {
 		}
@@ -442,7 +442,7 @@ internal sealed class ZipWriter : Model, Asn1Codec.IArchiveCallback
 		if (! e.IsChanged()) {
 			throw new IOException("Expected to be writing Zip64 format archive.");
 		}
-		if (! cec) {
+		if (! UseZip64) {
 			throw new IOException("Expected to be writing Zip64 format archive.");
 		}
 	}
@@ -557,7 +557,7 @@ internal sealed class ZipWriter : Model, Asn1Codec.IArchiveCallback
 			k += 46 + nameBytes.Length + p + extra.Length + comment.Length;
 			m++;
 		}
-		if (cec) {
+		if (UseZip64) {
 			WriteZip64EndOfCentralDirectory(entryState.Algorithm.GetCount(), k);
 		}
 		WriteInt32(101010256);
