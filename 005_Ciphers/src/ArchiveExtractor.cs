@@ -26,7 +26,7 @@ internal abstract class ArchiveExtractor : ComponentBase2{
   }
 
   public override void SetArchiveName(string newValue){
-    if(base.S()){a(125, "Component is busy.");}
+    if(base.IsBusy()){a(125, "Component is busy.");}
     try{
       CloseEntries();
       base.H();
@@ -57,7 +57,7 @@ internal abstract class ArchiveExtractor : ComponentBase2{
     //////
 
   public void SetBasePath(string nv){
-    if(base.S()){a(125, "Component is busy.");}
+    if(base.IsBusy()){a(125, "Component is busy.");}
     BasePath=nv;
   }
 
@@ -72,7 +72,7 @@ internal abstract class ArchiveExtractor : ComponentBase2{
     //////
 
   private void SetOptionFlags(int nv){
-    if(base.S()){a(125, "Component is busy.");}
+    if(base.IsBusy()){a(125, "Component is busy.");}
     OptionFlags=nv;
   }
 
@@ -116,7 +116,7 @@ internal abstract class ArchiveExtractor : ComponentBase2{
   }
 
   public void SetKeepFolders(bool nv){
-    if(base.S()){a(125, "Component is busy.");}
+    if(base.IsBusy()){a(125, "Component is busy.");}
     KeepFolders=nv;
   }
 
@@ -127,7 +127,7 @@ internal abstract class ArchiveExtractor : ComponentBase2{
   public virtual void SetOutputDirectory(string nv){
     OutputDirectory = base.H(nv);
     if(nv != "" && !EndsWithSeparator(nv)){
-      OutputDirectory += ComponentBase2.bic;
+      OutputDirectory += ComponentBase2.PlatformSeparator;
     }
   }
 
@@ -210,7 +210,7 @@ internal abstract class ArchiveExtractor : ComponentBase2{
   }
 
   protected internal bool ComputeTotalSize(){
-    if(base.S()){a(125, "Component is busy.");}
+    if(base.IsBusy()){a(125, "Component is busy.");}
     base.H();
     bii=0;
     c=0;
@@ -233,7 +233,7 @@ internal abstract class ArchiveExtractor : ComponentBase2{
   }
 
   protected internal override bool ProcessArchive(){
-    if(base.S()){a(125, "Component is busy.");}
+    if(base.IsBusy()){a(125, "Component is busy.");}
     base.H();
     if(!base.ProcessArchive()){return false;}
     return ComputeTotalSize();
@@ -266,7 +266,7 @@ internal abstract class ArchiveExtractor : ComponentBase2{
   private void RunExtraction(bool rf, string fl){
     try{
       bht=false;
-      if(base.S()){a(125, "Component is busy.");}
+      if(base.IsBusy()){a(125, "Component is busy.");}
       if(m != 1){PrepareExtraction();}
       InitializeCounters();
       bii=0;
@@ -348,10 +348,10 @@ internal abstract class ArchiveExtractor : ComponentBase2{
       return "";
     }
     char last = s[s.Length - 1];
-    if (last == ComponentBase2.bic || last == '/'){
+    if (last == ComponentBase2.PlatformSeparator || last == '/'){
       return s;
     } else{
-      return s + ComponentBase2.bic;
+      return s + ComponentBase2.PlatformSeparator;
     }
   }
   protected internal void ExtractSubdirectories(string fn, string sfn, string tfn, ObjectList tree){
@@ -364,7 +364,7 @@ internal abstract class ArchiveExtractor : ComponentBase2{
       d(0);
       dirName = sfn;
       char last = sfn[sfn.Length - 1];
-      if (last != ComponentBase2.bic && last != '/'){ dirName += ComponentBase2.bic; }      
+      if (last != ComponentBase2.PlatformSeparator && last != '/'){ dirName += ComponentBase2.PlatformSeparator; }      
       dirName += buffer[i];
       FileEntry ch2 = new FileEntry(dirName);
       bool isDir = ch2.IsDirectory();
@@ -400,7 +400,7 @@ internal abstract class ArchiveExtractor : ComponentBase2{
   }
 
   public void ExtractFiltered(string nv){
-    if(base.S()){a(125, "Component is busy.");}
+    if(base.IsBusy()){a(125, "Component is busy.");}
     try{
       base.H();
       ObjectList tree = GetEntryPaths();
@@ -452,14 +452,14 @@ internal abstract class ArchiveExtractor : ComponentBase2{
         if(base.R(currFilter) != ""){
           try{
             string filterDir = new FileEntry(base.R(currFilter)).FilePath();
-            if (!EndsWithSeparator(filterDir)){filterDir = filterDir + ComponentBase2.bic;}
+            if (!EndsWithSeparator(filterDir)){filterDir = filterDir + ComponentBase2.PlatformSeparator;}
             currFilter = filterDir + nx(currFilter);
           }catch(System.IO.IOException){ continue; }
         }
         if(base.R(horizon) != ""){
           try{
             string horizonDir = new FileEntry(base.R(horizon)).FilePath();
-            if (!EndsWithSeparator(horizonDir)){horizonDir = horizonDir + ComponentBase2.bic;}
+            if (!EndsWithSeparator(horizonDir)){horizonDir = horizonDir + ComponentBase2.PlatformSeparator;}
             horizon = horizonDir + nx(horizon);
           }catch(System.IO.IOException){ continue; }
         }
@@ -491,8 +491,8 @@ internal abstract class ArchiveExtractor : ComponentBase2{
   }
 
   protected internal bool PathsEqual(string s, string p){
-    s = s.Replace(ComponentBase2.bic, '/');
-    p = p.Replace(ComponentBase2.bic, '/');
+    s = s.Replace(ComponentBase2.PlatformSeparator, '/');
+    p = p.Replace(ComponentBase2.PlatformSeparator, '/');
     if(!ComponentBase2.o){
       s = s.ToUpper();
       p = p.ToUpper();

@@ -511,10 +511,10 @@ namespace Ciphers
 			if (input == null)
 			{
 				StreamWrapper file = new ByteStreamReader(path);
-				byte[] buffer = new byte[ComponentBase2.bia];
+				byte[] buffer = new byte[ComponentBase2.BufferSize];
 				int read;
 				Crc32Checksum checksum = new Crc32Checksum();
-				while ((read = ((ByteStreamReader) file).ReadBlock(buffer, 0, ComponentBase2.bia)) != -1)
+				while ((read = ((ByteStreamReader) file).ReadBlock(buffer, 0, ComponentBase2.BufferSize)) != -1)
 				{
 					checksum.i(buffer, 0, read);
 				}
@@ -525,10 +525,10 @@ namespace Ciphers
 			else
 			{
 				long total = 0L;
-				byte[] buffer = new byte[ComponentBase2.bia];
+				byte[] buffer = new byte[ComponentBase2.BufferSize];
 				int read;
 				Crc32Checksum checksum = new Crc32Checksum();
-				while ((read = input.ReadBlock(buffer, 0, ComponentBase2.bia)) != -1)
+				while ((read = input.ReadBlock(buffer, 0, ComponentBase2.BufferSize)) != -1)
 				{
 					total += read;
 					checksum.i(buffer, 0, read);
@@ -667,12 +667,12 @@ namespace Ciphers
 						}
 					}
 
-					byte[] buffer = new byte[ComponentBase2.bia];
+					byte[] buffer = new byte[ComponentBase2.BufferSize];
 					int read;
 					try
 					{
-						byte[] hashOutput = new byte[ComponentBase2.bia];
-						while ((read = input.ReadBlock(buffer, 0, ComponentBase2.bia)) != -1 && !this.bht)
+						byte[] hashOutput = new byte[ComponentBase2.BufferSize];
+						while ((read = input.ReadBlock(buffer, 0, ComponentBase2.BufferSize)) != -1 && !this.bht)
 						{
 							this.bii += read;
 							if (reportProgress)
