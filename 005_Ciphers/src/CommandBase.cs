@@ -14,9 +14,9 @@ namespace Ciphers
 
 		internal string Prompt;
 
-		internal global::Ciphers.FeedNode CurrentNode;
+		internal global::Ciphers.FeedNode NextNode;
 
-		internal global::Ciphers.FeedNode RootNode;
+		internal global::Ciphers.FeedNode PreviousNode;
 
 		internal global::Ciphers.FeedNode ParentNode;
 

@@ -26,16 +26,16 @@ namespace Ciphers {
             this.attributes = new ObjectList();
             this.entries = new ObjectList();
             this.qname = new ResourcePath();
-            base.I = true;
+            base.IsRunning = true;
         }
         /// <summary>
         /// This constructor builds its own name data and marks it as owned, so EnsureData can edit
         /// it in place.
         /// </summary>
         public FeedNode(FeedNode root, string name, string @namespace, string prefix, string local, ObjectList prefixMap, ObjectList namespaceMap, int mark, int nsid, SgmlParser doc, int idx) {
-            base.s = root;
+            base.ParentNode = root;
             this.qname = new ResourcePath(prefix, local, name, @namespace);
-            base.I = true;
+            base.IsRunning = true;
             this.entries = prefixMap;
             this.attributes = namespaceMap;
             this.ordinal = mark;
@@ -48,9 +48,9 @@ namespace Ciphers {
         /// first edit through EnsureData then copies it.
         /// </summary>
         internal FeedNode(FeedNode root, ResourcePath qname, ObjectList prefixMap, ObjectList namespaceMap, int mark, int nsid, SgmlParser doc, int idx) {
-            base.s = root;
+            base.ParentNode = root;
             this.qname = qname;
-            base.I = false;
+            base.IsRunning = false;
             this.entries = prefixMap;
             this.attributes = namespaceMap;
             this.ordinal = mark;
@@ -64,7 +64,7 @@ namespace Ciphers {
                 if (iter == node) {
                     return true;
                 }
-                iter = iter.w as FeedNode;
+                iter = iter.NextNode as FeedNode;
             }
             return false;
         }
@@ -103,8 +103,8 @@ namespace Ciphers {
         /// </summary>
         public string GetPath() {
             string xpath = "";
-            if (base.s != null) {
-                xpath = base.s.GetPath();
+            if (base.ParentNode != null) {
+                xpath = base.ParentNode.GetPath();
             }
             xpath += "/" + this.Name();
             return xpath;
@@ -119,31 +119,31 @@ namespace Ciphers {
             return this.lastChild;
         }
         public FeedNode GetNextSibling() {
-            return base.w as FeedNode;
+            return base.NextNode as FeedNode;
         }
         public FeedNode GetDotNetFrameworkLabel() {
-            return base.y as FeedNode;
+            return base.PreviousNode as FeedNode;
         }
         public FeedNode GetParent() {
-            return base.s;
+            return base.ParentNode;
         }
         public void SetParent(FeedNode value) {
-            base.s = value;
+            base.ParentNode = value;
         }
         /// <summary>
         /// Copies the name data before it is first changed, so nodes that share it are not
         /// affected.
         /// </summary>
         internal ResourcePath EnsureData() {
-            if (this.qname == null || base.I == false) {
+            if (this.qname == null || base.IsRunning == false) {
                 this.qname = new ResourcePath(this.qname);
-                base.I = true;
+                base.IsRunning = true;
             }
             return this.qname;
         }
         public void SetData(string name, string localname, string nodeNamespace) {
             this.qname = new ResourcePath(name, localname, nodeNamespace);
-            base.I = true;
+            base.IsRunning = true;
         }
         public int ChildCount() {
             return this.childCount;
@@ -153,7 +153,7 @@ namespace Ciphers {
             FeedNode iter = this.firstChild;
             while (iter != null) {
                 nodeArray.Add(iter);
-                iter = iter.w as FeedNode;
+                iter = iter.NextNode as FeedNode;
             }
             return nodeArray;
         }
@@ -163,8 +163,8 @@ namespace Ciphers {
         /// </summary>
         public int GetParentChildCount(string prefix) {
             int prefixIndex;
-            if (base.s != null) {
-                prefixIndex = base.s.childCount;
+            if (base.ParentNode != null) {
+                prefixIndex = base.ParentNode.childCount;
             }
             else {
                 prefixIndex = 0;
@@ -182,8 +182,8 @@ namespace Ciphers {
                     return mnode.GetValue();
                 }
             }
-            if (base.s != null) {
-                return base.s.FindAttribute(prefix);
+            if (base.ParentNode != null) {
+                return base.ParentNode.FindAttribute(prefix);
             }
             return "";
         }
@@ -206,7 +206,7 @@ namespace Ciphers {
             }
             else {
                 if (ObjectStack.AreStringsEqual<string, string>(currentToken, "..", 569, 583)) {
-                    result = base.s;
+                    result = base.ParentNode;
                 }
                 else {
                     int index1 = 0;
@@ -253,7 +253,7 @@ namespace Ciphers {
                                 }
 
                                 if (createReal == false) {
-                                    for (result = this.firstChild; result != null; result = result.w as FeedNode) {
+                                    for (result = this.firstChild; result != null; result = result.NextNode as FeedNode) {
                                         if (result.MatchesPattern(currentToken) == true) {
                                             --index1;
                                         }
@@ -308,7 +308,7 @@ namespace Ciphers {
                                                 break;
                                             }
 
-                                            result = result.w as FeedNode;
+                                            result = result.NextNode as FeedNode;
                                         }
                                     }
                                     else {
@@ -332,7 +332,7 @@ namespace Ciphers {
                                             }
                                         }
 
-                                        for (result = this.lastChild; result != null; result = result.y as FeedNode) {
+                                        for (result = this.lastChild; result != null; result = result.PreviousNode as FeedNode) {
                                             if (result.MatchesPattern(currentToken) == true) {
                                                 if (index2 == 0) {
                                                     break;
@@ -350,7 +350,7 @@ namespace Ciphers {
                         }
                         else {
                             if (createReal == false) {
-                                for (result = this.firstChild; result != null; result = result.w as FeedNode) {
+                                for (result = this.firstChild; result != null; result = result.NextNode as FeedNode) {
                                     if (result.MatchesPattern(currentToken) == true) {
                                         break;
                                     }
@@ -417,7 +417,7 @@ namespace Ciphers {
             return false;
         }
         public void AppendChild(FeedNode node) {
-            node.s = this;
+            node.ParentNode = this;
             this.InsertAfter(this.lastChild, node);
         }
         /// <summary>
@@ -435,26 +435,26 @@ namespace Ciphers {
                 this.Prepend(before);
                 return;
             }
-            FeedNode next = where.w as FeedNode;
-            where.w = before;
-            before.y = where;
-            before.w = next;
+            FeedNode next = where.NextNode as FeedNode;
+            where.NextNode = before;
+            before.PreviousNode = where;
+            before.NextNode = next;
             if (next == null) {
                 this.lastChild = before;
             }
             else {
-                next.y = before;
+                next.PreviousNode = before;
             }
         }
         private void Prepend(FeedNode node) {
             FeedNode first = this.firstChild;
             if (first == null) {
                 this.firstChild = (this.lastChild = node);
-                node.w = (node.y = null);
+                node.NextNode = (node.PreviousNode = null);
             }
             else {
-                node.w = this.firstChild;
-                this.firstChild.y = node;
+                node.NextNode = this.firstChild;
+                this.firstChild.PreviousNode = node;
                 this.firstChild = node;
             }
         }
@@ -468,7 +468,7 @@ namespace Ciphers {
             // Only the parent recorded on the node may remove it. A node whose parent is this one
             // but that is not in the list is recorded in childList, and InsertAfter then refuses
             // it.
-            if (node.s != this) {
+            if (node.ParentNode != this) {
                 return;
             }
             if (!this.ContainsChild(node)) {
@@ -478,19 +478,19 @@ namespace Ciphers {
             --this.childCount;
             // Unlinks the node by joining its neighbours, and moves first or last when the node
             // was at either end. The node's own links are left as they were.
-            FeedNode prev = node.y as FeedNode;
-            FeedNode curr = node.w as FeedNode;
+            FeedNode prev = node.PreviousNode as FeedNode;
+            FeedNode curr = node.NextNode as FeedNode;
             if (prev == null) {
                 this.firstChild = curr;
             }
             else {
-                prev.w = curr;
+                prev.NextNode = curr;
             }
             if (curr == null) {
                 this.lastChild = prev;
             }
             else {
-                curr.y = prev;
+                curr.PreviousNode = prev;
             }
         }
         public void RemoveAt(int index) {
@@ -505,7 +505,7 @@ namespace Ciphers {
                 if (child.MatchesPattern(qname)) {
                     return child;
                 }
-                child = child.w as FeedNode;
+                child = child.NextNode as FeedNode;
             }
             return null;
         }
@@ -513,7 +513,7 @@ namespace Ciphers {
             FeedNode child = this.firstChild;
             // A negative index gives the first child. An index past the end gives null.
             while (index-- > 0 && child != null) {
-                child = child.w as FeedNode;
+                child = child.NextNode as FeedNode;
             }
             return child;
         }

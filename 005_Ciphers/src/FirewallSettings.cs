@@ -37,9 +37,9 @@ namespace Ciphers {
             this.proxyType = 0;
             string s = "";
             this.state.Text = s;
-            base.a = false;
+            base.IsFinished = false;
             this.bypassList = "";
-            base.K = "";
+            base.CommandName = "";
             this.enabled = true;
         }
 
@@ -58,9 +58,9 @@ namespace Ciphers {
             this.proxyType = 0;
             string s = "";
             this.state.Text = s;
-            base.a = false;
+            base.IsFinished = false;
             this.bypassList = "";
-            base.K = "";
+            base.CommandName = "";
             this.enabled = true;
             this.SetHost(v);
             this.SetPassword(z);
@@ -99,7 +99,7 @@ namespace Ciphers {
         }
 
         public bool IsAutoDetectSet() {
-            return base.a;
+            return base.IsFinished;
         }
 
         public string GetBypassList() {
@@ -107,7 +107,7 @@ namespace Ciphers {
         }
 
         public string GetHeaderValue() {
-            return base.K;
+            return base.CommandName;
         }
 
         public void SetAuthorization(string v) {
@@ -177,7 +177,7 @@ namespace Ciphers {
             bool flag = this.state.Complete;
             if (flag)
                 throw new CodecException(211, "Cannot change Firewall AutoDetect while connected.");
-            base.a = v;
+            base.IsFinished = v;
         }
 
         /// <summary>
@@ -188,7 +188,7 @@ namespace Ciphers {
         }
 
         public void SetHeaderValue(string v) {
-            base.K = v;
+            base.CommandName = v;
         }
 
         /// <summary>

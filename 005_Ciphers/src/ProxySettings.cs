@@ -47,9 +47,9 @@ namespace Ciphers
         {
             this.AuthorizationHeader = "";
             this.proxyPassword = "";
-            base.Y = 80;
+            base.LineNumber = 80;
             this.proxyHost = "";
-            base.j = 0;
+            base.Count = 0;
             this.proxyUser = "";
             int i0 = 0;
             this.scheme.Offset = i0;
@@ -73,9 +73,9 @@ namespace Ciphers
         {
             this.AuthorizationHeader = "";
             this.proxyPassword = "";
-            base.Y = 80;
+            base.LineNumber = 80;
             this.proxyHost = "";
-            base.j = 0;
+            base.Count = 0;
             this.proxyUser = "";
             int i0 = 0;
             this.scheme.Offset = i0;
@@ -115,7 +115,7 @@ namespace Ciphers
         
         public int GetPort()
         {
-            int i0 = base.Y;
+            int i0 = base.LineNumber;
             return i0;
         }
         
@@ -127,7 +127,7 @@ namespace Ciphers
         
         public int GetDotNetFrameworkLabel()
         {
-            int i0 = base.j;
+            int i0 = base.Count;
             return i0;
         }
 
@@ -138,14 +138,14 @@ namespace Ciphers
         public int ResolveScheme(bool s0)
         {
             int i0 = 0;
-            bool bo0 = !(!(base.j != 0) & s0);
+            bool bo0 = !(!(base.Count != 0) & s0);
             if (!bo0)
             {
                 i0 = 3;
             }
             else
             {
-                i0 = base.j;
+                i0 = base.Count;
             }
 
             return i0;
@@ -207,7 +207,7 @@ namespace Ciphers
 
         public void SetPort(int i)
         {
-            base.Y = i;
+            base.LineNumber = i;
         }
         
         public void SetHost(string s)
@@ -217,7 +217,7 @@ namespace Ciphers
         
         public void SetTimeout(int i)
         {
-            base.j = i;
+            base.Count = i;
         }
         
         public void SetUserName(string s)

@@ -71,7 +71,7 @@ namespace Ciphers {
             compressed = false;
             this.mode = 0;
             exitCode = -1;
-            base.B = 0;
+            base.Status = 0;
             record.Name = "";
             record.Path = "";
             linkTarget = "";
@@ -82,14 +82,14 @@ namespace Ciphers {
             size = -1L;
             record.Offset = 0L;
             record.Checksum = -1L;
-            base.R = null;
+            base.Data = null;
             extraData = null;
             stream = null;
             record.Data = ProtocolConstants.EmptyBytes;
             record.Info = null;
             record.IsValid = false;
-            base.x = true;
-            base.H = ProtocolConstants.EmptyBytes;
+            base.IsStarted = true;
+            base.Header = ProtocolConstants.EmptyBytes;
             record.Path = g;
             linkTarget = v;
             SetPermissions("644");
@@ -104,7 +104,7 @@ namespace Ciphers {
             compressed = false;
             this.mode = 0;
             exitCode = -1;
-            base.B = 0;
+            base.Status = 0;
             record.Name = "";
             record.Path = "";
             linkTarget = "";
@@ -115,14 +115,14 @@ namespace Ciphers {
             size = -1L;
             record.Offset = 0L;
             record.Checksum = -1L;
-            base.R = null;
+            base.Data = null;
             extraData = null;
             stream = null;
             record.Data = ProtocolConstants.EmptyBytes;
             record.Info = null;
             record.IsValid = false;
-            base.x = true;
-            base.H = ProtocolConstants.EmptyBytes;
+            base.IsStarted = true;
+            base.Header = ProtocolConstants.EmptyBytes;
             record.Path = g;
             stream = v;
             SetPermissions("644");
@@ -138,7 +138,7 @@ namespace Ciphers {
             compressed = false;
             this.mode = 0;
             exitCode = -1;
-            base.B = 0;
+            base.Status = 0;
             record.Name = "";
             record.Path = "";
             linkTarget = "";
@@ -149,14 +149,14 @@ namespace Ciphers {
             size = -1L;
             record.Offset = 0L;
             record.Checksum = -1L;
-            base.R = null;
+            base.Data = null;
             extraData = null;
             stream = null;
             record.Data = ProtocolConstants.EmptyBytes;
             record.Info = null;
             record.IsValid = false;
-            base.x = true;
-            base.H = ProtocolConstants.EmptyBytes;
+            base.IsStarted = true;
+            base.Header = ProtocolConstants.EmptyBytes;
             linkTarget = g;
             record.Path = TarEntry.GetFileNameFromPath(g);
             SetPermissions("644");
@@ -168,7 +168,7 @@ namespace Ciphers {
             compressed = false;
             this.mode = 0;
             exitCode = -1;
-            base.B = 0;
+            base.Status = 0;
             record.Name = "";
             record.Path = "";
             linkTarget = "";
@@ -179,19 +179,19 @@ namespace Ciphers {
             size = -1L;
             record.Offset = 0L;
             record.Checksum = -1L;
-            base.R = null;
+            base.Data = null;
             extraData = null;
             stream = null;
             record.Data = ProtocolConstants.EmptyBytes;
             record.Info = null;
             record.IsValid = false;
-            base.x = true;
-            base.H = ProtocolConstants.EmptyBytes;
+            base.IsStarted = true;
+            base.Header = ProtocolConstants.EmptyBytes;
             SetPermissions("644");
         }
 
         public bool GetLocalName() {
-            return base.x;
+            return base.IsStarted;
         }
 
         public bool IsHidden() {
@@ -250,7 +250,7 @@ namespace Ciphers {
         }
 
         public int GetFlags() {
-            return base.B;
+            return base.Status;
         }
 
         public string GetComment() {
@@ -274,11 +274,11 @@ namespace Ciphers {
         /// offset 4.
         /// </summary>
         public string GetSignature() {
-            return EncodingUtilities.DecodeUtf8Range(base.R, 4, 3);
+            return EncodingUtilities.DecodeUtf8Range(base.Data, 4, 3);
         }
 
         public byte[] GetContent() {
-            return base.R;
+            return base.Data;
         }
 
         public byte[] GetExtraData() {
@@ -294,11 +294,11 @@ namespace Ciphers {
         }
 
         public byte[] GetBuffer() {
-            return base.H;
+            return base.Header;
         }
 
         public void SetSealed(bool g) {
-            base.x = g;
+            base.IsStarted = g;
         }
 
         public void SetHidden(bool g) {
@@ -350,7 +350,7 @@ namespace Ciphers {
         /// leave it as it is.
         /// </summary>
         public void SetState(int g) {
-            base.B = g;
+            base.Status = g;
             if (g == 1)
                 isBusy = false;
             if (g == 2)
@@ -376,7 +376,7 @@ namespace Ciphers {
         }
 
         public void SetContent(byte[] g) {
-            base.R = g;
+            base.Data = g;
         }
 
         /// <summary>
@@ -393,7 +393,7 @@ namespace Ciphers {
             }
             // Replaces any content set earlier through SetContent, because both use the same base
             // field.
-            base.R = TarEntry.ToOctalBytes(v);
+            base.Data = TarEntry.ToOctalBytes(v);
         }
 
         public void SetExtraData(byte[] g) {
@@ -422,7 +422,7 @@ namespace Ciphers {
         /// </summary>
         public void SetBuffer(byte[] g) {
             if (g != null)
-                base.H = g;
+                base.Header = g;
         }
 
         /// <summary>
@@ -450,7 +450,7 @@ namespace Ciphers {
         }
 
         public string GetChecksumHex() {
-            return EncodingUtilities.DecodeSystemText(EncodingUtilities.DecryptBytes(8, base.H));
+            return EncodingUtilities.DecodeSystemText(EncodingUtilities.DecryptBytes(8, base.Header));
         }
 
         /// <summary>

@@ -195,10 +195,10 @@ namespace Ciphers
   {
     private string name;
     private byte[] payload;
-    public DataBlob(string blobName, byte[] data, bool flag) { name = ""; payload = new byte[0]; base.f = false;  name = blobName; payload = data; base.f = flag; }
+    public DataBlob(string blobName, byte[] data, bool flag) { name = ""; payload = new byte[0]; base.IsAborted = false;  name = blobName; payload = data; base.IsAborted = flag; }
     public string GetName() { string rval = name as string; return rval; }
     public byte[] GetPayload() { byte[] rval = payload as byte[]; return rval; }
-    public bool GetLocalName() { bool rval = base.f; return rval; }
+    public bool GetLocalName() { bool rval = base.IsAborted; return rval; }
     public void SetPayload(byte[] data) { payload = EncodingUtilities.CopyBytes(data); }
     public override object Clone() { Object rval = MemberwiseClone(); return rval; }
     internal static void SetAttributes<T0>(T0 target, FileAttributes attributes, char keyA, char keyB) where T0 : FileSystemInfo { target.Attributes = attributes; }
