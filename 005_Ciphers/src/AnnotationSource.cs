@@ -26,7 +26,7 @@ namespace Ciphers
 		/// table; V and L stay null until first needed.
 		/// </summary>
 		private AtomFormat.FormatContext data = default(AtomFormat.FormatContext);
-        internal FeedContext tracker;
+        internal FeedContext context;
 
 		#endregion
 
