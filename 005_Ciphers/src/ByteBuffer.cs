@@ -400,9 +400,6 @@ namespace Ciphers
             return theByte;
         }
 
-        /// <summary>
-        /// Copies only the valid bytes, never the slack.
-        /// </summary>
         // The names the writers and codecs call these members by.
         internal ByteBuffer I(byte[] value_data) { return AppendBytes(value_data); }
 
@@ -416,6 +413,9 @@ namespace Ciphers
 
         internal byte[] U(int begin, int end) { return Slice(begin, end); }
 
+        /// <summary>
+        /// Copies only the valid bytes, never the slack.
+        /// </summary>
         internal byte[] ToArray()
         {
             var result = new byte[_length];

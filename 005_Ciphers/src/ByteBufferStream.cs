@@ -5,36 +5,41 @@ using nsoftware.Sys.Internal.Public;
 
 namespace Ciphers {
 	internal sealed partial class ByteBufferStream: ByteSourceStream {
+		private ByteBuffer buffer;
+
+		// The index of the byte read last; -1 before the first read.
+		private int readIndex;
+
 		public ByteBufferStream() {
 			buffer = new ByteBuffer();
 			// -1 means nothing has been read yet; ReadInternalByte moves to the next index before
 			// reading.
-			readIndex.Value = -1;
+			readIndex = -1;
 		}
 
-		public void AppendBytes(byte[] data) => buffer.Add(data);
+		public void AppendBytes(byte[] data) => buffer.AppendBytes(data);
 
-		public void AppendRange(byte[] data, int offset, int count) => buffer.AddRange(data, offset, count);
+		public void AppendRange(byte[] data, int offset, int count) => buffer.AppendRange(data, offset, count);
 
 		public void FlushBuffer() {
 			// Drops the bytes before readIndex, then restarts indexing from the front. The byte at
 			// readIndex stays, so it is returned again on the next read.
-			if (readIndex.Value >= 0 && buffer.GetCount() > 0) {
-				buffer.Remove(0, readIndex.Value);
-				readIndex.Value = -1;
+			if (readIndex >= 0 && buffer.GetLength() > 0) {
+				buffer.RemoveRange(0, readIndex);
+				readIndex = -1;
 			}
 		}
 
 		public override int ReadInternalByte() {
-			readIndex.Value++;
+			readIndex++;
 			int result;
-			if ((readIndex.Value >= 0 && readIndex.Value < buffer.GetCount()))
-				result = buffer.GetAt(readIndex.Value) & 255;
+			if ((readIndex >= 0 && readIndex < buffer.GetLength()))
+				result = buffer.ByteAt(readIndex) & 255;
 			else {
 				// Reading past the end discards the whole buffer and resets the index, so later
 				// appends are read from their start.
-				readIndex.Value = -1;
-				buffer.Clear();
+				readIndex = -1;
+				buffer.Reset();
 				result = -1;
 			}
 			return result;
@@ -44,16 +49,16 @@ namespace Ciphers {
 			int available;
 			// Before any read the whole buffer counts; afterward the current byte is excluded.
 			// Example: 10 bytes, index 3 gives 6.
-			if ((readIndex.Value < 0))
-				available = buffer.GetCount();
+			if ((readIndex < 0))
+				available = buffer.GetLength();
 			else
-				available = buffer.GetCount() - readIndex.Value - 1;
+				available = buffer.GetLength() - readIndex - 1;
 			return available;
 		}
 
 		public override void Close() {
-			buffer.Clear();
-			readIndex.Value = -1;
+			buffer.Reset();
+			readIndex = -1;
 		}
 
 		internal static byte[] ToByteArray<TStream>(TStream stream, int key, short check) where TStream: MemoryStream {
@@ -63,6 +68,10 @@ namespace Ciphers {
 
 	internal sealed partial class AzureFileService: MelmeTro.MIRORELFileService {
 		private sealed partial class WrappedStream: Stream {
+			private AccessDeniedException.StreamHolder holder;
+
+			private AzureFileService.StorageRequest request;
+
 			public WrappedStream(AzureFileService.StorageAccount account) {
 				holder = new AccessDeniedException.StreamHolder();
 				request = new AzureFileService.StorageRequest(account);
@@ -113,9 +122,13 @@ namespace Ciphers {
 
 	internal sealed partial class StreamFileService: MelmeTro.MIRORELFileService {
 		private sealed partial class StreamAdapter: Stream {
+			private StreamFileService.StreamFileHandle handle;
+
+			private Stream stream;
+
 			public StreamAdapter(StreamFileService.StreamFileOptions options) {
 				handle = new StreamFileService.StreamFileHandle(options);
-				stream = handle.OpenStream();
+				stream = handle.OpenWriteStream();
 			}
 
 			protected override void Dispose(bool disposing) {
@@ -123,7 +136,7 @@ namespace Ciphers {
 				// repeated disposal a no-op.
 				if ((disposing && stream != null)) {
 					stream.Close();
-					handle.Release();
+					handle.SendRequest();
 					stream = null;
 				}
 			}
