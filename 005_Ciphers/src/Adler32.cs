@@ -914,6 +914,11 @@ namespace Ciphers
 	{
 		internal string OidText;
 
+		// OidText under the names the certificate and key writers set it by.
+		internal string P { get { return OidText; } set { OidText = value; } }
+
+		internal string Oid { get { return OidText; } set { OidText = value; } }
+
 		public Asn1ObjectIdElement()
 		{
 			Tag = 6;

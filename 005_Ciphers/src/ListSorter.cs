@@ -4,10 +4,10 @@ namespace Ciphers
 {
     internal sealed class ListSorter
     {
-        public int counter = 1;
+        public int Index = 1;
         public void Increment()
         {
-            counter++;
+            Index++;
         }
         internal sealed class CertificateQuery
         {
