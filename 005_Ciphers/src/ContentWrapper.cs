@@ -11,6 +11,11 @@ namespace Ciphers
   {
     internal Asn1Element Inner = null;
 
+    // Inner under the names the PKCS#12 and CMS writers use.
+    internal Asn1Element x { get { return Inner; } set { Inner = value; } }
+
+    internal Asn1Element Element { get { return Inner; } set { Inner = value; } }
+
     public ContentWrapper()
     {
       // 初始化
