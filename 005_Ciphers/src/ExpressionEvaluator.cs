@@ -115,6 +115,55 @@ namespace Ciphers
 			return text.ToLower();
 		}
 
+		internal static string Join(string separator, string[] parts)
+		{
+			return string.Join(separator, parts);
+		}
+
+		internal static string Format(string format, object[] args)
+		{
+			return string.Format(format, args);
+		}
+
+		internal static bool IsAbsolutePath(string path)
+		{
+			return Path.IsPathRooted(path);
+		}
+
+		internal static void DeleteFile(string path)
+		{
+			File.Delete(path);
+		}
+
+		// the UTF-8 bytes of text (the log file writer counts what it writes in UTF-8)
+		internal static byte[] ToBytes(string text)
+		{
+			return Encoding.UTF8.GetBytes(text);
+		}
+
+		// the UTF-8 bytes of text, as ByteBuffer2 takes a string
+		internal static byte[] xh(string text)
+		{
+			return Encoding.UTF8.GetBytes(text);
+		}
+
+		// the bytes of text in the named encoding
+		internal static byte[] JJ(string text, string encoding)
+		{
+			return Encoding.GetEncoding(encoding).GetBytes(text);
+		}
+
+		internal static bool ParseBoolean(string text, bool defaultValue)
+		{
+			return ob(text, defaultValue);
+		}
+
+		// a value as text; null stays null
+		internal static string ToText(object value)
+		{
+			return value == null ? null : Convert.ToString(value, CultureInfo.InvariantCulture);
+		}
+
 		// the text as a JSON string literal: quoted, with quotes, backslashes and control characters escaped
 		internal static string lt(string text)
 		{
