@@ -30,6 +30,13 @@ namespace Ciphers
 		protected internal bool agu;
 		protected internal ListAccess.fs.HeaderState agv;
 
+		// the fields above under the names some transforms use
+		protected internal bool CanReuse { get { return agk; } set { agk = value; } }
+
+		protected internal bool CanTransformMultiple { get { return agl; } set { agl = value; } }
+
+		protected internal System.Security.Cryptography.CipherMode ActiveMode { get { return agq; } set { agq = value; } }
+
 		protected abstract void ProcessEcb(byte[] input, int inputOffset, int count, byte[] output, int outputOffset);
 
 		protected abstract void ProcessCbc(byte[] input, int inputOffset, int count, byte[] output, int outputOffset);
