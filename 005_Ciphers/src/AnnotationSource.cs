@@ -1225,6 +1225,8 @@ namespace Ciphers
 
         public string GetValue(string key, bool inclChildren) { return ResolveValue(key, inclChildren); }
 
+        public string GetValue(string attrName) { return GetAttributeValue(attrName); }
+
         public string Lookup(string key, bool inclChildren) { return ResolveValue(key, inclChildren); }
 
         public ObjectList fW(string key, bool inclChildren) { return ResolveValues(key, inclChildren); }

@@ -212,6 +212,8 @@ namespace Ciphers
 		// The names the components' config handlers call these members by.
 		public bool x(string text) { return KeyMatches(text); }
 
+		public string x() { return GetRawValueText(); }
+
 		public bool n() { return IsBareKey(); }
 
 		public string H() { return GetRawValue(); }
