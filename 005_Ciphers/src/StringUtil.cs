@@ -28,6 +28,12 @@ namespace Ciphers
 			return parts;
 		}
 
+		// the keys of a table, as the item and writer code walks them
+		internal static ListEnumerator GetContextItem(ArgumentTable table)
+		{
+			return table.GetKeys();
+		}
+
 		// whether text starts with prefix; null text never does
 		internal static bool HasPrefix(string text, string prefix)
 		{
