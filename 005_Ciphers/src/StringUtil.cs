@@ -28,6 +28,38 @@ namespace Ciphers
 			return parts;
 		}
 
+		// An attribute name taken apart (prefix:name#index, a leading '@' for a meta name, '*' for a
+		// wildcard) by 002's Utilities2.ParseEndpointWith, held the way the Ciphers items read it:
+		// Owner the name, Source the prefix, Text the whole name, Key the index text, IsClosed an
+		// index given, IsOpen a wildcard, HasValue a meta name. Null when the name does not parse.
+		internal static ParseState ParseRouteWithCase(string name, bool caseSensitive)
+		{
+			Asn1Codec.ParseState parsed = Asn1Codec.Utilities2.ParseEndpointWith(name, caseSensitive);
+			if (parsed == null)
+				return null;
+			ParseState state = new ParseState();
+			state.Owner = parsed.Source;
+			state.Source = parsed.Target;
+			state.Text = parsed.Label;
+			state.Key = parsed.Caption;
+			state.Position = parsed.Position;
+			state.HasValue = parsed.IsOpen;
+			state.IsOpen = parsed.IsReadOnly;
+			state.IsClosed = parsed.IsRequired;
+			return state;
+		}
+
+		internal static ParseState ParseRoute(string name)
+		{
+			return ParseRouteWithCase(name, false);
+		}
+
+		// an item name in the form the engine keeps (002's Utilities2.ToItemName)
+		internal static string ToItemName(string name)
+		{
+			return Asn1Codec.Utilities2.ToItemName(name);
+		}
+
 		// the keys of a table, as the item and writer code walks them
 		internal static ListEnumerator GetContextItem(ArgumentTable table)
 		{
