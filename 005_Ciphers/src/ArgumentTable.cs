@@ -41,6 +41,11 @@ namespace Ciphers {
             return previous;
         }
 
+        // RemoveKey under the name the items call it by
+        public object b(object key) {
+            return RemoveKey(key);
+        }
+
         public int GetCount() {
             return Count;
         }

@@ -60,6 +60,13 @@ namespace Ciphers
 			return Asn1Codec.Utilities2.ToItemName(name);
 		}
 
+		// an annotation key in the form items store it (002's Utilities2.ToLowerLetters, as 002's
+		// FeedElement stores its entries)
+		internal static string ToIdentifier(string key)
+		{
+			return Asn1Codec.Utilities2.ToLowerLetters(key);
+		}
+
 		// the keys of a table, as the item and writer code walks them
 		internal static ListEnumerator GetContextItem(ArgumentTable table)
 		{

@@ -5,7 +5,7 @@ using System.IO;
 
 namespace MelmeTro.FileOps
 {
-    public class ListDir : MIRORELOperation, MIRORELCallback
+    public partial class ListDir : MIRORELOperation, MIRORELCallback
     {
         #region MIRORELOperation Members
 
