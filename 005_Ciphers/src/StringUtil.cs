@@ -67,6 +67,12 @@ namespace Ciphers
 			return Asn1Codec.Utilities2.ToLowerLetters(key);
 		}
 
+		// the two texts equal ignoring case, null only equal to null (002's Utilities2.IsSameText)
+		internal static bool AreEqualNormalized(string first, string second)
+		{
+			return Asn1Codec.Utilities2.IsSameText(first, second);
+		}
+
 		// the keys of a table, as the item and writer code walks them
 		internal static ListEnumerator GetContextItem(ArgumentTable table)
 		{

@@ -2,7 +2,7 @@ using System;
 
 namespace MelmeTro.AppOps
 {
-	public class Compile: MIRORELOperation
+	public partial class Compile: MIRORELOperation
 	{
 		public string Info()
 		{
