@@ -258,6 +258,8 @@ namespace Ciphers {
 
   // Script and template cache settings.
   internal sealed class CacheProvider : ItemAttributeBase {
+    private GroupAccess.HostHolder HostScope;
+
     public const string MirorelKey = "_mirorel";
     public string Pattern = "*";
     public string DefaultUser = "";

@@ -6,6 +6,8 @@ using MelmeTro;
 namespace Ciphers {
 	
 	internal sealed partial class LanguageServiceAdapter : MIRORELLanguageService {
+		private GroupAccess.HostHolder hostHolder;
+
 		
 		public LanguageServiceAdapter(FeedContext context) : base() {
 			hostHolder = new GroupAccess.HostHolder();
