@@ -27,5 +27,11 @@ namespace Ciphers
 		public abstract EccKeyData ExportParameters(bool includePrivateParameters);
 
 		public abstract void ImportParameters(EccKeyData parameters);
+
+		// Call helper: ASCII, the encoding EncodingUtilities.EncodeAscii and the item file reader ask for
+		internal static System.Text.Encoding I(int key1, int key2)
+		{
+			return System.Text.Encoding.ASCII;
+		}
 	}
 }
