@@ -73,6 +73,30 @@ namespace Ciphers
 			return Asn1Codec.Utilities2.IsSameText(first, second);
 		}
 
+		// the integer text gives, 0 when it is not one (002's Utilities2.ParseIntOrZero)
+		internal static int ParseIntOrZero(string text)
+		{
+			return Asn1Codec.Utilities2.ParseIntOrZero(text);
+		}
+
+		// the file name part of a path, a virtual path mapped first (002's Utilities2.GetFileNameOnly)
+		internal static string GetFileName(string path)
+		{
+			return Asn1Codec.Utilities2.GetFileNameOnly(path);
+		}
+
+		// backslashes as forward slashes (002's Utilities2.NormalizeSlashes)
+		internal static string NormalizeSeparators(string path)
+		{
+			return Asn1Codec.Utilities2.NormalizeSlashes(path);
+		}
+
+		// the two texts equal, or both null
+		internal static bool EqualsOrBothNull(string first, string second)
+		{
+			return string.Equals(first, second);
+		}
+
 		// the keys of a table, as the item and writer code walks them
 		internal static ListEnumerator GetContextItem(ArgumentTable table)
 		{
