@@ -11,7 +11,7 @@ namespace Ciphers {
 		protected internal CodecBase Deflater;
 		protected internal IChannelReader Output;
 		private StreamRandom.ByteHolder buffer;
-		internal bool IsDisposed;
+		internal bool UseZip64;
 		internal AesKeyDeriver Options;
 
 		#endregion
@@ -92,7 +92,7 @@ namespace Ciphers {
 			}
 		}
 
-		public virtual void Finish()	{
+		public virtual void WriteCentralDirectory()	{
 			Deflater.MarkReady();
 		    
 			while (!Deflater.IsFinishing())
@@ -115,7 +115,7 @@ namespace Ciphers {
 			Output.Close();
 		}
 
-		public virtual void CloseOutput() {
+		public virtual void Close() {
 		    Output.Open();
 		}
 
