@@ -4,6 +4,10 @@ namespace SqlFunctions
 {
     internal class ColumnNameComparer : SearchableList<Binding>
     {
+        public ColumnNameComparer(Binding[] values) : base(values)
+        {
+        }
+
         public override int Compare(Binding c, Binding e)
         {
             if (c != null && e != null)
@@ -14,8 +18,8 @@ namespace SqlFunctions
                 {
                     for (var p = 0; p < g.Length; p++)
                     {
-                        var r = c.pK(g[p]);
-                        var s = e.pK(g[p]);
+                        var r = c.GetString(g[p]);
+                        var s = e.GetString(g[p]);
                         i = r.CompareTo(s);
                         if (i != 0) break;
                     }
@@ -32,7 +36,7 @@ namespace SqlFunctions
         {
             try
             {
-                return (c.pK("ColumnName"));
+                return (c.GetString("ColumnName"));
             }
             catch (NamedException)
             {

@@ -39,7 +39,7 @@ namespace SqlFunctions {
       int lastOperator = -1;
       ScopeStack operands = new ScopeStack();
       ScopeStack operators = new ScopeStack();
-      operators.C((object)100000);
+      operators.Push((object)100000);
       Tokenizer tokenizer = new Tokenizer(text, flags);
       int operatorCode = 100000;
       int previousKind = -1;
@@ -50,10 +50,10 @@ namespace SqlFunctions {
 
         while (!Utilities.IsNullOrEmpty((token = tokenizer.NextToken()))) {
           switch (tokenizer.GetTokenKind()) {
-            case 2:  operands.C(new ParameterExpression(tokenizer.GetPosition(), token, flags));
+            case 2:  operands.Push(new ParameterExpression(tokenizer.GetPosition(), token, flags));
               break;
             case 3: 
-              operands.C(new ConstantExpression(tokenizer.GetPosition(), token, flags));
+              operands.Push(new ConstantExpression(tokenizer.GetPosition(), token, flags));
               break;
             case 1: 
               // A "-" becomes binary subtraction (42) after an operand, or right after ")" when
@@ -74,11 +74,11 @@ namespace SqlFunctions {
                 }
                 // Pops run one step too far, so the operator that stopped the loop is pushed back
                 // before the new operator.
-                operators.C((object)pending);
-                operators.C((object)operatorCode);
+                operators.Push((object)pending);
+                operators.Push((object)operatorCode);
               }
               else if (operatorCode == 1) {
-                operators.C((object)operatorCode);
+                operators.Push((object)operatorCode);
               }
               else if (operatorCode == 2) {
                 // Applies operators down to the "(" (code 1), which is popped and dropped. This
@@ -113,10 +113,10 @@ namespace SqlFunctions {
 
       // Exactly one tree must remain. Leftover operands, such as from two adjacent numbers, are
       // rejected.
-      if ((operands.g() != 1)) { 
+      if ((operands.GetCount() != 1)) { 
         throw new ExpressionException(-1, "Invalid expression");
       }
-      Expression2 result = (Expression2) operands.q();
+      Expression2 result = (Expression2) operands.Pop();
       result.OperatorCode = lastOperator;
       return result;
     }
@@ -146,7 +146,7 @@ namespace SqlFunctions {
       return (Flags &1) == 1;
     }
     private static int PopInt(ScopeStack stack) {
-      return (int) stack.q();
+      return (int) stack.Pop();
     }
     private static int GetOperatorCode(string token, int previousKind, int previousCode) {
       if ((token.Equals("("))) {
@@ -258,21 +258,21 @@ namespace SqlFunctions {
       }
     }
     private static void ApplyOperator(ScopeStack operands, int operatorCode, int flags) {
-      if ((operands.g() < 1)) {
+      if ((operands.GetCount() < 1)) {
         throw new ExpressionException(-1, "Missing operands for " +  GetOperatorText(operatorCode) +  ".");
       }
-      Expression2 right = (Expression2) operands.q();
+      Expression2 right = (Expression2) operands.Pop();
       // Codes 11 to 13 are unary and take one operand.
       if ((operatorCode == 11 || operatorCode == 12 || operatorCode == 13)) {
-        operands.C(new UnaryExpression(operatorCode, right, flags));
+        operands.Push(new UnaryExpression(operatorCode, right, flags));
       }
       else {
-        if ((operands.g() < 1)) {
+        if ((operands.GetCount() < 1)) {
           throw new ExpressionException(-1, "Missing operands for " +  GetOperatorText(operatorCode) +  ".");
         }
-        Expression2 left = (Expression2) operands.q();
+        Expression2 left = (Expression2) operands.Pop();
         // The right operand was pushed last, so it is popped first.
-        operands.C(new BinaryExpression2(operatorCode, right, left, flags));
+        operands.Push(new BinaryExpression2(operatorCode, right, left, flags));
       }
     }
     protected internal static bool IsNumber(object value) {

@@ -40,7 +40,7 @@ namespace SqlFunctions {
 			// position.
 			for (ListEnumerator aItem = StringHelpers2.GetSchema(input.names) ; aItem.HasMore() ; ) {
 				string key = (string)aItem.NextItem();
-				int value = (int)input.names.l(key);
+				int value = (int)input.names.GetValue(key);
 				newnames.a(key, value);
 			}
 
@@ -65,11 +65,11 @@ namespace SqlFunctions {
 			if (copy == null) return;
 
 			// An empty source leaves this item unchanged.
-			if (copy.names == null || copy.names.W() <= 0) return;
+			if (copy.names == null || copy.names.GetCount() <= 0) return;
 
 			// An empty target takes copies of the source's names, values and prefixes, keeping the
 			// source's indexes.
-			if (names == null || names.W() <= 0) {
+			if (names == null || names.GetCount() <= 0) {
 				if (names == null) {
 					names = new ExtraInfoMap();
 				}
@@ -79,7 +79,7 @@ namespace SqlFunctions {
 
 				for (ListEnumerator aItem = StringHelpers2.GetSchema(copy.names) ; aItem.HasMore() ; ) {
 					object key = aItem.NextItem();
-					names.a(key, copy.names.l(key));
+					names.a(key, copy.names.GetValue(key));
 				}
 
 				if (copy.values != null) {
@@ -111,7 +111,7 @@ namespace SqlFunctions {
 			else {
 				// The array is sized to whichever is larger, the name count or the value count, so
 				// every index that has a value has a slot.
-				int count = copy.names.W();
+				int count = copy.names.GetCount();
 				if (copy.values != null && copy.values.GetCount() > count) {
 					count = copy.values.GetCount();
 				}
@@ -124,7 +124,7 @@ namespace SqlFunctions {
 
 					if (keyName == null) continue;
 
-					int keyValue = (int)copy.names.l(keyName);
+					int keyValue = (int)copy.names.GetValue(keyName);
 
 					// Names whose index lies past the end of the array are stored last with a null
 					// value, so they still become known names.
@@ -207,7 +207,7 @@ namespace SqlFunctions {
 		/// Changes the case sensitivity of this item to be the passed in value.
 		/// </summary>
 		public void SetCaseSensitive(bool caseSensitive) {
-			if (!caseSensitive && (names.W() > 0)) {
+			if (!caseSensitive && (names.GetCount() > 0)) {
 				throw new NamedException("MIRORELItem", "An item that already has attributes cannot be changed from case-sensitive to case-insensitive.");
 			}
 
@@ -227,7 +227,7 @@ namespace SqlFunctions {
 
 		public int IndexOfName(string key) {
 			if (names.ContainsKey(key)) {
-				return (int)names.l(key);
+				return (int)names.GetValue(key);
 			}
 			return -1;
 		}
@@ -448,7 +448,7 @@ namespace SqlFunctions {
 			int result = -1;
 
 			// An empty item, or a null or empty key, always returns -1.
-			if (names.W() == 0 || key == null || key.Length == 0) return result; 
+			if (names.GetCount() == 0 || key == null || key.Length == 0) return result; 
 
 			result = IntLookup(key);
 
@@ -469,7 +469,7 @@ namespace SqlFunctions {
 		}
 		
 		private int IntLookup(string key) {
-			object resultObj = names.l(key);
+			object resultObj = names.GetValue(key);
 			
 			if (resultObj == null)
 			{
@@ -481,7 +481,7 @@ namespace SqlFunctions {
 					{
 						string keyVariant = (string)prefixes.GetAt(i);
 
-						resultObj = names.l(keyVariant + ":" + key);
+						resultObj = names.GetValue(keyVariant + ":" + key);
 
 						if (resultObj != null) break;
 					}
@@ -524,7 +524,7 @@ namespace SqlFunctions {
 
 			if (index == -1)
 			{
-				index = names.W();
+				index = names.GetCount();
 				names.a(key, index);
 				SetValueAt(value, index);
 
@@ -647,7 +647,7 @@ namespace SqlFunctions {
 			if (index == -1)
 			{
 				// New keys are given the next index, equal to the current name count.
-				index = names.W();
+				index = names.GetCount();
 				names.a(key, index);
 			}
 
@@ -671,7 +671,7 @@ namespace SqlFunctions {
 					if (index != -1) {
 						// The name is removed but its slot is kept and set to null, so the indexes
 						// of the other names do not move.
-						names.g(key);
+						names.TakeValue(key);
 						if (values.GetCount() > index)
 							values.Overwrite(null, index);
 					}

@@ -34,7 +34,7 @@ namespace SqlFunctions {
 			// leaves the input's lists untouched; the values themselves are shared.
 			for (ListEnumerator aItem = StringHelpers2.GetSchema(input.dataTable) ; aItem.HasMore() ; ) {
 				string key = (string)aItem.NextItem();
-				ObjectList value = new ObjectList((ICollection)input.dataTable.l(key));
+				ObjectList value = new ObjectList((ICollection)input.dataTable.GetValue(key));
 				item.SetValues(key, value);
 			}
 			
@@ -49,7 +49,7 @@ namespace SqlFunctions {
 
 			for (ListEnumerator aItem = StringHelpers2.GetSchema(copy.dataTable) ; aItem.HasMore() ; ) {
 				string key = (string)aItem.NextItem();
-				ObjectList AValues = new ObjectList((ICollection)copy.dataTable.l(key));
+				ObjectList AValues = new ObjectList((ICollection)copy.dataTable.GetValue(key));
 
 				if (copy.IsCaseSensitive() == IsCaseSensitive()) {
 					// Easy merge!
@@ -80,7 +80,7 @@ namespace SqlFunctions {
 			// Only the switch to case-insensitive is refused once attributes exist, since keys
 			// stored under different cases could then collide; switching to case-sensitive is
 			// always allowed.
-			if (!caseSensitive && (dataTable.W() > 0)) {
+			if (!caseSensitive && (dataTable.GetCount() > 0)) {
 				throw new NamedException("MIRORELItem", "An item that already has attributes cannot be changed from case-sensitive to case-insensitive.");
 			}
 
@@ -185,7 +185,7 @@ namespace SqlFunctions {
 				}
 				
 				if (tableNameMatch && columnNameMatch) {
-					ObjectList list = (ObjectList)dataTable.l(objectName);
+					ObjectList list = (ObjectList)dataTable.GetValue(objectName);
 
 					// A nested definition without an index lists every value as its own "name#n"
 					// entry, numbered from 1, so three values give "name#1" to "name#3".
@@ -207,7 +207,7 @@ namespace SqlFunctions {
 		/// Returns all the values specified in the passed in column.
 		/// </summary>
 		public ObjectList GetValues(string key) {
-			ObjectList result = (ObjectList)dataTable.l(key);
+			ObjectList result = (ObjectList)dataTable.GetValue(key);
 			
 			// A simple name not found directly is tried under each table name in order, and the
 			// first "table:name" found wins.
@@ -215,7 +215,7 @@ namespace SqlFunctions {
 				if (key.IndexOf(':') == -1) {
 					for (int i = 0; i < relatedLists.GetCount(); i++) {
 						string colName = (string)relatedLists.GetAt(i);
-						result = (ObjectList)dataTable.l(colName + ":" + key);
+						result = (ObjectList)dataTable.GetValue(colName + ":" + key);
 						if (result != null) {
 							break;
 						}
@@ -266,7 +266,7 @@ namespace SqlFunctions {
 				}
 
 				if (itemDef.IsNested) {
-					ObjectList AValues = (ObjectList)dataTable.l(key);
+					ObjectList AValues = (ObjectList)dataTable.GetValue(key);
 					
 					// Removing a value from an attribute that does not exist is a no-op and
 					// reports false.
@@ -315,7 +315,7 @@ namespace SqlFunctions {
 							AValues.RemoveIndex(itemDef.Index - 1);
 							
 							if (AValues.GetCount() == 0) {
-								dataTable.g(key);
+								dataTable.TakeValue(key);
 							}
 						}
 					}
@@ -333,7 +333,7 @@ namespace SqlFunctions {
 		/// </summary>
 		public void SetValue(string key, string value) {
 			if (value == null) {
-				dataTable.g(key);
+				dataTable.TakeValue(key);
 			}
 			else {
 				ObjectList valueTable = new ObjectList();
@@ -347,7 +347,7 @@ namespace SqlFunctions {
 		/// </summary>
 		public void SetValues(string key, ObjectList values) {
 			if (values == null) {
-				dataTable.g(key);
+				dataTable.TakeValue(key);
 			}
 			else {
 				dataTable.a(key, values);
@@ -383,7 +383,7 @@ namespace SqlFunctions {
 						key = itemDef.Key + ":" + itemDef.ParentName;
 					}
 
-					valueTable = (ObjectList)dataTable.l(key);
+					valueTable = (ObjectList)dataTable.GetValue(key);
 					
 					if (valueTable == null) {
 						valueTable = new ObjectList();
@@ -402,7 +402,7 @@ namespace SqlFunctions {
 			// Unlike AddValue, the key is not parsed or rebuilt, so no table prefix or case
 			// handling is applied.
 			if (value != null) {
-				ObjectList valueTable = (ObjectList)dataTable.l(key);
+				ObjectList valueTable = (ObjectList)dataTable.GetValue(key);
 
 				if (valueTable == null) {
 					valueTable = new ObjectList();
@@ -424,7 +424,7 @@ namespace SqlFunctions {
 			}
 			else {
 				for (int i = 0; i < input.GetCount(); i++) {
-					dataTable.g(input.GetAt(i));
+					dataTable.TakeValue(input.GetAt(i));
 				}
 			}
 		}

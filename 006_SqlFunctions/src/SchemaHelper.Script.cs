@@ -45,7 +45,7 @@ namespace SqlFunctions {
           string text2 = array2[j];
           string text3 = "NULL";
           try {
-            text3 = settings.GetValue(text2);
+            text3 = settings.GetString(text2);
           } catch (NamedException) {
           }
           script.Append("  <mirorel:set attr=\"").Append(text2).Append("\" value=\"")
@@ -112,22 +112,22 @@ namespace SqlFunctions {
     }
     private static void AppendColumnOtherAttributes(ColumnInfo column, TextBuilder builder) {
       builder.SetLength(0);
-      ListEnumerator enumerator = column.GetExtraInfo().q();
-      while (enumerator.HasMore()) {
-        string text = (string)enumerator.NextItem();
+      Asn1Codec.ArrayListEnumerator enumerator = column.GetExtraInfo().GetKeyList();
+      while (enumerator.HasNext()) {
+        string text = (string)enumerator.Next();
         if (text.ToLower().StartsWith("other:")) {
-          string text2 = (string)column.GetExtraInfo().l(text);
+          string text2 = (string)column.GetExtraInfo().Get(text);
           builder.Append(" " + text.ToLower() + "=\"" + Utilities.EscapeXml(text2) + "\"");
         }
       }
     }
     private static void AppendTableOtherAttributes(TableInfo table, TextBuilder builder) {
       builder.SetLength(0);
-      ListEnumerator enumerator = table.GetExtraInfo().q();
-      while (enumerator.HasMore()) {
-        string text = (string)enumerator.NextItem();
+      Asn1Codec.ArrayListEnumerator enumerator = table.GetExtraInfo().GetKeyList();
+      while (enumerator.HasNext()) {
+        string text = (string)enumerator.Next();
         if (text.ToLower().StartsWith("other:")) {
-          string text2 = (string)table.GetExtraInfo().l(text);
+          string text2 = (string)table.GetExtraInfo().Get(text);
           builder.Append(" " + text.ToLower() + "=\"" + Utilities.EscapeXml(text2) + "\"");
         }
       }

@@ -40,7 +40,7 @@ using System.Text.RegularExpressions;
                 TextBuilder builder = new TextBuilder();
                 if (Utilities.IsNullOrEmpty(wrapExpression)) {
                     while (value.Length > width) {
-                        if (builder.Length() > 0) {
+                        if (builder.GetLength() > 0) {
                             builder.Append(lineBreak);
                         }
                         builder.Append(StringUtil.Substring(value, 0, width));
@@ -60,7 +60,7 @@ using System.Text.RegularExpressions;
                             continue;
                         }
                         if (breakIndex > 0) {
-                            if (builder.Length() > 0) {
+                            if (builder.GetLength() > 0) {
                                 builder.Append(lineBreak);
                             }
                             builder.Append(StringUtil.Substring(value, 0, breakIndex));
@@ -68,7 +68,7 @@ using System.Text.RegularExpressions;
                             continue;
                         }
                         if (cut) {
-                            if (builder.Length() > 0) {
+                            if (builder.GetLength() > 0) {
                                 builder.Append(lineBreak);
                             }
                             builder.Append(StringUtil.Substring(value, 0, width));
@@ -77,7 +77,7 @@ using System.Text.RegularExpressions;
                             match = wrapRegex.Match(value);
                             breakIndex = (match.Success) ? match.Index : -1;
                             if (breakIndex > 0) {
-                                if (builder.Length() > 0) {
+                                if (builder.GetLength() > 0) {
                                     builder.Append(lineBreak);
                                 }
                                 builder.Append(StringUtil.Substring(value, 0, breakIndex));
@@ -89,7 +89,7 @@ using System.Text.RegularExpressions;
                     }
                 }
                 if (value.Length > 0) {
-                    if (builder.Length() > 0) {
+                    if (builder.GetLength() > 0) {
                         builder.Append(lineBreak);
                     }
                     builder.Append(value);
