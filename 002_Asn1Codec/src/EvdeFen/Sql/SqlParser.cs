@@ -10,7 +10,7 @@ namespace EvdeFen.Sql
 	/// or EXEC/EXECUTE/CALL name, is a stored procedure call. Text it can't read is kept: the
 	/// parser then holds no statement and the error in failedParseException.
 	/// </summary>
-	public class SqlParser : ISqlCloneable
+	public partial class SqlParser : ISqlCloneable
 	{
 		private readonly string _original;
 		private SqlStatement _statement;
@@ -1445,6 +1445,11 @@ namespace EvdeFen.Sql
 				if (token == null)
 				{
 					throw _tokens.Error("An expression expected");
+				}
+				SqlExpression term = ReadDialectTerm(_tokens);
+				if (term != null)
+				{
+					return term;
 				}
 				switch (token.Kind)
 				{
