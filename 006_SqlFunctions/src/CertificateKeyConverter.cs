@@ -3,6 +3,7 @@ using System.Collections;
 using System.Globalization;
 using System.IO;
 using System.Security.Cryptography;
+using BigNumber = Asn1Codec.BigNumber;
 
 namespace SqlFunctions
 {
@@ -553,7 +554,7 @@ namespace SqlFunctions
 			}
 		}
 
-		private static byte[] GetBytes(BigIntegerHelper value)
+		private static byte[] GetBytes(BigNumber value)
 		{
 			if (value == null)
 			{
@@ -1025,7 +1026,7 @@ namespace SqlFunctions
 					},
 					SerialNumber = 
 					{
-						Content = new BigIntegerHelper(1, ByteUtils.Int32ToBytes(serialNumber)).ToByteArray()
+						Content = new BigNumber(1, ByteUtils.Int32ToBytes(serialNumber)).ToByteArray()
 					}
 				}
 			};
@@ -2259,7 +2260,7 @@ namespace SqlFunctions
 
 		public static int GetKeySizeInBits(byte[] modulus)
 		{
-			int bitLength = new BigIntegerHelper(modulus).BitLength();
+			int bitLength = new BigNumber(modulus).BitLength();
 			return (bitLength + 7) / 8 * 8;
 		}
 
@@ -2304,8 +2305,8 @@ namespace SqlFunctions
 				try
 				{
 					AsymmetricFactory factory = AsymmetricFactory.GetInstance("RSA");
-					BigIntegerHelper modulus = new BigIntegerHelper(1, ((RsaPublicKey2)parsedKey).Modulus.Content);
-					BigIntegerHelper exponent = new BigIntegerHelper(1, ((RsaPublicKey2)parsedKey).PublicExponent.Content);
+					BigNumber modulus = new BigNumber(1, ((RsaPublicKey2)parsedKey).Modulus.Content);
+					BigNumber exponent = new BigNumber(1, ((RsaPublicKey2)parsedKey).PublicExponent.Content);
 					engine = factory.GeneratePublic(new RsaKeySpec(modulus, exponent));
 				}
 				catch (Exception)
@@ -2320,10 +2321,10 @@ namespace SqlFunctions
 				{
 					DsaKeyParser domain = new DsaKeyParser();
 					domain.Decode(keyInfo.Algorithm.Parameters.ToBytes());
-					BigIntegerHelper y = new BigIntegerHelper(1, ((Asn1IntegerBytes)parsedKey).Content);
-					BigIntegerHelper p = new BigIntegerHelper(1, domain.Prime.Content);
-					BigIntegerHelper q = new BigIntegerHelper(1, domain.Subprime.Content);
-					BigIntegerHelper g = new BigIntegerHelper(1, domain.Base.Content);
+					BigNumber y = new BigNumber(1, ((Asn1IntegerBytes)parsedKey).Content);
+					BigNumber p = new BigNumber(1, domain.Prime.Content);
+					BigNumber q = new BigNumber(1, domain.Subprime.Content);
+					BigNumber g = new BigNumber(1, domain.Base.Content);
 					IRsaPrivateKey keySpec = new DsaKeySpec(y, p, q, g);
 					AsymmetricFactory factory = AsymmetricFactory.GetInstance("DSA");
 					engine = factory.GeneratePublic(keySpec);

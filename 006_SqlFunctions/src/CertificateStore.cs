@@ -1,4 +1,5 @@
 using System;
+using BigNumber = Asn1Codec.BigNumber;
 
 namespace SqlFunctions
 {
@@ -55,7 +56,7 @@ namespace SqlFunctions
 			// Remembers how many entries existed before loading. The self-signed certificate at
 			// the end is added only if this load added no certificate of its own.
 			int entryCount = entries.C();
-			RegexReplacer match = CertificateKeyConverter.PemBlockRegex.Replace(text);
+			RegexReplacer match = CertificateKeyConverter.PemBlockRegex.Match(text);
 			string block, blockLabel, pemType, keyKind, headers, body;
 			if (match.HasMatch())
 			{
@@ -146,7 +147,7 @@ namespace SqlFunctions
 					{
 						// If the text is an "algorithm base64 comment" line, the base64 part is
 						// decoded. Otherwise the raw bytes are used as the SSH2 blob unchanged.
-						match = CertificateKeyConverter.SshPublicKeyRegex.Replace(text);
+						match = CertificateKeyConverter.SshPublicKeyRegex.Match(text);
 						if (match.HasMatch())
 						{
 							text = match.GetGroupValue(6);
@@ -159,7 +160,7 @@ namespace SqlFunctions
 					{
 						if (format == 14 || format == 15)
 						{
-							match = CertificateKeyConverter.PuttyKeyRegex.Replace(text);
+							match = CertificateKeyConverter.PuttyKeyRegex.Match(text);
 							if (match.HasMatch())
 							{
 								currentKey = ReadPuttyKey(match, passphrase, label);
@@ -460,7 +461,7 @@ namespace SqlFunctions
 			// exist.
 			if (headers != null && headers.Length > 0)
 			{
-				RegexReplacer headerMatch = CertificateKeyConverter.HeaderLineRegex.Replace(headers);
+				RegexReplacer headerMatch = CertificateKeyConverter.HeaderLineRegex.Match(headers);
 				if (headerMatch.HasMatch())
 				{
 					do
@@ -840,7 +841,7 @@ namespace SqlFunctions
 						{
 							string curveOid = EcKeyBase.MapCurveNameToOid(buffer.ReadStringField());
 							EcCurveParameters publicPoint = EcKeyBase.DecodePoint(buffer.ReadLengthPrefixed(), curveOid);
-							BigIntegerHelper privateValue = new BigIntegerHelper(1, buffer.ReadLengthPrefixed());
+							BigNumber privateValue = new BigNumber(1, buffer.ReadLengthPrefixed());
 							key = new EcKeyFromParameters(curveOid, publicPoint, privateValue, label);
 						}
 						else
@@ -1081,7 +1082,7 @@ namespace SqlFunctions
 					}
 				}
 				byte[] keyBytes = EmptyBytes;
-				RegexReplacer pemMatch = CertificateKeyConverter.PemBlockRegex.Replace(ByteUtils.wC(this.publicKeyData));
+				RegexReplacer pemMatch = CertificateKeyConverter.PemBlockRegex.Match(ByteUtils.wC(this.publicKeyData));
 				if (pemMatch.HasMatch())
 				{
 					// When the data is still a PEM block, the fingerprints are taken over the
@@ -1200,7 +1201,7 @@ namespace SqlFunctions
 			// Pads the hex so it shows every byte of the encoded serial. For example, content
 			// bytes 00 1A give "1A" from the integer, padded to "001A".
 			byte[] serial = certificate.PlainCertificate.d.X.Content;
-			string hex = new BigIntegerHelper(1, serial).MC(16).ToUpper();
+			string hex = new BigNumber(1, serial).MC(16).ToUpper();
 			int length = hex.Length;
 			while (length < serial.Length * 2)
 			{

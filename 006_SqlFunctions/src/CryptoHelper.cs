@@ -1,6 +1,7 @@
 using System;
 using System.Runtime.CompilerServices;
 using System.Security.Cryptography;
+using BigNumber = Asn1Codec.BigNumber;
 
 namespace SqlFunctions
 {
@@ -89,7 +90,7 @@ namespace SqlFunctions
 		public static SymmetricAlgorithm CreateSymmetric(string name)
 		{
 			// A name that fails to match throws CryptographicException rather than returning null.
-			RegexReplacer match = CryptoHelper.AlgorithmPattern.t(name);
+			RegexReplacer match = CryptoHelper.AlgorithmPattern.Match(name);
 			SymmetricAlgorithm result;
 			if (match.HasMatch())
 			{
@@ -379,9 +380,9 @@ namespace SqlFunctions
 			}
 		}
 
-		public static byte[] ToUnsignedBytes(BigIntegerHelper value)
+		public static byte[] ToUnsignedBytes(BigNumber value)
 		{
-			return CryptoHelper.TrimLeadingZero(value.S());
+			return CryptoHelper.TrimLeadingZero(value.ToByteArray());
 		}
 
 		/// <summary>
@@ -486,14 +487,14 @@ namespace SqlFunctions
 		/// remainder it recurses on a halved modulus when bit 0 is set, and otherwise sieves the
 		/// range for a candidate that passes MG(20).
 		/// </summary>
-		private static BigIntegerHelper FindInRange(BigIntegerHelper lower, BigIntegerHelper upper, BigIntegerHelper value, BigIntegerHelper modulus)
+		private static BigNumber FindInRange(BigNumber lower, BigNumber upper, BigNumber value, BigNumber modulus)
 		{
-			BigIntegerHelper candidate = value.R(modulus);
-			BigIntegerHelper two = BigIntegerHelper.o(2L);
-			BigIntegerHelper result;
-			if (!candidate.Equals(BigIntegerHelper.bvz))
+			BigNumber candidate = value.mod(modulus);
+			BigNumber two = BigNumber.valueOf(2L);
+			BigNumber result;
+			if (!candidate.Equals(BigNumber.ONE))
 			{
-				if (lower.Md(candidate) > 0 || candidate.Md(upper) > 0)
+				if (lower.compareTo(candidate) > 0 || candidate.compareTo(upper) > 0)
 				{
 					result = null;
 				}
@@ -502,14 +503,14 @@ namespace SqlFunctions
 					result = candidate;
 				}
 			}
-			else if (modulus.MK(0))
+			else if (modulus.hi(0))
 			{
-				result = CryptoHelper.FindInRange(lower, upper, BigIntegerHelper.bvz.f(value).V(modulus).J(two).B(value), modulus.V(two));
+				result = CryptoHelper.FindInRange(lower, upper, BigNumber.ONE.f(value).V(modulus).J(two).B(value), modulus.multiply(two));
 			}
 			else
 			{
-				lower = value.f(lower).J(modulus).B(lower);
-				if (lower.Md(upper) == 1)
+				lower = value.subtract(lower).J(modulus).B(lower);
+				if (lower.compareTo(upper) == 1)
 				{
 					result = null;
 				}
@@ -518,7 +519,7 @@ namespace SqlFunctions
 					PrimeSieve sieve = new PrimeSieve(lower, upper, modulus);
 					for (lower = sieve.NextCandidate(); lower != null; lower = sieve.NextCandidate())
 					{
-						if (lower.MG(20))
+						if (lower.hr(20))
 						{
 							result = lower;
 							return result;
@@ -530,17 +531,17 @@ namespace SqlFunctions
 			return result;
 		}
 
-		public static BigIntegerHelper GenerateModularRoot(BigIntegerHelper lower, BigIntegerHelper upper, BigIntegerHelper value, BigIntegerHelper modulus, Random random)
+		public static BigNumber GenerateModularRoot(BigNumber lower, BigNumber upper, BigNumber value, BigNumber modulus, Random random)
 		{
 			int attempts = 0;
-			BigIntegerHelper result;
+			BigNumber result;
 			while (true)
 			{
 				// Only on the 16th attempt is a full-range search tried, and its result is
 				// accepted only if a second search from it finds nothing.
 				if (++attempts == 16)
 				{
-					BigIntegerHelper first = CryptoHelper.FindInRange(lower, upper, value, modulus);
+					BigNumber first = CryptoHelper.FindInRange(lower, upper, value, modulus);
 					if (first == null)
 					{
 						result = null;
@@ -552,18 +553,18 @@ namespace SqlFunctions
 						break;
 					}
 				}
-				BigIntegerHelper range = upper.f(lower);
-				BigIntegerHelper candidate;
+				BigNumber range = upper.subtract(lower);
+				BigNumber candidate;
 				// Rejection sampling keeps the candidate inside [0, range] without biasing it.
 				do
 				{
-					candidate = new BigIntegerHelper(range.o(), random);
+					candidate = new BigNumber(range.bitLength(), random);
 				}
-				while (candidate.Md(range) > 0);
+				while (candidate.compareTo(range) > 0);
 				candidate = candidate.B(lower);
 				// The window size is modulus times upper's bit-size measure, capped at upper.
-				BigIntegerHelper limit = candidate.B(modulus.V(BigIntegerHelper.o((long)upper.o())));
-				if (limit.Md(upper) > 0)
+				BigNumber limit = candidate.B(modulus.multiply(BigNumber.valueOf((long)upper.bitLength())));
+				if (limit.compareTo(upper) > 0)
 				{
 					limit = upper;
 				}
@@ -578,7 +579,7 @@ namespace SqlFunctions
 		}
 
 		/// <summary>
-		/// Parses a DER SEQUENCE of two INTEGERs (0x30, then 0x02, 0x02) into parts.M and parts.p.
+		/// Parses a DER SEQUENCE of two INTEGERs (0x30, then 0x02, 0x02) into parts.R and parts.S.
 		/// It accepts long-form lengths up to 4 bytes, but each INTEGER only in short form, up to
 		/// 127 bytes.
 		/// </summary>
@@ -630,8 +631,8 @@ namespace SqlFunctions
 			// The first INTEGER's length is not checked against the data, so a short buffer makes
 			// Array.Copy throw instead of returning false.
 			size = (data[pos++] & 255);
-			parts.M = new byte[size];
-			Array.Copy(data, pos, parts.M, 0, size);
+			parts.R = new byte[size];
+			Array.Copy(data, pos, parts.R, 0, size);
 			pos += size;
 			if (pos >= length)
 			{
@@ -646,8 +647,8 @@ namespace SqlFunctions
 			{
 				return false;
 			}
-			parts.p = new byte[size];
-			Array.Copy(data, pos, parts.p, 0, size);
+			parts.S = new byte[size];
+			Array.Copy(data, pos, parts.S, 0, size);
 			return true;
 		}
 

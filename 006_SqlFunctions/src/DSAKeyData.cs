@@ -1,3 +1,4 @@
+using BigNumber = Asn1Codec.BigNumber;
 namespace SqlFunctions {
     using System;
     using System.Security.Cryptography;
@@ -7,11 +8,11 @@ namespace SqlFunctions {
     /// </summary>
     abstract class DsaKeyBase : AsymmetricKeyBase
     {
-        protected internal BigIntegerHelper Prime = null;
-        protected internal BigIntegerHelper SubPrime = null;
-        protected internal BigIntegerHelper Generator = null;
-        protected internal BigIntegerHelper PublicValue = null;
-        protected internal BigIntegerHelper PrivateValue = null;
+        protected internal BigNumber Prime = null;
+        protected internal BigNumber SubPrime = null;
+        protected internal BigNumber Generator = null;
+        protected internal BigNumber PublicValue = null;
+        protected internal BigNumber PrivateValue = null;
 
         protected internal DsaKeyBase()
         {
@@ -101,9 +102,9 @@ namespace SqlFunctions {
                     throw new AuthException(280, error);
                 }
 
-                Prime = new BigIntegerHelper(1, bytes);
-                SubPrime = new BigIntegerHelper(1, bbParams.ReadContentBytes());
-                Generator = new BigIntegerHelper(1, bbParams.ReadContentBytes());
+                Prime = new BigNumber(1, bytes);
+                SubPrime = new BigNumber(1, bbParams.ReadContentBytes());
+                Generator = new BigNumber(1, bbParams.ReadContentBytes());
 
                 // After the parameters comes the key, which may be wrapped in an octet string.
                 bytes = bbPKCS8.ReadContentBytes();
@@ -125,7 +126,7 @@ namespace SqlFunctions {
                 // one is the private value; otherwise it is the private value alone.
                 if (bbPKCS8.HasNextElement())
                 {
-                    PublicValue = new BigIntegerHelper(1, bytes);
+                    PublicValue = new BigNumber(1, bytes);
                     bytes = bbPKCS8.ReadContentBytes();
 
                     if ((bbPKCS8.GetTag() & 2) != 2)
@@ -135,7 +136,7 @@ namespace SqlFunctions {
                     }
                 }
 
-                PrivateValue = new BigIntegerHelper(1, bytes);
+                PrivateValue = new BigNumber(1, bytes);
             }
             catch (Exception)
             {
@@ -191,9 +192,9 @@ namespace SqlFunctions {
                     throw new AuthException(280, error);
                 }
 
-                Prime = new BigIntegerHelper(1, bytes);
-                SubPrime = new BigIntegerHelper(1, bbParams.ReadContentBytes());
-                Generator = new BigIntegerHelper(1, bbParams.ReadContentBytes());
+                Prime = new BigNumber(1, bytes);
+                SubPrime = new BigNumber(1, bbParams.ReadContentBytes());
+                Generator = new BigNumber(1, bbParams.ReadContentBytes());
 
                 bytes = bbKey.ReadContentBytes();
 
@@ -210,7 +211,7 @@ namespace SqlFunctions {
                     throw new AuthException(280, error);
                 }
 
-                PublicValue = new BigIntegerHelper(1, bytes);
+                PublicValue = new BigNumber(1, bytes);
             }
             catch (Exception)
             {
@@ -239,11 +240,11 @@ namespace SqlFunctions {
                 // readers.
                 bbPKCS8.ReadInt32();
                 bbPKCS8.ReadInt32();
-                Prime = new BigIntegerHelper(1, bbPKCS8.ReadBigIntegerBytes());
-                Generator = new BigIntegerHelper(1, bbPKCS8.ReadBigIntegerBytes());
-                SubPrime = new BigIntegerHelper(1, bbPKCS8.ReadBigIntegerBytes());
-                PublicValue = new BigIntegerHelper(1, bbPKCS8.ReadBigIntegerBytes());
-                PrivateValue = new BigIntegerHelper(1, bbPKCS8.ReadBigIntegerBytes());
+                Prime = new BigNumber(1, bbPKCS8.ReadBigIntegerBytes());
+                Generator = new BigNumber(1, bbPKCS8.ReadBigIntegerBytes());
+                SubPrime = new BigNumber(1, bbPKCS8.ReadBigIntegerBytes());
+                PublicValue = new BigNumber(1, bbPKCS8.ReadBigIntegerBytes());
+                PrivateValue = new BigNumber(1, bbPKCS8.ReadBigIntegerBytes());
             }
             catch (Exception)
             {
@@ -267,10 +268,10 @@ namespace SqlFunctions {
             try
             {
                 // The blob is read in the order p, q, g, y.
-                Prime = new BigIntegerHelper(1, bb.ReadLengthPrefixed());
-                SubPrime = new BigIntegerHelper(1, bb.ReadLengthPrefixed());
-                Generator = new BigIntegerHelper(1, bb.ReadLengthPrefixed());
-                PublicValue = new BigIntegerHelper(1, bb.ReadLengthPrefixed());
+                Prime = new BigNumber(1, bb.ReadLengthPrefixed());
+                SubPrime = new BigNumber(1, bb.ReadLengthPrefixed());
+                Generator = new BigNumber(1, bb.ReadLengthPrefixed());
+                PublicValue = new BigNumber(1, bb.ReadLengthPrefixed());
             }
             catch (Exception)
             {
@@ -293,12 +294,12 @@ namespace SqlFunctions {
         {
             try
             {
-                Prime = new BigIntegerHelper(1, bb.ReadLengthPrefixed());
-                SubPrime = new BigIntegerHelper(1, bb.ReadLengthPrefixed());
-                Generator = new BigIntegerHelper(1, bb.ReadLengthPrefixed());
-                PublicValue = new BigIntegerHelper(1, bb.ReadLengthPrefixed());
+                Prime = new BigNumber(1, bb.ReadLengthPrefixed());
+                SubPrime = new BigNumber(1, bb.ReadLengthPrefixed());
+                Generator = new BigNumber(1, bb.ReadLengthPrefixed());
+                PublicValue = new BigNumber(1, bb.ReadLengthPrefixed());
                 // The second buffer carries only the private value x.
-                PrivateValue = new BigIntegerHelper(1, bb1.ReadLengthPrefixed());
+                PrivateValue = new BigNumber(1, bb1.ReadLengthPrefixed());
             }
             catch (Exception)
             {
@@ -324,11 +325,11 @@ namespace SqlFunctions {
             try
             {
                 // Parameters that are absent stay null and are then rejected by ValidateKey.
-                if (key.P != null && key.P.Length > 0) Prime = new BigIntegerHelper(1, key.P);
-                if (key.Q != null && key.Q.Length > 0) SubPrime = new BigIntegerHelper(1, key.Q);
-                if (key.G != null && key.G.Length > 0) Generator = new BigIntegerHelper(1, key.G);
-                if (key.Y != null && key.Y.Length > 0) PublicValue = new BigIntegerHelper(1, key.Y);
-                if (key.X != null && key.X.Length > 0) PrivateValue = new BigIntegerHelper(1, key.X);
+                if (key.P != null && key.P.Length > 0) Prime = new BigNumber(1, key.P);
+                if (key.Q != null && key.Q.Length > 0) SubPrime = new BigNumber(1, key.Q);
+                if (key.G != null && key.G.Length > 0) Generator = new BigNumber(1, key.G);
+                if (key.Y != null && key.Y.Length > 0) PublicValue = new BigNumber(1, key.Y);
+                if (key.X != null && key.X.Length > 0) PrivateValue = new BigNumber(1, key.X);
             }
             catch (Exception)
             {

@@ -1,3 +1,4 @@
+using BigNumber = Asn1Codec.BigNumber;
 namespace SqlFunctions {
     using System;
     using System.Security.Cryptography;
@@ -8,7 +9,7 @@ namespace SqlFunctions {
     abstract class EcKeyBase : AsymmetricKeyBase
     {
         protected internal EcCurveParameters PublicPoint = null;
-        protected internal BigIntegerHelper PrivateValue = null;
+        protected internal BigNumber PrivateValue = null;
         protected internal EcDomainParams Curve = null;
 
         protected internal EcKeyBase()
@@ -77,7 +78,7 @@ namespace SqlFunctions {
             if (size < 0) throw new AuthException(280, "Error decoding key: unknown curve information.");
             if (key[0] != 0x04 || key.Length != 2 * size + 1) throw new AuthException(280, "Error decoding key: invalid EC public key.");
 
-            return new EcCurveParameters(new BigIntegerHelper(1, ByteUtils.Copy(key, 1, size)), new BigIntegerHelper(1, ByteUtils.Copy(key, size + 1, size)));
+            return new EcCurveParameters(new BigNumber(1, ByteUtils.Copy(key, 1, size)), new BigNumber(1, ByteUtils.Copy(key, size + 1, size)));
         }
 
         /// <summary>
@@ -90,9 +91,9 @@ namespace SqlFunctions {
             CurveParameters ecpSN = EcdsaCngKey.GetCurveParameters(EcdsaCngKey.OidToCurveIndex(curve));
             if (ecpSN == null) throw new AuthException(280, "Error decoding key: unsupported EC curve.");
 
-            EcCurve ppCurve = new EcCurve(new EcFieldElement(new BigIntegerHelper(1, ecpSN.Prime)), new BigIntegerHelper(1, ecpSN.A), new BigIntegerHelper(1, ecpSN.B), null);
+            EcCurve ppCurve = new EcCurve(new EcFieldElement(new BigNumber(1, ecpSN.Prime)), new BigNumber(1, ecpSN.A), new BigNumber(1, ecpSN.B), null);
 
-            ppar = new EcDomainParams(ppCurve, new EcCurveParameters(new BigIntegerHelper(1, ecpSN.GX), new BigIntegerHelper(1, ecpSN.GY)), new BigIntegerHelper(1, ecpSN.Order), ecpSN.Cofactor);
+            ppar = new EcDomainParams(ppCurve, new EcCurveParameters(new BigNumber(1, ecpSN.GX), new BigNumber(1, ecpSN.GY)), new BigNumber(1, ecpSN.Order), ecpSN.Cofactor);
 
             return ppar;
         }
@@ -125,7 +126,7 @@ namespace SqlFunctions {
             return EcdsaCngKey.IdentifyCurve(curveData);
         }
 
-        protected internal static byte[] ToBytes(BigIntegerHelper v)
+        protected internal static byte[] ToBytes(BigNumber v)
         {
             if (v == null) return null;
             return v.ToByteArrayUnsigned();
@@ -158,13 +159,13 @@ namespace SqlFunctions {
             // the field of the curve
             Asn1Stream bbField = new Asn1Stream(bb.ReadContentBytes());
             bbField.ReadArcArray();
-            BigIntegerHelper prime = new BigIntegerHelper(1, bbField.ReadContentBytes());
+            BigNumber prime = new BigNumber(1, bbField.ReadContentBytes());
             EcFieldElement field = new EcFieldElement(prime);
 
             // the curve coefficients and the optional seed
             Asn1Stream bbCurve = new Asn1Stream(bb.ReadContentBytes());
-            BigIntegerHelper a = new BigIntegerHelper(1, bbCurve.ReadContentBytes());
-            BigIntegerHelper b = new BigIntegerHelper(1, bbCurve.ReadContentBytes());
+            BigNumber a = new BigNumber(1, bbCurve.ReadContentBytes());
+            BigNumber b = new BigNumber(1, bbCurve.ReadContentBytes());
             byte[] seed = null;
             // The seed and cofactor are read only when HasMore returns false, so the meaning of
             // HasMore decides whether these optional fields are read.
@@ -182,9 +183,9 @@ namespace SqlFunctions {
             byte[] x = new byte[size];
             byte[] y = new byte[size];
             EcdsaCngKey.DecodePoint(point, ref x, ref y);
-            EcCurveParameters g = new EcCurveParameters(new BigIntegerHelper(1, x), new BigIntegerHelper(1, y));
+            EcCurveParameters g = new EcCurveParameters(new BigNumber(1, x), new BigNumber(1, y));
 
-            BigIntegerHelper order = new BigIntegerHelper(1, bb.ReadContentBytes());
+            BigNumber order = new BigNumber(1, bb.ReadContentBytes());
             // When no cofactor is encoded, 1 is used.
             int cofactor = 1;
             if (!bb.HasMore())
@@ -216,7 +217,7 @@ namespace SqlFunctions {
 
             try
             {
-                PrivateValue = new BigIntegerHelper(1, bb.ReadContentBytes());
+                PrivateValue = new BigNumber(1, bb.ReadContentBytes());
             }
             catch (System.Exception)
             {
@@ -396,7 +397,7 @@ namespace SqlFunctions {
             Curve = CreateCurve(oid);
             try
             {
-                PrivateValue = new BigIntegerHelper(1, bb.ReadBigIntegerBytes());
+                PrivateValue = new BigNumber(1, bb.ReadBigIntegerBytes());
             }
             catch (System.Exception)
             {
@@ -450,7 +451,7 @@ namespace SqlFunctions {
     /// </summary>
     sealed class EcKeyFromParameters : EcKeyBase
     {
-        public EcKeyFromParameters(string curve, EcCurveParameters q, BigIntegerHelper d, string keyspec)
+        public EcKeyFromParameters(string curve, EcCurveParameters q, BigNumber d, string keyspec)
         {
             Curve = CreateCurve(curve);
             PublicPoint = q;

@@ -1,4 +1,5 @@
 using System.Security.Cryptography;
+using BigNumber = Asn1Codec.BigNumber;
 
 namespace SqlFunctions
 {
@@ -16,11 +17,11 @@ namespace SqlFunctions
 			return array;
 		}
 
-		public override void SetPublicValue(BigIntegerHelper value)
+		public override void SetPublicValue(BigNumber value)
 		{
 		}
 
-		public override void SetPeerValue(BigIntegerHelper value)
+		public override void SetPeerValue(BigNumber value)
 		{
 		}
 

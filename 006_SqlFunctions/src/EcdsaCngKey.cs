@@ -1,6 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 using System.Security.Cryptography;
+using BigNumber = Asn1Codec.BigNumber;
 
 namespace SqlFunctions
 {
@@ -272,7 +273,7 @@ namespace SqlFunctions
             }
             // X and Y must both be present and nonzero. The inputs are copied, so later changes to
             // the caller's arrays do not reach this key.
-            bool valid = parameters.X != null && new BigIntegerHelper(1, parameters.X).Signum() != 0 && (parameters.Y != null && new BigIntegerHelper(1, parameters.Y).Signum() != 0);
+            bool valid = parameters.X != null && new BigNumber(1, parameters.X).Signum() != 0 && (parameters.Y != null && new BigNumber(1, parameters.Y).Signum() != 0);
             if (!valid)
             {
                 throw new CryptographicException("Specified ECC parameters are invalid.");

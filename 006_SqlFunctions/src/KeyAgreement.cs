@@ -1,4 +1,5 @@
 using System.Security.Cryptography;
+using BigNumber = Asn1Codec.BigNumber;
 
 namespace SqlFunctions
 {
@@ -6,9 +7,9 @@ namespace SqlFunctions
 	{
 		public abstract byte[] GetPublicValueBytes();
 
-		public abstract void SetPublicValue(BigIntegerHelper value);
+		public abstract void SetPublicValue(BigNumber value);
 
-		public abstract void SetPeerValue(BigIntegerHelper value);
+		public abstract void SetPeerValue(BigNumber value);
 
 		public abstract void ComputeSharedSecret();
 
@@ -20,25 +21,25 @@ namespace SqlFunctions
 
 		public byte[] GetExponentBytes()
 		{
-			byte[] array = this.Exponent.S();
+			byte[] array = this.Exponent.ToByteArray();
 			return array;
 		}
 
 		public void SetExponent(byte[] array)
 		{
-			this.Exponent = new BigIntegerHelper(1, array);
+			this.Exponent = new BigNumber(1, array);
 		}
 
 		public byte[] GetModulusBytes()
 		{
-			byte[] array = this.Modulus.S();
+			byte[] array = this.Modulus.ToByteArray();
 			return array;
 		}
 
 		public void SetModulus(byte[] array)
 		{
 			this.KeyBitLength = array.Length * 8;
-			this.Modulus = new BigIntegerHelper(1, array);
+			this.Modulus = new BigNumber(1, array);
 		}
 
 		public void GeneratePrivateExponent()
@@ -48,10 +49,10 @@ namespace SqlFunctions
 
 		public virtual void GenerateRandomPrivate(int num)
 		{
-			this.SetPrivateExponent(new BigIntegerHelper(CryptoHelper.GenerateRandomBytes(num / 8)));
+			this.SetPrivateExponent(new BigNumber(CryptoHelper.GenerateRandomBytes(num / 8)));
 		}
 
-		public void SetPrivateExponent(BigIntegerHelper value)
+		public void SetPrivateExponent(BigNumber value)
 		{
 			this.PrivateExponent = value;
 			this.SetPublicValue(this.Exponent.g(this.PrivateExponent, this.Modulus));
@@ -61,7 +62,7 @@ namespace SqlFunctions
 		{
 			if (this.Modulus != null)
 			{
-				byte[] upper = (byte[])this.Modulus.S().Clone();
+				byte[] upper = (byte[])this.Modulus.ToByteArray().Clone();
 				for (int i = upper.Length - 1; i >= 0; i--)
 				{
 					if (upper[i] != 0)
@@ -76,7 +77,7 @@ namespace SqlFunctions
 					throw new CryptographicException("Peer public value is out of range.");
 				}
 			}
-			BigIntegerHelper value = new BigIntegerHelper(1, array);
+			BigNumber value = new BigNumber(1, array);
 			this.SetPeerValue(value);
 		}
 
@@ -116,16 +117,16 @@ namespace SqlFunctions
 				this.DeclaredKeySize = num;
 				num = TlsProtocolUtilities.GetFiniteFieldKeySize(this.DeclaredKeySize);
 			}
-			this.Exponent = new BigIntegerHelper(2.ToString(), 10);
+			this.Exponent = new BigNumber(2.ToString(), 10);
 			bool flag4 = flag;
 			if (flag4)
 			{
-				this.Modulus = new BigIntegerHelper("ADFD5C434D5AD94D0A7A5C58678D02AE6B1FE7887373951C5AD5C061B28B673E9B61883E77E148D214F2ACB0F753FDE39B33419D82B073F3E7A04D341A269C5B", 16);
+				this.Modulus = new BigNumber("ADFD5C434D5AD94D0A7A5C58678D02AE6B1FE7887373951C5AD5C061B28B673E9B61883E77E148D214F2ACB0F753FDE39B33419D82B073F3E7A04D341A269C5B", 16);
 				this.KeyBitLength = 512;
 			}
 			else
 			{
-				this.Modulus = new BigIntegerHelper(flag2 ? KeyAgreement.Prime2048 : KeyAgreement.Prime1024, 16);
+				this.Modulus = new BigNumber(flag2 ? KeyAgreement.Prime2048 : KeyAgreement.Prime1024, 16);
 				this.KeyBitLength = (flag2 ? 2048 : 1024);
 				bool flag5 = num > this.KeyBitLength;
 				if (flag5)
@@ -138,7 +139,7 @@ namespace SqlFunctions
 						bool flag6 = num == array[num2];
 						if (flag6)
 						{
-							this.Modulus = new BigIntegerHelper(array2[num2], 16);
+							this.Modulus = new BigNumber(array2[num2], 16);
 							this.KeyBitLength = array[num2];
 							break;
 						}
@@ -156,7 +157,7 @@ namespace SqlFunctions
 			{
 				this.ComputeSharedSecret();
 			}
-			byte[] array = this.SharedSecret.S();
+			byte[] array = this.SharedSecret.ToByteArray();
 			return array;
 		}
 
@@ -271,19 +272,19 @@ namespace SqlFunctions
 			KeyAgreement.Prime8192
 		};
 
-		protected internal BigIntegerHelper Modulus = null;
+		protected internal BigNumber Modulus = null;
 
-		protected internal BigIntegerHelper Exponent = null;
+		protected internal BigNumber Exponent = null;
 
-		protected internal BigIntegerHelper PrivateExponent = null;
+		protected internal BigNumber PrivateExponent = null;
 
-		protected internal BigIntegerHelper SharedSecret = null;
+		protected internal BigNumber SharedSecret = null;
 
-		protected internal BigIntegerHelper PublicValue = null;
+		protected internal BigNumber PublicValue = null;
 
-		protected internal BigIntegerHelper PeerValue = null;
+		protected internal BigNumber PeerValue = null;
 
-		protected internal BigIntegerHelper SecondaryValue = null;
+		protected internal BigNumber SecondaryValue = null;
 
 		protected internal int DeclaredKeySize = 0;
 
@@ -293,16 +294,16 @@ namespace SqlFunctions
 		{
 			public override byte[] GetPublicValueBytes()
 			{
-				byte[] array = this.PublicValue.S();
+				byte[] array = this.PublicValue.ToByteArray();
 				return array;
 			}
 
-			public override void SetPublicValue(BigIntegerHelper value)
+			public override void SetPublicValue(BigNumber value)
 			{
 				this.PublicValue = value;
 			}
 
-			public override void SetPeerValue(BigIntegerHelper value)
+			public override void SetPeerValue(BigNumber value)
 			{
 				this.PeerValue = value;
 			}
@@ -317,16 +318,16 @@ namespace SqlFunctions
 		{
 			public override byte[] GetPublicValueBytes()
 			{
-				byte[] array = this.PeerValue.S();
+				byte[] array = this.PeerValue.ToByteArray();
 				return array;
 			}
 
-			public override void SetPublicValue(BigIntegerHelper value)
+			public override void SetPublicValue(BigNumber value)
 			{
 				this.PeerValue = value;
 			}
 
-			public override void SetPeerValue(BigIntegerHelper value)
+			public override void SetPeerValue(BigNumber value)
 			{
 				this.PublicValue = value;
 			}

@@ -606,7 +606,7 @@ namespace SqlFunctions
 			{
 				// Pairs are read after the first space of the declaration; an encoding value is
 				// kept in declaredEncoding.
-				string z = ByteUtils.V(c, i + 1); RegexReplacer ag = attributePattern.t(z);
+				string z = ByteUtils.V(c, i + 1); RegexReplacer ag = attributePattern.Match(z);
 				if (ag.HasMatch()) do
 				{
 					string ah = ag.GetGroupValue(1), ai = ag.GetGroupValue(3);

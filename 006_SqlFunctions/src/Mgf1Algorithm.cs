@@ -7,12 +7,12 @@ namespace SqlFunctions {
 
         public
         Mgf1Algorithm() {
-            Q.Oid = "1.2.840.113549.1.1.8"; // MGF1
+            ObjectId.Oid = "1.2.840.113549.1.1.8"; // MGF1
             // The hash identifier is stored as this algorithm's parameter; its own parameters are
             // left absent.
-            l = HashAlgorithm; // Sha1 identifier.
-            HashAlgorithm.l.SetDefinite(false);
-            HashAlgorithm.Q.Oid = "1.3.14.3.2.26"; // Parameter object identifier
+            Parameters = HashAlgorithm; // Sha1 identifier.
+            HashAlgorithm.Parameters.SetDefinite(false);
+            HashAlgorithm.ObjectId.Oid = "1.3.14.3.2.26"; // Parameter object identifier
         }
     }
 }

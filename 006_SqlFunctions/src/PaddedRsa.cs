@@ -1,6 +1,7 @@
 using System;
 using System.Security.Cryptography;
 using System.Text;
+using BigNumber = Asn1Codec.BigNumber;
 
 namespace SqlFunctions
 {
@@ -185,14 +186,14 @@ namespace SqlFunctions
         public PaddedRsa() : this(false)
         {
         }
-        private BigIntegerHelper modulus = null;
-        private BigIntegerHelper publicExponent = null;
-        private BigIntegerHelper privateExponent = null;
-        private BigIntegerHelper primeP = null;
-        private BigIntegerHelper primeQ = null;
-        private BigIntegerHelper inverseQ = null;
-        private BigIntegerHelper exponentP = null;
-        private BigIntegerHelper exponentQ = null;
+        private BigNumber modulus = null;
+        private BigNumber publicExponent = null;
+        private BigNumber privateExponent = null;
+        private BigNumber primeP = null;
+        private BigNumber primeQ = null;
+        private BigNumber inverseQ = null;
+        private BigNumber exponentP = null;
+        private BigNumber exponentQ = null;
         private bool checkKeySize = false;
 
         public PaddedRsa(bool c)
@@ -208,13 +209,13 @@ namespace SqlFunctions
 
         private byte[] ApplyPublicKey(byte[] c)
         {
-            BigIntegerHelper e;
+            BigNumber e;
             byte[] g, v, z;
             if (modulus == null || publicExponent == null)
             {
                 throw new CryptographicException("RSA parameters not set (public key data missing).");
             }
-            e = new BigIntegerHelper(1, c);
+            e = new BigNumber(1, c);
             g = CryptoHelper.ToUnsignedBytes(e.ModPow(publicExponent, modulus));
             // Short results are widened to the key length in bytes. This uses KeySizeValue rather
             // than the modulus.
@@ -230,16 +231,16 @@ namespace SqlFunctions
 
         private byte[] ApplyPrivateKey(byte[] c)
         {
-            BigIntegerHelper e;
+            BigNumber e;
             byte[] g;
-            BigIntegerHelper v, z, ag, ah, ai, al;
+            BigNumber v, z, ag, ah, ai, al;
             byte[] am, ap;
             // Needs either D with the modulus, or the CRT set P, Q and InverseQ.
             if ((privateExponent == null || modulus == null) && (primeP == null || primeQ == null || inverseQ == null))
             {
                 throw new CryptographicException("RSA parameters not set (private key data missing).");
             }
-            e = new BigIntegerHelper(1, c);
+            e = new BigNumber(1, c);
             g = null;
             // CRT path (Garner recombination): m = mq + q·((mp − mq)·qInv mod p).
             if (this.exponentP != null && exponentQ != null && primeP != null && primeQ != null && inverseQ != null)
@@ -730,15 +731,15 @@ namespace SqlFunctions
 
         public override void ImportParameters(RSAParameters c)
         {
-            BigIntegerHelper e = null;
-            BigIntegerHelper g = null;
-            BigIntegerHelper v = null;
+            BigNumber e = null;
+            BigNumber g = null;
+            BigNumber v = null;
             if (c.Modulus == null)
             {
                 throw new CryptographicException("Missing RSA parameter: Modulus.");
             }
-            e = new BigIntegerHelper(1, c.Modulus);
-            if (e.Equals(BigIntegerHelper.Zero))
+            e = new BigNumber(1, c.Modulus);
+            if (e.Equals(BigNumber.Zero))
             {
                 throw new CryptographicException("Invalid RSA parameter: Modulus cannot be zero.");
             }
@@ -748,16 +749,16 @@ namespace SqlFunctions
             }
             if (c.Exponent != null)
             {
-                g = new BigIntegerHelper(1, c.Exponent);
-                if (g.Equals(BigIntegerHelper.Zero))
+                g = new BigNumber(1, c.Exponent);
+                if (g.Equals(BigNumber.Zero))
                 {
                     throw new CryptographicException("Invalid RSA parameter: Exponent cannot be zero.");
                 }
             }
             if (c.D != null)
             {
-                v = new BigIntegerHelper(1, c.D);
-                if (v.Equals(BigIntegerHelper.Zero))
+                v = new BigNumber(1, c.D);
+                if (v.Equals(BigNumber.Zero))
                 {
                     throw new CryptographicException("Invalid RSA paramete: D cannot be zero.");
                 }
@@ -775,15 +776,15 @@ namespace SqlFunctions
             privateExponent = v;
             if (c.P != null && c.P.Length > 0)
             {
-                primeP = new BigIntegerHelper(1, c.P);
+                primeP = new BigNumber(1, c.P);
             }
             if (c.Q != null && c.Q.Length > 0)
             {
-                primeQ = new BigIntegerHelper(1, c.Q);
+                primeQ = new BigNumber(1, c.Q);
             }
             if (c.DP != null && c.DP.Length > 0)
             {
-                this.exponentP = new BigIntegerHelper(1, c.DP);
+                this.exponentP = new BigNumber(1, c.DP);
             }
             else
             {
@@ -791,23 +792,23 @@ namespace SqlFunctions
                 // is derived the same way.
                 if (privateExponent != null && primeP != null)
                 {
-                    this.exponentP = privateExponent.Mod(primeP.Subtract(BigIntegerHelper.One));
+                    this.exponentP = privateExponent.Mod(primeP.Subtract(BigNumber.One));
                 }
             }
             if (c.DQ != null && c.DQ.Length > 0)
             {
-                exponentQ = new BigIntegerHelper(1, c.DQ);
+                exponentQ = new BigNumber(1, c.DQ);
             }
             else
             {
                 if (privateExponent != null && primeQ != null)
                 {
-                    exponentQ = privateExponent.Mod(primeQ.Subtract(BigIntegerHelper.One));
+                    exponentQ = privateExponent.Mod(primeQ.Subtract(BigNumber.One));
                 }
             }
             if (c.InverseQ != null && c.InverseQ.Length > 0)
             {
-                inverseQ = new BigIntegerHelper(1, c.InverseQ);
+                inverseQ = new BigNumber(1, c.InverseQ);
             }
             else
             {
@@ -1262,17 +1263,17 @@ namespace SqlFunctions
 
         private void GenerateKey()
         {
-            publicExponent = new BigIntegerHelper("65537");
+            publicExponent = new BigNumber("65537");
             CryptoRandom c = new CryptoRandom();
             while (true)
             {
-                primeP = new BigIntegerHelper(KeySizeValue / 2, 100, c);
-                primeQ = new BigIntegerHelper(KeySizeValue / 2, 100, c);
+                primeP = new BigNumber(KeySizeValue / 2, 100, c);
+                primeQ = new BigNumber(KeySizeValue / 2, 100, c);
                 // Keeps P ≥ Q, the order the CRT recombination above uses with InverseQ = Q⁻¹ mod
                 // P.
                 if (primeP.CompareTo(primeQ) < 0)
                 {
-                    BigIntegerHelper e = primeP;
+                    BigNumber e = primeP;
                     primeP = primeQ;
                     primeQ = e;
                 }
@@ -1281,9 +1282,9 @@ namespace SqlFunctions
                 // and drawn again.
                 if (modulus.BitLength() == KeySizeValue)
                 {
-                    BigIntegerHelper g = primeP.Subtract(BigIntegerHelper.One);
-                    BigIntegerHelper v = primeQ.Subtract(BigIntegerHelper.One);
-                    BigIntegerHelper z = g.Multiply(v);
+                    BigNumber g = primeP.Subtract(BigNumber.One);
+                    BigNumber v = primeQ.Subtract(BigNumber.One);
+                    BigNumber z = g.Multiply(v);
                     privateExponent = publicExponent.ModInverse(z);
                     this.exponentP = publicExponent.ModInverse(g);
                     exponentQ = publicExponent.ModInverse(v);

@@ -1,18 +1,19 @@
 using System;
 using System.Security.Cryptography;
+using BigNumber = Asn1Codec.BigNumber;
 
 namespace SqlFunctions
 {
 	internal sealed class PrimeSieve
 	{
-		private BigIntegerHelper current, bound, step;
+		private BigNumber current, bound, step;
 		private int index;
 
 		private int[] smallPrimes;
 		
 		private bool[] marks;
 		
-		public PrimeSieve(BigIntegerHelper c, BigIntegerHelper e, BigIntegerHelper h)
+		public PrimeSieve(BigNumber c, BigNumber e, BigNumber h)
 		{
 			// Holds 1 followed by the odd primes found up to 32719, 3511 entries in all.
 			smallPrimes = new int[3511];
@@ -59,7 +60,7 @@ namespace SqlFunctions
 			}
 		}
 		
-		public BigIntegerHelper NextCandidate()
+		public BigNumber NextCandidate()
 		{
 			int c = index;
 			while (c < marks.Length)
@@ -76,8 +77,8 @@ namespace SqlFunctions
 			// passed.
 			if (index == marks.Length)
 			{
-				current = current.B(step.V(BigIntegerHelper.o((long) marks.Length)));
-				if (current.Md(bound) <= 0)
+				current = current.add(step.multiply(BigNumber.valueOf((long) marks.Length)));
+				if (current.compareTo(bound) <= 0)
 				{
 					return null;
 				}
@@ -90,7 +91,7 @@ namespace SqlFunctions
 			{
 				index++;
 				// index was advanced already, so the candidate is current + step*(index-1).
-				return current.B(step.V(BigIntegerHelper.o((long) (index - 1))));
+				return current.add(step.multiply(BigNumber.valueOf((long) (index - 1))));
 			}
 		}
 		
@@ -101,30 +102,30 @@ namespace SqlFunctions
 				throw new CryptographicException("m_Step should not be ZERO.");
 			}
 			
-			int c = bound.f(this.current).l(step).B(BigIntegerHelper.bvz).R();
+			int c = bound.subtract(this.current).B(step).add(BigNumber.ONE).HH();
 			// A window holds at most 32768 candidates.
 			c = c < 32768 ?c:32768;
 			marks = new bool[c];
 			for (int h = 0; h < 3511; h++)
 			{
-				BigIntegerHelper e = step.P(BigIntegerHelper.o((long) smallPrimes[h]));
-				MarkMultiples(marks, smallPrimes[h], this.current, step, e.R());
+				BigNumber e = step.modInverse(BigNumber.valueOf((long) smallPrimes[h]));
+				MarkMultiples(marks, smallPrimes[h], this.current, step, e.HH());
 			}
 		}
 		
-		private void MarkMultiples(bool[] c, int e, BigIntegerHelper h, BigIntegerHelper i, int l)
+		private void MarkMultiples(bool[] c, int e, BigNumber h, BigNumber i, int l)
 		{
 			// if i * l != 0 (mod e), then we can sieve out all elements congruent to (n * l) (mod e) -> (i * n) % e
 			if (l > 0)
 			{
-				BigIntegerHelper m = h.J(BigIntegerHelper.o((long) e));
-				int n = ((e - m.R()) * l) % e;
-				if ((h.o() + 31) / 32 <= 1)
+				BigNumber m = h.mod(BigNumber.valueOf((long) e));
+				int n = ((e - m.HH()) * l) % e;
+				if ((h.bitLength() + 31) / 32 <= 1)
 				{
-					BigIntegerHelper p = h.B(i.V(BigIntegerHelper.o((long) n)));
+					BigNumber p = h.add(i.multiply(BigNumber.valueOf((long) n)));
 					// For small values, the prime itself must not be sieved out as its own
 					// multiple.
-					if (p.R() == e)
+					if (p.HH() == e)
 						n = n + e;
 				}
 				

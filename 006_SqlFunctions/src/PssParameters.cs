@@ -11,8 +11,8 @@ namespace SqlFunctions {
 
         public
         PssParameters() {
-            HashAlgorithm.Q.Oid = "1.3.14.3.2.26";
-            HashAlgorithm.l.SetDefinite(false); // These are assumed to have NULL objects always.
+            HashAlgorithm.ObjectId.Oid = "1.3.14.3.2.26";
+            HashAlgorithm.Parameters.SetDefinite(false); // These are assumed to have NULL objects always.
             // Defaults of salt length 20 and trailer field 1 stay when the fields are absent on
             // read.
             SaltLength.Value = 20;
@@ -68,7 +68,7 @@ namespace SqlFunctions {
         public override void WriteTo(Asn1Stream c) {
             Asn1Stream e = new Asn1Stream(), r;
             // A hash equal to the default identifier is left out.
-            if (HashAlgorithm != null && !HashAlgorithm.Q.Oid.Equals("1.3.14.3.2.26")) {
+            if (HashAlgorithm != null && !HashAlgorithm.ObjectId.Oid.Equals("1.3.14.3.2.26")) {
                 r = new Asn1Stream();
                 HashAlgorithm.WriteTo(r);
                 r.SetTagValue(160);
@@ -76,7 +76,7 @@ namespace SqlFunctions {
             }
 
             // The mask generator is written only when its hash is not the default.
-            if (MaskGenAlgorithm != null && MaskGenAlgorithm.HashAlgorithm != null && !MaskGenAlgorithm.HashAlgorithm.Q.Oid.Equals("1.3.14.3.2.26")) {
+            if (MaskGenAlgorithm != null && MaskGenAlgorithm.HashAlgorithm != null && !MaskGenAlgorithm.HashAlgorithm.ObjectId.Oid.Equals("1.3.14.3.2.26")) {
                 r = new Asn1Stream();
                 MaskGenAlgorithm.WriteTo(r);
                 r.SetTagValue(161);

@@ -1,3 +1,4 @@
+using BigNumber = Asn1Codec.BigNumber;
 namespace SqlFunctions {
     using System;
     using System.Security.Cryptography;
@@ -7,14 +8,14 @@ namespace SqlFunctions {
     /// </summary>
     abstract class RsaKeyBase : AsymmetricKeyBase
     {
-        protected internal BigIntegerHelper Modulus = null;
-        protected internal BigIntegerHelper PublicExponent = null;
-        protected internal BigIntegerHelper PrivateExponent = null;
-        protected internal BigIntegerHelper Prime1 = null;
-        protected internal BigIntegerHelper Prime2 = null;
-        protected internal BigIntegerHelper Exponent1 = null;
-        protected internal BigIntegerHelper Exponent2 = null;
-        protected internal BigIntegerHelper Coefficient = null;
+        protected internal BigNumber Modulus = null;
+        protected internal BigNumber PublicExponent = null;
+        protected internal BigNumber PrivateExponent = null;
+        protected internal BigNumber Prime1 = null;
+        protected internal BigNumber Prime2 = null;
+        protected internal BigNumber Exponent1 = null;
+        protected internal BigNumber Exponent2 = null;
+        protected internal BigNumber Coefficient = null;
 
         protected internal RsaKeyBase()
         {
@@ -46,8 +47,8 @@ namespace SqlFunctions {
                     {
                         // Missing CRT values are derived: Exponent1 = d mod (p-1). Example: d=7,
                         // p=5 gives 7 mod 4 = 3.
-                        if (Exponent1 == null) Exponent1 = PrivateExponent.Remainder(Prime1.Subtract(BigIntegerHelper.One));
-                        if (Exponent2 == null) Exponent2 = PrivateExponent.Remainder(Prime2.Subtract(BigIntegerHelper.One));
+                        if (Exponent1 == null) Exponent1 = PrivateExponent.Remainder(Prime1.Subtract(BigNumber.One));
+                        if (Exponent2 == null) Exponent2 = PrivateExponent.Remainder(Prime2.Subtract(BigNumber.One));
                         // The coefficient is q^-1 mod p. Example: q=3, p=5 gives 2, since 3*2 = 6
                         // = 1 mod 5.
                         if (Coefficient == null) Coefficient = Prime2.ModInverse(Prime1);
@@ -91,12 +92,12 @@ namespace SqlFunctions {
                 // The fields are read in blob order: public exponent, private exponent, modulus,
                 // coefficient, then the second prime before the first. The exponents for the CRT
                 // form are left for InitializeKey to derive.
-                PublicExponent = new BigIntegerHelper(1, bbPKCS8.ReadBigIntegerBytes());
-                PrivateExponent = new BigIntegerHelper(1, bbPKCS8.ReadBigIntegerBytes());
-                Modulus = new BigIntegerHelper(1, bbPKCS8.ReadBigIntegerBytes());
-                Coefficient = new BigIntegerHelper(1, bbPKCS8.ReadBigIntegerBytes());
-                Prime2 = new BigIntegerHelper(1, bbPKCS8.ReadBigIntegerBytes());
-                Prime1 = new BigIntegerHelper(1, bbPKCS8.ReadBigIntegerBytes());
+                PublicExponent = new BigNumber(1, bbPKCS8.ReadBigIntegerBytes());
+                PrivateExponent = new BigNumber(1, bbPKCS8.ReadBigIntegerBytes());
+                Modulus = new BigNumber(1, bbPKCS8.ReadBigIntegerBytes());
+                Coefficient = new BigNumber(1, bbPKCS8.ReadBigIntegerBytes());
+                Prime2 = new BigNumber(1, bbPKCS8.ReadBigIntegerBytes());
+                Prime1 = new BigNumber(1, bbPKCS8.ReadBigIntegerBytes());
             }
             catch (Exception)
             {
@@ -170,14 +171,14 @@ namespace SqlFunctions {
             {
                 // The components must follow in the order modulus, public exponent, private
                 // exponent, p, q, dp, dq, coefficient.
-                Modulus = new BigIntegerHelper(1, bytes);
-                PublicExponent = new BigIntegerHelper(1, bbPEM.ReadContentBytes());
-                PrivateExponent = new BigIntegerHelper(1, bbPEM.ReadContentBytes());
-                Prime1 = new BigIntegerHelper(1, bbPEM.ReadContentBytes());
-                Prime2 = new BigIntegerHelper(1, bbPEM.ReadContentBytes());
-                Exponent1 = new BigIntegerHelper(1, bbPEM.ReadContentBytes());
-                Exponent2 = new BigIntegerHelper(1, bbPEM.ReadContentBytes());
-                Coefficient = new BigIntegerHelper(1, bbPEM.ReadContentBytes());
+                Modulus = new BigNumber(1, bytes);
+                PublicExponent = new BigNumber(1, bbPEM.ReadContentBytes());
+                PrivateExponent = new BigNumber(1, bbPEM.ReadContentBytes());
+                Prime1 = new BigNumber(1, bbPEM.ReadContentBytes());
+                Prime2 = new BigNumber(1, bbPEM.ReadContentBytes());
+                Exponent1 = new BigNumber(1, bbPEM.ReadContentBytes());
+                Exponent2 = new BigNumber(1, bbPEM.ReadContentBytes());
+                Coefficient = new BigNumber(1, bbPEM.ReadContentBytes());
             }
             catch (Exception)
             {
@@ -245,8 +246,8 @@ namespace SqlFunctions {
             {
                 // Only modulus and public exponent are read, so InitializeKey builds just the
                 // public key.
-                Modulus = new BigIntegerHelper(1, bytes);
-                PublicExponent = new BigIntegerHelper(1, bbPEM.ReadContentBytes());
+                Modulus = new BigNumber(1, bytes);
+                PublicExponent = new BigNumber(1, bbPEM.ReadContentBytes());
             }
             catch (Exception)
             {
@@ -269,8 +270,8 @@ namespace SqlFunctions {
             try
             {
                 // The length-prefixed blob stores the exponent before the modulus.
-                PublicExponent = new BigIntegerHelper(1, data.ReadLengthPrefixed());
-                Modulus = new BigIntegerHelper(1, data.ReadLengthPrefixed());
+                PublicExponent = new BigNumber(1, data.ReadLengthPrefixed());
+                Modulus = new BigNumber(1, data.ReadLengthPrefixed());
             }
             catch (Exception)
             {
@@ -294,12 +295,12 @@ namespace SqlFunctions {
             {
                 // The first blob supplies e and n and the second supplies d, p, q and the
                 // coefficient; dp and dq are derived later.
-                PublicExponent = new BigIntegerHelper(1, dataN.ReadLengthPrefixed());
-                Modulus = new BigIntegerHelper(1, dataN.ReadLengthPrefixed());
-                PrivateExponent = new BigIntegerHelper(1, dataE.ReadLengthPrefixed());
-                Prime1 = new BigIntegerHelper(1, dataE.ReadLengthPrefixed());
-                Prime2 = new BigIntegerHelper(1, dataE.ReadLengthPrefixed());
-                Coefficient = new BigIntegerHelper(1, dataE.ReadLengthPrefixed());
+                PublicExponent = new BigNumber(1, dataN.ReadLengthPrefixed());
+                Modulus = new BigNumber(1, dataN.ReadLengthPrefixed());
+                PrivateExponent = new BigNumber(1, dataE.ReadLengthPrefixed());
+                Prime1 = new BigNumber(1, dataE.ReadLengthPrefixed());
+                Prime2 = new BigNumber(1, dataE.ReadLengthPrefixed());
+                Coefficient = new BigNumber(1, dataE.ReadLengthPrefixed());
             }
             catch (Exception)
             {
@@ -325,12 +326,12 @@ namespace SqlFunctions {
             {
                 // Missing or empty fields stay null so InitializeKey can decide which halves to
                 // build.
-                if (key.Exponent != null && key.Exponent.Length > 0) PublicExponent = new BigIntegerHelper(1, key.Exponent);
-                if (key.Modulus != null && key.Modulus.Length > 0) Modulus = new BigIntegerHelper(1, key.Modulus);
-                if (key.D != null && key.D.Length > 0) PrivateExponent = new BigIntegerHelper(1, key.D);
-                if (key.P != null && key.P.Length > 0) Prime1 = new BigIntegerHelper(1, key.P);
-                if (key.Q != null && key.Q.Length > 0) Prime2 = new BigIntegerHelper(1, key.Q);
-                if (key.InverseQ != null && key.InverseQ.Length > 0) Coefficient = new BigIntegerHelper(1, key.InverseQ);
+                if (key.Exponent != null && key.Exponent.Length > 0) PublicExponent = new BigNumber(1, key.Exponent);
+                if (key.Modulus != null && key.Modulus.Length > 0) Modulus = new BigNumber(1, key.Modulus);
+                if (key.D != null && key.D.Length > 0) PrivateExponent = new BigNumber(1, key.D);
+                if (key.P != null && key.P.Length > 0) Prime1 = new BigNumber(1, key.P);
+                if (key.Q != null && key.Q.Length > 0) Prime2 = new BigNumber(1, key.Q);
+                if (key.InverseQ != null && key.InverseQ.Length > 0) Coefficient = new BigNumber(1, key.InverseQ);
             }
             catch (Exception)
             {

@@ -1,3 +1,4 @@
+using BigNumber = Asn1Codec.BigNumber;
 namespace	SqlFunctions
 {
 	/// <summary>
@@ -73,7 +74,7 @@ namespace	SqlFunctions
 		{
 			// Formatting includes Factor, so two instances with equal values but different factors
 			// print differently.
-			BigIntegerHelper tostring = new BigIntegerHelper((Asn1Type)this, Factor);
+			BigNumber tostring = new BigNumber((Asn1Type)this, Factor);
 			string value = tostring.ToString();
 			return	value;
 		}

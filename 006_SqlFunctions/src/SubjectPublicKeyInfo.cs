@@ -48,13 +48,13 @@ namespace SqlFunctions {
                     ArrayUtils.g(g, 1, n, 0, n.Length);
                     // RSA keys are parsed as a SEQUENCE, DSA keys as one INTEGER, EC keys kept as
                     // raw bits; other algorithms throw.
-                    if (Algorithm.Q.Oid.Equals("1.2.840.113549.1.1.1")) {
+                    if (Algorithm.ObjectId.Oid.Equals("1.2.840.113549.1.1.1")) {
                         ParsedKey = new RsaPublicKey2();
                         ParsedKey.ReadFrom(n, 0);
-                    } else if (Algorithm.Q.Oid.Equals("1.2.840.10040.4.1")) {
+                    } else if (Algorithm.ObjectId.Oid.Equals("1.2.840.10040.4.1")) {
                         ParsedKey = new Asn1IntegerBytes();
                         ParsedKey.ReadFrom(n, 0);
-                    } else if (Algorithm.Q.Oid.Equals("1.2.840.10045.2.1")) {
+                    } else if (Algorithm.ObjectId.Oid.Equals("1.2.840.10045.2.1")) {
                         ParsedKey = new Asn1BitString(n);
                     } else {
                         throw new AuthException(225,

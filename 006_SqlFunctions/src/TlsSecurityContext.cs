@@ -1,4 +1,5 @@
 using System.Security.Cryptography;
+using BigNumber = Asn1Codec.BigNumber;
 namespace SqlFunctions
 {
     internal sealed class TlsSecurityContext
@@ -116,7 +117,7 @@ namespace SqlFunctions
                 try
                 {
                     parameters = IsClient ? GetRsaPublicParameters(PeerCertificate) : GetRsaPrivateParameters(this.LocalCertificate);
-                    bits = new BigIntegerHelper(1, parameters.Modulus).o();
+                    bits = new BigNumber(1, parameters.Modulus).o();
                 }
                 catch (System.Exception)
                 {
@@ -323,7 +324,7 @@ namespace SqlFunctions
                     try
                     {
                         parameters = GetRsaPrivateParameters(this.LocalCertificate);
-                        result = new BigIntegerHelper(1, parameters.Modulus).o() > 512;
+                        result = new BigNumber(1, parameters.Modulus).o() > 512;
                     }
                     catch (System.Security.Cryptography.CryptographicException)
                     {
@@ -689,7 +690,7 @@ namespace SqlFunctions
             return key;
         }
 
-        private byte[] ToParameterBytes(BigIntegerHelper value)
+        private byte[] ToParameterBytes(BigNumber value)
         {
             byte[] bytes;
             if (value == null)
@@ -698,7 +699,7 @@ namespace SqlFunctions
             }
             else
             {
-                bytes = TlsSecurityContext.StripLeadingZero(new BigIntegerHelper(1, value.S()).S());
+                bytes = TlsSecurityContext.StripLeadingZero(new BigNumber(1, value.ToByteArray()).ToByteArray());
             }
 
             return bytes;
