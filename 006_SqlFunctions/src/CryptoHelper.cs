@@ -485,7 +485,7 @@ namespace SqlFunctions
 		/// <summary>
 		/// Returns value mod modulus when that remainder lies in [lower, upper]. For a zero
 		/// remainder it recurses on a halved modulus when bit 0 is set, and otherwise sieves the
-		/// range for a candidate that passes MG(20).
+		/// range for a candidate that passes hr(20).
 		/// </summary>
 		private static BigNumber FindInRange(BigNumber lower, BigNumber upper, BigNumber value, BigNumber modulus)
 		{
@@ -505,11 +505,11 @@ namespace SqlFunctions
 			}
 			else if (modulus.hi(0))
 			{
-				result = CryptoHelper.FindInRange(lower, upper, BigNumber.ONE.f(value).V(modulus).J(two).B(value), modulus.multiply(two));
+				result = CryptoHelper.FindInRange(lower, upper, BigNumber.ONE.subtract(value).multiply(modulus).mod(two).add(value), modulus.multiply(two));
 			}
 			else
 			{
-				lower = value.subtract(lower).J(modulus).B(lower);
+				lower = value.subtract(lower).mod(modulus).add(lower);
 				if (lower.compareTo(upper) == 1)
 				{
 					result = null;
@@ -561,9 +561,9 @@ namespace SqlFunctions
 					candidate = new BigNumber(range.bitLength(), random);
 				}
 				while (candidate.compareTo(range) > 0);
-				candidate = candidate.B(lower);
+				candidate = candidate.add(lower);
 				// The window size is modulus times upper's bit-size measure, capped at upper.
-				BigNumber limit = candidate.B(modulus.multiply(BigNumber.valueOf((long)upper.bitLength())));
+				BigNumber limit = candidate.add(modulus.multiply(BigNumber.valueOf((long)upper.bitLength())));
 				if (limit.compareTo(upper) > 0)
 				{
 					limit = upper;

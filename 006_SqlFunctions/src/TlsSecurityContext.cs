@@ -117,7 +117,7 @@ namespace SqlFunctions
                 try
                 {
                     parameters = IsClient ? GetRsaPublicParameters(PeerCertificate) : GetRsaPrivateParameters(this.LocalCertificate);
-                    bits = new BigNumber(1, parameters.Modulus).o();
+                    bits = new BigNumber(1, parameters.Modulus).bitLength();
                 }
                 catch (System.Exception)
                 {
@@ -324,7 +324,7 @@ namespace SqlFunctions
                     try
                     {
                         parameters = GetRsaPrivateParameters(this.LocalCertificate);
-                        result = new BigNumber(1, parameters.Modulus).o() > 512;
+                        result = new BigNumber(1, parameters.Modulus).bitLength() > 512;
                     }
                     catch (System.Security.Cryptography.CryptographicException)
                     {
