@@ -32,7 +32,7 @@ namespace	SqlFunctions
 
 		private int tagValue = 0;
 
-		private ByteBuffer2 buffer = null;
+		private MemoryBuffer buffer = null;
 
 		protected internal Asn1Stream Parent = null;
 
@@ -129,7 +129,7 @@ namespace	SqlFunctions
 			catch (AuthException exception)
 			{
 				// Running out of data (447) means "no next element"; other errors are passed on.
-				bool cmpVal = !(exception.J() == 447);
+				bool cmpVal = !(exception.GetCode() == 447);
 				if(!cmpVal)
 				{
 					result = false;
@@ -612,7 +612,7 @@ namespace	SqlFunctions
 
 		internal	Asn1Stream()
 		{
-			buffer = new ByteBuffer2();
+			buffer = new MemoryBuffer();
 		}
 
 		
@@ -674,7 +674,7 @@ namespace	SqlFunctions
 			}
 			try
 			{
-				buffer.WriteBytes(block.Bytes);
+				buffer.Write(block.Bytes);
 			}
 			catch(System.IO.IOException exception)
 			{
@@ -687,7 +687,7 @@ namespace	SqlFunctions
 		{
 			try
 			{
-				buffer.WriteBytes(bytes);
+				buffer.Write(bytes);
 			}
 			catch(System.IO.IOException exception)
 			{
@@ -747,7 +747,7 @@ namespace	SqlFunctions
 			}
 			try
 			{
-				WriteHeader((StreamWrapper2) this.buffer, tag, count);
+				WriteHeader(this.buffer, tag, count);
 			}
 			catch(System.IO.IOException exception)
 			{
@@ -758,7 +758,7 @@ namespace	SqlFunctions
 
 			while (((int) count > 0))
 			{
-				this.buffer.WriteByte((int) (byte) ((value & (int) mask) >> 24));
+				this.buffer.Write((int) (byte) ((value & (int) mask) >> 24));
 				value <<= 8;
 				count--;
 			}
@@ -776,8 +776,8 @@ namespace	SqlFunctions
 
 			try
 			{
-				WriteHeader((StreamWrapper2) this.buffer, tag, content.Length);
-				this.buffer.WriteBytes(content);
+				WriteHeader(this.buffer, tag, content.Length);
+				this.buffer.Write(content);
 			}
 			catch(System.IO.IOException exception)
 			{
@@ -807,7 +807,7 @@ namespace	SqlFunctions
 		{
 			try
 			{
-				WriteHeader((StreamWrapper2) this.buffer, tag, 0);
+				WriteHeader(this.buffer, tag, 0);
 			}
 			catch(System.IO.IOException exception)
 			{
@@ -828,20 +828,20 @@ namespace	SqlFunctions
 			uint probe;
 			int shift;
 			int probeShift;
-			ByteBuffer2 encoded = new ByteBuffer2();
+			MemoryBuffer encoded = new MemoryBuffer();
 			byte[] bytes;
 
 			bool cmpVal = count >= 2;
 
 			if(!cmpVal)
 			{
-				encoded.WriteByte(0);
+				encoded.Write(0);
 				index++;
 			}
 			else
 			{
 				// First two arcs share one byte as 40*X+Y; 1.2 gives 42.
-				encoded.WriteByte(40 * arcs[0] + arcs[1]);
+				encoded.Write(40 * arcs[0] + arcs[1]);
 				index += 2;
 			}
 
@@ -853,7 +853,7 @@ namespace	SqlFunctions
 				cmpVal = 0u > value || !(value < 127u);
 				if(!cmpVal)
 				{
-					encoded.WriteByte((long) value);
+					encoded.Write((long) value);
 				}
 				else
 				{
@@ -881,17 +881,17 @@ namespace	SqlFunctions
 						{
 							mask = 266338304u;
 						}
-						encoded.WriteByte((long) ((value & mask) >> shift | 128u));
+						encoded.Write((long) ((value & mask) >> shift | 128u));
 						mask >>= 7;
 					}
-					encoded.WriteByte((long) (value & mask));
+					encoded.Write((long) (value & mask));
 				}
 			}
-			bytes = encoded.a();
+			bytes = encoded.GetBytes();
 			try
 			{
-				WriteHeader((StreamWrapper2) this.buffer, tag, bytes.Length);
-				this.buffer.WriteBytes(bytes);
+				WriteHeader(this.buffer, tag, bytes.Length);
+				this.buffer.Write(bytes);
 			}
 			catch(System.IO.IOException exception)
 			{
@@ -911,9 +911,9 @@ namespace	SqlFunctions
 				bool cmpVal = other.tagValue != 0;
 				if (cmpVal)
 				{
-					WriteHeader((StreamWrapper2)buffer, other.tagValue, (int)other.buffer.n());
+					WriteHeader(buffer, other.tagValue, (int)other.buffer.n());
 				}
-				buffer.WriteBytes(other.buffer.a());
+				buffer.Write(other.buffer.GetBytes());
 			}
 			catch (System.IO.IOException exception)
 			{
@@ -923,19 +923,19 @@ namespace	SqlFunctions
 		}
 
 		
-		private	static	void WriteHeader(StreamWrapper2 stream, int tag, int length)
+		private	static	void WriteHeader(StreamWrapper stream, int tag, int length)
 		{
-			stream.WriteByte(tag);
+			stream.Write(tag);
 			Asn1Stream.WriteLength(stream, length);
 		}
 
-		static	void	WriteIndefiniteHeader(StreamWrapper2 stream, int tag)
+		static	void	WriteIndefiniteHeader(StreamWrapper stream, int tag)
 		{
-			stream.WriteByte(tag);
-			stream.WriteByte(128);
+			stream.Write(tag);
+			stream.Write(128);
 		}
 		
-		private	static	void	WriteLength(StreamWrapper2 stream, int length)
+		private	static	void	WriteLength(StreamWrapper stream, int length)
 		{
 			int count;
 			int index;
@@ -946,7 +946,7 @@ namespace	SqlFunctions
 
 			if(cmpVal)
 			{
-				stream.WriteByte(length);
+				stream.Write(length);
 			}
 			else
 			{
@@ -961,11 +961,11 @@ namespace	SqlFunctions
 					}
 				}
 
-				stream.WriteByte(count | 128);
+				stream.Write(count | 128);
 
 				for (index = count; index > 0; index--)
 				{
-					stream.WriteByte((long) (uint) ((length >> (8 * index - 8)) & 255));
+					stream.Write((long) (uint) ((length >> (8 * index - 8)) & 255));
 				}
 			}
 		}
@@ -988,12 +988,12 @@ namespace	SqlFunctions
 		internal	EncodedContent	BuildEncoded()
 		{
 			EncodedContent encoded = new EncodedContent();
-			ByteBuffer2 output;
+			MemoryBuffer output;
 			EncodedContent result;
 			bool cmpVal = tagValue == 0;
 			if(!cmpVal)
 			{
-				output = new ByteBuffer2();
+				output = new MemoryBuffer();
 				try
 				{
 					// An open trailer or a non-definite setting forces indefinite form: header
@@ -1001,21 +1001,21 @@ namespace	SqlFunctions
 					cmpVal = ExtraLength <= 0 && this.Definite;
 					if(!cmpVal)
 					{
-						WriteIndefiniteHeader((StreamWrapper2) output, tagValue);
+						WriteIndefiniteHeader(output, tagValue);
 						// Adds the two-byte end marker to any trailer still open inside.
 						encoded.TrailerLength = ExtraLength + 2;
 					}
 					else
 					{
-						WriteHeader((StreamWrapper2) output, tagValue, (int) buffer.n());
+						WriteHeader(output, tagValue, (int) buffer.n());
 					}
-					output.WriteBytes(buffer.a());
+					output.Write(buffer.GetBytes());
 					cmpVal = encoded.TrailerLength == 0;
 					if(!cmpVal)
 					{
-						output.WriteBytes(new byte[2]);
+						output.Write(new byte[2]);
 					}
-					encoded.Bytes = output.a();
+					encoded.Bytes = output.GetBytes();
 				}
 				catch(System.IO.IOException exception)
 				{
@@ -1024,7 +1024,7 @@ namespace	SqlFunctions
 			}
 			else
 			{
-				encoded.Bytes = buffer.a();
+				encoded.Bytes = buffer.GetBytes();
 				encoded.TrailerLength = ExtraLength;
 			}
 			result = encoded;

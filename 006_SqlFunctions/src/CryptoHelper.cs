@@ -94,7 +94,7 @@ namespace SqlFunctions
 			SymmetricAlgorithm result;
 			if (match.HasMatch())
 			{
-				result = CryptoProvider2.GetProvider().CreateSymmetricAlgorithm(match.GetGroupValue(1));
+				result = Asn1Codec.CryptoProviderBase2.GetDefaultProvider().CreateSymmetricAlgorithm(match.GetGroupValue(1));
 			}
 			else
 			{
@@ -105,7 +105,7 @@ namespace SqlFunctions
 
 		public static RandomNumberGenerator CreateRandomGenerator(string name)
 		{
-			return CryptoProvider2.GetProvider().CreateRandomGenerator(name);
+			return Asn1Codec.CryptoProviderBase2.GetDefaultProvider().CreateRandomNumberGenerator(name);
 		}
 
 		/// <summary>
@@ -117,7 +117,7 @@ namespace SqlFunctions
 			RandomNumberGenerator result = null;
 			try
 			{
-				result = CryptoProvider2.GetProvider().CreateRandomGenerator(name);
+				result = Asn1Codec.CryptoProviderBase2.GetDefaultProvider().CreateRandomNumberGenerator(name);
 			}
 			catch (CryptographicException)
 			{
@@ -127,22 +127,22 @@ namespace SqlFunctions
 
 		public static HashAlgorithm CreateHashAlgorithm(string name)
 		{
-			return CryptoProvider2.GetProvider().CreateHashAlgorithm(name);
+			return Asn1Codec.CryptoProviderBase2.GetDefaultProvider().CreateHashAlgorithm(name);
 		}
 
 		public static HashAlgorithm CreateDigest(string name)
 		{
-			return CryptoProvider2.GetProvider().CreateDigest(name);
+			return Asn1Codec.CryptoProviderBase2.GetDefaultProvider().CreateDefaultHashAlgorithm(name);
 		}
 
 		public static KeyedHashAlgorithm CreateKeyedHash(string name)
 		{
-			return CryptoProvider2.GetProvider().CreateKeyedHashAlgorithm(name);
+			return Asn1Codec.CryptoProviderBase2.GetDefaultProvider().CreateKeyedHashAlgorithm(name);
 		}
 
 		public static AsymmetricAlgorithm CreateAsymmetric(string name)
 		{
-			return CryptoProvider2.GetProvider().CreateAsymmetricAlgorithm(name);
+			return Asn1Codec.CryptoProviderBase2.GetDefaultProvider().CreateAsymmetricAlgorithm(name);
 		}
 
 		public static byte[] GenerateRandomBytes(int length)

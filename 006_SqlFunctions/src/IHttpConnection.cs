@@ -2847,7 +2847,7 @@ namespace SqlFunctions {
                         bool authRetry = false;
                         skip = ((SessionBase)this).Error == null;
                         if (!skip) {
-                            int code = ((SessionBase)this).Error.J();
+                            int code = ((SessionBase)this).Error.GetCode();
                             switch (code) {
                                 case 151:
                                 case 157:

@@ -282,15 +282,15 @@ namespace SqlFunctions
                     return FipsCompliant.ToString();
                 }
                 FipsCompliant = attribute.AsBool();
-                CryptoProvider2.SetFipsMode(FipsCompliant);
+                Asn1Codec.CryptoProviderBase2.SelectProvider(FipsCompliant);
             }
             else if (attribute.NameEquals("CryptoProvider"))
             {
                 if (attribute.IsBareKey())
                 {
-                    return CryptoProvider2.GetProvider().ProviderName();
+                    return Asn1Codec.CryptoProviderBase2.GetDefaultProvider().ProviderName();
                 }
-                CryptoProvider2.SetProvider(attribute.GetValue());
+                Asn1Codec.CryptoProviderBase2.ApplyProvider(attribute.GetValue());
             }
             else if (attribute.NameEquals("charset") || attribute.NameEquals("encoding"))
             {
@@ -324,7 +324,7 @@ namespace SqlFunctions
             bool success = error == null;
             if (!success)
             {
-                OnResult(error.J(), error.h());
+                OnResult(error.GetCode(), error.GetDescription());
             }
             else
             {
@@ -440,7 +440,7 @@ namespace SqlFunctions
             bool same = (object)this.ownerThread == (object)thread;
             if (!same)
             {
-                threadStack.S(this.ownerThread);
+                threadStack.AddItem(this.ownerThread);
                 this.ownerThread = thread;
             }
         }
@@ -451,7 +451,7 @@ namespace SqlFunctions
             bool empty = threadStack.C() <= 0;
             if (!empty)
             {
-                this.ownerThread = (System.Threading.Thread)threadStack.a(threadStack.C() - 1);
+                this.ownerThread = (System.Threading.Thread)threadStack.GetAt(threadStack.C() - 1);
                 threadStack.q(threadStack.C() - 1);
             }
             else
