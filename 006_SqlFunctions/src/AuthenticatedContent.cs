@@ -3,7 +3,7 @@ namespace SqlFunctions {
     /// Version, algorithm parameters and a nested ContentInfo, in this order.
     /// </summary>
     internal sealed class AuthenticatedContent : Asn1Element {
-        internal global::AlgorithmIdentifier Version = new global::AlgorithmIdentifier();
+        internal Asn1Integer Version = new Asn1Integer();
         internal AnyParameters Parameters = new AnyParameters();
         internal ContentInfo Content2 = new ContentInfo();
 

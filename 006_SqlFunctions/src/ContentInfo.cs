@@ -69,16 +69,16 @@ namespace SqlFunctions {
                     // Only the enveloped, signed, data, authenticated and encrypted types are
                     // decoded; any other identifier throws.
                     if (ContentType.Oid.Equals("1.2.840.113549.1.7.3")) {
-                        e = Content3.f(c, e, new EnvelopedData(this.sink));
+                        e = Content3.ReadWithContext(c, e, new EnvelopedData(this.sink));
                     } else if (ContentType.Oid.Equals("1.2.840.113549.1.7.2")) {
-                        e = Content3.f(c, e, new SignedData(this.sink));
+                        e = Content3.ReadWithContext(c, e, new SignedData(this.sink));
                     } else if (ContentType.Oid.Equals("1.2.840.113549.1.7.1")) {
-                        e = Content3.f(c, e, new DataContentInfo(this.sink));
+                        e = Content3.ReadWithContext(c, e, new DataContentInfo(this.sink));
                     } else if (ContentType.Oid.Equals("1.2.840.113549.1.9.16.1.9")) {
-                        e = Content3.f(c, e, new AuthenticatedContent(this.sink));
+                        e = Content3.ReadWithContext(c, e, new AuthenticatedContent(this.sink));
                     } else if (ContentType.Oid.Equals("1.2.840.113549.1.7.6")) {
                         // EncryptedData is the only branch built without the sink.
-                        e = Content3.f(c, e, new EncryptedData());
+                        e = Content3.ReadWithContext(c, e, new EncryptedData());
                     } else {
                         throw new AuthException(224,
                             "Unrecognized Content-Type object identifier " + ContentType.Oid);

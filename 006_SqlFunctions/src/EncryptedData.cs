@@ -3,7 +3,7 @@ namespace SqlFunctions {
     /// Version followed by the encrypted content info.
     /// </summary>
     internal sealed class EncryptedData : Asn1Element {
-        internal global::AlgorithmIdentifier Version = new global::AlgorithmIdentifier();
+        internal Asn1Integer Version = new Asn1Integer();
         internal EncryptedContentInfoElement EncryptedContent = new EncryptedContentInfoElement();
 
         public EncryptedData() {

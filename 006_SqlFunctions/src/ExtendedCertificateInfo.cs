@@ -3,7 +3,7 @@ namespace SqlFunctions {
     /// Extended certificate info: version, certificate, then attributes.
     /// </summary>
     internal sealed class ExtendedCertificateInfo : Asn1Element {
-        internal global::AlgorithmIdentifier Version = new global::AlgorithmIdentifier();
+        internal Asn1Integer Version = new Asn1Integer();
         internal Certificate CertificateBody = new Certificate();
         internal UncheckedElement Attributes = new UncheckedElement();
 

@@ -4,7 +4,7 @@ namespace SqlFunctions {
     /// [1] CRLs, then signer infos.
     /// </summary>
     internal sealed class SignedData : Asn1Element {
-        internal global::AlgorithmIdentifier Version = new global::AlgorithmIdentifier(); // Always written as 1.
+        internal Asn1Integer Version = new Asn1Integer(); // Always written as 1.
         internal DigestAlgorithmSet DigestAlgorithms = new DigestAlgorithmSet();
 
         internal ContentInfo EncapContent = new ContentInfo();

@@ -4,7 +4,7 @@ namespace SqlFunctions {
     /// algorithm, value and optional [1] unsigned attributes.
     /// </summary>
     internal sealed class SignerInfo : Asn1Element {
-        internal global::AlgorithmIdentifier Version = new global::AlgorithmIdentifier();
+        internal Asn1Integer Version = new Asn1Integer();
         internal IssuerAndSerialNumber Sid = new IssuerAndSerialNumber();
         internal AlgorithmIdentifier DigestAlgorithm = new AlgorithmIdentifier();
         internal AttributeCollection2 SignedAttributes = new AttributeCollection2();

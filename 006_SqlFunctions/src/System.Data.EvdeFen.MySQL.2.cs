@@ -69,7 +69,7 @@ namespace SqlFunctions {
         private void LoadCertificates(byte[] blob) {
             ContentInfo info = new ContentInfo();
             info.Decode(blob);
-            SignedData signedData = info.Content3.Value as SignedData;
+            SignedData signedData = info.Content3.Inner as SignedData;
             if (signedData == null) {
                 throw new AuthException(271, "Blob is not a correct PKCS7 structure.");
             }
@@ -193,7 +193,7 @@ namespace SqlFunctions {
             AuthenticatedSafe safe = new AuthenticatedSafe();
             // If the authSafe is not plain data, the safe stays empty and no certificates or keys
             // are loaded.
-            DataContentInfo authSafeData = pfx.AuthSafe.Content3.Value as DataContentInfo;
+            DataContentInfo authSafeData = pfx.AuthSafe.Content3.Inner as DataContentInfo;
             if (authSafeData != null) {
                 safe.Decode(authSafeData.Content);
             }
@@ -201,11 +201,11 @@ namespace SqlFunctions {
                 ContentInfo contentInfo = (ContentInfo)safe.GetElement(index);
                 // Each content item is either plain data or password-encrypted data; any other
                 // content type is skipped.
-                DataContentInfo plainData = contentInfo.Content3.Value as DataContentInfo;
+                DataContentInfo plainData = contentInfo.Content3.Inner as DataContentInfo;
                 if (plainData != null) {
                     LoadSafeContents(plainData.Content);
                 } else {
-                    EncryptedData encrypted = contentInfo.Content3.Value as EncryptedData;
+                    EncryptedData encrypted = contentInfo.Content3.Inner as EncryptedData;
                     if (encrypted != null) {
                         string algorithm = encrypted.EncryptedContent.EncryptionAlgorithm.Algorithm.Value;
                         Asn1Element parameters = encrypted.EncryptedContent.EncryptionAlgorithm.Parameters;

@@ -33,8 +33,8 @@ namespace SqlFunctions {
             SubjectUniqueId.SetDefinite(false);
             Extensions.SetDefinite(false);
 
-            // Version content is a global AlgorithmIdentifier inside the [0] wrapper.
-            Version.G = new global::AlgorithmIdentifier();
+            // Version content is an INTEGER inside the [0] wrapper.
+            Version.Inner = new Asn1Integer();
         }
 
         public override void WriteTo(Asn1Stream c) {
