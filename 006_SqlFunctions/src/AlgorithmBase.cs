@@ -42,6 +42,10 @@ namespace SqlFunctions {
                 Parameters.SetDefinite(false);
             }
             if (Parameters.IsDefinite()) {
+                // RSASSA-PSS carries its hash, mask and salt parameters.
+                if (ObjectId.Oid.Equals("1.2.840.113549.1.1.10") && !(Parameters is PssParameters)) {
+                    Parameters = new PssParameters();
+                }
                 e = Parameters.ReadFrom(c, e);
                 if (!Parameters.Complete) {
                     return e;
