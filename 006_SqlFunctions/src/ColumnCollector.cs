@@ -144,13 +144,12 @@ namespace SqlFunctions
 			{
 				SqlConditionInSelect _in = (SqlConditionInSelect)cond;
 				Explore(columns, _in.GetLeft());
-				SqlExpression expr = _in.GetRight();
+				SqlQueryStatement query = _in.GetRightQuery();
 
-				// The right side of an IN-select may be null; when set, it is cast straight to a
-				// subquery expression.
-				if (expr != null)
+				// The right side of an IN-select may be null.
+				if (query != null)
 				{
-					Explore(columns, ((SqlSubQueryExpression)expr).GetQuery());
+					Explore(columns, query);
 				}
 			}
 			else if (cond is SqlCriteria)

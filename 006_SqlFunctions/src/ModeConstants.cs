@@ -8,6 +8,10 @@ namespace SqlFunctions
 
         internal static int ThirdMode;
 
+        private ModeConstants() : base(null)
+        {
+        }
+
         static ModeConstants()
         {
             FirstMode = 0;

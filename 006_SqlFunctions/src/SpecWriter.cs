@@ -19,6 +19,11 @@ namespace SqlFunctions
             buffer = new StringBuilder(capacity);
         }
 
+        public SpecWriter(string value)
+        {
+            buffer = new StringBuilder(value);
+        }
+
         public SpecWriter wb(string value)
         {
             buffer.Append(value);
