@@ -2585,7 +2585,7 @@ namespace SqlFunctions {
               wildCardFound = true;
             } else {
               EvdeFen.Sql.SqlTokenizer qt = new EvdeFen.Sql.SqlTokenizer(tableCol);
-              String[] qualifier = ExpressionChecker.B(qt);
+              String[] qualifier = Asn1Codec.IntParser.SplitName(qt);
               
               // A listed name whose catalog or schema qualifier differs from the current one is
               // ignored. An empty qualifier matches any.

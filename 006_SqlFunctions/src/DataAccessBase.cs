@@ -157,7 +157,7 @@ namespace SqlFunctions {
         }
         else {
           SqlTokenizer tokenizer = new SqlTokenizer(parser.GetOriginal());
-          String[] tokens = ExpressionChecker.B(tokenizer);
+          String[] tokens = Asn1Codec.IntParser.SplitName(tokenizer);
           if (tokens.Length >= 3) {
             res = tokens[2];
           }
@@ -340,7 +340,7 @@ namespace SqlFunctions {
 
       else if (commandType == 4) {
         SqlTokenizer tokenizer = new SqlTokenizer(tree.GetOriginal());
-        String[] tokens = ExpressionChecker.B(tokenizer);
+        String[] tokens = Asn1Codec.IntParser.SplitName(tokenizer);
 
         if (tokens.Length >= 3) {
           table = new SqlTable(tokens[2]);

@@ -1155,7 +1155,7 @@ namespace SqlFunctions
 				}
 
 				// Resolve Stored Procudure Paramters
-				String[] array = ExpressionChecker.B( new SqlTokenizer(resultSql) );
+				String[] array = Asn1Codec.IntParser.SplitName( new SqlTokenizer(resultSql) );
 				SqlTable table;
 				// Three name parts are read as catalog, schema and name; two as schema and name;
 				// one as the name only.
@@ -1846,7 +1846,7 @@ namespace SqlFunctions
 			string str = null;
 			string str2 = null;
 			string str3 = null;
-			string[] array = ExpressionChecker.B( new SqlTokenizer(i) );
+			string[] array = Asn1Codec.IntParser.SplitName( new SqlTokenizer(i) );
 			// ResolveProcedureParameters reads array[0..2] directly, so it assumes the tokenizer
 			// result has at least three entries.
 			if (array[0] != null)
@@ -2138,7 +2138,7 @@ namespace SqlFunctions
 				SqlParser query = i.GetQuery();
 				if (i.GetCommandType() == 4)
 				{
-					String[] array = ExpressionChecker.B( new SqlTokenizer(query.GetOriginal()) );
+					String[] array = Asn1Codec.IntParser.SplitName( new SqlTokenizer(query.GetOriginal()) );
 					if (array[0] != null)
 					{
 						text = array[0];

@@ -6,7 +6,7 @@ namespace SqlFunctions
     internal sealed class Db2Dialect : ProviderBase
     {
 
-        private static Dialect SharedDialect = new Db2Dialect2();
+        private static Dialect SharedDialect = new Asn1Codec.Db2Dialect();
         public override Dialect GetDialect()
         {
             return SharedDialect;

@@ -85,7 +85,7 @@ namespace SqlFunctions {
             } else {
                 if (s == 0 && ((OtherNameValue) n).TypeId.Oid.Equals("1.3.6.1.4.1.311.20.2.3")) // Othername.
                 {
-                    byte[] u = ((OtherNameValue) n).Value.G.Content;
+                    byte[] u = ((OtherNameValue) n).Value.Inner.Content;
                     int v;
                     // The text stops at the first zero byte or at the end of the value.
                     for (v = 0; v < u.Length && u[v] != 0; v++) {

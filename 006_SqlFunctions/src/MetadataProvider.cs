@@ -2138,7 +2138,7 @@ namespace SqlFunctions
       }
       else
       {
-        if (ExpressionChecker.I(expression))
+        if (Asn1Codec.IntParser.B(expression))
         {
           string parameterName = ((SqlValueExpression)expression).GetParameterName();
           QueryParameter parameter = SchemaHelper.FindParameterByName(parameters, parameterName);

@@ -28,12 +28,12 @@ namespace SqlFunctions {
                 // Only two identifiers decode the value; for any other the value is not read
                 // before the end-of-contents step.
                 if (TypeId.Oid.Equals("1.3.6.1.4.1.311.20.2.3")) {
-                    e = Value.f(c, e, new Asn1Utf8String());
+                    e = Value.ReadWithContext(c, e, new Asn1Utf8String());
                     if (!Value.Complete) {
                         return e;
                     }
                 } else if (TypeId.Oid.Equals("1.3.6.1.4.1.311.25.1")) {
-                    e = Value.f(c, e, new Asn1OctetString());
+                    e = Value.ReadWithContext(c, e, new Asn1OctetString());
                     if (!Value.Complete) {
                         return e;
                     }

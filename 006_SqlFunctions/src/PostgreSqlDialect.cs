@@ -56,7 +56,7 @@ namespace SqlFunctions
                     TextBuilder buf = new TextBuilder();
                     buf.TO(" ALTER COLUMN");
                     SqlColumnDefinition col = columns.Get(0);
-                    buf.TO(" ").TO(_dialect.QuoteIdentifierWithDot(BracketWrapper.h(col.ColumnName, _dialect)));
+                    buf.TO(" ").TO(_dialect.QuoteIdentifierWithDot(Asn1Codec.IdentifierQuoter.Normalize(col.ColumnName, _dialect)));
                     buf.TO(" SET DATA TYPE ").TO(col.DataType);
                     // The size is added only when present, so varchar with size 20 gives
                     // varchar(20) and integer with no size gives integer.
@@ -80,7 +80,7 @@ namespace SqlFunctions
                         buf.TO(" IF EXISTS");
                     }
                     SqlColumnDefinition col = columns.Get(0);
-                    buf.TO(" ").TO(_dialect.QuoteIdentifierWithDot(BracketWrapper.h(col.ColumnName, _dialect)));
+                    buf.TO(" ").TO(_dialect.QuoteIdentifierWithDot(Asn1Codec.IdentifierQuoter.Normalize(col.ColumnName, _dialect)));
                     return buf.ToString();
                 }
                 if (alterOption == SqlAlterOptions.RENAME_TABLE)
@@ -90,7 +90,7 @@ namespace SqlFunctions
                     ReNameTableAction rt = (ReNameTableAction)tableAction;
                     TextBuilder buf = new TextBuilder();
                     buf.TO(" RENAME TO");
-                    buf.TO(" ").TO(_dialect.QuoteIdentifierWithDot(BracketWrapper.h(rt.GetNameToTable().GetName(), _dialect)));
+                    buf.TO(" ").TO(_dialect.QuoteIdentifierWithDot(Asn1Codec.IdentifierQuoter.Normalize(rt.GetNameToTable().GetName(), _dialect)));
                     return buf.ToString();
                 }
                 if (alterOption == SqlAlterOptions.RENAME_COLUMN)
@@ -98,8 +98,8 @@ namespace SqlFunctions
                     ReNameColumnAction rc = (ReNameColumnAction)tableAction;
                     TextBuilder buf = new TextBuilder();
                     buf.TO(" RENAME COLUMN");
-                    buf.TO(" ").TO(_dialect.QuoteIdentifierWithDot(BracketWrapper.h(rc.GetSrcColumn().GetColumnName(), _dialect)));
-                    buf.TO(" TO ").TO(_dialect.QuoteIdentifierWithDot(BracketWrapper.h(rc.GetNameToColumn().GetColumnName(), _dialect)));
+                    buf.TO(" ").TO(_dialect.QuoteIdentifierWithDot(Asn1Codec.IdentifierQuoter.Normalize(rc.GetSrcColumn().GetColumnName(), _dialect)));
+                    buf.TO(" TO ").TO(_dialect.QuoteIdentifierWithDot(Asn1Codec.IdentifierQuoter.Normalize(rc.GetNameToColumn().GetColumnName(), _dialect)));
                     return buf.ToString();
                 }
             }
@@ -135,7 +135,7 @@ namespace SqlFunctions
                 }
                 SqlCollection<SqlColumnDefinition> columns = new SqlCollection<SqlColumnDefinition>();
                 SqlColumnDefinition column = new SqlColumnDefinition();
-                column.ColumnName = DataTypeParser.J(head, this);
+                column.ColumnName = Asn1Codec.DataTypeHelper.GetIdentifierName(head, this);
                 head = toker.LookaheadToken2();
                 // SET must be followed by DATA here; SET with anything else returns null instead
                 // of throwing, so the caller has to handle a null action.
@@ -158,13 +158,13 @@ namespace SqlFunctions
                 if (head.Equals("TYPE"))
                 {
                     toker.NextToken();
-                    NamedValues type1 = DataTypeParser.W(toker, _deprecatedColumnTypes);
-                    column.DataType = type1.GetName();
+                    Asn1Codec.ParsedDataType type1 = Asn1Codec.DataTypeHelper.ParseDataType(toker, _deprecatedColumnTypes);
+                    column.DataType = type1.GetDataType();
                     // Only the first type argument is kept as the column size; for numeric(10,2)
                     // the 2 is dropped.
-                    if (type1.GetValues().Length >= 1)
+                    if (type1.GetSizes().Length >= 1)
                     {
-                        column.ColumnSize = type1.GetValues()[0];
+                        column.ColumnSize = type1.GetSizes()[0];
                     }
                     columns.Add(column);
                     return new AlterColumnAction(columns);
@@ -190,7 +190,7 @@ namespace SqlFunctions
                 }
                 SqlCollection<SqlColumnDefinition> columns = new SqlCollection<SqlColumnDefinition>();
                 SqlColumnDefinition column = new SqlColumnDefinition();
-                column.ColumnName = DataTypeParser.J(head, this);
+                column.ColumnName = Asn1Codec.DataTypeHelper.GetIdentifierName(head, this);
                 columns.Add(column);
                 return new DropColumnAction(columns, ifExists);
             }
@@ -204,7 +204,7 @@ namespace SqlFunctions
                 {
                     toker.NextToken();
                     head = toker.NextToken();
-                    String newName = DataTypeParser.J(head, this);
+                    String newName = Asn1Codec.DataTypeHelper.GetIdentifierName(head, this);
                     return new ReNameTableAction(new SqlTable(newName));
                 }
                 {
@@ -224,7 +224,7 @@ namespace SqlFunctions
                     // A dotted name is split by position from the right: three parts give schema,
                     // table, column; two give table, column; one gives just the column. The
                     // catalog is never filled here.
-                    String[] identifierNames = ExpressionChecker.t(toker, this);
+                    String[] identifierNames = Asn1Codec.IntParser.ParseQualifiedName(toker, this);
                     if (identifierNames.Length == 3)
                     {
                         schema = identifierNames[0];
@@ -254,7 +254,7 @@ namespace SqlFunctions
                     }
                     toker.EnsureNextToken("TO");
                     head = toker.NextToken();
-                    newColumnName = DataTypeParser.J(head, this);
+                    newColumnName = Asn1Codec.DataTypeHelper.GetIdentifierName(head, this);
                     return new ReNameColumnAction(new SqlGeneralColumn(new SqlTable(catalog, schema, table), column), new SqlGeneralColumn(newColumnName));
                 }
             }
@@ -271,7 +271,7 @@ namespace SqlFunctions
 
         public override SqlColumnDefinition ParseColumnDefinition(SqlTokenizer toker)
         {
-            SqlColumnDefinition def = DataTypeParser.u(toker, _deprecatedColumnTypes, this);
+            SqlColumnDefinition def = Asn1Codec.DataTypeHelper.h(toker, _deprecatedColumnTypes, this);
             return def;
         }
 

@@ -550,7 +550,7 @@ namespace SqlFunctions
 				while (index < skipTables.Length)
 				{
 					string skipTable = skipTables[index];
-					string[] parts = ExpressionChecker.B(new EvdeFen.Sql.SqlTokenizer(skipTable));
+					string[] parts = Asn1Codec.IntParser.SplitName(new EvdeFen.Sql.SqlTokenizer(skipTable));
 					this.ExcludeTable(list, new EvdeFen.Sql.SqlTable(parts[0], parts[1], parts[2]));
 					index++;
 				}

@@ -98,7 +98,7 @@ namespace SqlFunctions
 
         public bool IsConstant()
         {
-            bool flag = ExpressionChecker.I(valueExpr);
+            bool flag = Asn1Codec.IntParser.B(valueExpr);
             return flag;
         }
 

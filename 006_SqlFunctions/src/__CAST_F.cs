@@ -282,7 +282,7 @@ namespace SqlFunctions {
                 ci = tableMeta.Remove(col.GetColumnName());
             }
 
-            if (ExpressionChecker.I(exprJustForSetParam)) {
+            if (Asn1Codec.IntParser.B(exprJustForSetParam)) {
                 EvdeFen.Sql.QueryParameter param = FindParameter(statementParameters, ((EvdeFen.Sql.SqlValueExpression) exprJustForSetParam).GetParameterName());
                 // The first value collected for a column wins. The check uses the unmapped column
                 // name, while StoreValue keys entries by the mapped name.
@@ -313,7 +313,7 @@ namespace SqlFunctions {
                     }
                     EvdeFen.Sql.SqlValueType vType = EvdeFen.Sql.SqlValueType.UNKNOWN;
                     String valStr = "";
-                    if (ExpressionChecker.I(expr)) {
+                    if (Asn1Codec.IntParser.B(expr)) {
                         EvdeFen.Sql.QueryParameter param = FindParameter(statementParameters, ((EvdeFen.Sql.SqlValueExpression) expr).GetParameterName());
                         if (param != null && param.GetOriginalValue() != null && !ht.ContainsKey(columnName)) {
                             vType = SchemaHelper.ToSqlValueType(ci.GetDataType());
