@@ -814,13 +814,5 @@ namespace MelmeTro.BeldeVio
         {
             parameter.SourceVersion = version;
         }
-
-        [StructLayout(LayoutKind.Auto)]
-        internal struct LookupState
-        {
-            internal ObjectStack2 First;
-            internal ObjectStack2 Second;
-            internal bool IsReady;
-        }
     }
 }
