@@ -179,16 +179,42 @@ namespace MelmeTro.Tests
     // A GET from the given local address (127.0.0.x all reach the loopback), with the user's auth token.
     private int ApiStatus(string from, string token)
     {
+      return int.Parse(ApiGet(from, token, "people").Split(' ')[1]);
+    }
+
+    private string ApiGet(string from, string token, string resource)
+    {
       using (var client = new TcpClient(new IPEndPoint(IPAddress.Parse(from), 0)))
       {
         client.Connect(IPAddress.Loopback, port);
         var stream = client.GetStream();
-        byte[] head = System.Text.Encoding.ASCII.GetBytes("GET /api.rsc/people HTTP/1.0\r\nHost: 127.0.0.1:" + port + "\r\n"
+        byte[] head = System.Text.Encoding.ASCII.GetBytes("GET /api.rsc/" + resource + " HTTP/1.0\r\nHost: 127.0.0.1:" + port + "\r\n"
           + (token == null ? "" : "x-melmetro-authtoken: " + token + "\r\n") + "\r\n");
         stream.Write(head, 0, head.Length);
-        string status = new StreamReader(stream).ReadLine();
-        return int.Parse(status.Split(' ')[1]);
+        return new StreamReader(stream).ReadToEnd();
       }
+    }
+
+    private string NewUserToken(string user)
+    {
+      string created = Admin("POST", "/src/users.rsd?@json", "User=" + user + "&Privileges%231=GET").body;
+      return System.Text.RegularExpressions.Regex.Match(created, "\"authtoken\":\"([^\"]+)\"").Groups[1].Value;
+    }
+
+    [Fact]
+    public void AnApiRequestWithAUsersTokenReachesItsResourcesSelectWhichTheLicenceCheckStops()
+    {
+      // A resource as the admin writes it under ~/api/: a table of a connection, read by apiSelect.
+      Directory.CreateDirectory(Path.Combine(dir, "api"));
+      File.WriteAllText(Path.Combine(dir, "api", "people.rsd"),
+        "<mirorel:script xmlns:mirorel=\"http://www.melmetro.com/ns/rsbscript/2\">\n"
+        + "  <mirorel:info title=\"people\" connection=\"mdb\">\n    <attr name=\"id\" xs:type=\"int\" key=\"true\" />\n  </mirorel:info>\n"
+        + "  <mirorel:script method=\"GET\">\n    <mirorel:push op=\"apiSelect\" />\n  </mirorel:script>\n</mirorel:script>\n");
+      string conn = "Server=127.0.0.1;Port=3306;Database=melmetro_test;User ID=melmetro;Password=melmetro-pw;";
+      Admin("POST", "/src/connectionInfo.rsd?@json", "Name=mdb&ProviderName=MySql.Data.MySqlClient&ConnectionString=" + Uri.EscapeDataString(conn));
+      string answer = ApiGet("127.0.0.1", NewUserToken("carol"), "people");
+      // No licence is installed: the check apiSelect makes before it reads refuses.
+      Assert.Contains("License handler must be set.", answer);
     }
 
     [Fact]
@@ -201,8 +227,7 @@ namespace MelmeTro.Tests
     [Fact]
     public void TheApiForbidsAUsersTokenFromAnAddressNotAllowedUntilItIsAllowed()
     {
-      string created = Admin("POST", "/src/users.rsd?@json", "User=bob&Privileges%231=GET").body;
-      string token = System.Text.RegularExpressions.Regex.Match(created, "\"authtoken\":\"([^\"]+)\"").Groups[1].Value;
+      string token = NewUserToken("bob");
       Assert.Equal(403, ApiStatus("127.0.0.2", token));
       int local = ApiStatus("127.0.0.1", token);
       Assert.True(local != 401 && local != 403, "from the loopback address the token passes: " + local);
