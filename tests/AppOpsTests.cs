@@ -186,5 +186,19 @@ namespace MelmeTro.Tests
       Assert.Contains("\"allow\":\"true\"", App(dir, "appAuthorize", "-user", "erin", "-script", "/api.rsc", "-method", "GET", "-ipaddress", "192.168.7.7", "-@json").output);
       Assert.Contains("\"allow\":\"false\"", App(dir, "appAuthorize", "-user", "erin", "-script", "/api.rsc", "-method", "GET", "-ipaddress", "192.168.7.10", "-@json").output);
     }
+
+    [Fact]
+    public void TheApiListsEveryScriptOfTheApiFolder()
+    {
+      // appGetAPI reads each script's info through another operation's feed; that feed's channel
+      // must not add a second _opname to appGetAPI's own item.
+      Directory.CreateDirectory(Path.Combine(dir, "api"));
+      foreach (var name in new[] { "cats", "pets" })
+        File.WriteAllText(Path.Combine(dir, "api", name + ".rsd"), "<mirorel:set attr='x' value='1'/><mirorel:push/>");
+      var r = App(dir, "appGetAPI", "-@json");
+      Assert.True(r.code == 0, r.output + r.error);
+      Assert.Contains("\"name\":\"cats\"", r.output);
+      Assert.Contains("\"name\":\"pets\"", r.output);
+    }
   }
 }

@@ -336,7 +336,9 @@ namespace Asn1Codec
 			}
 			try
 			{
-				feed.Merge(this, meta != null ? meta : new FeedElement());
+				// The feed's channel starts as a copy of the caller's meta item, so what the called operation
+				// writes to its channel (its _opname, title) stays off the caller's own item.
+				feed.Merge(this, meta != null ? FeedElement.CloneItem(meta, false) : new FeedElement());
 			}
 			finally
 			{
