@@ -15,12 +15,27 @@ namespace MelmeTro.Tests
   /// refuses here; what runs behind that check (the request read by ODataParser, run by ConnectionTester)
   /// is called directly, in an operation context of the engine.
   /// </summary>
-  public class ApiOpsTests
+  public class ApiOpsTests : IClassFixture<ApiOpsTests.Cleanup>
   {
+    /// <summary>Drops this run's tables and procedures when the tests are done.</summary>
+    public sealed class Cleanup : IDisposable
+    {
+      public void Dispose()
+      {
+        Melmetro.Run("dbNonQuery", "-driver", Pg, "-conn", PgConn, "-query", $"DROP TABLE IF EXISTS {P}");
+        Melmetro.Run("dbNonQuery", "-driver", Pg, "-conn", PgConn, "-query", $"DROP FUNCTION IF EXISTS {A}(numeric, numeric)");
+        Melmetro.Run("dbNonQuery", "-driver", My, "-conn", MyConn, "-query", $"DROP TABLE IF EXISTS {P}");
+        Melmetro.Run("dbNonQuery", "-driver", My, "-conn", MyConn, "-query", $"DROP PROCEDURE IF EXISTS {A}");
+      }
+    }
+
     const string PgConn = "Host=127.0.0.1;Port=5432;Database=melmetro_test;UserName=melmetro;Password=melmetro-pw;";
     const string MyConn = "Server=127.0.0.1;Port=3306;Database=melmetro_test;User ID=melmetro;Password=melmetro-pw;";
     const string Pg = "Npgsql";
     const string My = "MySql.Data.MySqlClient";
+    // Names of this run's own, so that runs side by side on the one test database keep apart.
+    static readonly string P = "apiops_pets_" + System.Diagnostics.Process.GetCurrentProcess().Id;
+    static readonly string A = "apiops_add_" + System.Diagnostics.Process.GetCurrentProcess().Id;
 
     static void Sql(string driver, string conn, params string[] statements)
     {
@@ -33,9 +48,9 @@ namespace MelmeTro.Tests
 
     static void Pets(string driver, string conn)
     {
-      Sql(driver, conn, "DROP TABLE IF EXISTS apiops_pets",
-        "CREATE TABLE apiops_pets (id INTEGER PRIMARY KEY, name VARCHAR(40) NOT NULL, age INTEGER)",
-        "INSERT INTO apiops_pets VALUES (1, 'Rex', 3), (2, 'Tom', 7), (3, 'Kit', 1)");
+      Sql(driver, conn, $"DROP TABLE IF EXISTS {P}",
+        $"CREATE TABLE {P} (id INTEGER PRIMARY KEY, name VARCHAR(40) NOT NULL, age INTEGER)",
+        $"INSERT INTO {P} VALUES (1, 'Rex', 3), (2, 'Tom', 7), (3, 'Kit', 1)");
     }
 
     /// <summary>An operation whose work is the test's body; it takes the inputs named.</summary>
@@ -97,7 +112,7 @@ namespace MelmeTro.Tests
       return Feed(ctx =>
       {
         var callBack = PetsInfo(ctx);
-        var parser = ODataParser.ParseSelect("apiops_pets", "apiops_pets", select, filter, top, skip, orderBy, new TypedStack<string>(), null,
+        var parser = ODataParser.ParseSelect(P, P, select, filter, top, skip, orderBy, new TypedStack<string>(), null,
           ConnectionTester.GetValidateInfo(callBack), null, callBack.validationInfo, callBack.supportWildcard);
         ODataValidator.Validate(parser, callBack.validationInfo);
         var parameters = new QueryParameterCollection();
@@ -153,7 +168,7 @@ namespace MelmeTro.Tests
     {
       Pets(Pg, PgConn);
       Pets(My, MyConn);
-      Sql(Pg, PgConn, "CREATE OR REPLACE FUNCTION apiops_add(a numeric, b numeric) RETURNS numeric AS 'SELECT a + b' LANGUAGE sql");
+      Sql(Pg, PgConn, $"CREATE OR REPLACE FUNCTION {A}(a numeric, b numeric) RETURNS numeric AS 'SELECT a + b' LANGUAGE sql");
       string app = NewApp();
       foreach (var (name, driver, conn) in new[] { ("pg", Pg, PgConn), ("my", My, MyConn) })
       {
@@ -161,16 +176,16 @@ namespace MelmeTro.Tests
         Assert.True(r.code == 0, r.output + r.error);
         r = App(app, "apiGetProviderTables", "-connectionName", name, "-tableorview", "TABLES");
         Assert.True(r.code == 0, r.output + r.error);
-        Assert.Contains("apiops_pets", r.output);
-        r = App(app, "apiGetProviderTableColumns", "-connectionName", name, "-table", "apiops_pets");
+        Assert.Contains(P, r.output);
+        r = App(app, "apiGetProviderTableColumns", "-connectionName", name, "-table", P);
         Assert.True(r.code == 0, r.output + r.error);
         Assert.Contains("age", r.output);
         // MariaDB's routines are read by SQL only under the project's own MySQL provider (behind its licence).
         if (name == "my") continue;
         r = App(app, "apiGetProviderSPs", "-connectionName", name);
         Assert.True(r.code == 0, r.output + r.error);
-        Assert.Contains("apiops_add", r.output);
-        r = App(app, "apiGetProviderSPsParameters", "-connectionName", name, "-sp", "apiops_add");
+        Assert.Contains(A, r.output);
+        r = App(app, "apiGetProviderSPsParameters", "-connectionName", name, "-sp", A);
         Assert.True(r.code == 0, r.output + r.error);
         Assert.Contains("parameter_name", r.output);
       }
@@ -186,7 +201,7 @@ namespace MelmeTro.Tests
       Assert.Equal(0, App(app, "appCreateConnection", "-name", "pg", "-providerName", Pg, "-connectionString", PgConn).code);
       foreach (var op in new[] { "apiSelect", "apiInsert", "apiUpdate", "apiDelete", "apiExecuteSP" })
       {
-        var r = App(app, op, "-procedure", "apiops_add");
+        var r = App(app, op, "-procedure", A);
         Assert.Equal(1, r.code);
         Assert.Contains("License", r.output + r.error);
       }
@@ -205,7 +220,7 @@ namespace MelmeTro.Tests
       // A quote in a value is a value, not SQL.
       Assert.Empty(Select(driver, conn, "name", "name eq 'x'' OR ''1''=''1'", null, null, null));
       var count = Feed(ctx => ConnectionTester.DoSelect(null, ctx, conn,
-        ConnectionTester.AddLimitInformation(ODataParser.ParseSelect("apiops_pets/$count", "apiops_pets", null, "age lt 5", "1", null, null, null, null).Statement, null),
+        ConnectionTester.AddLimitInformation(ODataParser.ParseSelect($"{P}/$count", P, null, "age lt 5", "1", null, null, null, null).Statement, null),
         new QueryParameterCollection { new QueryParameter("1", 11, "5") }, null, driver));
       Assert.Equal("2", count[0].GetAttr("count"));
     }
@@ -221,7 +236,7 @@ namespace MelmeTro.Tests
         var callBack = PetsInfo(ctx);
         var parameters = new QueryParameterCollection();
         string[] columns = ConnectionTester.GetColumnValues(ctx, callBack, parameters);
-        ConnectionTester.DoInsert(null, ctx, conn, ConnectionTester.AddLimitInformation(ODataParser.ParseInsert("apiops_pets", "apiops_pets", columns).Statement, null), parameters, driver);
+        ConnectionTester.DoInsert(null, ctx, conn, ConnectionTester.AddLimitInformation(ODataParser.ParseInsert(P, P, columns).Statement, null), parameters, driver);
       }, "id", "4", "name", "Max", "age", "5", "@x", "not a column");
       Assert.Equal(new[] { "Max" }, Names(Select(driver, conn, "name", "id eq 4", null, null, null)));
 
@@ -231,25 +246,25 @@ namespace MelmeTro.Tests
         var keys = ConnectionTester.ListKeys(callBack, ctx.GetMetaItem());
         var parameters = new QueryParameterCollection();
         string[] columns = ConnectionTester.GetColumnValues(ctx, callBack, parameters);
-        var parser = ODataParser.ParseUpdate("apiops_pets(4)", "apiops_pets", keys, columns, ConnectionTester.IsSupportOrderBy(ctx, keys));
+        var parser = ODataParser.ParseUpdate($"{P}(4)", P, keys, columns, ConnectionTester.IsSupportOrderBy(ctx, keys));
         ConnectionTester.DoUpdate(null, ctx, conn, ConnectionTester.AddLimitInformation(parser.Statement, null), parameters, driver);
       }, "age", "9");
       Assert.Equal(new[] { "Max", "Tom" }, Names(Select(driver, conn, "name", "age gt 6", null, null, "name")));
 
       Feed(ctx => ConnectionTester.DoDelete(null, ctx, conn,
-        ConnectionTester.AddLimitInformation(ODataParser.ParseDelete("apiops_pets(id=4)", "apiops_pets", null, false).Statement, null), new QueryParameterCollection(), driver));
+        ConnectionTester.AddLimitInformation(ODataParser.ParseDelete($"{P}(id=4)", P, null, false).Statement, null), new QueryParameterCollection(), driver));
       Assert.Equal(new[] { "Kit", "Rex", "Tom" }, Names(Select(driver, conn, "name", null, null, null, "name")));
       // Without a key there is no row to delete: nothing is run.
-      Assert.ThrowsAny<Exception>(() => ODataParser.ParseDelete("apiops_pets", "apiops_pets", new TypedStack<string> { "id" }, true));
+      Assert.ThrowsAny<Exception>(() => ODataParser.ParseDelete(P, P, new TypedStack<string> { "id" }, true));
     }
 
     [Fact]
     public void ExecuteSPOnBothServers()
     {
-      Sql(Pg, PgConn, "DROP FUNCTION IF EXISTS apiops_add(numeric, numeric)",
-        "CREATE FUNCTION apiops_add(a numeric, b numeric) RETURNS numeric AS 'SELECT a + b' LANGUAGE sql");
-      Sql(My, MyConn, "DROP PROCEDURE IF EXISTS apiops_add", "CREATE PROCEDURE apiops_add(IN a INT, IN b INT) SELECT a + b AS total");
-      foreach (var (driver, conn, column) in new[] { (Pg, PgConn, "apiops_add"), (My, MyConn, "total") })
+      Sql(Pg, PgConn, $"DROP FUNCTION IF EXISTS {A}(numeric, numeric)",
+        $"CREATE FUNCTION {A}(a numeric, b numeric) RETURNS numeric AS 'SELECT a + b' LANGUAGE sql");
+      Sql(My, MyConn, $"DROP PROCEDURE IF EXISTS {A}", $"CREATE PROCEDURE {A}(IN a INT, IN b INT) SELECT a + b AS total");
+      foreach (var (driver, conn, column) in new[] { (Pg, PgConn, A), (My, MyConn, "total") })
       {
         var items = Feed(ctx =>
         {
@@ -257,7 +272,7 @@ namespace MelmeTro.Tests
           var callBack = ConnectionTester.GenerateCallBack(ctx);
           callBack.supportLimitLength.Put("a", "int");
           callBack.supportLimitLength.Put("b", "int");
-          ConnectionTester.AddTargetResults(null, ctx, conn, "apiops_add", ConnectionTester.GetParameterCollection(ctx, callBack), callBack, driver);
+          ConnectionTester.AddTargetResults(null, ctx, conn, A, ConnectionTester.GetParameterCollection(ctx, callBack), callBack, driver);
         }, "param:a", "2", "param:b", "3");
         Assert.Equal("5", items[0].GetAttr(column));
       }
@@ -266,8 +281,8 @@ namespace MelmeTro.Tests
     [Fact]
     public void DbCallTakesInParams()
     {
-      Sql(Pg, PgConn, "CREATE OR REPLACE FUNCTION apiops_add(a numeric, b numeric) RETURNS numeric AS 'SELECT a + b' LANGUAGE sql");
-      var r = Melmetro.Run("dbCall", "-driver", Pg, "-conn", PgConn, "-sp", "apiops_add", "-inparam:a", "2", "-inparam:b", "3", "-paramtype:a", "integer", "-paramtype:b", "integer");
+      Sql(Pg, PgConn, $"CREATE OR REPLACE FUNCTION {A}(a numeric, b numeric) RETURNS numeric AS 'SELECT a + b' LANGUAGE sql");
+      var r = Melmetro.Run("dbCall", "-driver", Pg, "-conn", PgConn, "-sp", A, "-inparam:a", "2", "-inparam:b", "3", "-paramtype:a", "integer", "-paramtype:b", "integer");
       Assert.True(r.code == 0, r.output + r.error);
       Assert.Contains(": 5", r.output);
     }
@@ -276,8 +291,8 @@ namespace MelmeTro.Tests
     public void BadRequestsFail()
     {
       Pets(Pg, PgConn);
-      Assert.ThrowsAny<Exception>(() => ODataParser.ParseSelect("apiops_pets", "apiops_pets", null, "age gtt 2", null, null, null, null, null));
-      Assert.ThrowsAny<Exception>(() => ODataParser.ParseSelect("apiops_pets", "apiops_pets", null, null, "ten", null, null, null, null));
+      Assert.ThrowsAny<Exception>(() => ODataParser.ParseSelect(P, P, null, "age gtt 2", null, null, null, null, null));
+      Assert.ThrowsAny<Exception>(() => ODataParser.ParseSelect(P, P, null, null, "ten", null, null, null, null));
       Assert.ThrowsAny<Exception>(() => Select(Pg, PgConn, "nosuchcolumn", null, null, null, null));
       Assert.ThrowsAny<Exception>(() => Select(Pg, "Host=127.0.0.1;Port=1;Database=melmetro_test;UserName=melmetro;Password=x;", "name", null, null, null, null));
     }
