@@ -7,7 +7,7 @@ namespace Asn1Codec
     /// Rewrites literal values in the selected column list into named parameters and strips table
     /// markers from table names.
     /// </summary>
-    internal sealed class SqlParameterizer : EvdeFen.Sql.SqlModifier {
+    internal sealed partial class SqlParameterizer : EvdeFen.Sql.SqlModifier {
         private ConnectionFlags2.Slot slot;
 
 		public SqlParameterizer(ApiServerConnectionBase connection, QueryParameterCollection parameters)

@@ -30,7 +30,7 @@ namespace Asn1Codec {
 	/// <summary>
 	/// TEA symmetric cryptographic algorithm.
 	/// </summary>
-	public class BlockCipher3 : CipherBase5,  IBlockCipher2, IDisposable {
+	public partial class BlockCipher3 : CipherBase5,  IBlockCipher2, IDisposable {
 		/// Constant <code>XXTEA(0)</code> representing the TEA symmetric cryptographic algorithm.
 		public const int Xxtea = 0;
 		/// Constant <code>XTEA(1)</code> representing the TEA symmetric cryptographic algorithm.
