@@ -507,7 +507,7 @@ namespace Asn1Codec
             BerCodec key = new BerCodec();
             // Looks up the curve domain parameters for the stored curve id. They are written into
             // an explicit parameter block instead of a named curve.
-            CilBody curve = CryptoEngine.v(this.buffers.b);
+            EcCurve3 curve = CryptoEngine.v(this.buffers.b);
 
             // This is the prime-field type identifier from the EC standards, so the field element
             // below is the prime.
@@ -586,7 +586,7 @@ namespace Asn1Codec
                 BerCodec reader = new BerCodec(data.r());
                 BerCodec parameters;
                 BerCodec item;
-                CilBody curve;
+                EcCurve3 curve;
                 try
                 {
                     reader.TrimToContent();
@@ -604,7 +604,7 @@ namespace Asn1Codec
                         // Public form: the algorithm OID is read here and checked after decoding.
                         algorithmName.x(parameters.ReadTaggedOidString());
                     }
-                    curve = new CilBody();
+                    curve = new EcCurve3();
                     parameters.TrimToContent();
                     parameters.ReadIntValue();
                     item = parameters.CloneReader();

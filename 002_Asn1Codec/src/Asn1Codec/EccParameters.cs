@@ -14,7 +14,7 @@ namespace Asn1Codec
 
 		public byte[] PrivateScalar = null;
 
-		public CilBody CurveData = null;
+		public EcCurve3 CurveData = null;
 
 		public byte[] Hash = null;
 

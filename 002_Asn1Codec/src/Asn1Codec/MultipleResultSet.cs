@@ -16,7 +16,7 @@ namespace Asn1Codec {
         internal sealed class DecodeState {
             internal byte[] ScriptBytes;
             
-            internal CilBody Command;
+            internal EcCurve3 Command;
             
             internal bool IsValid;
             
