@@ -25,7 +25,10 @@ namespace MelmeTro.Tests
       dir = Path.Combine(Path.GetTempPath(), "melmetro-web-" + Guid.NewGuid().ToString("N"));
       Directory.CreateDirectory(Path.Combine(dir, "bin"));
       Directory.CreateDirectory(Path.Combine(dir, "files"));
-      File.Copy(Path.Combine(repo, "site", "web.config"), Path.Combine(dir, "web.config"));
+      File.Copy(Path.Combine(repo, "site", "Global.asax"), Path.Combine(dir, "Global.asax"));
+      // The site as shipped, with the request log MelmeTro.Global keeps when the RequestLog setting names a file.
+      File.WriteAllText(Path.Combine(dir, "web.config"), File.ReadAllText(Path.Combine(repo, "site", "web.config")).Replace("<configuration>",
+        "<configuration>\n  <appSettings><add key=\"RequestLog\" value=\"" + Path.Combine(dir, "requests.log") + "\" /></appSettings>"));
       File.Copy(Melmetro.Exe, Path.Combine(dir, "bin", "melmetro.exe"));
       foreach (string dll in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory, "*.dll"))
         File.Copy(dll, Path.Combine(dir, "bin", Path.GetFileName(dll)));
@@ -49,6 +52,12 @@ namespace MelmeTro.Tests
       });
       // The host prints its address once it listens.
       server.StandardOutput.ReadLine();
+      // The first request starts the application: appWebStart runs beside it and makes the store's
+      // databases (app_data); admin requests made while it does so can meet a half-made store.
+      Get("/none.rsd");
+      for (int i = 0; i < 100 && !File.Exists(Path.Combine(dir, "app_data", "app_logs.db")); i++)
+        System.Threading.Thread.Sleep(100);
+      System.Threading.Thread.Sleep(1000);
     }
 
     public void Dispose()
@@ -60,18 +69,38 @@ namespace MelmeTro.Tests
 
     private (int status, string body) Get(string path)
     {
+      return Send("GET", path, null, null).Item1;
+    }
+
+    // The admin resources answer only requests whose Referer names this host (their cross-site check).
+    private (int status, string body) Admin(string method, string path, string form)
+    {
+      return Send(method, path, form, "http://127.0.0.1:" + port + "/admin.rst").Item1;
+    }
+
+    private ((int status, string body), string type) Send(string method, string path, string form, string referer, string cookie = null)
+    {
       var request = (HttpWebRequest)WebRequest.Create("http://127.0.0.1:" + port + path);
       request.Timeout = 120000;
+      request.Method = method;
+      if (referer != null) request.Referer = referer;
+      if (cookie != null) request.Headers.Add("Cookie", cookie);
+      if (form != null)
+      {
+        byte[] data = System.Text.Encoding.UTF8.GetBytes(form);
+        request.ContentType = "application/x-www-form-urlencoded";
+        using (Stream body = request.GetRequestStream()) body.Write(data, 0, data.Length);
+      }
       try
       {
         using (var response = (HttpWebResponse)request.GetResponse())
         using (var reader = new StreamReader(response.GetResponseStream()))
-          return ((int)response.StatusCode, reader.ReadToEnd());
+          return (((int)response.StatusCode, reader.ReadToEnd()), response.ContentType);
       }
       catch (WebException e) when (e.Response != null)
       {
         using (var reader = new StreamReader(e.Response.GetResponseStream()))
-          return ((int)((HttpWebResponse)e.Response).StatusCode, reader.ReadToEnd());
+          return (((int)((HttpWebResponse)e.Response).StatusCode, reader.ReadToEnd()), e.Response.ContentType);
       }
     }
 
@@ -90,6 +119,96 @@ namespace MelmeTro.Tests
       var r = Get("/list.rsc?@json&dir=" + Uri.EscapeDataString(Path.Combine(dir, "files")));
       Assert.Equal(200, r.status);
       Assert.Contains("\"file:name\":\"one.txt\"", r.body);
+    }
+
+    [Fact]
+    public void TheApplicationLogsEachRequestWithItsCookieMasked()
+    {
+      Assert.Equal(200, Send("GET", "/list.rsd?dir=" + Uri.EscapeDataString(Path.Combine(dir, "files")), null, null, "secret=42").Item1.status);
+      string log = Path.Combine(dir, "requests.log"), text = "";
+      for (int i = 0; i < 50 && !text.Contains("Cookie:"); i++)
+      {
+        System.Threading.Thread.Sleep(100);
+        if (File.Exists(log)) using (var reader = new StreamReader(new FileStream(log, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))) text = reader.ReadToEnd();
+      }
+      Assert.Contains("Request from: 127.0.0.1", text);
+      Assert.Contains("GET http://127.0.0.1:" + port + "/list.rsd", text);
+      Assert.Contains("Cookie: ***", text);
+      Assert.DoesNotContain("secret=42", text);
+    }
+
+    [Fact]
+    public void AFeedGoesOutWithTheContentTypeOfItsFormat()
+    {
+      string query = "?dir=" + Uri.EscapeDataString(Path.Combine(dir, "files"));
+      Assert.StartsWith("application/json", Send("GET", "/list.rsd" + query + "&@json", null, null).type);
+      Assert.Equal("application/atom+xml", Send("GET", "/list.rsd" + query + "&@atom", null, null).type);
+      Assert.Equal("application/xml", Send("GET", "/list.rsd" + query, null, null).type);
+    }
+
+    [Fact]
+    public void TheUsersResourceCreatesAUserWithATokenAndListsIt()
+    {
+      var created = Admin("POST", "/src/users.rsd?@json", "User=alice&Privileges%231=GET");
+      Assert.Equal(200, created.status);
+      Assert.Matches("\"authtoken\":\"[0-9A-Za-z]{20}\"", created.body);
+      var listed = Admin("GET", "/src/users.rsd?@json", null);
+      Assert.Contains("\"username\":\"alice\"", listed.body);
+      Assert.Contains("\"privileges\":\"GET\"", created.body);
+    }
+
+    [Fact]
+    public void TheAdminResourcesRefuseARequestFromAnotherSite()
+    {
+      Assert.Equal(403, Get("/src/users.rsd?@json").status);
+      Assert.Equal(403, Send("GET", "/src/connectionInfo.rsd?@json", null, "http://elsewhere.example/admin.rst").Item1.status);
+    }
+
+    [Fact]
+    public void TheConnectionAndAllowedIPResourcesKeepWhatTheyAreGiven()
+    {
+      string conn = "Server=127.0.0.1;Port=3306;Database=melmetro_test;User ID=melmetro;Password=melmetro-pw;";
+      Admin("POST", "/src/connectionInfo.rsd?@json", "Name=mdb&ProviderName=MySql.Data.MySqlClient&ConnectionString=" + Uri.EscapeDataString(conn));
+      var connections = Admin("GET", "/src/connectionInfo.rsd?@json", null);
+      Assert.Contains("\"name\":\"mdb\"", connections.body);
+      Assert.Contains("\"providername\":\"MySql.Data.MySqlClient\"", connections.body);
+      Admin("POST", "/src/allowedIPs.rsd?@json", "IPAddress=10.1.2.3");
+      Assert.Contains("\"ipaddress\":\"10.1.2.3\"", Admin("GET", "/src/allowedIPs.rsd?@json", null).body);
+    }
+
+    // A GET from the given local address (127.0.0.x all reach the loopback), with the user's auth token.
+    private int ApiStatus(string from, string token)
+    {
+      using (var client = new TcpClient(new IPEndPoint(IPAddress.Parse(from), 0)))
+      {
+        client.Connect(IPAddress.Loopback, port);
+        var stream = client.GetStream();
+        byte[] head = System.Text.Encoding.ASCII.GetBytes("GET /api.rsc/people HTTP/1.0\r\nHost: 127.0.0.1:" + port + "\r\n"
+          + (token == null ? "" : "x-melmetro-authtoken: " + token + "\r\n") + "\r\n");
+        stream.Write(head, 0, head.Length);
+        string status = new StreamReader(stream).ReadLine();
+        return int.Parse(status.Split(' ')[1]);
+      }
+    }
+
+    [Fact]
+    public void TheApiAnswersARequestWithoutAKnownTokenUnauthorized()
+    {
+      Assert.Equal(401, ApiStatus("127.0.0.1", null));
+      Assert.Equal(401, ApiStatus("127.0.0.1", "not-a-token"));
+    }
+
+    [Fact]
+    public void TheApiForbidsAUsersTokenFromAnAddressNotAllowedUntilItIsAllowed()
+    {
+      string created = Admin("POST", "/src/users.rsd?@json", "User=bob&Privileges%231=GET").body;
+      string token = System.Text.RegularExpressions.Regex.Match(created, "\"authtoken\":\"([^\"]+)\"").Groups[1].Value;
+      Assert.Equal(403, ApiStatus("127.0.0.2", token));
+      int local = ApiStatus("127.0.0.1", token);
+      Assert.True(local != 401 && local != 403, "from the loopback address the token passes: " + local);
+      Admin("POST", "/src/allowedIPs.rsd?@json", "IPAddress=127.0.0.2");
+      int allowed = ApiStatus("127.0.0.2", token);
+      Assert.True(allowed != 401 && allowed != 403, "once the address is allowed the token passes: " + allowed);
     }
 
     [Fact]
