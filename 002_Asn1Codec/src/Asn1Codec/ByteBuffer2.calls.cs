@@ -1,9 +1,8 @@
 using System;
-using System.IO;
 
 namespace Asn1Codec
 {
-    // Call proxies ByteBuffer2 writes its bit dump with.
+    // Call proxy ByteBuffer2 writes its bit dump with (its console writer is BlockCipher3.GetOutputWriter).
 
     internal sealed partial class SqlParameterizer
     {
@@ -11,15 +10,6 @@ namespace Asn1Codec
         internal static void WriteDiagnostic<T0>(T0 text, int key1, int key2)
         {
             Console.Write((string)(object)text);
-        }
-    }
-
-    public partial class BlockCipher3
-    {
-        /// <summary>Call proxy: the console's output writer.</summary>
-        internal static TextWriter GetOutputWriter(int key1, int key2)
-        {
-            return Console.Out;
         }
     }
 }
