@@ -1,58 +1,92 @@
 using System;
-using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 
 namespace Asn1Codec
 {
 	/// <summary>
-	/// A certificate as the TCP control and its TLS and NTLM helpers hold it: the bytes it was given
-	/// (an encoded certificate, or "*" as a pin that matches any), read as X.509 when asked.
+	/// The certificate as the TCP control, its TLS handlers, NTLM client and the certificate stores
+	/// name it: the certificate holder under their names. Its own bytes (an encoded certificate, or
+	/// "*" as a pin that matches any) are kept as given.
 	/// </summary>
-	internal class Certificate : CertificateBase
+	internal class Certificate : CertificateHolder, CertificateBase
 	{
-		private byte[] encoded;
-		private X509Certificate2 parsed;
-
-		public Certificate()
+		public Certificate() : base()
 		{
-			encoded = EmptyByteArrays.bcg;
 		}
 
-		public Certificate(byte[] encoded)
+		public Certificate(bool flag) : base(flag)
 		{
-			this.encoded = encoded ?? EmptyByteArrays.bcg;
 		}
 
-		/// <summary>The bytes the certificate was made from.</summary>
-		public byte[] c()
+		public Certificate(string file) : base(file)
 		{
-			return encoded;
+		}
+
+		public Certificate(string file, bool flag) : base(file, flag)
+		{
+		}
+
+		public Certificate(byte[] encoded) : base(encoded)
+		{
+		}
+
+		public Certificate(byte[] encoded, bool flag) : base(encoded, flag)
+		{
+		}
+
+		public Certificate(int storeType, string store, string storePassword, string subject) : base(storeType, store, storePassword, subject)
+		{
+		}
+
+		public Certificate(int storeType, string store, string storePassword, string subject, bool flag) : base(storeType, store, storePassword, subject, flag)
+		{
+		}
+
+		public Certificate(int storeType, string store, string storePassword, byte[] encoded) : base(storeType, store, storePassword, encoded)
+		{
+		}
+
+		public Certificate(int storeType, string store, string storePassword, byte[] encoded, bool flag) : base(storeType, store, storePassword, encoded, flag)
+		{
+		}
+
+		public Certificate(int storeType, byte[] store, string storePassword, string subject) : base(storeType, store, storePassword, subject)
+		{
+		}
+
+		public Certificate(int storeType, byte[] store, string storePassword, string subject, bool flag) : base(storeType, store, storePassword, subject, flag)
+		{
+		}
+
+		public Certificate(int storeType, byte[] store, string storePassword, byte[] encoded) : base(storeType, store, storePassword, encoded)
+		{
+		}
+
+		public Certificate(int storeType, byte[] store, string storePassword, byte[] encoded, bool flag) : base(storeType, store, storePassword, encoded, flag)
+		{
 		}
 
 		/// <summary>The DER encoding of the certificate.</summary>
-		public byte[] g()
+		public new byte[] g()
 		{
-			X509Certificate2 certificate = Parse();
-			return certificate == null ? EmptyByteArrays.bcg : certificate.RawData;
+			return WQ();
 		}
 
 		/// <summary>Whether a private key comes with the certificate.</summary>
 		public bool fS()
 		{
-			X509Certificate2 certificate = Parse();
-			return certificate != null && certificate.HasPrivateKey;
+			return Wz();
 		}
 
 		/// <summary>The platform's handle of the certificate; zero when it is not an X.509 certificate.</summary>
 		public IntPtr QD()
 		{
-			X509Certificate2 certificate = Parse();
-			return certificate == null ? IntPtr.Zero : certificate.Handle;
+			return Ts();
 		}
 
 		public string[] GetNames()
 		{
-			X509Certificate2 certificate = Parse();
+			X509Certificate2 certificate = ToPlatform();
 			if (certificate == null)
 			{
 				return new string[0];
@@ -62,23 +96,8 @@ namespace Asn1Codec
 
 		public bool IsValid()
 		{
-			X509Certificate2 certificate = Parse();
+			X509Certificate2 certificate = ToPlatform();
 			return certificate != null && DateTime.Now >= certificate.NotBefore && DateTime.Now <= certificate.NotAfter;
-		}
-
-		private X509Certificate2 Parse()
-		{
-			if (parsed == null && encoded.Length > 1)
-			{
-				try
-				{
-					parsed = new X509Certificate2(encoded);
-				}
-				catch (CryptographicException)
-				{
-				}
-			}
-			return parsed;
 		}
 	}
 }

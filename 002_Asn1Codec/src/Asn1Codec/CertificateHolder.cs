@@ -158,18 +158,23 @@ namespace Asn1Codec
 
 		private void Load()
 		{
-			Load(null);
+			Load(null, false);
+		}
+
+		private void Load(BcCertificate wanted)
+		{
+			Load(wanted, false);
 		}
 
 		/// <summary>Reads the store and picks the certificate (the given one, or the one the subject names).</summary>
-		private void Load(BcCertificate wanted)
+		private void Load(BcCertificate wanted, bool clearOnly)
 		{
 			certificate = null;
 			privateKey = null;
 			publicKey = null;
 			platformCertificate = null;
 			chain.Clear();
-			if (store.Length == 0 && storeType != 0 && storeType != 1)
+			if (clearOnly || (store.Length == 0 && storeType != 0 && storeType != 1))
 			{
 				return;
 			}
@@ -468,12 +473,21 @@ namespace Asn1Codec
 			SetEncoded(encoded);
 		}
 
+		/// <summary>
+		/// Holds the encoding as given; it is read as a certificate unless it is empty or the pin "*"
+		/// (which matches any certificate).
+		/// </summary>
 		private void SetEncoded(byte[] encoded)
 		{
 			storeType = 9;
 			store = encoded ?? new byte[0];
 			storePassword = "";
 			subject = "*";
+			if (store.Length == 1 && store[0] == (byte)'*')
+			{
+				Load(null, true);
+				return;
+			}
 			Load();
 		}
 
@@ -775,10 +789,10 @@ namespace Asn1Codec
 			return HasCertificate ? certificate.GetEncoded() : new byte[0];
 		}
 
-		/// <summary>The certificate as PEM text.</summary>
+		/// <summary>The certificate as PEM text (a pin such as "*" as it was given).</summary>
 		public byte[] g()
 		{
-			if (!HasCertificate) return new byte[0];
+			if (!HasCertificate) return storeType == 9 ? store : new byte[0];
 			StringWriter text = new StringWriter();
 			PemWriter writer = new PemWriter(text);
 			writer.WriteObject(certificate);

@@ -45,6 +45,8 @@ namespace Asn1Codec
 
 		private SslStream ssl;
 		private Thread worker;
+		// The connection's thread while it runs what the TLS side asks for (null when none does).
+		private Thread pumping;
 		private readonly object gate = new object();
 		private byte[] inbound = new byte[0];
 		private bool inputClosed;
@@ -183,30 +185,31 @@ namespace Asn1Codec
 			worker = new Thread(Run);
 			worker.IsBackground = true;
 			Log("Starting secure channel handshake.");
-			worker.Start();
-			WaitForWorker();
+			WaitForWorker(worker.Start);
 			DeliverPlain();
 		}
 
 		public void WriteHandshakeData(byte[] buffer, int offset, int size)
 		{
-			lock (gate)
+			WaitForWorker(delegate
 			{
-				if (size == 0)
+				lock (gate)
 				{
-					// No bytes: the peer disconnected.
-					inputClosed = true;
+					if (size == 0)
+					{
+						// No bytes: the peer disconnected.
+						inputClosed = true;
+					}
+					else
+					{
+						byte[] joined = new byte[inbound.Length + size];
+						Array.Copy(inbound, joined, inbound.Length);
+						Array.Copy(buffer, offset, joined, inbound.Length, size);
+						inbound = joined;
+					}
+					Monitor.PulseAll(gate);
 				}
-				else
-				{
-					byte[] joined = new byte[inbound.Length + size];
-					Array.Copy(inbound, joined, inbound.Length);
-					Array.Copy(buffer, offset, joined, inbound.Length, size);
-					inbound = joined;
-				}
-				Monitor.PulseAll(gate);
-			}
-			WaitForWorker();
+			});
 			DeliverPlain();
 		}
 
@@ -242,7 +245,7 @@ namespace Asn1Codec
 			try
 			{
 				plainSize = size;
-				ssl.Write(buffer, offset, size);
+				RunPumped(() => ssl.WriteAsync(buffer, offset, size));
 			}
 			catch (IOException ex)
 			{
@@ -267,7 +270,7 @@ namespace Asn1Codec
 				if (handshakeDone && !peerClosed)
 				{
 					// Sends close_notify.
-					ssl.ShutdownAsync().Wait();
+					RunPumped(() => ssl.ShutdownAsync());
 				}
 			}
 			catch (Exception)
@@ -288,11 +291,13 @@ namespace Asn1Codec
 				SslProtocols protocols = (SslProtocols)(enabledVersions & SslProtocolMask);
 				if (clientMode)
 				{
-					ssl.AuthenticateAsClient(expectedHostName, null, protocols, false);
+					// The control's own certificate (SSLCert, with its private key) goes to a server that asks for one.
+					X509CertificateCollection own = certificate == null || certificate.ToPlatform() == null ? null : new X509CertificateCollection(new X509Certificate[] { certificate.ToPlatform() });
+					ssl.AuthenticateAsClient(expectedHostName, own, protocols, false);
 				}
 				else
 				{
-					ssl.AuthenticateAsServer(new X509Certificate2(certificate.c()), requestClientCertificate, protocols, false);
+					ssl.AuthenticateAsServer(certificate.ToPlatform(), requestClientCertificate, protocols, false);
 				}
 				session = new CacheEntry2(expectedHostName, ssl.SslProtocol, ssl.CipherAlgorithm);
 				handshakeDone = true;
@@ -378,58 +383,132 @@ namespace Asn1Codec
 		/// <summary>
 		/// Runs what the TLS thread asks for until that thread waits for input or ends.
 		/// </summary>
-		private void WaitForWorker()
+		private void WaitForWorker(ThreadStart start)
 		{
+			Thread before;
 			lock (gate)
 			{
-				while (true)
+				before = pumping;
+				pumping = Thread.CurrentThread;
+			}
+			try
+			{
+				// What wakes the TLS thread starts only once this thread takes its calls.
+				start();
+				lock (gate)
 				{
-					while (calls.Count > 0)
+					while (true)
 					{
-						Call call = calls.Dequeue();
-						Monitor.Exit(gate);
-						try
+						RunCalls();
+						if (workerDone || (waitingForInput && inbound.Length == 0 && !inputClosed))
 						{
-							call.Action();
+							return;
 						}
-						catch (Exception ex)
-						{
-							call.Error = ex;
-						}
-						finally
-						{
-							Monitor.Enter(gate);
-						}
-						call.Done = true;
-						Monitor.PulseAll(gate);
+						Monitor.Wait(gate);
 					}
-					if (workerDone || (waitingForInput && inbound.Length == 0 && !inputClosed))
-					{
-						return;
-					}
-					Monitor.Wait(gate);
+				}
+			}
+			finally
+			{
+				lock (gate)
+				{
+					pumping = before;
 				}
 			}
 		}
 
-		/// <summary>Runs the action on the connection's thread when called from the TLS thread.</summary>
+		/// <summary>
+		/// Waits for a write of the TLS stream (which the framework may run on a pool thread) while
+		/// running what it asks of the connection.
+		/// </summary>
+		private void RunPumped(Func<System.Threading.Tasks.Task> start)
+		{
+			Thread before;
+			lock (gate)
+			{
+				before = pumping;
+				pumping = Thread.CurrentThread;
+			}
+			System.Threading.Tasks.Task task = null;
+			try
+			{
+				task = start();
+				lock (gate)
+				{
+					while (true)
+					{
+						RunCalls();
+						if (task.IsCompleted)
+						{
+							break;
+						}
+						Monitor.Wait(gate, 10);
+					}
+				}
+			}
+			finally
+			{
+				lock (gate)
+				{
+					pumping = before;
+				}
+			}
+			task.GetAwaiter().GetResult();
+		}
+
+		/// <summary>Runs the queued calls; the caller holds the gate.</summary>
+		private void RunCalls()
+		{
+			while (calls.Count > 0)
+			{
+				Call call = calls.Dequeue();
+				Monitor.Exit(gate);
+				try
+				{
+					call.Action();
+				}
+				catch (Exception ex)
+				{
+					call.Error = ex;
+				}
+				finally
+				{
+					Monitor.Enter(gate);
+				}
+				call.Done = true;
+				Monitor.PulseAll(gate);
+			}
+		}
+
+		/// <summary>
+		/// Runs the action on the connection's thread when the connection waits for the TLS side
+		/// and the call comes from another thread (the TLS thread, or a pool thread the framework's
+		/// TLS stream writes on); otherwise runs it at once.
+		/// </summary>
 		private void RunOnConnection(ThreadStart action)
 		{
-			if (Thread.CurrentThread != worker)
-			{
-				action();
-				return;
-			}
 			Call call = new Call();
 			call.Action = action;
 			lock (gate)
 			{
-				calls.Enqueue(call);
-				Monitor.PulseAll(gate);
-				while (!call.Done)
+				if (pumping == null || pumping == Thread.CurrentThread)
 				{
-					Monitor.Wait(gate);
+					call = null;
 				}
+				else
+				{
+					calls.Enqueue(call);
+					Monitor.PulseAll(gate);
+					while (!call.Done)
+					{
+						Monitor.Wait(gate);
+					}
+				}
+			}
+			if (call == null)
+			{
+				action();
+				return;
 			}
 			if (call.Error != null)
 			{
