@@ -12,10 +12,10 @@ internal sealed class CronHelper {
 	public static string[] SplitValues(string s, bool r, string space) {
 		if (s == null) return null;
 
-		s = IfHelpPage.NormalizeValue(s, 895, '̝');
+		s = IfHelpPage.NormalizeValue<string>(s, 895, '̝');
 		string[] res = UsageStats.SplitText(s, new string[]{space}, (r ? StringSplitOptions.RemoveEmptyEntries : StringSplitOptions.None), 287, 350);
 		for (int i=0; i<res.Length; ++i) {
-			res[i] = IfHelpPage.NormalizeValue(res[i], 343, 'ĵ');
+			res[i] = IfHelpPage.NormalizeValue<string>(res[i], 343, 'ĵ');
 		}
 		return res;
 	}
