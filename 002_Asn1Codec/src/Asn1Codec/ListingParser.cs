@@ -42,7 +42,7 @@ namespace Asn1Codec
 			while (token.HasMoreTokens())
 			{
 				String fileName = token.NextToken();
-				fileName = MelmeTro.help.odata.IfHelpPage.NormalizeValue(fileName, 262, 'Ť');
+				fileName = MelmeTro.help.odata.IfHelpPage.NormalizeValue<string>(fileName, 262, 'Ť');
 				list.Add(fileName);
 			}
 
