@@ -208,13 +208,18 @@ namespace Asn1Codec
 				default:
 					throw new OpmlException(271, "Certificate store type " + storeType + " is not supported here.");
 			}
+			// Among the certificates that match, one that comes with its private key is taken first.
 			BcCertificate picked = null;
-			foreach (BcCertificate candidate in found)
+			for (int pass = 0; pass < 2 && picked == null; pass++)
 			{
-				if (wanted != null ? candidate.Equals(wanted) : Matches(candidate, subject))
+				foreach (BcCertificate candidate in found)
 				{
-					picked = candidate;
-					break;
+					bool keyed = keys.ContainsKey(candidate) || (looseKey != null && looseKey.IsPrivate && KeyMatches(looseKey, candidate.GetPublicKey()));
+					if ((pass == 1 || keyed) && (wanted != null ? candidate.Equals(wanted) : Matches(candidate, subject)))
+					{
+						picked = candidate;
+						break;
+					}
 				}
 			}
 			if (picked == null && wanted == null && looseKey != null && found.Count == 0)
@@ -338,6 +343,15 @@ namespace Asn1Codec
 				{
 					keys[entry.Certificate] = pfx.GetKey(alias).Key;
 					if (keyContainer.Length == 0) keyContainer = alias;
+					// The issuers stored with the key's certificate.
+					X509CertificateEntry[] issuers = pfx.GetCertificateChain(alias);
+					if (issuers != null)
+					{
+						foreach (X509CertificateEntry issuer in issuers)
+						{
+							if (!found.Contains(issuer.Certificate)) found.Add(issuer.Certificate);
+						}
+					}
 				}
 			}
 		}
@@ -859,16 +873,50 @@ namespace Asn1Codec
 			return value == null ? null : Asn1OctetString.GetInstance(value.GetOctets()).GetOctets();
 		}
 
-		/// <summary>The other certificates of the store (the chain); null when there are none.</summary>
+		/// <summary>
+		/// The certificate's chain: the certificate first, then each issuer the store holds, in order;
+		/// null when there is no certificate.
+		/// </summary>
 		public CertificateHolder[] x()
 		{
-			if (chain.Count == 0) return null;
-			CertificateHolder[] result = new CertificateHolder[chain.Count];
-			for (int i = 0; i < result.Length; i++)
+			if (!HasCertificate) return null;
+			List<CertificateHolder> result = new List<CertificateHolder>();
+			result.Add(new CertificateHolder(certificate.GetEncoded()));
+			BcCertificate current = certificate;
+			List<BcCertificate> rest = new List<BcCertificate>(chain);
+			while (!current.IssuerDN.Equivalent(current.SubjectDN))
 			{
-				result[i] = new CertificateHolder(chain[i].GetEncoded());
+				BcCertificate issuer = rest.Find(candidate => candidate.SubjectDN.Equivalent(current.IssuerDN));
+				if (issuer == null) break;
+				rest.Remove(issuer);
+				result.Add(new CertificateHolder(issuer.GetEncoded()));
+				current = issuer;
 			}
-			return result;
+			return result.ToArray();
+		}
+
+		/// <summary>The name the store gives the certificate (its friendly name, or the PFX entry's alias).</summary>
+		public string Wa()
+		{
+			X509Certificate2 platform = storeType == 0 || storeType == 1 ? ToPlatform() : null;
+			return platform != null && platform.FriendlyName.Length > 0 ? platform.FriendlyName : keyContainer;
+		}
+
+		/// <summary>Deletes the certificate from its store (the user's or the machine's).</summary>
+		public void K()
+		{
+			if (!HasCertificate) throw new OpmlException(272, "A certificate must be specified prior to this operation.");
+			if (storeType != 0 && storeType != 1) throw new OpmlException(271, "Only a certificate of the user's or the machine's store can be deleted.");
+			X509Store platform = new X509Store(store.Length == 0 ? "MY" : Encoding.UTF8.GetString(store), storeType == 1 ? StoreLocation.LocalMachine : StoreLocation.CurrentUser);
+			platform.Open(OpenFlags.ReadWrite);
+			try
+			{
+				platform.Remove(new X509Certificate2(certificate.GetEncoded()));
+			}
+			finally
+			{
+				platform.Close();
+			}
 		}
 
 		/// <summary>The platform's certificate (with its private key when there is one).</summary>
