@@ -51,34 +51,52 @@ namespace MelmeTro.Tests
       return output.ToArray();
     }
 
-    [Fact]
-    public void HttpsGetSendsTheClientCertificateFromAPfxStore()
+    /// <summary>
+    /// An HTTPS server on 127.0.0.1 that asks for a client certificate and answers "hello" and the
+    /// certificate's name, handing that name to seen.
+    /// </summary>
+    private static Thread StartServer(X509Certificate2 serverCertificate, TcpListener listener, Action<string> seen)
     {
-      byte[] serverPfx = MakePfx("localhost");
-      byte[] clientPfx = MakePfx("melmetro-client");
-      X509Certificate2 serverCertificate = new X509Certificate2(serverPfx, Password, X509KeyStorageFlags.Exportable);
-      TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-      listener.Start();
-      int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-      string seenClient = null;
       Thread server = new Thread(() =>
       {
-        using (TcpClient client = listener.AcceptTcpClient())
-        using (SslStream ssl = new SslStream(client.GetStream(), false, (s, c, ch, e) => c != null))
+        string seenClient = null;
+        try
         {
-          ssl.AuthenticateAsServer(serverCertificate, true, SslProtocols.Tls12, false);
-          seenClient = ssl.RemoteCertificate == null ? null : new X509Certificate2(ssl.RemoteCertificate).GetNameInfo(X509NameType.SimpleName, false);
-          StreamReader reader = new StreamReader(ssl, Encoding.ASCII);
-          while (!string.IsNullOrEmpty(reader.ReadLine())) { }
-          byte[] body = Encoding.ASCII.GetBytes("hello " + seenClient);
-          byte[] head = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Type: text/plain\r\nContent-Length: " + body.Length + "\r\nConnection: close\r\n\r\n");
-          ssl.Write(head);
-          ssl.Write(body);
-          ssl.Flush();
+          using (TcpClient client = listener.AcceptTcpClient())
+          using (SslStream ssl = new SslStream(client.GetStream(), false, (s, c, ch, e) => c != null))
+          {
+            ssl.AuthenticateAsServer(serverCertificate, true, SslProtocols.Tls12, false);
+            seenClient = ssl.RemoteCertificate == null ? null : new X509Certificate2(ssl.RemoteCertificate).GetNameInfo(X509NameType.SimpleName, false);
+            seen(seenClient);
+            StreamReader reader = new StreamReader(ssl, Encoding.ASCII);
+            while (!string.IsNullOrEmpty(reader.ReadLine())) { }
+            byte[] body = Encoding.ASCII.GetBytes("hello " + seenClient);
+            byte[] head = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Type: text/plain\r\nContent-Length: " + body.Length + "\r\nConnection: close\r\n\r\n");
+            ssl.Write(head);
+            ssl.Write(body);
+            ssl.Flush();
+          }
+        }
+        catch (Exception)
+        {
+          // the client gave up the handshake
         }
       });
       server.IsBackground = true;
       server.Start();
+      return server;
+    }
+
+    [Fact]
+    public void HttpsGetSendsTheClientCertificateFromAPfxStore()
+    {
+      X509Certificate2 serverCertificate = new X509Certificate2(MakePfx("localhost"), Password, X509KeyStorageFlags.Exportable);
+      byte[] clientPfx = MakePfx("melmetro-client");
+      TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+      listener.Start();
+      int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+      string seenClient = null;
+      Thread server = StartServer(serverCertificate, listener, name => seenClient = name);
 
       ObjectPair http = new ObjectPair(null, new object());
       http.nn(20);
@@ -93,6 +111,27 @@ namespace MelmeTro.Tests
       Assert.Equal("melmetro-client", seenClient);
       Assert.Equal("HTTP/1.1 200 OK", http.Yk());
       Assert.Equal("hello melmetro-client", Encoding.ASCII.GetString(http.Yp()));
+    }
+
+    [Fact]
+    public void HttpsGetRefusesAServerCertificateThatIsNeitherTrustedNorPinned()
+    {
+      X509Certificate2 serverCertificate = new X509Certificate2(MakePfx("localhost"), Password, X509KeyStorageFlags.Exportable);
+      TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+      listener.Start();
+      int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+      Thread server = StartServer(serverCertificate, listener, name => { });
+
+      ObjectPair http = new ObjectPair(null, new object());
+      http.nn(20);
+      http.nk(3072);
+      http.SetSslCertificate(new Certificate(3, MakePfx("melmetro-client"), Password, "*"));
+      Exception error = Record.Exception(() => http.U("https://localhost:" + port + "/"));
+      server.Join(20000);
+      listener.Stop();
+
+      Assert.IsType<MimeCodecException>(error);
+      Assert.Contains("SSL handshake failed", error.Message);
     }
   }
 }
