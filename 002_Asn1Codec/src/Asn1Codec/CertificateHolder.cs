@@ -491,7 +491,7 @@ namespace Asn1Codec
 		/// Holds the encoding as given; it is read as a certificate unless it is empty or the pin "*"
 		/// (which matches any certificate).
 		/// </summary>
-		private void SetEncoded(byte[] encoded)
+		public void SetEncoded(byte[] encoded)
 		{
 			storeType = 9;
 			store = encoded ?? new byte[0];
@@ -792,6 +792,63 @@ namespace Asn1Codec
 		{
 			return editing;
 		}
+
+		#endregion
+
+		#region The same values under the names the mail, LDAP, proxy and signing wrappers call
+
+		public string GetEffectiveDate() { return Wc(); }
+		public byte[] GetEncoded() { return P(); }
+		public string GetExpirationDate() { return Wo(); }
+		public string GetExtendedKeyUsage() { return WB(); }
+		public void SetExtendedKeyUsage(string value) { l(value); }
+		public string GetFingerprint() { return Tg(); }
+
+		/// <summary>The SHA-1 fingerprint, as colon separated hex.</summary>
+		public string GetFingerprintSha1()
+		{
+			return HasCertificate ? Hex(SHA1.Create().ComputeHash(certificate.GetEncoded()), ":") : "";
+		}
+
+		/// <summary>The SHA-256 fingerprint, as colon separated hex.</summary>
+		public string GetFingerprintSha256()
+		{
+			return HasCertificate ? Hex(SHA256.Create().ComputeHash(certificate.GetEncoded()), ":") : "";
+		}
+
+		public string GetIssuer() { return WP(); }
+		public string GetPrivateKey() { return TQ(); }
+		public bool HasPrivateKey() { return Wz(); }
+		public string GetPrivateKeyContainer() { return WF(); }
+		public string GetPublicKey() { return TW(); }
+		public string GetPublicKeyAlgorithm() { return TB(); }
+		public void SetPublicKeyAlgorithm(string value) { J(value); }
+		public int GetPublicKeyLength() { return Tm(); }
+		public string GetSerialNumber() { return Ta(); }
+		public string GetSignatureAlgorithm() { return Tc(); }
+		public byte[] GetStore() { return c(); }
+		public void SetStore(byte[] value) { c(value); }
+
+		/// <summary>The store as text: its name or file name.</summary>
+		public string GetStoreName() { return Encoding.UTF8.GetString(c()); }
+		public void SetStoreName(string value) { c(ToBytes(value)); }
+		public string GetStorePassword() { return o(); }
+		public void SetStorePassword(string value) { F(value); }
+		public int GetStoreType() { return r(); }
+		public void SetStoreType(int value) { a(value); }
+		public string GetSubject() { return Wx(); }
+		public void SetSubject(string value) { Y(value); }
+		public string GetSubjectAltNames() { return WJ(); }
+		public void SetSubjectAltNames(string value) { e(value); }
+		public string GetThumbprintMd5() { return TE(); }
+		public string GetThumbprintSha1() { return TD(); }
+		public string GetThumbprintSha256() { return To(); }
+		public string GetUsage() { return Tr(); }
+		public void SetUsage(string value) { o(value); }
+		public int GetUsageFlags() { return TH(); }
+		public void SetUsageFlags(int value) { P(value); }
+		public string GetVersion() { return Tu(); }
+		public int GetKeyType() { return Ty(); }
 
 		#endregion
 

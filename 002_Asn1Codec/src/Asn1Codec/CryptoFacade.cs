@@ -259,7 +259,7 @@ namespace Asn1Codec
 		/// </summary>
 		public string ReadText()
 		{
-			return processor.GetSigningCertificate().GetEncodedText();
+			return processor.GetSigningCertificate().GetEffectiveDate();
 		}
 		public byte[] ReadBytes()
 		{
@@ -296,72 +296,72 @@ namespace Asn1Codec
 		}
 		public string ReadAnsiText()
 		{
-			return processor.GetSigningCertificate().GetAnsiText();
+			return processor.GetSigningCertificate().GetExpirationDate();
 		}
 		public string ReadUnicodeText()
 		{
-			return processor.GetSigningCertificate().GetUnicodeText();
+			return processor.GetSigningCertificate().GetExtendedKeyUsage();
 		}
 		public void WriteUnicodeText(string value)
 		{
 			try {
-				processor.GetSigningCertificate().SetUnicodeText(value);
+				processor.GetSigningCertificate().SetExtendedKeyUsage(value);
 			} catch (OpmlException e) { throw new CryptoWrapperException(e); }
 		}
 		public string ReadCloneableText()
 		{
-			return processor.GetSigningCertificate().GetCloneableText();
+			return processor.GetSigningCertificate().GetFingerprint();
 		}
 		public string ReadCharText()
 		{
-			return processor.GetSigningCertificate().GetCharText();
+			return processor.GetSigningCertificate().GetIssuer();
 		}
 		public string ReadObjectText()
 		{
-			return processor.GetSigningCertificate().GetObjectText();
+			return processor.GetSigningCertificate().GetPrivateKey();
 		}
 		public bool ReadFlag()
 		{
-			return processor.GetSigningCertificate().GetFlag();
+			return processor.GetSigningCertificate().HasPrivateKey();
 		}
 		public string ReadObjectValue()
 		{
-			return processor.GetSigningCertificate().GetObjectValue();
+			return processor.GetSigningCertificate().GetPrivateKeyContainer();
 		}
 		public string ReadFormattedText()
 		{
-			return processor.GetSigningCertificate().GetFormattedText();
+			return processor.GetSigningCertificate().GetPublicKey();
 		}
 		public string ReadOptionalText()
 		{
-			return processor.GetSigningCertificate().GetOptionalText();
+			return processor.GetSigningCertificate().GetPublicKeyAlgorithm();
 		}
 		public void WriteAnsiText(string value)
 		{
 			try {
-				processor.GetSigningCertificate().SetAnsiText(value);
+				processor.GetSigningCertificate().SetPublicKeyAlgorithm(value);
 			} catch (OpmlException e) { throw new CryptoWrapperException(e); }
 		}
 		public int ReadInt()
 		{
-			return processor.GetSigningCertificate().GetIntValue();
+			return processor.GetSigningCertificate().GetPublicKeyLength();
 		}
 		public string ReadKeyStoreName()
 		{
-			return processor.GetSigningCertificate().GetKeyStoreName();
+			return processor.GetSigningCertificate().GetSerialNumber();
 		}
 		public string ReadComparableText()
 		{
-			return processor.GetSigningCertificate().GetComparableText();
+			return processor.GetSigningCertificate().GetSignatureAlgorithm();
 		}
 		public byte[] ReadOptionalBytes()
 		{
-			return processor.GetSigningCertificate().GetOptionalBytes();
+			return processor.GetSigningCertificate().GetStore();
 		}
 		public void WriteAnsiBytes(byte[] value)
 		{
 			try {
-				processor.GetSigningCertificate().SetAnsiBytes(value != null ? (byte[])EncryptingStream.CloneValue<Array>(value, 210, 149) : null);
+				processor.GetSigningCertificate().SetStore(value != null ? (byte[])EncryptingStream.CloneValue<Array>(value, 210, 149) : null);
 			} catch (OpmlException e) { throw new CryptoWrapperException(e); }
 		}
 		/// <summary>
@@ -370,7 +370,7 @@ namespace Asn1Codec
 		public void WriteUnicodeRange(byte[] buffer, int offset, int length)
 		{
 			try {
-				processor.GetSigningCertificate().SetAnsiBytes(BufferHelper.CopyRange(buffer, offset, length));
+				processor.GetSigningCertificate().SetStore(BufferHelper.CopyRange(buffer, offset, length));
 			} catch (OpmlException e) { throw new CryptoWrapperException(e); }
 		}
 		/// <summary>
@@ -380,22 +380,22 @@ namespace Asn1Codec
 		public void WriteCharText(string value)
 		{
 			try {
-				processor.GetSigningCertificate().SetAnsiBytes(BufferHelper.ToBytes(value));
+				processor.GetSigningCertificate().SetStore(BufferHelper.ToBytes(value));
 			} catch (OpmlException e) { throw new CryptoWrapperException(e); }
 		}
 		public string ReadOrderedText()
 		{
-			return processor.GetSigningCertificate().GetOrderedText();
+			return processor.GetSigningCertificate().GetStorePassword();
 		}
 		public void WriteObjectText(string value)
 		{
 			try {
-				processor.GetSigningCertificate().SetObjectText(value);
+				processor.GetSigningCertificate().SetStorePassword(value);
 			} catch (OpmlException e) { throw new CryptoWrapperException(e); }
 		}
 		public int ReadKeyStoreType()
 		{
-			return processor.GetSigningCertificate().GetKeyStoreType();
+			return processor.GetSigningCertificate().GetStoreType();
 		}
 		/// <summary>
 		/// Turns the numeric type into its StoreTypeNames entry. A value outside 0..17 becomes a
@@ -413,7 +413,7 @@ namespace Asn1Codec
 		public void WriteKeyStoreType(int value)
 		{
 			try {
-				processor.GetSigningCertificate().SetKeyStoreType(value);
+				processor.GetSigningCertificate().SetStoreType(value);
 			} catch (OpmlException e) { throw new CryptoWrapperException(e); }
 		}
 		/// <summary>
@@ -456,57 +456,57 @@ namespace Asn1Codec
 		}
 		public string ReadRawObjectText()
 		{
-			return processor.GetSigningCertificate().GetRawObjectText();
+			return processor.GetSigningCertificate().GetSubject();
 		}
 		public void WriteRawText(string value)
 		{
 			try {
-				processor.GetSigningCertificate().SetRawText(value);
+				processor.GetSigningCertificate().SetSubject(value);
 			} catch (OpmlException e) { throw new CryptoWrapperException(e); }
 		}
 		public string ReadSortableText()
 		{
-			return processor.GetSigningCertificate().GetSortableText();
+			return processor.GetSigningCertificate().GetSubjectAltNames();
 		}
 		public string ReadTextValue()
 		{
-			return processor.GetSigningCertificate().GetTextValue();
+			return processor.GetSigningCertificate().GetThumbprintMd5();
 		}
 		public string ReadEnumerableText()
 		{
-			return processor.GetSigningCertificate().GetEnumerableText();
+			return processor.GetSigningCertificate().GetThumbprintSha1();
 		}
 		public string ReadEquatableText()
 		{
-			return processor.GetSigningCertificate().GetEquatableText();
+			return processor.GetSigningCertificate().GetThumbprintSha256();
 		}
 		public string ReadConvertibleText()
 		{
-			return processor.GetSigningCertificate().GetConvertibleText();
+			return processor.GetSigningCertificate().GetUsage();
 		}
 		public void WriteEnumText(string value)
 		{
 			try {
-				processor.GetSigningCertificate().SetEnumText(value);
+				processor.GetSigningCertificate().SetUsage(value);
 			} catch (OpmlException e) { throw new CryptoWrapperException(e); }
 		}
 		/// <summary>
-		/// The holder's own hash setting, which is separate from the processor-level value that
+		/// The certificate's key usage flags, which are separate from the processor-level hash type that
 		/// WriteHashType and SetHashTypeByName change.
 		/// </summary>
 		public int ReadHashType()
 		{
-			return processor.GetSigningCertificate().GetHashType();
+			return processor.GetSigningCertificate().GetUsageFlags();
 		}
 		public void WriteHashTypeValue(int value)
 		{
 			try {
-				processor.GetSigningCertificate().SetHashTypeValue(value);
+				processor.GetSigningCertificate().SetUsageFlags(value);
 			} catch (OpmlException e) { throw new CryptoWrapperException(e); }
 		}
 		public string ReadCharSequence()
 		{
-			return processor.GetSigningCertificate().GetCharSequence();
+			return processor.GetSigningCertificate().GetVersion();
 		}
 		/// <summary>
 		/// Returns the processor value that HashTypeName translates through HashTypeNames.
@@ -1057,7 +1057,7 @@ namespace Asn1Codec
 		}
 		public string ReadCipherSignatureText()
 		{
-			return processor.GetRecipientCertificate().GetEncodedText();
+			return processor.GetRecipientCertificate().GetEffectiveDate();
 		}
 		public byte[] ReadCipherPayload()
 		{
@@ -1083,99 +1083,99 @@ namespace Asn1Codec
 		}
 		public string ReadCipherLabel()
 		{
-			return processor.GetRecipientCertificate().GetAnsiText();
+			return processor.GetRecipientCertificate().GetExpirationDate();
 		}
 		public string ReadCipherValue()
 		{
-			return processor.GetRecipientCertificate().GetUnicodeText();
+			return processor.GetRecipientCertificate().GetExtendedKeyUsage();
 		}
 		public void WriteCipherValueText(string value)
 		{
 			try {
-				processor.GetRecipientCertificate().SetUnicodeText(value);
+				processor.GetRecipientCertificate().SetExtendedKeyUsage(value);
 			} catch (OpmlException e) { throw new CryptoWrapperException(e); }
 		}
 		public string ReadCipherSortKey()
 		{
-			return processor.GetRecipientCertificate().GetCloneableText();
+			return processor.GetRecipientCertificate().GetFingerprint();
 		}
 		public string ReadCipherConvertible()
 		{
-			return processor.GetRecipientCertificate().GetCharText();
+			return processor.GetRecipientCertificate().GetIssuer();
 		}
 		public string ReadCipherEquatable()
 		{
-			return processor.GetRecipientCertificate().GetObjectText();
+			return processor.GetRecipientCertificate().GetPrivateKey();
 		}
 		public bool ReadCipherActive()
 		{
-			return processor.GetRecipientCertificate().GetFlag();
+			return processor.GetRecipientCertificate().HasPrivateKey();
 		}
 		public string ReadCipherEnumerable()
 		{
-			return processor.GetRecipientCertificate().GetObjectValue();
+			return processor.GetRecipientCertificate().GetPrivateKeyContainer();
 		}
 		public string ReadCipherFormat()
 		{
-			return processor.GetRecipientCertificate().GetFormattedText();
+			return processor.GetRecipientCertificate().GetPublicKey();
 		}
 		public string ReadCipherComparable()
 		{
-			return processor.GetRecipientCertificate().GetOptionalText();
+			return processor.GetRecipientCertificate().GetPublicKeyAlgorithm();
 		}
 		public void WriteCipherNameText(string value)
 		{
 			try {
-				processor.GetRecipientCertificate().SetAnsiText(value);
+				processor.GetRecipientCertificate().SetPublicKeyAlgorithm(value);
 			} catch (OpmlException e) { throw new CryptoWrapperException(e); }
 		}
 		public int ReadCipherMode()
 		{
-			return processor.GetRecipientCertificate().GetIntValue();
+			return processor.GetRecipientCertificate().GetPublicKeyLength();
 		}
 		public string ReadCipherModeText()
 		{
-			return processor.GetRecipientCertificate().GetKeyStoreName();
+			return processor.GetRecipientCertificate().GetSerialNumber();
 		}
 		public string ReadCipherModeEquatable()
 		{
-			return processor.GetRecipientCertificate().GetComparableText();
+			return processor.GetRecipientCertificate().GetSignatureAlgorithm();
 		}
 		public byte[] ReadCipherIv()
 		{
-			return processor.GetRecipientCertificate().GetOptionalBytes();
+			return processor.GetRecipientCertificate().GetStore();
 		}
 		public void WriteCipherIv(byte[] value)
 		{
 			try {
-				processor.GetRecipientCertificate().SetAnsiBytes(value != null ? (byte[])EncryptingStream.CloneValue<Array>(value, 947, 1012) : null);
+				processor.GetRecipientCertificate().SetStore(value != null ? (byte[])EncryptingStream.CloneValue<Array>(value, 947, 1012) : null);
 			} catch (OpmlException e) { throw new CryptoWrapperException(e); }
 		}
 		public void WriteCipherIvRange(byte[] buffer, int offset, int length)
 		{
 			try {
-				processor.GetRecipientCertificate().SetAnsiBytes(BufferHelper.CopyRange(buffer, offset, length));
+				processor.GetRecipientCertificate().SetStore(BufferHelper.CopyRange(buffer, offset, length));
 			} catch (OpmlException e) { throw new CryptoWrapperException(e); }
 		}
 		public void WriteCipherIvText(string value)
 		{
 			try {
-				processor.GetRecipientCertificate().SetAnsiBytes(BufferHelper.ToBytes(value));
+				processor.GetRecipientCertificate().SetStore(BufferHelper.ToBytes(value));
 			} catch (OpmlException e) { throw new CryptoWrapperException(e); }
 		}
 		public string ReadCipherPadding()
 		{
-			return processor.GetRecipientCertificate().GetOrderedText();
+			return processor.GetRecipientCertificate().GetStorePassword();
 		}
 		public void WriteCipherPadding(string value)
 		{
 			try {
-				processor.GetRecipientCertificate().SetObjectText(value);
+				processor.GetRecipientCertificate().SetStorePassword(value);
 			} catch (OpmlException e) { throw new CryptoWrapperException(e); }
 		}
 		public int ReadPaddingMode()
 		{
-			return processor.GetRecipientCertificate().GetKeyStoreType();
+			return processor.GetRecipientCertificate().GetStoreType();
 		}
 		/// <summary>
 		/// Names the recipient key store type using StoreTypeNames, with the same range 0..17.
@@ -1189,7 +1189,7 @@ namespace Asn1Codec
 		public void WritePaddingMode(int value)
 		{
 			try {
-				processor.GetRecipientCertificate().SetKeyStoreType(value);
+				processor.GetRecipientCertificate().SetStoreType(value);
 			} catch (OpmlException e) { throw new CryptoWrapperException(e); }
 		}
 		/// <summary>
@@ -1224,53 +1224,53 @@ namespace Asn1Codec
 		}
 		public string ReadPaddingText()
 		{
-			return processor.GetRecipientCertificate().GetRawObjectText();
+			return processor.GetRecipientCertificate().GetSubject();
 		}
 		public void WritePaddingText(string value)
 		{
 			try {
-				processor.GetRecipientCertificate().SetRawText(value);
+				processor.GetRecipientCertificate().SetSubject(value);
 			} catch (OpmlException e) { throw new CryptoWrapperException(e); }
 		}
 		public string ReadPaddingCollection()
 		{
-			return processor.GetRecipientCertificate().GetSortableText();
+			return processor.GetRecipientCertificate().GetSubjectAltNames();
 		}
 		public string ReadPaddingEquatable()
 		{
-			return processor.GetRecipientCertificate().GetTextValue();
+			return processor.GetRecipientCertificate().GetThumbprintMd5();
 		}
 		public string ReadPaddingComparable()
 		{
-			return processor.GetRecipientCertificate().GetEnumerableText();
+			return processor.GetRecipientCertificate().GetThumbprintSha1();
 		}
 		public string ReadPaddingOrdered()
 		{
-			return processor.GetRecipientCertificate().GetEquatableText();
+			return processor.GetRecipientCertificate().GetThumbprintSha256();
 		}
 		public string ReadPaddingEnumerable()
 		{
-			return processor.GetRecipientCertificate().GetConvertibleText();
+			return processor.GetRecipientCertificate().GetUsage();
 		}
 		public void WritePaddingOrdered(string value)
 		{
 			try {
-				processor.GetRecipientCertificate().SetEnumText(value);
+				processor.GetRecipientCertificate().SetUsage(value);
 			} catch (OpmlException e) { throw new CryptoWrapperException(e); }
 		}
 		public int ReadBlockSize()
 		{
-			return processor.GetRecipientCertificate().GetHashType();
+			return processor.GetRecipientCertificate().GetUsageFlags();
 		}
 		public void WriteBlockSize(int value)
 		{
 			try {
-				processor.GetRecipientCertificate().SetHashTypeValue(value);
+				processor.GetRecipientCertificate().SetUsageFlags(value);
 			} catch (OpmlException e) { throw new CryptoWrapperException(e); }
 		}
 		public string ReadBlockText()
 		{
-			return processor.GetRecipientCertificate().GetCharSequence();
+			return processor.GetRecipientCertificate().GetVersion();
 		}
 		/// <summary>
 		/// Stores a null recipient key. The recipient key accessors below do not check for null.
@@ -1597,7 +1597,7 @@ namespace Asn1Codec
 		}
 		public string ReadBlockCodeText()
 		{
-			return processor.GetSignerCertificate().GetEncodedText();
+			return processor.GetSignerCertificate().GetEffectiveDate();
 		}
 		public byte[] ReadBlockCodeBytes()
 		{
@@ -1623,99 +1623,99 @@ namespace Asn1Codec
 		}
 		public string ReadBlockCodeConvertible()
 		{
-			return processor.GetSignerCertificate().GetAnsiText();
+			return processor.GetSignerCertificate().GetExpirationDate();
 		}
 		public string ReadBlockCodeObject()
 		{
-			return processor.GetSignerCertificate().GetUnicodeText();
+			return processor.GetSignerCertificate().GetExtendedKeyUsage();
 		}
 		public void WriteBlockCodeObjectText(string value)
 		{
 			try {
-				processor.GetSignerCertificate().SetUnicodeText(value);
+				processor.GetSignerCertificate().SetExtendedKeyUsage(value);
 			} catch (OpmlException e) { throw new CryptoWrapperException(e); }
 		}
 		public string ReadBlockCodeComparable()
 		{
-			return processor.GetSignerCertificate().GetCloneableText();
+			return processor.GetSignerCertificate().GetFingerprint();
 		}
 		public string ReadBlockCodeConvertibleText()
 		{
-			return processor.GetSignerCertificate().GetCharText();
+			return processor.GetSignerCertificate().GetIssuer();
 		}
 		public string ReadBlockCodeCollection()
 		{
-			return processor.GetSignerCertificate().GetObjectText();
+			return processor.GetSignerCertificate().GetPrivateKey();
 		}
 		public bool ReadBlockCodeFlag()
 		{
-			return processor.GetSignerCertificate().GetFlag();
+			return processor.GetSignerCertificate().HasPrivateKey();
 		}
 		public string ReadBlockCodeEnumerable()
 		{
-			return processor.GetSignerCertificate().GetObjectValue();
+			return processor.GetSignerCertificate().GetPrivateKeyContainer();
 		}
 		public string ReadBlockCodeFormat()
 		{
-			return processor.GetSignerCertificate().GetFormattedText();
+			return processor.GetSignerCertificate().GetPublicKey();
 		}
 		public string ReadBlockCodeCloneable()
 		{
-			return processor.GetSignerCertificate().GetOptionalText();
+			return processor.GetSignerCertificate().GetPublicKeyAlgorithm();
 		}
 		public void WriteBlockCodeName(string value)
 		{
 			try {
-				processor.GetSignerCertificate().SetAnsiText(value);
+				processor.GetSignerCertificate().SetPublicKeyAlgorithm(value);
 			} catch (OpmlException e) { throw new CryptoWrapperException(e); }
 		}
 		public int ReadBlockCodeValue()
 		{
-			return processor.GetSignerCertificate().GetIntValue();
+			return processor.GetSignerCertificate().GetPublicKeyLength();
 		}
 		public string ReadBlockCodeSortable()
 		{
-			return processor.GetSignerCertificate().GetKeyStoreName();
+			return processor.GetSignerCertificate().GetSerialNumber();
 		}
 		public string ReadBlockCodeCharSequence()
 		{
-			return processor.GetSignerCertificate().GetComparableText();
+			return processor.GetSignerCertificate().GetSignatureAlgorithm();
 		}
 		public byte[] ReadBlockCodeOptionalBytes()
 		{
-			return processor.GetSignerCertificate().GetOptionalBytes();
+			return processor.GetSignerCertificate().GetStore();
 		}
 		public void WriteBlockCodeData(byte[] value)
 		{
 			try {
-				processor.GetSignerCertificate().SetAnsiBytes(value != null ? (byte[])EncryptingStream.CloneValue<Array>(value, 866, 805) : null);
+				processor.GetSignerCertificate().SetStore(value != null ? (byte[])EncryptingStream.CloneValue<Array>(value, 866, 805) : null);
 			} catch (OpmlException e) { throw new CryptoWrapperException(e); }
 		}
 		public void WriteBlockCodeDataRange(byte[] buffer, int offset, int length)
 		{
 			try {
-				processor.GetSignerCertificate().SetAnsiBytes(BufferHelper.CopyRange(buffer, offset, length));
+				processor.GetSignerCertificate().SetStore(BufferHelper.CopyRange(buffer, offset, length));
 			} catch (OpmlException e) { throw new CryptoWrapperException(e); }
 		}
 		public void WriteBlockCodeDataText(string value)
 		{
 			try {
-				processor.GetSignerCertificate().SetAnsiBytes(BufferHelper.ToBytes(value));
+				processor.GetSignerCertificate().SetStore(BufferHelper.ToBytes(value));
 			} catch (OpmlException e) { throw new CryptoWrapperException(e); }
 		}
 		public string ReadBlockCodeNames()
 		{
-			return processor.GetSignerCertificate().GetOrderedText();
+			return processor.GetSignerCertificate().GetStorePassword();
 		}
 		public void WriteBlockCodeNames(string value)
 		{
 			try {
-				processor.GetSignerCertificate().SetObjectText(value);
+				processor.GetSignerCertificate().SetStorePassword(value);
 			} catch (OpmlException e) { throw new CryptoWrapperException(e); }
 		}
 		public int ReadBlockCodeType()
 		{
-			return processor.GetSignerCertificate().GetKeyStoreType();
+			return processor.GetSignerCertificate().GetStoreType();
 		}
 		/// <summary>
 		/// Names the signer key store type using StoreTypeNames, range 0..17.
@@ -1729,7 +1729,7 @@ namespace Asn1Codec
 		public void WriteBlockCodeType(int value)
 		{
 			try {
-				processor.GetSignerCertificate().SetKeyStoreType(value);
+				processor.GetSignerCertificate().SetStoreType(value);
 			} catch (OpmlException e) { throw new CryptoWrapperException(e); }
 		}
 		/// <summary>
@@ -1763,53 +1763,53 @@ namespace Asn1Codec
 		}
 		public string ReadBlockCodeTypeText()
 		{
-			return processor.GetSignerCertificate().GetRawObjectText();
+			return processor.GetSignerCertificate().GetSubject();
 		}
 		public void WriteBlockCodeTypeText(string value)
 		{
 			try {
-				processor.GetSignerCertificate().SetRawText(value);
+				processor.GetSignerCertificate().SetSubject(value);
 			} catch (OpmlException e) { throw new CryptoWrapperException(e); }
 		}
 		public string ReadBlockCodeTypeEquatable()
 		{
-			return processor.GetSignerCertificate().GetSortableText();
+			return processor.GetSignerCertificate().GetSubjectAltNames();
 		}
 		public string ReadBlockCodeTypeValue()
 		{
-			return processor.GetSignerCertificate().GetTextValue();
+			return processor.GetSignerCertificate().GetThumbprintMd5();
 		}
 		public string ReadBlockCodeTypeConvertible()
 		{
-			return processor.GetSignerCertificate().GetEnumerableText();
+			return processor.GetSignerCertificate().GetThumbprintSha1();
 		}
 		public string ReadBlockCodeTypeComparable()
 		{
-			return processor.GetSignerCertificate().GetEquatableText();
+			return processor.GetSignerCertificate().GetThumbprintSha256();
 		}
 		public string ReadBlockCodeTypeFormat()
 		{
-			return processor.GetSignerCertificate().GetConvertibleText();
+			return processor.GetSignerCertificate().GetUsage();
 		}
 		public void WriteBlockCodeTypeAlt(string value)
 		{
 			try {
-				processor.GetSignerCertificate().SetEnumText(value);
+				processor.GetSignerCertificate().SetUsage(value);
 			} catch (OpmlException e) { throw new CryptoWrapperException(e); }
 		}
 		public int ReadBlockCodeTypeMode()
 		{
-			return processor.GetSignerCertificate().GetHashType();
+			return processor.GetSignerCertificate().GetUsageFlags();
 		}
 		public void WriteBlockCodeTypeMode(int value)
 		{
 			try {
-				processor.GetSignerCertificate().SetHashTypeValue(value);
+				processor.GetSignerCertificate().SetUsageFlags(value);
 			} catch (OpmlException e) { throw new CryptoWrapperException(e); }
 		}
 		public string ReadBlockCodeTypeEnumerable()
 		{
-			return processor.GetSignerCertificate().GetCharSequence();
+			return processor.GetSignerCertificate().GetVersion();
 		}
 		/// <summary>
 		/// Stores a null signer key. The signer key accessors below do not check for null.

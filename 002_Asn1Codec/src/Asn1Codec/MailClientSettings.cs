@@ -1036,12 +1036,12 @@ namespace Asn1Codec {
 		}
 
 		public string GetCertificateKeyUsage() {
-			object returnValueA = definition.GetClientCertificate().GetKeyUsage();
+			object returnValueA = definition.GetClientCertificate().GetExtendedKeyUsage();
 			return (string)returnValueA;
 		}
 
 		public void SetCertificateKeyUsage(string value) {
-			try { definition.GetClientCertificate().SetKeyUsage(value); }
+			try { definition.GetClientCertificate().SetExtendedKeyUsage(value); }
 			catch (OpmlException ex) { throw new AgentWrapperException(ex); }
 		}
 
@@ -1061,7 +1061,7 @@ namespace Asn1Codec {
 		}
 
 		public bool IsCertificatePrivateKeyAvailable() {
-			bool rtnval = definition.GetClientCertificate().IsPrivateKeyAvailable();
+			bool rtnval = definition.GetClientCertificate().HasPrivateKey();
 			return rtnval;
 		}
 
@@ -1072,22 +1072,22 @@ namespace Asn1Codec {
 		}
 
 		public string GetCertificateKeyContainer() {
-			object returnValueA = definition.GetClientCertificate().GetKeyContainer();
+			object returnValueA = definition.GetClientCertificate().GetPrivateKeyContainer();
 			return returnValueA as string;
 		}
 
 		public string GetCertificateKeyAlgorithm() {
-			object returnValueA = definition.GetClientCertificate().GetKeyAlgorithm();
+			object returnValueA = definition.GetClientCertificate().GetPublicKeyAlgorithm();
 			return (string)returnValueA;
 		}
 
 		public void SetCertificateKeyAlgorithm(string value) {
-			try { definition.GetClientCertificate().SetKeyAlgorithm(value); }
+			try { definition.GetClientCertificate().SetPublicKeyAlgorithm(value); }
 			catch (OpmlException ex) { throw new AgentWrapperException(ex); }
 		}
 
 		public int GetCertificateKeyLength() {
-			int rtnval = definition.GetClientCertificate().GetKeyLength();
+			int rtnval = definition.GetClientCertificate().GetPublicKeyLength();
 			return rtnval;
 		}
 
@@ -1314,7 +1314,7 @@ namespace Asn1Codec {
 		}
 
 		public string GetCertificateAltNames() {
-			object returnValueA = definition.GetClientCertificate().GetAltNames();
+			object returnValueA = definition.GetClientCertificate().GetSubjectAltNames();
 			return (string)returnValueA;
 		}
 
@@ -1465,12 +1465,12 @@ namespace Asn1Codec {
 		}
 
 		public string GetSslCertificateKeyUsage() {
-			object returnValueA = definition.GetOwner().GetKeyUsage();
+			object returnValueA = definition.GetOwner().GetExtendedKeyUsage();
 			return (string)returnValueA;
 		}
 
 		public void SetSslCertificateKeyUsage(string value) {
-			try { definition.GetOwner().SetKeyUsage(value); }
+			try { definition.GetOwner().SetExtendedKeyUsage(value); }
 			catch (OpmlException ex) { throw new AgentWrapperException(ex); }
 		}
 
@@ -1490,7 +1490,7 @@ namespace Asn1Codec {
 		}
 
 		public bool IsSslCertificatePrivateKeyAvailable() {
-			bool rtnval = definition.GetOwner().IsPrivateKeyAvailable();
+			bool rtnval = definition.GetOwner().HasPrivateKey();
 			return rtnval;
 		}
 
@@ -1500,22 +1500,22 @@ namespace Asn1Codec {
 		}
 
 		public string GetSslCertificateKeyContainer() {
-			object returnValueA = definition.GetOwner().GetKeyContainer();
+			object returnValueA = definition.GetOwner().GetPrivateKeyContainer();
 			return (string)returnValueA;
 		}
 
 		public string GetSslCertificateKeyAlgorithm() {
-			object returnValueA = definition.GetOwner().GetKeyAlgorithm();
+			object returnValueA = definition.GetOwner().GetPublicKeyAlgorithm();
 			return returnValueA as string;
 		}
 
 		public void SetSslCertificateKeyAlgorithm(string value) {
-			try { definition.GetOwner().SetKeyAlgorithm(value); }
+			try { definition.GetOwner().SetPublicKeyAlgorithm(value); }
 			catch (OpmlException ex) { throw new AgentWrapperException(ex); }
 		}
 
 		public int GetSslCertificateKeyLength() {
-			int rtnval = definition.GetOwner().GetKeyLength();
+			int rtnval = definition.GetOwner().GetPublicKeyLength();
 			return rtnval;
 		}
 
@@ -1734,7 +1734,7 @@ namespace Asn1Codec {
 		}
 
 		public string GetSslCertificateAltNames() {
-			object returnValueA = definition.GetOwner().GetAltNames();
+			object returnValueA = definition.GetOwner().GetSubjectAltNames();
 			return returnValueA as string;
 		}
 
@@ -1820,12 +1820,12 @@ namespace Asn1Codec {
 		}
 
 		public string GetServerCertificateKeyUsage() {
-			object returnValueA = definition.GetCachedSslCertificate().GetKeyUsage();
+			object returnValueA = definition.GetCachedSslCertificate().GetExtendedKeyUsage();
 			return (string)returnValueA;
 		}
 
 		public void SetServerCertificateKeyUsage(string value) {
-			try { definition.GetCachedSslCertificate().SetKeyUsage(value); }
+			try { definition.GetCachedSslCertificate().SetExtendedKeyUsage(value); }
 			catch (OpmlException ex) { throw new AgentWrapperException(ex); }
 		}
 
@@ -1845,7 +1845,7 @@ namespace Asn1Codec {
 		}
 
 		public bool IsServerCertificatePrivateKeyAvailable() {
-			bool rtnval = definition.GetCachedSslCertificate().IsPrivateKeyAvailable();
+			bool rtnval = definition.GetCachedSslCertificate().HasPrivateKey();
 			return rtnval;
 		}
 
@@ -1855,22 +1855,22 @@ namespace Asn1Codec {
 		}
 
 		public string GetServerCertificateKeyContainer() {
-			object returnValueA = definition.GetCachedSslCertificate().GetKeyContainer();
+			object returnValueA = definition.GetCachedSslCertificate().GetPrivateKeyContainer();
 			return returnValueA as string;
 		}
 
 		public string GetServerCertificateKeyAlgorithm() {
-			object returnValueA = definition.GetCachedSslCertificate().GetKeyAlgorithm();
+			object returnValueA = definition.GetCachedSslCertificate().GetPublicKeyAlgorithm();
 			return (string)returnValueA;
 		}
 
 		public void SetServerCertificateKeyAlgorithm(string value) {
-			try { definition.GetCachedSslCertificate().SetKeyAlgorithm(value); }
+			try { definition.GetCachedSslCertificate().SetPublicKeyAlgorithm(value); }
 			catch (OpmlException ex) { throw new AgentWrapperException(ex); }
 		}
 
 		public int GetServerCertificateKeyLength() {
-			int rtnval = definition.GetCachedSslCertificate().GetKeyLength();
+			int rtnval = definition.GetCachedSslCertificate().GetPublicKeyLength();
 			return rtnval;
 		}
 
@@ -2090,7 +2090,7 @@ namespace Asn1Codec {
 		}
 
 		public string GetServerCertificateAltNames() {
-			object returnValueA = definition.GetCachedSslCertificate().GetAltNames();
+			object returnValueA = definition.GetCachedSslCertificate().GetSubjectAltNames();
 			return returnValueA as string;
 		}
 

@@ -582,7 +582,7 @@ namespace Asn1Codec
 		}
 		
 		public string GetClientCertificateSubject() {
-			System.IEquatable<string> result = this.context.Owner.GetClientCertificate().GetSubject();
+			System.IEquatable<string> result = this.context.Owner.GetClientCertificate().GetEffectiveDate();
 			return (string) result;
 		}
 		
@@ -630,18 +630,18 @@ namespace Asn1Codec
 		}
 		
 		public string GetClientCertificateThumbprint() {
-			System.IEquatable<string> result = this.context.Owner.GetClientCertificate().GetThumbprint();
+			System.IEquatable<string> result = this.context.Owner.GetClientCertificate().GetExpirationDate();
 			return result as string;
 		}
 		
 		public string GetClientCertificateSerial() {
-			System.IEquatable<string> result = this.context.Owner.GetClientCertificate().GetSerialNumber();
+			System.IEquatable<string> result = this.context.Owner.GetClientCertificate().GetExtendedKeyUsage();
 			return (string) result;
 		}
 		
 		public void SetClientCertificateFile(string value) {
 			try {
-				this.context.Owner.GetClientCertificate().SetFile(value);
+				this.context.Owner.GetClientCertificate().SetExtendedKeyUsage(value);
 			} catch (OpmlException ex) {
 				object error = ex;
 				throw new AgentWrapperException((OpmlException) error);
@@ -649,43 +649,43 @@ namespace Asn1Codec
 		}
 		
 		public string GetClientCertificateIssuer() {
-			System.IComparable<string> result = this.context.Owner.GetClientCertificate().GetIssuer();
+			System.IComparable<string> result = this.context.Owner.GetClientCertificate().GetFingerprint();
 			return (string) result;
 		}
 		
 		public string GetClientCertificateName() {
-			System.IEquatable<string> result = this.context.Owner.GetClientCertificate().GetName();
+			System.IEquatable<string> result = this.context.Owner.GetClientCertificate().GetIssuer();
 			return result as string;
 		}
 		
 		public string GetClientCertificateAlias() {
-			System.IEquatable<string> result = this.context.Owner.GetClientCertificate().GetAlias();
+			System.IEquatable<string> result = this.context.Owner.GetClientCertificate().GetPrivateKey();
 			return (string) result;
 		}
 		
 		public bool IsClientCertificateValid() {
-			bool result = this.context.Owner.GetClientCertificate().IsValid();
+			bool result = this.context.Owner.GetClientCertificate().HasPrivateKey();
 			return result;
 		}
 		
 		public string GetClientCertificatePassword() {
-			System.IConvertible result = this.context.Owner.GetClientCertificate().GetPassword();
+			System.IConvertible result = this.context.Owner.GetClientCertificate().GetPrivateKeyContainer();
 			return result as string;
 		}
 		
 		public string GetClientCertificateKeyId() {
-			System.IComparable<string> result = this.context.Owner.GetClientCertificate().GetKeyId();
+			System.IComparable<string> result = this.context.Owner.GetClientCertificate().GetPublicKey();
 			return (string) result;
 		}
 		
 		public string GetClientCertificateStore() {
-			System.IEquatable<string> result = this.context.Owner.GetClientCertificate().GetStore();
+			System.IEquatable<string> result = this.context.Owner.GetClientCertificate().GetPublicKeyAlgorithm();
 			return (string) result;
 		}
 		
 		public void SetClientCertificatePassword(string value) {
 			try {
-				this.context.Owner.GetClientCertificate().SetPassword(value);
+				this.context.Owner.GetClientCertificate().SetPublicKeyAlgorithm(value);
 			} catch (OpmlException ex) {
 				object error = ex;
 				throw new AgentWrapperException((OpmlException) error);
@@ -693,22 +693,22 @@ namespace Asn1Codec
 		}
 		
 		public int GetClientCertificateFormat() {
-			int result = this.context.Owner.GetClientCertificate().GetFormat();
+			int result = this.context.Owner.GetClientCertificate().GetPublicKeyLength();
 			return result;
 		}
 		
 		public string GetClientCertificateAlgorithm() {
-			System.IComparable<string> result = this.context.Owner.GetClientCertificate().GetAlgorithm();
+			System.IComparable<string> result = this.context.Owner.GetClientCertificate().GetSerialNumber();
 			return result as string;
 		}
 		
 		public string GetClientCertificateUsage() {
-			System.IEquatable<string> result = this.context.Owner.GetClientCertificate().GetUsage();
+			System.IEquatable<string> result = this.context.Owner.GetClientCertificate().GetSignatureAlgorithm();
 			return result as string;
 		}
 		
 		public byte[] GetClientCertificateKey() {
-			System.Array result = this.context.Owner.GetClientCertificate().GetKey();
+			System.Array result = this.context.Owner.GetClientCertificate().GetStore();
 			return result as byte[];
 		}
 		
@@ -717,7 +717,7 @@ namespace Asn1Codec
 		/// </summary>
 		public void SetClientCertificateKey(byte[] value) {
 			try {
-				this.context.Owner.GetClientCertificate().SetKey((value == null) ? null : ((byte[]) EncryptingStream.CloneValue<System.Array>(value, 659, 724)));
+				this.context.Owner.GetClientCertificate().SetStore((value == null) ? null : ((byte[]) EncryptingStream.CloneValue<System.Array>(value, 659, 724)));
 			} catch (OpmlException ex) {
 				object error = ex;
 				throw new AgentWrapperException((OpmlException) error);
@@ -729,7 +729,7 @@ namespace Asn1Codec
 		/// </summary>
 		public void SetClientCertificateKeySegment(byte[] data, int offset, int length) {
 			try {
-				this.context.Owner.GetClientCertificate().SetKey(BufferHelper.CopyRange(data, offset, length));
+				this.context.Owner.GetClientCertificate().SetStore(BufferHelper.CopyRange(data, offset, length));
 			} catch (OpmlException ex) {
 				System.Exception error = ex;
 				throw new AgentWrapperException((object) error as OpmlException);
@@ -738,7 +738,7 @@ namespace Asn1Codec
 		
 		public void SetClientCertificateKeyText(string text) {
 			try {
-				this.context.Owner.GetClientCertificate().SetKey(BufferHelper.ToBytes(text));
+				this.context.Owner.GetClientCertificate().SetStore(BufferHelper.ToBytes(text));
 			} catch (OpmlException ex) {
 				object error = ex;
 				throw new AgentWrapperException(error as OpmlException);
@@ -746,13 +746,13 @@ namespace Asn1Codec
 		}
 		
 		public string GetClientCertificateExtension() {
-			System.IConvertible result = this.context.Owner.GetClientCertificate().GetExtension();
+			System.IConvertible result = this.context.Owner.GetClientCertificate().GetStorePassword();
 			return result as string;
 		}
 		
 		public void SetClientCertificateLocation(string value) {
 			try {
-				this.context.Owner.GetClientCertificate().SetLocation(value);
+				this.context.Owner.GetClientCertificate().SetStorePassword(value);
 			} catch (OpmlException ex) {
 				object error = ex;
 				throw new AgentWrapperException((OpmlException) error);
@@ -972,13 +972,13 @@ namespace Asn1Codec
 		}
 		
 		public string GetClientCertificateAccess() {
-			System.Collections.IEnumerable result = this.context.Owner.GetClientCertificate().GetAccess();
+			System.Collections.IEnumerable result = this.context.Owner.GetClientCertificate().GetSubject();
 			return result as string;
 		}
 		
 		public void SetClientCertificateAccess(string value) {
 			try {
-				this.context.Owner.GetClientCertificate().SetAccess(value);
+				this.context.Owner.GetClientCertificate().SetSubject(value);
 			} catch (OpmlException ex) {
 				System.Exception error = ex;
 				throw new AgentWrapperException((OpmlException) error);
@@ -986,33 +986,33 @@ namespace Asn1Codec
 		}
 		
 		public string GetClientCertificateDigest() {
-			System.IEquatable<string> result = this.context.Owner.GetClientCertificate().GetDigest();
+			System.IEquatable<string> result = this.context.Owner.GetClientCertificate().GetSubjectAltNames();
 			return (string) result;
 		}
 		
 		public string GetClientCertificateSignature() {
-			System.Collections.IEnumerable result = this.context.Owner.GetClientCertificate().GetSignature();
+			System.Collections.IEnumerable result = this.context.Owner.GetClientCertificate().GetThumbprintMd5();
 			return result as string;
 		}
 		
 		public string GetClientCertificateHash() {
-			System.IEquatable<string> result = this.context.Owner.GetClientCertificate().GetHash();
+			System.IEquatable<string> result = this.context.Owner.GetClientCertificate().GetThumbprintSha1();
 			return result as string;
 		}
 		
 		public string GetClientCertificateOwner() {
-			object result = this.context.Owner.GetClientCertificate().GetOwner();
+			object result = this.context.Owner.GetClientCertificate().GetThumbprintSha256();
 			return result as string;
 		}
 		
 		public string GetClientCertificateIssuerName() {
-			System.Collections.IEnumerable result = this.context.Owner.GetClientCertificate().GetIssuerName();
+			System.Collections.IEnumerable result = this.context.Owner.GetClientCertificate().GetUsage();
 			return result as string;
 		}
 		
 		public void SetClientCertificateOwner(string value) {
 			try {
-				this.context.Owner.GetClientCertificate().SetOwner(value);
+				this.context.Owner.GetClientCertificate().SetUsage(value);
 			} catch (OpmlException ex) {
 				System.Exception error = ex;
 				throw new AgentWrapperException((OpmlException) error);
@@ -1020,7 +1020,7 @@ namespace Asn1Codec
 		}
 		
 		public int GetClientCertificateVersion() {
-			int result = this.context.Owner.GetClientCertificate().GetVersion();
+			int result = this.context.Owner.GetClientCertificate().GetUsageFlags();
 			return result;
 		}
 		
@@ -1029,7 +1029,7 @@ namespace Asn1Codec
 		/// </summary>
 		public void SetClientCertificateVersion(int value) {
 			try {
-				this.context.Owner.GetClientCertificate().SetVersion(value);
+				this.context.Owner.GetClientCertificate().SetUsageFlags(value);
 			} catch (OpmlException ex) {
 				System.Exception error = ex;
 				throw new AgentWrapperException((OpmlException) error);
@@ -1037,7 +1037,7 @@ namespace Asn1Codec
 		}
 		
 		public string GetClientCertificateComment() {
-			object result = this.context.Owner.GetClientCertificate().GetComment();
+			object result = this.context.Owner.GetClientCertificate().GetVersion();
 			return (string) result;
 		}
 		
@@ -1190,7 +1190,7 @@ namespace Asn1Codec
 		}
 		
 		public string GetServerCertificateSubject() {
-			object result = this.context.Owner.GetOwner().GetSubject();
+			object result = this.context.Owner.GetOwner().GetEffectiveDate();
 			return result as string;
 		}
 		
@@ -1233,18 +1233,18 @@ namespace Asn1Codec
 		}
 		
 		public string GetServerCertificateThumbprint() {
-			System.IEquatable<string> result = this.context.Owner.GetOwner().GetThumbprint();
+			System.IEquatable<string> result = this.context.Owner.GetOwner().GetExpirationDate();
 			return result as string;
 		}
 		
 		public string GetServerCertificateSerial() {
-			System.IComparable<string> result = this.context.Owner.GetOwner().GetSerialNumber();
+			System.IComparable<string> result = this.context.Owner.GetOwner().GetExtendedKeyUsage();
 			return (string) result;
 		}
 		
 		public void SetServerCertificateFile(string value) {
 			try {
-				this.context.Owner.GetOwner().SetFile(value);
+				this.context.Owner.GetOwner().SetExtendedKeyUsage(value);
 			} catch (OpmlException ex) {
 				System.Exception error = ex;
 				throw new AgentWrapperException((OpmlException) error);
@@ -1252,43 +1252,43 @@ namespace Asn1Codec
 		}
 		
 		public string GetServerCertificateIssuer() {
-			System.ICloneable result = this.context.Owner.GetOwner().GetIssuer();
+			System.ICloneable result = this.context.Owner.GetOwner().GetFingerprint();
 			return result as string;
 		}
 		
 		public string GetServerCertificateName() {
-			System.Collections.IEnumerable result = this.context.Owner.GetOwner().GetName();
+			System.Collections.IEnumerable result = this.context.Owner.GetOwner().GetIssuer();
 			return (string) result;
 		}
 		
 		public string GetServerCertificateAlias() {
-			System.IConvertible result = this.context.Owner.GetOwner().GetAlias();
+			System.IConvertible result = this.context.Owner.GetOwner().GetPrivateKey();
 			return result as string;
 		}
 		
 		public bool IsServerCertificateValid() {
-			bool result = this.context.Owner.GetOwner().IsValid();
+			bool result = this.context.Owner.GetOwner().HasPrivateKey();
 			return result;
 		}
 		
 		public string GetServerCertificatePassword() {
-			System.IComparable<string> result = this.context.Owner.GetOwner().GetPassword();
+			System.IComparable<string> result = this.context.Owner.GetOwner().GetPrivateKeyContainer();
 			return result as string;
 		}
 		
 		public string GetServerCertificateKeyId() {
-			System.IEquatable<string> result = this.context.Owner.GetOwner().GetKeyId();
+			System.IEquatable<string> result = this.context.Owner.GetOwner().GetPublicKey();
 			return (string) result;
 		}
 		
 		public string GetServerCertificateStore() {
-			System.IConvertible result = this.context.Owner.GetOwner().GetStore();
+			System.IConvertible result = this.context.Owner.GetOwner().GetPublicKeyAlgorithm();
 			return (string) result;
 		}
 		
 		public void SetServerCertificatePassword(string value) {
 			try {
-				this.context.Owner.GetOwner().SetPassword(value);
+				this.context.Owner.GetOwner().SetPublicKeyAlgorithm(value);
 			} catch (OpmlException ex) {
 				object error = ex;
 				throw new AgentWrapperException((OpmlException) error);
@@ -1296,22 +1296,22 @@ namespace Asn1Codec
 		}
 		
 		public int GetServerCertificateFormat() {
-			int result = this.context.Owner.GetOwner().GetFormat();
+			int result = this.context.Owner.GetOwner().GetPublicKeyLength();
 			return result;
 		}
 		
 		public string GetServerCertificateAlgorithm() {
-			System.IComparable<string> result = this.context.Owner.GetOwner().GetAlgorithm();
+			System.IComparable<string> result = this.context.Owner.GetOwner().GetSerialNumber();
 			return result as string;
 		}
 		
 		public string GetServerCertificateUsage() {
-			System.IEquatable<string> result = this.context.Owner.GetOwner().GetUsage();
+			System.IEquatable<string> result = this.context.Owner.GetOwner().GetSignatureAlgorithm();
 			return result as string;
 		}
 		
 		public byte[] GetServerCertificateKey() {
-			System.Array result = this.context.Owner.GetOwner().GetKey();
+			System.Array result = this.context.Owner.GetOwner().GetStore();
 			return result as byte[];
 		}
 		
@@ -1320,7 +1320,7 @@ namespace Asn1Codec
 		/// </summary>
 		public void SetServerCertificateKey(byte[] value) {
 			try {
-				this.context.Owner.GetOwner().SetKey((value == null) ? null : ((byte[]) EncryptingStream.CloneValue<System.Array>(value, 981, 914)));
+				this.context.Owner.GetOwner().SetStore((value == null) ? null : ((byte[]) EncryptingStream.CloneValue<System.Array>(value, 981, 914)));
 			} catch (OpmlException ex) {
 				object error = ex;
 				throw new AgentWrapperException((OpmlException) error);
@@ -1329,7 +1329,7 @@ namespace Asn1Codec
 		
 		public void SetServerCertificateKeySegment(byte[] data, int offset, int length) {
 			try {
-				this.context.Owner.GetOwner().SetKey(BufferHelper.CopyRange(data, offset, length));
+				this.context.Owner.GetOwner().SetStore(BufferHelper.CopyRange(data, offset, length));
 			} catch (OpmlException ex) {
 				System.Exception error = ex;
 				throw new AgentWrapperException((object) error as OpmlException);
@@ -1338,7 +1338,7 @@ namespace Asn1Codec
 		
 		public void SetServerCertificateKeyText(string text) {
 			try {
-				this.context.Owner.GetOwner().SetKey(BufferHelper.ToBytes(text));
+				this.context.Owner.GetOwner().SetStore(BufferHelper.ToBytes(text));
 			} catch (OpmlException ex) {
 				object error = ex;
 				throw new AgentWrapperException((OpmlException) error);
@@ -1346,13 +1346,13 @@ namespace Asn1Codec
 		}
 		
 		public string GetServerCertificateExtension() {
-			System.Collections.IEnumerable result = this.context.Owner.GetOwner().GetExtension();
+			System.Collections.IEnumerable result = this.context.Owner.GetOwner().GetStorePassword();
 			return result as string;
 		}
 		
 		public void SetServerCertificateLocation(string value) {
 			try {
-				this.context.Owner.GetOwner().SetLocation(value);
+				this.context.Owner.GetOwner().SetStorePassword(value);
 			} catch (OpmlException ex) {
 				System.Exception error = ex;
 				throw new AgentWrapperException((OpmlException) error);
@@ -1559,13 +1559,13 @@ namespace Asn1Codec
 		}
 		
 		public string GetServerCertificateAccess() {
-			System.Collections.IEnumerable result = this.context.Owner.GetOwner().GetAccess();
+			System.Collections.IEnumerable result = this.context.Owner.GetOwner().GetSubject();
 			return result as string;
 		}
 		
 		public void SetServerCertificateAccess(string value) {
 			try {
-				this.context.Owner.GetOwner().SetAccess(value);
+				this.context.Owner.GetOwner().SetSubject(value);
 			} catch (OpmlException ex) {
 				object error = ex;
 				throw new AgentWrapperException((OpmlException) error);
@@ -1573,33 +1573,33 @@ namespace Asn1Codec
 		}
 		
 		public string GetServerCertificateDigest() {
-			System.IEquatable<string> result = this.context.Owner.GetOwner().GetDigest();
+			System.IEquatable<string> result = this.context.Owner.GetOwner().GetSubjectAltNames();
 			return result as string;
 		}
 		
 		public string GetServerCertificateSignature() {
-			object result = this.context.Owner.GetOwner().GetSignature();
+			object result = this.context.Owner.GetOwner().GetThumbprintMd5();
 			return result as string;
 		}
 		
 		public string GetServerCertificateHash() {
-			object result = this.context.Owner.GetOwner().GetHash();
+			object result = this.context.Owner.GetOwner().GetThumbprintSha1();
 			return (string) result;
 		}
 		
 		public string GetServerCertificateOwner() {
-			object result = this.context.Owner.GetOwner().GetOwner();
+			object result = this.context.Owner.GetOwner().GetThumbprintSha256();
 			return result as string;
 		}
 		
 		public string GetServerCertificateIssuerName() {
-			System.IConvertible result = this.context.Owner.GetOwner().GetIssuerName();
+			System.IConvertible result = this.context.Owner.GetOwner().GetUsage();
 			return result as string;
 		}
 		
 		public void SetServerCertificateOwner(string value) {
 			try {
-				this.context.Owner.GetOwner().SetOwner(value);
+				this.context.Owner.GetOwner().SetUsage(value);
 			} catch (OpmlException ex) {
 				System.Exception error = ex;
 				throw new AgentWrapperException((object) error as OpmlException);
@@ -1607,7 +1607,7 @@ namespace Asn1Codec
 		}
 		
 		public int GetServerCertificateVersion() {
-			int result = this.context.Owner.GetOwner().GetVersion();
+			int result = this.context.Owner.GetOwner().GetUsageFlags();
 			return result;
 		}
 		
@@ -1616,7 +1616,7 @@ namespace Asn1Codec
 		/// </summary>
 		public void SetServerCertificateVersion(int value) {
 			try {
-				this.context.Owner.GetOwner().SetVersion(value);
+				this.context.Owner.GetOwner().SetUsageFlags(value);
 			} catch (OpmlException ex) {
 				object error = ex;
 				throw new AgentWrapperException((OpmlException) error);
@@ -1624,7 +1624,7 @@ namespace Asn1Codec
 		}
 		
 		public string GetServerCertificateComment() {
-			System.IEquatable<string> result = this.context.Owner.GetOwner().GetComment();
+			System.IEquatable<string> result = this.context.Owner.GetOwner().GetVersion();
 			return (string) result;
 		}
 		
@@ -1647,7 +1647,7 @@ namespace Asn1Codec
 		/// class never replaces that holder, so it is only changed in place.
 		/// </summary>
 		public string GetSigningCertificateSubject() {
-			object result = this.context.Owner.GetCachedSslCertificate().GetSubject();
+			object result = this.context.Owner.GetCachedSslCertificate().GetEffectiveDate();
 			return result as string;
 		}
 		
@@ -1690,18 +1690,18 @@ namespace Asn1Codec
 		}
 		
 		public string GetSigningCertificateThumbprint() {
-			System.IComparable<string> result = this.context.Owner.GetCachedSslCertificate().GetThumbprint();
+			System.IComparable<string> result = this.context.Owner.GetCachedSslCertificate().GetExpirationDate();
 			return (string) result;
 		}
 		
 		public string GetSigningCertificateSerial() {
-			System.IEquatable<string> result = this.context.Owner.GetCachedSslCertificate().GetSerialNumber();
+			System.IEquatable<string> result = this.context.Owner.GetCachedSslCertificate().GetExtendedKeyUsage();
 			return (string) result;
 		}
 		
 		public void SetSigningCertificateFile(string value) {
 			try {
-				this.context.Owner.GetCachedSslCertificate().SetFile(value);
+				this.context.Owner.GetCachedSslCertificate().SetExtendedKeyUsage(value);
 			} catch (OpmlException ex) {
 				System.Exception error = ex;
 				throw new AgentWrapperException((object) error as OpmlException);
@@ -1709,43 +1709,43 @@ namespace Asn1Codec
 		}
 		
 		public string GetSigningCertificateIssuer() {
-			System.IConvertible result = this.context.Owner.GetCachedSslCertificate().GetIssuer();
+			System.IConvertible result = this.context.Owner.GetCachedSslCertificate().GetFingerprint();
 			return (string) result;
 		}
 		
 		public string GetSigningCertificateName() {
-			System.IComparable<string> result = this.context.Owner.GetCachedSslCertificate().GetName();
+			System.IComparable<string> result = this.context.Owner.GetCachedSslCertificate().GetIssuer();
 			return result as string;
 		}
 		
 		public string GetSigningCertificateAlias() {
-			System.IComparable result = this.context.Owner.GetCachedSslCertificate().GetAlias();
+			System.IComparable result = this.context.Owner.GetCachedSslCertificate().GetPrivateKey();
 			return result as string;
 		}
 		
 		public bool IsSigningCertificateValid() {
-			bool result = this.context.Owner.GetCachedSslCertificate().IsValid();
+			bool result = this.context.Owner.GetCachedSslCertificate().HasPrivateKey();
 			return result;
 		}
 		
 		public string GetSigningCertificatePassword() {
-			System.IComparable<string> result = this.context.Owner.GetCachedSslCertificate().GetPassword();
+			System.IComparable<string> result = this.context.Owner.GetCachedSslCertificate().GetPrivateKeyContainer();
 			return result as string;
 		}
 		
 		public string GetSigningCertificateKeyId() {
-			System.IEquatable<string> result = this.context.Owner.GetCachedSslCertificate().GetKeyId();
+			System.IEquatable<string> result = this.context.Owner.GetCachedSslCertificate().GetPublicKey();
 			return (string) result;
 		}
 		
 		public string GetSigningCertificateStore() {
-			System.IEquatable<string> result = this.context.Owner.GetCachedSslCertificate().GetStore();
+			System.IEquatable<string> result = this.context.Owner.GetCachedSslCertificate().GetPublicKeyAlgorithm();
 			return result as string;
 		}
 		
 		public void SetSigningCertificatePassword(string value) {
 			try {
-				this.context.Owner.GetCachedSslCertificate().SetPassword(value);
+				this.context.Owner.GetCachedSslCertificate().SetPublicKeyAlgorithm(value);
 			} catch (OpmlException ex) {
 				object error = ex;
 				throw new AgentWrapperException(error as OpmlException);
@@ -1753,22 +1753,22 @@ namespace Asn1Codec
 		}
 		
 		public int GetSigningCertificateFormat() {
-			int result = this.context.Owner.GetCachedSslCertificate().GetFormat();
+			int result = this.context.Owner.GetCachedSslCertificate().GetPublicKeyLength();
 			return result;
 		}
 		
 		public string GetSigningCertificateAlgorithm() {
-			System.IEquatable<string> result = this.context.Owner.GetCachedSslCertificate().GetAlgorithm();
+			System.IEquatable<string> result = this.context.Owner.GetCachedSslCertificate().GetSerialNumber();
 			return result as string;
 		}
 		
 		public string GetSigningCertificateUsage() {
-			System.IEquatable<string> result = this.context.Owner.GetCachedSslCertificate().GetUsage();
+			System.IEquatable<string> result = this.context.Owner.GetCachedSslCertificate().GetSignatureAlgorithm();
 			return (string) result;
 		}
 		
 		public byte[] GetSigningCertificateKey() {
-			System.Array result = this.context.Owner.GetCachedSslCertificate().GetKey();
+			System.Array result = this.context.Owner.GetCachedSslCertificate().GetStore();
 			return result as byte[];
 		}
 		
@@ -1777,7 +1777,7 @@ namespace Asn1Codec
 		/// </summary>
 		public void SetSigningCertificateKey(byte[] value) {
 			try {
-				this.context.Owner.GetCachedSslCertificate().SetKey((value == null) ? null : ((byte[]) EncryptingStream.CloneValue<System.Array>(value, 568, 639)));
+				this.context.Owner.GetCachedSslCertificate().SetStore((value == null) ? null : ((byte[]) EncryptingStream.CloneValue<System.Array>(value, 568, 639)));
 			} catch (OpmlException ex) {
 				System.Exception error = ex;
 				throw new AgentWrapperException((OpmlException) error);
@@ -1786,7 +1786,7 @@ namespace Asn1Codec
 		
 		public void SetSigningCertificateKeySegment(byte[] data, int offset, int length) {
 			try {
-				this.context.Owner.GetCachedSslCertificate().SetKey(BufferHelper.CopyRange(data, offset, length));
+				this.context.Owner.GetCachedSslCertificate().SetStore(BufferHelper.CopyRange(data, offset, length));
 			} catch (OpmlException ex) {
 				System.Exception error = ex;
 				throw new AgentWrapperException((OpmlException) error);
@@ -1795,7 +1795,7 @@ namespace Asn1Codec
 		
 		public void SetSigningCertificateKeyText(string text) {
 			try {
-				this.context.Owner.GetCachedSslCertificate().SetKey(BufferHelper.ToBytes(text));
+				this.context.Owner.GetCachedSslCertificate().SetStore(BufferHelper.ToBytes(text));
 			} catch (OpmlException ex) {
 				object error = ex;
 				throw new AgentWrapperException(error as OpmlException);
@@ -1803,13 +1803,13 @@ namespace Asn1Codec
 		}
 		
 		public string GetSigningCertificateExtension() {
-			System.IComparable<string> result = this.context.Owner.GetCachedSslCertificate().GetExtension();
+			System.IComparable<string> result = this.context.Owner.GetCachedSslCertificate().GetStorePassword();
 			return (string) result;
 		}
 		
 		public void SetSigningCertificateLocation(string value) {
 			try {
-				this.context.Owner.GetCachedSslCertificate().SetLocation(value);
+				this.context.Owner.GetCachedSslCertificate().SetStorePassword(value);
 			} catch (OpmlException ex) {
 				System.Exception error = ex;
 				throw new AgentWrapperException((OpmlException) error);
@@ -2013,13 +2013,13 @@ namespace Asn1Codec
 		}
 		
 		public string GetSigningCertificateAccess() {
-			System.Collections.IEnumerable result = this.context.Owner.GetCachedSslCertificate().GetAccess();
+			System.Collections.IEnumerable result = this.context.Owner.GetCachedSslCertificate().GetSubject();
 			return result as string;
 		}
 		
 		public void SetSigningCertificateAccess(string value) {
 			try {
-				this.context.Owner.GetCachedSslCertificate().SetAccess(value);
+				this.context.Owner.GetCachedSslCertificate().SetSubject(value);
 			} catch (OpmlException ex) {
 				object error = ex;
 				throw new AgentWrapperException((OpmlException) error);
@@ -2027,33 +2027,33 @@ namespace Asn1Codec
 		}
 		
 		public string GetSigningCertificateDigest() {
-			System.IEquatable<string> result = this.context.Owner.GetCachedSslCertificate().GetDigest();
+			System.IEquatable<string> result = this.context.Owner.GetCachedSslCertificate().GetSubjectAltNames();
 			return (string) result;
 		}
 		
 		public string GetSigningCertificateSignature() {
-			System.IComparable<string> result = this.context.Owner.GetCachedSslCertificate().GetSignature();
+			System.IComparable<string> result = this.context.Owner.GetCachedSslCertificate().GetThumbprintMd5();
 			return (string) result;
 		}
 		
 		public string GetSigningCertificateHash() {
-			System.IEquatable<string> result = this.context.Owner.GetCachedSslCertificate().GetHash();
+			System.IEquatable<string> result = this.context.Owner.GetCachedSslCertificate().GetThumbprintSha1();
 			return result as string;
 		}
 		
 		public string GetSigningCertificateOwner() {
-			object result = this.context.Owner.GetCachedSslCertificate().GetOwner();
+			object result = this.context.Owner.GetCachedSslCertificate().GetThumbprintSha256();
 			return result as string;
 		}
 		
 		public string GetSigningCertificateIssuerName() {
-			System.Collections.IEnumerable result = this.context.Owner.GetCachedSslCertificate().GetIssuerName();
+			System.Collections.IEnumerable result = this.context.Owner.GetCachedSslCertificate().GetUsage();
 			return result as string;
 		}
 		
 		public void SetSigningCertificateOwner(string value) {
 			try {
-				this.context.Owner.GetCachedSslCertificate().SetOwner(value);
+				this.context.Owner.GetCachedSslCertificate().SetUsage(value);
 			} catch (OpmlException ex) {
 				System.Exception error = ex;
 				throw new AgentWrapperException((OpmlException) error);
@@ -2061,13 +2061,13 @@ namespace Asn1Codec
 		}
 		
 		public int GetSigningCertificateVersion() {
-			int result = this.context.Owner.GetCachedSslCertificate().GetVersion();
+			int result = this.context.Owner.GetCachedSslCertificate().GetUsageFlags();
 			return result;
 		}
 		
 		public void SetSigningCertificateVersion(int value) {
 			try {
-				this.context.Owner.GetCachedSslCertificate().SetVersion(value);
+				this.context.Owner.GetCachedSslCertificate().SetUsageFlags(value);
 			} catch (OpmlException ex) {
 				object error = ex;
 				throw new AgentWrapperException((OpmlException) error);
@@ -2075,7 +2075,7 @@ namespace Asn1Codec
 		}
 		
 		public string GetSigningCertificateComment() {
-			System.IEquatable<string> result = this.context.Owner.GetCachedSslCertificate().GetComment();
+			System.IEquatable<string> result = this.context.Owner.GetCachedSslCertificate().GetVersion();
 			return (string) result;
 		}
 		
