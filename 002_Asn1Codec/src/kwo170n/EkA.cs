@@ -29,7 +29,7 @@ namespace kwo170n
 				value = null;
 			
                         else {
-				s = EkX.f (args);
+				s = MelmeTro.Formatters.json_sum.GetValues(args);
 				count = 0;
 
 				foreach (object item in (s as System.Collections.ArrayList)) {
