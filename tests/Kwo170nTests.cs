@@ -84,5 +84,11 @@ namespace MelmeTro.Tests
     {
       Assert.Equal(2.0, Convert.ToDouble(new kwo170n.CeilingFunction().kF(new object[] { 1.2 })));
     }
+
+    [Fact]
+    public void JsonCountCountsTheValuesAPathSelects()
+    {
+      Assert.Equal("3", new kwo170n.Eka().Wq(new[] { "{\"items\":[{\"p\":1},{\"p\":2},{\"p\":3}]}", "$.items[0..2].p" }));
+    }
   }
 }
