@@ -5,6 +5,6 @@ namespace kwo170n
         internal static object S<T0, T1>(T0 table, T1 key, int k1, int k2) where T0 : System.Collections.Hashtable
         {
             return table[key];
-    }
+        }
     }
 }
