@@ -8,8 +8,8 @@ namespace kwo170n
 	/// </summary>
 	internal abstract class RFE
 	{
-		public abstract RRZ Gh(RFn algorithm);
-		public abstract RFk GM(RFn keySpec);
+		public abstract RRZ Gh(Asn1Codec.IKeySpec algorithm);
+		public abstract RFk GM(Asn1Codec.IKeySpec keySpec);
 		protected string i = null;
 
 

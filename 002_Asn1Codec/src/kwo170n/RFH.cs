@@ -13,7 +13,7 @@ namespace kwo170n
 		{
 		}
 
-		public override RRZ Gh(RFn algorithm)
+		public override RRZ Gh(Asn1Codec.IKeySpec algorithm)
 		{
 			// Only an RFS spec is accepted; any other spec type throws.
 			bool n = !(algorithm is RFS);
@@ -28,7 +28,7 @@ namespace kwo170n
 		/// Every RFv spec is accepted; an RFL spec yields the CRT key, other RFv specs the plain
 		/// private key.
 		/// </summary>
-		public override RFk GM(RFn keySpec)
+		public override RFk GM(Asn1Codec.IKeySpec keySpec)
 		{
 			bool n = keySpec is RFv;
 			if (!n)

@@ -16,7 +16,7 @@ namespace kwo170n
 		/// <summary>
 		/// Only an RFY spec is accepted; any other spec type throws.
 		/// </summary>
-		public override RRZ Gh(RFn algorithm)
+		public override RRZ Gh(Asn1Codec.IKeySpec algorithm)
 		{
 			bool n = !(algorithm is RFY);
 			if (n)
@@ -29,7 +29,7 @@ namespace kwo170n
 		/// <summary>
 		/// Only an RFa spec is accepted; any other spec type throws.
 		/// </summary>
-		public override RFk GM(RFn keySpec)
+		public override RFk GM(Asn1Codec.IKeySpec keySpec)
 		{
 			bool n = !(keySpec is RFa);
 			if (n)

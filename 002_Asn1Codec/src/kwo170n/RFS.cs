@@ -5,7 +5,7 @@ namespace kwo170n
 	/// <summary>
 	/// RSA public key spec holding the modulus and public exponent.
 	/// </summary>
-	internal sealed class RFS : RFn
+	internal sealed class RFS : Asn1Codec.IKeySpec
 	{
 
 		private Asn1Codec.BigNumber modulus = null;

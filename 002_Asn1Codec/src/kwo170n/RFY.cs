@@ -3,7 +3,7 @@ namespace kwo170n
 	/// <summary>
 	/// DSA public key spec: public value y, prime p (held in values.n), subprime q and base g.
 	/// </summary>
-	internal sealed class RFY : RFn
+	internal sealed class RFY : Asn1Codec.IKeySpec
 	{
 
 		private Asn1Codec.BigNumber publicValue;

@@ -4,7 +4,7 @@ namespace kwo170n
 	/// DSA private key spec: private value x, with prime p and base g kept in values.i and
 	/// values.w.
 	/// </summary>
-	internal sealed class RFa : RFn
+	internal sealed class RFa : Asn1Codec.IKeySpec
 	{
 
 		private Asn1Codec.BigNumber privateValue;

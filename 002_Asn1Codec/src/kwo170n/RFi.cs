@@ -5,7 +5,7 @@ namespace kwo170n {
     /// <summary>
     /// Public key spec: a curve point paired with its domain parameters.
     /// </summary>
-    sealed class RFi: RFn {
+    sealed class RFi: Asn1Codec.IKeySpec {
 
         private RFM point_=null;
         private RZj.ajx holder = new RZj.ajx();

@@ -6,7 +6,7 @@ namespace kwo170n {
     /// Private key spec: scalar S plus domain parameters. S is not range-checked against the order
     /// here.
     /// </summary>
-    sealed class RFu: RFn {
+    sealed class RFu: Asn1Codec.IKeySpec {
 
         private MelmeTro.ApiOps.GetProviderSPs.K holder;
 

@@ -3,7 +3,7 @@ namespace kwo170n
 	/// <summary>
 	/// RSA private key spec: T returns the modulus and B the second constructor argument.
 	/// </summary>
-	internal class RFv : RFn
+	internal class RFv : Asn1Codec.IKeySpec
 	{
 		private RiR.ajt values;
 		internal Asn1Codec.BigNumber A;

@@ -153,7 +153,7 @@ namespace kwo170n {
         /// Accepts only public key specs. Any other spec throws a plain Exception rather than an
         /// ArgumentException.
         /// </summary>
-        public override RRZ Gh(RFn keySpec) {
+        public override RRZ Gh(Asn1Codec.IKeySpec keySpec) {
         if(!(keySpec is RFi)) {
                         throw new Exception("KeySpec must be an EC public key spec.");
                     }
@@ -164,7 +164,7 @@ namespace kwo170n {
                     /// Accepts only private key specs. The message still says public; callers
                     /// should not depend on the exact text.
                     /// </summary>
-                    public override RFk GM(RFn keySpec) {
+                    public override RFk GM(Asn1Codec.IKeySpec keySpec) {
         if(!(keySpec is RFu)) {
                         throw new Exception("KeySpec must be an EC public key spec.");
                     }

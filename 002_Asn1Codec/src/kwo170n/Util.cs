@@ -2690,7 +2690,7 @@ namespace kwo170n
 					object keySpec = new RFY(y, p, q, g);
 
 					RFE kf = (RFE)RFE.y("DSA");
-					pbKey = kf.Gh((RFn)keySpec);
+					pbKey = kf.Gh((Asn1Codec.IKeySpec)keySpec);
 				}
 				catch (Exception)
 				{
@@ -2708,7 +2708,7 @@ namespace kwo170n
 					object keySpec = new RFi(point, curveSpec);
 
 					RFE kf = (RFE)RFE.y("EC");
-					pbKey = kf.Gh((RFn)keySpec);
+					pbKey = kf.Gh((Asn1Codec.IKeySpec)keySpec);
 				}
 				catch (Exception)
 				{
