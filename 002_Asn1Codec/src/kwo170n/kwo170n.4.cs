@@ -1160,6 +1160,14 @@ namespace kwo170n
 			return this.header;
 		}
 
+		/// <summary>
+		/// The schema name (the second constructor value), under the name its callers use.
+		/// </summary>
+		public string r()
+		{
+			return this.header;
+		}
+
 		public nk GetAllProperties()
 		{
 			nk answ = new nk();

@@ -40,6 +40,14 @@ namespace kwo170n
 			return new nS<T>(this);
 		}
 
+		/// <summary>
+		/// Replaces the item at the index, as Set does (the name its callers use).
+		/// </summary>
+		public void x(int index, T item)
+		{
+			this[index] = item;
+		}
+
 		public void N(ICollection<T> items)
 		{
 			AddRange(items);

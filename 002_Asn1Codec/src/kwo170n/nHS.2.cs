@@ -1,0 +1,8 @@
+namespace kwo170n {
+	internal sealed partial class nHS {
+		/// <summary>
+		/// The catalog's schema nodes (its declaration was missing; its users fill and read it).
+		/// </summary>
+		internal ng<nHv> t;
+	}
+}
