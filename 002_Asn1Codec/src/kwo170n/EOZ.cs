@@ -1,6 +1,5 @@
 using Eii = nsoftware.Sys.Internal.Public.SecHandle;
 using System;
-using MelmeTro.FeedOps.Diff;
 using kwo170n;
 
 namespace kwo170n
