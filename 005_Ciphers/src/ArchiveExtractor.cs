@@ -26,12 +26,12 @@ internal abstract class ArchiveExtractor : ComponentBase2{
   }
 
   public override void SetArchiveName(string newValue){
-    if(base.IsBusy()){a(125, "Component is busy.");}
+    if(base.IsBusy()){ThrowError(125, "Component is busy.");}
     try{
       CloseEntries();
       base.H();
       base.SetArchiveName(newValue);
-    }catch(System.IO.IOException ex){O(ex);}
+    }catch(System.IO.IOException ex){HandleException(ex);}
   }
 
   protected internal void CloseEntries(){
@@ -42,12 +42,12 @@ internal abstract class ArchiveExtractor : ComponentBase2{
   }
 
   public void SetEntryName(int idx, string newValue){
-    if(m==3){a(125, "Component is busy.");}
+    if(State==3){ThrowError(125, "Component is busy.");}
     try{
-      if(m != 2){base.H(); CloseEntries();}
-      if(!(idx >= 0 && idx < Entries.GetCount())){a(117, "Index out of range.");}
+      if(State != 2){base.H(); CloseEntries();}
+      if(!(idx >= 0 && idx < Entries.GetCount())){ThrowError(117, "Index out of range.");}
       ((TarEntry)Entries.ItemAt(idx)).SetGroupName(b(newValue));
-    }catch(System.IO.IOException ex){O(ex);}
+    }catch(System.IO.IOException ex){HandleException(ex);}
   }
 
     //////
@@ -57,7 +57,7 @@ internal abstract class ArchiveExtractor : ComponentBase2{
     //////
 
   public void SetBasePath(string nv){
-    if(base.IsBusy()){a(125, "Component is busy.");}
+    if(base.IsBusy()){ThrowError(125, "Component is busy.");}
     BasePath=nv;
   }
 
@@ -72,7 +72,7 @@ internal abstract class ArchiveExtractor : ComponentBase2{
     //////
 
   private void SetOptionFlags(int nv){
-    if(base.IsBusy()){a(125, "Component is busy.");}
+    if(base.IsBusy()){ThrowError(125, "Component is busy.");}
     OptionFlags=nv;
   }
 
@@ -116,7 +116,7 @@ internal abstract class ArchiveExtractor : ComponentBase2{
   }
 
   public void SetKeepFolders(bool nv){
-    if(base.IsBusy()){a(125, "Component is busy.");}
+    if(base.IsBusy()){ThrowError(125, "Component is busy.");}
     KeepFolders=nv;
   }
 
@@ -161,21 +161,21 @@ internal abstract class ArchiveExtractor : ComponentBase2{
   }
 
   protected internal bool WriteFile(string sfn, string ssfn, StreamWrapper src, long dl, int mode){
-    if(sfn != "" && base.j){
+    if(sfn != "" && base.WriteToFile){
       sfn = OutputDirectory + sfn;
-      M(sfn);
+      CreateParentDirectories(sfn);
       if(FileExists(sfn)){
         if(!ssfn.EndsWith("/")){
           throw new CodecException(112, "Can't write file " + sfn + ": a directory of that name already exists." );
         }
-        if(bhw){new FileEntry(sfn).TrySetLastWriteTicks(dl);}
+        if(PreserveModifiedTime){new FileEntry(sfn).TrySetLastWriteTicks(dl);}
         return true;
       }
     }
     try{
-      return l(sfn, ssfn, src, dl, mode, false);
+      return ExtractEntry(sfn, ssfn, src, dl, mode, false);
     }catch (System.IO.IOException te){
-      O(te);
+      HandleException(te);
       return false;
     }
   }
@@ -183,8 +183,8 @@ internal abstract class ArchiveExtractor : ComponentBase2{
   protected internal bool ShouldExtract(int i){
     if(((TarEntry)Entries.ItemAt(i)).GetLinkTarget() == ""){return false;}
     else if (((OptionFlags & ((TarEntry)Entries.ItemAt(i)).GetMode()) != 0)){return true;}
-    else if(bij != ""){
-      if(new FileEntry(((TarEntry)Entries.ItemAt(i)).GetLinkTarget()).FilePath() == new FileEntry(bij).FilePath()){return true;}
+    else if(ArchiveName != ""){
+      if(new FileEntry(((TarEntry)Entries.ItemAt(i)).GetLinkTarget()).FilePath() == new FileEntry(ArchiveName).FilePath()){return true;}
     }      
     return MatchesEntryPath(((TarEntry)Entries.ItemAt(i)).GetLinkTarget(), BasePath, true);
   }
@@ -202,7 +202,7 @@ internal abstract class ArchiveExtractor : ComponentBase2{
       try{
         new ByteStreamReader(filename).A();
       }catch (System.IO.IOException){
-        M("Could not open file for read.", 111, index, filename);
+        ReportError("Could not open file for read.", 111, index, filename);
         return true;
       }
     }
@@ -210,14 +210,14 @@ internal abstract class ArchiveExtractor : ComponentBase2{
   }
 
   protected internal bool ComputeTotalSize(){
-    if(base.IsBusy()){a(125, "Component is busy.");}
+    if(base.IsBusy()){ThrowError(125, "Component is busy.");}
     base.H();
-    bii=0;
+    Position=0;
     c=0;
     if(EntrySelected.Length < Entries.GetCount()){EntrySelected = new bool[Entries.GetCount()];}
     for(int i = 0; i < Entries.GetCount(); i++){
       if(((TarEntry)Entries.ItemAt(i)).GetGroupName() == ""){
-        ((TarEntry)Entries.ItemAt(i)).SetGroupName(nx(((TarEntry)Entries.ItemAt(i)).GetLinkTarget()));
+        ((TarEntry)Entries.ItemAt(i)).SetGroupName(NormalizeSeparators(((TarEntry)Entries.ItemAt(i)).GetLinkTarget()));
       }
       bool skip = ShouldExtract(i);
       EntrySelected[i] = !skip;
@@ -233,43 +233,43 @@ internal abstract class ArchiveExtractor : ComponentBase2{
   }
 
   protected internal override bool ProcessArchive(){
-    if(base.IsBusy()){a(125, "Component is busy.");}
+    if(base.IsBusy()){ThrowError(125, "Component is busy.");}
     base.H();
     if(!base.ProcessArchive()){return false;}
     return ComputeTotalSize();
   }
 
   private void ExtractEntries(bool rf){
-    m=3;
+    State=3;
     for(int i = 0; i < Entries.GetCount(); i++){
-      if (bht){break;}
+      if (Aborted){break;}
       bool[] bsBoolean = new bool[]{(!rf)?false:!EntrySelected[i]};
       this.S(i, bsBoolean);
       if((bsBoolean)[0]){continue;}
       if((((TarEntry)Entries.ItemAt(i)).GetMode() & OptionFlags) != 0){continue;}
       OnBeforeEntry(i);//////  subclass initialization
       try{
-        if(GetOverwrite()){((TarEntry)Entries.ItemAt(i)).SetLinkTarget(nx(((TarEntry)Entries.ItemAt(i)).GetLinkTarget()));}
+        if(GetOverwrite()){((TarEntry)Entries.ItemAt(i)).SetLinkTarget(NormalizeSeparators(((TarEntry)Entries.ItemAt(i)).GetLinkTarget()));}
         ExtractEntry(i);
       }catch(CodecException ce){
-        m=1;
-        M(ce.GetDescription(), ce.GetCode(), i, ((TarEntry)Entries.ItemAt(i)).GetLinkTarget());
-        m=3;
+        State=1;
+        ReportError(ce.GetDescription(), ce.GetCode(), i, ((TarEntry)Entries.ItemAt(i)).GetLinkTarget());
+        State=3;
       }
-      F(i);
+      NotifyStep(i);
     }
-    m=1;
+    State=1;
   }
 
   protected internal virtual void OnBeforeEntry(int idx){}//////  subclass initialization
 
   private void RunExtraction(bool rf, string fl){
     try{
-      bht=false;
-      if(base.IsBusy()){a(125, "Component is busy.");}
-      if(m != 1){PrepareExtraction();}
+      Aborted=false;
+      if(base.IsBusy()){ThrowError(125, "Component is busy.");}
+      if(State != 1){PrepareExtraction();}
       InitializeCounters();
-      bii=0;
+      Position=0;
       c=0;
       if(rf){
         if(EntrySelected.Length < Entries.GetCount()){EntrySelected = new bool[Entries.GetCount()];}
@@ -287,7 +287,7 @@ internal abstract class ArchiveExtractor : ComponentBase2{
     }catch(System.Exception ex){
       Entries.Clear();
       base.H();
-      O(ex);
+      HandleException(ex);
     }
   }
 
@@ -311,8 +311,8 @@ internal abstract class ArchiveExtractor : ComponentBase2{
       dr = currDir.IsDirectory();
     }
     string dirName = currDir.FilePath();
-    if(bij != ""){
-      if (new FileEntry(bij).FilePath() == dirName){
+    if(ArchiveName != ""){
+      if (new FileEntry(ArchiveName).FilePath() == dirName){
         return;
       }
     }
@@ -360,7 +360,7 @@ internal abstract class ArchiveExtractor : ComponentBase2{
     string dirName = "";
     if (buffer == null){return;}
     for(int i = 0; i < buffer.Length; i++){
-      if (bht){return;}
+      if (Aborted){return;}
       d(0);
       dirName = sfn;
       char last = sfn[sfn.Length - 1];
@@ -385,9 +385,9 @@ internal abstract class ArchiveExtractor : ComponentBase2{
 
   protected internal void ExtractPath(string filename, ObjectList tree){
     if (!HasWildcards(filename)){
-      AddDirectoryEntries(filename, nx(filename), tree, null, false, KeepFolders);
+      AddDirectoryEntries(filename, NormalizeSeparators(filename), tree, null, false, KeepFolders);
     }else{
-      ExtractSubdirectories(nx(filename), base.R(filename), "", tree);
+      ExtractSubdirectories(NormalizeSeparators(filename), base.R(filename), "", tree);
     }
   }
 
@@ -400,16 +400,16 @@ internal abstract class ArchiveExtractor : ComponentBase2{
   }
 
   public void ExtractFiltered(string nv){
-    if(base.IsBusy()){a(125, "Component is busy.");}
+    if(base.IsBusy()){ThrowError(125, "Component is busy.");}
     try{
       base.H();
       ObjectList tree = GetEntryPaths();
       PathSegments fns = new PathSegments(nv, "|");
-      while (fns.D() && !bht){
+      while (fns.D() && !Aborted){
         ExtractPath(fns.M().Trim(), tree);
       }
-      if(bht){ResetState();}
-    }catch(System.IO.IOException ex){O(ex);}
+      if(Aborted){ResetState();}
+    }catch(System.IO.IOException ex){HandleException(ex);}
   }
 
     //////
@@ -429,7 +429,7 @@ internal abstract class ArchiveExtractor : ComponentBase2{
     SetRecurse(true);
     SetKeepFolders(true);
     Q("");
-    bht=false;
+    Aborted=false;
   }
 
   public override void Release(bool rt){
@@ -453,14 +453,14 @@ internal abstract class ArchiveExtractor : ComponentBase2{
           try{
             string filterDir = new FileEntry(base.R(currFilter)).FilePath();
             if (!EndsWithSeparator(filterDir)){filterDir = filterDir + ComponentBase2.PlatformSeparator;}
-            currFilter = filterDir + nx(currFilter);
+            currFilter = filterDir + NormalizeSeparators(currFilter);
           }catch(System.IO.IOException){ continue; }
         }
         if(base.R(horizon) != ""){
           try{
             string horizonDir = new FileEntry(base.R(horizon)).FilePath();
             if (!EndsWithSeparator(horizonDir)){horizonDir = horizonDir + ComponentBase2.PlatformSeparator;}
-            horizon = horizonDir + nx(horizon);
+            horizon = horizonDir + NormalizeSeparators(horizon);
           }catch(System.IO.IOException){ continue; }
         }
       }      
@@ -473,17 +473,17 @@ internal abstract class ArchiveExtractor : ComponentBase2{
             PathsEqual(horizon + "/", currFilter)){return true;}
         }
       }
-      string filterexc = nx(currFilter);
+      string filterexc = NormalizeSeparators(currFilter);
       if(!filterexc.Equals(currFilter)){
         if (PathsEqual(base.R(currFilter), base.R(horizon)) ||
             (KeepFolders && PathStartsWith(base.R(horizon), base.R(currFilter)) &&
             HasWildcards(currFilter))){
-          string rootfilter = nx(horizon);
+          string rootfilter = NormalizeSeparators(horizon);
           if (rootfilter.Length > 0){
             if (PathMatches(rootfilter, filterexc)){return true;}
           }
         }
-      }else if(HasWildcards(currFilter) && PathMatches(nx(horizon), currFilter)){
+      }else if(HasWildcards(currFilter) && PathMatches(NormalizeSeparators(horizon), currFilter)){
         return true;
       }
     }
@@ -493,7 +493,7 @@ internal abstract class ArchiveExtractor : ComponentBase2{
   protected internal bool PathsEqual(string s, string p){
     s = s.Replace(ComponentBase2.PlatformSeparator, '/');
     p = p.Replace(ComponentBase2.PlatformSeparator, '/');
-    if(!ComponentBase2.o){
+    if(!ComponentBase2.IsSlashSeparator){
       s = s.ToUpper();
       p = p.ToUpper();
     }
@@ -501,7 +501,7 @@ internal abstract class ArchiveExtractor : ComponentBase2{
   }
 
   protected internal bool PathStartsWith(string s, string p){
-    if(!ComponentBase2.o){
+    if(!ComponentBase2.IsSlashSeparator){
       s = s.ToUpper();
       p = p.ToUpper();
     }
@@ -509,7 +509,7 @@ internal abstract class ArchiveExtractor : ComponentBase2{
   }
 
   protected internal bool PathMatches(string s, string p){
-    if(!ComponentBase2.o){
+    if(!ComponentBase2.IsSlashSeparator){
       s = s.ToUpper();
       p = p.ToUpper();
     }

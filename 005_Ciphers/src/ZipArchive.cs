@@ -32,7 +32,7 @@ namespace Ciphers
 		// Properties
 		public void TryWrite(byte[] data, int index, int count)
 		{
-			this.s(data, count, this.bij, this.bii);
+			this.ReportProgress(data, count, this.ArchiveName, this.Position);
 		}
 
 		public void SetStreamPosition(long value)
@@ -59,7 +59,7 @@ namespace Ciphers
 
 		internal bool CloseEntries()
 		{
-			bool value = this.bht;
+			bool value = this.Aborted;
 			return value;
 		}
 
@@ -228,7 +228,7 @@ namespace Ciphers
 		{
 			if (((ComponentBase2) this).S())
 			{
-				this.a(125, "Component is busy.");
+				this.ThrowError(125, "Component is busy.");
 			}
 
 			try
@@ -236,11 +236,11 @@ namespace Ciphers
 				base.CloseEntries();
 				((ComponentBase2) this).H();
 				this.memoryArchive = value;
-				this.bij = ""; // Disable file-based archives.
+				this.ArchiveName = ""; // Disable file-based archives.
 			}
 			catch (IOException ex)
 			{
-				this.O(ex);
+				this.HandleException(ex);
 			}
 		}
 
@@ -294,7 +294,7 @@ namespace Ciphers
 			{
 				if (option.n() == true)
 				{
-					result = "" + ((ComponentBase2) this).w();
+					result = "" + ((ComponentBase2) this).GetCompressionLevel();
 				}
 				else
 				{
@@ -574,7 +574,7 @@ namespace Ciphers
 			{
 				if (level < 0)
 				{
-					level = this.big;
+					level = this.CompressionLevel;
 				}
 
 				record.SetHashSize(level);
@@ -672,12 +672,12 @@ namespace Ciphers
 					try
 					{
 						byte[] hashOutput = new byte[ComponentBase2.BufferSize];
-						while ((read = input.ReadBlock(buffer, 0, ComponentBase2.BufferSize)) != -1 && !this.bht)
+						while ((read = input.ReadBlock(buffer, 0, ComponentBase2.BufferSize)) != -1 && !this.Aborted)
 						{
-							this.bii += read;
+							this.Position += read;
 							if (reportProgress)
 							{
-								this.s(null, 0, this.bij, this.bii);
+								this.ReportProgress(null, 0, this.ArchiveName, this.Position);
 							}
 
 							if (read > 0 && hash != null)
@@ -716,7 +716,7 @@ namespace Ciphers
 					}
 				}
 
-				if (this.bht)
+				if (this.Aborted)
 				{
 					return null;
 				}
@@ -765,14 +765,14 @@ namespace Ciphers
 			               ((TarEntry) this.Entries.ItemAt(index)).GetOrCreateStream(), YxS.E(((TarEntry) this.Entries.ItemAt(index)).GetGroupLength()), writer, ((TarEntry) this.Entries.ItemAt(index)).GetFlags(),
 			               entryPassword, ((TarEntry) this.Entries.Get(index)).IsBusy(), ((TarEntry) this.Entries.Get(index)).GetExitCode(), ((TarEntry) this.Entries.Get(index)).GetLocalName(),
 			               ((TarEntry) this.Entries.Get(index)).GetExtraData());
-			if (!this.bht)
+			if (!this.Aborted)
 			{
 				((TarEntry) this.Entries.Get(index)).SetModifiedTime(record.GetStreamOffset());
 				((TarEntry) this.Entries.ItemAt(index)).SetSize(record.GetCrc32());
 				((TarEntry) this.Entries.ItemAt(index)).SetDataLength(record.GetCompressedSize());
 				((TarEntry) this.Entries.ItemAt(index)).SetHidden(true);
 				((TarEntry) this.Entries.ItemAt(index)).SetBuffer(record.GetNameBytes());
-				this.F(index);
+				this.NotifyStep(index);
 			}
 		}
 
@@ -794,24 +794,24 @@ namespace Ciphers
 		{
 			if (((ComponentBase2) this).S())
 			{
-				this.a(125, "Component is busy.");
+				this.ThrowError(125, "Component is busy.");
 			}
 
 			if (this.memoryArchive != null && this.memoryArchive.Length != 0)
 			{
-				this.a(121, "Append not supported for in-memory archives.");
+				this.ThrowError(121, "Append not supported for in-memory archives.");
 			}
 			else if (this.bhy != null)
 			{
-				this.a(121, "Append not supported for streamed archives.");
+				this.ThrowError(121, "Append not supported for streamed archives.");
 			}
-			else if (this.bij.Length == 0)
+			else if (this.ArchiveName.Length == 0)
 			{
-				this.a(121, "Append not supported for in-memory archives.");
+				this.ThrowError(121, "Append not supported for in-memory archives.");
 			}
-			else if (!new FileEntry(this.bij).Exists())
+			else if (!new FileEntry(this.ArchiveName).Exists())
 			{
-				this.a(119, "A valid archive filename must be specified.");
+				this.ThrowError(119, "A valid archive filename must be specified.");
 			}
 
 			bool completed = false;
@@ -823,19 +823,19 @@ namespace Ciphers
 				appended.Open(((ComponentBase2) this).p());
 				if (((ComponentBase2) this).S())
 				{
-					this.a(125, "Component is busy.");
+					this.ThrowError(125, "Component is busy.");
 				}
 
 				// Open archive then call add.
-				if (base.m == 1 && this.archiveWriter.IsDirty() == false)
+				if (base.State == 1 && this.archiveWriter.IsDirty() == false)
 				{
-					this.archiveWriter = new ZipArchiveFile(this.bij, this.CreateCompressionStrategy(), this.X, this.bib);
+					this.archiveWriter = new ZipArchiveFile(this.ArchiveName, this.CreateCompressionStrategy(), this.X, this.bib);
 					appended.LoadEntries(this.archiveWriter);
 				}
 				else
 				{
-					base.m = 1;
-					this.archiveWriter = new ZipArchiveFile(this.bij, this.CreateCompressionStrategy(), this.X, this.bib);
+					base.State = 1;
+					this.archiveWriter = new ZipArchiveFile(this.ArchiveName, this.CreateCompressionStrategy(), this.X, this.bib);
 					appended.LoadEntries(this.archiveWriter);
 				}
 
@@ -845,7 +845,7 @@ namespace Ciphers
 				int added = 0;
 
 				base.c = 0L;
-				this.bii = 0L;
+				this.Position = 0L;
 				int i;
 				for (i = 0; i < this.Entries.GetCount(); i++)
 				{
@@ -888,7 +888,7 @@ namespace Ciphers
 								names[0] = name;
 								bool[] overwriteFlags = new bool[1];
 								overwriteFlags[0] = this.bid;
-								this.x(names, overwriteFlags);
+								this.RequestConfirmation(names, overwriteFlags);
 								bool renamed = (name != names[0]);
 								bool overwriteEntry = overwriteFlags[0];
 								if (overwriteEntry || renamed)
@@ -901,12 +901,12 @@ namespace Ciphers
 									else if (overwriteEntry)
 									{
 										include = true;
-										int j;
-										for (j = 0; j < this.archiveWriter.entryCount; j++)
+										int WriteToFile;
+										for (WriteToFile = 0; WriteToFile < this.archiveWriter.entryCount; WriteToFile++)
 										{
-											if (name == this.archiveWriter.GetEntry(j).GetFileName())
+											if (name == this.archiveWriter.GetEntry(WriteToFile).GetFileName())
 											{
-												replaced[j] = true;
+												replaced[WriteToFile] = true;
 												break;
 											}
 										}
@@ -918,7 +918,7 @@ namespace Ciphers
 
 							if (!include)
 							{
-								this.M("File already exists in the archive.", 133, i, entry.GetGroupName());
+								this.ReportError("File already exists in the archive.", 133, i, entry.GetGroupName());
 							}
 						}
 
@@ -942,17 +942,17 @@ namespace Ciphers
 				// Mark for overwriting
 				if (overwrite)
 				{
-					base.m = 2;
+					base.State = 2;
 					this.archiveWriter.RemoveEntries(replaced, appended);
 					this.CloseWriter();
-					this.archiveWriter = new ZipArchiveFile(this.bij, this.CreateCompressionStrategy(), this.X, this.bib);
-					base.m = 1;
+					this.archiveWriter = new ZipArchiveFile(this.ArchiveName, this.CreateCompressionStrategy(), this.X, this.bib);
+					base.State = 1;
 				}
 
 				if (added > 0)
 				{
 					((ZipArchiveFile) this.archiveWriter).SetName(this.GetComment());
-					if (new FileEntry(this.bij).Size + base.c > ZipConstants.LargeSizeThreshold)
+					if (new FileEntry(this.ArchiveName).Size + base.c > ZipConstants.LargeSizeThreshold)
 					{
 						((ZipArchiveFile) this.archiveWriter).SetEnabled(true);
 					}
@@ -962,7 +962,7 @@ namespace Ciphers
 						((ZipArchiveFile) this.archiveWriter).SetEnabled(true);
 					}
 
-					base.m = 2;
+					base.State = 2;
 					for (i = 0; i < this.Entries.GetCount(); i++)
 					{
 						if (selected[i])
@@ -979,15 +979,15 @@ namespace Ciphers
 							this.WriteEntry(entry.GetGroupName(), entry.GetLinkTarget(), attributes, "", entry.GetOrCreateStream(),
 							       YxS.E(entry.GetGroupLength()), (ISession) (ZipArchiveFile) this.archiveWriter, entry.GetFlags(), entry.GetNote(), entry.IsBusy(),
 							       entry.GetExitCode(), entry.GetLocalName(), entry.GetExtraData());
-							if (!this.bht)
+							if (!this.Aborted)
 							{
 								entry.SetHidden(true);
-								this.F(i);
+								this.NotifyStep(i);
 							}
 						}
 					}
 
-					if (!this.bht)
+					if (!this.Aborted)
 					{
 						((ZipArchiveFile) this.archiveWriter).CompleteArchive();
 					}
@@ -999,23 +999,23 @@ namespace Ciphers
 
 				this.CloseWriter();
 				completed = true;
-				base.m = 0;
-				if (!this.bht)
+				base.State = 0;
+				if (!this.Aborted)
 				{
 					this.PrepareExtraction();
 				}
 
-				this.bht = false;
+				this.Aborted = false;
 			}
 			catch (IOException ex)
 			{
-				this.O(ex);
+				this.HandleException(ex);
 			}
 			finally
 			{
-				if (base.m != 1)
+				if (base.State != 1)
 				{
-					base.m = 0;
+					base.State = 0;
 				}
 
 				if (!completed)
@@ -1026,7 +1026,7 @@ namespace Ciphers
 					}
 					catch (IOException ex)
 					{
-						this.O(ex);
+						this.HandleException(ex);
 					}
 				}
 			}
@@ -1036,19 +1036,19 @@ namespace Ciphers
 		{
 			if (((ComponentBase2) this).S())
 			{
-				this.a(125, "Component is busy.");
+				this.ThrowError(125, "Component is busy.");
 			}
 
 			if (this.memoryArchive != null && this.memoryArchive.Length != 0)
 			{
-				this.a(122, "Delete not supported for in-memory archives.");
+				this.ThrowError(122, "Delete not supported for in-memory archives.");
 			}
 
 			try
 			{
 				this.PrepareExtraction();
 				this.archiveWriter.Reopen();
-				base.m = 2;
+				base.State = 2;
 				bool[] selected = new bool[this.Entries.GetCount()];
 				int i;
 				for (i = 0; i < this.Entries.GetCount(); i++)
@@ -1057,17 +1057,17 @@ namespace Ciphers
 				}
 
 				this.archiveWriter.RemoveEntries(selected, this);
-				base.m = 1;
-				if (!this.bht)
+				base.State = 1;
+				if (!this.Aborted)
 				{
 					this.PrepareExtraction();
 				}
 
-				this.bht = false;
+				this.Aborted = false;
 			}
 			catch (IOException ex)
 			{
-				this.O(ex);
+				this.HandleException(ex);
 			}
 		}
 
@@ -1075,17 +1075,17 @@ namespace Ciphers
 		{
 			if (((ComponentBase2) this).S())
 			{
-				this.a(125, "Component is busy.");
+				this.ThrowError(125, "Component is busy.");
 			}
 
 			if (this.memoryArchive != null && this.memoryArchive.Length != 0)
 			{
-				this.a(122, "Delete not supported for in-memory archives.");
+				this.ThrowError(122, "Delete not supported for in-memory archives.");
 			}
 
 			if (this.settings.e == false)
 			{
-				this.a(116, "Please scan the archive first before updating.");
+				this.ThrowError(116, "Please scan the archive first before updating.");
 			}
 
 			try
@@ -1106,7 +1106,7 @@ namespace Ciphers
 
 				this.PrepareExtraction();
 				this.archiveWriter.Reopen();
-				base.m = 2;
+				base.State = 2;
 				bool[] selected = new bool[this.Entries.GetCount()];
 				for (i = 0; i < this.Entries.GetCount(); i++)
 				{
@@ -1114,17 +1114,17 @@ namespace Ciphers
 				}
 
 				this.archiveWriter.UpdateEntries(selected, cloned, this);
-				base.m = 1;
-				if (!this.bht)
+				base.State = 1;
+				if (!this.Aborted)
 				{
 					this.PrepareExtraction();
 				}
 
-				this.bht = false;
+				this.Aborted = false;
 			}
 			catch (IOException ex)
 			{
-				this.O(ex);
+				this.HandleException(ex);
 			}
 		}
 
@@ -1189,10 +1189,10 @@ namespace Ciphers
 						return;
 					}
 
-					base.m = 2;
+					base.State = 2;
 
 					FileEntry archiveFile;
-					archiveFile = (this.bij != "") ? new FileEntry(this.bij) : null;
+					archiveFile = (this.ArchiveName != "") ? new FileEntry(this.ArchiveName) : null;
 
 					CodecBase codec = this.CreateCompressionStrategy();
 					if (this.bih == true && this.bhx != null)
@@ -1236,7 +1236,7 @@ namespace Ciphers
 					{
 						if (this.streamingEncryption == false)
 						{
-							this.a(106, "Streaming not supported while encrypting zip files.");
+							this.ThrowError(106, "Streaming not supported while encrypting zip files.");
 						}
 					}
 
@@ -1254,7 +1254,7 @@ namespace Ciphers
 				int i;
 				for (i = 0; i < this.Entries.GetCount(); i++)
 				{
-					if (this.EntrySelected[i] && !this.bht)
+					if (this.EntrySelected[i] && !this.Aborted)
 					{
 						this.CompressEntry(i, this.entryWriter);
 					}
@@ -1262,7 +1262,7 @@ namespace Ciphers
 
 				if (this.GetCloseAfterCompress())
 				{
-					if (!this.bht)
+					if (!this.Aborted)
 					{
 						this.entryWriter.Start();
 					}
@@ -1290,10 +1290,10 @@ namespace Ciphers
 				{
 				}
 
-				base.m = 0;
+				base.State = 0;
 				if (ex is IOException)
 				{
-					this.O((IOException) ex);
+					this.HandleException((IOException) ex);
 				}
 				else
 				{
@@ -1310,12 +1310,12 @@ namespace Ciphers
 				}
 			}
 
-			base.m = 0;
-			if (this.bht)
+			base.State = 0;
+			if (this.Aborted)
 			{
 				try
 				{
-					new FileEntry(this.bij).TryDelete();
+					new FileEntry(this.ArchiveName).TryDelete();
 				}
 				catch (Exception)
 				{
@@ -1355,10 +1355,10 @@ namespace Ciphers
 		{
 			if (((ComponentBase2) this).S())
 			{
-				this.a(125, "Component is busy.");
+				this.ThrowError(125, "Component is busy.");
 			}
 
-			base.m = 1;
+			base.State = 1;
 			try
 			{
 				if (this.archiveWriter != null)
@@ -1378,12 +1378,12 @@ namespace Ciphers
 					}
 					else
 					{
-						if (this.bij == "")
+						if (this.ArchiveName == "")
 						{
-							this.a(119, "A valid archive filename must be specified.");
+							this.ThrowError(119, "A valid archive filename must be specified.");
 						}
 
-						this.archiveWriter = new ZipArchive2(this.bij, this.X, this.bib, this.settings.P);
+						this.archiveWriter = new ZipArchive2(this.ArchiveName, this.X, this.bib, this.settings.P);
 					}
 				}
 
@@ -1395,7 +1395,7 @@ namespace Ciphers
 			{
 				this.Entries.Clear();
 				((ComponentBase2) this).H();
-				this.O(ex);
+				this.HandleException(ex);
 			}
 		}
 
@@ -1441,7 +1441,7 @@ namespace Ciphers
 							bool created = new FileEntry(directory).TryValidate();
 							if (created == false)
 							{
-								this.a(113, "Failed to create necessary directories.");
+								this.ThrowError(113, "Failed to create necessary directories.");
 							}
 						}
 					}
@@ -1450,7 +1450,7 @@ namespace Ciphers
 				{
 					bool written = this.WriteFile(((TarEntry) this.Entries.ItemAt(index)).GetLinkTarget(), ((TarEntry) this.Entries.ItemAt(index)).GetGroupName(), this.archiveWriter.OpenEntryStream(index),
 					                 this.archiveWriter.GetEntry(index).GetLastModifiedTicks(), index);
-					if (written == true && !this.bht && ((ComponentBase2) this).j && ((TarEntry) this.Entries.ItemAt(index)).GetLinkTarget() != "")
+					if (written == true && !this.Aborted && ((ComponentBase2) this).j && ((TarEntry) this.Entries.ItemAt(index)).GetLinkTarget() != "")
 					{
 						this.b(new FileEntry(this.OutputDirectory + ((TarEntry) this.Entries.ItemAt(index)).GetLinkTarget()),
 						       ((TarEntry) this.Entries.ItemAt(index)).GetMode());
@@ -1459,7 +1459,7 @@ namespace Ciphers
 			}
 			catch (IOException ex)
 			{
-				this.O(ex);
+				this.HandleException(ex);
 			}
 			catch (CodecException ex)
 			{
