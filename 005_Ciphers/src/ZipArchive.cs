@@ -168,13 +168,13 @@ namespace Ciphers
 			{
 				bytes = new byte[0];
 			}
-			else if (this.X == "")
+			else if (this.EncodingName == "")
 			{
 				bytes = EncodingUtilities.EncodeUtf8(value);
 			}
 			else
 			{
-				bytes = EncodingUtilities.EncodeWithCharset(value, this.X);
+				bytes = EncodingUtilities.EncodeWithCharset(value, this.EncodingName);
 			}
 
 			return (byte[]) bytes;
@@ -501,7 +501,7 @@ namespace Ciphers
 
 			if (listener is IEntryListener)
 			{
-				bib = (IEntryListener) listener;
+				Listener = (IEntryListener) listener;
 			}
 		}
 
@@ -610,7 +610,7 @@ namespace Ciphers
 
 				if (this.password != "" || entryPassword != "")
 				{
-					record.SetPassword(this.X);
+					record.SetPassword(this.EncodingName);
 					record.SetEncodedName((this.password == "") ? entryPassword : this.password); // If there's no class-wide password, use the one for this specific file.
 					record.SetStored(true);
 					record.SetEncryptionPending((this.password == "") ? encryptStreamed : this.aesUniqueKeys);
@@ -801,7 +801,7 @@ namespace Ciphers
 			{
 				this.ThrowError(121, "Append not supported for in-memory archives.");
 			}
-			else if (this.bhy != null)
+			else if (this.InputStream != null)
 			{
 				this.ThrowError(121, "Append not supported for streamed archives.");
 			}
@@ -817,7 +817,7 @@ namespace Ciphers
 			bool completed = false;
 			try
 			{
-				ZipArchive appended = new ZipArchive(this.bib, new object());
+				ZipArchive appended = new ZipArchive(this.Listener, new object());
 				appended.SetInheritPermissions(this.GetInheritPermissions());
 				((ArchiveExtractor) appended).SetKeepFolders(base.GetKeepFolders());
 				appended.Open(((ComponentBase2) this).p());
@@ -829,13 +829,13 @@ namespace Ciphers
 				// Open archive then call add.
 				if (base.State == 1 && this.archiveWriter.IsDirty() == false)
 				{
-					this.archiveWriter = new ZipArchiveFile(this.ArchiveName, this.CreateCompressionStrategy(), this.X, this.bib);
+					this.archiveWriter = new ZipArchiveFile(this.ArchiveName, this.CreateCompressionStrategy(), this.EncodingName, this.Listener);
 					appended.LoadEntries(this.archiveWriter);
 				}
 				else
 				{
 					base.State = 1;
-					this.archiveWriter = new ZipArchiveFile(this.ArchiveName, this.CreateCompressionStrategy(), this.X, this.bib);
+					this.archiveWriter = new ZipArchiveFile(this.ArchiveName, this.CreateCompressionStrategy(), this.EncodingName, this.Listener);
 					appended.LoadEntries(this.archiveWriter);
 				}
 
@@ -945,7 +945,7 @@ namespace Ciphers
 					base.State = 2;
 					this.archiveWriter.RemoveEntries(replaced, appended);
 					this.CloseWriter();
-					this.archiveWriter = new ZipArchiveFile(this.ArchiveName, this.CreateCompressionStrategy(), this.X, this.bib);
+					this.archiveWriter = new ZipArchiveFile(this.ArchiveName, this.CreateCompressionStrategy(), this.EncodingName, this.Listener);
 					base.State = 1;
 				}
 
@@ -1130,18 +1130,18 @@ namespace Ciphers
 
 		public void SetInputStream(StreamWrapper stream)
 		{
-			this.bhy = stream;
+			this.InputStream = stream;
 		}
 
 		public StreamWrapper GetInputStream()
 		{
-			StreamWrapper stream = this.bhy;
+			StreamWrapper stream = this.InputStream;
 			return stream;
 		}
 
 		public void SetOutputStream(StreamWrapper stream)
 		{
-			this.bhx = stream;
+			this.OutputStream = stream;
 		}
 
 		public CodecBase CreateCompressionStrategy()
@@ -1195,27 +1195,27 @@ namespace Ciphers
 					archiveFile = (this.ArchiveName != "") ? new FileEntry(this.ArchiveName) : null;
 
 					CodecBase codec = this.CreateCompressionStrategy();
-					if (this.bih == true && this.bhx != null)
+					if (this.StreamingEnabled == true && this.OutputStream != null)
 					{
-						this.entryWriter = new ZipOutputStream(this.bhx, codec, this.X, (Asn1Codec.IArchiveCallback) this);
+						this.entryWriter = new ZipOutputStream(this.OutputStream, codec, this.EncodingName, (Asn1Codec.IArchiveCallback) this);
 					}
-					else if (this.bhx != null)
+					else if (this.OutputStream != null)
 					{
-						this.entryWriter = new ZipOutputStream(this.bhx, codec, this.X, (Asn1Codec.IArchiveCallback) null);
+						this.entryWriter = new ZipOutputStream(this.OutputStream, codec, this.EncodingName, (Asn1Codec.IArchiveCallback) null);
 					}
-					else if (this.bih == true && archiveFile == null)
+					else if (this.StreamingEnabled == true && archiveFile == null)
 					{
-						this.entryWriter = new ZipOutputStream((StreamWrapper) null, codec, this.X, (Asn1Codec.IArchiveCallback) this);
+						this.entryWriter = new ZipOutputStream((StreamWrapper) null, codec, this.EncodingName, (Asn1Codec.IArchiveCallback) this);
 					}
 					else
 					{
-						if (this.bih == true)
+						if (this.StreamingEnabled == true)
 						{
-							this.entryWriter = new ZipOutputStream(new FileStreamWrapper(archiveFile), codec, this.X, (Asn1Codec.IArchiveCallback) this);
+							this.entryWriter = new ZipOutputStream(new FileStreamWrapper(archiveFile), codec, this.EncodingName, (Asn1Codec.IArchiveCallback) this);
 						}
 						else
 						{
-							this.entryWriter = new ZipStreamAdapter(new FileAccessor(archiveFile, "rw"), codec, this.X);
+							this.entryWriter = new ZipStreamAdapter(new FileAccessor(archiveFile, "rw"), codec, this.EncodingName);
 						}
 					}
 
@@ -1232,7 +1232,7 @@ namespace Ciphers
 						this.entryWriter.SetEnabled(true);
 					}
 
-					if (this.password != "" && (this.bih == true || this.bhx != null))
+					if (this.password != "" && (this.StreamingEnabled == true || this.OutputStream != null))
 					{
 						if (this.streamingEncryption == false)
 						{
@@ -1267,7 +1267,7 @@ namespace Ciphers
 						this.entryWriter.Start();
 					}
 
-					if (!(this.bhx != null && this.bhu == false))
+					if (!(this.OutputStream != null && this.CloseStreamAfterCompress == false))
 					{
 						this.entryWriter.Flush();
 					}
@@ -1281,7 +1281,7 @@ namespace Ciphers
 				this.writeState = ZipArchive.WriteStateIdle;
 				try
 				{
-					if (!(this.bhx != null && this.bhu == false) && this.entryWriter != null)
+					if (!(this.OutputStream != null && this.CloseStreamAfterCompress == false) && this.entryWriter != null)
 					{
 						this.entryWriter.Flush();
 					}
@@ -1366,15 +1366,15 @@ namespace Ciphers
 					this.CloseWriter();
 				}
 
-				if (this.bhy != null)
+				if (this.InputStream != null)
 				{
-					this.archiveWriter = new ZipArchive2(this.bhy, this.X, this.bib, this.settings.P);
+					this.archiveWriter = new ZipArchive2(this.InputStream, this.EncodingName, this.Listener, this.settings.P);
 				}
 				else
 				{
 					if (this.memoryArchive != null && this.memoryArchive.Length != 0)
 					{
-						this.archiveWriter = new ZipArchive2(this.memoryArchive, this.X, this.bib, this.settings.P);
+						this.archiveWriter = new ZipArchive2(this.memoryArchive, this.EncodingName, this.Listener, this.settings.P);
 					}
 					else
 					{
@@ -1383,7 +1383,7 @@ namespace Ciphers
 							this.ThrowError(119, "A valid archive filename must be specified.");
 						}
 
-						this.archiveWriter = new ZipArchive2(this.ArchiveName, this.X, this.bib, this.settings.P);
+						this.archiveWriter = new ZipArchive2(this.ArchiveName, this.EncodingName, this.Listener, this.settings.P);
 					}
 				}
 
@@ -1507,9 +1507,9 @@ namespace Ciphers
 
 		public void NotifyEntryChange(int index, String[] values)
 		{
-			if (this.bib != null && this.bib is IEntryListener)
+			if (this.Listener != null && this.Listener is IEntryListener)
 			{
-				((IEntryListener) this.bib).i(index, values);
+				((IEntryListener) this.Listener).i(index, values);
 			}
 		}
 	}
