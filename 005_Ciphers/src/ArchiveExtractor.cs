@@ -29,7 +29,7 @@ internal abstract class ArchiveExtractor : ComponentBase2{
     if(base.IsBusy()){ThrowError(125, "Component is busy.");}
     try{
       CloseEntries();
-      base.H();
+      base.ResetState();
       base.SetArchiveName(newValue);
     }catch(System.IO.IOException ex){HandleException(ex);}
   }
@@ -44,7 +44,7 @@ internal abstract class ArchiveExtractor : ComponentBase2{
   public void SetEntryName(int idx, string newValue){
     if(State==3){ThrowError(125, "Component is busy.");}
     try{
-      if(State != 2){base.H(); CloseEntries();}
+      if(State != 2){base.ResetState(); CloseEntries();}
       if(!(idx >= 0 && idx < Entries.GetCount())){ThrowError(117, "Index out of range.");}
       ((TarEntry)Entries.ItemAt(idx)).SetGroupName(b(newValue));
     }catch(System.IO.IOException ex){HandleException(ex);}
@@ -125,7 +125,7 @@ internal abstract class ArchiveExtractor : ComponentBase2{
   }
 
   public virtual void SetOutputDirectory(string nv){
-    OutputDirectory = base.H(nv);
+    OutputDirectory = base.NormalizeSeparators(nv);
     if(nv != "" && !EndsWithSeparator(nv)){
       OutputDirectory += ComponentBase2.PlatformSeparator;
     }
@@ -211,13 +211,13 @@ internal abstract class ArchiveExtractor : ComponentBase2{
 
   protected internal bool ComputeTotalSize(){
     if(base.IsBusy()){ThrowError(125, "Component is busy.");}
-    base.H();
+    base.ResetState();
     Position=0;
     c=0;
     if(EntrySelected.Length < Entries.GetCount()){EntrySelected = new bool[Entries.GetCount()];}
     for(int i = 0; i < Entries.GetCount(); i++){
       if(((TarEntry)Entries.ItemAt(i)).GetGroupName() == ""){
-        ((TarEntry)Entries.ItemAt(i)).SetGroupName(NormalizeSeparators(((TarEntry)Entries.ItemAt(i)).GetLinkTarget()));
+        ((TarEntry)Entries.ItemAt(i)).SetGroupName(StripDrivePrefix(((TarEntry)Entries.ItemAt(i)).GetLinkTarget()));
       }
       bool skip = ShouldExtract(i);
       EntrySelected[i] = !skip;
@@ -234,7 +234,7 @@ internal abstract class ArchiveExtractor : ComponentBase2{
 
   protected internal override bool ProcessArchive(){
     if(base.IsBusy()){ThrowError(125, "Component is busy.");}
-    base.H();
+    base.ResetState();
     if(!base.ProcessArchive()){return false;}
     return ComputeTotalSize();
   }
@@ -249,7 +249,7 @@ internal abstract class ArchiveExtractor : ComponentBase2{
       if((((TarEntry)Entries.ItemAt(i)).GetMode() & OptionFlags) != 0){continue;}
       OnBeforeEntry(i);//////  subclass initialization
       try{
-        if(GetOverwrite()){((TarEntry)Entries.ItemAt(i)).SetLinkTarget(NormalizeSeparators(((TarEntry)Entries.ItemAt(i)).GetLinkTarget()));}
+        if(GetOverwrite()){((TarEntry)Entries.ItemAt(i)).SetLinkTarget(StripDrivePrefix(((TarEntry)Entries.ItemAt(i)).GetLinkTarget()));}
         ExtractEntry(i);
       }catch(CodecException ce){
         State=1;
@@ -286,7 +286,7 @@ internal abstract class ArchiveExtractor : ComponentBase2{
       CompleteExtraction();
     }catch(System.Exception ex){
       Entries.Clear();
-      base.H();
+      base.ResetState();
       HandleException(ex);
     }
   }
@@ -385,9 +385,9 @@ internal abstract class ArchiveExtractor : ComponentBase2{
 
   protected internal void ExtractPath(string filename, ObjectList tree){
     if (!HasWildcards(filename)){
-      AddDirectoryEntries(filename, NormalizeSeparators(filename), tree, null, false, KeepFolders);
+      AddDirectoryEntries(filename, StripDrivePrefix(filename), tree, null, false, KeepFolders);
     }else{
-      ExtractSubdirectories(NormalizeSeparators(filename), base.R(filename), "", tree);
+      ExtractSubdirectories(StripDrivePrefix(filename), base.R(filename), "", tree);
     }
   }
 
@@ -402,7 +402,7 @@ internal abstract class ArchiveExtractor : ComponentBase2{
   public void ExtractFiltered(string nv){
     if(base.IsBusy()){ThrowError(125, "Component is busy.");}
     try{
-      base.H();
+      base.ResetState();
       ObjectList tree = GetEntryPaths();
       PathSegments fns = new PathSegments(nv, "|");
       while (fns.D() && !Aborted){
@@ -453,14 +453,14 @@ internal abstract class ArchiveExtractor : ComponentBase2{
           try{
             string filterDir = new FileEntry(base.R(currFilter)).FilePath();
             if (!EndsWithSeparator(filterDir)){filterDir = filterDir + ComponentBase2.PlatformSeparator;}
-            currFilter = filterDir + NormalizeSeparators(currFilter);
+            currFilter = filterDir + StripDrivePrefix(currFilter);
           }catch(System.IO.IOException){ continue; }
         }
         if(base.R(horizon) != ""){
           try{
             string horizonDir = new FileEntry(base.R(horizon)).FilePath();
             if (!EndsWithSeparator(horizonDir)){horizonDir = horizonDir + ComponentBase2.PlatformSeparator;}
-            horizon = horizonDir + NormalizeSeparators(horizon);
+            horizon = horizonDir + StripDrivePrefix(horizon);
           }catch(System.IO.IOException){ continue; }
         }
       }      
@@ -473,17 +473,17 @@ internal abstract class ArchiveExtractor : ComponentBase2{
             PathsEqual(horizon + "/", currFilter)){return true;}
         }
       }
-      string filterexc = NormalizeSeparators(currFilter);
+      string filterexc = StripDrivePrefix(currFilter);
       if(!filterexc.Equals(currFilter)){
         if (PathsEqual(base.R(currFilter), base.R(horizon)) ||
             (KeepFolders && PathStartsWith(base.R(horizon), base.R(currFilter)) &&
             HasWildcards(currFilter))){
-          string rootfilter = NormalizeSeparators(horizon);
+          string rootfilter = StripDrivePrefix(horizon);
           if (rootfilter.Length > 0){
             if (PathMatches(rootfilter, filterexc)){return true;}
           }
         }
-      }else if(HasWildcards(currFilter) && PathMatches(NormalizeSeparators(horizon), currFilter)){
+      }else if(HasWildcards(currFilter) && PathMatches(StripDrivePrefix(horizon), currFilter)){
         return true;
       }
     }
