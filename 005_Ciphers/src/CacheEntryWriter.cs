@@ -167,6 +167,9 @@ namespace Ciphers
 
       internal StreamBuffer Settings;
 
+      // the decoded bytes waiting to be read (CodecStream's input side)
+      internal ByteBufferStream D;
+
       internal int Length;
 
       internal CacheEntryState()

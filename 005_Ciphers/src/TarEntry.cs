@@ -12,6 +12,8 @@ namespace Ciphers {
     /// the same defaults and sets permissions to 644.
     /// </summary>
     internal class TarEntry : CommandBase {
+        private bool isBusy;
+
         /// <summary>
         /// Values passed to SetState; SetState stores them as the flags and adjusts the busy flag
         /// from them.
