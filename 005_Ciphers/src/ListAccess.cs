@@ -10,6 +10,9 @@ namespace Ciphers
 			internal sealed class HeaderState
 			{
 				internal bool h;
+
+				// h under the name FeedbackSizeWriter reads it by
+				internal bool UseInfo { get { return h; } set { h = value; } }
 			}
 		}
 
