@@ -32,6 +32,25 @@ namespace Ciphers
 		public static double VersionThree = 3;
 		public static double VersionFour = 4;
 
+		// The schema type names: Edm-prefixed before OData 4, plain from 4 on.
+		protected internal static string EdmString = "Edm.String";
+		protected internal static string EdmDateTime = "Edm.DateTime";
+		protected internal static string EdmInt32 = "Edm.Int32";
+		protected internal static string EdmBoolean = "Edm.Boolean";
+		protected internal static string EdmDouble = "Edm.Double";
+		protected internal static string EdmDecimal = "Edm.Decimal";
+		protected internal static string EdmBinary = "Edm.Binary";
+		protected internal static string EdmGuid = "Edm.Guid";
+		protected internal static string StringTypeName = "String";
+		protected internal static string DateTimeOffsetTypeName = "DateTimeOffset";
+		protected internal static string DateTypeName = "Date";
+		protected internal static string Int32TypeName = "Int32";
+		protected internal static string BooleanTypeName = "Boolean";
+		protected internal static string DoubleTypeName = "Double";
+		protected internal static string DecimalTypeName = "Decimal";
+		protected internal static string BinaryTypeName = "Binary";
+		protected internal static string GuidTypeName = "Guid";
+
 		protected internal const int BadRequestStatus = 400;
 
 		protected internal static string Indent = "  ";
