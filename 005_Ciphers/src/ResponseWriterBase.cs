@@ -305,5 +305,13 @@ namespace Ciphers
 		{
 			WriteEntry(context, item);
 		}
+
+		/// <summary>
+		/// Writes an OData comma and space between JSON properties.
+		/// </summary>
+		protected internal void WriteSeparator()
+		{
+			OutputWriter.AppendString(", ");
+		}
 	}
 }
