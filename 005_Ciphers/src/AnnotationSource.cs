@@ -1234,6 +1234,24 @@ namespace Ciphers
         public ObjectList GetValues(string key, bool inclChildren) { return ResolveValues(key, inclChildren); }
 
         public int w(string attrName) { return CountValuesOf(attrName); }
+
+        public void vm(string name) { RemoveAttribute(name); }
+
+        public void ClearAttr(string name) { RemoveAttribute(name); }
+
+        public ObjectList U(string attrName) { return SelectChildren(attrName); }
+
+        public ObjectList fB(string aname, bool inclChildren) { return FindMatching(aname, inclChildren); }
+
+        public ObjectList GetNames(string aname, bool inclChildren) { return FindMatching(aname, inclChildren); }
+
+        public void AddValue(string key, string value) { ReplaceAttribute(key, value); }
+
+        public void AddAttribute(string key, string value) { ReplaceAttribute(key, value); }
+
+        public bool fz(string key, string value) { return TryAddAttribute(key, value); }
+
+        public void kk(string key, string value) { PutAttribute(key, value); }
         #endregion
 
         #region Package private methods.
