@@ -3,6 +3,8 @@ namespace Ciphers {
 #pragma warning disable 1591
 
 internal abstract class ArchiveExtractor : ComponentBase2{
+  protected internal bool Overwrite;
+  protected internal bool Recurse;
   protected internal string OutputDirectory = "";
   protected internal ObjectList Entries = new ObjectList();
   protected internal bool[] EntrySelected = new bool[0];
@@ -21,8 +23,8 @@ internal abstract class ArchiveExtractor : ComponentBase2{
   protected internal abstract void CompleteExtraction();
   
   public ArchiveExtractor(object thisComp):base(thisComp){
-    T=false;
-    bid=true;
+    Overwrite=false;
+    Recurse=true;
   }
 
   public override void SetArchiveName(string newValue){
@@ -100,19 +102,19 @@ internal abstract class ArchiveExtractor : ComponentBase2{
   }
 
   public bool GetOverwrite(){
-    return T;
+    return Overwrite;
   }
 
   public void SetOverwrite(bool nv){
-    T=nv;
+    Overwrite=nv;
   }
 
   public void SetRecurse(bool nv){
-    bid=nv;
+    Recurse=nv;
   }
 
   public bool IsRecursive(){
-    return bid;
+    return Recurse;
   }
 
   public void SetKeepFolders(bool nv){
@@ -213,7 +215,7 @@ internal abstract class ArchiveExtractor : ComponentBase2{
     if(base.IsBusy()){ThrowError(125, "Component is busy.");}
     base.ResetState();
     Position=0;
-    c=0;
+    TotalBytes=0;
     if(EntrySelected.Length < Entries.GetCount()){EntrySelected = new bool[Entries.GetCount()];}
     for(int i = 0; i < Entries.GetCount(); i++){
       if(((TarEntry)Entries.ItemAt(i)).GetGroupName() == ""){
@@ -223,9 +225,9 @@ internal abstract class ArchiveExtractor : ComponentBase2{
       EntrySelected[i] = !skip;
       if(!skip){
         if(((TarEntry)Entries.ItemAt(i)).GetOrCreateStream() != null){
-          c += ((TarEntry)Entries.ItemAt(i)).GetOrCreateStream().BaseStream.Length;
+          TotalBytes += ((TarEntry)Entries.ItemAt(i)).GetOrCreateStream().BaseStream.Length;
         }else{
-          c += ((TarEntry)Entries.ItemAt(i)).GetDataLength();
+          TotalBytes += ((TarEntry)Entries.ItemAt(i)).GetDataLength();
         } 
       }
     }
@@ -244,7 +246,7 @@ internal abstract class ArchiveExtractor : ComponentBase2{
     for(int i = 0; i < Entries.GetCount(); i++){
       if (Aborted){break;}
       bool[] bsBoolean = new bool[]{(!rf)?false:!EntrySelected[i]};
-      this.S(i, bsBoolean);
+      this.RequestChoice(i, bsBoolean);
       if((bsBoolean)[0]){continue;}
       if((((TarEntry)Entries.ItemAt(i)).GetMode() & OptionFlags) != 0){continue;}
       OnBeforeEntry(i);//////  subclass initialization
@@ -270,16 +272,16 @@ internal abstract class ArchiveExtractor : ComponentBase2{
       if(State != 1){PrepareExtraction();}
       InitializeCounters();
       Position=0;
-      c=0;
+      TotalBytes=0;
       if(rf){
         if(EntrySelected.Length < Entries.GetCount()){EntrySelected = new bool[Entries.GetCount()];}
         for(int i = 0; i < Entries.GetCount(); i++){
           EntrySelected[i] = MatchesEntryPath(((TarEntry)Entries.ItemAt(i)).GetGroupName(), fl, false) && !MatchesEntryPath(((TarEntry)Entries.ItemAt(i)).GetGroupName(), BasePath, false);
-          if(EntrySelected[i]){c += ((TarEntry)Entries.ItemAt(i)).GetDataLength();}
+          if(EntrySelected[i]){TotalBytes += ((TarEntry)Entries.ItemAt(i)).GetDataLength();}
         }
       }else{
         for(int i = 0; i < Entries.GetCount(); i++){
-          c += ((TarEntry)Entries.ItemAt(i)).GetDataLength();
+          TotalBytes += ((TarEntry)Entries.ItemAt(i)).GetDataLength();
         }
       }
       ExtractEntries(rf);
@@ -387,7 +389,7 @@ internal abstract class ArchiveExtractor : ComponentBase2{
     if (!HasWildcards(filename)){
       AddDirectoryEntries(filename, StripDrivePrefix(filename), tree, null, false, KeepFolders);
     }else{
-      ExtractSubdirectories(StripDrivePrefix(filename), base.R(filename), "", tree);
+      ExtractSubdirectories(StripDrivePrefix(filename), base.GetDirectoryName(filename), "", tree);
     }
   }
 
@@ -449,16 +451,16 @@ internal abstract class ArchiveExtractor : ComponentBase2{
       string currFilter = flags.M().Trim();
       if(currFilter.Length == 0){continue;}
       if(expanded){
-        if(base.R(currFilter) != ""){
+        if(base.GetDirectoryName(currFilter) != ""){
           try{
-            string filterDir = new FileEntry(base.R(currFilter)).FilePath();
+            string filterDir = new FileEntry(base.GetDirectoryName(currFilter)).FilePath();
             if (!EndsWithSeparator(filterDir)){filterDir = filterDir + ComponentBase2.PlatformSeparator;}
             currFilter = filterDir + StripDrivePrefix(currFilter);
           }catch(System.IO.IOException){ continue; }
         }
-        if(base.R(horizon) != ""){
+        if(base.GetDirectoryName(horizon) != ""){
           try{
-            string horizonDir = new FileEntry(base.R(horizon)).FilePath();
+            string horizonDir = new FileEntry(base.GetDirectoryName(horizon)).FilePath();
             if (!EndsWithSeparator(horizonDir)){horizonDir = horizonDir + ComponentBase2.PlatformSeparator;}
             horizon = horizonDir + StripDrivePrefix(horizon);
           }catch(System.IO.IOException){ continue; }
@@ -475,8 +477,8 @@ internal abstract class ArchiveExtractor : ComponentBase2{
       }
       string filterexc = StripDrivePrefix(currFilter);
       if(!filterexc.Equals(currFilter)){
-        if (PathsEqual(base.R(currFilter), base.R(horizon)) ||
-            (KeepFolders && PathStartsWith(base.R(horizon), base.R(currFilter)) &&
+        if (PathsEqual(base.GetDirectoryName(currFilter), base.GetDirectoryName(horizon)) ||
+            (KeepFolders && PathStartsWith(base.GetDirectoryName(horizon), base.GetDirectoryName(currFilter)) &&
             HasWildcards(currFilter))){
           string rootfilter = StripDrivePrefix(horizon);
           if (rootfilter.Length > 0){

@@ -104,6 +104,11 @@ namespace Ciphers
             return (string)underlyingField;
         }
 
+        public string GetHashAlgorithm()
+        {
+            return this.HashAlgorithmName;
+        }
+
         public void SetHashAlgorithm(string s)
         {
             this.HashAlgorithmName = s;

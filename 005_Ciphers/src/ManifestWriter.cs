@@ -64,7 +64,7 @@ namespace Ciphers
 
                public override void Reset()
                {
-                   if(((ComponentBase2)this).S())
+                   if(((ComponentBase2)this).RequestChoice())
                    {
                        a(125, "Component is busy.");
                    }
@@ -153,7 +153,7 @@ namespace Ciphers
                    // "/META-INF/" entry goes through the base compressor.
                    if(pendingMetaDirectory && ObjectStack.AreStringsEqual<string, string>(text, "META-INF/", 833, 831))
                    {
-                       ((ComponentBase2)this).S(ag, (new bool[1]));
+                       ((ComponentBase2)this).RequestChoice(ag, (new bool[1]));
                        // This is cleared first, so a second "META-INF/" entry in the same run is
                        // compressed the normal way.
                        pendingMetaDirectory = false;
@@ -172,7 +172,7 @@ namespace Ciphers
                    }
                    else if(headerState.h && ObjectStack.AreStringsEqual<string, string>(text, "META-INF/MANIFEST.MF", 770, 892))
                    {
-                       ((ComponentBase2)this).S(ag, (new bool[1]));
+                       ((ComponentBase2)this).RequestChoice(ag, (new bool[1]));
                        // The default manifest is written at most once for each Reset.
                        headerState.h = false;
                        ZipEntryMetadata lIVar2 = new ZipEntryMetadata("META-INF/MANIFEST.MF");

@@ -234,7 +234,7 @@ namespace Ciphers
 			try
 			{
 				base.CloseEntries();
-				((ComponentBase2) this).H();
+				((ComponentBase2) this).ResetState();
 				this.memoryArchive = value;
 				this.ArchiveName = ""; // Disable file-based archives.
 			}
@@ -655,15 +655,15 @@ namespace Ciphers
 				if (input != null)
 				{
 					HashAlgorithm hash = null;
-					if (!EncodingUtilities.IsNullOrEmpty(((ComponentBase2) this).F()))
+					if (!EncodingUtilities.IsNullOrEmpty(((ComponentBase2) this).GetHashAlgorithm()))
 					{
 						try
 						{
-							hash = (HashAlgorithm) CryptoBridge.CreateHashTransform(((ComponentBase2) this).F());
+							hash = (HashAlgorithm) CryptoBridge.CreateHashTransform(((ComponentBase2) this).GetHashAlgorithm());
 						}
 						catch (CryptographicException)
 						{
-							throw new CodecException(300, "Not supported hash algorithm:" + ((ComponentBase2) this).F());
+							throw new CodecException(300, "Not supported hash algorithm:" + ((ComponentBase2) this).GetHashAlgorithm());
 						}
 					}
 
@@ -887,7 +887,7 @@ namespace Ciphers
 								string[] names = new string[1];
 								names[0] = name;
 								bool[] overwriteFlags = new bool[1];
-								overwriteFlags[0] = this.bid;
+								overwriteFlags[0] = this.Recurse;
 								this.RequestConfirmation(names, overwriteFlags);
 								bool renamed = (name != names[0]);
 								bool overwriteEntry = overwriteFlags[0];
@@ -901,12 +901,12 @@ namespace Ciphers
 									else if (overwriteEntry)
 									{
 										include = true;
-										int WriteToFile;
-										for (WriteToFile = 0; WriteToFile < this.archiveWriter.entryCount; WriteToFile++)
+										int j;
+										for (j = 0; j < this.archiveWriter.entryCount; j++)
 										{
-											if (name == this.archiveWriter.GetEntry(WriteToFile).GetFileName())
+											if (name == this.archiveWriter.GetEntry(j).GetFileName())
 											{
-												replaced[WriteToFile] = true;
+												replaced[j] = true;
 												break;
 											}
 										}
@@ -1335,7 +1335,7 @@ namespace Ciphers
 				this.AddEntry();
 				((TarEntry) this.Entries.ItemAt(i)).SetGroupLength(YxS.p(record.GetLastModifiedTicks()));
 				((TarEntry) this.Entries.ItemAt(i)).SetGroupName(this.b(record.GetFileName()).Replace('\u00A0', 'á'));
-				((TarEntry) this.Entries.ItemAt(i)).SetLinkTarget(((ComponentBase2) this).H(record.GetFileName()).Replace('\u00A0', 'á'));
+				((TarEntry) this.Entries.ItemAt(i)).SetLinkTarget(((ComponentBase2) this).NormalizeSeparators(record.GetFileName()).Replace('\u00A0', 'á'));
 				((TarEntry) this.Entries.ItemAt(i)).SetSize(record.GetCrc32());
 				((TarEntry) this.Entries.ItemAt(i)).SetDataLength(record.GetCompressedSize());
 				((TarEntry) this.Entries.ItemAt(i)).SetMode(record.GetInternalFlags());
@@ -1394,7 +1394,7 @@ namespace Ciphers
 			catch (Exception ex)
 			{
 				this.Entries.Clear();
-				((ComponentBase2) this).H();
+				((ComponentBase2) this).ResetState();
 				this.HandleException(ex);
 			}
 		}
@@ -1433,7 +1433,7 @@ namespace Ciphers
 				ZipEntryMetadata record = this.archiveWriter.GetEntry(index);
 				if ((record.GetInternalFlags() & 16) != 0)
 				{
-					if (((TarEntry) this.Entries.ItemAt(index)).GetLinkTarget().Length > 0 && ((ComponentBase2) this).j)
+					if (((TarEntry) this.Entries.ItemAt(index)).GetLinkTarget().Length > 0 && ((ComponentBase2) this).WriteToFile)
 					{
 						string directory = this.OutputDirectory + ((TarEntry) this.Entries.ItemAt(index)).GetLinkTarget();
 						if (!new FileEntry(directory).Exists())
@@ -1450,7 +1450,7 @@ namespace Ciphers
 				{
 					bool written = this.WriteFile(((TarEntry) this.Entries.ItemAt(index)).GetLinkTarget(), ((TarEntry) this.Entries.ItemAt(index)).GetGroupName(), this.archiveWriter.OpenEntryStream(index),
 					                 this.archiveWriter.GetEntry(index).GetLastModifiedTicks(), index);
-					if (written == true && !this.Aborted && ((ComponentBase2) this).j && ((TarEntry) this.Entries.ItemAt(index)).GetLinkTarget() != "")
+					if (written == true && !this.Aborted && ((ComponentBase2) this).WriteToFile && ((TarEntry) this.Entries.ItemAt(index)).GetLinkTarget() != "")
 					{
 						this.b(new FileEntry(this.OutputDirectory + ((TarEntry) this.Entries.ItemAt(index)).GetLinkTarget()),
 						       ((TarEntry) this.Entries.ItemAt(index)).GetMode());
