@@ -1252,6 +1252,14 @@ namespace Ciphers
         public bool fz(string key, string value) { return TryAddAttribute(key, value); }
 
         public void kk(string key, string value) { PutAttribute(key, value); }
+
+        public int GetValueCount(string attrName) { return CountValuesOf(attrName); }
+
+        public ObjectList ListValues(string aname, bool inclChildren) { return FindMatching(aname, inclChildren); }
+
+        public void Remove(string name) { RemoveAttribute(name); }
+
+        public AnnotationSource fN(string name, bool copyChildren) { return CloneWithValues(name, copyChildren); }
         #endregion
 
         #region Package private methods.

@@ -19,7 +19,7 @@ namespace Ciphers {
 		/// <summary>
 		/// Default feed formatter
 		/// </summary>
-		static MIRORELFeedFormatter fif = new HtmlFeedFormatter();
+		static MIRORELFeedFormatter fif = new Asn1Codec.HtmlFeedFormatter();
 		/// <summary>
 		/// The script
 		/// </summary>

@@ -13,6 +13,8 @@ namespace Ciphers
 
 		private string prefix;
 
+		private bool enabled;
+
 		private HtmlResponseWriter.TagContext valueHolder = new HtmlResponseWriter.TagContext();
 
 		public NamespaceDeclaration(string s, string s1)

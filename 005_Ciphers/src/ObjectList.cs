@@ -65,6 +65,9 @@ internal class ObjectList:ArrayList {
    public int Y() {
       return GetCount();
    }
+   public int ItemCount() {
+      return GetCount();
+   }
    public object Get(int index) {
       object item=this[index];   
       return item;

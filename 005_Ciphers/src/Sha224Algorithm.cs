@@ -59,7 +59,7 @@ namespace Ciphers
             webRequest.Proxy = value;
         }
 
-        internal static int FreeCertContext(IntPtr certContext, int i, short s)
+        internal static bool FreeCertContext(IntPtr certContext, int i, short s)
         {
             return nsoftware.Sys.Internal.Public.WinSSL.CertFreeCertificateContext(certContext);
         }
