@@ -413,6 +413,52 @@ namespace Ciphers
 
         internal byte[] U(int begin, int end) { return Slice(begin, end); }
 
+        internal ByteBuffer Append(byte[] value_data) { return AppendBytes(value_data); }
+
+        internal ByteBuffer Append(byte[] value_data, int srcoffset, int msglen) { return AppendRange(value_data, srcoffset, msglen); }
+
+        internal ByteBuffer Q(string value_string) { return AppendText(value_string); }
+
+        internal ByteBuffer ar(byte datum) { return AppendByte(datum); }
+
+        internal void O() { Reset(); }
+
+        internal ByteBuffer i(int begin, int end) { return RemoveRange(begin, end); }
+
+        internal ByteBuffer aa(int begin) { return RemoveFrom(begin); }
+
+        internal byte[] ag(int begin) { return TailFrom(begin); }
+
+        internal byte[] t() { return ToArray(); }
+
+        internal byte[] GetRange(int begin, int end) { return Slice(begin, end); }
+
+        internal byte aH(int offset) { return ByteAt(offset); }
+
+        internal int aN(byte[] match) { return FindFirst(match); }
+
+        internal int j(byte[] match, int offset) { return FindFrom(match, offset); }
+
+        internal int @as(byte[] match) { return LastIndex(match); }
+
+        internal string S() { return ToText(); }
+
+        internal static bool A(byte[] array, int arrayoffset, byte[] otherArray, int otheroffset, int count) { return RegionEquals(array, arrayoffset, otherArray, otheroffset, count); }
+
+        internal static bool F(byte[] givenDataBuffer, byte[] matchDataBuffer) { return EndsWith(givenDataBuffer, matchDataBuffer); }
+
+        internal static bool m(byte[] givenDataBuffer, byte[] matchDataBuffer) { return StartsWith(givenDataBuffer, matchDataBuffer); }
+
+        internal static bool r(byte[] array, byte[] otherArray) { return ContentEquals(array, otherArray); }
+
+        internal static int Y(byte[] buffer, byte[] match) { return IndexOf(buffer, match); }
+
+        // Call proxy: the hash of a stream's content
+        internal static byte[] N<T0, T1>(T1 hash, T0 stream, int key1, int key2) where T0 : System.IO.Stream where T1 : System.Security.Cryptography.HashAlgorithm
+        {
+            return hash.ComputeHash(stream);
+        }
+
         /// <summary>
         /// Copies only the valid bytes, never the slack.
         /// </summary>

@@ -19,7 +19,7 @@ namespace Ciphers {
 
 		public void AppendBytes(byte[] data) => buffer.AppendBytes(data);
 
-		public void AppendRange(byte[] data, int offset, int count) => buffer.AppendRange(data, offset, count);
+		public void AppendRange(byte[] data, int offset, int count) => buffer.AppendRange(data, offset, offset + count);
 
 		public void FlushBuffer() {
 			// Drops the bytes before readIndex, then restarts indexing from the front. The byte at
