@@ -421,6 +421,11 @@ namespace Ciphers
 
         internal ByteBuffer ar(byte datum) { return AppendByte(datum); }
 
+        // one byte, as a stream's Write(int) gives it
+        internal ByteBuffer D(int value) { return AppendByte((byte)value); }
+
+        internal ByteBuffer g(byte[] value_data) { return SetBytes(value_data); }
+
         internal void O() { Reset(); }
 
         internal ByteBuffer i(int begin, int end) { return RemoveRange(begin, end); }
