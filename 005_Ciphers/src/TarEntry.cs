@@ -14,6 +14,14 @@ namespace Ciphers {
     internal class TarEntry : CommandBase {
         private bool isBusy;
 
+        private int mode;
+
+        private long size;
+
+        private string note;
+
+        private StreamWrapper stream;
+
         /// <summary>
         /// Values passed to SetState; SetState stores them as the flags and adjusts the busy flag
         /// from them.
