@@ -12,7 +12,7 @@ namespace MelmeTro
 	// Summary:
 	//     Provides data for events that concern an MIRORELDataItem.
 	//
-    public class MIRORELItemEventArgs : EventArgs
+    public partial class MIRORELItemEventArgs : EventArgs
 	{
 		private MIRORELDataItem _item;
 		public MIRORELDataItem Item { 
