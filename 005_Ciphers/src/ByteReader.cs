@@ -97,6 +97,15 @@ state.Total=8;
 }
 return count+length;
 }
+// the bit reader's members under the names the inflaters call them by
+public int O(int count){ return ReadBits(count); }
+public int p(int count){ return ReadBitsChecked(count); }
+public int U(int count){ return PeekBits(count); }
+public void M(int count){ SkipBits(count); }
+public void a(){ AlignToByte(); }
+public int j(){ return RemainingBytes(); }
+public int K(byte[] output,int offset,int length){ return ReadBytes(output,offset,length); }
+public void D(byte[] data,int offset,int length){ SetInput(data,offset,length); }
 public ByteReader() {
 state=new LockGate.LockState();
 state.Depth=0;

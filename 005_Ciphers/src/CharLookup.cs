@@ -75,6 +75,13 @@ end=end+copied&bounds.first;
 bounds.second=bounds.second+copied;
 return copied;
 }
+// the output window's members under the names the inflaters call them by
+public void n(int value){ WriteByte(value); }
+public void D(int length,int distance){ CopyMatch(length,distance); }
+public int R(ByteReader input,int length){ return FillFrom(input,length); }
+public int t(){ return GetFreeSpace(); }
+public int Y(){ return GetFilledCount(); }
+public int F(byte[] output,int offset,int length){ return CopyOut(output,offset,length); }
 public int GetFreeSpace(){
 int free=windowSize-bounds.second;
 return free;

@@ -598,14 +598,14 @@ namespace Ciphers
 
         public FipsCryptoProvider()
         {
-            nameLists.P = new ArrayList();
+            nameLists.First = new ArrayList();
             FipsHashNames = new ArrayList();
             FipsHashNamesExtended = new ArrayList();
             HmacNames = new ArrayList();
             randomNames = new ArrayList();
-            nameLists.A = new ArrayList();
-            FinallyElement.AppendItem<object, ArrayList>(nameLists.P, "rsa", 64, '\u0005');
-            FinallyElement.AppendItem<object, ArrayList>(nameLists.P, "dsa", 464, 'ƕ');
+            nameLists.Second = new ArrayList();
+            FinallyElement.AppendItem<object, ArrayList>(nameLists.First, "rsa", 64, '\u0005');
+            FinallyElement.AppendItem<object, ArrayList>(nameLists.First, "dsa", 464, 'ƕ');
             FinallyElement.AppendItem<object, ArrayList>(FipsHashNames, "sha1", 296, 'ŭ');
             FinallyElement.AppendItem<object, ArrayList>(FipsHashNames, "sha256", 58, '\u007F');
             FinallyElement.AppendItem<object, ArrayList>(FipsHashNames, "sha-256", 220, '\u0099');
@@ -620,10 +620,10 @@ namespace Ciphers
             // that CreateSymmetricAlgorithm would reject.
             if (aesType != null)
             {
-                nameLists.A.Add("aes");
+                nameLists.Second.Add("aes");
             }
-            nameLists.A.Add("3des");
-            nameLists.A.Add("tripledes");
+            nameLists.Second.Add("3des");
+            nameLists.Second.Add("tripledes");
             // AddRange copies the FIPS hash names as they stand at this point, so a name added to
             // FipsHashNames afterwards would not appear in the extended list.
             FipsHashNamesExtended.AddRange(FipsHashNames);
@@ -638,7 +638,7 @@ namespace Ciphers
 
         public override IList GetAsymmetricNames()
         {
-            object names = nameLists.P;
+            object names = nameLists.First;
             return names as IList;
         }
 
@@ -664,7 +664,7 @@ namespace Ciphers
 
         public override IList GetSymmetricNames()
         {
-            object names = nameLists.A;
+            object names = nameLists.Second;
             return (IList)names;
         }
 
