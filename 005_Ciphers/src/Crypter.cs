@@ -340,15 +340,15 @@ namespace Ciphers
             }
             else if (ObjectStack.AreStringsEqual<string, string>(key, "dsa", 788, 874))
             {
-                algorithm = new DsaAlgorithmImpl();
+                algorithm = new Asn1Codec.ManagedDsa2();
             }
             else if (ObjectStack.AreStringsEqual<string, string>(key, "elgamal", 660, 746))
             {
-                algorithm = new ElGamalAlgorithmImpl();
+                algorithm = new Asn1Codec.ElGamalProvider();
             }
             else if (ObjectStack.AreStringsEqual<string, string>(key, "ecc", 22, 104))
             {
-                algorithm = new EccAlgorithmImpl();
+                algorithm = new Asn1Codec.EcUtilities();
             }
             else
             {
@@ -369,7 +369,7 @@ namespace Ciphers
             }
             else if (ObjectStack.AreStringsEqual<string, string>(key, "md2", 125, 3))
             {
-                algorithm = new Md2Hash();
+                algorithm = new Asn1Codec.Md2Hash();
             }
             else if (ObjectStack.AreStringsEqual<string, string>(key, "md4", 610, 540))
             {
@@ -377,11 +377,11 @@ namespace Ciphers
             }
             else if (ObjectStack.AreStringsEqual<string, string>(key, "md5", 539, 613))
             {
-                algorithm = new Md5Hasher();
+                algorithm = new Asn1Codec.Md5Hash();
             }
             else if (ObjectStack.AreStringsEqual<string, string>(key, "md5sha1", 31, 97))
             {
-                algorithm = new CombinedHashAlgorithm();
+                algorithm = new Asn1Codec.CombinedHashAlgorithm();
             }
             else if (ObjectStack.AreStringsEqual<string, string>(key, "sha224", 798, 864) || ObjectStack.AreStringsEqual<string, string>(key, "sha-224", 169, 215))
             {
@@ -409,7 +409,7 @@ namespace Ciphers
             }
             else if (ObjectStack.AreStringsEqual<string, string>(key, "ripemd160", 109, 19) || ObjectStack.AreStringsEqual<string, string>(key, "ripemd-160", 707, 701) || ObjectStack.AreStringsEqual<string, string>(key, "md160", 312, 326))
             {
-                algorithm = new Ripemd160Hash();
+                algorithm = new Asn1Codec.Ripemd160Hash();
             }
             else if (ObjectStack.AreStringsEqual<string, string>(key, "sha3_224", 596, 554) || ObjectStack.AreStringsEqual<string, string>(key, "sha3-224", 809, 855))
             {
@@ -452,7 +452,7 @@ namespace Ciphers
             }
             else if (ObjectStack.AreStringsEqual<string, string>(key, "hmacmd5", 308, 330))
             {
-                algorithm = new HmacMd5();
+                algorithm = new Asn1Codec.HmacMd54();
             }
             else if (ObjectStack.AreStringsEqual<string, string>(key, "hmacsha256", 551, 601))
             {
@@ -508,7 +508,7 @@ namespace Ciphers
             object algorithm;
             if (ObjectStack.AreStringsEqual<string, string>(key, "aes", 272, 366))
             {
-                algorithm = new BlockEncryptor();
+                algorithm = new Asn1Codec.AesCore();
             }
             else if (ObjectStack.AreStringsEqual<string, string>(key, "3des", 668, 738) || ObjectStack.AreStringsEqual<string, string>(key, "tripledes", 915, 1005))
             {
@@ -516,23 +516,23 @@ namespace Ciphers
             }
             else if (ObjectStack.AreStringsEqual<string, string>(key, "des", 665, 743))
             {
-                algorithm = new TeaBlockOps();
+                algorithm = new Asn1Codec.BlowfishRounds();
             }
             else if (ObjectStack.AreStringsEqual<string, string>(key, "rc2", 691, 717))
             {
-                algorithm = new IntKeySchedule();
+                algorithm = new Asn1Codec.Rc2Algorithm2();
             }
             else if (ObjectStack.AreStringsEqual<string, string>(key, "cast5", 15, 113) || ObjectStack.AreStringsEqual<string, string>(key, "cast128", 139, 245))
             {
-                algorithm = new Cast5Impl();
+                algorithm = new Asn1Codec.XP();
             }
             else if (ObjectStack.AreStringsEqual<string, string>(key, "blowfish", 835, 829))
             {
-                algorithm = new BlowfishImpl();
+                algorithm = new Asn1Codec.XC();
             }
             else if (ObjectStack.AreStringsEqual<string, string>(key, "twofish", 169, 215))
             {
-                algorithm = new TwofishImpl();
+                algorithm = new Asn1Codec.Pe();
             }
             else if (ObjectStack.AreStringsEqual<string, string>(key, "idea", 660, 746))
             {
@@ -556,7 +556,7 @@ namespace Ciphers
             }
             else if (key.Equals("rijndael"))
             {
-                algorithm = new ExpandedKeySchedule();
+                algorithm = new Asn1Codec.ir();
             }
             else if (key.Equals("aes-gcm"))
             {
@@ -734,11 +734,11 @@ namespace Ciphers
             object algorithm;
             if (ObjectStack.AreStringsEqual<string, string>(key, "md5", 747, 661))
             {
-                algorithm = new Md5Hasher();
+                algorithm = new Asn1Codec.Md5Hash();
             }
             else if (ObjectStack.AreStringsEqual<string, string>(key, "md5sha1", 302, 336))
             {
-                algorithm = new CombinedHashAlgorithm();
+                algorithm = new Asn1Codec.CombinedHashAlgorithm();
             }
             else
             {
