@@ -1260,6 +1260,45 @@ namespace Ciphers
         public void Remove(string name) { RemoveAttribute(name); }
 
         public AnnotationSource fN(string name, bool copyChildren) { return CloneWithValues(name, copyChildren); }
+
+        public string GetAttrValue(string attrName) { return GetAttributeValue(attrName); }
+
+        public string GetAttrOrNull(string attrName) { return GetAttributeValue(attrName); }
+
+        public int GetCount(string attrName) { return CountValuesOf(attrName); }
+
+        public string GetAt(string attrName, int valueIndex) { return GetAttributeValueAt(attrName, valueIndex); }
+
+        public ObjectList FindAttrNames(string attrName) { return SelectChildren(attrName); }
+
+        public ObjectList GetAttributeNames(string attrName) { return SelectChildren(attrName); }
+
+        public ObjectList SelectNames(string attrName) { return SelectChildren(attrName); }
+
+        public ObjectList GetKeys(string aname, bool inclChildren) { return FindMatching(aname, inclChildren); }
+
+        public ObjectList GetNameList(string aname, bool inclChildren) { return FindMatching(aname, inclChildren); }
+
+        public ObjectList GetList(string key, bool inclChildren) { return ResolveValues(key, inclChildren); }
+
+        public void Put(string key, string value) { AppendValue(key, value); }
+
+        public int fh(string key, bool inclChildren) { return CountValuesFor(key, inclChildren); }
+
+        // the namespace declarations are kept as the item's annotations (prefix to URI)
+        public ArgumentTable GetNamespaces() { return GetAttributes(); }
+
+        public ArgumentTable vy() { return GetAttributes(); }
+
+        public string GetNamespace(string prefix) { return GetAttribute(prefix); }
+
+        public string GetNamespaceUri(string prefix) { return GetAttribute(prefix); }
+
+        public string vX(string prefix) { return GetAttribute(prefix); }
+
+        public void AddNamespace(string prefix, string uri) { PutAttribute(prefix, uri); }
+
+        public void ko(string prefix, string uri) { PutAttribute(prefix, uri); }
         #endregion
 
         #region Package private methods.

@@ -41,6 +41,19 @@ namespace Ciphers {
             return previous;
         }
 
+        // Get, Put and GetKeys under the names the Atom writer calls them by
+        public object GetValue(object key) {
+            return Get(key);
+        }
+
+        public object SetValue(object key, object value) {
+            return Put(key, value);
+        }
+
+        public ListEnumerator GetKeyEnumerator() {
+            return GetKeys();
+        }
+
         // RemoveKey under the name the items call it by
         public object b(object key) {
             return RemoveKey(key);
