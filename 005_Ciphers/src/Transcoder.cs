@@ -244,6 +244,23 @@ namespace Ciphers {
 			return "";
 		}
 
+		// members under the names the encoding helpers call them by
+		public void Q(int value) { SetFormat(value); }
+
+		public void i(byte[] data, int offset, int count) { SetDecodedDataRange(data, offset, count); }
+
+		public void o(byte[] data, int offset, int count) { SetEncodedDataRange(data, offset, count); }
+
+		public void M(byte[] data) { SetDecodedData(data); }
+
+		public void x(int value) { SetBase64LineLength(value); }
+
+		public void pg(bool value) { SetBreakAfterLine(value); }
+
+		public byte[] L() { return GetEncodedData(); }
+
+		public static byte[] e(byte[] data, bool upperCase) { return EncodeHex(data, upperCase); }
+
 		public void ClearBuffers() {
 			inputStream = null;
 			options.q = null;
