@@ -52,7 +52,7 @@ namespace Ciphers
                    // Changing the manifest while state 2 is active is reported as busy.
                    if(((ComponentBase2)this).m == 2)
                    {
-                       a(125, "Component is busy.");
+                       ThrowError(125, "Component is busy.");
                    }
                    manifestText = base.b(ag);
                }
@@ -64,9 +64,9 @@ namespace Ciphers
 
                public override void Reset()
                {
-                   if(((ComponentBase2)this).RequestChoice())
+                   if(((ComponentBase2)this).IsBusy())
                    {
-                       a(125, "Component is busy.");
+                       ThrowError(125, "Component is busy.");
                    }
                    int num = -1;
                    int num2 = -1;
@@ -75,17 +75,17 @@ namespace Ciphers
                    for(int i = 0;i < Entries.Count && (num == -1 || num2 == -1);i++)
                    {
                        ReaderService entry = (ReaderService)Entries[i];
-                       if(ObjectStack.AreStringsEqual<string, string>(OtherPrimeInfoList.FormatText<string>(entry.Y(), 0, 101), "META-INF/", 293, 347))
+                       if(ObjectStack.AreStringsEqual<string, string>(OtherPrimeInfoList.FormatText<string>(entry.GetGroupName(), 0, 101), "META-INF/", 293, 347))
                        {
                            num = i;
                            continue;
                        }
-                       if(ObjectStack.AreStringsEqual<string, string>(OtherPrimeInfoList.FormatText<string>(entry.Y(), 98, 7), "/META-INF/", 569, 583))
+                       if(ObjectStack.AreStringsEqual<string, string>(OtherPrimeInfoList.FormatText<string>(entry.GetGroupName(), 98, 7), "/META-INF/", 569, 583))
                        {
                            num = i;
                            continue;
                        }
-                       if(ObjectStack.AreStringsEqual<string, string>(OtherPrimeInfoList.FormatText<string>(entry.Y(), 373, 272), "META-INF/MANIFEST.MF", 520, 630) || ObjectStack.AreStringsEqual<string, string>(OtherPrimeInfoList.FormatText<string>(entry.Y(), 867, 774), "/META-INF/MANIFEST.MF", 48, 78))
+                       if(ObjectStack.AreStringsEqual<string, string>(OtherPrimeInfoList.FormatText<string>(entry.GetGroupName(), 373, 272), "META-INF/MANIFEST.MF", 520, 630) || ObjectStack.AreStringsEqual<string, string>(OtherPrimeInfoList.FormatText<string>(entry.GetGroupName(), 867, 774), "/META-INF/MANIFEST.MF", 48, 78))
                        {
                            num2 = i;
                        }
@@ -96,7 +96,7 @@ namespace Ciphers
                    if(num2 == -1)
                    {
                        Entries.Insert(0, new ReaderService());
-                       ((ReaderService)Entries[0]).S("META-INF/MANIFEST.MF");
+                       ((ReaderService)Entries[0]).SetGroupName("META-INF/MANIFEST.MF");
                        ((ReaderService)Entries[0]).F(manifestText);
                        ((ReaderService)Entries[0]).t(32);
                        ((ReaderService)Entries[0]).p("");
@@ -105,7 +105,7 @@ namespace Ciphers
                    if(num == -1)
                    {
                        Entries.Insert(0, new ReaderService());
-                       ((ReaderService)Entries[0]).S("META-INF/");
+                       ((ReaderService)Entries[0]).SetGroupName("META-INF/");
                        ((ReaderService)Entries[0]).F("");
                        ((ReaderService)Entries[0]).t(16);
                        ((ReaderService)Entries[0]).p("");
@@ -136,7 +136,7 @@ namespace Ciphers
                    manifestText = "";
                    for(int i = 0;i < Entries.Count;i++)
                    {
-                       string name = OtherPrimeInfoList.FormatText<string>(((ReaderService)Entries[i]).Y(), 262, 355);
+                       string name = OtherPrimeInfoList.FormatText<string>(((ReaderService)Entries[i]).GetGroupName(), 262, 355);
                        if(ObjectStack.AreStringsEqual<string, string>(name, "META-INF/MANIFEST.MF", 416, 478) || ObjectStack.AreStringsEqual<string, string>(name, "/META-INF/MANIFEST.MF", 632, 518))
                        {
                            manifestText = ((ReaderService)Entries[i]).Z();
@@ -148,7 +148,7 @@ namespace Ciphers
 
                protected internal override void CompressEntry(int ag, ISession ai)
                {
-                   string text = OtherPrimeInfoList.FormatText<string>(((ReaderService)Entries[ag]).Y(), 831, 858);
+                   string text = OtherPrimeInfoList.FormatText<string>(((ReaderService)Entries[ag]).GetGroupName(), 831, 858);
                    // Only the exact name without a leading slash gets special handling here. A
                    // "/META-INF/" entry goes through the base compressor.
                    if(pendingMetaDirectory && ObjectStack.AreStringsEqual<string, string>(text, "META-INF/", 833, 831))
@@ -168,7 +168,7 @@ namespace Ciphers
                        lIVar.SetInternalFlags(16);
                        ai.SetHandler(lIVar);
                        ai.Reset();
-                       F(ag);
+                       NotifyStep(ag);
                    }
                    else if(headerState.h && ObjectStack.AreStringsEqual<string, string>(text, "META-INF/MANIFEST.MF", 770, 892))
                    {
@@ -184,7 +184,7 @@ namespace Ciphers
                        byte[] array = GetDefaultManifest();
                        ai.WriteRange(array, 0, array.Length);
                        ai.Reset();
-                       F(ag);
+                       NotifyStep(ag);
                    }
                    else
                    {
@@ -194,7 +194,7 @@ namespace Ciphers
 
                protected internal override void ExtractEntry(int ag)
                {
-                   string text = OtherPrimeInfoList.FormatText<string>(((ReaderService)Entries[ag]).Y(), 871, 770);
+                   string text = OtherPrimeInfoList.FormatText<string>(((ReaderService)Entries[ag]).GetGroupName(), 871, 770);
                    // Only manifest entries are served from memory, and only when text was captured
                    // and the flag allows it. Every other case falls back to reading from the
                    // archive.
@@ -213,7 +213,7 @@ namespace Ciphers
                    {
                        // IO failures are reported through O instead of being thrown out of
                        // extraction.
-                       O(ex);
+                       HandleException(ex);
                    }
                }
 
