@@ -21,6 +21,12 @@ namespace Ciphers
       this.LogError("", message, ex);
     }
 
+    // LogException under the name the cache handlers call it by
+    public void D(string message, System.Exception ex)
+    {
+      this.LogException(message, ex);
+    }
+
     public void LogError(string script, string message, System.Exception ex)
     {
         string text;

@@ -262,6 +262,12 @@ namespace Ciphers
         /// Gets the current zero-based index of the tokenizer within the text.
         /// </summary>
         /// <returns>The current zero-based index of the tokenizer within the text.</returns>
+        // CurrentPosition under the name the expression parser calls it by
+        public int Position()
+        {
+            return CurrentPosition();
+        }
+
         public int CurrentPosition()
         {
             int position = state.Position;

@@ -226,7 +226,7 @@ namespace Ciphers
 
 		public void LoadFromMemory(byte[] value)
 		{
-			if (((ComponentBase2) this).S())
+			if (((ComponentBase2) this).IsBusy())
 			{
 				this.ThrowError(125, "Component is busy.");
 			}
@@ -792,7 +792,7 @@ namespace Ciphers
 
 		public void Append()
 		{
-			if (((ComponentBase2) this).S())
+			if (((ComponentBase2) this).IsBusy())
 			{
 				this.ThrowError(125, "Component is busy.");
 			}
@@ -821,7 +821,7 @@ namespace Ciphers
 				appended.SetInheritPermissions(this.GetInheritPermissions());
 				((ArchiveExtractor) appended).SetKeepFolders(base.GetKeepFolders());
 				appended.Open(((ComponentBase2) this).p());
-				if (((ComponentBase2) this).S())
+				if (((ComponentBase2) this).IsBusy())
 				{
 					this.ThrowError(125, "Component is busy.");
 				}
@@ -1034,7 +1034,7 @@ namespace Ciphers
 
 		public void DeleteEntries(string filter)
 		{
-			if (((ComponentBase2) this).S())
+			if (((ComponentBase2) this).IsBusy())
 			{
 				this.ThrowError(125, "Component is busy.");
 			}
@@ -1073,7 +1073,7 @@ namespace Ciphers
 
 		public void DeleteEntriesCloned(string filter)
 		{
-			if (((ComponentBase2) this).S())
+			if (((ComponentBase2) this).IsBusy())
 			{
 				this.ThrowError(125, "Component is busy.");
 			}
@@ -1222,7 +1222,7 @@ namespace Ciphers
 					this.entryWriter.SetOffset(this.GetOutputDirectory());
 					this.entryWriter.SetActive(true);
 					this.entryWriter.SetName(this.comment);
-					if (base.c > ZipConstants.LargeSizeThreshold || this.forceZip64) //Controlled by ForceZip64Format property.
+					if (base.TotalBytes > ZipConstants.LargeSizeThreshold || this.forceZip64) //Controlled by ForceZip64Format property.
 					{
 						this.entryWriter.SetEnabled(true);
 					}
@@ -1353,7 +1353,7 @@ namespace Ciphers
 
 		public override void PrepareExtraction()
 		{
-			if (((ComponentBase2) this).S())
+			if (((ComponentBase2) this).IsBusy())
 			{
 				this.ThrowError(125, "Component is busy.");
 			}
