@@ -258,16 +258,16 @@ namespace Ciphers
             state.Position = 0;
         }
 
-        /// <summary>
-        /// Gets the current zero-based index of the tokenizer within the text.
-        /// </summary>
-        /// <returns>The current zero-based index of the tokenizer within the text.</returns>
         // CurrentPosition under the name the expression parser calls it by
         public int Position()
         {
             return CurrentPosition();
         }
 
+        /// <summary>
+        /// Gets the current zero-based index of the tokenizer within the text.
+        /// </summary>
+        /// <returns>The current zero-based index of the tokenizer within the text.</returns>
         public int CurrentPosition()
         {
             int position = state.Position;
