@@ -97,6 +97,13 @@ namespace Ciphers
 			return string.Equals(first, second);
 		}
 
+		// a path made absolute: an app-relative one mapped by the web host, a relative one against the
+		// application folder (002's Utilities2.ResolveFullPath)
+		internal static string ResolveAppPath(string path)
+		{
+			return Asn1Codec.Utilities2.ResolveFullPath(path);
+		}
+
 		// the keys of a table, as the item and writer code walks them
 		internal static ListEnumerator GetContextItem(ArgumentTable table)
 		{
