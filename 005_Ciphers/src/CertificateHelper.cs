@@ -596,9 +596,9 @@ public static byte[] BuildPkcs12(string subject,int serialNumber,string password
 	privateKeyInfo=BuildRsaPrivateKeyInfo(rsaParameters);
 	keyParameters=rsaParameters;
     }else if(ObjectStack.AreStringsEqual<string, string>(keyAlgorithmOid, "1.2.840.10040.4.1", 530, 620)){
-	algorithm=new DsaAlgorithmImpl();
+	algorithm=new Asn1Codec.ManagedDsa2();
 	DotUnstuffStream.SetKeySize<AsymmetricAlgorithm>((AsymmetricAlgorithm)algorithm, keySize, 838, 781);
-	DSAParameters dsaParameters=((DsaAlgorithmImpl)algorithm).r(true);
+	DSAParameters dsaParameters=((Asn1Codec.ManagedDsa2)algorithm).ExportParameters(true);
 	privateKeyInfo=BuildDsaPrivateKeyInfo(dsaParameters);
 	keyParameters=dsaParameters;
     }
@@ -787,9 +787,9 @@ public static Certificate2 BuildCertificate(object keyParameters,string subject,
 	}else if(issuer.JY()==2){
 	    certificate.SignatureAlgorithm.Core.OidText=signatureOid;
 	    DSAParameters issuerParameters=(DSAParameters)GetDsaParametersFromKey(issuer);
-	    DsaAlgorithmImpl dsa=new DsaAlgorithmImpl();
-	    dsa.u(issuerParameters);
-	    byte[] signature=dsa.L(certificate.TbsCertificate.DecodeValue());
+	    Asn1Codec.ManagedDsa2 dsa=new Asn1Codec.ManagedDsa2();
+	    dsa.ImportParameters(issuerParameters);
+	    byte[] signature=dsa.SignData(certificate.TbsCertificate.DecodeValue());
 	    EnumerableItems sequence=new EnumerableItems();
 	    sequence.Header.Value=EncodingUtilities.CopyClampedRange(signature, 0, 20);
 	    sequence.Body.Value=EncodingUtilities.CopyClampedRange(signature, 20, 20);
@@ -805,9 +805,9 @@ public static Certificate2 BuildCertificate(object keyParameters,string subject,
 	    encoded=rsa.SignDigest(certificate.TbsCertificate.DecodeValue(), GetHashForSignatureOid(signatureOid));
 	}else if(ObjectStack.AreStringsEqual<string, string>(keyAlgorithmOid, "1.2.840.10040.4.1", 166, 216)){
 	    certificate.SignatureAlgorithm.Core.OidText=signatureOid;
-	    DsaAlgorithmImpl dsa=new DsaAlgorithmImpl();
-	    dsa.u((DSAParameters)keyParameters);
-	    byte[] signature=dsa.L(certificate.TbsCertificate.DecodeValue());
+	    Asn1Codec.ManagedDsa2 dsa=new Asn1Codec.ManagedDsa2();
+	    dsa.ImportParameters((DSAParameters)keyParameters);
+	    byte[] signature=dsa.SignData(certificate.TbsCertificate.DecodeValue());
 	    EnumerableItems sequence=new EnumerableItems();
 	    sequence.Header.Value=EncodingUtilities.CopyClampedRange(signature, 0, 20);
 	    sequence.Body.Value=EncodingUtilities.CopyClampedRange(signature, 20, 20);
@@ -1816,21 +1816,21 @@ public static bool VerifySignedCertificate(Certificate2 certificate,Certificate 
     }else if(issuer.JY()==2){
 	DSAParameters parameters=(DSAParameters)
 	GetDsaParametersFromKey(issuer);
-	DsaAlgorithmImpl dsa=new DsaAlgorithmImpl();
-	dsa.u(parameters);
+	Asn1Codec.ManagedDsa2 dsa=new Asn1Codec.ManagedDsa2();
+	dsa.ImportParameters(parameters);
 	EnumerableItems signature=new EnumerableItems();
 	signature.ReadElement(certificate.SignatureValue.Value,1);
 	byte[] rs=new byte[signature.Header.Value.Length+signature.Body.Value.Length];
 	Array.Copy(signature.Header.Value,0,rs,0,signature.Header.Value.Length);
 	Array.Copy(signature.Body.Value,0,rs,
 		signature.Header.Value.Length,signature.Body.Value.Length);
-	return dsa.Q(certificate.TbsCertificate.DecodeValue(),rs);
+	return dsa.VerifyData(certificate.TbsCertificate.DecodeValue(),rs);
     }
     return false;
 }
 private static HashAlgorithm GetHashForSignatureOid(string oid){
     if(ObjectStack.AreStringsEqual<string, string>(oid, "1.2.840.113549.1.1.2", 377, 263))
-	return new Md2Hash();
+	return new Asn1Codec.Md2Hash();
     if(ObjectStack.AreStringsEqual<string, string>(oid, "1.2.840.113549.1.1.4", 139, 245))
 	return new Md5Hasher();
     if(ObjectStack.AreStringsEqual<string, string>(oid, "1.2.840.113549.1.1.5", 501, 395))

@@ -173,9 +173,9 @@ namespace Ciphers
 					dk.ImportParameters((DSAParameters)key);
 					return ((DSACryptoServiceProvider)dk).SignHash(data, alg);
 				} else {
-					DsaAlgorithmImpl dk = (DsaAlgorithmImpl)kp;
-					dk.u((DSAParameters)key);
-					return (dk.u(data, alg) as byte[]);
+					Asn1Codec.ManagedDsa2 dk = (Asn1Codec.ManagedDsa2)kp;
+					dk.ImportParameters((DSAParameters)key);
+					return (dk.SignHashWithAlgorithm(data, alg) as byte[]);
 				}
 			} else if (key is EccParameters) {
 				var kp = CreateAsymmetricAlgorithm("ECC");
@@ -229,9 +229,9 @@ namespace Ciphers
 						dk.ImportParameters((DSAParameters)key);
 						return ((DSACryptoServiceProvider)dk).VerifyHash(data, alg, sig);
 					} else {
-						DsaAlgorithmImpl dk = (DsaAlgorithmImpl)kp;
-						dk.u((DSAParameters)key);
-						return dk.o(data, alg, sig);
+						Asn1Codec.ManagedDsa2 dk = (Asn1Codec.ManagedDsa2)kp;
+						dk.ImportParameters((DSAParameters)key);
+						return dk.VerifyHashWithAlgorithm(data, alg, sig);
 					}
 				}
 			} catch (CryptographicException) {

@@ -38,7 +38,7 @@ namespace Ciphers
             {
                 return Md5DigestInfo;
             }
-            else if (hash is Md2Hash)
+            else if (hash is Asn1Codec.Md2Hash)
             {
                 return Md2DigestInfo;
             }
@@ -62,11 +62,11 @@ namespace Ciphers
             {
                 return Sha512DigestInfo;
             }
-            else if (hash is CombinedHashAlgorithm)
+            else if (hash is Asn1Codec.CombinedHashAlgorithm)
             {
                 return Md5Sha1DigestInfo;
             }
-            else if (hash is Ripemd160Hash)
+            else if (hash is Asn1Codec.Ripemd160Hash)
             {
                 return Ripemd160DigestInfo;
             }
