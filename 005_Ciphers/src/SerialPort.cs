@@ -75,6 +75,17 @@ namespace Ciphers {
         internal Asn1ConstructedElement IssuerUniqueId;
         internal Asn1ConstructedElement SubjectUniqueId;
         internal Asn1ConstructedElement Extensions;
+
+        // the fields above under the names the certificate writers and readers use
+        internal ContentWrapper I { get { return Version; } set { Version = value; } }
+        internal TaggedEmpty Q { get { return SerialNumber; } set { SerialNumber = value; } }
+        internal PssSignatureEncoder P { get { return SignatureAlgorithm; } set { SignatureAlgorithm = value; } }
+        internal NameHolder O { get { return Issuer; } set { Issuer = value; } }
+        internal DigestAlgorithms h { get { return Validity; } set { Validity = value; } }
+        internal NameHolder u { get { return Subject; } set { Subject = value; } }
+        internal SubjectPublicKeyInfo cga { get { return PublicKeyInfo; } set { PublicKeyInfo = value; } }
+        internal SubjectPublicKeyInfo SubjectPublicKeyInfo { get { return PublicKeyInfo; } set { PublicKeyInfo = value; } }
+        internal Asn1ConstructedElement L { get { return Extensions; } set { Extensions = value; } }
         private bool subjectUniqueIdChecked;
         private bool extensionsChecked;
         internal static char[] ReservedChars;
