@@ -10,6 +10,12 @@ internal sealed class PrivateKeyInfoHeader : Asn1Element {
   internal SubjectPublicKeyInfo PrivateKeyData = new SubjectPublicKeyInfo();
   internal AttributeTypeSet Attributes = new AttributeTypeSet();
 
+  // the fields above under the names the certificate request code uses
+  internal CertificateExtensionEncoder S { get { return Version; } set { Version = value; } }
+  internal NameHolder J { get { return AlgorithmIdentifier; } set { AlgorithmIdentifier = value; } }
+  internal SubjectPublicKeyInfo F { get { return PrivateKeyData; } set { PrivateKeyData = value; } }
+  internal AttributeTypeSet B { get { return Attributes; } set { Attributes = value; } }
+
   public PrivateKeyInfoHeader()
    {
     Tag = 48;
