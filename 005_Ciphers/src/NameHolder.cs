@@ -32,5 +32,10 @@ namespace Ciphers
         }
 
         internal NameSetCodec Names = new NameSetCodec();
+
+        // Names under the names the certificate code reads and sets it by
+        internal NameSetCodec T { get { return Names; } set { Names = value; } }
+
+        internal NameSetCodec Name { get { return Names; } set { Names = value; } }
     }
 }
