@@ -115,6 +115,12 @@ namespace Ciphers
 			return text.ToLower();
 		}
 
+		// text split at the separator, empty parts dropped when asked
+		internal static string[] Split(string text, bool removeEmpty, string separator)
+		{
+			return text.Split(new string[] { separator }, removeEmpty ? StringSplitOptions.RemoveEmptyEntries : StringSplitOptions.None);
+		}
+
 		internal static string Join(string separator, string[] parts)
 		{
 			return string.Join(separator, parts);

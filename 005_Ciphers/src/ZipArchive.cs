@@ -844,7 +844,7 @@ namespace Ciphers
 				bool overwrite = false;
 				int added = 0;
 
-				base.c = 0L;
+				base.TotalBytes = 0L;
 				this.Position = 0L;
 				int i;
 				for (i = 0; i < this.Entries.GetCount(); i++)
@@ -927,11 +927,11 @@ namespace Ciphers
 							selected[i] = true;
 							if (entry.GetOrCreateStream() != null)
 							{
-								base.c += entry.GetOrCreateStream().BaseStream.Length;
+								base.TotalBytes += entry.GetOrCreateStream().BaseStream.Length;
 							}
 							else
 							{
-								base.c += entry.GetDataLength();
+								base.TotalBytes += entry.GetDataLength();
 							}
 
 							added++;
@@ -952,7 +952,7 @@ namespace Ciphers
 				if (added > 0)
 				{
 					((ZipArchiveFile) this.archiveWriter).SetName(this.GetComment());
-					if (new FileEntry(this.ArchiveName).Size + base.c > ZipConstants.LargeSizeThreshold)
+					if (new FileEntry(this.ArchiveName).Size + base.TotalBytes > ZipConstants.LargeSizeThreshold)
 					{
 						((ZipArchiveFile) this.archiveWriter).SetEnabled(true);
 					}
