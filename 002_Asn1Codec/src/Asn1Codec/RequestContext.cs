@@ -336,14 +336,21 @@ namespace Asn1Codec
 			}
 			try
 			{
-				feed.Merge(this, meta != null ? meta : new FeedElement());
+				// The feed's channel starts as a copy of the caller's meta item, so what the called operation
+				// writes to its channel (its _opname, title) stays off the caller's own item.
+				feed.Merge(this, meta != null ? FeedElement.CloneItem(meta, false) : new FeedElement());
 			}
 			finally
 			{
 				if (input != null)
 					PopResultItem();
 			}
-			return feed.GetItems();
+			// The feed's first record is its channel (the meta item it was merged under); the items follow it.
+			ObjectStack2 records = feed.GetItems();
+			ObjectStack2 items = new ObjectStack2();
+			for (int index = 1; index < records.GetCount(); index++)
+				items.Add(records.ReadAt(index));
+			return items;
 		}
 
 		/// <summary>A new request on the same base directory, sharing this one's meta item and objects.</summary>
@@ -352,6 +359,7 @@ namespace Asn1Codec
 			if (callback == null)
 				throw new MIRORELException("newCleanContext", "Callback can't be null.");
 			RequestContext copy = new RequestContext(host, callback, input, output);
+			copy.output.ConfigPath = this.output.ConfigPath;
 			FeedElement meta = PeekItem();
 			copy.itemTable[MetaItemName] = meta;
 			copy.PopItem();

@@ -7,6 +7,7 @@ using System.Security;
 using System.Web;
 using MelmeTro;
 using Asn1Codec;
+using HttpRequestWrapper = Asn1Codec.HttpRequestWrapper;
 
 namespace MelmeTro.BeldeVio
 {
@@ -812,14 +813,6 @@ namespace MelmeTro.BeldeVio
         internal static void SetSourceVersion<T0>(T0 parameter, DataRowVersion version, short tag, short seed) where T0 : DbParameter
         {
             parameter.SourceVersion = version;
-        }
-
-        [StructLayout(LayoutKind.Auto)]
-        internal struct LookupState
-        {
-            internal ObjectStack2 First;
-            internal ObjectStack2 Second;
-            internal bool IsReady;
         }
     }
 }
