@@ -2,7 +2,7 @@ using Xunit;
 
 namespace MelmeTro.Tests
 {
-  /// <summary>Jobs of the Ciphers part that the build reaches: the [item.attr] formatter.</summary>
+  /// <summary>Jobs of the Ciphers part that the build reaches: the [item.attr] formatter; the config setting parser.</summary>
   public class CiphersTests
   {
     [Fact]
@@ -21,6 +21,17 @@ namespace MelmeTro.Tests
       Assert.Contains("name#", array.GetMessage());
       var missing = Assert.Throws<MelmeTro.MIRORELException>(() => formatter.Format(new string[] { null }, new string[0]));
       Assert.Contains("does not exist", missing.GetMessage());
+    }
+
+    [Fact]
+    public void ConfigEntryTakesKeyIndexAndQuotedValueApart()
+    {
+      var entry = new Ciphers.ConfigEntry("Name[2] = \"a\\tb\"", true);
+      Assert.True(entry.KeyMatches("name"));
+      Assert.Equal(2, entry.GetGroupIndex());
+      Assert.Equal("a\tb", entry.GetRawValue());
+      Assert.True(new Ciphers.ConfigEntry("Name").IsBareKey());
+      Assert.False(entry.IsBareKey());
     }
   }
 }
