@@ -100,6 +100,7 @@ return count+length;
 // the bit reader's members under the names the inflaters call them by
 public int O(int count){ return ReadBits(count); }
 public int p(int count){ return ReadBitsChecked(count); }
+public bool p(){ return IsAtEnd(); }
 public int U(int count){ return PeekBits(count); }
 public void M(int count){ SkipBits(count); }
 public void a(){ AlignToByte(); }

@@ -65,6 +65,9 @@ internal class ObjectList:ArrayList {
    public int Y() {
       return GetCount();
    }
+   public ListEnumerator Enumerate() {
+      return CreateEnumerator();
+   }
    public int ItemCount() {
       return GetCount();
    }
