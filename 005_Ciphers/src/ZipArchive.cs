@@ -294,11 +294,11 @@ namespace Ciphers
 			{
 				if (option.n() == true)
 				{
-					result = "" + ((ComponentBase2) this).GetCompressionLevel();
+					result = "" + ((ComponentBase2) this).GetStreamingEnabled();
 				}
 				else
 				{
-					this.S(option.b());
+					this.SetStreamingEnabled(option.b());
 				}
 			}
 			else if (option.x("enablestreamingencryption") == true)
