@@ -57,7 +57,7 @@ namespace SqlFunctions {
         }
 
         public byte[] DeriveKey() {
-            return this.Pbkdf2Core(CryptoHelper.CreateKeyedHash(this.GetHashAlgorithmName()), this.GetPassword(), this.GetSalt(), this.GetIterations(), this.GetKeySize());
+            return this.Pbkdf2Core(Asn1Codec.CryptoHelper3.CreateKeyedHashAlgorithm(this.GetHashAlgorithmName()), this.GetPassword(), this.GetSalt(), this.GetIterations(), this.GetKeySize());
         }
 
         /// <summary>
@@ -66,7 +66,7 @@ namespace SqlFunctions {
         /// </summary>
         public byte[] Pbkdf2Core(KeyedHashAlgorithm hmac, byte[] password, byte[] salt, int iterations, int keySize) {
             keySize /= 8;
-            int num = CryptoHelper.GetHashSize(hmac) / 8;
+            int num = Asn1Codec.CryptoHelper3.GetHashSize(hmac) / 8;
             this.derivedKey = new byte[keySize];
             // The block index is a 32-bit counter, which limits the output to (2^32 - 1) blocks.
             if (keySize > ((Math.Pow(2.0, 32.0) - 1.0) * num)) {
@@ -102,14 +102,14 @@ namespace SqlFunctions {
             inputBuffer[salt.Length + 1] = (byte) ((blockIndex & 0xff0000L) >> 0x10);
             inputBuffer[salt.Length + 2] = (byte) ((blockIndex & 0xff00L) >> 8);
             inputBuffer[salt.Length + 3] = (byte) (blockIndex & 0xffL);
-            byte[] dst = new byte[CryptoHelper.GetHashSize(hmac) / 8];
+            byte[] dst = new byte[Asn1Codec.CryptoHelper3.GetHashSize(hmac) / 8];
             for (int i = 0; i < iterations; i++) {
                 // The hash is reset and rekeyed with the password on every iteration; iterations
                 // <= 0 leaves the block as zeros.
                 hmac.Initialize();
-                CryptoHelper.SetHashKey(hmac, password);
+                Asn1Codec.CryptoHelper3.SetHashKey(hmac, password);
                 hmac.TransformFinalBlock(inputBuffer, 0, inputBuffer.Length);
-                inputBuffer = CryptoHelper.GetHashValue(hmac);
+                inputBuffer = Asn1Codec.CryptoHelper3.GetHashValue(hmac);
                 XorInto(dst, inputBuffer);
             }
             HashtableUtils.k(dst, 0, output, offset, dst.Length);

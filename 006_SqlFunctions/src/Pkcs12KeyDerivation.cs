@@ -84,7 +84,7 @@ namespace SqlFunctions {
                 algorithm.Initialize();
                 algorithm.TransformBlock(diversifier, 0, diversifier.Length, diversifier, 0);
                 algorithm.TransformFinalBlock(sourceArray, 0, sourceArray.Length);
-                byte[] inputBuffer = CryptoHelper.GetHashValue(algorithm);
+                byte[] inputBuffer = Asn1Codec.CryptoHelper3.GetHashValue(algorithm);
                 for (int n = 1; n < iterations; n++) {
                     algorithm.Initialize();
                     inputBuffer = algorithm.ComputeHash(inputBuffer);

@@ -345,7 +345,7 @@ namespace SqlFunctions {
         {
             EnsureCapacity(val);
             // In spite of the name, this fills the range with random bytes.
-            CryptoHelper.FillRandomRange(Buffer, Position, val);
+            Asn1Codec.CryptoHelper3.FillRandomSegment(Buffer, Position, val);
             Position += val;
             Length += val;
         }
