@@ -9,7 +9,7 @@ namespace SqlFunctions {
 		/// <summary>
 		/// One shared formatter serves every call, so it must not keep per-call state.
 		/// </summary>
-		private static MelmeTro.Formatters.trim formatter = new MelmeTro.Formatters.trim();
+		private static TrimFormatter formatter = new TrimFormatter();
 		
 		public string Info() {
 			string info = "<mirorel:info title=\'TRIM(character_expression)\' desc=\'Returns the character expression w" +
