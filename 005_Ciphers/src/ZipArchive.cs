@@ -218,9 +218,9 @@ namespace Ciphers
 			return value;
 		}
 
-		public override void Open(string value)
+		public override void SetArchiveName(string value)
 		{
-			base.Open(value);
+			base.SetArchiveName(value);
 			this.memoryArchive = null;
 		}
 
@@ -264,7 +264,7 @@ namespace Ciphers
 			return (byte[]) value;
 		}
 
-		protected internal override string ResolveOption(ConfigEntry option)
+		protected internal override string ResolveConfigValue(ConfigEntry option)
 		{
 			byte[] salt;
 			string result = "";
@@ -466,7 +466,7 @@ namespace Ciphers
 			}
 			else
 			{
-				result = base.ResolveOption(option);
+				result = base.ResolveConfigValue(option);
 			}
 
 			return result;
@@ -511,10 +511,10 @@ namespace Ciphers
 			if (input == null)
 			{
 				StreamWrapper file = new ByteStreamReader(path);
-				byte[] buffer = new byte[ComponentBase2.bia];
+				byte[] buffer = new byte[ComponentBase2.BufferSize];
 				int read;
 				Crc32Checksum checksum = new Crc32Checksum();
-				while ((read = ((ByteStreamReader) file).ReadBlock(buffer, 0, ComponentBase2.bia)) != -1)
+				while ((read = ((ByteStreamReader) file).ReadBlock(buffer, 0, ComponentBase2.BufferSize)) != -1)
 				{
 					checksum.i(buffer, 0, read);
 				}
@@ -525,10 +525,10 @@ namespace Ciphers
 			else
 			{
 				long total = 0L;
-				byte[] buffer = new byte[ComponentBase2.bia];
+				byte[] buffer = new byte[ComponentBase2.BufferSize];
 				int read;
 				Crc32Checksum checksum = new Crc32Checksum();
-				while ((read = input.ReadBlock(buffer, 0, ComponentBase2.bia)) != -1)
+				while ((read = input.ReadBlock(buffer, 0, ComponentBase2.BufferSize)) != -1)
 				{
 					total += read;
 					checksum.i(buffer, 0, read);
@@ -667,12 +667,12 @@ namespace Ciphers
 						}
 					}
 
-					byte[] buffer = new byte[ComponentBase2.bia];
+					byte[] buffer = new byte[ComponentBase2.BufferSize];
 					int read;
 					try
 					{
-						byte[] hashOutput = new byte[ComponentBase2.bia];
-						while ((read = input.ReadBlock(buffer, 0, ComponentBase2.bia)) != -1 && !this.bht)
+						byte[] hashOutput = new byte[ComponentBase2.BufferSize];
+						while ((read = input.ReadBlock(buffer, 0, ComponentBase2.BufferSize)) != -1 && !this.bht)
 						{
 							this.bii += read;
 							if (reportProgress)
@@ -1184,7 +1184,7 @@ namespace Ciphers
 			{
 				if (this.writeState == ZipArchive.WriteStateIdle)
 				{
-					if (this.Validate() == false)
+					if (this.ProcessArchive() == false)
 					{
 						return;
 					}
@@ -1484,7 +1484,7 @@ namespace Ciphers
 			}
 		}
 
-		protected internal override void CloseReader()
+		protected internal override void ExecuteOperation()
 		{
 			if (this.archiveWriter != null)
 			{

@@ -6,15 +6,6 @@ using MelmeTro.help.odata;
 
 namespace MelmeTro.OdataOps {
     public partial class DeleteTable : ConnectionBase3, MIRORELOperation {
-
-        /// <summary>
-        /// The seed and salt arguments are not used; the result is the assembly's CodeBase.
-        /// </summary>
-        internal static string GetAssemblyCodeBase<T0>(T0 assembly, short seed, int salt)
-        where T0 : System.Reflection.Assembly {
-            object obj = assembly.CodeBase;
-            return (string)obj;
-        }
     }
 }
 
@@ -28,15 +19,6 @@ namespace MelmeTro.OdataOps {
         <T0>(T0 trace, int index, short seed, char salt) where T0 : System.Diagnostics.StackTrace {
             object obj = trace.GetFrame(index);
             return (System.Diagnostics.StackFrame)obj;
-        }
-    }
-}
-
-namespace MelmeTro.OdataOps {
-    public partial class DeleteTable : ConnectionBase3, MIRORELOperation {
-
-        internal sealed class LockHolder {
-            internal System.Threading.ReaderWriterLock RwLock;
         }
     }
 }

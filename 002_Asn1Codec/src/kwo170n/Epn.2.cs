@@ -1,0 +1,21 @@
+namespace kwo170n
+{
+	internal static partial class Epn
+	{
+		/// <summary>
+		/// The text without its trailing whitespace (RTRIM); leading spaces stay.
+		/// </summary>
+		public static string ut(string text)
+		{
+			return text.TrimEnd();
+		}
+
+		/// <summary>
+		/// An exception's full text (type, message and stack), as an error's details keep it.
+		/// </summary>
+		public static string Fj(System.Exception e)
+		{
+			return e.ToString();
+		}
+	}
+}
