@@ -6,9 +6,6 @@ using System.Security.Cryptography.X509Certificates;
 using System.Data.Common;
 using EvdeFen.Sql;
 using System.Xml.Serialization;
-using EvdeFen.Sql.FEC;
-using EvdeFen.Sql.MIROREL;
-using EvdeFen.Sql.Adapters.InMemory;
 
 namespace SqlFunctions {
 /// <summary>
