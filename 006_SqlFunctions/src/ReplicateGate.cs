@@ -7,8 +7,6 @@ using System.Security;
 using System.Security.Cryptography.X509Certificates;
 using System.Data.Common;
 using EvdeFen.Sql;
-using EvdeFen.Sql.FEC;
-using EvdeFen.Sql.Adapters.InMemory;
 
 namespace SqlFunctions {
 /// <summary>
