@@ -1050,18 +1050,6 @@ namespace SqlFunctions
 
 	#region ---------------------------- Support Structures
 
-	internal abstract class StatusSink
-	{
-		public abstract void Report(int value);
-
-		public abstract void Reset();
-
-
-		protected StatusSink()
-		{
-		}
-	}
-
 	/// <summary>
 	/// Utility class for methods that deal with processing result sets from MySQL.
 	/// </summary>
