@@ -232,5 +232,69 @@ namespace MelmeTro.Tests
         Assert.Contains("Could not parse the incoming feed", r.error);
       }
     }
+
+    /// <summary>Answers every request with the feed and keeps each request's head (line and headers).</summary>
+    sealed class Recorder : System.IDisposable
+    {
+      readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+      public readonly System.Collections.Concurrent.ConcurrentQueue<string> Heads = new System.Collections.Concurrent.ConcurrentQueue<string>();
+      public readonly int Port;
+
+      public Recorder()
+      {
+        listener.Start();
+        Port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        new Thread(() =>
+        {
+          while (true)
+          {
+            TcpClient c;
+            try { c = listener.AcceptTcpClient(); } catch { return; }
+            using (c)
+            {
+              var stream = c.GetStream();
+              var head = new StringBuilder();
+              while (!head.ToString().Contains("\r\n\r\n"))
+              {
+                int b = stream.ReadByte();
+                if (b < 0) break;
+                head.Append((char)b);
+              }
+              Heads.Enqueue(head.ToString());
+              byte[] body = Encoding.UTF8.GetBytes(Rss);
+              byte[] answer = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Type: application/rss+xml\r\nContent-Length: " + body.Length + "\r\nConnection: close\r\n\r\n");
+              stream.Write(answer, 0, answer.Length);
+              stream.Write(body, 0, body.Length);
+            }
+          }
+        }) { IsBackground = true }.Start();
+      }
+
+      public void Dispose() { listener.Stop(); }
+    }
+
+    [Fact]
+    public void AuthAndProxyInputsReachTheRequest()
+    {
+      using (var r = new Recorder())
+      {
+        string url = "http://127.0.0.1:" + r.Port + "/feed.rss";
+        var run = Melmetro.Run("feedGet", "-feed", url, "-user", "u", "-password", "p", "-auth", "BASIC");
+        Assert.True(run.code == 0, run.output + run.error);
+        Assert.Contains("Alpha", run.output);
+        string head;
+        Assert.True(r.Heads.TryDequeue(out head));
+        Assert.Contains("Authorization: Basic dTpw", head);
+
+        // Through a proxy: the request line names the whole URL, and the proxy's own credentials go along.
+        run = Melmetro.Run("feedGet", "-feed", "http://feeds.melmetro.test/feed.rss", "-proxy_server", "127.0.0.1",
+          "-proxy_port", "" + r.Port, "-proxy_user", "pu", "-proxy_password", "pp", "-proxy_authscheme", "BASIC");
+        Assert.True(run.code == 0, run.output + run.error);
+        Assert.Contains("Alpha", run.output);
+        Assert.True(r.Heads.TryDequeue(out head));
+        Assert.StartsWith("GET http://feeds.melmetro.test/feed.rss HTTP/1.1", head);
+        Assert.Contains("Proxy-Authorization: Basic cHU6cHA=", head);
+      }
+    }
   }
 }
