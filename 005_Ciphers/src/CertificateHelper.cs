@@ -754,7 +754,7 @@ public static Certificate2 BuildCertificate(object keyParameters,string subject,
 	certificate.TbsCertificate.cga.PublicKeyBits.Value=keyBits;
 	certificate.TbsCertificate.cga.KeyParser=publicPoint;
 	Asn1ObjectIdElement curveOid=new Asn1ObjectIdElement();
-	curveOid.OidText=EccAlgorithmImpl.l(ecParameters.I);
+	curveOid.OidText=Asn1Codec.EcUtilities.GetCurveOid(ecParameters.I);
 	signatureOid=GetEcdsaSignatureOid(ecParameters.I);
 	certificate.TbsCertificate.cga.Algorithm.Inner=curveOid;
 	certificate.TbsCertificate.P.Core.OidText=signatureOid;

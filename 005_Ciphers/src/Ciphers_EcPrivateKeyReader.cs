@@ -89,8 +89,8 @@ namespace Ciphers
 		{
 			ByteBuffer qQ = new ByteBuffer();
 			qQ.ar(4);
-			qQ.I(EccAlgorithmImpl.y(abyte0, EccAlgorithmImpl.R(i)));
-			qQ.I(EccAlgorithmImpl.y(abyte1, EccAlgorithmImpl.R(i)));
+			qQ.I(Asn1Codec.EcUtilities.PadToLength(abyte0, Asn1Codec.EcUtilities.GetCoordinateSize(i)));
+			qQ.I(Asn1Codec.EcUtilities.PadToLength(abyte1, Asn1Codec.EcUtilities.GetCoordinateSize(i)));
 			return (byte[])qQ.B();
 		}
 
@@ -110,7 +110,7 @@ namespace Ciphers
 			bytearray = CryptoBridge.RemoveLeadingZero(bytearray);
 			// A negative length means the curve identifier is not known, so the input cannot be
 			// split into coordinates.
-			num = EccAlgorithmImpl.R(EccAlgorithmImpl.K(curveId));
+			num = Asn1Codec.EcUtilities.GetCoordinateSize(Asn1Codec.EcUtilities.GetCurveIdFromOid(curveId));
 			if (num < 0)
 			{
 				throw new CodecException(280, "Error decoding key: unknown curve information.");
@@ -128,7 +128,7 @@ namespace Ciphers
 		/// </summary>
 		protected internal static EcDomainParameters CurveFromName(string oid)
 		{
-			object obj = EccAlgorithmImpl.Q(EccAlgorithmImpl.K(oid));
+			object obj = EccAlgorithmImpl.Q(Asn1Codec.EcUtilities.GetCurveIdFromOid(oid));
 			if ((obj as BB) == null)
 			{
 				throw new CodecException(280, "Error decoding key: unsupported EC curve.");
@@ -246,7 +246,7 @@ namespace Ciphers
 			int coordinateLength = (encodedGenerator.Length - 1) / 2;
 			byte[] x = new byte[coordinateLength];
 			byte[] y = new byte[coordinateLength];
-			EccAlgorithmImpl.b(encodedGenerator, ref x, ref y);
+			Asn1Codec.EcUtilities.DecodePoint(encodedGenerator, ref x, ref y);
 			EcPoint generator = new EcPoint(new CipherKey(1, x), new CipherKey(1, y));
 			CipherKey order = new CipherKey(1, reader.ReadContent());
 			int cofactor = 1;
@@ -296,7 +296,7 @@ namespace Ciphers
 					Curve = ParseEcParameters(paramReader.ReadContent());
 					// Explicit parameters are mapped back to a curve identifier so the public
 					// point can be sized.
-					curveId = EccAlgorithmImpl.l(EcKeyBase.GetCurveBits(Curve));
+					curveId = Asn1Codec.EcUtilities.GetCurveOid(EcKeyBase.GetCurveBits(Curve));
 				}
 				else
 				{

@@ -54,7 +54,7 @@ namespace Ciphers {
                 // from the curve bit size.
                 stream.WriteObjectIdentifier("1.2.840.10045.2.1");
                 int bits = Ciphers.EcKeyBase.GetCurveBits(parameters);
-                stream.WriteObjectIdentifier(EccAlgorithmImpl.l(bits));
+                stream.WriteObjectIdentifier(Asn1Codec.EcUtilities.GetCurveOid(bits));
                 byte[] algID = stream.GetEncodedBytes();
 
                 stream = new BerStream();

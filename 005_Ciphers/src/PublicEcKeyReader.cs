@@ -42,7 +42,7 @@ namespace Ciphers
 			if ((((BerStream)obj).PeekByte() & 0x10) == 16)
 			{
 				Curve = EcPrivateKeyReader.ParseEcParameters(((BerStream)obj).ReadContent());
-				curveStr = EccAlgorithmImpl.l(GetCurveBits(Curve));
+				curveStr = Asn1Codec.EcUtilities.GetCurveOid(GetCurveBits(Curve));
 			}
 			else
 			{

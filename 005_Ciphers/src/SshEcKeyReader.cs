@@ -53,7 +53,7 @@ namespace Ciphers
 				return;
 			}
 			int num = EcKeyBase.GetCurveBits(ki.GetDomainParameters());
-			string value = EcKeyBase.OidToCurveName(EccAlgorithmImpl.l(num));
+			string value = EcKeyBase.OidToCurveName(Asn1Codec.EcUtilities.GetCurveOid(num));
 			buffer.WriteString("ecdsa-sha2-" + value);
 			buffer.WriteString(value);
 			buffer.WriteBlock(EcKeyBase.BuildEcdsaBlob(EcKeyBase.ToUnsignedBytes(ki.GetPublicPoint().GetX()), EcKeyBase.ToUnsignedBytes(ki.GetPublicPoint().GetY()), num));
@@ -65,7 +65,7 @@ namespace Ciphers
 			{
 				return;
 			}
-			string text = EcKeyBase.OidToCurveName(EccAlgorithmImpl.l(ecDomainParameters.I));
+			string text = EcKeyBase.OidToCurveName(Asn1Codec.EcUtilities.GetCurveOid(ecDomainParameters.I));
 			buffer.WriteString("ecdsa-sha2-" + text);
 			buffer.WriteString(text);
 			buffer.WriteBlock(EcKeyBase.BuildEcdsaBlob(ecDomainParameters.d, ecDomainParameters.f, ecDomainParameters.I));

@@ -42,7 +42,7 @@ namespace Ciphers
 				if ((paramReader.PeekByte() & 0x10) == 16)
 				{
 					Curve = EcPrivateKeyReader.ParseEcParameters(paramReader.ReadContent());
-					curveStr = EccAlgorithmImpl.l(GetCurveBits(Curve));
+					curveStr = Asn1Codec.EcUtilities.GetCurveOid(GetCurveBits(Curve));
 				}
 				else
 				{
