@@ -1299,6 +1299,16 @@ namespace Ciphers
         public void AddNamespace(string prefix, string uri) { PutAttribute(prefix, uri); }
 
         public void ko(string prefix, string uri) { PutAttribute(prefix, uri); }
+
+        public void SetValues(string aname, ObjectList aval) { SetNamedValues(aname, aval); }
+
+        public ObjectList GetAttributeValues(string key, bool inclChildren) { return ResolveValues(key, inclChildren); }
+
+        public ObjectList GetAttributes(string aname, bool inclChildren) { return FindMatching(aname, inclChildren); }
+
+        public ObjectList GetChildren(string aname, bool inclChildren) { return FindMatching(aname, inclChildren); }
+
+        public string GetAttribute(string key, bool inclChildren) { return ResolveFirstValue(key, inclChildren); }
         #endregion
 
         #region Package private methods.
