@@ -1832,7 +1832,7 @@ private static HashAlgorithm GetHashForSignatureOid(string oid){
     if(ObjectStack.AreStringsEqual<string, string>(oid, "1.2.840.113549.1.1.2", 377, 263))
 	return new Asn1Codec.Md2Hash();
     if(ObjectStack.AreStringsEqual<string, string>(oid, "1.2.840.113549.1.1.4", 139, 245))
-	return new Md5Hasher();
+	return new Asn1Codec.Md5Hash();
     if(ObjectStack.AreStringsEqual<string, string>(oid, "1.2.840.113549.1.1.5", 501, 395))
 	return new Sha1Algorithm();
     if(ObjectStack.AreStringsEqual<string, string>(oid, "1.3.14.3.2.29", 503, 393))
