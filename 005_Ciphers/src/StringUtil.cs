@@ -104,6 +104,32 @@ namespace Ciphers
 			return Asn1Codec.Utilities2.ResolveFullPath(path);
 		}
 
+		// the current time as the feeds write it, yyyy-MM-ddTHH:mm:ss with the offset (002's
+		// Utilities2.GetIsoTimestamp)
+		internal static string GetTimestamp()
+		{
+			return Asn1Codec.Utilities2.GetIsoTimestamp();
+		}
+
+		// a URL without its query (002's Utilities2.TrimAfterQuestion)
+		internal static string StripQueryString(string url)
+		{
+			return Asn1Codec.Utilities2.TrimAfterQuestion(url);
+		}
+
+		// the text with each of the given characters escaped by the escape character (002's
+		// Utilities2.ReplaceChars)
+		internal static string StripChars(string text, char[] chars, char escape)
+		{
+			return Asn1Codec.Utilities2.ReplaceChars(text, chars, escape);
+		}
+
+		// a file name joined to a directory (002's Utilities2.CombinePath)
+		internal static string ResolvePath(string directory, string name)
+		{
+			return Asn1Codec.Utilities2.CombinePath(directory, name);
+		}
+
 		// the keys of a table, as the item and writer code walks them
 		internal static ListEnumerator GetContextItem(ArgumentTable table)
 		{
