@@ -57,6 +57,15 @@ namespace Ciphers
 
     internal Asn1TimeElement Right = new Asn1TimeElement();
 
+    // the validity times under the names the certificate code uses: Left is not-before, Right not-after
+    internal Asn1TimeElement I { get { return Left; } set { Left = value; } }
+
+    internal Asn1TimeElement T { get { return Right; } set { Right = value; } }
+
+    internal Asn1TimeElement NotBefore { get { return Left; } set { Left = value; } }
+
+    internal Asn1TimeElement NotAfter { get { return Right; } set { Right = value; } }
+
     internal sealed class AlgorithmEntry
     {
       internal string Oid;
