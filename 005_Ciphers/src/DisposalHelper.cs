@@ -11,6 +11,12 @@ namespace Ciphers
 		private string pattern;
 		private RegexOptions options;
 
+		// D under the name the key readers call it by
+		public MatchEnumerator Match(string text)
+		{
+			return D(text);
+		}
+
 		public DisposalHelper(string pattern) : this(pattern, 0)
 		{
 		}
