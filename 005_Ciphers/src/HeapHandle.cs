@@ -18,6 +18,12 @@ namespace Ciphers
 			Offset = position;
 		}
 
+		// GetOffset under the name the heap copy calls it by
+		public int Y()
+		{
+			return GetOffset();
+		}
+
 		public int GetOffset()
 		{
 			return Offset;

@@ -13,6 +13,8 @@ namespace Ciphers
     /// </summary>
     internal sealed class ProxySettings : CommandBase
     {
+        private bool enabled;
+
         /// <summary>
         /// Scheme ids match the cases in SchemeNameFor; any other value maps to an empty name.
         /// </summary>
@@ -54,7 +56,7 @@ namespace Ciphers
             int i0 = 0;
             this.scheme.Offset = i0;
             this.authenticate = false;
-            this.t = true;
+            this.enabled = true;
         }
         
         public ProxySettings(string host, int port) : this(host, port, "", "", 0, false)
@@ -80,7 +82,7 @@ namespace Ciphers
             int i0 = 0;
             this.scheme.Offset = i0;
             this.authenticate = false;
-            this.t = true;
+            this.enabled = true;
             this.SetHost(host);
             this.SetPassword(password);
             this.SetPort(port);
@@ -228,12 +230,12 @@ namespace Ciphers
 
         public void SetEnabled(bool d)
         {
-            this.t = d;
+            this.enabled = d;
         }
         
         public bool IsEnabled()
         {
-            bool b0 = this.t;
+            bool b0 = this.enabled;
             return b0;
         }
 
