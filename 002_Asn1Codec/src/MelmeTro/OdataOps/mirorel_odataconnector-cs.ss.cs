@@ -44,7 +44,7 @@ namespace MelmeTro.OdataOps
                     {
                         throw new MIRORELException("readSchema", "Invalid file path.");
                     }
-                    ctx.SetOutput("data", StringUtil.ReadFileText(cfile.GetPathOrDefault()));
+                    ctx.SetOutput("data", StringUtil.Q(cfile.GetPathOrDefault()));
                     ctx.PushItem();
                     return;
                 }
@@ -147,7 +147,7 @@ namespace MelmeTro.OdataOps
                     {
                         throw new MIRORELException("readSchema", "Invalid file path.");
                     }
-                    ctx.SetOutput("data", StringUtil.ReadFileText(cfile.GetPathOrDefault()));
+                    ctx.SetOutput("data", StringUtil.Q(cfile.GetPathOrDefault()));
                     ctx.PushItem();
                     return;
                 }
@@ -232,7 +232,7 @@ namespace MelmeTro.OdataOps
                 // names.
                 string table = FixTableName(ctx.GetInput("table"));
                 // When newtable is missing it defaults to table, which means no rename.
-                string newTable = FixTableName(StringUtil.GetDefaultStr(ctx.GetInput("newtable"), table));
+                string newTable = FixTableName(StringUtil.Coalesce(ctx.GetInput("newtable"), table));
                 bool rename = !StringUtil.AreEqual(table, newTable);
                 // A name clash is checked only when creating or renaming. Saving over an existing
                 // table is allowed.
@@ -240,7 +240,7 @@ namespace MelmeTro.OdataOps
                 {
                     CheckTableExist(ctx, newTable);
                 }
-                string data = StringUtil.ToNotNull(ctx.GetInput("data"));
+                string data = StringUtil.GetNonNullString(ctx.GetInput("data"));
                 if (connection == null)
                 {
                     string path = DatabaseConnector.GetPublicPath(ctx);
@@ -252,11 +252,11 @@ namespace MelmeTro.OdataOps
                     {
                         // The file is renamed first, and the new data is then written under the
                         // new name.
-                        StringUtil.RenameFile(StringUtil.CombinePath(cpath.GetPathOrDefault(), table + suffix),
+                        StringUtil.z(StringUtil.CombinePath(cpath.GetPathOrDefault(), table + suffix),
                             StringUtil.CombinePath(cpath.GetPathOrDefault(), newTable + suffix));
                     }
 
-                    StringUtil.WriteFile(ctx, StringUtil.GetBytes(data, "utf-8"), new FileItem(cpath.GetPathOrDefault(), (rename ? newTable : table) + suffix).GetPathOrDefault(), true);
+                    StringUtil.t(ctx, StringUtil.FO(data, "utf-8"), new FileItem(cpath.GetPathOrDefault(), (rename ? newTable : table) + suffix).GetPathOrDefault(), true, false);
                 }
                 else
                 {
