@@ -34,7 +34,7 @@ namespace MelmeTro
 
     partial void Run(string name, ref bool ran)
     {
-      RequestContext request = ((OperationContext)context).GetSource();
+      RequestContext request = ((OperationContext)GetContext()).GetSource();
       // Run by the name it was called by, so that its info, its items' titles and its error
       // codes carry that name (file:listdir), not the class's.
       request.RunOperation(name, null, writer, null, null);
