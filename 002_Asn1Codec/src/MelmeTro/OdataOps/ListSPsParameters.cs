@@ -40,9 +40,9 @@ namespace MelmeTro.OdataOps
 
                 for (int i = 0; i < parameters.Length; i++)
                 {
-                    String type = ConnectionOptions6.DecodeInfoType(parameters[i].GetAttr("info:type"));
+                    String type = parameters[i].GetAttr("info:type");
 
-                    if (StringUtil.qsEquals(type, "input") || StringUtil.qsEquals(type, "output"))
+                    if (StringUtil.EqualsIgnoreCase(type, "input") || StringUtil.EqualsIgnoreCase(type, "output"))
                     {
                         ctx.SetOutput("datatype", parameters[i].GetAttr("info:datatype"));
                         // The direction output is the decoded info type, so it is either "input"

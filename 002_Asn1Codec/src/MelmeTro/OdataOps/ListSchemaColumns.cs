@@ -40,10 +40,10 @@ namespace MelmeTro.OdataOps
 
                 for (int i = 0; i < columns.Length; i++)
                 {
-                    String type = ConnectionOptions6.DecodeInfoType(columns[i].GetAttr("info:type"));
+                    String type = columns[i].GetAttr("info:type");
 
                     // Only "data" entries are columns; the other info types are skipped.
-                    if (StringUtil.qsEquals(type, "data"))
+                    if (StringUtil.EqualsIgnoreCase(type, "data"))
                     {
                         ctx.SetOutput("scale", columns[i].GetAttr("info:scale"));
                         ctx.SetOutput("columnsize", columns[i].GetAttr("info:columnsize"));
