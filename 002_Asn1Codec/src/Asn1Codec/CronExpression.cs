@@ -96,7 +96,7 @@ namespace Asn1Codec
             {
                 // Only fewer than five fields is rejected. Any fields after the fifth are never
                 // read.
-                fields = Sim.SplitValues(expression, true, " ");
+                fields = CronHelper.SplitValues(expression, true, " ");
                 if (fields.Length < 5)
                 {
                     throw new Exception(string.Format("The cron expression missed some required fields, please check and try it again."));
@@ -449,12 +449,12 @@ namespace Asn1Codec
                     {
                         // '/' must be the second-to-last token, so a step can only end a field,
                         // and it must follow '*' or a number.
-                        if ((i >= 1 && i == tokens.GetCount() - 2 && (unauth_rst.StringsEqual<string, string>(previous, "*", 17, 108) == true || Sim.IsInteger(previous) == true)))
+                        if ((i >= 1 && i == tokens.GetCount() - 2 && (unauth_rst.StringsEqual<string, string>(previous, "*", 17, 108) == true || CronHelper.IsInteger(previous) == true)))
                         {
                             i++;
                             token = (string)tokens.ReadAt(i);
 
-                            int step = Sim.ParseInt(token);
+                            int step = CronHelper.ParseInt(token);
                             // The step may be as large as the number of values in the field. For
                             // example, up to 60 for minutes, or up to 7 for days of week, where
                             // last is 6.
@@ -494,11 +494,11 @@ namespace Asn1Codec
                     {
                         // The number after ',' is consumed here by advancing i. The number before
                         // it was already set by the single-number branch.
-                        if ((i > 0 && i < tokens.GetCount() - 1 && Sim.IsInteger(previous) == true))
+                        if ((i > 0 && i < tokens.GetCount() - 1 && CronHelper.IsInteger(previous) == true))
                         {
                             i++;
                             token = (string)tokens.ReadAt(i);
-                            int number = Sim.ParseInt(token);
+                            int number = CronHelper.ParseInt(token);
 
                             if ((number < first || number > last))
                             {
@@ -515,10 +515,10 @@ namespace Asn1Codec
                     {
                         if (i < tokens.GetCount() - 1 && i > 0)
                         {
-                            int from = Sim.ParseInt(previous);
+                            int from = CronHelper.ParseInt(previous);
                             i++;
                             token = (string)tokens.ReadAt(i);
-                            int number = Sim.ParseInt(token);
+                            int number = CronHelper.ParseInt(token);
                             // The end of a range is checked against the field bounds, but the
                             // start is only checked through from <= number.
                             if (from > number || (number < first || number > last))
@@ -598,7 +598,7 @@ namespace Asn1Codec
                             }
                             else
                             {
-                                int number = Sim.ParseInt(previous);
+                                int number = CronHelper.ParseInt(previous);
                                 // Stored plus one so that weekday 0 stays distinct from an empty
                                 // slot. For example, "5L" stores 6 in slot 8.
                                 items[size - 2] = number + 1;
@@ -623,7 +623,7 @@ namespace Asn1Codec
                             }
                             else
                             {
-                                int number = Sim.ParseInt(previous);
+                                int number = CronHelper.ParseInt(previous);
                                 items[size - 3] = number;
                             }
                         }
@@ -637,11 +637,11 @@ namespace Asn1Codec
                     {
                         // '#' needs exactly the form "day#n". Its day has already been marked in
                         // the weekday table, and n (1 to 5) goes to slot 7.
-                        if (size == DaysOfWeekRange && i == 1 && tokens.GetCount() == 3 && Sim.IsInteger(previous))
+                        if (size == DaysOfWeekRange && i == 1 && tokens.GetCount() == 3 && CronHelper.IsInteger(previous))
                         {
                             i++;
                             token = (string)tokens.ReadAt(i);
-                            int nth = Sim.ParseInt(token);
+                            int nth = CronHelper.ParseInt(token);
                             if (nth > 0 && nth < 6)
                             {
                                 items[size - 3] = nth;
@@ -659,7 +659,7 @@ namespace Asn1Codec
                     else if (previous == null || previous.Equals("/") || previous.Equals(",") || previous.Equals("-") || previous.Equals("#"))
                     {
                         // Single number.
-                        int number = Sim.ParseInt(token);
+                        int number = CronHelper.ParseInt(token);
                         if (number >= first && number <= last)
                         {
                             items[number] = 1;

@@ -18,21 +18,21 @@ internal sealed partial class CronMoment {
     value.Timestamp = new DateTime(year, month, day, hour, minute, sec);
   }
 
-  public void       AddDays(int count) { value.Timestamp = CipherBase.AddInterval(ref value.Timestamp, count, 989, 'ί'); }
-  public void       AddHours(int count) { value.Timestamp = CipherBase.AddInterval(ref value.Timestamp, count, 918, 'ϧ'); }
-  public void       AddMinutes(int count) { value.Timestamp = Keccak256.AddInterval(ref value.Timestamp, count, 'ʁ', 730); }
-  public void       AddMonths(int count) { value.Timestamp = MelmeTro.FileOps.Create.AddMonthsTo(ref value.Timestamp, count, 60, 106); }
-  public void       AddDaysToWeekStart(int count) { value.Timestamp = DateShifter.X(ref value.Timestamp, count, 'Æ', '\u0091'); }
+  public void       AddDays(int count) { value.Timestamp = value.Timestamp.AddDays(count); }
+  public void       AddHours(int count) { value.Timestamp = value.Timestamp.AddHours(count); }
+  public void       AddMinutes(int count) { value.Timestamp = value.Timestamp.AddMinutes(count); }
+  public void       AddMonths(int count) { value.Timestamp = value.Timestamp.AddMonths(count); }
+  public void       AddSeconds(int count) { value.Timestamp = value.Timestamp.AddSeconds(count); }
 
-  public int Year() { return RequestData.GetYear(ref value.Timestamp, 451, 'ơ'); }
-  public int Month() { return BearerAuthenticator.ReadDatePart(ref value.Timestamp, '̉', '̨'); }
-  public int Day() { return DateHourPart.l(ref value.Timestamp, 0, 'L'); }
-  public int WeekdayIndex() { return (int)VarAggregate.GetDayOfWeek(ref value.Timestamp, ':', '}'); }
-  public int WeekOfMonth() { return (DateHourPart.l(ref value.Timestamp, 66, '\u000E') - 1) / 7 + 1; }
-  public int DaysInMonth() { return System.DateTime.DaysInMonth(RequestData.GetYear(ref value.Timestamp, 540, 'ɾ'), BearerAuthenticator.ReadDatePart(ref value.Timestamp, '\u038B', 'Ϊ')); }
-  public int Hour() { return SecureClient.GetDateField(ref value.Timestamp, 304, 291); }
-  public int Minute() { return SecureClient.GetDateField(ref value.Timestamp, 775, 787); }
-  public int DayOfWeek() { return BearerAuthenticator.ReadDatePart(ref value.Timestamp, 'Ϊ', 'Έ'); }
+  public int Year() { return value.Timestamp.Year; }
+  public int Month() { return value.Timestamp.Month; }
+  public int Day() { return value.Timestamp.Day; }
+  public int WeekdayIndex() { return (int)value.Timestamp.DayOfWeek; }
+  public int WeekOfMonth() { return (value.Timestamp.Day - 1) / 7 + 1; }
+  public int DaysInMonth() { return System.DateTime.DaysInMonth(value.Timestamp.Year, value.Timestamp.Month); }
+  public int Hour() { return value.Timestamp.Hour; }
+  public int Minute() { return value.Timestamp.Minute; }
+  public int Second() { return value.Timestamp.Second; }
 
   public int CompareTo(CronMoment rhs) { return value.Timestamp.CompareTo(rhs.value.Timestamp); }
   public DateTime ToDateTime() { return value.Timestamp; }

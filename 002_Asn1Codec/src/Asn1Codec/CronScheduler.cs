@@ -327,7 +327,7 @@ public class CronScheduler {
         }
 
         object calendar = new CronMoment(dateTime.ToDateTime());
-        (calendar as CronMoment).AddDaysToWeekStart(-(calendar as CronMoment).DayOfWeek());
+        (calendar as CronMoment).AddSeconds(-(calendar as CronMoment).Second());
         (calendar as CronMoment).AddMinutes(1);
 
         calendar = AdjustMonth((CronMoment)calendar, (CronExpression)cronExpression, true);

@@ -10,7 +10,7 @@ using MelmeTro.includes;
 
 namespace Asn1Codec
 {
-   internal sealed class CronTask
+   internal sealed partial class CronTask
    {
       private string taskName;
       private string taskUrl;
@@ -189,7 +189,7 @@ namespace Asn1Codec
 			catch (Exception e) {
 				try {
 					if (!StringUtil.HasNoValue(props.LogFile)) {
-						StringUtil.AppendToFile(Convert.ToString(now) + "  " + taskUrl + "\t\t" + e.Message, props.LogFile);
+						TimerHelper.AppendToFile(Convert.ToString(now) + "  " + taskUrl + "\t\t" + e.Message, props.LogFile);
 					}
 					props.Engine.LogException(e.Message, e);
 				}
@@ -222,9 +222,9 @@ namespace Asn1Codec
 				try {
 					if (!StringUtil.HasNoValue(props.LogFile)) {
 						if (!StringUtil.FileExists(props.LogFile)) {
-							StringUtil.AppendToFile("\t\tData time\t\t\t\tUrl\t\t\t\tHttpMethod\t\tHttpStatus", props.LogFile);
+							TimerHelper.AppendToFile("\t\tData time\t\t\t\tUrl\t\t\t\tHttpMethod\t\tHttpStatus", props.LogFile);
 						}
-						StringUtil.AppendToFile(item, props.LogFile);
+						TimerHelper.AppendToFile(item, props.LogFile);
 					}
 				}
 				catch (Exception) {
@@ -356,7 +356,7 @@ namespace Asn1Codec
               }
             }
             else {
-            string[] arr = StringUtil.SplitString(cronExpress, true, ' ');
+            string[] arr = CronHelper.SplitValues(cronExpress, true, " ");
             
             if (arr.Length < 5)
               throw new LocalizedException("The cron expression missed some required fields, please check and try it again.");
@@ -393,7 +393,9 @@ namespace Asn1Codec
         }
         else {
             try {
-                DateTime next = CronScheduler.NextRunFromFields(props.Minutes, props.Hours, daysOfMonth, props.Months, daysOfWeek);
+                DateTime next = (!StringUtil.HasNoValue(special) && special != "@runnow")
+                    ? CronScheduler.NextRunFromNow(special)
+                    : CronScheduler.NextRunFromFields(props.Minutes, props.Hours, daysOfMonth, props.Months, daysOfWeek);
                 FlexDate date = new FlexDate(next);
                 result = date.CompareTo(new FlexDate(1970, 1, 1, 0, 0, 0)) == 0 ? null : date;
             }

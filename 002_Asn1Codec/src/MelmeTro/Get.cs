@@ -41,7 +41,7 @@ public class Get: MIRORELOperation {
                 context.SetOutput("name", (t as CronTask).GetTaskName());
                 context.SetOutput("url", ((CronTask)t).GetUrl());
                 context.SetOutput("cron", ((CronTask)t).GetCronExpression());
-                context.SetOutput("activate", StringUtil.RV((t as CronTask).CheckRunning()));
+                context.SetOutput("activate", StringUtil.BoolToString((t as CronTask).CheckRunning()));
                 context.SetOutput("minutes", ((CronTask)t).GetMinutes());
                 context.SetOutput("hours", (t as CronTask).GetHours());
                 context.SetOutput("daysofmonth", (t as CronTask).GetDaysOfMonth());

@@ -33,7 +33,7 @@ public partial class ListTasks: MIRORELOperation {
       context.SetOutput("name", (t as CronTask).GetTaskName());
       context.SetOutput("url", ((CronTask)t).GetUrl());
       context.SetOutput("cron", (t as CronTask).GetCronExpression());
-      context.SetOutput("activate", StringUtil.RV((t as CronTask).CheckRunning()));
+      context.SetOutput("activate", StringUtil.BoolToString((t as CronTask).CheckRunning()));
       context.SetOutput("runcount", ColumnVisitor.ConcatToString<object, object>("", ((CronTask)t).GetRunCount(), 989, 913));
       context.SetOutput("logfile", ((CronTask)t).GetLogFile());
       context.SetOutput("lastrun", ((CronTask)t).GetLastRun() != null ? ValueHelper2.ConvertToString<object>((t as CronTask).GetLastRun(), 'Ɍ', 623) : "");

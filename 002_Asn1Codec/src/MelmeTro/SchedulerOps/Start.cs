@@ -53,12 +53,12 @@ namespace MelmeTro.SchedulerOps
           string months = context.GetInput("months");
           string daysofweek = context.GetInput("daysofweek");
           string special = context.GetInput("special");
-          int runcount = StringUtil.Convert2Int(context.GetInput("runcount"), -1);
+          int runcount = StringUtil.ConvertToInt(context.GetInput("runcount"), -1);
           string logfile = context.GetInput("logfile");
-          string description = StringUtil.ObjectOrDefault(context.GetInput("description"), "");
+          string description = StringUtil.Coalesce(context.GetInput("description"), "");
           
-          object appRootPath = ((OperationContext)(object)context).GetSource().cza.T;
-          object appBinPath = ((OperationContext)(object)context).GetSource().cza.K;
+          object appRootPath = ((OperationContext)(object)context).GetSource().EngineSettings.Path;
+          object appBinPath = ((OperationContext)(object)context).GetSource().EngineSettings.Config;
             
           CronTask task = TaskService.Create(name, url,
                                                       minutes, hours, daysofmonth, 

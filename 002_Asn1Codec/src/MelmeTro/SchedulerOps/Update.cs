@@ -84,7 +84,7 @@ namespace MelmeTro.SchedulerOps
             
             string runcount = context.GetInput("runcount");
             if (!StringUtil.HasNoValue(runcount)) {
-              task.SetRunCount(StringUtil.Convert2Int(runcount, -1));
+              task.SetRunCount(StringUtil.ConvertToInt(runcount, -1));
             }
             
             string logfile = context.GetInput("logfile");
