@@ -1,0 +1,196 @@
+using System;
+using System.Globalization;
+using System.IO;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace MelmeTro.Tests
+{
+  /// <summary>
+  /// The OData schema operations, the timer and the scheduler operations, run from the console as a
+  /// user runs them; each test works in a folder of its own (the app folder given by @appdir, scripts
+  /// and the files they write).
+  /// </summary>
+  public class MelmeOpsTests : IDisposable
+  {
+    private readonly string dir;
+
+    public MelmeOpsTests()
+    {
+      dir = Path.Combine(Path.GetTempPath(), "melmetro-ops-" + Guid.NewGuid().ToString("N"));
+      Directory.CreateDirectory(Path.Combine(dir, "api"));
+      File.WriteAllText(Path.Combine(dir, "tick.mirorel"),
+        "<mirorel:set attr=\"file\" value=\"" + Path.Combine(dir, "ticked.txt") + "\"/>\n" +
+        "<mirorel:set attr=\"data\" value=\"tick\"/>\n" +
+        "<mirorel:call op=\"fileWrite\"/>\n");
+    }
+
+    public void Dispose()
+    {
+      Directory.Delete(dir, true);
+    }
+
+    private string Script(string name, string text)
+    {
+      string path = Path.Combine(dir, name);
+      File.WriteAllText(path, text);
+      return path;
+    }
+
+    private static string Attr(string output, string name)
+    {
+      Match m = Regex.Match(output, "^" + Regex.Escape(name) + @"\s*: (.*)$", RegexOptions.Multiline);
+      Assert.True(m.Success, name + " not in: " + output);
+      return m.Groups[1].Value.Trim();
+    }
+
+    [Fact]
+    public void SchemaIsSavedUnderItsFixedNameReadBackAndDeleted()
+    {
+      var save = Melmetro.Run("odataSaveSchema", "-table", "[dbo].[Orders]", "-data", "<api:script/>", "@appdir", dir);
+      Assert.True(save.code == 0, save.output + save.error);
+      Assert.Equal("dbo_Orders", Attr(save.output, "table"));
+      Assert.True(File.Exists(Path.Combine(dir, "api", "dbo_Orders.rsd")));
+
+      var read = Melmetro.Run("odataReadSchema", "-schemaname", "dbo_Orders", "@appdir", dir);
+      Assert.True(read.code == 0, read.output + read.error);
+      Assert.Equal("<api:script/>", Attr(read.output, "data"));
+
+      var delete = Melmetro.Run("odataDeleteTable", "-table", "dbo_Orders", "@appdir", dir);
+      Assert.True(delete.code == 0, delete.output + delete.error);
+      Assert.False(File.Exists(Path.Combine(dir, "api", "dbo_Orders.rsd")));
+    }
+
+    [Fact]
+    public void ReadSchemaWithoutItsNameFails()
+    {
+      var r = Melmetro.Run("odataReadSchema", "@appdir", dir);
+      Assert.Equal(1, r.code);
+      Assert.Contains("schemaname is required", r.output + r.error);
+    }
+
+    [Fact]
+    public void StoredProceduresAreListedWithTheirParameters()
+    {
+      File.WriteAllText(Path.Combine(dir, "api", "addOne.mirorel"),
+        "<mirorel:info title=\"addOne\" desc=\"Adds one.\">\n" +
+        "  <input name=\"n\" desc=\"A number.\" required=\"true\"/>\n" +
+        "  <output name=\"m\" desc=\"n plus one.\"/>\n" +
+        "</mirorel:info>\n" +
+        "<mirorel:push/>\n");
+      var list = Melmetro.Run("odataGetSPs", "@appdir", dir);
+      Assert.True(list.code == 0, list.output + list.error);
+      Assert.Equal("addOne", Attr(list.output, "name"));
+
+      var parameters = Melmetro.Run("odataListSPsParameters", "-spname", "addOne", "@appdir", dir);
+      Assert.True(parameters.code == 0, parameters.output + parameters.error);
+      Assert.Matches(@"direction\s*: input\s*\r?\nname\s*: n", parameters.output);
+      Assert.Matches(@"direction\s*: output\s*\r?\nname\s*: m", parameters.output);
+    }
+
+    [Fact]
+    public void DeleteStoredProcedureRefusesANameOutsideTheApiFolder()
+    {
+      File.WriteAllText(Path.Combine(dir, "x.mirorel"), "<mirorel:push/>");
+      var r = Melmetro.Run("odataDeleteSPs", "-sp", "../x", "@appdir", dir);
+      Assert.Equal(1, r.code);
+      Assert.Contains("Invalid stored procedure name.", r.output + r.error);
+      Assert.True(File.Exists(Path.Combine(dir, "x.mirorel")));
+    }
+
+    [Fact]
+    public void TimerWithOneRunFiresOnceAndLogsIt()
+    {
+      string log = Path.Combine(dir, "timer.log");
+      string s = Script("timer.mirorel",
+        "<mirorel:set attr=\"url\" value=\"" + Path.Combine(dir, "tick.mirorel") + "\"/>\n" +
+        "<mirorel:set attr=\"interval\" value=\"0.001\"/>\n" +
+        "<mirorel:set attr=\"runcount\" value=\"1\"/>\n" +
+        "<mirorel:set attr=\"logfile\" value=\"" + log + "\"/>\n" +
+        "<mirorel:call op=\"timerStart\"><mirorel:push/></mirorel:call>\n" +
+        "<mirorel:call op=\"timerList\"><mirorel:push/></mirorel:call>\n");
+      var r = Melmetro.Run(s);
+      Assert.True(r.code == 0, r.output + r.error);
+      Assert.Equal("True", Attr(r.output, "timer:result"));
+      Assert.Equal("1", Attr(r.output, "timer:runcount"));
+      Assert.Equal("tick", File.ReadAllText(Path.Combine(dir, "ticked.txt")));
+      string[] lines = File.ReadAllLines(log);
+      Assert.Equal(2, lines.Length);
+      Assert.EndsWith("tick.mirorel\t\tSuccess", lines[1]);
+    }
+
+    [Fact]
+    public void TimerStartWithoutUrlFails()
+    {
+      var r = Melmetro.Run("timerStart", "-interval", "1");
+      Assert.Equal(1, r.code);
+      Assert.Contains("url is required", r.output + r.error);
+    }
+
+    [Fact]
+    public void SchedulerComputesTheNextRunOfFieldsAndOfASpecialExpression()
+    {
+      string s = Script("sched.mirorel",
+        "<mirorel:set attr=\"url\" value=\"" + Path.Combine(dir, "tick.mirorel") + "\"/>\n" +
+        "<mirorel:set attr=\"name\" value=\"nightly\"/>\n" +
+        "<mirorel:set attr=\"minutes\" value=\"30\"/>\n" +
+        "<mirorel:set attr=\"hours\" value=\"2\"/>\n" +
+        "<mirorel:call op=\"schedulerStart\"/>\n" +
+        "<mirorel:set attr=\"name\" value=\"weekly\"/>\n" +
+        "<mirorel:set attr=\"special\" value=\"@weekly\"/>\n" +
+        "<mirorel:call op=\"schedulerStart\"/>\n" +
+        "<mirorel:call op=\"schedulerListTasks\"><mirorel:push/></mirorel:call>\n");
+      DateTime before = DateTime.Now;
+      var r = Melmetro.Run(s);
+      Assert.True(r.code == 0, r.output + r.error);
+      MatchCollection next = Regex.Matches(r.output, @"^scheduler:nextrun\s*: (.*)$", RegexOptions.Multiline);
+      MatchCollection names = Regex.Matches(r.output, @"^scheduler:name\s*: (.*)$", RegexOptions.Multiline);
+      Assert.Equal(2, next.Count);
+      for (int i = 0; i < 2; i++)
+      {
+        DateTime at = DateTime.Parse(next[i].Groups[1].Value.Trim(), CultureInfo.InvariantCulture);
+        Assert.True(at > before && at <= before.AddDays(7), at.ToString());
+        if (names[i].Groups[1].Value.Trim() == "nightly")
+        {
+          Assert.Equal(new TimeSpan(2, 30, 0), at.TimeOfDay);
+        }
+        else
+        {
+          Assert.Equal(DayOfWeek.Sunday, at.DayOfWeek);
+          Assert.Equal(TimeSpan.Zero, at.TimeOfDay);
+        }
+      }
+    }
+
+    [Fact]
+    public void SchedulerRunNowTaskRunsInTheConsoleRunAndStopRemovesATask()
+    {
+      string log = Path.Combine(dir, "sched.log");
+      string s = Script("now.mirorel",
+        "<mirorel:set attr=\"url\" value=\"" + Path.Combine(dir, "tick.mirorel") + "\"/>\n" +
+        "<mirorel:set attr=\"name\" value=\"now\"/>\n" +
+        "<mirorel:set attr=\"special\" value=\"@runnow\"/>\n" +
+        "<mirorel:set attr=\"logfile\" value=\"" + log + "\"/>\n" +
+        "<mirorel:call op=\"schedulerStart\"/>\n" +
+        "<mirorel:set attr=\"name\" value=\"later\"/>\n" +
+        "<mirorel:set attr=\"special\" value=\"@daily\"/>\n" +
+        "<mirorel:call op=\"schedulerStart\"/>\n" +
+        "<mirorel:call op=\"schedulerStop\"/>\n" +
+        "<mirorel:call op=\"schedulerListTasks\"><mirorel:push/></mirorel:call>\n");
+      var r = Melmetro.Run(s);
+      Assert.True(r.code == 0, r.output + r.error);
+      Assert.Equal("now", Attr(r.output, "scheduler:name"));
+      Assert.DoesNotContain("later", r.output);
+      Assert.Equal("tick", File.ReadAllText(Path.Combine(dir, "ticked.txt")));
+      Assert.EndsWith("tick.mirorel\t\tSuccess", File.ReadAllLines(log)[1]);
+    }
+
+    [Fact]
+    public void SchedulerStartWithoutUrlFails()
+    {
+      var r = Melmetro.Run("schedulerStart", "-hours", "2");
+      Assert.Equal(1, r.code);
+      Assert.Contains("url is required", r.output + r.error);
+    }
+  }
+}
