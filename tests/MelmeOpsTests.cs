@@ -62,6 +62,28 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void TablesAreListedAndANewTableMayNotTakeAnExistingName()
+    {
+      File.WriteAllText(Path.Combine(dir, "api", "Pets.rsd"),
+        "<mirorel:info title=\"Pets\" desc=\"The pets.\">\n" +
+        "  <attr name=\"id\" xs:type=\"int\" key=\"true\" desc=\"The id.\"/>\n" +
+        "  <attr name=\"name\" xs:type=\"string\" desc=\"The name.\"/>\n" +
+        "</mirorel:info>\n");
+      var tables = Melmetro.Run("odataGetTables", "-table", "pets", "@appdir", dir);
+      Assert.True(tables.code == 0, tables.output + tables.error);
+      Assert.Equal("Pets", Attr(tables.output, "name"));
+
+      var columns = Melmetro.Run("odataListSchemaColumns", "-tablename", "Pets", "@appdir", dir);
+      Assert.True(columns.code == 0, columns.output + columns.error);
+      Assert.Matches(@"datatype\s*: int\s*\r?\ndescription\s*: The id\.\s*\r?\niskey\s*: True", columns.output);
+
+      var clash = Melmetro.Run("odataSaveSchema", "-table", "PETS", "-isnew", "true", "-data", "<x/>", "@appdir", dir);
+      Assert.Equal(1, clash.code);
+      Assert.Contains("A table with the same name already exists.", clash.output + clash.error);
+      Assert.Contains("The id.", File.ReadAllText(Path.Combine(dir, "api", "Pets.rsd")));
+    }
+
+    [Fact]
     public void ReadSchemaWithoutItsNameFails()
     {
       var r = Melmetro.Run("odataReadSchema", "@appdir", dir);

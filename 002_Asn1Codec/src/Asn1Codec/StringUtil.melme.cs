@@ -6,5 +6,7 @@ namespace Asn1Codec
     {
         /// <summary>The text with its %XX escapes decoded.</summary>
         internal static string Unescape(string text) { return Uri.UnescapeDataString(text); }
+        /// <summary>Whether the text is XML (begins with a tag), not a name or path.</summary>
+        internal static bool IsXML(string text) { return text != null && text.TrimStart().StartsWith("<"); }
     }
 }

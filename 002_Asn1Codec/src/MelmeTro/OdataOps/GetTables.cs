@@ -83,8 +83,8 @@ namespace MelmeTro.OdataOps
             if (!StringUtil.IsNVL(schema)
                 && StringUtil.IsXML(schema))
             {
-                ConnectionOptions6 mirorelSchema = new ConnectionOptions6();
-                mirorelSchema.Parse(schema);
+                XmlParser mirorelSchema = new XmlParser(null, new object());
+                mirorelSchema.ParseElement(schema, true);
                
                 string xPath = "/mirorel:script/mirorel:script";
                 string xPathBase = "/push";
@@ -95,19 +95,19 @@ namespace MelmeTro.OdataOps
                     String method = "";
                     String operation = "";
 
-                    if (mirorelSchema.HasXPath(xPath_push))
+                    if (mirorelSchema.IsValidXPath(xPath_push))
                     {
                         // Moves the parser to this script element so the attribute reads below
                         // refer to it.
-                        mirorelSchema.Set(xPath_push);
+                        mirorelSchema.CheckXPath(xPath_push);
 
                         // If "method" appears more than once, the last value wins; if it is
                         // missing, the method stays empty.
-                        for (int i = 0; i < mirorelSchema.GetAttrCount(); i++)
+                        for (int i = 0; i < mirorelSchema.GetCurrentNodes().Count; i++)
                         {
-                            if (!StringUtil.qsEquals(mirorelSchema.GetAttrName(i), "method"))
+                            if (!StringUtil.EqualsIgnoreCase(mirorelSchema.GetNodeName(i), "method"))
                                 continue;
-                            method = mirorelSchema.GetAttrValue(i);
+                            method = mirorelSchema.GetNodeValue(i);
                         }
 
                         // Collects every push element's op attributes for this script into one
@@ -115,21 +115,21 @@ namespace MelmeTro.OdataOps
                         for (int opI = 1; ; opI++)
                         {
                             String baseOperation = xPath_push + xPathBase + "[" + opI + "]";
-                            if (!mirorelSchema.HasXPath(baseOperation))
+                            if (!mirorelSchema.IsValidXPath(baseOperation))
                                 break;
 
-                            mirorelSchema.Set(baseOperation);
+                            mirorelSchema.CheckXPath(baseOperation);
 
-                            for (int i = 0; i < mirorelSchema.GetAttrCount(); i++)
+                            for (int i = 0; i < mirorelSchema.GetCurrentNodes().Count; i++)
                             {
-                                if (!StringUtil.qsEquals(mirorelSchema.GetAttrName(i), "op"))
+                                if (!StringUtil.EqualsIgnoreCase(mirorelSchema.GetNodeName(i), "op"))
                                     continue;
 
                                 if (operation.Length > 0)
                                 {
                                     operation = operation + ",";
                                 }
-                                operation = operation + mirorelSchema.GetAttrValue(i);
+                                operation = operation + mirorelSchema.GetNodeValue(i);
 
                             }
                         }
