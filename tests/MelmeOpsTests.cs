@@ -69,9 +69,15 @@ namespace MelmeTro.Tests
         "  <attr name=\"id\" xs:type=\"int\" key=\"true\" desc=\"The id.\"/>\n" +
         "  <attr name=\"name\" xs:type=\"string\" desc=\"The name.\"/>\n" +
         "</mirorel:info>\n");
-      var tables = Melmetro.Run("odataGetTables", "-table", "pets", "@appdir", dir);
+      File.WriteAllText(Path.Combine(dir, "api", "Orders.rsd"),
+        "<mirorel:script xmlns:mirorel=\"http://www.melmetro.com/ns?v1\">\n" +
+        "<mirorel:script method=\"GET\"><mirorel:push op=\"apiSelect\"/></mirorel:script>\n" +
+        "<mirorel:script method=\"POST\"><mirorel:push op=\"apiInsert\"/><mirorel:push op=\"apiUpdate\"/></mirorel:script>\n" +
+        "</mirorel:script>\n");
+      var tables = Melmetro.Run("odataGetTables", "@appdir", dir);
       Assert.True(tables.code == 0, tables.output + tables.error);
-      Assert.Equal("Pets", Attr(tables.output, "name"));
+      Assert.Matches(@"name\s*: Orders\s*\r?\noperations\s*: GET:apiSelect;POST:apiInsert,apiUpdate", tables.output);
+      Assert.Matches(@"name\s*: Pets\s*\r?\noperations\s*: \r?\n", tables.output);
 
       var columns = Melmetro.Run("odataListSchemaColumns", "-tablename", "Pets", "@appdir", dir);
       Assert.True(columns.code == 0, columns.output + columns.error);

@@ -6,7 +6,7 @@ namespace Asn1Codec
     {
         /// <summary>The text with its %XX escapes decoded.</summary>
         internal static string Unescape(string text) { return Uri.UnescapeDataString(text); }
-        /// <summary>Whether the text is XML (begins with a tag), not a name or path.</summary>
-        internal static bool IsXML(string text) { return text != null && text.TrimStart().StartsWith("<"); }
+        /// <summary>Whether the file at the path holds XML (its text begins with a tag).</summary>
+        internal static bool IsXML(string path) { return System.IO.File.Exists(path) && System.IO.File.ReadAllText(path).TrimStart().StartsWith("<"); }
     }
 }

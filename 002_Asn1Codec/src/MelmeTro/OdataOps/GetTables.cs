@@ -84,7 +84,8 @@ namespace MelmeTro.OdataOps
                 && StringUtil.IsXML(schema))
             {
                 XmlParser mirorelSchema = new XmlParser(null, new object());
-                mirorelSchema.ParseElement(schema, true);
+                mirorelSchema.SetBuildDomFlag(true);
+                mirorelSchema.ParseNumber(schema);
                
                 string xPath = "/mirorel:script/mirorel:script";
                 string xPathBase = "/push";
