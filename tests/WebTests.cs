@@ -218,6 +218,27 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void TheApiDescribesItsResourcesInTheServiceDocumentAndMetadata()
+    {
+      // The settings the request reads on the way run an operation of their own; its name must not
+      // land on the request's item beside the API's.
+      Directory.CreateDirectory(Path.Combine(dir, "api"));
+      File.WriteAllText(Path.Combine(dir, "api", "pets.rsd"),
+        "<mirorel:script xmlns:mirorel=\"http://www.melmetro.com/ns/rsbscript/2\">\n"
+        + "  <mirorel:info title=\"pets\" connection=\"mdb\">\n"
+        + "    <attr name=\"id\" key=\"true\" type=\"int\" columnsize=\"11\" isNullable=\"false\" readonly=\"false\" desc=\"Id\" />\n  </mirorel:info>\n"
+        + "  <mirorel:script method=\"GET\">\n    <mirorel:push op=\"apiSelect\" />\n  </mirorel:script>\n</mirorel:script>\n");
+      string token = NewUserToken("dave");
+      string service = ApiGet("127.0.0.1", token, "");
+      Assert.Contains("\"@odata.context\"", service);
+      Assert.Contains("pets", service);
+      string metadata = ApiGet("127.0.0.1", token, "$metadata");
+      Assert.Contains("<edmx:Edmx", metadata);
+      Assert.Contains("<EntitySet Name=\"pets\"", metadata);
+      Assert.Contains("<PropertyRef Name=\"id\" />", metadata);
+    }
+
+    [Fact]
     public void TheApiAnswersARequestWithoutAKnownTokenUnauthorized()
     {
       Assert.Equal(401, ApiStatus("127.0.0.1", null));

@@ -296,6 +296,10 @@ namespace Asn1Codec
 				PushSource(output);
 			if (input != null)
 				PushInput(input);
+			// A run given its own output item and no meta item writes its channel (_opname, title) to a
+			// copy of the caller's, as a feed read by ExecuteQuery does.
+			if (meta == null && output != null && PeekItem() != null)
+				meta = FeedElement.CloneItem(PeekItem(), false);
 			if (meta != null)
 				PushItem(meta);
 			int writers = operations.Count;

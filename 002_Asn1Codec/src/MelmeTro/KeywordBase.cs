@@ -199,14 +199,19 @@ namespace Asn1Codec {
             }
         }
 
-        /// <summary>The info of the page, or of the mirorel:info keyword directly under the script node.</summary>
+        /// <summary>
+        /// The info of the page, or of the mirorel:info keyword directly under the script node or under
+        /// a mirorel:script element there (the form of the resource scripts the admin pages write).
+        /// </summary>
         public OperationInfo GetInfo() {
             if (info == null && element != null) {
                 ArrayListEnumerator cursor = (ArrayListEnumerator)((ObjectStack2)element.GetDescendants()).CreateCursor();
                 while (info == null && cursor.HasNext()) {
-                    InfoKeywordExecutor keyword = ((PathNode2)cursor.Next()).tag as InfoKeywordExecutor;
-                    if (keyword != null) {
-                        info = keyword.GetResult();
+                    object tag = ((PathNode2)cursor.Next()).tag;
+                    if (tag is InfoKeywordExecutor) {
+                        info = ((InfoKeywordExecutor)tag).GetResult();
+                    } else if (tag is KeywordBase) {
+                        info = ((KeywordBase)tag).GetInfo();
                     }
                 }
             }
