@@ -744,7 +744,7 @@ internal sealed class EventWorker
                     continue;
                 }
                 // The queue list itself is the lock object, shared with EventDispatcher, which
-                // locks the same list when adding events and when setting stopRequested.
+                // locks the same list when adding events.
                 lock (this.state.State) {
                     if (state.State.GetCount() > 0) {
                         // Events are taken from the front, so scripts run in the order they were
@@ -824,9 +824,10 @@ internal sealed class EventDispatcher
         /// </summary>
         public void Stop()
         {
-            lock (this.queue) {
-                this.worker.stopRequested = true;
-            }
+            // Written without the queue's lock: Stop also runs from the request handler's finalizer
+            // while the runtime shuts down, where waiting for that lock kept the console from
+            // exiting after a failed request.
+            System.Threading.Volatile.Write(ref this.worker.stopRequested, true);
         }
         public void Post(string d, FeedElement e, MelmeTro.MIRORELCallback f)
         {
