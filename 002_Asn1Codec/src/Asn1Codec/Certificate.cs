@@ -84,6 +84,83 @@ namespace Asn1Codec
 			return Ts();
 		}
 
+		/// <summary>The public key's algorithm: 1 RSA, 2 DSA, 3 EC, 0 none.</summary>
+		public int fh()
+		{
+			return Ty();
+		}
+
+		public int GetKeyAlgorithm()
+		{
+			return Ty();
+		}
+
+		/// <summary>The DER encoding of the certificate.</summary>
+		public byte[] GetRawData()
+		{
+			return WQ();
+		}
+
+		/// <summary>The platform's handle of the certificate; zero when there is none.</summary>
+		public IntPtr GetHandle()
+		{
+			return Ts();
+		}
+
+		/// <summary>The chain: the certificate, then its issuers from the store; null when there is no certificate.</summary>
+		public Certificate[] GetChain()
+		{
+			CertificateHolder[] chain = x();
+			if (chain == null)
+			{
+				return null;
+			}
+			Certificate[] result = new Certificate[chain.Length];
+			for (int i = 0; i < chain.Length; i++)
+			{
+				result[i] = new Certificate(chain[i].WQ());
+			}
+			return result;
+		}
+
+		public byte[] ToP7b()
+		{
+			return F();
+		}
+
+		public string GetFriendlyName()
+		{
+			return Wa();
+		}
+
+		/// <summary>The name the store gives the certificate (the alias of its key entry).</summary>
+		public string fW()
+		{
+			return Wa();
+		}
+
+		/// <summary>The RSA key as XML, with its private part when there is one.</summary>
+		public byte[] ToXml()
+		{
+			return z();
+		}
+
+		/// <summary>Deletes the certificate from its store (the user's or the machine's).</summary>
+		public void Delete()
+		{
+			K();
+		}
+
+		public bool IsWritable()
+		{
+			return a();
+		}
+
+		public void SetWritable(bool value)
+		{
+			S(value);
+		}
+
 		public string[] GetNames()
 		{
 			X509Certificate2 certificate = ToPlatform();

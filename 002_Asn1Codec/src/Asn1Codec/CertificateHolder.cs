@@ -782,7 +782,7 @@ namespace Asn1Codec
 			return HasCertificate ? certificate.Version.ToString() : "";
 		}
 
-		/// <summary>Marks the holder as being edited (a() reads the mark back).</summary>
+		/// <summary>Marks the holder writable, while its usage values are changed (a() reads the mark back).</summary>
 		public void S(bool value)
 		{
 			editing = value;
