@@ -137,6 +137,26 @@ namespace Asn1Codec
 			return ComputeThumbprint(algorithm, data);
 		}
 
+		/// <summary>
+		/// The OID of the RSA signature with the named hash (MD5, SHA1, SHA224, SHA256, SHA384,
+		/// SHA512, also as "SHA-256" or "sha256RSA"); an OID is returned as it is.
+		/// </summary>
+		internal static string hb(string algorithm)
+		{
+			string name = (algorithm ?? "").ToUpperInvariant().Replace("-", "");
+			if (name.Length > 0 && char.IsDigit(name[0]))
+			{
+				return algorithm;
+			}
+			if (name.StartsWith("SHA512", StringComparison.Ordinal)) return "1.2.840.113549.1.1.13";
+			if (name.StartsWith("SHA384", StringComparison.Ordinal)) return "1.2.840.113549.1.1.12";
+			if (name.StartsWith("SHA256", StringComparison.Ordinal)) return "1.2.840.113549.1.1.11";
+			if (name.StartsWith("SHA224", StringComparison.Ordinal)) return "1.2.840.113549.1.1.14";
+			if (name.StartsWith("SHA1", StringComparison.Ordinal) || name == "SHA") return "1.2.840.113549.1.1.5";
+			if (name.StartsWith("MD5", StringComparison.Ordinal)) return "1.2.840.113549.1.1.4";
+			throw new OpmlException(202, "Unsupported signature algorithm: " + algorithm);
+		}
+
 		/// <summary>Base64 text (line breaks and spaces allowed) to bytes.</summary>
 		internal static byte[] DecodeBase64(byte[] data)
 		{
