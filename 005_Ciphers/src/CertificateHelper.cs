@@ -754,7 +754,7 @@ public static Certificate2 BuildCertificate(object keyParameters,string subject,
 	certificate.TbsCertificate.cga.PublicKeyBits.Value=keyBits;
 	certificate.TbsCertificate.cga.KeyParser=publicPoint;
 	Asn1ObjectIdElement curveOid=new Asn1ObjectIdElement();
-	curveOid.OidText=EccAlgorithmImpl.l(ecParameters.I);
+	curveOid.OidText=Asn1Codec.EcUtilities.GetCurveOid(ecParameters.I);
 	signatureOid=GetEcdsaSignatureOid(ecParameters.I);
 	certificate.TbsCertificate.cga.Algorithm.Inner=curveOid;
 	certificate.TbsCertificate.P.Core.OidText=signatureOid;
@@ -1832,7 +1832,7 @@ private static HashAlgorithm GetHashForSignatureOid(string oid){
     if(ObjectStack.AreStringsEqual<string, string>(oid, "1.2.840.113549.1.1.2", 377, 263))
 	return new Asn1Codec.Md2Hash();
     if(ObjectStack.AreStringsEqual<string, string>(oid, "1.2.840.113549.1.1.4", 139, 245))
-	return new Md5Hasher();
+	return new Asn1Codec.Md5Hash();
     if(ObjectStack.AreStringsEqual<string, string>(oid, "1.2.840.113549.1.1.5", 501, 395))
 	return new Sha1Algorithm();
     if(ObjectStack.AreStringsEqual<string, string>(oid, "1.3.14.3.2.29", 503, 393))
