@@ -281,16 +281,28 @@ namespace Asn1Codec
 			return dn.IndexOf(subject, StringComparison.OrdinalIgnoreCase) >= 0;
 		}
 
+		private static string FirstLine(string message)
+		{
+			int end = message.IndexOfAny(new char[] { '\r', '\n' });
+			return end < 0 ? message : message.Substring(0, end);
+		}
+
 		private static BcCertificate ParseCertificate(byte[] data)
 		{
+			BcCertificate parsed;
 			try
 			{
-				return new BcCertificateParser().ReadCertificate(data);
+				parsed = new BcCertificateParser().ReadCertificate(data);
 			}
 			catch (Exception ex)
 			{
-				throw new OpmlException(270, "Unable to read the certificate: " + ex.Message);
+				throw new OpmlException(270, "Unable to read the certificate: " + FirstLine(ex.Message));
 			}
+			if (parsed == null)
+			{
+				throw new OpmlException(270, "Unable to read the certificate.");
+			}
+			return parsed;
 		}
 
 		private void ReadPlatformStore(List<BcCertificate> found, Dictionary<BcCertificate, AsymmetricKeyParameter> keys)
@@ -332,7 +344,7 @@ namespace Asn1Codec
 			}
 			catch (Exception ex)
 			{
-				throw new OpmlException(270, "Unable to read the PFX store: " + ex.Message);
+				throw new OpmlException(270, "Unable to read the PFX store: " + FirstLine(ex.Message));
 			}
 			foreach (string alias in pfx.Aliases)
 			{
@@ -362,14 +374,26 @@ namespace Asn1Codec
 			if (text.IndexOf("-----BEGIN", StringComparison.Ordinal) < 0)
 			{
 				// DER: a certificate, or else a public key.
+				BcCertificate parsed = null;
 				try
 				{
-					found.Add(new BcCertificateParser().ReadCertificate(data));
-					return null;
+					parsed = new BcCertificateParser().ReadCertificate(data);
 				}
 				catch (Exception)
 				{
+				}
+				if (parsed != null)
+				{
+					found.Add(parsed);
+					return null;
+				}
+				try
+				{
 					return PublicKeyFactory.CreateKey(data);
+				}
+				catch (Exception ex)
+				{
+					throw new OpmlException(270, "Unable to read the certificate: " + FirstLine(ex.Message));
 				}
 			}
 			AsymmetricKeyParameter key = null;
@@ -401,7 +425,7 @@ namespace Asn1Codec
 			}
 			catch (Exception ex)
 			{
-				throw new OpmlException(270, "Unable to read the PEM data: " + ex.Message);
+				throw new OpmlException(270, "Unable to read the PEM data: " + FirstLine(ex.Message));
 			}
 		}
 
