@@ -127,6 +127,15 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void FilterHasColumnTellsWhetherTheFilterComparesTheColumn()
+    {
+      var formatter = new MelmeTro.Formatters.odataFilterHasColumn();
+      Assert.Equal("true", formatter.Format("Name eq 'Rex' and Age gt 2", new[] { "Age" }));
+      Assert.Equal("false", formatter.Format("Name eq 'Rex'", new[] { "Age" }));
+      Assert.Throws<MIRORELException>(() => formatter.Format("", new[] { "Age" }));
+    }
+
+    [Fact]
     public void TimerWithOneRunFiresOnceAndLogsIt()
     {
       string log = Path.Combine(dir, "timer.log");

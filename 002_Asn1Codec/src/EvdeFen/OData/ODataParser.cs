@@ -64,7 +64,12 @@ namespace EvdeFen.OData
 			{
 				sql.Append(parser.NameList(select));
 			}
-			sql.Append(" FROM ").Append(Quote(TableName(navigation, table)));
+			// A $filter read on its own (the odataFilter formatters) names no table and makes no statement.
+			bool statement = navigation != null || table != null;
+			if (statement)
+			{
+				sql.Append(" FROM ").Append(Quote(TableName(navigation, table)));
+			}
 
 			string where = parser.KeyCondition(navigation, keys, true);
 			if (!StringUtil.IsNullOrEmpty(filter))
@@ -104,7 +109,10 @@ namespace EvdeFen.OData
 					sql.Append(StringUtil.IsNullOrEmpty(top) ? " LIMIT " + int.MaxValue : "").Append(" OFFSET ").Append(Count(skip, "$skip"));
 				}
 			}
-			parser.Statement = Read(sql.ToString());
+			if (statement)
+			{
+				parser.Statement = Read(sql.ToString());
+			}
 			return parser;
 		}
 
