@@ -223,6 +223,19 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void SchedulerRunRunsTheUrlAtOnceAndReportsItsStatus()
+    {
+      var r = Melmetro.Run("schedulerRun", "-url", Path.Combine(dir, "tick.mirorel"), "-name", "once");
+      Assert.True(r.code == 0, r.output + r.error);
+      Assert.Equal("Success", Attr(r.output, "scheduler:status"));
+      Assert.Equal("tick", File.ReadAllText(Path.Combine(dir, "ticked.txt")));
+
+      var missing = Melmetro.Run("schedulerRun", "-url", Path.Combine(dir, "none.mirorel"));
+      Assert.Equal(1, missing.code);
+      Assert.Contains("Unknown operation", missing.output + missing.error);
+    }
+
+    [Fact]
     public void SchedulerStartWithoutUrlFails()
     {
       var r = Melmetro.Run("schedulerStart", "-hours", "2");

@@ -25,8 +25,8 @@ public class Run: MIRORELOperation {
   public void Exec(MIRORELContext context) {
     object task = null;
     try {
-      object approot =                                                         ((OperationContext)(object)context).GetSource().cza.T;
-      object appbin =                                                         ((OperationContext)(object)context).GetSource().cza.K;
+      object approot =                                                         ((OperationContext)(object)context).GetSource().EngineSettings.Path;
+      object appbin =                                                         ((OperationContext)(object)context).GetSource().EngineSettings.Config;
 
       task = TaskService.Create(context.GetInput("name"),
                  context.GetInput("url"), "*", "*", "*", "*", "*",
