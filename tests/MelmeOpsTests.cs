@@ -117,6 +117,23 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void StoredProcedureIsSavedRenamedAndMayNotTakeAnExistingName()
+    {
+      var save = Melmetro.Run("odataSaveSPSchema", "-sp", "[dbo].[AddOne]", "-isnew", "true", "-data", "<mirorel:push/>", "@appdir", dir);
+      Assert.True(save.code == 0, save.output + save.error);
+      Assert.Equal("<mirorel:push/>", File.ReadAllText(Path.Combine(dir, "api", "dbo_AddOne.mirorel")));
+
+      var again = Melmetro.Run("odataSaveSPSchema", "-sp", "DBO_ADDONE", "-isnew", "true", "-data", "<x/>", "@appdir", dir);
+      Assert.Equal(1, again.code);
+      Assert.Contains("A stored procedure with the same name already exists.", again.output + again.error);
+
+      var rename = Melmetro.Run("odataSaveSPSchema", "-sp", "dbo_AddOne", "-newsp", "Add1", "-data", "<x/>", "@appdir", dir);
+      Assert.True(rename.code == 0, rename.output + rename.error);
+      Assert.False(File.Exists(Path.Combine(dir, "api", "dbo_AddOne.mirorel")));
+      Assert.Equal("<x/>", File.ReadAllText(Path.Combine(dir, "api", "Add1.mirorel")));
+    }
+
+    [Fact]
     public void DeleteStoredProcedureRefusesANameOutsideTheApiFolder()
     {
       File.WriteAllText(Path.Combine(dir, "x.mirorel"), "<mirorel:push/>");

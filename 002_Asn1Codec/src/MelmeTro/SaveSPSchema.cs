@@ -44,7 +44,7 @@ namespace MelmeTro
                     // When newsp is absent it falls back to sp, which makes needrename false and
                     // keeps the existing name.
                     newsp = FixSPName(StringUtil.Coalesce(ctx.GetInput("newsp"), sp));
-                    needrename = !StringUtil.Eql(sp, newsp);
+                    needrename = !StringUtil.AreEqual(sp, newsp);
                     // The duplicate check runs for new scripts and for renames alike, since both
                     // would claim a name that may already be taken.
                     if (StringUtil.ToBool(ctx.GetInput("isnew"), false) || needrename)
@@ -52,7 +52,7 @@ namespace MelmeTro
                         CheckActionExist(ctx, newsp);
                     }
 
-                    script = StringUtil.Decode(ctx.GetInput("data"));
+                    script = StringUtil.GetNonNullString(ctx.GetInput("data"));
 
                     // A null connection means no scripts table is configured, so the script is
                     // kept on disk instead.
@@ -68,11 +68,11 @@ namespace MelmeTro
                             // On rename the old name is checked as well, because it is the source
                             // of the move.
                             CheckFilename(f, sp + ext);
-                            StringUtil.MoveFile(StringUtil.CombinePath(f.GetPathOrDefault(), sp + ext), StringUtil.CombinePath(f.GetPathOrDefault(), newsp + ext));
+                            StringUtil.z(StringUtil.CombinePath(f.GetPathOrDefault(), sp + ext), StringUtil.CombinePath(f.GetPathOrDefault(), newsp + ext));
                         }
                         // The write goes to the renamed path, so it must come after the move
                         // above.
-                        StringUtil.WriteFile(ctx, StringUtil.GetBytes(script, "utf-8"), new FileItem(f.GetPathOrDefault(), (needrename ? newsp : sp) + ext).GetPathOrDefault(), true);
+                        StringUtil.t(ctx, StringUtil.FO(script, "utf-8"), new FileItem(f.GetPathOrDefault(), (needrename ? newsp : sp) + ext).GetPathOrDefault(), true, false);
                     }
                     else
                     {
@@ -181,7 +181,7 @@ namespace MelmeTro
                 {
                     foreach (MIRORELItem it in tables)
                     {
-                        if (StringUtil.Matches(it.GetAttr("name"), table))
+                        if (StringUtil.EqualsIgnoreCase(it.GetAttr("name"), table))
                         {
                             throw new MIRORELException("SaveSPSchema", "A stored procedure with the same name already exists. Please use a different name.");
                         }
