@@ -44,7 +44,7 @@ namespace kwo170n
 				catch (Exception)
 				{
 					// A failed or timed-out wait is reported as the service being busy.
-					throw new nuu("Replicate is busy.");
+					throw new Asn1Codec.ReplicationBusyException("Replicate is busy.");
 				}
 			}
 		}

@@ -618,7 +618,7 @@ namespace kwo170n
 				status.nk();
 				return (nHj)(object)new nBB((ng<nna>)null, total);
 			}
-			catch (nuu)
+			catch (Asn1Codec.ReplicationBusyException)
 			{
 				return (nHj)(object)new nBB((ng<nna>)null, 0);
 			}
