@@ -62,7 +62,7 @@ namespace kwo170n {
 
         public static void CheckNoColumnMappings(ZS context) {
             if ((string[])context.Ib().Yt(MapInput) != null && ((string[])context.Ib().Yt(MapInput)).Length > 0) {
-                throw new EHB("Column mappings are not supported in this version.");
+                throw new Asn1Codec.LocalizedException("Column mappings are not supported in this version.");
             }
         }
 
@@ -74,7 +74,7 @@ namespace kwo170n {
             // is empty and the unit-test flag is not set.
             if (IsEmpty(data) && IsEmpty(context.Rx(UnitTestFlag))) {
                 if (IsEmpty(file)) {
-                    throw new EHB("The data and file should not be both empty.");
+                    throw new Asn1Codec.LocalizedException("The data and file should not be both empty.");
                 }
 
                 MIRORELFileService fileService = GetFileService(context);
@@ -121,7 +121,7 @@ namespace kwo170n {
             } catch (IOException e) {
                 // Only an IOException is wrapped with the file name; any other exception
                 // propagates unchanged.
-                throw new EHB(FL.t<string, string, string, string>("Unable to delete ", file, ". Error: ", EYR.T<Exception>(e, 831, '͟'), 278, 'ł'));
+                throw new Asn1Codec.LocalizedException(FL.t<string, string, string, string>("Unable to delete ", file, ". Error: ", EYR.T<Exception>(e, 831, '͟'), 278, 'ł'));
             }
         }
 
@@ -201,7 +201,7 @@ namespace kwo170n {
             }
 
             if (!RXu.K<ArrayList, object>(columns, name, '2', 4)) {
-                throw new EHB("The column name " + name + " could not be found in the data. " + detail);
+                throw new Asn1Codec.LocalizedException("The column name " + name + " could not be found in the data. " + detail);
             }
         }
 
@@ -221,14 +221,14 @@ namespace kwo170n {
                 }
             }
 
-            throw new EHB("The column name " + name + " could not be found in the data. ");
+            throw new Asn1Codec.LocalizedException("The column name " + name + " could not be found in the data. ");
         }
 
         public static MIRORELFileService GetFileService(ZS context) {
             MIRORELFileService service = (MIRORELFileService)context.RY(FileServiceName);
 
             if (service == null) {
-                throw new EHB("The Service 'file.service' can not be found.");
+                throw new Asn1Codec.LocalizedException("The Service 'file.service' can not be found.");
             }
 
             return service;
@@ -285,7 +285,7 @@ namespace kwo170n {
                 return "\t";
             }
 
-            throw new EHB("Invalid operator " + separator);
+            throw new Asn1Codec.LocalizedException("Invalid operator " + separator);
         }
 
         public static bool IsTrue(ZS context, string name) {

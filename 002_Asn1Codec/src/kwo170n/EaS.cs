@@ -222,7 +222,7 @@ namespace kwo170n {
 				byte[] fileData = Epn.w(file);
 				i(fileParam, filePath, fileData);
 			} catch (System.Exception) {
-				throw new EHB("Unable to open the file.");
+				throw new Asn1Codec.LocalizedException("Unable to open the file.");
 			}	finally {
 				try {
 					if (file != null)
@@ -388,7 +388,7 @@ namespace kwo170n {
 			try {
 				w((System.IO.Stream)(Eg) new Ep(path));
 			} catch (System.Exception) {
-				throw new EHB("Unable to open the file.");
+				throw new Asn1Codec.LocalizedException("Unable to open the file.");
 			}
 		}
 		public void w(System.IO.Stream postData) {
@@ -411,7 +411,7 @@ namespace kwo170n {
 				try {
 					dU(Epn.w(new Ep(Ek.n(formParams, aR.h<string>("file://", '˵', 'ʐ')))));
 				}	catch (System.Exception e){
-					throw new EHB(e);
+					throw new Asn1Codec.LocalizedException(e);
 				} finally {
 					postData = "";
 				}
@@ -444,7 +444,7 @@ namespace kwo170n {
 			else if (protocolVersion.Equals("1.1"))
 				newHttpVersion = "1.1";
 			else
-				throw new EHB("Unknown HTTP Protocol version: " + protocolVersion);
+				throw new Asn1Codec.LocalizedException("Unknown HTTP Protocol version: " + protocolVersion);
 			state.G.Jl("HTTPVersion=" + newHttpVersion);
 		}
 		public void dx(string httpVersion) {
@@ -672,7 +672,7 @@ namespace kwo170n {
 				int nameLen = config.Yk("header:name");
 				int valueLen = config.Yk("header:value");
 				if (nameLen != valueLen)
-					throw new EHB("Mismatch between header:name and header:value parameters");
+					throw new Asn1Codec.LocalizedException("Mismatch between header:name and header:value parameters");
 				for (int i = 0; i < nameLen; i++) {
 					string headerName = config.xV("header:name",i);
 					string headerValue = config.xV("header:value",i);
@@ -833,7 +833,7 @@ namespace kwo170n {
 				object clientCertPassword = Epn.jd((string) config.YY("SSLClientCertPassword")) ? "" : config.YY("SSLClientCertPassword");
 				object clientCertSubject = Epn.jd((string) config.YY("SSLClientCertSubject")) ? "*" : config.YY("SSLClientCertSubject");
         if(clientCertType == -1) {
-            throw new EHB("The OAuthJWTCertType value '" + config.YY("SSLClientCertType") + "' is invalid.");
+            throw new Asn1Codec.LocalizedException("The OAuthJWTCertType value '" + config.YY("SSLClientCertType") + "' is invalid.");
         }
 				state.G.J(clientCertType, clientCertStore as string, (string) clientCertPassword, clientCertSubject as string);
 			}
@@ -1165,7 +1165,7 @@ namespace kwo170n {
 			if (setData)
 				responseText = Epn.Qw(state.G.jZ(),charset);
 			object exMessage = EQg.t(responseText,!Epn.jd(errorMessageEncoding)?errorMessageEncoding:bt(),"500",resultCode,errorMessagePaths,errorCodePaths,state.u);
-			throw new EHB(exMessage as string);
+			throw new Asn1Codec.LocalizedException(exMessage as string);
 		}
 		private void ParseResponseHeaders() {
 			if (responseHeaders.x() == 0 && !Epn.jd(state.G.Lq())) {
@@ -1272,7 +1272,7 @@ namespace kwo170n {
 				} else if (Fkj.Q<string, string>(ts,"encoderesponse",0,58)) {
 					encodeResponseParam = true;
 				} else if (!Epn.jd(ts)) {
-					throw new EHB("Unknown GenerateHTTPTestFileParam: " + ts);
+					throw new Asn1Codec.LocalizedException("Unknown GenerateHTTPTestFileParam: " + ts);
 				}
 			}
 
@@ -1429,7 +1429,7 @@ namespace kwo170n {
 					string[] entries = null;
 					while (true) {
 						if (!(lineNo < testLines.Length)) {
-							throw new EHB("The working line: " + lineNo + " is greater than file lines.");
+							throw new Asn1Codec.LocalizedException("The working line: " + lineNo + " is greater than file lines.");
 						}
 						entries = (string[]) Epn.RY(testLines[lineNo],"|");
 						for (int j = 0; j < entries.Length; j++) {
@@ -1527,9 +1527,9 @@ namespace kwo170n {
 						submittedBase = Ek.M(submittedBase, 0, EMd.V<string>(submittedBase, '?', 'Χ', 1002));
 					}
 					if (!Fkj.Q<string, string>(Epn.jY(submittedBase), Epn.jY(expectedBase), 621, 599)) {
-						throw new EHB("The submitted url does not match the expected url.\r\nSubmitted " + url + ".\r\nExpected " + expectedUrl + ".");
+						throw new Asn1Codec.LocalizedException("The submitted url does not match the expected url.\r\nSubmitted " + url + ".\r\nExpected " + expectedUrl + ".");
 					} else if (submittedParams.x() != expectedParams.x()) {
-						throw new EHB("The number of submitted parameters does not match the expected parameters.\r\nSubmitted " + url + ".\r\nExpected " + expectedUrl + ".");
+						throw new Asn1Codec.LocalizedException("The number of submitted parameters does not match the expected parameters.\r\nSubmitted " + url + ".\r\nExpected " + expectedUrl + ".");
 					} else {
 						EF missingParams = new EF();
 						for (int j = 0; j < expectedParams.x(); j++) {
@@ -1538,13 +1538,13 @@ namespace kwo170n {
 							}
 						}
 						if (missingParams.x > 0) {
-							throw new EHB("The submitted parameters do not match the expected parameters.\r\nMissing parameters include " + (string) nXk.Y<object>(missingParams, 838, '̋') + ".");
+							throw new Asn1Codec.LocalizedException("The submitted parameters do not match the expected parameters.\r\nMissing parameters include " + (string) nXk.Y<object>(missingParams, 838, '̋') + ".");
 						}
 					}
 				}
 				if (!Epn.jd(expectedMethod)) {
 					if (!Ek.p(expectedMethod,method))
-						throw new EHB("The submitted method does not match the expected method. Submitted " + method + ". Expected " + expectedMethod + ".");
+						throw new Asn1Codec.LocalizedException("The submitted method does not match the expected method. Submitted " + method + ". Expected " + expectedMethod + ".");
 				}
 				if (requestEnd > -1 || requestStart > -1) {
 					validateRequest = true;
@@ -1553,7 +1553,7 @@ namespace kwo170n {
 							requestBody.l(testLines[j] + "\r\n");
 						}
 					} else {
-						throw new EHB("There is a problem with the test. Please make sure the RequestLines are set properly.");
+						throw new Asn1Codec.LocalizedException("There is a problem with the test. Please make sure the RequestLines are set properly.");
 					}
 				}
 				if (headersEnd > -1 || headersStart > -1) {
@@ -1566,11 +1566,11 @@ namespace kwo170n {
 								responseHeaders.R(RLO.T<string>(headName, 697, 'ʞ'), headValue);
 								state.G.IW(RLO.T<string>(headName, 5, '"'), headValue);
 							} catch (System.Exception) {
-								throw new EHB("There is a problem with the test. Please make sure the ResponseHeaders are specified properly.");
+								throw new Asn1Codec.LocalizedException("There is a problem with the test. Please make sure the ResponseHeaders are specified properly.");
 							}
 						}
 					} else {
-						throw new EHB("There is a problem with the test. Please make sure the ResponseHeaders are set properly.");
+						throw new Asn1Codec.LocalizedException("There is a problem with the test. Please make sure the ResponseHeaders are set properly.");
 					}
 				}
 				if (responseEnd > -1 || responseStart > -1) {
@@ -1579,13 +1579,13 @@ namespace kwo170n {
 							responseBody.l(testLines[j] + "\r\n");
 						}
 					} else {
-						throw new EHB("There is a problem with the test. Please make sure the ResponseLines are set properly.");
+						throw new Asn1Codec.LocalizedException("There is a problem with the test. Please make sure the ResponseLines are set properly.");
 					}
 				}
 				string expectedRequest = (string) nXk.Y<object>(requestBody, 335, 'Ă');
 				if (validateRequest) {
 					if (Epn.jd(postData) && state.w == null) {
-						throw new EHB("Component failed to submit postdata when postdata was expected.");
+						throw new Asn1Codec.LocalizedException("Component failed to submit postdata when postdata was expected.");
 					}
 					if (Fkj.Q<string, string>(RLO.T<string>(validateType, 462, 'ǩ'), "url", 447, 389)) {
 						expectedRequest = Epn.jY(SE.V<string>(expectedRequest, 328, 376));
@@ -1614,7 +1614,7 @@ namespace kwo170n {
 						string[] submittedLines = (string[]) Epn.lZ(postData, true, "\n");
 						string[] expectedLines = (string[]) Epn.lZ(expectedRequest, true, "\n");
 						if (submittedLines.Length != expectedLines.Length) {
-							throw new EHB("Unable to validate NDJSON request.  The number of submitted lines does not match the number of lines in the file.");
+							throw new Asn1Codec.LocalizedException("Unable to validate NDJSON request.  The number of submitted lines does not match the number of lines in the file.");
 						}
 						for (int j = 0; j < submittedLines.Length; j++) {
 							EYd submittedJson = new EYd();
@@ -1639,10 +1639,10 @@ namespace kwo170n {
 								httpSentText = postData.Trim();
 						}
 						if (!expectedRequest.Trim().Equals(httpSentText)) {
-							throw new EHB("The submitted request text does not match the expected request text.\r\nSubmitted: "+httpSentText+".\r\nExpected: "+expectedRequest.Trim());
+							throw new Asn1Codec.LocalizedException("The submitted request text does not match the expected request text.\r\nSubmitted: "+httpSentText+".\r\nExpected: "+expectedRequest.Trim());
 						}
 					} else {
-						throw new EHB("Unable to validate a request of type " + validateType + ". Only XML, JSON, NDJSON, and TEXT are currently supported.");
+						throw new Asn1Codec.LocalizedException("Unable to validate a request of type " + validateType + ". Only XML, JSON, NDJSON, and TEXT are currently supported.");
 					}
 				}
 				responseText = responseBody.ToString();
@@ -1680,30 +1680,30 @@ namespace kwo170n {
 		private void CompareXml(FBB actual, FBB expected, bool caseSensitive, bool ignoreOrder) {
 			bool namesMatch = caseSensitive ? Fkj.Q<string, string>(expected.lAR(), actual.lAR(), 315, 257) : Fkj.Q<string, string>(RLO.T<string>(expected.lAR(), 840, 'ͯ'), RLO.T<string>(actual.lAR(), 699, 'ʜ'), 920, 930);
 			if (!namesMatch) {
-				throw new EHB("Element names do not match. Expected "+expected.lAR()+" but found "+actual.lAR()+".");
+				throw new Asn1Codec.LocalizedException("Element names do not match. Expected "+expected.lAR()+" but found "+actual.lAR()+".");
 			}
 			bool prefixesMatch = caseSensitive ? Fkj.Q<string, string>(expected.lAU(), actual.lAU(), 714, 752) : Fkj.Q<string, string>(RLO.T<string>(expected.lAU(), 0, '\''), RLO.T<string>(actual.lAU(), 989, 'Ϻ'), 710, 764);
 			if (!prefixesMatch) {
-				throw new EHB("Prefixes do not match. For element "+expected.lAR()+" expected prefix "+expected.lAU()+" but found "+actual.lAU());
+				throw new Asn1Codec.LocalizedException("Prefixes do not match. For element "+expected.lAR()+" expected prefix "+expected.lAU()+" but found "+actual.lAU());
 			} else if (expected.lAI() != actual.lAI()) {
-				throw new EHB("Children count does not match for element "+expected.lAR()+".");
+				throw new Asn1Codec.LocalizedException("Children count does not match for element "+expected.lAR()+".");
 			} else if (expected.lAc() != actual.lAc()) {
-				throw new EHB("Attribute count does not match for element "+expected.lAR()+".");
+				throw new Asn1Codec.LocalizedException("Attribute count does not match for element "+expected.lAR()+".");
 			}
 			for (int i = 0; i < expected.lAc(); i++) {
 				bool attrNamesMatch = caseSensitive ? Fkj.Q<string, string>(expected.yy(i), actual.yy(i), 702, 644) : Fkj.Q<string, string>(RLO.T<string>(expected.yy(i), 476, 'ǻ'), RLO.T<string>(actual.yy(i), 652, 'ʫ'), 266, 304);
 				bool attrPrefixesMatch = caseSensitive ? Fkj.Q<string, string>(expected.yF(i), actual.yF(i), 596, 622) : Fkj.Q<string, string>(RLO.T<string>(expected.yF(i), 875, '͌'), RLO.T<string>(actual.yF(i), 969, 'Ϯ'), 877, 855);
 				if (!attrNamesMatch) {
-					throw new EHB("Attributes do not match for element "+expected.lAR()+". Expected attribute named "+expected.yy(i)+" but instead found "+actual.yy(i)+".");
+					throw new Asn1Codec.LocalizedException("Attributes do not match for element "+expected.lAR()+". Expected attribute named "+expected.yy(i)+" but instead found "+actual.yy(i)+".");
 				} else if (!attrPrefixesMatch) {
-					throw new EHB("Attribute prefixes do not match for element "+expected.lAR()+" attribute "+expected.yy(i)+". Expected prefix "+expected.yF(i)+" but instead found "+actual.yF(i)+".");
+					throw new Asn1Codec.LocalizedException("Attribute prefixes do not match for element "+expected.lAR()+" attribute "+expected.yy(i)+". Expected prefix "+expected.yF(i)+" but instead found "+actual.yF(i)+".");
 				} else if (!Fkj.Q<string, string>(expected.ys(i), actual.ys(i), 575, 517)) {
-					throw new EHB("Attribute values do not match for element "+expected.lAR()+" attribute "+expected.yy(i)+". Expected value "+expected.ys(i)+" but instead found "+actual.ys(i)+".");
+					throw new Asn1Codec.LocalizedException("Attribute values do not match for element "+expected.lAR()+" attribute "+expected.yy(i)+". Expected value "+expected.ys(i)+" but instead found "+actual.ys(i)+".");
 				}
 			}
 
 			if (!Fkj.Q<string, string>(expected.lAp(), "*", 661, 687) && !Fkj.Q<string, string>(expected.lAp(), actual.lAp(), 559, 533)) {
-				throw new EHB("Element values do not match. Expected element "+expected.lAR()+" to have value "+expected.lAp()+", but instead found "+actual.lAp()+".");
+				throw new Asn1Codec.LocalizedException("Element values do not match. Expected element "+expected.lAR()+" to have value "+expected.lAp()+", but instead found "+actual.lAp()+".");
 			}
 			for (int ii = 0; ii < expected.lAI(); ii++) {
 				string expectedPath = expected.lAt();
@@ -1721,7 +1721,7 @@ namespace kwo170n {
 						}
 					}
 					if (!found)
-						throw new EHB("Element name not found in submitted xml. Expected "+expected.lAR()+" but could not find it.");
+						throw new Asn1Codec.LocalizedException("Element name not found in submitted xml. Expected "+expected.lAR()+" but could not find it.");
 				}
 				CompareXml(actual,expected,caseSensitive,ignoreOrder);
 				expected.yt(expectedPath);
@@ -1731,11 +1731,11 @@ namespace kwo170n {
 		private void CompareJson(EYd actual, EYd expected, bool caseSensitive, bool ignoreOrder) {
 			bool namesMatch = caseSensitive ? Fkj.Q<string, string>(expected.J(), actual.J(), 786, 808) : Fkj.Q<string, string>(RLO.T<string>(expected.J(), 380, 'ś'), RLO.T<string>(actual.J(), 29, ':'), 100, 94);
 			if (!namesMatch) {
-				throw new EHB("Element names do not match. Expected "+expected.J()+" but found "+actual.J()+".");
+				throw new Asn1Codec.LocalizedException("Element names do not match. Expected "+expected.J()+" but found "+actual.J()+".");
 			} else if (expected.g() != actual.g()) {
-				throw new EHB("Children count does not match for element "+expected.J()+".");
+				throw new Asn1Codec.LocalizedException("Children count does not match for element "+expected.J()+".");
 			} else if (!Fkj.Q<string, string>(expected.xS(), actual.xS(), 111, 85)) {
-				throw new EHB("Element values do not match. Expected element "+expected.J()+" to have value "+expected.xS()+", but instead found "+actual.xS()+".");
+				throw new Asn1Codec.LocalizedException("Element values do not match. Expected element "+expected.J()+" to have value "+expected.xS()+", but instead found "+actual.xS()+".");
 			}
 			for (int ii = 0; ii < expected.g(); ii++) {
 				string path = (string) expected.xf();
@@ -1816,7 +1816,7 @@ namespace kwo170n {
 				paramString.l("=");
 				try {
 					paramString.l((value is byte[]) ? Epn.uF((byte[]) value) : Epn.jo((string) value));
-				} catch (EHB) {}
+				} catch (Asn1Codec.LocalizedException) {}
 			}
 
 			return (string) nXk.Y<object>(paramString, 816, 'ͽ');

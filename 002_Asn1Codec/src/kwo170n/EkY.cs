@@ -50,7 +50,7 @@ namespace kwo170n
 							sum += Epn.FY(g, 0.0);
 						} catch (System.Exception ex) {
 							error = ex;
-							throw new EHB ("The value " + item + " is not a numeric.");
+							throw new Asn1Codec.LocalizedException ("The value " + item + " is not a numeric.");
 						}
 					}
 				}

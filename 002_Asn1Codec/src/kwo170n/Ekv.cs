@@ -70,7 +70,7 @@ namespace kwo170n
 			}
 			catch (Exception ex)
 			{
-				throw new EHB(ex);
+				throw new Asn1Codec.LocalizedException(ex);
 			}
 
 			return ((result as EHa));

@@ -17,5 +17,18 @@ namespace kwo170n
 		{
 			return e.ToString();
 		}
+
+		/// <summary>
+		/// A long, as FK reads an int: a null or unparsable value gives the default.
+		/// </summary>
+		public static long Fa(object value, long defaultValue)
+		{
+			long result;
+			if (value == null || !long.TryParse(value.ToString().Trim(), out result))
+			{
+				return defaultValue;
+			}
+			return result;
+		}
 	}
 }

@@ -55,7 +55,7 @@ namespace kwo170n
             }
             else
             {
-                throw new EHB(
+                throw new Asn1Codec.LocalizedException(
                     RvB.J<string, string, string>(
                         "The '", s, "' parameter type is not supported in the DbOps operations.", 'È', 254));
             }

@@ -994,7 +994,7 @@ namespace kwo170n
 					TransactionEntry existing = FindTransaction(id);
 					if (existing != null)
 					{
-						throw new EHB("The transaction " + id + " is exsited.");
+						throw new Asn1Codec.LocalizedException("The transaction " + id + " is exsited.");
 					}
 					newId = id;
 				}
@@ -1003,7 +1003,7 @@ namespace kwo170n
 				{
 					if (transactions.x() > maxTransactions)
 					{
-						throw new EHB("db: the size of transactions has matched the max size (" + maxTransactions + "), please end some transactions and try again.");
+						throw new Asn1Codec.LocalizedException("db: the size of transactions has matched the max size (" + maxTransactions + "), please end some transactions and try again.");
 					}
 				}
 
@@ -1030,7 +1030,7 @@ namespace kwo170n
 				}
 				else
 				{
-					throw new EHB("db: the connection has been closed before save the transaction status.");
+					throw new Asn1Codec.LocalizedException("db: the connection has been closed before save the transaction status.");
 				}
 			}
 			catch (Exception ex)
@@ -1102,7 +1102,7 @@ namespace kwo170n
 			}
 			else
 			{
-				throw new EHB("The connection in transaction " + transactionId + " was not found.");
+				throw new Asn1Codec.LocalizedException("The connection in transaction " + transactionId + " was not found.");
 			}
 
 			CleanupTransactions();
@@ -1188,17 +1188,17 @@ namespace kwo170n
 		{
 			if (tableName == null)
 			{
-				throw new EHB("tableName can't be null.");
+				throw new Asn1Codec.LocalizedException("tableName can't be null.");
 			}
 
 			if (tableName == "")
 			{
-				throw new EHB("tableName can't be empty.");
+				throw new Asn1Codec.LocalizedException("tableName can't be empty.");
 			}
 
 			if (record == null)
 			{
-				throw new EHB("new:* can't be null.");
+				throw new Asn1Codec.LocalizedException("new:* can't be null.");
 			}
 
 			tableName = dialect.u(tableName);
@@ -1274,12 +1274,12 @@ namespace kwo170n
 		{
 			if (tableName == null)
 			{
-				throw new EHB("tableName can't be null.");
+				throw new Asn1Codec.LocalizedException("tableName can't be null.");
 			}
 
 			if (tableName == "")
 			{
-				throw new EHB("tableName can't be empty.");
+				throw new Asn1Codec.LocalizedException("tableName can't be empty.");
 			}
 
 			tableName = dialect.u(tableName);
@@ -1337,17 +1337,17 @@ namespace kwo170n
 		{
 			if (tableName == null)
 			{
-				throw new EHB("tableName can't be null.");
+				throw new Asn1Codec.LocalizedException("tableName can't be null.");
 			}
 
 			if (tableName == "")
 			{
-				throw new EHB("tableName can't be empty.");
+				throw new Asn1Codec.LocalizedException("tableName can't be empty.");
 			}
 
 			if (fieldValues == null)
 			{
-				throw new EHB("rec:* can't be null.");
+				throw new Asn1Codec.LocalizedException("rec:* can't be null.");
 			}
 
 			dataTypes = types;
@@ -1421,12 +1421,12 @@ namespace kwo170n
 		{
 			if (tableName == null)
 			{
-				throw new EHB("tableName can't be null.");
+				throw new Asn1Codec.LocalizedException("tableName can't be null.");
 			}
 
 			if (tableName == "")
 			{
-				throw new EHB("tableName can't be empty.");
+				throw new Asn1Codec.LocalizedException("tableName can't be empty.");
 			}
 
 			tableName = dialect.u(tableName);
@@ -1644,7 +1644,7 @@ namespace kwo170n
 				}
 				catch (Exception)
 				{
-					throw new EHB("The value is not a valid datetime format.");
+					throw new Asn1Codec.LocalizedException("The value is not a valid datetime format.");
 				}
 			}
 
@@ -1664,7 +1664,7 @@ namespace kwo170n
 				}
 				catch (Exception)
 				{
-					throw new EHB("The value is not a valid datetime format.");
+					throw new Asn1Codec.LocalizedException("The value is not a valid datetime format.");
 				}
 			}
 		}
@@ -1873,12 +1873,12 @@ namespace kwo170n
 					}
 					else
 					{
-						throw new EHB("The connection in transaction " + transactionId + " is closed.");
+						throw new Asn1Codec.LocalizedException("The connection in transaction " + transactionId + " is closed.");
 					}
 				}
 				else
 				{
-					throw new EHB("The connection in transaction " + transactionId + " was not found.");
+					throw new Asn1Codec.LocalizedException("The connection in transaction " + transactionId + " was not found.");
 				}
 			}
 
@@ -2172,7 +2172,7 @@ namespace kwo170n
 
 			if (service == null)
 			{
-				throw new EHB("The Service 'file.service' can not be found.");
+				throw new Asn1Codec.LocalizedException("The Service 'file.service' can not be found.");
 			}
 			return service;
 		}
@@ -2282,38 +2282,38 @@ namespace kwo170n
 			{
 				if (IsParameterizedCondition(node.nU()) == false)
 				{
-					throw new EHB(errParam);
+					throw new Asn1Codec.LocalizedException(errParam);
 				}
 			}
 			else if (node is EFv)
 			{
 				if (AreValuesParameterized(node.nt()) == false)
 				{
-					throw new EHB(errParam);
+					throw new Asn1Codec.LocalizedException(errParam);
 				}
 			}
 			else if (node is EgL)
 			{
 				if (AreValuesParameterized(node.nt()) == false)
 				{
-					throw new EHB(errParam);
+					throw new Asn1Codec.LocalizedException(errParam);
 				}
 
 				if (IsParameterizedCondition(node.nU()) == false)
 				{
-					throw new EHB(errParam);
+					throw new Asn1Codec.LocalizedException(errParam);
 				}
 			}
 			else if (node is ERZ)
 			{
 				if (IsParameterizedCondition(node.nU()) == false)
 				{
-					throw new EHB(errParam);
+					throw new Asn1Codec.LocalizedException(errParam);
 				}
 			}
 			else
 			{
-				throw new EHB(err);
+				throw new Asn1Codec.LocalizedException(err);
 			}
 		}
 

@@ -77,7 +77,7 @@ namespace kwo170n {
             }
             try {
                 if (FRH.f<string, string>(RLO.T<string>(nXk.Y<object>(this.faz, 654, '˃'), 55, '\u0010'), "/soap:fault/", 831, '͠')) {
-                    this.fbr = new EHB ("SOAP Fault: " + FaultActor);
+                    this.fbr = new Asn1Codec.LocalizedException ("SOAP Fault: " + FaultActor);
                 }
             }
             catch (System.Exception error) {

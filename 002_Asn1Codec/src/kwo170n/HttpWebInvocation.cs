@@ -431,7 +431,7 @@ namespace kwo170n
 				skip = nHeaders == nValues;
 				if (!skip)
 				{
-					throw new EHB( 
+					throw new Asn1Codec.LocalizedException( 
 						"Mismatch between header:name " +
 						"and header:value parameters");
 				}
@@ -947,7 +947,7 @@ namespace kwo170n
 					httpVersion = "1.1";
 					return;
 				}
-				throw new EHB( "Unknown HTTP Protocol version: "+value);
+				throw new Asn1Codec.LocalizedException( "Unknown HTTP Protocol version: "+value);
 		} 
 
 

@@ -201,7 +201,7 @@ namespace kwo170n
                     case SIGNATURE_METHOD_PLAINTEXT:
                         return "PLAINTEXT";
                     default:
-                        throw new EHB(EQC.a("Unknown signature method.", new object[0]));
+                        throw new Asn1Codec.LocalizedException(EQC.a("Unknown signature method.", new object[0]));
                 }
             }
             set
@@ -225,7 +225,7 @@ namespace kwo170n
                         return;
                     }
                 }
-                throw new EHB(EQC.a("Unknown signature method.", new object[0]));
+                throw new Asn1Codec.LocalizedException(EQC.a("Unknown signature method.", new object[0]));
             }
         }
 

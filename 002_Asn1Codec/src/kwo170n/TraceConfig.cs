@@ -211,7 +211,7 @@ namespace kwo170n
                 {
                     // Any operator other than the seven listed throws, including a lowercase
                     // "like".
-                    throw (new EHB("Invalid operator " + this._operator));
+                    throw (new Asn1Codec.LocalizedException("Invalid operator " + this._operator));
                 }
 
 
@@ -289,7 +289,7 @@ namespace kwo170n
             // characters.
             if (EQS.L(text) || text.Length <= 1)
             {
-                throw (new EHB("Invalid sort argument."));
+                throw (new Asn1Codec.LocalizedException("Invalid sort argument."));
             }
 
 
@@ -314,7 +314,7 @@ namespace kwo170n
 
             else
             {
-                throw (new EHB("Invalid sort argument."));
+                throw (new Asn1Codec.LocalizedException("Invalid sort argument."));
             }
 
             return sorter;

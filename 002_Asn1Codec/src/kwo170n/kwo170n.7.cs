@@ -383,7 +383,7 @@ namespace kwo170n
 		/// <summary>
 		/// Each typed getter below returns null when the value is null or equals "". A value that
 		/// is already of the target type is returned as is. Otherwise the value must be a string,
-		/// and a failed parse is rethrown as EHB naming the parameter.
+		/// and a failed parse is rethrown as Asn1Codec.LocalizedException naming the parameter.
 		/// </summary>
 		public string H()
 		{
@@ -397,7 +397,7 @@ namespace kwo170n
 			}
 			catch (Exception)
 			{
-				throw new EHB(RvB.J<string, string, string>("The value of parameter '", this.details.a, "' is not a valid string value.", 'ŷ', 321));
+				throw new Asn1Codec.LocalizedException(RvB.J<string, string, string>("The value of parameter '", this.details.a, "' is not a valid string value.", 'ŷ', 321));
 			}
 		}
 
@@ -421,7 +421,7 @@ namespace kwo170n
 			}
 			catch (Exception)
 			{
-				throw new EHB("The value of parameter '" + this.details.a + "' is not a valid integer value.");
+				throw new Asn1Codec.LocalizedException("The value of parameter '" + this.details.a + "' is not a valid integer value.");
 			}
 		}
 
@@ -445,7 +445,7 @@ namespace kwo170n
 			}
 			catch (Exception)
 			{
-				throw new EHB("The value of parameter '" + this.details.a + "' is not a valid long value.");
+				throw new Asn1Codec.LocalizedException("The value of parameter '" + this.details.a + "' is not a valid long value.");
 			}
 		}
 
@@ -469,7 +469,7 @@ namespace kwo170n
 			}
 			catch (Exception)
 			{
-				throw new EHB("The value of parameter '" + this.details.a + "' is not a valid float value.");
+				throw new Asn1Codec.LocalizedException("The value of parameter '" + this.details.a + "' is not a valid float value.");
 			}
 		}
 
@@ -493,7 +493,7 @@ namespace kwo170n
 			}
 			catch (Exception)
 			{
-				throw new EHB("The value of parameter '" + this.details.a + "' is not a valid double value.");
+				throw new Asn1Codec.LocalizedException("The value of parameter '" + this.details.a + "' is not a valid double value.");
 			}
 		}
 
@@ -510,7 +510,7 @@ namespace kwo170n
 			{
 				return (byte[])this.details.L;
 			}
-			throw new EHB(RvB.J<string, string, string>("The value of parameter '", this.details.a, "' is not a valid binaray data.", 'Ă', 308));
+			throw new Asn1Codec.LocalizedException(RvB.J<string, string, string>("The value of parameter '", this.details.a, "' is not a valid binaray data.", 'Ă', 308));
 		}
 
 		/// <summary>
@@ -532,7 +532,7 @@ namespace kwo170n
 				DateTime objValue_Date = (DateTime)this.details.L;
 				return Epn.QN(objValue_Date, DateTimeFormat) as string;
 			}
-			throw new EHB(RvB.J<string, string, string>("The value of parameter '", this.details.a, "' is not a valid datetime data.", '%', 19));
+			throw new Asn1Codec.LocalizedException(RvB.J<string, string, string>("The value of parameter '", this.details.a, "' is not a valid datetime data.", '%', 19));
 		}
 	}
 }
@@ -1137,7 +1137,7 @@ namespace kwo170n
 		{
 			if (sText == null || aR.h<string>(sText, '\u032A', '\u034F') == 0)
 			{
-				throw new EHB("identifier: Identifier name not specified in query.");
+				throw new Asn1Codec.LocalizedException("identifier: Identifier name not specified in query.");
 			}
 			if (this.dzu)
 			{

@@ -143,7 +143,7 @@ namespace kwo170n
                     // error rather than an index exception.
                     if (where >= lines.Length)
                     {
-                        throw new EHB("The working line: " + where + " is greater than file lines.");
+                        throw new Asn1Codec.LocalizedException("The working line: " + where + " is greater than file lines.");
                     }
 
                     int next = -1;
@@ -200,7 +200,7 @@ namespace kwo170n
                             // the request URL.
                             if (!uri.Equals(this.Y))
                             {
-                                throw new EHB("The submitted url does not match the expected url.\r\nSubmitted " + this.Y + ".\r\nExpected " + uri);
+                                throw new Asn1Codec.LocalizedException("The submitted url does not match the expected url.\r\nSubmitted " + this.Y + ".\r\nExpected " + uri);
                             }
                         }
                         else if (tags[i].ToLower().StartsWith("validatehttpmethod="))
@@ -208,7 +208,7 @@ namespace kwo170n
                             string method = tags[i].Substring(19);
                             if (!Ek.p(method, feg))
                             {
-                                throw new EHB("The submitted method does not match the expected method. Submitted " + feg + ". Expected " + method + ".");
+                                throw new Asn1Codec.LocalizedException("The submitted method does not match the expected method. Submitted " + feg + ". Expected " + method + ".");
                             }
                         }
                     }
@@ -251,7 +251,7 @@ namespace kwo170n
                 }
                 else
                 {
-                    throw new EHB("There is a problem with the test. Please make sure the RequestLines are set properly.");
+                    throw new Asn1Codec.LocalizedException("There is a problem with the test. Please make sure the RequestLines are set properly.");
                 }
             }
 
@@ -273,13 +273,13 @@ namespace kwo170n
                         }
                         catch (Exception)
                         {
-                            throw new EHB("There is a problem with the test. Please make sure the ResponseHeaders are specified properly.");
+                            throw new Asn1Codec.LocalizedException("There is a problem with the test. Please make sure the ResponseHeaders are specified properly.");
                         }
                     }
                 }
                 else
                 {
-                    throw new EHB("There is a problem with the test. Please make sure the ResponseHeaders are set properly.");
+                    throw new Asn1Codec.LocalizedException("There is a problem with the test. Please make sure the ResponseHeaders are set properly.");
                 }
             }
 
@@ -294,7 +294,7 @@ namespace kwo170n
                 }
                 else
                 {
-                    throw new EHB("There is a problem with the test. Please make sure the ResponseLines are set properly.");
+                    throw new Asn1Codec.LocalizedException("There is a problem with the test. Please make sure the ResponseLines are set properly.");
                 }
             }
 
@@ -304,7 +304,7 @@ namespace kwo170n
                 // than comparing against nothing.
                 if (Epn.jd(base.g))
                 {
-                    throw new EHB("Component failed to submit postdata when postdata was expected.");
+                    throw new Asn1Codec.LocalizedException("Component failed to submit postdata when postdata was expected.");
                 }
                 if (requestxmltype.ToLower().Equals("xml"))
                 {
@@ -339,12 +339,12 @@ namespace kwo170n
                     // caseinsensitive tag has no effect here.
                     if (!expectedrequestdata.Trim().Equals(base.g.Trim()))
                     {
-                        throw new EHB("The submitted request text does not match the expected request text.");
+                        throw new Asn1Codec.LocalizedException("The submitted request text does not match the expected request text.");
                     }
                 }
                 else
                 {
-                    throw new EHB("Unable to validate a request of type " + requestxmltype + ". Only XML, JSON, and TEXT are currently supported.");
+                    throw new Asn1Codec.LocalizedException("Unable to validate a request of type " + requestxmltype + ". Only XML, JSON, and TEXT are currently supported.");
                 }
             }
 
@@ -385,19 +385,19 @@ namespace kwo170n
         {
             if (x ? !c.lAR().Equals(q.lAR()) : !c.lAR().ToLower().Equals(q.lAR().ToLower()))
             {
-                throw new EHB("Element names do not match. Expected " + q.lAR() + " but found " + c.lAR());
+                throw new Asn1Codec.LocalizedException("Element names do not match. Expected " + q.lAR() + " but found " + c.lAR());
             }
             if (x && !c.lAU().Equals(q.lAU()) || !x && !c.lAU().ToLower().Equals(q.lAU().ToLower()))
             {
-                throw new EHB("Prefixes do not match. For element " + q.lAR() + " expected prefix " + q.lAU() + " but found " + c.lAU());
+                throw new Asn1Codec.LocalizedException("Prefixes do not match. For element " + q.lAR() + " expected prefix " + q.lAU() + " but found " + c.lAU());
             }
             if (q.lAI() != c.lAI())
             {
-                throw new EHB("Children count does not match for element " + q.lAR() + ".");
+                throw new Asn1Codec.LocalizedException("Children count does not match for element " + q.lAR() + ".");
             }
             if (q.lAc() != c.lAc())
             {
-                throw new EHB("Attribute count does not match for element " + q.lAR() + ".");
+                throw new Asn1Codec.LocalizedException("Attribute count does not match for element " + q.lAR() + ".");
             }
 
             int i = 0;
@@ -408,21 +408,21 @@ namespace kwo170n
             {
                 if (x && !c.yy(i).Equals(q.yy(i)) || !x && !c.yy(i).ToLower().Equals(q.yy(i).ToLower()))
                 {
-                    throw new EHB("Attributes do not match for element " + q.lAR() + ". Expected attribute named " + q.yy(i) + " but instead found " + c.yy(i) + ".");
+                    throw new Asn1Codec.LocalizedException("Attributes do not match for element " + q.lAR() + ". Expected attribute named " + q.yy(i) + " but instead found " + c.yy(i) + ".");
                 }
                 if (x && !c.yF(i).Equals(q.yF(i)) || !x && !c.yF(i).ToLower().Equals(q.yF(i).ToLower()))
                 {
-                    throw new EHB("Attribute prefixes do not match for element " + q.lAR() + " attribute " + q.yy(i) + ". Expected prefix " + q.yF(i) + " but instead found " + c.yF(i) + ".");
+                    throw new Asn1Codec.LocalizedException("Attribute prefixes do not match for element " + q.lAR() + " attribute " + q.yy(i) + ". Expected prefix " + q.yF(i) + " but instead found " + c.yF(i) + ".");
                 }
                 if (!c.ys(i).Equals(q.ys(i)))
                 {
-                    throw new EHB("Attribute values do not match for element " + q.lAR() + " attribute " + q.yy(i) + ". Expected value " + q.ys(i) + " but instead found " + c.ys(i) + ".");
+                    throw new Asn1Codec.LocalizedException("Attribute values do not match for element " + q.lAR() + " attribute " + q.yy(i) + ". Expected value " + q.ys(i) + " but instead found " + c.ys(i) + ".");
                 }
                 ++i;
             }
             if (!q.lAp().Equals("*") && !c.lAp().Equals(q.lAp()))
             {
-                throw new EHB("Element values do not match. Expected element " + q.lAR() + " to have value " + q.lAp() + ", but instead found " + c.lAp() + ".");
+                throw new Asn1Codec.LocalizedException("Element values do not match. Expected element " + q.lAR() + " to have value " + q.lAp() + ", but instead found " + c.lAp() + ".");
             }
 
             i = 0;
@@ -450,15 +450,15 @@ namespace kwo170n
         {
             if (x ? !q.J().Equals(e.J()) : !q.J().ToLower().Equals(e.J().ToLower()))
             {
-                throw new EHB("Element names do not match. Expected " + q.J() + " but found " + e.J());
+                throw new Asn1Codec.LocalizedException("Element names do not match. Expected " + q.J() + " but found " + e.J());
             }
             if (q.g() != e.g())
             {
-                throw new EHB("Children count does not match for element " + q.J() + ".");
+                throw new Asn1Codec.LocalizedException("Children count does not match for element " + q.J() + ".");
             }
             if (!q.xS().Equals(e.xS()))
             {
-                throw new EHB("Element values do not match. Expected element " + q.J() + " to have value " + q.xS() + ", but instead found " + e.xS() + ".");
+                throw new Asn1Codec.LocalizedException("Element values do not match. Expected element " + q.J() + " to have value " + q.xS() + ", but instead found " + e.xS() + ".");
             }
 
             int i = 0;
@@ -579,7 +579,7 @@ namespace kwo170n
                     }
                     catch (System.Exception e)
                     {
-                        throw new EHB(e.Message);
+                        throw new Asn1Codec.LocalizedException(e.Message);
                     }
                     nativeHTTP.Jy((System.IO.Stream)strm);
                 }
@@ -951,7 +951,7 @@ namespace kwo170n
                     // The body received so far is kept as text before the error is rethrown, so
                     // callers can inspect an error response.
                     feh = Epn.Qw(nativeHTTP.jZ(), vv);
-                    throw new EHB(e);
+                    throw new Asn1Codec.LocalizedException(e);
                 }
                 finally
                 {
