@@ -90,5 +90,17 @@ namespace MelmeTro.Tests
     {
       Assert.Equal("3", new kwo170n.Eka().Wq(new[] { "{\"items\":[{\"p\":1},{\"p\":2},{\"p\":3}]}", "$.items[0..2].p" }));
     }
+
+    [Fact]
+    public void FromUnixTimeGivesTheDateOfSecondsSinceTheEpoch()
+    {
+      Assert.Equal("1970-01-02 00:00:00", new kwo170n.Ekv().Wq(new[] { "86400" }));
+    }
+
+    [Fact]
+    public void FromUnixTimeRejectsAMissingArgument()
+    {
+      Assert.ThrowsAny<MIRORELException>(() => new kwo170n.Ekv().Wq(new string[0]));
+    }
   }
 }
