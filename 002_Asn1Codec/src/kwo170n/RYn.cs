@@ -82,7 +82,7 @@ internal sealed class RYn
     }
     public static string v(byte[] data)
     {
-        string text = (string)Asn1Codec.PemEncodingHelper.DecodeAsciiText(Rpi.N(data, true));
+        string text = (string)Asn1Codec.PemEncodingHelper.DecodeAsciiText(Asn1Codec.PemEncodingHelper.ProcessAll(data, true));
         return text;
     }
     /// <summary>
