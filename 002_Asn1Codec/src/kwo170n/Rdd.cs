@@ -6,7 +6,7 @@ namespace kwo170n
 	{
 
 		public bool featureFlag = false;
-		protected internal Asn1Codec.MimeHeaderCodec charset = new Asn1Codec.MimeHeaderCodec(false);
+		protected internal Rjn charset = new Rjn(false);
 		protected internal RjR syncException  = null;
         protected internal RjR lastException = null;
         protected internal bool disposed = false;
@@ -114,22 +114,22 @@ namespace kwo170n
 
 		public virtual void SetTransCharset(int param)
 		{
-            charset.ApplyMode(param);
+            charset.v(param);
 		}
 
 		public virtual int GetTransCharset()
 		{
-            return charset.GetFrameworkName();
+            return charset.f();
 		}
 
 		public virtual void SetCharset(string param)
 		{
-            charset.ParseCharsetValue(param);
+            charset.P(param);
 		}
 		
 		public virtual string GetCharset()
 		{
-            return charset.BuildHeaderValue() as string;
+            return charset.D() as string;
 		}
 
 		public virtual void SetException(Exception e)
@@ -185,7 +185,7 @@ namespace kwo170n
 			lastException = e;
 		}
 
-		protected internal virtual string dx(RTZ propertyToken)
+		protected internal virtual string GetProperty(RTZ propertyToken)
 		{
 			if (propertyToken.y("UsePlatformSecurityAPI"))
 			{
@@ -241,18 +241,18 @@ namespace kwo170n
 		public string GetConfig(string param)
 		{
             RTZ propertyToken = new RTZ(param);
-			return dx(propertyToken);
+			return GetProperty(propertyToken);
 		}
 
 		public void RaiseError(RjR e)
 		{
 			if (e != null)
-				YI(e.T(), e.B());
+				HandleException(e.T(), e.B());
 			else
-				YI(0, "OK");
+				HandleException(0, "OK");
 		}
 
-		public virtual void YI(int code, string msg)
+		public virtual void HandleException(int code, string msg)
 		{}
 
 		public int GetLength(string s)
