@@ -3,6 +3,8 @@ namespace Ciphers {
 #pragma warning disable 1591
 
 internal abstract class ArchiveExtractor : ComponentBase2{
+  protected internal bool Overwrite;
+  protected internal bool Recurse;
   protected internal string OutputDirectory = "";
   protected internal ObjectList Entries = new ObjectList();
   protected internal bool[] EntrySelected = new bool[0];
@@ -21,17 +23,17 @@ internal abstract class ArchiveExtractor : ComponentBase2{
   protected internal abstract void CompleteExtraction();
   
   public ArchiveExtractor(object thisComp):base(thisComp){
-    T=false;
-    bid=true;
+    Overwrite=false;
+    Recurse=true;
   }
 
   public override void SetArchiveName(string newValue){
-    if(base.IsBusy()){a(125, "Component is busy.");}
+    if(base.IsBusy()){ThrowError(125, "Component is busy.");}
     try{
       CloseEntries();
-      base.H();
+      base.ResetState();
       base.SetArchiveName(newValue);
-    }catch(System.IO.IOException ex){O(ex);}
+    }catch(System.IO.IOException ex){HandleException(ex);}
   }
 
   protected internal void CloseEntries(){
@@ -42,12 +44,12 @@ internal abstract class ArchiveExtractor : ComponentBase2{
   }
 
   public void SetEntryName(int idx, string newValue){
-    if(m==3){a(125, "Component is busy.");}
+    if(State==3){ThrowError(125, "Component is busy.");}
     try{
-      if(m != 2){base.H(); CloseEntries();}
-      if(!(idx >= 0 && idx < Entries.GetCount())){a(117, "Index out of range.");}
+      if(State != 2){base.ResetState(); CloseEntries();}
+      if(!(idx >= 0 && idx < Entries.GetCount())){ThrowError(117, "Index out of range.");}
       ((TarEntry)Entries.ItemAt(idx)).SetGroupName(b(newValue));
-    }catch(System.IO.IOException ex){O(ex);}
+    }catch(System.IO.IOException ex){HandleException(ex);}
   }
 
     //////
@@ -57,7 +59,7 @@ internal abstract class ArchiveExtractor : ComponentBase2{
     //////
 
   public void SetBasePath(string nv){
-    if(base.IsBusy()){a(125, "Component is busy.");}
+    if(base.IsBusy()){ThrowError(125, "Component is busy.");}
     BasePath=nv;
   }
 
@@ -72,7 +74,7 @@ internal abstract class ArchiveExtractor : ComponentBase2{
     //////
 
   private void SetOptionFlags(int nv){
-    if(base.IsBusy()){a(125, "Component is busy.");}
+    if(base.IsBusy()){ThrowError(125, "Component is busy.");}
     OptionFlags=nv;
   }
 
@@ -100,23 +102,23 @@ internal abstract class ArchiveExtractor : ComponentBase2{
   }
 
   public bool GetOverwrite(){
-    return T;
+    return Overwrite;
   }
 
   public void SetOverwrite(bool nv){
-    T=nv;
+    Overwrite=nv;
   }
 
   public void SetRecurse(bool nv){
-    bid=nv;
+    Recurse=nv;
   }
 
   public bool IsRecursive(){
-    return bid;
+    return Recurse;
   }
 
   public void SetKeepFolders(bool nv){
-    if(base.IsBusy()){a(125, "Component is busy.");}
+    if(base.IsBusy()){ThrowError(125, "Component is busy.");}
     KeepFolders=nv;
   }
 
@@ -125,7 +127,7 @@ internal abstract class ArchiveExtractor : ComponentBase2{
   }
 
   public virtual void SetOutputDirectory(string nv){
-    OutputDirectory = base.H(nv);
+    OutputDirectory = base.NormalizeSeparators(nv);
     if(nv != "" && !EndsWithSeparator(nv)){
       OutputDirectory += ComponentBase2.PlatformSeparator;
     }
@@ -161,21 +163,21 @@ internal abstract class ArchiveExtractor : ComponentBase2{
   }
 
   protected internal bool WriteFile(string sfn, string ssfn, StreamWrapper src, long dl, int mode){
-    if(sfn != "" && base.j){
+    if(sfn != "" && base.WriteToFile){
       sfn = OutputDirectory + sfn;
-      M(sfn);
+      CreateParentDirectories(sfn);
       if(FileExists(sfn)){
         if(!ssfn.EndsWith("/")){
           throw new CodecException(112, "Can't write file " + sfn + ": a directory of that name already exists." );
         }
-        if(bhw){new FileEntry(sfn).TrySetLastWriteTicks(dl);}
+        if(PreserveModifiedTime){new FileEntry(sfn).TrySetLastWriteTicks(dl);}
         return true;
       }
     }
     try{
-      return l(sfn, ssfn, src, dl, mode, false);
+      return ExtractEntry(sfn, ssfn, src, dl, mode, false);
     }catch (System.IO.IOException te){
-      O(te);
+      HandleException(te);
       return false;
     }
   }
@@ -183,8 +185,8 @@ internal abstract class ArchiveExtractor : ComponentBase2{
   protected internal bool ShouldExtract(int i){
     if(((TarEntry)Entries.ItemAt(i)).GetLinkTarget() == ""){return false;}
     else if (((OptionFlags & ((TarEntry)Entries.ItemAt(i)).GetMode()) != 0)){return true;}
-    else if(bij != ""){
-      if(new FileEntry(((TarEntry)Entries.ItemAt(i)).GetLinkTarget()).FilePath() == new FileEntry(bij).FilePath()){return true;}
+    else if(ArchiveName != ""){
+      if(new FileEntry(((TarEntry)Entries.ItemAt(i)).GetLinkTarget()).FilePath() == new FileEntry(ArchiveName).FilePath()){return true;}
     }      
     return MatchesEntryPath(((TarEntry)Entries.ItemAt(i)).GetLinkTarget(), BasePath, true);
   }
@@ -202,7 +204,7 @@ internal abstract class ArchiveExtractor : ComponentBase2{
       try{
         new ByteStreamReader(filename).A();
       }catch (System.IO.IOException){
-        M("Could not open file for read.", 111, index, filename);
+        ReportError("Could not open file for read.", 111, index, filename);
         return true;
       }
     }
@@ -210,22 +212,22 @@ internal abstract class ArchiveExtractor : ComponentBase2{
   }
 
   protected internal bool ComputeTotalSize(){
-    if(base.IsBusy()){a(125, "Component is busy.");}
-    base.H();
-    bii=0;
-    c=0;
+    if(base.IsBusy()){ThrowError(125, "Component is busy.");}
+    base.ResetState();
+    Position=0;
+    TotalBytes=0;
     if(EntrySelected.Length < Entries.GetCount()){EntrySelected = new bool[Entries.GetCount()];}
     for(int i = 0; i < Entries.GetCount(); i++){
       if(((TarEntry)Entries.ItemAt(i)).GetGroupName() == ""){
-        ((TarEntry)Entries.ItemAt(i)).SetGroupName(nx(((TarEntry)Entries.ItemAt(i)).GetLinkTarget()));
+        ((TarEntry)Entries.ItemAt(i)).SetGroupName(StripDrivePrefix(((TarEntry)Entries.ItemAt(i)).GetLinkTarget()));
       }
       bool skip = ShouldExtract(i);
       EntrySelected[i] = !skip;
       if(!skip){
         if(((TarEntry)Entries.ItemAt(i)).GetOrCreateStream() != null){
-          c += ((TarEntry)Entries.ItemAt(i)).GetOrCreateStream().BaseStream.Length;
+          TotalBytes += ((TarEntry)Entries.ItemAt(i)).GetOrCreateStream().BaseStream.Length;
         }else{
-          c += ((TarEntry)Entries.ItemAt(i)).GetDataLength();
+          TotalBytes += ((TarEntry)Entries.ItemAt(i)).GetDataLength();
         } 
       }
     }
@@ -233,61 +235,61 @@ internal abstract class ArchiveExtractor : ComponentBase2{
   }
 
   protected internal override bool ProcessArchive(){
-    if(base.IsBusy()){a(125, "Component is busy.");}
-    base.H();
+    if(base.IsBusy()){ThrowError(125, "Component is busy.");}
+    base.ResetState();
     if(!base.ProcessArchive()){return false;}
     return ComputeTotalSize();
   }
 
   private void ExtractEntries(bool rf){
-    m=3;
+    State=3;
     for(int i = 0; i < Entries.GetCount(); i++){
-      if (bht){break;}
+      if (Aborted){break;}
       bool[] bsBoolean = new bool[]{(!rf)?false:!EntrySelected[i]};
-      this.S(i, bsBoolean);
+      this.RequestChoice(i, bsBoolean);
       if((bsBoolean)[0]){continue;}
       if((((TarEntry)Entries.ItemAt(i)).GetMode() & OptionFlags) != 0){continue;}
       OnBeforeEntry(i);//////  subclass initialization
       try{
-        if(GetOverwrite()){((TarEntry)Entries.ItemAt(i)).SetLinkTarget(nx(((TarEntry)Entries.ItemAt(i)).GetLinkTarget()));}
+        if(GetOverwrite()){((TarEntry)Entries.ItemAt(i)).SetLinkTarget(StripDrivePrefix(((TarEntry)Entries.ItemAt(i)).GetLinkTarget()));}
         ExtractEntry(i);
       }catch(CodecException ce){
-        m=1;
-        M(ce.GetDescription(), ce.GetCode(), i, ((TarEntry)Entries.ItemAt(i)).GetLinkTarget());
-        m=3;
+        State=1;
+        ReportError(ce.GetDescription(), ce.GetCode(), i, ((TarEntry)Entries.ItemAt(i)).GetLinkTarget());
+        State=3;
       }
-      F(i);
+      NotifyStep(i);
     }
-    m=1;
+    State=1;
   }
 
   protected internal virtual void OnBeforeEntry(int idx){}//////  subclass initialization
 
   private void RunExtraction(bool rf, string fl){
     try{
-      bht=false;
-      if(base.IsBusy()){a(125, "Component is busy.");}
-      if(m != 1){PrepareExtraction();}
+      Aborted=false;
+      if(base.IsBusy()){ThrowError(125, "Component is busy.");}
+      if(State != 1){PrepareExtraction();}
       InitializeCounters();
-      bii=0;
-      c=0;
+      Position=0;
+      TotalBytes=0;
       if(rf){
         if(EntrySelected.Length < Entries.GetCount()){EntrySelected = new bool[Entries.GetCount()];}
         for(int i = 0; i < Entries.GetCount(); i++){
           EntrySelected[i] = MatchesEntryPath(((TarEntry)Entries.ItemAt(i)).GetGroupName(), fl, false) && !MatchesEntryPath(((TarEntry)Entries.ItemAt(i)).GetGroupName(), BasePath, false);
-          if(EntrySelected[i]){c += ((TarEntry)Entries.ItemAt(i)).GetDataLength();}
+          if(EntrySelected[i]){TotalBytes += ((TarEntry)Entries.ItemAt(i)).GetDataLength();}
         }
       }else{
         for(int i = 0; i < Entries.GetCount(); i++){
-          c += ((TarEntry)Entries.ItemAt(i)).GetDataLength();
+          TotalBytes += ((TarEntry)Entries.ItemAt(i)).GetDataLength();
         }
       }
       ExtractEntries(rf);
       CompleteExtraction();
     }catch(System.Exception ex){
       Entries.Clear();
-      base.H();
-      O(ex);
+      base.ResetState();
+      HandleException(ex);
     }
   }
 
@@ -311,8 +313,8 @@ internal abstract class ArchiveExtractor : ComponentBase2{
       dr = currDir.IsDirectory();
     }
     string dirName = currDir.FilePath();
-    if(bij != ""){
-      if (new FileEntry(bij).FilePath() == dirName){
+    if(ArchiveName != ""){
+      if (new FileEntry(ArchiveName).FilePath() == dirName){
         return;
       }
     }
@@ -360,7 +362,7 @@ internal abstract class ArchiveExtractor : ComponentBase2{
     string dirName = "";
     if (buffer == null){return;}
     for(int i = 0; i < buffer.Length; i++){
-      if (bht){return;}
+      if (Aborted){return;}
       d(0);
       dirName = sfn;
       char last = sfn[sfn.Length - 1];
@@ -385,9 +387,9 @@ internal abstract class ArchiveExtractor : ComponentBase2{
 
   protected internal void ExtractPath(string filename, ObjectList tree){
     if (!HasWildcards(filename)){
-      AddDirectoryEntries(filename, nx(filename), tree, null, false, KeepFolders);
+      AddDirectoryEntries(filename, StripDrivePrefix(filename), tree, null, false, KeepFolders);
     }else{
-      ExtractSubdirectories(nx(filename), base.R(filename), "", tree);
+      ExtractSubdirectories(StripDrivePrefix(filename), base.GetDirectoryName(filename), "", tree);
     }
   }
 
@@ -400,16 +402,16 @@ internal abstract class ArchiveExtractor : ComponentBase2{
   }
 
   public void ExtractFiltered(string nv){
-    if(base.IsBusy()){a(125, "Component is busy.");}
+    if(base.IsBusy()){ThrowError(125, "Component is busy.");}
     try{
-      base.H();
+      base.ResetState();
       ObjectList tree = GetEntryPaths();
       PathSegments fns = new PathSegments(nv, "|");
-      while (fns.D() && !bht){
+      while (fns.D() && !Aborted){
         ExtractPath(fns.M().Trim(), tree);
       }
-      if(bht){ResetState();}
-    }catch(System.IO.IOException ex){O(ex);}
+      if(Aborted){ResetState();}
+    }catch(System.IO.IOException ex){HandleException(ex);}
   }
 
     //////
@@ -429,7 +431,7 @@ internal abstract class ArchiveExtractor : ComponentBase2{
     SetRecurse(true);
     SetKeepFolders(true);
     Q("");
-    bht=false;
+    Aborted=false;
   }
 
   public override void Release(bool rt){
@@ -449,18 +451,18 @@ internal abstract class ArchiveExtractor : ComponentBase2{
       string currFilter = flags.M().Trim();
       if(currFilter.Length == 0){continue;}
       if(expanded){
-        if(base.R(currFilter) != ""){
+        if(base.GetDirectoryName(currFilter) != ""){
           try{
-            string filterDir = new FileEntry(base.R(currFilter)).FilePath();
+            string filterDir = new FileEntry(base.GetDirectoryName(currFilter)).FilePath();
             if (!EndsWithSeparator(filterDir)){filterDir = filterDir + ComponentBase2.PlatformSeparator;}
-            currFilter = filterDir + nx(currFilter);
+            currFilter = filterDir + StripDrivePrefix(currFilter);
           }catch(System.IO.IOException){ continue; }
         }
-        if(base.R(horizon) != ""){
+        if(base.GetDirectoryName(horizon) != ""){
           try{
-            string horizonDir = new FileEntry(base.R(horizon)).FilePath();
+            string horizonDir = new FileEntry(base.GetDirectoryName(horizon)).FilePath();
             if (!EndsWithSeparator(horizonDir)){horizonDir = horizonDir + ComponentBase2.PlatformSeparator;}
-            horizon = horizonDir + nx(horizon);
+            horizon = horizonDir + StripDrivePrefix(horizon);
           }catch(System.IO.IOException){ continue; }
         }
       }      
@@ -473,17 +475,17 @@ internal abstract class ArchiveExtractor : ComponentBase2{
             PathsEqual(horizon + "/", currFilter)){return true;}
         }
       }
-      string filterexc = nx(currFilter);
+      string filterexc = StripDrivePrefix(currFilter);
       if(!filterexc.Equals(currFilter)){
-        if (PathsEqual(base.R(currFilter), base.R(horizon)) ||
-            (KeepFolders && PathStartsWith(base.R(horizon), base.R(currFilter)) &&
+        if (PathsEqual(base.GetDirectoryName(currFilter), base.GetDirectoryName(horizon)) ||
+            (KeepFolders && PathStartsWith(base.GetDirectoryName(horizon), base.GetDirectoryName(currFilter)) &&
             HasWildcards(currFilter))){
-          string rootfilter = nx(horizon);
+          string rootfilter = StripDrivePrefix(horizon);
           if (rootfilter.Length > 0){
             if (PathMatches(rootfilter, filterexc)){return true;}
           }
         }
-      }else if(HasWildcards(currFilter) && PathMatches(nx(horizon), currFilter)){
+      }else if(HasWildcards(currFilter) && PathMatches(StripDrivePrefix(horizon), currFilter)){
         return true;
       }
     }
@@ -493,7 +495,7 @@ internal abstract class ArchiveExtractor : ComponentBase2{
   protected internal bool PathsEqual(string s, string p){
     s = s.Replace(ComponentBase2.PlatformSeparator, '/');
     p = p.Replace(ComponentBase2.PlatformSeparator, '/');
-    if(!ComponentBase2.o){
+    if(!ComponentBase2.IsSlashSeparator){
       s = s.ToUpper();
       p = p.ToUpper();
     }
@@ -501,7 +503,7 @@ internal abstract class ArchiveExtractor : ComponentBase2{
   }
 
   protected internal bool PathStartsWith(string s, string p){
-    if(!ComponentBase2.o){
+    if(!ComponentBase2.IsSlashSeparator){
       s = s.ToUpper();
       p = p.ToUpper();
     }
@@ -509,7 +511,7 @@ internal abstract class ArchiveExtractor : ComponentBase2{
   }
 
   protected internal bool PathMatches(string s, string p){
-    if(!ComponentBase2.o){
+    if(!ComponentBase2.IsSlashSeparator){
       s = s.ToUpper();
       p = p.ToUpper();
     }

@@ -65,6 +65,12 @@ internal class ObjectList:ArrayList {
    public int Y() {
       return GetCount();
    }
+   public ListEnumerator Enumerate() {
+      return CreateEnumerator();
+   }
+   public int ItemCount() {
+      return GetCount();
+   }
    public object Get(int index) {
       object item=this[index];   
       return item;

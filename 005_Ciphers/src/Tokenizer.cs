@@ -258,6 +258,12 @@ namespace Ciphers
             state.Position = 0;
         }
 
+        // CurrentPosition under the name the expression parser calls it by
+        public int Position()
+        {
+            return CurrentPosition();
+        }
+
         /// <summary>
         /// Gets the current zero-based index of the tokenizer within the text.
         /// </summary>

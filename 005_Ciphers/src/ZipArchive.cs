@@ -32,7 +32,7 @@ namespace Ciphers
 		// Properties
 		public void TryWrite(byte[] data, int index, int count)
 		{
-			this.s(data, count, this.bij, this.bii);
+			this.ReportProgress(data, count, this.ArchiveName, this.Position);
 		}
 
 		public void SetStreamPosition(long value)
@@ -59,7 +59,7 @@ namespace Ciphers
 
 		internal bool CloseEntries()
 		{
-			bool value = this.bht;
+			bool value = this.Aborted;
 			return value;
 		}
 
@@ -168,13 +168,13 @@ namespace Ciphers
 			{
 				bytes = new byte[0];
 			}
-			else if (this.X == "")
+			else if (this.EncodingName == "")
 			{
 				bytes = EncodingUtilities.EncodeUtf8(value);
 			}
 			else
 			{
-				bytes = EncodingUtilities.EncodeWithCharset(value, this.X);
+				bytes = EncodingUtilities.EncodeWithCharset(value, this.EncodingName);
 			}
 
 			return (byte[]) bytes;
@@ -226,21 +226,21 @@ namespace Ciphers
 
 		public void LoadFromMemory(byte[] value)
 		{
-			if (((ComponentBase2) this).S())
+			if (((ComponentBase2) this).IsBusy())
 			{
-				this.a(125, "Component is busy.");
+				this.ThrowError(125, "Component is busy.");
 			}
 
 			try
 			{
 				base.CloseEntries();
-				((ComponentBase2) this).H();
+				((ComponentBase2) this).ResetState();
 				this.memoryArchive = value;
-				this.bij = ""; // Disable file-based archives.
+				this.ArchiveName = ""; // Disable file-based archives.
 			}
 			catch (IOException ex)
 			{
-				this.O(ex);
+				this.HandleException(ex);
 			}
 		}
 
@@ -294,11 +294,11 @@ namespace Ciphers
 			{
 				if (option.n() == true)
 				{
-					result = "" + ((ComponentBase2) this).w();
+					result = "" + ((ComponentBase2) this).GetStreamingEnabled();
 				}
 				else
 				{
-					this.S(option.b());
+					this.SetStreamingEnabled(option.b());
 				}
 			}
 			else if (option.x("enablestreamingencryption") == true)
@@ -501,7 +501,7 @@ namespace Ciphers
 
 			if (listener is IEntryListener)
 			{
-				bib = (IEntryListener) listener;
+				Listener = (IEntryListener) listener;
 			}
 		}
 
@@ -574,7 +574,7 @@ namespace Ciphers
 			{
 				if (level < 0)
 				{
-					level = this.big;
+					level = this.CompressionLevel;
 				}
 
 				record.SetHashSize(level);
@@ -610,7 +610,7 @@ namespace Ciphers
 
 				if (this.password != "" || entryPassword != "")
 				{
-					record.SetPassword(this.X);
+					record.SetPassword(this.EncodingName);
 					record.SetEncodedName((this.password == "") ? entryPassword : this.password); // If there's no class-wide password, use the one for this specific file.
 					record.SetStored(true);
 					record.SetEncryptionPending((this.password == "") ? encryptStreamed : this.aesUniqueKeys);
@@ -655,15 +655,15 @@ namespace Ciphers
 				if (input != null)
 				{
 					HashAlgorithm hash = null;
-					if (!EncodingUtilities.IsNullOrEmpty(((ComponentBase2) this).F()))
+					if (!EncodingUtilities.IsNullOrEmpty(((ComponentBase2) this).GetHashAlgorithm()))
 					{
 						try
 						{
-							hash = (HashAlgorithm) CryptoBridge.CreateHashTransform(((ComponentBase2) this).F());
+							hash = (HashAlgorithm) CryptoBridge.CreateHashTransform(((ComponentBase2) this).GetHashAlgorithm());
 						}
 						catch (CryptographicException)
 						{
-							throw new CodecException(300, "Not supported hash algorithm:" + ((ComponentBase2) this).F());
+							throw new CodecException(300, "Not supported hash algorithm:" + ((ComponentBase2) this).GetHashAlgorithm());
 						}
 					}
 
@@ -672,12 +672,12 @@ namespace Ciphers
 					try
 					{
 						byte[] hashOutput = new byte[ComponentBase2.BufferSize];
-						while ((read = input.ReadBlock(buffer, 0, ComponentBase2.BufferSize)) != -1 && !this.bht)
+						while ((read = input.ReadBlock(buffer, 0, ComponentBase2.BufferSize)) != -1 && !this.Aborted)
 						{
-							this.bii += read;
+							this.Position += read;
 							if (reportProgress)
 							{
-								this.s(null, 0, this.bij, this.bii);
+								this.ReportProgress(null, 0, this.ArchiveName, this.Position);
 							}
 
 							if (read > 0 && hash != null)
@@ -716,7 +716,7 @@ namespace Ciphers
 					}
 				}
 
-				if (this.bht)
+				if (this.Aborted)
 				{
 					return null;
 				}
@@ -765,14 +765,14 @@ namespace Ciphers
 			               ((TarEntry) this.Entries.ItemAt(index)).GetOrCreateStream(), YxS.E(((TarEntry) this.Entries.ItemAt(index)).GetGroupLength()), writer, ((TarEntry) this.Entries.ItemAt(index)).GetFlags(),
 			               entryPassword, ((TarEntry) this.Entries.Get(index)).IsBusy(), ((TarEntry) this.Entries.Get(index)).GetExitCode(), ((TarEntry) this.Entries.Get(index)).GetLocalName(),
 			               ((TarEntry) this.Entries.Get(index)).GetExtraData());
-			if (!this.bht)
+			if (!this.Aborted)
 			{
 				((TarEntry) this.Entries.Get(index)).SetModifiedTime(record.GetStreamOffset());
 				((TarEntry) this.Entries.ItemAt(index)).SetSize(record.GetCrc32());
 				((TarEntry) this.Entries.ItemAt(index)).SetDataLength(record.GetCompressedSize());
 				((TarEntry) this.Entries.ItemAt(index)).SetHidden(true);
 				((TarEntry) this.Entries.ItemAt(index)).SetBuffer(record.GetNameBytes());
-				this.F(index);
+				this.NotifyStep(index);
 			}
 		}
 
@@ -792,50 +792,50 @@ namespace Ciphers
 
 		public void Append()
 		{
-			if (((ComponentBase2) this).S())
+			if (((ComponentBase2) this).IsBusy())
 			{
-				this.a(125, "Component is busy.");
+				this.ThrowError(125, "Component is busy.");
 			}
 
 			if (this.memoryArchive != null && this.memoryArchive.Length != 0)
 			{
-				this.a(121, "Append not supported for in-memory archives.");
+				this.ThrowError(121, "Append not supported for in-memory archives.");
 			}
-			else if (this.bhy != null)
+			else if (this.InputStream != null)
 			{
-				this.a(121, "Append not supported for streamed archives.");
+				this.ThrowError(121, "Append not supported for streamed archives.");
 			}
-			else if (this.bij.Length == 0)
+			else if (this.ArchiveName.Length == 0)
 			{
-				this.a(121, "Append not supported for in-memory archives.");
+				this.ThrowError(121, "Append not supported for in-memory archives.");
 			}
-			else if (!new FileEntry(this.bij).Exists())
+			else if (!new FileEntry(this.ArchiveName).Exists())
 			{
-				this.a(119, "A valid archive filename must be specified.");
+				this.ThrowError(119, "A valid archive filename must be specified.");
 			}
 
 			bool completed = false;
 			try
 			{
-				ZipArchive appended = new ZipArchive(this.bib, new object());
+				ZipArchive appended = new ZipArchive(this.Listener, new object());
 				appended.SetInheritPermissions(this.GetInheritPermissions());
 				((ArchiveExtractor) appended).SetKeepFolders(base.GetKeepFolders());
 				appended.Open(((ComponentBase2) this).p());
-				if (((ComponentBase2) this).S())
+				if (((ComponentBase2) this).IsBusy())
 				{
-					this.a(125, "Component is busy.");
+					this.ThrowError(125, "Component is busy.");
 				}
 
 				// Open archive then call add.
-				if (base.m == 1 && this.archiveWriter.IsDirty() == false)
+				if (base.State == 1 && this.archiveWriter.IsDirty() == false)
 				{
-					this.archiveWriter = new ZipArchiveFile(this.bij, this.CreateCompressionStrategy(), this.X, this.bib);
+					this.archiveWriter = new ZipArchiveFile(this.ArchiveName, this.CreateCompressionStrategy(), this.EncodingName, this.Listener);
 					appended.LoadEntries(this.archiveWriter);
 				}
 				else
 				{
-					base.m = 1;
-					this.archiveWriter = new ZipArchiveFile(this.bij, this.CreateCompressionStrategy(), this.X, this.bib);
+					base.State = 1;
+					this.archiveWriter = new ZipArchiveFile(this.ArchiveName, this.CreateCompressionStrategy(), this.EncodingName, this.Listener);
 					appended.LoadEntries(this.archiveWriter);
 				}
 
@@ -844,8 +844,8 @@ namespace Ciphers
 				bool overwrite = false;
 				int added = 0;
 
-				base.c = 0L;
-				this.bii = 0L;
+				base.TotalBytes = 0L;
+				this.Position = 0L;
 				int i;
 				for (i = 0; i < this.Entries.GetCount(); i++)
 				{
@@ -887,8 +887,8 @@ namespace Ciphers
 								string[] names = new string[1];
 								names[0] = name;
 								bool[] overwriteFlags = new bool[1];
-								overwriteFlags[0] = this.bid;
-								this.x(names, overwriteFlags);
+								overwriteFlags[0] = this.Recurse;
+								this.RequestConfirmation(names, overwriteFlags);
 								bool renamed = (name != names[0]);
 								bool overwriteEntry = overwriteFlags[0];
 								if (overwriteEntry || renamed)
@@ -918,7 +918,7 @@ namespace Ciphers
 
 							if (!include)
 							{
-								this.M("File already exists in the archive.", 133, i, entry.GetGroupName());
+								this.ReportError("File already exists in the archive.", 133, i, entry.GetGroupName());
 							}
 						}
 
@@ -927,11 +927,11 @@ namespace Ciphers
 							selected[i] = true;
 							if (entry.GetOrCreateStream() != null)
 							{
-								base.c += entry.GetOrCreateStream().BaseStream.Length;
+								base.TotalBytes += entry.GetOrCreateStream().BaseStream.Length;
 							}
 							else
 							{
-								base.c += entry.GetDataLength();
+								base.TotalBytes += entry.GetDataLength();
 							}
 
 							added++;
@@ -942,17 +942,17 @@ namespace Ciphers
 				// Mark for overwriting
 				if (overwrite)
 				{
-					base.m = 2;
+					base.State = 2;
 					this.archiveWriter.RemoveEntries(replaced, appended);
 					this.CloseWriter();
-					this.archiveWriter = new ZipArchiveFile(this.bij, this.CreateCompressionStrategy(), this.X, this.bib);
-					base.m = 1;
+					this.archiveWriter = new ZipArchiveFile(this.ArchiveName, this.CreateCompressionStrategy(), this.EncodingName, this.Listener);
+					base.State = 1;
 				}
 
 				if (added > 0)
 				{
 					((ZipArchiveFile) this.archiveWriter).SetName(this.GetComment());
-					if (new FileEntry(this.bij).Size + base.c > ZipConstants.LargeSizeThreshold)
+					if (new FileEntry(this.ArchiveName).Size + base.TotalBytes > ZipConstants.LargeSizeThreshold)
 					{
 						((ZipArchiveFile) this.archiveWriter).SetEnabled(true);
 					}
@@ -962,7 +962,7 @@ namespace Ciphers
 						((ZipArchiveFile) this.archiveWriter).SetEnabled(true);
 					}
 
-					base.m = 2;
+					base.State = 2;
 					for (i = 0; i < this.Entries.GetCount(); i++)
 					{
 						if (selected[i])
@@ -979,15 +979,15 @@ namespace Ciphers
 							this.WriteEntry(entry.GetGroupName(), entry.GetLinkTarget(), attributes, "", entry.GetOrCreateStream(),
 							       YxS.E(entry.GetGroupLength()), (ISession) (ZipArchiveFile) this.archiveWriter, entry.GetFlags(), entry.GetNote(), entry.IsBusy(),
 							       entry.GetExitCode(), entry.GetLocalName(), entry.GetExtraData());
-							if (!this.bht)
+							if (!this.Aborted)
 							{
 								entry.SetHidden(true);
-								this.F(i);
+								this.NotifyStep(i);
 							}
 						}
 					}
 
-					if (!this.bht)
+					if (!this.Aborted)
 					{
 						((ZipArchiveFile) this.archiveWriter).CompleteArchive();
 					}
@@ -999,23 +999,23 @@ namespace Ciphers
 
 				this.CloseWriter();
 				completed = true;
-				base.m = 0;
-				if (!this.bht)
+				base.State = 0;
+				if (!this.Aborted)
 				{
 					this.PrepareExtraction();
 				}
 
-				this.bht = false;
+				this.Aborted = false;
 			}
 			catch (IOException ex)
 			{
-				this.O(ex);
+				this.HandleException(ex);
 			}
 			finally
 			{
-				if (base.m != 1)
+				if (base.State != 1)
 				{
-					base.m = 0;
+					base.State = 0;
 				}
 
 				if (!completed)
@@ -1026,7 +1026,7 @@ namespace Ciphers
 					}
 					catch (IOException ex)
 					{
-						this.O(ex);
+						this.HandleException(ex);
 					}
 				}
 			}
@@ -1034,21 +1034,21 @@ namespace Ciphers
 
 		public void DeleteEntries(string filter)
 		{
-			if (((ComponentBase2) this).S())
+			if (((ComponentBase2) this).IsBusy())
 			{
-				this.a(125, "Component is busy.");
+				this.ThrowError(125, "Component is busy.");
 			}
 
 			if (this.memoryArchive != null && this.memoryArchive.Length != 0)
 			{
-				this.a(122, "Delete not supported for in-memory archives.");
+				this.ThrowError(122, "Delete not supported for in-memory archives.");
 			}
 
 			try
 			{
 				this.PrepareExtraction();
 				this.archiveWriter.Reopen();
-				base.m = 2;
+				base.State = 2;
 				bool[] selected = new bool[this.Entries.GetCount()];
 				int i;
 				for (i = 0; i < this.Entries.GetCount(); i++)
@@ -1057,35 +1057,35 @@ namespace Ciphers
 				}
 
 				this.archiveWriter.RemoveEntries(selected, this);
-				base.m = 1;
-				if (!this.bht)
+				base.State = 1;
+				if (!this.Aborted)
 				{
 					this.PrepareExtraction();
 				}
 
-				this.bht = false;
+				this.Aborted = false;
 			}
 			catch (IOException ex)
 			{
-				this.O(ex);
+				this.HandleException(ex);
 			}
 		}
 
 		public void DeleteEntriesCloned(string filter)
 		{
-			if (((ComponentBase2) this).S())
+			if (((ComponentBase2) this).IsBusy())
 			{
-				this.a(125, "Component is busy.");
+				this.ThrowError(125, "Component is busy.");
 			}
 
 			if (this.memoryArchive != null && this.memoryArchive.Length != 0)
 			{
-				this.a(122, "Delete not supported for in-memory archives.");
+				this.ThrowError(122, "Delete not supported for in-memory archives.");
 			}
 
 			if (this.settings.e == false)
 			{
-				this.a(116, "Please scan the archive first before updating.");
+				this.ThrowError(116, "Please scan the archive first before updating.");
 			}
 
 			try
@@ -1106,7 +1106,7 @@ namespace Ciphers
 
 				this.PrepareExtraction();
 				this.archiveWriter.Reopen();
-				base.m = 2;
+				base.State = 2;
 				bool[] selected = new bool[this.Entries.GetCount()];
 				for (i = 0; i < this.Entries.GetCount(); i++)
 				{
@@ -1114,34 +1114,34 @@ namespace Ciphers
 				}
 
 				this.archiveWriter.UpdateEntries(selected, cloned, this);
-				base.m = 1;
-				if (!this.bht)
+				base.State = 1;
+				if (!this.Aborted)
 				{
 					this.PrepareExtraction();
 				}
 
-				this.bht = false;
+				this.Aborted = false;
 			}
 			catch (IOException ex)
 			{
-				this.O(ex);
+				this.HandleException(ex);
 			}
 		}
 
 		public void SetInputStream(StreamWrapper stream)
 		{
-			this.bhy = stream;
+			this.InputStream = stream;
 		}
 
 		public StreamWrapper GetInputStream()
 		{
-			StreamWrapper stream = this.bhy;
+			StreamWrapper stream = this.InputStream;
 			return stream;
 		}
 
 		public void SetOutputStream(StreamWrapper stream)
 		{
-			this.bhx = stream;
+			this.OutputStream = stream;
 		}
 
 		public CodecBase CreateCompressionStrategy()
@@ -1189,40 +1189,40 @@ namespace Ciphers
 						return;
 					}
 
-					base.m = 2;
+					base.State = 2;
 
 					FileEntry archiveFile;
-					archiveFile = (this.bij != "") ? new FileEntry(this.bij) : null;
+					archiveFile = (this.ArchiveName != "") ? new FileEntry(this.ArchiveName) : null;
 
 					CodecBase codec = this.CreateCompressionStrategy();
-					if (this.bih == true && this.bhx != null)
+					if (this.StreamingEnabled == true && this.OutputStream != null)
 					{
-						this.entryWriter = new ZipOutputStream(this.bhx, codec, this.X, (Asn1Codec.IArchiveCallback) this);
+						this.entryWriter = new ZipOutputStream(this.OutputStream, codec, this.EncodingName, (Asn1Codec.IArchiveCallback) this);
 					}
-					else if (this.bhx != null)
+					else if (this.OutputStream != null)
 					{
-						this.entryWriter = new ZipOutputStream(this.bhx, codec, this.X, (Asn1Codec.IArchiveCallback) null);
+						this.entryWriter = new ZipOutputStream(this.OutputStream, codec, this.EncodingName, (Asn1Codec.IArchiveCallback) null);
 					}
-					else if (this.bih == true && archiveFile == null)
+					else if (this.StreamingEnabled == true && archiveFile == null)
 					{
-						this.entryWriter = new ZipOutputStream((StreamWrapper) null, codec, this.X, (Asn1Codec.IArchiveCallback) this);
+						this.entryWriter = new ZipOutputStream((StreamWrapper) null, codec, this.EncodingName, (Asn1Codec.IArchiveCallback) this);
 					}
 					else
 					{
-						if (this.bih == true)
+						if (this.StreamingEnabled == true)
 						{
-							this.entryWriter = new ZipOutputStream(new FileStreamWrapper(archiveFile), codec, this.X, (Asn1Codec.IArchiveCallback) this);
+							this.entryWriter = new ZipOutputStream(new FileStreamWrapper(archiveFile), codec, this.EncodingName, (Asn1Codec.IArchiveCallback) this);
 						}
 						else
 						{
-							this.entryWriter = new ZipStreamAdapter(new FileAccessor(archiveFile, "rw"), codec, this.X);
+							this.entryWriter = new ZipStreamAdapter(new FileAccessor(archiveFile, "rw"), codec, this.EncodingName);
 						}
 					}
 
 					this.entryWriter.SetOffset(this.GetOutputDirectory());
 					this.entryWriter.SetActive(true);
 					this.entryWriter.SetName(this.comment);
-					if (base.c > ZipConstants.LargeSizeThreshold || this.forceZip64) //Controlled by ForceZip64Format property.
+					if (base.TotalBytes > ZipConstants.LargeSizeThreshold || this.forceZip64) //Controlled by ForceZip64Format property.
 					{
 						this.entryWriter.SetEnabled(true);
 					}
@@ -1232,11 +1232,11 @@ namespace Ciphers
 						this.entryWriter.SetEnabled(true);
 					}
 
-					if (this.password != "" && (this.bih == true || this.bhx != null))
+					if (this.password != "" && (this.StreamingEnabled == true || this.OutputStream != null))
 					{
 						if (this.streamingEncryption == false)
 						{
-							this.a(106, "Streaming not supported while encrypting zip files.");
+							this.ThrowError(106, "Streaming not supported while encrypting zip files.");
 						}
 					}
 
@@ -1254,7 +1254,7 @@ namespace Ciphers
 				int i;
 				for (i = 0; i < this.Entries.GetCount(); i++)
 				{
-					if (this.EntrySelected[i] && !this.bht)
+					if (this.EntrySelected[i] && !this.Aborted)
 					{
 						this.CompressEntry(i, this.entryWriter);
 					}
@@ -1262,12 +1262,12 @@ namespace Ciphers
 
 				if (this.GetCloseAfterCompress())
 				{
-					if (!this.bht)
+					if (!this.Aborted)
 					{
 						this.entryWriter.Start();
 					}
 
-					if (!(this.bhx != null && this.bhu == false))
+					if (!(this.OutputStream != null && this.CloseStreamAfterCompress == false))
 					{
 						this.entryWriter.Flush();
 					}
@@ -1281,7 +1281,7 @@ namespace Ciphers
 				this.writeState = ZipArchive.WriteStateIdle;
 				try
 				{
-					if (!(this.bhx != null && this.bhu == false) && this.entryWriter != null)
+					if (!(this.OutputStream != null && this.CloseStreamAfterCompress == false) && this.entryWriter != null)
 					{
 						this.entryWriter.Flush();
 					}
@@ -1290,10 +1290,10 @@ namespace Ciphers
 				{
 				}
 
-				base.m = 0;
+				base.State = 0;
 				if (ex is IOException)
 				{
-					this.O((IOException) ex);
+					this.HandleException((IOException) ex);
 				}
 				else
 				{
@@ -1310,12 +1310,12 @@ namespace Ciphers
 				}
 			}
 
-			base.m = 0;
-			if (this.bht)
+			base.State = 0;
+			if (this.Aborted)
 			{
 				try
 				{
-					new FileEntry(this.bij).TryDelete();
+					new FileEntry(this.ArchiveName).TryDelete();
 				}
 				catch (Exception)
 				{
@@ -1335,7 +1335,7 @@ namespace Ciphers
 				this.AddEntry();
 				((TarEntry) this.Entries.ItemAt(i)).SetGroupLength(YxS.p(record.GetLastModifiedTicks()));
 				((TarEntry) this.Entries.ItemAt(i)).SetGroupName(this.b(record.GetFileName()).Replace('\u00A0', 'á'));
-				((TarEntry) this.Entries.ItemAt(i)).SetLinkTarget(((ComponentBase2) this).H(record.GetFileName()).Replace('\u00A0', 'á'));
+				((TarEntry) this.Entries.ItemAt(i)).SetLinkTarget(((ComponentBase2) this).NormalizeSeparators(record.GetFileName()).Replace('\u00A0', 'á'));
 				((TarEntry) this.Entries.ItemAt(i)).SetSize(record.GetCrc32());
 				((TarEntry) this.Entries.ItemAt(i)).SetDataLength(record.GetCompressedSize());
 				((TarEntry) this.Entries.ItemAt(i)).SetMode(record.GetInternalFlags());
@@ -1353,12 +1353,12 @@ namespace Ciphers
 
 		public override void PrepareExtraction()
 		{
-			if (((ComponentBase2) this).S())
+			if (((ComponentBase2) this).IsBusy())
 			{
-				this.a(125, "Component is busy.");
+				this.ThrowError(125, "Component is busy.");
 			}
 
-			base.m = 1;
+			base.State = 1;
 			try
 			{
 				if (this.archiveWriter != null)
@@ -1366,24 +1366,24 @@ namespace Ciphers
 					this.CloseWriter();
 				}
 
-				if (this.bhy != null)
+				if (this.InputStream != null)
 				{
-					this.archiveWriter = new ZipArchive2(this.bhy, this.X, this.bib, this.settings.P);
+					this.archiveWriter = new ZipArchive2(this.InputStream, this.EncodingName, this.Listener, this.settings.P);
 				}
 				else
 				{
 					if (this.memoryArchive != null && this.memoryArchive.Length != 0)
 					{
-						this.archiveWriter = new ZipArchive2(this.memoryArchive, this.X, this.bib, this.settings.P);
+						this.archiveWriter = new ZipArchive2(this.memoryArchive, this.EncodingName, this.Listener, this.settings.P);
 					}
 					else
 					{
-						if (this.bij == "")
+						if (this.ArchiveName == "")
 						{
-							this.a(119, "A valid archive filename must be specified.");
+							this.ThrowError(119, "A valid archive filename must be specified.");
 						}
 
-						this.archiveWriter = new ZipArchive2(this.bij, this.X, this.bib, this.settings.P);
+						this.archiveWriter = new ZipArchive2(this.ArchiveName, this.EncodingName, this.Listener, this.settings.P);
 					}
 				}
 
@@ -1394,8 +1394,8 @@ namespace Ciphers
 			catch (Exception ex)
 			{
 				this.Entries.Clear();
-				((ComponentBase2) this).H();
-				this.O(ex);
+				((ComponentBase2) this).ResetState();
+				this.HandleException(ex);
 			}
 		}
 
@@ -1433,7 +1433,7 @@ namespace Ciphers
 				ZipEntryMetadata record = this.archiveWriter.GetEntry(index);
 				if ((record.GetInternalFlags() & 16) != 0)
 				{
-					if (((TarEntry) this.Entries.ItemAt(index)).GetLinkTarget().Length > 0 && ((ComponentBase2) this).j)
+					if (((TarEntry) this.Entries.ItemAt(index)).GetLinkTarget().Length > 0 && ((ComponentBase2) this).WriteToFile)
 					{
 						string directory = this.OutputDirectory + ((TarEntry) this.Entries.ItemAt(index)).GetLinkTarget();
 						if (!new FileEntry(directory).Exists())
@@ -1441,7 +1441,7 @@ namespace Ciphers
 							bool created = new FileEntry(directory).TryValidate();
 							if (created == false)
 							{
-								this.a(113, "Failed to create necessary directories.");
+								this.ThrowError(113, "Failed to create necessary directories.");
 							}
 						}
 					}
@@ -1450,7 +1450,7 @@ namespace Ciphers
 				{
 					bool written = this.WriteFile(((TarEntry) this.Entries.ItemAt(index)).GetLinkTarget(), ((TarEntry) this.Entries.ItemAt(index)).GetGroupName(), this.archiveWriter.OpenEntryStream(index),
 					                 this.archiveWriter.GetEntry(index).GetLastModifiedTicks(), index);
-					if (written == true && !this.bht && ((ComponentBase2) this).j && ((TarEntry) this.Entries.ItemAt(index)).GetLinkTarget() != "")
+					if (written == true && !this.Aborted && ((ComponentBase2) this).WriteToFile && ((TarEntry) this.Entries.ItemAt(index)).GetLinkTarget() != "")
 					{
 						this.b(new FileEntry(this.OutputDirectory + ((TarEntry) this.Entries.ItemAt(index)).GetLinkTarget()),
 						       ((TarEntry) this.Entries.ItemAt(index)).GetMode());
@@ -1459,7 +1459,7 @@ namespace Ciphers
 			}
 			catch (IOException ex)
 			{
-				this.O(ex);
+				this.HandleException(ex);
 			}
 			catch (CodecException ex)
 			{
@@ -1507,9 +1507,9 @@ namespace Ciphers
 
 		public void NotifyEntryChange(int index, String[] values)
 		{
-			if (this.bib != null && this.bib is IEntryListener)
+			if (this.Listener != null && this.Listener is IEntryListener)
 			{
-				((IEntryListener) this.bib).i(index, values);
+				((IEntryListener) this.Listener).i(index, values);
 			}
 		}
 	}

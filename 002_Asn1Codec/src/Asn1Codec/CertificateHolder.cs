@@ -158,18 +158,23 @@ namespace Asn1Codec
 
 		private void Load()
 		{
-			Load(null);
+			Load(null, false);
+		}
+
+		private void Load(BcCertificate wanted)
+		{
+			Load(wanted, false);
 		}
 
 		/// <summary>Reads the store and picks the certificate (the given one, or the one the subject names).</summary>
-		private void Load(BcCertificate wanted)
+		private void Load(BcCertificate wanted, bool clearOnly)
 		{
 			certificate = null;
 			privateKey = null;
 			publicKey = null;
 			platformCertificate = null;
 			chain.Clear();
-			if (store.Length == 0 && storeType != 0 && storeType != 1)
+			if (clearOnly || (store.Length == 0 && storeType != 0 && storeType != 1))
 			{
 				return;
 			}
@@ -203,13 +208,18 @@ namespace Asn1Codec
 				default:
 					throw new OpmlException(271, "Certificate store type " + storeType + " is not supported here.");
 			}
+			// Among the certificates that match, one that comes with its private key is taken first.
 			BcCertificate picked = null;
-			foreach (BcCertificate candidate in found)
+			for (int pass = 0; pass < 2 && picked == null; pass++)
 			{
-				if (wanted != null ? candidate.Equals(wanted) : Matches(candidate, subject))
+				foreach (BcCertificate candidate in found)
 				{
-					picked = candidate;
-					break;
+					bool keyed = keys.ContainsKey(candidate) || (looseKey != null && looseKey.IsPrivate && KeyMatches(looseKey, candidate.GetPublicKey()));
+					if ((pass == 1 || keyed) && (wanted != null ? candidate.Equals(wanted) : Matches(candidate, subject)))
+					{
+						picked = candidate;
+						break;
+					}
 				}
 			}
 			if (picked == null && wanted == null && looseKey != null && found.Count == 0)
@@ -333,6 +343,15 @@ namespace Asn1Codec
 				{
 					keys[entry.Certificate] = pfx.GetKey(alias).Key;
 					if (keyContainer.Length == 0) keyContainer = alias;
+					// The issuers stored with the key's certificate.
+					X509CertificateEntry[] issuers = pfx.GetCertificateChain(alias);
+					if (issuers != null)
+					{
+						foreach (X509CertificateEntry issuer in issuers)
+						{
+							if (!found.Contains(issuer.Certificate)) found.Add(issuer.Certificate);
+						}
+					}
 				}
 			}
 		}
@@ -468,12 +487,21 @@ namespace Asn1Codec
 			SetEncoded(encoded);
 		}
 
-		private void SetEncoded(byte[] encoded)
+		/// <summary>
+		/// Holds the encoding as given; it is read as a certificate unless it is empty or the pin "*"
+		/// (which matches any certificate).
+		/// </summary>
+		public void SetEncoded(byte[] encoded)
 		{
 			storeType = 9;
 			store = encoded ?? new byte[0];
 			storePassword = "";
 			subject = "*";
+			if (store.Length == 1 && store[0] == (byte)'*')
+			{
+				Load(null, true);
+				return;
+			}
 			Load();
 		}
 
@@ -767,6 +795,63 @@ namespace Asn1Codec
 
 		#endregion
 
+		#region The same values under the names the mail, LDAP, proxy and signing wrappers call
+
+		public string GetEffectiveDate() { return Wc(); }
+		public byte[] GetEncoded() { return P(); }
+		public string GetExpirationDate() { return Wo(); }
+		public string GetExtendedKeyUsage() { return WB(); }
+		public void SetExtendedKeyUsage(string value) { l(value); }
+		public string GetFingerprint() { return Tg(); }
+
+		/// <summary>The SHA-1 fingerprint, as colon separated hex.</summary>
+		public string GetFingerprintSha1()
+		{
+			return HasCertificate ? Hex(SHA1.Create().ComputeHash(certificate.GetEncoded()), ":") : "";
+		}
+
+		/// <summary>The SHA-256 fingerprint, as colon separated hex.</summary>
+		public string GetFingerprintSha256()
+		{
+			return HasCertificate ? Hex(SHA256.Create().ComputeHash(certificate.GetEncoded()), ":") : "";
+		}
+
+		public string GetIssuer() { return WP(); }
+		public string GetPrivateKey() { return TQ(); }
+		public bool HasPrivateKey() { return Wz(); }
+		public string GetPrivateKeyContainer() { return WF(); }
+		public string GetPublicKey() { return TW(); }
+		public string GetPublicKeyAlgorithm() { return TB(); }
+		public void SetPublicKeyAlgorithm(string value) { J(value); }
+		public int GetPublicKeyLength() { return Tm(); }
+		public string GetSerialNumber() { return Ta(); }
+		public string GetSignatureAlgorithm() { return Tc(); }
+		public byte[] GetStore() { return c(); }
+		public void SetStore(byte[] value) { c(value); }
+
+		/// <summary>The store as text: its name or file name.</summary>
+		public string GetStoreName() { return Encoding.UTF8.GetString(c()); }
+		public void SetStoreName(string value) { c(ToBytes(value)); }
+		public string GetStorePassword() { return o(); }
+		public void SetStorePassword(string value) { F(value); }
+		public int GetStoreType() { return r(); }
+		public void SetStoreType(int value) { a(value); }
+		public string GetSubject() { return Wx(); }
+		public void SetSubject(string value) { Y(value); }
+		public string GetSubjectAltNames() { return WJ(); }
+		public void SetSubjectAltNames(string value) { e(value); }
+		public string GetThumbprintMd5() { return TE(); }
+		public string GetThumbprintSha1() { return TD(); }
+		public string GetThumbprintSha256() { return To(); }
+		public string GetUsage() { return Tr(); }
+		public void SetUsage(string value) { o(value); }
+		public int GetUsageFlags() { return TH(); }
+		public void SetUsageFlags(int value) { P(value); }
+		public string GetVersion() { return Tu(); }
+		public int GetKeyType() { return Ty(); }
+
+		#endregion
+
 		#region Encodings and keys
 
 		/// <summary>The certificate's DER encoding (empty when there is none).</summary>
@@ -775,10 +860,10 @@ namespace Asn1Codec
 			return HasCertificate ? certificate.GetEncoded() : new byte[0];
 		}
 
-		/// <summary>The certificate as PEM text.</summary>
+		/// <summary>The certificate as PEM text (a pin such as "*" as it was given).</summary>
 		public byte[] g()
 		{
-			if (!HasCertificate) return new byte[0];
+			if (!HasCertificate) return storeType == 9 ? store : new byte[0];
 			StringWriter text = new StringWriter();
 			PemWriter writer = new PemWriter(text);
 			writer.WriteObject(certificate);
@@ -845,16 +930,50 @@ namespace Asn1Codec
 			return value == null ? null : Asn1OctetString.GetInstance(value.GetOctets()).GetOctets();
 		}
 
-		/// <summary>The other certificates of the store (the chain); null when there are none.</summary>
+		/// <summary>
+		/// The certificate's chain: the certificate first, then each issuer the store holds, in order;
+		/// null when there is no certificate.
+		/// </summary>
 		public CertificateHolder[] x()
 		{
-			if (chain.Count == 0) return null;
-			CertificateHolder[] result = new CertificateHolder[chain.Count];
-			for (int i = 0; i < result.Length; i++)
+			if (!HasCertificate) return null;
+			List<CertificateHolder> result = new List<CertificateHolder>();
+			result.Add(new CertificateHolder(certificate.GetEncoded()));
+			BcCertificate current = certificate;
+			List<BcCertificate> rest = new List<BcCertificate>(chain);
+			while (!current.IssuerDN.Equivalent(current.SubjectDN))
 			{
-				result[i] = new CertificateHolder(chain[i].GetEncoded());
+				BcCertificate issuer = rest.Find(candidate => candidate.SubjectDN.Equivalent(current.IssuerDN));
+				if (issuer == null) break;
+				rest.Remove(issuer);
+				result.Add(new CertificateHolder(issuer.GetEncoded()));
+				current = issuer;
 			}
-			return result;
+			return result.ToArray();
+		}
+
+		/// <summary>The name the store gives the certificate (its friendly name, or the PFX entry's alias).</summary>
+		public string Wa()
+		{
+			X509Certificate2 platform = storeType == 0 || storeType == 1 ? ToPlatform() : null;
+			return platform != null && platform.FriendlyName.Length > 0 ? platform.FriendlyName : keyContainer;
+		}
+
+		/// <summary>Deletes the certificate from its store (the user's or the machine's).</summary>
+		public void K()
+		{
+			if (!HasCertificate) throw new OpmlException(272, "A certificate must be specified prior to this operation.");
+			if (storeType != 0 && storeType != 1) throw new OpmlException(271, "Only a certificate of the user's or the machine's store can be deleted.");
+			X509Store platform = new X509Store(store.Length == 0 ? "MY" : Encoding.UTF8.GetString(store), storeType == 1 ? StoreLocation.LocalMachine : StoreLocation.CurrentUser);
+			platform.Open(OpenFlags.ReadWrite);
+			try
+			{
+				platform.Remove(new X509Certificate2(certificate.GetEncoded()));
+			}
+			finally
+			{
+				platform.Close();
+			}
 		}
 
 		/// <summary>The platform's certificate (with its private key when there is one).</summary>
