@@ -16,7 +16,7 @@ namespace kwo170n
 
 		public override void GF(RdF _)
 		{
-			_.i(R, base.x);
+			_.WriteOid(R, base.x);
 		}
 
 		protected internal override void jM()

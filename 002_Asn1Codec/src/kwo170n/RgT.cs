@@ -102,7 +102,7 @@ namespace kwo170n
             offset = Yc(data, offset);
             if (P)
             {
-                Yd();
+                jM();
             }
             return offset;
         }
@@ -126,7 +126,7 @@ namespace kwo170n
             return E(data, offset);
         }
 
-        protected internal virtual void Yd()
+        protected internal virtual void jM()
         {
         }
 
