@@ -102,5 +102,15 @@ namespace MelmeTro.Tests
     {
       Assert.ThrowsAny<MIRORELException>(() => new kwo170n.Ekv().Wq(new string[0]));
     }
+
+    [Fact]
+    public void ObjectIdentifierElementReadsBackTheOidItsWriterWrote()
+    {
+      var writer = new kwo170n.RdF();
+      writer.WriteOid("1.2.840.113549.1.1.1", 6);
+      var element = new kwo170n.RgB();
+      element.Ye(writer.ToArray(), 0);
+      Assert.Equal("1.2.840.113549.1.1.1", element.R);
+    }
   }
 }
