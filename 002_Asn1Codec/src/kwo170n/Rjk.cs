@@ -78,6 +78,14 @@ namespace kwo170n
 		}
 
 		/// <summary>
+		/// Text from bytes in the default encoding, the reverse of HP, as its twin DecodeDefault.
+		/// </summary>
+		internal static string Hi(byte[] data)
+		{
+			return Asn1Codec.PemEncodingHelper.DecodeDefault(data);
+		}
+
+		/// <summary>
 		/// The low count bytes of value, big-endian.
 		/// </summary>
 		internal static byte[] BF(long value, int count)
