@@ -112,5 +112,14 @@ namespace MelmeTro.Tests
       element.Ye(writer.ToArray(), 0);
       Assert.Equal("1.2.840.113549.1.1.1", element.R);
     }
+
+    [Fact]
+    public void CronExpressionExpandsAStepField()
+    {
+      var cron = new kwo170n.CronExpression("*/15 3 * * *");
+      Assert.Equal(4, cron.CountMinutes());
+      Assert.Equal(1, cron.CountHours());
+      Assert.Equal(1, cron.GetHours()[3]);
+    }
   }
 }
