@@ -1,0 +1,14 @@
+namespace kwo170n
+{
+	internal sealed partial class Lp
+	{
+		/// <summary>
+		/// Holder of a query's pending results (h) and the position in them (O).
+		/// </summary>
+		internal sealed class aag
+		{
+			internal int O;
+			internal ng<nTT> h;
+		}
+	}
+}
