@@ -90,5 +90,36 @@ namespace MelmeTro.Tests
     {
       Assert.Equal("3", new kwo170n.Eka().Wq(new[] { "{\"items\":[{\"p\":1},{\"p\":2},{\"p\":3}]}", "$.items[0..2].p" }));
     }
+
+    [Fact]
+    public void FromUnixTimeGivesTheDateOfSecondsSinceTheEpoch()
+    {
+      Assert.Equal("1970-01-02 00:00:00", new kwo170n.Ekv().Wq(new[] { "86400" }));
+    }
+
+    [Fact]
+    public void FromUnixTimeRejectsAMissingArgument()
+    {
+      Assert.ThrowsAny<MIRORELException>(() => new kwo170n.Ekv().Wq(new string[0]));
+    }
+
+    [Fact]
+    public void ObjectIdentifierElementReadsBackTheOidItsWriterWrote()
+    {
+      var writer = new kwo170n.RdF();
+      writer.WriteOid("1.2.840.113549.1.1.1", 6);
+      var element = new kwo170n.RgB();
+      element.Ye(writer.ToArray(), 0);
+      Assert.Equal("1.2.840.113549.1.1.1", element.R);
+    }
+
+    [Fact]
+    public void CronExpressionExpandsAStepField()
+    {
+      var cron = new kwo170n.CronExpression("*/15 3 * * *");
+      Assert.Equal(4, cron.CountMinutes());
+      Assert.Equal(1, cron.CountHours());
+      Assert.Equal(1, cron.GetHours()[3]);
+    }
   }
 }
