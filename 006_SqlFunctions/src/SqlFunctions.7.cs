@@ -197,7 +197,7 @@ namespace SqlFunctions
                 FormatterRegistry2.formatterTypes = new TypedHashtable<string, Type>();
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.ABS", typeof (AbsFormatter));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.ADD", typeof (AddFormatter));
-                FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.ADDSTYLE", typeof (AddStyleFormatter));
+                FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.ADDSTYLE", typeof (StyleFormatter));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.ALLOWNULL", typeof (AllowNullFormatter));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.AND", typeof (AndFormatter));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.ARRAYFIND", typeof (ArrayFindFormatter));
@@ -209,8 +209,8 @@ namespace SqlFunctions
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.CAPTCHA", typeof (CaptchaFormatter));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.CEILING", typeof (CeilingFormatter));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.CENTER", typeof (CenterFormatter));
-                FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.COMPARE", typeof (CompareFormatter));
-                FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.CONTAINS", typeof (ContainsEvaluator));
+                FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.COMPARE", typeof (DateCompareFormatter));
+                FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.CONTAINS", typeof (MelmeTro.Formatters.contains));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.COUNT", typeof (CountFormatter));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.CURRENCY", typeof (CurrencyFormatter));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.DATE", typeof (CurrentDateFormatterAlias));
@@ -251,7 +251,7 @@ namespace SqlFunctions
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.GETFILENAME", typeof (FileNameFormatter));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.GETFILESIZE", typeof (FileSizeFormatter));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.GETFULLPATH", typeof (AbsolutePathFormatter));
-                FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.GETLENGTH", typeof (LengthFormatter));
+                FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.GETLENGTH", typeof (MelmeTro.Formatters.getlength));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.GETROOTPATH", typeof (RootDirectoryFormatter));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.GOOGLEMETER", typeof (GoogleMeterFormatter));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.GOOGLEQRCODE", typeof (QrCodeFormatter));
@@ -313,7 +313,7 @@ namespace SqlFunctions
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.REGEXMATCH", typeof (EmptyFormatterB));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.REGEXREPLACE", typeof (RegexReplaceFormatter));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.REMOVE", typeof (RemoveFormatter));
-                FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.REPLACE", typeof (ReplaceFormatter));
+                FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.REPLACE", typeof (MelmeTro.Formatters.replace));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.RFIND", typeof (ReverseFindFormatter));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.RJUST", typeof (RightJustifyFormatter));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.ROOTPATH", typeof (EmptyFormatterC));
@@ -325,7 +325,7 @@ namespace SqlFunctions
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.SPLIT", typeof (EmptyFormatterD));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.SQLESCAPE", typeof (SqlEscapeFormatter));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.SQRT", typeof (SquareRootFormatter));
-                FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.STARTSWITH", typeof (StartsWithFormatter));
+                FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.STARTSWITH", typeof (MelmeTro.Formatters.startswith));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.STRIPHTML", typeof (StripHtmlFormatter));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.SUBSTRING", typeof (SubstringFormatter));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.SUBTRACT", typeof (SubtractFormatter));
@@ -343,15 +343,15 @@ namespace SqlFunctions
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.TOMONTH", typeof (MonthNameFormatter));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.TOUPPER", typeof (MelmeTro.Formatters.toupper));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.TOUTC", typeof (ToUtcFormatter));
-                FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.TRIM", typeof (TrimFormatter));
-                FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.TRIMEND", typeof (TrimEndFormatter));
-                FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.TRIMSTART", typeof (TrimStartFormatter));
+                FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.TRIM", typeof (MelmeTro.Formatters.trim));
+                FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.TRIMEND", typeof (MelmeTro.Formatters.trimend));
+                FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.TRIMSTART", typeof (MelmeTro.Formatters.trimstart));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.TRUNCATE", typeof (TruncateFormatter));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.URLDECODE", typeof (UrlDecodeFormatter));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.URLENCODE", typeof (UrlEncodeFormatter));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.UTCNOW", typeof (UtcNowFormatter));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.WEEKDAY", typeof (DayOfWeekFormatter));
-                FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.YEAR", typeof (YearFormatter));
+                FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.YEAR", typeof (MelmeTro.Formatters.YearFormatter));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.YUIBUTTON", typeof (YuiButtonFormatter));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.YUIDATEPICKER", typeof (YuiDatePickerFormatter));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.YUIRTE", typeof (RteFormatter));
