@@ -4,7 +4,8 @@ using System;
 namespace Asn1Codec;
 
 /// <summary>
-/// Resolves types first through the optional error info holder, then through the catalog.
+/// Resolves types first through the optional error info holder, then the formatter registry, then
+/// through the catalog.
 /// </summary>
 internal sealed class ReflectionResolver : ProxySettings
 {
@@ -38,6 +39,10 @@ internal sealed class ReflectionResolver : ProxySettings
           clrType = type as Type
         };
     }
+    // Then the formatter registry, by the same upper-case full name (MELMETRO.FORMATTERS.HTMLENCODE).
+    Type registered = SqlFunctions.FormatterRegistry2.GetFormatterType(StringUtil.Normalize(c));
+    if (registered != null)
+      return new TypeBinding() { clrType = registered };
     return this.catalog.GetTypeInfo(c, d);
   }
 }
