@@ -263,6 +263,7 @@ namespace SqlFunctions
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.HTMLENCODE", typeof (HtmlEncodeFormatter));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.IFEQUAL", typeof (DefaultFormatter));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.IFMATCHES", typeof (IfMatchesFormatter));
+                FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.IFTRUE", typeof (BooleanFormatter));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.IMPLODE", typeof (ImplodeFormatter));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.INSERT", typeof (InsertFormatter));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.ISALPHA", typeof (IsAlphaFormatter));
@@ -281,6 +282,7 @@ namespace SqlFunctions
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.ISSPACE", typeof (IsSpaceFormatter));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.ISUPPER", typeof (IsUpperFormatter));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.JOIN", typeof (JoinFormatter));
+                FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.JSONESCAPE", typeof (JsonEscapeFormatter));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.JUST", typeof (JustFormatter));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.LESSTHAN", typeof (IsLessThanFormatter));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.LFIND", typeof (IndexOfFormatter));
