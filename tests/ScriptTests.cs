@@ -226,6 +226,94 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void StringFormattersFromTheRegistryRunFromAScript()
+    {
+      string s = Script("strings.mirorel",
+        "<mirorel:set attr=\"low\" value=\"[name | tolower]\"/>\n" +
+        "<mirorel:set attr=\"part\" value=\"[name | substring(4)]\"/>\n" +
+        "<mirorel:set attr=\"size\" value=\"[name | getlength]\"/>\n" +
+        "<mirorel:set attr=\"starts\" value=\"[name | startswith('Ann')]\"/>\n" +
+        "<mirorel:push/>\n");
+      var r = Melmetro.Run(s, "-name", "Ann LEE");
+      Assert.Equal(0, r.code);
+      Assert.Matches("low\\s*: ann lee\\s", r.output);
+      Assert.Matches("part\\s*: LEE\\s", r.output);
+      Assert.Matches("size\\s*: 7\\s", r.output);
+      Assert.Matches("starts\\s*: true\\s", r.output);
+    }
+
+    [Fact]
+    public void HtmlAndUrlEncodingFormattersRunFromAScript()
+    {
+      string s = Script("encode.mirorel",
+        "<mirorel:set attr=\"x\" value=\"a&lt;b &amp; c\"/>\n" +
+        "<mirorel:set attr=\"html\" value=\"[x | htmlencode]\"/>\n" +
+        "<mirorel:set attr=\"url\" value=\"[x | urlencode]\"/>\n" +
+        "<mirorel:set attr=\"back\" value=\"[url | urldecode]\"/>\n" +
+        "<mirorel:push/>\n");
+      var r = Melmetro.Run(s, "-@json");
+      Assert.Equal(0, r.code);
+      Assert.Contains("\"html\":\"a&lt;b &amp; c\"", r.output);
+      Assert.Contains("\"url\":\"a%3Cb%20%26%20c\"", r.output);
+      Assert.Contains("\"back\":\"a<b & c\"", r.output);
+    }
+
+    [Fact]
+    public void ConditionalAndDefaultFormattersRunFromAScript()
+    {
+      string s = Script("conditions.mirorel",
+        "<mirorel:set attr=\"x\" value=\"abc\"/>\n" +
+        "<mirorel:set attr=\"flag\" value=\"true\"/>\n" +
+        "<mirorel:set attr=\"fallback\" value=\"[nothing | def('z')]\"/>\n" +
+        "<mirorel:set attr=\"kept\" value=\"[x | def('z')]\"/>\n" +
+        "<mirorel:set attr=\"same\" value=\"[x | equals('abc','yes','no')]\"/>\n" +
+        "<mirorel:set attr=\"other\" value=\"[x | equals('abd','yes','no')]\"/>\n" +
+        "<mirorel:set attr=\"on\" value=\"[flag | iftrue('on','off')]\"/>\n" +
+        "<mirorel:push/>\n");
+      var r = Melmetro.Run(s);
+      Assert.Equal(0, r.code);
+      Assert.Matches("fallback\\s*: z\\s", r.output);
+      Assert.Matches("kept\\s*: abc\\s", r.output);
+      Assert.Matches("same\\s*: yes\\s", r.output);
+      Assert.Matches("other\\s*: no\\s", r.output);
+      Assert.Matches("on\\s*: on\\s", r.output);
+    }
+
+    [Fact]
+    public void NumberAndDateFormattersRunFromAScript()
+    {
+      string s = Script("numbers.mirorel",
+        "<mirorel:set attr=\"n\" value=\"2.5\"/>\n" +
+        "<mirorel:set attr=\"d\" value=\"2024-02-29\"/>\n" +
+        "<mirorel:set attr=\"sum\" value=\"[n | add('1.25')]\"/>\n" +
+        "<mirorel:set attr=\"times\" value=\"[n | multiply('4')]\"/>\n" +
+        "<mirorel:set attr=\"rounded\" value=\"[sum | round('1')]\"/>\n" +
+        "<mirorel:set attr=\"yr\" value=\"[d | year]\"/>\n" +
+        "<mirorel:set attr=\"mon\" value=\"[d | month]\"/>\n" +
+        "<mirorel:set attr=\"leap\" value=\"[yr | isleap]\"/>\n" +
+        "<mirorel:push/>\n");
+      var r = Melmetro.Run(s);
+      Assert.Equal(0, r.code);
+      Assert.Matches("sum\\s*: 3.75\\s", r.output);
+      Assert.Matches("times\\s*: 10\\s", r.output);
+      Assert.Matches("rounded\\s*: 3.8\\s", r.output);
+      Assert.Matches("yr\\s*: 2024\\s", r.output);
+      Assert.Matches("mon\\s*: 2\\s", r.output);
+      Assert.Matches("leap\\s*: true\\s", r.output);
+    }
+
+    [Fact]
+    public void AnUnknownFormatterExitsWithOne()
+    {
+      var r = Melmetro.Run(Script("unknown.mirorel",
+        "<mirorel:set attr=\"x\" value=\"abc\"/>\n" +
+        "<mirorel:set attr=\"y\" value=\"[x | nosuchformatter]\"/>\n" +
+        "<mirorel:push/>\n"));
+      Assert.Equal(1, r.code);
+      Assert.Contains("The formatter 'nosuchformatter' could not be found.", r.error);
+    }
+
+    [Fact]
     public void ScriptErrorsExitWithOne()
     {
       var unknown = Melmetro.Run(Script("bad.mirorel", "<mirorel:bogus attr=\"x\"/>\n"));

@@ -8,7 +8,7 @@ using System.Data.CData.MySQL;
             return description;
         }
         public override string Format(string value, string[] parameters) {
-            string result = Utilities.UrlEncode(value);
+            string result = System.Web.HttpUtility.UrlDecode(value);
             return result;
         }
     }
