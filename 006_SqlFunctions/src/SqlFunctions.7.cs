@@ -216,7 +216,7 @@ namespace SqlFunctions
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.DATE", typeof (CurrentDateFormatterAlias));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.DATEADD", typeof (DateAddFormatter));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.DATEDIFF", typeof (DateDiffFormatter));
-                FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.DAY", typeof (DayOfMonthFormatter));
+                FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.DAY", typeof (MelmeTro.Formatters.day));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.DAYOFWEEK", typeof (DayOfWeekFormatter2));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.DAYOFYEAR", typeof (DayOfYearFormatter));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.DECIMAL", typeof (decimal));
@@ -226,7 +226,7 @@ namespace SqlFunctions
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.DIV", typeof (DivideFormatterAlias));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.DIVIDE", typeof (DivideFormatter));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.EMPTY", typeof (EmptyFormatter));
-                FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.ENDSWITH", typeof (EndsWithFormatter));
+                FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.ENDSWITH", typeof (MelmeTro.Formatters.endswith));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.EQUALS", typeof (EqualsFormatter));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.ESCAPECHARACTER", typeof (EscapeCharacterFormatter));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.EXPANDTABS", typeof (ExtendTabsFormatter));
@@ -239,7 +239,7 @@ namespace SqlFunctions
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.FILESIZE", typeof (FileSizeFormatterAlias));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.FILETIMENOW", typeof (FileTimeFormatter2));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.FIND", typeof (IndexOfFormatterAlias));
-                FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.FLATTENXML", typeof (XPathFlattenFormatter));
+                FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.FLATTENXML", typeof (MelmeTro.Formatters.flattenxml));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.FLOOR", typeof (FloorFormatter));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.FROMFILETIME", typeof (FileTimeFormatter));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.FULLPATH", typeof (AbsolutePathAlias));
@@ -285,7 +285,7 @@ namespace SqlFunctions
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.JSONESCAPE", typeof (JsonEscapeFormatter));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.JUST", typeof (JustFormatter));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.LESSTHAN", typeof (IsLessThanFormatter));
-                FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.LFIND", typeof (IndexOfFormatter));
+                FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.LFIND", typeof (MelmeTro.Formatters.lfind));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.LJUST", typeof (LeftJustifyFormatter));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.LSPLIT", typeof (SplitTokenFormatter));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.MATCH", typeof (RegexMatchFormatter));
@@ -296,10 +296,10 @@ namespace SqlFunctions
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.MATHSUB", typeof (MathSubFormatter));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.MD5HASH", typeof (Md5HashFormatter));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.MODULUS", typeof (ModulusFormatter));
-                FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.MONTH", typeof (MonthFormatter));
+                FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.MONTH", typeof (MelmeTro.Formatters.month));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.MULTIPLY", typeof (MultiplyFormatter));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.NOTEQUALS", typeof (NotEqualsFormatter));
-                FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.NOW", typeof (CurrentDateFormatter));
+                FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.NOW", typeof (MelmeTro.Formatters.now));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.NOWHITESPACE", typeof (NoWhitespaceFormatter));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.OR", typeof (OrFormatter));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.PATHCOMBINE", typeof (PathCombineFormatter));
