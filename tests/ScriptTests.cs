@@ -288,6 +288,7 @@ namespace MelmeTro.Tests
         "<mirorel:set attr=\"sum\" value=\"[n | add('1.25')]\"/>\n" +
         "<mirorel:set attr=\"times\" value=\"[n | multiply('4')]\"/>\n" +
         "<mirorel:set attr=\"rounded\" value=\"[sum | round('1')]\"/>\n" +
+        "<mirorel:set attr=\"fixed\" value=\"[n | decimal('2')]\"/>\n" +
         "<mirorel:set attr=\"yr\" value=\"[d | year]\"/>\n" +
         "<mirorel:set attr=\"mon\" value=\"[d | month]\"/>\n" +
         "<mirorel:set attr=\"leap\" value=\"[yr | isleap]\"/>\n" +
@@ -297,6 +298,7 @@ namespace MelmeTro.Tests
       Assert.Matches("sum\\s*: 3.75\\s", r.output);
       Assert.Matches("times\\s*: 10\\s", r.output);
       Assert.Matches("rounded\\s*: 3.8\\s", r.output);
+      Assert.Matches("fixed\\s*: 2.50\\s", r.output);
       Assert.Matches("yr\\s*: 2024\\s", r.output);
       Assert.Matches("mon\\s*: 2\\s", r.output);
       Assert.Matches("leap\\s*: true\\s", r.output);

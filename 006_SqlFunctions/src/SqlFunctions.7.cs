@@ -219,7 +219,7 @@ namespace SqlFunctions
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.DAY", typeof (MelmeTro.Formatters.day));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.DAYOFWEEK", typeof (DayOfWeekFormatter2));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.DAYOFYEAR", typeof (DayOfYearFormatter));
-                FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.DECIMAL", typeof (decimal));
+                FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.DECIMAL", typeof (DecimalFormatter));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.DEF", typeof (DefaultValueFormatter));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.DIRECTORY", typeof (DirectoryNameFormatterAlias));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.DIREXISTS", typeof (DirectoryExistsFormatter));
