@@ -45,10 +45,10 @@ public class indexof : function, MIRORELFormatter
 		// three-argument call passes start_location through as given.
 		if(param.Length==2)
 		{
-			returnValue = searcher.Format(param[0],param[1]);
+			returnValue = searcher.Format(param[0], new string[] { param[1] });
 		}else
 		{
-			returnValue = searcher.Format(param[0],param[1],param[2]);
+			returnValue = searcher.Format(param[0], new string[] { param[1], param[2] });
 		}
 		
 		return returnValue;

@@ -33,7 +33,7 @@ namespace MelmeTro.Formatters
 			if (param[0] == null || param[1] == null || param[2] == null)
 				return null;
 
-			return REPLACE.Format(param[0], param[1], param[2]);
+			return REPLACE.Format(param[0], new string[] { param[1], param[2] });
 		}
 
 		static replace REPLACE = new replace();

@@ -26,7 +26,7 @@ namespace MelmeTro.Formatters
 			}
 
 			// Null handling is left to trimend.
-			return TRIM_END.Format(param[0]);
+			return TRIM_END.Format(param[0], new string[0]);
 		}
 
 		static trimend TRIM_END = new trimend();

@@ -26,7 +26,7 @@ namespace MelmeTro.Formatters
 			}
 
 			// The last two arguments are the texts returned for match and no match.
-			return STARTSWITH.Format(param[0], param[1], "1", "0");
+			return STARTSWITH.Format(param[0], new string[] { param[1], "1", "0" });
 		}
 
 		static startswith STARTSWITH = new startswith();
