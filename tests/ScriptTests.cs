@@ -233,6 +233,8 @@ namespace MelmeTro.Tests
         "<mirorel:set attr=\"part\" value=\"[name | substring(4)]\"/>\n" +
         "<mirorel:set attr=\"size\" value=\"[name | getlength]\"/>\n" +
         "<mirorel:set attr=\"starts\" value=\"[name | startswith('Ann')]\"/>\n" +
+        "<mirorel:set attr=\"swap\" value=\"[name | replace2('LEE', 'Lee')]\"/>\n" +
+        "<mirorel:set attr=\"at\" value=\"[name | indexof('L')]\"/>\n" +
         "<mirorel:push/>\n");
       var r = Melmetro.Run(s, "-name", "Ann LEE");
       Assert.Equal(0, r.code);
@@ -240,6 +242,8 @@ namespace MelmeTro.Tests
       Assert.Matches("part\\s*: LEE\\s", r.output);
       Assert.Matches("size\\s*: 7\\s", r.output);
       Assert.Matches("starts\\s*: true\\s", r.output);
+      Assert.Matches("swap\\s*: Ann Lee\\s", r.output);
+      Assert.Matches("at\\s*: 4\\s", r.output);
     }
 
     [Fact]
