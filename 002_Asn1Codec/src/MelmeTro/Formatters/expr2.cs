@@ -30,7 +30,7 @@ namespace MelmeTro.Formatters {
           exprObj = Expression.Parse(param[0]);
           cachedExprs.Put(expr, exprObj);
         } catch (Exception e) {
-          throw new MIRORELException("EXPR", StringUtil.CleanMessage(e));
+          throw new MIRORELException("EXPR", StringUtil.GetMessage(e));
         }
       }
 
@@ -38,8 +38,8 @@ namespace MelmeTro.Formatters {
 			Array.Copy(param, 1, variables, 0, param.Length-1);
 			try {
 				return exprObj.Evaluate(variables);
-			} catch (ExpressionException e) {
-				throw new MIRORELException("EXPR", StringUtil.CleanMessage(e));
+			} catch (SqlFunctions.ExpressionException e) {
+				throw new MIRORELException("EXPR", StringUtil.GetMessage(e));
 			}
     }
   }
