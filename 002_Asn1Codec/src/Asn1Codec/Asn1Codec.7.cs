@@ -635,7 +635,7 @@ return BufferHelper.EqualsOrdinal(declaration.Type, namespaceUri);
 
 namespace Asn1Codec
 {
-internal sealed class NodeIdentity
+internal sealed partial class NodeIdentity
 {
 public string NamespaceUri;
 public string Prefix;

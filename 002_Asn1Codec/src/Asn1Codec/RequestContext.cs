@@ -61,6 +61,7 @@ namespace Asn1Codec
 			itemTable[InputItemName] = inputItem;
 			itemTable[MetaItemName] = metaItem;
 			itemTable[OutputItemName] = outputItem;
+			itemTable[ServerInfoObject.AboutName] = new ServerInfoObject(this);
 			// The output item reads through to the input, and is the default item of both stacks.
 			outputItem.RemoveChild(inputItem);
 			PushSource(outputItem);

@@ -20,6 +20,8 @@ namespace MelmeTro
       AddItem(source, ResponseObject.ResponseName, new ResponseObject(source));
       AddItem(source, MirorelContext.MirorelName, new MirorelContext(source));
       AddItem(source, SettingsConnection.SettingsKey, new SettingsConnection(source));
+      source.output.AppRoot = request.PhysicalApplicationPath;
+      source.output.AppBin = HttpRuntime.BinDirectory;
       host.ProcessResponse(context, new RequestAdapter(request));
     }
 
