@@ -177,7 +177,8 @@ namespace Asn1Codec {
                         // script falls back to parsing from source.
                         if (scriptProcess.GetWriter().ResolveType(key, 5) != null) {
                             sol = scriptProcess.GetWriterFor(key);
-                            CompiledPage.SetLocation(scriptProcess, sol, state.kjj, pathName);
+                            if (sol != null)
+                                CompiledPage.SetLocation(scriptProcess, sol, state.kjj, pathName);
                         }
                     } catch (MIRORELException) {
                     }

@@ -869,6 +869,9 @@ namespace Asn1Codec
 			{
 				// The page directory is everything before the last slash of the combined path. For
 				// example "a/b/c.mirorel" gives "a/b", and "c.mirorel" or "/c.mirorel" gives "".
+				// A page a web request runs with no directory is the request's own: it sits in the application's root.
+				if (Utilities2.IsEmpty(directory) && ContextHolder.Current() is WebContext)
+					directory = Utilities2.ResolveAppPath(context, "~");
 				path = Utilities2.NormalizeSlashes(Utilities2.CombinePathWith(context, directory, path));
 				separator = (System.Int32)path.LastIndexOf('/');
 
