@@ -18,7 +18,7 @@ namespace MelmeTro {
             // The X-Frame-Options header is added only when a web context exists and the output
             // scope is at level 1 or below, so a page nested inside another render does not add
             // the header a second time.
-            if (webContext != null && ctx.output.Scope.GetLevel() <= 1) {
+            if (webContext != null && ctx.output.V.E() <= 1) {
                 Asn1Codec.ResponseWriter response = webContext.GetResponse(); 
                 response.AddHeader("X-Frame-Options","SAMEORIGIN"); 
             } 
@@ -69,15 +69,15 @@ namespace MelmeTro {
             // The list keyword is read from tmp.getapioperation, so admin mode calls
             // appGetAdminAPI and public mode calls appGetAPI. The result is stored as the apifeed
             // feed.
-            Asn1Codec.MirorelCallKeyword.Run(new Asn1Codec.MirorelCallKeyword(@"[tmp.getapioperation]", null, @"list", "_meta", null, null, @"apifeed", null, null, null, null, null, null, null, null, null, null, get_SessionExpireAt(), get_ProcessId(), null, null, null, null, null, null, false, null, null, null, null, null), ctx); 
+            Asn1Codec.MirorelCallKeyword.Run(new Asn1Codec.MirorelCallKeyword(@"[tmp.getapioperation]", null, @"list", "_meta", null, null, @"apifeed", null, null, null, null, null, null, null, null, null, null, GetScriptPath(), GetScriptName(), null, null, null, null, null, null, false, null, null, null, null, null), ctx); 
             // Sorting happens once, before the three passes below, so resources, actions and
             // events each appear in order of their name.
             Asn1Codec.SetElement.ApplyTo(new Asn1Codec.SetElement(null, "sort.feed", "[_feeds.apifeed]", null, null), ctx); // to sort by the feed's "name" property
             Asn1Codec.SetElement.ApplyTo(new Asn1Codec.SetElement(null, "sort.sort", "name", null, null), ctx);
-            Asn1Codec.MirorelCallKeyword.Run(new Asn1Codec.MirorelCallKeyword(@"feedSort", "sort", null, "_meta", null, null, @"apifeed", null, null, null, null, null, null, null, null, null, null, get_SessionExpireAt(), get_ProcessId(), null, null, null, null, null, null, false, null, null, null, null, null), ctx);
+            Asn1Codec.MirorelCallKeyword.Run(new Asn1Codec.MirorelCallKeyword(@"feedSort", "sort", null, "_meta", null, null, @"apifeed", null, null, null, null, null, null, null, null, null, null, GetScriptPath(), GetScriptName(), null, null, null, null, null, null, false, null, null, null, null, null), ctx);
             // First pass, for resources. Only scripts ending in .rsd qualify. Each one is looked
             // up with mirorelGetInfo, and _processFunction_3 writes its link.
-            Asn1Codec.MirorelCallKeyword.Run(new Asn1Codec.MirorelCallKeyword(@"[_feeds.apifeed]", null, @"list", "_meta", null, null, null, null, null, null, null, null, null, null, null, null, null, get_SessionExpireAt(), get_ProcessId(), null, null, null, null, null, null, false, null, new Asn1Codec.ContextAction(
+            Asn1Codec.MirorelCallKeyword.Run(new Asn1Codec.MirorelCallKeyword(@"[_feeds.apifeed]", null, @"list", "_meta", null, null, null, null, null, null, null, null, null, null, null, null, null, GetScriptPath(), GetScriptName(), null, null, null, null, null, null, false, null, new Asn1Codec.ContextAction(
             (Asn1Codec.RequestContext ctx1) => {
             if(Asn1Codec.IfStatement.EvaluateCondition(new Asn1Codec.IfStatement(null, null, "notnull", null, "'[list.script | endswith('.rsd') | tolower]' == 'true'", null), ctx1))
             {
@@ -91,7 +91,7 @@ namespace MelmeTro {
           <ul id=""api-resources"" class=""api-list list-unstyled"">", false, false), ctx1);
                 }
                 Asn1Codec.SetElement.ApplyTo(new Asn1Codec.SetElement(null, "info.name", "[list.script]", null, null), ctx1);
-                Asn1Codec.MirorelCallKeyword.Run(new Asn1Codec.MirorelCallKeyword("mirorelGetInfo", @"info", null, "_meta", null, null, null, null, null, null, null, null, null, null, null, null, null, get_SessionExpireAt(), get_ProcessId(), null, null, null, null, null, null, false, null, 
+                Asn1Codec.MirorelCallKeyword.Run(new Asn1Codec.MirorelCallKeyword("mirorelGetInfo", @"info", null, "_meta", null, null, null, null, null, null, null, null, null, null, null, null, null, GetScriptPath(), GetScriptName(), null, null, null, null, null, null, false, null, 
                 new Asn1Codec.ContextAction(_processFunction_3)
                 , null, null, null), ctx1);
             }
@@ -106,7 +106,7 @@ namespace MelmeTro {
             Asn1Codec.SetElement.ApplyTo(new Asn1Codec.SetElement(null, "tmp.found", "false", null, null), ctx); // to keep track of whether any items found
             // Second pass over the same sorted feed, for actions (.mirorel scripts, handled by
             // _processFunction_1).
-            Asn1Codec.MirorelCallKeyword.Run(new Asn1Codec.MirorelCallKeyword(@"[_feeds.apifeed]", null, null, "_meta", null, null, null, null, null, null, null, null, null, null, null, null, null, get_SessionExpireAt(), get_ProcessId(), null, null, null, null, null, null, false, null, 
+            Asn1Codec.MirorelCallKeyword.Run(new Asn1Codec.MirorelCallKeyword(@"[_feeds.apifeed]", null, null, "_meta", null, null, null, null, null, null, null, null, null, null, null, null, null, GetScriptPath(), GetScriptName(), null, null, null, null, null, null, false, null, 
             new Asn1Codec.ContextAction(_processFunction_1)
             , null, null, null), ctx);
             if(Asn1Codec.IfStatement.EvaluateCondition(new Asn1Codec.IfStatement(null, null, "notnull", null, "'[tmp.found]' == 'true'", null), ctx))
@@ -116,7 +116,7 @@ namespace MelmeTro {
             } 
             Asn1Codec.SetElement.ApplyTo(new Asn1Codec.SetElement(null, "tmp.found", "false", null, null), ctx); // to keep track of whether any items found
             // Third pass, for events (.rse scripts, handled by _processFunction_2).
-            Asn1Codec.MirorelCallKeyword.Run(new Asn1Codec.MirorelCallKeyword(@"[_feeds.apifeed]", null, null, "_meta", null, null, null, null, null, null, null, null, null, null, null, null, null, get_SessionExpireAt(), get_ProcessId(), null, null, null, null, null, null, false, null, 
+            Asn1Codec.MirorelCallKeyword.Run(new Asn1Codec.MirorelCallKeyword(@"[_feeds.apifeed]", null, null, "_meta", null, null, null, null, null, null, null, null, null, null, null, null, null, GetScriptPath(), GetScriptName(), null, null, null, null, null, null, false, null, 
             new Asn1Codec.ContextAction(_processFunction_2)
             , null, null, null), ctx);
             if(Asn1Codec.IfStatement.EvaluateCondition(new Asn1Codec.IfStatement(null, null, "notnull", null, "'[tmp.found]' == 'true'", null), ctx))
@@ -442,7 +442,7 @@ namespace MelmeTro {
     ", false, false), ctx);
             // The shared format notes are included inside api-main, before the closing tags
             // written next, so they appear at the end of the main column.
-            Asn1Codec.IncludeTag.ExecuteScript(new Asn1Codec.IncludeTag(@"~/includes/api-format.rst", null, get_SessionExpireAt()), ctx);
+            Asn1Codec.IncludeTag.ExecuteScript(new Asn1Codec.IncludeTag(@"~/includes/api-format.rst", null, GetScriptPath()), ctx);
             Asn1Codec.PrintTagHandler.WriteOutput(new Asn1Codec.PrintTagHandler(@"
     
   </div>
