@@ -19,7 +19,7 @@ namespace MelmeTro
 		protected internal override void Exec(RequestContext ctx)
 		{
 			WebContext miroRel = ContextHolder.GetMIROREL();
-			if (miroRel != null && ctx.output.Stack.Count() <= 1)
+			if (miroRel != null && ctx.output.V.E() <= 1)
 			{
 				ResponseWriter response = miroRel.GetResponse();
 				response.AddHeader("X-Frame-Options", "SAMEORIGIN");
@@ -33,7 +33,7 @@ namespace MelmeTro
 				{
 					licenseInfoAction = new ContextAction(CheckSerialNumber);
 				}
-				MirorelCallKeyword.Run(new MirorelCallKeyword("odataGetLicenseInfo", null, "out", "_meta", null, null, null, null, null, null, null, null, null, null, null, null, null, ProcessingLogger(), ExtendedProperties(), null, null, null, null, null, null, false, null, licenseInfoAction, null, null, null), ctx);
+				MirorelCallKeyword.Run(new MirorelCallKeyword("odataGetLicenseInfo", null, "out", "_meta", null, null, null, null, null, null, null, null, null, null, null, null, null, GetScriptPath(), GetScriptName(), null, null, null, null, null, null, false, null, licenseInfoAction, null, null, null), ctx);
 			}
 			catch (Exception ex)
 			{

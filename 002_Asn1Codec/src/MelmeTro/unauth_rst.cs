@@ -17,7 +17,7 @@ namespace MelmeTro
             WebContext webCtx = ContextHolder.GetCurrent();
             // The header is added only when a web context exists and at most one script is on the
             // output stack, so an included copy of this page adds no second header.
-            if (webCtx != null && ctx.output.Scripts.GetCount() <= 1)
+            if (webCtx != null && ctx.output.V.E() <= 1)
             {
                 ResponseWriter restHeader = webCtx.GetResponse();
                 restHeader.AddHeader("X-Frame-Options", "SAMEORIGIN");
