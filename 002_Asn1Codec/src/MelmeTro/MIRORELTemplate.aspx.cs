@@ -42,7 +42,7 @@ namespace MelmeTro {
         eng.SetResponseStream(Context.Response.OutputStream);
       }
 
-      string contentFile = Asn1Codec.Utilities2.ResolveAppPath(l, Context.Request.FilePath);
+      string contentFile = Asn1Codec.Utilities2.ResolveAppPath(l, Context.Request.AppRelativeCurrentExecutionFilePath);
       string contentCmd;
 
       if (contentFile == null) {
@@ -54,7 +54,7 @@ namespace MelmeTro {
         contentCmd = string.Concat(contentFile.Trim(), ".rst");
       }
 
-      string relativePath = Context.Request.FilePath.Replace("~/", "");
+      string relativePath = Context.Request.AppRelativeCurrentExecutionFilePath.Replace("~/", "");
       string templateName = string.Concat(relativePath.Trim(), ".rst");
 
       // If the content file exists, a file template is tried before a compiled one. If not, the

@@ -20,9 +20,11 @@ namespace MelmeTro
     partial void SetUp()
     {
       writer = new FeedRequestHandler(null);
-      // The writers write the feed to the request's source, the script's text goes to its buffer: both the response.
+      // The writers write the feed to the request's source, the script's text goes to its buffer: both the
+      // response, or the text alone to the template stream where one is set (a template page writes no feed).
       OutputStream stream = response == null ? null : new OutputStream(response);
-      context = host.CreateContext(writer, stream, stream);
+      OutputStream text = template == null ? stream : new OutputStream(template);
+      context = host.CreateContext(writer, stream, text);
       // The context takes the writer off the request's operation stack for its own items; the
       // request keeps it under the operations it runs, for what they write to it (info items).
       ((OperationContext)context).GetSource().PushOperation(writer);
