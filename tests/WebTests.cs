@@ -26,6 +26,9 @@ namespace MelmeTro.Tests
       Directory.CreateDirectory(Path.Combine(dir, "bin"));
       Directory.CreateDirectory(Path.Combine(dir, "files"));
       File.Copy(Path.Combine(repo, "site", "Global.asax"), Path.Combine(dir, "Global.asax"));
+      Directory.CreateDirectory(Path.Combine(dir, "includes"));
+      foreach (string include in Directory.GetFiles(Path.Combine(repo, "site", "includes")))
+        File.Copy(include, Path.Combine(dir, "includes", Path.GetFileName(include)));
       // The site as shipped, with the request log MelmeTro.Global keeps when the RequestLog setting names a file.
       File.WriteAllText(Path.Combine(dir, "web.config"), File.ReadAllText(Path.Combine(repo, "site", "web.config")).Replace("<configuration>",
         "<configuration>\n  <appSettings><add key=\"RequestLog\" value=\"" + Path.Combine(dir, "requests.log") + "\" /></appSettings>"));
@@ -261,6 +264,56 @@ namespace MelmeTro.Tests
     public void TheDataHandlerAnswersNotFoundForAScriptThatIsNotThere()
     {
       Assert.Equal(404, Get("/none.rsd").status);
+    }
+
+    private string Page(string path)
+    {
+      var r = Send("GET", path, null, null);
+      Assert.Equal(200, r.Item1.status);
+      Assert.Equal("text/html", r.type);
+      Assert.DoesNotContain("<rss", r.Item1.body);
+      return r.Item1.body;
+    }
+
+    [Fact]
+    public void TheLoginPageRendersItsFormInUtf8()
+    {
+      string body = Page("/login.rst");
+      Assert.Contains("<div id=\"loginform\"", body);
+      Assert.Contains("<strong>\u30ed\u30b0\u30a4\u30f3</strong>", body);
+      Assert.Contains("action=\"Login.aspx?ReturnUrl=%2Fdefault.rst\"", body);
+    }
+
+    [Fact]
+    public void ThePagesIncludingTheSiteConfigShowItsValues()
+    {
+      Assert.Contains("mailto:support@melmetro.co.jp", Page("/error.rst"));
+      Assert.Contains("id=\"connectionTable\"", Page("/connections.rst"));
+      Assert.Contains("<h3 class=\"title\">", Page("/about.rst"));
+    }
+
+    [Fact]
+    public void TheApiPagesListTheServiceMetadataAndSwaggerLinks()
+    {
+      Assert.Contains("/api.rsc/$metadata</a>", Page("/api.rst"));
+      Assert.Contains("id=\"api-toc-container\"", Page("/admin.rst"));
+    }
+
+    [Fact]
+    public void TheUnauthPageSaysUnauthorizedAndTheDefaultPageSendsToAboutWithoutALicence()
+    {
+      Assert.Contains("<h3 class=\"panel-title\">401 Unauthorized</h3>", Page("/unauth.rst"));
+      var request = (HttpWebRequest)WebRequest.Create("http://127.0.0.1:" + port + "/default.rst");
+      request.AllowAutoRedirect = false;
+      using (var response = (HttpWebResponse)request.GetResponse())
+        Assert.Equal("about.rst", response.Headers["Location"]);
+    }
+
+    [Fact]
+    public void TheDriversPageListsTheInstalledProvidersAndAHelpPageRenders()
+    {
+      Assert.Contains("title=\"Connection to MySQL.\"", Page("/drivers.rst"));
+      Assert.Contains("<h2>Connection String Options</h2>", Page("/help/odata/Connection.rst"));
     }
   }
 }
