@@ -296,7 +296,8 @@ namespace MelmeTro.Tests
     public void TheApiPagesListTheServiceMetadataAndSwaggerLinks()
     {
       Assert.Contains("/api.rsc/$metadata</a>", Page("/api.rst"));
-      Assert.Contains("id=\"api-toc-container\"", Page("/admin.rst"));
+      // admin.rst sets isadminapi before it includes api.rst: the page lists the admin API.
+      Assert.Contains("/admin.rsc/$metadata</a>", Page("/admin.rst"));
     }
 
     [Fact]

@@ -55,11 +55,20 @@ namespace Asn1Codec
         }
         internal static int ToInt(string text, int defaultValue) { return rW(text, defaultValue); }
         internal static int ToInt32(string text, int defaultValue) { return rW(text, defaultValue); }
-        /// <summary>The boolean in text, or the default when text is no boolean.</summary>
+        /// <summary>
+        /// The boolean in text (1/y/yes/t/true/on, 0/n/no/f/false/off, as 006's Utilities.ParseBool reads it), the
+        /// default for empty text; other text is no boolean (LocalizedException, which mirorel:if catches).
+        /// </summary>
         internal static bool rg(string text, bool defaultValue)
         {
-            bool value;
-            return bool.TryParse(text, out value) ? value : defaultValue;
+            if (string.IsNullOrEmpty(text))
+                return defaultValue;
+            switch (text.Trim().ToLower())
+            {
+                case "1": case "y": case "yes": case "t": case "true": case "on": return true;
+                case "0": case "n": case "no": case "f": case "false": case "off": return false;
+            }
+            throw new LocalizedException("Error parsing boolean value [" + text + "].");
         }
         internal static bool ToBoolean(string text, bool defaultValue) { return rg(text, defaultValue); }
         internal static bool ParseBool(string text, bool defaultValue) { return rg(text, defaultValue); }
