@@ -311,9 +311,10 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
-    public void TheDriversPageListsTheInstalledProvidersAndAHelpPageRenders()
+    public void TheDriversAndConnectionSettingsPagesListTheProvidersAndAHelpPageRenders()
     {
       Assert.Contains("title=\"Connection to MySQL.\"", Page("/drivers.rst"));
+      Assert.Contains("id=\"ConnectionForm\"", Page("/connection-settings.rst?driver=System.Data.CData.MySQL"));
       Assert.Contains("<h2>Connection String Options</h2>", Page("/help/odata/Connection.rst"));
     }
   }
