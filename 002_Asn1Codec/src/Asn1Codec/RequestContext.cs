@@ -129,12 +129,11 @@ namespace Asn1Codec
 				itemTable.Remove(name.ToLower());
 		}
 
-		/// <summary>The first of name, name1, name2, ... that no item of the request has yet.</summary>
+		/// <summary>The first of name1, name2, ... that no item of the request has yet.</summary>
 		public string NextFreeName(string name)
 		{
-			string free = name;
-			for (int i = 1; FindItem(free) != null; i++)
-				free = name + i;
+			string free;
+			for (int i = 1; FindItem(free = name + i) != null; i++) ;
 			return free;
 		}
 
