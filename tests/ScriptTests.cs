@@ -337,5 +337,178 @@ namespace MelmeTro.Tests
       Assert.Equal(1, missing.code);
       Assert.Contains("Unknown operation", missing.error);
     }
+
+    [Fact]
+    public void SetTakesItsBodySetmItsLinesSetcItsTextAndUnsetDrops()
+    {
+      // The help pages' mirorel:set, setm, setc and unset examples.
+      string s = Script("setters.mirorel",
+        "<mirorel:set item=\"input\" attr=\"message\">\n" +
+        "  Dear [name],\n" +
+        "  Please confirm by [date].\n" +
+        "</mirorel:set>\n" +
+        "<mirorel:setm item=\"input\">\n" +
+        "company = ContactCompany\n" +
+        "includespace = \" This string has a leading space\"\n" +
+        "</mirorel:setm>\n" +
+        "<mirorel:setc item=\"input\" attr=\"xpath\" value=\"/root/book[1]/@name\" />\n" +
+        "<mirorel:push item=\"input\"/>\n" +
+        "<mirorel:set attr=\"path\" value=\"[dir]\"/>\n" +
+        "<mirorel:call op=fileListDir?mask=*.log>\n" +
+        "  <mirorel:unset attr=file:size/>\n" +
+        "  <mirorel:push/>\n" +
+        "</mirorel:call>\n");
+      var r = Melmetro.Run(s, "-name", "Ann", "-date", "Friday", "-dir", Path.Combine(dir, "files"), "-@json");
+      Assert.Equal(0, r.code);
+      Assert.Contains("Dear Ann,\\n  Please confirm by Friday.", r.output);
+      Assert.Contains("\"company\":\"ContactCompany\"", r.output);
+      Assert.Contains("\"includespace\":\" This string has a leading space\"", r.output);
+      Assert.Contains("\"xpath\":\"/root/book[1]/@name\"", r.output);
+      Assert.Contains("\"file:name\":\"two.log\"", r.output);
+      Assert.DoesNotContain("file:size", r.output);
+    }
+
+    [Fact]
+    public void CallReadsItsInputItemAndTheQueryStringAndNamesItsOutputsByDepth()
+    {
+      // The help page's mirorel:call examples: in= replaces the default item, the query string
+      // overrides the input item, and nested calls read each other's items as _out1 and _out2.
+      string s = Script("inputs.mirorel",
+        "<mirorel:set attr=\"mask\" value=\"*.* -- Will be ignored --\"/>\n" +
+        "<mirorel:set attr=\"myinput.mask\" value=\"*.txt -- will be overridden --\"/>\n" +
+        "<mirorel:set attr=\"myinput.path\" value=\"[dir]\"/>\n" +
+        "<mirorel:call op=\"fileListDir?mask=*.log\" in=\"myinput\">\n" +
+        "  <mirorel:call op=\"fileListDir?mask=one.*\" in=\"myinput\">\n" +
+        "    <mirorel:set attr=\"out.pair\" value=\"[_out1.file:name]/[_out2.file:name]\"/>\n" +
+        "  </mirorel:call>\n" +
+        "</mirorel:call>\n" +
+        "<mirorel:push item=\"out\"/>\n");
+      var r = Melmetro.Run(s, "-dir", Path.Combine(dir, "files"));
+      Assert.Equal(0, r.code);
+      Assert.Matches("pair\\s*: two.log/one.txt\\s", r.output);
+    }
+
+    [Fact]
+    public void SelectRunsTheMatchingCaseOrTheDefault()
+    {
+      // The help page's mirorel:select / case / default example.
+      string s = Script("select.mirorel",
+        "<mirorel:select value=\"[company_name]\">\n" +
+        "  <mirorel:case value=\"CompanyA\">\n" +
+        "    <img src=\"a.ico\" />\n" +
+        "  </mirorel:case>\n" +
+        "  <mirorel:case value=\"CompanyB\">\n" +
+        "    <img src=\"b.ico\" />\n" +
+        "  </mirorel:case>\n" +
+        "  <mirorel:default>\n" +
+        "    <img src=\"generic.ico\"/>\n" +
+        "  </mirorel:default>\n" +
+        "</mirorel:select>\n");
+      var b = Melmetro.Run(s, "-company_name", "CompanyB");
+      var other = Melmetro.Run(s, "-company_name", "CompanyC");
+      Assert.Equal(0, b.code);
+      Assert.Equal("<img src=\"b.ico\" />", b.output.Trim());
+      Assert.Equal(0, other.code);
+      Assert.Equal("<img src=\"generic.ico\"/>", other.output.Trim());
+    }
+
+    [Fact]
+    public void EnumWalksAnItemExpandsAValueListAndBreaks()
+    {
+      // The help pages' mirorel:enum (item, expand) and mirorel:break examples.
+      string s = Script("enumitem.mirorel",
+        "<mirorel:set item=\"input\" attr=\"Greeting\" value=\"Hello\" />\n" +
+        "<mirorel:set item=\"input\" attr=\"Goodbye\" value=\"See ya\" />\n" +
+        "<mirorel:enum item=\"input\">[_attr] is [_value];</mirorel:enum>\n" +
+        "<mirorel:set attr=\"foo.email#1\" value=\"user1@sample-firm.example\"/>\n" +
+        "<mirorel:set attr=\"foo.email#2\" value=\"user2@sample-firm.example\"/>\n" +
+        "<mirorel:enum attr=\"foo.email\" expand=\"true\">([_index]) [_attr] -> [_value];</mirorel:enum>\n" +
+        "<mirorel:set attr=\"bar.attr1\" value=\"value1\"/>\n" +
+        "<mirorel:set attr=\"bar.attr2\" value=\"value2\"/>\n" +
+        "<mirorel:set attr=\"bar.attr3\" value=\"value3\"/>\n" +
+        "<mirorel:enum item=\"bar\">[_index]: [_attr] has the value [_value].\n" +
+        "<mirorel:equals attr=\"_index\" value=\"2\"><mirorel:break/></mirorel:equals>\n" +
+        "</mirorel:enum>\n");
+      var r = Melmetro.Run(s);
+      Assert.Equal(0, r.code);
+      Assert.Contains("goodbye is See ya;greeting is Hello;", r.output);
+      Assert.Contains("(1) email#1 -> user1@sample-firm.example;(2) email#2 -> user2@sample-firm.example;", r.output);
+      Assert.Contains("2: attr2 has the value value2.", r.output);
+      Assert.DoesNotContain("attr3", r.output);
+    }
+
+    [Fact]
+    public void NullExistsNotEqualsMatchAndCheckTestTheirValues()
+    {
+      // The help pages' mirorel:null / exists (with else), notequals and match examples, and check.
+      string s = Script("conditions2.mirorel",
+        "<mirorel:set attr=\"path\" value=\"[dir]\"/>\n" +
+        "<mirorel:call op=\"fileListDir\" output=\"out\">\n" +
+        "  <mirorel:notequals attr=\"file:extension\" value=\".log\">\n" +
+        "    <mirorel:null attr=\"filename\">\n" +
+        "      <mirorel:set attr=\"title\" value=\"Unnamed File\"/>\n" +
+        "    <mirorel:else><mirorel:set attr=\"title\" value=\"[filename]\"/></mirorel:else>\n" +
+        "    </mirorel:null>\n" +
+        "    <mirorel:exists attr=\"file:name\">\n" +
+        "      <mirorel:set attr=\"name\" value=\"[out.file:name]\"/>\n" +
+        "    </mirorel:exists>\n" +
+        "    <mirorel:push title=\"[title]: [name]\"/>\n" +
+        "  </mirorel:notequals>\n" +
+        "</mirorel:call>\n" +
+        "<mirorel:match pattern=\"^\\[-+\\]?\\[0-9\\]*\\.?\\[0-9\\]*$\" type=\"regex\" value=\"-3.14\">\n" +
+        "  <mirorel:set attr=\"m.number\" value=\"yes\"/>\n" +
+        "</mirorel:match>\n" +
+        "<mirorel:match pattern=\"^\\[0-9\\]+$\" type=\"regex\" value=\"-3.14\">\n" +
+        "  <mirorel:set attr=\"m.integer\" value=\"yes\"/>\n" +
+        "</mirorel:match>\n" +
+        "<mirorel:check value=\"false\"><mirorel:else><mirorel:set attr=\"m.checked\" value=\"no\"/></mirorel:else></mirorel:check>\n" +
+        "<mirorel:push item=\"m\"/>\n");
+      var r = Melmetro.Run(s, "-dir", Path.Combine(dir, "files"));
+      Assert.Equal(0, r.code);
+      Assert.Matches("rss:title\\s*: Unnamed File: one.txt\\s", r.output);
+      Assert.Matches("rss:title\\s*: Unnamed File: Err.txt\\s", r.output);
+      Assert.DoesNotContain("two.log", r.output);
+      Assert.Matches("number\\s*: yes\\s", r.output);
+      Assert.DoesNotContain("integer", r.output);
+      Assert.Matches("checked\\s*: no\\s", r.output);
+    }
+
+    [Fact]
+    public void MapCopiesNamedAndPrefixedAttributes()
+    {
+      // The help page's mirorel:map examples.
+      string s = Script("map.mirorel",
+        "<mirorel:set item=\"item1\" attr=\"var1\" value=\"x\"/>\n" +
+        "<mirorel:set item=\"item1\" attr=\"var2\" value=\"y\"/>\n" +
+        "<mirorel:set item=\"item2\" attr=\"attr1\" value=\"z\"/>\n" +
+        "<mirorel:map to=\"item2\" from=\"item1\" map=\"attr1=var1, attr2=var2\"/>\n" +
+        "<mirorel:push item=\"item2\"/>\n" +
+        "<mirorel:set item=\"soapout\" attr=\"soap:name\" value=\"Ann\"/>\n" +
+        "<mirorel:map from=\"soapout\" to=\"customer\" map=\"customer:* = soap:*\"/>\n" +
+        "<mirorel:push item=\"customer\"/>\n");
+      var r = Melmetro.Run(s, "-@json");
+      Assert.Equal(0, r.code);
+      Assert.Contains("{\"attr1\":\"x\",\"attr2\":\"y\"}", r.output);
+      Assert.Contains("{\"customer:name\":\"Ann\"}", r.output);
+    }
+
+    [Fact]
+    public void IncludeRunsTheNamedScriptAndValidateStopsWithItsMessage()
+    {
+      // The help pages' mirorel:include and mirorel:validate examples.
+      Script("globals.mirorel",
+        "<mirorel:set attr=\"companyname\" value=\"Sample Firm\"/>\n" +
+        "<mirorel:set attr=\"copyright\" value=\"(c) Sample Firm\"/>\n");
+      string s = Script("include.mirorel",
+        "<mirorel:include file=\"globals.mirorel\"/>\n" +
+        "[companyname] [copyright]\n" +
+        "<mirorel:validate attr=\"_query.Id\" desc=\"The Id is required to delete.\"/>\n" +
+        "after\n");
+      var r = Melmetro.Run(s);
+      Assert.Equal(1, r.code);
+      Assert.Contains("Sample Firm (c) Sample Firm", r.output);
+      Assert.DoesNotContain("after", r.output);
+      Assert.Contains("The Id is required to delete.", r.error);
+    }
   }
 }
