@@ -15,10 +15,10 @@ namespace Asn1Codec
             Array.Copy(source, sourceIndex, target, targetIndex, length);
         }
 
-        /// <summary>The current time in milliseconds.</summary>
+        /// <summary>The current time in milliseconds since 1970-01-01 UTC (the file times' and NTLM's scale).</summary>
         internal static long F()
         {
-            return DateTime.Now.Ticks / TimeSpan.TicksPerMillisecond;
+            return (DateTime.UtcNow.Ticks - 621355968000000000L) / TimeSpan.TicksPerMillisecond;
         }
 
         internal static long GetTicks() { return F(); }

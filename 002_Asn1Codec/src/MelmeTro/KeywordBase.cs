@@ -119,6 +119,10 @@ namespace Asn1Codec {
                 ElementBase child = (ElementBase)((PathNode2)cursor.Next()).tag;
                 if (child != null) {
                     child.Execute(context);
+                    // A mirorel:cache that served the output from its cache ends the script here.
+                    if (child is CacheKeyword && ((CacheKeyword)child).HasCompleted()) {
+                        return;
+                    }
                 }
             }
         }
