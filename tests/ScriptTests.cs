@@ -326,6 +326,10 @@ namespace MelmeTro.Tests
       Assert.Equal(1, unknown.code);
       Assert.Contains("bogus", unknown.error);
 
+      var malformed = Melmetro.Run(Script("malformed.mirorel", "<mirorel:set attr=\"x\" value=\"[y | lower\"/>\n"));
+      Assert.Equal(1, malformed.code);
+      Assert.Contains("Malformed formatter", malformed.error);
+
       string failing = Script("fail.mirorel",
         "<mirorel:set attr=\"path\" value=\"[dir]\"/>\n" +
         "<mirorel:call op=\"fileListDir\"><mirorel:push/></mirorel:call>\n");
@@ -509,6 +513,28 @@ namespace MelmeTro.Tests
       Assert.Contains("Sample Firm (c) Sample Firm", r.output);
       Assert.DoesNotContain("after", r.output);
       Assert.Contains("The Id is required to delete.", r.error);
+    }
+
+    [Fact]
+    public void CacheReplaysTheSavedFeedUntilUpdateIsAsked()
+    {
+      // The help page's mirorel:cache file example: a second run within the duration reads the
+      // file instead of running the rest of the script; update="true" runs it again.
+      string text =
+        "<mirorel:set attr=\"customer_type\" value=\"a/b\"/>\n" +
+        "<mirorel:cache duration=\"10\" file=\"[dir]/cache_[customer_type |tofilename].xml\" update=\"[update]\"/>\n" +
+        "<mirorel:set attr=\"x\" value=\"run [n]\"/>\n" +
+        "<mirorel:push/>\n";
+      string s = Script("cache.mirorel", text);
+      var first = Melmetro.Run(s, "-dir", dir, "-n", "1", "-update", "false");
+      var second = Melmetro.Run(s, "-dir", dir, "-n", "2", "-update", "false");
+      var updated = Melmetro.Run(s, "-dir", dir, "-n", "3", "-update", "true");
+      Assert.True(File.Exists(Path.Combine(dir, "cache_a_b.xml")));
+      Assert.Contains("run 1", first.output);
+      Assert.Equal(0, second.code);
+      Assert.Contains("run 1", second.output);
+      Assert.DoesNotContain("run 2", second.output);
+      Assert.Contains("run 3", updated.output);
     }
   }
 }
