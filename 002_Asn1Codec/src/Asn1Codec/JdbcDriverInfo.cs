@@ -5,7 +5,7 @@ namespace Asn1Codec
 
 	#region JdbcDriverInfo
 	
-	public class JdbcDriverInfo : Asn1Codec.DriverInfo
+	public partial class JdbcDriverInfo : Asn1Codec.DriverInfo
 	{
 		#region Constructors
 		public JdbcDriverInfo(string id, string className, string urlPrefix, string urlSuffix, Asn1Codec.TypedStack<Asn1Codec.ConnectionSettings4> properties) : base(id, 1, className, properties)

@@ -153,7 +153,7 @@ namespace dbops
 					false,
 					true,
 					false,
-					StringUtil.ParseBoolean(rs.GetString("is_nullable"), false),
+					StringUtil.ParseBool(rs.GetString("is_nullable"), false),
 					rs.GetBool("IS_READONLY"),
 					rs.GetBool("IS_KEY"),
 					isIdentity,
@@ -311,10 +311,10 @@ namespace Asn1Codec
 		{
 		}
 
-		protected internal override ColumnInfo[] PrepareTableColumns(CommandTimeoutSetter.WriteFlags optimizedCreationData, SqlTable destTable, ColumnInfo[] columns, SyncOptions options)
+		protected internal override ColumnInfo[] BackupAndGetColumns(CommandTimeoutSetter.WriteFlags optimizedCreationData, SqlTable destTable, ColumnInfo[] columns, SyncOptions options)
 		{
-			DbOption dbOption = connection.GetDbOption();
-			String DDLCap = StringUtil.ToUpperInvariant(dbOption.DDLCapabilities);
+			DbOption dbOption = dataAccess.GetDbOption();
+			String DDLCap = StringUtil.ToUpper(dbOption.DDLCapabilities);
 			// A null capability string means the driver reported nothing, so every DDL operation
 			// is allowed; an empty string, the value older drivers get, allows none of them.
 			bool create = DDLCap == null || DDLCap.Contains("CREATE");
@@ -323,7 +323,7 @@ namespace Asn1Codec
 			ColumnInfo[] infos=null;
 			try
 			{
-			 infos = connection.GetColumns(destTable.GetCatalog(), destTable.GetSchema(), destTable.GetName());
+			 infos = dataAccess.GetColumns(destTable.GetCatalog(), destTable.GetSchema(), destTable.GetName());
 			}
 			catch (Exception)
 			{
@@ -341,8 +341,8 @@ namespace Asn1Codec
 					dropTable(destTable);
 					table_exists = false;
 				} else {
-					if (logger_ != null)
-						logger_.Log(RealDbDataAccess.VERBOSITY_WARNING, "", "Skipped table dropping operation.");
+					if (logger != null)
+						logger.Log(RealDbDataAccess.VERBOSITY_WARNING, "", "Skipped table dropping operation.");
 				}
 			}
 			bool table_created_or_altered = false;
@@ -350,28 +350,28 @@ namespace Asn1Codec
 			{
 				if (alter)
 				{
-					if (alterTableSchema(destTable, columns, infos, options))
+					if (SyncSchema(destTable, columns, infos, options))
 						table_created_or_altered = true;
 				} else {
-					if (logger_ != null)
-						logger_.Log(RealDbDataAccess.VERBOSITY_WARNING, "", "Skipped table schema alteration operation.");
+					if (logger != null)
+						logger.Log(RealDbDataAccess.VERBOSITY_WARNING, "", "Skipped table schema alteration operation.");
 				}
 			} else {
 				if (create)
 				{
-					destTable = createTable(destTable, columns);
+					destTable = CreateTable(destTable, columns);
 					table_created_or_altered = true;
-					optimizedCreationData.hasTableBeenCreated = true;
+					optimizedCreationData.IsCreated = true;
 				} else {
-					if (logger_ != null)
-						logger_.Log(RealDbDataAccess.VERBOSITY_WARNING, "", "Skipped table creation operation.");
+					if (logger != null)
+						logger.Log(RealDbDataAccess.VERBOSITY_WARNING, "", "Skipped table creation operation.");
 				}
 			}
 			// Columns are read again after a create or alter so the writer sees the table as the
 			// driver now reports it, not as it was requested.
 			if (table_created_or_altered)
 			{
-				infos = connection.GetColumns(destTable.GetCatalog(), destTable.GetSchema(), destTable.GetName());
+				infos = dataAccess.GetColumns(destTable.GetCatalog(), destTable.GetSchema(), destTable.GetName());
 			}
 			// With no usable column list and creation not allowed, the incoming columns are the
 			// only shape left to write against; when creation is allowed, an empty result is
@@ -383,33 +383,33 @@ namespace Asn1Codec
 			return (ColumnInfo[])infos;
 		}
 
-		protected internal override RunStatus WriteResultSet(IResultSet srcResultSet, SqlTable destTable, SyncOptions options)
+		protected internal override RunStatus ExecuteCache(IResultSet srcResultSet, SqlTable destTable, SyncOptions options)
 		{
-			TableSchemaWriter statementBatcher = new TableSchemaWriter(connection, logger_);
+			TableSchemaWriter statementBatcher = new TableSchemaWriter(dataAccess, logger);
 			// A table created in this run is not emptied, because it holds no rows yet.
-			if (options.HasOpenFlag(1) && !dataAccess.hasTableBeenCreated)
-				truncateTable(dataAccess, destTable);
-			return statementBatcher.BuildResult(srcResultSet, destTable, dataAccess.paramSupport, options);
+			if (options.HasOpenFlag(1) && !state.IsCreated)
+				truncateTable(state, destTable);
+			return statementBatcher.BuildResult(srcResultSet, destTable, state.Columns, options);
 		}
 
-		private void truncateTable(CommandTimeoutSetter.WriteFlags dataAccess, SqlTable destTable)
+		private void truncateTable(CommandTimeoutSetter.WriteFlags flags, SqlTable destTable)
 		{
 			try
 			{
-				TableSql.DeleteAllRows(connection, destTable);
-				dataAccess.hasTableBeenTruncated = true;
-				if (logger_ != null)
+				TableSql.DeleteAllRows(dataAccess, destTable);
+				flags.IsTruncated = true;
+				if (logger != null)
 				{
-					logger_.Log(RealDbDataAccess.VERBOSITY_INFO, "", "Truncated the table '{0}'.", new string[] {
+					logger.Log(RealDbDataAccess.VERBOSITY_INFO, "", "Truncated the table '{0}'.", new string[] {
 						destTable.GetFullName('[', ']')
 					});
 				}
 			}
 			catch (Exception e)
 			{
-				if (logger_ != null)
+				if (logger != null)
 				{
-					logger_.Log(RealDbDataAccess.VERBOSITY_ERROR, "", "Unable to truncate the table '{0}'. Error: {1}", new string[] {
+					logger.Log(RealDbDataAccess.VERBOSITY_ERROR, "", "Unable to truncate the table '{0}'. Error: {1}", new string[] {
 						destTable.GetFullName('[', ']'),
 						StringUtil.ExceptionToString(e)
 					});
@@ -423,19 +423,19 @@ namespace Asn1Codec
 		{
 			try
 			{
-				TableSql.DropTable(connection, table);
-				if (logger_ != null)
+				TableSql.DropTable(dataAccess, table);
+				if (logger != null)
 				{
-					logger_.Log(RealDbDataAccess.VERBOSITY_INFO, "", "Dropped the table {0}.", new string[] {
+					logger.Log(RealDbDataAccess.VERBOSITY_INFO, "", "Dropped the table {0}.", new string[] {
 						table.GetFullName('[', ']')
 					});
 				}
 			}
 			catch (Exception e)
 			{
-				if (logger_ != null)
+				if (logger != null)
 				{
-					logger_.Log(RealDbDataAccess.VERBOSITY_WARNING, "", "Unable to drop the table: {0}. Error: {1}", new string[] {
+					logger.Log(RealDbDataAccess.VERBOSITY_WARNING, "", "Unable to drop the table: {0}. Error: {1}", new string[] {
 						table.GetFullName('[', ']'),
 						StringUtil.ExceptionToString(e)
 					});
