@@ -6,16 +6,8 @@ namespace execmodel
     /// Represents a "storable" source column that plugs a source and feeds it to a target
     /// Plugable interface  denotes a component that can be associated with a node of a source tree.
     /// </summary>
-    public class SourcePath : SourceColumn
+    public partial class SourcePath : SourceColumn
     {
-        /// <summary>
-        /// The data access a rowset or proxy reads its source through.
-        /// </summary>
-        internal sealed class DataAccessHolder
-        {
-            internal IDataAccess dataAccess;
-        }
-
         public SourcePath(SqlColumn feedingColumn, IOperator parentOperator, SqlTable sourceTable) : this(feedingColumn, feedingColumn.GetValueExpr(), feedingColumn.GetColumnName(), sourceTable, feedingColumn.GetAlias(), null as string, parentOperator)
         {
             object meta = feedingColumn.GetMetadata();
