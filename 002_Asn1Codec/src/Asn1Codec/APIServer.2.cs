@@ -91,7 +91,7 @@ namespace Asn1Codec
 
 		public long TenthValue;
 	}
-	internal sealed class ProcessState
+	internal sealed partial class ProcessState
 	{
 		public ProcessState()
 		{
@@ -102,17 +102,6 @@ namespace Asn1Codec
 		internal static Process GetCurrentProcessInfo(char code, int seed)
 		{
 			return Process.GetCurrentProcess();
-		}
-
-
-		/// <summary>
-		/// The column name is cast with "as string", so a non-string name becomes null before the
-		/// row lookup.
-		/// </summary>
-		internal static object ReadColumnValue<T0, T1>(T1 row, T0 columnName, int code, int seed)
-		where T0 : class where T1 : DataRow
-		{
-			return row[columnName as string];
 		}
 
 

@@ -10,7 +10,7 @@ namespace Asn1Codec {
 	/// (Version 0) or as a fixed-width table (Version 1, set by ReadSettings when TableFormat is
 	/// on).
 	/// </summary>
-	internal sealed class ConsoleFeedWriter : ResponseBase, IResponseWriter
+	internal sealed partial class ConsoleFeedWriter : ResponseBase, IResponseWriter
 	{
 
 		/// <summary>

@@ -10,7 +10,7 @@ namespace Asn1Codec
 	/// input blocks at a time and holding back the last block until end of input so it can go
 	/// through TransformFinalBlock.
 	/// </summary>
-	internal sealed class DecryptingStream : StreamAdapter
+	internal sealed partial class DecryptingStream : StreamAdapter
 	{
 		private ByteSource.StreamState state;
 
@@ -205,12 +205,6 @@ namespace Asn1Codec
 					this.FinishDecoding();
 				}
 			}
-		}
-
-		internal static DataTable ReadSchemaTable<T0, T1>(T0 connection, T1 collectionName, int key1, int key2) where T0 : DbConnection where T1 : class
-		{
-			DataTable result = connection.GetSchema(collectionName as string);
-			return result;
 		}
 	}
 }

@@ -3,7 +3,7 @@ using System.Collections;
 
 namespace Asn1Codec 
 {
-    internal sealed class SessionHelper 
+    internal sealed partial class SessionHelper 
 	{
 		
 		public static ElementBase CreateKeyword(PathNode2 rbxKeyWord) 

@@ -8,6 +8,8 @@ using System.Text;
 
 using EvdeFen.Sql;
 using Asn1Codec;
+using StatementType = EvdeFen.Sql.StatementType;
+using ByteConverter = Asn1Codec.ByteConverter;
 
 namespace dbops
 {
@@ -300,8 +302,8 @@ namespace dbops
                     continue;
                 }
                 
-                ((QueryParameterCollection) pStatement)[4].SetValue(constraintName as string);
-                ((QueryParameterCollection) pStatement)[5].SetValue(constraintName as string);
+                ((QueryParameterCollection) pStatement).Get(4).SetValue(constraintName as string);
+                ((QueryParameterCollection) pStatement).Get(5).SetValue(constraintName as string);
                 
                 // Each filter is written as "column = value or value is null" with two separately
                 // named parameters, so a null schema, table or constraint widens the match rather
@@ -362,11 +364,11 @@ namespace dbops
         /// <returns>The temporary table.</returns>
         public override SqlTable CreateTemporaryTable(SqlTable orgTable, SqlTable tempTable, bool forceNew)
         {
-            IEquatable <string> orgTableName = (string) BuildIdentifer((string) IdentifierHelper.Normalize(orgTable.GetName(), rebuildOptions), portNumber);
+            IEquatable <string> orgTableName = (string) BuildIdentifer((string) IdentifierQuoter.Normalize(orgTable.GetName(), rebuildOptions), portNumber);
             orgTableName = rebuildOptions.GetStoresUpperCaseIdentifiers() ? StringUtil.ToUpper((string) orgTableName) : (string) orgTableName;
-            IComparable <string> orgTableSchema = IdentifierHelper.Normalize(orgTable.GetSchema(), rebuildOptions);
+            IComparable <string> orgTableSchema = IdentifierQuoter.Normalize(orgTable.GetSchema(), rebuildOptions);
             orgTableSchema = rebuildOptions.GetStoresUpperCaseIdentifiers() ? StringUtil.ToUpper(orgTableSchema as string) : (string) orgTableSchema;
-            IEnumerable tmpTableName = IdentifierHelper.Normalize(tempTable.GetName(), rebuildOptions);
+            IEnumerable tmpTableName = IdentifierQuoter.Normalize(tempTable.GetName(), rebuildOptions);
             tmpTableName = BuildIdentifer((string) tmpTableName, portNumber);
             tmpTableName = rebuildOptions.GetStoresUpperCaseIdentifiers() ? StringUtil.ToUpper(tmpTableName as string) : (string) tmpTableName;
             SqlTable newTempTable = new SqlTable(null, (string) orgTableSchema, (string) tmpTableName, (string) tmpTableName);
@@ -844,7 +846,7 @@ namespace dbops
                 tableType = "VIEW";
             }
             // When OWNER is empty, the schema that was asked for is used instead.
-            object info = new TableInfo(catalog, StringUtil.IfEmpty(rs.GetString("OWNER"), schema), tableName as string, tableType as string, null, null, false, null);
+            object info = new TableInfo(catalog, StringUtil.Coalesce(rs.GetString("OWNER"), schema), tableName as string, tableType as string, null, null, false, null);
             return info as TableInfo;
         }
         
@@ -879,7 +881,7 @@ namespace dbops
             object tokenizer = new SqlTokenizer(orgSql);
             ((SqlTokenizer) tokenizer).EnsureNextToken("CREATE");
             (tokenizer as SqlTokenizer).EnsureNextToken("TABLE");
-            IntParser.SkipTableName(tokenizer as SqlTokenizer, dbFactory.GetDialect());
+            IntParser.ParseQualifiedName(tokenizer as SqlTokenizer, dbFactory.GetDialect());
             // The rewrite expects the DDL text to start with CREATE TABLE; EnsureNextToken is
             // relied on to reject anything else before the name is skipped.
             IEnumerable newSql = ParameterHandlerBase.ConcatStrings<string, string, string, string>("CREATE TABLE ", tableName, " ", ByteConverter.SubstringFrom(orgSql, (tokenizer as SqlTokenizer).CurrentPosition()), '\u0015', 60);
@@ -1132,7 +1134,7 @@ namespace dbops
         {
             // The provider matches the plain database name or either driver name, ignoring case;
             // null or empty never matches.
-            return !StringUtil.IsNullOrEmpty(provider) && (StringUtil.AreEqualIgnoreCase(provider, "oracle database") || StringUtil.AreEqualIgnoreCase(provider, DRIVER_NAME1) || StringUtil.AreEqualIgnoreCase(provider, DRIVER_NAME2));
+            return !StringUtil.IsNullOrEmpty(provider) && (StringUtil.EqualsIgnoreCase(provider, "oracle database") || StringUtil.EqualsIgnoreCase(provider, DRIVER_NAME1) || StringUtil.EqualsIgnoreCase(provider, DRIVER_NAME2));
         }
 
         /// <summary>
