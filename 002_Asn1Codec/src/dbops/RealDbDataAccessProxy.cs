@@ -434,7 +434,7 @@ namespace dbops {
         /// execute against that database.
         /// </summary>
         private bool PassesResetThrough() {
-            return this.expression.dataAccess is MySQLDataAccess || this.expression.dataAccess is GenericDataAccess || this.expression.dataAccess is CDATADriverDataAccess;
+            return this.expression.dataAccess is MySQLDataAccess || this.expression.dataAccess is GenericDataAccess || this.expression.dataAccess is EVDEFENDriverDataAccess;
         }
 
         private static void SetPropertyIfExist(ObjectHashtable vprop, string propname, string propvalue) {

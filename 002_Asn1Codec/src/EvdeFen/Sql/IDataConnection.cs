@@ -20,6 +20,8 @@ namespace EvdeFen.Sql
 
         SpParameterInfo[] GetProcedureParameters(string catalog, string schema, string procedure);
 
+        Asn1Codec.TypedList<string> ListConnectionPropertyNames();
+
         string GetConnectionProperty(string name);
 
         void SetConnectionProperty(string name, string value);
