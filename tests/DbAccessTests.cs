@@ -200,6 +200,24 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void ContextFactoryPicksTheAccessByProviderAndPoolsIt()
+    {
+      var props = new ObjectHashtable();
+      props.Put("providername", "Npgsql");
+      props.Put("connectionstring", PgConn);
+      var factory = new RealDbDataContextFactory(null);
+      var pg = (RealDbDataAccess)factory.Acquire("Npgsql", props);
+      Assert.IsType<PostGreSQLDataAccess>(pg);
+      Assert.Same(pg, factory.Acquire("Npgsql", props));
+      foreach (var sql in new[] { "DROP TABLE IF EXISTS dbaccess3_pets", "CREATE TABLE dbaccess3_pets (name VARCHAR(40), age INTEGER)", "INSERT INTO dbaccess3_pets VALUES ('Rex', 3), ('Kit', 1)" })
+      {
+        using (var cmd = pg.GetDbConnection().CreateCommand()) { cmd.CommandText = sql; cmd.ExecuteNonQuery(); }
+      }
+      Assert.Equal("Rex", Column0(Run(pg, "SELECT name FROM dbaccess3_pets WHERE age > @age", new QueryParameter("age", (int)System.Data.DbType.Int32, 2))));
+      factory.Release();
+    }
+
+    [Fact]
     public void EmptyQueryIsRefusedBeforeTheDatabase()
     {
       var my = MariaDb();
