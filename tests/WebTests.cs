@@ -307,7 +307,10 @@ namespace MelmeTro.Tests
       var request = (HttpWebRequest)WebRequest.Create("http://127.0.0.1:" + port + "/default.rst");
       request.AllowAutoRedirect = false;
       using (var response = (HttpWebResponse)request.GetResponse())
-        Assert.Equal("about.rst", response.Headers["Location"]);
+      {
+        Assert.Equal(HttpStatusCode.Found, response.StatusCode);
+        Assert.EndsWith("about.rst", response.Headers["Location"]);
+      }
     }
 
     [Fact]

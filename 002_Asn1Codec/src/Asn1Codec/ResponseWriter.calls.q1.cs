@@ -11,7 +11,7 @@ namespace Asn1Codec
 
     public static void SetStatus(this ResponseWriter response, int code) { response.SetStatusCode(code); }
 
-    public static void Redirect(this ResponseWriter response, string location) { response.SetRedirectLocation(location); }
+    public static void Redirect(this ResponseWriter response, string location) { ((ResponseAdapter)response).GetHttpResponse().Redirect(location, false); }
 
     public static void WriteFile(this ResponseWriter response, string path) { response.WriteFileAndFlush(path); }
 
