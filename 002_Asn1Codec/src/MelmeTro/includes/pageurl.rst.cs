@@ -11,7 +11,7 @@ namespace MelmeTro.includes {
   using System.Security.Cryptography;
   using System.Runtime.CompilerServices;
   using System.Web;
-  using MIRORELException = MelmeTro.Exception;
+  using MIRORELException = MelmeTro.MIRORELException;
   using execmodel;
   using MelmeTro;
   using MelmeTro.AppOps;
@@ -24,7 +24,7 @@ namespace MelmeTro.includes {
         protected internal override void Exec(Asn1Codec.RequestContext ctx) {
             Asn1Codec.WebContext res = Asn1Codec.ContextHolder.GetCurrent();
             if ((((res == null) 
-                        || (ctx.output.Scope.GetDepth() > 1)) == false)) {
+                        || (ctx.output.V.E() > 1)) == false)) {
                 Asn1Codec.ResponseWriter @out = res.GetResponse();
                 @out.AddHeader("X-Frame-Options", "SAMEORIGIN");
             }
@@ -46,14 +46,14 @@ namespace MelmeTro.includes {
                 try {
                     try {
                         Asn1Codec.SetElement.ApplyTo(new Asn1Codec.SetElement(null, "input.type", "AS2", null, null), ctx);
-                        Asn1Codec.MirorelCallKeyword.Run(new Asn1Codec.MirorelCallKeyword("portGetProfile", "input", "profile", "_meta", null, null, null, null, null, null, null, null, null, null, null, null, null, getClassName(), GetExecutionBehavior(), null, null, null, null, null, null, false
+                        Asn1Codec.MirorelCallKeyword.Run(new Asn1Codec.MirorelCallKeyword("portGetProfile", "input", "profile", "_meta", null, null, null, null, null, null, null, null, null, null, null, null, null, GetScriptPath(), GetScriptName(), null, null, null, null, null, null, false
                                     , null, ctx1 => {
                                         Asn1Codec.OutputStream oldOut = null;
                                         try {
                                             Asn1Codec.ContextState content = new Asn1Codec.ContextState();
                                             oldOut = ctx1.GetBuffer();
                                             ctx1.SetBuffer(content);
-                                            string currentLevel = Asn1Codec.StringUtil.Clean(content.GetText());
+                                            string currentLevel = Asn1Codec.StringUtil.cH(content.O());
                                             Asn1Codec.SetElement.ApplyTo(new Asn1Codec.SetCopyElement("settings", null, currentLevel, null, "profile"), ctx1);
                                         }
                                         finally {

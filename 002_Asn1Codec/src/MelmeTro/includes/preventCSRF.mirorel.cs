@@ -11,7 +11,7 @@ namespace MelmeTro.includes {
   using System.Security.Cryptography;
   using System.Runtime.CompilerServices;
   using System.Web;
-  using MIRORELException = MelmeTro.Exception;
+  using MIRORELException = MelmeTro.MIRORELException;
   using execmodel;
   using MelmeTro;
   using MelmeTro.AppOps;
@@ -24,7 +24,7 @@ namespace MelmeTro.includes {
         protected internal override void Exec(Asn1Codec.RequestContext ctx) {
             Asn1Codec.WebContext res = Asn1Codec.ContextHolder.GetCurrent();
             if ((((res == null) 
-                        || (ctx.output.Scope.GetDepth() > 1)) == false)) {
+                        || (ctx.output.V.E() > 1)) == false)) {
                 Asn1Codec.ResponseWriter @out = res.GetResponse();
                 @out.AddHeader("X-Frame-Options", "SAMEORIGIN");
             }

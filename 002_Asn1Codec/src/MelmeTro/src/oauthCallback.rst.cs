@@ -11,7 +11,7 @@ namespace MelmeTro.src {
   using System.Security.Cryptography;
   using System.Runtime.CompilerServices;
   using System.Web;
-  using MIRORELException = MelmeTro.Exception;
+  using MIRORELException = MelmeTro.MIRORELException;
   using execmodel;
   using MelmeTro;
   using MelmeTro.AppOps;
@@ -24,17 +24,17 @@ namespace MelmeTro.src {
         protected internal override void Exec(Asn1Codec.RequestContext ctx) {
             Asn1Codec.WebContext res = Asn1Codec.ContextHolder.GetCurrent();
             if ((((res == null) 
-                        || (ctx.output.Scope.GetDepth() > 1)) == false)) {
+                        || (ctx.output.V.E() > 1)) == false)) {
                 Asn1Codec.ResponseWriter @out = res.GetResponse();
                 @out.AddHeader("X-Frame-Options", "SAMEORIGIN");
             }
-            Asn1Codec.IncludeTag.ExecuteScript(new Asn1Codec.IncludeTag("../includes/config.rst", null, getClassName()), ctx);
+            Asn1Codec.IncludeTag.ExecuteScript(new Asn1Codec.IncludeTag("../includes/config.rst", null, GetScriptPath()), ctx);
             Asn1Codec.OutputStream oldOut = null;
             try {
                 Asn1Codec.ContextState content = new Asn1Codec.ContextState();
                 oldOut = ctx.GetBuffer();
                 ctx.SetBuffer(content);
-                string currentLevel = Asn1Codec.StringUtil.Clean(content.GetText());
+                string currentLevel = Asn1Codec.StringUtil.cH(content.O());
                 Asn1Codec.SetElement.ApplyTo(new Asn1Codec.SetCopyElement("input", null, currentLevel, null, null), ctx);
             }
             finally {
@@ -87,7 +87,7 @@ namespace MelmeTro.src {
                         Asn1Codec.EnumKeyword.Enumerate(new Asn1Codec.EnumKeyword(null, "_session.oauthparam:*", null, null, null, null, null, null, false, null, ctx1 => {
                             Asn1Codec.SetElement.ApplyTo(new Asn1Codec.SetElement(null, "input.[_attr | substring(11)]", "[_value]", null, null), ctx1);
                         }, null), ctx);
-                        Asn1Codec.MirorelCallKeyword.Run(new Asn1Codec.MirorelCallKeyword("[AppOps()]GetOAuthAccessToken", "input", "out", "_meta", null, null, null, null, null, null, null, null, null, null, null, null, null, getClassName(), GetExecutionBehavior(), null, null, null, null, null, null, false
+                        Asn1Codec.MirorelCallKeyword.Run(new Asn1Codec.MirorelCallKeyword("[AppOps()]GetOAuthAccessToken", "input", "out", "_meta", null, null, null, null, null, null, null, null, null, null, null, null, null, GetScriptPath(), GetScriptName(), null, null, null, null, null, null, false
                                     , ctx1 => {
                                         Asn1Codec.EnumKeyword.Enumerate(new Asn1Codec.EnumKeyword("out", null, null, null, null, null, null, null, false, null, ctx2 => {
                                             if (Asn1Codec.IfStatement.EvaluateCondition(new Asn1Codec.IfStatement(null, null, "notnull", null, "[_value | getlength] > 0", null), ctx2)) {
