@@ -127,37 +127,12 @@ namespace Asn1Codec
 
 		public BigNumberParts PartD = new BigNumberParts();
 	}
-	internal sealed class RequestFinisher
+	internal sealed partial class RequestFinisher
 	{
 		internal static void FinishRequest<T0>(T0 application, int code, char seed)
 		where T0 : HttpApplication
 		{
 			application.CompleteRequest();
-		}
-
-
-		internal sealed class ConnectionContext
-		{
-			internal ConnectionContext()
-			{
-			}
-
-
-			internal EvdeFen.Sql.IDataAccess DataAccess;
-
-			internal string ConnectionText;
-
-			internal ConnectionSettings2 FirstOption;
-
-			internal ConnectionOptions3 SecondOption;
-
-			internal EvdeFen.Sql.DbOption DbOption;
-
-			internal FormulaFactory ThirdOption;
-
-			internal SqlValueConverter FourthOption;
-
-			internal int RetryCount;
 		}
 
 
@@ -321,17 +296,10 @@ namespace Asn1Codec
 
 		public WordBlock WordSetE = new WordBlock();
 	}
-	internal sealed class NetworkBuffer
+	internal sealed partial class NetworkBuffer
 	{
 		public NetworkBuffer()
 		{
-		}
-
-
-		internal static void SetAddressWins<T0>(T0 entry, int address, short code, int seed)
-		where T0 : nsoftware.Sys.Internal.Public.RASENTRY
-		{
-			entry.ipaddrWins = address;
 		}
 
 

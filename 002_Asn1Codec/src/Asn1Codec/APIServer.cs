@@ -385,7 +385,7 @@ namespace Asn1Codec
 		}
 	}
 
-	internal sealed class ContentInfoSequence : AsnValue
+	internal sealed partial class ContentInfoSequence : AsnValue
 	{
 		internal UriPathElement VersionField = new UriPathElement();
 		internal SignedDataEncoder2 SignedContent = new SignedDataEncoder2();

@@ -685,10 +685,6 @@ namespace Asn1Codec {
         EcPoint GetStruct();
     }
 
-    internal interface ICountNode {
-        int GetCount();
-    }
-
     internal interface IInfoNode {
         EcDomainParameters GetInfo();
     }

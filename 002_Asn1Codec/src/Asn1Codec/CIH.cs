@@ -110,7 +110,7 @@ namespace Asn1Codec
 	/// Reads from a source until a boundary marker; a read that reaches the marker returns -2 and
 	/// steps past it.
 	/// </summary>
-	internal sealed class DelimitedStream : StreamAdapter
+	internal sealed partial class DelimitedStream : StreamAdapter
 	{
 		private const int BufferSize = 20000;
 
@@ -449,17 +449,6 @@ namespace Asn1Codec
 		public override void Close()
 		{
 			cursor.k.Close();
-		}
-
-		internal sealed class ReaderState
-		{
-			internal AffinePoint Session;
-
-			internal BigNumber Options;
-
-			internal ReaderState()
-			{
-			}
 		}
 	}
 	/// <summary>

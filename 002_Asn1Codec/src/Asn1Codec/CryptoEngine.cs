@@ -1182,13 +1182,13 @@ namespace Asn1Codec {
 			return "";
 		}
 
-		public override string M {
+		public override string SignatureAlgorithm {
 			get {
 				return "ECDsa";
 			}
 		}
 
-		public override string J {
+		public override string KeyExchangeAlgorithm {
 			get {
 				return null;
 			}

@@ -775,8 +775,8 @@ namespace Asn1Codec
 				if (flag2)
 				{
 					AsymmetricAlgorithm asymmetricAlgorithm2 = CryptoHelper.CreateAsymmetricAlgorithm("DSA") as AsymmetricAlgorithm;
-					MelmeTro.includes.config_rst.SetKeySize<AsymmetricAlgorithm>(asymmetricAlgorithm2 as EcdsaVerifierState, j, '\r', 27);
-					DSAParameters dSAParameters = ((EcdsaVerifierState)asymmetricAlgorithm2).pW(true);
+					MelmeTro.includes.config_rst.SetKeySize<AsymmetricAlgorithm>(asymmetricAlgorithm2 as DSA, j, '\r', 27);
+					DSAParameters dSAParameters = ((DSA)asymmetricAlgorithm2).ExportParameters(true);
 					result = dSAParameters;
 				}
 				else

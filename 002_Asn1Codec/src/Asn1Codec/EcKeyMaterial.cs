@@ -1,7 +1,6 @@
 using System;
 using MelmeTro;
 using System.Threading;
-using MelmeTro.System;
 using IndexOutOfRangeException = System.IndexOutOfRangeException;
 using FormatException = System.FormatException;
 using OutOfMemoryException = System.OutOfMemoryException;

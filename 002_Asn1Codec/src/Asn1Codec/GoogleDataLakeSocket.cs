@@ -91,13 +91,13 @@ sealed class ElGamalKeyAlgorithm : AsymmetricKeyBase2 {
     }
   }
 
-  public override string KeyName {
+  public override string KeyExchangeAlgorithm {
     get {
       return null;
     }
   }
 
-  public override string AlgorithmUri {
+  public override string SignatureAlgorithm {
     get {
       return "http://www.w3.org/2000/09/xmldsig#elgamal";
     }

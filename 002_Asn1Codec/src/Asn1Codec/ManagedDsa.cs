@@ -4,7 +4,7 @@ using System.Security.Cryptography;
 
 namespace Asn1Codec
 {
-	internal sealed class ManagedDsa : EcdsaVerifierState
+	internal sealed class ManagedDsa : DSA
 	{
 		public override string KeyExchangeAlgorithm
 		{
@@ -14,7 +14,7 @@ namespace Asn1Codec
 			}
 		}
 
-		public override string SignatureAlgorithmUri
+		public override string SignatureAlgorithm
 		{
 			get
 			{

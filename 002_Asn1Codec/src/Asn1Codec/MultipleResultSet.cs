@@ -13,18 +13,6 @@ namespace Asn1Codec {
 
     public partial class MultipleResultSet : EvdeFen.Sql.IResultSet, EvdeFen.Sql.IMultipleResultSet {
         
-        internal sealed class DecodeState {
-            internal byte[] ScriptBytes;
-            
-            internal EcCurve3 Command;
-            
-            internal bool IsValid;
-            
-            internal int Offset;
-            
-            internal byte[] Buffer;
-        }
-        
         internal sealed class ValueHolder {
             internal object Value;
         }

@@ -57,4 +57,8 @@ namespace Asn1Codec
             return p.GetHashCode();
         }
     }
+
+    internal interface ICountNode {
+        int GetCount();
+    }
 }

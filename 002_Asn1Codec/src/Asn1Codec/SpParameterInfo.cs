@@ -366,9 +366,7 @@ namespace Asn1Codec
 		private sealed class EcPublicKey : EcPublicKeyData, IPublicKey2, IEncodable, yJ
 		{
 			byte[] IEncodable.GetEncoded() { return this.uR(); }
-			DateDifference ICurveKey.GetCurveParameters() { return this.yy(); }
 			byte[] PublicKeyBase.GetEncoded() { return this.uR(); }
-			AffinePoint EcPublicKeyData.GetPoint() { return this.yX(); }
 			/// <summary>
 			/// The key keeps the same parameters and point objects that the spec holds. Nothing is
 			/// copied.
@@ -459,7 +457,6 @@ namespace Asn1Codec
 		private sealed class EcPrivateKey : EcPrivateKeyData, IPrivateKey, IEncodable, yJ
 		{
 			byte[] IEncodable.GetEncoded() { return this.uR(); }
-			DateDifference ICurveKey.GetCurveParameters() { return this.yy(); }
 			byte[] PublicKeyBase.GetEncoded() { return this.uR(); }
 			private DateDifference parameters;
 			private ElGamalParameters2.BigIntegerBox secret;
@@ -522,15 +519,21 @@ namespace Asn1Codec
 		}
 	}
 
-	internal interface ICurveKey {
-		DateDifference GetCurveParameters();
+	/// <summary>An EC key of the key factory: its domain parameters.</summary>
+	internal interface yJ {
+		DateDifference yy();
 	}
 
-	internal interface EcPublicKeyData : IPublicKey2, PublicKeyBase, ICurveKey {
-		AffinePoint GetPoint();
+	/// <summary>A prime or binary field an EC curve is defined over.</summary>
+	internal interface yy {
+		int yI();
 	}
 
-	internal interface EcPrivateKeyData : PrivateKeyBase, PublicKeyBase, ICurveKey {
-		BigNumber GetD();
+	internal interface EcPublicKeyData : IPublicKey2, PublicKeyBase, yJ {
+		AffinePoint yX();
+	}
+
+	internal interface EcPrivateKeyData : PrivateKeyBase, PublicKeyBase, yJ {
+		BigNumber2 ym();
 	}
 }

@@ -7,7 +7,7 @@ namespace EvdeFen.Sql
 	/// <summary>
 	/// Object that stores stored procedure parameter values.
 	/// </summary>
-	public sealed class SpParameterInfo
+	public sealed partial class SpParameterInfo
 	{
 		/// <summary>
 		/// Values for _paramType. The type does not check them, so any int passed in is kept as it

@@ -1,0 +1,12 @@
+namespace Asn1Codec
+{
+	internal sealed partial class ContentInfoSequence
+	{
+		/// <summary>The two numbers an RSA key spec or key of the key factory holds (modulus and exponent).</summary>
+		internal struct IssuerAndSerial
+		{
+			internal BigNumber2 O;
+			internal BigNumber2 k;
+		}
+	}
+}
