@@ -5,8 +5,8 @@ namespace Asn1Codec
 		/// <summary>The two numbers an RSA key spec or key of the key factory holds (modulus and exponent).</summary>
 		internal struct IssuerAndSerial
 		{
-			internal BigNumber2 O;
-			internal BigNumber2 k;
+			internal BigNumber O;
+			internal BigNumber k;
 		}
 	}
 }

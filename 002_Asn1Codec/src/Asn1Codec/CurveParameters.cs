@@ -45,8 +45,30 @@ namespace Asn1Codec
 		public int nV;
 		public int cR;
 		public int cP;
+		// the seed the curve was generated from (null when none)
+		public byte[] ayh;
+
+		private string name;
 
 		private int curveIndex = EcUtilities.CurveUnknown;
+
+		public CurveParameters()
+		{
+		}
+
+		// explicit prime-field parameters (prime, a, b, base point, order), the seed and a name
+		public CurveParameters(byte[] prime, byte[] a, byte[] b, byte[] gx, byte[] gy, byte[] order, byte[] seed, string name)
+		{
+			ayc = prime;
+			i = a;
+			ayd = b;
+			aye = gx;
+			ayf = gy;
+			ayg = order;
+			ayh = seed;
+			cR = PrimeField;
+			this.name = name;
+		}
 
 		public int J()
 		{

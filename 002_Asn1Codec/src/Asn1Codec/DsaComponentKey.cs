@@ -10,10 +10,10 @@ namespace Asn1Codec
 		{
 			try
 			{
-				this.P2 = new BigNumber2(1, ds.ReadLengthPrefixedBytes());
-				this.Q = new BigNumber2(1, ds.ReadLengthPrefixedBytes());
-				this.G = new BigNumber2(1, ds.ReadLengthPrefixedBytes());
-				this.PublicY = new BigNumber2(1, ds.ReadLengthPrefixedBytes());
+				this.P2 = new BigNumber(1, ds.ReadLengthPrefixedBytes());
+				this.Q = new BigNumber(1, ds.ReadLengthPrefixedBytes());
+				this.G = new BigNumber(1, ds.ReadLengthPrefixedBytes());
+				this.PublicY = new BigNumber(1, ds.ReadLengthPrefixedBytes());
 			}
 			catch (Exception)
 			{

@@ -11,11 +11,11 @@ namespace Asn1Codec
 		{
 			try
 			{
-				this.P2 = new BigNumber2(1, ds1.ReadLengthPrefixedBytes());
-				this.Q = new BigNumber2(1, ds1.ReadLengthPrefixedBytes());
-				this.G = new BigNumber2(1, ds1.ReadLengthPrefixedBytes());
-				this.PublicY = new BigNumber2(1, ds1.ReadLengthPrefixedBytes());
-				this.PrivateX = new BigNumber2(1, ds2.ReadLengthPrefixedBytes());
+				this.P2 = new BigNumber(1, ds1.ReadLengthPrefixedBytes());
+				this.Q = new BigNumber(1, ds1.ReadLengthPrefixedBytes());
+				this.G = new BigNumber(1, ds1.ReadLengthPrefixedBytes());
+				this.PublicY = new BigNumber(1, ds1.ReadLengthPrefixedBytes());
+				this.PrivateX = new BigNumber(1, ds2.ReadLengthPrefixedBytes());
 			}
 			catch (Exception)
 			{

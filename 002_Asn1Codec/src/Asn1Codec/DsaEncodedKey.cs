@@ -38,9 +38,9 @@ namespace Asn1Codec
 				{
 					throw new MimeCodecException(280, "Unknown ASN.1 format for DSA key.");
 				}
-				this.P2 = new BigNumber2(1, obj2);
-				this.Q = new BigNumber2(1, ne2.ReadContentBytes());
-				this.G = new BigNumber2(1, ne2.ReadContentBytes());
+				this.P2 = new BigNumber(1, obj2);
+				this.Q = new BigNumber(1, ne2.ReadContentBytes());
+				this.G = new BigNumber(1, ne2.ReadContentBytes());
 				// The key value comes from the outer stream again, not from ne2.
 				obj2 = ne.ReadContentBytes();
 				// An octet-string wrapper is opened to reach the inner integer.
@@ -57,14 +57,14 @@ namespace Asn1Codec
 				// lone integer is X.
 				if (ne.HasMoreData())
 				{
-					this.PublicY = new BigNumber2(1, obj2);
+					this.PublicY = new BigNumber(1, obj2);
 					obj2 = ne.ReadContentBytes();
 					if ((ne.GetIdentifier() & 2) != 2)
 					{
 						throw new MimeCodecException(280, "Unknown ASN.1 format for DSA key.");
 					}
 				}
-				this.PrivateX = new BigNumber2(1, obj2);
+				this.PrivateX = new BigNumber(1, obj2);
 			}
 			catch (Exception)
 			{

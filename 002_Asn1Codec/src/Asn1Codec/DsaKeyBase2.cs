@@ -7,11 +7,11 @@ namespace Asn1Codec
 	/// </summary>
 	internal abstract class DsaKeyBase2 : AsymmetricKeyBase3
 	{
-		protected internal BigNumber2 PrivateX = null;
-		protected internal BigNumber2 P2 = null;
-		protected internal BigNumber2 Q = null;
-		protected internal BigNumber2 G = null;
-		protected internal BigNumber2 PublicY = null;
+		protected internal BigNumber PrivateX = null;
+		protected internal BigNumber P2 = null;
+		protected internal BigNumber Q = null;
+		protected internal BigNumber G = null;
+		protected internal BigNumber PublicY = null;
 		protected internal DsaKeyBase2()
 		{
 			this.KeyType = 2;

@@ -16,23 +16,23 @@ namespace Asn1Codec
                 // derive Y when only X is given.
                 if (dsaParameters.P != null && dsaParameters.P.Length > 0)
                 {
-                    this.P2 = new BigNumber2(1, dsaParameters.P);
+                    this.P2 = new BigNumber(1, dsaParameters.P);
                 }
                 if (dsaParameters.Q != null && dsaParameters.Q.Length > 0)
                 {
-                    this.Q = new BigNumber2(1, dsaParameters.Q);
+                    this.Q = new BigNumber(1, dsaParameters.Q);
                 }
                 if (dsaParameters.G != null && dsaParameters.G.Length > 0)
                 {
-                    this.G = new BigNumber2(1, dsaParameters.G);
+                    this.G = new BigNumber(1, dsaParameters.G);
                 }
                 if (dsaParameters.Y != null && dsaParameters.Y.Length > 0)
                 {
-                    this.PublicY = new BigNumber2(1, dsaParameters.Y);
+                    this.PublicY = new BigNumber(1, dsaParameters.Y);
                 }
                 if (dsaParameters.X != null && dsaParameters.X.Length > 0)
                 {
-                    this.PrivateX = new BigNumber2(1, dsaParameters.X);
+                    this.PrivateX = new BigNumber(1, dsaParameters.X);
                 }
             }
             catch (Exception)

@@ -34,9 +34,9 @@ namespace Asn1Codec
 				{
 					throw new MimeCodecException(280, "Unknown ASN.1 format for DSA key.");
 				}
-				this.P2 = new BigNumber2(1, array);
-				this.Q = new BigNumber2(1, ne2.ReadContentBytes());
-				this.G = new BigNumber2(1, ne2.ReadContentBytes());
+				this.P2 = new BigNumber(1, array);
+				this.Q = new BigNumber(1, ne2.ReadContentBytes());
+				this.G = new BigNumber(1, ne2.ReadContentBytes());
 				array = ne.ReadContentBytes();
 				// A bit string starts with one unused-bits byte, dropped before the integer is
 				// read.
@@ -49,7 +49,7 @@ namespace Asn1Codec
 				{
 					throw new MimeCodecException(280, "Unknown ASN.1 format for DSA key.");
 				}
-				this.PublicY = new BigNumber2(1, array);
+				this.PublicY = new BigNumber(1, array);
 			}
 			catch (Exception)
 			{

@@ -14,11 +14,11 @@ namespace Asn1Codec
 			{
 				dS.ReadInt32();
 				dS.ReadInt32();
-				this.P2 = new BigNumber2(1, dS.ReadBitField());
-				this.G = new BigNumber2(1, dS.ReadBitField());
-				this.Q = new BigNumber2(1, dS.ReadBitField());
-				this.PublicY = new BigNumber2(1, dS.ReadBitField());
-				this.PrivateX = new BigNumber2(1, dS.ReadBitField());
+				this.P2 = new BigNumber(1, dS.ReadBitField());
+				this.G = new BigNumber(1, dS.ReadBitField());
+				this.Q = new BigNumber(1, dS.ReadBitField());
+				this.PublicY = new BigNumber(1, dS.ReadBitField());
+				this.PrivateX = new BigNumber(1, dS.ReadBitField());
 			}
 			catch (Exception)
 			{

@@ -9,7 +9,7 @@ namespace Asn1Codec
     internal abstract partial class EcKeyBase : AsymmetricKeyBase3
 	{
 		protected internal AffinePoint PublicPoint = null;
-		protected internal BigNumber2 PrivateValue = null;
+		protected internal BigNumber PrivateValue = null;
 		protected internal DateDifference DomainParameters = null;
 
 		protected internal EcKeyBase()
@@ -97,8 +97,8 @@ namespace Asn1Codec
 			object buffer;
 			buffer = new ByteBuffer6();
 			(buffer as ByteBuffer6).AppendByte((byte)0x04);
-			(buffer as ByteBuffer6).AppendBytes(EcUtilities.U(x, EcUtilities.T(curveSize)));
-			(buffer as ByteBuffer6).AppendBytes(EcUtilities.U(y, EcUtilities.T(curveSize)));
+			(buffer as ByteBuffer6).AppendBytes(EcUtilities.PadToLength(x, EcUtilities.GetCoordinateSize(curveSize)));
+			(buffer as ByteBuffer6).AppendBytes(EcUtilities.PadToLength(y, EcUtilities.GetCoordinateSize(curveSize)));
 			System.Array result = (buffer as ByteBuffer6).ToArray();
 			return (object)result as byte[];
 		}
@@ -118,7 +118,7 @@ namespace Asn1Codec
 				// length test holds.
 				data = CryptoHelper3.StripLeadingZero(data);
 				length = -1;
-				length = EcUtilities.T(EcUtilities.P(curveName));
+				length = EcUtilities.GetCoordinateSize(EcUtilities.GetCurveIdFromOid(curveName));
 				missing = length < 0;
 				if (missing)
 				{
@@ -132,7 +132,7 @@ namespace Asn1Codec
 					throw new MimeCodecException(280, "Error decoding key: invalid EC public key.");
 				}
 				// Coordinates are read as positive big numbers: X from offset 1, Y right after it.
-				point = new AffinePoint(new BigNumber2(1, PemEncodingHelper.CopyRange(data, 1, length)), new BigNumber2(1, PemEncodingHelper.CopyRange(data, length + 1, length)));
+				point = new AffinePoint(new BigNumber(1, PemEncodingHelper.CopyRange(data, 1, length)), new BigNumber(1, PemEncodingHelper.CopyRange(data, length + 1, length)));
 			}
 			return (AffinePoint)point;
 		}
@@ -144,16 +144,16 @@ namespace Asn1Codec
         protected internal static DateDifference GetDomainParameters(string curveName)
 		{
 			object parameters = null;
-			object curve = EcUtilities.k(EcUtilities.P(curveName));
+			object curve = EcUtilities.GetCurveParameters(EcUtilities.GetCurveIdFromOid(curveName));
 			object ecCurve, result;
 			bool unsupported = (curve as CurveParameters) == null;
 			if (unsupported)
 			{
 				throw new MimeCodecException(280, "Error decoding key: unsupported EC curve.");
 			}
-			ecCurve = new EcCurve2(new PrimeField2(new BigNumber2(1, (curve as CurveParameters).ayc)), new BigNumber2(1, (curve as CurveParameters).i), new BigNumber2(1, (curve as CurveParameters).ayd), (curve as CurveParameters).ayh);
+			ecCurve = new EcCurve2(new PrimeField2(new BigNumber(1, (curve as CurveParameters).ayc)), new BigNumber(1, (curve as CurveParameters).i), new BigNumber(1, (curve as CurveParameters).ayd), (curve as CurveParameters).ayh);
 			// The cofactor is always 1 for named curves.
-			parameters = new DateDifference((EcCurve2)ecCurve, new AffinePoint(new BigNumber2(1, (curve as CurveParameters).aye), new BigNumber2(1, (curve as CurveParameters).ayf)), new BigNumber2(1, (curve as CurveParameters).ayg), 1);
+			parameters = new DateDifference((EcCurve2)ecCurve, new AffinePoint(new BigNumber(1, (curve as CurveParameters).aye), new BigNumber(1, (curve as CurveParameters).ayf)), new BigNumber(1, (curve as CurveParameters).ayg), 1);
 			result = parameters as DateDifference;
 			return (DateDifference)result;
 		}
@@ -255,16 +255,16 @@ namespace Asn1Codec
 			}
 			else
 			{
-				prime = ((PrimeField2)parameters.w().x()).J();
+				prime = ((PrimeField2)parameters.GetCurve().GetField()).GetPrime();
 				// The empty name is passed only because the constructor requires one; the bit
 				// count does not depend on it.
-				curve = new CurveParameters(EcKeyBase.FieldToBytes((BigNumber2)prime), EcKeyBase.FieldToBytes(parameters.w().J()), EcKeyBase.FieldToBytes(parameters.w().i()), EcKeyBase.FieldToBytes(parameters.F().X()), EcKeyBase.FieldToBytes(parameters.F().Y()), EcKeyBase.FieldToBytes(parameters.x()), parameters.w().h(), "");
-				bits = EcUtilities.Q((CurveParameters)curve);
+				curve = new CurveParameters(EcKeyBase.FieldToBytes((BigNumber)prime), EcKeyBase.FieldToBytes(parameters.GetCurve().GetA()), EcKeyBase.FieldToBytes(parameters.GetCurve().GetB()), EcKeyBase.FieldToBytes(parameters.GetGenerator().X()), EcKeyBase.FieldToBytes(parameters.GetGenerator().Y()), EcKeyBase.FieldToBytes(parameters.GetOrder()), parameters.GetCurve().GetSeed(), "");
+				bits = EcUtilities.GetCurveId((CurveParameters)curve);
 			}
 			return bits;
 		}
 
-		protected internal static byte[] FieldToBytes(BigNumber2 value)
+		protected internal static byte[] FieldToBytes(BigNumber value)
 		{
 			object bytes;
 			bool missing = value == null;

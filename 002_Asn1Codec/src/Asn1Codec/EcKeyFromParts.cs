@@ -8,7 +8,7 @@ namespace Asn1Codec
 		/// <summary>
 		/// The curve name must be known; either part may be null, but not both.
 		/// </summary>
-		public EcKeyFromParts(String curveName, AffinePoint publicPoint, BigNumber2 privateValue, String provider) 
+		public EcKeyFromParts(String curveName, AffinePoint publicPoint, BigNumber privateValue, String provider) 
 		{
 			this.DomainParameters = EcKeyBase.GetDomainParameters(curveName);
 			PublicPoint = publicPoint;

@@ -32,7 +32,7 @@ namespace Asn1Codec
 			matches = ((algorithm as BerStream).PeekByte() & 0x10) == 0x10;
 			if (matches) {
 				this.DomainParameters = Pkcs8EcKey.ParseEcPrivateKey((algorithm as BerStream).ReadContentBytes());
-				curveName = EcUtilities.h(EcKeyBase.CalculateCurveBits(this.DomainParameters));
+				curveName = EcUtilities.GetCurveOid(EcKeyBase.CalculateCurveBits(this.DomainParameters));
 			} else {
 				curveName = (algorithm as BerStream).ReadObjectIdText();
 				this.DomainParameters = EcKeyBase.GetDomainParameters(curveName as String);

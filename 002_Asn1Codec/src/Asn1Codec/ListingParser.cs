@@ -8,7 +8,7 @@ namespace Asn1Codec
 	/// Takes a header of field names separated by spaces or semicolons, then maps the tokens of
 	/// each row to those names by position.
 	/// </summary>
-	internal sealed class ListingParser
+	internal sealed partial class ListingParser
 	{
 		private String _workingDir;
 		private long _fileSize;

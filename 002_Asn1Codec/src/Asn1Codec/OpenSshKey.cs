@@ -28,7 +28,7 @@ namespace Asn1Codec
 			this.DomainParameters = EcKeyBase.GetDomainParameters(oid as String);
 			try 
 			{
-				PrivateValue = new BigNumber2(1, (reader as PacketBuffer).ReadBitField());
+				PrivateValue = new BigNumber(1, (reader as PacketBuffer).ReadBitField());
 			} 
 			catch (System.Exception) 
 			{

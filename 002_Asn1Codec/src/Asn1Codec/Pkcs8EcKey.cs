@@ -25,11 +25,11 @@ namespace Asn1Codec
 			sequence.ReadInteger();
 			BerStream fieldId = new BerStream(sequence.ReadContentBytes());
 			fieldId.ReadObjectIdComponents();
-			BigNumber2 prime = new BigNumber2(1, fieldId.ReadContentBytes());
+			BigNumber prime = new BigNumber(1, fieldId.ReadContentBytes());
 			PrimeField2 field = new PrimeField2(prime);
 			BerStream curve = new BerStream(sequence.ReadContentBytes());
-			BigNumber2 coefficientA = new BigNumber2(1, curve.ReadContentBytes());
-			BigNumber2 coefficientB = new BigNumber2(1, curve.ReadContentBytes());
+			BigNumber coefficientA = new BigNumber(1, curve.ReadContentBytes());
+			BigNumber coefficientB = new BigNumber(1, curve.ReadContentBytes());
 			byte[] seed = null;
 			object ecCurve, encodedPoint;
 			int coordinateLength;
@@ -48,15 +48,15 @@ namespace Asn1Codec
 			coordinateLength = ((encodedPoint as byte[]).Length - 1) / 2;
 			x = new Byte[coordinateLength];
 			y = new Byte[coordinateLength];
-			EcUtilities.V(encodedPoint as byte[], ref x, ref y);
-			basePoint = new AffinePoint(new BigNumber2(1, x), new BigNumber2(1, y));
-			order = new BigNumber2(1, sequence.ReadContentBytes());
+			EcUtilities.DecodePoint(encodedPoint as byte[], ref x, ref y);
+			basePoint = new AffinePoint(new BigNumber(1, x), new BigNumber(1, y));
+			order = new BigNumber(1, sequence.ReadContentBytes());
 			cofactor = 1;
 			atEnd = sequence.IsAtEnd();
 			if (!atEnd) {
 				cofactor = sequence.ReadInteger();
 			}
-			result = new DateDifference(ecCurve as EcCurve2, basePoint as AffinePoint, order as BigNumber2, cofactor);
+			result = new DateDifference(ecCurve as EcCurve2, basePoint as AffinePoint, order as BigNumber, cofactor);
 			parameters = (object)result as DateDifference;
 			return parameters as DateDifference;
 		}
@@ -81,7 +81,7 @@ namespace Asn1Codec
 			}
 			try 
 			{
-				PrivateValue = new BigNumber2(1, reader.ReadContentBytes());
+				PrivateValue = new BigNumber(1, reader.ReadContentBytes());
 			} 
 			catch (System.Exception) 
 			{
@@ -107,7 +107,7 @@ namespace Asn1Codec
 					this.DomainParameters = ParseEcPrivateKey(nested.ReadContentBytes());
 					// Explicit parameters are mapped back to a curve name through their bit size,
 					// so DecodePoint can find the coordinate length.
-					curveName = EcUtilities.h(EcKeyBase.CalculateCurveBits(this.DomainParameters));
+					curveName = EcUtilities.GetCurveOid(EcKeyBase.CalculateCurveBits(this.DomainParameters));
 				} 
 				else 
 				{

@@ -48,14 +48,14 @@ namespace Asn1Codec
 			// password.
 			try
 			{
-				this.Modulus = new BigNumber2(1, obj2);
-				this.PublicExponent = new BigNumber2(1, ne.ReadContentBytes());
-				this.PrivateExponent = new BigNumber2(1, ne.ReadContentBytes());
-				this.Prime1 = new BigNumber2(1, ne.ReadContentBytes());
-				this.Prime2 = new BigNumber2(1, ne.ReadContentBytes());
-				this.Exponent1 = new BigNumber2(1, ne.ReadContentBytes());
-				this.Exponent2 = new BigNumber2(1, ne.ReadContentBytes());
-				this.Coefficient = new BigNumber2(1, ne.ReadContentBytes());
+				this.Modulus = new BigNumber(1, obj2);
+				this.PublicExponent = new BigNumber(1, ne.ReadContentBytes());
+				this.PrivateExponent = new BigNumber(1, ne.ReadContentBytes());
+				this.Prime1 = new BigNumber(1, ne.ReadContentBytes());
+				this.Prime2 = new BigNumber(1, ne.ReadContentBytes());
+				this.Exponent1 = new BigNumber(1, ne.ReadContentBytes());
+				this.Exponent2 = new BigNumber(1, ne.ReadContentBytes());
+				this.Coefficient = new BigNumber(1, ne.ReadContentBytes());
 			}
 			catch (Exception)
 			{

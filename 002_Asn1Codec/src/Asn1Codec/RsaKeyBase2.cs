@@ -7,14 +7,14 @@ namespace Asn1Codec
 	/// </summary>
 	internal abstract class RsaKeyBase2 : AsymmetricKeyBase3
 	{
-		protected internal BigNumber2 Modulus = null;
-		protected internal BigNumber2 PublicExponent = null;
-		protected internal BigNumber2 PrivateExponent = null;
-		protected internal BigNumber2 Prime1 = null;
-		protected internal BigNumber2 Prime2 = null;
-		protected internal BigNumber2 Exponent1 = null;
-		protected internal BigNumber2 Exponent2 = null;
-		protected internal BigNumber2 Coefficient = null;
+		protected internal BigNumber Modulus = null;
+		protected internal BigNumber PublicExponent = null;
+		protected internal BigNumber PrivateExponent = null;
+		protected internal BigNumber Prime1 = null;
+		protected internal BigNumber Prime2 = null;
+		protected internal BigNumber Exponent1 = null;
+		protected internal BigNumber Exponent2 = null;
+		protected internal BigNumber Coefficient = null;
 		protected internal RsaKeyBase2()
 		{
 			this.KeyType = 1;
@@ -50,11 +50,11 @@ namespace Asn1Codec
 					{
 						if (this.Exponent1 == null)
 						{
-							this.Exponent1 = this.PrivateExponent.e(this.Prime1.S(BigNumber2.cnk));
+							this.Exponent1 = this.PrivateExponent.e(this.Prime1.S(BigNumber.cnk));
 						}
 						if (this.Exponent2 == null)
 						{
-							this.Exponent2 = this.PrivateExponent.e(this.Prime2.S(BigNumber2.cnk));
+							this.Exponent2 = this.PrivateExponent.e(this.Prime2.S(BigNumber.cnk));
 						}
 						if (this.Coefficient == null)
 						{

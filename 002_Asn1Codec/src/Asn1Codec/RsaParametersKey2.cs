@@ -15,28 +15,28 @@ namespace Asn1Codec
 				// instead of importing zero values.
 				if (rsaParameters.Exponent != null && rsaParameters.Exponent.Length > 0)
 				{
-					this.PublicExponent = new BigNumber2(1, rsaParameters.Exponent);
+					this.PublicExponent = new BigNumber(1, rsaParameters.Exponent);
 				}
 				if (rsaParameters.Modulus != null && rsaParameters.Modulus.Length > 0)
 				{
-					this.Modulus = new BigNumber2(1, rsaParameters.Modulus);
+					this.Modulus = new BigNumber(1, rsaParameters.Modulus);
 				}
 				if (rsaParameters.D != null && rsaParameters.D.Length > 0)
 				{
-					this.PrivateExponent = new BigNumber2(1, rsaParameters.D);
+					this.PrivateExponent = new BigNumber(1, rsaParameters.D);
 				}
 				if (rsaParameters.P != null && rsaParameters.P.Length > 0)
 				{
-					this.Prime1 = new BigNumber2(1, rsaParameters.P);
+					this.Prime1 = new BigNumber(1, rsaParameters.P);
 				}
 				if (rsaParameters.Q != null && rsaParameters.Q.Length > 0)
 				{
-					this.Prime2 = new BigNumber2(1, rsaParameters.Q);
+					this.Prime2 = new BigNumber(1, rsaParameters.Q);
 				}
 				// DP and DQ are never read; the CRT exponents are always derived during import.
 				if (rsaParameters.InverseQ != null && rsaParameters.InverseQ.Length > 0)
 				{
-					this.Coefficient = new BigNumber2(1, rsaParameters.InverseQ);
+					this.Coefficient = new BigNumber(1, rsaParameters.InverseQ);
 				}
 			}
 			catch (Exception)

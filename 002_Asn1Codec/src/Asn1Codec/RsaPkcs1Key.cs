@@ -43,8 +43,8 @@ namespace Asn1Codec
 			// Only modulus and public exponent follow, so this yields a public key alone.
 			try
 			{
-				this.Modulus = new BigNumber2(1, obj2);
-				this.PublicExponent = new BigNumber2(1, ne.ReadContentBytes());
+				this.Modulus = new BigNumber(1, obj2);
+				this.PublicExponent = new BigNumber(1, ne.ReadContentBytes());
 			}
 			catch (Exception)
 			{

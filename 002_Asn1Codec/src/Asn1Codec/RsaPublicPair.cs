@@ -10,8 +10,8 @@ namespace Asn1Codec
 		{
 			try
 			{
-				this.PublicExponent = new BigNumber2(1, ds.ReadLengthPrefixedBytes());
-				this.Modulus = new BigNumber2(1, ds.ReadLengthPrefixedBytes());
+				this.PublicExponent = new BigNumber(1, ds.ReadLengthPrefixedBytes());
+				this.Modulus = new BigNumber(1, ds.ReadLengthPrefixedBytes());
 			}
 			catch (Exception)
 			{

@@ -10,13 +10,13 @@ namespace Asn1Codec
 		{
 			try
 			{
-				this.PublicExponent = new BigNumber2(1, pds1.ReadLengthPrefixedBytes());
-				this.Modulus = new BigNumber2(1, pds1.ReadLengthPrefixedBytes());
-				this.PrivateExponent = new BigNumber2(1, pds2.ReadLengthPrefixedBytes());
-				this.Prime1 = new BigNumber2(1, pds2.ReadLengthPrefixedBytes());
-				this.Prime2 = new BigNumber2(1, pds2.ReadLengthPrefixedBytes());
+				this.PublicExponent = new BigNumber(1, pds1.ReadLengthPrefixedBytes());
+				this.Modulus = new BigNumber(1, pds1.ReadLengthPrefixedBytes());
+				this.PrivateExponent = new BigNumber(1, pds2.ReadLengthPrefixedBytes());
+				this.Prime1 = new BigNumber(1, pds2.ReadLengthPrefixedBytes());
+				this.Prime2 = new BigNumber(1, pds2.ReadLengthPrefixedBytes());
 				// The CRT exponents are not read and are derived during import.
-				this.Coefficient = new BigNumber2(1, pds2.ReadLengthPrefixedBytes());
+				this.Coefficient = new BigNumber(1, pds2.ReadLengthPrefixedBytes());
 			}
 			catch (Exception)
 			{

@@ -13,12 +13,12 @@ namespace Asn1Codec
 				PacketBuffer dS = new PacketBuffer(obj);
 				// The leading 32-bit value is skipped.
 				dS.ReadInt32();
-				this.PublicExponent = new BigNumber2(1, dS.ReadBitField());
-				this.PrivateExponent = new BigNumber2(1, dS.ReadBitField());
-				this.Modulus = new BigNumber2(1, dS.ReadBitField());
-				this.Coefficient = new BigNumber2(1, dS.ReadBitField());
-				this.Prime2 = new BigNumber2(1, dS.ReadBitField());
-				this.Prime1 = new BigNumber2(1, dS.ReadBitField());
+				this.PublicExponent = new BigNumber(1, dS.ReadBitField());
+				this.PrivateExponent = new BigNumber(1, dS.ReadBitField());
+				this.Modulus = new BigNumber(1, dS.ReadBitField());
+				this.Coefficient = new BigNumber(1, dS.ReadBitField());
+				this.Prime2 = new BigNumber(1, dS.ReadBitField());
+				this.Prime1 = new BigNumber(1, dS.ReadBitField());
 			}
 			catch (Exception)
 			{

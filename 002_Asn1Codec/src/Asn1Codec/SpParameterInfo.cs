@@ -12,14 +12,14 @@ namespace Asn1Codec
 		/// cofactor. The null and sign checks run before any field is assigned, so a failed check
 		/// always throws before the arguments are stored.
 		/// </summary>
-		public DateDifference(EcCurve2 curve, AffinePoint generator, BigNumber2 order, int cofactor)
+		public DateDifference(EcCurve2 curve, AffinePoint generator, BigNumber order, int cofactor)
 		{
 			this.points = new DelimitedStream.ReaderState();
 			this.curve = null;
 			bool flag;
 			AffinePoint emptyPoint = default(AffinePoint);
 			this.points.Session = emptyPoint;
-			BigNumber2 emptyOrder = default(BigNumber2);
+			BigNumber emptyOrder = default(BigNumber);
 			this.points.Options = emptyOrder;
 			this.cofactor = 0;
 			flag = !(curve == null);
@@ -51,7 +51,7 @@ namespace Asn1Codec
 			}
 			this.curve = curve;
 			this.points.Session = generator;
-			this.points.Options = (order as BigNumber2);
+			this.points.Options = (order as BigNumber);
 			this.cofactor = cofactor;
 		}
 		public EcCurve2 GetCurve()
@@ -62,9 +62,9 @@ namespace Asn1Codec
 		{
 			return this.points.Session;
 		}
-		public BigNumber2 GetOrder()
+		public BigNumber GetOrder()
 		{
-			return this.points.Options as BigNumber2;
+			return this.points.Options as BigNumber;
 		}
 		public int GetCofactor()
 		{
@@ -116,11 +116,11 @@ namespace Asn1Codec
 		/// The secret is checked only for null. Its range against the curve order is not checked
 		/// here.
 		/// </summary>
-		public EcPrivateKeyParameters(BigNumber2 secret, DateDifference parameters)
+		public EcPrivateKeyParameters(BigNumber secret, DateDifference parameters)
 		{
 			this.entry = new KeyPairCoder.PrimaryKeyEntry();
 			bool flag;
-			this.entry.Key = (null as BigNumber2);
+			this.entry.Key = (null as BigNumber);
 			this.entry.Label = (null as DateDifference);
 			flag = !(secret == null);
 			if (!flag)
@@ -135,9 +135,9 @@ namespace Asn1Codec
 			this.entry.Key = secret;
 			this.entry.Label = parameters;
 		}
-		public BigNumber2 GetSecret()
+		public BigNumber GetSecret()
 		{
-			return this.entry.Key as BigNumber2;
+			return this.entry.Key as BigNumber;
 		}
 		public DateDifference GetParameters()
 		{
@@ -147,14 +147,14 @@ namespace Asn1Codec
 	internal sealed class EcCurve2
 	{
 		private yy field;
-		private BigNumber2 coefficientB;
+		private BigNumber coefficientB;
 		private byte[] seed;
 		private ElGamalParameters2.BigIntegerBox coefficientA;
-		public EcCurve2(yy field, BigNumber2 a, BigNumber2 b, byte[] seed)
+		public EcCurve2(yy field, BigNumber a, BigNumber b, byte[] seed)
 		{
 			this.field = null;
 			bool flag;
-			this.coefficientA.Value = (null as BigNumber2);
+			this.coefficientA.Value = (null as BigNumber);
 			this.coefficientB = null;
 			this.seed = null;
 			flag = !(field == null);
@@ -175,7 +175,7 @@ namespace Asn1Codec
 			EcCurve2.CheckCoefficient(field, a, "first coefficient");
 			EcCurve2.CheckCoefficient(field, b, "second coefficient");
 			this.field = field;
-			this.coefficientA.Value = (a as BigNumber2);
+			this.coefficientA.Value = (a as BigNumber);
 			this.coefficientB = b;
 			flag = (seed != null);
 			if (flag)
@@ -189,11 +189,11 @@ namespace Asn1Codec
 		{
 			return this.field;
 		}
-		public BigNumber2 GetA()
+		public BigNumber GetA()
 		{
-			return this.coefficientA.Value as BigNumber2;
+			return this.coefficientA.Value as BigNumber;
 		}
-		public BigNumber2 GetB()
+		public BigNumber GetB()
 		{
 			return this.coefficientB;
 		}
@@ -240,12 +240,12 @@ namespace Asn1Codec
 			// Each component is shifted by a different amount before adding, so swapping A and B
 			// usually changes the hash. The seed adds only its length, and 0 when there is no
 			// seed.
-			return (RdnSequenceElement.GetHashCodeOf<yy>(this.field, 17, 77) << 6) + (RdnSequenceElement.GetHashCodeOf<BigNumber2>(this.coefficientA.Value, 407, 459) << 4) + (RdnSequenceElement.GetHashCodeOf<BigNumber2>(this.coefficientB, 184, 228) << 2) + ((this.seed == null) ? 0 : this.seed.Length);
+			return (RdnSequenceElement.GetHashCodeOf<yy>(this.field, 17, 77) << 6) + (RdnSequenceElement.GetHashCodeOf<BigNumber>(this.coefficientA.Value, 407, 459) << 4) + (RdnSequenceElement.GetHashCodeOf<BigNumber>(this.coefficientB, 184, 228) << 2) + ((this.seed == null) ? 0 : this.seed.Length);
 		}
 		/// <summary>
 		/// Range-checks a curve coefficient against the field. Only prime fields are checked.
 		/// </summary>
-		private static void CheckCoefficient(yy field, BigNumber2 value, string name)
+		private static void CheckCoefficient(yy field, BigNumber value, string name)
 		{
 			bool flag = !(field is PrimeField2);
 			if (!flag)
@@ -253,7 +253,7 @@ namespace Asn1Codec
 				object prime = ((PrimeField2)field).GetPrime();
 				// Requires the coefficient to be strictly less than the prime p. A value equal to
 				// p, or greater than p, is rejected.
-				flag = ((prime as BigNumber2).gy(value) != 1);
+				flag = ((prime as BigNumber).gy(value) != 1);
 				if (flag)
 				{
 					throw new ArgumentException(name + " is too large");
@@ -271,10 +271,10 @@ namespace Asn1Codec
 	internal sealed class PrimeField2 : yy
 	{
 		private ElGamalParameters2.BigIntegerBox prime;
-		public PrimeField2(BigNumber2 p)
+		public PrimeField2(BigNumber p)
 		{
 			bool flag;
-			this.prime.Value = (null as BigNumber2);
+			this.prime.Value = (null as BigNumber);
 			flag = !(p == null);
 			if (!flag)
 			{
@@ -296,9 +296,9 @@ namespace Asn1Codec
 		{
 			return this.prime.Value.U();
 		}
-		public BigNumber2 GetPrime()
+		public BigNumber GetPrime()
 		{
-			return (BigNumber2)this.prime.Value;
+			return (BigNumber)this.prime.Value;
 		}
 		public override bool Equals(object obj)
 		{
@@ -332,7 +332,7 @@ namespace Asn1Codec
 		}
 		public override int GetHashCode()
 		{
-			return RdnSequenceElement.GetHashCodeOf<BigNumber2>(this.prime.Value, 190, 226);
+			return RdnSequenceElement.GetHashCodeOf<BigNumber>(this.prime.Value, 190, 226);
 		}
 	}
 	internal sealed class EcKeyFactory : AsymmetricKeyFactory
@@ -401,7 +401,7 @@ namespace Asn1Codec
 				// Derived from the domain parameters, so two keys on the same curve always get the
 				// same curve OID and coordinate width.
 				int bits = EcKeyBase.CalculateCurveBits(this.parameters);
-				stream.WriteObjectIdentifier(EcUtilities.h(bits));
+				stream.WriteObjectIdentifier(EcUtilities.GetCurveOid(bits));
 				// The OID pair is encoded on its own first, because it has to be wrapped as a
 				// complete inner sequence before the outer stream is started.
 				byte[] algorithm = stream.ReadValueBytes() as byte[];
@@ -463,7 +463,7 @@ namespace Asn1Codec
 			internal EcPrivateKey(EcPrivateKeyParameters spec)
 			{
 				this.parameters = null;
-				this.secret.Value = (null as BigNumber2);
+				this.secret.Value = (null as BigNumber);
 				this.parameters = spec.GetParameters();
 				this.secret.Value = spec.GetSecret();
 			}
@@ -471,9 +471,9 @@ namespace Asn1Codec
 			{
 				return this.parameters;
 			}
-			public BigNumber2 ym()
+			public BigNumber ym()
 			{
-				return this.secret.Value as BigNumber2;
+				return this.secret.Value as BigNumber;
 			}
 			public byte[] uR()
 			{
@@ -481,7 +481,7 @@ namespace Asn1Codec
 			}
 			public override int GetHashCode()
 			{
-				return RdnSequenceElement.GetHashCodeOf<DateDifference>(this.parameters, 497, 429) << 5 + RdnSequenceElement.GetHashCodeOf<BigNumber2>(this.secret.Value, 46, 114);
+				return RdnSequenceElement.GetHashCodeOf<DateDifference>(this.parameters, 497, 429) << 5 + RdnSequenceElement.GetHashCodeOf<BigNumber>(this.secret.Value, 46, 114);
 			}
 			public override bool Equals(object obj)
 			{
@@ -534,6 +534,6 @@ namespace Asn1Codec
 	}
 
 	internal interface EcPrivateKeyData : PrivateKeyBase, PublicKeyBase, yJ {
-		BigNumber2 ym();
+		BigNumber ym();
 	}
 }

@@ -52,7 +52,7 @@ namespace Asn1Codec
 				return;
 			}
 			curveBits = EcKeyBase.CalculateCurveBits(key.yy());
-			curveName = EcKeyBase.OidToCurveName(EcUtilities.h(curveBits));
+			curveName = EcKeyBase.OidToCurveName(EcUtilities.GetCurveOid(curveBits));
 			output.WriteString(String.Concat("ecdsa-sha2-", curveName as String));
 			output.WriteString(curveName as String);
 			output.WriteLengthPrefixed(EcKeyBase.EncodeUncompressedPoint(EcKeyBase.FieldToBytes(key.yX().X()), EcKeyBase.FieldToBytes(key.yX().Y()), curveBits));
@@ -68,7 +68,7 @@ namespace Asn1Codec
 			}
 			// KeyKind is used as the curve bit size both for the name lookup and for coordinate
 			// padding.
-			curveName = EcKeyBase.OidToCurveName(EcUtilities.h(key.KeyKind));
+			curveName = EcKeyBase.OidToCurveName(EcUtilities.GetCurveOid(key.KeyKind));
 			output.WriteString(String.Concat("ecdsa-sha2-", curveName as String));
 			output.WriteString(curveName as String);
 			// PrivateValue and PublicValue here are passed in the X and Y positions.

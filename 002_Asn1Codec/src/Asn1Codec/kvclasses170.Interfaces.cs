@@ -3,26 +3,26 @@ namespace Asn1Codec
 	/// <summary>An RSA public key of the key factory: modulus and public exponent.</summary>
 	internal interface IRsaPublicValues
 	{
-		BigNumber2 Modulus();
-		BigNumber2 PublicExponent();
+		BigNumber Modulus();
+		BigNumber PublicExponent();
 	}
 
 	/// <summary>An RSA private key of the key factory: modulus and private exponent.</summary>
-	internal interface IRsaPrivateValues
+	internal interface IRsaPrivateValues : IPrivateKey
 	{
-		BigNumber2 Modulus();
-		BigNumber2 PrivateExponent();
+		BigNumber Modulus();
+		BigNumber PrivateExponent();
 	}
 
 	/// <summary>An RSA private key in CRT form.</summary>
 	internal interface IRsaCrtValues : IRsaPrivateValues
 	{
-		BigNumber2 PublicExponent();
-		BigNumber2 Prime1();
-		BigNumber2 Prime2();
-		BigNumber2 Exponent1();
-		BigNumber2 Exponent2();
-		BigNumber2 Coefficient();
+		BigNumber PublicExponent();
+		BigNumber Prime1();
+		BigNumber Prime2();
+		BigNumber Exponent1();
+		BigNumber Exponent2();
+		BigNumber Coefficient();
 	}
 
 	/// <summary>A key the key factory made (RSA).</summary>
@@ -33,9 +33,9 @@ namespace Asn1Codec
 	/// <summary>DSA domain parameters as the key factory names them.</summary>
 	internal interface IDsaParameters
 	{
-		BigNumber2 Q();
-		BigNumber2 G();
-		BigNumber2 Y();
+		BigNumber Q();
+		BigNumber G();
+		BigNumber Y();
 	}
 
 	/// <summary>A DSA key that carries domain parameters.</summary>
@@ -47,12 +47,12 @@ namespace Asn1Codec
 	/// <summary>A DSA public key: its value and parameters.</summary>
 	internal interface DsaPublicKeyData : IDsaPublicKey
 	{
-		BigNumber2 P();
+		BigNumber P();
 	}
 
 	/// <summary>A DSA private key: its value and parameters.</summary>
-	internal interface DsaPrivateKeyData : IDsaPublicKey
+	internal interface DsaPrivateKeyData : IDsaPublicKey, IPrivateKey
 	{
-		BigNumber2 P();
+		BigNumber P();
 	}
 }

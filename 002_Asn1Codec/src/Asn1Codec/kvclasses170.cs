@@ -75,7 +75,7 @@ internal abstract class AsymmetricKeyFactory
                 f = !MelmeTro.unauth_rst.StringsEqual<string, string>(c, "EC", 265, 372);
                 if (!f)
                 {
-                    e = new yu(d);
+                    e = new EcKeyFactory(d);
                 }
                 else
                 {
@@ -97,31 +97,31 @@ internal sealed class RsaPublicKeySpec2 : IKeySpec
 {
     #region Constructors
 
-    public RsaPublicKeySpec2(BigNumber2 c, BigNumber2 d)
+    public RsaPublicKeySpec2(BigNumber c, BigNumber d)
     {
         object e = null;
-        values.O = (BigNumber2)e;
+        values.O = (BigNumber)e;
         object f = null;
-        values.k = f as BigNumber2;
+        values.k = f as BigNumber;
         object h = c;
-        values.O = h as BigNumber2;
+        values.O = h as BigNumber;
         object j = d;
-        values.k = (BigNumber2)j;
+        values.k = (BigNumber)j;
     }
 
     #endregion
     #region Instance Properties
 
-    public BigNumber2 Modulus()
+    public BigNumber Modulus()
     {
         object c = values.O;
-        return (BigNumber2)c;
+        return (BigNumber)c;
     }
 
-    public BigNumber2 PublicExponent()
+    public BigNumber PublicExponent()
     {
         object c = values.k;
-        return (BigNumber2)c;
+        return (BigNumber)c;
     }
 
     #endregion
@@ -135,41 +135,41 @@ internal class RsaPrivateKeySpec : IKeySpec
 {
     #region Constructors
 
-    public RsaPrivateKeySpec(BigNumber2 c, BigNumber2 d)
+    public RsaPrivateKeySpec(BigNumber c, BigNumber d)
     {
         this.modulus = null;
         object e = null;
-        this.privateExponent.Value = (BigNumber2)e;
+        this.privateExponent.Value = (BigNumber)e;
         this.modulus = c;
         object f = d;
-        this.privateExponent.Value = (BigNumber2)f;
+        this.privateExponent.Value = (BigNumber)f;
     }
 
     #endregion
     #region Instance Properties
 
-    public BigNumber2 Modulus()
+    public BigNumber Modulus()
     {
         object c = this.modulus;
-        return (BigNumber2)c;
+        return (BigNumber)c;
     }
 
-    public BigNumber2 PrivateExponent()
+    public BigNumber PrivateExponent()
     {
         object c = this.privateExponent.Value;
-        return c as BigNumber2;
+        return c as BigNumber;
     }
 
     #endregion
     #region Private Instance Fields
 
-    private BigNumber2 modulus;
+    private BigNumber modulus;
     private ElGamalParameters2.BigIntegerBox privateExponent;
 
     #endregion
     #region Fields
 
-    internal BigNumber2 PublicExponent;
+    internal BigNumber PublicExponent;
 
     #endregion
 }
@@ -182,75 +182,75 @@ internal sealed class RsaCrtKeySpec : RsaPrivateKeySpec
     /// prime2, exponent1, exponent2, coefficient. The modulus and private exponent go to the base
     /// spec.
     /// </summary>
-    public RsaCrtKeySpec(BigNumber2 c, BigNumber2 d, BigNumber2 f, BigNumber2 j, BigNumber2 k, BigNumber2 n, BigNumber2 o, BigNumber2 p) : base(c, f)
+    public RsaCrtKeySpec(BigNumber c, BigNumber d, BigNumber f, BigNumber j, BigNumber k, BigNumber n, BigNumber o, BigNumber p) : base(c, f)
     {
         this.extras = new IncludeCTag.IncludeArgs();
         this.PublicExponent = null;
         object q = null;
-        this.extras.primaryRule = q as BigNumber2;
+        this.extras.primaryRule = q as BigNumber;
         prime2 = null;
         object s = null;
-        this.extras.secondaryRule = s as BigNumber2;
+        this.extras.secondaryRule = s as BigNumber;
         object w = null;
-        this.extras.fallbackRule = w as BigNumber2;
+        this.extras.fallbackRule = w as BigNumber;
         coefficient = null;
         // The null assignments above are overwritten here, so every accessor returns the value
         // passed in.
         this.PublicExponent = d;
         object x = j;
-        this.extras.primaryRule = (BigNumber2)x;
+        this.extras.primaryRule = (BigNumber)x;
         prime2 = k;
         object z = n;
-        this.extras.secondaryRule = (BigNumber2)z;
+        this.extras.secondaryRule = (BigNumber)z;
         object ac = o;
-        this.extras.fallbackRule = ac as BigNumber2;
+        this.extras.fallbackRule = ac as BigNumber;
         coefficient = p;
     }
 
     #endregion
     #region Instance Properties
 
-    public BigNumber2 GetPublicExponent()
+    public BigNumber GetPublicExponent()
     {
         object c = this.PublicExponent;
-        return c as BigNumber2;
+        return c as BigNumber;
     }
 
-    public BigNumber2 Prime1()
+    public BigNumber Prime1()
     {
         object c = this.extras.primaryRule;
-        return c as BigNumber2;
+        return c as BigNumber;
     }
 
-    public BigNumber2 Prime2()
+    public BigNumber Prime2()
     {
         object c = prime2;
-        return c as BigNumber2;
+        return c as BigNumber;
     }
 
-    public BigNumber2 Exponent1()
+    public BigNumber Exponent1()
     {
         object c = this.extras.secondaryRule;
-        return (BigNumber2)c;
+        return (BigNumber)c;
     }
 
-    public BigNumber2 Exponent2()
+    public BigNumber Exponent2()
     {
         object c = this.extras.fallbackRule;
-        return (BigNumber2)c;
+        return (BigNumber)c;
     }
 
-    public BigNumber2 Coefficient()
+    public BigNumber Coefficient()
     {
         object c = coefficient;
-        return (BigNumber2)c;
+        return (BigNumber)c;
     }
 
     #endregion
     #region Private Instance Fields
 
-    private BigNumber2 prime2;
-    private BigNumber2 coefficient;
+    private BigNumber prime2;
+    private BigNumber coefficient;
     private IncludeCTag.IncludeArgs extras;
 
     #endregion
@@ -319,28 +319,28 @@ internal sealed class RsaKeyFactory2 : AsymmetricKeyFactory
         internal RsaPublicKey(RsaPublicKeySpec2 c)
         {
             object d = null;
-            values.O = (BigNumber2)d;
+            values.O = (BigNumber)d;
             object e = null;
-            values.k = e as BigNumber2;
+            values.k = e as BigNumber;
             object f = c.Modulus();
-            values.O = (BigNumber2)f;
+            values.O = (BigNumber)f;
             object h = c.PublicExponent();
-            values.k = h as BigNumber2;
+            values.k = h as BigNumber;
         }
 
         #endregion
         #region Instance Methods
 
-        public BigNumber2 PublicExponent()
+        public BigNumber PublicExponent()
         {
             object c = values.k;
-            return (BigNumber2)c;
+            return (BigNumber)c;
         }
 
-        public BigNumber2 Modulus()
+        public BigNumber Modulus()
         {
             object c = values.O;
-            return (BigNumber2)c;
+            return (BigNumber)c;
         }
 
         /// <summary>
@@ -420,16 +420,16 @@ internal sealed class RsaKeyFactory2 : AsymmetricKeyFactory
         #endregion
         #region Instance Methods
 
-        public BigNumber2 PrivateExponent()
+        public BigNumber PrivateExponent()
         {
             object c = privateExponent;
-            return c as BigNumber2;
+            return c as BigNumber;
         }
 
-        public BigNumber2 Modulus()
+        public BigNumber Modulus()
         {
             object c = modulus;
-            return (BigNumber2)c;
+            return (BigNumber)c;
         }
 
         public byte[] GetEncoded()
@@ -467,8 +467,8 @@ internal sealed class RsaKeyFactory2 : AsymmetricKeyFactory
         #endregion
         #region Private Instance Fields
 
-        private BigNumber2 modulus = null;
-        private BigNumber2 privateExponent = null;
+        private BigNumber modulus = null;
+        private BigNumber privateExponent = null;
 
         #endregion
     }
@@ -484,22 +484,22 @@ internal sealed class RsaKeyFactory2 : AsymmetricKeyFactory
         {
             this.modulus = null;
             object d = null;
-            values.O = d as BigNumber2;
+            values.O = d as BigNumber;
             this.publicExponent = null;
             this.prime1 = null;
             this.prime2 = null;
             object e = null;
-            values.k = e as BigNumber2;
+            values.k = e as BigNumber;
             exponent2 = null;
             coefficient = null;
             this.modulus = c.Modulus();
             object f = c.PrivateExponent();
-            values.O = f as BigNumber2;
+            values.O = f as BigNumber;
             this.publicExponent = c.GetPublicExponent();
             this.prime1 = c.Prime1();
             this.prime2 = c.Prime2();
             object h = c.Exponent1();
-            values.k = (BigNumber2)h;
+            values.k = (BigNumber)h;
             exponent2 = c.Exponent2();
             coefficient = c.Coefficient();
         }
@@ -507,52 +507,52 @@ internal sealed class RsaKeyFactory2 : AsymmetricKeyFactory
         #endregion
         #region Instance Methods
 
-        public BigNumber2 PublicExponent()
+        public BigNumber PublicExponent()
         {
             object c = this.publicExponent;
-            return c as BigNumber2;
+            return c as BigNumber;
         }
 
-        public BigNumber2 Prime1()
+        public BigNumber Prime1()
         {
             object c = this.prime1;
-            return c as BigNumber2;
+            return c as BigNumber;
         }
 
-        public BigNumber2 Prime2()
+        public BigNumber Prime2()
         {
             object c = this.prime2;
-            return (BigNumber2)c;
+            return (BigNumber)c;
         }
 
-        public BigNumber2 Exponent1()
+        public BigNumber Exponent1()
         {
             object c = values.k;
-            return (BigNumber2)c;
+            return (BigNumber)c;
         }
 
-        public BigNumber2 Exponent2()
+        public BigNumber Exponent2()
         {
             object c = exponent2;
-            return (BigNumber2)c;
+            return (BigNumber)c;
         }
 
-        public BigNumber2 Coefficient()
+        public BigNumber Coefficient()
         {
             object c = coefficient;
-            return c as BigNumber2;
+            return c as BigNumber;
         }
 
-        public BigNumber2 PrivateExponent()
+        public BigNumber PrivateExponent()
         {
             object c = values.O;
-            return (BigNumber2)c;
+            return (BigNumber)c;
         }
 
-        public BigNumber2 Modulus()
+        public BigNumber Modulus()
         {
             object c = this.modulus;
-            return c as BigNumber2;
+            return c as BigNumber;
         }
 
         /// <summary>
@@ -618,12 +618,12 @@ internal sealed class RsaKeyFactory2 : AsymmetricKeyFactory
         #endregion
         #region Private Instance Fields
 
-        private BigNumber2 modulus;
-        private BigNumber2 publicExponent;
-        private BigNumber2 prime1;
-        private BigNumber2 prime2;
-        private BigNumber2 exponent2;
-        private BigNumber2 coefficient;
+        private BigNumber modulus;
+        private BigNumber publicExponent;
+        private BigNumber prime1;
+        private BigNumber prime2;
+        private BigNumber exponent2;
+        private BigNumber coefficient;
         private ContentInfoSequence.IssuerAndSerial values;
 
         #endregion
@@ -638,56 +638,56 @@ internal sealed partial class DsaPublicKeySpec : IKeySpec
     /// <summary>
     /// The arguments map as c to P(), e to Q(), f to G() and h to Y().
     /// </summary>
-    public DsaPublicKeySpec(BigNumber2 c, BigNumber2 e, BigNumber2 f, BigNumber2 h)
+    public DsaPublicKeySpec(BigNumber c, BigNumber e, BigNumber f, BigNumber h)
     {
         this.parameters = new IncludeCTag.IncludeArgs();
         object j = null;
-        this.parameters.primaryRule = j as BigNumber2;
+        this.parameters.primaryRule = j as BigNumber;
         object k = null;
-        this.parameters.secondaryRule = k as BigNumber2;
+        this.parameters.secondaryRule = k as BigNumber;
         object l = null;
-        this.parameters.fallbackRule = (BigNumber2)l;
+        this.parameters.fallbackRule = (BigNumber)l;
         this.publicValue = null;
         object n = c;
-        this.parameters.primaryRule = n as BigNumber2;
+        this.parameters.primaryRule = n as BigNumber;
         object p = e;
-        this.parameters.secondaryRule = p as BigNumber2;
+        this.parameters.secondaryRule = p as BigNumber;
         object s = f;
-        this.parameters.fallbackRule = s as BigNumber2;
+        this.parameters.fallbackRule = s as BigNumber;
         this.publicValue = h;
     }
 
     #endregion
     #region Instance Properties
 
-    public BigNumber2 P()
+    public BigNumber P()
     {
         object c = this.parameters.primaryRule;
-        return (BigNumber2)c;
+        return (BigNumber)c;
     }
 
-    public BigNumber2 Q()
+    public BigNumber Q()
     {
         object c = this.parameters.secondaryRule;
-        return (BigNumber2)c;
+        return (BigNumber)c;
     }
 
-    public BigNumber2 G()
+    public BigNumber G()
     {
         object c = this.parameters.fallbackRule;
-        return c as BigNumber2;
+        return c as BigNumber;
     }
 
-    public BigNumber2 Y()
+    public BigNumber Y()
     {
         object c = this.publicValue;
-        return (BigNumber2)c;
+        return (BigNumber)c;
     }
 
     #endregion
     #region Private Instance Fields
 
-    private BigNumber2 publicValue;
+    private BigNumber publicValue;
     private IncludeCTag.IncludeArgs parameters;
 
     #endregion
@@ -699,56 +699,56 @@ internal sealed class DsaPrivateKeySpec : IKeySpec
     /// <summary>
     /// The arguments map as c to P(), d to Q2(), f to PrivateValue() and h to G().
     /// </summary>
-    public DsaPrivateKeySpec(BigNumber2 c, BigNumber2 d, BigNumber2 f, BigNumber2 h)
+    public DsaPrivateKeySpec(BigNumber c, BigNumber d, BigNumber f, BigNumber h)
     {
         parameters = new IncludeCTag.IncludeArgs();
         object j = null;
-        parameters.primaryRule = (BigNumber2)j;
+        parameters.primaryRule = (BigNumber)j;
         object k = null;
-        parameters.secondaryRule = (BigNumber2)k;
+        parameters.secondaryRule = (BigNumber)k;
         privateValue = null;
         object l = null;
-        parameters.fallbackRule = (BigNumber2)l;
+        parameters.fallbackRule = (BigNumber)l;
         object n = c;
-        parameters.primaryRule = (BigNumber2)n;
+        parameters.primaryRule = (BigNumber)n;
         object p = d;
-        parameters.secondaryRule = (BigNumber2)p;
+        parameters.secondaryRule = (BigNumber)p;
         privateValue = f;
         object q = h;
-        parameters.fallbackRule = q as BigNumber2;
+        parameters.fallbackRule = q as BigNumber;
     }
 
     #endregion
     #region Instance Properties
 
-    public BigNumber2 P()
+    public BigNumber P()
     {
         object c = parameters.primaryRule;
-        return (BigNumber2)c;
+        return (BigNumber)c;
     }
 
-    public BigNumber2 Q2()
+    public BigNumber Q2()
     {
         object c = parameters.secondaryRule;
-        return c as BigNumber2;
+        return c as BigNumber;
     }
 
-    public BigNumber2 PrivateValue()
+    public BigNumber PrivateValue()
     {
         object c = privateValue;
-        return (BigNumber2)c;
+        return (BigNumber)c;
     }
 
-    public BigNumber2 G()
+    public BigNumber G()
     {
         object c = parameters.fallbackRule;
-        return (BigNumber2)c;
+        return (BigNumber)c;
     }
 
     #endregion
     #region Private Instance Fields
 
-    private BigNumber2 privateValue;
+    private BigNumber privateValue;
     private IncludeCTag.IncludeArgs parameters;
 
     #endregion
@@ -806,44 +806,44 @@ internal sealed class DsaKeyFactory2 : AsymmetricKeyFactory
     {
         #region Constructors
 
-        internal DsaParameters(BigNumber2 c, BigNumber2 d, BigNumber2 e)
+        internal DsaParameters(BigNumber c, BigNumber d, BigNumber e)
         {
             q = null;
             this.g = null;
             object f = null;
-            y.Value = (BigNumber2)f;
+            y.Value = (BigNumber)f;
             q = c;
             this.g = d;
             object h = e;
-            y.Value = h as BigNumber2;
+            y.Value = h as BigNumber;
         }
 
         #endregion
         #region Instance Properties
 
-        public BigNumber2 Q()
+        public BigNumber Q()
         {
             object c = q;
-            return (BigNumber2)c;
+            return (BigNumber)c;
         }
 
-        public BigNumber2 G()
+        public BigNumber G()
         {
             object c = this.g;
-            return c as BigNumber2;
+            return c as BigNumber;
         }
 
-        public BigNumber2 Y()
+        public BigNumber Y()
         {
             object c = y.Value;
-            return (BigNumber2)c;
+            return (BigNumber)c;
         }
 
         #endregion
         #region Private Instance Fields
 
-        private BigNumber2 q;
-        private BigNumber2 g;
+        private BigNumber q;
+        private BigNumber g;
         private ElGamalParameters2.BigIntegerBox y;
 
         #endregion
@@ -870,10 +870,10 @@ internal sealed class DsaKeyFactory2 : AsymmetricKeyFactory
         #endregion
         #region Instance Methods
 
-        public BigNumber2 P()
+        public BigNumber P()
         {
             object c = publicValue;
-            return c as BigNumber2;
+            return c as BigNumber;
         }
 
         public IDsaParameters Parameters()
@@ -944,7 +944,7 @@ internal sealed class DsaKeyFactory2 : AsymmetricKeyFactory
         #endregion
         #region Private Instance Fields
 
-        private BigNumber2 publicValue;
+        private BigNumber publicValue;
         private MelmeTro.TimerOps.List.ContextHolder holder;
 
         #endregion
@@ -971,10 +971,10 @@ internal sealed class DsaKeyFactory2 : AsymmetricKeyFactory
         #endregion
         #region Instance Methods
 
-        public BigNumber2 P()
+        public BigNumber P()
         {
             object c = privateValue;
-            return (BigNumber2)c;
+            return (BigNumber)c;
         }
 
         public IDsaParameters Parameters()
@@ -1041,7 +1041,7 @@ internal sealed class DsaKeyFactory2 : AsymmetricKeyFactory
         #endregion
         #region Private Instance Fields
 
-        private BigNumber2 privateValue;
+        private BigNumber privateValue;
         private MelmeTro.TimerOps.List.ContextHolder holder;
 
         #endregion
@@ -1066,13 +1066,13 @@ internal sealed class AffinePoint
         AffinePoint e = this;
         object c = null;
         e.y = null;
-        d.x = (BigNumber2)c;
+        d.x = (BigNumber)c;
     }
 
     /// <summary>
     /// Null coordinates are rejected here, so a null x or y can only belong to Infinity.
     /// </summary>
-    public AffinePoint(BigNumber2 c, BigNumber2 d)
+    public AffinePoint(BigNumber c, BigNumber d)
     {
         bool e = c != null && d != null;
         if (!e)
@@ -1148,16 +1148,16 @@ internal sealed class AffinePoint
     #endregion
     #region Instance Properties
 
-    public BigNumber2 X()
+    public BigNumber X()
     {
         object c = x;
-        return c as BigNumber2;
+        return c as BigNumber;
     }
 
-    public BigNumber2 Y()
+    public BigNumber Y()
     {
         object c = this.y;
-        return (BigNumber2)c;
+        return (BigNumber)c;
     }
 
     #endregion
@@ -1171,8 +1171,8 @@ internal sealed class AffinePoint
     #endregion
     #region Private Instance Fields
 
-    private BigNumber2 x = null;
-    private BigNumber2 y = null;
+    private BigNumber x = null;
+    private BigNumber y = null;
 
     #endregion
 }

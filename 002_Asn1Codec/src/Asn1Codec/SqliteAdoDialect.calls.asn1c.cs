@@ -1,0 +1,9 @@
+namespace Asn1Codec
+{
+    internal sealed partial class SqliteAdoDialect
+    {
+        internal static bool IsSameReference<T0, T1>(T0 first, T1 second, int key1, int key2) {
+            return object.ReferenceEquals(first, second);
+        }
+    }
+}
