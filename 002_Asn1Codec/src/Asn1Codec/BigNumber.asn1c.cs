@@ -1,3 +1,5 @@
+using System.Numerics;
+
 namespace Asn1Codec
 {
     internal sealed partial class BigNumber
@@ -7,5 +9,20 @@ namespace Asn1Codec
 
         /// <summary>The non-negative remainder modulo m (the prime search reduces its remainder with it).</summary>
         public BigNumber x(BigNumber modulus) { return this.mod(modulus); }
+
+        /// <summary>The number of bits that differ from the sign bit (the set bits of a non-negative number).</summary>
+        public int bitCount()
+        {
+            BigInteger bits = this.value.Sign < 0 ? -this.value - BigInteger.One : this.value;
+            int count = 0;
+            foreach (byte b in bits.ToByteArray())
+            {
+                for (int rest = b; rest != 0; rest &= rest - 1)
+                {
+                    count++;
+                }
+            }
+            return count;
+        }
     }
 }

@@ -9,24 +9,12 @@ using EvdeFen.Functions;
 
 namespace Asn1Codec
 {
-    internal sealed class LicenseWriter
+    internal sealed partial class LicenseWriter
     {
 		public const byte SignatureFirst = 7;
 
 		public const byte SignatureSecond = 2;
 
-		internal sealed class HashContext
-		{
-			internal System.Security.Cryptography.HashAlgorithm Hasher;
-
-			internal string Password;
-
-			internal byte[] Salt;
-
-			internal byte[] Hash;
-
-			internal int Iterations;
-		};
 
 		public void Save(XmlParser parser, string path)
 		{

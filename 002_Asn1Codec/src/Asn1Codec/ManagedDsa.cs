@@ -4,7 +4,7 @@ using System.Security.Cryptography;
 
 namespace Asn1Codec
 {
-	internal sealed class ManagedDsa : DSA
+	internal sealed class ManagedDsa : EcdsaVerifierState
 	{
 		public override string KeyExchangeAlgorithm
 		{

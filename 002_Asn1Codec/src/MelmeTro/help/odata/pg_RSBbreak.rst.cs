@@ -7,7 +7,7 @@ namespace MelmeTro.help.odata{
     /// Help page for mirorel:break, which ends an mirorel:call or mirorel:enum loop, or the whole script when
     /// used outside those keywords.
     /// </summary>
-    internal sealed class pg_RSBbreak_rst : KeywordBase, IMirorelPage {
+    internal sealed partial class pg_RSBbreak_rst : KeywordBase, IMirorelPage {
 
         public  pg_RSBbreak_rst() : base(null,null,null,"*")  {
 
