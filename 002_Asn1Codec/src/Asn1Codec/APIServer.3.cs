@@ -523,17 +523,7 @@ namespace Asn1Codec {
         }
     }
     
-    internal sealed class KeyPairCoder : AsnPrimitive {
-        
-        internal sealed class PrimaryKeyEntry {
-            
-            internal BigNumber Key;
-            
-            internal DateDifference Label;
-            
-            internal PrimaryKeyEntry() {
-            }
-        }
+    internal sealed partial class KeyPairCoder : AsnPrimitive {
         
         internal sealed class SecondaryKeyEntry {
             
