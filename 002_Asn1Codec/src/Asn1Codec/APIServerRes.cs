@@ -351,7 +351,7 @@ namespace Asn1Codec {
         }
     }
 
-    internal sealed class NullTag : IfStatement {
+    internal sealed partial class NullTag : IfStatement {
 
         public NullTag(PathNode2 rst_elem) {
             element = rst_elem;

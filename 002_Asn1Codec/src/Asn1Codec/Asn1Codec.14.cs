@@ -42,47 +42,6 @@ namespace Asn1Codec {
         bool HasNames();
     }
 
-    internal interface IHasRoot {
-        BigNumber GetRoot();
-    }
-
-    /// <summary>
-    /// BigNumber and the key base interfaces are declared elsewhere. This contract adds only the
-    /// branch value on top of them.
-    /// </summary>
-    internal interface IBranchNode : IPublicKey, IBytesSource, IHasRoot {
-        BigNumber GetBranch();
-    }
-
-    internal interface ILeafNode : IKeyProvider, IBytesSource, IHasRoot {
-        BigNumber GetLeaf();
-    }
-
-    internal interface IPairedNode : INodeHolder, IKeyProvider, IBytesSource {
-        BigNumber GetPair();
-    }
-
-    /// <summary>
-    /// Six child values, read one by one with no indexed access.
-    /// </summary>
-    internal interface IRootedNode : ILeafNode, IKeyProvider, IBytesSource, IHasRoot {
-        BigNumber GetFirstChild();
-        BigNumber GetSecondChild();
-        BigNumber GetThirdChild();
-        BigNumber GetFourthChild();
-        BigNumber GetFifthChild();
-        BigNumber GetSixthChild();
-    }
-
-
-    internal interface IBranchPair : INodeHolder, IPublicKey, IBytesSource {
-        BigNumber GetBranchNode();
-    }
-
-    internal interface INodeHolder {
-        INodeTriple GetHeldNode();
-    }
-
     public interface IRecordWriter {
         void WriteNamedValue(string p0, int p1, string p2);
         void WriteCount(int p0);

@@ -85,7 +85,7 @@ internal abstract class RsaKeyBase : AsymmetricKeyBase {
       // The public instance is built only when the public exponent is known. A key read with only
       // a private exponent leaves Instance null.
       if (PublicExponent != null) {
-        Instance = algorithm.pb(new IRsaPublicKeySpec(Modulus, PublicExponent));
+        Instance = algorithm.ToPublicKey(new IRsaPublicKeySpec(Modulus, PublicExponent));
       }
       if (PrivateExponent != null) {
         // The CRT form needs the public exponent and both primes. Without any of them, the private
@@ -105,9 +105,9 @@ internal abstract class RsaKeyBase : AsymmetricKeyBase {
             // below needs all eight values to be non-null.
             Coefficient = PrimeQ.Y(PrimeP);
           }
-          Params = algorithm.pk(new RsaPrivateCrtKeySpec(Modulus, PublicExponent, PrivateExponent, PrimeP, PrimeQ, ExponentP, ExponentQ, Coefficient));
+          Params = algorithm.ToPrivateKey(new RsaPrivateCrtKeySpec(Modulus, PublicExponent, PrivateExponent, PrimeP, PrimeQ, ExponentP, ExponentQ, Coefficient));
         } else {
-          Params = algorithm.pk(new RsaPublicKeySpec(Modulus, PrivateExponent));
+          Params = algorithm.ToPrivateKey(new RsaPublicKeySpec(Modulus, PrivateExponent));
         }
       }
     } catch (Exception ) {
@@ -390,10 +390,10 @@ internal abstract class DsaKeyBase : AsymmetricKeyBase {
       // After the derivation above, PublicValue is always non-null here, so a public instance is
       // always built.
       if (this.PublicValue != null) {
-        Instance = algorithm.pb(new EncryptionKeySpec(this.PublicValue, PrimeP, PrimeQ, Generator));
+        Instance = algorithm.ToPublicKey(new EncryptionKeySpec(this.PublicValue, PrimeP, PrimeQ, Generator));
       }
       if (PrivateValue != null) {
-        Params = algorithm.pk(new DsaKeySpec(PrivateValue, PrimeP, PrimeQ, Generator));
+        Params = algorithm.ToPrivateKey(new DsaKeySpec(PrivateValue, PrimeP, PrimeQ, Generator));
       }
     } catch (Exception ) {
       throw new OpmlException(280, "Could not validate DSA key data.");

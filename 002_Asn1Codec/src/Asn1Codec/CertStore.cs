@@ -500,7 +500,7 @@ namespace Asn1Codec
 					BigNumber generator = new BigNumber(1, reader.ReadContent());
 					EncryptionKeySpec keySpec = new EncryptionKeySpec(publicValue, prime, subprime, generator);
 					object keyAlgorithm = AsymmetricAlgorithm2.T("DSA");
-					key = (keyAlgorithm as AsymmetricAlgorithm2).pb(keySpec as IKeyParameters);
+					key = (keyAlgorithm as AsymmetricAlgorithm2).ToPublicKey(keySpec as IKeyParameters);
 				}
 			}
 
@@ -693,7 +693,7 @@ namespace Asn1Codec
 
 					if (keyAlgorithm as AsymmetricAlgorithm2 != null)
 					{
-						privateKey = (keyAlgorithm as AsymmetricAlgorithm2).pk((IKeyParameters)keyParameters);
+						privateKey = (keyAlgorithm as AsymmetricAlgorithm2).ToPrivateKey((IKeyParameters)keyParameters);
 					}
 				}
 				finally

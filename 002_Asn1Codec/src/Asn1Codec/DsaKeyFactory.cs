@@ -16,7 +16,7 @@ namespace Asn1Codec
         {
         }
 
-        public override IPublicKey ToDsaPublicKey(IKeyParameters spec)
+        public override IPublicKey ToPublicKey(IKeyParameters spec)
         {
             // Only an EncryptionKeySpec is accepted here; its first value becomes y and the next
             // three become p, q and g.
@@ -31,7 +31,7 @@ namespace Asn1Codec
         /// This overload takes a DsaKeySpec instead; its alpha becomes the key value and beta,
         /// gamma and delta become p, q and g.
         /// </summary>
-        public override IKeyProvider ToDsaPublicKeyBySpec(IKeyParameters spec)
+        public override IKeyProvider ToPrivateKey(IKeyParameters spec)
         {
             if (!(spec is DsaKeySpec))
             {
@@ -224,5 +224,17 @@ namespace Asn1Codec
                     && other.GetPair().Equals(x);
             }
         }
+    }
+
+    internal interface IPairedNode : INodeHolder, IKeyProvider, IBytesSource {
+        BigNumber GetPair();
+    }
+
+    internal interface IBranchPair : INodeHolder, IPublicKey, IBytesSource {
+        BigNumber GetBranchNode();
+    }
+
+    internal interface INodeHolder {
+        INodeTriple GetHeldNode();
     }
 }

@@ -617,8 +617,8 @@ namespace Asn1Codec
 					object bn= new BigNumber(1, ((DateShifter)at).Coefficient.content);
 
 					object bp= new RsaPrivateCrtKeySpec(av as BigNumber, aw as BigNumber, ax as BigNumber, az as BigNumber, bc as BigNumber, bd as BigNumber, bf as BigNumber, bn as BigNumber);
-					object bs= AsymmetricAlgorithm2.Create("RSA");
-					return (IKeyProvider)(bs as AsymmetricAlgorithm2).ImportPrivateKey((IKeyParameters)bp);
+					object bs= AsymmetricAlgorithm2.T("RSA");
+					return (IKeyProvider)(bs as AsymmetricAlgorithm2).ToPrivateKey((IKeyParameters)bp);
 				}
 				else if (this.keyAlgorithm == "1.2.840.10040.4.1")
 				{
@@ -635,8 +635,8 @@ namespace Asn1Codec
 					object cb= new BigNumber(1, ((DsaParameters)bt).Generator.content);
 
 					object bp = new DsaKeySpec(bx as BigNumber, bz as BigNumber, (BigNumber)ca, cb as BigNumber);
-					object bs = AsymmetricAlgorithm2.Create("DSA");
-					return (IKeyProvider)(bs as AsymmetricAlgorithm2).ImportPrivateKey(bp as IKeyParameters);
+					object bs = AsymmetricAlgorithm2.T("DSA");
+					return (IKeyProvider)(bs as AsymmetricAlgorithm2).ToPrivateKey(bp as IKeyParameters);
 				}
 				else if (this.keyAlgorithm == "1.2.840.10045.2.1")
 				{

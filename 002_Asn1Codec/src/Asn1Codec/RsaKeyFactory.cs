@@ -171,7 +171,7 @@ namespace Asn1Codec
         /// RSA crypto provider.
         /// Private key specification without CRT attributes.
         /// </summary>
-        private sealed partial class RsaPlainPublicKey : IRsaPrivateKey, IKeyProvider, IBytesSource, IHasRoot
+        private sealed partial class RsaPlainPublicKey : ILeafNode, IKeyProvider, IBytesSource, IHasRoot
         {
             internal RsaPlainPublicKey(RsaPublicKeySpec spec)
             {
@@ -208,22 +208,22 @@ namespace Asn1Codec
 
             public override bool Equals(object other)
             {
-                // Equality holds for any IRsaPrivateKey whose root and leaf match these values.
-                bool isPrivateKey = other is IRsaPrivateKey;
+                // Equality holds for any ILeafNode whose root and leaf match these values.
+                bool isPrivateKey = other is ILeafNode;
                 if (!isPrivateKey)
                 {
                     return false;
                 }
 
-                return MelmeTro.MIRORELDataCollection.ValuesEqual<object, object>((other as IRsaPrivateKey).GetRoot(), n.H, 274, 365)
-                    && MelmeTro.MIRORELDataCollection.ValuesEqual<object, object>(((IRsaPrivateKey)other).GetLeaf(), n.O, 713, 694);
+                return MelmeTro.MIRORELDataCollection.ValuesEqual<object, object>((other as ILeafNode).GetRoot(), n.H, 274, 365)
+                    && MelmeTro.MIRORELDataCollection.ValuesEqual<object, object>(((ILeafNode)other).GetLeaf(), n.O, 713, 694);
             }
         }
         /// <summary>
         /// RSA crypto provider.
         /// Private key specification using CRT attributes.
         /// </summary>
-        private sealed class RsaPrivateKeyInfo : IRootedNode, IRsaPrivateKey, IKeyProvider, IBytesSource, IHasRoot
+        private sealed class RsaPrivateKeyInfo : IRootedNode, ILeafNode, IKeyProvider, IBytesSource, IHasRoot
         {
             private BigNumber leaf;
 
@@ -360,5 +360,33 @@ namespace Asn1Codec
                     && (other as IRootedNode).GetFifthChild().Equals(fifthChild) && (other as IRootedNode).GetSixthChild().Equals(this.sixthChild);
             }
         }
+    }
+
+    internal interface IHasRoot {
+        BigNumber GetRoot();
+    }
+
+    /// <summary>
+    /// BigNumber and the key base interfaces are declared elsewhere. This contract adds only the
+    /// branch value on top of them.
+    /// </summary>
+    internal interface IBranchNode : IPublicKey, IBytesSource, IHasRoot {
+        BigNumber GetBranch();
+    }
+
+    internal interface ILeafNode : IKeyProvider, IBytesSource, IHasRoot {
+        BigNumber GetLeaf();
+    }
+
+    /// <summary>
+    /// Six child values, read one by one with no indexed access.
+    /// </summary>
+    internal interface IRootedNode : ILeafNode, IKeyProvider, IBytesSource, IHasRoot {
+        BigNumber GetFirstChild();
+        BigNumber GetSecondChild();
+        BigNumber GetThirdChild();
+        BigNumber GetFourthChild();
+        BigNumber GetFifthChild();
+        BigNumber GetSixthChild();
     }
 }

@@ -76,24 +76,6 @@ namespace Asn1Codec {
 			return (string)(object)text;
 		}
 	}
-	internal sealed class StreamBuffer : StreamAdapter {
-		public long StreamLength2() {
-			long length = StreamHelper.x<System.IO.Stream>(this.BaseStream, 309, 271);
-			return length;
-		}
-		public byte[] ToBytes() {
-			System.Array data = ToArray();
-			return (byte[])(object)data;
-		}
-		/// <summary>
-		/// Sets the length to zero so that later writes replace the old contents rather than adding
-		/// to them.
-		/// </summary>
-		public void Reset() {
-			NullTag.TransformStream<System.IO.Stream>(this.BaseStream, 0L, 430, 'ǟ');
-			this.BaseStream.SetLength(0L);
-		}
-	}
 	internal sealed partial class ByteStream2 : StreamAdapter {
 		internal ByteStream2(byte[] data) : base((System.IO.Stream)new System.IO.MemoryStream(data)) {
 		}

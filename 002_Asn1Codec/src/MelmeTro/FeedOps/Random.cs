@@ -7,7 +7,7 @@ namespace MelmeTro.FeedOps {
 	/// <summary>
 	/// Emits every item of one feed exactly once, in random order.
 	/// </summary>
-	public class Random : FeedOperationBase,MIRORELOperation,MIRORELCallback {
+	public partial class Random : FeedOperationBase,MIRORELOperation,MIRORELCallback {
 	    
 		///<summary>Returns the info of the operation.</summary>
 		public String Info(){
