@@ -10,6 +10,14 @@ namespace Asn1Codec
 		{
 		}
 
+		/// <summary>
+		/// A new nonce, associated data and tag length for the next message; only the AEAD
+		/// transforms (GCM, CCM) keep them, the plain block modes have none.
+		/// </summary>
+		public virtual void ResetNonce(byte[] iv, byte[] associatedData, int tagLength)
+		{
+		}
+
 		protected override void G(byte[] inputBuffer, int inputOffset, int inputCount, byte[] outputBuffer, int outputOffset)
 		{
 			int i = inputCount;

@@ -6,7 +6,7 @@ namespace Asn1Codec
 	/// Size-limited cache of entries keyed by their decoded key; every public access runs under the
 	/// one lock object.
 	/// </summary>
-	internal sealed class EntryCache
+	internal sealed partial class EntryCache
 	{
 		public EntryCache()
 		{
