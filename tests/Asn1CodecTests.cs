@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Xunit;
 
 namespace MelmeTro.Tests
@@ -86,6 +87,83 @@ namespace MelmeTro.Tests
       Assert.True(Asn1Codec.TlsConstants.MatchesSubjectAltName("dns:*.example.com, ip:10.1.2.3", "10.1.2.3"));
       Assert.False(Asn1Codec.TlsConstants.MatchesSubjectAltName("dns:*.example.com", "www.example.org"));
       Assert.True(Asn1Codec.TlsConstants.MatchesCommonName("cn=host.example.com, o=Example", "host.example.com"));
+    }
+
+    // DER: tag, definite length, content (X.690).
+    static byte[] Der(byte tag, params byte[][] parts)
+    {
+      var content = new System.Collections.Generic.List<byte>();
+      foreach (byte[] part in parts) content.AddRange(part);
+      var result = new System.Collections.Generic.List<byte> { tag };
+      int length = content.Count;
+      if (length < 128) result.Add((byte)length);
+      else if (length < 256) { result.Add(0x81); result.Add((byte)length); }
+      else { result.Add(0x82); result.Add((byte)(length >> 8)); result.Add((byte)length); }
+      result.AddRange(content);
+      return result.ToArray();
+    }
+
+    static byte[] Hex(string hex)
+    {
+      byte[] bytes = new byte[hex.Length / 2];
+      for (int i = 0; i < bytes.Length; i++) bytes[i] = Convert.ToByte(hex.Substring(i * 2, 2), 16);
+      return bytes;
+    }
+
+    static byte[] UnsignedInteger(byte[] magnitude)
+    {
+      if ((magnitude[0] & 0x80) == 0) return Der(0x02, magnitude);
+      return Der(0x02, new byte[] { 0 }, magnitude);
+    }
+
+    // id-ecPublicKey, prime256v1 and rsaEncryption (RFC 5480, RFC 3279), as DER object identifiers.
+    static readonly byte[] OidEcPublicKey = Hex("06072A8648CE3D0201");
+    static readonly byte[] OidP256 = Hex("06082A8648CE3D030107");
+    static readonly byte[] OidRsaEncryption = Hex("06092A864886F70D010101");
+
+    // The P-256 base point G (SEC 2 / FIPS 186-4): the public key of the private key 1.
+    static readonly byte[] P256Gx = Hex("6B17D1F2E12C4247F8BCE6E563A440F277037D812DEB33A0F4A13945D898C296");
+    static readonly byte[] P256Gy = Hex("4FE342E2FE1A7F9B8EE7EB4A7C0F9E162BCE33576B315ECECBB6406837BF51F5");
+
+    static byte[] P256SubjectPublicKeyInfo(byte[] algorithmOid)
+    {
+      byte[] point = new byte[65];
+      point[0] = 4;
+      Array.Copy(P256Gx, 0, point, 1, 32);
+      Array.Copy(P256Gy, 0, point, 33, 32);
+      return Der(0x30, Der(0x30, algorithmOid, OidP256), Der(0x03, new byte[] { 0 }, point));
+    }
+
+    [Fact]
+    public void EcPublicKeyInfoIsReadOnItsNamedCurve()
+    {
+      byte[] info = P256SubjectPublicKeyInfo(OidEcPublicKey);
+      var key = new Asn1Codec.EcSubjectPublicKey(info, null);
+      var publicKey = (Asn1Codec.EcPublicKeyData)key.GetKeyParameters();
+      Assert.Equal(P256Gx, publicKey.yX().X().v().SkipWhile(b => b == 0).ToArray());
+      Assert.Equal(P256Gy, publicKey.yX().Y().v().SkipWhile(b => b == 0).ToArray());
+      // The named curve's domain parameters are P-256's: curve id 0, order n of SEC 2.
+      Assert.Equal(Asn1Codec.EcUtilities.CurveP256, Asn1Codec.EcKeyBase.CalculateCurveBits(key.DomainParameters));
+      Assert.Equal(Hex("FFFFFFFF00000000FFFFFFFFFFFFFFFFBCE6FAADA7179E84F3B9CAC2FC632551"), key.DomainParameters.GetOrder().v().SkipWhile(b => b == 0).ToArray());
+    }
+
+    [Fact]
+    public void PublicKeyInfoOfAnotherAlgorithmIsNoEcKey()
+    {
+      var error = Assert.ThrowsAny<Exception>(() => new Asn1Codec.EcSubjectPublicKey(P256SubjectPublicKeyInfo(OidRsaEncryption), null));
+      Assert.Contains("Unknown EC public key format", error.Message);
+    }
+
+    [Fact]
+    public void RsaPublicKeyIsEncodedAsSubjectPublicKeyInfo()
+    {
+      System.Security.Cryptography.RSAParameters parameters;
+      using (var rsa = new System.Security.Cryptography.RSACryptoServiceProvider(1024)) parameters = rsa.ExportParameters(false);
+      byte[] rsaPublicKey = Der(0x30, UnsignedInteger(parameters.Modulus), UnsignedInteger(parameters.Exponent));
+      var key = new Asn1Codec.RsaPkcs1Key(rsaPublicKey, null);
+      Assert.Equal(1024, key.KeySize());
+      byte[] expected = Der(0x30, Der(0x30, OidRsaEncryption, new byte[] { 5, 0 }), Der(0x03, new byte[] { 0 }, rsaPublicKey));
+      Assert.Equal(expected, key.GetKeyParameters().GetEncoded());
     }
   }
 }
