@@ -970,7 +970,7 @@ namespace kwo170n
         /// <summary>
         /// 48 is the universal SEQUENCE tag with the constructed bit (0x20) set. 49 is SET.
         /// </summary>
-        internal void BeginSequence()
+        internal void ta()
         {
             outerTag.A = 48;
         }

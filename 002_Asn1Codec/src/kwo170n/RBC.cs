@@ -7,16 +7,11 @@ namespace kwo170n
     /// <summary>
     /// Object identifier element; its dotted text is read from R after a successful decode.
     /// </summary>
-    internal sealed class RBC : RgB
+    internal sealed partial class RBC : RgB
     {
         public RBC()
         {
         }
         //
-        [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto)]
-        internal struct ajg
-        {
-            internal nn<execmodel.IOperator, EFB> b;
-        }
     }
 }

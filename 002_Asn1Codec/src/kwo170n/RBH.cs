@@ -15,7 +15,7 @@ namespace kwo170n
    /// <summary>
    /// A SEQUENCE whose elements must all be RBp; any other type throws error 222 during writing.
    /// </summary>
-   internal sealed class RBH : RgZ
+   internal sealed partial class RBH : RgZ
    {
       public RBH()
       {
@@ -49,49 +49,5 @@ namespace kwo170n
          return element as RgT;
       }
 
-      internal sealed class ajc
-      {
-         internal int f;
-
-         internal int Q;
-
-         internal long v;
-
-         internal int p;
-
-         internal long x;
-
-         internal long N;
-
-         internal long m;
-
-         internal string k;
-
-         internal string c;
-
-         internal string r;
-
-         internal string w;
-
-         internal Riw j;
-
-         internal string b;
-
-         internal string Y;
-
-         internal string o;
-
-         internal string d;
-
-         internal string A;
-
-         internal string U;
-
-         internal string T;
-
-         internal ajc()
-         {
-         }
-      }
    }
 }

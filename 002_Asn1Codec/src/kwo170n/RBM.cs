@@ -11,7 +11,7 @@ namespace kwo170n
     /// Sequence that pairs a content type identifier with its content; only the
     /// 1.2.840.113549.1.9.22.1 type has its content read.
     /// </summary>
-    internal sealed class RBM : RgT
+    internal sealed partial class RBM : RgT
     {
         public RBM()
         {
@@ -38,7 +38,7 @@ namespace kwo170n
                 return c;
             }
             //
-            RgT rgt = null;
+            object rgt = null;
             // Any other identifier builds an error object that is never thrown, so decoding goes
             // on and skips whatever follows.
             if (y.R == "1.2.840.113549.1.9.22.1")
@@ -86,19 +86,6 @@ namespace kwo170n
             internal byte[] O;
         }
         //
-        internal sealed class aje
-        {
-            internal aje() { }
-            //
-            internal RFZ m;
-            internal Asn1Codec.BigNumber W;
-        }
         //
-        internal sealed class ajf
-        {
-            internal ajf() { }
-            //
-            internal FRL W;
-        }
     }
 }

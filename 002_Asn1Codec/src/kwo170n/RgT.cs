@@ -61,7 +61,7 @@ namespace kwo170n
         /// <summary>
         /// Needs the whole element in one buffer; a partial buffer raises error 447.
         /// </summary>
-        public void Decode(byte[] data)
+        public void u(byte[] data)
         {
             Ye(data, 0);
             if (!P)
