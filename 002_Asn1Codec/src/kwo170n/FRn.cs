@@ -885,7 +885,7 @@ namespace kwo170n
 		public void E(string fileSpecs)
 		{
 			Rdj addedPaths;
-			RCk tokens;
+			Asn1Codec.StringTokenizer tokens;
 
 			if (base.T())
 			{
@@ -896,10 +896,10 @@ namespace kwo170n
 			{
 				J();
 				addedPaths = CollectEntryPaths();
-				tokens = new RCk(fileSpecs, "|");
-				while (tokens.K() && !F)
+				tokens = new Asn1Codec.StringTokenizer(fileSpecs, "|");
+				while (tokens.HasMoreTokens() && !F)
 				{
-					N(SE.V<string>(tokens.E(), 962, 1010), addedPaths);
+					N(SE.V<string>(tokens.NextToken(), 962, 1010), addedPaths);
 				}
 
 				if (F)
@@ -952,10 +952,10 @@ namespace kwo170n
 		/// </summary>
 		protected internal bool r(string path, string patterns, bool resolvePaths)
 		{
-			RCk tokens = new RCk(patterns, "|");
-			while (tokens.K())
+			Asn1Codec.StringTokenizer tokens = new Asn1Codec.StringTokenizer(patterns, "|");
+			while (tokens.HasMoreTokens())
 			{
-				string pattern = SE.V<string>(tokens.E(), 105, 89);
+				string pattern = SE.V<string>(tokens.NextToken(), 105, 89);
 				string directory;
 
 				if (aR.h<string>(pattern, 'ơ', 'Ǆ') == 0)

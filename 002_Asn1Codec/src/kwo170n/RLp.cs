@@ -39,10 +39,10 @@ namespace kwo170n
         public void v(string fileAttr)
         {
             Rdj fieldNames = new Rdj();
-            RCk parser = new RCk(fileAttr, " ;");
-            while (parser.K())
+            Asn1Codec.StringTokenizer parser = new Asn1Codec.StringTokenizer(fileAttr, " ;");
+            while (parser.HasMoreTokens())
             {
-                string field = parser.E() as string;
+                string field = parser.NextToken() as string;
                 field = SE.V<string>(field, 129, 177) as string;
                 ROQ.R<object, ArrayList>(fieldNames, field, 999, 900);
             }
@@ -78,10 +78,10 @@ namespace kwo170n
         /// </summary>
         public void P(string line)
         {
-            RCk parser = new RCk(line, " ;");
-            for (int index = 0; index < m_fieldNames.Length && parser.K(); index++)
+            Asn1Codec.StringTokenizer parser = new Asn1Codec.StringTokenizer(line, " ;");
+            for (int index = 0; index < m_fieldNames.Length && parser.HasMoreTokens(); index++)
             {
-                string value = parser.E() as string;
+                string value = parser.NextToken() as string;
                 string fieldName = m_fieldNames[index];
                 if (Rjk.Be(fieldName, "filename"))
                 {

@@ -169,11 +169,11 @@ namespace kwo170n
 
 			// Splits the header string on commas; each part is read as name=value, with the
 			// position of the first '=' deciding the split.
-			var headerParams = new RCk(this.extra.Q, ",", false);
+			var headerParams = new Asn1Codec.StringTokenizer(this.extra.Q, ",", false);
 
-			while (headerParams.K())
+			while (headerParams.HasMoreTokens())
 			{
-				string param = headerParams.E() as string;
+				string param = headerParams.NextToken() as string;
 				int idx = MelmeTro.OdataOps.DeleteTable.t<string, string>(param, "=", 49, 123);
 				// A part without '=' is stored as a name with an empty value, so both lists always
 				// stay the same length and index i pairs name i with value i.

@@ -693,9 +693,9 @@ namespace kwo170n
         {
             try
             {
-                RCk parts = new RCk(line);
-                long number = FFZ.t<string>(parts.E(), 771, 840);
-                this.g(number, parts.E());
+                Asn1Codec.StringTokenizer parts = new Asn1Codec.StringTokenizer(line);
+                long number = FFZ.t<string>(parts.NextToken(), 771, 840);
+                this.g(number, parts.NextToken());
             }
             catch (Exception ex)
             {

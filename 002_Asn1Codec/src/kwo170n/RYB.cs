@@ -360,11 +360,11 @@ return (string)result;
 
     protected internal string P(string status)
      {
-    RCk reader = new RCk(status);
+    Asn1Codec.StringTokenizer reader = new Asn1Codec.StringTokenizer(status);
     try
         {
-       reader.E();
-       return (string)reader.E();
+       reader.NextToken();
+       return (string)reader.NextToken();
       }
     catch (Exception)
       {
@@ -374,12 +374,12 @@ return (string)result;
 
     protected internal string a(string status)
      {
-       RCk reader = new RCk(status);
+       Asn1Codec.StringTokenizer reader = new Asn1Codec.StringTokenizer(status);
        try
         {
-          reader.E();
+          reader.NextToken();
           IEnumerable<char> code = 
-                  reader.E();
+                  reader.NextToken();
           return Rjk.BI(status, MelmeTro.OdataOps.DeleteTable.t(status, 
                   (string)code, 317, 375) + aR.h((string)code, 
                   'ʭ', 'ˈ') + 1);

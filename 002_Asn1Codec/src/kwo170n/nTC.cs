@@ -8,6 +8,9 @@ namespace kwo170n
 
 		internal int K;
 
+		/// <summary>The child nodes.</summary>
+		internal ng<nTC> Q;
+
 		protected internal nTC(object value,ESn column)
 		{
 			columnHolder = new EQv.R();
