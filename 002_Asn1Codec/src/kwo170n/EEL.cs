@@ -2,16 +2,16 @@ namespace kwo170n {
     using System.Security.Policy;
 
     /// <summary>
-    /// YEAR hands the date string to one shared static EjH with no options.
+    /// YEAR hands the date string to one shared static MelmeTro.Formatters.YearFormatter with no options.
     /// </summary>
     public class EEL : nZE, iw {
-        private static EjH yearFormatter = new EjH();
+        private static MelmeTro.Formatters.YearFormatter yearFormatter = new MelmeTro.Formatters.YearFormatter();
         public override string Wq(string[] args) {
             if (args.Length != 1) {
                 throw EkS.f("YEAR", "You must set one parameter.", new object[0]);
             }
 
-            return (string)yearFormatter.lW(args[0], new string[0]);
+            return (string)yearFormatter.Format(args[0], new string[0]);
         }
 
         public string Iq() {
