@@ -114,6 +114,40 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void PssAlgorithmIdentifierReadsBackItsSaltLengthAndHash()
+    {
+      var pss = new kwo170n.RXd();
+      pss.G.H = 32;
+      pss.Hash.x.R = "2.16.840.1.101.3.4.2.1";
+      var written = new kwo170n.ROH();
+      written.x.R = "1.2.840.113549.1.1.10";
+      written.iha = pss;
+      var read = new kwo170n.ROH();
+      read.u(written.ToBytes());
+      var parameters = Assert.IsType<kwo170n.RXd>(read.iha);
+      Assert.Equal(32, parameters.G.H);
+      Assert.Equal("2.16.840.1.101.3.4.2.1", parameters.Hash.x.R);
+      Assert.Equal("1.2.840.113549.1.1.8", parameters.MaskGeneration.x.R);
+    }
+
+    [Fact]
+    public void IntegerElementIsSignedBothWays()
+    {
+      var negative = new kwo170n.Rga();
+      negative.u(new byte[] { 2, 1, 0xFF });
+      Assert.Equal(-1, negative.H);
+      var positive = new kwo170n.Rga();
+      positive.H = 128;
+      Assert.Equal(new byte[] { 2, 2, 0, 0x80 }, positive.ToBytes());
+    }
+
+    [Fact]
+    public void Year2GivesTheYearOfADate()
+    {
+      Assert.Equal("2024", new kwo170n.EEL().Wq(new[] { "2024-03-05" }));
+    }
+
+    [Fact]
     public void CronExpressionExpandsAStepField()
     {
       var cron = new kwo170n.CronExpression("*/15 3 * * *");
