@@ -148,6 +148,12 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void Atan2GivesTheAngleOfThePoint()
+    {
+      Assert.Equal(Math.PI / 4, Convert.ToDouble(new kwo170n.Atan2Function().kF(new object[] { 1.0, 1.0 })), 10);
+    }
+
+    [Fact]
     public void CronExpressionExpandsAStepField()
     {
       var cron = new kwo170n.CronExpression("*/15 3 * * *");

@@ -2,20 +2,8 @@ using System;
 
 namespace kwo170n
 {
-	public class Atan2Function : nvi
+	public partial class Atan2Function : nvi
 	{
-		internal sealed class State
-		{
-			internal int Index;
-
-			internal RdX Row;
-
-			internal FSp Source;
-
-			internal string Name;
-
-			internal bool Done;
-		}
 
 		private Fka.akh inner = new Fka.akh();
 
