@@ -1424,8 +1424,8 @@ namespace kwo170n
                 node = this.ica;
             }
 
-            RCk steps = new RCk(xpath, "/");
-            if (steps.K() && (RaF)node != null)
+            Asn1Codec.StringTokenizer steps = new Asn1Codec.StringTokenizer(xpath, "/");
+            if (steps.HasMoreTokens() && (RaF)node != null)
             {
                 node = ((RaF)node).D(steps, absolute);
             }

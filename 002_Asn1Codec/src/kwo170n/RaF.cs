@@ -209,18 +209,18 @@ namespace kwo170n
 
     public RaF N(string path)
     {
-      return this.T(new RCk(path, "/"));
+      return this.T(new Asn1Codec.StringTokenizer(path, "/"));
     }
 
-    public RaF T(RCk path)
+    public RaF T(Asn1Codec.StringTokenizer path)
     {
       return this.D(path, false);
     }
 
-    public RaF D(RCk path, bool matchSelf)
+    public RaF D(Asn1Codec.StringTokenizer path, bool matchSelf)
     {
       RaF result = null;
-      string step = path.E();
+      string step = path.NextToken();
       if (step == ".")
       {
         result = this;
@@ -393,7 +393,7 @@ namespace kwo170n
       {
         result = this;
       }
-      if (path.K() && result != null)
+      if (path.HasMoreTokens() && result != null)
       {
         result = result.D(path, false);
       }

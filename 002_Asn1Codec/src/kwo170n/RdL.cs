@@ -2148,12 +2148,12 @@ namespace kwo170n
             {
                 return;
             }
-            RCk entries = new RCk(RjL.r(gip), ";");
+            Asn1Codec.StringTokenizer entries = new Asn1Codec.StringTokenizer(RjL.r(gip), ";");
             string socksHost = "";
             int socksPort = -1;
-            while (entries.K())
+            while (entries.HasMoreTokens())
             {
-                string entry = entries.E();
+                string entry = entries.NextToken();
                 int equalsIndex = MelmeTro.OdataOps.DeleteTable.t<string, string>(entry, "=", 721, 667);
                 int colonIndex = MelmeTro.OdataOps.DeleteTable.t<string, string>(entry, ":", 689, 763);
                 if (equalsIndex > -1 && colonIndex > -1 && Fwa.K<string, string>(entry, "socks=", 'Ǟ', 413))
@@ -3338,11 +3338,11 @@ namespace kwo170n
 
         private byte[] EncodeSocksAddress(string ab)
         {
-            RCk parts = new RCk(ab, ".");
+            Asn1Codec.StringTokenizer parts = new Asn1Codec.StringTokenizer(ab, ".");
             byte[] address = new byte[5];
             address[0] = 1;
             int index = 1;
-            while (parts.K())
+            while (parts.HasMoreTokens())
             {
                 try
                 {
@@ -3351,7 +3351,7 @@ namespace kwo170n
                         index = 6;
                         break;
                     }
-                    address[index++] = (byte)aR.h<string>(SE.V<string>(parts.E(), 348, 364), 'o', '\t');
+                    address[index++] = (byte)aR.h<string>(SE.V<string>(parts.NextToken(), 348, 364), 'o', '\t');
                 }
                 catch (FormatException)
                 {

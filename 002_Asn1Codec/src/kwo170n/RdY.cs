@@ -91,8 +91,8 @@ namespace kwo170n {
 							num = EZn.y<string, string>(text, "@", num + 1, 28, 111);
 							attribute = text.Substring(num + 1, text.Length - (num + 1));
 							text = text.Substring(0, num);
-							RCk filter = new RCk(text, "/");
-							if (filter.K() && node != null) {
+							Asn1Codec.StringTokenizer filter = new Asn1Codec.StringTokenizer(text, "/");
+							if (filter.HasMoreTokens() && node != null) {
 								node = node.D(filter, false) as RaF;
 							}
 						}

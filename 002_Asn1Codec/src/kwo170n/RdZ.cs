@@ -1595,12 +1595,12 @@ namespace kwo170n
 				}
 				else
 				{
-					RCk tokens = new RCk(line.T(), ";");
-					string name = tokens.E();
+					Asn1Codec.StringTokenizer tokens = new Asn1Codec.StringTokenizer(line.T(), ";");
+					string name = tokens.NextToken();
 					string attributes = "";
-					while (tokens.K())
+					while (tokens.HasMoreTokens())
 					{
-						attributes = attributes + " " + tokens.E();
+						attributes = attributes + " " + tokens.NextToken();
 					}
 					output.S("<" + name + attributes + ">");
 					// "\r\n " is a folded continuation line, so removing it rejoins the value.

@@ -1605,18 +1605,18 @@ namespace kwo170n
         /// </summary>
         public void E(string text, Rdj oids, Rdj values)
         {
-            var tokens = new RCk(text);
+            var tokens = new Asn1Codec.StringTokenizer(text);
             var decoder = new Rpi(null, ((Rdd)this).A);
             decoder.vp(8);
             oids.P(0);
             values.P(0);
-            while (tokens.K())
+            while (tokens.HasMoreTokens())
             {
-                string oid = tokens.E();
+                string oid = tokens.NextToken();
                 byte[] value = Rdd.gfr;
-                if (tokens.K())
+                if (tokens.HasMoreTokens())
                 {
-                    decoder.X(Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(tokens.E()));
+                    decoder.X(Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(tokens.NextToken()));
                     decoder.vu(1);
                     value = decoder.u();
                 }
@@ -1656,12 +1656,12 @@ namespace kwo170n
             {
                 return;
             }
-            var tokens = new RCk(Rjk.H(ldapState.A));
+            var tokens = new Asn1Codec.StringTokenizer(Rjk.H(ldapState.A));
             var keys = new RdF();
-            while (tokens.K())
+            while (tokens.HasMoreTokens())
             {
                 string orderingRule = null;
-                string name = tokens.E();
+                string name = tokens.NextToken();
                 bool reverse = Fwa.K<string, string>(name, "-", 'ʜ', 735);
                 if (reverse)
                 {

@@ -224,23 +224,23 @@ namespace kwo170n
         /// </param>
         public RpR a(string p)
         {
-            return this.Q(new RCk(p, "/"));
+            return this.Q(new Asn1Codec.StringTokenizer(p, "/"));
         }
 
-        public RpR Q(RCk f)
+        public RpR Q(Asn1Codec.StringTokenizer f)
         {
             return this.D(f, false, false);
         }
 
-        public RpR Q(RCk f, bool autoCreate)
+        public RpR Q(Asn1Codec.StringTokenizer f, bool autoCreate)
         {
             return this.D(f, autoCreate, false);
         }
 
-        public RpR D(RCk f, bool autoCreate, bool even00) {
+        public RpR D(Asn1Codec.StringTokenizer f, bool autoCreate, bool even00) {
             RdE target = null;
 
-            string nextNodeName = (object) f.E() as string;
+            string nextNodeName = (object) f.NextToken() as string;
 
             // "." keeps this node and ".." moves to the parent; any other step is a name with an
             // optional bracketed index.
@@ -350,7 +350,7 @@ namespace kwo170n
             if (autoCreate && w(nextNodeName)) {
                 target = this;
             }
-            if (f.K() && target != null) {
+            if (f.HasMoreTokens() && target != null) {
                 // Later steps are always resolved with autoCreate off, so only the first step can
                 // resolve to the node itself.
                 return ((RpR) target).D(f, false, even00);

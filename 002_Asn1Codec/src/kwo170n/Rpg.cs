@@ -408,7 +408,7 @@ namespace kwo170n
                 // Slash paths resolve from the root when they are absolute or there is no current
                 // node; otherwise they resolve relative to the current node.
                 bool sx = Fwa.K(xpath, "/", '˔', 663) || hdm == null;
-                RCk xp = new RCk(xpath, "/");
+                Asn1Codec.StringTokenizer xp = new Asn1Codec.StringTokenizer(xpath, "/");
 
                 if (sx)
                     nodeEl = hdl;

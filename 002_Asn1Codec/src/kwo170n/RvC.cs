@@ -452,13 +452,13 @@ namespace kwo170n
         /// </summary>
         private String ReverseAddress(String address)
         {
-            RCk parts = new RCk(address, ".");
+            Asn1Codec.StringTokenizer parts = new Asn1Codec.StringTokenizer(address, ".");
             String result = "";
             try
             {
                 for (int i = 0; i < 4; i++)
                 {
-                    int octet = Rjk.Z(parts.E());
+                    int octet = Rjk.Z(parts.NextToken());
                     result = RHa.K<object, object, object>(octet, ".", result, 'ͥ', 821);
                 }
                 result = FLZ.B<string, string>(result, "in-addr.arpa", 'ϓ', 963);

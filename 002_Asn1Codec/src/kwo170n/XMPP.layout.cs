@@ -1968,11 +1968,11 @@ internal sealed class RaH:RdH, RLQ
 
     if (aR.h<string>(xmppBuddy.x, 'ˉ', 'ʬ') > 0)
     {
-      RCk groups = new RCk(xmppBuddy.x, ",");
+      Asn1Codec.StringTokenizer groups = new Asn1Codec.StringTokenizer(xmppBuddy.x, ",");
 
-      while (groups.K())
+      while (groups.HasMoreTokens())
       {
-        string group = groups.E();
+        string group = groups.NextToken();
         if (this.state.pl)
         {
           group = this.EscapeXml(group);
