@@ -123,7 +123,7 @@ namespace MelmeTro.Tests
       written.x.R = "1.2.840.113549.1.1.10";
       written.iha = pss;
       var read = new kwo170n.ROH();
-      read.u(written.ToBytes());
+      read.u(written.u());
       var parameters = Assert.IsType<kwo170n.RXd>(read.iha);
       Assert.Equal(32, parameters.G.H);
       Assert.Equal("2.16.840.1.101.3.4.2.1", parameters.Hash.x.R);
@@ -138,7 +138,7 @@ namespace MelmeTro.Tests
       Assert.Equal(-1, negative.H);
       var positive = new kwo170n.Rga();
       positive.H = 128;
-      Assert.Equal(new byte[] { 2, 2, 0, 0x80 }, positive.ToBytes());
+      Assert.Equal(new byte[] { 2, 2, 0, 0x80 }, positive.u());
     }
 
     [Fact]

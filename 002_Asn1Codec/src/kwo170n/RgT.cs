@@ -194,7 +194,7 @@ namespace kwo170n
             return data[offset] & 255;
         }
 
-        public byte[] ToBytes()
+        public byte[] u()
         {
             return Serialize().T;
         }
