@@ -1,7 +1,7 @@
 using System;
 
 namespace kwo170n {
-    internal sealed class Fda : RjR {
+    internal sealed partial class Fda : RjR {
         internal Fda(int code, string message) : base(code, message) {
         }
 
@@ -11,13 +11,5 @@ namespace kwo170n {
         internal Fda(Exception innerException, int code, string message) : base(innerException, code, message) {
         }
 
-        /// <summary>
-        /// Nested holder pairing u and t; both fields start null.
-        /// </summary>
-        internal sealed class M {
-            // Fields
-            internal ZC u;
-            internal vj t;
-        }
     }
 }

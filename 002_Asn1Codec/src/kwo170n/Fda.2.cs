@@ -1,0 +1,14 @@
+namespace kwo170n
+{
+    internal sealed partial class Fda
+    {
+        /// <summary>
+        /// Nested holder pairing u and t; both fields start null.
+        /// </summary>
+        internal sealed class M {
+            // Fields
+            internal ZC u;
+            internal vj t;
+        }
+    }
+}
