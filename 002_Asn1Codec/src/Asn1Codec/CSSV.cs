@@ -313,8 +313,8 @@ namespace Asn1Codec
 				if (val == null)
 					val = "";
 
-				string pattern = CsvHelpers.ReplaceAll(state.Alias, PercentWildcard, AnyCharsPattern);
-				pattern = CsvHelpers.ReplaceAll(pattern, SingleCharWildcard, AnyCharPattern);
+				string pattern = state.Alias.Replace(PercentWildcard, AnyCharsPattern);
+				pattern = pattern.Replace(SingleCharWildcard, AnyCharPattern);
 				// Because Multiline is set, ^ and $ also match at line breaks, so a single line
 				// inside a multi-line value can satisfy the pattern.
 				Regex regex = new Regex(RegexStart + pattern + RegexEnd, RegexOptions.Multiline);
@@ -322,7 +322,7 @@ namespace Asn1Codec
 			}
 			else
 			{
-				int comparison = CsvHelpers.CompareValues(state.Alias, val, type);
+				int comparison = JoinHelpers.CompareValues(state.Alias, val, type);
 				if (Equal.Equals(state.Name))
 					result = comparison == 0;
 				else if (NotEqual.Equals(state.Name))
@@ -390,15 +390,15 @@ namespace Asn1Codec
 		/// Expects a one-character direction followed by a column name, for example "+Name" or
 		/// "-Age". An argument shorter than two characters, or any other prefix, throws.
 		/// </summary>
-		public static SortSpec Parse(string sortArgument, CsvDocument c)
+		public static SortSpec Parse(string sortArgument, TabularData c)
 		{
-			if (CsvHelpers.IsNullOrEmpty(sortArgument) || sortArgument.Length <= 1)
+			if (JoinHelpers.IsEmpty(sortArgument) || sortArgument.Length <= 1)
 				throw new LocalizedException("Invalid sort argument.");
 
 			string direction = ByteConverter.Substring(sortArgument, 0, 1);
 			string columnName = ByteConverter.SubstringFrom(sortArgument, 1);
 			// The column is checked against the headers before its index is looked up.
-			CsvHelpers.ValidateColumn(columnName, c.GetHeaders());
+			JoinHelpers.ValidateColumn(columnName, c.GetHeaders());
 			SortSpec spec = new SortSpec(c.GetColumnIndex(columnName));
 			if (Ascending.Equals(direction))
 				spec.SetAscending(true);

@@ -139,5 +139,17 @@ namespace Asn1Codec{
 			
 			return rtrn_i;
 		}
+
+		/// <summary>
+		/// The name is trimmed before it is looked up among the headers.
+		/// </summary>
+		public static void ValidateColumn(String name, System.Collections.ArrayList headers) {
+			if (name!=null) {
+				name=name.Trim();
+			}
+			if (!headers.Contains(name)) {
+				throw new LocalizedException("The column name " + name + " could not be found in the data. ");
+			}
+		}
 	}
 }

@@ -26,6 +26,11 @@ namespace Asn1Codec
 			this.state.Position = GetHeaderFlagValue();
 		}
 
+		public TypedStack<string> GetHeaders()
+		{
+			return columns;
+		}
+
 		public int GetRowCount()
 		{
 			return rows != null ? rows.GetCount() : 0;

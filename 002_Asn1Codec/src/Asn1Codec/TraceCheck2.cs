@@ -126,13 +126,6 @@ internal IndexTable() {
 }
 }
 
-internal sealed class ByteBuffer
-{
-internal byte[] Bytes;
-internal ByteBuffer() {
-}
-}
-
 /// <summary>
 /// Position and IsOpen start at 0 and false until set by a caller.
 /// </summary>

@@ -5,7 +5,7 @@ namespace execmodel {
   /// Evaluates an AND or OR node over two already computed operands; a join alias marks it as join
   /// criteria.
   /// </summary>
-  public class ConditionExecutor : LogicalOperator, IOperator, IProjectedSqlCollection {
+  public partial class ConditionExecutor : LogicalOperator, IOperator, IProjectedSqlCollection {
     private bool m_isHavingCriteria;
 
     private Asn1Codec.FtpSession.ScratchHolder _scopedCorrelationMap = new Asn1Codec.FtpSession.ScratchHolder();
@@ -67,12 +67,6 @@ namespace execmodel {
     public override string TargetRecordset() {
       var result = _scopedCorrelationMap.Payload;
       return result as string;
-    }
-
-    internal sealed class ConditionState {
-      internal string Name;
-      internal string Alias;
-      internal int Position;
     }
   }
 }

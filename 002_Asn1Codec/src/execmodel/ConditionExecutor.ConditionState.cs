@@ -1,0 +1,9 @@
+namespace execmodel {
+  public partial class ConditionExecutor {
+    internal sealed class ConditionState {
+      internal string Name;
+      internal string Alias;
+      internal int Position;
+    }
+  }
+}
