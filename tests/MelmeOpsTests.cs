@@ -250,6 +250,27 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void SchedulerGetFindsAStartedTaskByName()
+    {
+      string s = Script("get.mirorel",
+        "<mirorel:set attr=\"url\" value=\"" + Path.Combine(dir, "tick.mirorel") + "\"/>\n" +
+        "<mirorel:set attr=\"name\" value=\"nightly\"/>\n" +
+        "<mirorel:set attr=\"minutes\" value=\"30\"/>\n" +
+        "<mirorel:set attr=\"hours\" value=\"2\"/>\n" +
+        "<mirorel:call op=\"schedulerStart\"/>\n" +
+        "<mirorel:unset attr=\"url\"/>\n" +
+        "<mirorel:call op=\"schedulerGet\"><mirorel:push/></mirorel:call>\n");
+      var r = Melmetro.Run(s);
+      Assert.True(r.code == 0, r.output + r.error);
+      Assert.Equal("30 2 * * *", Attr(r.output, "scheduler:cron"));
+      Assert.Equal(Path.Combine(dir, "tick.mirorel"), Attr(r.output, "scheduler:url"));
+
+      var none = Melmetro.Run("schedulerGet");
+      Assert.Equal(1, none.code);
+      Assert.Contains("url or name must be specified", none.output + none.error);
+    }
+
+    [Fact]
     public void SchedulerStartWithoutUrlFails()
     {
       var r = Melmetro.Run("schedulerStart", "-hours", "2");

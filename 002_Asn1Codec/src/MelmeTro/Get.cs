@@ -7,7 +7,7 @@ using System.Security.Cryptography;
 using MelmeTro;
 
 namespace SchedulerOps {
-public class Get: MIRORELOperation {
+public partial class Get: MIRORELOperation {
   public string Info() {
     return "<mirorel:info desc='Get a timer task by name or url.'>" +
       "<ns prefix=scheduler name=http://ops.example/ns?SchedulerOps/v1/>" +
@@ -61,10 +61,6 @@ public class Get: MIRORELOperation {
             throw new LocalizedException("The url or name must be specified.");
         }
     }
-
-  internal sealed class Holder {
-    internal WebSocketClient data;
-  }
 }
 }
 }

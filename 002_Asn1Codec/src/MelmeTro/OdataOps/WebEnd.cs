@@ -5,7 +5,7 @@ using System.Security;
 using Asn1Codec;
 namespace MelmeTro.OdataOps
 {
-	public class WebEnd:MIRORELOperation {
+	public partial class WebEnd:MIRORELOperation {
 
 		public string Info()
 		{
@@ -15,11 +15,6 @@ namespace MelmeTro.OdataOps
 
 		public void Exec(MIRORELContext ctx)
 		{			
-		}
-
-		internal sealed class WebEndState
-		{
-			internal ByteValue Session;
 		}
 	}
 }

@@ -1,0 +1,11 @@
+using Asn1Codec;
+namespace MelmeTro.OdataOps
+{
+	public partial class WebEnd
+	{
+		internal sealed class WebEndState
+		{
+			internal ByteValue Session;
+		}
+	}
+}
