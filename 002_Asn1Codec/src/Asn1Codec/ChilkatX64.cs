@@ -5,7 +5,7 @@ using System.Security;
 using System.Collections;
 
 namespace Asn1Codec {
-	sealed class Pkcs7SignatureReader : SshCertificateStore, ICertificateStore {
+	sealed partial class Pkcs7SignatureReader : SshCertificateStore, ICertificateStore {
 		#region static
 		protected internal Pkcs7SignatureReader() {
 

@@ -8,12 +8,12 @@ namespace Asn1Codec
 	public partial class JsonDocumentWriter : JsonWriter3
 	{
 		public JsonDocumentWriter()
-			: this((ContentHandler)null)
+			: this((IParserEventSink)null)
 		{
 		}
 
-		public JsonDocumentWriter(ContentHandler iJsonParserEventSink)
-			: base((IParserEventSink)iJsonParserEventSink)
+		public JsonDocumentWriter(IParserEventSink iJsonParserEventSink)
+			: base(iJsonParserEventSink)
 		{
 		}
 

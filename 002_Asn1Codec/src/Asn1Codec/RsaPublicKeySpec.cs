@@ -4,7 +4,7 @@ namespace Asn1Codec
     /// Holds two key values set at construction. The other four fields are filled only by the CRT
     /// subclass and stay null on a plain instance.
     /// </summary>
-    internal class RsaPublicKeySpec : IKeyParameters
+    internal partial class RsaPublicKeySpec : IKeyParameters
     {
         internal BigNumber Modulus;
 

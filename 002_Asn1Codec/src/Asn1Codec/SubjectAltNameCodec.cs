@@ -6,7 +6,7 @@ namespace Asn1Codec
 	/// One alternative name, selected by the low four bits of its context tag: 0 other name, 1, 2
 	/// and 6 strings, 7 IP address.
 	/// </summary>
-	internal sealed class SubjectAltNameCodec : BerReader
+	internal sealed partial class SubjectAltNameCodec : BerReader
 	{
 		internal string Value = "";
 		internal int ValueTag = 0;

@@ -6,7 +6,7 @@ using System.Threading;
 using MelmeTro;
 
 namespace Asn1Codec {
-	internal class UdpControl : ScriptSession {
+	internal partial class UdpControl : ScriptSession {
 		public const int ErrorAlreadyActive = 104;
 		public const int ErrorLocalPortChange = 106;
 		public const int ErrorLocalHostChange = 107;

@@ -3,7 +3,7 @@ using MelmeTro;
 using Asn1Codec;
 
 namespace execmodel {
-  public abstract class BaseOperand : BaseOperator, IOperand, IOperator, IProjectedSqlCollection, IValue {
+  public abstract partial class BaseOperand : BaseOperator, IOperand, IOperator, IProjectedSqlCollection, IValue {
     internal IOperand Inner;
 
     /// <summary>

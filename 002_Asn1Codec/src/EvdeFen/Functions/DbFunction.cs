@@ -39,6 +39,14 @@ namespace EvdeFen.Functions
 			this.maxArgs = maxArgs;
 		}
 
+		/// <summary>
+		/// The return type given as a System.Data.DbType, whose numbers are the type codes.
+		/// </summary>
+		public DbFunction(string name, System.Data.DbType returnDataType, int minArgs, int maxArgs)
+			: this(name, (int)returnDataType, minArgs, maxArgs)
+		{
+		}
+
 		public string GetName()
 		{
 			object value = nameInfo.y;

@@ -19,7 +19,7 @@ namespace EvdeFen.Functions {
     /// SELECT HOUR('2014-09-24 12:01:25.000010'), // returns 12
     /// </code>
     /// </example>
-    public class HOUR : DbFunction {
+    public partial class HOUR : DbFunction {
 
       /// <summary>
       /// Name of the function used from within a query. (Or other expression)

@@ -10,7 +10,7 @@ using Asn1Codec;
 namespace EvdeFen.Functions
 {
 	/// \internal
-	public class JSON_EXTRACT : DbFunction, ContentHandler, IParserEventSink
+	public class JSON_EXTRACT : DbFunction, IParserEventSink
 	{
 		const string EMPTY = "";
 

@@ -3,7 +3,7 @@ using Asn1Codec;
 
 namespace EvdeFen.Functions
 {
-	public class REPLICATE : DbFunction
+	public partial class REPLICATE : DbFunction
 	{
 		public REPLICATE() : base("REPLICATE", 16, 2, 2) { }
 
@@ -33,21 +33,5 @@ namespace EvdeFen.Functions
 			return ((TextBuilder) ret).ToString();
 		}
 
-		/// <summary>
-		/// Not referenced by Evaluate.
-		/// </summary>
-		internal sealed class ReplicateState
-		{
-			internal IBatchSink Source;
-			internal string Text;
-			internal int Repeat;
-			internal int Index;
-			internal int Limit;
-			internal EntryList Target;
-			internal ODataEntry Writer;
-			internal string Label;
-			internal int Marker;
-			internal int Step;
-		}
 	}
 }

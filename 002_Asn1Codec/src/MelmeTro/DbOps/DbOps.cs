@@ -7,7 +7,7 @@ using MelmeTro.includes;
 using Asn1Codec;
 
 namespace MelmeTro.DbOps {
-	public class BeginTransaction: DatabaseTypeMapper, MIRORELOperation {
+	public partial class BeginTransaction: DatabaseTypeMapper, MIRORELOperation {
 		public string Info() {
 return @"<mirorel:info desc='Start the transaction.'>" +
  

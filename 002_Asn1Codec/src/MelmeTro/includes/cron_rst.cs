@@ -7,7 +7,7 @@ namespace MelmeTro.includes
 	/// Reusable schedule picker: renders the type selector, per-type inputs and the script that
 	/// keeps the hidden cron expression field in sync.
 	/// </summary>
-	internal sealed class cron_rst : KeywordBase, IMirorelPage
+	internal sealed partial class cron_rst : KeywordBase, IMirorelPage
 	{
 		/// <summary>
 		/// Each callback below is created lazily and cached in a static field shared by all
