@@ -241,5 +241,17 @@ namespace MelmeTro.Tests
         return base.Visit(c);
       }
     }
+
+    [Fact]
+    public void SqlFunctionsEvaluateTheirArguments()
+    {
+      Assert.Equal(2.5, (double) new EvdeFen.Functions.ABS().Evaluate(new object[] { "-2.5" }));
+      Assert.Equal(System.Math.PI / 2, (double) new EvdeFen.Functions.ASIN().Evaluate(new object[] { 1 }), 6);
+      Assert.Equal(System.Math.PI, (double) new EvdeFen.Functions.ACOS().Evaluate(new object[] { -1 }), 6);
+      Assert.Null(new EvdeFen.Functions.ACOS().Evaluate(new object[] { 1.5 }));
+      Assert.Equal(1, new EvdeFen.Functions.CONTAINS().Evaluate(new object[] { "melmetro", "tro" }));
+      Assert.Equal(0, new EvdeFen.Functions.CONTAINS().Evaluate(new object[] { "melmetro", "x" }));
+      Assert.Equal(2, new EvdeFen.Functions.WEEK().Evaluate(new object[] { new Asn1Codec.FlexDate(2026, 1, 4) }));
+    }
   }
 }

@@ -179,6 +179,15 @@ namespace Asn1Codec
 		}
 
 		/// <summary>
+		/// The week of the year by the en-US calendar rule (weeks start on Sunday; week 1 holds
+		/// January 1).
+		/// </summary>
+		public int GetWeekOfYear2()
+		{
+			return formatInfo.Calendar.GetWeekOfYear(value, formatInfo.CalendarWeekRule, formatInfo.FirstDayOfWeek);
+		}
+
+		/// <summary>
 		/// The Add methods change this instance in place and return it.
 		/// </summary>
 		public FlexDate AddMicroseconds(int c)

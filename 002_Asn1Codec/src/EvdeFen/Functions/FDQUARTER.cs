@@ -33,7 +33,7 @@ namespace EvdeFen.Functions {
 
       object value =  FlexDate.Empty();
       // extract & convert parameters first.
-      value = Converter.GetValueAsMIRORELDateTime(parameters[0], value);
+      value = Converter.GetValueAsMIRORELDateTime(parameters[0], (FlexDate)value);
 
       if (parameters.Length >= 2) {
         int timesToIncreaseQuarter =  Converter.GetValueAsInt(parameters[1], 0);

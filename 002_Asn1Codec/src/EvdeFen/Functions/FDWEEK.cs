@@ -35,7 +35,7 @@ namespace EvdeFen.Functions {
       object value = FlexDate.Empty();
 
       // extract & convert parameters first.
-      value = Converter.GetValueAsMIRORELDateTime(parameters[0], value);
+      value = Converter.GetValueAsMIRORELDateTime(parameters[0], (FlexDate)value);
       
       // to subtract days from it, since 0 is sunday.
       ((FlexDate)value).AddYears((-1) * (value as FlexDate).GetSecondValue());
