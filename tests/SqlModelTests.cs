@@ -252,6 +252,8 @@ namespace MelmeTro.Tests
       Assert.Equal(1, new EvdeFen.Functions.CONTAINS().Evaluate(new object[] { "melmetro", "tro" }));
       Assert.Equal(0, new EvdeFen.Functions.CONTAINS().Evaluate(new object[] { "melmetro", "x" }));
       Assert.Equal(2, new EvdeFen.Functions.WEEK().Evaluate(new object[] { new Asn1Codec.FlexDate(2026, 1, 4) }));
+      Assert.Equal("a;b" + System.Environment.NewLine, new EvdeFen.Functions.XML_EXTRACT().Evaluate(new object[] { "<r><i>a</i><i>b</i></r>", "i", ";" }));
+      Assert.Equal("7", new EvdeFen.Functions.EXPR().Evaluate(new object[] { "1+2*3" }));
     }
   }
 }

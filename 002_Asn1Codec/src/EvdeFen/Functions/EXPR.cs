@@ -122,7 +122,7 @@ namespace EvdeFen.Functions
 				{
 					object obj = (string)parameters[0];
 					// A numeric string is returned as the string itself, without being parsed.
-					if (Asn1Codec.StringUtil.IsNumber(obj as string))
+					if (Asn1Codec.StringUtil.IsNumeric(obj as string))
 					{
 						result = obj as string;
 					}
@@ -134,16 +134,16 @@ namespace EvdeFen.Functions
 							Asn1Codec.Expression set = Asn1Codec.Expression.Parse(obj as string);
 							result = set.Evaluate(null);
 						}
-						catch(Asn1Codec.ExpressionException ex)
+						catch(SqlFunctions.ExpressionException ex)
 						{
 							object msg = "";
-							// A positive error code is treated as a column. The message shows the
-							// expression followed by a caret under that column. For example, code
+							// A positive error position is treated as a column. The message shows the
+							// expression followed by a caret under that column. For example, position
 							// 4 gives three spaces, then "^".
-							if (ex.GetErrorCode() > 0)
+							if (ex.GetErrorPosition() > 0)
 							{
-								msg = Asn1Codec.ParameterHandlerBase.ConcatStrings<string, string, string, string>(msg as string, Asn1Codec.StringUtil.NewLine, obj as string, Asn1Codec.StringUtil.NewLine, '\u03F4', 989);
-								for (int i = 0; i < ex.GetErrorCode() - 1; i++)
+								msg = Asn1Codec.ParameterHandlerBase.ConcatStrings<string, string, string, string>(msg as string, Asn1Codec.StringUtil.ebs, obj as string, Asn1Codec.StringUtil.ebs, '\u03F4', 989);
+								for (int i = 0; i < ex.GetErrorPosition() - 1; i++)
 								{
 									msg = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(msg as string, " ", 56, '\u0001');
 								}
