@@ -7,9 +7,9 @@ namespace execmodel
 {
 	public partial class SelectStatement
 	{
-		internal static class SourceMap
+		public partial class SourceMap
 		{
-			internal static class SourceNode
+			public partial class SourceNode
 			{
 				/// <summary>Checks a chain against a policy (CertVerifyCertificateChainPolicy) for the name.</summary>
 				internal static bool VerifyChainPolicy<T0>(T0 name, IntPtr chainContext, uint policy, int flags, ref CERT_CHAIN_POLICY_STATUS status, int key1, int key2) where T0 : class

@@ -1101,14 +1101,14 @@ namespace execmodel
         /// Contains information where specific source column that can be feeded 
         /// is to located within the operator statement.
         /// </summary>
-        public class SourceMap : DefaultSortedMap<string, SelectStatement.SourceMap.SourceNode>
+        public partial class SourceMap : DefaultSortedMap<string, SelectStatement.SourceMap.SourceNode>
         {
             /// <summary>
             /// Describes available path in the executor's nodes those can be subsitude by 
             /// a column value. <see cref="SelectStatement.SourceMap"/> uses this path 
             /// collection to make substitutions within expression.
             /// </summary>
-            public class SourceNode
+            public partial class SourceNode
             {
                 /// <summary>
                 /// Available paths for this source column.
