@@ -1,7 +1,6 @@
 using System;
 
 using EvdeFen.Sql;
-using EvdeFen.Expr;
 
 namespace Asn1Codec
 {

@@ -27,7 +27,7 @@ namespace execmodel {
             }
 
             // Each child must be an IProjectedSqlCollection, or the cast throws.
-            kwo170n.nS<IOperand> children = (kwo170n.nS<IOperand>)Children().x();
+            kwo170n.nS<IOperand> children = (kwo170n.nS<IOperand>)ChildOperands().x();
 
             try {
                 while (children.MoveNext()) {
@@ -47,12 +47,12 @@ namespace execmodel {
             return false;
         }
 
-        public bool ContainsNonPushableSqlElement(kwo170n.ng<object> sqlObjects) {
+        public bool ContainsNonPushableSqlElement(Asn1Codec.TypedList<object> sqlObjects) {
             if (sqlObjects == null) {
                 return false;
             }
 
-            kwo170n.nS<object> items = (kwo170n.nS<object>)sqlObjects.x();
+            kwo170n.nS<object> items = (kwo170n.nS<object>)new kwo170n.ng<object>(sqlObjects).x();
 
             try {
                 while (items.MoveNext()) {
@@ -325,7 +325,11 @@ namespace execmodel {
             return -99;
         }
 
-        public kwo170n.ng<IOperand> Children() {
+        public Asn1Codec.TypedList<IOperand> Children() {
+            return ChildOperands();
+        }
+
+        private kwo170n.ng<IOperand> ChildOperands() {
             kwo170n.ng<IOperand> children = new kwo170n.ng<IOperand>();
 
             kwo170n.nS<IValue> values = (kwo170n.nS<IValue>)x();
@@ -369,7 +373,7 @@ namespace execmodel {
             return int.MaxValue;
         }
 
-        public kwo170n.ESn GetTargetMetaData(int expectedOrdinal) {
+        public EvdeFen.Sql.ColumnInfo GetTargetMetaData(int expectedOrdinal) {
             return null;
         }
 
@@ -383,7 +387,7 @@ namespace execmodel {
         public IOperator[] GetResultDimensions() {
             kwo170n.ng<IOperator> dimensions = new kwo170n.ng<IOperator>();
 
-            kwo170n.nS<IOperand> children = (kwo170n.nS<IOperand>)Children().x();
+            kwo170n.nS<IOperand> children = (kwo170n.nS<IOperand>)ChildOperands().x();
 
             try {
                 while (children.MoveNext()) {

@@ -10,7 +10,7 @@ namespace EvdeFen.Functions
 	/// » EXPR (parameter [, operation] [, parameter])
 	/// </code>
 	/// </summary>
-	public class EXPR: DbFunction
+	public partial class EXPR: DbFunction
 	{
 		/// <summary>
 		/// Accepts one to three arguments: either a single expression, or an operator followed by
