@@ -4,7 +4,7 @@ namespace Asn1Codec
   using System.IO;
   using System.Text;
 
-  internal sealed class BerCodec {
+  internal sealed partial class BerCodec {
 
     public const int EncodeErrorCode = 445;
     public const int DecodeErrorCode = 446;

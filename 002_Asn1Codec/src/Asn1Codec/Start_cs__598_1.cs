@@ -766,7 +766,7 @@ namespace Asn1Codec
         }
     }
 
-    internal sealed class ShortParser : AsnBigInteger
+    internal sealed partial class ShortParser : AsnBigInteger
     {
         public ShortParser()
         {

@@ -717,7 +717,7 @@ namespace Asn1Codec
     /// All event handlers are empty virtual methods, so a subclass overrides only the events it
     /// needs.
     /// </summary>
-    public abstract class CipherLogBase: IStoreEvents
+    public abstract partial class CipherLogBase: IStoreEvents
     {
         void IStoreEvents.OnStatus(string name, int statusCode, string description) { this.OnWarning(name, statusCode, description); }
         void IStoreEvents.OnError(int errorCode, string description) { this.OnStatus(errorCode, description); }

@@ -5,7 +5,7 @@ namespace execmodel {
     /// Row of values that keeps a row id, a version that Copy raises by one, and a per-instance
     /// number taken from a static counter.
     /// </summary>
-    public class BaseRow : kwo170n.ng<IValue>, IRow {
+    public partial class BaseRow : kwo170n.ng<IValue>, IRow {
         private kwo170n.RpE.q versionHolder;
         private int id;
         private int instanceId;

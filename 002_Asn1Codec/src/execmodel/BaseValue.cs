@@ -412,7 +412,7 @@ namespace execmodel
                 string text = Asn1Codec.ValueHelper2.ConvertToString<object>(value, 'Ä', 224);
                 // Type code 17 is passed on to the parser, and every other target is parsed as
                 // code 6. The parser result must be a FlexDate, or the cast throws.
-                Asn1Codec.FlexDate parsed = (Asn1Codec.FlexDate)QueryContext.DataConverter(true).ParseValue(text, evdefenType == 17 ? 17 : 6, 0);
+                Asn1Codec.FlexDate parsed = (Asn1Codec.FlexDate)QueryContext.DataConverter(true).ConvertValue(text, evdefenType == 17 ? 17 : 6, 0);
                 System.DateTime date = parsed.ToDateTime();
                 return date;
             }

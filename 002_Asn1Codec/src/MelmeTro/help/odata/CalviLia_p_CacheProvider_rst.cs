@@ -6,7 +6,7 @@ namespace MelmeTro.help.odata
   /// Help page for the CacheProvider setting. Its page body is the largest of the three, but its
   /// control flow is identical to the other two pages.
   /// </summary>
-  internal sealed class CalviLia_p_CacheProvider_rst : Asn1Codec.KeywordBase, Asn1Codec.IMirorelPage
+  internal sealed partial class CalviLia_p_CacheProvider_rst : Asn1Codec.KeywordBase, Asn1Codec.IMirorelPage
   {
 
     
