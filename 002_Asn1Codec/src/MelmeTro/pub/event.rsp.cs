@@ -33,7 +33,7 @@ namespace MelmeTro.pub
             string s;
             // The frame header is added only for a top-level request with a live web context;
             // included or nested renders skip it so the header is not added once per fragment.
-            if (!((httpResponse = ContextHolder.GetCurrent()) == null || (ctx.output.Frame.GetLevel() > 1)))
+            if (!((httpResponse = ContextHolder.GetCurrent()) == null || (ctx.output.V.E() > 1)))
             {
                 {
                     headerCollection = httpResponse.GetResponse();
@@ -51,7 +51,7 @@ namespace MelmeTro.pub
                     ctx.SetBuffer(ci);
                     // The buffer is empty at this point, so page.inItem starts as an empty string;
                     // the input loop below appends to it.
-                    s = StringUtil.FromBuffer(ci.GetString());
+                    s = StringUtil.cH(ci.O());
                     SetElement.ApplyTo((new SetCopyElement(null, "page.inItem", s, null, null)), ctx);
                 }
             }
@@ -129,7 +129,7 @@ namespace MelmeTro.pub
                                             // escaped brackets emit literal "[name]" tokens into
                                             // the sample scripts instead of being evaluated here.
                                             PrintTagHandler.WriteOutput((new PrintTagHandler("[page.inItem | def][tmp.sep]\\[[info:name]\\]", false, false)), ctx1);
-                                            s1 = StringUtil.FromBuffer(ci1.GetString());
+                                            s1 = StringUtil.cH(ci1.O());
                                             SetElement.ApplyTo((new SetCopyElement(null, "page.inItem", s1, null, null)), ctx1);
                                         }
                                     }
@@ -203,7 +203,7 @@ namespace MelmeTro.includes
             WebContext httpResponse;
             ResponseWriter headerCollection;
             // Same top-level-only rule for the frame header as in the other pages.
-            if (!((httpResponse = ContextHolder.GetCurrent()) == null || (ctx.output.Frame.GetLevel() > 1)))
+            if (!((httpResponse = ContextHolder.GetCurrent()) == null || (ctx.output.V.E() > 1)))
             {
                 {
                     headerCollection = httpResponse.GetResponse();
@@ -226,7 +226,7 @@ namespace MelmeTro.includes
 }
 namespace MelmeTro.pub
 {
-    sealed class api_metadata_rst : KeywordBase, IMirorelPage
+    sealed partial class api_metadata_rst : KeywordBase, IMirorelPage
     {
         public api_metadata_rst() : base(null, null, null, new String('*', 1)) {}
     
@@ -234,7 +234,7 @@ namespace MelmeTro.pub
         {
             WebContext httpResponse;
             ResponseWriter headerCollection;
-            if (!((httpResponse = ContextHolder.GetCurrent()) == null || (ctx.output.Frame.GetLevel() > 1)))
+            if (!((httpResponse = ContextHolder.GetCurrent()) == null || (ctx.output.V.E() > 1)))
             {
                 {
                     headerCollection = httpResponse.GetResponse();
@@ -276,24 +276,6 @@ namespace MelmeTro.pub
         public void ExecMIROREL(RequestContext ctx)
         {
             KeywordBase.B(this, ctx);
-        }
-
-        /// <summary>
-        /// Holder for state used while reading query results; nothing in this page creates or reads
-        /// it.
-        /// </summary>
-        internal sealed class QueryHolder
-        {
-            internal RowCache2 Binder;
-            internal CachedRow Reader;
-            internal ValueTypeConverter Converter;
-            internal int Count;
-            internal IResultSet Results;
-            internal ApiServerConnectionBase Context;
-
-            internal QueryHolder()
-            {
-            }
         }
     }
 }
