@@ -145,6 +145,8 @@ public class Xsp4Host : MarshalByRefObject
     public override string GetRemoteAddress() { return remote; }
     public override string GetLocalAddress() { return local; }
     public override int GetLocalPort() { return port; }
+    // As xsp's worker: HTTPS is "off" on a plain HTTP connection (pages build their own URLs from it).
+    public override string GetServerVariable(string name) { return name == "HTTPS" ? "off" : base.GetServerVariable(name); }
     public override byte[] GetPreloadedEntityBody() { return body; }
     public override bool IsEntireEntityBodyIsPreloaded() { return true; }
 

@@ -45,7 +45,7 @@ namespace Asn1Codec {
             if (context.output.V.E() > 0) {
                 KeywordBase keyword = (KeywordBase)context.output.V.o();
                 if (keyword != null) {
-                    CurrentOperation = keyword.x();
+                    CurrentOperation = keyword.GetInfo();
                 }
             } else {
                 string operationName = Query.nt("_opname", false);

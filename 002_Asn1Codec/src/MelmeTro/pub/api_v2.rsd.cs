@@ -14,7 +14,7 @@ namespace MelmeTro.pub {
     /// fields hold the per-item callbacks used by the enumerations below. Each is created on first
     /// use and then reused by every request.
     /// </summary>
-    internal sealed class api_v2_rsd : Asn1Codec.KeywordBase, Asn1Codec.IMirorelPage {
+    internal sealed class api_resource_rst : Asn1Codec.KeywordBase, Asn1Codec.IMirorelPage {
         private static Asn1Codec.ContextAction apiItemAction;
         private static Asn1Codec.ContextAction infoItemAction;
         private static Asn1Codec.ContextAction keyItemAction;
@@ -22,7 +22,7 @@ namespace MelmeTro.pub {
         private static Asn1Codec.ContextAction methodItemAction;
         private static Asn1Codec.ContextAction valueItemAction;
         // .ctor
-        public api_v2_rsd() : base((string)null, (string)null, (string)null, "*") {
+        public api_resource_rst() : base((string)null, (string)null, (string)null, "*") {
         }
         // methods
         protected internal override void Exec(Asn1Codec.RequestContext ctx) {
