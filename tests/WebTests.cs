@@ -220,6 +220,50 @@ namespace MelmeTro.Tests
       Assert.Contains("License handler must be set.", answer);
     }
 
+    // A resource that reads a table of the stored connection "mdb" through the db operations.
+    private void WritePeopleResource()
+    {
+      Directory.CreateDirectory(Path.Combine(dir, "api"));
+      File.WriteAllText(Path.Combine(dir, "api", "people.rsd"),
+        "<mirorel:script xmlns:mirorel=\"http://www.melmetro.com/ns/rsbscript/2\">\n"
+        + "  <mirorel:info title=\"people\" connection=\"mdb\">\n"
+        + "    <attr name=\"id\" xs:type=\"int\" key=\"true\" desc=\"Id\" />\n    <attr name=\"name\" xs:type=\"string\" desc=\"Name\" />\n  </mirorel:info>\n"
+        + "  <mirorel:script method=\"GET\">\n"
+        + "    <mirorel:set attr=\"cn.name\" value=\"mdb\"/>\n"
+        + "    <mirorel:call op=\"appGetConnections\" input=\"cn\" output=\"c\">\n"
+        + "      <mirorel:set attr=\"q.driver\" value=\"[c.providername]\"/>\n      <mirorel:set attr=\"q.conn\" value=\"[c.connectionstring]\"/>\n"
+        + "    </mirorel:call>\n"
+        + "    <mirorel:set attr=\"q.query\" value=\"SELECT id, name FROM web_people ORDER BY id\"/>\n"
+        + "    <mirorel:call op=\"dbQuery\" input=\"q\">\n"
+        + "      <mirorel:set attr=\"r.id\" value=\"[db:id]\"/>\n      <mirorel:set attr=\"r.name\" value=\"[db:name]\"/>\n      <mirorel:push item=\"r\"/>\n"
+        + "    </mirorel:call>\n  </mirorel:script>\n</mirorel:script>\n");
+    }
+
+    [Fact]
+    public void AnApiRequestWithAUsersTokenReadsATableOfAMariaDbConnectionAsJsonOrAtom()
+    {
+      string conn = "Server=127.0.0.1;Port=3306;Database=melmetro_test;User ID=melmetro;Password=melmetro-pw;";
+      foreach (string sql in new[] { "DROP TABLE IF EXISTS web_people", "CREATE TABLE web_people (id INT PRIMARY KEY, name VARCHAR(40))", "INSERT INTO web_people VALUES (1, 'Ann'), (2, 'Bo')" })
+        Assert.Equal(0, Melmetro.Run("dbNonQuery", "-driver", "MySql.Data.MySqlClient", "-conn", conn, "-query", sql).code);
+      Admin("POST", "/src/connectionInfo.rsd?@json", "Name=mdb&ProviderName=MySql.Data.MySqlClient&ConnectionString=" + Uri.EscapeDataString(conn));
+      WritePeopleResource();
+      string token = NewUserToken("erin");
+      string json = ApiGet("127.0.0.1", token, "people");
+      Assert.Contains("\"value\":[{\"id\": 1, \"name\": \"Ann\"}, {\"id\": 2, \"name\": \"Bo\"}]", json);
+      string atom = ApiGet("127.0.0.1", token, "people?$format=atom");
+      Assert.Contains("Content-Type: application/atom+xml", atom);
+      Assert.Contains("<d:name m:type=\"String\">Bo</d:name>", atom);
+    }
+
+    [Fact]
+    public void TheResourcePageDescribesAResourceWithItsColumnsAndFormats()
+    {
+      WritePeopleResource();
+      string body = Page("/pub/api-resource.rst?resource=people");
+      Assert.Contains("<kbd>curl --header \"x-melmetro-authtoken: MY_AUTH_TOKEN\" \"http://127.0.0.1:" + port + "/api.rsc/people/\"</kbd>", body);
+      Assert.Contains("<td>$format=Atom</td>", body);
+    }
+
     [Fact]
     public void TheApiDescribesItsResourcesInTheServiceDocumentAndMetadata()
     {
