@@ -333,7 +333,21 @@ namespace MelmeTro.Tests
     {
       Assert.Contains("mailto:support@melmetro.co.jp", Page("/error.rst"));
       Assert.Contains("id=\"connectionTable\"", Page("/connections.rst"));
-      Assert.Contains("<h3 class=\"title\">", Page("/about.rst"));
+    }
+
+    [Fact]
+    public void TheMasterPagesWrapThePagesInTheSiteHeaderAndShowAContentErrorInItsPlace()
+    {
+      string login = Page("/login.rst");
+      Assert.StartsWith("<!DOCTYPE html>", login);
+      Assert.Contains("<a id=\"header-logo\" class=\"navbar-brand\" href=\"api.rst\">MelmeTro", login);
+      Assert.Contains("<div id=\"loginform\"", login);
+      // The help pages' master writes the help frame's layout script after the content.
+      Assert.Contains("function onHelpTreeCollapsed()", Page("/help/odata/Connection.rst"));
+      // about.rst reads the licence state, which no licence gives: the master shows the error instead of the content.
+      string about = Page("/about.rst");
+      Assert.Contains("<h3 class=\"panel-title\">\u30a8\u30e9\u30fc: mirorel:format</h3>", about);
+      Assert.Contains("[lic.isbeta]", about);
     }
 
     [Fact]

@@ -351,7 +351,7 @@ namespace Asn1Codec {
         
         private string source;
 
-        private MelmeTro.SitePage.QueryContext2 context = new MelmeTro.SitePage.QueryContext2();
+        private MelmeTro._rst.QueryContext2 context = new MelmeTro._rst.QueryContext2();
 
         /// <summary>
         /// Holds the settings for one query. The timeout and source are kept in fields, and the

@@ -188,6 +188,9 @@ namespace Asn1Codec
 				}
 				child.output = context.output;
 				child.items = context.items;
+				// The items the output lists (the web request's own: _request, _response, ...) go to the template too.
+				foreach (string name in context.output.Payload)
+					child.itemTable[name] = context.itemTable[name];
 				FeedElement input = (FeedElement)child.GetOrAddItem("_input");
 				input.RemoveChild(keyWord.state.Options);
 				flag = keyWord.state.Source == null;

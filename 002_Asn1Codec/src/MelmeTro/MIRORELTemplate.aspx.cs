@@ -55,7 +55,8 @@ namespace MelmeTro {
       }
 
       string relativePath = Context.Request.AppRelativeCurrentExecutionFilePath.Replace("~/", "");
-      string templateName = string.Concat(relativePath.Trim(), ".rst");
+      // The compiled master is the folder's ".rst" (class _rst in the folder's namespace).
+      string templateName = string.Concat(relativePath.Substring(0, relativePath.LastIndexOf('/') + 1), ".rst");
 
       // If the content file exists, a file template is tried before a compiled one. If not, the
       // compiled template is tried first.

@@ -7,9 +7,9 @@ namespace MelmeTro
     /// Master page. It runs config, header, the requested content, and footer in that order. Config
     /// comes first so its values are set before the header reads them.
     /// </summary>
-    internal sealed class SitePage : KeywordBase, IMirorelPage
+    internal sealed class _rst : KeywordBase, IMirorelPage
     {
-        public SitePage() : base((string)null, (string)null, (string)null, "*")
+        public _rst() : base((string)null, (string)null, (string)null, "*")
         {
         }
 
@@ -19,7 +19,7 @@ namespace MelmeTro
             WebContext webCtx = ContextHolder.GetCurrent();
             // The header is added only at the top level, so pages rendered inside this one do not
             // repeat it.
-            if (webCtx != null && ctx.output.Scripts.GetCount() <= 1)
+            if (webCtx != null && ctx.output.V.E() <= 1)
             {
                 ResponseWriter restHeader = webCtx.GetResponse();
                 restHeader.AddHeader("X-Frame-Options", "SAMEORIGIN");

@@ -3,8 +3,8 @@ namespace MelmeTro.help.odata {
     /// Shared frame for help pages: sets page variables, pulls in config and header, renders the
     /// page content, then writes the layout script and footer.
     /// </summary>
-    sealed class HelpPageTemplate : Asn1Codec.KeywordBase, Asn1Codec.IMirorelPage {
-    public HelpPageTemplate() : base(null, null, null, "*") {}
+    sealed class _rst : Asn1Codec.KeywordBase, Asn1Codec.IMirorelPage {
+    public _rst() : base(null, null, null, "*") {}
     protected internal override void Exec(Asn1Codec.RequestContext ctx) {
     Asn1Codec.WebContext session = Asn1Codec.ContextHolder.J();
     Asn1Codec.ResponseWriter response;
