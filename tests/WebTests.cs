@@ -161,6 +161,15 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void TheConnectionStringParserTheConnectionPagesCallSplitsAStringIntoItsProperties()
+    {
+      var parsed = Admin("POST", "/src/parseConnectionString.mirorel?@json", "DriverName=MySql.Data.MySqlClient&ConnectionString="
+        + Uri.EscapeDataString("Server=127.0.0.1;Port=3306;Database=melmetro_test"));
+      Assert.Equal(200, parsed.status);
+      Assert.Contains("{\"database\":\"melmetro_test\",\"port\":\"3306\",\"server\":\"127.0.0.1\"}", parsed.body);
+    }
+
+    [Fact]
     public void TheAdminResourcesRefuseARequestFromAnotherSite()
     {
       Assert.Equal(403, Get("/src/users.rsd?@json").status);

@@ -11,13 +11,13 @@ namespace MelmeTro.src {
   using System.Security.Cryptography;
   using System.Runtime.CompilerServices;
   using System.Web;
-  using MIRORELException = MelmeTro.Exception;
+  using MIRORELException = MelmeTro.MIRORELException;
   using execmodel;
   using MelmeTro;
   using MelmeTro.AppOps;
   using MelmeTro.Formatters;
   using MelmeTro.BeldeVio;
-    internal sealed class parseConnectionString_mirorel : Asn1Codec.KeywordBase, Asn1Codec.IMirorelPage {
+    internal sealed partial class parseConnectionString_mirorel : Asn1Codec.KeywordBase, Asn1Codec.IMirorelPage {
         public parseConnectionString_mirorel() : 
                 base(null, null, null, "*") {
             Asn1Codec.OperationInfo p_mirorel_1 = new Asn1Codec.OperationInfo("parseConnectionString.mirorel");
@@ -29,7 +29,7 @@ namespace MelmeTro.src {
         protected internal override void Exec(Asn1Codec.RequestContext ctx) {
             Asn1Codec.WebContext res = Asn1Codec.ContextHolder.GetCurrent();
             if ((((res == null) 
-                        || (ctx.output.Scope.GetDepth() > 1)) == false)) {
+                        || (ctx.output.V.E() > 1)) == false)) {
                 Asn1Codec.HttpRequestWrapper req = res.GetRequest();
                 if ((req == null) == false) {
                     string caller;
@@ -47,12 +47,12 @@ namespace MelmeTro.src {
             }
             Asn1Codec.WebContext current = Asn1Codec.ContextHolder.GetCurrent();
             if ((((current == null) 
-                        || (ctx.output.Scope.GetDepth() > 1)) == false)) {
+                        || (ctx.output.V.E() > 1)) == false)) {
                 Asn1Codec.ResponseWriter out1 = current.GetResponse();
                 out1.AddHeader("X-Frame-Options", "SAMEORIGIN");
             }
-            Asn1Codec.IncludeTag.ExecuteScript(new Asn1Codec.IncludeTag("../includes/config.rst", null, getClassName()), ctx);
-            Asn1Codec.MirorelCallKeyword.Run(new Asn1Codec.MirorelCallKeyword("[app.target | equals('sync','sync','app')]ParseConnectionString", null, null, "_meta", null, null, null, null, null, null, null, null, null, null, null, null, null, getClassName(), GetExecutionBehavior(), null, null, null, null, null, null, true
+            Asn1Codec.IncludeTag.ExecuteScript(new Asn1Codec.IncludeTag("../includes/config.rst", null, GetScriptPath()), ctx);
+            Asn1Codec.MirorelCallKeyword.Run(new Asn1Codec.MirorelCallKeyword("[app.target | equals('sync','sync','app')]ParseConnectionString", null, null, "_meta", null, null, null, null, null, null, null, null, null, null, null, null, null, GetScriptPath(), GetScriptName(), null, null, null, null, null, null, true
                             , null, null, null, null, null), ctx);
         }
         public Asn1Codec.KeywordBase GetRootKeyWord() {
@@ -61,9 +61,6 @@ namespace MelmeTro.src {
         }
         public void ExecMIROREL(Asn1Codec.RequestContext ctx) {
             Asn1Codec.KeywordBase.B(this, ctx);
-        }
-        internal sealed class OperandHolder {
-            internal execmodel.IOperand Operand;
         }
     }
 }
