@@ -822,7 +822,7 @@ namespace Asn1Codec
 }
 namespace Asn1Codec
 {
-	internal sealed class Asn1IPAddressReader : Asn1Reader
+	internal sealed partial class Asn1IPAddressReader : Asn1Reader
 	{
 		public Asn1IPAddressReader()
 		{
@@ -848,16 +848,6 @@ namespace Asn1Codec
 		internal static void StartListening<T0>(T0 a, int b, char j, short n) where T0 : Socket
 		{
 			a.Listen(b);
-		}
-
-		internal sealed class ConfigHolder
-		{
-			internal nsoftware.core.CHTTPContextWrapper Server;
-			internal StringComparer Comparer;
-
-			internal ConfigHolder()
-			{
-			}
 		}
 	}
 }

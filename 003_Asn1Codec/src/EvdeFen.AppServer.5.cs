@@ -227,7 +227,7 @@ namespace Asn1Codec
 	/// Every notification is a no-op, so a receiver overrides only the callbacks it needs and
 	/// ignores the rest.
 	/// </summary>
-	internal abstract class NotificationSinkBase : ITextSink
+	internal abstract class NotificationSinkBase : IServerEventSink
 	{
 		public virtual void OnMessageReceived(int code, string text)
 		{

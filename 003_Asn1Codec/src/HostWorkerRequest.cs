@@ -7,7 +7,7 @@ using Microsoft.Win32.SafeHandles;
 
 namespace Asn1Codec
 {
-  internal sealed class HostWorkerRequest : HttpWorkerRequest
+  internal sealed partial class HostWorkerRequest : HttpWorkerRequest
   {
     private nsoftware.core.CAspNetHost host;
     private Asn1IPAddressReader.ConfigHolder context;
@@ -230,7 +230,8 @@ namespace Asn1Codec
 
     public override string GetFilePath()
     {
-      string file = base.GetFilePath();
+      // The framework's base answers the URI path; Mono's answers null.
+      string file = GetUriPath();
       if (file.Contains(".rsc/"))
         file = file.Substring(0, file.IndexOf(".rsc/") + 4);
       return file as string;
@@ -253,9 +254,11 @@ namespace Asn1Codec
         result = SecureCombine((string)host.PhysicalPath, uri.Substring(VirtualPath.Length));
       else
         result = SecureCombine((string)host.PhysicalPath, uri);
-      result = ((string)result).Replace("/", "\\");
-      if (((string)result).Contains(".rsc\\"))
-        result = ((string)result).Substring(0, ((string)result).IndexOf(".rsc\\") + 4);
+      // The platform's folder separator (a backslash on Windows).
+      string separator = Path.DirectorySeparatorChar.ToString();
+      result = ((string)result).Replace("/", separator);
+      if (((string)result).Contains(".rsc" + separator))
+        result = ((string)result).Substring(0, ((string)result).IndexOf(".rsc" + separator) + 4);
       return result;
     }
 
@@ -376,7 +379,9 @@ namespace Asn1Codec
     {
       try
       {
-        return Path.Combine(baseDirectory, path);
+        // Mono asks for the application's paths with a doubled slash ("//bin"): the path stays
+        // under the base folder, as it does when Combine fails below.
+        return Path.Combine(baseDirectory, path.TrimStart('/', '\\'));
       }
       catch (ArgumentException)
       {
@@ -387,37 +392,6 @@ namespace Asn1Codec
         if (path.StartsWith("/") || path.StartsWith("\\"))
           path = path.Substring(1);
         return baseDirectory + "/" + path as string;
-      }
-    }
-
-    internal sealed class RequestState
-    {
-      internal object Owner;
-      internal byte[] Buffer;
-      internal TlsContext Response;
-      internal ByteBuffer Headers;
-      internal ByteSource Status;
-      internal CacheEntry Cache;
-      internal bool IsCompleted;
-      internal EntryCache Flags;
-      internal int Offset;
-      internal ByteBuffer Trailers;
-      internal int StatusCode;
-      internal bool Flushed;
-      internal string Reason;
-      internal bool Closed;
-      internal bool KeepAlive;
-      internal EntryList Reader;
-      internal EntryList Writer;
-      internal string Path;
-      internal EntryList Stream;
-      internal long Length;
-      internal string Query;
-      internal IBufferStream Session;
-      internal IFileSink Lock;
-
-      internal RequestState()
-      {
       }
     }
   }

@@ -6,7 +6,7 @@ namespace Asn1Codec
     /// Callbacks for text replies in several shapes, from single codes to records and binary
     /// blocks.
     /// </summary>
-    internal interface ITextSink
+    internal interface IServerEventSink
     {
         void OnMessageReceived(int code, string message);
         void OnArrayReceived(int code, string[] values);

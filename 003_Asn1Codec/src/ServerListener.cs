@@ -4,7 +4,7 @@ using System.Windows.Forms;
 
 
 namespace Asn1Codec {
-  public partial class ServerListener : ZalroRex.IListener, ITextSink {
+  public partial class ServerListener : ZalroRex.IListener, IServerEventSink {
 
     private const string PasswordAuthMode = "Password";
     private const string PublicKeyAuthMode = "Public Key";
@@ -413,7 +413,7 @@ namespace Asn1Codec {
     /// Host-key callback used only by TestSshConnection; every other event is ignored apart from
     /// status text.
     /// </summary>
-    private sealed class HostKeyVerifier : ITextSink {
+    private sealed class HostKeyVerifier : IServerEventSink {
       public void OnBlockReceived(byte[] hostKey, string fingerprint, string keyAlgorithm, string certSubject, string certIssuer, string status, bool[] accept)
       {
         if (!accept[0]) {

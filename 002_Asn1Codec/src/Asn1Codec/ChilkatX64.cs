@@ -211,7 +211,7 @@ namespace Asn1Codec {
 		}
 		#endregion
 	}
-	sealed class SignerInfo {
+	sealed partial class SignerInfo {
 		#region static
 		internal string Name = "";
 		internal string Title = "";

@@ -619,7 +619,7 @@ namespace Asn1Codec
 	}
 
 	// Token: 0x020000F8 RID: 248
-	internal sealed class SnppPagerClient : FileTransferClient
+	internal sealed partial class SnppPagerClient : FileTransferClient
 	{
 		// Token: 0x06001273 RID: 4723 RVA: 0x0009121C File Offset: 0x0008F41C
 		public SnppPagerClient(object obj, object logger) : base(obj, logger)

@@ -1,0 +1,79 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using Asn1Codec;
+using Xunit;
+
+namespace MelmeTro.Tests
+{
+  /// <summary>003_Asn1Codec's own classes, through the program's code.</summary>
+  public class P003Tests
+  {
+    private static int FreePort()
+    {
+      TcpListener free = new TcpListener(IPAddress.Loopback, 0);
+      free.Start();
+      int port = ((IPEndPoint)free.LocalEndpoint).Port;
+      free.Stop();
+      return port;
+    }
+
+    private static (int status, string body) Get(string url)
+    {
+      var request = (HttpWebRequest)WebRequest.Create(url);
+      try
+      {
+        using (var response = (HttpWebResponse)request.GetResponse())
+        using (var reader = new StreamReader(response.GetResponseStream()))
+          return ((int)response.StatusCode, reader.ReadToEnd());
+      }
+      catch (WebException e) when (e.Response is HttpWebResponse)
+      {
+        return ((int)((HttpWebResponse)e.Response).StatusCode, "");
+      }
+    }
+
+    /// <summary>
+    /// The self-host (GatewayClient over CAspNetHost, HostWorkerRequest and CHTTPContextWrapper) serves a
+    /// script page of a site folder from ASP.NET; a file that is not there, the site's .config files and
+    /// its bin answer 404 before ASP.NET.
+    /// </summary>
+    [Fact]
+    public void SelfHostServesScriptPage()
+    {
+      string dir = Path.Combine(Path.GetTempPath(), "melmetro-selfhost-" + Guid.NewGuid().ToString("N"));
+      Directory.CreateDirectory(Path.Combine(dir, "bin"));
+      string repo = AppDomain.CurrentDomain.BaseDirectory;
+      while (!File.Exists(Path.Combine(repo, "site", "web.config")))
+        repo = Path.GetDirectoryName(repo.TrimEnd(Path.DirectorySeparatorChar));
+      File.Copy(Path.Combine(repo, "site", "web.config"), Path.Combine(dir, "web.config"));
+      File.Copy(Melmetro.Exe, Path.Combine(dir, "bin", "melmetro.exe"));
+      foreach (string dll in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory, "*.dll"))
+        File.Copy(dll, Path.Combine(dir, "bin", Path.GetFileName(dll)));
+      File.WriteAllText(Path.Combine(dir, "list.rsd"),
+        "<mirorel:set attr=\"path\" value=\"[dir]\"/>\n<mirorel:call op=\"fileListDir\"><mirorel:push/></mirorel:call>\n");
+      File.WriteAllText(Path.Combine(dir, "bin", "marker.txt"), "");
+      int port = FreePort();
+      GatewayClient server = new GatewayClient(null);
+      server.C(dir);
+      server.V(port);
+      server.ec();
+      try
+      {
+        var page = Get("http://127.0.0.1:" + port + "/list.rsd?@json&dir=" + Uri.EscapeDataString(Path.Combine(dir, "bin")));
+        Assert.Equal(200, page.status);
+        Assert.Contains("marker.txt", page.body);
+        Assert.Equal(404, Get("http://127.0.0.1:" + port + "/none.txt").status);
+        // The site's settings and bin are never served, though they are there.
+        Assert.Equal(404, Get("http://127.0.0.1:" + port + "/web.config").status);
+        Assert.Equal(404, Get("http://127.0.0.1:" + port + "/bin/marker.txt").status);
+      }
+      finally
+      {
+        server.ex();
+        Directory.Delete(dir, true);
+      }
+    }
+  }
+}
