@@ -7,7 +7,7 @@ namespace Asn1Codec
 	/// <summary>
 	/// Transform for a cipher with an 8 byte block.
 	/// </summary>
-	internal sealed class Block8KeyedTransform : EncryptModeBase
+	internal sealed partial class Block8KeyedTransform : EncryptModeBase
 	{
 		private SetOfWriter.UintBuffer desCng;
 
@@ -35,18 +35,6 @@ namespace Asn1Codec
 		{
 			// Only R is used, whatever the mode.
 			Block8Engine.R(_buff, this.desCng.Words);
-		}
-
-		/// <summary>
-		/// Holds the listener's server component; M stays null until the owner assigns it.
-		/// </summary>
-		internal sealed class PlaceholderCw
-		{
-			internal GatewayClient M;
-
-			internal PlaceholderCw()
-			{
-			}
 		}
 	}
 }
