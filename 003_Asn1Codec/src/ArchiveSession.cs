@@ -199,7 +199,7 @@ namespace Asn1Codec {
 
         public ArchiveBase(object owner)
             : base(owner) {
-            SetTimeout(0);
+            SetTimeoutValue(0);
         }
 
         protected internal int GetFileAttributesForced(FileNode file, bool isDirectory) {
@@ -506,7 +506,7 @@ namespace Asn1Codec {
                         if (output != null) {
                             output.WriteRange(buffer, 0, read);
                         }
-                        WaitForData(0);
+                        WaitForMilliseconds(0);
                     }
                 }
                 if (totalSize == 0L) {

@@ -478,9 +478,9 @@ namespace Asn1Codec
             PerformAction(ActionDownload);
         }
 
-        public override void CloseSession()
+        public override void Interrupt()
         {
-            Close();
+            RaiseInterrupted();
         }
 
         public void GetCompressionLevel()
@@ -961,7 +961,7 @@ namespace Asn1Codec
             connectDataFirst = value;
         }
 
-        public override void SetTimeout(int value)
+        public override void SetTimeoutValue(int value)
         {
             object lockObject;
             HmacMd5.ReleaseResources<object>(lockObject = syncRoot, 748, 'ˊ');
@@ -969,9 +969,9 @@ namespace Asn1Codec
             {
                 if (dataChannel != null)
                 {
-                    dataChannel.SetTimeout(value);
+                    dataChannel.SetTimeoutValue(value);
                 }
-                base.SetTimeout(value);
+                base.SetTimeoutValue(value);
             }
             finally
             {
@@ -979,14 +979,14 @@ namespace Asn1Codec
             }
         }
 
-        public override void SetProgressForwarding(int value)
+        public override void SetInBufferSize(int value)
         {
             object lockObject;
             HmacMd5.ReleaseResources<object>(lockObject = syncRoot, 853, 'ͳ');
             try
             {
-                base.SetProgressForwarding(value);
-                dataChannel.SetProgressForwarding(value);
+                base.SetInBufferSize(value);
+                dataChannel.SetInBufferSize(value);
             }
             finally
             {
@@ -994,14 +994,14 @@ namespace Asn1Codec
             }
         }
 
-        public override void SetDataForwarding(int value)
+        public override void SetOutBufferSize(int value)
         {
             object lockObject;
             HmacMd5.ReleaseResources<object>(lockObject = syncRoot, 141, '«');
             try
             {
-                base.SetDataForwarding(value);
-                dataChannel.SetDataForwarding(value);
+                base.SetOutBufferSize(value);
+                dataChannel.SetOutBufferSize(value);
             }
             finally
             {
@@ -1576,7 +1576,7 @@ namespace Asn1Codec
             while (!dataChannel.IsDisconnected())
             {
                 StartSession();
-                dataChannel.WaitForData(20);
+                dataChannel.WaitForMilliseconds(20);
             }
 
             dataChannel.PrepareSocket();
@@ -1828,11 +1828,11 @@ namespace Asn1Codec
             }
         }
 
-        internal override void WaitForData(int timeout)
+        internal override void WaitForMilliseconds(int timeout)
         {
             try
             {
-                base.WaitForData(timeout);
+                base.WaitForMilliseconds(timeout);
             }
             finally
             {
@@ -2024,7 +2024,7 @@ namespace Asn1Codec
             PerformAction(ActionRawCommand);
         }
 
-        internal override void Close()
+        internal override void RaiseInterrupted()
         {
             PerformAction(ActionIdle);
         }
@@ -2078,7 +2078,7 @@ namespace Asn1Codec
 
                     if (action == ActionIdle)
                     {
-                        base.Close();
+                        base.RaiseInterrupted();
                         dataChannel.CloseConnection(false, false);
                     }
 

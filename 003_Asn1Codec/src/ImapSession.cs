@@ -2898,7 +2898,7 @@ namespace Asn1Codec
 						// The raw IDLE has no time limit. The timeout is set to zero and then
 						// restored in finally, along with the thread that was released.
 						int timeout = ((ScriptSession)this).IsConnected();
-						SetTimeout(0);
+						SetTimeoutValue(0);
 						object idleThread = ((ScriptSession)this).v;
 						FinishConnectCleanup();
 						try
@@ -2907,7 +2907,7 @@ namespace Asn1Codec
 						}
 						finally
 						{
-							SetTimeout(timeout);
+							SetTimeoutValue(timeout);
 							V(idleThread as Thread);
 						}
 

@@ -359,7 +359,7 @@ namespace Asn1Codec
             this.RK(ReadBufferSize);
             this.SetReadEnabled(false);
             this.SetTcpNoDelay(true);
-            this.SetTimeout(60);
+            this.SetTimeoutValue(60);
             this.NextKeepAliveTicks = 0L;
             this.state.total = 0;
             this.KeepAliveCountMax = 5;
@@ -593,9 +593,9 @@ namespace Asn1Codec
             this.Initialize();
         }
 
-        internal override void WaitForData(int timeout)
+        internal override void WaitForMilliseconds(int timeout)
         {
-            base.WaitForData(timeout);
+            base.WaitForMilliseconds(timeout);
             if (!this.IsKeyExchangeComplete() || !this.IsConnected2())
             {
                 return;
