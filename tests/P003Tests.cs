@@ -19,14 +19,23 @@ namespace MelmeTro.Tests
       return port;
     }
 
-    private static (int status, string body) Get(string url)
+    /// <summary>The status and the body, or the Location of a redirect.</summary>
+    private static (int status, string body) Get(string url, string form = null)
     {
       var request = (HttpWebRequest)WebRequest.Create(url);
+      request.AllowAutoRedirect = false;
+      if (form != null)
+      {
+        request.Method = "POST";
+        request.ContentType = "application/x-www-form-urlencoded";
+        using (var writer = new StreamWriter(request.GetRequestStream()))
+          writer.Write(form);
+      }
       try
       {
         using (var response = (HttpWebResponse)request.GetResponse())
         using (var reader = new StreamReader(response.GetResponseStream()))
-          return ((int)response.StatusCode, reader.ReadToEnd());
+          return ((int)response.StatusCode, response.Headers["Location"] ?? reader.ReadToEnd());
       }
       catch (WebException e) when (e.Response is HttpWebResponse)
       {
@@ -36,8 +45,8 @@ namespace MelmeTro.Tests
 
     /// <summary>
     /// The self-host (GatewayClient over CAspNetHost, HostWorkerRequest and CHTTPContextWrapper) serves a
-    /// script page of a site folder from ASP.NET; a file that is not there, the site's .config files and
-    /// its bin answer 404 before ASP.NET.
+    /// script page of a site folder from ASP.NET (a query's or a form's inputs); a folder sends to its default
+    /// document; a file that is not there, the site's .config files and its bin answer 404 before ASP.NET.
     /// </summary>
     [Fact]
     public void SelfHostServesScriptPage()
@@ -54,6 +63,8 @@ namespace MelmeTro.Tests
       File.WriteAllText(Path.Combine(dir, "list.rsd"),
         "<mirorel:set attr=\"path\" value=\"[dir]\"/>\n<mirorel:call op=\"fileListDir\"><mirorel:push/></mirorel:call>\n");
       File.WriteAllText(Path.Combine(dir, "bin", "marker.txt"), "");
+      Directory.CreateDirectory(Path.Combine(dir, "docs"));
+      File.WriteAllText(Path.Combine(dir, "docs", "index.rst"), "");
       int port = FreePort();
       GatewayClient server = new GatewayClient(null);
       server.C(dir);
@@ -64,6 +75,14 @@ namespace MelmeTro.Tests
         var page = Get("http://127.0.0.1:" + port + "/list.rsd?@json&dir=" + Uri.EscapeDataString(Path.Combine(dir, "bin")));
         Assert.Equal(200, page.status);
         Assert.Contains("marker.txt", page.body);
+        // The form of a POST reaches the script as its inputs.
+        var posted = Get("http://127.0.0.1:" + port + "/list.rsd?@json", "dir=" + Uri.EscapeDataString(Path.Combine(dir, "bin")));
+        Assert.Equal(200, posted.status);
+        Assert.Contains("marker.txt", posted.body);
+        // A folder sends to its first default document that exists.
+        var folder = Get("http://127.0.0.1:" + port + "/docs/");
+        Assert.Equal(302, folder.status);
+        Assert.EndsWith("/docs/index.rst", folder.body);
         Assert.Equal(404, Get("http://127.0.0.1:" + port + "/none.txt").status);
         // The site's settings and bin are never served, though they are there.
         Assert.Equal(404, Get("http://127.0.0.1:" + port + "/web.config").status);
