@@ -9,7 +9,7 @@ using nsoftware.Sys.Internal.Public;
 
 namespace Asn1Codec
 {
-	internal sealed class FileStreamCodec : PrivateKeyInfo
+	internal sealed class FileStreamCodec : SubjectPublicKeyCoder
 	{
 		public FileStreamCodec()
 		{

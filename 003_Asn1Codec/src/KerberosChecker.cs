@@ -1,8 +1,8 @@
 namespace Asn1Codec {
   /// <summary>
-  /// Adds nothing to PrivateKeyInfo; it is kept as its own type.
+  /// Adds nothing to SubjectPublicKeyCoder; it is kept as its own type.
   /// </summary>
-  internal sealed class KerberosChecker : PrivateKeyInfo {
+  internal sealed class KerberosChecker : SubjectPublicKeyCoder {
     public KerberosChecker() {
     }
   }

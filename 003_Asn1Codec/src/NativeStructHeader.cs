@@ -1,6 +1,6 @@
 namespace Asn1Codec
 {
-    internal sealed class NativeStructHeader : PrivateKeyInfo
+    internal sealed class NativeStructHeader : SubjectPublicKeyCoder
     {
         public NativeStructHeader()
         {

@@ -1,6 +1,6 @@
 namespace Asn1Codec
 {
-    internal sealed class OptionalKeyInfo : PrivateKeyInfo
+    internal sealed class OptionalKeyInfo : SubjectPublicKeyCoder
     {
         public OptionalKeyInfo()
         {

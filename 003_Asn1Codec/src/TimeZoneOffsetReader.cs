@@ -1,8 +1,8 @@
 namespace Asn1Codec {
   /// <summary>
-  /// Adds nothing to PrivateKeyInfo; it exists as a distinct type for use in CompositeExtension.
+  /// Adds nothing to SubjectPublicKeyCoder; it exists as a distinct type for use in CompositeExtension.
   /// </summary>
-  internal sealed class TimeZoneOffsetReader : PrivateKeyInfo {
+  internal sealed class TimeZoneOffsetReader : SubjectPublicKeyCoder {
     public TimeZoneOffsetReader() {
     }
   }
