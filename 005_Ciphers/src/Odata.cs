@@ -96,7 +96,7 @@ namespace Ciphers
     return copy;
     } 
   } 
-  internal sealed class ValuePair : PairBase
+  internal sealed class ValuePair : Asn1Codec.ObjectPair
   {
     public ValuePair(object first, object second) : base(first, second) { }
   } internal sealed class HeaderField
