@@ -49,15 +49,8 @@ namespace Ciphers {
                 return new RsaPrivateKeyStub((PrivateKeySpec)keySpec_);
         }
 
-        /// <summary>
-        /// Returns the value's real type only when seed_ XOR selector_ equals 25, for example seed
-        /// 24 with selector 1; for any other pair it returns typeof(ProviderConnection).
-        /// </summary>
         internal static Type GetRuntimeType<T0>(T0 value_, char selector_, short seed_) {
-            if ((seed_ ^ selector_) - 25 == 0) {
-                return value_.GetType();
-            }
-            return typeof(ProviderConnection);
+            return value_.GetType();
         }
 
         internal static bool TryParseExactDate<T0, T1>(T0 text_, string[] formats_, T1 provider_, DateTimeStyles styles_, ref DateTime result_, short seed_, int salt_) where T0 : class where T1 : IFormatProvider {
