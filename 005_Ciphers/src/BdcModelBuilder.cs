@@ -2,7 +2,7 @@ using System;
 using MelmeTro;
 
 namespace Ciphers {
-internal sealed class BdcModelBuilder : IFeedHandler, IMetadataHandler {
+internal sealed partial class BdcModelBuilder : IFeedHandler, IMetadataHandler {
   private const string Principal = "STS|SecurityTokenService|http://sharepoint.microsoft.com/claims/2009/08/isauthenticated|true|http://www.w3.org/2001/XMLSchema#string";
   private static readonly string[] Rights = new string[] { "Edit", "Execute", "SelectableInClients", "SetPermissions" };
   private AnnotationSource annotations;
@@ -539,10 +539,6 @@ internal sealed class BdcModelBuilder : IFeedHandler, IMetadataHandler {
     entry.Lookup = null;
     keyColumns = new ArgumentTable();
     entry.Key = "";
-  }
-  internal static void SetLastWriteTime<T0>(T0 info, System.DateTime time, int key1, int key2) where T0 : System.IO.FileSystemInfo
-  {
-    info.LastWriteTime = time;
   }
   void IMetadataHandler.WriteEntry(FeedContext context, AnnotationSource item)
   {

@@ -12,7 +12,7 @@ namespace Ciphers
 	/// in a file. A file cache must have a duration or a dependency, and either a file or a key is
 	/// required.
 	/// </summary>
-	internal sealed class CacheKeywordHandler : Directive
+	internal sealed partial class CacheKeywordHandler : Directive
 	{
 		public CacheKeywordHandler(FeedNode node)
 		{
@@ -729,10 +729,6 @@ namespace Ciphers
 		private bool cacheServed;
 
 		private ZipStreamAdapter.EntryInfo entry;
-		internal static byte[] GetEncodedBytes<T0, T1>(T1 encoding, T0 text, int key1, int key2) where T0 : class where T1 : System.Text.Encoding
-		{
-			return encoding.GetBytes((string)(object)text);
-		}
 		void Directive.Execute(FeedContext context)
 		{
 			ProcessCacheEntry(context);

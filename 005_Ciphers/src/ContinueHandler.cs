@@ -3,7 +3,7 @@ using System;
 
 namespace Ciphers
 {
-	internal sealed class ContinueHandler : Directive
+	internal sealed partial class ContinueHandler : Directive
 	{
 		private AesKeyDeriver.KeyContext holder = new AesKeyDeriver.KeyContext();
 
@@ -44,10 +44,6 @@ namespace Ciphers
 			builder.Write("throw new MIRORELContinueException(null)").EndStatement();
 		}
 
-		internal static int GetMillisecond(ref DateTime date, int seed1, int seed2)
-		{
-			return date.Millisecond;
-		}
 		internal static bool I<T0>(T0 thread, int key1, int key2)
 		{
 			return ((System.Threading.Thread)(object)thread).IsAlive;

@@ -7,7 +7,7 @@ using System.Threading;
 
 namespace Ciphers
 {
-  internal sealed class DefaultCodeBuilder : CodeBuilder
+  internal sealed partial class DefaultCodeBuilder : CodeBuilder
   {
     public override string GetLanguageName() => "Default Code Builder";
 
@@ -61,13 +61,6 @@ namespace Ciphers
       return this;
     }
 
-    internal static void ReleaseAndSignal<T0>(T0 target, int tag, int mask)
-    {
-      // The caller must already hold the monitor on target. All waiters are woken before the lock
-      // is released.
-      Monitor.PulseAll((object) target);
-      Monitor.Exit((object) target);
-    }
 
     internal static TextWriter GetConsoleWriter(short tag, char mask) => Console.Out;
 

@@ -1,6 +1,6 @@
 namespace Ciphers 
 {
-	internal sealed class FirstElement : Directive
+	internal sealed partial class FirstElement : Directive
 	{
         private FeedNode node;
 
@@ -63,9 +63,6 @@ namespace Ciphers
             }
         }
 
-        internal static char[] ConvertToChars<T0>(T0 text, short dummy1, char dummy2) where T0 : class {
-            return ((string)(object)text).ToCharArray();
-        }
         void Directive.Execute(FeedContext context)
         {
             Render(context);

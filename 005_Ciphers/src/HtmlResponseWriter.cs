@@ -4,7 +4,7 @@ using MelmeTro;
 
 namespace Ciphers 
 {
-	internal sealed class HtmlResponseWriter : FeedWriter, IFeedHandler, IMetadataHandler {
+	internal sealed partial class HtmlResponseWriter : FeedWriter, IFeedHandler, IMetadataHandler {
 
         public const string HtmlContentType = "text/html";
 
@@ -232,10 +232,6 @@ namespace Ciphers
             this.headeritem = "";
         }
 
-        internal static DateTime OffsetTime(ref DateTime time, double milliseconds, char dummy1, char dummy2)
-        {
-            return time.AddMilliseconds(milliseconds);
-        }
 
         internal static char ConvertToChar<T0>(T0 value, int dummy1, char dummy2)
         {

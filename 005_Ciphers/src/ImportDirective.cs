@@ -4,7 +4,7 @@ using MelmeTro;
 
 namespace Ciphers {
   /// Handles the mirorel:import keyword.
-  internal sealed class ImportDirective : Directive {
+  internal sealed partial class ImportDirective : Directive {
     protected internal FeedNode Context;
     private FormatTemplate itsNamespaceProxy;
     private string itsBasePath = null;
@@ -98,9 +98,6 @@ namespace Ciphers {
       builder.ThrowUnsupported("mirorel:import");
     }
 
-    internal static bool IsSuccessfulMatch<T0>(T0 match, char marker, short variant) where T0 : System.Text.RegularExpressions.Group {
-      return match.Success;
-    }
     void Directive.Execute(FeedContext context)
     {
         Process(context);

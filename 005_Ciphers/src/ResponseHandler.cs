@@ -9,7 +9,7 @@ namespace Ciphers {
   /// Attribute source for the HTTP response. Reads cover redirect and buffer; writes cover headers,
   /// status, redirects, file output and buffering.
   /// </summary>
-  internal sealed class ResponseHandler:ItemAttributeBase
+  internal sealed partial class ResponseHandler:ItemAttributeBase
   {
     public const string ResponseName = "_response";
     public string Filter = "*";
@@ -151,10 +151,6 @@ namespace Ciphers {
     internal struct ResponseRecord {
       internal string Name;
       internal string Value, Label;
-    }
-    internal static long GetFileLength<T0>(T0 info, int key1, int key2)
-    {
-        return ((System.IO.FileInfo)(object)info).Length;
     }
   }
 }

@@ -7,7 +7,7 @@ namespace Ciphers
     /// <summary>
     /// Handles mirorel:unset: removes an attribute from an item, or removes a whole named item.
     /// </summary>
-    internal sealed class UnsetElement : Directive
+    internal sealed partial class UnsetElement : Directive
     {
         private FormatTemplate namespaceTemplate;
 
@@ -155,10 +155,6 @@ namespace Ciphers
                 this.namespaceTemplate
             }).Write(", ");
             builder.WriteContext().Write(")").EndStatement();
-        }
-        internal static void SortList<T0>(T0 list, int key1, int key2) where T0 : System.Collections.ArrayList
-        {
-            list.Sort();
         }
         void Directive.Compile(CodeBuilder builder)
         {

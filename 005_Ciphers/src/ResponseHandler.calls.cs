@@ -1,0 +1,16 @@
+using System;
+using System.IO;
+using System.Runtime.InteropServices;
+using MelmeTro.FileOps;
+using MelmeTro.BeldeVio;
+
+namespace Ciphers
+{
+	internal sealed partial class ResponseHandler
+	{
+    internal static long GetFileLength<T0>(T0 info, int key1, int key2)
+    {
+        return ((System.IO.FileInfo)(object)info).Length;
+    }
+	}
+}
