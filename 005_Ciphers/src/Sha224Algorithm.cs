@@ -7,7 +7,7 @@ using System.Security.Cryptography;
 namespace Ciphers
 
 {
-    internal sealed class Sha224Algorithm : Sha256Algorithm
+    internal sealed partial class Sha224Algorithm : Sha256Algorithm
     {
         public Sha224Algorithm()
         {
@@ -59,10 +59,6 @@ namespace Ciphers
             webRequest.Proxy = value;
         }
 
-        internal static bool FreeCertContext(IntPtr certContext, int i, short s)
-        {
-            return nsoftware.Sys.Internal.Public.WinSSL.CertFreeCertificateContext(certContext);
-        }
 
         /// <summary>
         /// The value is boxed into a non-generic Queue, and the two trailing parameters are

@@ -241,7 +241,7 @@ namespace Ciphers {
 		}
 	}
 	
-	internal sealed class Sha384 : Sha512Base
+	internal sealed partial class Sha384 : Sha512Base
 	{
 		public Sha384 ()
 		{
@@ -264,9 +264,6 @@ namespace Ciphers {
 		/// </summary>
 		public override void Initialize () { base.Initialize(); State[0] = 14680500436340154072UL; State[1] = 7105036623409894663UL; State[2] = 10473403895298186519UL; State[3] = 1526699215303891257UL; State[4] = 7436329637833083697UL; State[5] = 10282925794625328401UL; State[6] = 15784041429090275239UL; State[7] = 5167115440072839076UL; }
 
-		internal static string GetStackTrace<T0>(T0 exception, char key1, char key2) where T0 : Exception {
-			return exception.StackTrace;
-		}
 	}
 	
 	internal class KeccakBase : HashAlgorithm {
@@ -623,7 +620,7 @@ namespace Ciphers {
 		public override void Initialize () { base.Initialize(); State[0] = 10105294471447203234UL; State[1] = 8350123849800275158UL; State[2] = 2160240930085379202UL; State[3] = 7466358040605728719UL; State[4] = 1111592415079452072UL; State[5] = 8638871050018654530UL; State[6] = 4583966954114332360UL; State[7] = 1230299281376055969UL; }
 	}
 	
-	internal sealed class Sha512_256 : Sha512Base {
+	internal sealed partial class Sha512_256 : Sha512Base {
 		public Sha512_256 ()
 		{
 			HashSizeValue = 256;
@@ -641,9 +638,6 @@ namespace Ciphers {
 
 		public override void Initialize () { base.Initialize(); State[0] = 2463787394917988140UL; State[1] = 11481187982095705282UL; State[2] = 2563595384472711505UL; State[3] = 10824532655140301501UL; State[4] = 10819967247969091555UL; State[5] = 13717434660681038226UL; State[6] = 3098927326965381290UL; State[7] = 1060366662362279074UL; }
 
-		internal static void SignCertificateRequest (IntPtr provider, int keySpec, byte[] algorithm, CERT_REQUEST_INFO requestInfo, byte[] encoded, ref int encodedLength, int key1, short key2) {
-			CertMgrLib.CryptSignAndEncodeCertificate(provider, keySpec, algorithm, requestInfo, encoded, ref encodedLength);
-		}
 	}
 	
 	internal sealed class PrimeSieve {
