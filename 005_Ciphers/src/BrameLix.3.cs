@@ -11,7 +11,7 @@ using System.ComponentModel;
 
 namespace Ciphers {
   // Session attributes.
-  internal sealed class SessionProvider : ItemAttributeBase {
+  internal sealed partial class SessionProvider : ItemAttributeBase {
     public const string SessionKey = "_session";
     public string Pattern = "*";
     private IServiceHost host = null;

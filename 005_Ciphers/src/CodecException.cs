@@ -116,5 +116,11 @@ namespace Ciphers
 		{
 			return Cipher64Algorithm.GetExceptionMessage<Exception>(this, '\u0019', 77);
 		}
+
+		/// <summary>The subkeys and values of a multi-valued cookie.</summary>
+		internal static System.Collections.Specialized.NameValueCollection GetValues<T0>(T0 cookie, int key1, char key2)
+		{
+			return ((System.Web.HttpCookie)(object)cookie).Values;
+		}
 	}
 }

@@ -7,7 +7,7 @@ namespace Ciphers
   /// Explicit wrapper holding one inner element; default tag 160 is context tag 0 with the
   /// constructed bit.
   /// </summary>
-  sealed class ContentWrapper : Asn1Element
+  sealed partial class ContentWrapper : Asn1Element
   {
     internal Asn1Element Inner = null;
 
@@ -122,9 +122,5 @@ namespace Ciphers
       builder.ConnectionString = (string)(object)value;
     }
 
-    internal static HttpContext GetCurrentContext(short unusedA, char unusedB)
-    {
-      return HttpContext.Current;
-    }
   }
 }

@@ -7,30 +7,30 @@ namespace Ciphers {
   /// Cookie attributes. A plain name addresses a whole cookie value; "cookie:key" addresses one
   /// subkey of a multi-valued cookie.
   /// </summary>
-  internal sealed class CookieHandler:ItemAttributeBase
+  internal sealed class CookieHandler:Asn1Codec.ItemBase
   {
     public const string CookiesName = "_cookies";
 
-    public CookieHandler(FeedContext context) {
+    public CookieHandler(Asn1Codec.RequestContext context) {
       this.CookieNameFilter = "*";
       this.host = null;
-      this.Item = null;
+      this.Response = null;
 
-      base.DynamicTempName = CookiesName;
+      this.ItemName = CookiesName;
 
       this.host = ConfigurationStore.GetHost();
-      this.Item = context;
+      this.Response = context;
     }
 
     public string CookieNameFilter;
     private const string Underscores = "___";
     private IServiceHost host;
 
-    public override AnnotationSource CloneWithValues(string filter, bool flag) {
-      CookieHandler handler = new CookieHandler(this.Item);
+    public override Asn1Codec.FeedElement CloneSelected(string filter, bool flag) {
+      CookieHandler handler = new CookieHandler(this.Response);
 
       handler.CookieNameFilter = filter;
-      AnnotationSource result = (AnnotationSource)handler;
+      Asn1Codec.FeedElement result = (Asn1Codec.FeedElement)handler;
 
       return result;
     }
@@ -68,13 +68,13 @@ namespace Ciphers {
       return value;
     }
 
-    public override ObjectList FindMatching(string pattern, bool flag) {
-      ObjectList names;
+    public override Asn1Codec.ObjectStack2 SelectItems(string pattern, bool flag) {
+      Asn1Codec.ObjectStack2 names;
 
       if(pattern == null) {
         pattern = "*";
       }
-      names = new ObjectList();
+      names = new Asn1Codec.ObjectStack2();
 
       // With no host, no names are listed even though the HttpContext may hold cookies.
       if(this.host != null) {
@@ -113,7 +113,7 @@ namespace Ciphers {
     /// Writes go to the response cookies: an existing response cookie is updated in place,
     /// otherwise a new one is created and added.
     /// </summary>
-    public override void AppendValue(string name, string value) {
+    public override void SetAttribute(string name, string value) {
       string cookieName = "";
       string key = name;
       HttpContext context = ContentWrapper.GetCurrentContext(916, 'Ϧ') as HttpContext;

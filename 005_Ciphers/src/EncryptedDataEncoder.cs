@@ -5,7 +5,7 @@ using System.Security.Cryptography;
 
 namespace Ciphers {
 
-sealed class EncryptedDataEncoder : Asn1Element {
+sealed partial class EncryptedDataEncoder : Asn1Element {
 internal EmptyDataEncoder identifier = new EmptyDataEncoder();
 internal ContentWrapper parameters = new ContentWrapper(160);
 internal Pkcs12AttributeSet paddingEncoder = new Pkcs12AttributeSet();
@@ -105,9 +105,5 @@ protected internal override int ReadValue(byte[] data, int offset) {
 
     return true;
 }
-    internal static System.Web.HttpCookieCollection GetCookies<T0>(T0 response, int key1, int key2)
-    {
-        return ((System.Web.HttpResponse)(object)response).Cookies;
-    }
 }
 }

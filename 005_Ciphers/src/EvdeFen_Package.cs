@@ -296,7 +296,7 @@ namespace Ciphers {
             AddEntry(context, item);
         }
     }
-    internal sealed class FeedFileReader : FunctionCall {
+    internal sealed partial class FeedFileReader : FunctionCall {
         private FeedParser parser;
         private RssPushKeyword.AttributePair path;
         public FeedFileReader(string location) {
@@ -353,10 +353,6 @@ namespace Ciphers {
         }
         public OperationInfo GetInfo(FeedContext context) {
             throw new MelmeTro.MIRORELException("info_not_available", "Info is not available for file calls.");
-        }
-        internal static void AddCookie<T0, T1>(T0 cookies, T1 cookie, int key1, int key2)
-        {
-            ((System.Web.HttpCookieCollection)(object)cookies).Add((System.Web.HttpCookie)(object)cookie);
         }
         void FunctionCall.Load(string path)
         {

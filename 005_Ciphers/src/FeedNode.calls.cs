@@ -10,5 +10,11 @@ namespace Ciphers {
             }
             return null;
         }
+        internal static string[] GetAllKeys<T0>(T0 collection, int first, char second) where T0 : NameValueCollection {
+            if ((first ^ second) - 55 == 0) {
+                return collection.AllKeys;
+            }
+            return null;
+        }
     }
 }

@@ -551,11 +551,5 @@ namespace Ciphers {
             }
             return 12;
         }
-        internal static string[] GetAllKeys<T0>(T0 collection, int first, char second) where T0 : NameValueCollection {
-            if ((first ^ second) - 55 == 0) {
-                return collection.AllKeys;
-            }
-            return null;
-        }
     }
 }

@@ -4,7 +4,7 @@ namespace Ciphers
 	/// Reaches node records six apart from Offset. Records live in the heap through cursor, or only
 	/// in the attached NodeInfo when UseInfo is set.
 	/// </summary>
-	internal sealed class FeedbackSizeWriter : HeapHandle
+	internal sealed partial class FeedbackSizeWriter : HeapHandle
 	{
 		private BlockCursor cursor = null;
 
@@ -191,10 +191,6 @@ namespace Ciphers
 		public static HeapHandle ToPointer(FeedbackSizeWriter writer)
 		{
 			return new HeapHandle(writer.Store, writer.Offset);
-		}
-		internal static string[] GetAllKeys<T0>(T0 cookies, int key1, int key2)
-		{
-			return ((System.Web.HttpCookieCollection)(object)cookies).AllKeys;
 		}
 	}
 }

@@ -3,7 +3,7 @@ using System.Net.Sockets;
 using System.IO;
 
 namespace Ciphers {
-internal sealed class ResourcePath
+internal sealed partial class ResourcePath
 {
 	public string Host;
 
@@ -129,10 +129,6 @@ internal sealed class ResourcePath
 	internal static FileAttributes GetFileAttributesOf<T0>(T0 path, int seed, short key) where T0 : class
 	{
 		return File.GetAttributes(path as string);
-	}
-	internal static void SetCookieValue<T0, T1>(T0 cookie, T1 value, int key1, int key2) where T1 : class
-	{
-		((System.Web.HttpCookie)(object)cookie).Value = (string)(object)value;
 	}
 }
 }

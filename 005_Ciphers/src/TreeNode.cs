@@ -4,7 +4,7 @@ using MelmeTro.FeedOps;
 
 namespace Ciphers
 {
-	internal sealed class TreeNode : CommandBase
+	internal sealed partial class TreeNode : CommandBase
 	{
 		private TreeNode nextSibling;
 
@@ -681,10 +681,6 @@ namespace Ciphers
 		public override object Clone()
 		{
 			return MemberwiseClone();
-		}
-		internal static bool HasKeys<T0>(T0 cookie, int key1, int key2)
-		{
-			return ((System.Web.HttpCookie)(object)cookie).HasKeys;
 		}
 	}
 }
