@@ -40,24 +40,22 @@ namespace MelmeTro.Tests
     }
 
     /// <summary>
-    /// The shipped site's handler (site/web.config) with melmetro.exe in its bin, served by the xsp4 stand-in: a
-    /// script reads the request's cookies through _cookies and sets the response's.
+    /// Serves the shipped site's handler (site/web.config) with melmetro.exe in its bin by the xsp4 stand-in, with the given
+    /// scripts, and calls use with the site's address.
     /// </summary>
-    [Fact]
-    public void TheCookiesItemOfAWebRequestReadsTheRequestsCookiesAndSetsTheResponses()
+    private static void WithSite(string[] scripts, System.Action<string> use)
     {
       string repo = System.AppDomain.CurrentDomain.BaseDirectory;
       while (!File.Exists(Path.Combine(repo, "site", "web.config")))
         repo = Path.GetDirectoryName(repo.TrimEnd(Path.DirectorySeparatorChar));
-      string dir = Path.Combine(Path.GetTempPath(), "melmetro-cookies-" + System.Guid.NewGuid().ToString("N"));
+      string dir = Path.Combine(Path.GetTempPath(), "melmetro-items-" + System.Guid.NewGuid().ToString("N"));
       Directory.CreateDirectory(Path.Combine(dir, "bin"));
       File.Copy(Path.Combine(repo, "site", "web.config"), Path.Combine(dir, "web.config"));
       File.Copy(Melmetro.Exe, Path.Combine(dir, "bin", "melmetro.exe"));
       foreach (string dll in Directory.GetFiles(System.AppDomain.CurrentDomain.BaseDirectory, "*.dll"))
         File.Copy(dll, Path.Combine(dir, "bin", Path.GetFileName(dll)));
-      File.WriteAllText(Path.Combine(dir, "read.rsd"), "<mirorel:set attr=\"theme\" value=\"[_cookies.theme]\"/>\n" +
-        "<mirorel:set attr=\"font\" value=\"[_cookies.prefs:font]\"/>\n<mirorel:set attr=\"none\" value=\"[_cookies.none]\"/>\n<mirorel:push/>\n");
-      File.WriteAllText(Path.Combine(dir, "write.rsd"), "<mirorel:set item=\"_cookies\" attr=\"prefs:lang\" value=\"de\"/>\n<mirorel:push/>\n");
+      for (int i = 0; i < scripts.Length; i += 2)
+        File.WriteAllText(Path.Combine(dir, scripts[i]), scripts[i + 1]);
       string host = Path.Combine(dir, "xsp4.exe");
       using (Process mcs = Process.Start(new ProcessStartInfo("mcs", "-r:System.Web \"-out:" + host + "\" \"" + Path.Combine(repo, "stubs", "xsp4", "xsp4.cs") + "\"") { UseShellExecute = false }))
         mcs.WaitForExit();
@@ -72,18 +70,9 @@ namespace MelmeTro.Tests
       });
       try
       {
+        // The host prints its address once it listens.
         server.StandardOutput.ReadLine();
-        var read = (HttpWebRequest)WebRequest.Create("http://127.0.0.1:" + port + "/read.rsd?@json");
-        read.Timeout = 120000;
-        read.Headers.Add("Cookie", "theme=dark; prefs=font=mono&size=2");
-        using (var response = (HttpWebResponse)read.GetResponse())
-        using (var reader = new StreamReader(response.GetResponseStream()))
-          // A cookie or subkey the request does not have reads as "".
-          Assert.Equal("{\"items\":[{\"font\":\"mono\",\"none\":\"\",\"theme\":\"dark\"}]}", reader.ReadToEnd().Trim());
-        var write = (HttpWebRequest)WebRequest.Create("http://127.0.0.1:" + port + "/write.rsd?@json");
-        write.Timeout = 120000;
-        using (var response = (HttpWebResponse)write.GetResponse())
-          Assert.Contains("prefs=lang=de", response.Headers["Set-Cookie"]);
+        use("http://127.0.0.1:" + port);
       }
       finally
       {
@@ -91,6 +80,44 @@ namespace MelmeTro.Tests
         server.WaitForExit();
         Directory.Delete(dir, true);
       }
+    }
+
+    private static string Body(HttpWebRequest request)
+    {
+      request.Timeout = 120000;
+      using (var response = (HttpWebResponse)request.GetResponse())
+      using (var reader = new StreamReader(response.GetResponseStream()))
+        return reader.ReadToEnd().Trim();
+    }
+
+    [Fact]
+    public void TheCookiesItemOfAWebRequestReadsTheRequestsCookiesAndSetsTheResponses()
+    {
+      WithSite(new[] {
+        "read.rsd", "<mirorel:set attr=\"theme\" value=\"[_cookies.theme]\"/>\n<mirorel:set attr=\"font\" value=\"[_cookies.prefs:font]\"/>\n" +
+          "<mirorel:set attr=\"none\" value=\"[_cookies.none]\"/>\n<mirorel:push/>\n",
+        "write.rsd", "<mirorel:set item=\"_cookies\" attr=\"prefs:lang\" value=\"de\"/>\n<mirorel:push/>\n" }, site =>
+      {
+        var read = (HttpWebRequest)WebRequest.Create(site + "/read.rsd?@json");
+        read.Headers.Add("Cookie", "theme=dark; prefs=font=mono&size=2");
+        // A cookie or subkey the request does not have reads as "".
+        Assert.Equal("{\"items\":[{\"font\":\"mono\",\"none\":\"\",\"theme\":\"dark\"}]}", Body(read));
+        var write = (HttpWebRequest)WebRequest.Create(site + "/write.rsd?@json");
+        write.Timeout = 120000;
+        using (var response = (HttpWebResponse)write.GetResponse())
+          Assert.Contains("prefs=lang=de", response.Headers["Set-Cookie"]);
+      });
+    }
+
+    [Fact]
+    public void TheSessionItemOfAWebRequestKeepsWhatTheScriptSetsInIt()
+    {
+      WithSite(new[] {
+        "session.rsd", "<mirorel:set item=\"_session\" attr=\"User\" value=\"[name]\"/>\n<mirorel:set attr=\"user\" value=\"[_session.user]\"/>\n<mirorel:push/>\n" }, site =>
+      {
+        // Names are kept lower-case: what is set as User reads back as user.
+        Assert.Equal("{\"items\":[{\"user\":\"ann\"}]}", Body((HttpWebRequest)WebRequest.Create(site + "/session.rsd?@json&name=ann")));
+      });
     }
   }
 }
