@@ -894,7 +894,7 @@ namespace SqlFunctions {
       return context;
     }
 
-    public ExpressionList<String> ListConnectionPropertyNames() {
+    public Asn1Codec.TypedList<String> ListConnectionPropertyNames() {
       ExpressionList<String> ret = new ExpressionList<string>();
       ListEnumerator keys = properties.GetKeyList();
       while (keys.HasMore()) {

@@ -7,6 +7,8 @@ using nsoftware.Sys.Internal.Public;
 
 namespace SqlFunctions
 {
+	using CertificateInfo = Asn1Codec.CertificateHolder;
+
 	internal class ProxiedSocketClient : ExpectSession, IColumnDescriptor, IClientEvents
 	{
 		private static string[] socks5Errors;
@@ -3614,7 +3616,7 @@ namespace SqlFunctions
 			}
 			else if (expected != null)
 			{
-				expectedBytes = expected.GetEncoded();
+				expectedBytes = expected.c();
 				// A pending certificate only decides when nothing has accepted yet. An encoded
 				// value of "*" accepts any certificate; otherwise the received certificate must
 				// match.
@@ -3626,7 +3628,7 @@ namespace SqlFunctions
 					}
 					else
 					{
-						accept[0] = ByteUtils.MatchesCertificate(expectedBytes, received.GetEncoded());
+						accept[0] = ByteUtils.MatchesCertificate(expectedBytes, received.c());
 					}
 				}
 			}
@@ -3634,7 +3636,7 @@ namespace SqlFunctions
 			// accepted, with the same "*" rule.
 			if (!accept[0] && ServerCertChain != null)
 			{
-				expectedBytes = ServerCertChain.GetEncoded();
+				expectedBytes = ServerCertChain.c();
 				if (expectedBytes.Length > 0)
 				{
 					if (ByteUtils.BytesEqual(expectedBytes, wildcardBytes))
@@ -3643,7 +3645,7 @@ namespace SqlFunctions
 					}
 					else
 					{
-						accept[0] = ByteUtils.MatchesCertificate(expectedBytes, received.GetEncoded());
+						accept[0] = ByteUtils.MatchesCertificate(expectedBytes, received.c());
 					}
 				}
 			}
