@@ -565,5 +565,52 @@ namespace MelmeTro.Tests
         listener.Stop();
       }
     }
+
+    /// <summary>
+    /// The provider's own messenger as ServerConnection opens it: NetworkConnection over
+    /// ServerSession and the TCP client connects, takes the greeting, logs in, and hands a query's
+    /// answer over as whole packets, a row longer than one socket read included.
+    /// </summary>
+    [Fact]
+    public void NetworkConnectionLogsInAndHandsOverTheAnswerAsWholePackets()
+    {
+      NetworkConnection network = new NetworkConnection(Host, Port);
+      try
+      {
+        network.SetTimeoutSeconds(10);
+        network.SetMode("NONE");
+        network.SetKeepAlive(true);
+        network.ReceiveResponse();
+        byte[] greeting = network.GetResponseQueue().Read(false);
+        PayloadPacket handshake = new PayloadPacket();
+        PacketHelpers.ReadHandshake(greeting, greeting.Length, handshake);
+        Assert.Equal("mysql_native_password", handshake.GetText());
+
+        PacketWriter2 login = new PacketWriter2();
+        byte[] scramble = handshake.GetPayload();
+        PacketHelpers.WriteLoginRequest(handshake.GetText(), scramble, scramble.Length, handshake.GetStartIndex(),
+          ClientFlags, (int)ProtocolHelper.MaxPacketSize, User, Password, Database, login);
+        byte[] ok = network.Send(login.BuildHeaderedPacket(1), true).Read(true);
+        Assert.Equal(0, PacketHelpers.ReadMarkerByte(ok, ok.Length));
+
+        PacketWriter2 query = new PacketWriter2();
+        PacketHelpers.WriteQuery("SELECT REPEAT('x', 70000) AS v", null, query);
+        PacketQueue answer = network.Send(query.BuildHeaderedPacket(0), true);
+        byte[] header = answer.Read(true);
+        Assert.Equal(1, PacketHelpers.ReadLengthEncodedInt(header, header.Length));
+        Assert.Equal("v", ProtocolHelper.ReadColumnDefinition(new ByteArrayReader(answer.Read(true)), Encoding.UTF8, false).Name);
+        Assert.Equal(254, PacketHelpers.ReadMarkerByte(answer.Read(true), 0));
+        byte[] row = answer.Read(true);
+        // 4 header bytes, 0xFD and a 3-byte length, then the value.
+        Assert.Equal(4 + 4 + 70000, row.Length);
+        Assert.Equal((byte)'x', row[row.Length - 1]);
+        Assert.Equal(254, PacketHelpers.ReadMarkerByte(answer.Read(true), 0));
+      }
+      finally
+      {
+        network.SetKeepAlive(false);
+        network.Dispose();
+      }
+    }
   }
 }

@@ -42,8 +42,8 @@ namespace SqlFunctions
 			}
 			else
 			{
-				string configuredCert = context.GetProperty("sslcert");
-				string logFile = context.GetProperty("logfile");
+				string configuredCert = context.GetInput("sslcert");
+				string logFile = context.GetInput("logfile");
 				result = CertificateValidator.ValidateCertificate(configuredCert, logFile, serverCert, defaultResult);
 			}
 			return result;
@@ -68,15 +68,14 @@ namespace SqlFunctions
 					CertificateValidator.LogAcceptance(logFile, expected, serverCert, true);
 					return true;
 				}
-				DefaultRequestBody body = new DefaultRequestBody();
-				body.WriteBytes(serverCert);
+				Asn1Codec.CertificateHolder body = new Asn1Codec.CertificateHolder(serverCert != null ? (byte[])serverCert.Clone() : null);
 				string fingerprint = "";
 				fingerprint = expected.Replace(" ", "").Replace(":", "");
-				if (StringUtil.EqualsIgnoreCase(fingerprint, body.ReadContentType()))
+				if (StringUtil.EqualsIgnoreCase(fingerprint, body.TE()))
 				{
 					accepted = true;
 				}
-				else if (StringUtil.EqualsIgnoreCase(fingerprint, body.ReadEncoding()))
+				else if (StringUtil.EqualsIgnoreCase(fingerprint, body.TD()))
 				{
 					accepted = true;
 				}
@@ -86,17 +85,17 @@ namespace SqlFunctions
 					publicKey = publicKey.Replace("\r\nRSA\r\nPUBLIC\r\n", " RSA PUBLIC ");
 					if (publicKey.StartsWith("\r"))
 					{
-						publicKey = StringUtil.RemoveLeading(publicKey, 1);
+						publicKey = StringUtil.TailOf(publicKey, 1);
 					}
 					if (publicKey.StartsWith("\n"))
 					{
-						publicKey = StringUtil.RemoveLeading(publicKey, 1);
+						publicKey = StringUtil.TailOf(publicKey, 1);
 					}
 					if (!publicKey.EndsWith("\r\n"))
 					{
 						publicKey += "\r\n";
 					}
-					accepted = body.ReadText().Equals(publicKey);
+					accepted = body.TW().Equals(publicKey);
 				}
 				else if (expected.StartsWith("-----BEGIN CERTIFICATE-----"))
 				{
@@ -124,14 +123,13 @@ namespace SqlFunctions
 				else
 				{
 					accepted = true;
-					DefaultRequestBody certificate = new DefaultRequestBody();
-					certificate.WriteText(expected);
-					bool sameLength = certificate.ReadBytes().Length == serverCert.Length;
+					Asn1Codec.CertificateHolder certificate = new Asn1Codec.CertificateHolder(expected);
+					bool sameLength = certificate.P().Length == serverCert.Length;
 					if (sameLength)
 					{
 						for (int index = 0; index < serverCert.Length; index++)
 						{
-							bool differs = serverCert[index] != certificate.ReadBytes()[index];
+							bool differs = serverCert[index] != certificate.P()[index];
 							if (differs)
 							{
 								accepted = false;

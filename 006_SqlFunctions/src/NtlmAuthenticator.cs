@@ -8,7 +8,6 @@ using System.Security;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 namespace SqlFunctions {
-using CertificateInfo = Asn1Codec.CertificateHolder;
 internal sealed class NtlmAuthenticator : Platform2 {
 
   private int negotiatedFlags = 0;
@@ -491,7 +490,7 @@ internal sealed class NtlmAuthenticator : Platform2 {
     try {
       HashAlgorithm sha = new Sha256Hash3();
       sha.Initialize();
-      certificateHash = sha.ComputeHash(certificate.P());
+      certificateHash = sha.ComputeHash(certificate.R());
     }
     catch (CryptographicException ex) {
       throw new AuthException(ex);

@@ -7,8 +7,6 @@ using nsoftware.Sys.Internal.Public;
 
 namespace SqlFunctions
 {
-	using CertificateInfo = Asn1Codec.CertificateHolder;
-
 	internal class ProxiedSocketClient : ExpectSession, IColumnDescriptor, IClientEvents
 	{
 		private static string[] socks5Errors;
@@ -3616,7 +3614,7 @@ namespace SqlFunctions
 			}
 			else if (expected != null)
 			{
-				expectedBytes = expected.c();
+				expectedBytes = expected.GetEncoded();
 				// A pending certificate only decides when nothing has accepted yet. An encoded
 				// value of "*" accepts any certificate; otherwise the received certificate must
 				// match.
@@ -3628,7 +3626,7 @@ namespace SqlFunctions
 					}
 					else
 					{
-						accept[0] = ByteUtils.MatchesCertificate(expectedBytes, received.c());
+						accept[0] = ByteUtils.MatchesCertificate(expectedBytes, received.GetEncoded());
 					}
 				}
 			}
@@ -3636,7 +3634,7 @@ namespace SqlFunctions
 			// accepted, with the same "*" rule.
 			if (!accept[0] && ServerCertChain != null)
 			{
-				expectedBytes = ServerCertChain.c();
+				expectedBytes = ServerCertChain.GetEncoded();
 				if (expectedBytes.Length > 0)
 				{
 					if (ByteUtils.BytesEqual(expectedBytes, wildcardBytes))
@@ -3645,7 +3643,7 @@ namespace SqlFunctions
 					}
 					else
 					{
-						accept[0] = ByteUtils.MatchesCertificate(expectedBytes, received.c());
+						accept[0] = ByteUtils.MatchesCertificate(expectedBytes, received.GetEncoded());
 					}
 				}
 			}

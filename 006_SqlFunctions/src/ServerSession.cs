@@ -6,38 +6,38 @@ namespace SqlFunctions {
 	using System.Net.Sockets;
 	using System.Security.Permissions;
 	using System.Text;
-	using CertificateInfo = Asn1Codec.CertificateHolder;
+	using Asn1Codec;
 
-	internal class ServerSession : IClientListener, IClientEvents, IDisposable {
+	internal class ServerSession : ISocketEventSink, IDisposable {
 		
 		public ServerSession() : 
 				this(null) {
 		}
 
-		private ProxiedSocketClient client = null;
+		private TcpProxyControl client = null;
 
 		private IServerHandler handler = null;
 		
 		/// <summary>
-		/// An AuthException during setup is swallowed here too, so client may be null after
+		/// An error of the client during setup is swallowed here too, so client may be null after
 		/// construction. Defaults set here: linger on, TCP keep-alive off, mode 3 and a timeout of
 		/// 60.
 		/// </summary>
 		public ServerSession(IServerHandler e) {
 			this.handler = e;
 			try {
-				this.client = new ProxiedSocketClient(this, this);
-				this.client.SetOutgoingData(new byte[0]);
+				this.client = new TcpProxyControl(this, this);
+				this.client.SetSslPayload(new byte[0]);
 				this.client.SetTcpKeepAlive(false);
-				this.client.SetLingerEnabled(true);
+				this.client.SetLinger(true);
 				this.client.SetLocalPort(0);
 				this.client.SetRemoteHost("");
 				this.client.SetRemotePort(0);
 				// Mode 3 is the number SetMode(string) assigns to "NONE".
-				this.client.SetSslMode(3);
-				this.client.SetTimeout(60);
+				this.client.SetFirewallStartMode(3);
+				this.client.SetAttempts(60);
 			}
-			catch (AuthException) {
+			catch (MimeCodecException) {
 			}
 		}
 		
@@ -50,25 +50,25 @@ namespace SqlFunctions {
 		}
 		
 		public int GetCount() {
-			int e = client.GetPendingBytes();
+			int e = client.GetReadCount();
 			return e;
 		}
 		
 		public void SetKeepAlive(bool e) {
 			try {
-				client.BeginConnect(e);
+				client.Connect(e);
 			}
-			catch (AuthException h) {
-				throw new ProviderException(h);
+			catch (MimeCodecException h) {
+				throw new ProviderException(h.Message, h);
 			}
 		}
 		
 		public void WriteInt(int e) {
 			try {
-				client.GetFirewallSettings().SetProxyType(e);
+				client.GetFirewallSettings().SetFirewallType(e);
 			}
-			catch (AuthException h) {
-				throw new ProviderException(h);
+			catch (MimeCodecException h) {
+				throw new ProviderException(h.Message, h);
 			}
 		}
 		
@@ -76,8 +76,8 @@ namespace SqlFunctions {
 			try {
 				client.GetFirewallSettings().SetHost(e);
 			}
-			catch (AuthException h) {
-				throw new ProviderException(h);
+			catch (MimeCodecException h) {
+				throw new ProviderException(h.Message, h);
 			}
 		}
 		
@@ -85,8 +85,8 @@ namespace SqlFunctions {
 			try {
 				client.GetFirewallSettings().SetPassword(e);
 			}
-			catch (AuthException h) {
-				throw new ProviderException(h);
+			catch (MimeCodecException h) {
+				throw new ProviderException(h.Message, h);
 			}
 		}
 		
@@ -94,8 +94,8 @@ namespace SqlFunctions {
 			try {
 				client.GetFirewallSettings().SetPort(e);
 			}
-			catch (AuthException h) {
-				throw new ProviderException(h);
+			catch (MimeCodecException h) {
+				throw new ProviderException(h.Message, h);
 			}
 		}
 		
@@ -103,8 +103,8 @@ namespace SqlFunctions {
 			try {
 				client.GetFirewallSettings().SetUser(e);
 			}
-			catch (AuthException h) {
-				throw new ProviderException(h);
+			catch (MimeCodecException h) {
+				throw new ProviderException(h.Message, h);
 			}
 		}
 		
@@ -112,8 +112,8 @@ namespace SqlFunctions {
 			try {
 				client.SetTcpKeepAlive(e);
 			}
-			catch (AuthException h) {
-				throw new ProviderException(h);
+			catch (MimeCodecException h) {
+				throw new ProviderException(h.Message, h);
 			}
 		}
 		
@@ -121,8 +121,8 @@ namespace SqlFunctions {
 			try {
 				client.SetRemoteHost(e);
 			}
-			catch (AuthException h) {
-				throw new ProviderException(h);
+			catch (MimeCodecException h) {
+				throw new ProviderException(h.Message, h);
 			}
 		}
 		
@@ -130,26 +130,26 @@ namespace SqlFunctions {
 			try {
 				client.SetRemotePort(e);
 			}
-			catch (AuthException h) {
-				throw new ProviderException(h);
+			catch (MimeCodecException h) {
+				throw new ProviderException(h.Message, h);
 			}
 		}
 		
 		public void Write(int e, string h, string i, string l) {
 			try {
-				client.SetMeta(new CertificateInfo(e, h, i, l));
+				client.SetSslCertificate(new Certificate(e, h, i, l));
 			}
-			catch (AuthException m) {
-				throw new ProviderException(m);
+			catch (MimeCodecException m) {
+				throw new ProviderException(m.Message, m);
 			}
 		}
 		
 		public void SetMode(int e) {
 			try {
-				client.SetSslMode(e);
+				client.SetFirewallStartMode(e);
 			}
-			catch (AuthException h) {
-				throw new ProviderException(h);
+			catch (MimeCodecException h) {
+				throw new ProviderException(h.Message, h);
 			}
 		}
 		
@@ -191,62 +191,62 @@ namespace SqlFunctions {
 		}
 		
 		public int GetMode() {
-			int e = client.IsSecurityBypassed();
+			int e = client.GetAttempts();
 			return e;
 		}
 		
 		public void SetTimeoutSeconds(int e) {
 			try {
-				client.SetTimeout(e);
+				client.SetAttempts(e);
 			}
-			catch (AuthException h) {
-				throw new ProviderException(h);
+			catch (MimeCodecException h) {
+				throw new ProviderException(h.Message, h);
 			}
 		}
 		
 		public string Lookup(string e) {
 			try {
-				return client.ConfigureProperty(e);
+				return client.ReadProperty(e);
 			}
-			catch (AuthException h) {
-				throw new ProviderException(h);
+			catch (MimeCodecException h) {
+				throw new ProviderException(h.Message, h);
 			}
 		}
 		
 		public void Flush() {
 			try {
-				client.WaitBriefly();
+				client.WaitDefault();
 			}
-			catch (AuthException e) {
-				throw new ProviderException(e);
+			catch (MimeCodecException e) {
+				throw new ProviderException(e.Message, e);
 			}
 		}
 		
 		public void WriteBytes(byte[] e) {
 			try {
-				client.SendRaw(e);
+				client.SendBytes(e);
 			}
-			catch (AuthException h) {
-				throw new ProviderException(h);
+			catch (MimeCodecException h) {
+				throw new ProviderException(h.Message, h);
 			}
 		}
 		
 		public void Close() {
 			try {
-				client.StartSsl();
+				client.StartSslAsync();
 			}
-			catch (AuthException e) {
-				throw new ProviderException(e);
+			catch (MimeCodecException e) {
+				throw new ProviderException(e.Message, e);
 			}
 		}
 		
-		void IClientListener.OnConnected(int e, string h) { OnMessage(e, h); }
-		void IClientListener.OnConnectionStatus(string e, int h, string i) { OnData(e, h, i); }
-		void IClientListener.OnDataIn(byte[] e, bool h) { OnBytes(e, h); }
-		void IClientListener.OnReadyToSend() { OnComplete(); }
-		void IClientListener.OnDisconnected(int e, string h) { OnStatus(e, h); }
-		void IClientEvents.NotifyMessage(string e) { OnText(e); }
-		void IClientEvents.ValidateServerCertificate(byte[] e, string h, string i, string l, bool[] m) { OnRecord(e, h, i, l, m); }
+		void ISocketEventSink.OnConnected(int e, string h) { OnMessage(e, h); }
+		void ISocketEventSink.OnConnectionStatus(string e, int h, string i) { OnData(e, h, i); }
+		void ISocketEventSink.OnDataIn(byte[] e, bool h) { OnBytes(e, h); }
+		void ISocketEventSink.OnReadyToSend() { OnComplete(); }
+		void ISocketEventSink.OnDisconnected(int e, string h) { OnStatus(e, h); }
+		void AlertSinkBase.AddCookies(string e) { OnText(e); }
+		void AlertSinkBase.Authorize(byte[] e, string h, string i, string l, bool[] m) { OnRecord(e, h, i, l, m); }
 
 		/// <summary>
 		/// Forwards client events to the handler; they are dropped when the handler is null.
