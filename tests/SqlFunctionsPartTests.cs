@@ -51,5 +51,13 @@ namespace MelmeTro.Tests
       AuthException error = Assert.Throws<AuthException>(() => new SubjectPublicKeyInfo().Decode(badBits));
       Assert.Equal(225, error.GetCode());
     }
+
+    [Fact]
+    public void YearFunctionGivesTheYearOfADateAndWantsExactlyOneArgument()
+    {
+      YearFunction year = new YearFunction();
+      Assert.Equal("2024", year.Evaluate(new[] { "2024-05-06" }));
+      Assert.ThrowsAny<System.Exception>(() => year.Evaluate(new[] { "2024-05-06", "x" }));
+    }
   }
 }

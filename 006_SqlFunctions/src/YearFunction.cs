@@ -4,7 +4,7 @@ namespace SqlFunctions {
 	/// </summary>
 	internal class YearFunction : FunctionBase, RssFormatterBase {
 		
-		private static YearFormatter formatter = new YearFormatter();
+		private static MelmeTro.Formatters.YearFormatter formatter = new MelmeTro.Formatters.YearFormatter();
 		
 		public string Info() {
 			string info = "<mirorel:info title=\'YEAR(date)\' desc=\'Returns the integer that specifies the year of the s" +
