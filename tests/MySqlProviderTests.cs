@@ -12,11 +12,11 @@ namespace MelmeTro.Tests
   /// <summary>
   /// Part 006 (SqlFunctions): the MySQL provider's wire protocol against the local MariaDB
   /// (127.0.0.1:3306, database melmetro_test, user melmetro / melmetro-pw with mysql_native_password).
-  /// The provider's connection and command classes are not in the build yet (the socket client over
-  /// the channel, its TLS layer and the query planner are missing), so these tests drive the classes
-  /// under them: the socket channel (SocketChannel, the transport ProxiedSocketClient uses) and the
-  /// protocol classes (PacketHelpers, ProtocolHelper, the packet readers and writers) as
-  /// ServerConnection, PreparedStatement and MySqlResultSet call them.
+  /// The provider's connection and command classes are not in the build yet (ServerConnection waits
+  /// for the cache connection and the query planner), so these tests drive the classes under them:
+  /// the provider's messenger (NetworkConnection over ServerSession and the TCP client), the socket
+  /// channel (SocketChannel) and the protocol classes (PacketHelpers, ProtocolHelper, the packet
+  /// readers and writers) as ServerConnection, PreparedStatement and MySqlResultSet call them.
   /// </summary>
   public class MySqlProviderTests
   {
