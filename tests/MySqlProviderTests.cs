@@ -612,5 +612,28 @@ namespace MelmeTro.Tests
         network.Dispose();
       }
     }
+
+    [Fact]
+    public void NetworkConnectionReportsARefusedConnectAndAnUnknownSslModeAsProviderErrors()
+    {
+      System.Net.Sockets.TcpListener listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+      listener.Start();
+      int port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+      listener.Stop();
+      NetworkConnection network = new NetworkConnection(Host, port);
+      try
+      {
+        network.SetTimeoutSeconds(5);
+        network.SetKeepAlive(true);
+        // The greeting never comes: the wait hands on the client's connect error.
+        ProviderException error = Assert.Throws<ProviderException>(() => network.ReceiveResponse());
+        Assert.Contains("refused", error.Message, StringComparison.OrdinalIgnoreCase);
+        Assert.Throws<ProviderException>(() => network.SetMode("SOMETIMES"));
+      }
+      finally
+      {
+        network.Dispose();
+      }
+    }
   }
 }
