@@ -22,7 +22,7 @@ namespace SqlFunctions
             }
             string code = Convert.ToString((char) (0x41 + y));
             string str2 = "http://www.provider.example/about/?prod=HMN17A";
-            string url = str2 + "&code=" + code + "&bld=6656&nodeid=" + MachineInfo.GetNodeId() + "&sno=" + sSerialNumber;
+            string url = str2 + "&code=" + code + "&bld=6656&nodeid=" + Asn1Codec.NodeIdentity.GetNodeId() + "&sno=" + sSerialNumber;
             Process.Start(url);
             return "CData ADO.NET Provider for MySQL 2017J [Build 6656]";
         }
