@@ -153,11 +153,11 @@ namespace Asn1Codec {
             for (; num2 < TagSizes.Length; num2++) {
                 KeySizes sizes = TagSizes[num2];
                 
-                int num3 = HuffmanNode2.ReadMinSize<KeySizes>(sizes, 287, 'ğ');
+                int num3 = HuffmanNode2.U<KeySizes>(sizes, 287, 'ğ');
                 
                 // Checks each legal size from min to max in skip steps, e.g. 96, 104, ... 128. A
                 // zero skip would loop forever on a non-matching value.
-                for (; num3 <= execmodel.StatementCompiler.ReadMaxSize<KeySizes>(sizes, 'ϸ', 'Ͻ'); num3 += JweWriter.ReadSkipSize<KeySizes>(sizes, 158, 164)) {
+                for (; num3 <= execmodel.StatementCompiler.ReadMaxSize<KeySizes>(sizes, 'ϸ', 'Ͻ'); num3 += JweWriter.s<KeySizes>(sizes, 158, 164)) {
                     if ((num3 == num)) {
                         return true;
                     }

@@ -71,7 +71,7 @@ namespace Asn1Codec
       for (int index = 0; index < wordCount; ++index)
       {
         CryptoHelper.FillRandomBytesWith((RandomNumberGenerator) generator, buffer);
-        number.Words[index] = (uint) BufferHelper.UZ(buffer);
+        number.Words[index] = (uint) BufferHelper.P(buffer, 0, 4);
       }
       number.Length = wordCount;
       number.IsPositive = true;

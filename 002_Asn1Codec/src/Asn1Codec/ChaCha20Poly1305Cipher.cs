@@ -279,7 +279,7 @@ namespace Asn1Codec
 				}
 				// Decryption has already written the plaintext into the output by this point. The
 				// exception is the only signal that the tag did not match.
-				if (!BufferHelper.AreEqual(expectedTag, mac.GetTag()))
+				if (!BufferHelper.BytesEqual(expectedTag, mac.GetTag()))
 				{
 					throw new OpmlException(2001, "Failed to decrypt: invalid cipher/tag.");
 				}
