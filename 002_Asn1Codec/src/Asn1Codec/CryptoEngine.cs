@@ -1280,12 +1280,12 @@ namespace Asn1Codec {
 			// Perform a point multiply
 			int byteLen = EcCurve3.GetBitLengthOfPoint (curve.Order) + 7 >> 3;
 			int bs;
-			if (curve.hM == FieldTypePrime) {
+			if (curve.Format == FieldTypePrime) {
 				bs = EcCurve3.GetBitLengthOfPoint (curve.EncodedPoint) + 7 >> 3;
-				EcPointMath.O (gx, gy, cs, xs, zs, curve.hJ, ref xp, ref yp);
-			} else if (curve.hM == FieldTypeEdwards) {
+				EcPointMath.O (gx, gy, cs, xs, zs, curve.FieldType, ref xp, ref yp);
+			} else if (curve.Format == FieldTypeEdwards) {
 				bs = EcCurve3.GetBitLengthOfPoint (curve.EncodedPoint) + 7 - 1 >> 3;
-				EcPointMath.d (gx, gy, xs, ys, cs, zs, curve.hJ, ref xp, ref yp);
+				EcPointMath.d (gx, gy, xs, ys, cs, zs, curve.FieldType, ref xp, ref yp);
 			} else {
 				throw new CryptographicException ("Unsupported field");
 			}
@@ -1306,8 +1306,8 @@ namespace Asn1Codec {
 			byte[] coefficientB = state.Command.CoefficientB;
 			byte[] generatorX = state.Command.GeneratorX;
 			byte[] generatorY = state.Command.GeneratorY;
-			int wordSize = state.Command.hJ;
-			int fieldType = state.Command.hM;
+			int wordSize = state.Command.FieldType;
+			int fieldType = state.Command.Format;
 			
 			if (order == null || order.Length == 0 || prime == null || prime.Length == 0 || privateKey == null || privateKey.Length == 0 || coefficientA == null || coefficientA.Length == 0 || coefficientB == null || coefficientB.Length == 0 || generatorX == null || generatorX.Length == 0 || generatorY == null || generatorY.Length == 0) {
 				throw new CryptographicException("Bad key material.");
@@ -1430,8 +1430,8 @@ namespace Asn1Codec {
 			byte[] generatorY = state.Command.GeneratorY;
 			byte[] pointX = publicKey;
 			byte[] pointY = state.ScriptBytes;
-			int wordSize = state.Command.hJ;
-			int fieldType = state.Command.hM;
+			int wordSize = state.Command.FieldType;
+			int fieldType = state.Command.Format;
 
 			if (order == null || order.Length == 0 || prime == null || prime.Length == 0 || coefficientA == null || coefficientA.Length == 0 || coefficientB == null || coefficientB.Length == 0 || generatorX == null || generatorX.Length == 0 || generatorY == null || generatorY.Length == 0 || pointX == null || pointX.Length == 0 || pointY == null || pointY.Length == 0) {
 				throw new CryptographicException("Bad key material.");
@@ -1677,8 +1677,8 @@ namespace Asn1Codec {
 			byte[] prime = curve.EncodedPoint;
 			byte[] coefficientA = curve.CoefficientA;
 			byte[] coefficientB = curve.CoefficientB;
-			int bs = curve.hJ;
-			int fieldType = curve.hM;
+			int bs = curve.FieldType;
+			int fieldType = curve.Format;
 
 			BigNumber2 Px = new BigNumber2();
 			BigNumber2 Py = new BigNumber2();
@@ -1968,7 +1968,7 @@ namespace Asn1Codec {
 			base.hashBytes = null;
 
 			this.EnsureCurve();
-			if (state.Command.hM == FieldTypePrime) {
+			if (state.Command.Format == FieldTypePrime) {
 				orderBits = ((EcCurve3.GetBitLengthOfPoint(state.Command.EncodedPoint) + 7 >> 3) << 1) + 1;
 			} else {
 				orderBits = ((EcCurve3.GetBitLengthOfPoint(state.Command.EncodedPoint) + 7 - 1 >> 3) << 1) + 1;
@@ -2413,7 +2413,7 @@ namespace Asn1Codec {
 
 			bool Pb = false;
 			if (ra > 0 && L32 > 0) {
-				if (flia.hM == FieldTypePrime) {
+				if (flia.Format == FieldTypePrime) {
 					Pb = (EcPointMath.i (qx, cs, cs) == -1 && EcPointMath.i (qy, cs, cs) == -1);
 				} else {
 					Pb = (EcPointMath.U (qx, cs, cs) == -1 && EcPointMath.U (qy, cs, cs) == -1);
@@ -2423,10 +2423,10 @@ namespace Asn1Codec {
 					return false;
 				}
 
-				if (flia.hM == FieldTypePrime) {
-					Pb = EcPointMath.O (qx, qy, a, b, cs, flia.hJ);
+				if (flia.Format == FieldTypePrime) {
+					Pb = EcPointMath.O (qx, qy, a, b, cs, flia.FieldType);
 				} else {
-					Pb = EcPointMath.I (qx, qy, a, b, cs, flia.hJ);
+					Pb = EcPointMath.I (qx, qy, a, b, cs, flia.FieldType);
 				}
 
 				if (Pb == false) {
@@ -2442,11 +2442,11 @@ namespace Asn1Codec {
 				}
 
 				if (ra > 0 && L32 > 0) {
-					if (flia.hM == FieldTypePrime) {
-						EcPointMath.O (gx, gy, cs, a, dA, flia.hJ, ref w1, ref w2);
+					if (flia.Format == FieldTypePrime) {
+						EcPointMath.O (gx, gy, cs, a, dA, flia.FieldType, ref w1, ref w2);
 						Pb = EcPointMath.i (qx, w1, cs) == 0 && EcPointMath.i (qy, w2, cs) == 0;
 					} else {
-						EcPointMath.d (gx, gy, a, b, cs, dA, flia.hJ, ref w1, ref w2);
+						EcPointMath.d (gx, gy, a, b, cs, dA, flia.FieldType, ref w1, ref w2);
 						Pb = EcPointMath.U (qx, w1, cs) == 0 && EcPointMath.U (qy, w2, cs) == 0;
 					}
 				}

@@ -3,7 +3,7 @@ namespace Asn1Codec {
  using System.Collections;
 
  /// Abstract base class for JSON Web Tokens
- internal abstract class JoseHeaderBase : KeyBase {
+ internal abstract partial class JoseHeaderBase : KeyBase {
  #region Fields
   private ByteBuffer3 critical;
   private ByteBuffer3 jku;
@@ -378,20 +378,5 @@ namespace Asn1Codec {
    this.supportedNames.B();
   }
  #endregion
-  /// <summary>
-  /// Holds a hash algorithm together with a secret and a flag recording whether it has been set.
-  /// </summary>
-  internal sealed class HashContext {
-  #region Fields
-   internal System.Security.Cryptography.HashAlgorithm hasher;
-
-   internal BigNumber secret;
-
-   internal bool isSet;
-  #endregion
-  #region Constructors
-   internal HashContext() { }
-  #endregion
-  }
  }
 }

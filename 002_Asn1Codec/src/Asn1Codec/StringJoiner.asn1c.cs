@@ -2,8 +2,8 @@ namespace Asn1Codec
 {
     internal static partial class StringJoiner
     {
-        /// <summary>The parts' texts joined into one string.</summary>
-        internal static string a(object[] parts) {
+        /// <summary>Call proxy: the parts' texts joined into one string.</summary>
+        internal static string a(object[] parts, char key1, int key2) {
             return string.Concat(parts);
         }
     }
