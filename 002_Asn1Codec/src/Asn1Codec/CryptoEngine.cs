@@ -1659,7 +1659,7 @@ namespace Asn1Codec {
 				ArrayCopier.s<Array, Array>(rgbT1, 0, res, rgbInfo.Length, rgbT1.Length, 'ͭ', 865);
 			}
 
-			return RsaEncryptor.e(PRK, res, cBits);
+			return KeyDerivation2.DeriveXorSplit(PRK, res, cBits);
 		}
 
 		public static byte[] ComputeSharedSecret(byte[] Tb, EccParameters sharedSecret, bool W) {

@@ -463,9 +463,9 @@ namespace Asn1Codec
                     ecdsa.ImportCurveParameters((EccParameters)keyParameters);
                     if (rawSignatureFormat)
                     {
-                        ecdsa.F(false);
+                        ecdsa.SetIeeeFormat(false);
                     }
-                    return ecdsa.nQ(hash);
+                    return ecdsa.SignHashValue(hash);
                 }
             }
         }
@@ -532,7 +532,7 @@ namespace Asn1Codec
                     {
                         CryptoEngine ecdsa = (CryptoEngine)CryptoHelper.CreateAsymmetricAlgorithm("ECDSA");
                         ecdsa.ImportCurveParameters((EccParameters)keyParameters);
-                        return ecdsa.F(hash, signature);
+                        return ecdsa.VerifyHashValue(hash, signature);
                     }
                     AsymmetricAlgorithm algorithm = CryptoHelper.CreateAsymmetricAlgorithm("DSA");
                     if (algorithm is DSACryptoServiceProvider)

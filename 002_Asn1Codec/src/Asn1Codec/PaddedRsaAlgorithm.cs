@@ -35,11 +35,11 @@ namespace Asn1Codec
         /// </summary>
         private static byte[] GetDigestPrefix(HashAlgorithm hashAlgorithm)
         {
-            if (hashAlgorithm is Md5Algorithm)
+            if (hashAlgorithm is Md5Hash)
             {
                 return Md5Prefix;
             }
-            if (hashAlgorithm is Md2Algorithm)
+            if (hashAlgorithm is Md2Hash)
             {
                 return Md2Prefix;
             }
@@ -67,7 +67,7 @@ namespace Asn1Codec
             {
                 return Md5Sha1Prefix;
             }
-            if (hashAlgorithm is Ripemd160Algorithm)
+            if (hashAlgorithm is Ripemd160Hash)
             {
                 return Ripemd160Prefix;
             }
@@ -1256,7 +1256,7 @@ namespace Asn1Codec
         private void GenerateKeyWithLargePrime()
         {
             gds.H = new BigNumber("65537");
-            SecureRandom random = new SecureRandom();
+            SecureRandom2 random = new SecureRandom2();
             BigNumber two = BigNumber.l(2L);
             BigNumber factor = BigNumber.l(182L);
             // lowerBound and upperBound bound the search for primeP, based on half of
@@ -1289,7 +1289,7 @@ namespace Asn1Codec
         private void GenerateKey()
         {
             gds.H = new BigNumber("65537");
-            SecureRandom random = new SecureRandom();
+            SecureRandom2 random = new SecureRandom2();
             // Both primes are redrawn until the modulus has exactly KeySizeValue bits and gds.O
             // fills KeySizeValue / 8 bytes.
             while (true)
