@@ -165,5 +165,39 @@ namespace MelmeTro.Tests
       byte[] expected = Der(0x30, Der(0x30, OidRsaEncryption, new byte[] { 5, 0 }), Der(0x03, new byte[] { 0 }, rsaPublicKey));
       Assert.Equal(expected, key.GetKeyParameters().GetEncoded());
     }
+
+    // RFC 8439, 2.8.2: the AEAD_CHACHA20_POLY1305 example.
+    static readonly byte[] AeadKey = Hex("808182838485868788898A8B8C8D8E8F909192939495969798999A9B9C9D9E9F");
+    static readonly byte[] AeadNonce = Hex("070000004041424344454647");
+    static readonly byte[] AeadData = Hex("50515253C0C1C2C3C4C5C6C7");
+    static readonly byte[] AeadPlaintext = System.Text.Encoding.ASCII.GetBytes("Ladies and Gentlemen of the class of '99: If I could offer you only one tip for the future, sunscreen would be it.");
+
+    [Fact]
+    public void ChaCha20Poly1305SealsTheRfc8439Example()
+    {
+      var cipher = new Asn1Codec.ChaCha20Poly1305Cipher();
+      cipher.Initialize(AeadKey, AeadNonce, AeadData, null, 128, 0, true);
+      byte[] sealedText = cipher.ProcessBlock(AeadPlaintext, 0, AeadPlaintext.Length);
+      Assert.Equal(AeadPlaintext.Length, sealedText.Length);
+      Assert.Equal(Hex("D31A8D34648E60DB7B86AFBC53EF7EC2"), sealedText.Take(16).ToArray());
+      Assert.Equal(Hex("1AE10B594F09E26A7E902ECBD0600691"), cipher.GetTag());
+
+      var opener = new Asn1Codec.ChaCha20Poly1305Cipher();
+      opener.Initialize(AeadKey, AeadNonce, AeadData, Hex("1AE10B594F09E26A7E902ECBD0600691"), 128, 0, false);
+      Assert.Equal(AeadPlaintext, opener.ProcessBlock(sealedText, 0, sealedText.Length));
+    }
+
+    [Fact]
+    public void ChaCha20Poly1305RefusesAWrongTag()
+    {
+      var cipher = new Asn1Codec.ChaCha20Poly1305Cipher();
+      cipher.Initialize(AeadKey, AeadNonce, AeadData, null, 128, 0, true);
+      byte[] sealedText = cipher.ProcessBlock(AeadPlaintext, 0, AeadPlaintext.Length);
+      byte[] tag = (byte[])cipher.GetTag().Clone();
+      tag[0] ^= 1;
+      var opener = new Asn1Codec.ChaCha20Poly1305Cipher();
+      opener.Initialize(AeadKey, AeadNonce, AeadData, tag, 128, 0, false);
+      Assert.ThrowsAny<Exception>(() => opener.ProcessBlock(sealedText, 0, sealedText.Length));
+    }
   }
 }
