@@ -4,7 +4,7 @@ namespace kwo170n {
     /// <summary>
     /// Element with no members of its own apart from the nested helpers.
     /// </summary>
-    internal sealed class AuxiliaryObject : ROH {
+    internal sealed partial class AuxiliaryObject : ROH {
         public AuxiliaryObject() {
         }
         /// <summary>
@@ -13,15 +13,6 @@ namespace kwo170n {
         internal static void WriteToStream<T0>(T0 stream, byte[] buffer, int offset, int count, int key1, short key2) where T0 : System.IO.Stream {
             if ((key2 ^ key1) - 24 == 0) {
                 stream.Write(buffer, offset, count);
-            }
-        }
-        internal sealed class EntryState {
-            internal byte FirstByte;
-            internal byte SecondByte;
-            internal bool Flag;
-            internal int Count;
-            internal RiL Source;
-            internal EntryState() {
             }
         }
         [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto)]

@@ -4,13 +4,8 @@ namespace kwo170n {
     /// <summary>
     /// Element with no members of its own; everything comes from the base type.
     /// </summary>
-    internal sealed class ContentObject : ROH {
+    internal sealed partial class ContentObject : ROH {
         public ContentObject() {
-        }
-        internal sealed class Holder {
-            internal MX Item;
-            internal Holder() {
-            }
         }
     }
 }

@@ -1,41 +1,7 @@
 namespace kwo170n
 {
-	internal class EaO : EaQ<EaO>
+	internal partial class EaO : EaQ<EaO>
 	{
-		internal sealed class ahm
-		{
-			internal RQH t;
-
-			internal string f;
-
-			internal string P;
-
-			internal string W;
-
-			internal string D;
-
-			internal int h;
-
-			internal int V;
-
-			internal int Y;
-
-			internal int o;
-
-			internal int b;
-
-			internal RdY E;
-
-			internal Rpg x;
-
-			internal Rdj r;
-
-			internal int l;
-
-			internal ahm()
-			{
-			}
-		}
 
 		public EaO() : this(EaQ<EaO>.A, null, null, EaQ<EaO>.c)
 		{

@@ -4,7 +4,7 @@ namespace kwo170n {
     /// <summary>
     /// Octet string element with no members of its own; everything comes from the base type.
     /// </summary>
-    internal sealed class OctetStringValue : RgM {
+    internal sealed partial class OctetStringValue : RgM {
         public OctetStringValue() {
         }
         /// <summary>
@@ -31,22 +31,6 @@ namespace kwo170n {
                 adapter.InsertCommand = command;
                 break;
             }
-        }
-        [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto)]
-        internal struct StateRecord {
-            internal bool Flag;
-            internal string Name;
-            internal iL Info;
-            internal nkH First;
-            internal string Key;
-            internal string Label;
-            internal nkH Second;
-            internal nkH Third;
-            internal nkH Fourth;
-            internal nkH Fifth;
-            internal Za Begin;
-            internal Za Finish;
-            internal ZQ Options;
         }
     }
 }

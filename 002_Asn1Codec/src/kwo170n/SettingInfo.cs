@@ -5,7 +5,7 @@ namespace kwo170n
 	/// <summary>
 	/// Name and value of one setting; fields a constructor doesn't take stay null or false.
 	/// </summary>
-	internal class SettingInfo
+	internal partial class SettingInfo
 	{
 		public SettingInfo(string name, string value)
 		{
@@ -49,20 +49,6 @@ namespace kwo170n
 
 		public bool Required;
 
-		internal sealed class Entry
-		{
-			internal Entry()
-			{
-			}
-
-			internal string Name;
-
-			internal nkH Node;
-
-			internal vj Data;
-
-			internal bool Enabled;
-		}
 
 		[StructLayout(LayoutKind.Auto)]
 		internal struct Item

@@ -1,0 +1,40 @@
+namespace kwo170n
+{
+	internal partial class EaO
+	{
+		internal sealed class ahm
+		{
+			internal RQH t;
+
+			internal string f;
+
+			internal string P;
+
+			internal string W;
+
+			internal string D;
+
+			internal int h;
+
+			internal int V;
+
+			internal int Y;
+
+			internal int o;
+
+			internal int b;
+
+			internal RdY E;
+
+			internal Rpg x;
+
+			internal Rdj r;
+
+			internal int l;
+
+			internal ahm()
+			{
+			}
+		}
+	}
+}
