@@ -44,42 +44,6 @@ internal enum EjM
 	qx,
 }
 
-/// <summary>
-/// Public, unlike the other contracts here, so code outside this assembly can implement it. Adding
-/// or changing a member breaks those implementers.
-/// </summary>
-public interface EpL
-{
-	string ob();
-
-	void pd(string first);
-
-	string os();
-
-	void pj(string first);
-
-	string oh();
-
-	void pb(string first);
-
-	string oM();
-
-	void ps(string first);
-
-	int oF();
-
-	void ph(int first);
-
-	string oV();
-
-	void oz();
-
-	void qA();
-
-	Epw ql();
-
-	IDbConnection qx();
-}
 
 internal interface EpM
 {
@@ -142,18 +106,6 @@ internal struct Eun
 	public short F;
 }
 
-internal interface Eva
-{
-	void pt(execmodel.IRow first);
-
-	void pU(execmodel.IRow first);
-
-	execmodel.IRow oc();
-
-	int oR();
-
-	void oI();
-}
 
 internal interface EwH
 {
