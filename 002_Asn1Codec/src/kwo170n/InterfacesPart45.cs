@@ -106,6 +106,18 @@ internal struct Eun
 	public short F;
 }
 
+internal interface Eva
+{
+	void pt(execmodel.IRow first);
+
+	void pU(execmodel.IRow first);
+
+	execmodel.IRow oc();
+
+	int oR();
+
+	void oI();
+}
 
 internal interface EwH
 {
