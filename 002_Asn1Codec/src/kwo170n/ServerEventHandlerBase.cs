@@ -12,17 +12,17 @@ namespace kwo170n {
     /// effect.
     /// </summary>
     abstract class ServerEventHandlerBase : FQv {
-        public virtual void OnConnected(string host, int port, string description) {
+        public virtual void kh(string host, int port, string description) {
             // to be overridden by subclass		
         }
 
 
-        public virtual void OnSSLStatus(int code, string token) {
+        public virtual void dV(int code, string token) {
             // to be overridden by subclass
         }
 
 
-        public virtual void OnResponse(int code, string token) {
+        public virtual void dz(int code, string token) {
             // to be overridden by subclass
         }
 
@@ -30,12 +30,12 @@ namespace kwo170n {
         /// <summary>
         /// Same signature as the client's data hook, so one override body can serve both.
         /// </summary>
-        public virtual void OnDataIn(byte[] data, string token, string error, string detail, bool[] flags) {
+        public virtual void xq(byte[] data, string token, string error, string detail, bool[] flags) {
             // to be overridden by subclass
         }
 
 
-        public virtual void OnRequest(string text) {
+        public virtual void lld(string text) {
             // to be overridden by subclass
         }
     }
