@@ -153,6 +153,20 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void FilterFormattersGiveAColumnsValueAndOperator()
+    {
+      string s = Script("filter.mirorel",
+        "<mirorel:set attr=\"f\" value=\"Name eq 'Bob' and Age gt 30\"/>\n" +
+        "<mirorel:set attr=\"v\" value=\"[f | odataFilterGetValue('Name')]\"/>\n" +
+        "<mirorel:set attr=\"o\" value=\"[f | odataFilterGetOperator('Age')]\"/>\n" +
+        "<mirorel:push/>\n");
+      var r = Melmetro.Run(s);
+      Assert.True(r.code == 0, r.output + r.error);
+      Assert.Equal("Bob", Attr(r.output, "v"));
+      Assert.Equal(">", Attr(r.output, "o"));
+    }
+
+    [Fact]
     public void TimerWithOneRunFiresOnceAndLogsIt()
     {
       string log = Path.Combine(dir, "timer.log");

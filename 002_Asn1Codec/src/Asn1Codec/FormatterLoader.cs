@@ -270,12 +270,12 @@ namespace Asn1Codec
 							result = safeType(lib.ResolveType(FormatterNamespacePrefix + typeName, viewType), viewType);
 							
 							if (result == null) {
-								result = safeType(lib.ResolveType(FormatterNamespacePrefix + EvdeFen.Sql.ReNameTableAction.t<string>(typeName, 459, 397), viewType), viewType);
+								result = safeType(lib.ResolveType(FormatterNamespacePrefix + typeName.ToLowerInvariant(), viewType), viewType);
 							}
 							
 							if (result == null) 
 							{
-								result = safeType(lib.ResolveType(FormatterNamespacePrefix + EvdeFen.Sql.ReNameTableAction.t<string>(name, 952, 1022), viewType), viewType);
+								result = safeType(lib.ResolveType(FormatterNamespacePrefix + name.ToLowerInvariant(), viewType), viewType);
 							}
 							
 							// Item formatters try the item formatter namespace only after the
@@ -285,12 +285,12 @@ namespace Asn1Codec
 								result = safeType(lib.ResolveType(ItemFormatterPrefix + typeName, viewType), viewType);
 								
 								if (result == null) {
-									result = safeType(lib.ResolveType(ItemFormatterPrefix + EvdeFen.Sql.ReNameTableAction.t<string>(typeName, 281, 351), viewType), viewType);
+									result = safeType(lib.ResolveType(ItemFormatterPrefix + typeName.ToLowerInvariant(), viewType), viewType);
 								}
 								
 								if (result == null) 
 								{
-									result = safeType(lib.ResolveType(ItemFormatterPrefix + EvdeFen.Sql.ReNameTableAction.t<string>(name, 105, 47), viewType), viewType);
+									result = safeType(lib.ResolveType(ItemFormatterPrefix + name.ToLowerInvariant(), viewType), viewType);
 								}
 							} 
 							else 

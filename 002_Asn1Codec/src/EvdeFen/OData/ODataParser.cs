@@ -64,7 +64,7 @@ namespace EvdeFen.OData
 			{
 				sql.Append(parser.NameList(select));
 			}
-			// A $filter read on its own (the odataFilter formatters) names no table and makes no statement.
+			// A $filter read on its own (the odataFilter formatters) names no table: its statement has no FROM.
 			bool statement = navigation != null || table != null;
 			if (statement)
 			{
@@ -109,7 +109,7 @@ namespace EvdeFen.OData
 					sql.Append(StringUtil.IsNullOrEmpty(top) ? " LIMIT " + int.MaxValue : "").Append(" OFFSET ").Append(Count(skip, "$skip"));
 				}
 			}
-			if (statement)
+			if (statement || where != null)
 			{
 				parser.Statement = Read(sql.ToString());
 			}

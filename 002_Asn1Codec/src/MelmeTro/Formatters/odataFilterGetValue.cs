@@ -1,4 +1,5 @@
 using EvdeFen;
+using EvdeFen.OData;
 using Asn1Codec;
 using MelmeTro;
 using System;
