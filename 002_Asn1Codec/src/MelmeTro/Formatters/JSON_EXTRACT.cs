@@ -9,7 +9,7 @@ namespace MelmeTro.Formatters
   /// JsonItem tree, then walks that tree by a slash-separated path. Parse state lives in instance
   /// fields, so one instance must not format two calls at once.
   /// </summary>
-  public class json_extract : function, MIRORELFormatter, ContentHandler, IParserEventSink
+  public class json_extract : function, MIRORELFormatter, IParserEventSink
   {
     internal string jsonValue = null;
     internal int valueType = JsonNodeBase<JsonItem>.ValueNone;
