@@ -30,7 +30,7 @@ namespace MelmeTro.includes
 		protected internal override void Exec(RequestContext ctx)
 		{
 			WebContext miroRel = ContextHolder.GetMIROREL();
-			if (miroRel != null && ctx.output.Stack.Count() <= 1)
+			if (miroRel != null && ctx.output.V.E() <= 1)
 			{
 				ResponseWriter response = miroRel.GetResponse();
 				response.AddHeader("X-Frame-Options", "SAMEORIGIN");
@@ -43,7 +43,7 @@ namespace MelmeTro.includes
 				ContextState textWriter2 = new ContextState();
 				textWriter = ctx.GetBuffer();
 				ctx.SetBuffer(textWriter2);
-				string text = StringUtil.Trim(textWriter2.GetText());
+				string text = StringUtil.cH(textWriter2.O());
 				SetElement.ApplyTo(new SetCopyElement("cron", null, text, null, null), ctx);
 			}
 			finally

@@ -9,7 +9,7 @@ namespace MelmeTro.includes {
     
     protected internal override void Exec(Asn1Codec.RequestContext ctx) {
       Asn1Codec.WebContext _reqctx = Asn1Codec.ContextHolder.GetCurrent();
-      if (_reqctx != null && ctx.output.Items.Count() <= 1) {
+      if (_reqctx != null && ctx.output.V.E() <= 1) {
         Asn1Codec.ResponseWriter _resp = _reqctx.GetResponse();
         _resp.AddHeader("X-Frame-Options", "SAMEORIGIN");
       }

@@ -33,7 +33,7 @@ namespace MelmeTro.includes {
         protected internal override void Exec(RequestContext ctx) {
             // The request context can be null. In that case header handling is skipped and the
             // markup is still written.
-            WebContext ___req___ = ContextHolder.J();
+            Asn1Codec.WebContext ___req___ = ContextHolder.J();
             ResponseWriter ___resp___;
             // The frame header is added only when there is a request context and ctx.output.V.E()
             // is at most 1. Otherwise the body is written without touching headers.

@@ -21,7 +21,7 @@ internal sealed class api_action_rst : Asn1Codec.KeywordBase, Asn1Codec.IMirorel
 		Asn1Codec.WebContext _svc = Asn1Codec.ContextHolder.GetCurrent();
 		// Headers are skipped when there is no web context, or when this page runs nested inside
 		// another script (depth above 1). In that case the outer page owns the response.
-		bool _skipHeader = _svc == null || ctx.output.RuntimeExec.Depth() > 1;
+		bool _skipHeader = _svc == null || ctx.output.V.E() > 1;
 
 		if (!_skipHeader) {
 			Asn1Codec.ResponseWriter _response = _svc.GetResponse();
@@ -46,7 +46,7 @@ internal sealed class api_action_rst : Asn1Codec.KeywordBase, Asn1Codec.IMirorel
  			_strwriter = new Asn1Codec.ContextState();
 			_baseoutput = ctx.GetBuffer();
 			ctx.SetBuffer(_strwriter);
-			_temp = Asn1Codec.StringUtil.Normalize(_strwriter.ToText());
+			_temp = Asn1Codec.StringUtil.cH(_strwriter.O());
 			Asn1Codec.SetElement.ApplyTo(new Asn1Codec.SetCopyElement(null, "page.key", _temp, null, null), ctx);
 		} finally {
 			ctx.SetBuffer(_baseoutput);
@@ -60,7 +60,7 @@ internal sealed class api_action_rst : Asn1Codec.KeywordBase, Asn1Codec.IMirorel
  			_strwriter2 = new Asn1Codec.ContextState();
 			_baseoutput2 = ctx.GetBuffer();
 			ctx.SetBuffer(_strwriter2);
-			_temp2 = Asn1Codec.StringUtil.Normalize(_strwriter2.ToText());
+			_temp2 = Asn1Codec.StringUtil.cH(_strwriter2.O());
 			Asn1Codec.SetElement.ApplyTo(new Asn1Codec.SetCopyElement(null, "page.inItem", _temp2, null, null), ctx);
 		} finally {
 			ctx.SetBuffer(_baseoutput2);
@@ -74,7 +74,7 @@ internal sealed class api_action_rst : Asn1Codec.KeywordBase, Asn1Codec.IMirorel
  			_strwriter3 = new Asn1Codec.ContextState();
 			_baseoutput3 = ctx.GetBuffer();
 			ctx.SetBuffer(_strwriter3);
-			_temp3 = Asn1Codec.StringUtil.Normalize(_strwriter3.ToText());
+			_temp3 = Asn1Codec.StringUtil.cH(_strwriter3.O());
 			Asn1Codec.SetElement.ApplyTo(new Asn1Codec.SetCopyElement(null, "page.outItem", _temp3, null, null), ctx);
 		} finally {
 			ctx.SetBuffer(_baseoutput3);
@@ -133,7 +133,7 @@ internal sealed class api_action_rst : Asn1Codec.KeywordBase, Asn1Codec.IMirorel
 				_baseoutput4 = ctx.GetBuffer();
 				ctx.SetBuffer(_strwriter4);
 				Asn1Codec.PrintTagHandler.WriteOutput(new Asn1Codec.PrintTagHandler("{[page.outItem]}", false, false), ctx);
-				_temp4 = Asn1Codec.StringUtil.Normalize(_strwriter4.ToText());
+				_temp4 = Asn1Codec.StringUtil.cH(_strwriter4.O());
 				Asn1Codec.SetElement.ApplyTo(new Asn1Codec.SetCopyElement(null, "page.outItem", _temp4, null, null), ctx);
 			} finally {
 				ctx.SetBuffer(_baseoutput4);
@@ -211,7 +211,7 @@ internal sealed class api_action_rst : Asn1Codec.KeywordBase, Asn1Codec.IMirorel
 							_baseoutput = ctx1.GetBuffer();
 							ctx1.SetBuffer(_strwriter);
  							Asn1Codec.PrintTagHandler.WriteOutput(new Asn1Codec.PrintTagHandler("[page.inItem | def][tmp.incomma] \"[info:name]\": [tmp.incount]", false, false), ctx1);
-							_temp = Asn1Codec.StringUtil.Normalize(_strwriter.ToText());
+							_temp = Asn1Codec.StringUtil.cH(_strwriter.O());
 							Asn1Codec.SetElement.ApplyTo(new Asn1Codec.SetCopyElement(null, "page.inItem", _temp, null, null), ctx1);
 						} finally {
 							ctx1.SetBuffer(_baseoutput);
@@ -232,7 +232,7 @@ internal sealed class api_action_rst : Asn1Codec.KeywordBase, Asn1Codec.IMirorel
 							_baseoutput2 = ctx1.GetBuffer();
 							ctx1.SetBuffer(_strwriter2);
  							Asn1Codec.PrintTagHandler.WriteOutput(new Asn1Codec.PrintTagHandler("[page.inItem | def][tmp.incomma] \"[info:name]\": \"[now | now]\"", false, false), ctx1);
-							_temp2 = Asn1Codec.StringUtil.Normalize(_strwriter2.ToText());
+							_temp2 = Asn1Codec.StringUtil.cH(_strwriter2.O());
 							Asn1Codec.SetElement.ApplyTo(new Asn1Codec.SetCopyElement(null, "page.inItem", _temp2, null, null), ctx1);
 						} finally {
 							ctx1.SetBuffer(_baseoutput2);
@@ -255,7 +255,7 @@ internal sealed class api_action_rst : Asn1Codec.KeywordBase, Asn1Codec.IMirorel
 						_baseoutput3 = ctx1.GetBuffer();
 						ctx1.SetBuffer(_strwriter3);
  						Asn1Codec.PrintTagHandler.WriteOutput(new Asn1Codec.PrintTagHandler("[page.inItem | def][tmp.incomma] \"[info:name]\": \"[info:name]_[tmp.incount]\"", false, false), ctx1);
-						_temp3 = Asn1Codec.StringUtil.Normalize(_strwriter3.ToText());
+						_temp3 = Asn1Codec.StringUtil.cH(_strwriter3.O());
 						Asn1Codec.SetElement.ApplyTo(new Asn1Codec.SetCopyElement(null, "page.inItem", _temp3, null, null), ctx1);
 					} finally {
 						ctx1.SetBuffer(_baseoutput3);
@@ -287,7 +287,7 @@ internal sealed class api_action_rst : Asn1Codec.KeywordBase, Asn1Codec.IMirorel
 							_baseoutput_ = ctx1.GetBuffer();
 							ctx1.SetBuffer(_strwriter_);
  							Asn1Codec.PrintTagHandler.WriteOutput(new Asn1Codec.PrintTagHandler("[page.outItem | def][tmp.outcomma] \"[info:name]\": [tmp.outcount]", false, false), ctx1);
-							_temp_ = Asn1Codec.StringUtil.Normalize(_strwriter_.ToText());
+							_temp_ = Asn1Codec.StringUtil.cH(_strwriter_.O());
 							Asn1Codec.SetElement.ApplyTo(new Asn1Codec.SetCopyElement(null, "page.outItem", _temp_, null, null), ctx1);
 						} finally {
 							ctx1.SetBuffer(_baseoutput_);
@@ -309,7 +309,7 @@ internal sealed class api_action_rst : Asn1Codec.KeywordBase, Asn1Codec.IMirorel
  							// millisecond precision and a numeric offset with a colon, such as
  							// +09:00.
  							Asn1Codec.PrintTagHandler.WriteOutput(new Asn1Codec.PrintTagHandler("[page.outItem | def][tmp.outcomma] \"[info:name]\": \"[null | now('[page.datetimeformat]')]\"", false, false), ctx1);
-							_temp2_ = Asn1Codec.StringUtil.Normalize(_strwriter2_.ToText());
+							_temp2_ = Asn1Codec.StringUtil.cH(_strwriter2_.O());
 							Asn1Codec.SetElement.ApplyTo(new Asn1Codec.SetCopyElement(null, "page.outItem", _temp2_, null, null), ctx1);
 						} finally {
 							ctx1.SetBuffer(_baseoutput2_);
@@ -328,7 +328,7 @@ internal sealed class api_action_rst : Asn1Codec.KeywordBase, Asn1Codec.IMirorel
 							_baseoutput3_ = ctx1.GetBuffer();
 							ctx1.SetBuffer(_strwriter3_);
  							Asn1Codec.PrintTagHandler.WriteOutput(new Asn1Codec.PrintTagHandler("[page.outItem | def][tmp.outcomma] \"[info:name]\": \"[null | now('[page.datetimeformat]')]\"", false, false), ctx1);
-							_temp3_ = Asn1Codec.StringUtil.Normalize(_strwriter3_.ToText());
+							_temp3_ = Asn1Codec.StringUtil.cH(_strwriter3_.O());
 							Asn1Codec.SetElement.ApplyTo(new Asn1Codec.SetCopyElement(null, "page.outItem", _temp3_, null, null), ctx1);
 						} finally {
 							ctx1.SetBuffer(_baseoutput3_);
@@ -348,7 +348,7 @@ internal sealed class api_action_rst : Asn1Codec.KeywordBase, Asn1Codec.IMirorel
 						_baseoutput4_ = ctx1.GetBuffer();
 						ctx1.SetBuffer(_strwriter4_);
  						Asn1Codec.PrintTagHandler.WriteOutput(new Asn1Codec.PrintTagHandler("[page.outItem | def][tmp.outcomma] \"[info:name]\": \"[info:name]_[tmp.outcount]\"", false, false), ctx1);
-						_temp4_ = Asn1Codec.StringUtil.Normalize(_strwriter4_.ToText());
+						_temp4_ = Asn1Codec.StringUtil.cH(_strwriter4_.O());
 						Asn1Codec.SetElement.ApplyTo(new Asn1Codec.SetCopyElement(null, "page.outItem", _temp4_, null, null), ctx1);
 					} finally {
 						ctx1.SetBuffer(_baseoutput4_);
@@ -367,7 +367,7 @@ internal sealed class api_action_rst : Asn1Codec.KeywordBase, Asn1Codec.IMirorel
 							_baseoutput5_ = ctx1.GetBuffer();
 							ctx1.SetBuffer(_strwriter5_);
  							Asn1Codec.PrintTagHandler.WriteOutput(new Asn1Codec.PrintTagHandler("{ \"A\": \"A_1\"}, { \"B\": \"B_1\"}", false, false), ctx1);
-							_temp5_ = Asn1Codec.StringUtil.Normalize(_strwriter5_.ToText());
+							_temp5_ = Asn1Codec.StringUtil.cH(_strwriter5_.O());
 							Asn1Codec.SetElement.ApplyTo(new Asn1Codec.SetCopyElement(null, "page.outItem", _temp5_, null, null), ctx1);
 						} finally {
 							ctx1.SetBuffer(_baseoutput5_);

@@ -13,7 +13,7 @@ namespace MelmeTro.pub {
 		
 		protected internal 			override void Exec(Asn1Codec.RequestContext ctx) {
 			Asn1Codec.WebContext context = Asn1Codec.ContextHolder.GetCurrent();
-			if(context != null && ctx.output.Pages.GetCount() <= 1) {
+			if(context != null && ctx.output.V.E() <= 1) {
 				Asn1Codec.ResponseWriter headers = context.GetResponse();
 				headers.AddHeader("X-Frame-Options", "SAMEORIGIN");
 			}
@@ -56,7 +56,7 @@ namespace MelmeTro.pub {
 			}
 			// Each entry in the API listing is checked against [singleton] by OnApiItem. If no
 			// entry matches, mirorel.name keeps the default path set above.
-			Asn1Codec.MirorelCallKeyword.Run((new Asn1Codec.MirorelCallKeyword(("[tmp.getapioperation]"), (string)null, ("out"), ("_meta"), (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, GetScriptPath(), GetNamespaces(), (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, false, ((Asn1Codec.ContextAction)(null)), apiItemCallback, ((Asn1Codec.ContextAction)(null)), ((Asn1Codec.ContextAction)(null)), ((Asn1Codec.ErrorHandler)(null)))), ctx);
+			Asn1Codec.MirorelCallKeyword.Run((new Asn1Codec.MirorelCallKeyword(("[tmp.getapioperation]"), (string)null, ("out"), ("_meta"), (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, GetScriptPath(), GetScriptName(), (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, false, ((Asn1Codec.ContextAction)(null)), apiItemCallback, ((Asn1Codec.ContextAction)(null)), ((Asn1Codec.ContextAction)(null)), ((Asn1Codec.ErrorHandler)(null)))), ctx);
 			Asn1Codec.SetElement.ApplyTo((new Asn1Codec.SetElement((string)null, ("page.datetimeformat"), ("yyyy-MM-dd\'T\'HH:mm:ss.fffzzz"), (string)null, (string)null)), ctx);
 			// This starts false and is set to true by OnInfoItem only if at least one data column
 			// exists. It decides whether the property table is written.
@@ -67,7 +67,7 @@ namespace MelmeTro.pub {
 			// mirorelGetInfo fills page.name, page.description, page.methods and page.resp through
 			// OnInfoItem. The HTML below reads all of these, so it must run before any page
 			// output.
-			Asn1Codec.MirorelCallKeyword.Run((new Asn1Codec.MirorelCallKeyword(("mirorelGetInfo"), ("mirorel"), (string)null, ("_meta"), (string)null, (string)null, ("info"), (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, GetScriptPath(), GetNamespaces(), (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, false, ((Asn1Codec.ContextAction)(null)), infoItemCallback, ((Asn1Codec.ContextAction)(null)), ((Asn1Codec.ContextAction)(null)), ((Asn1Codec.ErrorHandler)(null)))), ctx);
+			Asn1Codec.MirorelCallKeyword.Run((new Asn1Codec.MirorelCallKeyword(("mirorelGetInfo"), ("mirorel"), (string)null, ("_meta"), (string)null, (string)null, ("info"), (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, GetScriptPath(), GetScriptName(), (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, false, ((Asn1Codec.ContextAction)(null)), infoItemCallback, ((Asn1Codec.ContextAction)(null)), ((Asn1Codec.ContextAction)(null)), ((Asn1Codec.ErrorHandler)(null)))), ctx);
 			// If no data columns produced a sample body, a fixed two-property placeholder is used
 			// instead. This keeps the example JSON from being empty.
 			if(!Asn1Codec.CheckStatement.EvaluateCheck((new Asn1Codec.CheckStatement((string)null, ("page.resp"), ("hasvalue"), (string)null, (string)null, (string)null, (string)null)), ctx)) {
@@ -83,7 +83,7 @@ namespace MelmeTro.pub {
 					backup =ctx.GetBuffer();
 					ctx.SetBuffer(temp);
 					Asn1Codec.PrintTagHandler.WriteOutput((new Asn1Codec.PrintTagHandler(("\"Property1\": 1, \"Property2\": \"Two\""), (bool)false, (bool)false)), ctx);
-					output =Asn1Codec.StringUtil.ToText(temp.GetValue());
+					output =Asn1Codec.StringUtil.cH(temp.O());
 					Asn1Codec.SetElement.ApplyTo((new Asn1Codec.SetCopyElement((string)null, ("page.resp"), (output), (string)null, (string)null)), ctx);
 				}
 				finally {
@@ -104,7 +104,7 @@ namespace MelmeTro.pub {
 				}
 				// This calls the operation named by _feeds.info a second time to list columns for
 				// the table. OnPropertyRow writes only entries of type "data".
-				Asn1Codec.MirorelCallKeyword.Run((new Asn1Codec.MirorelCallKeyword(("[_feeds.info]"), (string)null, (string)null, ("_meta"), (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, GetScriptPath(), GetNamespaces(), (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, false, ((Asn1Codec.ContextAction)(null)), propertyRowCallback, ((Asn1Codec.ContextAction)(null)), ((Asn1Codec.ContextAction)(null)), ((Asn1Codec.ErrorHandler)(null)))), ctx);
+				Asn1Codec.MirorelCallKeyword.Run((new Asn1Codec.MirorelCallKeyword(("[_feeds.info]"), (string)null, (string)null, ("_meta"), (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, GetScriptPath(), GetScriptName(), (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, false, ((Asn1Codec.ContextAction)(null)), propertyRowCallback, ((Asn1Codec.ContextAction)(null)), ((Asn1Codec.ContextAction)(null)), ((Asn1Codec.ErrorHandler)(null)))), ctx);
 				Asn1Codec.PrintTagHandler.WriteOutput((new Asn1Codec.PrintTagHandler(("\r\n" + "      \r\n" + "      </tbody>\r\n" + "    </table>"), (bool)false, (bool)false)), ctx);
 			}
 			Asn1Codec.PrintTagHandler.WriteOutput((new Asn1Codec.PrintTagHandler(("\r\n" + "</div>\r\n" + "  "), (bool)false, (bool)false)), ctx);
@@ -183,7 +183,7 @@ namespace MelmeTro.pub {
 								// tmp.comma is still empty then, so a first column "Id" gives `
 								// "Id": 1` and a second "Qty" gives ` "Id": 1, "Qty": 1`.
 								Asn1Codec.PrintTagHandler.WriteOutput((new Asn1Codec.PrintTagHandler(("[page.resp | def][tmp.comma] \"[info:name]\": 1"), (bool)false, (bool)false)), ctx1);
-								output =Asn1Codec.StringUtil.ToText(temp.GetValue());
+								output =Asn1Codec.StringUtil.cH(temp.O());
 								Asn1Codec.SetElement.ApplyTo((new Asn1Codec.SetCopyElement((string)null, ("page.resp"), (output), (string)null, (string)null)), ctx1);
 							}
 							finally {
@@ -206,7 +206,7 @@ namespace MelmeTro.pub {
 								// before mirorelGetInfo runs, so it is always there when this callback
 								// runs.
 								Asn1Codec.PrintTagHandler.WriteOutput((new Asn1Codec.PrintTagHandler(("[page.resp | def][tmp.comma] \"[info:name]\": \"[null | now(\'[page.datetimeformat]\')]\""), (bool)false, (bool)false)), ctx1);
-								output1 =Asn1Codec.StringUtil.ToText(temp1.GetValue());
+								output1 =Asn1Codec.StringUtil.cH(temp1.O());
 								Asn1Codec.SetElement.ApplyTo((new Asn1Codec.SetCopyElement((string)null, ("page.resp"), (output1), (string)null, (string)null)), ctx1);
 							}
 							finally {
@@ -221,7 +221,7 @@ namespace MelmeTro.pub {
 								backup2 =ctx1.GetBuffer();
 								ctx1.SetBuffer(temp2);
 								Asn1Codec.PrintTagHandler.WriteOutput((new Asn1Codec.PrintTagHandler(("[page.resp | def][tmp.comma] \"[info:name]\": \"[null | now(\'[page.datetimeformat]\')]\""), (bool)false, (bool)false)), ctx1);
-								output2 =Asn1Codec.StringUtil.ToText(temp2.GetValue());
+								output2 =Asn1Codec.StringUtil.cH(temp2.O());
 								Asn1Codec.SetElement.ApplyTo((new Asn1Codec.SetCopyElement((string)null, ("page.resp"), (output2), (string)null, (string)null)), ctx1);
 							}
 							finally {
@@ -239,7 +239,7 @@ namespace MelmeTro.pub {
 							backup3 =ctx1.GetBuffer();
 							ctx1.SetBuffer(temp3);
 							Asn1Codec.PrintTagHandler.WriteOutput((new Asn1Codec.PrintTagHandler(("[page.resp | def][tmp.comma] \"[info:name]\": \"[info:name]_1\""), (bool)false, (bool)false)), ctx1);
-							output3 =Asn1Codec.StringUtil.ToText(temp3.GetValue());
+							output3 =Asn1Codec.StringUtil.cH(temp3.O());
 							Asn1Codec.SetElement.ApplyTo((new Asn1Codec.SetCopyElement((string)null, ("page.resp"), (output3), (string)null, (string)null)), ctx1);
 						}
 						finally {

@@ -8,7 +8,7 @@ namespace MelmeTro.pub {
 			Asn1Codec.WebContext context = Asn1Codec.ContextHolder.GetCurrent();
 			// The header is added only for the outer page. When this template runs nested inside
 			// another page, it adds no second header.
-			if(context != null && ctx.output.Pages.GetCount() <= 1) {
+			if(context != null && ctx.output.V.E() <= 1) {
 				Asn1Codec.ResponseWriter headers = context.GetResponse();
 				headers.AddHeader("X-Frame-Options", "SAMEORIGIN");
 			}
@@ -44,7 +44,7 @@ namespace MelmeTro.pub {
 				// Square brackets are escaped with backslashes so the template engine does not
 				// read the JSON arrays as [name] substitutions.
 				Asn1Codec.PrintTagHandler.WriteOutput((new Asn1Codec.PrintTagHandler(("{\r\n" + "  \"swagger\": \"2.0\",\r\n" + "  \"info\": {\r\n" + "    \"title\": \"API definitions\",\r\n" + "    \"version\": \"1.0.0\"\r\n" + "  },\r\n" + "  \"host\": \"localhost:8001\",\r\n" + "  \"schemes\": \\[\"http\"\\],\r\n" + "  \"basePath\": \"/api.rsc\",\r\n" + "  \"consumes\": \\[\"application/json\"\\],\r\n" + "  \"produces\": \\[\"application/json\"\\],\r\n" + "  \"paths\": {\r\n" + "    \"/logs(\'{Id}\')\": {\r\n" + "      \"get\": {\r\n" + "        \"summary\": \"Get entity from logs by key\",\r\n" + "        \"description\": \"Returns the entity with the key from logs\",\r\n" + "        \"tags\": \\[\"logs\"\\],\r\n" + "        \"parameters\": \\[{\r\n" + "            \"name\": \"Id\",\r\n" + "            \"in\": \"path\",\r\n" + "            \"description\": \"The key Id\",\r\n" + "            \"type\": \"string\"\r\n" + "          }\\],\r\n" + "        \"responses\": {\r\n" + "          \"200\": {\r\n" + "            \"description\": \"EntitySet logs\",\r\n" + "            \"schema\": {\"$ref\": \"#/definitions/logs\"}\r\n" + "          },\r\n" + "          \"default\": {\r\n" + "            \"description\": \"Unexpected error\",\r\n" + "            \"schema\": {\"$ref\": \"#/definitions/_Error\"}\r\n" + "          }\r\n" + "        }\r\n" + "      }\r\n" + "    }\r\n" + "  },\r\n" + "  \"definitions\": {\r\n" + "    \"logs\": {\r\n" + "      \"properties\": {\r\n" + "        \"Id\": {\"type\": \"string\"},\r\n" + "        \"Message\": {\"type\": \"string\"}\r\n" + "      }\r\n" + "    },\r\n" + "    \"_Error\": {\r\n" + "      \"properties\": {\"error\": {\"$ref\": \"#/definitions/_InError\"}}\r\n" + "    },\r\n" + "    \"_InError\": {\r\n" + "      \"properties\": {\r\n" + "        \"code\": {\"type\": \"string\"},\r\n" + "        \"message\": {\"type\": \"string\"}\r\n" + "      }\r\n" + "    }\r\n" + "  }\r\n" + "}"), (bool)false, (bool)false)), ctx);
-				output =Asn1Codec.StringUtil.ToText(temp.GetValue());
+				output =Asn1Codec.StringUtil.cH(temp.O());
 				Asn1Codec.SetElement.ApplyTo((new Asn1Codec.SetCopyElement((string)null, ("page.response"), (output), (string)null, (string)null)), ctx);
 			}
 			finally {

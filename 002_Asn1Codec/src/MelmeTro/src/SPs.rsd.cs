@@ -14,7 +14,7 @@ namespace MelmeTro.src {
     
     protected internal override void Exec(Asn1Codec.RequestContext ctx) {
       Asn1Codec.WebContext _reqctx = Asn1Codec.ContextHolder.GetCurrent();
-      if (_reqctx != null && ctx.output.Items.Count() <= 1) {
+      if (_reqctx != null && ctx.output.V.E() <= 1) {
         Asn1Codec.HttpRequestWrapper _path = _reqctx.GetRequest();
         if (_path != null) {
           string referer = _path.GetHeader("referer");
@@ -33,7 +33,7 @@ namespace MelmeTro.src {
       }
 
       Asn1Codec.WebContext _reqctx1 = Asn1Codec.ContextHolder.GetCurrent();
-      if (_reqctx1 != null && ctx.output.Items.Count() <= 1) {
+      if (_reqctx1 != null && ctx.output.V.E() <= 1) {
         Asn1Codec.ResponseWriter _resp = _reqctx1.GetResponse();
         _resp.AddHeader("X-Frame-Options", "SAMEORIGIN");
       }

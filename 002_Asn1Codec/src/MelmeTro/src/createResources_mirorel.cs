@@ -17,11 +17,11 @@ namespace MelmeTro.src
 			miroRelAssembly.SetDefaultRequired(true);
 			miroRelAssembly.LoadFromString("<mirorel:info treatas=\"list\" >\n<input name=\"Tables\" description=\"Common seperated table pattern.\" required=\"True\" />\n<input name=\"ConnectionName\" description=\"Connection name.\" required=\"True\" />\n</mirorel:info>");
 			miroRelAssembly.SetMethods("");
-			base.IRSBOptions(miroRelAssembly);
+			base.SetInfo(miroRelAssembly);
 			// Restricts the page to the listed admin roles; the constructor runs once per
 			// instance, so role changes here apply to every request.
-			RestrictKeyword options = new RestrictKeyword(0, "admin", "melmetro_admin,Administrators", null, true, null, ExtendedProperties());
-			base.IRSBRunOptions(options);
+			RestrictKeyword options = new RestrictKeyword(0, "admin", "melmetro_admin,Administrators", null, true, null, GetScriptName());
+			base.XV(options);
 		}
 
 		protected internal override void Exec(RequestContext ctx)
@@ -29,7 +29,7 @@ namespace MelmeTro.src
 			WebContext miroRel = ContextHolder.GetMIROREL();
 			// The referer check only applies to the top-level request; when called from another
 			// page (stack deeper than one) it is skipped.
-			if (miroRel != null && ctx.output.Stack.Count() <= 1)
+			if (miroRel != null && ctx.output.V.E() <= 1)
 			{
 				HttpRequestWrapper request = miroRel.GetRequest();
 				if (request != null)
@@ -39,7 +39,7 @@ namespace MelmeTro.src
 					// Rejects with 403 when the referer is missing or does not contain the scheme
 					// separator plus this request's host, so form posts from other sites never
 					// reach the schema save.
-					if (Utilities2.IsEmpty(text) || !DsaSubjectKey.ContainsText(text, MelmeTro.Formatters.smalldatetimefromparts.ConcatPair("://", text2 ?? "", 562, 'ȋ'), 547, 580))
+					if (Utilities2.IsEmpty(text) || !DsaSubjectKey.ContainsText(text, MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("://", text2 ?? "", 562, 'ȋ'), 547, 580))
 					{
 						ResponseWriter response = miroRel.GetResponse();
 						if (response != null)
@@ -51,14 +51,14 @@ namespace MelmeTro.src
 				}
 			}
 			WebContext current = ContextHolder.GetMIROREL();
-			if (current != null && ctx.output.Stack.Count() <= 1)
+			if (current != null && ctx.output.V.E() <= 1)
 			{
 				ResponseWriter response = current.GetResponse();
 				response.AddHeader("X-Frame-Options", "SAMEORIGIN");
 			}
 			// Lists the connection's tables first; the table patterns are matched against each
 			// listed table inside this callback.
-			MirorelCallKeyword.Run(new MirorelCallKeyword("listAvailableTables.mirorel?ConnectionName=[ConnectionName]", null, null, "_meta", null, null, null, null, null, null, null, null, null, null, null, null, null, ProcessingLogger(), ExtendedProperties(), null, null, null, null, null, null, false, null, new ContextAction(delegate(RequestContext ctx1)
+			MirorelCallKeyword.Run(new MirorelCallKeyword("listAvailableTables.mirorel?ConnectionName=[ConnectionName]", null, null, "_meta", null, null, null, null, null, null, null, null, null, null, null, null, null, GetScriptPath(), GetScriptName(), null, null, null, null, null, null, false, null, new ContextAction(delegate(RequestContext ctx1)
 			{
 				EnumKeyword.Enumerate(new EnumKeyword(null, null, null, ",", null, null, "[Tables]", null, false, null, new ContextAction(delegate(RequestContext ctx2)
 				{
@@ -76,7 +76,7 @@ namespace MelmeTro.src
 							textWriter = ctx2.GetBuffer();
 							ctx2.SetBuffer(textWriter2);
 							PrintTagHandler.WriteOutput(new PrintTagHandler("[tablename]", false, false), ctx2);
-							string text3 = StringUtil.Trim(textWriter2.GetText());
+							string text3 = StringUtil.cH(textWriter2.O());
 							SetElement.ApplyTo(new SetCopyElement(null, "table", text3, null, null), ctx2);
 						}
 						finally
@@ -90,11 +90,11 @@ namespace MelmeTro.src
 						{
 							schemaAction = new ContextAction(SetTempData);
 						}
-						MirorelCallKeyword.Run(new MirorelCallKeyword("generateResourceSchema.mirorel", null, null, "_meta", null, null, null, null, null, null, null, null, null, null, null, null, null, ProcessingLogger(), ExtendedProperties(), null, null, null, null, null, null, false, null, schemaAction, null, null, null), ctx2);
+						MirorelCallKeyword.Run(new MirorelCallKeyword("generateResourceSchema.mirorel", null, null, "_meta", null, null, null, null, null, null, null, null, null, null, null, null, null, GetScriptPath(), GetScriptName(), null, null, null, null, null, null, false, null, schemaAction, null, null, null), ctx2);
 						// The generated schema reaches "data" through "temp.data", which the
 						// callback sets from "[schema]" while the generator's output is in scope.
 						SetElement.ApplyTo(new SetElement(null, "data", "[temp.data]", null, null), ctx2);
-						MirorelCallKeyword.Run(new MirorelCallKeyword("odataSaveSchema", null, null, "_meta", null, null, null, null, null, null, null, null, null, null, null, null, null, ProcessingLogger(), ExtendedProperties(), null, null, null, null, null, null, true, null, null, null, null, null), ctx2);
+						MirorelCallKeyword.Run(new MirorelCallKeyword("odataSaveSchema", null, null, "_meta", null, null, null, null, null, null, null, null, null, null, null, null, null, GetScriptPath(), GetScriptName(), null, null, null, null, null, null, true, null, null, null, null, null), ctx2);
 					}
 				}), null), ctx1);
 			}), null, null, null), ctx);

@@ -118,7 +118,7 @@ using System.Diagnostics.CodeAnalysis;
       // constructor governs which inputs reach it: platform is required, and the pub: and doc:
       // prefixes pass through every field with those prefixes.
       MirorelCallKeyword.Run(new MirorelCallKeyword("apiserverPublish", null, null, "_meta", null, null, null,
-               null, null, null, null, null, null, null, null, null, null, publish_mirorel.g(), publish_mirorel.N(), null, null, null, null, null, null, true, null, null, null, null, null), ctx);
+               null, null, null, null, null, null, null, null, null, null, GetScriptPath(), GetScriptName(), null, null, null, null, null, null, true, null, null, null, null, null), ctx);
     }
     
     public KeywordBase GetRootKeyWord()
@@ -218,9 +218,9 @@ using System.Diagnostics.CodeAnalysis;
       // SetCanPublish is the callback for the licence result. The delegate is created on first use
       // and kept in a static field, so later renders reuse it.
       MirorelCallKeyword.Run(new MirorelCallKeyword("odataGetLicenseInfo", null, "out", "_meta", null, null, null,
-               null, null, null, null, null, null, null, null, null, null, publish_rst.g(), publish_rst.N(), null, null, null, null, null, null, false, null, (publish_rst.canPublishHandler == null ? publish_rst.canPublishHandler = new ContextAction(publish_rst.SetCanPublish) : publish_rst.canPublishHandler), null, null, null), ctx);
+               null, null, null, null, null, null, null, null, null, null, GetScriptPath(), GetScriptName(), null, null, null, null, null, null, false, null, (publish_rst.canPublishHandler == null ? publish_rst.canPublishHandler = new ContextAction(publish_rst.SetCanPublish) : publish_rst.canPublishHandler), null, null, null), ctx);
       
-      IncludeTag.ExecuteScript(new IncludeTag("includes/config.rst", null, publish_rst.g()), ctx);
+      IncludeTag.ExecuteScript(new IncludeTag("includes/config.rst", null, GetScriptPath()), ctx);
 
       // The bracketed expressions are evaluated on the server. When canpublish is 'true'
       // (case-insensitive) the warning gets the 'hidden' class and the button gets no 'disabled'

@@ -25,7 +25,7 @@ namespace MelmeTro.src {
         protected internal override void Exec(RequestContext ctx) {
         WebContext webContext = ContextHolder.GetCurrent();
         if (((webContext != null) 
-                    && (ctx.output.Services.Count() <= 1))) {
+                    && (ctx.output.V.E() <= 1))) {
             HttpRequestWrapper request = webContext.GetRequest();
             if ((request != null)) {
                 string referer = request.GetHeader("referer");
@@ -48,7 +48,7 @@ namespace MelmeTro.src {
         }
         WebContext frameContext = ContextHolder.GetCurrent();
         if (((frameContext != null) 
-                    && (ctx.output.Services.Count() <= 1))) {
+                    && (ctx.output.V.E() <= 1))) {
             ResponseWriter frameResponse = frameContext.GetResponse();
             // Tells browsers to allow framing of the response only by pages from the same origin.
             frameResponse.AddHeader("X-Frame-Options", "SAMEORIGIN");
@@ -56,8 +56,8 @@ namespace MelmeTro.src {
         string operationName = "odataReadSchema";
         string outputName = "out";
         string metaName = "_meta";
-        string ns = Namespace();
-        string id = ID();
+        string ns = GetScriptPath();
+        string id = GetScriptName();
         bool flag = false;
         // The delegate is cached in a static field on the first run and then shared by every
         // request. This works because WriteOutput is static and captures no instance state.

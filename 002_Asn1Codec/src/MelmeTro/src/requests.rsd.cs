@@ -31,7 +31,7 @@ namespace MelmeTro.src {
         protected internal override void Exec(RequestContext ctx) {
         WebContext webContext = ContextHolder.GetCurrent();
         if (((webContext != null) 
-                    && (ctx.output.Services.Count() <= 1))) {
+                    && (ctx.output.V.E() <= 1))) {
             HttpRequestWrapper request = webContext.GetRequest();
             if ((request != null)) {
                 string referer = request.GetHeader("referer");
@@ -52,7 +52,7 @@ namespace MelmeTro.src {
         }
         WebContext frameContext = ContextHolder.GetCurrent();
         if (((frameContext != null) 
-                    && (ctx.output.Services.Count() <= 1))) {
+                    && (ctx.output.V.E() <= 1))) {
             ResponseWriter frameResponse = frameContext.GetResponse();
             frameResponse.AddHeader("X-Frame-Options", "SAMEORIGIN");
         }
@@ -62,8 +62,8 @@ namespace MelmeTro.src {
             string operationName = "appGetRequestLogs";
             string outputName = "out";
             string metaName = "_meta";
-            string ns = Namespace();
-            string id = ID();
+            string ns = GetScriptPath();
+            string id = GetScriptName();
             bool flag = false;
             // The cached static delegate is shared by all requests; WriteOutput is static, so the
             // shared copy captures no per-request state.
@@ -73,8 +73,8 @@ namespace MelmeTro.src {
             MirorelCallKeyword.Run(
                         new MirorelCallKeyword(operationName, null, outputName, metaName, null, null, null, null, null, null, null, null, null, null, null, null, null, ns, id, null, null, null, null, null, null, flag, null, outputAction, null, null, null), ctx1);
         }), null, null);
-        getMethod.SetNamespace(ID());
-        getMethod.SetID(Namespace());
+        getMethod.SetPath(GetScriptName());
+        getMethod.SetDirectory(GetScriptPath());
             // The "get" keyword is executed right away against the incoming context. Nothing below
             // this line runs the operation again.
             KeywordBase.B(

@@ -34,7 +34,7 @@ namespace MelmeTro.src {
         protected internal override void Exec(RequestContext ctx) {
         WebContext webContext = ContextHolder.GetCurrent();
         if (((webContext != null) 
-                    && (ctx.output.Services.Count() <= 1))) {
+                    && (ctx.output.V.E() <= 1))) {
             HttpRequestWrapper request = webContext.GetRequest();
             if ((request != null)) {
                 string referer = request.GetHeader("referer");
@@ -54,14 +54,14 @@ namespace MelmeTro.src {
         }
         WebContext frameContext = ContextHolder.GetCurrent();
         if (((frameContext != null) 
-                    && (ctx.output.Services.Count() <= 1))) {
+                    && (ctx.output.V.E() <= 1))) {
             ResponseWriter frameResponse = frameContext.GetResponse();
             frameResponse.AddHeader("X-Frame-Options", "SAMEORIGIN");
         }
         // config.rst must run first, because the mask check and copy below read site.passwordMask
         // and _settings, which are expected to come from that include.
         IncludeTag.ExecuteScript(
-                    new IncludeTag("../includes/config.rst", null, Namespace()), ctx);
+                    new IncludeTag("../includes/config.rst", null, GetScriptPath()), ctx);
             // Copies every request input into "input" so that the later steps work on the same
             // item.
             MapDirective.ApplyMapping(
@@ -83,7 +83,7 @@ namespace MelmeTro.src {
                     // From here to the finally block, output goes to the new state and not to the
                     // response.
                     ctx.SetBuffer(state);
-                    string settingsText = StringUtil.AsString(state.GetValue());
+                    string settingsText = StringUtil.cH(state.O());
                     // Merges the captured text into "_settings", copying from "input".
                     SetElement.ApplyTo(
                                 new SetCopyElement("_settings", null, settingsText, null, "input"), ctx);

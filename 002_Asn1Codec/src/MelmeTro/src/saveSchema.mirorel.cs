@@ -27,7 +27,7 @@ namespace MelmeTro.src {
         protected internal override void Exec(RequestContext ctx) {
         WebContext webContext = ContextHolder.GetCurrent();
         if (((webContext != null) 
-                    && (ctx.output.Services.Count() <= 1))) {
+                    && (ctx.output.V.E() <= 1))) {
             HttpRequestWrapper request = webContext.GetRequest();
             if ((request != null)) {
                 string referer = request.GetHeader("referer");
@@ -47,7 +47,7 @@ namespace MelmeTro.src {
         }
         WebContext frameContext = ContextHolder.GetCurrent();
         if (((frameContext != null) 
-                    && (ctx.output.Services.Count() <= 1))) {
+                    && (ctx.output.V.E() <= 1))) {
             ResponseWriter frameResponse = frameContext.GetResponse();
             frameResponse.AddHeader("X-Frame-Options", "SAMEORIGIN");
         }
@@ -57,8 +57,8 @@ namespace MelmeTro.src {
                         new SetElement("out", "result", "true", null, null), ctx);
             string operationName = "odataSaveSchema";
             string metaName = "_meta";
-            string ns = Namespace();
-            string id = ID();
+            string ns = GetScriptPath();
+            string id = GetScriptName();
             bool flag = false;
             // Runs odataSaveSchema with no item action, so any rows it yields are not written. The
             // single "out" item below is the whole response.

@@ -29,7 +29,7 @@ namespace MelmeTro.src {
         protected internal override void Exec(RequestContext ctx) {
         WebContext webContext = ContextHolder.GetCurrent();
         if (((webContext != null) 
-                    && (ctx.output.Services.Count() <= 1))) {
+                    && (ctx.output.V.E() <= 1))) {
             HttpRequestWrapper request = webContext.GetRequest();
             if ((request != null)) {
                 string referer = request.GetHeader("referer");
@@ -49,14 +49,14 @@ namespace MelmeTro.src {
         }
         WebContext frameContext = ContextHolder.GetCurrent();
         if (((frameContext != null) 
-                    && (ctx.output.Services.Count() <= 1))) {
+                    && (ctx.output.V.E() <= 1))) {
             ResponseWriter frameResponse = frameContext.GetResponse();
             frameResponse.AddHeader("X-Frame-Options", "SAMEORIGIN");
         }
         string operationName = "appSendEmail";
         string metaName = "_meta";
-        string ns = Namespace();
-        string id = ID();
+        string ns = GetScriptPath();
+        string id = GetScriptName();
         bool flag = false;
         // The static delegate is cached once and shared by all requests; WriteItem is static and
         // captures nothing per request.

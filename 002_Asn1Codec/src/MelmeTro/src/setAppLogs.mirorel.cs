@@ -28,7 +28,7 @@ namespace MelmeTro.src {
         protected internal override void Exec(RequestContext ctx) {
         WebContext webContext = ContextHolder.GetCurrent();
         if (((webContext != null) 
-                    && (ctx.output.Services.Count() <= 1))) {
+                    && (ctx.output.V.E() <= 1))) {
             HttpRequestWrapper request = webContext.GetRequest();
             if ((request != null)) {
                 string referer = request.GetHeader("referer");
@@ -48,14 +48,14 @@ namespace MelmeTro.src {
         }
         WebContext frameContext = ContextHolder.GetCurrent();
         if (((frameContext != null) 
-                    && (ctx.output.Services.Count() <= 1))) {
+                    && (ctx.output.V.E() <= 1))) {
             ResponseWriter frameResponse = frameContext.GetResponse();
             frameResponse.AddHeader("X-Frame-Options", "SAMEORIGIN");
         }
         string operationName = "appSetAppLogs";
         string metaName = "_meta";
-        string ns = Namespace();
-        string id = ID();
+        string ns = GetScriptPath();
+        string id = GetScriptName();
         // This script is the only one that passes true in this argument position; the others pass
         // false.
         bool flag = true;

@@ -17,7 +17,7 @@ namespace MelmeTro.src {
         protected internal override void Exec(RequestContext ctx) {
         WebContext webContext = ContextHolder.GetCurrent();
         if (((webContext != null) 
-                    && (ctx.output.Services.Count() <= 1))) {
+                    && (ctx.output.V.E() <= 1))) {
             ResponseWriter response = webContext.GetResponse();
             // Only the frame header is set here; this script does no referer check. The response
             // is used without a null test.

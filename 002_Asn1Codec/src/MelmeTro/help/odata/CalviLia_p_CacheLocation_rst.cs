@@ -24,7 +24,7 @@ namespace MelmeTro.help.odata
 // The depth check limits the header to a top-level render, with one scope or fewer. When the page
 // runs nested inside another page, the outer page sets the header instead. If there is no web
 // context, no header is sent at all.
-if (httpFx != null && ctx.output.Scopes.GetDepth() <= 1)
+if (httpFx != null && ctx.output.V.E() <= 1)
 {
 var wt = httpFx.GetResponse();
 // SAMEORIGIN means only pages from this same site can frame the help page. The header goes on

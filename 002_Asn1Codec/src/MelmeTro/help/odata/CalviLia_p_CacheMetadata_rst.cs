@@ -20,7 +20,7 @@ namespace MelmeTro.help.odata
 // The header is only added when a web context exists and the render is top level, with a scope
 // depth of one or less. Nested renders and renders with no web context get no header, so the page
 // can still be embedded in other pages this server produces.
-if (httpFx != null && ctx.output.Scopes.GetDepth() <= 1)
+if (httpFx != null && ctx.output.V.E() <= 1)
 {
 var wt = httpFx.GetResponse();
 // This must run before WriteOutput. A header added after the body has started may not reach the

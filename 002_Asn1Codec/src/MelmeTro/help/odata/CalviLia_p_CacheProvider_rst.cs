@@ -22,7 +22,7 @@ namespace MelmeTro.help.odata
 // for example when it is included from another page, the header is skipped. It is also skipped
 // when GetWebContext returns null, such as when the page is rendered outside an HTTP request.
 // Raising the depth limit would add duplicate headers to nested renders.
-if (httpFx != null && ctx.output.Scopes.GetDepth() <= 1)
+if (httpFx != null && ctx.output.V.E() <= 1)
 {
 var wt = httpFx.GetResponse();
 // The page does not depend on any request input, so this header is the only part of the response

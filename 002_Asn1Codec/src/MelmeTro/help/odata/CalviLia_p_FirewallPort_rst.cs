@@ -16,7 +16,7 @@ namespace MelmeTro.help.odata
             // The frame header is added only when a web context exists and the output has at most
             // one scope, so a page rendered nested inside another scope leaves headers to the
             // outer page.
-            if (sn != null && ctx.output.Scopes.GetCount() <= 1)
+            if (sn != null && ctx.output.V.E() <= 1)
             {
                 Asn1Codec.ResponseWriter kod = sn.GetResponse();
                 // SAMEORIGIN lets the help site frame this page while browsers refuse framing from

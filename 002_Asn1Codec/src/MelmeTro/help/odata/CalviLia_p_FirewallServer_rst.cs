@@ -16,7 +16,7 @@ namespace MelmeTro.help.odata
             // Headers are set only for a top-level render with a live web context; with no
             // context, or more than one scope, the body is still written, just without the frame
             // rule.
-            if (sn != null && ctx.output.Scopes.GetCount() <= 1)
+            if (sn != null && ctx.output.V.E() <= 1)
             {
                 Asn1Codec.ResponseWriter kod = sn.GetResponse();
                 // Blocks framing of the help page by other origins while the site's own help frame

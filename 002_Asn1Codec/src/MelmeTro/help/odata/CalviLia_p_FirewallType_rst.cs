@@ -17,7 +17,7 @@ namespace MelmeTro.help.odata
             Asn1Codec.WebContext sn = Asn1Codec.ContextHolder.GetWebContext();
             // The header is only added at the outermost scope and only when a web context exists;
             // nested or context-free renders write the body alone.
-            if (sn != null && ctx.output.Scopes.GetCount() <= 1)
+            if (sn != null && ctx.output.V.E() <= 1)
             {
                 Asn1Codec.ResponseWriter kod = sn.GetResponse();
                 // Tells browsers to allow framing only from the same origin as the page.

@@ -14,7 +14,7 @@ namespace MelmeTro.help.odata {
             // X-Frame-Options is added only when a web context exists and at most one frame is on
             // the output stack, so a page embedded in another frame leaves the header to the outer
             // response.
-            if ((webContext != null) && ctx.output.Frames.Count() <= 1)
+            if ((webContext != null) && ctx.output.V.E() <= 1)
                 webContext.GetResponse().AddHeader("X-Frame-Options", "SAMEORIGIN");
 
             // Stylesheet and script paths are relative to this page's URL, so moving the page to

@@ -28,7 +28,7 @@ namespace MelmeTro.help.odata
 			// output stack holds at most one entry, so a page rendered inside another keyword's
 			// output does not add a second header to the shared response.
 			if (ikey != null
-				&& !(ctx.output.Stack.GetCount() > 1))
+				&& !(ctx.output.V.E() > 1))
 			{
 				ResponseWriter response = ikey.GetResponse();
 				// SAMEORIGIN lets the help page load in frames of the same site while browsers
@@ -155,7 +155,7 @@ namespace MelmeTro.help.odata
 			// Same top-level test as the other pages: no header without a web context or when
 			// nested deeper than one output level.
 			if (ikey != null
-				&& !(ctx.output.Stack.GetCount() > 1))
+				&& !(ctx.output.V.E() > 1))
 			{
 				ResponseWriter response = ikey.GetResponse();
 				response.AddHeader("X-Frame-Options", "SAMEORIGIN");
@@ -291,7 +291,7 @@ internal sealed class ReaderHolder
 			// The header is added before any body output is written, since headers have to be set
 			// before the response body goes out.
 			if (ikey != null
-				&& !(ctx.output.Stack.GetCount() > 1))
+				&& !(ctx.output.V.E() > 1))
 			{
 				ResponseWriter response = ikey.GetResponse();
 				response.AddHeader("X-Frame-Options", "SAMEORIGIN");
@@ -414,7 +414,7 @@ internal sealed class ReadState
 			// Same nesting test as the other pages, so a framed or embedded render of this page
 			// adds no header.
 			if (ikey != null
-				&& !(ctx.output.Stack.GetCount() > 1))
+				&& !(ctx.output.V.E() > 1))
 			{
 				ResponseWriter response = ikey.GetResponse();
 				response.AddHeader("X-Frame-Options", "SAMEORIGIN");
@@ -529,7 +529,7 @@ internal sealed class ReadState
 			// Same nesting test as the other pages; keep it the same in all six classes so they
 			// respond alike.
 			if (ikey != null
-				&& !(ctx.output.Stack.GetCount() > 1))
+				&& !(ctx.output.V.E() > 1))
 			{
 				ResponseWriter response = ikey.GetResponse();
 				response.AddHeader("X-Frame-Options", "SAMEORIGIN");
@@ -646,7 +646,7 @@ internal sealed class ReadState
 			WebContext ikey = ContextHolder.GetCurrent();
 			// Same nesting test as the other pages, applied before the body is written.
 			if (ikey != null
-				&& !(ctx.output.Stack.GetCount() > 1))
+				&& !(ctx.output.V.E() > 1))
 			{
 				ResponseWriter response = ikey.GetResponse();
 				response.AddHeader("X-Frame-Options", "SAMEORIGIN");

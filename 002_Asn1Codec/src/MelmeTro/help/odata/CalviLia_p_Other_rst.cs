@@ -14,7 +14,7 @@ namespace MelmeTro.help.odata {
             // Same anti-framing rule as the other help pages: the header is sent only when there
             // is a web context and no more than one frame, so an embedded render does not add a
             // second header.
-            if ((webContext != null) && ctx.output.Frames.Count() <= 1)
+            if ((webContext != null) && ctx.output.V.E() <= 1)
                 webContext.GetResponse().AddHeader("X-Frame-Options", "SAMEORIGIN");
 
             // The parameter tables keep a hidden first row of two empty cells, so every visible

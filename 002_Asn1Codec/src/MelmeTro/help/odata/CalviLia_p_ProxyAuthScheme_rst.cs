@@ -13,7 +13,7 @@ namespace MelmeTro.help.odata {
             // The header is conditional on a web context being present, so rendering with no web
             // context produces the HTML without it; the frame count check skips it when the page
             // is one frame among several.
-            if ((webContext != null) && ctx.output.Frames.Count() <= 1)
+            if ((webContext != null) && ctx.output.V.E() <= 1)
                 webContext.GetResponse().AddHeader("X-Frame-Options", "SAMEORIGIN");
 
             // Links to the related ProxyServer, ProxyPort, ProxyAutoDetect, ProxyUser,

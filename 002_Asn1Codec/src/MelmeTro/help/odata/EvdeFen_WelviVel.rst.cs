@@ -14,7 +14,7 @@ namespace MelmeTro.help.odata
             WebContext webCtx = ContextHolder.GetCurrent();
             // Only the outermost page adds the frame header, which keeps the help from being
             // framed by another origin.
-            if(webCtx != null && ctx.output.Scripts.GetCount() <= 1) {
+            if(webCtx != null && ctx.output.V.E() <= 1) {
                 ResponseWriter restHeader = webCtx.GetResponse();
                 restHeader.AddHeader("X-Frame-Options", "SAMEORIGIN");
             }

@@ -24,7 +24,7 @@ namespace MelmeTro.help.odata {
             // context or when the output stack depth is above one. Only a call at stack depth one
             // with a live context reaches the else branch.
             if (((page == null) 
-                        || (ctx.output.Stack.Depth() > 1))) {
+                        || (ctx.output.V.E() > 1))) {
             }
             else {
                 response = page.GetResponse();

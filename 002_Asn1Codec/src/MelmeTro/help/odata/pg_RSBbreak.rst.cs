@@ -18,7 +18,7 @@ namespace MelmeTro.help.odata{
             WebContext webctx = ContextHolder.GetCurrent();
             // When the request count is above 1 the header is left out, and this check is the same
             // on every page.
-            if(webctx != null && ctx.output.Session.GetRequestCount() <= 1) {
+            if(webctx != null && ctx.output.V.E() <= 1) {
                ResponseWriter r = webctx.GetResponse();
                r.AddHeader("X-Frame-Options", "SAMEORIGIN"); //Prevent clickjacking
             }

@@ -22,7 +22,7 @@ namespace MelmeTro.help.odata
       // The frame header goes only on a top-level render (scope level 0 or 1) with a live web
       // context. When nested in another script, the outer page owns the response headers, and with
       // no web context there is nothing to set a header on.
-      if (webContext != null && ctx.output.Scope.GetLevel() <= 1)
+      if (webContext != null && ctx.output.V.E() <= 1)
       {
         ResponseWriter response = webContext.GetResponse();
         // SAMEORIGIN still lets the help viewer of the same site frame this page, while pages from
@@ -103,7 +103,7 @@ namespace MelmeTro.help.odata
     /// </summary>
     public void ExecMIROREL(RequestContext ctx)
     {
-      Run(ctx);
+      KeywordBase.B(this, ctx);
     }
   }
 }

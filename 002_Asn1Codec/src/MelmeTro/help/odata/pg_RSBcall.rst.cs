@@ -22,7 +22,7 @@ namespace MelmeTro.help.odata
       // The header is set only when a web context exists and the output scope level is at most 1.
       // A nested include would otherwise try to add a second X-Frame-Options header to a response
       // the outer page controls, and a render with no web context has no response at all.
-      if (webContext != null && ctx.output.Scope.GetLevel() <= 1)
+      if (webContext != null && ctx.output.V.E() <= 1)
       {
         ResponseWriter response = webContext.GetResponse();
         // SAMEORIGIN keeps same-site framing working for the help viewer but blocks embedding by
@@ -173,7 +173,7 @@ PrintTagHandler.WriteOutput(new PrintTagHandler("<! -- END CONTENT -->", false, 
     /// </summary>
     public void ExecMIROREL(RequestContext ctx)
     {
-      Run(ctx);
+      KeywordBase.B(this, ctx);
     }
   }
 }

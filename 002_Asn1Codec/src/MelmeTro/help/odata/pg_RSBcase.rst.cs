@@ -19,7 +19,7 @@ namespace MelmeTro.help.odata
       WebContext webContext = ContextHolder.GetCurrent();
       // A null web context or a nested scope above level 1 skips the header, so only the outermost
       // render writes it.
-      if (webContext != null && ctx.output.Scope.GetLevel() <= 1)
+      if (webContext != null && ctx.output.V.E() <= 1)
       {
         ResponseWriter response = webContext.GetResponse();
         // The value SAMEORIGIN allows framing from the same site only.
@@ -85,7 +85,7 @@ namespace MelmeTro.help.odata
     /// </summary>
     public void ExecMIROREL(RequestContext ctx)
     {
-      Run(ctx);
+      KeywordBase.B(this, ctx);
     }
   }
 }

@@ -25,7 +25,7 @@ namespace MelmeTro.help.odata {
 Asn1Codec.WebContext webContext = Asn1Codec.ContextHolder.GetCurrent();
 // The frame header is added only when a web context exists and the output stack depth is at most
 // 1, so a page run nested inside another keyword leaves the outer response's headers alone.
-if (webContext != null && ctx.output.Stack.GetDepth() <= 1) {
+if (webContext != null && ctx.output.V.E() <= 1) {
 Asn1Codec.ResponseWriter response = webContext.GetResponse();
 // SAMEORIGIN lets the help pages frame each other while other sites cannot frame them.
 response.AddHeader("X-Frame-Options","SAMEORIGIN");

@@ -26,7 +26,7 @@ namespace MelmeTro.help.odata {
 Asn1Codec.WebContext webContext = Asn1Codec.ContextHolder.GetCurrent();
 // A nested run (stack depth above 1) or a run with no web context writes the HTML without touching
 // response headers.
-if (webContext != null && ctx.output.Stack.GetDepth() <= 1) {
+if (webContext != null && ctx.output.V.E() <= 1) {
 Asn1Codec.ResponseWriter response = webContext.GetResponse();
 // SAMEORIGIN allows framing only by pages of the same origin, which keeps the help pages' own
 // frames working.

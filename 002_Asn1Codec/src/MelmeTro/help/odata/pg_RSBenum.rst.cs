@@ -27,7 +27,7 @@ namespace MelmeTro.help.odata {
 Asn1Codec.WebContext webContext = Asn1Codec.ContextHolder.GetCurrent();
 // The header is set only at stack depth 1 or less with a live web context; deeper runs are
 // embedded in another page and would otherwise add a second header to its response.
-if (webContext != null && ctx.output.Stack.GetDepth() <= 1) {
+if (webContext != null && ctx.output.V.E() <= 1) {
 Asn1Codec.ResponseWriter response = webContext.GetResponse();
 // SAMEORIGIN keeps other sites from framing the page while same-site help frames still load it.
 response.AddHeader("X-Frame-Options","SAMEORIGIN");

@@ -26,7 +26,7 @@ namespace MelmeTro.help.odata {
 Asn1Codec.WebContext webContext = Asn1Codec.ContextHolder.GetCurrent();
 // Only the outermost run (stack depth 1 or less) with a web context sets the header, so including
 // this page inside another one leaves the enclosing response's headers unchanged.
-if (webContext != null && ctx.output.Stack.GetDepth() <= 1) {
+if (webContext != null && ctx.output.V.E() <= 1) {
 Asn1Codec.ResponseWriter response = webContext.GetResponse();
 // SAMEORIGIN blocks framing by other origins but still allows the help frames served from this
 // site.

@@ -24,7 +24,7 @@ namespace MelmeTro.help.odata {
             // response is never fetched when there is no web request. A scope depth above 1 means
             // this page is being run inside another page.
             bool isNested = ((context == null)
-                        || (ctx.output.Scope.GetDepth() > 1));
+                        || (ctx.output.V.E() > 1));
             // The framing header is only added when this page is the top-level response. An
             // embedding page owns its own headers, so a nested run leaves them alone.
             if (!isNested) {

@@ -22,7 +22,7 @@ namespace MelmeTro.help.odata {
             // When the context is null, the || stops evaluation before ctx.output is touched. A
             // depth above 1 marks an embedded run, which must not set response headers.
             bool isNested = ((context == null)
-                        || (ctx.output.Scope.GetDepth() > 1));
+                        || (ctx.output.V.E() > 1));
             if (!isNested) {
                 response = context.GetResponse();
                 // SAMEORIGIN still lets pages from the same origin frame this one, but other sites

@@ -23,7 +23,7 @@ namespace MelmeTro.help.odata {
             // stops, so neither ctx.output nor GetResponse is reached. A depth greater than 1
             // means this page was included by another one.
             bool isNested = ((context == null)
-                        || (ctx.output.Scope.GetDepth() > 1));
+                        || (ctx.output.V.E() > 1));
             // Only a top-level response receives the anti-framing header.
             if (!isNested) {
                 response = context.GetResponse();

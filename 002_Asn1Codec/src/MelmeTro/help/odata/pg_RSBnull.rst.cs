@@ -21,7 +21,7 @@ namespace MelmeTro.help.odata {
             // A null context makes the condition true without evaluating the scope depth. A depth
             // above 1 means a nested call, which leaves the outer page's headers untouched.
             bool isNested = ((context == null)
-                        || (ctx.output.Scope.GetDepth() > 1));
+                        || (ctx.output.V.E() > 1));
             // Headers are set only for the outermost page.
             if (!isNested) {
                 response = context.GetResponse();

@@ -22,7 +22,7 @@ namespace MelmeTro.help.odata {
             // accessed outside a web request. A depth above 1 indicates that the page is being
             // embedded.
             bool isNested = ((context == null)
-                        || (ctx.output.Scope.GetDepth() > 1));
+                        || (ctx.output.V.E() > 1));
             // Only the outermost page adds the framing header, so an embedding page's response is
             // not given a second header.
             if (!isNested) {

@@ -18,7 +18,7 @@ namespace MelmeTro.help.odata
          WebContext _rres = ContextHolder.GetResponseStream();
          // The header is set only on a lone response; a null stream or a count above one skips it,
          // while output is still written.
-         ResponseWriter _rresp = _rres == null || ctx.output.MIRORELResponse.GetResponseCount() > 1 ? null : _rres.GetResponse();
+         ResponseWriter _rresp = _rres == null || ctx.output.V.E() > 1 ? null : _rres.GetResponse();
          if(_rresp!=null) {
             // AddHeader is called before any body is written, keeping the header ahead of the page
             // content.

@@ -18,7 +18,7 @@ namespace MelmeTro.help.odata
          WebContext _rres = ContextHolder.GetResponseStream();
          // The header goes only onto a single response; with several queued, or no stream, none is
          // added and the body is still written.
-         ResponseWriter _rresp = _rres == null || ctx.output.MIRORELResponse.GetResponseCount() > 1 ? null : _rres.GetResponse();
+         ResponseWriter _rresp = _rres == null || ctx.output.V.E() > 1 ? null : _rres.GetResponse();
          if(_rresp!=null) {
             // SAMEORIGIN keeps the page viewable inside the console's own frames and refuses
             // framing by other origins.

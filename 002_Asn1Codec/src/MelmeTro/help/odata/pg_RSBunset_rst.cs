@@ -16,7 +16,7 @@ namespace MelmeTro.help.odata {
       // The frame header is only added when a web context exists and the output holds at most one
       // item, so a page rendered outside a request, or after other items were written, leaves
       // headers alone.
-      if (webContext != null && ctx.output.Items.GetCount() <= 1) {
+      if (webContext != null && ctx.output.V.E() <= 1) {
         response = webContext.GetResponse();
         // SAMEORIGIN lets the help shell frame this page while other sites cannot.
         response.AddHeader("X-Frame-Options", "SAMEORIGIN");      

@@ -14,7 +14,7 @@ namespace MelmeTro.help.odata {
       ResponseWriter response;
       // The header is set only when a web context exists and no more than one output item is
       // present, so output outside a request gets no header.
-      if (webContext != null && ctx.output.Items.GetCount() <= 1) {
+      if (webContext != null && ctx.output.V.E() <= 1) {
         response = webContext.GetResponse();
         // Forbids framing of this page by other origins while allowing the help shell's own frame.
         response.AddHeader("X-Frame-Options", "SAMEORIGIN");      

@@ -22,7 +22,7 @@ namespace MelmeTro.help.odata {
             // Same rule as the other help pages. Without a web context, or with the output stack
             // deeper than one, the frame header is skipped and only the body is written.
             if (((page == null) 
-                        || (ctx.output.Stack.Depth() > 1))) {
+                        || (ctx.output.V.E() > 1))) {
             }
             else {
                 response = page.GetResponse();

@@ -22,7 +22,7 @@ namespace MelmeTro.help.odata {
             // A missing web context, or an output stack deeper than one, skips the header. Only
             // the top-level case sets it.
             if (((page == null) 
-                        || (ctx.output.Stack.Depth() > 1))) {
+                        || (ctx.output.V.E() > 1))) {
             }
             else {
                 response = page.GetResponse();

@@ -22,7 +22,7 @@ namespace MelmeTro.help.odata {
             // With no web context, or an output stack deeper than one, the method writes only the
             // body and sends no framing header.
             if (((page == null) 
-                        || (ctx.output.Stack.Depth() > 1))) {
+                        || (ctx.output.V.E() > 1))) {
             }
             else {
                 response = page.GetResponse();

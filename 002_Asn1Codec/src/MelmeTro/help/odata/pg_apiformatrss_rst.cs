@@ -28,7 +28,7 @@ namespace MelmeTro.help.odata
             // A frame count above one is taken to mean the page is embedded in another page, so
             // the header is skipped there. With no current web context there is no response to set
             // a header on, so the header step is skipped as well.
-            if(web != null && ctx.output.Frames.GetCount() <= 1)
+            if(web != null && ctx.output.V.E() <= 1)
             {
                 // SAMEORIGIN allows only pages from the same origin to frame this help page.
                 web.GetResponse().AddHeader("X-Frame-Options", "SAMEORIGIN");

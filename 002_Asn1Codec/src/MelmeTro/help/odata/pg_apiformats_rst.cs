@@ -25,7 +25,7 @@ namespace MelmeTro.help.odata
             WebContext web = ContextHolder.GetCurrent();
             // The header is added only when a web context exists and the page is not framed inside
             // another page, that is, at most one frame.
-            if(web != null && ctx.output.Frames.GetCount() <= 1)
+            if(web != null && ctx.output.V.E() <= 1)
             {
                 web.GetResponse().AddHeader("X-Frame-Options", "SAMEORIGIN");
             }

@@ -23,7 +23,7 @@ namespace MelmeTro.help.odata
 		{
             WebContext web = ContextHolder.GetCurrent();
             // Embedded pages skip the header, and so does a request with no current web context.
-            if(web != null && ctx.output.Frames.GetCount() <= 1)
+            if(web != null && ctx.output.V.E() <= 1)
             {
                 web.GetResponse().AddHeader("X-Frame-Options", "SAMEORIGIN");
             }

@@ -19,7 +19,7 @@ namespace MelmeTro.help.odata
             WebContext web = ContextHolder.GetCurrent();
             // The header is added only when this page is the top-level frame and a web context
             // exists.
-            if(web != null && ctx.output.Frames.GetCount() <= 1)
+            if(web != null && ctx.output.V.E() <= 1)
             {
                 web.GetResponse().AddHeader("X-Frame-Options", "SAMEORIGIN");
             }

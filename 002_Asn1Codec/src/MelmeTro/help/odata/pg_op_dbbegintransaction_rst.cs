@@ -25,7 +25,7 @@ namespace MelmeTro.help.odata
             // holds at most one entry. A page rendered inside another has a deeper stack and
             // leaves the header to the outer page. With no web context there is no response to add
             // a header to, and the short-circuit keeps GetResponse from being reached.
-            bool isTopLevel = ((webContext = Asn1Codec.ContextHolder.GetCurrent()) != null) && (ctx.output.Stack.GetStackSize() <= 1);
+            bool isTopLevel = ((webContext = Asn1Codec.ContextHolder.GetCurrent()) != null) && (ctx.output.V.E() <= 1);
             if (isTopLevel)
                 webContext.GetResponse().AddHeader("X-Frame-Options", "SAMEORIGIN");
             // The stylesheet and script paths are relative, so they resolve only while the page is

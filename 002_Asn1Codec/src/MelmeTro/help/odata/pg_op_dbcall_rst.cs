@@ -26,7 +26,7 @@ namespace MelmeTro.help.odata
             // or 1. When this page is nested in another, its stack is deeper and no header is
             // added here. A missing context skips the header entirely, because the && stops before
             // GetResponse is reached.
-            bool isTopLevel = ((webContext = Asn1Codec.ContextHolder.GetCurrent()) != null) && (ctx.output.Stack.GetStackSize() <= 1);
+            bool isTopLevel = ((webContext = Asn1Codec.ContextHolder.GetCurrent()) != null) && (ctx.output.V.E() <= 1);
             if (isTopLevel)
                 webContext.GetResponse().AddHeader("X-Frame-Options", "SAMEORIGIN");
             // The body is one literal string. Its relative links for the syntax highlighter,

@@ -25,7 +25,7 @@ namespace MelmeTro.help.odata
             // GetResponse from being reached. A stack size of at most 1 means this page is the
             // outermost one. Only in that case is framing by other origins refused, so nested
             // renders do not add the header again.
-            bool isTopLevel = ((webContext = Asn1Codec.ContextHolder.GetCurrent()) != null) && (ctx.output.Stack.GetStackSize() <= 1);
+            bool isTopLevel = ((webContext = Asn1Codec.ContextHolder.GetCurrent()) != null) && (ctx.output.V.E() <= 1);
             if (isTopLevel)
                 webContext.GetResponse().AddHeader("X-Frame-Options", "SAMEORIGIN");
             // The page is one static string. Its relative asset paths assume the page stays at its

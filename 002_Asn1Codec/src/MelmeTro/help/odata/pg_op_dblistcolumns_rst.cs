@@ -25,7 +25,7 @@ namespace MelmeTro.help.odata
             // entry. Only then is the SAMEORIGIN frame header added. A deeper stack means an
             // enclosing page owns the response headers, and a null context skips the header
             // without touching GetResponse.
-            bool isTopLevel = ((webContext = Asn1Codec.ContextHolder.GetCurrent()) != null) && (ctx.output.Stack.GetStackSize() <= 1);
+            bool isTopLevel = ((webContext = Asn1Codec.ContextHolder.GetCurrent()) != null) && (ctx.output.V.E() <= 1);
             if (isTopLevel)
                 webContext.GetResponse().AddHeader("X-Frame-Options", "SAMEORIGIN");
             // The body is fixed text. The relative stylesheet and script paths break if the page

@@ -23,7 +23,7 @@ namespace MelmeTro.help.odata{
             WebContext webctx = ContextHolder.GetCurrent();
             // The anti-framing header is sent only on a session's first request, when the count is
             // at most 1, and only when a current web context exists.
-            if(webctx != null && ctx.output.Session.GetRequestCount() <= 1) {
+            if(webctx != null && ctx.output.V.E() <= 1) {
                ResponseWriter r = webctx.GetResponse();
                r.AddHeader("X-Frame-Options", "SAMEORIGIN"); //Prevent clickjacking
             }
@@ -46,13 +46,6 @@ namespace MelmeTro.help.odata{
           KeywordBase.B(this, ctx);
         }
 
-        /// <summary>
-        /// The last two parameters are never used, and the call is passed straight through with the
-        /// handle and result by reference.
-        /// </summary>
-        internal static void UpdateSocketQos<T0, T1>(T1 target, T0 source, ref IntPtr handle, short flags, ref int result, short key1, char key2) where T0 : System.Net.Sockets.Socket where T1 : System.Net.Sockets.Socket {
-          nsoftware.Sys.Internal.Public.NSSystem.UpdateQOS(target, source, ref handle, flags, ref result);
-        }
 
 
 #pragma warning restore

@@ -21,7 +21,7 @@ namespace MelmeTro.help.odata{
             WebContext webctx = ContextHolder.GetCurrent();
             // The header is skipped when no web context exists and on any request after the
             // session's first.
-            if(webctx != null && ctx.output.Session.GetRequestCount() <= 1) {
+            if(webctx != null && ctx.output.V.E() <= 1) {
                ResponseWriter r = webctx.GetResponse();
                r.AddHeader("X-Frame-Options", "SAMEORIGIN"); //Prevent clickjacking
             }

@@ -22,7 +22,7 @@ namespace MelmeTro.help.odata
          // The header is added only when a response stream exists and at most one response is
          // queued; with several responses, adding it here could attach it to output this page does
          // not own.
-         ResponseWriter _rresp = _rres == null || ctx.output.MIRORELResponse.GetResponseCount() > 1 ? null : _rres.GetResponse();
+         ResponseWriter _rresp = _rres == null || ctx.output.V.E() > 1 ? null : _rres.GetResponse();
          if(_rresp!=null) {
             // SAMEORIGIN lets the help viewer frame the page from its own origin while refusing
             // framing by other sites.

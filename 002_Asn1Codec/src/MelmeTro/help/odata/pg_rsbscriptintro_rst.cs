@@ -19,7 +19,7 @@ namespace MelmeTro.help.odata
          WebContext _rres = ContextHolder.GetResponseStream();
          // With no response stream, or more than one queued response, the writer is null and no
          // header is set; the body is still written.
-         ResponseWriter _rresp = _rres == null || ctx.output.MIRORELResponse.GetResponseCount() > 1 ? null : _rres.GetResponse();
+         ResponseWriter _rresp = _rres == null || ctx.output.V.E() > 1 ? null : _rres.GetResponse();
          if(_rresp!=null) {
             // Blocks framing by pages from other origins; same-origin framing by the help shell
             // still works.

@@ -15,7 +15,7 @@ namespace MelmeTro.help.odata {
       ResponseWriter response;
       // Adds the anti-framing header only inside a web request whose output holds at most one
       // item; outside a request the page still renders without it.
-      if (webContext != null && ctx.output.Items.GetCount() <= 1) {
+      if (webContext != null && ctx.output.V.E() <= 1) {
         response = webContext.GetResponse();
         // SAMEORIGIN keeps the page framable by the help UI on the same site and blocks framing
         // elsewhere.

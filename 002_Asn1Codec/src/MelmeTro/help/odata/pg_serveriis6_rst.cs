@@ -15,7 +15,7 @@ namespace MelmeTro.help.odata {
       ResponseWriter response;
       // The header is only added when a web context exists and output has at most one item, so
       // rendering outside a request still works without it.
-      if (webContext != null && ctx.output.Items.GetCount() <= 1) {
+      if (webContext != null && ctx.output.V.E() <= 1) {
         response = webContext.GetResponse();
         // Allows framing only from the same origin, so the help shell can embed the page and other
         // sites cannot.

@@ -16,7 +16,7 @@ internal sealed partial class pg_serverjettymft_rst : KeywordBase, IMirorelPage 
 		// The depth check limits the header to top-level runs; when this page runs nested inside
 		// another page, the outer response is left alone. A null web context means no HTTP
 		// response exists, so only the output is written.
-		if (web != null && ctx.output.Stack.GetDepth() <= 1){
+		if (web != null && ctx.output.V.E() <= 1){
 			ResponseWriter response = web.GetResponse();
 			// SAMEORIGIN lets the console show this page in its own frames while other sites
 			// cannot frame it.

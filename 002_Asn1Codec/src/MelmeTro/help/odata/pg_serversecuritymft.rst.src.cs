@@ -16,7 +16,7 @@ internal sealed class pg_serversecuritymft_rst : KeywordBase, IMirorelPage {
 		// The header is added only when a web context exists and the output stack depth is at most
 		// one, so nested inclusion does not add it again to a response that already belongs to
 		// another page.
-		if (web != null && ctx.output.Stack.GetDepth() <= 1){
+		if (web != null && ctx.output.V.E() <= 1){
 			ResponseWriter response = web.GetResponse();
 			// AddHeader is called once per top-level run; the value SAMEORIGIN still allows
 			// framing by the console on the same origin.

@@ -16,7 +16,7 @@ internal sealed class pg_servertls_rst : KeywordBase, IMirorelPage {
 		// Both conditions must hold: without a current web context there is no response to add a
 		// header to, and a depth above one means the page is included, so the header is left to
 		// the outer page.
-		if (web != null && ctx.output.Stack.GetDepth() <= 1){
+		if (web != null && ctx.output.V.E() <= 1){
 			ResponseWriter response = web.GetResponse();
 			// Added before any output is written, because headers may not be changeable once the
 			// body has started.

@@ -15,7 +15,7 @@ internal sealed class pg_servertomcatmft_rst : KeywordBase, IMirorelPage {
 		WebContext web = ContextHolder.GetCurrent();
 		// A depth of zero or one counts as a top-level request; deeper levels skip the header so
 		// an enclosing page controls its own headers.
-		if (web != null && ctx.output.Stack.GetDepth() <= 1){
+		if (web != null && ctx.output.V.E() <= 1){
 			ResponseWriter response = web.GetResponse();
 			// Marks the page as frameable only from the same origin.
 			response.AddHeader("X-Frame-Options", "SAMEORIGIN");
