@@ -381,6 +381,14 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void TheStatusPageShowsTheAccessAndApplicationLogTables()
+    {
+      string status = Page("/status.rst");
+      Assert.Contains("id=\"accessLogTable\"", status);
+      Assert.Contains("id=\"appLogTable\"", status);
+    }
+
+    [Fact]
     public void TheDriversAndConnectionSettingsPagesListTheProvidersAndAHelpPageRenders()
     {
       Assert.Contains("title=\"Connection to MySQL.\"", Page("/drivers.rst"));

@@ -2,14 +2,14 @@ using System;
 using MelmeTro;
 
 namespace MelmeTro.includes {
-  sealed class statusAccessLogTable_rst : Asn1Codec.KeywordBase, Asn1Codec.IMirorelPage {
+  sealed partial class statusAccessLogTable_rst : Asn1Codec.KeywordBase, Asn1Codec.IMirorelPage {
     public statusAccessLogTable_rst() : base(null, null, null, "*")
     {
     }
     
     protected internal override void Exec(Asn1Codec.RequestContext ctx) {
       Asn1Codec.WebContext _reqctx = Asn1Codec.ContextHolder.GetCurrent();
-      if (_reqctx != null && ctx.output.Items.Count() <= 1) {
+      if (_reqctx != null && ctx.output.V.E() <= 1) {
         Asn1Codec.ResponseWriter _resp = _reqctx.GetResponse();
         _resp.AddHeader("X-Frame-Options", "SAMEORIGIN");
       }
@@ -32,11 +32,5 @@ namespace MelmeTro.includes {
       Asn1Codec.KeywordBase.B(this, ctx);
     }
 
-    [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto)]
-    internal struct QueryParts {
-      internal EvdeFen.Sql.SqlSelectStatement Statement;
-      internal Asn1Codec.TypedList<execmodel.IOperand> Conditions;
-      internal Asn1Codec.TypedList<execmodel.IOperand> Ordering;
-    }
   }
 }
