@@ -3,7 +3,7 @@ namespace MelmeTro.src {
   /// Passes all request inputs as connection properties to the operation named by AppOps() and
   /// pushes back every OAuth property it returns.
   /// </summary>
-  internal sealed class getOAuthAccessToken_mirorel : Asn1Codec.KeywordBase, Asn1Codec.IMirorelPage {
+  internal sealed partial class getOAuthAccessToken_mirorel : Asn1Codec.KeywordBase, Asn1Codec.IMirorelPage {
     public getOAuthAccessToken_mirorel() : base((string)null, (string)null, (string)null, "*") {
       Asn1Codec.OperationInfo rsbinfo = new Asn1Codec.OperationInfo("getOAuthAccessToken.mirorel");
       rsbinfo.SetDefaultRequired(true);
@@ -48,11 +48,6 @@ namespace MelmeTro.src {
       internal uint[] Values;
     }
 
-    internal sealed class FormatPairHolder {
-      internal Asn1Codec.ObjectStack2 Source;
-
-      internal Asn1Codec.FormatContext Target;
-    }
 
     internal sealed class ResultSetHolder {
       internal EvdeFen.Sql.IResultSet Results;

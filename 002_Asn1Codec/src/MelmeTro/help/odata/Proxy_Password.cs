@@ -5,7 +5,7 @@ using System.Web;
 /// Help page for the ProxyPassword setting. The body is constant markup, and the page reads no
 /// stored password value.
 /// </summary>
-internal sealed class CalviLia_p_ProxyPassword_rst : Asn1Codec.KeywordBase, Asn1Codec.IMirorelPage {
+internal sealed partial class CalviLia_p_ProxyPassword_rst : Asn1Codec.KeywordBase, Asn1Codec.IMirorelPage {
 public CalviLia_p_ProxyPassword_rst() : base(null, null, null, "*") {
 }
 /// <summary>
@@ -39,18 +39,6 @@ return keyword;
 }
 public void ExecMIROREL(Asn1Codec.RequestContext ctx) {
 Asn1Codec.KeywordBase.B(this, ctx);
-}
-/// <summary>
-/// Per-run state holder. It is not read or written anywhere in this page's Exec.
-/// </summary>
-internal sealed class ParseState {
-internal Asn1Codec.EntryList Reader;
-internal Asn1Codec.EntryList Writer;
-internal int Position;
-internal byte[] Buffer;
-internal bool IsReady;
-internal bool IsDone;
-internal Asn1Codec.IReportSink Owner;
 }
 }
 }

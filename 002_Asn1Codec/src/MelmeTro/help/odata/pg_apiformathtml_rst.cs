@@ -1,11 +1,7 @@
 namespace MelmeTro.help.odata {
   using System;
   using MelmeTro;
-  using nsoftware.Sys.Lang;
-  using nsoftware.Sys.Model;
-  using nsoftware.Sys.Text;
   using MelmeTro.src;
-  using nsoftware.Sys.Format;
   using Asn1Codec;
   
   internal sealed partial class pg_apiformathtml_rst : KeywordBase, IMirorelPage {

@@ -7,7 +7,7 @@ namespace MelmeTro.help.odata{
     /// Help page for publishing with the user and authtoken database; it only writes fixed HTML and
     /// needs no parameters.
     /// </summary>
-    internal sealed class pg_publishauth_rst : KeywordBase, IMirorelPage {
+    internal sealed partial class pg_publishauth_rst : KeywordBase, IMirorelPage {
 
         /// <summary>
         /// The three nulls and "*" go to KeywordBase unchanged, and every page in this folder
@@ -22,7 +22,7 @@ namespace MelmeTro.help.odata{
             WebContext webctx = ContextHolder.GetCurrent();
             // The header is added only while the session's request count is at most 1, so later
             // requests in the same session send no X-Frame-Options from this page.
-            if(webctx != null && ctx.output.Session.GetRequestCount() <= 1) {
+            if(webctx != null && ctx.output.V.E() <= 1) {
                ResponseWriter r = webctx.GetResponse();
                // SAMEORIGIN lets the help load inside frames from the same origin and blocks
                // framing by other sites.
@@ -54,20 +54,5 @@ namespace MelmeTro.help.odata{
           KeywordBase.B(this, ctx);
         }
 
-        /// <summary>
-        /// A plain field holder whose fields are all left at their defaults by the constructor.
-        /// </summary>
-        internal sealed class CommandBundle {
-          internal string CommandText;
-          internal string ConnectionString;
-          internal System.Data.Common.DbCommand ReaderCommand;
-          internal System.Data.Common.DbCommand WriterCommand;
-          internal TypedList<QueryParameter2> ResultItems;
-          internal CacheDataAccess RequestContext;
-          internal QueryConnection RowMapper;
-
-          internal CommandBundle() {
-          }
-        }
     }
 }

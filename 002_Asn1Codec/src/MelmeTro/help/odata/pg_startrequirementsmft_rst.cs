@@ -4,7 +4,7 @@ using MelmeTro;
 
 
 namespace MelmeTro.help.odata {
-    internal sealed class pg_startrequirementsmft_rst : Asn1Codec.KeywordBase, Asn1Codec.IMirorelPage {
+    internal sealed partial class pg_startrequirementsmft_rst : Asn1Codec.KeywordBase, Asn1Codec.IMirorelPage {
         public pg_startrequirementsmft_rst() : base(null, null, null, "*") {
         }
 
@@ -13,7 +13,7 @@ namespace MelmeTro.help.odata {
             // The frame header is only added when a web context exists and the output scope depth
             // is 1 or less, so a page rendered nested inside another page leaves the outer page's
             // headers alone.
-            Asn1Codec.ResponseWriter hResponse; if ((session != null && ctx.output.Scope.GetDepth() <= 1))
+            Asn1Codec.ResponseWriter hResponse; if ((session != null && ctx.output.V.E() <= 1))
                 {
                     hResponse = session.GetResponse();
                     // SAMEORIGIN lets the console frame this page from its own origin while
@@ -45,10 +45,5 @@ namespace MelmeTro.help.odata {
             Asn1Codec.KeywordBase.B(this, ctx);
         }
 
-        internal sealed class PageState {
-            internal Asn1Codec.ResponseContext Target;
-            internal PageState() {
-            }
-        }
     }
 }

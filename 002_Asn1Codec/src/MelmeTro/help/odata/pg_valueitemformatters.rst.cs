@@ -1,5 +1,4 @@
 using MelmeTro;
-using MIRORELCommonUtil = MelmeTro.MIRORELCommonUtil;
 
 namespace MelmeTro.help.odata
 {
