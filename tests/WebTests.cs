@@ -351,6 +351,9 @@ namespace MelmeTro.Tests
       Assert.StartsWith("<!DOCTYPE html>", login);
       Assert.Contains("<a id=\"header-logo\" class=\"navbar-brand\" href=\"api.rst\">MelmeTro", login);
       Assert.Contains("<div id=\"loginform\"", login);
+      // The footer (its product name and version from the template functions) closes the page.
+      Assert.Contains("EvdeFen APIServer&trade; 2017 - 17.0.6667.0", login);
+      Assert.EndsWith("</html>", login.TrimEnd());
       // The help pages' master writes the help frame's layout script after the content.
       Assert.Contains("function onHelpTreeCollapsed()", Page("/help/odata/Connection.rst"));
       // about.rst reads the licence state, which no licence gives: the master shows the error instead of the content.

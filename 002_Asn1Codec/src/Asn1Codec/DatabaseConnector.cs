@@ -157,6 +157,60 @@ namespace Asn1Codec
 			return ProductKind <= kind;
 		}
 
+		public static bool IsKindEqual(int kind)
+		{
+			return ProductKind == kind;
+		}
+
+		public static bool IsKindNotEqual(int kind)
+		{
+			return ProductKind != kind;
+		}
+
+		public static bool IsKindGreater(int kind)
+		{
+			return kind > ProductKind;
+		}
+
+		public static bool IsKindAtLeast(int kind)
+		{
+			return kind >= ProductKind;
+		}
+
+		public static bool IsKindLess(int kind)
+		{
+			return kind < ProductKind;
+		}
+
+		/// <summary>
+		/// "key1:value1,key2:value2" as a table (separator ',', delimiter ':'); a piece without the
+		/// delimiter is a key with an empty value; trim trims keys and values.
+		/// </summary>
+		public static TypedHashtable<string, string> ParseKeyValuesCore(string text, char separator, char delimiter, bool trim)
+		{
+			TypedHashtable<string, string> values = new TypedHashtable<string, string>();
+			if (string.IsNullOrEmpty(text))
+			{
+				return values;
+			}
+			foreach (string piece in text.Split(separator))
+			{
+				int at = piece.IndexOf(delimiter);
+				string key = at < 0 ? piece : piece.Substring(0, at);
+				string value = at < 0 ? "" : piece.Substring(at + 1);
+				if (trim)
+				{
+					key = key.Trim();
+					value = value.Trim();
+				}
+				if (key.Length > 0)
+				{
+					values[key] = value;
+				}
+			}
+			return values;
+		}
+
 		/// <summary>$count, $inlinecount=allpages or a count-only request.</summary>
 		public static bool IsCountRequested(MIRORELContext context)
 		{

@@ -41,11 +41,11 @@ namespace Asn1Codec
           last = ((TypedStack<XPathNode2>)nodes).ReadAt((nodes as TypedStack<XPathNode2>).GetCount() - 1);
           if ((last as XPathNode2).Kind == 1)
           {
-            return handler.A((last as XPathNode2).Name);
+            return handler.GetNodeValue((last as XPathNode2).Name);
           }
           else
           {
-            return handler.r();
+            return handler.GetNodeName();
           }
         }
       }
@@ -155,11 +155,11 @@ namespace Asn1Codec
         }
 
         //if exist, next node
-        if (!handler.n(ValueHelper2.ConvertToString<object>((TextBuilder)current, 'ƞ', 445)))
+        if (!handler.HasNode(ValueHelper2.ConvertToString<object>((TextBuilder)current, 'ƞ', 445)))
         {
           return false;
         }
-        handler.G(ValueHelper2.ConvertToString<object>((TextBuilder)current, 'ύ', 1006));
+        handler.SetXPath(ValueHelper2.ConvertToString<object>((TextBuilder)current, 'ύ', 1006));
       }
 
       return true;
@@ -189,7 +189,7 @@ namespace Asn1Codec
         return node.Name;
       }
 
-      if (!handler.n(MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(basePath, node.Name, 657, 'ʨ')))
+      if (!handler.HasNode(MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(basePath, node.Name, 657, 'ʨ')))
       {
         return null;
       }
@@ -257,9 +257,9 @@ namespace Asn1Codec
             step = ColumnLookup.a(new object[] {(object) node.Name , "[" ,(object) position ,"]"}, 'ƺ', 435);
 
             {
-              if (handler.n(MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(basePath, step as string, 242, 'Ë')))
+              if (handler.HasNode(MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(basePath, step as string, 242, 'Ë')))
               {
-                handler.G(MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(basePath, step as string, 439, 'Ǝ'));
+                handler.SetXPath(MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(basePath, step as string, 439, 'Ǝ'));
                 object leftValue;
                 leftValue = null;
                 if (MelmeTro.help.odata.CalviLia_p_CacheConnection_rst.HasPrefix<string, string>(left as string, "'", 888, 848) || MelmeTro.help.odata.CalviLia_p_CacheConnection_rst.HasPrefix<string, string>((string)left, "\"", 398, 422))
@@ -268,11 +268,11 @@ namespace Asn1Codec
                 }
                 else if (MelmeTro.help.odata.CalviLia_p_CacheConnection_rst.HasPrefix<string, string>((string)left, "@", 124, 84))
                 {
-                  leftValue = handler.A(ByteConverter.SubstringFrom((string)left, 1));
+                  leftValue = handler.GetNodeValue(ByteConverter.SubstringFrom((string)left, 1));
                 }
                 else if (MelmeTro.unauth_rst.StringsEqual<string, string>(left as string, ".", 871, 794))
                 {
-                  leftValue = handler.r();
+                  leftValue = handler.GetNodeName();
                 }
                 else
                 {
@@ -289,7 +289,7 @@ namespace Asn1Codec
                 }
                 else
                 {
-                  handler.G(MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(basePath, step as string, 46, '\u0017'));
+                  handler.SetXPath(MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(basePath, step as string, 46, '\u0017'));
                   object rightValue;
                   rightValue = null;
                   if (MelmeTro.help.odata.CalviLia_p_CacheConnection_rst.HasPrefix<string, string>((string)right, "'", 330, 354) || MelmeTro.help.odata.CalviLia_p_CacheConnection_rst.HasPrefix<string, string>(right as string, "\"", 747, 707))
@@ -298,11 +298,11 @@ namespace Asn1Codec
                   }
                   else if (MelmeTro.help.odata.CalviLia_p_CacheConnection_rst.HasPrefix<string, string>(left as string, "@", 492, 452))
                   {
-                    rightValue = handler.A(ByteConverter.SubstringFrom((string)right, 1));
+                    rightValue = handler.GetNodeValue(ByteConverter.SubstringFrom((string)right, 1));
                   }
                   else if (MelmeTro.unauth_rst.StringsEqual<string, string>((string)left, ".", 403, 494))
                   {
-                    leftValue = handler.r();
+                    leftValue = handler.GetNodeName();
                   }
                   else
                   {
@@ -325,7 +325,7 @@ namespace Asn1Codec
         finally
         {
           //restore
-          handler.G(basePath);
+          handler.SetXPath(basePath);
         }
       }
 

@@ -34,80 +34,80 @@ namespace MelmeTro.BeldeVio
 
         public static string VerEquals(string value)
         {
-            return StringUtil.FromBool(DatabaseConnector.IsKindEqual(StringUtil.ParseInt(value, 17)));
+            return StringUtil.BoolToString(DatabaseConnector.IsKindEqual(StringUtil.ParseInt(value, 17)));
         }
 
         public static string VerNotEquals(string value)
         {
-            return StringUtil.FromBool(DatabaseConnector.IsKindNotEqual(StringUtil.ParseInt(value, 17)));
+            return StringUtil.BoolToString(DatabaseConnector.IsKindNotEqual(StringUtil.ParseInt(value, 17)));
         }
 
         public static string VerLess(string value)
         {
-            return StringUtil.FromBool(DatabaseConnector.IsKindGreater(StringUtil.ParseInt(value, 17)));
+            return StringUtil.BoolToString(DatabaseConnector.IsKindGreater(StringUtil.ParseInt(value, 17)));
         }
 
         public static string VerLessOrEqual(string value)
         {
-            return StringUtil.FromBool(DatabaseConnector.IsKindAtLeast(StringUtil.ParseInt(value, 17)));
+            return StringUtil.BoolToString(DatabaseConnector.IsKindAtLeast(StringUtil.ParseInt(value, 17)));
         }
 
         public static string VerGreater(string value)
         {
-            return StringUtil.FromBool(DatabaseConnector.IsKindLess(StringUtil.ParseInt(value, 17)));
+            return StringUtil.BoolToString(DatabaseConnector.IsKindLess(StringUtil.ParseInt(value, 17)));
         }
 
         public static string VerGreaterOrEqual(string value)
         {
-            return StringUtil.FromBool(DatabaseConnector.IsKindAtMost(StringUtil.ParseInt(value, 17)));
+            return StringUtil.BoolToString(DatabaseConnector.IsKindAtMost(StringUtil.ParseInt(value, 17)));
         }
 
 
         public static string LicIsFree()
         {
-            return StringUtil.FromBool(LicenseManager.IsUnlicensed());
+            return StringUtil.BoolToString(LicenseManager.IsUnlicensed());
         }
 
         public static string LicIsTrial()
         {
-            return StringUtil.FromBool(LicenseManager.IsLicensed());
+            return StringUtil.BoolToString(LicenseManager.IsLicensed());
         }
 
 
         public static string LicIsSub()
         {
-            return StringUtil.FromBool(LicenseManager.IsEvaluation());
+            return StringUtil.BoolToString(LicenseManager.IsEvaluation());
         }
 
         public static string LicIsBeta()
         {
-            return StringUtil.FromBool(LicenseManager.IsActivated());
+            return StringUtil.BoolToString(LicenseManager.IsActivated());
         }
 
 
         public static string LicHasStarter()
         {
-            return StringUtil.FromBool(LicenseManager.IsStarterOrAbove());
+            return StringUtil.BoolToString(LicenseManager.IsStarterOrAbove());
         }
 
         public static string LicHasStandard()
         {
-            return StringUtil.FromBool(LicenseManager.IsStandardOrAbove());
+            return StringUtil.BoolToString(LicenseManager.IsStandardOrAbove());
         }
 
         public static string LicHasProfessional()
         {
-            return StringUtil.FromBool(LicenseManager.IsProfessionalOrAbove());
+            return StringUtil.BoolToString(LicenseManager.IsProfessionalOrAbove());
         }
 
         public static string LicHasEnterprise()
         {
-            return StringUtil.FromBool(LicenseManager.IsEnterprise());
+            return StringUtil.BoolToString(LicenseManager.IsEnterprise());
         }
 
         public static string LicExpireDays()
         {
-            return StringUtil.FromInt(LicenseManager.GetSeats());
+            return StringUtil.Convert2String(LicenseManager.GetSeats());
         }
 
         public static string LicGetType()
@@ -181,7 +181,7 @@ namespace MelmeTro.BeldeVio
                 // The result is "not null" only when the path exists and its null attribute does
                 // not parse as true. A missing path counts as null.
                 return (XPathResolver.HasValidPath(xml, XPathCombine(oldXPath, xpath)) && 
-                        ! StringUtil.ParseBoolean(xml.GetAttribute("null"), false)) ? ifFalse : ifTrue;
+                        ! StringUtil.ToBoolean(xml.GetNodeValue("null"), false)) ? ifFalse : ifTrue;
             }
             finally
             {
@@ -203,7 +203,7 @@ namespace MelmeTro.BeldeVio
             // A numeric column name is read as a 1-based position only when the data is treated as
             // headerless. With includeHeader null, the default is csv.HasHeader(). For example,
             // "3" becomes index 2. In every other case the name is looked up as a header.
-            if (!StringUtil.ParseBoolean(includeHeader, csv.HasHeader()) && StringUtil.IsNumeric(colName))
+            if (!StringUtil.ToBoolean(includeHeader, csv.HasHeader()) && StringUtil.IsNumeric(colName))
             {
                 colIdx = StringUtil.ParseInt(colName, 0) - 1;
             }
@@ -302,14 +302,14 @@ namespace MelmeTro.BeldeVio
             html.Append("/>");
             if (!StringUtil.IsNullOrEmpty(label))
             {
-                html.Append("<span>").Append(StringUtil.EscapeHtml(label)).Append("</span>");
+                html.Append("<span>").Append(System.Net.WebUtility.HtmlEncode(label)).Append("</span>");
                 string icon = PopValueFromAttrs(attrs, "label-icon");
                 // The icon is shown when either an icon or a tip is given. With only a tip,
                 // Coalesce falls back to the "fa-info-circle" class.
                 if (!(StringUtil.IsNullOrEmpty(icon) && StringUtil.IsNullOrEmpty(tip)))
                 {
                     html.Append("&nbsp;<sup><i class=\"fa ")
-                        .Append(StringUtil.EscapeHtml(StringUtil.Coalesce(icon, "fa-info-circle"))).Append("\"></i></sup>");
+                        .Append(System.Net.WebUtility.HtmlEncode(StringUtil.Coalesce(icon, "fa-info-circle"))).Append("\"></i></sup>");
                 }
             }
 
@@ -338,14 +338,14 @@ namespace MelmeTro.BeldeVio
             string name = PopValueFromAttrs(attrs, "name");
             // we start building the content here.
             html.Append("<div class=\"form-group\">");
-            html.Append("<label class=\"col-sm-").Append(StringUtil.EscapeHtml(PopValueFromAttrs(attrs, "label-width", "3"))).Append(" control-label\"");
+            html.Append("<label class=\"col-sm-").Append(System.Net.WebUtility.HtmlEncode(PopValueFromAttrs(attrs, "label-width", "3"))).Append(" control-label\"");
             string id = PopValueFromAttrs(attrs, "id", name);
             AddAttr(html, "for", id);
             html.Append(">");
             string label = PopValueFromAttrs(attrs, "label");
             if (!StringUtil.IsNullOrEmpty(label))
             {
-                html.Append(StringUtil.EscapeHtml(label)).Append(":");
+                html.Append(System.Net.WebUtility.HtmlEncode(label)).Append(":");
             }
             html.Append("</label>");
             html.Append("<div");
@@ -401,7 +401,7 @@ namespace MelmeTro.BeldeVio
             if (hasGroup)
             {
                 html.Append("<div class=\"")
-                    .Append(StringUtil.EscapeHtml(PopValueFromAttrs(attrs, "group-class", "form-group")))
+                    .Append(System.Net.WebUtility.HtmlEncode(PopValueFromAttrs(attrs, "group-class", "form-group")))
                     .Append("\"");
                 AddAttr(html, "id", PopValueFromAttrs(attrs, "group-id"));
                 html.Append(">");
@@ -409,14 +409,14 @@ namespace MelmeTro.BeldeVio
             string id = infoModal_rst.GetPathPart<string>(PopValueFromAttrs(attrs, "id", name), 659, 676);
             html.Append("<label");
             AddAttr(html, "for", id);
-            html.Append(" class=\"").Append(StringUtil.EscapeHtml(PopValueFromAttrs(attrs, "label-class", "col-sm-3 control-label"))).Append("\">");
+            html.Append(" class=\"").Append(System.Net.WebUtility.HtmlEncode(PopValueFromAttrs(attrs, "label-class", "col-sm-3 control-label"))).Append("\">");
             string label = PopValueFromAttrs(attrs, "label");
             if (!StringUtil.IsNullOrEmpty(label))
             {
-                html.Append(StringUtil.EscapeHtml(label)).Append(":");
+                html.Append(System.Net.WebUtility.HtmlEncode(label)).Append(":");
             }
             html.Append("</label>");
-            html.Append("<div class=\"").Append(StringUtil.EscapeHtml(PopValueFromAttrs(attrs, "container-class", "col-sm-3"))).Append("\">");
+            html.Append("<div class=\"").Append(System.Net.WebUtility.HtmlEncode(PopValueFromAttrs(attrs, "container-class", "col-sm-3"))).Append("\">");
 
             bool unmasked = StringUtil.ToBoolean(PopValueFromAttrs(attrs, "unmasked"), false);
             if (unmasked)
@@ -455,7 +455,7 @@ namespace MelmeTro.BeldeVio
                 // The reveal button's id is derived from the escaped name with "-btn" appended,
                 // and it carries the same disabled state as the input.
                 html.Append("<button class=\"btn btn-default\" type=\"button\" id=\"")
-                    .Append(StringUtil.EscapeHtml(name)).Append("-btn\"")
+                    .Append(System.Net.WebUtility.HtmlEncode(name)).Append("-btn\"")
                     .Append(" onclick=\"mirorel.connect.showPassword($(this));\"");
                 AddNonValueAttr(html, "disabled", disabled);
                 html.Append(">&nbsp;<i class=\"fa fa-eye\"></i></button>");
@@ -530,13 +530,13 @@ namespace MelmeTro.BeldeVio
 
                     // Each interval is taken from the first positive index in that field's value
                     // set, as reported by CronExpression.
-                    minuteInterval = StringUtil.FromInt(
+                    minuteInterval = StringUtil.Convert2String(
                             CronExpression.FirstPositiveIndex(expr.GetMinutes()));
-                    hourInterval = StringUtil.FromInt(
+                    hourInterval = StringUtil.Convert2String(
                             CronExpression.FirstPositiveIndex(expr.GetHours()));
-                    dayInterval = StringUtil.FromInt(
+                    dayInterval = StringUtil.Convert2String(
                             CronExpression.FirstPositiveIndex(expr.GetDaysOfMonth()));
-                    weekInterval = StringUtil.FromInt(
+                    weekInterval = StringUtil.Convert2String(
                             CronExpression.FirstPositiveIndex(expr.GetDaysOfWeek()));
                 } catch (Exception) {}
             }
@@ -561,7 +561,7 @@ namespace MelmeTro.BeldeVio
                 {
                     // Each call stores a separate "csrf:<token>" entry, so several forms rendered
                     // in one session each carry their own valid token.
-                    session.SetSessionValue("csrf:" + token, StringUtil.FromInt(token));
+                    session.SetSessionValue("csrf:" + token, StringUtil.Convert2String(token));
                 }
                 return "<input type=\"hidden\" name=\"" + TOKEN_NAME + "\" value=\"" + token + "\"> ";
             }
@@ -628,11 +628,11 @@ namespace MelmeTro.BeldeVio
             {
                 return;
             }
-            builder.Append(" ").Append(name).Append("=\"").Append(StringUtil.EscapeHtml(val)).Append("\"");
+            builder.Append(" ").Append(name).Append("=\"").Append(System.Net.WebUtility.HtmlEncode(val)).Append("\"");
         }
 
         private static void AddOtherAttrs(TextBuilder builder, TypedHashtable<string, string> attrs) {
-            ArrayListEnumerator e = StringUtil.GetKeys(attrs);
+            ArrayListEnumerator e = attrs.GetKeyList();
             while (e.HasNext())
             {
                 string attrName = e.Next().ToString();
@@ -644,7 +644,7 @@ namespace MelmeTro.BeldeVio
                     if (!StringUtil.IsNullOrEmpty(attrVal))
                     {
                         builder.Append("=\"")
-                        .Append(StringUtil.EscapeHtml(attrVal))
+                        .Append(System.Net.WebUtility.HtmlEncode(attrVal))
                         .Append("\"");
                     }
                 }
@@ -667,7 +667,7 @@ namespace MelmeTro.BeldeVio
             if (!StringUtil.IsNullOrEmpty(tipContent))
             {
                 builder.Append(" data-toggle=\"popover\" data-html=\"true\" data-trigger=\"hover\" data-content=\"")
-                    .Append(StringUtil.EscapeHtml(tipContent))
+                    .Append(System.Net.WebUtility.HtmlEncode(tipContent))
                     .Append("\"");
             }
         }
@@ -680,7 +680,7 @@ namespace MelmeTro.BeldeVio
             }
             // EscapeHtml is followed by escaping single quotes because the ParentPort template
             // puts its values inside single-quoted attributes.
-            return StringUtil.EscapeHtml(val).Replace("'", "&#39;");
+            return System.Net.WebUtility.HtmlEncode(val).Replace("'", "&#39;");
         }
         
         private static string PopValueFromAttrs(TypedHashtable<string, string> attrs, string name)
