@@ -33,7 +33,7 @@ namespace Asn1Codec
         public int FillBuffer(StreamAdapter stream)
         {
             Compact();
-            int read = stream.ReadRange(Buffer, ByteCount, Buffer.Length - ByteCount - 1);
+            int read = stream.ReadBlock(Buffer, ByteCount, Buffer.Length - ByteCount - 1);
             if (read <= 0) return read;
             ByteCount += read;
             return read;

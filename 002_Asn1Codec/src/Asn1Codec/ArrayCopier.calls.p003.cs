@@ -1,0 +1,13 @@
+using System;
+
+namespace Asn1Codec
+{
+    internal static partial class ArrayCopier
+    {
+        /// <summary>Copies length items of one array into another.</summary>
+        internal static void F(Array source, int sourceIndex, Array target, int targetIndex, int length)
+        {
+            Array.Copy(source, sourceIndex, target, targetIndex, length);
+        }
+    }
+}
