@@ -15,7 +15,7 @@ internal sealed class CertificateSelectorForm : System.Windows.Forms.Form, Certi
 
 	private Certificate certData = null;
 	private CertificateManager certificateStore = null;
-	private ImpersonationHelper impersonation = null;
+	private MelmeTro.MirorelImpersonator impersonation = null;
 	private ArrayList certs = new ArrayList();
 	private ArrayList systemCertFriendlyNames = new ArrayList();
 	private bool _fPrivateKey = false;
@@ -32,7 +32,7 @@ internal sealed class CertificateSelectorForm : System.Windows.Forms.Form, Certi
 
 		//Add any initialization after the InitializeComponent() call
 		certificateStore = new CertificateManager(this, this);
-		impersonation = new ImpersonationHelper();
+		impersonation = new MelmeTro.MirorelImpersonator();
 
 		#region "Change all assists for Private Key" 
 		if (_fPrivateKey) {
@@ -1363,11 +1363,11 @@ internal sealed class CertificateSelectorForm : System.Windows.Forms.Form, Certi
 			UserChangeForm change_user = new UserChangeForm();
 			change_user.BA(Resources);
 			if (change_user.ShowDialog(this) == DialogResult.OK) {
-				impersonation.LogonAndImpersonate(change_user.s, change_user.W);
+				impersonation.Logon(change_user.s, change_user.W);
 				loadCurrentUser();
 			}
 		} catch (Exception ex) {
-			impersonation.RevertImpersonation();
+			impersonation.Undo();
 			MessageBox.Show(this, ex.Message, "Failed User Change", MessageBoxButtons.OK, MessageBoxIcon.Hand);
 		}
 	}
