@@ -11,7 +11,7 @@ namespace Asn1Codec
 	/// Writes an extractor program, stamps its settings into it as Win32 resources, then appends
 	/// the compressed source files to the end of the same file.
 	/// </summary>
-	internal sealed class SfxArchiveBuilder : ProgressReporter
+	internal sealed class SfxArchiveBuilder : ZipArchiveWriter
 	{
 		[StructLayout(LayoutKind.Auto)]
 		internal struct ResourceRecord
@@ -104,7 +104,7 @@ namespace Asn1Codec
 			}
 		}
 
-		public override void SetFileName(string value)
+		public override void SetArchivePath(string value)
 		{
 			options.Country = value;
 		}
@@ -164,7 +164,7 @@ namespace Asn1Codec
 			return fileParams;
 		}
 
-		public override void SetTargetDirectory(string value)
+		public override void SetDestination(string value)
 		{
 			targetDirectory = value;
 		}
@@ -198,7 +198,7 @@ namespace Asn1Codec
 		/// Restores the default complete message, clears the source directory and closes any open
 		/// archive stream before the base cleanup runs.
 		/// </summary>
-		public override void Cleanup()
+		public override void Reset()
 		{
 			SetCompleteMessage("Extraction Complete.");
 			SetSourceDirectory("");
@@ -207,7 +207,7 @@ namespace Asn1Codec
 				SecondaryForwarder.CloseStream<Stream>(archiveStream, 'Ǵ', 'Ƿ');
 			}
 			archiveStream = null;
-			base.Cleanup();
+			base.Reset();
 		}
 
 		/// <summary>
@@ -215,7 +215,7 @@ namespace Asn1Codec
 		/// returned, otherwise the value is stored and an empty string returned. Unknown names go
 		/// to the base class.
 		/// </summary>
-		protected internal override string ApplySetting(ConfigReader setting)
+		protected internal override string ApplyConfigProperty(IConfigReader setting)
 		{
 			if (setting.X("extractorstub"))
 			{
@@ -271,7 +271,7 @@ namespace Asn1Codec
 				emi = setting.u();
 				return "";
 			}
-			return base.ApplySetting(setting);
+			return base.ApplyConfigProperty(setting);
 		}
 
 		public void Build()
@@ -449,9 +449,9 @@ namespace Asn1Codec
 				archiveStream = new FileStream(options.Country, FileMode.Append, FileAccess.Write);
 				SetStreaming(true);
 				// Every file in the source directory is taken as input, and the base file name is
-				// cleared because the data goes through OnData into archiveStream.
+				// cleared because the data goes through NotifyProgress into archiveStream.
 				base.SetInputString(Path.Combine(GetSourceDirectory(), "*"));
-				base.SetFileName("");
+				base.SetArchivePath("");
 				// The archive starts at the current end of the extractor, so that length is passed
 				// as the base offset for the entries.
 				r(archiveStream.Length);
@@ -460,7 +460,7 @@ namespace Asn1Codec
 			}
 			finally
 			{
-				// The archive stream is closed and cleared even on failure, so Cleanup does not
+				// The archive stream is closed and cleared even on failure, so Reset does not
 				// close it a second time.
 				if (archiveStream != null)
 				{
@@ -561,9 +561,9 @@ namespace Asn1Codec
 		/// write failure is passed to DD instead of being thrown. Progress is reported to the owner
 		/// either way.
 		/// </summary>
-		protected internal override void OnData(byte[] data, string fileName, long bytesWritten, int percentDone)
+		protected internal override void NotifyProgress(byte[] data, string fileName, long bytesWritten, int percentDone)
 		{
-			if (((ArchiveBase)this).IsFlagSet() && archiveStream != null && data != null)
+			if (((ArchiveEngine)this).IsFlagSet() && archiveStream != null && data != null)
 			{
 				try
 				{
