@@ -119,5 +119,17 @@ namespace MelmeTro.Tests
         Assert.Equal("{\"items\":[{\"user\":\"ann\"}]}", Body((HttpWebRequest)WebRequest.Create(site + "/session.rsd?@json&name=ann")));
       });
     }
+
+    [Fact]
+    public void TheLogItemOfAWebRequestKeepsTheLastMessageOfEachLevel()
+    {
+      WithSite(new[] {
+        "log.rsd", "<mirorel:set item=\"_log\" attr=\"Info\" value=\"hello from [name]\"/>\n<mirorel:set item=\"_log\" attr=\"debug\" value=\"dropped\"/>\n" +
+          "<mirorel:set attr=\"info\" value=\"[_log.info]\"/>\n<mirorel:set attr=\"error\" value=\"[_log.error]\"/>\n<mirorel:push/>\n" }, site =>
+      {
+        // Levels are named in any case; an unknown level is not kept.
+        Assert.Equal("{\"items\":[{\"error\":\"\",\"info\":\"hello from ann\"}]}", Body((HttpWebRequest)WebRequest.Create(site + "/log.rsd?@json&name=ann")));
+      });
+    }
   }
 }

@@ -13,14 +13,16 @@ namespace MelmeTro
       SetUp();
       // The request's web items: its headers (what is set on it, Content-Type, ..., goes to the
       // response's headers), the request (server variables, form fields, user), the response
-      // (status, redirect, ...), the request's cookies and session, the runtime's own (the user) and the application's settings;
-      // listed in the output's Payload, so the requests a script runs in take them too.
+      // (status, redirect, ...), the request's cookies and session, the script's log, the
+      // runtime's own (the user) and the application's settings; listed in the output's Payload,
+      // so the requests a script runs in take them too.
       RequestContext source = ((OperationContext)context).GetSource();
       AddItem(source, HttpHeaderItem.HttpHeadersName, new HttpHeaderItem(source));
       AddItem(source, RequestObject.RequestName, new RequestObject());
       AddItem(source, ResponseObject.ResponseName, new ResponseObject(source));
       AddItem(source, Ciphers.CookieHandler.CookiesName, new Ciphers.CookieHandler(source));
       AddItem(source, Ciphers.SessionProvider.SessionKey, new Ciphers.SessionProvider());
+      AddItem(source, Ciphers.LogProvider.LogKey, new Ciphers.LogProvider(source));
       AddItem(source, MirorelContext.MirorelName, new MirorelContext(source));
       AddItem(source, SettingsConnection.SettingsKey, new SettingsConnection(source));
       source.output.AppRoot = request.PhysicalApplicationPath;
