@@ -12,11 +12,11 @@ namespace MelmeTro.Tests
   /// <summary>
   /// Part 006 (SqlFunctions): the MySQL provider's wire protocol against the local MariaDB
   /// (127.0.0.1:3306, database melmetro_test, user melmetro / melmetro-pw with mysql_native_password).
-  /// The provider's connection and command classes are not in the build yet (the socket client over
-  /// the channel, its TLS layer and the query planner are missing), so these tests drive the classes
-  /// under them: the socket channel (SocketChannel, the transport ProxiedSocketClient uses) and the
-  /// protocol classes (PacketHelpers, ProtocolHelper, the packet readers and writers) as
-  /// ServerConnection, PreparedStatement and MySqlResultSet call them.
+  /// The provider's connection and command classes are not in the build yet (ServerConnection waits
+  /// for the cache connection and the query planner), so these tests drive the classes under them:
+  /// the provider's messenger (NetworkConnection over ServerSession and the TCP client), the socket
+  /// channel (SocketChannel) and the protocol classes (PacketHelpers, ProtocolHelper, the packet
+  /// readers and writers) as ServerConnection, PreparedStatement and MySqlResultSet call them.
   /// </summary>
   public class MySqlProviderTests
   {
@@ -563,6 +563,76 @@ namespace MelmeTro.Tests
       finally
       {
         listener.Stop();
+      }
+    }
+
+    /// <summary>
+    /// The provider's own messenger as ServerConnection opens it: NetworkConnection over
+    /// ServerSession and the TCP client connects, takes the greeting, logs in, and hands a query's
+    /// answer over as whole packets, a row longer than one socket read included.
+    /// </summary>
+    [Fact]
+    public void NetworkConnectionLogsInAndHandsOverTheAnswerAsWholePackets()
+    {
+      NetworkConnection network = new NetworkConnection(Host, Port);
+      try
+      {
+        network.SetTimeoutSeconds(10);
+        network.SetMode("NONE");
+        network.SetKeepAlive(true);
+        network.ReceiveResponse();
+        byte[] greeting = network.GetResponseQueue().Read(false);
+        PayloadPacket handshake = new PayloadPacket();
+        PacketHelpers.ReadHandshake(greeting, greeting.Length, handshake);
+        Assert.Equal("mysql_native_password", handshake.GetText());
+
+        PacketWriter2 login = new PacketWriter2();
+        byte[] scramble = handshake.GetPayload();
+        PacketHelpers.WriteLoginRequest(handshake.GetText(), scramble, scramble.Length, handshake.GetStartIndex(),
+          ClientFlags, (int)ProtocolHelper.MaxPacketSize, User, Password, Database, login);
+        byte[] ok = network.Send(login.BuildHeaderedPacket(1), true).Read(true);
+        Assert.Equal(0, PacketHelpers.ReadMarkerByte(ok, ok.Length));
+
+        PacketWriter2 query = new PacketWriter2();
+        PacketHelpers.WriteQuery("SELECT REPEAT('x', 70000) AS v", null, query);
+        PacketQueue answer = network.Send(query.BuildHeaderedPacket(0), true);
+        byte[] header = answer.Read(true);
+        Assert.Equal(1, PacketHelpers.ReadLengthEncodedInt(header, header.Length));
+        Assert.Equal("v", ProtocolHelper.ReadColumnDefinition(new ByteArrayReader(answer.Read(true)), Encoding.UTF8, false).Name);
+        Assert.Equal(254, PacketHelpers.ReadMarkerByte(answer.Read(true), 0));
+        byte[] row = answer.Read(true);
+        // 4 header bytes, 0xFD and a 3-byte length, then the value.
+        Assert.Equal(4 + 4 + 70000, row.Length);
+        Assert.Equal((byte)'x', row[row.Length - 1]);
+        Assert.Equal(254, PacketHelpers.ReadMarkerByte(answer.Read(true), 0));
+      }
+      finally
+      {
+        network.SetKeepAlive(false);
+        network.Dispose();
+      }
+    }
+
+    [Fact]
+    public void NetworkConnectionReportsARefusedConnectAndAnUnknownSslModeAsProviderErrors()
+    {
+      System.Net.Sockets.TcpListener listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+      listener.Start();
+      int port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+      listener.Stop();
+      NetworkConnection network = new NetworkConnection(Host, port);
+      try
+      {
+        network.SetTimeoutSeconds(5);
+        network.SetKeepAlive(true);
+        // The greeting never comes: the wait hands on the client's connect error.
+        ProviderException error = Assert.Throws<ProviderException>(() => network.ReceiveResponse());
+        Assert.Contains("refused", error.Message, StringComparison.OrdinalIgnoreCase);
+        Assert.Throws<ProviderException>(() => network.SetMode("SOMETIMES"));
+      }
+      finally
+      {
+        network.Dispose();
       }
     }
   }

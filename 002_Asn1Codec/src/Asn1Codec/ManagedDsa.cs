@@ -14,7 +14,7 @@ namespace Asn1Codec
 			}
 		}
 
-		public override string SignatureAlgorithmUri
+		public override string SignatureAlgorithm
 		{
 			get
 			{

@@ -13,18 +13,6 @@ namespace Asn1Codec {
 
     public partial class MultipleResultSet : EvdeFen.Sql.IResultSet, EvdeFen.Sql.IMultipleResultSet {
         
-        internal sealed class DecodeState {
-            internal byte[] ScriptBytes;
-            
-            internal EcCurve3 Command;
-            
-            internal bool IsValid;
-            
-            internal int Offset;
-            
-            internal byte[] Buffer;
-        }
-        
         internal sealed class ValueHolder {
             internal object Value;
         }
@@ -351,7 +339,7 @@ namespace Asn1Codec {
         
         private string source;
 
-        private MelmeTro.SitePage.QueryContext2 context = new MelmeTro.SitePage.QueryContext2();
+        private MelmeTro._rst.QueryContext2 context = new MelmeTro._rst.QueryContext2();
 
         /// <summary>
         /// Holds the settings for one query. The timeout and source are kept in fields, and the
