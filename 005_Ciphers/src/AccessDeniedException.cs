@@ -2,7 +2,7 @@ using MelmeTro;
 
 namespace Ciphers
 {
-	internal sealed class AccessDeniedException : LocatedMirorelException
+	internal sealed partial class AccessDeniedException : LocatedMirorelException
 	{
 		public AccessDeniedException()
 		  : base("mirorel:auth", "Access denied.", null)
@@ -10,13 +10,5 @@ namespace Ciphers
 
 		}
 
-		internal sealed class StreamHolder
-		{
-			internal System.IO.Stream Data;
-
-			internal StreamHolder()
-			{
-			}
-		}
 	}
 }

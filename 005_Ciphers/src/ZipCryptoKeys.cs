@@ -3,7 +3,7 @@ namespace Ciphers {
     /// The three-key state of traditional ZIP password encryption. key1 is wrapped in a holder
     /// object.
     /// </summary>
-    internal sealed class ZipCryptoKeys {
+    internal sealed partial class ZipCryptoKeys {
         private uint key0;
         private uint key2;
         private CrcVerifyStream.CrcValue key1;
@@ -49,10 +49,6 @@ namespace Ciphers {
             for (int k = 0; k < data.Length; k++) {
                 UpdateKeys(data[k]);
             }
-        }
-        internal static int GetHashLength<T0>(T0 hash, int key1, int key2) where T0 : System.Security.Cryptography.HashAlgorithm
-        {
-            return hash.HashSize;
         }
     }
 }
