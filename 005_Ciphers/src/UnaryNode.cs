@@ -3,7 +3,7 @@ using System.Globalization;
 using System.IO;
 namespace Ciphers
 {
- internal sealed class UnaryNode : ExpressionNode
+ internal sealed partial class UnaryNode : ExpressionNode
  {
   private int operation;
   public UnaryNode(int operation, ExpressionNode operand, int options) : base(options)
@@ -51,22 +51,6 @@ namespace Ciphers
   internal static bool TryParseSingle<T0, T1>(T0 text, NumberStyles styles, T1 provider, ref float result, int keyA, short keyB) where T0 : class where T1 : IFormatProvider
   {
    return float.TryParse((string)(object)text, styles, provider, out result);
-  }
-  internal sealed class FileRecord
-  {
-   internal string Name;
-   internal string Path;
-   internal string Extension;
-   internal string Content;
-   internal long Size;
-   internal long Offset;
-   internal long Checksum;
-   internal byte[] Data;
-   internal StreamWrapper Info;
-   internal bool IsValid;
-   internal FileRecord()
-   {
-   }
   }
  }
 }
