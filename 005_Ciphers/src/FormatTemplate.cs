@@ -640,11 +640,5 @@ internal sealed partial class FormatPart
 		return b[e];
 	}
 
-	internal sealed class ParseSlot
-	{
-		internal int position;
-
-		internal StreamWrapper resolver;
-	}
 }
 }
