@@ -8,7 +8,7 @@ namespace Ciphers
 	/// <summary>
 	/// Writes raw byte output or error text to the response; setup and close need no work.
 	/// </summary>
-	internal sealed class ResponseWriter : IFeedHandler, IMetadataHandler
+	internal sealed partial class ResponseWriter : IFeedHandler, IMetadataHandler
 	{
 		public void Initialize(FeedContext context, AnnotationSource source)
 		{
@@ -63,14 +63,6 @@ namespace Ciphers
 		{
 		}
 
-		internal sealed class WordTable
-		{
-			internal uint[] Words;
-		}
-		internal static bool IsWhiteSpaceChar(char c, int key1, int key2)
-		{
-			return char.IsWhiteSpace(c);
-		}
 		void IMetadataHandler.WriteEntry(FeedContext context, AnnotationSource item)
 		{
 			Initialize(context, item);
