@@ -364,7 +364,7 @@ namespace Ciphers {
             Read(context, includeOutput);
         }
     }
-    internal sealed class ScriptFeedParser : ConnectionHandler, CompiledScript {
+    internal sealed partial class ScriptFeedParser : ConnectionHandler, CompiledScript {
         private PrintRenderer currentPrint;
         private FeedNode printParent;
         public FeedNode documentNode;
@@ -786,11 +786,6 @@ namespace Ciphers {
         }
         public void SetKeepWhitespace(bool value) {
             this.state.K = value;
-        }
-        internal struct ChunkBuffer
-        {
-            internal byte[] Bytes;
-            internal uint[] Words;
         }
     
         /// <summary>
