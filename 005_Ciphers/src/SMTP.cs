@@ -143,7 +143,7 @@ namespace Ciphers
         }
     }
 
-    internal sealed class EventQueue
+    internal sealed partial class EventQueue
     {
         public FeedSession Host = null;
         private string label;
@@ -241,11 +241,6 @@ namespace Ciphers
             }
         }
 
-        [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto)]
-        internal struct StateHolder
-        {
-            internal CipherKey snapshot;
-        }
 
         /// <summary>The worker that runs the queued events and the list they are queued in.</summary>
         private struct WorkerState
