@@ -59,5 +59,33 @@ namespace MelmeTro.Tests
       Assert.Equal("2024", year.Evaluate(new[] { "2024-05-06" }));
       Assert.ThrowsAny<System.Exception>(() => year.Evaluate(new[] { "2024-05-06", "x" }));
     }
+
+    [Fact]
+    public void NpgsqlDialectIsFoundByProviderNameAndWritesPostgreSqlDefinitions()
+    {
+      ProviderBase provider = ProviderBase.ForProviderName("npgsql");
+      Assert.IsType<NpgsqlDialect>(provider);
+      EvdeFen.Sql.Dialect dialect = provider.GetDialect();
+      // Unquoted names fold to lower case; IF EXISTS is written back only where it was asked for.
+      Assert.Equal("ALTER TABLE \"t\" ADD COLUMN \"name\" VARCHAR(20) NOT NULL",
+        provider.BuildStatement(EvdeFen.Sql.SqlParser.Parse("ALTER TABLE t ADD COLUMN Name VARCHAR(20) NOT NULL", dialect)));
+      Assert.Equal("ALTER TABLE \"t\" DROP COLUMN IF EXISTS \"name\"",
+        provider.BuildStatement(EvdeFen.Sql.SqlParser.Parse("ALTER TABLE t DROP COLUMN IF EXISTS Name", dialect)));
+      Assert.Equal("ALTER TABLE \"t\" DROP COLUMN \"name\"",
+        provider.BuildStatement(EvdeFen.Sql.SqlParser.Parse("ALTER TABLE t DROP COLUMN Name", dialect)));
+      Assert.Equal("SELECT \"a\" FROM \"t\" LIMIT 5  OFFSET 10",
+        provider.BuildStatement(EvdeFen.Sql.SqlParser.Parse("SELECT a FROM t LIMIT 5 OFFSET 10", dialect)).TrimEnd());
+    }
+
+    [Fact]
+    public void OleDbDialectIsFoundByProviderNameAndPagesAsSqlServerDoes()
+    {
+      ProviderBase provider = ProviderBase.ForProviderName("system.data.oledb");
+      Assert.IsType<OleDbDialect>(provider);
+      // LIMIT with OFFSET becomes a ROW_NUMBER window: rows 11 to 15 in the sort order.
+      Assert.Equal("SELECT * FROM (SELECT ROW_NUMBER() OVER (ORDER BY [a] ASC ) AS RowNum, [a] FROM t WHERE [b] = 1) AS RowConstrainedResult WHERE RowNum >= 11 AND RowNum < 16 ORDER BY RowNum",
+        provider.BuildStatement(EvdeFen.Sql.SqlParser.Parse("SELECT a FROM t WHERE b = 1 ORDER BY a LIMIT 5 OFFSET 10", provider.GetDialect())));
+      Assert.IsType<JetOleDbDialect>(ProviderBase.ForProviderName("Microsoft.Jet.OLEDB.4.0"));
+    }
   }
 }

@@ -125,7 +125,7 @@ namespace SqlFunctions
 
         public override string BuildStatement(SqlParser parser)
         {
-            return SqlServerDialect2.BuildPagedSql(parser, GetRebuildOptions(), this.GetDialect());
+            return Asn1Codec.SqlServerDialect2.BuildPagedQuery(parser, GetRebuildOptions(), this.GetDialect());
         }
 
 

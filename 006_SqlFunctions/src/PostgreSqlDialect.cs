@@ -76,7 +76,7 @@ namespace SqlFunctions
                     buf.TO(" DROP COLUMN");
                     // IF EXISTS is written only when the parsed action asked for it, keeping the
                     // round trip with ParseAlterAction.
-                    if (tableAction.HasIfExistsForColumn()) {
+                    if (((DropColumnAction)tableAction).HasIfExists()) {
                         buf.TO(" IF EXISTS");
                     }
                     SqlColumnDefinition col = columns.Get(0);
