@@ -87,5 +87,24 @@ namespace MelmeTro.Tests
         provider.BuildStatement(EvdeFen.Sql.SqlParser.Parse("SELECT a FROM t WHERE b = 1 ORDER BY a LIMIT 5 OFFSET 10", provider.GetDialect())));
       Assert.IsType<JetOleDbDialect>(ProviderBase.ForProviderName("Microsoft.Jet.OLEDB.4.0"));
     }
+
+    [Fact]
+    public void SchemaScriptDescribesTheColumnsAndCallsTheGivenOperations()
+    {
+      EvdeFen.Sql.TableInfo table = new EvdeFen.Sql.TableInfo("", "", "Orders", "TABLE", "", "The orders", false, null);
+      // ordinal, id, catalog, schema, table alias, name, type (11 int), size, precision, scale, type name,
+      // db-generated, owned by db, hidden, nullable, read-only, key, auto-increment, description, reference, extra
+      EvdeFen.Sql.ColumnInfo id = new EvdeFen.Sql.ColumnInfo(0, "Id", "", "", "Orders", "Id", 11, 10, 10, 0, "int",
+        false, true, false, false, false, true, false, "The order id", "", null);
+      EvdeFen.Sql.ColumnInfo name = new EvdeFen.Sql.ColumnInfo("Name", 16, 40);
+      string script = SchemaHelper.BuildScript(table, new[] { id, name }, null, "dbGet", "dbPost", "", "", "", true);
+      Assert.Contains("<mirorel:info title=\"Orders\" description=\"The orders\">", script);
+      Assert.Contains("<attr name=\"Id\" xs:type=\"int\" key=\"true\" readonly=\"false\" description=\"The order id\"/>", script);
+      Assert.Contains("<attr name=\"Name\" xs:type=\"string\" columnsize=\"40\"", script);
+      Assert.Contains("<mirorel:script method=\"GET\">\r\n    <mirorel:call op=\"dbGet\">", script);
+      Assert.Contains("<mirorel:call op=\"dbPost\">", script);
+      // An operation left empty gets no method script.
+      Assert.DoesNotContain("method=\"MERGE\"", script);
+    }
   }
 }

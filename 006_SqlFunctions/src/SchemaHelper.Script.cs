@@ -64,7 +64,7 @@ namespace SqlFunctions {
       return script.ToString();
     }
     private static string BuildColumnElement(ColumnInfo column, string tableType, TextBuilder attributes, bool sanitizeName, bool isPseudoColumn) {
-      string text = SqlMetadataHelper.TypeCodeToName(column.GetDataType());
+      string text = Asn1Codec.SqlMetadataHelper.TypeNameFromCode(column.GetDataType());
       string text2 = (column.GetIsKey() ? " key=\"true\"" : "");
       string text3 = "";
       string text4 = SchemaHelper.BuildSizeAttributes(column);
