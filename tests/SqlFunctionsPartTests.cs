@@ -106,5 +106,16 @@ namespace MelmeTro.Tests
       // An operation left empty gets no method script.
       Assert.DoesNotContain("method=\"MERGE\"", script);
     }
+
+    [Fact]
+    public void RadixFormatterConvertsBetweenBasesAndWantsAnOutputBase()
+    {
+      RadixFormatter radix = new RadixFormatter();
+      Assert.Equal("FF", radix.Format("255", new[] { "16" }));
+      Assert.Equal("255", radix.Format("FF", new[] { "10", "16" }));
+      Assert.Equal("11111111", radix.Format("377", new[] { "2", "8" }));
+      Assert.Equal("0", radix.Format("0", new[] { "36" }));
+      Assert.ThrowsAny<System.Exception>(() => radix.Format("255", new string[0]));
+    }
   }
 }

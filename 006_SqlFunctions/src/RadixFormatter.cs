@@ -31,7 +31,7 @@ using System.Data.CData.MySQL;
         }
         public static string ToRadixString(long number, int radix) {
             long remaining = number;
-            ItemStack<string> digits = new ItemStack<string>();
+            Asn1Codec.TypedStack2<string> digits = new Asn1Codec.TypedStack2<string>();
             TextBuilder builder = new TextBuilder(0);
             while (remaining != 0L) {
                 digits.Push(Digits[(int)(remaining % radix)].ToString());
@@ -40,7 +40,7 @@ using System.Data.CData.MySQL;
             while (digits.Count() > 0) {
                 builder.Append(digits.Pop());
             }
-            return builder.Length() == 0 ? "0" : builder.ToString();
+            return builder.GetLength() == 0 ? "0" : builder.ToString();
         }
         public static long ParseRadix(string value, int radix) {
             char[] chars = value.ToCharArray();
