@@ -895,7 +895,7 @@ namespace SqlFunctions {
     }
 
     public Asn1Codec.TypedList<String> ListConnectionPropertyNames() {
-      ExpressionList<String> ret = new ExpressionList<string>();
+      Asn1Codec.TypedList<String> ret = new Asn1Codec.TypedList<string>();
       ListEnumerator keys = properties.GetKeyList();
       while (keys.HasMore()) {
         String prop = (String)keys.NextItem();
