@@ -77,7 +77,7 @@ namespace Asn1Codec
             {
                 object folderPath = StringUtil.P(this.Y, directory) as string;
                 // When the folder does not exist, nothing is deleted and no error is raised.
-                if (StringUtil.P(folderPath as string))
+                if (StringUtil.RB(folderPath as string))
                 {
                     object subIndex = StringUtil.re(folderPath as string, filePattern);
                     if (subIndex != null && ((subIndex as string[]).Length > 0))

@@ -31,7 +31,7 @@ namespace Asn1Codec
 				// Reuses a single shared buffer, so the listener must not keep the array after the
 				// call returns.
 				singleByte[0] = (byte) (n & 0xFF);
-				listener.A(sinkMode, singleByte, 0, 1);
+				listener.AppendValue(sinkMode, singleByte, 0, 1);
 			}
 		}
 
@@ -47,7 +47,7 @@ namespace Asn1Codec
 			}
 			if (listener != null)
 			{
-				listener.A(sinkMode, buffer, offset, length);
+				listener.AppendValue(sinkMode, buffer, offset, length);
 			}
 		}
 

@@ -105,18 +105,5 @@ namespace Asn1Codec {
             }
             return (SqlColumn)base.Visit(column);
         }
-
-        internal sealed class ScratchState {
-
-            internal int FirstValue;
-
-            internal int SecondValue;
-
-            internal int ThirdValue;
-
-            internal int FourthValue;
-
-            internal byte[] ByteBuffer;
-        }
     }
 }

@@ -85,7 +85,4 @@ public void ClearChildren() {
 
 scope.Parameters = (XmlNode2)null; TableInfoCollection.ClearList<ArrayList>(this.children, 435, 404); }
 
-[System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto)]
-internal struct HashHolder {
-internal System.Security.Cryptography.HashAlgorithm Algorithm;
-}}}
+}}
