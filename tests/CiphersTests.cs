@@ -1,8 +1,13 @@
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using Xunit;
 
 namespace MelmeTro.Tests
 {
-  /// <summary>Jobs of the Ciphers part that the build reaches: the [item.attr] formatter; the config setting parser.</summary>
+  /// <summary>Jobs of the Ciphers part that the build reaches: the [item.attr] formatter; the config setting parser; the
+  /// _cookies item of a web request.</summary>
   public class CiphersTests
   {
     [Fact]
@@ -32,6 +37,87 @@ namespace MelmeTro.Tests
       Assert.Equal("a\tb", entry.GetRawValue());
       Assert.True(new Ciphers.ConfigEntry("Name").IsBareKey());
       Assert.False(entry.IsBareKey());
+    }
+
+    /// <summary>
+    /// Serves the shipped site's handler (site/web.config) with melmetro.exe in its bin by the xsp4 stand-in, with the given
+    /// scripts, and calls use with the site's address.
+    /// </summary>
+    private static void WithSite(string[] scripts, System.Action<string> use)
+    {
+      string repo = System.AppDomain.CurrentDomain.BaseDirectory;
+      while (!File.Exists(Path.Combine(repo, "site", "web.config")))
+        repo = Path.GetDirectoryName(repo.TrimEnd(Path.DirectorySeparatorChar));
+      string dir = Path.Combine(Path.GetTempPath(), "melmetro-items-" + System.Guid.NewGuid().ToString("N"));
+      Directory.CreateDirectory(Path.Combine(dir, "bin"));
+      File.Copy(Path.Combine(repo, "site", "web.config"), Path.Combine(dir, "web.config"));
+      File.Copy(Melmetro.Exe, Path.Combine(dir, "bin", "melmetro.exe"));
+      foreach (string dll in Directory.GetFiles(System.AppDomain.CurrentDomain.BaseDirectory, "*.dll"))
+        File.Copy(dll, Path.Combine(dir, "bin", Path.GetFileName(dll)));
+      for (int i = 0; i < scripts.Length; i += 2)
+        File.WriteAllText(Path.Combine(dir, scripts[i]), scripts[i + 1]);
+      string host = Path.Combine(dir, "xsp4.exe");
+      using (Process mcs = Process.Start(new ProcessStartInfo("mcs", "-r:System.Web \"-out:" + host + "\" \"" + Path.Combine(repo, "stubs", "xsp4", "xsp4.cs") + "\"") { UseShellExecute = false }))
+        mcs.WaitForExit();
+      var free = new TcpListener(IPAddress.Loopback, 0);
+      free.Start();
+      int port = ((IPEndPoint)free.LocalEndpoint).Port;
+      free.Stop();
+      Process server = Process.Start(new ProcessStartInfo("mono", "\"" + host + "\" --address 127.0.0.1 --port " + port + " --root \"" + dir + "\"")
+      {
+        UseShellExecute = false,
+        RedirectStandardOutput = true,
+      });
+      try
+      {
+        // The host prints its address once it listens.
+        server.StandardOutput.ReadLine();
+        use("http://127.0.0.1:" + port);
+      }
+      finally
+      {
+        if (!server.HasExited) server.Kill();
+        server.WaitForExit();
+        Directory.Delete(dir, true);
+      }
+    }
+
+    private static string Body(HttpWebRequest request)
+    {
+      request.Timeout = 120000;
+      using (var response = (HttpWebResponse)request.GetResponse())
+      using (var reader = new StreamReader(response.GetResponseStream()))
+        return reader.ReadToEnd().Trim();
+    }
+
+    [Fact]
+    public void TheCookiesItemOfAWebRequestReadsTheRequestsCookiesAndSetsTheResponses()
+    {
+      WithSite(new[] {
+        "read.rsd", "<mirorel:set attr=\"theme\" value=\"[_cookies.theme]\"/>\n<mirorel:set attr=\"font\" value=\"[_cookies.prefs:font]\"/>\n" +
+          "<mirorel:set attr=\"none\" value=\"[_cookies.none]\"/>\n<mirorel:push/>\n",
+        "write.rsd", "<mirorel:set item=\"_cookies\" attr=\"prefs:lang\" value=\"de\"/>\n<mirorel:push/>\n" }, site =>
+      {
+        var read = (HttpWebRequest)WebRequest.Create(site + "/read.rsd?@json");
+        read.Headers.Add("Cookie", "theme=dark; prefs=font=mono&size=2");
+        // A cookie or subkey the request does not have reads as "".
+        Assert.Equal("{\"items\":[{\"font\":\"mono\",\"none\":\"\",\"theme\":\"dark\"}]}", Body(read));
+        var write = (HttpWebRequest)WebRequest.Create(site + "/write.rsd?@json");
+        write.Timeout = 120000;
+        using (var response = (HttpWebResponse)write.GetResponse())
+          Assert.Contains("prefs=lang=de", response.Headers["Set-Cookie"]);
+      });
+    }
+
+    [Fact]
+    public void TheSessionItemOfAWebRequestKeepsWhatTheScriptSetsInIt()
+    {
+      WithSite(new[] {
+        "session.rsd", "<mirorel:set item=\"_session\" attr=\"User\" value=\"[name]\"/>\n<mirorel:set attr=\"user\" value=\"[_session.user]\"/>\n<mirorel:push/>\n" }, site =>
+      {
+        // Names are kept lower-case: what is set as User reads back as user.
+        Assert.Equal("{\"items\":[{\"user\":\"ann\"}]}", Body((HttpWebRequest)WebRequest.Create(site + "/session.rsd?@json&name=ann")));
+      });
     }
   }
 }

@@ -5,7 +5,7 @@ using System.Security;
 using System.Collections;
 
 namespace Asn1Codec {
-	sealed class Pkcs7SignatureReader : SshCertificateStore, ICertificateStore {
+	sealed partial class Pkcs7SignatureReader : SshCertificateStore, ICertificateStore {
 		#region static
 		protected internal Pkcs7SignatureReader() {
 
@@ -211,7 +211,7 @@ namespace Asn1Codec {
 		}
 		#endregion
 	}
-	sealed class SignerInfo {
+	sealed partial class SignerInfo {
 		#region static
 		internal string Name = "";
 		internal string Title = "";
