@@ -5,7 +5,7 @@ using MelmeTro.Formatters;
 using EvdeFen.Functions;
 
 namespace Asn1Codec {
-	internal sealed class ODataRequestClient : ClientBase {
+	internal sealed partial class ODataRequestClient : ClientBase {
 		public const int ErrorInvalidIndex = 432;
 		public const int ErrorServiceRootMissing = 901;
 		public const int ErrorServerResponse = 902;
@@ -763,18 +763,6 @@ namespace Asn1Codec {
 			encodeResourcePath = true;
 			SetODataVersion(3);
 			a();
-		}
-
-		internal static bool IsNullOrEmpty(string value) {
-			// Null and zero-length strings both count as empty.
-			return value == null || !(ValueHelper.MeasureStringLength<string>(value, 518, 531) > 0);
-		}
-
-		internal static bool EqualsIgnoreCase(string first, string second) {
-			if (IsNullOrEmpty(first) || IsNullOrEmpty(second)) {
-				return false;
-			}
-			return MelmeTro.help.odata.pg_RSBnull_rst.ToLowerWithCulture<System.Globalization.CultureInfo, string>(first, RsaEncryptedKey.s(443, 'ƍ'), 140, '\u008E').Equals(second.ToLower(RsaEncryptedKey.s(254, 'È')));
 		}
 
 		private string CombinePath(string root, string path, bool encode) {
