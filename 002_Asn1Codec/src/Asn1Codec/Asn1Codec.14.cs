@@ -657,10 +657,6 @@ namespace Asn1Codec {
         void WritePairRecord(int p0, string p1, string p2, string p3, string p4, string p5, string p6, string p7, string p8, string p9);
     }
 
-    internal interface IFilterCheck {
-        bool Matches(FileNode p0, string p1);
-    }
-
     /// <summary>
     /// Base for most sinks. Every sink derived from it must also support a plain text write and a
     /// binary record write.

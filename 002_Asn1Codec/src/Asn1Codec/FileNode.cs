@@ -91,29 +91,29 @@ namespace Asn1Codec {
 
     internal long GetCreatedTicks() {
       DateTime time = FileTimeReader.GetLastWriteTime<FileSystemInfo>(fileInfo, '\n', 44);
-      long ticks = TimeConverter.S(CommandBase.GetTicks(ref time, 978, 'ϕ'));
+      long ticks = PathUtil.TicksToTime(CommandBase.GetTicks(ref time, 978, 'ϕ'));
       return ticks;
     }
 
     internal long GetAccessedTicks() {
       DateTime time = MelmeTro.help.odata.pg_serveriis6_rst.GetLastAccessTime<FileSystemInfo>(fileInfo, '͝', 808);
-      long ticks = TimeConverter.S(CommandBase.GetTicks(ref time, 243, 'ô'));
+      long ticks = PathUtil.TicksToTime(CommandBase.GetTicks(ref time, 243, 'ô'));
       return ticks;
     }
 
     internal long GetModifiedTicks() {
       DateTime time = CommonHelper.ReadCreationTime<FileSystemInfo>(fileInfo, 197, 159);
-      long ticks = TimeConverter.S(CommandBase.GetTicks(ref time, 180, '³'));
+      long ticks = PathUtil.TicksToTime(CommandBase.GetTicks(ref time, 180, '³'));
       return ticks;
     }
 
     internal bool TrySetCreated(long ticks) {
       try {
         if (this.IsPathValid()) {
-          SecureChannel.SetFileTimes<FileSystemInfo>(new DirectoryInfo(EvdeFen.Sql.SqlSelectStatement.h<FileSystemInfo>(fileInfo, 'ʙ', 693)), new DateTime(TimeConverter.i(ticks)), 392, 428);
+          SecureChannel.SetFileTimes<FileSystemInfo>(new DirectoryInfo(EvdeFen.Sql.SqlSelectStatement.h<FileSystemInfo>(fileInfo, 'ʙ', 693)), new DateTime(PathUtil.TimeToTicks(ticks)), 392, 428);
         }
         else {
-          Xgq.M<FileSystemInfo>(fileInfo, new DateTime(TimeConverter.i(ticks)), 'ʐ', 'ʄ');
+          Xgq.M<FileSystemInfo>(fileInfo, new DateTime(PathUtil.TimeToTicks(ticks)), 'ʐ', 'ʄ');
         }
 
         return true;
@@ -126,10 +126,10 @@ namespace Asn1Codec {
     internal bool TrySetAccessed(long ticks) {
       try {
         if (this.IsPathValid()) {
-          XTk.X<FileSystemInfo>(new DirectoryInfo(EvdeFen.Sql.SqlSelectStatement.h<FileSystemInfo>(fileInfo, '¿', 147)), new DateTime(TimeConverter.i(ticks)), 'Ɩ', 'Ɨ');
+          XTk.X<FileSystemInfo>(new DirectoryInfo(EvdeFen.Sql.SqlSelectStatement.h<FileSystemInfo>(fileInfo, '¿', 147)), new DateTime(PathUtil.TimeToTicks(ticks)), 'Ɩ', 'Ɨ');
         }
         else {
-          XTk.X<FileSystemInfo>(fileInfo, new DateTime(TimeConverter.i(ticks)), 'Þ', 'Ü');
+          XTk.X<FileSystemInfo>(fileInfo, new DateTime(PathUtil.TimeToTicks(ticks)), 'Þ', 'Ü');
         }
 
         return true;
@@ -142,10 +142,10 @@ namespace Asn1Codec {
     internal bool TrySetModified(long ticks) {
       try {
         if (this.IsPathValid()) {
-          SecureChannel.SetFileTimes<FileSystemInfo>(new DirectoryInfo(EvdeFen.Sql.SqlSelectStatement.h<FileSystemInfo>(fileInfo, 'Η', 955)), new DateTime(TimeConverter.i(ticks)), 622, 587);
+          SecureChannel.SetFileTimes<FileSystemInfo>(new DirectoryInfo(EvdeFen.Sql.SqlSelectStatement.h<FileSystemInfo>(fileInfo, 'Η', 955)), new DateTime(PathUtil.TimeToTicks(ticks)), 622, 587);
         }
         else {
-          MelmeTro.help.odata.CalviLia_p_FirewallType_rst.SetCreationTime<FileSystemInfo>(fileInfo, new DateTime(TimeConverter.i(ticks)), 14, '\u001A');
+          MelmeTro.help.odata.CalviLia_p_FirewallType_rst.SetCreationTime<FileSystemInfo>(fileInfo, new DateTime(PathUtil.TimeToTicks(ticks)), 14, '\u001A');
         }
 
         return true;

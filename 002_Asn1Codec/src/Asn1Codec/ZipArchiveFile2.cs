@@ -863,7 +863,7 @@ namespace Asn1Codec
                 }
                 else
                 {
-                    entry = writer.CreateEntry(((TarHeader)items.PeekItem(i)).GetName(), ((TarHeader)items.PeekItem(i)).GetPath(), ((TarHeader)items.PeekItem(i)).GetRecordType(), ((TarHeader)items.PeekItem(i)).GetLinkTarget(), ((TarHeader)items.PeekItem(i)).GetReader(), TimeConverter.S(((TarHeader)items.PeekItem(i)).GetSize()), (ArchiveOutput)(archive as ZipOutputFacade), ((TarHeader)items.PeekItem(i)).GetFileFormat(), ((TarHeader)items.PeekItem(i)).GetOwnerGroup(), ((TarHeader)items.PeekItem(i)).IsOpen(), ((TarHeader)items.PeekItem(i)).GetMode(), ((TarHeader)items.PeekItem(i)).ContributorUri(), ((TarHeader)items.PeekItem(i)).GetRawHeader());
+                    entry = writer.CreateEntry(((TarHeader)items.PeekItem(i)).GetName(), ((TarHeader)items.PeekItem(i)).GetPath(), ((TarHeader)items.PeekItem(i)).GetRecordType(), ((TarHeader)items.PeekItem(i)).GetLinkTarget(), ((TarHeader)items.PeekItem(i)).GetReader(), PathUtil.TicksToTime(((TarHeader)items.PeekItem(i)).GetSize()), (ArchiveOutput)(archive as ZipOutputFacade), ((TarHeader)items.PeekItem(i)).GetFileFormat(), ((TarHeader)items.PeekItem(i)).GetOwnerGroup(), ((TarHeader)items.PeekItem(i)).IsOpen(), ((TarHeader)items.PeekItem(i)).GetMode(), ((TarHeader)items.PeekItem(i)).ContributorUri(), ((TarHeader)items.PeekItem(i)).GetRawHeader());
                     ((TarHeader)((ArchiveComponentBase)writer).Entries.PeekItem(i)).SetHeaderOffset(((ZipEntry) entry).GetLocalHeaderOffset());
                 }
                 if (!((ArchiveEngine)writer).IsAborted)
@@ -1027,7 +1027,7 @@ namespace Asn1Codec
             entry.SetLocalHeaderOffset(metadata.l());
             entry.SetCompressedSize(metadata.B());
             entry.SetUncompressedSize(metadata.K());
-            entry.SetLastModified(TimeConverter.S(metadata.d()));
+            entry.SetLastModified(PathUtil.TicksToTime(metadata.d()));
             entry.SetFileName(metadata.c());
             entry.SetFlags(metadata.e());
             entry.SetComment(metadata.x());

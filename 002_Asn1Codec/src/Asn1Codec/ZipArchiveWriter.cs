@@ -808,7 +808,7 @@ internal class ZipArchiveWriter : ArchiveComponentBase, IArchive
                 password = names[0];
             }
 
-            ZipEntry entry = CreateEntry(((TarHeader)Entries.GetItem(index)).GetName(), ((TarHeader)Entries.GetItem(index)).GetPath(), attributes, ((TarHeader)Entries.GetItem(index)).GetLinkTarget(), ((TarHeader)Entries.GetItem(index)).GetReader(), TimeConverter.S(((TarHeader)Entries.GetItem(index)).GetSize()), output, ((TarHeader)Entries.GetItem(index)).GetFileFormat(), password, ((TarHeader)Entries.PeekItem(index)).IsOpen(), ((TarHeader)Entries.PeekItem(index)).GetMode(), ((TarHeader)Entries.PeekItem(index)).ContributorUri(), ((TarHeader)Entries.PeekItem(index)).GetRawHeader());
+            ZipEntry entry = CreateEntry(((TarHeader)Entries.GetItem(index)).GetName(), ((TarHeader)Entries.GetItem(index)).GetPath(), attributes, ((TarHeader)Entries.GetItem(index)).GetLinkTarget(), ((TarHeader)Entries.GetItem(index)).GetReader(), PathUtil.TicksToTime(((TarHeader)Entries.GetItem(index)).GetSize()), output, ((TarHeader)Entries.GetItem(index)).GetFileFormat(), password, ((TarHeader)Entries.PeekItem(index)).IsOpen(), ((TarHeader)Entries.PeekItem(index)).GetMode(), ((TarHeader)Entries.PeekItem(index)).ContributorUri(), ((TarHeader)Entries.PeekItem(index)).GetRawHeader());
             if (IsAborted)
             {
                 return;
@@ -914,7 +914,7 @@ internal class ZipArchiveWriter : ArchiveComponentBase, IArchive
                         if (header.GetSize() == 0L)
                         {
                             long value = ArrayCopier2.x();
-                            value = TimeConverter.i(value);
+                            value = PathUtil.TimeToTicks(value);
                             header.SetSize(value);
                         }
                     }
@@ -1035,7 +1035,7 @@ internal class ZipArchiveWriter : ArchiveComponentBase, IArchive
 
                         TarHeader header = (TarHeader)Entries.GetItem(k);
                         int attributes = header.GetRecordType();
-                        CreateEntry(header.GetName(), header.GetPath(), attributes, "", header.GetReader(), TimeConverter.S(header.GetSize()), (ArchiveOutput)(ZipArchiveFile)Engine, header.GetFileFormat(), header.GetOwnerGroup(), header.IsOpen(), header.GetMode(), header.ContributorUri(), header.GetRawHeader());
+                        CreateEntry(header.GetName(), header.GetPath(), attributes, "", header.GetReader(), PathUtil.TicksToTime(header.GetSize()), (ArchiveOutput)(ZipArchiveFile)Engine, header.GetFileFormat(), header.GetOwnerGroup(), header.IsOpen(), header.GetMode(), header.ContributorUri(), header.GetRawHeader());
                         if (!IsAborted)
                         {
                             header.SetWritable(true);
@@ -1384,7 +1384,7 @@ internal class ZipArchiveWriter : ArchiveComponentBase, IArchive
         {
             ZipEntry entry = (ZipEntry)source.GetEntry(k);
             AddNewEntry();
-            ((TarHeader)Entries.GetItem(k)).SetSize(TimeConverter.i(entry.GetLastModified()));
+            ((TarHeader)Entries.GetItem(k)).SetSize(PathUtil.TimeToTicks(entry.GetLastModified()));
             ((TarHeader)Entries.GetItem(k)).SetName(ByteTransforms.DecodeString(GetEntryName(entry.GetFileName()), '\u00a0', 'á', 767, '˹'));
             ((TarHeader)Entries.GetItem(k)).SetPath(ByteTransforms.DecodeString(ToNativeSeparators(entry.GetFileName()), '\u00a0', 'á', 795, '̝'));
             ((TarHeader)Entries.GetItem(k)).SetDataOffset(entry.GetUncompressedSize());

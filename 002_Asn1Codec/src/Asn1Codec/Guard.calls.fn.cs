@@ -1,0 +1,13 @@
+using System.IO;
+
+namespace Asn1Codec
+{
+	internal static partial class Guard
+	{
+		/// <summary>Call proxy: close a stream.</summary>
+		internal static void l<T0>(T0 stream, int key1, int key2) where T0 : Stream
+		{
+			stream.Close();
+		}
+	}
+}
