@@ -474,7 +474,7 @@ namespace Asn1Codec
         }
     }
 
-    internal class ConnectionEncoder : AsnValue
+    internal partial class ConnectionEncoder : AsnValue
     {
         internal EmptyIdentifier Header = new EmptyIdentifier();
 
@@ -523,13 +523,6 @@ namespace Asn1Codec
             }
 
             return result;
-        }
-
-        internal sealed class ConnectionState2
-        {
-            internal System.Net.Sockets.Socket Socket;
-            internal int BytesSent;
-            internal ConnectionState2() { }
         }
     }
 

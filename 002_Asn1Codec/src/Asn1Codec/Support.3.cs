@@ -81,9 +81,6 @@ namespace Asn1Codec {
 		}
 		internal ByteStream2(byte[] data, int offset, int count) : base((System.IO.Stream)new System.IO.MemoryStream(data, offset, count)) {
 		}
-		internal static System.Xml.XmlElement GetDocumentElement<T0>(T0 document, int check1, char check2) where T0 : System.Xml.XmlDocument {
-			return document.DocumentElement;
-		}
 		internal static object GetParameterValue<T0>(T0 parameter, short check1, int check2) where T0 : System.Data.Common.DbParameter {
 			return parameter.Value;
 		}
