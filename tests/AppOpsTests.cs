@@ -55,6 +55,25 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void AUserIsRenamedAndUpdatedKeepingItsToken()
+    {
+      string token = Token(App(dir, "appCreateUser", "-user", "frank", "-privileges", "GET", "-@json").output);
+      var r = App(dir, "appUpdateUser", "-user", "frank", "-newuser", "frances", "-privileges", "POST", "-maxrequest", "5");
+      Assert.True(r.code == 0, r.output + r.error);
+
+      r = App(dir, "appGetUsers", "-@json");
+      Assert.Contains("\"username\":\"frances\"", r.output);
+      Assert.DoesNotContain("frank", r.output);
+      Assert.Contains("\"authtoken\":\"" + token + "\"", r.output);
+      Assert.Contains("\"method\":\"POST\"", r.output);
+      Assert.Contains("\"maxrequest\":\"5\"", r.output);
+
+      r = App(dir, "appUpdateUser", "-user", "frank");
+      Assert.Equal(1, r.code);
+      Assert.Contains("does not exist", r.error);
+    }
+
+    [Fact]
     public void ASecondUserOfTheSameNameOrOneWithoutANameIsRefused()
     {
       Assert.Equal(0, App(dir, "appCreateUser", "-user", "bob", "-privileges", "GET").code);

@@ -72,7 +72,7 @@ namespace MelmeTro.AppOps
 			return false;
 		}
 		
-		private string GetMethodString(MIRORELContext cxt)
+		internal string GetMethodString(MIRORELContext cxt)
 		{
 			string methods = "";
 			string result = "";
