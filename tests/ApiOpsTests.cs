@@ -174,12 +174,13 @@ namespace MelmeTro.Tests
       {
         var r = App(app, "appCreateConnection", "-name", name, "-providerName", driver, "-connectionString", conn);
         Assert.True(r.code == 0, r.output + r.error);
-        r = App(app, "apiGetProviderTables", "-connectionName", name, "-tableorview", "TABLES");
+        r = App(app, "apiGetProviderTables", "-connectionName", name, "-tableorview", "TABLES", "-@json");
         Assert.True(r.code == 0, r.output + r.error);
-        Assert.Contains(P, r.output);
-        r = App(app, "apiGetProviderTableColumns", "-connectionName", name, "-table", P);
+        Assert.Contains("\"tablename\":\"" + P + "\"", r.output);
+        r = App(app, "apiGetProviderTableColumns", "-connectionName", name, "-table", P, "-@json");
         Assert.True(r.code == 0, r.output + r.error);
-        Assert.Contains("age", r.output);
+        Assert.Contains("\"columnname\":\"age\"", r.output);
+        Assert.Contains("\"isnullable\":", r.output);
         // MariaDB's routines are read by SQL only under the project's own MySQL provider (behind its licence).
         if (name == "my") continue;
         r = App(app, "apiGetProviderSPs", "-connectionName", name);

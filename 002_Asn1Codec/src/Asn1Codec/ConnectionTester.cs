@@ -285,10 +285,14 @@ namespace Asn1Codec
 			}
 		}
 
+		// The names the pages (listAvailableTables, listTableColumns, the template editor) read.
+		private static readonly System.Collections.Generic.Dictionary<string, string> TableOutputNames = new System.Collections.Generic.Dictionary<string, string> { { "name", "tablename" } };
+		private static readonly System.Collections.Generic.Dictionary<string, string> ColumnOutputNames = new System.Collections.Generic.Dictionary<string, string> { { "nullable", "isnullable" }, { "autoincrement", "isautoincrement" } };
+
 		/// <summary>
 		/// Runs the operation and pushes each item it gives.
 		/// </summary>
-		private static void PushResults(MIRORELContext ctx, string operation, MIRORELItem input)
+		private static void PushResults(MIRORELContext ctx, string operation, MIRORELItem input, System.Collections.Generic.Dictionary<string, string> names = null)
 		{
 			ResultCollector results = new ResultCollector();
 			ctx.Call(operation, input, results, ctx.CreateItem(), ctx.CreateItem());
@@ -296,7 +300,8 @@ namespace Asn1Codec
 			{
 				foreach (string[] output in item)
 				{
-					ctx.SetOutput(output[0], output[1]);
+					string name;
+					ctx.SetOutput(names != null && names.TryGetValue(output[0], out name) ? name : output[0], output[1]);
 				}
 				ctx.PushItem();
 			}
@@ -358,11 +363,11 @@ namespace Asn1Codec
 			string kind = StringUtil.rj(ctx.GetInput("tableorview"), "ALL");
 			if (!StringUtil.rP(kind, "VIEWS"))
 			{
-				PushResults(ctx, "dbListTables", DbInput(ctx, connectionString, providerName));
+				PushResults(ctx, "dbListTables", DbInput(ctx, connectionString, providerName), TableOutputNames);
 			}
 			if (!StringUtil.rP(kind, "TABLES"))
 			{
-				PushResults(ctx, "dbListViews", DbInput(ctx, connectionString, providerName));
+				PushResults(ctx, "dbListViews", DbInput(ctx, connectionString, providerName), TableOutputNames);
 			}
 		}
 
@@ -375,7 +380,7 @@ namespace Asn1Codec
 			}
 			MIRORELItem input = DbInput(ctx, connectionString, providerName);
 			input.SetAttr("table", table);
-			PushResults(ctx, "dbListColumns", input);
+			PushResults(ctx, "dbListColumns", input, ColumnOutputNames);
 		}
 
 		internal static void GetSPs(ConnectionBase3 operation, MIRORELContext ctx, string connectionString, string providerName)
