@@ -62,7 +62,7 @@ internal sealed class RYE
             RYn entry = (RYn)RjF.i(cache.v, str);
             if (entry != null && !entry.w())
             {
-                RjF.w(cache.v, str, null);
+                cache.v.Remove(str);
                 entry = null;
             }
             result = entry;
@@ -100,12 +100,12 @@ internal sealed class RYE
         if (oldest != null)
         {
             string key = oldest.Q();
-            RjF.w(cache.v, key, null);
+            cache.v.Remove(key);
         }
         for (int i = 0; i < expired.v(); i++)
         {
             string key = (string)expired.r(i);
-            RjF.w(cache.v, key, null);
+            cache.v.Remove(key);
         }
     }
     private object syncRoot;

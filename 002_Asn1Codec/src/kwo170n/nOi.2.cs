@@ -19,9 +19,9 @@ namespace kwo170n
         }
 
         /// <summary>
-        /// A public value, a symmetric key and a time, held by RYn.
+        /// A public value, a symmetric key and a time, held by RYn (a struct: RYn never creates it).
         /// </summary>
-        internal sealed class Q
+        internal struct Q
         {
             internal long H;
 
