@@ -59,5 +59,63 @@ namespace MelmeTro.Tests
       Assert.Equal("2024", year.Evaluate(new[] { "2024-05-06" }));
       Assert.ThrowsAny<System.Exception>(() => year.Evaluate(new[] { "2024-05-06", "x" }));
     }
+
+    [Fact]
+    public void NpgsqlDialectIsFoundByProviderNameAndWritesPostgreSqlDefinitions()
+    {
+      ProviderBase provider = ProviderBase.ForProviderName("npgsql");
+      Assert.IsType<NpgsqlDialect>(provider);
+      EvdeFen.Sql.Dialect dialect = provider.GetDialect();
+      // Unquoted names fold to lower case; IF EXISTS is written back only where it was asked for.
+      Assert.Equal("ALTER TABLE \"t\" ADD COLUMN \"name\" VARCHAR(20) NOT NULL",
+        provider.BuildStatement(EvdeFen.Sql.SqlParser.Parse("ALTER TABLE t ADD COLUMN Name VARCHAR(20) NOT NULL", dialect)));
+      Assert.Equal("ALTER TABLE \"t\" DROP COLUMN IF EXISTS \"name\"",
+        provider.BuildStatement(EvdeFen.Sql.SqlParser.Parse("ALTER TABLE t DROP COLUMN IF EXISTS Name", dialect)));
+      Assert.Equal("ALTER TABLE \"t\" DROP COLUMN \"name\"",
+        provider.BuildStatement(EvdeFen.Sql.SqlParser.Parse("ALTER TABLE t DROP COLUMN Name", dialect)));
+      Assert.Equal("SELECT \"a\" FROM \"t\" LIMIT 5  OFFSET 10",
+        provider.BuildStatement(EvdeFen.Sql.SqlParser.Parse("SELECT a FROM t LIMIT 5 OFFSET 10", dialect)).TrimEnd());
+    }
+
+    [Fact]
+    public void OleDbDialectIsFoundByProviderNameAndPagesAsSqlServerDoes()
+    {
+      ProviderBase provider = ProviderBase.ForProviderName("system.data.oledb");
+      Assert.IsType<OleDbDialect>(provider);
+      // LIMIT with OFFSET becomes a ROW_NUMBER window: rows 11 to 15 in the sort order.
+      Assert.Equal("SELECT * FROM (SELECT ROW_NUMBER() OVER (ORDER BY [a] ASC ) AS RowNum, [a] FROM t WHERE [b] = 1) AS RowConstrainedResult WHERE RowNum >= 11 AND RowNum < 16 ORDER BY RowNum",
+        provider.BuildStatement(EvdeFen.Sql.SqlParser.Parse("SELECT a FROM t WHERE b = 1 ORDER BY a LIMIT 5 OFFSET 10", provider.GetDialect())));
+      Assert.IsType<JetOleDbDialect>(ProviderBase.ForProviderName("Microsoft.Jet.OLEDB.4.0"));
+    }
+
+    [Fact]
+    public void SchemaScriptDescribesTheColumnsAndCallsTheGivenOperations()
+    {
+      EvdeFen.Sql.TableInfo table = new EvdeFen.Sql.TableInfo("", "", "Orders", "TABLE", "", "The orders", false, null);
+      // ordinal, id, catalog, schema, table alias, name, type (11 int), size, precision, scale, type name,
+      // db-generated, owned by db, hidden, nullable, read-only, key, auto-increment, description, reference, extra
+      EvdeFen.Sql.ColumnInfo id = new EvdeFen.Sql.ColumnInfo(0, "Id", "", "", "Orders", "Id", 11, 10, 10, 0, "int",
+        false, true, false, false, false, true, false, "The order id", "", null);
+      EvdeFen.Sql.ColumnInfo name = new EvdeFen.Sql.ColumnInfo("Name", 16, 40);
+      string script = SchemaHelper.BuildScript(table, new[] { id, name }, null, "dbGet", "dbPost", "", "", "", true);
+      Assert.Contains("<mirorel:info title=\"Orders\" description=\"The orders\">", script);
+      Assert.Contains("<attr name=\"Id\" xs:type=\"int\" key=\"true\" readonly=\"false\" description=\"The order id\"/>", script);
+      Assert.Contains("<attr name=\"Name\" xs:type=\"string\" columnsize=\"40\"", script);
+      Assert.Contains("<mirorel:script method=\"GET\">\r\n    <mirorel:call op=\"dbGet\">", script);
+      Assert.Contains("<mirorel:call op=\"dbPost\">", script);
+      // An operation left empty gets no method script.
+      Assert.DoesNotContain("method=\"MERGE\"", script);
+    }
+
+    [Fact]
+    public void RadixFormatterConvertsBetweenBasesAndWantsAnOutputBase()
+    {
+      RadixFormatter radix = new RadixFormatter();
+      Assert.Equal("FF", radix.Format("255", new[] { "16" }));
+      Assert.Equal("255", radix.Format("FF", new[] { "10", "16" }));
+      Assert.Equal("11111111", radix.Format("377", new[] { "2", "8" }));
+      Assert.Equal("0", radix.Format("0", new[] { "36" }));
+      Assert.ThrowsAny<System.Exception>(() => radix.Format("255", new string[0]));
+    }
   }
 }
