@@ -318,10 +318,10 @@ namespace kwo170n
             if (map != null)
             {
                 nQi keys = new nQi(map);
-                keys.P();
-                for (int index = 0; index < keys.y(); index++)
+                keys.Sort();
+                for (int index = 0; index < keys.Count(); index++)
                 {
-                    string name = keys.P(index);
+                    string name = keys.GetAt(index);
                     if (!this.ContainsName(names, name))
                     {
                         columns.Add(nwZ.A(catalog, schema, table, name, "2000", ordinal++, "string", false, true, null, "", "", "", false, null, false));

@@ -6,7 +6,7 @@ namespace kwo170n
     /// Comparer that orders keys by the integer each one maps to in order. Both keys must be
     /// present and map to ints.
     /// </summary>
-    internal sealed partial class nQi : npT<string>
+    internal sealed partial class nQi : Asn1Codec.LookupCollection<string>
     {
         private Hashtable order;
 
@@ -25,7 +25,7 @@ namespace kwo170n
             return keys;
         }
 
-        public override int eo(string key0, string key1)
+        public override int Compare(string key0, string key1)
         {
             int num = (int)Eku.S<Hashtable, object>(this.order, key0, 'ɪ', 604);
             int num2 = (int)Eku.S<Hashtable, object>(this.order, key1, 'Ǖ', 483);
@@ -48,7 +48,7 @@ namespace kwo170n
             return result;
         }
 
-        protected internal override string tj(string key)
+        protected internal override string GetKey(string key)
         {
             object result = null;
             return result as string;

@@ -822,11 +822,11 @@ namespace kwo170n
 			if (fieldMap as System.Collections.Hashtable != null)
 			{
 				nQi keys = new nQi((Hashtable)fieldMap);
-				keys.P();
+				keys.Sort();
 
-				for (int i = 0; i < keys.y(); i++)
+				for (int i = 0; i < keys.Count(); i++)
 				{
-					((ng<ESn>)columns).Add(nwZ.A((string)catalogName, (string)schemaName, q, keys.P(i), "2000", position++, "string", false, true,  null, "", "", "", false,  null, false));
+					((ng<ESn>)columns).Add(nwZ.A((string)catalogName, (string)schemaName, q, keys.GetAt(i), "2000", position++, "string", false, true,  null, "", "", "", false,  null, false));
 				}
 			}
 			else
