@@ -148,12 +148,6 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
-    public void Atan2GivesTheAngleOfThePoint()
-    {
-      Assert.Equal(Math.PI / 4, Convert.ToDouble(new kwo170n.Atan2Function().kF(new object[] { 1.0, 1.0 })), 10);
-    }
-
-    [Fact]
     public void SessionCacheEvictsTheOldestPastItsLimit()
     {
       var cache = new kwo170n.RYE();

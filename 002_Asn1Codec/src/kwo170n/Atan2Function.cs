@@ -2,8 +2,20 @@ using System;
 
 namespace kwo170n
 {
-	public partial class Atan2Function : nvi
+	public class Atan2Function : nvi
 	{
+		internal sealed class State
+		{
+			internal int Index;
+
+			internal RdX Row;
+
+			internal FSp Source;
+
+			internal string Name;
+
+			internal bool Done;
+		}
 
 		private Fka.akh inner = new Fka.akh();
 

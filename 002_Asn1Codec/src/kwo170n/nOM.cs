@@ -2,7 +2,7 @@ using System;
 
 namespace kwo170n
 {
-    public partial class nOM : nvi
+    public class nOM : nvi
     {
         public nOM()
             : base("DATETIME2FROMPARTS", 6, 8, 8)
@@ -131,5 +131,13 @@ namespace kwo170n
             }
         }
 
+        internal sealed class Holder
+        {
+            internal FpX Value;
+
+            internal Holder()
+            {
+            }
+        }
     }
 }
