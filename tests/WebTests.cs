@@ -170,6 +170,20 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void TheRequestLogResourceListsTheSitesRequestsWithTheirUrls()
+    {
+      Assert.Equal(200, Get("/list.rsd?dir=" + Uri.EscapeDataString(Path.Combine(dir, "files"))).status);
+      string logged = "";
+      for (int i = 0; i < 50 && !logged.Contains("\"url\":\"/list.rsd?dir="); i++)
+      {
+        System.Threading.Thread.Sleep(100);
+        logged = Admin("GET", "/src/requests.rsd?@json", null).body;
+      }
+      Assert.Contains("\"url\":\"/list.rsd?dir=", logged);
+      Assert.Contains("\"remoteip\":\"127.0.0.1\"", logged);
+    }
+
+    [Fact]
     public void TheAdminResourcesRefuseARequestFromAnotherSite()
     {
       Assert.Equal(403, Get("/src/users.rsd?@json").status);

@@ -125,6 +125,8 @@ public class Xsp4Host : MarshalByRefObject
     // path info (/api.rsc/$metadata: the page api.rsc, path info /$metadata); SimpleWorkerRequest
     // alone takes what follows a page's first '/' as path info.
     public override string GetUriPath() { return path; }
+    // The request line's URL, as xsp gives it (SimpleWorkerRequest rebuilds it from page and path info).
+    public override string GetRawUrl() { string q = GetQueryString(); return string.IsNullOrEmpty(q) ? path : path + "?" + q; }
     public override string GetFilePath() { return path.Substring(0, FileEnd()); }
     public override string GetPathInfo() { return path.Substring(FileEnd()); }
     public override string GetFilePathTranslated() { return Path.Combine(HttpRuntime.AppDomainAppPath, GetFilePath().TrimStart('/')); }
