@@ -2652,10 +2652,10 @@ namespace Asn1Codec
             return dirEntries.GetCount();
         }
 
-        public ConnectionRecord GetDirEntry(int index)
+        public ItemRecord GetDirEntry(int index)
         {
             EnsureDirEntry(index);
-            return (ConnectionRecord)dirEntries.GetItem(index);
+            return (ItemRecord)dirEntries.GetItem(index);
         }
 
         internal void EnsureDirEntry(int index)
@@ -2666,7 +2666,7 @@ namespace Asn1Codec
             }
             if (dirEntries.GetItem(index) == null)
             {
-                dirEntries.InsertAtIndex(new ConnectionRecord(), index);
+                dirEntries.InsertAtIndex(new ItemRecord(), index);
             }
         }
 
@@ -2910,7 +2910,7 @@ namespace Asn1Codec
             {
                 if (maxDirEntries == -1 || (maxDirEntries > 0 && dirEntries.GetCount() < maxDirEntries))
                 {
-                    ConnectionRecord entry = new ConnectionRecord(line, fileName, isDir, fileSize, fileDate);
+                    ItemRecord entry = new ItemRecord(line, fileName, isDir, fileSize, fileDate);
                     dirEntries.AddItem(entry);
                 }
                 if (eventSink != null)
