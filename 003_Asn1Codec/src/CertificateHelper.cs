@@ -328,16 +328,16 @@ namespace Asn1Codec
 		}
 
 		// Gets the RSA key parameters of g.
-		public static object GetRsaParameters(ByteSource g)
+		public static object GetRsaParameters(Certificate g)
 		{
 			return GetKeyParameters(g, false);
 		}
 
 		// Gets the RSA key parameters of g, optionally only the public part.
-		public static object GetKeyParameters(ByteSource g, bool p)
+		public static object GetKeyParameters(Certificate g, bool p)
 		{
-			IDecryptorSource t = p ? null : (IEncryptorSource)g.JW();
-			IDecryptorSource y = (IDecryptorFactory)g.Jt();
+			IDecryptorSource t = p ? null : (IEncryptorSource)g.QJ();
+			IDecryptorSource y = (IDecryptorFactory)g.Qv();
 
 			// The public part is dropped when the text from qE() is empty, and the private part
 			// when ql() is false. If both are dropped the result is null.
@@ -385,10 +385,10 @@ namespace Asn1Codec
 		}
 
 		// Gets the DSA key parameters of g.
-		public static object GetDsaKeyParameters(ByteSource g)
+		public static object GetDsaKeyParameters(Certificate g)
 		{
-			IFactory p = (IFactory)g.JW();
-			IResponseFactory t = (IResponseFactory)g.Jt();
+			IFactory p = (IFactory)g.QJ();
+			IResponseFactory t = (IResponseFactory)g.Qv();
 
 			if(StringLengthHelper.J<string>(g.qE(), 795, 824) <= 0) t = null;
 			if(!g.ql()) p = null;
@@ -431,10 +431,10 @@ namespace Asn1Codec
 		}
 
 		// Gets the EC key parameters of g.
-		public static object GetEcKeyParameters(ByteSource g)
+		public static object GetEcKeyParameters(Certificate g)
 		{
-			IRequestSource p = (IRequestSource)g.JW();
-			IModelSource t = (IModelSource)g.Jt();
+			IRequestSource p = (IRequestSource)g.QJ();
+			IModelSource t = (IModelSource)g.Qv();
 
 			if(StringLengthHelper.J<string>(g.qE(), 802, 769) <= 0) t = null;
 			if(!g.ql()) p = null;
@@ -560,21 +560,21 @@ namespace Asn1Codec
 
 		// Encodes the specified key to the xml string.
 		// This method is equivalent to .NET ToXmlString().
-		public static string ExportPublicKeyXml(ByteSource g, bool p)
+		public static string ExportPublicKeyXml(Certificate g, bool p)
 		{
 			object t;
 			RSAParameters y;
 			object aa;
 			DSAParameters ab;
 			if(g == null) return string.Empty;
-			if(g.qA() == 1) // RSA private key or public key
+			if(g.fh() == 1) // RSA private key or public key
 			{
 				t = GetRsaParameters(g);
 				if(t == null) return string.Empty;
 				y = (RSAParameters)t;
 				return RsaToXml(y, p);
 			}
-			else if(g.qA() == 2) // DSA private key or public key
+			else if(g.fh() == 2) // DSA private key or public key
 			{
 				aa = GetDsaKeyParameters(g);
 				if(aa == null) return string.Empty;
@@ -1065,7 +1065,7 @@ namespace Asn1Codec
 		// ad: Certificate extensions.
 		// ae: Key length.
 		// ag: Signature algorithm.
-		public static byte[] CreatePfx(string g, int p, string t, int y, int aa, ByteSource ab, TableInfo2 ac, EntryList ad, int ae, string ag)
+		public static byte[] CreatePfx(string g, int p, string t, int y, int aa, Certificate ab, TableInfo2 ac, EntryList ad, int ae, string ag)
 		{
 			string ah = "1.2.840.113549.1.1.1";
 			string aj = MapSignatureAlgorithmOid(ag);
@@ -1163,7 +1163,7 @@ namespace Asn1Codec
 			// certificate is tied to the key.
 			if(ab != null)
 			{
-				ByteSource[] cu = (ByteSource[])ab.l();
+				Certificate[] cu = (Certificate[])ab.l();
 				for(int u465 = 0; u465 < cu.Length; u465++)
 				{
 					NetworkAdapterHelper ea = new NetworkAdapterHelper();
@@ -1220,7 +1220,7 @@ namespace Asn1Codec
 		// ab: Issuer certificate; if null, the certificate is self-signed.
 		// ac: Certificate extensions.
 		// ad: Signature algorithm.
-		public static SignedDataElement CreateCertificate(object g, string p, int t, int y, int aa, ByteSource ab, EntryList ac, string ad)
+		public static SignedDataElement CreateCertificate(object g, string p, int t, int y, int aa, Certificate ab, EntryList ac, string ad)
 		{
 			string ae = "1.2.840.113549.1.1.1"; // RSA
 			string ag = MapSignatureAlgorithmOid(ad);
@@ -1354,13 +1354,13 @@ namespace Asn1Codec
 
 			if(ab != null)
 			{
-				if(ab.qA() == 1)
+				if(ab.fh() == 1)
 				{
 					aj.Body.X.ObjectId = ag;
 					RSAParameters bu = (RSAParameters)GetRsaParameters(ab);
 					ak = CryptoHelper.SignWithAlgorithm(bu, aj.Header.GetBytes(), GetRsaHashName(ag));
 				}
-				else if(ab.qA() == 2)
+				else if(ab.fh() == 2)
 				{
 					aj.Body.X.ObjectId = ag;
 					DSAParameters bw = (DSAParameters)GetDsaKeyParameters(ab);
@@ -1372,7 +1372,7 @@ namespace Asn1Codec
 
 					ak = cq.GetBytes();
 				}
-				else if(ab.qA() == 3) throw new OpmlException("Issue EC certificate is not supported.");
+				else if(ab.fh() == 3) throw new OpmlException("Issue EC certificate is not supported.");
 			}
 			else
 			{
@@ -1427,7 +1427,7 @@ namespace Asn1Codec
 			CertificateChoice t = new CertificateChoice();
 
 			t.ReadRequired(g);
-			bool y = VerifySignature(t.Certificate, new ByteSource(p));
+			bool y = VerifySignature(t.Certificate, new Certificate(p));
 			return y;
 		}
 
@@ -1435,16 +1435,16 @@ namespace Asn1Codec
 		// g: The certificate to check.
 		// p: The certificate containing the public key of the signer.
 		// Returns: true, if the signature matches.
-		public static bool VerifySignature(SignedDataElement g, ByteSource p)
+		public static bool VerifySignature(SignedDataElement g, Certificate p)
 		{
-			if(p.qA() == 1)
+			if(p.fh() == 1)
 			{
 				// RSA signature
 				RSAParameters t = (RSAParameters)GetRsaParameters(p);
 				bool aa = CryptoHelper.VerifySignature(t, g.Footer.Data, g.Header.GetBytes(), GetRsaHashName(g.Body.X.ObjectId));
 				return aa;
 			}
-			else if(p.qA() == 2) // DSA
+			else if(p.fh() == 2) // DSA
 			{
 				DSAParameters y = (DSAParameters)GetDsaKeyParameters(p);
 
@@ -1461,7 +1461,7 @@ namespace Asn1Codec
 				bool ac = CryptoHelper.VerifySignature(y, ab, g.Header.GetBytes(), "SHA1");
 				return ac;
 			}
-			else if(p.qA() == 3) // EC
+			else if(p.fh() == 3) // EC
 			{
 				EccParameters y = (EccParameters)GetEcKeyParameters(p);
 
@@ -2995,9 +2995,9 @@ namespace Asn1Codec
 
 		// Loads a CSR from the file path g, or from g as PEM or DER text, and verifies its signature.
 		// p: If not empty, p[0] receives a text description of the CSR.
-		public static ByteSource ParseCertificateRequest(string g, string[] p)
+		public static Certificate ParseCertificateRequest(string g, string[] p)
 		{
-			ByteSource t = null;
+			Certificate t = null;
 			string aa;
 			string ab;
 			string ac;
@@ -3086,7 +3086,7 @@ namespace Asn1Codec
 			}
 
 			// Convert to new object.
-			t = new ByteSource(PemEncodingHelper.EncodeAsciiOrLatin1Bytes(ExportPublicKeyPem(ak.PrimaryBlock.O)));
+			t = new Certificate(PemEncodingHelper.EncodeAsciiOrLatin1Bytes(ExportPublicKeyPem(ak.PrimaryBlock.O)));
 			t.r().a(true);
 			t.r().X("" + ak.PrimaryBlock.J.IntegerValue);
 			t.r().b(MapSignatureAlgorithmName(ak.SecondaryBlock.X.ObjectId));
@@ -3096,7 +3096,7 @@ namespace Asn1Codec
 			if(p != null && p.Length > 0)
 			{
 				string[] ai = new string[6];
-				// {0} to {5} are placeholders, replaced in the last step after the ByteSource
+				// {0} to {5} are placeholders, replaced in the last step after the Certificate
 				// fields are filled.
 				ai[0] = "Certificate Request:\n    Data:\n        Version: {0} (0x{1})\n        Subject: {2}\n        Subject Public Key Info:\n            Public Key Algorithm: {3}\n                Public-Key: ({4} bit)\n";
 				ai[1] = FormatPublicKeyText(ak.PrimaryBlock.O, "                ", 16, "\n");

@@ -10,7 +10,7 @@ namespace Asn1Codec
       internal byte[] Buffer;
       internal TlsContext Response;
       internal ByteBuffer Headers;
-      internal ByteSource Status;
+      internal Certificate Status;
       internal CacheEntry Cache;
       internal bool IsCompleted;
       internal EntryCache Flags;
@@ -28,7 +28,7 @@ namespace Asn1Codec
       internal long Length;
       internal string Query;
       internal IBufferStream Session;
-      internal IFileSink Lock;
+      internal IBaseSink Lock;
 
       internal RequestState()
       {

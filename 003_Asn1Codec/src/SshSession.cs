@@ -439,7 +439,7 @@ namespace Asn1Codec
             return this.publicKeyAlgorithms;
         }
 
-        public ByteSource GetClientCertificate()
+        public Certificate GetClientCertificate()
         {
             return this.state.input;
         }
@@ -569,7 +569,7 @@ namespace Asn1Codec
             this.publicKeyAlgorithms = SshAlgorithms.NegotiatePublicKey(algorithms);
         }
 
-        public void SetCertificate(ByteSource certificate)
+        public void SetCertificate(Certificate certificate)
         {
             if (!(certificate == null || certificate.ql()))
             {
@@ -1166,10 +1166,10 @@ namespace Asn1Codec
 
         protected internal bool VerifySignature(byte[] key, string algorithm, byte[] signature, byte[] data)
         {
-            return this.VerifySignatureWithKey(new ByteSource(10, key, "", ""), algorithm, signature, data);
+            return this.VerifySignatureWithKey(new Certificate(10, key, "", ""), algorithm, signature, data);
         }
 
-        protected internal bool VerifySignatureWithKey(ByteSource key, string algorithm, byte[] signature, byte[] data)
+        protected internal bool VerifySignatureWithKey(Certificate key, string algorithm, byte[] signature, byte[] data)
         {
             ByteBuffer reader = new ByteBuffer(signature);
             byte[] rawSignature = null;
@@ -1238,16 +1238,16 @@ namespace Asn1Codec
             packet.WritePayload(value);
         }
 
-        public static object GetKeyParameters(ByteSource key, bool publicOnly)
+        public static object GetKeyParameters(Certificate key, bool publicOnly)
         {
-            if (key.qA() == 1)
+            if (key.fh() == 1)
             {
                 IEncryptorSource privateKey = null;
                 if (!publicOnly)
                 {
-                    privateKey = (IEncryptorSource)key.JW();
+                    privateKey = (IEncryptorSource)key.QJ();
                 }
-                IDecryptorFactory publicKey = (IDecryptorFactory)key.Jt();
+                IDecryptorFactory publicKey = (IDecryptorFactory)key.Qv();
                 if (privateKey == null && publicKey == null)
                 {
                     return null;
@@ -1275,14 +1275,14 @@ namespace Asn1Codec
                 }
                 return rsa;
             }
-            if (key.qA() == 3)
+            if (key.fh() == 3)
             {
                 IRequestSource privateKey = null;
                 if (!publicOnly)
                 {
-                    privateKey = (IRequestSource)key.JW();
+                    privateKey = (IRequestSource)key.QJ();
                 }
-                IModelSource publicKey = (IModelSource)key.Jt();
+                IModelSource publicKey = (IModelSource)key.Qv();
                 if (privateKey == null && publicKey == null)
                 {
                     return null;
@@ -1292,9 +1292,9 @@ namespace Asn1Codec
             IFactory dsaPrivate = null;
             if (!publicOnly)
             {
-                dsaPrivate = (IFactory)key.JW();
+                dsaPrivate = (IFactory)key.QJ();
             }
-            IResponseFactory dsaPublic = (IResponseFactory)key.Jt();
+            IResponseFactory dsaPublic = (IResponseFactory)key.Qv();
             if (dsaPrivate == null && dsaPublic == null)
             {
                 return null;
@@ -2178,7 +2178,7 @@ namespace Asn1Codec
         {
             if (this.state.input != null && this.state.input.ql())
             {
-                return this.state.input.qA();
+                return this.state.input.fh();
             }
             return 0;
         }

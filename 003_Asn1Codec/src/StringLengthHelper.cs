@@ -26,7 +26,7 @@ namespace Asn1Codec
       {
          internal ByteBuffer2 Source;
          internal bool IsReady;
-         internal ByteSource Anchor;
+         internal Certificate Anchor;
          internal long Position;
          internal bool IsClosed;
          internal StreamAdapter Origin;
