@@ -5,7 +5,7 @@ namespace Asn1Codec
     /// <summary>
     /// Adds header, pair and transfer callbacks to IRecordBuilder.
     /// </summary>
-    internal interface IEventEmitter : IEventSink, IFileSink
+    internal interface IEventEmitter : IEventSink, IBaseSink
     {
         /// <summary>
         /// Passes a header name, its value and any extra values.

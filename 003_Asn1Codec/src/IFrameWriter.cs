@@ -3,9 +3,9 @@ namespace Asn1Codec
     using System.Runtime.CompilerServices;
 
     /// <summary>
-    /// Adds header and transfer callbacks to IRecordReader.
+    /// Adds header and transfer callbacks to ITimeSink.
     /// </summary>
-    internal interface IFrameWriter : IRecordReader, IFileSink
+    internal interface IFrameWriter : ITimeSink, IBaseSink
     {
         void OnHeaders(string name, string value, string[] values);
         void OnText(string text);

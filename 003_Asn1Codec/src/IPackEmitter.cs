@@ -5,7 +5,7 @@ namespace Asn1Codec
     /// <summary>
     /// Header and transfer callbacks over IFileSinkExtended.
     /// </summary>
-    internal interface IPackEmitter : IFileSinkExtended, IFileSink
+    internal interface IPackEmitter : IFileSinkExtended, IBaseSink
     {
         void OnHeaders(string name, string value, string[] values);
         void OnText(string text);

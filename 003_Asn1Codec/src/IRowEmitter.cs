@@ -3,9 +3,9 @@ namespace Asn1Codec
     using System.Runtime.CompilerServices;
 
     /// <summary>
-    /// Adds header and transfer callbacks to IRecordCounter.
+    /// Adds header and transfer callbacks to IStatSink.
     /// </summary>
-    internal interface IRowEmitter : IRecordCounter, IFileSink
+    internal interface IRowEmitter : IStatSink, IBaseSink
     {
         void OnHeaders(string name, string value, string[] values);
         void OnText(string text);

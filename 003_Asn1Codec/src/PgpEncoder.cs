@@ -15,7 +15,7 @@ namespace Asn1Codec {
             processor = new PgpProcessor(this, context);
             notEmitter = !(owner is IRowEmitter);
             if (!notEmitter) {
-                IFileSink sink;
+                IBaseSink sink;
                 PgpEncoder self = this;
                 sink = (IRowEmitter) owner;
                 self.completion.Outcome = (IRowEmitter) sink;

@@ -47,7 +47,7 @@ namespace Asn1Codec {
             internal SecureHandle Handle;
             internal nsoftware.Sys.Internal.Public.SecHandle SecurityHandle;
             internal IBufferStream Stream;
-            internal IFileSink Sink;
+            internal IBaseSink Sink;
             internal SessionContext() :
             base() {
             }

@@ -11,7 +11,7 @@ namespace Asn1Codec{
     /// <summary>
     ///   The Tar component allows you to package or retrieve files with tar (ustar format).
     /// </summary>
-    internal class TarArchive : ArchiveComponentBase, IByteSink, ICountWriter, ICountReader {
+    internal class TarArchive : ArchiveComponentBase, IArchiveCallback, ICountWriter, ICountReader {
 		public const int StatusClosed = 0;
 		public const int StatusOpen = 1;
 		private const int OctalDigitZero = 48;
@@ -75,7 +75,7 @@ namespace Asn1Codec{
 			this.extraData.Items.Clear();
 		}
 		
-		public void WriteSafely(byte[] ac, int ad, int ae) {
+		public void TryWrite(byte[] ac, int ad, int ae) {
 			this.ReportProgress(ac, ae, this.fileName, this.lastOffset);
 		}
 		
