@@ -151,7 +151,7 @@ namespace Asn1Codec
 			authenticated = false;
 		}
 
-		public override void SetEventHandlers(object eventSink)
+		public override void AssignCallbacks(object eventSink)
 		{
 			if (eventSink is IGroupWriter)
 			{
@@ -161,14 +161,14 @@ namespace Asn1Codec
 			{
 				clientEvents = (IGroupBase)eventSink;
 			}
-			base.SetEventHandlers(eventSink);
+			base.AssignCallbacks(eventSink);
 		}
 
-		public override void ClearEventHandlers()
+		public override void GetRecordFile()
 		{
 			channelEvents = null;
 			clientEvents = null;
-			base.ClearEventHandlers();
+			base.GetRecordFile();
 		}
 
 		public bool IsAuthenticated()
@@ -309,9 +309,9 @@ namespace Asn1Codec
 			return options.Content;
 		}
 
-		public override void ResetAndReinit()
+		public override void ResetState()
 		{
-			base.ResetAndReinit();
+			base.ResetState();
 			InitializeDefaults();
 		}
 
@@ -354,7 +354,7 @@ namespace Asn1Codec
 				{
 					if (!IsConnected2())
 					{
-						OnError(OpmlException.GetErrorCode(ex), OpmlException.GetErrorText(ex));
+						OnErrorReported(OpmlException.GetErrorCode(ex), OpmlException.GetErrorText(ex));
 						OnReconnectFailed(OpmlException.GetErrorCode(ex), OpmlException.GetErrorText(ex), retryCount + 1, remaining);
 					}
 					throw new CryptoException(ex);
@@ -402,7 +402,7 @@ namespace Asn1Codec
 					reconnectEnabled = false;
 					if (!IsConnected2())
 					{
-						OnError(ReconnectStopped, "Reconnection attempts stopped. MaxRetryCount reached.");
+						OnErrorReported(ReconnectStopped, "Reconnection attempts stopped. MaxRetryCount reached.");
 					}
 				}
 				nextRetryTime = CharTables.CurrentTimeMillis() + retryInterval * 1000;
@@ -410,12 +410,12 @@ namespace Asn1Codec
 			}
 		}
 
-		internal override void CheckKeepAlive(int timeout)
+		internal override void WaitForMilliseconds(int timeout)
 		{
 			Exception error = null;
 			try
 			{
-				base.CheckKeepAlive(timeout);
+				base.WaitForMilliseconds(timeout);
 			}
 			catch (Exception ex)
 			{
@@ -426,7 +426,7 @@ namespace Asn1Codec
 			{
 				if (error != null)
 				{
-					OnError(OpmlException.GetErrorCode(error), OpmlException.GetErrorText(error));
+					OnErrorReported(OpmlException.GetErrorCode(error), OpmlException.GetErrorText(error));
 					ResetSessionState();
 				}
 				lock (syncRoot)
@@ -440,7 +440,7 @@ namespace Asn1Codec
 			}
 		}
 
-		protected internal override string ApplyConfigOption(ConfigReader setting)
+		protected internal override string ApplyConfigProperty(IConfigReader setting)
 		{
 			if (setting.NameIs("UseNone"))
 			{
@@ -616,7 +616,7 @@ namespace Asn1Codec
 			}
 			else
 			{
-				return base.ApplyConfigOption(setting);
+				return base.ApplyConfigProperty(setting);
 			}
 			return "";
 		}
@@ -1457,7 +1457,7 @@ namespace Asn1Codec
 					this.LogMessage("Userauth banner: " + packet.ReadString("UTF-8"));
 					break;
 				case 64:
-					OnError(1032, "(" + packet.ReadInt() + "." + packet.ReadInt() + ") " + packet.ReadString("UTF-8"));
+					OnErrorReported(1032, "(" + packet.ReadInt() + "." + packet.ReadInt() + ") " + packet.ReadString("UTF-8"));
 					break;
 				default:
 					return base.HandleUserAuthMessage(packet);
@@ -1623,9 +1623,9 @@ namespace Asn1Codec
 			}
 		}
 
-		public override void OnAuthenticated(int code, string text)
+		public override void RaiseClosed(int code, string text)
 		{
-			base.OnAuthenticated(code, text);
+			base.RaiseClosed(code, text);
 			if (channelEvents != null)
 			{
 				channelEvents.Disconnected(code, text);
@@ -1639,7 +1639,7 @@ namespace Asn1Codec
 			}
 		}
 
-		public override void OnError(int code, string text)
+		public override void OnErrorReported(int code, string text)
 		{
 			if (channelEvents != null)
 			{
