@@ -130,7 +130,7 @@ namespace Asn1Codec
         internal int SocksProxyType;
         internal int SocksProxyTimeout;
         internal string SocksProxyUser;
-        private TransformSettings.CryptoState state;
+        private XmlTransform.CryptoState state;
 
         public abstract void SetSessionId(BigNumber2 value);
         public abstract void SetKeySet(BigNumber2 value);
@@ -162,7 +162,7 @@ namespace Asn1Codec
 
         public SshSession(object owner, Socket socket, object context) : base(owner, socket, context)
         {
-            this.state = new TransformSettings.CryptoState();
+            this.state = new XmlTransform.CryptoState();
             this.state.processors = new EntryList();
             this.AcceptAnyVersion = true;
             this.RemoteVersion = null;
