@@ -1606,16 +1606,16 @@ namespace Asn1Codec
 		{
 		}
 
-		public override void OnDebugMessage(int code, string text)
+		public override void RaiseConnectionError(int code, string text)
 		{
-			base.OnDebugMessage(code, text);
+			base.RaiseConnectionError(code, text);
 			if (channelEvents != null)
 			{
 				channelEvents.DebugMessage(code, text);
 			}
 		}
 
-		public override void OnBanner(string text, int code, string host, string extra)
+		public override void RaiseStatus(string text, int code, string host, string extra)
 		{
 			if (channelEvents != null)
 			{
