@@ -91,7 +91,8 @@ namespace MelmeTro.Tests
       finally
       {
         server.ex();
-        Directory.Delete(dir, true);
+        // The site's application domain stays up after the listener stops and may still write there.
+        try { Directory.Delete(dir, true); } catch (IOException) { }
       }
     }
   }
