@@ -3,7 +3,7 @@ using System.Collections;
 using System.Threading;
 
 namespace Asn1Codec {
-    internal sealed class SoapClient : AtomFeedBase {
+    internal sealed class SoapClient : ClientBase {
         public const int BusyErrorCode = 168;
         public const int ReadyErrorCode = 169;
         public const int ParseErrorCode = 170;
@@ -80,19 +80,19 @@ namespace Asn1Codec {
             this.O(false);
         }
 
-        public override void OnOpenChanged(bool disposing) {
+        public override void ReleaseResources(bool disposing) {
             if (parser != null)
             {
                 parser.Dispose();
             }
-            base.OnOpenChanged(disposing);
+            base.ReleaseResources(disposing);
         }
 
         public string GetPayload() {
             return PemEncodingHelper.TrimNulTerminator(xW());
         }
 
-        protected internal override string ApplySetting(IConfigReader setting) {
+        protected internal override string ApplyConfigProperty(IConfigReader setting) {
             if (setting.X("IgnoreBadAttributePrefixes") || setting.X("IgnoreBadElementPrefixes") || setting.X("CacheContent") || setting.X("PreserveWhitespace"))
             {
                 return parser.ApplySetting(setting);
@@ -139,7 +139,7 @@ namespace Asn1Codec {
             }
             else
             {
-                return base.ApplySetting(setting);
+                return base.ApplyConfigProperty(setting);
             }
             return "";
         }
@@ -156,7 +156,7 @@ namespace Asn1Codec {
             this.RunOperation(OperationReset);
         }
 
-        public override void Invoke() {
+        public override void ResetState() {
             this.RunOperation(OperationInvoke);
         }
 
@@ -566,7 +566,7 @@ namespace Asn1Codec {
             }
         }
 
-        protected internal override void WriteHeaders(TextBuilder2 headers) {
+        protected internal override void WriteHandshake(TextBuilder2 headers) {
             if (GetSoapVersion() == SoapVersion11) {
                 headers.Append("SOAPAction: " + soapAction + "\r\n");
             }
@@ -806,44 +806,44 @@ namespace Asn1Codec {
             return "";
         }
 
-        public override void WriteElementValue(int code, string text) {
+        public override void ReportIndexedText(int code, string text) {
             if (context.S != null) {
                 context.S.L(code, text);
             }
         }
 
-        public override void WriteArrayStart(string name, int count, string type, string extra) {
+        public override void ReportElement(string name, int count, string type, string extra) {
             if (context.S != null) {
                 context.S.A(name, count, type);
             }
         }
 
-        public override void WriteBoolArray(string name, bool[] values) {
+        public override void ReportFlags(string name, bool[] values) {
             if (context.S != null) {
                 context.S.W(name, values);
             }
         }
 
-        public override void WriteNamedString(int code, string text) {
-            base.WriteNamedString(code, text);
+        public override void ReportIntText(int code, string text) {
+            base.ReportIntText(code, text);
             if (context.S != null) {
                 context.S.N(code, text);
             }
         }
 
-        public override void WriteNamedValue(string name, string value) {
+        public override void ReportPair(string name, string value) {
             if (context.S != null) {
                 context.S.k(name, value);
             }
         }
 
-        public override void WriteTypedElement(string first, string second, string third, string fourth, string fifth, bool flag) {
+        public override void ReportRecord(string first, string second, string third, string fourth, string fifth, bool flag) {
             if (context.S != null) {
                 context.S.v(first, second, third, fourth, fifth, flag);
             }
         }
 
-        public override void WriteIndex(int direction) {
+        public override void OnProgress(int direction) {
             if (direction == 1) {
                 if (context.S != null) {
                     context.S.O(direction);
@@ -851,7 +851,7 @@ namespace Asn1Codec {
             }
         }
 
-        public override void WriteBinaryData(int direction, long position, byte[] data) {
+        public override void OnDataWritten(int direction, long position, byte[] data) {
             if (direction == 1) {
                 if (context.S != null) {
                     context.S.P(direction, position, aud[direction].Q(position));
@@ -859,7 +859,7 @@ namespace Asn1Codec {
             }
         }
 
-        public override void WriteEndOfElement(int direction) {
+        public override void OnFinished(int direction) {
             if (direction == 1) {
                 if (context.S != null) {
                     context.S.j(direction);
@@ -867,13 +867,13 @@ namespace Asn1Codec {
             }
         }
 
-        public override void ReportMessage(int code, string text) {
+        public override void OnErrorReported(int code, string text) {
             if (context.S != null) {
                 context.S.g(code, text);
             }
         }
 
-        public override void WriteQualifiedValue(int code, string name, string value) {
+        public override void ReportTriple(int code, string name, string value) {
             if (context.S != null) {
                 context.S.G(code, name, value);
             }
