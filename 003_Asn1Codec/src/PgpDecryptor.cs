@@ -15,8 +15,8 @@ namespace Asn1Codec {
             if (!notWriter) {
                 writer = (IPackWriter) owner;
             }
-            object codec = new IBodyCodec(owner, context);
-            this.state.Algorithm = (IBodyCodec) codec;
+            object codec = new MimeMultipartWriter(owner, context);
+            this.state.Algorithm = (MimeMultipartWriter) codec;
             bool processAttachments = true;
             this.state.IsEncrypted = processAttachments;
             this.state.Parameters.K();

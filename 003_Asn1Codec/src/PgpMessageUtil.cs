@@ -17,7 +17,7 @@ namespace Asn1Codec
 		/// Attaches a detached signature and checks it against the part whose file name equals this
 		/// name minus its last four characters, for example "a.txt.sig" becomes "a.txt".
 		/// </summary>
-		private static void VerifyAttachmentSignature(IBodyCodec body, PgpProcessor processor, byte[] data, ByteBuffer2 fileName)
+		private static void VerifyAttachmentSignature(MimeMultipartWriter body, PgpProcessor processor, byte[] data, ByteBuffer2 fileName)
 		{
 			bool flag = false;
 			ByteBuffer2 s = new ByteBuffer2();
@@ -60,7 +60,7 @@ namespace Asn1Codec
 		/// <summary>
 		/// Prefers the part's file name and falls back to its name when the file name is empty.
 		/// </summary>
-		private static void LoadPartName(IBodyCodec body, int index, ByteBuffer2 name)
+		private static void LoadPartName(MimeMultipartWriter body, int index, ByteBuffer2 name)
 		{
 			name.SetText(body.GetPart(index).GetFileName());
 			if (name.GetLength() <= 0)
@@ -73,7 +73,7 @@ namespace Asn1Codec
 		/// True when any part looks encrypted, signed or like a detached signature, not only a
 		/// verified one.
 		/// </summary>
-		public static bool HasValidSignature(IBodyCodec body)
+		public static bool HasValidSignature(MimeMultipartWriter body)
 		{
 			ByteBuffer2 s = new ByteBuffer2();
 			for (int i = 0; i < body.GetPartCount(); i++)
@@ -118,14 +118,14 @@ namespace Asn1Codec
 			return "";
 		}
 
-		public static void BuildMimeMessage(IBodyCodec body, PgpProcessor processor, bool decodeAttachments, string fileName, ByteBuffer2 comment, ByteBuffer2 output)
+		public static void BuildMimeMessage(MimeMultipartWriter body, PgpProcessor processor, bool decodeAttachments, string fileName, ByteBuffer2 comment, ByteBuffer2 output)
 		{
 			int num = body.GetPartCount();
 			processor.SetPublicKeyringPath(null);
 			processor.SetSigningAlgorithm(null);
 			processor.SetInputStream(null);
 			processor.SetOutputStream(null);
-			IBodyCodec result = new IBodyCodec(null, body.Settings);
+			MimeMultipartWriter result = new MimeMultipartWriter(null, body.Settings);
 			result.SetHeaders(body.GetHeaders());
 			result.SetBoundary(body.GetBoundary());
 			for (int i = 0; i < num; i++)

@@ -5,7 +5,7 @@ namespace Asn1Codec {
     using System.Security.Cryptography;
 
     internal sealed class PgpVerifier : ImapSession, IDocumentWriter {
-        private IBodyCodec codec;
+        private MimeMultipartWriter codec;
         private bool processAttachments;
         private ByteBuffer2 commentBuffer;
         private IEventEmitter emitter;
@@ -64,7 +64,7 @@ namespace Asn1Codec {
             if (!notEmitter) {
                 emitter = (IEventEmitter) owner;
             }
-            codec = new IBodyCodec(owner, context);
+            codec = new MimeMultipartWriter(owner, context);
             processAttachments = true;
             commentBuffer.K();
         }
