@@ -3,7 +3,7 @@ namespace Ciphers
   /// <summary>
   /// Runs a script feed in a child context; the path prefix decides how the script is loaded.
   /// </summary>
-  internal class FeedSource : FunctionCall, IMetadataHandler
+  internal partial class FeedSource : FunctionCall, IMetadataHandler
   {
     private FeedContext context;
 
@@ -283,14 +283,6 @@ namespace Ciphers
           feed.LoadInner(context);
         }
       }
-    }
-    internal static string ConcatParts<T0, T1, T2>(T0 first, T1 second, T2 third, int key1, int key2)
-    {
-        return string.Concat(first, second, third);
-    }
-    internal static System.DayOfWeek GetDayOfWeek(ref System.DateTime value, int key1, int key2)
-    {
-        return value.DayOfWeek;
     }
 
     internal static void SetThreadName(System.Threading.Thread thread, string name, int key1, int key2)

@@ -5,7 +5,7 @@ using MelmeTro;
 
 namespace Ciphers
 {
-	internal class LocatedMirorelException : MIRORELException
+	internal partial class LocatedMirorelException : MIRORELException
 	{
 		internal FeedNode Location;
 		internal string FileName = "";
@@ -31,24 +31,10 @@ namespace Ciphers
 			Location = node;
 		}
 
-		internal static CRYPT_BLOB ExtractBlob<T0>(T0 blob, short key, short salt)
-		{
-			return ((CAPIBlob)(object)blob).GetBlob();
-		}
 
-		internal sealed class ParseOptions
-		{
-			internal bool IsInitialized;
-			internal bool IsDirty;
-			internal bool IsAttribute;
-			internal bool IsPrivate;
-			internal char Separator;
-			internal char[] Characters;
-			internal string[] Parts;
-		}
 	}
 
-	internal sealed class BreakException2 : LocatedMirorelException
+	internal sealed partial class BreakException2 : LocatedMirorelException
 	{
 		public BreakException2(FeedNode node) : base("mirorel:break", "mirorel:break can only be used within a loop or call.", node)
 		{
@@ -59,10 +45,6 @@ namespace Ciphers
 			return type.GetMethod((string)(object)name, types);
 		}
 
-		internal static string JoinParts(object[] parts, short key, char salt)
-		{
-			return string.Concat(parts);
-		}
 
 		internal sealed class WriterState
 		{
