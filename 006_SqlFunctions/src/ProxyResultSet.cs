@@ -950,7 +950,7 @@ private object ReadBlob(BinaryHandler handler, ColumnInfo columnInfo, int column
   Binding current = ReaderFactory.CreateReader();
   current.SetStringField("Value",text);
   
-  blob = handler.L(Context, columnInfo, current);
+  blob = handler.MapColumn(Context, columnInfo, current);
   blobRowNumber = GetRowCount();
   blobColumnIndex = columnIndex;
 

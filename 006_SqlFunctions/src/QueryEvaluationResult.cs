@@ -18,7 +18,7 @@ namespace SqlFunctions {
       return null;
     }
 
-    public ExpressionList<object> GetUnsupportedElements() {
+    public Asn1Codec.TypedList<object> GetUnsupportedElements() {
       return null;
     }
   }
