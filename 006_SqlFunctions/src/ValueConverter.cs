@@ -1,8 +1,6 @@
 using System;
 
-using EvdeFen.Sql.ExpressionParser;
 using EvdeFen.Sql;
-using EvdeFen.MySql;
 
 namespace SqlFunctions
 {
