@@ -9,7 +9,7 @@ namespace Asn1Codec
     /// OnDelete and referential constraints. Other versions supply only Relationship, FromRole and
     /// ToRole.
     /// </summary>
-    internal sealed class AssociationProperty : SchemaElement
+    internal sealed partial class AssociationProperty : SchemaElement
     {
         private string roleName;
         private string fromRoleName;

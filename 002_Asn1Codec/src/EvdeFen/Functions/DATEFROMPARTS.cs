@@ -5,7 +5,7 @@ namespace EvdeFen.Functions
 	/// <summary>
 	/// This function creates a DateTime from the specified year, month and day
 	/// </summary>
-	public class DATEFROMPARTS : DbFunction
+	public partial class DATEFROMPARTS : DbFunction
 	{
 		/// <summary>
 		/// This function creates a DateTime from the specified year, month and day
