@@ -661,20 +661,6 @@ namespace Asn1Codec {
     /// Base for most sinks. Every sink derived from it must also support a plain text write and a
     /// binary record write.
     /// </summary>
-    public interface IBaseSink {
-        void WriteBase(string p0);
-        void WriteBaseBinary(byte[] p0, string p1, string p2, string p3, bool[] p4);
-    }
-
-    public interface IExtendedSink : IBaseSink {
-        void WriteExtTag(int p0, string p1);
-        void WriteExtNamed(string p0, int p1, string p2);
-        void WriteExtBytes(byte[] p0, bool p1);
-        void WriteExtKey(int p0, string p1);
-        void WriteExtValue(int p0, string p1);
-        void FlushExt();
-    }
-
     public interface IByteSink {
         void WriteByteRecord(string p0, byte[] p1, string p2, string p3, string p4, bool[] p5);
         void WriteBytePair(string p0, string p1);

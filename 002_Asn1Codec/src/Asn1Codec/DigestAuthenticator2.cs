@@ -6,7 +6,7 @@ namespace Asn1Codec
     /// Client side of HTTP digest authentication: keeps the challenge values, the client nonce and
     /// the request count between requests.
     /// </summary>
-    internal sealed class DigestAuthenticator2
+    internal sealed partial class DigestAuthenticator2
     {
         private string realm;
         private string algorithm;

@@ -633,8 +633,8 @@ internal class FileTransferClient:ProxySocket
   internal string RemoteDirectory;
   internal bool IsBinary;
   internal bool IsResumable;
-  internal DigestChallenge SourceProgress;
-  internal DigestChallenge TargetProgress;
+  internal DigestAuthenticator2 SourceProgress;
+  internal DigestAuthenticator2 TargetProgress;
   internal string Banner;
   internal string Greeting;
   internal string Footer;

@@ -19,7 +19,7 @@ namespace Asn1Codec
 internal sealed partial class ProxyResultSet : IResultSet  {
     private Action<IResultSet> rowHandler = null;
 
-    private DigestChallenge.CompletionState state;
+    private DigestAuthenticator2.CompletionState state;
 
     /// <summary>
     /// l is the wrapped set. f runs per row and may be null. v is stored as both the success and

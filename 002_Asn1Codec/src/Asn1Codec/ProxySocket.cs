@@ -183,7 +183,7 @@ namespace Asn1Codec
 			firewallData = SessionBase.EmptyBytes;
 			FileRecording = false;
 			ReceivedBytes = SessionBase.EmptyBytes;
-			proxyState.Cipher = new DigestChallenge();
+			proxyState.Cipher = new DigestAuthenticator2();
 			Prompt = "";
 			Recorder = new ByteBuilder();
 			proxyState.Reader = new ByteBuilder();
@@ -291,7 +291,7 @@ namespace Asn1Codec
 			firewallData = SessionBase.EmptyBytes;
 			FileRecording = false;
 			ReceivedBytes = SessionBase.EmptyBytes;
-			proxyState.Cipher = new DigestChallenge();
+			proxyState.Cipher = new DigestAuthenticator2();
 			Prompt = "";
 			Recorder = new ByteBuilder();
 			proxyState.Reader = new ByteBuilder();

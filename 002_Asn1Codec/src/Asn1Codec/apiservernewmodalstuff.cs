@@ -14,7 +14,7 @@ namespace Asn1Codec
 {
     ////////////////////// BEGIN MODAL DEFINITIONS //////////////////////////
     
-    internal sealed class CookiesObject : ItemBase
+    internal sealed partial class CookiesObject : ItemBase
     {
         public const string CookiesName = @"_cookies";
         public string Filter = "*";
