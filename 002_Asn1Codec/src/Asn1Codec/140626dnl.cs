@@ -17,7 +17,7 @@ public class XmppClient : XmppAgent
 
 namespace MelmeTro.core
 {
-public class CloseHttpConnection: MIRORELOperation
+public partial class CloseHttpConnection: MIRORELOperation
 {
 	public string Info()
 	{

@@ -3,7 +3,7 @@ using System.Collections;
 
 namespace Asn1Codec
 {
-  public class FieldCollection //collects the inferred type of each column
+  public partial class FieldCollection //collects the inferred type of each column
   {
     //data type tags
     public const string StringType = @"string";

@@ -3,7 +3,7 @@ using EvdeFen.Sql;
 using MelmeTro;
 
 namespace Asn1Codec {
-internal sealed class TransformedResultSet : IResultSet {
+internal sealed partial class TransformedResultSet : IResultSet {
 	private IResultSet inner;
 	private TransformEventArgs args;
 	private Object[] values;
