@@ -77,7 +77,7 @@ public class Xsp4Host : MarshalByRefObject
     {
       if (header[0] == "Content-Length" || header[0] == "Transfer-Encoding") continue;
       if (header[0] == "Content-Type") response.ContentType = header[1];
-      else response.AddHeader(header[0], header[1]);
+      else response.AppendHeader(header[0], header[1]);
     }
     if (answer.Body != null && answer.Body.Length > 0)
       response.OutputStream.Write(answer.Body, 0, answer.Body.Length);
