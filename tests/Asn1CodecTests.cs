@@ -199,5 +199,71 @@ namespace MelmeTro.Tests
       opener.Initialize(AeadKey, AeadNonce, AeadData, tag, 128, 0, false);
       Assert.ThrowsAny<Exception>(() => opener.ProcessBlock(sealedText, 0, sealedText.Length));
     }
+
+    [Fact]
+    public void Ed25519SignsTheRfc8032FirstVector()
+    {
+      byte[] secret = Hex("9d61b19deffd5a60ba844af492ec2cc44449c5697b326919703bac031cae7f60"), pub = new byte[32], sig = new byte[64];
+      Asn1Codec.DigitalSignature.DerivePublicKey(secret, pub);
+      Assert.Equal(Hex("d75a980182b10ab7d54bfed3c964073a0ee172f3daa62325af021a68f707511a"), pub);
+      Asn1Codec.DigitalSignature.SignDetached(new byte[0], 0, 0, pub, secret, sig);
+      Assert.Equal(Hex("e5564300c360ac729086e2cc806e828a84877f1eb8e5d974d873e065224901555fb8821590a33bacc61e39701cf9b46bd25bf5f0595bbe24655141438e7a100b"), sig);
+      Assert.True(Asn1Codec.DigitalSignature.VerifyDetached(new byte[0], 0, 0, pub, sig));
+      sig[5] ^= 1;
+      Assert.False(Asn1Codec.DigitalSignature.VerifyDetached(new byte[0], 0, 0, pub, sig));
+    }
+
+    [Fact]
+    public void Ed448SignsTheRfc8032FirstVector()
+    {
+      byte[] secret = Hex("6c82a562cb808d10d632be89c8513ebf6c929f34ddfa8c9f63c9960ef6e348a3528c8a3fcc2f044e39a3fc5b94492f8f032e7549a20098f95b");
+      byte[] pub = new byte[57], sig = new byte[114];
+      Asn1Codec.DigitalSignature.DerivePublicKey448(secret, pub);
+      Assert.Equal(Hex("5fd7449b59b461fd2ce787ec616ad46a1da1342485a70e1f8a0ea75d80e96778edf124769b46c7061bd6783df1e50f6cd1fa1abeafe8256180"), pub);
+      Asn1Codec.DigitalSignature.InternalSign(new byte[0], 0, 0, new byte[0], pub, secret, sig);
+      Assert.Equal(Hex("533a37f6bbe457251f023c0d88f976ae2dfb504a843e34d2074fd823d41a591f2b233f034f628281f2fd7a22ddd47d7828c59bd0a21bfd3980ff0d2028d4b18a9df63e006c5d1c2d345b925d8dc00b4104852db99ac5c7cdda8530a113a0f4dbb61149f05a7363268c71d95808ff2e652600"), sig);
+      Assert.True(Asn1Codec.DigitalSignature.InternalVerify(new byte[0], 0, 0, new byte[0], pub, sig));
+      Assert.False(Asn1Codec.DigitalSignature.InternalVerify(new byte[] { 1 }, 0, 1, new byte[0], pub, sig));
+    }
+
+    [Fact]
+    public void Ed448ExpandedKeySignatureChecksWithItsPublicKey()
+    {
+      byte[] secret = new byte[32], expanded = new byte[144], pub = new byte[56], sig = new byte[112], message = { 1, 2, 3 };
+      for (int i = 0; i < 32; i++) secret[i] = (byte)(i * 5 + 1);
+      Asn1Codec.DigitalSignature.ExpandSecretKey(secret, expanded);
+      Asn1Codec.DigitalSignature.ExtractPublicKey(expanded, pub);
+      Asn1Codec.DigitalSignature.HashSecretKey(message, 0, 3, expanded, sig);
+      Assert.True(Asn1Codec.DigitalSignature.CheckSecretKey(message, 0, 3, pub, sig));
+      Assert.False(Asn1Codec.DigitalSignature.CheckSecretKey(new byte[] { 1, 2, 4 }, 0, 3, pub, sig));
+    }
+
+    [Fact]
+    public void AesManagedCipherEncryptsTheFips197Example()
+    {
+      // FIPS-197 appendix C.1 (AES-128), one block in ECB.
+      var aes = new Asn1Codec.AesManagedCipher();
+      aes.Mode = System.Security.Cryptography.CipherMode.ECB;
+      byte[] key = Hex("000102030405060708090a0b0c0d0e0f"), plain = Hex("00112233445566778899aabbccddeeff");
+      byte[] cipher = aes.CreateEncryptor(key, new byte[16]).TransformFinalBlock(plain, 0, 16);
+      Assert.Equal(Hex("69c4e0d86a7b0430d8cdb78070b4c55a"), cipher);
+      Assert.Equal(plain, aes.CreateDecryptor(key, new byte[16]).TransformFinalBlock(cipher, 0, 16));
+    }
+
+    [Fact]
+    public void TeaCipherRunsCbcBothWays()
+    {
+      var tea = new Asn1Codec.TeaCipher();
+      byte[] key = Hex("000102030405060708090a0b0c0d0e0f"), iv = Hex("0102030405060708"), plain = Hex("00112233445566778899aabbccddeeff");
+      byte[] cipher = tea.CreateEncryptor(key, iv).TransformFinalBlock(plain, 0, 16);
+      // CBC: the first block is the 64-round TEA of plain XOR iv, whatever comes after it.
+      byte[] first = new byte[8];
+      for (int i = 0; i < 8; i++) first[i] = (byte)(plain[i] ^ iv[i]);
+      uint[] words = new uint[4];
+      Asn1Codec.TeaCipher.LoadKey(key, words);
+      Asn1Codec.TeaCipher.EncryptBlock(first, words, 64);
+      Assert.Equal(first, cipher.Take(8).ToArray());
+      Assert.Equal(plain, tea.CreateDecryptor(key, iv).TransformFinalBlock(cipher, 0, 16));
+    }
   }
 }

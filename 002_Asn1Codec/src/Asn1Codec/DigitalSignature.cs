@@ -76,7 +76,7 @@ namespace Asn1Codec
 				throw new CryptographicException(BadKeyLengthMessage);
 			}
 			// The context must hold 1 to 255 bytes, so its length always fits the single prefix
-			// produced by BufferHelper.UM; an empty context throws.
+			// of one octet; an empty context throws.
 			if (context.Length == 0 || context.Length > 255)
 			{
 				throw new CryptographicException(BadContextLengthMessage);
@@ -99,7 +99,7 @@ namespace Asn1Codec
 			// passes, in the same order as the verifier; changing the order or the prefix breaks
 			// verification of existing signatures.
 			sha512.TransformBlock(signDomain, 0, signDomain.Length, signDomain, 0);
-			byte[] contextLength = BufferHelper.UM(context.Length);
+			byte[] contextLength = new byte[] { (byte)context.Length };
 			sha512.TransformBlock(contextLength, 0, contextLength.Length, contextLength, 0);
 			sha512.TransformBlock(context, 0, context.Length, context, 0);
 			sha512.TransformBlock(hashedKey, 32, 32, hashedKey, 32);
@@ -170,7 +170,7 @@ namespace Asn1Codec
 
 			sha512.Initialize();
 			sha512.TransformBlock(signRandom, 0, signRandom.Length, signRandom, 0);
-			byte[] contextLength = BufferHelper.UM(context.Length);
+			byte[] contextLength = new byte[] { (byte)context.Length };
 			sha512.TransformBlock(contextLength, 0, contextLength.Length, contextLength, 0);
 			sha512.TransformBlock(context, 0, context.Length, context, 0);
 			sha512.TransformBlock(hashedKey, 32, 32, hashedKey, 32);
@@ -283,7 +283,7 @@ namespace Asn1Codec
 			byte[] signatureScalar = new byte[32];
 			Array.Copy(signature, 32, signatureScalar, 0, 32);
 
-			byte[] contextLength = BufferHelper.UM(context.Length);
+			byte[] contextLength = new byte[] { (byte)context.Length };
 			sha512.TransformBlock(signDomain, 0, signDomain.Length, signDomain, 0);
 			sha512.TransformBlock(contextLength, 0, contextLength.Length, contextLength, 0);
 			sha512.TransformBlock(context, 0, context.Length, context, 0);
@@ -362,7 +362,7 @@ namespace Asn1Codec
 			byte[] signatureScalar = new byte[32];
 			Array.Copy(signature, 32, signatureScalar, 0, 32);
 
-			byte[] contextLength = BufferHelper.UM(context.Length);
+			byte[] contextLength = new byte[] { (byte)context.Length };
 			sha512.TransformBlock(signRandom, 0, signRandom.Length, signRandom, 0);
 			sha512.TransformBlock(contextLength, 0, contextLength.Length, contextLength, 0);
 			sha512.TransformBlock(context, 0, context.Length, context, 0);
@@ -461,7 +461,7 @@ namespace Asn1Codec
 			shake.Initialize();
 			shake.SetVersion(912);
 			shake.TransformBlock(signMsgSeed0, 0, signMsgSeed0.Length, signMsgSeed0, 0);
-			byte[] contextLength = BufferHelper.UM(context.Length);
+			byte[] contextLength = new byte[] { (byte)context.Length };
 			shake.TransformBlock(contextLength, 0, contextLength.Length, contextLength, 0);
 			shake.TransformBlock(context, 0, context.Length, context, 0);
 			// Only the upper 57 bytes of the extended key output feed the nonce hash; the lower
@@ -543,7 +543,7 @@ namespace Asn1Codec
 			shake.Initialize();
 			shake.SetVersion(912);
 			shake.TransformBlock(signMsgSeed1, 0, signMsgSeed1.Length, signMsgSeed1, 0);
-			byte[] contextLength = BufferHelper.UM(context.Length);
+			byte[] contextLength = new byte[] { (byte)context.Length };
 			shake.TransformBlock(contextLength, 0, contextLength.Length, contextLength, 0);
 			shake.TransformBlock(context, 0, context.Length, context, 0);
 			shake.TransformBlock(hashedKey, KeyLength57, KeyLength57, hashedKey, KeyLength57);
@@ -620,7 +620,7 @@ namespace Asn1Codec
 			ProxyShake shake = new ProxyShake();
 			shake.SetVersion(912);
 			shake.TransformBlock(signMsgSeed0, 0, signMsgSeed0.Length, signMsgSeed0, 0);
-			byte[] contextLength = BufferHelper.UM(context.Length);
+			byte[] contextLength = new byte[] { (byte)context.Length };
 			shake.TransformBlock(contextLength, 0, contextLength.Length, contextLength, 0);
 			shake.TransformBlock(context, 0, context.Length, context, 0);
 			shake.TransformBlock(signature, 0, KeyLength57, signature, 0);
@@ -702,7 +702,7 @@ namespace Asn1Codec
 			shake.Initialize();
 			shake.SetVersion(912);
 			shake.TransformBlock(signMsgSeed1, 0, signMsgSeed1.Length, signMsgSeed1, 0);
-			byte[] contextLength = BufferHelper.UM(context.Length);
+			byte[] contextLength = new byte[] { (byte)context.Length };
 			shake.TransformBlock(contextLength, 0, contextLength.Length, contextLength, 0);
 			shake.TransformBlock(context, 0, context.Length, context, 0);
 			shake.TransformBlock(signature, 0, KeyLength57, signature, 0);
