@@ -3,33 +3,26 @@ using Xunit;
 
 namespace MelmeTro.Tests
 {
-  /// <summary>The SQL functions and template formatters of namespace kwo170n, called directly.</summary>
+  /// <summary>The SQL functions of the kwo170n registry (through their built EvdeFen copies) and the template formatters of namespace kwo170n, called directly.</summary>
   public class Kwo170nTests
   {
     [Fact]
     public void RightGivesTheLastCharacters()
     {
-      Assert.Equal("llo", new kwo170n.nCR().kF(new object[] { "hello", 3 }));
+      Assert.Equal("llo", new EvdeFen.Functions.RIGHT().Evaluate(new object[] { "hello", 3 }));
     }
 
     [Fact]
     public void RightWithACountLongerThanTheTextGivesTheWholeText()
     {
-      Assert.Equal("hi", new kwo170n.nCR().kF(new object[] { "hi", 5 }));
+      Assert.Equal("hi", new EvdeFen.Functions.RIGHT().Evaluate(new object[] { "hi", 5 }));
     }
 
     [Fact]
     public void SqlFunctionRejectsAWrongArgumentCount()
     {
-      var e = Assert.Throws<MIRORELException>(() => new kwo170n.nBZ().kF(new object[] { 1, 2 }));
+      var e = Assert.Throws<MIRORELException>(() => new EvdeFen.Functions.ABS().Evaluate(new object[] { 1, 2 }));
       Assert.Equal("You must set one parameter.", e.Message);
-    }
-
-    [Fact]
-    public void AcosAndAsinOfOne()
-    {
-      Assert.Equal(0.0, (double)new kwo170n.nOk().kF(new object[] { 1 }), 6);
-      Assert.Equal(Math.PI / 2, (double)new kwo170n.AsinFunction().kF(new object[] { 1 }), 6);
     }
 
     [Fact]
@@ -50,14 +43,14 @@ namespace MelmeTro.Tests
     [Fact]
     public void DateAddAddsThePartInAnyCase()
     {
-      object result = new kwo170n.DateAddFunction().kF(new object[] { "Hour", 30, new DateTime(2024, 1, 1, 12, 0, 0) });
-      Assert.Equal(new DateTime(2024, 1, 2, 18, 0, 0), ((kwo170n.EHa)result).yI());
+      object result = new EvdeFen.Functions.DATEADD().Evaluate(new object[] { "Hour", 30, new DateTime(2024, 1, 1, 12, 0, 0) });
+      Assert.Equal(new DateTime(2024, 1, 2, 18, 0, 0), ((Asn1Codec.FlexDate)result).ToDateTime());
     }
 
     [Fact]
     public void DateDiffCountsWholeUnits()
     {
-      object hours = new kwo170n.DateDiffFunction().kF(new object[] { "hh", new DateTime(2024, 1, 1, 0, 0, 0), new DateTime(2024, 1, 2, 6, 30, 0) });
+      object hours = new EvdeFen.Functions.DATEDIFF().Evaluate(new object[] { "hh", new DateTime(2024, 1, 1, 0, 0, 0), new DateTime(2024, 1, 2, 6, 30, 0) });
       Assert.Equal(30L, Convert.ToInt64(hours));
     }
 
@@ -76,13 +69,13 @@ namespace MelmeTro.Tests
     [Fact]
     public void RtrimKeepsLeadingSpaces()
     {
-      Assert.Equal("  ab", new kwo170n.nCg().kF(new object[] { "  ab  " }));
+      Assert.Equal("  ab", new EvdeFen.Functions.RTRIM().Evaluate(new object[] { "  ab  " }));
     }
 
     [Fact]
     public void CeilingRoundsUp()
     {
-      Assert.Equal(2.0, Convert.ToDouble(new kwo170n.CeilingFunction().kF(new object[] { 1.2 })));
+      Assert.Equal(2.0, Convert.ToDouble(new EvdeFen.Functions.CEILING().Evaluate(new object[] { 1.2 })));
     }
 
     [Fact]

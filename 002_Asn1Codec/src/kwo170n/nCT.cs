@@ -5,7 +5,7 @@ namespace kwo170n
 	/// SQRT of a negative number follows the underlying math call rather than raising an error
 	/// here.
 	/// </summary>
-	public class nCT : nvi
+	public partial class nCT : nvi
 	{
 		public nCT() : base("SQRT", 8, 1, 1)
 		{
@@ -20,11 +20,6 @@ namespace kwo170n
 			}
 			double value = nvi.b.g(args[0], 0.0);
 			return nad.g(value, 706, 'ʦ');
-		}
-
-		internal static string A(int key, int check)
-		{
-			return System.Environment.NewLine;
 		}
 	}
 }

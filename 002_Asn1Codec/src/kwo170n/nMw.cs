@@ -1,11 +1,9 @@
-using System.Globalization;
-
 namespace kwo170n
 {
 	/// <summary>
 	/// MOD(a, b): the remainder; the double remainder when either side is a double, else the int one.
 	/// </summary>
-	public class nMw : nvi
+	public partial class nMw : nvi
 	{
 		public nMw()
 			: base("MOD", 11, 2, 2)
@@ -29,11 +27,6 @@ namespace kwo170n
 				result = nvi.b.T(c[0], 0) % nvi.b.T(c[1], 0);
 			}
 			return result;
-		}
-
-		internal static CultureInfo f(char key, int check)
-		{
-			return CultureInfo.InvariantCulture;
 		}
 	}
 }
