@@ -15,23 +15,28 @@ namespace MelmeTro.Tests
   /// </summary>
   public class DbAccessTests
   {
+    // Named per test process, so runs side by side against one database do not meet.
+    static readonly string Pets = "dbt_pets_" + System.Diagnostics.Process.GetCurrentProcess().Id;
+    static readonly string OldPets = "dbt_old_pets_" + System.Diagnostics.Process.GetCurrentProcess().Id;
+    static readonly string CountOlder = "dbt_count_older_" + System.Diagnostics.Process.GetCurrentProcess().Id;
+
     const string PgConn = "Host=127.0.0.1;Port=5432;Database=melmetro_test;UserName=melmetro;Password=melmetro-pw;";
     const string MyConn = "Server=127.0.0.1;Port=3306;Database=melmetro_test;User ID=melmetro;Password=melmetro-pw;";
 
     static readonly string[] PgSchema = {
-      "DROP VIEW IF EXISTS dbt_old_pets", "DROP TABLE IF EXISTS dbt_pets", "DROP FUNCTION IF EXISTS dbt_count_older(integer)",
-      "CREATE TABLE dbt_pets (id SERIAL PRIMARY KEY, name VARCHAR(40) NOT NULL, age INTEGER)",
-      "INSERT INTO dbt_pets (name, age) VALUES ('Rex', 3), ('Tom', 7), ('Kit', 1)",
-      "CREATE VIEW dbt_old_pets AS SELECT name FROM dbt_pets WHERE age > 2",
-      "CREATE FUNCTION dbt_count_older(min_age integer) RETURNS integer AS 'SELECT count(*)::integer FROM dbt_pets WHERE age > min_age' LANGUAGE sql",
+      "DROP VIEW IF EXISTS " + OldPets, "DROP TABLE IF EXISTS " + Pets, "DROP FUNCTION IF EXISTS " + CountOlder + "(integer)",
+      "CREATE TABLE " + Pets + " (id SERIAL PRIMARY KEY, name VARCHAR(40) NOT NULL, age INTEGER)",
+      "INSERT INTO " + Pets + " (name, age) VALUES ('Rex', 3), ('Tom', 7), ('Kit', 1)",
+      "CREATE VIEW " + OldPets + " AS SELECT name FROM " + Pets + " WHERE age > 2",
+      "CREATE FUNCTION " + CountOlder + "(min_age integer) RETURNS integer AS 'SELECT count(*)::integer FROM " + Pets + " WHERE age > min_age' LANGUAGE sql",
     };
 
     static readonly string[] MySchema = {
-      "DROP VIEW IF EXISTS dbt_old_pets", "DROP TABLE IF EXISTS dbt_pets", "DROP PROCEDURE IF EXISTS dbt_count_older",
-      "CREATE TABLE dbt_pets (id INT AUTO_INCREMENT PRIMARY KEY, name VARCHAR(40) NOT NULL, age INT)",
-      "INSERT INTO dbt_pets (name, age) VALUES ('Rex', 3), ('Tom', 7), ('Kit', 1)",
-      "CREATE VIEW dbt_old_pets AS SELECT name FROM dbt_pets WHERE age > 2",
-      "CREATE PROCEDURE dbt_count_older(IN min_age INT, OUT how_many INT) SELECT COUNT(*) INTO how_many FROM dbt_pets WHERE age > min_age",
+      "DROP VIEW IF EXISTS " + OldPets, "DROP TABLE IF EXISTS " + Pets, "DROP PROCEDURE IF EXISTS " + CountOlder,
+      "CREATE TABLE " + Pets + " (id INT AUTO_INCREMENT PRIMARY KEY, name VARCHAR(40) NOT NULL, age INT)",
+      "INSERT INTO " + Pets + " (name, age) VALUES ('Rex', 3), ('Tom', 7), ('Kit', 1)",
+      "CREATE VIEW " + OldPets + " AS SELECT name FROM " + Pets + " WHERE age > 2",
+      "CREATE PROCEDURE " + CountOlder + "(IN min_age INT, OUT how_many INT) SELECT COUNT(*) INTO how_many FROM " + Pets + " WHERE age > min_age",
     };
 
     static RealDbDataAccess Open(RealDbDataAccess access, string provider, string connectionString)
@@ -81,7 +86,7 @@ namespace MelmeTro.Tests
     public void PostgresQueryTakesAParameter()
     {
       var pg = Postgres();
-      Assert.Equal("Rex,Tom", Column0(Run(pg, "SELECT name FROM dbt_pets WHERE age > @age ORDER BY name", new QueryParameter("age", (int)System.Data.DbType.Int32, 2))));
+      Assert.Equal("Rex,Tom", Column0(Run(pg, "SELECT name FROM " + Pets + " WHERE age > @age ORDER BY name", new QueryParameter("age", (int)System.Data.DbType.Int32, 2))));
       pg.Disconnect();
     }
 
@@ -89,7 +94,7 @@ namespace MelmeTro.Tests
     public void MariaDbQueryTakesAParameter()
     {
       var my = MariaDb();
-      Assert.Equal("Rex,Tom", Column0(Run(my, "SELECT name FROM dbt_pets WHERE age > @age ORDER BY name", new QueryParameter("age", (int)System.Data.DbType.Int32, 2))));
+      Assert.Equal("Rex,Tom", Column0(Run(my, "SELECT name FROM " + Pets + " WHERE age > @age ORDER BY name", new QueryParameter("age", (int)System.Data.DbType.Int32, 2))));
       my.Disconnect();
     }
 
@@ -97,9 +102,9 @@ namespace MelmeTro.Tests
     public void PostgresDeleteReportsRowsChanged()
     {
       var pg = Postgres();
-      var rs = Run(pg, "DELETE FROM dbt_pets WHERE name = @name", new QueryParameter("name", "Kit"));
+      var rs = Run(pg, "DELETE FROM " + Pets + " WHERE name = @name", new QueryParameter("name", "Kit"));
       Assert.Equal(1, rs.GetRowsAffected());
-      Assert.Equal("Rex,Tom", Column0(Run(pg, "SELECT name FROM dbt_pets ORDER BY name")));
+      Assert.Equal("Rex,Tom", Column0(Run(pg, "SELECT name FROM " + Pets + " ORDER BY name")));
       pg.Disconnect();
     }
 
@@ -107,7 +112,7 @@ namespace MelmeTro.Tests
     public void MariaDbInsertReturnsTheNewId()
     {
       var my = MariaDb();
-      var rs = Run(my, "INSERT INTO dbt_pets (name, age) VALUES (@name, @age)", new QueryParameter("name", "Bo"), new QueryParameter("age", (int)System.Data.DbType.Int32, 4));
+      var rs = Run(my, "INSERT INTO " + Pets + " (name, age) VALUES (@name, @age)", new QueryParameter("name", "Bo"), new QueryParameter("age", (int)System.Data.DbType.Int32, 4));
       Assert.Equal("4", Column0(rs));
       my.Disconnect();
     }
@@ -116,7 +121,7 @@ namespace MelmeTro.Tests
     public void PostgresInsertReturnsTheNewId()
     {
       var pg = Postgres();
-      var rs = Run(pg, "INSERT INTO dbt_pets (name, age) VALUES (@name, @age)", new QueryParameter("name", "Bo"), new QueryParameter("age", (int)System.Data.DbType.Int32, 4));
+      var rs = Run(pg, "INSERT INTO " + Pets + " (name, age) VALUES (@name, @age)", new QueryParameter("name", "Bo"), new QueryParameter("age", (int)System.Data.DbType.Int32, 4));
       Assert.Equal("4", Column0(rs));
       pg.Disconnect();
     }
@@ -125,9 +130,9 @@ namespace MelmeTro.Tests
     public void PostgresListsTablesAndViews()
     {
       var pg = Postgres();
-      Assert.Contains("dbt_pets", pg.GetTables(null, "public", null).Select(t => t.GetTableName()));
-      Assert.DoesNotContain("dbt_old_pets", pg.GetTables(null, "public", null).Select(t => t.GetTableName()));
-      Assert.Contains("dbt_old_pets", pg.GetViews(null, "public", null).Select(t => t.GetTableName()));
+      Assert.Contains(Pets, pg.GetTables(null, "public", null).Select(t => t.GetTableName()));
+      Assert.DoesNotContain(OldPets, pg.GetTables(null, "public", null).Select(t => t.GetTableName()));
+      Assert.Contains(OldPets, pg.GetViews(null, "public", null).Select(t => t.GetTableName()));
       pg.Disconnect();
     }
 
@@ -135,9 +140,9 @@ namespace MelmeTro.Tests
     public void MariaDbListsTablesAndViews()
     {
       var my = MariaDb();
-      Assert.Contains("dbt_pets", my.GetTables(null, "melmetro_test", null).Select(t => t.GetTableName()));
-      Assert.DoesNotContain("dbt_old_pets", my.GetTables(null, "melmetro_test", null).Select(t => t.GetTableName()));
-      Assert.Contains("dbt_old_pets", my.GetViews(null, "melmetro_test", null).Select(t => t.GetTableName()));
+      Assert.Contains(Pets, my.GetTables(null, "melmetro_test", null).Select(t => t.GetTableName()));
+      Assert.DoesNotContain(OldPets, my.GetTables(null, "melmetro_test", null).Select(t => t.GetTableName()));
+      Assert.Contains(OldPets, my.GetViews(null, "melmetro_test", null).Select(t => t.GetTableName()));
       my.Disconnect();
     }
 
@@ -145,7 +150,7 @@ namespace MelmeTro.Tests
     public void PostgresColumnsCarryTheirTypesAndKeys()
     {
       var pg = Postgres();
-      var columns = pg.GetColumns(null, "public", "dbt_pets");
+      var columns = pg.GetColumns(null, "public", Pets);
       Assert.Equal(new[] { "id", "name", "age" }, columns.Select(c => c.GetColumnName()).ToArray());
       Assert.Equal(new[] { ColumnInfo.DATA_TYPE_INTEGER, ColumnInfo.DATA_TYPE_VARCHAR, ColumnInfo.DATA_TYPE_INTEGER }, columns.Select(c => c.GetDataType()).ToArray());
       Assert.True(columns[0].GetIsKey());
@@ -157,7 +162,7 @@ namespace MelmeTro.Tests
     public void MariaDbColumnsCarryTheirTypesAndKeys()
     {
       var my = MariaDb();
-      var columns = my.GetColumns(null, "melmetro_test", "dbt_pets");
+      var columns = my.GetColumns(null, "melmetro_test", Pets);
       Assert.Equal(new[] { "id", "name", "age" }, columns.Select(c => c.GetColumnName()).ToArray());
       Assert.Equal(new[] { ColumnInfo.DATA_TYPE_INTEGER, ColumnInfo.DATA_TYPE_VARCHAR, ColumnInfo.DATA_TYPE_INTEGER }, columns.Select(c => c.GetDataType()).ToArray());
       Assert.True(columns[0].GetIsKey());
@@ -169,8 +174,8 @@ namespace MelmeTro.Tests
     public void PostgresListsProceduresAndParameters()
     {
       var pg = Postgres();
-      Assert.Contains("dbt_count_older", pg.GetProcedures(null, "public", null).Select(p => p.GetProcedureName()));
-      var parameters = pg.GetProcedureParameters(null, "public", "dbt_count_older");
+      Assert.Contains(CountOlder, pg.GetProcedures(null, "public", null).Select(p => p.GetProcedureName()));
+      var parameters = pg.GetProcedureParameters(null, "public", CountOlder);
       Assert.Equal("min_age", Assert.Single(parameters).GetParameterName());
       pg.Disconnect();
     }
@@ -179,8 +184,8 @@ namespace MelmeTro.Tests
     public void MariaDbListsProceduresAndParameters()
     {
       var my = MariaDb();
-      Assert.Contains("dbt_count_older", my.GetProcedures(null, "melmetro_test", null).Select(p => p.GetProcedureName()));
-      var parameters = my.GetProcedureParameters(null, "melmetro_test", "dbt_count_older");
+      Assert.Contains(CountOlder, my.GetProcedures(null, "melmetro_test", null).Select(p => p.GetProcedureName()));
+      var parameters = my.GetProcedureParameters(null, "melmetro_test", CountOlder);
       Assert.Equal(new[] { "min_age", "how_many" }, parameters.Select(p => p.GetParameterName()).ToArray());
       Assert.Equal(new[] { 1, 4 }, parameters.Select(p => p.GetParamType()).ToArray());
       my.Disconnect();
@@ -192,7 +197,7 @@ namespace MelmeTro.Tests
       var pg = Postgres();
       var parameters = new QueryParameterCollection();
       parameters.Add(new QueryParameter("min_age", (int)System.Data.DbType.Int32, 2));
-      var rs = pg.ExecuteQuery(new SQLQuery(SqlParser.Parse("dbt_count_older"), 4), parameters, 0);
+      var rs = pg.ExecuteQuery(new SQLQuery(SqlParser.Parse(CountOlder), 4), parameters, 0);
       Assert.True(rs.Next());
       Assert.Equal(2, Convert.ToInt32(rs.GetValue(0)));
       rs.Close();
@@ -229,7 +234,7 @@ namespace MelmeTro.Tests
     public void BadSqlReportsTheDatabasesError()
     {
       var pg = Postgres();
-      var e = Assert.ThrowsAny<Exception>(() => Run(pg, "SELEC name FROM dbt_pets"));
+      var e = Assert.ThrowsAny<Exception>(() => Run(pg, "SELEC name FROM " + Pets));
       Assert.Contains("syntax", e.Message);
       pg.Disconnect();
     }

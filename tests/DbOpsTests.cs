@@ -9,6 +9,11 @@ namespace MelmeTro.Tests
   /// </summary>
   public class DbOpsTests
   {
+    // Named per test process, so runs side by side against one database do not meet.
+    static readonly string Pets = "dbops_pets_" + System.Diagnostics.Process.GetCurrentProcess().Id;
+    static readonly string OldPets = "dbops_old_pets_" + System.Diagnostics.Process.GetCurrentProcess().Id;
+    static readonly string CountOlder = "dbops_count_older_" + System.Diagnostics.Process.GetCurrentProcess().Id;
+
     const string PgConn = "Host=127.0.0.1;Port=5432;Database=melmetro_test;UserName=melmetro;Password=melmetro-pw;";
     const string MyConn = "Server=127.0.0.1;Port=3306;Database=melmetro_test;User ID=melmetro;Password=melmetro-pw;";
     const string Pg = "Npgsql";
@@ -33,26 +38,26 @@ namespace MelmeTro.Tests
 
     static void PgPets()
     {
-      Schema(Pg, PgConn, "DROP VIEW IF EXISTS dbops_old_pets", "DROP TABLE IF EXISTS dbops_pets", "DROP FUNCTION IF EXISTS dbops_count_older(integer)",
-        "CREATE TABLE dbops_pets (id INTEGER PRIMARY KEY, name VARCHAR(40) NOT NULL, age INTEGER)",
-        "INSERT INTO dbops_pets VALUES (1, 'Rex', 3), (2, 'Tom', 7), (3, 'Kit', 1)",
-        "CREATE VIEW dbops_old_pets AS SELECT name FROM dbops_pets WHERE age > 2",
-        "CREATE FUNCTION dbops_count_older(min_age integer) RETURNS integer AS 'SELECT count(*)::integer FROM dbops_pets WHERE age > min_age' LANGUAGE sql");
+      Schema(Pg, PgConn, "DROP VIEW IF EXISTS " + OldPets, "DROP TABLE IF EXISTS " + Pets, "DROP FUNCTION IF EXISTS " + CountOlder + "(integer)",
+        "CREATE TABLE " + Pets + " (id INTEGER PRIMARY KEY, name VARCHAR(40) NOT NULL, age INTEGER)",
+        "INSERT INTO " + Pets + " VALUES (1, 'Rex', 3), (2, 'Tom', 7), (3, 'Kit', 1)",
+        "CREATE VIEW " + OldPets + " AS SELECT name FROM " + Pets + " WHERE age > 2",
+        "CREATE FUNCTION " + CountOlder + "(min_age integer) RETURNS integer AS 'SELECT count(*)::integer FROM " + Pets + " WHERE age > min_age' LANGUAGE sql");
     }
 
     static void MyPets()
     {
-      Schema(My, MyConn, "DROP VIEW IF EXISTS dbops_old_pets", "DROP TABLE IF EXISTS dbops_pets",
-        "CREATE TABLE dbops_pets (id INT PRIMARY KEY, name VARCHAR(40) NOT NULL, age INT)",
-        "INSERT INTO dbops_pets VALUES (1, 'Rex', 3), (2, 'Tom', 7), (3, 'Kit', 1)",
-        "CREATE VIEW dbops_old_pets AS SELECT name FROM dbops_pets WHERE age > 2");
+      Schema(My, MyConn, "DROP VIEW IF EXISTS " + OldPets, "DROP TABLE IF EXISTS " + Pets,
+        "CREATE TABLE " + Pets + " (id INT PRIMARY KEY, name VARCHAR(40) NOT NULL, age INT)",
+        "INSERT INTO " + Pets + " VALUES (1, 'Rex', 3), (2, 'Tom', 7), (3, 'Kit', 1)",
+        "CREATE VIEW " + OldPets + " AS SELECT name FROM " + Pets + " WHERE age > 2");
     }
 
     [Fact]
     public void PostgresQueryTakesAParameter()
     {
       PgPets();
-      var r = Db("dbQuery", Pg, PgConn, "-query", "SELECT name FROM dbops_pets WHERE age > @age ORDER BY name",
+      var r = Db("dbQuery", Pg, PgConn, "-query", "SELECT name FROM " + Pets + " WHERE age > @age ORDER BY name",
         "-paramname", "age", "-paramvalue", "2", "-paramtype", "integer");
       Assert.True(r.code == 0, r.output + r.error);
       Assert.Contains("Rex", r.output);
@@ -64,7 +69,7 @@ namespace MelmeTro.Tests
     public void MariaDbQueryTakesAParameter()
     {
       MyPets();
-      var r = Db("dbQuery", My, MyConn, "-query", "SELECT name FROM dbops_pets WHERE name = @name", "-paramname", "name", "-paramvalue", "Kit");
+      var r = Db("dbQuery", My, MyConn, "-query", "SELECT name FROM " + Pets + " WHERE name = @name", "-paramname", "name", "-paramvalue", "Kit");
       Assert.True(r.code == 0, r.output + r.error);
       Assert.Contains("db:name", r.output);
       Assert.Contains("Kit", r.output);
@@ -75,20 +80,20 @@ namespace MelmeTro.Tests
     public void PostgresInsertUpdateDeleteReportRowsChanged()
     {
       PgPets();
-      Assert.Matches(@"rowseffected\s*:\s*1", Db("dbNonQuery", Pg, PgConn, "-query", "INSERT INTO dbops_pets VALUES (4, 'Max', 9)").output);
-      Assert.Matches(@"rowseffected\s*:\s*2", Db("dbNonQuery", Pg, PgConn, "-query", "UPDATE dbops_pets SET age = age + 1 WHERE age > 5").output);
-      Assert.Matches(@"rowseffected\s*:\s*3", Db("dbNonQuery", Pg, PgConn, "-query", "DELETE FROM dbops_pets WHERE age > 2").output);
-      Assert.Contains("Kit", Db("dbQuery", Pg, PgConn, "-query", "SELECT name FROM dbops_pets").output);
+      Assert.Matches(@"rowseffected\s*:\s*1", Db("dbNonQuery", Pg, PgConn, "-query", "INSERT INTO " + Pets + " VALUES (4, 'Max', 9)").output);
+      Assert.Matches(@"rowseffected\s*:\s*2", Db("dbNonQuery", Pg, PgConn, "-query", "UPDATE " + Pets + " SET age = age + 1 WHERE age > 5").output);
+      Assert.Matches(@"rowseffected\s*:\s*3", Db("dbNonQuery", Pg, PgConn, "-query", "DELETE FROM " + Pets + " WHERE age > 2").output);
+      Assert.Contains("Kit", Db("dbQuery", Pg, PgConn, "-query", "SELECT name FROM " + Pets).output);
     }
 
     [Fact]
     public void MariaDbInsertUpdateDeleteReportRowsChanged()
     {
       MyPets();
-      Assert.Matches(@"rowseffected\s*:\s*1", Db("dbNonQuery", My, MyConn, "-query", "INSERT INTO dbops_pets VALUES (4, 'Max', 9)").output);
-      Assert.Matches(@"rowseffected\s*:\s*2", Db("dbNonQuery", My, MyConn, "-query", "UPDATE dbops_pets SET age = age + 1 WHERE age > 5").output);
-      Assert.Matches(@"rowseffected\s*:\s*3", Db("dbNonQuery", My, MyConn, "-query", "DELETE FROM dbops_pets WHERE age > 2").output);
-      var r = Db("dbQuery", My, MyConn, "-query", "SELECT name FROM dbops_pets");
+      Assert.Matches(@"rowseffected\s*:\s*1", Db("dbNonQuery", My, MyConn, "-query", "INSERT INTO " + Pets + " VALUES (4, 'Max', 9)").output);
+      Assert.Matches(@"rowseffected\s*:\s*2", Db("dbNonQuery", My, MyConn, "-query", "UPDATE " + Pets + " SET age = age + 1 WHERE age > 5").output);
+      Assert.Matches(@"rowseffected\s*:\s*3", Db("dbNonQuery", My, MyConn, "-query", "DELETE FROM " + Pets + " WHERE age > 2").output);
+      var r = Db("dbQuery", My, MyConn, "-query", "SELECT name FROM " + Pets);
       Assert.Contains("Kit", r.output);
       Assert.DoesNotContain("Max", r.output);
     }
@@ -99,10 +104,10 @@ namespace MelmeTro.Tests
       PgPets();
       var tables = Db("dbListTables", Pg, PgConn);
       Assert.True(tables.code == 0, tables.output + tables.error);
-      Assert.Matches(@"db:name\s*:\s*dbops_pets", tables.output);
+      Assert.Matches(@"db:name\s*:\s*" + Pets, tables.output);
       var views = Db("dbListViews", Pg, PgConn);
       Assert.True(views.code == 0, views.output + views.error);
-      Assert.Matches(@"db:name\s*:\s*dbops_old_pets", views.output);
+      Assert.Matches(@"db:name\s*:\s*" + OldPets, views.output);
     }
 
     [Fact]
@@ -111,10 +116,10 @@ namespace MelmeTro.Tests
       MyPets();
       var tables = Db("dbListTables", My, MyConn);
       Assert.True(tables.code == 0, tables.output + tables.error);
-      Assert.Matches(@"db:name\s*:\s*dbops_pets", tables.output);
+      Assert.Matches(@"db:name\s*:\s*" + Pets, tables.output);
       var views = Db("dbListViews", My, MyConn);
       Assert.True(views.code == 0, views.output + views.error);
-      Assert.Matches(@"db:name\s*:\s*dbops_old_pets", views.output);
+      Assert.Matches(@"db:name\s*:\s*" + OldPets, views.output);
     }
 
     [Fact]
@@ -123,8 +128,8 @@ namespace MelmeTro.Tests
       PgPets();
       var sps = Db("dbListSPs", Pg, PgConn);
       Assert.True(sps.code == 0, sps.output + sps.error);
-      Assert.Matches(@"db:name\s*:\s*dbops_count_older", sps.output);
-      var ps = Db("dbListSPsParameters", Pg, PgConn, "-sp", "dbops_count_older");
+      Assert.Matches(@"db:name\s*:\s*" + CountOlder, sps.output);
+      var ps = Db("dbListSPsParameters", Pg, PgConn, "-sp", CountOlder);
       Assert.True(ps.code == 0, ps.output + ps.error);
       Assert.Matches(@"db:parameter_name\s*:\s*min_age", ps.output);
       Assert.Matches(@"db:parameter_mode\s*:\s*IN", ps.output);
