@@ -5,7 +5,7 @@ namespace Asn1Codec {
     using System.Security.Cryptography;
 
     internal sealed class PgpVerifier : ImapSession, IDocumentWriter {
-        private IBodyCodec codec;
+        private MimeMultipartWriter codec;
         private bool processAttachments;
         private ByteBuffer2 commentBuffer;
         private IEventEmitter emitter;
@@ -47,7 +47,7 @@ namespace Asn1Codec {
             internal SecureHandle Handle;
             internal nsoftware.Sys.Internal.Public.SecHandle SecurityHandle;
             internal IBufferStream Stream;
-            internal IFileSink Sink;
+            internal IBaseSink Sink;
             internal SessionContext() :
             base() {
             }
@@ -64,7 +64,7 @@ namespace Asn1Codec {
             if (!notEmitter) {
                 emitter = (IEventEmitter) owner;
             }
-            codec = new IBodyCodec(owner, context);
+            codec = new MimeMultipartWriter(owner, context);
             processAttachments = true;
             commentBuffer.K();
         }
