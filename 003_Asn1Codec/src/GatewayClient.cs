@@ -2,8 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
+using System.Runtime.InteropServices;
 using System.Threading;
-using System.Web;
 using System.Web.Hosting;
 using nsoftware.core;
 
@@ -103,9 +103,11 @@ namespace Asn1Codec
 			host = (CAspNetHost)ApplicationHost.CreateApplicationHost(typeof(CAspNetHost), vpath, dir);
 			host.VirtualPath = vpath;
 			host.PhysicalPath = dir;
-			host.AspNetDir = HttpRuntime.AspInstallDirectory;
-			host.MachineConfigPath = Path.Combine(HttpRuntime.MachineConfigurationDirectory, "machine.config");
-			host.RootWebConfigPath = Path.Combine(HttpRuntime.MachineConfigurationDirectory, "web.config");
+			// Read from the runtime, not from HttpRuntime: starting ASP.NET's runtime here would make this
+			// domain read its settings the web's way (the program's own .config no longer seen).
+			host.AspNetDir = RuntimeEnvironment.GetRuntimeDirectory();
+			host.MachineConfigPath = RuntimeEnvironment.SystemConfigurationFile;
+			host.RootWebConfigPath = Path.Combine(Path.GetDirectoryName(RuntimeEnvironment.SystemConfigurationFile), "web.config");
 			host.ServerSoftware = Setting("ServerSoftware");
 			if (Setting("VirtualFiles") != null)
 			{
