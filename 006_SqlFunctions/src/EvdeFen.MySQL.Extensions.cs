@@ -392,7 +392,7 @@ namespace SqlFunctions
 		private DayFunction dayFunction;
 		public DayOfMonthFunction() : base("DAYOFMONTH", 12, 1, 1)
 		{
-			this.dayFunction = new DayFunction();
+			this.dayFunction = new EvdeFen.Functions.DAY();
 		}
 		public override object Evaluate(object[] c)
 		{
@@ -437,7 +437,7 @@ namespace SqlFunctions
 			{
 				FunctionRegistry2.functions = new TypedHashtable<string, IFunction>();
 				FunctionRegistry2.functions.Replace("ABS", new EvdeFen.Functions.ABS());
-				FunctionRegistry2.functions.Replace("EXPR", new ExprFunction());
+				FunctionRegistry2.functions.Replace("EXPR", new EvdeFen.Functions.EXPR());
 				FunctionRegistry2.functions.Replace("SUBSTRING", new EvdeFen.Functions.SUBSTRING());
 				FunctionRegistry2.functions.Replace("JSON_EXTRACT", new JsonExtractFunction());
 				FunctionRegistry2.functions.Replace("JSON_AVG", new EvdeFen.Functions.JSON_AVG());
@@ -472,7 +472,7 @@ namespace SqlFunctions
 				FunctionRegistry2.functions.Replace("RIGHT", new EvdeFen.Functions.RIGHT());
 				FunctionRegistry2.functions.Replace("LOWER", new EvdeFen.Functions.LOWER());
 				FunctionRegistry2.functions.Replace("STARTSWITH", new EvdeFen.Functions.STARTSWITH());
-				FunctionRegistry2.functions.Replace("ENDSWITH", new EndsWithFunction());
+				FunctionRegistry2.functions.Replace("ENDSWITH", new EvdeFen.Functions.ENDSWITH());
 				FunctionRegistry2.functions.Replace("XML_EXTRACT", new EvdeFen.Functions.XML_EXTRACT());
 				FunctionRegistry2.functions.Replace("ISNULL", new EvdeFen.Functions.ISNULL());
 				FunctionRegistry2.functions.Replace("TOSTRING", new EvdeFen.Functions.TOSTRING());
@@ -480,17 +480,17 @@ namespace SqlFunctions
 				FunctionRegistry2.functions.Replace("DATEFROMPARTS", new EvdeFen.Functions.DATEFROMPARTS());
 				FunctionRegistry2.functions.Replace("DATENAME", new EvdeFen.Functions.DATENAME());
 				FunctionRegistry2.functions.Replace("DATEPART", new EvdeFen.Functions.DATEPART());
-				FunctionRegistry2.functions.Replace("DATETIME2FROMPARTS", new DateTime2FromPartsFunction());
-				FunctionRegistry2.functions.Replace("EOMONTH", new EomonthFunction2());
+				FunctionRegistry2.functions.Replace("DATETIME2FROMPARTS", new EvdeFen.Functions.DATETIME2FROMPARTS());
+				FunctionRegistry2.functions.Replace("EOMONTH", new EvdeFen.Functions.EOMONTH());
 				FunctionRegistry2.functions.Replace("SMALLDATETIMEFROMPARTS", new EvdeFen.Functions.SMALLDATETIMEFROMPARTS());
 				FunctionRegistry2.functions.Replace("ISDATE", new EvdeFen.Functions.ISDATE());
 				FunctionRegistry2.functions.Replace("SYSUTCDATETIME", new EvdeFen.Functions.SYSUTCDATETIME());
-				FunctionRegistry2.functions.Replace("DATETIMEFROMPARTS", new DateTimeFromPartsFunction());
+				FunctionRegistry2.functions.Replace("DATETIMEFROMPARTS", new EvdeFen.Functions.DATETIMEFROMPARTS());
 				FunctionRegistry2.functions.Replace("SYSUTCDATETIME", new EvdeFen.Functions.SYSUTCDATETIME());
 				FunctionRegistry2.functions.Replace("TIMEFROMPARTS", new EvdeFen.Functions.TIMEFROMPARTS());
 				FunctionRegistry2.functions.Replace("YEAR", new EvdeFen.Functions.YEAR());
 				FunctionRegistry2.functions.Replace("MONTH", new EvdeFen.Functions.MONTH());
-				FunctionRegistry2.functions.Replace("DAY", new DayFunction());
+				FunctionRegistry2.functions.Replace("DAY", new EvdeFen.Functions.DAY());
 				FunctionRegistry2.functions.Replace("DATEDIFF", new EvdeFen.Functions.DATEDIFF());
 				FunctionRegistry2.functions.Replace("DATEADD", new EvdeFen.Functions.DATEADD());
 				FunctionRegistry2.functions.Replace("FROM_UNIXTIME", new EvdeFen.Functions.FROM_UNIXTIME());
@@ -501,8 +501,8 @@ namespace SqlFunctions
 				FunctionRegistry2.functions.Replace("CEILING", new EvdeFen.Functions.CEILING());
 				FunctionRegistry2.functions.Replace("COS", new EvdeFen.Functions.COS());
 				FunctionRegistry2.functions.Replace("COT", new EvdeFen.Functions.COT());
-				FunctionRegistry2.functions.Replace("DEGREES", new DegreesFunction());
-				FunctionRegistry2.functions.Replace("EXP", new ExpFunction2());
+				FunctionRegistry2.functions.Replace("DEGREES", new EvdeFen.Functions.DEGREES());
+				FunctionRegistry2.functions.Replace("EXP", new EvdeFen.Functions.EXP());
 				FunctionRegistry2.functions.Replace("FLOOR", new EvdeFen.Functions.FLOOR());
 				FunctionRegistry2.functions.Replace("LOG", new EvdeFen.Functions.LOG());
 				FunctionRegistry2.functions.Replace("LOG10", new EvdeFen.Functions.LOG10());
@@ -521,10 +521,10 @@ namespace SqlFunctions
 				FunctionRegistry2.functions.Replace("GETUTCDATE", new EvdeFen.Functions.GETUTCDATE());
 				FunctionRegistry2.functions.Replace("SYSDATETIME", new EvdeFen.Functions.SYSDATETIME());
 				FunctionRegistry2.functions.Replace("STRTODATE", new EvdeFen.Functions.STRTODATE());
-				FunctionRegistry2.functions.Replace("HEX", new HexFunction());
+				FunctionRegistry2.functions.Replace("HEX", new EvdeFen.Functions.HEX());
 				FunctionRegistry2.functions.Replace("FDQUARTER", new EvdeFen.Functions.FDQUARTER());
 				FunctionRegistry2.functions.Replace("LDQUARTER", new EvdeFen.Functions.LDQUARTER());
-				FunctionRegistry2.functions.Replace("FDMONTH", new FirstDayOfMonthFunction());
+				FunctionRegistry2.functions.Replace("FDMONTH", new EvdeFen.Functions.FDMONTH());
 				FunctionRegistry2.functions.Replace("LDMONTH", new EvdeFen.Functions.LDMONTH());
 				FunctionRegistry2.functions.Replace("FDWEEK", new EvdeFen.Functions.FDWEEK());
 				FunctionRegistry2.functions.Replace("LDWEEK", new EvdeFen.Functions.LDWEEK());
@@ -535,9 +535,9 @@ namespace SqlFunctions
 				FunctionRegistry2.functions.Replace("HOUR", new EvdeFen.Functions.HOUR());
 				FunctionRegistry2.functions.Replace("MINUTE", new EvdeFen.Functions.MINUTE());
 				FunctionRegistry2.functions.Replace("SECOND", new EvdeFen.Functions.SECOND());
-				FunctionRegistry2.functions.Replace("DAYOFWEEK", new DayOfWeekFunction());
-				FunctionRegistry2.functions.Replace("DAYOFMONTH", new DayOfMonthFunction());
-				FunctionRegistry2.functions.Replace("DAYOFYEAR", new DayOfYearFunction());
+				FunctionRegistry2.functions.Replace("DAYOFWEEK", new EvdeFen.Functions.DAYOFWEEK());
+				FunctionRegistry2.functions.Replace("DAYOFMONTH", new EvdeFen.Functions.DAYOFMONTH());
+				FunctionRegistry2.functions.Replace("DAYOFYEAR", new EvdeFen.Functions.DAYOFYEAR());
 				FunctionRegistry2.functions.Replace("LOCATE", new EvdeFen.Functions.LOCATE());
 				FunctionRegistry2.functions.Replace("ATAN2", new EvdeFen.Functions.ATAN2());
 				FunctionRegistry2.functions.Replace("CHAR_LENGTH", new EvdeFen.Functions.CHAR_LENGTH());
