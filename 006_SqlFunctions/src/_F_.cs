@@ -506,9 +506,9 @@ namespace SqlFunctions {
 		}
 	}
 
-	class SyncBlockReader : IMarkupHandler {
+	class SyncBlockReader : Asn1Codec.IItemSink {
 		private int state = 0;
-		private MarkupReader reader;
+		private Asn1Codec.XmlParser reader;
 		private Exception error = null;
 		private ExpressionList<NameValuePair> currentColumns = null;
 		private string filePath = null;
@@ -518,16 +518,16 @@ namespace SqlFunctions {
 		private SyncBlock currentBlock = null;
 
 		public SyncBlockReader(string filePath) {
-			reader = new MarkupReader(this, new Object());
-			reader.Reset();
-			((ReaderBase)reader).Configure("CacheContent=false");
+			reader = new Asn1Codec.XmlParser(this, new Object());
+			reader.ResetDocument();
+			reader.SetContentCapture(false);
 
 			state = 0;
 			this.filePath = filePath;
 		}
 
 		public SyncBlock[] GetBlocks() {
-			reader.ParseText(this.filePath);
+			reader.AppendName(this.filePath);
 
 			// Parse errors are collected during the callbacks and thrown only after the whole file
 			// has been read.
@@ -652,7 +652,7 @@ namespace SqlFunctions {
 				// were not nested in <sync> or did not pair up. The error is stored and all later
 				// events are skipped.
 				if (this.currentBlock.Current == null) {
-					error = new System.Exception("The <before> and <after> blocks must be contained in <sync> blocks. More than one set of <before> and <after> blocks must appear in pairs. Error Position: (" + reader.LineNumber + "," + reader.GetPosition() + ").");
+					error = new System.Exception("The <before> and <after> blocks must be contained in <sync> blocks. More than one set of <before> and <after> blocks must appear in pairs. Error Position: (" + reader.lineNumber + "," + reader.GetPosition() + ").");
 				} else {
 					ChangeRecord tmngr = this.currentBlock.Current;
 					string tbcName = tmngr.TableName;
@@ -662,7 +662,7 @@ namespace SqlFunctions {
 					if (tbcName.Length == 0) {
 						tmngr.TableName = localName;
 					} else if (!StringUtil.AreEqual(tbcName, localName)) {
-						error = new System.Exception("The table name does not match. Expected: [" + tbcName + "]. Error Position: (" + reader.LineNumber + "," + reader.GetPosition() + ").");
+						error = new System.Exception("The table name does not match. Expected: [" + tbcName + "]. Error Position: (" + reader.lineNumber + "," + reader.GetPosition() + ").");
 					}
 
 					currentColumns = (state == 2) ? tmngr.AfterColumns : tmngr.BeforeColumns;
@@ -684,6 +684,21 @@ namespace SqlFunctions {
 		
 		public void OnEndElement(String mo, String val) {
 		}
+
+		// The parser's events (Asn1Codec.XmlParser raises them through IItemSink): an element's
+		// start comes as OnStartAttribute, its end as ReadInfoElement.
+		void Asn1Codec.IItemSink.OnStartElement(string name) { OnDocumentStart(name); }
+		void Asn1Codec.IItemSink.OnEndElement(string name) { OnDocumentEnd(name); }
+		void Asn1Codec.IItemSink.ReadInfoElement(string name, string prefix, string namespaceUri, bool isEmpty) { OnElementBegin(name, prefix, namespaceUri, isEmpty); }
+		void Asn1Codec.IItemSink.OnText(string text) { OnText(text); }
+		void Asn1Codec.IItemSink.OnIndexedValue(int index, string value) { OnAttribute(index, value); }
+		void Asn1Codec.IItemSink.OnArrayValue(string name, string[] values) { OnElementEnd(name, values); }
+		void Asn1Codec.IItemSink.OnComment(string text) { OnComment(text); }
+		void Asn1Codec.IItemSink.OnProcessingInstruction(string text) { OnEvdeFen(text); }
+		void Asn1Codec.IItemSink.OnDocType(string text) { OnDeclaration(text); }
+		void Asn1Codec.IItemSink.OnNamespaceDeclaration(string prefix, string namespaceUri) { OnAttributeValue(prefix, namespaceUri); }
+		void Asn1Codec.IItemSink.OnStartAttribute(string name, string prefix, string namespaceUri, bool isEmpty) { OnElementClose(name, prefix, namespaceUri, isEmpty); }
+		void Asn1Codec.IItemSink.OnEndAttribute(string name, string value) { OnEndElement(name, value); }
 
 		private static string GetLocalName(string localName) {
 			string out_LC = localName;
