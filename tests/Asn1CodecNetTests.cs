@@ -78,5 +78,50 @@ namespace MelmeTro.Tests
       Assert.False(File.Exists(from));
       Assert.Equal("mail", File.ReadAllText(Path.Combine(root, "m.sending")));
     }
+    private static byte[] Deflate(byte[] data, System.IO.Compression.CompressionLevel level)
+    {
+      var output = new MemoryStream();
+      using (var z = new System.IO.Compression.DeflateStream(output, level, true))
+        z.Write(data, 0, data.Length);
+      return output.ToArray();
+    }
+
+    private static byte[] InflateInSteps(byte[] compressed, int step)
+    {
+      var inflater = new Asn1Codec.Inflater();
+      var result = new MemoryStream();
+      var buffer = new byte[1000];
+      int given = 0;
+      while (!inflater.IsFinished())
+      {
+        if (inflater.IsInputEmpty() && given < compressed.Length)
+        {
+          int n = Math.Min(step, compressed.Length - given);
+          inflater.AddInput(compressed, given, n);
+          given += n;
+        }
+        int got = inflater.Inflate(buffer, 0, buffer.Length);
+        result.Write(buffer, 0, got);
+        if (got == 0 && inflater.IsInputEmpty() && given == compressed.Length && !inflater.IsFinished())
+          break;
+      }
+      return result.ToArray();
+    }
+
+    [Fact]
+    public void InflaterDecodesDeflateDataFedInPieces()
+    {
+      var text = new StringBuilder();
+      var random = new Random(7);
+      for (int i = 0; i < 4000; i++)
+        text.Append("line ").Append(random.Next(100)).Append(i % 3 == 0 ? " repeated text repeated text\n" : "\n");
+      byte[] data = Encoding.ASCII.GetBytes(text.ToString());
+      foreach (var level in new[] { System.IO.Compression.CompressionLevel.Optimal, System.IO.Compression.CompressionLevel.NoCompression })
+      {
+        byte[] compressed = Deflate(data, level);
+        Assert.Equal(data, InflateInSteps(compressed, 7));
+        Assert.Equal(data, InflateInSteps(compressed, compressed.Length));
+      }
+    }
   }
 }

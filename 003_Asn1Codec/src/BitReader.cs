@@ -2,7 +2,7 @@ using System;
 
 namespace Asn1Codec
 {
-    sealed class BitReader
+    sealed partial class BitReader
     {
         internal byte[] Buffer = new byte[1 << 16];
         internal int BitPosition = 0;
