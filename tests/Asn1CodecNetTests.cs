@@ -123,5 +123,18 @@ namespace MelmeTro.Tests
         Assert.Equal(data, InflateInSteps(compressed, compressed.Length));
       }
     }
+    [Fact]
+    public void InflaterStreamReadsTheWholeDeflatedSource()
+    {
+      byte[] data = Encoding.ASCII.GetBytes(new string('a', 5000) + "end of the stream");
+      byte[] compressed = Deflate(data, System.IO.Compression.CompressionLevel.Optimal);
+      var stream = new Asn1Codec.InflaterStream(new Asn1Codec.OutputStream(new MemoryStream(compressed)), new Asn1Codec.Inflater(), 64);
+      var result = new MemoryStream();
+      var buffer = new byte[333];
+      int n;
+      while ((n = stream.Read(buffer, 0, buffer.Length)) > 0)
+        result.Write(buffer, 0, n);
+      Assert.Equal(data, result.ToArray());
+    }
   }
 }

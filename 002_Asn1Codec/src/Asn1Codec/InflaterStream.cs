@@ -15,6 +15,8 @@ namespace Asn1Codec
     protected internal byte[] Buffer;
     protected internal int LastRead;
     protected internal long InputPosition;
+    /// <summary>Set by SetAllowEmpty: an empty read of the source returns 0 instead of waiting.</summary>
+    protected internal bool R;
     protected internal Checksum CrcCalculator;
     internal int ExpectedCrc;
     protected internal bool CloseUnderlying;
@@ -112,7 +114,7 @@ namespace Asn1Codec
         {
           // The int is widened through uint so that a CRC with the top bit set compares equal to
           // the unsigned hash, e.g. -1 becomes 4294967295 rather than staying -1.
-          if ((long) (uint) ExpectedCrc != CrcCalculator.GetCurrentHash())
+          if ((long) (uint) ExpectedCrc != CrcCalculator.GetValue())
           {
             throw new MimeCodecException(127, "The CRC checksum is incorrect.");
           }
@@ -199,7 +201,7 @@ namespace Asn1Codec
         {
           // The CRC is updated before the return so that it covers exactly the bytes handed back,
           // including a zero-length append when nothing was produced.
-          CrcCalculator.AppendBytes(buffer, offset, w);
+          CrcCalculator.Update(buffer, offset, w);
         }
         if (w > 0)
         {
