@@ -250,7 +250,8 @@ namespace MelmeTro.Tests
       File.WriteAllText(Path.Combine(dir, "api", "people.rsd"),
         "<mirorel:script xmlns:mirorel=\"http://www.melmetro.com/ns/rsbscript/2\">\n"
         + "  <mirorel:info title=\"people\" connection=\"mdb\">\n"
-        + "    <attr name=\"id\" xs:type=\"int\" key=\"true\" desc=\"Id\" />\n    <attr name=\"name\" xs:type=\"string\" desc=\"Name\" />\n  </mirorel:info>\n"
+        + "    <attr name=\"id\" key=\"true\" type=\"int\" columnsize=\"11\" isNullable=\"false\" desc=\"Id\" />\n"
+        + "    <attr name=\"name\" type=\"string\" columnsize=\"40\" isNullable=\"true\" desc=\"Name\" />\n  </mirorel:info>\n"
         + "  <mirorel:script method=\"GET\">\n"
         + "    <mirorel:set attr=\"cn.name\" value=\"mdb\"/>\n"
         + "    <mirorel:call op=\"appGetConnections\" input=\"cn\" output=\"c\">\n"
