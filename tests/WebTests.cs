@@ -202,6 +202,26 @@ namespace MelmeTro.Tests
       Assert.Contains("\"ipaddress\":\"10.1.2.3\"", Admin("GET", "/src/allowedIPs.rsd?@json", null).body);
     }
 
+    // A script keeps the CORS settings through the _settings item (appSettings); a preflight then gets them back.
+    [Fact]
+    public void ACorsPreflightAnswersWithTheSettingsAScriptKept()
+    {
+      File.WriteAllText(Path.Combine(dir, "cors.rsd"),
+        "<mirorel:set item=\"_settings\" attr=\"EnableCORS\" value=\"true\"/><mirorel:set item=\"_settings\" attr=\"CORSAllowAllDomains\" value=\"true\"/>"
+        + "<mirorel:set item=\"_settings\" attr=\"CORSAllowMethods\" value=\"GET,OPTIONS\"/><mirorel:set attr=\"o.on\" value=\"[_settings.enablecors]\"/><mirorel:push item=\"o\"/>");
+      Assert.Contains("\"on\":\"true\"", Get("/cors.rsd?@json").body);
+
+      var request = (HttpWebRequest)WebRequest.Create("http://127.0.0.1:" + port + "/cors.rsd");
+      request.Method = "OPTIONS";
+      request.Headers.Add("Origin", "http://example.test");
+      using (var response = (HttpWebResponse)request.GetResponse())
+      {
+        Assert.Equal("http://example.test", response.Headers["Access-Control-Allow-Origin"]);
+        Assert.Equal("GET,OPTIONS", response.Headers["Access-Control-Allow-Methods"]);
+        Assert.Equal(0, new StreamReader(response.GetResponseStream()).ReadToEnd().Length);
+      }
+    }
+
     // A GET from the given local address (127.0.0.x all reach the loopback), with the user's auth token.
     private int ApiStatus(string from, string token)
     {

@@ -62,6 +62,7 @@ namespace Asn1Codec
 			itemTable[MetaItemName] = metaItem;
 			itemTable[OutputItemName] = outputItem;
 			itemTable[ServerInfoObject.AboutName] = new ServerInfoObject(this);
+			itemTable[SettingsContext.ContextName] = new SettingsContext(this);
 			// The output item reads through to the input, and is the default item of both stacks.
 			outputItem.RemoveChild(inputItem);
 			PushSource(outputItem);

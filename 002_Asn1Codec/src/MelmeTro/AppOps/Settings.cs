@@ -17,9 +17,21 @@ namespace MelmeTro.AppOps
 		{
 			ApiSession storage = DatabaseConnector.CreateStorage(context);
 			TypedHashtable<string, string> settings;
+			// The _settings item (SettingsConnection) asks with action GET or GETIFNEW and reads the
+			// settings as "settings:name"; with action SET it writes the "settings:name" inputs.
+			string action = context.GetInput("action");
+			string[] names = context.GetInputItem().ListAttrs("settings:*");
 			try
 			{
 				storage.Open();
+				if (StringUtil.EqualsIgnoreCase(action, "SET"))
+				{
+					foreach (string name in names)
+					{
+						storage.Update("Application", StringUtil.ToKeyName(name.Substring("settings:".Length)), context.GetInputItem().GetAttr(name));
+					}
+					return;
+				}
 				settings = storage.Load("Application");
 			}
 			catch (System.Exception e)
@@ -30,7 +42,6 @@ namespace MelmeTro.AppOps
 			{
 				storage.Close();
 			}
-			string[] names = context.GetInputItem().ListAttrs("settings:*");
 			if (names.Length > 0)
 			{
 				foreach (string name in names)
@@ -44,7 +55,7 @@ namespace MelmeTro.AppOps
 				while (keys.HasNext())
 				{
 					string key = (string)keys.Next();
-					context.SetOutput(key, settings.Get2(key));
+					context.SetOutput(action == null ? key : "settings:" + key, settings.Get2(key));
 				}
 			}
 			context.PushItem();
