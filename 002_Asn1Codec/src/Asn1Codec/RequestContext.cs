@@ -63,6 +63,7 @@ namespace Asn1Codec
 			itemTable[OutputItemName] = outputItem;
 			itemTable[ServerInfoObject.AboutName] = new ServerInfoObject(this);
 			itemTable[SettingsContext.ContextName] = new SettingsContext(this);
+			itemTable[SettingsConnection.SettingsKey] = new SettingsConnection(this);
 			// The output item reads through to the input, and is the default item of both stacks.
 			outputItem.RemoveChild(inputItem);
 			PushSource(outputItem);
