@@ -136,5 +136,45 @@ namespace MelmeTro.Tests
         result.Write(buffer, 0, n);
       Assert.Equal(data, result.ToArray());
     }
+    private static byte[] Zlib(byte[] data)
+    {
+      var output = new MemoryStream();
+      output.WriteByte(0x78); output.WriteByte(0x9C);
+      byte[] deflated = Deflate(data, System.IO.Compression.CompressionLevel.Optimal);
+      output.Write(deflated, 0, deflated.Length);
+      uint a = 1, b = 0;
+      foreach (byte x in data) { a = (a + x) % 65521; b = (b + a) % 65521; }
+      uint adler = (b << 16) | a;
+      output.WriteByte((byte)(adler >> 24)); output.WriteByte((byte)(adler >> 16)); output.WriteByte((byte)(adler >> 8)); output.WriteByte((byte)adler);
+      return output.ToArray();
+    }
+
+    private static byte[] ReadAll(Asn1Codec.InflaterStream stream)
+    {
+      var result = new MemoryStream();
+      var buffer = new byte[100];
+      int n;
+      while ((n = stream.Read(buffer, 0, buffer.Length)) > 0)
+        result.Write(buffer, 0, n);
+      // The trailer is checked on Close.
+      stream.Close();
+      return result.ToArray();
+    }
+
+    [Fact]
+    public void ZlibStreamChecksItsHeaderAndAdlerTrailer()
+    {
+      byte[] data = Encoding.ASCII.GetBytes("zlib framed text, zlib framed text, zlib framed text.");
+      byte[] zlib = Zlib(data);
+      Assert.Equal(data, ReadAll(new Asn1Codec.ZlibInputStream(new Asn1Codec.OutputStream(new MemoryStream(zlib)))));
+
+      byte[] badTrailer = (byte[])zlib.Clone();
+      badTrailer[badTrailer.Length - 1] ^= 1;
+      Assert.ThrowsAny<Exception>(() => ReadAll(new Asn1Codec.ZlibInputStream(new Asn1Codec.OutputStream(new MemoryStream(badTrailer)))));
+
+      byte[] badHeader = (byte[])zlib.Clone();
+      badHeader[1] ^= 1;
+      Assert.Throws<IOException>(() => ReadAll(new Asn1Codec.ZlibInputStream(new Asn1Codec.OutputStream(new MemoryStream(badHeader)))));
+    }
   }
 }

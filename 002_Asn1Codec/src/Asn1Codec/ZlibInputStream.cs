@@ -5,6 +5,16 @@ namespace Asn1Codec {
 
         public ZlibInputStream(OutputStream d) : this(d, true) { }
 
+        /// <summary>
+        /// With expectHeader false the two zlib header bytes are taken as already read. The
+        /// Adler-32 of the inflated bytes is checked against the trailer.
+        /// </summary>
+        public ZlibInputStream(OutputStream d, bool expectHeader) : base(d) {
+            checksum = new Adler32Checksum2();
+            headerState = new execmodel.Debug.AssertState();
+            headerState.IsEnabled = !expectHeader;
+        }
+
         public void ReadZlibHeader() {
             int d = InputStream.ReadByte();
             int p;
