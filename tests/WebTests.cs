@@ -433,5 +433,14 @@ namespace MelmeTro.Tests
       Assert.Contains("id=\"ConnectionForm\"", Page("/connection-settings.rst?driver=System.Data.CData.MySQL"));
       Assert.Contains("<h2>Connection String Options</h2>", Page("/help/odata/Connection.rst"));
     }
+
+    [Fact]
+    public void TheHelpPagesOfAnOperationAndOfTheServerSetupsRender()
+    {
+      string op = Page("/help/odata/pg_op_filedelete.rst");
+      Assert.Contains("<h1 id=\"default\">fileDelete</h1>", op);
+      Assert.Contains("<li><b>file</b>:", op);
+      Assert.Contains("<h2>WAR \u306e\u914d\u5e03</h2>", Page("/help/odata/pg_serverjbossmft.rst"));
+    }
   }
 }
