@@ -265,5 +265,22 @@ namespace MelmeTro.Tests
       Assert.Equal(first, cipher.Take(8).ToArray());
       Assert.Equal(plain, tea.CreateDecryptor(key, iv).TransformFinalBlock(cipher, 0, 16));
     }
+
+    [Theory]
+    [InlineData(0x00)] // prime256v1
+    [InlineData(0x0F)] // sect113r1, a binary field
+    public void CompressedGeneratorDecodesToItsY(int curveId)
+    {
+      var curve = new Asn1Codec.EcCurve3();
+      curve.SetCurveId(curveId);
+      byte[] compressed = Asn1Codec.EcCurve3.EncodePoint(curve.GeneratorX, curve.GeneratorY, curve, true, false);
+      Assert.Equal(1 + curve.GeneratorX.Length, compressed.Length);
+      byte[][] x = new byte[1][], y = new byte[1][];
+      Assert.True(Asn1Codec.EcCurve3.TryDecodePoint(compressed, curve, x, y));
+      Assert.Equal(curve.GeneratorY, y[0]);
+      compressed[0] ^= 1; // the other y
+      Assert.True(Asn1Codec.EcCurve3.TryDecodePoint(compressed, curve, x, y));
+      Assert.NotEqual(curve.GeneratorY, y[0]);
+    }
   }
 }
