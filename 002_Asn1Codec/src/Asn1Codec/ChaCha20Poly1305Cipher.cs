@@ -7,7 +7,7 @@ namespace Asn1Codec
 	/// header.Version holds the state: 0 means ready, 1 means the associated data has been MACed, 2
 	/// means data is being processed. header.Tag holds the key, and header.Iv holds the tag.
 	/// </summary>
-	internal sealed class ChaCha20Poly1305Cipher
+	internal sealed partial class ChaCha20Poly1305Cipher
 	{
 		private const int StateReady = 0;
 
