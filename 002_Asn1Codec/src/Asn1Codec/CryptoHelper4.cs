@@ -493,10 +493,10 @@ namespace Asn1Codec
 			HashAlgorithm result;
 			try
 			{
-				bool flag = f is Md5Algorithm;
+				bool flag = f is Md5Hash;
 				if (flag)
 				{
-					result = (((Md5Algorithm)f).Y() as HashAlgorithm);
+					result = (((Md5Hash)f).Clone() as HashAlgorithm);
 				}
 				else
 				{
@@ -521,14 +521,14 @@ namespace Asn1Codec
 							}
 							else
 							{
-								bool flag5 = f is Ripemd160Algorithm;
+								bool flag5 = f is Ripemd160Hash;
 								if (!flag5)
 								{
 									// This OpmlException is itself caught by the handler below and
 									// wrapped a second time.
 									throw new OpmlException(126, "Cannot create hash algorithm.");
 								}
-								result = (((Ripemd160Algorithm)f).l() as HashAlgorithm);
+								result = (((Ripemd160Hash)f).Clone() as HashAlgorithm);
 							}
 						}
 					}

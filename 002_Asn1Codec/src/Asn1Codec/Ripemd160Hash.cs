@@ -15,6 +15,14 @@ namespace Asn1Codec
             HashSizeValue = 160;
         }
 
+        /// <summary>A new instance with a copy of the digest state; both can go on hashing on their own.</summary>
+        public object Clone()
+        {
+            Ripemd160Hash copy = new Ripemd160Hash();
+            copy.digest.Reset(digest);
+            return copy;
+        }
+
         public override void Initialize()
         {
             digest.Reset();
