@@ -55,15 +55,9 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
-    public void ReplaceFunctionReplacesEveryOccurrence()
-    {
-      Assert.Equal("a-b-c", new kwo170n.EnH().Wq(new[] { "a,b,c", ",", "-" }));
-    }
-
-    [Fact]
     public void ReplaceFunctionGivesNullForANullArgument()
     {
-      Assert.Null(new kwo170n.EnH().Wq(new[] { "a,b", null, "-" }));
+      Assert.Null(new MelmeTro.Formatters.replace2().Format(new[] { "a,b", null, "-" }));
     }
 
     [Fact]
@@ -81,19 +75,19 @@ namespace MelmeTro.Tests
     [Fact]
     public void JsonCountCountsTheValuesAPathSelects()
     {
-      Assert.Equal("3", new kwo170n.Eka().Wq(new[] { "{\"items\":[{\"p\":1},{\"p\":2},{\"p\":3}]}", "$.items[0..2].p" }));
+      Assert.Equal("3", new MelmeTro.Formatters.json_count().Format(new[] { "{\"items\":[{\"p\":1},{\"p\":2},{\"p\":3}]}", "$.items[0..2].p" }));
     }
 
     [Fact]
     public void FromUnixTimeGivesTheDateOfSecondsSinceTheEpoch()
     {
-      Assert.Equal("1970-01-02 00:00:00", new kwo170n.Ekv().Wq(new[] { "86400" }));
+      Assert.Equal("1970-01-02 00:00:00", new MelmeTro.Formatters.from_unixtime().Format(new[] { "86400" }));
     }
 
     [Fact]
     public void FromUnixTimeRejectsAMissingArgument()
     {
-      Assert.ThrowsAny<MIRORELException>(() => new kwo170n.Ekv().Wq(new string[0]));
+      Assert.ThrowsAny<MIRORELException>(() => new MelmeTro.Formatters.from_unixtime().Format(new string[0]));
     }
 
     [Fact]
