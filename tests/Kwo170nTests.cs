@@ -28,9 +28,9 @@ namespace MelmeTro.Tests
     [Fact]
     public void IndexOfFormatterClampsTheStartIndex()
     {
-      var indexOf = new kwo170n.ETi();
-      Assert.Equal("5", indexOf.lW(new[] { "abcabc" }, new[] { "c", "9" }));
-      Assert.Equal("2", indexOf.lW(new[] { "abcabc" }, new[] { "c", "-3" }));
+      var indexOf = new MelmeTro.Formatters.lfind();
+      Assert.Equal("5", indexOf.Format("abcabc", new[] { "c", "9" }));
+      Assert.Equal("2", indexOf.Format("abcabc", new[] { "c", "-3" }));
     }
 
     [Fact]
