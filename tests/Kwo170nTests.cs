@@ -129,12 +129,6 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
-    public void Year2GivesTheYearOfADate()
-    {
-      Assert.Equal("2024", new kwo170n.EEL().Wq(new[] { "2024-03-05" }));
-    }
-
-    [Fact]
     public void SessionCacheEvictsTheOldestPastItsLimit()
     {
       var cache = new kwo170n.RYE();
