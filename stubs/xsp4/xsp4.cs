@@ -77,7 +77,7 @@ public class Xsp4Host : MarshalByRefObject
     {
       if (header[0] == "Content-Length" || header[0] == "Transfer-Encoding") continue;
       if (header[0] == "Content-Type") response.ContentType = header[1];
-      else response.AddHeader(header[0], header[1]);
+      else response.AppendHeader(header[0], header[1]);
     }
     if (answer.Body != null && answer.Body.Length > 0)
       response.OutputStream.Write(answer.Body, 0, answer.Body.Length);
@@ -125,6 +125,8 @@ public class Xsp4Host : MarshalByRefObject
     // path info (/api.rsc/$metadata: the page api.rsc, path info /$metadata); SimpleWorkerRequest
     // alone takes what follows a page's first '/' as path info.
     public override string GetUriPath() { return path; }
+    // The request line's URL, as xsp gives it (SimpleWorkerRequest rebuilds it from page and path info).
+    public override string GetRawUrl() { string q = GetQueryString(); return string.IsNullOrEmpty(q) ? path : path + "?" + q; }
     public override string GetFilePath() { return path.Substring(0, FileEnd()); }
     public override string GetPathInfo() { return path.Substring(FileEnd()); }
     public override string GetFilePathTranslated() { return Path.Combine(HttpRuntime.AppDomainAppPath, GetFilePath().TrimStart('/')); }

@@ -1,0 +1,140 @@
+using System;
+using System.IO;
+using System.Text;
+using Xunit;
+
+namespace MelmeTro.Tests
+{
+  /// <summary>Asn1Codec file and stream helpers: the file-system publish target, the write-forwarding stream, FileNode's rename.</summary>
+  public class Asn1CodecNetTests : IDisposable
+  {
+    private readonly string root = Path.Combine(Path.GetTempPath(), "asnnet-" + Guid.NewGuid().ToString("N"));
+
+    public void Dispose()
+    {
+      if (Directory.Exists(root)) Directory.Delete(root, true);
+    }
+
+    [Fact]
+    public void PublishWritesIntoNewFolderAndCleansOnlyMatchingFiles()
+    {
+      var writer = new Asn1Codec.FileSystemWriter(root);
+      writer.EnsureDirectory();
+      writer.WriteFile("site", "a.html", Encoding.ASCII.GetBytes("<p>a</p>"));
+      writer.WriteFile("site", "b.txt", Encoding.ASCII.GetBytes("b"));
+      Assert.Equal("<p>a</p>", File.ReadAllText(Path.Combine(root, "site", "a.html")));
+
+      writer.DeleteFiles("site", "*.html");
+
+      Assert.False(File.Exists(Path.Combine(root, "site", "a.html")));
+      Assert.True(File.Exists(Path.Combine(root, "site", "b.txt")));
+    }
+
+    [Fact]
+    public void PublishCleanupOfMissingFolderDoesNothing()
+    {
+      var writer = new Asn1Codec.FileSystemWriter(root);
+      writer.DeleteFiles("nothing-here", "*");
+      Assert.False(Directory.Exists(Path.Combine(root, "nothing-here")));
+    }
+
+    [Fact]
+    public void PublishRejectsAnEmptyPath()
+    {
+      var writer = new Asn1Codec.FileSystemWriter("");
+      Assert.Throws<MelmeTro.MIRORELException>(() => writer.EnsureDirectory());
+    }
+
+    private sealed class Collector : Asn1Codec.FunctionArgs
+    {
+      public readonly StringBuilder Text = new StringBuilder();
+      public string Name;
+      public void SetValue(string name, byte[] buffer, int offset, int size) { throw new InvalidOperationException("set"); }
+      public bool HasValues() { return Text.Length > 0; }
+      public void AppendValue(string name, byte[] buffer, int offset, int size) { Name = name; Text.Append(Encoding.ASCII.GetString(buffer, offset, size)); }
+    }
+
+    [Fact]
+    public void ForwardingStreamAppendsEveryWriteToItsListener()
+    {
+      var listener = new Collector();
+      var stream = new Asn1Codec.ForwardingStream(null, listener, ".dat");
+      stream.WriteByte('x');
+      stream.WriteRange(Encoding.ASCII.GetBytes("-abc-"), 1, 3);
+      Assert.Equal("xabc", listener.Text.ToString());
+      Assert.Equal(".dat", listener.Name);
+    }
+
+    [Fact]
+    public void FileNodeCopyToMovesTheFileAsTheMailQueueUsesIt()
+    {
+      Directory.CreateDirectory(root);
+      string from = Path.Combine(root, "m.queued");
+      File.WriteAllText(from, "mail");
+      var node = new Asn1Codec.FileNode(from);
+
+      Assert.True(node.TryCopyTo(new Asn1Codec.FileNode(Path.Combine(root, "m.sending"))));
+
+      Assert.False(File.Exists(from));
+      Assert.Equal("mail", File.ReadAllText(Path.Combine(root, "m.sending")));
+    }
+    private static byte[] Deflate(byte[] data, System.IO.Compression.CompressionLevel level)
+    {
+      var output = new MemoryStream();
+      using (var z = new System.IO.Compression.DeflateStream(output, level, true))
+        z.Write(data, 0, data.Length);
+      return output.ToArray();
+    }
+
+    private static byte[] InflateInSteps(byte[] compressed, int step)
+    {
+      var inflater = new Asn1Codec.Inflater();
+      var result = new MemoryStream();
+      var buffer = new byte[1000];
+      int given = 0;
+      while (!inflater.IsFinished())
+      {
+        if (inflater.IsInputEmpty() && given < compressed.Length)
+        {
+          int n = Math.Min(step, compressed.Length - given);
+          inflater.AddInput(compressed, given, n);
+          given += n;
+        }
+        int got = inflater.Inflate(buffer, 0, buffer.Length);
+        result.Write(buffer, 0, got);
+        if (got == 0 && inflater.IsInputEmpty() && given == compressed.Length && !inflater.IsFinished())
+          break;
+      }
+      return result.ToArray();
+    }
+
+    [Fact]
+    public void InflaterDecodesDeflateDataFedInPieces()
+    {
+      var text = new StringBuilder();
+      var random = new Random(7);
+      for (int i = 0; i < 4000; i++)
+        text.Append("line ").Append(random.Next(100)).Append(i % 3 == 0 ? " repeated text repeated text\n" : "\n");
+      byte[] data = Encoding.ASCII.GetBytes(text.ToString());
+      foreach (var level in new[] { System.IO.Compression.CompressionLevel.Optimal, System.IO.Compression.CompressionLevel.NoCompression })
+      {
+        byte[] compressed = Deflate(data, level);
+        Assert.Equal(data, InflateInSteps(compressed, 7));
+        Assert.Equal(data, InflateInSteps(compressed, compressed.Length));
+      }
+    }
+    [Fact]
+    public void InflaterStreamReadsTheWholeDeflatedSource()
+    {
+      byte[] data = Encoding.ASCII.GetBytes(new string('a', 5000) + "end of the stream");
+      byte[] compressed = Deflate(data, System.IO.Compression.CompressionLevel.Optimal);
+      var stream = new Asn1Codec.InflaterStream(new Asn1Codec.OutputStream(new MemoryStream(compressed)), new Asn1Codec.Inflater(), 64);
+      var result = new MemoryStream();
+      var buffer = new byte[333];
+      int n;
+      while ((n = stream.Read(buffer, 0, buffer.Length)) > 0)
+        result.Write(buffer, 0, n);
+      Assert.Equal(data, result.ToArray());
+    }
+  }
+}
