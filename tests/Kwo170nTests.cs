@@ -149,9 +149,9 @@ namespace MelmeTro.Tests
     [Fact]
     public void CronExpressionExpandsAStepField()
     {
-      var cron = new kwo170n.CronExpression("*/15 3 * * *");
-      Assert.Equal(4, cron.CountMinutes());
-      Assert.Equal(1, cron.CountHours());
+      var cron = new Asn1Codec.CronExpression("*/15 3 * * *");
+      Assert.Equal(4, cron.MinuteCount());
+      Assert.Equal(1, cron.HourCount());
       Assert.Equal(1, cron.GetHours()[3]);
     }
   }
