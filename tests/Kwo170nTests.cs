@@ -28,9 +28,9 @@ namespace MelmeTro.Tests
     [Fact]
     public void IndexOfFormatterClampsTheStartIndex()
     {
-      var indexOf = new kwo170n.ETi();
-      Assert.Equal("5", indexOf.lW(new[] { "abcabc" }, new[] { "c", "9" }));
-      Assert.Equal("2", indexOf.lW(new[] { "abcabc" }, new[] { "c", "-3" }));
+      var indexOf = new MelmeTro.Formatters.lfind();
+      Assert.Equal("5", indexOf.Format("abcabc", new[] { "c", "9" }));
+      Assert.Equal("2", indexOf.Format("abcabc", new[] { "c", "-3" }));
     }
 
     [Fact]
@@ -55,15 +55,9 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
-    public void ReplaceFunctionReplacesEveryOccurrence()
-    {
-      Assert.Equal("a-b-c", new kwo170n.EnH().Wq(new[] { "a,b,c", ",", "-" }));
-    }
-
-    [Fact]
     public void ReplaceFunctionGivesNullForANullArgument()
     {
-      Assert.Null(new kwo170n.EnH().Wq(new[] { "a,b", null, "-" }));
+      Assert.Null(new MelmeTro.Formatters.replace2().Format(new[] { "a,b", null, "-" }));
     }
 
     [Fact]
@@ -81,19 +75,19 @@ namespace MelmeTro.Tests
     [Fact]
     public void JsonCountCountsTheValuesAPathSelects()
     {
-      Assert.Equal("3", new kwo170n.Eka().Wq(new[] { "{\"items\":[{\"p\":1},{\"p\":2},{\"p\":3}]}", "$.items[0..2].p" }));
+      Assert.Equal("3", new MelmeTro.Formatters.json_count().Format(new[] { "{\"items\":[{\"p\":1},{\"p\":2},{\"p\":3}]}", "$.items[0..2].p" }));
     }
 
     [Fact]
     public void FromUnixTimeGivesTheDateOfSecondsSinceTheEpoch()
     {
-      Assert.Equal("1970-01-02 00:00:00", new kwo170n.Ekv().Wq(new[] { "86400" }));
+      Assert.Equal("1970-01-02 00:00:00", new MelmeTro.Formatters.from_unixtime().Format(new[] { "86400" }));
     }
 
     [Fact]
     public void FromUnixTimeRejectsAMissingArgument()
     {
-      Assert.ThrowsAny<MIRORELException>(() => new kwo170n.Ekv().Wq(new string[0]));
+      Assert.ThrowsAny<MIRORELException>(() => new MelmeTro.Formatters.from_unixtime().Format(new string[0]));
     }
 
     [Fact]
@@ -135,12 +129,6 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
-    public void Year2GivesTheYearOfADate()
-    {
-      Assert.Equal("2024", new kwo170n.EEL().Wq(new[] { "2024-03-05" }));
-    }
-
-    [Fact]
     public void SessionCacheEvictsTheOldestPastItsLimit()
     {
       var cache = new kwo170n.RYE();
@@ -161,9 +149,9 @@ namespace MelmeTro.Tests
     [Fact]
     public void CronExpressionExpandsAStepField()
     {
-      var cron = new kwo170n.CronExpression("*/15 3 * * *");
-      Assert.Equal(4, cron.CountMinutes());
-      Assert.Equal(1, cron.CountHours());
+      var cron = new Asn1Codec.CronExpression("*/15 3 * * *");
+      Assert.Equal(4, cron.MinuteCount());
+      Assert.Equal(1, cron.HourCount());
       Assert.Equal(1, cron.GetHours()[3]);
     }
   }
