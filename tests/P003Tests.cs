@@ -39,7 +39,8 @@ namespace MelmeTro.Tests
       }
       catch (WebException e) when (e.Response is HttpWebResponse)
       {
-        return ((int)((HttpWebResponse)e.Response).StatusCode, "");
+        using (var reader = new StreamReader(e.Response.GetResponseStream()))
+          return ((int)((HttpWebResponse)e.Response).StatusCode, reader.ReadToEnd());
       }
     }
 
@@ -73,7 +74,7 @@ namespace MelmeTro.Tests
       try
       {
         var page = Get("http://127.0.0.1:" + port + "/list.rsd?@json&dir=" + Uri.EscapeDataString(Path.Combine(dir, "bin")));
-        Assert.Equal(200, page.status);
+        Assert.True(page.status == 200, page.status + " " + page.body);
         Assert.Contains("marker.txt", page.body);
         // The form of a POST reaches the script as its inputs.
         var posted = Get("http://127.0.0.1:" + port + "/list.rsd?@json", "dir=" + Uri.EscapeDataString(Path.Combine(dir, "bin")));
