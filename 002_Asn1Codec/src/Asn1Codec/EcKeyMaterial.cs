@@ -506,24 +506,24 @@ namespace Asn1Codec
             BerCodec key = new BerCodec();
             // Looks up the curve domain parameters for the stored curve id. They are written into
             // an explicit parameter block instead of a named curve.
-            EcCurve3 curve = CryptoEngine.v(this.buffers.b);
+            EcCurve3 curve = CryptoEngine.CurveFromId(this.buffers.b);
 
             // This is the prime-field type identifier from the EC standards, so the field element
             // below is the prime.
             algorithmId.WriteObjectId("1.2.840.10045.1.1");
-            algorithmId.WriteBitStringTagged(curve.fyx, 2);
+            algorithmId.WriteBitStringTagged(curve.EncodedPoint, 2);
             algorithmId.BeginSequence();
-            field.WriteTaggedRaw(curve.fyy, 4);
-            field.WriteTaggedRaw(curve.fyz, 4);
+            field.WriteTaggedRaw(curve.CoefficientA, 4);
+            field.WriteTaggedRaw(curve.CoefficientB, 4);
             field.BeginSequence();
             parameters.WriteInt(1);
             parameters.AppendReader(algorithmId);
             parameters.AppendReader(field);
             // The base point is rebuilt from the curve's two coordinates.
             point.l();
-            point.F(CryptoEngine.S(false, curve.f, curve.D));
+            point.F(CryptoEngine.EncodePoint(false, curve.GeneratorX, curve.GeneratorY));
             parameters.WriteTaggedRaw(point.r(), 4);
-            parameters.WriteBitStringTagged(curve.fza, 2);
+            parameters.WriteBitStringTagged(curve.Order, 2);
             parameters.WriteInt(1);
             parameters.BeginSequence();
             output.l();
@@ -547,7 +547,7 @@ namespace Asn1Codec
             }
             else
             {
-                algorithmId.WriteObjectId(CryptoEngine.fxp);
+                algorithmId.WriteObjectId(CryptoEngine.EcPublicKeyOid);
                 algorithmId.AppendReader(parameters);
                 algorithmId.BeginSequence();
             }
@@ -557,7 +557,7 @@ namespace Asn1Codec
             // A leading zero byte forms the BIT STRING's unused-bits octet, placed ahead of the
             // point bytes built from the public and encoded parts.
             point.h(new byte[] { 0 });
-            point.F(CryptoEngine.S(false, publicPart.r(), this.buffers.d.r()));
+            point.F(CryptoEngine.EncodePoint(false, publicPart.r(), this.buffers.d.r()));
             algorithmId.WriteTaggedOctets(point.r(), 3);
             if (isPrivate)
             {
@@ -616,36 +616,36 @@ namespace Asn1Codec
                     {
                         prime.hw(1);
                     }
-                    curve.fyx = prime.r();
+                    curve.EncodedPoint = prime.r();
                     item = parameters.CloneReader();
-                    curve.fyy = item.ReadContent();
-                    curve.fyz = item.ReadContent();
+                    curve.CoefficientA = item.ReadContent();
+                    curve.CoefficientB = item.ReadContent();
                     basePoint.F(parameters.ReadContent());
                     // The point is assumed to be 0x04 followed by X and Y of equal length, so each
                     // coordinate gets (length - 1) / 2 bytes. For example, 65 bytes gives two
                     // 32-byte halves.
-                    curve.f = new byte[(basePoint.Q() - 1) / 2];
-                    curve.D = new byte[(basePoint.Q() - 1) / 2];
-                    CryptoEngine.i(basePoint.r(), ref curve.f, ref curve.D);
+                    curve.GeneratorX = new byte[(basePoint.Q() - 1) / 2];
+                    curve.GeneratorY = new byte[(basePoint.Q() - 1) / 2];
+                    CryptoEngine.DecodePoint(basePoint.r(), ref curve.GeneratorX, ref curve.GeneratorY);
                     ByteBuffer3 order = new ByteBuffer3();
                     order.F(parameters.ReadContent());
                     if (order.hx(0) == '\0')
                     {
                         order.hw(1);
                     }
-                    curve.fza = order.r();
+                    curve.Order = order.r();
                 }
                 catch (OpmlException)
                 {
                     throw new OpmlException(105, "Cannot decode the key.");
                 }
-                if (!(isPrivate || algorithmName.J(CryptoEngine.fxp)))
+                if (!(isPrivate || algorithmName.J(CryptoEngine.EcPublicKeyOid)))
                 {
                     throw new OpmlException(105, "Cannot find EC public key.");
                 }
                 // The decoded parameters must match a known curve. The curve id is then set before
                 // the point is stored.
-                int curveId = CryptoEngine.P(curve);
+                int curveId = CryptoEngine.CurveId(curve);
                 if (curveId < 0)
                 {
                     throw new OpmlException(105, "Unsupported Ellipse curve.");
@@ -660,7 +660,7 @@ namespace Asn1Codec
                 // the public part and the second to the encoded part.
                 byte[] first = new byte[(point.Q() - 1) / 2];
                 byte[] second = new byte[(point.Q() - 1) / 2];
-                CryptoEngine.i(point.r(), ref first, ref second);
+                CryptoEngine.DecodePoint(point.r(), ref first, ref second);
                 publicPart.F(first);
                 this.buffers.d.F(second);
                 if (isPrivate)

@@ -3,7 +3,7 @@ using nsoftware.Sys.Internal.Public;
 
 namespace Asn1Codec
 {
-	internal static partial class HeaderBlock
+	internal partial class HeaderBlock
 	{
 		/// <summary>Builds a TLS alert (warning or fatal) with the given code to send.</summary>
 		internal static int A<T0, T1>(ref SecBuffer output, T0 credentials, T1 context, uint requirements, bool server, bool fatal, uint code, char key1, char key2) where T0 : SecHandle where T1 : SecHandle

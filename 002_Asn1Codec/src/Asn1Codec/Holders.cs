@@ -42,5 +42,13 @@ namespace Asn1Codec
 			internal string f;
 			internal bool J;
 		}
+
+		/// <summary>A config reader's index text, its parsed index (-1 until parsed) and whether the text had no '='.</summary>
+		internal struct ConnectionSettings
+		{
+			internal bool FlagOnly;
+			internal int CachedIndex;
+			internal string Text;
+		}
 	}
 }

@@ -292,15 +292,15 @@ namespace Asn1Codec
                 FipsCompliant = property.a();
                 // Changing FIPS mode also resets the default crypto provider to match the new
                 // setting.
-                CryptoProviderBase.InitializeDefaultProvider(FipsCompliant);
+                CryptoProviderBase2.SelectProvider(FipsCompliant);
             }
             else if (property.r("CryptoProvider"))
             {
                 if (property.i())
                 {
-                    return CryptoProviderBase.GetDefaultProvider().GetProviderName();
+                    return CryptoProviderBase2.GetDefaultProvider().ProviderName();
                 }
-                CryptoProviderBase.SetDefaultProvider(property.K());
+                CryptoProviderBase2.ApplyProvider(property.K());
             }
             else if (property.r("charset") || property.r("encoding"))
             {
