@@ -15,6 +15,9 @@ namespace Asn1Codec
 		private static EntryList defaultCharsets;
 		private EntryList charsets;
 		private FtpSession.ScratchHolder charsetHolder;
+		private int EncodingMode;
+		private string ValueCharset;
+		private const string JisCharset = "ISO-2022-JP";
 
 		static MimeHeaderEncoder()
 		{
@@ -35,7 +38,7 @@ namespace Asn1Codec
 			{
 				// Code page 932 selects the Japanese preset; every other default encoding gets
 				// mode 0.
-				var isShiftJis = (BufferHelper.GetDefaultEncoding().CodePage == 932);
+				var isShiftJis = (PemEncodingHelper.GetDefaultEncoding().CodePage == 932);
 				if (isShiftJis) SetMode(1);
 				else SetMode(0);
 			}
@@ -267,9 +270,9 @@ namespace Asn1Codec
 				// out = "=?" + byteTableName + "?B?" + base64 + "?="
 				ByteBuilder temp = new ByteBuilder();
 
-				MultiFormatCodec base64Encoder = new MultiFormatCodec(null, new object());
-				base64Encoder.SetFormatIndex(1);
-				base64Encoder.SetHexLineBreak(false); //do not insert any line breaks.
+				TextCodec2 base64Encoder = new TextCodec2(null, new object());
+				base64Encoder.SetProgressState(1);
+				base64Encoder.SetBase64LineBreak(false); //do not insert any line breaks.
 
 				int i = 0;
 				// After plain text a leading blank is written as plain text; after another encoded
@@ -331,8 +334,8 @@ namespace Asn1Codec
 							num9 -= 2;
 						}
 
-						base64Encoder.SetInputBytes(BufferHelper.StringToBytes(BufferHelper.Substring(s, i, num9), byteTableName));
-						base64Encoder.IsAbsoluteTimeout();
+						base64Encoder.SetInputBytes(PemEncodingHelper.EncodeWithCharset(BufferHelper.Substring(s, i, num9), byteTableName));
+						base64Encoder.Decode();
 
 						byte[] base64 = base64Encoder.GetOutputBytes();
 
@@ -502,7 +505,7 @@ namespace Asn1Codec
 		{
 			string decodedStr = "";
 			int end = 0;
-			MultiFormatCodec base64Decoder = new MultiFormatCodec(null, new object());
+			TextCodec2 base64Decoder = new TextCodec2(null, new object());
 
 			while (true)
 			{
@@ -564,11 +567,11 @@ namespace Asn1Codec
 					int encodingp = BufferHelper.EqualsOrdinal(encoding, "b") ? 1 : 2;
 					if (encodingp == 2) encodedText = encodedText.Replace('_', ' ');
 
-					base64Decoder.SetInputBytesFromStart(BufferHelper.ToAsciiBytes(encodedText));
-					base64Decoder.SetFormatIndex(encodingp);
-					base64Decoder.Process(1);
+					base64Decoder.SetOutputBytes(BufferHelper.ToAsciiBytes(encodedText));
+					base64Decoder.SetProgressState(encodingp);
+					base64Decoder.RunOperation(1);
 
-					decodedStr = decodedStr + BufferHelper.BytesToString(base64Decoder.GetRecordFile(), charset);
+					decodedStr = decodedStr + PemEncodingHelper.DecodeWithCharsetStrict(base64Decoder.GetInputBytes(), charset);
 				}
 				catch (Exception)
 				{
@@ -614,7 +617,7 @@ namespace Asn1Codec
 				beginEnd += ("\u001B(B").Length;
 				try
 				{
-					cleanBuf = cleanBuf + BufferHelper.BytesToString(BufferHelper.ToAsciiBytes(BufferHelper.Substring(decodedStr, fcbuf, beginEnd)), JisCharset);
+					cleanBuf = cleanBuf + PemEncodingHelper.DecodeWithCharsetStrict(BufferHelper.ToAsciiBytes(BufferHelper.Substring(decodedStr, fcbuf, beginEnd)), JisCharset);
 				}
 				catch (Exception)
 				{
@@ -640,8 +643,8 @@ namespace Asn1Codec
 		internal string DecodeBytes(byte[] sourceArray, int offset, int length)
 		{
 			return (this.ValueCharset != null && (this.ValueCharset.Length > 0)) ?
-				BufferHelper.BytesToString(sourceArray, offset, length, this.ValueCharset) :
-				BufferHelper.BytesToDefaultString(sourceArray, offset, length);
+				PemEncodingHelper.DecodeRangeWithCharset(sourceArray, offset, length, this.ValueCharset) :
+				PemEncodingHelper.DecodeRangeDefault(sourceArray, offset, length);
 		}
 
 		/// <summary>
@@ -651,8 +654,8 @@ namespace Asn1Codec
 		internal string BytesToText(byte[] sourceArray)
 		{
 			return (this.ValueCharset != null && (this.ValueCharset.Length > 0)) ?
-				BufferHelper.BytesToString(sourceArray, this.ValueCharset) :
-				BufferHelper.BytesToDefaultString(sourceArray);
+				PemEncodingHelper.DecodeWithCharsetStrict(sourceArray, this.ValueCharset) :
+				PemEncodingHelper.DecodeDefault(sourceArray);
 		}
 
 		/// <summary>
@@ -660,7 +663,7 @@ namespace Asn1Codec
 		/// </summary>
 		internal byte[] TextToBytes(string text)
 		{
-			return (this.charsetHolder.Payload != null && (this.charsetHolder.Payload.Length > 0)) ? BufferHelper.StringToBytes(text, this.charsetHolder.Payload) : BufferHelper.StringToDefaultBytes(text);
+			return (this.charsetHolder.Payload != null && (this.charsetHolder.Payload.Length > 0)) ? PemEncodingHelper.EncodeWithCharset(text, this.charsetHolder.Payload) : PemEncodingHelper.EncodeDefault(text);
 		}
 
 		/// <summary>
@@ -702,7 +705,7 @@ namespace Asn1Codec
 			if (this.ValueCharset.EndsWith("\"", StringComparison.Ordinal) || this.ValueCharset.EndsWith("'", StringComparison.Ordinal))
 				this.ValueCharset = BufferHelper.Substring(this.ValueCharset, 0, this.ValueCharset.Length - 1);
 
-			this.ValueCharset = BufferHelper.NormalizeCharset(this.ValueCharset);
+			this.ValueCharset = PemEncodingHelper.ResolveEncodingName(this.ValueCharset);
 		}
 
 		/// <summary>

@@ -1028,7 +1028,7 @@ namespace Asn1Codec {
       }
     }
 
-    protected static string ResolveEncodingName(string name)
+    internal static string ResolveEncodingName(string name)
     {
       if(IsNullOrZeroLength(name))
       {
