@@ -176,5 +176,28 @@ namespace MelmeTro.Tests
       badHeader[1] ^= 1;
       Assert.Throws<IOException>(() => ReadAll(new Asn1Codec.ZlibInputStream(new Asn1Codec.OutputStream(new MemoryStream(badHeader)))));
     }
+
+    [Fact]
+    public void MimeHeaderWordsDecodeAndRoundTrip()
+    {
+      Assert.Equal("Hello W\u00f6rld", Asn1Codec.MimeHeaderEncoder.DecodeEncodedWords("=?UTF-8?B?SGVsbG8gV8O2cmxk?="));
+      string text = "Gr\u00fc\u00dfe aus K\u00f6ln";
+      string encoded = Asn1Codec.MimeHeaderEncoder.EncodeHeaderLine("", text, 76, "UTF-8");
+      Assert.Contains("=?UTF-8?B?", encoded);
+      Assert.Equal(text, Asn1Codec.MimeHeaderEncoder.DecodeEncodedWords(encoded));
+    }
+
+    [Fact]
+    public void ConfigReaderSplitsKeyIndexAndValue()
+    {
+      var reader = new Asn1Codec.IConfigReader("port[2] = 0x1F");
+      Assert.True(reader.r("port"));
+      Assert.False(reader.i());
+      Assert.Equal(2, reader.Q());
+      Assert.Equal(31, reader.c());
+      Assert.True(new Asn1Codec.IConfigReader("Timeout").i());
+      var bad = Assert.Throws<Asn1Codec.OpmlException>(() => new Asn1Codec.IConfigReader("UseFIPSCompliantAPI=maybe").a());
+      Assert.Equal(202, bad.GetCode());
+    }
   }
 }

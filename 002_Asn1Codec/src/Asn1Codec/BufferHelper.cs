@@ -59,7 +59,7 @@ namespace Asn1Codec
         internal static string o(string text, int start, int end) { return text.Substring(start, end - start); }
         internal static string SubstringRange(string text, int start, int end) { return text.Substring(start, end - start); }
         internal static string SubstringBetween(string text, int start, int end) { return text.Substring(start, end - start); }
-        internal static string Substring(string text, int start, int length) { return text.Substring(start, length); }
+        internal static string Substring(string text, int start, int end) { return text.Substring(start, end - start); }
         internal static string GetString(string text, int start, int length) { return text.Substring(start, length); }
         internal static string Substring2(string text, int start) { return text.Substring(start); }
 

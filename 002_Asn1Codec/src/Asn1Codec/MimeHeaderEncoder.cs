@@ -564,7 +564,7 @@ namespace Asn1Codec
 				try
 				{
 					// Select the transfer encoding scheme.
-					int encodingp = BufferHelper.EqualsOrdinal(encoding, "b") ? 1 : 2;
+					int encodingp = ByteConverter.EqualsOrdinalIgnoreCase(encoding, "b") ? 1 : 2;
 					if (encodingp == 2) encodedText = encodedText.Replace('_', ' ');
 
 					base64Decoder.SetOutputBytes(BufferHelper.ToAsciiBytes(encodedText));
