@@ -8,5 +8,10 @@ namespace Ciphers {
         {
             return b.Message;
         }
+
+        internal static int GetLastErrorCode(short b, char e)
+        {
+            return nsoftware.Sys.Internal.Public.NSSystem.GetLastError();
+        }
     }
 }

@@ -51,11 +51,6 @@ namespace Ciphers
         }
 
 
-        internal static int GetLastErrorCode(short b, char e)
-        {
-            return nsoftware.Sys.Internal.Public.NSSystem.GetLastError();
-        }
-
         internal static string EscapeRegex<T0>(T0 b, int e, short g) where T0 : class
         {
             return Regex.Escape(b as string);

@@ -291,7 +291,7 @@ namespace Ciphers
 	}
 
 
-	sealed class ZipArchiveFile : ZipArchive2, ISession
+	sealed partial class ZipArchiveFile : ZipArchive2, ISession
 	{
 		internal ZipStreamAdapter Writer;
 		internal FileAccessor Output = null;
@@ -423,11 +423,6 @@ namespace Ciphers
 		internal static void SetContentLength<T0>(T0 request, long length, char k, int r) where T0 : System.Net.WebRequest
 		{
 			request.ContentLength = length;
-		}
-		
-		internal static uint ParseUInt32<T0>(T0 text, short i, short k) where T0 : class
-		{
-			return uint.Parse(text as System.String);
 		}
 	}
 

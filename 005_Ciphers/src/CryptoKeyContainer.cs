@@ -201,7 +201,7 @@ namespace Ciphers
     internal void ImportKeyInternal(byte[] buffer, uint flags)
     {
       if (!WinSSL.CryptImportKey.Invoke(this.providerHandle.Pointer, buffer, buffer.Length, IntPtr.Zero, flags, ref this.keyHandle))
-        throw new CryptoProviderException(Cipher64Algorithm.GetLastErrorCode(741, 'ʣ'), "Could not import key.");
+        throw new Asn1Codec.CryptoApiError(Cipher64Algorithm.GetLastErrorCode(741, 'ʣ'), "Could not import key.");
     }
   }
 }
