@@ -131,5 +131,23 @@ namespace MelmeTro.Tests
         Assert.Equal("{\"items\":[{\"error\":\"\",\"info\":\"hello from ann\"}]}", Body((HttpWebRequest)WebRequest.Create(site + "/log.rsd?@json&name=ann")));
       });
     }
+
+    [Fact]
+    public void KeyContainerProviderTypeComesFromTheNameOrItsTypeSuffix()
+    {
+      string name = "microsoft enhanced rsa and aes cryptographic provider";
+      Assert.Equal(24u, Ciphers.CryptoKeyContainer.GetProviderType(ref name));
+      // A ":N" suffix gives the type and is taken off the name; one that does not parse stays, and the name falls to type 1.
+      name = "Microsoft Base DSS Cryptographic Provider:13";
+      Assert.Equal(13u, Ciphers.CryptoKeyContainer.GetProviderType(ref name));
+      Assert.Equal("Microsoft Base DSS Cryptographic Provider", name);
+      name = "Microsoft Base DSS Cryptographic Provider:x";
+      Assert.Equal(1u, Ciphers.CryptoKeyContainer.GetProviderType(ref name));
+      Assert.Equal("Microsoft Base DSS Cryptographic Provider:x", name);
+      // A colon in first place is no suffix.
+      name = ":24";
+      Assert.Equal(1u, Ciphers.CryptoKeyContainer.GetProviderType(ref name));
+      Assert.Equal(":24", name);
+    }
   }
 }
