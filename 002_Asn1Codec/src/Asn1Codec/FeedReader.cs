@@ -57,7 +57,7 @@ namespace Asn1Codec{
 		}
 
 	}
-	sealed class JoinHelpers{
+	sealed partial class JoinHelpers{
 		private const string ErrorCode="feed:join";
 		public static MIRORELException CreateException(String message){
 			return new MIRORELException(ErrorCode,message);

@@ -68,7 +68,7 @@ namespace Asn1Codec
 		}
 	}
 
-	internal sealed class BearerAuthenticator : AuthenticatorBase
+	internal sealed partial class BearerAuthenticator : AuthenticatorBase
 	{
 		public override string ComputeResponse(string username, string password, string authChallenge)
 		{
@@ -92,12 +92,6 @@ namespace Asn1Codec
 				obj = BufferHelper.Uk(BufferHelper.h(BufferHelper.ToAsciiBytes((string)obj), false));
 			}
 			return (string)obj;
-		}
-
-		internal static int ReadDatePart(ref DateTime value0, char value1, char value2)
-		{
-			int result = value0.Month;
-			return result;
 		}
 	}
 

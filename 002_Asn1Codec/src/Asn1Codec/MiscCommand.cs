@@ -5,7 +5,7 @@ namespace Asn1Codec {
 	/// <summary>
 	/// A statement that has no effect and always returns an empty result with zero affected rows.
 	/// </summary>
-	internal sealed class MiscCommand : BaseDataStatement {
+	internal sealed partial class MiscCommand : BaseDataStatement {
 		protected internal override void UpdateTimestamp() {
 		}
 

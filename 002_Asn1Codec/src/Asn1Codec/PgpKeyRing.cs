@@ -3,7 +3,7 @@ using System.Security.Cryptography;
 using System.Collections;
 namespace Asn1Codec
 {
-	internal sealed class PgpKeyRing : KeyBase {
+	internal sealed partial class PgpKeyRing : KeyBase {
 		private sealed class ParseState {
 			internal int index;
 			internal StringList errorSink;

@@ -11,7 +11,7 @@ namespace Asn1Codec {
 	/// rethrows its OpmlException as CryptoWrapperException, so callers only ever see the wrapper's
 	/// exception type from setters and operations.
 	/// </summary>
-	public class SecureClient : ClientBase, IDisposable {
+	public partial class SecureClient : ClientBase, IDisposable {
 		void ClientBase.OnError(int et, string x) { this.NotifyListener(et, x); }
 		private ElGamalCryptoTransform parentControl = null;
 		

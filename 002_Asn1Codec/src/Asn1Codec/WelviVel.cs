@@ -858,7 +858,7 @@ namespace Asn1Codec
         }
     }
 
-    internal sealed class AdapterSnapshot
+    internal sealed partial class AdapterSnapshot
     {
         public int comboIndex = 0;
         public string adapterName = "";
@@ -1033,15 +1033,6 @@ namespace Asn1Codec
         public void RenewDhcp()
         {
             AttributeSequence.ReleaseAndRenew(this.adapterName, false, 413, 440);
-        }
-
-        internal static DateTime AddMillisecondsSafe(ref DateTime time, double milliseconds, int first, int second)
-        {
-            if (((second ^ first) - 10) == 0)
-            {
-                return time.AddMilliseconds(milliseconds);
-            }
-            return default(DateTime);
         }
 
         internal sealed class StateBag2

@@ -415,12 +415,8 @@ namespace Asn1Codec {
         public StdevPAggregate() : base(EvdeFen.Functions.DummyAggregate.StdevP) { }
     }
 
-    internal sealed class VarAggregate : AverageAggregate {
+    internal sealed partial class VarAggregate : AverageAggregate {
         public VarAggregate() : base(EvdeFen.Functions.DummyAggregate.Var) { }
-
-        internal static System.DayOfWeek GetDayOfWeek(ref System.DateTime c, char d, char e) {
-            return c.DayOfWeek;
-        }
     }
 
     internal sealed partial class VarPAggregate : AverageAggregate {
@@ -441,11 +437,7 @@ namespace Asn1Codec {
         public MinAggregate() : base(EvdeFen.Functions.DummyAggregate.Min) { }
     }
 
-    internal sealed class MaxAggregate : EvdeFen.Functions.DummyAggregate {
+    internal sealed partial class MaxAggregate : EvdeFen.Functions.DummyAggregate {
         public MaxAggregate() : base(EvdeFen.Functions.DummyAggregate.Max) { }
-
-        internal static bool IsDaylightSavingTime<T0>(T0 c, System.DateTime d, char e, char f) where T0 : System.TimeZone {
-            return c.IsDaylightSavingTime(d);
-        }
     }
 }

@@ -91,5 +91,10 @@ namespace MelmeTro.FileOps
         {
             return date.AddMonths(months);
         }
+
+        internal static DateTime AddMonthsTo(ref DateTime date, int months, int key1, int key2)
+        {
+            return date.AddMonths(months);
+        }
 	}
 }

@@ -1,0 +1,13 @@
+using System;
+
+namespace Asn1Codec
+{
+	internal sealed partial class Xoa
+	{
+		/// <summary>Call proxy: the time zone of this machine.</summary>
+		internal static TimeZone B(int key1, int key2)
+		{
+			return TimeZone.CurrentTimeZone;
+		}
+	}
+}

@@ -1,0 +1,13 @@
+using System;
+
+namespace Asn1Codec
+{
+	internal sealed partial class ya
+	{
+		/// <summary>Call proxy: the date in UTC.</summary>
+		internal static DateTime O(ref DateTime value, int key1, int key2)
+		{
+			return value.ToUniversalTime();
+		}
+	}
+}
