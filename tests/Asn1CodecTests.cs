@@ -282,5 +282,21 @@ namespace MelmeTro.Tests
       Assert.True(Asn1Codec.EcCurve3.TryDecodePoint(compressed, curve, x, y));
       Assert.NotEqual(curve.GeneratorY, y[0]);
     }
+
+    [Fact]
+    public void DateValueReadsTheHttpDateExampleAsItsUnixTime()
+    {
+      // RFC 7231 section 7.1.1.1: Sun, 06 Nov 1994 08:49:37 GMT is 784111777 seconds after 1970.
+      var date = new Asn1Codec.DateValue(Asn1Codec.DateValue.ParseDateLocal("Sun, 6 Nov 1994 08:49:37 +0000", false));
+      Assert.Equal(784111777000L, date.ToUnixMilliseconds());
+      Assert.Equal(784111777000L, new Asn1Codec.DateValue(784111777000L).ToUnixMilliseconds());
+    }
+
+    [Fact]
+    public void DateValueRejectsAnUnknownDateFormat()
+    {
+      var e = Assert.Throws<Asn1Codec.OpmlException>(() => Asn1Codec.DateValue.ParseDate("not a date"));
+      Assert.Contains("unknown format", e.Message);
+    }
   }
 }
