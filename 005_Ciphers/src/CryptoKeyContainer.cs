@@ -1,4 +1,3 @@
-global using CryptoProvider = Ciphers.CryptoKeyContainer;
 using nsoftware.Sys.Internal.Public;
 using System;
 using System.Data;
@@ -68,8 +67,6 @@ namespace Ciphers
 
     internal IntPtr GetKeyHandle() => this.keyHandle;
 
-    internal IntPtr l() => this.keyHandle;
-
     /// <summary>
     /// The context is released before the key is destroyed.
     /// </summary>
@@ -94,8 +91,6 @@ namespace Ciphers
       WinSSL.CryptDestroyKey.Invoke(this.keyHandle);
       this.keyHandle = IntPtr.Zero;
     }
-
-    public static uint MapProviderType(ref string providerName) => GetProviderType(ref providerName);
 
     /// <summary>
     /// A name of the form "provider:N" overrides the lookup with type N and strips the suffix from
@@ -141,8 +136,6 @@ namespace Ciphers
 
     internal void AcquireContextWithContainer(string providerName, string containerName) => this.AcquireContextInternal(providerName, containerName, 0U);
 
-    internal void AcquireContext(string providerName, string containerName) => this.AcquireContextInternal(providerName, containerName, 0U);
-
     /// <summary>
     /// Any context or key already held is released first, so each call starts from empty handles.
     /// </summary>
@@ -176,8 +169,6 @@ namespace Ciphers
     {
       return this.TryGetUserKey(keySpec) ? this.keyHandle : throw new CodecException(221, "Cannot find user key.");
     }
-
-    internal bool LoadUserKey(int keySpec) => this.TryGetUserKey(keySpec);
 
     /// <summary>
     /// Any previously held key is destroyed first, so on failure keyHandle holds whatever the
