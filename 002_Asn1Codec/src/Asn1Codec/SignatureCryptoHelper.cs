@@ -62,18 +62,18 @@ namespace Asn1Codec
 		public static long GetCurrentTicks()
 		{
 			DateTime j = DateValue.CreateDefault().GetDate();
-			long result = TimeConverter.FromTicks(CommandBase.GetTicks(ref j, ErrorCode115, 't'));
+			long result = TimeConverter.S(CommandBase.GetTicks(ref j, ErrorCode115, 't'));
 			return result;
 		}
 		public static void AppendLong(ByteBuffer3 j, long n, int p)
 		{
 			byte[] array = new byte[p];
-			BufferHelper.WriteLong(n, array, 0, p);
+			System.Array.Copy(BufferHelper.hE(n, p), array, p);
 			j.Append(array);
 		}
 		public static int ReadInt32(byte[] j, int n, int p)
 		{
-			int result = BufferHelper.ReadInt(j, n, p);
+			int result = BufferHelper.P(j, n, p);
 			return result;
 		}
 		/// <summary>
@@ -177,11 +177,11 @@ namespace Asn1Codec
 		}
 		public static void AppendEncodedBytes(byte[] j, int n, string p, ByteBuffer3 q)
 		{
-			q.Append(BufferHelper.ConvertCharset(j, p));
+			q.Append(BufferHelper.PemEncode(j, p));
 		}
 		public static void AppendHashOfString(string j, string n, ByteBuffer3 p)
 		{
-			p.Append(BufferHelper.HashBytes(BufferHelper.GetBytes(j), n));
+			p.Append(BufferHelper.Y(BufferHelper.GetBytes(j), n));
 		}
 		public static bool IsAlphanumeric(char j)
 		{
@@ -289,7 +289,7 @@ namespace Asn1Codec
 		}
 		public static void AppendBytes(byte[] j, int n, int p, ByteBuffer3 q)
 		{
-			q.Append(BufferHelper.EncodeRange(8, j, n, p));
+			q.Append(BufferHelper.Encode(8, j, n, p, false));
 		}
 		public static void AppendStringBytes(string j, ByteBuffer3 n)
 		{
@@ -298,16 +298,16 @@ namespace Asn1Codec
 		}
 		public static void EncodeWithCipher(byte[] j, int n, int p, ByteBuffer3 q)
 		{
-			MultiFormatCodec codec = new MultiFormatCodec(null, new object());
-			codec.SetHexLineBreak(false);
-			codec.SetUpperCaseHex(false);
-			codec.SetResultRange(j, n, p);
-			codec.SetFormatIndex(14);
+			TextCodec2 codec = new TextCodec2(null, new object());
+			codec.SetBase64LineBreak(false);
+			codec.SetMimeMode(false);
+			codec.SetInputBytesRange(j, n, p);
+			codec.SetProgressState(14);
 			// Codec errors are ignored here; whatever output there is gets appended, possibly
 			// empty.
 			try
 			{
-				codec.IsAbsoluteTimeout();
+				codec.Decode();
 			}
 			catch (OpmlException)
 			{
@@ -321,17 +321,17 @@ namespace Asn1Codec
 		}
 		public static void DecodeWithCipher(byte[] j, int n, int p, ByteBuffer3 q)
 		{
-			MultiFormatCodec codec = new MultiFormatCodec(null, new object());
-			codec.SetOutputRange(j, n, p);
-			codec.SetFormatIndex(14);
+			TextCodec2 codec = new TextCodec2(null, new object());
+			codec.SetOutputBytesRange(j, n, p);
+			codec.SetProgressState(14);
 			try
 			{
-				codec.GetTimeout2();
+				codec.Encode();
 			}
 			catch (OpmlException)
 			{
 			}
-			q.Append(codec.GetRecordFile());
+			q.Append(codec.GetInputBytes());
 		}
 		private static int MapEncodingFormat(int j)
 		{
@@ -373,11 +373,11 @@ namespace Asn1Codec
 				{
 					throw new OpmlException(ErrorUnsupportedEncoding, "Unsupported encoding format.");
 				}
-				MultiFormatCodec codec = new MultiFormatCodec(null, new object());
-				codec.SetOutputRange(j.GetBytes(), 0, j.GetLength());
-				codec.SetFormatIndex(num);
-				codec.GetTimeout2();
-				p.SetBytes(codec.GetRecordFile());
+				TextCodec2 codec = new TextCodec2(null, new object());
+				codec.SetOutputBytesRange(j.GetBytes(), 0, j.GetLength());
+				codec.SetProgressState(num);
+				codec.Encode();
+				p.SetBytes(codec.GetInputBytes());
 			}
 		}
 		public static void DecodeBuffer(ByteBuffer4 j, int n, ByteBuffer4 p)
@@ -395,10 +395,10 @@ namespace Asn1Codec
 				{
 					throw new OpmlException(ErrorUnsupportedEncoding, "Unsupported encoding format.");
 				}
-				MultiFormatCodec codec = new MultiFormatCodec(null, new object());
-				codec.SetResultRange(j.GetBytes(), 0, j.GetLength());
-				codec.SetFormatIndex(num);
-				codec.IsAbsoluteTimeout();
+				TextCodec2 codec = new TextCodec2(null, new object());
+				codec.SetInputBytesRange(j.GetBytes(), 0, j.GetLength());
+				codec.SetProgressState(num);
+				codec.Decode();
 				p.SetBytes(codec.GetOutputBytes());
 			}
 		}
