@@ -199,5 +199,18 @@ namespace MelmeTro.Tests
       var bad = Assert.Throws<Asn1Codec.OpmlException>(() => new Asn1Codec.IConfigReader("UseFIPSCompliantAPI=maybe").a());
       Assert.Equal(202, bad.GetCode());
     }
+
+    [Fact]
+    public void JoseSegmentsGoOutAndComeBackAsBase64Url()
+    {
+      byte[] header = Encoding.ASCII.GetBytes("{\"alg\":\"RSA1_5\"}>?");
+      var encoded = new Asn1Codec.ByteBuffer3();
+      Asn1Codec.SignatureCryptoHelper.EncodeWithCipher(header, 0, header.Length, encoded);
+      Assert.Equal("eyJhbGciOiJSU0ExXzUifT4_", encoded.ToText());
+
+      var decoded = new Asn1Codec.ByteBuffer3();
+      Asn1Codec.SignatureCryptoHelper.DecodeStringToBuffer("eyJhbGciOiJSU0ExXzUifT4_", decoded);
+      Assert.Equal(header, decoded.r());
+    }
   }
 }
