@@ -345,18 +345,6 @@ namespace Asn1Codec {
         void SetIndexedBytes(int p0, byte[] p1);
     }
 
-    /// <summary>
-    /// Shares WriteText, WriteRaw and OnErrorReported with IPathSink. One public method in a class
-    /// serves both unless it is implemented explicitly.
-    /// </summary>
-    public interface ITextSink {
-        void WriteText(string p0);
-        void WriteLine(string p0);
-        void OnErrorReported(int p0, string p1);
-        void WriteRaw(string p0);
-        void WriteQuoted(string p0);
-    }
-
     public interface IAuditSink : IBaseSink {
         void WriteAuditEntry(string p0, string p1, string p2, string p3);
         void WriteAuditPair(string p0, string p1);
@@ -706,15 +694,6 @@ namespace Asn1Codec {
         void WriteFullLongRecord(int p0, string p1, string p2, string p3, string p4, string[] p5, string p6, long p7, bool[] p8);
         void WriteFullBlockRecord(int p0, string p1, string p2, long p3, int p4, byte[] p5, bool[] p6);
         void WriteFullFlagged(int p0, string p1, string p2, bool p3);
-    }
-
-    public interface IFooterSink {
-        void WriteFooterTag(int p0, string p1);
-        void WriteFooterText(string p0);
-        void WriteFooterRaw(string p0);
-        void WriteFooterQuoted(string p0);
-        void WriteFooterMarked(string p0);
-        void WriteFooterLabel(string p0);
     }
 
     public interface IHintSink : IBaseSink {

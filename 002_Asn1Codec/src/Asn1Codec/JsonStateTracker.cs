@@ -5,7 +5,7 @@ namespace Asn1Codec {
 	/// Tracks the JSON writer's position and state in a document, so that the writer
 	/// knows which type of document element it may write next.
 	/// </summary>
-	internal sealed class JsonStateTracker {
+	internal sealed partial class JsonStateTracker {
 		
 		#region Fields
 
@@ -179,13 +179,5 @@ namespace Asn1Codec {
 		}
 
 		#endregion
-
-		internal sealed class ScopeFrame {
-			internal bool IsEnabled;
-			internal CacheDataAccess Scopes;
-
-			internal ScopeFrame() {
-			}
-		}
 	}
 }

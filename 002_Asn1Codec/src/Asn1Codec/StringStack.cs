@@ -1,7 +1,7 @@
 using System;
 
 namespace Asn1Codec {
-    class StringStack
+    partial class StringStack
     {
         private string[] items;
 		private DsaAlgorithmWrapper.KeySlots slots;
@@ -96,34 +96,11 @@ namespace Asn1Codec {
 			this.slots.Capacity = 0;
 		}
 
-		internal sealed class NodeHolder
-		{
-			internal MultiFormatCodec node;
-
-			internal NodeHolder()
-			{
-			}
-		}
-
 		internal sealed class OptionsHolder
 		{
 			internal EvdeFen.Sql.RebuildOptions options;
 
 			internal OptionsHolder()
-			{
-			}
-		}
-
-		internal sealed class TableState
-		{
-			internal TextBuilder2 first;
-			internal TextBuilder2 second;
-			internal TextBuilder2 third;
-			internal WebDavResource fourth;
-			internal int rowCount;
-			internal ByteBuilder last;
-
-			internal TableState()
 			{
 			}
 		}
