@@ -147,7 +147,7 @@ namespace EvdeFen.Functions
 			root = null;
 			currentNode = null;
 
-			Registry = new JsonDocumentWriter((ContentHandler)this);
+			Registry = new JsonDocumentWriter((IParserEventSink)this);
 			Registry.SetAutoClose(false);
 			// The settings passed to the writer are the strings "CacheContent=False" and
 			// "FireEventsOnBrackets=True".
