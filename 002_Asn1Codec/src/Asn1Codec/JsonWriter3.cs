@@ -266,14 +266,14 @@ namespace Asn1Codec
 
 		public void AppendNewItem()
 		{
-			global::EvdeFen.Functions.SIGN.AddToList<global::System.Collections.ArrayList, object>(entry.Key.ThrowPendingErrors(), new StringValue(), 157, '\u008B');
+			global::EvdeFen.Functions.SIGN.AddToList<global::System.Collections.ArrayList, object>(entry.Key.ThrowPendingErrors(), new TextValue2(), 157, '\u008B');
 		}
 
 		public void AppendItem(string defaultValue)
 		{
 			// The record is created holding defaultValue; AppendNewItem creates one with no
 			// argument.
-			global::EvdeFen.Functions.SIGN.AddToList<global::System.Collections.ArrayList, object>(entry.Key.ThrowPendingErrors(), new StringValue(defaultValue), 333, 'ś');
+			global::EvdeFen.Functions.SIGN.AddToList<global::System.Collections.ArrayList, object>(entry.Key.ThrowPendingErrors(), new TextValue2(defaultValue), 333, 'ś');
 		}
 
 		public int GetRecordCount()
@@ -283,9 +283,9 @@ namespace Asn1Codec
 
 		public string GetRecordText(int Index)
 		{
-			// The element is cast to StringValue, so records must only be added through
+			// The element is cast to TextValue2, so records must only be added through
 			// AppendNewItem or AppendItem.
-			return ((StringValue)FileAttachment.GetListItem<global::System.Collections.ArrayList>(entry.Key.ThrowPendingErrors(), Index, 'ͺ', 799)).J() as string;
+			return ((TextValue2)FileAttachment.GetListItem<global::System.Collections.ArrayList>(entry.Key.ThrowPendingErrors(), Index, 'ͺ', 799)).GetText5() as string;
 		}
 
 		/// <summary>
@@ -296,7 +296,7 @@ namespace Asn1Codec
 		{
 			try
 			{
-				((StringValue)FileAttachment.GetListItem<global::System.Collections.ArrayList>(entry.Key.ThrowPendingErrors(), Index, 'ɸ', 541)).K(Value);
+				((TextValue2)FileAttachment.GetListItem<global::System.Collections.ArrayList>(entry.Key.ThrowPendingErrors(), Index, 'ɸ', 541)).SetText(Value);
 			}
 			catch (OpmlException X)
 			{
