@@ -400,11 +400,11 @@ namespace Asn1Codec {
         }
 
         public void AppendText(string text) {
-            dynamic codec = new MultiFormatCodec(null, SyncRoot);
-            codec.SetInputBytesFromStart(BufferHelper.ToBytes(text));
-            codec.SetFormatIndex(1);
-            codec.GetTimeout2();
-            inputBuffer.Append(codec.GetRecordFile());
+            dynamic codec = new TextCodec2(null, SyncRoot);
+            codec.SetOutputBytes(BufferHelper.ToBytes(text));
+            codec.SetProgressState(1);
+            codec.Encode();
+            inputBuffer.Append(codec.GetInputBytes());
             ProcessPending(false);
         }
 

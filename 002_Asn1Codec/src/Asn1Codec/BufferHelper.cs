@@ -35,6 +35,7 @@ namespace Asn1Codec
         internal static string GetText(byte[] data) { return Encoding.UTF8.GetString(data); }
         internal static string ToText(byte[] data) { return Encoding.UTF8.GetString(data); }
         internal static string GetString(byte[] data) { return Encoding.UTF8.GetString(data); }
+        internal static string GetString(byte[] data, int start, int length) { return Encoding.UTF8.GetString(data, start, length); }
         internal static string DecodeDefault(byte[] data) { return Encoding.UTF8.GetString(data); }
         internal static string AsciiToString(byte[] data) { return Encoding.ASCII.GetString(data); }
         internal static string ToAsciiString(byte[] data) { return Encoding.ASCII.GetString(data); }

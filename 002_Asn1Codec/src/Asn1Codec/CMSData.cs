@@ -790,22 +790,22 @@ namespace Asn1Codec
 
         internal static byte[] ToBase64(byte[] c)
         {
-            MultiFormatCodec r30 = new MultiFormatCodec(null, new object());
-            r30.SetInputBytesFromStart(c);
-            r30.SetFormatIndex(1);
-            r30.Process(1);
+            TextCodec2 r30 = new TextCodec2(null, new object());
+            r30.SetOutputBytes(c);
+            r30.SetProgressState(1);
+            r30.RunOperation(1);
 
-            byte[] output = (byte[])r30.GetRecordFile();
+            byte[] output = (byte[])r30.GetInputBytes();
 
             return output;
         }
 
         internal static byte[] ToBase64Range(byte[] c, int d, int f)
         {
-            MultiFormatCodec lxL = new MultiFormatCodec(null, new object());
-            lxL.SetResultRange(c, d, f);
-            lxL.SetFormatIndex(1);
-            lxL.Process(2);
+            TextCodec2 lxL = new TextCodec2(null, new object());
+            lxL.SetInputBytesRange(c, d, f);
+            lxL.SetProgressState(1);
+            lxL.RunOperation(2);
 
             byte[] png = (byte[])lxL.GetOutputBytes();
 

@@ -89,7 +89,7 @@ namespace Asn1Codec
 
 		public static string DecodeKey(byte[] c)
 		{
-			return BufferHelper.Uk(MultiFormatCodec.HexEncodeBytes(c, true));
+			return BufferHelper.Uk(TextCodec2.EncodeBase64Bytes(c, true));
 		}
 
 		/// <summary>

@@ -143,11 +143,11 @@ namespace Asn1Codec
         /// </summary>
         public string GetOutput()
         {
-            MultiFormatCodec codec = new MultiFormatCodec(null, SyncRoot);
-            codec.SetFormatIndex(1);
-            codec.SetInputBytesFromStart(this.scratch.GetBytes());
-            codec.GetTimeout2();
-            codec.IsAbsoluteTimeout();
+            TextCodec2 codec = new TextCodec2(null, SyncRoot);
+            codec.SetProgressState(1);
+            codec.SetOutputBytes(this.scratch.GetBytes());
+            codec.Encode();
+            codec.Decode();
             
             this.scratch.SetBytes(codec.GetOutputBytes());
             object obj = this.scratch.GetString();

@@ -38,7 +38,7 @@ namespace Asn1Codec
 				/// </summary>
 				internal sealed class ExtensionRecord
 				{
-						internal MultiFormatCodec Subject;
+						internal TextCodec2 Subject;
 						internal int Flags;
 						internal string Name;
 						internal bool IsRequired;

@@ -202,12 +202,12 @@ internal class FileTransferClient:ProxySocket
   }
   internal byte[] EncodeSignature(byte[] data, string prefix, string key)
   {
-    MultiFormatCodec codec=new MultiFormatCodec(null, this.SyncRoot);
-    codec.Format=1;
-    codec.SetHexLineBreak(false);
-    codec.SetInputBytesFromStart(data);
-    codec.GetTimeout2();
-    byte[] digest=(byte[])new Decoder(BufferHelper.Ux(key)).J(codec.GetRecordFile());
+    TextCodec2 codec=new TextCodec2(null, this.SyncRoot);
+    codec.SetProgressState(1);
+    codec.SetBase64LineBreak(false);
+    codec.SetOutputBytes(data);
+    codec.Encode();
+    byte[] digest=(byte[])new Decoder(BufferHelper.Ux(key)).J(codec.GetInputBytes());
     string hex="";
     // Each digest byte becomes a two-character part. A one-character part gets a leading zero, so
     // every byte takes the same width.
@@ -218,7 +218,7 @@ internal class FileTransferClient:ProxySocket
     }
     // The codec is reused. Its output is the encoding of prefix, a space and the digest text.
     codec.SetInputBytes(BufferHelper.Ux(prefix+" "+hex));
-    codec.IsAbsoluteTimeout();
+    codec.Decode();
     return (byte[])codec.GetOutputBytes();
   }
   protected internal bool IsMasterThreadEnabled()

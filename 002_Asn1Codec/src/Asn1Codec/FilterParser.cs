@@ -285,7 +285,7 @@ namespace Asn1Codec
                             bool isHex = (next >= 48 && next <= 57) || (next >= 65 && next <= 70) || (next >= 97 && next <= 102);
                             if (isHex)
                             {
-                                current = MultiFormatCodec.DecodeHexByte(filter, position);
+                                current = TextCodec2.ParseHexByte(filter, position);
                                 position += 2;
                             }
                             else

@@ -171,15 +171,15 @@ namespace Asn1Codec{
         authorization = "";
         return;
       }
-      MultiFormatCodec codec = new MultiFormatCodec(null, new object());
-      codec.Format = 1;
+      TextCodec2 codec = new TextCodec2(null, new object());
+      codec.SetProgressState(1);
       // The large line length keeps the encoded credential on one line, as a header value must be.
-      codec.SetBase64LineLength(65535);
+      codec.SetLineLengthValue(65535);
       codec.SetInputBytes(BufferHelper.Ux(MessageFormatter.y<string, string, string>(this.V, ":", base.Y, 'ȼ', 528)));
       try{
         // An encoding error is swallowed, so authorization comes from whatever output the codec
         // holds.
-        codec.Process(2);
+        codec.RunOperation(2);
       }catch (OpmlException) {}
       authorization = BufferHelper.Uk(codec.GetOutputBytes());
     }

@@ -1340,10 +1340,10 @@ namespace Asn1Codec
 
         private string FormatBytes(byte[] data)
         {
-            MultiFormatCodec codec = new MultiFormatCodec(null, new object());
+            TextCodec2 codec = new TextCodec2(null, new object());
             codec.SetInputBytes(data);
-            codec.SetFormatIndex(8);
-            codec.IsAbsoluteTimeout();
+            codec.SetProgressState(8);
+            codec.Decode();
             return BufferHelper.Uk(codec.GetOutputBytes());
         }
 
@@ -1763,8 +1763,8 @@ namespace Asn1Codec
         public void ReadAttributeLists(string spec, EntryList names, EntryList values)
         {
             StringTokenizer tokenizer = new StringTokenizer(spec);
-            MultiFormatCodec codec = new MultiFormatCodec(null, this.SyncRoot);
-            codec.SetFormatIndex(8);
+            TextCodec2 codec = new TextCodec2(null, this.SyncRoot);
+            codec.SetProgressState(8);
             names.TruncateTo(0);
             values.TruncateTo(0);
             while (tokenizer.HasMoreTokens())
@@ -1773,9 +1773,9 @@ namespace Asn1Codec
                 byte[] value = SessionBase.EmptyBytes;
                 if (tokenizer.HasMoreTokens())
                 {
-                    codec.SetInputBytesFromStart(BufferHelper.ToAsciiBytes(tokenizer.NextToken()));
-                    codec.Process(1);
-                    value = (byte[])codec.GetRecordFile();
+                    codec.SetOutputBytes(BufferHelper.ToAsciiBytes(tokenizer.NextToken()));
+                    codec.RunOperation(1);
+                    value = (byte[])codec.GetInputBytes();
                 }
                 names.AddItem(BufferHelper.ToAsciiBytes(name));
                 values.AddItem(value);
@@ -1785,12 +1785,12 @@ namespace Asn1Codec
         public string FormatAttributes(EntryList names, EntryList values)
         {
             TextBuilder2 text = new TextBuilder2();
-            MultiFormatCodec codec = new MultiFormatCodec(null, this.SyncRoot);
-            codec.SetFormatIndex(8);
+            TextCodec2 codec = new TextCodec2(null, this.SyncRoot);
+            codec.SetProgressState(8);
             for (int i = 0; i < names.GetCount(); i++)
             {
                 codec.SetInputBytes((byte[])values.GetItem(i));
-                codec.Process(2);
+                codec.RunOperation(2);
                 text.Append(BufferHelper.Uk((byte[])names.GetItem(i)));
                 text.Append(' ');
                 byte[] encoded = (byte[])codec.GetOutputBytes();

@@ -104,7 +104,7 @@ namespace Asn1Codec
 		static DigestAuthenticator()
 		{
 			DigestAuthenticator.Colon = new byte[] { 58 };
-			DigestAuthenticator.codec = new MultiFormatCodec(null, new object());
+			DigestAuthenticator.codec = new TextCodec2(null, new object());
 			DigestAuthenticator.codec.SetEncodeHash(false);
 		}
 
@@ -370,10 +370,10 @@ namespace Asn1Codec
 			// decode runs under a lock.
 			lock (DigestAuthenticator.codec)
 			{
-				DigestAuthenticator.codec.SetFormatIndex(format);
-				DigestAuthenticator.codec.SetInputBytesFromStart(data);
-				DigestAuthenticator.codec.GetTimeout2();
-				result = DigestAuthenticator.codec.GetRecordFile();
+				DigestAuthenticator.codec.SetProgressState(format);
+				DigestAuthenticator.codec.SetOutputBytes(data);
+				DigestAuthenticator.codec.Encode();
+				result = DigestAuthenticator.codec.GetInputBytes();
 			}
 			return result;
 		}
@@ -389,9 +389,9 @@ namespace Asn1Codec
 			byte[] result;
 			lock (DigestAuthenticator.codec)
 			{
-				DigestAuthenticator.codec.SetFormatIndex(format);
+				DigestAuthenticator.codec.SetProgressState(format);
 				DigestAuthenticator.codec.SetInputBytes(data);
-				DigestAuthenticator.codec.IsAbsoluteTimeout();
+				DigestAuthenticator.codec.Decode();
 				result = DigestAuthenticator.codec.GetOutputBytes();
 			}
 			return result;
@@ -415,7 +415,7 @@ namespace Asn1Codec
 
 		private static byte[] Colon;
 
-		private static MultiFormatCodec codec;
+		private static TextCodec2 codec;
 
 		private string opaque;
 

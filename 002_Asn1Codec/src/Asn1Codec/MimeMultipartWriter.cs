@@ -208,7 +208,7 @@ namespace Asn1Codec
         {
             bool isNotSink;
             state = new ExtensionsSequenceCodec.ExtensionRecord();
-            state.Subject = (MultiFormatCodec)null;
+            state.Subject = (TextCodec2)null;
             state.Flags = 0;
             RemainingBytes = 0;
             state.Name = "boundary";
@@ -257,7 +257,7 @@ namespace Asn1Codec
         /// </summary>
         private void ResetState() 
         {
-            state.Subject = new MultiFormatCodec(null, new object());
+            state.Subject = new TextCodec2(null, new object());
             state.Flags = 0;
             RemainingBytes = 0;
             state.Name = "boundary";

@@ -1031,11 +1031,11 @@ namespace Asn1Codec
                         LogString("Target Name: ", message, targetNameOffset, targetNameLength, targetNameMaxLength, charset, log);
 
                         Byte[] serverChallenge = message.ReadBytes(8);
-                        log.Append("\tChallenge: ").Append(BufferHelper.Us(MultiFormatCodec.HexEncodeBytes(serverChallenge, true))).Append("\r\n");
+                        log.Append("\tChallenge: ").Append(BufferHelper.Us(TextCodec2.EncodeBase64Bytes(serverChallenge, true))).Append("\r\n");
                         if ((flags & Reserved7) == Reserved7)
                         {
                             Byte[] reserved = message.ReadBytes(8);
-                            log.Append("\tReserved: ").Append(BufferHelper.Us(MultiFormatCodec.HexEncodeBytes(reserved, true))).Append("\r\n");
+                            log.Append("\tReserved: ").Append(BufferHelper.Us(TextCodec2.EncodeBase64Bytes(reserved, true))).Append("\r\n");
                         }
 
                         if ((flags & NegotiateTargetInfo) == NegotiateTargetInfo)

@@ -89,7 +89,7 @@ namespace Asn1Codec
 				var b = nbytes[index++];
 				if (b == '%')
 				{
-					b = MultiFormatCodec.T(nbytes, index);
+					b = TextCodec2.ParseHexByte(nbytes, index);
 					index += 2;
 				}
 				result.AppendInt((int)b);

@@ -958,17 +958,17 @@ namespace Asn1Codec
         if (!greetingRead)
           SendCommand(null);
         SendHello(localname);
-        MultiFormatCodec caps = new MultiFormatCodec(null, this.SyncRoot);
-        caps.Format = 1;
-        caps.SetHexLineBreak(false);
+        TextCodec2 caps = new TextCodec2(null, this.SyncRoot);
+        caps.SetProgressState(1);
+        caps.SetBase64LineBreak(false);
         switch (base.Stage)
         {
           case 0:
             if (!(string.IsNullOrEmpty(this.e.u) || string.IsNullOrEmpty(this.e.y)))
             {
               SendCommand("AUTH LOGIN");
-              caps.SetInputBytes(BufferHelper.Ux(e.u)); caps.Process(2); SendCommand(BufferHelper.Uk(caps.GetOutputBytes()));
-              caps.SetInputBytes(BufferHelper.Ux(e.y)); caps.Process(2); SendCommand(BufferHelper.Uk(caps.GetOutputBytes()));
+              caps.SetInputBytes(BufferHelper.Ux(e.u)); caps.RunOperation(2); SendCommand(BufferHelper.Uk(caps.GetOutputBytes()));
+              caps.SetInputBytes(BufferHelper.Ux(e.y)); caps.RunOperation(2); SendCommand(BufferHelper.Uk(caps.GetOutputBytes()));
             }
             break;
           case 1:

@@ -3,7 +3,7 @@ namespace Asn1Codec {
     {
 		internal sealed class NodeHolder
 		{
-			internal MultiFormatCodec node;
+			internal TextCodec2 node;
 
 			internal NodeHolder()
 			{
