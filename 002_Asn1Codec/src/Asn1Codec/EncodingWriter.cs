@@ -5,7 +5,7 @@ using MelmeTro;
 namespace Asn1Codec
 {
 /// <summary>
-/// Thin wrapper over a MultiFormatCodec held in holder.node. Most setters rethrow OpmlException as
+/// Thin wrapper over a TextCodec2 held in holder.node. Most setters rethrow OpmlException as
 /// AgentWrapperException, while the getters let whatever the codec throws pass through unwrapped.
 /// </summary>
 public class EncodingWriter : IMarkSink, IDisposable
@@ -56,12 +56,12 @@ public EncodingWriter(IListener listener)
 	{
 		
 		// This object is passed twice, once for each callback role the codec constructor takes.
-		holder.node = new MultiFormatCodec(this, this);
+		holder.node = new TextCodec2(this, this);
 		holder.node.QueryProperty("");
 		holder.node.SetFooterName("");
 		holder.node.SetFileName("");
 		// The default format is 0, Uuencode.
-		holder.node.SetFormatIndex(0);
+		holder.node.SetProgressState(0);
 		holder.node.SetBase64LineBreak("0755");
 		holder.node.SetEncodeHashFlag(false);
 		holder.node.SetLineCount(1);
@@ -90,7 +90,7 @@ public void SetListener(IListener value)
 
 public byte[] GetBytes()
 {
-	byte[] b_ret = (byte[])(holder.node.GetRecordFile());
+	byte[] b_ret = (byte[])(holder.node.GetInputBytes());
 	return b_ret;
 }
 
@@ -166,7 +166,7 @@ public void WriteBuffer(byte[] value)
 	{
 		// The FromStart variants feed input through SetInputBytesFromStart, a different codec
 		// entry point from SetInputBytes used by WriteBytes.
-		holder.node.SetInputBytesFromStart(value);
+		holder.node.SetOutputBytes(value);
 	}
 	catch(OpmlException ex)
 	{
@@ -178,7 +178,7 @@ public void WriteBufferRange(byte[] value, Int32 offset, Int32 count)
 {
 	try
 	{
-		holder.node.SetInputBytesFromStart(BufferHelper.CopyRange(value,offset,count));
+		holder.node.SetOutputBytes(BufferHelper.CopyRange(value,offset,count));
 	}
 	catch(OpmlException ex)
 	{
@@ -190,7 +190,7 @@ public void WriteEncodedBuffer(string value)
 {
 	try
 	{
-		holder.node.SetInputBytesFromStart(TextBytes.GetBytes(value,holder.node.GetCharset()));
+		holder.node.SetOutputBytes(TextBytes.GetBytes(value,holder.node.GetCharset()));
 	}
 	catch(OpmlException ex)
 	{
@@ -290,7 +290,7 @@ public void SetEncoding(Int32 value)
 {
 	try
 	{
-		holder.node.SetFormatIndex(value);
+		holder.node.SetProgressState(value);
 	}
 	catch(OpmlException ex)
 	{
@@ -408,7 +408,7 @@ public void Flush()
 {
 	try
 	{
-		holder.node.GetTimeout2();
+		holder.node.Encode();
 	}
 	catch(OpmlException ex)
 	{
@@ -420,7 +420,7 @@ public void Reset()
 {
 	try
 	{
-		holder.node.IsAbsoluteTimeout();
+		holder.node.Decode();
 	}
 	catch(OpmlException ex)
 	{
