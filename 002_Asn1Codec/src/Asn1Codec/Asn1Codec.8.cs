@@ -808,7 +808,7 @@ namespace Asn1Codec
 		}
 	}
 
-	internal sealed class AttributeValueSet : Asn1SetCodec
+	internal sealed partial class AttributeValueSet : Asn1SetCodec
 	{
 		public AttributeValueSet()
 		{

@@ -3,7 +3,7 @@ using System.Security.Cryptography;
 
 namespace Asn1Codec
 {
-	internal sealed class CombinedHashAlgorithm : HashAlgorithm
+	internal sealed partial class CombinedHashAlgorithm : HashAlgorithm
 	{
 		private HashAlgorithm secondHash;
 

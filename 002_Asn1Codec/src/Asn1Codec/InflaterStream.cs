@@ -7,7 +7,7 @@ namespace Asn1Codec
   /// Pulls compressed bytes from the wrapped stream on demand and hands inflated bytes to the
   /// caller; a CRC can be checked while reading when one is configured.
   /// </summary>
-  internal class InflaterStream : OutputStream, IReadableStream
+  internal partial class InflaterStream : OutputStream, IReadableStream
   {
     private MelmeTro.Formatters.substring2.s scratch;
     protected internal bool Closed;

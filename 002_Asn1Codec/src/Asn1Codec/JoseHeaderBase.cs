@@ -335,7 +335,7 @@ namespace Asn1Codec {
     // Mirrors ToString: the raw header is copied as-is, otherwise the serialised header is
     // appended.
     if (this.rawHeader.Q() > 0) {
-     sb.Q(this.rawHeader.o(), this.rawHeader.Q());
+     sb.Q(this.rawHeader.r(), this.rawHeader.Q());
     } else {
      object text = ValueHelper2.ConvertToString<object>(this, 'ʩ', 650);
      SignatureCryptoHelper.AppendStringBytes((string) text, sb);

@@ -6,7 +6,7 @@ namespace Asn1Codec {
 	/// <summary>
 	/// JSON writer used to serialize objects to JSON, either into a string buffer or into a file.
 	/// </summary>
-	internal sealed class JsonStreamWriter : ScriptSession, ITextSink {
+	internal sealed partial class JsonStreamWriter : ScriptSession, ITextSink {
 		
 		#region Fields
 
@@ -67,7 +67,7 @@ namespace Asn1Codec {
 
 			this.EventDispatcher = new JsonTreeReader(this, this.SyncRoot);
 
-			this.Settings.P("UTF-8");
+			this.Settings.SetCharset("UTF-8");
 
 			// ResetState may throw OpmlException during construction; it is ignored so the writer
 			// can still be created.
@@ -422,7 +422,7 @@ namespace Asn1Codec {
 						this.settings.k = this.IsAsyncPending;
 					}
 
-					TextReader reader = SocketHelper.a(this.settings.Q, this.Settings.P());
+					TextReader reader = SocketHelper.a(this.settings.Q, this.Settings.GetCharset());
 					// Input is passed on in chunks of 131072 characters, so large files are never
 					// read into one string.
 					char[] tempChars = new char[131072];
@@ -596,17 +596,17 @@ namespace Asn1Codec {
 		}
 
 		public int GetTokenOffset(int x) {
-			int result = this.EventDispatcher.GetCurrentFrame().g(x);
+			int result = this.EventDispatcher.GetCurrentFrame().GetValueAt(x);
 			return result;
 		}
 
 		public string GetTokenAt(int x) {
-			object result = this.EventDispatcher.GetCurrentFrame().i(x);
+			object result = this.EventDispatcher.GetCurrentFrame().GetAt(x);
 			return (string) result;
 		}
 
 		public int GetTokenCount() {
-			int result = this.EventDispatcher.GetCurrentFrame().r();
+			int result = this.EventDispatcher.GetCurrentFrame().Count();
 			return result;
 		}
 
@@ -781,7 +781,7 @@ namespace Asn1Codec {
 			this.NotifyValue(data);
 			if (this.settings.o != null) {
 				try {
-					this.settings.o.WriteBytes(BufferHelper.hs(data, this.Settings.S()));
+					this.settings.o.WriteBytes(BufferHelper.hs(data, this.Settings.GetCharset()));
 				} catch (System.IO.IOException e)
 				{
 					throw new OpmlException(305, "Cannot write file \"" + this.settings.w + "\": " + OpmlException.GetErrorText(e));

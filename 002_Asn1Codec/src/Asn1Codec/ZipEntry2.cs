@@ -676,7 +676,7 @@ namespace Asn1Codec
 	/// <summary>
 	/// Numeric network codes, together with a scratch state struct for decoding.
 	/// </summary>
-	internal sealed class NetworkConstants
+	internal sealed partial class NetworkConstants
 	{
 		[System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto)]
 		internal struct DecodeState
