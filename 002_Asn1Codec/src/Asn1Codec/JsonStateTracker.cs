@@ -131,7 +131,7 @@ namespace Asn1Codec {
 					if (negative) {
 						this.builder.Append('-');
 					}
-					this.builder.Append(buffer.hT(i));
+					this.builder.Append(buffer.o().Substring(i));
 					result = this.builder.ToString();
 				}
 			}
