@@ -45,7 +45,7 @@ namespace kwo170n
         // The culture of the original value.
         private CultureInfo _culture;
 
-        private EHa _dateTime;
+        private Asn1Codec.DateValue _dateTime;
 
         /// <summary>
         /// Initializes a new instance of the <see cref="EgX"/> class.
@@ -201,9 +201,9 @@ namespace kwo170n
             {
                 // A date value with a format is rendered through that format; floating and decimal
                 // values use the given culture, so a decimal separator keeps the original culture.
-                if (_format != null && _value is EHa)
+                if (_format != null && _value is Asn1Codec.DateValue)
                 {
-                    return ((EHa)_value).lv(_format);
+                    return ((Asn1Codec.DateValue)_value).FormatPattern(_format);
                 }
                 else if(cultureInfo != null && ( _value is float || _value is double || _value is decimal))
                 {
@@ -220,9 +220,9 @@ namespace kwo170n
         {
             if (_value != null)
             {
-                if (_value is EHa)
+                if (_value is Asn1Codec.DateValue)
                 {
-                    return ((EHa)_value).w(_format, isDateOnly);
+                    return FormatDate((Asn1Codec.DateValue)_value, _format, isDateOnly);
                 }
                 else if (_value is string)
                 {
@@ -230,7 +230,7 @@ namespace kwo170n
                     {
                         // A string value is parsed as a date before formatting only when a format
                         // is set; otherwise it is returned as is.
-                        return EHa.f((string)_value).w(_format, isDateOnly);
+                        return FormatDate(new Asn1Codec.DateValue((string)_value), _format, isDateOnly);
                     }
 
                     return (string)_value;
@@ -240,7 +240,15 @@ namespace kwo170n
             return format;
         }
 
-        public EHa N(EHa format)
+        /// <summary>
+        /// The date in the given format; with isDateOnly, its date alone (time of day zero).
+        /// </summary>
+        private static string FormatDate(Asn1Codec.DateValue date, string format, bool isDateOnly)
+        {
+            return (isDateOnly ? date.GetDate().Date : date.GetDate()).ToString(format);
+        }
+
+        internal Asn1Codec.DateValue N(Asn1Codec.DateValue format)
         {
             // The parsed date is cached after the first success; an empty text returns the
             // fallback each call and caches nothing.
@@ -249,7 +257,7 @@ namespace kwo170n
                 object text = this.T(null);
                 if (!Epn.jd((string)text))
                 {
-                    _dateTime = EHa.f((string)text);
+                    _dateTime = new Asn1Codec.DateValue((string)text);
                 }
                 else
                 {
@@ -385,7 +393,7 @@ namespace kwo170n
             _value = from._value;
             // The cached date is rebuilt rather than shared, so changing a copy's date does not
             // touch the original.
-            _dateTime = from._dateTime == null ? null : new EHa(from._dateTime.yF());
+            _dateTime = from._dateTime == null ? null : new Asn1Codec.DateValue(from._dateTime.GetDate());
             _format = from._format;
             _culture = from._culture;
         }

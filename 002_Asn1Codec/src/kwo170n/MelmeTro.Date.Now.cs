@@ -23,7 +23,7 @@ namespace kwo170n
 		public override string lW(string value, string[] parameters)
 		{
 			// With no parameters a null format is passed on to the formatter.
-			return EHa.y().lv(parameters != null && parameters.Length > 0 ? parameters[0] : null);
+			return Asn1Codec.DateValue.CreateDefault().FormatPattern(parameters != null && parameters.Length > 0 ? parameters[0] : null);
 		}
 	}
 	

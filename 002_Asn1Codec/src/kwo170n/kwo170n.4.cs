@@ -1045,11 +1045,11 @@ namespace kwo170n
 			{
 				ret = "";
 			}
-			else if (value is EHa)
+			else if (value is Asn1Codec.DateValue)
 			{
-				// The format is applied only to EHa and DateTime values; other IFormattable values
+				// The format is applied only to DateValue and DateTime values; other IFormattable values
 				// such as numbers get the culture alone and a null format.
-				ret = ((EHa)value).lv(format);
+				ret = ((Asn1Codec.DateValue)value).FormatPattern(format);
 			}
 			else if (value is DateTime)
 			{
