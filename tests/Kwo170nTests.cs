@@ -154,5 +154,30 @@ namespace MelmeTro.Tests
       Assert.Equal(1, cron.HourCount());
       Assert.Equal(1, cron.GetHours()[3]);
     }
+
+    [Fact]
+    public void ValidityKeepsEachTimeFormOnARoundTrip()
+    {
+      var written = new APIServer.Cms.ElementPairSequence();
+      written.first.e = "240101120000Z";
+      written.second.e = "20510101120000Z";
+      written.second.x = 24;
+      var read = new APIServer.Cms.ElementPairSequence();
+      read.u(written.u());
+      Assert.Equal("240101120000Z", read.first.e);
+      Assert.Equal(23, read.first.x);
+      Assert.Equal("20510101120000Z", read.second.e);
+      Assert.Equal(24, read.second.x);
+    }
+
+    [Fact]
+    public void TimeElementTakesTheCurrentUtcTimeInTheShortFormBefore2050()
+    {
+      var time = new kwo170n.RgX();
+      time.f();
+      Assert.Equal(23, time.x);
+      DateTime stamp = DateTime.ParseExact(time.e, "yyMMddHHmmss'Z'", System.Globalization.CultureInfo.InvariantCulture);
+      Assert.InRange((DateTime.UtcNow - stamp).TotalMinutes, -1, 1);
+    }
   }
 }

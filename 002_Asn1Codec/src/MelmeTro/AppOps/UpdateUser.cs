@@ -5,7 +5,7 @@ namespace MelmeTro.AppOps
     ////<summary>
     /// A class that updates the users for the APIServer (the PUT of src/users.rsd).
     ///</summary>
-    public class UpdateUser : MIRORELOperation
+    public partial class UpdateUser : MIRORELOperation
 	{
 		///<summary>
 		/// Updates the user; newuser renames it. Inputs that are not given keep the stored values.
