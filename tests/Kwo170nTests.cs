@@ -179,5 +179,20 @@ namespace MelmeTro.Tests
       DateTime stamp = DateTime.ParseExact(time.e, "yyMMddHHmmss'Z'", System.Globalization.CultureInfo.InvariantCulture);
       Assert.InRange((DateTime.UtcNow - stamp).TotalMinutes, -1, 1);
     }
+
+    [Fact]
+    public void KeyTransportRecipientReadsBackItsAlgorithmAndEncryptedKey()
+    {
+      var written = new APIServer.Cms.KeyTransRecipientInfo();
+      written.issuerAndSerialNumber.A.t = new byte[] { 5 };
+      written.keyEncryptionAlgorithm.x.R = "1.2.840.113549.1.1.1";
+      written.encryptedKey.t = new byte[] { 1, 2, 3 };
+      var read = new APIServer.Cms.KeyTransRecipientInfo();
+      read.u(written.u());
+      Assert.Equal(0, read.version.H);
+      Assert.Equal(new byte[] { 5 }, read.issuerAndSerialNumber.A.t);
+      Assert.Equal("1.2.840.113549.1.1.1", read.keyEncryptionAlgorithm.x.R);
+      Assert.Equal(new byte[] { 1, 2, 3 }, read.encryptedKey.t);
+    }
   }
 }

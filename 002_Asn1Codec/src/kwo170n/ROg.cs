@@ -14,8 +14,8 @@ namespace kwo170n
         //
         public override int Ye(byte[] b, int c)
         {
-            // Decoding is skipped when P is already false, leaving the offset unchanged.
-            if (!P)
+            // A name already complete reads nothing, leaving the offset unchanged.
+            if (P)
             {
                 return c;
             }

@@ -5,7 +5,7 @@ namespace kwo170n
 	/// its callers (the RC2 parameters ROv, RBv, RBX, the certificate version), as the twin
 	/// 006 SqlFunctions.Asn1Integer does it on its own element base.
 	/// </summary>
-	internal sealed class Rga : RgT
+	internal class Rga : RgT
 	{
 		internal int H;
 
