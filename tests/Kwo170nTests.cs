@@ -194,5 +194,23 @@ namespace MelmeTro.Tests
       Assert.Equal("1.2.840.113549.1.1.1", read.keyEncryptionAlgorithm.x.R);
       Assert.Equal(new byte[] { 1, 2, 3 }, read.encryptedKey.t);
     }
+  
+    [Fact]
+    public void RecipientSetReadsBackEachRecipient()
+    {
+      var written = new APIServer.Cms.RecipientInfoSet();
+      foreach (byte key in new byte[] { 7, 8 })
+      {
+        var recipient = new APIServer.Cms.KeyTransRecipientInfo();
+        recipient.issuerAndSerialNumber.A.t = new byte[] { key };
+        recipient.keyEncryptionAlgorithm.x.R = "1.2.840.113549.1.1.1";
+        recipient.encryptedKey.t = new byte[] { key, key };
+        written.a(recipient);
+      }
+      var read = new APIServer.Cms.RecipientInfoSet();
+      read.u(written.u());
+      Assert.Equal(2, read.f());
+      Assert.Equal(new byte[] { 8, 8 }, ((APIServer.Cms.KeyTransRecipientInfo)read.L(1)).encryptedKey.t);
+    }
   }
 }

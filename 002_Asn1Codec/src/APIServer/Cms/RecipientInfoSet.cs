@@ -1,7 +1,7 @@
 using kwo170n;
 namespace APIServer.Cms
 {
-    internal sealed class RecipientInfoSet : RgZ
+    internal sealed partial class RecipientInfoSet : RgZ
     {
         public RecipientInfoSet()
         {
@@ -27,19 +27,6 @@ namespace APIServer.Cms
         {
             object item = new KeyTransRecipientInfo();
             return item as RgT;
-        }
-
-        internal sealed class ItemState
-        {
-            internal ItemState()
-            {
-            }
-
-            internal int Start;
-
-            internal int Count;
-
-            internal njT Item;
         }
     }
 }
