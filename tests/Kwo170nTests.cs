@@ -194,7 +194,7 @@ namespace MelmeTro.Tests
       Assert.Equal("1.2.840.113549.1.1.1", read.keyEncryptionAlgorithm.x.R);
       Assert.Equal(new byte[] { 1, 2, 3 }, read.encryptedKey.t);
     }
-  
+
     [Fact]
     public void RecipientSetReadsBackEachRecipient()
     {
