@@ -212,5 +212,35 @@ namespace MelmeTro.Tests
       Assert.Equal(2, read.f());
       Assert.Equal(new byte[] { 8, 8 }, ((APIServer.Cms.KeyTransRecipientInfo)read.L(1)).encryptedKey.t);
     }
+
+    private sealed class ContentSink : kwo170n.RaM
+    {
+      public readonly System.IO.MemoryStream Bytes = new System.IO.MemoryStream();
+
+      public void Ix(byte[] data, int offset, int count)
+      {
+        Bytes.Write(data, offset, count);
+      }
+    }
+
+    [Fact]
+    public void EnvelopedDataStreamsItsEncryptedContentToTheSink()
+    {
+      var recipient = new APIServer.Cms.KeyTransRecipientInfo();
+      recipient.issuerAndSerialNumber.A.t = new byte[] { 5 };
+      recipient.keyEncryptionAlgorithm.x.R = "1.2.840.113549.1.1.1";
+      recipient.encryptedKey.t = new byte[] { 9, 9 };
+      var written = new APIServer.Cms.EnvelopedData();
+      written.recipientInfos.a(recipient);
+      written.encryptedContentInfo.contentType.R = "1.2.840.113549.1.7.1";
+      written.encryptedContentInfo.contentEncryptionAlgorithm.x.R = "2.16.840.1.101.3.4.1.2";
+      written.encryptedContentInfo.encryptedContent.t = new byte[] { 1, 2, 3, 4 };
+      var sink = new ContentSink();
+      var read = new APIServer.Cms.EnvelopedData(sink);
+      read.u(written.u());
+      Assert.Equal(1, read.recipientInfos.f());
+      Assert.Equal("2.16.840.1.101.3.4.1.2", read.encryptedContentInfo.contentEncryptionAlgorithm.x.R);
+      Assert.Equal(new byte[] { 1, 2, 3, 4 }, sink.Bytes.ToArray());
+    }
   }
 }

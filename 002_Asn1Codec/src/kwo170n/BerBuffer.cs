@@ -1340,7 +1340,7 @@ namespace kwo170n
             return derEncoding;
         }
 
-        internal void SetDerEncoding(bool value)
+        internal void Hu(bool value)
         {
             derEncoding = value;
         }

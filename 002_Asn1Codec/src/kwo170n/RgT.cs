@@ -21,13 +21,13 @@ namespace kwo170n
 
         internal int q = 0;
 
-        internal int decodedTag = 0;
+        internal int h = 0;
 
         internal int m = 0;
 
         internal bool M = false;
 
-        internal bool headerRead = false;
+        internal bool gdz = false;
 
         internal bool P = false;
 
@@ -80,10 +80,10 @@ namespace kwo170n
             {
                 return offset;
             }
-            if (!headerRead)
+            if (!gdz)
             {
-                offset = ReadHeader(data, offset);
-                if (!headerRead)
+                offset = S(data, offset);
+                if (!gdz)
                 {
                     return offset;
                 }
@@ -115,7 +115,7 @@ namespace kwo170n
                 throw new RjR(702, "Not implemented.");
             }
             // Waits until all declared content bytes are present; a partial body consumes nothing.
-            if (!headerRead || offset + m > data.Length)
+            if (!gdz || offset + m > data.Length)
             {
                 return offset;
             }
@@ -130,24 +130,24 @@ namespace kwo170n
         {
         }
 
-        public int ReadHeader(byte[] data, int offset)
+        public int S(byte[] data, int offset)
         {
             // A header needs at least the tag and one length byte.
             if (data.Length - offset < 2)
             {
                 return offset;
             }
-            decodedTag = B(data, offset++);
+            h = B(data, offset++);
             int headerLength = 1;
             // High-tag-number form (low five bits all set) is rejected.
-            if ((decodedTag & 31) == 31)
+            if ((h & 31) == 31)
             {
                 throw new RjR(305, "Unsupported version.");
             }
             int lengthByte = B(data, offset++);
             headerLength++;
             // Tag 0 with length 0 (ignoring the constructed bit) is the end-of-contents marker.
-            P = (decodedTag & -33) == 0 && (lengthByte & -33) == 0;
+            P = (h & -33) == 0 && (lengthByte & -33) == 0;
             if (P)
             {
                 return offset;
@@ -163,7 +163,7 @@ namespace kwo170n
                 M = lengthByte == 0;
                 if (M)
                 {
-                    headerRead = true;
+                    gdz = true;
                     return offset;
                 }
                 // At most four length bytes, so the length fits in an int.
@@ -184,7 +184,7 @@ namespace kwo170n
                     headerLength++;
                 }
             }
-            headerRead = true;
+            gdz = true;
             q = headerLength;
             return offset;
         }
@@ -210,15 +210,15 @@ namespace kwo170n
         {
             // Compares with the constructed bit (0x20) cleared, so primitive and constructed forms of the same
             // tag match.
-            if ((decodedTag & -33) != (x & -33))
+            if ((h & -33) != (x & -33))
             {
-                throw new RjR(222, string.Concat("ASN type mismatch. Expected: ", x, " Found: ", decodedTag));
+                throw new RjR(222, string.Concat("ASN type mismatch. Expected: ", x, " Found: ", h));
             }
         }
 
         public void v()
         {
-            x = decodedTag;
+            x = h;
         }
 
         /// <summary>

@@ -58,7 +58,7 @@ namespace kwo170n
 			e = Rjk.Hi(t);
 			// The tag is taken from the decoded header, so both time forms keep their tag on a
 			// round trip.
-			x = decodedTag;
+			x = h;
 		}
 	}
 }

@@ -170,5 +170,13 @@ namespace kwo170n
 		{
 			return Asn1Codec.PemEncodingHelper.TransformUtf8Text(mode, text);
 		}
+
+		/// <summary>
+		/// A copy of the bytes.
+		/// </summary>
+		internal static byte[] J(byte[] data)
+		{
+			return (byte[])data.Clone();
+		}
 	}
 }

@@ -3,7 +3,7 @@ using System;
 
 namespace APIServer.Cms
 {
-    internal sealed class EnvelopedData : RgT
+    internal sealed partial class EnvelopedData : RgT
     {
         internal EncryptedContentInfo encryptedContentInfo;
 
@@ -63,28 +63,6 @@ namespace APIServer.Cms
                 }
             }
             return result;
-        }
-
-        internal sealed class StreamScope
-        {
-            internal StreamScope()
-            {
-            }
-
-            internal njd Target;
-        }
-
-        internal sealed class ValueScope
-        {
-            internal ValueScope()
-            {
-            }
-
-            internal IntPtr Handle;
-
-            internal Rdj Value;
-
-            internal RSS Source;
         }
     }
 }

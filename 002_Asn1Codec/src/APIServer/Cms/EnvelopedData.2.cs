@@ -1,0 +1,29 @@
+using System;
+using kwo170n;
+namespace APIServer.Cms
+{
+    internal sealed partial class EnvelopedData
+    {
+        internal sealed class StreamScope
+        {
+            internal StreamScope()
+            {
+            }
+
+            internal njd Target;
+        }
+
+        internal sealed class ValueScope
+        {
+            internal ValueScope()
+            {
+            }
+
+            internal IntPtr Handle;
+
+            internal Rdj Value;
+
+            internal RSS Source;
+        }
+    }
+}
