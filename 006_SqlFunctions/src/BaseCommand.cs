@@ -68,7 +68,7 @@ namespace SqlFunctions {
 			// For INSERT ... SELECT, per-row outcomes from LastResultInfo replace the returned
 			// rows. Each row is tagged with the batch id when one is set, the operation name and a
 			// message.
-			if (this.HasInsertSelect() && (results is EmptyDataReader)) {
+			if (this.HasSourceSelect() && (results is EmptyDataReader)) {
 				BulkRowsTable bulkRows = this.Context.GetCommandFactory();
 				if (bulkRows.TableExists("LastResultInfo")) {
 					ExpressionList<Binding> rows = new ExpressionList<Binding>();
@@ -109,7 +109,7 @@ namespace SqlFunctions {
 			return base.ApplyRewrites();
 		}
 		
-		protected internal virtual bool HasInsertSelect()
+		protected internal virtual bool HasSourceSelect()
 		{
 			return this.ParsedQuery != null && this.ParsedQuery.GetInsert() != null && this.ParsedQuery.GetInsert().GetSelect() != null;
 		}

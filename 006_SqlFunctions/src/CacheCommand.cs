@@ -16,7 +16,7 @@ namespace SqlFunctions {
 		{
 		}
 		
-		protected internal abstract EvdeFen.Sql.IResultSet FetchResultSet();
+		protected internal abstract EvdeFen.Sql.IResultSet ExecuteDirect();
 		
 		public override void Initialize(CacheDataConnection connection, EvdeFen.Sql.SqlParser parser, int flags)
 		{
@@ -110,7 +110,7 @@ namespace SqlFunctions {
 			}
 			if (this.CacheMode == 3)
 			{
-				EvdeFen.Sql.IResultSet results = this.FetchResultSet();
+				EvdeFen.Sql.IResultSet results = this.ExecuteDirect();
 				// Fetched rows are stored in the cache database unless the statement is a SELECT
 				// that passes ExpressionChecker.V. In that case they are returned without being
 				// stored.
@@ -163,7 +163,7 @@ namespace SqlFunctions {
 				command.SetDataAccess(this.Context.CreateCacheDataAccess(false));
 				return command.Execute(this.Parameters);
 			}
-			return this.FetchResultSet();
+			return this.ExecuteDirect();
 		}
 		
 		public override void Normalize(EvdeFen.Sql.SqlParser parser)

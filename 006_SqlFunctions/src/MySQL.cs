@@ -171,7 +171,7 @@ namespace SqlFunctions {
 		private string BuildOrderBy(ColumnSource criterion, EvdeFen.Sql.SqlTable table, EvdeFen.Sql.SqlBuilder builder) {
 			if (planner.IsEmpty()) {
 				return null;
-			} else if (criterion is GroupOrderNode && CanPushDown(criterion, table, GetGroup((QueryPlanner.qy)7))) {
+			} else if (criterion is GroupOrderNode && CanPushDown(criterion, table, GetGroup(WartyMetadataType.Orders))) {
 				TextBuilder text = new TextBuilder();
 				EvdeFen.Sql.SqlCollection<EvdeFen.Sql.SqlOrderSpec> specs = ((GroupOrderNode)criterion).GetOrderSpecs();
 				if ((specs == null) || (specs.Size() == 0)) {
@@ -203,7 +203,7 @@ namespace SqlFunctions {
 			if (criterion is SqlCriteriaFilter) {
 				// A filter that cannot be pushed to this table counts as always true, so AND drops
 				// it and the source returns a superset that is filtered afterwards.
-				return CanPushDown(criterion, table, GetGroup((QueryPlanner.qy)1)) ? ((SqlCriteriaFilter)criterion).BuildCondition(planner) : TriStateCondition.AlwaysTrue;
+				return CanPushDown(criterion, table, GetGroup(WartyMetadataType.Criteria)) ? ((SqlCriteriaFilter)criterion).BuildCondition(planner) : TriStateCondition.AlwaysTrue;
 			} else if (criterion is LogicalConditionNode) {
 				LogicalConditionNode node = (LogicalConditionNode)criterion;
 				ColumnSource left = node.GetLeft();
@@ -228,7 +228,7 @@ namespace SqlFunctions {
 				return null;
 			}
 		}
-		private ExpressionList<object> GetGroup(QueryPlanner.qy group) {
+		private ExpressionList<object> GetGroup(WartyMetadataType group) {
 			return planner.GetGroup(group);
 		}
 		/// <summary>

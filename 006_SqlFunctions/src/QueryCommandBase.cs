@@ -73,7 +73,7 @@ namespace SqlFunctions {
 			return wrapped;
 		}
 		
-		protected internal override EvdeFen.Sql.IResultSet FetchResultSet()
+		protected internal override EvdeFen.Sql.IResultSet ExecuteDirect()
 		{
 			EvdeFen.Sql.IDataAccess access = this.Context.GetDataAccess();
 			return access.ExecuteQuery(new EvdeFen.Sql.SQLQuery(this.ParsedQuery, this.GetCommandType()), this.Parameters, this.GetBehavior());
