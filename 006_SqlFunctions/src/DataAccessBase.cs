@@ -107,14 +107,14 @@ namespace SqlFunctions {
       ExtraInfoMap dbp = new ExtraInfoMap();
       dbp.a("@info", "1");
       string fpath = ResolveFilePath(fname, isHeader);
-      ExpressionList<Binding> ors = ExecuteRows(null, null, 0, fpath, dbp, 1, ExecuteMode.d);
+      ExpressionList<Binding> ors = ExecuteRows(null, null, 0, fpath, dbp, 1, ExecuteMode.Info);
       return ors;
     }
 
     public ExpressionList<Binding> ExecuteSql(string query) {
       ExtraInfoMap dbp = new ExtraInfoMap();
       dbp.a("@info", "1");
-      ExpressionList<Binding> ors = ExecuteRows(null, null, 0, query, dbp, 1, ExecuteMode.d);
+      ExpressionList<Binding> ors = ExecuteRows(null, null, 0, query, dbp, 1, ExecuteMode.Info);
       return ors;
     }
 
@@ -612,14 +612,14 @@ namespace SqlFunctions {
         }
 
         if (maxThreads == 1 || !Utilities.IsNullOrEmpty(connection.GetConnectionProperty("HTTPTestFile"))) {
-          return new SequentialPagedQuery(this, connection, FindParentStatement(), query, qpc, maxRows, etn, execType, ExecuteMode.g, s);
+          return new SequentialPagedQuery(this, connection, FindParentStatement(), query, qpc, maxRows, etn, execType, ExecuteMode.Query, s);
         }
         else {
-          return new ThreadedPagedQuery(this, connection, FindParentStatement(), query, qpc, maxRows, etn, execType, ExecuteMode.g, s);
+          return new ThreadedPagedQuery(this, connection, FindParentStatement(), query, qpc, maxRows, etn, execType, ExecuteMode.Query, s);
         }
       }
       else {
-        return new SequentialPagedQuery(this, connection, FindParentStatement(), query, qpc, maxRows, etn, execType, ExecuteMode.g, s);
+        return new SequentialPagedQuery(this, connection, FindParentStatement(), query, qpc, maxRows, etn, execType, ExecuteMode.Query, s);
       }
     }
     
