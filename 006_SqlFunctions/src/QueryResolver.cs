@@ -458,7 +458,7 @@ namespace SqlFunctions
             Dictionary<ColumnSource, Object> roots = new Dictionary<ColumnSource, Object>();
             foreach (NodeGroupSet group in nodeGroups.Values)
             {
-                foreach (Expression member in group.Ni())
+                foreach (Expression member in group.AsList())
                 {
                     ColumnSource root = member;
                     // Climbs to the top ancestor so every member of a tree maps to one root.

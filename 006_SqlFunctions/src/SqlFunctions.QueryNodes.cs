@@ -735,7 +735,7 @@ namespace SqlFunctions
             try
             {
                 EvdeFen.Sql.SqlQueryStatement query = subQuery.GetQuery();
-                ResultSet = dataAccess.U(query, queryParameterCollection, 0, planner, parameterValues);
+                ResultSet = dataAccess.ExecuteWithProvider(query, queryParameterCollection, 0, planner, parameterValues);
                 // A result the subclass rejects is reported together with the rebuilt SQL of the
                 // sub-query.
                 if (!CheckRows(ResultSet))
