@@ -23,7 +23,7 @@ namespace SqlFunctions
 			// year.
 			date.AddMonths(-1);
 			date = new DateValue(date.Year(), date.Month(), 1, 0, 0, 0);
-			SqlValueExpression result = new SqlValueExpression(SqlValueType.DATETIME, ((CacheDataConnection)this.Connection).GetValueFormatter().k(date));
+			SqlValueExpression result = new SqlValueExpression(SqlValueType.DATETIME, ((CacheDataConnection)this.Connection).GetValueFormatter().FormatValue(date));
 			return result;
 		}
 
@@ -33,7 +33,7 @@ namespace SqlFunctions
 			// The end is the 1st of the current month, which is exclusive, so no day of this month
 			// is included.
 			date = new DateValue(date.Year(), date.Month(), 1, 0, 0, 0);
-			SqlValueExpression result = new SqlValueExpression(SqlValueType.DATETIME, ((CacheDataConnection)this.Connection).GetValueFormatter().k(date));
+			SqlValueExpression result = new SqlValueExpression(SqlValueType.DATETIME, ((CacheDataConnection)this.Connection).GetValueFormatter().FormatValue(date));
 			return result;
 		}
 	}

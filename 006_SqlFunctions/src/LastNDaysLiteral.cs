@@ -22,7 +22,7 @@ namespace SqlFunctions
 			// parameter.
 			date.AddDays(-1 * this.Amount);
 			date = new DateValue(date.Year(), date.Month(), date.Day(), 0, 0, 0);
-			SqlValueExpression result = new SqlValueExpression(SqlValueType.DATETIME, ((CacheDataConnection)this.Connection).GetValueFormatter().k(date));
+			SqlValueExpression result = new SqlValueExpression(SqlValueType.DATETIME, ((CacheDataConnection)this.Connection).GetValueFormatter().FormatValue(date));
 			return result;
 		}
 
@@ -32,7 +32,7 @@ namespace SqlFunctions
 			// The end is today 00:00, which is exclusive, so the range covers the N full days
 			// before today.
 			date = new DateValue(date.Year(), date.Month(), date.Day(), 0, 0, 0);
-			SqlValueExpression result = new SqlValueExpression(SqlValueType.DATETIME, ((CacheDataConnection)this.Connection).GetValueFormatter().k(date));
+			SqlValueExpression result = new SqlValueExpression(SqlValueType.DATETIME, ((CacheDataConnection)this.Connection).GetValueFormatter().FormatValue(date));
 			return result;
 		}
 	}

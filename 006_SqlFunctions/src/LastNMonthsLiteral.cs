@@ -23,7 +23,7 @@ namespace SqlFunctions
 			// month is not included.
 			date.AddMonths(-1 * this.Amount);
 			date = new DateValue(date.Year(), date.Month(), 1, 0, 0, 0);
-			SqlValueExpression result = new SqlValueExpression(SqlValueType.DATETIME, ((CacheDataConnection)this.Connection).GetValueFormatter().k(date));
+			SqlValueExpression result = new SqlValueExpression(SqlValueType.DATETIME, ((CacheDataConnection)this.Connection).GetValueFormatter().FormatValue(date));
 			return result;
 		}
 
@@ -32,7 +32,7 @@ namespace SqlFunctions
 			DateValue date = new DateValue();
 			// The end is the 1st of the current month, which is exclusive.
 			date = new DateValue(date.Year(), date.Month(), 1, 0, 0, 0);
-			SqlValueExpression result = new SqlValueExpression(SqlValueType.DATETIME, ((CacheDataConnection)this.Connection).GetValueFormatter().k(date));
+			SqlValueExpression result = new SqlValueExpression(SqlValueType.DATETIME, ((CacheDataConnection)this.Connection).GetValueFormatter().FormatValue(date));
 			return result;
 		}
 	}

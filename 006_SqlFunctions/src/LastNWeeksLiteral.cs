@@ -23,7 +23,7 @@ namespace SqlFunctions
 			// is 3+14=17 days back.
 			date.AddDays(-1 * (date.DayOfWeekNumber() + 7 * this.Amount));
 			date = new DateValue(date.Year(), date.Month(), date.Day(), 0, 0, 0);
-			SqlValueExpression result = new SqlValueExpression(SqlValueType.DATETIME, ((CacheDataConnection)this.Connection).GetValueFormatter().k(date));
+			SqlValueExpression result = new SqlValueExpression(SqlValueType.DATETIME, ((CacheDataConnection)this.Connection).GetValueFormatter().FormatValue(date));
 			return result;
 		}
 
@@ -34,7 +34,7 @@ namespace SqlFunctions
 			// included.
 			date.AddDays(-1 * date.DayOfWeekNumber());
 			date = new DateValue(date.Year(), date.Month(), date.Day(), 0, 0, 0);
-			SqlValueExpression result = new SqlValueExpression(SqlValueType.DATETIME, ((CacheDataConnection)this.Connection).GetValueFormatter().k(date));
+			SqlValueExpression result = new SqlValueExpression(SqlValueType.DATETIME, ((CacheDataConnection)this.Connection).GetValueFormatter().FormatValue(date));
 			return result;
 		}
 	}

@@ -22,7 +22,7 @@ namespace SqlFunctions
 			// For May: 1+3=4 months back, giving 1 January.
 			date.AddMonths(-1 * ((date.Month() - 1) % 3 + 3));
 			date = new DateValue(date.Year(), date.Month(), 1, 0, 0, 0);
-			SqlValueExpression result = new SqlValueExpression(SqlValueType.DATETIME, ((CacheDataConnection)this.Connection).GetValueFormatter().k(date));
+			SqlValueExpression result = new SqlValueExpression(SqlValueType.DATETIME, ((CacheDataConnection)this.Connection).GetValueFormatter().FormatValue(date));
 			return result;
 		}
 
@@ -33,7 +33,7 @@ namespace SqlFunctions
 			// For May: 1 back, giving 1 April.
 			date.AddMonths(-1 * ((date.Month() - 1) % 3));
 			date = new DateValue(date.Year(), date.Month(), 1, 0, 0, 0);
-			SqlValueExpression result = new SqlValueExpression(SqlValueType.DATETIME, ((CacheDataConnection)this.Connection).GetValueFormatter().k(date));
+			SqlValueExpression result = new SqlValueExpression(SqlValueType.DATETIME, ((CacheDataConnection)this.Connection).GetValueFormatter().FormatValue(date));
 			return result;
 		}
 	}

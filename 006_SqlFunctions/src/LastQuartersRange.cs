@@ -23,7 +23,7 @@ public override EvdeFen.Sql.SqlValueExpression StartOfRange() {
       // Day and time are reset, so only the year and month from the shift are kept.
       date = new DateValue(date.Year(), date.Month(), 1, 0, 0, 0);
 
-      EvdeFen.Sql.SqlValueExpression expression = new EvdeFen.Sql.SqlValueExpression(EvdeFen.Sql.SqlValueType.DATETIME, ((CacheDataConnection)this.Connection).GetValueFormatter().k(date));
+      EvdeFen.Sql.SqlValueExpression expression = new EvdeFen.Sql.SqlValueExpression(EvdeFen.Sql.SqlValueType.DATETIME, ((CacheDataConnection)this.Connection).GetValueFormatter().FormatValue(date));
       return expression;
     }
 /// <summary>
@@ -36,7 +36,7 @@ public override EvdeFen.Sql.SqlValueExpression EndOfRange() {
       date.AddMonths(-1*((date.Month() - 1) % 3));
       date = new DateValue(date.Year(), date.Month(), 1, 0, 0, 0);
 
-      EvdeFen.Sql.SqlValueExpression expression = new EvdeFen.Sql.SqlValueExpression(EvdeFen.Sql.SqlValueType.DATETIME, ((CacheDataConnection)this.Connection).GetValueFormatter().k(date));
+      EvdeFen.Sql.SqlValueExpression expression = new EvdeFen.Sql.SqlValueExpression(EvdeFen.Sql.SqlValueType.DATETIME, ((CacheDataConnection)this.Connection).GetValueFormatter().FormatValue(date));
       return expression;
     }
 }

@@ -22,7 +22,7 @@ namespace SqlFunctions
 			// week's start. With a number of 3, this goes back 10 days.
 			date.AddDays(-1 * (date.DayOfWeekNumber() + 7));
 			date = new DateValue(date.Year(), date.Month(), date.Day(), 0, 0, 0);
-			SqlValueExpression result = new SqlValueExpression(SqlValueType.DATETIME, ((CacheDataConnection)this.Connection).GetValueFormatter().k(date));
+			SqlValueExpression result = new SqlValueExpression(SqlValueType.DATETIME, ((CacheDataConnection)this.Connection).GetValueFormatter().FormatValue(date));
 			return result;
 		}
 
@@ -32,7 +32,7 @@ namespace SqlFunctions
 			// The end bound equals THIS_WEEK's start, so the two ranges meet without overlap.
 			date.AddDays(-1 * date.DayOfWeekNumber());
 			date = new DateValue(date.Year(), date.Month(), date.Day(), 0, 0, 0);
-			SqlValueExpression result = new SqlValueExpression(SqlValueType.DATETIME, ((CacheDataConnection)this.Connection).GetValueFormatter().k(date));
+			SqlValueExpression result = new SqlValueExpression(SqlValueType.DATETIME, ((CacheDataConnection)this.Connection).GetValueFormatter().FormatValue(date));
 			return result;
 		}
 	}

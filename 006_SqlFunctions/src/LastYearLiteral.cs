@@ -21,7 +21,7 @@ namespace SqlFunctions
 			// One year back, then month and day set to 1, gives 1 January of last year.
 			date.AddYears(-1);
 			date = new DateValue(date.Year(), 1, 1, 0, 0, 0);
-			SqlValueExpression result = new SqlValueExpression(SqlValueType.DATETIME, ((CacheDataConnection)this.Connection).GetValueFormatter().k(date));
+			SqlValueExpression result = new SqlValueExpression(SqlValueType.DATETIME, ((CacheDataConnection)this.Connection).GetValueFormatter().FormatValue(date));
 			return result;
 		}
 
@@ -30,7 +30,7 @@ namespace SqlFunctions
 			DateValue date = new DateValue();
 			// The end is 1 January of the current year, which is exclusive.
 			date = new DateValue(date.Year(), 1, 1, 0, 0, 0);
-			SqlValueExpression result = new SqlValueExpression(SqlValueType.DATETIME, ((CacheDataConnection)this.Connection).GetValueFormatter().k(date));
+			SqlValueExpression result = new SqlValueExpression(SqlValueType.DATETIME, ((CacheDataConnection)this.Connection).GetValueFormatter().FormatValue(date));
 			return result;
 		}
 	}

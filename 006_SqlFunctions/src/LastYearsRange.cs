@@ -20,7 +20,7 @@ public override EvdeFen.Sql.SqlValueExpression StartOfRange() {
       date.AddYears(-1*Amount);
       date = new DateValue(date.Year(), 1, 1, 0, 0, 0);
 
-      EvdeFen.Sql.SqlValueExpression expression = new EvdeFen.Sql.SqlValueExpression(EvdeFen.Sql.SqlValueType.DATETIME, ((CacheDataConnection)this.Connection).GetValueFormatter().k(date));
+      EvdeFen.Sql.SqlValueExpression expression = new EvdeFen.Sql.SqlValueExpression(EvdeFen.Sql.SqlValueType.DATETIME, ((CacheDataConnection)this.Connection).GetValueFormatter().FormatValue(date));
       return expression;
     }
 /// <summary>
@@ -30,7 +30,7 @@ public override EvdeFen.Sql.SqlValueExpression EndOfRange() {
       DateValue date = new DateValue();
       date = new DateValue(date.Year(), 1, 1, 0, 0, 0);
 
-      EvdeFen.Sql.SqlValueExpression expression = new EvdeFen.Sql.SqlValueExpression(EvdeFen.Sql.SqlValueType.DATETIME, ((CacheDataConnection)this.Connection).GetValueFormatter().k(date));
+      EvdeFen.Sql.SqlValueExpression expression = new EvdeFen.Sql.SqlValueExpression(EvdeFen.Sql.SqlValueType.DATETIME, ((CacheDataConnection)this.Connection).GetValueFormatter().FormatValue(date));
       return expression;
     }
 }

@@ -20,7 +20,7 @@ namespace SqlFunctions
 			DateValue date = new DateValue();
 			// The start is today 00:00, so today is inside the range.
 			date = new DateValue(date.Year(), date.Month(), date.Day(), 0, 0, 0);
-			SqlValueExpression result = new SqlValueExpression(SqlValueType.DATETIME, ((CacheDataConnection)this.Connection).GetValueFormatter().k(date));
+			SqlValueExpression result = new SqlValueExpression(SqlValueType.DATETIME, ((CacheDataConnection)this.Connection).GetValueFormatter().FormatValue(date));
 			return result;
 		}
 
@@ -31,7 +31,7 @@ namespace SqlFunctions
 			// days starting today.
 			date.AddDays(90);
 			date = new DateValue(date.Year(), date.Month(), date.Day(), 0, 0, 0);
-			SqlValueExpression result = new SqlValueExpression(SqlValueType.DATETIME, ((CacheDataConnection)this.Connection).GetValueFormatter().k(date));
+			SqlValueExpression result = new SqlValueExpression(SqlValueType.DATETIME, ((CacheDataConnection)this.Connection).GetValueFormatter().FormatValue(date));
 			return result;
 		}
 	}

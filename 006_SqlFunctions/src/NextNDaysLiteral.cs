@@ -21,7 +21,7 @@ namespace SqlFunctions
 			DateValue date = new DateValue();
 			// The start is today at midnight, so today counts as the first of the N days.
 			date = new DateValue(date.Year(), date.Month(), date.Day(), 0, 0, 0);
-			SqlValueExpression result = new SqlValueExpression(SqlValueType.DATETIME, ((CacheDataConnection)this.Connection).GetValueFormatter().k(date));
+			SqlValueExpression result = new SqlValueExpression(SqlValueType.DATETIME, ((CacheDataConnection)this.Connection).GetValueFormatter().FormatValue(date));
 			return result;
 		}
 
@@ -32,7 +32,7 @@ namespace SqlFunctions
 			// exclusive.
 			date.AddDays(this.Amount);
 			date = new DateValue(date.Year(), date.Month(), date.Day(), 0, 0, 0);
-			SqlValueExpression result = new SqlValueExpression(SqlValueType.DATETIME, ((CacheDataConnection)this.Connection).GetValueFormatter().k(date));
+			SqlValueExpression result = new SqlValueExpression(SqlValueType.DATETIME, ((CacheDataConnection)this.Connection).GetValueFormatter().FormatValue(date));
 			return result;
 		}
 	}

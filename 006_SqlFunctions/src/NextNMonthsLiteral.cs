@@ -22,7 +22,7 @@ namespace SqlFunctions
 			// The start is the 1st of next month. The current month is not included.
 			date.AddMonths(1);
 			date = new DateValue(date.Year(), date.Month(), 1, 0, 0, 0);
-			SqlValueExpression result = new SqlValueExpression(SqlValueType.DATETIME, ((CacheDataConnection)this.Connection).GetValueFormatter().k(date));
+			SqlValueExpression result = new SqlValueExpression(SqlValueType.DATETIME, ((CacheDataConnection)this.Connection).GetValueFormatter().FormatValue(date));
 			return result;
 		}
 
@@ -33,7 +33,7 @@ namespace SqlFunctions
 			// June.
 			date.AddMonths(1 + this.Amount);
 			date = new DateValue(date.Year(), date.Month(), 1, 0, 0, 0);
-			SqlValueExpression result = new SqlValueExpression(SqlValueType.DATETIME, ((CacheDataConnection)this.Connection).GetValueFormatter().k(date));
+			SqlValueExpression result = new SqlValueExpression(SqlValueType.DATETIME, ((CacheDataConnection)this.Connection).GetValueFormatter().FormatValue(date));
 			return result;
 		}
 	}

@@ -25,7 +25,7 @@ public override EvdeFen.Sql.SqlValueExpression StartOfRange() {
       // the first instant of the month.
       date = new DateValue(date.Year(), date.Month(), 1, 0, 0, 0);
 
-      EvdeFen.Sql.SqlValueExpression expression = new EvdeFen.Sql.SqlValueExpression(EvdeFen.Sql.SqlValueType.DATETIME, ((CacheDataConnection)this.Connection).GetValueFormatter().k(date));
+      EvdeFen.Sql.SqlValueExpression expression = new EvdeFen.Sql.SqlValueExpression(EvdeFen.Sql.SqlValueType.DATETIME, ((CacheDataConnection)this.Connection).GetValueFormatter().FormatValue(date));
       return expression;
     }
 /// <summary>
@@ -38,7 +38,7 @@ public override EvdeFen.Sql.SqlValueExpression EndOfRange() {
       date.AddMonths(3-((date.Month() - 1) % 3) + 3*Amount);
       date = new DateValue(date.Year(), date.Month(), 1, 0, 0, 0);
 
-      EvdeFen.Sql.SqlValueExpression expression = new EvdeFen.Sql.SqlValueExpression(EvdeFen.Sql.SqlValueType.DATETIME, ((CacheDataConnection)this.Connection).GetValueFormatter().k(date));
+      EvdeFen.Sql.SqlValueExpression expression = new EvdeFen.Sql.SqlValueExpression(EvdeFen.Sql.SqlValueType.DATETIME, ((CacheDataConnection)this.Connection).GetValueFormatter().FormatValue(date));
       return expression;
     }
 }

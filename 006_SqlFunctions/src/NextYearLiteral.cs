@@ -21,7 +21,7 @@ namespace SqlFunctions
 			// One year ahead, then 1 January, gives the start of next year.
 			date.AddYears(1);
 			date = new DateValue(date.Year(), 1, 1, 0, 0, 0);
-			SqlValueExpression result = new SqlValueExpression(SqlValueType.DATETIME, ((CacheDataConnection)this.Connection).GetValueFormatter().k(date));
+			SqlValueExpression result = new SqlValueExpression(SqlValueType.DATETIME, ((CacheDataConnection)this.Connection).GetValueFormatter().FormatValue(date));
 			return result;
 		}
 
@@ -31,7 +31,7 @@ namespace SqlFunctions
 			// Two years ahead gives the exclusive end, one whole year after the start.
 			date.AddYears(2);
 			date = new DateValue(date.Year(), 1, 1, 0, 0, 0);
-			SqlValueExpression result = new SqlValueExpression(SqlValueType.DATETIME, ((CacheDataConnection)this.Connection).GetValueFormatter().k(date));
+			SqlValueExpression result = new SqlValueExpression(SqlValueType.DATETIME, ((CacheDataConnection)this.Connection).GetValueFormatter().FormatValue(date));
 			return result;
 		}
 	}

@@ -23,7 +23,7 @@ public override EvdeFen.Sql.SqlValueExpression StartOfRange() {
       date.AddYears(1);
       date = new DateValue(date.Year(), 1, 1, 0, 0, 0);
       
-      EvdeFen.Sql.SqlValueExpression expression = new EvdeFen.Sql.SqlValueExpression(EvdeFen.Sql.SqlValueType.DATETIME, ((CacheDataConnection)this.Connection).GetValueFormatter().k(date));
+      EvdeFen.Sql.SqlValueExpression expression = new EvdeFen.Sql.SqlValueExpression(EvdeFen.Sql.SqlValueType.DATETIME, ((CacheDataConnection)this.Connection).GetValueFormatter().FormatValue(date));
       return expression;
     }
 /// <summary>
@@ -36,7 +36,7 @@ public override EvdeFen.Sql.SqlValueExpression EndOfRange() {
       date.AddYears(1+Amount);
       date = new DateValue(date.Year(), 1, 1, 0, 0, 0);
       
-      EvdeFen.Sql.SqlValueExpression expression = new EvdeFen.Sql.SqlValueExpression(EvdeFen.Sql.SqlValueType.DATETIME, ((CacheDataConnection)this.Connection).GetValueFormatter().k(date));
+      EvdeFen.Sql.SqlValueExpression expression = new EvdeFen.Sql.SqlValueExpression(EvdeFen.Sql.SqlValueType.DATETIME, ((CacheDataConnection)this.Connection).GetValueFormatter().FormatValue(date));
       return expression;
     }
 }

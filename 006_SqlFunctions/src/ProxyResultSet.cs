@@ -597,7 +597,7 @@ protected internal override object ReadValue(int columnIndex, int type, int flag
       {
         return value;
       }
-      str = TextFormat.k(value);
+      str = TextFormat.FormatValue(value);
     }
     catch (Exception ex)
     {
@@ -638,26 +638,26 @@ protected internal override object ReadValue(int columnIndex, int type, int flag
         {
           if (Utilities.ParseBool(info.GetExtraInfo("useIndependentTime"), false))
           {
-            var dateValue = (DateValue)TextFormat.a(str, dataType, flags, false);
-            return ValueFormat.k(dateValue);
+            var dateValue = (DateValue)TextFormat.ConvertByTypeCode(str, dataType, flags, false);
+            return ValueFormat.FormatValue(dateValue);
           }
 
-                    var dateValue2 = (DateValue)TextFormat.q(str, dataType, flags);
-          return ValueFormat.k(dateValue2);
+                    var dateValue2 = (DateValue)TextFormat.ConvertValue(str, dataType, flags);
+          return ValueFormat.FormatValue(dateValue2);
         }
 
         if (dataType == 5)
         {
-          var dateValue2 = (DateValue)TextFormat.q(str, dataType, flags);
-          return ValueFormat.u(dateValue2, "yyyy-MM-dd");
+          var dateValue2 = (DateValue)TextFormat.ConvertValue(str, dataType, flags);
+          return ValueFormat.FormatValueWithFormat(dateValue2, "yyyy-MM-dd");
         }
 
         if (dataType == 17)
         {
-          var dateValue2 = (DateValue)TextFormat.q(str, dataType, flags);
+          var dateValue2 = (DateValue)TextFormat.ConvertValue(str, dataType, flags);
 
           var dateFormatStr = (dateValue2.Millisecond() > 0) ? "HH:mm:ss.fff" : "HH:mm:ss";
-          return ValueFormat.u(dateValue2, dateFormatStr);
+          return ValueFormat.FormatValueWithFormat(dateValue2, dateFormatStr);
         }
 
         if (dataType == 1)
@@ -665,8 +665,8 @@ protected internal override object ReadValue(int columnIndex, int type, int flag
           return str;
         }
 
-                var parsed = TextFormat.q(str, dataType, flags);
-        return ValueFormat.k(parsed);
+                var parsed = TextFormat.ConvertValue(str, dataType, flags);
+        return ValueFormat.FormatValue(parsed);
       }
     }
     else if (type == 5 || type == 6 || type == 17)
@@ -701,18 +701,18 @@ protected internal override object ReadValue(int columnIndex, int type, int flag
 
           if (independentTime)
           {
-            return TextFormat.a(str, dataType, flags, false);
+            return TextFormat.ConvertByTypeCode(str, dataType, flags, false);
           }
 
                     if (dataType == 5 || dataType == 6 || type == 17)
           {
-            return TextFormat.q(str, dataType, flags);
+            return TextFormat.ConvertValue(str, dataType, flags);
           }
         }
       }
     }
 
-    return TextFormat.q(str, type, flags);
+    return TextFormat.ConvertValue(str, type, flags);
   }
   catch (Exception ex2)
   {

@@ -20,7 +20,7 @@ namespace SqlFunctions
 			DateValue date = new DateValue();
 			// Month and day are forced to 1, so any date in the year gives 1 January 00:00.
 			date = new DateValue(date.Year(), 1, 1, 0, 0, 0);
-			SqlValueExpression result = new SqlValueExpression(SqlValueType.DATETIME, ((CacheDataConnection)this.Connection).GetValueFormatter().k(date));
+			SqlValueExpression result = new SqlValueExpression(SqlValueType.DATETIME, ((CacheDataConnection)this.Connection).GetValueFormatter().FormatValue(date));
 			return result;
 		}
 
@@ -30,7 +30,7 @@ namespace SqlFunctions
 			// One year ahead, then 1 January, gives the exclusive end of the current year.
 			date.AddYears(1);
 			date = new DateValue(date.Year(), 1, 1, 0, 0, 0);
-			SqlValueExpression result = new SqlValueExpression(SqlValueType.DATETIME, ((CacheDataConnection)this.Connection).GetValueFormatter().k(date));
+			SqlValueExpression result = new SqlValueExpression(SqlValueType.DATETIME, ((CacheDataConnection)this.Connection).GetValueFormatter().FormatValue(date));
 			return result;
 		}
 	}
