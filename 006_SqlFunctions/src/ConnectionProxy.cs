@@ -134,7 +134,7 @@ namespace SqlFunctions
             // throws.
             string generateSchemaFiles = connection.GetConnectionProperty("GenerateSchemaFiles");
             // This config flag disables generation regardless of the GenerateSchemaFiles property.
-            bool _ignoreSchemaResolve = connection.GetConfigAsBoolean("_ignore_generateschemafiles", false);
+            bool _ignoreSchemaResolve = connection.GetBooleanProperty("_ignore_generateschemafiles", false);
             if (Utilities.IsNullOrEmpty(generateSchemaFiles) || _ignoreSchemaResolve)
             {
                 generateSchemaFiles = NO_VALIDATION;
@@ -149,7 +149,7 @@ namespace SqlFunctions
                 GenerateSchemaFilesOption.Begin();
             }
 
-            ColumnSource mode = SqlMetadataHelper.GetColumnSource(connection.GetSearchPath(), GetProvider(), table);
+            ColumnSource mode = SqlMetadataHelper.GetColumnSource(connection.GetSchemaLocation(), GetProvider(), table);
             try
             {
                 // Columns come from the schema file when one resolves for the table; otherwise the
@@ -397,7 +397,7 @@ namespace SqlFunctions
             // reads an .mirorel file, e.g. table "Orders" gives "Orders.rsd".
             bool refCursor = (commandType == 1 && !parser.IsStoredProcedure());
             string resSchemaFile = tableName + "." + (refCursor ? "rsd" : "mirorel");
-            string embeddedRSD = Utilities.CombinePath(connection.GetSearchPath(), resSchemaFile);
+            string embeddedRSD = Utilities.CombinePath(connection.GetSchemaLocation(), resSchemaFile);
             bool embeddedSchemaResolve = Utilities.FileExists(embeddedRSD);
             // Script handling applies when the file exists in the search path or as a resource of
             // the provider; otherwise the query goes straight to the source.
@@ -520,7 +520,7 @@ namespace SqlFunctions
                 {
                     string tableName = parser.GetStatement().GetTableName();
                     string resSchemaFile = tableName + ".rsd";
-                    string embeddedRSD = Utilities.CombinePath(connection.GetSearchPath(), resSchemaFile);
+                    string embeddedRSD = Utilities.CombinePath(connection.GetSchemaLocation(), resSchemaFile);
                     if (Utilities.FileExists(embeddedRSD) || GetProvider().HasResource(resSchemaFile))
                     {
                         // The file name here includes the .rsd extension, unlike the bare table
@@ -549,7 +549,7 @@ namespace SqlFunctions
             int ordinal = 0;
             // With Normalizeschema on, columns marked normalized=false are dropped; a missing or
             // unparsable value keeps the column.
-            bool normalize = connection.GetConfigAsBoolean("Normalizeschema", false);
+            bool normalize = connection.GetBooleanProperty("Normalizeschema", false);
 
             for (int i = 0; i < summaries.GetCount(); ++i)
             {
@@ -624,7 +624,7 @@ namespace SqlFunctions
                         }
                     }
                 }
-                if (connection.IsUpperCaseTableName())
+                if (connection.IsUpperCaseIdentifiers())
                 {
                     colName = colName.ToUpper();
                 }
@@ -783,7 +783,7 @@ namespace SqlFunctions
             // used.
             if (!Utilities.IsNullOrEmpty(location))
             {
-                searchPath = Utilities.GetFullPathSafe(connection.GetSearchPath());
+                searchPath = Utilities.GetFullPathSafe(connection.GetSchemaLocation());
             }
             else
             {
@@ -1155,7 +1155,7 @@ namespace SqlFunctions
             string schema = connection.GetSchemaName();
             if (MySqlDbOptions.Config.GetConfigAsBoolean(DbOptions.SupportsMultipleCatalogs) && MySqlDbOptions.Config.GetConfigAsBoolean(DbOptions.SupportsMultipleSchemas))
             {
-                string[] catalogs = connection.GetCatalogs();
+                string[] catalogs = connection.GetCatalogNames();
                 // When the catalog list is null the loop runs once with a null catalog so schemas
                 // are still fetched.
                 int catalogCount = (null == catalogs) ? 1 : catalogs.Length;
@@ -1190,7 +1190,7 @@ namespace SqlFunctions
             }
             else if (MySqlDbOptions.Config.GetConfigAsBoolean(DbOptions.SupportsMultipleCatalogs))
             {
-                string[] catalogs = connection.GetCatalogs();
+                string[] catalogs = connection.GetCatalogNames();
                 if (catalogs != null && catalogs.Length > 0)
                 {
                     foreach (string cat in catalogs)
@@ -1278,7 +1278,7 @@ namespace SqlFunctions
 
                 // File names are upper-cased when the connection uses upper-case table names, to
                 // match what ProcessColumns does with column names.
-                if (filename != null && connection.IsUpperCaseTableName())
+                if (filename != null && connection.IsUpperCaseIdentifiers())
                 {
                     filename = filename.ToUpper();
                 }
@@ -1330,14 +1330,14 @@ namespace SqlFunctions
             }
 
             // embedded schemas are discovered as well
-            if (!hasNamedDiscovery && !connection.GetConfigAsBoolean("ExcludeEmbeddedSchemas", false))
+            if (!hasNamedDiscovery && !connection.GetBooleanProperty("ExcludeEmbeddedSchemas", false))
             {
                 ExpressionList<Binding> embeddedSchema = getInfoByEmbeddedAccess(name);
                 for (int i = 0; i < embeddedSchema.GetCount(); i++)
                 {
                     string embeddedMIROREL = embeddedSchema.GetAt(i).GetAttribute("embeddedname");
                     string _name = getBaseSchemaFile(embeddedMIROREL);
-                    if (_name != null && connection.IsUpperCaseTableName())
+                    if (_name != null && connection.IsUpperCaseIdentifiers())
                     {
                         _name = _name.ToUpper();
                     }

@@ -25,11 +25,11 @@ namespace SqlFunctions
             const string sys_file = "sys_transaction.rsd";
             bool result;
 
-            if (Utilities.FileExists(Utilities.CombinePath(connection.mh(), sys_file)) || GetProvider().a(sys_file)) {
+            if (Utilities.FileExists(Utilities.CombinePath(connection.GetSchemaLocation(), sys_file)) || GetProvider().a(sys_file)) {
                 ExtraInfoMap native_properties = new ExtraInfoMap();
                 native_properties.a("Verb", "GETAUTOCOMMIT");
 
-                string _stmt = Utilities.CombinePath(connection.mh(), sys_file);
+                string _stmt = Utilities.CombinePath(connection.GetSchemaLocation(), sys_file);
                 ExpressionList<Binding> rs = ExecuteRows(null, null, 0, _stmt, native_properties, 0, ExecuteMode.ExecuteQuery);
 
                 if (rs != null && rs.GetCount() > 0) {
@@ -53,12 +53,12 @@ namespace SqlFunctions
         {
             const string sys_file = "sys_transaction.rsd";
 
-            if (Utilities.FileExists(Utilities.CombinePath(connection.mh(), sys_file)) || GetProvider().a(sys_file)) {
+            if (Utilities.FileExists(Utilities.CombinePath(connection.GetSchemaLocation(), sys_file)) || GetProvider().a(sys_file)) {
                 ExtraInfoMap native_properties = new ExtraInfoMap();
                 native_properties.a("Verb", "SETAUTOCOMMIT");
                 native_properties.a("AutoCommit", autocommit ? "true" : "false");
 
-                string _stmt = Utilities.CombinePath(connection.mh(), sys_file);
+                string _stmt = Utilities.CombinePath(connection.GetSchemaLocation(), sys_file);
                 ExecuteRows(null, null, 0, _stmt, native_properties, 0, ExecuteMode.ExecuteQuery);
             } else {
                 if (inner != null) {
@@ -71,11 +71,11 @@ namespace SqlFunctions
         {
             const string sys_file = "sys_transaction.rsd";
 
-            if (Utilities.FileExists(Utilities.CombinePath(connection.mh(), sys_file)) || GetProvider().a(sys_file)) {
+            if (Utilities.FileExists(Utilities.CombinePath(connection.GetSchemaLocation(), sys_file)) || GetProvider().a(sys_file)) {
                 ExtraInfoMap native_properties = new ExtraInfoMap();
                 native_properties.a("Verb", "BEGIN");
 
-                string _stmt = Utilities.CombinePath(connection.mh(), sys_file);
+                string _stmt = Utilities.CombinePath(connection.GetSchemaLocation(), sys_file);
                 ExecuteRows(null, null, 0, _stmt, native_properties, 0, ExecuteMode.ExecuteQuery);
             } else {
                 if (inner != null) {
@@ -88,11 +88,11 @@ namespace SqlFunctions
         {
             const string sys_file = "sys_transaction.rsd";
 
-            if (Utilities.FileExists(Utilities.CombinePath(connection.mh(), sys_file)) || GetProvider().a(sys_file)) {
+            if (Utilities.FileExists(Utilities.CombinePath(connection.GetSchemaLocation(), sys_file)) || GetProvider().a(sys_file)) {
                 ExtraInfoMap native_properties = new ExtraInfoMap();
                 native_properties.a("Verb", "COMMIT");
 
-                string _stmt = Utilities.CombinePath(connection.mh(), sys_file);
+                string _stmt = Utilities.CombinePath(connection.GetSchemaLocation(), sys_file);
                 ExecuteRows(null, null, 0, _stmt, native_properties, 0, ExecuteMode.ExecuteQuery);
             } else {
                 if (inner != null) {
@@ -108,11 +108,11 @@ namespace SqlFunctions
         {
             const string sys_file = "sys_transaction.rsd";
 
-            if (Utilities.FileExists(Utilities.CombinePath(connection.mh(), sys_file)) || GetProvider().a(sys_file)) {
+            if (Utilities.FileExists(Utilities.CombinePath(connection.GetSchemaLocation(), sys_file)) || GetProvider().a(sys_file)) {
                 ExtraInfoMap native_properties = new ExtraInfoMap();
                 native_properties.a("Verb", "ROLLBACK");
 
-                string _stmt = Utilities.CombinePath(connection.mh(), sys_file);
+                string _stmt = Utilities.CombinePath(connection.GetSchemaLocation(), sys_file);
                 ExecuteRows(null, null, 0, _stmt, native_properties, 0, ExecuteMode.ExecuteQuery);
             } else {
                 if (inner != null) {
@@ -138,7 +138,7 @@ namespace SqlFunctions
         {
             const string sys_file = "sys_transaction.rsd";
 
-            if (Utilities.FileExists(Utilities.CombinePath(connection.mh(), sys_file)) || GetProvider().a(sys_file)) {
+            if (Utilities.FileExists(Utilities.CombinePath(connection.GetSchemaLocation(), sys_file)) || GetProvider().a(sys_file)) {
                 ExtraInfoMap native_properties = new ExtraInfoMap();
                 native_properties.a("Verb", "SETISOLATIONLEVEL");
 
@@ -162,7 +162,7 @@ namespace SqlFunctions
                         throw new NamedException("ConnectionException", ErrorFactory.f("Feature is not supported.", ""));
                 }
 
-                string _stmt = Utilities.CombinePath(connection.mh(), sys_file);
+                string _stmt = Utilities.CombinePath(connection.GetSchemaLocation(), sys_file);
                 ExecuteRows(null, null, 0, _stmt, native_properties, 0, ExecuteMode.ExecuteQuery);
             } else {
                 if (inner != null) {
@@ -190,8 +190,8 @@ namespace SqlFunctions
 
             const string sys_file = "sys_catalogs.rsd";
 
-            if (Utilities.FileExists(Utilities.CombinePath(connection.mh(), sys_file)) || GetProvider().a(sys_file)) {
-                string _stmt = Utilities.CombinePath(connection.mh(), sys_file);
+            if (Utilities.FileExists(Utilities.CombinePath(connection.GetSchemaLocation(), sys_file)) || GetProvider().a(sys_file)) {
+                string _stmt = Utilities.CombinePath(connection.GetSchemaLocation(), sys_file);
                 ExpressionList<Binding> rs = ExecuteRows(null, null, 0, _stmt, null, 0, ExecuteMode.ExecuteDirect);
 
                 if (rs != null) {
@@ -221,8 +221,8 @@ namespace SqlFunctions
 
             const string sys_file = "sys_schemas.rsd";
 
-            if (Utilities.FileExists(Utilities.CombinePath(connection.mh(), sys_file)) || GetProvider().a(sys_file)) {
-                string _stmt = Utilities.CombinePath(connection.mh(), sys_file);
+            if (Utilities.FileExists(Utilities.CombinePath(connection.GetSchemaLocation(), sys_file)) || GetProvider().a(sys_file)) {
+                string _stmt = Utilities.CombinePath(connection.GetSchemaLocation(), sys_file);
                 ExtraInfoMap native_properties = new ExtraInfoMap();
                 // A null catalog is left out of the script properties, so the script sees no
                 // CatalogName filter. It does not receive an explicit null.
@@ -294,7 +294,7 @@ namespace SqlFunctions
                     this.isGeneratingSchema = true;
 
                     string generate_sfd = connection.GetConnectionProperty("GenerateSchemaFiles");
-                    bool ignore = connection.h("_ignore_generateschemafiles", false);
+                    bool ignore = connection.GetBooleanProperty("_ignore_generateschemafiles", false);
 
                     // Schema files are generated here only when GenerateSchemaFiles is "OnUse"
                     // (case ignored) and the hidden _ignore_generateschemafiles property is not
@@ -323,8 +323,8 @@ namespace SqlFunctions
 
             const string sys_file = "sys_indexes.rsd";
 
-            if (Utilities.FileExists(Utilities.CombinePath(connection.mh(), sys_file)) || GetProvider().a(sys_file)) {
-                string _stmt = Utilities.CombinePath(connection.mh(), sys_file);
+            if (Utilities.FileExists(Utilities.CombinePath(connection.GetSchemaLocation(), sys_file)) || GetProvider().a(sys_file)) {
+                string _stmt = Utilities.CombinePath(connection.GetSchemaLocation(), sys_file);
                 ExpressionList<Binding> rs = null;
                 ExtraInfoMap native_properties = new ExtraInfoMap();
 
@@ -420,8 +420,8 @@ namespace SqlFunctions
 
             const string sys_file = "sys_sps.rsd";
 
-            if (Utilities.FileExists(Utilities.CombinePath(connection.mh(), sys_file)) || GetProvider().a(sys_file)) {
-                string _stmt = Utilities.CombinePath(connection.mh(), sys_file);
+            if (Utilities.FileExists(Utilities.CombinePath(connection.GetSchemaLocation(), sys_file)) || GetProvider().a(sys_file)) {
+                string _stmt = Utilities.CombinePath(connection.GetSchemaLocation(), sys_file);
                 ExpressionList<Binding> rs = null;
                 ExtraInfoMap native_properties = new ExtraInfoMap();
 
@@ -484,12 +484,12 @@ namespace SqlFunctions
         {
             const string sys_file = "sys_sps.rsd";
 
-            if (Utilities.FileExists(Utilities.CombinePath(connection.mh(), sys_file)) || GetProvider().a(sys_file)) {
+            if (Utilities.FileExists(Utilities.CombinePath(connection.GetSchemaLocation(), sys_file)) || GetProvider().a(sys_file)) {
                 ExtraInfoMap native_properties = new ExtraInfoMap();
                 Binding info = ReaderFactory.CreateReader();
                 info.rs("description", "Stored procedure listing from sys script.");
 
-                string _stmt = Utilities.CombinePath(connection.mh(), sys_file);
+                string _stmt = Utilities.CombinePath(connection.GetSchemaLocation(), sys_file);
 
                 // ProcedureName is always set, even when it is null, whereas the catalog and
                 // schema names are added only when they are given.
@@ -585,9 +585,9 @@ namespace SqlFunctions
 
                 string sys_file;
                 if (is_plain_query) {
-                    sys_file = Utilities.CombinePath(connection.mh(), "sys_data.rsd");
+                    sys_file = Utilities.CombinePath(connection.GetSchemaLocation(), "sys_data.rsd");
                 } else {
-                    sys_file = Utilities.CombinePath(connection.mh(), "sys_call.rsd");
+                    sys_file = Utilities.CombinePath(connection.GetSchemaLocation(), "sys_call.rsd");
                 }
 
                 ExtraInfoMap native_properties = new ParameterBuilder(connection).Build(stmt, command_type, parameters);
@@ -617,8 +617,8 @@ namespace SqlFunctions
 
             const string sys_file = "sys_connect.rsd";
 
-            if (Utilities.FileExists(Utilities.CombinePath(connection.mh(), sys_file)) || GetProvider().a(sys_file)) {
-                string _stmt = Utilities.CombinePath(connection.mh(), sys_file);
+            if (Utilities.FileExists(Utilities.CombinePath(connection.GetSchemaLocation(), sys_file)) || GetProvider().a(sys_file)) {
+                string _stmt = Utilities.CombinePath(connection.GetSchemaLocation(), sys_file);
                 ExecuteRows(null, null, 0, _stmt, null, 0, ExecuteMode.ExecuteDirect);
             } else {
                 throw ErrorFactory.W("600", "This provider does not support testing connections.");
@@ -636,8 +636,8 @@ namespace SqlFunctions
             if (MySqlDbOptions.optionBuilder.GetConfigAsBoolean(DbOptions.UseConnectionPooling)) {
                 const string sys_file = "sys_connect.rsd";
 
-                if (Utilities.FileExists(Utilities.CombinePath(connection.mh(), sys_file)) || GetProvider().a(sys_file)) {
-                    string _stmt = Utilities.CombinePath(connection.mh(), sys_file);
+                if (Utilities.FileExists(Utilities.CombinePath(connection.GetSchemaLocation(), sys_file)) || GetProvider().a(sys_file)) {
+                    string _stmt = Utilities.CombinePath(connection.GetSchemaLocation(), sys_file);
                     ExecuteRows(null, null, 0, _stmt, null, 0, ExecuteMode.ExecuteDirect);
                 }
             }
@@ -647,7 +647,7 @@ namespace SqlFunctions
                     this.isGeneratingSchema = true;
 
                     string generate_sfd = connection.GetConnectionProperty("GenerateSchemaFiles");
-                    bool ignore = connection.h("_ignore_generateschemafiles", false);
+                    bool ignore = connection.GetBooleanProperty("_ignore_generateschemafiles", false);
 
                     // In "OnStart" mode, schema files are generated for every table and view once
                     // the connection opens. The same re-entry flag as in GetColumns stops nested
@@ -673,13 +673,13 @@ namespace SqlFunctions
             try {
                 const string sys_file = "sys_disconnect.rsd";
 
-                if (Utilities.FileExists(Utilities.CombinePath(connection.mh(), sys_file)) || GetProvider().a(sys_file)) {
-                    string _stmt = Utilities.CombinePath(connection.mh(), sys_file);
+                if (Utilities.FileExists(Utilities.CombinePath(connection.GetSchemaLocation(), sys_file)) || GetProvider().a(sys_file)) {
+                    string _stmt = Utilities.CombinePath(connection.GetSchemaLocation(), sys_file);
                     ExtraInfoMap native_properties = new ExtraInfoMap();
                     ExecuteRows(null, null, 0, _stmt, native_properties, 0, ExecuteMode.Disconnect);
                 }
             } catch (Exception ex) {
-                connection.se(ErrorFormatter.k(ex), 0);
+                connection.SetAttribute(ErrorFormatter.k(ex), 0);
             }
         }
 
@@ -707,7 +707,7 @@ namespace SqlFunctions
             bool supports_multiple_schemas = MySqlDbOptions.optionBuilder.GetConfigAsBoolean(DbOptions.SupportsMultipleSchemas);
             bool supports_multiple_catalogs = MySqlDbOptions.optionBuilder.GetConfigAsBoolean(DbOptions.SupportsMultipleCatalogs);
 
-            bool normalize_schema = connection.h("Normalizeschema", false);
+            bool normalize_schema = connection.GetBooleanProperty("Normalizeschema", false);
 
             for (int i = 0; i < rs.GetCount(); i++) {
                 Binding _row = rs.GetAt(i);
@@ -778,7 +778,7 @@ namespace SqlFunctions
 
                 // This uppercase step is undone whenever the row itself supplies TableName or
                 // ColumnName, because those row values overwrite both names below.
-                if (connection.mg()) {
+                if (connection.IsUpperCaseIdentifiers()) {
                     if (colname != null) {
                         colname = colname.ToUpper();
                     }
@@ -865,8 +865,8 @@ namespace SqlFunctions
 
             const string sys_file = "sys_tablecolumns.rsd";
 
-            if (Utilities.FileExists(Utilities.CombinePath(connection.mh(), sys_file)) || GetProvider().a(sys_file)) {
-                string _stmt = Utilities.CombinePath(connection.mh(), sys_file);
+            if (Utilities.FileExists(Utilities.CombinePath(connection.GetSchemaLocation(), sys_file)) || GetProvider().a(sys_file)) {
+                string _stmt = Utilities.CombinePath(connection.GetSchemaLocation(), sys_file);
                 ExtraInfoMap native_properties = new ExtraInfoMap();
 
                 native_properties.a("TableName", table);
@@ -881,7 +881,7 @@ namespace SqlFunctions
                 // rs has just been created empty, so the script runs unless the connection is
                 // marked offline. In offline mode an empty column list is built, not null, and so
                 // GetColumns does not fall back to the inner layer.
-                if (rs.GetCount() == 0 && !connection.h("offline", false)) {
+                if (rs.GetCount() == 0 && !connection.GetBooleanProperty("offline", false)) {
                     rs = ExecuteRows(null, null, 0, _stmt, native_properties, 0, ExecuteMode.ExecuteQuery);
                 }
 
@@ -907,8 +907,8 @@ namespace SqlFunctions
                 sys_type = "TABLE";
             }
 
-            if (Utilities.FileExists(Utilities.CombinePath(connection.mh(), sys_file)) || GetProvider().a(sys_file)) {
-                string _stmt = Utilities.CombinePath(connection.mh(), sys_file);
+            if (Utilities.FileExists(Utilities.CombinePath(connection.GetSchemaLocation(), sys_file)) || GetProvider().a(sys_file)) {
+                string _stmt = Utilities.CombinePath(connection.GetSchemaLocation(), sys_file);
 
                 ExtraInfoMap native_properties = new ExtraInfoMap();
                 if (catalog != null) {
@@ -983,7 +983,7 @@ namespace SqlFunctions
             SqlParser stmt = query.GetQuery();
 
             string sys_file = "sys_tables.rsd";
-            string file = Utilities.CombinePath(connection.mh(), sys_file);
+            string file = Utilities.CombinePath(connection.GetSchemaLocation(), sys_file);
 
             if (new FileHandle(file).IsPresent() || GetProvider().a(sys_file)) {
                 SqlCreateTableStatement create_stmt = stmt.GetCreateTable();
@@ -1009,7 +1009,7 @@ namespace SqlFunctions
 
                     // Unlike DROP and ALTER, the existence check looks up the table by name only,
                     // without catalog or schema.
-                    TableInfoList ba = connection.C(null, null, create_stmt.GetTableName());
+                    TableInfoList ba = connection.GetTableSet(null, null, create_stmt.GetTableName());
                     int ret = ba.m();
 
                     if (ret > 0) {
@@ -1038,7 +1038,7 @@ namespace SqlFunctions
             SqlParser stmt = query.GetQuery();
 
             string sys_file = "sys_tables.rsd";
-            string file = Utilities.CombinePath(connection.mh(), sys_file);
+            string file = Utilities.CombinePath(connection.GetSchemaLocation(), sys_file);
 
             if (new FileHandle(file).IsPresent() || GetProvider().a(sys_file)) {
                 SqlDropStatement drop_stmt = stmt.GetDrop();
@@ -1061,7 +1061,7 @@ namespace SqlFunctions
 
                     SqlTable virtual_table = drop_stmt.GetTable();
 
-                    TableInfoList ba = connection.C(virtual_table.GetCatalog(), virtual_table.GetSchema(), virtual_table.GetName());
+                    TableInfoList ba = connection.GetTableSet(virtual_table.GetCatalog(), virtual_table.GetSchema(), virtual_table.GetName());
                     int ret = ba.m();
 
                     if (ret <= 0) {
@@ -1088,7 +1088,7 @@ namespace SqlFunctions
             SqlParser stmt = query.GetQuery();
 
             string sys_file = "sys_tables.rsd";
-            string file = Utilities.CombinePath(connection.mh(), sys_file);
+            string file = Utilities.CombinePath(connection.GetSchemaLocation(), sys_file);
 
             if (new FileHandle(file).IsPresent() || GetProvider().a(sys_file)) {
                 SqlAlterTableStatement alter_stmt = stmt.GetAlterTable();
@@ -1129,7 +1129,7 @@ namespace SqlFunctions
 
                     SqlTable virtual_table = alter_stmt.GetTable();
 
-                    TableInfoList ba = connection.C(virtual_table.GetCatalog(), virtual_table.GetSchema(), virtual_table.GetName());
+                    TableInfoList ba = connection.GetTableSet(virtual_table.GetCatalog(), virtual_table.GetSchema(), virtual_table.GetName());
                     int ret = ba.m();
 
                     if (ret <= 0) {
@@ -1232,7 +1232,7 @@ namespace SqlFunctions
             // When a column source for the table already reports OK, no file is generated. Any
             // failure in that check is ignored, and generation goes ahead.
             try {
-                if (SqlMetadataHelper.GetColumnSource(connection.mh(), GetProvider(), table) == ColumnSource.OK)
+                if (SqlMetadataHelper.GetColumnSource(connection.GetSchemaLocation(), GetProvider(), table) == ColumnSource.OK)
                     return;
             } catch (Exception) { }
 
@@ -1240,7 +1240,7 @@ namespace SqlFunctions
             string key_sfd = "FileName";
 
             props.a("TableName", table);
-            props.a(key_sfd, Utilities.CombinePath(connection.mh(), sfd));
+            props.a(key_sfd, Utilities.CombinePath(connection.GetSchemaLocation(), sfd));
 
             if (MySqlDbOptions.optionBuilder.GetConfigAsBoolean(DbOptions.SupportsMultipleSchemas)) {
                 // An empty schema or catalog falls back to the connection property of that name.
@@ -1265,7 +1265,7 @@ namespace SqlFunctions
                 DataAccessBase.GenerateSchemaFilesOption.o();
                 ExecuteRows(null, null, 0, name + ".mirorel", props, 1, ExecuteMode.ExecuteUpdate);
             } catch (Exception ex) {
-                connection.se(Utilities.GetMessage(ex), 0);
+                connection.SetAttribute(Utilities.GetMessage(ex), 0);
             } finally {
                 DataAccessBase.GenerateSchemaFilesOption.t();
             }
@@ -1281,12 +1281,12 @@ namespace SqlFunctions
             try {
                 tables = connection.GetTables(catalog, schema, null);
             } catch (Exception ex) {
-                connection.se(Utilities.GetMessage(ex), 0);
+                connection.SetAttribute(Utilities.GetMessage(ex), 0);
             }
             try {
                 views = connection.GetViews(catalog, schema, null);
             } catch (Exception ex) {
-                connection.se(Utilities.GetMessage(ex), 0);
+                connection.SetAttribute(Utilities.GetMessage(ex), 0);
             }
 
             for (int i = 0; i < tables.Length; i++) {

@@ -207,14 +207,14 @@ namespace System.Data.CData.MySQL {
         #region Events
 
         public event AdoConnection.InfoMessageHandler2 Log {
-            add { this.InfoMessageHandler += value; ActiveConnection.SetLogListener(this); }
-            remove { ActiveConnection.SetLogListener(null); this.InfoMessageHandler -= value; }
+            add { this.InfoMessageHandler += value; ActiveConnection.SetLogSink(this); }
+            remove { ActiveConnection.SetLogSink(null); this.InfoMessageHandler -= value; }
         }
 
         public event SyncTransformEventHandler SyncTransformSchema {
             add {
                 TransformStartHandler = Delegate.Combine(TransformStartHandler, value);
-                ActiveConnection.SetTransformListener(this);
+                ActiveConnection.SetConnectionOwner(this);
             }
             remove {
                 TransformStartHandler = Delegate.Remove(TransformStartHandler, value);
@@ -224,7 +224,7 @@ namespace System.Data.CData.MySQL {
         public event SyncTransformEventHandler SyncTransformRow {
             add {
                 TransformEndHandler = Delegate.Combine(TransformEndHandler, value);
-                ActiveConnection.SetTransformListener(this);
+                ActiveConnection.SetConnectionOwner(this);
             }
             remove {
                 TransformEndHandler = Delegate.Remove(TransformEndHandler, value);
@@ -247,7 +247,7 @@ namespace System.Data.CData.MySQL {
                     if (State != ConnectionState.Open)
                         Open();
 
-                    ActiveConnection.SetIsolationLevel((int)isolationLevel);
+                    ActiveConnection.SetIsolation((int)isolationLevel);
                     ActiveConnection.StartTransaction();
                 }
                 catch (Exception e) {
@@ -448,7 +448,7 @@ namespace System.Data.CData.MySQL {
                     if (State != ConnectionState.Open)
                         throw ErrorMessages3.CreateException(201);
 
-                    ActiveConnection.Commit();
+                    ActiveConnection.CommitChanges();
                 }
                 catch (Exception e) {
                     throw ErrorMessages3.WrapException(e);
@@ -462,7 +462,7 @@ namespace System.Data.CData.MySQL {
                     if (State != ConnectionState.Open)
                         throw ErrorMessages3.CreateException(201);
 
-                    ActiveConnection.Rollback();
+                    ActiveConnection.RollbackChanges();
                 }
                 catch (Exception e) {
                     throw ErrorMessages3.WrapException(e);
