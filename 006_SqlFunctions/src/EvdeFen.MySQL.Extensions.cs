@@ -54,20 +54,20 @@ namespace SqlFunctions
 		public override object Evaluate(object[] c)
 		{
 			this.ValidateArguments(c);
-			bool flag = c[0] != null && ValidatedFunctionBase.converter.W(c[0], null).Length > 0;
+			bool flag = c[0] != null && ValidatedFunctionBase.converter.ToText(c[0], null).Length > 0;
 			if (!flag)
 			{
 				throw ErrorMessages.CreateError("Function", ErrorMessages.Format("The date part cannot be null.", new object[0]), new object[0]);
 			}
-			string text = ValidatedFunctionBase.converter.W(c[1], null);
+			string text = ValidatedFunctionBase.converter.ToText(c[1], null);
 			string text2 = "";
-			string text3 = ValidatedFunctionBase.converter.W(c[0], null).ToLower();
+			string text3 = ValidatedFunctionBase.converter.ToText(c[0], null).ToLower();
 			bool flag2 = c.Length > 2;
 			if (flag2)
 			{
-				text2 = ValidatedFunctionBase.converter.W(c[2], null);
+				text2 = ValidatedFunctionBase.converter.ToText(c[2], null);
 			}
-			DateValue dateValue = ValidatedFunctionBase.converter.D(text, new DateValue());
+			DateValue dateValue = ValidatedFunctionBase.converter.ToValue(text, new DateValue());
 			int num = 7;
 			bool flag3 = false;
 			try
@@ -177,7 +177,7 @@ namespace SqlFunctions
 			int num;
 			try
 			{
-				num = ValidatedFunctionBase.converter.t(c[0], 0);
+				num = ValidatedFunctionBase.converter.ToInt32(c[0], 0);
 			}
 			catch (Exception)
 			{
@@ -187,7 +187,7 @@ namespace SqlFunctions
 			int num2;
 			try
 			{
-				num2 = ValidatedFunctionBase.converter.t(c[1], 0);
+				num2 = ValidatedFunctionBase.converter.ToInt32(c[1], 0);
 			}
 			catch (Exception)
 			{
@@ -197,7 +197,7 @@ namespace SqlFunctions
 			int num3;
 			try
 			{
-				num3 = ValidatedFunctionBase.converter.t(c[2], 0);
+				num3 = ValidatedFunctionBase.converter.ToInt32(c[2], 0);
 			}
 			catch (Exception)
 			{
@@ -207,7 +207,7 @@ namespace SqlFunctions
 			int num4;
 			try
 			{
-				num4 = ValidatedFunctionBase.converter.t(c[3], 0);
+				num4 = ValidatedFunctionBase.converter.ToInt32(c[3], 0);
 			}
 			catch (Exception)
 			{
@@ -217,7 +217,7 @@ namespace SqlFunctions
 			int num5;
 			try
 			{
-				num5 = ValidatedFunctionBase.converter.t(c[4], 0);
+				num5 = ValidatedFunctionBase.converter.ToInt32(c[4], 0);
 			}
 			catch (Exception)
 			{
@@ -227,7 +227,7 @@ namespace SqlFunctions
 			int num6;
 			try
 			{
-				num6 = ValidatedFunctionBase.converter.t(c[5], 0);
+				num6 = ValidatedFunctionBase.converter.ToInt32(c[5], 0);
 			}
 			catch (Exception)
 			{
@@ -237,7 +237,7 @@ namespace SqlFunctions
 			int num7;
 			try
 			{
-				num7 = ValidatedFunctionBase.converter.t(c[6], 0);
+				num7 = ValidatedFunctionBase.converter.ToInt32(c[6], 0);
 			}
 			catch (Exception)
 			{
@@ -247,7 +247,7 @@ namespace SqlFunctions
 			int num8;
 			try
 			{
-				num8 = ValidatedFunctionBase.converter.t(c[7], 0);
+				num8 = ValidatedFunctionBase.converter.ToInt32(c[7], 0);
 			}
 			catch (Exception)
 			{
@@ -281,7 +281,7 @@ namespace SqlFunctions
 			long num10 = 0L;
 			try
 			{
-				num10 = ValidatedFunctionBase.converter.t(text, 0);
+				num10 = ValidatedFunctionBase.converter.ToInt32(text, 0);
 			}
 			catch (Exception)
 			{
@@ -302,7 +302,7 @@ namespace SqlFunctions
 			int num;
 			try
 			{
-				num = ValidatedFunctionBase.converter.t(c[0], 0);
+				num = ValidatedFunctionBase.converter.ToInt32(c[0], 0);
 			}
 			catch (Exception)
 			{
@@ -312,7 +312,7 @@ namespace SqlFunctions
 			int num2;
 			try
 			{
-				num2 = ValidatedFunctionBase.converter.t(c[1], 0);
+				num2 = ValidatedFunctionBase.converter.ToInt32(c[1], 0);
 			}
 			catch (Exception)
 			{
@@ -322,7 +322,7 @@ namespace SqlFunctions
 			int num3;
 			try
 			{
-				num3 = ValidatedFunctionBase.converter.t(c[2], 0);
+				num3 = ValidatedFunctionBase.converter.ToInt32(c[2], 0);
 			}
 			catch (Exception)
 			{
@@ -332,7 +332,7 @@ namespace SqlFunctions
 			int num4;
 			try
 			{
-				num4 = ValidatedFunctionBase.converter.t(c[3], 0);
+				num4 = ValidatedFunctionBase.converter.ToInt32(c[3], 0);
 			}
 			catch (Exception)
 			{
@@ -342,7 +342,7 @@ namespace SqlFunctions
 			int num5;
 			try
 			{
-				num5 = ValidatedFunctionBase.converter.t(c[4], 0);
+				num5 = ValidatedFunctionBase.converter.ToInt32(c[4], 0);
 			}
 			catch (Exception)
 			{
@@ -352,7 +352,7 @@ namespace SqlFunctions
 			int num6;
 			try
 			{
-				num6 = ValidatedFunctionBase.converter.t(c[5], 0);
+				num6 = ValidatedFunctionBase.converter.ToInt32(c[5], 0);
 			}
 			catch (Exception)
 			{
@@ -362,7 +362,7 @@ namespace SqlFunctions
 			int num7;
 			try
 			{
-				num7 = ValidatedFunctionBase.converter.t(c[6], 0);
+				num7 = ValidatedFunctionBase.converter.ToInt32(c[6], 0);
 			}
 			catch (Exception)
 			{
@@ -381,7 +381,7 @@ namespace SqlFunctions
 		public override object Evaluate(object[] c)
 		{
 			this.ValidateArguments(c);
-			DateValue dateValue = ValidatedFunctionBase.converter.D(c[0], new DateValue());
+			DateValue dateValue = ValidatedFunctionBase.converter.ToValue(c[0], new DateValue());
 			object obj = dateValue.Day();
 			object result = obj;
 			return result;
@@ -408,7 +408,7 @@ namespace SqlFunctions
 		public override object Evaluate(object[] c)
 		{
 			this.ValidateArguments(c);
-			DateValue dateValue = ValidatedFunctionBase.converter.D(c[0], new DateValue());
+			DateValue dateValue = ValidatedFunctionBase.converter.ToValue(c[0], new DateValue());
 			object result = (dateValue.DayOfWeekNumber() + 1);
 			return result;
 		}
@@ -421,7 +421,7 @@ namespace SqlFunctions
 		public override object Evaluate(object[] c)
 		{
 			this.ValidateArguments(c);
-			DateValue dateValue = ValidatedFunctionBase.converter.D(c[0], new DateValue());
+			DateValue dateValue = ValidatedFunctionBase.converter.ToValue(c[0], new DateValue());
 			object obj = dateValue.DayOfYear();
 			object result = obj;
 			return result;
@@ -554,7 +554,7 @@ namespace SqlFunctions
 		public override object Evaluate(object[] c)
 		{
 			this.ValidateArguments(c);
-			double num = ValidatedFunctionBase.converter.S(c[0], 0.0);
+			double num = ValidatedFunctionBase.converter.ToDouble(c[0], 0.0);
 			object obj = num * 57.29577951308232;
 			object result = obj;
 			return result;
@@ -582,8 +582,8 @@ namespace SqlFunctions
 					string message = ErrorMessages.Format("The parameter is not a valid value.");
 					throw ErrorMessages.CreateError("Function", message, new object[0]);
 				}
-				string text = ValidatedFunctionBase.converter.W(c[0], "").ToUpper();
-				string value = ValidatedFunctionBase.converter.W(c[1], "").ToUpper();
+				string text = ValidatedFunctionBase.converter.ToText(c[0], "").ToUpper();
+				string value = ValidatedFunctionBase.converter.ToText(c[1], "").ToUpper();
 				result = (text.EndsWith(value) ? 1 : 0);
 			}
 			return result;
@@ -603,12 +603,12 @@ namespace SqlFunctions
 				string message = ErrorMessages.Format("The parameter is not a valid value.");
 				throw ErrorMessages.CreateError("Function", message, new object[0]);
 			}
-			string text = ValidatedFunctionBase.converter.W(c[0], null);
+			string text = ValidatedFunctionBase.converter.ToText(c[0], null);
 			string text2 = "";
 			bool flag3 = c.Length > 1;
 			if (flag3)
 			{
-				text2 = ValidatedFunctionBase.converter.W(c[1], null);
+				text2 = ValidatedFunctionBase.converter.ToText(c[1], null);
 			}
 			int num = 0;
 			bool flag4 = text == null || text.Length <= 0;
@@ -620,7 +620,7 @@ namespace SqlFunctions
 			DateValue dateValue;
 			try
 			{
-				dateValue = ValidatedFunctionBase.converter.D(text, new DateValue(0L));
+				dateValue = ValidatedFunctionBase.converter.ToValue(text, new DateValue(0L));
 			}
 			catch (Exception)
 			{
@@ -632,7 +632,7 @@ namespace SqlFunctions
 			{
 				try
 				{
-					num = ValidatedFunctionBase.converter.t(text2, 0);
+					num = ValidatedFunctionBase.converter.ToInt32(text2, 0);
 				}
 				catch (Exception)
 				{
@@ -661,7 +661,7 @@ namespace SqlFunctions
 				string message = ErrorMessages.Format("The parameter is not a valid value.");
 				throw ErrorMessages.CreateError("Function", message, new object[0]);
 			}
-			float p = ValidatedFunctionBase.converter.o(c[0], 1f);
+			float p = ValidatedFunctionBase.converter.ToSingle(c[0], 1f);
 			object obj = Math.Pow(2.718281828459045, (double)p);
 			object result = obj;
 			return result;
@@ -824,11 +824,11 @@ namespace SqlFunctions
 		public override object Evaluate(object[] c)
 		{
 			this.ValidateArguments(c);
-			DateValue dateValue = ValidatedFunctionBase.converter.D(c[0], DateValue.CreateNow());
+			DateValue dateValue = ValidatedFunctionBase.converter.ToValue(c[0], DateValue.CreateNow());
 			bool flag2 = c.Length >= 2;
 			if (flag2)
 			{
-				int num = ValidatedFunctionBase.converter.t(c[1], 0);
+				int num = ValidatedFunctionBase.converter.ToInt32(c[1], 0);
 				dateValue.AddMonths(num);
 			}
 			object obj = new DateValue(dateValue.Year(), dateValue.Month(), 1);
@@ -844,11 +844,11 @@ namespace SqlFunctions
 		public override object Evaluate(object[] c)
 		{
 			this.ValidateArguments(c);
-			DateValue dateValue = ValidatedFunctionBase.converter.D(c[0], DateValue.CreateNow());
+			DateValue dateValue = ValidatedFunctionBase.converter.ToValue(c[0], DateValue.CreateNow());
 			bool flag2 = c.Length >= 2;
 			if (flag2)
 			{
-				int num = ValidatedFunctionBase.converter.t(c[1], 0);
+				int num = ValidatedFunctionBase.converter.ToInt32(c[1], 0);
 				dateValue.AddMonths(num * 3);
 			}
 			dateValue.AddMonths(-1 * (dateValue.Month() - 1) % 3);
@@ -865,12 +865,12 @@ namespace SqlFunctions
 		public override object Evaluate(object[] c)
 		{
 			this.ValidateArguments(c);
-			DateValue dateValue = ValidatedFunctionBase.converter.D(c[0], DateValue.CreateNow());
+			DateValue dateValue = ValidatedFunctionBase.converter.ToValue(c[0], DateValue.CreateNow());
 			dateValue.AddDays(-dateValue.DayOfWeekNumber());
 			bool flag2 = c.Length >= 2;
 			if (flag2)
 			{
-				int num = ValidatedFunctionBase.converter.t(c[1], 0);
+				int num = ValidatedFunctionBase.converter.ToInt32(c[1], 0);
 				dateValue.AddDays(7 * num);
 			}
 			object obj = new DateValue(dateValue.Year(), dateValue.Month(), dateValue.Day());
@@ -892,8 +892,8 @@ namespace SqlFunctions
 				string message = ErrorMessages.Format("The parameter is not a valid value.");
 				throw ErrorMessages.CreateError("Function", message, new object[0]);
 			}
-			double value = ValidatedFunctionBase.converter.S(c[0], 0.0);
-			object obj = ValidatedFunctionBase.converter.t((object)Math.Floor(value), 0);
+			double value = ValidatedFunctionBase.converter.ToDouble(c[0], 0.0);
+			object obj = ValidatedFunctionBase.converter.ToInt32((object)Math.Floor(value), 0);
 			object result = obj;
 			return result;
 		}
@@ -920,12 +920,12 @@ namespace SqlFunctions
 				bool flag3 = c.Length > 2;
 				if (flag3)
 				{
-					format = ValidatedFunctionBase.converter.W(c[1], null);
-					text = ValidatedFunctionBase.converter.W(c[2], null);
+					format = ValidatedFunctionBase.converter.ToText(c[1], null);
+					text = ValidatedFunctionBase.converter.ToText(c[2], null);
 				}
 				else
 				{
-					text = ValidatedFunctionBase.converter.W(c[1], null);
+					text = ValidatedFunctionBase.converter.ToText(c[1], null);
 				}
 				bool flag4 = obj is string;
 				if (flag4)
@@ -981,12 +981,12 @@ namespace SqlFunctions
 		public override object Evaluate(object[] c)
 		{
 			this.ValidateArguments(c);
-			long num = ValidatedFunctionBase.converter.E(c[0], -1L);
+			long num = ValidatedFunctionBase.converter.ToInt64(c[0], -1L);
 			bool flag2 = true;
 			bool flag3 = c.Length > 1;
 			if (flag3)
 			{
-				flag2 = ValidatedFunctionBase.converter.h(c[1], true);
+				flag2 = ValidatedFunctionBase.converter.ToBoolean(c[1], true);
 			}
 			bool flag4 = flag2;
 			if (flag4)
