@@ -61,22 +61,22 @@ namespace SqlFunctions
 
         private EvdeFen.Sql.ColumnInfo CreateColumnInfo(string columnName, int dataType, int size)
         {
-            EvdeFen.Sql.ColumnInfo info = new EvdeFen.Sql.ColumnInfo("", "", columnName, GetTableAlias(), dataType, size);
+            EvdeFen.Sql.ColumnInfo info = new EvdeFen.Sql.ColumnInfo("", "", columnName, GetAlias(), dataType, size);
             return info;
         }
 
-        public void RegisterItem(object item)
+        public void AddReference(object item)
         {
         }
 
-        public bool IsSameExpression(object item)
+        public bool ContainsReference(object item)
         {
             // Matching is by reference to the same parsed column expression, not by text.
             bool flag = item != null && (object)columnExpr == item;
             return flag;
         }
 
-        public bool IsSameExpression(ExpressionList<object> items)
+        public bool ContainsReference(ExpressionList<object> items)
         {
             if (items == null)
             {
@@ -87,7 +87,7 @@ namespace SqlFunctions
                 while (enumerator.MoveNext())
                 {
                     object item = enumerator.Current;
-                    if (IsSameExpression(item))
+                    if (ContainsReference(item))
                     {
                         return true;
                     }
@@ -139,34 +139,34 @@ namespace SqlFunctions
             return sqlTable;
         }
 
-        public string GetTableAlias()
+        public string GetAlias()
         {
             string text = alias;
             return text;
         }
 
-        public string GetAlias2()
+        public string GetSourceName()
         {
             string text = tableAlias;
             return text;
         }
 
-        public virtual bool IsOuterReference()
+        public virtual bool HasNoRows()
         {
             // These flags are read from the parent chain; a node without a parent reports false.
-            bool flag = GetParent() != null && GetParent().IsOuterReference();
+            bool flag = GetSource() != null && GetSource().HasNoRows();
             return flag;
         }
 
-        public bool IsAggregate()
+        public bool IsGrouped()
         {
-            bool flag = GetParent() != null && GetParent().IsAggregate();
+            bool flag = GetSource() != null && GetSource().IsGrouped();
             return flag;
         }
 
-        public bool IsDistinct()
+        public bool IsSorted()
         {
-            bool flag = GetParent() != null && GetParent().IsDistinct();
+            bool flag = GetSource() != null && GetSource().IsSorted();
             return flag;
         }
 
@@ -176,25 +176,25 @@ namespace SqlFunctions
             return flag;
         }
 
-        public bool HasGroupBy()
+        public bool IsComputed()
         {
-            bool flag = GetParent() != null && GetParent().HasGroupBy();
+            bool flag = GetSource() != null && GetSource().IsComputed();
             return flag;
         }
 
-        public bool HasOrderBy()
+        public bool IsSimple()
         {
-            bool flag = GetParent() != null && GetParent().HasOrderBy();
+            bool flag = GetSource() != null && GetSource().IsSimple();
             return flag;
         }
 
-        public bool IsSubQuery()
+        public bool IsAggregateColumn()
         {
-            bool flag = GetParent() != null && GetParent().IsSubQuery();
+            bool flag = GetSource() != null && GetSource().IsAggregateColumn();
             return flag;
         }
 
-        public ColumnSource GetParent()
+        public ColumnSource GetSource()
         {
             ColumnSource columnSource = parent;
             return columnSource;
@@ -209,7 +209,7 @@ namespace SqlFunctions
             return result;
         }
 
-        public void ClearValue(object item)
+        public void SetValue(object item)
         {
         }
 
@@ -250,11 +250,11 @@ namespace SqlFunctions
             throw new Exception("Parameter '" + parameterName + "' not found");
         }
 
-        public void NotifyChanged(object item)
+        public void WriteBack(object item)
         {
         }
 
-        public virtual void BindParameters(IBindingSource bindingSource)
+        public virtual void Prepare(IBindingSource bindingSource)
         {
             if (bound)
             {
@@ -314,7 +314,7 @@ namespace SqlFunctions
                     }
                     // The column name falls back to the value's own text when no alias is set,
                     // e.g. a literal 42 without alias yields a column named "42".
-                    string columnName = GetTableAlias();
+                    string columnName = GetAlias();
                     if (columnName == null || columnName.Length == 0)
                     {
                         columnName = text;
@@ -331,7 +331,7 @@ namespace SqlFunctions
             bound = true;
         }
 
-        public virtual DynamicValue ResolveValue(DataRow2 row)
+        public virtual DynamicValue GetResult(DataRow2 row)
         {
             // A pseudo-column that was never mapped to a source column reads as NULL instead of
             // touching the row.
@@ -355,14 +355,14 @@ namespace SqlFunctions
             return result;
         }
 
-        public virtual DynamicValue GetRowValue(DataRow2 row)
+        public virtual DynamicValue Aggregate(DataRow2 row)
         {
             // Out-of-range or missing result positions give null rather than an exception.
             DynamicValue result = (resultIndex < 0 || row == null || row.Count <= resultIndex) ? null : row.rM(resultIndex);
             return result;
         }
 
-        public virtual int CompareValue(DynamicValue other)
+        public virtual int Compare(DynamicValue other)
         {
             // Null sorts before any value: a null side gives -int.MaxValue or int.MaxValue, two
             // nulls compare equal.
@@ -381,24 +381,24 @@ namespace SqlFunctions
             return result;
         }
 
-        public void SetResultIndex(int index)
+        public void SetWidth(int index)
         {
             resultIndex = index;
         }
 
-        public int GetResultIndex()
+        public int GetWidth()
         {
             int result = resultIndex;
             return result;
         }
 
-        public void SetRank(int newRank)
+        public void SetLimit(int newRank)
         {
             // Rank lives on the root of the parent chain; a node with a parent forwards the rank
             // and its own field stays unchanged.
-            if (GetParent() != null)
+            if (GetSource() != null)
             {
-                GetParent().SetRank(newRank);
+                GetSource().SetLimit(newRank);
             }
             else
             {
@@ -406,7 +406,7 @@ namespace SqlFunctions
             }
         }
 
-        public int GetRank()
+        public int GetLimit()
         {
             int result = rank;
             return result;
@@ -418,24 +418,24 @@ namespace SqlFunctions
             return flag;
         }
 
-        public int GetTypeCode()
+        public int GetKindIndex()
         {
             int result = (value == null) ? ValueBase.ValueKind.Null.GetOrdinal() : value.GetKindIndex();
             return result;
         }
 
-        public int GetSortKey()
+        public int GetTypeCode()
         {
             // -99 is the sort key returned while no value has been bound or read.
             int result = (value == null) ? -99 : value.GetTypeCode();
             return result;
         }
 
-        public virtual void ReplaceChild(Expression original, Expression replacement)
+        public virtual void ReplaceOperand(Expression original, Expression replacement)
         {
         }
 
-        public virtual ExpressionList<Expression> GetChildren()
+        public virtual ExpressionList<Expression> GetOperands()
         {
             ExpressionList<Expression> expressionList = null;
             return expressionList;
@@ -462,9 +462,9 @@ namespace SqlFunctions
                     // Expression nodes are bound here with no binding source so their values can
                     // be compared; because binding happens only once, values bound earlier are
                     // kept.
-                    BindParameters(null);
-                    node.BindParameters(null);
-                    return CompareValue(node) == 0;
+                    Prepare(null);
+                    node.Prepare(null);
+                    return Compare(node) == 0;
                 }
                 // Plain columns must agree on name and on the alias of their table, ignoring case;
                 // both nodes need a table here.
@@ -473,7 +473,7 @@ namespace SqlFunctions
                     return false;
                 }
             }
-            else if (!StringHelpers.AreEqualIgnoreCase(GetKeyName(), other.GetKeyName()))
+            else if (!StringHelpers.AreEqualIgnoreCase(GetName(), other.GetName()))
             {
                 return false;
             }
@@ -481,7 +481,7 @@ namespace SqlFunctions
             return flag;
         }
 
-        public string GetKeyName()
+        public string GetName()
         {
             string text = GetName2();
             return text;
@@ -493,7 +493,7 @@ namespace SqlFunctions
             return sqlExpression;
         }
 
-        public ColumnSource[] GetSelfAsArray()
+        public ColumnSource[] GetSourceColumns()
         {
             ColumnSource[] array = new ColumnSource[] { this };
             return array;
@@ -527,10 +527,10 @@ namespace SqlFunctions
             else
             {
                 tableName = GetTable().GetName();
-                tableAliasName = GetAlias2();
+                tableAliasName = GetSourceName();
             }
             // Everything but table, names and alias is copied from the supplied info.
-            columnInfo = new EvdeFen.Sql.ColumnInfo(info.GetOrdinal(), info.GetId(), info.GetCatalogName(), info.GetSchemaName(), tableName, tableAliasName, GetKeyName(), GetTableAlias(), info.GetDataType(), info.GetColumnSize(), info.GetPrecision(), info.GetScale(), info.GetDataTypeName(), info.GetIsDbGenerated(), info.GetIsOwnedByDB(), info.GetIsHidden(), info.GetIsNullable(), info.GetIsReadonly(), info.GetIsKey(), info.GetIsAutoIncrement(), info.GetDescription(), info.GetReference(), info.GetExtraInfo());
+            columnInfo = new EvdeFen.Sql.ColumnInfo(info.GetOrdinal(), info.GetId(), info.GetCatalogName(), info.GetSchemaName(), tableName, tableAliasName, GetName(), GetAlias(), info.GetDataType(), info.GetColumnSize(), info.GetPrecision(), info.GetScale(), info.GetDataTypeName(), info.GetIsDbGenerated(), info.GetIsOwnedByDB(), info.GetIsHidden(), info.GetIsNullable(), info.GetIsReadonly(), info.GetIsKey(), info.GetIsAutoIncrement(), info.GetDescription(), info.GetReference(), info.GetExtraInfo());
         }
 
         public virtual bool IsPseudoColumn()
@@ -584,10 +584,10 @@ namespace SqlFunctions
             }
         }
 
-        protected ColumnNode(BaseQueryNode source) : this(source.GetColumnExpr(), source.GetValueExpr(), source.GetName2(), source.GetTable(), source.GetTableAlias(), source.GetAlias2(), source.GetParent())
+        protected ColumnNode(BaseQueryNode source) : this(source.GetColumnExpr(), source.GetValueExpr(), source.GetName2(), source.GetTable(), source.GetAlias(), source.GetSourceName(), source.GetSource())
         {
-            SetResultIndex(source.GetResultIndex());
-            SetRank(source.GetRank());
+            SetWidth(source.GetWidth());
+            SetLimit(source.GetLimit());
             SetPseudoColumn(source.IsPseudoColumn());
         }
 
@@ -598,7 +598,7 @@ namespace SqlFunctions
         public override void CopyFrom(BaseQueryNode source)
         {
             // Outer references are never copied into this node.
-            if (source.IsOuterReference())
+            if (source.HasNoRows())
             {
                 return;
             }
@@ -621,14 +621,14 @@ namespace SqlFunctions
 
         public override string ToString()
         {
-            return "<" + GetName2() + ":" + GetTable() + ":" + GetAlias2() + ">";
+            return "<" + GetName2() + ":" + GetTable() + ":" + GetSourceName() + ">";
         }
 
         public override TextBuilder AppendSql(TextBuilder builder)
         {
-            if (!StringHelpers.IsNullOrEmpty(GetAlias2()))
+            if (!StringHelpers.IsNullOrEmpty(GetSourceName()))
             {
-                builder = AppendQuoted(builder, GetAlias2()).TO(".");
+                builder = AppendQuoted(builder, GetSourceName()).TO(".");
             }
             TextBuilder builder2 = AppendQuoted(builder, GetName2());
             return builder2;
@@ -758,12 +758,12 @@ namespace SqlFunctions
 
         }
 
-        public override void ReplaceChild(Expression original, Expression replacement)
+        public override void ReplaceOperand(Expression original, Expression replacement)
         {
             return;
         }
 
-        public override ExpressionList<Expression> GetChildren()
+        public override ExpressionList<Expression> GetOperands()
         {
             ExpressionList<Expression> expressionList = null;
             return expressionList;
@@ -779,7 +779,7 @@ namespace SqlFunctions
         /// Sub-queries are equal only when they are built on the very same column expression
         /// object; anything else, including a failure while checking, orders them as less.
         /// </summary>
-        public override int CompareValue(DynamicValue other)
+        public override int Compare(DynamicValue other)
         {
             int num;
             try
@@ -804,7 +804,7 @@ namespace SqlFunctions
             return num;
         }
 
-        public override void BindParameters(IBindingSource bindingSource)
+        public override void Prepare(IBindingSource bindingSource)
         {
             // With no binding source the previous parameter source is kept; ResolveValue needs one
             // to have been set before it runs.
@@ -816,7 +816,7 @@ namespace SqlFunctions
             return;
         }
 
-        public override DynamicValue ResolveValue(DataRow2 row)
+        public override DynamicValue GetResult(DataRow2 row)
         {
             // Without caching each row reruns the sub-query.
             if (!cacheResult)
@@ -831,7 +831,7 @@ namespace SqlFunctions
             return value;
         }
 
-        public override DynamicValue GetRowValue(DataRow2 row)
+        public override DynamicValue Aggregate(DataRow2 row)
         {
             // Sub-query results are never taken from a row.
             DynamicValue value = null;
@@ -840,7 +840,7 @@ namespace SqlFunctions
 
         protected override QueryNode3 CreateClone()
         {
-            QueryNode3 node = CreateSubNode(subQuery, columnName, GetParent(), dataAccess, connection);
+            QueryNode3 node = CreateSubNode(subQuery, columnName, GetSource(), dataAccess, connection);
             return node;
         }
 
@@ -854,7 +854,7 @@ namespace SqlFunctions
             }
             catch (Exception)
             {
-                result = new EvdeFen.Sql.ColumnInfo(GetKeyName(), GetTableAlias());
+                result = new EvdeFen.Sql.ColumnInfo(GetName(), GetAlias());
             }
             return result;
         }
@@ -953,7 +953,7 @@ namespace SqlFunctions
             }
         }
 
-        public override void ReplaceChild(Expression original, Expression replacement)
+        public override void ReplaceOperand(Expression original, Expression replacement)
         {
             // Only query nodes can replace a child; other replacements are ignored. The correlated
             // list is searched first, then the placeholder list.
@@ -988,7 +988,7 @@ namespace SqlFunctions
             return;
         }
 
-        public override ExpressionList<Expression> GetChildren()
+        public override ExpressionList<Expression> GetOperands()
         {
             // Children are the correlated columns, or the placeholder when there are none.
             ExpressionList<Expression> expressionList = (correlatedColumns.GetCount() <= 0) ? dummyColumns : correlatedColumns;
@@ -1013,7 +1013,7 @@ namespace SqlFunctions
             return node;
         }
 
-        public override bool IsOuterReference()
+        public override bool HasNoRows()
         {
             bool flag = true;
             return flag;
@@ -1023,24 +1023,24 @@ namespace SqlFunctions
         /// Base binding stores the parameter source. The column info is taken before outer columns
         /// are searched, so the type used to build parameters is known for every correlated column.
         /// </summary>
-        public override void BindParameters(IBindingSource bindingSource)
+        public override void Prepare(IBindingSource bindingSource)
         {
-            base.BindParameters(bindingSource);
+            base.Prepare(bindingSource);
             int num = 0;
             while (num < correlatedColumns.GetCount())
             {
                 ColumnSource column = correlatedColumns.GetAt(num);
                 columnInfos[num] = column.GetColumnInfo(-1);
-                string uG = column.GetTableAlias();
-                string us = column.GetAlias2();
+                string uG = column.GetAlias();
+                string us = column.GetSourceName();
                 bool flag = true;
                 using (ItemEnumerator<BaseQueryNode> enumerator = bindingSource.Uv().Uv(null).GetCursor())
                 {
                     while (enumerator.MoveNext())
                     {
                         BaseQueryNode outerColumn = enumerator.Current;
-                        string uG2 = outerColumn.GetTableAlias();
-                        string us2 = outerColumn.GetAlias2();
+                        string uG2 = outerColumn.GetAlias();
+                        string us2 = outerColumn.GetSourceName();
                         if (StringUtil.n(uG, uG2) && StringUtil.n(us, us2))
                         {
                             flag = true;
@@ -1057,7 +1057,7 @@ namespace SqlFunctions
             }
         }
 
-        public override DynamicValue ResolveValue(DataRow2 row)
+        public override DynamicValue GetResult(DataRow2 row)
         {
             // Each correlated column is read from the current row and stored under that column,
             // typed by its bound column info, before the sub-query runs so the outer values reach
@@ -1072,14 +1072,14 @@ namespace SqlFunctions
                 while (i < correlatedColumns.GetCount())
                 {
                     ColumnSource column = correlatedColumns.GetAt(i);
-                    DynamicValue value = column.ResolveValue(row);
+                    DynamicValue value = column.GetResult(row);
                     EvdeFen.Sql.ColumnInfo ColumnInfo = columnInfos[i];
                     EvdeFen.Sql.SqlValue val = new EvdeFen.Sql.SqlValue(ColumnInfo.GetDataType(), value.GetValue(), (string[])null);
                     parameterValues.Store(column, val);
                     i += 1;
                 }
             }
-            DynamicValue value2 = base.ResolveValue(row);
+            DynamicValue value2 = base.GetResult(row);
             return value2;
         }
 
