@@ -80,7 +80,7 @@ namespace SqlFunctions
                 }
                 else
                 {
-                    children = node.GetChildren();
+                    children = node.GetOperands();
                     if (children == null || children.GetCount() == 0)
                     {
                         leaves.Add(node);
@@ -102,7 +102,7 @@ namespace SqlFunctions
         /// </summary>
         private ExpressionList<BaseQueryNode> ResolveNodeColumns (bool adaptInfo, bool qualifyNames, TypedHashtable<String, ColumnInfo> columnsByName, ColumnInfo[] columns, ColumnSource node, SqlTable table, int offset)
         {
-            ExpressionList<Expression> children = node.GetChildren();
+            ExpressionList<Expression> children = node.GetOperands();
             ExpressionList<BaseQueryNode> expanded = null;
             Expression child;
             BaseQueryNode column;
@@ -129,7 +129,7 @@ namespace SqlFunctions
                             // Each replacement is called with the same original child. After the
                             // first call that child is gone, so the later calls have nothing to
                             // match and only the first expanded column takes its place.
-                            node.ReplaceChild(child, column);
+                            node.ReplaceOperand(child, column);
                         }
                         expanded = null;
                     }
@@ -273,7 +273,7 @@ namespace SqlFunctions
                 while (index < allColumns.GetCount())
                 {
                     column = allColumns.GetAt(index);
-                    if (StringUtil.n(alias, column.GetTableAlias()))
+                    if (StringUtil.n(alias, column.GetAlias()))
                     {
                         allColumns.RemoveAt(index);
                         selected.Add(column);
@@ -379,7 +379,7 @@ namespace SqlFunctions
         private ExpressionList<BaseQueryNode> CollectColumnNodes (ColumnSource node)
         {
             ExpressionList<BaseQueryNode> columns = new ExpressionList<BaseQueryNode>();
-            ExpressionList<Expression> children = node.GetChildren();
+            ExpressionList<Expression> children = node.GetOperands();
             ExpressionList<BaseQueryNode> result;
             if (children != null)
             {
@@ -462,9 +462,9 @@ namespace SqlFunctions
                 {
                     ColumnSource root = member;
                     // Climbs to the top ancestor so every member of a tree maps to one root.
-                    while (root.GetParent() != null)
+                    while (root.GetSource() != null)
                     {
-                        root = root.GetParent();
+                        root = root.GetSource();
                     }
                     // Only the last optional root and the last grouped root found are kept.
                     // Earlier ones of the same kind are overwritten.
@@ -486,14 +486,14 @@ namespace SqlFunctions
             }
             if (optionalRoot != null)
             {
-                leftNodes = FlattenLeaves(optionalRoot.GetChildren());
+                leftNodes = FlattenLeaves(optionalRoot.GetOperands());
                 // The root sits at index 0 before its leaves. UpdateColumns and ResolveAllColumns
                 // depend on that position.
                 leftNodes.Insert(0, optionalRoot);
             }
             if (groupedRoot != null)
             {
-                rightNodes = FlattenLeaves(groupedRoot.GetChildren());
+                rightNodes = FlattenLeaves(groupedRoot.GetOperands());
                 rightNodes.Insert(0, groupedRoot);
             }
             ExpressionList<ColumnSource> nodes = new ExpressionList<ColumnSource>();

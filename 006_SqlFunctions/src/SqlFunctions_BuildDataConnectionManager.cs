@@ -268,19 +268,19 @@ namespace SqlFunctions {
                 {
                     // Pseudo-columns that reference an outer query and are not aggregates have no
                     // value here and are dropped.
-                    if (column.IsOuterReference() && !column.IsAggregate())
+                    if (column.HasNoRows() && !column.IsGrouped())
                     {
                         continue;
                     }
 
                     // Pseudo-columns cannot be combined with distinct, sub-queries, ordering,
                     // grouping or aggregation, since no result exists for them.
-                    if (column.IsDistinct() || column.IsSubQuery() || 
-                        column.HasOrderBy() || column.HasGroupBy() || column.IsAggregate())
+                    if (column.IsSorted() || column.IsAggregateColumn() || 
+                        column.IsSimple() || column.IsComputed() || column.IsGrouped())
                     {
                         throw new Exception("Query cannot be executed "
                             + "since there are no results for server function"
-                            + " or pseudo-column value: " + column.GetKeyName());
+                            + " or pseudo-column value: " + column.GetName());
                     }
                 } // if (column.IsPseudoColumn())
 
@@ -301,7 +301,7 @@ namespace SqlFunctions {
                 // column name
                 if (column.IsDerived())
                 {
-                    string colAlias = column.GetTableAlias();
+                    string colAlias = column.GetAlias();
                     if (colAlias != null)
                     {
                         colAlias = colAlias.ToUpper();
@@ -592,7 +592,7 @@ namespace SqlFunctions {
                     ExpressionList<ColumnSource> outMap = outputColumnMap.k(i);
                     foreach (ColumnSource r in outMap)
                     {
-                        DynamicValue v = r.ResolveValue(map);
+                        DynamicValue v = r.GetResult(map);
 
                         if (identityDataInfo1 != null)
                         {
@@ -620,7 +620,7 @@ namespace SqlFunctions {
                     ColumnSource f = i;
  
                     DynamicValue v = 
-                        f.ResolveValue(map);
+                        f.GetResult(map);
 
                     if (columnInfo1 != null)
                     {

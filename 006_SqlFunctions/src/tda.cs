@@ -372,7 +372,7 @@ namespace SqlFunctions {
 		while (joinRow != null) {
 		    DataRow2 outputRow = CombineRows(adHocJoinRow, joinRow);
 		    // A missing join condition, as in a cross join, matches every row.
-		    bool matched = joinCondition == null || joinCondition.ResolveValue(outputRow).Equals(TruthValue.True);
+		    bool matched = joinCondition == null || joinCondition.GetResult(outputRow).Equals(TruthValue.True);
 		    if (matched) {
 			joinedRows.Add(outputRow);
 			MarkMatched(adHocJoinRow, joinRow);
@@ -657,10 +657,10 @@ namespace SqlFunctions {
 			// must evaluate to a truth value.
 			for (i = conditions.Count - 1; i >= leftConditionCount && foundLeft; i--) {
 			    lhs = conditions[i];
-			    bl = !lhs.IsDistinct();
+			    bl = !lhs.IsSorted();
 			    if (bl) {
-				c = lhs.ResolveValue(cur);
-				bl = !lhs.HasGroupBy() && !lhs.HasOrderBy();
+				c = lhs.GetResult(cur);
+				bl = !lhs.IsComputed() && !lhs.IsSimple();
 				if (!bl) {
 				    blockIdx = (ExpressionGroup)c;
 				}
@@ -712,12 +712,12 @@ namespace SqlFunctions {
 					    ExpressionGroup blockIdx, bool applyAsItFirstRow) {
 	    for (int i = 0; i < num; i++) {
 		ColumnSource rhs = colv[i];
-		bool bl = !rhs.IsSubQuery();
+		bool bl = !rhs.IsAggregateColumn();
 		if (!bl) {
 		    ((IAggregate)rhs).BindKey(valMap.LookupValue(blockIdx), i + idxStart, applyAsItFirstRow);
 		}
 
-		DynamicValue childKey = rhs.ResolveValue(cur);
+		DynamicValue childKey = rhs.GetResult(cur);
 		outerRowX.AddFlattened(childKey);
 	    }
 	}
@@ -887,17 +887,17 @@ namespace SqlFunctions {
 	    try {
 		while (Py.MoveNext()) {
 		    thiz = Py.Current;
-		    thiz.BindParameters(bindingSource);
-		    if (thiz.IsSubQuery()) {
+		    thiz.Prepare(bindingSource);
+		    if (thiz.IsAggregateColumn()) {
 			lazyCount++;
 			hasReferencedKeys = hasReferencedKeys || ((IAggregate)thiz).IsReferenced();
 		    }
 
-		    if (thiz.HasGroupBy()) {
+		    if (thiz.IsComputed()) {
 			foreignCount++;
 		    }
 
-		    if (thiz.HasOrderBy()) {
+		    if (thiz.IsSimple()) {
 			primaryCount++;
 		    }
 		}
@@ -923,7 +923,7 @@ namespace SqlFunctions {
 		try {
 		    while (Py.MoveNext()) {
 			thiz = Py.Current;
-			thiz.SetResultIndex(j++);
+			thiz.SetWidth(j++);
 		    }
 
 		} finally {
@@ -933,7 +933,7 @@ namespace SqlFunctions {
 		    }
 		}
 
-		outerKey.BindParameters(bindingSource);
+		outerKey.Prepare(bindingSource);
 	    }
 
 	    test = innerKey == null;
@@ -942,7 +942,7 @@ namespace SqlFunctions {
 		try {
 		    while (Py.MoveNext()) {
 			thiz = Py.Current;
-			thiz.SetResultIndex(j++);
+			thiz.SetWidth(j++);
 		    }
 
 		} finally {
@@ -952,7 +952,7 @@ namespace SqlFunctions {
 		    }
 		}
 
-		innerKey.BindParameters(bindingSource);
+		innerKey.Prepare(bindingSource);
 	    }
 
 	    this.needsEmptyOuterPass = lazyCount > 0 && foreignCount == 0;
@@ -1039,7 +1039,7 @@ namespace SqlFunctions {
 
 			for (i = 0; i < leftConditionCount; i++) {
 			    lhs = conditions[i];
-			    bl = !lhs.IsSubQuery();
+			    bl = !lhs.IsAggregateColumn();
 			    if (!bl) {
 				((IAggregate)lhs).ApplyRow(cur);
 			    }
@@ -1054,7 +1054,7 @@ namespace SqlFunctions {
 			else {
 			    // Rows whose inner key is not true are dropped. Rows that are kept lose the
 			    // trailing inner key columns that ApplyConditions appended.
-			    bl = !innerKey.GetRowValue(cur).Equals(TruthValue.True);
+			    bl = !innerKey.Aggregate(cur).Equals(TruthValue.True);
 			    if (!bl) {
 				// Remove the trailing inner key columns
 				test = innerKeyTerms.GetCount();
@@ -1096,7 +1096,7 @@ namespace SqlFunctions {
 		    try {
 			while (Py.MoveNext()) {
 			    cur = Py.Current;
-			    blockIdx = (ExpressionGroup)outerKey.GetRowValue(cur);
+			    blockIdx = (ExpressionGroup)outerKey.Aggregate(cur);
 
 			    // Remove the trailing outer key columns
 			    test = outerKeyTerms.GetCount();
@@ -1394,10 +1394,10 @@ namespace SqlFunctions {
 	    try {
 		while (Py.MoveNext()) {
 		    cur = Py.Current;
-		    test = !cur.IsDistinct() || StringHelpers.CompareIgnoreCase(cur.GetAlias2(), table.GetAlias()) != 0;
+		    test = !cur.IsSorted() || StringHelpers.CompareIgnoreCase(cur.GetSourceName(), table.GetAlias()) != 0;
 		    if (!test) {
 			joinCondition = cur;
-			cur.BindParameters(bindingSource);
+			cur.Prepare(bindingSource);
 			return;
 		    }
 		}
@@ -1490,10 +1490,10 @@ namespace SqlFunctions {
 		while (Py.MoveNext()) {
 		    lhs = Py.Current;
 		    rhs = lhs;
-		    agt = lhs.GetParent();
+		    agt = lhs.GetSource();
 		    while (agt != null) {
 			rhs = agt;
-			agt = rhs.GetParent();
+			agt = rhs.GetSource();
 		    }
 
 		    test = rhs is ConstantNode;
@@ -1782,7 +1782,7 @@ namespace SqlFunctions {
 		p = 0;
 		for (i = 0; i < leftConditionCount; i++) {
 		    colv = conditions.GetAt(i);
-		    ColumnSource[] BrFP = colv.GetSelfAsArray();
+		    ColumnSource[] BrFP = colv.GetSourceColumns();
 		    int k = 0;
 		    while (k < BrFP.Length) {
 			galOX = BrFP[k];
@@ -1875,9 +1875,9 @@ namespace SqlFunctions {
 	private void ResolveCachedValue(SqlValueCache ant, ColumnSource cjh) {
 	    ColumnSource lhs;
 	    EvdeFen.Sql.SqlValue rhs;
-	    bool bl = cjh.GetChildren() == null;
+	    bool bl = cjh.GetOperands() == null;
 	    if (!bl) {
-		var Py = cjh.GetChildren().GetCursor();
+		var Py = cjh.GetOperands().GetCursor();
 		try {
 		    while (Py.MoveNext()) {
 			lhs = Py.Current;
@@ -1897,7 +1897,7 @@ namespace SqlFunctions {
 		if (!bl) {
 		    // A leaf found in the cache is swapped in its parent for a constant, which is why a
 		    // leaf must have a parent here.
-		    cjh.GetParent().ReplaceChild((Expression)cjh, new ConstantNode(new EvdeFen.Sql.SqlValueExpression(rhs), cjh.GetParent(), cjh.GetTableAlias()));
+		    cjh.GetSource().ReplaceChild((Expression)cjh, new ConstantNode(new EvdeFen.Sql.SqlValueExpression(rhs), cjh.GetSource(), cjh.GetAlias()));
 		}
 	    }
 	}
