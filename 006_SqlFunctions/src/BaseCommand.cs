@@ -79,10 +79,10 @@ namespace SqlFunctions {
 							Binding row = resultRows[index];
 							object batchId = this.GetVariable("batchid");
 							if (batchId != null) {
-								row.rs("Batch", batchId.ToString());
+								row.SetStringField("Batch", batchId.ToString());
 							}
-							row.rs("Operation", this.GetOperationName());
-							row.rs("Message", this.GetResultMessage(row));
+							row.SetStringField("Operation", this.GetOperationName());
+							row.SetStringField("Message", this.GetResultMessage(row));
 							rows.Add(row);
 							index++;
 						}
@@ -135,7 +135,7 @@ namespace SqlFunctions {
 						if (value != null) {
 							text = value.ToString();
 						}
-						row.rs(Utilities.ToSnakeCase(name), text);
+						row.SetStringField(Utilities.ToSnakeCase(name), text);
 						index++;
 					}
 					rows.Add(row);
@@ -171,9 +171,9 @@ namespace SqlFunctions {
 		private string GetResultMessage(Binding row)
 		{
 			string message = "";
-			string success = row.pK("Success");
-			string errorMessage = row.pK("ErrorMessage");
-			string errorStatusCode = row.pK("ErrorStatusCode");
+			string success = row.GetString("Success");
+			string errorMessage = row.GetString("ErrorMessage");
+			string errorStatusCode = row.GetString("ErrorStatusCode");
 			// A row fails when Success is "false" or an ErrorMessage is present. Status "E1" with
 			// message "x" gives "E1:x", no status code gives "FAILED", and successful rows get an
 			// empty message.

@@ -375,12 +375,12 @@ namespace SqlFunctions
 							var tagsMap = results[i];
 							if (tagsMap != null)
 							{
-								if (Utilities.ParseBool(tagsMap.GetValue("Success"), false))
+								if (Utilities.ParseBool(tagsMap.GetString("Success"), false))
 								{
 									status = 1;
 								}
-								string errMsg = tagsMap.GetValue("ErrorMessage");
-								string errCode = tagsMap.GetValue("ErrorStatusCode");
+								string errMsg = tagsMap.GetString("ErrorMessage");
+								string errCode = tagsMap.GetString("ErrorStatusCode");
 								// A row with a message but no code is reported under the code
 								// "BatchException".
 								errCode = Utilities.IsNullOrEmpty(errCode) ? "BatchException" : errCode;

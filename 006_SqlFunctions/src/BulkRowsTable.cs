@@ -142,7 +142,7 @@ namespace SqlFunctions
                     {
                         type = 16;
                     }
-                    Object value = ConvertValue(row.GetValue(name), type, 0);
+                    Object value = ConvertValue(row.GetString(name), type, 0);
                     
                     paraColl.Add(new QueryParameter(paramName, info.GetDataType(), value));
                 }

@@ -103,7 +103,7 @@ namespace SqlFunctions {
 			{
 				ExpressionList<Binding> rows = new ExpressionList<Binding>();
 				Binding row = ReaderFactory.CreateReader();
-				row.rs("X", "X");
+				row.SetStringField("X", "X");
 				rows.Add(row);
 				parser = this.ExpandParserColumns("Disable");
 				return new WrapperResultSet((EvdeFen.Sql.IResultSet)new PagedResultSet(rows, parser.GetStatement(), this.Context, (StatementBase)this), parser.GetStatement(), this.Context);

@@ -1880,11 +1880,11 @@ namespace SqlFunctions {
       }
       ExpressionList<Binding> settings = ReadConnectSettings();
       foreach (Binding setting in settings.ToArray()) {
-        String name = setting.pK("info:name");
+        String name = setting.GetString("info:name");
         if (name != null) {
           name = Utilities.RegexReplace(name.ToLower(), "\\s+", "");
           if (!properties.ContainsKey(name)) {
-            String defaultValue = setting.pK("info:default");
+            String defaultValue = setting.GetString("info:default");
             properties.Replace(name, defaultValue == null ? "" : defaultValue);
           }
         }
@@ -1906,7 +1906,7 @@ namespace SqlFunctions {
       ExpressionList<Binding> ret = new ExpressionList<Binding>();
       if (rows != null) {
         foreach (Binding row in rows.ToArray()) {
-          String type = row.pK("info:type");
+          String type = row.GetString("info:type");
           if (!Utilities.EqualsIgnoreCase("SUMMARY", type)) {
             ret.Add(row);
           }

@@ -40,7 +40,7 @@ namespace SqlFunctions
                         // A selected column that the cached rows lack requires the rows to be queried again
                         foreach(SqlColumn column in ParsedQuery.GetSelect().GetColumns())
                         {
-                            if(first.Get(column.GetColumnName()) == null)
+                            if(first.GetString(column.GetColumnName()) == null)
                             {
                                 m_RequeryNeeded = true;
                                 break;
@@ -135,9 +135,9 @@ namespace SqlFunctions
                     sb.Append("[").Append(columnName).Append("] = ");
                     Type type = SchemaHelper.ResolveType(tableInfo.GetDataTypeNameAt(i));
                     if(type == typeof(int) || type == typeof(long))
-                        sb.Append(row.Get(columnName));
+                        sb.Append(row.GetString(columnName));
                     else
-                        sb.Append("'").Append(("" + row.Get(columnName)).Replace("'", "''")).Append("'");
+                        sb.Append("'").Append(("" + row.GetString(columnName)).Replace("'", "''")).Append("'");
                     first = false;
                 }
             }

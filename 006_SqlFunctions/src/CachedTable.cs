@@ -78,7 +78,7 @@ namespace SqlFunctions
             // With no column list and no rows, the result is an empty array.
             if (rows.GetCount() > 0)
             {
-                string[] names = rows.GetAt(0).pv();
+                string[] names = rows.GetAt(0).GetNames();
                 foreach (string columnName in names)
                 {
                     result.Add(new ColumnInfo(columnName, columnName));
@@ -200,7 +200,7 @@ namespace SqlFunctions
             string columnName = column.GetColumnName();
             // No "null:" marker means the column was never stored for this row, so
             // ColumnNotFoundException is thrown. Otherwise the null is returned as it is.
-            if (row.pK("null:" + columnName) == null)
+            if (row.GetString("null:" + columnName) == null)
             {
                 throw new ColumnNotFoundException(columnName);
             }

@@ -357,7 +357,7 @@ namespace SqlFunctions
                     var val = column.EvaluateValue();
                     var value = (val == null ? "NULL" : formatter.FormatValue(val.GetOriginalValue()));
                     string columnName = Utilities.ToSnakeCase(column.GetColumnName());
-                    row.Set(columnName, (value == null ? "NULL" : value));
+                    row.SetStringField(columnName, (value == null ? "NULL" : value));
                 }
             }
             return row;
@@ -445,7 +445,7 @@ namespace SqlFunctions
                         columnValues.Add(colVal);
                         string value = formatter.FormatValue(colVal);
                         string columnName = Utilities.ToSnakeCase(columns[c].GetColumnName());
-                        kvRow.Set(columnName, value);
+                        kvRow.SetStringField(columnName, value);
                     }
                     // Stores each row so its values outlive the closed results.
                     bulkTable.InsertRow(tempTableName, kvRow); // Store the row so the values are kept after the results object is closed

@@ -53,7 +53,7 @@ namespace SqlFunctions {
     public static EvdeFen.Sql.SqlParser CreateColumnSelectParser(Binding schema, EvdeFen.Sql.SqlTable table) {
       if (schema != null) {
         TextBuilder sb = new TextBuilder();
-        foreach (string columnName in schema.pv()) {
+        foreach (string columnName in schema.GetNames()) {
           if (sb.W() > 0) {
             sb.TO(", ");
           }

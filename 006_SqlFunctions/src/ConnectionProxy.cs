@@ -207,20 +207,20 @@ namespace SqlFunctions
                     while (cursor.MoveNext())
                     {
                         Binding dataModel = cursor.Current;
-                        string catalogName = dataModel.GetAttribute("BaseCatalogName");
+                        string catalogName = dataModel.GetString("BaseCatalogName");
                         if (Utilities.IsNullOrEmpty(catalogName))
                         {
                             catalogName = _catalog;
                         }
-                        string schemaName = dataModel.GetAttribute("BaseSchemaName");
+                        string schemaName = dataModel.GetString("BaseSchemaName");
                         if (Utilities.IsNullOrEmpty(schemaName))
                         {
                             schemaName = _schema;
                         }
-                        string tableName = dataModel.GetAttribute("TableName");
-                        string description = dataModel.GetAttribute("Description");
+                        string tableName = dataModel.GetString("TableName");
+                        string description = dataModel.GetString("Description");
                         ExtraInfoMap extraInfo = new ExtraInfoMap();
-                        extraInfo.Add("Properties", dataModel.GetAttribute("Properties"));
+                        extraInfo.Add("Properties", dataModel.GetString("Properties"));
 
                         bool bCat = (catalog == null || catalogName == null || StringUtil.EqualsIgnoreCase(catalog, catalogName));
                         bool bSch = (schema == null || schemaName == null || StringUtil.EqualsIgnoreCase(schema, schemaName));
@@ -259,7 +259,7 @@ namespace SqlFunctions
                 while (cursor.MoveNext())
                 {
                     Binding rsdModel = cursor.Current;
-                    string tableName = rsdModel.GetAttribute("TableName");
+                    string tableName = rsdModel.GetString("TableName");
                     if (!Utilities.IsNullOrEmpty(tableName))
                     {
                         tableNames.Add(tableName.ToUpper());
@@ -294,18 +294,18 @@ namespace SqlFunctions
                 while (cursor.MoveNext())
                 {
                     Binding info = cursor.Current;
-                    string type = info.GetAttribute("info:type");
+                    string type = info.GetString("info:type");
                     // The summary row supplies the title used as the procedure name of each
                     // parameter; it is not a parameter itself.
                     if (type != null && StringUtil.EqualsIgnoreCase(type, "summary"))
                     {
-                        title = info.GetAttribute("info:title");
+                        title = info.GetString("info:title");
                         continue;
                     }
 
-                    string colName = info.GetAttribute("info:name");
-                    string colDataType = info.GetAttribute("info:datatype");
-                    string colDescription = info.GetAttribute("info:description");
+                    string colName = info.GetString("info:name");
+                    string colDataType = info.GetString("info:datatype");
+                    string colDescription = info.GetString("info:description");
 
                     // A name of "*" is a wildcard entry and yields no parameter.
                     if (colName.Equals("*"))
@@ -318,7 +318,7 @@ namespace SqlFunctions
                         colName = StringUtil.Slice(colName, 0, colName.Length - 1);
                     }
 
-                    string columnsize = info.GetAttribute("info:columnsize");
+                    string columnsize = info.GetString("info:columnsize");
                     if (null == columnsize || (columnsize.Length <= 0))
                     {
                         // A missing column size defaults to 2000.
@@ -337,10 +337,10 @@ namespace SqlFunctions
                         dir = "OUT";
                     }
                     ExtraInfoMap parameterExtra = new ExtraInfoMap();
-                    string[] otherTags = info.GetAttributeNames("other:*");
+                    string[] otherTags = info.GetNamesMatching("other:*");
                     foreach (string otherTag in otherTags)
                     {
-                        parameterExtra.Add(otherTag, info.GetAttribute(otherTag));
+                        parameterExtra.Add(otherTag, info.GetString(otherTag));
                     }
                     // Overwrites the caller's catalog and schema inside the loop, so the values
                     // passed on to the source later may already have been replaced.
@@ -418,7 +418,7 @@ namespace SqlFunctions
                                 // Without methods in the file's info, the file's set: settings are
                                 // copied into the query settings, and script execution is then
                                 // skipped in favour of the source.
-                                mayHaveSubquery = !Utilities.IsNullOrEmpty(model.GetAttribute("mirorel:methods"));
+                                mayHaveSubquery = !Utilities.IsNullOrEmpty(model.GetString("mirorel:methods"));
                             }
                             
                             if (!mayHaveSubquery)
@@ -426,7 +426,7 @@ namespace SqlFunctions
                                 TypedHashtable<string, object> settings = new TypedHashtable<string, object>();
                                 // A null model here throws and is swallowed below, leaving
                                 // mayHaveSubquery false.
-                                string[] settingsKeys = model.GetAttributeNames("set:*");
+                                string[] settingsKeys = model.GetNamesMatching("set:*");
                                 foreach (string settingsKey in settingsKeys)
                                 {
                                     string setting = settingsKey;
@@ -443,13 +443,13 @@ namespace SqlFunctions
                                         string[] indexedSettings = new string[indexCount];
                                         for (int i = 0; i < indexCount; ++i)
                                         {
-                                            indexedSettings[i] = model.GetAttribute(settingsKey, i);
+                                            indexedSettings[i] = model.GetString(settingsKey, i);
                                         }
                                         settings.Replace(setting, indexedSettings);
                                     }
                                     else
                                     {
-                                        settings.Replace(setting, model.GetAttribute(settingsKey));
+                                        settings.Replace(setting, model.GetString(settingsKey));
                                     }
                                 }
                                 query.SetSettings(settings);
@@ -526,7 +526,7 @@ namespace SqlFunctions
                         // The file name here includes the .rsd extension, unlike the bare table
                         // name used in ExecuteQuery.
                         Binding info = ExecuteFile(resSchemaFile, true).GetAt(0);
-                        methodString = info.GetAttribute("info:methods"); 
+                        methodString = info.GetString("info:methods"); 
                     }
                 }
                 catch (Exception)
@@ -557,7 +557,7 @@ namespace SqlFunctions
                 Binding info = summaries.GetAt(i);
                 bool isPseudoColumn = false;
                 // A column without info:type throws here because of the ToUpper call.
-                string type = info.GetAttribute("info:type").ToUpper();
+                string type = info.GetString("info:type").ToUpper();
                 if (type.Equals("SUMMARY"))
                 {
                     continue;
@@ -576,7 +576,7 @@ namespace SqlFunctions
                     isPseudoColumn = true;
                 }
                 
-                string colName = info.GetAttribute("info:name");
+                string colName = info.GetString("info:name");
                 // The paging marker rows@next is never exposed as a column.
                 if (StringUtil.EqualsIgnoreCase(colName, "rows@next"))
                 {
@@ -589,7 +589,7 @@ namespace SqlFunctions
                     colName = StringUtil.Slice(colName, 0, colName.Length - 1);
                     isList = "true";
                 }
-                string colDataType = info.GetAttribute("info:datatype");
+                string colDataType = info.GetString("info:datatype");
                 // Columns without a data type are treated as strings.
                 if (null == colDataType || colDataType.Equals(""))
                 {
@@ -597,25 +597,25 @@ namespace SqlFunctions
                 }
                 colDataType = ResolveColumnType(colDataType);
 
-                bool isKey = Utilities.ParseBool(info.GetAttribute("info:iskey"), false);
-                bool isReadOnly = Utilities.ParseBool(info.GetAttribute("info:isreadonly"), false);
-                string isNullableStr = info.GetAttribute("info:isnullable");
-                string colDescription = info.GetAttribute("info:description");
+                bool isKey = Utilities.ParseBool(info.GetString("info:iskey"), false);
+                bool isReadOnly = Utilities.ParseBool(info.GetString("info:isreadonly"), false);
+                string isNullableStr = info.GetString("info:isnullable");
+                string colDescription = info.GetString("info:description");
                 // An empty description falls back to the column name.
                 if ((colDescription == null) || colDescription.Length <= 0)
                 {
                     colDescription = colName;
                 }
                 
-                string colPropertiesString = info.GetAttribute("info:properties");
-                string columnsize = info.GetAttribute("info:columnsize");
+                string colPropertiesString = info.GetString("info:properties");
+                string columnsize = info.GetString("info:columnsize");
                 // Column size is normalised for the data type before the scale is derived from it.
                 columnsize = FormatValue(columnsize, colDataType);
-                string scale = info.GetAttribute("info:scale");
+                string scale = info.GetString("info:scale");
                 scale = ResolveScale(columnsize, scale, colDataType);
                 if (normalize)
                 {
-                    string normalized = info.GetAttribute("info:normalized");
+                    string normalized = info.GetString("info:normalized");
                     if (!Utilities.IsNullOrEmpty(normalized))
                     {
                         if (!Utilities.ParseBool(normalized, true))
@@ -636,17 +636,17 @@ namespace SqlFunctions
                     colExtraInfo.Add("IsPseudoColumn", "true");
                 }
                 
-                string colOtherString = info.GetAttribute("info:other");
+                string colOtherString = info.GetString("info:other");
                 if (colOtherString != null)
                 {
                     colExtraInfo.Add("other", colOtherString);
                 }
-                string colAlias = info.GetAttribute("info:alias");
+                string colAlias = info.GetString("info:alias");
                 if (colAlias != null)
                 {
                     colExtraInfo.Add("alias", colAlias);
                 }
-                string required = info.GetAttribute("info:required");
+                string required = info.GetString("info:required");
                 if (required != null)
                 {
                     colExtraInfo.Add("required", required);
@@ -654,7 +654,7 @@ namespace SqlFunctions
 
                 // Every info: tag, including ones already mapped above, is also copied into the
                 // extra info; repeated tags are joined with commas, e.g. "a,b".
-                string[] fields = info.GetAttributeNames("info:*"); // need to ensure that tags are pushed into the extraInfo
+                string[] fields = info.GetNamesMatching("info:*"); // need to ensure that tags are pushed into the extraInfo
                 foreach (string field in fields)
                 {
                     // can be multi-valued
@@ -669,23 +669,23 @@ namespace SqlFunctions
                             {
                                 indexedSettingsBuilder.Append(",");
                             }
-                            indexedSettingsBuilder.Append(info.GetAttribute(field, j));
+                            indexedSettingsBuilder.Append(info.GetString(field, j));
                         }
                         fieldSetting = indexedSettingsBuilder.ToString();
                     }
                     else
                     {
-                        fieldSetting = info.GetAttribute(field);
+                        fieldSetting = info.GetString(field);
                     }
                     colExtraInfo.Add(field, fieldSetting);
                 }
 
-                string[] otherValues = info.GetAttributeNames("other:*");
+                string[] otherValues = info.GetNamesMatching("other:*");
                 foreach (string otherValue in otherValues)
                 {
-                    colExtraInfo.Add(otherValue, info.GetAttribute(otherValue));
+                    colExtraInfo.Add(otherValue, info.GetString(otherValue));
                 }
-                string colExport = info.GetAttribute("info:references");
+                string colExport = info.GetString("info:references");
                 // The ordinal only advances for columns kept, so skipped rows leave no gaps.
                 ColumnInfo column = SqlMetadataHelper.BuildColumn(connection.GetCatalogName(), connection.GetSchemaName(), schemaFile, colName, 
                         columnsize, ordinal++, colDataType, isKey, isReadOnly, isNullableStr, colDescription, colPropertiesString, scale,
@@ -714,9 +714,9 @@ namespace SqlFunctions
             ServiceOperation rawMIROREL = sr.ScriptRoot.GetInfo();
             if (rawMIROREL != null)
             {
-                res.SetAttribute("mirorel:methods", rawMIROREL.Methods);
-                res.SetAttribute("mirorel:properties", rawMIROREL.Properties);
-                res.SetAttribute("mirorel:description", rawMIROREL.Description);
+                res.SetStringField("mirorel:methods", rawMIROREL.Methods);
+                res.SetStringField("mirorel:properties", rawMIROREL.Properties);
+                res.SetStringField("mirorel:description", rawMIROREL.Description);
                 if (rawMIROREL.OtherMeta != null)
                 {
                     if (rawMIROREL.OtherMeta.GetCount() > 0)
@@ -725,7 +725,7 @@ namespace SqlFunctions
                         while (keys.HasMore())
                         {
                             string key = (string)keys.NextItem();
-                            res.SetAttribute("other:" + key, (string)rawMIROREL.OtherMeta.Get(key));
+                            res.SetStringField("other:" + key, (string)rawMIROREL.OtherMeta.Get(key));
                         }
                     }
                 }
@@ -764,7 +764,7 @@ namespace SqlFunctions
                                 // value is allowed.
                                 if (!Utilities.IsNullOrEmpty(attribute) && value != null)
                                 {
-                                    res.SetAttribute("set:" + attribute, value);
+                                    res.SetStringField("set:" + attribute, value);
                                 }
                             }
                         }
@@ -802,8 +802,8 @@ namespace SqlFunctions
                     if ((schemaFile.EndsWith(".mirorel") || schemaFile.EndsWith(".rsd")) && !schemaFile.StartsWith("sys_"))
                     {
                         Binding schemaInfo = ReaderFactory.CreateReader();
-                        schemaInfo.SetAttribute("mirorel:fullpath", schema.FullName);
-                        schemaInfo.SetAttribute("mirorel:filename", schema.Name);
+                        schemaInfo.SetStringField("mirorel:fullpath", schema.FullName);
+                        schemaInfo.SetStringField("mirorel:filename", schema.Name);
                         schemaInfos.Add(schemaInfo);
                     }
                 }
@@ -814,15 +814,15 @@ namespace SqlFunctions
                     while (cursor.MoveNext())
                     {
                         Binding schemaInfo = cursor.Current;
-                        string schemaPath = schemaInfo.GetAttribute("mirorel:fullpath");
+                        string schemaPath = schemaInfo.GetString("mirorel:fullpath");
                         ScriptParser sr = loadScript(schemaPath);
 
                         ServiceOperation rawMIROREL = sr.ScriptRoot.GetInfo();
                         if (rawMIROREL != null)
                         {
-                            schemaInfo.SetAttribute("mirorel:methods", rawMIROREL.Methods);
-                            schemaInfo.SetAttribute("mirorel:properties", rawMIROREL.Properties);
-                            schemaInfo.SetAttribute("mirorel:description", rawMIROREL.Description);
+                            schemaInfo.SetStringField("mirorel:methods", rawMIROREL.Methods);
+                            schemaInfo.SetStringField("mirorel:properties", rawMIROREL.Properties);
+                            schemaInfo.SetStringField("mirorel:description", rawMIROREL.Description);
                             if (rawMIROREL.OtherMeta != null)
                             {
                                 if (rawMIROREL.OtherMeta.GetCount() > 0)
@@ -831,7 +831,7 @@ namespace SqlFunctions
                                     while (keys.HasMore())
                                     {
                                         string key = (string)keys.NextItem();
-                                        schemaInfo.SetAttribute(String.Concat("other:", key), (string)rawMIROREL.OtherMeta.Get(key));
+                                        schemaInfo.SetStringField(String.Concat("other:", key), (string)rawMIROREL.OtherMeta.Get(key));
                                     }
                                 }
                             }
@@ -881,17 +881,17 @@ namespace SqlFunctions
                         while (cursor.MoveNext())
                         {
                             Binding dataModel = cursor.Current;
-                            string catalogName = dataModel.GetAttribute("BaseCatalogName");
+                            string catalogName = dataModel.GetString("BaseCatalogName");
                             if (Utilities.IsNullOrEmpty(catalogName))
                             {
                                 catalogName = _catalog;
                             }
-                            string schemaName = dataModel.GetAttribute("BaseSchemaName");
+                            string schemaName = dataModel.GetString("BaseSchemaName");
                             if (Utilities.IsNullOrEmpty(schemaName))
                             {
                                 schemaName = _schema;
                             }
-                            string tableName = dataModel.GetAttribute("TableName");
+                            string tableName = dataModel.GetString("TableName");
 
                             // Create non-listable table
                             TableInfo _table = new TableInfo(catalogName, schemaName, tableName, null, null, null, false, null);
@@ -911,28 +911,28 @@ namespace SqlFunctions
                     while (cursor.MoveNext())
                     {
                         Binding dataModel = cursor.Current;
-                        string catalogName = dataModel.GetAttribute("BaseCatalogName");
+                        string catalogName = dataModel.GetString("BaseCatalogName");
                         if (Utilities.IsNullOrEmpty(catalogName))
                         {
                             catalogName = _catalog;
                         }
-                        string schemaName = dataModel.GetAttribute("BaseSchemaName");
+                        string schemaName = dataModel.GetString("BaseSchemaName");
                         if (Utilities.IsNullOrEmpty(schemaName))
                         {
                             schemaName = _schema;
                         }
-                        string tableName = dataModel.GetAttribute("TableName");
-                        string tableProperties = dataModel.GetAttribute("Properties");
-                        string tableDescription = dataModel.GetAttribute("Description");
+                        string tableName = dataModel.GetString("TableName");
+                        string tableProperties = dataModel.GetString("Properties");
+                        string tableDescription = dataModel.GetString("Description");
 
-                        string[] otherTags = dataModel.GetAttributeNames("other:*");
+                        string[] otherTags = dataModel.GetNamesMatching("other:*");
                         ExtraInfoMap tableInternalMap = new ExtraInfoMap();
                         foreach (string otherTag in otherTags)
                         {
-                            tableInternalMap.Add(otherTag, dataModel.GetAttribute(otherTag));
+                            tableInternalMap.Add(otherTag, dataModel.GetString(otherTag));
                         }
 
-                        bool isHidden = Utilities.ParseBool(dataModel.GetAttribute("IsHidden"), false);
+                        bool isHidden = Utilities.ParseBool(dataModel.GetString("IsHidden"), false);
                         // A null filter or a null name on either side counts as a match, so
                         // objects without a catalog or schema appear under every filter.
                         bool bCat = (catalog == null || catalogName == null || StringUtil.EqualsIgnoreCase(catalog, catalogName));
@@ -1073,7 +1073,7 @@ namespace SqlFunctions
                     throw ErrorFactory.Create("ConnectionException", "Unable to get the info item.", new object[0]);
                 }
 
-                String _name = model.GetAttribute("info:name");
+                String _name = model.GetString("info:name");
                 // Spaces are removed from the info name, and the suffix comes from the resource
                 // name's upper-case extension, so a lower-case ".rsd" resource is tagged .MIROREL.
                 _name = _name.Replace(" ", "");
@@ -1085,7 +1085,7 @@ namespace SqlFunctions
                 {
                     _name += ".MIROREL";
                 }
-                model.SetAttribute("embeddedname", _name);
+                model.SetStringField("embeddedname", _name);
                 sInfos.Add(model);
                 if (_listSingle)
                 {
@@ -1269,7 +1269,7 @@ namespace SqlFunctions
             for (int i = 0; i < schemaInfos.GetCount(); i++)
             {
                 Binding schemaInfo = schemaInfos.GetAt(i);
-                string filename = getBaseSchemaFile(schemaInfo.GetAttribute("mirorel:filename"));
+                string filename = getBaseSchemaFile(schemaInfo.GetString("mirorel:filename"));
                 if (listSingle && (!filename.ToLower().Equals(name.ToLower())))
                 {
                     // skip any other resources except the named one
@@ -1283,24 +1283,24 @@ namespace SqlFunctions
                     filename = filename.ToUpper();
                 }
 
-                bool isRSD = isRSDFile(schemaInfo.GetAttribute("mirorel:filename"));
+                bool isRSD = isRSDFile(schemaInfo.GetString("mirorel:filename"));
                 if (filterByMethod && isRSD)
                 {
                     // Throws when the file declares methods without GET, so one bad .rsd file
                     // makes the whole listing fail rather than being skipped.
-                    CacheScope methods = GetSupportedScriptMethods(schemaInfo.GetAttribute("mirorel:methods"));
+                    CacheScope methods = GetSupportedScriptMethods(schemaInfo.GetString("mirorel:methods"));
                     Binding info = ReaderFactory.CreateReader();
                     if (kind == methods)
                     {
                         tableOrViewNames.Add(filename.ToUpper());
 
-                        info.SetAttribute("TableName", filename);
-                        info.SetAttribute("Properties", schemaInfo.GetAttribute("mirorel:properties"));
-                        info.SetAttribute("Description", schemaInfo.GetAttribute("mirorel:description"));
-                        string[] extraInfo = schemaInfo.GetAttributeNames("other:*");
+                        info.SetStringField("TableName", filename);
+                        info.SetStringField("Properties", schemaInfo.GetString("mirorel:properties"));
+                        info.SetStringField("Description", schemaInfo.GetString("mirorel:description"));
+                        string[] extraInfo = schemaInfo.GetNamesMatching("other:*");
                         foreach (string extra in extraInfo)
                         {
-                            info.SetAttribute(extra, schemaInfo.GetAttribute(extra));
+                            info.SetStringField(extra, schemaInfo.GetString(extra));
                         }
                         infos.Add(info);
                     }
@@ -1310,13 +1310,13 @@ namespace SqlFunctions
                     Binding info = ReaderFactory.CreateReader();
                     tableOrViewNames.Add(filename.ToUpper());
 
-                    info.SetAttribute("TableName", filename);
-                    info.SetAttribute("Properties", schemaInfo.GetAttribute("mirorel:properties"));
-                    info.SetAttribute("Description", schemaInfo.GetAttribute("mirorel:description"));
-                    string[] extraInfo = schemaInfo.GetAttributeNames("other:*");
+                    info.SetStringField("TableName", filename);
+                    info.SetStringField("Properties", schemaInfo.GetString("mirorel:properties"));
+                    info.SetStringField("Description", schemaInfo.GetString("mirorel:description"));
+                    string[] extraInfo = schemaInfo.GetNamesMatching("other:*");
                     foreach (string extra in extraInfo)
                     {
-                        info.SetAttribute(extra, schemaInfo.GetAttribute(extra));
+                        info.SetStringField(extra, schemaInfo.GetString(extra));
                     }
                     infos.Add(info);
                 }
@@ -1335,7 +1335,7 @@ namespace SqlFunctions
                 ExpressionList<Binding> embeddedSchema = getInfoByEmbeddedAccess(name);
                 for (int i = 0; i < embeddedSchema.GetCount(); i++)
                 {
-                    string embeddedMIROREL = embeddedSchema.GetAt(i).GetAttribute("embeddedname");
+                    string embeddedMIROREL = embeddedSchema.GetAt(i).GetString("embeddedname");
                     string _name = getBaseSchemaFile(embeddedMIROREL);
                     if (_name != null && connection.IsUpperCaseIdentifiers())
                     {
@@ -1361,12 +1361,12 @@ namespace SqlFunctions
                         Binding info = ReaderFactory.CreateReader();
                         // Embedded entries read info:methods, and unlike local files carry no
                         // description or other: tags.
-                        CacheScope methods = GetSupportedScriptMethods(embeddedSchema.GetAt(i).GetAttribute("info:methods"));
+                        CacheScope methods = GetSupportedScriptMethods(embeddedSchema.GetAt(i).GetString("info:methods"));
                         if (kind == methods)
                         {
                             tableOrViewNames.Add(getBaseSchemaFile(embeddedMIROREL).ToUpper()); 
-                            info.SetAttribute("TableName", _name);
-                            info.SetAttribute("Properties", embeddedSchema.GetAt(i).GetAttribute("info:properties"));
+                            info.SetStringField("TableName", _name);
+                            info.SetStringField("Properties", embeddedSchema.GetAt(i).GetString("info:properties"));
                             infos.Add(info);
                         }
                     }
@@ -1374,8 +1374,8 @@ namespace SqlFunctions
                     {
                         Binding info = ReaderFactory.CreateReader();
                         tableOrViewNames.Add(getBaseSchemaFile(embeddedMIROREL).ToUpper());
-                        info.SetAttribute("TableName", _name);
-                        info.SetAttribute("Properties", embeddedSchema.GetAt(i).GetAttribute("info:properties"));
+                        info.SetStringField("TableName", _name);
+                        info.SetStringField("Properties", embeddedSchema.GetAt(i).GetString("info:properties"));
                         infos.Add(info);
                     }
                 }

@@ -401,7 +401,7 @@ namespace SqlFunctions {
                 if (rows.GetCount() > 0) {
                   // The DELETEBY value on the first row lists the key columns; for example "a,b"
                   // selects "[a], [b]".
-                  String deleteBy = rows.GetAt(0).pK("DELETEBY");
+                  String deleteBy = rows.GetAt(0).GetString("DELETEBY");
                   if (!Utilities.IsNullOrEmpty(deleteBy)) {
                     string[] fs = Utilities.SplitChar(deleteBy, true, ',');
                     for (int i = 0; i < fs.Length; i++) {
@@ -457,8 +457,8 @@ namespace SqlFunctions {
       if (rows != null && rows.GetCount() > 0) {
         // The affectedrows count is used only when the first row is marked as a non-query;
         // otherwise 1 is used.
-        if (rows.GetAt(0).pK("@isnonquery") != null) {
-          affectedRows = Utilities.ParseInt(rows.GetAt(0).pK("affectedrows"), 1);
+        if (rows.GetAt(0).GetString("@isnonquery") != null) {
+          affectedRows = Utilities.ParseInt(rows.GetAt(0).GetString("affectedrows"), 1);
         }
 
         SqlParser parser = ColumnMetadataVisitor.CreateColumnSelectParser(rows.GetAt(0), table);

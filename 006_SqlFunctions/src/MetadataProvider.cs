@@ -433,7 +433,7 @@ namespace SqlFunctions
                                   // Property names are lowered before they are compared or looked
                                   // up, so a mixed-case name here matches a lowered name from the
                                   // connection.
-                                  string propertyName = Utilities.ToLowerInvariant2(property.pK("PropertyName"));
+                                  string propertyName = Utilities.ToLowerInvariant2(property.GetString("PropertyName"));
                                   // RTK and the OAuth client id and secret never get their live
                                   // value copied in, so those values are not exposed through this
                                   // table.
@@ -445,7 +445,7 @@ namespace SqlFunctions
                                   // Value. The rest keep their defaults.
                                   if (propertyNames.Contains(propertyName))
                                   {
-                                    properties.GetAt(i).rs("Value", connection.GetConnectionProperty(propertyName));
+                                    properties.GetAt(i).SetStringField("Value", connection.GetConnectionProperty(propertyName));
                                   }
                                 }
                                 // Adds one synthetic row for each connection property whose name
@@ -578,7 +578,7 @@ namespace SqlFunctions
         {
           string catalogName = names[i];
           Binding row = ReaderFactory.CreateReader();
-          row.rs("CatalogName", catalogName);
+          row.SetStringField("CatalogName", catalogName);
           rows.Add(row);
         }
       }
@@ -605,8 +605,8 @@ namespace SqlFunctions
         {
           SchemaInfo schemaInfo = items[i];
           Binding row = ReaderFactory.CreateReader();
-          row.rs("CatalogName", schemaInfo.GetCatalogName());
-          row.rs("SchemaName", schemaInfo.GetSchemaName());
+          row.SetStringField("CatalogName", schemaInfo.GetCatalogName());
+          row.SetStringField("SchemaName", schemaInfo.GetSchemaName());
           rows.Add(row);
         }
       }
@@ -636,11 +636,11 @@ namespace SqlFunctions
       {
         Binding row = ReaderFactory.CreateReader();
         TableInfo tableInfo = tables.TableAt(i);
-        row.rs("CatalogName", tableInfo.GetCatalogName());
-        row.rs("SchemaName", tableInfo.GetSchemaName());
-        row.rs("TableName", tableInfo.GetTableName());
-        row.rs("TableType", tableInfo.GetTableType());
-        row.rs("Description", tableInfo.GetRemark());
+        row.SetStringField("CatalogName", tableInfo.GetCatalogName());
+        row.SetStringField("SchemaName", tableInfo.GetSchemaName());
+        row.SetStringField("TableName", tableInfo.GetTableName());
+        row.SetStringField("TableType", tableInfo.GetTableType());
+        row.SetStringField("Description", tableInfo.GetRemark());
         rows.Add(row);
       }
       ExpressionList<Binding> result = rows;
@@ -672,10 +672,10 @@ namespace SqlFunctions
               {
                 Binding source = enumerator.Current;
                 Binding row = ReaderFactory.CreateReader();
-                row.rs("Id", source.pK(Utilities.IsNullOrEmpty(keyColumn) ? "Id" : keyColumn));
-                row.rs("Batch", source.pK("Batch"));
-                row.rs("Operation", source.pK("Operation"));
-                row.rs("Message", source.pK("Message"));
+                row.SetStringField("Id", source.GetString(Utilities.IsNullOrEmpty(keyColumn) ? "Id" : keyColumn));
+                row.SetStringField("Batch", source.GetString("Batch"));
+                row.SetStringField("Operation", source.GetString("Operation"));
+                row.SetStringField("Message", source.GetString("Message"));
                 rows.Add(row);
               }
             }
@@ -715,16 +715,16 @@ namespace SqlFunctions
       {
         IndexInfo indexInfo = indexes.ItemAt(i);
         Binding row = ReaderFactory.CreateReader();
-        row.rs("CatalogName", indexInfo.GetCatalogName());
-        row.rs("SchemaName", indexInfo.GetSchemaName());
-        row.rs("TableName", indexInfo.GetTableName());
-        row.rs("IndexName", indexInfo.GetIndexName());
-        row.rs("ColumnName", indexInfo.GetColumnName());
-        row.rs("IsUnique", Convert.ToString(indexInfo.GetIsUnique()));
-        row.rs("IsPrimary", Convert.ToString(indexInfo.GetIsprimary()));
-        row.rs("Type", Convert.ToString(indexInfo.GetType()));
-        row.rs("SortOrder", indexInfo.GetSortOrder());
-        row.rs("OrdinalPosition", Convert.ToString(indexInfo.GetOrdinal()));
+        row.SetStringField("CatalogName", indexInfo.GetCatalogName());
+        row.SetStringField("SchemaName", indexInfo.GetSchemaName());
+        row.SetStringField("TableName", indexInfo.GetTableName());
+        row.SetStringField("IndexName", indexInfo.GetIndexName());
+        row.SetStringField("ColumnName", indexInfo.GetColumnName());
+        row.SetStringField("IsUnique", Convert.ToString(indexInfo.GetIsUnique()));
+        row.SetStringField("IsPrimary", Convert.ToString(indexInfo.GetIsprimary()));
+        row.SetStringField("Type", Convert.ToString(indexInfo.GetType()));
+        row.SetStringField("SortOrder", indexInfo.GetSortOrder());
+        row.SetStringField("OrdinalPosition", Convert.ToString(indexInfo.GetOrdinal()));
         rows.Add(row);
       }
       ExpressionList<Binding> result = rows;
@@ -783,12 +783,12 @@ namespace SqlFunctions
       {
         Binding row = ReaderFactory.CreateReader();
         TableInfo tableInfo = views.TableAt(i);
-        row.rs("CatalogName", tableInfo.GetCatalogName());
-        row.rs("SchemaName", tableInfo.GetSchemaName());
-        row.rs("TableName", tableInfo.GetTableName());
-        row.rs("TableType", tableInfo.GetTableType());
-        row.rs("Description", tableInfo.GetRemark());
-        row.rs("IsUpdateable", IsUpdateable(tableInfo, "VIEW"));
+        row.SetStringField("CatalogName", tableInfo.GetCatalogName());
+        row.SetStringField("SchemaName", tableInfo.GetSchemaName());
+        row.SetStringField("TableName", tableInfo.GetTableName());
+        row.SetStringField("TableType", tableInfo.GetTableType());
+        row.SetStringField("Description", tableInfo.GetRemark());
+        row.SetStringField("IsUpdateable", IsUpdateable(tableInfo, "VIEW"));
         rows.Add(row);
       }
       ExpressionList<Binding> result = rows;
@@ -838,14 +838,14 @@ namespace SqlFunctions
         TableInfo tableInfo = combined.TableAt(i);
         if (!added.Contains(tableInfo))
         {
-          row.rs("CatalogName", tableInfo.GetCatalogName());
-          row.rs("SchemaName", tableInfo.GetSchemaName());
-          row.rs("TableName", tableInfo.GetTableName());
-          row.rs("TableType", tableInfo.GetTableType());
-          row.rs("Description", tableInfo.GetRemark());
+          row.SetStringField("CatalogName", tableInfo.GetCatalogName());
+          row.SetStringField("SchemaName", tableInfo.GetSchemaName());
+          row.SetStringField("TableName", tableInfo.GetTableName());
+          row.SetStringField("TableType", tableInfo.GetTableType());
+          row.SetStringField("Description", tableInfo.GetRemark());
           // Passing null makes IsUpdateable read the type from each entry, so tables default to
           // true and views to false.
-          row.rs("IsUpdateable", IsUpdateable(tableInfo, null));
+          row.SetStringField("IsUpdateable", IsUpdateable(tableInfo, null));
           rows.Add(row);
           added.Add(tableInfo);
         }
@@ -910,32 +910,32 @@ namespace SqlFunctions
         {
           continue;
         }
-        row.rs("CatalogName", column.GetCatalogName());
-        row.rs("SchemaName", column.GetSchemaName());
-        row.rs("TableName", column.GetTableName());
-        row.rs("ColumnName", column.GetColumnName());
-        row.rs("DataType", Convert.ToString(column.GetDataType()));
-        row.rs("DataTypeName", column.GetDataTypeName());
+        row.SetStringField("CatalogName", column.GetCatalogName());
+        row.SetStringField("SchemaName", column.GetSchemaName());
+        row.SetStringField("TableName", column.GetTableName());
+        row.SetStringField("ColumnName", column.GetColumnName());
+        row.SetStringField("DataType", Convert.ToString(column.GetDataType()));
+        row.SetStringField("DataTypeName", column.GetDataTypeName());
         // Size, scale and precision use -1 to mean "not known". Those cells are left unset rather
         // than filled with "-1".
         if (column.GetColumnSize() > -1)
         {
-          row.rs("Length", Convert.ToString(column.GetColumnSize()));
+          row.SetStringField("Length", Convert.ToString(column.GetColumnSize()));
         }
         if (column.GetScale() > -1)
         {
-          row.rs("NumericScale", Convert.ToString(column.GetScale()));
+          row.SetStringField("NumericScale", Convert.ToString(column.GetScale()));
         }
-        row.rs("IsNullable", Convert.ToString(column.GetIsNullable()));
-        row.rs("Description", column.GetDescription());
-        row.rs("Ordinal", Convert.ToString(column.GetOrdinal()));
-        row.rs("IsAutoIncrement", Convert.ToString(column.GetIsAutoIncrement()));
-        row.rs("IsGeneratedColumn", Convert.ToString(column.GetIsDbGenerated()));
-        row.rs("IsReadOnly", Convert.ToString(column.GetIsReadonly()));
-        row.rs("IsKey", Convert.ToString(column.GetIsKey()));
+        row.SetStringField("IsNullable", Convert.ToString(column.GetIsNullable()));
+        row.SetStringField("Description", column.GetDescription());
+        row.SetStringField("Ordinal", Convert.ToString(column.GetOrdinal()));
+        row.SetStringField("IsAutoIncrement", Convert.ToString(column.GetIsAutoIncrement()));
+        row.SetStringField("IsGeneratedColumn", Convert.ToString(column.GetIsDbGenerated()));
+        row.SetStringField("IsReadOnly", Convert.ToString(column.GetIsReadonly()));
+        row.SetStringField("IsKey", Convert.ToString(column.GetIsKey()));
         if (column.GetPrecision() > -1)
         {
-          row.rs("NumericPrecision", Convert.ToString(column.GetPrecision()));
+          row.SetStringField("NumericPrecision", Convert.ToString(column.GetPrecision()));
         }
         // Custom columns are filled from the column's extra info, using each entry's Value as the
         // key, in the same order AddColumnColumns declared them.
@@ -947,7 +947,7 @@ namespace SqlFunctions
             while (enumerator.MoveNext())
             {
               CustomColumn customColumn = enumerator.Current;
-              row.rs(customColumn.Name, column.GetExtraInfo(customColumn.Value));
+              row.SetStringField(customColumn.Name, column.GetExtraInfo(customColumn.Value));
             }
           }
           finally
@@ -958,13 +958,13 @@ namespace SqlFunctions
             }
           }
         }
-        row.rs("IsHidden", Convert.ToString(column.GetIsHidden()));
+        row.SetStringField("IsHidden", Convert.ToString(column.GetIsHidden()));
         // Key-only rows are forced to IsKey=true and IsForeignKey=false, whatever the source
         // column says.
         if (mode == 3)
         {
-          row.rs("IsKey", "true");
-          row.rs("IsForeignKey", "false");
+          row.SetStringField("IsKey", "true");
+          row.SetStringField("IsForeignKey", "false");
         }
         if (mode == 4 || mode == 2)
         {
@@ -982,7 +982,7 @@ namespace SqlFunctions
           SqlExpression expression;
           if (mode == 2 && column.GetIsKey())
           {
-            row.rs("IsForeignKey", "false");
+            row.SetStringField("IsForeignKey", "false");
             rows.Add(row);
           }
           reference = column.GetReference();
@@ -1078,16 +1078,16 @@ namespace SqlFunctions
               {
                 foreignKeyName = BuildForeignKeyName(column, referencedCatalog, referencedSchema, referencedTable, referencedColumn);
               }
-              keyRow.rs("IsKey", "false");
-              keyRow.rs("IsForeignKey", "true");
-              keyRow.rs("PrimaryKeyName", BuildPrimaryKeyName(referencedCatalog, referencedSchema, referencedTable, referencedColumn));
-              keyRow.rs("ForeignKeyName", foreignKeyName);
+              keyRow.SetStringField("IsKey", "false");
+              keyRow.SetStringField("IsForeignKey", "true");
+              keyRow.SetStringField("PrimaryKeyName", BuildPrimaryKeyName(referencedCatalog, referencedSchema, referencedTable, referencedColumn));
+              keyRow.SetStringField("ForeignKeyName", foreignKeyName);
               // A missing catalog or schema on the reference falls back to the connection's
               // current catalog or schema. An empty string is kept as it is.
-              keyRow.rs("ReferencedCatalogName", (referencedCatalog != null) ? referencedCatalog : connection.GetCatalogName());
-              keyRow.rs("ReferencedSchemaName", (referencedSchema != null) ? referencedSchema : connection.GetSchemaName());
-              keyRow.rs("ReferencedTableName", referencedTable);
-              keyRow.rs("ReferencedColumnName", referencedColumn);
+              keyRow.SetStringField("ReferencedCatalogName", (referencedCatalog != null) ? referencedCatalog : connection.GetCatalogName());
+              keyRow.SetStringField("ReferencedSchemaName", (referencedSchema != null) ? referencedSchema : connection.GetSchemaName());
+              keyRow.SetStringField("ReferencedTableName", referencedTable);
+              keyRow.SetStringField("ReferencedColumnName", referencedColumn);
               rows.Add(keyRow);
             }
           }
@@ -1122,10 +1122,10 @@ namespace SqlFunctions
       {
         Binding row = ReaderFactory.CreateReader();
         SpInfo procedureInfo = procedures.ProcedureAt(i);
-        row.rs("CatalogName", procedureInfo.GetCatalogName());
-        row.rs("SchemaName", procedureInfo.GetSchemaName());
-        row.rs("ProcedureName", procedureInfo.GetProcedureName());
-        row.rs("Description", procedureInfo.GetDescription());
+        row.SetStringField("CatalogName", procedureInfo.GetCatalogName());
+        row.SetStringField("SchemaName", procedureInfo.GetSchemaName());
+        row.SetStringField("ProcedureName", procedureInfo.GetProcedureName());
+        row.SetStringField("Description", procedureInfo.GetDescription());
         rows.Add(row);
       }
       ExpressionList<Binding> result = rows;
@@ -1156,21 +1156,21 @@ namespace SqlFunctions
       {
         Binding row = ReaderFactory.CreateReader();
         SpParameterInfo parameterInfo = procedureParameters.ParameterAt(i);
-        row.rs("CatalogName", parameterInfo.GetCatalogName());
-        row.rs("SchemaName", parameterInfo.GetSchemaName());
-        row.rs("ProcedureName", parameterInfo.GetProcedureName());
-        row.rs("ColumnName", parameterInfo.GetParameterName());
+        row.SetStringField("CatalogName", parameterInfo.GetCatalogName());
+        row.SetStringField("SchemaName", parameterInfo.GetSchemaName());
+        row.SetStringField("ProcedureName", parameterInfo.GetProcedureName());
+        row.SetStringField("ColumnName", parameterInfo.GetParameterName());
         // Direction, type, precision, length and scale are stored as strings without the -1 checks
         // used for columns, so unknown values show as "-1".
-        row.rs("Direction", Convert.ToString(parameterInfo.GetParamType()));
-        row.rs("DataType", Convert.ToString(parameterInfo.GetDataType()));
-        row.rs("DataTypeName", parameterInfo.GetDataTypeName());
-        row.rs("NumericPrecision", Convert.ToString(parameterInfo.GetPrecision()));
-        row.rs("Length", Convert.ToString(parameterInfo.GetColumnSize()));
-        row.rs("NumbericScale", Convert.ToString(parameterInfo.GetScale()));
-        row.rs("IsNullable", Convert.ToString(parameterInfo.GetIsNullable()));
-        row.rs("Description", parameterInfo.GetDescription());
-        row.rs("Ordinal", Convert.ToString(parameterInfo.GetOrdinal()));
+        row.SetStringField("Direction", Convert.ToString(parameterInfo.GetParamType()));
+        row.SetStringField("DataType", Convert.ToString(parameterInfo.GetDataType()));
+        row.SetStringField("DataTypeName", parameterInfo.GetDataTypeName());
+        row.SetStringField("NumericPrecision", Convert.ToString(parameterInfo.GetPrecision()));
+        row.SetStringField("Length", Convert.ToString(parameterInfo.GetColumnSize()));
+        row.SetStringField("NumbericScale", Convert.ToString(parameterInfo.GetScale()));
+        row.SetStringField("IsNullable", Convert.ToString(parameterInfo.GetIsNullable()));
+        row.SetStringField("Description", parameterInfo.GetDescription());
+        row.SetStringField("Ordinal", Convert.ToString(parameterInfo.GetOrdinal()));
         rows.Add(row);
       }
       ExpressionList<Binding> result = rows;
@@ -1198,12 +1198,12 @@ namespace SqlFunctions
     private static Binding CreateQueryStatsRow(CacheEntry2 entry)
     {
       Binding row = ReaderFactory.CreateReader();
-      row.rs("Id", entry.Id);
-      row.rs("ConnectionId", entry.DataSource);
-      row.rs("Sql", entry.OriginalQuery);
-      row.rs("IsRunning", entry.Enabled ? "true" : "false");
-      row.rs("StartTime", (entry.Options == null) ? null : entry.Options.z("yyyy-MM-dd HH:mm:ss"));
-      row.rs("AffectedRows", Convert.ToString(entry.Hits));
+      row.SetStringField("Id", entry.Id);
+      row.SetStringField("ConnectionId", entry.DataSource);
+      row.SetStringField("Sql", entry.OriginalQuery);
+      row.SetStringField("IsRunning", entry.Enabled ? "true" : "false");
+      row.SetStringField("StartTime", (entry.Options == null) ? null : entry.Options.z("yyyy-MM-dd HH:mm:ss"));
+      row.SetStringField("AffectedRows", Convert.ToString(entry.Hits));
       Binding result = row;
       return result;
     }
@@ -1646,7 +1646,7 @@ namespace SqlFunctions
         while (enumerator.MoveNext())
         {
           Binding row = enumerator.Current;
-          string cellValue = row.pK(columnName);
+          string cellValue = row.GetString(columnName);
           if (cellValue != null)
           {
             bool matches = false;
@@ -1968,8 +1968,8 @@ namespace SqlFunctions
     private static Binding CreateSqlInfoRow(string name, string value)
     {
       Binding row = ReaderFactory.CreateReader();
-      row.rs("NAME", name);
-      row.rs("VALUE", value);
+      row.SetStringField("NAME", name);
+      row.SetStringField("VALUE", value);
       Binding result = row;
       return result;
     }
@@ -1977,8 +1977,8 @@ namespace SqlFunctions
     private static Binding CreateOptionRow(string name, string value)
     {
       Binding row = ReaderFactory.CreateReader();
-      row.rs("Name", name);
-      row.rs("Value", value);
+      row.SetStringField("Name", name);
+      row.SetStringField("Value", value);
       Binding result = row;
       return result;
     }

@@ -35,7 +35,7 @@ namespace SqlFunctions
                 if (rs != null && rs.GetCount() > 0) {
                     // The script's first row decides the value. When autocommit is missing or
                     // unparsable it counts as true, and so does an empty result.
-                    result = Utilities.ParseBool(rs.GetAt(0).pK("autocommit"), true);
+                    result = Utilities.ParseBool(rs.GetAt(0).GetString("autocommit"), true);
                 } else {
                     result = true;
                 }
@@ -196,7 +196,7 @@ namespace SqlFunctions
 
                 if (rs != null) {
                     foreach (Binding row in rs) {
-                        catalogs.Add(row.pK("BaseCatalogName"));
+                        catalogs.Add(row.GetString("BaseCatalogName"));
                     }
                 }
             } else {
@@ -234,7 +234,7 @@ namespace SqlFunctions
                 if (rs != null) {
                     foreach (Binding row in rs) {
                         ExtraInfoMap dv = ToExtraInfo(row);
-                        schemas.Add(new SchemaInfo(row.pK("BaseCatalogName"), row.pK("BaseSchemaName"), dv));
+                        schemas.Add(new SchemaInfo(row.GetString("BaseCatalogName"), row.GetString("BaseSchemaName"), dv));
                     }
                 }
             } else {
@@ -355,28 +355,28 @@ namespace SqlFunctions
                     // name only when the provider reports multi-catalog or multi-schema support.
                     // Otherwise every index is reported under the connection's catalog and schema.
                     if (supports_schema || supports_catalog) {
-                        if (row.pK("BaseCatalogName") != null) {
-                            cat = row.pK("BaseCatalogName");
+                        if (row.GetString("BaseCatalogName") != null) {
+                            cat = row.GetString("BaseCatalogName");
                         }
-                        if (supports_schema && row.pK("BaseSchemaName") != null) {
-                            sch = row.pK("BaseSchemaName");
+                        if (supports_schema && row.GetString("BaseSchemaName") != null) {
+                            sch = row.GetString("BaseSchemaName");
                         }
                     }
 
                     // The table parameter is overwritten by each row that names a table. A later
                     // row without TableName therefore keeps the previous row's table, not the one
                     // the caller passed in.
-                    if (row.pK("TableName") != null) {
-                        table = row.pK("TableName");
+                    if (row.GetString("TableName") != null) {
+                        table = row.GetString("TableName");
                     }
 
-                    string column_name = row.pK("ColumnName");
-                    string index_name = row.pK("IndexName");
+                    string column_name = row.GetString("ColumnName");
+                    string index_name = row.GetString("IndexName");
                     // When IndexType is missing or cannot be parsed, it defaults to 3.
-                    int index_type = Utilities.ParseInt(row.pK("IndexType"), 3);
+                    int index_type = Utilities.ParseInt(row.GetString("IndexType"), 3);
 
-                    bool iskey = Utilities.ParseBool(row.pK("IsKey"), false);
-                    bool isunique = Utilities.ParseBool(row.pK("IsUnique"), false);
+                    bool iskey = Utilities.ParseBool(row.GetString("IsKey"), false);
+                    bool isunique = Utilities.ParseBool(row.GetString("IsUnique"), false);
 
                     // A row with no index name is treated as its own index named after the column.
                     // For example, column Id becomes "Id_Index".
@@ -438,16 +438,16 @@ namespace SqlFunctions
                 rs = ExecuteRows(null, null, 0, _stmt, native_properties, 0, ExecuteMode.ExecuteQuery);
 
                 foreach (Binding row in rs) {
-                    string p_cat = row.pK("BaseCatalogName");
-                    string p_schema = row.pK("BaseSchemaName");
-                    string p_name = row.pK("ProcedureName");
-                    string p_type = row.pK("ProcedureType");
+                    string p_cat = row.GetString("BaseCatalogName");
+                    string p_schema = row.GetString("BaseSchemaName");
+                    string p_name = row.GetString("ProcedureName");
+                    string p_type = row.GetString("ProcedureType");
 
                     if (Utilities.IsNullOrEmpty(p_type)) {
                         p_type = "PROCEDURE";
                     }
 
-                    string p_desc = row.pK("Description");
+                    string p_desc = row.GetString("Description");
                     // A row passes the filter when the caller gave no catalog, or the row has no
                     // catalog, or the two match under StringUtil.n. The schema filter follows the
                     // same rule.
@@ -487,7 +487,7 @@ namespace SqlFunctions
             if (Utilities.FileExists(Utilities.CombinePath(connection.GetSchemaLocation(), sys_file)) || GetProvider().a(sys_file)) {
                 ExtraInfoMap native_properties = new ExtraInfoMap();
                 Binding info = ReaderFactory.CreateReader();
-                info.rs("description", "Stored procedure listing from sys script.");
+                info.SetStringField("description", "Stored procedure listing from sys script.");
 
                 string _stmt = Utilities.CombinePath(connection.GetSchemaLocation(), sys_file);
 
@@ -506,26 +506,26 @@ namespace SqlFunctions
 
                 ExpressionList<SpParameterInfo> aik_sps = new ExpressionList<SpParameterInfo>();
                 foreach (Binding row in rs) {
-                    string p_cat = row.pK("BaseCatalogName");
-                    string p_schema = row.pK("BaseSchemaName");
-                    string procedure_name = row.pK("ProcedureName");
+                    string p_cat = row.GetString("BaseCatalogName");
+                    string p_schema = row.GetString("BaseSchemaName");
+                    string procedure_name = row.GetString("ProcedureName");
 
                     // Rows without a procedure name are skipped, and they do not use up an
                     // ordinal. Parameter ordinals therefore start at 0 and have no gaps.
                     if (!Utilities.IsNullOrEmpty(procedure_name)) {
 
-                        string param_name = row.pK("ParameterName");
-                        string direction = row.pK("Direction");
-                        string aikiant_type_name = row.pK("SystemDataType");
-                        string length = row.pK("ColumnSize");
+                        string param_name = row.GetString("ParameterName");
+                        string direction = row.GetString("Direction");
+                        string aikiant_type_name = row.GetString("SystemDataType");
+                        string length = row.GetString("ColumnSize");
 
                         // A parameter with no reported size is given a length of 2000.
                         if (Utilities.IsNullOrEmpty(length)) {
                             length = "2000";
                         }
 
-                        string scale = row.pK("NumericScale");
-                        string desc = row.pK("Description");
+                        string scale = row.GetString("NumericScale");
+                        string desc = row.GetString("Description");
 
                         ExtraInfoMap col_props = ToExtraInfo(row);
 
@@ -712,24 +712,24 @@ namespace SqlFunctions
             for (int i = 0; i < rs.GetCount(); i++) {
                 Binding _row = rs.GetAt(i);
 
-                string data_type = _row.pK("SystemDataType");
+                string data_type = _row.GetString("SystemDataType");
                 data_type = ResolveColumnType(data_type);
 
                 // The scale is looked up under several column names in turn: NumericScale, then
                 // decimal_digits, then scale. The repeated NumericScale read gives nothing new.
-                string scale = _row.pK("NumericScale");
+                string scale = _row.GetString("NumericScale");
 
                 if (scale == null) {
-                    scale = _row.pK("NumericScale");
+                    scale = _row.GetString("NumericScale");
                 }
                 if (scale == null) {
-                    scale = _row.pK("decimal_digits");
+                    scale = _row.GetString("decimal_digits");
                 }
                 if (scale == null) {
-                    scale = _row.pK("scale");
+                    scale = _row.GetString("scale");
                 }
 
-                string length = _row.pK("ColumnSize");
+                string length = _row.GetString("ColumnSize");
 
                 // The length is normalised for the resolved type before the scale is derived from
                 // it, so ResolveScale sees the formatted length.
@@ -737,17 +737,17 @@ namespace SqlFunctions
 
                 scale = DataAccessBase.ResolveScale(length, scale, data_type);
 
-                string is_nullable = _row.pK("IsNullable");
+                string is_nullable = _row.GetString("IsNullable");
 
                 if (is_nullable == null) {
-                    is_nullable = _row.pK("is_nullable");
+                    is_nullable = _row.GetString("is_nullable");
                 }
 
                 string base_table_name;
 
                 // Take BaseTableName if supported
                 if (supports_multiple_schemas || supports_multiple_catalogs) {
-                    base_table_name = _row.pK("TableName");
+                    base_table_name = _row.GetString("TableName");
                     if (Utilities.IsNullOrEmpty(base_table_name)) {
                         base_table_name = table_name;
                     }
@@ -756,12 +756,12 @@ namespace SqlFunctions
                     base_table_name = table_name;
                 }
 
-                string owned_by_db = _row.pK("IsOwnedByDB");
-                bool isHidden = Utilities.ParseBool(_row.pK("IsHidden"), false);
+                string owned_by_db = _row.GetString("IsOwnedByDB");
+                bool isHidden = Utilities.ParseBool(_row.GetString("IsHidden"), false);
 
                 // Normalize hidden columns.
                 if (!isHidden && normalize_schema) {
-                    string normalized = _row.pK("Normalized");
+                    string normalized = _row.GetString("Normalized");
 
                     if (!Utilities.IsNullOrEmpty(normalized) && !Utilities.ParseBool(normalized, true)) {
                         isHidden = true;
@@ -774,7 +774,7 @@ namespace SqlFunctions
                     continue;
                 }
 
-                string colname = _row.pK("ColumnName");
+                string colname = _row.GetString("ColumnName");
 
                 // This uppercase step is undone whenever the row itself supplies TableName or
                 // ColumnName, because those row values overwrite both names below.
@@ -792,32 +792,32 @@ namespace SqlFunctions
 
                 // Take BaseCatalogName and BaseSchemaName if supported
                 if (supports_multiple_schemas || supports_multiple_catalogs) {
-                    if (_row.pK("BaseCatalogName") != null) {
-                        cat = _row.pK("BaseCatalogName");
+                    if (_row.GetString("BaseCatalogName") != null) {
+                        cat = _row.GetString("BaseCatalogName");
                     }
 
-                    if (supports_multiple_schemas && _row.pK("BaseSchemaName") != null) {
-                        sch = _row.pK("BaseSchemaName");
+                    if (supports_multiple_schemas && _row.GetString("BaseSchemaName") != null) {
+                        sch = _row.GetString("BaseSchemaName");
                     }
                 }
 
-                if (_row.pK("TableName") != null) {
-                    base_table_name = _row.pK("TableName");
+                if (_row.GetString("TableName") != null) {
+                    base_table_name = _row.GetString("TableName");
                 }
 
-                if (_row.pK("ColumnName") != null) {
-                    colname = _row.pK("ColumnName");
+                if (_row.GetString("ColumnName") != null) {
+                    colname = _row.GetString("ColumnName");
                 }
 
-                bool iskey = Utilities.ParseBool(_row.pK("IsKey"), false);
-                bool isreadonly = Utilities.ParseBool(_row.pK("IsReadOnly"), false);
-                bool isdbgenerated = Utilities.ParseBool(_row.pK("IsDBGenerated"), false);
+                bool iskey = Utilities.ParseBool(_row.GetString("IsKey"), false);
+                bool isreadonly = Utilities.ParseBool(_row.GetString("IsReadOnly"), false);
+                bool isdbgenerated = Utilities.ParseBool(_row.GetString("IsDBGenerated"), false);
 
-                bool isautoincrement = Utilities.ParseBool(_row.pK("IsAutoIncrement"), false);
+                bool isautoincrement = Utilities.ParseBool(_row.GetString("IsAutoIncrement"), false);
 
-                string desc = _row.pK("Description");
-                string strproperties = _row.pK("Properties");
-                string reference = _row.pK("references");
+                string desc = _row.GetString("Description");
+                string strproperties = _row.GetString("Properties");
+                string reference = _row.GetString("references");
 
                 ExtraInfoMap extra = ToExtraInfo(_row);
 
@@ -942,11 +942,11 @@ namespace SqlFunctions
                 }
 
                 foreach (Binding row in rs) {
-                    string base_cat = row.pK("BaseCatalogName");
-                    string base_sch = row.pK("BaseSchemaName");
-                    string name = row.pK("TableName");
-                    string desc = row.pK("Description");
-                    bool isHidden = Utilities.ParseBool(row.pK("IsHidden"), false);
+                    string base_cat = row.GetString("BaseCatalogName");
+                    string base_sch = row.GetString("BaseSchemaName");
+                    string name = row.GetString("TableName");
+                    string desc = row.GetString("Description");
+                    bool isHidden = Utilities.ParseBool(row.GetString("IsHidden"), false);
 
                     bool b_catalog = (catalog == null || base_cat == null || StringUtil.n(catalog, base_cat));
                     bool b_schema = (schema == null || base_sch == null || StringUtil.n(schema, base_sch));
@@ -955,7 +955,7 @@ namespace SqlFunctions
                         ExtraInfoMap dv = ToExtraInfo(row);
 
                         // Check skip get deleted settings.
-                        bool get_deleted = Utilities.ParseBool(row.pK("SupportGetDeleted"), true);
+                        bool get_deleted = Utilities.ParseBool(row.GetString("SupportGetDeleted"), true);
 
                         if (get_deleted) {
                             string lcase_table = Utilities.ToLowerInvariant(name);
@@ -1001,7 +1001,7 @@ namespace SqlFunctions
                     ExpressionList<Binding> rs = ExecuteFile(sys_file, true);
                     Binding _row = rs.GetAt(0);
 
-                    string methods = _row.pK("info:methods");
+                    string methods = _row.GetString("info:methods");
 
                     if (methods == null || !methods.ToLower().Contains("post")) {
                         throw ErrorFactory.W("ExecuteException", "The query cannot be executed: [CREATE TABLE] is not supported.");
@@ -1051,7 +1051,7 @@ namespace SqlFunctions
                     ExpressionList<Binding> rs = ExecuteFile(sys_file, true);
                     Binding _row = rs.GetAt(0);
 
-                    string methods = _row.pK("info:methods");
+                    string methods = _row.GetString("info:methods");
 
                     // A DROP needs "delete" among the script methods. A missing table is an error
                     // unless IF EXISTS was given.
@@ -1119,7 +1119,7 @@ namespace SqlFunctions
                     ExpressionList<Binding> rs = ExecuteFile(sys_file, true);
                     Binding _row = rs.GetAt(0);
 
-                    string methods = _row.pK("info:methods");
+                    string methods = _row.GetString("info:methods");
 
                     // An ALTER needs "merge" among the script methods.
                     if (methods == null || !methods.ToLower().Contains("merge")) {
@@ -1213,10 +1213,10 @@ namespace SqlFunctions
         private static ExtraInfoMap ToExtraInfo(Binding dlo)
         {
             ExtraInfoMap props = new ExtraInfoMap();
-            foreach (string s in dlo.pv()) {
+            foreach (string s in dlo.GetNames()) {
                 // This skips null values.
-                if (dlo.rG(s, 0) != null) {
-                    props.a(s, dlo.rG(s, 0));
+                if (dlo.GetStringAt(s, 0) != null) {
+                    props.a(s, dlo.GetStringAt(s, 0));
                 }
             }
             return props;

@@ -366,7 +366,7 @@ namespace SqlFunctions
                 // Readers can then tell a stored null apart from a column that was never set.
                 if (value.GetValueType() == SqlValueType.NULL)
                 {
-                    row.rs("null:" + key, "true");
+                    row.SetStringField("null:" + key, "true");
                     columnNames.Add(key);
                 }
                 else
@@ -396,7 +396,7 @@ namespace SqlFunctions
                     {
                         text = value.GetValueAsString((string)null);
                     }
-                    row.rs(key, text);
+                    row.SetStringField(key, text);
                     columnNames.Add(key);
                 }
             }
@@ -526,7 +526,7 @@ namespace SqlFunctions
                 {
                     // A NamedException from the lookup leaves actual null, so the row counts as
                     // having no value.
-                    actual = row.pK(key);
+                    actual = row.GetString(key);
                 }
                 catch (NamedException)
                 {

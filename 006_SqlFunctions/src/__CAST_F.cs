@@ -728,12 +728,12 @@ namespace SqlFunctions {
                         try {
                             String line = "";
                             Binding lastRow = results.GetAt(results.GetCount()-1);
-                            String[] colNames = lastRow.pv();
+                            String[] colNames = lastRow.GetNames();
                             for (int index = 0; index < colNames.Length; index++){
                                 if (line.Length > 0){
                                     line += " ; ";
                                 }
-                                line += colNames[index] + " : " + lastRow.rG(colNames[index], 0);
+                                line += colNames[index] + " : " + lastRow.GetStringAt(colNames[index], 0);
                             }
                             connection.SetAttribute("[LastResults] " + line + "\r\n", 5);
                         } catch (NamedException){
