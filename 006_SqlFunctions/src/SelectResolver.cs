@@ -48,7 +48,7 @@ internal class SelectResolver : QueryNode<IDataConnection> {
         Assertions.W(columnAlt != null);
         // The parent is read before cG is called and is then told to swap the old node for the
         // copy, so the expression tree points at the node kept in the group.
-        ColumnSource parent = columnAlt.rL();
+        ColumnSource parent = columnAlt.GetSource();
         BaseQueryNode newColumn = columnAlt.cG(column, this);
         newColumn.rH(selOrder);
         if (parent != null)
@@ -113,7 +113,7 @@ internal class SelectResolver : QueryNode<IDataConnection> {
       ComparerStore<string, NodeGroupSet> rs = new ComparerStore<string, NodeGroupSet>(new CaseInsensitiveComparer());
       foreach (NodeGroup occur in Values)
         foreach (BaseQueryNode column in occur.GetNodes()) {
-          string tName = column.Np().GetFullName();
+          string tName = column.GetTable().GetFullName();
           NodeGroupSet group;
           if (rs.ContainsKey(tName))
             group = rs.k(tName);
@@ -176,18 +176,18 @@ internal class SelectResolver : QueryNode<IDataConnection> {
   }
 
   private static void ThrowStarNotAllowed(BaseQueryNode c) {
-    ColumnSource p = c == null ? null : c.rL();
-    while (p != null && p.rL() != null)
-      p = p.rL();
+    ColumnSource p = c == null ? null : c.GetSource();
+    while (p != null && p.GetSource() != null)
+      p = p.GetSource();
     throw new Exception("* cannot be put into clause " + p.rQ());
   }
 
   private static void ThrowUnknownColumn(BaseQueryNode c, Exception e) {
-    string colName = c == null ? ".." : c.NT();
-    ColumnSource p = c == null ? null : c.rL();
+    string colName = c == null ? ".." : c.GetName2();
+    ColumnSource p = c == null ? null : c.GetSource();
     if (p != null) {
-      while (p.rL() != null)
-        p = p.rL();
+      while (p.GetSource() != null)
+        p = p.GetSource();
       throw new Exception("Unknown column name '" + colName
         + "'in " + p.rQ(), e);
     }
@@ -216,14 +216,14 @@ internal class SelectResolver : QueryNode<IDataConnection> {
         newSet.Add(column);
       foreach (BaseQueryNode column in newSet) {
 
-      string columnName = column.NT();
-      string extColKey = column.Np().GetName();
+      string columnName = column.GetName2();
+      string extColKey = column.GetTable().GetName();
 
       // '*': extend it to the inner columns
       if (columnName.Equals("*")) {
         foreach (ColumnNodeMap.NodeGroup occur in second.Values) {
           if (occur.HasMultipleVisible())
-            ThrowDuplicateColumn(column.NT(), column.Np());
+            ThrowDuplicateColumn(column.GetName2(), column.GetTable());
           int selFrom = column.Uc();
           // The star is removed once per inner group; RemoveNode asserts that the node has a
           // group, so at least one inner group is expected.
@@ -241,7 +241,7 @@ internal class SelectResolver : QueryNode<IDataConnection> {
         if (second.ContainsKey(key)) {
           ColumnNodeMap.NodeGroup newColumn = second.k(key);
           if (newColumn.HasMultipleVisible())
-            ThrowDuplicateColumn(column.NT(), column.Np());
+            ThrowDuplicateColumn(column.GetName2(), column.GetTable());
           foreach (BaseQueryNode c in newColumn.GetNodes()) {
             if (c.rK())
               continue;
@@ -263,19 +263,19 @@ internal class SelectResolver : QueryNode<IDataConnection> {
   }
 
   private void RegisterColumn(BaseQueryNode column) {
-    Assertions.W(column.Np() != null);
+    Assertions.W(column.GetTable() != null);
       selectedColumns.AddNode(CountDepth(), -1, column);
   }
 
   protected void ExpandWildcardColumns(BaseQueryNode column, ExpressionList<SqlTable> tmpTables) {
     Assertions.W(column != null);
-    Assertions.W(column.rb() || !StringHelpers.IsNullOrEmpty(column.NT()));
-    SqlTable columnTable = column.Np();
+    Assertions.W(column.rb() || !StringHelpers.IsNullOrEmpty(column.GetName2()));
+    SqlTable columnTable = column.GetTable();
     String columnName;
     // Only columns without a table are resolved here; with exactly one table the column is bound
     // to it.
     if (columnTable == null) {
-      columnName = column.NT();
+      columnName = column.GetName2();
       if (tmpTables.GetCount() == 0)
         ThrowUnknownColumn(column, null);
       // An unqualified "*" over several FROM tables is expanded into one copy per table, including
@@ -425,7 +425,7 @@ internal class SelectResolver : QueryNode<IDataConnection> {
       foreach (Expression subnode in subnodes)
         CollectServerTables(subnode, to);
     if (node is BaseQueryNode) {
-      SqlTable table = ((BaseQueryNode) node).Np();
+      SqlTable table = ((BaseQueryNode) node).GetTable();
       if (table != null) {
         string tableName = table.GetAlias();
         if ((tableName != null) &&
@@ -585,7 +585,7 @@ internal class SelectResolver : QueryNode<IDataConnection> {
         selFrom = FindSelectedColumn(column, columns);
       if (selFrom >= 0) {
         SqlColumn selColumn = columns.Get(selFrom);
-        ColumnSource domObj = node.rL();
+        ColumnSource domObj = node.GetSource();
         Expression columnNew = BuildExpression(selColumn,
           selColumn.GetAlias(), domObj, userJoin,
           isCritSel, tables);
@@ -635,10 +635,10 @@ internal class SelectResolver : QueryNode<IDataConnection> {
       return -1;
     // Only a column directly under one top-level node can refer to a select-list alias; deeper
     // nesting returns -1.
-    if ((reference.rL() != null) && (reference.rL().rL() != null))
+    if ((reference.GetSource() != null) && (reference.GetSource().rL() != null))
       return -1;
     string columnName = reference.UG();
-    SqlTable domTable = reference.Np();
+    SqlTable domTable = reference.GetTable();
     string tableAlias = domTable == null ? null : domTable.GetAlias();
     int prevSolution = -1, solution = -1;
     foreach (SqlColumn elem in color) {
@@ -802,15 +802,15 @@ internal class SelectResolver : QueryNode<IDataConnection> {
       foreach (BaseQueryNode alt in c.AsList()) {
         tableStar |= alt.rF();
 
-        if (StringHelpers.AreEqualIgnoreCase(alt.NT(), "*")) {
+        if (StringHelpers.AreEqualIgnoreCase(alt.GetName2(), "*")) {
           // "*" is rejected where rK or rY holds, and inside an aggregate unless the outermost
           // aggregate's UT allows it.
           if (alt.rK() || alt.rY())
             ThrowStarNotAllowed(alt);
           if (alt.rF()) {
             ColumnSource ault = alt;
-            while (ault.rL() != null)
-              ault = ault.rL();
+            while (ault.GetSource() != null)
+              ault = ault.GetSource();
             if (ault.rF() && !((IAggregate) ault).UT())
               ThrowStarNotAllowed(alt);
           }
@@ -847,9 +847,9 @@ internal class SelectResolver : QueryNode<IDataConnection> {
   private static void AddRoot(BaseQueryNode column, TypedHashtable<Expression, Expression> to) {
     Expression rootColumn = column;
     ColumnSource rootTest = rootColumn;
-    while ((rootTest is Expression) && (rootTest.rL() != null)) {
+    while ((rootTest is Expression) && (rootTest.GetSource() != null)) {
       rootColumn = (Expression) rootTest;
-      rootTest = rootTest.rL();
+      rootTest = rootTest.GetSource();
     }
     to.Replace(rootColumn, rootColumn);
   }

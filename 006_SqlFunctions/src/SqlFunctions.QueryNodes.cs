@@ -1287,7 +1287,7 @@ namespace SqlFunctions
             while (i < group.GetCount())
             {
                 DynamicValue member = group.GetAt(i);
-                for (ColumnSource node = item; node.GetParent() != null; node = node.GetParent())
+                for (ColumnSource node = item; node.GetSource() != null; node = node.GetSource())
                 {
                     if (member == node)
                     {

@@ -1897,7 +1897,7 @@ namespace SqlFunctions {
 		if (!bl) {
 		    // A leaf found in the cache is swapped in its parent for a constant, which is why a
 		    // leaf must have a parent here.
-		    cjh.GetSource().ReplaceChild((Expression)cjh, new ConstantNode(new EvdeFen.Sql.SqlValueExpression(rhs), cjh.GetSource(), cjh.GetAlias()));
+		    cjh.GetSource().ReplaceOperand((Expression)cjh, new ConstantNode(new EvdeFen.Sql.SqlValueExpression(rhs), cjh.GetSource(), cjh.GetAlias()));
 		}
 	    }
 	}
