@@ -1299,10 +1299,10 @@ namespace SqlFunctions {
 
     internal void ApplySettings(String userComposed) {
       ExtraInfoMap props = SchemaHelper.ParseParameters(userComposed);
-      ListEnumerator enumerator = props.q();
+      ListEnumerator enumerator = props.GetKeys();
       while (enumerator.HasMore()) {
         String key = (String)enumerator.NextItem();
-        SetProperty(key, (String) props.l(key));
+        SetProperty(key, (String) props.GetValue(key));
       }
     }
 
@@ -1863,10 +1863,10 @@ namespace SqlFunctions {
       }
       content = StringUtil.h(content, start, end + 1).Replace("\r\n", "\n").Replace("\n", ";");
       ExtraInfoMap settings = SchemaHelper.ParseParameters(content);
-      ListEnumerator enumerator = settings.q();
+      ListEnumerator enumerator = settings.GetKeys();
       while (enumerator.HasMore()) {
         String key = (String)enumerator.NextItem();
-        SetProperty(key, (String)settings.l(key));
+        SetProperty(key, (String)settings.GetValue(key));
       }
     }
 
@@ -2410,7 +2410,7 @@ namespace SqlFunctions {
       String key = name.ToLower();
       if (value == null) {
         if (map.ContainsKey(key)) {
-          map.g(key);
+          map.TakeValue(key);
         }
       } else {
         map.a(key, value);

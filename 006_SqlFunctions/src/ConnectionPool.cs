@@ -52,14 +52,14 @@ namespace SqlFunctions {
       ExtraInfoMap connInfo = SchemaHelper.ParseParameters(connectionString);
 
       // Return raw connection if connection pooling is not enabled
-      if(Utilities.ParseBool((string)connInfo.l(UseConnectionPooling), false)) {
-        int maxSize = Utilities.ParseInt((string)connInfo.l(PoolMaxSize), 100);
+      if(Utilities.ParseBool((string)connInfo.GetValue(UseConnectionPooling), false)) {
+        int maxSize = Utilities.ParseInt((string)connInfo.GetValue(PoolMaxSize), 100);
         // Seconds are converted to milliseconds. Zero or less means wait without limit; for
         // example, 5 gives an absolute deadline of now plus 5000 ms.
-        long deadline = Utilities.ParseInt((string)connInfo.l(PoolWaitTime), 0) * 1000;
+        long deadline = Utilities.ParseInt((string)connInfo.GetValue(PoolWaitTime), 0) * 1000;
         // This is an instance field, so each Acquire overwrites the idle timeout used by later
         // releases.
-        _idleTimeout = Utilities.ParseInt((string)connInfo.l(PoolIdleTimeout), 60) * 1000;
+        _idleTimeout = Utilities.ParseInt((string)connInfo.GetValue(PoolIdleTimeout), 60) * 1000;
         string hashcode = CreateHashCode(connInfo);
         lock(LOCK) {
           if(cleaner == null) {
@@ -203,7 +203,7 @@ namespace SqlFunctions {
     private static string CreateHashCode(ExtraInfoMap connInfo) {
       ConnectionStringBuilder sb = new ConnectionStringBuilder();
       ObjectList codes = new ObjectList();
-      ListEnumerator ienum = connInfo.q();
+      ListEnumerator ienum = connInfo.GetKeys();
       while(ienum.HasMore()) {
         string code = (string)ienum.NextItem();
         codes.Add(code);
@@ -213,7 +213,7 @@ namespace SqlFunctions {
       codes.Sort();
       for(int i = 0; i < codes.GetCount(); i++) {
         string code = (string)codes.GetAt(i);
-        object val = connInfo.l(code);
+        object val = connInfo.GetValue(code);
         if(!(val is string))
           continue;
         string v = (string)val;
@@ -240,12 +240,12 @@ namespace SqlFunctions {
     /// <param name="conn">Connection object</param>
     /// <param name="connInfo">Connection info</param>
     private void SetConnectionProperties(CacheDataConnection conn, ExtraInfoMap connInfo) {
-      ListEnumerator ienum = connInfo.q();
+      ListEnumerator ienum = connInfo.GetKeys();
       while(ienum.HasMore()) {
         string key = (string)ienum.NextItem();
         // The cast assumes every parsed value is a string; a non-string value would throw here,
         // while CreateHashCode skips such values.
-        string v = (string)connInfo.l(key);
+        string v = (string)connInfo.GetValue(key);
         conn.SetConnectionProperty(key, v);
       }
     }

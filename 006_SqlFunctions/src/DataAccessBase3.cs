@@ -2240,7 +2240,7 @@ namespace SqlFunctions
 				flag = i.ContainsKey(name);
 				if (flag)
 				{
-					i.g(name);
+					i.TakeValue(name);
 				}
 			}
 			else

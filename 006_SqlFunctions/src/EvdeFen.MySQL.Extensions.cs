@@ -97,7 +97,7 @@ namespace SqlFunctions
 			bool flag7 = DatePartFunction.datePartMap.ContainsKey(text3);
 			if (flag7)
 			{
-				num2 = (int)DatePartFunction.datePartMap.l(text3);
+				num2 = (int)DatePartFunction.datePartMap.GetValue(text3);
 			}
 			object result;
 			switch (num2)

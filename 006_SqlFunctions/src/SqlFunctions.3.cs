@@ -497,10 +497,10 @@ namespace SqlFunctions {
 			if (info != null) {
 				TextBuilder builder = new TextBuilder () ;
 				builder.TO ("<Root>") ;
-				ListEnumerator keys = info.q () ;
+				ListEnumerator keys = info.GetKeys () ;
 				while (keys.HasMore ()) {
 					String key = (String)keys.NextItem () ;
-					string value = (String)info.l (key) ;
+					string value = (String)info.GetValue (key) ;
 					builder.TO ("<Info name=\"").TO (Utilities.EscapeXml(key)).TO ("\">") ;
 					builder.TO(Utilities.EscapeXml(value)) ;
 					builder.TO ("</Info>") ;

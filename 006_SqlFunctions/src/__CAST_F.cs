@@ -497,12 +497,12 @@ namespace SqlFunctions {
             // Without the flag, the newer value overwrites the older one.
             if (ht.ContainsKey(mappedName) && useInsertSetFidelity) {
 
-                Object obj = ht.l(mappedName);
+                Object obj = ht.GetValue(mappedName);
                 if (obj is ExpressionList<string>) {
                     ((ExpressionList<string>)obj).Add(val);
                 } else {
                     String curVal = (String) obj;
-                    ht.g(mappedName);
+                    ht.TakeValue(mappedName);
                     ExpressionList<string> list = new ExpressionList<string>();
                     list.Add(curVal);
                     list.Add(val);
