@@ -316,7 +316,7 @@ namespace SqlFunctions
 			{
 				// When the row has no cell at this index yet, a fresh counter with a null value is
 				// used.
-				RowCounter counter = row.Count <= index ?
+				RowCounter counter = row.GetCount() <= index ?
 					new RowCounter(null) : (RowCounter)row.GetAt(index);
 				return counter;
 			}
@@ -491,7 +491,7 @@ namespace SqlFunctions
 			/// </summary>
 			public override RowCounter LoadCell(DataRow2 row, int index, bool passThrough)
 			{
-				RowCounter counter = row.Count <= index ? new AggregateCounter(null) :
+				RowCounter counter = row.GetCount() <= index ? new AggregateCounter(null) :
 					(RowCounter)row.GetAt(index);
 				return counter;
 			}
@@ -626,7 +626,7 @@ namespace SqlFunctions
 				// Recorded at bind time. When set, Combine returns the counter without counting
 				// the row.
 				this.passThrough = passThrough;
-				RowCounter counter = row.Count <= index ?
+				RowCounter counter = row.GetCount() <= index ?
 					new RowCounter((object)0) : (RowCounter)row.GetAt(index);
 				return counter;
 			}

@@ -144,7 +144,7 @@ namespace SqlFunctions
                 ColumnInfo[] columnInfo = isawebRs.GetMetadata();
                 for (int i = 0; i < columnInfo.Length; i++)
                 {
-                    rowData.AddValue(new ValueWrapper(isawebRs.GetValue(i), columnInfo[i].GetDataType()));
+                    rowData.AddFlattened(new ValueWrapper(isawebRs.GetValue(i), columnInfo[i].GetDataType()));
                 }
                 result = rowData;
             }

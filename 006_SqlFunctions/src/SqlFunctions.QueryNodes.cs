@@ -349,7 +349,7 @@ namespace SqlFunctions
                 }
                 // The row value is also kept on the node, so CompareValue, IsNull and the type
                 // queries later reflect the most recently resolved row.
-                value = row.rM(columnIndex);
+                value = row.GetAt(columnIndex);
             }
             DynamicValue result = value;
             return result;
@@ -358,7 +358,7 @@ namespace SqlFunctions
         public virtual DynamicValue Aggregate(DataRow2 row)
         {
             // Out-of-range or missing result positions give null rather than an exception.
-            DynamicValue result = (resultIndex < 0 || row == null || row.Count <= resultIndex) ? null : row.rM(resultIndex);
+            DynamicValue result = (resultIndex < 0 || row == null || row.GetCount() <= resultIndex) ? null : row.GetAt(resultIndex);
             return result;
         }
 

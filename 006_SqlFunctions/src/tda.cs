@@ -1058,7 +1058,7 @@ namespace SqlFunctions {
 			    if (!bl) {
 				// Remove the trailing inner key columns
 				test = innerKeyTerms.GetCount();
-				i = cur.Count - 1;
+				i = cur.GetCount() - 1;
 				while (i >= 0 && test > 0) {
 				    cur.RemoveAt(i);
 				    i--;
@@ -1100,7 +1100,7 @@ namespace SqlFunctions {
 
 			    // Remove the trailing outer key columns
 			    test = outerKeyTerms.GetCount();
-			    int l = cur.Count - 1;
+			    int l = cur.GetCount() - 1;
 			    while (l >= 0 && test > 0) {
 				cur.RemoveAt(l);
 				--l;
