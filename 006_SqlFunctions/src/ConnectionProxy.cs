@@ -149,12 +149,12 @@ namespace SqlFunctions
                 GenerateSchemaFilesOption.Begin();
             }
 
-            ColumnSource mode = SqlMetadataHelper.GetColumnSource(connection.GetSchemaLocation(), GetProvider(), table);
+            ResolvedTableKind mode = SqlMetadataHelper.GetColumnSource(connection.GetSchemaLocation(), GetProvider(), table);
             try
             {
                 // Columns come from the schema file when one resolves for the table; otherwise the
                 // request falls to the source, and without a source an empty array is returned.
-                if (mode == ColumnSource.SchemaFile)
+                if (mode == ResolvedTableKind.Script)
                 {
                     ExpressionList<Binding> rsdList = ExecuteFile(table, true);
                     return ProcessColumns(table, rsdList);

@@ -101,8 +101,8 @@ namespace SqlFunctions {
             string scriptName = "CreateSchema";
             string fileName = table + ".rsd";
             try {
-                ColumnSource source = SqlMetadataHelper.GetColumnSource(connection.GetSchemaLocation(), GetProvider(), table);
-                if (source == ColumnSource.SchemaFile) {
+                ResolvedTableKind source = SqlMetadataHelper.GetColumnSource(connection.GetSchemaLocation(), GetProvider(), table);
+                if (source == ResolvedTableKind.Script) {
                     return;
                 }
             } catch (Exception ex) {

@@ -500,11 +500,11 @@ namespace SqlFunctions
     /// <summary>
     /// Gets the source of the column definitions for the given table.
     /// </summary>
-    public static ColumnSource GetColumnSource(string location, DbProvider provider, string tableName)
+    public static ResolvedTableKind GetColumnSource(string location, DbProvider provider, string tableName)
     {
       if (tableName != null && tableName.Length > 0 && EvdeFen.Sql.SqlUtilities.IsDeletedTable(tableName))
       {
-        return ColumnSource.DataAdapterAndWrapper;
+        return ResolvedTableKind.Data;
       }
 
       var columnsFile = "sys_tablecolumns.rsd";
@@ -525,7 +525,7 @@ namespace SqlFunctions
         }
         if ((tablePath.Length > 0 && Utilities.FileExists(tablePath)) || provider.a(tableFile))
         {
-          return ColumnSource.Source;
+          return ResolvedTableKind.Script;
         }
       }
 
@@ -535,25 +535,25 @@ namespace SqlFunctions
       {
         if (Utilities.FileExists(columnsPath) || provider.a(columnsFile))
         {
-          return ColumnSource.Target;
+          return ResolvedTableKind.TableColumns;
         }
         else if (HasSysDataFile(location, provider))
         {
-          return ColumnSource.DataAdapterAndWrapper;
+          return ResolvedTableKind.Data;
         }
-        return ColumnSource.Source;
+        return ResolvedTableKind.Script;
       }
       else
       {
         if (provider.a(columnsFile))
         {
-          return ColumnSource.Target;
+          return ResolvedTableKind.TableColumns;
         }
         else if (HasSysDataFile(location, provider))
         {
-          return ColumnSource.DataAdapterAndWrapper;
+          return ResolvedTableKind.Data;
         }
-        return ColumnSource.Source;
+        return ResolvedTableKind.Script;
       }
     }
 

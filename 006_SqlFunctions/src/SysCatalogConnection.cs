@@ -1232,7 +1232,7 @@ namespace SqlFunctions
             // When a column source for the table already reports OK, no file is generated. Any
             // failure in that check is ignored, and generation goes ahead.
             try {
-                if (SqlMetadataHelper.GetColumnSource(connection.GetSchemaLocation(), GetProvider(), table) == ColumnSource.OK)
+                if (SqlMetadataHelper.GetColumnSource(connection.GetSchemaLocation(), GetProvider(), table) == ResolvedTableKind.Script)
                     return;
             } catch (Exception) { }
 
