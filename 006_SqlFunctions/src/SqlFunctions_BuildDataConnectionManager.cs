@@ -776,7 +776,7 @@ namespace SqlFunctions {
         {
             object value =  
                 (buffers == null) ? null :
-                buffers.NG().UZ()[cursor].GetAt(column).GetValue();
+                buffers.AsBase().UZ()[cursor].GetAt(column).GetValue();
 
             return value;
         }
@@ -791,7 +791,7 @@ namespace SqlFunctions {
             // Releases the result buffers; after this, Next returns false and values read as null.
             if (buffers != null)
             {
-                buffers.rY(true);
+                buffers.CloseCurrent(true);
             }
             buffers = null;
         }
@@ -876,7 +876,7 @@ namespace SqlFunctions {
 
         private int nVisibleColumnRows()
         {
-            QueryBase frame = (buffers == null) ? null : buffers.NG();
+            QueryBase frame = (buffers == null) ? null : buffers.AsBase();
             int _out = (frame == null) ? 0 : frame.UZ().Count;
             return _out;
         }
@@ -888,7 +888,7 @@ namespace SqlFunctions {
             Boolean v = nextPage;
             nextPage = false;
             // The first fetch after execute or Absolute passes true; later fetches pass false.
-            bool _out = buffers.UG(v);
+            bool _out = buffers.FetchAllRows(v);
             return _out;
         }
 
@@ -910,7 +910,7 @@ namespace SqlFunctions {
             else
             {
                 int rows = 
-                    buffers.NG().UZ().Count;
+                    buffers.AsBase().UZ().Count;
 
                 cursor++;
 
@@ -933,7 +933,7 @@ namespace SqlFunctions {
 
         public ColumnInfo[] GetMetadata()
         {
-            ColumnInfo[] columns = buffers.NH();
+            ColumnInfo[] columns = buffers.BuildColumnInfos();
             return columns;
         }
 
@@ -944,7 +944,7 @@ namespace SqlFunctions {
 
         public int GetRowsAffected()
         {
-            int rows = buffers.Ns();
+            int rows = buffers.GetResultCount();
             return rows;
         }
 
@@ -966,7 +966,7 @@ namespace SqlFunctions {
 
         public int GetColumnCount()
         {
-            int _out = buffers.Nc();
+            int _out = buffers.GetColumnCount2();
             return _out;
         }
 
@@ -1053,7 +1053,7 @@ namespace SqlFunctions {
 
         public void AddNextPageWatcher(INextPageWatcher npw)
         {
-            buffers.Uj(npw);
+            buffers.SetPageWatcher(npw);
         }
 
     // comparison for bounds checking
