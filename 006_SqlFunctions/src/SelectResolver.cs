@@ -14,14 +14,14 @@ internal class SelectResolver : QueryNode<IDataConnection> {
     }
 
     /// <summary>
-    /// Nodes for which rK, rY or rZ holds are sorted after every selected column by getting
+    /// Criteria, GROUP BY and ORDER BY nodes (HasNoRows, IsComputed, IsSimple) are sorted after every selected column by getting
     /// Int32.MaxValue. A negative so draws a new order 10000 above the last one handed out: 9999,
     /// then 19999, and so on, leaving room for orders inserted between.
     /// </summary>
     private int GetSelectionOrder(int so, Expression node) {
       int rs;
-      if ((node != null) && (node.rK()
-        || node.rY() || node.rZ()))
+      if ((node != null) && (node.HasNoRows()
+        || node.IsComputed() || node.IsSimple()))
         rs = Int32.MaxValue;
       else {
         if (so >= 0)
@@ -52,7 +52,7 @@ internal class SelectResolver : QueryNode<IDataConnection> {
         BaseQueryNode newColumn = columnAlt.cG(column, this);
         newColumn.rH(selOrder);
         if (parent != null)
-          parent.jx(columnAlt, newColumn);
+          parent.ReplaceOperand(columnAlt, newColumn);
         nodes.Add(newColumn);
       }
 
@@ -60,7 +60,7 @@ internal class SelectResolver : QueryNode<IDataConnection> {
       public bool HasMultipleVisible() {
         int sc = 0;
         foreach (BaseQueryNode c in nodes)
-          if (!c.rK())
+          if (!c.HasNoRows())
             sc++;
         return sc > 1;
       }
@@ -179,7 +179,7 @@ internal class SelectResolver : QueryNode<IDataConnection> {
     ColumnSource p = c == null ? null : c.GetSource();
     while (p != null && p.GetSource() != null)
       p = p.GetSource();
-    throw new Exception("* cannot be put into clause " + p.rQ());
+    throw new Exception("* cannot be put into clause " + p.GetName());
   }
 
   private static void ThrowUnknownColumn(BaseQueryNode c, Exception e) {
@@ -189,7 +189,7 @@ internal class SelectResolver : QueryNode<IDataConnection> {
       while (p.GetSource() != null)
         p = p.GetSource();
       throw new Exception("Unknown column name '" + colName
-        + "'in " + p.rQ(), e);
+        + "'in " + p.GetName(), e);
     }
     throw new Exception("Unknown column name '" + colName + "'", e);
   }
@@ -229,7 +229,7 @@ internal class SelectResolver : QueryNode<IDataConnection> {
           // group, so at least one inner group is expected.
           first.RemoveNode(column);
           foreach (BaseQueryNode extColumn in occur.GetNodes()) {
-            if (extColumn.rK())
+            if (extColumn.HasNoRows())
               continue;
             first.AddNode(extColumn.NM(), selFrom++, extColumn);
             break;
@@ -243,20 +243,20 @@ internal class SelectResolver : QueryNode<IDataConnection> {
           if (newColumn.HasMultipleVisible())
             ThrowDuplicateColumn(column.GetName2(), column.GetTable());
           foreach (BaseQueryNode c in newColumn.GetNodes()) {
-            if (c.rK())
+            if (c.HasNoRows())
               continue;
-            // A named outer column is bound to every matching inner node for which rK does not
+            // A named outer column is bound to every matching inner node that is no criteria
             // hold; duplicates were rejected just above.
             column.Uw(c);
           }
         }
       }
     }
-    // Inner nodes for which rK holds are always carried up into the enclosing map, with no
+    // Inner criteria nodes (HasNoRows) are always carried up into the enclosing map, with no
     // selection order of their own.
     foreach (ColumnNodeMap.NodeGroup list in second.Values)
       foreach (BaseQueryNode column in list.GetNodes()) {
-        if (!column.rK())
+        if (!column.HasNoRows())
           continue;
         first.AddNode(column.NM(), -1, column);
       }
@@ -269,7 +269,7 @@ internal class SelectResolver : QueryNode<IDataConnection> {
 
   protected void ExpandWildcardColumns(BaseQueryNode column, ExpressionList<SqlTable> tmpTables) {
     Assertions.W(column != null);
-    Assertions.W(column.rb() || !StringHelpers.IsNullOrEmpty(column.GetName2()));
+    Assertions.W(column.HasExpression() || !StringHelpers.IsNullOrEmpty(column.GetName2()));
     SqlTable columnTable = column.GetTable();
     String columnName;
     // Only columns without a table are resolved here; with exactly one table the column is bound
@@ -387,10 +387,10 @@ internal class SelectResolver : QueryNode<IDataConnection> {
           // parent link, as isNewTableDef below shows.
           bool isInCrit = (outputDomObjOperation != null)
             && ((outputDomObjOperation is ValueFunctionNode) ||
-              (outputDomObjOperation.rF()) ||
-              (outputDomObjOperation.rK()) ||
-              (outputDomObjOperation.rY()) ||
-              (outputDomObjOperation.rZ()));
+              (outputDomObjOperation.IsAggregateColumn()) ||
+              (outputDomObjOperation.HasNoRows()) ||
+              (outputDomObjOperation.IsComputed()) ||
+              (outputDomObjOperation.IsSimple()));
           if (isInCrit)
             rs = new FormulaColumn(formula, functionName,
               outputDomObjOperation, functionRel);
@@ -401,7 +401,7 @@ internal class SelectResolver : QueryNode<IDataConnection> {
         }
       }
       foreach (SqlExpression param in formula.GetParameters())
-        rs.jx(null, BuildExpression(param, formula.GetAlias(),
+        rs.ReplaceOperand(null, BuildExpression(param, formula.GetAlias(),
           isNewTableDef ? null : rs, null, isCritSel, tables));
       return rs;
     }
@@ -420,7 +420,7 @@ internal class SelectResolver : QueryNode<IDataConnection> {
   }
 
   private void CollectServerTables(ColumnSource node, TypedHashtable<string, SqlTable> to) {
-    ExpressionList<Expression> subnodes = node.rA();
+    ExpressionList<Expression> subnodes = node.GetOperands();
     if (subnodes != null)
       foreach (Expression subnode in subnodes)
         CollectServerTables(subnode, to);
@@ -554,7 +554,7 @@ internal class SelectResolver : QueryNode<IDataConnection> {
     SqlExpression[] list = expression.GetExprList();
     Expression rs = new ExpressionGroup("IN", outputDomObjOperation);
     foreach (SqlExpression expr in list)
-      rs.jx(null, BuildExpression(expr, exprAlias, rs, userJoin, isCritSel, tables));
+      rs.ReplaceOperand(null, BuildExpression(expr, exprAlias, rs, userJoin, isCritSel, tables));
     return rs;
   }
   //
@@ -565,7 +565,7 @@ internal class SelectResolver : QueryNode<IDataConnection> {
     ExpressionList<BaseQueryNode> rs = new ExpressionList<BaseQueryNode>();
     if (node == null)
       return rs;
-    ExpressionList<Expression> subnodes = node.rA();
+    ExpressionList<Expression> subnodes = node.GetOperands();
     if (subnodes != null)
       foreach (Expression subnode in subnodes.ToTypedArray(typeof(Expression)))
         rs.AddRange(ExpandNodeColumns(subnode, columns,
@@ -578,10 +578,10 @@ internal class SelectResolver : QueryNode<IDataConnection> {
       int selFrom = -1;
       // A numeric ORDER BY term such as "2" is taken as a zero-based index into the select list,
       // used directly by columns.Get; a non-numeric name falls back to an alias lookup below.
-      if (column.rZ())
+      if (column.IsSimple())
         selFrom = ParseOrdinal(column.UG());
       if ((selFrom < 0) &&
-          (column.rZ() || column.rY() || column.rv()))
+          (column.IsSimple() || column.IsComputed() || column.IsGrouped()))
         selFrom = FindSelectedColumn(column, columns);
       if (selFrom >= 0) {
         SqlColumn selColumn = columns.Get(selFrom);
@@ -591,7 +591,7 @@ internal class SelectResolver : QueryNode<IDataConnection> {
           isCritSel, tables);
         // Removes old column and leaves new one in tree
         if (domObj != null)
-          domObj.jx(column, columnNew);
+          domObj.ReplaceOperand(column, columnNew);
         // After the replacement the new subtree is expanded again without the select list, so a
         // select-list alias cannot be substituted a second time.
         return ExpandNodeColumns((ColumnSource) columnNew, null,
@@ -635,7 +635,7 @@ internal class SelectResolver : QueryNode<IDataConnection> {
       return -1;
     // Only a column directly under one top-level node can refer to a select-list alias; deeper
     // nesting returns -1.
-    if ((reference.GetSource() != null) && (reference.GetSource().rL() != null))
+    if ((reference.GetSource() != null) && (reference.GetSource().GetSource() != null))
       return -1;
     string columnName = reference.UG();
     SqlTable domTable = reference.GetTable();
@@ -701,7 +701,7 @@ internal class SelectResolver : QueryNode<IDataConnection> {
       slimGroupingAlt = ExpandNodeColumns(xOrderingJoiner, null, null,
         false, tables);
       foreach (BaseQueryNode dobj in slimGroupingAlt)
-        if (dobj.rF()) {
+        if (dobj.IsAggregateColumn()) {
           orderingDetached = true;
           break;
         }
@@ -735,7 +735,7 @@ internal class SelectResolver : QueryNode<IDataConnection> {
         bool logged = false;
         for (int j = 0; j < obEnum.GetCount(); j++) {
           Expression groupingKey = obEnum.GetAt(j);
-          if (!selCol.rT(groupingKey))
+          if (!selCol.IsEquivalentTo(groupingKey))
             continue;
 
           // Column must not be repeated in list
@@ -800,36 +800,36 @@ internal class SelectResolver : QueryNode<IDataConnection> {
     TypedHashtable<Expression, Expression> elementary = new TypedHashtable<Expression, Expression>();
     foreach (NodeGroupSet c in crc.Values)
       foreach (BaseQueryNode alt in c.AsList()) {
-        tableStar |= alt.rF();
+        tableStar |= alt.IsAggregateColumn();
 
         if (StringHelpers.AreEqualIgnoreCase(alt.GetName2(), "*")) {
-          // "*" is rejected where rK or rY holds, and inside an aggregate unless the outermost
+          // "*" is rejected in criteria and GROUP BY (HasNoRows, IsComputed), and inside an aggregate unless the outermost
           // aggregate's UT allows it.
-          if (alt.rK() || alt.rY())
+          if (alt.HasNoRows() || alt.IsComputed())
             ThrowStarNotAllowed(alt);
-          if (alt.rF()) {
+          if (alt.IsAggregateColumn()) {
             ColumnSource ault = alt;
             while (ault.GetSource() != null)
               ault = ault.GetSource();
-            if (ault.rF() && !((IAggregate) ault).UT())
+            if (ault.IsAggregateColumn() && !((IAggregate) ault).UT())
               ThrowStarNotAllowed(alt);
           }
         }
-        if (alt.rY()) {
+        if (alt.IsComputed()) {
           // An aggregate nested in a GROUP BY term is an error.
-          if (alt.rF())
+          if (alt.IsAggregateColumn())
             throw new Exception("Cannot use an aggregate" +
               " in GROUP BY clause");
           AddRoot(alt, aggregated);
         }
         else {
-          if (alt.rZ())
+          if (alt.IsSimple())
             AddRoot(alt, computed);
           else {
-            if (!(alt.rF() || alt.rb())) {
-              if (!alt.rK())
+            if (!(alt.IsAggregateColumn() || alt.HasExpression())) {
+              if (!alt.HasNoRows())
                 AddRoot(alt, numeric);
-              else if (alt.rv())
+              else if (alt.IsGrouped())
                 AddRoot(alt, elementary);
             }
           }
@@ -857,23 +857,23 @@ internal class SelectResolver : QueryNode<IDataConnection> {
   private static void CheckGrouped(TypedHashtable<Expression, Expression> what, TypedHashtable<Expression, Expression> by,
       string keyword) {
     foreach (Expression column in what.GetKeys()) {
-      if (column.rF())
+      if (column.IsAggregateColumn())
         continue;
       // Forbid un-group by elements in one-aggregate tables
       if (!IsCoveredBy(column, by))
-        ThrowNotInGroupBy(column.rQ(), keyword);
+        ThrowNotInGroupBy(column.GetName(), keyword);
     }
   }
 
   /// <summary>
   /// A node is covered when it equals a grouping term, or when it has subnodes and each of them,
-  /// ignoring those for which rb holds, is covered. A leaf with no match is not covered.
+  /// ignoring those that hold a value expression (HasExpression), is covered. A leaf with no match is not covered.
   /// </summary>
   private static bool IsCoveredBy(ColumnSource node, TypedHashtable<Expression, Expression> searched) {
     foreach (Expression column in searched.GetKeys())
-      if (node.rT(column))
+      if (node.IsEquivalentTo(column))
         return true;
-    ExpressionList<Expression> subnodes = node.rA();
+    ExpressionList<Expression> subnodes = node.GetOperands();
     if (subnodes != null) {
       foreach (Expression subnode in subnodes) {
         if (subnode.rb())
