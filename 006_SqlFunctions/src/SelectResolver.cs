@@ -804,14 +804,14 @@ internal class SelectResolver : QueryNode<IDataConnection> {
 
         if (StringHelpers.AreEqualIgnoreCase(alt.GetName2(), "*")) {
           // "*" is rejected in criteria and GROUP BY (HasNoRows, IsComputed), and inside an aggregate unless the outermost
-          // aggregate's UT allows it.
+          // aggregate is a COUNT.
           if (alt.HasNoRows() || alt.IsComputed())
             ThrowStarNotAllowed(alt);
           if (alt.IsAggregateColumn()) {
             ColumnSource ault = alt;
             while (ault.GetSource() != null)
               ault = ault.GetSource();
-            if (ault.IsAggregateColumn() && !((IAggregate) ault).UT())
+            if (ault.IsAggregateColumn() && !((IAggregate) ault).IsCountFunction())
               ThrowStarNotAllowed(alt);
           }
         }

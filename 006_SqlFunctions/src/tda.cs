@@ -714,7 +714,7 @@ namespace SqlFunctions {
 		ColumnSource rhs = colv[i];
 		bool bl = !rhs.IsAggregateColumn();
 		if (!bl) {
-		    ((IAggregate)rhs).BindKey(valMap.LookupValue(blockIdx), i + idxStart, applyAsItFirstRow);
+		    ((IAggregate)rhs).SetRow(valMap.LookupValue(blockIdx), i + idxStart, applyAsItFirstRow);
 		}
 
 		DynamicValue childKey = rhs.GetResult(cur);
@@ -890,7 +890,7 @@ namespace SqlFunctions {
 		    thiz.Prepare(bindingSource);
 		    if (thiz.IsAggregateColumn()) {
 			lazyCount++;
-			hasReferencedKeys = hasReferencedKeys || ((IAggregate)thiz).IsReferenced();
+			hasReferencedKeys = hasReferencedKeys || ((IAggregate)thiz).UsesRunningAccumulator();
 		    }
 
 		    if (thiz.IsComputed()) {
@@ -1041,7 +1041,7 @@ namespace SqlFunctions {
 			    lhs = conditions[i];
 			    bl = !lhs.IsAggregateColumn();
 			    if (!bl) {
-				((IAggregate)lhs).ApplyRow(cur);
+				((IAggregate)lhs).GetResult(cur);
 			    }
 
 			}
