@@ -59,7 +59,7 @@ namespace SqlFunctions
 			this.currIndex = -1;
 		}
 
-        void IDisposable.Dispose()
+        public void Dispose()
         {
         }
 
