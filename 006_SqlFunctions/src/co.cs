@@ -566,7 +566,7 @@ namespace SqlFunctions
 			EvdeFen.Sql.IResultSet result;
 			try
 			{
-				connection.GetSchemaCache().amk.t();
+				connection.GetSchemaCache().CacheDatabase.BeginTransaction();
 
 				bool useParentId = MySqlDbOptions.Config.GetConfigAsBoolean(EvdeFen.Sql.DbOptions.CheckCacheUseParentId);
 				EvdeFen.Sql.SqlCollection<EvdeFen.Sql.SqlColumn> cacheColumns;
@@ -592,7 +592,7 @@ namespace SqlFunctions
 				EvdeFen.Sql.SqlStatement cacheQuery = BuildCacheQuery(statement, cacheColumns, timeColumn);
 				// The cache and the source are read with the same time column and date range, so
 				// their keys can be compared directly.
-				TypedHashtable<string, CacheChecker.CacheRecord> cacheRecords = ReadRecords(connection.GetSchemaCache().amk, cacheQuery, timeColumn, statement.GetStartDate(), statement.GetEndDate());
+				TypedHashtable<string, CacheChecker.CacheRecord> cacheRecords = ReadRecords(connection.GetSchemaCache().CacheDatabase, cacheQuery, timeColumn, statement.GetStartDate(), statement.GetEndDate());
 				TypedHashtable<string, CacheChecker.CacheRecord> sourceRecords = ReadRecords(connection.GetDataAccess(), sourceQuery, timeColumn, statement.GetStartDate(), statement.GetEndDate());
 				int outOfSyncCount = CompareRecords(cacheRecords, sourceRecords, sourceColumns, timeColumn);
 				// Rows missing from the cache and rows out of date are both repaired by caching
@@ -621,8 +621,8 @@ namespace SqlFunctions
 			{
 				// Runs even when the check throws, so the transaction opened above is always
 				// committed and released.
-				connection.GetSchemaCache().amk.CommitTransaction();
-				connection.GetSchemaCache().amk.B();
+				connection.GetSchemaCache().CacheDatabase.CommitTransaction();
+				connection.GetSchemaCache().CacheDatabase.ReleaseConnection();
 			}
 			return result;
 
@@ -963,12 +963,12 @@ namespace SqlFunctions
 				{
 					try
 					{
-						connection.GetSchemaCache().amk.t();
-						result = connection.GetSchemaCache().amk.ExecuteQuery(new EvdeFen.Sql.SQLQuery(EvdeFen.Sql.SqlParser.Parse(deleteSql), EvdeFen.Sql.CommandQueryType.Query), parameters, 0);
+						connection.GetSchemaCache().CacheDatabase.BeginTransaction();
+						result = connection.GetSchemaCache().CacheDatabase.ExecuteQuery(new EvdeFen.Sql.SQLQuery(EvdeFen.Sql.SqlParser.Parse(deleteSql), EvdeFen.Sql.CommandQueryType.Query), parameters, 0);
 					}
 					finally
 					{
-						connection.GetSchemaCache().amk.B();
+						connection.GetSchemaCache().CacheDatabase.ReleaseConnection();
 					}
 				}
 				affected += result.GetRowsAffected();
