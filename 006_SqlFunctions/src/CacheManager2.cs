@@ -1353,7 +1353,7 @@ namespace SqlFunctions {
       StatementBase queryConn = new StatementFactory().CreateStatement(
         this.connection, 1, query);
       if (queryConn is CacheCommand)
-        ((CacheCommand) (object) queryConn).a(1);
+        ((CacheCommand) (object) queryConn).SetCacheMode(1);
       queryConn.SetBehavior(cursorType);
       return queryConn.Execute(parameters);
     }

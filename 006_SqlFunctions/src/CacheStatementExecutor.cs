@@ -453,7 +453,7 @@ namespace SqlFunctions {
 			StatementBase stmt = new StatementFactory().CreateStatement(Context, 1, query);
 			
 			if (stmt is CacheCommand) {
-				((CacheCommand)stmt).SetMode(1);
+				((CacheCommand)stmt).SetCacheMode(1);
 			}
 			stmt.SetBehavior(type);
 			

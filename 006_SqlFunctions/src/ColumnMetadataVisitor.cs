@@ -93,7 +93,7 @@ namespace SqlFunctions {
      */
     public static EvdeFen.Sql.SqlParser BuildTableParser(ColumnInfoCollection columns, string tableName, bool keyColumnsOnly, EvdeFen.Sql.SqlStatement sqlStatement) {
       // An empty collection cannot produce a projection, so it is reported as a missing schema.
-      if (!columns.l()) {
+      if (!columns.IsEmpty()) {
         EvdeFen.Sql.SqlCollection<EvdeFen.Sql.SqlColumn> projectionColumns = new EvdeFen.Sql.SqlCollection<EvdeFen.Sql.SqlColumn>();
         for (int i = 0; i < columns.Count(); i++) {
           if (keyColumnsOnly && !columns.IsKeyAt(i)) {
@@ -255,7 +255,7 @@ namespace SqlFunctions {
         // internal-name lookup.
         if (!tableName.ToLower().StartsWith("sys_")) {
           // Original column name
-          if (colNamesOfCurrTable.m(sqlColumnMetaInfo.OriginalName)) {
+          if (colNamesOfCurrTable.Contains(sqlColumnMetaInfo.OriginalName)) {
             string originalName = colNamesOfCurrTable.GetColumnName2(sqlColumnMetaInfo.OriginalName, "internalcolumnname");
             if (!Utilities.IsNullOrEmpty(originalName)) {
               sqlColumnMetaInfo.OriginalName = originalName;
@@ -314,7 +314,7 @@ namespace SqlFunctions {
         tableName = sqlTable.GetAlias();
       }
 
-      if (columns == null || !columns.m(columnName)) {
+      if (columns == null || !columns.Contains(columnName)) {
         sqlColumn.SetMetadata(new EvdeFen.Sql.SqlColumnMeta(new EvdeFen.Sql.ColumnInfo(columnName,
                 sqlColumn.GetAlias())));
         return;
@@ -352,7 +352,7 @@ namespace SqlFunctions {
       if (allColumnInfo.ContainsKey(normalizedAlias)) {
         ColumnInfoCollection columns = allColumnInfo.Get(normalizedAlias);
         string columnName = sqlColumn.GetColumnName();
-        if (columns != null && columns.m(columnName)) {
+        if (columns != null && columns.Contains(columnName)) {
           // Removing the matched entry means each table column supplies full metadata to one
           // projection only; a repeat of the same name resolves to the bare fallback.
           EvdeFen.Sql.ColumnInfo columnInfo = columns.Remove(columnName);
@@ -450,7 +450,7 @@ namespace SqlFunctions {
           // current table.
           if (decodeCondition is EvdeFen.Sql.SqlColumn) {
             EvdeFen.Sql.SqlColumn customColumn = (EvdeFen.Sql.SqlColumn)decodeCondition;
-            if (columns != null && columns.m(customColumn.GetColumnName())) {
+            if (columns != null && columns.Contains(customColumn.GetColumnName())) {
               resolveAsReal_ = columns.IsKeyOf(customColumn.GetColumnName());
             }
           }
@@ -495,7 +495,7 @@ namespace SqlFunctions {
           // Metadata is attached from the table's columns here, and removed from the collection,
           // so the function can read the argument's type.
           if (formulaCol.GetMetadata() == null) {
-            if (columns != null && columns.m(formulaCol.GetAlias())) {
+            if (columns != null && columns.Contains(formulaCol.GetAlias())) {
               EvdeFen.Sql.SqlColumnMeta meta = new EvdeFen.Sql.SqlColumnMeta(columns.Remove(formulaCol.GetAlias()));
               formulaCol.SetMetadata(meta);
             }
@@ -507,7 +507,7 @@ namespace SqlFunctions {
             if (expression is EvdeFen.Sql.SqlGeneralColumn) {
               col = (EvdeFen.Sql.SqlGeneralColumn)expression;
               if (col.GetMetadata() == null) {
-                if (columns != null && columns.m(col.GetColumnName())) {
+                if (columns != null && columns.Contains(col.GetColumnName())) {
                   EvdeFen.Sql.SqlColumnMeta meta = new EvdeFen.Sql.SqlColumnMeta(columns.Remove(col.GetColumnName()));
                   col.SetMetadata(meta);
                 }

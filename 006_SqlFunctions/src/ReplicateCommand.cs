@@ -843,7 +843,7 @@ namespace SqlFunctions
 				long start = SystemHelper.NowUnixMillis();
 				if (command is CacheCommand)
 				{
-					((CacheCommand)command).a(1);
+					((CacheCommand)command).SetCacheMode(1);
 				}
 				EvdeFen.Sql.IResultSet result = command.Execute(new EvdeFen.Sql.QueryParameterCollection());
 				if (this.logger != null)

@@ -1010,7 +1010,7 @@ namespace SqlFunctions
                     // Unlike DROP and ALTER, the existence check looks up the table by name only,
                     // without catalog or schema.
                     TableInfoList ba = connection.GetTableSet(null, null, create_stmt.GetTableName());
-                    int ret = ba.m();
+                    int ret = ba.Count();
 
                     if (ret > 0) {
                         if (create_stmt.GetCreateIfNotExists()) {
@@ -1062,7 +1062,7 @@ namespace SqlFunctions
                     SqlTable virtual_table = drop_stmt.GetTable();
 
                     TableInfoList ba = connection.GetTableSet(virtual_table.GetCatalog(), virtual_table.GetSchema(), virtual_table.GetName());
-                    int ret = ba.m();
+                    int ret = ba.Count();
 
                     if (ret <= 0) {
                         if (drop_stmt.GetDropIfExist()) {
@@ -1130,7 +1130,7 @@ namespace SqlFunctions
                     SqlTable virtual_table = alter_stmt.GetTable();
 
                     TableInfoList ba = connection.GetTableSet(virtual_table.GetCatalog(), virtual_table.GetSchema(), virtual_table.GetName());
-                    int ret = ba.m();
+                    int ret = ba.Count();
 
                     if (ret <= 0) {
                         if (alter_stmt.HasIfExists()) {
