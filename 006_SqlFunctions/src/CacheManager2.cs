@@ -1125,7 +1125,7 @@ namespace SqlFunctions {
       cachedConnections.Replace(cacheStatement.GetTransactionId().ToUpper(), conn);
       conn.isReadOnly = true;
       conn.OpenConnection();
-      conn.GetDriver().a(false);
+      conn.GetDriver().SetAutoCommit(false);
       return new EmptyDataReader(0);
     }
 

@@ -197,7 +197,7 @@ internal class ResultColumnBinder {
             }
          }
       }
-      ProviderBase provider = dataAccess.GetDriver().I();
+      ProviderBase provider = dataAccess.GetDriver().GetProvider();
       for (int i = 0; i < columnMap.Length; i++) {
          ColumnDescriptor column = this.columns.GetAt(columnMap[i]);
          dbType = column.GetDbType();
@@ -240,7 +240,7 @@ internal class ResultColumnBinder {
    /// column of size 255 becomes the first 255.
    /// </summary>
    private object CheckSize(ColumnDescriptor column, object value) {
-      if (IsStringType(column.GetDbType()) && value != null && dataAccess.GetDriver().I().SupportsIdentity() && value.ToString().Length > column.GetSize()) {
+      if (IsStringType(column.GetDbType()) && value != null && dataAccess.GetDriver().GetProvider().SupportsIdentity() && value.ToString().Length > column.GetSize()) {
          int length = value.ToString().Length;
          value = truncateStrings ? value.ToString().Substring(0, column.GetSize()) : value;
          // Warns only once per column name, so repeated oversize rows do not flood the log.
