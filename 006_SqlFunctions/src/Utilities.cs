@@ -2210,7 +2210,7 @@ namespace SqlFunctions
           }
 
         // Format the string with the values.
-        public static string FormatWith(string i, string[] r)
+        public static string FormatWith(string i, params string[] r)
           {
             return FormatWith(i, r, true);
           }
