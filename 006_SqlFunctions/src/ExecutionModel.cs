@@ -31,8 +31,8 @@ namespace SqlFunctions
             // next is used here before the null check below, so a null argument fails at this
             // call, not at the assertion.
             this.next.SetParent(this);
-            Assertions.Check(this.next != null, "You should pass data source instance to ExecModel c-tor");
-            Assertions.Check(this.next != this, "When class is inherited, you cannot use 'this' instance as argument value in c-tor. You should override ExecModel methods instead.");
+            Assertions.Assert(this.next != null, "You should pass data source instance to ExecModel c-tor");
+            Assertions.Assert(this.next != this, "When class is inherited, you cannot use 'this' instance as argument value in c-tor. You should override ExecModel methods instead.");
             this.nextIsExecModel = (this.next is DataAccessBase4);
         }
 
@@ -415,93 +415,93 @@ namespace SqlFunctions
 
         protected virtual DbOption GetDbOptionCore()
         {
-            Assertions.Check(this.next != null, "You should override the method: onGetDbOption");
+            Assertions.Assert(this.next != null, "You should override the method: onGetDbOption");
             DbOption result = this.next.GetDbOption();
             return result;
         }
 
         protected virtual bool GetAutoCommitCore()
         {
-            Assertions.Check(this.next != null, "You should override the method: onGetAutoCommit");
+            Assertions.Assert(this.next != null, "You should override the method: onGetAutoCommit");
             bool result = this.next.GetAutoCommit();
             return result;
         }
 
         protected virtual void SetAutoCommitCore(bool autoCommit)
         {
-            Assertions.Check(this.next != null, "You should override the method: onSetAutoCommit");
+            Assertions.Assert(this.next != null, "You should override the method: onSetAutoCommit");
             this.next.SetAutoCommit(autoCommit);
         }
 
         protected virtual void BeginTransactionCore()
         {
-            Assertions.Check(this.next != null, "You should override the method: onBeginTransaction");
+            Assertions.Assert(this.next != null, "You should override the method: onBeginTransaction");
             this.next.BeginTransaction();
         }
 
         protected virtual void CommitTransactionCore()
         {
-            Assertions.Check(this.next != null, "You should override the method: onCommitTransaction");
+            Assertions.Assert(this.next != null, "You should override the method: onCommitTransaction");
             this.next.CommitTransaction();
         }
 
         protected virtual void RollbackTransactionCore()
         {
-            Assertions.Check(this.next != null, "You should override the method: onRollbackTransaction");
+            Assertions.Assert(this.next != null, "You should override the method: onRollbackTransaction");
             this.next.RollbackTransaction();
         }
 
         protected virtual int GetIsolationLevelCore()
         {
-            Assertions.Check(this.next != null, "You should override the method: onGetIsolationLevel");
+            Assertions.Assert(this.next != null, "You should override the method: onGetIsolationLevel");
             int result = this.next.GetIsolationLevel();
             return result;
         }
 
         protected virtual void SetIsolationLevelCore(int level)
         {
-            Assertions.Check(this.next != null, "You should override the method: onSetIsolationLevel");
+            Assertions.Assert(this.next != null, "You should override the method: onSetIsolationLevel");
             this.next.SetIsolationLevel(level);
         }
 
         protected virtual TableInfo[] GetTablesCore(string catalogName, string schemaName, string tableName)
         {
-            Assertions.Check(this.next != null, "You should override the method: onGetTables");
+            Assertions.Assert(this.next != null, "You should override the method: onGetTables");
             TableInfo[] result = this.next.GetTables(catalogName, schemaName, tableName);
             return result;
         }
 
         protected virtual ColumnInfo[] GetColumnsCore(string catalogName, string schemaName, string tableName)
         {
-            Assertions.Check(this.next != null, "You should override the method: onGetColumns");
+            Assertions.Assert(this.next != null, "You should override the method: onGetColumns");
             ColumnInfo[] result = this.next.GetColumns(catalogName, schemaName, tableName);
             return result;
         }
 
         protected IndexInfo[] GetIndexesCore(string catalogName, string schemaName, string tableName)
         {
-            Assertions.Check(this.next != null, "You should override the method: onGetIndexes");
+            Assertions.Assert(this.next != null, "You should override the method: onGetIndexes");
             IndexInfo[] result = this.next.GetIndexes(catalogName, schemaName, tableName);
             return result;
         }
 
         protected virtual SpInfo[] GetProceduresCore(string catalogName, string schemaName, string spName)
         {
-            Assertions.Check(this.next != null, "You should override the method: onGetProcedures");
+            Assertions.Assert(this.next != null, "You should override the method: onGetProcedures");
             SpInfo[] result = this.next.GetProcedures(catalogName, schemaName, spName);
             return result;
         }
 
         protected virtual SpParameterInfo[] GetProcedureParametersCore(string catalogName, string schemaName, string spName)
         {
-            Assertions.Check(this.next != null, "You should override the method: onGetProcedureParameters");
+            Assertions.Assert(this.next != null, "You should override the method: onGetProcedureParameters");
             SpParameterInfo[] result = this.next.GetProcedureParameters(catalogName, schemaName, spName);
             return result;
         }
 
         public virtual TableInfo[] GetViewsCore(string catalogName, string schemaName, string tableName)
         {
-            Assertions.Check(this.next != null, "You should override the method: onGetViews");
+            Assertions.Assert(this.next != null, "You should override the method: onGetViews");
             TableInfo[] result = this.next.GetViews(catalogName, schemaName, tableName);
             return result;
         }

@@ -96,7 +96,7 @@ internal class SelectResolver : QueryNode<IDataConnection> {
     public void RemoveNode(BaseQueryNode columnAlt) {
       NodeGroup list = columnAlt.Nw();
       string key = MakeKey(columnAlt.UG(), columnAlt.Us());
-      Assertions.B(list != null, "Associated node is not assigned");
+      Assertions.Assert(list != null, "Associated node is not assigned");
       list.GetNodes().Remove(columnAlt);
       // An empty group is removed so its key no longer matches in MergeColumns.
       if (list.GetNodes().GetCount() == 0)

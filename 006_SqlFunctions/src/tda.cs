@@ -352,7 +352,7 @@ namespace SqlFunctions {
 	/// <param name="joinRow">First fetched row of this node</param>
 	/// <returns>The joined rows</returns>
 	private ExpressionList<DataRow2> JoinRows(DataRow2 adHocJoinRow, DataRow2 joinRow) {
-	    Assertions.Check(joinType.Equals(EvdeFen.Sql.JoinType.NONE) || adHocJoinRow != null);
+	    Assertions.Assert(joinType.Equals(EvdeFen.Sql.JoinType.NONE) || adHocJoinRow != null);
 
 	    ExpressionList<DataRow2> joinedRows;
 	    bool test = joinType.Equals(EvdeFen.Sql.JoinType.NONE);
@@ -665,7 +665,7 @@ namespace SqlFunctions {
 				    blockIdx = (ExpressionGroup)c;
 				}
 				else {
-				    Assertions.Check(c is TruthValue);
+				    Assertions.Assert(c is TruthValue);
 				    foundLeft = applyAsItFirstRow || c.Equals(TruthValue.True);
 				}
 
@@ -734,7 +734,7 @@ namespace SqlFunctions {
 	    rowOffset = offset;
 	    maxResultRows = maxRows;
 	    this.pageSize = pageSize;
-	    Assertions.Check(maxResultRows >= 10);
+	    Assertions.Assert(maxResultRows >= 10);
 	    bool foust = childQuery != null;
 	    if (foust) {
 		childQuery.ConfigurePaging(-1, -1, maxRows, pageSize);
@@ -1309,7 +1309,7 @@ namespace SqlFunctions {
 	/// <param name="idx">Index of the first column of this node</param>
 	/// <param name="aw">Columns projected by the preceding nodes</param>
 	public void Initialize(IBindingSource parent, int idx, EvdeFen.Sql.ColumnInfo[] aw) {
-	    Assertions.Check(idx >= 0);
+	    Assertions.Assert(idx >= 0);
 	    bindingSource = parent;
 	    parentColumns = aw;
 	    columnOffset = idx;
@@ -1318,7 +1318,7 @@ namespace SqlFunctions {
 	    bindingSource.SetRowRange(rowOffset <= 0 ? rowLimit : -1, -1);
 	    OpenCursor();
 
-	    Assertions.Check(result != null);
+	    Assertions.Assert(result != null);
 	    ParameterSource retrColIdxRange = bindingSource.GetColumnRange();
 	    retrievedColumns = this.GetRetrievedColumns(retrColIdxRange);
 	    retrievedColumnCount = retrievedColumns.Length;
@@ -1787,7 +1787,7 @@ namespace SqlFunctions {
 		    while (k < BrFP.Length) {
 			galOX = BrFP[k];
 			xgb = galOX.GetColumnInfo(p);
-			Assertions.Check(!(xgb == null));
+			Assertions.Assert(!(xgb == null));
 			kW.Add(xgb);
 			p++;
 			k++;
