@@ -65,13 +65,13 @@ namespace SqlFunctions {
       } catch (Exception ex) {
         throw new NamedException("ListTables", Utilities.GetMessage(ex));
       }
-      if (!tables.ContainsTable(table) && (!includeViews || !views.ContainsTable(table))) {
+      if (!tables.Contains(table) && (!includeViews || !views.Contains(table))) {
         throw ErrorFactory.CreateException("ListTables", "A table could not be found that matches {0}.", new object[] { table });
       }
-      if (tables.ContainsTable(table) && views.ContainsTable(table)) {
+      if (tables.Contains(table) && views.Contains(table)) {
         throw ErrorFactory.CreateException("ListTables", "Only one table was requested, yet information for multiple tables was returned when searching for {0}", new object[] { table });
       }
-      if (tables.ContainsTable(table)) {
+      if (tables.Contains(table)) {
         return tables.TableNamed(table);
       }
       return views.TableNamed(table);
