@@ -123,7 +123,7 @@ namespace SqlFunctions
 
                 foreach (ColumnInfo info in cols)
                 {
-                    if (col.Length > 0)
+                    if (col.GetLength() > 0)
                     {
                         col.Append(", ");
                         values.Append(", ");

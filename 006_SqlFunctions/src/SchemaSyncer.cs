@@ -562,7 +562,7 @@ namespace SqlFunctions {
             if (parameters != null) {
                 int index = 1;
                 foreach (QueryParameter parameter in parameters) {
-                    if (text.Length > 0) {
+                    if (text.GetLength() > 0) {
                         text.Append(",");
                     }
                     // Parameters without a name are numbered from 1, as in p1='x',p2='NULL'.

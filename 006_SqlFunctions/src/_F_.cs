@@ -818,7 +818,7 @@ namespace SqlFunctions {
 						continue;
 					}
 
-					if (setClause.Length > 0) {
+					if (setClause.GetLength() > 0) {
 						setClause.Append(",");
 					}
 
@@ -846,7 +846,7 @@ namespace SqlFunctions {
 				while (afterItems.MoveNext()) {
 					NameValuePair itm = afterItems.Current;
 
-					if (csv.Length > 0) {
+					if (csv.GetLength() > 0) {
 						csv.Append(",");
 						pcsv.Append(",");
 					}
@@ -894,7 +894,7 @@ namespace SqlFunctions {
 				while (colItems.MoveNext()) {
 					NameValuePair itm = colItems.Current;
 
-					if (csv.Length > 0) {
+					if (csv.GetLength() > 0) {
 						csv.Append(",");
 						pcsv.Append(",");
 					}
@@ -931,7 +931,7 @@ namespace SqlFunctions {
 				while (beforeItems.MoveNext()) {
 					NameValuePair itm = beforeItems.Current;
 
-					if (whereCol.Length > 0) {
+					if (whereCol.GetLength() > 0) {
 						whereCol.Append(" AND ");
 					}
 
@@ -971,7 +971,7 @@ namespace SqlFunctions {
 				while (colItems.MoveNext()) {
 					string col = colItems.Current;
 
-					if (collist.Length > 0) {
+					if (collist.GetLength() > 0) {
 						collist.Append(",");
 					}
 					
