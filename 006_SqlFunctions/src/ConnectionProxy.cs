@@ -401,7 +401,7 @@ namespace SqlFunctions
             bool embeddedSchemaResolve = Utilities.FileExists(embeddedRSD);
             // Script handling applies when the file exists in the search path or as a resource of
             // the provider; otherwise the query goes straight to the source.
-            bool _ignoreRSD = embeddedSchemaResolve || GetProvider().HasResource(resSchemaFile);
+            bool _ignoreRSD = embeddedSchemaResolve || GetProvider().a(resSchemaFile);
 
             if (_ignoreRSD)
             {
@@ -521,7 +521,7 @@ namespace SqlFunctions
                     string tableName = parser.GetStatement().GetTableName();
                     string resSchemaFile = tableName + ".rsd";
                     string embeddedRSD = Utilities.CombinePath(connection.GetSchemaLocation(), resSchemaFile);
-                    if (Utilities.FileExists(embeddedRSD) || GetProvider().HasResource(resSchemaFile))
+                    if (Utilities.FileExists(embeddedRSD) || GetProvider().a(resSchemaFile))
                     {
                         // The file name here includes the .rsd extension, unlike the bare table
                         // name used in ExecuteQuery.
