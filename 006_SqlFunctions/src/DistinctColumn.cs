@@ -25,7 +25,7 @@ namespace SqlFunctions
         {
             if (data != null && data is BaseQueryNode)
             {
-                if (StringHelpers.AreEqualIgnoreCase(((BaseQueryNode)data).GetColumnName(), "*"))
+                if (StringHelpers.AreEqualIgnoreCase(((BaseQueryNode)data).GetName2(), "*"))
                 {
                     throw new Exception("Incorrect syntax near '*': " + this.GetName());
                 }

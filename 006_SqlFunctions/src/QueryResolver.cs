@@ -171,12 +171,12 @@ namespace SqlFunctions
                     match = null;
                     // A function call is matched by its column alias first, since it has no base
                     // name of its own.
-                    if (column.IsFunctionCall())
+                    if (column.IsDerived())
                     {
                         foreach (ColumnInfo item in columns)
                         {
                             info = item;
-                            if (StringHelpers.AreEqualIgnoreCase(info.GetColumnAlias(), column.GetColumnAlias()))
+                            if (StringHelpers.AreEqualIgnoreCase(info.GetColumnAlias(), column.GetAlias()))
                             {
                                 match = info;
                                 break;
@@ -204,7 +204,7 @@ namespace SqlFunctions
                 }
                 // Computed columns are allowed to match nothing. Any other column that matches
                 // nothing is an error.
-                if (!recognized && !column.IsComputed())
+                if (!recognized && !column.IsPseudoColumn())
                 {
                     throw new Exception("Column or function '" + node.GetName() + "' is not recognized");
                 }
@@ -640,8 +640,8 @@ namespace SqlFunctions
             foreach (BaseQueryNode item in columns)
             {
                 column = item;
-                selectAll = selectAll || StringHelpers.AreEqualIgnoreCase(column.GetColumnAlias(), "*");
-                hasComputed = hasComputed || column.IsComputed() || column.IsFunctionCall();
+                selectAll = selectAll || StringHelpers.AreEqualIgnoreCase(column.GetAlias(), "*");
+                hasComputed = hasComputed || column.IsPseudoColumn() || column.IsDerived();
             }
             wroteColumn = false;
             if (selectAll)
@@ -656,7 +656,7 @@ namespace SqlFunctions
                     column = item;
                     // Under "[*]", plain columns are already included, so only the computed and
                     // function columns are written out.
-                    if (selectAll && !(column.IsComputed() || column.IsFunctionCall()))
+                    if (selectAll && !(column.IsPseudoColumn() || column.IsDerived()))
                     {
                         continue;
                     }
