@@ -54,7 +54,7 @@ namespace Asn1Codec {
 		void OnProgress(long bytesProcessed, int percentDone);
 	}
 
-	public interface ClientBase {
+	public interface IErrorSink {
 		void OnError(int errorCode, string description);
 	}
 

@@ -29,7 +29,7 @@ namespace Asn1Codec
         ByteBuffer3 inputData;
         bool overwrite;
         bool useEncoding;
-        ClientBase client;
+        IErrorSink client;
         int keySize;
 
         bool ownsInput;
@@ -68,9 +68,9 @@ namespace Asn1Codec
             state.d = true;
             this.closeOutputAfterProcessing = true;
 
-            if (owner is ClientBase)
+            if (owner is IErrorSink)
             {
-                client = (ClientBase)owner;
+                client = (IErrorSink)owner;
             }
             // The algorithm object is loaded again when the compliance setting changes, so keep
             // this factory call the same as the one below.
@@ -701,7 +701,7 @@ namespace Asn1Codec
         /// </summary>
         public override void OnErrorReported(Int32 code, String message)
         {
-            // Errors are passed on only when the owner was a ClientBase. Otherwise they are
+            // Errors are passed on only when the owner was an IErrorSink. Otherwise they are
             // dropped.
             if (client != null)
             	client.OnError(code, message);

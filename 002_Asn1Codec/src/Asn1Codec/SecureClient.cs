@@ -11,8 +11,8 @@ namespace Asn1Codec {
 	/// rethrows its OpmlException as CryptoWrapperException, so callers only ever see the wrapper's
 	/// exception type from setters and operations.
 	/// </summary>
-	public partial class SecureClient : ClientBase, IDisposable {
-		void ClientBase.OnError(int et, string x) { this.NotifyListener(et, x); }
+	public partial class SecureClient : IErrorSink, IDisposable {
+		void IErrorSink.OnError(int et, string x) { this.NotifyListener(et, x); }
 		private ElGamalCryptoTransform parentControl = null;
 		
 		public SecureClient() : this(null) {}
