@@ -1,14 +1,680 @@
 using System;
+using System.IO;
+using System.IO.Compression;
+using System.Text;
 
 namespace Asn1Codec
 {
 	/// <summary>
-	/// The HTTP engine the web clients (OAuth, RSS/Atom, WebDAV, OData, multipart, WebSocket) stand on.
+	/// The HTTP engine the web clients (OAuth, RSS/Atom, WebDAV, OData, multipart, WebSocket) stand
+	/// on: builds the request, sends it over the file-transfer connection (TLS for https), reads the
+	/// status line, headers and body (sized, chunked or up to the close, gzip/deflate undone),
+	/// follows redirects and reports each step to the owner when it is an IIndexedSink.
 	/// </summary>
 	internal class ClientBase : FileTransferClient
 	{
+		public const int BusyError = 143;
+		public const int HttpProtocolError = 151;
+		public const int NoServerError = 152;
+		public const int SchemeError = 153;
+		private const int MaxRedirects = 20;
+		/// <summary>The actions of hU: 1 GET, 2 POST, 3 HEAD, 5 PUT, 6 DELETE.</summary>
+		private static readonly string[] ActionMethods = { null, "GET", "POST", "HEAD", null, "PUT", "DELETE" };
+
+		private IIndexedSink listener;
+		private int currentAction;
+		private string url;
+		private string user;
+		private string password;
+		private string authorization;
+		private int authScheme;
+		private string contentType;
+		private byte[] postData;
+		private string httpMethod;
+		private string otherHeaders;
+		private int followRedirects;
+		private long transferLimit;
+		private bool allowCompression;
+		private string statusLine;
+		private EntryList responseHeaders;
+		private EntryList cookies;
+		private byte[] transferredData;
+		private MemoryStream received;
+
 		public ClientBase(object owner, object listener) : base(owner, listener)
 		{
+			this.listener = owner as IIndexedSink;
+			ClearProperties();
+		}
+
+		private void ClearProperties()
+		{
+			currentAction = 0;
+			url = "";
+			user = "";
+			password = "";
+			authorization = "";
+			authScheme = 0;
+			contentType = "";
+			postData = SessionBase.EmptyBytes;
+			httpMethod = "";
+			otherHeaders = "";
+			followRedirects = 0;
+			transferLimit = -1L;
+			allowCompression = true;
+			statusLine = "";
+			responseHeaders = new EntryList();
+			cookies = new EntryList();
+			transferredData = SessionBase.EmptyBytes;
+			received = new MemoryStream();
+		}
+
+		public override void ResetState()
+		{
+			base.ResetState();
+			ClearProperties();
+		}
+
+		/// <summary>0 follows no redirect, 1 follows all, 2 only those that keep the scheme.</summary>
+		public void ic(int value)
+		{
+			followRedirects = value;
+		}
+
+		public string fr()
+		{
+			return authorization;
+		}
+
+		/// <summary>The Authorization header sent as given; empty builds one from the user and password.</summary>
+		public void iJ(string value)
+		{
+			authorization = value ?? "";
+		}
+
+		/// <summary>0 basic, 1 digest, 3 none (the auth scheme codes).</summary>
+		public void @if(int value)
+		{
+			authScheme = value;
+		}
+
+		public void iV(string value)
+		{
+			user = value ?? "";
+		}
+
+		public void iL(string value)
+		{
+			password = value ?? "";
+		}
+
+		public void hR(string value)
+		{
+			url = value ?? "";
+		}
+
+		public void hd(byte[] data)
+		{
+			postData = data ?? SessionBase.EmptyBytes;
+		}
+
+		public void hs(string value)
+		{
+			contentType = value ?? "";
+		}
+
+		/// <summary>The method sent instead of the action's own; empty keeps the action's.</summary>
+		public void @is(string value)
+		{
+			httpMethod = value ?? "";
+		}
+
+		/// <summary>Extra header lines, "Name: value" separated by CRLF.</summary>
+		public void iA(string value)
+		{
+			otherHeaders = value ?? "";
+		}
+
+		/// <summary>The most bytes of a body that are kept; -1 keeps all.</summary>
+		public void iT(long value)
+		{
+			transferLimit = value;
+		}
+
+		public void hZ(bool value)
+		{
+			allowCompression = value;
+		}
+
+		public string Qf()
+		{
+			return statusLine;
+		}
+
+		/// <summary>The body of the last response.</summary>
+		public byte[] Qo()
+		{
+			return transferredData;
+		}
+
+		/// <summary>The response headers, as TextAccumulator name/value pairs.</summary>
+		public EntryList Qi()
+		{
+			return responseHeaders;
+		}
+
+		/// <summary>The cookies sent with each request; a response's Set-Cookie adds or replaces one.</summary>
+		public EntryList QU()
+		{
+			return cookies;
+		}
+
+		/// <summary>Clears the request headers: authorization, content type, post data, method and extra headers.</summary>
+		public void a()
+		{
+			authorization = "";
+			contentType = "";
+			postData = SessionBase.EmptyBytes;
+			httpMethod = "";
+			otherHeaders = "";
+		}
+
+		public void Ok(string target)
+		{
+			hR(target);
+			hU(1);
+		}
+
+		public void OE(string target)
+		{
+			hR(target);
+			hU(2);
+		}
+
+		/// <summary>Runs one request with its redirects; any action while another runs is refused.</summary>
+		public void hU(int action)
+		{
+			if (currentAction != 0)
+			{
+				throw new OpmlException(BusyError, "Busy performing other action.");
+			}
+			currentAction = action;
+			try
+			{
+				string method = httpMethod.Length > 0 ? httpMethod.ToUpper() : ActionMethods[action];
+				bool sendBody = action == 2 || action == 5;
+				string target = url;
+				for (int redirects = 0; ; redirects++)
+				{
+					Uri uri = ParseUrl(target);
+					Exchange(method, uri, sendBody);
+					int code = StatusCode();
+					string location = FindHeader("Location");
+					if (code < 300 || code > 399 || code == 304 || code == 305 || location == null || followRedirects == 0)
+					{
+						break;
+					}
+					Uri next = new Uri(uri, location);
+					bool[] accept = new bool[] { followRedirects == 1 || next.Scheme == uri.Scheme };
+					ReportFlags(next.AbsoluteUri, accept);
+					if (!accept[0] || redirects >= MaxRedirects)
+					{
+						break;
+					}
+					// 303, and 301/302 after a POST, go on as a GET without a body.
+					if (code == 303 || (sendBody && (code == 301 || code == 302)))
+					{
+						method = "GET";
+						sendBody = false;
+					}
+					target = next.AbsoluteUri;
+				}
+				int status = StatusCode();
+				if (status < 200 || status > 299)
+				{
+					throw new OpmlException(HttpProtocolError, "HTTP protocol error. " + statusLine.Substring(Math.Min(statusLine.Length, statusLine.IndexOf(' ') + 1)));
+				}
+			}
+			finally
+			{
+				currentAction = 0;
+			}
+		}
+
+		private Uri ParseUrl(string target)
+		{
+			Uri uri;
+			if (!Uri.TryCreate(target, UriKind.Absolute, out uri) || uri.Host.Length == 0)
+			{
+				throw new OpmlException(NoServerError, "No server specified in URL.");
+			}
+			if (uri.Scheme != "http" && uri.Scheme != "https")
+			{
+				throw new OpmlException(SchemeError, "Specified URLScheme is invalid.");
+			}
+			return uri;
+		}
+
+		private void Exchange(string method, Uri uri, bool sendBody)
+		{
+			statusLine = "";
+			responseHeaders.Clear();
+			transferredData = SessionBase.EmptyBytes;
+			received.SetLength(0L);
+			byte[] body = sendBody ? postData : SessionBase.EmptyBytes;
+			byte[] head = Encoding.ASCII.GetBytes(BuildRequest(method, uri, sendBody, body.Length));
+			// Mode 1 starts TLS as soon as the connection is up, 3 runs plain.
+			SetConnectionMode(uri.Scheme == "https" ? 1 : 3);
+			((ScriptSession)this).GetSyncRoot();
+			ConnectTo(uri.Host, uri.Port);
+			try
+			{
+				SetReadEnabled(true);
+				SendBytes(head);
+				if (body.Length > 0)
+				{
+					SendBytes(body);
+				}
+				ReadResponse(method);
+			}
+			finally
+			{
+				if (IsConnected())
+				{
+					BeginDisconnect();
+				}
+			}
+		}
+
+		private string BuildRequest(string method, Uri uri, bool sendBody, int bodyLength)
+		{
+			StringBuilder request = new StringBuilder();
+			request.Append(method).Append(' ').Append(uri.PathAndQuery).Append(" HTTP/1.1\r\n");
+			request.Append("Host: ").Append(uri.IsDefaultPort ? uri.Host : uri.Host + ":" + uri.Port).Append("\r\n");
+			request.Append("Accept: */*\r\n");
+			if (allowCompression)
+			{
+				request.Append("Accept-Encoding: gzip, deflate\r\n");
+			}
+			string auth = authorization;
+			if (auth.Length == 0 && authScheme == 0 && user.Length > 0)
+			{
+				auth = "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes(user + ":" + password));
+			}
+			if (auth.Length > 0)
+			{
+				request.Append("Authorization: ").Append(auth).Append("\r\n");
+			}
+			if (cookies.Count > 0)
+			{
+				request.Append("Cookie: ");
+				for (int i = 0; i < cookies.Count; i++)
+				{
+					Cookie cookie = (Cookie)cookies[i];
+					request.Append(i > 0 ? "; " : "").Append(cookie.GetDivFlag()).Append('=').Append(cookie.GetValue());
+				}
+				request.Append("\r\n");
+			}
+			if (sendBody)
+			{
+				if (contentType.Length > 0)
+				{
+					request.Append("Content-Type: ").Append(contentType).Append("\r\n");
+				}
+				request.Append("Content-Length: ").Append(bodyLength).Append("\r\n");
+			}
+			request.Append("Connection: close\r\n");
+			foreach (string line in otherHeaders.Split(new string[] { "\r\n", "\n" }, StringSplitOptions.RemoveEmptyEntries))
+			{
+				request.Append(line).Append("\r\n");
+			}
+			return request.Append("\r\n").ToString();
+		}
+
+		/// <summary>
+		/// Waits for the whole response: headers, then a body of Content-Length bytes, a chunked body
+		/// up to its last chunk, or everything up to the close.
+		/// </summary>
+		private void ReadResponse(string method)
+		{
+			int headerEnd = -1;
+			while (true)
+			{
+				byte[] data = received.ToArray();
+				if (headerEnd < 0 && (headerEnd = FindBytes(data, 0, "\r\n\r\n")) >= 0)
+				{
+					ParseHead(Encoding.ASCII.GetString(data, 0, headerEnd));
+					if (StatusCode() < 200)
+					{
+						// An interim response (100 Continue) is dropped; the final one follows.
+						received.SetLength(0L);
+						received.Write(data, headerEnd + 4, data.Length - headerEnd - 4);
+						headerEnd = -1;
+						continue;
+					}
+					OnProgress(1);
+				}
+				if (headerEnd >= 0 && BodyComplete(method, data, headerEnd + 4))
+				{
+					break;
+				}
+				if (!IsConnected())
+				{
+					if (headerEnd < 0)
+					{
+						throw PendingError ?? new OpmlException(ProxySocket.ConnectionClosedError, "Connection closed.");
+					}
+					break;
+				}
+				WaitUntilDeadline();
+			}
+			byte[] all = received.ToArray();
+			byte[] content = BufferHelper.F(all, headerEnd + 4, all.Length - headerEnd - 4);
+			string transfer = FindHeader("Transfer-Encoding");
+			if (transfer != null && transfer.ToLower().Contains("chunked"))
+			{
+				content = Unchunk(content);
+			}
+			content = Decode(content, FindHeader("Content-Encoding"));
+			if (transferLimit >= 0L && content.Length > transferLimit)
+			{
+				content = BufferHelper.F(content, 0, (int)transferLimit);
+			}
+			transferredData = content;
+			ReportTransfer(1, content.Length, 100, content);
+			OnFinished(1);
+		}
+
+		private static byte[] Decode(byte[] content, string encoding)
+		{
+			if (encoding == null || content.Length == 0)
+			{
+				return content;
+			}
+			encoding = encoding.Trim().ToLower();
+			Stream source = new MemoryStream(content);
+			if (encoding == "gzip")
+			{
+				source = new GZipStream(source, CompressionMode.Decompress);
+			}
+			else if (encoding == "deflate")
+			{
+				// The zlib header (two bytes) comes before the raw deflate data.
+				source = new DeflateStream(new MemoryStream(content, 2, content.Length - 2), CompressionMode.Decompress);
+			}
+			else
+			{
+				return content;
+			}
+			MemoryStream plain = new MemoryStream();
+			source.CopyTo(plain);
+			return plain.ToArray();
+		}
+
+		public override void RaiseDataReceived(byte[] data, bool lineComplete)
+		{
+			if (currentAction == 0)
+			{
+				base.RaiseDataReceived(data, lineComplete);
+				return;
+			}
+			received.Write(data, 0, data.Length);
+		}
+
+		private void ParseHead(string head)
+		{
+			string[] lines = head.Split(new string[] { "\r\n" }, StringSplitOptions.None);
+			statusLine = lines[0];
+			responseHeaders.Clear();
+			string[] parts = statusLine.Split(new char[] { ' ' }, 3);
+			ReportStatus(parts[0].Replace("HTTP/", ""), StatusCode(), parts.Length > 2 ? parts[2] : "");
+			for (int i = 1; i < lines.Length; i++)
+			{
+				int colon = lines[i].IndexOf(':');
+				if (colon <= 0)
+				{
+					continue;
+				}
+				string name = lines[i].Substring(0, colon).Trim();
+				string value = lines[i].Substring(colon + 1).Trim();
+				responseHeaders.Add(new TextAccumulator(name, value));
+				ReportPair(name, value);
+				if (name.Equals("Set-Cookie", StringComparison.OrdinalIgnoreCase))
+				{
+					AddCookie(Cookie.Parse(value));
+				}
+			}
+		}
+
+		private void AddCookie(Cookie cookie)
+		{
+			if (cookie == null)
+			{
+				return;
+			}
+			for (int i = 0; i < cookies.Count; i++)
+			{
+				if (((Cookie)cookies[i]).GetDivFlag() == cookie.GetDivFlag())
+				{
+					cookies.RemoveAt(i);
+					break;
+				}
+			}
+			cookies.Add(cookie);
+			ReportRecord(cookie.GetDivFlag(), cookie.GetValue(), cookie.GetExpires(), cookie.GetDomain(), cookie.GetPath(), cookie.IsSecure());
+		}
+
+		/// <summary>The status code of the last status line: "HTTP/1.1 304 Not Modified" gives 304.</summary>
+		private int StatusCode()
+		{
+			string[] parts = statusLine.Split(' ');
+			int code;
+			if (parts.Length < 2 || !int.TryParse(parts[1], out code))
+			{
+				throw new OpmlException(HttpProtocolError, "Http protocol error. Cannot parse status line \"" + statusLine + "\".");
+			}
+			return code;
+		}
+
+		/// <summary>The value of a response header, or null.</summary>
+		private string FindHeader(string name)
+		{
+			foreach (TextAccumulator header in responseHeaders)
+			{
+				if (header.GetName().Equals(name, StringComparison.OrdinalIgnoreCase))
+				{
+					return header.GetValue();
+				}
+			}
+			return null;
+		}
+
+		private bool BodyComplete(string method, byte[] data, int bodyStart)
+		{
+			int code = StatusCode();
+			if (method == "HEAD" || code == 204 || code == 304)
+			{
+				return true;
+			}
+			string transfer = FindHeader("Transfer-Encoding");
+			if (transfer != null && transfer.ToLower().Contains("chunked"))
+			{
+				return ChunkEnd(data, bodyStart, null) >= 0;
+			}
+			long size;
+			if (long.TryParse(FindHeader("Content-Length"), out size))
+			{
+				return data.Length - bodyStart >= size;
+			}
+			// Without a length the body ends when the server closes the connection.
+			return false;
+		}
+
+		private static byte[] Unchunk(byte[] data)
+		{
+			MemoryStream body = new MemoryStream();
+			ChunkEnd(data, 0, body);
+			return body.ToArray();
+		}
+
+		/// <summary>Walks the chunks from a position, copying their data to body if given; -1 while the last chunk has not come.</summary>
+		private static int ChunkEnd(byte[] data, int position, MemoryStream body)
+		{
+			while (true)
+			{
+				int lineEnd = FindBytes(data, position, "\r\n");
+				if (lineEnd < 0)
+				{
+					return -1;
+				}
+				string line = Encoding.ASCII.GetString(data, position, lineEnd - position);
+				int semicolon = line.IndexOf(';');
+				int size;
+				try
+				{
+					size = Convert.ToInt32((semicolon < 0 ? line : line.Substring(0, semicolon)).Trim(), 16);
+				}
+				catch (FormatException)
+				{
+					throw new OpmlException(HttpProtocolError, "Http protocol error. Bad chunk size \"" + line + "\".");
+				}
+				if (size == 0)
+				{
+					return lineEnd + 2;
+				}
+				if (lineEnd + 2 + size + 2 > data.Length)
+				{
+					return -1;
+				}
+				if (body != null)
+				{
+					body.Write(data, lineEnd + 2, size);
+				}
+				position = lineEnd + 2 + size + 2;
+			}
+		}
+
+		private static int FindBytes(byte[] data, int start, string text)
+		{
+			for (int i = start; i + text.Length <= data.Length; i++)
+			{
+				int k = 0;
+				while (k < text.Length && data[i + k] == text[k])
+				{
+					k++;
+				}
+				if (k == text.Length)
+				{
+					return i;
+				}
+			}
+			return -1;
+		}
+
+		public override void RaiseConnectionError(int code, string text)
+		{
+			if (listener != null)
+			{
+				listener.WriteIndexedTag(code, text);
+			}
+		}
+
+		public override void RaiseStatus(string message, int code, string text, string extra)
+		{
+			if (listener != null)
+			{
+				listener.WriteIndexedNamed(message, code, text);
+			}
+		}
+
+		public override void RaiseClosed(int code, string text)
+		{
+			if (listener != null)
+			{
+				listener.WriteIndexedKey(code, text);
+			}
+		}
+
+		public override void OnErrorReported(int code, string text)
+		{
+			if (listener != null)
+			{
+				listener.WriteIndexedValue(code, text);
+			}
+		}
+
+		/// <summary>A body starts coming in (direction 1) or going out (0).</summary>
+		public override void OnProgress(int direction)
+		{
+			if (listener != null)
+			{
+				listener.WriteIndexedNumber(direction);
+			}
+		}
+
+		public override void OnDataWritten(int direction, long position, byte[] data)
+		{
+			ReportTransfer(direction, position, -1, data);
+		}
+
+		public override void OnFinished(int direction)
+		{
+			if (listener != null)
+			{
+				listener.WriteIndexedCount(direction);
+			}
+		}
+
+		public virtual void ReportTransfer(int direction, long bytes, int percent, byte[] data)
+		{
+			if (listener != null)
+			{
+				listener.WriteIndexedBlock(direction, bytes, percent, data);
+			}
+		}
+
+		/// <summary>A response header.</summary>
+		public virtual void ReportPair(string name, string value)
+		{
+			if (listener != null)
+			{
+				listener.WriteIndexedPair(name, value);
+			}
+		}
+
+		/// <summary>A redirect: the listener may set accept[0] to follow it or not.</summary>
+		public virtual void ReportFlags(string location, bool[] accept)
+		{
+			if (listener != null)
+			{
+				listener.WriteIndexedFlags(location, accept);
+			}
+		}
+
+		/// <summary>A cookie the server set.</summary>
+		public virtual void ReportRecord(string name, string value, string expires, string domain, string path, bool secure)
+		{
+			if (listener != null)
+			{
+				listener.WriteIndexedRecord(name, value, expires, domain, path, secure);
+			}
+		}
+
+		/// <summary>The status line: HTTP version, code and reason.</summary>
+		public virtual void ReportStatus(string version, int code, string description)
+		{
+			if (listener != null)
+			{
+				listener.WriteIndexedEntry(version, code, description);
+			}
+		}
+
+		public virtual void ReportTriple(int level, string message, string type)
+		{
+			if (listener != null)
+			{
+				listener.WriteIndexedRange(level, message, type);
+			}
 		}
 	}
 }

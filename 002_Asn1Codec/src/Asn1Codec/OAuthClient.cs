@@ -2040,7 +2040,7 @@ namespace Asn1Codec
       }
     }
 
-    public override void XR(string fromVersion, bool[] toVersion)
+    public override void ReportFlags(string fromVersion, bool[] toVersion)
     {
       if (sink != null)
       {
@@ -2057,7 +2057,7 @@ namespace Asn1Codec
       }
     }
 
-    public override void XO(string to, string msgID)
+    public override void ReportPair(string to, string msgID)
     {
       if (sink != null)
       {
@@ -2065,7 +2065,7 @@ namespace Asn1Codec
       }
     }
 
-    public override void m(string from, string to, string cc, string subject, string msgID, bool inReplyTo)
+    public override void ReportRecord(string from, string to, string cc, string subject, string msgID, bool inReplyTo)
     {
       if (sink != null)
       {
@@ -2073,7 +2073,7 @@ namespace Asn1Codec
       }
     }
 
-    public override void OV(int connectionId)
+    public override void OnProgress(int connectionId)
     {
       if (connectionId == 1)
       {
@@ -2084,7 +2084,7 @@ namespace Asn1Codec
       }
     }
 
-    public override void ny(int connectionId, long total, int pct, byte[] buffer)
+    public override void ReportTransfer(int connectionId, long total, int pct, byte[] buffer)
     {
       if (connectionId == 1)
       {
@@ -2095,7 +2095,7 @@ namespace Asn1Codec
       }
     }
 
-    public override void Ob(int connectionId)
+    public override void OnFinished(int connectionId)
     {
       if (connectionId == 1)
       {
@@ -2114,7 +2114,7 @@ namespace Asn1Codec
       }
     }
 
-    public override void jq(string direction, int messageID, string line)
+    public override void ReportStatus(string direction, int messageID, string line)
     {
       if (sink != null)
       {
@@ -2122,7 +2122,7 @@ namespace Asn1Codec
       }
     }
 
-    public override void jL(int connectionId, string endpoint, string processId)
+    public override void ReportTriple(int connectionId, string endpoint, string processId)
     {
       if (sink != null)
       {
