@@ -6,7 +6,7 @@ namespace Asn1Codec
 		/// SEQUENCE OF extension entries (tag 48, not SET); any item that is not an
 		/// ExtensionListCodec throws code 222.
 		/// </summary>
-		internal sealed class ExtensionsSequenceCodec : Asn1SetCodec
+		internal sealed partial class ExtensionsSequenceCodec : Asn1SetCodec
 		{
 				public ExtensionsSequenceCodec()
 				{
@@ -31,30 +31,6 @@ namespace Asn1Codec
 				protected internal override BerReader CreateItem()
 				{
 						return new ExtensionListCodec() as BerReader;
-				}
-
-				/// <summary>
-				/// State holder with no behaviour of its own here.
-				/// </summary>
-				internal sealed class ExtensionRecord
-				{
-						internal TextCodec2 Subject;
-						internal int Flags;
-						internal string Name;
-						internal bool IsRequired;
-						internal bool IsPresent;
-						internal byte[] RawBytes;
-						internal long Length;
-						internal int Count;
-						internal bool HasValue;
-						internal bool IsValid;
-						internal string Text;
-						internal StreamAdapter Issuer;
-						internal StreamAdapter Owner;
-						internal IPayloadSink Signature;
-						internal bool IsEnabled;
-						internal bool IsSealed;
-						internal bool IsDirty;
 				}
 		}
 }
