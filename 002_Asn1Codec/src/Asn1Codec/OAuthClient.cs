@@ -57,6 +57,17 @@ namespace Asn1Codec
     private string jwtCertPassword;
     private int jwtValidityTime;
     private CmsSignedDataCodec.SignedDataFields state;
+    private int HH;          // client profile (ClientProfile* codes)
+    private int Hb;          // web server SSL certificate store type
+    private int HO;          // JWT certificate store type
+    private string UM;       // JWT issuer (client e-mail)
+    private string Ut;       // JWT algorithm
+    private string Uh;       // private key
+    private string gnz;      // token-info URL
+    private StringList goa;  // form variable values
+    private string Ug;       // Office365 service capability
+    private string Ue;       // Office365 service API version
+    private string Uw;       // Office365 service endpoint
 
     public OAuthClient(object container, object globals) : base(container, globals)
     {
