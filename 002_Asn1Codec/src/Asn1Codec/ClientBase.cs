@@ -262,7 +262,7 @@ namespace Asn1Codec
 			transferredData = SessionBase.EmptyBytes;
 			received.SetLength(0L);
 			byte[] body = sendBody ? postData : SessionBase.EmptyBytes;
-			byte[] head = Encoding.ASCII.GetBytes(BuildRequest(method, uri, sendBody, body.Length));
+			byte[] head = System.Text.Encoding.ASCII.GetBytes(BuildRequest(method, uri, sendBody, body.Length));
 			// Mode 1 starts TLS as soon as the connection is up, 3 runs plain.
 			SetConnectionMode(uri.Scheme == "https" ? 1 : 3);
 			((ScriptSession)this).GetSyncRoot();
@@ -299,7 +299,7 @@ namespace Asn1Codec
 			string auth = authorization;
 			if (auth.Length == 0 && authScheme == 0 && user.Length > 0)
 			{
-				auth = "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes(user + ":" + password));
+				auth = "Basic " + Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(user + ":" + password));
 			}
 			if (auth.Length > 0)
 			{
@@ -343,7 +343,7 @@ namespace Asn1Codec
 				byte[] data = received.ToArray();
 				if (headerEnd < 0 && (headerEnd = FindBytes(data, 0, "\r\n\r\n")) >= 0)
 				{
-					ParseHead(Encoding.ASCII.GetString(data, 0, headerEnd));
+					ParseHead(System.Text.Encoding.ASCII.GetString(data, 0, headerEnd));
 					if (StatusCode() < 200)
 					{
 						// An interim response (100 Continue) is dropped; the final one follows.
@@ -527,7 +527,7 @@ namespace Asn1Codec
 				{
 					return -1;
 				}
-				string line = Encoding.ASCII.GetString(data, position, lineEnd - position);
+				string line = System.Text.Encoding.ASCII.GetString(data, position, lineEnd - position);
 				int semicolon = line.IndexOf(';');
 				int size;
 				try

@@ -479,10 +479,10 @@ namespace Asn1Codec
 
     private void SplitInto(string text, string delimiters, StringList result)
     {
-      Tokenizer2 tokenizer = new Tokenizer2(text, delimiters, false);
-      while (tokenizer.r())
+      StringTokenizer tokenizer = new StringTokenizer(text, delimiters, false);
+      while (tokenizer.HasMoreTokens())
       {
-        result.P(tokenizer.Y());
+        result.P(tokenizer.NextToken());
       }
     }
 
@@ -667,7 +667,7 @@ namespace Asn1Codec
         this.iJ(previousAuthorization);
       }
 
-      string response = ((SessionBase) this).Settings.x(this.Qo());
+      string response = ((SessionBase) this).Settings.BytesToText(this.Qo());
       if (error != null && IsBlank(response))
       {
         throw error;
@@ -748,7 +748,7 @@ namespace Asn1Codec
         error = ex;
       }
 
-      string response = ((SessionBase) this).Settings.x(this.Qo());
+      string response = ((SessionBase) this).Settings.BytesToText(this.Qo());
       if (error != null && IsBlank(response))
       {
         throw error;
@@ -1443,7 +1443,7 @@ namespace Asn1Codec
         error = ex;
       }
 
-      string response = ((SessionBase) this).Settings.x(this.Qo());
+      string response = ((SessionBase) this).Settings.BytesToText(this.Qo());
       if (error != null && IsBlank(response))
       {
         throw error;
@@ -2015,7 +2015,7 @@ namespace Asn1Codec
       if (!notFound)
       {
         this.state.Key.StopInternal(false);
-        this.state.Key.M();
+        this.state.Key.IsSslEnabled();
       }
     }
 
