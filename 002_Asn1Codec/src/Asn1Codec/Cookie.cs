@@ -45,10 +45,11 @@ namespace Asn1Codec
         }
 
         private TextParts parts = new TextParts();
+        private string name;
 
         public Cookie(string name, string value, string expires, string domain, string path, bool secure, bool httpOnly)
         {
-            base.Q = name;
+            this.name = name;
             this.value = value;
             parts.Second = expires;
             parts.First = domain;
@@ -59,7 +60,7 @@ namespace Asn1Codec
 
         public string GetDivFlag()
         {
-            return base.Q;
+            return this.name;
         }
 
         public string GetValue()
@@ -89,7 +90,7 @@ namespace Asn1Codec
 
         public void SetName(string name)
         {
-            base.Q = name;
+            this.name = name;
         }
 
         public void SetValue(string value)
@@ -110,13 +111,13 @@ namespace Asn1Codec
         {
             if (obj is string)
             {
-                return MelmeTro.MIRORELDataCollection.ValuesEqual<object, object>(base.Q, obj, 769, 894);
+                return MelmeTro.MIRORELDataCollection.ValuesEqual<object, object>(this.name, obj, 769, 894);
             }
 
             if (obj is Cookie)
             {
                 Cookie other = (Cookie)obj;
-                return MelmeTro.unauth_rst.StringsEqual<string, string>(base.Q, other.Q, 595, 558)
+                return MelmeTro.unauth_rst.StringsEqual<string, string>(this.name, other.name, 595, 558)
                     && MelmeTro.unauth_rst.StringsEqual<string, string>(parts.First, other.parts.First, 844, 817)
                     && MelmeTro.unauth_rst.StringsEqual<string, string>(parts.Label, other.parts.Label, 425, 468);
             }
@@ -131,7 +132,7 @@ namespace Asn1Codec
 
         public override string ToString()
         {
-            return MessageFormatter.y<string, string, string>(base.Q, "=", value, 'ϑ', 1021) as string;
+            return MessageFormatter.y<string, string, string>(this.name, "=", value, 'ϑ', 1021) as string;
         }
 
         /// <summary>
