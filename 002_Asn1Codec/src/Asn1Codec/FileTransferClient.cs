@@ -96,7 +96,7 @@ internal class FileTransferClient:ProxySocket
   }
   internal void SendFile(string text, int mode)
   {
-    this.SendBytesWithMode(Settings.h(text), mode);
+    this.SendBytesWithMode(Settings.TextToBytes(text), mode);
   }
   internal void SetTls13SupportedGroups(string text)
   {
@@ -104,7 +104,7 @@ internal class FileTransferClient:ProxySocket
   }
   internal void SendFileWithStream(string text, StreamAdapter target)
   {
-    this.WriteBuffer(Settings.h(text), 1, target);
+    this.WriteBuffer(Settings.TextToBytes(text), 1, target);
   }
   internal void SendRaw(byte[] data)
   {
@@ -207,7 +207,7 @@ internal class FileTransferClient:ProxySocket
     codec.SetBase64LineBreak(false);
     codec.SetOutputBytes(data);
     codec.Encode();
-    byte[] digest=(byte[])new Decoder(BufferHelper.Ux(key)).J(codec.GetInputBytes());
+    byte[] digest=new System.Security.Cryptography.HMACMD5(BufferHelper.Ux(key)).ComputeHash(codec.GetInputBytes());
     string hex="";
     // Each digest byte becomes a two-character part. A one-character part gets a leading zero, so
     // every byte takes the same width.
@@ -740,7 +740,7 @@ internal class FileTransferClient:ProxySocket
   }
   internal static string JoinText(string first, string second)
   {
-    return (string)BufferHelper.l(first, second);
+    return string.Concat(first, second);
   }
 }
 }

@@ -9,10 +9,13 @@ namespace Asn1Codec
     /// </summary>
     internal sealed class OperationQueue
     {
+        private const int OpLog = 1;
         private const int OpText = 2;
         private const int OpCertificate = 3;
         private const int OpHandshake = 4;
         private const int OpAuthResult = 5;
+        private const int OpConnected = 6;
+        private const int OpClosed = 7;
 
         private readonly ProxySocket owner;
         private int code;
@@ -53,6 +56,25 @@ namespace Asn1Codec
             code = OpHandshake;
         }
 
+        internal void QueueLookup(string text, OpmlException error)
+        {
+            this.text = text;
+            this.error = error;
+            code = OpLog;
+        }
+
+        internal void QueueDescribe(OpmlException error)
+        {
+            this.error = error;
+            code = OpConnected;
+        }
+
+        internal void QueueDrop(OpmlException error)
+        {
+            this.error = error;
+            code = OpClosed;
+        }
+
         internal void QueueAttach(OpmlException error, object first, object second)
         {
             this.error = error;
@@ -63,7 +85,7 @@ namespace Asn1Codec
 
         internal void Execute()
         {
-            object syncRoot = owner.GetSyncRoot();
+            object syncRoot = ((SessionBase)owner).GetSyncRoot();
             Monitor.Enter(syncRoot);
             try
             {
@@ -72,6 +94,15 @@ namespace Asn1Codec
                 code = 0;
                 switch (pending)
                 {
+                    case OpLog:
+                        owner.LogEvent(text, error);
+                        break;
+                    case OpConnected:
+                        owner.SetConnectionClosed(error);
+                        break;
+                    case OpClosed:
+                        owner.OnRemoteClosed(error);
+                        break;
                     case OpText:
                         owner.WriteBase(text);
                         break;
