@@ -4,7 +4,7 @@ namespace Asn1Codec{
 /// <summary>
 /// Table type column mapping.
 /// </summary>
-internal sealed class TableTypeFormula : IFormula {
+internal sealed partial class TableTypeFormula : IFormula {
 /// <summary>
 /// Evaluates the table columns and returns the table type.
 /// </summary>

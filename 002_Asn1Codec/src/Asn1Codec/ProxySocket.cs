@@ -1383,7 +1383,7 @@ namespace Asn1Codec
 			SendBuffer = encoding;
 			serverResponse = null;
 			Recorder.Reset();
-			Recorder.SetEncoding(((SessionBase)this).Settings.P());
+			Recorder.SetEncoding(((SessionBase)this).Settings.GetCharset());
 			SetReadEnabled(true);
 			while (serverResponse == null)
 			{
@@ -1403,7 +1403,7 @@ namespace Asn1Codec
 
 		public void SendLine(string line)
 		{
-			SendBytesIfAny(((SessionBase)this).Settings.h(MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(line, "\r\n", 414, 'Ƨ')));
+			SendBytesIfAny(((SessionBase)this).Settings.TextToBytes(MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(line, "\r\n", 414, 'Ƨ')));
 		}
 
 		public virtual FirewallSettings GetFirewallSettings()
@@ -2484,7 +2484,7 @@ namespace Asn1Codec
 				{
 					try
 					{
-						InputLength = CacheChecker.CacheRecord.ParseInteger<string>(MelmeTro.help.odata.IfHelpPage.NormalizeValue<string>(Recorder.ToText(), 873, '̋'), System.Globalization.NumberStyles.HexNumber, '˵', 647);
+						InputLength = (int)CacheChecker.CacheRecord.ParseInteger<string>(MelmeTro.help.odata.IfHelpPage.NormalizeValue<string>(Recorder.ToText(), 873, '̋'), System.Globalization.NumberStyles.HexNumber, '˵', 647);
 						OutputLength = 0;
 						if (InputLength == 0)
 						{
@@ -2623,7 +2623,7 @@ namespace Asn1Codec
 				{
 					if (Recorder.GetLength() > 0)
 					{
-						InputLength = CacheChecker.CacheRecord.ParseInteger<string>(MelmeTro.help.odata.IfHelpPage.NormalizeValue<string>(Recorder.ToText(), 985, 'λ'), System.Globalization.NumberStyles.HexNumber, 'Ξ', 1004);
+						InputLength = (int)CacheChecker.CacheRecord.ParseInteger<string>(MelmeTro.help.odata.IfHelpPage.NormalizeValue<string>(Recorder.ToText(), 985, 'λ'), System.Globalization.NumberStyles.HexNumber, 'Ξ', 1004);
 						OutputLength = 0;
 						proxyState.Position = 3;
 					}
@@ -3477,7 +3477,7 @@ namespace Asn1Codec
 					if (BufferHelper.c(trustedBytes, wildcardBytes))
 						accept[0] = true;
 					else
-						accept[0] = BufferHelper.Q(trustedBytes, received.g());
+						accept[0] = BufferHelper.c(trustedBytes, received.g());
 				}
 			}
 
@@ -3489,7 +3489,7 @@ namespace Asn1Codec
 					if (BufferHelper.c(secondaryBytes, wildcardBytes))
 						accept[0] = true;
 					else
-						accept[0] = BufferHelper.Q(secondaryBytes, received.g());
+						accept[0] = BufferHelper.c(secondaryBytes, received.g());
 				}
 			}
 

@@ -1,0 +1,26 @@
+using System.Net;
+using System.Net.Sockets;
+
+namespace Asn1Codec
+{
+	internal static partial class SocketHelper
+	{
+		/// <summary>The address of the socket's remote end.</summary>
+		internal static string P(Socket socket)
+		{
+			return ((IPEndPoint)socket.RemoteEndPoint).Address.ToString();
+		}
+
+		/// <summary>The port of the socket's remote end.</summary>
+		internal static int z(Socket socket)
+		{
+			return ((IPEndPoint)socket.RemoteEndPoint).Port;
+		}
+
+		/// <summary>The first address the host name resolves to, IPv6 or IPv4 as asked.</summary>
+		internal static string B(string host, bool ipv6)
+		{
+			return ArrayCopyHelper.d(host, ipv6);
+		}
+	}
+}
