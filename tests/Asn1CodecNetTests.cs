@@ -212,5 +212,29 @@ namespace MelmeTro.Tests
       Asn1Codec.SignatureCryptoHelper.DecodeStringToBuffer("eyJhbGciOiJSU0ExXzUifT4_", decoded);
       Assert.Equal(header, decoded.r());
     }
+    [Fact]
+    public void DotStuffingDoublesEveryDotThatStartsALine()
+    {
+      byte[] text = Encoding.ASCII.GetBytes(".a\n.b\nc.d\n.");
+      var reader = new Asn1Codec.DotStuffedStreamReader(new MemoryStream(text));
+      var result = new MemoryStream();
+      var buffer = new byte[3];
+      int n;
+      while ((n = reader.ReadBlock(buffer, 0, buffer.Length)) > 0)
+        result.Write(buffer, 0, n);
+      Assert.Equal("..a\n..b\nc.d\n..", Encoding.ASCII.GetString(result.ToArray()));
+    }
+
+    [Fact]
+    public void SetCookieHeaderGivesNameValueAndAttributesOfAnyCase()
+    {
+      // Attribute names match whatever their case.
+      var cookie = Asn1Codec.Cookie.Parse("sid=abc123; Path=/app; DOMAIN=example.org; expires=Wed, 21 Oct 2026 07:28:00 GMT");
+      Assert.Equal("sid", cookie.GetDivFlag());
+      Assert.Equal("abc123", cookie.GetValue());
+      Assert.Equal("/app", cookie.GetPath());
+      Assert.Equal("example.org", cookie.GetDomain());
+      Assert.Equal("Wed, 21 Oct 2026 07:28:00 GMT", cookie.GetExpires());
+    }
   }
 }

@@ -339,7 +339,7 @@ namespace Asn1Codec
 
 		public bool NameMatches(String name)
 		{
-			return BufferHelper.EqualsOrdinal(name, this._name);
+			return string.Equals(name, this._name, System.StringComparison.OrdinalIgnoreCase);
 		}
 
 
