@@ -12,7 +12,7 @@ namespace MelmeTro.Formatters{
  */
 
 
-public class getdate : current_timestamp, MIRORELFormatter
+public partial class getdate : current_timestamp, MIRORELFormatter
 {
     /// <summary>
     /// Only the description differs from current_timestamp; the value itself comes from the
