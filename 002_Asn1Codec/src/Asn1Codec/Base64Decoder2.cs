@@ -5,7 +5,7 @@ namespace Asn1Codec
 	/// Optionally base64-decodes the input, feeds it to a content parser that passes the raw bytes
 	/// back through WriteRawBytes, then inflates them and sends the output on in chunks.
 	/// </summary>
-	internal sealed class Base64Decoder2 : IRawSink
+	internal sealed partial class Base64Decoder2 : IRawSink
 	{
 		private ContentTypeChoice contentReader;
 		private byte[] pending;

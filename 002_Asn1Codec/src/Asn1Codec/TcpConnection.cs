@@ -673,9 +673,9 @@ namespace Asn1Codec
                 {
                     // If the handler already holds decoded data, it is written straight into the
                     // buffer and no socket read is started on this pass.
-                    if (this.activeHandler.VZ())
+                    if (this.activeHandler.IsEndOfStream())
                     {
-                        int num3 = this.activeHandler.jZ(bytes, n, num);
+                        int num3 = this.activeHandler.ReadBytes(bytes, n, num);
                         host.SendBytesRange(1, bytes, n, num3);
                         this.dataEnd = this.WrapIndex(this.dataEnd, num3);
                         this.hasWritten = true;

@@ -6,7 +6,7 @@ namespace Asn1Codec
 	/// <summary>
 	/// A SEQUENCE, tag 48, made of Header, Body and an optional trailing Footer.
 	/// </summary>
-	internal sealed class SequenceCodec : BerReader
+	internal sealed partial class SequenceCodec : BerReader
 	{
 		internal VersionCoder Header = new VersionCoder();
 
