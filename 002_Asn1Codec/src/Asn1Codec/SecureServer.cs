@@ -28,6 +28,7 @@ namespace Asn1Codec
 
 		private byte[] hostKey = SessionBase.EmptyBytes;
 		private int maxLineLength = 2048;
+		private CXb.ConnectionSettings n;
 		 private IPackageSink packageSink = null;
 
 		 internal OAuthClient protocolHandler = null;

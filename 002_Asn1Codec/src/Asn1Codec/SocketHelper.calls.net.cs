@@ -17,6 +17,24 @@ namespace Asn1Codec
 			return ((IPEndPoint)socket.RemoteEndPoint).Port;
 		}
 
+		/// <summary>The port of the socket's local end.</summary>
+		internal static int N(Socket socket)
+		{
+			return ((IPEndPoint)socket.LocalEndPoint).Port;
+		}
+
+		/// <summary>The address of the socket's local end.</summary>
+		internal static string g(Socket socket)
+		{
+			return ((IPEndPoint)socket.LocalEndPoint).Address.ToString();
+		}
+
+		/// <summary>This machine's host name.</summary>
+		internal static string i()
+		{
+			return Dns.GetHostName();
+		}
+
 		/// <summary>The first address the host name resolves to, IPv6 or IPv4 as asked.</summary>
 		internal static string B(string host, bool ipv6)
 		{

@@ -23,6 +23,15 @@ namespace Asn1Codec
 
 		private string portRange = "";
 
+		/// <summary>The listening socket (N) and whether its listener thread runs in the background (E).</summary>
+		private ListenerState gzt = new ListenerState();
+
+		private sealed class ListenerState
+		{
+			internal Socket N;
+			internal bool E;
+		}
+
 		private int currentPort = -1;
 
 		internal StreamAdapter Context = null;
@@ -112,7 +121,7 @@ namespace Asn1Codec
 				if (IsListening)
 					throw new OpmlException(107, "Cannot change LocalHost when Listening is true.");
 				base.localHost = ac;
-				socketImpl.Df(BufferHelper.U(ac));
+				socketImpl.SetText(BufferHelper.U(ac));
 			}
 		}
 
