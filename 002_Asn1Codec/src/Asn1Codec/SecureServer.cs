@@ -126,7 +126,7 @@ namespace Asn1Codec
 
 		public void SendLines(object q, string h)
 		{
-			GetConnection(q).SendBytesIfAny(Settings.h(h + "\r\n"));
+			GetConnection(q).SendBytesIfAny(Settings.TextToBytes(h + "\r\n"));
 		}
 
 		public void Abort(object q)
