@@ -436,7 +436,7 @@ namespace Asn1Codec
 				hconnection.SetCharset(GetCharset());
 				hconnection.SetThreadCulture(((ScriptSession)this).GetThreadCulture());
 				((ScriptSession)hconnection).SetThreadUICulture(((ScriptSession)this).GetThreadUICulture());
-				hconnection.SetBlocking(AreEventsSynchronized());
+				hconnection.SetBlocking(((ProxySocket)this).AreEventsSynchronized());
 				hconnection.SetDisableSecurityChecks(DisableSecurityChecks);
 				hconnection.SetLabel(GetLabel());
 				hconnection.SetPriority(GetPriority());
@@ -565,7 +565,7 @@ namespace Asn1Codec
 				foreach (string hclient in BufferHelper.hh(n.f, ","))
 				{
 					string hcurrent = hclient.Trim();
-					if (WildcardMatcher2.N(q, hcurrent))
+					if (WildcardMatcher.MatchPattern(q, hcurrent))
 					{
 						return true;
 					}

@@ -35,6 +35,18 @@ namespace Asn1Codec
 			return Dns.GetHostName();
 		}
 
+		/// <summary>Every address the host name resolves to.</summary>
+		internal static string[] Q(string host)
+		{
+			IPAddress[] addresses = Dns.GetHostAddresses(host);
+			string[] result = new string[addresses.Length];
+			for (int i = 0; i < addresses.Length; i++)
+			{
+				result[i] = addresses[i].ToString();
+			}
+			return result;
+		}
+
 		/// <summary>The first address the host name resolves to, IPv6 or IPv4 as asked.</summary>
 		internal static string B(string host, bool ipv6)
 		{
