@@ -28,6 +28,7 @@ namespace Asn1Codec
 
 		private byte[] hostKey = SessionBase.EmptyBytes;
 		private int maxLineLength = 2048;
+		private CXb.ConnectionSettings n;
 		 private IPackageSink packageSink = null;
 
 		 internal OAuthClient protocolHandler = null;
@@ -125,7 +126,7 @@ namespace Asn1Codec
 
 		public void SendLines(object q, string h)
 		{
-			GetConnection(q).SendBytesIfAny(Settings.h(h + "\r\n"));
+			GetConnection(q).SendBytesIfAny(Settings.TextToBytes(h + "\r\n"));
 		}
 
 		public void Abort(object q)
@@ -435,7 +436,7 @@ namespace Asn1Codec
 				hconnection.SetCharset(GetCharset());
 				hconnection.SetThreadCulture(((ScriptSession)this).GetThreadCulture());
 				((ScriptSession)hconnection).SetThreadUICulture(((ScriptSession)this).GetThreadUICulture());
-				hconnection.SetBlocking(AreEventsSynchronized());
+				hconnection.SetBlocking(((ProxySocket)this).AreEventsSynchronized());
 				hconnection.SetDisableSecurityChecks(DisableSecurityChecks);
 				hconnection.SetLabel(GetLabel());
 				hconnection.SetPriority(GetPriority());
@@ -564,7 +565,7 @@ namespace Asn1Codec
 				foreach (string hclient in BufferHelper.hh(n.f, ","))
 				{
 					string hcurrent = hclient.Trim();
-					if (WildcardMatcher2.N(q, hcurrent))
+					if (WildcardMatcher.MatchPattern(q, hcurrent))
 					{
 						return true;
 					}
