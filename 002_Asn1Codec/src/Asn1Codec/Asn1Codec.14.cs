@@ -537,10 +537,6 @@ namespace Asn1Codec {
         void WriteLogBlock(int p0, long p1, int p2, byte[] p3);
     }
 
-    public interface IRawSink {
-        void WriteRawBytes(byte[] p0, int p1, int p2);
-    }
-
     public interface IBatchSink : IBaseSink {
         void WriteBatchText(string p0);
         void WriteBatchQuad(string p0, string p1, string p2, string p3);
