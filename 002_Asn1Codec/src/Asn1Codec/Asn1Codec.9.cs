@@ -342,7 +342,7 @@ namespace Asn1Codec {
         public long GetRoot() {
             // When there is no self-signature, CryptoHelper4.N() is returned instead of a creation
             // time.
-            return PacketFactory.IsEmptyPacket(this.storage.D) ? CryptoHelper4.N() : this.storage.D.CreationTime();
+            return PacketFactory.IsEmptyPacket(this.storage.D) ? CryptoHelper4.UnixTimeNow() : this.storage.D.CreationTime();
         }
         public int GetKeyType() {
             return PacketFactory.IsEmptyPacket(this.storage.D) ? 1 : this.storage.D.PublicKeyAlgorithm();
@@ -376,7 +376,7 @@ namespace Asn1Codec {
             this.storage.C.l();
             // Only the first 8 bytes (KeyIdLength) are hex-encoded. The shared buffer C is cleared
             // first, so earlier results are not kept.
-            CryptoHelper4.hL(((SignaturePacket)this.GetSubkey(p)).IsComplete(), 8,
+            CryptoHelper4.AppendEncodedData(((SignaturePacket)this.GetSubkey(p)).IsComplete(), 8,
                   this.storage.C);
             return (string)this.storage.C.o();
         }
@@ -504,14 +504,14 @@ namespace Asn1Codec {
             this.keyIdBuffer.l();
             ByteBuffer3 p = new ByteBuffer3();
             this.keyPacket.WriteKeyId(p);
-            CryptoHelper4.hL(p.r(), p.Q(), this.keyIdBuffer);
+            CryptoHelper4.AppendEncodedData(p.r(), p.Q(), this.keyIdBuffer);
             return (string)this.keyIdBuffer.o();
         }
         public string GetFingerprintString() {
             this.state.O.l();
             ByteBuffer3 p = new ByteBuffer3();
             this.keyPacket.ComputeFingerprint(p);
-            CryptoHelper4.hL(p.r(), p.Q(), this.state.O);
+            CryptoHelper4.AppendEncodedData(p.r(), p.Q(), this.state.O);
             return (string)this.state.O.o();
         }
         public int GetSubkeyVersion() {
@@ -684,7 +684,7 @@ namespace Asn1Codec {
         }
         public long GetRoot() {
             return PacketFactory.IsEmptyPacket(this.revocation.Payload)
-                       ? CryptoHelper4.N()
+                       ? CryptoHelper4.UnixTimeNow()
                        : this.revocation.Payload.CreationTime();
         }
         public int GetRevocationCode() {
@@ -704,7 +704,7 @@ namespace Asn1Codec {
             this.revocationKeyBuffer.l();
             ByteBuffer3 p;
             (p = new ByteBuffer3()).F(this.revocation.Payload.RevocationKey());
-            CryptoHelper4.hL(p.r(), p.Q(), this.revocationKeyBuffer);
+            CryptoHelper4.AppendEncodedData(p.r(), p.Q(), this.revocationKeyBuffer);
             return (string)this.revocationKeyBuffer.o();
         }
         public int GetRevocationState() {
@@ -716,7 +716,7 @@ namespace Asn1Codec {
         public string GetFingerprintHex() {
             this.fingerprintBuffer.l();
             // The first 8 bytes, the issuer key ID length, are hex-encoded.
-            CryptoHelper4.hL(this.revocation.Payload.IsComplete(), 8,
+            CryptoHelper4.AppendEncodedData(this.revocation.Payload.IsComplete(), 8,
                   this.fingerprintBuffer);
             return (string)this.fingerprintBuffer.o();
         }

@@ -6,7 +6,7 @@ namespace Asn1Codec
     using System.Text;
 
     /// <summary>Holds the Atom document an entry builder fills.</summary>
-    internal static partial class ColumnFinder
+    internal partial class ColumnFinder
     {
         internal sealed class AtomDocumentHolder
         {

@@ -181,7 +181,7 @@ namespace Asn1Codec
 					}
 				}
 				int chunk = count < BufferLength - ReadPos ? count : BufferLength - ReadPos;
-				CryptoHelper4.h(Buffer, ReadPos, data, total, chunk);
+				CryptoHelper4.CopyBytes(Buffer, ReadPos, data, total, chunk);
 				count -= chunk;
 				ReadPos += chunk;
 				total += chunk;
@@ -204,8 +204,8 @@ namespace Asn1Codec
 				{
 					Flush();
 				}
-				int chunk = CryptoHelper4.UM(count, 131072 - BufferLength);
-				CryptoHelper4.h(data, offset, Buffer, BufferLength, chunk);
+				int chunk = CryptoHelper4.Min(count, 131072 - BufferLength);
+				CryptoHelper4.CopyBytes(data, offset, Buffer, BufferLength, chunk);
 				BufferLength += chunk;
 				offset += chunk;
 				count -= chunk;
@@ -261,12 +261,12 @@ namespace Asn1Codec
 			bool num = !(source == null);
 			if (!num)
 			{
-				throw new OpmlException(105, CryptoHelper4.UR(105));
+				throw new OpmlException(105, CryptoHelper4.GetErrorMessage(105));
 			}
 			num = ClearState() < 0;
 			if (!num)
 			{
-				count = CryptoHelper4.UM(count, ClearState());
+				count = CryptoHelper4.Min(count, ClearState());
 			}
 			num = count > 0;
 			if (!num)
@@ -352,7 +352,7 @@ namespace Asn1Codec
 				int value = source.ReadByte();
 				if (value < 0)
 				{
-					throw new OpmlException(105, CryptoHelper4.UR(105));
+					throw new OpmlException(105, CryptoHelper4.GetErrorMessage(105));
 				}
 				((byte[])header)[0] = (byte)value;
 				int size = OpenPgpPacket.DecodeLength((byte[])header, base.IsEnabled(), true);
@@ -361,7 +361,7 @@ namespace Asn1Codec
 					value = source.ReadByte();
 					if (value < 0)
 					{
-						throw new OpmlException(105, CryptoHelper4.UR(105));
+						throw new OpmlException(105, CryptoHelper4.GetErrorMessage(105));
 					}
 					(header as byte[])[index + 1] = (byte)value;
 				}

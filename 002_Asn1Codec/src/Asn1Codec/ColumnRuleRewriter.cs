@@ -159,7 +159,7 @@ namespace Asn1Codec {
 
             private string table;
 
-            private CaF.NameValuePair column;
+            private RdnSequence.NameValuePair column;
 
             public RenameRule(string catalog, string schema, string table, string columnName, string newName) {
                 this.catalog = catalog;

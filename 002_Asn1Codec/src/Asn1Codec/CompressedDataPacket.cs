@@ -84,10 +84,10 @@ namespace Asn1Codec
 				switch (this.Reset())
 				{
 				case 1:
-					stream = new InflaterStream(stream as StreamAdapter);
+					stream = (StreamAdapter)new ReadOnlyStreamAdapter(new InflaterStream(new ForwardingReadStream(stream as StreamAdapter)));
 					break;
 				case 2:
-					stream = new XbN((StreamAdapter)stream);
+					stream = (StreamAdapter)new ReadOnlyStreamAdapter(new ZlibInputStream(new ForwardingReadStream((StreamAdapter)stream)));
 					break;
 				case 3:
 					stream = new IStreamFinalizer((StreamAdapter)stream, new XTk(), 4096, 0, false);
@@ -165,10 +165,10 @@ namespace Asn1Codec
 					switch (this.Reset())
 					{
 					case 1:
-						Decompressor = new InflaterStream((StreamAdapter)(CompressedDataReader)reader);
+						Decompressor = new ReadOnlyStreamAdapter(new InflaterStream(new ForwardingReadStream((CompressedDataReader)reader)));
 						break;
 					case 2:
-						Decompressor = new XbN((StreamAdapter)(CompressedDataReader)reader);
+						Decompressor = new ReadOnlyStreamAdapter(new ZlibInputStream(new ForwardingReadStream((CompressedDataReader)reader)));
 						break;
 					case 3:
 						Decompressor = new IStreamFinalizer((CompressedDataReader)reader, new XTk(), 4096, 0, false);
@@ -259,7 +259,7 @@ namespace Asn1Codec
 				num = RawData.Q() > 0;
 				if (!num)
 				{
-					throw new OpmlException(131, CryptoHelper4.UR(131));
+					throw new OpmlException(131, CryptoHelper4.GetErrorMessage(131));
 				}
 				target.S(RawData.r(), RawData.Q());
 			}
@@ -276,7 +276,7 @@ namespace Asn1Codec
 		{
 			base.ToString();
 			Builder.l("\r\n\tCompression Algorithm: ");
-			Builder.l(CryptoHelper4.UB(this.Reset()));
+			Builder.l(CryptoHelper4.GetCompressionAlgorithmName(this.Reset()));
 			Builder.l("\r\n\tCompressed Data: ");
 			object obj;
 			bool num = !this.GetPassword() && !this.HasDownstream();
@@ -292,7 +292,7 @@ namespace Asn1Codec
 			}
 			else
 			{
-				CryptoHelper4.hL(GetRawData(), this.GetRoot(), Builder);
+				CryptoHelper4.AppendEncodedData(GetRawData(), this.GetRoot(), Builder);
 			}
 			obj = Builder.o();
 			return (string)obj;

@@ -1,5 +1,5 @@
 using System;
-using MelmeTro.help.odata.pg_op_filereadline_rst;
+using static MelmeTro.help.odata.pg_op_filereadline_rst;
 using Asn1Codec;
 
 namespace Asn1Codec
@@ -101,7 +101,7 @@ namespace Asn1Codec
 			bool hasReader = !(holder.Reader == null);
 			if (!hasReader)
 			{
-				throw new OpmlException(105, CryptoHelper4.UR(105));
+				throw new OpmlException(105, CryptoHelper4.GetErrorMessage(105));
 			}
 			Position3 = 0;
 			this.Limit = 0;

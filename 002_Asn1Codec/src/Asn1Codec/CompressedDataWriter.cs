@@ -89,7 +89,7 @@ namespace Asn1Codec
             bool hasHandler = !(this.Handler == null);
             if (!hasHandler)
             {
-                throw new OpmlException(106, CryptoHelper4.UR(106));
+                throw new OpmlException(106, CryptoHelper4.GetErrorMessage(106));
             }
             ((BufferedPacketStream)this.Handler).WriteBytes(this.Buffer5, Used);
             Used = 0;

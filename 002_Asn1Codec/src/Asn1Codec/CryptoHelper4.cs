@@ -1020,7 +1020,7 @@ namespace Asn1Codec
 			try
 			{
 				reader = new FileStreamReader(f);
-				while ((l = reader.Ru(array)) > 0)
+				while ((l = reader.Read(array)) > 0)
 				{
 					j.S(array, l);
 				}
@@ -1038,7 +1038,7 @@ namespace Asn1Codec
 					{
 						// Errors while closing are swallowed so they cannot replace the read error
 						// or the result.
-						reader.Dn();
+						reader.Close();
 					}
 					catch (IOException)
 					{

@@ -2,7 +2,7 @@ using System.Text.RegularExpressions;
 
 namespace Asn1Codec
 {
-	internal static partial class DsaSigner
+	internal partial class DsaSigner
 	{
 		/// <summary>The compiled regex of a mirorel:match keyword, kept between runs.</summary>
 		internal sealed class RegexHolder

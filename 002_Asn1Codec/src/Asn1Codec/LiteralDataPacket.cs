@@ -10,13 +10,13 @@ namespace Asn1Codec
 
         public LiteralDataPacket()
         {
-            packetData.FileName = new ByteBuffer3();
-            packetData.Content = new ByteBuffer3();
+            packetData.B = new ByteBuffer3();
+            packetData.g = new ByteBuffer3();
             (this as OpenPgpPacket).SetLength(11);
             // The default format is 98, and the modification time defaults to the moment of
             // creation.
             this.Flags = 98;
-            this.TotalBytes = CryptoHelper4.GetCurrentTime();
+            this.TotalBytes = CryptoHelper4.UnixTimeNow();
         }
 
         public int Reset()
@@ -37,7 +37,7 @@ namespace Asn1Codec
         public string IsEnabled()
         {
             this.ReadPacket();
-            return packetData.FileName.ToText();
+            return packetData.B.ToText();
         }
 
         /// <summary>
@@ -45,9 +45,9 @@ namespace Asn1Codec
         /// </summary>
         public void SetFileName(string fileName)
         {
-            if (CryptoHelper4.IsEmptyText(fileName) || !packetData.FileName.EqualsText(fileName))
+            if (CryptoHelper4.IsNullOrEmptyPath(fileName) || !packetData.B.EqualsText(fileName))
             {
-                packetData.FileName.SetText(fileName);
+                packetData.B.SetText(fileName);
                 this.StartReading();
             }
         }
@@ -70,18 +70,18 @@ namespace Asn1Codec
         public byte[] GetData()
         {
             this.ReadPacket();
-            return packetData.Content.GetBytes();
+            return packetData.g.GetBytes();
         }
 
         public int GetDataLength()
         {
             this.ReadPacket();
-            return packetData.Content.GetLength();
+            return packetData.g.GetLength();
         }
 
         public void ReadInto(byte[] data, int length)
         {
-            packetData.Content.SetBytes(data, length);
+            packetData.g.SetBytes(data, length);
             this.StartReading();
         }
 
@@ -105,10 +105,10 @@ namespace Asn1Codec
         protected internal override void WriteBody(ByteBuffer3 output)
         {
             OpenPgpPacket.WriteNumber(output, this.Flags, 1);
-            if (packetData.FileName.GetLength() > 0)
+            if (packetData.B.GetLength() > 0)
             {
-                OpenPgpPacket.WriteNumber(output, BufferHelper.ToUtf8Bytes(packetData.FileName.ToText()).Length, 1);
-                OpenPgpPacket.WriteString(output, packetData.FileName.ToText());
+                OpenPgpPacket.WriteNumber(output, BufferHelper.ToUtf8Bytes(packetData.B.ToText()).Length, 1);
+                OpenPgpPacket.WriteString(output, packetData.B.ToText());
             }
             else
             {
@@ -116,18 +116,18 @@ namespace Asn1Codec
             }
 
             OpenPgpPacket.WriteTimestamp(output, this.TotalBytes);
-            output.AppendBytes(packetData.Content.GetBytes(), packetData.Content.GetLength());
+            output.AppendBytes(packetData.g.GetBytes(), packetData.g.GetLength());
         }
 
         protected internal override void ParseBody()
         {
             this.Flags = (this as OpenPgpPacket).ReadOctets(1);
-            packetData.FileName.Clear();
-            CopyBytesTo(packetData.FileName, (this as OpenPgpPacket).ReadOctets(1));
+            packetData.B.Clear();
+            CopyBytesTo(packetData.B, (this as OpenPgpPacket).ReadOctets(1));
             this.TotalBytes = ReadTimestamp();
-            packetData.Content.Clear();
+            packetData.g.Clear();
             // A count of -1 reads the rest of the body as content.
-            ReadBytesTo(packetData.Content, -1);
+            ReadBytesTo(packetData.g, -1);
         }
 
         protected internal override void Decompress()
@@ -153,11 +153,11 @@ namespace Asn1Codec
         {
             base.ToString();
             Builder.Append("\r\n\tFormat: ");
-            Builder.Append(CryptoHelper4.GetFormatName(this.Reset()));
+            Builder.Append(CryptoHelper4.GetLiteralFormatName(this.Reset()));
             Builder.Append("\r\n\tFilename: ");
             Builder.Append(this.IsEnabled());
             Builder.Append("\r\n\tModification Date: ");
-            CryptoHelper4.AppendDate(this.GetModificationDate(), "dd-MMM-yyyy HH:mm:ss", Builder);
+            CryptoHelper4.AppendFormattedDate(this.GetModificationDate(), "dd-MMM-yyyy HH:mm:ss", Builder);
             Builder.Append("\r\n\tData: ");
             if (this.GetPassword() || this.HasDownstream())
             {
@@ -173,11 +173,11 @@ namespace Asn1Codec
                 // Formats 116 and 117 are shown as text, and all others as hex.
                 if (this.Reset() == 116 || this.Reset() == 117)
                 {
-                    CryptoHelper4.AppendText(Builder, this.GetData(), 0, this.GetDataLength());
+                    CryptoHelper4.AppendEncodedBytes(Builder, this.GetData(), 0, this.GetDataLength());
                 }
                 else
                 {
-                    CryptoHelper4.AppendHex(this.GetData(), this.GetDataLength(), Builder);
+                    CryptoHelper4.AppendEncodedData(this.GetData(), this.GetDataLength(), Builder);
                 }
             }
 

@@ -1,6 +1,6 @@
 namespace Asn1Codec
 {
-    internal static class MessageFormatter2
+    internal partial class MessageFormatter2
     {
         internal static string r<T0, T1, T2>(T0 first, T1 second, T2 third, int key1, int key2)
         {

@@ -157,7 +157,7 @@ namespace Asn1Codec
             Builder.Append(CryptoHelper4.GetPublicKeyAlgorithmName(this.Reset()));
             Builder.Append("\r\n\tKeyId: ");
             // Always prints 8 bytes of the key id.
-            CryptoHelper4.AppendHex(this.GetPassword(), 8, Builder);
+            CryptoHelper4.AppendEncodedData(this.GetPassword(), 8, Builder);
             Builder.Append("\r\n\tNested: ");
             Builder.Append(this.IsNested() ? "True" : "False");
             return Builder.ToText();

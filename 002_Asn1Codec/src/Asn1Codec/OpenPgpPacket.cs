@@ -247,10 +247,10 @@ namespace Asn1Codec
 			bool num = count >= 1 && !(count > 4);
 			if (!num)
 			{
-				throw new OpmlException(105, CryptoHelper4.UR(105));
+				throw new OpmlException(105, CryptoHelper4.GetErrorMessage(105));
 			}
 			this.EnsureAvailable(count);
-			int value = count == 1 ? this.body.r()[Position] & 255 : CryptoHelper4.d(this.body.r(), Position, count);
+			int value = count == 1 ? this.body.r()[Position] & 255 : CryptoHelper4.ComputeChecksumValue(this.body.r(), Position, count);
 			Position += count;
 			return value;
 		}
@@ -260,7 +260,7 @@ namespace Asn1Codec
 			bool num = count >= 1 && !(count > 4);
 			if (!num)
 			{
-				throw new OpmlException(106, CryptoHelper4.UR(106));
+				throw new OpmlException(106, CryptoHelper4.GetErrorMessage(106));
 			}
 			num = !(count == 1);
 			if (!num)
@@ -269,7 +269,7 @@ namespace Asn1Codec
 			}
 			else
 			{
-				CryptoHelper4.x(target, (long)value, count);
+				CryptoHelper4.AppendLongBytes(target, (long)value, count);
 			}
 		}
 
@@ -280,7 +280,7 @@ namespace Asn1Codec
 		protected internal long ReadTimestamp()
 		{
 			this.EnsureAvailable(4);
-			long num = CryptoHelper4.d(this.body.r(), Position, 4);
+			long num = CryptoHelper4.ComputeChecksumValue(this.body.r(), Position, 4);
 			Position += 4;
 			long num2 = num * 1000L;
 			return num2;
@@ -328,7 +328,7 @@ namespace Asn1Codec
 			bool num = data == null;
 			if (num)
 			{
-				throw new OpmlException(106, CryptoHelper4.UR(106));
+				throw new OpmlException(106, CryptoHelper4.GetErrorMessage(106));
 			}
 			int bits = count * 8;
 			int index = 0;
@@ -338,7 +338,7 @@ namespace Asn1Codec
 				bit = 7;
 				while (bit >= 0)
 				{
-					num = CryptoHelper4.B(data[index], bit);
+					num = CryptoHelper4.IsBitSet(data[index], bit);
 					if (num)
 					{
 						break;
@@ -356,7 +356,7 @@ namespace Asn1Codec
 			bool num = data == null;
 			if (num)
 			{
-				throw new OpmlException(106, CryptoHelper4.UR(106));
+				throw new OpmlException(106, CryptoHelper4.GetErrorMessage(106));
 			}
 			int bits = count * 8;
 			int index = 0;
@@ -366,7 +366,7 @@ namespace Asn1Codec
 				bit = 7;
 				while (bit >= 0)
 				{
-					num = CryptoHelper4.B(data[index], bit);
+					num = CryptoHelper4.IsBitSet(data[index], bit);
 					if (num)
 					{
 						break;
@@ -406,13 +406,13 @@ namespace Asn1Codec
 				count = this.body.Q() - Position;
 			}
 			this.EnsureAvailable(count);
-			CryptoHelper4.g(target, this.body.r(), Position, count);
+			CryptoHelper4.AppendEncodedBytes(target, this.body.r(), Position, count);
 			Position += count;
 		}
 
 		protected internal static void WriteString(ByteBuffer3 target, string text)
 		{
-			CryptoHelper4.J(target, text);
+			CryptoHelper4.AppendEncodedString(target, text);
 		}
 
 		protected internal void ReadKeyId(ByteBuffer3 target)
@@ -425,7 +425,7 @@ namespace Asn1Codec
 			bool num = keyId != null && count == 8;
 			if (!num)
 			{
-				throw new OpmlException(106, CryptoHelper4.UR(106));
+				throw new OpmlException(106, CryptoHelper4.GetErrorMessage(106));
 			}
 			target.S(keyId, count);
 		}
@@ -444,7 +444,7 @@ namespace Asn1Codec
 				s2k.l(target);
 				return;
 			}
-			throw new OpmlException(106, CryptoHelper4.UR(106));
+			throw new OpmlException(106, CryptoHelper4.GetErrorMessage(106));
 		}
 
 		protected internal void EnsureAvailable(int count)
@@ -452,7 +452,7 @@ namespace Asn1Codec
 			bool num = Position + count <= this.body.Q();
 			if (!num)
 			{
-				throw new OpmlException(105, CryptoHelper4.UR(105));
+				throw new OpmlException(105, CryptoHelper4.GetErrorMessage(105));
 			}
 		}
 
@@ -500,7 +500,7 @@ namespace Asn1Codec
 				}
 				else if (num == 255)
 				{
-					result = sizeOnly ? 4 : CryptoHelper4.d(data, 1, 4);
+					result = sizeOnly ? 4 : CryptoHelper4.ComputeChecksumValue(data, 1, 4);
 				}
 				else
 				{
@@ -514,7 +514,7 @@ namespace Asn1Codec
 				{
 					// Old-format length types 0, 1 and 2 mean 1, 2 and 4 octets.
 					num3 += (num3 == 2) ? 2 : 1;
-					result = sizeOnly ? num3 : CryptoHelper4.d(data, 1, num3);
+					result = sizeOnly ? num3 : CryptoHelper4.ComputeChecksumValue(data, 1, num3);
 				}
 				else
 				{
@@ -536,7 +536,7 @@ namespace Asn1Codec
 			else if (length > 8383)
 			{
 				target.P((byte)255);
-				CryptoHelper4.x(target, (long)length, 4);
+				CryptoHelper4.AppendLongBytes(target, (long)length, 4);
 			}
 			else if (length >= 192)
 			{
@@ -581,7 +581,7 @@ namespace Asn1Codec
 				Builder.l(tagState.IsComplete ? "True" : "False");
 				Builder.l(",\t");
 			}
-			Builder.l(isSubpacket ? CryptoHelper4.Us(tagState.Position) : CryptoHelper4.UN(tagState.Position));
+			Builder.l(isSubpacket ? CryptoHelper4.GetSubpacketTypeName(tagState.Position) : CryptoHelper4.GetPacketTypeName(tagState.Position));
 			Builder.l(",\tlen: ");
 			Builder.d(((ByteBuffer3)copy).Q());
 			System.IConvertible source = Builder.o();

@@ -205,7 +205,7 @@ namespace Asn1Codec
             }
             ByteBuffer3 message = new ByteBuffer3();
             message.x("Unsupport public-key algorithms: ");
-            message.l(CryptoHelper4.UJ(base.GetAlgorithm()));
+            message.l(CryptoHelper4.GetPublicKeyAlgorithmName(base.GetAlgorithm()));
             throw new OpmlException(109, message.o());
         }
 
@@ -227,7 +227,7 @@ namespace Asn1Codec
                 // The RSA coefficient u is computed from p and q by a BigNumber operation and
                 // stored as the fourth secret MPI. It must come after p and q are set, because it
                 // reads them back.
-                coefficient.F(CryptoHelper4.x(new BigNumber(1, ReadPacket()).Y(new BigNumber(1, base.GetDivFlag()))));
+                coefficient.F(CryptoHelper4.ToByteArray(new BigNumber(1, ReadPacket()).Y(new BigNumber(1, base.GetDivFlag()))));
                 SetKeyMaterialMpi(coefficient.r(), coefficient.Q());
                 SetAlgorithm(1);
             }
@@ -243,7 +243,7 @@ namespace Asn1Codec
                 {
                     ByteBuffer3 message = new ByteBuffer3();
                     message.x("Unsupport public-key algorithms: ");
-                    message.l(CryptoHelper4.UJ(base.GetAlgorithm()));
+                    message.l(CryptoHelper4.GetPublicKeyAlgorithmName(base.GetAlgorithm()));
                     throw new OpmlException(109, message.o());
                 }
                 ElGamalParameters elGamalParameters = (ElGamalParameters)parameters;
@@ -265,9 +265,9 @@ namespace Asn1Codec
                 throw new OpmlException(508, "Have not decrypted, should not happen!");
             }
             // An empty password is only accepted when usage is 0, that is, for an unencrypted key.
-            if (CryptoHelper4.Uc(password) && GetAlgorithm() != 0)
+            if (CryptoHelper4.IsNullOrEmptyPath(password) && GetAlgorithm() != 0)
             {
-                throw new OpmlException(122, CryptoHelper4.UR(122));
+                throw new OpmlException(122, CryptoHelper4.GetErrorMessage(122));
             }
             // Version 3 keys use a different layout in which each MPI is encrypted separately, so
             // they take their own path.
@@ -297,45 +297,45 @@ namespace Asn1Codec
                         {
                             ByteBuffer3 message = new ByteBuffer3();
                             message.x("Unsupport public-key algorithms: ");
-                            message.l(CryptoHelper4.UJ(base.GetAlgorithm()));
+                            message.l(CryptoHelper4.GetPublicKeyAlgorithmName(base.GetAlgorithm()));
                             throw new OpmlException(109, message.o());
                         }
                 }
                 if (GetAlgorithm() == 254)
                 {
-                    HashAlgorithm hashAlgorithm = CryptoHelper4.a(2);
-                    CryptoHelper4.i(hashAlgorithm, secretData.r(), secretData.Q());
-                    CryptoHelper4.g(hashAlgorithm, secretData);
+                    HashAlgorithm hashAlgorithm = CryptoHelper4.CreateHashAlgorithm(2);
+                    CryptoHelper4.ApplyHashTransform(hashAlgorithm, secretData.r(), secretData.Q());
+                    CryptoHelper4.WriteHashDigest(hashAlgorithm, secretData);
                 }
                 else
                 {
-                    CryptoHelper4.M(secretData.r(), secretData.Q(), secretData);
+                    CryptoHelper4.WriteChecksum(secretData.r(), secretData.Q(), secretData);
                 }
                 if (GetAlgorithm() != 0)
                 {
-                    SymmetricAlgorithm symmetricAlgorithm = CryptoHelper4.Y(ContributorUri());
+                    SymmetricAlgorithm symmetricAlgorithm = CryptoHelper4.CreateSymmetricAlgorithm(ContributorUri());
                     ByteBuffer3 key = new ByteBuffer3();
                     // With usages 254 and 255, the key is derived by the S2K specifier, sized for
                     // the cipher. With any other usage, the key is a plain hash of the passphrase.
                     if (GetAlgorithm() == 254 || GetAlgorithm() == 255)
                     {
-                        MarkComplete().l(key, password, CryptoHelper4.UY(ContributorUri()));
+                        MarkComplete().l(key, password, CryptoHelper4.GetSymmetricKeySize(ContributorUri()));
                     }
                     else
                     {
                         ByteBuffer3 passphrase = new ByteBuffer3();
-                        CryptoHelper4.J(passphrase, password);
-                        HashAlgorithm hashAlgorithm = CryptoHelper4.a(1);
-                        CryptoHelper4.i(hashAlgorithm, passphrase.r(), passphrase.Q());
-                        CryptoHelper4.g(hashAlgorithm, key);
+                        CryptoHelper4.AppendEncodedString(passphrase, password);
+                        HashAlgorithm hashAlgorithm = CryptoHelper4.CreateHashAlgorithm(1);
+                        CryptoHelper4.ApplyHashTransform(hashAlgorithm, passphrase.r(), passphrase.Q());
+                        CryptoHelper4.WriteHashDigest(hashAlgorithm, key);
                     }
-                    CryptoHelper4.e(symmetricAlgorithm, CipherMode.CFB);
-                    CryptoHelper4.w(symmetricAlgorithm, PaddingMode.None);
+                    CryptoHelper4.SetCipherMode(symmetricAlgorithm, CipherMode.CFB);
+                    CryptoHelper4.SetPaddingMode(symmetricAlgorithm, PaddingMode.None);
                     ByteBuffer3 iv = new ByteBuffer3();
                     // The IV is random and as long as one cipher block; for example, a 128-bit
                     // block gives a 16-byte IV. It is written in front of the ciphertext, which is
                     // where Decrypt looks for it.
-                    CryptoHelper4.c(iv, CryptoHelper4.N(symmetricAlgorithm) / 8);
+                    CryptoHelper4.AppendInt(iv, CryptoHelper4.GetBlockSize(symmetricAlgorithm) / 8);
                     object encryptor = DsaEncodedKey.CreateTransform<SymmetricAlgorithm>(symmetricAlgorithm, key.r(), iv.r(), 691, 'ˣ');
                     ByteBuffer3 encrypted = new ByteBuffer3();
                     encrypted.F(((ICryptoTransform)encryptor).TransformFinalBlock(secretData.r(), 0, secretData.Q()));
@@ -350,7 +350,7 @@ namespace Asn1Codec
             }
             catch (Exception ex)
             {
-                throw new OpmlException(ex, 123, CryptoHelper4.UR(123));
+                throw new OpmlException(ex, 123, CryptoHelper4.GetErrorMessage(123));
             }
         }
 
@@ -366,9 +366,9 @@ namespace Asn1Codec
             {
                 throw new OpmlException(508, "No secret key data, should not happen!");
             }
-            if (CryptoHelper4.Uc(password) && GetAlgorithm() != 0)
+            if (CryptoHelper4.IsNullOrEmptyPath(password) && GetAlgorithm() != 0)
             {
-                throw new OpmlException(122, CryptoHelper4.UR(122));
+                throw new OpmlException(122, CryptoHelper4.GetErrorMessage(122));
             }
             if (GetVersion() == 3)
             {
@@ -388,27 +388,27 @@ namespace Asn1Codec
                 }
                 else
                 {
-                    SymmetricAlgorithm symmetricAlgorithm = CryptoHelper4.Y(ContributorUri());
+                    SymmetricAlgorithm symmetricAlgorithm = CryptoHelper4.CreateSymmetricAlgorithm(ContributorUri());
                     ByteBuffer3 key = new ByteBuffer3();
                     if (GetAlgorithm() == 254 || GetAlgorithm() == 255)
                     {
-                        MarkComplete().l(key, password, CryptoHelper4.UY(ContributorUri()));
+                        MarkComplete().l(key, password, CryptoHelper4.GetSymmetricKeySize(ContributorUri()));
                     }
                     else
                     {
                         ByteBuffer3 passphrase = new ByteBuffer3();
-                        CryptoHelper4.J(passphrase, password);
-                        HashAlgorithm hashAlgorithm = CryptoHelper4.a(1);
-                        CryptoHelper4.i(hashAlgorithm, passphrase.r(), passphrase.Q());
-                        CryptoHelper4.g(hashAlgorithm, key);
+                        CryptoHelper4.AppendEncodedString(passphrase, password);
+                        HashAlgorithm hashAlgorithm = CryptoHelper4.CreateHashAlgorithm(1);
+                        CryptoHelper4.ApplyHashTransform(hashAlgorithm, passphrase.r(), passphrase.Q());
+                        CryptoHelper4.WriteHashDigest(hashAlgorithm, key);
                     }
-                    CryptoHelper4.e(symmetricAlgorithm, CipherMode.CFB);
-                    CryptoHelper4.w(symmetricAlgorithm, PaddingMode.None);
+                    CryptoHelper4.SetCipherMode(symmetricAlgorithm, CipherMode.CFB);
+                    CryptoHelper4.SetPaddingMode(symmetricAlgorithm, PaddingMode.None);
                     // The first block-size bytes of the stored data are the IV; for example, with
                     // a 16-byte block, bytes 0 to 15 are the IV and the ciphertext starts at byte
                     // 16.
-                    ICryptoTransform cryptoTransform = FeedRequestHandler.DecryptWith<SymmetricAlgorithm>(symmetricAlgorithm, key.r(), BufferHelper.F(keyMaterial.B.r(), 0, CryptoHelper4.N(symmetricAlgorithm) / 8), 941, 978);
-                    secretData.F(cryptoTransform.TransformFinalBlock(keyMaterial.B.r(), CryptoHelper4.N(symmetricAlgorithm) / 8, keyMaterial.B.Q() - CryptoHelper4.N(symmetricAlgorithm) / 8));
+                    ICryptoTransform cryptoTransform = FeedRequestHandler.DecryptWith(symmetricAlgorithm, key.r(), BufferHelper.F(keyMaterial.B.r(), 0, CryptoHelper4.GetBlockSize(symmetricAlgorithm) / 8), 941, 978);
+                    secretData.F(cryptoTransform.TransformFinalBlock(keyMaterial.B.r(), CryptoHelper4.GetBlockSize(symmetricAlgorithm) / 8, keyMaterial.B.Q() - CryptoHelper4.GetBlockSize(symmetricAlgorithm) / 8));
                     // Usage 254 ends in a 20-byte hash, while other usages end in a 2-byte sum.
                     // The check is cut off the plaintext before the MPIs are parsed.
                     expectedCheck.B(secretData.hs(secretData.Q() - ((GetAlgorithm() == 254) ? 20 : 2)), (GetAlgorithm() == 254) ? 20 : 2);
@@ -419,21 +419,21 @@ namespace Asn1Codec
                 if (expectedCheck.Q() == 2)
                 {
                     ByteBuffer3 actualCheck = new ByteBuffer3();
-                    CryptoHelper4.M(secretData.r(), secretData.Q(), actualCheck);
+                    CryptoHelper4.WriteChecksum(secretData.r(), secretData.Q(), actualCheck);
                     if (!expectedCheck.z(actualCheck.r(), actualCheck.Q()))
                     {
-                        throw new OpmlException(122, CryptoHelper4.UR(122));
+                        throw new OpmlException(122, CryptoHelper4.GetErrorMessage(122));
                     }
                 }
                 else
                 {
-                    HashAlgorithm hashAlgorithm = CryptoHelper4.a(2);
-                    CryptoHelper4.i(hashAlgorithm, secretData.r(), secretData.Q());
+                    HashAlgorithm hashAlgorithm = CryptoHelper4.CreateHashAlgorithm(2);
+                    CryptoHelper4.ApplyHashTransform(hashAlgorithm, secretData.r(), secretData.Q());
                     ByteBuffer3 actualCheck = new ByteBuffer3();
-                    CryptoHelper4.g(hashAlgorithm, actualCheck);
+                    CryptoHelper4.WriteHashDigest(hashAlgorithm, actualCheck);
                     if (!actualCheck.z(expectedCheck.r(), expectedCheck.Q()))
                     {
-                        throw new OpmlException(122, CryptoHelper4.UR(122));
+                        throw new OpmlException(122, CryptoHelper4.GetErrorMessage(122));
                     }
                 }
                 OpenPgpPacket reader = new OpenPgpPacket();
@@ -463,14 +463,14 @@ namespace Asn1Codec
                         {
                             ByteBuffer3 message = new ByteBuffer3();
                             message.x("Unsupport public-key algorithms: ");
-                            message.l(CryptoHelper4.UJ(base.GetAlgorithm()));
+                            message.l(CryptoHelper4.GetPublicKeyAlgorithmName(base.GetAlgorithm()));
                             throw new OpmlException(109, message.o());
                         }
                 }
             }
             catch (Exception ex)
             {
-                throw new OpmlException(ex, 122, CryptoHelper4.UR(122));
+                throw new OpmlException(ex, 122, CryptoHelper4.GetErrorMessage(122));
             }
         }
 
@@ -488,11 +488,11 @@ namespace Asn1Codec
             }
             try
             {
-                SymmetricAlgorithm symmetricAlgorithm = CryptoHelper4.Y(ContributorUri());
+                SymmetricAlgorithm symmetricAlgorithm = CryptoHelper4.CreateSymmetricAlgorithm(ContributorUri());
                 ByteBuffer3 iv = new ByteBuffer3();
                 ByteBuffer3 encrypted = new ByteBuffer3();
                 ByteBuffer3 storedChecksum = new ByteBuffer3();
-                iv.B(keyMaterial.B.r(), CryptoHelper4.N(symmetricAlgorithm) / 8);
+                iv.B(keyMaterial.B.r(), CryptoHelper4.GetBlockSize(symmetricAlgorithm) / 8);
                 // Layout: the IV, then the MPIs, then a 2-byte checksum at the very end.
                 encrypted.B(keyMaterial.B.hs(iv.Q()), keyMaterial.B.Q() - iv.Q() - 2);
                 storedChecksum.B(keyMaterial.B.hs(iv.Q() + encrypted.Q()), 2);
@@ -509,31 +509,31 @@ namespace Asn1Codec
                 reader.ReadMpi(coefficientU, false);
                 ByteBuffer3 key = new ByteBuffer3();
                 ByteBuffer3 passphrase = new ByteBuffer3();
-                CryptoHelper4.J(passphrase, password);
-                HashAlgorithm hashAlgorithm = CryptoHelper4.a(1);
-                CryptoHelper4.i(hashAlgorithm, passphrase.r(), passphrase.Q());
-                CryptoHelper4.g(hashAlgorithm, key);
-                CryptoHelper4.e(symmetricAlgorithm, CipherMode.CFB);
-                CryptoHelper4.w(symmetricAlgorithm, PaddingMode.None);
-                CryptoHelper4.K(symmetricAlgorithm, key.r(), key.Q());
-                CryptoHelper4.e(symmetricAlgorithm, iv.r(), iv.Q());
+                CryptoHelper4.AppendEncodedString(passphrase, password);
+                HashAlgorithm hashAlgorithm = CryptoHelper4.CreateHashAlgorithm(1);
+                CryptoHelper4.ApplyHashTransform(hashAlgorithm, passphrase.r(), passphrase.Q());
+                CryptoHelper4.WriteHashDigest(hashAlgorithm, key);
+                CryptoHelper4.SetCipherMode(symmetricAlgorithm, CipherMode.CFB);
+                CryptoHelper4.SetPaddingMode(symmetricAlgorithm, PaddingMode.None);
+                CryptoHelper4.SetSymmetricKey(symmetricAlgorithm, key.r(), key.Q());
+                CryptoHelper4.SetSymmetricIv(symmetricAlgorithm, iv.r(), iv.Q());
                 object decryptor = null;
                 decryptor = DebugRequestHandler.CreateDecryptor<SymmetricAlgorithm>(symmetricAlgorithm, 847, '̾');
                 block.l();
                 block.F(((ICryptoTransform)decryptor).TransformFinalBlock(exponentD.r(), 0, exponentD.Q()));
                 // This is taken from the ciphertext before exponentD is overwritten with the
                 // plaintext; reversing these two lines would feed the plaintext into the chain.
-                CryptoHelper4.e(symmetricAlgorithm, exponentD.hs(exponentD.Q() - iv.Q()), iv.Q());
+                CryptoHelper4.SetSymmetricIv(symmetricAlgorithm, exponentD.hs(exponentD.Q() - iv.Q()), iv.Q());
                 exponentD.hB(block);
                 decryptor = DebugRequestHandler.CreateDecryptor<SymmetricAlgorithm>(symmetricAlgorithm, 360, 'ę');
                 block.l();
                 block.F(((ICryptoTransform)decryptor).TransformFinalBlock(primeP.r(), 0, primeP.Q()));
-                CryptoHelper4.e(symmetricAlgorithm, primeP.hs(primeP.Q() - iv.Q()), iv.Q());
+                CryptoHelper4.SetSymmetricIv(symmetricAlgorithm, primeP.hs(primeP.Q() - iv.Q()), iv.Q());
                 primeP.hB(block);
                 decryptor = DebugRequestHandler.CreateDecryptor<SymmetricAlgorithm>(symmetricAlgorithm, 408, 'ǩ');
                 block.l();
                 block.F(((ICryptoTransform)decryptor).TransformFinalBlock(primeQ.r(), 0, primeQ.Q()));
-                CryptoHelper4.e(symmetricAlgorithm, primeQ.hs(primeQ.Q() - iv.Q()), iv.Q());
+                CryptoHelper4.SetSymmetricIv(symmetricAlgorithm, primeQ.hs(primeQ.Q() - iv.Q()), iv.Q());
                 primeQ.hB(block);
                 decryptor = DebugRequestHandler.CreateDecryptor<SymmetricAlgorithm>(symmetricAlgorithm, 469, 'Ƥ');
                 block.l();
@@ -545,7 +545,7 @@ namespace Asn1Codec
                 OpenPgpPacket.WriteMpiWithBytes(encrypted, primeQ.r(), primeQ.Q());
                 OpenPgpPacket.WriteMpiWithBytes(encrypted, coefficientU.r(), coefficientU.Q());
                 ByteBuffer3 actualChecksum = new ByteBuffer3();
-                CryptoHelper4.M(encrypted.r(), encrypted.Q(), actualChecksum);
+                CryptoHelper4.WriteChecksum(encrypted.r(), encrypted.Q(), actualChecksum);
                 if (!storedChecksum.z(actualChecksum.r(), actualChecksum.Q()))
                 {
                     // When the checksum fails, the key is still accepted if d's length is not a
@@ -560,7 +560,7 @@ namespace Asn1Codec
                     }
                     else
                     {
-                        throw new OpmlException(122, CryptoHelper4.UR(122));
+                        throw new OpmlException(122, CryptoHelper4.GetErrorMessage(122));
                     }
                 }
                 prime.hB(primeP);
@@ -570,7 +570,7 @@ namespace Asn1Codec
             }
             catch (Exception ex)
             {
-                throw new OpmlException(ex, 122, CryptoHelper4.UR(122));
+                throw new OpmlException(ex, 122, CryptoHelper4.GetErrorMessage(122));
             }
         }
 
@@ -627,30 +627,30 @@ namespace Asn1Codec
             {
                 ByteBuffer3 key = new ByteBuffer3();
                 ByteBuffer3 passphrase = new ByteBuffer3();
-                CryptoHelper4.J(passphrase, password);
-                HashAlgorithm hashAlgorithm = CryptoHelper4.a(1);
-                CryptoHelper4.i(hashAlgorithm, passphrase.r(), passphrase.Q());
-                CryptoHelper4.g(hashAlgorithm, key);
+                CryptoHelper4.AppendEncodedString(passphrase, password);
+                HashAlgorithm hashAlgorithm = CryptoHelper4.CreateHashAlgorithm(1);
+                CryptoHelper4.ApplyHashTransform(hashAlgorithm, passphrase.r(), passphrase.Q());
+                CryptoHelper4.WriteHashDigest(hashAlgorithm, key);
                 ByteBuffer3 iv = new ByteBuffer3();
-                SymmetricAlgorithm symmetricAlgorithm = CryptoHelper4.Y(ContributorUri());
-                CryptoHelper4.c(iv, CryptoHelper4.N(symmetricAlgorithm) / 8);
-                CryptoHelper4.e(symmetricAlgorithm, CipherMode.CFB);
-                CryptoHelper4.w(symmetricAlgorithm, PaddingMode.None);
-                CryptoHelper4.K(symmetricAlgorithm, key.r(), key.Q());
-                CryptoHelper4.e(symmetricAlgorithm, iv.r(), iv.Q());
+                SymmetricAlgorithm symmetricAlgorithm = CryptoHelper4.CreateSymmetricAlgorithm(ContributorUri());
+                CryptoHelper4.AppendInt(iv, CryptoHelper4.GetBlockSize(symmetricAlgorithm) / 8);
+                CryptoHelper4.SetCipherMode(symmetricAlgorithm, CipherMode.CFB);
+                CryptoHelper4.SetPaddingMode(symmetricAlgorithm, PaddingMode.None);
+                CryptoHelper4.SetSymmetricKey(symmetricAlgorithm, key.r(), key.Q());
+                CryptoHelper4.SetSymmetricIv(symmetricAlgorithm, iv.r(), iv.Q());
                 object encryptor = null;
                 ByteBuffer3 encryptedD = new ByteBuffer3();
                 encryptor = CryptoTransformBase.CreateCipherTransform<SymmetricAlgorithm>(symmetricAlgorithm, '8', '\u001D');
                 encryptedD.F(((ICryptoTransform)encryptor).TransformFinalBlock(GetSecretMpi(), 0, GetLength()));
-                CryptoHelper4.e(symmetricAlgorithm, encryptedD.hs(encryptedD.Q() - iv.Q()), iv.Q());
+                CryptoHelper4.SetSymmetricIv(symmetricAlgorithm, encryptedD.hs(encryptedD.Q() - iv.Q()), iv.Q());
                 ByteBuffer3 encryptedP = new ByteBuffer3();
                 encryptor = CryptoTransformBase.CreateCipherTransform<SymmetricAlgorithm>(symmetricAlgorithm, 'ź', 'ş');
                 encryptedP.F(((ICryptoTransform)encryptor).TransformFinalBlock(ReadPacket(), 0, base.GetLength()));
-                CryptoHelper4.e(symmetricAlgorithm, encryptedP.hs(encryptedP.Q() - iv.Q()), iv.Q());
+                CryptoHelper4.SetSymmetricIv(symmetricAlgorithm, encryptedP.hs(encryptedP.Q() - iv.Q()), iv.Q());
                 ByteBuffer3 encryptedQ = new ByteBuffer3();
                 encryptor = CryptoTransformBase.CreateCipherTransform<SymmetricAlgorithm>(symmetricAlgorithm, ']', 'x');
                 encryptedQ.F(((ICryptoTransform)encryptor).TransformFinalBlock(base.GetDivFlag(), 0, GetSubprimeByteCount()));
-                CryptoHelper4.e(symmetricAlgorithm, encryptedQ.hs(encryptedQ.Q() - iv.Q()), iv.Q());
+                CryptoHelper4.SetSymmetricIv(symmetricAlgorithm, encryptedQ.hs(encryptedQ.Q() - iv.Q()), iv.Q());
                 ByteBuffer3 encryptedU = new ByteBuffer3();
                 encryptor = CryptoTransformBase.CreateCipherTransform<SymmetricAlgorithm>(symmetricAlgorithm, 'φ', 'ϣ');
                 encryptedU.F(((ICryptoTransform)encryptor).TransformFinalBlock(GetDivFlag(), 0, ClearState()));
@@ -672,12 +672,12 @@ namespace Asn1Codec
                 OpenPgpPacket.WriteMpiWithBytes(plainMpis, GetDivFlag(), ClearState());
                 // The checksum covers the plaintext MPIs including their headers and is appended
                 // after the encrypted data.
-                CryptoHelper4.M(plainMpis.r(), plainMpis.Q(), keyMaterial.B);
+                CryptoHelper4.WriteChecksum(plainMpis.r(), plainMpis.Q(), keyMaterial.B);
                 ((OpenPgpPacket)this).StartReading();
             }
             catch (Exception ex)
             {
-                throw new OpmlException(ex, 123, CryptoHelper4.UR(123));
+                throw new OpmlException(ex, 123, CryptoHelper4.GetErrorMessage(123));
             }
         }
 
@@ -719,7 +719,7 @@ namespace Asn1Codec
             }
             if (keyMaterial.B.Q() <= 0)
             {
-                throw new OpmlException(113, CryptoHelper4.UR(113));
+                throw new OpmlException(113, CryptoHelper4.GetErrorMessage(113));
             }
             output.S(keyMaterial.B.r(), keyMaterial.B.Q());
         }
@@ -764,14 +764,14 @@ namespace Asn1Codec
             else if (GetAlgorithm() == 254 || GetAlgorithm() == 255)
             {
                 Builder.l("\r\n\t\tSymmetric Alg: ");
-                Builder.l(CryptoHelper4.UV(ContributorUri()));
+                Builder.l(CryptoHelper4.GetSymmetricAlgorithmName(ContributorUri()));
                 Builder.l("\r\n\t\tS2K: ");
                 Builder.l(ValueHelper2.ConvertToString<object>(s2k, 'ƽ', 414));
             }
             else
             {
                 Builder.l("\r\n\t\tSymmetric Alg: ");
-                Builder.l(CryptoHelper4.UV(ContributorUri()));
+                Builder.l(CryptoHelper4.GetSymmetricAlgorithmName(ContributorUri()));
             }
             // The MPIs are shown only once they are in clear; otherwise only the encrypted length
             // is printed.
@@ -783,18 +783,18 @@ namespace Asn1Codec
                     case 2:
                     case 3:
                         Builder.l("\r\n\td: ");
-                        CryptoHelper4.hL(GetSecretMpi(), GetLength(), Builder);
+                        CryptoHelper4.AppendEncodedData(GetSecretMpi(), GetLength(), Builder);
                         Builder.l("\r\n\tp: ");
-                        CryptoHelper4.hL(ReadPacket(), base.GetLength(), Builder);
+                        CryptoHelper4.AppendEncodedData(ReadPacket(), base.GetLength(), Builder);
                         Builder.l("\r\n\tq: ");
-                        CryptoHelper4.hL(base.GetDivFlag(), GetSubprimeByteCount(), Builder);
+                        CryptoHelper4.AppendEncodedData(base.GetDivFlag(), GetSubprimeByteCount(), Builder);
                         Builder.l("\r\n\tu: ");
-                        CryptoHelper4.hL(GetDivFlag(), ClearState(), Builder);
+                        CryptoHelper4.AppendEncodedData(GetDivFlag(), ClearState(), Builder);
                         break;
                     case 17:
                     case 16:
                         Builder.l("\r\n\tx: ");
-                        CryptoHelper4.hL(StartReading(), GetExponentLength(), Builder);
+                        CryptoHelper4.AppendEncodedData(StartReading(), GetExponentLength(), Builder);
                         break;
                     default:
                         Builder.l("\r\n\tUnsupported public-key algorithm!!!");

@@ -40,7 +40,7 @@ namespace Asn1Codec
 		{
 			CheckValueType( TypeString );
 			Sink.l();
-			CryptoHelper4.g( Sink, GetRoot(), 0, base.GetLength() );
+			CryptoHelper4.AppendEncodedBytes( Sink, GetRoot(), 0, base.GetLength() );
 			return Sink.o();
 		}//END && (Reset)
 		
@@ -48,7 +48,7 @@ namespace Asn1Codec
 		{
 			object buffer = new ByteBuffer3();
 			CheckValueType( TypeString );
-			CryptoHelper4.J( buffer as ByteBuffer3, value );
+			CryptoHelper4.AppendEncodedString( buffer as ByteBuffer3, value );
 			Append( ( buffer as ByteBuffer3 ).r(), ( ( ByteBuffer3 )buffer ).Q() );
 			ClearState();
 		}//End && (WriteString)
@@ -57,8 +57,8 @@ namespace Asn1Codec
 		{
 			CheckValueType(TypeTime);
 			ResetPosition();
-			// An empty body falls back to the value from CryptoHelper4.N.
-			return HasMoreData() ? ReadTimestamp() : CryptoHelper4.N();
+			// An empty body falls back to the value from CryptoHelper4.UnixTimeNow.
+			return HasMoreData() ? ReadTimestamp() : CryptoHelper4.UnixTimeNow();
 		}//END && (GetLength)
 
 		public void WriteTime(long value) 
@@ -171,7 +171,7 @@ namespace Asn1Codec
 				break;
 			case TypeTime:
 				Builder.l("Time: ");
-				CryptoHelper4.hV(GetLength(), "dd-MMM-yyyy HH:mm:ss", Builder);
+				CryptoHelper4.AppendFormattedDate(GetLength(), "dd-MMM-yyyy HH:mm:ss", Builder);
 				break;
 			case TypeSeconds:
 				Builder.l("Time(seconds): ");
@@ -179,11 +179,11 @@ namespace Asn1Codec
 				break;
 			case TypeKeyId:
 				Builder.l("KeyId: ");
-				CryptoHelper4.hL(ReadKeyId(), 8, Builder);
+				CryptoHelper4.AppendEncodedData(ReadKeyId(), 8, Builder);
 				break;
 			case TypeBytes:
 				Builder.l("Bytes: ");
-				CryptoHelper4.hL(ReadBytes(), ReadPacket(), Builder);
+				CryptoHelper4.AppendEncodedData(ReadBytes(), ReadPacket(), Builder);
 				break;
 			case TypeBool:
 				Builder.l("Bool: ");
@@ -299,8 +299,8 @@ namespace Asn1Codec
 		{
 			// Bit 6 of the header byte is the flag later read through IsEnabled; it decides how
 			// lengths are read and written for this packet.
-			bool flag = CryptoHelper4.B(header, 6);
-			int tag = CryptoHelper4.Ut(header);
+			bool flag = CryptoHelper4.IsBitSet(header, 6);
+			int tag = CryptoHelper4.GetPacketLength(header);
 			KeyBase result;
 			// Tags outside 1..19 give null, and the readers turn that into error 107. Tags 15 and
 			// 16 fall to the default case and become a plain packet that keeps its tag.
@@ -389,7 +389,7 @@ namespace Asn1Codec
 			// Bounds are checked once for the whole range; when the array holds fewer than offset
 			// + length bytes, or is null, nothing is read and the list is left unchanged.
 			int end = offset + length;
-			if(data != null && !(CryptoHelper4.UM(data) < end)) 
+			if(data != null && !(CryptoHelper4.SafeLength(data) < end)) 
 			{		
 				object buffer = new ByteBuffer3();		
 				System.Array header = (Array)new byte[5];		
@@ -399,15 +399,15 @@ namespace Asn1Codec
 					byte first = data[offset++];		
 					// Bit 7 of a packet's first header byte must be set; a byte without it is
 					// rejected before any packet is built.
-					if(!CryptoHelper4.B(first, 7)) 
+					if(!CryptoHelper4.IsBitSet(first, 7)) 
 					{
-						throw new OpmlException(105, CryptoHelper4.UR(105));		
+						throw new OpmlException(105, CryptoHelper4.GetErrorMessage(105));		
 					}//End If
 		
 					object packet = CreatePacket(first);
 					if(packet as OpenPgpPacket == null) 
 					{
-						throw new OpmlException(107, CryptoHelper4.UR(107));		
+						throw new OpmlException(107, CryptoHelper4.GetErrorMessage(107));		
 					}//End If		
 		
 					do 
@@ -455,15 +455,15 @@ namespace Asn1Codec
 			if(val > 0) 
 			{
 				byte data2 = (byte)(val & 255);
-				if(!CryptoHelper4.B(data2, 7)) 
+				if(!CryptoHelper4.IsBitSet(data2, 7)) 
 				{
-					throw new OpmlException(105, CryptoHelper4.UR(105));		
+					throw new OpmlException(105, CryptoHelper4.GetErrorMessage(105));		
 				}//End if					
 		
 				data1 = PacketFactory.CreatePacket(data2);
 				if((data1 as OpenPgpPacket) == null)
 				{
-					throw new OpmlException(107, CryptoHelper4.UR(107));
+					throw new OpmlException(107, CryptoHelper4.GetErrorMessage(107));
 				}//End if		
 		
 				// The packet is put in the list before its body is read, so when a read fails the
@@ -482,7 +482,7 @@ namespace Asn1Codec
 						val = source.ReadByte();
 						if(val < 0) 
 						{
-							throw new OpmlException(105, CryptoHelper4.UR(105));		
+							throw new OpmlException(105, CryptoHelper4.GetErrorMessage(105));		
 						}//End If
 						
 						((byte[])partialData)[0] = (byte)val;
@@ -502,7 +502,7 @@ namespace Asn1Codec
 						val = source.ReadByte();
 						if(val < 0) 
 						{
-							throw new OpmlException(105, CryptoHelper4.UR(105));
+							throw new OpmlException(105, CryptoHelper4.GetErrorMessage(105));
 						}//End If
 						((byte[])partialData)[i + 1] = (byte)val;
 					}
@@ -536,7 +536,7 @@ namespace Asn1Codec
 							val = source.Read((byte[])partialBuffer, ((BufferedPacketStream)header).GetAlgorithmId());
 							if(val < ((BufferedPacketStream)header).GetAlgorithmId()) 
 							{
-								throw new OpmlException(105, CryptoHelper4.UR(105));		
+								throw new OpmlException(105, CryptoHelper4.GetErrorMessage(105));		
 							}//End If
 		
 							header.SetLength(dataLength - (header as BufferedPacketStream).GetAlgorithmId() - (tmp1 as LiteralDataPacket).GetPacketLength(partialBuffer as byte[]));
@@ -565,7 +565,7 @@ namespace Asn1Codec
 							}
 							else 
 							{
-								throw new OpmlException(105, CryptoHelper4.UR(105));
+								throw new OpmlException(105, CryptoHelper4.GetErrorMessage(105));
 							}//End if								
 						}
 					}
@@ -593,7 +593,7 @@ namespace Asn1Codec
 								}
 								else
 								{
-									throw new OpmlException(105, CryptoHelper4.UR(105));
+									throw new OpmlException(105, CryptoHelper4.GetErrorMessage(105));
 								}
 							}//End if						
 						}//End while
@@ -657,7 +657,7 @@ namespace Asn1Codec
 					}
 
 					output.P((byte)(tag & 255));
-					CryptoHelper4.x(output, (long)(data as ByteBuffer3).Q(), lenType);
+					CryptoHelper4.AppendLongBytes(output, (long)(data as ByteBuffer3).Q(), lenType);
 				}//End if
 		
 				output.S((data as ByteBuffer3).r(), (data as ByteBuffer3).Q());
@@ -817,7 +817,7 @@ namespace Asn1Codec
 			// and anything else is rejected with 508.
 			if(this.ContributorUri() == 16)
 			{
-				if (CryptoHelper4.c())
+				if (CryptoHelper4.IsFipsMode())
 				{
 					throw new OpmlException(109, "ElGamal is not a FIPS compliant algorithm.");
 				}
@@ -876,7 +876,7 @@ namespace Asn1Codec
 			((chksum as ByteBuffer3)).B(((outp as ByteBuffer3)).hs(((outp as ByteBuffer3)).Q() - 2), 2);
 			((msg as ByteBuffer3)).B(((outp as ByteBuffer3)).hs(1), ((outp as ByteBuffer3)).Q() - 3);
 			
-			CryptoHelper4.M(((msg as ByteBuffer3)).r(), ((msg as ByteBuffer3)).Q(), tmp as ByteBuffer3);
+			CryptoHelper4.WriteChecksum(((msg as ByteBuffer3)).r(), ((msg as ByteBuffer3)).Q(), tmp as ByteBuffer3);
 			// The checksum over the key bytes must match the last two bytes, or the key is
 			// rejected with error 130.
 			if(!((tmp as ByteBuffer3)).z(((chksum as ByteBuffer3)).r(), ((chksum as ByteBuffer3)).Q()))
@@ -894,11 +894,11 @@ namespace Asn1Codec
 			object input = new ByteBuffer3();
 			(input as ByteBuffer3).P(MarkComplete());
 			(input as ByteBuffer3).S(Scratch.r(), Scratch.Q());						
-			CryptoHelper4.M(Scratch.r(), Scratch.Q(), input as ByteBuffer3);
+			CryptoHelper4.WriteChecksum(Scratch.r(), Scratch.Q(), input as ByteBuffer3);
 		
 			if(this.ContributorUri() == 16)
 			{
-				if (CryptoHelper4.c())
+				if (CryptoHelper4.IsFipsMode())
 				{
 					throw new OpmlException(109, "ElGamal is not a FIPS compliant algorithm.");
 				}
@@ -957,7 +957,7 @@ namespace Asn1Codec
 			// A body cannot be written before the first encrypted value is set.
 			if(keyMaterial.g.Q() <= 0)
 			{
-				throw new OpmlException(113, CryptoHelper4.UR(113));
+				throw new OpmlException(113, CryptoHelper4.GetErrorMessage(113));
 			}//End if
 		
 			// Mode holds the public-key algorithm, and it is compared against the type constants
@@ -978,7 +978,7 @@ namespace Asn1Codec
 			{
 				object ex = new ByteBuffer3();
 				((ex as ByteBuffer3)).x("Unsupport public-key algorithms: ");
-				((ex as ByteBuffer3)).l(CryptoHelper4.UJ(Mode));
+				((ex as ByteBuffer3)).l(CryptoHelper4.GetPublicKeyAlgorithmName(Mode));
 				throw new OpmlException(109, (ex as ByteBuffer3).o());
 			}//End if		
 		}
@@ -1020,27 +1020,27 @@ namespace Asn1Codec
 			Builder.d(GetVersion());
 			
 			Builder.l("\r\n\tKeyId: ");
-			CryptoHelper4.hL(StartReading(), 8, Builder);
+			CryptoHelper4.AppendEncodedData(StartReading(), 8, Builder);
 			
 			Builder.l("\r\n\tPublic-key algorithm: ");
-			Builder.l(CryptoHelper4.UJ(ContributorUri()));
+			Builder.l(CryptoHelper4.GetPublicKeyAlgorithmName(ContributorUri()));
 			
 			Builder.l("\r\n\tSymmetric algorithm: ");
-			Builder.l(CryptoHelper4.UV(MarkComplete()));
+			Builder.l(CryptoHelper4.GetSymmetricAlgorithmName(MarkComplete()));
 
 			if(ContributorUri() == TypedValuePacket.TypeString 
 				|| ContributorUri() == TypedValuePacket.TypeTime 
 				|| ContributorUri() == TypedValuePacket.TypeKeyId) 
 			{
 				Builder.l("\r\n\tField1: ");
-				CryptoHelper4.hL(GetField1(), IsCritical(), Builder);			
+				CryptoHelper4.AppendEncodedData(GetField1(), IsCritical(), Builder);			
 			}					
 			else if(ContributorUri() == 16) 
 			{
 				Builder.l("\r\n\tField1: ");
-				CryptoHelper4.hL(GetField1(), IsCritical(), Builder);			
+				CryptoHelper4.AppendEncodedData(GetField1(), IsCritical(), Builder);			
 				Builder.l("\r\n\tField2: ");
-				CryptoHelper4.hL(GetField2(), Reset(), Builder);			
+				CryptoHelper4.AppendEncodedData(GetField2(), Reset(), Builder);			
 			}
 			else 
 			{

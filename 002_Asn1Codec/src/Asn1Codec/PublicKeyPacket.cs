@@ -37,7 +37,7 @@ namespace Asn1Codec
             // time and no expiry.
             base.SetLength(6);
             Offset = 4;
-            creationTime = CryptoHelper4.N();
+            creationTime = CryptoHelper4.UnixTimeNow();
             algorithm = 1;
             expireDays = 0;
         }
@@ -296,7 +296,7 @@ namespace Asn1Codec
                     {
                         ByteBuffer3 message = new ByteBuffer3();
                         message.x("Unsupport public-key algorithms: ");
-                        message.l(CryptoHelper4.UJ(GetAlgorithm()));
+                        message.l(CryptoHelper4.GetPublicKeyAlgorithmName(GetAlgorithm()));
                         throw new OpmlException(109, message.o());
                     }
             }
@@ -347,7 +347,7 @@ namespace Asn1Codec
             ByteBuffer3 message;
             message = new ByteBuffer3();
             message.x("Unsupport public-key algorithms: ");
-            message.l(CryptoHelper4.UJ(GetAlgorithm()));
+            message.l(CryptoHelper4.GetPublicKeyAlgorithmName(GetAlgorithm()));
             throw new OpmlException(109, message.o());
         }
 
@@ -390,7 +390,7 @@ namespace Asn1Codec
                 }
                 // Version 4 hashes with algorithm 2 and versions 2 and 3 with algorithm 1, so
                 // v2/v3 and v4 fingerprints differ in length as well as in content.
-                HashAlgorithm hash = CryptoHelper4.a(GetVersion() == 4 ? 2 : 1);
+                HashAlgorithm hash = CryptoHelper4.CreateHashAlgorithm(GetVersion() == 4 ? 2 : 1);
                 try
                 {
                     if (GetVersion() == 4)
@@ -404,8 +404,8 @@ namespace Asn1Codec
                         data.S(GetModulusBytes(), Reset());
                         data.S(MarkComplete(), GetExponentByteCount());
                     }
-                    CryptoHelper4.i(hash, data.r(), data.Q());
-                    CryptoHelper4.g(hash, fingerprint);
+                    CryptoHelper4.ApplyHashTransform(hash, data.r(), data.Q());
+                    CryptoHelper4.WriteHashDigest(hash, fingerprint);
                 }
                 catch (CryptographicException ex)
                 {
@@ -471,7 +471,7 @@ namespace Asn1Codec
                     {
                         ByteBuffer3 message = new ByteBuffer3();
                         message.l("Unsupport public-key algorithms: ");
-                        message.l(CryptoHelper4.UJ(algorithm));
+                        message.l(CryptoHelper4.GetPublicKeyAlgorithmName(algorithm));
                         throw new OpmlException(109, message.o());
                     }
             }
@@ -539,23 +539,23 @@ namespace Asn1Codec
             ByteBuffer3 buffer;
             buffer = new ByteBuffer3();
             WriteKeyId(buffer);
-            CryptoHelper4.hL(buffer.r(), buffer.Q(), Builder);
+            CryptoHelper4.AppendEncodedData(buffer.r(), buffer.Q(), Builder);
             Builder.l("\r\n\tFingerPrint: ");
             // The buffer is cleared so the fingerprint is not appended after the key ID bytes.
             buffer.l();
             ComputeFingerprint(buffer);
-            CryptoHelper4.hL(buffer.r(), buffer.Q(), Builder);
+            CryptoHelper4.AppendEncodedData(buffer.r(), buffer.Q(), Builder);
             Builder.l("\r\n\tVersion: ");
             Builder.d(GetVersion());
             Builder.l("\r\n\tCreated Time: ");
-            CryptoHelper4.hV(StartReading(), "dd-MMM-yyyy HH:mm:ss", Builder);
+            CryptoHelper4.AppendFormattedDate(StartReading(), "dd-MMM-yyyy HH:mm:ss", Builder);
             if (GetVersion() == 2 || GetVersion() == 3)
             {
                 Builder.l("\r\n\tExpire Days: ");
                 Builder.d(ContributorUri());
             }
             Builder.l("\r\n\tAlgorithm: ");
-            Builder.l(CryptoHelper4.UJ(GetAlgorithm()));
+            Builder.l(CryptoHelper4.GetPublicKeyAlgorithmName(GetAlgorithm()));
             switch (GetAlgorithm())
             {
                 case 1:
@@ -563,31 +563,31 @@ namespace Asn1Codec
                 case 3:
                     {
                         Builder.l("\r\n\tn: ");
-                        CryptoHelper4.hL(GetModulusBytes(), Reset(), Builder);
+                        CryptoHelper4.AppendEncodedData(GetModulusBytes(), Reset(), Builder);
                         Builder.l("\r\n\te: ");
-                        CryptoHelper4.hL(MarkComplete(), GetExponentByteCount(), Builder);
+                        CryptoHelper4.AppendEncodedData(MarkComplete(), GetExponentByteCount(), Builder);
                         break;
                     }
                 case 17:
                     {
                         Builder.l("\r\n\tp: ");
-                        CryptoHelper4.hL(ReadPacket(), GetLength(), Builder);
+                        CryptoHelper4.AppendEncodedData(ReadPacket(), GetLength(), Builder);
                         Builder.l("\r\n\tq: ");
-                        CryptoHelper4.hL(GetDivFlag(), GetSubprimeByteCount(), Builder);
+                        CryptoHelper4.AppendEncodedData(GetDivFlag(), GetSubprimeByteCount(), Builder);
                         Builder.l("\r\n\tg: ");
-                        CryptoHelper4.hL(GetGeneratorBytes(), GetGeneratorByteCount(), Builder);
+                        CryptoHelper4.AppendEncodedData(GetGeneratorBytes(), GetGeneratorByteCount(), Builder);
                         Builder.l("\r\n\ty: ");
-                        CryptoHelper4.hL(GetPublicValueBytes(), GetPublicValueByteCount(), Builder);
+                        CryptoHelper4.AppendEncodedData(GetPublicValueBytes(), GetPublicValueByteCount(), Builder);
                         break;
                     }
                 case 16:
                     {
                         Builder.l("\r\n\tp: ");
-                        CryptoHelper4.hL(ReadPacket(), GetLength(), Builder);
+                        CryptoHelper4.AppendEncodedData(ReadPacket(), GetLength(), Builder);
                         Builder.l("\r\n\tg: ");
-                        CryptoHelper4.hL(GetGeneratorBytes(), GetGeneratorByteCount(), Builder);
+                        CryptoHelper4.AppendEncodedData(GetGeneratorBytes(), GetGeneratorByteCount(), Builder);
                         Builder.l("\r\n\ty: ");
-                        CryptoHelper4.hL(GetPublicValueBytes(), GetPublicValueByteCount(), Builder);
+                        CryptoHelper4.AppendEncodedData(GetPublicValueBytes(), GetPublicValueByteCount(), Builder);
                         break;
                     }
                 default:

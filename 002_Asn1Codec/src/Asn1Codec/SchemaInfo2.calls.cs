@@ -46,7 +46,7 @@ namespace Asn1Codec
 		}
 	}
 
-	internal static partial class ColumnFinder
+	internal partial class ColumnFinder
 	{
 		internal static DataColumn Find<T0, T1>(T1 columns, T0 name, int key1, int key2)
 		{

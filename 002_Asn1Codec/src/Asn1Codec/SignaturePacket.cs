@@ -27,7 +27,7 @@ namespace Asn1Codec {
             publicKeyAlgorithm = 1;
             Marker = 2;
             Counter = 0;
-            state.S = CryptoHelper4.N();
+            state.S = CryptoHelper4.UnixTimeNow();
         }
         public int ContributorUri() {
             this.ReadPacket();
@@ -116,17 +116,17 @@ namespace Asn1Codec {
         }
         public void AddDefaultSubpackets(int keyAlgorithm) {
             ConnectionScope creationTime = (ConnectionScope)CreateSubpacket(2, false);
-            creationTime.WriteTime(CryptoHelper4.N());
+            creationTime.WriteTime(CryptoHelper4.UnixTimeNow());
             EvdeFen.Functions.SIGN.AddToList<System.Collections.ArrayList, object>(state.n, creationTime, 500, 'Ǣ');
             if (keyAlgorithm <= 19 && keyAlgorithm >= 16) {
                 PreferredSymmetricAlgorithmsPacket symmetric = (PreferredSymmetricAlgorithmsPacket)CreateSubpacket(11, false);
-                symmetric.WriteBytes(CryptoHelper4.M(), CryptoHelper4.a());
+                symmetric.WriteBytes(CryptoHelper4.ReadIvBytes(), CryptoHelper4.IvBufferLength());
                 EvdeFen.Functions.SIGN.AddToList<System.Collections.ArrayList, object>(state.n, symmetric, 538, 'Ȍ');
                 PreferredHashAlgorithmsPacket hashes = (PreferredHashAlgorithmsPacket)CreateSubpacket(21, false);
-                hashes.WriteBytes(CryptoHelper4.d(), CryptoHelper4.i());
+                hashes.WriteBytes(CryptoHelper4.ReadKeyBytes(), CryptoHelper4.GetKeyBufferLength());
                 EvdeFen.Functions.SIGN.AddToList<System.Collections.ArrayList, object>(state.n, hashes, 717, '˛');
                 PreferredCompressionAlgorithmsPacket compression = (PreferredCompressionAlgorithmsPacket)CreateSubpacket(22, false);
-                compression.WriteBytes(CryptoHelper4.w(), CryptoHelper4.U());
+                compression.WriteBytes(CryptoHelper4.ReadTrailerBytes(), CryptoHelper4.TrailerBufferLength());
                 EvdeFen.Functions.SIGN.AddToList<System.Collections.ArrayList, object>(state.n, compression, 122, 'l');
                 FeaturesPacket features = (FeaturesPacket)CreateSubpacket(30, false);
                 byte[] flags = new byte[1];
@@ -258,16 +258,16 @@ namespace Asn1Codec {
                 return Defaults.gfk;
             }
             RevocationKeyPacket revocationKey = (RevocationKeyPacket)this.FindSubpacket(12);
-            return revocationKey == null ? Defaults.gfk : revocationKey.S();
+            return revocationKey == null ? Defaults.gfk : revocationKey.ReadBytes();
         }
         public void SetRevocationKey(byte[] key, int length) {
             RevocationKeyPacket revocationKey = (RevocationKeyPacket)this.FindSubpacket(12);
             if (revocationKey == null) {
                 revocationKey = (RevocationKeyPacket)CreateSubpacket(12, false);
-                revocationKey.Y(key, length);
+                revocationKey.WriteBytes(key, length);
                 EvdeFen.Functions.SIGN.AddToList<System.Collections.ArrayList, object>(GetLength(), revocationKey, 794, '̌');
             } else {
-                revocationKey.Y(key, length);
+                revocationKey.WriteBytes(key, length);
             }
             StartReading();
         }
@@ -275,17 +275,17 @@ namespace Asn1Codec {
             if (this.ContributorUri() == 3) {
                 return false;
             }
-            RevocationKeyPacket exportable = this.FindSubpacket(12) as RevocationKeyPacket;
-            return exportable != null && exportable.g();
+            ExportablePacket exportable = this.FindSubpacket(4) as ExportablePacket;
+            return exportable != null && exportable.HasSubpacketFlag();
         }
         public void SetExportable(bool exportable) {
-            RevocationKeyPacket subpacket = (RevocationKeyPacket)this.FindSubpacket(12);
+            ExportablePacket subpacket = (ExportablePacket)this.FindSubpacket(4);
             if (subpacket == null) {
-                subpacket = (RevocationKeyPacket)CreateSubpacket(12, false);
-                subpacket.x(exportable);
+                subpacket = (ExportablePacket)CreateSubpacket(4, false);
+                subpacket.WriteBool(exportable);
                 EvdeFen.Functions.SIGN.AddToList<System.Collections.ArrayList, object>(GetLength(), subpacket, 969, 'ϟ');
             } else {
-                subpacket.x(exportable);
+                subpacket.WriteBool(exportable);
             }
             StartReading();
         }
@@ -416,7 +416,7 @@ namespace Asn1Codec {
                 return false;
             }
             var keyParameters = key.GetPublicKeyParameters();
-            return CryptoHelper4.M(keyParameters, SignedData1(), SignedData1Length(), SignedData2(), SignedData2Length(), digest, length, CryptoHelper4.Uq(IsCritical()));
+            return CryptoHelper4.VerifyDsaSignature(keyParameters, SignedData1(), SignedData1Length(), SignedData2(), SignedData2Length(), digest, length, CryptoHelper4.GetHashAlgorithmName(IsCritical()));
         }
         private void SignDigest(SecretKeyPacket key, string password, byte[] digest, int length) {
             this.CheckVersion(this.ContributorUri());
@@ -424,7 +424,7 @@ namespace Asn1Codec {
             try {
                 var keyParameters = key.ToPublicKeyParameters(password);
                 ByteBuffer3 signature = new ByteBuffer3();
-                CryptoHelper4.P(keyParameters, digest, length, CryptoHelper4.Uq(IsCritical()), signature);
+                CryptoHelper4.SignDsaHash(keyParameters, digest, length, CryptoHelper4.GetHashAlgorithmName(IsCritical()), signature);
                 if (PublicKeyAlgorithm() == 17) {
                     int half = signature.Q() / 2;
                     state.A.B(signature.r(), half);
@@ -434,7 +434,7 @@ namespace Asn1Codec {
                     Staging.l();
                 }
             } catch (System.Security.Cryptography.CryptographicException ex) {
-                throw new OpmlException(ex, 120, CryptoHelper4.UR(120));
+                throw new OpmlException(ex, 120, CryptoHelper4.GetErrorMessage(120));
             }
             ByteBuffer3 keyId = new ByteBuffer3();
             key.WriteKeyId(keyId);
@@ -451,15 +451,15 @@ namespace Asn1Codec {
                 if (this.ContributorUri() == 4) {
                     trailer[0] = 4;
                     trailer[1] = 255;
-                    CryptoHelper4.J(hash, base.GetRoot(), 0, this.HashedDataLength());
-                    CryptoHelper4.h(hash, trailer, 2);
+                    CryptoHelper4.HashRange(hash, base.GetRoot(), 0, this.HashedDataLength());
+                    CryptoHelper4.HashBlock(hash, trailer, 2);
                     OpenPgpPacket.WriteNumber(buffer, this.HashedDataLength(), 4);
                 } else if (this.ContributorUri() == 3) {
                     OpenPgpPacket.WriteNumber(buffer, this.SignatureType(), 1);
                     OpenPgpPacket.WriteTimestamp(buffer, this.CreationTime());
                 }
-                CryptoHelper4.i(hash, buffer.r(), buffer.Q());
-                CryptoHelper4.g(hash, digest);
+                CryptoHelper4.ApplyHashTransform(hash, buffer.r(), buffer.Q());
+                CryptoHelper4.WriteHashDigest(hash, digest);
             } catch (System.Security.Cryptography.CryptographicException ex) {
                 throw new OpmlException(ex);
             }
@@ -470,14 +470,14 @@ namespace Asn1Codec {
             try {
                 int[] allowedTypes = new int[5];
                 byte[] header = new byte[2];
-                System.Security.Cryptography.HashAlgorithm hash = (System.Security.Cryptography.HashAlgorithm)CryptoHelper4.a(IsCritical());
+                System.Security.Cryptography.HashAlgorithm hash = (System.Security.Cryptography.HashAlgorithm)CryptoHelper4.CreateHashAlgorithm(IsCritical());
                 if (target.GetTag() != 11) {
                     header[0] = 153;
-                    CryptoHelper4.h(hash, header, 1);
+                    CryptoHelper4.HashBlock(hash, header, 1);
                     buffer.l();
                     OpenPgpPacket.WriteNumber(buffer, key.GetBodyLength(), 2);
-                    CryptoHelper4.h(hash, buffer.r(), buffer.Q());
-                    CryptoHelper4.h(hash, key.GetRoot(), key.GetBodyLength());
+                    CryptoHelper4.HashBlock(hash, buffer.r(), buffer.Q());
+                    CryptoHelper4.HashBlock(hash, key.GetRoot(), key.GetBodyLength());
                 }
                 if (target.GetTag() == 13) {
                     allowedTypes[0] = 16;
@@ -487,12 +487,12 @@ namespace Asn1Codec {
                     header[0] = 180;
                     CheckSignatureType(allowedTypes, 4);
                     if (this.ContributorUri() == 4) {
-                        CryptoHelper4.h(hash, header, 1);
+                        CryptoHelper4.HashBlock(hash, header, 1);
                         buffer.l();
                         OpenPgpPacket.WriteNumber(buffer, target.GetLength(), 4);
-                        CryptoHelper4.h(hash, buffer.r(), buffer.Q());
+                        CryptoHelper4.HashBlock(hash, buffer.r(), buffer.Q());
                     }
-                    CryptoHelper4.h(hash, target.GetRoot(), target.GetLength());
+                    CryptoHelper4.HashBlock(hash, target.GetRoot(), target.GetLength());
                 } else if (target.GetTag() == 6 || target.GetTag() == 14 || target.GetTag() == 5 || target.GetTag() == 7) {
                     allowedTypes[0] = 24;
                     allowedTypes[1] = 25;
@@ -503,26 +503,26 @@ namespace Asn1Codec {
                     if (this.SignatureType() == 24 || this.SignatureType() == 25 || this.SignatureType() == 40) {
                         header[0] = 153;
                         PublicKeyPacket subkey = (PublicKeyPacket)target;
-                        CryptoHelper4.h(hash, header, 1);
+                        CryptoHelper4.HashBlock(hash, header, 1);
                         buffer.l();
                         OpenPgpPacket.WriteNumber(buffer, subkey.GetBodyLength(), 2);
-                        CryptoHelper4.h(hash, buffer.r(), buffer.Q());
-                        CryptoHelper4.h(hash, subkey.GetRoot(), subkey.GetBodyLength());
+                        CryptoHelper4.HashBlock(hash, buffer.r(), buffer.Q());
+                        CryptoHelper4.HashBlock(hash, subkey.GetRoot(), subkey.GetBodyLength());
                     }
                 } else if (target.GetTag() == 11) {
                     allowedTypes[0] = 0;
                     allowedTypes[1] = 1;
                     LiteralDataPacket literal = (LiteralDataPacket)target;
                     CheckSignatureType(allowedTypes, 2);
-                    CryptoHelper4.h(hash, literal.GetData(), literal.GetDataLength());
+                    CryptoHelper4.HashBlock(hash, literal.GetData(), literal.GetDataLength());
                 } else {
                     throw new OpmlException(112, "Unsupported signature type.");
                 }
                 if (this.ContributorUri() == 4) {
                     header[0] = 4;
                     header[1] = 255;
-                    CryptoHelper4.h(hash, base.GetRoot(), this.HashedDataLength());
-                    CryptoHelper4.h(hash, header, 2);
+                    CryptoHelper4.HashBlock(hash, base.GetRoot(), this.HashedDataLength());
+                    CryptoHelper4.HashBlock(hash, header, 2);
                     buffer.l();
                     OpenPgpPacket.WriteNumber(buffer, this.HashedDataLength(), 4);
                 } else if (this.ContributorUri() == 3) {
@@ -530,8 +530,8 @@ namespace Asn1Codec {
                     OpenPgpPacket.WriteNumber(buffer, this.SignatureType(), 1);
                     OpenPgpPacket.WriteTimestamp(buffer, this.CreationTime());
                 }
-                CryptoHelper4.i(hash, buffer.r(), buffer.Q());
-                CryptoHelper4.g(hash, digest);
+                CryptoHelper4.ApplyHashTransform(hash, buffer.r(), buffer.Q());
+                CryptoHelper4.WriteHashDigest(hash, digest);
             } catch (System.Security.Cryptography.CryptographicException ex) {
                 throw new OpmlException(ex);
             }
@@ -617,11 +617,11 @@ namespace Asn1Codec {
                     if (size >= 192 && size <= 223) {
                         size = (size - 192 << 8) + (base.GetRoot()[Position++] & 255) + 192;
                     } else if (size == 255) {
-                        size = CryptoHelper4.d(base.GetRoot(), Position, 4);
+                        size = CryptoHelper4.ComputeChecksumValue(base.GetRoot(), Position, 4);
                         Position += 4;
                     }
                     byte type = base.GetRoot()[Position++];
-                    OpenPgpPacket subpacket = CreateSubpacket(type & 127, CryptoHelper4.B(type, 7));
+                    OpenPgpPacket subpacket = CreateSubpacket(type & 127, CryptoHelper4.IsBitSet(type, 7));
                     size--;
                     subpacket.Append(BufferHelper.F(base.GetRoot(), Position, size), size);
                     Position += size;
@@ -635,13 +635,13 @@ namespace Asn1Codec {
             for (int index = 0; subpackets != null && index < subpackets.GetCount(); index++) {
                 OpenPgpPacket subpacket = (OpenPgpPacket)subpackets.PeekItem(index);
                 if (!subpacket.HasSubpacketFlag()) {
-                    throw new OpmlException(106, CryptoHelper4.UR(106));
+                    throw new OpmlException(106, CryptoHelper4.GetErrorMessage(106));
                 }
                 body.B(subpacket.GetRoot(), subpacket.GetLength());
                 int size = body.Q() + 1;
                 if (size > 8383) {
                     buffer.P((byte)255);
-                    CryptoHelper4.x(buffer, (long)size, 4);
+                    CryptoHelper4.AppendLongBytes(buffer, (long)size, 4);
                 } else if (size >= 192) {
                     int remainder = size - 192;
                     buffer.P((byte)((remainder >> 8) + 192));
@@ -749,29 +749,29 @@ namespace Asn1Codec {
             Builder.l("\r\n\tSignature Type: ");
             Builder.d(this.SignatureType());
             Builder.l(", ");
-            Builder.l(CryptoHelper4.UO(this.SignatureType()));
+            Builder.l(CryptoHelper4.GetSignatureTypeName(this.SignatureType()));
             Builder.l("\r\n\tPublic-key Algorithm: ");
-            Builder.l(CryptoHelper4.UJ(this.PublicKeyAlgorithm()));
+            Builder.l(CryptoHelper4.GetPublicKeyAlgorithmName(this.PublicKeyAlgorithm()));
             Builder.l("\r\n\tHash Algorithm: ");
-            Builder.l(CryptoHelper4.Uq(IsCritical()));
+            Builder.l(CryptoHelper4.GetHashAlgorithmName(IsCritical()));
             if (this.ContributorUri() == 4) {
                 OpenPgpPacket.WriteNamedList("Hashed Subpacket", GetLength(), Builder);
                 OpenPgpPacket.WriteNamedList("Unhashed Subpacket", UnhashedSubpackets(), Builder);
             } else if (this.ContributorUri() == 3) {
                 Builder.l("\r\n\tCreation Time: ");
-                CryptoHelper4.hV(this.CreationTime(), "dd-MMM-yyyy HH:mm:ss", Builder);
+                CryptoHelper4.AppendFormattedDate(this.CreationTime(), "dd-MMM-yyyy HH:mm:ss", Builder);
                 Builder.l("\r\n\tIssuer KeyId: ");
-                CryptoHelper4.hL(IsComplete(), 8, Builder);
+                CryptoHelper4.AppendEncodedData(IsComplete(), 8, Builder);
             }
             Builder.l("\r\n\tLeft 16 bits Hash: ");
-            CryptoHelper4.hL(MarkComplete(), this.GetRoot(), Builder);
+            CryptoHelper4.AppendEncodedData(MarkComplete(), this.GetRoot(), Builder);
             if (SignedData1Length() > 0) {
                 Builder.l("\r\n\tSigned Data1: ");
-                CryptoHelper4.hL(this.SignedData1(), SignedData1Length(), Builder);
+                CryptoHelper4.AppendEncodedData(this.SignedData1(), SignedData1Length(), Builder);
             }
             if (SignedData2Length() > 0) {
                 Builder.l("\r\n\tSigned Data2: ");
-                CryptoHelper4.hL(SignedData2(), SignedData2Length(), Builder);
+                CryptoHelper4.AppendEncodedData(SignedData2(), SignedData2Length(), Builder);
             }
             return Builder.o();
         }

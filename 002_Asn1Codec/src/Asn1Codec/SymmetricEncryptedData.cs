@@ -55,14 +55,14 @@ namespace Asn1Codec
         {
             try
             {
-                System.IDisposable disposable = CryptoHelper4.Y(algorithm);
-                CryptoHelper4.e(disposable as SymmetricAlgorithm, CipherMode.CFB);
-                CryptoHelper4.w(disposable as SymmetricAlgorithm, PaddingMode.None);
-                this.blockSize = CryptoHelper4.N(disposable as SymmetricAlgorithm) / 8;
+                System.IDisposable disposable = CryptoHelper4.CreateSymmetricAlgorithm(algorithm);
+                CryptoHelper4.SetCipherMode(disposable as SymmetricAlgorithm, CipherMode.CFB);
+                CryptoHelper4.SetPaddingMode(disposable as SymmetricAlgorithm, PaddingMode.None);
+                this.blockSize = CryptoHelper4.GetBlockSize(disposable as SymmetricAlgorithm) / 8;
                 SymmetricEncryptedData self = this;
                 // The first pass uses an all-zero IV over the whole prefix. It exists only to
                 // recover the check bytes.
-                IDisposable disposable2 = (IDisposable) FeedRequestHandler.DecryptWith<SymmetricAlgorithm>(disposable as SymmetricAlgorithm, key, new byte[this.blockSize], 331, 308);
+                IDisposable disposable2 = (IDisposable) FeedRequestHandler.DecryptWith(disposable as SymmetricAlgorithm, key, new byte[this.blockSize], 331, 308);
                 self.cipherState.Cipher = (ICryptoTransform) disposable2;
                 // num is the prefix length. For a 16-byte block, num is 18 and up to 32 bytes are
                 // read.
@@ -73,14 +73,14 @@ namespace Asn1Codec
                 // are read from the source, so fewer than two blocks may arrive.
                 if (!this.GetPassword())
                 {
-                    length = CryptoHelper4.UM(length, this.GetLength());
-                    CryptoHelper4.h(((OpenPgpPacket) this).GetRoot(), 0, (byte[]) array, 0, length);
+                    length = CryptoHelper4.Min(length, this.GetLength());
+                    CryptoHelper4.CopyBytes(((OpenPgpPacket) this).GetRoot(), 0, (byte[]) array, 0, length);
                 }
                 else
                 {
                     int num2 = 0;
                     num2 = this.ReadInto((byte[]) array, length);
-                    length = CryptoHelper4.UM(length, num2);
+                    length = CryptoHelper4.Min(length, num2);
                 }
                 // At least the full prefix must be present to compare the check bytes.
                 if (length < num)
@@ -101,7 +101,7 @@ namespace Asn1Codec
                 SymmetricEncryptedData self2 = this;
                 // The new IV is taken from ciphertext bytes 2 to blockSize+1, so decryption
                 // resynchronises right after the prefix.
-                IDisposable disposable3 = (IDisposable) FeedRequestHandler.DecryptWith<SymmetricAlgorithm>((SymmetricAlgorithm) disposable, key, BufferHelper.F((byte[]) array, 2, this.blockSize), 516, 635);
+                IDisposable disposable3 = (IDisposable) FeedRequestHandler.DecryptWith((SymmetricAlgorithm) disposable, key, BufferHelper.F((byte[]) array, 2, this.blockSize), 516, 635);
                 self2.cipherState.Cipher = (ICryptoTransform) disposable3;
                 // The ciphertext read beyond the prefix is kept as the start of the payload, and
                 // the prefix itself is dropped.
@@ -118,7 +118,7 @@ namespace Asn1Codec
             catch (Exception exception)
             {
                 System.Exception ex = exception;
-                throw new OpmlException(ex as Exception, 130, (string) CryptoHelper4.UR(130));
+                throw new OpmlException(ex as Exception, 130, (string) CryptoHelper4.GetErrorMessage(130));
             }
         }
 
@@ -134,7 +134,7 @@ namespace Asn1Codec
             catch (Exception exception)
             {
                 Exception ex = exception;
-                throw new OpmlException((Exception) ex, 130, (string) CryptoHelper4.UR(130));
+                throw new OpmlException((Exception) ex, 130, (string) CryptoHelper4.GetErrorMessage(130));
             }
         }
 
@@ -147,12 +147,12 @@ namespace Asn1Codec
         {
             try
             {
-                IDisposable disposable = CryptoHelper4.Y(algorithm);
-                CryptoHelper4.e(disposable as SymmetricAlgorithm, CipherMode.CFB);
-                CryptoHelper4.w(disposable as SymmetricAlgorithm, PaddingMode.None);
-                this.blockSize = CryptoHelper4.N(disposable as SymmetricAlgorithm) / 8;
+                IDisposable disposable = CryptoHelper4.CreateSymmetricAlgorithm(algorithm);
+                CryptoHelper4.SetCipherMode(disposable as SymmetricAlgorithm, CipherMode.CFB);
+                CryptoHelper4.SetPaddingMode(disposable as SymmetricAlgorithm, PaddingMode.None);
+                this.blockSize = CryptoHelper4.GetBlockSize(disposable as SymmetricAlgorithm) / 8;
                 ByteBuffer3 prefix = new ByteBuffer3();
-                CryptoHelper4.c(prefix, this.blockSize + 2);
+                CryptoHelper4.AppendInt(prefix, this.blockSize + 2);
                 // The last byte copies the byte three from the end, and the second-to-last copies
                 // the byte four from the end.
                 prefix.N(prefix.Q() - 1, prefix.hx(((ByteBuffer3) prefix).Q() - 3));
@@ -169,7 +169,7 @@ namespace Asn1Codec
             catch (Exception exception)
             {
                 System.Exception ex = exception;
-                throw new OpmlException(ex as Exception, 130, (string) CryptoHelper4.UR(130));
+                throw new OpmlException(ex as Exception, 130, (string) CryptoHelper4.GetErrorMessage(130));
             }
         }
 
@@ -183,7 +183,7 @@ namespace Asn1Codec
             catch (Exception exception)
             {
                 Exception ex = exception;
-                throw new OpmlException((Exception) ex, 130, (string) CryptoHelper4.UR(130));
+                throw new OpmlException((Exception) ex, 130, (string) CryptoHelper4.GetErrorMessage(130));
             }
         }
 
@@ -220,7 +220,7 @@ namespace Asn1Codec
                     {
                         ((ByteBuffer3) block).F(this.cipherState.Cipher.TransformFinalBlock(this.cipherState.Output.r(), 0, this.cipherState.Output.Q()));
                         this.cipherState.Output.l();
-                        CryptoHelper4.h((byte[]) ((ByteBuffer3) block).r(), 0, (byte[]) this.Buffer, this.BufferLength, ((ByteBuffer3) block).Q());
+                        CryptoHelper4.CopyBytes((byte[]) ((ByteBuffer3) block).r(), 0, (byte[]) this.Buffer, this.BufferLength, ((ByteBuffer3) block).Q());
                         this.BufferLength += ((ByteBuffer3) block).Q();
                     }
                     else
@@ -233,7 +233,7 @@ namespace Asn1Codec
                 catch (Exception exception)
                 {
                     System.Runtime.Serialization.ISerializable serializable = (System.Runtime.Serialization.ISerializable) exception;
-                    throw new OpmlException((Exception) serializable, 130, (string) CryptoHelper4.UR(130));
+                    throw new OpmlException((Exception) serializable, 130, (string) CryptoHelper4.GetErrorMessage(130));
                 }
             }
         }
@@ -260,14 +260,14 @@ namespace Asn1Codec
                 }
                 catch (Exception exception)
                 {
-                    throw new OpmlException(exception, 0x7b, (string) CryptoHelper4.UR(0x7b));
+                    throw new OpmlException(exception, 0x7b, (string) CryptoHelper4.GetErrorMessage(0x7b));
                 }
                 this.WriteBytes((byte[]) block, num);
             }
             // The unencrypted remainder, which is always smaller than one block, is moved to
             // offset 0.
             this.BufferLength -= num;
-            CryptoHelper4.h(this.Buffer, num, this.Buffer, 0, this.BufferLength);
+            CryptoHelper4.CopyBytes(this.Buffer, num, this.Buffer, 0, this.BufferLength);
         }
 
         protected internal override void FinishBody()
@@ -285,7 +285,7 @@ namespace Asn1Codec
             catch (Exception exception)
             {
                 System.Exception ex = exception;
-                throw new OpmlException((Exception) ex, 0x7b, (string) CryptoHelper4.UR(0x7b));
+                throw new OpmlException((Exception) ex, 0x7b, (string) CryptoHelper4.GetErrorMessage(0x7b));
             }
             this.WriteBytes((byte[]) ((ByteBuffer3) result).r(), ((ByteBuffer3) result).Q());
         }
@@ -296,7 +296,7 @@ namespace Asn1Codec
             // packet cannot be written.
             if (!this.HasDownstream() && (this.encryptedData.Q() <= 0))
             {
-                throw new OpmlException(113, (string) CryptoHelper4.UR(113));
+                throw new OpmlException(113, (string) CryptoHelper4.GetErrorMessage(113));
             }
             output.S(this.encryptedData.r(), this.encryptedData.Q());
         }
@@ -322,7 +322,7 @@ namespace Asn1Codec
             }
             else
             {
-                CryptoHelper4.hL(((OpenPgpPacket) this).GetRoot(), this.GetLength(), this.Builder);
+                CryptoHelper4.AppendEncodedData(((OpenPgpPacket) this).GetRoot(), this.GetLength(), this.Builder);
             }
     System.Collections.IEnumerable enumerable1 = (System.Collections.IEnumerable) this.Builder.o();
             return (string) enumerable1;

@@ -69,13 +69,13 @@ namespace Asn1Codec
         {
             try
             {
-                System.IDisposable disposable = CryptoHelper4.Y(algorithm);
-                CryptoHelper4.e((SymmetricAlgorithm) disposable, CipherMode.CFB);
-                CryptoHelper4.w((SymmetricAlgorithm) disposable, PaddingMode.None);
+                System.IDisposable disposable = CryptoHelper4.CreateSymmetricAlgorithm(algorithm);
+                CryptoHelper4.SetCipherMode((SymmetricAlgorithm) disposable, CipherMode.CFB);
+                CryptoHelper4.SetPaddingMode((SymmetricAlgorithm) disposable, PaddingMode.None);
                 // Remaining is reused as the block size in bytes for the rest of this object.
-                this.state.Remaining = CryptoHelper4.N((SymmetricAlgorithm) disposable) / 8;
+                this.state.Remaining = CryptoHelper4.GetBlockSize((SymmetricAlgorithm) disposable) / 8;
                 SymmetricEncryptedIntegrityProtectedData self = this;
-                IDisposable disposable2 = (IDisposable) FeedRequestHandler.DecryptWith<SymmetricAlgorithm>((SymmetricAlgorithm) disposable, key, new byte[this.state.Remaining], 623, 528);
+                IDisposable disposable2 = (IDisposable) FeedRequestHandler.DecryptWith((SymmetricAlgorithm) disposable, key, new byte[this.state.Remaining], 623, 528);
                 self.state.Encryptor = (ICryptoTransform) disposable2;
                 ByteBuffer3 prefix = new ByteBuffer3();
                 int num = this.state.Remaining + 2;
@@ -83,14 +83,14 @@ namespace Asn1Codec
                 Array array = new byte[length];
                 if (!this.GetPassword())
                 {
-                    length = CryptoHelper4.UM(length, this.GetLength());
-                    CryptoHelper4.h((byte[]) this.ContributorUri(), 0, (byte[]) ((byte[]) array), 0, length);
+                    length = CryptoHelper4.Min(length, this.GetLength());
+                    CryptoHelper4.CopyBytes((byte[]) this.ContributorUri(), 0, (byte[]) ((byte[]) array), 0, length);
                 }
                 else
                 {
                     int num2 = 0;
                     num2 = this.ReadInto((byte[]) ((byte[]) array), length);
-                    length = CryptoHelper4.UM(length, num2);
+                    length = CryptoHelper4.Min(length, num2);
                 }
                 if (length < num)
                 {
@@ -107,8 +107,8 @@ namespace Asn1Codec
                 }
                 // Unlike the plain variant, no re-key happens after the prefix, so decryption
                 // continues in one CFB stream. The hash starts with the decrypted prefix.
-                this.Hasher = CryptoHelper4.a(2);
-                CryptoHelper4.h((HashAlgorithm) this.Hasher, (byte[]) prefix.r(), num);
+                this.Hasher = CryptoHelper4.CreateHashAlgorithm(2);
+                CryptoHelper4.HashBlock((HashAlgorithm) this.Hasher, (byte[]) prefix.r(), num);
                 base.Output.hB(prefix);
                 // Output keeps the decrypted bytes that follow the prefix, which are the start of
                 // the payload.
@@ -122,7 +122,7 @@ namespace Asn1Codec
             catch (Exception exception)
             {
                 ISerializable serializable = (ISerializable) exception;
-                throw new OpmlException((Exception)(object) serializable, 130, (string) CryptoHelper4.UR(130));
+                throw new OpmlException((Exception)(object) serializable, 130, (string) CryptoHelper4.GetErrorMessage(130));
             }
         }
 
@@ -138,7 +138,7 @@ namespace Asn1Codec
                 output.h(this.state.Encryptor.TransformFinalBlock(this.ContributorUri(), offset, (this.GetLength() - offset)));
                 // The hash covers everything up to the 20-byte digest, including 0xD3 0x14. Data
                 // before the prefix was already hashed in DecryptPrefix.
-                CryptoHelper4.i(this.Hasher, (byte[])output.r(), output.Q() - 20);
+                CryptoHelper4.ApplyHashTransform(this.Hasher, (byte[])output.r(), output.Q() - 20);
                 // The last 22 bytes are the trailer checked by Reset, and they are removed from
                 // the output.
                 this.Staging2.B((byte[])output.hs(output.Q() - 22), 22);
@@ -147,7 +147,7 @@ namespace Asn1Codec
             catch (Exception exception)
             {
                 ISerializable serializable = (ISerializable) exception;
-                throw new OpmlException((Exception) serializable, 130, (string) CryptoHelper4.UR(130));
+                throw new OpmlException((Exception) serializable, 130, (string) CryptoHelper4.GetErrorMessage(130));
             }
         }
 
@@ -159,25 +159,25 @@ namespace Asn1Codec
         {
             try
             {
-                IDisposable disposable = CryptoHelper4.Y(algorithm);
-                CryptoHelper4.e(disposable as SymmetricAlgorithm, CipherMode.CFB);
-                CryptoHelper4.w(disposable as SymmetricAlgorithm, PaddingMode.None);
+                IDisposable disposable = CryptoHelper4.CreateSymmetricAlgorithm(algorithm);
+                CryptoHelper4.SetCipherMode(disposable as SymmetricAlgorithm, CipherMode.CFB);
+                CryptoHelper4.SetPaddingMode(disposable as SymmetricAlgorithm, PaddingMode.None);
                 SymmetricEncryptedIntegrityProtectedData self = this;
-                int num = CryptoHelper4.N(disposable as SymmetricAlgorithm) / 8;
+                int num = CryptoHelper4.GetBlockSize(disposable as SymmetricAlgorithm) / 8;
                 self.state.Remaining = num;
                 ByteBuffer3 prefix = new ByteBuffer3();
-                CryptoHelper4.c(prefix, this.state.Remaining + 2);
+                CryptoHelper4.AppendInt(prefix, this.state.Remaining + 2);
                 prefix.N((prefix.Q() - 1), prefix.hx((prefix.Q() - 3)));
                 prefix.N((prefix.Q() - 2), prefix.hx((prefix.Q() - 4)));
                 base.Output.hB(prefix);
                 SymmetricEncryptedIntegrityProtectedData self2 = this;
                 IDisposable disposable2 = (IDisposable) DsaEncodedKey.CreateTransform<SymmetricAlgorithm>(disposable as SymmetricAlgorithm, key, new byte[this.state.Remaining], 118, '&');
                 self2.state.Encryptor = (ICryptoTransform) disposable2;
-                this.Hasher = CryptoHelper4.a(2);
+                this.Hasher = CryptoHelper4.CreateHashAlgorithm(2);
             }
             catch (CryptographicException exception)
             {
-                throw new OpmlException(exception as Exception, 130, (string) CryptoHelper4.UR(130));
+                throw new OpmlException(exception as Exception, 130, (string) CryptoHelper4.GetErrorMessage(130));
             }
         }
 
@@ -190,23 +190,23 @@ namespace Asn1Codec
             try
             {
                 this.InitializeHasher(key, keyLength, algorithm);
-                CryptoHelper4.h((HashAlgorithm) this.Hasher, (byte[]) base.Output.r(), base.Output.Q());
-                CryptoHelper4.h((HashAlgorithm) this.Hasher, (byte[]) data, count);
+                CryptoHelper4.HashBlock((HashAlgorithm) this.Hasher, (byte[]) base.Output.r(), base.Output.Q());
+                CryptoHelper4.HashBlock((HashAlgorithm) this.Hasher, (byte[]) data, count);
                 Array array = new byte[2];
                 ((byte[]) array)[0] = unchecked((byte) 0xd3);
                 ((byte[]) array)[1] = unchecked((byte) 20);
-                CryptoHelper4.i(this.Hasher, (byte[]) array, 2);
+                CryptoHelper4.ApplyHashTransform(this.Hasher, (byte[]) array, 2);
                 object block = new ByteBuffer3();
                 ((ByteBuffer3) block).S((byte[]) base.Output.r(), base.Output.Q());
                 ((ByteBuffer3) block).S(data, count);
                 ((ByteBuffer3) block).S((byte[]) ((byte[]) array), 2);
-                CryptoHelper4.g(this.Hasher, (ByteBuffer3) block);
+                CryptoHelper4.WriteHashDigest(this.Hasher, (ByteBuffer3) block);
                 this.encryptedData.F(this.state.Encryptor.TransformFinalBlock((byte[]) ((ByteBuffer3) block).r(), 0, ((ByteBuffer3) block).Q()));
             }
             catch (Exception exception)
             {
                 System.Exception ex = exception;
-                throw new OpmlException(ex as Exception, 130, (string) CryptoHelper4.UR(130));
+                throw new OpmlException(ex as Exception, 130, (string) CryptoHelper4.GetErrorMessage(130));
             }
         }
 
@@ -223,15 +223,15 @@ namespace Asn1Codec
                 {
                     try
                     {
-                        CryptoHelper4.i(this.Hasher, (byte[])this.Staging2.r(), this.Staging2.Q() - 20);
+                        CryptoHelper4.ApplyHashTransform(this.Hasher, (byte[])this.Staging2.r(), this.Staging2.Q() - 20);
                     }
                     catch (Exception exception)
                     {
-                        throw new OpmlException(exception, 130, (string) CryptoHelper4.UR(130));
+                        throw new OpmlException(exception, 130, (string) CryptoHelper4.GetErrorMessage(130));
                     }
                     this.Staging2.hw(2);
                     object digest = new ByteBuffer3();
-                    CryptoHelper4.g(this.Hasher, (ByteBuffer3) digest);
+                    CryptoHelper4.WriteHashDigest(this.Hasher, (ByteBuffer3) digest);
                     // The comparison starts after hw(2) has dropped the 0xD3 0x14 bytes, so only
                     // the 20 digest bytes are compared.
                     flag = !((ByteBuffer3) digest).z((byte[])this.Staging2.r(), this.Staging2.Q());
@@ -250,7 +250,7 @@ namespace Asn1Codec
             OpenPgpPacket.WriteNumber(output, this.state.Index, 1);
             if (!this.HasDownstream() && (this.encryptedData.Q() <= 0))
             {
-                throw new OpmlException(113, (string) CryptoHelper4.UR(113));
+                throw new OpmlException(113, (string) CryptoHelper4.GetErrorMessage(113));
             }
             output.S(this.encryptedData.r(), this.encryptedData.Q());
         }
@@ -289,7 +289,7 @@ namespace Asn1Codec
             }
             if (count > 0)
             {
-                CryptoHelper4.h((byte[]) ((byte[]) array1), 0, (byte[]) this.state.Pool, this.Spare, count);
+                CryptoHelper4.CopyBytes((byte[]) ((byte[]) array1), 0, (byte[]) this.state.Pool, this.Spare, count);
                 this.Spare += count;
             }
             if (this.Spare > 0)
@@ -311,7 +311,7 @@ namespace Asn1Codec
                         this.Staging2.S((byte[]) array2, buf);
                         if (buf < this.Spare)
                         {
-                            CryptoHelper4.h((byte[]) this.state.Pool, buf, (byte[]) this.state.Pool, 0, this.Spare - buf);
+                            CryptoHelper4.CopyBytes((byte[]) this.state.Pool, buf, (byte[]) this.state.Pool, 0, this.Spare - buf);
                             this.Spare -= buf;
                         }
                         else
@@ -323,23 +323,23 @@ namespace Asn1Codec
                 catch (Exception exception)
                 {
                     System.Exception ex = exception;
-                    throw new OpmlException((Exception) ex, 130, (string) CryptoHelper4.UR(130));
+                    throw new OpmlException((Exception) ex, 130, (string) CryptoHelper4.GetErrorMessage(130));
                 }
             }
             // Only bytes beyond the last 22 are released and hashed, because the trailer can only
             // be known once the stream ends.
             if (this.Staging2.Q() > 0x16)
             {
-                CryptoHelper4.h((byte[])this.Staging2.r(), 0, (byte[])this.Buffer, this.BufferLength, this.Staging2.Q() - 0x16);
+                CryptoHelper4.CopyBytes((byte[])this.Staging2.r(), 0, (byte[])this.Buffer, this.BufferLength, this.Staging2.Q() - 0x16);
                 this.BufferLength += this.Staging2.Q() - 0x16;
                 try
                 {
-                    CryptoHelper4.h((HashAlgorithm) this.Hasher, (byte[]) ((byte[]) this.Staging2.r()), this.Staging2.Q() - 0x16);
+                    CryptoHelper4.HashBlock((HashAlgorithm) this.Hasher, (byte[]) ((byte[]) this.Staging2.r()), this.Staging2.Q() - 0x16);
                 }
                 catch (CryptographicException exception2)
                 {
                     System.Security.Cryptography.CryptographicException cx = exception2;
-                    throw new OpmlException((Exception) cx, 130, (string) CryptoHelper4.UR(130));
+                    throw new OpmlException((Exception) cx, 130, (string) CryptoHelper4.GetErrorMessage(130));
                 }
                 this.Staging2.hw(this.Staging2.Q() - 0x16);
             }
@@ -368,17 +368,17 @@ namespace Asn1Codec
                 object block = new byte[buf];
                 try
                 {
-                    CryptoHelper4.h((HashAlgorithm) this.Hasher, (byte[]) ((byte[]) array), buf);
+                    CryptoHelper4.HashBlock((HashAlgorithm) this.Hasher, (byte[]) ((byte[]) array), buf);
                     this.state.Encryptor.TransformBlock((byte[]) ((byte[]) array), 0, buf, (byte[]) block, 0);
                 }
                 catch (Exception exception)
                 {
-                    throw new OpmlException((Exception) exception, 0x7b, (string) CryptoHelper4.UR(0x7b));
+                    throw new OpmlException((Exception) exception, 0x7b, (string) CryptoHelper4.GetErrorMessage(0x7b));
                 }
                 this.WriteBytes((byte[]) block, buf);
             }
             this.BufferLength = num - buf;
-            CryptoHelper4.h((byte[]) ((byte[]) array), buf, (byte[]) this.Buffer, 0, this.BufferLength);
+            CryptoHelper4.CopyBytes((byte[]) ((byte[]) array), buf, (byte[]) this.Buffer, 0, this.BufferLength);
         }
 
         protected internal override void FinishBody()
@@ -392,19 +392,19 @@ namespace Asn1Codec
                     ((ByteBuffer3) remaining).S(this.Buffer, this.BufferLength);
                     // The tail is hashed before the 0xD3 0x14 marker, so the hash order matches
                     // EncryptTo.
-                    CryptoHelper4.h((HashAlgorithm) this.Hasher, (byte[]) this.Buffer, this.BufferLength);
+                    CryptoHelper4.HashBlock((HashAlgorithm) this.Hasher, (byte[]) this.Buffer, this.BufferLength);
                 }
                 Array array = new byte[2];
                 ((byte[]) array)[0] = unchecked((byte) 0xd3);
                 ((byte[]) array)[1] = unchecked((byte) 20);
-                CryptoHelper4.i(this.Hasher, (byte[]) ((byte[]) array), 2);
+                CryptoHelper4.ApplyHashTransform(this.Hasher, (byte[]) ((byte[]) array), 2);
                 ((ByteBuffer3) remaining).S((byte[]) ((byte[]) array), 2);
-                CryptoHelper4.g(this.Hasher, (ByteBuffer3) remaining);
+                CryptoHelper4.WriteHashDigest(this.Hasher, (ByteBuffer3) remaining);
                 ((ByteBuffer3) result).F(this.state.Encryptor.TransformFinalBlock((byte[]) ((ByteBuffer3) remaining).r(), 0, ((ByteBuffer3) remaining).Q()));
             }
             catch (Exception exception)
             {
-                throw new OpmlException(exception as Exception, 0x7b, (string) CryptoHelper4.UR(0x7b));
+                throw new OpmlException(exception as Exception, 0x7b, (string) CryptoHelper4.GetErrorMessage(0x7b));
             }
             this.WriteBytes((byte[]) ((ByteBuffer3) result).r(), ((ByteBuffer3) result).Q());
         }
@@ -426,7 +426,7 @@ namespace Asn1Codec
             }
             else
             {
-                CryptoHelper4.hL(this.ContributorUri(), this.GetLength(), this.Builder);
+                CryptoHelper4.AppendEncodedData(this.ContributorUri(), this.GetLength(), this.Builder);
             }
     System.Collections.IEnumerable enumerable1 = (System.Collections.IEnumerable) this.Builder.o();
             return (string) enumerable1;

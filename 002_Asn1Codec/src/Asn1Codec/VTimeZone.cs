@@ -8,11 +8,6 @@ namespace Asn1Codec {
     /// </summary>
     internal sealed partial class VTimeZone {
 
-        [StructLayout(LayoutKind.Auto)]
-        internal struct Wrapper {
-            internal ContentBox Content;
-        }
-
         private string tzid;
         private string version;
         private string lastModified;

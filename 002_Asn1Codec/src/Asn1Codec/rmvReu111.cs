@@ -8,7 +8,7 @@ namespace Asn1Codec
     {
         internal string Name2;
         internal string Password;
-        internal Crc32 Options;
+        internal Crc32Algorithm Options;
         protected internal Pipeline Pipeline = null;
         protected internal Sink Sink = null;
         protected internal bool HeaderWritten = false;
