@@ -12,7 +12,7 @@ namespace Asn1Codec
 	/// The keys of a held certificate as the platform's key parameters, certificate thumbprints, and
 	/// the name and encoding comparisons the certificate stores make.
 	/// </summary>
-	internal static class CertificateKeyExtractor
+	internal static partial class CertificateKeyExtractor
 	{
 		/// <summary>The key format of exported keys (the certificate manager's KeyFormat setting).</summary>
 		internal static int UJ;

@@ -898,7 +898,7 @@ namespace Asn1Codec
 			bool flag = this.state.JoinSpec != null;
 			if (flag)
 			{
-				this.state.JoinSpec.Ln(code, message);
+				this.state.JoinSpec.OnError(code, message);
 			}
 		}
 		public void ReportProgress(long bytesProcessed, int percent)
@@ -906,7 +906,7 @@ namespace Asn1Codec
 			bool flag = this.state.JoinSpec != null;
 			if (flag)
 			{
-				this.state.JoinSpec.LA(bytesProcessed, percent);
+				this.state.JoinSpec.OnProgress(bytesProcessed, percent);
 			}
 		}
 	}

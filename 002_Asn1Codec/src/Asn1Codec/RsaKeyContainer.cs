@@ -27,6 +27,9 @@ namespace Asn1Codec
 
 		private ByteBuffer3 primeQ;
 
+		/// <summary>The CRT exponent DP, d mod (p - 1).</summary>
+		private ByteBuffer3 L;
+
 		private ByteBuffer3 inverseQ;
 
 		private ByteBuffer3 privateExponent;
