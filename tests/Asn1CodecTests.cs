@@ -298,5 +298,52 @@ namespace MelmeTro.Tests
       var e = Assert.Throws<Asn1Codec.OpmlException>(() => Asn1Codec.DateValue.ParseDate("not a date"));
       Assert.Contains("unknown format", e.Message);
     }
+
+    [Fact]
+    public void RsaSessionEncryptsToTheRecipientKeyAndItsOwnKeyDecrypts()
+    {
+      // As JweWriter and EncryptedDataWriter join it: Decrypt() encrypts the content to the
+      // recipient key, Encrypt() decrypts it with the session's own key.
+      var receiver = new Asn1Codec.CmsProcessor(null, new object());
+      receiver.GenerateKeyPair();
+      var sender = new Asn1Codec.CmsProcessor(null, new object());
+      sender.SetRecipientKey(receiver.GetKey());
+      sender.SetContent(System.Text.Encoding.UTF8.GetBytes("attack at dawn"));
+      sender.Decrypt();
+      byte[] cipher = sender.GetError();
+      Assert.Equal(128, cipher.Length); // one block of the default 1024-bit key
+
+      receiver.SetContent(cipher);
+      receiver.Encrypt();
+      Assert.Equal("attack at dawn", System.Text.Encoding.UTF8.GetString(receiver.GetError()));
+    }
+
+    [Fact]
+    public void RsaSessionSignatureVerifiesOnlyForTheSignedData()
+    {
+      var signer = new Asn1Codec.CmsProcessor(null, new object());
+      signer.GenerateKeyPair();
+      signer.SetContent(System.Text.Encoding.UTF8.GetBytes("invoice 42"));
+      signer.SignHash();
+      byte[] signature = signer.GetSignature();
+
+      var verifier = new Asn1Codec.CmsProcessor(null, new object());
+      verifier.SetSignerKey(signer.GetKey());
+      verifier.SetContent(System.Text.Encoding.UTF8.GetBytes("invoice 42"));
+      verifier.SetSignature(signature);
+      Assert.True(verifier.VerifyHash());
+      verifier.SetContent(System.Text.Encoding.UTF8.GetBytes("invoice 43"));
+      verifier.SetSignature(signature);
+      Assert.False(verifier.VerifyHash());
+    }
+
+    [Fact]
+    public void RsaSessionRefusesToEncryptWithoutARecipientKey()
+    {
+      var sender = new Asn1Codec.CmsProcessor(null, new object());
+      sender.SetContent(new byte[16]);
+      var e = Assert.Throws<Asn1Codec.OpmlException>(() => sender.Decrypt());
+      Assert.Contains("No RecipientKey specified", e.Message);
+    }
   }
 }

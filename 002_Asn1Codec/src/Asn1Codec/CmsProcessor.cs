@@ -912,7 +912,7 @@ namespace Asn1Codec
 	}
 
 	/// <summary>
-	/// Wraps either an RSACryptoServiceProvider or a PaddedRsaAlgorithm and sends each operation to
+	/// Wraps either an RSACryptoServiceProvider or a CustomRsa and sends each operation to
 	/// the matching calls.
 	/// </summary>
 	internal sealed partial class RsaWrapper
@@ -962,7 +962,7 @@ namespace Asn1Codec
 				this.algorithm = new RSACryptoServiceProvider(keySize.Value);
 				return;
 			}
-			((PaddedRsaAlgorithm)this.algorithm).Reset();
+			((CustomRsa)this.algorithm).ClearKeyMaterial();
 		}
 		public void ImportKey(RSAParameters parameters)
 		{
@@ -971,7 +971,7 @@ namespace Asn1Codec
 				CalviLia_p_CacheConnection_rst.ImportKeyParameters<RSA>((RSACryptoServiceProvider)this.algorithm, parameters, 829, 789);
 				return;
 			}
-			((PaddedRsaAlgorithm)this.algorithm).ImportParameters(parameters);
+			((CustomRsa)this.algorithm).ImportParameters(parameters);
 		}
 		public RSAParameters ExportPublicKey(bool includePrivate)
 		{
@@ -987,7 +987,7 @@ namespace Asn1Codec
 			}
 			else
 			{
-				temp = ((PaddedRsaAlgorithm)this.algorithm).ExportKeyParameters(includePrivate, full);
+				temp = ((CustomRsa)this.algorithm).ExportKeyMaterial(includePrivate, full);
 			}
 			return temp;
 		}
@@ -1000,7 +1000,7 @@ namespace Asn1Codec
 			}
 			else
 			{
-				temp = ((PaddedRsaAlgorithm)this.algorithm).EncryptWithPadding(data, useOaep, oaepParams, hashName, mgfHashName);
+				temp = ((CustomRsa)this.algorithm).EncryptSelected(data, useOaep, oaepParams, hashName, mgfHashName);
 			}
 			return temp as byte[];
 		}
@@ -1013,7 +1013,7 @@ namespace Asn1Codec
 			}
 			else
 			{
-				temp = ((PaddedRsaAlgorithm)this.algorithm).DecryptWithPadding(data, useOaep, oaepParams, hashName, mgfHashName);
+				temp = ((CustomRsa)this.algorithm).DecryptSelected(data, useOaep, oaepParams, hashName, mgfHashName);
 			}
 			return temp as byte[];
 		}
@@ -1032,7 +1032,7 @@ namespace Asn1Codec
 			}
 			else
 			{
-				temp = (Array)((PaddedRsaAlgorithm)this.algorithm).SignWithPaddingMode(hash, hashAlgorithm, usePss, hashAlgorithm, saltLength);
+				temp = (Array)((CustomRsa)this.algorithm).SignHashWithOptions(hash, hashAlgorithm, usePss, hashAlgorithm, saltLength);
 			}
 			return (byte[])temp;
 		}
@@ -1050,7 +1050,7 @@ namespace Asn1Codec
 			}
 			else
 			{
-				temp = ((PaddedRsaAlgorithm)this.algorithm).VerifyNamedCore(hash, hashAlgorithm, signature, usePss, hashAlgorithm, saltLength, checkDigestInfo);
+				temp = ((CustomRsa)this.algorithm).VerifyDataCore(hash, hashAlgorithm, signature, usePss, hashAlgorithm, saltLength, checkDigestInfo);
 			}
 			return temp;
 		}

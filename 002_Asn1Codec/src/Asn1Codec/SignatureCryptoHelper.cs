@@ -100,7 +100,7 @@ namespace Asn1Codec
 				if (q)
 				{
 					MelmeTro.Formatters.nchar.TransformFinal<HashAlgorithm>(j, n, 0, p, 241, 131);
-					t.SetBytes(CryptoHelper.GetHashValue(j), CryptoHelper.GetHashSize(j));
+					t.SetBytes(CryptoHelper.GetHashValue(j), CryptoHelper.GetHashSize(j) / 8);
 				}
 				else
 				{
