@@ -2143,11 +2143,11 @@ namespace Asn1Codec
 		/// Called by the processor for errors. Overridable, and a no-op when no listener is
 		/// attached.
 		/// </summary>
-		public virtual void NotifyMessage(int code, string message) {if (listener != null) listener.Error(code, message);}
+		public virtual void NotifyMessage(int code, string message) {if (listener != null) listener.OnError(code, message);}
 		/// <summary>
 		/// Called by the processor for progress. current is a long while total is an int, and both
 		/// are forwarded unchanged.
 		/// </summary>
-		public virtual void NotifyProgress(long current, int total) {if (listener != null) listener.Progress(current, total);}
+		public virtual void NotifyProgress(long current, int total) {if (listener != null) listener.OnProgress(current, total);}
 	}
 }
