@@ -345,5 +345,68 @@ namespace MelmeTro.Tests
       var e = Assert.Throws<Asn1Codec.OpmlException>(() => sender.Decrypt());
       Assert.Contains("No RecipientKey specified", e.Message);
     }
+
+    [Fact]
+    public void OpenPgpPasswordMessageFromGpgDecrypts()
+    {
+      // gpg 2.2: printf 'hello from gpg' | gpg --symmetric --passphrase secret --cipher-algo AES128
+      //   --s2k-digest-algo SHA1 --s2k-count 65536 --compress-algo none: a symmetric-key session key
+      // packet (iterated and salted S2K) and an integrity-protected data packet around a literal one.
+      byte[] message = Convert.FromBase64String("jA0EBwMC8sWSs8fVQOxg0j8BqH+MuOg7nbmzeJiVi8Gk+59sEXksJVUJXjgNWPxgzuaVx8YB7xw5aVoMfN+l63944Xf40vg4/57K2ff7pnw=");
+      var packets = new Asn1Codec.EntryList();
+      Asn1Codec.PacketFactory.ReadAll(packets, message, message.Length);
+      var sessionKeyPacket = (Asn1Codec.SymmetricKeyEncryptedSessionKey)packets[0];
+      var key = new Asn1Codec.ByteBuffer3();
+      sessionKeyPacket.DecryptSessionKey("secret", key);
+      var data = (Asn1Codec.SymmetricEncryptedIntegrityProtectedData)packets[1];
+      var plain = new Asn1Codec.ByteBuffer3();
+      data.DecryptTo(key.r(), key.Q(), sessionKeyPacket.HasSubpacketFlag(), plain);
+      // DecryptTo keeps back the modification detection packet (0xD3 0x14 and the SHA-1 of the
+      // prefix, the data and those two bytes); the hash it ran over the data matches it.
+      var digest = new Asn1Codec.ByteBuffer3();
+      Asn1Codec.CryptoHelper4.WriteHashDigest(data.Hasher, digest);
+      Assert.Equal(data.Staging2.r().Skip(2).ToArray(), digest.r());
+      var inner = new Asn1Codec.EntryList();
+      Asn1Codec.PacketFactory.ReadAll(inner, plain.r(), plain.Q());
+      var literal = (Asn1Codec.LiteralDataPacket)inner[0];
+      Assert.Equal("hello from gpg", System.Text.Encoding.UTF8.GetString(literal.GetData()));
+    }
+
+    [Fact]
+    public void OpenPgpPasswordMessageRoundTrips()
+    {
+      // A literal packet, encrypted under a key made from the password by the default S2K
+      // (iterated and salted SHA-1) with AES-128 (7), then read back as a received message is.
+      var literal = new Asn1Codec.LiteralDataPacket();
+      literal.ReadInto(System.Text.Encoding.UTF8.GetBytes("hello to gpg"), 12);
+      var inner = new Asn1Codec.EntryList();
+      inner.Add(literal);
+      var plain = new Asn1Codec.ByteBuffer3();
+      Asn1Codec.PacketFactory.WriteAll(inner, plain);
+      var sessionKeyPacket = new Asn1Codec.SymmetricKeyEncryptedSessionKey();
+      sessionKeyPacket.SetAlgorithm(7);
+      var key = new Asn1Codec.ByteBuffer3();
+      sessionKeyPacket.DecryptSessionKey("secret", key);
+      var data = new Asn1Codec.SymmetricEncryptedIntegrityProtectedData();
+      data.EncryptTo(key.r(), key.Q(), 7, plain.r(), plain.Q());
+      var outer = new Asn1Codec.EntryList();
+      outer.Add(sessionKeyPacket);
+      outer.Add(data);
+      var message = new Asn1Codec.ByteBuffer3();
+      Asn1Codec.PacketFactory.WriteAll(outer, message);
+      // (gpg 2.2 decrypts such a message with the password.)
+
+      var received = new Asn1Codec.EntryList();
+      Asn1Codec.PacketFactory.ReadAll(received, message.r(), message.Q());
+      var receivedKey = new Asn1Codec.ByteBuffer3();
+      ((Asn1Codec.SymmetricKeyEncryptedSessionKey)received[0]).DecryptSessionKey("secret", receivedKey);
+      Assert.Equal(key.r(), receivedKey.r());
+      var decrypted = new Asn1Codec.ByteBuffer3();
+      var receivedData = (Asn1Codec.SymmetricEncryptedIntegrityProtectedData)received[1];
+      receivedData.DecryptTo(receivedKey.r(), receivedKey.Q(), 7, decrypted);
+      var packets = new Asn1Codec.EntryList();
+      Asn1Codec.PacketFactory.ReadAll(packets, decrypted.r(), decrypted.Q());
+      Assert.Equal("hello to gpg", System.Text.Encoding.UTF8.GetString(((Asn1Codec.LiteralDataPacket)packets[0]).GetData()));
+    }
   }
 }
