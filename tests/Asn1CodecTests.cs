@@ -408,5 +408,52 @@ namespace MelmeTro.Tests
       Asn1Codec.PacketFactory.ReadAll(packets, decrypted.r(), decrypted.Q());
       Assert.Equal("hello to gpg", System.Text.Encoding.UTF8.GetString(((Asn1Codec.LiteralDataPacket)packets[0]).GetData()));
     }
+
+    [Fact]
+    public void OpenPgpBzip2CompressedPacketReadsBack()
+    {
+      var literal = new Asn1Codec.LiteralDataPacket();
+      byte[] text = System.Text.Encoding.UTF8.GetBytes(string.Concat(Enumerable.Repeat("squeeze me ", 200)));
+      literal.ReadInto(text, text.Length);
+      var inner = new Asn1Codec.EntryList();
+      inner.Add(literal);
+      var plain = new Asn1Codec.ByteBuffer3();
+      Asn1Codec.PacketFactory.WriteAll(inner, plain);
+      var compressed = new Asn1Codec.CompressedDataPacket();
+      compressed.SetAlgorithm(3); // bzip2
+      compressed.WriteBytes(plain.r(), plain.Q());
+      Assert.Equal((byte)'B', compressed.GetRawData()[0]);
+      Assert.True(compressed.GetRawData().Length < text.Length / 4);
+      var outer = new Asn1Codec.EntryList();
+      outer.Add(compressed);
+      var message = new Asn1Codec.ByteBuffer3();
+      Asn1Codec.PacketFactory.WriteAll(outer, message);
+      // (gpg 2.2 reads such a packet.)
+
+      var received = new Asn1Codec.EntryList();
+      Asn1Codec.PacketFactory.ReadAll(received, message.r(), message.Q());
+      var decompressed = new Asn1Codec.ByteBuffer3();
+      ((Asn1Codec.CompressedDataPacket)received[0]).DecompressTo(decompressed);
+      var packets = new Asn1Codec.EntryList();
+      Asn1Codec.PacketFactory.ReadAll(packets, decompressed.r(), decompressed.Q());
+      var readBack = (Asn1Codec.LiteralDataPacket)packets[0];
+      Assert.Equal(text, readBack.GetData());
+    }
+
+    [Fact]
+    public void OpenPgpLiteralPacketKeepsItsDateInMilliseconds()
+    {
+      // Packet times are held in milliseconds and written as seconds: a new literal packet is
+      // dated now and reads back so, to the second.
+      long now = (long)(DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalMilliseconds;
+      var list = new Asn1Codec.EntryList();
+      list.Add(new Asn1Codec.LiteralDataPacket());
+      var bytes = new Asn1Codec.ByteBuffer3();
+      Asn1Codec.PacketFactory.WriteAll(list, bytes);
+      var received = new Asn1Codec.EntryList();
+      Asn1Codec.PacketFactory.ReadAll(received, bytes.r(), bytes.Q());
+      long date = ((Asn1Codec.LiteralDataPacket)received[0]).GetModificationDate();
+      Assert.InRange(date, now - 5000, now + 5000);
+    }
   }
 }

@@ -851,13 +851,13 @@ namespace Asn1Codec
 
 		private static DateValue FromUnixTime(long f)
 		{
-			return new DateValue(new DateTime(TimeConverter.i(f)));
+			return new DateValue(new DateTime(TimeConverter.i(f / 1000L)));
 		}
 
 		private static long ToUnixTime(DateValue f)
 		{
 			DateTime dateTime = f.GetDate();
-			return TimeConverter.S(CommandBase.GetTicks(ref dateTime, 1008, 'Ϸ'));
+			return TimeConverter.S(CommandBase.GetTicks(ref dateTime, 1008, 'Ϸ')) * 1000L;
 		}
 
 		public static int SafeLength(byte[] f)
