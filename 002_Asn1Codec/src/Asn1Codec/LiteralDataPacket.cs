@@ -10,8 +10,8 @@ namespace Asn1Codec
 
         public LiteralDataPacket()
         {
-            packetData.B = new ByteBuffer3();
-            packetData.g = new ByteBuffer3();
+            packetData.Secondary = new ByteBuffer3();
+            packetData.Primary = new ByteBuffer3();
             (this as OpenPgpPacket).SetLength(11);
             // The default format is 98, and the modification time defaults to the moment of
             // creation.
@@ -37,7 +37,7 @@ namespace Asn1Codec
         public string IsEnabled()
         {
             this.ReadPacket();
-            return packetData.B.ToText();
+            return packetData.Secondary.ToText();
         }
 
         /// <summary>
@@ -45,9 +45,9 @@ namespace Asn1Codec
         /// </summary>
         public void SetFileName(string fileName)
         {
-            if (CryptoHelper4.IsNullOrEmptyPath(fileName) || !packetData.B.EqualsText(fileName))
+            if (CryptoHelper4.IsNullOrEmptyPath(fileName) || !packetData.Secondary.EqualsText(fileName))
             {
-                packetData.B.SetText(fileName);
+                packetData.Secondary.SetText(fileName);
                 this.StartReading();
             }
         }
@@ -70,18 +70,18 @@ namespace Asn1Codec
         public byte[] GetData()
         {
             this.ReadPacket();
-            return packetData.g.GetBytes();
+            return packetData.Primary.GetBytes();
         }
 
         public int GetDataLength()
         {
             this.ReadPacket();
-            return packetData.g.GetLength();
+            return packetData.Primary.GetLength();
         }
 
         public void ReadInto(byte[] data, int length)
         {
-            packetData.g.SetBytes(data, length);
+            packetData.Primary.SetBytes(data, length);
             this.StartReading();
         }
 
@@ -105,10 +105,10 @@ namespace Asn1Codec
         protected internal override void WriteBody(ByteBuffer3 output)
         {
             OpenPgpPacket.WriteNumber(output, this.Flags, 1);
-            if (packetData.B.GetLength() > 0)
+            if (packetData.Secondary.GetLength() > 0)
             {
-                OpenPgpPacket.WriteNumber(output, BufferHelper.ToUtf8Bytes(packetData.B.ToText()).Length, 1);
-                OpenPgpPacket.WriteString(output, packetData.B.ToText());
+                OpenPgpPacket.WriteNumber(output, BufferHelper.ToUtf8Bytes(packetData.Secondary.ToText()).Length, 1);
+                OpenPgpPacket.WriteString(output, packetData.Secondary.ToText());
             }
             else
             {
@@ -116,18 +116,18 @@ namespace Asn1Codec
             }
 
             OpenPgpPacket.WriteTimestamp(output, this.TotalBytes);
-            output.AppendBytes(packetData.g.GetBytes(), packetData.g.GetLength());
+            output.AppendBytes(packetData.Primary.GetBytes(), packetData.Primary.GetLength());
         }
 
         protected internal override void ParseBody()
         {
             this.Flags = (this as OpenPgpPacket).ReadOctets(1);
-            packetData.B.Clear();
-            CopyBytesTo(packetData.B, (this as OpenPgpPacket).ReadOctets(1));
+            packetData.Secondary.Clear();
+            CopyBytesTo(packetData.Secondary, (this as OpenPgpPacket).ReadOctets(1));
             this.TotalBytes = ReadTimestamp();
-            packetData.g.Clear();
+            packetData.Primary.Clear();
             // A count of -1 reads the rest of the body as content.
-            ReadBytesTo(packetData.g, -1);
+            ReadBytesTo(packetData.Primary, -1);
         }
 
         protected internal override void Decompress()

@@ -6,7 +6,7 @@ namespace Asn1Codec
     /// <summary>
     /// Secret half of an OpenPGP key packet. The public fields come from the base class; this class
     /// keeps the S2K usage octet, the cipher id, the S2K specifier and the secret MPIs, plus the
-    /// raw (possibly encrypted) secret bytes in keyMaterial.B, which is what gets written and
+    /// raw (possibly encrypted) secret bytes in keyMaterial.Secondary, which is what gets written and
     /// parsed.
     /// </summary>
     internal class SecretKeyPacket : PublicKeyPacket
@@ -31,9 +31,9 @@ namespace Asn1Codec
         public SecretKeyPacket()
         {
             s2k = new S2k();
-            keyMaterial.B = new ByteBuffer3();
+            keyMaterial.Secondary = new ByteBuffer3();
             secretExponent = new ByteBuffer3();
-            keyMaterial.g = new ByteBuffer3();
+            keyMaterial.Primary = new ByteBuffer3();
             secretValue = new ByteBuffer3();
             SetLength(5);
             s2kUsage = 254;
@@ -110,18 +110,18 @@ namespace Asn1Codec
         public byte[] GetDivFlag()
         {
             ((OpenPgpPacket)this).ReadPacket();
-            return (byte[])keyMaterial.g.r();
+            return (byte[])keyMaterial.Primary.r();
         }
 
         public int ClearState()
         {
             ((OpenPgpPacket)this).ReadPacket();
-            return keyMaterial.g.Q();
+            return keyMaterial.Primary.Q();
         }
 
         public void SetKeyMaterialMpi(byte[] data, int length)
         {
-            keyMaterial.g.B(data, length);
+            keyMaterial.Primary.B(data, length);
             ((OpenPgpPacket)this).StartReading();
         }
 
@@ -255,7 +255,7 @@ namespace Asn1Codec
         /// <summary>
         /// Serializes the clear secret MPIs, appends a checksum (a 20-byte hash for usage 254,
         /// otherwise a 2-byte sum), then encrypts with CFB and no padding when usage is non-zero.
-        /// The result, with the IV in front, replaces keyMaterial.B.
+        /// The result, with the IV in front, replaces keyMaterial.Secondary.
         /// </summary>
         public void Encrypt(string password)
         {
@@ -343,9 +343,9 @@ namespace Asn1Codec
                     secretData.S(iv.r(), iv.Q());
                     secretData.S(encrypted.r(), encrypted.Q());
                 }
-                // keyMaterial.B now holds exactly the bytes WriteBody emits after the usage,
+                // keyMaterial.Secondary now holds exactly the bytes WriteBody emits after the usage,
                 // cipher and S2K fields.
-                keyMaterial.B.B(secretData.r(), secretData.Q());
+                keyMaterial.Secondary.B(secretData.r(), secretData.Q());
                 ((OpenPgpPacket)this).StartReading();
             }
             catch (Exception ex)
@@ -362,7 +362,7 @@ namespace Asn1Codec
         public void Decrypt(string password)
         {
             CheckVersion(GetVersion());
-            if (keyMaterial.B.Q() <= 0)
+            if (keyMaterial.Secondary.Q() <= 0)
             {
                 throw new OpmlException(508, "No secret key data, should not happen!");
             }
@@ -383,8 +383,8 @@ namespace Asn1Codec
                 {
                     // When unencrypted, the last 2 bytes are the checksum and everything before
                     // them is MPI data.
-                    secretData.B(keyMaterial.B.r(), keyMaterial.B.Q() - 2);
-                    expectedCheck.B(keyMaterial.B.hs(keyMaterial.B.Q() - 2), 2);
+                    secretData.B(keyMaterial.Secondary.r(), keyMaterial.Secondary.Q() - 2);
+                    expectedCheck.B(keyMaterial.Secondary.hs(keyMaterial.Secondary.Q() - 2), 2);
                 }
                 else
                 {
@@ -407,8 +407,8 @@ namespace Asn1Codec
                     // The first block-size bytes of the stored data are the IV; for example, with
                     // a 16-byte block, bytes 0 to 15 are the IV and the ciphertext starts at byte
                     // 16.
-                    ICryptoTransform cryptoTransform = FeedRequestHandler.DecryptWith(symmetricAlgorithm, key.r(), BufferHelper.F(keyMaterial.B.r(), 0, CryptoHelper4.GetBlockSize(symmetricAlgorithm) / 8), 941, 978);
-                    secretData.F(cryptoTransform.TransformFinalBlock(keyMaterial.B.r(), CryptoHelper4.GetBlockSize(symmetricAlgorithm) / 8, keyMaterial.B.Q() - CryptoHelper4.GetBlockSize(symmetricAlgorithm) / 8));
+                    ICryptoTransform cryptoTransform = FeedRequestHandler.DecryptWith(symmetricAlgorithm, key.r(), BufferHelper.F(keyMaterial.Secondary.r(), 0, CryptoHelper4.GetBlockSize(symmetricAlgorithm) / 8), 941, 978);
+                    secretData.F(cryptoTransform.TransformFinalBlock(keyMaterial.Secondary.r(), CryptoHelper4.GetBlockSize(symmetricAlgorithm) / 8, keyMaterial.Secondary.Q() - CryptoHelper4.GetBlockSize(symmetricAlgorithm) / 8));
                     // Usage 254 ends in a 20-byte hash, while other usages end in a 2-byte sum.
                     // The check is cut off the plaintext before the MPIs are parsed.
                     expectedCheck.B(secretData.hs(secretData.Q() - ((GetAlgorithm() == 254) ? 20 : 2)), (GetAlgorithm() == 254) ? 20 : 2);
@@ -448,11 +448,11 @@ namespace Asn1Codec
                         secretExponent.l();
                         prime.l();
                         subprime.l();
-                        keyMaterial.g.l();
+                        keyMaterial.Primary.l();
                         reader.ReadMpiTrimmed(secretExponent);
                         reader.ReadMpiTrimmed(prime);
                         reader.ReadMpiTrimmed(subprime);
-                        reader.ReadMpiTrimmed(keyMaterial.g);
+                        reader.ReadMpiTrimmed(keyMaterial.Primary);
                         break;
                     case 17:
                     case 16:
@@ -492,10 +492,10 @@ namespace Asn1Codec
                 ByteBuffer3 iv = new ByteBuffer3();
                 ByteBuffer3 encrypted = new ByteBuffer3();
                 ByteBuffer3 storedChecksum = new ByteBuffer3();
-                iv.B(keyMaterial.B.r(), CryptoHelper4.GetBlockSize(symmetricAlgorithm) / 8);
+                iv.B(keyMaterial.Secondary.r(), CryptoHelper4.GetBlockSize(symmetricAlgorithm) / 8);
                 // Layout: the IV, then the MPIs, then a 2-byte checksum at the very end.
-                encrypted.B(keyMaterial.B.hs(iv.Q()), keyMaterial.B.Q() - iv.Q() - 2);
-                storedChecksum.B(keyMaterial.B.hs(iv.Q() + encrypted.Q()), 2);
+                encrypted.B(keyMaterial.Secondary.hs(iv.Q()), keyMaterial.Secondary.Q() - iv.Q() - 2);
+                storedChecksum.B(keyMaterial.Secondary.hs(iv.Q() + encrypted.Q()), 2);
                 OpenPgpPacket reader = new OpenPgpPacket();
                 reader.Append(encrypted.r(), encrypted.Q());
                 ByteBuffer3 exponentD = new ByteBuffer3();
@@ -565,7 +565,7 @@ namespace Asn1Codec
                 }
                 prime.hB(primeP);
                 subprime.hB(primeQ);
-                keyMaterial.g.hB(coefficientU);
+                keyMaterial.Primary.hB(coefficientU);
                 secretExponent.hB(exponentD);
             }
             catch (Exception ex)
@@ -654,17 +654,17 @@ namespace Asn1Codec
                 ByteBuffer3 encryptedU = new ByteBuffer3();
                 encryptor = CryptoTransformBase.CreateCipherTransform<SymmetricAlgorithm>(symmetricAlgorithm, 'φ', 'ϣ');
                 encryptedU.F(((ICryptoTransform)encryptor).TransformFinalBlock(GetDivFlag(), 0, ClearState()));
-                keyMaterial.B.l();
-                keyMaterial.B.S(iv.r(), iv.Q());
+                keyMaterial.Secondary.l();
+                keyMaterial.Secondary.S(iv.r(), iv.Q());
                 // The bit-length headers are written in clear ahead of each encrypted body.
-                OpenPgpPacket.WriteMpiBits(keyMaterial.B, GetSecretMpi(), GetLength());
-                keyMaterial.B.S(encryptedD.r(), encryptedD.Q());
-                OpenPgpPacket.WriteMpiBits(keyMaterial.B, ReadPacket(), base.GetLength());
-                keyMaterial.B.S(encryptedP.r(), encryptedP.Q());
-                OpenPgpPacket.WriteMpiBits(keyMaterial.B, base.GetDivFlag(), GetSubprimeByteCount());
-                keyMaterial.B.S(encryptedQ.r(), encryptedQ.Q());
-                OpenPgpPacket.WriteMpiBits(keyMaterial.B, GetDivFlag(), ClearState());
-                keyMaterial.B.S(encryptedU.r(), encryptedU.Q());
+                OpenPgpPacket.WriteMpiBits(keyMaterial.Secondary, GetSecretMpi(), GetLength());
+                keyMaterial.Secondary.S(encryptedD.r(), encryptedD.Q());
+                OpenPgpPacket.WriteMpiBits(keyMaterial.Secondary, ReadPacket(), base.GetLength());
+                keyMaterial.Secondary.S(encryptedP.r(), encryptedP.Q());
+                OpenPgpPacket.WriteMpiBits(keyMaterial.Secondary, base.GetDivFlag(), GetSubprimeByteCount());
+                keyMaterial.Secondary.S(encryptedQ.r(), encryptedQ.Q());
+                OpenPgpPacket.WriteMpiBits(keyMaterial.Secondary, GetDivFlag(), ClearState());
+                keyMaterial.Secondary.S(encryptedU.r(), encryptedU.Q());
                 ByteBuffer3 plainMpis = new ByteBuffer3();
                 OpenPgpPacket.WriteMpiWithBytes(plainMpis, GetSecretMpi(), GetLength());
                 OpenPgpPacket.WriteMpiWithBytes(plainMpis, ReadPacket(), base.GetLength());
@@ -672,7 +672,7 @@ namespace Asn1Codec
                 OpenPgpPacket.WriteMpiWithBytes(plainMpis, GetDivFlag(), ClearState());
                 // The checksum covers the plaintext MPIs including their headers and is appended
                 // after the encrypted data.
-                CryptoHelper4.WriteChecksum(plainMpis.r(), plainMpis.Q(), keyMaterial.B);
+                CryptoHelper4.WriteChecksum(plainMpis.r(), plainMpis.Q(), keyMaterial.Secondary);
                 ((OpenPgpPacket)this).StartReading();
             }
             catch (Exception ex)
@@ -717,16 +717,16 @@ namespace Asn1Codec
             {
                 OpenPgpPacket.WriteNumber(output, symmetricAlgorithmId, 1);
             }
-            if (keyMaterial.B.Q() <= 0)
+            if (keyMaterial.Secondary.Q() <= 0)
             {
                 throw new OpmlException(113, CryptoHelper4.GetErrorMessage(113));
             }
-            output.S(keyMaterial.B.r(), keyMaterial.B.Q());
+            output.S(keyMaterial.Secondary.r(), keyMaterial.Secondary.Q());
         }
 
         /// <summary>
         /// This mirrors WriteBody. Everything after the header fields is read raw into
-        /// keyMaterial.B, and the MPIs stay unparsed until Decrypt runs.
+        /// keyMaterial.Secondary, and the MPIs stay unparsed until Decrypt runs.
         /// </summary>
         protected internal override void ParseBody()
         {
@@ -747,8 +747,8 @@ namespace Asn1Codec
                 // A usage other than 0, 254 or 255 is itself the cipher id.
                 symmetricAlgorithmId = s2kUsage;
             }
-            keyMaterial.B.l();
-            ReadBytesTo(keyMaterial.B, -1);
+            keyMaterial.Secondary.l();
+            ReadBytesTo(keyMaterial.Secondary, -1);
         }
 
         public override string ToString()
@@ -804,7 +804,7 @@ namespace Asn1Codec
             else
             {
                 Builder.l("\r\n\t[Encrypted Data] len: ");
-                Builder.d(keyMaterial.B.Q());
+                Builder.d(keyMaterial.Secondary.Q());
             }
             return Builder.o() as string;
         }

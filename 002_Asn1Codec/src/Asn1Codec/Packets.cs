@@ -678,9 +678,9 @@ namespace Asn1Codec
 		public EncryptedSessionKeyPacket() : base()
 		{
 			object data1 = new ByteBuffer3();
-			keyMaterial.B = (ByteBuffer3)data1;
+			keyMaterial.Secondary = (ByteBuffer3)data1;
 			object data2 = new ByteBuffer3();
-			keyMaterial.g = (ByteBuffer3)data2;
+			keyMaterial.Primary = (ByteBuffer3)data2;
 
 			field2 = new ByteBuffer3();
 
@@ -701,16 +701,16 @@ namespace Asn1Codec
 		public byte[] StartReading()
 		{
 			base.ReadPacket();
-			return keyMaterial.B.r();
+			return keyMaterial.Secondary.r();
 		}//END && (StartReading)
 		
 		public void SetKeyId(byte[] data, int length)
 		{
 			// Setting the same key id again leaves the state alone. A changed value calls
 			// StartReading so the packet is marked as changed.
-			if(!keyMaterial.B.z(data, length))
+			if(!keyMaterial.Secondary.z(data, length))
 			{
-				keyMaterial.B.B(data, length);
+				keyMaterial.Secondary.B(data, length);
 				base.StartReading();			
 			}//End if
 		}//END && (SetKeyId)
@@ -736,19 +736,19 @@ namespace Asn1Codec
 		public byte[] GetField1()
 		{
 			base.ReadPacket();		
-			return    keyMaterial.g.r();
+			return    keyMaterial.Primary.r();
 		}//END && (GetField1)
 		
 		public int IsCritical() 
 		{
 			base.ReadPacket();
-			int tr = keyMaterial.g.Q();
+			int tr = keyMaterial.Primary.Q();
 			return tr;
 		}
 		
 		public void SetField1(byte[] data, int length) 
 		{
-			keyMaterial.g.B(data, length);
+			keyMaterial.Primary.B(data, length);
 			base.StartReading();
 		}//END && (SetField1)
 		
@@ -952,10 +952,10 @@ namespace Asn1Codec
 		protected internal override void WriteBody(ByteBuffer3 output)
 		{
 			OpenPgpPacket.WriteNumber(output, version, 1);
-			OpenPgpPacket.WriteKeyId(output, keyMaterial.B.r(), keyMaterial.B.Q());
+			OpenPgpPacket.WriteKeyId(output, keyMaterial.Secondary.r(), keyMaterial.Secondary.Q());
 			OpenPgpPacket.WriteNumber(output, Mode, 1);		
 			// A body cannot be written before the first encrypted value is set.
-			if(keyMaterial.g.Q() <= 0)
+			if(keyMaterial.Primary.Q() <= 0)
 			{
 				throw new OpmlException(113, CryptoHelper4.GetErrorMessage(113));
 			}//End if
@@ -967,11 +967,11 @@ namespace Asn1Codec
 				|| Mode == TypedValuePacket.TypeTime
 				|| Mode == TypedValuePacket.TypeKeyId)
 			{
-				OpenPgpPacket.WriteMpiWithBytes(output, keyMaterial.g.r(), keyMaterial.g.Q());
+				OpenPgpPacket.WriteMpiWithBytes(output, keyMaterial.Primary.r(), keyMaterial.Primary.Q());
 			}
 			else if(Mode == 16)
 			{
-				OpenPgpPacket.WriteMpiWithBytes(output, keyMaterial.g.r(), keyMaterial.g.Q());
+				OpenPgpPacket.WriteMpiWithBytes(output, keyMaterial.Primary.r(), keyMaterial.Primary.Q());
 				OpenPgpPacket.WriteMpiWithBytes(output, field2.r(), field2.Q());
 			}
 			else
@@ -992,11 +992,11 @@ namespace Asn1Codec
 			{
 				throw new OpmlException(108, "Unsupport version of Public-Key Encrypted Session Key Packet.");
 			}//End if					
-			keyMaterial.B.l();
-			ReadKeyId(keyMaterial.B);		
+			keyMaterial.Secondary.l();
+			ReadKeyId(keyMaterial.Secondary);		
 			Mode = base.ReadOctets(1);	
 		
-			keyMaterial.g.l();
+			keyMaterial.Primary.l();
 			field2.l();
 			// For an unknown algorithm both value buffers stay empty, so writing the packet back
 			// raises error 113.
@@ -1004,11 +1004,11 @@ namespace Asn1Codec
 				|| Mode == TypedValuePacket.TypeTime
 				|| Mode == TypedValuePacket.TypeKeyId)
 			{
-				this.ReadMpiTrimmed(keyMaterial.g);
+				this.ReadMpiTrimmed(keyMaterial.Primary);
 			}
 			else if(Mode == 16)
 			{
-				this.ReadMpiTrimmed(keyMaterial.g);
+				this.ReadMpiTrimmed(keyMaterial.Primary);
 				this.ReadMpiTrimmed(field2);
 			}//End if				
 		}//END && (ParseBody)

@@ -526,7 +526,7 @@ namespace Asn1Codec
         }
     }
 
-    internal class CertificateEncoder : AsnValue
+    internal partial class CertificateEncoder : AsnValue
     {
         internal UriPathElement Version = new UriPathElement();
 

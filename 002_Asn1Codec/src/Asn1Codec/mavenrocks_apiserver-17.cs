@@ -55,17 +55,6 @@ namespace Asn1Codec
 			c.SetDetails((string)(object)d);
 		}
 
-		internal sealed class ClientState
-		{
-			internal ClientState()
-			{
-			}
-
-			internal MailboxSession Session;
-
-			internal CommandBase Command;
-		}
-
 		[StructLayout(LayoutKind.Auto)]
 		internal struct KeyMaterial
 		{

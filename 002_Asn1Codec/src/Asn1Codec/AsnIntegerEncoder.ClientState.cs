@@ -1,0 +1,16 @@
+namespace Asn1Codec
+{
+	internal partial class AsnIntegerEncoder
+	{
+		internal sealed class ClientState
+		{
+			internal ClientState()
+			{
+			}
+
+			internal MailboxSession Session;
+
+			internal CommandBase Command;
+		}
+	}
+}
