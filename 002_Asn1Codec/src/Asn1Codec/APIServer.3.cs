@@ -10,11 +10,11 @@ namespace Asn1Codec {
         public override void WriteTo(BerCodec c) {
             object obj0 = new BerCodec();
             int num0 = 0;
-            while (num0 < M.l()) {
-                if (M.T(num0) is PrivateKeyInfoCoder == false) {
+            while (num0 < Items.GetCount()) {
+                if (Items.PeekItem(num0) is PrivateKeyInfoCoder == false) {
                     throw new OpmlException(222, "Type validation error in RDNSequence.");
                 }
-                ((PrivateKeyInfoCoder)M.T(num0)).WriteTo((BerCodec)obj0);
+                ((PrivateKeyInfoCoder)Items.PeekItem(num0)).WriteTo((BerCodec)obj0);
                 num0 = num0 + 1;
             }
             ((BerCodec)obj0).SetIdentifier(this.expectedTag);
@@ -118,15 +118,15 @@ namespace Asn1Codec {
             int num0 = c;
             switch (num0) {
                 case 40: {
-                    this.Parameters.s = 160;
+                    this.Parameters.Value = 160;
                     break;
                 }
                 case 64: {
-                    this.Parameters.s = 120;
+                    this.Parameters.Value = 120;
                     break;
                 }
                 case 128: {
-                    this.Parameters.s = 58;
+                    this.Parameters.Value = 58;
                     break;
                 }
                 default: {
@@ -136,7 +136,7 @@ namespace Asn1Codec {
         }
         
         public int GetKeySize() {
-            switch (this.Parameters.s) {
+            switch (this.Parameters.Value) {
                 case 160: {
                     return 40;
                 }
@@ -186,7 +186,7 @@ namespace Asn1Codec {
             this.expectedTag = 48;
             // SHA-1 is the default hash identifier, which WriteTo compares against to decide
             // whether to omit the field.
-            this.Algorithm.Oid.W = "1.3.14.3.2.26";
+            this.Algorithm.Oid.Value = "1.3.14.3.2.26";
         }
         
         protected internal override void OnContentRead() {
@@ -229,13 +229,13 @@ namespace Asn1Codec {
         /// </summary>
         public override void WriteTo(BerCodec c) {
             object obj0 = new BerCodec();
-            if (MelmeTro.unauth_rst.StringsEqual<string, string>(this.Algorithm.Oid.W, "1.3.14.3.2.26", 786, 879) == false) {
+            if (MelmeTro.unauth_rst.StringsEqual<string, string>(this.Algorithm.Oid.Value, "1.3.14.3.2.26", 786, 879) == false) {
                 BerCodec obj1 = new BerCodec();
                 this.Algorithm.WriteTo(obj1);
                 obj1.SetIdentifier(160);
                 ((BerCodec)obj0).WriteContentPart(obj1.BuildContentPart());
             }
-            if (MelmeTro.unauth_rst.StringsEqual<string, string>(this.Curve.Digest.Oid.W, "1.3.14.3.2.26", 868, 793) == false) {
+            if (MelmeTro.unauth_rst.StringsEqual<string, string>(this.Curve.Digest.Oid.Value, "1.3.14.3.2.26", 868, 793) == false) {
                 BerCodec obj2 = new BerCodec();
                 this.Curve.WriteTo(obj2);
                 obj2.SetIdentifier(161);
@@ -295,13 +295,13 @@ namespace Asn1Codec {
                 // RSA-OAEP parameters, EC public key curve, RSAES-OAEP with explicit hash
                 // parameters, and the pSpecified source; any other identifier keeps the generic
                 // reader set in the constructor.
-                if (MelmeTro.unauth_rst.StringsEqual<string, string>(this.Oid.W, "1.2.840.113549.1.1.10", 29, 96)) {
+                if (MelmeTro.unauth_rst.StringsEqual<string, string>(this.Oid.Value, "1.2.840.113549.1.1.10", 29, 96)) {
                     this.Payload = new OaepParameters();
-                } else if (MelmeTro.unauth_rst.StringsEqual<string, string>(this.Oid.W, "1.2.840.10045.2.1", 25, 100)) {
+                } else if (MelmeTro.unauth_rst.StringsEqual<string, string>(this.Oid.Value, "1.2.840.10045.2.1", 25, 100)) {
                     this.Payload = new AsnSequenceBase();
-                } else if (MelmeTro.unauth_rst.StringsEqual<string, string>(this.Oid.W, "1.2.840.113549.1.1.7", 186, 199)) {
+                } else if (MelmeTro.unauth_rst.StringsEqual<string, string>(this.Oid.Value, "1.2.840.113549.1.1.7", 186, 199)) {
                     this.Payload = new HashAlgorithmCoder();
-                } else if (MelmeTro.unauth_rst.StringsEqual<string, string>(this.Oid.W, "1.2.840.113549.1.1.9", 743, 666)) {
+                } else if (MelmeTro.unauth_rst.StringsEqual<string, string>(this.Oid.Value, "1.2.840.113549.1.1.9", 743, 666)) {
                     this.Payload = new AsnPrimitive();
                 }
                 num0 = this.Payload.ReadFrom(c, num0);
@@ -386,7 +386,7 @@ namespace Asn1Codec {
         }
     }
     
-    internal sealed class AlgorithmParser : BerReader {
+    internal sealed partial class AlgorithmParser : BerReader {
         
         internal RdnSetCoder Header = new RdnSetCoder();
         
@@ -419,41 +419,6 @@ namespace Asn1Codec {
             }
         }
         
-        internal sealed class ParseState {
-            
-            internal bool IsComplete;
-            
-            internal int Level;
-            
-            internal CursorState2 Cursor;
-            
-            internal bool[] Flags;
-            
-            internal char[] Buffer;
-            
-            internal char[] Key;
-            
-            internal char[] Text;
-            
-            internal int[] Counts;
-            
-            internal int[][] Table;
-            
-            internal int[][] Rows;
-            
-            internal int Start;
-            
-            internal int End;
-            
-            internal int Index;
-            
-            internal int Limit;
-            
-            internal int Total;
-            
-            internal ParseState() {
-            }
-        }
     }
     
     internal sealed class PrivateKeyInfoCoder : BerReader {
@@ -496,13 +461,13 @@ namespace Asn1Codec {
             if (this.Version.complete == false) {
                 return num0;
             } else {
-                if (this.Version.s == 0) {
+                if (this.Version.Value == 0) {
                     num0 = this.KeyAlgorithm.ReadFrom(c, num0);
                     if (this.KeyAlgorithm.complete == false) {
                         return num0;
                     }
                 }
-                if (this.Version.s == 2) {
+                if (this.Version.Value == 2) {
                     num0 = this.ContextTag.ReadFrom(c, num0);
                     if (this.ContextTag.complete == false) {
                         return num0;
@@ -552,11 +517,11 @@ namespace Asn1Codec {
         public override void WriteTo(BerCodec c) {
             object obj0 = new BerCodec();
             int num0 = 0;
-            while (num0 < M.l()) {
-                if (M.T(num0) is RdnSequence == false) {
+            while (num0 < Items.GetCount()) {
+                if (Items.PeekItem(num0) is RdnSequence == false) {
                     throw new OpmlException(222, "Type validation error in RDNSequence.");
                 }
-                ((RdnSequence)M.T(num0)).WriteTo((BerCodec)obj0);
+                ((RdnSequence)Items.PeekItem(num0)).WriteTo((BerCodec)obj0);
                 num0 = num0 + 1;
             }
             ((BerCodec)obj0).SetIdentifier(this.expectedTag);

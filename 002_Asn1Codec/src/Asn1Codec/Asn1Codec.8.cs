@@ -42,7 +42,7 @@ namespace Asn1Codec
 			offset = ContentType.ReadFrom(data, offset);
 			if (ContentType.complete)
 			{
-				if (MelmeTro.unauth_rst.StringsEqual<string, string>(ContentType.W, "1.2.840.113549.1.12.10.1.2", 1011, 910))
+				if (MelmeTro.unauth_rst.StringsEqual<string, string>(ContentType.Value, "1.2.840.113549.1.12.10.1.2", 1011, 910))
 				{
 					offset = ExplicitContent.DecodeWith(data, offset, new DigestInfo());
 					if (!ExplicitContent.complete)
@@ -50,7 +50,7 @@ namespace Asn1Codec
 						return offset;
 					}
 				}
-				else if (MelmeTro.unauth_rst.StringsEqual<string, string>(ContentType.W, "1.2.840.113549.1.12.10.1.3", 315, 326))
+				else if (MelmeTro.unauth_rst.StringsEqual<string, string>(ContentType.Value, "1.2.840.113549.1.12.10.1.3", 315, 326))
 				{
 					offset = ExplicitContent.DecodeWith(data, offset, new CertificateBagChoice());
 					if (!ExplicitContent.complete)
@@ -162,13 +162,13 @@ namespace Asn1Codec
 		public override void WriteTo(BerCodec output)
 		{
 			BerCodec encoder = new BerCodec();
-			for (int i = 0; i < M.l(); i++)
+			for (int i = 0; i < Items.GetCount(); i++)
 			{
-				if (!(M.T(i) is PkcsAttribute))
+				if (!(Items.PeekItem(i) is PkcsAttribute))
 				{
 					throw new OpmlException(222, "Type validation error in PKCS12AttrSet.");
 				}
-				((PkcsAttribute)M.T(i)).WriteTo(encoder);
+				((PkcsAttribute)Items.PeekItem(i)).WriteTo(encoder);
 			}
 			encoder.SetIdentifier(expectedTag);
 			output.WriteContentPart(encoder.BuildContentPart());
@@ -402,7 +402,7 @@ namespace Asn1Codec
 			offset = Header.ReadFrom(data, offset);
 			if (Header.complete)
 			{
-				if (MelmeTro.unauth_rst.StringsEqual<string, string>(Header.W, "1.2.840.113549.1.9.22.1", 577, 572))
+				if (MelmeTro.unauth_rst.StringsEqual<string, string>(Header.Value, "1.2.840.113549.1.9.22.1", 577, 572))
 				{
 					offset = Value.DecodeWith(data, offset, new CertificateValue());
 					if (!Value.complete)
@@ -818,13 +818,13 @@ namespace Asn1Codec
 		public override void WriteTo(BerCodec output)
 		{
 			BerCodec encoder = new BerCodec();
-			for (int i = 0; i < M.l(); i++)
+			for (int i = 0; i < Items.GetCount(); i++)
 			{
-				if (!(M.T(i) is BerReader))
+				if (!(Items.PeekItem(i) is BerReader))
 				{
 					throw new OpmlException(222, "Type validation error in SetOfAttributeValues.");
 				}
-				((BerReader)M.T(i)).WriteTo(encoder);
+				((BerReader)Items.PeekItem(i)).WriteTo(encoder);
 			}
 			encoder.SetIdentifier(expectedTag);
 			output.WriteContentPart(encoder.BuildContentPart());
@@ -846,13 +846,13 @@ namespace Asn1Codec
 		public override void WriteTo(BerCodec output)
 		{
 			BerCodec encoder = new BerCodec();
-			for (int i = 0; i < M.l(); i++)
+			for (int i = 0; i < Items.GetCount(); i++)
 			{
-				if (!(M.T(i) is PkcsAttributeSequence))
+				if (!(Items.PeekItem(i) is PkcsAttributeSequence))
 				{
 					throw new OpmlException(222, "Type validation error in SetOfAttributeValues.");
 				}
-				((PkcsAttributeSequence)M.T(i)).WriteTo(encoder);
+				((PkcsAttributeSequence)Items.PeekItem(i)).WriteTo(encoder);
 			}
 			encoder.SetIdentifier(expectedTag);
 			output.WriteContentPart(encoder.BuildContentPart());
@@ -879,13 +879,13 @@ namespace Asn1Codec
 		public override void WriteTo(BerCodec output)
 		{
 			BerCodec encoder = new BerCodec();
-			for (int i = 0; i < M.l(); i++)
+			for (int i = 0; i < Items.GetCount(); i++)
 			{
-				if (!(M.T(i) is RelativeDistinguishedName))
+				if (!(Items.PeekItem(i) is RelativeDistinguishedName))
 				{
 					throw new OpmlException(222, "Type validation error in RDNSequence.");
 				}
-				((RelativeDistinguishedName)M.T(i)).WriteTo(encoder);
+				((RelativeDistinguishedName)Items.PeekItem(i)).WriteTo(encoder);
 			}
 			encoder.SetIdentifier(expectedTag);
 			output.WriteContentPart(encoder.BuildContentPart());

@@ -22,6 +22,15 @@ namespace Asn1Codec
         internal bool indefinite = false;
         internal bool headerRead = false;
         internal bool complete = false;
+        /// <summary>
+        /// Once-only marks of subclasses that read again on a growing buffer: set when the bytes
+        /// after a field have been looked at (for an optional field), so a later call does not
+        /// look again.
+        /// </summary>
+        internal bool ignoreTrailing = false;
+        internal bool hasExplicitLength = false;
+        internal bool isDefinite = false;
+        internal bool isChecked = false;
 
         public BerReader()
         {

@@ -35,7 +35,7 @@ namespace Asn1Codec
 						// An unrecognized identifier is not thrown; the body is left unread and
 						// decoding goes on to end-of-contents.
 						object unrecognized = null;
-						if ((Header.W == "1.3.6.1.4.1.311.20.2.3"))
+						if ((Header.Value == "1.3.6.1.4.1.311.20.2.3"))
 						{
 								offset = this.Body.DecodeWith(data, offset, new PolicyCodec());
 								if (this.Body.complete == false)
@@ -43,7 +43,7 @@ namespace Asn1Codec
 										return offset;
 								}
 						}
-						else if ((Header.W == "1.3.6.1.4.1.311.25.1"))
+						else if ((Header.Value == "1.3.6.1.4.1.311.25.1"))
 						{
 								offset = this.Body.DecodeWith(data, offset, new AsnPrimitive());
 								if (this.Body.complete == false)
@@ -53,7 +53,7 @@ namespace Asn1Codec
 						}
 						else
 						{
-								unrecognized = new OpmlException(224, "Unrecognized Content-Type object identifier " + Header.W);
+								unrecognized = new OpmlException(224, "Unrecognized Content-Type object identifier " + Header.Value);
 						}
 						offset = ReadEndOfContents(data, offset);
 						return offset;
