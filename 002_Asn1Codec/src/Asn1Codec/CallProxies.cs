@@ -63,7 +63,7 @@ namespace Asn1Codec
 	}
 
 	/// <summary>Call proxy: the HTTP context of the request being served, null outside one.</summary>
-	internal static partial class CertificateSequence
+	internal sealed partial class CertificateSequence
 	{
 		internal static HttpContext GetHttpContext(int key1, int key2)
 		{

@@ -21,13 +21,13 @@ namespace Asn1Codec
 				public override void WriteTo(BerCodec writer)
 				{
 						var content = new BerCodec();
-						for (int index = 0; index < M.GetCount(); index++)
+						for (int index = 0; index < Items.GetCount(); index++)
 						{
-								if (M.PeekItem(index) is BerReader == false)
+								if (Items.PeekItem(index) is BerReader == false)
 								{
 										throw new OpmlException(222, "Type validation error in ExtendedCertificatesAndCertificates.");
 								}
-								((CertificateChoiceEncoder)M.PeekItem(index)).WriteTo(content as BerCodec);
+								((CertificateChoiceEncoder)Items.PeekItem(index)).WriteTo(content as BerCodec);
 						}
 						(content as BerCodec).SetIdentifier(expectedTag);
 						writer.WriteContentPart((content as BerCodec).BuildContentPart());

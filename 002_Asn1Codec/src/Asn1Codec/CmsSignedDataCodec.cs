@@ -6,7 +6,7 @@ namespace Asn1Codec
 	/// Signed data SEQUENCE: version, digest algorithms, content, optional [0] (0xA0) and [1]
 	/// (0xA1) blocks, then the signer set.
 	/// </summary>
-	internal sealed class CmsSignedDataCodec : BerReader
+	internal sealed partial class CmsSignedDataCodec : BerReader
 	{
 		internal VersionCoder Version;
 		internal DigestAlgorithmIdentifiersCodec DigestAlgorithms;
@@ -55,7 +55,7 @@ namespace Asn1Codec
 		{
 			var content = new BerCodec();
 			// The version is always written as 1, whatever value was read.
-			Version.s = 1;
+			Version.Value = 1;
 			Version.WriteTo(content as BerCodec);
 			DigestAlgorithms.WriteTo(content as BerCodec);
 			ContentInfo.WriteTo(content as BerCodec);
@@ -167,34 +167,5 @@ namespace Asn1Codec
 			return nsoftware.Sys.Internal.Public.CICMPDLL.IcmpCreateFile();
 		}
 
-		internal sealed class SignedDataFields
-		{
-			internal string Thumbprint;
-			internal string Subject;
-			internal string Issuer;
-			internal string Serial;
-			internal string Signature;
-			internal SessionHandler Key;
-			internal bool IsValid;
-			internal int Depth;
-			internal string Label;
-			internal int Mode;
-			internal string Alias;
-			internal string Description;
-			internal int Offset;
-			internal int Position;
-			internal int Revision;
-			internal int Limit;
-			internal EntryList LeftNode;
-			internal EntryList RightNode;
-			internal string Cache;
-			internal string Source;
-			internal string Target;
-			internal string Extra;
-			internal string Format;
-			internal string Tag;
-			internal string Identifier;
-			internal StringList Resolver;
-		}
 	}
 }

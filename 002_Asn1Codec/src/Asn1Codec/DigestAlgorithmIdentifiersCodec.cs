@@ -20,13 +20,13 @@ namespace Asn1Codec
 				public override void WriteTo(BerCodec writer)
 				{
 						var content = new BerCodec();
-						for (int index = 0; index < M.GetCount(); index++)
+						for (int index = 0; index < Items.GetCount(); index++)
 						{
-								if (M.PeekItem(index) is AlgorithmIdentifierCodec == false)
+								if (Items.PeekItem(index) is AlgorithmIdentifierCodec == false)
 								{
 										throw new OpmlException(222, "Type validation error in DigestAlgorithmIdentifiers.");
 								}
-								((AlgorithmIdentifierCodec)M.PeekItem(index)).WriteTo(content as BerCodec);
+								((AlgorithmIdentifierCodec)Items.PeekItem(index)).WriteTo(content as BerCodec);
 						}
 						(content as BerCodec).SetIdentifier(expectedTag);
 						writer.WriteContentPart((content as BerCodec).BuildContentPart());
