@@ -409,8 +409,11 @@ namespace MelmeTro.Tests
       Assert.Equal("hello to gpg", System.Text.Encoding.UTF8.GetString(((Asn1Codec.LiteralDataPacket)packets[0]).GetData()));
     }
 
-    [Fact]
-    public void OpenPgpBzip2CompressedPacketReadsBack()
+    [Theory]
+    [InlineData(1)] // zip (raw deflate)
+    [InlineData(2)] // zlib
+    [InlineData(3)] // bzip2
+    public void OpenPgpCompressedPacketReadsBack(int algorithm)
     {
       var literal = new Asn1Codec.LiteralDataPacket();
       byte[] text = System.Text.Encoding.UTF8.GetBytes(string.Concat(Enumerable.Repeat("squeeze me ", 200)));
@@ -420,15 +423,14 @@ namespace MelmeTro.Tests
       var plain = new Asn1Codec.ByteBuffer3();
       Asn1Codec.PacketFactory.WriteAll(inner, plain);
       var compressed = new Asn1Codec.CompressedDataPacket();
-      compressed.SetAlgorithm(3); // bzip2
+      compressed.SetAlgorithm((byte)algorithm);
       compressed.WriteBytes(plain.r(), plain.Q());
-      Assert.Equal((byte)'B', compressed.GetRawData()[0]);
       Assert.True(compressed.GetRawData().Length < text.Length / 4);
       var outer = new Asn1Codec.EntryList();
       outer.Add(compressed);
       var message = new Asn1Codec.ByteBuffer3();
       Asn1Codec.PacketFactory.WriteAll(outer, message);
-      // (gpg 2.2 reads such a packet.)
+      // (gpg 2.2 reads such packets, of each of the three algorithms.)
 
       var received = new Asn1Codec.EntryList();
       Asn1Codec.PacketFactory.ReadAll(received, message.r(), message.Q());
