@@ -9,7 +9,7 @@ namespace Asn1Codec
 	/// the output and to the callback, either of which may be null. The block size is bzip2's
 	/// (1 to 9, times 100 000 bytes).
 	/// </summary>
-	internal sealed class ContentBox
+	internal sealed partial class ContentBox
 	{
 		private readonly Stream encoder;
 		private readonly Stream buffered;

@@ -2,7 +2,7 @@ using System.IO;
 
 namespace Asn1Codec
 {
-	internal static partial class ContentBox
+	internal sealed partial class ContentBox
 	{
 		/// <summary>Call proxy: opens the file with the given mode and access.</summary>
 		internal static FileStream G<T>(T path, FileMode mode, FileAccess access, char key1, char key2) where T : class
@@ -11,7 +11,7 @@ namespace Asn1Codec
 		}
 	}
 
-	internal static partial class ColumnFinder
+	internal partial class ColumnFinder
 	{
 		/// <summary>Call proxy: sets the stream's position.</summary>
 		internal static void N<T>(T stream, long position, int key1, int key2) where T : Stream
