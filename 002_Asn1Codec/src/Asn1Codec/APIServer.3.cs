@@ -525,16 +525,6 @@ namespace Asn1Codec {
     
     internal sealed partial class KeyPairCoder : AsnPrimitive {
         
-        internal sealed class SecondaryKeyEntry {
-            
-            internal JsonStreamWriter Key;
-            
-            internal IParserEventSink Label;
-            
-            internal SecondaryKeyEntry() {
-            }
-        }
-        
         public KeyPairCoder() {
         }
     }
