@@ -233,15 +233,15 @@ namespace EvdeFen.Functions
 			else
 			{
 				bool isList = false;
-				for (int i = 0; !isList && i < node.GetChildren().F(); i++)
+				for (int i = 0; !isList && i < node.GetChildren().GetCount(); i++)
 				{
 					// Each object element of an array is searched with the same segment, and the
 					// results are joined with commas.
-					if (node.GetNodeType() == JsonItem.NodeArray && node.GetChildren().g(i).GetNodeType() == JsonItem.NodeObject)
+					if (node.GetNodeType() == JsonItem.NodeArray && node.GetChildren().GetAt(i).GetNodeType() == JsonItem.NodeObject)
 					{
 						if (value != null && value.Length > 0)
 							value = value + ",";
-						string nextValue = NodeValue(node.GetChildren().g(i), parts, index);
+						string nextValue = NodeValue(node.GetChildren().GetAt(i), parts, index);
 						if (nextValue != null)
 						{
 							if (value != null)
@@ -250,12 +250,12 @@ namespace EvdeFen.Functions
 								value = nextValue;
 						}
 					}
-					else if (part == node.GetChildren().g(i).GetNodeName() || part == "*")
+					else if (part == node.GetChildren().GetAt(i).GetNodeName() || part == "*")
 					{
 						// Only the first child whose name matches is followed; later siblings with
 						// the same name are ignored.
 						isList = true;
-						node = node.GetChildren().g(i);
+						node = node.GetChildren().GetAt(i);
 						node = GetMatchingNode(node, val);
 						if (index == parts.Length - 1)
 						{
@@ -291,7 +291,7 @@ namespace EvdeFen.Functions
 				{
 					// "last()" refers to the final child, and "last()-2" counts back from it; for
 					// five children that gives index 2.
-					index = node.GetChildren().F() - 1;
+					index = node.GetChildren().GetCount() - 1;
 					if (indexStr.Length > 6)
 					{
 						try
@@ -318,7 +318,7 @@ namespace EvdeFen.Functions
 
 				// Indexes past the end are rejected here; a negative index is passed on to
 				// GetChild unchanged.
-				if (index >= node.GetChildren().F())
+				if (index >= node.GetChildren().GetCount())
 				{
 					throw new MIRORELException("JSON_EXTRACT", "Invalid index value specified.");
 				}
@@ -350,7 +350,7 @@ namespace EvdeFen.Functions
 			{
 				if (nodeValue == null)
 					nodeValue = "";
-				if (node.GetChildren().F() > 0)
+				if (node.GetChildren().GetCount() > 0)
 				{
 					// An array of scalars is returned as a comma-joined list of raw values, and an
 					// array of objects or arrays as serialized text; an empty array gives "".
