@@ -1,6 +1,5 @@
 using EvdeFen.Sql;
 using EvdeFen.Functions;
-using EvdeFen.Source;
 using MelmeTro;
 
 using System;
@@ -372,9 +371,9 @@ namespace Asn1Codec
 
 				String l = Converter.GetValueAsString(lhs, "");
 				String r = Converter.GetValueAsString(rhs, "");
-				// The pattern is passed through StringUtil.Rm before matching; the left value is
+				// The LIKE pattern is turned into the matcher's (% to *, _ to ?) before matching; the left value is
 				// used as it is.
-				return WildcardMatcher.IsMatch(l, StringUtil.Rm(r));
+				return WildcardMatcher.IsMatch(l, SqlFunctions.Utilities.ConvertLikePattern(r));
 			}
 
 			return false;

@@ -1,5 +1,5 @@
 using System.Web;
-using EvdeFen.Cache;
+using EvdeFen;
 
 using MelmeTro;
 

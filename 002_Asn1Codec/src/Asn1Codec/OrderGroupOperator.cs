@@ -168,9 +168,9 @@ namespace Asn1Codec
 			}
 
 			// find this column in the group key columns
-			for (int n = 0; n < queryParts.Columns.GetCount(); ++n)
+			for (int n = 0; n < queryParts.Columns.Count; ++n)
 			{
-				IOperand keyn = queryParts.Columns.Get(n);
+				IOperand keyn = (IOperand)queryParts.Columns.Get(n);
 				IProjectedSqlCollection node = operand;
 				// The search walks up the operand's parents, so a key matches when it is the
 				// operand or one of its ancestors.
@@ -183,7 +183,7 @@ namespace Asn1Codec
 						// The matching key moves to index 0, making it the leading sort or group
 						// key.
 						queryParts.Columns.RemoveAt(n);
-						queryParts.Columns.InsertItem(0, o as IValue);
+						queryParts.Columns.Insert(0, o as IValue);
 						return;
 					}
 					node = ((IOperator)node).Parent();

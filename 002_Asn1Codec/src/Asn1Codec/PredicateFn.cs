@@ -39,7 +39,7 @@ namespace Asn1Codec
    /// </summary>
    internal sealed class TypedFunctionEvaluator : FunctionEvaluator
    {
-       public TypedFunctionEvaluator(EvdeFen.Sql.IFunction predicate) : base(new SQLCAST())
+       public TypedFunctionEvaluator(EvdeFen.Sql.IFunction predicate) : base(new CastFunction())
        {
        }
 
@@ -48,7 +48,7 @@ namespace Asn1Codec
        /// </summary>
        private Int32 GetCastedVarcharSize(String type)
        {
-           return SQLCAST.GetTypeSize(type);
+           return CastFunction.GetTypeSize(type);
        }
 
        public override Int32 GetReturnType(TypedList<execmodel.IOperand> Args)

@@ -7,7 +7,7 @@ namespace Asn1Codec;
 /// Resolves types first through the optional error info holder, then the formatter registry, then
 /// through the catalog.
 /// </summary>
-internal sealed class ReflectionResolver : ProxySettings
+internal sealed partial class ReflectionResolver : ProxySettings
 {
   private CatalogPath catalog;
   private BatchProcessor.StateHolder holder;

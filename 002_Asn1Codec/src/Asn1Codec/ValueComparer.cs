@@ -34,7 +34,7 @@ namespace Asn1Codec
 		{
 			if (normalizeValues && !value.GetIsNull())
 			{
-				value = new Value((object)QueryContext.DataConverter(false).FormatValue(value.GetValue()));
+				value = new Value((object)QueryContext.DataConverter(false).FormatAsString(value.GetValue()));
 			}
 			return ContainsKey(value);
 		}

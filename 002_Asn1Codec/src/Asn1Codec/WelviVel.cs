@@ -824,16 +824,6 @@ namespace Asn1Codec
                 this.listener.WriteRangeStart(code, message);
             }
         }
-
-        internal sealed class CallbackContext
-        {
-            internal LongValue eventSink;
-            internal int requestId;
-
-            internal CallbackContext()
-            {
-            }
-        }
     }
 
     /// <summary>

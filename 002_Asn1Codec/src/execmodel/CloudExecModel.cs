@@ -121,6 +121,11 @@ namespace execmodel
         {
             private TypedList<IRow> rows;
 
+            /// <summary>
+            /// The index of the row GetNextRow gave last.
+            /// </summary>
+            private int Marker;
+
             public HashedRowBlock(int id) : base(id)
             {
                 rows = new TypedList<IRow>();
@@ -166,6 +171,8 @@ namespace execmodel
         /// </summary>
         private sealed class SortedRowKey : BaseRow, ISortedRowKey
         {
+            private object SortKey;
+
             public SortedRowKey(int id) : base(id)
             {
             }
@@ -773,11 +780,11 @@ namespace execmodel
                     FlexDate vdate = (FlexDate)v;
                     // Milliseconds are added to the format only when GetDayOfWeek is positive.
                     format = vdate.GetDayOfWeek() > 0 ? "HH:mm:ss.fff" : "HH:mm:ss";
-                    v = QueryContext.DataConverter(true).Convert(v, format);
+                    v = QueryContext.DataConverter(true).FormatValue(v, format);
                 }
                 else
                 {
-                    v = QueryContext.DataConverter(true).FormatValue(v);
+                    v = QueryContext.DataConverter(true).FormatAsString(v);
                 }
             }
             else
@@ -785,8 +792,8 @@ namespace execmodel
                 int scale = mdList[colIndex].GetScale();
                 // The value is first turned into invariant-culture text and then parsed into the
                 // requested type, so the session culture does not alter the digits.
-                string value = Convert.ToString(v, QueryContext.DataConverter(true).GetInvariantCulture());
-                v = QueryContext.DataConverter(true).Convert(value, dataType, scale);
+                string value = Convert.ToString(v, QueryContext.DataConverter(true).GetCulture());
+                v = QueryContext.DataConverter(true).ConvertValue(value, dataType, scale);
             }
             return v;
         }

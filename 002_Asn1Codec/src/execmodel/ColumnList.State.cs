@@ -12,7 +12,7 @@ namespace execmodel {
         private int F;
         private static int R;
 
-        private ColumnList(string name, IOperator parentOperator, bool unique, int[] ascendingMask) : base(R++) {
+        internal ColumnList(string name, IOperator parentOperator, bool unique, int[] ascendingMask) : base(R++) {
             N = name;
             a = parentOperator;
             m = unique;

@@ -12,7 +12,7 @@ namespace execmodel {
 
     public ConditionExecutor(SqlCondition wrappedNode, IOperator parentOperator, SqlJoin join, bool having)
       : base("LOGICAL", parentOperator) {
-      m_wrappedNode = wrappedNode;
+      Condition = wrappedNode;
       AddSqlElement(wrappedNode);
       var table = join == null ? null : (SqlTable) join.GetTable();
       // Stores the alias of the joined table, or null when there is no join or no table.
@@ -22,7 +22,7 @@ namespace execmodel {
     }
 
     public SqlLogicalOperator GetLogicalOperator() {
-      var op = m_wrappedNode.GetLogicOp();
+      var op = Condition.GetLogicOp();
       return op;
     }
 
@@ -31,12 +31,12 @@ namespace execmodel {
     /// </summary>
     protected override IValue CalcFunction(IValue leftArg, IValue rightArg) {
       object obj;
-      if (m_wrappedNode.GetLogicOp() == SqlLogicalOperator.And)
+      if (Condition.GetLogicOp() == SqlLogicalOperator.And)
         obj = BooleanValue.AndCompare(leftArg, rightArg);
-      else if (m_wrappedNode.GetLogicOp() == SqlLogicalOperator.Or)
+      else if (Condition.GetLogicOp() == SqlLogicalOperator.Or)
         obj = BooleanValue.OrCompare(leftArg, rightArg);
       else {
-        Debug.Assert(false, "Not expected logical operator " + m_wrappedNode.GetLogicOp());
+        Debug.Assert(false, "Not expected logical operator " + Condition.GetLogicOp());
         obj = BooleanValue.NullBoolean;
       }
 

@@ -38,5 +38,10 @@ namespace execmodel {
         /// sub-query result.
         /// </summary>
         public static Constant NullValue = new Constant(null, "<null>");
+
+        /// <summary>
+        /// The literal 1 that a COUNT(*) feeds for every row.
+        /// </summary>
+        public static Constant PositiveOne = new Constant(1, "1");
     }
 }

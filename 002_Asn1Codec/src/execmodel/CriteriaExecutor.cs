@@ -16,18 +16,18 @@ namespace execmodel {
 
     public CriteriaExecutor(SqlCriteria wrappedNode, IOperator parentOperator, SqlJoin join, bool isHavingCriteria)
       : base(wrappedNode.GetOperatorAsString(), parentOperator) {
-      m_wrappedCriteria = wrappedNode;
+      Criteria = wrappedNode;
       AddSqlElement(wrappedNode);
       object table = join == null ? null : join.GetTable();
       // Only a SqlTable supplies an alias; any other join target leaves this criterion non-join.
       _targetRecordset = !(table is SqlTable) ? (string) null : (table as SqlTable).GetAlias();
-      m_isHavingCriteria = isHavingCriteria;
+      IsEnabled = isHavingCriteria;
       // An IN with a subquery is checked first because its operator alone cannot tell it apart
       // from an IN with a list.
       if (IsInSelect()) {
         backEndCriteria = new CriteriaExecutor.InSubqueryMatcher();
       } else {
-        var @operator = m_wrappedCriteria.GetOperator();
+        var @operator = Criteria.GetOperator();
         // CONTAINS is evaluated exactly like EQUAL.
         if (@operator == ComparisonType.EQUAL || @operator == ComparisonType.CONTAINS) {
           backEndCriteria = new CriteriaExecutor.EqualMatcher();
@@ -57,12 +57,12 @@ namespace execmodel {
     }
 
     public EvdeFen.Sql.ComparisonType GetComparisonType() {
-      var operator1 = m_wrappedCriteria.GetOperator();
+      var operator1 = Criteria.GetOperator();
       return operator1;
     }
 
     public bool IsInSelect() {
-      var result = m_wrappedCriteria is SqlConditionInSelect;
+      var result = Criteria is SqlConditionInSelect;
       return result;
     }
 
@@ -79,7 +79,7 @@ namespace execmodel {
     }
 
     public override bool IsHavingCriteria() {
-      var result = base.IsHavingCriteria() || m_isHavingCriteria;
+      var result = base.IsHavingCriteria() || IsEnabled;
       return result;
     }
 
@@ -111,13 +111,13 @@ namespace execmodel {
 
           var builder1 = new StringBuilder();
           var builder3 = SqlBuilder.CreateBuilder();
-          builder1.Append(builder3.BuildExpr(m_wrappedCriteria.GetLeft()));
+          builder1.Append(builder3.BuildExpr(Criteria.GetLeft()));
           builder1.Append(" ").Append(label as string);
           return new PushedCriteria(builder1.ToString(), nullable1);
         }
       }
 
-      return new PushedCriteria(SqlBuilder.CreateBuilder().BuildCriteria(m_wrappedCriteria));
+      return new PushedCriteria(SqlBuilder.CreateBuilder().BuildCriteria(Criteria));
     }
 
     protected override IValue CalcFunction(IValue leftArg, IValue rightArg) {
@@ -326,7 +326,7 @@ namespace execmodel {
         if (!(rightArg is ColumnList))
           return false;
 
-        var enumerator = (rightArg as ColumnList).GetEnumerator();
+        System.Collections.Generic.IEnumerator<IValue> enumerator = (rightArg as ColumnList).GetEnumerator();
         try {
           while (enumerator.MoveNext()) {
             if (enumerator.Current.CompareTo(leftArg) == 0)

@@ -93,7 +93,7 @@ namespace execmodel {
             foreach (SqlColumn colUpdate in (SqlCollection<SqlColumn>) updateColumns) {
                 object colWHSUpdate = new SqlCollection<SqlExpression>();
                 ((SqlCollection<SqlExpression>) colWHSUpdate).Add(((SqlColumn) colUpdate).GetValueExpr());
-                object colNewValueExpr = new SqlFormulaColumn(FormulaColumnSource.Value, (SqlCollection<SqlExpression>) colWHSUpdate);
+                object colNewValueExpr = new SqlFormulaColumn(FormulaColumnSource.FunctionValueMarker, (SqlCollection<SqlExpression>) colWHSUpdate);
                 ((SqlCollection<SqlColumn>) columns).Add((SqlColumn) colNewValueExpr);
             }
             ((SqlCollection<SqlColumn>) columns).Add(new SqlWildcardColumn((SqlTable) updatedTableWithAlias));

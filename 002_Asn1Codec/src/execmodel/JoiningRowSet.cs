@@ -629,7 +629,7 @@ namespace execmodel {
                             row.RemoveAt(i);
                         }
 
-                        m_orderListener.E(aggregatedColumns, row);
+                        m_orderListener.Replace(aggregatedColumns, row);
                     }
                 }
                 Rows().Clear();

@@ -13,6 +13,11 @@ namespace execmodel
 	public class NotExecutor : UnaryFunc, IOperator, IProjectedSqlCollection
 	{
         private Debug.AssertState _havingState = new Debug.AssertState();
+
+        /// <summary>
+        /// The alias of the joined table this NOT belongs to; null when it is no join criterion.
+        /// </summary>
+        private string J;
         /// <summary>
 		/// Instantiates a new instance of NotExecutor with a wrapped NOT sql element, its
 		/// parent operator and join related join object

@@ -70,7 +70,7 @@ namespace execmodel
 				{
 					slqClause.Append(", ");
 				}
-				string literal = QueryContext.DataConverter(false).FormatValue(value.GetValue());
+				string literal = QueryContext.DataConverter(false).FormatAsString(value.GetValue());
 				// Each value is written as a quoted string. Embedded quotes are doubled, so a
 				// value such as O'x becomes 'O''x'.
 				slqClause.Append("'")

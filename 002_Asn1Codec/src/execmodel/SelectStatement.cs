@@ -342,7 +342,7 @@ namespace execmodel
                 {
                     result = new DistinctOperator(formula, parent);
                 }
-                else if (Utilities.EqualsIgnoreCase__(name, FormulaColumnSource.FunctionName))
+                else if (Utilities.EqualsIgnoreCase__(name, FormulaColumnSource.FunctionValueMarker))
                 {
                     result = new FormulaColumnSource(name, parent);
                 }

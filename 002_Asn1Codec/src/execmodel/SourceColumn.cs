@@ -140,7 +140,7 @@ namespace execmodel
         }
         public bool IsParameterValue()
         {
-            return Asn1Codec.IntParser.IsParameter(columnState.Expression);
+            return Asn1Codec.IntParser.B(columnState.Expression);
         }
         /// <summary>
         /// Returns the SqlPrimitive of the SourcePath projected
@@ -273,7 +273,7 @@ namespace execmodel
         {
             // Throws when no parameters are assigned at all, not only when the name is missing.
             QueryParameterCollection params0 = (QueryParameterCollection)queryContext.GetQueryParameters();
-            if (params0 == null || params0.Count == 0)
+            if (params0 == null || params0.Size() == 0)
                 throw new Exception("Parameters not assigned");
             // Removes one leading '@', or one leading '?' when more text follows, on both sides
             // before comparing. "@id" and "?ID" both match a parameter named "id", because the

@@ -54,7 +54,7 @@ namespace execmodel
         }
         public override string ToString()
         {
-            return Asn1Codec.ColumnLookup.Concat(new object[]
+            return Asn1Codec.ColumnLookup.ConcatAll(new object[]
             {
                 "<",
                 SourcColumn(),

@@ -27,6 +27,21 @@
 
    private ColumnInfoBuffer bottomColumns;
 
+   /// <summary>
+   /// The union's two sides run as associated queries; UNION (not UNION ALL) keeps the hashes of
+   /// the rows given so far to drop repeats.
+   /// </summary>
+   internal UnionRowset(IDataAccess dataAccess, IDataAccessExt dataAccessExt, SqlSelectUnionStatement union, JoinType joinType)
+     : base(dataAccess, dataAccessExt, new SqlTable(union, null), joinType)
+   {
+     this.leftQuery = union.GetLeft();
+     this.rightQuery = union.GetRight();
+     this.ColumnInfoCache = new Asn1Codec.TypedHashtable<string, ColumnInfo>();
+     if (string.Equals(union.GetUnionType(), "UNION", StringComparison.OrdinalIgnoreCase)) {
+       this.ValueCache = new Asn1Codec.TypedHashtable<int, object>();
+     }
+   }
+
    internal struct ColumnInfoBuffer {
      internal ColumnInfo[] columns;
    }
@@ -98,7 +113,7 @@
         ci = new ColumnInfo(((ColumnInfo)ci).GetOrdinal(), ((ColumnInfo)ci).GetId(), ((ColumnInfo)ci).GetCatalogName(), ((ColumnInfo)ci).GetSchemaName(), ((ColumnInfo)ci).GetTableName(), ((ColumnInfo)ci).GetTableAlias(), ((ColumnInfo)ci).GetColumnName(), ((ColumnInfo)ci).GetColumnAlias(), ((ColumnInfo)ci).GetDataType(), num, ((ColumnInfo)ci).GetPrecision(), ((ColumnInfo)ci).GetScale(), ((ColumnInfo)ci).GetDataTypeName(), ((ColumnInfo)ci).GetIsDbGenerated(), ((ColumnInfo)ci).GetIsOwnedByDB(), ((ColumnInfo)ci).GetIsHidden(), ((ColumnInfo)ci).GetIsNullable(), ((ColumnInfo)ci).GetIsReadonly(), ((ColumnInfo)ci).GetIsKey(), ((ColumnInfo)ci).GetIsAutoIncrement(), ((ColumnInfo)ci).GetDescription(), ((ColumnInfo)ci).GetReference(), ((ColumnInfo)ci).GetExtraInfo());
       }
 
-      this.ColumnInfoCache.S(MelmeTro.includes.infoModal_rst.GetPathPart<string>(((ColumnInfo)ci).GetColumnName(), 129, 182), ci);
+      this.ColumnInfoCache.Put(MelmeTro.includes.infoModal_rst.GetPathPart<string>(((ColumnInfo)ci).GetColumnName(), 129, 182), ci);
     }
   }
        protected override void OnActivateSourcePlugs(SqlTable sqlTable, ICompilationResult compilation, ColumnInfo[] sourceMetaData)
@@ -151,7 +166,7 @@
          if ((IRow)enumerable != null) {
            if (this.ValueCache != null) {
              // Every top row is recorded, including repeated ones; only bottom rows are filtered.
-             this.ValueCache.S(GetRowHash((IRow)enumerable), (object)UnionRowset.seenMarker);
+             this.ValueCache.Put(GetRowHash((IRow)enumerable), (object)UnionRowset.seenMarker);
            }
          } else {
            do {
@@ -186,7 +201,7 @@
          if (this.topColumns[column].GetDataType() == this.bottomColumns.columns[column].GetDataType()) {
            result = value;
          } else {
-           result = QueryContext.DataConverter(true).l(QueryContext.DataConverter(true).Y(value), this.topColumns[column].GetDataType(), this.topColumns[column].GetScale());
+           result = QueryContext.DataConverter(true).ConvertValue(QueryContext.DataConverter(true).FormatAsString(value), this.topColumns[column].GetDataType(), this.topColumns[column].GetScale());
          }
 
          return result;

@@ -8,6 +8,16 @@
    internal sealed partial class UnionSourceColumn : ExpressionSourceColumn
    {
     /// <summary>
+    /// The union's column at a target position, read from the source table's column.
+    /// </summary>
+    internal UnionSourceColumn(int position, string sourceColumn, string targetName, SqlTable sourceTable)
+      : base(new SqlGeneralColumn(sourceTable, sourceColumn), null, sourceColumn, targetName)
+    {
+     SetSourceTable(sourceTable);
+     SetTargetPosition(position);
+    }
+
+    /// <summary>
     /// Nothing to prepare; values come from the source row when Exec runs.
     /// </summary>
     public override void Prepare(ICompilationResult compilation)

@@ -7,5 +7,10 @@ namespace EvdeFen.Sql
 	public interface IDataStatement
 	{
 		IDataAccess CreateDataContextChain(DataAccessOptions options);
+
+		/// <summary>
+		/// Fits a query built for one of the statement's tables to the statement's own settings.
+		/// </summary>
+		void Normalize(SqlParser query);
 	}
 }

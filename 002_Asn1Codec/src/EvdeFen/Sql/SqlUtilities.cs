@@ -49,6 +49,14 @@ namespace EvdeFen.Sql
             return false;
         }
 
+        /// <summary>
+        /// Whether name is a cached table's name, one ending in "#Cache" (any case).
+        /// </summary>
+        public static bool IsCacheTable(string name)
+        {
+            return name != null && name.EndsWith("#Cache", System.StringComparison.OrdinalIgnoreCase);
+        }
+
         public static bool IsSimpleTable(SqlTable table)
         {
             return !table.IsNestedQueryTable() && !table.IsNestedJoinTable() && !table.HasJoin();
