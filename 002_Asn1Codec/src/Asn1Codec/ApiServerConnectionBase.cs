@@ -202,7 +202,6 @@ namespace Asn1Codec {
         /// </summary>
         private SqlCacheManager cacheManager;
 
-        private FormatSettings formatSettings;
         private EvdeFen.Sql.ILogger logger;
         private ResultSetWrapper activeSession;
         private BulkRowsStore bulkRowsStore;
@@ -211,14 +210,12 @@ namespace Asn1Codec {
         private ILogSource logSource;
         internal NullHandlingOptions EmptyValueMode;
         internal NullHandlingOptions NullValueMode;
-        private SqlValueConverter sqlEngine;
         private bool tracing;
         private ResultSetBase nativeConnection;
 
         internal long LastTicks;
         internal string ConnectionLabel;
 
-        private RequestFinisher.ConnectionContext context;
 
         public abstract StatementCache CreateDataContext();
 
@@ -1345,24 +1342,6 @@ namespace Asn1Codec {
 
         public void SetLogger(EvdeFen.Sql.ILogger newLogger) {
             logger = newLogger;
-        }
-
-        public SqlValueConverter GetSqlEngine() {
-            if (sqlEngine == null) {
-                sqlEngine = SqlValueConverter.CreateFromConnection((EvdeFen.Sql.IDataConnection)this);
-                sqlEngine.SetCulture(formatSettings.GetCulture());
-            }
-            SqlValueConverter engine = sqlEngine;
-            return engine;
-        }
-
-        public SqlValueConverter GetSqlDialect() {
-            if (context.FourthOption == null) {
-                context.FourthOption = SqlValueConverter.CreateFromConfig((EvdeFen.Sql.IDataConnection)this);
-                context.FourthOption.SetCulture(formatSettings.GetFormatProvider());
-            }
-            SqlValueConverter dialect = context.FourthOption;
-            return dialect;
         }
 
         public void RegisterFunction(EvdeFen.Sql.IFunction function) {

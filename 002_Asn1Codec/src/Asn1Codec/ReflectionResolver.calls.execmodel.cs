@@ -6,5 +6,10 @@ namespace Asn1Codec
         {
             return System.Globalization.CultureInfo.CurrentCulture;
         }
+
+        internal static System.IFormatProvider GetCurrentCulture()
+        {
+            return System.Globalization.CultureInfo.CurrentCulture;
+        }
     }
 }
