@@ -162,7 +162,7 @@ namespace EvdeFen.Functions
 
 			// Path segments are lowercased before matching, so node names are compared in
 			// lowercase.
-			var parts = (string[])StringUtil.gy(sharedCompiledPaths.Get2(ErrorText).ToLower(), true, "/");
+			var parts = (string[])StringUtil.x(sharedCompiledPaths.Get2(ErrorText).ToLower(), true, '/', true);
 
 			object returnValue = null;
 			try

@@ -175,10 +175,10 @@ namespace MelmeTro.Formatters
       rootNode = null;
 
       jsonp = new JsonDocumentWriter(this);
-      jsonp.setValidateJSON(false);
-      jsonp.setConfig("CacheContent=False");
+      jsonp.SetAutoClose(false);
+      jsonp.LookupNamespace("CacheContent=False");
       // The tree building below depends on bracket events, which this setting turns on.
-      jsonp.setConfig("FireEventsOnBrackets=True");
+      jsonp.LookupNamespace("FireEventsOnBrackets=True");
 
       jsonp.WriteDocument(json);
 
@@ -190,7 +190,7 @@ namespace MelmeTro.Formatters
 
       // Path segments are lower-cased before matching, so the path's case is not the key's case.
       // The leading empty segment is dropped by the split call.
-      String[] items = StringUtil.Split(userXPathToNsoftware.Get2(userXPath).ToLower(), true, "/");
+      String[] items = StringUtil.x(userXPathToNsoftware.Get2(userXPath).ToLower(), true, '/', true);
       String value = null;
       try
       {
@@ -281,7 +281,7 @@ namespace MelmeTro.Formatters
         {
           // Array elements that are objects are searched with the same segment index. The
           // "continue" means such elements are never matched by name themselves.
-          if (currNode.GetNodeType() == JsonNodeBase<JsonItem>.NodeArray && currNode.GetChildren().GetItem(i).GetNodeType() == JsonNodeBase<JsonItem>.NodeObject)
+          if (currNode.GetNodeType() == JsonNodeBase<JsonItem>.NodeArray && currNode.GetChildren().GetAt(i).GetNodeType() == JsonNodeBase<JsonItem>.NodeObject)
           {
             // The comma is added before the child's result is known, so an element that yields
             // nothing can still leave a trailing or doubled comma.
@@ -289,7 +289,7 @@ namespace MelmeTro.Formatters
             {
               returnString = String.Concat(returnString, ",");
             }
-            String nodeVal = GetXPathValue(currNode.GetChildren().GetItem(i), xpathElements, xpathElementIndex);
+            String nodeVal = GetXPathValue(currNode.GetChildren().GetAt(i), xpathElements, xpathElementIndex);
             if (nodeVal != null)
             {
               if (returnString != null)
@@ -305,10 +305,10 @@ namespace MelmeTro.Formatters
           }
 
           // Only the first matching child is followed, because matched stops the loop.
-          if (nodeName.Equals(currNode.GetChildren().GetItem(i).GetNodeName()) || nodeName.Equals("*"))
+          if (nodeName.Equals(currNode.GetChildren().GetAt(i).GetNodeName()) || nodeName.Equals("*"))
           {
             matched = true;
-            currNode = currNode.GetChildren().GetItem(i);
+            currNode = currNode.GetChildren().GetAt(i);
 
             currNode = GetIndexedNode(currNode, indexStr);
             // The last segment returns the value at once, without joining it with other matches.
@@ -445,7 +445,7 @@ namespace MelmeTro.Formatters
 
     public void FireCharacters(byte[] value)
     {
-      FireCharacters(StringUtil.FromUtf8(value));
+      FireCharacters(StringUtil.cH(value));
     }
 
     /// <summary>
@@ -464,7 +464,7 @@ namespace MelmeTro.Formatters
       {
         valueType = JsonNodeBase<JsonItem>.ValueNone;
       }
-      jsonValue = StringUtil.FromJson(value);
+      jsonValue = StringUtil.aQ(value);
     }
 
     public void FireEndElement(string element)
