@@ -291,5 +291,29 @@ namespace MelmeTro.Tests
       Assert.Equal(1, r.code);
       Assert.Contains("url is required", r.output + r.error);
     }
+
+    [Fact]
+    public void JsonExtractFormatterSelectsByPathInAScript()
+    {
+      string s = Script("json.mirorel",
+        "<mirorel:set attr=\"j\" value=\"{&quot;a&quot;:{&quot;b&quot;:5,&quot;c&quot;:&quot;x&quot;}}\"/>\n" +
+        "<mirorel:set attr=\"v\" value=\"[j | json_extract('/a/b')]\"/>\n" +
+        "<mirorel:set attr=\"w\" value=\"[j | json_extract('$.a.c')]\"/>\n" +
+        "<mirorel:push/>\n");
+      var r = Melmetro.Run(s);
+      Assert.True(r.code == 0, r.output + r.error);
+      Assert.Equal("5", Attr(r.output, "v"));
+      Assert.Equal("x", Attr(r.output, "w"));
+    }
+
+    [Fact]
+    public void SqlFunctionRegistryCallsJsonExtractByName()
+    {
+      EvdeFen.Sql.IFunction f = EvdeFen.Functions.DbFunctions.GetFunctions().Get2("JSON_EXTRACT");
+      Assert.Equal("5", f.Evaluate(new object[] { "{\"a\":{\"b\":5}}", "$.a.b" }));
+      Assert.Equal("2", f.Evaluate(new object[] { "{\"a\":[1,2,3]}", "$.a[1]" }));
+      // An index past the end is an invalid index: no value, not an error.
+      Assert.Null(f.Evaluate(new object[] { "{\"a\":[1,2,3]}", "$.a[7]" }));
+    }
   }
 }
