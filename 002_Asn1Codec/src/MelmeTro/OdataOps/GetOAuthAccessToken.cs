@@ -38,7 +38,7 @@ namespace MelmeTro.OdataOps
 
             // The timestamp is written to the output before the token call, so it is set even if
             // that call fails.
-            ctx.SetOutput("tokentimestamp", "" + Clock.GetTimestamp());
+            ctx.SetOutput("tokentimestamp", "" + Clock.F());
 
             ConnectionTester.ExecOperation(this, ctx, ctx.GetInput("connectionString"),
                 "GetOAuthAccessToken", param, ConnectionTester.GetIsolationLevel(ctx), ctx.GetInput("providerName"));
