@@ -315,5 +315,33 @@ namespace MelmeTro.Tests
       // An index past the end is an invalid index: no value, not an error.
       Assert.Null(f.Evaluate(new object[] { "{\"a\":[1,2,3]}", "$.a[7]" }));
     }
+
+    [Fact]
+    public void GetOAuthAccessTokenRunsTheProvidersOperation()
+    {
+      const string my = "Server=127.0.0.1;Port=3306;Database=melmetro_test;User ID=melmetro;Password=melmetro-pw;";
+      foreach (string sql in new[] { "DROP PROCEDURE IF EXISTS GetOAuthAccessToken",
+        "CREATE PROCEDURE GetOAuthAccessToken(IN AuthMode VARCHAR(20), IN Verifier VARCHAR(40)) SELECT CONCAT('token-', AuthMode, '-', Verifier) AS OAuthAccessToken" })
+      {
+        var q = Melmetro.Run("dbNonQuery", "-driver", "MySql.Data.MySqlClient", "-conn", my, "-query", sql);
+        Assert.True(q.code == 0, q.output + q.error);
+      }
+      try
+      {
+        var r = Melmetro.Run("odataGetOAuthAccessToken", "-connectionString", my, "-providerName", "MySql.Data.MySqlClient",
+          "-AuthMode", "APP", "-Verifier", "v1", "-isolationlevel", "serializable");
+        Assert.True(r.code == 0, r.output + r.error);
+        Assert.Equal("token-APP-v1", Attr(r.output, "oauthaccesstoken"));
+        Assert.Matches(@"^\d{13}$", Attr(r.output, "tokentimestamp"));
+
+        var none = Melmetro.Run("odataGetOAuthAccessToken", "-AuthMode", "APP");
+        Assert.Equal(1, none.code);
+        Assert.Contains("connection string and the provider are required", none.output + none.error);
+      }
+      finally
+      {
+        Melmetro.Run("dbNonQuery", "-driver", "MySql.Data.MySqlClient", "-conn", my, "-query", "DROP PROCEDURE IF EXISTS GetOAuthAccessToken");
+      }
+    }
   }
 }
