@@ -166,7 +166,7 @@ namespace MelmeTro.OdataOps {
                     WebContext props = ContextHolder.J();
                     if (props != null && props.GetRequest() != null)
                     {
-                        if (StringUtil.rg(props.GetRequest().Xu("HTTPS"), false))
+                        if (StringUtil.rg(props.GetRequest().GetServerVariable("HTTPS"), false))
                         {
                             throw new MIRORELException("CheckLicense", "The current license for this application does not support HTTPS connections. Please contact sales@vendor.example to enable HTTPS.");
                         }
