@@ -343,5 +343,22 @@ namespace MelmeTro.Tests
         Melmetro.Run("dbNonQuery", "-driver", "MySql.Data.MySqlClient", "-conn", my, "-query", "DROP PROCEDURE IF EXISTS GetOAuthAccessToken");
       }
     }
+
+    [Fact]
+    public void LicenceOperationsFindNoLicence()
+    {
+      var check = Melmetro.Run("odataCheckLicense");
+      Assert.Equal(1, check.code);
+      Assert.Contains("No licence is installed", check.output + check.error);
+
+      var info = Melmetro.Run("odataGetLicenseInfo");
+      Assert.True(info.code == 0, info.output + info.error);
+      Assert.Equal("true", Attr(info.output, "isfree"));
+      Assert.Equal("false", Attr(info.output, "canpublish"));
+
+      var loud = Melmetro.Run("odataGetLicenseInfo", "-silent", "false");
+      Assert.Equal(1, loud.code);
+      Assert.Contains("No licence is installed", loud.output + loud.error);
+    }
   }
 }
