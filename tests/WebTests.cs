@@ -391,10 +391,11 @@ namespace MelmeTro.Tests
       Assert.EndsWith("</html>", login.TrimEnd());
       // The help pages' master writes the help frame's layout script after the content.
       Assert.Contains("function onHelpTreeCollapsed()", Page("/help/odata/Connection.rst"));
-      // about.rst reads the licence state, which no licence gives: the master shows the error instead of the content.
+      // about.rst reads the licence state (odataGetLicenseInfo, which finds no licence), then includes the trial
+      // dialog includes/installTrialModal.rst, a page this code has in no form: the master shows that error instead of the content.
       string about = Page("/about.rst");
-      Assert.Contains("<h3 class=\"panel-title\">\u30a8\u30e9\u30fc: mirorel:format</h3>", about);
-      Assert.Contains("[lic.isbeta]", about);
+      Assert.Contains("<h3 class=\"panel-title\">\u30a8\u30e9\u30fc: mirorel:include</h3>", about);
+      Assert.Contains("installTrialModal.rst", about);
     }
 
     [Fact]
