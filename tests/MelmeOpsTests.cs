@@ -360,5 +360,17 @@ namespace MelmeTro.Tests
       Assert.Equal(1, loud.code);
       Assert.Contains("No licence is installed", loud.output + loud.error);
     }
+
+    [Fact]
+    public void JsonExtractCountsBackFromLastAndJoinsWildcardMatches()
+    {
+      EvdeFen.Sql.IFunction f = EvdeFen.Functions.DbFunctions.GetFunctions().Get2("JSON_EXTRACT");
+      string json = "{\"a\":[1,2,3],\"b\":[{\"n\":\"p\"},{\"n\":\"q\"}]}";
+      Assert.Equal("3", f.Evaluate(new object[] { json, "$.a[last()]" }));
+      Assert.Equal("2", f.Evaluate(new object[] { json, "$.a[last()-1]" }));
+      // An array of scalars reads as its values joined by commas; [*] joins the matches in each element.
+      Assert.Equal("1,2,3", f.Evaluate(new object[] { json, "$.a" }));
+      Assert.Equal("p,q", f.Evaluate(new object[] { json, "$.b[*].n" }));
+    }
   }
 }
