@@ -13,7 +13,7 @@ namespace Asn1Codec
 	/// Writes an EC public key record: a SEQUENCE holding the algorithm OID pair, followed by
 	/// Payload as a bit string.
 	/// </summary>
-	internal sealed class AttributeCodec : Asn1Reader
+	internal sealed partial class AttributeCodec : Asn1Reader
 	{
 		internal string Label;
 
@@ -36,20 +36,6 @@ namespace Asn1Codec
 			sequence.WriteEncoded(writer.EncodeValue());
 			sequence.WriteBitStringWithTag(this.Payload, 3);
 			codec.WriteEncoded(sequence.EncodeValue());
-		}
-
-		/// <summary>
-		/// Returns the message only when key1 XOR key2 is 82. Otherwise it returns null.
-		/// </summary>
-		internal static string ExtractErrorMessage<T>(T exception, int key1, int key2) where T : Exception
-		{
-			string result = null;
-			bool flag = ((key1 ^ key2) - 82) == 0;
-			if (flag)
-			{
-				result = exception.Message;
-			}
-			return result;
 		}
 	}
 }

@@ -5,7 +5,7 @@ namespace Asn1Codec
 	/// Mutable working state for one block-cipher operation; all buffers start null and are sized
 	/// by whoever runs the operation.
 	/// </summary>
-	internal sealed class Formatter
+	internal sealed partial class Formatter
 	{
 		public Formatter()
 		{

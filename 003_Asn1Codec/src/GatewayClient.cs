@@ -73,12 +73,16 @@ namespace Asn1Codec
 			LogLevel = level;
 		}
 
-		/// <summary>"name=value" sets a setting (quotes around the value are dropped); a bare name reads it back ("" if unset).</summary>
+		/// <summary>"name=value" sets a setting (quotes around the value are dropped); a bare name reads it back ("" if unset); "TestSSHConnection" connects the gateway.</summary>
 		internal string Sq(string setting)
 		{
 			int eq = setting.IndexOf('=');
 			if (eq < 0)
 			{
+				if (setting.Trim() == "TestSSHConnection")
+				{
+					ew();
+				}
 				string value;
 				return settings.TryGetValue(setting.Trim(), out value) ? value : "";
 			}

@@ -69,7 +69,7 @@ namespace Asn1Codec {
         if (certStore != null && certSubject != null && certPassword != null) {
           W.M.Sk(certStore);
           W.M.Sa(certSubject);
-          W.M.SW(certSubject);
+          W.M.SW(certPassword);
         }
         bool requestClientCert = (config.GetValue("requestclientcert") != null) && ("true".Equals(config.GetValue("requestclientcert").ToLower()));
         W.M.Sq("RequestClientCert=" + requestClientCert);

@@ -351,7 +351,7 @@ namespace Asn1Codec {
         }
     }
     
-    internal sealed class RdnSetCoder : BerReader {
+    internal sealed partial class RdnSetCoder : BerReader {
         
         internal RdnSequenceCoder ItemEncoder = new RdnSequenceCoder();
         

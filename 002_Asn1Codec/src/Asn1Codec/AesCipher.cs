@@ -2,7 +2,7 @@ using System.Security.Cryptography;
 
 namespace Asn1Codec
 {
-	internal class AesCipher : CipherAlgorithmBase
+	internal partial class AesCipher : CipherAlgorithmBase
 	{
 		public AesCipher()
 		{

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace Asn1Codec
 {
-	internal sealed class AtomFeed : KeyBase
+	internal sealed partial class AtomFeed : KeyBase
 	{
 		public AtomFeed()
 		{

@@ -5,7 +5,7 @@ namespace Asn1Codec
 	/// <summary>
 	/// A 16-bit flags value followed by a 16-bit length and that many payload bytes.
 	/// </summary>
-	internal sealed class AuthBlob
+	internal sealed partial class AuthBlob
 	{
 		public const int StepZero = 0;
 

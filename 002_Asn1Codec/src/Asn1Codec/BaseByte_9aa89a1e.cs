@@ -196,7 +196,7 @@ namespace Asn1Codec {
         }
     }
 
-    internal sealed class ElementFinder : NamespaceXmlWriter {
+    internal sealed partial class ElementFinder : NamespaceXmlWriter {
         private ElGamalAlgorithmBase.KeyContext context;
 
         public void FindElements(StringList dataElements, StringList keyElements) {

@@ -502,7 +502,7 @@ namespace Asn1Codec {
 	/// 64-bit block cipher. Keys may be 1 to 448 bits in 1-bit steps. Defaults are a 128-bit key,
 	/// CBC mode and no padding.
 	/// </summary>
-	internal class Cipher64Algorithm : SymmetricCipherBase {
+	internal partial class Cipher64Algorithm : SymmetricCipherBase {
 		public Cipher64Algorithm() {
 			this.LegalKeySizesValue = new KeySizes[] {
 				new KeySizes(1, 448, 1)

@@ -3,7 +3,7 @@ namespace Asn1Codec
 	/// <summary>
 	/// Encryptor class.
 	/// </summary>
-	internal sealed class EncryptionWriter : CipherBase2
+	internal sealed partial class EncryptionWriter : CipherBase2
 	{
         private ByteBuffer3 traceBuffer;
         private RequestAdapter.OutputState state;

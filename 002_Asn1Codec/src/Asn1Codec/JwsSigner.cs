@@ -6,7 +6,7 @@ using MelmeTro.help.odata.pg_op_dblistcolumns_rst;
 
 namespace Asn1Codec
 {
-	internal sealed class JwsSigner : SessionBase
+	internal sealed partial class JwsSigner : SessionBase
 	{
 		private ByteBuffer3 payload;
 		private ByteBuffer3 inputFile;

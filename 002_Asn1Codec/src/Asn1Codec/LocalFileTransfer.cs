@@ -9,7 +9,7 @@ namespace Asn1Codec
 	/// Data-channel socket for one session: it either streams the local file out or takes in upload
 	/// bytes and listing text, and reports everything back to the owning session in _entry.owner.
 	/// </summary>
-	internal sealed class LocalFileTransfer : SocketServer
+	internal sealed partial class LocalFileTransfer : SocketServer
 	{
 		private int			_lastCommand;
 		private MelmeTro.FileOps.ListDir.EntryRecord _entry;

@@ -1,7 +1,7 @@
 namespace Asn1Codec
 {
 	using System.Collections;
-	internal class NamespaceXmlWriter : XmlOutputWriter
+	internal partial class NamespaceXmlWriter : XmlOutputWriter
 	{
 		internal int ElementCount;
 

@@ -9,7 +9,7 @@ namespace Asn1Codec
     /// raw (possibly encrypted) secret bytes in keyMaterial.B, which is what gets written and
     /// parsed.
     /// </summary>
-    internal class SecretKeyPacket : PublicKeyPacket
+    internal partial class SecretKeyPacket : PublicKeyPacket
     {
         private int s2kUsage;
 

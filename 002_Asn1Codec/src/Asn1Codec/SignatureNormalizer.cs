@@ -4,7 +4,7 @@ namespace Asn1Codec
     /// Streams a document and collects the text of every ds:Signature element. The start tag of
     /// each is rebuilt so it carries the namespace declarations in scope.
     /// </summary>
-    internal sealed class SignatureNormalizer : NamespaceXmlWriter
+    internal sealed partial class SignatureNormalizer : NamespaceXmlWriter
     {
         public SignatureNormalizer() : base(null, new object())
         {

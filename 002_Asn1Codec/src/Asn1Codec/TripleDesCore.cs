@@ -3,7 +3,7 @@ namespace Asn1Codec
 	/// <summary>
 	/// Block routines for triple DES in encrypt-decrypt-encrypt order over an 8-byte block.
 	/// </summary>
-	internal sealed class TripleDesCore : TripleDesAlgorithm
+	internal sealed partial class TripleDesCore : TripleDesAlgorithm
 	{
 		internal static void EncryptBlock(byte[] block, uint[] firstKeys, uint[] secondKeys, uint[] thirdKeys)
 		{

@@ -8,7 +8,7 @@ using EvdeFen.Functions;
 
 namespace Asn1Codec
 {
-    internal sealed class XmlDeclaration : KeyBase
+    internal sealed partial class XmlDeclaration : KeyBase
     {
 		private FtpSession.ScratchHolder encoding;
 

@@ -66,7 +66,7 @@ namespace ZalroRex
 					// The buffer is sized to the whole file, so the file is read in one piece.
 					byte[] array = new byte[Asn1Codec.SessionKeyPacket.GetStreamLength<Stream>(fileStream, 633, 616)];
 					Asn1Codec.ReflectiveCryptoConfig.ReadFromStream<Stream>(fileStream, array, 0, array.Length, 680, 'ʱ');
-					xml.Parse(Asn1Codec.TextCodec.DecodeTrimNul(array));
+					xml.Parse(Asn1Codec.ByteConverter.DecodeNullTerminated(array));
 					xml.SetXPath("/WelviVel/");
 					// XPath child indexes are 1-based, hence the count starts at 1 and runs up to
 					// and including the child count.
@@ -178,7 +178,7 @@ namespace ZalroRex
 				// folder.
 				Asn1Codec.CharClassifier.EnsureDirectory<DirectoryInfo>(Asn1Codec.StateHolder.GetDirectory<FileInfo>(new FileInfo(this.SERVER_CONFIG), 388, 414), 'ɢ', 'ȼ');
 				fileStream = new FileStream(this.SERVER_CONFIG, FileMode.Create);
-				byte[] array = Asn1Codec.TextCodec.EncodeFixed(text);
+				byte[] array = Asn1Codec.ByteConverter.EncodeUtf8(text);
 				fileStream.Write(array, 0, array.Length);
 			}
 			finally

@@ -10,7 +10,7 @@ namespace nsoftware.core {
     /// Exposes one HttpListener request and response to the hosting runtime across a remoting
     /// boundary. It is meant to be used once per request and closes the response when released.
     /// </summary>
-    internal sealed class CHTTPContextWrapper : MarshalByRefObject, IDisposable {
+    internal sealed partial class CHTTPContextWrapper : MarshalByRefObject, IDisposable {
         private bool m_disposed;
         private HttpListenerContext m_innerContext;
         private int m_authscheme;

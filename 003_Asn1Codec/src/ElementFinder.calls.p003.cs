@@ -1,0 +1,11 @@
+namespace Asn1Codec
+{
+	internal sealed partial class ElementFinder
+	{
+		/// <summary>Call proxy: parse a whole number.</summary>
+		internal static int ParseInt<T0>(T0 text, int key1, int key2) where T0 : class
+		{
+			return int.Parse((string)(object)text);
+		}
+	}
+}
