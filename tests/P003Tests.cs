@@ -96,5 +96,55 @@ namespace MelmeTro.Tests
         try { Directory.Delete(dir, true); } catch (IOException) { }
       }
     }
+
+    /// <summary>
+    /// ServerListener reads WelviVel.xml three folders above its assembly and serves the folder above its
+    /// bin on the PlainPort it names; Stop closes the port. The program is loaded from such a layout.
+    /// </summary>
+    [Fact]
+    public void ServerListenerStartsFromWelviVelXml()
+    {
+      string root = Path.Combine(Path.GetTempPath(), "melmetro-listener-" + Guid.NewGuid().ToString("N"));
+      string site = Path.Combine(root, "www");
+      Directory.CreateDirectory(Path.Combine(site, "bin"));
+      string repo = AppDomain.CurrentDomain.BaseDirectory;
+      while (!File.Exists(Path.Combine(repo, "site", "web.config")))
+        repo = Path.GetDirectoryName(repo.TrimEnd(Path.DirectorySeparatorChar));
+      File.Copy(Path.Combine(repo, "site", "web.config"), Path.Combine(site, "web.config"));
+      File.Copy(Melmetro.Exe, Path.Combine(site, "bin", "melmetro.exe"));
+      foreach (string dll in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory, "*.dll"))
+        File.Copy(dll, Path.Combine(site, "bin", Path.GetFileName(dll)));
+      File.WriteAllText(Path.Combine(site, "hello.rsd"), "<mirorel:set attr=\"greeting\" value=\"hi [name]\"/><mirorel:push/>\n");
+      int port = FreePort();
+      File.WriteAllText(Path.Combine(root, "WelviVel.xml"),
+        "<?xml version=\"1.0\"?>\n<WelviVel><PlainPort>" + port + "</PlainPort><MaxConnections>4</MaxConnections></WelviVel>\n");
+      // The program's folders come from its assembly's file, so it runs in a domain based on the site's bin.
+      AppDomain domain = AppDomain.CreateDomain("listener", null, new AppDomainSetup { ApplicationBase = Path.Combine(site, "bin") });
+      var listener = (ListenerHost)domain.CreateInstanceAndUnwrap(typeof(ListenerHost).Assembly.FullName, typeof(ListenerHost).FullName);
+      try
+      {
+        Assert.True(listener.Start());
+        Assert.True(listener.IsListening);
+        var page = Get("http://127.0.0.1:" + port + "/hello.rsd?@json&name=ann");
+        Assert.True(page.status == 200, page.status + " " + page.body);
+        Assert.Contains("hi ann", page.body);
+      }
+      finally
+      {
+        listener.Stop();
+      }
+      Assert.False(listener.IsListening);
+      Assert.ThrowsAny<WebException>(() => Get("http://127.0.0.1:" + port + "/hello.rsd"));
+      try { Directory.Delete(root, true); } catch (IOException) { }
+    }
+
+    /// <summary>Holds a ServerListener in the domain it is made in.</summary>
+    public class ListenerHost : MarshalByRefObject
+    {
+      private readonly ServerListener listener = new ServerListener();
+      public bool Start() { return listener.Start(true); }
+      public void Stop() { listener.Stop(); }
+      public bool IsListening { get { return listener.IsListening; } }
+    }
   }
 }
