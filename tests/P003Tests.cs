@@ -99,7 +99,8 @@ namespace MelmeTro.Tests
 
     /// <summary>
     /// ServerListener reads WelviVel.xml three folders above its assembly and serves the folder above its
-    /// bin on the PlainPort it names; Stop closes the port. The program is loaded from such a layout.
+    /// bin on the PlainPort it names; a gateway that fails to start leaves the HTTP listener up; Stop closes
+    /// the port. The program is loaded from such a layout.
     /// </summary>
     [Fact]
     public void ServerListenerStartsFromWelviVelXml()
@@ -117,7 +118,8 @@ namespace MelmeTro.Tests
       File.WriteAllText(Path.Combine(site, "hello.rsd"), "<mirorel:set attr=\"greeting\" value=\"hi [name]\"/><mirorel:push/>\n");
       int port = FreePort();
       File.WriteAllText(Path.Combine(root, "WelviVel.xml"),
-        "<?xml version=\"1.0\"?>\n<WelviVel><PlainPort>" + port + "</PlainPort><MaxConnections>4</MaxConnections></WelviVel>\n");
+        "<?xml version=\"1.0\"?>\n<WelviVel><PlainPort>" + port + "</PlainPort><MaxConnections>4</MaxConnections>" +
+        "<EnableSSHGatway>true</EnableSSHGatway><SSHHost>127.0.0.1</SSHHost></WelviVel>\n");
       // The program's folders come from its assembly's file, so it runs in a domain based on the site's bin.
       AppDomain domain = AppDomain.CreateDomain("listener", null, new AppDomainSetup { ApplicationBase = Path.Combine(site, "bin") });
       var listener = (ListenerHost)domain.CreateInstanceAndUnwrap(typeof(ListenerHost).Assembly.FullName, typeof(ListenerHost).FullName);
