@@ -7,7 +7,7 @@ using Xunit;
 namespace MelmeTro.Tests
 {
   /// <summary>Jobs of the Ciphers part that the build reaches: the [item.attr] formatter; the config setting parser; the
-  /// _cookies item of a web request.</summary>
+  /// _cookies item of a web request; the S3 and Azure file services.</summary>
   public class CiphersTests
   {
     [Fact]
@@ -148,6 +148,57 @@ namespace MelmeTro.Tests
       name = ":24";
       Assert.Equal(1u, Ciphers.CryptoKeyContainer.GetProviderType(ref name));
       Assert.Equal(":24", name);
+    }
+
+    /// <summary>Serves one GET on a free local port, answering body where the Authorization header starts with authPrefix
+    /// (403 otherwise), and gives the request's path.</summary>
+    static string ServeOnce(string authPrefix, string body, System.Func<int, (int code, string output, string error)> run, out (int code, string output, string error) result)
+    {
+      var probe = new TcpListener(IPAddress.Loopback, 0);
+      probe.Start();
+      int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+      probe.Stop();
+      var listener = new HttpListener();
+      listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+      listener.Start();
+      string path = null;
+      var serve = System.Threading.Tasks.Task.Run(() =>
+      {
+        var c = listener.GetContext();
+        path = c.Request.HttpMethod + " " + c.Request.Url.AbsolutePath;
+        string auth = c.Request.Headers["Authorization"] ?? "";
+        byte[] data = System.Text.Encoding.UTF8.GetBytes(body);
+        c.Response.StatusCode = auth.StartsWith(authPrefix) ? 200 : 403;
+        c.Response.OutputStream.Write(data, 0, data.Length);
+        c.Response.Close();
+      });
+      try { result = run(port); serve.Wait(5000); }
+      finally { listener.Close(); }
+      return path;
+    }
+
+    [Fact]
+    public void FileReadTakesAnS3UrlToTheS3FileServiceWhichSignsItsRequest()
+    {
+      (int code, string output, string error) r;
+      string path = ServeOnce("AWS AK:", "hello from s3", port => Melmetro.Run("fileRead", "-file", "s3://127.0.0.1:" + port + "/bucket/a.txt?x=&AccessKey=AK&SecretKey=SK", "-@json"), out r);
+      Assert.Equal("GET /bucket/a.txt", path);
+      Assert.Equal(0, r.code);
+      Assert.Contains("\"file:data\":\"hello from s3\"", r.output);
+      // The keys come from the query string; without them nothing is sent.
+      r = Melmetro.Run("fileRead", "-file", "s3://127.0.0.1:1/bucket/a.txt?x=&AccessKey=AK");
+      Assert.Equal(1, r.code);
+      Assert.Contains("The AWS SecretKey is required on the query string", r.error);
+    }
+
+    [Fact]
+    public void FileReadTakesAnMscsUrlToTheAzureFileServiceWhichSignsItsRequest()
+    {
+      (int code, string output, string error) r;
+      string path = ServeOnce("SharedKey acct:", "azure blob", port => Melmetro.Run("fileRead", "-file", "mscs://127.0.0.1:" + port + "/acct/cont/b.txt?x=&SharedKey=a2V5a2V5", "-@json"), out r);
+      Assert.Equal("GET /acct/cont/b.txt", path);
+      Assert.Equal(0, r.code);
+      Assert.Contains("\"file:data\":\"azure blob\"", r.output);
     }
   }
 }

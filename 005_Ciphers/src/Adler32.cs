@@ -93,7 +93,7 @@ namespace Ciphers
 			lengths.second = lengths.first / 2;
 		}
 	}
-	class AesKeyDeriver
+	partial class AesKeyDeriver
 	{
 		internal byte[] EncryptionKey = null;
 
@@ -200,10 +200,6 @@ namespace Ciphers
 		internal static bool ObjectsEqual<T0, T1>(T0 first, T1 second, int key1, int key2)
 		{
 			return object.Equals(first, second);
-		}
-		internal static System.DateTime ToLocalTimeValue(ref System.DateTime time, int key1, int key2)
-		{
-			return time.ToLocalTime();
 		}
 	}
 	class AesCtrCipher

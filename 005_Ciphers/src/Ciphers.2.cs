@@ -507,7 +507,7 @@ namespace Ciphers
 
 	// Encryption for Advanced AES
 	// See https://www.winzip.com/aes_info.htm
-	sealed class AesEncryptStream : IChannelReader
+	sealed partial class AesEncryptStream : IChannelReader
 	{
 		public const int AesBlockSize = 16;
 
@@ -726,21 +726,6 @@ namespace Ciphers
 		{
 			bool clz = false;
 			return clz;
-		}
-
-		internal static string NormalizeEntryName<T0>(T0 name, short e, short g) where T0 : class
-		{
-			switch ((g ^ e) - 58)
-			{
-				case 0:
-					return nsoftware.Sys.Internal.Public.CertLib.TransAlg(name as System.String);
-				case 1:
-					return (name as System.String).ToLower();
-				case 2:
-					return System.IO.Path.GetFileName(name as System.String);
-				default:
-					return null;
-			}
 		}
 	}
 }

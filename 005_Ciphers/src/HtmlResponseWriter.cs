@@ -238,14 +238,6 @@ namespace Ciphers
             return Convert.ToChar((object)value);
         }
 
-        internal sealed class TagContext
-        {
-            internal string Text;
-
-            internal TagContext()
-            {
-            }
-        }
         void IFeedHandler.SetResponseHeaders(FeedContext context)
         {
             WriteHeaders(context);

@@ -4,7 +4,7 @@ using MelmeTro;
 
 namespace Ciphers {
   /// Handles the mirorel:include keyword, which compiles and runs another script.
-  internal sealed class IncludeDirective : Directive {
+  internal sealed partial class IncludeDirective : Directive {
     private FormatTemplate itsValueProxy;
     private string itsLanguage;
     private DateTimeProvider.IncludeState itsState;
@@ -231,15 +231,6 @@ namespace Ciphers {
 
     internal static int AddParameter<T0, T1>(T0 parameters, T1 value, int marker, short variant) where T0 : System.Data.Common.DbParameterCollection {
       return parameters.Add((object)value);
-    }
-
-    internal sealed class ReadChunk {
-      internal byte[] Bytes;
-      internal int Count;
-      internal bool IsFinal;
-
-      internal ReadChunk() {
-      }
     }
 
     internal sealed class EntryMetadata {

@@ -109,13 +109,11 @@ namespace Asn1Codec
                 else if (MelmeTro.unauth_rst.StringsEqual<string, string>(ConnectionManager.ResolveUriSegment<Uri>(uriTemp, 753, 679), "mscs", 969, 951)
                     || MelmeTro.unauth_rst.StringsEqual<string, string>(ConnectionManager.ResolveUriSegment<Uri>(uriTemp, 376, 302), "mscss", 364, 274))
                 {
-                    // The Azure and S3 services are found by name, so the router builds while their files
-                    // are left out; until they are built, these schemes fail to load the service type.
-                    service = (MIRORELFileService)Activator.CreateInstance(Type.GetType("Asn1Codec.AzureFileService", true), true);
+                    service = new Ciphers.AzureFileService();
                 }
                 else if (uriTemp.Scheme == "s3" || uriTemp.Scheme == "s3s")
                 {
-                    service = (MIRORELFileService)Activator.CreateInstance(Type.GetType("Asn1Codec.S3FileService", true), true);
+                    service = new Ciphers.StreamFileService();
                 }
                 else
                 {

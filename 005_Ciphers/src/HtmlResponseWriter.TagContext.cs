@@ -1,0 +1,14 @@
+namespace Ciphers
+{
+	internal sealed partial class HtmlResponseWriter
+	{
+		internal sealed class TagContext
+		{
+			internal string Text;
+
+			internal TagContext()
+			{
+			}
+		}
+	}
+}
