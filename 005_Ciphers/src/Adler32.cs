@@ -2,6 +2,8 @@ using System;
 using System.Globalization;
 using System.Text;
 using MelmeTro;
+using IMetadataHandler = Asn1Codec.DateBound;
+using AnnotationSource = Asn1Codec.FeedElement;
 
 namespace Ciphers
 {

@@ -137,7 +137,7 @@ internal abstract class ArchiveExtractor : ComponentBase2{
     return OutputDirectory;
   }
 
-  protected internal override string ResolveConfigValue(ConfigEntry rt){
+  protected internal override string ApplyOption(Asn1Codec.ConnectionOptions7 rt){
     if(rt.x("excludedattributes")){
       if (rt.n()){
         return GetOptionsString();
@@ -434,7 +434,7 @@ internal abstract class ArchiveExtractor : ComponentBase2{
     Aborted=false;
   }
 
-  public override void Release(bool rt){
+  public override void CheckInterrupt(bool rt){
     ResetState();
     base.Release(rt);
   }

@@ -1,3 +1,4 @@
+using OperationInfo = Asn1Codec.OperationInfo;
 namespace Ciphers
 {
     /// <summary>

@@ -1,4 +1,6 @@
 using System;
+using AnnotationSource = Asn1Codec.FeedElement;
+using FeedContext = Asn1Codec.RequestContext;
 
 namespace Ciphers
 {

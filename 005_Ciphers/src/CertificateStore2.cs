@@ -2,6 +2,8 @@ using System;
 using System.Collections;
 using System.Security.Cryptography;
 using MelmeTro;
+using Certificate = Asn1Codec.Certificate;
+using IMetadataHandler = Asn1Codec.DateBound;
 
 namespace Ciphers {
     internal class CertificateStore2 : CryptoProviderBase, IRemoteStore

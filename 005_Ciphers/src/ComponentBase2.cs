@@ -1,3 +1,4 @@
+using ScriptSession = Asn1Codec.ExpectSession;
 namespace Ciphers
 {
     using System;
@@ -192,7 +193,7 @@ namespace Ciphers
             this.State = 0;
         }
 
-        public override void Release(bool flag)
+        public override void CheckInterrupt(bool flag)
         {
             // Cleanup runs only for an explicit release of a live instance. All exceptions are
             // dropped so that base.Release always runs.
@@ -610,7 +611,7 @@ namespace Ciphers
         /// "True" or "False". A key with a value sets the option and returns an empty string.
         /// Unknown keys go to the base class.
         /// </summary>
-        protected internal override string ResolveConfigValue(ConfigEntry nextArg)
+        protected internal override string ApplyOption(Asn1Codec.ConnectionOptions7 nextArg)
         {
             object obj;
             if (nextArg.KeyMatches("encoding"))

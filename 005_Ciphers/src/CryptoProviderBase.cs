@@ -3,6 +3,7 @@ using System.Runtime.CompilerServices;
 using System.Security.Principal;
 using System.Text;
 using System.Threading;
+using MimeHeaderCodec = Asn1Codec.MimeHeaderCodec;
 
 namespace Ciphers
 {

@@ -1,3 +1,5 @@
+using IMetadataHandler = Asn1Codec.DateBound;
+using AnnotationSource = Asn1Codec.FeedElement;
 namespace Ciphers
 {
   /// <summary>

@@ -1,3 +1,4 @@
+using EcDomainParameters = Asn1Codec.EcDomainParameters;
 namespace Ciphers {
 
     /// <summary>

@@ -3,7 +3,7 @@ using System;
 
 namespace Ciphers
 {
-    sealed class RssPushKeyword : Directive
+    sealed partial class RssPushKeyword : Directive
     {
         private FormatTemplate encodingTemplate;
         private FormatTemplate descriptionTemplate;
@@ -316,15 +316,6 @@ namespace Ciphers
             builder.Write(", ");
             // The call ends with the current context as its last argument.
             builder.WriteContext().Write(")").EndStatement();
-        }
-
-        internal sealed class AttributePair
-        {
-            internal string Key;
-            internal string Value;
-            internal AttributePair()
-            {
-            }
         }
 
         internal sealed class ElementHolder

@@ -1,3 +1,4 @@
+using Certificate = Asn1Codec.Certificate;
 namespace Ciphers {
     internal sealed class SubjectPublicKeyInfo : Asn1Element {
         public const int KeyFormatErrorCode = 225;

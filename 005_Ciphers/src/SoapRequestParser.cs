@@ -8,7 +8,7 @@ using MelmeTro;
 namespace Ciphers
 {
   #region SOAP WSDL Filter
-  internal sealed class SoapRequestParser : XmlParserBase
+  internal sealed partial class SoapRequestParser : XmlParserBase
   {
     public SoapRequestParser()
     {
@@ -108,17 +108,6 @@ namespace Ciphers
       }
 
       public void FireStartPrefixMapping(string prefix, string str) {}
-    }
-
-    internal sealed class ParseFrame
-    {
-      internal ArgumentTable Node;
-      internal object Payload;
-      internal int Position;
-
-      internal ParseFrame()
-      {
-      }
     }
   }
   #endregion

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using FeedContext = Asn1Codec.RequestContext;
 
 namespace Ciphers
 {

@@ -264,7 +264,7 @@ namespace Ciphers
 			return (byte[]) value;
 		}
 
-		protected internal override string ResolveConfigValue(ConfigEntry option)
+		protected internal override string ApplyOption(Asn1Codec.ConnectionOptions7 option)
 		{
 			byte[] salt;
 			string result = "";

@@ -1,3 +1,4 @@
+using AnnotationSource = Asn1Codec.FeedElement;
 namespace Ciphers {
     using System;
     

@@ -1,5 +1,6 @@
 using System;
 using Ciphers;
+using Certificate = Asn1Codec.Certificate;
 
 namespace Ciphers
 {

@@ -1,0 +1,14 @@
+namespace Ciphers
+{
+    sealed partial class RssPushKeyword
+    {
+        internal sealed class AttributePair
+        {
+            internal string Key;
+            internal string Value;
+            internal AttributePair()
+            {
+            }
+        }
+    }
+}
