@@ -7,7 +7,7 @@ using Xunit;
 namespace MelmeTro.Tests
 {
   /// <summary>Jobs of the Ciphers part that the build reaches: the [item.attr] formatter; the config setting parser; the
-  /// _cookies item of a web request; the S3 and Azure file services.</summary>
+  /// _cookies item of a web request; the S3 and Azure file services; the template panel.</summary>
   public class CiphersTests
   {
     [Fact]
@@ -199,6 +199,32 @@ namespace MelmeTro.Tests
       Assert.Equal("GET /acct/cont/b.txt", path);
       Assert.Equal(0, r.code);
       Assert.Contains("\"file:data\":\"azure blob\"", r.output);
+    }
+
+    [Fact]
+    public void TemplatePanelOnAPageRendersItsTemplateForEachItemTheFeedPushes()
+    {
+      string dir = Path.Combine(Path.GetTempPath(), "p005panel" + Process.GetCurrentProcess().Id);
+      Directory.CreateDirectory(dir);
+      File.WriteAllText(Path.Combine(dir, "a.txt"), "a");
+      File.WriteAllText(Path.Combine(dir, "b.log"), "b");
+      string panel = "<m:MIRORELTemplatePanel id=\"panel\" runat=\"server\" Feed=\"fileListDir\" ReadRequestParams=\"true\" InputArgs=\"{0}\">" +
+        "<ItemTemplate>[<%# ((MelmeTro.MIRORELDataItem)Container).DataItem.GetAttr(\"file:name\") %>]</ItemTemplate><EmptyTemplate>none</EmptyTemplate></m:MIRORELTemplatePanel>";
+      string page = "<%@ Page Language=\"C#\" %>\n<%@ Register TagPrefix=\"m\" Namespace=\"MelmeTro\" Assembly=\"melmetro\" %>\n" +
+        "<script runat=\"server\">void Page_Load(object sender, System.EventArgs e) { panel.DataBind(); }</script>\n";
+      try
+      {
+        WithSite(new[] { "txt.aspx", page + string.Format(panel, "mask=*.txt"), "none.aspx", page + string.Format(panel, "mask=*.none") }, site =>
+        {
+          // The path comes from the request, the mask from the panel's InputArgs.
+          Assert.Equal("<span id=\"panel\">[a.txt]</span>", Body((HttpWebRequest)WebRequest.Create(site + "/txt.aspx?path=" + System.Uri.EscapeDataString(dir))));
+          Assert.Equal("<span id=\"panel\">none</span>", Body((HttpWebRequest)WebRequest.Create(site + "/none.aspx?path=" + System.Uri.EscapeDataString(dir))));
+        });
+      }
+      finally
+      {
+        Directory.Delete(dir, true);
+      }
     }
   }
 }

@@ -36,6 +36,13 @@ namespace MelmeTro
 
     partial void Run(string name, ref bool ran)
     {
+      // With a callback (the template panel) the items go to it, through the context's own call.
+      if (callback != null)
+      {
+        GetContext().Call(name, GetContext().GetInputItem(), callback);
+        ran = true;
+        return;
+      }
       RequestContext request = ((OperationContext)GetContext()).GetSource();
       // Run by the name it was called by, so that its info, its items' titles and its error
       // codes carry that name (file:listdir), not the class's.

@@ -8,6 +8,8 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Security.Cryptography.X509Certificates;
 using Ciphers;
+using FeedSession = Asn1Codec.MirorelRequestHandler;
+using FeedContext = Asn1Codec.RequestContext;
 
 namespace MelmeTro
 {
