@@ -7,7 +7,7 @@ using Xunit;
 namespace MelmeTro.Tests
 {
   /// <summary>Jobs of the Ciphers part that the build reaches: the [item.attr] formatter; the config setting parser; the
-  /// _cookies item of a web request; the S3 and Azure file services; the template panel.</summary>
+  /// _cookies item of a web request; the S3 and Azure file services; the template and script panels.</summary>
   public class CiphersTests
   {
     [Fact]
@@ -219,6 +219,31 @@ namespace MelmeTro.Tests
           // The path comes from the request, the mask from the panel's InputArgs.
           Assert.Equal("<span id=\"panel\">[a.txt]</span>", Body((HttpWebRequest)WebRequest.Create(site + "/txt.aspx?path=" + System.Uri.EscapeDataString(dir))));
           Assert.Equal("<span id=\"panel\">none</span>", Body((HttpWebRequest)WebRequest.Create(site + "/none.aspx?path=" + System.Uri.EscapeDataString(dir))));
+        });
+      }
+      finally
+      {
+        Directory.Delete(dir, true);
+      }
+    }
+
+    [Fact]
+    public void ScriptPanelOnAPageRunsItsScriptAroundTheFeedAndShowsAFailureInline()
+    {
+      string dir = Path.Combine(Path.GetTempPath(), "p005panel" + Process.GetCurrentProcess().Id);
+      Directory.CreateDirectory(dir);
+      File.WriteAllText(Path.Combine(dir, "a.txt"), "a");
+      File.WriteAllText(Path.Combine(dir, "b.log"), "b");
+      string head = "<%@ Page Language=\"C#\" %>\n<%@ Register TagPrefix=\"m\" Namespace=\"MelmeTro\" Assembly=\"melmetro\" %>\n";
+      try
+      {
+        WithSite(new[] {
+          "list.aspx", head + "<m:MIRORELPanel id=\"p\" runat=\"server\" Feed=\"fileListDir\">([file:name])</m:MIRORELPanel>",
+          "fail.aspx", head + "<m:MIRORELPanel id=\"p\" runat=\"server\"><mirorel:call op=\"nosuchOp\"/></m:MIRORELPanel>" }, site =>
+        {
+          // The request's query gives the inputs; the panel's text is written once for each item.
+          Assert.Equal("(a.txt)", Body((HttpWebRequest)WebRequest.Create(site + "/list.aspx?mask=*.txt&path=" + System.Uri.EscapeDataString(dir))));
+          Assert.Equal("<p><font color=red>The operation &#39;nosuchOp&#39; could not be found.</font></p>", Body((HttpWebRequest)WebRequest.Create(site + "/fail.aspx")));
         });
       }
       finally

@@ -6,7 +6,7 @@ namespace Ciphers
 	/// Base of the elliptic-curve key agreement and encryption algorithm: its key is exchanged as
 	/// EccKeyData, and it keeps the settings its subclass works with.
 	/// </summary>
-	internal abstract class BlockSizeReader : AsymmetricAlgorithm
+	internal abstract partial class BlockSizeReader : AsymmetricAlgorithm
 	{
 		protected internal byte[] PublicX;
 		protected internal bool ValidatePoints;
@@ -27,11 +27,5 @@ namespace Ciphers
 		public abstract EccKeyData ExportParameters(bool includePrivateParameters);
 
 		public abstract void ImportParameters(EccKeyData parameters);
-
-		// Call helper: ASCII, the encoding EncodingUtilities.EncodeAscii and the item file reader ask for
-		internal static System.Text.Encoding I(int key1, int key2)
-		{
-			return System.Text.Encoding.ASCII;
-		}
 	}
 }

@@ -38,12 +38,12 @@ namespace MelmeTro
 		private bool m_bReadRequestParams = false;
 
 		//the script parser and the child panels
-		private ScriptFeedParser httpPost = null;
+		private Asn1Codec.ScriptDocument httpPost = null;
 		private ArrayList childPanels = new ArrayList();
 		private HtmlTextWriter _childTextWriter = null;
 
 		//the input values
-		internal ArgumentTable inputValues = new ArgumentTable();
+		internal Asn1Codec.ObjectHashtable inputValues = new Asn1Codec.ObjectHashtable();
 
 		//the context
 		internal MIRORELContext context = null;
@@ -87,8 +87,8 @@ namespace MelmeTro
 
 		    // Feed results are written into os through this context and only reach the page when
 		    // RenderControl copies os to the writer.
-		    context = engine.CreateContext(new FeedProcessor(this), null, (StreamWrapper)(Stream)os);
-			engineState = ((MirorelCallContext) context).GetUnderlyingContext();
+		    context = engine.CreateContext(new Asn1Codec.FeedRequestHandler(this), null, new Asn1Codec.OutputStream(os));
+			engineState = ((Asn1Codec.OperationContext) context).GetSource();
 			this.PreRender += new EventHandler(Panel_PreRender);
 		}
 
@@ -179,7 +179,7 @@ namespace MelmeTro
 			{
 				// Keys and values are attribute-encoded so that quotes in them cannot end the
 				// attribute in the generated script.
-				output = output + "<mirorel:set attr=\"" + HttpUtility.HtmlAttributeEncode(key) + "\" value=\"" + HttpUtility.HtmlAttributeEncode(inputValues[key]) + "\"/>\r\n";
+				output = output + "<mirorel:set attr=\"" + HttpUtility.HtmlAttributeEncode(key) + "\" value=\"" + HttpUtility.HtmlAttributeEncode((string)inputValues[key]) + "\"/>\r\n";
 			}
 
 			//now set the beginning call
@@ -272,7 +272,7 @@ namespace MelmeTro
 				string endFeedCall = ""; 
 				foreach(string key in inputValues.GetKeys()) 
 				{
-					sb.AppendFormat("<mirorel:set attr=\"{0}\" value=\"{1}\"/>\r\n", HttpUtility.HtmlAttributeEncode(key), HttpUtility.HtmlAttributeEncode(inputValues[key]));
+					sb.AppendFormat("<mirorel:set attr=\"{0}\" value=\"{1}\"/>\r\n", HttpUtility.HtmlAttributeEncode(key), HttpUtility.HtmlAttributeEncode((string)inputValues[key]));
 				}
 
 				//then walk through the children
@@ -304,10 +304,10 @@ namespace MelmeTro
 				}
 
 				//applied the merged controls to the context
-				engine.ExecuteSoapRequest(context, ConfigurationStore.GetInstance().GetVariableResolver());
+				engine.ProcessResponse(context, Asn1Codec.ContextHolder.GetCurrent().GetRequest());
 
 				//build a new script parser
-				httpPost = new ScriptFeedParser((string)null);
+				httpPost = new Asn1Codec.ScriptDocument((string)null);
 
 				//set the beginning call"
 				if (m_sFeed != null && !m_sFeed.Equals(""))
@@ -327,10 +327,10 @@ namespace MelmeTro
 
 				// Lowercasing makes differently cased paths to the same file share one script key.
 				string scriptKey = Context.Server.MapPath(Context.Request.FilePath).ToLower();
-				httpPost.ParseScript(scriptKey,
+				httpPost.Parse(scriptKey,
 					     Context.Server.MapPath(Context.Request.FilePath),
 					     sb.ToString(), beginFeedCall, endFeedCall);
-				httpPost.Execute(((MirorelCallContext) context).GetUnderlyingContext());
+				httpPost.ExecMIROREL(((Asn1Codec.OperationContext) context).GetSource());
 			}
 			catch (Exception ex)
 			{
@@ -342,9 +342,9 @@ namespace MelmeTro
 					// output.
 					byte[] message = EncodingUtilities.EncodeUtf8("<p><font color=red>" + HttpUtility.HtmlEncode(ex.Message) + "</font></p>");
 					os.Write(message, 0, message.Length);
-					engine.GetTransport().LogException(ex.StackTrace, ex);
-					string items = ((MirorelCallContext) context).GetUnderlyingContext().DescribeItems();
-					engine.GetTransport().LogDebug("debug1", items);
+					engine.GetRequestSink().LogException(ex.StackTrace, ex);
+					string items = ((Asn1Codec.OperationContext) context).GetSource().DescribeItems();
+					engine.GetRequestSink().LogMessage("debug1", items);
 				}
 				catch (Exception)
 				{
