@@ -1,3 +1,4 @@
+using Logger = Asn1Codec.DiagnosticLogger;
 namespace Ciphers
 {
 	/// <summary>

@@ -1,4 +1,5 @@
 using System.Runtime.InteropServices;
+using OperationInfo = Asn1Codec.OperationInfo;
 
 namespace Ciphers {
 	internal sealed class ServerOptions {
