@@ -2,6 +2,8 @@ using System.IO;
 using System.Runtime.InteropServices;
 
 using MelmeTro;
+using ItemAttributes = Asn1Codec.ItemAttributes;
+using SgmlParser = Asn1Codec.XmlParser;
 
 namespace Ciphers
 {

@@ -10,7 +10,7 @@ namespace Ciphers {
     /// DSA key parts p, q, g and x, in the order the constructor receives them, stored with no
     /// checks.
     /// </summary>
-    internal sealed class DsaKeySpec : AlgorithmParams {
+    internal sealed partial class DsaKeySpec : AlgorithmParams {
         private CipherKey firstValue = null;
         private CipherKey thirdValue = null;
         private CipherKey fourthValue = null;
@@ -53,18 +53,6 @@ namespace Ciphers {
                 default:
                     return null;
             }
-        }
-
-        internal sealed class KeyMetadata {
-            internal string name;
-            internal ArgumentTable owner;
-            internal bool isValid;
-            internal string label;
-
-            internal KeyMetadata() {
-
-            }
-
         }
     }
 

@@ -4,6 +4,7 @@ using System.IO;
 using MelmeTro;
 
 using MelmeTro.FeedOps;
+using SgmlParser = Asn1Codec.XmlParser;
 
 namespace Ciphers {
 	/// <summary>
