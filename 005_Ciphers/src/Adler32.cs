@@ -2,6 +2,8 @@ using System;
 using System.Globalization;
 using System.Text;
 using MelmeTro;
+using IMetadataHandler = Asn1Codec.DateBound;
+using AnnotationSource = Asn1Codec.FeedElement;
 
 namespace Ciphers
 {
@@ -93,7 +95,7 @@ namespace Ciphers
 			lengths.second = lengths.first / 2;
 		}
 	}
-	class AesKeyDeriver
+	partial class AesKeyDeriver
 	{
 		internal byte[] EncryptionKey = null;
 
@@ -200,10 +202,6 @@ namespace Ciphers
 		internal static bool ObjectsEqual<T0, T1>(T0 first, T1 second, int key1, int key2)
 		{
 			return object.Equals(first, second);
-		}
-		internal static System.DateTime ToLocalTimeValue(ref System.DateTime time, int key1, int key2)
-		{
-			return time.ToLocalTime();
 		}
 	}
 	class AesCtrCipher
