@@ -117,5 +117,16 @@ namespace MelmeTro.Tests
       Assert.Equal("0", radix.Format("0", new[] { "36" }));
       Assert.ThrowsAny<System.Exception>(() => radix.Format("255", new string[0]));
     }
+
+    [Fact]
+    public void FileTimeFormattersWriteAndReadWindowsFileTimes()
+    {
+      // 2024-02-29T10:00:00Z as a Windows file time (100 ns ticks since 1601-01-01 UTC).
+      Assert.Equal("133536744000000000", new ToFileTimeFormatter().Format("2024-02-29T10:00:00Z", new string[0]));
+      string back = new FileTimeFormatter().Format("133536744000000000", new[] { "file" });
+      Assert.Equal("133536744000000000", back);
+      long now = long.Parse(new FileTimeFormatter2().Format("", new string[0]));
+      Assert.InRange(now, System.DateTime.UtcNow.AddMinutes(-5).ToFileTimeUtc(), System.DateTime.UtcNow.AddMinutes(5).ToFileTimeUtc());
+    }
   }
 }

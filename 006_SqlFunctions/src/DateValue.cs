@@ -61,6 +61,13 @@ namespace SqlFunctions
         public static DateValue ParseWithCulture(string text, bool gmt, CultureInfo culture)
         {
             DateTimeStyles styles = gmt ? DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal : DateTimeStyles.None;
+            DateTime parsed;
+            if (!DateTime.TryParse(text, culture ?? CultureInfo.InvariantCulture, styles, out parsed) && Utilities.IsAllDigits(text))
+            {
+                // A Windows file time, as Utilities.ParseDate reads one.
+                DateTime fileTime = DateTime.FromFileTimeUtc(Utilities.ParseLong(text, 0L));
+                return new DateValue(gmt ? fileTime : fileTime.ToLocalTime());
+            }
             return new DateValue(DateTime.Parse(text, culture ?? CultureInfo.InvariantCulture, styles));
         }
 
@@ -263,6 +270,8 @@ namespace SqlFunctions
         {
             if (string.IsNullOrEmpty(format))
                 format = Utilities.DateTimeFormat;
+            if (format.ToLower().Equals("file"))
+                return Utilities.LongToString(value.ToUniversalTime().ToFileTimeUtc());
             return value.ToString(format, invariant ? CultureInfo.InvariantCulture : CultureInfo.CurrentCulture);
         }
 
