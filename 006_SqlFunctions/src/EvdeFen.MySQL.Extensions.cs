@@ -439,7 +439,7 @@ namespace SqlFunctions
 				FunctionRegistry2.functions.Replace("ABS", new EvdeFen.Functions.ABS());
 				FunctionRegistry2.functions.Replace("EXPR", new EvdeFen.Functions.EXPR());
 				FunctionRegistry2.functions.Replace("SUBSTRING", new EvdeFen.Functions.SUBSTRING());
-				FunctionRegistry2.functions.Replace("JSON_EXTRACT", new JsonExtractFunction());
+				FunctionRegistry2.functions.Replace("JSON_EXTRACT", new EvdeFen.Functions.JSON_EXTRACT());
 				FunctionRegistry2.functions.Replace("JSON_AVG", new EvdeFen.Functions.JSON_AVG());
 				FunctionRegistry2.functions.Replace("JSON_COUNT", new EvdeFen.Functions.JSON_COUNT());
 				FunctionRegistry2.functions.Replace("JSON_MAX", new EvdeFen.Functions.JSON_MAX());
