@@ -128,5 +128,27 @@ namespace MelmeTro.Tests
       long now = long.Parse(new FileTimeFormatter2().Format("", new string[0]));
       Assert.InRange(now, System.DateTime.UtcNow.AddMinutes(-5).ToFileTimeUtc(), System.DateTime.UtcNow.AddMinutes(5).ToFileTimeUtc());
     }
+
+    [Fact]
+    public void RegisteredArrayAndEscapeFormattersRunFromAScript()
+    {
+      string script = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "p006b-formatters.mirorel");
+      System.IO.File.WriteAllText(script,
+        "<mirorel:set attr='a#1' value='3'/><mirorel:set attr='a#2' value='5'/><mirorel:set attr='a#3' value='5'/><mirorel:set attr='a#4' value='10'/>" +
+        "<mirorel:set attr='x' value='a&lt;b&amp;c'/><mirorel:set attr='n' value='629104150021'/>" +
+        "<mirorel:set attr='sum' value='[a | arraysum]'/><mirorel:set attr='avg' value='[a | arrayaverage]'/>" +
+        "<mirorel:set attr='median' value='[a | arraymedian]'/><mirorel:set attr='mode' value='[a | arraymode]'/>" +
+        "<mirorel:set attr='xml' value='[x | xmlencode]'/><mirorel:set attr='csv' value='[x | csvescape]'/>" +
+        "<mirorel:set attr='check' value='[n | checksum]'/><mirorel:push/>");
+      var r = Melmetro.Run(script, "-@json");
+      Assert.Equal(0, r.code);
+      Assert.Contains("\"sum\":\"23\"", r.output);
+      Assert.Contains("\"avg\":\"5.75\"", r.output);
+      Assert.Contains("\"median\":\"5\"", r.output);
+      Assert.Contains("\"mode\":\"5\"", r.output);
+      Assert.Contains("\"xml\":\"a&lt;b&amp;c\"", r.output);
+      // The GS1 check digit of an EAN-13 body.
+      Assert.Contains("\"check\":\"3\"", r.output);
+    }
   }
 }

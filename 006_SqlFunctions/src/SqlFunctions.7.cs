@@ -200,7 +200,11 @@ namespace SqlFunctions
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.ADDSTYLE", typeof (StyleFormatter));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.ALLOWNULL", typeof (AllowNullFormatter));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.AND", typeof (AndFormatter));
+                FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.ARRAYAVERAGE", typeof (ArrayAverageFormatter));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.ARRAYFIND", typeof (ArrayFindFormatter));
+                FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.ARRAYMEDIAN", typeof (ArrayMedianFormatter));
+                FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.ARRAYMODE", typeof (ArrayModeFormatter));
+                FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.ARRAYSUM", typeof (ArraySumFormatter));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.AZURELINK", typeof (AzureLinkFormatter));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.BASE64DECODE", typeof (Base64DecodeFormatter));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.BASE64ENCODE", typeof (Base64EncodeFormatter));
@@ -209,9 +213,11 @@ namespace SqlFunctions
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.CAPTCHA", typeof (CaptchaFormatter));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.CEILING", typeof (CeilingFormatter));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.CENTER", typeof (CenterFormatter));
+                FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.CHECKSUM", typeof (ChecksumFormatter));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.COMPARE", typeof (DateCompareFormatter));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.CONTAINS", typeof (MelmeTro.Formatters.contains));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.COUNT", typeof (CountFormatter));
+                FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.CSVESCAPE", typeof (CsvEscapeFormatter));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.CURRENCY", typeof (CurrencyFormatter));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.DATE", typeof (CurrentDateFormatterAlias));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.DATEADD", typeof (DateAddFormatter));
@@ -282,6 +288,7 @@ namespace SqlFunctions
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.ISSPACE", typeof (IsSpaceFormatter));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.ISUPPER", typeof (IsUpperFormatter));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.JOIN", typeof (JoinFormatter));
+                FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.JSESCAPE", typeof (JsEscapeFormatter));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.JSONESCAPE", typeof (JsonEscapeFormatter));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.JUST", typeof (JustFormatter));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.LESSTHAN", typeof (IsLessThanFormatter));
@@ -353,6 +360,9 @@ namespace SqlFunctions
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.URLENCODE", typeof (UrlEncodeFormatter));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.UTCNOW", typeof (UtcNowFormatter));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.WEEKDAY", typeof (DayOfWeekFormatter));
+                FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.WORDWRAP", typeof (WordWrapFormatter));
+                FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.XMLDECODE", typeof (XmlDecodeFormatter));
+                FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.XMLENCODE", typeof (XmlEncodeFormatter));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.YEAR", typeof (MelmeTro.Formatters.YearFormatter));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.YUIBUTTON", typeof (YuiButtonFormatter));
                 FormatterRegistry2.formatterTypes.Replace("MELMETRO.FORMATTERS.YUIDATEPICKER", typeof (YuiDatePickerFormatter));
