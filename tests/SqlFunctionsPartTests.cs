@@ -119,7 +119,7 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
-    public void FileTimeFormattersWriteAndReadWindowsFileTimes()
+    public void DateFormattersWriteFileTimesAndRfc1123InUtc()
     {
       // 2024-02-29T10:00:00Z as a Windows file time (100 ns ticks since 1601-01-01 UTC).
       Assert.Equal("133536744000000000", new ToFileTimeFormatter().Format("2024-02-29T10:00:00Z", new string[0]));
@@ -127,6 +127,9 @@ namespace MelmeTro.Tests
       Assert.Equal("133536744000000000", back);
       long now = long.Parse(new FileTimeFormatter2().Format("", new string[0]));
       Assert.InRange(now, System.DateTime.UtcNow.AddMinutes(-5).ToFileTimeUtc(), System.DateTime.UtcNow.AddMinutes(5).ToFileTimeUtc());
+      // RFC 1123 is written in UTC, whatever the machine's zone.
+      var local = new System.DateTime(2024, 2, 29, 10, 0, 0, System.DateTimeKind.Local);
+      Assert.Equal(local.ToUniversalTime().ToString("r"), new DateValue(local).Format("r"));
     }
 
     [Fact]

@@ -270,8 +270,9 @@ namespace SqlFunctions
         {
             if (string.IsNullOrEmpty(format))
                 format = Utilities.DateTimeFormat;
-            if (format.ToLower().Equals("file"))
-                return Utilities.LongToString(value.ToUniversalTime().ToFileTimeUtc());
+            // A Windows file time and RFC 1123 are written in UTC, as Utilities.FormatDate writes them.
+            if (format.ToLower().Equals("file") || format.Equals("r") || format.Equals("R"))
+                return Utilities.FormatDate(value, format);
             return value.ToString(format, invariant ? CultureInfo.InvariantCulture : CultureInfo.CurrentCulture);
         }
 
