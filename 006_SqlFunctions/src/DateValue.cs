@@ -61,6 +61,13 @@ namespace SqlFunctions
         public static DateValue ParseWithCulture(string text, bool gmt, CultureInfo culture)
         {
             DateTimeStyles styles = gmt ? DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal : DateTimeStyles.None;
+            DateTime parsed;
+            if (!DateTime.TryParse(text, culture ?? CultureInfo.InvariantCulture, styles, out parsed) && Utilities.IsAllDigits(text))
+            {
+                // A Windows file time, as Utilities.ParseDate reads one.
+                DateTime fileTime = DateTime.FromFileTimeUtc(Utilities.ParseLong(text, 0L));
+                return new DateValue(gmt ? fileTime : fileTime.ToLocalTime());
+            }
             return new DateValue(DateTime.Parse(text, culture ?? CultureInfo.InvariantCulture, styles));
         }
 
@@ -263,6 +270,9 @@ namespace SqlFunctions
         {
             if (string.IsNullOrEmpty(format))
                 format = Utilities.DateTimeFormat;
+            // A Windows file time and RFC 1123 are written in UTC, as Utilities.FormatDate writes them.
+            if (format.ToLower().Equals("file") || format.Equals("r") || format.Equals("R"))
+                return Utilities.FormatDate(value, format);
             return value.ToString(format, invariant ? CultureInfo.InvariantCulture : CultureInfo.CurrentCulture);
         }
 
