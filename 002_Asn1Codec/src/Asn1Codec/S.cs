@@ -2,7 +2,7 @@ using System.Text;
 
 namespace Asn1Codec
 {
-    internal static class S
+    internal static partial class S
     {
         /// <summary>
         /// The text of a NUL-terminated key as its licence provider stores it

@@ -63,7 +63,7 @@ namespace Asn1Codec
     /// Stands in for the reader of the licence token's feature flags (part of the licence store
     /// above): refuses, as there is no token.
     /// </summary>
-    internal static class S
+    internal static partial class S
     {
         internal static bool e(byte flags)
         {
