@@ -298,5 +298,164 @@ namespace MelmeTro.Tests
       var e = Assert.Throws<Asn1Codec.OpmlException>(() => Asn1Codec.DateValue.ParseDate("not a date"));
       Assert.Contains("unknown format", e.Message);
     }
+
+    [Fact]
+    public void RsaSessionEncryptsToTheRecipientKeyAndItsOwnKeyDecrypts()
+    {
+      // As JweWriter and EncryptedDataWriter join it: Decrypt() encrypts the content to the
+      // recipient key, Encrypt() decrypts it with the session's own key.
+      var receiver = new Asn1Codec.CmsProcessor(null, new object());
+      receiver.GenerateKeyPair();
+      var sender = new Asn1Codec.CmsProcessor(null, new object());
+      sender.SetRecipientKey(receiver.GetKey());
+      sender.SetContent(System.Text.Encoding.UTF8.GetBytes("attack at dawn"));
+      sender.Decrypt();
+      byte[] cipher = sender.GetError();
+      Assert.Equal(128, cipher.Length); // one block of the default 1024-bit key
+
+      receiver.SetContent(cipher);
+      receiver.Encrypt();
+      Assert.Equal("attack at dawn", System.Text.Encoding.UTF8.GetString(receiver.GetError()));
+    }
+
+    [Fact]
+    public void RsaSessionSignatureVerifiesOnlyForTheSignedData()
+    {
+      var signer = new Asn1Codec.CmsProcessor(null, new object());
+      signer.GenerateKeyPair();
+      signer.SetContent(System.Text.Encoding.UTF8.GetBytes("invoice 42"));
+      signer.SignHash();
+      byte[] signature = signer.GetSignature();
+
+      var verifier = new Asn1Codec.CmsProcessor(null, new object());
+      verifier.SetSignerKey(signer.GetKey());
+      verifier.SetContent(System.Text.Encoding.UTF8.GetBytes("invoice 42"));
+      verifier.SetSignature(signature);
+      Assert.True(verifier.VerifyHash());
+      verifier.SetContent(System.Text.Encoding.UTF8.GetBytes("invoice 43"));
+      verifier.SetSignature(signature);
+      Assert.False(verifier.VerifyHash());
+    }
+
+    [Fact]
+    public void RsaSessionRefusesToEncryptWithoutARecipientKey()
+    {
+      var sender = new Asn1Codec.CmsProcessor(null, new object());
+      sender.SetContent(new byte[16]);
+      var e = Assert.Throws<Asn1Codec.OpmlException>(() => sender.Decrypt());
+      Assert.Contains("No RecipientKey specified", e.Message);
+    }
+
+    [Fact]
+    public void OpenPgpPasswordMessageFromGpgDecrypts()
+    {
+      // gpg 2.2: printf 'hello from gpg' | gpg --symmetric --passphrase secret --cipher-algo AES128
+      //   --s2k-digest-algo SHA1 --s2k-count 65536 --compress-algo none: a symmetric-key session key
+      // packet (iterated and salted S2K) and an integrity-protected data packet around a literal one.
+      byte[] message = Convert.FromBase64String("jA0EBwMC8sWSs8fVQOxg0j8BqH+MuOg7nbmzeJiVi8Gk+59sEXksJVUJXjgNWPxgzuaVx8YB7xw5aVoMfN+l63944Xf40vg4/57K2ff7pnw=");
+      var packets = new Asn1Codec.EntryList();
+      Asn1Codec.PacketFactory.ReadAll(packets, message, message.Length);
+      var sessionKeyPacket = (Asn1Codec.SymmetricKeyEncryptedSessionKey)packets[0];
+      var key = new Asn1Codec.ByteBuffer3();
+      sessionKeyPacket.DecryptSessionKey("secret", key);
+      var data = (Asn1Codec.SymmetricEncryptedIntegrityProtectedData)packets[1];
+      var plain = new Asn1Codec.ByteBuffer3();
+      data.DecryptTo(key.r(), key.Q(), sessionKeyPacket.HasSubpacketFlag(), plain);
+      // DecryptTo keeps back the modification detection packet (0xD3 0x14 and the SHA-1 of the
+      // prefix, the data and those two bytes); the hash it ran over the data matches it.
+      var digest = new Asn1Codec.ByteBuffer3();
+      Asn1Codec.CryptoHelper4.WriteHashDigest(data.Hasher, digest);
+      Assert.Equal(data.Staging2.r().Skip(2).ToArray(), digest.r());
+      var inner = new Asn1Codec.EntryList();
+      Asn1Codec.PacketFactory.ReadAll(inner, plain.r(), plain.Q());
+      var literal = (Asn1Codec.LiteralDataPacket)inner[0];
+      Assert.Equal("hello from gpg", System.Text.Encoding.UTF8.GetString(literal.GetData()));
+    }
+
+    [Fact]
+    public void OpenPgpPasswordMessageRoundTrips()
+    {
+      // A literal packet, encrypted under a key made from the password by the default S2K
+      // (iterated and salted SHA-1) with AES-128 (7), then read back as a received message is.
+      var literal = new Asn1Codec.LiteralDataPacket();
+      literal.ReadInto(System.Text.Encoding.UTF8.GetBytes("hello to gpg"), 12);
+      var inner = new Asn1Codec.EntryList();
+      inner.Add(literal);
+      var plain = new Asn1Codec.ByteBuffer3();
+      Asn1Codec.PacketFactory.WriteAll(inner, plain);
+      var sessionKeyPacket = new Asn1Codec.SymmetricKeyEncryptedSessionKey();
+      sessionKeyPacket.SetAlgorithm(7);
+      var key = new Asn1Codec.ByteBuffer3();
+      sessionKeyPacket.DecryptSessionKey("secret", key);
+      var data = new Asn1Codec.SymmetricEncryptedIntegrityProtectedData();
+      data.EncryptTo(key.r(), key.Q(), 7, plain.r(), plain.Q());
+      var outer = new Asn1Codec.EntryList();
+      outer.Add(sessionKeyPacket);
+      outer.Add(data);
+      var message = new Asn1Codec.ByteBuffer3();
+      Asn1Codec.PacketFactory.WriteAll(outer, message);
+      // (gpg 2.2 decrypts such a message with the password.)
+
+      var received = new Asn1Codec.EntryList();
+      Asn1Codec.PacketFactory.ReadAll(received, message.r(), message.Q());
+      var receivedKey = new Asn1Codec.ByteBuffer3();
+      ((Asn1Codec.SymmetricKeyEncryptedSessionKey)received[0]).DecryptSessionKey("secret", receivedKey);
+      Assert.Equal(key.r(), receivedKey.r());
+      var decrypted = new Asn1Codec.ByteBuffer3();
+      var receivedData = (Asn1Codec.SymmetricEncryptedIntegrityProtectedData)received[1];
+      receivedData.DecryptTo(receivedKey.r(), receivedKey.Q(), 7, decrypted);
+      var packets = new Asn1Codec.EntryList();
+      Asn1Codec.PacketFactory.ReadAll(packets, decrypted.r(), decrypted.Q());
+      Assert.Equal("hello to gpg", System.Text.Encoding.UTF8.GetString(((Asn1Codec.LiteralDataPacket)packets[0]).GetData()));
+    }
+
+    [Theory]
+    [InlineData(1)] // zip (raw deflate)
+    [InlineData(2)] // zlib
+    [InlineData(3)] // bzip2
+    public void OpenPgpCompressedPacketReadsBack(int algorithm)
+    {
+      var literal = new Asn1Codec.LiteralDataPacket();
+      byte[] text = System.Text.Encoding.UTF8.GetBytes(string.Concat(Enumerable.Repeat("squeeze me ", 200)));
+      literal.ReadInto(text, text.Length);
+      var inner = new Asn1Codec.EntryList();
+      inner.Add(literal);
+      var plain = new Asn1Codec.ByteBuffer3();
+      Asn1Codec.PacketFactory.WriteAll(inner, plain);
+      var compressed = new Asn1Codec.CompressedDataPacket();
+      compressed.SetAlgorithm((byte)algorithm);
+      compressed.WriteBytes(plain.r(), plain.Q());
+      Assert.True(compressed.GetRawData().Length < text.Length / 4);
+      var outer = new Asn1Codec.EntryList();
+      outer.Add(compressed);
+      var message = new Asn1Codec.ByteBuffer3();
+      Asn1Codec.PacketFactory.WriteAll(outer, message);
+      // (gpg 2.2 reads such packets, of each of the three algorithms.)
+
+      var received = new Asn1Codec.EntryList();
+      Asn1Codec.PacketFactory.ReadAll(received, message.r(), message.Q());
+      var decompressed = new Asn1Codec.ByteBuffer3();
+      ((Asn1Codec.CompressedDataPacket)received[0]).DecompressTo(decompressed);
+      var packets = new Asn1Codec.EntryList();
+      Asn1Codec.PacketFactory.ReadAll(packets, decompressed.r(), decompressed.Q());
+      var readBack = (Asn1Codec.LiteralDataPacket)packets[0];
+      Assert.Equal(text, readBack.GetData());
+    }
+
+    [Fact]
+    public void OpenPgpLiteralPacketKeepsItsDateInMilliseconds()
+    {
+      // Packet times are held in milliseconds and written as seconds: a new literal packet is
+      // dated now and reads back so, to the second.
+      long now = (long)(DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalMilliseconds;
+      var list = new Asn1Codec.EntryList();
+      list.Add(new Asn1Codec.LiteralDataPacket());
+      var bytes = new Asn1Codec.ByteBuffer3();
+      Asn1Codec.PacketFactory.WriteAll(list, bytes);
+      var received = new Asn1Codec.EntryList();
+      Asn1Codec.PacketFactory.ReadAll(received, bytes.r(), bytes.Q());
+      long date = ((Asn1Codec.LiteralDataPacket)received[0]).GetModificationDate();
+      Assert.InRange(date, now - 5000, now + 5000);
+    }
   }
 }

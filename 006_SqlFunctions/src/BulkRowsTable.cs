@@ -123,7 +123,7 @@ namespace SqlFunctions
 
                 foreach (ColumnInfo info in cols)
                 {
-                    if (col.Length() > 0)
+                    if (col.GetLength() > 0)
                     {
                         col.Append(", ");
                         values.Append(", ");
@@ -142,7 +142,7 @@ namespace SqlFunctions
                     {
                         type = 16;
                     }
-                    Object value = ConvertValue(row.GetValue(name), type, 0);
+                    Object value = ConvertValue(row.GetString(name), type, 0);
                     
                     paraColl.Add(new QueryParameter(paramName, info.GetDataType(), value));
                 }

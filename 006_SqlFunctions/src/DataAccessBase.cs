@@ -107,14 +107,14 @@ namespace SqlFunctions {
       ExtraInfoMap dbp = new ExtraInfoMap();
       dbp.a("@info", "1");
       string fpath = ResolveFilePath(fname, isHeader);
-      ExpressionList<Binding> ors = ExecuteRows(null, null, 0, fpath, dbp, 1, ExecuteMode.d);
+      ExpressionList<Binding> ors = ExecuteRows(null, null, 0, fpath, dbp, 1, ExecuteMode.Info);
       return ors;
     }
 
     public ExpressionList<Binding> ExecuteSql(string query) {
       ExtraInfoMap dbp = new ExtraInfoMap();
       dbp.a("@info", "1");
-      ExpressionList<Binding> ors = ExecuteRows(null, null, 0, query, dbp, 1, ExecuteMode.d);
+      ExpressionList<Binding> ors = ExecuteRows(null, null, 0, query, dbp, 1, ExecuteMode.Info);
       return ors;
     }
 
@@ -379,7 +379,7 @@ namespace SqlFunctions {
           if (isCommand) {
             ColumnInfoCollection idfo = st.GetInfo();
             // A command with no column info produces an empty reader with zero affected rows.
-            if (idfo.m() == 0) {
+            if (idfo.Contains() == 0) {
               return new EmptyDataReader(0);
             }
             else {
@@ -401,7 +401,7 @@ namespace SqlFunctions {
                 if (rows.GetCount() > 0) {
                   // The DELETEBY value on the first row lists the key columns; for example "a,b"
                   // selects "[a], [b]".
-                  String deleteBy = rows.GetAt(0).pK("DELETEBY");
+                  String deleteBy = rows.GetAt(0).GetString("DELETEBY");
                   if (!Utilities.IsNullOrEmpty(deleteBy)) {
                     string[] fs = Utilities.SplitChar(deleteBy, true, ',');
                     for (int i = 0; i < fs.Length; i++) {
@@ -457,8 +457,8 @@ namespace SqlFunctions {
       if (rows != null && rows.GetCount() > 0) {
         // The affectedrows count is used only when the first row is marked as a non-query;
         // otherwise 1 is used.
-        if (rows.GetAt(0).pK("@isnonquery") != null) {
-          affectedRows = Utilities.ParseInt(rows.GetAt(0).pK("affectedrows"), 1);
+        if (rows.GetAt(0).GetString("@isnonquery") != null) {
+          affectedRows = Utilities.ParseInt(rows.GetAt(0).GetString("affectedrows"), 1);
         }
 
         SqlParser parser = ColumnMetadataVisitor.CreateColumnSelectParser(rows.GetAt(0), table);
@@ -612,14 +612,14 @@ namespace SqlFunctions {
         }
 
         if (maxThreads == 1 || !Utilities.IsNullOrEmpty(connection.GetConnectionProperty("HTTPTestFile"))) {
-          return new SequentialPagedQuery(this, connection, FindParentStatement(), query, qpc, maxRows, etn, execType, ExecuteMode.g, s);
+          return new SequentialPagedQuery(this, connection, FindParentStatement(), query, qpc, maxRows, etn, execType, ExecuteMode.Query, s);
         }
         else {
-          return new ThreadedPagedQuery(this, connection, FindParentStatement(), query, qpc, maxRows, etn, execType, ExecuteMode.g, s);
+          return new ThreadedPagedQuery(this, connection, FindParentStatement(), query, qpc, maxRows, etn, execType, ExecuteMode.Query, s);
         }
       }
       else {
-        return new SequentialPagedQuery(this, connection, FindParentStatement(), query, qpc, maxRows, etn, execType, ExecuteMode.g, s);
+        return new SequentialPagedQuery(this, connection, FindParentStatement(), query, qpc, maxRows, etn, execType, ExecuteMode.Query, s);
       }
     }
     

@@ -1,0 +1,56 @@
+using System.Net;
+using System.Net.Sockets;
+
+namespace Asn1Codec
+{
+	internal static partial class SocketHelper
+	{
+		/// <summary>The address of the socket's remote end.</summary>
+		internal static string P(Socket socket)
+		{
+			return ((IPEndPoint)socket.RemoteEndPoint).Address.ToString();
+		}
+
+		/// <summary>The port of the socket's remote end.</summary>
+		internal static int z(Socket socket)
+		{
+			return ((IPEndPoint)socket.RemoteEndPoint).Port;
+		}
+
+		/// <summary>The port of the socket's local end.</summary>
+		internal static int N(Socket socket)
+		{
+			return ((IPEndPoint)socket.LocalEndPoint).Port;
+		}
+
+		/// <summary>The address of the socket's local end.</summary>
+		internal static string g(Socket socket)
+		{
+			return ((IPEndPoint)socket.LocalEndPoint).Address.ToString();
+		}
+
+		/// <summary>This machine's host name.</summary>
+		internal static string i()
+		{
+			return Dns.GetHostName();
+		}
+
+		/// <summary>Every address the host name resolves to.</summary>
+		internal static string[] Q(string host)
+		{
+			IPAddress[] addresses = Dns.GetHostAddresses(host);
+			string[] result = new string[addresses.Length];
+			for (int i = 0; i < addresses.Length; i++)
+			{
+				result[i] = addresses[i].ToString();
+			}
+			return result;
+		}
+
+		/// <summary>The first address the host name resolves to, IPv6 or IPv4 as asked.</summary>
+		internal static string B(string host, bool ipv6)
+		{
+			return ArrayCopyHelper.d(host, ipv6);
+		}
+	}
+}
