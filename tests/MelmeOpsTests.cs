@@ -359,6 +359,11 @@ namespace MelmeTro.Tests
       var loud = Melmetro.Run("odataGetLicenseInfo", "-silent", "false");
       Assert.Equal(1, loud.code);
       Assert.Contains("No licence is installed", loud.output + loud.error);
+
+      // Publishing asks the licence first.
+      var publish = Melmetro.Run("apiserverPublish");
+      Assert.Equal(1, publish.code);
+      Assert.Contains("No licence is installed", publish.output + publish.error);
     }
 
     [Fact]
