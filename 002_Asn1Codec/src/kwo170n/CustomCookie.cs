@@ -5,7 +5,7 @@ namespace kwo170n
     /// <summary>
     /// 自定义Cookie类，存储键值对和Cookie存续期状态
     /// </summary>
-    internal sealed class CustomCookie : RdE
+    internal sealed class CustomCookie : Asn1Codec.KeyBase
     {
         /// <summary>
         /// 会话Cookie类型常量

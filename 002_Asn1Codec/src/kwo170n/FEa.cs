@@ -2,7 +2,7 @@ using System;
 
 namespace kwo170n {
     /// <summary>This class represents a PGP key. A key is a pair of a public key and a secret key. A null value indicates that the part is not available.</summary>
-    internal sealed class FEa : RdE {
+    internal sealed class FEa : Asn1Codec.KeyBase {
         private Fi.zr state;
         /// <summary>Public key (maybe null).</summary>
         private FRQ publicKey;

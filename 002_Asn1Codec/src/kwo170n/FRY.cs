@@ -16,7 +16,7 @@ namespace kwo170n
     /// <summary>
     /// Key ring entry holding one FRZ key and a list of signatures.
     /// </summary>
-    internal sealed class FRY : RdE, ICloneable
+    internal sealed class FRY : Asn1Codec.KeyBase, ICloneable
     {
         private FRZ m_key;
         private RLO.k m_info;

@@ -16,7 +16,7 @@ namespace kwo170n
     /// User ID record: the user ID, its own signature, further signatures, and per-signature trust
     /// bytes and texts.
     /// </summary>
-    internal sealed class FRj : RdE, ICloneable
+    internal sealed class FRj : Asn1Codec.KeyBase, ICloneable
     {
         private int m_status;
         private FFS m_signature;

@@ -1091,7 +1091,7 @@ namespace kwo170n
                 {
                     break;
                 }
-                RdE rdE = (RLj)ab.i(num);
+                Asn1Codec.KeyBase rdE = (RLj)ab.i(num);
                 flag = aR.h<string>(((RLj)rdE).T(), '$', 'A') > 0;
                 if (flag)
                 {

@@ -4,7 +4,7 @@ namespace kwo170n
   using System.Collections;
   
   
-  internal abstract class RZw : RdE
+  internal abstract class RZw : Asn1Codec.KeyBase
   {
     
     private Fpd critical;

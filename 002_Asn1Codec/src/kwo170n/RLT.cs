@@ -4,7 +4,7 @@ namespace kwo170n
     /// Immutable directory entry. Clone is shallow, which is enough because the fields are values
     /// and strings.
     /// </summary>
-    internal sealed class RLT : RdE
+    internal sealed class RLT : Asn1Codec.KeyBase
     {
         private long m_date;
 

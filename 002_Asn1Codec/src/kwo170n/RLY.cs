@@ -8,7 +8,7 @@ namespace kwo170n
 	/// Holds three strings; Clone copies the fields, and since strings are immutable the copy is
 	/// fully separate.
 	/// </summary>
-	internal class RLY : RdE
+	internal class RLY : Asn1Codec.KeyBase
 	{
 		protected internal string j;
 

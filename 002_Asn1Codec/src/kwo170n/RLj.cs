@@ -9,7 +9,7 @@ namespace kwo170n
 	/// <summary>
 	/// Holds a name with free text that can be extended word by word.
 	/// </summary>
-	internal sealed class RLj : RdE
+	internal sealed class RLj : Asn1Codec.KeyBase
 	{
 		private EdY.adl key;
 

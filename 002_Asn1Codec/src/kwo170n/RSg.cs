@@ -3,7 +3,7 @@ namespace kwo170n
 	/// <summary>
 	/// Holds named binary content plus a flag that is false unless set by the constructor.
 	/// </summary>
-	internal sealed class RSg : RdE
+	internal sealed class RSg : Asn1Codec.KeyBase
 	{
 		private byte[] content;
 		private CH.w options;

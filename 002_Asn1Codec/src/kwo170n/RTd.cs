@@ -39,7 +39,7 @@ namespace kwo170n {
 			Fh(true);
 			flag = !hak.qf();
 			if (!flag) {
-				RdE rdE = new RSS(hak.qC(), hak.qS(), hak.qv(), hak.qO());
+				Asn1Codec.KeyBase rdE = new RSS(hak.qC(), hak.qS(), hak.qv(), hak.qO());
 				dW((object) rdE as RSS);
 				this.YX(0);
 			} else {

@@ -1,6 +1,6 @@
 using System;
 namespace kwo170n {
-	internal sealed class RTv : RdE {
+	internal sealed class RTv : Asn1Codec.KeyBase {
 		private string key;
 		private bool enabled;
 

@@ -3,7 +3,7 @@ namespace kwo170n
 	/// <summary>
 	/// Name/value pair with a kind that defaults to 2.
 	/// </summary>
-	internal sealed class RZS : RdE
+	internal sealed class RZS : Asn1Codec.KeyBase
 	{
 		private int kind;
 		private Fpd name = new Fpd();

@@ -1,6 +1,6 @@
 namespace kwo170n
 {
-  internal sealed class RaR : RdE
+  internal sealed class RaR : Asn1Codec.KeyBase
   {
     private REQ.h declaration;
 

@@ -4,7 +4,7 @@ namespace kwo170n
   using MelmeTro.OdataOps;
   using System;
 
-  internal sealed class Rag : RdE
+  internal sealed class Rag : Asn1Codec.KeyBase
   {
     public Rag()
       : this("", "")

@@ -585,7 +585,7 @@ namespace kwo170n
         }
     }
 
-    internal sealed partial class Raw : RdE
+    internal sealed partial class Raw : Asn1Codec.KeyBase
     {
         internal sealed class aiz
         {
@@ -757,7 +757,7 @@ namespace kwo170n
         
     }
 
-    internal sealed class RaY : RdE
+    internal sealed class RaY : Asn1Codec.KeyBase
     {
         internal string f;
 

@@ -5,7 +5,7 @@ namespace kwo170n
 	/// Holds two private fields of its own plus values in inherited fields. Clone does not copy the
 	/// gel object, so the clone shares it.
 	/// </summary>
-	internal sealed class RdR : RdE
+	internal sealed class RdR : Asn1Codec.KeyBase
 	{
 		private string w;
 

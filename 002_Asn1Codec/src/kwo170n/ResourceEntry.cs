@@ -4,7 +4,7 @@ using Microsoft.VisualBasic.CompilerServices;
 namespace kwo170n
 {
 
-    internal sealed class ResourceEntry : RdE
+    internal sealed class ResourceEntry : Asn1Codec.KeyBase
     {
 
         private string contentType;

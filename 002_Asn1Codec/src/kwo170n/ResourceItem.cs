@@ -4,7 +4,7 @@ using System.Text.RegularExpressions;
 namespace kwo170n
 {
 
-    internal sealed class ResourceItem : RdE
+    internal sealed class ResourceItem : Asn1Codec.KeyBase
     {
 
         protected internal string Name;

@@ -4,7 +4,7 @@ namespace kwo170n
 	/// A mail address with a display name, an extra string and a kind from 0 to 2; the setters do
 	/// not check the kind.
 	/// </summary>
-	internal sealed class RpQ : RdE
+	internal sealed class RpQ : Asn1Codec.KeyBase
 	{
 		internal sealed class ail
 		{

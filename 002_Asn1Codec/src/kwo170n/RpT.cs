@@ -5,7 +5,7 @@ namespace kwo170n
 	/// One attribute change: name, raw value bytes and an operation from 0 to 2. With an owner,
 	/// GUID and Sid values are turned between text and bytes.
 	/// </summary>
-	internal sealed class RpT : RdE
+	internal sealed class RpT : Asn1Codec.KeyBase
 	{
 		public const int T = 0;
 		public const int N = 1;

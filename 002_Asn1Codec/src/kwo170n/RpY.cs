@@ -4,7 +4,7 @@ namespace kwo170n
 	/// A record of nine values: eight strings and one long. The six-argument form sets the last
 	/// three strings to empty.
 	/// </summary>
-	internal sealed class RpY : RdE
+	internal sealed class RpY : Asn1Codec.KeyBase
 	{
 		private string fourth;
 		private string eighth;

@@ -4,7 +4,7 @@ namespace kwo170n
 	/// A record of nine values with the long kept in the base field S; the default instance holds
 	/// empty strings and zero.
 	/// </summary>
-	internal sealed class Rpa : RdE
+	internal sealed class Rpa : Asn1Codec.KeyBase
 	{
 		private string thirdText;
 		private string fourthText;

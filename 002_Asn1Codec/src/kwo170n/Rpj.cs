@@ -4,7 +4,7 @@ namespace kwo170n
 	/// <summary>
 	/// A record holding one text value; the default value is empty.
 	/// </summary>
-	internal sealed class Rpj : RdE
+	internal sealed class Rpj : Asn1Codec.KeyBase
 	{
 		private EdY.adl fields = new EdY.adl();
 		public Rpj(string text)

@@ -3,7 +3,7 @@ namespace kwo170n
 	/// <summary>
 	/// Three text parts, each empty by default; nothing changes them after construction.
 	/// </summary>
-	internal sealed class Rpw : RdE
+	internal sealed class Rpw : Asn1Codec.KeyBase
 	{
 		private string thirdPart;
 		private string secondPart;

@@ -2,7 +2,7 @@ using System.Data.SqlTypes;
 
 namespace kwo170n
 {
-	internal sealed class RvS : RdE
+	internal sealed class RvS : Asn1Codec.KeyBase
 	{
 		/// <summary>
 		/// The value starts as empty, never null.

@@ -5,7 +5,7 @@ using System.Text.RegularExpressions;
 
 namespace kwo170n
 {
-	internal class FRS : RdE
+	internal class FRS : Asn1Codec.KeyBase
 	{
 		protected internal const int M = 0;
 

@@ -6,7 +6,7 @@ namespace evdefen.api{
 	/// <summary>
 	/// EDM Function
 	/// </summary>
-	sealed internal class RTO : RdE
+	sealed internal class RTO : Asn1Codec.KeyBase
 	{
 		private string roleType;
 		private string returnType;

@@ -6,7 +6,7 @@ namespace evdefen.api{
 	/// <summary>
 	/// EDM Property declaration
 	/// </summary>
-	sealed internal class RTX : RdE
+	sealed internal class RTX : Asn1Codec.KeyBase
 	{
 		private string alias;
 		private bool isNull;
