@@ -6,7 +6,7 @@ namespace evdefen.api{
 	/// <summary>
 	/// Sortable object
 	/// </summary>
-	sealed internal class RTB : Asn1Codec.KeyBase
+	sealed internal class RTB : RdE
 	{
 		/// <summary>
 		/// Type picks the quoting in RTa.Serialize: 2 and unknown types are quoted.

@@ -6,7 +6,7 @@ namespace evdefen.api{
 	/// <summary>
 	/// One referential constraint: a local property and the property it references.
 	/// </summary>
-	sealed internal class RTC : Asn1Codec.KeyBase
+	sealed internal class RTC : RdE
 	{
 		private string property;
 		private EdY.adl referenced;

@@ -215,7 +215,7 @@ namespace evdefen.api{
 		
 		public string GetCurrentReferencedProperty()
 		{
-			Asn1Codec.KeyBase v4;
+			RdE v4;
 			object v3;
 			if(this.hlw >= this.constraints.v())
 			{

@@ -6,7 +6,7 @@ namespace evdefen.api{
 	/// <summary>
 	/// EDM Function
 	/// </summary>
-	sealed internal class RTO : Asn1Codec.KeyBase
+	sealed internal class RTO : RdE
 	{
 		private string roleType;
 		private string returnType;

@@ -6,7 +6,7 @@ namespace evdefen.api{
 	/// <summary>
 	/// JSON Node
 	/// </summary>
-	sealed internal class RTQ : Asn1Codec.KeyBase
+	sealed internal class RTQ : RdE
 	{
 		/// <summary>
 		/// A name starting with '[' that also holds ']' is an array. Otherwise it is an object when

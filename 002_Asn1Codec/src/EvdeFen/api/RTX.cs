@@ -6,7 +6,7 @@ namespace evdefen.api{
 	/// <summary>
 	/// EDM Property declaration
 	/// </summary>
-	sealed internal class RTX : Asn1Codec.KeyBase
+	sealed internal class RTX : RdE
 	{
 		private string alias;
 		private bool isNull;

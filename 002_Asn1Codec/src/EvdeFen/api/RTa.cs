@@ -9,7 +9,7 @@ namespace evdefen.api{
 	/// <summary>
 	/// Serialize JSON
 	/// </summary>
-	sealed internal class RTa : Asn1Codec.KeyBase
+	sealed internal class RTa : RdE
 	{
 		/// <summary>
 		/// Set after a value or a closed container so the next item written is preceded by a comma;
