@@ -1,3 +1,5 @@
+using kwo170n;
+
 namespace APIServer.Cms
 {
     internal sealed class ContentInfo : RgT
