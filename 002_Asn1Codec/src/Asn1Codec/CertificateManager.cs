@@ -568,7 +568,7 @@ namespace Asn1Codec
     internal void CreateKeyContainer(string keySetName)
     {
       string providerName = this.cryptoProvider;
-      uint providerTypeFlag = CryptoProvider.MapProviderType(ref providerName);
+      uint providerTypeFlag = Ciphers.CryptoKeyContainer.GetProviderType(ref providerName);
 
       if (this.IsAvailable())
       {
@@ -640,7 +640,7 @@ namespace Asn1Codec
     internal void DeleteKeyContainer(string keySetName)
     {
       string providerName = this.cryptoProvider;
-      uint providerTypeFlag = CryptoProvider.MapProviderType(ref providerName);
+      uint providerTypeFlag = Ciphers.CryptoKeyContainer.GetProviderType(ref providerName);
 
       if (this.IsAvailable())
       {
@@ -671,16 +671,16 @@ namespace Asn1Codec
       {
         ByteBuilder pemCer = new ByteBuilder();
         CAPIBlob subjectBlob = new CAPIBlob();
-        CryptoProvider kp = new CryptoProvider();
+        Ciphers.CryptoKeyContainer kp = new Ciphers.CryptoKeyContainer();
         try
         {
-          kp.AcquireContext(this.cryptoProvider, keySetName);
+          kp.AcquireContextWithContainer(this.cryptoProvider, keySetName);
           kp.GetUserKey(this.keyType);
         }
         catch
         {
           this.CreateKeyContainer(keySetName);
-          kp.AcquireContext(this.cryptoProvider, keySetName);
+          kp.AcquireContextWithContainer(this.cryptoProvider, keySetName);
           kp.GetUserKey(this.keyType);
         }
 
@@ -749,7 +749,7 @@ namespace Asn1Codec
       }
 
       string providerName = this.cryptoProvider;
-      uint providerTypeFlag = CryptoProvider.MapProviderType(ref providerName);
+      uint providerTypeFlag = Ciphers.CryptoKeyContainer.GetProviderType(ref providerName);
 
       CspKeyContainerInfo ci = new CspKeyContainerInfo(new CspParameters((int)providerTypeFlag, providerName, keySetName));
       if (!ci.Accessible)
@@ -880,7 +880,7 @@ namespace Asn1Codec
         int len = managedBuffer.Length - 1;
         state.writer = new StringWriter();
 
-        CryptoProvider check = new CryptoProvider();
+        Ciphers.CryptoKeyContainer check = new Ciphers.CryptoKeyContainer();
         check.AcquireContextInternal(this.cryptoProvider, (string)null, contextFlags);
         string containerName = "";
 
@@ -889,7 +889,7 @@ namespace Asn1Codec
           base.ThrowPendingErrors();
           enumFlags = 0u;
           containerName = ReadNullTerminatedString(managedBuffer);
-          CryptoProvider container = new CryptoProvider();
+          Ciphers.CryptoKeyContainer container = new Ciphers.CryptoKeyContainer();
           try
           {
             container.AcquireContextInternal(this.cryptoProvider, containerName, 0u);
@@ -914,17 +914,17 @@ namespace Asn1Codec
       return BufferHelper.z(t, 0, z);
     }
 
-    internal void WriteKeyParameters(CryptoProvider provider, int keySpec, string containerName)
+    internal void WriteKeyParameters(Ciphers.CryptoKeyContainer provider, int keySpec, string containerName)
     {
-      if (provider.LoadUserKey(keySpec) && provider.l() != IntPtr.Zero)
+      if (provider.TryGetUserKey(keySpec) && provider.GetKeyHandle() != IntPtr.Zero)
       {
         int bitLength = 0;
         byte[] managedBuffer = new byte[1000];
         int len = managedBuffer.Length;
         string algorithm = "";
-        if (WinSSL.CryptGetKeyParam.Invoke(provider.l(), 7u, managedBuffer, ref len, 0u))
+        if (WinSSL.CryptGetKeyParam.Invoke(provider.GetKeyHandle(), 7u, managedBuffer, ref len, 0u))
           algorithm = MelmeTro.help.odata.IfHelpPage.NormalizeValue<string>(CrcVerifyStream.FindOidName(3u, managedBuffer, 0, 238, 'ù'), 964, 'Π');
-        if (WinSSL.CryptGetKeyParam.Invoke(provider.l(), 9u, managedBuffer, ref len, 0u))
+        if (WinSSL.CryptGetKeyParam.Invoke(provider.GetKeyHandle(), 9u, managedBuffer, ref len, 0u))
           bitLength = BridgeException.ReadInt32(managedBuffer, 0, 738, 646);
         LogEntry(containerName, keySpec, algorithm, bitLength);
       }
