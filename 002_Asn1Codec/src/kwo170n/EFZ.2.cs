@@ -9,7 +9,7 @@ namespace kwo170n
 		{
 			internal string O;
 
-			internal RFC h;
+			internal Asn1Codec.EcDomainParameters h;
 		}
 	}
 }
