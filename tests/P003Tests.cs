@@ -100,7 +100,7 @@ namespace MelmeTro.Tests
     /// <summary>
     /// ServerListener reads WelviVel.xml three folders above its assembly and serves the folder above its
     /// bin on the PlainPort it names; a gateway that fails to start leaves the HTTP listener up; Stop closes
-    /// the port. The program is loaded from such a layout.
+    /// the port; a setting saved goes back to the file. The program is loaded from such a layout.
     /// </summary>
     [Fact]
     public void ServerListenerStartsFromWelviVelXml()
@@ -137,6 +137,11 @@ namespace MelmeTro.Tests
       }
       Assert.False(listener.IsListening);
       Assert.ThrowsAny<WebException>(() => Get("http://127.0.0.1:" + port + "/hello.rsd"));
+      // A setting saved goes back to WelviVel.xml under its display name, and reads back whatever its case.
+      Assert.Equal("9443", listener.SaveSetting("sslport", "9443"));
+      string saved = File.ReadAllText(Path.Combine(root, "WelviVel.xml"));
+      Assert.Contains("<SSLPort>9443</SSLPort>", saved);
+      Assert.Contains("<PlainPort>" + port + "</PlainPort>", saved);
       try { Directory.Delete(root, true); } catch (IOException) { }
     }
 
@@ -147,6 +152,13 @@ namespace MelmeTro.Tests
       public bool Start() { return listener.Start(true); }
       public void Stop() { listener.Stop(); }
       public bool IsListening { get { return listener.IsListening; } }
+      public string SaveSetting(string name, string value)
+      {
+        var config = new ZalroRex.XmlConfig();
+        config.SetValue(name, value);
+        config.SaveSettings();
+        return new ZalroRex.XmlConfig().GetValue(name.ToUpper());
+      }
     }
   }
 }
