@@ -58,6 +58,8 @@ namespace MelmeTro.Tests
       while (!File.Exists(Path.Combine(repo, "site", "web.config")))
         repo = Path.GetDirectoryName(repo.TrimEnd(Path.DirectorySeparatorChar));
       File.Copy(Path.Combine(repo, "site", "web.config"), Path.Combine(dir, "web.config"));
+      // As in the site: its application (MelmeTro.Global) starts the app's folders on the request thread.
+      File.Copy(Path.Combine(repo, "site", "Global.asax"), Path.Combine(dir, "Global.asax"));
       File.Copy(Melmetro.Exe, Path.Combine(dir, "bin", "melmetro.exe"));
       foreach (string dll in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory, "*.dll"))
         File.Copy(dll, Path.Combine(dir, "bin", Path.GetFileName(dll)));
@@ -112,6 +114,7 @@ namespace MelmeTro.Tests
       while (!File.Exists(Path.Combine(repo, "site", "web.config")))
         repo = Path.GetDirectoryName(repo.TrimEnd(Path.DirectorySeparatorChar));
       File.Copy(Path.Combine(repo, "site", "web.config"), Path.Combine(site, "web.config"));
+      File.Copy(Path.Combine(repo, "site", "Global.asax"), Path.Combine(site, "Global.asax"));
       File.Copy(Melmetro.Exe, Path.Combine(site, "bin", "melmetro.exe"));
       foreach (string dll in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory, "*.dll"))
         File.Copy(dll, Path.Combine(site, "bin", Path.GetFileName(dll)));
