@@ -1,6 +1,6 @@
 namespace Asn1Codec
 {
-    internal partial class OutputStream
+    public partial class OutputStream
     {
         public void y() { this.Close(); }
     }

@@ -10,7 +10,7 @@ namespace Asn1Codec
     /// the data, not 0. It is StreamAdapter under the names its callers use (Available =
     /// ReadLength, Read = ReadBlock, Write = WriteRange/WriteString/WriteLong/WriteChar).
     /// </summary>
-    internal partial class OutputStream
+    public partial class OutputStream
     {
         /// <summary>The wrapped stream.</summary>
         protected internal Stream o;

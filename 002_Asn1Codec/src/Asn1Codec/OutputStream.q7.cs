@@ -1,6 +1,6 @@
 namespace Asn1Codec
 {
-    internal partial class OutputStream
+    public partial class OutputStream
     {
         /// <summary>The length of what the stream holds; for a memory output, the bytes written.</summary>
         public long S()

@@ -2,7 +2,7 @@ using System.Threading;
 
 namespace Asn1Codec
 {
-    internal partial class OutputStream2
+    public partial class OutputStream2
     {
         internal static void M<T0>(ReaderWriterLock rwLock, int waitMs, char key1, int key2)
         {

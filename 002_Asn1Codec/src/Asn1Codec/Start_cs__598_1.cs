@@ -108,7 +108,7 @@ namespace Asn1Codec
         }
     }
 
-    internal sealed class PolicySequenceOf : NodeListBase
+    internal sealed partial class PolicySequenceOf : NodeListBase
     {
         public PolicySequenceOf()
         {
@@ -142,15 +142,6 @@ namespace Asn1Codec
         {
             return new PolicySequence();
         }
-
-        internal sealed class Holder
-        {
-            internal FlexDate Payload;
-
-            internal Holder()
-            {
-            }
-        }//end class Holder
     }//end class PolicySequenceOf
 
     internal sealed class SubjectAltNameSequence : NodeListBase

@@ -6,7 +6,7 @@ namespace EvdeFen.Functions
 	/// <summary>
 	/// This function returns an integer value indicating whether a pattern String occurs in a specified source String
 	/// </summary>
-	public class CONTAINS : DbFunction
+	public partial class CONTAINS : DbFunction
 	{
 		/// <summary>
 		/// This function returns an integer value indicating whether a pattern String occurs in a specified source String
