@@ -999,14 +999,14 @@ namespace Asn1Codec {
             return columns;
         }
 
-        public SDk FindIndexes(string catalog, string schema, string table) {
+        public IndexInfoCollection FindIndexes(string catalog, string schema, string table) {
             table = table != null ? table : "";
             string tableName = SqlMetadataHelper.StripTableMarkers(table);
-            SDk indexes = new SDk();
+            IndexInfoCollection indexes = new IndexInfoCollection();
             if (!string.IsNullOrEmpty(tableName)) {
                 try {
                     EvdeFen.Sql.IndexInfo[] found = GetIndexInfos(catalog, schema, tableName);
-                    indexes = new SDk(found);
+                    indexes = new IndexInfoCollection(found);
                 }
                 catch (Exception ex) {
                     throw new MelmeTro.MIRORELException("ConnectionException", MimeCodecException.GetExceptionText(ex));
@@ -1019,7 +1019,7 @@ namespace Asn1Codec {
                     string tableCatalog = (string)tables.GetCatalogNameByIndex(num);
                     string tableSchema = (string)tables.GetSchemaNameByIndex(num);
                     string name = (string)tables.GetTableNameByIndex(num);
-                    SDk tableIndexes = FindIndexes(tableCatalog, tableSchema, name);
+                    IndexInfoCollection tableIndexes = FindIndexes(tableCatalog, tableSchema, name);
                     indexes.MergeFrom(tableIndexes);
                 }
             }
