@@ -4,7 +4,7 @@ using Asn1Codec;
 using System;
 namespace MelmeTro.Formatters
 {
-    public class current_date : function, MIRORELFormatter
+    public partial class current_date : function, MIRORELFormatter
     { public string Info()
     {
       return "<mirorel:info title='CURRENT_DATE()' desc='Returns the current datetime value.'> " +
