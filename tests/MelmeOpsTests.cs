@@ -377,5 +377,15 @@ namespace MelmeTro.Tests
       Assert.Equal("1,2,3", f.Evaluate(new object[] { json, "$.a" }));
       Assert.Equal("p,q", f.Evaluate(new object[] { json, "$.b[*].n" }));
     }
+
+    [Fact]
+    public void OdataWebStartPreparesTheAppFolderAndStopsAtNoLicence()
+    {
+      // The drivers' OAuth clients are looked up, the app folders made, and the licence check,
+      // which refuses here, does not stop the start.
+      var start = Melmetro.Run("odataWebStart", "-@appdir", dir);
+      Assert.True(start.code == 0, start.output + start.error);
+      Assert.True(Directory.Exists(Path.Combine(dir, "app_data")));
+    }
   }
 }
