@@ -387,5 +387,78 @@ namespace MelmeTro.Tests
       Assert.True(start.code == 0, start.output + start.error);
       Assert.True(Directory.Exists(Path.Combine(dir, "app_data")));
     }
+
+    /// <summary>The data connection a script op reads (context object "connection"), over a db access.</summary>
+    private class AccessConnection : EvdeFen.Sql.IDataConnection
+    {
+      private readonly dbops.RealDbDataAccess access;
+      private readonly Asn1Codec.ObjectHashtable props = new Asn1Codec.ObjectHashtable();
+      public AccessConnection(dbops.RealDbDataAccess access) { this.access = access; }
+      public string GetCatalogName() { return null; }
+      public string GetSchemaName() { return null; }
+      public EvdeFen.Sql.TableInfo[] GetTables(string c, string s, string t) { return access.GetTables(c, s, t); }
+      public EvdeFen.Sql.TableInfo[] GetViews(string c, string s, string t) { return access.GetViews(c, s, t); }
+      public EvdeFen.Sql.ColumnInfo[] GetColumns(string c, string s, string t) { return access.GetColumns(c, s, t); }
+      public EvdeFen.Sql.SpInfo[] GetProcedures(string c, string s, string p) { return access.GetProcedures(c, s, p); }
+      public EvdeFen.Sql.SpParameterInfo[] GetProcedureParameters(string c, string s, string p) { return access.GetProcedureParameters(c, s, p); }
+      public Asn1Codec.TypedList<string> ListConnectionPropertyNames() { return null; }
+      public string GetConnectionProperty(string name) { return (string)props.Get(name); }
+      public void SetConnectionProperty(string name, string value) { props.Put(name, value); }
+      public EvdeFen.Sql.IFunctionResolver GetFunctionResolver() { return null; }
+      public void RegisterFunction(EvdeFen.Sql.IFunction function) { }
+      public EvdeFen.Sql.IFunction ResolveFunction(string name) { return null; }
+      public EvdeFen.Sql.ILogger GetLogger() { return null; }
+    }
+
+    // The engine's SetInput(Hashtable), chosen without naming its System.Web overloads.
+    private static void Inputs(MIRORELEngine engine, System.Collections.Hashtable inputs)
+    {
+      typeof(MIRORELEngine).GetMethod("SetInput", new[] { typeof(System.Collections.Hashtable) }).Invoke(engine, new object[] { inputs });
+    }
+
+    [Fact]
+    public void CreateSchemaWritesTheTablesScriptFromTheDataConnection()
+    {
+      string my = "Server=127.0.0.1;Port=3306;Database=melmetro_test;User ID=melmetro;Password=melmetro-pw;";
+      string table = "ms_people_" + System.Diagnostics.Process.GetCurrentProcess().Id;
+      var props = new Asn1Codec.ObjectHashtable();
+      props.Put("providername", "MySql.Data.MySqlClient");
+      props.Put("connectionstring", my);
+      var access = new dbops.MySQLDataAccess();
+      access.SetConnection(new dbops.RealDbDataConnection(props, null));
+      access.Connect();
+      foreach (var sql in new[] { "DROP TABLE IF EXISTS " + table, "CREATE TABLE " + table + " (id INT PRIMARY KEY, name VARCHAR(40))" })
+        using (var cmd = access.GetDbConnection().CreateCommand()) { cmd.CommandText = sql; cmd.ExecuteNonQuery(); }
+      try
+      {
+        // As the data provider runs its CreateSchema script for a table: the connection is a
+        // context object, the table and file are the script's inputs.
+        string createSchema = Script("CreateSchema.mirorel",
+          "<mirorel:set attr=\"TableName\" value=\"[TableName]\"/><mirorel:set attr=\"FileName\" value=\"[FileName]\"/>" +
+          "<mirorel:set attr=\"GetOp\" value=\"dbQuery\"/><mirorel:set attr=\"rsdattr:cn\" value=\"mdb\"/>" +
+          "<mirorel:call op=\"MelmeTro.core.CreateSchema\"/>\n");
+        var engine = new MIRORELEngine();
+        string file = Path.Combine(dir, table + ".rsd");
+        Inputs(engine, new System.Collections.Hashtable { { "TableName", table }, { "FileName", file } });
+        engine.GetContext().SetObject("connection", new AccessConnection(access));
+        engine.Call(createSchema);
+        string script = File.ReadAllText(file);
+        Assert.Contains("<attr name=\"id\" xs:type=\"int\" key=\"true\"", script);
+        Assert.Contains("<attr name=\"name\" xs:type=\"string\"", script);
+        Assert.Contains("<mirorel:set attr=\"cn\" value=\"mdb\" />", script);
+        Assert.Contains("<mirorel:script method=\"GET\">", script);
+        Assert.DoesNotContain("method=\"POST\"", script);
+
+        Inputs(engine, new System.Collections.Hashtable { { "TableName", table + "_none" }, { "FileName", file } });
+        engine.GetContext().SetObject("connection", new AccessConnection(access));
+        var error = Assert.Throws<MIRORELException>(() => engine.Call(createSchema));
+        Assert.Contains("could not be found", error.Message);
+      }
+      finally
+      {
+        using (var cmd = access.GetDbConnection().CreateCommand()) { cmd.CommandText = "DROP TABLE IF EXISTS " + table; cmd.ExecuteNonQuery(); }
+        access.Disconnect();
+      }
+    }
   }
 }

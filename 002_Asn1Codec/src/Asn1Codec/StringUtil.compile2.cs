@@ -19,5 +19,12 @@ namespace Asn1Codec
                 stream.Close();
             }
         }
+
+        /// <summary>Saves the text (US-ASCII) to a file the same way: written over, or added at its end when
+        /// append is set.</summary>
+        internal static void t(MIRORELContext context, string text, string path, bool append)
+        {
+            t(context, System.Text.Encoding.ASCII.GetBytes(text), path, !append, append);
+        }
     }
 }
