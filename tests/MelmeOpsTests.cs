@@ -386,6 +386,13 @@ namespace MelmeTro.Tests
       var start = Melmetro.Run("odataWebStart", "-@appdir", dir);
       Assert.True(start.code == 0, start.output + start.error);
       Assert.True(Directory.Exists(Path.Combine(dir, "app_data")));
+
+      // The start registers the licence handler: the API operations' check asks it, and it refuses.
+      string select = Script("select.mirorel",
+        "<mirorel:call op=\"odataWebStart\"/>\n<mirorel:set attr=\"table\" value=\"people\"/><mirorel:call op=\"apiSelect\"><mirorel:push/></mirorel:call>\n");
+      var refused = Melmetro.Run(select, "-@appdir", dir);
+      Assert.Equal(1, refused.code);
+      Assert.Contains("No licence is installed", refused.output + refused.error);
     }
 
     /// <summary>The data connection a script op reads (context object "connection"), over a db access.</summary>
