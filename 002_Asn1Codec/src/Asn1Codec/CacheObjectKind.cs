@@ -7,6 +7,11 @@ namespace Asn1Codec
   {
     Tables,
     Views,
-    All
+    All,
+    // The names the metadata cache's callers use.
+    Table = Tables,
+    View = Views,
+    n = Tables,
+    v = Views
   }
 }
