@@ -260,7 +260,7 @@ namespace MelmeTro.Tests
       Admin("POST", "/src/connectionInfo.rsd?@json", "Name=mdb&ProviderName=MySql.Data.MySqlClient&ConnectionString=" + Uri.EscapeDataString(conn));
       string answer = ApiGet("127.0.0.1", NewUserToken("carol"), "people");
       // No licence is installed: the check apiSelect makes before it reads refuses.
-      Assert.Contains("License handler must be set.", answer);
+      Assert.Contains("No licence is installed for this application.", answer);
     }
 
     // A resource that reads a table of the stored connection "mdb" through the db operations.
