@@ -7,7 +7,7 @@ using AnnotationSource = Asn1Codec.FeedElement;
 
 namespace Ciphers
 {
-	class Adler32 : Checksum
+	partial class Adler32 : Checksum
 	{
 		internal int SumA;
 
@@ -49,10 +49,6 @@ namespace Ciphers
 				array[i] = (byte)(num >> 24 - 8 * i & 0xFF);
 			}
 			return array;
-		}
-		internal static int GetListCount<T0>(T0 list, int key1, int key2) where T0 : System.Collections.ArrayList
-		{
-			return list.Count;
 		}
 	}
 	class AesKeyStrength

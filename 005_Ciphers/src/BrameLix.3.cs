@@ -119,7 +119,7 @@ namespace Ciphers {
   } // END class ProfileProvider
 
   // Script and template cache settings.
-  internal sealed class CacheProvider : ItemAttributeBase {
+  internal sealed partial class CacheProvider : ItemAttributeBase {
     private GroupAccess.HostHolder HostScope;
 
     public const string MirorelKey = "_mirorel";
@@ -239,12 +239,6 @@ namespace Ciphers {
       }
     }
 
-    internal static int EvaluateClientTrust(byte[][] chain, short key1, int key2) {
-      if ((key1 ^ key2) - 79 == 0) {
-        return nsoftware.Sys.Internal.Public.CFLib.ClientTrustEvaluate(chain);
-      }
-      return key2;
-    }
   } // END class CacheProvider
 
   // Request context attributes.

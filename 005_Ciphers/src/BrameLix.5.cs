@@ -354,10 +354,6 @@ ChaCha20Core.EncryptBytes(ago, ahy, Y, agx, b);
 b += ago.Length;
 b %= 64;
 }
-	internal static bool IsSurrogatePairs(char high, char low, int key1, int key2)
-	{
-		return char.IsSurrogatePair(high, low);
-	}
 }
 internal sealed partial class Block64Cipher : DecryptionModeBase
 {

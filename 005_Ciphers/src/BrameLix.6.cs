@@ -85,25 +85,9 @@ namespace Ciphers
             {
             }
         }
-        internal static string ReadErrorMessage<T0>(T0 exception, int key1, int key2) where T0 : MelmeTro.MIRORELException
-        {
-            return exception.GetMessage();
-        }
 
-        internal static string FormatValue<T0>(ref System.DateTime value, T0 format, int key1, int key2) where T0 : class
-        {
-            return value.ToString((string)(object)format);
-        }
 
-        internal static int GetLarger(int first, int second, int key1, int key2)
-        {
-            return System.Math.Max(first, second);
-        }
 
-        internal static void StampLastWrite<T0>(T0 info, System.DateTime time, int key1, int key2) where T0 : System.IO.FileSystemInfo
-        {
-            info.LastWriteTime = time;
-        }
     }
 
     internal sealed partial class UshortKeyModeTransform : DecryptionModeBase
@@ -129,10 +113,6 @@ namespace Ciphers
         protected override void EncryptOrDecryptBlock()
         {
             IdeaCipher.CipherBlock(ago, A);
-        }
-        internal static char ToUpperChar(char c, int key1, int key2)
-        {
-            return char.ToUpper(c);
         }
     }
 
@@ -225,10 +205,6 @@ namespace Ciphers
             // built.
             MaskingHelper.MaskWithRandomSource(ago, J);
         }
-        internal static long GetStreamLength<T0>(T0 stream, int key1, int key2) where T0 : System.IO.Stream
-        {
-            return stream.Length;
-        }
     }
 
     internal sealed partial class ExpandedKeyTransform : EncryptionModeBase
@@ -299,10 +275,6 @@ namespace Ciphers
             {
                 ExpandedKeySchedule.W(ago, y, n.y, n.m);
             }
-        }
-        internal static int ParseInt<T0>(T0 text, System.Globalization.NumberStyles style, int key1, int key2) where T0 : class
-        {
-            return int.Parse((string)(object)text, style);
         }
     }
 

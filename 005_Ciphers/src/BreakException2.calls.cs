@@ -11,5 +11,9 @@ namespace Ciphers
 		{
 			return string.Concat(parts);
 		}
-	}
+			internal static MethodInfo FindMethod<T0, T1>(T0 type, T1 name, Type[] types, int key, int salt) where T0 : Type where T1 : class
+		{
+			return type.GetMethod((string)(object)name, types);
+		}
+}
 }

@@ -9,7 +9,7 @@ namespace Ciphers
     /// Base for the ElGamal implementation. Modulus, Generator and PublicValue live here so the
     /// factory and its subclasses share them.
     /// </summary>
-    internal abstract class ByteWriter : AsymmetricAlgorithm
+    internal abstract partial class ByteWriter : AsymmetricAlgorithm
     {
         internal CipherKey Modulus;
         internal CipherKey Generator;
@@ -73,10 +73,6 @@ namespace Ciphers
             internal KeyData()
             {
             }
-        }
-        internal static void H<T0>(T0 stream, byte value, int key1, int key2) where T0 : System.IO.Stream
-        {
-            stream.WriteByte(value);
         }
         internal sealed class Poly1305State
         {

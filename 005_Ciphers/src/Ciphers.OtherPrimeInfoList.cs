@@ -4,7 +4,7 @@ namespace Ciphers {
 /// <summary>
 /// A SEQUENCE of OtherPrimeInfo entries, encoded in list order.
 /// </summary>
-internal sealed class OtherPrimeInfoList : SegmentGroup {
+internal sealed partial class OtherPrimeInfoList : SegmentGroup {
   public OtherPrimeInfoList()
    {
     Tag = 48;
@@ -37,9 +37,5 @@ internal sealed class OtherPrimeInfoList : SegmentGroup {
     return new OtherPrimeInfo();
   }
 
-  internal static string FormatText<T0>(T0 text, int key1, int key2) where T0 : class
-  {
-    return ((string)(object)text).ToUpper();
-  }
 } //OtherPrimeInfoList 
 } //namespace

@@ -2,7 +2,7 @@ using System;
 
 namespace Ciphers
 {
-    internal sealed class CompositeEncoder : Asn1Element
+    internal sealed partial class CompositeEncoder : Asn1Element
     {
         internal CertificateExtensionEncoder headerEncoder;
         internal ContentInfo itemEncoder;
@@ -70,13 +70,6 @@ namespace Ciphers
             this.parseState.h = optionalChecked;
         }
 
-        internal static void CollectGarbage(int code, short flag)
-        {
-            if ((flag ^ code) == 81)
-            {
-                GC.Collect();
-            }
-        }
 
         internal static bool TryCreateUri<T0>(T0 text, UriKind kind, ref Uri result, short check, short key) where T0 : class
         {

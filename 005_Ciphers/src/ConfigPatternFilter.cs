@@ -1,7 +1,7 @@
 namespace Ciphers {
 
   // Accepts entries with an extension whose name matches the pattern.
-  internal sealed class ConfigPatternFilter : FilterBase {
+  internal sealed partial class ConfigPatternFilter : FilterBase {
     private HtmlResponseWriter.TagContext pattern;
 
     public ConfigPatternFilter() {
@@ -20,10 +20,6 @@ namespace Ciphers {
       // An entry must have an extension before its name is tested against the pattern, so names
       // without an extension never match, even with the default "*".
       return candidate.HasExtension() && StringUtil.AreEqualNormalized(name, pattern.Text);
-    }
-    internal static System.IO.FileInfo CopyFile<T0, T1>(T0 info, T1 target, int key1, int key2) where T1 : class
-    {
-        return ((System.IO.FileInfo)(object)info).CopyTo((string)(object)target);
     }
   }
 }

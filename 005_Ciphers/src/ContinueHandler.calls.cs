@@ -9,5 +9,9 @@ namespace Ciphers
 		{
 			return date.Millisecond;
 		}
-	}
+			internal static bool I<T0>(T0 thread, int key1, int key2)
+		{
+			return ((System.Threading.Thread)(object)thread).IsAlive;
+		}
+}
 }

@@ -44,10 +44,6 @@ namespace Ciphers
 			builder.Write("throw new MIRORELContinueException(null)").EndStatement();
 		}
 
-		internal static bool I<T0>(T0 thread, int key1, int key2)
-		{
-			return ((System.Threading.Thread)(object)thread).IsAlive;
-		}
 		void Directive.Execute(FeedContext context)
 		{
 			Process(context);

@@ -14,7 +14,7 @@ using Ciphers;
 
 namespace Ciphers
 {
-	internal sealed class DsaKeyReader : DsaKeyBase
+	internal sealed partial class DsaKeyReader : DsaKeyBase
 	{
 		/// <summary>
 		/// Empty or null fields are skipped rather than stored, so a public-only DSAParameters
@@ -52,20 +52,5 @@ namespace Ciphers
 			ValidateDsaKeyData(comment);
 		}
 
-		/// <summary>
-		/// Converts the bytes only when (check2 ^ check1) equals 124; otherwise returns null.
-		/// </summary>
-		internal static byte[] ConvertBytes<T0, T1>(T1 sourceEncoding, T0 targetEncoding, byte[] bytes, int index, int count, short check1, int check2) where T0 : Encoding where T1 : Encoding
-		{
-			byte[] result = null;
-			int num = 0;
-			switch ((check2 ^ check1) - 124 ^ num)
-			{
-				case 0:
-					result = Encoding.Convert(sourceEncoding, targetEncoding, bytes, index, count);
-					break;
-			}
-			return result;
-		}
 	}
 }

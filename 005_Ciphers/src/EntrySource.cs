@@ -3,12 +3,8 @@ namespace Ciphers{
 /// <summary>
 /// Adds no behaviour; every constructor passes its arguments unchanged to TarEntry.
 /// </summary>
-internal sealed class EntrySource:TarEntry{public EntrySource(){}
+internal sealed partial class EntrySource:TarEntry{public EntrySource(){}
 public EntrySource(string g):base(g){}
 public EntrySource(string g,string v):base(g,v){}
 public EntrySource(string g,StreamWrapper v):base(g,v){}
-	internal static object F<T0>(T0 hash, int key1, int key2) where T0 : System.Security.Cryptography.HashAlgorithm
-	{
-		return hash.Hash;
-	}
 }}

@@ -1,5 +1,5 @@
 namespace Ciphers {
-	internal sealed class FeedFetchState : MelmeTro.FeedOps.AsyncState
+	internal sealed partial class FeedFetchState : MelmeTro.FeedOps.AsyncState
 	{
 		public object SyncLock;
 		public long MaxItems = -1L;
@@ -36,10 +36,6 @@ namespace Ciphers {
 			} finally {
 				DefaultCodeBuilder.ReleaseAndSignal<object>(o, 134, 154);
 			}
-		}
-		internal static void ClearTable<T0>(T0 table, int key1, int key2) where T0 : System.Collections.Hashtable
-		{
-			table.Clear();
 		}
 	}
 }

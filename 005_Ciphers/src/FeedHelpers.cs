@@ -9,7 +9,7 @@ using MelmeTro.BeldeVio;
 using MelmeTro.FeedOps;
 
 namespace Ciphers {
-  internal sealed class FeedHelpers
+  internal sealed partial class FeedHelpers
   {
     private const string F = "feed:join";
 
@@ -95,10 +95,6 @@ namespace Ciphers {
       return ret;
     }
 
-    internal static DateTime ToUtcOrDefault(ref DateTime value, int e, char g)
-    {
-      return value.ToUniversalTime();
-    }
 
     internal static StringComparer GetInvariantComparer(int b, int e)
     {

@@ -11,5 +11,9 @@ namespace Ciphers
     {
         return string.Concat(first, second, third);
     }
-	}
+	    internal static void SetThreadName(System.Threading.Thread thread, string name, int key1, int key2)
+    {
+        thread.Name = name;
+    }
+}
 }

@@ -285,10 +285,6 @@ namespace Ciphers
       }
     }
 
-    internal static void SetThreadName(System.Threading.Thread thread, string name, int key1, int key2)
-    {
-        thread.Name = name;
-    }
     void IMetadataHandler.WriteEntry(FeedContext context, AnnotationSource item)
     {
         Commit(context, item);

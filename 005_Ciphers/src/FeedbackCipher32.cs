@@ -27,6 +27,5 @@ namespace Ciphers {
 				TeaCipher2.Decipher(Block, keyBuffer.Words, roundCount);
 		}
 
-		internal static IntPtr GetCertificateChain(IntPtr handle, int key, int check) => CertMgrLib.GetChain(handle);
 	}
 }

@@ -6,7 +6,7 @@ namespace Ciphers
 	/// Walks a gzip-style header one field at a time: each state asks the base buffer for a byte
 	/// count via SetCount, and SetCount(0) means the header is fully consumed.
 	/// </summary>
-	internal sealed class FrameDecoder : StreamBuffer
+	internal sealed partial class FrameDecoder : StreamBuffer
 	{
 		internal const int StateStart = 100;
 		internal const int StateReadMode = 110;
@@ -181,33 +181,7 @@ namespace Ciphers
 			}
 		}
 
-		internal static string DecodeText<T0>(T0 encoding, byte[] bytes, int index, int count, short check1, short check2) where T0 : System.Text.Encoding
-		{
-			// Decodes only when the two check values XOR to 68; otherwise returns null.
-			if ((check1 ^ check2) - 68 != 0)
-			{
-				return null;
-			}
-			return encoding.GetString(bytes, index, count);
-		}
 
-		internal static int GetMonth(ref DateTime date, short check1, char check2)
-		{
-			// When the check values do not XOR to 116, returns 4 instead of the month.
-			if ((check2 ^ check1) - 116 != 0)
-			{
-				return 4;
-			}
-			return date.Month;
-		}
 
-		internal static DateTime GetLastWriteTime<T0>(T0 info, short check1, char check2) where T0 : System.IO.FileSystemInfo
-		{
-			if ((check2 ^ check1) - 116 != 0)
-			{
-				return default(DateTime);
-			}
-			return info.LastWriteTime;
-		}
 	}
 }

@@ -7,7 +7,7 @@ namespace Ciphers
 	/// Passes each item to the registered callback through an accessor; nothing happens when no
 	/// callback is set.
 	/// </summary>
-	internal sealed class ItemCallbackForwarder : IMetadataHandler
+	internal sealed partial class ItemCallbackForwarder : IMetadataHandler
 	{
 		public ItemCallbackForwarder(MIRORELCallback callback)
 		{
@@ -26,10 +26,6 @@ namespace Ciphers
 		}
 
 		private MIRORELCallback callback;
-		internal static System.Reflection.AssemblyName GetAssemblyName<T0>(T0 assembly, int key1, int key2) where T0 : System.Reflection.Assembly
-		{
-			return assembly.GetName();
-		}
 		void IMetadataHandler.WriteEntry(FeedContext context, AnnotationSource item)
 		{
 			ForwardItem(context, item);

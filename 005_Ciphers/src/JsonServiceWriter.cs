@@ -3,7 +3,7 @@ using MelmeTro;
 
 namespace Ciphers
 {
-    internal sealed class JsonServiceWriter : ServiceDocumentWriter
+    internal sealed partial class JsonServiceWriter : ServiceDocumentWriter
     {
         public override void WriteEntry(FeedContext context, AnnotationSource entry)
         {
@@ -92,9 +92,5 @@ namespace Ciphers
         }
 
         private int entryCount = 0;
-        internal static bool IsUpperCaseRule(char c, int key1, int key2)
-        {
-            return char.IsUpper(c);
-        }
     }
 }

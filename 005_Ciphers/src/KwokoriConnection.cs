@@ -1,6 +1,6 @@
 namespace Ciphers
 {
-	internal class ChaCha20Algorithm : CipherBase
+	internal partial class ChaCha20Algorithm : CipherBase
 	{
 		private AssemblyResolver.PositionCounter counter;
 
@@ -78,10 +78,7 @@ namespace Ciphers
 			return new Ciphers.BlockCipher64(key, iv, base.ModeValue, base.PaddingValue, (long)this.counter.P) as System.Security.Cryptography.ICryptoTransform;
 		}//CreateEncryptor
 
-		internal static string ResolvePath<T0>(T0 path, short check1, short check2) where T0 : class
-		{
-			return System.IO.Path.GetFullPath((string)(object)path);
-		}//ResolvePath
+//ResolvePath
 
 		internal static int ExtractSecond(ref System.DateTime value, char check1, char check2)
 		{

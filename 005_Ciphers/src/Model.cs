@@ -3,7 +3,7 @@ using System.IO;
 
 namespace Ciphers {
 	
-	internal class Model {	
+	internal partial class Model {	
 
 		#region Instance Fields
 
@@ -169,9 +169,5 @@ namespace Ciphers {
 		}
 
 		#endregion
-		internal static System.Security.Cryptography.RSAParameters i<T0>(T0 rsa, bool includePrivateParameters, int key1, int key2) where T0 : System.Security.Cryptography.RSA
-		{
-			return rsa.ExportParameters(includePrivateParameters);
-		}
 	}
 }

@@ -4,7 +4,7 @@ using System.Reflection;
 
 namespace Ciphers
 {
-    internal sealed class NameSetCodec : SegmentGroup
+    internal sealed partial class NameSetCodec : SegmentGroup
     {
         public NameSetCodec()
         {
@@ -34,10 +34,6 @@ namespace Ciphers
             return item as Asn1Element;
         }
 
-        internal static bool DirectoryExists<T0>(T0 path, int check1, char check2) where T0 : class
-        {
-            return Directory.Exists((string)(object)path);
-        }
 
         internal static string GetMemberName<T0>(T0 member, int check1, char check2) where T0 : MemberInfo
         {

@@ -15,7 +15,7 @@ namespace Ciphers
 	/// <summary>
 	/// This class contains static information about the product being built.
 	/// </summary>
-    internal static class NativeHelpers
+    internal static partial class NativeHelpers
     {
 	
 
@@ -30,15 +30,6 @@ namespace Ciphers
 	
 		#region Helper methods
 
-		internal static int QuerySecurityAttribute<T>(T handle, ref IntPtr attributes, int check, char key) where T : nsoftware.Sys.Internal.Public.SecHandle
-		{
-			// The call goes through only when key XOR check equals 4; any other pair returns check
-			// itself unchanged, so a caller cannot tell that return from a real status code.
-			int errorCode = (key ^ check) - 4;
-			if (errorCode != 0)
-				return check;
-			return nsoftware.Sys.Internal.Public.SSLSockFilter.QueryContextAttributes(handle, ref attributes);
-		}
 
 		internal static string FormatLongValue<T>(ref long value, T format, char key, int check) where T : class
 		{
@@ -51,15 +42,6 @@ namespace Ciphers
 			return value.ToString((string)(object)format);
 		}
 
-		internal static string SliceString<T>(T text, int start, short check, short key) where T : class
-		{
-			// Slicing runs only when key XOR check equals 107; otherwise null comes back.
-			int errorCode = (key ^ check) - 107;
-			if (errorCode != 0)
-				return null;
-			// Substring throws if start is negative or past the end of text.
-			return ((string)(object)text).Substring(start);
-		}
 		#endregion
 
 		internal sealed class FlagHolder

@@ -1,7 +1,7 @@
 namespace Ciphers {
 
   // Accepts directories whose name matches the pattern.
-  internal sealed class PatternFilter2 : FilterBase {
+  internal sealed partial class PatternFilter2 : FilterBase {
     private string pattern = "*";
 
     public PatternFilter2() {
@@ -22,9 +22,5 @@ namespace Ciphers {
         return reader.Read(buffer, index, count);
     }
 
-    internal static bool ContainsItem<T0, T1>(T0 list, T1 item, int key1, int key2) where T0 : System.Collections.ArrayList
-    {
-        return list.Contains(item);
-    }
   }
 }

@@ -8,7 +8,7 @@ namespace Ciphers
 	/// Reads a PKCS#12 bundle into certificate entries and encrypted key entries; key bags stay
 	/// encrypted until a key is asked for.
 	/// </summary>
-	internal sealed class Pkcs12CertificateStore : CertificateStore2
+	internal sealed partial class Pkcs12CertificateStore : CertificateStore2
 	{
 		private string keyAlgorithm = "";
 		private ObjectList keyEntries = new ObjectList();
@@ -548,10 +548,6 @@ namespace Ciphers
 			}
 		}
 		
-		internal static object ReadArrayListItem<T0>(T0 list, int index, char key1, char key2) where T0 : ArrayList
-		{
-			return ((ArrayList)list)[index];
-		}
 		
 		internal sealed class DecryptContext
 		{

@@ -20,7 +20,7 @@ namespace Ciphers
 	/// Reads SubjectPublicKeyInfo; the algorithm must be the id-ecPublicKey OID, with named or
 	/// explicit curve parameters.
 	/// </summary>
-	internal sealed class PublicEcKeyReader : EcKeyBase
+	internal sealed partial class PublicEcKeyReader : EcKeyBase
 	{
 		public PublicEcKeyReader(byte[] encodedKey, string comment)
 		{
@@ -54,21 +54,6 @@ namespace Ciphers
 			ValidateKey(comment);
 		}
 
-		/// <summary>
-		/// Returns the DER bytes only when (check2 ^ check1) equals 93.
-		/// </summary>
-		internal static byte[] GetDerBytes(IntPtr certificateHandle, char check1, short check2)
-		{
-			byte[] result = null;
-			int num = 0;
-			switch ((check2 ^ check1) - 93 ^ num)
-			{
-				case 0:
-					result = CertLib.GetDEREncoded(certificateHandle) as byte[];
-					break;
-			}
-			return result;
-		}
 
 		/// <summary>
 		/// Matches only when (check2 ^ check1) equals 54; otherwise returns false.
@@ -86,21 +71,5 @@ namespace Ciphers
 			return result;
 		}
 
-		/// <summary>
-		/// Dequeues only when (check2 ^ check1) equals 93; otherwise returns null and leaves the
-		/// queue unchanged.
-		/// </summary>
-		internal static object DequeueItem<T0>(T0 queue, char check1, short check2) where T0 : Queue
-		{
-			object result = null;
-			int num = 0;
-			switch ((check2 ^ check1) - 93 ^ num)
-			{
-				case 0:
-					result = queue.Dequeue();
-					break;
-			}
-			return result;
-		}
 	}
 }

@@ -1,6 +1,6 @@
 namespace Ciphers
 {
-    internal sealed class ReaderAdapter : StreamWrapper
+    internal sealed partial class ReaderAdapter : StreamWrapper
     {
         private AssemblyFileLoader loader;
 
@@ -25,10 +25,6 @@ namespace Ciphers
             // Reads eight bits as one byte value.
             result = this.Owner.O(8);
             return result;
-        }
-        internal static object V(System.Reflection.AssemblyName name, int key1, int key2)
-        {
-            return System.Reflection.Assembly.Load(name);
         }
     }
 }

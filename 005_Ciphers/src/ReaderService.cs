@@ -5,7 +5,7 @@ using System.Web.SessionState;
 using System.Resources;
 
 namespace Ciphers {
-  internal sealed class ReaderService : TarEntry {
+  internal sealed partial class ReaderService : TarEntry {
     public ReaderService() : base() {
     }
     
@@ -47,10 +47,6 @@ namespace Ciphers {
       internal TreeNode End;
       internal int Offset;
       internal int Length;
-    }
-    internal static string ReadToEnd<T0>(T0 reader, int key1, int key2) where T0 : System.IO.TextReader
-    {
-        return reader.ReadToEnd();
     }
   }
 }

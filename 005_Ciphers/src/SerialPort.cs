@@ -318,7 +318,7 @@ namespace Ciphers {
             }
         }
     }
-    internal sealed class OaepParameters : Asn1Element {
+    internal sealed partial class OaepParameters : Asn1Element {
         internal AlgorithmIdentifier Hash = new AlgorithmIdentifier();
         internal MaskGenerationAlgorithm MaskGenParameters = new MaskGenerationAlgorithm();
         internal Asn1IntegerElement SaltLength = new Asn1IntegerElement();
@@ -402,14 +402,8 @@ namespace Ciphers {
             content.SetTag(Tag);
             stream.WriteSegment(content.BuildEncoded());
         }
-        internal static System.DateTime GetTimestamp(int key, short salt) {
-            return System.DateTime.Now;
-        }
         internal static void FillRandomBytes<T0>(T0 generator, byte[] buffer, char key, short salt) where T0 : System.Security.Cryptography.RandomNumberGenerator {
             generator.GetNonZeroBytes(buffer);
-        }
-        internal static void DeleteFile<T0>(T0 file, int key, short salt) where T0 : System.IO.FileSystemInfo {
-            file.Delete();
         }
         internal sealed class KeyWords {
             internal uint[] Words;

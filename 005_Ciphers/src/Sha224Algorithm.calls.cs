@@ -12,5 +12,13 @@ namespace Ciphers
         {
             return nsoftware.Sys.Internal.Public.WinSSL.CertFreeCertificateContext(certContext);
         }
-	}
+	        /// <summary>
+        /// The value is boxed into a non-generic Queue, and the two trailing parameters are
+        /// ignored.
+        /// </summary>
+        internal static void EnqueueValue<T0, T1>(T0 queue, T1 value, int i, short s) where T0 : Queue
+        {
+            queue.Enqueue(value);
+        }
+}
 }

@@ -6,7 +6,7 @@ namespace Ciphers
 	/// Writes to a file and, when a maximum size is set, continues in a new
 	/// numbered part each time that size is reached.
 	///</summary>
-	internal sealed class SplitFileWriter:StreamWrapper
+	internal sealed partial class SplitFileWriter:StreamWrapper
 	{
 		internal new StreamWrapper InnerStream;
 		private long maxSize;
@@ -222,10 +222,6 @@ namespace Ciphers
 			int tempGetPart;
 			tempGetPart = RenameCount;
 			return tempGetPart;
-		}
-		internal static int ToCodePoint(char high, char low, int key1, int key2)
-		{
-			return char.ConvertToUtf32(high, low);
 		}
 	}
 }

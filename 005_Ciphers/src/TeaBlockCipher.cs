@@ -11,7 +11,7 @@ using MelmeTro;
 
 namespace Ciphers
 {
-	internal sealed class TeaBlockCipher : AesCipher
+	internal sealed partial class TeaBlockCipher : AesCipher
 	{
 		/// <summary>
 		/// Reads the 8-byte block as two little-endian words, applies r, x, r with the first,
@@ -78,10 +78,6 @@ namespace Ciphers
 				return value;
 			}
 			return value - amount;
-		}
-		internal static object T<T0, T1>(T1 cache, T0 key, int key1, int key2) where T0 : class
-		{
-			return ((System.Web.Caching.Cache)(object)cache).Get((string)(object)key);
 		}
 	}
 }

@@ -60,7 +60,7 @@ namespace Ciphers {
     /// Four elliptic-curve key values, kept in the order given and returned by the matching
     /// getters.
     /// </summary>
-    internal sealed class EcKeySpec : AlgorithmParams {
+    internal sealed partial class EcKeySpec : AlgorithmParams {
         private Asn1BitStringElement.ElementGroup values;
 
         public EcKeySpec(CipherKey first_, CipherKey second_, CipherKey third_, CipherKey fourth_) {
@@ -87,12 +87,6 @@ namespace Ciphers {
             return values.FourthElement;
         }
 
-        /// <summary>
-        /// Uses the string != operator, which compares contents rather than references.
-        /// </summary>
-        internal static bool IsNotEqual<T0, T1>(T0 first_, T1 second_, int salt_, int seed_) where T0 : class where T1 : class {
-            return (string)(object)first_ != (string)(object)second_;
-        }
 
         internal static WindowsIdentity GetCurrentIdentity(short salt_, short seed_) {
             return WindowsIdentity.GetCurrent();

@@ -186,7 +186,7 @@ namespace Ciphers
 		}
 	}
 
-	internal sealed class BufferedInt64Codec : Int64CodecBase
+	internal sealed partial class BufferedInt64Codec : Int64CodecBase
 	{
 		public override void WriteInt64(long value, byte[] buffer, int position, int length)
 		{
@@ -204,10 +204,6 @@ namespace Ciphers
 			return parameters.IndexOf((string)(object)name);
 		}
 
-		internal static double ParseDouble<T>(T text, short c, char n) where T : class
-		{
-			return double.Parse((string)(object)text);
-		}
 
 		internal sealed class SessionState
 		{

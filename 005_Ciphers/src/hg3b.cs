@@ -2,7 +2,7 @@ using AnnotationSource = Asn1Codec.FeedElement;
 namespace Ciphers {
     using System;
     
-    internal sealed class SequenceEncoder2 : Asn1Element {
+    internal sealed partial class SequenceEncoder2 : Asn1Element {
         internal NameHolder Header = new NameHolder();
         
         internal TaggedEmpty Body = new TaggedEmpty();
@@ -32,21 +32,12 @@ namespace Ciphers {
             return offset;
         }
         
-        static internal System.IO.FileStream OpenFile<T0>(T0 path, System.IO.FileMode mode, System.IO.FileAccess access, System.IO.FileShare share, short key1, short key2) where T0 : class {
-            return System.IO.File.Open(((string)((object)path)), mode, access, share);
-        }
         
         static internal byte[] GetRawCertData<T0>(T0 certificate, short key1, short key2) where T0 : System.Security.Cryptography.X509Certificates.X509Certificate {
             return certificate.GetRawCertData();
         }
         
-        static internal System.Globalization.CultureInfo GetInvariantCulture(short key1, short key2) {
-            return System.Globalization.CultureInfo.InvariantCulture;
-        }
         
-        static internal void SaveExtraBuffers(byte[] data, nsoftware.Sys.Internal.Public.SecBuffer[] buffers, ref int count, char key1, char key2) {
-            nsoftware.Sys.Internal.Public.SSLSockFilter.SaveExtra(data, buffers, ref count);
-        }
         
         internal sealed class EncodingState {
             internal string Label;
@@ -210,13 +201,10 @@ namespace Ciphers {
         }
     }
     
-    internal sealed class TextUtilities : PssSignatureEncoder {
+    internal sealed partial class TextUtilities : PssSignatureEncoder {
         public TextUtilities() {
         }
         
-        static internal int IndexOfChar<T0>(T0 text, char value, int startIndex, int key1, short key2) where T0 : class {
-            return ((string)((object)text)).IndexOf(value, startIndex);
-        }
         
         static internal int AbsoluteValue(int value, int key1, short key2) {
             return System.Math.Abs(value);

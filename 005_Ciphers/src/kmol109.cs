@@ -171,7 +171,7 @@ namespace Ciphers
         /// Fixed snapshot of an asynchronous operation's state and flags; nothing updates them
         /// after construction.
         /// </summary>
-        internal sealed class AsyncResult : IAsyncResult
+        internal sealed partial class AsyncResult : IAsyncResult
         {
                 internal object asyncState;
                 internal bool completedSynchronously;
@@ -223,10 +223,6 @@ namespace Ciphers
                                 // No wait handle is provided, so callers must not block on it.
                                 return null;
                         }
-                }
-                internal static System.DateTime AdvanceDate(ref System.DateTime value, int minutes, int key1, int key2)
-                {
-                    return value.AddMinutes(minutes);
                 }
         }
 }

@@ -361,10 +361,6 @@ namespace Ciphers
 			}
 			return processed;
 		}
-		internal static void ConfigureKeySize<T0>(T0 algorithm, int size, int key1, int key2) where T0 : System.Security.Cryptography.SymmetricAlgorithm
-		{
-			algorithm.KeySize = size;
-		}
 	}
 
 	internal abstract partial class EncryptionModeBase : CipherModeBase

@@ -94,12 +94,5 @@ namespace Ciphers
         }
 
 
-        /// <summary>
-        /// The seeds are unused. The result and status come straight from the chain policy check.
-        /// </summary>
-        internal static bool VerifyChainPolicy<T0>(T0 policyOid, System.IntPtr chainContext, uint flags, int serverType, ref nsoftware.Sys.Internal.Public.CERT_CHAIN_POLICY_STATUS status, char seedA, char seedB) where T0 : class
-        {
-            return nsoftware.Sys.Internal.Public.SSLSockFilter.VerifyCertificateChainPolicy(policyOid as string, chainContext, flags, serverType, ref status);
-        }
     }
 }

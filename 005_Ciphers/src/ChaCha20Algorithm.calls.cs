@@ -1,0 +1,10 @@
+namespace Ciphers
+{
+	internal partial class ChaCha20Algorithm
+	{
+		internal static string ResolvePath<T0>(T0 path, short check1, short check2) where T0 : class
+		{
+			return System.IO.Path.GetFullPath((string)(object)path);
+		}
+	}
+}

@@ -1,0 +1,10 @@
+namespace Ciphers
+{
+	internal sealed partial class PatternFilter2
+	{
+    internal static bool ContainsItem<T0, T1>(T0 list, T1 item, int key1, int key2) where T0 : System.Collections.ArrayList
+    {
+        return list.Contains(item);
+    }
+	}
+}

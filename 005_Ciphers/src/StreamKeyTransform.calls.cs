@@ -1,0 +1,21 @@
+using MelmeTro;
+using Microsoft.Win32;
+using System.Management;
+using System.Net.Security;
+using System.Net.Sockets;
+using System.Runtime.CompilerServices;
+using System.Security.Cryptography;
+using System.Security.Principal;
+using System.Windows.Forms;
+using System;
+
+namespace Ciphers
+{
+	internal sealed partial class StreamKeyTransform
+	{
+        internal static long GetStreamLength<T0>(T0 stream, int key1, int key2) where T0 : System.IO.Stream
+        {
+            return stream.Length;
+        }
+	}
+}
