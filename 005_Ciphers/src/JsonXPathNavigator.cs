@@ -1,3 +1,4 @@
+using ScriptSession = Asn1Codec.ExpectSession;
 namespace Ciphers
 {
 	using System.Globalization;

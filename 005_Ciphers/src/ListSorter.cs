@@ -1,4 +1,6 @@
 using System;
+using ExpressionNode = Asn1Codec.Expression;
+using FormatTemplate = Asn1Codec.FormatParser;
 
 namespace Ciphers
 {

@@ -1,4 +1,5 @@
 using MelmeTro;
+using FeedProcessor = Asn1Codec.FeedRequestHandler;
 
 namespace Ciphers {
     /// <summary>
