@@ -291,5 +291,91 @@ namespace MelmeTro.Tests
       Assert.Equal(1, r.code);
       Assert.Contains("url is required", r.output + r.error);
     }
+
+    [Fact]
+    public void JsonExtractFormatterSelectsByPathInAScript()
+    {
+      string s = Script("json.mirorel",
+        "<mirorel:set attr=\"j\" value=\"{&quot;a&quot;:{&quot;b&quot;:5,&quot;c&quot;:&quot;x&quot;}}\"/>\n" +
+        "<mirorel:set attr=\"v\" value=\"[j | json_extract('/a/b')]\"/>\n" +
+        "<mirorel:set attr=\"w\" value=\"[j | json_extract('$.a.c')]\"/>\n" +
+        "<mirorel:push/>\n");
+      var r = Melmetro.Run(s);
+      Assert.True(r.code == 0, r.output + r.error);
+      Assert.Equal("5", Attr(r.output, "v"));
+      Assert.Equal("x", Attr(r.output, "w"));
+    }
+
+    [Fact]
+    public void SqlFunctionRegistryCallsJsonExtractByName()
+    {
+      EvdeFen.Sql.IFunction f = EvdeFen.Functions.DbFunctions.GetFunctions().Get2("JSON_EXTRACT");
+      Assert.Equal("5", f.Evaluate(new object[] { "{\"a\":{\"b\":5}}", "$.a.b" }));
+      Assert.Equal("2", f.Evaluate(new object[] { "{\"a\":[1,2,3]}", "$.a[1]" }));
+      // An index past the end is an invalid index: no value, not an error.
+      Assert.Null(f.Evaluate(new object[] { "{\"a\":[1,2,3]}", "$.a[7]" }));
+    }
+
+    [Fact]
+    public void GetOAuthAccessTokenRunsTheProvidersOperation()
+    {
+      const string my = "Server=127.0.0.1;Port=3306;Database=melmetro_test;User ID=melmetro;Password=melmetro-pw;";
+      foreach (string sql in new[] { "DROP PROCEDURE IF EXISTS GetOAuthAccessToken",
+        "CREATE PROCEDURE GetOAuthAccessToken(IN AuthMode VARCHAR(20), IN Verifier VARCHAR(40)) SELECT CONCAT('token-', AuthMode, '-', Verifier) AS OAuthAccessToken" })
+      {
+        var q = Melmetro.Run("dbNonQuery", "-driver", "MySql.Data.MySqlClient", "-conn", my, "-query", sql);
+        Assert.True(q.code == 0, q.output + q.error);
+      }
+      try
+      {
+        var r = Melmetro.Run("odataGetOAuthAccessToken", "-connectionString", my, "-providerName", "MySql.Data.MySqlClient",
+          "-AuthMode", "APP", "-Verifier", "v1", "-isolationlevel", "serializable");
+        Assert.True(r.code == 0, r.output + r.error);
+        Assert.Equal("token-APP-v1", Attr(r.output, "oauthaccesstoken"));
+        Assert.Matches(@"^\d{13}$", Attr(r.output, "tokentimestamp"));
+
+        var none = Melmetro.Run("odataGetOAuthAccessToken", "-AuthMode", "APP");
+        Assert.Equal(1, none.code);
+        Assert.Contains("connection string and the provider are required", none.output + none.error);
+      }
+      finally
+      {
+        Melmetro.Run("dbNonQuery", "-driver", "MySql.Data.MySqlClient", "-conn", my, "-query", "DROP PROCEDURE IF EXISTS GetOAuthAccessToken");
+      }
+    }
+
+    [Fact]
+    public void LicenceOperationsFindNoLicence()
+    {
+      var check = Melmetro.Run("odataCheckLicense");
+      Assert.Equal(1, check.code);
+      Assert.Contains("No licence is installed", check.output + check.error);
+
+      var info = Melmetro.Run("odataGetLicenseInfo");
+      Assert.True(info.code == 0, info.output + info.error);
+      Assert.Equal("true", Attr(info.output, "isfree"));
+      Assert.Equal("false", Attr(info.output, "canpublish"));
+
+      var loud = Melmetro.Run("odataGetLicenseInfo", "-silent", "false");
+      Assert.Equal(1, loud.code);
+      Assert.Contains("No licence is installed", loud.output + loud.error);
+
+      // Publishing asks the licence first.
+      var publish = Melmetro.Run("apiserverPublish");
+      Assert.Equal(1, publish.code);
+      Assert.Contains("No licence is installed", publish.output + publish.error);
+    }
+
+    [Fact]
+    public void JsonExtractCountsBackFromLastAndJoinsWildcardMatches()
+    {
+      EvdeFen.Sql.IFunction f = EvdeFen.Functions.DbFunctions.GetFunctions().Get2("JSON_EXTRACT");
+      string json = "{\"a\":[1,2,3],\"b\":[{\"n\":\"p\"},{\"n\":\"q\"}]}";
+      Assert.Equal("3", f.Evaluate(new object[] { json, "$.a[last()]" }));
+      Assert.Equal("2", f.Evaluate(new object[] { json, "$.a[last()-1]" }));
+      // An array of scalars reads as its values joined by commas; [*] joins the matches in each element.
+      Assert.Equal("1,2,3", f.Evaluate(new object[] { json, "$.a" }));
+      Assert.Equal("p,q", f.Evaluate(new object[] { json, "$.b[*].n" }));
+    }
   }
 }

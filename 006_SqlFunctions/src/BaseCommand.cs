@@ -68,7 +68,7 @@ namespace SqlFunctions {
 			// For INSERT ... SELECT, per-row outcomes from LastResultInfo replace the returned
 			// rows. Each row is tagged with the batch id when one is set, the operation name and a
 			// message.
-			if (this.HasInsertSelect() && (results is EmptyDataReader)) {
+			if (this.HasSourceSelect() && (results is EmptyDataReader)) {
 				BulkRowsTable bulkRows = this.Context.GetCommandFactory();
 				if (bulkRows.TableExists("LastResultInfo")) {
 					ExpressionList<Binding> rows = new ExpressionList<Binding>();
@@ -79,10 +79,10 @@ namespace SqlFunctions {
 							Binding row = resultRows[index];
 							object batchId = this.GetVariable("batchid");
 							if (batchId != null) {
-								row.rs("Batch", batchId.ToString());
+								row.SetStringField("Batch", batchId.ToString());
 							}
-							row.rs("Operation", this.GetOperationName());
-							row.rs("Message", this.GetResultMessage(row));
+							row.SetStringField("Operation", this.GetOperationName());
+							row.SetStringField("Message", this.GetResultMessage(row));
 							rows.Add(row);
 							index++;
 						}
@@ -109,7 +109,7 @@ namespace SqlFunctions {
 			return base.ApplyRewrites();
 		}
 		
-		protected internal virtual bool HasInsertSelect()
+		protected internal virtual bool HasSourceSelect()
 		{
 			return this.ParsedQuery != null && this.ParsedQuery.GetInsert() != null && this.ParsedQuery.GetInsert().GetSelect() != null;
 		}
@@ -135,7 +135,7 @@ namespace SqlFunctions {
 						if (value != null) {
 							text = value.ToString();
 						}
-						row.rs(Utilities.ToSnakeCase(name), text);
+						row.SetStringField(Utilities.ToSnakeCase(name), text);
 						index++;
 					}
 					rows.Add(row);
@@ -171,9 +171,9 @@ namespace SqlFunctions {
 		private string GetResultMessage(Binding row)
 		{
 			string message = "";
-			string success = row.pK("Success");
-			string errorMessage = row.pK("ErrorMessage");
-			string errorStatusCode = row.pK("ErrorStatusCode");
+			string success = row.GetString("Success");
+			string errorMessage = row.GetString("ErrorMessage");
+			string errorStatusCode = row.GetString("ErrorStatusCode");
 			// A row fails when Success is "false" or an ErrorMessage is present. Status "E1" with
 			// message "x" gives "E1:x", no status code gives "FAILED", and successful rows get an
 			// empty message.

@@ -80,7 +80,7 @@ namespace SqlFunctions
                 }
                 else
                 {
-                    children = node.GetChildren();
+                    children = node.GetOperands();
                     if (children == null || children.GetCount() == 0)
                     {
                         leaves.Add(node);
@@ -102,7 +102,7 @@ namespace SqlFunctions
         /// </summary>
         private ExpressionList<BaseQueryNode> ResolveNodeColumns (bool adaptInfo, bool qualifyNames, TypedHashtable<String, ColumnInfo> columnsByName, ColumnInfo[] columns, ColumnSource node, SqlTable table, int offset)
         {
-            ExpressionList<Expression> children = node.GetChildren();
+            ExpressionList<Expression> children = node.GetOperands();
             ExpressionList<BaseQueryNode> expanded = null;
             Expression child;
             BaseQueryNode column;
@@ -129,7 +129,7 @@ namespace SqlFunctions
                             // Each replacement is called with the same original child. After the
                             // first call that child is gone, so the later calls have nothing to
                             // match and only the first expanded column takes its place.
-                            node.ReplaceChild(child, column);
+                            node.ReplaceOperand(child, column);
                         }
                         expanded = null;
                     }
@@ -171,12 +171,12 @@ namespace SqlFunctions
                     match = null;
                     // A function call is matched by its column alias first, since it has no base
                     // name of its own.
-                    if (column.IsFunctionCall())
+                    if (column.IsDerived())
                     {
                         foreach (ColumnInfo item in columns)
                         {
                             info = item;
-                            if (StringHelpers.AreEqualIgnoreCase(info.GetColumnAlias(), column.GetColumnAlias()))
+                            if (StringHelpers.AreEqualIgnoreCase(info.GetColumnAlias(), column.GetAlias()))
                             {
                                 match = info;
                                 break;
@@ -204,7 +204,7 @@ namespace SqlFunctions
                 }
                 // Computed columns are allowed to match nothing. Any other column that matches
                 // nothing is an error.
-                if (!recognized && !column.IsComputed())
+                if (!recognized && !column.IsPseudoColumn())
                 {
                     throw new Exception("Column or function '" + node.GetName() + "' is not recognized");
                 }
@@ -273,7 +273,7 @@ namespace SqlFunctions
                 while (index < allColumns.GetCount())
                 {
                     column = allColumns.GetAt(index);
-                    if (StringUtil.n(alias, column.GetTableAlias()))
+                    if (StringUtil.n(alias, column.GetAlias()))
                     {
                         allColumns.RemoveAt(index);
                         selected.Add(column);
@@ -379,7 +379,7 @@ namespace SqlFunctions
         private ExpressionList<BaseQueryNode> CollectColumnNodes (ColumnSource node)
         {
             ExpressionList<BaseQueryNode> columns = new ExpressionList<BaseQueryNode>();
-            ExpressionList<Expression> children = node.GetChildren();
+            ExpressionList<Expression> children = node.GetOperands();
             ExpressionList<BaseQueryNode> result;
             if (children != null)
             {
@@ -458,13 +458,13 @@ namespace SqlFunctions
             Dictionary<ColumnSource, Object> roots = new Dictionary<ColumnSource, Object>();
             foreach (NodeGroupSet group in nodeGroups.Values)
             {
-                foreach (Expression member in group.Ni())
+                foreach (Expression member in group.AsList())
                 {
                     ColumnSource root = member;
                     // Climbs to the top ancestor so every member of a tree maps to one root.
-                    while (root.GetParent() != null)
+                    while (root.GetSource() != null)
                     {
-                        root = root.GetParent();
+                        root = root.GetSource();
                     }
                     // Only the last optional root and the last grouped root found are kept.
                     // Earlier ones of the same kind are overwritten.
@@ -486,14 +486,14 @@ namespace SqlFunctions
             }
             if (optionalRoot != null)
             {
-                leftNodes = FlattenLeaves(optionalRoot.GetChildren());
+                leftNodes = FlattenLeaves(optionalRoot.GetOperands());
                 // The root sits at index 0 before its leaves. UpdateColumns and ResolveAllColumns
                 // depend on that position.
                 leftNodes.Insert(0, optionalRoot);
             }
             if (groupedRoot != null)
             {
-                rightNodes = FlattenLeaves(groupedRoot.GetChildren());
+                rightNodes = FlattenLeaves(groupedRoot.GetOperands());
                 rightNodes.Insert(0, groupedRoot);
             }
             ExpressionList<ColumnSource> nodes = new ExpressionList<ColumnSource>();
@@ -640,8 +640,8 @@ namespace SqlFunctions
             foreach (BaseQueryNode item in columns)
             {
                 column = item;
-                selectAll = selectAll || StringHelpers.AreEqualIgnoreCase(column.GetColumnAlias(), "*");
-                hasComputed = hasComputed || column.IsComputed() || column.IsFunctionCall();
+                selectAll = selectAll || StringHelpers.AreEqualIgnoreCase(column.GetAlias(), "*");
+                hasComputed = hasComputed || column.IsPseudoColumn() || column.IsDerived();
             }
             wroteColumn = false;
             if (selectAll)
@@ -656,7 +656,7 @@ namespace SqlFunctions
                     column = item;
                     // Under "[*]", plain columns are already included, so only the computed and
                     // function columns are written out.
-                    if (selectAll && !(column.IsComputed() || column.IsFunctionCall()))
+                    if (selectAll && !(column.IsPseudoColumn() || column.IsDerived()))
                     {
                         continue;
                     }

@@ -497,12 +497,12 @@ namespace SqlFunctions {
             // Without the flag, the newer value overwrites the older one.
             if (ht.ContainsKey(mappedName) && useInsertSetFidelity) {
 
-                Object obj = ht.l(mappedName);
+                Object obj = ht.GetValue(mappedName);
                 if (obj is ExpressionList<string>) {
                     ((ExpressionList<string>)obj).Add(val);
                 } else {
                     String curVal = (String) obj;
-                    ht.g(mappedName);
+                    ht.TakeValue(mappedName);
                     ExpressionList<string> list = new ExpressionList<string>();
                     list.Add(curVal);
                     list.Add(val);
@@ -728,12 +728,12 @@ namespace SqlFunctions {
                         try {
                             String line = "";
                             Binding lastRow = results.GetAt(results.GetCount()-1);
-                            String[] colNames = lastRow.pv();
+                            String[] colNames = lastRow.GetNames();
                             for (int index = 0; index < colNames.Length; index++){
                                 if (line.Length > 0){
                                     line += " ; ";
                                 }
-                                line += colNames[index] + " : " + lastRow.rG(colNames[index], 0);
+                                line += colNames[index] + " : " + lastRow.GetStringAt(colNames[index], 0);
                             }
                             connection.SetAttribute("[LastResults] " + line + "\r\n", 5);
                         } catch (NamedException){

@@ -57,6 +57,17 @@ namespace Asn1Codec
     private string jwtCertPassword;
     private int jwtValidityTime;
     private CmsSignedDataCodec.SignedDataFields state;
+    private int HH;          // client profile (ClientProfile* codes)
+    private int Hb;          // web server SSL certificate store type
+    private int HO;          // JWT certificate store type
+    private string UM;       // JWT issuer (client e-mail)
+    private string Ut;       // JWT algorithm
+    private string Uh;       // private key
+    private string gnz;      // token-info URL
+    private StringList goa;  // form variable values
+    private string Ug;       // Office365 service capability
+    private string Ue;       // Office365 service API version
+    private string Uw;       // Office365 service endpoint
 
     public OAuthClient(object container, object globals) : base(container, globals)
     {
@@ -468,10 +479,10 @@ namespace Asn1Codec
 
     private void SplitInto(string text, string delimiters, StringList result)
     {
-      Tokenizer2 tokenizer = new Tokenizer2(text, delimiters, false);
-      while (tokenizer.r())
+      StringTokenizer tokenizer = new StringTokenizer(text, delimiters, false);
+      while (tokenizer.HasMoreTokens())
       {
-        result.P(tokenizer.Y());
+        result.P(tokenizer.NextToken());
       }
     }
 
@@ -656,7 +667,7 @@ namespace Asn1Codec
         this.iJ(previousAuthorization);
       }
 
-      string response = ((SessionBase) this).Settings.x(this.Qo());
+      string response = ((SessionBase) this).Settings.BytesToText(this.Qo());
       if (error != null && IsBlank(response))
       {
         throw error;
@@ -737,7 +748,7 @@ namespace Asn1Codec
         error = ex;
       }
 
-      string response = ((SessionBase) this).Settings.x(this.Qo());
+      string response = ((SessionBase) this).Settings.BytesToText(this.Qo());
       if (error != null && IsBlank(response))
       {
         throw error;
@@ -1432,7 +1443,7 @@ namespace Asn1Codec
         error = ex;
       }
 
-      string response = ((SessionBase) this).Settings.x(this.Qo());
+      string response = ((SessionBase) this).Settings.BytesToText(this.Qo());
       if (error != null && IsBlank(response))
       {
         throw error;
@@ -2004,7 +2015,7 @@ namespace Asn1Codec
       if (!notFound)
       {
         this.state.Key.StopInternal(false);
-        this.state.Key.M();
+        this.state.Key.IsSslEnabled();
       }
     }
 
@@ -2040,7 +2051,7 @@ namespace Asn1Codec
       }
     }
 
-    public override void XR(string fromVersion, bool[] toVersion)
+    public override void ReportFlags(string fromVersion, bool[] toVersion)
     {
       if (sink != null)
       {
@@ -2057,7 +2068,7 @@ namespace Asn1Codec
       }
     }
 
-    public override void XO(string to, string msgID)
+    public override void ReportPair(string to, string msgID)
     {
       if (sink != null)
       {
@@ -2065,7 +2076,7 @@ namespace Asn1Codec
       }
     }
 
-    public override void m(string from, string to, string cc, string subject, string msgID, bool inReplyTo)
+    public override void ReportRecord(string from, string to, string cc, string subject, string msgID, bool inReplyTo)
     {
       if (sink != null)
       {
@@ -2073,7 +2084,7 @@ namespace Asn1Codec
       }
     }
 
-    public override void OV(int connectionId)
+    public override void OnProgress(int connectionId)
     {
       if (connectionId == 1)
       {
@@ -2084,7 +2095,7 @@ namespace Asn1Codec
       }
     }
 
-    public override void ny(int connectionId, long total, int pct, byte[] buffer)
+    public override void ReportTransfer(int connectionId, long total, int pct, byte[] buffer)
     {
       if (connectionId == 1)
       {
@@ -2095,7 +2106,7 @@ namespace Asn1Codec
       }
     }
 
-    public override void Ob(int connectionId)
+    public override void OnFinished(int connectionId)
     {
       if (connectionId == 1)
       {
@@ -2114,7 +2125,7 @@ namespace Asn1Codec
       }
     }
 
-    public override void jq(string direction, int messageID, string line)
+    public override void ReportStatus(string direction, int messageID, string line)
     {
       if (sink != null)
       {
@@ -2122,7 +2133,7 @@ namespace Asn1Codec
       }
     }
 
-    public override void jL(int connectionId, string endpoint, string processId)
+    public override void ReportTriple(int connectionId, string endpoint, string processId)
     {
       if (sink != null)
       {
