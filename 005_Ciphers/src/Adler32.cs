@@ -2,6 +2,7 @@ using System;
 using System.Globalization;
 using System.Text;
 using MelmeTro;
+using CryptoBridge = Asn1Codec.CryptoHelper3;
 using IMetadataHandler = Asn1Codec.DateBound;
 using AnnotationSource = Asn1Codec.FeedElement;
 

@@ -2,6 +2,7 @@ using System;
 using System.Net.Sockets;
 using System.Runtime.InteropServices;
 using System.Security.Cryptography;
+using FormatTemplate = Asn1Codec.FormatParser;
 
 namespace Ciphers
 {

@@ -1,3 +1,4 @@
+using PacketBuffer = Asn1Codec.PacketBuffer;
 namespace Ciphers
 {
 	/// <summary>

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Reflection;
+using Logger = Asn1Codec.DiagnosticLogger;
 
 namespace Ciphers
 {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using MelmeTro;
+using CompiledScript = Asn1Codec.IMirorelPage;
 
 namespace Ciphers
 {

@@ -1,3 +1,4 @@
+using CryptoBridge = Asn1Codec.CryptoHelper3;
 namespace Ciphers
 {
 	/// <summary>

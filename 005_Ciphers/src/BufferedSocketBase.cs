@@ -1,3 +1,4 @@
+using ScriptSession = Asn1Codec.ExpectSession;
 namespace Ciphers {
     internal abstract partial class BufferedSocketBase : CryptoProviderBase, IConnection {
         public const int CodeOpen = 100;

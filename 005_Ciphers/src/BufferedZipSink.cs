@@ -1,5 +1,8 @@
 using System.Collections;
 using System.IO;
+using ItemAccessor = Asn1Codec.AttributeItem;
+using IMetadataHandler = Asn1Codec.DateBound;
+using FeedContext = Asn1Codec.RequestContext;
 
 namespace Ciphers
 {

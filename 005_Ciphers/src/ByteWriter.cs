@@ -2,6 +2,7 @@ using System;
 using System.Security.Cryptography;
 using System.IO;
 using System.Net;
+using CryptoBridge = Asn1Codec.CryptoHelper3;
 
 namespace Ciphers
 {

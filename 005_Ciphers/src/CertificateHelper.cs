@@ -2,6 +2,9 @@ using System;
 using System.Collections;
 using System.IO;
 using System.Security.Cryptography;
+using CryptoBridge = Asn1Codec.CryptoHelper3;
+using EcDomainParameters = Asn1Codec.EcDomainParameters;
+using Certificate = Asn1Codec.Certificate;
 namespace Ciphers{
 internal sealed class CertificateHelper{
 public const int TagReserved0 = 0;       public const int TagReserved1 = 1;

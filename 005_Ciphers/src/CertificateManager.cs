@@ -6,6 +6,7 @@ using System.Runtime.InteropServices;
 using System.Security.Cryptography;
 using Microsoft.Win32;
 using nsoftware.Sys.Internal.Public;
+using PacketBuffer = Asn1Codec.PacketBuffer;
 using Certificate = Asn1Codec.Certificate;
 using WinSSL = nsoftware.Sys.Internal.Public.WinSSL;
 

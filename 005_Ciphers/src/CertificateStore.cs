@@ -1,3 +1,5 @@
+using FormatTemplate = Asn1Codec.FormatParser;
+using Certificate = Asn1Codec.Certificate;
 namespace Ciphers
 {
     using System;

@@ -2,6 +2,9 @@ using System;
 using System.Collections;
 using System.Security.Cryptography;
 using MelmeTro;
+using CryptoBridge = Asn1Codec.CryptoHelper3;
+using PacketBuffer = Asn1Codec.PacketBuffer;
+using SgmlParser = Asn1Codec.XmlParser;
 using Certificate = Asn1Codec.Certificate;
 using IMetadataHandler = Asn1Codec.DateBound;
 

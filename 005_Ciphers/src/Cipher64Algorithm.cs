@@ -1,6 +1,7 @@
 using System;
 using System.Text.RegularExpressions;
 using System.Security.Cryptography;
+using CryptoBridge = Asn1Codec.CryptoHelper3;
 
 namespace Ciphers
 {

@@ -6,6 +6,7 @@ using System.IO;
 using System.Net;
 using System.Security.Cryptography;
 using System.Web;
+using CryptoBridge = Asn1Codec.CryptoHelper3;
 
 namespace Ciphers
 {

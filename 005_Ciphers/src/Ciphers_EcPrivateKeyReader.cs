@@ -9,6 +9,8 @@ using nsoftware.Sys.Internal.Public;
 using nsoftware.Sys.Internal;
 using System.Security.Cryptography;
 using Ciphers;
+using CryptoBridge = Asn1Codec.CryptoHelper3;
+using EcDomainParameters = Asn1Codec.EcDomainParameters;
 
 #pragma warning disable 1591
 

@@ -1,4 +1,5 @@
 using System;
+using MimeHeaderCodec = Asn1Codec.MimeHeaderCodec;
 
 namespace Ciphers
 {

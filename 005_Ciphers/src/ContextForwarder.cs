@@ -1,3 +1,5 @@
+using AnnotationSource = Asn1Codec.FeedElement;
+using FeedContext = Asn1Codec.RequestContext;
 namespace Ciphers
 {
 	using System.Collections;

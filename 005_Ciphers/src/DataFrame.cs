@@ -1,5 +1,6 @@
 using System;
 using System.Data.Common;
+using PacketBuffer = Asn1Codec.PacketBuffer;
 
 namespace Ciphers
 {

@@ -6,6 +6,7 @@ using System.Management;
 using System.Net.Sockets;
 using System.Net.NetworkInformation;
 using System.Runtime.Remoting;
+using CryptoBridge = Asn1Codec.CryptoHelper3;
 
 namespace Ciphers
 {

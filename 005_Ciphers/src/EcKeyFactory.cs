@@ -1,3 +1,6 @@
+using EcPublicKeySpec = Asn1Codec.EcPublicKeySpec;
+using EcPrivateKeySpec = Asn1Codec.EcPrivateKeySpec;
+using EcDomainParameters = Asn1Codec.EcDomainParameters;
 namespace Ciphers {
     using System;
 

@@ -1,3 +1,4 @@
+using Transcoder = Asn1Codec.TextCodec2;
 namespace Ciphers
 {
     using System;

@@ -1,6 +1,8 @@
 using System;
 using MelmeTro;
 using MelmeTro.FeedOps;
+using MirorelCallContext = Asn1Codec.OperationContext;
+using FeedContext = Asn1Codec.RequestContext;
 
 namespace Ciphers 
 {

@@ -1,3 +1,5 @@
+using MirorelCallContext = Asn1Codec.OperationContext;
+using AnnotationSource = Asn1Codec.FeedElement;
 namespace Ciphers {
 	internal sealed partial class FeedFetchState : MelmeTro.FeedOps.AsyncState
 	{

@@ -1,4 +1,5 @@
 using System;
+using Certificate = Asn1Codec.Certificate;
 
 namespace Ciphers {
 	internal sealed class FeedItem : IConnectionEvents {

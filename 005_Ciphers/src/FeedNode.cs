@@ -1,3 +1,4 @@
+using SgmlParser = Asn1Codec.XmlParser;
 namespace Ciphers {
     using System;
     using System.Collections.Specialized;

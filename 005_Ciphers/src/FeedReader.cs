@@ -1,3 +1,6 @@
+using SgmlParser = Asn1Codec.XmlParser;
+using FormatTemplate = Asn1Codec.FormatParser;
+using AnnotationSource = Asn1Codec.FeedElement;
 namespace Ciphers {
     using System;
     using System.Collections.Generic;

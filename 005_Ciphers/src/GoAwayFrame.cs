@@ -1,4 +1,5 @@
 using System;
+using PacketBuffer = Asn1Codec.PacketBuffer;
 
 namespace Ciphers
 {

@@ -4,6 +4,7 @@ using System.Security;
 using System.Security.Cryptography;
 using System.Timers;
 using System.Web.Security;
+using Transcoder = Asn1Codec.TextCodec2;
 
 namespace Ciphers {
     /// <summary>

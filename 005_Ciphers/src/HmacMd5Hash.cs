@@ -1,5 +1,6 @@
 using System.Data.Common;
 using System.Security.Cryptography;
+using CryptoBridge = Asn1Codec.CryptoHelper3;
 
 namespace Ciphers
 {

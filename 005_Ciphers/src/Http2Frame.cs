@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Text;
+using PacketBuffer = Asn1Codec.PacketBuffer;
 
 namespace Ciphers
 {

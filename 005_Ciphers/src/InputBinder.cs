@@ -1,4 +1,7 @@
 using System.IO;
+using XmlParserBase = Asn1Codec.ResponseWriter3;
+using AnnotationSource = Asn1Codec.FeedElement;
+using FeedContext = Asn1Codec.RequestContext;
 
 namespace Ciphers
 {

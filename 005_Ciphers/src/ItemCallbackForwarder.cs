@@ -1,5 +1,9 @@
 using System.Data.SqlClient;
 using MelmeTro;
+using ItemAccessor = Asn1Codec.AttributeItem;
+using IMetadataHandler = Asn1Codec.DateBound;
+using AnnotationSource = Asn1Codec.FeedElement;
+using FeedContext = Asn1Codec.RequestContext;
 
 namespace Ciphers
 {

@@ -1,3 +1,4 @@
+using CryptoBridge = Asn1Codec.CryptoHelper3;
 namespace Ciphers {
     using System.Net;
     using System.Security.Cryptography;

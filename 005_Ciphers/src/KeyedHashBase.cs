@@ -1,5 +1,6 @@
 using System;
 using System.Security.Cryptography;
+using CryptoBridge = Asn1Codec.CryptoHelper3;
 
 namespace Ciphers
 {

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Data.Common;
 using System.Security.Cryptography;
+using CryptoBridge = Asn1Codec.CryptoHelper3;
 
 namespace Ciphers
 {

@@ -1,4 +1,5 @@
 using System.Collections;
+using FormatTemplate = Asn1Codec.FormatParser;
 
 namespace Ciphers {
     internal partial class ListEnumerator {

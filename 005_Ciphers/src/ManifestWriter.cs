@@ -5,6 +5,7 @@ using System.ComponentModel.Design;
 using System.IO;
 using System.Text;
 using MelmeTro;
+using FeedContext = Asn1Codec.RequestContext;
 
 namespace Ciphers
 {

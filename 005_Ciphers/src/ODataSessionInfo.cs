@@ -1,4 +1,8 @@
 using MelmeTro;
+using CodeBuilder = Asn1Codec.CodeBuilder;
+using Directive = Asn1Codec.ElementBase;
+using OperationInfo = Asn1Codec.OperationInfo;
+using FeedContext = Asn1Codec.RequestContext;
 
 namespace Ciphers
 {

@@ -1,6 +1,7 @@
 using System;
 using System.Security.Cryptography;
 using System.IO;
+using CryptoBridge = Asn1Codec.CryptoHelper3;
 namespace Ciphers
 {
     /// <summary>

@@ -1,6 +1,8 @@
 using System;
 using System.Collections;
 using System.Security.Cryptography;
+using CryptoBridge = Asn1Codec.CryptoHelper3;
+using Certificate = Asn1Codec.Certificate;
 
 namespace Ciphers
 {

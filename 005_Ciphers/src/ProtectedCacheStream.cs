@@ -1,3 +1,4 @@
+using FeedContext = Asn1Codec.RequestContext;
 namespace Ciphers
 {
   using MelmeTro;

@@ -1,3 +1,4 @@
+using FormatTemplate = Asn1Codec.FormatParser;
 namespace Ciphers
 {
 	/// <summary>

@@ -2,6 +2,11 @@ using System;
 using System.IO;
 using System.Text;
 using MelmeTro;
+using OperationInfo = Asn1Codec.OperationInfo;
+using IFeedHandler = Asn1Codec.FeedStage;
+using IMetadataHandler = Asn1Codec.DateBound;
+using AnnotationSource = Asn1Codec.FeedElement;
+using FeedContext = Asn1Codec.RequestContext;
 
 namespace Ciphers
 {

@@ -2,6 +2,7 @@ using System;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using nsoftware.Sys.Internal.Public;
+using PacketBuffer = Asn1Codec.PacketBuffer;
 
 namespace Ciphers
 {

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using nsoftware.Sys.Internal.Public;
+using PacketBuffer = Asn1Codec.PacketBuffer;
 
 namespace Ciphers
 {

@@ -1,3 +1,4 @@
+using CryptoBridge = Asn1Codec.CryptoHelper3;
 using Certificate = Asn1Codec.Certificate;
 namespace Ciphers {
     internal sealed class SubjectPublicKeyInfo : Asn1Element {

@@ -1,3 +1,4 @@
+using Certificate = Asn1Codec.Certificate;
 namespace Ciphers
 {
 	using System.Net;

@@ -8,6 +8,7 @@ using nsoftware.Sys.Internal.Public;
 using nsoftware.Sys.Internal;
 using System.Security.Cryptography;
 using Ciphers;
+using PacketBuffer = Asn1Codec.PacketBuffer;
 
 #pragma warning disable 1591
 

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using SgmlParser = Asn1Codec.XmlParser;
 
 namespace Ciphers
 {

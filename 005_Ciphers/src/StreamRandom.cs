@@ -1,4 +1,5 @@
 using System.Security.Cryptography;
+using CryptoBridge = Asn1Codec.CryptoHelper3;
 
 namespace Ciphers
 {

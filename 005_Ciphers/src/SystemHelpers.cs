@@ -3,6 +3,9 @@ using System.Data.Common;
 using System.Diagnostics;
 using nsoftware.Sys.Internal.Public;
 using MelmeTro;
+using XmlParserBase = Asn1Codec.ResponseWriter3;
+using AnnotationSource = Asn1Codec.FeedElement;
+using FeedContext = Asn1Codec.RequestContext;
 
 namespace Ciphers
 {

@@ -1,4 +1,5 @@
 using System.Runtime.CompilerServices;
+using CryptoBridge = Asn1Codec.CryptoHelper3;
 
 namespace Ciphers
 {

@@ -8,6 +8,7 @@ using System.Web;
 using System.Runtime.Serialization;
 using System.Security.Cryptography.X509Certificates;
 using MelmeTro;
+using FeedContext = Asn1Codec.RequestContext;
 
 namespace Ciphers
 {

@@ -10,6 +10,7 @@ using System.Net.Sockets;
 using System.IO;
 using System.Diagnostics.CodeAnalysis;
 using System.Runtime.InteropServices;
+using SgmlParser = Asn1Codec.XmlParser;
 
 namespace Ciphers {
 internal sealed class XmlInputHandler : ConnectionHandler {

@@ -4,6 +4,8 @@ using System.Data.Common;
 using System.Diagnostics;
 using System.Diagnostics.CodeAnalysis;
 using System.Security.Cryptography;
+using PacketBuffer = Asn1Codec.PacketBuffer;
+using Certificate = Asn1Codec.Certificate;
 
 namespace Ciphers
 {

@@ -1,5 +1,6 @@
 using System;
 using Ciphers;
+using CryptoBridge = Asn1Codec.CryptoHelper3;
 using Certificate = Asn1Codec.Certificate;
 
 namespace Ciphers
