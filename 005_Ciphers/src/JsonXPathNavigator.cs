@@ -189,7 +189,7 @@ namespace Ciphers
 		/// <summary>
 		/// With content caching on, the entry's value sets whether raw input text is kept.
 		/// </summary>
-		protected internal override string ResolveConfigValue(ConfigEntry entry)
+		protected internal override string ApplyOption(Asn1Codec.ConnectionOptions7 entry)
 		{
 			if (entry.x("CacheContent"))
 			{
@@ -1421,7 +1421,7 @@ namespace Ciphers
 			}
 		}
 
-		public override void OnResult(int code, string message)
+		public override void OnError(int code, string message)
 		{
 			if (jsonSink != null)
 			{

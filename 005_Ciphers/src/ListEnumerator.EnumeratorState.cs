@@ -1,4 +1,5 @@
 using System.Collections;
+using LastStatement = Asn1Codec.LastKeyword;
 using FormatTemplate = Asn1Codec.FormatParser;
 
 namespace Ciphers {
