@@ -9,7 +9,7 @@ namespace Ciphers {
     /// <summary>
     /// Holds a name, compared case-insensitively, and a command line built by appending pieces.
     /// </summary>
-    internal sealed class ArgumentList : CommandBase {
+    internal sealed partial class ArgumentList : CommandBase {
         private string text;
 
         private HtmlResponseWriter.TagContext record;
@@ -83,10 +83,6 @@ namespace Ciphers {
             internal int End;
 
             internal string Value;
-        }
-        internal static System.Text.StringBuilder AppendChar<T0>(T0 builder, char c, int key1, int key2)
-        {
-            return ((System.Text.StringBuilder)(object)builder).Append(c);
         }
     }
 }

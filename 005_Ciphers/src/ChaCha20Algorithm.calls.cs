@@ -6,5 +6,9 @@ namespace Ciphers
 		{
 			return System.IO.Path.GetFullPath((string)(object)path);
 		}
-	}
+			internal static int ExtractSecond(ref System.DateTime value, char check1, char check2)
+		{
+			return value.Second;
+		}
+}
 }

@@ -1,5 +1,5 @@
 namespace Ciphers {
-	internal sealed class ExtensionSequence : Asn1Element {
+	internal sealed partial class ExtensionSequence : Asn1Element {
 		internal CertificateExtensionEncoder Prefix = new CertificateExtensionEncoder();
 		internal SignedDataBody Body = new SignedDataBody();
 
@@ -35,10 +35,6 @@ namespace Ciphers {
 			}
 
 			return k;
-		}
-		internal static object CreateFromType<T0>(T0 type, int key1, int key2) where T0 : System.Type
-		{
-			return System.Activator.CreateInstance(type);
 		}
 	}
 

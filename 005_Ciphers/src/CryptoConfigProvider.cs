@@ -16,7 +16,7 @@ namespace Ciphers
 	/// Wraps a backend object loaded by type name and reaches its members only through reflection,
 	/// so each list and factory call depends on the backend exposing a matching public method.
 	/// </summary>
-	internal sealed class CryptoConfigProvider : CryptoProvider
+	internal sealed partial class CryptoConfigProvider : CryptoProvider
 	{
 		private string providerName;
 
@@ -196,10 +196,6 @@ namespace Ciphers
 		{
 			SymmetricAlgorithm symmetricAlgorithm1 = (SymmetricAlgorithm)CreateInstance(ProviderTag, "getSymmetricAlgorithm", algname, "symmetric algorithm");
 			return symmetricAlgorithm1;
-		}
-		internal static bool Signal<T0>(T0 handle, int key1, int key2) where T0 : System.Threading.EventWaitHandle
-		{
-			return handle.Set();
 		}
 	}
 }

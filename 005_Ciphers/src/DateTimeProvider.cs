@@ -6,7 +6,7 @@ namespace Ciphers
 	/// <summary>
 	/// A stream over another one that can push bytes back to be read again (up to size bytes).
 	/// </summary>
-	internal sealed class DateTimeProvider : StreamWrapper
+	internal sealed partial class DateTimeProvider : StreamWrapper
 	{
 		private StreamWrapper input;
 		private byte[] pushback;
@@ -81,11 +81,6 @@ namespace Ciphers
 			Array.Copy(buffer, offset, pushback, position, count);
 		}
 
-		// the current time in UTC
-		internal static DateTime I(int key1, int key2)
-		{
-			return DateTime.UtcNow;
-		}
 
 		internal sealed class WriterOptions
 		{

@@ -80,10 +80,7 @@ namespace Ciphers
 
 //ResolvePath
 
-		internal static int ExtractSecond(ref System.DateTime value, char check1, char check2)
-		{
-			return value.Second;
-		}//ExtractSecond
+//ExtractSecond
 	}//ChaCha20Algorithm
 
 	internal partial class AeadCipher : AeadAlgorithmBase

@@ -6,7 +6,7 @@ using CryptoBridge = Asn1Codec.CryptoHelper3;
 
 namespace Ciphers
 {
-	internal class LegacyBlockCipher : CipherBase
+	internal partial class LegacyBlockCipher : CipherBase
 	{
 		/// <summary>
 		/// BytesPerBlock is 16 bytes even though BlockSizeValue is 64 bits, which is 8 bytes.
@@ -48,12 +48,6 @@ namespace Ciphers
 		internal static int ReadFeedbackSize<T0>(T0 b, int e, char g) where T0:SymmetricAlgorithm
 		{
 			return b.FeedbackSize;
-		}
-		internal static bool ParseBooleanArg<T0>(T0 b, int e, char g) where T0:class
-		{
-			// The casts through object throw InvalidCastException unless the argument really is a
-			// string.
-			return MelmeTro.MIRORELUtils.GetAsBool((string)(object)b);
 		}
 		internal static IDictionaryEnumerator GetHashtableEnumerator<T0>(T0 b, short e, char g) where T0:Hashtable
 		{

@@ -10,5 +10,9 @@ namespace Ciphers
         {
             return Directory.Exists((string)(object)path);
         }
-	}
+	        internal static string GetMemberName<T0>(T0 member, int check1, char check2) where T0 : MemberInfo
+        {
+            return member.Name;
+        }
+}
 }

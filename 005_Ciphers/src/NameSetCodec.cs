@@ -35,10 +35,6 @@ namespace Ciphers
         }
 
 
-        internal static string GetMemberName<T0>(T0 member, int check1, char check2) where T0 : MemberInfo
-        {
-            return member.Name;
-        }
 
         internal sealed class ExtensionInfo
         {

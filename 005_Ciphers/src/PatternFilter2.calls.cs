@@ -6,5 +6,9 @@ namespace Ciphers
     {
         return list.Contains(item);
     }
-	}
+	    internal static int ReadBlock<T0>(T0 reader, char[] buffer, int index, int count, int key1, int key2) where T0 : System.IO.TextReader
+    {
+        return reader.Read(buffer, index, count);
+    }
+}
 }

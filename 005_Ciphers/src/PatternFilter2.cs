@@ -17,10 +17,6 @@ namespace Ciphers {
       // default "*" applies when no pattern is given.
       return candidate.IsDirectory() && StringUtil.AreEqualNormalized(name, this.pattern);
     }
-    internal static int ReadBlock<T0>(T0 reader, char[] buffer, int index, int count, int key1, int key2) where T0 : System.IO.TextReader
-    {
-        return reader.Read(buffer, index, count);
-    }
 
   }
 }

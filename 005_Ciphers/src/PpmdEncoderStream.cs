@@ -6,7 +6,7 @@ namespace Ciphers
     /// Encoding state machine: Status 0 writes the header and builds the model, 3 keeps encoding, 1
     /// ends the stream, and 2 or any other value returns 0.
     /// </summary>
-    internal sealed class PpmdEncoderStream : CodecBase
+    internal sealed partial class PpmdEncoderStream : CodecBase
     {
         private TransformHost.EncoderOptions options;
 
@@ -99,10 +99,6 @@ namespace Ciphers
             {
                 throw new CodecException(153, "Memory allocation for PPMd failed!");
             }
-        }
-        internal static System.Type ResolveType<T0>(T0 typeName, int key1, int key2) where T0 : class
-        {
-            return System.Type.GetType((string)(object)typeName);
         }
     }
 }

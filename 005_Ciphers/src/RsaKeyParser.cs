@@ -8,7 +8,7 @@ namespace Ciphers {
     /// Key handler for RSA. Public specs become encodable public keys; private specs become either
     /// a full encodable key or a stub, depending on the spec's type.
     /// </summary>
-    internal sealed class RsaKeyParser : KeyParser {
+    internal sealed partial class RsaKeyParser : KeyParser {
         /// <summary>
         /// The default constructor.
         /// </summary>
@@ -49,9 +49,6 @@ namespace Ciphers {
                 return new RsaPrivateKeyStub((PrivateKeySpec)keySpec_);
         }
 
-        internal static Type GetRuntimeType<T0>(T0 value_, char selector_, short seed_) {
-            return value_.GetType();
-        }
 
         internal static bool TryParseExactDate<T0, T1>(T0 text_, string[] formats_, T1 provider_, DateTimeStyles styles_, ref DateTime result_, short seed_, int salt_) where T0 : class where T1 : IFormatProvider {
             return DateTime.TryParseExact((string)(object)text_, formats_, provider_, styles_, out result_);

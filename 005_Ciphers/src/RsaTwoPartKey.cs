@@ -12,7 +12,7 @@ namespace Ciphers
   /// The public part comes from one buffer (e, n) and the private part from another (d, p, q,
   /// qInv). The CRT exponents are left for validation to derive.
   /// </summary>
-  internal sealed class RsaTwoPartKey : RsaKeyBase
+  internal sealed partial class RsaTwoPartKey : RsaKeyBase
   {
     public RsaTwoPartKey(PacketBuffer e, PacketBuffer g, string i)
     {
@@ -31,10 +31,6 @@ namespace Ciphers
         throw new CodecException(280, (string)(object)m);
       }
       ValidateKeyData(i);
-    }
-    internal static string[] FindFiles(string path, string pattern, int key1, int key2)
-    {
-        return System.IO.Directory.GetFiles(path, pattern);
     }
   }
 }

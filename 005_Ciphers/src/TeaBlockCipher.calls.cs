@@ -17,5 +17,15 @@ namespace Ciphers
 		{
 			return ((System.Web.Caching.Cache)(object)cache).Get((string)(object)key);
 		}
-	}
+			/// <summary>
+		/// Writes the text only when key XOR check equals 87; otherwise does nothing.
+		/// </summary>
+		internal static void WriteText<T0, T1> (T1 writer, T0 text, char key, char check) where T0 : class where T1 : TextWriter
+		{
+			if (((key ^ check) - 87) != 0) {
+				return;
+			}
+			writer.Write ((string)(object)text);
+		}
+}
 }

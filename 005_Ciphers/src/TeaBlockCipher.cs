@@ -58,16 +58,6 @@ namespace Ciphers
 			}
 		}
 
-		/// <summary>
-		/// Writes the text only when key XOR check equals 87; otherwise does nothing.
-		/// </summary>
-		internal static void WriteText<T0, T1> (T1 writer, T0 text, char key, char check) where T0 : class where T1 : TextWriter
-		{
-			if (((key ^ check) - 87) != 0) {
-				return;
-			}
-			writer.Write ((string)(object)text);
-		}
 
 		/// <summary>
 		/// Subtracts only when check XOR key equals 102; otherwise returns value unchanged.

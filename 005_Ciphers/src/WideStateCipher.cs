@@ -21,8 +21,5 @@ namespace Ciphers {
 		/// </summary>
 		protected override void EncryptBlock() => TwofishImpl.Encrypt(Block, subKeys, sBoxes.Words);
 
-		internal static byte[] HashBytes<THash>(THash algorithm, byte[] data, char key, int check) where THash: HashAlgorithm {
-			return algorithm.ComputeHash(data);
-		}
 	}
 }

@@ -63,9 +63,6 @@ namespace Ciphers {
         }
 
 
-        internal static ICryptoTransform CreateEncryptorTransform<T0>(T0 algorithm_, byte[] key_, byte[] iv_, char salt_, short seed_) where T0 : SymmetricAlgorithm {
-            return algorithm_.CreateEncryptor(key_, iv_);
-        }
 
         internal static Stream GetResponseStream<T0>(T0 response_, char salt_, short seed_) where T0 : WebResponse {
             return response_.GetResponseStream();

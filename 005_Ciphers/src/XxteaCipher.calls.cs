@@ -8,5 +8,9 @@ namespace Ciphers
 		{
 			list[key] = value;
 		}
-	}
+			internal static int T<T0>(T0 version, int key1, int key2)
+		{
+			return ((System.Version)(object)version).Minor;
+		}
+}
 }

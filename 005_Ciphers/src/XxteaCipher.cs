@@ -109,9 +109,5 @@ namespace Ciphers
 			}
 		}
 
-		internal static int T<T0>(T0 version, int key1, int key2)
-		{
-			return ((System.Version)(object)version).Minor;
-		}
 	}
 }

@@ -169,7 +169,7 @@ namespace Ciphers
 	/// Big-endian encoding; BufferedInt64Codec is the little-endian counterpart with the same
 	/// signatures.
 	/// </summary>
-	internal sealed class Int64Codec : Int64CodecBase
+	internal sealed partial class Int64Codec : Int64CodecBase
 	{
 		public override void WriteInt64(long value, byte[] buffer, int position, int length)
 		{
@@ -182,10 +182,6 @@ namespace Ciphers
 			return result;
 		}
 
-		internal static int GetQueueCount<T>(T t, char c, char n) where T : Queue
-		{
-			return t.Count;
-		}
 	}
 
 	internal sealed partial class BufferedInt64Codec : Int64CodecBase

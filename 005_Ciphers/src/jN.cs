@@ -9,7 +9,7 @@ namespace Ciphers
 	/// The bzip2 decoder the feed inflater reads through (zip method 12): K() begins at the "BZh"
 	/// signature of the input, m() gives the next decoded byte, -1 at the end.
 	/// </summary>
-	internal sealed class jN : StreamWrapper
+	internal sealed partial class jN : StreamWrapper
 	{
 		private readonly StreamWrapper input;
 		private Stream decoder;
@@ -40,17 +40,6 @@ namespace Ciphers
 			return count == 0 ? -1 : count;
 		}
 
-		/// <summary>Takes the item at the back of the queue (the newest) instead of the front.</summary>
-		internal static object DequeueLast<T0>(T0 queue, char key1, short key2) where T0 : Queue
-		{
-			object[] items = queue.ToArray();
-			queue.Clear();
-			for (int n = 0; n < items.Length - 1; n++)
-			{
-				queue.Enqueue(items[n]);
-			}
-			return items[items.Length - 1];
-		}
 
 		/// <summary>The wrapper's bytes as a stream, read one at a time through its ReadByte.</summary>
 		private sealed class WrapperInput : Stream
