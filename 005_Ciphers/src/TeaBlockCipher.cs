@@ -11,7 +11,7 @@ using MelmeTro;
 
 namespace Ciphers
 {
-	internal sealed class TeaBlockCipher : AesCipher
+	internal sealed partial class TeaBlockCipher : AesCipher
 	{
 		/// <summary>
 		/// Reads the 8-byte block as two little-endian words, applies r, x, r with the first,
@@ -58,16 +58,6 @@ namespace Ciphers
 			}
 		}
 
-		/// <summary>
-		/// Writes the text only when key XOR check equals 87; otherwise does nothing.
-		/// </summary>
-		internal static void WriteText<T0, T1> (T1 writer, T0 text, char key, char check) where T0 : class where T1 : TextWriter
-		{
-			if (((key ^ check) - 87) != 0) {
-				return;
-			}
-			writer.Write ((string)(object)text);
-		}
 
 		/// <summary>
 		/// Subtracts only when check XOR key equals 102; otherwise returns value unchanged.
@@ -78,10 +68,6 @@ namespace Ciphers
 				return value;
 			}
 			return value - amount;
-		}
-		internal static object T<T0, T1>(T1 cache, T0 key, int key1, int key2) where T0 : class
-		{
-			return ((System.Web.Caching.Cache)(object)cache).Get((string)(object)key);
 		}
 	}
 }
