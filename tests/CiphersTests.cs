@@ -181,12 +181,12 @@ namespace MelmeTro.Tests
     public void FileReadTakesAnS3UrlToTheS3FileServiceWhichSignsItsRequest()
     {
       (int code, string output, string error) r;
-      string path = ServeOnce("AWS AK:", "hello from s3", port => Melmetro.Run("fileRead", "-file", "s3://127.0.0.1:" + port + "/bucket/a.txt?x=&AccessKey=AK&SecretKey=SK", "-@json"), out r);
+      string path = ServeOnce("AWS AK:", "hello from s3", port => Melmetro.Run("fileRead", "-file", "s3://127.0.0.1:" + port + "/bucket/a.txt?AccessKey=AK&SecretKey=SK", "-@json"), out r);
       Assert.Equal("GET /bucket/a.txt", path);
       Assert.Equal(0, r.code);
       Assert.Contains("\"file:data\":\"hello from s3\"", r.output);
       // The keys come from the query string; without them nothing is sent.
-      r = Melmetro.Run("fileRead", "-file", "s3://127.0.0.1:1/bucket/a.txt?x=&AccessKey=AK");
+      r = Melmetro.Run("fileRead", "-file", "s3://127.0.0.1:1/bucket/a.txt?AccessKey=AK");
       Assert.Equal(1, r.code);
       Assert.Contains("The AWS SecretKey is required on the query string", r.error);
     }
@@ -195,7 +195,7 @@ namespace MelmeTro.Tests
     public void FileReadTakesAnMscsUrlToTheAzureFileServiceWhichSignsItsRequest()
     {
       (int code, string output, string error) r;
-      string path = ServeOnce("SharedKey acct:", "azure blob", port => Melmetro.Run("fileRead", "-file", "mscs://127.0.0.1:" + port + "/acct/cont/b.txt?x=&SharedKey=a2V5a2V5", "-@json"), out r);
+      string path = ServeOnce("SharedKey acct:", "azure blob", port => Melmetro.Run("fileRead", "-file", "mscs://127.0.0.1:" + port + "/acct/cont/b.txt?SharedKey=a2V5a2V5", "-@json"), out r);
       Assert.Equal("GET /acct/cont/b.txt", path);
       Assert.Equal(0, r.code);
       Assert.Contains("\"file:data\":\"azure blob\"", r.output);

@@ -230,7 +230,7 @@ namespace Ciphers {
 				return result;
 			}
 			private void ParseQuery(Uri b) {
-				ObjectList parameters = NameValueAttribute.ParseAttributes(b.Query, '&') as ObjectList;
+				ObjectList parameters = NameValueAttribute.ParseAttributes(b.Query.TrimStart('?'), '&') as ObjectList;
 				IEnumerator iter = parameters.GetEnumerator();
 				try {
 					while (iter.MoveNext() == true) {

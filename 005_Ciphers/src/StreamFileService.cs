@@ -317,7 +317,7 @@ namespace Ciphers {
 			}
 
 			private void SetAdditionalParameters(Uri uri) {
-				ArrayList queries = NameValueAttribute.ParseAttributes(uri.Query, '&');
+				ArrayList queries = NameValueAttribute.ParseAttributes(uri.Query.TrimStart('?'), '&');
 				foreach (NameValueAttribute query in queries) {
 					if (query.MatchesName("ContentType")) {
 						_vMD.ContentType = query.GetName();
