@@ -7,7 +7,7 @@ namespace Asn1Codec
 	/// Reads an OPML file and reports each head field and outline to the listener. A listener that
 	/// is not an IPairSink is ignored, so nothing is reported.
 	/// </summary>
-	internal sealed class OpmlReader : ScriptSession
+	internal sealed partial class OpmlReader : ScriptSession
 	{
 		public const int MissingRootCode = 800;
 		public const int MissingFieldCode = 801;

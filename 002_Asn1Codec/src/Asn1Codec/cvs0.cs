@@ -23,6 +23,7 @@ internal sealed class AuthSettings : KeyBase {
     private string hostName;
     private int scheme;
     private bool enabled;
+    private HttpTransport.ConnectionSettings Settings;
 
     /// <summary>
     /// Defaults are port 80, scheme Basic, enabled, and empty strings everywhere so later length
@@ -134,7 +135,7 @@ internal sealed class AuthSettings : KeyBase {
     }
 
     public void SetPassword(string value) {
-        password = BufferHelper.Normalize(value);
+        password = BufferHelper.U(value);
         UpdateAuthorization();
     }
 
@@ -151,7 +152,7 @@ internal sealed class AuthSettings : KeyBase {
     }
 
     public void SetUserName(string value) {
-        Settings.UserName = BufferHelper.Normalize(value);
+        Settings.UserName = BufferHelper.U(value);
         UpdateAuthorization();
     }
 
