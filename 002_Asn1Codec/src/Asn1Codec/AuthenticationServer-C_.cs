@@ -18,7 +18,7 @@ namespace Asn1Codec {
         {
          nsoftware.Sys.Internal.Public.SecHandle   credentialsHandle = (SecHandle)credentials;
          nsoftware.Sys.Internal.Public.SecHandle   contextHandle = (SecHandle)context;
-            SspiNativeMethods.UpdateHandles(ref credentialsHandle, ref contextHandle, 423, 396);
+            SspiNativeMethods.l(ref credentialsHandle, ref contextHandle, 423, 396);
     credentials = credentialsHandle;
       context = contextHandle;
         }
@@ -108,7 +108,7 @@ namespace Asn1Codec {
         }
         public static byte[] UnwrapData(Object context, byte[] data, int count, ref bool encrypted) {
          Object      handle = (SecHandle)context;
-         Array       result = SspiUnwrapper.Unwrap((SecHandle)handle, data, count, ref encrypted, 994, 907);
+         Array       result = SspiUnwrapper.X((SecHandle)handle, data, count, ref encrypted, 994, 907);
           return result as byte[];
 
         }
@@ -119,12 +119,12 @@ namespace Asn1Codec {
         }
         public static string GetHandleUserName(Object context) {
          Object               handle = (SecHandle)context;
-         System.IEquatable<String>     userName = SspiNameResolver.ResolveName((SecHandle)handle, '\u0367', 787);
+         System.IEquatable<String>     userName = SspiNameResolver.F((SecHandle)handle, '\u0367', 787);
             return (String)userName;
         }
         public static String GetContextUserName(Object context) {
          Object  handle = (SecHandle)context;
-         Object  userName = SspiIdentityResolver.ResolveIdentity(handle as SecHandle, '\u01CA', 461);
+         Object  userName = SspiIdentityResolver.n(handle as SecHandle, '\u01CA', 461);
          return userName as String;
         }
     }

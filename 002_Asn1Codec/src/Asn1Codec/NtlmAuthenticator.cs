@@ -54,20 +54,26 @@ namespace Asn1Codec
         private bool allowUnicode;
         private CertificateHolder channelBindings;
         private TransformedResultSet.TransferState state;
+        private bool l;                 // server side
+        private byte[] A;               // server sealing key
+        private byte[] d;               // client sealing key
+        private string Y;               // domain
+        private ICryptoTransform q;     // the decryptor of sealed messages
+        private bool gfo;
 
         //methods
         public NtlmAuthenticator(bool isServer)
         {
-            base.l = false;
+            this.l = false;
             q = null;
             state.G = null;
             clientSigningKey = null;
-            base.d = null;
+            this.d = null;
             state.n = null;
-            base.A = null;
+            this.A = null;
             state.A = AsciiCharset;
             state.j = "";
-            base.Y = "";
+            this.Y = "";
             state.u = "";
             state.y = "";
             state.X = "";
@@ -81,21 +87,21 @@ namespace Asn1Codec
             gfo = false;
             channelBindings = null;
             state.L = new TextBuilder2();
-            base.l = isServer;
+            this.l = isServer;
         }
 
         public NtlmAuthenticator(bool isServer, bool anonymous, bool useSessionKey)
         {
-            base.l = false;
+            this.l = false;
             q = null;
             state.G = null;
             clientSigningKey = null;
-            base.d = null;
+            this.d = null;
             state.n = null;
-            base.A = null;
+            this.A = null;
             state.A = AsciiCharset;
             state.j = "";
-            base.Y = "";
+            this.Y = "";
             state.u = "";
             state.y = "";
             state.X = "";
@@ -109,7 +115,7 @@ namespace Asn1Codec
             gfo = false;
             channelBindings = null;
             state.L = new TextBuilder2();
-            base.l = isServer;
+            this.l = isServer;
             isAnonymous = anonymous;
             state.m = useSessionKey;
         }
@@ -201,10 +207,10 @@ namespace Asn1Codec
                 }
             }
 
-            if (!MelmeTro.unauth_rst.StringsEqual<string, string>(user, state.j, 390, 507) || !MelmeTro.unauth_rst.StringsEqual<string, string>(domain, base.Y, 12, 113) || !MelmeTro.unauth_rst.StringsEqual<string, string>(password, state.u, 120, 5) || !MelmeTro.unauth_rst.StringsEqual<string, string>(server, state.X, 727, 682))
+            if (!MelmeTro.unauth_rst.StringsEqual<string, string>(user, state.j, 390, 507) || !MelmeTro.unauth_rst.StringsEqual<string, string>(domain, this.Y, 12, 113) || !MelmeTro.unauth_rst.StringsEqual<string, string>(password, state.u, 120, 5) || !MelmeTro.unauth_rst.StringsEqual<string, string>(server, state.X, 727, 682))
             { //new credentials
                 state.j = user;
-                base.Y = domain;
+                this.Y = domain;
                 state.u = password;
                 state.X = server;
             }
@@ -216,7 +222,7 @@ namespace Asn1Codec
                 { //use the operating system's security provider
                     if (inputToken == null || inputToken.Length == 0)
                         SspiTokenHelper.UpdateSecHandles(ref state.I, ref state.C);
-                    return SspiTokenHelper.GetAuthenticationToken(protocol, server, user, domain, password, inputToken, base.l, ref state.I, ref state.C, context, state.m, state.W, state.L);
+                    return SspiTokenHelper.GetAuthenticationToken(protocol, server, user, domain, password, inputToken, this.l, ref state.I, ref state.C, context, state.m, state.W, state.L);
                 }
             }
 
@@ -226,7 +232,7 @@ namespace Asn1Codec
                 state.L.Append("\tprotocol=\"").Append(protocol).Append("\", user=\"").Append(user).Append("\"");
                 state.L.Append(", domain=\"").Append(domain).Append("\", password(len)=\"").Append(password == null ? "null" : ColumnVisitor.ConcatToString<object, object>("", (object)ValueHelper.MeasureStringLength<string>(password, 161, 180), 392, 452)).Append("\"");
                 state.L.Append(", server=\"").Append(server).Append("\"");
-                state.L.Append(", server side=\"").Append((object)base.l).Append("\r\n");
+                state.L.Append(", server side=\"").Append((object)this.l).Append("\r\n");
 
                 if (inputToken != null && inputToken.Length > 0)
                 {
@@ -234,7 +240,7 @@ namespace Asn1Codec
                     LogToken(inputToken, state.L);
                 }
 
-                if (!base.l)
+                if (!this.l)
                 { //client
                     byte[] tokenBytes;
                     if (inputToken == null || inputToken.Length == 0)
@@ -274,12 +280,12 @@ namespace Asn1Codec
 
         private void EnsureServerSealTransform()
         {
-            if (state.G == null && base.A != null)
+            if (state.G == null && this.A != null)
             {
-                ArcfourAlgorithm provider = new ArcfourAlgorithm();
+                RandomMasker provider = new RandomMasker();
                 try
                 {
-                    provider.SetKeyBytes(base.A);
+                    provider.SetKey(this.A);
                     state.G = (ICryptoTransform)DebugRequestHandler.CreateDecryptor<SymmetricAlgorithm>(provider, 216, '©');
                 }
                 catch (CryptographicException cex)
@@ -291,12 +297,12 @@ namespace Asn1Codec
 
         private void EnsureClientSealTransform()
         {
-            if (q == null && base.d != null)
+            if (q == null && this.d != null)
             {
-                ArcfourAlgorithm provider = new ArcfourAlgorithm();
+                RandomMasker provider = new RandomMasker();
                 try
                 {
-                    provider.SetKeyBytes(base.d);
+                    provider.SetKey(this.d);
                     q = DebugRequestHandler.CreateDecryptor<SymmetricAlgorithm>(provider, 534, 'ɧ');
                 }
                 catch (CryptographicException cex)
@@ -313,7 +319,7 @@ namespace Asn1Codec
                 byte[] signature = BufferHelper.F(data, 0, 16);
                 byte[] result = new byte[data.Length - signature.Length];
                 ICryptoTransform transform;
-                if (base.l)
+                if (this.l)
                 {
                     this.EnsureClientSealTransform();
                     transform = q as ICryptoTransform;
@@ -431,7 +437,7 @@ namespace Asn1Codec
             { //the host name is optional
             }
 
-            if (base.l)
+            if (this.l)
                 state.X = hostName;
             else if (ValueHelper.MeasureStringLength<string>(state.y, 583, 594) <= 0)
                 state.y = NormalizeWorkstation(hostName);
@@ -443,7 +449,7 @@ namespace Asn1Codec
 
             this.negotiatedFlags = flags[0];
 
-            WriteOptionalString(message, base.Y, state.A, 16, flags, OemDomainSupplied);
+            WriteOptionalString(message, this.Y, state.A, 16, flags, OemDomainSupplied);
             WriteOptionalString(message, state.y, state.A, 24, flags, OemWorkstationSupplied);
             message.PutInt32(12, flags[0]);
 
@@ -538,7 +544,7 @@ namespace Asn1Codec
             if (GetDivFlag())
             { //NTLMv2
                 Byte[] clientChallenge = CryptoHelper.GenerateRandomBytes(8);
-                Byte[] ntlmV2Hash = HmacMd5Hash(EncodeString(MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(MelmeTro.unauth_rst.NormalizeName<string>(state.j, 647, 721), base.Y, 167, '\u009E'), UnicodeCharset), ntHash);
+                Byte[] ntlmV2Hash = HmacMd5Hash(EncodeString(MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(MelmeTro.unauth_rst.NormalizeName<string>(state.j, 647, 721), this.Y, 167, '\u009E'), UnicodeCharset), ntHash);
                 if ((negotiatedFlags & NegotiateTargetInfo) == NegotiateTargetInfo)
                     lmResponse = new byte[0];
                 else
@@ -616,11 +622,11 @@ namespace Asn1Codec
 
             if ((negotiatedFlags & NegotiateSeal) == NegotiateSeal)
             {
-                base.d = this.CreateSealingKey(sessionKey, "Client");
-                base.A = this.CreateSealingKey(sessionKey, "Server");
+                this.d = this.CreateSealingKey(sessionKey, "Client");
+                this.A = this.CreateSealingKey(sessionKey, "Server");
             }
 
-            WriteStringField(message, base.Y, state.A, 28);
+            WriteStringField(message, this.Y, state.A, 28);
             WriteStringField(message, state.j, state.A, 36);
             WriteStringField(message, state.y, state.A, 44);
             WriteField(message, lmResponse, 12);
@@ -798,7 +804,7 @@ namespace Asn1Codec
             byte[] hash;
             try
             {
-                hash = ConnectionOptions6.V<HashAlgorithm>(new Md4Algorithm(), data, '\u033C', '\u0317');
+                hash = ConnectionOptions6.V<HashAlgorithm>(new Md4Hash(), data, '\u033C', '\u0317');
             }
             catch (CryptographicException cex)
             {
@@ -812,7 +818,7 @@ namespace Asn1Codec
             byte[] hash;
             try
             {
-                hash = ConnectionOptions6.V<HashAlgorithm>(new Md5Algorithm(), data, 'd', 'O');
+                hash = ConnectionOptions6.V<HashAlgorithm>(new Md5Hash(), data, 'd', 'O');
             }
             catch (CryptographicException cex)
             {
@@ -826,8 +832,8 @@ namespace Asn1Codec
         {
             try
             {
-                ArcfourAlgorithm rc4 = new ArcfourAlgorithm();
-                rc4.SetKeyBytes(key);
+                RandomMasker rc4 = new RandomMasker();
+                rc4.SetKey(key);
 
                 ICryptoTransform transform = CryptoTransformBase.CreateCipherTransform<SymmetricAlgorithm>(rc4, '\u028C', '\u02A9');
                 return transform.TransformFinalBlock(data, offset, count);
@@ -862,7 +868,7 @@ namespace Asn1Codec
 
         private static void DesEncrypt(byte[] key, byte[] data, byte[] output, int outputOffset)
         {
-            if (WeakKeyDes.IsSemiWeakKey(key) || WeakKeyDes.IsWeakKey(key))
+            if (WeakKeyDesAlgorithm.IsSemiWeakKey(key) || WeakKeyDesAlgorithm.IsWeakKey(key))
             {
                 for (int i = outputOffset; i < outputOffset + 8; i++)
                     output[i] = 0;
@@ -871,7 +877,7 @@ namespace Asn1Codec
             {
                 try
                 {
-                    DesAlgorithm des = new DesAlgorithm();
+                    BlowfishRounds des = new BlowfishRounds();
                     CryptoHelper.SetPadding(des, PaddingMode.None);
                     CryptoHelper.SetCipherMode(des, CipherMode.ECB);
                     CryptoHelper.SetKey(des, key);
