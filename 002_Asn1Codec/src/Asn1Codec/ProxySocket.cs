@@ -2550,7 +2550,7 @@ namespace Asn1Codec
 		private void SendDigestAuthorization()
 		{
 			proxyState.Cipher.SetCredentials(firewallSettings.GetUser(), firewallSettings.GetPassword2());
-			proxyState.Cipher.SetRequestContext("CONNECT", firewallSettings.GetDomain(), SessionBase.EmptyBytes);
+			proxyState.Cipher.SetRequestInfo("CONNECT", firewallSettings.GetDomain(), SessionBase.EmptyBytes);
 			string authorization = (string)proxyState.Cipher.BuildAuthorizationHeader();
 			string request = (string)ColumnLookup.a(new object[] { "CONNECT ", GetRemoteHost(), ":", GetRemotePort(), " HTTP/1.0\r\nContent-Length: 0\r\nProxy-Connection: Keep-Alive\r\nPragma: no-cache\r\nProxy-Authorization: ", authorization, "\r\n", BuildUserAgentHeader(), "\r\n" }, '͇', 846);
 			SendProxyBytes(BufferHelper.Ux(request));
