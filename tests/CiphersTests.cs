@@ -7,7 +7,7 @@ using Xunit;
 namespace MelmeTro.Tests
 {
   /// <summary>Jobs of the Ciphers part that the build reaches: the [item.attr] formatter; the config setting parser; the
-  /// _cookies item of a web request.</summary>
+  /// _cookies item of a web request; the S3 and Azure file services; the template and script panels.</summary>
   public class CiphersTests
   {
     [Fact]
@@ -148,6 +148,108 @@ namespace MelmeTro.Tests
       name = ":24";
       Assert.Equal(1u, Ciphers.CryptoKeyContainer.GetProviderType(ref name));
       Assert.Equal(":24", name);
+    }
+
+    /// <summary>Serves one GET on a free local port, answering body where the Authorization header starts with authPrefix
+    /// (403 otherwise), and gives the request's path.</summary>
+    static string ServeOnce(string authPrefix, string body, System.Func<int, (int code, string output, string error)> run, out (int code, string output, string error) result)
+    {
+      var probe = new TcpListener(IPAddress.Loopback, 0);
+      probe.Start();
+      int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+      probe.Stop();
+      var listener = new HttpListener();
+      listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+      listener.Start();
+      string path = null;
+      var serve = System.Threading.Tasks.Task.Run(() =>
+      {
+        var c = listener.GetContext();
+        path = c.Request.HttpMethod + " " + c.Request.Url.AbsolutePath;
+        string auth = c.Request.Headers["Authorization"] ?? "";
+        byte[] data = System.Text.Encoding.UTF8.GetBytes(body);
+        c.Response.StatusCode = auth.StartsWith(authPrefix) ? 200 : 403;
+        c.Response.OutputStream.Write(data, 0, data.Length);
+        c.Response.Close();
+      });
+      try { result = run(port); serve.Wait(5000); }
+      finally { listener.Close(); }
+      return path;
+    }
+
+    [Fact]
+    public void FileReadTakesAnS3UrlToTheS3FileServiceWhichSignsItsRequest()
+    {
+      (int code, string output, string error) r;
+      string path = ServeOnce("AWS AK:", "hello from s3", port => Melmetro.Run("fileRead", "-file", "s3://127.0.0.1:" + port + "/bucket/a.txt?x=&AccessKey=AK&SecretKey=SK", "-@json"), out r);
+      Assert.Equal("GET /bucket/a.txt", path);
+      Assert.Equal(0, r.code);
+      Assert.Contains("\"file:data\":\"hello from s3\"", r.output);
+      // The keys come from the query string; without them nothing is sent.
+      r = Melmetro.Run("fileRead", "-file", "s3://127.0.0.1:1/bucket/a.txt?x=&AccessKey=AK");
+      Assert.Equal(1, r.code);
+      Assert.Contains("The AWS SecretKey is required on the query string", r.error);
+    }
+
+    [Fact]
+    public void FileReadTakesAnMscsUrlToTheAzureFileServiceWhichSignsItsRequest()
+    {
+      (int code, string output, string error) r;
+      string path = ServeOnce("SharedKey acct:", "azure blob", port => Melmetro.Run("fileRead", "-file", "mscs://127.0.0.1:" + port + "/acct/cont/b.txt?x=&SharedKey=a2V5a2V5", "-@json"), out r);
+      Assert.Equal("GET /acct/cont/b.txt", path);
+      Assert.Equal(0, r.code);
+      Assert.Contains("\"file:data\":\"azure blob\"", r.output);
+    }
+
+    [Fact]
+    public void TemplatePanelOnAPageRendersItsTemplateForEachItemTheFeedPushes()
+    {
+      string dir = Path.Combine(Path.GetTempPath(), "p005panel" + Process.GetCurrentProcess().Id);
+      Directory.CreateDirectory(dir);
+      File.WriteAllText(Path.Combine(dir, "a.txt"), "a");
+      File.WriteAllText(Path.Combine(dir, "b.log"), "b");
+      string panel = "<m:MIRORELTemplatePanel id=\"panel\" runat=\"server\" Feed=\"fileListDir\" ReadRequestParams=\"true\" InputArgs=\"{0}\">" +
+        "<ItemTemplate>[<%# ((MelmeTro.MIRORELDataItem)Container).DataItem.GetAttr(\"file:name\") %>]</ItemTemplate><EmptyTemplate>none</EmptyTemplate></m:MIRORELTemplatePanel>";
+      string page = "<%@ Page Language=\"C#\" %>\n<%@ Register TagPrefix=\"m\" Namespace=\"MelmeTro\" Assembly=\"melmetro\" %>\n" +
+        "<script runat=\"server\">void Page_Load(object sender, System.EventArgs e) { panel.DataBind(); }</script>\n";
+      try
+      {
+        WithSite(new[] { "txt.aspx", page + string.Format(panel, "mask=*.txt"), "none.aspx", page + string.Format(panel, "mask=*.none") }, site =>
+        {
+          // The path comes from the request, the mask from the panel's InputArgs.
+          Assert.Equal("<span id=\"panel\">[a.txt]</span>", Body((HttpWebRequest)WebRequest.Create(site + "/txt.aspx?path=" + System.Uri.EscapeDataString(dir))));
+          Assert.Equal("<span id=\"panel\">none</span>", Body((HttpWebRequest)WebRequest.Create(site + "/none.aspx?path=" + System.Uri.EscapeDataString(dir))));
+        });
+      }
+      finally
+      {
+        Directory.Delete(dir, true);
+      }
+    }
+
+    [Fact]
+    public void ScriptPanelOnAPageRunsItsScriptAroundTheFeedAndShowsAFailureInline()
+    {
+      string dir = Path.Combine(Path.GetTempPath(), "p005panel" + Process.GetCurrentProcess().Id);
+      Directory.CreateDirectory(dir);
+      File.WriteAllText(Path.Combine(dir, "a.txt"), "a");
+      File.WriteAllText(Path.Combine(dir, "b.log"), "b");
+      string head = "<%@ Page Language=\"C#\" %>\n<%@ Register TagPrefix=\"m\" Namespace=\"MelmeTro\" Assembly=\"melmetro\" %>\n";
+      try
+      {
+        WithSite(new[] {
+          "list.aspx", head + "<m:MIRORELPanel id=\"p\" runat=\"server\" Feed=\"fileListDir\">([file:name])</m:MIRORELPanel>",
+          "fail.aspx", head + "<m:MIRORELPanel id=\"p\" runat=\"server\"><mirorel:call op=\"nosuchOp\"/></m:MIRORELPanel>" }, site =>
+        {
+          // The request's query gives the inputs; the panel's text is written once for each item.
+          Assert.Equal("(a.txt)", Body((HttpWebRequest)WebRequest.Create(site + "/list.aspx?mask=*.txt&path=" + System.Uri.EscapeDataString(dir))));
+          Assert.Equal("<p><font color=red>The operation &#39;nosuchOp&#39; could not be found.</font></p>", Body((HttpWebRequest)WebRequest.Create(site + "/fail.aspx")));
+        });
+      }
+      finally
+      {
+        Directory.Delete(dir, true);
+      }
     }
   }
 }

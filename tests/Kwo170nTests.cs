@@ -154,5 +154,93 @@ namespace MelmeTro.Tests
       Assert.Equal(1, cron.HourCount());
       Assert.Equal(1, cron.GetHours()[3]);
     }
+
+    [Fact]
+    public void ValidityKeepsEachTimeFormOnARoundTrip()
+    {
+      var written = new APIServer.Cms.ElementPairSequence();
+      written.first.e = "240101120000Z";
+      written.second.e = "20510101120000Z";
+      written.second.x = 24;
+      var read = new APIServer.Cms.ElementPairSequence();
+      read.u(written.u());
+      Assert.Equal("240101120000Z", read.first.e);
+      Assert.Equal(23, read.first.x);
+      Assert.Equal("20510101120000Z", read.second.e);
+      Assert.Equal(24, read.second.x);
+    }
+
+    [Fact]
+    public void TimeElementTakesTheCurrentUtcTimeInTheShortFormBefore2050()
+    {
+      var time = new kwo170n.RgX();
+      time.f();
+      Assert.Equal(23, time.x);
+      DateTime stamp = DateTime.ParseExact(time.e, "yyMMddHHmmss'Z'", System.Globalization.CultureInfo.InvariantCulture);
+      Assert.InRange((DateTime.UtcNow - stamp).TotalMinutes, -1, 1);
+    }
+
+    [Fact]
+    public void KeyTransportRecipientReadsBackItsAlgorithmAndEncryptedKey()
+    {
+      var written = new APIServer.Cms.KeyTransRecipientInfo();
+      written.issuerAndSerialNumber.A.t = new byte[] { 5 };
+      written.keyEncryptionAlgorithm.x.R = "1.2.840.113549.1.1.1";
+      written.encryptedKey.t = new byte[] { 1, 2, 3 };
+      var read = new APIServer.Cms.KeyTransRecipientInfo();
+      read.u(written.u());
+      Assert.Equal(0, read.version.H);
+      Assert.Equal(new byte[] { 5 }, read.issuerAndSerialNumber.A.t);
+      Assert.Equal("1.2.840.113549.1.1.1", read.keyEncryptionAlgorithm.x.R);
+      Assert.Equal(new byte[] { 1, 2, 3 }, read.encryptedKey.t);
+    }
+
+    [Fact]
+    public void RecipientSetReadsBackEachRecipient()
+    {
+      var written = new APIServer.Cms.RecipientInfoSet();
+      foreach (byte key in new byte[] { 7, 8 })
+      {
+        var recipient = new APIServer.Cms.KeyTransRecipientInfo();
+        recipient.issuerAndSerialNumber.A.t = new byte[] { key };
+        recipient.keyEncryptionAlgorithm.x.R = "1.2.840.113549.1.1.1";
+        recipient.encryptedKey.t = new byte[] { key, key };
+        written.a(recipient);
+      }
+      var read = new APIServer.Cms.RecipientInfoSet();
+      read.u(written.u());
+      Assert.Equal(2, read.f());
+      Assert.Equal(new byte[] { 8, 8 }, ((APIServer.Cms.KeyTransRecipientInfo)read.L(1)).encryptedKey.t);
+    }
+
+    private sealed class ContentSink : kwo170n.RaM
+    {
+      public readonly System.IO.MemoryStream Bytes = new System.IO.MemoryStream();
+
+      public void Ix(byte[] data, int offset, int count)
+      {
+        Bytes.Write(data, offset, count);
+      }
+    }
+
+    [Fact]
+    public void EnvelopedDataStreamsItsEncryptedContentToTheSink()
+    {
+      var recipient = new APIServer.Cms.KeyTransRecipientInfo();
+      recipient.issuerAndSerialNumber.A.t = new byte[] { 5 };
+      recipient.keyEncryptionAlgorithm.x.R = "1.2.840.113549.1.1.1";
+      recipient.encryptedKey.t = new byte[] { 9, 9 };
+      var written = new APIServer.Cms.EnvelopedData();
+      written.recipientInfos.a(recipient);
+      written.encryptedContentInfo.contentType.R = "1.2.840.113549.1.7.1";
+      written.encryptedContentInfo.contentEncryptionAlgorithm.x.R = "2.16.840.1.101.3.4.1.2";
+      written.encryptedContentInfo.encryptedContent.t = new byte[] { 1, 2, 3, 4 };
+      var sink = new ContentSink();
+      var read = new APIServer.Cms.EnvelopedData(sink);
+      read.u(written.u());
+      Assert.Equal(1, read.recipientInfos.f());
+      Assert.Equal("2.16.840.1.101.3.4.1.2", read.encryptedContentInfo.contentEncryptionAlgorithm.x.R);
+      Assert.Equal(new byte[] { 1, 2, 3, 4 }, sink.Bytes.ToArray());
+    }
   }
 }

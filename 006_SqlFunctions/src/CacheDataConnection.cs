@@ -1299,10 +1299,10 @@ namespace SqlFunctions {
 
     internal void ApplySettings(String userComposed) {
       ExtraInfoMap props = SchemaHelper.ParseParameters(userComposed);
-      ListEnumerator enumerator = props.q();
+      ListEnumerator enumerator = props.GetKeys();
       while (enumerator.HasMore()) {
         String key = (String)enumerator.NextItem();
-        SetProperty(key, (String) props.l(key));
+        SetProperty(key, (String) props.GetValue(key));
       }
     }
 
@@ -1863,10 +1863,10 @@ namespace SqlFunctions {
       }
       content = StringUtil.h(content, start, end + 1).Replace("\r\n", "\n").Replace("\n", ";");
       ExtraInfoMap settings = SchemaHelper.ParseParameters(content);
-      ListEnumerator enumerator = settings.q();
+      ListEnumerator enumerator = settings.GetKeys();
       while (enumerator.HasMore()) {
         String key = (String)enumerator.NextItem();
-        SetProperty(key, (String)settings.l(key));
+        SetProperty(key, (String)settings.GetValue(key));
       }
     }
 
@@ -1880,11 +1880,11 @@ namespace SqlFunctions {
       }
       ExpressionList<Binding> settings = ReadConnectSettings();
       foreach (Binding setting in settings.ToArray()) {
-        String name = setting.pK("info:name");
+        String name = setting.GetString("info:name");
         if (name != null) {
           name = Utilities.RegexReplace(name.ToLower(), "\\s+", "");
           if (!properties.ContainsKey(name)) {
-            String defaultValue = setting.pK("info:default");
+            String defaultValue = setting.GetString("info:default");
             properties.Replace(name, defaultValue == null ? "" : defaultValue);
           }
         }
@@ -1906,7 +1906,7 @@ namespace SqlFunctions {
       ExpressionList<Binding> ret = new ExpressionList<Binding>();
       if (rows != null) {
         foreach (Binding row in rows.ToArray()) {
-          String type = row.pK("info:type");
+          String type = row.GetString("info:type");
           if (!Utilities.EqualsIgnoreCase("SUMMARY", type)) {
             ret.Add(row);
           }
@@ -2410,7 +2410,7 @@ namespace SqlFunctions {
       String key = name.ToLower();
       if (value == null) {
         if (map.ContainsKey(key)) {
-          map.g(key);
+          map.TakeValue(key);
         }
       } else {
         map.a(key, value);

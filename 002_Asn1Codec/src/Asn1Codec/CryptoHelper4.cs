@@ -851,13 +851,13 @@ namespace Asn1Codec
 
 		private static DateValue FromUnixTime(long f)
 		{
-			return new DateValue(new DateTime(TimeConverter.i(f)));
+			return new DateValue(new DateTime(TimeConverter.i(f / 1000L)));
 		}
 
 		private static long ToUnixTime(DateValue f)
 		{
 			DateTime dateTime = f.GetDate();
-			return TimeConverter.S(CommandBase.GetTicks(ref dateTime, 1008, 'Ϸ'));
+			return TimeConverter.S(CommandBase.GetTicks(ref dateTime, 1008, 'Ϸ')) * 1000L;
 		}
 
 		public static int SafeLength(byte[] f)
@@ -1020,7 +1020,7 @@ namespace Asn1Codec
 			try
 			{
 				reader = new FileStreamReader(f);
-				while ((l = reader.Ru(array)) > 0)
+				while ((l = reader.Read(array)) > 0)
 				{
 					j.S(array, l);
 				}
@@ -1038,7 +1038,7 @@ namespace Asn1Codec
 					{
 						// Errors while closing are swallowed so they cannot replace the read error
 						// or the result.
-						reader.Dn();
+						reader.Close();
 					}
 					catch (IOException)
 					{
