@@ -454,9 +454,9 @@ namespace Asn1Codec
 					// BuildDispositionParams can write them back out.
 					if (ValueHelper.MeasureStringLength(DispositionParams, 415, 394) > 0)
 					{
-						DispositionParams = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair(DispositionParams, "; ", 421, 'Ɯ');
+						DispositionParams = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(DispositionParams, "; ", 421, 'Ɯ');
 					}
-					DispositionParams = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair(DispositionParams, ValueHelper2.ConvertToString(item, 'ϒ', 1009), 443, 'Ƃ');
+					DispositionParams = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(DispositionParams, ValueHelper2.ConvertToString(item, 'ϒ', 1009), 443, 'Ƃ');
 				}
 			}
 		}
@@ -572,9 +572,9 @@ namespace Asn1Codec
 				}
 				if (ValueHelper.MeasureStringLength(ContentTypeParams, 336, 325) > 0)
 				{
-					ContentTypeParams = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair(ContentTypeParams, "; ", 644, 'ʽ');
+					ContentTypeParams = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(ContentTypeParams, "; ", 644, 'ʽ');
 				}
-				ContentTypeParams = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair(ContentTypeParams, ValueHelper2.ConvertToString(item, 'Ο', 956), 913, 'Ψ');
+				ContentTypeParams = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(ContentTypeParams, ValueHelper2.ConvertToString(item, 'Ο', 956), 913, 'Ψ');
 				// charset is kept in ContentTypeParams as well, so it is written back out with the
 				// type; name and boundary are kept apart and rebuilt by BuildTypeParams.
 				if (item.NameMatches("charset"))
@@ -625,7 +625,7 @@ namespace Asn1Codec
 		private void ApplyFileName(string fileName)
 		{
 			FileName = fileName;
-			int num = MelmeTro.Formatters.SqrtFormatter.LastIndexOfChar(fileName, '.', 776, 820);
+			int num = MelmeTro.Formatters.SqrtFormatter.LastIndexOfChar<string>(fileName, '.', 776, 820);
 			// The type is guessed from the extension only when no media type is set and the name
 			// has a dot; an unknown extension gives application/octet-stream.
 			if (ValueHelper.MeasureStringLength(MediaType, 678, 691) == 0 && num > -1)
@@ -721,7 +721,7 @@ namespace Asn1Codec
 				}
 				if (flag)
 				{
-					EvdeFen.Functions.SIGN.AddToList(Headers, header, 823, '̡');
+					EvdeFen.Functions.SIGN.AddToList<System.Collections.ArrayList, object>(Headers, header, 823, '̡');
 				}
 				else
 				{
@@ -926,7 +926,7 @@ namespace Asn1Codec
 			}
 			catch (IOException ex)
 			{
-				throw new OpmlException(304, MelmeTro.Formatters.smalldatetimefromparts.ConcatPair("Cannot write to file: ", OpmlException.GetErrorText(ex), 335, 'Ŷ'));
+				throw new OpmlException(304, MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("Cannot write to file: ", OpmlException.GetErrorText(ex), 335, 'Ŷ'));
 			}
 		}
 
@@ -939,7 +939,7 @@ namespace Asn1Codec
 				// headers; otherwise it is put in double quotes.
 				if (Writer != null && Writer.IsBlankLineBeforeHeaders())
 				{
-					text.Append(MelmeTro.Formatters.smalldatetimefromparts.ConcatPair("boundary=", Boundary, 213, 'ì'));
+					text.Append(MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("boundary=", Boundary, 213, 'ì'));
 				}
 				else
 				{
