@@ -487,7 +487,7 @@ namespace Asn1Codec
 			}
 			// Hex values below 16 come back as a single digit, so a leading "0" is added to keep
 			// the checksum exactly two characters wide.
-			string s = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>((b < 16) ? "0" : "", BufferHelper.ToHexString(b), 597, 'ɬ');
+			string s = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>((b < 16) ? "0" : "", BufferHelper.Uq(b), 597, 'ɬ');
 			byte[] bytes = BufferHelper.ToAsciiBytes(s);
 			this.WriteBytesRange(bytes, 0, bytes.Length);
 			base.WriteByte(3);
@@ -666,27 +666,27 @@ namespace Asn1Codec
 		protected internal override string ApplyConfigProperty(IConfigReader cKI)
 		{
 			object result;
-			if (cKI.IsNamed("SingleLineMessage"))
+			if (cKI.r("SingleLineMessage"))
 			{
-				if (cKI.IsQuery())
+				if (cKI.i())
 				{
 					result = ColumnVisitor.ConcatToString<object, object>(string.Empty, (object)this.singleLineMessage, 260, 328);
 				}
 				else
 				{
-					this.singleLineMessage = cKI.GetBoolean();
+					this.singleLineMessage = cKI.a();
 					result = "";
 				}
 			}
-			else if (cKI.IsNamed("LoginId"))
+			else if (cKI.r("LoginId"))
 			{
-				if (cKI.IsQuery())
+				if (cKI.i())
 				{
 					result = this.loginId;
 				}
 				else
 				{
-					this.loginId = cKI.GetString();
+					this.loginId = cKI.K();
 					result = "";
 				}
 			}

@@ -13,7 +13,7 @@ namespace EvdeFen.Functions
 	/// SELECT * FROM Customers WHERE Name = STR(10, 20, 10)
 	/// </code>
 	/// </summary>
-	public class STR: DbFunction
+	public partial class STR: DbFunction
 	{
 		/// <summary>
 		/// Constructor for the class <b>STR</b>.
