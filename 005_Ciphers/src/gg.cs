@@ -4,6 +4,8 @@ using System.Data.Common;
 using System.Diagnostics;
 using System.Diagnostics.CodeAnalysis;
 using System.Security.Cryptography;
+using PacketBuffer = Asn1Codec.PacketBuffer;
+using Certificate = Asn1Codec.Certificate;
 
 namespace Ciphers
 {
@@ -167,7 +169,7 @@ namespace Ciphers
 	/// Big-endian encoding; BufferedInt64Codec is the little-endian counterpart with the same
 	/// signatures.
 	/// </summary>
-	internal sealed class Int64Codec : Int64CodecBase
+	internal sealed partial class Int64Codec : Int64CodecBase
 	{
 		public override void WriteInt64(long value, byte[] buffer, int position, int length)
 		{
@@ -180,13 +182,9 @@ namespace Ciphers
 			return result;
 		}
 
-		internal static int GetQueueCount<T>(T t, char c, char n) where T : Queue
-		{
-			return t.Count;
-		}
 	}
 
-	internal sealed class BufferedInt64Codec : Int64CodecBase
+	internal sealed partial class BufferedInt64Codec : Int64CodecBase
 	{
 		public override void WriteInt64(long value, byte[] buffer, int position, int length)
 		{
@@ -204,10 +202,6 @@ namespace Ciphers
 			return parameters.IndexOf((string)(object)name);
 		}
 
-		internal static double ParseDouble<T>(T text, short c, char n) where T : class
-		{
-			return double.Parse((string)(object)text);
-		}
 
 		internal sealed class SessionState
 		{
