@@ -22,6 +22,9 @@ namespace EvdeFen.Sql
 		private bool _continueOnError;
 		private bool _skipDeleted;
 		private bool _useTempTable;
+		private string _transactionId;
+		private string _transaction;
+		private string _newTableName;
 
 		public SqlCacheStatement(Dialect dialect) : base(dialect)
 		{
@@ -116,6 +119,50 @@ namespace EvdeFen.Sql
 		}
 
 		/// <summary>
+		/// The transaction the statement runs in (TRANSACTION id); null where it names none.
+		/// </summary>
+		public string GetTransactionId()
+		{
+			return _transactionId;
+		}
+
+		/// <summary>
+		/// True where the statement opens, commits or rolls back a transaction rather than caching.
+		/// </summary>
+		public bool IsTransactionStatement()
+		{
+			return _transaction != null;
+		}
+
+		public bool IsOpenTransaction()
+		{
+			return _transaction == "OPEN";
+		}
+
+		public bool IsCommitTransaction()
+		{
+			return _transaction == "COMMIT";
+		}
+
+		public bool IsRollbackTransaction()
+		{
+			return _transaction == "ROLLBACK";
+		}
+
+		/// <summary>
+		/// True where the statement renames its table (RENAME name).
+		/// </summary>
+		public bool IsRenameStatement()
+		{
+			return _newTableName != null;
+		}
+
+		public string GetNewTableName()
+		{
+			return _newTableName;
+		}
+
+		/// <summary>
 		/// Sets the option one word of the WITH list names; false where it names none.
 		/// </summary>
 		internal bool SetOption(string word)
@@ -138,8 +185,22 @@ namespace EvdeFen.Sql
 		/// </summary>
 		internal bool SetOption(string word, string next)
 		{
+			switch (word.ToUpperInvariant())
+			{
+				case "TRANSACTION":
+					_transactionId = next;
+					return true;
+				case "RENAME":
+					_newTableName = next;
+					return true;
+			}
 			switch ((word + " " + next).ToUpperInvariant())
 			{
+				case "OPEN TRANSACTION":
+				case "COMMIT TRANSACTION":
+				case "ROLLBACK TRANSACTION":
+					_transaction = word.ToUpperInvariant();
+					return true;
 				case "SCHEMA ONLY":
 					_schemaOnly = true;
 					return true;
@@ -194,6 +255,18 @@ namespace EvdeFen.Sql
 			if (_skipDeleted)
 			{
 				options.Add("SKIP DELETED");
+			}
+			if (_transaction != null)
+			{
+				options.Add(_transaction + " TRANSACTION");
+			}
+			if (_transactionId != null)
+			{
+				options.Add("TRANSACTION " + _transactionId);
+			}
+			if (_newTableName != null)
+			{
+				options.Add("RENAME " + _newTableName);
 			}
 			return options;
 		}

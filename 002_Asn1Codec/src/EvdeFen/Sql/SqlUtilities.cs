@@ -57,6 +57,76 @@ namespace EvdeFen.Sql
             return name != null && name.EndsWith("#Cache", System.StringComparison.OrdinalIgnoreCase);
         }
 
+        /// <summary>
+        /// Whether name is a deleted-rows table's name, one ending in "#Deleted" (any case).
+        /// </summary>
+        public static bool IsDeletedTable(string name)
+        {
+            return name != null && name.EndsWith("#Deleted", System.StringComparison.OrdinalIgnoreCase);
+        }
+
+        /// <summary>
+        /// Whether name is a temporary table's name, one ending in "#Temp" (any case).
+        /// </summary>
+        public static bool IsTempTable(string name)
+        {
+            return name != null && name.EndsWith("#Temp", System.StringComparison.OrdinalIgnoreCase);
+        }
+
+        /// <summary>
+        /// The named tables a statement reads: those of FROM with their joins, nested joins, and
+        /// the tables of nested queries and of each side of a union.
+        /// </summary>
+        public static SqlCollection<SqlTable> GetSourceTables(SqlStatement statement)
+        {
+            SqlCollection<SqlTable> tables = new SqlCollection<SqlTable>();
+            AddSourceTables(statement, tables);
+            return tables;
+        }
+
+        private static void AddSourceTables(SqlStatement statement, SqlCollection<SqlTable> tables)
+        {
+            if (statement == null)
+            {
+                return;
+            }
+            SqlSelectUnionStatement union = statement as SqlSelectUnionStatement;
+            if (union != null)
+            {
+                AddSourceTables(union.GetLeft(), tables);
+                AddSourceTables(union.GetRight(), tables);
+                return;
+            }
+            foreach (SqlTable table in statement.GetTables())
+            {
+                AddSourceTable(table, tables);
+            }
+        }
+
+        private static void AddSourceTable(SqlTable table, SqlCollection<SqlTable> tables)
+        {
+            if (table == null)
+            {
+                return;
+            }
+            if (table.IsNestedQueryTable())
+            {
+                AddSourceTables(table.GetQuery(), tables);
+            }
+            else if (table.IsNestedJoinTable())
+            {
+                AddSourceTable(table.GetNestedJoin(), tables);
+            }
+            else if (!table.IsFunctionValueTable())
+            {
+                tables.Add(table);
+            }
+            if (table.HasJoin())
+            {
+                AddSourceTable(table.GetJoin().GetTable(), tables);
+            }
+        }
+
         public static bool IsSimpleTable(SqlTable table)
         {
             return !table.IsNestedQueryTable() && !table.IsNestedJoinTable() && !table.HasJoin();
