@@ -548,7 +548,7 @@ namespace SqlFunctions {
             // give ORDERS_PRIMARYKEY with ordinals 1 and 2.
             foreach (EvdeFen.Sql.ColumnInfo col in cols.GetItems().ToArray()) {
               if (col.GetIsKey()) {
-                EvdeFen.Sql.IndexInfo index = new EvdeFen.Sql.IndexInfo(col.GetCatalogName(), col.GetSchemaName(), col.GetTableName(), col.GetTableName().ToUpper() + "_PRIMARYKEY", col.GetColumnName(), true, true, EvdeFen.Sql.IndexType.PrimaryKey, "A", ++ordinal, null);
+                EvdeFen.Sql.IndexInfo index = new EvdeFen.Sql.IndexInfo(col.GetCatalogName(), col.GetSchemaName(), col.GetTableName(), col.GetTableName().ToUpper() + "_PRIMARYKEY", col.GetColumnName(), true, true, EvdeFen.Sql.IndexInfo.INDEX_TYPE_OTHER, "A", ++ordinal, null);
                 primaryIndexes.Add(col.GetColumnName().ToLower());
                 indexes2.Add(index);
               }
@@ -1997,7 +1997,7 @@ namespace SqlFunctions {
         for (int x = 0; x < cols.Count(); x++) {
           EvdeFen.Sql.ColumnInfo col = cols.GetColumnAt(x);
           if (merged.ContainsColumn(col.GetColumnName(), col.GetColumnAlias())) {
-            throw new ErrorFormatter("Duplicate column name '" + col.GetColumnName() + "'");
+            throw new LocalizedFailure("Duplicate column name '" + col.GetColumnName() + "'");
           }
           merged.Add(col);
         }

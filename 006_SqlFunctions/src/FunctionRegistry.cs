@@ -8,7 +8,7 @@ namespace SqlFunctions
     /// (MySQLConnection.RegisterFunction). Names match without regard to case; a custom function
     /// comes before a built-in one of the same name.
     /// </summary>
-    internal class FunctionRegistry
+    internal class FunctionRegistry : IFunctionResolver
     {
         private static TypedHashtable<string, IFunction> shared = new TypedHashtable<string, IFunction>();
         private TypedHashtable<string, IFunction> custom = new TypedHashtable<string, IFunction>();
@@ -55,6 +55,34 @@ namespace SqlFunctions
             }
             TypedHashtable<string, IFunction> builtIn = FunctionRegistry2.GetFunctions();
             return builtIn.ContainsKey(key) ? builtIn.Get(key) : null;
+        }
+
+        /// <summary>
+        /// The function registered on this connection or for every connection, not a built-in one.
+        /// </summary>
+        public IFunction GetRegisteredFunction(string name)
+        {
+            if (name == null)
+                return null;
+            string key = name.ToUpperInvariant();
+            if (custom.ContainsKey(key))
+                return custom.Get(key);
+            lock (shared) {
+                return shared.ContainsKey(key) ? shared.Get(key) : null;
+            }
+        }
+
+        void IFunctionResolver.Register(IFunction function)
+        {
+            g(function);
+        }
+
+        /// <summary>
+        /// A registered function runs in the engine; every other name is left to the server.
+        /// </summary>
+        public bool IsServerSideFunction(string source, string name)
+        {
+            return GetRegisteredFunction(name) == null;
         }
     }
 }
