@@ -31,7 +31,7 @@ namespace SqlFunctions
             IResultSet results;
             // With no result state, returns an empty result set.
             if(state == null)
-                results = new EmptyResultSet2();
+                results = new EmptyDataReader(0);
             else
             {
                 var list = state.GetResults();

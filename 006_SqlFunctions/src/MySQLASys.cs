@@ -144,7 +144,7 @@ namespace SqlFunctions {
 			}
 
 			// Reached only when access is null after loading.
-			return new EmptyResultSet2();
+			return new EmptyDataReader(0);
 		}
 
 		private void LoadMetadata(CacheDataAccess access) {

@@ -72,7 +72,7 @@ namespace SqlFunctions {
 			bool res1 = Context.GetBooleanProperty("offline", false);
 			// In offline mode there is no source to load from, so an empty result is returned.
 			if(res1){
-				result = new EmptyResultSet2();
+				result = new EmptyDataReader(0);
 			}
 			else {
 				sessionEnvironment = Context.GetSchemaCache();

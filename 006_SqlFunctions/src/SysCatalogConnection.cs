@@ -1014,7 +1014,7 @@ namespace SqlFunctions
 
                     if (ret > 0) {
                         if (create_stmt.GetCreateIfNotExists()) {
-                            return new EmptyResultSet2();
+                            return new EmptyDataReader(0);
                         } else {
                             throw ErrorFactory.W("ExecuteException", "The table [{0}] already exists.", create_stmt.GetTableName());
                         }
@@ -1066,7 +1066,7 @@ namespace SqlFunctions
 
                     if (ret <= 0) {
                         if (drop_stmt.GetDropIfExist()) {
-                            return new EmptyResultSet2();
+                            return new EmptyDataReader(0);
                         } else {
                             throw ErrorFactory.W("ExecuteException", "The table [{0}] does not exist.", drop_stmt.GetTableName());
                         }
@@ -1134,7 +1134,7 @@ namespace SqlFunctions
 
                     if (ret <= 0) {
                         if (alter_stmt.HasIfExists()) {
-                            return new EmptyResultSet2();
+                            return new EmptyDataReader(0);
                         } else {
                             throw ErrorFactory.W("ExecuteException", "The table [{0}] does not exist.", alter_stmt.GetTableName());
                         }
