@@ -60,6 +60,8 @@ namespace SqlFunctions {
 
     internal ColumnBehavior EmptyValueMode = ColumnBehavior.EmptyMode;
     internal ColumnBehavior NullValueMode = ColumnBehavior.NullMode;
+    // Milliseconds the provider sets while a trial licence nears its end.
+    internal int TrialDelay = 0;
 
     ITransformListener connectionOwner = null;
     FunctionRegistry functions = new FunctionRegistry();
@@ -1207,6 +1209,14 @@ namespace SqlFunctions {
       } catch (System.Exception) { /*ignore*/
         return null;
       }
+    }
+
+    /// <summary>
+    /// The folder local schema files are read from: the Location property, or the default
+    /// location's folder where none is set.
+    /// </summary>
+    public String GetWorkingDirectory() {
+      return (String)GetPropertyValue("_defaultlocation");
     }
 
     public String GetLocation() {
