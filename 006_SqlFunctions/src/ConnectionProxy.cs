@@ -129,8 +129,8 @@ namespace SqlFunctions
 
         public override ColumnInfo[] GetColumns(string catalog, string schema, string table)
         {
-            // Schema file generation is bracketed by Begin and End only when the property is set
-            // and not "Never"; the finally block guarantees End runs even if reading the file
+            // Schema file generation holds the write lock only when the property is set
+            // and not "Never"; the finally block releases it even if reading the file
             // throws.
             string generateSchemaFiles = connection.GetConnectionProperty("GenerateSchemaFiles");
             // This config flag disables generation regardless of the GenerateSchemaFiles property.
@@ -146,7 +146,7 @@ namespace SqlFunctions
             }
             if (started)
             {
-                GenerateSchemaFilesOption.Begin();
+                GenerateSchemaFilesOption.EnterWriteDefault();
             }
 
             ResolvedTableKind mode = SqlMetadataHelper.GetColumnSource(connection.GetSchemaLocation(), GetProvider(), table);
@@ -164,7 +164,7 @@ namespace SqlFunctions
             {
                 if (started)
                 {
-                    GenerateSchemaFilesOption.End();
+                    GenerateSchemaFilesOption.ExitWrite();
                 }
             }
 

@@ -121,15 +121,15 @@ namespace SqlFunctions {
             }
             try {
                 try {
-                    // The o/t pair brackets the script run, and t always runs, even when the
+                    // The write lock brackets the script run and is always released, even when the
                     // script fails.
-                    DataAccessBase.GenerateSchemaFilesOption.o();
+                    DataAccessBase.GenerateSchemaFilesOption.EnterWriteDefault();
                     this.RunScript(scriptName + ".mirorel", inputs);
                 } catch (Exception ex) {
                     connection.SetAttribute(Utilities.GetMessage(ex), 0);
                 }
             } finally {
-                DataAccessBase.GenerateSchemaFilesOption.t();
+                DataAccessBase.GenerateSchemaFilesOption.ExitWrite();
             }
         }
         private void CreateSchemaFiles(string catalog, string schema) {

@@ -1262,12 +1262,12 @@ namespace SqlFunctions
                 // The generate-schema option is switched on only for the duration of this call.
                 // The finally block always switches it off again, and a failure is only reported
                 // through connection.se, never thrown.
-                DataAccessBase.GenerateSchemaFilesOption.o();
+                DataAccessBase.GenerateSchemaFilesOption.EnterWriteDefault();
                 ExecuteRows(null, null, 0, name + ".mirorel", props, 1, ExecuteMode.ExecuteUpdate);
             } catch (Exception ex) {
                 connection.SetAttribute(Utilities.GetMessage(ex), 0);
             } finally {
-                DataAccessBase.GenerateSchemaFilesOption.t();
+                DataAccessBase.GenerateSchemaFilesOption.ExitWrite();
             }
         }
 
