@@ -252,22 +252,22 @@ namespace SqlFunctions {
 					// column gets its own single-column PRIMARY KEY row; a composite key is stored
 					// as several constraints.
 					String constraintId = "pk_" + tableName + "_" + columnName;
-					parameters.Add(new QueryParameter("p0", DbType.String, constraintId));
-					parameters.Add(new QueryParameter("p1", DbType.String, tableName));
+					parameters.Add(new QueryParameter("p0", EvdeFen.Sql.ColumnInfo.DATA_TYPE_VARCHAR, constraintId));
+					parameters.Add(new QueryParameter("p1", EvdeFen.Sql.ColumnInfo.DATA_TYPE_VARCHAR, tableName));
 					// The constraint id is reused as ConstraintName, and in the next insert as
 					// both the row Id and ConstraintId.
-					parameters.Add(new QueryParameter("p2", DbType.String, constraintId));
-					parameters.Add(new QueryParameter("p3", DbType.String, "PRIMARY KEY"));
+					parameters.Add(new QueryParameter("p2", EvdeFen.Sql.ColumnInfo.DATA_TYPE_VARCHAR, constraintId));
+					parameters.Add(new QueryParameter("p3", EvdeFen.Sql.ColumnInfo.DATA_TYPE_VARCHAR, "PRIMARY KEY"));
 
 					ExecuteStatement(access, sql, parameters);
 					parameters.Clear();
 
 					sql = BuildInsert(ToTable(ConstraintColumnsTable), ToInsertColumns(ConstraintColumnDefinitions));
-					parameters.Add(new QueryParameter("p0", DbType.String, constraintId));
-					parameters.Add(new QueryParameter("p1", DbType.String, constraintId));
+					parameters.Add(new QueryParameter("p0", EvdeFen.Sql.ColumnInfo.DATA_TYPE_VARCHAR, constraintId));
+					parameters.Add(new QueryParameter("p1", EvdeFen.Sql.ColumnInfo.DATA_TYPE_VARCHAR, constraintId));
 					// ColumnId uses the same four-part id as asys_tablecolumns.Id, so constraint
 					// columns can be joined to column rows.
-					parameters.Add(new QueryParameter("p2", DbType.String, BuildId((columns.GetCatalogNameAt(i)), (columns.GetAt(i)), (columns.GetTableNameAt(i)), (columns.GetColumnNameAt(i)))));
+					parameters.Add(new QueryParameter("p2", EvdeFen.Sql.ColumnInfo.DATA_TYPE_VARCHAR, BuildId((columns.GetCatalogNameAt(i)), (columns.GetAt(i)), (columns.GetTableNameAt(i)), (columns.GetColumnNameAt(i)))));
 
 					ExecuteStatement(access, sql, parameters);
 				}
@@ -288,21 +288,21 @@ namespace SqlFunctions {
 			}
 
 			QueryParameterCollection parameters = new QueryParameterCollection();
-			parameters.Add(new QueryParameter("p0", DbType.String, BuildId((columns.GetCatalogNameAt(index)), (columns.GetAt(index)), (columns.GetTableNameAt(index)), (columns.GetColumnNameAt(index)))));
+			parameters.Add(new QueryParameter("p0", EvdeFen.Sql.ColumnInfo.DATA_TYPE_VARCHAR, BuildId((columns.GetCatalogNameAt(index)), (columns.GetAt(index)), (columns.GetTableNameAt(index)), (columns.GetColumnNameAt(index)))));
 			// ParentId is the three-part id of the owning table and matches asys_tables.Id written
 			// by AddTable.
-			parameters.Add(new QueryParameter("p1", DbType.String, BuildId(((columns.GetCatalogNameAt(index))), (columns.GetAt(index)), (columns.GetTableNameAt(index)))));
-			parameters.Add(new QueryParameter("p2", DbType.String, (columns.GetCatalogNameAt(index))));
-			parameters.Add(new QueryParameter("p3", DbType.String, (columns.GetAt(index))));
-			parameters.Add(new QueryParameter("p4", DbType.String, (columns.GetColumnNameAt(index))));
-			parameters.Add(new QueryParameter("p5", DbType.Int32, columns.GetOrdinalAt(index)));
-			parameters.Add(new QueryParameter("p6", DbType.Int32, columns.IsNullableAt(index)));
-			parameters.Add(new QueryParameter("p7", DbType.String, SchemaHelper2.ToSqlTypeName(columns.Add(index), "varchar")));
-			parameters.Add(new QueryParameter("p8", DbType.Int32, IsReadOnlyColumn(index, columns)));
-			parameters.Add(new QueryParameter("p9", DbType.Int32, columns.IsOwnedByDbAt(index)));
+			parameters.Add(new QueryParameter("p1", EvdeFen.Sql.ColumnInfo.DATA_TYPE_VARCHAR, BuildId(((columns.GetCatalogNameAt(index))), (columns.GetAt(index)), (columns.GetTableNameAt(index)))));
+			parameters.Add(new QueryParameter("p2", EvdeFen.Sql.ColumnInfo.DATA_TYPE_VARCHAR, (columns.GetCatalogNameAt(index))));
+			parameters.Add(new QueryParameter("p3", EvdeFen.Sql.ColumnInfo.DATA_TYPE_VARCHAR, (columns.GetAt(index))));
+			parameters.Add(new QueryParameter("p4", EvdeFen.Sql.ColumnInfo.DATA_TYPE_VARCHAR, (columns.GetColumnNameAt(index))));
+			parameters.Add(new QueryParameter("p5", EvdeFen.Sql.ColumnInfo.DATA_TYPE_INTEGER, columns.GetOrdinalAt(index)));
+			parameters.Add(new QueryParameter("p6", EvdeFen.Sql.ColumnInfo.DATA_TYPE_INTEGER, columns.IsNullableAt(index)));
+			parameters.Add(new QueryParameter("p7", EvdeFen.Sql.ColumnInfo.DATA_TYPE_VARCHAR, SchemaHelper2.ToSqlTypeName(columns.Add(index), "varchar")));
+			parameters.Add(new QueryParameter("p8", EvdeFen.Sql.ColumnInfo.DATA_TYPE_INTEGER, IsReadOnlyColumn(index, columns)));
+			parameters.Add(new QueryParameter("p9", EvdeFen.Sql.ColumnInfo.DATA_TYPE_INTEGER, columns.IsOwnedByDbAt(index)));
 			// p10 fills the Scale column; parameters are bound by position, so the order p0..p10
 			// must follow TableColumnDefinitions.
-			parameters.Add(new QueryParameter("p10", DbType.Int32, SqlMetadataHelper.GetPrecisionKind(dataTypeName)));
+			parameters.Add(new QueryParameter("p10", EvdeFen.Sql.ColumnInfo.DATA_TYPE_INTEGER, SqlMetadataHelper.GetPrecisionKind(dataTypeName)));
 
 			ExecuteStatement(access, sql, parameters);
 		}
@@ -330,11 +330,11 @@ namespace SqlFunctions {
 
 			QueryParameterCollection parameters = new QueryParameterCollection();
 			String tableId = BuildId(catalogName, schemaName, tableName);
-			parameters.Add(new QueryParameter("p0", DbType.String, tableId));
-			parameters.Add(new QueryParameter("p1", DbType.String, tableName));
-			parameters.Add(new QueryParameter("p2", DbType.String, tableType));
-			parameters.Add(new QueryParameter("p3", DbType.String, catalogName));
-			parameters.Add(new QueryParameter("p4", DbType.String, schemaName));
+			parameters.Add(new QueryParameter("p0", EvdeFen.Sql.ColumnInfo.DATA_TYPE_VARCHAR, tableId));
+			parameters.Add(new QueryParameter("p1", EvdeFen.Sql.ColumnInfo.DATA_TYPE_VARCHAR, tableName));
+			parameters.Add(new QueryParameter("p2", EvdeFen.Sql.ColumnInfo.DATA_TYPE_VARCHAR, tableType));
+			parameters.Add(new QueryParameter("p3", EvdeFen.Sql.ColumnInfo.DATA_TYPE_VARCHAR, catalogName));
+			parameters.Add(new QueryParameter("p4", EvdeFen.Sql.ColumnInfo.DATA_TYPE_VARCHAR, schemaName));
 
 			ExecuteStatement(access, sql, parameters);
 		}
@@ -373,21 +373,21 @@ namespace SqlFunctions {
 			String sql = BuildInsert(ToTable(ProcedureParametersTable), ToInsertColumns(ProcedureParameterDefinitions));
 
 			QueryParameterCollection parameters = new QueryParameterCollection();
-			parameters.Add(new QueryParameter("p0", DbType.String, (parameterList.IdAt(index))));
+			parameters.Add(new QueryParameter("p0", EvdeFen.Sql.ColumnInfo.DATA_TYPE_VARCHAR, (parameterList.IdAt(index))));
 			String parentId = BuildId(parameterList.CatalogNameAt(index), parameterList.SchemaNameAt(index), parameterList.ProcedureNameAt(index));
-			parameters.Add(new QueryParameter("p1", DbType.String, parentId));
-			parameters.Add(new QueryParameter("p2", DbType.String, (parameterList.CatalogNameAt(index))));
-			parameters.Add(new QueryParameter("p3", DbType.String, (parameterList.SchemaNameAt(index))));
-			parameters.Add(new QueryParameter("p4", DbType.String, (parameterList.ProcedureNameAt(index))));
-			parameters.Add(new QueryParameter("p5", DbType.String, (parameterList.ParameterNameAt(index))));
+			parameters.Add(new QueryParameter("p1", EvdeFen.Sql.ColumnInfo.DATA_TYPE_VARCHAR, parentId));
+			parameters.Add(new QueryParameter("p2", EvdeFen.Sql.ColumnInfo.DATA_TYPE_VARCHAR, (parameterList.CatalogNameAt(index))));
+			parameters.Add(new QueryParameter("p3", EvdeFen.Sql.ColumnInfo.DATA_TYPE_VARCHAR, (parameterList.SchemaNameAt(index))));
+			parameters.Add(new QueryParameter("p4", EvdeFen.Sql.ColumnInfo.DATA_TYPE_VARCHAR, (parameterList.ProcedureNameAt(index))));
+			parameters.Add(new QueryParameter("p5", EvdeFen.Sql.ColumnInfo.DATA_TYPE_VARCHAR, (parameterList.ParameterNameAt(index))));
 			// The ordinal is passed as a string even though the parameter is declared
 			// DbType.Int32.
-			parameters.Add(new QueryParameter("p6", DbType.Int32, "" + (parameterList.OrdinalAt(index))));
+			parameters.Add(new QueryParameter("p6", EvdeFen.Sql.ColumnInfo.DATA_TYPE_INTEGER, "" + (parameterList.OrdinalAt(index))));
 			// Only ParamTypeAt == 1 maps to "IN"; every other value is stored as "INOUT".
-			parameters.Add(new QueryParameter("p7", DbType.String, (parameterList.ParamTypeAt(index)) == 1 ? "IN" : "INOUT"));
+			parameters.Add(new QueryParameter("p7", EvdeFen.Sql.ColumnInfo.DATA_TYPE_VARCHAR, (parameterList.ParamTypeAt(index)) == 1 ? "IN" : "INOUT"));
 			String dataTypeName = parameterList.DataTypeNameAt(index);
-			parameters.Add(new QueryParameter("p8", DbType.String, dataTypeName));
-			parameters.Add(new QueryParameter("p9", DbType.Int32, SqlMetadataHelper.GetPrecisionKind(dataTypeName)));
+			parameters.Add(new QueryParameter("p8", EvdeFen.Sql.ColumnInfo.DATA_TYPE_VARCHAR, dataTypeName));
+			parameters.Add(new QueryParameter("p9", EvdeFen.Sql.ColumnInfo.DATA_TYPE_INTEGER, SqlMetadataHelper.GetPrecisionKind(dataTypeName)));
 
 			ExecuteStatement(access, sql, parameters);
 		}
@@ -397,11 +397,11 @@ namespace SqlFunctions {
 
 			QueryParameterCollection parameters = new QueryParameterCollection();
 			String procedureId = BuildId(catalogName, schemaName, procedureName);
-			parameters.Add(new QueryParameter("p0", DbType.String, procedureId));
-			parameters.Add(new QueryParameter("p1", DbType.String, (catalogName)));
-			parameters.Add(new QueryParameter("p2", DbType.String, (schemaName)));
-			parameters.Add(new QueryParameter("p3", DbType.String, (procedureName)));
-			parameters.Add(new QueryParameter("p4", DbType.String, "" + (procedureType)));
+			parameters.Add(new QueryParameter("p0", EvdeFen.Sql.ColumnInfo.DATA_TYPE_VARCHAR, procedureId));
+			parameters.Add(new QueryParameter("p1", EvdeFen.Sql.ColumnInfo.DATA_TYPE_VARCHAR, (catalogName)));
+			parameters.Add(new QueryParameter("p2", EvdeFen.Sql.ColumnInfo.DATA_TYPE_VARCHAR, (schemaName)));
+			parameters.Add(new QueryParameter("p3", EvdeFen.Sql.ColumnInfo.DATA_TYPE_VARCHAR, (procedureName)));
+			parameters.Add(new QueryParameter("p4", EvdeFen.Sql.ColumnInfo.DATA_TYPE_VARCHAR, "" + (procedureType)));
 
 			ExecuteStatement(access, sql, parameters);
 		}
