@@ -381,7 +381,7 @@ namespace SqlFunctions {
 			parameters.Add(new QueryParameter("p4", EvdeFen.Sql.ColumnInfo.DATA_TYPE_VARCHAR, (parameterList.ProcedureNameAt(index))));
 			parameters.Add(new QueryParameter("p5", EvdeFen.Sql.ColumnInfo.DATA_TYPE_VARCHAR, (parameterList.ParameterNameAt(index))));
 			// The ordinal is passed as a string even though the parameter is declared
-			// DbType.Int32.
+			// an integer.
 			parameters.Add(new QueryParameter("p6", EvdeFen.Sql.ColumnInfo.DATA_TYPE_INTEGER, "" + (parameterList.OrdinalAt(index))));
 			// Only ParamTypeAt == 1 maps to "IN"; every other value is stored as "INOUT".
 			parameters.Add(new QueryParameter("p7", EvdeFen.Sql.ColumnInfo.DATA_TYPE_VARCHAR, (parameterList.ParamTypeAt(index)) == 1 ? "IN" : "INOUT"));
