@@ -3,14 +3,15 @@ using System.Collections;
 namespace SqlFunctions
 {
     /// <summary>
-    /// A Hashtable with method-style accessors that return null for missing keys.
+    /// A Hashtable with method-style accessors that return null for missing keys; it is the
+    /// runtime's ObjectHashtable, so it goes where the EvdeFen.Sql model takes one.
     /// </summary>
-    public class ExtraInfoMap : Hashtable
+    public class ExtraInfoMap : Asn1Codec.ObjectHashtable
     {
         public ExtraInfoMap()
             : base() { }
         public ExtraInfoMap(Hashtable ht)
-            : base((IDictionary)ht) { }
+            : base(ht) { }
         public ExtraInfoMap(int i)
             : base(i) { }
 
@@ -49,18 +50,18 @@ namespace SqlFunctions
         }
 
         // Names the callers use for GetValue and PutValue.
-        public object Get(object key) { return GetValue(key); }
-        public object Put(object key, object value) { return PutValue(key, value); }
+        public new object Get(object key) { return GetValue(key); }
+        public new object Put(object key, object value) { return PutValue(key, value); }
         public object a(object key, object value) { return PutValue(key, value); }
-        public ListEnumerator GetKeyList() { return GetKeys(); }
+        public new ListEnumerator GetKeyList() { return GetKeys(); }
 
-        public int GetCount()
+        public new int GetCount()
         {
             int v = this.Count;
             return v;
         }
 
-        public ListEnumerator GetKeys()
+        public new ListEnumerator GetKeys()
         {
             // The keys are copied into a new ArrayList, so later changes to the map do not alter
             // this enumeration.
