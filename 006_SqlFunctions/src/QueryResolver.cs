@@ -221,7 +221,7 @@ namespace SqlFunctions
         private ColumnInfo AdaptColumnInfo (bool adaptInfo, ColumnInfo info, String tableAlias)
         {
             String internalName;
-            ExtraInfoMap extraInfo;
+            Asn1Codec.ObjectHashtable extraInfo;
             ColumnInfo result;
             if (!adaptInfo)
             {
@@ -233,7 +233,7 @@ namespace SqlFunctions
             if (internalName != null && internalName.Length > 0)
             {
                 extraInfo = info.GetExtraInfo();
-                extraInfo.a("InternalTableName", "");
+                extraInfo.Put("InternalTableName", "");
             }
             info = new ColumnInfo(info, extraInfo);
             result = new ColumnInfo(info.GetOrdinal(), info.GetId(), info.GetTableName(), tableAlias, info);

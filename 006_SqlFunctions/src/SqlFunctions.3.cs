@@ -493,6 +493,10 @@ namespace SqlFunctions {
 		/// Keys and values are XML-escaped so that stored text cannot break the document structure.
 		/// A null map is stored as null.
 		/// </summary>
+		protected internal string SerializeExtraInfo (Asn1Codec.ObjectHashtable info) {
+			return SerializeExtraInfo (info == null ? null : info as ExtraInfoMap ?? new ExtraInfoMap (info)) ;
+		}
+
 		protected internal string SerializeExtraInfo (ExtraInfoMap info) {
 			if (info != null) {
 				TextBuilder builder = new TextBuilder () ;

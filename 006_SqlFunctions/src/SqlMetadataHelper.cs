@@ -37,7 +37,7 @@ namespace SqlFunctions
     /// <summary>
     /// Creates a ColumnInfo object for given string arguments.
     /// </summary>
-    public static EvdeFen.Sql.ColumnInfo BuildColumn(string catalog, string schema, string table, string column, string columnSize, int ordinal, string dataType, bool isKey, bool isReadOnly, string nullable, string description, string label, string decimalDigits, bool isAutoIncrement, string unique, bool isHidden, bool isPseudo, string reference, ExtraInfoMap extraInfo)
+    public static EvdeFen.Sql.ColumnInfo BuildColumn(string catalog, string schema, string table, string column, string columnSize, int ordinal, string dataType, bool isKey, bool isReadOnly, string nullable, string description, string label, string decimalDigits, bool isAutoIncrement, string unique, bool isHidden, bool isPseudo, string reference, Asn1Codec.ObjectHashtable extraInfo)
     {
       var attributes = new AttributeItem();
       RssItem item = new RssItem(attributes);
