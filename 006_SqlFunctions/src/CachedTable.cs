@@ -47,7 +47,7 @@ namespace SqlFunctions
                 {
                     while (cursor.MoveNext())
                     {
-                        string columnName = cursor.get_Current();
+                        string columnName = cursor.Current;
                         if (!columns.Contains(columnName))
                         {
                             columns.Add(new ColumnInfo(columnName, columnName));
@@ -98,7 +98,7 @@ namespace SqlFunctions
             {
                 while (cursor.MoveNext())
                 {
-                    copy.Add(cursor.get_Current());
+                    copy.Add(cursor.Current);
                 }
             }
             return copy;

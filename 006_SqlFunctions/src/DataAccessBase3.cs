@@ -8,6 +8,7 @@ using System.Data.Common;
 using System.Data.OleDb;
 
 using EvdeFen.Sql;
+using StatementType = EvdeFen.Sql.StatementType;
 
 namespace SqlFunctions
 {

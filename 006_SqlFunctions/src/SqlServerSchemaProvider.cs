@@ -4,6 +4,7 @@ namespace SqlFunctions {
   using System.Data.Common;
   using EvdeFen;
   using EvdeFen.Sql;
+  using StatementType = EvdeFen.Sql.StatementType;
 
   /// <summary>
   /// SQL Server provider: lists catalogs, schemas, procedures and columns, and emits T-SQL for

@@ -472,7 +472,7 @@ namespace SqlFunctions
             {
                 while (cursor.MoveNext())
                 {
-                    Binding row = cursor.get_Current();
+                    Binding row = cursor.Current;
                     if (MatchesCondition(row, condition))
                     {
                         result.Add(row);

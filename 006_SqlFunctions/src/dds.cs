@@ -63,7 +63,7 @@ namespace SqlFunctions
             {
                 while (cursor.MoveNext())
                 {
-                    ColumnSource child = cursor.get_Current();
+                    ColumnSource child = cursor.Current;
                     // The first child that matches ends the search with true.
                     if (((IQueryMember) child).MatchesAny(value))
                     {
@@ -95,7 +95,7 @@ namespace SqlFunctions
             {
                 while (cursor.MoveNext())
                 {
-                    Object value = cursor.get_Current();
+                    Object value = cursor.Current;
                     if (MatchesAny(value))
                     {
                         return true;
@@ -138,7 +138,7 @@ namespace SqlFunctions
                 {
                     while (cursor.MoveNext())
                     {
-                        item = cursor.get_Current();
+                        item = cursor.Current;
                         // Reference comparison, so an equal but separate instance does not count
                         // as a match.
                         if (item == ((DynamicValue) oldChild))
@@ -174,7 +174,7 @@ namespace SqlFunctions
             {
                 while (cursor.MoveNext())
                 {
-                    item = cursor.get_Current();
+                    item = cursor.Current;
                     if (!((ColumnSource) item).IsFullyValid())
                     {
                         return false;
@@ -264,7 +264,7 @@ namespace SqlFunctions
             {
                 while (cursor.MoveNext())
                 {
-                    item = cursor.get_Current();
+                    item = cursor.Current;
                     ((Expression) item).ApplyWeights(context);
                 }
             }
@@ -291,7 +291,7 @@ namespace SqlFunctions
             {
                 while (cursor.MoveNext())
                 {
-                    item = cursor.get_Current();
+                    item = cursor.Current;
                     copy.AddFlattened(((Expression) item).CloneSubtree(row));
                 }
             }
@@ -329,7 +329,7 @@ namespace SqlFunctions
             {
                 while (cursor.MoveNext())
                 {
-                    item = cursor.get_Current();
+                    item = cursor.Current;
                     copy.AddFlattened(((Expression) item).Resolve(row));
                 }
             }
@@ -363,7 +363,7 @@ namespace SqlFunctions
             {
                 while (cursor.MoveNext())
                 {
-                    item = cursor.get_Current();
+                    item = cursor.Current;
                     if (!item.IsSatisfied())
                     {
                         return false;
@@ -412,7 +412,7 @@ namespace SqlFunctions
             {
                 while (cursor.MoveNext())
                 {
-                    DynamicValue item = cursor.get_Current();
+                    DynamicValue item = cursor.Current;
                     // Assumes other has at least as many children as this group. weights also has
                     // to cover every index, which ApplyWeights guarantees.
                     DynamicValue otherItem = other.GetAt(index);
@@ -460,7 +460,7 @@ namespace SqlFunctions
             {
                 while (cursor.MoveNext())
                 {
-                    item = cursor.get_Current();
+                    item = cursor.Current;
                     children.Add((Expression) item);
                 }
             }
@@ -534,7 +534,7 @@ namespace SqlFunctions
             {
                 while (cursor.MoveNext())
                 {
-                    child = cursor.get_Current();
+                    child = cursor.Current;
                     childNodes = child.GetAllNodes();
                     ColumnSource[] list = childNodes;
                     for (int index = 0; index < list.Length; index++)
