@@ -860,7 +860,7 @@ namespace SqlFunctions
 					bool found = false;
 					for (int index = 0; index < cachedNames.GetCount(); index++)
 					{
-						if (ByteConverter.I(cachedNames.GetAt(index), alias))
+						if (Utilities.EqualsIgnoreCase(cachedNames.GetAt(index), alias))
 						{
 							found = true;
 							break;
@@ -881,7 +881,7 @@ namespace SqlFunctions
 						bool found = false;
 						foreach (SqlColumn column in columns)
 						{
-							if (ByteConverter.I(name, column.GetAlias()))
+							if (Utilities.EqualsIgnoreCase(name, column.GetAlias()))
 							{
 								found = true;
 								break;

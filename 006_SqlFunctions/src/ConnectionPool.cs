@@ -99,7 +99,7 @@ namespace SqlFunctions {
             ReleaseExpired(null);
             // Waits up to 20 ms on the lock; ReleaseConn signals it when an entry is returned to
             // the pool.
-            LockHelper.S(LOCK, 20);
+            LockHelper.Wait(LOCK, 20);
           }
         }
         throw new NamedException("EvdeFenPooledConnection", "Create connection timeout.");
@@ -134,8 +134,8 @@ namespace SqlFunctions {
         lock(LOCK) {
           c.SetExpiryTime(_idleTimeout + SystemHelper.NowUnixMillis());
           c.SetStatus(NOT_USED);
-          // Wakes a thread in Acquire that is waiting for a free slot.
-          LockHelper.W(LOCK);
+          // Wakes the threads in Acquire that wait for a free slot.
+          LockHelper.PulseAll(LOCK);
         }
         ReleaseExpired(null);
       }
