@@ -655,8 +655,8 @@ namespace SqlFunctions
 					{
 						statement.SetCriteria(new EvdeFen.Sql.SqlCondition(statement.GetCriteria(), EvdeFen.Sql.SqlLogicalOperator.And, new EvdeFen.Sql.SqlCondition((EvdeFen.Sql.SqlConditionNode)startCriteria, EvdeFen.Sql.SqlLogicalOperator.And, (EvdeFen.Sql.SqlConditionNode)endCriteria)));
 					}
-					parameters.Add(new EvdeFen.Sql.QueryParameter("1", EvdeFen.Sql.DbDataType.Datetime, (object)(convertDateTimeToGmt ? startDate.ToUtcValue() : startDate)));
-					parameters.Add(new EvdeFen.Sql.QueryParameter("2", EvdeFen.Sql.DbDataType.Datetime, (object)(convertDateTimeToGmt ? endDate.ToUtcValue() : endDate)));
+					parameters.Add(new EvdeFen.Sql.QueryParameter("1", EvdeFen.Sql.ColumnInfo.DATA_TYPE_TIMESTAMP, (object)(convertDateTimeToGmt ? startDate.ToUtcValue() : startDate)));
+					parameters.Add(new EvdeFen.Sql.QueryParameter("2", EvdeFen.Sql.ColumnInfo.DATA_TYPE_TIMESTAMP, (object)(convertDateTimeToGmt ? endDate.ToUtcValue() : endDate)));
 				}
 			}
 			else
@@ -689,11 +689,11 @@ namespace SqlFunctions
 					{
 						if (hasTimeColumn && index == columnCount - 1)
 						{
-							record.timestamp = (DateValue)resultSet.GetValue(index, EvdeFen.Sql.DbDataType.Datetime);
+							record.timestamp = (DateValue)resultSet.GetValue(index, EvdeFen.Sql.ColumnInfo.DATA_TYPE_TIMESTAMP);
 						}
 						else
 						{
-							record.keyValues[index] = (string)resultSet.GetValue(index, EvdeFen.Sql.DbDataType.Longnvarchar);
+							record.keyValues[index] = (string)resultSet.GetValue(index, EvdeFen.Sql.ColumnInfo.DATA_TYPE_VARCHAR);
 							// Key values are joined with no separator. For example, "1" + "23" and
 							// "12" + "3" both give the key "123".
 							key += record.keyValues[index];
