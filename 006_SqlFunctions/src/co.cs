@@ -674,7 +674,7 @@ namespace SqlFunctions
 			IResultSet resultSet = null;
 			try
 			{
-				resultSet = dataAccess.ExecuteQuery(new EvdeFen.Sql.SQLQuery(parser, EvdeFen.Sql.CommandQueryType.Query), parameters, 0);
+				resultSet = dataAccess.ExecuteQuery(new EvdeFen.Sql.SQLQuery(parser, 1), parameters, 0);
 
 				TypedHashtable<string, CacheChecker.CacheRecord> found = new TypedHashtable<string, CacheChecker.CacheRecord>();
 				int columnCount = resultSet.GetColumnCount();
@@ -964,7 +964,7 @@ namespace SqlFunctions
 					try
 					{
 						connection.GetSchemaCache().CacheDatabase.BeginTransaction();
-						result = connection.GetSchemaCache().CacheDatabase.ExecuteQuery(new EvdeFen.Sql.SQLQuery(EvdeFen.Sql.SqlParser.Parse(deleteSql), EvdeFen.Sql.CommandQueryType.Query), parameters, 0);
+						result = connection.GetSchemaCache().CacheDatabase.ExecuteQuery(new EvdeFen.Sql.SQLQuery(EvdeFen.Sql.SqlParser.Parse(deleteSql), 1), parameters, 0);
 					}
 					finally
 					{
