@@ -632,6 +632,11 @@ namespace SqlFunctions
 		/// Reads the key values and, if there is a time column, the last update time of all rows
 		/// returned by the statement, keyed by the concatenated key values.
 		/// </summary>
+		private TypedHashtable<string, CacheChecker.CacheRecord> ReadRecords(EvdeFen.Sql.IDataAccess dataAccess, EvdeFen.Sql.SqlStatement statement, string timeColumn, Asn1Codec.FlexDate start, Asn1Codec.FlexDate end)
+		{
+			return ReadRecords(dataAccess, statement, timeColumn, start == null ? null : new DateValue(start.ToDateTime()), end == null ? null : new DateValue(end.ToDateTime()));
+		}
+
 		private TypedHashtable<string, CacheChecker.CacheRecord> ReadRecords(EvdeFen.Sql.IDataAccess dataAccess, EvdeFen.Sql.SqlStatement statement, string timeColumn, DateValue startDate, DateValue endDate)
 		{
 			TypedHashtable<string, CacheChecker.CacheRecord> records;
