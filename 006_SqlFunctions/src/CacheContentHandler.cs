@@ -81,7 +81,7 @@ namespace SqlFunctions
 			}
 			// Removes "/" plus the name; for "/a/bc" and "bc" the path is cut back to "/a".
 			int tHier = PathBuilder.W() - (sQName.Length + 1);
-			PathBuilder.R(tHier);
+			PathBuilder.SetLength(tHier);
 		}
 
 

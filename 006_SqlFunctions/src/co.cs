@@ -342,7 +342,7 @@ namespace SqlFunctions
 			if (first)
 			{
 				selectFlag[0] = true;
-				sql.R(0);
+				sql.SetLength(0);
 				sql.TO("SELECT * FROM ");
 				sql.TO(session.GetTableReference(access.GetCurrentTable()));
 			}
