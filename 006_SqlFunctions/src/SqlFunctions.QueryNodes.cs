@@ -215,10 +215,10 @@ namespace SqlFunctions
 
         private EvdeFen.Sql.QueryParameter FindParameter(string parameterName, ParameterSource source)
         {
-            EvdeFen.Sql.QueryParameterCollection parameters = source.Nb();
+            EvdeFen.Sql.QueryParameterCollection parameters = source.GetParameters();
             // An empty or missing parameter collection fails before any lookup, so a constant that
             // names a parameter cannot be bound without one.
-            if (parameters == null || parameters.Count == 0)
+            if (parameters == null || parameters.Size() == 0)
             {
                 throw new Exception("Parameters not assigned");
             }
@@ -825,7 +825,7 @@ namespace SqlFunctions
             }
             if (cachedValue == null)
             {
-                cachedValue = ExecuteSubQuery(parameterSource.NK());
+                cachedValue = ExecuteSubQuery(parameterSource.GetPlanner());
             }
             DynamicValue value = cachedValue;
             return value;

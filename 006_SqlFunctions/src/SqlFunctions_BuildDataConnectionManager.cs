@@ -235,11 +235,11 @@ namespace SqlFunctions {
             this.dbResource = dbResource;
             this.parameters = parameters;
         }
-        public QueryPlanner GetPlanner()
+        public override QueryPlanner GetPlanner()
         {
             return dbResource;
         }
-        public QueryParameterCollection GetParameters()
+        public override QueryParameterCollection GetParameters()
         {
             return parameters;
         }
