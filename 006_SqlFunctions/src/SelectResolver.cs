@@ -483,7 +483,7 @@ internal class SelectResolver : QueryNode<IDataConnection> {
       result.Initialize(null, null, null);
       ExpressionList<BaseQueryNode> select = new ExpressionList<BaseQueryNode>();
       foreach (SqlTable table in tables)
-        foreach (BaseQueryNode x in result.GetQueryBuilder().Uv(table.GetAlias()))
+        foreach (BaseQueryNode x in result.GetQueryBuilder().BuildColumnList(table.GetAlias()))
           select.Add(x);
       SqlSubQueryExpression calculatedExpr =
         new SqlSubQueryExpression(subquery);

@@ -243,7 +243,7 @@ namespace SqlFunctions {
         {
             return parameters;
         }
-        public ExpressionList<BaseQueryNode> BuildColumnList(string alias)
+        public override ExpressionList<BaseQueryNode> BuildColumnList(string alias)
         {
             // keep track of unique column names as we iterate
             object nullValue = new object();
