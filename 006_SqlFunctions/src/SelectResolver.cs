@@ -84,10 +84,10 @@ internal class SelectResolver : QueryNode<IDataConnection> {
       NodeGroup list;
       string key = MakeKey(columnAlt.UG(), columnAlt.Us());
       if (ContainsKey(key))
-        list = k(key);
+        list = GetByKey(key);
       else {
         list = new NodeGroup();
-        R(key, list);
+        Replace(key, list);
       }
       list.Attach(si, GetSelectionOrder(so, columnAlt), columnAlt);
     }
@@ -116,10 +116,10 @@ internal class SelectResolver : QueryNode<IDataConnection> {
           string tName = column.GetTable().GetFullName();
           NodeGroupSet group;
           if (rs.ContainsKey(tName))
-            group = rs.k(tName);
+            group = rs.GetByKey(tName);
           else {
             group = new SelectResolver.TableNodeList();
-            rs.R(tName, group);
+            rs.Replace(tName, group);
           }
           group.Include(column);
         }
@@ -239,7 +239,7 @@ internal class SelectResolver : QueryNode<IDataConnection> {
       else {
         String key = extColKey + '.' + columnName;
         if (second.ContainsKey(key)) {
-          ColumnNodeMap.NodeGroup newColumn = second.k(key);
+          ColumnNodeMap.NodeGroup newColumn = second.GetByKey(key);
           if (newColumn.HasMultipleVisible())
             ThrowDuplicateColumn(column.GetName2(), column.GetTable());
           foreach (BaseQueryNode c in newColumn.GetNodes()) {
