@@ -392,7 +392,7 @@ namespace SqlFunctions
 		private DayFunction dayFunction;
 		public DayOfMonthFunction() : base("DAYOFMONTH", 12, 1, 1)
 		{
-			this.dayFunction = new EvdeFen.Functions.DAY();
+			this.dayFunction = new DayFunction();
 		}
 		public override object Evaluate(object[] c)
 		{
