@@ -7,6 +7,12 @@ namespace EvdeFen.Sql
     public interface IQueryEvaluation
     {
         IQueryEvaluationResult CanExecute(SQLQuery query);
+
+        /// <summary>
+        /// The connection whose data source the evaluation answers for (the connections set it on
+        /// the evaluator their options name before they ask it).
+        /// </summary>
+        void SetConnection(IDataConnection connection);
     }
 
     /// <summary>
