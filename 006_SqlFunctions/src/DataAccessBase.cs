@@ -379,7 +379,7 @@ namespace SqlFunctions {
           if (isCommand) {
             ColumnInfoCollection idfo = st.GetInfo();
             // A command with no column info produces an empty reader with zero affected rows.
-            if (idfo.Contains() == 0) {
+            if (idfo.Count() == 0) {
               return new EmptyDataReader(0);
             }
             else {

@@ -83,7 +83,7 @@ namespace SqlFunctions
 							SqlValue sqlValue = parameters.Get(0).Evaluate();
 							// Only one positive INTEGER parameter is accepted. Zero, negatives,
 							// other types or extra parameters throw.
-							bool flag4 = parameters.Size() == 1 && sqlValue.GetDataType() == SqlValueType.INTEGER && sqlValue.GetValueAsInt(0) > 0;
+							bool flag4 = parameters.Size() == 1 && sqlValue.GetDataType() == EvdeFen.Sql.ColumnInfo.DATA_TYPE_INTEGER && sqlValue.GetValueAsInt(0) > 0;
 							if (flag4)
 							{
 								literal.SetAmount(sqlValue.GetValueAsInt(1));

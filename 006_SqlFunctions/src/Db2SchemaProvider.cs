@@ -234,7 +234,7 @@ namespace SqlFunctions {
 			}
 
 			string SQL = this.BuildMergeSql(this.BuildTableName(target), this.BuildTableName(source), columnNames, keyIndexes);
-			ExecuteQuery(new EvdeFen.Sql.SQLQuery(new EvdeFen.Sql.SqlParser(SQL, null, EvdeFen.Sql.StatementType.UNKNOWN), 1), null);
+			ExecuteQuery(new EvdeFen.Sql.SQLQuery(new EvdeFen.Sql.SqlParser(SQL, null, EvdeFen.Sql.StatementType.UNKNOWN), 1), null, 0);
 		}
 
 		// ---------------------------------------------------------------
@@ -250,7 +250,7 @@ namespace SqlFunctions {
 			string[] names = new string[]{this.BuildTableName(target), this.BuildTableName(source)};
 			// The copy takes structure and identity attributes from the source but not its data;
 			// with dropExisting false an existing target makes the CREATE fail.
-			ExecuteQuery(new EvdeFen.Sql.SQLQuery(new EvdeFen.Sql.SqlParser(Utilities.FormatWith("CREATE TABLE {0} LIKE {1} INCLUDING IDENTITY COLUMN ATTRIBUTES", names), null, EvdeFen.Sql.StatementType.UNKNOWN), 1), null);
+			ExecuteQuery(new EvdeFen.Sql.SQLQuery(new EvdeFen.Sql.SqlParser(Utilities.FormatWith("CREATE TABLE {0} LIKE {1} INCLUDING IDENTITY COLUMN ATTRIBUTES", names), null, EvdeFen.Sql.StatementType.UNKNOWN), 1), null, 0);
 			return target;
 		}
 
@@ -438,7 +438,7 @@ namespace SqlFunctions {
 			builder.TO("  EXECUTE IMMEDIATE 'DROP TABLE {0}';\n");
 			builder.TO("END\n");
 			SQLQuery sQLQuery = new EvdeFen.Sql.SQLQuery(new EvdeFen.Sql.SqlParser(Utilities.FormatWith(builder.ToString(), new string[1]{this.BuildTableName(table)}), null, EvdeFen.Sql.StatementType.UNKNOWN), 1);
-			ExecuteQuery(sQLQuery, new EvdeFen.Sql.QueryParameterCollection());
+			ExecuteQuery(sQLQuery, new EvdeFen.Sql.QueryParameterCollection(), 0);
 		}
 
 		// ---------------------------------------------------------------

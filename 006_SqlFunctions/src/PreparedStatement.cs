@@ -219,7 +219,7 @@ namespace SqlFunctions
                     {
                         SqlToken token;
                         token = tokenizer.NextToken();
-                        if(token.IsParameter())
+                        if(token.IsParameter)
                         {
                             ProcedureParameter parameter;
                             if(token.Value.Equals("?"))
