@@ -73,7 +73,7 @@ namespace SqlFunctions
                 // For a SELECT the connection is left open, since the returned result set still
                 // reads from it. Any other statement has finished by now, so its connection is
                 // released whether it succeeded or failed.
-                if (!EvdeFen.Sql.SqlParser.IsSelect(ParsedQuery.GetOriginal()))
+                if (!ParsedQuery.IsSelect())
                 {
                     dataAccess.ReleaseConnection();
                 }

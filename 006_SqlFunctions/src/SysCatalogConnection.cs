@@ -1097,7 +1097,7 @@ namespace SqlFunctions
                 props.a("table", alter_stmt.GetTableName());
                 props.a("query", stmt.GetOriginal());
 
-                AlterTableAction action = alter_stmt.GetAlterTableAction();
+                AlterTableAction action = alter_stmt.GetAlterTableAction() as AlterTableAction;
 
                 // Alter options other than the three listed here set no alteroption property, and
                 // the statement is still sent to the script.
