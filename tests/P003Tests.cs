@@ -58,6 +58,8 @@ namespace MelmeTro.Tests
       while (!File.Exists(Path.Combine(repo, "site", "web.config")))
         repo = Path.GetDirectoryName(repo.TrimEnd(Path.DirectorySeparatorChar));
       File.Copy(Path.Combine(repo, "site", "web.config"), Path.Combine(dir, "web.config"));
+      // As in the site: its application (MelmeTro.Global) starts the app's folders on the request thread.
+      File.Copy(Path.Combine(repo, "site", "Global.asax"), Path.Combine(dir, "Global.asax"));
       File.Copy(Melmetro.Exe, Path.Combine(dir, "bin", "melmetro.exe"));
       foreach (string dll in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory, "*.dll"))
         File.Copy(dll, Path.Combine(dir, "bin", Path.GetFileName(dll)));
@@ -100,7 +102,7 @@ namespace MelmeTro.Tests
     /// <summary>
     /// ServerListener reads WelviVel.xml three folders above its assembly and serves the folder above its
     /// bin on the PlainPort it names; a gateway that fails to start leaves the HTTP listener up; Stop closes
-    /// the port. The program is loaded from such a layout.
+    /// the port; a setting saved goes back to the file. The program is loaded from such a layout.
     /// </summary>
     [Fact]
     public void ServerListenerStartsFromWelviVelXml()
@@ -112,6 +114,7 @@ namespace MelmeTro.Tests
       while (!File.Exists(Path.Combine(repo, "site", "web.config")))
         repo = Path.GetDirectoryName(repo.TrimEnd(Path.DirectorySeparatorChar));
       File.Copy(Path.Combine(repo, "site", "web.config"), Path.Combine(site, "web.config"));
+      File.Copy(Path.Combine(repo, "site", "Global.asax"), Path.Combine(site, "Global.asax"));
       File.Copy(Melmetro.Exe, Path.Combine(site, "bin", "melmetro.exe"));
       foreach (string dll in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory, "*.dll"))
         File.Copy(dll, Path.Combine(site, "bin", Path.GetFileName(dll)));
@@ -137,6 +140,11 @@ namespace MelmeTro.Tests
       }
       Assert.False(listener.IsListening);
       Assert.ThrowsAny<WebException>(() => Get("http://127.0.0.1:" + port + "/hello.rsd"));
+      // A setting saved goes back to WelviVel.xml under its display name, and reads back whatever its case.
+      Assert.Equal("9443", listener.SaveSetting("sslport", "9443"));
+      string saved = File.ReadAllText(Path.Combine(root, "WelviVel.xml"));
+      Assert.Contains("<SSLPort>9443</SSLPort>", saved);
+      Assert.Contains("<PlainPort>" + port + "</PlainPort>", saved);
       try { Directory.Delete(root, true); } catch (IOException) { }
     }
 
@@ -147,6 +155,13 @@ namespace MelmeTro.Tests
       public bool Start() { return listener.Start(true); }
       public void Stop() { listener.Stop(); }
       public bool IsListening { get { return listener.IsListening; } }
+      public string SaveSetting(string name, string value)
+      {
+        var config = new ZalroRex.XmlConfig();
+        config.SetValue(name, value);
+        config.SaveSettings();
+        return new ZalroRex.XmlConfig().GetValue(name.ToUpper());
+      }
     }
   }
 }
