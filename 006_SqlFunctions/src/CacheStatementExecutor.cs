@@ -657,11 +657,11 @@ namespace SqlFunctions {
 			
 			ExpressionList<Binding> rows = new ExpressionList<Binding>();
 			Binding row = ReaderFactory.CreateReader();
-			row.SetValue("LAST_RECORD_MAX_TIME", res.ResultValue == null ? null : res.ResultValue.Format(""));
-			row.SetValue("AFFECTED_ROWS", (res.RowCount + ""));
+			row.SetStringField("LAST_RECORD_MAX_TIME", res.ResultValue == null ? null : res.ResultValue.Format(""));
+			row.SetStringField("AFFECTED_ROWS", (res.RowCount + ""));
 			if (res.Error != null) {
-				row.SetValue("LAST_ERROR_CODE", "");
-				row.SetValue("LAST_ERROR_MESSAGE", Utilities.GetMessage(res.Error));
+				row.SetStringField("LAST_ERROR_CODE", "");
+				row.SetStringField("LAST_ERROR_MESSAGE", Utilities.GetMessage(res.Error));
 			}
 			rows.Add(row);
 			

@@ -437,13 +437,13 @@ namespace SqlFunctions
                                     {
                                         setting = StringUtil.SubstringFrom(settingsKey, index + 1);
                                     }
-                                    int indexCount = model.GetAttributeCount(settingsKey);
+                                    int indexCount = model.GetValueCount(settingsKey);
                                     if (indexCount > 1)
                                     {
                                         string[] indexedSettings = new string[indexCount];
                                         for (int i = 0; i < indexCount; ++i)
                                         {
-                                            indexedSettings[i] = model.GetString(settingsKey, i);
+                                            indexedSettings[i] = model.GetStringAt(settingsKey, i);
                                         }
                                         settings.Replace(setting, indexedSettings);
                                     }
@@ -658,7 +658,7 @@ namespace SqlFunctions
                 foreach (string field in fields)
                 {
                     // can be multi-valued
-                    int indexCount = info.GetAttributeCount(field);
+                    int indexCount = info.GetValueCount(field);
                     string fieldSetting;
                     if (indexCount > 1)
                     {
@@ -669,7 +669,7 @@ namespace SqlFunctions
                             {
                                 indexedSettingsBuilder.Append(",");
                             }
-                            indexedSettingsBuilder.Append(info.GetString(field, j));
+                            indexedSettingsBuilder.Append(info.GetStringAt(field, j));
                         }
                         fieldSetting = indexedSettingsBuilder.ToString();
                     }

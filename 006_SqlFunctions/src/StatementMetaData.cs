@@ -24,7 +24,7 @@ namespace SqlFunctions {
 					if(innerTableName!=null){
 						break;
 					}
-					innerTableName=serverColumns.GetAt(idx).GetPropertyString("TableName");
+					innerTableName=serverColumns.GetAt(idx).GetString("TableName");
 				}
 				if(Utilities.IsNullOrEmpty(innerTableName)) innerTableName=dbTableName;
 				SysCatalogConnection schemaMgr = new SysCatalogConnection(null);
@@ -37,7 +37,7 @@ namespace SqlFunctions {
 					ColumnInfo current = metadata[i];
 					// BaseColumnName is preferred as the label, so aliased server columns still
 					// map to their base column.
-					String label = serverColumns.GetAt(i).GetPropertyString("BaseColumnName");
+					String label = serverColumns.GetAt(i).GetString("BaseColumnName");
 					if(label==null){
 						label = current.GetColumnName();
 					}
