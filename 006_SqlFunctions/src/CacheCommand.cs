@@ -178,13 +178,13 @@ namespace SqlFunctions {
 			ReplicateCommand command = new ReplicateCommand();
 			command.Initialize(this.Context, new EvdeFen.Sql.SqlParser((EvdeFen.Sql.SqlStatement)statement), 1);
 			// Falls back to 600 when the connection sets no CacheTolerance.
-			command.H = this.Context.GetIntProperty("CacheTolerance", 600);
+			command.ToleranceSeconds = this.Context.GetIntProperty("CacheTolerance", 600);
 			// Both providers are filled from the schema cache only when both are empty. If either
 			// is set, both are left as they are.
-			if (Utilities.IsNullOrEmpty(command.G.CacheProvider) && Utilities.IsNullOrEmpty(command.G.CacheStatusProvider))
+			if (Utilities.IsNullOrEmpty(command.Settings.CacheProvider) && Utilities.IsNullOrEmpty(command.Settings.CacheStatusProvider))
 			{
-				command.G.CacheStatusProvider = this.Context.GetSchemaCache().GetCacheProviderName();
-				command.G.CacheProvider = this.Context.GetSchemaCache().GetCacheProviderName();
+				command.Settings.CacheStatusProvider = this.Context.GetSchemaCache().GetCacheProviderName();
+				command.Settings.CacheProvider = this.Context.GetSchemaCache().GetCacheProviderName();
 			}
 			command.Execute(new EvdeFen.Sql.QueryParameterCollection());
 			return;

@@ -1109,7 +1109,7 @@ namespace SqlFunctions {
 
 			    // Rows with equal outer keys overwrite each other in the sorted map, so one row
 			    // per key survives, in key order.
-			    outerKeyedRows.Put(blockIdx, cur);
+			    outerKeyedRows.Replace(blockIdx, cur);
 			}
 
 		    } finally {
