@@ -896,11 +896,20 @@ namespace SqlFunctions {
       return context;
     }
 
-    public Asn1Codec.TypedList<String> ListConnectionPropertyNames() {
-      Asn1Codec.TypedList<String> ret = new Asn1Codec.TypedList<string>();
+    public ExpressionList<String> ListConnectionPropertyNames() {
+      ExpressionList<String> ret = new ExpressionList<string>();
       ListEnumerator keys = properties.GetKeyList();
       while (keys.HasMore()) {
         String prop = (String)keys.NextItem();
+        ret.Add(prop);
+      }
+      return ret;
+    }
+
+    // The same names as the EvdeFen.Sql connection hands them out.
+    Asn1Codec.TypedList<String> EvdeFen.Sql.IDataConnection.ListConnectionPropertyNames() {
+      Asn1Codec.TypedList<String> ret = new Asn1Codec.TypedList<string>();
+      foreach (String prop in ListConnectionPropertyNames().ToTypedArray(typeof(string))) {
         ret.Add(prop);
       }
       return ret;
