@@ -83,6 +83,7 @@ namespace EvdeFen.Sql
 		private readonly string _sql;
 		private readonly List<SqlToken> _tokens = new List<SqlToken>();
 		private int _index;
+		private int _mark;
 
 		/// <summary>
 		/// A value as an SQL literal: NULL, a number or boolean as it is, anything else between
@@ -108,9 +109,45 @@ namespace EvdeFen.Sql
 			Scan();
 		}
 
+		/// <summary>
+		/// The text from the mark (the start, or where MarkStart last put it) to the end of the
+		/// last token read.
+		/// </summary>
 		public string GetStatementText()
 		{
-			return _sql;
+			int end = ReadEnd();
+			return end > _mark ? _sql.Substring(_mark, end - _mark) : "";
+		}
+
+		/// <summary>
+		/// Puts the mark after the last token read.
+		/// </summary>
+		public void MarkStart()
+		{
+			_mark = ReadEnd();
+		}
+
+		/// <summary>
+		/// The offset after the last token read: an unquoted token ends with its text, a quoted
+		/// one before the blanks that precede the next token.
+		/// </summary>
+		private int ReadEnd()
+		{
+			if (_index == 0)
+			{
+				return 0;
+			}
+			SqlToken last = _tokens[_index - 1];
+			if (!last.WasQuoted)
+			{
+				return last.Position + last.Value.Length;
+			}
+			int end = _index < _tokens.Count ? _tokens[_index].Position : _sql.Length;
+			while (end > last.Position && char.IsWhiteSpace(_sql[end - 1]))
+			{
+				end--;
+			}
+			return end;
 		}
 
 		/// <summary>
