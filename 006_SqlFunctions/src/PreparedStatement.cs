@@ -319,7 +319,7 @@ namespace SqlFunctions
                         SqlToken token;
                         start = tokenizer.CurrentPosition();
                         token = tokenizer.NextToken();
-                        if((token.Kind == TokenKind.Identifier) && (token.Value.IndexOf('`') > -1))
+                        if((token.Kind == SqlTokenKind.Identifier) && (token.Value.IndexOf('`') > -1))
                         {
                             String identifier;
                             encoded.TO(StringUtil.h(sql, copied, start));
