@@ -60,6 +60,8 @@ namespace SqlFunctions {
 
     internal ColumnBehavior EmptyValueMode = ColumnBehavior.EmptyMode;
     internal ColumnBehavior NullValueMode = ColumnBehavior.NullMode;
+    // Milliseconds the provider sets while a trial licence nears its end.
+    internal int TrialDelay = 0;
 
     ITransformListener connectionOwner = null;
     FunctionRegistry functions = new FunctionRegistry();
@@ -548,7 +550,7 @@ namespace SqlFunctions {
             // give ORDERS_PRIMARYKEY with ordinals 1 and 2.
             foreach (EvdeFen.Sql.ColumnInfo col in cols.GetItems().ToArray()) {
               if (col.GetIsKey()) {
-                EvdeFen.Sql.IndexInfo index = new EvdeFen.Sql.IndexInfo(col.GetCatalogName(), col.GetSchemaName(), col.GetTableName(), col.GetTableName().ToUpper() + "_PRIMARYKEY", col.GetColumnName(), true, true, EvdeFen.Sql.IndexType.PrimaryKey, "A", ++ordinal, null);
+                EvdeFen.Sql.IndexInfo index = new EvdeFen.Sql.IndexInfo(col.GetCatalogName(), col.GetSchemaName(), col.GetTableName(), col.GetTableName().ToUpper() + "_PRIMARYKEY", col.GetColumnName(), true, true, EvdeFen.Sql.IndexInfo.INDEX_TYPE_OTHER, "A", ++ordinal, null);
                 primaryIndexes.Add(col.GetColumnName().ToLower());
                 indexes2.Add(index);
               }
@@ -894,11 +896,20 @@ namespace SqlFunctions {
       return context;
     }
 
-    public Asn1Codec.TypedList<String> ListConnectionPropertyNames() {
-      Asn1Codec.TypedList<String> ret = new Asn1Codec.TypedList<string>();
+    public ExpressionList<String> ListConnectionPropertyNames() {
+      ExpressionList<String> ret = new ExpressionList<string>();
       ListEnumerator keys = properties.GetKeyList();
       while (keys.HasMore()) {
         String prop = (String)keys.NextItem();
+        ret.Add(prop);
+      }
+      return ret;
+    }
+
+    // The same names as the EvdeFen.Sql connection hands them out.
+    Asn1Codec.TypedList<String> EvdeFen.Sql.IDataConnection.ListConnectionPropertyNames() {
+      Asn1Codec.TypedList<String> ret = new Asn1Codec.TypedList<string>();
+      foreach (String prop in ListConnectionPropertyNames().ToTypedArray(typeof(string))) {
         ret.Add(prop);
       }
       return ret;
@@ -1207,6 +1218,14 @@ namespace SqlFunctions {
       } catch (System.Exception) { /*ignore*/
         return null;
       }
+    }
+
+    /// <summary>
+    /// The folder local schema files are read from: the Location property, or the default
+    /// location's folder where none is set.
+    /// </summary>
+    public String GetWorkingDirectory() {
+      return (String)GetPropertyValue("_defaultlocation");
     }
 
     public String GetLocation() {
@@ -1997,7 +2016,7 @@ namespace SqlFunctions {
         for (int x = 0; x < cols.Count(); x++) {
           EvdeFen.Sql.ColumnInfo col = cols.GetColumnAt(x);
           if (merged.ContainsColumn(col.GetColumnName(), col.GetColumnAlias())) {
-            throw new ErrorFormatter("Duplicate column name '" + col.GetColumnName() + "'");
+            throw new LocalizedFailure("Duplicate column name '" + col.GetColumnName() + "'");
           }
           merged.Add(col);
         }

@@ -219,7 +219,7 @@ namespace SqlFunctions
                     {
                         SqlToken token;
                         token = tokenizer.NextToken();
-                        if(token.IsParameter())
+                        if(token.IsParameter)
                         {
                             ProcedureParameter parameter;
                             if(token.Value.Equals("?"))
@@ -319,7 +319,7 @@ namespace SqlFunctions
                         SqlToken token;
                         start = tokenizer.CurrentPosition();
                         token = tokenizer.NextToken();
-                        if((token.Kind == TokenKind.Identifier) && (token.Value.IndexOf('`') > -1))
+                        if((token.Kind == SqlTokenKind.Identifier) && (token.Value.IndexOf('`') > -1))
                         {
                             String identifier;
                             encoded.TO(StringUtil.h(sql, copied, start));

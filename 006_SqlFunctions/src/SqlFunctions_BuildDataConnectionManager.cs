@@ -235,15 +235,15 @@ namespace SqlFunctions {
             this.dbResource = dbResource;
             this.parameters = parameters;
         }
-        public QueryPlanner GetPlanner()
+        public override QueryPlanner GetPlanner()
         {
             return dbResource;
         }
-        public QueryParameterCollection GetParameters()
+        public override QueryParameterCollection GetParameters()
         {
             return parameters;
         }
-        public ExpressionList<BaseQueryNode> BuildColumnList(string alias)
+        public override ExpressionList<BaseQueryNode> BuildColumnList(string alias)
         {
             // keep track of unique column names as we iterate
             object nullValue = new object();

@@ -1014,7 +1014,7 @@ namespace SqlFunctions
 
                     if (ret > 0) {
                         if (create_stmt.GetCreateIfNotExists()) {
-                            return new EmptyResultSet2();
+                            return new EmptyDataReader(0);
                         } else {
                             throw ErrorFactory.W("ExecuteException", "The table [{0}] already exists.", create_stmt.GetTableName());
                         }
@@ -1066,7 +1066,7 @@ namespace SqlFunctions
 
                     if (ret <= 0) {
                         if (drop_stmt.GetDropIfExist()) {
-                            return new EmptyResultSet2();
+                            return new EmptyDataReader(0);
                         } else {
                             throw ErrorFactory.W("ExecuteException", "The table [{0}] does not exist.", drop_stmt.GetTableName());
                         }
@@ -1097,7 +1097,7 @@ namespace SqlFunctions
                 props.a("table", alter_stmt.GetTableName());
                 props.a("query", stmt.GetOriginal());
 
-                AlterTableAction action = alter_stmt.GetAlterTableAction();
+                AlterTableAction action = alter_stmt.GetAlterTableAction() as AlterTableAction;
 
                 // Alter options other than the three listed here set no alteroption property, and
                 // the statement is still sent to the script.
@@ -1134,7 +1134,7 @@ namespace SqlFunctions
 
                     if (ret <= 0) {
                         if (alter_stmt.HasIfExists()) {
-                            return new EmptyResultSet2();
+                            return new EmptyDataReader(0);
                         } else {
                             throw ErrorFactory.W("ExecuteException", "The table [{0}] does not exist.", alter_stmt.GetTableName());
                         }
@@ -1262,12 +1262,12 @@ namespace SqlFunctions
                 // The generate-schema option is switched on only for the duration of this call.
                 // The finally block always switches it off again, and a failure is only reported
                 // through connection.se, never thrown.
-                DataAccessBase.GenerateSchemaFilesOption.o();
+                DataAccessBase.GenerateSchemaFilesOption.EnterWriteDefault();
                 ExecuteRows(null, null, 0, name + ".mirorel", props, 1, ExecuteMode.ExecuteUpdate);
             } catch (Exception ex) {
                 connection.SetAttribute(Utilities.GetMessage(ex), 0);
             } finally {
-                DataAccessBase.GenerateSchemaFilesOption.t();
+                DataAccessBase.GenerateSchemaFilesOption.ExitWrite();
             }
         }
 

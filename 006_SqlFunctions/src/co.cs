@@ -342,7 +342,7 @@ namespace SqlFunctions
 			if (first)
 			{
 				selectFlag[0] = true;
-				sql.R(0);
+				sql.SetLength(0);
 				sql.TO("SELECT * FROM ");
 				sql.TO(session.GetTableReference(access.GetCurrentTable()));
 			}
@@ -632,6 +632,11 @@ namespace SqlFunctions
 		/// Reads the key values and, if there is a time column, the last update time of all rows
 		/// returned by the statement, keyed by the concatenated key values.
 		/// </summary>
+		private TypedHashtable<string, CacheChecker.CacheRecord> ReadRecords(EvdeFen.Sql.IDataAccess dataAccess, EvdeFen.Sql.SqlStatement statement, string timeColumn, Asn1Codec.FlexDate start, Asn1Codec.FlexDate end)
+		{
+			return ReadRecords(dataAccess, statement, timeColumn, start == null ? null : new DateValue(start.ToDateTime()), end == null ? null : new DateValue(end.ToDateTime()));
+		}
+
 		private TypedHashtable<string, CacheChecker.CacheRecord> ReadRecords(EvdeFen.Sql.IDataAccess dataAccess, EvdeFen.Sql.SqlStatement statement, string timeColumn, DateValue startDate, DateValue endDate)
 		{
 			TypedHashtable<string, CacheChecker.CacheRecord> records;
@@ -655,8 +660,8 @@ namespace SqlFunctions
 					{
 						statement.SetCriteria(new EvdeFen.Sql.SqlCondition(statement.GetCriteria(), EvdeFen.Sql.SqlLogicalOperator.And, new EvdeFen.Sql.SqlCondition((EvdeFen.Sql.SqlConditionNode)startCriteria, EvdeFen.Sql.SqlLogicalOperator.And, (EvdeFen.Sql.SqlConditionNode)endCriteria)));
 					}
-					parameters.Add(new EvdeFen.Sql.QueryParameter("1", EvdeFen.Sql.DbDataType.Datetime, (object)(convertDateTimeToGmt ? startDate.ToUtcValue() : startDate)));
-					parameters.Add(new EvdeFen.Sql.QueryParameter("2", EvdeFen.Sql.DbDataType.Datetime, (object)(convertDateTimeToGmt ? endDate.ToUtcValue() : endDate)));
+					parameters.Add(new EvdeFen.Sql.QueryParameter("1", EvdeFen.Sql.ColumnInfo.DATA_TYPE_TIMESTAMP, (object)(convertDateTimeToGmt ? startDate.ToUtcValue() : startDate)));
+					parameters.Add(new EvdeFen.Sql.QueryParameter("2", EvdeFen.Sql.ColumnInfo.DATA_TYPE_TIMESTAMP, (object)(convertDateTimeToGmt ? endDate.ToUtcValue() : endDate)));
 				}
 			}
 			else
@@ -674,7 +679,7 @@ namespace SqlFunctions
 			IResultSet resultSet = null;
 			try
 			{
-				resultSet = dataAccess.ExecuteQuery(new EvdeFen.Sql.SQLQuery(parser, EvdeFen.Sql.CommandQueryType.Query), parameters, 0);
+				resultSet = dataAccess.ExecuteQuery(new EvdeFen.Sql.SQLQuery(parser, 1), parameters, 0);
 
 				TypedHashtable<string, CacheChecker.CacheRecord> found = new TypedHashtable<string, CacheChecker.CacheRecord>();
 				int columnCount = resultSet.GetColumnCount();
@@ -689,11 +694,11 @@ namespace SqlFunctions
 					{
 						if (hasTimeColumn && index == columnCount - 1)
 						{
-							record.timestamp = (DateValue)resultSet.GetValue(index, EvdeFen.Sql.DbDataType.Datetime);
+							record.timestamp = (DateValue)resultSet.GetValue(index, EvdeFen.Sql.ColumnInfo.DATA_TYPE_TIMESTAMP);
 						}
 						else
 						{
-							record.keyValues[index] = (string)resultSet.GetValue(index, EvdeFen.Sql.DbDataType.Longnvarchar);
+							record.keyValues[index] = (string)resultSet.GetValue(index, EvdeFen.Sql.ColumnInfo.DATA_TYPE_VARCHAR);
 							// Key values are joined with no separator. For example, "1" + "23" and
 							// "12" + "3" both give the key "123".
 							key += record.keyValues[index];
@@ -964,7 +969,7 @@ namespace SqlFunctions
 					try
 					{
 						connection.GetSchemaCache().CacheDatabase.BeginTransaction();
-						result = connection.GetSchemaCache().CacheDatabase.ExecuteQuery(new EvdeFen.Sql.SQLQuery(EvdeFen.Sql.SqlParser.Parse(deleteSql), EvdeFen.Sql.CommandQueryType.Query), parameters, 0);
+						result = connection.GetSchemaCache().CacheDatabase.ExecuteQuery(new EvdeFen.Sql.SQLQuery(EvdeFen.Sql.SqlParser.Parse(deleteSql), 1), parameters, 0);
 					}
 					finally
 					{
