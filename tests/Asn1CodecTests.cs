@@ -457,5 +457,74 @@ namespace MelmeTro.Tests
       long date = ((Asn1Codec.LiteralDataPacket)received[0]).GetModificationDate();
       Assert.InRange(date, now - 5000, now + 5000);
     }
+
+    // A self-signed RSA certificate (openssl req -x509, serial 0x1234, CN "asn test", with a
+    // basicConstraints extension) and "hello" signed with it (openssl cms -sign -nodetach).
+    private const string TestCertificate = ""
+      + "MIIB6jCCAVOgAwIBAgICEjQwDQYJKoZIhvcNAQELBQAwEzERMA8GA1UEAwwIYXNuIHRlc3QwHhcNMjYxMjEzMjIyMDI4WhcN"
+      + "MzYxMjEwMjIyMDI4WjATMREwDwYDVQQDDAhhc24gdGVzdDCBnzANBgkqhkiG9w0BAQEFAAOBjQAwgYkCgYEAyJQPEPye/UTo"
+      + "GbhpLydGF7oYMvxF8KxBM/kGT/1XM1BY/Trsd1uhL+dE0vXR5itAWKzTKRZ61XcEmRHIqhBlEBJD4XqToCyeIp2Sf1mRrpAB"
+      + "bJcEO+7j1Vl+wiiw+E+Lev4CMM/iAMdov1oz+HuytN/JzDBCMT4oa9r3mm+ZPM8CAwEAAaNNMEswHQYDVR0OBBYEFJSSi1XD"
+      + "2NEcy64sTppdjW+aYen3MB8GA1UdIwQYMBaAFJSSi1XD2NEcy64sTppdjW+aYen3MAkGA1UdEwQCMAAwDQYJKoZIhvcNAQEL"
+      + "BQADgYEAgU1bXPf6TAFuvlu2LoApNeacbm3Iwy1ZFvFYGVsNEpPRp7D91JKrHBt5SIgCwPTwISuwgXDH7r3KxAZ4TX0j4grr"
+      + "SdTTfjwX3StFS50f1uj1a/Qfc1aEpKEgSDSOYCpLsaTaahf9ExBp1Ou2LbTP91zpkNMq5RC9q2bs00w9mRw=";
+    private const string TestSignedData = ""
+      + "MIIC8AYJKoZIhvcNAQcCoIIC4TCCAt0CAQExDTALBglghkgBZQMEAgEwFAYJKoZIhvcNAQcBoAcEBWhlbGxvoIIB7jCCAeow"
+      + "ggFToAMCAQICAhI0MA0GCSqGSIb3DQEBCwUAMBMxETAPBgNVBAMMCGFzbiB0ZXN0MB4XDTI2MTIxMzIyMjAyOFoXDTM2MTIx"
+      + "MDIyMjAyOFowEzERMA8GA1UEAwwIYXNuIHRlc3QwgZ8wDQYJKoZIhvcNAQEBBQADgY0AMIGJAoGBAMiUDxD8nv1E6Bm4aS8n"
+      + "Rhe6GDL8RfCsQTP5Bk/9VzNQWP067HdboS/nRNL10eYrQFis0ykWetV3BJkRyKoQZRASQ+F6k6AsniKdkn9Zka6QAWyXBDvu"
+      + "49VZfsIosPhPi3r+AjDP4gDHaL9aM/h7srTfycwwQjE+KGva95pvmTzPAgMBAAGjTTBLMB0GA1UdDgQWBBSUkotVw9jRHMuu"
+      + "LE6aXY1vmmHp9zAfBgNVHSMEGDAWgBSUkotVw9jRHMuuLE6aXY1vmmHp9zAJBgNVHRMEAjAAMA0GCSqGSIb3DQEBCwUAA4GB"
+      + "AIFNW1z3+kwBbr5bti6AKTXmnG5tyMMtWRbxWBlbDRKT0aew/dSSqxwbeUiIAsD08CErsIFwx+69ysQGeE19I+IK60nU0348"
+      + "F90rRUudH9bo9Wv0H3NWhKShIEg0jmAqS7Gk2moX/RMQadTrti20z/dc6ZDTKuUQvatm7NNMPZkcMYHAMIG9AgEBMBkwEzER"
+      + "MA8GA1UEAwwIYXNuIHRlc3QCAhI0MAsGCWCGSAFlAwQCATANBgkqhkiG9w0BAQEFAASBgGszqOWskU/GRV3t23ienvrQIrVP"
+      + "Tr2MIqK8JtIYq0TNmrTsSIkLpm5y+VTaxAbRCrDmwjL89aaqTPaTpPVZG+Peetrv2+mL83B4CA9FAMOK/8s892/ZOCmckDtM"
+      + "rJ2um1KdbNGi5ySfEnN2P6HmkcOODVONOyBASkNd3rDNIH5G";
+
+    [Fact]
+    public void CmsSignedDataReadsItsContentAndCertificate()
+    {
+      byte[] signed = Convert.FromBase64String(TestSignedData);
+      var contentInfo = new Asn1Codec.ContentTypeChoice();
+      contentInfo.ReadComplete(signed);
+      Assert.Equal("1.2.840.113549.1.7.2", contentInfo.Version.Value);
+      var signedData = (Asn1Codec.CmsSignedDataCodec)contentInfo.Recipient.Inner;
+      Assert.Equal("1.2.840.113549.1.7.1", signedData.ContentInfo.Version.Value);
+      Assert.Equal(1, signedData.Extensions.CaptureTag());
+      var certificate = ((Asn1Codec.CertificateChoiceEncoder)signedData.Extensions.GetItem(0)).CertificateChoice;
+      Assert.Equal(new byte[] { 0x12, 0x34 }, certificate.Content.SerialNumber.content);
+      Assert.Equal(Convert.FromBase64String(TestCertificate), certificate.ToBytes());
+      // Written back whole, the signed data gives the same bytes.
+      Assert.Equal(signed, contentInfo.ToBytes());
+    }
+
+    [Fact]
+    public void CertificateReadsTheSameFromAGrowingBuffer()
+    {
+      // Read a byte at a time, the optional version, unique ids and extensions are each decided
+      // once, when the byte they may start at is there.
+      byte[] der = Convert.FromBase64String(TestCertificate);
+      var choice = new Asn1Codec.CertificateChoiceEncoder();
+      int offset = 0;
+      for (int n = 1; n <= der.Length && !choice.complete; n++)
+      {
+        offset = choice.ReadFrom(der.Take(n).ToArray(), offset);
+      }
+      Assert.True(choice.complete);
+      var tbs = choice.CertificateChoice.Content;
+      Assert.True(tbs.Version.IsEmptyAllowed());
+      Assert.False(tbs.IssuerUniqueId.IsEmptyAllowed());
+      Assert.True(tbs.Extensions.IsEmptyAllowed());
+      Assert.Equal("1.2.840.113549.1.1.1", tbs.SubjectPublicKeyInfo.Algorithm.Oid.Value);
+      Assert.Equal(der, choice.ToBytes());
+    }
+
+    [Fact]
+    public void CertificateChoiceRefusesAnotherTag()
+    {
+      var choice = new Asn1Codec.CertificateChoiceEncoder();
+      var error = Assert.Throws<Asn1Codec.OpmlException>(() => choice.ReadFrom(new byte[] { 0x31, 0x00 }, 0));
+      Assert.Contains("ExtendedCertificateOrCertificate", error.Message);
+    }
   }
 }
