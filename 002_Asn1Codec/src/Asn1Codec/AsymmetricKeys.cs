@@ -185,7 +185,7 @@ internal sealed class RsaPrivateKey : RsaKeyBase {
 }
 
 // Represents a SubjectPublicKeyInfo-based RSA public key.
-internal sealed class RsaPublicKey : RsaKeyBase {
+internal sealed partial class RsaPublicKey : RsaKeyBase {
 
   public RsaPublicKey(byte[] data, string password) : base() {
     BerCodec reader = new BerCodec(data);
