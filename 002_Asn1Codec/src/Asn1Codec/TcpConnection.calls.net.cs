@@ -4,15 +4,6 @@ using System.Net.Sockets;
 
 namespace Asn1Codec
 {
-	internal sealed partial class SequenceCodec
-	{
-		/// <summary>Call proxy: sets a socket option.</summary>
-		internal static void ApplySocketOption<T0, T1>(T0 socket, SocketOptionLevel level, SocketOptionName name, T1 value, int key1, int key2) where T0 : Socket where T1 : class
-		{
-			socket.SetSocketOption(level, name, value);
-		}
-	}
-
 	internal sealed partial class ProcessState
 	{
 		/// <summary>Call proxy: copies the whole source array into the target from the index.</summary>

@@ -21,15 +21,15 @@ namespace Asn1Codec
 			Int32 num = 0;
 			checked
 			{
-				while (num < M.GetCount())
+				while (num < Items.GetCount())
 				{
 					// Any item of another type aborts the whole encoding, and nothing is written
 					// to chew.
-					if (!(M.PeekItem(num) is ContentTypeChoice))
+					if (!(Items.PeekItem(num) is ContentTypeChoice))
 					{
 						throw new OpmlException(222, "Type validation error in ContentInfos.");
 					}
-					var Yummy = ((ContentTypeChoice)M.PeekItem(num));
+					var Yummy = ((ContentTypeChoice)Items.PeekItem(num));
 					Yummy.WriteTo(Yumm);
 					num++;
 				}
