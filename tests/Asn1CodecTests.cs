@@ -526,5 +526,48 @@ namespace MelmeTro.Tests
       var error = Assert.Throws<Asn1Codec.OpmlException>(() => choice.ReadFrom(new byte[] { 0x31, 0x00 }, 0));
       Assert.Contains("ExtendedCertificateOrCertificate", error.Message);
     }
+
+    // The same certificate and its key as PKCS#12 (openssl pkcs12 -export -legacy, password "pw").
+    private const string TestPfx = ""
+      + "MIIGEAIBAzCCBdYGCSqGSIb3DQEHAaCCBccEggXDMIIFvzCCAqcGCSqGSIb3DQEHBqCCApgwggKUAgEAMIICjQYJKoZIhvcN"
+      + "AQcBMBwGCiqGSIb3DQEMAQYwDgQIEWf73S3sfOgCAggAgIICYPend9EZJhzthNaPQ5klU3SmYw0deeIfTAfenby+nwaxBVMv"
+      + "Vk2tVPKfFutk/kdnfdbClghIvi1TOHVk3vBUgXM1z6YR9AYVtti3DUz6DSGatUunc8E1gRVxLZJS6M6fMT+ZumkB5T5nCY7+"
+      + "evquWg0+7VYvPjBnv2UEnrl4mtVXt6TDTcAJ+ZkYYun0Bkda9QBmtzA7NZLLKIrOUBlaLAFZnk+h1flPM7BhkCfupdyh+oiF"
+      + "QVtsm69stQwL1Fs2a5y1ZQg//vi0lTVf9Y8Pe1ikNw6US9XZGpNegoLriUbRyPpCVfiyLd3ha+X1W56JGQ+txkjMXnLgMC/B"
+      + "MvCnVurItDKqdwFpr7nQ6o495dOf57huwUtg3J/Kw/N3pMfQpgFiSHhK6qW45F1XG7uOp4647+hQOhMVcOMgS12EOBOf/MnT"
+      + "fNAOJkFx/PcOQo8FcU4cMxegR3rAgdR0WnbHT+bpuKajYku40ci9bvplC0vESHBkjjCluKlPp0+FHgt2v0qJ29bRRp6qsi2C"
+      + "clgL9NzNoLqTF1Rf6Ru/Q/Y3bpvEPd76Mhb7Y7grzuM7grfPclVRfzBPqDKW1znznqcygslBRLftine9Tbagh3b+/ljgm2AY"
+      + "IWPQO3YpNtHqMKm9Ys0JxRwAvBCe6vUnFQdJ1YMdmYELTyKNgWCIakzJBcv75q8Trxw+NvLQDNMGM2PBMNyAXDwrJNchkeRt"
+      + "N21/a75erbgHlP8HCEnQJfK0oWXynyqivAzUjUY8bAWzZ5ih5NM+61vyqs2yubCCkXNFYz5BKibkW/NRhJWkdBKp0Jb5MIID"
+      + "EAYJKoZIhvcNAQcBoIIDAQSCAv0wggL5MIIC9QYLKoZIhvcNAQwKAQKgggKmMIICojAcBgoqhkiG9w0BDAEDMA4ECB4BG+97"
+      + "iaGCAgIIAASCAoAMJ8NARPZzxQe1Rj5z7+tkCflCQfrm0/RY1RvgK43RfjTqz5x9MLJIHRuFfqhztCGfn1WRLSuOF+h0X4Mh"
+      + "gkHKtoMH7fa1K7BNT4hL66LR7kdAWKiSrxIH04Zzk0B4p1Wc0BG64JeyaYxdwS/mcykZmAq134u4eYqvv4Nh5suCRBQM9kJU"
+      + "TraRC5veAzJDE35g3XFLkPr4BLTarb1KlQgry9TNns5BiLg1og+3Y1j+1SlCUEXzLCc7xexjKCxXsAEY3f1bzjYBT4+kx55l"
+      + "uCCnAXK6WVg1y4u4QGgqZLmxI6X20Vyg3BClZmTk3OYVZkGH/vWDbGA6s6t0CWZnYsNsZmF1u+58o0J3cgz5wnPsmFYYQPbq"
+      + "FRQCT9clNIq6ElYSuSuQ/c01bZb33Umt9NQzxYED3AbZqjMuGrrq7hT5Hfic51UcPgK8ACffPQN0Lf2YTlz667c/6K6RmTp+"
+      + "/VwWW6/SK7fP19I+OMGRfJrH+fKliuS3jOWMAWULzpyNfVlXZzV5KCVsRP7VTnPb7i/EZp2MJNHkJDmN44y9igG5B6wX0Q9D"
+      + "4qKN56Iz4h0sBw34dSXe8xvU27RkzjOSlaSS28y2OMULJLIobuJ+VLbbMh+CLktD79NXjpLPVQSiUZfawERnjhDtqO41U4a3"
+      + "UHYsGTp4LyTal2YQiFdcnbqazL+DGn6fhS4Q+cEdRemJiJxKhxJfEy5N7xIc0DD/MddhOYsmZ00YZMMHUP0fi2ycyTHUOuYI"
+      + "2Feyfx+UwhFEv0ldwzlFM5pB2kIlXtDTh/k5GSx3QuWGfpwTxhzbh9gZFzhzdj437B4Y/geFZuw3irdTW+iWyntxnlmmpJfv"
+      + "ZbagMTwwFQYJKoZIhvcNAQkUMQgeBgBhAHMAbjAjBgkqhkiG9w0BCRUxFgQUv19k1zQDz3UriVxCKARW1ggTu3UwMTAhMAkG"
+      + "BSsOAwIaBQAEFDhHkjFsFsp5u0C5kz1LpQnqYPZtBAihAiYB4CDiPAICCAA=";
+
+    [Fact]
+    public void PfxReadsItsAuthenticatedSafeAndMac()
+    {
+      byte[] pfx = Convert.FromBase64String(TestPfx);
+      var codec = new Asn1Codec.SequenceCodec();
+      codec.ReadComplete(pfx);
+      Assert.Equal(3, codec.Header.Value);
+      Assert.Equal("1.2.840.113549.1.7.1", codec.Body.Version.Value);
+      Assert.True(codec.Footer.IsEmptyAllowed());
+      var safe = new Asn1Codec.ContentInfosCodec();
+      safe.ReadComplete(((Asn1Codec.StreamingOctetString)codec.Body.Recipient.Inner).content);
+      // The certificate goes in an encrypted-data bag, the shrouded key in a data bag.
+      Assert.Equal(2, safe.CaptureTag());
+      Assert.Equal("1.2.840.113549.1.7.6", ((Asn1Codec.ContentTypeChoice)safe.GetItem(0)).Version.Value);
+      Assert.Equal("1.2.840.113549.1.7.1", ((Asn1Codec.ContentTypeChoice)safe.GetItem(1)).Version.Value);
+      Assert.Equal(pfx, codec.ToBytes());
+    }
   }
 }
