@@ -630,7 +630,7 @@ internal sealed class DsaParametersKey : DsaKeyBase {
   }
 
   internal sealed class DsaHolder {
-    internal ArrayRandomizer Tag;
+    internal Rc4Generator Tag;
   }
 }
 }

@@ -22,7 +22,7 @@ namespace Asn1Codec
         private ByteBuffer4 outputBuffer;
         private int state;
         private SeedSource seedSource;
-        private ArrayRandomizer arrayRandomizer;
+        private Rc4Generator arrayRandomizer;
         private RandomNumberGenerator rng;
         internal System.Random systemRandom;
         private RNGCryptoServiceProvider cryptoProvider;
@@ -319,8 +319,8 @@ namespace Asn1Codec
             }
             else if (this.algorithm == ArrayRng)
             {
-                this.arrayRandomizer = new ArrayRandomizer();
-                this.arrayRandomizer.w(this.context.Reader.r());
+                this.arrayRandomizer = new Rc4Generator();
+                this.arrayRandomizer.SetKey(this.context.Reader.r());
             }
             else if (this.algorithm == Rng)
             {
@@ -357,17 +357,17 @@ namespace Asn1Codec
             if (this.algorithm == ArrayRng)
             {
                 object values = null;
-                RandomNumberGenerator generator = new ArrayRandomizer();
+                RandomNumberGenerator generator = new Rc4Generator();
                 // Before setup a temporary source is seeded from the current seed so the state can
                 // be reported without starting the generator.
                 if (this.state == 0)
                 {
-                    ((ArrayRandomizer)generator).w(this.context.Reader.r());
-                    values = ((ArrayRandomizer)generator).Q();
+                    ((Rc4Generator)generator).SetKey(this.context.Reader.r());
+                    values = ((Rc4Generator)generator).GetState();
                 }
                 else
                 {
-                    values = this.arrayRandomizer.Q();
+                    values = this.arrayRandomizer.GetState();
                 }
 
                 if (values as int[] != null)
