@@ -569,5 +569,20 @@ namespace MelmeTro.Tests
       Assert.Equal("1.2.840.113549.1.7.1", ((Asn1Codec.ContentTypeChoice)safe.GetItem(1)).Version.Value);
       Assert.Equal(pfx, codec.ToBytes());
     }
+
+    [Fact]
+    public void Pbkdf2KeyLengthIsInBitsAndCutFromWholeBlocks()
+    {
+      // 256 bits of HMAC-SHA1 (20-byte blocks): two blocks, cut to 32 bytes.
+      byte[] password = System.Text.Encoding.ASCII.GetBytes("password");
+      byte[] salt = System.Text.Encoding.ASCII.GetBytes("saltsalt");
+      var pbkdf2 = new Asn1Codec.Pbkdf2KeyDerivation();
+      pbkdf2.SetPassword(password);
+      pbkdf2.SetSalt(salt);
+      pbkdf2.SetIterationCount(1000);
+      pbkdf2.SetDerivedLength(256);
+      byte[] expected = new System.Security.Cryptography.Rfc2898DeriveBytes(password, salt, 1000).GetBytes(32);
+      Assert.Equal(expected, pbkdf2.DeriveKey());
+    }
   }
 }

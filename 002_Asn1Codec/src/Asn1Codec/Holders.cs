@@ -33,6 +33,17 @@ namespace Asn1Codec
 		}
 	}
 
+	internal partial class SocketEventForwarder
+	{
+		/// <summary>A target name, a payload and a length (Pbkdf2KeyDerivation's hash name, salt and key length).</summary>
+		internal struct PendingSend
+		{
+			internal string Target;
+			internal byte[] Payload;
+			internal int Length;
+		}
+	}
+
 	internal partial class StreamingCipher
 	{
 		/// <summary>A byte buffer's used length, its charset name and its flag.</summary>

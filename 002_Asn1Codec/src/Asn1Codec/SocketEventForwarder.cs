@@ -6,7 +6,7 @@ namespace Asn1Codec
 	/// The TCP connection of a ProxySocket: passes each socket event straight on to the ProxySocket
 	/// given to the constructor (as RelayConnection does for TcpProxyControl).
 	/// </summary>
-	internal sealed class SocketEventForwarder : TcpConnection
+	internal sealed partial class SocketEventForwarder : TcpConnection
 	{
 		private readonly ProxySocket control;
 
