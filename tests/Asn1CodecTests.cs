@@ -584,5 +584,20 @@ namespace MelmeTro.Tests
       byte[] expected = new System.Security.Cryptography.Rfc2898DeriveBytes(password, salt, 1000).GetBytes(32);
       Assert.Equal(expected, pbkdf2.DeriveKey());
     }
+
+    [Fact]
+    public void HmacKeyDeriverFillsKeyThenIvFromOnePbkdf2Stream()
+    {
+      // A hash name with "hmac" in it goes to PBKDF2; the IV takes the bytes after the key's.
+      var deriver = new Asn1Codec.HmacComputer();
+      deriver.SetHashName("HMACSHA1");
+      deriver.SetPassword("password");
+      deriver.SetSalt(System.Text.Encoding.ASCII.GetBytes("saltsalt"));
+      byte[] key = new byte[16], iv = new byte[8];
+      deriver.ComputeIndexedBlock(1000, key, iv);
+      byte[] expected = new System.Security.Cryptography.Rfc2898DeriveBytes(System.Text.Encoding.ASCII.GetBytes("password"), System.Text.Encoding.ASCII.GetBytes("saltsalt"), 1000).GetBytes(24);
+      Assert.Equal(expected.Take(16).ToArray(), key);
+      Assert.Equal(expected.Skip(16).ToArray(), iv);
+    }
   }
 }
