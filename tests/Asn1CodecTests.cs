@@ -599,5 +599,24 @@ namespace MelmeTro.Tests
       Assert.Equal(expected.Take(16).ToArray(), key);
       Assert.Equal(expected.Skip(16).ToArray(), iv);
     }
+
+    [Fact]
+    public void EcdsaMessageSignatureVerifiesOnlyForTheSignedHash()
+    {
+      // SecureMessageProcessor on the managed ECC engine: a new P-256 key signs a SHA-256 hash
+      // and verifies it through the signer key; another hash does not verify.
+      var processor = new Asn1Codec.SecureMessageProcessor(null, new object());
+      processor.SetUseInternalApi(false);
+      processor.GenerateKeyPair();
+      processor.SetSignerKeyStore(processor.GetKeyStore());
+      byte[] hash = System.Security.Cryptography.SHA256.Create().ComputeHash(System.Text.Encoding.ASCII.GetBytes("hello"));
+      processor.SetInputData(hash);
+      processor.Sign();
+      Assert.NotEmpty(processor.GetSignatureBuffer());
+      Assert.True(processor.Verify());
+      hash[0] ^= 1;
+      processor.SetInputData(hash);
+      Assert.False(processor.Verify());
+    }
   }
 }

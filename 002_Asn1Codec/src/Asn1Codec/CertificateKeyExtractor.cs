@@ -73,6 +73,37 @@ namespace Asn1Codec
 			return result;
 		}
 
+		/// <summary>
+		/// The certificate's EC key on a named curve: the curve, the public point with each
+		/// coordinate padded to the curve's size, and the private value when there is one.
+		/// </summary>
+		internal static object v(CertificateHolder certificate)
+		{
+			if (certificate == null)
+			{
+				throw new OpmlException(278, "Have no Certificate to get keys from");
+			}
+			ECPublicKeyParameters publicKey = certificate.PublicKey as ECPublicKeyParameters;
+			int curve = publicKey == null || publicKey.PublicKeyParamSet == null ? -1 : CryptoEngine.CurveIdFromOid(publicKey.PublicKeyParamSet.Id);
+			if (curve < 0)
+			{
+				throw new OpmlException(278, "No EC Public Key Available");
+			}
+			int size = CryptoEngine.CurveByteLength(curve);
+			EccParameters result = new EccParameters();
+			result.CurveType = curve;
+			result.CurveData = CryptoEngine.CurveFromId(curve);
+			// As CryptoEngine fills them: PointY holds x, PrivateScalar y, and PointX the private value.
+			result.PointY = CryptoEngine.PadToLength(publicKey.Q.AffineXCoord.ToBigInteger().ToByteArrayUnsigned(), size);
+			result.PrivateScalar = CryptoEngine.PadToLength(publicKey.Q.AffineYCoord.ToBigInteger().ToByteArrayUnsigned(), size);
+			ECPrivateKeyParameters privateKey = certificate.PrivateKey as ECPrivateKeyParameters;
+			if (privateKey != null)
+			{
+				result.PointX = CryptoEngine.PadToLength(privateKey.D.ToByteArrayUnsigned(), size);
+			}
+			return result;
+		}
+
 		/// <summary>Pads the RSA values to the lengths the platform's RSA import asks for.</summary>
 		internal static void g(ref RSAParameters parameters)
 		{

@@ -125,6 +125,11 @@ internal sealed partial class DefaultCryptoProvider2 : CryptoProviderBase2
             return new EcUtilities();
         }
 
+        if (key == "ecdsa")
+        {
+            return new CryptoEngine();
+        }
+
         throw new CryptographicException("Could not create asymmetric algorithm: \"" + name + "\" not supported.");
     }
 

@@ -33,6 +33,30 @@ namespace Asn1Codec
 		}
 	}
 
+	internal partial class EcKeyFactory
+	{
+		/// <summary>SecureMessageProcessor's state: its engine, key, certificate, buffers, counts and flags.</summary>
+		internal struct KeyParseState
+		{
+			internal CryptoEngine field1;
+			internal EcKeyMaterial field2;
+			internal ByteBuffer3 field3;
+			internal CertificateHolder field4;
+			internal ByteBuffer3 field5;
+			internal ByteBuffer3 field6;
+			internal ByteBuffer3 field7;
+			internal ByteBuffer3 field8;
+			internal int count1;
+			internal int count2;
+			internal int count3;
+			internal int count4;
+			internal int count5;
+			internal bool flag1;
+			internal bool flag2;
+			internal bool flag3;
+		}
+	}
+
 	internal partial class SocketEventForwarder
 	{
 		/// <summary>A target name, a payload and a length (Pbkdf2KeyDerivation's hash name, salt and key length).</summary>

@@ -211,12 +211,12 @@ public const int HashRipeMd160 = 9;
 
 	public void SetCurveIndex(int index)
 	{
-		this.state.field1.nw(index);
+		this.state.field1.SetCurveId(index);
 	}
 
 	public int GetCurveIndex()
 	{
-		return this.state.field1.e();
+		return this.state.field1.GetCurveId();
 	}
 
 	public bool GetInputHashed()
@@ -266,13 +266,13 @@ public const int HashRipeMd160 = 9;
 		{
 			buffer.l();
 			SignatureCryptoHelper.AppendEncodedString(key, buffer);
-			this.state.field1.r();
+			this.state.field1.ClearKeyMaterial();
 			this.ApplyPendingCurve();
-			this.state.field1.vn(buffer.r());
+			this.state.field1.ParseCngBlob(buffer.r());
 		}
 		try
 		{
-			EccParameters parameters = (EccParameters)this.state.field1.pL(true);
+			EccParameters parameters = (EccParameters)this.state.field1.ExportCurveParameters(true);
 			flag = (parameters.PointX != null && parameters.PointX.Length > 0);
 			if (flag)
 			{
@@ -291,7 +291,7 @@ public const int HashRipeMd160 = 9;
 	{
 		ByteBuffer3 buffer = new ByteBuffer3();
 		this.publicKeyText.l();
-		buffer.F(this.state.field1.P(exportPrivate, keyAgreement));
+		buffer.F(this.state.field1.GetPublicBlob(exportPrivate, keyAgreement));
 		SignatureCryptoHelper.AppendBase64(buffer.r(), buffer.Q(), this.publicKeyText);
 		return (string)this.publicKeyText.o();
 	}
@@ -526,12 +526,12 @@ public const int HashRipeMd160 = 9;
 
 	public void SetUseInternalApi(bool value)
 	{
-		this.state.field1.r(value);
+		this.state.field1.SetIsEphemeral(value);
 	}
 
 	public bool GetUseInternalApi()
 	{
-		return this.state.field1.F();
+		return this.state.field1.GetIsEphemeral();
 	}
 
 	public void SetKeyCertificate(CertificateHolder certificate)
@@ -790,7 +790,7 @@ public const int HashRipeMd160 = 9;
 																									{
 																										if (!config.i() && config.r("BCCompatible"))
 																										{
-																											this.state.field1.ne(config.a());
+																											this.state.field1.SetMacEnabled(config.a());
 																										}
 																										else
 																										{
@@ -875,11 +875,11 @@ public const int HashRipeMd160 = 9;
 
 	public void GenerateKeyPair()
 	{
-		this.state.field1.r();
+		this.state.field1.ClearKeyMaterial();
 		this.ApplyPendingCurve();
 		try
 		{
-			EccParameters parameters = (EccParameters)this.state.field1.pL(true);
+			EccParameters parameters = (EccParameters)this.state.field1.ExportCurveParameters(true);
 			this.state.field2.ImportParams(parameters);
 		}
 		catch (CryptographicException ex)
@@ -937,13 +937,13 @@ public const int HashRipeMd160 = 9;
 		{
 			if (this.state.count2 == 13)
 			{
-				value = this.state.field1.s(parameters, (byte[])this.state.field7.r(), (byte[])this.partyUInfo.r(), (byte[])this.partyVInfo.r(), (byte[])this.state.field8.r(), (byte[])this.suppPrivInfo.r());
+				value = this.state.field1.DeriveConcatKey(parameters, (byte[])this.state.field7.r(), (byte[])this.partyUInfo.r(), (byte[])this.partyVInfo.r(), (byte[])this.state.field8.r(), (byte[])this.suppPrivInfo.r());
 			}
 			else
 			{
 				// Mode 12 sends the TLS label and seed in the slots that other modes fill with
 				// PrependSecret and AppendSecret.
-				value = this.state.field1.w(parameters, this.state.count2, (this.state.count2 == 12) ? ((byte[])this.state.field5.r()) : ((byte[])this.prependSecret.r()), (this.state.count2 == 12) ? ((byte[])this.tlsSeed.r()) : ((byte[])this.appendSecret.r()), (byte[])this.hmacKey.r());
+				value = this.state.field1.DeriveTlsKey(parameters, this.state.count2, (this.state.count2 == 12) ? ((byte[])this.state.field5.r()) : ((byte[])this.prependSecret.r()), (this.state.count2 == 12) ? ((byte[])this.tlsSeed.r()) : ((byte[])this.appendSecret.r()), (byte[])this.hmacKey.r());
 			}
 		}
 		catch (CryptographicException ex)
@@ -983,7 +983,7 @@ public const int HashRipeMd160 = 9;
 	/// </summary>
 	protected internal void ResetOperationState()
 	{
-		this.state.field1.r();
+		this.state.field1.ClearKeyMaterial();
 		this.state.field2.GetDivFlag();
 		InputSource.GetDivFlag();
 		this.recipientKey.GetDivFlag();
@@ -1033,7 +1033,7 @@ public const int HashRipeMd160 = 9;
 		}
 		try
 		{
-			this.state.field1.pp(parameters);
+			this.state.field1.ImportCurveParameters(parameters);
 		}
 		catch (CryptographicException ex)
 		{
@@ -1087,7 +1087,7 @@ public const int HashRipeMd160 = 9;
 		}
 		try
 		{
-			this.state.field1.pp(parameters);
+			this.state.field1.ImportCurveParameters(parameters);
 		}
 		catch (CryptographicException ex)
 		{
@@ -1249,7 +1249,7 @@ public const int HashRipeMd160 = 9;
 		ByteBuffer3 buffer = new ByteBuffer3();
 		this.signature.l();
 		this.PrepareKey();
-		this.state.field1.F(this.usePlainSignature);
+		this.state.field1.SetIeeeFormat(this.usePlainSignature);
 		// With InputHashed set, the input is text and must be decoded first, and the signature is
 		// returned in text form as well. Otherwise raw bytes pass straight through.
 		if (this.state.flag1)
@@ -1264,12 +1264,12 @@ public const int HashRipeMd160 = 9;
 		{
 			if (!this.state.flag1)
 			{
-				this.signature.F(this.state.field1.nQ(buffer.r()));
+				this.signature.F(this.state.field1.SignHashValue(buffer.r()));
 			}
 			else
 			{
 				ByteBuffer3 signed = new ByteBuffer3();
-				signed.F(this.state.field1.nQ(buffer.r()));
+				signed.F(this.state.field1.SignHashValue(buffer.r()));
 				SignatureCryptoHelper.AppendBase64(signed.r(), signed.Q(), this.signature);
 			}
 		}
@@ -1304,7 +1304,7 @@ public const int HashRipeMd160 = 9;
 		}
 		try
 		{
-			return this.state.field1.F(data.r(), signatureData.r());
+			return this.state.field1.VerifyHashValue(data.r(), signatureData.r());
 		}
 		catch (CryptographicException ex)
 		{
@@ -1328,15 +1328,15 @@ public const int HashRipeMd160 = 9;
 		this.recipientKey.ExportParams(ref parameters);
 		try
 		{
-			this.state.field1.pp(parameters);
-			this.state.field1.g(this.state.count4);
-			this.state.field1.ni(ScanPosition);
-			this.state.field1.B(this.state.count3);
-			this.state.field1.c(this.state.count5);
-			this.state.field1.nP((byte[])this.kdfOptionalInfo.r());
-			this.state.field1.nT((byte[])this.hmacOptionalInfo.r());
-			this.state.field1.nv((byte[])this.iv.r());
-			System.Array value = this.state.field1.vO((byte[])this.payload.r());
+			this.state.field1.ImportCurveParameters(parameters);
+			this.state.field1.SetHmacAlgorithm(this.state.count4);
+			this.state.field1.SetEncryptionAlgorithm(ScanPosition);
+			this.state.field1.SetHashAlgorithm(this.state.count3);
+			this.state.field1.SetPrfCounter(this.state.count5);
+			this.state.field1.SetSalt((byte[])this.kdfOptionalInfo.r());
+			this.state.field1.SetMacKey((byte[])this.hmacOptionalInfo.r());
+			this.state.field1.SetIv((byte[])this.iv.r());
+			System.Array value = this.state.field1.EncryptData((byte[])this.payload.r());
 			this.state.field3.F((byte[])value);
 		}
 		catch (CryptographicException ex)
@@ -1354,14 +1354,14 @@ public const int HashRipeMd160 = 9;
 		this.PrepareKey();
 		try
 		{
-			this.state.field1.g(this.state.count4);
-			this.state.field1.ni(ScanPosition);
-			this.state.field1.B(this.state.count3);
-			this.state.field1.c(this.state.count5);
-			this.state.field1.nP((byte[])this.kdfOptionalInfo.r());
-			this.state.field1.nT((byte[])this.hmacOptionalInfo.r());
-			this.state.field1.nv((byte[])this.iv.r());
-			byte[] value = this.state.field1.vy((byte[])this.payload.r()) as byte[];
+			this.state.field1.SetHmacAlgorithm(this.state.count4);
+			this.state.field1.SetEncryptionAlgorithm(ScanPosition);
+			this.state.field1.SetHashAlgorithm(this.state.count3);
+			this.state.field1.SetPrfCounter(this.state.count5);
+			this.state.field1.SetSalt((byte[])this.kdfOptionalInfo.r());
+			this.state.field1.SetMacKey((byte[])this.hmacOptionalInfo.r());
+			this.state.field1.SetIv((byte[])this.iv.r());
+			byte[] value = this.state.field1.DecryptData((byte[])this.payload.r()) as byte[];
 			this.state.field3.F(value);
 		}
 		catch (CryptographicException ex)
@@ -1532,7 +1532,7 @@ public const int HashRipeMd160 = 9;
 	private static CryptoEngine CreateEngine()
 	{
 		CryptoEngine engine = (CryptoEngine)SignatureCryptoHelper.LoadKeyFromPem("ecdsa");
-		engine.r(true);
+		engine.SetIsEphemeral(true);
 		return engine;
 	}
 
@@ -1570,7 +1570,7 @@ public const int HashRipeMd160 = 9;
 		bool flag = this.listener != null;
 		if (flag)
 		{
-			this.listener.H(code, message);
+			this.listener.OnError(code, message);
 		}
 	}
 
@@ -1579,7 +1579,7 @@ public const int HashRipeMd160 = 9;
 		bool flag = this.listener != null;
 		if (flag)
 		{
-			this.listener.V(bytes, percent);
+			this.listener.OnProgress(bytes, percent);
 		}
 	}
 }

@@ -335,7 +335,7 @@ namespace Asn1Codec
 			return RdnSequenceElement.GetHashCodeOf<BigNumber>(this.prime.Value, 190, 226);
 		}
 	}
-	internal sealed class EcKeyFactory : AsymmetricKeyFactory
+	internal sealed partial class EcKeyFactory : AsymmetricKeyFactory
 	{
 		internal EcKeyFactory() : base(null)
 		{
