@@ -2,12 +2,13 @@ using System;
 using System.Globalization;
 using System.Text;
 using MelmeTro;
+using CryptoBridge = Asn1Codec.CryptoHelper3;
 using IMetadataHandler = Asn1Codec.DateBound;
 using AnnotationSource = Asn1Codec.FeedElement;
 
 namespace Ciphers
 {
-	class Adler32 : Checksum
+	partial class Adler32 : Checksum
 	{
 		internal int SumA;
 
@@ -49,10 +50,6 @@ namespace Ciphers
 				array[i] = (byte)(num >> 24 - 8 * i & 0xFF);
 			}
 			return array;
-		}
-		internal static int GetListCount<T0>(T0 list, int key1, int key2) where T0 : System.Collections.ArrayList
-		{
-			return list.Count;
 		}
 	}
 	class AesKeyStrength

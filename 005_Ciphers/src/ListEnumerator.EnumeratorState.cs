@@ -1,4 +1,6 @@
 using System.Collections;
+using LastStatement = Asn1Codec.LastKeyword;
+using FormatTemplate = Asn1Codec.FormatParser;
 
 namespace Ciphers {
     internal partial class ListEnumerator {

@@ -1,5 +1,6 @@
 using System;
 using Ciphers;
+using CryptoBridge = Asn1Codec.CryptoHelper3;
 using Certificate = Asn1Codec.Certificate;
 
 namespace Ciphers
@@ -360,10 +361,6 @@ namespace Ciphers
 				this.L += count;
 			}
 			return processed;
-		}
-		internal static void ConfigureKeySize<T0>(T0 algorithm, int size, int key1, int key2) where T0 : System.Security.Cryptography.SymmetricAlgorithm
-		{
-			algorithm.KeySize = size;
 		}
 	}
 
