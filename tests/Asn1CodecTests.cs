@@ -457,5 +457,166 @@ namespace MelmeTro.Tests
       long date = ((Asn1Codec.LiteralDataPacket)received[0]).GetModificationDate();
       Assert.InRange(date, now - 5000, now + 5000);
     }
+
+    // A self-signed RSA certificate (openssl req -x509, serial 0x1234, CN "asn test", with a
+    // basicConstraints extension) and "hello" signed with it (openssl cms -sign -nodetach).
+    private const string TestCertificate = ""
+      + "MIIB6jCCAVOgAwIBAgICEjQwDQYJKoZIhvcNAQELBQAwEzERMA8GA1UEAwwIYXNuIHRlc3QwHhcNMjYxMjEzMjIyMDI4WhcN"
+      + "MzYxMjEwMjIyMDI4WjATMREwDwYDVQQDDAhhc24gdGVzdDCBnzANBgkqhkiG9w0BAQEFAAOBjQAwgYkCgYEAyJQPEPye/UTo"
+      + "GbhpLydGF7oYMvxF8KxBM/kGT/1XM1BY/Trsd1uhL+dE0vXR5itAWKzTKRZ61XcEmRHIqhBlEBJD4XqToCyeIp2Sf1mRrpAB"
+      + "bJcEO+7j1Vl+wiiw+E+Lev4CMM/iAMdov1oz+HuytN/JzDBCMT4oa9r3mm+ZPM8CAwEAAaNNMEswHQYDVR0OBBYEFJSSi1XD"
+      + "2NEcy64sTppdjW+aYen3MB8GA1UdIwQYMBaAFJSSi1XD2NEcy64sTppdjW+aYen3MAkGA1UdEwQCMAAwDQYJKoZIhvcNAQEL"
+      + "BQADgYEAgU1bXPf6TAFuvlu2LoApNeacbm3Iwy1ZFvFYGVsNEpPRp7D91JKrHBt5SIgCwPTwISuwgXDH7r3KxAZ4TX0j4grr"
+      + "SdTTfjwX3StFS50f1uj1a/Qfc1aEpKEgSDSOYCpLsaTaahf9ExBp1Ou2LbTP91zpkNMq5RC9q2bs00w9mRw=";
+    private const string TestSignedData = ""
+      + "MIIC8AYJKoZIhvcNAQcCoIIC4TCCAt0CAQExDTALBglghkgBZQMEAgEwFAYJKoZIhvcNAQcBoAcEBWhlbGxvoIIB7jCCAeow"
+      + "ggFToAMCAQICAhI0MA0GCSqGSIb3DQEBCwUAMBMxETAPBgNVBAMMCGFzbiB0ZXN0MB4XDTI2MTIxMzIyMjAyOFoXDTM2MTIx"
+      + "MDIyMjAyOFowEzERMA8GA1UEAwwIYXNuIHRlc3QwgZ8wDQYJKoZIhvcNAQEBBQADgY0AMIGJAoGBAMiUDxD8nv1E6Bm4aS8n"
+      + "Rhe6GDL8RfCsQTP5Bk/9VzNQWP067HdboS/nRNL10eYrQFis0ykWetV3BJkRyKoQZRASQ+F6k6AsniKdkn9Zka6QAWyXBDvu"
+      + "49VZfsIosPhPi3r+AjDP4gDHaL9aM/h7srTfycwwQjE+KGva95pvmTzPAgMBAAGjTTBLMB0GA1UdDgQWBBSUkotVw9jRHMuu"
+      + "LE6aXY1vmmHp9zAfBgNVHSMEGDAWgBSUkotVw9jRHMuuLE6aXY1vmmHp9zAJBgNVHRMEAjAAMA0GCSqGSIb3DQEBCwUAA4GB"
+      + "AIFNW1z3+kwBbr5bti6AKTXmnG5tyMMtWRbxWBlbDRKT0aew/dSSqxwbeUiIAsD08CErsIFwx+69ysQGeE19I+IK60nU0348"
+      + "F90rRUudH9bo9Wv0H3NWhKShIEg0jmAqS7Gk2moX/RMQadTrti20z/dc6ZDTKuUQvatm7NNMPZkcMYHAMIG9AgEBMBkwEzER"
+      + "MA8GA1UEAwwIYXNuIHRlc3QCAhI0MAsGCWCGSAFlAwQCATANBgkqhkiG9w0BAQEFAASBgGszqOWskU/GRV3t23ienvrQIrVP"
+      + "Tr2MIqK8JtIYq0TNmrTsSIkLpm5y+VTaxAbRCrDmwjL89aaqTPaTpPVZG+Peetrv2+mL83B4CA9FAMOK/8s892/ZOCmckDtM"
+      + "rJ2um1KdbNGi5ySfEnN2P6HmkcOODVONOyBASkNd3rDNIH5G";
+
+    [Fact]
+    public void CmsSignedDataReadsItsContentAndCertificate()
+    {
+      byte[] signed = Convert.FromBase64String(TestSignedData);
+      var contentInfo = new Asn1Codec.ContentTypeChoice();
+      contentInfo.ReadComplete(signed);
+      Assert.Equal("1.2.840.113549.1.7.2", contentInfo.Version.Value);
+      var signedData = (Asn1Codec.CmsSignedDataCodec)contentInfo.Recipient.Inner;
+      Assert.Equal("1.2.840.113549.1.7.1", signedData.ContentInfo.Version.Value);
+      Assert.Equal(1, signedData.Extensions.CaptureTag());
+      var certificate = ((Asn1Codec.CertificateChoiceEncoder)signedData.Extensions.GetItem(0)).CertificateChoice;
+      Assert.Equal(new byte[] { 0x12, 0x34 }, certificate.Content.SerialNumber.content);
+      Assert.Equal(Convert.FromBase64String(TestCertificate), certificate.ToBytes());
+      // Written back whole, the signed data gives the same bytes.
+      Assert.Equal(signed, contentInfo.ToBytes());
+    }
+
+    [Fact]
+    public void CertificateReadsTheSameFromAGrowingBuffer()
+    {
+      // Read a byte at a time, the optional version, unique ids and extensions are each decided
+      // once, when the byte they may start at is there.
+      byte[] der = Convert.FromBase64String(TestCertificate);
+      var choice = new Asn1Codec.CertificateChoiceEncoder();
+      int offset = 0;
+      for (int n = 1; n <= der.Length && !choice.complete; n++)
+      {
+        offset = choice.ReadFrom(der.Take(n).ToArray(), offset);
+      }
+      Assert.True(choice.complete);
+      var tbs = choice.CertificateChoice.Content;
+      Assert.True(tbs.Version.IsEmptyAllowed());
+      Assert.False(tbs.IssuerUniqueId.IsEmptyAllowed());
+      Assert.True(tbs.Extensions.IsEmptyAllowed());
+      Assert.Equal("1.2.840.113549.1.1.1", tbs.SubjectPublicKeyInfo.Algorithm.Oid.Value);
+      Assert.Equal(der, choice.ToBytes());
+    }
+
+    [Fact]
+    public void CertificateChoiceRefusesAnotherTag()
+    {
+      var choice = new Asn1Codec.CertificateChoiceEncoder();
+      var error = Assert.Throws<Asn1Codec.OpmlException>(() => choice.ReadFrom(new byte[] { 0x31, 0x00 }, 0));
+      Assert.Contains("ExtendedCertificateOrCertificate", error.Message);
+    }
+
+    // The same certificate and its key as PKCS#12 (openssl pkcs12 -export -legacy, password "pw").
+    private const string TestPfx = ""
+      + "MIIGEAIBAzCCBdYGCSqGSIb3DQEHAaCCBccEggXDMIIFvzCCAqcGCSqGSIb3DQEHBqCCApgwggKUAgEAMIICjQYJKoZIhvcN"
+      + "AQcBMBwGCiqGSIb3DQEMAQYwDgQIEWf73S3sfOgCAggAgIICYPend9EZJhzthNaPQ5klU3SmYw0deeIfTAfenby+nwaxBVMv"
+      + "Vk2tVPKfFutk/kdnfdbClghIvi1TOHVk3vBUgXM1z6YR9AYVtti3DUz6DSGatUunc8E1gRVxLZJS6M6fMT+ZumkB5T5nCY7+"
+      + "evquWg0+7VYvPjBnv2UEnrl4mtVXt6TDTcAJ+ZkYYun0Bkda9QBmtzA7NZLLKIrOUBlaLAFZnk+h1flPM7BhkCfupdyh+oiF"
+      + "QVtsm69stQwL1Fs2a5y1ZQg//vi0lTVf9Y8Pe1ikNw6US9XZGpNegoLriUbRyPpCVfiyLd3ha+X1W56JGQ+txkjMXnLgMC/B"
+      + "MvCnVurItDKqdwFpr7nQ6o495dOf57huwUtg3J/Kw/N3pMfQpgFiSHhK6qW45F1XG7uOp4647+hQOhMVcOMgS12EOBOf/MnT"
+      + "fNAOJkFx/PcOQo8FcU4cMxegR3rAgdR0WnbHT+bpuKajYku40ci9bvplC0vESHBkjjCluKlPp0+FHgt2v0qJ29bRRp6qsi2C"
+      + "clgL9NzNoLqTF1Rf6Ru/Q/Y3bpvEPd76Mhb7Y7grzuM7grfPclVRfzBPqDKW1znznqcygslBRLftine9Tbagh3b+/ljgm2AY"
+      + "IWPQO3YpNtHqMKm9Ys0JxRwAvBCe6vUnFQdJ1YMdmYELTyKNgWCIakzJBcv75q8Trxw+NvLQDNMGM2PBMNyAXDwrJNchkeRt"
+      + "N21/a75erbgHlP8HCEnQJfK0oWXynyqivAzUjUY8bAWzZ5ih5NM+61vyqs2yubCCkXNFYz5BKibkW/NRhJWkdBKp0Jb5MIID"
+      + "EAYJKoZIhvcNAQcBoIIDAQSCAv0wggL5MIIC9QYLKoZIhvcNAQwKAQKgggKmMIICojAcBgoqhkiG9w0BDAEDMA4ECB4BG+97"
+      + "iaGCAgIIAASCAoAMJ8NARPZzxQe1Rj5z7+tkCflCQfrm0/RY1RvgK43RfjTqz5x9MLJIHRuFfqhztCGfn1WRLSuOF+h0X4Mh"
+      + "gkHKtoMH7fa1K7BNT4hL66LR7kdAWKiSrxIH04Zzk0B4p1Wc0BG64JeyaYxdwS/mcykZmAq134u4eYqvv4Nh5suCRBQM9kJU"
+      + "TraRC5veAzJDE35g3XFLkPr4BLTarb1KlQgry9TNns5BiLg1og+3Y1j+1SlCUEXzLCc7xexjKCxXsAEY3f1bzjYBT4+kx55l"
+      + "uCCnAXK6WVg1y4u4QGgqZLmxI6X20Vyg3BClZmTk3OYVZkGH/vWDbGA6s6t0CWZnYsNsZmF1u+58o0J3cgz5wnPsmFYYQPbq"
+      + "FRQCT9clNIq6ElYSuSuQ/c01bZb33Umt9NQzxYED3AbZqjMuGrrq7hT5Hfic51UcPgK8ACffPQN0Lf2YTlz667c/6K6RmTp+"
+      + "/VwWW6/SK7fP19I+OMGRfJrH+fKliuS3jOWMAWULzpyNfVlXZzV5KCVsRP7VTnPb7i/EZp2MJNHkJDmN44y9igG5B6wX0Q9D"
+      + "4qKN56Iz4h0sBw34dSXe8xvU27RkzjOSlaSS28y2OMULJLIobuJ+VLbbMh+CLktD79NXjpLPVQSiUZfawERnjhDtqO41U4a3"
+      + "UHYsGTp4LyTal2YQiFdcnbqazL+DGn6fhS4Q+cEdRemJiJxKhxJfEy5N7xIc0DD/MddhOYsmZ00YZMMHUP0fi2ycyTHUOuYI"
+      + "2Feyfx+UwhFEv0ldwzlFM5pB2kIlXtDTh/k5GSx3QuWGfpwTxhzbh9gZFzhzdj437B4Y/geFZuw3irdTW+iWyntxnlmmpJfv"
+      + "ZbagMTwwFQYJKoZIhvcNAQkUMQgeBgBhAHMAbjAjBgkqhkiG9w0BCRUxFgQUv19k1zQDz3UriVxCKARW1ggTu3UwMTAhMAkG"
+      + "BSsOAwIaBQAEFDhHkjFsFsp5u0C5kz1LpQnqYPZtBAihAiYB4CDiPAICCAA=";
+
+    [Fact]
+    public void PfxReadsItsAuthenticatedSafeAndMac()
+    {
+      byte[] pfx = Convert.FromBase64String(TestPfx);
+      var codec = new Asn1Codec.SequenceCodec();
+      codec.ReadComplete(pfx);
+      Assert.Equal(3, codec.Header.Value);
+      Assert.Equal("1.2.840.113549.1.7.1", codec.Body.Version.Value);
+      Assert.True(codec.Footer.IsEmptyAllowed());
+      var safe = new Asn1Codec.ContentInfosCodec();
+      safe.ReadComplete(((Asn1Codec.StreamingOctetString)codec.Body.Recipient.Inner).content);
+      // The certificate goes in an encrypted-data bag, the shrouded key in a data bag.
+      Assert.Equal(2, safe.CaptureTag());
+      Assert.Equal("1.2.840.113549.1.7.6", ((Asn1Codec.ContentTypeChoice)safe.GetItem(0)).Version.Value);
+      Assert.Equal("1.2.840.113549.1.7.1", ((Asn1Codec.ContentTypeChoice)safe.GetItem(1)).Version.Value);
+      Assert.Equal(pfx, codec.ToBytes());
+    }
+
+    [Fact]
+    public void Pbkdf2KeyLengthIsInBitsAndCutFromWholeBlocks()
+    {
+      // 256 bits of HMAC-SHA1 (20-byte blocks): two blocks, cut to 32 bytes.
+      byte[] password = System.Text.Encoding.ASCII.GetBytes("password");
+      byte[] salt = System.Text.Encoding.ASCII.GetBytes("saltsalt");
+      var pbkdf2 = new Asn1Codec.Pbkdf2KeyDerivation();
+      pbkdf2.SetPassword(password);
+      pbkdf2.SetSalt(salt);
+      pbkdf2.SetIterationCount(1000);
+      pbkdf2.SetDerivedLength(256);
+      byte[] expected = new System.Security.Cryptography.Rfc2898DeriveBytes(password, salt, 1000).GetBytes(32);
+      Assert.Equal(expected, pbkdf2.DeriveKey());
+    }
+
+    [Fact]
+    public void HmacKeyDeriverFillsKeyThenIvFromOnePbkdf2Stream()
+    {
+      // A hash name with "hmac" in it goes to PBKDF2; the IV takes the bytes after the key's.
+      var deriver = new Asn1Codec.HmacComputer();
+      deriver.SetHashName("HMACSHA1");
+      deriver.SetPassword("password");
+      deriver.SetSalt(System.Text.Encoding.ASCII.GetBytes("saltsalt"));
+      byte[] key = new byte[16], iv = new byte[8];
+      deriver.ComputeIndexedBlock(1000, key, iv);
+      byte[] expected = new System.Security.Cryptography.Rfc2898DeriveBytes(System.Text.Encoding.ASCII.GetBytes("password"), System.Text.Encoding.ASCII.GetBytes("saltsalt"), 1000).GetBytes(24);
+      Assert.Equal(expected.Take(16).ToArray(), key);
+      Assert.Equal(expected.Skip(16).ToArray(), iv);
+    }
+
+    [Fact]
+    public void EcdsaMessageSignatureVerifiesOnlyForTheSignedHash()
+    {
+      // SecureMessageProcessor on the managed ECC engine: a new P-256 key signs a SHA-256 hash
+      // and verifies it through the signer key; another hash does not verify.
+      var processor = new Asn1Codec.SecureMessageProcessor(null, new object());
+      processor.SetUseInternalApi(false);
+      processor.GenerateKeyPair();
+      processor.SetSignerKeyStore(processor.GetKeyStore());
+      byte[] hash = System.Security.Cryptography.SHA256.Create().ComputeHash(System.Text.Encoding.ASCII.GetBytes("hello"));
+      processor.SetInputData(hash);
+      processor.Sign();
+      Assert.NotEmpty(processor.GetSignatureBuffer());
+      Assert.True(processor.Verify());
+      hash[0] ^= 1;
+      processor.SetInputData(hash);
+      Assert.False(processor.Verify());
+    }
   }
 }
