@@ -61,8 +61,5 @@ namespace Ciphers {
 			readIndex = -1;
 		}
 
-		internal static byte[] ToByteArray<TStream>(TStream stream, int key, short check) where TStream: MemoryStream {
-			return stream.ToArray();
-		}
 	}
 }

@@ -189,7 +189,7 @@ namespace Ciphers {
 		}
 	}
 
-	internal sealed class SubjectAltNameExtension : Asn1Element {
+	internal sealed partial class SubjectAltNameExtension : Asn1Element {
 		internal string Text = "";
 		internal int TagType = 0;
 		public SubjectAltNameExtension() {
@@ -334,10 +334,6 @@ namespace Ciphers {
 			}
 
 			return q;
-		}
-		internal static long GetPosition<T0>(T0 stream, int key1, int key2) where T0 : System.IO.Stream
-		{
-			return stream.Position;
 		}
 	}
 

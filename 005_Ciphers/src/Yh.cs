@@ -1,6 +1,6 @@
 using System.Web;
 namespace Ciphers {
-internal sealed class PatternFilter : FilterBase {
+internal sealed partial class PatternFilter : FilterBase {
 private HtmlResponseWriter.TagContext pattern;
 public PatternFilter() {
  this.pattern = new HtmlResponseWriter.TagContext();
@@ -14,10 +14,6 @@ FileEntry entry = new FileEntry(parent.PathOrDefault(),name);
 // "*" default is compared as text and does not act as a wildcard.
 bool matches = entry.IsDirectory() && StringUtil.AreEqualNormalized(name, this.pattern.Text);
 return matches;}
- internal static long SeekStream<T0>(T0 stream, long offset, System.IO.SeekOrigin origin, int key1, int key2) where T0 : System.IO.Stream
- {
-  return stream.Seek(offset, origin);
- }
 
  internal static string GetDirectoryName<T0>(T0 info, int key1, int key2)
  {

@@ -331,7 +331,7 @@ namespace Ciphers {
         }
     }
     
-    internal sealed class RdnSequenceEncoder : SegmentGroup {
+    internal sealed partial class RdnSequenceEncoder : SegmentGroup {
         public RdnSequenceEncoder() {
             this.Tag = 49;
         }
@@ -366,9 +366,6 @@ namespace Ciphers {
             }
         }
         
-        static internal int ReadFromStream<T0>(T0 stream, byte[] buffer, int offset, int count, short key1, char key2) where T0 : System.IO.Stream {
-            return stream.Read(buffer, offset, count);
-        }
         
         internal sealed class UintBuffer {
             internal uint[] Words;
