@@ -5,6 +5,8 @@ using System.Security.Cryptography;
 using CryptoBridge = Asn1Codec.CryptoHelper3;
 using EcDomainParameters = Asn1Codec.EcDomainParameters;
 using Certificate = Asn1Codec.Certificate;
+using KeyedHashBase = Asn1Codec.HmacBase;
+using Sha1Hash = Asn1Codec.HmacSha12;
 namespace Ciphers{
 internal sealed class CertificateHelper{
 public const int TagReserved0 = 0;       public const int TagReserved1 = 1;

@@ -7,6 +7,7 @@ using System.Net;
 using System.Security.Cryptography;
 using System.Web;
 using CryptoBridge = Asn1Codec.CryptoHelper3;
+using Sha1Hash = Asn1Codec.HmacSha12;
 
 namespace Ciphers
 {

@@ -8,6 +8,9 @@ using System.Security.Cryptography;
 using System.Windows.Forms;
 using MelmeTro;
 using CryptoBridge = Asn1Codec.CryptoHelper3;
+using KeyedHashBase = Asn1Codec.HmacBase;
+using HmacMd5Hash = Asn1Codec.HmacMd53;
+using Sha1Hash = Asn1Codec.HmacSha12;
 
 namespace Ciphers
 {
@@ -39,7 +42,7 @@ namespace Ciphers
 		/// </summary>
 		public static byte[] DeriveWithHmacSha1 (byte[] secret, byte[] seed, int length)
 		{
-			KeyedHashBase hmac = new Sha256Hash (secret);
+			KeyedHashBase hmac = new Asn1Codec.HmacSha2562 (secret);
 			byte[] result = Expand (hmac, seed, length);
 			return result;
 		}
@@ -49,7 +52,7 @@ namespace Ciphers
 		/// </summary>
 		public static byte[] DeriveWithHmacSha256 (byte[] secret, byte[] seed, int length)
 		{
-			KeyedHashBase hmac = new Sha384Hash (secret);
+			KeyedHashBase hmac = new Asn1Codec.HmacSha3842 (secret);
 			byte[] result = Expand (hmac, seed, length);
 			return result;
 		}

@@ -17,7 +17,7 @@ namespace Ciphers
 		{
 			if (Count == 0)
 			{
-				throw new CodecException(ObjectStack.EmptyStackErrorCode, "Stack is empty.");
+				throw new CodecException(Asn1Codec.ObjectStack.EmptyErrorCode, "Stack is empty.");
 			}
 			object top = this[Count - 1];
 			RemoveAt(Count - 1);

@@ -8,7 +8,7 @@ namespace Ciphers
     /// <summary>
     /// Keyed hash for "SHA384"; the parameterless form passes a null key.
     /// </summary>
-    internal sealed class Sha384Hash : KeyedHashBase
+    internal sealed partial class Sha384Hash : KeyedHashBase
     {
         public Sha384Hash() : this(null) { }
 
@@ -29,11 +29,6 @@ namespace Ciphers
         internal static IntPtr GetCertChain(IntPtr certificate, int flags, short key1, int key2)
         {
             return nsoftware.Sys.Internal.Public.CertMgrLib.GetChainContext(certificate, flags);
-        }
-
-        internal sealed class Holder
-        {
-            internal ObjectList Context;
         }
     }
 }

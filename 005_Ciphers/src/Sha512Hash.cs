@@ -7,7 +7,7 @@ namespace Ciphers
     /// <summary>
     /// Keyed hash for "SHA512"; the parameterless form passes a null key.
     /// </summary>
-    internal sealed class Sha512Hash : KeyedHashBase
+    internal sealed partial class Sha512Hash : KeyedHashBase
     {
         public Sha512Hash() : this(null) { }
 
@@ -20,14 +20,6 @@ namespace Ciphers
         internal static long ParseLong<TText>(TText text, System.Globalization.NumberStyles styles, short key1, int key2) where TText : class
         {
             return long.Parse((string)(object)text, styles);
-        }
-
-        /// <summary>
-        /// Reloads cached file-system state so later property reads reflect the disk.
-        /// </summary>
-        internal static void RefreshInfo<TInfo>(TInfo info, char key1, int key2) where TInfo : System.IO.FileSystemInfo
-        {
-            info.Refresh();
         }
 
         /// <summary>

@@ -1,4 +1,5 @@
 using AnnotationSource = Asn1Codec.FeedElement;
+using KeyedHashBase = Asn1Codec.HmacBase;
 namespace Ciphers {
     using System;
     
