@@ -293,7 +293,7 @@ namespace Ciphers
 				{
 					if (attPfx == "")
 						bMatchedNS = true;
-					if (ServerModes.IsEnabledMode(5) && ns.Owner == "*")
+					if (Asn1Codec.ServerFeatureFlags.IsSupportedMode(5) && ns.Owner == "*")
 						bMatchedNS = true;
 				}
 

@@ -124,6 +124,13 @@ namespace Ciphers
 			return Asn1Codec.Utilities2.ReplaceChars(text, chars, escape);
 		}
 
+		// the text in lower case, as names are compared when case does not count (002's
+		// Utilities2.ToComparableText)
+		internal static string ReadText(string text)
+		{
+			return Asn1Codec.Utilities2.ToComparableText(text);
+		}
+
 		// a file name joined to a directory (002's Utilities2.CombinePath)
 		internal static string ResolvePath(string directory, string name)
 		{
