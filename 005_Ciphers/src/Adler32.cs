@@ -5,6 +5,7 @@ using MelmeTro;
 using CryptoBridge = Asn1Codec.CryptoHelper3;
 using IMetadataHandler = Asn1Codec.DateBound;
 using AnnotationSource = Asn1Codec.FeedElement;
+using Sha1Hash = Asn1Codec.HmacSha12;
 
 namespace Ciphers
 {

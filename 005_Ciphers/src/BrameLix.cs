@@ -17,13 +17,8 @@ namespace Ciphers
 	/// A 128-bit digest over 64-byte blocks, accepting input in any number of pieces through
 	/// HashAlgorithm.
 	/// </summary>
-	internal sealed class BlockDigest : HashAlgorithm
+	internal sealed partial class BlockDigest : HashAlgorithm
 	{
-		internal sealed class TextBuffer
-		{
-			internal char[] chars;
-			internal int charCount;
-		}
 		private const int Round1Shift1 = 3;
 		private const int Round1Shift2 = 7;
 		private const int Round1Shift3 = 11;

@@ -1,0 +1,11 @@
+namespace Ciphers
+{
+	internal sealed partial class BlockDigest
+	{
+		internal sealed class TextBuffer
+		{
+			internal char[] chars;
+			internal int charCount;
+		}
+	}
+}
