@@ -5,7 +5,7 @@ namespace Ciphers
     /// Bits are packed low-first into an accumulator and written out as little-endian byte pairs
     /// once 16 are held.
     /// </summary>
-    internal sealed class BitBuffer
+    internal sealed partial class BitBuffer
     {
         public const int BufferCapacity = 33068;
 
@@ -105,16 +105,6 @@ namespace Ciphers
                 readPosition = writePosition = 0;
             }
             return count;
-        }
-
-        internal sealed class ErrorState
-        {
-            internal MelmeTro.MIRORELException Error;
-            internal OperationInfo Info;
-
-            internal ErrorState()
-            {
-            }
         }
     }
 }
