@@ -4,7 +4,7 @@ using System.Text.RegularExpressions;
 
 namespace Asn1Codec
 {
-	internal sealed class AlgorithmNameRegex
+	internal sealed partial class AlgorithmNameRegex
 	{
 		public const int NoOptions = 0;
 
