@@ -3,13 +3,8 @@ using Certificate = Asn1Codec.Certificate;
 
 namespace Ciphers
 {
-  internal sealed class Cookie : CommandBase
+  internal sealed partial class Cookie : CommandBase
   { 
-    /// <summary>
-    /// Returns the date's day of year only when selector XOR key is 44, otherwise the key itself.
-    /// For example, selector 40 and key 4 give 40 ^ 4 = 44, so the day of year is returned.
-    /// </summary>
-    internal static int GetDayOfYearCode(ref DateTime date, int selector, int key) { return (selector ^ key) == 44 ? date.DayOfYear : key; }
     private string cookieValue, path;
     private bool secure;
     private HtmlResponseWriter.TagContext nameContext = new HtmlResponseWriter.TagContext();
@@ -269,7 +264,7 @@ namespace Ciphers
 	/// Decodes Huffman codes by walking a binary tree built once from the code table at
 	/// construction.
 	/// </summary>
-	internal sealed class HuffmanDecoder
+	internal sealed partial class HuffmanDecoder
 	{
     private Node root;
     internal HuffmanDecoder() {
@@ -338,12 +333,6 @@ namespace Ciphers
         decoded = false;
       }
       return decoded;
-    }
-
-    internal sealed class DecodeState
-    {
-      internal bool Complete;
-      internal string Text;
     }
 
     internal static bool AwaitHandle<T0>(T0 handle, int timeout, short key1, int key2) where T0 : System.Threading.WaitHandle { return handle.WaitOne(timeout); }

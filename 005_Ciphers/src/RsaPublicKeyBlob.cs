@@ -3,6 +3,7 @@ using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using nsoftware.Sys.Internal.Public;
 using PacketBuffer = Asn1Codec.PacketBuffer;
+using ValuePair = Asn1Codec.ObjectPair;
 
 namespace Ciphers
 {
