@@ -1,6 +1,6 @@
 namespace Asn1Codec {
 
-internal sealed class Tokenizer: ArrayListEnumerator
+internal sealed partial class Tokenizer: ArrayListEnumerator
 {
     private int nextPosition = -1;
     private TrimState state;

@@ -433,8 +433,8 @@ namespace Asn1Codec
                 case SourceFile:
                     try {
                         string path;
-                        if (ValueHelper.MeasureStringLength<string>(Settings.Y(), 815, 826) > 0) {
-                            path = BufferHelper.hT(this.sourceData, Settings.Y());
+                        if (ValueHelper.MeasureStringLength<string>(Settings.GetCharset(), 815, 826) > 0) {
+                            path = BufferHelper.hT(this.sourceData, Settings.GetCharset());
                         }
                         else {
                             path = BufferHelper.Us(this.sourceData);
@@ -483,21 +483,21 @@ namespace Asn1Codec
                     // copies the bytes unchanged.
                     switch (part.GetTransferEncodingIndex()) {
                     case 1:
-                        state.Subject.DecodeHex(state.IsValid);
+                        state.Subject.DecodeBinHexBody(state.IsValid);
                         break;
                     case 2:
-                        state.Subject.EncodeBase64();
+                        state.Subject.DecodeBase64StreamLines();
                         break;
                     case 5:
-                        state.Subject.DecodeUrlPart();
-                        state.Subject.DecodeUu();
+                        state.Subject.ReadMultiline();
+                        state.Subject.DecodeUUStream();
                         break;
                     default:
                         byte[] buffer;
                         buffer = new byte[SessionBase.DefaultBufferSize];
                         int count;
                         while ((count = state.Subject.InputStream.Read(buffer)) > 0) {
-                                state.Subject.OutputStream.WriteRange(buffer, 0, count);
+                                state.Subject.OutputStream.Write(buffer, 0, count);
                         }
                         break;
                     }
@@ -627,7 +627,7 @@ namespace Asn1Codec
                 // Unless DontFoldHeaders is set, long header lines are folded at width 70.
                 if (!state.HasValue)
                 {
-                    text.Append(Settings.x(prefix, header.GetValue(), 70));
+                    text.Append(Settings.EncodeWithCharset(prefix, header.GetValue(), 70));
                 }
                 else
                 {
@@ -644,13 +644,13 @@ namespace Asn1Codec
         /// </summary>
         private void ReadPartHeaders(MimePart part)
         {
-            string headerText = Settings.x(state.RawBytes);
+            string headerText = Settings.BytesToText(state.RawBytes);
             EntryList headers = new EntryList();
             HeaderCollection.ParseInto(headers, headerText);
             for (int i = 0; i < headers.GetCount(); i++)
             {
                 TextAccumulator header = (TextAccumulator)headers.GetItem(i);
-                header.SetValue(Settings.Q(header.GetValue()));
+                header.SetValue(Settings.DecodeHeader(header.GetValue()));
             }
             int partIndex = parts.GetCount() - 1;
             if (part == currentPart)
@@ -733,17 +733,17 @@ namespace Asn1Codec
                         // Cases 1 and 2 match the quoted-printable and base64 encoding constants.
                         // Every other encoding is copied raw.
                         case 1:
-                            state.Subject.EncodeQuotedPrintableStream();
+                            state.Subject.EncodeXXStream();
                             break;
                         case 2:
-                            state.Subject.EncodeQuotedPrintable();
+                            state.Subject.EncodeBase64StreamLines();
                             break;
                         default:
                             byte[] buffer = new byte[20000];
                             int count;
                             while ((count = state.Subject.InputStream.Read(buffer)) > 0)
                             {
-                                state.Subject.OutputStream.WriteRange(buffer, 0, count);
+                                state.Subject.OutputStream.Write(buffer, 0, count);
                             }
                             break;
                     }
@@ -861,10 +861,10 @@ namespace Asn1Codec
                             // afterwards, because WritePart reopens the file from sourceData.
                             this.sourceData = currentPart.Body;
                             string path;
-                            if (ValueHelper.MeasureStringLength<string>(Settings.Y(), 692, 673) > 0)
+                            if (ValueHelper.MeasureStringLength<string>(Settings.GetCharset(), 692, 673) > 0)
                             {
-                                state.RawBytes = BufferHelper.hs(GetCurrentPartValue(), Settings.Y());
-                                path = BufferHelper.hT(this.sourceData, Settings.Y());
+                                state.RawBytes = BufferHelper.hs(GetCurrentPartValue(), Settings.GetCharset());
+                                path = BufferHelper.hT(this.sourceData, Settings.GetCharset());
                             }
                             else
                             {
@@ -884,9 +884,9 @@ namespace Asn1Codec
                             // save-and-restore order applies as for a file, since later decoding
                             // reads from sourceData.
                             this.sourceData = currentPart.Body;
-                            if (ValueHelper.MeasureStringLength<string>(Settings.Y(), 219, 206) > 0)
+                            if (ValueHelper.MeasureStringLength<string>(Settings.GetCharset(), 219, 206) > 0)
                             {
-                                state.RawBytes = BufferHelper.hs(GetCurrentPartValue(), Settings.Y());
+                                state.RawBytes = BufferHelper.hs(GetCurrentPartValue(), Settings.GetCharset());
                             }
                             else
                             {
@@ -899,9 +899,9 @@ namespace Asn1Codec
                             break;
                         case ActionParseStream:
                             this.sourceData = currentPart.Body;
-                            if (ValueHelper.MeasureStringLength<string>(Settings.Y(), 2, 23) > 0)
+                            if (ValueHelper.MeasureStringLength<string>(Settings.GetCharset(), 2, 23) > 0)
                             {
-                                state.RawBytes = BufferHelper.hs(GetCurrentPartValue(), Settings.Y());
+                                state.RawBytes = BufferHelper.hs(GetCurrentPartValue(), Settings.GetCharset());
                             }
                             else
                             {

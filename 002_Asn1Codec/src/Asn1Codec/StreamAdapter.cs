@@ -24,6 +24,20 @@ namespace Asn1Codec
 			return o as StreamAdapter;
 		}
 		
+		/// <summary>
+		/// The codec streams (OutputStream) take an adapter through AdapterOutputStream; the
+		/// explicit conversion gives the adapter back.
+		/// </summary>
+		public static implicit operator OutputStream(StreamAdapter n)
+		{
+			return n == null ? null : new AdapterOutputStream(n);
+		}
+
+		public static explicit operator StreamAdapter(OutputStream n)
+		{
+			return n == null ? null : ((AdapterOutputStream)n).adapter;
+		}
+
 		public virtual bool IsAvailable()
 		{
 			bool n = BitWriter2.l(this.BaseStream, 1014, 935);
