@@ -57,14 +57,14 @@ public EncodingWriter(IListener listener)
 		
 		// This object is passed twice, once for each callback role the codec constructor takes.
 		holder.node = new TextCodec2(this, this);
-		holder.node.QueryProperty("");
-		holder.node.SetFooterName("");
-		holder.node.SetFileName("");
+		holder.node.SetInputText("");
+		holder.node.SetOutputText("");
+		holder.node.SetOutputFileName("");
 		// The default format is 0, Uuencode.
 		holder.node.SetProgressState(0);
-		holder.node.SetBase64LineBreak("0755");
-		holder.node.SetEncodeHashFlag(false);
-		holder.node.SetLineCount(1);
+		holder.node.SetHmacAlgorithm("0755");
+		holder.node.SetOverwriteFiles(false);
+		holder.node.SetLineLength(1);
 	}
 	catch(OpmlException){}
 }
@@ -136,7 +136,7 @@ public void WriteEncodedString(string value)
 
 public string ReadText()
 {
-	string s_ret = holder.node.UpdateDeadline();
+	string s_ret = holder.node.GetInputText();
 	return s_ret;
 }
 
@@ -144,7 +144,7 @@ public void WriteString(string value)
 {
 	try
 	{
-		holder.node.QueryProperty(value);
+		holder.node.SetInputText(value);
 	}
 	catch(OpmlException ex)
 	{
@@ -200,7 +200,7 @@ public void WriteEncodedBuffer(string value)
 
 public string ReadName()
 {
-	string s_ret = holder.node.GetFooterName();
+	string s_ret = holder.node.GetOutputText();
 	return s_ret;
 }
 
@@ -208,7 +208,7 @@ public void SetFolder(string value)
 {
 	try
 	{
-		holder.node.SetFooterName(value);
+		holder.node.SetOutputText(value);
 	}
 	catch(OpmlException ex)
 	{
@@ -218,7 +218,7 @@ public void SetFolder(string value)
 
 public Int32 GetStatus()
 {
-	int i_ret = holder.node.GetFileCount();
+	int i_ret = holder.node.GetFileFormat();
 	return i_ret;
 }
 
@@ -226,7 +226,7 @@ public string GetPath()
 {
 	// Going through object turns this into a runtime cast, which throws InvalidCastException
 	// unless the returned value is actually a string.
-	string s_ret = (string)(object)holder.node.IsMasterThreadEnabled();
+	string s_ret = holder.node.GetOutputFileName();
 	return s_ret;
 }
 
@@ -234,7 +234,7 @@ public void SetPath(string value)
 {
 	try
 	{
-		holder.node.SetFileName(value);
+		holder.node.SetOutputFileName(value);
 	}
 	catch(OpmlException ex)
 	{
@@ -244,7 +244,7 @@ public void SetPath(string value)
 
 public Int32 GetEncodingType()
 {
-	int i_ret = holder.node.GetFormatIndex();
+	int i_ret = holder.node.GetProgressState();
 	return i_ret;
 }
 
@@ -335,7 +335,7 @@ public void SetEncodingByName(string enumString)
 
 public string GetOwner()
 {
-	string s_ret = holder.node.GetBase64LineBreak();
+	string s_ret = holder.node.GetHmacAlgorithm();
 	return s_ret;
 }
 
@@ -343,7 +343,7 @@ public void SetPermissions(string value)
 {
 	try
 	{
-		holder.node.SetBase64LineBreak(value);
+		holder.node.SetHmacAlgorithm(value);
 	}
 	catch(OpmlException ex)
 	{
@@ -353,7 +353,7 @@ public void SetPermissions(string value)
 
 public Boolean IsFlagged()
 {
-	bool b_ret = holder.node.AcquireMasterThread();
+	bool b_ret = holder.node.GetOverwriteFiles();
 	return b_ret;
 }
 
@@ -361,7 +361,7 @@ public void SetFlag(Boolean value)
 {
 	try
 	{
-		holder.node.SetEncodeHashFlag(value);
+		holder.node.SetOverwriteFiles(value);
 	}
 	catch(OpmlException ex)
 	{
@@ -371,7 +371,7 @@ public void SetFlag(Boolean value)
 
 public Int32 GetTimeout()
 {
-	int i_ret = holder.node.GetLineCount();
+	int i_ret = holder.node.GetLineLength();
 	return i_ret;
 }
 
@@ -379,7 +379,7 @@ public void SetTimeout(Int32 value)
 {
 	try
 	{
-		holder.node.SetLineCount(value);
+		holder.node.SetLineLength(value);
 	}
 	catch(OpmlException ex)
 	{
@@ -393,9 +393,7 @@ public string Transform(string headerFieldName)
 	
 	try
 	{
-		// The cast to SessionBase throws InvalidCastException, not AgentWrapperException, if the
-		// node is some other type.
-		s_ret = ((SessionBase)holder.node).QueryProperty(headerFieldName) as string;
+		s_ret = holder.node.ReadProperty(headerFieldName);
 	}
 	catch(OpmlException ex)
 	{
@@ -444,7 +442,7 @@ public void Close()
 {
 	try
 	{
-		holder.node.IsWindowsPlatform();
+		holder.node.Interrupt();
 	}
 	catch(OpmlException ex)
 	{
@@ -458,7 +456,7 @@ public void ReadFrom(System.IO.Stream value)
 	{
 		// The explicit cast requires the caller to pass a StreamAdapter. Any other Stream throws
 		// InvalidCastException, which the OpmlException handler does not catch.
-		holder.node.SetSourceStream((StreamAdapter)value);
+		holder.node.SetInputStream((StreamAdapter)value);
 	}
 	catch(OpmlException ex)
 	{
@@ -470,7 +468,7 @@ public void WriteTo(System.IO.Stream value)
 {
 	try
 	{
-		holder.node.SetTargetStream((StreamAdapter)value);
+		holder.node.SetOutputStream((StreamAdapter)value);
 	}
 	catch(OpmlException ex)
 	{
@@ -484,7 +482,7 @@ public virtual void WriteMark(int TimeoutDuration, string message)
 	bool noListener = (listener == null);
 	if(!noListener)
 	{
-		listener.OnMark(TimeoutDuration, message);
+		listener.OnError(TimeoutDuration, message);
 	}
 }
 
@@ -493,7 +491,7 @@ public virtual void WriteMarkCount(Int32 count)
 	bool noListener = (listener == null);
 	if(!noListener)
 	{
-		listener.OnMarkCount(count);
+		listener.OnComplete(count);
 	}
 }
 #endregion //Methods
