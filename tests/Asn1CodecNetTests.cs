@@ -236,5 +236,40 @@ namespace MelmeTro.Tests
       Assert.Equal("example.org", cookie.GetDomain());
       Assert.Equal("Wed, 21 Oct 2026 07:28:00 GMT", cookie.GetExpires());
     }
+
+    [Fact]
+    public void EncodingWriterEncodesAndDecodesBase64AndQuotedPrintable()
+    {
+      // Reset runs the encoder (decoded data to encoded data), Flush the decoder.
+      var writer = new Asn1Codec.EncodingWriter();
+      writer.SetEncoding(Asn1Codec.EncodingWriter.Base64);
+      writer.WriteBytes(Encoding.ASCII.GetBytes("hello"));
+      writer.Reset();
+      Assert.Equal("aGVsbG8=", Encoding.ASCII.GetString(writer.ReadBytes()));
+
+      writer.SetEncoding(Asn1Codec.EncodingWriter.QuotedPrintable);
+      writer.WriteBuffer(Encoding.ASCII.GetBytes("caf=C3=A9 =\r\nau lait"));
+      writer.Flush();
+      Assert.Equal("caf\u00e9 au lait", Encoding.UTF8.GetString(writer.GetBytes()));
+    }
+
+    [Fact]
+    public void MimeMessageSplitsIntoPartsThatDecodeByTheirTransferEncoding()
+    {
+      var mime = new Asn1Codec.MimeMultipartWriter(null, new object());
+      mime.SetCurrentPartValue("Content-Type: multipart/mixed; boundary=\"XX\"\r\n");
+      mime.SetCurrentPartBytes(Encoding.ASCII.GetBytes(
+        "--XX\r\nContent-Type: text/plain\r\nContent-Transfer-Encoding: base64\r\n\r\naGVsbG8=\r\n" +
+        "--XX\r\nContent-Type: text/plain\r\nContent-Transfer-Encoding: quoted-printable\r\n\r\ncaf=C3=A9 =\r\nau lait\r\n" +
+        "--XX--\r\n"));
+      mime.AreEventsSynchronized();
+
+      Assert.Equal(2, mime.GetPartsList().GetCount());
+      Asn1Codec.MimePart first = mime.GetPart(0), second = mime.GetPart(1);
+      mime.WritePart(first, false);
+      mime.WritePart(second, false);
+      Assert.Equal("hello", Encoding.ASCII.GetString(first.Body));
+      Assert.Equal("caf\u00e9 au lait", Encoding.UTF8.GetString(second.Body));
+    }
   }
 }

@@ -463,19 +463,19 @@ namespace Asn1Codec
                 }
                 // The decoder sees only the part's bytes, from Position for BodyLength bytes, not
                 // the whole message.
-                state.Subject.InputStream = new LimitedStream(source as StreamAdapter, part.Position, part.BodyLength, closeSource);
+                state.Subject.inputStream = new LimitedStream(source as StreamAdapter, part.Position, part.BodyLength, closeSource);
                 FileNode tempFile = null;
                 if (toFile) {
                     try {
                         tempFile = FileNode.FromDirectory(state.Text as string);
-                        state.Subject.OutputStream = new ByteTable(new FileOutputStream((FileNode)tempFile));
+                        state.Subject.outputStream = new ByteTable(new FileOutputStream((FileNode)tempFile));
                     }
                     catch (System.IO.IOException) {
                         throw new OpmlException(306, "Could not create temporary file.");
                     }
                 }
                 else {
-                    state.Subject.OutputStream = new StreamBuffer();
+                    state.Subject.outputStream = new StreamBuffer();
                 }
                 try {
                     // These index values follow the encoding constants: 1 is quoted-printable, 2
@@ -496,8 +496,8 @@ namespace Asn1Codec
                         byte[] buffer;
                         buffer = new byte[SessionBase.DefaultBufferSize];
                         int count;
-                        while ((count = state.Subject.InputStream.Read(buffer)) > 0) {
-                                state.Subject.OutputStream.Write(buffer, 0, count);
+                        while ((count = state.Subject.inputStream.Read(buffer)) > 0) {
+                                state.Subject.outputStream.Write(buffer, 0, count);
                         }
                         break;
                     }
@@ -509,22 +509,22 @@ namespace Asn1Codec
                     part.SetSource(((FileNode)tempFile).GetRawPath());
                 }
                 else {
-                    part.Body = ((StreamBuffer)state.Subject.OutputStream).ToBytes();
+                    part.Body = ((StreamBuffer)state.Subject.outputStream).ToBytes();
                 }
             }
             finally {
                     // Stream input is not closed here either. Its position is restored below
                     // instead.
-                    if (state.Subject.InputStream != null && ActionParseStream != RemainingBytes) {
+                    if (state.Subject.inputStream != null && ActionParseStream != RemainingBytes) {
                         try {
-                            state.Subject.InputStream.Close();
+                            state.Subject.inputStream.Close();
                         }
                         catch (System.IO.IOException ) {
                         }
                     }
-                    if (state.Subject.OutputStream != null) {
+                    if (state.Subject.outputStream != null) {
                         try {
-                            state.Subject.OutputStream.Close();
+                            state.Subject.outputStream.Close();
                         }
                         catch (System.IO.IOException ) {
                         }
@@ -540,8 +540,8 @@ namespace Asn1Codec
                 }
                 // The shared codec streams are cleared so the next part or write does not reuse
                 // them.
-                state.Subject.InputStream = null;
-                state.Subject.OutputStream = null;
+                state.Subject.inputStream = null;
+                state.Subject.outputStream = null;
             }
         }
         public string GetPartFileName(int index) { return this.GetPart(index).GetSourceText() as string; } 
@@ -722,8 +722,8 @@ namespace Asn1Codec
                 // state.Length is 1001, so the shares are 300*100/1001 = 29 and 69. Integer
                 // division lets the total stay below 100.
                 int progressShare = (int)(size * 100 / state.Length);
-                state.Subject.InputStream = new ProgressStream((StreamAdapter)source, size, state.Count, state.Count + progressShare, this, SyncRoot);
-                state.Subject.OutputStream = output;
+                state.Subject.inputStream = new ProgressStream((StreamAdapter)source, size, state.Count, state.Count + progressShare, this, SyncRoot);
+                state.Subject.outputStream = output;
                 // Progress ranges run back to back. Each part starts where the previous one ended.
                 state.Count = state.Count + progressShare;
                 try
@@ -741,9 +741,9 @@ namespace Asn1Codec
                         default:
                             byte[] buffer = new byte[20000];
                             int count;
-                            while ((count = state.Subject.InputStream.Read(buffer)) > 0)
+                            while ((count = state.Subject.inputStream.Read(buffer)) > 0)
                             {
-                                state.Subject.OutputStream.Write(buffer, 0, count);
+                                state.Subject.outputStream.Write(buffer, 0, count);
                             }
                             break;
                     }
@@ -755,18 +755,18 @@ namespace Asn1Codec
             }
             finally
             {
-                if (state.Subject.InputStream != null)
+                if (state.Subject.inputStream != null)
                 {
                     try
                     {
-                        state.Subject.InputStream.Close();
+                        state.Subject.inputStream.Close();
                     }
                     catch (System.IO.IOException)
                     {
                     }
                 }
-                state.Subject.InputStream = null;
-                state.Subject.OutputStream = null;
+                state.Subject.inputStream = null;
+                state.Subject.outputStream = null;
             }
         }
 
