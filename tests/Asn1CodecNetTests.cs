@@ -264,12 +264,13 @@ namespace MelmeTro.Tests
         "--XX--\r\n"));
       mime.AreEventsSynchronized();
 
-      Assert.Equal(2, mime.GetPartsList().GetCount());
-      Asn1Codec.MimePart first = mime.GetPart(0), second = mime.GetPart(1);
-      mime.WritePart(first, false);
-      mime.WritePart(second, false);
-      Assert.Equal("hello", Encoding.ASCII.GetString(first.Body));
-      Assert.Equal("caf\u00e9 au lait", Encoding.UTF8.GetString(second.Body));
+      Assert.Equal(2, mime.GetPartCount());
+      Assert.Equal("hello", Encoding.ASCII.GetString(mime.GetPart(0).GetBody()));
+      Assert.Equal("caf\u00e9 au lait", Encoding.UTF8.GetString(mime.GetPart(1).GetBody()));
+
+      // Written out again, the base64 part is base64 once more.
+      mime.ExportToBuffer();
+      Assert.Contains("\r\n\r\naGVsbG8=\r\n--XX", Encoding.ASCII.GetString(mime.GetCurrentPartBytes()));
     }
   }
 }

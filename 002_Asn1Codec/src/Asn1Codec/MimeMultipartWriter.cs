@@ -439,7 +439,7 @@ namespace Asn1Codec
                         else {
                             path = BufferHelper.Us(this.sourceData);
                         }
-                        source = new ChunkedStream(new FileStreamReader(path));
+                        source = (StreamAdapter)new ChunkedStream(new FileStreamReader(path));
                     }
                     catch (System.IO.IOException) {
                         throw new OpmlException(303, "Could not open file \"" + BufferHelper.Us(currentPart.Body) + "\".");
@@ -706,7 +706,7 @@ namespace Asn1Codec
                 {
                     try
                     {
-                        source = new ChunkedStream(new FileStreamReader(part.GetSourceText()));
+                        source = (StreamAdapter)new ChunkedStream(new FileStreamReader(part.GetSourceText()));
                     }
                     catch (System.IO.IOException)
                     {
@@ -871,7 +871,7 @@ namespace Asn1Codec
                                 state.RawBytes = BufferHelper.Ux(GetCurrentPartValue());
                                 path = BufferHelper.Us(this.sourceData);
                             }
-                            input = new ChunkedStream(new FileStreamReader(path));
+                            input = (StreamAdapter)new ChunkedStream(new FileStreamReader(path));
                             // This clears parts and creates a fresh currentPart. It must run after
                             // the header bytes were taken from the old part, and before
                             // WriteMessage adds the new parts.
