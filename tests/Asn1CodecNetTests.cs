@@ -237,15 +237,24 @@ namespace MelmeTro.Tests
       Assert.Equal("Wed, 21 Oct 2026 07:28:00 GMT", cookie.GetExpires());
     }
 
+    private sealed class Progress : Asn1Codec.IListener
+    {
+      public readonly System.Collections.Generic.List<int> Percents = new System.Collections.Generic.List<int>();
+      public void OnError(int errorCode, string description) { }
+      public void OnComplete(int code) { Percents.Add(code); }
+    }
+
     [Fact]
     public void EncodingWriterEncodesAndDecodesBase64AndQuotedPrintable()
     {
       // Reset runs the encoder (decoded data to encoded data), Flush the decoder.
-      var writer = new Asn1Codec.EncodingWriter();
+      var progress = new Progress();
+      var writer = new Asn1Codec.EncodingWriter(progress);
       writer.SetEncoding(Asn1Codec.EncodingWriter.Base64);
       writer.WriteBytes(Encoding.ASCII.GetBytes("hello"));
       writer.Reset();
       Assert.Equal("aGVsbG8=", Encoding.ASCII.GetString(writer.ReadBytes()));
+      Assert.Contains(100, progress.Percents);
 
       writer.SetEncoding(Asn1Codec.EncodingWriter.QuotedPrintable);
       writer.WriteBuffer(Encoding.ASCII.GetBytes("caf=C3=A9 =\r\nau lait"));

@@ -8,7 +8,7 @@ namespace Asn1Codec
 /// Thin wrapper over a TextCodec2 held in holder.node. Most setters rethrow OpmlException as
 /// AgentWrapperException, while the getters let whatever the codec throws pass through unwrapped.
 /// </summary>
-public class EncodingWriter : IMarkSink, IDisposable
+public class EncodingWriter : IMarkSink, hb, IDisposable
 {
 #region DataMembers
 /// <summary>
@@ -493,6 +493,12 @@ public virtual void WriteMarkCount(Int32 count)
 	{
 		listener.OnComplete(count);
 	}
+}
+
+// The codec reports progress through hb.
+void hb.M(int percent)
+{
+	WriteMarkCount(percent);
 }
 #endregion //Methods
 
