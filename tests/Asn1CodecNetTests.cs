@@ -236,5 +236,50 @@ namespace MelmeTro.Tests
       Assert.Equal("example.org", cookie.GetDomain());
       Assert.Equal("Wed, 21 Oct 2026 07:28:00 GMT", cookie.GetExpires());
     }
+
+    private sealed class Progress : Asn1Codec.IListener
+    {
+      public readonly System.Collections.Generic.List<int> Percents = new System.Collections.Generic.List<int>();
+      public void OnError(int errorCode, string description) { }
+      public void OnComplete(int code) { Percents.Add(code); }
+    }
+
+    [Fact]
+    public void EncodingWriterEncodesAndDecodesBase64AndQuotedPrintable()
+    {
+      // Reset runs the encoder (decoded data to encoded data), Flush the decoder.
+      var progress = new Progress();
+      var writer = new Asn1Codec.EncodingWriter(progress);
+      writer.SetEncoding(Asn1Codec.EncodingWriter.Base64);
+      writer.WriteBytes(Encoding.ASCII.GetBytes("hello"));
+      writer.Reset();
+      Assert.Equal("aGVsbG8=", Encoding.ASCII.GetString(writer.ReadBytes()));
+      Assert.Contains(100, progress.Percents);
+
+      writer.SetEncoding(Asn1Codec.EncodingWriter.QuotedPrintable);
+      writer.WriteBuffer(Encoding.ASCII.GetBytes("caf=C3=A9 =\r\nau lait"));
+      writer.Flush();
+      Assert.Equal("caf\u00e9 au lait", Encoding.UTF8.GetString(writer.GetBytes()));
+    }
+
+    [Fact]
+    public void MimeMessageSplitsIntoPartsThatDecodeByTheirTransferEncoding()
+    {
+      var mime = new Asn1Codec.MimeMultipartWriter(null, new object());
+      mime.SetCurrentPartValue("Content-Type: multipart/mixed; boundary=\"XX\"\r\n");
+      mime.SetCurrentPartBytes(Encoding.ASCII.GetBytes(
+        "--XX\r\nContent-Type: text/plain\r\nContent-Transfer-Encoding: base64\r\n\r\naGVsbG8=\r\n" +
+        "--XX\r\nContent-Type: text/plain\r\nContent-Transfer-Encoding: quoted-printable\r\n\r\ncaf=C3=A9 =\r\nau lait\r\n" +
+        "--XX--\r\n"));
+      mime.AreEventsSynchronized();
+
+      Assert.Equal(2, mime.GetPartCount());
+      Assert.Equal("hello", Encoding.ASCII.GetString(mime.GetPart(0).GetBody()));
+      Assert.Equal("caf\u00e9 au lait", Encoding.UTF8.GetString(mime.GetPart(1).GetBody()));
+
+      // Written out again, the base64 part is base64 once more.
+      mime.ExportToBuffer();
+      Assert.Contains("\r\n\r\naGVsbG8=\r\n--XX", Encoding.ASCII.GetString(mime.GetCurrentPartBytes()));
+    }
   }
 }

@@ -433,13 +433,13 @@ namespace Asn1Codec
                 case SourceFile:
                     try {
                         string path;
-                        if (ValueHelper.MeasureStringLength<string>(Settings.Y(), 815, 826) > 0) {
-                            path = BufferHelper.hT(this.sourceData, Settings.Y());
+                        if (ValueHelper.MeasureStringLength<string>(Settings.GetCharset(), 815, 826) > 0) {
+                            path = BufferHelper.hT(this.sourceData, Settings.GetCharset());
                         }
                         else {
                             path = BufferHelper.Us(this.sourceData);
                         }
-                        source = new ChunkedStream(new FileStreamReader(path));
+                        source = (StreamAdapter)new ChunkedStream(new FileStreamReader(path));
                     }
                     catch (System.IO.IOException) {
                         throw new OpmlException(303, "Could not open file \"" + BufferHelper.Us(currentPart.Body) + "\".");
@@ -463,19 +463,19 @@ namespace Asn1Codec
                 }
                 // The decoder sees only the part's bytes, from Position for BodyLength bytes, not
                 // the whole message.
-                state.Subject.InputStream = new LimitedStream(source as StreamAdapter, part.Position, part.BodyLength, closeSource);
+                state.Subject.inputStream = new LimitedStream(source as StreamAdapter, part.Position, part.BodyLength, closeSource);
                 FileNode tempFile = null;
                 if (toFile) {
                     try {
                         tempFile = FileNode.FromDirectory(state.Text as string);
-                        state.Subject.OutputStream = new ByteTable(new FileOutputStream((FileNode)tempFile));
+                        state.Subject.outputStream = new ByteTable(new FileOutputStream((FileNode)tempFile));
                     }
                     catch (System.IO.IOException) {
                         throw new OpmlException(306, "Could not create temporary file.");
                     }
                 }
                 else {
-                    state.Subject.OutputStream = new StreamBuffer();
+                    state.Subject.outputStream = new StreamBuffer();
                 }
                 try {
                     // These index values follow the encoding constants: 1 is quoted-printable, 2
@@ -483,21 +483,21 @@ namespace Asn1Codec
                     // copies the bytes unchanged.
                     switch (part.GetTransferEncodingIndex()) {
                     case 1:
-                        state.Subject.DecodeHex(state.IsValid);
+                        state.Subject.DecodeBinHexBody(state.IsValid);
                         break;
                     case 2:
-                        state.Subject.EncodeBase64();
+                        state.Subject.DecodeBase64StreamLines();
                         break;
                     case 5:
-                        state.Subject.DecodeUrlPart();
-                        state.Subject.DecodeUu();
+                        state.Subject.ReadMultiline();
+                        state.Subject.DecodeUUStream();
                         break;
                     default:
                         byte[] buffer;
                         buffer = new byte[SessionBase.DefaultBufferSize];
                         int count;
-                        while ((count = state.Subject.InputStream.Read(buffer)) > 0) {
-                                state.Subject.OutputStream.WriteRange(buffer, 0, count);
+                        while ((count = state.Subject.inputStream.Read(buffer)) > 0) {
+                                state.Subject.outputStream.Write(buffer, 0, count);
                         }
                         break;
                     }
@@ -509,22 +509,22 @@ namespace Asn1Codec
                     part.SetSource(((FileNode)tempFile).GetRawPath());
                 }
                 else {
-                    part.Body = ((StreamBuffer)state.Subject.OutputStream).ToBytes();
+                    part.Body = ((StreamBuffer)state.Subject.outputStream).ToBytes();
                 }
             }
             finally {
                     // Stream input is not closed here either. Its position is restored below
                     // instead.
-                    if (state.Subject.InputStream != null && ActionParseStream != RemainingBytes) {
+                    if (state.Subject.inputStream != null && ActionParseStream != RemainingBytes) {
                         try {
-                            state.Subject.InputStream.Close();
+                            state.Subject.inputStream.Close();
                         }
                         catch (System.IO.IOException ) {
                         }
                     }
-                    if (state.Subject.OutputStream != null) {
+                    if (state.Subject.outputStream != null) {
                         try {
-                            state.Subject.OutputStream.Close();
+                            state.Subject.outputStream.Close();
                         }
                         catch (System.IO.IOException ) {
                         }
@@ -540,8 +540,8 @@ namespace Asn1Codec
                 }
                 // The shared codec streams are cleared so the next part or write does not reuse
                 // them.
-                state.Subject.InputStream = null;
-                state.Subject.OutputStream = null;
+                state.Subject.inputStream = null;
+                state.Subject.outputStream = null;
             }
         }
         public string GetPartFileName(int index) { return this.GetPart(index).GetSourceText() as string; } 
@@ -627,7 +627,7 @@ namespace Asn1Codec
                 // Unless DontFoldHeaders is set, long header lines are folded at width 70.
                 if (!state.HasValue)
                 {
-                    text.Append(Settings.x(prefix, header.GetValue(), 70));
+                    text.Append(Settings.EncodeWithCharset(prefix, header.GetValue(), 70));
                 }
                 else
                 {
@@ -644,13 +644,13 @@ namespace Asn1Codec
         /// </summary>
         private void ReadPartHeaders(MimePart part)
         {
-            string headerText = Settings.x(state.RawBytes);
+            string headerText = Settings.BytesToText(state.RawBytes);
             EntryList headers = new EntryList();
             HeaderCollection.ParseInto(headers, headerText);
             for (int i = 0; i < headers.GetCount(); i++)
             {
                 TextAccumulator header = (TextAccumulator)headers.GetItem(i);
-                header.SetValue(Settings.Q(header.GetValue()));
+                header.SetValue(Settings.DecodeHeader(header.GetValue()));
             }
             int partIndex = parts.GetCount() - 1;
             if (part == currentPart)
@@ -706,7 +706,7 @@ namespace Asn1Codec
                 {
                     try
                     {
-                        source = new ChunkedStream(new FileStreamReader(part.GetSourceText()));
+                        source = (StreamAdapter)new ChunkedStream(new FileStreamReader(part.GetSourceText()));
                     }
                     catch (System.IO.IOException)
                     {
@@ -722,8 +722,8 @@ namespace Asn1Codec
                 // state.Length is 1001, so the shares are 300*100/1001 = 29 and 69. Integer
                 // division lets the total stay below 100.
                 int progressShare = (int)(size * 100 / state.Length);
-                state.Subject.InputStream = new ProgressStream((StreamAdapter)source, size, state.Count, state.Count + progressShare, this, SyncRoot);
-                state.Subject.OutputStream = output;
+                state.Subject.inputStream = new ProgressStream((StreamAdapter)source, size, state.Count, state.Count + progressShare, this, SyncRoot);
+                state.Subject.outputStream = output;
                 // Progress ranges run back to back. Each part starts where the previous one ended.
                 state.Count = state.Count + progressShare;
                 try
@@ -733,17 +733,17 @@ namespace Asn1Codec
                         // Cases 1 and 2 match the quoted-printable and base64 encoding constants.
                         // Every other encoding is copied raw.
                         case 1:
-                            state.Subject.EncodeQuotedPrintableStream();
+                            state.Subject.EncodeXXStream();
                             break;
                         case 2:
-                            state.Subject.EncodeQuotedPrintable();
+                            state.Subject.EncodeBase64StreamLines();
                             break;
                         default:
                             byte[] buffer = new byte[20000];
                             int count;
-                            while ((count = state.Subject.InputStream.Read(buffer)) > 0)
+                            while ((count = state.Subject.inputStream.Read(buffer)) > 0)
                             {
-                                state.Subject.OutputStream.WriteRange(buffer, 0, count);
+                                state.Subject.outputStream.Write(buffer, 0, count);
                             }
                             break;
                     }
@@ -755,18 +755,18 @@ namespace Asn1Codec
             }
             finally
             {
-                if (state.Subject.InputStream != null)
+                if (state.Subject.inputStream != null)
                 {
                     try
                     {
-                        state.Subject.InputStream.Close();
+                        state.Subject.inputStream.Close();
                     }
                     catch (System.IO.IOException)
                     {
                     }
                 }
-                state.Subject.InputStream = null;
-                state.Subject.OutputStream = null;
+                state.Subject.inputStream = null;
+                state.Subject.outputStream = null;
             }
         }
 
@@ -861,17 +861,17 @@ namespace Asn1Codec
                             // afterwards, because WritePart reopens the file from sourceData.
                             this.sourceData = currentPart.Body;
                             string path;
-                            if (ValueHelper.MeasureStringLength<string>(Settings.Y(), 692, 673) > 0)
+                            if (ValueHelper.MeasureStringLength<string>(Settings.GetCharset(), 692, 673) > 0)
                             {
-                                state.RawBytes = BufferHelper.hs(GetCurrentPartValue(), Settings.Y());
-                                path = BufferHelper.hT(this.sourceData, Settings.Y());
+                                state.RawBytes = BufferHelper.hs(GetCurrentPartValue(), Settings.GetCharset());
+                                path = BufferHelper.hT(this.sourceData, Settings.GetCharset());
                             }
                             else
                             {
                                 state.RawBytes = BufferHelper.Ux(GetCurrentPartValue());
                                 path = BufferHelper.Us(this.sourceData);
                             }
-                            input = new ChunkedStream(new FileStreamReader(path));
+                            input = (StreamAdapter)new ChunkedStream(new FileStreamReader(path));
                             // This clears parts and creates a fresh currentPart. It must run after
                             // the header bytes were taken from the old part, and before
                             // WriteMessage adds the new parts.
@@ -884,9 +884,9 @@ namespace Asn1Codec
                             // save-and-restore order applies as for a file, since later decoding
                             // reads from sourceData.
                             this.sourceData = currentPart.Body;
-                            if (ValueHelper.MeasureStringLength<string>(Settings.Y(), 219, 206) > 0)
+                            if (ValueHelper.MeasureStringLength<string>(Settings.GetCharset(), 219, 206) > 0)
                             {
-                                state.RawBytes = BufferHelper.hs(GetCurrentPartValue(), Settings.Y());
+                                state.RawBytes = BufferHelper.hs(GetCurrentPartValue(), Settings.GetCharset());
                             }
                             else
                             {
@@ -899,9 +899,9 @@ namespace Asn1Codec
                             break;
                         case ActionParseStream:
                             this.sourceData = currentPart.Body;
-                            if (ValueHelper.MeasureStringLength<string>(Settings.Y(), 2, 23) > 0)
+                            if (ValueHelper.MeasureStringLength<string>(Settings.GetCharset(), 2, 23) > 0)
                             {
-                                state.RawBytes = BufferHelper.hs(GetCurrentPartValue(), Settings.Y());
+                                state.RawBytes = BufferHelper.hs(GetCurrentPartValue(), Settings.GetCharset());
                             }
                             else
                             {
