@@ -170,7 +170,7 @@ internal abstract class ArchiveExtractor : ComponentBase2{
         if(!ssfn.EndsWith("/")){
           throw new CodecException(112, "Can't write file " + sfn + ": a directory of that name already exists." );
         }
-        if(PreserveModifiedTime){new FileEntry(sfn).TrySetLastWriteTicks(dl);}
+        if(PreserveModifiedTime){new Asn1Codec.FileItem(sfn).SetLastWriteTicks(dl);}
         return true;
       }
     }
@@ -186,7 +186,7 @@ internal abstract class ArchiveExtractor : ComponentBase2{
     if(((TarEntry)Entries.ItemAt(i)).GetLinkTarget() == ""){return false;}
     else if (((OptionFlags & ((TarEntry)Entries.ItemAt(i)).GetMode()) != 0)){return true;}
     else if(ArchiveName != ""){
-      if(new FileEntry(((TarEntry)Entries.ItemAt(i)).GetLinkTarget()).FilePath() == new FileEntry(ArchiveName).FilePath()){return true;}
+      if(new Asn1Codec.FileItem(((TarEntry)Entries.ItemAt(i)).GetLinkTarget()).GetPath() == new Asn1Codec.FileItem(ArchiveName).GetPath()){return true;}
     }      
     return MatchesEntryPath(((TarEntry)Entries.ItemAt(i)).GetLinkTarget(), BasePath, true);
   }
@@ -199,7 +199,7 @@ internal abstract class ArchiveExtractor : ComponentBase2{
       return false;
     }else if(filename == ""){
       return true;
-    }else if(new FileEntry(filename).IsDirectory()){return false;}
+    }else if(new Asn1Codec.FileItem(filename).IsDirectory()){return false;}
     else{
       try{
         new ByteStreamReader(filename).A();
@@ -307,14 +307,14 @@ internal abstract class ArchiveExtractor : ComponentBase2{
     /// 
     //////
 
-  protected internal void AddDirectoryEntries(string fn, string sfn, ObjectList tree, FileEntry currDir, bool dr, bool br){    
+  protected internal void AddDirectoryEntries(string fn, string sfn, ObjectList tree, Asn1Codec.FileItem currDir, bool dr, bool br){    
     if(currDir == null){
-      currDir = new FileEntry(fn);
+      currDir = new Asn1Codec.FileItem(fn);
       dr = currDir.IsDirectory();
     }
-    string dirName = currDir.FilePath();
+    string dirName = currDir.GetPath();
     if(ArchiveName != ""){
-      if (new FileEntry(ArchiveName).FilePath() == dirName){
+      if (new Asn1Codec.FileItem(ArchiveName).GetPath() == dirName){
         return;
       }
     }
@@ -329,7 +329,7 @@ internal abstract class ArchiveExtractor : ComponentBase2{
         
       }
       if (dr && br){
-        string[] fo = ((FileEntry)currDir.Duplicate()).GetNameParts();
+        string[] fo = ((Asn1Codec.FileItem)currDir.Duplicate()).GetColumnNames();
         if(fo == null){
           return;
         }
@@ -358,7 +358,7 @@ internal abstract class ArchiveExtractor : ComponentBase2{
   }
   protected internal void ExtractSubdirectories(string fn, string sfn, string tfn, ObjectList tree){
     if (sfn == ""){sfn = ".";}
-    string[] buffer = ((FileEntry)new FileEntry(sfn).Duplicate()).GetNameParts();
+    string[] buffer = ((Asn1Codec.FileItem)new Asn1Codec.FileItem(sfn).Duplicate()).GetColumnNames();
     string dirName = "";
     if (buffer == null){return;}
     for(int i = 0; i < buffer.Length; i++){
@@ -368,7 +368,7 @@ internal abstract class ArchiveExtractor : ComponentBase2{
       char last = sfn[sfn.Length - 1];
       if (last != ComponentBase2.PlatformSeparator && last != '/'){ dirName += ComponentBase2.PlatformSeparator; }      
       dirName += buffer[i];
-      FileEntry ch2 = new FileEntry(dirName);
+      Asn1Codec.FileItem ch2 = new Asn1Codec.FileItem(dirName);
       bool isDir = ch2.IsDirectory();
       if (isDir){
         if (KeepFolders){
@@ -396,7 +396,7 @@ internal abstract class ArchiveExtractor : ComponentBase2{
   private ObjectList GetEntryPaths(){
     ObjectList ret = new ObjectList();
     for (int i = 0; i < Entries.GetCount(); i++){
-      ret.Add(new FileEntry(((TarEntry)Entries.ItemAt(i)).GetLinkTarget()).FilePath());
+      ret.Add(new Asn1Codec.FileItem(((TarEntry)Entries.ItemAt(i)).GetLinkTarget()).GetPath());
     }
     return ret;
   }
@@ -453,14 +453,14 @@ internal abstract class ArchiveExtractor : ComponentBase2{
       if(expanded){
         if(base.GetDirectoryName(currFilter) != ""){
           try{
-            string filterDir = new FileEntry(base.GetDirectoryName(currFilter)).FilePath();
+            string filterDir = new Asn1Codec.FileItem(base.GetDirectoryName(currFilter)).GetPath();
             if (!EndsWithSeparator(filterDir)){filterDir = filterDir + ComponentBase2.PlatformSeparator;}
             currFilter = filterDir + StripDrivePrefix(currFilter);
           }catch(System.IO.IOException){ continue; }
         }
         if(base.GetDirectoryName(horizon) != ""){
           try{
-            string horizonDir = new FileEntry(base.GetDirectoryName(horizon)).FilePath();
+            string horizonDir = new Asn1Codec.FileItem(base.GetDirectoryName(horizon)).GetPath();
             if (!EndsWithSeparator(horizonDir)){horizonDir = horizonDir + ComponentBase2.PlatformSeparator;}
             horizon = horizonDir + StripDrivePrefix(horizon);
           }catch(System.IO.IOException){ continue; }
@@ -538,7 +538,7 @@ internal abstract class ArchiveExtractor : ComponentBase2{
   }
 
   protected internal bool FileExists(string myString){
-    return new FileEntry(myString).IsDirectory();
+    return new Asn1Codec.FileItem(myString).IsDirectory();
   }
 
   protected internal bool EndsWithSeparator(string s){

@@ -21,7 +21,7 @@ namespace Ciphers {
             cursor.position = -1L;
             file = new FileAccessor(path, mode);
         }
-        public ByteStream(FileEntry entry, string mode) {
+        public ByteStream(Asn1Codec.FileItem entry, string mode) {
             cursor = new SpecialFolderEntry.StreamCursor();
             file = null;
             cursor.buffer = null;

@@ -309,10 +309,10 @@ namespace Ciphers
 				num = ArrayUtil.GetTickCount();
 				lastModified = num2 + this.DurationMinutes * 60L * 1000L;
 			}
-			FileEntry fileEntry = new FileEntry(this.entry.extraData);
+			Asn1Codec.FileItem fileEntry = new Asn1Codec.FileItem(this.entry.extraData);
 			// The cache file must also be newer than the script source, so editing the script
 			// invalidates the file cache.
-			if (flag2 && num < lastModified && fileEntry.LastWriteTicks() < num2)
+			if (flag2 && num < lastModified && fileEntry.GetLastWriteTicks() < num2)
 			{
 				// A false result means a 304 was sent. The request still counts as served so the
 				// script does not run.

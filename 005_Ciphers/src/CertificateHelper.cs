@@ -363,7 +363,7 @@ public static byte[] ReadAllBytes(string file)
     {
 	throw new CodecException(303, "Could not open file (" + file + ").");
     }
-    byte[] array = new byte[(int)new FileEntry(file).Size];
+    byte[] array = new byte[(int)new Asn1Codec.FileItem(file).Size];
     int pos = 0;
     int size = 0;
     try
@@ -1511,8 +1511,8 @@ public static ObjectList ParseAttributeValues(ExtensionCollection extensions){
     return result;
 }
 public static byte[] ReadFileBytes(string file){
-    FileEntry entry=new FileEntry(file);
-    if(!entry.Exists())
+    Asn1Codec.FileItem entry=new Asn1Codec.FileItem(file);
+    if(!entry.IsAccessible())
 	return CryptoProviderBase.emptyBytes;
     ByteBuffer buffer = new ByteBuffer();
     byte[] chunk = new byte[64*1024];
@@ -1527,14 +1527,14 @@ public static byte[] ReadFileBytes(string file){
     }
     catch (Exception)
     {
-	throw new CodecException(305, "Could not read file (" + entry.FullPath() + ").");
+	throw new CodecException(305, "Could not read file (" + entry.GetDirectoryName() + ").");
     }
     finally { if(reader!=null) try { reader.Flush(); } catch (Exception) { } }
     return buffer.B();
 }
 public static Certificate ParseCertificateRequest(string csr, string[] info){
     Certificate cert=null;
-    if(new FileEntry(csr).Exists())
+    if(new Asn1Codec.FileItem(csr).IsAccessible())
 	try{  csr=EncodingUtilities.DecodeSystemText(ReadFileBytes(csr));  }catch(Exception e){
 	    throw new CodecException(303, "Failed to open CSR file.(error: "+
                CodecException.GetMessage(e) + ")");

@@ -1128,8 +1128,8 @@ namespace Ciphers
             for (int pathIndex = 0; pathIndex < paths.Length; pathIndex++)
             {
               string path = paths[pathIndex];
-              FileEntry file = new FileEntry(path);
-              if (!file.Exists())
+              Asn1Codec.FileItem file = new Asn1Codec.FileItem(path);
+              if (!file.IsAccessible())
                 continue;
 
               CertificateStore2 store = null;
@@ -1139,7 +1139,7 @@ namespace Ciphers
                 {
                   CachedStoreEntry cached = (CachedStoreEntry)storeCache[path];
                   // reuse the cached store only if the file is unchanged
-                  if (cached.Identifier == file.LastWriteTicks())
+                  if (cached.Identifier == file.GetLastWriteTicks())
                   {
                     store = cached.Store;
                   }
@@ -1151,7 +1151,7 @@ namespace Ciphers
                   store.WriteEntry(6, EncodingUtilities.EncodeAscii(path), null);
                   CachedStoreEntry cached = new CachedStoreEntry();
                   cached.Store = store;
-                  cached.Identifier = file.LastWriteTicks();
+                  cached.Identifier = file.GetLastWriteTicks();
                   if (storeCache.ContainsKey(path))
                   {
                     storeCache[path] = cached;

@@ -303,8 +303,8 @@ namespace Ciphers
 			this.filePath = path;
 			this.encodingName = encodingName;
 
-			Object obj = new FileEntry(path);
-			if (!(obj as FileEntry).Exists())
+			Object obj = new Asn1Codec.FileItem(path);
+			if (!(obj as Asn1Codec.FileItem).IsAccessible())
 			{
 				throw new System.IO.IOException("File " + path + " does not exist or has been deleted.");
 			}

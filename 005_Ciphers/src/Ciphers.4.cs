@@ -122,7 +122,7 @@ public class Save : MIRORELOperation, MIRORELCallback {
 			
 			ctx.GetOutputItem().ClearAttrs("mirorel");									
 
-			Ciphers.FileEntry inf = new Ciphers.FileEntry(file);
+			Asn1Codec.FileItem inf = new Asn1Codec.FileItem(file);
 			ctx.SetOutput("file", file);
 
 			

@@ -32,13 +32,13 @@ namespace Ciphers
             return busy;
         }
 
-        protected internal int ReadFileAttributesChecked(FileEntry entry, bool isDirectory)
+        protected internal int ReadFileAttributesChecked(Asn1Codec.FileItem entry, bool isDirectory)
         {
             int num = this.BuildAttributeFlags(entry, isDirectory, true);
             return num;
         }
 
-        protected internal int ReadFileAttributes(FileEntry entry)
+        protected internal int ReadFileAttributes(Asn1Codec.FileItem entry)
         {
             int num = this.BuildAttributeFlags(entry, false, false);
             return num;
@@ -49,7 +49,7 @@ namespace Ciphers
         /// System, Directory and Archive. That is why ApplyAttributes can cast the flags straight
         /// back.
         /// </summary>
-        protected internal int BuildAttributeFlags(FileEntry entry, bool isDirectory, bool isDirectoryKnown)
+        protected internal int BuildAttributeFlags(Asn1Codec.FileItem entry, bool isDirectory, bool isDirectoryKnown)
         {
             int num = 0;
             // The directory bit comes from the caller's flag when isDirectoryKnown is set.
@@ -62,7 +62,7 @@ namespace Ciphers
             {
                 num |= 0x10;
             }
-            FileAttributes attributes = File.GetAttributes(entry.FilePath());
+            FileAttributes attributes = File.GetAttributes(entry.GetPath());
             if ((attributes & FileAttributes.Hidden) == FileAttributes.Hidden)
             {
                 num |= 2;
@@ -83,9 +83,9 @@ namespace Ciphers
             return num2;
         }
 
-        protected internal void ApplyAttributes(FileEntry entry, int attributes)
+        protected internal void ApplyAttributes(Asn1Codec.FileItem entry, int attributes)
         {
-            File.SetAttributes(entry.FilePath(), (FileAttributes)attributes);
+            File.SetAttributes(entry.GetPath(), (FileAttributes)attributes);
         }
 
         public bool GetWriteToFile()
@@ -287,7 +287,7 @@ namespace Ciphers
         {
             bool flag2 = false;
             string originalName = fileNames[0];
-            if (!new FileEntry(fileNames[0]).Exists())
+            if (!new Asn1Codec.FileItem(fileNames[0]).IsAccessible())
             {
                 flag2 = true;
             }
@@ -301,7 +301,7 @@ namespace Ciphers
                 // checks then apply to the new name.
                 flag2 = originalName != fileNames[0] || flagArray[0];
             }
-            if (new FileEntry(fileNames[0]).Exists() && flag2)
+            if (new Asn1Codec.FileItem(fileNames[0]).IsAccessible() && flag2)
             {
                 FileSystemInfo fileSysInfo = new FileInfo(fileNames[0]);
                 // A read-only target is either unlocked and deleted (OverwriteReadOnlyFiles) or
@@ -313,7 +313,7 @@ namespace Ciphers
                     {
                         FileInfo fileInfo = (FileInfo)fileSysInfo;
                         fileInfo.Attributes = fileInfo.Attributes & ~FileAttributes.ReadOnly;
-                        new FileEntry(fileNames[0]).TryDelete();
+                        new Asn1Codec.FileItem(fileNames[0]).TryRemove();
                     }
                     else
                     {
@@ -392,7 +392,7 @@ namespace Ciphers
             {
                 return;
             }
-            bool flag = new FileEntry((string)outputDir).Exists();
+            bool flag = new Asn1Codec.FileItem((string)outputDir).IsAccessible();
             if (!flag)
             {
                 bool flag2 = this.TryCreateDirectory(outputDir as string);
@@ -408,7 +408,7 @@ namespace Ciphers
         {
             try
             {
-                string fullPath = new FileEntry(s).FilePath();
+                string fullPath = new Asn1Codec.FileItem(s).GetPath();
                 ConfigKeys.EnsureDirectory<string>(ChaCha20Algorithm.ResolvePath<string>(fullPath, 732, 690), 747, 716);
             }
             catch (Exception)
@@ -440,7 +440,7 @@ namespace Ciphers
             {
                 // Full paths are compared, so the archive being read cannot be chosen as an output
                 // file even through a different relative spelling.
-                if (this.ArchiveName != "" && new FileEntry(fileName).FilePath() == new FileEntry(this.ArchiveName).FilePath())
+                if (this.ArchiveName != "" && new Asn1Codec.FileItem(fileName).GetPath() == new Asn1Codec.FileItem(this.ArchiveName).GetPath())
                 {
                     throw new IOException("Archive may not be overwritten when decompressing.");
                 }
@@ -579,7 +579,7 @@ namespace Ciphers
                 {
                     try
                     {
-                        new FileEntry(fileName).TryDelete();
+                        new Asn1Codec.FileItem(fileName).TryRemove();
                     }
                     catch (Exception)
                     {
@@ -591,7 +591,7 @@ namespace Ciphers
                     {
                         // A false result and an exception are both reported as 0x80, which throws
                         // unless errors are suppressed.
-                        bool flag3 = new FileEntry(fileName).TrySetLastWriteTicks(lastWriteTicks);
+                        bool flag3 = new Asn1Codec.FileItem(fileName).SetLastWriteTicks(lastWriteTicks);
                         if (!flag3)
                         {
                             this.ReportError("Unable to set file date.", 0x80, step, fileName);
@@ -881,7 +881,7 @@ namespace Ciphers
         /// BufferSize is static, so a change affects every instance.
         /// </summary>
         protected internal static int BufferSize = 4096;
-        protected internal static char PlatformSeparator = FileEntry.SeparatorChar;
+        protected internal static char PlatformSeparator = Asn1Codec.FileItem.SeparatorChar;
         protected internal static bool IsSlashSeparator = '/' == PlatformSeparator;
     }
 }

@@ -1,7 +1,7 @@
 namespace Ciphers {
 
   // Accepts entries with an extension whose name matches the pattern.
-  internal sealed partial class ConfigPatternFilter : FilterBase {
+  internal sealed partial class ConfigPatternFilter : Asn1Codec.FilenameFilter {
     private HtmlResponseWriter.TagContext pattern;
 
     public ConfigPatternFilter() {
@@ -15,11 +15,11 @@ namespace Ciphers {
       pattern.Text = value;
     }
 
-    public bool Matches(FileEntry entry, string name) {
-      FileEntry candidate = new FileEntry(entry.PathOrDefault(), name);
+    public bool Accepts(Asn1Codec.FileItem entry, string name) {
+      Asn1Codec.FileItem candidate = new Asn1Codec.FileItem(entry.GetPathOrDefault(), name);
       // An entry must have an extension before its name is tested against the pattern, so names
       // without an extension never match, even with the default "*".
-      return candidate.HasExtension() && StringUtil.AreEqualNormalized(name, pattern.Text);
+      return candidate.IsValidPath() && StringUtil.AreEqualNormalized(name, pattern.Text);
     }
   }
 }

@@ -644,8 +644,8 @@ namespace Ciphers
             // file exists, its contents are searched instead.
             if (start == -1)
             {
-                FileEntry file = new FileEntry(DecodeUtf8(data));
-                if (file.Exists())
+                Asn1Codec.FileItem file = new Asn1Codec.FileItem(DecodeUtf8(data));
+                if (file.IsAccessible())
                 {
                     ByteStreamReader reader = null;
                     try

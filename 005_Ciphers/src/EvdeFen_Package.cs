@@ -214,11 +214,11 @@ namespace Ciphers {
                 if (this.CacheFileName == null) {
                     throw new MelmeTro.MIRORELException("mirorel:cache", "A file name should be specified to use feed caching.");
                 }
-                FileEntry cacheFile = new FileEntry(this.CacheFileName);
-                if (cacheFile.Exists()) {
+                Asn1Codec.FileItem cacheFile = new Asn1Codec.FileItem(this.CacheFileName);
+                if (cacheFile.IsAccessible()) {
                     // The file's write time becomes CachedDate in RFC1123 form ("r"), for example
                     // "Mon, 01 Jan 2001 00:00:00 GMT".
-                    System.DateTime lastWrite = new System.DateTime(cacheFile.LastWriteTicks());
+                    System.DateTime lastWrite = new System.DateTime(cacheFile.GetLastWriteTicks());
                     this.CachedDate = UshortKeyEncryptor.FormatValue<string>(ref lastWrite, "r", 568, 615);
                     try {
                         AnnotationSource pending = context.NewItem();
@@ -485,7 +485,7 @@ namespace Ciphers {
             builder.Outdent().Write("}").NewLine();
         }
         private void GenerateAspx(AspxCodeBuilder builder, string path) {
-            string fullPath = new FileEntry(path).FullPath();
+            string fullPath = new Asn1Codec.FileItem(path).GetDirectoryName();
             // A path that resolves to empty produces no output at all, not even a header.
             if (StringUtil.IsNullOrEmpty(fullPath)) {
                 return;
@@ -517,7 +517,7 @@ namespace Ciphers {
             }
         }
         private void GenerateJsp(JspCodeBuilder builder, string path) {
-            string fullPath = new FileEntry(path).FullPath();
+            string fullPath = new Asn1Codec.FileItem(path).GetDirectoryName();
             if (StringUtil.IsNullOrEmpty(fullPath)) {
                 return;
             }

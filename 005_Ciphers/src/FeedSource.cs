@@ -112,7 +112,7 @@ namespace Ciphers
           this.loader = new ScriptFeedParser((string)null);
           ((ScriptFeedParser)this.loader).ParseScript(basePath, this.state.Names[0], text, null, null);
         }
-        else if (new FileEntry(this.state.Names[0]).Exists())
+        else if (new Asn1Codec.FileItem(this.state.Names[0]).IsAccessible())
         {
           this.loader = StringUtil.IsNullOrEmpty(basePath) ? new ScriptFeedParser(this.state.Names[0]) : new ScriptFeedParser(this.state.Names[0], basePath);
           ((ScriptFeedParser)this.loader).LoadScriptFile();

@@ -51,9 +51,9 @@ namespace Ciphers
         /// </summary>
         /// <param name="textFileURIPointer">The file to manipulate.</param>
         /// <param name="io">The mode in which to work the file (either "r", "rw", or "w".)</param>
-        internal FileAccessor(FileEntry textFileURIPointer, string io)
+        internal FileAccessor(Asn1Codec.FileItem textFileURIPointer, string io)
         {
-            this.Open(textFileURIPointer.FilePath(), io);
+            this.Open(textFileURIPointer.GetPath(), io);
         }
         
         internal FileAccessor(string textFileURIPointer, string io)

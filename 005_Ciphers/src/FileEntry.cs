@@ -6,7 +6,7 @@ using System.IO;
 using System.Net;
 using System.Security.Cryptography;
 
-internal class FileEntry
+internal partial class FileEntry
 {
       private FileInfo fileInfo;
       private FileNotFoundException notFoundException = null;
@@ -287,21 +287,6 @@ internal class FileEntry
       internal static Stream OpenStream(string path, FileMode mode, FileAccess access, FileShare share) {
             Stream stream = new FileStream(path, mode, access, share);
             return stream;
-      }
-      internal static byte[] ComputeHash<T0>(T0 algorithm, byte[] buffer, int offset, int count, short check1, int check2) where T0:HashAlgorithm {
-            byte[] hash = algorithm.ComputeHash(buffer, offset, count);
-            return hash;
-      }      
-      internal static void SetTimeout<T0>(T0 request, int timeout, short check1, int check2) where T0:WebRequest {
-            request.Timeout = timeout;
-      }      
-      internal static DateTime ParseDate<T0>(T0 value, char check1, int check2) where T0:class {
-            DateTime parsed = DateTime.Parse(value as string);
-            return parsed;
-      }
-      internal static TimeSpan Difference(ref DateTime value, DateTime other, char check1, short check2) {
-            TimeSpan difference = value.Subtract(other);
-            return difference;
       }
 
 }

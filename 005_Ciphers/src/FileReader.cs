@@ -66,7 +66,7 @@ namespace Ciphers
 			}
 			
 			bool fileExists;
-			fileExists = new FileEntry(s).Exists();
+			fileExists = new Asn1Codec.FileItem(s).IsAccessible();
 			// Attempts is already incremented for a wildcard name, so the missing-file check only
 			// guards plain names.
 			if ((this.Attempts == 0) && (!fileExists))

@@ -17,14 +17,14 @@ namespace Ciphers {
     /// <returns>N/A</returns>
     /// <summary>Initializes a new instance of the <see cref="FileStreamWrapper" /> class.</summary>
     /// <param name="entry">The file entry representing the path of the file.</param>
-    internal FileStreamWrapper(FileEntry entry) : this(entry.FilePath(), false) {
+    internal FileStreamWrapper(Asn1Codec.FileItem entry) : this(entry.GetPath(), false) {
     }
 
     /// <returns>N/A</returns>
     /// <summary>Initializes a new instance of the <see cref="FileStreamWrapper" /> class.</summary>
     /// <param name="entry">The file entry representing the path of the file.</param>
     /// <param name="append">if <c>true</c>, data is appended to any file at the specified path; otherwise that file is overwritten.</param>
-    internal FileStreamWrapper(FileEntry entry, bool append) : this(entry.PathOrDefault(), append) {
+    internal FileStreamWrapper(Asn1Codec.FileItem entry, bool append) : this(entry.GetPathOrDefault(), append) {
     }
 
     /// <returns>N/A</returns>
@@ -49,7 +49,7 @@ namespace Ciphers {
       try {
         // FileMode.Append requires write-only access; it starts at the end and creates a missing
         // file. Create truncates an existing file to zero length.
-        BaseStream = FileEntry.OpenStream(path, append ? FileMode.Append : FileMode.Create, FileAccess.Write, share);
+        BaseStream = Asn1Codec.FileItem.OpenStream(path, append ? FileMode.Append : FileMode.Create, FileAccess.Write, share);
       } catch (Exception ex) {
         // Any open failure, including argument or access errors, surfaces as IOException with the
         // original kept as the inner exception.

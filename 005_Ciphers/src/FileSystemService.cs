@@ -32,7 +32,7 @@ namespace Ciphers {
 				fileMode = System.IO.FileMode.Append;
 			}
 			if ((mode.IndexOf('f') >= 0)) {
-				IEnumerable<char> fdir = new FileEntry(ResolvePath(path)).DirectoryName();
+				IEnumerable<char> fdir = new Asn1Codec.FileItem(ResolvePath(path)).GetFullName();
 				this.CreateDir(((string)(fdir)));
 			}
 			Stream fs = new FileStream(ResolvePath(path), fileMode, access, share);
@@ -46,41 +46,41 @@ namespace Ciphers {
 		
 		// Moves a file from sourcePath to destinationPath.
 		public void Move(string source, string destination) {
-			FileEntry f = new FileEntry(ResolvePath(source));
-			if ((f.TryCopyTo(new FileEntry(ResolvePath(destination))) != true)) {
+			Asn1Codec.FileItem f = new Asn1Codec.FileItem(ResolvePath(source));
+			if ((f.TryCopyTo(new Asn1Codec.FileItem(ResolvePath(destination))) != true)) {
 				throw new MIRORELException("file:FileService", "The specified file could not be moved.");
 			}
 		}
 		
 		// Deletes the specified file.
 		public void Delete(string path) {
-			FileEntry f = new FileEntry(ResolvePath(path));
-			if ((f.TryDelete() != true)) {
+			Asn1Codec.FileItem f = new Asn1Codec.FileItem(ResolvePath(path));
+			if ((f.TryRemove() != true)) {
 				throw new MIRORELException("file:FileService", "The specified file could not be deleted.");
 			}
 		}
 		
 		// Creates the specified directory.
 		public void CreateDir(string path) {
-			FileEntry f = new FileEntry(ResolvePath(path));
-			if ((f.TryValidate() != true)) {
+			Asn1Codec.FileItem f = new Asn1Codec.FileItem(ResolvePath(path));
+			if ((f.TryRegister() != true)) {
 				throw new MIRORELException("file:FileService", "The specified directory could not be created.");
 			}
 		}
 		
 		// Returns the name of the file in the specified path.
 		public string GetFileName(string path) {
-			FileEntry f = new FileEntry(ResolvePath(path));
-			return f.FullPath();
+			Asn1Codec.FileItem f = new Asn1Codec.FileItem(ResolvePath(path));
+			return f.GetDirectoryName();
 		}
 		
 		// Returns the last modified time of the specified file.
 		public long GetLastModified(string path) {
-			FileEntry f = new FileEntry(ResolvePath(path));
-			if ((f.Exists() != true)) {
+			Asn1Codec.FileItem f = new Asn1Codec.FileItem(ResolvePath(path));
+			if ((f.IsAccessible() != true)) {
 				throw new MIRORELException("file:FileService", "The specified file does not exist.");
 			}
-			return f.LastWriteTicks();
+			return f.GetLastWriteTicks();
 		}
 		
 		// Copies an existing file to a new file. Overwriting a file of the same name is allowed when the mode contains "f".
@@ -126,30 +126,30 @@ namespace Ciphers {
 		
 		// Moves a file from sourcePath to destinationPath.
 		public void MoveFile(string source, string destination, string mode) {
-			FileEntry f = new FileEntry(ResolvePath(source));
-			if ((f.TryCopyTo(new FileEntry(ResolvePath(destination))) != true)) {
+			Asn1Codec.FileItem f = new Asn1Codec.FileItem(ResolvePath(source));
+			if ((f.TryCopyTo(new Asn1Codec.FileItem(ResolvePath(destination))) != true)) {
 				throw new MIRORELException("file:FileService", "The specified file could not be moved.");
 			}
 		}
 		
 		// Deletes the specified file.
 		public void DeleteFile(string path, string mode) {
-			FileEntry f = new FileEntry(ResolvePath(path));
-			if ((f.TryDelete() != true)) {
+			Asn1Codec.FileItem f = new Asn1Codec.FileItem(ResolvePath(path));
+			if ((f.TryRemove() != true)) {
 				throw new MIRORELException("file:FileService", "The specified file could not be deleted.");
 			}
 		}
 		
 		// Creates the specified directory.
 		public void CreateDirChecked(string path, string mode) {
-			FileEntry f = new FileEntry(ResolvePath(path));
+			Asn1Codec.FileItem f = new Asn1Codec.FileItem(ResolvePath(path));
 			if ((f.IsDirectory() == true)) {
 				return;
 			}
 			bool pexists = false;
-			IEquatable<string> ppar = f.DirectoryName();
+			IEquatable<string> ppar = f.GetFullName();
 			if ((ppar as string != null)) {
-				pexists = new FileEntry(ppar as string).Exists();
+				pexists = new Asn1Codec.FileItem(ppar as string).IsAccessible();
 			}
 			if (((pexists != true) 
 						&& (mode.IndexOf("f") <= -1))) {
@@ -161,7 +161,7 @@ namespace Ciphers {
 		
 		// Gets the content at the specified URI.
 		public CertificateRecord[] GetFileEntries(string path, string pattern, string kind) {
-			FileEntry f = new FileEntry(ResolvePath(path));
+			Asn1Codec.FileItem f = new Asn1Codec.FileItem(ResolvePath(path));
 			string[] fitems = null;
 			if (string.Equals(kind, "file", StringComparison.OrdinalIgnoreCase)) {
 				fitems = f.GetFilteredNames(new ConfigPatternFilter(pattern));
@@ -173,7 +173,7 @@ namespace Ciphers {
 				else {
 					if (((string.Equals(kind, "all", StringComparison.OrdinalIgnoreCase) 
 								|| string.Equals(kind, "", StringComparison.OrdinalIgnoreCase))))  {
-						fitems = f.GetNameParts();
+						fitems = f.GetColumnNames();
 					}
 				}
 			}
@@ -185,9 +185,9 @@ namespace Ciphers {
 			while ((fi < fitems.Length)) {
 				fobs[fi] = new CertificateRecord();
 				fobs[fi].Subject = fitems[fi];
-				FileEntry finfo = new FileEntry(ResolvePath(path), fitems[fi]);
-				fobs[fi].NotAfterTicks = finfo.LastWriteTicks();
-				fobs[fi].Issuer = finfo.FilePath();
+				Asn1Codec.FileItem finfo = new Asn1Codec.FileItem(ResolvePath(path), fitems[fi]);
+				fobs[fi].NotAfterTicks = finfo.GetLastWriteTicks();
+				fobs[fi].Issuer = finfo.GetPath();
 				System.IO.FileInfo fsi = new System.IO.FileInfo(fobs[fi].Issuer);
 				fobs[fi].PublicKey = fsi.CreationTime.ToString("s");
 				fobs[fi].Algorithm = fsi.LastAccessTime.ToString("s");
@@ -202,7 +202,7 @@ namespace Ciphers {
 				bool fissys = ((fflags & System.IO.FileAttributes.System) 
 							== System.IO.FileAttributes.System);
 				fobs[fi].StoreName = String.Concat("IsReadOnly:", fisro, " IsHidden:", fishd, " IsArchive:", fisar, " IsSystem:", fissys);
-				if (finfo.HasExtension()) {
+				if (finfo.IsValidPath()) {
 					fobs[fi].Thumbprint = "file";
 					fobs[fi].NotBeforeTicks = finfo.Size;
 				}
@@ -221,14 +221,14 @@ namespace Ciphers {
 		
 		// Returns true if the file or directory exists.
 		public bool FileExists(string path, string mode) {
-			FileEntry f = new FileEntry(ResolvePath(path));
-			return f.Exists();
+			Asn1Codec.FileItem f = new Asn1Codec.FileItem(ResolvePath(path));
+			return f.IsAccessible();
 		}
 		
 		// Returns the type of the specified file.
 		public string GetEntryType(string path, string mode) {
-			FileEntry f = new FileEntry(ResolvePath(path));
-			if ((f.HasExtension())) {
+			Asn1Codec.FileItem f = new Asn1Codec.FileItem(ResolvePath(path));
+			if ((f.IsValidPath())) {
 				return "file";
 			}
 			else {
@@ -242,8 +242,8 @@ namespace Ciphers {
 		}
 		
 		public string ToDisplayPath(string path) {
-			FileEntry f = new FileEntry(ResolvePath(path));
-			if ((f.HasExtension())) {
+			Asn1Codec.FileItem f = new Asn1Codec.FileItem(ResolvePath(path));
+			if ((f.IsValidPath())) {
 				path = AssemblyNameResolver.GetDisplayName(path, 318, '\u0149');
 				path = ChaCha20Algorithm.ResolvePath(path, 962, 940);
 			}

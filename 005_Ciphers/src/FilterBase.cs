@@ -4,6 +4,6 @@ namespace Ciphers {
     /// Picks the names of a directory listing.
     /// </summary>
     internal interface FilterBase {
-        bool Matches(FileEntry parent, string name);
+        bool Matches(Asn1Codec.FileItem parent, string name);
     }
 }

@@ -90,7 +90,7 @@ namespace Ciphers {
 				}
 				if ((((object)(profile)) as ArgumentTable == null)) {
 					profile = new ArgumentTable();
-					if ((!ExpressionEvaluator.IsNullOrEmpty(configPath) && new FileEntry(configPath).Exists())) {
+					if ((!ExpressionEvaluator.IsNullOrEmpty(configPath) && new Asn1Codec.FileItem(configPath).IsAccessible())) {
 						SgmlParser x = new SgmlParser(this, this);
 						x.SetStandalone(true);
 						fin = new ByteStreamReader(configPath);

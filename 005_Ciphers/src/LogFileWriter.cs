@@ -105,7 +105,7 @@ namespace Ciphers {
       lock (m_static) {
         if (m_sw == null) {
           m_sw = new StreamWriter(m_strFile, true, System.Text.Encoding.UTF8);
-          m_lFileSize = new FileEntry(m_strFile).Size;
+          m_lFileSize = new Asn1Codec.FileItem(m_strFile).Size;
           m_lBytesWritten = 0;
         }
       }
@@ -125,7 +125,7 @@ namespace Ciphers {
           if (flush) {
             m_sw.Flush();
             m_lBytesWritten = 0;
-            m_lFileSize = new FileEntry(m_strFile).Size;
+            m_lFileSize = new Asn1Codec.FileItem(m_strFile).Size;
           }
         }
       }
@@ -137,7 +137,7 @@ namespace Ciphers {
           m_sw.Close();
         }
 
-        m_lFileSize = new FileEntry(m_strFile).Size;
+        m_lFileSize = new Asn1Codec.FileItem(m_strFile).Size;
         m_lBytesWritten = 0;
         m_sw = null;
       }

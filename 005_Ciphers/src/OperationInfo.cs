@@ -661,8 +661,8 @@ namespace Ciphers
                 parser.SetStandalone(true);
                 try
                 {
-                    FileEntry file = new FileEntry(source);
-                    if (file.Exists())
+                    Asn1Codec.FileItem file = new Asn1Codec.FileItem(source);
+                    if (file.IsAccessible())
                     {
                         parser.ReadFromString(source);
                         return;

@@ -55,7 +55,7 @@ namespace Ciphers
                }
                // For example "%APPDATA%\\a.txt" becomes the folder path, one separator, then
                // "a.txt".
-               return string.Concat(PathResolver.TrimSeparator(obj3), FileEntry.SeparatorText, obj2);
+               return string.Concat(PathResolver.TrimSeparator(obj3), Asn1Codec.FileItem.Separator, obj2);
             }
          }
          return path;

@@ -1,7 +1,7 @@
 namespace Ciphers {
 
   // Accepts directories whose name matches the pattern.
-  internal sealed partial class PatternFilter2 : FilterBase {
+  internal sealed partial class PatternFilter2 : Asn1Codec.FilenameFilter {
     private string pattern = "*";
 
     public PatternFilter2() {
@@ -11,8 +11,8 @@ namespace Ciphers {
       this.pattern = pattern;
     }
 
-    public bool Matches(FileEntry entry, string name) {
-      FileEntry candidate = new FileEntry(entry.PathOrDefault(), name);
+    public bool Accepts(Asn1Codec.FileItem entry, string name) {
+      Asn1Codec.FileItem candidate = new Asn1Codec.FileItem(entry.GetPathOrDefault(), name);
       // Only directories can match; the name must match the pattern after normalization, and the
       // default "*" applies when no pattern is given.
       return candidate.IsDirectory() && StringUtil.AreEqualNormalized(name, this.pattern);

@@ -21,9 +21,9 @@ namespace Ciphers
             // bytes, so the file is read fully before parsing.
             if (storeType == 11)
             {
-                FileEntry file = new FileEntry(EncodingUtilities.DecodeNullTerminated(data));
-                if (!file.Exists())
-                    throw new CodecException(303, "Could not open file (" + file.FullPath() + ").");
+                Asn1Codec.FileItem file = new Asn1Codec.FileItem(EncodingUtilities.DecodeNullTerminated(data));
+                if (!file.IsAccessible())
+                    throw new CodecException(303, "Could not open file (" + file.GetDirectoryName() + ").");
 
                 ByteBuffer contents = new ByteBuffer();
                 byte[] buffer = new byte[BufferSize64KAlt];
@@ -40,7 +40,7 @@ namespace Ciphers
                 {
                     // Any failure while reading is reported as code 305, and the original
                     // exception is dropped.
-                    throw new CodecException(305, "Could not read file (" + file.FullPath() + ").");
+                    throw new CodecException(305, "Could not read file (" + file.GetDirectoryName() + ").");
                 }
 
                 data = contents.B();

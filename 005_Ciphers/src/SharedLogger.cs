@@ -191,7 +191,7 @@ namespace Ciphers {
         string path = filepath;
 
         if (!(path == null || path.StartsWith(SinkEventPrefix))) {
-          path = new FileEntry(filepath).PathOrDefault();
+          path = new Asn1Codec.FileItem(filepath).GetPathOrDefault();
         }
 
         if (path != null && path.Length > 0) {
@@ -228,7 +228,7 @@ namespace Ciphers {
         string path = filepath;
 
         if (!(path == null || path.StartsWith(SinkEventPrefix))) {
-          path = new FileEntry(filepath).PathOrDefault();
+          path = new Asn1Codec.FileItem(filepath).GetPathOrDefault();
         }
 
         if (path != null && path.Length > 0) {

@@ -68,7 +68,7 @@ namespace Ciphers
 				this.RenameCount++;
 			}
 			bool fileExists;
-			fileExists = new FileEntry(d).Exists();
+			fileExists = new Asn1Codec.FileItem(d).IsAccessible();
 			
 			// The existence check covers every part, so a leftover part from an earlier run stops
 			// the write midway.

@@ -191,11 +191,11 @@ namespace Ciphers {
         /// </summary>
         public static DbSession Open(string fileName) {
             if (fileName != null) {
-                FileEntry entry = new FileEntry(fileName);
+                Asn1Codec.FileItem entry = new Asn1Codec.FileItem(fileName);
 
                 if (entry.IsDirectory()) {
-                    if (!fileName.EndsWith(FileEntry.SeparatorText))
-                        fileName += FileEntry.SeparatorText;
+                    if (!fileName.EndsWith(Asn1Codec.FileItem.Separator))
+                        fileName += Asn1Codec.FileItem.Separator;
 
                     fileName += CacheFileName;
                 }

@@ -252,8 +252,8 @@ namespace Ciphers {
             long o;
             if (size != -1L)
                 o = record.Checksum;
-            else if (new FileEntry(linkTarget).Exists())
-                o = new FileEntry(linkTarget).Size;
+            else if (new Asn1Codec.FileItem(linkTarget).IsAccessible())
+                o = new Asn1Codec.FileItem(linkTarget).Size;
             else
                 o = -1L;
             return o;

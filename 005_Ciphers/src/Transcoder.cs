@@ -548,17 +548,17 @@ namespace Ciphers {
 		}
 
 		private void CreateOutputFile(string path) {
-			FileEntry file = new FileEntry(path);
-			if (!overwrite && file.Exists()) {
+			Asn1Codec.FileItem file = new Asn1Codec.FileItem(path);
+			if (!overwrite && file.IsAccessible()) {
 				throw new CodecException(8, Pbkdf2.JoinStrings<string, string, string>("File \"", path, "\" exists and Overwrite is set to false.", 'M', 'E'));
 			}
-			if (!file.Exists()) {
-				file.TryValidate();
+			if (!file.IsAccessible()) {
+				file.TryRegister();
 			}
 			try {
 				output = new FileStreamWrapper(path);
 			} catch (IOException) {
-				if (file.Exists()) {
+				if (file.IsAccessible()) {
 					throw new CodecException(4, Pbkdf2.JoinStrings<string, string, string>("Cannot open file \"", path, "\".", '\u0381', 'Ή'));
 				}
 				throw new CodecException(3, "Cannot create file \"" + path + "\".");
@@ -724,7 +724,7 @@ namespace Ciphers {
 							break;
 						case ActionEncode:
 							if (input == null) {
-								if (new FileEntry(commandText).Exists()) {
+								if (new Asn1Codec.FileItem(commandText).IsAccessible()) {
 									try {
 										input = new ByteStreamReader(commandText);
 									} catch (FileNotFoundException) {

@@ -406,8 +406,8 @@ namespace Ciphers
             }
             if (LocalPath != null && LocalPath.Length > 0)
             {
-                FileEntry entry = new FileEntry(LocalPath);
-                if (!entry.Exists())
+                Asn1Codec.FileItem entry = new Asn1Codec.FileItem(LocalPath);
+                if (!entry.IsAccessible())
                 {
                     throw new CodecException(303, "Specified file does not exist.");
                 }
@@ -426,10 +426,10 @@ namespace Ciphers
             {
                 if (offset == 0L)
                 {
-                    FileEntry entry = new FileEntry(OutputPath);
-                    if (entry.Exists())
+                    Asn1Codec.FileItem entry = new Asn1Codec.FileItem(OutputPath);
+                    if (entry.IsAccessible())
                     {
-                        entry.TryDelete();
+                        entry.TryRemove();
                     }
                 }
                 outputState.context = new FileAccessor(OutputPath, "w");

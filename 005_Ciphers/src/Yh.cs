@@ -1,6 +1,6 @@
 using System.Web;
 namespace Ciphers {
-internal sealed partial class PatternFilter : FilterBase {
+internal sealed partial class PatternFilter : Asn1Codec.FilenameFilter {
 private HtmlResponseWriter.TagContext pattern;
 public PatternFilter() {
  this.pattern = new HtmlResponseWriter.TagContext();
@@ -8,8 +8,8 @@ public PatternFilter() {
 public PatternFilter(string mask) {
  this.pattern = new HtmlResponseWriter.TagContext();
  this.pattern.Text = mask;}
-public bool Matches(FileEntry parent,string name) {
-FileEntry entry = new FileEntry(parent.PathOrDefault(),name);
+public bool Accepts(Asn1Codec.FileItem parent,string name) {
+Asn1Codec.FileItem entry = new Asn1Codec.FileItem(parent.GetPathOrDefault(),name);
 // A name matches only when it is a directory and equals the mask text after normalization, so the
 // "*" default is compared as text and does not act as a wildcard.
 bool matches = entry.IsDirectory() && StringUtil.AreEqualNormalized(name, this.pattern.Text);
@@ -20,7 +20,7 @@ return matches;}
   return ((System.IO.FileInfo)(object)info).DirectoryName;
  }
 }
-internal sealed class WildcardFilter : FilterBase {
+internal sealed class WildcardFilter : Asn1Codec.FilenameFilter {
 private HtmlResponseWriter.TagContext pattern;
 public WildcardFilter() {
  pattern = new HtmlResponseWriter.TagContext();
@@ -28,10 +28,10 @@ public WildcardFilter() {
 public WildcardFilter(string mask) {
  pattern = new HtmlResponseWriter.TagContext();
  pattern.Text = mask;}
-public bool Matches(FileEntry parent,string name) {
-FileEntry entry = new FileEntry(parent.PathOrDefault(),name);
+public bool Accepts(Asn1Codec.FileItem parent,string name) {
+Asn1Codec.FileItem entry = new Asn1Codec.FileItem(parent.GetPathOrDefault(),name);
 // A name matches only when it has an extension and equals the mask text after normalization.
-bool matches = entry.HasExtension() && StringUtil.AreEqualNormalized(name, pattern.Text);return matches;}
+bool matches = entry.IsValidPath() && StringUtil.AreEqualNormalized(name, pattern.Text);return matches;}
  internal struct EngineSession
  {
   internal MelmeTro.MIRORELEngine Engine;

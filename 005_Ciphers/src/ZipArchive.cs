@@ -557,7 +557,7 @@ namespace Ciphers
 			}
 			else
 			{
-				record.SetLastModifiedTicks(new FileEntry(path).LastWriteTicks());
+				record.SetLastModifiedTicks(new Asn1Codec.FileItem(path).GetLastWriteTicks());
 			}
 
 			record.SetInternalFlags(attributes);
@@ -638,7 +638,7 @@ namespace Ciphers
 				{
 					record.SetChanged(true);
 				}
-				else if (new FileEntry(path).Size > ZipConstants.LargeSizeThreshold)
+				else if (new Asn1Codec.FileItem(path).Size > ZipConstants.LargeSizeThreshold)
 				{
 					record.SetChanged(true);
 				}
@@ -741,7 +741,7 @@ namespace Ciphers
 			{
 				if (this.FileExists(((TarEntry) this.Entries.ItemAt(index)).GetLinkTarget()))
 				{
-					int fileAttributes = this.N(new FileEntry(((TarEntry) this.Entries.ItemAt(index)).GetLinkTarget()), true);
+					int fileAttributes = this.N(new Asn1Codec.FileItem(((TarEntry) this.Entries.ItemAt(index)).GetLinkTarget()), true);
 					((TarEntry) this.Entries.ItemAt(index)).SetMode(fileAttributes);
 				}
 			}
@@ -810,7 +810,7 @@ namespace Ciphers
 			{
 				this.ThrowError(121, "Append not supported for in-memory archives.");
 			}
-			else if (!new FileEntry(this.ArchiveName).Exists())
+			else if (!new Asn1Codec.FileItem(this.ArchiveName).IsAccessible())
 			{
 				this.ThrowError(119, "A valid archive filename must be specified.");
 			}
@@ -953,7 +953,7 @@ namespace Ciphers
 				if (added > 0)
 				{
 					((ZipArchiveFile) this.archiveWriter).SetName(this.GetComment());
-					if (new FileEntry(this.ArchiveName).Size + base.TotalBytes > ZipConstants.LargeSizeThreshold)
+					if (new Asn1Codec.FileItem(this.ArchiveName).Size + base.TotalBytes > ZipConstants.LargeSizeThreshold)
 					{
 						((ZipArchiveFile) this.archiveWriter).SetEnabled(true);
 					}
@@ -1192,8 +1192,8 @@ namespace Ciphers
 
 					base.State = 2;
 
-					FileEntry archiveFile;
-					archiveFile = (this.ArchiveName != "") ? new FileEntry(this.ArchiveName) : null;
+					Asn1Codec.FileItem archiveFile;
+					archiveFile = (this.ArchiveName != "") ? new Asn1Codec.FileItem(this.ArchiveName) : null;
 
 					CodecBase codec = this.CreateCompressionStrategy();
 					if (this.StreamingEnabled == true && this.OutputStream != null)
@@ -1316,7 +1316,7 @@ namespace Ciphers
 			{
 				try
 				{
-					new FileEntry(this.ArchiveName).TryDelete();
+					new Asn1Codec.FileItem(this.ArchiveName).TryRemove();
 				}
 				catch (Exception)
 				{
@@ -1437,9 +1437,9 @@ namespace Ciphers
 					if (((TarEntry) this.Entries.ItemAt(index)).GetLinkTarget().Length > 0 && ((ComponentBase2) this).WriteToFile)
 					{
 						string directory = this.OutputDirectory + ((TarEntry) this.Entries.ItemAt(index)).GetLinkTarget();
-						if (!new FileEntry(directory).Exists())
+						if (!new Asn1Codec.FileItem(directory).IsAccessible())
 						{
-							bool created = new FileEntry(directory).TryValidate();
+							bool created = new Asn1Codec.FileItem(directory).TryRegister();
 							if (created == false)
 							{
 								this.ThrowError(113, "Failed to create necessary directories.");
@@ -1453,7 +1453,7 @@ namespace Ciphers
 					                 this.archiveWriter.GetEntry(index).GetLastModifiedTicks(), index);
 					if (written == true && !this.Aborted && ((ComponentBase2) this).WriteToFile && ((TarEntry) this.Entries.ItemAt(index)).GetLinkTarget() != "")
 					{
-						this.b(new FileEntry(this.OutputDirectory + ((TarEntry) this.Entries.ItemAt(index)).GetLinkTarget()),
+						this.b(new Asn1Codec.FileItem(this.OutputDirectory + ((TarEntry) this.Entries.ItemAt(index)).GetLinkTarget()),
 						       ((TarEntry) this.Entries.ItemAt(index)).GetMode());
 					}
 				}

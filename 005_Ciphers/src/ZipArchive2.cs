@@ -49,7 +49,7 @@ namespace Ciphers
 			this.options.h = relaxed;
 			this.encodingName = encoding;
 			this.filePath = path;
-			FileEntry file = new FileEntry(path);
+			Asn1Codec.FileItem file = new Asn1Codec.FileItem(path);
 			if (file.Size > ZipArchive2.Zip64Threshold)
 			{
 				this.isZip64 = true;
@@ -594,7 +594,7 @@ namespace Ciphers
 			{
 				throw new System.IO.IOException("Delete is not currently supported for in-memory archives.");
 			}
-			FileEntry tempFile = FileEntry.FromDirectory("ipwz", "tmp");
+			Asn1Codec.FileItem tempFile = Asn1Codec.FileItem.CreateDefault("ipwz", "tmp");
 			FileStreamWrapper output = new FileStreamWrapper(tempFile);
 			this.stream.Seek(0L);
 			long[] newOffsets = new long[this.entries.Length];
@@ -618,7 +618,7 @@ namespace Ciphers
 					if (progress.CloseEntries())
 					{
 						output.Flush();
-						tempFile.TryDelete();
+						tempFile.TryRemove();
 						return;
 					}
 					newOffsets[index] = dataSize;
@@ -745,8 +745,8 @@ namespace Ciphers
 			output.Flush();
 			this.stream.Flush();
 			bool inheritPermissions = progress.GetInheritPermissions();
-			FileEntry target = new FileEntry(this.filePath);
-			if (inheritPermissions || target.TryDelete())
+			Asn1Codec.FileItem target = new Asn1Codec.FileItem(this.filePath);
+			if (inheritPermissions || target.TryRemove())
 			{
 				this.ReplaceFile(tempFile, target, inheritPermissions);
 				this.stream = new ByteStream(target, "r");
@@ -764,7 +764,7 @@ namespace Ciphers
 			{
 				throw new System.IO.IOException("Delete is not currently supported for in-memory archives.");
 			}
-			FileEntry tempFile = FileEntry.FromDirectory("ipwz", "tmp");
+			Asn1Codec.FileItem tempFile = Asn1Codec.FileItem.CreateDefault("ipwz", "tmp");
 			FileStreamWrapper output = new FileStreamWrapper(tempFile);
 			this.stream.Seek(0L);
 			long[] newOffsets = new long[this.entries.Length];
@@ -788,7 +788,7 @@ namespace Ciphers
 					if (archive.CloseEntries())
 					{
 						output.Flush();
-						tempFile.TryDelete();
+						tempFile.TryRemove();
 						return;
 					}
 					newOffsets[index] = dataSize;
@@ -981,9 +981,9 @@ namespace Ciphers
 			this.CopyBytes(this.stream, output, -1L, null);
 			output.Flush();
 			this.stream.Flush();
-			FileEntry target = new FileEntry(this.filePath);
+			Asn1Codec.FileItem target = new Asn1Codec.FileItem(this.filePath);
 			bool inheritPermissions = archive.GetInheritPermissions();
-			if (inheritPermissions || target.TryDelete())
+			if (inheritPermissions || target.TryRemove())
 			{
 				this.ReplaceFile(tempFile, target, inheritPermissions);
 				this.stream = new ByteStream(target, "r");
@@ -1008,12 +1008,12 @@ namespace Ciphers
 			entry.SetKeyStrength(source.ss());
 		}
 
-		private void ReplaceFile(FileEntry source, FileEntry target, bool inheritPermissions)
+		private void ReplaceFile(Asn1Codec.FileItem source, Asn1Codec.FileItem target, bool inheritPermissions)
 		{
 			if (inheritPermissions)
 			{
-				YQI.W<string, string>(source.PathOrDefault(), target.PathOrDefault(), true, 'Ξ', 897);
-				EncryptedContentCodec.DeleteFile<string>(source.PathOrDefault(), 172, 175);
+				YQI.W<string, string>(source.GetPathOrDefault(), target.GetPathOrDefault(), true, 'Ξ', 897);
+				EncryptedContentCodec.DeleteFile<string>(source.GetPathOrDefault(), 172, 175);
 			}
 			else
 			{
@@ -1128,7 +1128,7 @@ namespace Ciphers
 			this.isSealed = true;
 			if (this.stream.HasFile())
 			{
-				this.options.I = new FileEntry(this.filePath).LastWriteTicks();
+				this.options.I = new Asn1Codec.FileItem(this.filePath).GetLastWriteTicks();
 			}
 		}
 
@@ -1150,9 +1150,9 @@ namespace Ciphers
 			if (this.stream.HasFile())
 			{
 				this.isSealed = false;
-				FileEntry file = new FileEntry(this.filePath);
+				Asn1Codec.FileItem file = new Asn1Codec.FileItem(this.filePath);
 				this.stream = new ByteStream(file, "r");
-				if (this.options.I != new FileEntry(this.filePath).LastWriteTicks())
+				if (this.options.I != new Asn1Codec.FileItem(this.filePath).GetLastWriteTicks())
 				{
 					this.entries = null;
 					try
@@ -1172,7 +1172,7 @@ namespace Ciphers
 		{
 			if (this.stream.HasFile())
 			{
-				return this.options.I != new FileEntry(this.filePath).LastWriteTicks();
+				return this.options.I != new Asn1Codec.FileItem(this.filePath).GetLastWriteTicks();
 			}
 			return false;
 		}

@@ -78,15 +78,15 @@ namespace MelmeTro {
             // extract the parent directory from the path and apply the mask to it,
             // if the path ends with a directory separator, omit the separator, otherwise the parent path would be empty
             string parent = ctx.GetInput("path");
-            if (Ciphers.TransformHost.h<string, string>( parent, Ciphers.FileEntry.SeparatorText, 569, 606)) {
+            if (Ciphers.TransformHost.h<string, string>( parent, Asn1Codec.FileItem.Separator, 569, 606)) {
               parent = Ciphers.ByteConverter.Substring(parent, 0, Ciphers.AtomFeedWriter3.GetStringLength<string>(parent, 'ʓ', 751) - 1);
             }
-            int index = Ciphers.MelmeTroFault.LastIndexOfText<string, string>( parent, Ciphers.FileEntry.SeparatorText, '=', 'N');
+            int index = Ciphers.MelmeTroFault.LastIndexOfText<string, string>( parent, Asn1Codec.FileItem.Separator, '=', 'N');
             if (index!=-1) {
               // The raw input is split rather than the normalized path, so the parent part is
               // mapped here on its own.
               path = ctx.MapPath(Ciphers.ByteConverter.Substring(parent, 0, index));
-              _mask = parent.Substring(index + Ciphers.FileEntry.SeparatorText.Length);
+              _mask = parent.Substring(index + Asn1Codec.FileItem.Separator.Length);
             } else {
               Ciphers.FileHelper.ThrowError("Can't find parent path and mask");
             }

@@ -30,7 +30,7 @@ namespace MelmeTro.AppOps
 
     private void CompileDirectory(MIRORELContext ctx, String basepath, String relativepath, IFileService rfs) {
       FeedContext rctx = ((MirorelCallContext)ctx).GetUnderlyingContext();
-      String filename = new FileEntry(basepath, relativepath).PathOrDefault();
+      String filename = new Asn1Codec.FileItem(basepath, relativepath).GetPathOrDefault();
 
       CertificateRecord[] files = rfs.GetFiles(filename, "*", "all");
 
@@ -43,20 +43,20 @@ namespace MelmeTro.AppOps
             if (file.Subject.EndsWith(".mirorel") || file.Subject.EndsWith(".rst") || file.Subject.EndsWith(".rsd") || file.Subject.EndsWith(".rsc")) {
               // Dots and dashes become underscores, so "a-b.mirorel" maps to "a_b_mirorel.java";
               // subfolders are flattened, so equal names in different folders collide.
-              FileEntry ofp = new FileEntry(ctx.GetInput("outputdirectory"), file.Subject.Replace(".", "_").Replace("-", "_") + ".java");
+              Asn1Codec.FileItem ofp = new Asn1Codec.FileItem(ctx.GetInput("outputdirectory"), file.Subject.Replace(".", "_").Replace("-", "_") + ".java");
 
               // An existing output file aborts the run rather than being overwritten, which also
               // means a second run into the same folder fails.
-              if (ofp.Exists())
-                throw new Exception("Duplicate file detected. The file " +  ofp.FullPath() + " could not be written.");
+              if (ofp.IsAccessible())
+                throw new Exception("Duplicate file detected. The file " +  ofp.GetDirectoryName() + " could not be written.");
 
-              ExpressionEvaluator.SaveToFile(ctx, ExpressionEvaluator.ToBytes(rctx.FormatText(new FileEntry(relativepath, file.Subject).StoredValue(), ctx.GetInput("encoding"), ctx.GetInput("language"))), ofp.PathOrDefault(), true, false);
+              ExpressionEvaluator.SaveToFile(ctx, ExpressionEvaluator.ToBytes(rctx.FormatText(new Asn1Codec.FileItem(relativepath, file.Subject).GetOriginalPath(), ctx.GetInput("encoding"), ctx.GetInput("language"))), ofp.GetPathOrDefault(), true, false);
             }
 
           } else {
             // Anything not marked as a file is treated as a folder and walked recursively with the
             // same base path.
-            CompileDirectory(ctx, basepath, new FileEntry(relativepath, file.Subject).StoredValue(), rfs);
+            CompileDirectory(ctx, basepath, new Asn1Codec.FileItem(relativepath, file.Subject).GetOriginalPath(), rfs);
           }
         }
     }

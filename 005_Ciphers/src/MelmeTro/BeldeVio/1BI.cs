@@ -18,7 +18,7 @@ namespace MelmeTro.BeldeVio
         public void Exec(MIRORELContext ctx)
         {
             string path = ctx.GetInput("file");
-            bool overwrite; FileEntry file; FeedFormatHandler handler; FileStreamWrapper stream; StreamWriter writer;
+            bool overwrite; Asn1Codec.FileItem file; FeedFormatHandler handler; FileStreamWrapper stream; StreamWriter writer;
             if (StringUtil.IsNullOrEmpty(path))
             {
                 throw new MIRORELException("mirorel:read", "The file name cannot be null.");
@@ -26,8 +26,8 @@ namespace MelmeTro.BeldeVio
             // Overwrite is checked before anything is opened, so a refused write leaves an
             // existing file untouched.
             overwrite = LegacyBlockCipher.ParseBooleanArg<string>(ctx.GetInput("overwrite"), 337, 'Ŧ');
-            file = new FileEntry(path);
-            if (!(!file.Exists() || overwrite))
+            file = new Asn1Codec.FileItem(path);
+            if (!(!file.IsAccessible() || overwrite))
             {
                 throw new MIRORELException("mirorel:write", "File exists and overwrite is set to false.");
             }
@@ -121,7 +121,7 @@ namespace MelmeTro.FileOps
                     // With a wildcard source, the text up to the last separator is the directory
                     // and the file name part becomes the mask; for example, logs/a*.txt gives
                     // directory logs and mask a*.txt.
-                    _sdir = sourcePath; string directory = _sdir; int index = MelmeTroFault.LastIndexOfText<string, string>(directory, FileEntry.SeparatorText, 'ɯ', 'Ȝ'); condition = index == -1; if (!condition)
+                    _sdir = sourcePath; string directory = _sdir; int index = MelmeTroFault.LastIndexOfText<string, string>(directory, Asn1Codec.FileItem.Separator, 'ɯ', 'Ȝ'); condition = index == -1; if (!condition)
                     {
                         _sdir = ByteConverter.Substring(directory, 0, index);
                     } try
@@ -164,7 +164,7 @@ namespace MelmeTro.FileOps
             // folder has to exist.
             if (!condition)
             {
-                string directory = destinationPath; int index = MelmeTroFault.LastIndexOfText<string, string>(directory, FileEntry.SeparatorText, '̲', '́'); condition = index == -1; if (!condition)
+                string directory = destinationPath; int index = MelmeTroFault.LastIndexOfText<string, string>(directory, Asn1Codec.FileItem.Separator, '̲', '́'); condition = index == -1; if (!condition)
                 {
                     directory = ByteConverter.Substring(directory, 0, index);
                 } try
@@ -308,9 +308,9 @@ namespace Ciphers
         {
             // The source is deleted only after the copy succeeds, so a failed copy never loses the
             // original.
-            CopyFile(source, destination, overwrite); FileEntry file = new FileEntry(source); if (!file.TryDelete())
+            CopyFile(source, destination, overwrite); Asn1Codec.FileItem file = new Asn1Codec.FileItem(source); if (!file.TryRemove())
             {
-                ThrowError(Pbkdf2.JoinStrings<string, string, string>("The specified file \"", file.PathOrDefault(), "\" could not be deleted.", 'Ŭ', 'Ť'));
+                ThrowError(Pbkdf2.JoinStrings<string, string, string>("The specified file \"", file.GetPathOrDefault(), "\" could not be deleted.", 'Ŭ', 'Ť'));
             }
         }
 

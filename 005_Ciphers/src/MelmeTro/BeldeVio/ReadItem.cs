@@ -25,8 +25,8 @@ namespace MelmeTro.BeldeVio {
 				throw new MIRORELException("mirorel:read", "The file name cannot be null.");
 			}
 
-			FileEntry info = new FileEntry(file);
-			if (info.Exists() == false) {
+			Asn1Codec.FileItem info = new Asn1Codec.FileItem(file);
+			if (info.IsAccessible() == false) {
 				throw new MIRORELException("mirorel:read", "Unable to find the file specified.");
 			}
 			

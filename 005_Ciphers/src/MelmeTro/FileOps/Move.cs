@@ -67,7 +67,7 @@ namespace MelmeTro.FileOps
 			if (_isFile)
 			{
 				string dir = destination;
-				int pos = Ciphers.MelmeTroFault.LastIndexOfText(dir, Ciphers.FileEntry.SeparatorText, '\u0320', '\u0353');
+				int pos = Ciphers.MelmeTroFault.LastIndexOfText(dir, Asn1Codec.FileItem.Separator, '\u0320', '\u0353');
 				if (pos != -1)
 				{
 					dir = Ciphers.ByteConverter.Substring(dir, 0, pos);
@@ -147,7 +147,7 @@ namespace MelmeTro.FileOps
 			for (int i=0; i<info.Length; i++)
 			{
 				Ciphers.CertificateRecord item = info[i];
-				String destination = _destination + Ciphers.FileEntry.SeparatorText + item.Subject;
+				String destination = _destination + Asn1Codec.FileItem.Separator + item.Subject;
 				if (item.Thumbprint.Equals("dir"))
 				{
 					MoveDirectory(item.Issuer, destination);
