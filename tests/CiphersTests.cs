@@ -6,7 +6,7 @@ using Xunit;
 
 namespace MelmeTro.Tests
 {
-  /// <summary>Jobs of the Ciphers part that the build reaches: the [item.attr] formatter; the config setting parser; the
+  /// <summary>Jobs of the Ciphers part that the build reaches: the [item.attr] formatter; the config setting parser; the item readers of mirorelReadItem; the
   /// _cookies item of a web request; the S3 and Azure file services; the template and script panels.</summary>
   public class CiphersTests
   {
@@ -250,6 +250,65 @@ namespace MelmeTro.Tests
       {
         Directory.Delete(dir, true);
       }
+    }
+    private static (int code, string output, string error) ReadItem(string ext, string text, params string[] args)
+    {
+      string file = Path.Combine(Path.GetTempPath(), "p005item" + Process.GetCurrentProcess().Id + ext);
+      File.WriteAllText(file, text);
+      try
+      {
+        var all = new System.Collections.Generic.List<string> { "mirorelReadItem", "-file", file };
+        all.AddRange(args);
+        all.Add("-@json");
+        return Melmetro.Run(all.ToArray());
+      }
+      finally
+      {
+        File.Delete(file);
+      }
+    }
+
+    [Fact]
+    public void ReadItemReadsAnXmlItemWithItsElementAttributes()
+    {
+      var r = ReadItem(".xml", "<item><title>A &amp; B</title><link href=\"http://x/1\">x</link></item>");
+      Assert.Equal(0, r.code);
+      Assert.Contains("\"mirorel:title\":\"A & B\"", r.output);
+      Assert.Contains("\"mirorel:link_href\":\"http://x/1\"", r.output);
+    }
+
+    [Fact]
+    public void ReadItemKeepsJsonNumbersAndLiteralsWhole()
+    {
+      // Only strings come quoted: a number, true or null is not cut at both ends.
+      var r = ReadItem(".json", "{\"a\":\"x\\\"y\",\"n\":7,\"k\":2.5,\"b\":true,\"m\":null}", "-format", "JSON");
+      Assert.Equal(0, r.code);
+      Assert.Contains("{\"mirorel:a\":\"x\\\"y\",\"mirorel:b\":\"true\",\"mirorel:k\":\"2.5\",\"mirorel:m\":\"null\",\"mirorel:n\":\"7\"}", r.output);
+    }
+
+    [Fact]
+    public void ReadItemReadsEachVCardAndCardPropertyOnlyDropsCustomProperties()
+    {
+      string cards = "BEGIN:VCARD\r\nVERSION:4.0\r\nFN:Ann Lee\r\nN:Lee;Ann;;;\r\nTEL;VALUE=uri;TYPE=work:tel:+1-555-0100\r\nX-PET:cat\r\nEND:VCARD\r\n"
+        + "BEGIN:VCARD\r\nVERSION:4.0\r\nFN:Bo\r\nX-PET:dog\r\nEND:VCARD\r\n";
+      var all = ReadItem(".vcf", cards, "-format", "VCARD");
+      Assert.Equal(0, all.code);
+      Assert.Contains("\"mirorel:familyname\":\"Lee\"", all.output);
+      Assert.Contains("\"mirorel:tel\":\"+1-555-0100\"", all.output);
+      Assert.Contains("\"mirorel:tel_type\":\"work\"", all.output);
+      Assert.Contains("\"mirorel:x-pet\":\"dog\"", all.output);
+      var known = ReadItem(".vcf", cards, "-format", "VCARD", "-cardpropertyonly", "true");
+      Assert.Equal(0, known.code);
+      Assert.Contains("\"mirorel:fn\":\"Bo\"", known.output);
+      Assert.DoesNotContain("x-pet", known.output);
+    }
+
+    [Fact]
+    public void ReadItemRefusesAMissingFile()
+    {
+      var missing = Melmetro.Run("mirorelReadItem", "-file", "/nonexistent/p005.xml");
+      Assert.Equal(1, missing.code);
+      Assert.Contains("Unable to find the file specified.", missing.output + missing.error);
     }
   }
 }

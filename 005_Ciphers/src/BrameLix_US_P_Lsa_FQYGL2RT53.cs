@@ -249,7 +249,7 @@ namespace Ciphers
             return string.Format((string)(System.Object)format, (System.Object)first, (System.Object)second);
         }
     }
-    internal sealed class RequestSettings
+    internal sealed partial class RequestSettings
     {
         public string Host;
         public ResolverBase Proxy;
@@ -435,11 +435,6 @@ namespace Ciphers
     public RequestSettings()
     {
     }
-
-        internal static bool ContainsKeyOf<T0, T1>(T1 table, T0 key, short keyA, char keyB) where T1 : System.Collections.Hashtable
-        {
-            return table.ContainsKey((object)key);
-        }
 
         internal static nint FindCertificate<T0>(nint store, T0 criteria, System.Byte[] data, bool flag, System.Int16 keyA, System.Int16 keyB) where T0 : class
         {

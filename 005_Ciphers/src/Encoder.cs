@@ -2,7 +2,7 @@ using System;
 
 namespace Ciphers
 {
-	internal sealed class Encoder : CodecBase, IChildNode, Asn1Codec.IArchiveCallback
+	internal sealed partial class Encoder : CodecBase, IChildNode, Asn1Codec.IArchiveCallback
 	{
 		private int windowSize = 16;
 		private Asn1Codec.IArchiveCallback child;
@@ -87,15 +87,6 @@ namespace Ciphers
 				catch (Exception) {}
 			}
 			TotalBytes += count;
-		}
-
-		internal static string ExtractSubstring<T0>(T0 text, int start, int length, short check1, char check2) where T0 : class
-		{
-			if ((check1 ^ check2) - 68 != 0)
-			{
-				return null;
-			}
-			return ((string)(object)text).Substring(start, length);
 		}
 
 		internal static System.DateTime ParseDateTime<T0, T1>(T1 text, T0 provider, short check1, char check2) where T0 : System.IFormatProvider where T1 : class

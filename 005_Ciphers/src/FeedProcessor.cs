@@ -4,7 +4,7 @@ using MelmeTro;
 
 namespace Ciphers {
 
-internal sealed class FeedProcessor : IMetadataHandler {
+internal sealed partial class FeedProcessor : IMetadataHandler {
     private MIRORELCallback _mirorelCallback;
     private MIRORELException _exception;
     private IFeedHandler _feedFormatter;
@@ -239,10 +239,6 @@ internal sealed class FeedProcessor : IMetadataHandler {
             }
             throw e;
         }
-    }
-    internal sealed class FeedState
-    {
-        internal TextScanner Target;
     }
     void IMetadataHandler.WriteEntry(FeedContext context, AnnotationSource item)
     {

@@ -10,8 +10,13 @@ namespace Ciphers
     /// Reads JSON text into output attributes and writes the current input item's attributes as one
     /// flat JSON object whose values are all strings.
     /// </summary>
-    internal sealed class JsonOutputFormat : FeedFormatHandler, IJsonEventSink
+    internal sealed class JsonOutputFormat : FeedFormatHandler, IJsonEventSink, Asn1Codec.IItemWriter
     {
+        void Asn1Codec.IItemWriter.WriteStart(string c) { this.AppendText(c); }
+        void Asn1Codec.IItemWriter.WriteEnd(string c) { this.EndValue(c); }
+        void Asn1Codec.IItemWriter.WriteIndexed(int c, string d) { this.SetError(c, d); }
+        void Asn1Codec.IItemWriter.WriteText(string c) { this.OnEndTag(c); }
+        void Asn1Codec.IItemWriter.WriteComment(string c) { this.OnStartTag(c); }
         public override void Initialize()
         {
             lastError = null;
@@ -28,9 +33,9 @@ namespace Ciphers
 
             // Parser callbacks come back to this instance, and the errors they raise are kept in
             // lastError instead of being thrown from inside the parser.
-            JsonXPathNavigator navigator = new JsonXPathNavigator(this, new object());
-            navigator.n(false);
-            navigator.SetStringEscapes(false);
+            Asn1Codec.JsonTextReader navigator = new Asn1Codec.JsonTextReader(this, new object());
+            navigator.SetUseCustomAwtEventQueue(false);
+            navigator.SetCommentFlag(false);
 
             char[] buffer = new char[1024];
             TextBuilder text = new TextBuilder();
@@ -198,7 +203,8 @@ namespace Ciphers
         {
             TextBuilder builder = new TextBuilder();
 
-            text = ByteConverter.Substring(text, 1, AtomFeedWriter3.GetStringLength<string>(text, '\u00A6', 218) - 1);
+            // Only string values come quoted; numbers, true, false and null come as they stand.
+            if (text.Length > 1 && text[0] == '"') text = ByteConverter.Substring(text, 1, AtomFeedWriter3.GetStringLength<string>(text, '\u00A6', 218) - 1);
 
             bool escaped = false;
             for (int i = 0; i < text.Length; ++i)

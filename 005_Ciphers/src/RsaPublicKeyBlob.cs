@@ -4,6 +4,7 @@ using System.Security.Cryptography.X509Certificates;
 using nsoftware.Sys.Internal.Public;
 using PacketBuffer = Asn1Codec.PacketBuffer;
 using ValuePair = Asn1Codec.ObjectPair;
+using RsaKeyBase = Asn1Codec.RsaKeyBase;
 
 namespace Ciphers
 {
@@ -17,15 +18,15 @@ namespace Ciphers
     {
       try
       {
-        PublicExponent = new CipherKey(1, e.ReadBlock());
-        this.Modulus = new CipherKey(1, e.ReadBlock());
+        PublicExponent = new Asn1Codec.BigNumber(1, e.ReadLengthPrefixedBytes());
+        this.Modulus = new Asn1Codec.BigNumber(1, e.ReadLengthPrefixedBytes());
       }
       catch (System.Exception)
       {
         System.IComparable<string> k = "Error decoding key: password was incorrect.";
-        throw new CodecException(280, (object)k as string);
+        throw new Asn1Codec.OpmlException(280, (object)k as string);
       }
-      ValidateKeyData(g);
+      ValidateKey(g);
     }
 
     internal sealed class KeyEntry

@@ -1,5 +1,4 @@
 using MelmeTro;
-using FeedProcessor = Asn1Codec.FeedRequestHandler;
 
 namespace Ciphers {
     /// <summary>

@@ -239,7 +239,10 @@ namespace Ciphers {
 
       try {
         if (ObjectStack.AreStringsEqual(name, "BEGIN", 378, 260)) {
+          // Initialize clears the flag, but cardpropertyonly holds for every card of the file.
+          Boolean propertyOnly = this.card.isValid;
           this.Initialize();
+          this.card.isValid = propertyOnly;
           this.secondaryBuffer.AppendString("<table>");
           context.GetOutputItem().ClearAttrs("*");
         } else if (ObjectStack.AreStringsEqual(name, "END", 607, 545)) {

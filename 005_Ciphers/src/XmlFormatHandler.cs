@@ -10,7 +10,19 @@ namespace Ciphers {
 	/// <summary>
 	/// An ItemMaker for XML files.
 	/// </summary>
-	internal class XmlFormatHandler : FeedFormatHandler, ConnectionHandler {
+	internal class XmlFormatHandler : FeedFormatHandler, ConnectionHandler, Asn1Codec.IItemSink {
+		void Asn1Codec.IItemSink.OnStartElement(string text) { FireCharacters(text); }
+		void Asn1Codec.IItemSink.OnEndElement(string prefix) { FireEndPrefixMapping(prefix); }
+		void Asn1Codec.IItemSink.ReadInfoElement(string uri, string name, string qname, bool isEmpty) { FireEndElement(uri, name, qname, isEmpty); }
+		void Asn1Codec.IItemSink.OnText(string text) { FireIgnorableWhitespace(text); }
+		void Asn1Codec.IItemSink.OnIndexedValue(int code, string description) { FireError(code, description); }
+		void Asn1Codec.IItemSink.OnArrayValue(string entity, string[] value) { FireEvalEntity(entity, value); }
+		void Asn1Codec.IItemSink.OnComment(string text) { FireComment(text); }
+		void Asn1Codec.IItemSink.OnProcessingInstruction(string text) { FirePI(text); }
+		void Asn1Codec.IItemSink.OnDocType(string text) { FireMeta(text); }
+		void Asn1Codec.IItemSink.OnNamespaceDeclaration(string prefix, string uri) { FireStartPrefixMapping(prefix, uri); }
+		void Asn1Codec.IItemSink.OnStartAttribute(string uri, string name, string qname, bool isEmpty) { FireStartElement(uri, name, qname, isEmpty); }
+		void Asn1Codec.IItemSink.OnEndAttribute(string sectionId, string text) { FireSpecialSection(sectionId, text); }
 		#region Encode/Decode XML
 		static string[] Entities = new string[10] { "<", "&lt;", ">", "&gt;", "\"", "&quot;", "'", "&apos;", "&", "&amp;" };
 		static char[] SpecialChars = new char[] { '<', '>', '"', '\'', '&' };
@@ -290,20 +302,20 @@ namespace Ciphers {
 					}
 					
 					// Get all attributes
-					ObjectList list = (ObjectList)this.feedParser.GetCurrentChildren();
+					Asn1Codec.ObjectStack2 list = this.feedParser.GetCurrentChildren();
 					if (list.GetCount() > 0) {
 						// Stick them all in ctx
 						int idx;
 						for (idx = 0; idx < list.GetCount(); idx++) {
-							NamedValue attr = (NamedValue)list.Get(idx);
+							Asn1Codec.SettingEntry attr = (Asn1Codec.SettingEntry)list.ReadAt(idx);
 							object[] array = new object[5];
 							array[0] = name;
                             array[1] = "_";
-							array[2] = attr.GetLocalName();
+							array[2] = attr.GetKey();
 							array[3] = "#";
 							array[4] = num;
 							string attrName = string.Concat(array);
-                            ctx.SetOutput(attrName, attr.GetContent());
+                            ctx.SetOutput(attrName, attr.GetValue());
 						}
 					}
 				}

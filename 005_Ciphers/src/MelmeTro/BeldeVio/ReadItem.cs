@@ -7,10 +7,10 @@ namespace MelmeTro.BeldeVio {
 	/// <summary>
 	/// This operation retrieves an item from a file.
 	/// </summary>
-	public class ReadItem : MIRORELOperation {
+	public partial class ReadItem : MIRORELOperation {
 		public string Info() {
 			return "<mirorel:info desc='Reads an mirorel item from a file.'>" 
-				 + AssemblyUtil.MirorelNamespaceDecl 
+				 + Asn1Codec.MirorelSupport.MirorelNamespaceDecl 
 				 + "<input name=file desc='The path of the file from which to read the item.' required='true'/>"
 				 + "<input name=format desc='The format of the file.' values='XML,JSON,RSS,ATOM,VCARD' def='XML'/>"
 				 + "<input name=cardpropertyonly desc='Indicates whether to output vCard pre-defined properties only.' def='false'/>"
