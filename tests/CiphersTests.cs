@@ -310,5 +310,22 @@ namespace MelmeTro.Tests
       Assert.Equal(1, missing.code);
       Assert.Contains("Unable to find the file specified.", missing.output + missing.error);
     }
+    [Fact]
+    public void FeedGetReadsALocalFeedFile()
+    {
+      string file = Path.Combine(Path.GetTempPath(), "p005feed" + Process.GetCurrentProcess().Id + ".rss");
+      File.WriteAllText(file, "<?xml version=\"1.0\"?><rss version=\"2.0\"><channel><title>T</title>"
+        + "<item><title>one</title><link>http://x/1</link></item><item><title>two</title><link>http://x/2</link></item></channel></rss>");
+      try
+      {
+        var r = Melmetro.Run("feedSort", "-feed", "file://" + file, "-sort", "-rss:title", "-@json");
+        Assert.Equal(0, r.code);
+        Assert.Equal("{\"items\":[{\"rss:link\":\"http://x/2\",\"rss:title\":\"two\"},\n{\"rss:link\":\"http://x/1\",\"rss:title\":\"one\"}]}", r.output.Trim());
+      }
+      finally
+      {
+        File.Delete(file);
+      }
+    }
   }
 }
