@@ -290,17 +290,17 @@ namespace Ciphers
         {
             if (this.IsSsl30())
             {
-                return KeyDerivation.DeriveHashChain(secret, seed, length);
+                return Asn1Codec.KeyDerivation2.DeriveLegacyPbkdf1(secret, seed, length);
             }
             if (this.HashMode == 1)
             {
-                return KeyDerivation.DeriveWithHmacSha1(secret, seed, length);
+                return Asn1Codec.KeyDerivation2.DeriveWithKeyedHash(secret, seed, length);
             }
             if (this.HashMode == 2)
             {
-                return KeyDerivation.DeriveWithHmacSha256(secret, seed, length);
+                return Asn1Codec.KeyDerivation2.DeriveWithHmac(secret, seed, length);
             }
-            return KeyDerivation.DeriveCombined(secret, seed, length);
+            return Asn1Codec.KeyDerivation2.DeriveXorSplit(secret, seed, length);
         }
 
         public void EncryptWithPublicKey(byte[] data, PacketBuffer output)
