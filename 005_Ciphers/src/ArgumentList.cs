@@ -76,13 +76,5 @@ namespace Ciphers {
             return ByteConverter.EqualsIgnoreCase(b, this.record.Text);
         }
 
-        [StructLayout(LayoutKind.Auto)]
-        internal struct ParseInfo {
-            internal int Start;
-
-            internal int End;
-
-            internal string Value;
-        }
     }
 }

@@ -336,21 +336,5 @@ namespace Ciphers
     }
 
     internal static bool AwaitHandle<T0>(T0 handle, int timeout, short key1, int key2) where T0 : System.Threading.WaitHandle { return handle.WaitOne(timeout); }
-    [System.Runtime.InteropServices.StructLayout (System.Runtime.InteropServices.LayoutKind.Auto)]
-    internal struct DecoderContext
-    {
-      internal Certificate Source;
-      internal int Start;
-      internal int Limit;
-      internal int Index;
-      internal int Length;
-      internal string Name;
-      internal string Val;
-      internal string Query;
-      internal string Authority;
-      internal string Fragment;
-      internal byte[] Buffer;
-      internal System.IO.StringWriter Output;
-    }
   }
 }

@@ -147,10 +147,5 @@ namespace Ciphers {
       }
     }
 
-    [StructLayout(LayoutKind.Auto)]
-    internal struct ResponseRecord {
-      internal string Name;
-      internal string Value, Label;
-    }
   }
 }
