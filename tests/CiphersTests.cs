@@ -271,9 +271,10 @@ namespace MelmeTro.Tests
     [Fact]
     public void ReadItemReadsAnXmlItemWithItsElementAttributes()
     {
-      var r = ReadItem(".xml", "<item><title>A &amp; B</title><link href=\"http://x/1\">x</link></item>");
+      var r = ReadItem(".xml", "<item><title>A &amp; B caf\u00e9</title><link href=\"http://x/1\">x</link></item>");
       Assert.Equal(0, r.code);
-      Assert.Contains("\"mirorel:title\":\"A & B\"", r.output);
+      // The file is read as UTF-8.
+      Assert.Contains("\"mirorel:title\":\"A & B caf\u00e9\"", r.output);
       Assert.Contains("\"mirorel:link_href\":\"http://x/1\"", r.output);
     }
 
@@ -321,6 +322,27 @@ namespace MelmeTro.Tests
         var r = Melmetro.Run("feedSort", "-feed", "file://" + file, "-sort", "-rss:title", "-@json");
         Assert.Equal(0, r.code);
         Assert.Equal("{\"items\":[{\"rss:link\":\"http://x/2\",\"rss:title\":\"two\"},\n{\"rss:link\":\"http://x/1\",\"rss:title\":\"one\"}]}", r.output.Trim());
+      }
+      finally
+      {
+        File.Delete(file);
+      }
+    }
+    [Fact]
+    public void WriteItemWritesTheItemThatReadItemReadsBackAndKeepsAFileWithoutOverwrite()
+    {
+      string file = Path.Combine(Path.GetTempPath(), "p005write" + Process.GetCurrentProcess().Id + ".json");
+      File.Delete(file);
+      try
+      {
+        var w = Melmetro.Run("mirorelWriteItem", "-file", file, "-format", "JSON", "-prefix", "rss", "-rss:title", "caf\u00e9", "-rss:link", "http://x/1");
+        Assert.Equal(0, w.code);
+        Assert.Equal("{\"rss:title\":\"caf\u00e9\",\"rss:link\":\"http://x/1\"}", File.ReadAllText(file));
+        var r = Melmetro.Run("mirorelReadItem", "-file", file, "-format", "JSON", "-@json");
+        Assert.Contains("\"rss:title\":\"caf\u00e9\"", r.output);
+        var again = Melmetro.Run("mirorelWriteItem", "-file", file, "-overwrite", "false", "-rss:title", "x");
+        Assert.Equal(1, again.code);
+        Assert.Contains("File exists and overwrite is set to false.", again.output + again.error);
       }
       finally
       {
