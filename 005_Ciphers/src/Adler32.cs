@@ -147,7 +147,7 @@ namespace Ciphers
 			// Keys are derived again only when the password, salt or key length differs from the
 			// cached values. This avoids repeating the 1000-iteration PBKDF2 run for entries that
 			// share them.
-			if (!EncodingUtilities.ArraysEqual(password, CachedSalt) || !EncodingUtilities.ArraysEqual(salt, CachedNonce) || CachedKeyLength != strength.GetKeyLength())
+			if (!Asn1Codec.PemEncodingHelper.BytesEqual(password, CachedSalt) || !Asn1Codec.PemEncodingHelper.BytesEqual(salt, CachedNonce) || CachedKeyLength != strength.GetKeyLength())
 			{
 				Pbkdf2 pbkdf2 = new Pbkdf2(password, salt, 1000);
 				int num = strength.GetKeyLength();
@@ -360,7 +360,7 @@ namespace Ciphers
 				byte[] verifier = keyDeriver.GetPasswordVerifier();
 				// A mismatch in the 2-byte verifier rejects a wrong password before any data is
 				// decrypted.
-				if (!EncodingUtilities.ArraysEqual(verifier, VerifierBuffer))
+				if (!Asn1Codec.PemEncodingHelper.BytesEqual(verifier, VerifierBuffer))
 				{
 					throw new CodecException(105, "The password is missing or incorrect.");
 				}
@@ -658,7 +658,7 @@ namespace Ciphers
 			// IsDone stays false, so a later call can resume.
 			if (IsComplete && offset + Length <= data.Length)
 			{
-				Value = EncodingUtilities.CopyClampedRange(data, offset, Length);
+				Value = Asn1Codec.PemEncodingHelper.CopyRange(data, offset, Length);
 				offset += Length;
 				IsDone = true;
 			}
@@ -1014,7 +1014,7 @@ namespace Ciphers
 
 		protected internal override void AfterRead()
 		{
-			Text = EncodingUtilities.DecodeUtf8(Value);
+			Text = Asn1Codec.PemEncodingHelper.DecodeDefault(Value);
 		}
 	}
 	class Asn1TimeElement : Asn1Element
@@ -1068,7 +1068,7 @@ namespace Ciphers
 
 		protected internal override void AfterRead()
 		{
-			TimeText = EncodingUtilities.DecodeUtf8(Value);
+			TimeText = Asn1Codec.PemEncodingHelper.DecodeDefault(Value);
 			// The tag read from the data is kept, so both time tags round-trip when the element is
 			// encoded again.
 			Tag = Identifier;

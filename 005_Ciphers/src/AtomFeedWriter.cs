@@ -137,7 +137,7 @@ namespace Ciphers
 			try
 			{
 				StreamWrapper cache_comm = ResponseStream;
-				byte[] buff = EncodingUtilities.EncodeAscii(m_buff.ToString());
+				byte[] buff = Asn1Codec.PemEncodingHelper.EncodeWithSpecialCharset(m_buff.ToString());
 				if(cache_comm == null && r.Content != null)
 				{
 					cache_comm = r.Content;

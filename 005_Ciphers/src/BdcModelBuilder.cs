@@ -476,7 +476,7 @@ internal sealed partial class BdcModelBuilder : IFeedHandler, IMetadataHandler {
   
   private void FlushOutput(FeedContext context) {
     try {
-      byte[] data = EncodingUtilities.EncodeAscii(output.ToString());
+      byte[] data = Asn1Codec.PemEncodingHelper.EncodeWithSpecialCharset(output.ToString());
       if ((context.Content != null)) {
         context.Content.fT(data);
         context.Content.X();

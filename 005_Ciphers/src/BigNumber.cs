@@ -64,7 +64,7 @@ buffer = new byte[4];
 for ( index = 0; index < wordCount; index++ )
 {
 CryptoBridge.FillRandomBytes(rng, buffer);
-number.Words[index] = (uint)EncodingUtilities.ReadInt32(buffer);
+number.Words[index] = (uint)Asn1Codec.PemEncodingHelper.ReadInt32Start(buffer);
 }
 number.Length = wordCount;
 number.IsNegative = true;

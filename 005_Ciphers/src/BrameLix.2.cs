@@ -29,7 +29,7 @@ namespace Ciphers {
     /// </summary>
     public static string GetUserName(object context, object credentials) {
       string userName = GetHandleString(context);
-      if (EncodingUtilities.IsNullOrEmpty(userName)) {
+      if (Asn1Codec.PemEncodingHelper.IsNullOrZeroLength(userName)) {
         userName = GetHandleName(credentials);
       }
       return userName;
@@ -66,7 +66,7 @@ namespace Ciphers {
           NtlmAuthenticator.LogToken(token, log);
         }
         string systemUser = GetUserName(contextHandle, credentialHandle);
-        if (!EncodingUtilities.IsNullOrEmpty(systemUser)) {
+        if (!Asn1Codec.PemEncodingHelper.IsNullOrZeroLength(systemUser)) {
           log.AppendString("\tSystem User: ").AppendString(systemUser).AppendString("\r\n");
         }
         // These are written back only on success. If the call throws, the caller keeps its

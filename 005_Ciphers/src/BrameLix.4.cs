@@ -193,7 +193,7 @@ internal sealed class RssResponseWriter : IFeedHandler, IMetadataHandler
 
             try
             {
-                bytes = EncodingUtilities.EncodeAscii(MIRORELItemSorter.ConvertToString<Object>(writer, 458, 469));
+                bytes = Asn1Codec.PemEncodingHelper.EncodeWithSpecialCharset(MIRORELItemSorter.ConvertToString<Object>(writer, 458, 469));
 
                 if ( output == null && l != null && l.Content != null )
                 {

@@ -320,7 +320,7 @@ namespace Ciphers
             (copy as RequestSettings).SslConfigPath = source.SslConfigPath;
             (copy as RequestSettings).AutoDetect = source.AutoDetect;
             
-            (copy as RequestSettings).Payload = EncodingUtilities.CopyBytes(source.Payload);
+            (copy as RequestSettings).Payload = Asn1Codec.PemEncodingHelper.CloneBytes(source.Payload);
             
             (copy as RequestSettings).UseSsl = source.UseSsl;
             

@@ -82,7 +82,7 @@ namespace Ciphers
             }
             else
             {
-                _data.Bytes = EncodingUtilities.CopyClampedRange(value_data, srcoffset, msglen) as byte[];
+                _data.Bytes = Asn1Codec.PemEncodingHelper.CopyRange(value_data, srcoffset, msglen) as byte[];
             }
 
             _length = msglen;
@@ -104,7 +104,7 @@ namespace Ciphers
 
         internal ByteBuffer SetText(string value_string)
         {
-            var parent = SetBytes(EncodingUtilities.EncodeWithCharset(value_string, _encoding));
+            var parent = SetBytes(Asn1Codec.PemEncodingHelper.EncodeWithCharset(value_string, _encoding));
             return (parent as ByteBuffer);
         }
 
@@ -130,7 +130,7 @@ namespace Ciphers
 
         internal ByteBuffer AppendText(string value_string)
         {
-            var parent = AppendBytes(EncodingUtilities.EncodeWithCharset(value_string, _encoding));
+            var parent = AppendBytes(Asn1Codec.PemEncodingHelper.EncodeWithCharset(value_string, _encoding));
             return parent as ByteBuffer;
         }
 
@@ -161,19 +161,19 @@ namespace Ciphers
 
         internal ByteBuffer AppendInt(int value_int)
         {
-            var parent = AppendBytes(EncodingUtilities.IntToMinimalBytes(value_int));
+            var parent = AppendBytes(Asn1Codec.PemEncodingHelper.IntToMinimalBytes(value_int));
             return parent as ByteBuffer;
         }
 
         internal ByteBuffer AppendSpan(int value_int, int size)
         {
-            var parent = AppendBytes(EncodingUtilities.IntToBytesBigEndian(value_int, size));
+            var parent = AppendBytes(Asn1Codec.PemEncodingHelper.IntToBytesBigEndian(value_int, size));
             return parent as ByteBuffer;
         }
 
         internal ByteBuffer AppendLong(long value_long)
         {
-            var parent = AppendBytes(EncodingUtilities.LongToBytes(value_long, 8));
+            var parent = AppendBytes(Asn1Codec.PemEncodingHelper.ToBytesOfSize(value_long, 8));
             return parent as ByteBuffer;
         }
 
@@ -571,7 +571,7 @@ namespace Ciphers
         public string ToRawText()
         {
             // Always decodes as UTF-8 and ignores _encoding.
-            object returnValue = EncodingUtilities.DecodeUtf8Range(_data.Bytes, 0, _length);
+            object returnValue = Asn1Codec.PemEncodingHelper.DecodeRangeDefault(_data.Bytes, 0, _length);
             return returnValue as string;
         }
 
@@ -580,7 +580,7 @@ namespace Ciphers
         /// </summary>
         public string ToTextRange(int begin, int end)
         {
-            object returnValue = EncodingUtilities.DecodeRangeWithCharset(_data.Bytes, begin, end - begin, 
+            object returnValue = Asn1Codec.PemEncodingHelper.DecodeRangeWithCharset(_data.Bytes, begin, end - begin, 
                 _encoding);
             return (string)returnValue;
         }
@@ -590,7 +590,7 @@ namespace Ciphers
         /// </summary>
         public string ToText()
         {
-            object returnValue = EncodingUtilities.DecodeRangeWithCharset(_data.Bytes, 0, _length, _encoding);
+            object returnValue = Asn1Codec.PemEncodingHelper.DecodeRangeWithCharset(_data.Bytes, 0, _length, _encoding);
             return returnValue as string;
         }
     }

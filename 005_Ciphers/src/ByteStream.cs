@@ -40,7 +40,7 @@ namespace Ciphers {
             consumed = 0L;
             cursor.position = -1L;
             // Works on a copy, so later changes to data do not affect the stream.
-            cursor.buffer = EncodingUtilities.CopyBytes(data);
+            cursor.buffer = Asn1Codec.PemEncodingHelper.CloneBytes(data);
         }
         public ByteStream(StreamWrapper reader) {
             cursor = new SpecialFolderEntry.StreamCursor();

@@ -465,7 +465,7 @@ namespace Ciphers
 				{
 					// Each chunk is decoded as UTF-8 separately, so a multibyte character split
 					// across two 2048-byte chunks is decoded in two parts.
-					parser.ParseString(EncodingUtilities.DecodeUtf8Range(array, 0, num));
+					parser.ParseString(Asn1Codec.PemEncodingHelper.DecodeRangeDefault(array, 0, num));
 				}
 				this.cacheServed = true;
 			}

@@ -93,7 +93,7 @@ public static DateTime ParseAsn1Time(int type,string text){
 	"yyyyMMddHHmmss.ffZ","yyyyMMddHHmmss.fffZ"};
 	return RssDate.ParseDateWithFormats(text,formats,true);
     }else {
-	int year=EncodingUtilities.ParseIntOrThrow(ByteConverter.Substring(text,0,2));
+	int year=Asn1Codec.PemEncodingHelper.ParseIntFromField(ByteConverter.Substring(text,0,2));
 	if(year<50) text="20"+text;
 	return RssDate.ParseDate(text);
     }
@@ -125,7 +125,7 @@ public static NameSetCodec ParseDistinguishedName(string dn){
 		string oid=FindOidByName(MelmeTro.FeedOps.MIRORELItemSorter.ConvertToString<object>(name, 779, 788));
 		component.Version.OidText=oid;
 		component.Body.Tag=GetStringTag(oid);
-		component.Body.Value=EncodingUtilities.EncodeAscii(MelmeTro.FeedOps.MIRORELItemSorter.ConvertToString<object>(value, 767, 736));
+		component.Body.Value=Asn1Codec.PemEncodingHelper.EncodeWithSpecialCharset(MelmeTro.FeedOps.MIRORELItemSorter.ConvertToString<object>(value, 767, 736));
 		RdnSequenceOfValues rdn=new RdnSequenceOfValues();
 		rdn.AddChild(component);
 		result.AddChild(rdn);
@@ -148,9 +148,9 @@ public static string FormatDistinguishedName(NameSetCodec dn){
 	    string type=component.Version.OidText;
 	    string value;
 	    if(component.Body.Tag==30)
-		value=EncodingUtilities.DecodeFullWithCharset(component.Body.Value, "UTF-16BE");
+		value=Asn1Codec.PemEncodingHelper.DecodeWithCharsetStrict(component.Body.Value, "UTF-16BE");
 	    else
-		value=EncodingUtilities.DecodeUtf8(component.Body.Value);
+		value=Asn1Codec.PemEncodingHelper.DecodeDefault(component.Body.Value);
 	    if(CatchKeyword.CompareText<string, string>(value, ",", 156, 168) >= 0)
 		value=Pbkdf2.JoinStrings<string, string, string>("\"", value, "\"", 'ʹ', 'ʱ');
 	    if(GetOidName(type)!=null)
@@ -347,7 +347,7 @@ public static string DsaToXml(DSAParameters parameters,bool includePrivate){
 private static void AppendXmlElement(TextBuilder text,string name,byte[] value){
     if(value!=null&&value.Length>0){
 	text.AppendString('<'+name+'>');
-	text.AppendString(EncodingUtilities.DecodeSystemText(EncodingUtilities.CompressWithMode(value, false)));
+	text.AppendString(Asn1Codec.PemEncodingHelper.DecodeAsciiText(Asn1Codec.PemEncodingHelper.ProcessAll(value, false)));
 	text.AppendString("</"+name+'>');
     }
 }
@@ -388,16 +388,16 @@ public static string ComputeKeyHash(string hashName,byte[] data){
 	HashAlgorithm algorithm=(HashAlgorithm)CryptoConfig.CreateFromName(hashName);
 	hash=algorithm.ComputeHash(data);
     }catch(Exception){ }
-    return EncodingUtilities.DecodeUtf8(EncodingUtilities.DecryptBytesRange(8,hash,0,hash.Length));
+    return Asn1Codec.PemEncodingHelper.DecodeDefault(Asn1Codec.PemEncodingHelper.RunTransformSegment(8,hash,0,hash.Length));
 }
 protected internal static byte[] UnwrapPrivateData(byte[] data){
-    MatchEnumerator match=(MatchEnumerator)PemPrivateKeyRegex.D(EncodingUtilities.DecodeSystemText(data));
+    MatchEnumerator match=(MatchEnumerator)PemPrivateKeyRegex.D(Asn1Codec.PemEncodingHelper.DecodeAsciiText(data));
     if(!match.HasCurrent())
 	return data;
-    return EnsureLeadingZero(EncodingUtilities.EncodeSystemBytes(match.GroupValue(9)));
+    return EnsureLeadingZero(Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(match.GroupValue(9)));
 }
 public static byte[] EnsureLeadingZero(byte[] data){
-    return EncodingUtilities.ContainsNonAsciiByte(data) ? data : EncodingUtilities.EncryptBytes(1,data);
+    return Asn1Codec.PemEncodingHelper.ContainsNonAscii(data) ? data : Asn1Codec.PemEncodingHelper.RunTransform(1,data);
 }
 public static byte[] EncryptPemData(byte[] data,string password,string cipher,byte[] salt,bool legacyKey){
     return EncryptWithCipher(data,password,cipher,salt,legacyKey,null,0,null);
@@ -438,7 +438,7 @@ public static byte[] EncryptWithCipher(byte[] data,string password,string cipher
 	    deriver.SetHashName(hashName);
 	deriver.SetPassword(password);
 	if(salt!=null&&salt.Length > 8)
-	    deriver.SetSaltBytes(EncodingUtilities.CopyClampedRange(salt, 0, 8));
+	    deriver.SetSaltBytes(Asn1Codec.PemEncodingHelper.CopyRange(salt, 0, 8));
 	else deriver.SetSaltBytes(salt);
 	deriver.DeriveAndCopy(iterations,key,null,legacyKey);
 	byte[] initVector=legacyKey ? zeroIv : salt;
@@ -463,7 +463,7 @@ public static byte[] EncryptCipherData(byte[] data,string password,string cipher
     byte[] initVector=null;
     string algorithmName = "";
     int keyLength=0;
-    if(EncodingUtilities.IsNullOrEmpty(cipher) ||
+    if(Asn1Codec.PemEncodingHelper.IsNullOrZeroLength(cipher) ||
 	    ObjectStack.AreStringsEqual<string, string>(cipher, "DES-EDE3-CBC", 913, 1007) ||
 	    ObjectStack.AreStringsEqual<string, string>(cipher, "3des-cbc", 111, 17) ||
 	    ObjectStack.AreStringsEqual<string, string>(cipher, "DES-EDE3-CFB", 669, 739)){
@@ -489,7 +489,7 @@ public static byte[] EncryptCipherData(byte[] data,string password,string cipher
 	    deriver.SetHashName(hashName);
 	deriver.SetPassword(password);
 	if(salt!=null&&salt.Length > 8)
-	    deriver.SetSaltBytes(EncodingUtilities.CopyClampedRange(salt, 0, 8));
+	    deriver.SetSaltBytes(Asn1Codec.PemEncodingHelper.CopyRange(salt, 0, 8));
 	else deriver.SetSaltBytes(salt);
 	deriver.DeriveAndCopy(iterations,key,null,false);
 	initVector = salt;
@@ -508,8 +508,8 @@ public static byte[] EncryptPemBlock(byte[] data,string label,string password){
     byte[] encrypted=EncryptWithPassword(data,password,salt);
     string header=
 	"Proc-Type: 4,ENCRYPTED\r\nDEK-Info: DES-EDE3-CBC,"+
-	EncodingUtilities.DecodeSystemText(EncodingUtilities.DecryptBytesFlag(8,salt,true))+"\r\n\r\n";
-    return EncodingUtilities.BuildPemBlock(encrypted, label, 5, 64, header);
+	Asn1Codec.PemEncodingHelper.DecodeAsciiText(Asn1Codec.PemEncodingHelper.RunTransformWithFlag(8,salt,true))+"\r\n\r\n";
+    return Asn1Codec.PemEncodingHelper.WrapPemBlock(encrypted, label, 5, 64, header);
 }
 public static byte[] DecryptAes256(byte[] data,string password,string cipher){
     if(cipher == null|| ByteConverter.EqualsIgnoreCase(cipher, "none"))
@@ -623,7 +623,7 @@ public static byte[] BuildPkcs12(string subject,int serialNumber,string password
     TimeAttributeValue localKeyId=new TimeAttributeValue();
     localKeyId.primaryEncoder.OidText="1.2.840.113549.1.9.21";
     NumericTextSegment keyIdValue=new NumericTextSegment();
-    keyIdValue.Value=EncodingUtilities.Int32ToBytes(16777216);
+    keyIdValue.Value=Asn1Codec.PemEncodingHelper.ToBytes32(16777216);
     localKeyId.secondaryEncoder.AddChild(keyIdValue);
     TimeAttributeValue friendlyName=new TimeAttributeValue();
     friendlyName.primaryEncoder.OidText="1.2.840.113549.1.9.20";
@@ -633,7 +633,7 @@ public static byte[] BuildPkcs12(string subject,int serialNumber,string password
 	friendly+=QV.p<Random>(random,0,9,868,778);
     Asn1Element nameValue=new Asn1Element();
     nameValue.SetTag(30);
-    nameValue.Value=EncodingUtilities.EncodeWithCharset(friendly,"UTF-16BE");
+    nameValue.Value=Asn1Codec.PemEncodingHelper.EncodeWithCharset(friendly,"UTF-16BE");
     friendlyName.secondaryEncoder.AddChild(nameValue);
     EncryptedDataEncoder keyBag=new EncryptedDataEncoder();
     keyBag.identifier.OidText="1.2.840.113549.1.12.10.1.2";
@@ -705,7 +705,7 @@ public static Certificate2 BuildCertificate(object keyParameters,string subject,
     version.IntValue=2;
     Certificate2 certificate=new Certificate2();
     certificate.TbsCertificate.I.x=version;
-    certificate.TbsCertificate.Q.Value=new CipherKey(1, EncodingUtilities.Int32ToBytes(serialNumber)).Yd();
+    certificate.TbsCertificate.Q.Value=new CipherKey(1, Asn1Codec.PemEncodingHelper.ToBytes32(serialNumber)).Yd();
     if(issuer==null)
 	certificate.TbsCertificate.O.T=ParseDistinguishedName(subject);
     else
@@ -796,8 +796,8 @@ public static Certificate2 BuildCertificate(object keyParameters,string subject,
 	    dsa.ImportParameters(issuerParameters);
 	    byte[] signature=dsa.SignData(certificate.TbsCertificate.DecodeValue());
 	    EnumerableItems sequence=new EnumerableItems();
-	    sequence.Header.Value=EncodingUtilities.CopyClampedRange(signature, 0, 20);
-	    sequence.Body.Value=EncodingUtilities.CopyClampedRange(signature, 20, 20);
+	    sequence.Header.Value=Asn1Codec.PemEncodingHelper.CopyRange(signature, 0, 20);
+	    sequence.Body.Value=Asn1Codec.PemEncodingHelper.CopyRange(signature, 20, 20);
 	    encoded=sequence.DecodeValue();
 	}else if(issuer.JY()==3){
 	    throw new CodecException("Issue EC certificate is not supported.");
@@ -814,8 +814,8 @@ public static Certificate2 BuildCertificate(object keyParameters,string subject,
 	    dsa.ImportParameters((DSAParameters)keyParameters);
 	    byte[] signature=dsa.SignData(certificate.TbsCertificate.DecodeValue());
 	    EnumerableItems sequence=new EnumerableItems();
-	    sequence.Header.Value=EncodingUtilities.CopyClampedRange(signature, 0, 20);
-	    sequence.Body.Value=EncodingUtilities.CopyClampedRange(signature, 20, 20);
+	    sequence.Header.Value=Asn1Codec.PemEncodingHelper.CopyRange(signature, 0, 20);
+	    sequence.Body.Value=Asn1Codec.PemEncodingHelper.CopyRange(signature, 20, 20);
 	    encoded=sequence.DecodeValue();
 	}else if(ObjectStack.AreStringsEqual<string, string>(keyAlgorithmOid, "1.2.840.10045.2.1", 602, 548)){
 	    certificate.SignatureAlgorithm.Core.OidText=signatureOid;
@@ -823,8 +823,8 @@ public static Certificate2 BuildCertificate(object keyParameters,string subject,
 	    ecc.G((EccParameters)keyParameters);
 	    byte[] signature=ecc.i(certificate.TbsCertificate.DecodeValue(), GetHashForEcdsaOid(signatureOid));
 	    SocketEndpointEncoding sequence=new SocketEndpointEncoding();
-	    sequence.Name.Value=EncodingUtilities.CopyClampedRange(signature, 0, signature.Length / 2);
-	    sequence.Payload.Value=EncodingUtilities.CopyClampedRange(signature, signature.Length / 2, signature.Length / 2);
+	    sequence.Name.Value=Asn1Codec.PemEncodingHelper.CopyRange(signature, 0, signature.Length / 2);
+	    sequence.Payload.Value=Asn1Codec.PemEncodingHelper.CopyRange(signature, signature.Length / 2, signature.Length / 2);
 	    encoded=sequence.DecodeValue();
 	}
     }
@@ -1304,7 +1304,7 @@ public static string RsaToPemPrivateKey(RSAParameters parameters){
 	writer.WriteBytesPrimitive(parameters.DQ);
     if(parameters.InverseQ!=null&&parameters.InverseQ.Length>0)
 	writer.WriteBytesPrimitive(parameters.InverseQ);
-    return EncodingUtilities.DecodeUtf8(EncodingUtilities.ExtractPemBody(writer.GetEncodedBytes(),
+    return Asn1Codec.PemEncodingHelper.DecodeDefault(Asn1Codec.PemEncodingHelper.WrapPemLabel(writer.GetEncodedBytes(),
 	Pbkdf2.JoinStrings<string, string, string>("RSA ", isPrivate ? "PRIVATE" : "PUBLIC", " KEY", 'ɫ', 'ɣ')));
 }
 public static string DsaToPemPrivateKey(DSAParameters parameters){
@@ -1323,12 +1323,12 @@ public static string DsaToPemPrivateKey(DSAParameters parameters){
 	writer.WriteBytesPrimitive(parameters.Y);
     if(parameters.X!=null&&parameters.X.Length>0)
 	writer.WriteBytesPrimitive(parameters.X);
-    return EncodingUtilities.DecodeUtf8(EncodingUtilities.ExtractPemBody(writer.GetEncodedBytes(),
+    return Asn1Codec.PemEncodingHelper.DecodeDefault(Asn1Codec.PemEncodingHelper.WrapPemLabel(writer.GetEncodedBytes(),
 	Pbkdf2.JoinStrings<string, string, string>("DSA ", isPrivate ? "PRIVATE" : "PUBLIC", " KEY", 'Ɵ', 'Ɨ')));
 }
 public static SubjectAltNameCollection ParseSubjectAltNames(string text){
     SubjectAltNameCollection names=new SubjectAltNameCollection();
-    string[] entries=EncodingUtilities.SplitStringDefault(text, ",");
+    string[] entries=Asn1Codec.PemEncodingHelper.SplitDefault(text, ",");
     for(int i=0;i<entries.Length;i++){
 	string entry=entries[i];
 	int colon=DotIndexFinder.f<string>(entry, ':', 3, 101);
@@ -1466,10 +1466,10 @@ public static string ToPublicKeyPem(SubjectPublicKeyInfo info){
     byte[] data=info.DecodeValue();
     string oid=info.Algorithm.Core.OidText;
     if(ObjectStack.AreStringsEqual<string, string>(oid, "1.2.840.113549.1.1.1" ,969, 951))
-	data=EncodingUtilities.ExtractPemBody(data, "RSA PUBLIC KEY");
+	data=Asn1Codec.PemEncodingHelper.WrapPemLabel(data, "RSA PUBLIC KEY");
     else if(ObjectStack.AreStringsEqual<string, string>(oid,  "1.2.840.10040.4.1", 777, 887))
-	data=EncodingUtilities.ExtractPemBody(data, "DSA PUBLIC KEY");
-    return EncodingUtilities.DecodeUtf8(data);
+	data=Asn1Codec.PemEncodingHelper.WrapPemLabel(data, "DSA PUBLIC KEY");
+    return Asn1Codec.PemEncodingHelper.DecodeDefault(data);
 }
 public static ExtensionCollection ParseAttributes(AttributeTypeSet attributes){
     ExtensionCollection result=new ExtensionCollection();
@@ -1535,7 +1535,7 @@ public static byte[] ReadFileBytes(string file){
 public static Certificate ParseCertificateRequest(string csr, string[] info){
     Certificate cert=null;
     if(new Asn1Codec.FileItem(csr).IsAccessible())
-	try{  csr=EncodingUtilities.DecodeSystemText(ReadFileBytes(csr));  }catch(Exception e){
+	try{  csr=Asn1Codec.PemEncodingHelper.DecodeAsciiText(ReadFileBytes(csr));  }catch(Exception e){
 	    throw new CodecException(303, "Failed to open CSR file.(error: "+
                CodecException.GetMessage(e) + ")");
 	}
@@ -1554,7 +1554,7 @@ public static Certificate ParseCertificateRequest(string csr, string[] info){
 	body=ValidateTag.TrimText<string>(body, 114, '\u0011');
 	body=FormatPart.ReplaceText<string,string,string>(body, "\r", "", 346, 300);
 	body=FormatPart.ReplaceText<string,string,string>(body, "\n", "", 569, 591);
-	buffer = EncodingUtilities.DecodeBase64(body);
+	buffer = Asn1Codec.PemEncodingHelper.Base64DecodeToBytes(body);
     }else if(csr.IndexOf(startTag2)>-1){
 	int start=csr.IndexOf(startTag2)+startTag2.Length;
 	int end=csr.IndexOf(endTag2);
@@ -1565,9 +1565,9 @@ public static Certificate ParseCertificateRequest(string csr, string[] info){
 	body=ValidateTag.TrimText<string>(body, 66, '!');
 	body=FormatPart.ReplaceText<string,string,string>(body, "\r", "", 464, 422);
 	body=FormatPart.ReplaceText<string,string,string>(body, "\n", "", 800, 854);
-	buffer=EncodingUtilities.DecodeBase64(body);
+	buffer=Asn1Codec.PemEncodingHelper.Base64DecodeToBytes(body);
     }else{
-	buffer = EncodingUtilities.EncodeSystemBytes(csr);
+	buffer = Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(csr);
     }
     PrivateKeyInfo request = new PrivateKeyInfo();
     try{
@@ -1581,7 +1581,7 @@ public static Certificate ParseCertificateRequest(string csr, string[] info){
 	byte[] requestInfo=der.ReadBytesTagged(0);
 	der=new BerStream(requestInfo);
 	der.SeekTo(1);
-	byte[] signedData=EncodingUtilities.CopyClampedRange(requestInfo, 0, der.GetPosition());
+	byte[] signedData=Asn1Codec.PemEncodingHelper.CopyRange(requestInfo, 0, der.GetPosition());
 	if (!CryptoBridge.TryVerifySignature(ToRsaOrDsaParameters(request.Version.F),
 		CryptoBridge.RemoveLeadingZero(request.PrivateKey.Value),signedData,
 		GetHashNameForSignature(request.Algorithm.Core.OidText)))
@@ -1590,7 +1590,7 @@ public static Certificate ParseCertificateRequest(string csr, string[] info){
 	throw new CodecException(0, "Failed to verify CSR signature.(error: " + 
                CodecException.GetMessage(ex) + ")");
     }
-    cert=new Certificate(EncodingUtilities.EncodeSystemBytes(ToPublicKeyPem(request.Version.F)));
+    cert=new Certificate(Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(ToPublicKeyPem(request.Version.F)));
     cert.F().SetEncrypted(true);
     cert.F().SetTags("" + request.Version.S.IntValue);
     cert.F().SetOwner(GetSignatureAlgorithmName(request.Algorithm.Core.OidText));
@@ -1610,7 +1610,7 @@ public static Certificate ParseCertificateRequest(string csr, string[] info){
                 + "    Signature Algorithm: {5}\n"
                  + FormatHexBlock(request.PrivateKey.Value, "         ", ":", false, 16, "\n")
                  ).Replace("{0}", cert.Js()).Replace("{1}", 
-                     EncodingUtilities.FormatHexInt(request.Version.S.IntValue)).Replace("{2}",
+                     Asn1Codec.PemEncodingHelper.FormatHex(request.Version.S.IntValue)).Replace("{2}",
                          cert.Yn()).Replace("{3}", cert.JJ() + " (" +
                              request.Version.F.Algorithm.Core.OidText + ")").Replace("{4}", cert.JR()
                                  + "").Replace("{5}", cert.Jq() + " ("
@@ -1629,7 +1629,7 @@ public static string FormatPublicKeyDump(SubjectPublicKeyInfo info,string indent
 	text.AppendString(indent+"Exponent: ");
 	CipherKey exponent=new CipherKey(1,((AlgorithmPair)key).Secondary.Value);
 	text.AppendString(exponent.YY()+" (0x");
-	text.AppendString(EncodingUtilities.FormatHexInt(exponent.YY())); text.AppendString(")\n");
+	text.AppendString(Asn1Codec.PemEncodingHelper.FormatHex(exponent.YY())); text.AppendString(")\n");
 	}catch(Exception){
 	    text.AppendString(indent+"Error!!!");
 	}
@@ -1720,7 +1720,7 @@ public static string GetHashNameForSignature(string oid){
 public static string ExportPrivateKeyPem(string pem, string password){
     byte[] keyData = null;
     if(ZipEntryMetadata.EvaluateStringCondition<string, string>(pem, "RSA", 38, 86)) {
-	keyData = EncodingUtilities.ExtractPemPayload(EncodingUtilities.EncodeSystemBytes(pem), "RSA PRIVATE KEY");
+	keyData = Asn1Codec.PemEncodingHelper.ExtractPemBlock(Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(pem), "RSA PRIVATE KEY");
         RsaKeyBase rsaKey = new RsaPkcs8Key(keyData, "");
 	RSAParameters parameters=new RSAParameters();
 	parameters.Exponent 
@@ -1739,17 +1739,17 @@ public static string ExportPrivateKeyPem(string pem, string password){
             = (rsaKey.PrimeQ == null ? null : rsaKey.PrimeQ.Yd());
 	parameters.InverseQ 
             = (rsaKey.Coefficient == null ? null : rsaKey.Coefficient.Yd());
-	if (EncodingUtilities.IsNullOrEmpty(password))
+	if (Asn1Codec.PemEncodingHelper.IsNullOrZeroLength(password))
 	    return RsaToPemPrivateKey(parameters);
 	else
 	{
-	    byte[] encrypted = EncryptPemBlock(EncodingUtilities.ExtractPemPayload(EncodingUtilities.EncodeSystemBytes(RsaToPemPrivateKey(parameters)), "RSA PRIVATE KEY"), "RSA PRIVATE KEY", password);
-	    return EncodingUtilities.DecodeSystemText(encrypted);
+	    byte[] encrypted = EncryptPemBlock(Asn1Codec.PemEncodingHelper.ExtractPemBlock(Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(RsaToPemPrivateKey(parameters)), "RSA PRIVATE KEY"), "RSA PRIVATE KEY", password);
+	    return Asn1Codec.PemEncodingHelper.DecodeAsciiText(encrypted);
 	}
     }
     else
     {
-	keyData = EncodingUtilities.ExtractPemPayload(EncodingUtilities.EncodeSystemBytes(pem), "DSA PRIVATE KEY");
+	keyData = Asn1Codec.PemEncodingHelper.ExtractPemBlock(Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(pem), "DSA PRIVATE KEY");
         DsaKeyBase dsaKey = new DsaAsn1Key(keyData, "");
 	DSAParameters parameters=new DSAParameters();
 	parameters.P 
@@ -1762,26 +1762,26 @@ public static string ExportPrivateKeyPem(string pem, string password){
             = (dsaKey.PrivateValue == null ? null : dsaKey.PrivateValue.Yd());
 	parameters.Y 
             = (dsaKey.PublicValue == null ? null : dsaKey.PublicValue.Yd());
-	if (EncodingUtilities.IsNullOrEmpty(password))
+	if (Asn1Codec.PemEncodingHelper.IsNullOrZeroLength(password))
 	    return DsaToPemPrivateKey(parameters);
 	else
 	{
-	    byte[] encrypted = EncryptPemBlock(EncodingUtilities.ExtractPemPayload(EncodingUtilities.EncodeSystemBytes(DsaToPemPrivateKey(parameters)), "DSA PRIVATE KEY"), "DSA PRIVATE KEY", password);
-	    return EncodingUtilities.DecodeSystemText(encrypted);
+	    byte[] encrypted = EncryptPemBlock(Asn1Codec.PemEncodingHelper.ExtractPemBlock(Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(DsaToPemPrivateKey(parameters)), "DSA PRIVATE KEY"), "DSA PRIVATE KEY", password);
+	    return Asn1Codec.PemEncodingHelper.DecodeAsciiText(encrypted);
 	}
     }
 }
 public static string ExportEncryptedPrivateKey(string pem,string password){
     byte[] keyData = null;
     if(ZipEntryMetadata.EvaluateStringCondition<string, string>(pem, "RSA", 328, 312))
-        keyData = EncodingUtilities.ExtractPemPayload(EncodingUtilities.EncodeSystemBytes(pem), "RSA PRIVATE KEY");
+        keyData = Asn1Codec.PemEncodingHelper.ExtractPemBlock(Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(pem), "RSA PRIVATE KEY");
     else
-        keyData = EncodingUtilities.ExtractPemPayload(EncodingUtilities.EncodeSystemBytes(pem), "DSA PRIVATE KEY");
-    if(EncodingUtilities.IsNullOrEmpty(password)){
-        return EncodingUtilities.DecodeSystemText(EncodingUtilities.ExtractPemBody(keyData, "PRIVATE KEY"));
+        keyData = Asn1Codec.PemEncodingHelper.ExtractPemBlock(Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(pem), "DSA PRIVATE KEY");
+    if(Asn1Codec.PemEncodingHelper.IsNullOrZeroLength(password)){
+        return Asn1Codec.PemEncodingHelper.DecodeAsciiText(Asn1Codec.PemEncodingHelper.WrapPemLabel(keyData, "PRIVATE KEY"));
     }else{
         byte[] encrypted=EncryptPrivateKeyPkcs8(password,keyData);
-        return EncodingUtilities.DecodeSystemText(EncodingUtilities.ExtractPemBody(encrypted, "ENCRYPTED PRIVATE KEY"));
+        return Asn1Codec.PemEncodingHelper.DecodeAsciiText(Asn1Codec.PemEncodingHelper.WrapPemLabel(encrypted, "ENCRYPTED PRIVATE KEY"));
     }
 }
 public static byte[] EncryptPrivateKeyPkcs8(string password,byte[] keyData){

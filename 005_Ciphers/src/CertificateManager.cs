@@ -120,7 +120,7 @@ namespace Ciphers
 
     internal void SetStoreDataRange(byte[] value, int offset, int length)
     {
-      storeData = EncodingUtilities.CopyClampedRange(value, offset, length);
+      storeData = Asn1Codec.PemEncodingHelper.CopyRange(value, offset, length);
     }
 
     internal byte[] GetIntProperty()
@@ -205,7 +205,7 @@ namespace Ciphers
         value = "";
       }
 
-      passwordHash = EncodingUtilities.DecryptTextToString(8, value);
+      passwordHash = Asn1Codec.PemEncodingHelper.TransformUtf8Text(8, value);
     }
 
     internal void SetSignatureAlgorithm(string value)
@@ -273,16 +273,16 @@ namespace Ciphers
       else if (entry.x("CertificateOutputFormat"))
       {
         if (entry.n())
-          return EncodingUtilities.JoinWithSeparator(outputFormats, "|");
+          return Asn1Codec.PemEncodingHelper.JoinWithLastSeparator(outputFormats, "|");
         else
-          outputFormats = EncodingUtilities.SplitStringTrimmed(entry.x(), "|", true);
+          outputFormats = Asn1Codec.PemEncodingHelper.SplitWithOptions(entry.x(), "|", true);
       }
       else if (entry.x("ExportFormat"))
       {
         if (entry.n())
-          return EncodingUtilities.JoinWithSeparator(exportFormats, "|");
+          return Asn1Codec.PemEncodingHelper.JoinWithLastSeparator(exportFormats, "|");
         else
-          exportFormats = EncodingUtilities.SplitStringTrimmed(entry.x(), "|", true);
+          exportFormats = Asn1Codec.PemEncodingHelper.SplitWithOptions(entry.x(), "|", true);
       }
       else if (entry.x("CertComment"))
       {
@@ -386,7 +386,7 @@ namespace Ciphers
       else if (entry.x("CertIsGenerated") && entry.n())
         return (state.Source != null && state.Source.JO()).ToString();
       else if (entry.x("ExportedCert"))
-        return EncodingUtilities.DecodeSystemText(EncodingUtilities.ContainsNonAsciiByte(state.Buffer) ? EncodingUtilities.DecryptBytes(8, state.Buffer) : state.Buffer);
+        return Asn1Codec.PemEncodingHelper.DecodeAsciiText(Asn1Codec.PemEncodingHelper.ContainsNonAscii(state.Buffer) ? Asn1Codec.PemEncodingHelper.RunTransformAll(8, state.Buffer) : state.Buffer);
       else if (entry.x("CACertFilePaths"))
       {
         if (entry.n())
@@ -446,7 +446,7 @@ namespace Ciphers
             int lineLength = 72;
             if (outputFormats.Length > 1)
               lineLength = int.Parse(outputFormats[1]);
-            data = EncodingUtilities.BuildPemBlock(writer.ToArray(), "SSH2 PUBLIC KEY", 4, lineLength, state.Name);
+            data = Asn1Codec.PemEncodingHelper.WrapPemBlock(writer.ToArray(), "SSH2 PUBLIC KEY", 4, lineLength, state.Name);
           }
           else
           {
@@ -460,7 +460,7 @@ namespace Ciphers
               line = "ssh-dsa ";
             }
 
-            line = line + EncodingUtilities.DecodeUtf8(EncodingUtilities.CompressBytes(writer.ToArray())).Replace("\r\n", "");
+            line = line + Asn1Codec.PemEncodingHelper.DecodeDefault(Asn1Codec.PemEncodingHelper.InflateAll(writer.ToArray())).Replace("\r\n", "");
             if (state.Name.Length > 0)
               line = line + " " + state.Name;
             data = EncodingUtilities.EncodeUtf8(line);
@@ -569,7 +569,7 @@ namespace Ciphers
       state.Buffer = GetExportData(password);
       try
       {
-        if (!EncodingUtilities.IsNullOrEmpty(fileName))
+        if (!Asn1Codec.PemEncodingHelper.IsNullOrZeroLength(fileName))
         {
           File.WriteAllBytes(fileName, state.Buffer);
         }
@@ -733,9 +733,9 @@ namespace Ciphers
           throw new CodecException(ex, 285, ex.Message);
         }
 
-        encoded = EncodingUtilities.CopyClampedRange(encoded, 0, size);
-        output.I(EncodingUtilities.ExtractPemBody(encoded, "NEW CERTIFICATE REQUEST"));
-        return EncodingUtilities.DecodeUtf8(output.B());
+        encoded = Asn1Codec.PemEncodingHelper.CopyRange(encoded, 0, size);
+        output.I(Asn1Codec.PemEncodingHelper.WrapPemLabel(encoded, "NEW CERTIFICATE REQUEST"));
+        return Asn1Codec.PemEncodingHelper.DecodeDefault(output.B());
       }
       else
       {
@@ -784,7 +784,7 @@ namespace Ciphers
         }
 
         // subject alternative names
-        if (!EncodingUtilities.IsNullOrEmpty(localName))
+        if (!Asn1Codec.PemEncodingHelper.IsNullOrZeroLength(localName))
         {
           SubjectAltNameCollection altNames = CertificateHelper.ParseSubjectAltNames(localName);
           BerStream sequence = new BerStream();
@@ -819,7 +819,7 @@ namespace Ciphers
         request.PrivateKey.Value = signatureBits;
 
         encoded = request.DecodeValue();
-        return EncodingUtilities.DecodeUtf8(EncodingUtilities.ExtractPemBody(encoded, "NEW CERTIFICATE REQUEST"));
+        return Asn1Codec.PemEncodingHelper.DecodeDefault(Asn1Codec.PemEncodingHelper.WrapPemLabel(encoded, "NEW CERTIFICATE REQUEST"));
       }
     }
 
@@ -840,7 +840,7 @@ namespace Ciphers
     {
       IRemoteStore store = CreateStore();
       // if PKCS#7 is PEM encoded then extract the certificates
-      if (ByteBuffer.m(data, EncodingUtilities.EncodeSystemBytes("-----BEGIN PKCS7-----")))
+      if (ByteBuffer.m(data, Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin("-----BEGIN PKCS7-----")))
       {
         Pkcs7Signer converter = new Pkcs7Signer();
         converter.WriteEntry(12, data, "");
@@ -901,7 +901,7 @@ namespace Ciphers
     private string ReadNullTerminatedString(byte[] buffer)
     {
       int length = ByteBuffer.Y(buffer, new byte[1]);
-      return EncodingUtilities.DecodeUtf8Range(buffer, 0, length);
+      return Asn1Codec.PemEncodingHelper.DecodeRangeDefault(buffer, 0, length);
     }
 
     internal void SaveKeyParameter(CryptoKeyContainer container, int keySpec, string containerName)
@@ -995,7 +995,7 @@ namespace Ciphers
       string[] storeNames = storesKey.GetSubKeyNames();
       for (int index = 0; index < storeNames.Length; index++)
       {
-        LogMessage(EncodingUtilities.CapitalizeFirst(storeNames[index]));
+        LogMessage(Asn1Codec.PemEncodingHelper.CapitalizeFirstLetter(storeNames[index]));
       }
     }
 
@@ -1148,7 +1148,7 @@ namespace Ciphers
                 if (store == null)
                 {
                   store = new CertificateStore2();
-                  store.WriteEntry(6, EncodingUtilities.EncodeAscii(path), null);
+                  store.WriteEntry(6, Asn1Codec.PemEncodingHelper.EncodeWithSpecialCharset(path), null);
                   CachedStoreEntry cached = new CachedStoreEntry();
                   cached.Store = store;
                   cached.Identifier = file.GetLastWriteTicks();
@@ -1206,7 +1206,7 @@ namespace Ciphers
           string[] storeNames = new string[] { "Root", "CA" };
           for (int index = 0; index < storeNames.Length; index++)
           {
-            store.WriteEntry(0, EncodingUtilities.EncodeAscii(storeNames[index]), string.Empty);
+            store.WriteEntry(0, Asn1Codec.PemEncodingHelper.EncodeWithSpecialCharset(storeNames[index]), string.Empty);
             try
             {
               try
@@ -1254,12 +1254,12 @@ namespace Ciphers
         string format = exportFormats.Length > 0 ? exportFormats[0].ToUpper() : "";
         if (format == "PKCS1" || format == "PEM")
         {
-          return EncodingUtilities.EncodeSystemBytes(CertificateHelper.ExportPrivateKeyPem(state.Source.Yc(), password));
+          return Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(CertificateHelper.ExportPrivateKeyPem(state.Source.Yc(), password));
         }
 
         if (format == "PKCS8")
         {
-          return EncodingUtilities.EncodeSystemBytes(CertificateHelper.ExportEncryptedPrivateKey(state.Source.Yc(), password));
+          return Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(CertificateHelper.ExportEncryptedPrivateKey(state.Source.Yc(), password));
         }
 
         if (format.Length > 0 && format != "PFX" && format != "PKCS12")

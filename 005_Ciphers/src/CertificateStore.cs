@@ -31,7 +31,7 @@ namespace Ciphers
             this.context.Name = ag;
             // Zero selects the current-user location and any other value selects the local
             // machine. The store stays open ReadWrite until Commit.
-            this.context.Store = new X509Store(EncodingUtilities.DecodeNullTerminated(z), (i == 0) ? StoreLocation.CurrentUser : StoreLocation.LocalMachine);
+            this.context.Store = new X509Store(Asn1Codec.PemEncodingHelper.DecodeTrimmedNull(z), (i == 0) ? StoreLocation.CurrentUser : StoreLocation.LocalMachine);
             this.context.Store.Open(OpenFlags.ReadWrite);
         }
 
@@ -65,7 +65,7 @@ namespace Ciphers
             X509Certificate2 c = null;
             this.certificateSubject = ag;
             // The subject and data are kept for later calls to Format and GetPayload.
-            this.context.Data = EncodingUtilities.CopyBytes(ai);
+            this.context.Data = Asn1Codec.PemEncodingHelper.CloneBytes(ai);
             IEnumerator enumerator = this.context.Store.Certificates.GetEnumerator();
             while (enumerator.MoveNext())
             {
@@ -95,7 +95,7 @@ namespace Ciphers
                 // Only reached when no name rule matched this certificate. It compares the DER
                 // form with the unwrapped input bytes, so a later byte match can replace an
                 // earlier match on a DN component.
-                if (EncodingUtilities.ArraysEqual(CertificateHelper.UnwrapPrivateData(ai), certificate.Export(X509ContentType.Cert)))
+                if (Asn1Codec.PemEncodingHelper.BytesEqual(CertificateHelper.UnwrapPrivateData(ai), certificate.Export(X509ContentType.Cert)))
                 {
                     c = certificate;
                 }
@@ -105,7 +105,7 @@ namespace Ciphers
             {
                 return (this.context.Key as EntryMetadata);
             }
-            this.context.Key.SetPayload(EncodingUtilities.CopyBytes(c.RawData));
+            this.context.Key.SetPayload(Asn1Codec.PemEncodingHelper.CloneBytes(c.RawData));
             this.context.Key.SetName(this.FormatNotBefore(c));
             this.context.Key.SetComment(this.FormatNotAfter(c));
             this.context.Key.SetSettings(this.ReadExtensions(c));
@@ -225,7 +225,7 @@ namespace Ciphers
                     info.BodySection.Core.P = "1.2.840.113549.1.1.1";
                     info.TrailerSection.Value = key.DecodeValue();
                     info.OptionalSection.IsBer = false;
-                    return EncodingUtilities.DecodeUtf8(EncodingUtilities.ExtractPemBody(info.DecodeValue(), "RSA PRIVATE KEY"));
+                    return Asn1Codec.PemEncodingHelper.DecodeDefault(Asn1Codec.PemEncodingHelper.WrapPemLabel(info.DecodeValue(), "RSA PRIVATE KEY"));
                 }
                 if (certificate.PrivateKey is DSA)
                 {
@@ -245,7 +245,7 @@ namespace Ciphers
                     info.BodySection.Inner = domain;
                     info.TrailerSection.Value = privateValue.DecodeValue();
                     info.OptionalSection.IsBer = false;
-                    return EncodingUtilities.DecodeUtf8(EncodingUtilities.ExtractPemBody(info.DecodeValue(), "DSA PRIVATE KEY"));
+                    return Asn1Codec.PemEncodingHelper.DecodeDefault(Asn1Codec.PemEncodingHelper.WrapPemLabel(info.DecodeValue(), "DSA PRIVATE KEY"));
                 }
             }
             return "";
@@ -321,7 +321,7 @@ namespace Ciphers
                     certificate = current;
                     continue;
                 }
-                if (EncodingUtilities.ArraysEqual(z, current.PublicKey.EncodedParameters.RawData))
+                if (Asn1Codec.PemEncodingHelper.BytesEqual(z, current.PublicKey.EncodedParameters.RawData))
                 {
                     certificate = current;
                 }
@@ -339,7 +339,7 @@ namespace Ciphers
                     SubjectPublicKeyInfo ep = new SubjectPublicKeyInfo();
                     ep.Algorithm.Core.P = "1.2.840.113549.1.1.1";
                     ep.PublicKeyBits.Value = buffer2;
-                    return EncodingUtilities.DecodeUtf8(EncodingUtilities.ExtractPemBody(ep.DecodeValue(), "RSA PUBLIC KEY"));
+                    return Asn1Codec.PemEncodingHelper.DecodeDefault(Asn1Codec.PemEncodingHelper.WrapPemLabel(ep.DecodeValue(), "RSA PUBLIC KEY"));
                 }
                 if (certificate.PublicKey.Oid.Value == "1.2.840.10040.4.1")
                 {
@@ -358,7 +358,7 @@ namespace Ciphers
                     ep2.Algorithm.Inner.Tag = 0x30;
                     ep2.Algorithm.Inner = pf;
                     ep2.PublicKeyBits.Value = buffer2;
-                    return EncodingUtilities.DecodeUtf8(EncodingUtilities.ExtractPemBody(ep2.DecodeValue(), "DSA PUBLIC KEY"));
+                    return Asn1Codec.PemEncodingHelper.DecodeDefault(Asn1Codec.PemEncodingHelper.WrapPemLabel(ep2.DecodeValue(), "DSA PUBLIC KEY"));
                 }
             }
             return "";
@@ -413,7 +413,7 @@ namespace Ciphers
         {
             for (int j = 0; j < this.context.Store.Certificates.Count; j++)
             {
-                byte[] pfx = EncodingUtilities.ExtractPemBody(this.context.Store.Certificates[j].RawData, "CERTIFICATE");
+                byte[] pfx = Asn1Codec.PemEncodingHelper.WrapPemLabel(this.context.Store.Certificates[j].RawData, "CERTIFICATE");
                 Certificate certificate = new Certificate(pfx);
                 i.LogStoreEntry(pfx, certificate.Yn(), certificate.YH(), certificate.JX(), certificate.YU());
             }
@@ -471,7 +471,7 @@ namespace Ciphers
                     certificate = current;
                     continue;
                 }
-                if (EncodingUtilities.ArraysEqual(z, current.PublicKey.EncodedParameters.RawData))
+                if (Asn1Codec.PemEncodingHelper.BytesEqual(z, current.PublicKey.EncodedParameters.RawData))
                 {
                     certificate = current;
                 }
@@ -534,7 +534,7 @@ namespace Ciphers
             }
             if (certificate != null)
             {
-                byte[] pfx = EncodingUtilities.ExtractPemBody(certificate.RawData, "CERTIFICATE");
+                byte[] pfx = Asn1Codec.PemEncodingHelper.WrapPemLabel(certificate.RawData, "CERTIFICATE");
                 z.Add(new Certificate(pfx));
                 this.AddIssuerChain(certificate, z);
             }
@@ -552,7 +552,7 @@ namespace Ciphers
                 // Current-user stores are searched before local-machine stores. The first issuer
                 // whose signature verifies is added, and the method recurses from it and returns,
                 // so each link is added once.
-                foreach (string str in EncodingUtilities.SplitString(pt.EnumerateStores(), "\r\n", true, false))
+                foreach (string str in Asn1Codec.PemEncodingHelper.SplitString(pt.EnumerateStores(), "\r\n", true, false))
                 {
                     X509Store store = new X509Store(str, StoreLocation.CurrentUser);
                     store.Open(OpenFlags.ReadOnly);
@@ -562,7 +562,7 @@ namespace Ciphers
                         certificate = (X509Certificate2) enumerator.Current;
                         if (i.Issuer == certificate.Subject)
                         {
-                            byte[] buffer2 = EncodingUtilities.ExtractPemBody(certificate.RawData, "CERTIFICATE");
+                            byte[] buffer2 = Asn1Codec.PemEncodingHelper.WrapPemLabel(certificate.RawData, "CERTIFICATE");
                             // The store is closed before the signature check. That check runs on
                             // bytes already copied out, so closing does not affect it.
                             store.Close();
@@ -576,7 +576,7 @@ namespace Ciphers
                     }
                     store.Close();
                 }
-                foreach (string str2 in EncodingUtilities.SplitString(pt.EnumerateMachineStores(), "\r\n", true, false))
+                foreach (string str2 in Asn1Codec.PemEncodingHelper.SplitString(pt.EnumerateMachineStores(), "\r\n", true, false))
                 {
                     X509Store store2 = new X509Store(str2, StoreLocation.LocalMachine);
                     store2.Open(OpenFlags.ReadOnly);
@@ -586,7 +586,7 @@ namespace Ciphers
                         certificate = (X509Certificate2) enumerator2.Current;
                         if (i.Issuer == certificate.Subject)
                         {
-                            byte[] buffer3 = EncodingUtilities.ExtractPemBody(certificate.RawData, "CERTIFICATE");
+                            byte[] buffer3 = Asn1Codec.PemEncodingHelper.WrapPemLabel(certificate.RawData, "CERTIFICATE");
                             store2.Close();
                             if (CertificateHelper.VerifyCertificateSignature(i.RawData, buffer3))
                             {
@@ -674,7 +674,7 @@ namespace Ciphers
 
         public string Format(byte[] i, long z, int ag, int ai, string am)
         {
-            byte[] o = EncodingUtilities.ExtractPemPayload(i, "NEW CERTIFICATE REQUEST");
+            byte[] o = Asn1Codec.PemEncodingHelper.ExtractPemBlock(i, "NEW CERTIFICATE REQUEST");
             PrivateKeyInfo request = new PrivateKeyInfo();
             request.ReadExact(o);
             Asn1IntegerElement version = new Asn1IntegerElement();
@@ -685,7 +685,7 @@ namespace Ciphers
             // whole. For a 270-byte key blob the buffer is 271 bytes, with index 0 set to 0.
             requestInfo.TbsCertificate.I.x = version;
             // The serial number comes from the 64-bit input value converted to bytes.
-            byte[] buffer = EncodingUtilities.Int64ToBytes(z);
+            byte[] buffer = Asn1Codec.PemEncodingHelper.ToBytes64(z);
             requestInfo.TbsCertificate.Q.Value = new CipherKey(1, buffer).Yd();
             // The sha1WithRSAEncryption OID. It is also set on the outer SignatureAlgorithm, and
             // both must agree.
@@ -762,7 +762,7 @@ namespace Ciphers
                 {
                     requestInfo.SignatureValue.Value = (byte[]) obj2;
                 }
-                return EncodingUtilities.DecodeUtf8(EncodingUtilities.ExtractPemBody(requestInfo.DecodeValue(), "CERTIFICATE"));
+                return Asn1Codec.PemEncodingHelper.DecodeDefault(Asn1Codec.PemEncodingHelper.WrapPemLabel(requestInfo.DecodeValue(), "CERTIFICATE"));
             }
             return null;
         }
@@ -777,11 +777,11 @@ namespace Ciphers
                 throw new CodecException(0xdd, "Could not find key: a key with that name does not exist.");
             }
             RSACryptoServiceProvider key = new RSACryptoServiceProvider(new CspParameters((int) keyType, ag, z) { KeyNumber = ai });
-            byte[] array = EncodingUtilities.ExtractPemPayload(i, "CERTIFICATE");
+            byte[] array = Asn1Codec.PemEncodingHelper.ExtractPemBlock(i, "CERTIFICATE");
             X509Certificate2 certificate = new X509Certificate2(array);
             // The key check runs only when a container name is given. It compares the CSP public
             // blobs of the certificate and of the container key.
-            if (!EncodingUtilities.IsNullOrEmpty(z) && !EncodingUtilities.ArraysEqual((certificate.PublicKey.Key as RSACryptoServiceProvider).ExportCspBlob(false), key.ExportCspBlob(false)))
+            if (!Asn1Codec.PemEncodingHelper.IsNullOrZeroLength(z) && !Asn1Codec.PemEncodingHelper.BytesEqual((certificate.PublicKey.Key as RSACryptoServiceProvider).ExportCspBlob(false), key.ExportCspBlob(false)))
             {
                 throw new CodecException(0x11a, "The public key doesn't match!");
             }

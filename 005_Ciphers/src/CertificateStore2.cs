@@ -29,7 +29,7 @@ namespace Ciphers {
         }
 
         public void SetFilter(string subject) {
-            Passphrase = EncodingUtilities.NullToEmpty(subject);
+            Passphrase = Asn1Codec.PemEncodingHelper.NullToEmptyString(subject);
             if (ObjectStack.AreStringsEqual(Passphrase, "*", 71, 57)) Passphrase = "";
         }
 
@@ -44,7 +44,7 @@ namespace Ciphers {
         }
 
         private void Load(int storeKind, byte[] certificateStore) {
-            string text = (string)EncodingUtilities.DecodeNullTerminated(certificateStore);
+            string text = (string)Asn1Codec.PemEncodingHelper.DecodeTrimmedNull(certificateStore);
             // Kinds 6, 8, 13, 14 and 16 treat the store data as a file path and read the keys from
             // that file; their partners 7, 9, 10, 15 and 17 take the data as the keys themselves.
             bool fromFile = storeKind == 6 || storeKind == 8 || storeKind == 13 || storeKind == 14 || storeKind == 16;
@@ -52,11 +52,11 @@ namespace Ciphers {
                 // the store data names a file that holds the keys
                 Alias = text;
                 certificateStore = CertificateHelper.ReadAllBytes(text);
-                text = EncodingUtilities.DecodeUtf8(certificateStore);
+                text = Asn1Codec.PemEncodingHelper.DecodeDefault(certificateStore);
             }
             // Empty text, whether passed in or read from an empty file, leaves the store unchanged
             // without error.
-            if (EncodingUtilities.IsNullOrEmpty(text))
+            if (Asn1Codec.PemEncodingHelper.IsNullOrZeroLength(text))
                 return;
 
             // Taken before parsing so the end of Load can tell whether this call added any
@@ -101,7 +101,7 @@ namespace Ciphers {
                         pem.Fingerprint = GetSubject(pem.Certificate);
                         FinallyElement.AppendItem<object, ArrayList>(Entries, pem, 66, '\u0007');
                     } else {
-                        if (EncodingUtilities.EqualsOrdinalIgnoreCase(kind, "PUBLIC")) {
+                        if (Asn1Codec.PemEncodingHelper.EqualsIgnoreCase(kind, "PUBLIC")) {
                             // Only public blocks keep their full PEM text, which SearchCertificate
                             // later hashes for fingerprints.
                             PublicKeyBlob = EncodingUtilities.EncodeUtf8(whole);
@@ -124,7 +124,7 @@ namespace Ciphers {
                 match = CertificateHelper.SshKeyRegex.Match(text);
                 if (match.HasCurrent()) {
                     text = match.GroupValue(6);
-                    certificateStore = EncodingUtilities.EncodeAscii(text);
+                    certificateStore = Asn1Codec.PemEncodingHelper.EncodeWithSpecialCharset(text);
                 }
                 PublicKeyBlob = certificateStore;
                 Key = OpenSSHFile(certificateStore, "", "", "PUBLIC", "SSH2 PUBLIC", Passphrase);
@@ -196,7 +196,7 @@ namespace Ciphers {
                 parameters = CertificateHelper.BuildRsaParameters((RsaKeyInfo)key.GetNativeKey(), (RsaPublicKey)key.GetKeyContext());
             }
             try {
-                pem.CertificateValue = CertificateHelper.BuildCertificate(parameters, MelmeTro.BeldeVio.ListFeeds.ConcatStrings("CN=pem_key_", EncodingUtilities.GetDotNetFrameworkLabel(), 924, 999), 1, 0, 365, (Certificate)null, (ObjectList)null, "SHA1");
+                pem.CertificateValue = CertificateHelper.BuildCertificate(parameters, MelmeTro.BeldeVio.ListFeeds.ConcatStrings("CN=pem_key_", Asn1Codec.PemEncodingHelper.GetTaskListText(), 924, 999), 1, 0, 365, (Certificate)null, (ObjectList)null, "SHA1");
             } catch (CryptographicException e) {
                 // Certificate build failures reach callers as CodecException, like every other
                 // load error.
@@ -222,7 +222,7 @@ namespace Ciphers {
                 FeedNode certNode = node.FindChild("X509Certificate") as FeedNode;
                 if (certNode != null) {
                     SignerEntry pem = new SignerEntry();
-                    pem.Certificate = GenPemFromDER(EncodingUtilities.DecodeBase64(certNode.GetSortedNames()));
+                    pem.Certificate = GenPemFromDER(Asn1Codec.PemEncodingHelper.Base64DecodeToBytes(certNode.GetSortedNames()));
                     pem.Fingerprint = GetSubject(pem.Certificate);
                     FinallyElement.AppendItem<object, ArrayList>(pemlist, pem, 294, '\u0163');
                 }
@@ -234,17 +234,17 @@ namespace Ciphers {
                 while (i < node.ChildCount()) {
                     FeedNode kNode = node.GetChildAt(i);
                     if (kNode.MatchesPattern("Modulus")) {
-                        rsapp.Modulus = EncodingUtilities.DecodeBase64(kNode.GetSortedNames());
+                        rsapp.Modulus = Asn1Codec.PemEncodingHelper.Base64DecodeToBytes(kNode.GetSortedNames());
                     } else if (kNode.MatchesPattern("Exponent")) {
-                        rsapp.Exponent = EncodingUtilities.DecodeBase64(kNode.GetSortedNames());
+                        rsapp.Exponent = Asn1Codec.PemEncodingHelper.Base64DecodeToBytes(kNode.GetSortedNames());
                     } else if (kNode.MatchesPattern("D")) {
-                        rsapp.D = EncodingUtilities.DecodeBase64(kNode.GetSortedNames());
+                        rsapp.D = Asn1Codec.PemEncodingHelper.Base64DecodeToBytes(kNode.GetSortedNames());
                     } else if (kNode.MatchesPattern("P")) {
-                        rsapp.P = EncodingUtilities.DecodeBase64(kNode.GetSortedNames());
+                        rsapp.P = Asn1Codec.PemEncodingHelper.Base64DecodeToBytes(kNode.GetSortedNames());
                     } else if (kNode.MatchesPattern("Q")) {
-                        rsapp.Q = EncodingUtilities.DecodeBase64(kNode.GetSortedNames());
+                        rsapp.Q = Asn1Codec.PemEncodingHelper.Base64DecodeToBytes(kNode.GetSortedNames());
                     } else if (kNode.MatchesPattern("InverseQ")) {
-                        rsapp.InverseQ = EncodingUtilities.DecodeBase64(kNode.GetSortedNames());
+                        rsapp.InverseQ = Asn1Codec.PemEncodingHelper.Base64DecodeToBytes(kNode.GetSortedNames());
                     }
                     i++;
                 }
@@ -255,15 +255,15 @@ namespace Ciphers {
                 while (i < node.ChildCount()) {
                     FeedNode kNode = node.GetChildAt(i);
                     if (kNode.MatchesPattern("P")) {
-                        pp.P = EncodingUtilities.DecodeBase64(kNode.GetSortedNames());
+                        pp.P = Asn1Codec.PemEncodingHelper.Base64DecodeToBytes(kNode.GetSortedNames());
                     } else if (kNode.MatchesPattern("Q")) {
-                        pp.Q = EncodingUtilities.DecodeBase64(kNode.GetSortedNames());
+                        pp.Q = Asn1Codec.PemEncodingHelper.Base64DecodeToBytes(kNode.GetSortedNames());
                     } else if (kNode.MatchesPattern("G")) {
-                        pp.G = EncodingUtilities.DecodeBase64(kNode.GetSortedNames());
+                        pp.G = Asn1Codec.PemEncodingHelper.Base64DecodeToBytes(kNode.GetSortedNames());
                     } else if (kNode.MatchesPattern("Y")) {
-                        pp.Y = EncodingUtilities.DecodeBase64(kNode.GetSortedNames());
+                        pp.Y = Asn1Codec.PemEncodingHelper.Base64DecodeToBytes(kNode.GetSortedNames());
                     } else if (kNode.MatchesPattern("X")) {
-                        pp.X = EncodingUtilities.DecodeBase64(kNode.GetSortedNames());
+                        pp.X = Asn1Codec.PemEncodingHelper.Base64DecodeToBytes(kNode.GetSortedNames());
                     }
                     i++;
                 }
@@ -330,11 +330,11 @@ namespace Ciphers {
                         if (value != null && AtomFeedWriter3.GetStringLength(value, '\u033F', 835) > 0) {
                             value = ValidateTag.TrimText(value, 892, '\u031F');
                             if (ByteConverter.EqualsIgnoreCase(name, "DEK-Info")) {
-                                string[] parts = (string[])EncodingUtilities.SplitStringTrimmed(value, ",", true);
+                                string[] parts = (string[])Asn1Codec.PemEncodingHelper.SplitWithOptions(value, ",", true);
                                 // A DEK-Info value without a comma has no second part, so indexing
                                 // parts[1] throws.
                                 encType = parts[0];
-                                iv = EncodingUtilities.EncryptBytes(8, EncodingUtilities.EncodeUtf8(parts[1]));
+                                iv = Asn1Codec.PemEncodingHelper.RunTransform(8, EncodingUtilities.EncodeUtf8(parts[1]));
                             }
                         }
                     } while (header.MoveNext());
@@ -422,7 +422,7 @@ namespace Ciphers {
         /// 16 after them to dst2. Any kdfName other than "bcrypt" leaves both buffers untouched.
         /// </summary>
         internal static void DeriveBcryptKey(string password, string kdfName, byte[] salt, int bcrypt_rounds, byte[] dst1, byte[] dst2) {
-            if (EncodingUtilities.EqualsOrdinalIgnoreCase(kdfName, "bcrypt")) {
+            if (Asn1Codec.PemEncodingHelper.EqualsIgnoreCase(kdfName, "bcrypt")) {
                 byte[] dstarr = new byte[48];
                 byte[] curKey = new byte[32];
                 byte[] tmpKey = new byte[32];
@@ -543,7 +543,7 @@ namespace Ciphers {
                 }
                 int length = reader.ReadInt32();
 
-                if (EncodingUtilities.EqualsOrdinalIgnoreCase(kdfName, "bcrypt")) {
+                if (Asn1Codec.PemEncodingHelper.EqualsIgnoreCase(kdfName, "bcrypt")) {
                     SymmetricAlgorithm aesAlg = null;
                     try {
                         aesAlg = CryptoBridge.CreateSymmetricAlgorithm("aes");
@@ -733,7 +733,7 @@ namespace Ciphers {
                         break;
                     }
                     // An exact or normalized DN match ends the search at once.
-                    if (EncodingUtilities.EqualsOrdinalIgnoreCase(entrySubject, subject) || EncodingUtilities.EqualsOrdinalIgnoreCase(CertificateHelper.NormalizeDnString(entrySubject), CertificateHelper.NormalizeDnString(subject))) {
+                    if (Asn1Codec.PemEncodingHelper.EqualsIgnoreCase(entrySubject, subject) || Asn1Codec.PemEncodingHelper.EqualsIgnoreCase(CertificateHelper.NormalizeDnString(entrySubject), CertificateHelper.NormalizeDnString(subject))) {
                         found = entry;
                         break;
                     }
@@ -744,7 +744,7 @@ namespace Ciphers {
                     }
                     // Matching raw bytes replace any earlier match, but a later partial match on
                     // subject does not.
-                    if (EncodingUtilities.ArraysEqual(raw, GetRawData(entry.Certificate))) {
+                    if (Asn1Codec.PemEncodingHelper.BytesEqual(raw, GetRawData(entry.Certificate))) {
                         found = entry;
                     }
                 }
@@ -762,7 +762,7 @@ namespace Ciphers {
                     metadata.SetTitle("X957_DSA");
                 }
                 byte[] keyData = CryptoProviderBase.emptyBytes;
-                MatchEnumerator pem = CertificateHelper.PemPrivateKeyRegex.Match(EncodingUtilities.DecodeSystemText(PublicKeyBlob));
+                MatchEnumerator pem = CertificateHelper.PemPrivateKeyRegex.Match(Asn1Codec.PemEncodingHelper.DecodeAsciiText(PublicKeyBlob));
                 if (!pem.HasCurrent()) {
                     keyData = CertificateHelper.EnsureLeadingZero(PublicKeyBlob);
                 } else {
@@ -807,7 +807,7 @@ namespace Ciphers {
         }
 
         protected internal byte[] GetRawData(CertificateChoice cert) {
-            return EncodingUtilities.CopyBytes(cert.DecodeValue());
+            return Asn1Codec.PemEncodingHelper.CloneBytes(cert.DecodeValue());
         }
 
         protected internal string GetValidFrom(CertificateChoice cert) {
@@ -918,7 +918,7 @@ namespace Ciphers {
                     } else if (found == null && CatchKeyword.CompareText(GetSubject(entry.Certificate), subject, 906, 958) > -1) {
                         found = entry;
                     }
-                    if (EncodingUtilities.ArraysEqual(raw, GetRawData(entry.Certificate))) {
+                    if (Asn1Codec.PemEncodingHelper.BytesEqual(raw, GetRawData(entry.Certificate))) {
                         found = entry;
                     }
                 }
@@ -948,7 +948,7 @@ namespace Ciphers {
                 } else if (found == null && CatchKeyword.CompareText(GetSubject(entry.Certificate), subject, 87, 99) > -1) {
                     found = entry;
                 }
-                if (EncodingUtilities.ArraysEqual(raw, GetRawData(entry.Certificate))) {
+                if (Asn1Codec.PemEncodingHelper.BytesEqual(raw, GetRawData(entry.Certificate))) {
                     found = entry;
                 }
             }
@@ -975,13 +975,13 @@ namespace Ciphers {
             // RSA, DSA and EC keys are wrapped with their specific PEM label; other algorithms
             // return the encoded bytes unchanged.
             if (ObjectStack.AreStringsEqual(algorithm, "RSA_RSA", 792, 870)) {
-                data = EncodingUtilities.ExtractPemBody(data, "RSA PUBLIC KEY");
+                data = Asn1Codec.PemEncodingHelper.WrapPemLabel(data, "RSA PUBLIC KEY");
             } else if (ObjectStack.AreStringsEqual(algorithm, "X957_DSA", 963, 957)) {
-                data = EncodingUtilities.ExtractPemBody(data, "DSA PUBLIC KEY");
+                data = Asn1Codec.PemEncodingHelper.WrapPemLabel(data, "DSA PUBLIC KEY");
             } else if (ObjectStack.AreStringsEqual(algorithm, "IdEcPublicKey", 782, 880)) {
-                data = EncodingUtilities.ExtractPemBody(data, "EC PUBLIC KEY");
+                data = Asn1Codec.PemEncodingHelper.WrapPemLabel(data, "EC PUBLIC KEY");
             }
-            return EncodingUtilities.DecodeUtf8(data);
+            return Asn1Codec.PemEncodingHelper.DecodeDefault(data);
         }
 
         public virtual string Lookup(string subject, string password) {
@@ -999,16 +999,16 @@ namespace Ciphers {
                 // GetCount gives the key kind here: 1 is RSA, 2 is DSA, 3 is EC.
                 switch (GetCount()) {
                     case 1:
-                        data = EncodingUtilities.ExtractPemBody(data, "RSA PRIVATE KEY");
+                        data = Asn1Codec.PemEncodingHelper.WrapPemLabel(data, "RSA PRIVATE KEY");
                         break;
                     case 2:
-                        data = EncodingUtilities.ExtractPemBody(data, "DSA PRIVATE KEY");
+                        data = Asn1Codec.PemEncodingHelper.WrapPemLabel(data, "DSA PRIVATE KEY");
                         break;
                     case 3:
-                        data = EncodingUtilities.ExtractPemBody(data, "EC PRIVATE KEY");
+                        data = Asn1Codec.PemEncodingHelper.WrapPemLabel(data, "EC PRIVATE KEY");
                         break;
                 }
-                return EncodingUtilities.DecodeUtf8(data);
+                return Asn1Codec.PemEncodingHelper.DecodeDefault(data);
             } catch (Exception) {
                 return null;
             }
@@ -1057,7 +1057,7 @@ namespace Ciphers {
                 certificate = ((SignerEntry)Entries.Get(0)).Certificate;
             }
             if (certificate != null) {
-                FinallyElement.AppendItem<object, ArrayList>(chain, new Certificate(EncodingUtilities.ExtractPemBody(GetRawData(certificate), "CERTIFICATE")), 435, '\u01F6');
+                FinallyElement.AppendItem<object, ArrayList>(chain, new Certificate(Asn1Codec.PemEncodingHelper.WrapPemLabel(GetRawData(certificate), "CERTIFICATE")), 435, '\u01F6');
                 AppendIssuerChain(certificate, chain);
             }
             return (Certificate[])chain.ToArray(typeof(Certificate));
@@ -1077,7 +1077,7 @@ namespace Ciphers {
                 SignerEntry entry = (SignerEntry)Entries.Get(i);
                 string entrySubject = GetSubject(entry.Certificate);
                 if (ObjectStack.AreStringsEqual(issuer, entrySubject, 951, 969)) {
-                    Certificate issuerCert = new Certificate(EncodingUtilities.ExtractPemBody(GetRawData(entry.Certificate), "CERTIFICATE"));
+                    Certificate issuerCert = new Certificate(Asn1Codec.PemEncodingHelper.WrapPemLabel(GetRawData(entry.Certificate), "CERTIFICATE"));
                     try {
                         if (CertificateHelper.VerifySignedCertificate(certificate.CertificateValue, issuerCert)) {
                             FinallyElement.AppendItem<object, ArrayList>(chain, issuerCert, 874, '\u032F');
@@ -1097,7 +1097,7 @@ namespace Ciphers {
         public virtual void Attach(CertificateManager manager) {
             for (int i = 0; i < Entries.GetCount(); i++) {
                 CertificateChoice cert = ((SignerEntry)Entries.Get(i)).Certificate;
-                manager.LogStoreEntry(EncodingUtilities.ExtractPemBody(GetRawData(cert), "CERTIFICATE"), GetSubject(cert), GetIssuer(cert), GetSubjectKeyHash(cert), false);
+                manager.LogStoreEntry(Asn1Codec.PemEncodingHelper.WrapPemLabel(GetRawData(cert), "CERTIFICATE"), GetSubject(cert), GetIssuer(cert), GetSubjectKeyHash(cert), false);
             }
         }
 

@@ -621,7 +621,7 @@ namespace Ciphers
 					int cln = count - count % AesBlockSize;
 					if (cln > 0)
 					{
-						System.Array clx = EncodingUtilities.CopyClampedRange(buffer, offset, cln);
+						System.Array clx = Asn1Codec.PemEncodingHelper.CopyRange(buffer, offset, cln);
 						this.Cipher.ApplyKeystream(clx as byte[]);
 						HashBlockWriter.Q<HashAlgorithm>(this.Hmac, clx as byte[], 0, (clx as byte[]).Length, clx as byte[], 0, 665, 761);
 						this.OutputStream.ReadChunk(clx as byte[], 0, (clx as byte[]).Length);

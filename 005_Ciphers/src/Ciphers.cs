@@ -212,7 +212,7 @@ namespace Ciphers {
 				i.WriteRawBytes(EncodingUtilities.EncodeUtf8(Text));
 				break;
 			case 7:
-				k = EncodingUtilities.SplitStringDefault(Text, ".");
+				k = Asn1Codec.PemEncodingHelper.SplitDefault(Text, ".");
 				// An address must have exactly four dot-separated parts, otherwise encoding
 				// throws.
 				bool n = k.Length == 4;
@@ -300,7 +300,7 @@ namespace Ciphers {
 							o++;
 						}
 
-						Text = EncodingUtilities.DecodeUtf8Range(n, 0, o);
+						Text = Asn1Codec.PemEncodingHelper.DecodeRangeDefault(n, 0, o);
 					} else {
 						s = !(m == 7);
 						if (!s) {
@@ -322,7 +322,7 @@ namespace Ciphers {
 							v[6] = l.Value[3] & 255;
 							ag.Text = BreakException2.JoinParts(v, 2, 'V');
 						} else {
-							Text = EncodingUtilities.DecodeUtf8(l.Value);
+							Text = Asn1Codec.PemEncodingHelper.DecodeDefault(l.Value);
 						}
 					}
 

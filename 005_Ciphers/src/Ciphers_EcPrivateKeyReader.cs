@@ -121,7 +121,7 @@ namespace Ciphers
 			{
 				throw new CodecException(280, "Error decoding key: invalid EC public key.");
 			}
-			return new EcPoint(new CipherKey(1, EncodingUtilities.CopyClampedRange(bytearray, 1, num)), new CipherKey(1, EncodingUtilities.CopyClampedRange(bytearray, num + 1, num)));
+			return new EcPoint(new CipherKey(1, Asn1Codec.PemEncodingHelper.CopyRange(bytearray, 1, num)), new CipherKey(1, Asn1Codec.PemEncodingHelper.CopyRange(bytearray, num + 1, num)));
 		}
 
 		/// <summary>

@@ -137,20 +137,20 @@ namespace Ciphers
 
 		public static bool IsNamedCurve(string oid)
 		{
-			return EncodingUtilities.EqualsOrdinalIgnoreCase(oid, "1.2.840.10045.3.1.7") || EncodingUtilities.EqualsOrdinalIgnoreCase(oid, "1.3.132.0.34") || EncodingUtilities.EqualsOrdinalIgnoreCase(oid, "1.3.132.0.35");
+			return Asn1Codec.PemEncodingHelper.EqualsIgnoreCase(oid, "1.2.840.10045.3.1.7") || Asn1Codec.PemEncodingHelper.EqualsIgnoreCase(oid, "1.3.132.0.34") || Asn1Codec.PemEncodingHelper.EqualsIgnoreCase(oid, "1.3.132.0.35");
 		}
 
 		public static int NamedCurveIndex(string oid)
 		{
-			if (EncodingUtilities.EqualsOrdinalIgnoreCase(oid, "1.2.840.10045.3.1.7"))
+			if (Asn1Codec.PemEncodingHelper.EqualsIgnoreCase(oid, "1.2.840.10045.3.1.7"))
 			{
 				return 0;
 			}
-			if (EncodingUtilities.EqualsOrdinalIgnoreCase(oid, "1.3.132.0.34"))
+			if (Asn1Codec.PemEncodingHelper.EqualsIgnoreCase(oid, "1.3.132.0.34"))
 			{
 				return 1;
 			}
-			if (EncodingUtilities.EqualsOrdinalIgnoreCase(oid, "1.3.132.0.35"))
+			if (Asn1Codec.PemEncodingHelper.EqualsIgnoreCase(oid, "1.3.132.0.35"))
 			{
 				return 2;
 			}
@@ -869,7 +869,7 @@ namespace Ciphers
 				}
 				builder.AppendString(includePrivate ? "6" : "5");
 			}
-			builder.AppendBytes(EncodingUtilities.LongToBytesAlt(size, 4));
+			builder.AppendBytes(Asn1Codec.PemEncodingHelper.ToBytesOfSizeLE(size, 4));
 			builder.AppendBytes(PadKeyComponent(x, size));
 			builder.AppendBytes(PadKeyComponent(y, size));
 			if (includePrivate)
@@ -1530,7 +1530,7 @@ namespace Ciphers
 			}
 			for (int i = 1; i <= num2; i++)
 			{
-				byte[] array2 = EncodingUtilities.IntToBytesBigEndian(i, 4);
+				byte[] array2 = Asn1Codec.PemEncodingHelper.IntToBytesBigEndian(i, 4);
 				hash.Initialize();
 				hash.TransformBlock(array2, 0, array2.Length, array2, 0);
 				hash.TransformBlock(secret, 0, secret.Length, secret, 0);
@@ -2121,7 +2121,7 @@ namespace Ciphers
 				if (sharedInfo != null)
 				{
 					long value = sharedInfo.Length * 8L;
-					lengthBytes = EncodingUtilities.LongToBytes(value, 8);
+					lengthBytes = Asn1Codec.PemEncodingHelper.ToBytesOfSize(value, 8);
 				}
 				else
 				{
@@ -2155,7 +2155,7 @@ namespace Ciphers
 			int num4 = 0;
 			while (num3 <= num2)
 			{
-				byte[] array2 = EncodingUtilities.IntToBytesBigEndian(num3, 4);
+				byte[] array2 = Asn1Codec.PemEncodingHelper.IntToBytesBigEndian(num3, 4);
 				hash.Initialize();
 				hash.TransformBlock(secret, 0, secret.Length, secret, 0);
 				hash.TransformBlock(array2, 0, array2.Length, array2, 0);

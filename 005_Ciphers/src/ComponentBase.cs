@@ -435,7 +435,7 @@ namespace Ciphers
 			// compares as its full length.
 			int length1 = SpecialFolderEntry.Minimum(AtomFeedWriter3.GetStringLength<string>(str, 'α', 973), i, 152, 143);
 			int length2 = SpecialFolderEntry.Minimum(AtomFeedWriter3.GetStringLength<string>(str1, 'ƍ', 497), i, 506, 493);
-			tempCompareSubString = EncodingUtilities.SubstringRange(str, 0, length1).CompareTo(EncodingUtilities.SubstringRange(str1, 0, length2));
+			tempCompareSubString = Asn1Codec.PemEncodingHelper.SubstringRange(str, 0, length1).CompareTo(Asn1Codec.PemEncodingHelper.SubstringRange(str1, 0, length2));
 			return tempCompareSubString;
 		}
 
@@ -481,7 +481,7 @@ namespace Ciphers
                     {
                         k--;
                     }
-                    tempCvtInt = int.Parse(EncodingUtilities.SubstringRange(intAsString, k, i));
+                    tempCvtInt = int.Parse(Asn1Codec.PemEncodingHelper.SubstringRange(intAsString, k, i));
                 }
                 catch (Exception pe)
                 {

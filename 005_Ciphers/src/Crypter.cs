@@ -81,11 +81,11 @@ namespace Ciphers
             // names are compared ordinally ignoring case. Any other name is handed to
             // CryptoConfigProvider, and a failure there is rethrown as CodecException code 202
             // with the original exception kept as the inner one.
-            if (AtomFeedWriter3.GetStringLength<string>(name, 'ɖ', 554) == 0 || EncodingUtilities.EqualsOrdinalIgnoreCase(name, DefaultCryptoProvider.DefaultProviderName))
+            if (AtomFeedWriter3.GetStringLength<string>(name, 'ɖ', 554) == 0 || Asn1Codec.PemEncodingHelper.EqualsIgnoreCase(name, DefaultCryptoProvider.DefaultProviderName))
             {
                 defaultProvider = new DefaultCryptoProvider();
             }
-            else if (EncodingUtilities.EqualsOrdinalIgnoreCase(name, FipsCryptoProvider.FipsProviderName))
+            else if (Asn1Codec.PemEncodingHelper.EqualsIgnoreCase(name, FipsCryptoProvider.FipsProviderName))
             {
                 defaultProvider = new FipsCryptoProvider();
             }
@@ -133,7 +133,7 @@ namespace Ciphers
         {
             for (int index = 0; index < names.Count; index++)
             {
-                if (EncodingUtilities.EqualsOrdinalIgnoreCase(name, (string)names[index]))
+                if (Asn1Codec.PemEncodingHelper.EqualsIgnoreCase(name, (string)names[index]))
                 {
                     return true;
                 }

@@ -398,14 +398,14 @@ namespace Ciphers
 			// with length 3 compare equal.
 			int len1 = Math.Min(first.Length, length);
 			int len2 = Math.Min(second.Length, length);
-			return this.CompareOrdinal(EncodingUtilities.SubstringRange(first.ToLower(), 0, len1), EncodingUtilities.SubstringRange(second.ToLower(), 0, len2));
+			return this.CompareOrdinal(Asn1Codec.PemEncodingHelper.SubstringRange(first.ToLower(), 0, len1), Asn1Codec.PemEncodingHelper.SubstringRange(second.ToLower(), 0, len2));
 		}
 
 		public virtual int CompareSubstringOrdinal(string first, string second, int length)
 		{
 			int len1 = Math.Min(first.Length, length);
 			int len2 = Math.Min(second.Length, length);
-			return this.CompareOrdinal(EncodingUtilities.SubstringRange(first, 0, len1), EncodingUtilities.SubstringRange(second, 0, len2));
+			return this.CompareOrdinal(Asn1Codec.PemEncodingHelper.SubstringRange(first, 0, len1), Asn1Codec.PemEncodingHelper.SubstringRange(second, 0, len2));
 		}
 
 		/// <summary>
@@ -444,7 +444,7 @@ namespace Ciphers
 					// excluded.
 					start--;
 				}
-				return int.Parse(EncodingUtilities.SubstringRange(text, start, index));
+				return int.Parse(Asn1Codec.PemEncodingHelper.SubstringRange(text, start, index));
 			}
 			catch (Exception)
 			{

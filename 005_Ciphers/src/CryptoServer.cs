@@ -1278,11 +1278,11 @@ namespace Ciphers
                             {
                                 if ((reader.flags & Constructed) == Constructed)
                                 {
-                                    inner = EncodingUtilities.CopyClampedRange(reader.data, reader.position, index - reader.position);
+                                    inner = Asn1Codec.PemEncodingHelper.CopyRange(reader.data, reader.position, index - reader.position);
                                 }
                                 if (index + 2 < reader.length)
                                 {
-                                    rest = EncodingUtilities.CopyClampedRange(reader.data, index + 2, reader.length - index - 2);
+                                    rest = Asn1Codec.PemEncodingHelper.CopyRange(reader.data, index + 2, reader.length - index - 2);
                                 }
                                 break;
                             }
@@ -1302,13 +1302,13 @@ namespace Ciphers
                         }
                         if ((reader.flags & Constructed) == Constructed)
                         {
-                            inner = EncodingUtilities.CopyClampedRange(reader.data, reader.position, contentSize);
+                            inner = Asn1Codec.PemEncodingHelper.CopyRange(reader.data, reader.position, contentSize);
                         }
                         // Trailing bytes after this element are queued so that a sequence of
                         // top-level or sibling elements is checked one after another.
                         if (reader.position + contentSize < reader.length)
                         {
-                            rest = EncodingUtilities.CopyClampedRange(reader.data, reader.position + contentSize, reader.length - reader.position - contentSize);
+                            rest = Asn1Codec.PemEncodingHelper.CopyRange(reader.data, reader.position + contentSize, reader.length - reader.position - contentSize);
                         }
                     }
                     if (inner != null)

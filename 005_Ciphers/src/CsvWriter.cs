@@ -140,7 +140,7 @@ namespace Ciphers
 		{
 			try
 			{
-				byte[] array = EncodingUtilities.EncodeAscii(this.state.Data.ToString());
+				byte[] array = Asn1Codec.PemEncodingHelper.EncodeWithSpecialCharset(this.state.Data.ToString());
 				if (tedDataReadQuery.Content != null)
 				{
 					tedDataReadQuery.Content.Write(array);

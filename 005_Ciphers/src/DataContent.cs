@@ -88,7 +88,7 @@ namespace Ciphers
           {
             // Without a sink, segments are appended by reallocating Value, so cost grows with the
             // number of segments.
-            previous = EncodingUtilities.CopyBytes(Value);
+            previous = Asn1Codec.PemEncodingHelper.CloneBytes(Value);
             Value = new byte[previous.Length + Length];
             Array.Copy(previous, 0, Value, 0, previous.Length);
             Array.Copy(data, next, Value, previous.Length, Length);
@@ -126,7 +126,7 @@ namespace Ciphers
             }
             else
             {
-              previous = EncodingUtilities.CopyBytes(Value);
+              previous = Asn1Codec.PemEncodingHelper.CloneBytes(Value);
               Value = new byte[previous.Length + Length];
               Array.Copy(previous, 0, Value, 0, previous.Length);
               Array.Copy(data, next, Value, previous.Length, Length);
@@ -142,7 +142,7 @@ namespace Ciphers
         }
         else
         {
-          Value = EncodingUtilities.CopyClampedRange(data, offset, Length);
+          Value = Asn1Codec.PemEncodingHelper.CopyRange(data, offset, Length);
         }
         offset += Length;
       }

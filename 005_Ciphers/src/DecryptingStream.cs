@@ -46,14 +46,14 @@ public DecryptingStream(StreamWrapper input, byte[] password, long length) {
     MelmeTro.BeldeVio.GetInfo.InitializeHash<HashAlgorithm>(sha1, 820, '\u031D');
     ZipEntryMetadata.FinalizeTransform<HashAlgorithm>(sha1, password, 0, password.Length, 895, 854);
     byte[] passwordHash = EntrySource.F<HashAlgorithm>(sha1, 934, 901) as byte[];
-    byte[] key = EncodingUtilities.CopyClampedRange(DeriveKey(passwordHash), 0, keyBits / 8) as byte[];
+    byte[] key = Asn1Codec.PemEncodingHelper.CopyRange(DeriveKey(passwordHash), 0, keyBits / 8) as byte[];
     state.transform = AsnPublicKeyAlgorithm.i<SymmetricAlgorithm>(Cipher, key, iv, 232, 254) as ICryptoTransform;
     byte[] computedValue = state.transform.TransformFinalBlock(saltData, 0, saltData.Length);
     MelmeTro.BeldeVio.GetInfo.InitializeHash<HashAlgorithm>(sha1, 206, '\u00E7');
     HashBlockWriter.Q<HashAlgorithm>(sha1, iv, 0, iv.Length, iv, 0, 649, 745);
     ZipEntryMetadata.FinalizeTransform<HashAlgorithm>(sha1, computedValue, 0, computedValue.Length - 16, 620, 581);
     passwordHash = EntrySource.F<HashAlgorithm>(sha1, 838, 869) as byte[];
-    key = EncodingUtilities.CopyClampedRange(DeriveKey(passwordHash), 0, keyBits / 8) as byte[];
+    key = Asn1Codec.PemEncodingHelper.CopyRange(DeriveKey(passwordHash), 0, keyBits / 8) as byte[];
     state.transform = AsnPublicKeyAlgorithm.i<SymmetricAlgorithm>(Cipher, key, iv, 962, 980) as ICryptoTransform;
     state.transform.TransformBlock(value, 0, value.Length, value, 0);
       }

@@ -104,7 +104,7 @@ namespace Ciphers
 			// neither appears qop stays empty and the reply uses the form without qop.
 			if (flag2)
 			{
-				string[] options = EncodingUtilities.SplitStringTrimmed(qop, ",", true);
+				string[] options = Asn1Codec.PemEncodingHelper.SplitWithOptions(qop, ",", true);
 				qop = "";
 				for (int index = 0; index < options.Length; index++)
 				{
@@ -182,7 +182,7 @@ namespace Ciphers
 			bool flag3 = ByteConverter.EqualsIgnoreCase(qop, "auth-int");
 			if (flag3)
 			{
-				requestPart = Pbkdf2.JoinStrings(requestPart, ":", HashHex(num, EncodingUtilities.DecodeUtf8(body)), 'Ό', '΄');
+				requestPart = Pbkdf2.JoinStrings(requestPart, ":", HashHex(num, Asn1Codec.PemEncodingHelper.DecodeDefault(body)), 'Ό', '΄');
 			}
 			string text3 = MelmeTro.BeldeVio.ListFeeds.ConcatStrings(nonce, ":", 76, 55);
 			bool flag4 = AtomFeedWriter3.GetStringLength(qop, 'ʘ', 740) > 0;
@@ -190,7 +190,7 @@ namespace Ciphers
 			{
 				// Uses the current count without incrementing it, so it must match the nc just
 				// written by the header builder.
-				string count = EncodingUtilities.DecodeUtf8(EncodingUtilities.DecryptBytes(8, EncodingUtilities.IntToBytesBigEndian(this.state.Code, 4)));
+				string count = Asn1Codec.PemEncodingHelper.DecodeDefault(Asn1Codec.PemEncodingHelper.RunTransformAll(8, Asn1Codec.PemEncodingHelper.IntToBytesBigEndian(this.state.Code, 4)));
 				string[] array3 = new string[7];
 				array3[0] = text3;
 				array3[1] = count;
@@ -232,8 +232,8 @@ namespace Ciphers
 				// response, which reads the new value.
 				int count = this.state.Code + 1;
 				this.state.Code = count;
-				byte[] countBytes = EncodingUtilities.DecryptBytes(num, EncodingUtilities.IntToBytesBigEndian(count, 4));
-				header.AppendString(MelmeTro.BeldeVio.ListFeeds.ConcatStrings(", nc=", EncodingUtilities.DecodeUtf8(countBytes), 334, 309));
+				byte[] countBytes = Asn1Codec.PemEncodingHelper.RunTransformAll(num, Asn1Codec.PemEncodingHelper.IntToBytesBigEndian(count, 4));
+				header.AppendString(MelmeTro.BeldeVio.ListFeeds.ConcatStrings(", nc=", Asn1Codec.PemEncodingHelper.DecodeDefault(countBytes), 334, 309));
 				string cnonce = this.state.Hint;
 				bool flag3 = ZipEntryMetadata.EvaluateStringCondition(cnonce, "*", 438, 455);
 				if (flag3)
@@ -320,9 +320,9 @@ namespace Ciphers
 		private static string HashHex(int mode, string value)
 		{
 			byte[] data = EncodingUtilities.EncodeUtf8(value);
-			data = EncodingUtilities.DecryptBytes(mode, data);
-			data = EncodingUtilities.DecryptBytes(8, data);
-			return EncodingUtilities.DecodeUtf8(data);
+			data = Asn1Codec.PemEncodingHelper.RunTransformAll(mode, data);
+			data = Asn1Codec.PemEncodingHelper.RunTransformAll(8, data);
+			return Asn1Codec.PemEncodingHelper.DecodeDefault(data);
 		}
 
 		private static string HashPair(int mode, string first, string second)

@@ -61,7 +61,7 @@ namespace Ciphers
         if (!v)
         {
           t = ((byte[])(object)m)[0];
-          i = new BerStream(EncodingUtilities.CopyClampedRange((byte[])(object)m, 1, ((byte[])(object)m).Length - 1));
+          i = new BerStream(Asn1Codec.PemEncodingHelper.CopyRange((byte[])(object)m, 1, ((byte[])(object)m).Length - 1));
           m = (i as BerStream).ReadContent();
         }
         v = ((i as BerStream).GetFlags() & 2) == 2;

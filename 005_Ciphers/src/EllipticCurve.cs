@@ -41,7 +41,7 @@ namespace Ciphers {
             if (seed != null) {
                 // The seed is copied in and copied out again by GetSeed, so callers cannot change
                 // the stored bytes.
-                this.seed = EncodingUtilities.CopyBytes(seed);
+                this.seed = Asn1Codec.PemEncodingHelper.CloneBytes(seed);
             }
         }
 
@@ -62,7 +62,7 @@ namespace Ciphers {
 
         // returns a copy of the seed, or null
         public byte[] GetSeed() {
-            return seed == null ? null : EncodingUtilities.CopyBytes(seed);
+            return seed == null ? null : Asn1Codec.PemEncodingHelper.CloneBytes(seed);
         }
 
         public override bool Equals(object o) {

@@ -58,7 +58,7 @@ namespace Ciphers
         /// </summary>
         public void SetPayload(byte[] value)
         {
-            payload = EncodingUtilities.CopyBytes(value);
+            payload = Asn1Codec.PemEncodingHelper.CloneBytes(value);
         }
 
         public string GetName()

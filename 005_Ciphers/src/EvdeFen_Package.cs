@@ -332,7 +332,7 @@ namespace Ciphers {
                     // own, so a multi-byte UTF-8 character split across two 2048-byte reads is
                     // decoded in two halves.
                     while ((count = stream.Read(buffer)) != -1) {
-                        this.parser.ParseString(EncodingUtilities.DecodeUtf8Range(buffer, 0, count));
+                        this.parser.ParseString(Asn1Codec.PemEncodingHelper.DecodeRangeDefault(buffer, 0, count));
                     }
                     // The parser collects errors instead of throwing. Its first recorded code is
                     // raised only after the whole file has been read.

@@ -140,7 +140,7 @@ namespace Ciphers
             try
             {
                 // ASCII encoding, so characters outside ASCII will not come out as written.
-                byte[] bytes = EncodingUtilities.EncodeAscii(state.Source.ToString());
+                byte[] bytes = Asn1Codec.PemEncodingHelper.EncodeWithSpecialCharset(state.Source.ToString());
                 if (!(smi.Content == null))
                 {
                     smi.Content.Write(bytes);

@@ -44,7 +44,7 @@ namespace Ciphers {
         // recorded and no stop flagged; once any of these fails, later chunks are dropped
         // silently.
         if ((_maxItems == -1 || _itemCount < _maxItems) && _state.UserName == null && !_state.IsSecure) {
-          string data = EncodingUtilities.DecodeUtf8(xml);
+          string data = Asn1Codec.PemEncodingHelper.DecodeDefault(xml);
           _parser.WriteTextChars(data);
         }
       }

@@ -130,7 +130,7 @@ namespace Ciphers {
             // The stream may return fewer bytes than asked for, so only the bytes actually read
             // are decoded.
             length = instream.Read(bytes, 0, length);
-            val = EncodingUtilities.DecodeUtf8Range(bytes, 0, length);
+            val = Asn1Codec.PemEncodingHelper.DecodeRangeDefault(bytes, 0, length);
             return val;
         }
         private ResourcePath ResolveName(SgmlParser document, string name, string prefix) {
@@ -174,7 +174,7 @@ namespace Ciphers {
             }
             // Integers are stored big-endian. Every integer reuses the same 4-byte buffer, so an
             // instance must not read two streams at once.
-            int multi = EncodingUtilities.ReadIntBigEndian(this.buffer.Bytes, 0, 4);
+            int multi = Asn1Codec.PemEncodingHelper.ReadUnsignedIntBE(this.buffer.Bytes, 0, 4);
             return multi;
         }
         public FeedReader() {

@@ -210,7 +210,7 @@ namespace Ciphers {
                     transcoder.Process(2);
                 } catch (CodecException) {
                 }
-                this.authorization = EncodingUtilities.DecodeSystemText(transcoder.L());
+                this.authorization = Asn1Codec.PemEncodingHelper.DecodeAsciiText(transcoder.L());
             }
         }
 

@@ -54,7 +54,7 @@ namespace Ciphers
 
 			try
 			{
-				data = EncodingUtilities.EncodeAscii(MIRORELItemSorter.ConvertToString<object>(contentsVar, 434, 429));
+				data = Asn1Codec.PemEncodingHelper.EncodeWithSpecialCharset(MIRORELItemSorter.ConvertToString<object>(contentsVar, 434, 429));
 
 				if (context.Content != null)
 				{

@@ -100,7 +100,7 @@ namespace Ciphers {
 						while (((fread = fin.Read(fbuff)) > 0)) {
 							fms.Append(fbuff, 0, fread);
 						}
-						x.WriteTextChars(EncodingUtilities.DecodeNullTerminated(fms.ToArray()));
+						x.WriteTextChars(Asn1Codec.PemEncodingHelper.DecodeTrimmedNull(fms.ToArray()));
 						x.SetXPath("/MelmeTroGlobalProfile/");
 						int index = 1;
 						while ((index <= x.documentRoot.ChildCount())) {
@@ -165,7 +165,7 @@ namespace Ciphers {
 					}
 					xml = (xml + "</MelmeTroGlobalProfile>");
 					fout = new FileStreamWrapper(configPath, false);
-					byte[] fbuff = EncodingUtilities.EncodeAscii(xml);
+					byte[] fbuff = Asn1Codec.PemEncodingHelper.EncodeWithSpecialCharset(xml);
 					fout.WriteRange(fbuff, 0, fbuff.Length);
 					if ((HttpContext.Current != null)) {
 						HttpContext.Current.Application.Set(RootElementName, profile);

@@ -79,14 +79,14 @@ namespace Ciphers
 		}
 		// With no encoding given, the bytes are decoded as UTF-8; otherwise the named charset is
 		// used.
-		if (EncodingUtilities.IsNullOrEmpty(encoding))
+		if (Asn1Codec.PemEncodingHelper.IsNullOrZeroLength(encoding))
 		{
-			System.Collections.Generic.IEnumerable<char> v = EncodingUtilities.DecodeUtf8(((ByteBuffer) buffer).B());
+			System.Collections.Generic.IEnumerable<char> v = Asn1Codec.PemEncodingHelper.DecodeDefault(((ByteBuffer) buffer).B());
 			return v as string;
 		}
 		else
 		{
-			System.Collections.Generic.IEnumerable<char> u = EncodingUtilities.DecodeFullWithCharset(((ByteBuffer) buffer).B(), encoding);
+			System.Collections.Generic.IEnumerable<char> u = Asn1Codec.PemEncodingHelper.DecodeWithCharsetStrict(((ByteBuffer) buffer).B(), encoding);
 			return u as string;
 		}
 	}

@@ -102,13 +102,13 @@ namespace Ciphers
       {
         // The file name is encoded with the chosen charset, or UTF-8 when none is set, then
         // zero-terminated.
-        object result = EncodingUtilities.IsNullOrEmpty(this.nameInfo.Value) ? EncodingUtilities.EncodeUtf8(this.nameInfo.Key) : EncodingUtilities.EncodeWithCharset(this.nameInfo.Key, this.nameInfo.Value);
+        object result = Asn1Codec.PemEncodingHelper.IsNullOrZeroLength(this.nameInfo.Value) ? EncodingUtilities.EncodeUtf8(this.nameInfo.Key) : Asn1Codec.PemEncodingHelper.EncodeWithCharset(this.nameInfo.Key, this.nameInfo.Value);
         this.rangeEncoder.ReadChunk((byte[]) result, 0, ((object) result as byte[]).Length);
         this.rangeEncoder.SetPriority(0);
       }
       if (AtomFeedWriter3.GetStringLength<string>(Label2, 'r', 14) > 0)
       {
-        System.Array result = EncodingUtilities.IsNullOrEmpty(this.nameInfo.Value) ? EncodingUtilities.EncodeUtf8(Label2) : EncodingUtilities.EncodeWithCharset(Label2, this.nameInfo.Value);
+        System.Array result = Asn1Codec.PemEncodingHelper.IsNullOrZeroLength(this.nameInfo.Value) ? EncodingUtilities.EncodeUtf8(Label2) : Asn1Codec.PemEncodingHelper.EncodeWithCharset(Label2, this.nameInfo.Value);
         this.rangeEncoder.ReadChunk((byte[]) result, 0, ((object) result as byte[]).Length);
         this.rangeEncoder.SetPriority(0);
       }

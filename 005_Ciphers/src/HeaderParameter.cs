@@ -47,7 +47,7 @@ namespace Ciphers {
         /// collected under the charset e, and the language g is not used.
         /// </summary>
         private static string DecodeExtendedValue(string b, string e, string g) {
-            byte[] i = EncodingUtilities.EncodeSystemBytes(b) as byte[];
+            byte[] i = Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(b) as byte[];
             ByteBuffer k = new ByteBuffer();
             k.H(e);
             int l = 0;

@@ -281,7 +281,7 @@ namespace Ciphers
 						{
 							byte[] value3 = HeadersFrame.EncodeInteger(AtomFeedWriter3.GetStringLength<string>(name, 'Ϋ', 983), 7);
 							buffer.WriteBytes(value3);
-							buffer.WriteBytes(EncodingUtilities.EncodeAscii(name));
+							buffer.WriteBytes(Asn1Codec.PemEncodingHelper.EncodeWithSpecialCharset(name));
 						}
 					}
 					bool flag4 = _isWithHuffmanCoding;
@@ -298,7 +298,7 @@ namespace Ciphers
 					{
 						byte[] value4 = HeadersFrame.EncodeInteger(AtomFeedWriter3.GetStringLength<string>(value, 'ȴ', 584), 7);
 						buffer.WriteBytes(value4);
-						buffer.WriteBytes(EncodingUtilities.EncodeAscii(value));
+						buffer.WriteBytes(Asn1Codec.PemEncodingHelper.EncodeWithSpecialCharset(value));
 					}
 				}
 			}
@@ -318,7 +318,7 @@ namespace Ciphers
 			}
 			else
 			{
-				result = EncodingUtilities.DecodeNullTerminated(_myInputByteBuffer.ReadBytesOf(k));
+				result = Asn1Codec.PemEncodingHelper.DecodeTrimmedNull(_myInputByteBuffer.ReadBytesOf(k));
 			}
 			return result;
 		}

@@ -109,7 +109,7 @@ namespace Ciphers
         {
             try
             {
-                object bytes = EncodingUtilities.EncodeAscii(MelmeTro.FeedOps.MIRORELItemSorter.ConvertToString<object>(this.sb, 832, 863));
+                object bytes = Asn1Codec.PemEncodingHelper.EncodeWithSpecialCharset(MelmeTro.FeedOps.MIRORELItemSorter.ConvertToString<object>(this.sb, 832, 863));
                 if (context.Content != null)
                 {
                     context.Content.fT((byte[])bytes);

@@ -79,7 +79,7 @@ namespace Ciphers {
             // The file is copied in blocks of at most 10240 bytes; only the bytes actually read
             // are passed on, so a final short block is not padded.
             while ((read = reader.ReadBlock(buffer, 0, 10240)) > 0) {
-              output.Write(EncodingUtilities.CopyClampedRange(buffer, 0, read));
+              output.Write(Asn1Codec.PemEncodingHelper.CopyRange(buffer, 0, read));
             }
           }
           finally {

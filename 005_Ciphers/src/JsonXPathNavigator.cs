@@ -525,7 +525,7 @@ namespace Ciphers
 
 		public string GetTextRange(int start, int end)
 		{
-			return EncodingUtilities.SubstringRange(lastOutput, start, end);
+			return Asn1Codec.PemEncodingHelper.SubstringRange(lastOutput, start, end);
 		}
 
 		public string GetSortedText()
@@ -538,7 +538,7 @@ namespace Ciphers
 			// returned from the value's first character to its end.
 			if (state.HasData && resultNode.TextBuffer.Length <= 0 && resultNode.Ordinal > resultNode.Depth)
 			{
-				return EncodingUtilities.SubstringRange(lastOutput, resultNode.Ordinal, resultNode.Position);
+				return Asn1Codec.PemEncodingHelper.SubstringRange(lastOutput, resultNode.Ordinal, resultNode.Position);
 			}
 			return MelmeTro.FeedOps.MIRORELItemSorter.ConvertToString<object>(resultNode.TextBuffer, 138, 149);
 		}
@@ -565,7 +565,7 @@ namespace Ciphers
 				// Example: with 100 buffered characters and Length 90, characters 89 to 99 are
 				// kept, Length becomes 1 and Index becomes 11.
 				TextBuilder builder = new TextBuilder();
-				builder.AppendString(EncodingUtilities.SubstringFrom(lastOutput, state.Length - 1));
+				builder.AppendString(Asn1Codec.PemEncodingHelper.SubstringFrom(lastOutput, state.Length - 1));
 				state.Length = 1;
 				state.Index = builder.Length;
 				builder.AppendString(text);
@@ -1119,19 +1119,19 @@ namespace Ciphers
 			}
 			if (!state.IsPadded)
 			{
-				return EncodingUtilities.SubstringRange(text, start, end);
+				return Asn1Codec.PemEncodingHelper.SubstringRange(text, start, end);
 			}
 			int escape = IndexOfChar('\\', text, start, end);
 			if (escape < 0)
 			{
-				return EncodingUtilities.SubstringRange(text, start, end);
+				return Asn1Codec.PemEncodingHelper.SubstringRange(text, start, end);
 			}
 			TextBuilder builder = new TextBuilder();
 			while (escape >= 0)
 			{
 				if (start < escape)
 				{
-					builder.AppendString(EncodingUtilities.SubstringRange(text, start, escape));
+					builder.AppendString(Asn1Codec.PemEncodingHelper.SubstringRange(text, start, escape));
 				}
 				escape++;
 				start = escape + 1;
@@ -1168,8 +1168,8 @@ namespace Ciphers
 						if (escape + 4 < end)
 						{
 							byte[] bytes = new byte[2];
-							bytes[0] = (byte)(ExpandedKeyModeTransform.ParseInt<string>(EncodingUtilities.SubstringRange(text, escape + 1, escape + 3), NumberStyles.HexNumber, 390, 416) & 255);
-							bytes[1] = (byte)(ExpandedKeyModeTransform.ParseInt<string>(EncodingUtilities.SubstringRange(text, escape + 3, escape + 5), NumberStyles.HexNumber, 585, 623) & 255);
+							bytes[0] = (byte)(ExpandedKeyModeTransform.ParseInt<string>(Asn1Codec.PemEncodingHelper.SubstringRange(text, escape + 1, escape + 3), NumberStyles.HexNumber, 390, 416) & 255);
+							bytes[1] = (byte)(ExpandedKeyModeTransform.ParseInt<string>(Asn1Codec.PemEncodingHelper.SubstringRange(text, escape + 3, escape + 5), NumberStyles.HexNumber, 585, 623) & 255);
 							builder.AppendChar((char)((bytes[0] & 255) << 8 | bytes[1] & 255));
 							// start was already set past the 'u'. Adding 4 skips the hex digits.
 							start += 4;
@@ -1190,7 +1190,7 @@ namespace Ciphers
 			}
 			if (start < end)
 			{
-				builder.AppendString(EncodingUtilities.SubstringRange(text, start, end));
+				builder.AppendString(Asn1Codec.PemEncodingHelper.SubstringRange(text, start, end));
 			}
 			return builder.ToString();
 		}
@@ -1298,7 +1298,7 @@ namespace Ciphers
 		/// </summary>
 		private string GetToken()
 		{
-			return EncodingUtilities.SubstringRange(lastOutput, state.Length, state.Index - 1);
+			return Asn1Codec.PemEncodingHelper.SubstringRange(lastOutput, state.Length, state.Index - 1);
 		}
 
 		/// <summary>

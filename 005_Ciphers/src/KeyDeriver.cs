@@ -168,7 +168,7 @@ namespace Ciphers {
 
                                                 // The result grows by one whole digest per pass and
                                                 // is cut to the requested length after the loop.
-                                                byte[] previous = EncodingUtilities.CopyBytes(result);
+                                                byte[] previous = Asn1Codec.PemEncodingHelper.CloneBytes(result);
                                                 result = new byte[previous.Length + digest.Length];
                                                 ArrayUtil.Copy(previous, 0, result, 0, previous.Length);
                                                 ArrayUtil.Copy(digest, 0, result, previous.Length, digest.Length);

@@ -27,31 +27,31 @@ namespace Ciphers
         /// </summary>
         public static System.Security.Cryptography.HashAlgorithm CreateNamed(string name)
         {
-            if (EncodingUtilities.EqualsOrdinalIgnoreCase(name, "HMACSHA1"))
+            if (Asn1Codec.PemEncodingHelper.EqualsIgnoreCase(name, "HMACSHA1"))
             {
                 return new Sha1Hash();
             }
-            else if (EncodingUtilities.EqualsOrdinalIgnoreCase(name, "HMACMD5"))
+            else if (Asn1Codec.PemEncodingHelper.EqualsIgnoreCase(name, "HMACMD5"))
             {
                 return new Md5Algorithm();
             }
-            else if (EncodingUtilities.EqualsOrdinalIgnoreCase(name, "HMACSHA224"))
+            else if (Asn1Codec.PemEncodingHelper.EqualsIgnoreCase(name, "HMACSHA224"))
             {
                 return new Sha224Hash();
             }
-            else if (EncodingUtilities.EqualsOrdinalIgnoreCase(name, "HMACSHA256"))
+            else if (Asn1Codec.PemEncodingHelper.EqualsIgnoreCase(name, "HMACSHA256"))
             {
                 return new Sha256Hash();
             }
-            else if (EncodingUtilities.EqualsOrdinalIgnoreCase(name, "HMACSHA384"))
+            else if (Asn1Codec.PemEncodingHelper.EqualsIgnoreCase(name, "HMACSHA384"))
             {
                 return new Sha384Hash();
             }
-            else if (EncodingUtilities.EqualsOrdinalIgnoreCase(name, "HMACSHA512"))
+            else if (Asn1Codec.PemEncodingHelper.EqualsIgnoreCase(name, "HMACSHA512"))
             {
                 return new Sha512Hash();
             }
-            else if (EncodingUtilities.EqualsOrdinalIgnoreCase(name, "HMACRIPEMD160"))
+            else if (Asn1Codec.PemEncodingHelper.EqualsIgnoreCase(name, "HMACRIPEMD160"))
             {
                 return new RipemdAlgorithm();
             }
@@ -87,31 +87,31 @@ namespace Ciphers
         /// </summary>
         public void ConfigureHash(string name)
         {
-            if (EncodingUtilities.EqualsOrdinalIgnoreCase(name, "SHA1"))
+            if (Asn1Codec.PemEncodingHelper.EqualsIgnoreCase(name, "SHA1"))
             {
                 blockSize = 64;
             }
-            else if (EncodingUtilities.EqualsOrdinalIgnoreCase(name, "SHA224"))
+            else if (Asn1Codec.PemEncodingHelper.EqualsIgnoreCase(name, "SHA224"))
             {
                 blockSize = 64;
             }
-            else if (EncodingUtilities.EqualsOrdinalIgnoreCase(name, "SHA256"))
+            else if (Asn1Codec.PemEncodingHelper.EqualsIgnoreCase(name, "SHA256"))
             {
                 blockSize = 64;
             }
-            else if (EncodingUtilities.EqualsOrdinalIgnoreCase(name, "SHA384"))
+            else if (Asn1Codec.PemEncodingHelper.EqualsIgnoreCase(name, "SHA384"))
             {
                 blockSize = 128;
             }
-            else if (EncodingUtilities.EqualsOrdinalIgnoreCase(name, "SHA512"))
+            else if (Asn1Codec.PemEncodingHelper.EqualsIgnoreCase(name, "SHA512"))
             {
                 blockSize = 128;
             }
-            else if (EncodingUtilities.EqualsOrdinalIgnoreCase(name, "MD5"))
+            else if (Asn1Codec.PemEncodingHelper.EqualsIgnoreCase(name, "MD5"))
             {
                 blockSize = 64;
             }
-            else if (EncodingUtilities.EqualsOrdinalIgnoreCase(name, "RIPEMD160"))
+            else if (Asn1Codec.PemEncodingHelper.EqualsIgnoreCase(name, "RIPEMD160"))
             {
                 blockSize = 64;
             }

@@ -66,12 +66,12 @@ namespace Ciphers
 				// that charset to the known list.
 				case 1:
 					{
-						this.subType = EncodingUtilities.Iso2022JpName;
+						this.subType = Asn1Codec.PemEncodingHelper.Iso2022JpName;
 						this.mainType = "";
 
 						this.charsets.AddItem("");
 						this.charsets.AddItem("US-ASCII");
-						this.charsets.AddItem(EncodingUtilities.Iso2022JpName);
+						this.charsets.AddItem(Asn1Codec.PemEncodingHelper.Iso2022JpName);
 						break;
 					}
 			}
@@ -232,7 +232,7 @@ namespace Ciphers
 					{
 						// Each whitespace char flushes the current word and starts the next word,
 						// so a break can only land before a blank.
-						num = AppendWrapped(buffer, EncodingUtilities.EncodeSystemBytes(MIRORELItemSorter.ConvertToString<object>(str, 568, 551)), num, maxLength);
+						num = AppendWrapped(buffer, Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(MIRORELItemSorter.ConvertToString<object>(str, 568, 551)), num, maxLength);
 						str = new TextBuilder(Sha256Hash.ConcatPair<object, object>((object)ch, "", '̏', '\u0378'));
 					}
 					else
@@ -241,7 +241,7 @@ namespace Ciphers
 					}
 				}
 
-				AppendWrapped(buffer, EncodingUtilities.EncodeSystemBytes(MIRORELItemSorter.ConvertToString<object>(str, 47, 48)), num, maxLength);
+				AppendWrapped(buffer, Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(MIRORELItemSorter.ConvertToString<object>(str, 47, 48)), num, maxLength);
 			}
 			else
 			{
@@ -268,8 +268,8 @@ namespace Ciphers
 					iso2022PS.g(ProtocolConstants.SpaceBytes);
 				}
 
-				byte[] textBytes = EncodingUtilities.EncodeSystemBytes(Pbkdf2.JoinStrings<string, string, string>("=?", charset, "?B?", 'ē', 'ě'));
-				byte[] endBytes = EncodingUtilities.EncodeSystemBytes("?=");
+				byte[] textBytes = Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(Pbkdf2.JoinStrings<string, string, string>("=?", charset, "?B?", 'ē', 'ě'));
+				byte[] endBytes = Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin("?=");
 
 				int textBytesLen = textBytes.Length + endBytes.Length;
 
@@ -310,7 +310,7 @@ namespace Ciphers
 							fieldLen -= 2;
 						}
 
-						encoder.M(EncodingUtilities.EncodeWithCharset(ByteConverter.Substring(text, escByteCount, fieldLen), charset));
+						encoder.M(Asn1Codec.PemEncodingHelper.EncodeWithCharset(ByteConverter.Substring(text, escByteCount, fieldLen), charset));
 						encoder.DecodeMode();
 
 						byte[] bytes = encoder.L();
@@ -438,7 +438,7 @@ namespace Ciphers
 			out_str += inclosed_str;
 			EncodeWord(encstr, out_str, prev_cs, linestart_cs, bufSize);
 
-			string o = EncodingUtilities.DecodeSystemText(encstr.B());
+			string o = Asn1Codec.PemEncodingHelper.DecodeAsciiText(encstr.B());
 
 			return o;
 		}
@@ -529,12 +529,12 @@ namespace Ciphers
 						enc = AssemblyCache.w<string>(enc, '_', ' ', 929, 1000);
 					}
 
-					tk.t(EncodingUtilities.EncodeSystemBytes(enc));
+					tk.t(Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(enc));
 
 					tk.Q(textType);
 					tk.Process(1);
 
-					so = ListFeeds.ConcatStrings<string, string>(so, EncodingUtilities.DecodeFullWithCharset(tk.UpdateEndTicks(), charset), 176, 203);
+					so = ListFeeds.ConcatStrings<string, string>(so, Asn1Codec.PemEncodingHelper.DecodeWithCharsetStrict(tk.UpdateEndTicks(), charset), 176, 203);
 				}
 				catch (Exception)
 				{
@@ -587,7 +587,7 @@ namespace Ciphers
 
 				try
 				{
-					data_str += EncodingUtilities.DecodeFullWithCharset(EncodingUtilities.EncodeSystemBytes(ByteConverter.Substring(so, chPos, pos)), EncodingUtilities.Iso2022JpName);
+					data_str += Asn1Codec.PemEncodingHelper.DecodeWithCharsetStrict(Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(ByteConverter.Substring(so, chPos, pos)), Asn1Codec.PemEncodingHelper.Iso2022JpName);
 				}
 				catch (Exception)
 				{
@@ -608,19 +608,19 @@ namespace Ciphers
 
 		internal string GetStringFromBytes(byte[] buf, int offset, int len)
 		{
-			string text = this.mainType != null && AtomFeedWriter3.GetStringLength<string>(this.mainType, 'ˉ', 693) > 0 ? EncodingUtilities.DecodeRangeWithCharset(buf, offset, len, this.mainType) : EncodingUtilities.DecodeUtf8Range(buf, offset, len);
+			string text = this.mainType != null && AtomFeedWriter3.GetStringLength<string>(this.mainType, 'ˉ', 693) > 0 ? Asn1Codec.PemEncodingHelper.DecodeRangeWithCharset(buf, offset, len, this.mainType) : Asn1Codec.PemEncodingHelper.DecodeRangeDefault(buf, offset, len);
 			return text;
 		}
 
 		internal string ReadBytesAsString(byte[] buf)
 		{
-			string text = this.mainType != null && AtomFeedWriter3.GetStringLength<string>(this.mainType, '.', 82) > 0 ? EncodingUtilities.DecodeFullWithCharset(buf, this.mainType) : EncodingUtilities.DecodeUtf8(buf);
+			string text = this.mainType != null && AtomFeedWriter3.GetStringLength<string>(this.mainType, '.', 82) > 0 ? Asn1Codec.PemEncodingHelper.DecodeWithCharsetStrict(buf, this.mainType) : Asn1Codec.PemEncodingHelper.DecodeDefault(buf);
 			return text;
 		}
 
 		internal byte[] GetBytes(string str)
 		{
-			byte[] buf = this.subType != null && AtomFeedWriter3.GetStringLength<string>(this.subType, 'Ϸ', 907) > 0 ? EncodingUtilities.EncodeWithCharset(str, this.subType) : EncodingUtilities.EncodeUtf8(str);
+			byte[] buf = this.subType != null && AtomFeedWriter3.GetStringLength<string>(this.subType, 'Ϸ', 907) > 0 ? Asn1Codec.PemEncodingHelper.EncodeWithCharset(str, this.subType) : EncodingUtilities.EncodeUtf8(str);
 			return buf;
 		}
 
@@ -663,7 +663,7 @@ namespace Ciphers
 				this.mainType = ByteConverter.Substring(this.mainType, 0, this.mainType.Length - 1);
 			}
 
-			this.mainType = EncodingUtilities.ResolveCharsetName(this.mainType);
+			this.mainType = Asn1Codec.PemEncodingHelper.ResolveEncodingName(this.mainType);
 		}
 
 		/// <summary>
@@ -675,9 +675,9 @@ namespace Ciphers
 
 			int posCrLf;
 
-			byte[] smtpPeriodInBeginningStart = EncodingUtilities.EncodeSystemBytes(".");
+			byte[] smtpPeriodInBeginningStart = Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(".");
 
-			byte[] vbCrLf = EncodingUtilities.EncodeSystemBytes("\n.");
+			byte[] vbCrLf = Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin("\n.");
 			ByteBuffer data_stream = new ByteBuffer();
 
 			if (인코딩스트림.aN(smtpPeriodInBeginningStart) == 0)

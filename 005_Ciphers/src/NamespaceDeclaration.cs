@@ -105,7 +105,7 @@ namespace Ciphers
 		/// </summary>
 		public bool IsSameValue(string s)
 		{
-			bool rv = (EncodingUtilities.EqualsOrdinalIgnoreCase(this.valueHolder.Text, s));
+			bool rv = (Asn1Codec.PemEncodingHelper.EqualsIgnoreCase(this.valueHolder.Text, s));
 			return (rv);
 		}
 	}

@@ -2295,7 +2295,7 @@ namespace Ciphers
             string json = "{\"name\":\"" + StringEscaper.Escape(Title) + "\",";
             json = json + "\"description\":\"" + StringEscaper.Escape(GetDescription()) + "\",";
             json = json + "\"methods\":[";
-            string[] methods = EncodingUtilities.SplitString(Methods, ",", true, false);
+            string[] methods = Asn1Codec.PemEncodingHelper.SplitString(Methods, ",", true, false);
             for (int index = 0; (index < methods.Length); index = (index + 1))
             {
                 if ((index > 0))

@@ -62,7 +62,7 @@ namespace Ciphers
 			}
 			else
 			{
-				this.SetBuffer(EncodingUtilities.CopyClampedRange(data, offset, count));
+				this.SetBuffer(Asn1Codec.PemEncodingHelper.CopyRange(data, offset, count));
 			}
 		}
 
@@ -134,7 +134,7 @@ namespace Ciphers
 
 		public byte[] GetSegment(int index, int count)
 		{
-			byte[] segment = EncodingUtilities.CopyClampedRange(this.Buffer, index, count);
+			byte[] segment = Asn1Codec.PemEncodingHelper.CopyRange(this.Buffer, index, count);
 			return segment;
 		}
 
@@ -194,7 +194,7 @@ namespace Ciphers
 			}
 			else
 			{
-				result = EncodingUtilities.CopyClampedRange(this.Buffer, 0, Limit);
+				result = Asn1Codec.PemEncodingHelper.CopyRange(this.Buffer, 0, Limit);
 			}
 
 			return result;
@@ -208,7 +208,7 @@ namespace Ciphers
 
 		public byte[] ToArrayFrom(int index)
 		{
-			byte[] result = EncodingUtilities.CopyClampedRange(this.Buffer, index, Limit - index);
+			byte[] result = Asn1Codec.PemEncodingHelper.CopyRange(this.Buffer, index, Limit - index);
 			return result;
 		}
 
@@ -327,7 +327,7 @@ namespace Ciphers
 
 		public void WriteEncodedString(string text, string charset)
 		{
-			WriteBlock(EncodingUtilities.EncodeWithCharset(text, charset));
+			WriteBlock(Asn1Codec.PemEncodingHelper.EncodeWithCharset(text, charset));
 		}
 
 		public void WriteString(string text)
@@ -409,7 +409,7 @@ namespace Ciphers
 				throw new CodecException(0, "Could not find null terminator for string.");
 			}
 
-			string text = EncodingUtilities.DecodeUtf8Range(this.Buffer, Position, end - Position);
+			string text = Asn1Codec.PemEncodingHelper.DecodeRangeDefault(this.Buffer, Position, end - Position);
 			// Skips the terminator byte.
 			Position = end + 1;
 			return text;
@@ -462,13 +462,13 @@ namespace Ciphers
 
 		public string ReadEncodedString(string charset)
 		{
-			string text = EncodingUtilities.DecodeFullWithCharset(ReadBlock(), charset);
+			string text = Asn1Codec.PemEncodingHelper.DecodeWithCharsetStrict(ReadBlock(), charset);
 			return text;
 		}
 
 		public string ReadDefaultString()
 		{
-			string text = EncodingUtilities.DecodeUtf8(ReadBlock());
+			string text = Asn1Codec.PemEncodingHelper.DecodeDefault(ReadBlock());
 			return text;
 		}
 

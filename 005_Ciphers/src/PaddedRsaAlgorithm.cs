@@ -270,7 +270,7 @@ namespace Ciphers
             Array.Copy(decrypted, 0, encoded, keyLength - decrypted.Length, decrypted.Length);
             ByteTransform mgf = new Pbkdf1DeriveBytes();
             // An MGF hash name that cannot be set is ignored, and the MGF keeps its default hash.
-            if (!EncodingUtilities.IsNullOrEmpty(mgfHashName))
+            if (!Asn1Codec.PemEncodingHelper.IsNullOrZeroLength(mgfHashName))
             {
                 try
                 {
@@ -529,7 +529,7 @@ namespace Ciphers
             db[position++] = 1;
             Array.Copy(data, 0, db, position, data.Length);
             ByteTransform mgf = new Pbkdf1DeriveBytes();
-            if (!EncodingUtilities.IsNullOrEmpty(mgfHashName))
+            if (!Asn1Codec.PemEncodingHelper.IsNullOrZeroLength(mgfHashName))
             {
                 try
                 {

@@ -238,7 +238,7 @@ namespace Ciphers
 
 			try
 			{
-				data = EncodingUtilities.EncodeAscii(MIRORELItemSorter.ConvertToString<object>(output, 965, 986));
+				data = Asn1Codec.PemEncodingHelper.EncodeWithSpecialCharset(MIRORELItemSorter.ConvertToString<object>(output, 965, 986));
 
 				if (context.Content != null)
 				{

@@ -59,7 +59,7 @@ namespace Ciphers
 		/// </summary>
 		public static bool IsValidPath(string path)
 		{
-			bool flag = EncodingUtilities.IsNullOrEmpty(path);
+			bool flag = Asn1Codec.PemEncodingHelper.IsNullOrZeroLength(path);
 			bool flag2;
 			if (flag)
 			{
@@ -141,7 +141,7 @@ namespace Ciphers
 							flag = num3 - num > 0;
 							if (flag)
 							{
-								FinallyElement.AppendItem<object, ArrayList>(obj as ObjectList, EncodingUtilities.SubstringRange(path, num, num3), 95, '\u001a');
+								FinallyElement.AppendItem<object, ArrayList>(obj as ObjectList, Asn1Codec.PemEncodingHelper.SubstringRange(path, num, num3), 95, '\u001a');
 							}
 						}
 						num = num3 + 1;
@@ -150,7 +150,7 @@ namespace Ciphers
 						flag = num3 - num > 0;
 						if (flag)
 						{
-							FinallyElement.AppendItem<object, ArrayList>(obj as ObjectList, EncodingUtilities.SubstringRange(path, num, num3), 509, 'Ƹ');
+							FinallyElement.AppendItem<object, ArrayList>(obj as ObjectList, Asn1Codec.PemEncodingHelper.SubstringRange(path, num, num3), 509, 'Ƹ');
 						}
 						// Start stays on '[' so the bracket is kept in the part.
 						num = num3;
@@ -164,11 +164,11 @@ namespace Ciphers
 						flag = c == '\'';
 						if (flag)
 						{
-							FinallyElement.AppendItem<object, ArrayList>(obj as ObjectList, EncodingUtilities.SubstringRange(path, num + 2, num3 - 1), 474, 'Ɵ');
+							FinallyElement.AppendItem<object, ArrayList>(obj as ObjectList, Asn1Codec.PemEncodingHelper.SubstringRange(path, num + 2, num3 - 1), 474, 'Ɵ');
 						}
 						else
 						{
-							FinallyElement.AppendItem<object, ArrayList>((ObjectList)obj, EncodingUtilities.SubstringRange(path, num, num3 + 1), 361, 'Ĭ');
+							FinallyElement.AppendItem<object, ArrayList>((ObjectList)obj, Asn1Codec.PemEncodingHelper.SubstringRange(path, num, num3 + 1), 361, 'Ĭ');
 						}
 						num = num3 + 1;
 						break;
@@ -180,7 +180,7 @@ namespace Ciphers
 				flag = num < num2;
 				if (flag)
 				{
-					(obj as ObjectList).Add(EncodingUtilities.SubstringFrom(path, num));
+					(obj as ObjectList).Add(Asn1Codec.PemEncodingHelper.SubstringFrom(path, num));
 				}
 				arrayList = obj as ObjectList;
 			}

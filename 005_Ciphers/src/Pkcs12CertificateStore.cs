@@ -21,13 +21,13 @@ namespace Ciphers
 		public override void WriteEntry(int storeType, byte[] data, string password)
 		{
 			KeyType = password;
-			RawPublicData = EncodingUtilities.CopyBytes(data);
+			RawPublicData = Asn1Codec.PemEncodingHelper.CloneBytes(data);
 			StoreKind = storeType;
 			// Store kind 2 means data holds a null-terminated file path. An unreadable or empty
 			// file, or empty inline data, leaves the store without entries and raises no error.
 			if (storeType == 2)
 			{
-				object fileData = CertificateHelper.ReadFileBytes(EncodingUtilities.DecodeNullTerminated(data));
+				object fileData = CertificateHelper.ReadFileBytes(Asn1Codec.PemEncodingHelper.DecodeTrimmedNull(data));
 				if ((byte[])fileData == null || (fileData as byte[]).Length == 0)
 				{
 					return;
@@ -40,9 +40,9 @@ namespace Ciphers
 			}
 			// Input made only of ASCII bytes goes through EncryptBytes(1, ...) before parsing, so
 			// textual input is transformed first while binary DER goes straight to the parser.
-			if (!EncodingUtilities.ContainsNonAsciiByte(data))
+			if (!Asn1Codec.PemEncodingHelper.ContainsNonAscii(data))
 			{
-				data = EncodingUtilities.EncryptBytes(1, data);
+				data = Asn1Codec.PemEncodingHelper.RunTransform(1, data);
 			}
 			try
 			{
@@ -139,11 +139,11 @@ namespace Ciphers
 					{
 						// The key id octets are read as a big-endian integer and returned as
 						// decimal text, e.g. bytes 01 02 give "258".
-						return "" + EncodingUtilities.ReadIntBigEndian((byte[])value, 0, ((byte[])value).Length);
+						return "" + Asn1Codec.PemEncodingHelper.ReadUnsignedIntBE((byte[])value, 0, ((byte[])value).Length);
 					}
 					if (oid == "1.2.840.113549.1.9.20" && element.Tag == 30)
 					{
-						string result = EncodingUtilities.DecodeFullWithCharset((byte[])value, "UTF-16BE");
+						string result = Asn1Codec.PemEncodingHelper.DecodeWithCharsetStrict((byte[])value, "UTF-16BE");
 						// Trailing NUL characters left by UTF-16BE BMPString names are trimmed.
 						while (result.Length > 0 && result[result.Length - 1] == 0)
 						{
@@ -175,7 +175,7 @@ namespace Ciphers
 				{
 					selected = entry;
 				}
-				if (EncodingUtilities.ArraysEqual(rawData, this.GetRawData((CertificateChoice)entry.Certificate)))
+				if (Asn1Codec.PemEncodingHelper.BytesEqual(rawData, this.GetRawData((CertificateChoice)entry.Certificate)))
 				{
 					selected = entry;
 				}
@@ -314,11 +314,11 @@ namespace Ciphers
 
 				if (this.keyAlgorithm == "1.2.840.113549.1.1.1")
 				{
-					result = EncodingUtilities.DecodeUtf8(EncodingUtilities.ExtractPemBody(array, "RSA PRIVATE KEY"));
+					result = Asn1Codec.PemEncodingHelper.DecodeDefault(Asn1Codec.PemEncodingHelper.WrapPemLabel(array, "RSA PRIVATE KEY"));
 				}
 				else if (this.keyAlgorithm == "1.2.840.10040.4.1")
 				{
-					result = EncodingUtilities.DecodeUtf8(EncodingUtilities.ExtractPemBody(array, "DSA PRIVATE KEY"));
+					result = Asn1Codec.PemEncodingHelper.DecodeDefault(Asn1Codec.PemEncodingHelper.WrapPemLabel(array, "DSA PRIVATE KEY"));
 				}
 				else
 				{
@@ -351,7 +351,7 @@ namespace Ciphers
 			this.keyAlgorithm = ((SignedDataCodec)obj).BodySection.Core.P;
 			if (this.keyAlgorithm == "1.2.840.113549.1.1.1")
 			{
-				byte[] array2 = EncodingUtilities.CopyBytes(((SignedDataCodec)obj).TrailerSection.Value);
+				byte[] array2 = Asn1Codec.PemEncodingHelper.CloneBytes(((SignedDataCodec)obj).TrailerSection.Value);
 				obj = new SignedDataCodec
 				{
 					HeaderSection =
@@ -370,11 +370,11 @@ namespace Ciphers
 						Value = array2
 					}
 				};
-				return EncodingUtilities.CopyBytes((byte[])((SignedDataCodec)obj).DecodeValue());
+				return Asn1Codec.PemEncodingHelper.CloneBytes((byte[])((SignedDataCodec)obj).DecodeValue());
 			}
 			if (this.keyAlgorithm == "1.2.840.10040.4.1")
 			{
-				return EncodingUtilities.CopyBytes(array);
+				return Asn1Codec.PemEncodingHelper.CloneBytes(array);
 			}
 			return null;
 		}
@@ -492,7 +492,7 @@ namespace Ciphers
 				CertificateChoice certificate = (CertificateChoice)(object)((SignerEntry)this.Entries.Get(i)).Certificate;
 				// The last argument says whether a key entry has an alias equal to this
 				// certificate's local key id.
-				manager.LogStoreEntry(EncodingUtilities.ExtractPemBody(this.GetRawData(certificate), "CERTIFICATE"), CertificateStore2.GetSubject(certificate), GetIssuer(certificate), GetSubjectKeyHash(certificate), this.Contains(((SignerEntry)this.Entries.Get(i)).Fingerprint));
+				manager.LogStoreEntry(Asn1Codec.PemEncodingHelper.WrapPemLabel(this.GetRawData(certificate), "CERTIFICATE"), CertificateStore2.GetSubject(certificate), GetIssuer(certificate), GetSubjectKeyHash(certificate), this.Contains(((SignerEntry)this.Entries.Get(i)).Fingerprint));
 			}
 		}
 		
@@ -514,7 +514,7 @@ namespace Ciphers
 				{
 					selected = entry;
 				}
-				if (EncodingUtilities.ArraysEqual(rawData, this.GetRawData((CertificateChoice)entry.Certificate)))
+				if (Asn1Codec.PemEncodingHelper.BytesEqual(rawData, this.GetRawData((CertificateChoice)entry.Certificate)))
 				{
 					selected = entry;
 				}
@@ -535,13 +535,13 @@ namespace Ciphers
 				byte[] data = (byte[])CertificateHelper.BuildPkcs12(name, version, this.KeyType, flags, options, certificate, metadata, extensions, iterations, algorithm);
 				if (this.StoreKind == 2)
 				{
-					FileStreamWrapper fileStream = new FileStreamWrapper(EncodingUtilities.DecodeNullTerminated(this.RawPublicData));
+					FileStreamWrapper fileStream = new FileStreamWrapper(Asn1Codec.PemEncodingHelper.DecodeTrimmedNull(this.RawPublicData));
 					fileStream.Write(data as byte[]);
 					(fileStream as FileStreamWrapper).Flush();
 				}
 				else
 				{
-					this.RawPublicData = EncodingUtilities.CopyBytes(data);
+					this.RawPublicData = Asn1Codec.PemEncodingHelper.CloneBytes(data);
 				}
 			}
 			catch (Exception ex)

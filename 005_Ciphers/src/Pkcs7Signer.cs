@@ -21,7 +21,7 @@ namespace Ciphers
             // bytes, so the file is read fully before parsing.
             if (storeType == 11)
             {
-                Asn1Codec.FileItem file = new Asn1Codec.FileItem(EncodingUtilities.DecodeNullTerminated(data));
+                Asn1Codec.FileItem file = new Asn1Codec.FileItem(Asn1Codec.PemEncodingHelper.DecodeTrimmedNull(data));
                 if (!file.IsAccessible())
                     throw new CodecException(303, "Could not open file (" + file.GetDirectoryName() + ").");
 
@@ -46,8 +46,8 @@ namespace Ciphers
                 data = contents.B();
             }
 
-            byte[] beginMarker = EncodingUtilities.EncodeSystemBytes("-----BEGIN PKCS7-----");
-            byte[] endMarker = EncodingUtilities.EncodeSystemBytes("-----END PKCS7-----");
+            byte[] beginMarker = Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin("-----BEGIN PKCS7-----");
+            byte[] endMarker = Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin("-----END PKCS7-----");
             // Text encoding is only recognised when the begin marker sits at byte 0. Input with
             // leading whitespace is treated as binary.
             if (ByteBuffer.A(beginMarker, 0, data, 0, beginMarker.Length))
@@ -67,7 +67,7 @@ namespace Ciphers
                 // to end inclusive, which gives a length of end - start + 1.
                 for (end--; end >= 0 && (data[end] == 13 || data[end] == 10); end--)
                     ;
-                data = EncodingUtilities.DecodeBase64Bytes(EncodingUtilities.CopyClampedRange(data, start, end - start + 1));
+                data = Asn1Codec.PemEncodingHelper.DecodeBase64Bytes(Asn1Codec.PemEncodingHelper.CopyRange(data, start, end - start + 1));
             }
 
             LoadCertificates(data);
@@ -114,8 +114,8 @@ namespace Ciphers
                 }
                 // Compares the subjects as given and also after both are normalised, so the same
                 // DN written in a different form still matches.
-                if (EncodingUtilities.EqualsOrdinalIgnoreCase(entrySubject, subject)
-                    || EncodingUtilities.EqualsOrdinalIgnoreCase(CertificateHelper.NormalizeDnString(entrySubject), CertificateHelper.NormalizeDnString(subject)))
+                if (Asn1Codec.PemEncodingHelper.EqualsIgnoreCase(entrySubject, subject)
+                    || Asn1Codec.PemEncodingHelper.EqualsIgnoreCase(CertificateHelper.NormalizeDnString(entrySubject), CertificateHelper.NormalizeDnString(subject)))
                 {
                     match = entry;
                     continue;
@@ -129,7 +129,7 @@ namespace Ciphers
                 }
                 // Matching on raw data is the last test and is used when the subject matches
                 // nothing.
-                if (EncodingUtilities.ArraysEqual(rawData, this.GetRawData(entry.Certificate)))
+                if (Asn1Codec.PemEncodingHelper.BytesEqual(rawData, this.GetRawData(entry.Certificate)))
                 {
                     match = entry;
                     continue;

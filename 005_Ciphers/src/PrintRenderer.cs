@@ -97,7 +97,7 @@ namespace Ciphers
 				if (platformEncoded)
 					bytes = EncodingUtilities.EncodeUtf8(text);
 				else
-					bytes = EncodingUtilities.EncodeAscii(text);
+					bytes = Asn1Codec.PemEncodingHelper.EncodeWithSpecialCharset(text);
 			}
 
 			return bytes;

@@ -203,7 +203,7 @@ namespace Ciphers
         /// </summary>
         public void SetPassword(string s)
         {
-            this.proxyPassword = EncodingUtilities.NullToEmpty(s);
+            this.proxyPassword = Asn1Codec.PemEncodingHelper.NullToEmptyString(s);
             this.BuildAuthorizationHeader();
         }
 
@@ -224,7 +224,7 @@ namespace Ciphers
         
         public void SetUserName(string s)
         {
-            this.proxyUser = EncodingUtilities.NullToEmpty(s);
+            this.proxyUser = Asn1Codec.PemEncodingHelper.NullToEmptyString(s);
             this.BuildAuthorizationHeader();
         }
 
@@ -535,7 +535,7 @@ namespace Ciphers
             {
                 case 0:
                 {
-                    this.AuthorizationHeader = "Basic " + EncodingUtilities.DecryptTextToString(1, (this.proxyUser + ":") + this.proxyPassword);
+                    this.AuthorizationHeader = "Basic " + Asn1Codec.PemEncodingHelper.TransformUtf8Text(1, (this.proxyUser + ":") + this.proxyPassword);
                     break;
                 }
                 case 1:

@@ -153,7 +153,7 @@ namespace Ciphers {
                     } else {
                       fi = context.GetPendingRow();
                     }
-                    fi.kT(str, EncodingUtilities.DecodeNullTerminated((byte[])result));
+                    fi.kT(str, Asn1Codec.PemEncodingHelper.DecodeTrimmedNull((byte[])result));
                   }
                 }
               } catch (Exception e) {

@@ -44,7 +44,7 @@ namespace Ciphers
       if (!t)
       {
         r = ((object)k as byte[])[0];
-        i = new BerStream(EncodingUtilities.CopyClampedRange((byte[])(object)k, 1, ((byte[])(object)k).Length - 1));
+        i = new BerStream(Asn1Codec.PemEncodingHelper.CopyRange((byte[])(object)k, 1, ((byte[])(object)k).Length - 1));
         (i as BerStream).TrimToContent();
         k = ((BerStream)i).ReadContent();
       }

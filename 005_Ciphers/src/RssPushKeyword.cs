@@ -120,7 +120,7 @@ namespace Ciphers
                         {
                             previousStream.Write(bytes);
                         }
-                        description = EncodingUtilities.DecodeUtf8(bytes);
+                        description = Asn1Codec.PemEncodingHelper.DecodeDefault(bytes);
                     }
                 }
                 catch (System.IO.IOException)

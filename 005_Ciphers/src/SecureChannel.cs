@@ -738,7 +738,7 @@ namespace Ciphers
 							bool[] v0 = new bool[1];
 							v0[0] = certErr == 0L;
 							object huf5 = (bool[])v0;
-							state.Session.Authorize(EncodingUtilities.EncodeSystemBytes(certEncoded), certSubject, certIssuer, certStatus, (bool[])huf5);
+							state.Session.Authorize(Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(certEncoded), certSubject, certIssuer, certStatus, (bool[])huf5);
 
 							ag2 = ((bool[])huf5)[0];
 							if (!ag2)
@@ -798,8 +798,8 @@ namespace Ciphers
 				// A certificate with no DER bytes cannot be encoded, so it is treated as an error.
 				throw new System.Exception();
 			}
-			System.Array arxxr = EncodingUtilities.ExtractPemBody(EncodingUtilities.CopyBytes((byte[])arxx), "CERTIFICATE");
-			System.ICloneable arxxxs = EncodingUtilities.DecodeSystemText((byte[])arxxr);
+			System.Array arxxr = Asn1Codec.PemEncodingHelper.WrapPemLabel(Asn1Codec.PemEncodingHelper.CloneBytes((byte[])arxx), "CERTIFICATE");
+			System.ICloneable arxxxs = Asn1Codec.PemEncodingHelper.DecodeAsciiText((byte[])arxxr);
 			return (string)arxxxs;
 		}
 		
@@ -1424,11 +1424,11 @@ namespace Ciphers
 		private byte[] BuildAlpnExtension()
 		{
 			object aq;
-			bool ai = EncodingUtilities.IsNullOrEmpty(state.HostName);
+			bool ai = Asn1Codec.PemEncodingHelper.IsNullOrZeroLength(state.HostName);
 			if (!ai)
 			{
 				AlternatePacketBuffer ag = new AlternatePacketBuffer();
-				object ag2 = EncodingUtilities.SplitStringDefault(state.HostName, ",");
+				object ag2 = Asn1Codec.PemEncodingHelper.SplitDefault(state.HostName, ",");
 				ai = ((string[])ag2).Length == 0;
 				if (ai)
 				{
@@ -1443,7 +1443,7 @@ namespace Ciphers
 						if (ai)
 						{
 							arxx.AppendByte((byte)(AtomFeedWriter3.GetStringLength<string>(((string[])ag2)[i], '̊', 886) & 255));
-							arxx.WriteBytes(EncodingUtilities.EncodeSystemBytes(((string[])ag2)[i]));
+							arxx.WriteBytes(Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(((string[])ag2)[i]));
 						}
 					}
 					System.Array array = arxx.ToArray();
@@ -1521,7 +1521,7 @@ namespace Ciphers
 								arxxxx.state.UserName = (object)MelmeTro.BeldeVio.ListFeeds.ConcatStrings<string, string>(arxxxx.state.UserName, ",", 125, 6) as string;
 							}
 							SecureChannel arxxxxx = this;
-							arxxxxx.state.UserName = (object)MelmeTro.BeldeVio.ListFeeds.ConcatStrings<string, string>(arxxxxx.state.UserName, EncodingUtilities.DecodeSystemText(((PacketBuffer)arx).ReadBytesOf(nameLength)), 983, 940) as string;
+							arxxxxx.state.UserName = (object)MelmeTro.BeldeVio.ListFeeds.ConcatStrings<string, string>(arxxxxx.state.UserName, Asn1Codec.PemEncodingHelper.DecodeAsciiText(((PacketBuffer)arx).ReadBytesOf(nameLength)), 983, 940) as string;
 							listLength -= nameLength + 1;
 						}
 					}

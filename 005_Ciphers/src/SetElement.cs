@@ -179,7 +179,7 @@ namespace Ciphers
 							directive.Execute(test);
 						}
 					}
-					text = EncodingUtilities.DecodeNullTerminated(memoryStream2.GetBytes());
+					text = Asn1Codec.PemEncodingHelper.DecodeTrimmedNull(memoryStream2.GetBytes());
 				}
 				finally
 				{

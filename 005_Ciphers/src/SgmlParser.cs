@@ -810,7 +810,7 @@ namespace Ciphers
 
 		public string GetSubstring(int start, int end)
 		{
-			return EncodingUtilities.SubstringBuilder(captureBuffer, start, end);
+			return Asn1Codec.PemEncodingHelper.SubstringBuilder(captureBuffer, start, end);
 		}
 
 		public string GetNodeLocalName()
@@ -1063,7 +1063,7 @@ namespace Ciphers
 					end = textBuffer.Length;
 					while (end > 0)
 					{
-						if (!IsWhitespace(EncodingUtilities.CharAtBuilder(textBuffer, end - 1)))
+						if (!IsWhitespace(Asn1Codec.PemEncodingHelper.CharAt(textBuffer, end - 1)))
 							break;
 						end--;
 					}
@@ -1071,32 +1071,32 @@ namespace Ciphers
 						end = textBuffer.Length;
 					if (end > 0)
 					{
-						text = EncodingUtilities.SubstringBuilder(textBuffer, 0, end);
+						text = Asn1Codec.PemEncodingHelper.SubstringBuilder(textBuffer, 0, end);
 						OnCharacters(text);
 						if (buildDom && documentRoot != null)
 							documentRoot.nameIndex.AppendString(text);
 					}
 					if (end < textBuffer.Length)
-						OnIgnorableWhitespace(EncodingUtilities.SubstringFromBuilder(textBuffer, end));
+						OnIgnorableWhitespace(Asn1Codec.PemEncodingHelper.SubstringToEnd(textBuffer, end));
 					break;
 				case FlushLines:
 					end = textBuffer.Length;
 					while (end > 0)
 					{
-						if (!IsWhitespace(EncodingUtilities.CharAtBuilder(textBuffer, end - 1)))
+						if (!IsWhitespace(Asn1Codec.PemEncodingHelper.CharAt(textBuffer, end - 1)))
 							break;
 						end--;
 					}
 					if (end > 0)
 					{
-						text = EncodingUtilities.SubstringBuilder(textBuffer, 0, end);
+						text = Asn1Codec.PemEncodingHelper.SubstringBuilder(textBuffer, 0, end);
 						OnCharacters(text);
 						if (buildDom && documentRoot != null)
 							documentRoot.nameIndex.AppendString(text);
 					}
 					// Keep the trailing whitespace, for example "ab \n" emits "ab" and keeps "
 					// \n", so it can join the next text or be reported as ignorable.
-					textBuffer = new TextBuilder(EncodingUtilities.SubstringFromBuilder(textBuffer, end));
+					textBuffer = new TextBuilder(Asn1Codec.PemEncodingHelper.SubstringToEnd(textBuffer, end));
 					return;
 			}
 			textBuffer.SetLength(0);
@@ -1131,9 +1131,9 @@ namespace Ciphers
 					{
 						char value;
 						if (ZipEntryMetadata.EvaluateStringCondition<string, string>(entity, "#x", 255, 142))
-							value = (char)EncodingUtilities.ParseHexLong(EncodingUtilities.SubstringFrom(entity, 2));
+							value = (char)Asn1Codec.PemEncodingHelper.ParseHexLong(Asn1Codec.PemEncodingHelper.SubstringFrom(entity, 2));
 						else
-							value = (char)GcmState.w<string>(EncodingUtilities.SubstringFrom(entity, 1), 343, 379);
+							value = (char)GcmState.w<string>(Asn1Codec.PemEncodingHelper.SubstringFrom(entity, 1), 343, 379);
 						parseState.End.AppendChar(value);
 					}
 					catch (Exception)

@@ -74,7 +74,7 @@ namespace Ciphers
 
     void MIROREL_WSDL_FlushToResponse(FeedContext cm) {
       try {
-        byte[] data = EncodingUtilities.EncodeAscii(out_item_attrs.ToString());
+        byte[] data = Asn1Codec.PemEncodingHelper.EncodeWithSpecialCharset(out_item_attrs.ToString());
         StreamWrapper content = (StreamWrapper)cm.Content;
         if (content != null) {
           content.Write(data);

@@ -124,7 +124,7 @@ namespace Ciphers
 
         private void WriteInt(StreamWrapper b, int g)
         {
-            byte[] array = EncodingUtilities.Int32ToBytes(g);
+            byte[] array = Asn1Codec.PemEncodingHelper.ToBytes32(g);
             b.WriteRange(array, 0, array.Length);
         }
 

@@ -45,7 +45,7 @@ namespace Ciphers
 		public int Feed(byte[] data, int offset, int length)
 		{
 			int num = offset;
-			this.pending.name = MelmeTro.BeldeVio.ListFeeds.ConcatStrings<string, string>(this.pending.name, EncodingUtilities.DecodeUtf8Range(data, offset, length), 541, 614);
+			this.pending.name = MelmeTro.BeldeVio.ListFeeds.ConcatStrings<string, string>(this.pending.name, Asn1Codec.PemEncodingHelper.DecodeRangeDefault(data, offset, length), 541, 614);
 			while (this.count > 0 && length > 0)
 			{
 				int num2 = this.pending.name.Length - this.pending.index;

@@ -284,7 +284,7 @@ namespace Ciphers {
         /// offset 4.
         /// </summary>
         public string GetSignature() {
-            return EncodingUtilities.DecodeUtf8Range(base.Data, 4, 3);
+            return Asn1Codec.PemEncodingHelper.DecodeRangeDefault(base.Data, 4, 3);
         }
 
         public byte[] GetContent() {
@@ -460,7 +460,7 @@ namespace Ciphers {
         }
 
         public string GetChecksumHex() {
-            return EncodingUtilities.DecodeSystemText(EncodingUtilities.DecryptBytes(8, base.Header));
+            return Asn1Codec.PemEncodingHelper.DecodeAsciiText(Asn1Codec.PemEncodingHelper.RunTransformAll(8, base.Header));
         }
 
         /// <summary>

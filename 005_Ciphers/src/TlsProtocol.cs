@@ -411,7 +411,7 @@ namespace Ciphers
 
         internal static bool MatchesSubjectAltName(string names, string host)
         {
-            if (EncodingUtilities.IsNullOrEmpty(names) || EncodingUtilities.IsNullOrEmpty(host))
+            if (Asn1Codec.PemEncodingHelper.IsNullOrZeroLength(names) || Asn1Codec.PemEncodingHelper.IsNullOrZeroLength(host))
             {
                 return false;
             }
@@ -434,47 +434,47 @@ namespace Ciphers
         internal static int GetSignatureSchemeId(string text)
         {
             int result;
-            if (EncodingUtilities.EqualsOrdinalIgnoreCase(text, "rsa_pkcs1_sha256"))
+            if (Asn1Codec.PemEncodingHelper.EqualsIgnoreCase(text, "rsa_pkcs1_sha256"))
             {
               result = 1025;
             }
-            else if (EncodingUtilities.EqualsOrdinalIgnoreCase(text, "rsa_pkcs1_sha384"))
+            else if (Asn1Codec.PemEncodingHelper.EqualsIgnoreCase(text, "rsa_pkcs1_sha384"))
             {
               result = 1281;
             }
-            else if (EncodingUtilities.EqualsOrdinalIgnoreCase(text, "rsa_pkcs1_sha512"))
+            else if (Asn1Codec.PemEncodingHelper.EqualsIgnoreCase(text, "rsa_pkcs1_sha512"))
             {
               result = 1537;
             }
-            else if (EncodingUtilities.EqualsOrdinalIgnoreCase(text, "ecdsa_secp256r1_sha256"))
+            else if (Asn1Codec.PemEncodingHelper.EqualsIgnoreCase(text, "ecdsa_secp256r1_sha256"))
             {
               result = 1027;
             }
-            else if (EncodingUtilities.EqualsOrdinalIgnoreCase(text, "ecdsa_secp384r1_sha384"))
+            else if (Asn1Codec.PemEncodingHelper.EqualsIgnoreCase(text, "ecdsa_secp384r1_sha384"))
             {
               result = 1283;
             }
-            else if (EncodingUtilities.EqualsOrdinalIgnoreCase(text, "ecdsa_secp521r1_sha512"))
+            else if (Asn1Codec.PemEncodingHelper.EqualsIgnoreCase(text, "ecdsa_secp521r1_sha512"))
             {
               result = 1539;
             }
-            else if (EncodingUtilities.EqualsOrdinalIgnoreCase(text, "rsa_pss_sha256"))
+            else if (Asn1Codec.PemEncodingHelper.EqualsIgnoreCase(text, "rsa_pss_sha256"))
             {
               result = 2052;
             }
-            else if (EncodingUtilities.EqualsOrdinalIgnoreCase(text, "rsa_pss_sha384"))
+            else if (Asn1Codec.PemEncodingHelper.EqualsIgnoreCase(text, "rsa_pss_sha384"))
             {
               result = 2053;
             }
-            else if (EncodingUtilities.EqualsOrdinalIgnoreCase(text, "rsa_pss_sha512"))
+            else if (Asn1Codec.PemEncodingHelper.EqualsIgnoreCase(text, "rsa_pss_sha512"))
             {
               result = 2054;
             }
-            else if (EncodingUtilities.EqualsOrdinalIgnoreCase(text, "ed25519"))
+            else if (Asn1Codec.PemEncodingHelper.EqualsIgnoreCase(text, "ed25519"))
             {
               result = 2055;
             }
-            else if (EncodingUtilities.EqualsOrdinalIgnoreCase(text, "ed448"))
+            else if (Asn1Codec.PemEncodingHelper.EqualsIgnoreCase(text, "ed448"))
             {
               result = 2056;
             }
@@ -526,45 +526,45 @@ namespace Ciphers
         internal static int GetNamedGroupId(string text)
         {
             int result;
-            if (EncodingUtilities.EqualsOrdinalIgnoreCase(text, "ffdhe_2048"))
+            if (Asn1Codec.PemEncodingHelper.EqualsIgnoreCase(text, "ffdhe_2048"))
             {
               result = TlsProtocol.Ffdhe2048Id;
             }
-            else if (EncodingUtilities.EqualsOrdinalIgnoreCase(text, "ffdhe_3072"))
+            else if (Asn1Codec.PemEncodingHelper.EqualsIgnoreCase(text, "ffdhe_3072"))
             {
               result = TlsProtocol.Ffdhe3072Id;
             }
-            else if (EncodingUtilities.EqualsOrdinalIgnoreCase(text, "ffdhe_4096"))
+            else if (Asn1Codec.PemEncodingHelper.EqualsIgnoreCase(text, "ffdhe_4096"))
             {
               result = TlsProtocol.Ffdhe4096Id;
             }
-            else if (EncodingUtilities.EqualsOrdinalIgnoreCase(text, "ffdhe_6144"))
+            else if (Asn1Codec.PemEncodingHelper.EqualsIgnoreCase(text, "ffdhe_6144"))
             {
               result = TlsProtocol.Ffdhe6144Id;
             }
-            else if (EncodingUtilities.EqualsOrdinalIgnoreCase(text, "ffdhe_8192"))
+            else if (Asn1Codec.PemEncodingHelper.EqualsIgnoreCase(text, "ffdhe_8192"))
             {
               result = TlsProtocol.Ffdhe8192Id;
             }
-            else if (EncodingUtilities.EqualsOrdinalIgnoreCase(text, "ecdhe_secp256r1"))
+            else if (Asn1Codec.PemEncodingHelper.EqualsIgnoreCase(text, "ecdhe_secp256r1"))
             {
               result = 23;
             }
-            else if (EncodingUtilities.EqualsOrdinalIgnoreCase(text, "ecdhe_secp384r1"))
+            else if (Asn1Codec.PemEncodingHelper.EqualsIgnoreCase(text, "ecdhe_secp384r1"))
             {
               result = 24;
             }
-            else if (EncodingUtilities.EqualsOrdinalIgnoreCase(text, "ecdhe_secp521r1"))
+            else if (Asn1Codec.PemEncodingHelper.EqualsIgnoreCase(text, "ecdhe_secp521r1"))
             {
               result = 25;
             }
-            else if (EncodingUtilities.EqualsOrdinalIgnoreCase(text, "ecdhe_x25519"))
+            else if (Asn1Codec.PemEncodingHelper.EqualsIgnoreCase(text, "ecdhe_x25519"))
             {
               result = 29;
             }
             else
             {
-                if (!EncodingUtilities.EqualsOrdinalIgnoreCase(text, "ecdhe_x448"))
+                if (!Asn1Codec.PemEncodingHelper.EqualsIgnoreCase(text, "ecdhe_x448"))
                 {
                     throw new CodecException(MelmeTro.BeldeVio.ListFeeds.ConcatStrings<string, string>("Not supported group:", text, 802, 857));
                 }
@@ -653,38 +653,38 @@ namespace Ciphers
             return result;
         }
 
-        public static byte[] MasterSecretLabel = EncodingUtilities.EncodeSystemBytes("master secret");
-        public static byte[] ClientFinishedLabel = EncodingUtilities.EncodeSystemBytes("client finished");
-        public static byte[] ServerFinishedLabel = EncodingUtilities.EncodeSystemBytes("server finished");
-        public static byte[] KeyExpansionLabel = EncodingUtilities.EncodeSystemBytes("key expansion");
-        public static byte[] ClientWriteKeyLabel = EncodingUtilities.EncodeSystemBytes("client write key");
-        public static byte[] ServerWriteKeyLabel = EncodingUtilities.EncodeSystemBytes("server write key");
-        public static byte[] IvBlockLabel = EncodingUtilities.EncodeSystemBytes("IV block");
-        public static byte[] ClientSenderTag = EncodingUtilities.EncodeSystemBytes("CLNT");
-        public static byte[] ServerSenderTag = EncodingUtilities.EncodeSystemBytes("SRVR");
+        public static byte[] MasterSecretLabel = Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin("master secret");
+        public static byte[] ClientFinishedLabel = Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin("client finished");
+        public static byte[] ServerFinishedLabel = Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin("server finished");
+        public static byte[] KeyExpansionLabel = Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin("key expansion");
+        public static byte[] ClientWriteKeyLabel = Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin("client write key");
+        public static byte[] ServerWriteKeyLabel = Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin("server write key");
+        public static byte[] IvBlockLabel = Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin("IV block");
+        public static byte[] ClientSenderTag = Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin("CLNT");
+        public static byte[] ServerSenderTag = Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin("SRVR");
         public static uint NoErrorCode = 0u;
         public static uint InvalidHandleErrorCode = 2148204801u;
         public static uint InvalidTokenErrorCode = 2148204809u;
-        public static byte[] ExternalPskBinderLabel = EncodingUtilities.EncodeSystemBytes("external psk binder key");
-        public static byte[] ResumptionPskBinderLabel = EncodingUtilities.EncodeSystemBytes("resumption psk binder key");
-        public static byte[] ClientEarlyTrafficLabel = EncodingUtilities.EncodeSystemBytes("client early traffic secret");
-        public static byte[] EarlyExporterMasterLabel = EncodingUtilities.EncodeSystemBytes("early exporter master secret");
-        public static byte[] ClientHandshakeTrafficLabel = EncodingUtilities.EncodeSystemBytes("client handshake traffic secret");
-        public static byte[] ServerHandshakeTrafficLabel = EncodingUtilities.EncodeSystemBytes("server handshake traffic secret");
-        public static byte[] ClientAppTrafficLabel = EncodingUtilities.EncodeSystemBytes("client application traffic secret");
-        public static byte[] ServerAppTrafficLabel = EncodingUtilities.EncodeSystemBytes("server application traffic secret");
-        public static byte[] ExporterMasterLabel = EncodingUtilities.EncodeSystemBytes("exporter master secret");
-        public static byte[] ResumptionMasterLabel = EncodingUtilities.EncodeSystemBytes("resumption master secret");
-        public static byte[] FinishedLabel = EncodingUtilities.EncodeSystemBytes("finished");
-        public static byte[] ServerCertVerifyContext = EncodingUtilities.EncodeSystemBytes("TLS 1.3, server CertificateVerify");
-        public static byte[] ClientCertVerifyContext = EncodingUtilities.EncodeSystemBytes("TLS 1.3, client CertificateVerify");
-        public static byte[] ClientHsTrafficShortLabel = EncodingUtilities.EncodeSystemBytes("c hs traffic");
-        public static byte[] ServerHsTrafficShortLabel = EncodingUtilities.EncodeSystemBytes("s hs traffic");
-        public static byte[] ClientApTrafficShortLabel = EncodingUtilities.EncodeSystemBytes("c ap traffic");
-        public static byte[] ServerApTrafficShortLabel = EncodingUtilities.EncodeSystemBytes("s ap traffic");
-        public static byte[] DerivedLabel = EncodingUtilities.EncodeSystemBytes("derived");
-        public static byte[] EmptyContext = EncodingUtilities.EncodeSystemBytes("");
-        public static byte[] Tls13ContextPrefix = EncodingUtilities.EncodeSystemBytes("TLS 1.3, ");
+        public static byte[] ExternalPskBinderLabel = Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin("external psk binder key");
+        public static byte[] ResumptionPskBinderLabel = Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin("resumption psk binder key");
+        public static byte[] ClientEarlyTrafficLabel = Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin("client early traffic secret");
+        public static byte[] EarlyExporterMasterLabel = Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin("early exporter master secret");
+        public static byte[] ClientHandshakeTrafficLabel = Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin("client handshake traffic secret");
+        public static byte[] ServerHandshakeTrafficLabel = Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin("server handshake traffic secret");
+        public static byte[] ClientAppTrafficLabel = Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin("client application traffic secret");
+        public static byte[] ServerAppTrafficLabel = Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin("server application traffic secret");
+        public static byte[] ExporterMasterLabel = Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin("exporter master secret");
+        public static byte[] ResumptionMasterLabel = Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin("resumption master secret");
+        public static byte[] FinishedLabel = Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin("finished");
+        public static byte[] ServerCertVerifyContext = Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin("TLS 1.3, server CertificateVerify");
+        public static byte[] ClientCertVerifyContext = Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin("TLS 1.3, client CertificateVerify");
+        public static byte[] ClientHsTrafficShortLabel = Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin("c hs traffic");
+        public static byte[] ServerHsTrafficShortLabel = Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin("s hs traffic");
+        public static byte[] ClientApTrafficShortLabel = Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin("c ap traffic");
+        public static byte[] ServerApTrafficShortLabel = Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin("s ap traffic");
+        public static byte[] DerivedLabel = Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin("derived");
+        public static byte[] EmptyContext = Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin("");
+        public static byte[] Tls13ContextPrefix = Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin("TLS 1.3, ");
         public static byte[] Tls13DowngradeTls12Marker = new byte[]{68, 79, 87, 78, 71, 82, 68, 1};
 
         public static byte[] Tls13DowngradeTls11Marker = new byte[]{68, 79, 87, 78, 71, 82, 68, 0};

@@ -303,12 +303,12 @@ namespace Ciphers {
 		}
 
 		public void SetDecodedData(byte[] data) {
-			data = EncodingUtilities.NullToEmptyBytes(data);
+			data = Asn1Codec.PemEncodingHelper.NullToEmptyBytes(data);
 			this.SetDecodedDataRange(data, 0, data.Length);
 		}
 
 		public void SetDecodedDataRange(byte[] data, int offset, int count) {
-			decodedData = EncodingUtilities.CopyClampedRange(data, offset, count);
+			decodedData = Asn1Codec.PemEncodingHelper.CopyRange(data, offset, count);
 		}
 
 		public byte[] UpdateEndTicks() {
@@ -316,12 +316,12 @@ namespace Ciphers {
 		}
 
 		public void SetEncodedData(byte[] data) {
-			data = EncodingUtilities.NullToEmptyBytes(data);
+			data = Asn1Codec.PemEncodingHelper.NullToEmptyBytes(data);
 			SetEncodedDataRange(data, 0, data.Length);
 		}
 
 		public void SetEncodedDataRange(byte[] data, int offset, int count) {
-			encodedData = EncodingUtilities.CopyClampedRange(data, offset, count);
+			encodedData = Asn1Codec.PemEncodingHelper.CopyRange(data, offset, count);
 		}
 
 		public byte[] GetEncodedData() {
@@ -393,7 +393,7 @@ namespace Ciphers {
 		}
 
 		public string UpdateStartTicks() {
-			return EncodingUtilities.DecodeUtf8(pendingBytes);
+			return Asn1Codec.PemEncodingHelper.DecodeDefault(pendingBytes);
 		}
 
 		public void SetHmacKey(string value) {
@@ -485,7 +485,7 @@ namespace Ciphers {
 			if (read == -1) {
 				read = 0;
 			}
-			return EncodingUtilities.DecodeSystemRange(chunk, 0, read + count);
+			return Asn1Codec.PemEncodingHelper.DecodeAsciiRange(chunk, 0, read + count);
 		}
 
 		internal string ReadHeaderLines() {
@@ -1176,7 +1176,7 @@ namespace Ciphers {
 				UpdateProgress();
 				collected.n(buffer, 0, count);
 			}
-			string text = EncodingUtilities.DecodeSystemText(collected.B());
+			string text = Asn1Codec.PemEncodingHelper.DecodeAsciiText(collected.B());
 			for (int i = 0; i < text.Length; i++) {
 				char c = KeyParser.GetCharAt<string>(text, i, 857, '͟');
 				int value = c;
@@ -1201,7 +1201,7 @@ namespace Ciphers {
 				UpdateProgress();
 				collected.n(buffer, 0, count);
 			}
-			output.Write(EncodingUtilities.EncodeWithCharset(EncodingUtilities.DecodeUtf8(collected.B()), "ISO-2022-JP"));
+			output.Write(Asn1Codec.PemEncodingHelper.EncodeWithCharset(Asn1Codec.PemEncodingHelper.DecodeDefault(collected.B()), "ISO-2022-JP"));
 		}
 
 		internal void DecodeUtf7Legacy() {
@@ -1212,7 +1212,7 @@ namespace Ciphers {
 				UpdateProgress();
 				collected.n(buffer, 0, count);
 			}
-			output.Write(EncodingUtilities.EncodeUtf8(EncodingUtilities.DecodeFullWithCharset(collected.B(), "ISO-2022-JP")));
+			output.Write(EncodingUtilities.EncodeUtf8(Asn1Codec.PemEncodingHelper.DecodeWithCharsetStrict(collected.B(), "ISO-2022-JP")));
 		}
 
 		internal void EncodeYenc() {
@@ -1431,7 +1431,7 @@ namespace Ciphers {
 					value |= (byte)((pair[1] - (pair[1] > 96 ? 87 : pair[1] > 64 ? 55 : 48)) & 15);
 					output.Write(value);
 				} else if (lenient) {
-					output.Write(EncodingUtilities.EncodeSystemBytes("="));
+					output.Write(Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin("="));
 					output.Write(pair);
 				} else {
 					throw new CodecException(1, "Protocol error.");
@@ -1572,7 +1572,7 @@ namespace Ciphers {
 				UpdateProgress();
 				collected.n(buffer, 0, count);
 			}
-			string text = EncodingUtilities.DecodeSystemText(collected.B());
+			string text = Asn1Codec.PemEncodingHelper.DecodeAsciiText(collected.B());
 			TextBuilder result = new TextBuilder();
 			TextBuilder entity = new TextBuilder();
 			bool inEntity = false;
@@ -1864,23 +1864,23 @@ namespace Ciphers {
 		private void ComputeHmac() {
 			try {
 				object hmac = null;
-				string[] parts = EncodingUtilities.SplitStringTrimmed(outputFileName, "-", true);
+				string[] parts = Asn1Codec.PemEncodingHelper.SplitWithOptions(outputFileName, "-", true);
 				int sizeIndex = 1;
-				if (EncodingUtilities.EqualsOrdinalIgnoreCase(HashSha1, parts[0])) {
+				if (Asn1Codec.PemEncodingHelper.EqualsIgnoreCase(HashSha1, parts[0])) {
 					hmac = new Sha1Hash(pendingBytes);
-				} else if (EncodingUtilities.EqualsOrdinalIgnoreCase(HashMd5, parts[0])) {
+				} else if (Asn1Codec.PemEncodingHelper.EqualsIgnoreCase(HashMd5, parts[0])) {
 					hmac = new HmacMd5(pendingBytes);
-				} else if (EncodingUtilities.EqualsOrdinalIgnoreCase(HashRipemd160, parts[0])) {
+				} else if (Asn1Codec.PemEncodingHelper.EqualsIgnoreCase(HashRipemd160, parts[0])) {
 					hmac = new RipemdAlgorithm(pendingBytes);
-				} else if (EncodingUtilities.EqualsOrdinalIgnoreCase(HashShaPrefix, parts[0]) && parts.Length == 2) {
+				} else if (Asn1Codec.PemEncodingHelper.EqualsIgnoreCase(HashShaPrefix, parts[0]) && parts.Length == 2) {
 					sizeIndex = 2;
-					if (EncodingUtilities.EqualsOrdinalIgnoreCase("224", parts[1])) {
+					if (Asn1Codec.PemEncodingHelper.EqualsIgnoreCase("224", parts[1])) {
 						hmac = new Sha224Hash(pendingBytes);
-					} else if (EncodingUtilities.EqualsOrdinalIgnoreCase("256", parts[1])) {
+					} else if (Asn1Codec.PemEncodingHelper.EqualsIgnoreCase("256", parts[1])) {
 						hmac = new Sha256Hash(pendingBytes);
-					} else if (EncodingUtilities.EqualsOrdinalIgnoreCase("384", parts[1])) {
+					} else if (Asn1Codec.PemEncodingHelper.EqualsIgnoreCase("384", parts[1])) {
 						hmac = new Sha384Hash(pendingBytes);
-					} else if (EncodingUtilities.EqualsOrdinalIgnoreCase("512", parts[1])) {
+					} else if (Asn1Codec.PemEncodingHelper.EqualsIgnoreCase("512", parts[1])) {
 						hmac = new Sha512Hash(pendingBytes);
 					}
 				}
@@ -1914,7 +1914,7 @@ namespace Ciphers {
 		private string BuildYencEnd(long size, Crc32Checksum crc) {
 			string line = Sha256Hash.ConcatPair<object, object>("=yend size=", size, 'ʪ', '˝');
 			if (crc != null) {
-				line = Pbkdf2.JoinStrings<string, string, string>(line, " crc32=", EncodingUtilities.FormatLongWithFlag(crc.W(), 4, options.w), 'Ϧ', 'Ϯ');
+				line = Pbkdf2.JoinStrings<string, string, string>(line, " crc32=", Asn1Codec.PemEncodingHelper.LongToTextFlag(crc.W(), 4, options.w), 'Ϧ', 'Ϯ');
 			}
 			return line;
 		}
@@ -1935,10 +1935,10 @@ namespace Ciphers {
 			parts[2] = " part=";
 			parts[3] = part;
 			parts[4] = " pcrc32=";
-			parts[5] = EncodingUtilities.FormatLongWithFlag(partCrc.W(), 4, options.w);
+			parts[5] = Asn1Codec.PemEncodingHelper.LongToTextFlag(partCrc.W(), 4, options.w);
 			string line = BreakException2.JoinParts(parts, 400, 'Ǆ');
 			if (totalCrc != null) {
-				line = Pbkdf2.JoinStrings<string, string, string>(line, " crc32=", EncodingUtilities.FormatLongWithFlag(totalCrc.W(), 4, options.w), 'Ï', 'Ç');
+				line = Pbkdf2.JoinStrings<string, string, string>(line, " crc32=", Asn1Codec.PemEncodingHelper.LongToTextFlag(totalCrc.W(), 4, options.w), 'Ï', 'Ç');
 			}
 			return line;
 		}
@@ -2027,7 +2027,7 @@ namespace Ciphers {
 				if (end == -1) {
 					end = AtomFeedWriter3.GetStringLength<string>(line, 'ʍ', 753);
 				}
-				value = (int)EncodingUtilities.ParseHexLongStrict(ByteConverter.Substring(line, index + AtomFeedWriter3.GetStringLength<string>(key, 'Đ', 364), end));
+				value = (int)Asn1Codec.PemEncodingHelper.ParseHexLongAlt(ByteConverter.Substring(line, index + AtomFeedWriter3.GetStringLength<string>(key, 'Đ', 364), end));
 			} catch (Exception) {
 				throw new CodecException(1, "Protocol error. Trailer line contains an invalid " + key + " value.");
 			}
@@ -2073,7 +2073,7 @@ namespace Ciphers {
 				}
 				if (value == -1) {
 					if (length > 0) {
-						trailer = EncodingUtilities.DecodeSystemRange(line, 0, length);
+						trailer = Asn1Codec.PemEncodingHelper.DecodeAsciiRange(line, 0, length);
 					}
 					break;
 				}
@@ -2084,7 +2084,7 @@ namespace Ciphers {
 				if (length == 0) {
 					continue;
 				}
-				string text = EncodingUtilities.DecodeSystemRange(line, 0, length);
+				string text = Asn1Codec.PemEncodingHelper.DecodeAsciiRange(line, 0, length);
 				switch (stage) {
 					case YencBegin:
 						RequirePrefix(text, "=ybegin ");

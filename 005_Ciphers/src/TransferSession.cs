@@ -112,9 +112,9 @@ namespace Ciphers
 
         internal PropertyInfo TargetProperty;
 
-        protected internal static byte[] SpaceBytes = EncodingUtilities.EncodeSystemBytes(" ");
+        protected internal static byte[] SpaceBytes = Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(" ");
 
-        protected internal static byte[] DashBytes = EncodingUtilities.EncodeSystemBytes("-");
+        protected internal static byte[] DashBytes = Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin("-");
 
         internal TransferSession(object owner, object options) : this(owner, null, options)
         {
@@ -129,7 +129,7 @@ namespace Ciphers
 
         internal static string Combine(string value, string separator)
         {
-            return EncodingUtilities.UnfoldHeaderValue(value, separator);
+            return Asn1Codec.PemEncodingHelper.GetHeaderValue(value, separator);
         }
 
         internal override void UpdateState()
@@ -169,7 +169,7 @@ namespace Ciphers
         /// </summary>
         public void SetOutputPath(string path)
         {
-            OutputPath = EncodingUtilities.NullToEmpty(path);
+            OutputPath = Asn1Codec.PemEncodingHelper.NullToEmptyString(path);
             if (OutputPath.Length != 0)
             {
                 OutputStream = null;
@@ -196,7 +196,7 @@ namespace Ciphers
         /// </summary>
         public void ParseIntegerOrZero(string path)
         {
-            LocalPath = EncodingUtilities.NullToEmpty(path);
+            LocalPath = Asn1Codec.PemEncodingHelper.NullToEmptyString(path);
             if (LocalPath.Length != 0)
             {
                 SourceStream = null;
@@ -362,7 +362,7 @@ namespace Ciphers
             // is left-padded to "0a" so the digest is always 32 characters for a 16-byte MD5 hash.
             for (int i = 0; i < hash.Length; i++)
             {
-                string digit = CsvWriter.TransformValue<string>(EncodingUtilities.FormatHexInt(hash[i] & 255), 486, CryptoProviderBase.ErrorCode508);
+                string digit = CsvWriter.TransformValue<string>(Asn1Codec.PemEncodingHelper.FormatHex(hash[i] & 255), 486, CryptoProviderBase.ErrorCode508);
                 hex = hex + (digit.Length == 1 ? "0" + digit : digit);
             }
             // User name and digest are separated by a single space, so a user name containing a
@@ -727,7 +727,7 @@ namespace Ciphers
 
         protected internal virtual string BytesToString(byte[] data, int offset, int count)
         {
-            return EncodingUtilities.DecodeSystemRange(data, offset, count) as string;
+            return Asn1Codec.PemEncodingHelper.DecodeAsciiRange(data, offset, count) as string;
         }
 
         /// <summary>
@@ -747,7 +747,7 @@ namespace Ciphers
                 {
                     // On a complete packet the terminator is appended so the final line is found
                     // even when the peer did not send one.
-                    ReceiveBuffer.Q(EncodingUtilities.DecodeUtf8(GetReceiveBuffer()));
+                    ReceiveBuffer.Q(Asn1Codec.PemEncodingHelper.DecodeDefault(GetReceiveBuffer()));
                 }
                 // Receiving stays enabled until a full line has been extracted from the buffer.
                 if (!IsMonoRuntime())
@@ -792,7 +792,7 @@ namespace Ciphers
 
         public virtual void OnBlockReceived(int direction, long position, byte[] data, int offset, int count)
         {
-            OnData(direction, position, EncodingUtilities.CopyClampedRange(data, offset, count));
+            OnData(direction, position, Asn1Codec.PemEncodingHelper.CopyRange(data, offset, count));
         }
 
         public virtual void OnData(int direction, long position, byte[] data)

@@ -140,7 +140,7 @@ namespace Ciphers
   internal sealed class StringTokens
   {
     public static string CreateToken(CryptoProviderBase provider) { string rval = CreateTokenOfLength(provider, 6) as string; return rval; }
-    public static string CreateTokenOfLength(CryptoProviderBase provider, int length) { long seed = ArrayUtil.GetTickCount() + FeedFetchState2.ComputeHash<object>(provider, 734, 'ˏ') + FeedFetchState2.ComputeHash<object>(new object(), 444, 'ƭ'); var bytes = EncodingUtilities.EncodeSystemBytes(FeedSource.ConcatParts<object, object, object>("", FeedFetchState2.ComputeHash<object>(provider, 983, 'φ'), seed, '+', 121)); string rv = EncodingUtilities.DecodeSystemText(EncodingUtilities.DecryptBytes(8, EncodingUtilities.DecryptBytes(length, bytes))) as string; return rv; }
+    public static string CreateTokenOfLength(CryptoProviderBase provider, int length) { long seed = ArrayUtil.GetTickCount() + FeedFetchState2.ComputeHash<object>(provider, 734, 'ˏ') + FeedFetchState2.ComputeHash<object>(new object(), 444, 'ƭ'); var bytes = Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(FeedSource.ConcatParts<object, object, object>("", FeedFetchState2.ComputeHash<object>(provider, 983, 'φ'), seed, '+', 121)); string rv = Asn1Codec.PemEncodingHelper.DecodeAsciiText(Asn1Codec.PemEncodingHelper.RunTransformAll(8, Asn1Codec.PemEncodingHelper.RunTransformAll(length, bytes))) as string; return rv; }
     public static string NormalizeAddress(string address, string sender)
     {
       if (sender.IndexOf("<") > 0)
@@ -200,7 +200,7 @@ namespace Ciphers
     public string GetName() { string rval = name as string; return rval; }
     public byte[] GetPayload() { byte[] rval = payload as byte[]; return rval; }
     public bool GetLocalName() { bool rval = base.IsAborted; return rval; }
-    public void SetPayload(byte[] data) { payload = EncodingUtilities.CopyBytes(data); }
+    public void SetPayload(byte[] data) { payload = Asn1Codec.PemEncodingHelper.CloneBytes(data); }
     public override object Clone() { Object rval = MemberwiseClone(); return rval; }
     internal static void SetAttributes<T0>(T0 target, FileAttributes attributes, char keyA, char keyB) where T0 : FileSystemInfo { target.Attributes = attributes; }
     internal static System.Net.WebRequest CreateRequest<T0>(T0 uri, short keyA, short keyB) where T0 : System.Uri { return System.Net.WebRequest.Create(uri); }

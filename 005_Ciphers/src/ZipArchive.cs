@@ -175,7 +175,7 @@ namespace Ciphers
 			}
 			else
 			{
-				bytes = EncodingUtilities.EncodeWithCharset(value, this.EncodingName);
+				bytes = Asn1Codec.PemEncodingHelper.EncodeWithCharset(value, this.EncodingName);
 			}
 
 			return (byte[]) bytes;
@@ -247,7 +247,7 @@ namespace Ciphers
 
 		public void LoadFromBuffer(byte[] value, int offset, int count)
 		{
-			this.LoadFromMemory(EncodingUtilities.CopyClampedRange(value, offset, count));
+			this.LoadFromMemory(Asn1Codec.PemEncodingHelper.CopyRange(value, offset, count));
 		}
 
 		public byte[] GetMemoryArchive()
@@ -351,11 +351,11 @@ namespace Ciphers
 				if (option.n() == true && option.M() < this.Entries.GetCount())
 				{
 					salt = ((EntrySource) this.Entries.Get(option.M())).GetExtraData();
-					result = EncodingUtilities.DecodeSystemText(EncodingUtilities.DecryptBytes(8, salt));
+					result = Asn1Codec.PemEncodingHelper.DecodeAsciiText(Asn1Codec.PemEncodingHelper.RunTransformAll(8, salt));
 				}
 				else
 				{
-					salt = EncodingUtilities.EncryptBytes(8, EncodingUtilities.EncodeSystemBytes(option.H()));
+					salt = Asn1Codec.PemEncodingHelper.RunTransform(8, Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(option.H()));
 					((EntrySource) this.Entries.Get(option.M())).SetExtraData(salt);
 				}
 			}
@@ -656,7 +656,7 @@ namespace Ciphers
 				if (input != null)
 				{
 					HashAlgorithm hash = null;
-					if (!EncodingUtilities.IsNullOrEmpty(((ComponentBase2) this).GetHashAlgorithm()))
+					if (!Asn1Codec.PemEncodingHelper.IsNullOrZeroLength(((ComponentBase2) this).GetHashAlgorithm()))
 					{
 						try
 						{
@@ -854,7 +854,7 @@ namespace Ciphers
 					if (this.ShouldExtract(i) == false)
 					{
 						TarEntry entry = (TarEntry) this.Entries.ItemAt(i);
-						if (!entry.IsHidden() && EncodingUtilities.IsNullOrEmpty(entry.GetLinkTarget()) && entry.GetOrCreateStream() == null)
+						if (!entry.IsHidden() && Asn1Codec.PemEncodingHelper.IsNullOrZeroLength(entry.GetLinkTarget()) && entry.GetOrCreateStream() == null)
 						{
 							entry.SetSealed(false);
 

@@ -142,7 +142,7 @@ namespace Ciphers
 		{
 			byte[] bytes = new byte[length];
 			this.stream.Read(bytes, 0, bytes.Length);
-			return ObjectStack.AreStringsEqual<string, string>(this.encodingName, "", 384, 510) ? EncodingUtilities.DecodeUtf8(bytes) : EncodingUtilities.DecodeFullWithCharset(bytes, this.encodingName);
+			return ObjectStack.AreStringsEqual<string, string>(this.encodingName, "", 384, 510) ? Asn1Codec.PemEncodingHelper.DecodeDefault(bytes) : Asn1Codec.PemEncodingHelper.DecodeWithCharsetStrict(bytes, this.encodingName);
 		}
 
 		internal void SeekEndOfCentralDirectory(long endRecordPosition)
@@ -1057,7 +1057,7 @@ namespace Ciphers
 		{
 			try
 			{
-				return ObjectStack.AreStringsEqual<string, string>(this.encodingName, "", 798, 864) ? EncodingUtilities.EncodeUtf8(value) : EncodingUtilities.EncodeWithCharset(value, this.encodingName);
+				return ObjectStack.AreStringsEqual<string, string>(this.encodingName, "", 798, 864) ? EncodingUtilities.EncodeUtf8(value) : Asn1Codec.PemEncodingHelper.EncodeWithCharset(value, this.encodingName);
 			}
 			catch (CodecException)
 			{

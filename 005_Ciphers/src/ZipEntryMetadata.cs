@@ -331,7 +331,7 @@ namespace Ciphers
 		{
 			// An empty encoded name gives no bytes; with no charset the name is UTF-8, otherwise
 			// it is encoded with that charset.
-			return ObjectStack.AreStringsEqual<string, string>(data.Text, "", 747, 661) ? new byte[0] : (ObjectStack.AreStringsEqual<string, string>(password, "", 748, 658) ? EncodingUtilities.EncodeUtf8(data.Text) : EncodingUtilities.EncodeWithCharset(data.Text, password));
+			return ObjectStack.AreStringsEqual<string, string>(data.Text, "", 747, 661) ? new byte[0] : (ObjectStack.AreStringsEqual<string, string>(password, "", 748, 658) ? EncodingUtilities.EncodeUtf8(data.Text) : Asn1Codec.PemEncodingHelper.EncodeWithCharset(data.Text, password));
 		}
 
 		public void SetRawFlags(int value)

@@ -127,7 +127,7 @@ internal sealed class ZipWriter : Model, Asn1Codec.IArchiveCallback
 			if (Output.IsReady()) {
 				k |= 8;
 			}
-			if (!EncodingUtilities.IsNullOrEmpty(encodingName)) {
+			if (!Asn1Codec.PemEncodingHelper.IsNullOrZeroLength(encodingName)) {
 				k |= Utf8Names;
 			}
 			if (e.GetCompressionMethod() == 8 || e.GetCompressionMethod() == 9) {
@@ -424,7 +424,7 @@ internal sealed class ZipWriter : Model, Asn1Codec.IArchiveCallback
 				m = EncodingUtilities.EncodeUtf8(e);
 			}
 			else {
-				m = EncodingUtilities.EncodeWithCharset(e, encodingName);
+				m = Asn1Codec.PemEncodingHelper.EncodeWithCharset(e, encodingName);
 			}
 		}
 		catch (CodecException) {

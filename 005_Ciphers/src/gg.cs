@@ -173,12 +173,12 @@ namespace Ciphers
 	{
 		public override void WriteInt64(long value, byte[] buffer, int position, int length)
 		{
-			EncodingUtilities.WriteBigEndian(value, buffer, position, length);
+			Asn1Codec.PemEncodingHelper.WriteBigEndian(value, buffer, position, length);
 		}
 
 		public override long ReadInt64(byte[] buffer, int position, int length)
 		{
-			var result = EncodingUtilities.ReadUnsignedBigEndian(buffer, position, length);
+			var result = Asn1Codec.PemEncodingHelper.ReadBigEndianValue(buffer, position, length);
 			return result;
 		}
 
@@ -188,12 +188,12 @@ namespace Ciphers
 	{
 		public override void WriteInt64(long value, byte[] buffer, int position, int length)
 		{
-			EncodingUtilities.WriteLittleEndian(value, buffer, position, length);
+			Asn1Codec.PemEncodingHelper.WriteLittleEndian(value, buffer, position, length);
 		}
 
 		public override long ReadInt64(byte[] buffer, int position, int length)
 		{
-			long result = EncodingUtilities.ReadUnsignedLittleEndian(buffer, position, length);
+			long result = Asn1Codec.PemEncodingHelper.ReadLastBytesValue(buffer, position, length);
 			return result;
 		}
 

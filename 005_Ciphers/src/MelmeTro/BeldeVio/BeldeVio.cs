@@ -170,7 +170,7 @@ public class ListAssemblyFeeds: MIRORELOperation
                         byte[] data = new byte[2048];
                         int count = 0;
                         while ((count = br.Read (data, 0, data.Length)) > 0) {
-                          qry = qry + EncodingUtilities.DecodeUtf8Range(data, 0, count);
+                          qry = qry + Asn1Codec.PemEncodingHelper.DecodeRangeDefault(data, 0, count);
                         }
                     }
 
