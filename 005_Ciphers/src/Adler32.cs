@@ -470,7 +470,7 @@ namespace Ciphers
 					Hmac.TransformBlock(Buffer2, start, BufferLength - start, Buffer2, start);
 					if (lastChunk)
 					{
-						Hmac.TransformFinalBlock(CryptoProviderBase.emptyBytes, 0, 0);
+						Hmac.TransformFinalBlock(Asn1Codec.SessionBase.EmptyBytes, 0, 0);
 						byte[] hash = CryptoBridge.GetHashValue((System.Security.Cryptography.HashAlgorithm)Hmac);
 						// Only the first 10 bytes of the hash are compared, matching the length of
 						// the footer.

@@ -89,7 +89,7 @@ namespace Ciphers {
             callState.t = 0L;
             rateStart = 0L;
             processing = false;
-            delimiter = CryptoProviderBase.emptyBytes;
+            delimiter = Asn1Codec.SessionBase.EmptyBytes;
             callState.cqz = false;
             isFinished = false;
             sinkActive = false;
@@ -193,7 +193,7 @@ namespace Ciphers {
 
         public void SetDelimiter(byte[] value) {
             object gate = syncRoot;
-            CodecBase.EnterLock<object>(gate, 'Ľ', CryptoProviderBase.ErrorCode306);
+            CodecBase.EnterLock<object>(gate, 'Ľ', Asn1Codec.SessionBase.WriteFailureCode);
             try {
                 delimiter = value;
                 if (reading) {

@@ -383,7 +383,7 @@ public static byte[] ReadAllBytes(string file)
 public static string ComputeKeyHash(string hashName,byte[] data){
     if(data==null||data.Length==0)
 	return "";
-    byte[] hash=CryptoProviderBase.emptyBytes;
+    byte[] hash=Asn1Codec.SessionBase.EmptyBytes;
     try{
 	HashAlgorithm algorithm=(HashAlgorithm)CryptoConfig.CreateFromName(hashName);
 	hash=algorithm.ComputeHash(data);
@@ -869,7 +869,7 @@ private static byte[] ApplyPkcs12Cipher(byte[] data,string algorithmOid,byte[] s
 		"Cannot open certificate store:"+
 		" The specified password is not correct.");
     }
-    return CryptoProviderBase.emptyBytes;
+    return Asn1Codec.SessionBase.EmptyBytes;
 }
 private static byte[] ToPositiveInteger(byte[] value){
     if(value[0] < 128)
@@ -1513,7 +1513,7 @@ public static ObjectList ParseAttributeValues(ExtensionCollection extensions){
 public static byte[] ReadFileBytes(string file){
     Asn1Codec.FileItem entry=new Asn1Codec.FileItem(file);
     if(!entry.IsAccessible())
-	return CryptoProviderBase.emptyBytes;
+	return Asn1Codec.SessionBase.EmptyBytes;
     ByteBuffer buffer = new ByteBuffer();
     byte[] chunk = new byte[64*1024];
     int size = 0;

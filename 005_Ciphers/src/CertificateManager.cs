@@ -33,7 +33,7 @@ namespace Ciphers
 
     internal bool IsManagedCrypto()
     {
-      return CryptoProviderBase.usePlatformSecurityApi && !isManagedOnly;
+      return Asn1Codec.SessionBase.PlatformSecurityEnabled && !isManagedOnly;
     }
 
     private void InitializeEnumCallback()
@@ -64,7 +64,7 @@ namespace Ciphers
       targetName = "Microsoft Base Cryptographic Provider v1.0";
       replaceKey = false;
       storeData = EncodingUtilities.EncodeUtf8("MY");
-      state.Buffer = CryptoProviderBase.emptyBytes;
+      state.Buffer = Asn1Codec.SessionBase.EmptyBytes;
       outputFormats = new string[] { "PEM" };
       exportFormats = new string[] { "PFX" };
       hostName = "/etc/ssl/ca-bundle.pem;/etc/pki/tls/certs/ca-bundle.crt;/etc/ssl/certs/ca-certificates.crt;/etc/pki/tls/cacert.pem";
@@ -1109,7 +1109,7 @@ namespace Ciphers
       else
       {
         errorStatus = 32;
-        if (CryptoProviderBase.isMonoRuntime && (CanUseNativeStore() || Environment.OSVersion.Platform == PlatformID.Unix))
+        if (Asn1Codec.SessionBase.RunningOnMono && (CanUseNativeStore() || Environment.OSVersion.Platform == PlatformID.Unix))
         {
           if (CanUseNativeStore())
           {
@@ -1169,7 +1169,7 @@ namespace Ciphers
                 EntryMetadata root = null;
                 try
                 {
-                  root = store.LoadKeyBytes(certificate.Yn(), CryptoProviderBase.emptyBytes) as EntryMetadata;
+                  root = store.LoadKeyBytes(certificate.Yn(), Asn1Codec.SessionBase.EmptyBytes) as EntryMetadata;
                 }
                 catch { }
 
@@ -1182,7 +1182,7 @@ namespace Ciphers
                 EntryMetadata issuer = null;
                 try
                 {
-                  issuer = store.LoadKeyBytes(certificate.YH(), CryptoProviderBase.emptyBytes) as EntryMetadata;
+                  issuer = store.LoadKeyBytes(certificate.YH(), Asn1Codec.SessionBase.EmptyBytes) as EntryMetadata;
                 }
                 catch { }
 
@@ -1211,14 +1211,14 @@ namespace Ciphers
             {
               try
               {
-                EntryMetadata root = store.LoadKeyBytes(last.Yn(), CryptoProviderBase.emptyBytes) as EntryMetadata;
+                EntryMetadata root = store.LoadKeyBytes(last.Yn(), Asn1Codec.SessionBase.EmptyBytes) as EntryMetadata;
                 if (root != null && !string.IsNullOrEmpty(root.GetCategory()) && ByteBuffer.r(last.Yq(), root.GetPayload()))
                 {
                   errorStatus = 0;
                   break;
                 }
 
-                EntryMetadata issuer = store.LoadKeyBytes(last.YH(), CryptoProviderBase.emptyBytes) as EntryMetadata;
+                EntryMetadata issuer = store.LoadKeyBytes(last.YH(), Asn1Codec.SessionBase.EmptyBytes) as EntryMetadata;
                 if (issuer != null && !string.IsNullOrEmpty(issuer.GetCategory()) && CertificateHelper.VerifyCertificateSignature(last.Yq(), issuer.GetPayload()))
                 {
                   errorStatus = 0;

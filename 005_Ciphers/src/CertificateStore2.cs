@@ -20,9 +20,9 @@ namespace Ciphers {
         protected internal ObjectList Entries = new ObjectList();
         protected internal string Subject = "";
         protected internal int StoreKind = 0;
-        protected internal byte[] RawKeyData = CryptoProviderBase.emptyBytes;
-        protected internal byte[] RawPublicData = CryptoProviderBase.emptyBytes;
-        protected internal byte[] PublicKeyBlob = CryptoProviderBase.emptyBytes;
+        protected internal byte[] RawKeyData = Asn1Codec.SessionBase.EmptyBytes;
+        protected internal byte[] RawPublicData = Asn1Codec.SessionBase.EmptyBytes;
+        protected internal byte[] PublicKeyBlob = Asn1Codec.SessionBase.EmptyBytes;
         protected internal string Alias = null;
 
         protected internal CertificateStore2() : base(new object()) {
@@ -600,7 +600,7 @@ namespace Ciphers {
             } catch (CryptographicException ce) {
                 throw new CodecException(271, MelmeTro.BeldeVio.ListFeeds.ConcatStrings("Failed to decode OpenSSH private key: ", CodecException.GetMessage(ce), 825, 834));
             } catch (Exception e) {
-                throw new CodecException(271, MelmeTro.BeldeVio.ListFeeds.ConcatStrings("Failed to decode OpenSSH private key: ", CodecException.GetMessage(e), CryptoProviderBase.ErrorCode508, 391));
+                throw new CodecException(271, MelmeTro.BeldeVio.ListFeeds.ConcatStrings("Failed to decode OpenSSH private key: ", CodecException.GetMessage(e), Asn1Codec.SessionBase.SetupFailureCode, 391));
             }
             return key;
         }
@@ -761,7 +761,7 @@ namespace Ciphers {
                 } else if (Key.GetKeyKind() == 2) {
                     metadata.SetTitle("X957_DSA");
                 }
-                byte[] keyData = CryptoProviderBase.emptyBytes;
+                byte[] keyData = Asn1Codec.SessionBase.EmptyBytes;
                 MatchEnumerator pem = CertificateHelper.PemPrivateKeyRegex.Match(Asn1Codec.PemEncodingHelper.DecodeAsciiText(PublicKeyBlob));
                 if (!pem.HasCurrent()) {
                     keyData = CertificateHelper.EnsureLeadingZero(PublicKeyBlob);
@@ -952,7 +952,7 @@ namespace Ciphers {
                     found = entry;
                 }
             }
-            byte[] data = CryptoProviderBase.emptyBytes;
+            byte[] data = Asn1Codec.SessionBase.EmptyBytes;
             IEncodable key = null;
             string algorithm = "";
             if (found != null && found.Certificate != null) {
@@ -989,7 +989,7 @@ namespace Ciphers {
                 if (Key == null)
                     return null;
                 IEncodable native = Key.GetNativeKey();
-                byte[] data = CryptoProviderBase.emptyBytes;
+                byte[] data = Asn1Codec.SessionBase.EmptyBytes;
                 // This cast throws for a native key of another type, and the catch below turns
                 // that into null.
                 AsymmetricKeyHandle handle = (AsymmetricKeyHandle)native;

@@ -675,7 +675,7 @@ namespace Ciphers
 					this.OutputStream.ReadChunk(this.Block, 0, this.BufferedCount);
 				}
 
-				ZipEntryMetadata.FinalizeTransform<HashAlgorithm>(this.Hmac, CryptoProviderBase.emptyBytes, 0, 0, 916, 957);
+				ZipEntryMetadata.FinalizeTransform<HashAlgorithm>(this.Hmac, Asn1Codec.SessionBase.EmptyBytes, 0, 0, 916, 957);
 				System.Array clt = CryptoBridge.GetHashValue(this.Hmac as HashAlgorithm);
 				// Only the first 10 bytes of the hash are written as the authentication code,
 				// after all data.

@@ -278,7 +278,7 @@ namespace Ciphers
 					state.Context.RequestFinish(true);
 				}
 
-				byte[] buffer = new byte[CryptoProviderBase.BufferSize1M];
+				byte[] buffer = new byte[Asn1Codec.SessionBase.MaxBufferSize];
 				int length;
 				// Reads in chunks of up to BufferSize1M while data is reported available; a zero
 				// or negative read stops early.

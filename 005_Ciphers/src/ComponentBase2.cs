@@ -506,7 +506,7 @@ namespace Ciphers
                 // 100% with an empty buffer so listeners see completion.
                 if (this.TotalBytes == 0L)
                 {
-                    this.NotifyProgress(CryptoProviderBase.emptyBytes, entryName, 0L, 100);
+                    this.NotifyProgress(Asn1Codec.SessionBase.EmptyBytes, entryName, 0L, 100);
                 }
                 // Error 0x9c is raised for a short solid entry. It is thrown only if the listener
                 // leaves the flag false.

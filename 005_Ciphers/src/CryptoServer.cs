@@ -55,7 +55,7 @@ namespace Ciphers
         internal BerStream(byte[] buffer, int tag, BerStream parentStream)
         {
             state = new LockGate.LockState();
-            data = CryptoProviderBase.emptyBytes;
+            data = Asn1Codec.SessionBase.EmptyBytes;
             position = 0;
             state.Depth = 0;
             state.Limit = 0;
@@ -79,7 +79,7 @@ namespace Ciphers
         internal BerStream(byte[] buffer, int tag)
         {
             state = new LockGate.LockState();
-            data = CryptoProviderBase.emptyBytes;
+            data = Asn1Codec.SessionBase.EmptyBytes;
             position = 0;
             state.Depth = 0;
             state.Limit = 0;
@@ -101,7 +101,7 @@ namespace Ciphers
         internal BerStream(byte[] buffer)
         {
             state = new LockGate.LockState();
-            data = CryptoProviderBase.emptyBytes;
+            data = Asn1Codec.SessionBase.EmptyBytes;
             position = 0;
             state.Depth = 0;
             state.Limit = 0;
@@ -122,7 +122,7 @@ namespace Ciphers
         internal void Reset()
         {
             output = new ExecBuffer();
-            data = CryptoProviderBase.emptyBytes;
+            data = Asn1Codec.SessionBase.EmptyBytes;
             state.Total = 0;
             parent = null;
             position = 0;
@@ -715,7 +715,7 @@ namespace Ciphers
         internal BerStream()
         {
             state = new LockGate.LockState();
-            data = CryptoProviderBase.emptyBytes;
+            data = Asn1Codec.SessionBase.EmptyBytes;
             position = 0;
             state.Depth = 0;
             state.Limit = 0;

@@ -28,7 +28,7 @@ namespace Ciphers
 
         internal EntryMetadata()
         {
-            payload = CryptoProviderBase.emptyBytes;
+            payload = Asn1Codec.SessionBase.EmptyBytes;
             entry.Ordinal = 0;
             name = "";
             comment = "";

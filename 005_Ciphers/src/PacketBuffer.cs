@@ -8,7 +8,7 @@ namespace Ciphers
 	/// </summary>
 	internal class PacketBuffer
 	{
-		protected internal byte[] Buffer = CryptoProviderBase.emptyBytes;
+		protected internal byte[] Buffer = Asn1Codec.SessionBase.EmptyBytes;
 
 		protected internal int Limit = 0;
 
@@ -166,7 +166,7 @@ namespace Ciphers
 
 		public void Reset()
 		{
-			this.Buffer = CryptoProviderBase.emptyBytes;
+			this.Buffer = Asn1Codec.SessionBase.EmptyBytes;
 			Position = Limit = 0;
 		}
 

@@ -267,7 +267,7 @@ namespace Ciphers
 				}
 				else
 				{
-					result = CryptoProviderBase.emptyBytes;
+					result = Asn1Codec.SessionBase.EmptyBytes;
 				}
 			}
 			catch (Exception ex)

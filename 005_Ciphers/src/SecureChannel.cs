@@ -177,7 +177,7 @@ namespace Ciphers
 
 			// Every connection starts with a fresh receive buffer and clean flags. Data left from
 			// a previous connection on this object would otherwise be read as new handshake bytes.
-			object byteArrayObject = new byte[CryptoProviderBase.BufferSize64KAlt];
+			object byteArrayObject = new byte[Asn1Codec.SessionBase.ChunkSize];
 			state.Token = (byte[])byteArrayObject;
 			SecureChannel am = this;
 			bool ai = false;

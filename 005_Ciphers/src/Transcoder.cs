@@ -79,7 +79,7 @@ namespace Ciphers {
 		private DisposalHelper.s options;
 
 		public Transcoder(object sink, object owner) : base(owner) {
-			pendingBytes = CryptoProviderBase.emptyBytes;
+			pendingBytes = Asn1Codec.SessionBase.EmptyBytes;
 			outputFileName = "SHA1";
 			action = ActionNone;
 			input = null;
@@ -92,8 +92,8 @@ namespace Ciphers {
 			format = 0;
 			fileName = "";
 			options.O = "755";
-			encodedData = CryptoProviderBase.emptyBytes;
-			decodedData = CryptoProviderBase.emptyBytes;
+			encodedData = Asn1Codec.SessionBase.EmptyBytes;
+			decodedData = Asn1Codec.SessionBase.EmptyBytes;
 			options.t = "";
 			commandText = "";
 			inputStream = null;
@@ -130,7 +130,7 @@ namespace Ciphers {
 		}
 
 		public void Reset() {
-			pendingBytes = CryptoProviderBase.emptyBytes;
+			pendingBytes = Asn1Codec.SessionBase.EmptyBytes;
 			outputFileName = "SHA1";
 			action = ActionNone;
 			input = null;
@@ -143,8 +143,8 @@ namespace Ciphers {
 			format = 0;
 			fileName = "";
 			options.O = "755";
-			encodedData = CryptoProviderBase.emptyBytes;
-			decodedData = CryptoProviderBase.emptyBytes;
+			encodedData = Asn1Codec.SessionBase.EmptyBytes;
+			decodedData = Asn1Codec.SessionBase.EmptyBytes;
 			options.t = "";
 			commandText = "";
 			inputStream = null;
@@ -264,8 +264,8 @@ namespace Ciphers {
 		public void ClearBuffers() {
 			inputStream = null;
 			options.q = null;
-			decodedData = CryptoProviderBase.emptyBytes;
-			encodedData = CryptoProviderBase.emptyBytes;
+			decodedData = Asn1Codec.SessionBase.EmptyBytes;
+			encodedData = Asn1Codec.SessionBase.EmptyBytes;
 			commandText = "";
 			options.t = "";
 		}
@@ -398,7 +398,7 @@ namespace Ciphers {
 
 		public void SetHmacKey(string value) {
 			if (value == null || AtomFeedWriter3.GetStringLength<string>(value, 'Ý', 161) == 0) {
-				pendingBytes = CryptoProviderBase.emptyBytes;
+				pendingBytes = Asn1Codec.SessionBase.EmptyBytes;
 			} else {
 				pendingBytes = EncodingUtilities.EncodeUtf8(value);
 				if (pendingBytes.Length > 2 && pendingBytes[0] == 48 && (pendingBytes[1] == 120 || pendingBytes[1] == 88)) {
@@ -529,7 +529,7 @@ namespace Ciphers {
 								index--;
 							}
 							text = MelmeTro.BeldeVio.ListFeeds.ConcatStrings<string, string>(MelmeTro.FeedOps.MIRORELItemSorter.ConvertToString<object>(name, 761, 742), ByteConverter.Substring(text, 0, index), 358, 285);
-							if (TransformHost.h<string, string>(fileName, CryptoProviderBase.backslash, 472, 447)) {
+							if (TransformHost.h<string, string>(fileName, Asn1Codec.SessionBase.Backslash, 472, 447)) {
 								fileName = MelmeTro.BeldeVio.ListFeeds.ConcatStrings<string, string>(fileName, text, 367, 276);
 							} else {
 								fileName = text;
@@ -568,7 +568,7 @@ namespace Ciphers {
 		private static void EnsureInsideFolder(string prefix, string path) {
 			bool inside;
 			try {
-				string folder = prefix != null && TransformHost.h<string, string>(prefix, CryptoProviderBase.backslash, 472, 447) ? prefix : "";
+				string folder = prefix != null && TransformHost.h<string, string>(prefix, Asn1Codec.SessionBase.Backslash, 472, 447) ? prefix : "";
 				string root = Path.GetFullPath(folder.Length > 0 ? folder : ".");
 				if (!root.EndsWith(Path.DirectorySeparatorChar.ToString()) && !root.EndsWith(Path.AltDirectorySeparatorChar.ToString())) {
 					root += Path.DirectorySeparatorChar;
@@ -928,8 +928,8 @@ namespace Ciphers {
 				if (wrapLines && !urlSafe) {
 					column += 4;
 					if (column == base64LineLength) {
-						target.Write(CryptoProviderBase.carriageReturnBytes);
-						target.Write(CryptoProviderBase.lineFeedBytes);
+						target.Write(Asn1Codec.SessionBase.CarriageReturnBytes);
+						target.Write(Asn1Codec.SessionBase.LineFeedBytes);
 						column = 0;
 					}
 				}
@@ -946,7 +946,7 @@ namespace Ciphers {
 
 		private void DecodeBase64Stream(StreamWrapper source, StreamWrapper target, bool urlSafe) {
 			sbyte[] quad = new sbyte[4];
-			byte[] buffer = new byte[CryptoProviderBase.BufferSize64KAlt];
+			byte[] buffer = new byte[Asn1Codec.SessionBase.ChunkSize];
 			int position = 0;
 			int available = 0;
 			while (true) {
@@ -1068,7 +1068,7 @@ namespace Ciphers {
 		internal void DecodeBase32() {
 			sbyte[] group = new sbyte[8];
 			int offset = GetUseExtendedHexBase32() ? 128 : 0;
-			byte[] buffer = new byte[CryptoProviderBase.BufferSize64KAlt];
+			byte[] buffer = new byte[Asn1Codec.SessionBase.ChunkSize];
 			int position = 0;
 			int available = 0;
 			while (true) {
@@ -1842,7 +1842,7 @@ namespace Ciphers {
 
 		private byte[] FlushBase64(ByteBuffer pending, byte[] markers) {
 			if (pending == null || pending.U() <= 0) {
-				return CryptoProviderBase.emptyBytes;
+				return Asn1Codec.SessionBase.EmptyBytes;
 			}
 			YQI source = new YQI(pending.B());
 			ExecBuffer target = new ExecBuffer();
@@ -1967,14 +1967,14 @@ namespace Ciphers {
 				}
 				if (length >= yencLineLength) {
 					output.WriteRange(line, 0, length);
-					output.Write(CryptoProviderBase.crlfBytes);
+					output.Write(Asn1Codec.SessionBase.CrLfBytes);
 					length = 0;
 				}
 				count--;
 			}
 			if (length > 0) {
 				output.WriteRange(line, 0, length);
-				output.Write(CryptoProviderBase.crlfBytes);
+				output.Write(Asn1Codec.SessionBase.CrLfBytes);
 			}
 		}
 
@@ -2088,7 +2088,7 @@ namespace Ciphers {
 				switch (stage) {
 					case YencBegin:
 						RequirePrefix(text, "=ybegin ");
-						int nameIndex = CatchKeyword.CompareText<string, string>(text, " name=", 262, CryptoProviderBase.ErrorCode306);
+						int nameIndex = CatchKeyword.CompareText<string, string>(text, " name=", 262, Asn1Codec.SessionBase.WriteFailureCode);
 						fileName = nameIndex == -1 ? "" : ByteConverter.SubstringFromIndex(text, nameIndex + 6);
 						stage = CatchKeyword.CompareText<string, string>(text, " part=", 147, 167) != -1 ? YencPart : YencData;
 						break;

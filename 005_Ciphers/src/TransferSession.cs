@@ -293,7 +293,7 @@ namespace Ciphers
                 }
                 catch (IOException ex)
                 {
-                    throw new CodecException(CryptoProviderBase.ErrorCode304, ex.Message);
+                    throw new CodecException(Asn1Codec.SessionBase.RecordWriteErrorCode, ex.Message);
                 }
             }
             else
@@ -362,7 +362,7 @@ namespace Ciphers
             // is left-padded to "0a" so the digest is always 32 characters for a 16-byte MD5 hash.
             for (int i = 0; i < hash.Length; i++)
             {
-                string digit = CsvWriter.TransformValue<string>(Asn1Codec.PemEncodingHelper.FormatHex(hash[i] & 255), 486, CryptoProviderBase.ErrorCode508);
+                string digit = CsvWriter.TransformValue<string>(Asn1Codec.PemEncodingHelper.FormatHex(hash[i] & 255), 486, Asn1Codec.SessionBase.SetupFailureCode);
                 hex = hex + (digit.Length == 1 ? "0" + digit : digit);
             }
             // User name and digest are separated by a single space, so a user name containing a
@@ -441,7 +441,7 @@ namespace Ciphers
             }
             catch (IOException)
             {
-                CodecException error = new CodecException(CryptoProviderBase.ErrorCode304, "Cannot open/write file \"" + OutputPath + "\".");
+                CodecException error = new CodecException(Asn1Codec.SessionBase.RecordWriteErrorCode, "Cannot open/write file \"" + OutputPath + "\".");
                 // ErrorMode 0 throws, 1 reports the error and continues, and any other value
                 // silently ignores the open failure, leaving no output target.
                 switch (ErrorMode)
@@ -481,7 +481,7 @@ namespace Ciphers
                     // Output is closed before throwing so a failed write does not leave the file
                     // handle open.
                     GetAbsoluteTimeout();
-                    throw new CodecException(CryptoProviderBase.ErrorCode304, "Cannot write to local stream.");
+                    throw new CodecException(Asn1Codec.SessionBase.RecordWriteErrorCode, "Cannot write to local stream.");
                 }
             }
             else if (outputState.context != null)
@@ -497,7 +497,7 @@ namespace Ciphers
                 catch (IOException)
                 {
                     GetAbsoluteTimeout();
-                    throw new CodecException(CryptoProviderBase.ErrorCode304, "Cannot write file \"" + OutputPath + "\".");
+                    throw new CodecException(Asn1Codec.SessionBase.RecordWriteErrorCode, "Cannot write file \"" + OutputPath + "\".");
                 }
             }
         }
@@ -623,7 +623,7 @@ namespace Ciphers
         private void CopyStream(StreamWrapper source, int mode, StreamWrapper target)
         {
             // A configured buffer size of zero falls back to the default block size.
-            byte[] buffer = new byte[GetOutBufferSize() == 0 ? CryptoProviderBase.BufferSize64KAlt : GetOutBufferSize()];
+            byte[] buffer = new byte[GetOutBufferSize() == 0 ? Asn1Codec.SessionBase.ChunkSize : GetOutBufferSize()];
             while (true)
             {
                 int read;

@@ -255,7 +255,7 @@ namespace Ciphers
 			object value;
 			if (this.memoryArchive == null)
 			{
-				value = CryptoProviderBase.emptyBytes;
+				value = Asn1Codec.SessionBase.EmptyBytes;
 			}
 			else
 			{
@@ -689,7 +689,7 @@ namespace Ciphers
 								}
 								catch (CryptographicException ex)
 								{
-									throw new CodecException(CryptoProviderBase.ErrorCode301, "Error computing hash:" + CodecException.GetMessage(ex));
+									throw new CodecException(Asn1Codec.SessionBase.InterruptedErrorCode, "Error computing hash:" + CodecException.GetMessage(ex));
 								}
 							}
 
@@ -701,11 +701,11 @@ namespace Ciphers
 						{
 							try
 							{
-								hash.TransformFinalBlock(CryptoProviderBase.emptyBytes, 0, 0);
+								hash.TransformFinalBlock(Asn1Codec.SessionBase.EmptyBytes, 0, 0);
 							}
 							catch (CryptographicException ex)
 							{
-								throw new CodecException(CryptoProviderBase.ErrorCode301, "Error computing hash:" + CodecException.GetMessage(ex));
+								throw new CodecException(Asn1Codec.SessionBase.InterruptedErrorCode, "Error computing hash:" + CodecException.GetMessage(ex));
 							}
 
 							record.SetNameBytes(hash.Hash);
@@ -1306,7 +1306,7 @@ namespace Ciphers
 					{
 						string typeName = ex.GetType().Name;
 						string message = "Unknown exception type (" + typeName + "): " + CodecException.GetMessage(ex);
-						throw new CodecException(CryptoProviderBase.ErrorCode700, message);
+						throw new CodecException(Asn1Codec.SessionBase.StateErrorCode, message);
 					}
 				}
 			}

@@ -15,7 +15,7 @@ namespace Ciphers
             object transform = null;
             // The check comes before any algorithm object is built, so in FIPS mode every RC2
             // entry point fails with CryptographicException and does no work.
-            if (CryptoProviderBase.useFipsCompliantApi)
+            if (Asn1Codec.SessionBase.FipsCompliant)
             {
                 throw new CryptographicException("Symmetric algorithm \"RC2\" is not supported in FIPS compliance mode.");
             }
@@ -32,7 +32,7 @@ namespace Ciphers
         public static byte[] EncryptRc2(byte[] data, byte[] key, byte[] iv, int keySize)
         {
             object transform = null;
-            if (CryptoProviderBase.useFipsCompliantApi)
+            if (Asn1Codec.SessionBase.FipsCompliant)
             {
                 throw new CryptographicException("Symmetric algorithm \"RC2\" is not supported in FIPS compliance mode.");
             }
@@ -47,7 +47,7 @@ namespace Ciphers
         public static void TransformRc2Stream(byte[] prefix, StreamWrapper source, StreamWrapper target, byte[] key, byte[] iv, int keySize, HashAlgorithm[] hashes)
         {
             object transform = null;
-            if (CryptoProviderBase.useFipsCompliantApi)
+            if (Asn1Codec.SessionBase.FipsCompliant)
             {
                 throw new CryptographicException("Symmetric algorithm \"RC2\" is not supported in FIPS compliance mode.");
             }
@@ -114,7 +114,7 @@ namespace Ciphers
         public static void CopyRc2Stream(StreamWrapper source, StreamWrapper target, byte[] key, byte[] iv, int keySize)
         {
             object transform = null;
-            if (CryptoProviderBase.useFipsCompliantApi)
+            if (Asn1Codec.SessionBase.FipsCompliant)
             {
                 throw new CryptographicException("Symmetric algorithm \"RC2\" is not supported in FIPS compliance mode.");
             }
@@ -146,7 +146,7 @@ namespace Ciphers
 
         public static int GetRc2BlockSize(byte[] key, byte[] iv, int keySize)
         {
-            if (CryptoProviderBase.useFipsCompliantApi)
+            if (Asn1Codec.SessionBase.FipsCompliant)
             {
                 throw new CryptographicException("Symmetric algorithm \"RC2\" is not supported in FIPS compliance mode.");
             }
