@@ -133,7 +133,7 @@ namespace Ciphers {
 		}
 	}
 
-	internal sealed partial class ExtensionCollection : SegmentGroup {
+	internal sealed class ExtensionCollection : SegmentGroup {
 		public ExtensionCollection() {
 			Tag = 48;
 		}
@@ -157,6 +157,10 @@ namespace Ciphers {
 
 		protected internal override Asn1Element CreateItem() {
 			return new OptionalExtensionSequence();
+		}
+		internal static bool IsDigitChar(char c, int key1, int key2)
+		{
+			return char.IsDigit(c);
 		}
 	}
 
