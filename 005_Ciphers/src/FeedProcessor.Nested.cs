@@ -3,7 +3,7 @@ namespace Ciphers {
 internal sealed partial class FeedProcessor {
     internal sealed class FeedState
     {
-        internal TextScanner Target;
+        internal Asn1Codec.TokenReader Target;
     }
 }
 }

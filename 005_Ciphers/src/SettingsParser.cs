@@ -10,7 +10,7 @@ namespace Ciphers {
         private FeedProcessor.FeedState state = new FeedProcessor.FeedState();
         public SettingsParser(SettingsStore store) {
             this.store = store;
-            state.Target = new TextScanner();
+            state.Target = new Asn1Codec.TokenReader();
         }
         public void ParseText(string text) {
             // Removing CRLF plus a space unfolds continuation lines before splitting, so one
@@ -36,11 +36,11 @@ namespace Ciphers {
         /// value, so colons in the value stay intact.
         /// </summary>
         private void ParseLine(string line) {
-            this.state.Target.SetDelimiter(':');
+            this.state.Target.SetSeparator(':');
             this.state.Target.SetText(line);
             string head = this.state.Target.ReadToken();
             string value = this.state.Target.ReadRemainder();
-            this.state.Target.SetDelimiter(';');
+            this.state.Target.SetSeparator(';');
             this.state.Target.SetText(head);
             if (this.store != null) {
                 // The first semicolon-separated token is the property name; each later token is a
@@ -55,9 +55,9 @@ namespace Ciphers {
             }
         }
         private StringLiteral ParseParameter(string text, char separator) {
-            TextScanner scanner = new TextScanner();
+            Asn1Codec.TokenReader scanner = new Asn1Codec.TokenReader();
             StringLiteral literal = new StringLiteral();
-            scanner.SetDelimiter(separator);
+            scanner.SetSeparator(separator);
             scanner.SetText(text);
             if (scanner.HasMore()) {
                 literal.Key = scanner.ReadToken();

@@ -222,17 +222,17 @@ namespace Ciphers {
     public void ProcessLine(String name, String value) {
       this.card.name = CsvWriter.TransformValue(name, 527, 533);
       name = OtherPrimeInfoList.FormatText(name, 118, 19);
-      ListSorter counter;
+      Asn1Codec.PropertyCounter counter;
       if (!(RequestSettings.ContainsKeyOf<object, Hashtable>(this.elementCounts, this.card.name, 887, '\u030F'))) {
-        counter = new ListSorter();
+        counter = new Asn1Codec.PropertyCounter();
         this.elementCounts.Put(this.card.name, counter);
       } else {
-        counter = (ListSorter)this.elementCounts.Get(this.card.name);
-        counter.Increment();
+        counter = (Asn1Codec.PropertyCounter)this.elementCounts.Get(this.card.name);
+        counter.Advance();
       }
 
       MIRORELContext context = this.GetContext();
-      TextScanner scanner = new TextScanner();
+      Asn1Codec.TokenReader scanner = new Asn1Codec.TokenReader();
       if (context == null) {
         return;
       }
@@ -255,7 +255,7 @@ namespace Ciphers {
           AddOutput(context, FeedSource.ConcatParts<object, object, object>(this.card.name, "#", counter.Index, '\u01D9', 395), value);
         } else if (ObjectStack.AreStringsEqual(name, "N", 211, 173)) {
           ObjectList parts = new ObjectList(5);
-          scanner.SetDelimiter(';');
+          scanner.SetSeparator(';');
           scanner.SetText(value);
           while (scanner.HasMore()) {
             FinallyElement.AppendItem<object, ArrayList>(parts, scanner.ReadToken(), 273, '\u0154');
@@ -278,16 +278,16 @@ namespace Ciphers {
             }
           }
         } else if (ObjectStack.AreStringsEqual(name, "PHOTO", 818, 844) || ObjectStack.AreStringsEqual(name, "LOGO", 497, 399) || ObjectStack.AreStringsEqual(name, "SOUND", 678, 728) || ObjectStack.AreStringsEqual(name, "KEY", 939, 981)) {
-          scanner.SetDelimiter(':');
+          scanner.SetSeparator(':');
           scanner.SetText(value);
           if (scanner.HasMore() && ObjectStack.AreStringsEqual(CsvWriter.TransformValue(scanner.ReadToken(), 34, 56), "data", 792, 870)) {
-            scanner.SetDelimiter(';');
+            scanner.SetSeparator(';');
             if (scanner.HasMore()) {
               AddOutput(context, FeedSource.ConcatParts<object, object, object>(this.card.name, "_type#", counter.Index, '\u0368', 826), scanner.ReadToken());
             }
 
             if (DotIndexFinder.IndexOfChar(scanner.ReadRemainder(), ',', 775, 865) > -1) {
-              scanner.SetDelimiter(',');
+              scanner.SetSeparator(',');
               if (scanner.HasMore()) {
                 AddOutput(context, FeedSource.ConcatParts<object, object, object>(this.card.name, "_encoding#", counter.Index, '\u01FC', 430), scanner.ReadToken());
               }
@@ -327,7 +327,7 @@ namespace Ciphers {
           AddOutput(context, "gender", gender);
         } else if (ObjectStack.AreStringsEqual(name, "ADR", 667, 741)) {
           ObjectList parts = new ObjectList(5);
-          scanner.SetDelimiter(';');
+          scanner.SetSeparator(';');
           scanner.SetText(value);
           while (scanner.HasMore()) {
             FinallyElement.AppendItem<object, ArrayList>(parts, scanner.ReadToken(), 765, '\u02B8');
@@ -356,29 +356,29 @@ namespace Ciphers {
           }
         } else if (ObjectStack.AreStringsEqual(name, "TEL", 914, 1004)) {
           scanner.SetText(value);
-          scanner.SetDelimiter(':');
+          scanner.SetSeparator(':');
           scanner.ReadToken();
           String number = StringUtil2.ToStringOrEmpty(scanner.ReadRemainder());
           if (CatchKeyword.CompareText(number, "ext", 726, 738) > -1) {
-            scanner.SetDelimiter(';');
+            scanner.SetSeparator(';');
             number = scanner.ReadToken();
-            scanner.SetDelimiter('=');
+            scanner.SetSeparator('=');
             scanner.ReadToken();
             AddOutput(context, "ext#" + counter.Index, StringUtil2.ToStringOrEmpty(scanner.ReadRemainder()));
           }
 
           AddOutput(context, "tel#" + counter.Index, number);
         } else if (name.Equals("IMPP")) {
-          scanner.SetDelimiter(':');
+          scanner.SetSeparator(':');
           scanner.SetText(value);
           AddOutput(context, "impp_protocol#" + counter.Index, StringUtil2.ToStringOrEmpty(scanner.ReadToken()));
           AddOutput(context, "impp#" + counter.Index, StringUtil2.ToStringOrEmpty(scanner.ReadToken()));
         } else if (name.Equals("GEO")) {
-          scanner.SetDelimiter(':');
+          scanner.SetSeparator(':');
           scanner.SetText(value);
           AddOutput(context, "geo#" + counter.Index, StringUtil2.ToStringOrEmpty(scanner.ReadToken()));
         } else if (name.Equals("CLIENTPIDMAP")) {
-          scanner.SetDelimiter(';');
+          scanner.SetSeparator(';');
           scanner.SetText(value);
           AddOutput(context, this.card.name + "_" + StringUtil2.ToStringOrEmpty(scanner.ReadToken()), StringUtil2.ToStringOrEmpty(scanner.ReadToken()));
         } else if (!(this.card.isValid)) {
@@ -407,7 +407,7 @@ namespace Ciphers {
     public void SetIndexedOutput(String name, String value) {
       MIRORELContext context = this.GetContext();
       if (context != null) {
-        ListSorter counter = (ListSorter)this.elementCounts.Get(this.card.name);
+        Asn1Codec.PropertyCounter counter = (Asn1Codec.PropertyCounter)this.elementCounts.Get(this.card.name);
         try {
           context.SetOutput(BreakException2.JoinParts(new Object[] { this.card.name, "_", name, "#", counter.Index }, 10, '^'), value);
         } catch (MIRORELException ex) {
