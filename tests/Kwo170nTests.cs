@@ -242,5 +242,62 @@ namespace MelmeTro.Tests
       Assert.Equal("2.16.840.1.101.3.4.1.2", read.encryptedContentInfo.contentEncryptionAlgorithm.x.R);
       Assert.Equal(new byte[] { 1, 2, 3, 4 }, sink.Bytes.ToArray());
     }
+  
+
+    // openssl cms -sign -nodetach -noattr (P-256 certificate CN=kwo) of "hello cms"
+    private const string SignedMessage = "MIICTAYJKoZIhvcNAQcCoIICPTCCAjkCAQExDTALBglghkgBZQMEAgEwGAYJKoZIhvcNAQcBoAsECWhlbGxvIGNtc6CCAXYwggFyMIIBF6ADAgECAhQaTD+RSEuwDVuTyKtwQhlQ4vQLSTAKBggqhkjOPQQDAjAOMQwwCgYDVQQDDANrd28wHhcNMjYxMjEzMjM0ODQxWhcNMzYxMjEwMjM0ODQxWjAOMQwwCgYDVQQDDANrd28wWTATBgcqhkjOPQIBBggqhkjOPQMBBwNCAAQXdTdYq26gcE8Kv7jkq9UX5Gm+8k/IfgqaHdRKzMfaqHgEapHnAHp/uq7PdnnbJ+LycSVW1HSmNL4ergLMiY6to1MwUTAdBgNVHQ4EFgQU2T42Fj+1mDITUqqU90be3Isv2T4wHwYDVR0jBBgwFoAU2T42Fj+1mDITUqqU90be3Isv2T4wDwYDVR0TAQH/BAUwAwEB/zAKBggqhkjOPQQDAgNJADBGAiEAlKFFvDkvEcUzMcge50HNMP3fgEsFoMItkzC+nGNxxgcCIQCKuZLZChXeE1I36M8rkeadOep15igoGB1CpDTf1harFTGBkDCBjQIBATAmMA4xDDAKBgNVBAMMA2t3bwIUGkw/kUhLsA1bk8ircEIZUOL0C0kwCwYJYIZIAWUDBAIBMAoGCCqGSM49BAMCBEcwRQIhAOY0QZ35R+yX6glweUnwj3eB596Ens2U8cHtpmbnB4CpAiB6GDlQHzVr8ldacazwQdkpje2ok8n0mDpVMOObVgs8tQ==";
+
+    [Fact]
+    public void ContentInfoStreamsTheContentOfASignedMessageToTheSink()
+    {
+      var sink = new ContentSink();
+      var info = new APIServer.Cms.ContentInfo(sink);
+      info.u(Convert.FromBase64String(SignedMessage));
+      var signed = (kwo170n.RXa)info.content.inner;
+      Assert.Equal("hello cms", System.Text.Encoding.ASCII.GetString(sink.Bytes.ToArray()));
+      Assert.Equal(1, signed.certificates.f());
+      Assert.False(signed.crls.K());
+      Assert.Equal(1, signed.signerInfos.f());
+    }
+
+    [Fact]
+    public void ContentInfoReadsEncryptedDataWithItsAlgorithmAndCiphertext()
+    {
+      // openssl cms -EncryptedData_encrypt -aes128 of "hello cms"
+      var info = new APIServer.Cms.ContentInfo(new ContentSink());
+      info.u(Convert.FromBase64String("MFAGCSqGSIb3DQEHBqBDMEECAQAwPAYJKoZIhvcNAQcBMB0GCWCGSAFlAwQBAgQQ1/z0zerhcrJHRjBlzGzP3IAQc/t0m6vGVhw9l2cYlJ0uAg=="));
+      var encrypted = (kwo170n.RXM)info.content.inner;
+      Assert.Equal("2.16.840.1.101.3.4.1.2", encrypted.encryptedContentInfo.contentEncryptionAlgorithm.x.R);
+      Assert.Equal(16, encrypted.encryptedContentInfo.encryptedContent.t.Length);
+    }
+
+    [Fact]
+    public void ContentInfoPassesCompressedContentToTheSink()
+    {
+      var written = new APIServer.Cms.ContentInfo();
+      written.contentType.R = "1.2.840.113549.1.9.16.1.9";
+      var compressed = new kwo170n.RXX();
+      compressed.compressionAlgorithm.x.R = "1.2.840.113549.1.9.16.3.8";
+      compressed.compressionAlgorithm.iha.L(false);
+      compressed.encapContentInfo.contentType.R = "1.2.840.113549.1.7.1";
+      compressed.encapContentInfo.content.inner = new kwo170n.RgM { t = new byte[] { 0x78, 0x9c, 3, 0 } };
+      written.content.inner = compressed;
+      var sink = new ContentSink();
+      var read = new APIServer.Cms.ContentInfo(sink);
+      read.u(written.u());
+      Assert.Equal("1.2.840.113549.1.9.16.3.8", ((kwo170n.RXX)read.content.inner).compressionAlgorithm.x.R);
+      Assert.Equal(new byte[] { 0x78, 0x9c, 3, 0 }, sink.Bytes.ToArray());
+    }
+
+    [Fact]
+    public void ContentInfoRejectsAnUnknownContentType()
+    {
+      var written = new APIServer.Cms.ContentInfo();
+      written.contentType.R = "1.2.3.4";
+      written.content.inner = new kwo170n.RgM { t = new byte[] { 1 } };
+      var error = Assert.ThrowsAny<Exception>(() => new APIServer.Cms.ContentInfo(new ContentSink()).u(written.u()));
+      Assert.Equal(224, kwo170n.RjR.u(error));
+      Assert.Contains("1.2.3.4", error.Message);
+    }
   }
 }
