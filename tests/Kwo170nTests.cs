@@ -299,5 +299,26 @@ namespace MelmeTro.Tests
       Assert.Equal(224, kwo170n.RjR.u(error));
       Assert.Contains("1.2.3.4", error.Message);
     }
+  
+
+    [Fact]
+    public void Pkcs12FileReadsItsVersionMacAndSafeContents()
+    {
+      // openssl pkcs12 -export (P-256 key and certificate, password "kwo"): PBES2/AES-256 bags, SHA-256 MAC
+      var pfx = new kwo170n.RBS();
+      pfx.u(Convert.FromBase64String("MIID/AIBAzCCA7IGCSqGSIb3DQEHAaCCA6MEggOfMIIDmzCCAlIGCSqGSIb3DQEHBqCCAkMwggI/AgEAMIICOAYJKoZIhvcNAQcBMFcGCSqGSIb3DQEFDTBKMCkGCSqGSIb3DQEFDDAcBAiQT7MMOQ8C7QICCAAwDAYIKoZIhvcNAgkFADAdBglghkgBZQMEASoEEFG2mKuPKFeJxxZraY4xUG6AggHQkpYj5dIdhYFtzQZ9ZwTVVFTffyvuYFpZpvjy8QPyd+co1KpA7wgINRgs50oGzL+k7Hi4n70jv1Vex9KeiSeuVzwoyZiYneJ2AxY9X258Ho1J1uEMgPZw7c+vWVV0P+HdEVQIm0ORshgPKVgItXJMZgiRLJ2I1l2KANGgERSiBl5UxCnb7UZJ3LTw/MbQK/Q9IgZN0h0JGuyDo8XM+dsaUza03a1xejOBcH3njYrs1TT0qBZhD2Evsi2S90BosjKtW8i+5fBVwCMZaMXKFd3SD+KTVt9TXO8+6pgZI2qYC4gpgCsXlBcrFH53QaGDIA5ET8TTGwfHWMwAMFIK61usm+UCpxA+jM4NzAi26gfom8+hetXHaS+akEixULnmrKESfwM5n/Z2r5fmUDBlYWCkhJJCow7vNjFtCZjvFPL7xZq0tbZr+dZdfmM0SkqczuFIGJAOuNBm13GPRL3xhtGw1klEf2khUDoa74c0mfKh6E6SULL9bmO0+nqY723IfFvhCfFHm+FXT3LZcq/nzawl105+2VLtOwqQ4Mj7M8efokRPwOvQY2qwACId3yzKu1LCfK+bmGcWHqqD7AeJr1aDNlNLJ+LQjPFj9XZoh3P258UwggFBBgkqhkiG9w0BBwGgggEyBIIBLjCCASowggEmBgsqhkiG9w0BDAoBAqCB7zCB7DBXBgkqhkiG9w0BBQ0wSjApBgkqhkiG9w0BBQwwHAQIefDKfVaSst4CAggAMAwGCCqGSIb3DQIJBQAwHQYJYIZIAWUDBAEqBBCiWpYmSVx0E4sVLIvlwu18BIGQhMre7OMk0WIjXnpB5/2m/6fJzKFbdCGXo3mCI2fnYc7g3qgtrcVLQm1ABvjGRciUnqeNqF8LSmLuXd9hwzUKJU0tZE0wLPq7d4TG24wsYGUj/zyX8X4pwmEyI8ft1gqzjv3yz6siGQ2I5EMQtvU1+QckqA+jmhEJrVwKiGoXdV9RaNrphy0bHP/eDyc/n9IjMSUwIwYJKoZIhvcNAQkVMRYEFP2BmXRU/D3xc+GvE6C4ibViVPf7MEEwMTANBglghkgBZQMEAgEFAAQggYTF5nFR4Q0D/1yF7QwOKI8srqOD5hVJ8lOqdVCdMwsECBv/hTRmXxdqAgIIAA=="));
+      Assert.Equal(3, pfx.i.H);
+      Assert.Equal("2.16.840.1.101.3.4.2.1", pfx.n.F.t.x.R);
+      Assert.Equal(8, pfx.n.l.t.Length);
+      Assert.Equal(2048, pfx.n.A.H);
+      Assert.Equal("1.2.840.113549.1.7.1", pfx.S.contentType.R);
+      var safe = new kwo170n.RBL();
+      safe.u(((kwo170n.RgT)pfx.S.content.inner).t);
+      Assert.Equal(2, safe.f());
+      var certificates = (APIServer.Cms.ContentInfo)safe.L(0);
+      Assert.Equal("1.2.840.113549.1.7.6", certificates.contentType.R);
+      Assert.Equal("1.2.840.113549.1.5.13", ((kwo170n.RXM)certificates.content.inner).encryptedContentInfo.contentEncryptionAlgorithm.x.R);
+      Assert.Equal("1.2.840.113549.1.7.1", ((APIServer.Cms.ContentInfo)safe.L(1)).contentType.R);
+    }
   }
 }

@@ -10,13 +10,14 @@ using System.Security.Cryptography.X509Certificates;
 using System.Web;
 using System.Windows.Forms;
 using MelmeTro;
+using APIServer.Cms;
 
 namespace kwo170n
 {
    /// <summary>
-   /// A SEQUENCE whose elements must all be ROi; jF makes each new element while parsing.
+   /// A SEQUENCE whose elements must all be ContentInfo; jF makes each new element while parsing.
    /// </summary>
-   internal sealed class RBL : RgZ
+   internal sealed partial class RBL : RgZ
    {
       public RBL()
       {
@@ -30,13 +31,13 @@ namespace kwo170n
          {
             // Writing checks every element's type and throws error 222 on the first one that does
             // not match.
-            bool valid = K.r(index) is ROi;
+            bool valid = K.r(index) is ContentInfo;
             if (!valid)
             {
                throw new RjR(222, "Type validation error in ContentInfos.");
             }
 
-            (K.r(index) as ROi).GF(content as RdF);
+            (K.r(index) as ContentInfo).GF(content as RdF);
          }
 
          (content as RdF).Hc(x);
@@ -45,25 +46,8 @@ namespace kwo170n
 
       protected internal override RgT jF()
       {
-         object element = new ROi();
+         object element = new ContentInfo();
          return (RgT) element;
-      }
-
-      internal sealed class ajb
-      {
-         internal nn<string, nwg> Y;
-
-         internal nvL v;
-
-         internal nvp X;
-
-         internal TextWriter T;
-
-         internal ESa b;
-
-         internal ajb()
-         {
-         }
       }
    }
 }

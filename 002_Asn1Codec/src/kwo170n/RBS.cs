@@ -8,6 +8,7 @@ using System.Security.Cryptography.X509Certificates;
 using System.Web;
 using System.Windows.Forms;
 using MelmeTro;
+using APIServer.Cms;
 
 namespace kwo170n
 {
@@ -18,7 +19,7 @@ namespace kwo170n
    {
       internal ROw i;
 
-      internal ROi S;
+      internal ContentInfo S;
 
       internal RBv n;
 
@@ -28,7 +29,7 @@ namespace kwo170n
       {
          optionalChecked = new CH.w();
          i = new ROw();
-         S = new ROi();
+         S = new ContentInfo();
          n = new RBv();
          bool initial = false;
          optionalChecked.o = initial;

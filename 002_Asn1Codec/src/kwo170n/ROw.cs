@@ -1,6 +1,9 @@
 namespace kwo170n
 {
-	internal sealed partial class ROw
+	/// <summary>
+	/// INTEGER element (the version of the PKCS#12 PFX RBS and of RBa); its value is Rga's H.
+	/// </summary>
+	internal sealed partial class ROw : Rga
 	{
 		/// <summary>
 		/// Monitor.Wait on the object for up to the given milliseconds. key and check are not used.
