@@ -276,16 +276,16 @@ namespace MelmeTro.Tests
     {
       var written = new APIServer.Cms.ContentInfo();
       written.contentType.R = "1.2.840.113549.1.9.16.1.9";
-      var compressed = new kwo170n.RXX();
-      compressed.compressionAlgorithm.x.R = "1.2.840.113549.1.9.16.3.8";
-      compressed.compressionAlgorithm.iha.L(false);
-      compressed.encapContentInfo.contentType.R = "1.2.840.113549.1.7.1";
-      compressed.encapContentInfo.content.inner = new kwo170n.RgM { t = new byte[] { 0x78, 0x9c, 3, 0 } };
+      var compressed = new kwo170n.AlgorithmContentSequence();
+      compressed.Content.x.R = "1.2.840.113549.1.9.16.3.8";
+      compressed.Content.iha.L(false);
+      compressed.Data.contentType.R = "1.2.840.113549.1.7.1";
+      compressed.Data.content.inner = new kwo170n.RgM { t = new byte[] { 0x78, 0x9c, 3, 0 } };
       written.content.inner = compressed;
       var sink = new ContentSink();
       var read = new APIServer.Cms.ContentInfo(sink);
       read.u(written.u());
-      Assert.Equal("1.2.840.113549.1.9.16.3.8", ((kwo170n.RXX)read.content.inner).compressionAlgorithm.x.R);
+      Assert.Equal("1.2.840.113549.1.9.16.3.8", ((kwo170n.AlgorithmContentSequence)read.content.inner).Content.x.R);
       Assert.Equal(new byte[] { 0x78, 0x9c, 3, 0 }, sink.Bytes.ToArray());
     }
 

@@ -2,12 +2,14 @@
 
 namespace kwo170n {
     /// <summary>
-    /// SEQUENCE of algorithm, content and data, decoded and encoded in that fixed order.
+    /// SEQUENCE of algorithm, content and data, decoded and encoded in that fixed order: the CMS
+    /// CompressedData (1.2.840.113549.1.9.16.1.9) of APIServer.Cms.ContentInfo (version, compression
+    /// algorithm, encapsulated content, whose bytes go to the sink).
     /// </summary>
     internal sealed class AlgorithmContentSequence : RgT {
         internal ROw Algorithm = new ROw();
         internal ContentObject Content = new ContentObject();
-        internal ROi Data = new ROi();
+        internal APIServer.Cms.ContentInfo Data = new APIServer.Cms.ContentInfo();
         public AlgorithmContentSequence() {
             x = 48;
         }
@@ -16,7 +18,7 @@ namespace kwo170n {
         /// </summary>
         public AlgorithmContentSequence(RaM source) {
             x = 48;
-            this.Data = new ROi(source);
+            this.Data = new APIServer.Cms.ContentInfo(source);
         }
         public override void GF(RdF output) {
             RdF content = new RdF();

@@ -70,7 +70,7 @@ namespace APIServer.Cms
                     }
                     else if (Fkj.Q<string, string>(contentType.R, "1.2.840.113549.1.9.16.1.9", 777, 819))
                     {
-                        offset = content.ReadInner(data, offset, new RXX(contentStream));
+                        offset = content.ReadInner(data, offset, new AlgorithmContentSequence(contentStream));
                     }
                     else if (Fkj.Q<string, string>(contentType.R, "1.2.840.113549.1.7.6", 864, 858))
                     {
