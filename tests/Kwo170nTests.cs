@@ -320,5 +320,41 @@ namespace MelmeTro.Tests
       Assert.Equal("1.2.840.113549.1.5.13", ((kwo170n.RXM)certificates.content.inner).encryptedContentInfo.contentEncryptionAlgorithm.x.R);
       Assert.Equal("1.2.840.113549.1.7.1", ((APIServer.Cms.ContentInfo)safe.L(1)).contentType.R);
     }
+  
+
+    // openssl pkcs8 -topk8 -nocrypt of a P-256 key
+    private const string Pkcs8EcKey = "MIGHAgEAMBMGByqGSM49AgEGCCqGSM49AwEHBG0wawIBAQQgYO3rtOAVAR3UDV7H6W4pAu4QkR1i6fU6FqUuDL918E2hRANCAAQXdTdYq26gcE8Kv7jkq9UX5Gm+8k/IfgqaHdRKzMfaqHgEapHnAHp/uq7PdnnbJ+LycSVW1HSmNL4ergLMiY6t";
+
+    [Fact]
+    public void PrivateKeyInfoReadsAPkcs8KeyAndWritesItBack()
+    {
+      byte[] der = Convert.FromBase64String(Pkcs8EcKey);
+      var key = new kwo170n.RBa();
+      key.u(der);
+      Assert.Equal(0, key.igv.H);
+      Assert.Equal("1.2.840.10045.2.1", key.M.x.R);
+      Assert.Equal(109, key.y.t.Length);
+      Assert.False(key.N.K());
+      Assert.Equal(der, key.u());
+    }
+
+    [Fact]
+    public void PrivateKeyInfoReadsItsAttributesWhenTheContextTagFollows()
+    {
+      var written = new kwo170n.RBa();
+      written.M.x.R = "1.2.840.113549.1.1.1";
+      written.M.iha.L(false);
+      written.y.t = new byte[] { 1, 2, 3 };
+      var attribute = new kwo170n.RBj();
+      attribute.n.R = "2.5.29.15";
+      attribute.i.a(new kwo170n.RgM { t = new byte[] { 7 } });
+      written.N.L(true);
+      written.N.a(attribute);
+      var read = new kwo170n.RBa();
+      read.u(written.u());
+      Assert.True(read.N.K());
+      Assert.Equal("2.5.29.15", ((kwo170n.RBj)read.N.L(0)).n.R);
+      Assert.Equal(new byte[] { 1, 2, 3 }, read.y.t);
+    }
   }
 }
