@@ -4,7 +4,7 @@ namespace kwo170n
     {
         internal sealed class Entry
         {
-            internal nnH Value;
+            internal Asn1Codec.RequestContext Value;
 
             internal Entry()
             {
