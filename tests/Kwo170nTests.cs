@@ -356,5 +356,30 @@ namespace MelmeTro.Tests
       Assert.Equal("2.5.29.15", ((kwo170n.RBj)read.N.L(0)).n.R);
       Assert.Equal(new byte[] { 1, 2, 3 }, read.y.t);
     }
+  
+
+    [Fact]
+    public void PublicKeyInfoWritesTheSubjectPublicKeyInfoOfAnEcKey()
+    {
+      // openssl pkey -pubout of the P-256 key above
+      byte[] expected = Convert.FromBase64String("MFkwEwYHKoZIzj0CAQYIKoZIzj0DAQcDQgAEF3U3WKtuoHBPCr+45KvVF+RpvvJPyH4Kmh3USszH2qh4BGqR5wB6f7quz3Z52yfi8nElVtR0pjS+Hq4CzImOrQ==");
+      var info = new APIServer.Cms.PublicKeyInfo();
+      info.parametersOid = "1.2.840.10045.3.1.7";
+      info.publicKey = new byte[66];  // the BIT STRING content: unused-bit count 0, then the point
+      Array.Copy(expected, 25, info.publicKey, 0, 66);
+      Assert.Equal(expected, info.u());
+    }
+
+    [Fact]
+    public void ValuePairReadsAnEcdsaSignatureAndWritesItBack()
+    {
+      // openssl dgst -sha256 -sign with the P-256 key: SEQUENCE { r, s }, s with a leading zero byte
+      byte[] der = Convert.FromBase64String("MEUCIA+4iqoT2dWdATBhYdjGu4nKvzehUwfPmoQ9TyYIE98+AiEAvX1nR9hAqMMUv2CV2la8uP4THtRsA4fdBDYmtBe1yUw=");
+      var pair = new APIServer.Cms.ValuePairSequence();
+      pair.u(der);
+      Assert.Equal(32, pair.first.t.Length);
+      Assert.Equal(33, pair.second.t.Length);
+      Assert.Equal(der, pair.u());
+    }
   }
 }

@@ -962,7 +962,7 @@ namespace kwo170n
             WriteOidValue(ParseOid(text), 6);
         }
 
-        internal void WriteOid(string text)
+        internal void Hn(string text)
         {
             WriteOidValue(ParseOid(text), 6);
         }

@@ -1,3 +1,4 @@
+using kwo170n;
 using System.Reflection;
 
 namespace APIServer.Cms
@@ -17,7 +18,7 @@ namespace APIServer.Cms
         {
             object algorithm = new RdF();
             (algorithm as RdF).ta();
-            (algorithm as RdF).Hn(EZO.fwa);
+            (algorithm as RdF).Hn(Asn1Codec.CryptoEngine.EcPublicKeyOid);
             (algorithm as RdF).Hn(parametersOid);
             object encoder = new RdF();
             (encoder as RdF).ta();

@@ -1,3 +1,4 @@
+using kwo170n;
 namespace APIServer.Cms
 {
     internal sealed class ValuePairSequence : RgT
