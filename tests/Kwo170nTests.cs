@@ -381,5 +381,35 @@ namespace MelmeTro.Tests
       Assert.Equal(33, pair.second.t.Length);
       Assert.Equal(der, pair.u());
     }
+  
+
+    [Fact]
+    public void IsaacBytesContinueTheLastWordAcrossCalls()
+    {
+      int[] seed = { 1, 2, 3, 4, 5 };
+      var words = new kwo170n.IsaacByteRandom(seed);
+      int first = words.Next(), second = words.Next();
+      byte[] whole = new byte[8];
+      new kwo170n.IsaacByteRandom(seed).NextBytes(ref whole);
+      var split = new kwo170n.IsaacByteRandom(seed);
+      byte[] head = new byte[6], tail = new byte[2];
+      split.NextBytes(ref head);
+      split.NextBytes(ref tail);
+      Assert.Equal(new[] { (byte)(first >> 24), (byte)(first >> 16), (byte)(first >> 8), (byte)first,
+        (byte)(second >> 24), (byte)(second >> 16), (byte)(second >> 8), (byte)second }, whole);
+      Assert.Equal(whole, System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Concat(head, tail)));
+    }
+
+    [Fact]
+    public void IsaacAddSeedChangesTheStream()
+    {
+      var plain = new kwo170n.IsaacByteRandom(new[] { 7 });
+      var seeded = new kwo170n.IsaacByteRandom(new[] { 7 });
+      seeded.AddSeed(new byte[] { 1, 2, 3, 4, 5 });
+      byte[] a = new byte[16], b = new byte[16];
+      plain.NextBytes(ref a);
+      seeded.NextBytes(ref b);
+      Assert.NotEqual(a, b);
+    }
   }
 }

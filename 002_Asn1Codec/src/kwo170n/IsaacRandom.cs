@@ -6,7 +6,7 @@ namespace kwo170n
     /// Generator with 256 words of state. Each Generate call fills 256 results, and Next hands them
     /// out from the highest index down.
     /// </summary>
-    internal class IsaacRandom
+    internal partial class IsaacRandom
     {
         /// <summary>
         /// accumulator.A carries the running mixing value from word to word and from batch to
@@ -350,19 +350,6 @@ namespace kwo170n
                 this.lastResult = this.memory[(y & mask) >> 2] + x;
                 this.results[i] = this.lastResult;
                 i++;
-            }
-        }
-
-        /// <summary>
-        /// Plain field holder with no behaviour.
-        /// </summary>
-        internal sealed class ComponentPair
-        {
-            internal RYi First;
-            internal FBT Second;
-
-            internal ComponentPair()
-            {
             }
         }
 

@@ -1,0 +1,18 @@
+namespace kwo170n
+{
+    internal partial class IsaacRandom
+    {
+        /// <summary>
+        /// Plain field holder with no behaviour.
+        /// </summary>
+        internal sealed class ComponentPair
+        {
+            internal RYi First;
+            internal FBT Second;
+
+            internal ComponentPair()
+            {
+            }
+        }
+    }
+}
