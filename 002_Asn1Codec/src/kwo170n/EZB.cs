@@ -9,7 +9,7 @@ namespace kwo170n
         public byte[] j = null;
         public byte[] t = null;
         public byte[] M = null;
-        public EZM R = null;
+        public Asn1Codec.EcCurve3 R = null;
         public byte[] x = null;
         public byte[] P = null;
 

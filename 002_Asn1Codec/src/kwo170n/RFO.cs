@@ -5,9 +5,9 @@ namespace kwo170n
 	/// </summary>
 	internal interface RFO
 	{
-		RFM jb();
+		Asn1Codec.EcPoint jb();
 
-		RFC jj();
+		Asn1Codec.EcDomainParameters jj();
 
 		byte[] jx();
 	}

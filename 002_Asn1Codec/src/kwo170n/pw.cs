@@ -7,6 +7,6 @@ namespace kwo170n
 	{
 		void IM(string query);
 
-		void lM(nnH context, bool flag);
+		void lM(Asn1Codec.RequestContext context, bool flag);
 	}
 }
