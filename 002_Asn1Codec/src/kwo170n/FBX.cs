@@ -25,7 +25,7 @@ namespace kwo170n
 
         internal sealed class H
         {
-            internal Riw T;
+            internal Asn1Codec.TextBuilder2 T;
 
             internal H() : base()
             {

@@ -26,7 +26,7 @@ namespace kwo170n
 
          internal string w;
 
-         internal Riw j;
+         internal Asn1Codec.TextBuilder2 j;
 
          internal string b;
 
