@@ -10,14 +10,7 @@ namespace kwo170n {
     /// Base for client-side handlers; every hook is an empty virtual, so subclasses override only
     /// the events they need and the rest are ignored.
     /// </summary>
-    abstract class ClientEventHandlerBase : Eak {
-        /// <summary>
-        /// Holds a reference to the handler's target; the class is sealed, so nothing can extend
-        /// it.
-        /// </summary>
-        internal sealed class State {
-            internal EFC Target;
-        }
+    abstract partial class ClientEventHandlerBase : Eak {
 
 
         public virtual void OnConnected(string host, int port, string description) {
