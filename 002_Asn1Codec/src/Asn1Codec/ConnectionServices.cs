@@ -40,13 +40,6 @@ public abstract partial class RecordListenerBase2 : ConnectionListener2
         public virtual void OnRecord(int code, string name, string value, int first, int second, int third, string text, bool flag){}
 
         protected RecordListenerBase2() {}
-
-        internal sealed class HandlerTable
-        {
-                internal TypedHashtable<string, ResultTable> handlers;
-
-                internal HandlerTable() {}
-        }
 }
 
 /// <summary>

@@ -408,7 +408,7 @@ namespace Asn1Codec
 			}
 		}
 	}
-	internal sealed class MimePartWriter : StreamAdapter
+	internal sealed partial class MimePartWriter : StreamAdapter
 	{
 		private FileRecord part;
 
@@ -764,46 +764,6 @@ namespace Asn1Codec
 			builder.pi("|", "");
 			builder.pi("\"", "");
 			return builder.o() as string;
-		}
-
-		internal sealed class ParseContext
-		{
-			internal bool Done;
-
-			internal CacheExpiryTimer Reader;
-
-			internal ParseContext()
-			{
-			}
-		}
-
-		internal sealed class WriteContext
-		{
-			internal int Offset;
-
-			internal bool isNested;
-
-			internal TypedHashtable<string, TypedList<string>> Headers;
-
-			internal bool isRoot;
-
-			internal string label;
-
-			internal QueryConnection parser;
-
-			internal bool isDirty;
-
-			internal CachedRowCommands emitter;
-
-			internal CacheConfig writer;
-
-			internal SqlStatement statement;
-
-			internal ApiServerConnectionBase mapper;
-
-			internal WriteContext()
-			{
-			}
 		}
 	}
 }

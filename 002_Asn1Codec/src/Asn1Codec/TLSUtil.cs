@@ -61,7 +61,7 @@ namespace Asn1Codec
     /// An Adler-32 running checksum. Chunks can be fed in any split, because the state carries over
     /// between ReadChunk calls.
     /// </summary>
-    internal sealed class Adler32Checksum : IChunkReader
+    internal sealed partial class Adler32Checksum : IChunkReader
     {
         internal int sumA;
 
@@ -123,15 +123,6 @@ namespace Asn1Codec
                 d;
 
             return output;
-        }
-
-        internal sealed class StateHolder
-        {
-            internal MultipleResultSet Payload;
-
-            internal StateHolder()
-            {
-            }
         }
     }
 }

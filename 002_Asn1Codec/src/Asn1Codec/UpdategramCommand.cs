@@ -1,7 +1,6 @@
 using System;
 using MelmeTro;
 using EvdeFen.Sql;
-using MelmeTro.APIServer;
 
 namespace Asn1Codec {
 	/// <summary>

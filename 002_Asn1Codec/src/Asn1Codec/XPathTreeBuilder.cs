@@ -3,7 +3,7 @@ using System.Collections;
 
 namespace Asn1Codec
 {
-	public class XPathTreeBuilder
+	public partial class XPathTreeBuilder
 	{
 		private XPg.anv tree;
 		protected internal bool EscapeValues = false;
@@ -476,17 +476,6 @@ namespace Asn1Codec
 				return "";
 			}
 			return builder.ToString();
-		}
-
-		internal sealed class PathSegment
-		{
-			internal int Position;
-			internal string Label;
-			internal TypedList<SchemaCache> Children;
-
-			internal PathSegment()
-			{
-			}
 		}
 	}
 }

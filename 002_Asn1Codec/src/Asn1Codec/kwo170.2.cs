@@ -2,13 +2,6 @@ using System.IO;
 using System;
 namespace Asn1Codec
 {
-    public partial class ChunkWriter
-    {
-        internal static void WriteChunks<T0>(T0 stream, byte[] buffer, int offset, int count, int key1, int key2) where T0 : Stream
-        {
-            stream.Write(buffer, offset, count);
-        }
-    }
     internal sealed class MetaQueryProvider : CacheCommandBase
     {
         /// <summary>
