@@ -11,7 +11,7 @@ namespace SqlFunctions
     /// named "provider.file"; file names match without case. The scripted data access asks it for a
     /// script it finds in no file under the schema location.
     /// </summary>
-    internal sealed class DbProvider
+    public sealed class DbProvider
     {
         private static readonly Dictionary<string, DbProvider> providers = new Dictionary<string, DbProvider>(StringComparer.OrdinalIgnoreCase);
 

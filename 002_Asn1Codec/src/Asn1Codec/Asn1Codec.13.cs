@@ -450,11 +450,6 @@ namespace Asn1Codec {
       }
     }
 
-    internal sealed class WorkerState {
-      internal ThreadedPagedQuery.PageWorker[] buffers;
-      internal bool isRunning;
-      internal System.Threading.Thread worker;
-    }
   }
   
   /// <summary>

@@ -13,7 +13,7 @@ namespace Asn1Codec {
 		#region Fields and constructors
 
 		protected internal MelmeTro.MIRORELEngine engine; // engine
-		protected internal DataFileStore resolver;
+		protected internal SqlFunctions.DbProvider resolver;
 		protected internal BaseDataStatement statement; // query
 		protected internal Asn1Codec.ApiServerConnectionBase connection; // parent connection
 		protected internal DataAccessBase dataAccess; // Data Access Control
@@ -28,7 +28,7 @@ namespace Asn1Codec {
 		protected internal int httpMethod; // HTTP method flag
 		internal int slotIndex;
 
-		public CommandBase(MelmeTro.MIRORELEngine engine, Asn1Codec.ApiServerConnectionBase conn, Asn1Codec.BaseDataStatement statement, DataFileStore qi,
+		public CommandBase(MelmeTro.MIRORELEngine engine, Asn1Codec.ApiServerConnectionBase conn, Asn1Codec.BaseDataStatement statement, SqlFunctions.DbProvider qi,
 			SQLQuery query, QueryParameterCollection parameters, int behavior, object objId, int method,
 			LookupMode lookupMode, ObjectHashtable reqOptions, Asn1Codec.DataAccessBase dataAccess) {
 			this.engine = engine;

@@ -3,7 +3,7 @@ using System.Runtime.InteropServices;
 
 namespace Asn1Codec
 {
-    internal class CompressedOutputStream : OutputStream
+    internal partial class CompressedOutputStream : OutputStream
     {
         protected internal ICompressorHost Filter = null;
         
@@ -118,12 +118,5 @@ namespace Asn1Codec
             Filter.e(d);
         }
 
-        [StructLayout(LayoutKind.Auto)]
-        internal struct QueuedItem
-        {
-            internal TypedList<MelmeTro.MIRORELItem> Items;
-            
-            internal int Index;
-        }
     }
 }

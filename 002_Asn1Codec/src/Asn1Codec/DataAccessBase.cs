@@ -421,8 +421,8 @@ namespace Asn1Codec {
     /// <summary>
     /// Gets the schema data store.
     /// </summary>
-    /// <returns>DataFileStore.</returns>
-    protected internal DataFileStore GetSchemaCache() {
+    /// <returns>DbProvider.</returns>
+    protected internal SqlFunctions.DbProvider GetSchemaCache() {
       if (this.schemaStore == null) {
         // When several schemas are supported, every connection shares the "APIServer" store; a
         // blank schema name falls back to it as well.
@@ -430,12 +430,12 @@ namespace Asn1Codec {
         if (StringUtil.aR(schemaName)) {
           schemaName = "APIServer";
         }
-        this.schemaStore = DataFileStore.i(schemaName);
+        this.schemaStore = SqlFunctions.DbProvider.f(schemaName);
       }
-      return this.schemaStore as DataFileStore;
+      return this.schemaStore;
     }
 
-    private DataFileStore schemaStore = null;
+    private SqlFunctions.DbProvider schemaStore = null;
 
     /// <summary>
     /// Executes the query through the scripting engine.

@@ -1205,9 +1205,9 @@ namespace Asn1Codec
         private TypedList<MelmeTro.MIRORELItem> GetEmbeddedInfoItems(string name)
         {
             ObjectHashtable inputs = new ObjectHashtable();
-            DataFileStore store = GetSchemaCache() as DataFileStore;
+            SqlFunctions.DbProvider store = GetSchemaCache();
             TypedList<MelmeTro.MIRORELItem> items = new TypedList<MelmeTro.MIRORELItem>();
-            string[] embeddedNames = store.l() as string[];
+            string[] embeddedNames = store.GetResourceNames();
             inputs.Put("@info", "1");
             bool filterByName = !StringUtil.aR(name);
             for(int i = 0; i < embeddedNames.Length; i++)

@@ -268,7 +268,7 @@ namespace Asn1Codec
 			}
 		}
 	}
-	internal sealed class PrimeField2 : yy
+	internal sealed partial class PrimeField2 : yy
 	{
 		private ElGamalParameters2.BigIntegerBox prime;
 		public PrimeField2(BigNumber p)

@@ -375,7 +375,7 @@ namespace Asn1Codec {
         /// Order matters: a deleted-table name resolves to Data before any file is probed, and a
         /// table's own script file outranks the shared column and data descriptions.
         /// </summary>
-        public static ResolvedTableKind ResolveTableKind(string c, DataFileStore d, string e) {
+        public static ResolvedTableKind ResolveTableKind(string c, SqlFunctions.DbProvider d, string e) {
             // A non-empty name carrying the deleted marker always resolves to Data, whatever files
             // exist.
             if (e != null && e.Length > 0 && EvdeFen.Sql.SqlUtilities.IsDeletedTable(e)) {
@@ -392,14 +392,14 @@ namespace Asn1Codec {
                     z = StringUtil.CombinePath(c, (string)(object)s);
                 } catch (System.Exception) {
                 }
-                if ((ValueHelper.MeasureStringLength<string>((string)(object)z, 372, 353) > 0 && StringUtil.FileExists((string)(object)z)) || d.Exists((string)(object)s)) {
+                if ((ValueHelper.MeasureStringLength<string>((string)(object)z, 372, 353) > 0 && StringUtil.FileExists((string)(object)z)) || d.a((string)(object)s)) {
                     return ResolvedTableKind.Script;
                 }
             }
             // With no directory, only the store is checked; otherwise a file on disk or an entry
             // in the store counts.
             if (!StringUtil.IsNullOrEmpty(c)) {
-                if (StringUtil.FileExists((string)(object)p) || d.Exists((string)(object)f)) {
+                if (StringUtil.FileExists((string)(object)p) || d.a((string)(object)f)) {
                     return ResolvedTableKind.TableColumns;
                 } else {
                     // Without a column description file, a data file means Data; with neither, the
@@ -411,7 +411,7 @@ namespace Asn1Codec {
                     }
                 }
             } else {
-                if (d.Exists((string)(object)f)) {
+                if (d.a((string)(object)f)) {
                     return ResolvedTableKind.TableColumns;
                 } else {
                     if (HasDataFile(c, d)) {
@@ -422,13 +422,13 @@ namespace Asn1Codec {
                 }
             }
         }
-        public static bool HasDataFile(string c, DataFileStore d) {
+        public static bool HasDataFile(string c, SqlFunctions.DbProvider d) {
             System.IConvertible e = "sys_data.rsd";
             string f = StringUtil.CombinePath(c, (string)(object)e);
             if (StringUtil.IsNullOrEmpty(c) == false && StringUtil.FileExists((string)(object)f)) {
                 return true;
             }
-            return d.Exists((string)(object)e);
+            return d.a((string)(object)e);
         }
         public static bool IsSystemTable(string c) {
             var d = StringUtil.EqualsIgnoreCase(SqlMetadataHelper.CatalogsTableName, c) || StringUtil.EqualsIgnoreCase(SqlMetadataHelper.SchemasTableName, c) || StringUtil.EqualsIgnoreCase(SqlMetadataHelper.TablesTableName, c) || StringUtil.EqualsIgnoreCase(SqlMetadataHelper.ViewsTableName, c) || StringUtil.EqualsIgnoreCase(SqlMetadataHelper.TablesViewsTableName, c) || StringUtil.EqualsIgnoreCase(SqlMetadataHelper.TableColumnsTableName, c) || StringUtil.EqualsIgnoreCase(SqlMetadataHelper.ViewColumnsTableName, c) || StringUtil.EqualsIgnoreCase(SqlMetadataHelper.ProceduresTableName, c) || StringUtil.EqualsIgnoreCase(SqlMetadataHelper.ProcedureParametersTableName, c) || StringUtil.EqualsIgnoreCase(SqlMetadataHelper.KeyColumnsTableName, c) || StringUtil.EqualsIgnoreCase(SqlMetadataHelper.ConnectionPropsTableName, c) || StringUtil.EqualsIgnoreCase(SqlMetadataHelper.ConnectionPropertiesTableName, c) || StringUtil.EqualsIgnoreCase(SqlMetadataHelper.SqlInfoTableName, c) || StringUtil.EqualsIgnoreCase(SqlMetadataHelper.QueryStatsTableName, c) || StringUtil.EqualsIgnoreCase(SqlMetadataHelper.OptionsTableName, c) || StringUtil.EqualsIgnoreCase(SqlMetadataHelper.IdentityTableName, c) || StringUtil.EqualsIgnoreCase(SqlMetadataHelper.IndexesTableName, c) || StringUtil.EqualsIgnoreCase(SqlMetadataHelper.CallTableName, c) || StringUtil.EqualsIgnoreCase(SqlMetadataHelper.StoredProcsTableName, c) || StringUtil.EqualsIgnoreCase(SqlMetadataHelper.ProcParamsTableName, c) || StringUtil.EqualsIgnoreCase(SqlMetadataHelper.DataTableName, c) || StringUtil.EqualsIgnoreCase(SqlMetadataHelper.TransactionTableName, c) || StringUtil.EqualsIgnoreCase(SqlMetadataHelper.ConnectProcName, c) || StringUtil.EqualsIgnoreCase(SqlMetadataHelper.DisconnectProcName, c);

@@ -79,7 +79,7 @@ protected ParameterHandlerBase() {
 /// <summary>
 /// Command and connection events default to no-ops; overriding any subset needs no base call.
 /// </summary>
-public abstract partial class CommandHandlerBase : CommandBase
+public abstract partial class CommandHandlerBase
 {
 public virtual void OnTransactionBegin(string name, int level, string value) {
 }

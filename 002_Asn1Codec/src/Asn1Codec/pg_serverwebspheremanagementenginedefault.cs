@@ -14,7 +14,7 @@ namespace Asn1Codec {
 
 		#region Constructors
 
-		public QueryCommand(MelmeTro.MIRORELEngine engine, Asn1Codec.ApiServerConnectionBase conn, Asn1Codec.BaseDataStatement statement, DataFileStore qi,
+		public QueryCommand(MelmeTro.MIRORELEngine engine, Asn1Codec.ApiServerConnectionBase conn, Asn1Codec.BaseDataStatement statement, SqlFunctions.DbProvider qi,
 		SQLQuery query, QueryParameterCollection parameters, int behavior, object objId, int method,
 		LookupMode lookupMode, ObjectHashtable reqOptions, Asn1Codec.DataAccessBase dataAccess) 
 			: base(engine, conn, statement, qi, query, parameters, behavior, objId, method,
@@ -55,7 +55,7 @@ namespace Asn1Codec {
 				return;
 			}
 
-			string fullTableName = this.resolver.l(schemaName);
+			string fullTableName = this.resolver.P(schemaName);
 			// An unknown object is only logged, not thrown, so ReadItems then returns an empty
 			// list.
 			if (StringUtil.aR(fullTableName)) {
@@ -111,7 +111,7 @@ namespace Asn1Codec {
 	internal sealed class PagedQueryCommand : CommandBase {
 		#region Constructors
 
-		public PagedQueryCommand(MelmeTro.MIRORELEngine engine, Asn1Codec.ApiServerConnectionBase conn, Asn1Codec.BaseDataStatement statement, DataFileStore qi,
+		public PagedQueryCommand(MelmeTro.MIRORELEngine engine, Asn1Codec.ApiServerConnectionBase conn, Asn1Codec.BaseDataStatement statement, SqlFunctions.DbProvider qi,
 		SQLQuery query, QueryParameterCollection parameters, int behavior, object objId, int method,
 		LookupMode lookupMode, ObjectHashtable reqOptions, DateBound metaLoader, Asn1Codec.DataAccessBase dataAccess)
 			: base(engine, conn, statement, qi, query, parameters, behavior, objId, method,
@@ -350,7 +350,7 @@ namespace Asn1Codec {
 						this._wp = this.prepareScript(schema, this.requestOptions);
 					}
 					else {
-						string fullTableName = this.resolver.l(schemaName);
+						string fullTableName = this.resolver.P(schemaName);
 						if (StringUtil.aR(fullTableName)) {
 							string temp = tableOnly;
 							string schemaSetting = this.connection.GetSchemaSetting();
