@@ -12,6 +12,12 @@ namespace Asn1Codec
     SQLite,
     PostgreSql,
     Other,
-    Redshift
+    Redshift,
+    // The names the cache manager uses (cachedbtype Generic, MySQL, SQLServer, Oracle, PostgreSQL).
+    a = None,
+    w = MySql,
+    v = SqlServer,
+    o = Oracle,
+    l = PostgreSql
   }
 }

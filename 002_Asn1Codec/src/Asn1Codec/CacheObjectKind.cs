@@ -1,7 +1,7 @@
 namespace Asn1Codec
 {
   /// <summary>
-  /// Which objects to cache: tables, views, or all.
+  /// Which objects to cache: tables, views, all, or procedures.
   /// </summary>
   public enum CacheObjectKind
   {
@@ -12,6 +12,8 @@ namespace Asn1Codec
     Table = Tables,
     View = Views,
     n = Tables,
-    v = Views
+    v = Views,
+    Procedures = 3,
+    i = Procedures
   }
 }

@@ -1,12 +1,15 @@
 namespace Asn1Codec
 {
   /// <summary>
-  /// How a table name resolved: to a table, a view, or a derived table.
+  /// Where a table's columns come from (SqlMetadataHelper.ResolveTableKind): its own script, the
+  /// shared column description (sys_tablecolumns), or the shared data script (sys_data).
   /// </summary>
   public enum ResolvedTableKind
   {
-    Table,
-    View,
-    Derived
+    Script,
+    TableColumns,
+    Data,
+    // The name the scripted data access uses.
+    m = Script
   }
 }
