@@ -17,7 +17,7 @@ namespace Asn1Codec
         internal static bool IsNullOrEmpty(string text) { return string.IsNullOrEmpty(text); }
         internal static bool IsEmpty(string text) { return string.IsNullOrEmpty(text); }
         internal static bool HasNoValue(string text) { return string.IsNullOrEmpty(text); }
-        internal static bool P(string text) { return string.IsNullOrEmpty(text); }
+        internal static bool P(string path) { return System.IO.File.Exists(path) || System.IO.Directory.Exists(path); }
         /// <summary>The value, or the default when the value is null or empty.</summary>
         internal static string rj(string value, string defaultValue) { return string.IsNullOrEmpty(value) ? defaultValue : value; }
 
