@@ -372,6 +372,14 @@ namespace EvdeFen.Sql
 		/// <summary>
 		/// A recursive-descent reader over the tokens of one statement.
 		/// </summary>
+		/// <summary>
+		/// Reads one expression from the tokens in the dialect of the statement it belongs to.
+		/// </summary>
+		internal static SqlExpression ReadExpression(SqlTokenizer tokens, SqlStatement statement)
+		{
+			return new Reader(tokens, statement == null ? null : statement.GetDialectProcessor()).ReadValue();
+		}
+
 		private sealed class Reader
 		{
 			private static readonly string[] Reserved = { "FROM", "WHERE", "GROUP", "HAVING", "ORDER", "LIMIT", "OFFSET", "UNION", "INTERSECT", "EXCEPT", "JOIN", "INNER", "LEFT", "RIGHT", "FULL", "CROSS", "NATURAL", "OUTER", "ON", "AND", "OR", "NOT", "SET", "VALUES", "SELECT", "AS", "ASC", "DESC", "INTO", "IS", "IN", "LIKE", "BETWEEN", "ESCAPE", "NULLS", "FETCH", "OVER", "WITH" };
@@ -1391,6 +1399,14 @@ namespace EvdeFen.Sql
 			}
 
 			// ---- expressions
+
+			/// <summary>
+			/// One value expression (or condition) from the tokens, as a column reference reads it.
+			/// </summary>
+			internal SqlExpression ReadValue()
+			{
+				return ReadCondition();
+			}
 
 			private SqlExpression ReadExpressionThen(string close)
 			{

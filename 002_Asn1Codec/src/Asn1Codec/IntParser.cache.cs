@@ -1,0 +1,18 @@
+using EvdeFen.Sql;
+
+namespace Asn1Codec
+{
+    /// <summary>
+    /// The IntParser names the statement/cache layer calls: a dotted name split into catalog,
+    /// schema and name (SplitName, as the 006 copies of the same callers call it), the parameter
+    /// test, and one expression read in a statement's dialect.
+    /// </summary>
+    internal static partial class IntParser
+    {
+        internal static string[] w(SqlTokenizer tokenizer) { return SplitName(tokenizer); }
+        internal static string[] ParseIdentifier(SqlTokenizer tokenizer) { return SplitName(tokenizer); }
+        internal static string[] ReadIdentifiers(SqlTokenizer tokenizer) { return SplitName(tokenizer); }
+        internal static bool IsParameter(SqlExpression expression) { return B(expression); }
+        internal static SqlExpression ParseExpression(SqlTokenizer tokenizer, SqlStatement statement) { return SqlParser.ReadExpression(tokenizer, statement); }
+    }
+}
