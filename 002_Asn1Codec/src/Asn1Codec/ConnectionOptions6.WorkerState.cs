@@ -6,9 +6,9 @@ namespace Asn1Codec
   public partial class ConnectionOptions6
   {
     internal sealed class WorkerState {
-      internal ThreadedPagedQuery.PageWorker[] buffers;
-      internal bool isRunning;
-      internal System.Threading.Thread worker;
+      internal ThreadedPagedQuery.PageWorker[] Workers;
+      internal bool Stopped;
+      internal System.Threading.Thread WorkerThread;
     }
   }
 }

@@ -17,6 +17,8 @@ namespace Asn1Codec {
             internal object Value;
         }
 
+        private Chu.ResultSetHolder y;
+
         /// <summary>
         /// The given result belongs to the statement at the batch's current position, which is the
         /// first statement when called from ExecuteQuery2.
