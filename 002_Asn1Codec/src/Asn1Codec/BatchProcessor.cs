@@ -752,10 +752,5 @@ namespace Asn1Codec {
 			this.Transaction.Dispose();
 			this.Transaction = null;
 		}
-
-		[StructLayout(LayoutKind.Auto)]
-		internal struct StateHolder {
-			internal ErrorInfo Value;
-		}
 	}
 }

@@ -74,6 +74,7 @@ namespace EvdeFen.Sql
 				}
 				_clause = CLAUSE_TYPE.COLUMNS;
 				SqlCollection<SqlColumn> columns = statement.GetColumns();
+				if (!VisitList(columns))
 				for (int i = 0; i < columns.Size(); i++)
 				{
 					columns.Set(i, Replace(columns.Get(i), Visit(columns.Get(i))));
@@ -99,6 +100,7 @@ namespace EvdeFen.Sql
 				{
 					_clause = CLAUSE_TYPE.GROUPBY;
 					SqlCollection<SqlExpression> groupBy = select.GetGroupBy();
+					if (!VisitList(groupBy))
 					for (int i = 0; i < groupBy.Size(); i++)
 					{
 						groupBy.Set(i, Replace(groupBy.Get(i), Visit(groupBy.Get(i))));
@@ -138,6 +140,7 @@ namespace EvdeFen.Sql
 		{
 			_clause = CLAUSE_TYPE.ORDERBY;
 			SqlCollection<SqlOrderSpec> orderBy = query.GetOrderBy();
+			if (!VisitList(orderBy))
 			for (int i = 0; i < orderBy.Size(); i++)
 			{
 				orderBy.Set(i, Replace(orderBy.Get(i), Visit(orderBy.Get(i))));
@@ -150,6 +153,32 @@ namespace EvdeFen.Sql
 			{
 				definitions.Set(i, Replace(definitions.Get(i), Visit(definitions.Get(i))));
 			}
+		}
+
+		/// <summary>
+		/// Puts a clause's list (select list, GROUP BY, ORDER BY) through Visit of the whole list;
+		/// true where that gave another list, whose items then stand in place of the old ones and
+		/// are not visited again one by one.
+		/// </summary>
+		private bool VisitList<V>(SqlCollection<V> items)
+		{
+			SqlCollection<V> visited = Visit(items);
+			if (ReferenceEquals(visited, items))
+			{
+				return false;
+			}
+			items.Clear();
+			items.AddAll(visited);
+			_changed = true;
+			return true;
+		}
+
+		/// <summary>
+		/// A clause's whole list; the default keeps it, and its items are visited one by one.
+		/// </summary>
+		protected virtual SqlCollection<V> Visit<V>(SqlCollection<V> items)
+		{
+			return items;
 		}
 
 		private T Replace<T>(T before, T after) where T : class
