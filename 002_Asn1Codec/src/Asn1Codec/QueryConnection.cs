@@ -11,7 +11,7 @@ namespace Asn1Codec
     /// name (or by kind), one prepared command at a time, its queued parameters, the open reader
     /// and an optional transaction.
     /// </summary>
-    public class QueryConnection
+    public partial class QueryConnection
     {
         private DbConnection connection;
         private DbDataReader reader;
