@@ -2,7 +2,6 @@ using System;
 using MelmeTro;
 using EvdeFen.Sql;
 using EvdeFen.Functions;
-using EvdeFen.Source;
 
 namespace Asn1Codec
 {

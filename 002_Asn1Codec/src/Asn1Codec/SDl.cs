@@ -255,7 +255,7 @@ namespace Asn1Codec
 			return result;
 		}
 	}
-	internal sealed class ThisYearRange : DateLiteralHandler
+	internal sealed partial class ThisYearRange : DateLiteralHandler
 	{
 		public ThisYearRange(ApiServerConnectionBase connection) : base(connection)
 		{
@@ -285,14 +285,6 @@ namespace Asn1Codec
 			return result;
 		}
 
-		internal sealed class KeyHolder
-		{
-			internal Poly1305Stream Payload;
-
-			internal KeyHolder()
-			{
-			}
-		}
 	}
 	internal sealed class NextYearRange : DateLiteralHandler
 	{

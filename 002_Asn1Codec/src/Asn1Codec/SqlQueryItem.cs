@@ -60,7 +60,7 @@ namespace Asn1Codec {
         /// Any failure while building a value is rethrown as an MIRORELException carrying the original
         /// exception text.
         /// </summary>
-        public override string GetProperty(string objItem) {
+        public string GetProperty(string objItem) {
             try {
                 return GetValue(objItem);
             }
@@ -73,7 +73,7 @@ namespace Asn1Codec {
         /// Properties are read-only: the name and value are ignored and an empty string is always
         /// returned.
         /// </summary>
-        public override string SetProperty(string objItem, string strPrefix) {
+        public string SetProperty(string objItem, string strPrefix) {
             object strReturn = "";
             return ((string)(strReturn));
         }
@@ -82,7 +82,7 @@ namespace Asn1Codec {
         /// Keep this list in step with the keys handled in GetValue so scripts can enumerate every
         /// readable property.
         /// </summary>
-        public override string[] GetPropertyNames() {
+        public string[] GetPropertyNames() {
             return new string[] {
                     QueryKey,
                     SelectColumnsKey,
@@ -104,7 +104,7 @@ namespace Asn1Codec {
                     IsSchemaOnlyKey};
         }
         
-        public override string GetConnectionKey() {
+        public string GetConnectionKey() {
             return "_query";
         }
         

@@ -7,7 +7,7 @@ namespace Asn1Codec
     /// Parses sync XML into ChangeSets: each sync holds before/after pairs, and each pair builds
     /// one RowChange for one table.
     /// </summary>
-    public class SyncCommandProcessor : IItemSink
+    public partial class SyncCommandProcessor : IItemSink
     {
         void IItemSink.OnStartElement(string value) { this.SetTableNameFromValue(value); }
         void IItemSink.ReadInfoElement(string namespaceUri, string elementName, string localName, bool isEmpty) { this.ProcessElement(namespaceUri, elementName, localName, isEmpty); }
@@ -257,25 +257,6 @@ namespace Asn1Codec
                 b = ByteConverter.SubstringFrom(c, pos + 1);
             }
             return b;
-        }
-
-        internal sealed class ParseState
-        {
-            internal string Text;
-
-            internal string Name;
-
-            internal string Value;
-
-            internal ObjectStack2 Formatter;
-
-            internal ICertificateStore Context;
-
-            internal bool IsOpen;
-
-            internal ParseState()
-            {
-            }
         }
 
         [StructLayout(LayoutKind.Auto)]

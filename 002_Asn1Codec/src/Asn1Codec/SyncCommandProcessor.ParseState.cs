@@ -1,0 +1,27 @@
+using System;
+using System.Runtime.InteropServices;
+
+namespace Asn1Codec
+{
+    public partial class SyncCommandProcessor
+    {
+        internal sealed class ParseState
+        {
+            internal string Text;
+
+            internal string Name;
+
+            internal string Value;
+
+            internal ObjectStack2 Formatter;
+
+            internal ICertificateStore Context;
+
+            internal bool IsOpen;
+
+            internal ParseState()
+            {
+            }
+        }
+    }
+}
