@@ -444,7 +444,7 @@ namespace Asn1Codec
             bool fileExists = StringUtil.P(filePath);
             // A script on disk or an embedded script of the same name takes the query. When
             // neither exists, the query goes to the inner data access.
-            if(fileExists || GetSchemaCache().h(fileName))
+            if(fileExists || GetSchemaCache().a(fileName))
             {
                 bool hasMethods = true;
                 // A .rsd file on disk with no mirorel:methods is treated as settings only. Its set:*
@@ -562,7 +562,7 @@ namespace Asn1Codec
                     string tableName = parser.GetStatement().GetTableName();
                     string fileName = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(tableName, ".rsd", 58, '\u0003');
                     string filePath = StringUtil.P(connection.UG(), fileName);
-                    if(StringUtil.P(filePath) || GetSchemaCache().h(fileName))
+                    if(StringUtil.P(filePath) || GetSchemaCache().a(fileName))
                     {
                         MelmeTro.MIRORELItem info = GetResultsWithInfo(fileName, true).Get(0);
                         methods = info.GetAttr("info:methods");

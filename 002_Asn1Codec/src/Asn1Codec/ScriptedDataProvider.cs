@@ -27,7 +27,7 @@ namespace Asn1Codec
 		{
 			var @file = "sys_transaction.rsd";
 
-			if (StringUtil.P(StringUtil.P(connection.UG(), @file)) || GetSchemaCache().h(@file))
+			if (StringUtil.P(StringUtil.P(connection.UG(), @file)) || GetSchemaCache().a(@file))
 			{
 				var htProps = new ObjectHashtable();
 				htProps.Put("Verb", "GETAUTOCOMMIT");
@@ -56,7 +56,7 @@ namespace Asn1Codec
 		{
 			var @file = "sys_transaction.rsd";
 
-			if (StringUtil.P(StringUtil.P(connection.UG(), @file)) || GetSchemaCache().h(@file))
+			if (StringUtil.P(StringUtil.P(connection.UG(), @file)) || GetSchemaCache().a(@file))
 			{
 				var htProps = new ObjectHashtable();
 				htProps.Put("Verb", "SETAUTOCOMMIT");
@@ -78,7 +78,7 @@ namespace Asn1Codec
 		{
 			var @file = "sys_transaction.rsd";
 
-			if (StringUtil.P(StringUtil.P(connection.UG(), @file)) || GetSchemaCache().h(@file))
+			if (StringUtil.P(StringUtil.P(connection.UG(), @file)) || GetSchemaCache().a(@file))
 			{
 				var htProps = new ObjectHashtable();
 				htProps.Put("Verb", "BEGIN");
@@ -99,7 +99,7 @@ namespace Asn1Codec
 		{
 			var @file = "sys_transaction.rsd";
 
-			if (StringUtil.P(StringUtil.P(connection.UG(), @file)) || GetSchemaCache().h(@file))
+			if (StringUtil.P(StringUtil.P(connection.UG(), @file)) || GetSchemaCache().a(@file))
 			{
 				var htProps = new ObjectHashtable();
 				htProps.Put("Verb", "COMMIT");
@@ -120,7 +120,7 @@ namespace Asn1Codec
 		{
 			var @file = "sys_transaction.rsd";
 
-			if (StringUtil.P(StringUtil.P(connection.UG(), @file)) || GetSchemaCache().h(@file))
+			if (StringUtil.P(StringUtil.P(connection.UG(), @file)) || GetSchemaCache().a(@file))
 			{
 				var htProps = new ObjectHashtable();
 				htProps.Put("Verb", "ROLLBACK");
@@ -150,7 +150,7 @@ namespace Asn1Codec
 		{
 			var @file = "sys_transaction.rsd";
 
-			if (StringUtil.P(StringUtil.P(connection.UG(), @file)) || GetSchemaCache().h(@file))
+			if (StringUtil.P(StringUtil.P(connection.UG(), @file)) || GetSchemaCache().a(@file))
 			{
 				var htProps = new ObjectHashtable();
 				htProps.Put("Verb", "SETISOLATIONLEVEL");
@@ -209,7 +209,7 @@ namespace Asn1Codec
 			var @file = "sys_catalogs.rsd";
 
 
-			if (StringUtil.P(StringUtil.P(connection.UG(), @file)) || GetSchemaCache().h(@file))
+			if (StringUtil.P(StringUtil.P(connection.UG(), @file)) || GetSchemaCache().a(@file))
 			{
 				var strRSD = StringUtil.P(connection.UG(), @file);
 				var tmp = ExecuteCore(null, null, 0, strRSD, null, 0, LookupMode.E);
@@ -253,7 +253,7 @@ namespace Asn1Codec
 			var @file = "sys_schemas.rsd";
 
 
-			if (StringUtil.P(StringUtil.P(connection.UG(), @file)) || GetSchemaCache().h(@file))
+			if (StringUtil.P(StringUtil.P(connection.UG(), @file)) || GetSchemaCache().a(@file))
 			{
 				var strRSD = StringUtil.P(connection.UG(), @file);
 				var htProps = new ObjectHashtable();
@@ -358,7 +358,7 @@ namespace Asn1Codec
 			var @file = "sys_indexes.rsd";
 
 
-			if (StringUtil.P(StringUtil.P(connection.UG(), @file)) || GetSchemaCache().h(@file))
+			if (StringUtil.P(StringUtil.P(connection.UG(), @file)) || GetSchemaCache().a(@file))
 			{
 				var strRSD = StringUtil.P(connection.UG(), @file);
 				var htProps = new ObjectHashtable();
@@ -459,7 +459,7 @@ namespace Asn1Codec
 			var @file = "sys_sps.rsd";
 
 
-			if (StringUtil.P(StringUtil.P(connection.UG(), @file)) || GetSchemaCache().h(@file))
+			if (StringUtil.P(StringUtil.P(connection.UG(), @file)) || GetSchemaCache().a(@file))
 			{
 				var strRSD = StringUtil.P(connection.UG(), @file);
 				ObjectHashtable htProps = null;
@@ -526,7 +526,7 @@ namespace Asn1Codec
 			var @file = "sys_sps.rsd";
 
 
-			if (StringUtil.P(StringUtil.P(connection.UG(), @file)) || GetSchemaCache().h(@file))
+			if (StringUtil.P(StringUtil.P(connection.UG(), @file)) || GetSchemaCache().a(@file))
 			{
 				var htProps = new ObjectHashtable();
 				
@@ -650,7 +650,7 @@ namespace Asn1Codec
 			}
 
 			var @file = "sys_connect.rsd";
-			if (StringUtil.P(StringUtil.P(connection.UG(), @file)) || GetSchemaCache().h(@file))
+			if (StringUtil.P(StringUtil.P(connection.UG(), @file)) || GetSchemaCache().a(@file))
 			{
 				var strRSD = StringUtil.P(connection.UG(), @file);
 				this.ExecuteCore(null, null, 0, strRSD, null, 0, LookupMode.E);
@@ -672,7 +672,7 @@ namespace Asn1Codec
 			if(use_connection_pooling)
 			{
 				var @file = "sys_connect.rsd";
-				if (StringUtil.P(StringUtil.P(connection.UG(), @file)) || GetSchemaCache().h(@file))
+				if (StringUtil.P(StringUtil.P(connection.UG(), @file)) || GetSchemaCache().a(@file))
 				{
 					var strRSD = StringUtil.P(connection.UG(), @file);
 					this.ExecuteCore(null, null, 0, strRSD, null, 0, LookupMode.E);
@@ -711,7 +711,7 @@ namespace Asn1Codec
 			{
 				var @file = "sys_disconnect.rsd";
 
-				if (StringUtil.P(StringUtil.P(connection.UG(), @file)) || GetSchemaCache().h(@file))
+				if (StringUtil.P(StringUtil.P(connection.UG(), @file)) || GetSchemaCache().a(@file))
 				{
 					var strRSD = StringUtil.P(connection.UG(), @file);
 
@@ -950,7 +950,7 @@ namespace Asn1Codec
 			object cols = new TypedList<MelmeTro.MIRORELItem>();
 			var @file = "sys_tablecolumns.rsd";
 
-			if (StringUtil.P(StringUtil.P(connection.UG(), @file)) || GetSchemaCache().h(@file))
+			if (StringUtil.P(StringUtil.P(connection.UG(), @file)) || GetSchemaCache().a(@file))
 			{
 				var strRSD = StringUtil.P(connection.UG(), @file);
 
@@ -999,7 +999,7 @@ namespace Asn1Codec
 				typeString = "TABLE";
 			}
 
-			if (StringUtil.P(StringUtil.P(connection.UG(), @file)) || GetSchemaCache().h(@file))
+			if (StringUtil.P(StringUtil.P(connection.UG(), @file)) || GetSchemaCache().a(@file))
 			{
 				var strRSD = StringUtil.P(connection.UG(), @file);
 
@@ -1089,7 +1089,7 @@ namespace Asn1Codec
 			var @file = "sys_tables.rsd";
 			var rsdFilePresent = StringUtil.P(connection.UG(), @file);
 
-			if (new FileItem((string)rsdFilePresent).IsAccessible() || GetSchemaCache().h(@file))
+			if (new FileItem((string)rsdFilePresent).IsAccessible() || GetSchemaCache().a(@file))
 			{
 				var statementTree = ((SqlParser)sql).GetCreateTable();
 
@@ -1164,7 +1164,7 @@ namespace Asn1Codec
 			var @file = "sys_tables.rsd";
 			var defaultName = StringUtil.P(connection.UG(), @file);
 
-			if (new FileItem((string)defaultName).IsAccessible() || GetSchemaCache().h(@file))
+			if (new FileItem((string)defaultName).IsAccessible() || GetSchemaCache().a(@file))
 			{
 				var statementTree = ((SqlParser)sql).GetDrop();
 
@@ -1242,7 +1242,7 @@ namespace Asn1Codec
 			var @file = "sys_tables.rsd";
 			var test_still = StringUtil.P(connection.UG(), @file);
 
-			if (new FileItem((string)test_still).IsAccessible() || GetSchemaCache().h(@file))
+			if (new FileItem((string)test_still).IsAccessible() || GetSchemaCache().a(@file))
 			{
 				var statementTree = ((SqlParser)sql).GetAlterTable();
 
