@@ -25,7 +25,7 @@ namespace Asn1Codec
   //  --timespan:
   //  --byte[]
   /// </summary>
-  public class SqlValueConverter
+  public partial class SqlValueConverter
   {
     public static SqlValueConverter Default;
     
