@@ -9,7 +9,7 @@ namespace Asn1Codec
 	/// Cache and sync settings parsed from a connection string. Field defaults match the defaults
 	/// passed in ParseConfig, so a missing option and a fresh instance agree.
 	/// </summary>
-	public class CacheConfig
+	public partial class CacheConfig
 	{
 		private const string AlterSchemaKey = "AlterSchema";
 		private const string AutoCommitKey = "AutoCommit";

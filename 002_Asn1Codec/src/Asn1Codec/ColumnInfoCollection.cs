@@ -1,7 +1,7 @@
 namespace Asn1Codec {
 	using EvdeFen.Sql;
 	using MelmeTro;
-	public class ColumnInfoCollection : LookupCollection<EvdeFen.Sql.ColumnInfo> {
+	public partial class ColumnInfoCollection : LookupCollection<EvdeFen.Sql.ColumnInfo> {
 		public ColumnInfoCollection(EvdeFen.Sql.ColumnInfo[] columns) : base(columns) {
 		}
 		public ColumnInfoCollection(EvdeFen.Sql.ColumnInfo column) : base(column) {

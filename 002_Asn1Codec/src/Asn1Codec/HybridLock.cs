@@ -7,7 +7,7 @@ namespace Asn1Codec
     /// Reader/writer lock that is either in-process (ModeNone) or shared across processes through
     /// named handles (ModeNamed).
     /// </summary>
-    public class HybridLock
+    public partial class HybridLock
     {
         internal static int[] reservedCounts;
 

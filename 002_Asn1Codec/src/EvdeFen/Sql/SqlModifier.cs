@@ -26,6 +26,11 @@ namespace EvdeFen.Sql
 		// The separator and the length limit a modifier that rewrites names works with.
 		protected string s;
 		protected int H;
+		// The tables a renaming modifier changed (by name), whether it is inside a column it
+		// rewrites, and whether shortened column names keep their vowels.
+		protected global::Asn1Codec.TypedHashtable<string, SqlTable> O;
+		protected bool Y;
+		protected bool X;
 		private bool _changed;
 
 		protected SqlModifier()
