@@ -31,6 +31,14 @@ namespace EvdeFen.Sql
 		protected global::Asn1Codec.TypedHashtable<string, SqlTable> O;
 		protected bool Y;
 		protected bool X;
+		// The state other modifiers keep here: translated column names (q) and whether names lose
+		// their vowels (dgj), the configured pseudo functions (f), the parameter names in use (dgi)
+		// and the parameters a parameterizing modifier adds (J).
+		protected global::Asn1Codec.TypedHashtable<string, string> q;
+		protected bool dgj;
+		protected string[] f;
+		protected global::Asn1Codec.TypedList<string> dgi;
+		protected QueryParameterCollection J;
 		private bool _changed;
 
 		protected SqlModifier()
