@@ -781,7 +781,7 @@ namespace Asn1Codec
 	}
 
 	// Array of signer information objects.
-	internal sealed class SignerInfoSet : NodeListBase
+	internal sealed partial class SignerInfoSet : NodeListBase
 	{
 		public SignerInfoSet()
 		{

@@ -1,6 +1,6 @@
 namespace Asn1Codec
 {
-	public class ElementReader : ProxyClient
+	public partial class ElementReader : ProxyClient
 	{
 		/// <summary>
 		/// With no settings, the base receives a null sink.
@@ -21,14 +21,6 @@ namespace Asn1Codec
 		internal static int ReadErrorCode<T0>(T0 exception, char seed, int salt) where T0 : global::System.Runtime.InteropServices.ExternalException
 		{
 			return exception.ErrorCode;
-		}
-
-		/// <summary>
-		/// Both seed and salt are ignored; the result is a shallow copy of the list.
-		/// </summary>
-		internal static object CloneList<T0>(T0 list, int seed, char salt) where T0 : global::System.Collections.ArrayList
-		{
-			return list.Clone();
 		}
 
 		internal static string GetDnsCacheTable<T0>(T0 callback, short seed, short salt) where T0 : global::nsoftware.Sys.Internal.Public.CDNSAPIDLL.DNSEntryCallback

@@ -114,7 +114,7 @@ namespace Asn1Codec
                     // queried at most once per call because the result is stored in the shared
                     // cache.
                     if (column is EvdeFen.Sql.SqlFormulaColumn || column is EvdeFen.Sql.SqlOperationColumn) {
-                        if (!StringHelper.aR(tableName)) {
+                        if (!StringUtil.aR(tableName)) {
                             string key = MelmeTro.includes.infoModal_rst.GetPathPart<string>(tableName, 909, 954) as string;
                             if (MelmeTro.includes.uiInputBox_rst.HasKey<System.Collections.Hashtable, object>(tables, key, 479, 480)) {
                                 tableInfo = tables.Get2(key);
@@ -134,7 +134,7 @@ namespace Asn1Codec
                                 }
                                 // DISTINCT parsed as a nested function is a modifier, not a
                                 // callable function, so it is not registered.
-                                if (StringHelper.ru(nested.GetColumnName(), "DISTINCT")) {
+                                if (StringUtil.ru(nested.GetColumnName(), "DISTINCT")) {
                                     continue;
                                 }
                                 // Each nested function argument is wrapped in a one-column select
@@ -157,7 +157,7 @@ namespace Asn1Codec
                             if (column.HasAlias()) {
                                 alias = column.GetAlias();
                             }
-                            if (!StringHelper.aR(alias)) {
+                            if (!StringUtil.aR(alias)) {
                                 formulaColumn = new EvdeFen.Sql.SqlFormulaColumn("EXPR", alias, expressions);
                             } else {
                                 formulaColumn = new EvdeFen.Sql.SqlFormulaColumn("EXPR", expressions);
