@@ -19,6 +19,9 @@ namespace Asn1Codec
         internal static int UU(string text) { return SqlFunctions.SchemaHelper.ParseInt(text); }
         internal static ObjectHashtable Y(string settings) { return SqlFunctions.SchemaHelper.ParseParameters(settings); }
         internal static string Y() { return SqlFunctions.SchemaHelper.GetCacheFilePath(); }
+        internal static int ParseInt(string text) { return SqlFunctions.SchemaHelper.ParseInt(text); }
+        internal static SqlValueType ToValueType(int typeCode) { return SqlFunctions.SchemaHelper.ToSqlValueType(typeCode); }
+        internal static QueryParameter GetParameter(QueryParameterCollection parameters, string name) { return SqlFunctions.SchemaHelper.FindParameterByName(parameters, name); }
         internal static QueryParameter FindParameter(QueryParameterCollection parameters, string name) { return SqlFunctions.SchemaHelper.FindParameterByName(parameters, name); }
         internal static SqlExpression RemoveCriteriaColumn(SqlConditionNode criteria, string columnName, bool likeOnly) { return SqlFunctions.SchemaHelper.FindMatchingExpression(criteria, columnName, likeOnly); }
         internal static ColumnInfoCollection GetColumns(IDataConnection connection, string catalog, string schema, string table) { return new ColumnInfoCollection(SqlFunctions.SchemaHelper.GetColumnsOrThrow(connection, catalog, schema, table)); }

@@ -2,7 +2,7 @@ using System;
 
 namespace MelmeTro.Formatters
 {
-  public class endswith : SingleValueNotNullFormatter, MIRORELFormatter
+  public partial class endswith : SingleValueNotNullFormatter, MIRORELFormatter
   {
     public string Info()
     {
