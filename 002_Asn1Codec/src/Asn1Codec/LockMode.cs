@@ -6,6 +6,9 @@ namespace Asn1Codec
   internal enum LockMode
   {
     Shared,
-    Exclusive
+    Exclusive,
+    // The names the replication job factory uses.
+    P = Shared,
+    J = Exclusive
   }
 }

@@ -172,7 +172,7 @@ namespace EvdeFen.Sql
 		[System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto)]
 		internal struct ProxyMetadata
 		{
-			internal global::Asn1Codec.TypedHashtable<string, string> Entries;
+			internal global::Asn1Codec.TypedHashtable<string, string> S;
 		}
 
 	}
