@@ -1628,7 +1628,7 @@ namespace Asn1Codec {
                 // With a specific table the cache counts as a hit if either the tables or the
                 // views list contains it. Without one, both lists must be cached.
                 if (table != null) {
-                    if (tables.ContainsKey(table) || views.ContainsKey(table)) {
+                    if (((LookupCollection<EvdeFen.Sql.TableInfo>)tables).ContainsKey(table) || ((LookupCollection<EvdeFen.Sql.TableInfo>)views).ContainsKey(table)) {
                         fromCache = true;
                     }
                 }

@@ -459,7 +459,7 @@ namespace Asn1Codec
                             // positive INT; zero, a negative value, a non-integer or a second
                             // argument throws. For example, a literal called with the single
                             // argument 7 passes this check.
-                            if (((SqlCollection<SqlExpression>)parameters).Size() == 1 && ((SqlValue)value).GetDataType() == EvdeFen.Sql.SqlValueType.INT && ((SqlValue)value).GetValueAsInt(0) > 0)
+                            if (((SqlCollection<SqlExpression>)parameters).Size() == 1 && ((SqlValue)value).GetValueType() == EvdeFen.Sql.SqlValueType.INT && ((SqlValue)value).GetValueAsInt(0) > 0)
                             {
                                 (handler as DateLiteralHandler).SetDayOffset(((SqlValue)value).GetValueAsInt(1));
                             }

@@ -164,7 +164,7 @@ namespace Asn1Codec
                 throw new MelmeTro.MIRORELException("", (ErrorFactory2.a("Invalid database URL: '{0}'", (new object[] { scheme }))));
             }
             object connection = new PooledConnection("Data Export Provider");
-            ((connection as ApiServerConnectionBase).SetConnectionProperty("_connection", connectionString));
+            (connection as ApiServerConnectionBase).SetConnectionProperty("_connection", connectionString);
             object parser = new ConnectionStringParser(connectionString);
             while (true)
             {
@@ -177,7 +177,7 @@ namespace Asn1Codec
                     {
                         break;
                     }
-                    ((connection as ApiServerConnectionBase).SetConnectionProperty(((entry as ConnectionStringEntry).Key), ((entry as ConnectionStringEntry).Value)));
+                    (connection as ApiServerConnectionBase).SetConnectionProperty(((entry as ConnectionStringEntry).Key), ((entry as ConnectionStringEntry).Value));
                 }
                 catch (Exception)
                 {
