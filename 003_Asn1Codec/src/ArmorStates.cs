@@ -241,7 +241,7 @@ namespace Asn1Codec
                 return;
             }
             ByteBuffer packet = SshSession.CreatePacket(97);
-            packet.yk(remoteNumber);
+            packet.WriteInt32(remoteNumber);
             session.SendPacket(packet);
         }
 

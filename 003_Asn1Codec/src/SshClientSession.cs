@@ -442,115 +442,115 @@ namespace Asn1Codec
 
 		protected internal override string ApplyConfigProperty(IConfigReader setting)
 		{
-			if (setting.NameIs("UseNone"))
+			if (setting.MatchesKey("UseNone"))
 			{
-				if (setting.IsQuery())
+				if (setting.IsFlagOnly())
 				{
 					return "" + useNone;
 				}
-				useNone = setting.GetBool();
+				useNone = setting.ParseBool();
 			}
-			else if (setting.NameIs("AcceptAnyServerCert") || setting.NameIs("SSHAcceptAnyServerHostKey"))
+			else if (setting.MatchesKey("AcceptAnyServerCert") || setting.MatchesKey("SSHAcceptAnyServerHostKey"))
 			{
-				if (setting.IsQuery())
+				if (setting.IsFlagOnly())
 				{
 					return "" + GetUseNone();
 				}
-				SetUseNone(setting.GetBool());
+				SetUseNone(setting.ParseBool());
 			}
-			else if (setting.NameIs("SSHAcceptServerHostKeyFingerPrint"))
+			else if (setting.MatchesKey("SSHAcceptServerHostKeyFingerPrint"))
 			{
-				if (setting.IsQuery())
+				if (setting.IsFlagOnly())
 				{
 					return acceptedFingerprints;
 				}
 				acceptedFingerprints = setting.GetValue();
 			}
-			else if (setting.NameIs("SSHAcceptServerCAKey"))
+			else if (setting.MatchesKey("SSHAcceptServerCAKey"))
 			{
-				if (setting.IsQuery())
+				if (setting.IsFlagOnly())
 				{
 					return GetServerHostKeyAlgo();
 				}
 				SetServerCaKey(setting.GetValue());
 			}
-			else if (setting.NameIs("DoNotRepeatAuthMethods"))
+			else if (setting.MatchesKey("DoNotRepeatAuthMethods"))
 			{
-				if (setting.IsQuery())
+				if (setting.IsFlagOnly())
 				{
 					return "" + doNotRepeatAuthMethods;
 				}
-				doNotRepeatAuthMethods = setting.GetBool();
+				doNotRepeatAuthMethods = setting.ParseBool();
 			}
-			else if (setting.NameIs("ClientSSHVersion") || setting.NameIs("ClientSSHVersionString"))
+			else if (setting.MatchesKey("ClientSSHVersion") || setting.MatchesKey("ClientSSHVersionString"))
 			{
-				if (setting.IsQuery())
+				if (setting.IsFlagOnly())
 				{
 					return GetVersionString();
 				}
 				SetRemoteVersion(setting.GetValue());
 			}
-			else if (setting.NameIs("KerberosRealm"))
+			else if (setting.MatchesKey("KerberosRealm"))
 			{
-				if (setting.IsQuery())
+				if (setting.IsFlagOnly())
 				{
 					return kerberosRealm;
 				}
 				kerberosRealm = setting.GetText();
 			}
-			else if (setting.NameIs("KerberosDelegation"))
+			else if (setting.MatchesKey("KerberosDelegation"))
 			{
-				if (setting.IsQuery())
+				if (setting.IsFlagOnly())
 				{
 					return "" + options.IsPrivate;
 				}
-				options.IsPrivate = setting.GetBool();
+				options.IsPrivate = setting.ParseBool();
 			}
-			else if (setting.NameIs("GSSAPIMechanisms"))
+			else if (setting.MatchesKey("GSSAPIMechanisms"))
 			{
-				if (setting.IsQuery())
+				if (setting.IsFlagOnly())
 				{
 					return "" + GetGssapiMechanisms();
 				}
-				SetMaxRetryCountValue(setting.GetInt());
+				SetMaxRetryCountValue(setting.ParseInt());
 			}
-			else if (setting.NameIs("KerberosCacheCredentials"))
+			else if (setting.MatchesKey("KerberosCacheCredentials"))
 			{
-				if (setting.IsQuery())
+				if (setting.IsFlagOnly())
 				{
 					return "" + KerberosClient.ReadOption();
 				}
-				KerberosClient.ApplyOption(setting.GetBool());
+				KerberosClient.ApplyOption(setting.ParseBool());
 			}
-			else if (setting.NameIs("KerberosCacheExpiration"))
+			else if (setting.MatchesKey("KerberosCacheExpiration"))
 			{
-				if (setting.IsQuery())
+				if (setting.IsFlagOnly())
 				{
 					return "" + KerberosClient.ReadCount();
 				}
-				KerberosClient.ApplyLimit(setting.GetInt());
+				KerberosClient.ApplyLimit(setting.ParseInt());
 			}
-			else if (setting.NameIs("KerberosReleaseCachedCredentials"))
+			else if (setting.MatchesKey("KerberosReleaseCachedCredentials"))
 			{
 				KerberosClient.RaiseAlert();
 			}
-			else if (setting.NameIs("PreferredDHGroupBits"))
+			else if (setting.MatchesKey("PreferredDHGroupBits"))
 			{
-				if (setting.IsQuery())
+				if (setting.IsFlagOnly())
 				{
 					return "" + this.preferredDhGroupBits;
 				}
-				this.preferredDhGroupBits = SshAlgorithms.NormalizeDhGroupBits(setting.GetInt());
+				this.preferredDhGroupBits = SshAlgorithms.NormalizeDhGroupBits(setting.ParseInt());
 			}
-			else if (setting.NameIs("AllowRejectedSignature"))
+			else if (setting.MatchesKey("AllowRejectedSignature"))
 			{
-				if (setting.IsQuery())
+				if (setting.IsFlagOnly())
 				{
 					return "" + allowRejectedSignature;
 				}
-				allowRejectedSignature = setting.GetBool();
+				allowRejectedSignature = setting.ParseBool();
 			}
-			else if (setting.NameIs("UpdateTerminalSize") && !setting.IsQuery())
+			else if (setting.MatchesKey("UpdateTerminalSize") && !setting.IsFlagOnly())
 			{
 				string[] parts = PemEncodingHelper.SplitString(setting.GetValue(), ",");
 				if (parts.Length == 4)
@@ -558,57 +558,57 @@ namespace Asn1Codec
 					UpdateTerminalSize(GetChannel(parts[0]), (int)PemEncodingHelper.ParseLongDecimal(parts[1]), (int)PemEncodingHelper.ParseLongDecimal(parts[2]), CompareText(parts[3], "true") == 0);
 				}
 			}
-			else if (setting.NameIs("SignedSSHCert"))
+			else if (setting.MatchesKey("SignedSSHCert"))
 			{
-				if (setting.IsQuery())
+				if (setting.IsFlagOnly())
 				{
 					return "" + options.Footer;
 				}
 				options.Footer = setting.GetValue();
 			}
-			else if (setting.NameIs("SSHPubKeyAuthSigAlgorithms"))
+			else if (setting.MatchesKey("SSHPubKeyAuthSigAlgorithms"))
 			{
-				if (setting.IsQuery())
+				if (setting.IsFlagOnly())
 				{
 					return "" + sigAlgorithms;
 				}
 				sigAlgorithms = setting.GetText();
 			}
-			else if (setting.NameIs("PasswordPrompt"))
+			else if (setting.MatchesKey("PasswordPrompt"))
 			{
-				if (setting.IsQuery())
+				if (setting.IsFlagOnly())
 				{
 					return passwordPrompt;
 				}
 				passwordPrompt = setting.GetValue();
 			}
-			else if (setting.NameIs("AutoReconnect"))
+			else if (setting.MatchesKey("AutoReconnect"))
 			{
-				if (setting.IsQuery())
+				if (setting.IsFlagOnly())
 				{
 					return "" + autoReconnect;
 				}
-				autoReconnect = setting.GetInt();
+				autoReconnect = setting.ParseInt();
 			}
-			else if (setting.NameIs("MaxRetryCount"))
+			else if (setting.MatchesKey("MaxRetryCount"))
 			{
-				if (setting.IsQuery())
+				if (setting.IsFlagOnly())
 				{
 					return "" + maxRetryCount;
 				}
-				maxRetryCount = setting.GetInt();
+				maxRetryCount = setting.ParseInt();
 			}
-			else if (setting.NameIs("RetryInterval"))
+			else if (setting.MatchesKey("RetryInterval"))
 			{
-				if (setting.IsQuery())
+				if (setting.IsFlagOnly())
 				{
 					return "" + retryInterval;
 				}
-				retryInterval = setting.GetInt();
+				retryInterval = setting.ParseInt();
 			}
-			else if (setting.NameIs("SSHFingerprintHashAlgorithm"))
+			else if (setting.MatchesKey("SSHFingerprintHashAlgorithm"))
 			{
-				if (setting.IsQuery())
+				if (setting.IsFlagOnly())
 				{
 					return GetFingerprintHashAlgorithm();
 				}
@@ -684,7 +684,7 @@ namespace Asn1Codec
 			authenticated = false;
 			ResetSessionState();
 			serverHostKey = null;
-			SetSendPayload(SessionBase.DefaultPolicy);
+			SetSendPayload(SessionBase.CrLfBytes);
 			EnableReceiving(true);
 			this.OpenConnection(true, true);
 			base.OnConnected();
@@ -740,7 +740,7 @@ namespace Asn1Codec
 			SetFirewallSettings(null);
 		}
 
-		protected internal override void ApplyDefaultPort()
+		protected internal virtual void ApplyDefaultPort()
 		{
 			SetRemotePort(22);
 		}
@@ -834,7 +834,7 @@ namespace Asn1Codec
 				InitDhGroup();
 				this.LogMessage("Sending Diffie-Hellman key exchange initialization request.");
 				packet = SshSession.CreatePacket(30);
-				packet.WritePayload(GetRemoteCookie().ToByteArray());
+				packet.WriteByteArray(GetRemoteCookie().ToByteArray());
 				WritePacket(packet, true);
 			}
 		}
@@ -843,9 +843,9 @@ namespace Asn1Codec
 		{
 			this.LogMessage("Sending Diffie-Hellman Group key exchange initialization request.");
 			ByteBuffer packet = SshSession.CreatePacket(34);
-			packet.WriteInt(SshSession.DefaultBufferSize);
-			packet.WriteInt(this.preferredDhGroupBits);
-			packet.WriteInt(8192);
+			packet.WriteInt32(SshSession.DefaultBufferSize);
+			packet.WriteInt32(this.preferredDhGroupBits);
+			packet.WriteInt32(8192);
 			WritePacket(packet, true);
 		}
 
@@ -873,7 +873,7 @@ namespace Asn1Codec
 				}
 				base.Keys = agreement.GenerateKeyPair(true);
 				base.SessionIdValue = new BigNumber2(AgreementCalculator.EncodePoint(false, base.Keys.PublicX, base.Keys.PublicY));
-				packet.WritePayload(base.SessionIdValue.ToByteArray());
+				packet.WriteByteArray(base.SessionIdValue.ToByteArray());
 				WritePacket(packet, true);
 			}
 			catch (CryptographicException ex)
@@ -884,8 +884,8 @@ namespace Asn1Codec
 
 		protected internal void HandleDhGroupReply(ByteBuffer packet)
 		{
-			DhPrime = new BigNumber2(1, packet.ReadPayload());
-			DhGenerator = new BigNumber2(1, packet.ReadPayload());
+			DhPrime = new BigNumber2(1, packet.ReadPrefixedBytes());
+			DhGenerator = new BigNumber2(1, packet.ReadPrefixedBytes());
 			int bits = DhPrime.BitLength();
 			try
 			{
@@ -905,14 +905,14 @@ namespace Asn1Codec
 			SetLocalExchangeValue(new BigNumber2(CryptoHelper.GenerateRandomBytes(bits / 8)));
 			this.LogMessage("Sending Diffie-Hellman group exchange init message. Server selected safe prime with order of " + bits + " bits.");
 			packet = SshSession.CreatePacket(32);
-			packet.WritePayload(base.SessionIdValue.ToByteArray());
+			packet.WriteByteArray(base.SessionIdValue.ToByteArray());
 			WritePacket(packet, true);
 		}
 
 		protected internal void HandleDhReply(ByteBuffer packet)
 		{
 			this.LogMessage("Verifying server's Diffie-Hellman key exchange response.");
-			byte[] hostKeyBlob = packet.ReadPayload();
+			byte[] hostKeyBlob = packet.ReadPrefixedBytes();
 			SetServerHostKeyBlob(hostKeyBlob);
 			byte[] caKey = SessionBase.EmptyBytes;
 			bool signedKeyValid = false;
@@ -993,8 +993,8 @@ namespace Asn1Codec
 				this.LogMessage("Verified server's host key matched original.");
 			}
 
-			SetKeySet(new BigNumber2(1, packet.ReadPayload()));
-			byte[] signature = packet.ReadPayload();
+			SetKeySet(new BigNumber2(1, packet.ReadPrefixedBytes()));
+			byte[] signature = packet.ReadPrefixedBytes();
 			ComputeExchangeHash();
 			string signatureAlgorithm = HostKeyAlgorithm == "ssh-rsa-cert-v01@openssh.com" ? "ssh-rsa" : HostKeyAlgorithm;
 			if (!VerifyHostKeySignature(serverHostKey, signatureAlgorithm, signature, GetSessionId()))
@@ -1078,7 +1078,7 @@ namespace Asn1Codec
 			else
 			{
 				request.WriteString("");
-				request.WriteBoolean(false);
+				request.WriteBool(false);
 			}
 
 			this.LogMessage("Requesting user's authentication mechanism list from SSH host.");
@@ -1108,9 +1108,9 @@ namespace Asn1Codec
 						string[] token = new string[] { this.DecodeBytesToString(response.ToArray()) };
 						OnCustomPrompt(token);
 						request = new ByteBuffer();
-						request.WriteInt(0);
+						request.WriteInt32(0);
 						request.WriteByte(0);
-						request.WriteRaw(EncodeStringToBytes(token[0]));
+						request.WriteBytes(EncodeStringToBytes(token[0]));
 						response = SendAndWait(request, SessionBase.EmptyBytes);
 					}
 					while (GetMessageType(response) != 52 && GetMessageType(response) != 51);
@@ -1137,9 +1137,9 @@ namespace Asn1Codec
 						keyBlob = this.GetHostKeyBlob(algorithm);
 					}
 					request.WriteString("publickey", "US-ASCII");
-					request.WriteBoolean(false);
+					request.WriteBool(false);
 					request.WriteString(algorithm);
-					request.WritePayload(keyBlob);
+					request.WriteByteArray(keyBlob);
 					response = SendAndWait(request, new byte[] { 60, 51, 52 });
 					if (GetMessageType(response) == 60)
 					{
@@ -1147,12 +1147,12 @@ namespace Asn1Codec
 						request.WriteString(userName, "UTF-8");
 						request.WriteString(service, "US-ASCII");
 						request.WriteString("publickey", "US-ASCII");
-						request.WriteBoolean(true);
+						request.WriteBool(true);
 						request.WriteString(algorithm);
-						request.WritePayload(keyBlob);
+						request.WriteByteArray(keyBlob);
 						ByteBuffer signedData = new ByteBuffer();
-						signedData.WritePayload(GetExchangeHash());
-						signedData.WriteRaw(request.GetBytesFrom(5));
+						signedData.WriteByteArray(GetExchangeHash());
+						signedData.WriteBytes(request.CopyFrom(5));
 						this.SignAndAppend(request, signedData.ToArray(), algorithm);
 						response = SendAndWait(request, new byte[] { 52, 51 });
 						if (GetMessageType(response) == 51 && allowRejectedSignature)
@@ -1174,19 +1174,19 @@ namespace Asn1Codec
 					try
 					{
 						string[] mechanisms = SshAlgorithms.BuildGssMechanismOids(GetGssapiMechanisms());
-						request.WriteInt(mechanisms.Length);
+						request.WriteInt32(mechanisms.Length);
 						for (int i = 0; i < mechanisms.Length; i++)
 						{
 							BerCodec oid = new BerCodec();
 							oid.WriteObjectIdentifier(mechanisms[i]);
-							request.WritePayload(oid.GetEncodedBytes());
+							request.WriteByteArray(oid.GetEncodedBytes());
 						}
 						response = SendAndWait(request, new byte[] { 60, 51 });
 						if (GetMessageType(response) == 60)
 						{
 							bool useRealm = true;
 							string realm = kerberosRealm;
-							kerberos.SetTarget(SshAlgorithms.GetGssMechanismName(response.ReadPayload()));
+							kerberos.SetTarget(SshAlgorithms.GetGssMechanismName(response.ReadPrefixedBytes()));
 							useRealm = kerberos.IsConnected();
 							bool hasPassword = GetPassword() != null && GetPassword().Length > 0;
 							bool skipRealmLookup;
@@ -1222,8 +1222,8 @@ namespace Asn1Codec
 							}
 
 							ByteBuffer micData = new ByteBuffer();
-							micData.WritePayload(GetExchangeHash());
-							micData.WriteMessageCode(50);
+							micData.WriteByteArray(GetExchangeHash());
+							micData.WriteUByte(50);
 							micData.WriteString(userName, "UTF-8");
 							micData.WriteString(service, "US-ASCII");
 							micData.WriteString("gssapi-with-mic");
@@ -1239,27 +1239,27 @@ namespace Asn1Codec
 								if (continueNeeded)
 								{
 									request = SshSession.CreatePacket(61);
-									request.WritePayload(clientToken);
+									request.WriteByteArray(clientToken);
 									response = SendAndWait(request, new byte[] { 61, 51 });
 									if (GetMessageType(response) != 61)
 									{
 										this.LogMessage("GSSAPI-WITH-MIC authentication failed - invalid server response");
 										break;
 									}
-									serverToken = response.ReadPayload();
+									serverToken = response.ReadPrefixedBytes();
 								}
 							}
 							if (clientToken != null && clientToken.Length > 0)
 							{
 								request = SshSession.CreatePacket(61);
-								request.WritePayload(clientToken);
+								request.WriteByteArray(clientToken);
 								SendPacket(request);
 							}
 							this.LogMessage("Authenticating with username '" + kerberos.GetRealm() + "'.");
 							this.LogMessage("Signing GSSAPI MIC packet.");
 							byte[] mic = kerberos.ReadTicket(micData.ToArray());
 							request = SshSession.CreatePacket(66);
-							request.WritePayload(mic);
+							request.WriteByteArray(mic);
 							response = SendAndWait(request, new byte[] { 52, 51, 64 });
 						}
 					}
@@ -1277,7 +1277,7 @@ namespace Asn1Codec
 					method = "Password";
 					this.LogMessage("Attempting password authentication.");
 					request.WriteString("password", "US-ASCII");
-					request.WriteBoolean(false);
+					request.WriteBool(false);
 					request.WriteString(password, "UTF-8");
 					response = SendAndWait(request, new byte[] { 52, 51, 60 });
 					if (GetMessageType(response) == 60)
@@ -1294,7 +1294,7 @@ namespace Asn1Codec
 						request.WriteString(userName, "UTF-8");
 						request.WriteString(service, "US-ASCII");
 						request.WriteString("password", "US-ASCII");
-						request.WriteBoolean(true);
+						request.WriteBool(true);
 						request.WriteString(password, "UTF-8");
 						request.WriteString(newPassword[0], "UTF-8");
 						response = SendAndWait(request, new byte[] { 52, 51 });
@@ -1321,10 +1321,10 @@ namespace Asn1Codec
 						string name = response.ReadString();
 						string instruction = response.ReadString();
 						response.ReadString();
-						int promptsCount = response.ReadInt();
+						int promptsCount = response.ReadInt32();
 						string[] passcode = { "" };
 						request = SshSession.CreatePacket(61);
-						request.WriteInt(promptsCount);
+						request.WriteInt32(promptsCount);
 						if (promptsCount == 0)
 						{
 							OnKeyboardPrompt(name, instruction, "", passcode, false);
@@ -1334,7 +1334,7 @@ namespace Asn1Codec
 							for (int p = 0; p < promptsCount; p++)
 							{
 								string prompt = response.ReadString();
-								bool echo = response.ReadBoolean();
+								bool echo = response.ReadBool();
 								if (EncodingLookup.Matches(prompt.ToLower().Trim(), passwordPrompt.ToLower()))
 								{
 									passcode[0] = password;
@@ -1363,7 +1363,7 @@ namespace Asn1Codec
 				if (GetMessageType(response) == 51)
 				{
 					methods = response.ReadString();
-					bool partialSuccess = response.ReadBoolean();
+					bool partialSuccess = response.ReadBool();
 					if (!partialSuccess)
 					{
 						throw new CryptoException(1032, method + " authentication failed. The following authentication methods are available for this user: " + methods + ".");
@@ -1385,14 +1385,14 @@ namespace Asn1Codec
 			int channelId = channel.GetId();
 			this.LogMessage("Attempting to open " + terminal + " terminal for channel [" + channelId + "].");
 			ByteBuffer request = SshSession.CreatePacket(98);
-			request.WriteInt(channel.GetRemoteId());
+			request.WriteInt32(channel.GetRemoteId());
 			request.WriteString("pty-req");
-			request.WriteBoolean(true);
+			request.WriteBool(true);
 			request.WriteString(terminal);
-			request.WriteInt(pixels ? 0 : width);
-			request.WriteInt(pixels ? 0 : height);
-			request.WriteInt(pixels ? width : 0);
-			request.WriteInt(pixels ? height : 0);
+			request.WriteInt32(pixels ? 0 : width);
+			request.WriteInt32(pixels ? 0 : height);
+			request.WriteInt32(pixels ? width : 0);
+			request.WriteInt32(pixels ? height : 0);
 			request.WriteString(modes);
 			ByteBuffer response = SendAndWait(request, new byte[] { 99, 100 });
 			if (GetMessageType(response) == 100)
@@ -1407,13 +1407,13 @@ namespace Asn1Codec
 			int channelId = channel.GetId();
 			this.LogMessage("Attempting to update terminal size for channel [" + channelId + "].");
 			ByteBuffer request = SshSession.CreatePacket(98);
-			request.WriteInt(channel.GetRemoteId());
+			request.WriteInt32(channel.GetRemoteId());
 			request.WriteString("window-change");
-			request.WriteBoolean(false);
-			request.WriteInt(pixels ? 0 : width);
-			request.WriteInt(pixels ? 0 : height);
-			request.WriteInt(pixels ? width : 0);
-			request.WriteInt(pixels ? height : 0);
+			request.WriteBool(false);
+			request.WriteInt32(pixels ? 0 : width);
+			request.WriteInt32(pixels ? 0 : height);
+			request.WriteInt32(pixels ? width : 0);
+			request.WriteInt32(pixels ? height : 0);
 			SendPacket(request);
 			this.LogMessage("Successfully update terminal size for channel [" + channelId + "].");
 		}
@@ -1429,9 +1429,9 @@ namespace Asn1Codec
 			int channelId = channel.GetId();
 			this.LogMessage("Attempting to start service \"" + description + "\" on channel [" + channelId + "].");
 			ByteBuffer request = SshSession.CreatePacket(98);
-			request.WriteInt(channel.GetRemoteId());
+			request.WriteInt32(channel.GetRemoteId());
 			request.WriteString(service);
-			request.WriteBoolean(true);
+			request.WriteBool(true);
 			if (parameter != null && parameter.Length > 0)
 			{
 				request.WriteString(parameter, GetEncoding());
@@ -1457,7 +1457,7 @@ namespace Asn1Codec
 					this.LogMessage("Userauth banner: " + packet.ReadString("UTF-8"));
 					break;
 				case 64:
-					OnErrorReported(1032, "(" + packet.ReadInt() + "." + packet.ReadInt() + ") " + packet.ReadString("UTF-8"));
+					OnErrorReported(1032, "(" + packet.ReadInt32() + "." + packet.ReadInt32() + ") " + packet.ReadString("UTF-8"));
 					break;
 				default:
 					return base.HandleUserAuthMessage(packet);
@@ -1506,23 +1506,23 @@ namespace Asn1Codec
 			{
 				ByteBuffer reader = new ByteBuffer(keyBytes);
 				reader.ReadString();
-				reader.ReadPayload();
-				byte[] exponent = reader.ReadPayload();
-				byte[] modulus = reader.ReadPayload();
+				reader.ReadPrefixedBytes();
+				byte[] exponent = reader.ReadPrefixedBytes();
+				byte[] modulus = reader.ReadPrefixedBytes();
 				reader.ReadBytes(8);
-				reader.ReadInt();
+				reader.ReadInt32();
 				reader.ReadString();
-				reader.ReadPayload();
+				reader.ReadPrefixedBytes();
 				long validAfter = reader.ReadInt64();
 				long validBefore = reader.ReadInt64();
-				reader.ReadPayload();
-				reader.ReadPayload();
-				reader.ReadPayload();
-				byte[] caKey = reader.ReadPayload();
+				reader.ReadPrefixedBytes();
+				reader.ReadPrefixedBytes();
+				reader.ReadPrefixedBytes();
+				byte[] caKey = reader.ReadPrefixedBytes();
 				ByteBuffer caReader = new ByteBuffer(caKey);
 				caReader.ReadString();
-				byte[] caExponent = caReader.ReadPayload();
-				byte[] caModulus = caReader.ReadPayload();
+				byte[] caExponent = caReader.ReadPrefixedBytes();
+				byte[] caModulus = caReader.ReadPrefixedBytes();
 				long now = PemEncodingHelper.UnixTimeSeconds();
 				if (now < validAfter || now > validBefore)
 				{
@@ -1534,10 +1534,10 @@ namespace Asn1Codec
 					int signedLength = reader.GetPosition();
 					reader.Rewind();
 					byte[] signedData = reader.ReadBytes(signedLength);
-					byte[] signatureBlob = reader.ReadPayload();
+					byte[] signatureBlob = reader.ReadPrefixedBytes();
 					ByteBuffer signatureReader = new ByteBuffer(signatureBlob);
 					signatureReader.ReadString();
-					byte[] signature = signatureReader.ReadPayload();
+					byte[] signature = signatureReader.ReadPrefixedBytes();
 					RSAParameters caParameters = new RSAParameters() { Exponent = caExponent, Modulus = caModulus };
 					if (!CryptoHelper.VerifySignature(caParameters, signature, signedData, "SHA1"))
 					{
@@ -1547,8 +1547,8 @@ namespace Asn1Codec
 				}
 				ByteBuffer hostKey = new ByteBuffer();
 				hostKey.WriteString("ssh-rsa");
-				hostKey.WritePayload(exponent);
-				hostKey.WritePayload(modulus);
+				hostKey.WriteByteArray(exponent);
+				hostKey.WriteByteArray(modulus);
 				result["HostKey"] = hostKey.ToArray();
 				result["CAKey"] = caKey;
 			}
@@ -1675,7 +1675,7 @@ namespace Asn1Codec
 		{
 			if (channelEvents != null)
 			{
-				channelEvents.ChannelData(channel.GetChannelId(), data.ReadPayload());
+				channelEvents.ChannelData(channel.GetChannelId(), data.ReadPrefixedBytes());
 			}
 		}
 

@@ -42,6 +42,7 @@ namespace Asn1Codec
         private const int BlockAlignment = 16;
         private const int GcmTagLength = 16;
         private const int DefaultBlockSize = 8;
+        private const int DefaultPacketSize = 32768;
         private const int MinPaddingLength = 4;
         private const int ReadStateStart = 0;
         private const int ReadStateHeader = 1;
@@ -55,7 +56,7 @@ namespace Asn1Codec
         protected internal const int DefaultCompressionLevel = 5;
 
         private static byte[] ZlibHeader;
-        private static PatternMatcher versionMatcher;
+        private static AlgorithmNameRegex versionMatcher;
 
         protected internal bool AcceptAnyVersion;
         protected internal string RemoteVersion;
@@ -64,6 +65,13 @@ namespace Asn1Codec
         protected internal Hashtable Channels;
         protected internal int NextChannelIndex;
         protected internal int KexState;
+        protected internal int MaxWindowSize;
+        protected internal int MaxPacketSize;
+        protected internal int OutMacLength;
+        protected internal int InMacLength;
+        protected internal int InMacIndex;
+        protected internal int KeepAliveCountMax;
+        protected internal int DefaultChannelIdleTimeout;
         protected internal bool RekeyRequested;
         protected internal bool KeyAlgorithmMismatch;
         private long rekeyThreshold;
@@ -153,7 +161,7 @@ namespace Asn1Codec
 
         public static bool IsValidVersion(string version)
         {
-            return versionMatcher.r(version);
+            return versionMatcher.IsMatch(version);
         }
 
         public SshSession(object owner, object context) : this(owner, (Socket)null, context)
@@ -170,8 +178,8 @@ namespace Asn1Codec
             this.HostKeyAlgorithm = "";
             this.Channels = new Hashtable();
             this.NextChannelIndex = 0;
-            this.MaxWindowSize = SessionBase.D;
-            this.MaxPacketSize = 32768;
+            this.MaxWindowSize = SessionBase.MaxBufferSize;
+            this.MaxPacketSize = DefaultPacketSize;
             this.KexState = KexStateIdle;
             this.RekeyRequested = false;
             this.KeyAlgorithmMismatch = false;
@@ -238,15 +246,15 @@ namespace Asn1Codec
             this.state.hmacAlgorithm = null;
             this.OutMacLength = 0;
             this.InMacLength = 0;
-            this.receivedMac = SessionBase.v;
+            this.receivedMac = SessionBase.EmptyBytes;
             this.InMacIndex = 0;
             this.state.bufferSize = 0;
             this.state.outputCount = 0;
             this.compressor = null;
-            this.compressBuffer = SessionBase.v;
+            this.compressBuffer = SessionBase.EmptyBytes;
             this.compressHeaderSent = false;
             this.state.reader = null;
-            this.state.buffer = SessionBase.v;
+            this.state.buffer = SessionBase.EmptyBytes;
             this.state.isComplete = false;
             this.state.isOpen = false;
             this.bugCompatibleHmac = false;
@@ -273,8 +281,8 @@ namespace Asn1Codec
             this.HostKeyAlgorithm = "";
             this.Channels = new Hashtable();
             this.NextChannelIndex = 0;
-            this.MaxWindowSize = SessionBase.D;
-            this.MaxPacketSize = 32768;
+            this.MaxWindowSize = SessionBase.MaxBufferSize;
+            this.MaxPacketSize = DefaultPacketSize;
             this.KexState = KexStateIdle;
             this.RekeyRequested = false;
             this.KeyAlgorithmMismatch = false;
@@ -340,15 +348,15 @@ namespace Asn1Codec
             this.state.hmacAlgorithm = null;
             this.OutMacLength = 0;
             this.InMacLength = 0;
-            this.receivedMac = SessionBase.v;
+            this.receivedMac = SessionBase.EmptyBytes;
             this.InMacIndex = 0;
             this.state.bufferSize = 0;
             this.state.outputCount = 0;
             this.compressor = null;
-            this.compressBuffer = SessionBase.v;
+            this.compressBuffer = SessionBase.EmptyBytes;
             this.compressHeaderSent = false;
             this.state.reader = null;
-            this.state.buffer = SessionBase.v;
+            this.state.buffer = SessionBase.EmptyBytes;
             this.state.isComplete = false;
             this.state.isOpen = false;
             this.bugCompatibleHmac = false;
@@ -602,12 +610,12 @@ namespace Asn1Codec
             }
             if (this.GetKeepAliveInterval() > 0)
             {
-                lock (this.aqf)
+                lock (this.SyncRoot)
                 {
                     this.SendKeepAlive();
                 }
             }
-            lock (this.aqf)
+            lock (this.SyncRoot)
             {
                 IEnumerator keys = (IEnumerator)HashtableUtil.X(this.Channels);
                 EntryList idleChannels = new EntryList();
@@ -654,8 +662,8 @@ namespace Asn1Codec
                     else
                     {
                         ByteBuffer packet = CreatePacket(80);
-                        packet.yp("keepalive@openssh.com");
-                        packet.yy(true);
+                        packet.WriteString("keepalive@openssh.com");
+                        packet.WriteBool(true);
                         this.SendPacket(packet);
                     }
                 }
@@ -672,221 +680,221 @@ namespace Asn1Codec
 
         protected internal override string ApplyConfigProperty(IConfigReader entry)
         {
-            if (entry.X("X"))
+            if (entry.MatchesKey("X"))
             {
-                if (entry.t())
+                if (entry.IsFlagOnly())
                 {
                     return this.GetPendingString();
                 }
-                this.SetRemoteExchangeValue(entry.W());
+                this.SetRemoteExchangeValue(entry.GetValue());
             }
-            else if (entry.X("SendLocalKeysAfterRemoteKeys"))
+            else if (entry.MatchesKey("SendLocalKeysAfterRemoteKeys"))
             {
-                if (entry.t())
+                if (entry.IsFlagOnly())
                 {
                     return NumberBlock.JoinPair<object, object>("", (object)this.GetCompressionFlag(), 292, 353);
                 }
-                this.SetCompressionFlag(entry.u());
+                this.SetCompressionFlag(entry.ParseBool());
             }
-            else if (entry.X("FailOnBadSSHVersion"))
+            else if (entry.MatchesKey("FailOnBadSSHVersion"))
             {
-                if (entry.t())
+                if (entry.IsFlagOnly())
                 {
                     return NumberBlock.JoinPair<object, object>("", (object)this.AcceptAnyVersion, 836, 769);
                 }
-                this.AcceptAnyVersion = entry.u();
+                this.AcceptAnyVersion = entry.ParseBool();
             }
-            else if (entry.X("SSHVersion"))
+            else if (entry.MatchesKey("SSHVersion"))
             {
-                if (entry.t())
+                if (entry.IsFlagOnly())
                 {
                     return this.GetRemoteVersion();
                 }
-                this.SetRemoteVersion(entry.W());
+                this.SetRemoteVersion(entry.GetValue());
             }
-            else if (entry.X("KeyRenegotiationThreshold"))
+            else if (entry.MatchesKey("KeyRenegotiationThreshold"))
             {
-                if (entry.t())
+                if (entry.IsFlagOnly())
                 {
                     return NumberBlock.JoinPair<object, object>("", (object)this.GetRekeyThreshold(), 1009, 948);
                 }
-                this.SetRekeyThreshold(entry.H());
+                this.SetRekeyThreshold(entry.ParseLong());
             }
-            else if (entry.X("MaxWindowSize"))
+            else if (entry.MatchesKey("MaxWindowSize"))
             {
-                if (entry.t())
+                if (entry.IsFlagOnly())
                 {
                     return NumberBlock.JoinPair<object, object>("", (object)this.MaxWindowSize, 651, 718);
                 }
-                this.MaxWindowSize = entry.C();
+                this.MaxWindowSize = entry.ParseInt();
             }
-            else if (entry.X("MaxPacketSize"))
+            else if (entry.MatchesKey("MaxPacketSize"))
             {
-                if (entry.t())
+                if (entry.IsFlagOnly())
                 {
                     return NumberBlock.JoinPair<object, object>("", (object)this.MaxPacketSize, 623, 554);
                 }
-                this.MaxPacketSize = entry.C();
+                this.MaxPacketSize = entry.ParseInt();
             }
-            else if (entry.X("SSHKeyRenegotiate") && entry.t())
+            else if (entry.MatchesKey("SSHKeyRenegotiate") && entry.IsFlagOnly())
             {
                 this.BeginKeyExchange();
             }
-            else if (entry.X("SSHEncryptionAlgorithms"))
+            else if (entry.MatchesKey("SSHEncryptionAlgorithms"))
             {
-                if (entry.t())
+                if (entry.IsFlagOnly())
                 {
                     return this.GetSessionMode();
                 }
-                this.SetCipherAlgorithms(entry.W());
+                this.SetCipherAlgorithms(entry.GetValue());
             }
-            else if (entry.X("SSHMacAlgorithms"))
+            else if (entry.MatchesKey("SSHMacAlgorithms"))
             {
-                if (entry.t())
+                if (entry.IsFlagOnly())
                 {
                     return this.GetMacAlgorithmList();
                 }
-                this.SetMacAlgorithms(entry.W());
+                this.SetMacAlgorithms(entry.GetValue());
             }
-            else if (entry.X("SSHCompressionAlgorithms"))
+            else if (entry.MatchesKey("SSHCompressionAlgorithms"))
             {
-                if (entry.t())
+                if (entry.IsFlagOnly())
                 {
                     return this.GetFingerprintHashAlgorithm();
                 }
-                this.SetCompressionAlgorithms(entry.W());
+                this.SetCompressionAlgorithms(entry.GetValue());
             }
-            else if (entry.X("SSHKeyExchangeAlgorithms"))
+            else if (entry.MatchesKey("SSHKeyExchangeAlgorithms"))
             {
-                if (entry.t())
+                if (entry.IsFlagOnly())
                 {
                     return this.GetKexAlgorithmList();
                 }
-                this.SetKexAlgorithms(entry.W());
+                this.SetKexAlgorithms(entry.GetValue());
             }
-            else if (entry.X("SSHPublicKeyAlgorithms"))
+            else if (entry.MatchesKey("SSHPublicKeyAlgorithms"))
             {
-                if (entry.t())
+                if (entry.IsFlagOnly())
                 {
                     return this.GetPublicKeyAlgorithmList();
                 }
-                this.SetPublicKeyAlgorithms(entry.W());
+                this.SetPublicKeyAlgorithms(entry.GetValue());
             }
-            else if (entry.X("PuttyCompatible"))
+            else if (entry.MatchesKey("PuttyCompatible"))
             {
-                if (entry.t())
+                if (entry.IsFlagOnly())
                 {
                     return NumberBlock.JoinPair<object, object>("", (object)this.state.isFinal, 232, 173);
                 }
-                this.state.isFinal = entry.u();
+                this.state.isFinal = entry.ParseBool();
             }
-            else if (entry.X("OpenSSHCompatible"))
+            else if (entry.MatchesKey("OpenSSHCompatible"))
             {
-                if (entry.t())
+                if (entry.IsFlagOnly())
                 {
                     return NumberBlock.JoinPair<object, object>("", (object)this.openSshCompatible, 330, 271);
                 }
-                this.openSshCompatible = entry.u();
+                this.openSshCompatible = entry.ParseBool();
             }
-            else if (entry.X("LogSSHPackets"))
+            else if (entry.MatchesKey("LogSSHPackets"))
             {
-                if (entry.t())
+                if (entry.IsFlagOnly())
                 {
                     return NumberBlock.JoinPair<object, object>("", (object)this.logPackets, 391, 450);
                 }
-                this.logPackets = entry.u();
+                this.logPackets = entry.ParseBool();
             }
-            else if (entry.X("LogSSHPacketsBytes"))
+            else if (entry.MatchesKey("LogSSHPacketsBytes"))
             {
-                if (entry.t())
+                if (entry.IsFlagOnly())
                 {
                     return NumberBlock.JoinPair<object, object>("", (object)this.logPacketBytes, 776, 845);
                 }
-                this.logPacketBytes = entry.u();
+                this.logPacketBytes = entry.ParseBool();
             }
-            else if (entry.X("LogDebug"))
+            else if (entry.MatchesKey("LogDebug"))
             {
-                if (entry.t())
+                if (entry.IsFlagOnly())
                 {
                     return NumberBlock.JoinPair<object, object>("", (object)this.logDebug, 226, 167);
                 }
-                this.logDebug = entry.u();
+                this.logDebug = entry.ParseBool();
             }
-            else if (entry.X("ExpectRawSignature"))
+            else if (entry.MatchesKey("ExpectRawSignature"))
             {
-                if (entry.t())
+                if (entry.IsFlagOnly())
                 {
                     return NumberBlock.JoinPair<object, object>("", (object)this.state.isOpen, 783, 842);
                 }
-                this.state.isOpen = entry.u();
+                this.state.isOpen = entry.ParseBool();
             }
-            else if (entry.X("UseBugCompatibleHMAC"))
+            else if (entry.MatchesKey("UseBugCompatibleHMAC"))
             {
-                if (entry.t())
+                if (entry.IsFlagOnly())
                 {
                     return NumberBlock.JoinPair<object, object>("", (object)this.bugCompatibleHmac, 543, 602);
                 }
-                this.bugCompatibleHmac = entry.u();
+                this.bugCompatibleHmac = entry.ParseBool();
             }
-            else if (entry.X("SSHHostIP") && entry.t())
+            else if (entry.MatchesKey("SSHHostIP") && entry.IsFlagOnly())
             {
                 return this.GetSocketStatus();
             }
-            else if (entry.X("SendEOFBeforeCloseChannel"))
+            else if (entry.MatchesKey("SendEOFBeforeCloseChannel"))
             {
-                if (entry.t())
+                if (entry.IsFlagOnly())
                 {
                     return NumberBlock.JoinPair<object, object>("", (object)this.state.isValid, 689, 756);
                 }
-                this.state.isValid = entry.u();
+                this.state.isValid = entry.ParseBool();
             }
-            else if (entry.X("IgnoreInvalidPackets"))
+            else if (entry.MatchesKey("IgnoreInvalidPackets"))
             {
-                if (entry.t())
+                if (entry.IsFlagOnly())
                 {
                     return NumberBlock.JoinPair<object, object>("", (object)this.state.isDirty, 628, 561);
                 }
-                this.state.isDirty = entry.u();
+                this.state.isDirty = entry.ParseBool();
             }
-            else if (entry.X("RecordLength") && !PemEncodingHelper.IsNullOrShort(entry.O()))
+            else if (entry.MatchesKey("RecordLength") && !PemEncodingHelper.IsNullOrShort(entry.GetText()))
             {
-                if (entry.t())
+                if (entry.IsFlagOnly())
                 {
-                    return NumberBlock.JoinPair<object, object>("", (object)this.GetChannel(entry.O()).j(), 254, 187);
+                    return NumberBlock.JoinPair<object, object>("", (object)this.GetChannel(entry.GetText()).j(), 254, 187);
                 }
-                this.GetChannel(entry.O()).W(entry.C());
+                this.GetChannel(entry.GetText()).W(entry.ParseInt());
             }
-            else if (entry.X("SSHKeepAliveInterval"))
+            else if (entry.MatchesKey("SSHKeepAliveInterval"))
             {
-                if (entry.t())
+                if (entry.IsFlagOnly())
                 {
                     return NumberBlock.JoinPair<object, object>("", (object)this.state.total, 320, 261);
                 }
-                this.state.total = entry.C();
+                this.state.total = entry.ParseInt();
             }
-            else if (entry.X("SSHKeepAliveCountMax"))
+            else if (entry.MatchesKey("SSHKeepAliveCountMax"))
             {
-                if (entry.t())
+                if (entry.IsFlagOnly())
                 {
                     return NumberBlock.JoinPair<object, object>("", (object)this.KeepAliveCountMax, 983, 914);
                 }
-                this.KeepAliveCountMax = entry.C();
+                this.KeepAliveCountMax = entry.ParseInt();
             }
-            else if (entry.X("MaxChannelCount"))
+            else if (entry.MatchesKey("MaxChannelCount"))
             {
-                if (entry.t())
+                if (entry.IsFlagOnly())
                 {
                     return string.Concat("", this.maxChannelCount);
                 }
-                this.maxChannelCount = entry.C();
+                this.maxChannelCount = entry.ParseInt();
             }
-            else if (entry.X("DefaultChannelIdleTimeout"))
+            else if (entry.MatchesKey("DefaultChannelIdleTimeout"))
             {
-                if (entry.t())
+                if (entry.IsFlagOnly())
                 {
                     return string.Concat("", this.DefaultChannelIdleTimeout);
                 }
-                this.DefaultChannelIdleTimeout = entry.C();
+                this.DefaultChannelIdleTimeout = entry.ParseInt();
             }
             else
             {
@@ -941,7 +949,7 @@ namespace Asn1Codec
             if (!XmlName.AreEqual<string, string>(channelId, "", 248, 143))
             {
                 ArmorStates channel = this.GetChannel(channelId);
-                packet.yk(channel.a());
+                packet.WriteInt32(channel.a());
             }
             packet.j(payload);
             this.SendPacket(packet);
@@ -950,9 +958,9 @@ namespace Asn1Codec
         public static ByteBuffer CreatePacket(byte messageType)
         {
             ByteBuffer packet = new ByteBuffer();
-            packet.yk(0);
-            packet.ym(0);
-            packet.yN(messageType);
+            packet.WriteInt32(0);
+            packet.WriteUByte(0);
+            packet.WriteByte(messageType);
             return packet;
         }
 
@@ -972,7 +980,7 @@ namespace Asn1Codec
 
         protected internal void WritePacket(ByteBuffer packet, bool duringKeyExchange)
         {
-            lock (this.aqf)
+            lock (this.SyncRoot)
             {
                 while (this.state.isReady)
                 {
@@ -989,7 +997,7 @@ namespace Asn1Codec
             }
             this.LogPacket(packet, true);
             byte[] output = null;
-            int length = packet.GetPayloadLength();
+            int length = packet.GetWrittenLength();
             int total = 0;
             int padding = 0;
             try
@@ -1071,15 +1079,15 @@ namespace Asn1Codec
                 }
                 finally
                 {
-                    lock (this.aqf)
+                    lock (this.SyncRoot)
                     {
                         this.state.isReady = false;
-                        HashtableUtil.K(this.aqf);
+                        SocketHelper.J(this.SyncRoot);
                     }
                 }
                 throw new OpmlException(ex, ErrorEncryption, message);
             }
-            lock (this.aqf)
+            lock (this.SyncRoot)
             {
                 try
                 {
@@ -1104,17 +1112,17 @@ namespace Asn1Codec
                 {
                     this.state.byteCount += total;
                 }
-                HashtableUtil.K(this.aqf);
+                SocketHelper.J(this.SyncRoot);
             }
         }
 
-        internal override void RekeyIfNeeded()
+        internal override void RaiseInterrupted()
         {
             if (!this.IsConnected2())
             {
                 return;
             }
-            lock (this.aqf)
+            lock (this.SyncRoot)
             {
                 if (!this.KeyExchangeInProgress)
                 {
@@ -1124,15 +1132,15 @@ namespace Asn1Codec
                         this.BR();
                     }
                 }
-                base.RekeyIfNeeded();
+                base.RaiseInterrupted();
                 this.KeyExchangeInProgress = false;
-                HashtableUtil.K(this.aqf);
+                SocketHelper.J(this.SyncRoot);
             }
         }
 
         protected internal ByteBuffer ReceivePacket()
         {
-            lock (this.aqf)
+            lock (this.SyncRoot)
             {
                 while (this.state.processors.GetCount() == 0)
                 {
@@ -1157,9 +1165,9 @@ namespace Asn1Codec
         {
             this.LogMessage(TextValue2.JoinStrings(new object[] { "Disconnecting: [", reasonCode, "] ", description }, 706, '˓'));
             ByteBuffer packet = CreatePacket(1);
-            packet.yk(reasonCode);
-            packet.yp(description);
-            packet.yp("");
+            packet.WriteInt32(reasonCode);
+            packet.WriteString(description);
+            packet.WriteString("");
             this.SendPacket(packet);
             this.O(false, false);
         }
@@ -1179,12 +1187,12 @@ namespace Asn1Codec
             }
             else
             {
-                string foundAlgorithm = reader.Be();
+                string foundAlgorithm = reader.ReadDefaultString();
                 if (StringLengthHelper.LengthOf<string>(algorithm, 532, 567) > 0 && !XmlName.AreEqual<string, string>(algorithm, foundAlgorithm, 23, 96))
                 {
                     throw new OpmlException(ErrorSignatureVerification, NamespaceXmlWriter.JoinStrings(new string[] { "Cannot verify signature: found public key algorithm \"", foundAlgorithm, "\" while parsing signature blob; expected \"", algorithm, "\"." }, 397, 'ǟ'));
                 }
-                rawSignature = reader.ReadPayload();
+                rawSignature = reader.ReadPrefixedBytes();
             }
             object keyParameters = GetKeyParameters(key, true);
             string hashName = "SHA1";
@@ -1205,8 +1213,8 @@ namespace Asn1Codec
                 }
                 ByteBuffer signatureReader = new ByteBuffer(rawSignature);
                 ByteBuffer3 encoded = new ByteBuffer3();
-                encoded.K(CryptoEngine.i(signatureReader.ReadPayload(), CryptoEngine.a(ecKey.S)));
-                encoded.K(CryptoEngine.i(signatureReader.ReadPayload(), CryptoEngine.a(ecKey.S)));
+                encoded.K(CryptoEngine.i(signatureReader.ReadPrefixedBytes(), CryptoEngine.a(ecKey.S)));
+                encoded.K(CryptoEngine.i(signatureReader.ReadPrefixedBytes(), CryptoEngine.a(ecKey.S)));
                 rawSignature = encoded.r();
             }
             return CryptoHelper.VerifySignature(keyParameters, rawSignature, data, hashName);
@@ -1235,7 +1243,7 @@ namespace Asn1Codec
                 padded[0] = 0;
                 value = padded;
             }
-            packet.WritePayload(value);
+            packet.WriteByteArray(value);
         }
 
         public static object GetKeyParameters(Certificate key, bool publicOnly)
@@ -1355,14 +1363,14 @@ namespace Asn1Codec
                     {
                         ByteBuffer encoded = new ByteBuffer();
                         int half = signature.Length / 2;
-                        encoded.WritePayload(CryptoHelper.PrependSignByte(PemEncodingHelper.CopySegment(signature, 0, half)));
-                        encoded.WritePayload(CryptoHelper.PrependSignByte(PemEncodingHelper.CopySegment(signature, half, half)));
+                        encoded.WriteByteArray(CryptoHelper.PrependSignByte(PemEncodingHelper.CopySegment(signature, 0, half)));
+                        encoded.WriteByteArray(CryptoHelper.PrependSignByte(PemEncodingHelper.CopySegment(signature, half, half)));
                         signature = encoded.V();
                     }
                 }
                 catch (CharLookup ex)
                 {
-                    if (!SessionBase.s)
+                    if (!SessionBase.PlatformSecurityEnabled)
                     {
                         throw;
                     }
@@ -1404,9 +1412,9 @@ namespace Asn1Codec
                 {
                     keyType = PemEncodingHelper.IsNullOrShort(algorithmName) ? "ssh-dss" : algorithmName;
                 }
-                packet.yk(StringLengthHelper.LengthOf<string>(keyType, 696, 667) + signature.Length + 8);
-                packet.yp(keyType);
-                packet.WritePayload(signature);
+                packet.WriteInt32(StringLengthHelper.LengthOf<string>(keyType, 696, 667) + signature.Length + 8);
+                packet.WriteString(keyType);
+                packet.WriteByteArray(signature);
             }
             catch (CryptographicException ex)
             {
@@ -1427,12 +1435,12 @@ namespace Asn1Codec
                         throw new OpmlException(ErrorNotConnected, "Cannot send channel data: remote end disconnected before adjusting window.");
                     }
                 }
-                lock (this.aqf)
+                lock (this.SyncRoot)
                 {
                     int chunk = ClampHelper.d(count - sent, channel.N() - 48, 'Ͽ', 982);
                     chunk = (int)EcdhKeyExchange.MinOfLongs(chunk, channel.P(), 'ȓ', 571);
                     ByteBuffer packet = CreatePacket(94);
-                    packet.yk(channel.a());
+                    packet.WriteInt32(channel.a());
                     packet.m(data, offset + sent, chunk);
                     this.SendPacket(packet);
                     channel.i(chunk);
@@ -1454,7 +1462,7 @@ namespace Asn1Codec
         {
             this.waitingForMessage = true;
             ByteBuffer packet = null;
-            lock (this.aqf)
+            lock (this.SyncRoot)
             {
                 try
                 {
@@ -1481,7 +1489,7 @@ namespace Asn1Codec
                 finally
                 {
                     this.waitingForMessage = false;
-                    HashtableUtil.K(this.aqf);
+                    SocketHelper.J(this.SyncRoot);
                 }
             }
             return packet;
@@ -1500,7 +1508,7 @@ namespace Asn1Codec
         protected internal ByteBuffer SendAndWait(ByteBuffer packet, byte[] messageTypes)
         {
             ByteBuffer reply;
-            lock (this.aqf)
+            lock (this.SyncRoot)
             {
                 this.SendPacket(packet);
                 reply = this.WaitForMessage(messageTypes);
@@ -1524,9 +1532,9 @@ namespace Asn1Codec
             this.OutMacLength = 0;
             this.InMacLength = 0;
             this.InMacIndex = 0;
-            this.compressBuffer = SessionBase.v;
-            this.state.buffer = SessionBase.v;
-            this.receivedMac = SessionBase.v;
+            this.compressBuffer = SessionBase.EmptyBytes;
+            this.state.buffer = SessionBase.EmptyBytes;
+            this.receivedMac = SessionBase.EmptyBytes;
             this.compressor = null;
             this.state.reader = null;
             this.compressHeaderSent = false;
@@ -1564,7 +1572,7 @@ namespace Asn1Codec
             this.SetServerVersion(this.RemoteVersion);
             this.LogMessage(MessageBuilder.Format<string, string, string>("Sending local version: \"", this.RemoteVersion, "\".", 689, 'ː'));
             this.gz(this.RemoteVersion);
-            this.SetSendPayload(SessionBase.apw);
+            this.SetSendPayload(SessionBase.CrLfBytes);
             this.gx(true);
             string line = null;
             string received = "";
@@ -1591,7 +1599,7 @@ namespace Asn1Codec
             this.LogMessage("Read remote version string: \"" + line + "\".");
             this.SetClientVersion(received);
             this.gx(false);
-            this.SetSendPayload(SessionBase.v);
+            this.SetSendPayload(SessionBase.EmptyBytes);
         }
 
         protected internal void SendAlgorithmList()
@@ -1599,18 +1607,18 @@ namespace Asn1Codec
             this.LogMessage("Preparing algorithm negotiation.");
             ByteBuffer packet = CreatePacket(20);
             packet.yc(16);
-            packet.yp(PemEncodingHelper.JoinWithSeparator(this.kexAlgorithms, ","));
-            packet.yp(PemEncodingHelper.JoinWithSeparator(this.publicKeyAlgorithms, ","));
-            packet.yp(PemEncodingHelper.JoinWithSeparator(this.cipherAlgorithms, ","));
-            packet.yp(PemEncodingHelper.JoinWithSeparator(this.cipherAlgorithms, ","));
-            packet.yp(PemEncodingHelper.JoinWithSeparator(this.macAlgorithms, ","));
-            packet.yp(PemEncodingHelper.JoinWithSeparator(this.macAlgorithms, ","));
-            packet.yp(PemEncodingHelper.JoinWithSeparator(this.state.names, ","));
-            packet.yp(PemEncodingHelper.JoinWithSeparator(this.state.names, ","));
-            packet.yp("");
-            packet.yp("");
-            packet.yy(false);
-            packet.WritePayload(SessionBase.v);
+            packet.WriteString(PemEncodingHelper.JoinWithSeparator(this.kexAlgorithms, ","));
+            packet.WriteString(PemEncodingHelper.JoinWithSeparator(this.publicKeyAlgorithms, ","));
+            packet.WriteString(PemEncodingHelper.JoinWithSeparator(this.cipherAlgorithms, ","));
+            packet.WriteString(PemEncodingHelper.JoinWithSeparator(this.cipherAlgorithms, ","));
+            packet.WriteString(PemEncodingHelper.JoinWithSeparator(this.macAlgorithms, ","));
+            packet.WriteString(PemEncodingHelper.JoinWithSeparator(this.macAlgorithms, ","));
+            packet.WriteString(PemEncodingHelper.JoinWithSeparator(this.state.names, ","));
+            packet.WriteString(PemEncodingHelper.JoinWithSeparator(this.state.names, ","));
+            packet.WriteString("");
+            packet.WriteString("");
+            packet.WriteBool(false);
+            packet.WriteByteArray(SessionBase.EmptyBytes);
             this.SetClientKexInit(packet.b(5));
             this.KexState = KexStateIdle;
             this.LogMessage("Sending local enabled algorithm list.");
@@ -1685,34 +1693,34 @@ namespace Asn1Codec
             this.LogMessage("Reading remote enabled algorithm list.");
             this.SetServerKexInit(packet.V());
             packet.yq(16);
-            string[] remoteKex = PemEncodingHelper.SplitString(packet.Be(), ",");
-            string[] remoteHostKey = PemEncodingHelper.SplitString(packet.Be(), ",");
+            string[] remoteKex = PemEncodingHelper.SplitString(packet.ReadDefaultString(), ",");
+            string[] remoteHostKey = PemEncodingHelper.SplitString(packet.ReadDefaultString(), ",");
             this.KexAlgorithm = this.NegotiateOrThrow(this.kexAlgorithms, remoteKex, "key exchange");
             this.HostKeyAlgorithm = this.NegotiateOrThrow(this.publicKeyAlgorithms, remoteHostKey, "server host key");
-            this.ClientCipherName = this.NegotiateOrThrow(this.cipherAlgorithms, PemEncodingHelper.SplitString(packet.Be(), ","), "client encryption");
-            this.ServerCipherName = this.NegotiateOrThrow(this.cipherAlgorithms, PemEncodingHelper.SplitString(packet.Be(), ","), "server encryption");
+            this.ClientCipherName = this.NegotiateOrThrow(this.cipherAlgorithms, PemEncodingHelper.SplitString(packet.ReadDefaultString(), ","), "client encryption");
+            this.ServerCipherName = this.NegotiateOrThrow(this.cipherAlgorithms, PemEncodingHelper.SplitString(packet.ReadDefaultString(), ","), "server encryption");
             if (this.IsGcmCipher(this.ClientCipherName))
             {
-                packet.Be();
+                packet.ReadDefaultString();
                 this.ClientMacName = "none";
             }
             else
             {
-                this.ClientMacName = this.NegotiateOrThrow(this.macAlgorithms, PemEncodingHelper.SplitString(packet.Be(), ","), "client MAC");
+                this.ClientMacName = this.NegotiateOrThrow(this.macAlgorithms, PemEncodingHelper.SplitString(packet.ReadDefaultString(), ","), "client MAC");
             }
             if (this.IsGcmCipher(this.ServerCipherName))
             {
-                packet.Be();
+                packet.ReadDefaultString();
                 this.ServerMacName = "none";
             }
             else
             {
-                this.ServerMacName = this.NegotiateOrThrow(this.macAlgorithms, PemEncodingHelper.SplitString(packet.Be(), ","), "server MAC");
+                this.ServerMacName = this.NegotiateOrThrow(this.macAlgorithms, PemEncodingHelper.SplitString(packet.ReadDefaultString(), ","), "server MAC");
             }
-            this.ClientCompression = this.NegotiateOrThrow(this.state.names, PemEncodingHelper.SplitString(packet.Be(), ","), "client compression");
-            this.ServerCompression = this.NegotiateOrThrow(this.state.names, PemEncodingHelper.SplitString(packet.Be(), ","), "server compression");
-            packet.Be();
-            packet.Be();
+            this.ClientCompression = this.NegotiateOrThrow(this.state.names, PemEncodingHelper.SplitString(packet.ReadDefaultString(), ","), "client compression");
+            this.ServerCompression = this.NegotiateOrThrow(this.state.names, PemEncodingHelper.SplitString(packet.ReadDefaultString(), ","), "server compression");
+            packet.ReadDefaultString();
+            packet.ReadDefaultString();
             this.KeyAlgorithmMismatch = false;
             bool guessFollows = packet.G();
             if (guessFollows)
@@ -1751,7 +1759,7 @@ namespace Asn1Codec
             {
                 throw new OpmlException(ErrorNotConnected, "Action impossible while not connected.");
             }
-            lock (this.aqf)
+            lock (this.SyncRoot)
             {
                 this.LogMessage("Beginning key exchange.");
                 this.SendAlgorithmList();
@@ -1777,33 +1785,33 @@ namespace Asn1Codec
         {
             this.ComputeKeys();
             ByteBuffer buffer = new ByteBuffer();
-            buffer.yp(this.StripVersionPrefix(this.LocalIdentification));
-            buffer.yp(this.StripVersionPrefix(this.RemoteIdentification));
-            buffer.WritePayload(this.LocalKexInit);
-            buffer.WritePayload(this.RemoteKexInit);
-            buffer.WritePayload(this.ServerHostKeyBlob);
+            buffer.WriteString(this.StripVersionPrefix(this.LocalIdentification));
+            buffer.WriteString(this.StripVersionPrefix(this.RemoteIdentification));
+            buffer.WriteByteArray(this.LocalKexInit);
+            buffer.WriteByteArray(this.RemoteKexInit);
+            buffer.WriteByteArray(this.ServerHostKeyBlob);
             if (SshAlgorithms.IsGroupExchangeKex(this.KexAlgorithm))
             {
                 if (!this.UseOldGexRequest)
                 {
-                    buffer.yk(this.GexMinBits);
+                    buffer.WriteInt32(this.GexMinBits);
                 }
-                buffer.yk(this.GexPreferredBits);
+                buffer.WriteInt32(this.GexPreferredBits);
                 if (!this.UseOldGexRequest)
                 {
-                    buffer.yk(this.GexMaxBits);
+                    buffer.WriteInt32(this.GexMaxBits);
                 }
-                buffer.WritePayload(this.DhPrime.q());
-                buffer.WritePayload(this.DhGenerator.q());
-                buffer.WritePayload(this.SessionIdValue.q());
-                buffer.WritePayload(this.RemoteCookie.q());
-                buffer.WritePayload(this.LocalCookie.q());
+                buffer.WriteByteArray(this.DhPrime.q());
+                buffer.WriteByteArray(this.DhGenerator.q());
+                buffer.WriteByteArray(this.SessionIdValue.q());
+                buffer.WriteByteArray(this.RemoteCookie.q());
+                buffer.WriteByteArray(this.LocalCookie.q());
             }
             else
             {
-                buffer.WritePayload(this.SessionIdValue.q());
-                buffer.WritePayload(this.RemoteCookie.q());
-                buffer.WritePayload(this.LocalCookie.q());
+                buffer.WriteByteArray(this.SessionIdValue.q());
+                buffer.WriteByteArray(this.RemoteCookie.q());
+                buffer.WriteByteArray(this.LocalCookie.q());
             }
             try
             {
@@ -1866,9 +1874,9 @@ namespace Asn1Codec
                 byte[] hash = this.GetSessionId();
                 byte[] secret = this.LocalCookie.q();
                 ByteBuffer buffer = new ByteBuffer();
-                buffer.WritePayload(secret);
+                buffer.WriteByteArray(secret);
                 buffer.j(hash);
-                buffer.yN((byte)letter);
+                buffer.WriteByte((byte)letter);
                 buffer.j(this.ExchangeHash);
                 byte[] digest = Asn1DigestReader.ComputeDigest<HashAlgorithm>(this.ExchangeHashAlgorithm, buffer.V(), 862, 825);
                 int filled = ClampHelper.d(digest.Length, length, '\u0082', 171);
@@ -1876,7 +1884,7 @@ namespace Asn1Codec
                 while (filled < key.Length)
                 {
                     buffer = new ByteBuffer();
-                    buffer.WritePayload(secret);
+                    buffer.WriteByteArray(secret);
                     buffer.j(hash);
                     buffer.S(key, 0, filled);
                     digest = Asn1DigestReader.ComputeDigest<HashAlgorithm>(this.ExchangeHashAlgorithm, buffer.V(), 277, 370);
@@ -1978,7 +1986,7 @@ namespace Asn1Codec
             ICryptoTransform transform;
             if (Poly1305Mac.EndsWithText<string, string>(cipherName, "-gcm@openssh.com", 'Η', 'ο') && TripleDesHelper.MatchStrings<string, string>(cipherName, "aes", 888, 843))
             {
-                if (SessionBase.aqa)
+                if (SessionBase.FipsCompliant)
                 {
                     throw new OpmlException(SessionBase.r, MessageBuilder.Format<string, string, string>("Could not create symmetric algorithm: ", cipherName, ". Not supported in FIPS mode.", 225, '\u0080'));
                 }
@@ -2190,9 +2198,9 @@ namespace Asn1Codec
             if (keyParameters is RSAParameters)
             {
                 RSAParameters rsa = (RSAParameters)keyParameters;
-                blob.yp("ssh-rsa");
-                blob.WritePayload(new BigNumber2(1, rsa.Exponent).q());
-                blob.WritePayload(new BigNumber2(1, rsa.Modulus).q());
+                blob.WriteString("ssh-rsa");
+                blob.WriteByteArray(new BigNumber2(1, rsa.Exponent).q());
+                blob.WriteByteArray(new BigNumber2(1, rsa.Modulus).q());
             }
             else if (keyParameters is EccParameters)
             {
@@ -2201,11 +2209,11 @@ namespace Asn1Codec
             else
             {
                 DSAParameters dsa = (DSAParameters)keyParameters;
-                blob.yp("");
-                blob.WritePayload(new BigNumber2(1, dsa.P).q());
-                blob.WritePayload(new BigNumber2(1, dsa.Q).q());
-                blob.WritePayload(new BigNumber2(1, dsa.G).q());
-                blob.WritePayload(new BigNumber2(1, dsa.Y).q());
+                blob.WriteString("");
+                blob.WriteByteArray(new BigNumber2(1, dsa.P).q());
+                blob.WriteByteArray(new BigNumber2(1, dsa.Q).q());
+                blob.WriteByteArray(new BigNumber2(1, dsa.G).q());
+                blob.WriteByteArray(new BigNumber2(1, dsa.Y).q());
             }
             return blob.V();
         }
@@ -2251,16 +2259,16 @@ namespace Asn1Codec
             }
             string channelType = channel.X();
             ByteBuffer packet = CreatePacket(90);
-            packet.yp(channelType);
-            packet.yk(channel.S());
-            packet.yk(channel.b());
-            packet.yk(channel.t());
+            packet.WriteString(channelType);
+            packet.WriteInt32(channel.S());
+            packet.WriteInt32(channel.b());
+            packet.WriteInt32(channel.t());
             if (PemEncodingHelper.EqualsIgnoreCase(channelType, "direct-tcpip") || PemEncodingHelper.EqualsIgnoreCase(channelType, "forwarded-tcpip"))
             {
-                packet.yp((string)args[0]);
-                packet.yk((int)args[1]);
-                packet.yp((string)args[2]);
-                packet.yk((int)args[3]);
+                packet.WriteString((string)args[0]);
+                packet.WriteInt32((int)args[1]);
+                packet.WriteString((string)args[2]);
+                packet.WriteInt32((int)args[3]);
             }
             ByteBuffer reply = this.SendAndWait(packet, new byte[] { 91, 92 });
             switch (GetMessageType(reply))
@@ -2271,7 +2279,7 @@ namespace Asn1Codec
                     {
                         break;
                     }
-                    channel.r(reply.BB(), reply.yf(4), reply.BB());
+                    channel.r(reply.ReadInt32(), reply.yf(4), reply.ReadInt32());
                     this.LogMessage(NamespaceXmlWriter.JoinStrings(new string[] { "Successfully opened \"", channel.X(), "\" channel [", channel.W(), "]." }, 358, 'Ĵ'));
                     this.OnChannelClosed(channel);
                     break;
@@ -2322,32 +2330,32 @@ namespace Asn1Codec
                 }
             }
             this.NextChannelIndex = index;
-            string channelType = packet.Be();
-            int senderChannel = packet.BB();
-            long initialWindow = packet.BB();
-            int maxPacket = packet.BB();
-            byte[] extraData = (byte[])packet.H(packet.e(), packet.GetPayloadLength() - packet.e());
+            string channelType = packet.ReadDefaultString();
+            int senderChannel = packet.ReadInt32();
+            long initialWindow = packet.ReadInt32();
+            int maxPacket = packet.ReadInt32();
+            byte[] extraData = (byte[])packet.H(packet.e(), packet.GetWrittenLength() - packet.e());
             bool[] accepted = new bool[1];
             this.OnSignature(NumberBlock.JoinPair<object, object>("", (object)index, 772, 833), channelType, extraData, accepted);
             if (!accepted[0])
             {
                 packet = CreatePacket(92);
-                packet.yk(senderChannel);
-                packet.yk(2);
-                packet.yp("Connection denied by software.");
-                packet.yp("");
+                packet.WriteInt32(senderChannel);
+                packet.WriteInt32(2);
+                packet.WriteString("Connection denied by software.");
+                packet.WriteString("");
             }
             else
             {
                 ArmorStates channel = this.CreateChannel(this, channelType, NumberBlock.JoinPair<object, object>("", (object)index, 619, 558));
-                channel.O(this.NextChannelIndex, SessionBase.D, SessionBase.B);
+                channel.O(this.NextChannelIndex, SessionBase.MaxBufferSize, DefaultPacketSize);
                 channel.r(senderChannel, initialWindow, maxPacket);
                 HashtableUtil.Y(this.Channels, NumberBlock.JoinPair<object, object>("", (object)index, 791, 850), channel);
                 packet = CreatePacket(91);
-                packet.yk(channel.a());
-                packet.yk(channel.S());
-                packet.yk(channel.b());
-                packet.yk(channel.t());
+                packet.WriteInt32(channel.a());
+                packet.WriteInt32(channel.S());
+                packet.WriteInt32(channel.b());
+                packet.WriteInt32(channel.t());
                 this.OnChannelClosed(channel);
             }
             this.SendPacket(packet);
@@ -2369,7 +2377,7 @@ namespace Asn1Codec
 
         protected internal ArmorStates GetMessageChannel(ByteBuffer packet, bool consumeWindow)
         {
-            string channelId = NumberBlock.JoinPair<object, object>("", (object)packet.BB(), 925, 984);
+            string channelId = NumberBlock.JoinPair<object, object>("", (object)packet.ReadInt32(), 925, 984);
             if (!NameValueAttribute.HasKey<object, Hashtable>(this.Channels, channelId, 825, '͛'))
             {
                 if (this.state.isDirty)
@@ -2381,7 +2389,7 @@ namespace Asn1Codec
             ArmorStates channel = (ArmorStates)HashtableUtil.d(this.Channels, channelId);
             if (consumeWindow)
             {
-                int length = packet.GetPayloadLength();
+                int length = packet.GetWrittenLength();
                 channel.t(length);
                 if (channel.b() <= 0 && this.IsKeyExchangeComplete() && channel.QK())
                 {
@@ -2395,8 +2403,8 @@ namespace Asn1Codec
         {
             int increment = this.MaxWindowSize - channel.b();
             ByteBuffer packet = CreatePacket(93);
-            packet.yk(channel.a());
-            packet.yk(increment);
+            packet.WriteInt32(channel.a());
+            packet.WriteInt32(increment);
             this.SendPacket(packet);
             channel.f(increment);
         }
@@ -2419,7 +2427,7 @@ namespace Asn1Codec
         {
             this.LogMessage(MessageBuilder.Format<string, string, string>("Requesting service: \"", serviceName, "\".", 826, '͛'));
             ByteBuffer packet = CreatePacket(5);
-            packet.yp(serviceName);
+            packet.WriteString(serviceName);
             this.SendAndWait(packet, (byte)6);
             this.LogMessage(MessageBuilder.Format<string, string, string>("Service request \"", serviceName, "\" accepted.", ErrorCode1005, 'Ό'));
         }
@@ -2474,9 +2482,9 @@ namespace Asn1Codec
             {
                 case 1:
                     {
-                        int reason = packet.BB();
-                        string description = packet.Be();
-                        packet.Be();
+                        int reason = packet.ReadInt32();
+                        string description = packet.ReadDefaultString();
+                        packet.ReadDefaultString();
                         this.LogMessage(TextValue2.JoinStrings(new object[] { "Disconnected: [", reason, "] ", description }, 909, 'Μ'));
                         this.O(false, false);
                         break;
@@ -2525,7 +2533,7 @@ namespace Asn1Codec
                 case 80:
                     {
                         int position = packet.e();
-                        string requestName = packet.Be();
+                        string requestName = packet.ReadDefaultString();
                         bool wantReply = packet.G();
                         if (PemEncodingHelper.EqualsIgnoreCase(requestName, "keepalive@openssh.com"))
                         {
@@ -2567,7 +2575,7 @@ namespace Asn1Codec
                     channel = this.GetMessageChannel(packet, false);
                     if (channel != null)
                     {
-                        this.HandleChannelData(channel, packet.BB());
+                        this.HandleChannelData(channel, packet.ReadInt32());
                     }
                     break;
                 case 94:
@@ -2584,7 +2592,7 @@ namespace Asn1Codec
                         }
                         if (channel.j() > 0)
                         {
-                            channel.N(packet.ReadPayload());
+                            channel.N(packet.ReadPrefixedBytes());
                         }
                         else
                         {
@@ -2642,7 +2650,7 @@ namespace Asn1Codec
                         {
                             break;
                         }
-                        string requestType = packet.Be();
+                        string requestType = packet.ReadDefaultString();
                         bool wantReply = packet.G();
                         bool[] handled = new bool[1];
                         bool isKeepAlive = PemEncodingHelper.EqualsIgnoreCase(requestType, "keepalive@openssh.com");
@@ -2661,7 +2669,7 @@ namespace Asn1Codec
                         if (wantReply)
                         {
                             ByteBuffer reply = handled[0] ? CreatePacket(99) : CreatePacket(100);
-                            reply.yk(channel.a());
+                            reply.WriteInt32(channel.a());
                             channel.j(reply);
                         }
                         if (handled[0] && !isKeepAlive)
@@ -2678,7 +2686,7 @@ namespace Asn1Codec
 
         private void ProcessQueuedPackets()
         {
-            lock (this.aqf)
+            lock (this.SyncRoot)
             {
                 while (this.state.processors.GetCount() > 0)
                 {
@@ -2840,7 +2848,7 @@ namespace Asn1Codec
                         byte[] sequence = (byte[])PemEncodingHelper.Int32ToBytes(this.state.outputCount);
                         TeaSymmetricAlgorithm.TransformHashBlock<HashAlgorithm>(this.state.hmacAlgorithm, sequence, 0, sequence.Length, sequence, 0, 'å', 149);
                         TeaSymmetricAlgorithm.TransformHashBlock<HashAlgorithm>(this.state.hmacAlgorithm, this.readBuffer, 0, this.state.index, this.readBuffer, 0, 'K', 59);
-                        BufferedStream.TransformData<HashAlgorithm>(this.state.hmacAlgorithm, SessionBase.v, 0, 0, 202, 251);
+                        BufferedStream.TransformData<HashAlgorithm>(this.state.hmacAlgorithm, SessionBase.EmptyBytes, 0, 0, 202, 251);
                         byte[] expectedMac = (byte[])CryptoHelper.GetHashValue(this.state.hmacAlgorithm);
                         for (int i = 0; i < this.InMacLength; i++)
                         {
@@ -2892,13 +2900,13 @@ namespace Asn1Codec
                     }
                     this.readState = ReadStateStart;
                     ByteBuffer received = new ByteBuffer(payload);
-                    received.GetSequence();
+                    received.ReadByte();
                     this.LogPacket(received, false);
                     if (!this.HandleUserAuthMessage(received))
                     {
                         this.state.processors.AddItem(received);
                     }
-                    HashtableUtil.K(this.aqf);
+                    SocketHelper.J(this.SyncRoot);
                     if (this.KexState == KexStateComplete)
                     {
                         this.state.byteCount += this.state.index;
@@ -2946,7 +2954,7 @@ namespace Asn1Codec
             line.Append(" packet type ");
             int start = outgoing ? 5 : 0;
             byte[] raw = (byte[])packet.u();
-            int length = packet.GetPayloadLength() - start;
+            int length = packet.GetWrittenLength() - start;
             int paddedLength = length + (16 - length % 16);
             line.Append(TemplateFormatter.X<object, object, object>("(", (object)raw[start], ")", 415, 480));
             string typeName = "Unknown";
@@ -3096,7 +3104,7 @@ namespace Asn1Codec
         static SshSession()
         {
             ZlibHeader = new byte[] { 120, 156 };
-            versionMatcher = new PatternMatcher(VersionRegex, 4);
+            versionMatcher = new AlgorithmNameRegex(VersionRegex, 4);
         }
     }
 }
