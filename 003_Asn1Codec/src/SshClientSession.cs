@@ -1069,11 +1069,11 @@ namespace Asn1Codec
 			this.RequestService("ssh-userauth");
 			this.LogMessage("Authenticating user for service \"" + service + "\".");
 			ByteBuffer request = SshSession.CreatePacket(50);
-			request.WriteString(userName, "UTF-8");
-			request.WriteString(service, "US-ASCII");
+			request.WriteEncodedString(userName, "UTF-8");
+			request.WriteEncodedString(service, "US-ASCII");
 			if (useNone)
 			{
-				request.WriteString("none", "US-ASCII");
+				request.WriteEncodedString("none", "US-ASCII");
 			}
 			else
 			{
@@ -1097,8 +1097,8 @@ namespace Asn1Codec
 				string[] available = PemEncodingHelper.SplitString(methods, ",");
 				string method = "Anonymous";
 				request = SshSession.CreatePacket(50);
-				request.WriteString(userName, "UTF-8");
-				request.WriteString(service, "US-ASCII");
+				request.WriteEncodedString(userName, "UTF-8");
+				request.WriteEncodedString(service, "US-ASCII");
 
 				if (GetSessionMode() == 6)
 				{
@@ -1136,7 +1136,7 @@ namespace Asn1Codec
 						algorithm = SelectSignatureAlgorithm();
 						keyBlob = this.GetHostKeyBlob(algorithm);
 					}
-					request.WriteString("publickey", "US-ASCII");
+					request.WriteEncodedString("publickey", "US-ASCII");
 					request.WriteBool(false);
 					request.WriteString(algorithm);
 					request.WriteByteArray(keyBlob);
@@ -1144,9 +1144,9 @@ namespace Asn1Codec
 					if (GetMessageType(response) == 60)
 					{
 						request = SshSession.CreatePacket(50);
-						request.WriteString(userName, "UTF-8");
-						request.WriteString(service, "US-ASCII");
-						request.WriteString("publickey", "US-ASCII");
+						request.WriteEncodedString(userName, "UTF-8");
+						request.WriteEncodedString(service, "US-ASCII");
+						request.WriteEncodedString("publickey", "US-ASCII");
 						request.WriteBool(true);
 						request.WriteString(algorithm);
 						request.WriteByteArray(keyBlob);
@@ -1169,7 +1169,7 @@ namespace Asn1Codec
 				{
 					method = "GSS-API with MIC";
 					this.LogMessage("Attempting GSS-API with MIC authentication.");
-					request.WriteString("gssapi-with-mic", "US-ASCII");
+					request.WriteEncodedString("gssapi-with-mic", "US-ASCII");
 					KerberosClient kerberos = new KerberosClient();
 					try
 					{
@@ -1224,8 +1224,8 @@ namespace Asn1Codec
 							ByteBuffer micData = new ByteBuffer();
 							micData.WriteByteArray(GetExchangeHash());
 							micData.WriteUByte(50);
-							micData.WriteString(userName, "UTF-8");
-							micData.WriteString(service, "US-ASCII");
+							micData.WriteEncodedString(userName, "UTF-8");
+							micData.WriteEncodedString(service, "US-ASCII");
 							micData.WriteString("gssapi-with-mic");
 							kerberos.SetStringFlag(servicePrincipal, false);
 
@@ -1276,9 +1276,9 @@ namespace Asn1Codec
 				{
 					method = "Password";
 					this.LogMessage("Attempting password authentication.");
-					request.WriteString("password", "US-ASCII");
+					request.WriteEncodedString("password", "US-ASCII");
 					request.WriteBool(false);
-					request.WriteString(password, "UTF-8");
+					request.WriteEncodedString(password, "UTF-8");
 					response = SendAndWait(request, new byte[] { 52, 51, 60 });
 					if (GetMessageType(response) == 60)
 					{
@@ -1291,12 +1291,12 @@ namespace Asn1Codec
 						}
 						this.LogMessage("Requesting new user password.");
 						request = SshSession.CreatePacket(50);
-						request.WriteString(userName, "UTF-8");
-						request.WriteString(service, "US-ASCII");
-						request.WriteString("password", "US-ASCII");
+						request.WriteEncodedString(userName, "UTF-8");
+						request.WriteEncodedString(service, "US-ASCII");
+						request.WriteEncodedString("password", "US-ASCII");
 						request.WriteBool(true);
-						request.WriteString(password, "UTF-8");
-						request.WriteString(newPassword[0], "UTF-8");
+						request.WriteEncodedString(password, "UTF-8");
+						request.WriteEncodedString(newPassword[0], "UTF-8");
 						response = SendAndWait(request, new byte[] { 52, 51 });
 						if (GetMessageType(response) != 51)
 						{
@@ -1312,7 +1312,7 @@ namespace Asn1Codec
 				{
 					method = "Keyboard-Interactive";
 					this.LogMessage("Attempting keyboard-interactive authentication.");
-					request.WriteString("keyboard-interactive", "US-ASCII");
+					request.WriteEncodedString("keyboard-interactive", "US-ASCII");
 					request.WriteString("");
 					request.WriteString("");
 					response = SendAndWait(request, new byte[] { 52, 60, 51 });
@@ -1434,7 +1434,7 @@ namespace Asn1Codec
 			request.WriteBool(true);
 			if (parameter != null && parameter.Length > 0)
 			{
-				request.WriteString(parameter, GetEncoding());
+				request.WriteEncodedString(parameter, GetEncoding());
 			}
 			ByteBuffer response = SendAndWait(request, new byte[] { 99, 100 });
 			if (GetMessageType(response) == 100)
@@ -1454,10 +1454,10 @@ namespace Asn1Codec
 			switch (GetMessageType(packet))
 			{
 				case 53:
-					this.LogMessage("Userauth banner: " + packet.ReadString("UTF-8"));
+					this.LogMessage("Userauth banner: " + packet.ReadEncodedString("UTF-8"));
 					break;
 				case 64:
-					OnErrorReported(1032, "(" + packet.ReadInt32() + "." + packet.ReadInt32() + ") " + packet.ReadString("UTF-8"));
+					OnErrorReported(1032, "(" + packet.ReadInt32() + "." + packet.ReadInt32() + ") " + packet.ReadEncodedString("UTF-8"));
 					break;
 				default:
 					return base.HandleUserAuthMessage(packet);

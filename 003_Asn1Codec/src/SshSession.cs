@@ -951,7 +951,7 @@ namespace Asn1Codec
                 ArmorStates channel = this.GetChannel(channelId);
                 packet.WriteInt32(channel.a());
             }
-            packet.j(payload);
+            packet.WriteBytes(payload);
             this.SendPacket(packet);
         }
 
@@ -1011,7 +1011,7 @@ namespace Asn1Codec
                         compressed += ZlibHeader.Length;
                         this.compressHeaderSent = true;
                     }
-                    byte[] raw = (byte[])packet.u();
+                    byte[] raw = (byte[])packet.GetRawArray();
                     this.compressor.j(raw, 5, length - 5);
                     do
                     {
@@ -1034,7 +1034,7 @@ namespace Asn1Codec
                     }
                     else
                     {
-                        packet.B(5, length - 5, output, 5);
+                        packet.CopyWithPadding(5, length - 5, output, 5);
                     }
                     CryptoHelper.FillRandomRange(output, total - padding - 16, padding);
                     ((StringFinder)this.state.transform).A(this.WriteIv, output, 0, output.Length, output, 0);
@@ -1052,7 +1052,7 @@ namespace Asn1Codec
                     }
                     else
                     {
-                        packet.B(5, length - 5, output, 5);
+                        packet.CopyWithPadding(5, length - 5, output, 5);
                     }
                     CryptoHelper.FillRandomRange(output, total - padding, padding);
                     if (this.state.macAlgorithm != null)
@@ -1365,7 +1365,7 @@ namespace Asn1Codec
                         int half = signature.Length / 2;
                         encoded.WriteByteArray(CryptoHelper.PrependSignByte(PemEncodingHelper.CopySegment(signature, 0, half)));
                         encoded.WriteByteArray(CryptoHelper.PrependSignByte(PemEncodingHelper.CopySegment(signature, half, half)));
-                        signature = encoded.V();
+                        signature = encoded.ToArray();
                     }
                 }
                 catch (CharLookup ex)
@@ -1441,7 +1441,7 @@ namespace Asn1Codec
                     chunk = (int)EcdhKeyExchange.MinOfLongs(chunk, channel.P(), 'ȓ', 571);
                     ByteBuffer packet = CreatePacket(94);
                     packet.WriteInt32(channel.a());
-                    packet.m(data, offset + sent, chunk);
+                    packet.WritePrefixedBytes(data, offset + sent, chunk);
                     this.SendPacket(packet);
                     channel.i(chunk);
                     if (channel.K() > 0)
@@ -1606,7 +1606,7 @@ namespace Asn1Codec
         {
             this.LogMessage("Preparing algorithm negotiation.");
             ByteBuffer packet = CreatePacket(20);
-            packet.yc(16);
+            packet.WriteZeros(16);
             packet.WriteString(PemEncodingHelper.JoinWithSeparator(this.kexAlgorithms, ","));
             packet.WriteString(PemEncodingHelper.JoinWithSeparator(this.publicKeyAlgorithms, ","));
             packet.WriteString(PemEncodingHelper.JoinWithSeparator(this.cipherAlgorithms, ","));
@@ -1619,7 +1619,7 @@ namespace Asn1Codec
             packet.WriteString("");
             packet.WriteBool(false);
             packet.WriteByteArray(SessionBase.EmptyBytes);
-            this.SetClientKexInit(packet.b(5));
+            this.SetClientKexInit(packet.CopyFrom(5));
             this.KexState = KexStateIdle;
             this.LogMessage("Sending local enabled algorithm list.");
             this.WritePacket(packet, true);
@@ -1691,8 +1691,8 @@ namespace Asn1Codec
         protected internal virtual void ReadAlgorithmList(ByteBuffer packet)
         {
             this.LogMessage("Reading remote enabled algorithm list.");
-            this.SetServerKexInit(packet.V());
-            packet.yq(16);
+            this.SetServerKexInit(packet.ToArray());
+            packet.ReadBytes(16);
             string[] remoteKex = PemEncodingHelper.SplitString(packet.ReadDefaultString(), ",");
             string[] remoteHostKey = PemEncodingHelper.SplitString(packet.ReadDefaultString(), ",");
             this.KexAlgorithm = this.NegotiateOrThrow(this.kexAlgorithms, remoteKex, "key exchange");
@@ -1722,7 +1722,7 @@ namespace Asn1Codec
             packet.ReadDefaultString();
             packet.ReadDefaultString();
             this.KeyAlgorithmMismatch = false;
-            bool guessFollows = packet.G();
+            bool guessFollows = packet.ReadBool();
             if (guessFollows)
             {
                 if (!(PemEncodingHelper.EqualsIgnoreCase(this.KexAlgorithm, remoteKex[0]) && PemEncodingHelper.EqualsIgnoreCase(this.HostKeyAlgorithm, remoteHostKey[0])))
@@ -1815,7 +1815,7 @@ namespace Asn1Codec
             }
             try
             {
-                this.SessionId = Asn1DigestReader.ComputeDigest<HashAlgorithm>(this.ExchangeHashAlgorithm, buffer.V(), 865, 774);
+                this.SessionId = Asn1DigestReader.ComputeDigest<HashAlgorithm>(this.ExchangeHashAlgorithm, buffer.ToArray(), 865, 774);
             }
             catch (CryptographicException ex)
             {
@@ -1875,19 +1875,19 @@ namespace Asn1Codec
                 byte[] secret = this.LocalCookie.q();
                 ByteBuffer buffer = new ByteBuffer();
                 buffer.WriteByteArray(secret);
-                buffer.j(hash);
+                buffer.WriteBytes(hash);
                 buffer.WriteByte((byte)letter);
-                buffer.j(this.ExchangeHash);
-                byte[] digest = Asn1DigestReader.ComputeDigest<HashAlgorithm>(this.ExchangeHashAlgorithm, buffer.V(), 862, 825);
+                buffer.WriteBytes(this.ExchangeHash);
+                byte[] digest = Asn1DigestReader.ComputeDigest<HashAlgorithm>(this.ExchangeHashAlgorithm, buffer.ToArray(), 862, 825);
                 int filled = ClampHelper.d(digest.Length, length, '\u0082', 171);
                 ArrayCopier.F(digest, 0, key, 0, filled);
                 while (filled < key.Length)
                 {
                     buffer = new ByteBuffer();
                     buffer.WriteByteArray(secret);
-                    buffer.j(hash);
-                    buffer.S(key, 0, filled);
-                    digest = Asn1DigestReader.ComputeDigest<HashAlgorithm>(this.ExchangeHashAlgorithm, buffer.V(), 277, 370);
+                    buffer.WriteBytes(hash);
+                    buffer.WriteBytesRange(key, 0, filled);
+                    digest = Asn1DigestReader.ComputeDigest<HashAlgorithm>(this.ExchangeHashAlgorithm, buffer.ToArray(), 277, 370);
                     ArrayCopier.F(digest, 0, key, filled, ClampHelper.d(length - filled, digest.Length, 'ʫ', 642));
                     filled += digest.Length;
                 }
@@ -2215,7 +2215,7 @@ namespace Asn1Codec
                 blob.WriteByteArray(new BigNumber2(1, dsa.G).q());
                 blob.WriteByteArray(new BigNumber2(1, dsa.Y).q());
             }
-            return blob.V();
+            return blob.ToArray();
         }
 
         protected internal byte[] GetHostKeyBlob(string algorithm)
@@ -2334,7 +2334,7 @@ namespace Asn1Codec
             int senderChannel = packet.ReadInt32();
             long initialWindow = packet.ReadInt32();
             int maxPacket = packet.ReadInt32();
-            byte[] extraData = (byte[])packet.H(packet.e(), packet.GetWrittenLength() - packet.e());
+            byte[] extraData = (byte[])packet.H(packet.GetPosition(), packet.GetWrittenLength() - packet.GetPosition());
             bool[] accepted = new bool[1];
             this.OnSignature(NumberBlock.JoinPair<object, object>("", (object)index, 772, 833), channelType, extraData, accepted);
             if (!accepted[0])
@@ -2460,7 +2460,7 @@ namespace Asn1Codec
 
         public static int GetMessageType(ByteBuffer packet)
         {
-            return packet.m(0);
+            return packet.GetByte(0);
         }
 
         protected internal virtual void HandleChannelData(ArmorStates channel, int increment)
@@ -2532,9 +2532,9 @@ namespace Asn1Codec
                     }
                 case 80:
                     {
-                        int position = packet.e();
+                        int position = packet.GetPosition();
                         string requestName = packet.ReadDefaultString();
-                        bool wantReply = packet.G();
+                        bool wantReply = packet.ReadBool();
                         if (PemEncodingHelper.EqualsIgnoreCase(requestName, "keepalive@openssh.com"))
                         {
                             if (wantReply)
@@ -2543,7 +2543,7 @@ namespace Asn1Codec
                             }
                             break;
                         }
-                        packet.r(position);
+                        packet.SetPosition(position);
                         return false;
                     }
                 case 90:
@@ -2651,7 +2651,7 @@ namespace Asn1Codec
                             break;
                         }
                         string requestType = packet.ReadDefaultString();
-                        bool wantReply = packet.G();
+                        bool wantReply = packet.ReadBool();
                         bool[] handled = new bool[1];
                         bool isKeepAlive = PemEncodingHelper.EqualsIgnoreCase(requestType, "keepalive@openssh.com");
                         if (this.state.isFinal && PemEncodingHelper.EqualsIgnoreCase(requestType, "winadj@putty.projects.tartarus.org"))
@@ -2953,7 +2953,7 @@ namespace Asn1Codec
             line.Append(outgoing ? "Outgoing" : "Incoming");
             line.Append(" packet type ");
             int start = outgoing ? 5 : 0;
-            byte[] raw = (byte[])packet.u();
+            byte[] raw = (byte[])packet.GetRawArray();
             int length = packet.GetWrittenLength() - start;
             int paddedLength = length + (16 - length % 16);
             line.Append(TemplateFormatter.X<object, object, object>("(", (object)raw[start], ")", 415, 480));
