@@ -357,7 +357,7 @@ namespace Asn1Codec
 						OnErrorReported(OpmlException.GetErrorCode(ex), OpmlException.GetErrorText(ex));
 						OnReconnectFailed(OpmlException.GetErrorCode(ex), OpmlException.GetErrorText(ex), retryCount + 1, remaining);
 					}
-					throw new CryptoException(ex);
+					throw new OpmlException(ex);
 				}
 			}
 		}
@@ -388,7 +388,7 @@ namespace Asn1Codec
 				catch (Exception ex)
 				{
 					retryCount++;
-					if (ex is CryptoException && ((CryptoException)ex).GetCode() == SessionBase.FatalErrorCode)
+					if (ex is OpmlException && ((OpmlException)ex).GetCode() == SessionBase.FatalErrorCode)
 					{
 						reconnectEnabled = false;
 						retryCount = 0;
@@ -436,7 +436,7 @@ namespace Asn1Codec
 			}
 			else if (error != null)
 			{
-				throw new CryptoException(error);
+				throw new OpmlException(error);
 			}
 		}
 
@@ -650,7 +650,7 @@ namespace Asn1Codec
 				{
 					if (IsConnected2())
 					{
-						throw new CryptoException(104, "Already connected. If you want to reconnect, close the current connection first.");
+						throw new OpmlException(104, "Already connected. If you want to reconnect, close the current connection first.");
 					}
 					try
 					{
@@ -660,11 +660,11 @@ namespace Asn1Codec
 					catch (Exception ex)
 					{
 						StartConnection(false);
-						if (ex is CryptoException)
+						if (ex is OpmlException)
 						{
-							throw new CryptoException(ex);
+							throw new OpmlException(ex);
 						}
-						throw new CryptoException(ex, SshClientSession.ConnectFailed, "SSH connection failed: " + OpmlException.GetErrorText(ex));
+						throw new OpmlException(ex, SshClientSession.ConnectFailed, "SSH connection failed: " + OpmlException.GetErrorText(ex));
 					}
 				}
 				else
@@ -779,11 +779,11 @@ namespace Asn1Codec
 				}
 				catch (Exception ex)
 				{
-					throw new CryptoException(SshClientSession.KexEcdhFailed, OpmlException.GetErrorText(ex));
+					throw new OpmlException(SshClientSession.KexEcdhFailed, OpmlException.GetErrorText(ex));
 				}
 				if (secret == null || secret.Length == 0)
 				{
-					throw new CryptoException(SshClientSession.KexEcdhFailed, "Cannot compute ECDH shared secret.");
+					throw new OpmlException(SshClientSession.KexEcdhFailed, "Cannot compute ECDH shared secret.");
 				}
 				LocalCookie = new BigNumber2(1, secret);
 			}
@@ -878,7 +878,7 @@ namespace Asn1Codec
 			}
 			catch (CryptographicException ex)
 			{
-				throw new CryptoException(SshClientSession.KexEcdhFailed, OpmlException.GetErrorText(ex));
+				throw new OpmlException(SshClientSession.KexEcdhFailed, OpmlException.GetErrorText(ex));
 			}
 		}
 
@@ -900,7 +900,7 @@ namespace Asn1Codec
 			}
 			catch (CryptographicException ex)
 			{
-				throw new CryptoException(KexGroupFailed, "Cannot set diffie-hellman group: " + OpmlException.GetErrorText(ex));
+				throw new OpmlException(KexGroupFailed, "Cannot set diffie-hellman group: " + OpmlException.GetErrorText(ex));
 			}
 			SetLocalExchangeValue(new BigNumber2(CryptoHelper.GenerateRandomBytes(bits / 8)));
 			this.LogMessage("Sending Diffie-Hellman group exchange init message. Server selected safe prime with order of " + bits + " bits.");
@@ -973,7 +973,7 @@ namespace Asn1Codec
 				OnHostKeyPrompt(hostKeyBlob, fingerprint, HostKeyAlgorithm, certSubject, certIssuer, "", accept);
 				if (!accept[0])
 				{
-					throw new CryptoException(KexDhGroupFailed, "Server's host key has been rejected by user.");
+					throw new OpmlException(KexDhGroupFailed, "Server's host key has been rejected by user.");
 				}
 			}
 			else
@@ -988,7 +988,7 @@ namespace Asn1Codec
 				}
 				if (!matched)
 				{
-					throw new CryptoException(KexDhGroupFailed, "Server's host key was different during key renegotiation.");
+					throw new OpmlException(KexDhGroupFailed, "Server's host key was different during key renegotiation.");
 				}
 				this.LogMessage("Verified server's host key matched original.");
 			}
@@ -999,7 +999,7 @@ namespace Asn1Codec
 			string signatureAlgorithm = HostKeyAlgorithm == "ssh-rsa-cert-v01@openssh.com" ? "ssh-rsa" : HostKeyAlgorithm;
 			if (!VerifyHostKeySignature(serverHostKey, signatureAlgorithm, signature, GetSessionId()))
 			{
-				throw new CryptoException(HostKeyVerifyFailed, "Cannot verify server host key.");
+				throw new OpmlException(HostKeyVerifyFailed, "Cannot verify server host key.");
 			}
 			this.LogMessage("Diffie-Hellman key exchange complete. Calculating key sets.");
 			DeriveAllKeys();
@@ -1059,9 +1059,9 @@ namespace Asn1Codec
 
 			if (PemEncodingHelper.IsNullOrShort(sigAlgorithms))
 			{
-				throw new CryptoException(1032, "Can not find a valid client signing algorithm.");
+				throw new OpmlException(1032, "Can not find a valid client signing algorithm.");
 			}
-			throw new CryptoException(1032, "The client signing algorithm is not available: " + sigAlgorithms);
+			throw new OpmlException(1032, "The client signing algorithm is not available: " + sigAlgorithms);
 		}
 
 		protected internal void AuthenticateUser(string service)
@@ -1357,7 +1357,7 @@ namespace Asn1Codec
 				}
 				else
 				{
-					throw new CryptoException(1032, "Cannot authenticate with provided credentials. The following authentication methods are available for this user: " + methods + ".");
+					throw new OpmlException(1032, "Cannot authenticate with provided credentials. The following authentication methods are available for this user: " + methods + ".");
 				}
 
 				if (GetMessageType(response) == 51)
@@ -1366,7 +1366,7 @@ namespace Asn1Codec
 					bool partialSuccess = response.ReadBool();
 					if (!partialSuccess)
 					{
-						throw new CryptoException(1032, method + " authentication failed. The following authentication methods are available for this user: " + methods + ".");
+						throw new OpmlException(1032, method + " authentication failed. The following authentication methods are available for this user: " + methods + ".");
 					}
 				}
 				this.LogMessage(method + " authentication succeeded.");
@@ -1397,7 +1397,7 @@ namespace Asn1Codec
 			ByteBuffer response = SendAndWait(request, new byte[] { 99, 100 });
 			if (GetMessageType(response) == 100)
 			{
-				throw new CryptoException(1033, "Could not open " + terminal + " terminal for channel [" + channelId + "].");
+				throw new OpmlException(1033, "Could not open " + terminal + " terminal for channel [" + channelId + "].");
 			}
 			this.LogMessage("Successfully opened " + terminal + " terminal for channel [" + channelId + "].");
 		}
@@ -1439,7 +1439,7 @@ namespace Asn1Codec
 			ByteBuffer response = SendAndWait(request, new byte[] { 99, 100 });
 			if (GetMessageType(response) == 100)
 			{
-				throw new CryptoException(1033, "Channel request failed: could not start \"" + description + "\".");
+				throw new OpmlException(1033, "Channel request failed: could not start \"" + description + "\".");
 			}
 			this.LogMessage("Successfully started service \"" + description + "\" on channel [" + channelId + "].");
 		}
@@ -1569,7 +1569,7 @@ namespace Asn1Codec
 					case 31:
 						if (KexState != 1)
 						{
-							throw new CryptoException(13003, "Received unexpected message SSH_MSG_KEX_DH_GEX_GROUP from server.");
+							throw new OpmlException(13003, "Received unexpected message SSH_MSG_KEX_DH_GEX_GROUP from server.");
 						}
 						HandleDhGroupReply(packet);
 						KexState = 2;
@@ -1577,7 +1577,7 @@ namespace Asn1Codec
 					case 33:
 						if (KexState != 2)
 						{
-							throw new CryptoException(13003, "Received unexpected message SSH_MSG_KEX_DH_GEX_REPLY from server.");
+							throw new OpmlException(13003, "Received unexpected message SSH_MSG_KEX_DH_GEX_REPLY from server.");
 						}
 						HandleDhReply(packet);
 						KexState = 3;
@@ -1594,7 +1594,7 @@ namespace Asn1Codec
 				}
 				if (KexState != 1)
 				{
-					throw new CryptoException(13003, "Received unexpected message SSH_MSG_KEXDH_REPLY from server.");
+					throw new OpmlException(13003, "Received unexpected message SSH_MSG_KEXDH_REPLY from server.");
 				}
 				HandleDhReply(packet);
 				KexState = 3;
