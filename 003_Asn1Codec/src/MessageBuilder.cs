@@ -1,0 +1,15 @@
+namespace Asn1Codec
+{
+	/// <summary>
+	/// Call proxies of 003's classes: each is the one library call its callers show behind two key
+	/// arguments that take no part in it.
+	/// </summary>
+	internal static class MessageBuilder
+	{
+		/// <summary>The three values as text, one after the other.</summary>
+		internal static string Format<T1, T2, T3>(T1 first, T2 second, T3 third, int key1, int key2)
+		{
+			return string.Concat(first, second, third);
+		}
+	}
+}
