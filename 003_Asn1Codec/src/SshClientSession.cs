@@ -325,7 +325,7 @@ namespace Asn1Codec
 
 		protected internal virtual void TryConnectOnce()
 		{
-			if (IsConnected2())
+			if (IsConnected())
 			{
 				return;
 			}
@@ -344,7 +344,7 @@ namespace Asn1Codec
 				try
 				{
 					Connect(true);
-					if (IsConnected2())
+					if (IsConnected())
 					{
 						retryCount = 0;
 						OnReconnected();
@@ -352,7 +352,7 @@ namespace Asn1Codec
 				}
 				catch (Exception ex)
 				{
-					if (!IsConnected2())
+					if (!IsConnected())
 					{
 						OnErrorReported(OpmlException.GetErrorCode(ex), OpmlException.GetErrorText(ex));
 						OnReconnectFailed(OpmlException.GetErrorCode(ex), OpmlException.GetErrorText(ex), retryCount + 1, remaining);
@@ -400,7 +400,7 @@ namespace Asn1Codec
 				if (reconnectEnabled && GetMaxRetryCount() > 0 && retryCount >= GetMaxRetryCount())
 				{
 					reconnectEnabled = false;
-					if (!IsConnected2())
+					if (!IsConnected())
 					{
 						OnErrorReported(ReconnectStopped, "Reconnection attempts stopped. MaxRetryCount reached.");
 					}
@@ -648,7 +648,7 @@ namespace Asn1Codec
 			{
 				if (connect)
 				{
-					if (IsConnected2())
+					if (IsConnected())
 					{
 						throw new OpmlException(104, "Already connected. If you want to reconnect, close the current connection first.");
 					}
@@ -669,7 +669,7 @@ namespace Asn1Codec
 				}
 				else
 				{
-					if (IsConnected2())
+					if (IsConnected())
 					{
 						reconnectEnabled = false;
 						Channels.Clear();

@@ -604,7 +604,7 @@ namespace Asn1Codec
         internal override void WaitForMilliseconds(int timeout)
         {
             base.WaitForMilliseconds(timeout);
-            if (!this.IsKeyExchangeComplete() || !this.IsConnected2())
+            if (!this.IsKeyExchangeComplete() || !this.IsConnected())
             {
                 return;
             }
@@ -636,7 +636,7 @@ namespace Asn1Codec
                     }
                     catch (OpmlException ex)
                     {
-                        this.Y(ex);
+                        this.ReportError(ex);
                     }
                 }
             }
@@ -657,7 +657,7 @@ namespace Asn1Codec
                 {
                     if (this.GetKeepAliveCountMax() > 0 && this.KeepAliveCount > this.GetKeepAliveCountMax())
                     {
-                        this.O(false, false);
+                        this.ProcessConnection(false, false);
                     }
                     else
                     {
@@ -838,7 +838,7 @@ namespace Asn1Codec
             }
             else if (entry.MatchesKey("SSHHostIP") && entry.IsFlagOnly())
             {
-                return this.GetSocketStatus();
+                return this.GetSocketInfo();
             }
             else if (entry.MatchesKey("SendEOFBeforeCloseChannel"))
             {
@@ -984,13 +984,13 @@ namespace Asn1Codec
             {
                 while (this.state.isReady)
                 {
-                    this.BR();
+                    this.PumpEvents();
                 }
                 if (!duringKeyExchange)
                 {
                     while (!this.IsKeyExchangeComplete() || this.KeyRenegotiating)
                     {
-                        this.BR();
+                        this.PumpEvents();
                     }
                 }
                 this.state.isReady = true;
@@ -1075,7 +1075,7 @@ namespace Asn1Codec
                 string message = AtomFeed.ConcatValues<string, string>("Error encrypting packet: ", OpmlException.GetErrorText(ex), 963, 1018);
                 try
                 {
-                    this.O(false, false);
+                    this.ProcessConnection(false, false);
                 }
                 finally
                 {
@@ -1091,13 +1091,13 @@ namespace Asn1Codec
             {
                 try
                 {
-                    this.a(output, 0, total + this.OutMacLength, 1);
+                    this.WriteSized(output, 0, total + this.OutMacLength, 1);
                 }
                 catch (Exception ex)
                 {
                     try
                     {
-                        this.O(false, false);
+                        this.ProcessConnection(false, false);
                     }
                     finally
                     {
@@ -1118,7 +1118,7 @@ namespace Asn1Codec
 
         internal override void RaiseInterrupted()
         {
-            if (!this.IsConnected2())
+            if (!this.IsConnected())
             {
                 return;
             }
@@ -1129,7 +1129,7 @@ namespace Asn1Codec
                     this.KeyExchangeInProgress = true;
                     while (this.state.isReady || this.waitingForMessage)
                     {
-                        this.BR();
+                        this.PumpEvents();
                     }
                 }
                 base.RaiseInterrupted();
@@ -1144,8 +1144,8 @@ namespace Asn1Codec
             {
                 while (this.state.processors.GetCount() == 0)
                 {
-                    this.BR();
-                    if (!this.IsConnected2())
+                    this.PumpEvents();
+                    if (!this.IsConnected())
                     {
                         throw new OpmlException(ErrorNotConnected, "Encountered error while waiting for packet: remote end disconnected.");
                     }
@@ -1169,7 +1169,7 @@ namespace Asn1Codec
             packet.WriteString(description);
             packet.WriteString("");
             this.SendPacket(packet);
-            this.O(false, false);
+            this.ProcessConnection(false, false);
         }
 
         protected internal bool VerifySignature(byte[] key, string algorithm, byte[] signature, byte[] data)
@@ -1429,8 +1429,8 @@ namespace Asn1Codec
             {
                 while (channel.P() == 0L)
                 {
-                    this.BR();
-                    if (!this.IsConnected2() || channel.QU())
+                    this.PumpEvents();
+                    if (!this.IsConnected() || channel.QU())
                     {
                         throw new OpmlException(ErrorNotConnected, "Cannot send channel data: remote end disconnected before adjusting window.");
                     }
@@ -1571,14 +1571,14 @@ namespace Asn1Codec
         {
             this.SetServerVersion(this.RemoteVersion);
             this.LogMessage(MessageBuilder.Format<string, string, string>("Sending local version: \"", this.RemoteVersion, "\".", 689, 'ː'));
-            this.gz(this.RemoteVersion);
+            this.SendLine(this.RemoteVersion);
             this.SetSendPayload(SessionBase.CrLfBytes);
-            this.gx(true);
+            this.SetSingleLineMode(true);
             string line = null;
             string received = "";
             while (true)
             {
-                line = (string)this.gp(VersionLineLimit);
+                line = (string)this.ReadString(VersionLineLimit);
                 received = AtomFeed.ConcatValues<string, string>(received, line, 752, 713);
                 if (!TripleDesHelper.MatchStrings<string, string>(line, "SSH-", 490, 473) && StringLengthHelper.LengthOf<string>(received, 239, 204) < ReadBufferSize)
                 {
@@ -1594,11 +1594,11 @@ namespace Asn1Codec
                 {
                     throw error;
                 }
-                this.Y(error);
+                this.ReportError(error);
             }
             this.LogMessage("Read remote version string: \"" + line + "\".");
             this.SetClientVersion(received);
-            this.gx(false);
+            this.SetSingleLineMode(false);
             this.SetSendPayload(SessionBase.EmptyBytes);
         }
 
@@ -1755,7 +1755,7 @@ namespace Asn1Codec
 
         protected internal void BeginKeyExchange()
         {
-            if (!this.IsConnected2())
+            if (!this.IsConnected())
             {
                 throw new OpmlException(ErrorNotConnected, "Action impossible while not connected.");
             }
@@ -1766,11 +1766,11 @@ namespace Asn1Codec
                 this.SetReadEnabled(true);
                 while (this.KexState != KexStateComplete)
                 {
-                    if (!this.IsConnected2())
+                    if (!this.IsConnected())
                     {
                         throw new OpmlException(ErrorNotConnected, "Other end disconnected during key negotiation.");
                     }
-                    this.BR();
+                    this.PumpEvents();
                 }
             }
         }
@@ -2253,7 +2253,7 @@ namespace Asn1Codec
 
         public void ProcessChannelOpen(ArmorStates channel, object[] args)
         {
-            if (!this.IsConnected2())
+            if (!this.IsConnected())
             {
                 throw new OpmlException(ErrorNotConnected, "Action impossible while not connected.");
             }
@@ -2486,7 +2486,7 @@ namespace Asn1Codec
                         string description = packet.ReadDefaultString();
                         packet.ReadDefaultString();
                         this.LogMessage(TextValue2.JoinStrings(new object[] { "Disconnected: [", reason, "] ", description }, 909, 'Μ'));
-                        this.O(false, false);
+                        this.ProcessConnection(false, false);
                         break;
                     }
                 case 2:
@@ -2562,7 +2562,7 @@ namespace Asn1Codec
                         }
                         catch (OpmlException ex)
                         {
-                            this.Y(ex);
+                            this.ReportError(ex);
                         }
                     }
                     this.OnIncomingChannelOpened(NumberBlock.JoinPair<object, object>("", (object)this.NextChannelIndex, 50, 119));
@@ -2757,7 +2757,7 @@ namespace Asn1Codec
                     this.LogDebug(TextValue2.JoinStrings(new object[] { "Received ", data.Length, " bytes:\r\n", this.ToHex(data) }, 1008, 'ϡ'));
                     this.LogDebug(TextValue2.JoinStrings(new object[]
                     {
-                        "Parameters:\r\n  SingleLineMode:  ", this.GetSingleLineMode(),
+                        "Parameters:\r\n  SingleLineMode:  ", this.IsSingleLineMode(),
                         "\r\n  ProcessState:    ", this.readState,
                         "\r\n  InRead:          ", this.state.depth,
                         "\r\n  InDecrypted:     ", this.state.endPosition,
@@ -2768,7 +2768,7 @@ namespace Asn1Codec
                         "\r\n"
                     }, 582, 'ɗ'));
                 }
-                if (this.GetSingleLineMode())
+                if (this.IsSingleLineMode())
                 {
                     return;
                 }
@@ -2922,7 +2922,7 @@ namespace Asn1Codec
             }
             catch (Exception ex)
             {
-                this.DD(ex is OpmlException ? (OpmlException)ex : new OpmlException(ex));
+                this.SetSecondaryError(ex is OpmlException ? (OpmlException)ex : new OpmlException(ex));
             }
         }
 
