@@ -68,6 +68,20 @@ namespace Asn1Codec
 
 		private bool acceptAnyServerKey;
 
+		private string acceptedFingerprints;
+
+		private int sessionMode;
+
+		private bool allowRejectedSignature;
+
+		private int autoReconnect;
+
+		private int retryInterval;
+
+		private string sigAlgorithms;
+
+		private int preferredDhGroupBits;
+
 		private string userName;
 
 		private string password;
@@ -339,7 +353,7 @@ namespace Asn1Codec
 				return;
 			}
 
-			lock (syncRoot)
+			lock (SyncRoot)
 			{
 				try
 				{
@@ -429,7 +443,7 @@ namespace Asn1Codec
 					OnErrorReported(OpmlException.GetErrorCode(error), OpmlException.GetErrorText(error));
 					ResetSessionState();
 				}
-				lock (syncRoot)
+				lock (SyncRoot)
 				{
 					HandleRetry();
 				}
@@ -623,7 +637,7 @@ namespace Asn1Codec
 
 		public void SendTerminalRequest(string host, int port)
 		{
-			lock (syncRoot)
+			lock (SyncRoot)
 			{
 				try
 				{
@@ -644,7 +658,7 @@ namespace Asn1Codec
 
 		public void Connect(bool connect)
 		{
-			lock (syncRoot)
+			lock (SyncRoot)
 			{
 				if (connect)
 				{
@@ -685,8 +699,8 @@ namespace Asn1Codec
 			ResetSessionState();
 			serverHostKey = null;
 			SetSendPayload(SessionBase.CrLfBytes);
-			EnableReceiving(true);
-			this.OpenConnection(true, true);
+			SetReadEnabled(true);
+			this.ProcessConnection(true, true);
 			base.OnConnected();
 			AuthenticateUser("ssh-connection");
 			FinishConnectCleanup();
@@ -810,12 +824,12 @@ namespace Asn1Codec
 
 		public override void SetClientKexInit(byte[] data)
 		{
-			clientKexInit = data;
+			LocalKexInit = data;
 		}
 
 		public override void SetServerKexInit(byte[] data)
 		{
-			serverKexInit = data;
+			RemoteKexInit = data;
 		}
 
 		protected internal override void ReadAlgorithmList(ByteBuffer packet)
@@ -1013,13 +1027,13 @@ namespace Asn1Codec
 		{
 			this.LogMessage("Sending new key packet to server. Setting client keys.");
 			WritePacket(SshSession.CreatePacket(21), true);
-			InitEncryption(ClientCipherName, clientEncryptionKey, clientEncryptionIv, ClientMacName, clientMacKey, ClientCompression);
+			InitEncryption(ClientCipherName, ClientKey, ClientIv, ClientMacName, ClientMacKey, ClientCompression);
 		}
 
 		protected internal override void ReceiveNewKeys()
 		{
 			this.LogMessage("Received new key packet from server. Setting server keys.");
-			InitDecryption(ServerCipherName, serverEncryptionKey, serverEncryptionIv, ServerMacName, serverMacKey, ServerCompression);
+			InitDecryption(ServerCipherName, ServerKey, ServerIv, ServerMacName, ServerMacKey, ServerCompression);
 		}
 
 		private string SelectSignatureAlgorithm()
