@@ -306,7 +306,7 @@ namespace Asn1Codec
 			{
 				algorithms[i] = (string)ordered.PeekItem(i);
 			}
-			this.SetHostKeyAlgorithms(algorithms);
+			this.SetPublicKeyAlgorithmArray(algorithms);
 		}
 
 		public void SetFingerprintHashAlgorithm(string value)
@@ -386,7 +386,7 @@ namespace Asn1Codec
 			{
 				return;
 			}
-			if (CharTables.CurrentTimeMillis() < nextRetryTime)
+			if (ArrayCopier2.x() < nextRetryTime)
 			{
 				return;
 			}
@@ -419,7 +419,7 @@ namespace Asn1Codec
 						OnErrorReported(ReconnectStopped, "Reconnection attempts stopped. MaxRetryCount reached.");
 					}
 				}
-				nextRetryTime = CharTables.CurrentTimeMillis() + retryInterval * 1000;
+				nextRetryTime = ArrayCopier2.x() + retryInterval * 1000;
 				options.IsEncrypted = false;
 			}
 		}
@@ -500,7 +500,7 @@ namespace Asn1Codec
 			{
 				if (setting.IsFlagOnly())
 				{
-					return GetVersionString();
+					return GetRemoteVersion();
 				}
 				SetRemoteVersion(setting.GetValue());
 			}
@@ -569,7 +569,7 @@ namespace Asn1Codec
 				string[] parts = PemEncodingHelper.SplitString(setting.GetValue(), ",");
 				if (parts.Length == 4)
 				{
-					UpdateTerminalSize(GetChannel(parts[0]), (int)PemEncodingHelper.ParseLongDecimal(parts[1]), (int)PemEncodingHelper.ParseLongDecimal(parts[2]), CompareText(parts[3], "true") == 0);
+					UpdateTerminalSize(GetChannel(parts[0]), (int)PemEncodingHelper.ParseLongDecimal(parts[1]), (int)PemEncodingHelper.ParseLongDecimal(parts[2]), CompareStrings(parts[3], "true") == 0);
 				}
 			}
 			else if (setting.MatchesKey("SignedSSHCert"))
@@ -724,7 +724,7 @@ namespace Asn1Codec
 
 		public string OpenTcpChannel(string host, int port, string originHost, int originPort)
 		{
-			ArmorStates channel = OpenForwardedChannel(host, port, originHost, originPort);
+			ArmorStates channel = CreateTcpipChannel(host, port, originHost, originPort);
 			return "" + channel.GetId();
 		}
 
@@ -1011,7 +1011,7 @@ namespace Asn1Codec
 			byte[] signature = packet.ReadPrefixedBytes();
 			ComputeExchangeHash();
 			string signatureAlgorithm = HostKeyAlgorithm == "ssh-rsa-cert-v01@openssh.com" ? "ssh-rsa" : HostKeyAlgorithm;
-			if (!VerifyHostKeySignature(serverHostKey, signatureAlgorithm, signature, GetSessionId()))
+			if (!VerifySignatureWithKey(serverHostKey, signatureAlgorithm, signature, GetSessionId()))
 			{
 				throw new OpmlException(HostKeyVerifyFailed, "Cannot verify server host key.");
 			}
@@ -1059,7 +1059,7 @@ namespace Asn1Codec
 				if ((listEmpty || PemEncodingHelper.EqualsIgnoreCase(name, "ecdsa-sha2-nistp256") || PemEncodingHelper.EqualsIgnoreCase(name, "ecdsa-sha2-nistp384") || PemEncodingHelper.EqualsIgnoreCase(name, "ecdsa-sha2-nistp521")) && GetKeyType() == 3)
 				{
 					ByteBuffer keyBlob = new ByteBuffer(BuildRsaOrDsaBlob());
-					return keyBlob.ReadString();
+					return keyBlob.ReadDefaultString();
 				}
 				if (PemEncodingHelper.EqualsIgnoreCase(name, "x509v3-sign-rsa") && GetKeyType() == 1 && !GetClientCertificate().IsHardwareKey())
 				{
@@ -1100,7 +1100,7 @@ namespace Asn1Codec
 			string methods = "";
 			if (GetMessageType(response) != 52)
 			{
-				methods = response.ReadString();
+				methods = response.ReadDefaultString();
 			}
 
 			bool[] attempted = new bool[7];
@@ -1167,7 +1167,7 @@ namespace Asn1Codec
 						ByteBuffer signedData = new ByteBuffer();
 						signedData.WriteByteArray(GetExchangeHash());
 						signedData.WriteBytes(request.CopyFrom(5));
-						this.SignAndAppend(request, signedData.ToArray(), algorithm);
+						this.SignData(request, signedData.ToArray(), algorithm);
 						response = SendAndWait(request, new byte[] { 52, 51 });
 						if (GetMessageType(response) == 51 && allowRejectedSignature)
 						{
@@ -1332,9 +1332,9 @@ namespace Asn1Codec
 					response = SendAndWait(request, new byte[] { 52, 60, 51 });
 					while (GetMessageType(response) == 60)
 					{
-						string name = response.ReadString();
-						string instruction = response.ReadString();
-						response.ReadString();
+						string name = response.ReadDefaultString();
+						string instruction = response.ReadDefaultString();
+						response.ReadDefaultString();
 						int promptsCount = response.ReadInt32();
 						string[] passcode = { "" };
 						request = SshSession.CreatePacket(61);
@@ -1347,7 +1347,7 @@ namespace Asn1Codec
 						{
 							for (int p = 0; p < promptsCount; p++)
 							{
-								string prompt = response.ReadString();
+								string prompt = response.ReadDefaultString();
 								bool echo = response.ReadBool();
 								if (EncodingLookup.Matches(prompt.ToLower().Trim(), passwordPrompt.ToLower()))
 								{
@@ -1376,7 +1376,7 @@ namespace Asn1Codec
 
 				if (GetMessageType(response) == 51)
 				{
-					methods = response.ReadString();
+					methods = response.ReadDefaultString();
 					bool partialSuccess = response.ReadBool();
 					if (!partialSuccess)
 					{
@@ -1448,7 +1448,7 @@ namespace Asn1Codec
 			request.WriteBool(true);
 			if (parameter != null && parameter.Length > 0)
 			{
-				request.WriteEncodedString(parameter, GetEncoding());
+				request.WriteEncodedString(parameter, GetCharset());
 			}
 			ByteBuffer response = SendAndWait(request, new byte[] { 99, 100 });
 			if (GetMessageType(response) == 100)
@@ -1519,13 +1519,13 @@ namespace Asn1Codec
 			try
 			{
 				ByteBuffer reader = new ByteBuffer(keyBytes);
-				reader.ReadString();
+				reader.ReadDefaultString();
 				reader.ReadPrefixedBytes();
 				byte[] exponent = reader.ReadPrefixedBytes();
 				byte[] modulus = reader.ReadPrefixedBytes();
 				reader.ReadBytes(8);
 				reader.ReadInt32();
-				reader.ReadString();
+				reader.ReadDefaultString();
 				reader.ReadPrefixedBytes();
 				long validAfter = reader.ReadInt64();
 				long validBefore = reader.ReadInt64();
@@ -1645,7 +1645,7 @@ namespace Asn1Codec
 				channelEvents.Disconnected(code, text);
 			}
 			authenticated = false;
-			Hashtable channelTable = (Hashtable)GetChannelTable();
+			Hashtable channelTable = (Hashtable)GetChannels();
 			IEnumerator keys = HashtableUtil.GetKeys(channelTable);
 			while (keys.MoveNext())
 			{
