@@ -1625,7 +1625,7 @@ namespace Asn1Codec
 			base.RaiseConnectionError(code, text);
 			if (channelEvents != null)
 			{
-				channelEvents.DebugMessage(code, text);
+				channelEvents.OnStatus(code, text);
 			}
 		}
 
@@ -1633,7 +1633,7 @@ namespace Asn1Codec
 		{
 			if (channelEvents != null)
 			{
-				channelEvents.Banner(text, code, host);
+				channelEvents.OnLog(text, code, host);
 			}
 		}
 
@@ -1642,7 +1642,7 @@ namespace Asn1Codec
 			base.RaiseClosed(code, text);
 			if (channelEvents != null)
 			{
-				channelEvents.Disconnected(code, text);
+				channelEvents.OnWarning(code, text);
 			}
 			authenticated = false;
 			Hashtable channelTable = (Hashtable)GetChannels();
@@ -1657,7 +1657,7 @@ namespace Asn1Codec
 		{
 			if (channelEvents != null)
 			{
-				channelEvents.Error(code, text);
+				channelEvents.OnError(code, text);
 			}
 		}
 
@@ -1665,7 +1665,7 @@ namespace Asn1Codec
 		{
 			if (channelEvents != null)
 			{
-				channelEvents.ChannelClosed("" + channel.GetId());
+				channelEvents.OnEnd("" + channel.GetId());
 			}
 		}
 
@@ -1673,7 +1673,7 @@ namespace Asn1Codec
 		{
 			if (channelEvents != null)
 			{
-				channelEvents.ChannelEof("" + channel.GetId());
+				channelEvents.OnText("" + channel.GetId());
 			}
 		}
 
@@ -1681,7 +1681,7 @@ namespace Asn1Codec
 		{
 			if (channelEvents != null)
 			{
-				channelEvents.ChannelOpened("" + channel.GetId());
+				channelEvents.OnBegin("" + channel.GetId());
 			}
 		}
 
@@ -1689,7 +1689,7 @@ namespace Asn1Codec
 		{
 			if (channelEvents != null)
 			{
-				channelEvents.ChannelData(channel.GetChannelId(), data.ReadPrefixedBytes());
+				channelEvents.OnData(channel.GetChannelId(), data.ReadPrefixedBytes());
 			}
 		}
 
@@ -1697,7 +1697,7 @@ namespace Asn1Codec
 		{
 			if (channelEvents != null)
 			{
-				channelEvents.ChannelRequest(channel.GetChannelId(), requestType, data.ToArray(), accept);
+				channelEvents.OnVerify(channel.GetChannelId(), requestType, data.ToArray(), accept);
 			}
 		}
 
@@ -1705,7 +1705,7 @@ namespace Asn1Codec
 		{
 			if (channelEvents != null)
 			{
-				channelEvents.ChannelExtendedData(channel.GetChannelId(), dataType, data.ToArray());
+				channelEvents.OnKey(channel.GetChannelId(), dataType, data.ToArray());
 			}
 		}
 
@@ -1713,7 +1713,7 @@ namespace Asn1Codec
 		{
 			if (clientEvents != null)
 			{
-				clientEvents.CustomPrompt(token);
+				clientEvents.OnList(token);
 			}
 		}
 
@@ -1721,7 +1721,7 @@ namespace Asn1Codec
 		{
 			if (clientEvents != null)
 			{
-				clientEvents.HostKeyPrompt(hostKey, fingerprint, keyAlgorithm, certSubject, certIssuer, extra, accept);
+				clientEvents.OnBlock(hostKey, fingerprint, keyAlgorithm, certSubject, certIssuer, extra, accept);
 			}
 		}
 
@@ -1729,7 +1729,7 @@ namespace Asn1Codec
 		{
 			if (clientEvents != null)
 			{
-				clientEvents.Log(message);
+				clientEvents.OnMessage(message);
 			}
 		}
 
@@ -1737,7 +1737,7 @@ namespace Asn1Codec
 		{
 			if (clientEvents != null)
 			{
-				clientEvents.KeyboardPrompt(name, instruction, prompt, response, echo);
+				clientEvents.OnRecord(name, instruction, prompt, response, echo);
 			}
 		}
 
@@ -1745,7 +1745,7 @@ namespace Asn1Codec
 		{
 			if (channelEvents != null)
 			{
-				channelEvents.Signature(algorithm, keyName, data, handled);
+				channelEvents.OnSign(algorithm, keyName, data, handled);
 			}
 		}
 	}
