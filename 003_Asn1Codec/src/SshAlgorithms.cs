@@ -428,27 +428,27 @@ namespace Asn1Codec
         /// </summary>
         public static string[] ParseCompressionList(string list)
         {
-            string[] names = PemEncodingHelper.SplitText(list, ",", true);
+            string[] names = PemEncodingHelper.SplitWithOptions(list, ",", true);
             return NegotiateCompression(names);
         }
         public static string[] ParseCipherList(string list)
         {
-            string[] names = PemEncodingHelper.SplitText(list, ",", true);
+            string[] names = PemEncodingHelper.SplitWithOptions(list, ",", true);
             return NegotiateCipher(names);
         }
         public static string[] ParseKeyExchangeList(string list)
         {
-            string[] names = PemEncodingHelper.SplitText(list, ",", true);
+            string[] names = PemEncodingHelper.SplitWithOptions(list, ",", true);
             return NegotiateKeyExchange(names);
         }
         public static string[] ParseMacList(string list)
         {
-            string[] names = PemEncodingHelper.SplitText(list, ",", true);
+            string[] names = PemEncodingHelper.SplitWithOptions(list, ",", true);
             return NegotiateMac(names);
         }
         public static string[] ParsePublicKeyList(string list)
         {
-            string[] names = PemEncodingHelper.SplitText(list, ",", true);
+            string[] names = PemEncodingHelper.SplitWithOptions(list, ",", true);
             return NegotiatePublicKey(names);
         }
         public static string[] NegotiateCompression(string[] requested)
@@ -502,7 +502,7 @@ namespace Asn1Codec
             // was null, the message is built by joining a null array.
             if (list.Count == 0)
             {
-                throw new OpmlException(0x3ed, "There were no known " + kind + " algorithms in algorithm list \"" + PemEncodingHelper.JoinWithSeparator(requested, ",") + "\". Please use one of the following algorithms: \"" + PemEncodingHelper.JoinWithSeparator(supported, ",") + "\".");
+                throw new OpmlException(0x3ed, "There were no known " + kind + " algorithms in algorithm list \"" + PemEncodingHelper.JoinWithLastSeparator(requested, ",") + "\". Please use one of the following algorithms: \"" + PemEncodingHelper.JoinWithLastSeparator(supported, ",") + "\".");
             }
             return (string[]) list.ToArray(typeof(string));
         }

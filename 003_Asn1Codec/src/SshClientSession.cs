@@ -290,7 +290,7 @@ namespace Asn1Codec
 			options.Header = caKey;
 			string[] algorithms = (string[])base.HandleRetry();
 			EntryList ordered = new EntryList();
-			if (!PemEncodingHelper.IsNullOrShort(caKey))
+			if (!PemEncodingHelper.IsNullOrZeroLength(caKey))
 			{
 				ordered.Add("ssh-rsa-cert-v01@openssh.com");
 			}
@@ -316,7 +316,7 @@ namespace Asn1Codec
 
 		public string GetFingerprintHashAlgorithm()
 		{
-			if (PemEncodingHelper.IsNullOrShort(options.Content))
+			if (PemEncodingHelper.IsNullOrZeroLength(options.Content))
 			{
 				return SessionBase.Sha256Available ? "SHA256" : "MD5";
 			}
@@ -566,10 +566,10 @@ namespace Asn1Codec
 			}
 			else if (setting.MatchesKey("UpdateTerminalSize") && !setting.IsFlagOnly())
 			{
-				string[] parts = PemEncodingHelper.SplitString(setting.GetValue(), ",");
+				string[] parts = PemEncodingHelper.SplitWithOptions(setting.GetValue(), ",");
 				if (parts.Length == 4)
 				{
-					UpdateTerminalSize(GetChannel(parts[0]), (int)PemEncodingHelper.ParseLongDecimal(parts[1]), (int)PemEncodingHelper.ParseLongDecimal(parts[2]), CompareStrings(parts[3], "true") == 0);
+					UpdateTerminalSize(GetChannel(parts[0]), (int)PemEncodingHelper.ParseLong(parts[1]), (int)PemEncodingHelper.ParseLong(parts[2]), CompareStrings(parts[3], "true") == 0);
 				}
 			}
 			else if (setting.MatchesKey("SignedSSHCert"))
@@ -969,14 +969,14 @@ namespace Asn1Codec
 				string fingerprint = serverHostKey.GetFingerprint(GetFingerprintHashAlgorithm());
 				if (acceptedFingerprints != null && acceptedFingerprints.Length > 0)
 				{
-					string[] fingerprints = PemEncodingHelper.Split(acceptedFingerprints, ",", true, false);
+					string[] fingerprints = PemEncodingHelper.SplitString(acceptedFingerprints, ",", true, false);
 					for (int i = 0; fingerprints != null && i < fingerprints.Length; i++)
 					{
 						accept[0] = accept[0] | PemEncodingHelper.EqualsIgnoreCase(fingerprint, fingerprints[i]);
 					}
 				}
 
-				if (!accept[0] && signedKeyValid && caKey.Length > 0 && !PemEncodingHelper.IsNullOrShort(options.Header))
+				if (!accept[0] && signedKeyValid && caKey.Length > 0 && !PemEncodingHelper.IsNullOrZeroLength(options.Header))
 				{
 					if (PemEncodingHelper.BytesEqual(caKey, ParseSignedCert(options.Header, null)))
 					{
@@ -1043,11 +1043,11 @@ namespace Asn1Codec
 			{
 				list = sigAlgorithms + list;
 			}
-			string[] names = PemEncodingHelper.Split(list, ",", true, true);
+			string[] names = PemEncodingHelper.SplitString(list, ",", true, true);
 			for (int i = 0; i < names.Length; i++)
 			{
 				string name = names[i].Trim();
-				bool listEmpty = PemEncodingHelper.IsNullOrShort(sigAlgorithms);
+				bool listEmpty = PemEncodingHelper.IsNullOrZeroLength(sigAlgorithms);
 				if ((listEmpty || PemEncodingHelper.EqualsIgnoreCase(name, "ssh-rsa")) && GetKeyType() == 1)
 				{
 					return "ssh-rsa";
@@ -1071,7 +1071,7 @@ namespace Asn1Codec
 				}
 			}
 
-			if (PemEncodingHelper.IsNullOrShort(sigAlgorithms))
+			if (PemEncodingHelper.IsNullOrZeroLength(sigAlgorithms))
 			{
 				throw new OpmlException(1032, "Can not find a valid client signing algorithm.");
 			}
@@ -1108,7 +1108,7 @@ namespace Asn1Codec
 
 			while (GetMessageType(response) != 52)
 			{
-				string[] available = PemEncodingHelper.SplitString(methods, ",");
+				string[] available = PemEncodingHelper.SplitWithOptions(methods, ",");
 				string method = "Anonymous";
 				request = SshSession.CreatePacket(50);
 				request.WriteEncodedString(userName, "UTF-8");
@@ -1135,7 +1135,7 @@ namespace Asn1Codec
 					this.LogMessage("Attempting public key authentication.");
 					byte[] keyBlob = SessionBase.EmptyBytes;
 					string algorithm = "";
-					if (!PemEncodingHelper.IsNullOrShort(options.Footer))
+					if (!PemEncodingHelper.IsNullOrZeroLength(options.Footer))
 					{
 						string[] certAlgorithm = new string[1];
 						keyBlob = ParseSignedCert(options.Footer, certAlgorithm);
@@ -1483,11 +1483,11 @@ namespace Asn1Codec
 		{
 			try
 			{
-				if (PemEncodingHelper.IsNullOrShort(signedCert))
+				if (PemEncodingHelper.IsNullOrZeroLength(signedCert))
 				{
 					return SessionBase.EmptyBytes;
 				}
-				string[] parts = PemEncodingHelper.Split(signedCert, " ", true, false);
+				string[] parts = PemEncodingHelper.SplitString(signedCert, " ", true, false);
 				if (parts.Length != 3)
 				{
 					return SessionBase.EmptyBytes;
@@ -1496,7 +1496,7 @@ namespace Asn1Codec
 				{
 					algorithm[0] = parts[0];
 				}
-				return PemEncodingHelper.DecodeBase64Text(parts[1]);
+				return PemEncodingHelper.Base64DecodeToBytes(parts[1]);
 			}
 			catch (Exception)
 			{

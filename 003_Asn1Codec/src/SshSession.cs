@@ -399,27 +399,27 @@ namespace Asn1Codec
 
         public string GetFingerprintHashAlgorithm()
         {
-            return PemEncodingHelper.JoinStrings(",", this.state.names);
+            return PemEncodingHelper.JoinWithSeparator(",", this.state.names);
         }
 
         public string GetSessionMode()
         {
-            return PemEncodingHelper.JoinStrings(",", this.cipherAlgorithms);
+            return PemEncodingHelper.JoinWithSeparator(",", this.cipherAlgorithms);
         }
 
         public string GetKexAlgorithmList()
         {
-            return PemEncodingHelper.JoinStrings(",", this.kexAlgorithms);
+            return PemEncodingHelper.JoinWithSeparator(",", this.kexAlgorithms);
         }
 
         public string GetMacAlgorithmList()
         {
-            return PemEncodingHelper.JoinStrings(",", this.macAlgorithms);
+            return PemEncodingHelper.JoinWithSeparator(",", this.macAlgorithms);
         }
 
         public string GetPublicKeyAlgorithmList()
         {
-            return PemEncodingHelper.JoinStrings(",", this.publicKeyAlgorithms);
+            return PemEncodingHelper.JoinWithSeparator(",", this.publicKeyAlgorithms);
         }
 
         public string[] GetGssapiMechanisms()
@@ -519,27 +519,27 @@ namespace Asn1Codec
 
         public void SetCompressionAlgorithms(string algorithms)
         {
-            this.SetCompressionAlgorithmArray(PemEncodingHelper.V(algorithms, ",", true));
+            this.SetCompressionAlgorithmArray(PemEncodingHelper.SplitWithOptions(algorithms, ",", true));
         }
 
         public void SetCipherAlgorithms(string algorithms)
         {
-            this.SetCipherAlgorithmArray(PemEncodingHelper.V(algorithms, ",", true));
+            this.SetCipherAlgorithmArray(PemEncodingHelper.SplitWithOptions(algorithms, ",", true));
         }
 
         public void SetKexAlgorithms(string algorithms)
         {
-            this.SetKexAlgorithmArray(PemEncodingHelper.V(algorithms, ",", true));
+            this.SetKexAlgorithmArray(PemEncodingHelper.SplitWithOptions(algorithms, ",", true));
         }
 
         public void SetMacAlgorithms(string algorithms)
         {
-            this.SetMacAlgorithmArray(PemEncodingHelper.V(algorithms, ",", true));
+            this.SetMacAlgorithmArray(PemEncodingHelper.SplitWithOptions(algorithms, ",", true));
         }
 
         public void SetPublicKeyAlgorithms(string algorithms)
         {
-            this.SetPublicKeyAlgorithmArray(PemEncodingHelper.V(algorithms, ",", true));
+            this.SetPublicKeyAlgorithmArray(PemEncodingHelper.SplitWithOptions(algorithms, ",", true));
         }
 
         public void SetMaxChannelCount(int count)
@@ -856,7 +856,7 @@ namespace Asn1Codec
                 }
                 this.state.isDirty = entry.ParseBool();
             }
-            else if (entry.MatchesKey("RecordLength") && !PemEncodingHelper.IsNullOrShort(entry.GetText()))
+            else if (entry.MatchesKey("RecordLength") && !PemEncodingHelper.IsNullOrZeroLength(entry.GetText()))
             {
                 if (entry.IsFlagOnly())
                 {
@@ -1058,7 +1058,7 @@ namespace Asn1Codec
                     if (this.state.macAlgorithm != null)
                     {
                         HashInitializer.InitializeHash<HashAlgorithm>(this.state.macAlgorithm, 116, 8);
-                        byte[] sequence = (byte[])PemEncodingHelper.Int32ToBytes(this.state.bufferSize);
+                        byte[] sequence = (byte[])PemEncodingHelper.ToBytes32(this.state.bufferSize);
                         TeaSymmetricAlgorithm.TransformHashBlock<HashAlgorithm>(this.state.macAlgorithm, sequence, 0, sequence.Length, sequence, 0, 'Ř', 296);
                         TeaSymmetricAlgorithm.TransformHashBlock<HashAlgorithm>(this.state.macAlgorithm, output, 0, total, output, 0, '̥', 853);
                         BufferedStream.TransformData<HashAlgorithm>(this.state.macAlgorithm, new byte[0], 0, 0, 612, 597);
@@ -1229,7 +1229,7 @@ namespace Asn1Codec
             byte[] bytes = value.q();
             if (bytes[0] == 0)
             {
-                bytes = PemEncodingHelper.CopySegment(bytes, 1, bytes.Length - 1);
+                bytes = PemEncodingHelper.CopyRange(bytes, 1, bytes.Length - 1);
             }
             return bytes;
         }
@@ -1363,8 +1363,8 @@ namespace Asn1Codec
                     {
                         ByteBuffer encoded = new ByteBuffer();
                         int half = signature.Length / 2;
-                        encoded.WriteByteArray(CryptoHelper.PrependSignByte(PemEncodingHelper.CopySegment(signature, 0, half)));
-                        encoded.WriteByteArray(CryptoHelper.PrependSignByte(PemEncodingHelper.CopySegment(signature, half, half)));
+                        encoded.WriteByteArray(CryptoHelper.PrependSignByte(PemEncodingHelper.CopyRange(signature, 0, half)));
+                        encoded.WriteByteArray(CryptoHelper.PrependSignByte(PemEncodingHelper.CopyRange(signature, half, half)));
                         signature = encoded.ToArray();
                     }
                 }
@@ -1390,7 +1390,7 @@ namespace Asn1Codec
                 string keyType = "";
                 if (keyParameters is RSAParameters)
                 {
-                    keyType = PemEncodingHelper.IsNullOrShort(algorithmName) ? "ssh-rsa" : algorithmName;
+                    keyType = PemEncodingHelper.IsNullOrZeroLength(algorithmName) ? "ssh-rsa" : algorithmName;
                 }
                 else if (keyParameters is EccParameters)
                 {
@@ -1410,7 +1410,7 @@ namespace Asn1Codec
                 }
                 else
                 {
-                    keyType = PemEncodingHelper.IsNullOrShort(algorithmName) ? "ssh-dss" : algorithmName;
+                    keyType = PemEncodingHelper.IsNullOrZeroLength(algorithmName) ? "ssh-dss" : algorithmName;
                 }
                 packet.WriteInt32(StringLengthHelper.LengthOf<string>(keyType, 696, 667) + signature.Length + 8);
                 packet.WriteString(keyType);
@@ -1607,14 +1607,14 @@ namespace Asn1Codec
             this.LogMessage("Preparing algorithm negotiation.");
             ByteBuffer packet = CreatePacket(20);
             packet.WriteZeros(16);
-            packet.WriteString(PemEncodingHelper.JoinWithSeparator(this.kexAlgorithms, ","));
-            packet.WriteString(PemEncodingHelper.JoinWithSeparator(this.publicKeyAlgorithms, ","));
-            packet.WriteString(PemEncodingHelper.JoinWithSeparator(this.cipherAlgorithms, ","));
-            packet.WriteString(PemEncodingHelper.JoinWithSeparator(this.cipherAlgorithms, ","));
-            packet.WriteString(PemEncodingHelper.JoinWithSeparator(this.macAlgorithms, ","));
-            packet.WriteString(PemEncodingHelper.JoinWithSeparator(this.macAlgorithms, ","));
-            packet.WriteString(PemEncodingHelper.JoinWithSeparator(this.state.names, ","));
-            packet.WriteString(PemEncodingHelper.JoinWithSeparator(this.state.names, ","));
+            packet.WriteString(PemEncodingHelper.JoinWithLastSeparator(this.kexAlgorithms, ","));
+            packet.WriteString(PemEncodingHelper.JoinWithLastSeparator(this.publicKeyAlgorithms, ","));
+            packet.WriteString(PemEncodingHelper.JoinWithLastSeparator(this.cipherAlgorithms, ","));
+            packet.WriteString(PemEncodingHelper.JoinWithLastSeparator(this.cipherAlgorithms, ","));
+            packet.WriteString(PemEncodingHelper.JoinWithLastSeparator(this.macAlgorithms, ","));
+            packet.WriteString(PemEncodingHelper.JoinWithLastSeparator(this.macAlgorithms, ","));
+            packet.WriteString(PemEncodingHelper.JoinWithLastSeparator(this.state.names, ","));
+            packet.WriteString(PemEncodingHelper.JoinWithLastSeparator(this.state.names, ","));
             packet.WriteString("");
             packet.WriteString("");
             packet.WriteBool(false);
@@ -1693,12 +1693,12 @@ namespace Asn1Codec
             this.LogMessage("Reading remote enabled algorithm list.");
             this.SetServerKexInit(packet.ToArray());
             packet.ReadBytes(16);
-            string[] remoteKex = PemEncodingHelper.SplitString(packet.ReadDefaultString(), ",");
-            string[] remoteHostKey = PemEncodingHelper.SplitString(packet.ReadDefaultString(), ",");
+            string[] remoteKex = PemEncodingHelper.SplitWithOptions(packet.ReadDefaultString(), ",");
+            string[] remoteHostKey = PemEncodingHelper.SplitWithOptions(packet.ReadDefaultString(), ",");
             this.KexAlgorithm = this.NegotiateOrThrow(this.kexAlgorithms, remoteKex, "key exchange");
             this.HostKeyAlgorithm = this.NegotiateOrThrow(this.publicKeyAlgorithms, remoteHostKey, "server host key");
-            this.ClientCipherName = this.NegotiateOrThrow(this.cipherAlgorithms, PemEncodingHelper.SplitString(packet.ReadDefaultString(), ","), "client encryption");
-            this.ServerCipherName = this.NegotiateOrThrow(this.cipherAlgorithms, PemEncodingHelper.SplitString(packet.ReadDefaultString(), ","), "server encryption");
+            this.ClientCipherName = this.NegotiateOrThrow(this.cipherAlgorithms, PemEncodingHelper.SplitWithOptions(packet.ReadDefaultString(), ","), "client encryption");
+            this.ServerCipherName = this.NegotiateOrThrow(this.cipherAlgorithms, PemEncodingHelper.SplitWithOptions(packet.ReadDefaultString(), ","), "server encryption");
             if (this.IsGcmCipher(this.ClientCipherName))
             {
                 packet.ReadDefaultString();
@@ -1706,7 +1706,7 @@ namespace Asn1Codec
             }
             else
             {
-                this.ClientMacName = this.NegotiateOrThrow(this.macAlgorithms, PemEncodingHelper.SplitString(packet.ReadDefaultString(), ","), "client MAC");
+                this.ClientMacName = this.NegotiateOrThrow(this.macAlgorithms, PemEncodingHelper.SplitWithOptions(packet.ReadDefaultString(), ","), "client MAC");
             }
             if (this.IsGcmCipher(this.ServerCipherName))
             {
@@ -1715,10 +1715,10 @@ namespace Asn1Codec
             }
             else
             {
-                this.ServerMacName = this.NegotiateOrThrow(this.macAlgorithms, PemEncodingHelper.SplitString(packet.ReadDefaultString(), ","), "server MAC");
+                this.ServerMacName = this.NegotiateOrThrow(this.macAlgorithms, PemEncodingHelper.SplitWithOptions(packet.ReadDefaultString(), ","), "server MAC");
             }
-            this.ClientCompression = this.NegotiateOrThrow(this.state.names, PemEncodingHelper.SplitString(packet.ReadDefaultString(), ","), "client compression");
-            this.ServerCompression = this.NegotiateOrThrow(this.state.names, PemEncodingHelper.SplitString(packet.ReadDefaultString(), ","), "server compression");
+            this.ClientCompression = this.NegotiateOrThrow(this.state.names, PemEncodingHelper.SplitWithOptions(packet.ReadDefaultString(), ","), "client compression");
+            this.ServerCompression = this.NegotiateOrThrow(this.state.names, PemEncodingHelper.SplitWithOptions(packet.ReadDefaultString(), ","), "server compression");
             packet.ReadDefaultString();
             packet.ReadDefaultString();
             this.KeyAlgorithmMismatch = false;
@@ -1923,8 +1923,8 @@ namespace Asn1Codec
                 }
                 else
                 {
-                    string[] parts = PemEncodingHelper.SplitString(macName, "-");
-                    string hashName = PemEncodingHelper.F("", parts, 0, 2);
+                    string[] parts = PemEncodingHelper.SplitDefault(macName, "-");
+                    string hashName = PemEncodingHelper.JoinRange("", parts, 0, 2);
                     if (XmlName.AreEqual<string, string>(hashName, "hmacsha2", 812, 859))
                     {
                         if (parts.Length >= 3 && !XmlName.AreEqual<string, string>(parts[2], "256", 637, 522))
@@ -2088,8 +2088,8 @@ namespace Asn1Codec
                 }
                 else
                 {
-                    string[] parts = PemEncodingHelper.SplitString(macName, "-");
-                    string hashName = PemEncodingHelper.F("", parts, 0, 2);
+                    string[] parts = PemEncodingHelper.SplitDefault(macName, "-");
+                    string hashName = PemEncodingHelper.JoinRange("", parts, 0, 2);
                     if (XmlName.AreEqual<string, string>(hashName, "hmacsha2", 942, 985))
                     {
                         if (parts.Length >= 3 && !XmlName.AreEqual<string, string>(parts[2], "256", 585, 574))
@@ -2171,7 +2171,7 @@ namespace Asn1Codec
         {
             for (int offset = counter.Length - 4; offset > 0; offset -= 4)
             {
-                long value = PemEncodingHelper.ReadLittleEndianUnsigned(counter, offset, 4);
+                long value = PemEncodingHelper.ReadBigEndianValue(counter, offset, 4);
                 value++;
                 if (value <= 4294967295L)
                 {
@@ -2437,7 +2437,7 @@ namespace Asn1Codec
             string selected = this.NegotiateAlgorithm(local, remote);
             if (selected == null)
             {
-                throw new OpmlException(ErrorNegotiationFailed, NamespaceXmlWriter.JoinStrings(new string[] { "Could not negotiate ", description, " algorithm. Remote host supports the following algorithms: \"", PemEncodingHelper.JoinWithSeparator(remote, ","), "\"." }, 705, 'ʓ'));
+                throw new OpmlException(ErrorNegotiationFailed, NamespaceXmlWriter.JoinStrings(new string[] { "Could not negotiate ", description, " algorithm. Remote host supports the following algorithms: \"", PemEncodingHelper.JoinWithLastSeparator(remote, ","), "\"." }, 705, 'ʓ'));
             }
             this.LogMessage(NamespaceXmlWriter.JoinStrings(new string[] { "Selected ", description, " algorithm: \"", selected, "\"." }, 947, 'ϡ'));
             return selected;
@@ -2796,7 +2796,7 @@ namespace Asn1Codec
                         {
                             continue;
                         }
-                        long packetLength = (long)PemEncodingHelper.ReadInt32At(this.readBuffer, 0) + 4 + (this.IsDecryptorGcm() ? 16 : 0);
+                        long packetLength = (long)PemEncodingHelper.ReadInt32(this.readBuffer, 0) + 4 + (this.IsDecryptorGcm() ? 16 : 0);
                         if (packetLength < this.state.depth || packetLength < PacketHeaderSize || packetLength > (long)Math.Max(ReadBufferSize, this.MaxPacketSize) + ReadBufferSize)
                         {
                             throw new OpmlException(ErrorPacketVerification, TemplateFormatter.X<object, object, object>("SSH packet verification failed: invalid packet length (", (object)packetLength, ").", 867, 796));
@@ -2845,7 +2845,7 @@ namespace Asn1Codec
                     if (this.state.hmacAlgorithm != null)
                     {
                         HashInitializer.InitializeHash<HashAlgorithm>(this.state.hmacAlgorithm, 336, 300);
-                        byte[] sequence = (byte[])PemEncodingHelper.Int32ToBytes(this.state.outputCount);
+                        byte[] sequence = (byte[])PemEncodingHelper.ToBytes32(this.state.outputCount);
                         TeaSymmetricAlgorithm.TransformHashBlock<HashAlgorithm>(this.state.hmacAlgorithm, sequence, 0, sequence.Length, sequence, 0, 'å', 149);
                         TeaSymmetricAlgorithm.TransformHashBlock<HashAlgorithm>(this.state.hmacAlgorithm, this.readBuffer, 0, this.state.index, this.readBuffer, 0, 'K', 59);
                         BufferedStream.TransformData<HashAlgorithm>(this.state.hmacAlgorithm, SessionBase.EmptyBytes, 0, 0, 202, 251);
@@ -2859,7 +2859,7 @@ namespace Asn1Codec
                         }
                     }
                     this.state.outputCount++;
-                    byte[] payload = PemEncodingHelper.CopySegment(this.readBuffer, 5, this.state.index - 5 - this.readBuffer[4] - (this.IsDecryptorGcm() ? 16 : 0));
+                    byte[] payload = PemEncodingHelper.CopyRange(this.readBuffer, 5, this.state.index - 5 - this.readBuffer[4] - (this.IsDecryptorGcm() ? 16 : 0));
                     int payloadOffset = 0;
                     if (this.state.reader != null)
                     {
@@ -2896,7 +2896,7 @@ namespace Asn1Codec
                         {
                             inflated += this.state.reader.Inflate(this.state.buffer, inflated, this.state.buffer.Length - inflated);
                         } while (this.state.reader.GetAvailableOutput() > 0);
-                        payload = PemEncodingHelper.CopySegment(this.state.buffer, 0, inflated);
+                        payload = PemEncodingHelper.CopyRange(this.state.buffer, 0, inflated);
                     }
                     this.readState = ReadStateStart;
                     ByteBuffer received = new ByteBuffer(payload);
@@ -3006,7 +3006,7 @@ namespace Asn1Codec
                 while (index < paddedLength)
                 {
                     line.Append("\r\n");
-                    line.Append(PemEncodingHelper.j((long)index, 4, true));
+                    line.Append(PemEncodingHelper.LongToTextFlag((long)index, 4, true));
                     line.Append("  ");
                     printable.SetLength(0);
                     for (int column = 0; column < 16; column++, index++)
@@ -3015,7 +3015,7 @@ namespace Asn1Codec
                         if (index < length)
                         {
                             byte value = raw[start + index];
-                            line.Append(PemEncodingHelper.j((long)value, 1, true));
+                            line.Append(PemEncodingHelper.LongToTextFlag((long)value, 1, true));
                             character = (value >= 32 && value <= 126) ? (char)value : '.';
                         }
                         else
@@ -3059,7 +3059,7 @@ namespace Asn1Codec
             {
                 for (int column = 0; column < 16 && index < data.Length; column++, index++)
                 {
-                    text.Append(PemEncodingHelper.j((long)data[index], 1, true));
+                    text.Append(PemEncodingHelper.LongToTextFlag((long)data[index], 1, true));
                     text.Append(" ");
                 }
                 text.Append("\r\n");
@@ -3069,7 +3069,7 @@ namespace Asn1Codec
 
         protected internal static bool IsX509Algorithm(string algorithm)
         {
-            if (PemEncodingHelper.IsNullOrShort(algorithm))
+            if (PemEncodingHelper.IsNullOrZeroLength(algorithm))
             {
                 return false;
             }
