@@ -225,7 +225,7 @@ namespace Asn1Codec
         /// </summary>
         public static string[] BuildCipherAlgorithms()
         {
-            CryptoProviderBase2 provider = CryptoProviderBase2.GetCurrentProvider();
+            CryptoProviderBase2 provider = CryptoProviderBase2.GetDefaultProvider();
             ArrayList list = new ArrayList();
             list.Add("none");
             if (provider.IsSymmetricName("AES"))
@@ -266,7 +266,7 @@ namespace Asn1Codec
         /// </summary>
         public static string[] BuildPublicKeyAlgorithms()
         {
-            CryptoProviderBase2 provider = CryptoProviderBase2.GetCurrentProvider();
+            CryptoProviderBase2 provider = CryptoProviderBase2.GetDefaultProvider();
             ArrayList list = new ArrayList();
             // The RSA certificate and X.509 RSA names depend only on RSA support.
             if (provider.IsAsymmetricName("RSA"))
@@ -302,7 +302,7 @@ namespace Asn1Codec
         /// </summary>
         public static string[] BuildMacAlgorithms()
         {
-            CryptoProviderBase2 provider = CryptoProviderBase2.GetCurrentProvider();
+            CryptoProviderBase2 provider = CryptoProviderBase2.GetDefaultProvider();
             ArrayList list = new ArrayList();
             list.Add("none");
             if (provider.IsKeyedHashName("HMACSHA1"))
@@ -361,7 +361,7 @@ namespace Asn1Codec
         public static string GetGssMechanismName(byte[] data)
         {
             BerCodec codec = new BerCodec(data);
-            string oid = codec.ReadObjectIdString();
+            string oid = codec.ReadTaggedOidString();
             if ("1.2.840.113554.1.2.2" == oid)
             {
                 return "Kerberos";
@@ -379,7 +379,7 @@ namespace Asn1Codec
         /// </summary>
         public static string NegotiateGssMechanism(ByteBuffer packet, int mask)
         {
-            int count = packet.ReadUInt32();
+            int count = packet.ReadInt32();
             // Zero means no restriction: all mask bits are set, so Kerberos (bit 1) and NTLM (bit
             // 2) are both allowed.
             if (mask == 0)
@@ -390,8 +390,8 @@ namespace Asn1Codec
             // then does not run, and the method throws.
             for (int index = 0; index < count; index++)
             {
-                byte[] data = packet.ReadPayload();
-                string oid = new BerCodec(data).ReadObjectIdString();
+                byte[] data = packet.ReadPrefixedBytes();
+                string oid = new BerCodec(data).ReadTaggedOidString();
                 if (((mask & 1) != 0) && (oid == "1.2.840.113554.1.2.2"))
                 {
                     return "Kerberos";
@@ -418,9 +418,9 @@ namespace Asn1Codec
         private static string BuildGssKexName(string group, string hash, string oid)
         {
             BerCodec codec = new BerCodec();
-            codec.WriteObjectIdentifier(oid);
-            byte[] buffer = codec.GetEncodedBytes();
-            return ("gss-" + group + "-" + hash + "-" + PemEncodingHelper.DecodeDefaultText(PemEncodingHelper.TransformBytes(1, buffer)));
+            codec.WriteObjectId(oid);
+            byte[] buffer = codec.ToBytes();
+            return ("gss-" + group + "-" + hash + "-" + PemEncodingHelper.DecodeDefault(PemEncodingHelper.RunTransform(1, buffer)));
         }
         /// <summary>
         /// Splits on commas and passes the parts to the matching Negotiate method. The order of the

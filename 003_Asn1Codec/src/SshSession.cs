@@ -1937,7 +1937,7 @@ namespace Asn1Codec
                         }
                     }
                     this.state.macAlgorithm = null;
-                    if ((object)CryptoProviderBase2.GetCurrentProvider() is DefaultCryptoProvider2)
+                    if ((object)CryptoProviderBase2.GetDefaultProvider() is DefaultCryptoProvider2)
                     {
                         try
                         {
@@ -2005,7 +2005,7 @@ namespace Asn1Codec
                 if (Poly1305Mac.EndsWithText<string, string>(cipherName, "-ctr", 'd', 'L'))
                 {
                     cipherName = PemEncodingHelper.SubstringRange(cipherName, 0, StringLengthHelper.LengthOf<string>(cipherName, 914, 945) - 4);
-                    if ((object)CryptoProviderBase2.GetCurrentProvider() is DefaultCryptoProvider2)
+                    if ((object)CryptoProviderBase2.GetDefaultProvider() is DefaultCryptoProvider2)
                     {
                         try
                         {
@@ -2025,7 +2025,7 @@ namespace Asn1Codec
                 }
                 else
                 {
-                    if ((object)CryptoProviderBase2.GetCurrentProvider() is DefaultCryptoProvider2)
+                    if ((object)CryptoProviderBase2.GetDefaultProvider() is DefaultCryptoProvider2)
                     {
                         try
                         {
@@ -2102,7 +2102,7 @@ namespace Asn1Codec
                         }
                     }
                     this.state.hmacAlgorithm = null;
-                    if ((object)CryptoProviderBase2.GetCurrentProvider() is DefaultCryptoProvider2)
+                    if ((object)CryptoProviderBase2.GetDefaultProvider() is DefaultCryptoProvider2)
                     {
                         try
                         {
