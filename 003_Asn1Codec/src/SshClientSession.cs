@@ -764,12 +764,12 @@ namespace Asn1Codec
 			return SshSession.FindCommonAlgorithm(clientAlgorithms, serverAlgorithms);
 		}
 
-		public override void SetSessionId(BigNumber2 value)
+		public override void SetSessionId(BigNumber value)
 		{
 			base.SessionIdValue = value;
 		}
 
-		public override void SetKeySet(BigNumber2 value)
+		public override void SetKeySet(BigNumber value)
 		{
 			RemoteCookie = value;
 		}
@@ -799,11 +799,11 @@ namespace Asn1Codec
 				{
 					throw new OpmlException(SshClientSession.KexEcdhFailed, "Cannot compute ECDH shared secret.");
 				}
-				LocalCookie = new BigNumber2(1, secret);
+				LocalCookie = new BigNumber(1, secret);
 			}
 			else
 			{
-				LocalCookie = RemoteCookie.ModPow(base.LocalExchangeValue, DhPrime);
+				LocalCookie = RemoteCookie.modPow(base.LocalExchangeValue, DhPrime);
 			}
 		}
 
@@ -886,7 +886,7 @@ namespace Asn1Codec
 					ExchangeHashAlgorithm = CryptoHelper.CreateHashAlgorithm("SHA512");
 				}
 				base.Keys = agreement.GenerateKeyPair(true);
-				base.SessionIdValue = new BigNumber2(AgreementCalculator.EncodePoint(false, base.Keys.PublicX, base.Keys.PublicY));
+				base.SessionIdValue = new BigNumber(1, AgreementCalculator.EncodePoint(false, base.Keys.PublicX, base.Keys.PublicY));
 				packet.WriteByteArray(base.SessionIdValue.ToByteArray());
 				WritePacket(packet, true);
 			}
@@ -898,8 +898,8 @@ namespace Asn1Codec
 
 		protected internal void HandleDhGroupReply(ByteBuffer packet)
 		{
-			DhPrime = new BigNumber2(1, packet.ReadPrefixedBytes());
-			DhGenerator = new BigNumber2(1, packet.ReadPrefixedBytes());
+			DhPrime = new BigNumber(1, packet.ReadPrefixedBytes());
+			DhGenerator = new BigNumber(1, packet.ReadPrefixedBytes());
 			int bits = DhPrime.BitLength();
 			try
 			{
@@ -916,7 +916,7 @@ namespace Asn1Codec
 			{
 				throw new OpmlException(KexGroupFailed, "Cannot set diffie-hellman group: " + OpmlException.GetErrorText(ex));
 			}
-			SetLocalExchangeValue(new BigNumber2(CryptoHelper.GenerateRandomBytes(bits / 8)));
+			SetLocalExchangeValue(new BigNumber(1, CryptoHelper.GenerateRandomBytes(bits / 8)));
 			this.LogMessage("Sending Diffie-Hellman group exchange init message. Server selected safe prime with order of " + bits + " bits.");
 			packet = SshSession.CreatePacket(32);
 			packet.WriteByteArray(base.SessionIdValue.ToByteArray());
@@ -1007,7 +1007,7 @@ namespace Asn1Codec
 				this.LogMessage("Verified server's host key matched original.");
 			}
 
-			SetKeySet(new BigNumber2(1, packet.ReadPrefixedBytes()));
+			SetKeySet(new BigNumber(1, packet.ReadPrefixedBytes()));
 			byte[] signature = packet.ReadPrefixedBytes();
 			ComputeExchangeHash();
 			string signatureAlgorithm = HostKeyAlgorithm == "ssh-rsa-cert-v01@openssh.com" ? "ssh-rsa" : HostKeyAlgorithm;

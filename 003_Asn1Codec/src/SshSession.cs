@@ -83,13 +83,13 @@ namespace Asn1Codec
         private string[] publicKeyAlgorithms;
         private string[] cipherAlgorithms;
         private string[] macAlgorithms;
-        protected internal BigNumber2 DhPrime;
-        protected internal BigNumber2 DhGenerator;
-        protected internal BigNumber2 LocalExchangeValue;
-        protected internal BigNumber2 LocalCookie;
-        protected internal BigNumber2 SessionIdValue;
-        protected internal BigNumber2 RemoteCookie;
-        protected internal BigNumber2 ExtraValue;
+        protected internal BigNumber DhPrime;
+        protected internal BigNumber DhGenerator;
+        protected internal BigNumber LocalExchangeValue;
+        protected internal BigNumber LocalCookie;
+        protected internal BigNumber SessionIdValue;
+        protected internal BigNumber RemoteCookie;
+        protected internal BigNumber ExtraValue;
         protected internal int GexPreferredBits;
         protected internal int GexMinBits;
         protected internal int GexMaxBits;
@@ -140,8 +140,8 @@ namespace Asn1Codec
         internal string SocksProxyUser;
         private XmlTransform.CryptoState state;
 
-        public abstract void SetSessionId(BigNumber2 value);
-        public abstract void SetKeySet(BigNumber2 value);
+        public abstract void SetSessionId(BigNumber value);
+        public abstract void SetKeySet(BigNumber value);
         public abstract void SetServerVersion(string version);
         public abstract void SetClientVersion(string version);
         public abstract string GetClientVersion();
@@ -1220,13 +1220,13 @@ namespace Asn1Codec
             return CryptoHelper.VerifySignature(keyParameters, rawSignature, data, hashName);
         }
 
-        private static byte[] ToUnsignedBytes(BigNumber2 value)
+        private static byte[] ToUnsignedBytes(BigNumber value)
         {
             if (value == null)
             {
                 return null;
             }
-            byte[] bytes = value.q();
+            byte[] bytes = value.ToByteArray();
             if (bytes[0] == 0)
             {
                 bytes = PemEncodingHelper.CopyRange(bytes, 1, bytes.Length - 1);
@@ -1277,7 +1277,7 @@ namespace Asn1Codec
                         rsa.P = ToUnsignedBytes(crtKey.n());
                         rsa.Q = ToUnsignedBytes(crtKey.M());
                         rsa.DP = ToUnsignedBytes(crtKey.B());
-                        rsa.DQ = ToUnsignedBytes(crtKey.q());
+                        rsa.DQ = ToUnsignedBytes(crtKey.ToByteArray());
                         rsa.InverseQ = ToUnsignedBytes(crtKey.w());
                     }
                 }
@@ -1630,29 +1630,29 @@ namespace Asn1Codec
             this.ServerHostKeyBlob = blob;
         }
 
-        public BigNumber2 GetRemoteCookie()
+        public BigNumber GetRemoteCookie()
         {
             return this.SessionIdValue;
         }
 
-        public BigNumber2 GetLocalCookie()
+        public BigNumber GetLocalCookie()
         {
             return this.RemoteCookie;
         }
 
-        public BigNumber2 GetLocalCookieAlt()
+        public BigNumber GetLocalCookieAlt()
         {
             return this.LocalCookie;
         }
 
         public void SetRemoteExchangeValue(string hexValue)
         {
-            this.SetLocalExchangeValue(new BigNumber2(hexValue, 16));
+            this.SetLocalExchangeValue(new BigNumber(hexValue, 16));
         }
 
         public string GetPendingString()
         {
-            return this.LocalExchangeValue != null ? this.LocalExchangeValue.qy(16) : "";
+            return this.LocalExchangeValue != null ? this.LocalExchangeValue.ToRadixString(16) : "";
         }
 
         public void InitDhGroup()
@@ -1662,15 +1662,15 @@ namespace Asn1Codec
             {
                 if (XmlName.AreEqual<string, string>(this.KexAlgorithm, SshAlgorithms.KexGroup1Sha1, 555, 604))
                 {
-                    this.DhPrime = new BigNumber2("FFFFFFFFFFFFFFFFC90FDAA22168C234C4C6628B80DC1CD129024E088A67CC74020BBEA63B139B22514A08798E3404DDEF9519B3CD3A431B302B0A6DF25F14374FE1356D6D51C245E485B576625E7EC6F44C42E9A637ED6B0BFF5CB6F406B7EDEE386BFB5A899FA5AE9F24117C4B1FE649286651ECE65381FFFFFFFFFFFFFFFF", 16);
-                    this.DhGenerator = new BigNumber2("2", 10);
+                    this.DhPrime = new BigNumber("FFFFFFFFFFFFFFFFC90FDAA22168C234C4C6628B80DC1CD129024E088A67CC74020BBEA63B139B22514A08798E3404DDEF9519B3CD3A431B302B0A6DF25F14374FE1356D6D51C245E485B576625E7EC6F44C42E9A637ED6B0BFF5CB6F406B7EDEE386BFB5A899FA5AE9F24117C4B1FE649286651ECE65381FFFFFFFFFFFFFFFF", 16);
+                    this.DhGenerator = new BigNumber("2", 10);
                     bits = 1024;
                     this.ExchangeHashAlgorithm = CryptoHelper.CreateHashAlgorithm("SHA1");
                 }
                 else if (XmlName.AreEqual<string, string>(this.KexAlgorithm, SshAlgorithms.KexGroup14Sha1, 812, 859))
                 {
-                    this.DhPrime = new BigNumber2("FFFFFFFFFFFFFFFFC90FDAA22168C234C4C6628B80DC1CD129024E088A67CC74020BBEA63B139B22514A08798E3404DDEF9519B3CD3A431B302B0A6DF25F14374FE1356D6D51C245E485B576625E7EC6F44C42E9A637ED6B0BFF5CB6F406B7EDEE386BFB5A899FA5AE9F24117C4B1FE649286651ECE45B3DC2007CB8A163BF0598DA48361C55D39A69163FA8FD24CF5F83655D23DCA3AD961C62F356208552BB9ED529077096966D670C354E4ABC9804F1746C08CA18217C32905E462E36CE3BE39E772C180E86039B2783A2EC07A28FB5C55DF06F4C52C9DE2BCBF6955817183995497CEA956AE515D2261898FA051015728E5A8AACAA68FFFFFFFFFFFFFFFF", 16);
-                    this.DhGenerator = new BigNumber2("2", 10);
+                    this.DhPrime = new BigNumber("FFFFFFFFFFFFFFFFC90FDAA22168C234C4C6628B80DC1CD129024E088A67CC74020BBEA63B139B22514A08798E3404DDEF9519B3CD3A431B302B0A6DF25F14374FE1356D6D51C245E485B576625E7EC6F44C42E9A637ED6B0BFF5CB6F406B7EDEE386BFB5A899FA5AE9F24117C4B1FE649286651ECE45B3DC2007CB8A163BF0598DA48361C55D39A69163FA8FD24CF5F83655D23DCA3AD961C62F356208552BB9ED529077096966D670C354E4ABC9804F1746C08CA18217C32905E462E36CE3BE39E772C180E86039B2783A2EC07A28FB5C55DF06F4C52C9DE2BCBF6955817183995497CEA956AE515D2261898FA051015728E5A8AACAA68FFFFFFFFFFFFFFFF", 16);
+                    this.DhGenerator = new BigNumber("2", 10);
                     bits = 2048;
                     this.ExchangeHashAlgorithm = CryptoHelper.CreateHashAlgorithm("SHA1");
                 }
@@ -1679,13 +1679,13 @@ namespace Asn1Codec
             {
                 throw new OpmlException(ErrorKeyGeneration, AtomFeed.ConcatValues<string, string>("Cannot generate X: ", OpmlException.GetErrorText(ex), 902, 959));
             }
-            this.SetLocalExchangeValue(new BigNumber2(CryptoHelper.GenerateRandomBytes(bits / 8)));
+            this.SetLocalExchangeValue(new BigNumber(1, CryptoHelper.GenerateRandomBytes(bits / 8)));
         }
 
-        public void SetLocalExchangeValue(BigNumber2 value)
+        public void SetLocalExchangeValue(BigNumber value)
         {
             this.LocalExchangeValue = value;
-            this.SetSessionId(this.DhGenerator.K(this.LocalExchangeValue, this.DhPrime));
+            this.SetSessionId(this.DhGenerator.modPow(this.LocalExchangeValue, this.DhPrime));
         }
 
         protected internal virtual void ReadAlgorithmList(ByteBuffer packet)
@@ -1801,17 +1801,17 @@ namespace Asn1Codec
                 {
                     buffer.WriteInt32(this.GexMaxBits);
                 }
-                buffer.WriteByteArray(this.DhPrime.q());
-                buffer.WriteByteArray(this.DhGenerator.q());
-                buffer.WriteByteArray(this.SessionIdValue.q());
-                buffer.WriteByteArray(this.RemoteCookie.q());
-                buffer.WriteByteArray(this.LocalCookie.q());
+                buffer.WriteByteArray(this.DhPrime.ToByteArray());
+                buffer.WriteByteArray(this.DhGenerator.ToByteArray());
+                buffer.WriteByteArray(this.SessionIdValue.ToByteArray());
+                buffer.WriteByteArray(this.RemoteCookie.ToByteArray());
+                buffer.WriteByteArray(this.LocalCookie.ToByteArray());
             }
             else
             {
-                buffer.WriteByteArray(this.SessionIdValue.q());
-                buffer.WriteByteArray(this.RemoteCookie.q());
-                buffer.WriteByteArray(this.LocalCookie.q());
+                buffer.WriteByteArray(this.SessionIdValue.ToByteArray());
+                buffer.WriteByteArray(this.RemoteCookie.ToByteArray());
+                buffer.WriteByteArray(this.LocalCookie.ToByteArray());
             }
             try
             {
@@ -1872,7 +1872,7 @@ namespace Asn1Codec
             {
                 byte[] key = new byte[length];
                 byte[] hash = this.GetSessionId();
-                byte[] secret = this.LocalCookie.q();
+                byte[] secret = this.LocalCookie.ToByteArray();
                 ByteBuffer buffer = new ByteBuffer();
                 buffer.WriteByteArray(secret);
                 buffer.WriteBytes(hash);
@@ -2199,8 +2199,8 @@ namespace Asn1Codec
             {
                 RSAParameters rsa = (RSAParameters)keyParameters;
                 blob.WriteString("ssh-rsa");
-                blob.WriteByteArray(new BigNumber2(1, rsa.Exponent).q());
-                blob.WriteByteArray(new BigNumber2(1, rsa.Modulus).q());
+                blob.WriteByteArray(new BigNumber(1, rsa.Exponent).ToByteArray());
+                blob.WriteByteArray(new BigNumber(1, rsa.Modulus).ToByteArray());
             }
             else if (keyParameters is EccParameters)
             {
@@ -2210,10 +2210,10 @@ namespace Asn1Codec
             {
                 DSAParameters dsa = (DSAParameters)keyParameters;
                 blob.WriteString("");
-                blob.WriteByteArray(new BigNumber2(1, dsa.P).q());
-                blob.WriteByteArray(new BigNumber2(1, dsa.Q).q());
-                blob.WriteByteArray(new BigNumber2(1, dsa.G).q());
-                blob.WriteByteArray(new BigNumber2(1, dsa.Y).q());
+                blob.WriteByteArray(new BigNumber(1, dsa.P).ToByteArray());
+                blob.WriteByteArray(new BigNumber(1, dsa.Q).ToByteArray());
+                blob.WriteByteArray(new BigNumber(1, dsa.G).ToByteArray());
+                blob.WriteByteArray(new BigNumber(1, dsa.Y).ToByteArray());
             }
             return blob.ToArray();
         }
