@@ -20,7 +20,7 @@ namespace Asn1Codec
             holder.Sequence = sink as ByteLookupTablesB;
         }
 
-        protected internal override void SendData(byte[] data, string text1, string text2, string text3, string text4, string text5, bool[] flags)
+        protected internal override void OnHostKeyPrompt(byte[] data, string text1, string text2, string text3, string text4, string text5, bool[] flags)
         {
             bool hasTarget = holder.Sequence != null;
             if (hasTarget)
@@ -29,7 +29,7 @@ namespace Asn1Codec
             }
         }
 
-        protected internal override void SendNotice(string message)
+        protected internal override void LogMessage(string message)
         {
             bool hasTarget = holder.Sequence != null;
             if (hasTarget)
@@ -38,7 +38,7 @@ namespace Asn1Codec
             }
         }
 
-        protected internal override void SendRequest(string text1, string text2, string text3, string[] items, bool flag)
+        protected internal override void OnKeyboardPrompt(string text1, string text2, string text3, string[] items, bool flag)
         {
             bool hasTarget = holder.Sequence != null;
             if (hasTarget)
@@ -47,7 +47,7 @@ namespace Asn1Codec
             }
         }
 
-        protected internal override void SendStatus(string name, int value1, int value2, int value3, int value4, int value5, int value6, int value7, bool[] flags)
+        protected internal override void OnReconnectAttempt(string name, int value1, int value2, int value3, int value4, int value5, int value6, int value7, bool[] flags)
         {
             bool hasTarget = holder.Sequence != null;
             if (hasTarget)
@@ -56,11 +56,11 @@ namespace Asn1Codec
             }
         }
 
-        public override void FireConnected(int code, string description)
+        public override void RaiseConnectionError(int code, string description)
         {
             // The base handler runs first in every Fire method, so it still runs when no target is
             // set.
-            base.FireConnected(code, description);
+            base.RaiseConnectionError(code, description);
             bool hasTarget = holder.Sequence != null;
             if (hasTarget)
             {
@@ -76,9 +76,9 @@ namespace Asn1Codec
             }
         }
 
-        public override void FireConnectionStatus(string connectionEvent, int statusCode, string description, string connectionInfo)
+        public override void RaiseStatus(string connectionEvent, int statusCode, string description, string connectionInfo)
         {
-            base.FireConnectionStatus(connectionEvent, statusCode, description, connectionInfo);
+            base.RaiseStatus(connectionEvent, statusCode, description, connectionInfo);
             bool hasTarget = holder.Sequence != null;
             if (hasTarget)
             {
@@ -90,9 +90,9 @@ namespace Asn1Codec
             }
         }
 
-        public override void FireDisconnected(int code, string description)
+        public override void RaiseClosed(int code, string description)
         {
-            base.FireDisconnected(code, description);
+            base.RaiseClosed(code, description);
             bool hasTarget = holder.Sequence != null;
             if (hasTarget)
             {
@@ -104,9 +104,9 @@ namespace Asn1Codec
             }
         }
 
-        public override void FireError(int code, string description)
+        public override void OnErrorReported(int code, string description)
         {
-            base.FireError(code, description);
+            base.OnErrorReported(code, description);
             bool hasTarget = holder.Sequence != null;
             if (hasTarget)
             {

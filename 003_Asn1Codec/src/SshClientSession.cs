@@ -566,7 +566,7 @@ namespace Asn1Codec
 			}
 			else if (setting.MatchesKey("UpdateTerminalSize") && !setting.IsFlagOnly())
 			{
-				string[] parts = PemEncodingHelper.SplitWithOptions(setting.GetValue(), ",");
+				string[] parts = PemEncodingHelper.SplitDefault(setting.GetValue(), ",");
 				if (parts.Length == 4)
 				{
 					UpdateTerminalSize(GetChannel(parts[0]), (int)PemEncodingHelper.ParseLong(parts[1]), (int)PemEncodingHelper.ParseLong(parts[2]), CompareStrings(parts[3], "true") == 0);
@@ -1108,7 +1108,7 @@ namespace Asn1Codec
 
 			while (GetMessageType(response) != 52)
 			{
-				string[] available = PemEncodingHelper.SplitWithOptions(methods, ",");
+				string[] available = PemEncodingHelper.SplitDefault(methods, ",");
 				string method = "Anonymous";
 				request = SshSession.CreatePacket(50);
 				request.WriteEncodedString(userName, "UTF-8");
