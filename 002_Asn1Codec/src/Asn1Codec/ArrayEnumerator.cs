@@ -51,7 +51,7 @@ namespace Asn1Codec {
     }
   }
 
-  internal sealed class StringTokenizer : ArrayEnumerator {
+  internal sealed partial class StringTokenizer : ArrayEnumerator {
     private int currentPosition;
 
     private int newPosition;

@@ -142,7 +142,7 @@ namespace Asn1Codec
      *  @brief The symmetric algorithm for the TEA block cipher, with a 128-bit key
      *  and a 64-bit block.
      */
-    internal class TeaSymmetricAlgorithm : SymmetricCipherBase
+    internal partial class TeaSymmetricAlgorithm : SymmetricCipherBase
     {
         private ProviderLimits.ValueHolder rounds;
         public TeaSymmetricAlgorithm()

@@ -6,7 +6,7 @@ namespace Asn1Codec
     /// <summary>
     /// Holds two strings and a count; the count defaults to 2 and is reset to 2 by clearing.
     /// </summary>
-    internal sealed class StringPair : KeyBase
+    internal sealed partial class StringPair : KeyBase
     {
         private XNa.StringPairState state;
 

@@ -85,7 +85,7 @@ namespace Asn1Codec {
 			return parameter.Value;
 		}
 	}
-	internal sealed class BufferedStream : StreamAdapter {
+	internal sealed partial class BufferedStream : StreamAdapter {
 		private byte[] buffer;
 		internal BufferedStream(StreamAdapter inner) : this(inner, 1024) {
 		}

@@ -3,7 +3,7 @@ namespace Asn1Codec
     /// <summary>
     /// Holds one editable text value; a new instance starts with empty text.
     /// </summary>
-    internal sealed class TextValue2 : KeyBase
+    internal sealed partial class TextValue2 : KeyBase
     {
         private string text;
 

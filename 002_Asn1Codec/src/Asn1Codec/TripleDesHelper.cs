@@ -6,7 +6,7 @@ namespace Asn1Codec
     /// <summary>
     /// Triple DES helpers with PKCS7 padding; unlike RC2 they have no FIPS-mode check.
     /// </summary>
-    internal sealed class TripleDesHelper
+    internal sealed partial class TripleDesHelper
     {
         public static byte[] EncryptTripleDes(byte[] data, byte[] key, byte[] iv)
         {

@@ -7,7 +7,7 @@ namespace Asn1Codec
 	/// <summary>
 	/// Represents a qualified XML name with its prefix and namespace.
 	/// </summary>
-	internal sealed class XmlName
+	internal sealed partial class XmlName
 	{
 		public string LocalName;
 		public string Prefix;
