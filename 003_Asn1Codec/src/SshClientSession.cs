@@ -779,17 +779,17 @@ namespace Asn1Codec
 			if (SshAlgorithms.IsEcdhKex(base.KexAlgorithm))
 			{
 				byte[] secret = null;
-				KeyData peerKey = new KeyData();
+				EccParameters peerKey = new EccParameters();
 				int length = (RemoteCookie.ToByteArray().Length - 1) / 2;
 				byte[] x = new byte[length];
 				byte[] y = new byte[length];
 				AgreementCalculator.SplitPoint(RemoteCookie.ToByteArray(), ref x, ref y);
-				peerKey.PublicX = x;
-				peerKey.PublicY = y;
-				peerKey.CurveId = base.Keys.CurveId;
+				peerKey.PointX = x;
+				peerKey.PointY = y;
+				peerKey.CurveType = base.Keys.CurveType;
 				try
 				{
-					secret = AgreementCalculator.ComputeSharedSecret(base.Keys.PrivateKey, peerKey, false);
+					secret = AgreementCalculator.ComputeSharedSecret(base.Keys.PrivateScalar, peerKey, false);
 				}
 				catch (Exception ex)
 				{
@@ -886,7 +886,7 @@ namespace Asn1Codec
 					ExchangeHashAlgorithm = CryptoHelper.CreateHashAlgorithm("SHA512");
 				}
 				base.Keys = agreement.GenerateKeyPair(true);
-				base.SessionIdValue = new BigNumber(1, AgreementCalculator.EncodePoint(false, base.Keys.PublicX, base.Keys.PublicY));
+				base.SessionIdValue = new BigNumber(1, AgreementCalculator.EncodePoint(false, base.Keys.PointX, base.Keys.PointY));
 				packet.WriteByteArray(base.SessionIdValue.ToByteArray());
 				WritePacket(packet, true);
 			}

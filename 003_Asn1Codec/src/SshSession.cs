@@ -43,6 +43,7 @@ namespace Asn1Codec
         private const int GcmTagLength = 16;
         private const int DefaultBlockSize = 8;
         private const int DefaultPacketSize = 32768;
+        private const int MillisecondsPerSecond = 1000;
         private const int MinPaddingLength = 4;
         private const int ReadStateStart = 0;
         private const int ReadStateHeader = 1;
@@ -619,7 +620,7 @@ namespace Asn1Codec
             {
                 IEnumerator keys = (IEnumerator)HashtableUtil.X(this.Channels);
                 EntryList idleChannels = new EntryList();
-                long now = ArrayCopier.P();
+                long now = ArrayCopier2.x();
                 while (keys.MoveNext())
                 {
                     object channel = HashtableUtil.d(this.Channels, keys.Current);
@@ -644,11 +645,11 @@ namespace Asn1Codec
 
         private void SendKeepAlive()
         {
-            if (this.sendingKeepAlive || !(ArrayCopier.P() > this.NextKeepAliveTicks))
+            if (this.sendingKeepAlive || !(ArrayCopier2.x() > this.NextKeepAliveTicks))
             {
                 return;
             }
-            this.NextKeepAliveTicks = ArrayCopier.P() + this.GetKeepAliveInterval() * 1000;
+            this.NextKeepAliveTicks = ArrayCopier2.x() + this.GetKeepAliveInterval() * 1000;
             this.sendingKeepAlive = true;
             this.KeepAliveCount++;
             try
@@ -1036,7 +1037,7 @@ namespace Asn1Codec
                     {
                         packet.CopyWithPadding(5, length - 5, output, 5);
                     }
-                    CryptoHelper.FillRandomRange(output, total - padding - 16, padding);
+                    CryptoHelper.FillRandom(output, total - padding - 16, padding);
                     ((StringFinder)this.state.transform).A(this.WriteIv, output, 0, output.Length, output, 0);
                 }
                 else
@@ -1054,7 +1055,7 @@ namespace Asn1Codec
                     {
                         packet.CopyWithPadding(5, length - 5, output, 5);
                     }
-                    CryptoHelper.FillRandomRange(output, total - padding, padding);
+                    CryptoHelper.FillRandom(output, total - padding, padding);
                     if (this.state.macAlgorithm != null)
                     {
                         HashInitializer.InitializeHash<HashAlgorithm>(this.state.macAlgorithm, 116, 8);
@@ -1199,22 +1200,22 @@ namespace Asn1Codec
             if (keyParameters is EccParameters)
             {
                 EccParameters ecKey = (EccParameters)keyParameters;
-                if (ecKey.S == 0)
+                if (ecKey.CurveType == 0)
                 {
                     hashName = "SHA256";
                 }
-                else if (ecKey.S == 1)
+                else if (ecKey.CurveType == 1)
                 {
                     hashName = "SHA384";
                 }
-                else if (ecKey.S == 2)
+                else if (ecKey.CurveType == 2)
                 {
                     hashName = "SHA521";
                 }
                 ByteBuffer signatureReader = new ByteBuffer(rawSignature);
                 ByteBuffer3 encoded = new ByteBuffer3();
-                encoded.K(CryptoEngine.i(signatureReader.ReadPrefixedBytes(), CryptoEngine.a(ecKey.S)));
-                encoded.K(CryptoEngine.i(signatureReader.ReadPrefixedBytes(), CryptoEngine.a(ecKey.S)));
+                encoded.K(CryptoEngine.i(signatureReader.ReadPrefixedBytes(), CryptoEngine.a(ecKey.CurveType)));
+                encoded.K(CryptoEngine.i(signatureReader.ReadPrefixedBytes(), CryptoEngine.a(ecKey.CurveType)));
                 rawSignature = encoded.r();
             }
             return CryptoHelper.VerifySignature(keyParameters, rawSignature, data, hashName);
@@ -1345,26 +1346,26 @@ namespace Asn1Codec
                     if (keyParameters is EccParameters)
                     {
                         EccParameters ecKey = (EccParameters)keyParameters;
-                        if (ecKey.S == 0)
+                        if (ecKey.CurveType == 0)
                         {
                             hashName = "SHA256";
                         }
-                        else if (ecKey.S == 1)
+                        else if (ecKey.CurveType == 1)
                         {
                             hashName = "SHA384";
                         }
-                        else if (ecKey.S == 2)
+                        else if (ecKey.CurveType == 2)
                         {
                             hashName = "SHA521";
                         }
                     }
-                    signature = CryptoHelper.SignWithAlgorithm(keyParameters, data, hashName);
+                    signature = CryptoHelper.SignData(keyParameters, data, hashName);
                     if (keyParameters is EccParameters)
                     {
                         ByteBuffer encoded = new ByteBuffer();
                         int half = signature.Length / 2;
-                        encoded.WriteByteArray(CryptoHelper.PrependSignByte(PemEncodingHelper.CopyRange(signature, 0, half)));
-                        encoded.WriteByteArray(CryptoHelper.PrependSignByte(PemEncodingHelper.CopyRange(signature, half, half)));
+                        encoded.WriteByteArray(CryptoHelper.AddLeadingZero(PemEncodingHelper.CopyRange(signature, 0, half)));
+                        encoded.WriteByteArray(CryptoHelper.AddLeadingZero(PemEncodingHelper.CopyRange(signature, half, half)));
                         signature = encoded.ToArray();
                     }
                 }
@@ -1395,15 +1396,15 @@ namespace Asn1Codec
                 else if (keyParameters is EccParameters)
                 {
                     EccParameters ecKey = (EccParameters)keyParameters;
-                    if (ecKey.S == 0)
+                    if (ecKey.CurveType == 0)
                     {
                         keyType = "ecdsa-sha2-nistp256";
                     }
-                    else if (ecKey.S == 1)
+                    else if (ecKey.CurveType == 1)
                     {
                         keyType = "ecdsa-sha2-nistp384";
                     }
-                    else if (ecKey.S == 2)
+                    else if (ecKey.CurveType == 2)
                     {
                         keyType = "ecdsa-sha2-nistp521";
                     }
@@ -1446,7 +1447,7 @@ namespace Asn1Codec
                     channel.i(chunk);
                     if (channel.K() > 0)
                     {
-                        channel.X(ArrayCopier.P() + channel.K() * g);
+                        channel.X(ArrayCopier2.x() + channel.K() * MillisecondsPerSecond);
                     }
                     sent += chunk;
                 }
@@ -1941,7 +1942,7 @@ namespace Asn1Codec
                     {
                         try
                         {
-                            this.state.macAlgorithm = CryptoHelper.CreateKeyedHashAlgorithmScoped(hashName, true) as KeyedHashAlgorithm;
+                            this.state.macAlgorithm = CryptoHelper.CreateKeyedHashAlgorithmChecked(hashName, true) as KeyedHashAlgorithm;
                         }
                         catch (Exception)
                         {
@@ -1951,7 +1952,7 @@ namespace Asn1Codec
                     {
                         this.state.macAlgorithm = CryptoHelper.CreateKeyedHashAlgorithm(hashName) as KeyedHashAlgorithm;
                     }
-                    CryptoHelper.SetHashKey(this.state.macAlgorithm, macKey);
+                    CryptoHelper.SetHmacKey(this.state.macAlgorithm, macKey);
                     this.OutMacLength = CryptoHelper.GetHashSize(this.state.macAlgorithm);
                     int truncated = nsoftware.core.CHTTPContextWrapper.IndexOfString<string, string>(macName, "-96", 464, 'ǻ');
                     if (truncated > -1)
@@ -2009,7 +2010,7 @@ namespace Asn1Codec
                     {
                         try
                         {
-                            algorithm = CryptoHelper.CreateSymmetricAlgorithmScoped(cipherName, true) as SymmetricAlgorithm;
+                            algorithm = CryptoHelper.CreateSymmetricAlgorithmChecked(cipherName, true) as SymmetricAlgorithm;
                         }
                         catch (Exception)
                         {
@@ -2029,7 +2030,7 @@ namespace Asn1Codec
                     {
                         try
                         {
-                            algorithm = CryptoHelper.CreateSymmetricAlgorithmScoped(cipherName, true) as SymmetricAlgorithm;
+                            algorithm = CryptoHelper.CreateSymmetricAlgorithmChecked(cipherName, true) as SymmetricAlgorithm;
                         }
                         catch (Exception)
                         {
@@ -2041,7 +2042,7 @@ namespace Asn1Codec
                     }
                     CryptoHelper.SetCipherMode(algorithm, CipherMode.CBC);
                 }
-                CryptoHelper.SetPaddingMode(algorithm, PaddingMode.None);
+                CryptoHelper.SetPadding(algorithm, PaddingMode.None);
                 if (direction == 0)
                 {
                     if (counterMode)
@@ -2106,7 +2107,7 @@ namespace Asn1Codec
                     {
                         try
                         {
-                            this.state.hmacAlgorithm = CryptoHelper.CreateKeyedHashAlgorithmScoped(hashName, true) as KeyedHashAlgorithm;
+                            this.state.hmacAlgorithm = CryptoHelper.CreateKeyedHashAlgorithmChecked(hashName, true) as KeyedHashAlgorithm;
                         }
                         catch (Exception)
                         {
@@ -2116,7 +2117,7 @@ namespace Asn1Codec
                     {
                         this.state.hmacAlgorithm = CryptoHelper.CreateKeyedHashAlgorithm(hashName) as KeyedHashAlgorithm;
                     }
-                    CryptoHelper.SetHashKey(this.state.hmacAlgorithm, macKey);
+                    CryptoHelper.SetHmacKey(this.state.hmacAlgorithm, macKey);
                     this.InMacLength = CryptoHelper.GetHashSize(this.state.hmacAlgorithm);
                     int truncated = nsoftware.core.CHTTPContextWrapper.IndexOfString<string, string>(macName, "-96", 979, 'ϸ');
                     if (truncated > -1)
@@ -2279,7 +2280,7 @@ namespace Asn1Codec
                     {
                         break;
                     }
-                    channel.r(reply.ReadInt32(), reply.yf(4), reply.ReadInt32());
+                    channel.r(reply.ReadInt32(), reply.ReadSized(4), reply.ReadInt32());
                     this.LogMessage(NamespaceXmlWriter.JoinStrings(new string[] { "Successfully opened \"", channel.X(), "\" channel [", channel.W(), "]." }, 358, 'Ĵ'));
                     this.OnChannelClosed(channel);
                     break;
@@ -2334,7 +2335,7 @@ namespace Asn1Codec
             int senderChannel = packet.ReadInt32();
             long initialWindow = packet.ReadInt32();
             int maxPacket = packet.ReadInt32();
-            byte[] extraData = (byte[])packet.H(packet.GetPosition(), packet.GetWrittenLength() - packet.GetPosition());
+            byte[] extraData = (byte[])packet.GetBytes(packet.GetPosition(), packet.GetWrittenLength() - packet.GetPosition());
             bool[] accepted = new bool[1];
             this.OnSignature(NumberBlock.JoinPair<object, object>("", (object)index, 772, 833), channelType, extraData, accepted);
             if (!accepted[0])
@@ -2471,7 +2472,7 @@ namespace Asn1Codec
         protected internal virtual bool HandleUserAuthMessage(ByteBuffer packet)
         {
             ArmorStates channel = null;
-            this.NextKeepAliveTicks = ArrayCopier.P() + this.GetKeepAliveInterval() * 1000;
+            this.NextKeepAliveTicks = ArrayCopier2.x() + this.GetKeepAliveInterval() * 1000;
             this.KeepAliveCount = 0;
             if (this.KeyRenegotiating && GetMessageType(packet) == 20)
             {
@@ -2558,7 +2559,7 @@ namespace Asn1Codec
                         {
                             channel = this.GetChannel(NumberBlock.JoinPair<object, object>((object)this.NextChannelIndex, "", 856, 797));
                             channel.m(this.GetDefaultChannelIdleTimeout());
-                            channel.X(ArrayCopier.P() + channel.K() * g);
+                            channel.X(ArrayCopier2.x() + channel.K() * MillisecondsPerSecond);
                         }
                         catch (OpmlException ex)
                         {
@@ -2588,7 +2589,7 @@ namespace Asn1Codec
                     {
                         if (channel.K() > 0)
                         {
-                            channel.X(ArrayCopier.P() + channel.K() * g);
+                            channel.X(ArrayCopier2.x() + channel.K() * MillisecondsPerSecond);
                         }
                         if (channel.j() > 0)
                         {
