@@ -1192,8 +1192,8 @@ namespace Asn1Codec
 						for (int i = 0; i < mechanisms.Length; i++)
 						{
 							BerCodec oid = new BerCodec();
-							oid.WriteObjectIdentifier(mechanisms[i]);
-							request.WriteByteArray(oid.GetEncodedBytes());
+							oid.WriteObjectId(mechanisms[i]);
+							request.WriteByteArray(oid.ToBytes());
 						}
 						response = SendAndWait(request, new byte[] { 60, 51 });
 						if (GetMessageType(response) == 60)

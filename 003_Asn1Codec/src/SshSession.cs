@@ -1694,12 +1694,12 @@ namespace Asn1Codec
             this.LogMessage("Reading remote enabled algorithm list.");
             this.SetServerKexInit(packet.ToArray());
             packet.ReadBytes(16);
-            string[] remoteKex = PemEncodingHelper.SplitWithOptions(packet.ReadDefaultString(), ",");
-            string[] remoteHostKey = PemEncodingHelper.SplitWithOptions(packet.ReadDefaultString(), ",");
+            string[] remoteKex = PemEncodingHelper.SplitDefault(packet.ReadDefaultString(), ",");
+            string[] remoteHostKey = PemEncodingHelper.SplitDefault(packet.ReadDefaultString(), ",");
             this.KexAlgorithm = this.NegotiateOrThrow(this.kexAlgorithms, remoteKex, "key exchange");
             this.HostKeyAlgorithm = this.NegotiateOrThrow(this.publicKeyAlgorithms, remoteHostKey, "server host key");
-            this.ClientCipherName = this.NegotiateOrThrow(this.cipherAlgorithms, PemEncodingHelper.SplitWithOptions(packet.ReadDefaultString(), ","), "client encryption");
-            this.ServerCipherName = this.NegotiateOrThrow(this.cipherAlgorithms, PemEncodingHelper.SplitWithOptions(packet.ReadDefaultString(), ","), "server encryption");
+            this.ClientCipherName = this.NegotiateOrThrow(this.cipherAlgorithms, PemEncodingHelper.SplitDefault(packet.ReadDefaultString(), ","), "client encryption");
+            this.ServerCipherName = this.NegotiateOrThrow(this.cipherAlgorithms, PemEncodingHelper.SplitDefault(packet.ReadDefaultString(), ","), "server encryption");
             if (this.IsGcmCipher(this.ClientCipherName))
             {
                 packet.ReadDefaultString();
@@ -1707,7 +1707,7 @@ namespace Asn1Codec
             }
             else
             {
-                this.ClientMacName = this.NegotiateOrThrow(this.macAlgorithms, PemEncodingHelper.SplitWithOptions(packet.ReadDefaultString(), ","), "client MAC");
+                this.ClientMacName = this.NegotiateOrThrow(this.macAlgorithms, PemEncodingHelper.SplitDefault(packet.ReadDefaultString(), ","), "client MAC");
             }
             if (this.IsGcmCipher(this.ServerCipherName))
             {
@@ -1716,10 +1716,10 @@ namespace Asn1Codec
             }
             else
             {
-                this.ServerMacName = this.NegotiateOrThrow(this.macAlgorithms, PemEncodingHelper.SplitWithOptions(packet.ReadDefaultString(), ","), "server MAC");
+                this.ServerMacName = this.NegotiateOrThrow(this.macAlgorithms, PemEncodingHelper.SplitDefault(packet.ReadDefaultString(), ","), "server MAC");
             }
-            this.ClientCompression = this.NegotiateOrThrow(this.state.names, PemEncodingHelper.SplitWithOptions(packet.ReadDefaultString(), ","), "client compression");
-            this.ServerCompression = this.NegotiateOrThrow(this.state.names, PemEncodingHelper.SplitWithOptions(packet.ReadDefaultString(), ","), "server compression");
+            this.ClientCompression = this.NegotiateOrThrow(this.state.names, PemEncodingHelper.SplitDefault(packet.ReadDefaultString(), ","), "client compression");
+            this.ServerCompression = this.NegotiateOrThrow(this.state.names, PemEncodingHelper.SplitDefault(packet.ReadDefaultString(), ","), "server compression");
             packet.ReadDefaultString();
             packet.ReadDefaultString();
             this.KeyAlgorithmMismatch = false;
@@ -1952,7 +1952,7 @@ namespace Asn1Codec
                     {
                         this.state.macAlgorithm = CryptoHelper.CreateKeyedHashAlgorithm(hashName) as KeyedHashAlgorithm;
                     }
-                    CryptoHelper.SetHmacKey(this.state.macAlgorithm, macKey);
+                    CryptoHelper.SetHmacKey((KeyedHashAlgorithm)this.state.macAlgorithm, macKey);
                     this.OutMacLength = CryptoHelper.GetHashSize(this.state.macAlgorithm);
                     int truncated = nsoftware.core.CHTTPContextWrapper.IndexOfString<string, string>(macName, "-96", 464, 'ǻ');
                     if (truncated > -1)
