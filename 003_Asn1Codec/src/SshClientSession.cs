@@ -1027,13 +1027,13 @@ namespace Asn1Codec
 		{
 			this.LogMessage("Sending new key packet to server. Setting client keys.");
 			WritePacket(SshSession.CreatePacket(21), true);
-			InitEncryption(ClientCipherName, ClientKey, ClientIv, ClientMacName, ClientMacKey, ClientCompression);
+			InitEncryption(ClientCipherName, ClientIv, ClientKey, ClientMacName, ClientMacKey, ClientCompression);
 		}
 
 		protected internal override void ReceiveNewKeys()
 		{
 			this.LogMessage("Received new key packet from server. Setting server keys.");
-			InitDecryption(ServerCipherName, ServerKey, ServerIv, ServerMacName, ServerMacKey, ServerCompression);
+			InitDecryption(ServerCipherName, ServerIv, ServerKey, ServerMacName, ServerMacKey, ServerCompression);
 		}
 
 		private string SelectSignatureAlgorithm()
