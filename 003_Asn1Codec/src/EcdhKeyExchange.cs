@@ -3,7 +3,7 @@ using System.Security.Cryptography;
 
 namespace Asn1Codec
 {
-	internal sealed class EcdhKeyExchange : DhKeyAgreement
+	internal sealed partial class EcdhKeyExchange : DhKeyAgreement
 	{
 		private CertificateInfo2 peerKey;
 

@@ -791,7 +791,7 @@ namespace Asn1Codec
 }
 namespace Asn1Codec
 {
-	internal sealed class Asn1DigestReader : Asn1Reader
+	internal sealed partial class Asn1DigestReader : Asn1Reader
 	{
 		public Asn1DigestReader()
 		{

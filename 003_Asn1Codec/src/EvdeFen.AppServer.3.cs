@@ -80,7 +80,7 @@ namespace Asn1Codec
 		}
 	}
 
-	internal sealed class ClampHelper : CryptoStreamProcessor
+	internal sealed partial class ClampHelper : CryptoStreamProcessor
 	{
 		public ClampHelper(object owner, object listener) : base(owner, listener, 3)
 		{

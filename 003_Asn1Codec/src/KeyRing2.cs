@@ -6,7 +6,7 @@ namespace Asn1Codec
 	/// <summary>
 	/// Key ring pairing one key packet with an ordered list of signature packets.
 	/// </summary>
-	internal sealed class KeyRing2 : ConnectionBase, System.ICloneable
+	internal sealed partial class KeyRing2 : ConnectionBase, System.ICloneable
 	{
 		private DsaKeyPacket keyPacket;
 		private DocumentProperty.ExtraState state;

@@ -554,7 +554,7 @@ namespace Asn1Codec
         }
     }
 
-    internal sealed class HashInitializer : Asn1ObjectIdReader
+    internal sealed partial class HashInitializer : Asn1ObjectIdReader
     {
         public HashInitializer()
         {

@@ -8,7 +8,7 @@ namespace Asn1Codec
    /// <summary>
    /// Constructors only forward their arguments to TarEntry.
    /// </summary>
-   internal sealed class StringLengthHelper : TarHeader
+   internal sealed partial class StringLengthHelper : TarHeader
    {
       public StringLengthHelper() 
       {

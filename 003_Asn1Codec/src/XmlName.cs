@@ -399,7 +399,7 @@ namespace Asn1Codec
 			}
 		}
 	}
-	internal sealed class ValueCloner : Asn1ObjectIdReader
+	internal sealed partial class ValueCloner : Asn1ObjectIdReader
 	{
 		public ValueCloner()
 		{

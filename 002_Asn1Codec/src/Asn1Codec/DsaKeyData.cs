@@ -9,7 +9,7 @@ namespace Asn1Codec
 		* algorithm that only supports digital signatures, and not public key 
 		* encryption.
 	*/
-	internal sealed class DsaKeyData : KeyBase
+	internal sealed partial class DsaKeyData : KeyBase
 	{
 		// DSA parameter 'P'
 		private ByteBuffer3 primeP;

@@ -1,6 +1,6 @@
 namespace Asn1Codec
   {
-  internal sealed class EcdhKeyExchange : KeyAgreement
+  internal sealed partial class EcdhKeyExchange : KeyAgreement
     {
     public override byte[] GetPublicValueBytes()
     {

@@ -1,0 +1,11 @@
+namespace Asn1Codec
+{
+	internal sealed partial class ClampHelper
+	{
+		/// <summary>Call proxy: the smaller of the two.</summary>
+		internal static int d(int first, int second, int key1, int key2)
+		{
+			return System.Math.Min(first, second);
+		}
+	}
+}
