@@ -2891,12 +2891,12 @@ namespace Asn1Codec
                             }
                             this.state.isComplete = true;
                         }
-                        this.state.reader.AppendInput(payload, payloadOffset, payload.Length - payloadOffset);
+                        this.state.reader.AddInput(payload, payloadOffset, payload.Length - payloadOffset);
                         int inflated = 0;
                         do
                         {
                             inflated += this.state.reader.Inflate(this.state.buffer, inflated, this.state.buffer.Length - inflated);
-                        } while (this.state.reader.GetAvailableOutput() > 0);
+                        } while (this.state.reader.GetOutputAvailable() > 0);
                         payload = PemEncodingHelper.CopyRange(this.state.buffer, 0, inflated);
                     }
                     this.readState = ReadStateStart;
