@@ -148,6 +148,36 @@ namespace MelmeTro.Tests
       try { Directory.Delete(root, true); } catch (IOException) { }
     }
 
+    private static byte[] Oid(string oid)
+    {
+      var codec = new BerCodec();
+      codec.WriteObjectId(oid);
+      return codec.ToBytes();
+    }
+
+    /// <summary>
+    /// The SSH client's GSSAPI mechanism: the first of the server's list (a count, then each mechanism's
+    /// DER OID as an SSH string) that the mask allows (1 Kerberos, 2 NTLM, 0 all); none allowed is an error.
+    /// </summary>
+    [Fact]
+    public void SshGssMechanismIsTheFirstTheMaskAllows()
+    {
+      Func<ByteBuffer> serverList = () =>
+      {
+        var packet = new ByteBuffer();
+        packet.WriteInt32(2);
+        packet.WriteByteArray(Oid("1.3.6.1.4.1.311.2.2.10"));
+        packet.WriteByteArray(Oid("1.2.840.113554.1.2.2"));
+        packet.Rewind();
+        return packet;
+      };
+      Assert.Equal("NTLM", SshAlgorithms.NegotiateGssMechanism(serverList(), 0));
+      Assert.Equal("Kerberos", SshAlgorithms.NegotiateGssMechanism(serverList(), 1));
+      Assert.Equal("Kerberos", SshAlgorithms.GetGssMechanismName(Oid("1.2.840.113554.1.2.2")));
+      var refused = Assert.Throws<OpmlException>(() => SshAlgorithms.NegotiateGssMechanism(serverList(), 4));
+      Assert.Contains("Could not agree on GSSAPI Mechanism", refused.Message);
+    }
+
     /// <summary>Holds a ServerListener in the domain it is made in.</summary>
     public class ListenerHost : MarshalByRefObject
     {
