@@ -34,6 +34,69 @@ namespace Asn1Codec
 			}
 		}
 
+		/// <summary>The SSH gateway's server sent its host key: the owner may accept it (accept[0]).</summary>
+		public void D(byte[] hostKey, string fingerprint, string keyAlgorithm, string certSubject, string certIssuer, string status, bool[] accept)
+		{
+			if (sink != null)
+			{
+				sink.OnBlockReceived(hostKey, fingerprint, keyAlgorithm, certSubject, certIssuer, status, accept);
+			}
+		}
+
+		/// <summary>A status line of the SSH gateway's session.</summary>
+		public void Uw(string message)
+		{
+			if (sink != null)
+			{
+				sink.OnTextNotified(message);
+			}
+		}
+
+		/// <summary>The SSH server asks keyboard-interactive questions: the owner may fill the responses.</summary>
+		public void y(string name, string instructions, string prompt, string[] responses, bool echo)
+		{
+			if (sink != null)
+			{
+				sink.OnRecordReceived(name, instructions, prompt, responses, echo);
+			}
+		}
+
+		/// <summary>The SSH gateway reconnects (host, port, retry, remaining, most retries, interval, ...): the owner may cancel (cancel[0]).</summary>
+		public void p(string host, int port, int retry, int remaining, int maxRetries, int interval, int type, int remotePort, bool[] cancel)
+		{
+			if (sink != null)
+			{
+				sink.OnRangeReceived(host, port, retry, remaining, maxRetries, interval, type, remotePort, cancel);
+			}
+		}
+
+		/// <summary>The SSH gateway connected (code 0) or failed to.</summary>
+		public void pv(int code, string description)
+		{
+			if (sink != null)
+			{
+				sink.OnTextReceived(code, description);
+			}
+		}
+
+		/// <summary>A step of the SSH gateway's connection.</summary>
+		public void DT(string connectionEvent, int code, string description)
+		{
+			if (sink != null)
+			{
+				sink.OnNamedValueReceived(connectionEvent, code, description);
+			}
+		}
+
+		/// <summary>The SSH gateway disconnected.</summary>
+		public void pD(int code, string description)
+		{
+			if (sink != null)
+			{
+				sink.OnCodeReceived(code, description);
+			}
+		}
+
 		/// <summary>An answer's status was set: logged at level 3 with the request line.</summary>
 		public void OnStatusSent(nsoftware.core.CHTTPContextWrapper context, int code, string description)
 		{
