@@ -557,7 +557,7 @@ namespace Asn1Codec
 			this.ValidateDsaKey(provider);
 		}
 	}
-	internal sealed class DsaKeyFromSequence : DsaKeyBase
+	internal sealed partial class DsaKeyFromSequence : DsaKeyBase
 	{
 		public DsaKeyFromSequence(byte[] data, string provider)
 		{
@@ -579,11 +579,6 @@ namespace Asn1Codec
 				throw new OpmlException(280, "Error decoding key: password was incorrect.");
 			}
 			this.ValidateDsaKey(provider);
-		}
-
-		internal sealed class SequenceHolder
-		{
-			internal ByteLookupTablesB Sequence;
 		}
 	}
 	internal sealed class DsaKeyFromParts : DsaKeyBase
