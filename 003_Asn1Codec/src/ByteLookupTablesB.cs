@@ -4,7 +4,7 @@ namespace Asn1Codec
 	/// The events of the self-host's web server (GatewayClient): errors, log lines and the status of
 	/// each answer go to the owner given at construction, where the owner is an IServerEventSink.
 	/// </summary>
-	internal abstract class ByteLookupTablesB
+	internal abstract class ByteLookupTablesB : IGatewayEventSink
 	{
 		private IServerEventSink sink;
 
@@ -96,6 +96,16 @@ namespace Asn1Codec
 				sink.OnCodeReceived(code, description);
 			}
 		}
+
+		void IGatewayEventSink.OnError(int code, string message) { pv(code, message); }
+		void IGatewayEventSink.OnArray(int code, string[] values) { foreach (string value in values) G(code, value); }
+		void IGatewayEventSink.OnBlock(byte[] data, string name, string value, string type, string encoding, string extra, bool[] cancel) { D(data, name, value, type, encoding, extra, cancel); }
+		void IGatewayEventSink.OnText(string text) { Uw(text); }
+		void IGatewayEventSink.OnRecord(string name, string value, string type, string[] values, bool flag) { y(name, value, type, values, flag); }
+		void IGatewayEventSink.OnRange(string name, int value1, int value2, int value3, int value4, int value5, int value6, int value7, bool[] cancel) { p(name, value1, value2, value3, value4, value5, value6, value7, cancel); }
+		void IGatewayEventSink.OnCode(int code, string text) { pD(code, text); }
+		void IGatewayEventSink.OnNamedValue(string name, int code, string value) { DT(name, code, value); }
+		void IGatewayEventSink.OnMessage(int code, string message) { ReportMessage(code, message); }
 
 		/// <summary>An answer's status was set: logged at level 3 with the request line.</summary>
 		public void OnStatusSent(nsoftware.core.CHTTPContextWrapper context, int code, string description)

@@ -3,9 +3,11 @@ namespace Asn1Codec
     using System.Runtime.CompilerServices;
 
     /// <summary>
-    /// Group callbacks that do not inherit IGroupBase, so they repeat its record and block shapes.
+    /// Group callbacks that do not inherit IGroupBase, so they repeat its record and block shapes: the
+    /// SSH gateway's events that the self-host (ByteLookupTablesB) takes. 003 named it IGroupSink, the
+    /// name of another 002 interface.
     /// </summary>
-    internal interface IGroupSink
+    internal interface IGatewayEventSink
     {
         void OnError(int code, string message);
         void OnArray(int code, string[] values);

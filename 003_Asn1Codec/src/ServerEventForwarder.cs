@@ -14,7 +14,7 @@ namespace Asn1Codec
             // holder empty rather than failing here.
             holder = new DsaKeyFromSequence.SequenceHolder();
 
-            IGroupSink sink = target;
+            IGatewayEventSink sink = target;
             // The "as" cast yields null when the sink is not a ByteLookupTablesB, and every
             // forwarding member then skips its call.
             holder.Sequence = sink as ByteLookupTablesB;

@@ -14,7 +14,7 @@ namespace nsoftware.core
         private DsaKeyFromSequence.SequenceHolder r = new DsaKeyFromSequence.SequenceHolder();
         public CHTTPServerRef(ByteLookupTablesB b)
         {
-            IGroupSink c = b;
+            IGatewayEventSink c = b;
             r.Sequence = c as ByteLookupTablesB;
         }
 
