@@ -783,13 +783,13 @@ namespace Asn1Codec
 				int length = (RemoteCookie.ToByteArray().Length - 1) / 2;
 				byte[] x = new byte[length];
 				byte[] y = new byte[length];
-				AgreementCalculator.SplitPoint(RemoteCookie.ToByteArray(), ref x, ref y);
+				CryptoEngine.DecodePoint(RemoteCookie.ToByteArray(), ref x, ref y);
 				peerKey.PointX = x;
 				peerKey.PointY = y;
 				peerKey.CurveType = base.Keys.CurveType;
 				try
 				{
-					secret = AgreementCalculator.ComputeSharedSecret(base.Keys.PrivateScalar, peerKey, false);
+					secret = CryptoEngine.ComputeSharedSecret(base.Keys.PrivateScalar, peerKey, false);
 				}
 				catch (Exception ex)
 				{
@@ -869,24 +869,24 @@ namespace Asn1Codec
 			try
 			{
 				ByteBuffer packet = SshSession.CreatePacket(30);
-				AgreementCalculator agreement = (AgreementCalculator)CryptoHelper.CreateAsymmetricAlgorithm("ecdh");
+				CryptoEngine agreement = (CryptoEngine)CryptoHelper.CreateAsymmetricAlgorithm("ecdh");
 				if (base.KexAlgorithm == "ecdh-sha2-nistp256")
 				{
-					agreement.SetCurve(0);
+					agreement.SetCurveId(0);
 					ExchangeHashAlgorithm = CryptoHelper.CreateHashAlgorithm("SHA256");
 				}
 				else if (base.KexAlgorithm == "ecdh-sha2-nistp384")
 				{
-					agreement.SetCurve(1);
+					agreement.SetCurveId(1);
 					ExchangeHashAlgorithm = CryptoHelper.CreateHashAlgorithm("SHA384");
 				}
 				else if (base.KexAlgorithm == "ecdh-sha2-nistp521")
 				{
-					agreement.SetCurve(2);
+					agreement.SetCurveId(2);
 					ExchangeHashAlgorithm = CryptoHelper.CreateHashAlgorithm("SHA512");
 				}
-				base.Keys = agreement.GenerateKeyPair(true);
-				base.SessionIdValue = new BigNumber(1, AgreementCalculator.EncodePoint(false, base.Keys.PointX, base.Keys.PointY));
+				base.Keys = agreement.ExportCurveParameters(true);
+				base.SessionIdValue = new BigNumber(1, CryptoEngine.EncodePoint(false, base.Keys.PointX, base.Keys.PointY));
 				packet.WriteByteArray(base.SessionIdValue.ToByteArray());
 				WritePacket(packet, true);
 			}

@@ -1214,8 +1214,8 @@ namespace Asn1Codec
                 }
                 ByteBuffer signatureReader = new ByteBuffer(rawSignature);
                 ByteBuffer3 encoded = new ByteBuffer3();
-                encoded.K(CryptoEngine.i(signatureReader.ReadPrefixedBytes(), CryptoEngine.a(ecKey.CurveType)));
-                encoded.K(CryptoEngine.i(signatureReader.ReadPrefixedBytes(), CryptoEngine.a(ecKey.CurveType)));
+                encoded.K(CryptoEngine.PadToLength(signatureReader.ReadPrefixedBytes(), CryptoEngine.CurveByteLength(ecKey.CurveType)));
+                encoded.K(CryptoEngine.PadToLength(signatureReader.ReadPrefixedBytes(), CryptoEngine.CurveByteLength(ecKey.CurveType)));
                 rawSignature = encoded.r();
             }
             return CryptoHelper.VerifySignature(keyParameters, rawSignature, data, hashName);
