@@ -372,7 +372,7 @@ namespace EvdeFen.Sql
 		/// <summary>
 		/// A recursive-descent reader over the tokens of one statement.
 		/// </summary>
-		private sealed class Reader
+		private sealed partial class Reader
 		{
 			private static readonly string[] Reserved = { "FROM", "WHERE", "GROUP", "HAVING", "ORDER", "LIMIT", "OFFSET", "UNION", "INTERSECT", "EXCEPT", "JOIN", "INNER", "LEFT", "RIGHT", "FULL", "CROSS", "NATURAL", "OUTER", "ON", "AND", "OR", "NOT", "SET", "VALUES", "SELECT", "AS", "ASC", "DESC", "INTO", "IS", "IN", "LIKE", "BETWEEN", "ESCAPE", "NULLS", "FETCH", "OVER", "WITH" };
 
