@@ -144,7 +144,7 @@ namespace SqlFunctions {
               source = functionSource;
             }
             // Keyed by GetAlias(), so the column is expected to carry an alias here.
-            formulas.Replace(sqlColumn.GetAlias().ToUpper(), FormulaBuilder.x(connection, statement, sqlFormulaColumn, tableName, columns, source));
+            formulas.Replace(sqlColumn.GetAlias().ToUpper(), FormulaBuilder.Create(connection, statement, sqlFormulaColumn, tableName, columns, source));
           } else if (sqlColumn is SqlConstantColumn) {
             // Constants are evaluated once at resolve time and stored as values, not formulas.
             values.Replace(sqlColumn.GetAlias().ToUpper(), sqlColumn.Evaluate());

@@ -473,7 +473,7 @@ namespace SqlFunctions
 							{
 								// The key is the upper-cased alias. A later column with the same
 								// alias replaces the earlier entry.
-								formulaMap.Replace(column.GetAlias().ToUpper(), FormulaBuilder.x(connection, statement, formulaColumn, statement.GetTableName(), (EvdeFen.Sql.Dialect)null, (EvdeFen.Sql.IDataAccess)null));
+								formulaMap.Replace(column.GetAlias().ToUpper(), FormulaBuilder.Create(connection, statement, formulaColumn, statement.GetTableName(), null, null));
 							}
 						}
 					}
