@@ -54,7 +54,7 @@ namespace SqlFunctions {
     ResultState context = null;
     BulkRowsTable bulkRowsTable = null;
     IDelayPolicy logSink = null;
-    DataAccessPool dataAccessPool = null;
+    dbops.RealDbDataContextFactory dataAccessPool = null;
     TraceSink traceSink = null;
     EvdeFen.Sql.DbOption dbOption = null;
 
@@ -842,7 +842,7 @@ namespace SqlFunctions {
     /// </summary>
     public EvdeFen.Sql.IDataAccess CreateCacheDataAccess(bool useCachedConnection) {
       if (dataAccessPool == null) {
-        dataAccessPool = new DataAccessPool(logger);
+        dataAccessPool = new dbops.RealDbDataContextFactory(logger);
       }
       //Settings
       String driver = GetSchemaCache().GetCacheProviderName();
@@ -876,9 +876,9 @@ namespace SqlFunctions {
       // true takes an access object from the pool without connecting; false asks the pool for an
       // already connected one.
       if (useCachedConnection) {
-        ret = dataAccessPool.CreateAccess(driver, cacheheader);
+        ret = dataAccessPool.Create(driver, cacheheader);
       } else {
-        ret = dataAccessPool.GetConnectedAccess(driver, cacheheader);
+        ret = dataAccessPool.Acquire(driver, cacheheader);
       }
       return ret;
     }
@@ -1635,7 +1635,7 @@ namespace SqlFunctions {
       if (rebuildMetaQueriesHandler != null) rebuildMetaQueriesHandler.CloseResultSets();
       GetSchemaCache().CloseCaches();
       if (dataAccessPool != null) {
-        dataAccessPool.CloseAll();
+        dataAccessPool.Release();
       }
       PagedQueryRequest.ResetConnection(this);
       properties = new TypedHashtable<String,Object>();

@@ -13,19 +13,19 @@ namespace SqlFunctions
     {
         protected internal IDataReader _reader;
         protected internal SqlStatement _statement;
-        protected internal DataAccessBase3 _dataAccess;
+        protected internal dbops.RealDbDataAccess _dataAccess;
         private int _rowsAffected;
         private int _currentRow = -1;
         private bool _isMetaDataReliable = true;
         private bool _convertValues = true;
         private ColumnInfo[] _metadata = null;
 
-        public DataReaderResultSet(IDataReader reader, int rowsAffected, DataAccessBase3 dataAccess)
+        public DataReaderResultSet(IDataReader reader, int rowsAffected, dbops.RealDbDataAccess dataAccess)
             : this(reader, null, rowsAffected, dataAccess)
         {
         }
 
-        public DataReaderResultSet(IDataReader reader, SqlStatement statement, int rowsAffected, DataAccessBase3 dataAccess)
+        public DataReaderResultSet(IDataReader reader, SqlStatement statement, int rowsAffected, dbops.RealDbDataAccess dataAccess)
         {
             this._reader = reader;
             this._statement = statement;
@@ -115,7 +115,7 @@ namespace SqlFunctions
             {
                 return null;
             }
-            return this._dataAccess != null && this._convertValues ? this._dataAccess.ReadReaderValue(this._reader, column, field) : this._reader.GetValue(column);
+            return this._dataAccess != null && this._convertValues ? this._dataAccess.GetValueWithType(this._reader, column, field) : this._reader.GetValue(column);
         }
 
         /// <summary>
@@ -175,7 +175,7 @@ namespace SqlFunctions
             {
                 string columnName = this._reader.GetName(i);
                 Type fieldType = this._reader.GetFieldType(i);
-                int dataType = this._dataAccess != null && fieldType != null ? this._dataAccess.MapClrTypeToCode(fieldType) : ColumnInfo.DATA_TYPE_OBJECT;
+                int dataType = this._dataAccess != null && fieldType != null ? this._dataAccess.GetTypeCode(fieldType) : ColumnInfo.DATA_TYPE_OBJECT;
                 string catalogName = null;
                 string schemaName = null;
                 string tableName = null;
@@ -202,7 +202,7 @@ namespace SqlFunctions
                     isKey = GetBool(row, "IsKey", false);
                     isAutoIncrement = GetBool(row, "IsAutoIncrement", false);
                 }
-                string typeName = this._dataAccess != null ? DataAccessBase3.MapCodeToTypeName(dataType) : this._reader.GetDataTypeName(i);
+                string typeName = this._dataAccess != null ? dbops.RealDbDataAccess.GetDataTypeName(dataType) : this._reader.GetDataTypeName(i);
                 columns[i] = new ColumnInfo(i, columnName, catalogName, schemaName, tableName, null, baseColumnName, columnName, dataType, columnSize, precision, scale, typeName,
                     false, true, false, isNullable, isReadonly, isKey, isAutoIncrement, null, null, null);
             }

@@ -248,7 +248,7 @@ namespace SqlFunctions
                 // commandFlags holds; 2 from GetColumns becomes 6.
                 var datareader = dbRetriever.ExecuteReader(query, (CommandBehavior)(commandFlags | 4), parameters);
 
-                return new DataReaderResultSet(datareader, -1, (DataAccessBase3)null);
+                return new DataReaderResultSet(datareader, -1, (dbops.RealDbDataAccess)null);
             }
             catch (Exception e)
             {

@@ -193,7 +193,7 @@ namespace SqlFunctions
 						ExtraInfoMap options = new ExtraInfoMap();
 						options.a("providername", this.Settings.CacheStatusProvider);
 						options.a("connectionstring", this.Settings.CacheStatusConnection);
-						this.sourceAccess = new DataAccessPool(this.logger).CreateAccess(this.Settings.CacheStatusProvider, options);
+						this.sourceAccess = new dbops.RealDbDataContextFactory(this.logger).Create(this.Settings.CacheStatusProvider, options);
 						this.sourceAccess.Connect();
 					}
 					else
@@ -216,7 +216,7 @@ namespace SqlFunctions
 					ExtraInfoMap options = new ExtraInfoMap();
 					options.a("providername", this.Settings.CacheStatusProvider);
 					options.a("connectionstring", this.Settings.CacheStatusConnection);
-					this.sourceAccess = new DataAccessPool(this.logger).CreateAccess(this.Settings.CacheStatusProvider, options);
+					this.sourceAccess = new dbops.RealDbDataContextFactory(this.logger).Create(this.Settings.CacheStatusProvider, options);
 					this.sourceAccess.Connect();
 				}
 			}

@@ -49,7 +49,7 @@ namespace SqlFunctions {
 		/// <returns>A result set over the reader.</returns>
 		protected internal IResultSet CreateResultSet(CacheDataAccess protocol, String queryText, System.Data.IDataReader resultSet) {
 			try {
-				return new DataReaderResultSet(resultSet, -1, (DataAccessBase3)null);
+				return new DataReaderResultSet(resultSet, -1, (dbops.RealDbDataAccess)null);
 			}
 			catch (Exception exn) {
 				protocol.ReleaseConnection();
