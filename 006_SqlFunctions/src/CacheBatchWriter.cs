@@ -90,7 +90,7 @@ namespace SqlFunctions
 			this.columns = columns;
 			this.TableName = stmt.GetTableName();
 			this.SourceTable = stmt.GetTable();
-			this.TempTableName = KeyTruncator.TruncateKey(this.dataAccess.GetDriver(), this.dataAccess.GetSettings().e, this.TableName, "_TEMP");
+			this.TempTableName = KeyTruncator.TruncateKey(this.dataAccess.GetDriver(), this.dataAccess.GetSettings().ColumnNameMaxSize, this.TableName, "_TEMP");
 			this.TempTable = new SqlTable(this.SourceTable.GetCatalog(), this.SourceTable.GetSchema(), this.TempTableName, this.TempTableName);
 		}
 		#endregion
@@ -112,7 +112,7 @@ namespace SqlFunctions
 
 				if (this.dataAccess.TableExists(this.SourceTable))
 				{
-					if (this.dataAccess.GetSettings().atb || this.dataAccess.GetSettings().X)
+					if (this.dataAccess.GetSettings().DropExisting || this.dataAccess.GetSettings().WithTruncate)
 					{
 						this.DropTempTable(this.TempTable);
 					}
@@ -136,12 +136,12 @@ namespace SqlFunctions
 			this.provider = this.dataAccess.GetDriver().GetProvider();
 			this.connectionString = this.dataAccess.GetDriver().GetConnectionString();
 			this.parameterPrefix = this.dataAccess.GetDriver().GetParameterPrefix();
-			this.batchSize = this.dataAccess.GetSettings().ati;
-			this.commandTimeout = this.dataAccess.GetSettings().ata;
+			this.batchSize = this.dataAccess.GetSettings().BatchSize;
+			this.commandTimeout = this.dataAccess.GetSettings().CommandTimeout;
 
 			this.connection = this.provider.CreateConnection2(this.connectionString);
 
-			this.commitInterval = this.dataAccess.GetSettings().t;
+			this.commitInterval = this.dataAccess.GetSettings().TransactionSize;
 			this.connection.Open();
 			
 			// Must run after the connection opens because it reads the server version from it.
@@ -156,7 +156,7 @@ namespace SqlFunctions
 			{
 				// The insert statement is built only after the temporary table is made, since it
 				// targets that table.
-				this.CreateTempTable(this.dataAccess.GetSettings().C);
+				this.CreateTempTable(this.dataAccess.GetSettings().AlterSchema);
 				this.insertSql = "INSERT INTO " + this.dataAccess.GetDriver().GetTableReference(this.TempTable) + this.valuesClause;
 
 				string providerName = this.provider.GetDefaultConnectionString();

@@ -330,7 +330,7 @@ namespace SqlFunctions
             // quoting GetColumns uses.
             if (this.cacheAccess != null && this.cacheAccess.GetDriver() != null)
             {
-                quoted = this.cacheAccess.GetDriver().E(input);
+                quoted = this.cacheAccess.GetDriver().QuoteName(input);
             }
             else
             {
@@ -344,7 +344,7 @@ namespace SqlFunctions
             string suffix;
             if (this.cacheAccess != null && this.cacheAccess.GetDriver() != null)
             {
-                suffix = this.cacheAccess.GetDriver().y(flag, i, j, k, l);
+                suffix = this.cacheAccess.GetDriver().GetNativeType(flag, i, j, k, l);
             }
             else
             {

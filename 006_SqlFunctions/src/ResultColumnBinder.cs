@@ -78,9 +78,9 @@ internal class ResultColumnBinder {
    private TextBuilder parameterText;
 
    public ResultColumnBinder(CacheDataAccess access, SqlTable sourceTable) {
-      truncateStrings = access.GetSettings().V;
+      truncateStrings = access.GetSettings().AutoTruncateStrings;
       // Either the access settings or the global replication option turns invalid dates into null.
-      replaceInvalidDates = access.GetSettings().atc || MySqlDbOptions.Config.GetConfigAsBoolean(DbOptions.ReplicationReplaceInvalidDatesWithNull);
+      replaceInvalidDates = access.GetSettings().ReplaceInvalidDatesWithNull || MySqlDbOptions.Config.GetConfigAsBoolean(DbOptions.ReplicationReplaceInvalidDatesWithNull);
       dataAccess = access;
       table = sourceTable;
       truncationWarnings = new TypedHashtable<string, int>();
@@ -103,13 +103,13 @@ internal class ResultColumnBinder {
       }
       IDataReader reader = null;
       try {
-         connected = dataAccess.GetDriver().h();
-         // The driver is switched with E only when h reported true, and l switches it back in
-         // finally; errors from l are ignored.
+         connected = dataAccess.GetDriver().IsClosed();
+         // A closed driver is opened for the query and closed again in finally; errors from the
+         // close are ignored.
          if (connected) {
-            dataAccess.GetDriver().E();
+            dataAccess.GetDriver().Open();
          }
-         string query = "SELECT * FROM " + dataAccess.GetDriver().o(table) + " WHERE 0=1";
+         string query = "SELECT * FROM " + dataAccess.GetDriver().GetTableReference(table) + " WHERE 0=1";
          reader = dataAccess.ExecuteReaderWithFlags(query, CommandBehavior.SchemaOnly, null, 4);
          int fieldCount = reader.FieldCount;
          DataTable schema = reader.GetSchemaTable();
@@ -132,7 +132,7 @@ internal class ResultColumnBinder {
          }
          if (connected) {
             try {
-               dataAccess.GetDriver().l();
+               dataAccess.GetDriver().CloseAll();
             } catch (Exception) {
             }
          }

@@ -698,8 +698,8 @@ namespace SqlFunctions
 		{
 			// The formula instances must exist before the layout arrays below, which capture them
 			// by reference.
-			SchemaHelper2.parameterModeFormula = new ParameterModeFormula();
-			SchemaHelper2.tableTypeFormula = new TableTypeFormula();
+			SchemaHelper2.parameterModeFormula = new Asn1Codec.ParameterDirectionFormula();
+			SchemaHelper2.tableTypeFormula = new Asn1Codec.TableTypeFormula();
 			SchemaHelper2.precisionFormula = new PrecisionFormula();
 			SchemaHelper2.scaleFormula = new ScaleFormula();
 			SchemaHelper2.defaultPrecisionFormula = new DefaultPrecisionFormula();
