@@ -1202,7 +1202,7 @@ namespace SqlFunctions
       row.SetStringField("ConnectionId", entry.DataSource);
       row.SetStringField("Sql", entry.OriginalQuery);
       row.SetStringField("IsRunning", entry.Enabled ? "true" : "false");
-      row.SetStringField("StartTime", (entry.Options == null) ? null : entry.Options.z("yyyy-MM-dd HH:mm:ss"));
+      row.SetStringField("StartTime", (entry.Options == null) ? null : entry.Options.Format("yyyy-MM-dd HH:mm:ss"));
       row.SetStringField("AffectedRows", Convert.ToString(entry.Hits));
       Binding result = row;
       return result;

@@ -365,7 +365,7 @@ namespace SqlFunctions {
 		}
 		private string GetParameterName (int index) {
 			CacheManager2 cache = connection.GetSchemaCache() ;
-			return cache != null && cache.CacheDatabase != null ? (cache.CacheDatabase.q().GetParameterPrefix() + "p" + index) : ("@p" + index) ;
+			return cache != null && cache.CacheDatabase != null ? (cache.CacheDatabase.GetDriver().GetParameterPrefix() + "p" + index) : ("@p" + index) ;
 		}
 		/// <summary>
 		/// Rows are written only when there is at least one, so an empty answer from the next layer
