@@ -202,7 +202,7 @@ namespace SqlFunctions
 			Hits = count;
 
 			// Cache key parameters
-			DataSource = sqlStmt.GetContext().mm();
+			DataSource = sqlStmt.GetContext().GetConnectionName();
 			OriginalQuery = sqlStmt.GetQuery().GetOriginal();
 		}
 
