@@ -641,7 +641,7 @@ namespace SqlFunctions
                 name = QuoteLiteral(name);
                 return provider.BuildRenameTableSql(name, QuoteLiteral(target.GetAlias()));
             }
-            return provider.BuildRenameTableSql(GetTableReference(source), provider.FormatIdentifier(target.GetAlias()));
+            return provider.BuildRenameTableSql(GetTableReference(source), provider.FormatValue(target.GetAlias()));
         }
 
         public bool SupportsCatalogs()

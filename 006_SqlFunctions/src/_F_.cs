@@ -271,7 +271,7 @@ namespace SqlFunctions {
 
 		protected internal override void OnPrepare() {
 			// Read-only mode rejects any statement that is not a SELECT before it is prepared.
-			if (Context.GetBooleanProperty("readonly", false) && !Context.IsSelectStatement()) {
+			if (Context.GetBooleanProperty("readonly", false) && !Context.ShouldParseSql()) {
 				throw ErrorFactory.Create("ExecuteException", "The read-only data source supports only SELECT queries.", new object[0]);
 			}
 		}

@@ -1113,7 +1113,7 @@ namespace SqlFunctions
 
 		public static string QuoteIdentifier(DbSession session, string name)
 		{
-			return session.GetProvider().cs(name);
+			return session.GetProvider().FormatValue(name);
 		}
 
 		public ResultSetHelper()
