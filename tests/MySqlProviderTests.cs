@@ -635,5 +635,56 @@ namespace MelmeTro.Tests
         network.Dispose();
       }
     }
+
+    [Fact]
+    public void CacheMySqlDialectIsFoundByProviderNameAndMergesRowsInMariaDb()
+    {
+      ProviderBase provider = ProviderBase.ForProviderName("mysql.data.mysqlclient");
+      Assert.IsType<MySqlDialect2>(provider);
+      Assert.Equal("`a``b`", provider.FormatValue("a`b"));
+      // Strings over 255 characters become longtext unless the length is to be kept.
+      Assert.Equal("longtext", provider.GetStringTypeName(false, 300));
+      Assert.Equal("varchar(300)", provider.GetStringTypeName(true, 300));
+      Assert.Equal("varchar(50)", provider.GetStringTypeName(false, 50));
+      using (System.Data.Common.DbConnection connection = provider.CreateConnection2("Server=" + Host + ";Port=" + Port + ";Database=" + Database + ";User ID=" + User + ";Password=" + Password + ";"))
+      {
+        // The provider makes the connection through the factory registered under its name; the
+        // cache session opens it.
+        connection.Open();
+        Action<string> run = sql =>
+        {
+          using (System.Data.Common.DbCommand command = connection.CreateCommand())
+          {
+            command.CommandText = sql;
+            command.ExecuteNonQuery();
+          }
+        };
+        run("DROP TABLE IF EXISTS p006_cache_target, p006_cache_source, p006_cache_renamed");
+        run("CREATE TABLE p006_cache_target (id INT PRIMARY KEY, name VARCHAR(20))");
+        run("CREATE TABLE p006_cache_source (id INT PRIMARY KEY, name VARCHAR(20))");
+        run("INSERT INTO p006_cache_target VALUES (1, 'old'), (2, 'kept')");
+        run("INSERT INTO p006_cache_source VALUES (1, 'new'), (3, 'added')");
+        ExpressionList<string> columns = new ExpressionList<string>();
+        columns.Add("id");
+        columns.Add("name");
+        // The merge updates the row whose key is there and adds the other.
+        run(provider.BuildIndexSql(provider.FormatValue("p006_cache_target"), provider.FormatValue("p006_cache_source"), columns, new int[] { 0 }));
+        run(provider.BuildRenameTableSql(provider.FormatValue("p006_cache_target"), provider.FormatValue("p006_cache_renamed")));
+        List<string> rows = new List<string>();
+        using (System.Data.Common.DbCommand command = connection.CreateCommand())
+        {
+          command.CommandText = "SELECT id, name FROM p006_cache_renamed ORDER BY id";
+          using (System.Data.IDataReader reader = command.ExecuteReader())
+          {
+            while (reader.Read())
+            {
+              rows.Add(reader.GetInt32(0) + "=" + reader.GetString(1));
+            }
+          }
+        }
+        run("DROP TABLE IF EXISTS p006_cache_target, p006_cache_source, p006_cache_renamed");
+        Assert.Equal(new[] { "1=new", "2=kept", "3=added" }, rows.ToArray());
+      }
+    }
   }
 }
