@@ -686,5 +686,39 @@ namespace MelmeTro.Tests
         Assert.Equal(new[] { "1=new", "2=kept", "3=added" }, rows.ToArray());
       }
     }
+
+    [Fact]
+    public void CacheSqlServerAndOracleDialectsPageRenameAndMergeInTheirSql()
+    {
+      ExpressionList<string> columns = new ExpressionList<string>();
+      columns.Add("id");
+      columns.Add("name");
+      ProviderBase sqlServer = ProviderBase.ForProviderName("system.data.sqlclient");
+      Assert.IsType<SqlServerDialect2>(sqlServer);
+      Assert.Equal("[a]]b]", sqlServer.FormatValue("a]b"));
+      Assert.Equal("SELECT * FROM (SELECT ROW_NUMBER() OVER (ORDER BY [a] ASC ) AS RowNum, [a] FROM t WHERE [b] = 1) AS RowConstrainedResult WHERE RowNum >= 11 AND RowNum < 16 ORDER BY RowNum",
+        sqlServer.BuildStatement(SqlParser.Parse("SELECT a FROM t WHERE b = 1 ORDER BY a LIMIT 5 OFFSET 10", sqlServer.GetDialect())));
+      Assert.Equal("MERGE [t] AS A USING [s] AS B ON (A.[id]=B.[id]) WHEN MATCHED THEN UPDATE SET A.[name]=B.[name] WHEN NOT MATCHED THEN INSERT ([id],[name]) VALUES (B.[id],B.[name]);",
+        sqlServer.BuildIndexSql("[t]", "[s]", columns, new int[] { 0 }));
+      Assert.Equal("sp_rename [t],[u]", sqlServer.BuildRenameTableSql("[t]", "[u]"));
+      // A date before 1753 is an error, or null where the cache is enabled.
+      Assert.ThrowsAny<Exception>(() => sqlServer.ConvertParameterValue(new DateTime(1700, 1, 1), System.Data.DbType.DateTime));
+      sqlServer.SetCacheEnabled(true);
+      Assert.Null(sqlServer.ConvertParameterValue(new DateTime(1700, 1, 1), System.Data.DbType.DateTime));
+      Assert.Equal(1, sqlServer.ConvertParameterValue(true, System.Data.DbType.Boolean));
+
+      ProviderBase oracle = ProviderBase.ForProviderName("oracle.dataaccess.client");
+      Assert.IsType<OracleDialect>(oracle);
+      Assert.Equal("\"NAME\"", oracle.FormatValue("name"));
+      Assert.Equal("VARCHAR2(50 CHAR)", oracle.GetStringTypeName(false, 50));
+      Assert.Equal("CLOB", oracle.GetStringTypeName(false, 5000));
+      Assert.Equal("MERGE INTO T A USING S B ON (A.\"ID\"=B.\"ID\") WHEN MATCHED THEN UPDATE SET A.\"NAME\"=B.\"NAME\" WHEN NOT MATCHED THEN INSERT (\"ID\",\"NAME\") VALUES (B.\"ID\",B.\"NAME\")",
+        oracle.BuildIndexSql("T", "S", columns, new int[] { 0 }));
+      Assert.Equal("SELECT * FROM ( SELECT sql.*, rownum row_number FROM (SELECT \"a\" FROM \"t\") sql ) WHERE row_number > 10 and row_number <= 15",
+        oracle.BuildStatement(SqlParser.Parse("SELECT a FROM t LIMIT 5 OFFSET 10", oracle.GetDialect())));
+      // A kind of cache database whose provider name is unknown.
+      Assert.IsType<SqlServerDialect2>(ProviderBase.ForProviderType(Asn1Codec.CacheDbType.SqlServer));
+      Assert.IsType<MySqlDialect2>(ProviderBase.ForProviderType(Asn1Codec.CacheDbType.MySql));
+    }
   }
 }

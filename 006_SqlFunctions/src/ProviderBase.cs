@@ -55,6 +55,28 @@ namespace SqlFunctions
             return provider.CloneProvider();
         }
 
+        /// <summary>
+        /// A new dialect for the kind of cache database, where its provider name is unknown; a kind
+        /// not listed gets MySqlDialect.
+        /// </summary>
+        public static ProviderBase ForProviderType(Asn1Codec.CacheDbType kind)
+        {
+            switch (kind)
+            {
+                case Asn1Codec.CacheDbType.MySql:
+                    return new MySqlDialect2();
+                case Asn1Codec.CacheDbType.Oracle:
+                    return new OracleDialect();
+                case Asn1Codec.CacheDbType.PostgreSql:
+                case Asn1Codec.CacheDbType.Redshift:
+                    return new PostgresDialect();
+                case Asn1Codec.CacheDbType.SqlServer:
+                    return new SqlServerDialect2();
+                default:
+                    return new MySqlDialect();
+            }
+        }
+
         private static Dictionary<string, ProviderBase> GetProviders()
         {
             lock (typeof(ProviderBase))
