@@ -52,6 +52,14 @@ namespace SqlFunctions
             return affectedRows[index];
         }
 
+        /// <summary>
+        /// The failure of the index-th argument set, null where it ran.
+        /// </summary>
+        public Exception GetError(int index)
+        {
+            return failures[index];
+        }
+
         // The statement reads the sets and reports each result through these.
 
         public int g()

@@ -262,7 +262,7 @@ namespace SqlFunctions
 									bool flag27 = flag2 && flag3;
 									if (flag27)
 									{
-										throw new Exception(Localizer.R("Equals is not supported in date literals.", new object[0]));
+										throw new Exception(MessageCatalog.Format("Equals is not supported in date literals.", new object[0]));
 									}
 								}
 							}

@@ -475,7 +475,7 @@ namespace SqlFunctions
             {
                 name = name.ToLower();
             }
-            return string.Format(provider.GetRebuildOptions().GetIdentifierQuotePattern(), name);
+            return string.Format(provider.GetRebuildOptions().GetQuoteFormat(), name);
         }
 
         public string TranslateSql(SqlParser parser)

@@ -248,7 +248,7 @@ namespace SqlFunctions {
 					String schema = table.GetSchema();
 					String name = table.GetName();
 
-					this.ParameterCache = Context.GetProcedureParameters(catalogName, schema, name);
+					this.ParameterCache = Context.GetProcedureParameterSet(catalogName, schema, name);
 				}
 				catch (Exception ex) {
 					throw new NamedException("StoredProcedureStatement", ErrorFormatter.GetMessage(ex));
