@@ -370,9 +370,6 @@ namespace EvdeFen.Sql
 		}
 
 		/// <summary>
-		/// A recursive-descent reader over the tokens of one statement.
-		/// </summary>
-		/// <summary>
 		/// Reads one expression from the tokens in the dialect of the statement it belongs to.
 		/// </summary>
 		internal static SqlExpression ReadExpression(SqlTokenizer tokens, SqlStatement statement)
@@ -380,7 +377,10 @@ namespace EvdeFen.Sql
 			return new Reader(tokens, statement == null ? null : statement.GetDialectProcessor()).ReadValue();
 		}
 
-		private sealed class Reader
+		/// <summary>
+		/// A recursive-descent reader over the tokens of one statement.
+		/// </summary>
+		private sealed partial class Reader
 		{
 			private static readonly string[] Reserved = { "FROM", "WHERE", "GROUP", "HAVING", "ORDER", "LIMIT", "OFFSET", "UNION", "INTERSECT", "EXCEPT", "JOIN", "INNER", "LEFT", "RIGHT", "FULL", "CROSS", "NATURAL", "OUTER", "ON", "AND", "OR", "NOT", "SET", "VALUES", "SELECT", "AS", "ASC", "DESC", "INTO", "IS", "IN", "LIKE", "BETWEEN", "ESCAPE", "NULLS", "FETCH", "OVER", "WITH" };
 
