@@ -153,5 +153,33 @@ namespace MelmeTro.Tests
       // The GS1 check digit of an EAN-13 body.
       Assert.Contains("\"check\":\"3\"", r.output);
     }
+
+    [Fact]
+    public void ParserReadsTheCacheControlStatements()
+    {
+      var kill = EvdeFen.Sql.SqlParser.Parse("KILL QUERY 'q-17'");
+      Assert.Equal("q-17", kill.GetKill().GetQueryId());
+      Assert.Null(kill.GetSelect());
+      // KILL wants QUERY before the id.
+      var bad = EvdeFen.Sql.SqlParser.Parse("KILL 'q-17'");
+      Assert.Null(bad.GetStatement());
+      Assert.Contains("'QUERY' expected", bad.GetFailedParseException().Message);
+
+      var memory = EvdeFen.Sql.SqlParser.Parse("MEMORYQUERY people 'SELECT id FROM people WHERE name = ''Ann'''");
+      Assert.Equal("people", memory.GetMemoryQuery().GetTableName());
+      Assert.Equal("SELECT id FROM people WHERE name = 'Ann'", memory.GetMemoryQuery().GetQuery());
+      Assert.Equal("SELECT * FROM asys_tables", EvdeFen.Sql.SqlParser.Parse("METAQUERY 'SELECT * FROM asys_tables';").GetMetaQuery().GetQuery());
+
+      // A bare RESET is the statement, not a procedure of that name; only SCHEMA CACHE resets the schema cache.
+      var reset = EvdeFen.Sql.SqlParser.Parse("RESET");
+      Assert.Equal(EvdeFen.Sql.StatementType.RESET, reset.GetStatementType());
+      Assert.False(reset.IsStoredProcedure());
+      Assert.False(reset.GetReset().GetResetSchemaCache());
+      Assert.True(EvdeFen.Sql.SqlParser.Parse("reset schema cache").GetReset().GetResetSchemaCache());
+      Assert.False(EvdeFen.Sql.SqlParser.Parse("RESET QUERY CACHE").GetReset().GetResetSchemaCache());
+
+      string gram = "  <sync><before><t id='1'/></before><after><t id='1' name='x'/></after></sync>";
+      Assert.Equal(gram, EvdeFen.Sql.SqlParser.Parse(gram).GetXml().GetXmlString());
+    }
   }
 }

@@ -53,6 +53,12 @@ namespace EvdeFen.Sql
 			string sql = parser._original;
 			try
 			{
+				if (sql != null && sql.TrimStart().StartsWith("<"))
+				{
+					parser._statement = new SqlXmlStatement(dialect, sql);
+					parser._type = StatementType.UNKNOWN;
+					return;
+				}
 				Reader reader = new Reader(new SqlTokenizer(sql), dialect);
 				parser._statement = reader.IsProcedureCall() ? reader.ReadProcedureCall() : reader.ReadStatement();
 				parser._type = TypeOf(parser._statement);
@@ -289,6 +295,10 @@ namespace EvdeFen.Sql
 			{
 				return StatementType.ALTERTABLE;
 			}
+			if (statement is SqlResetStatement)
+			{
+				return StatementType.RESET;
+			}
 			return StatementType.UNKNOWN;
 		}
 
@@ -372,7 +382,7 @@ namespace EvdeFen.Sql
 		/// <summary>
 		/// A recursive-descent reader over the tokens of one statement.
 		/// </summary>
-		private sealed class Reader
+		private sealed partial class Reader
 		{
 			private static readonly string[] Reserved = { "FROM", "WHERE", "GROUP", "HAVING", "ORDER", "LIMIT", "OFFSET", "UNION", "INTERSECT", "EXCEPT", "JOIN", "INNER", "LEFT", "RIGHT", "FULL", "CROSS", "NATURAL", "OUTER", "ON", "AND", "OR", "NOT", "SET", "VALUES", "SELECT", "AS", "ASC", "DESC", "INTO", "IS", "IN", "LIKE", "BETWEEN", "ESCAPE", "NULLS", "FETCH", "OVER", "WITH" };
 
@@ -420,7 +430,7 @@ namespace EvdeFen.Sql
 
 			private static bool IsKeyword(SqlToken token)
 			{
-				foreach (string word in new[] { "SELECT", "WITH", "INSERT", "UPSERT", "UPDATE", "DELETE", "GETDELETED", "CREATE", "DROP", "ALTER", "CACHE", "REPLICATE" })
+				foreach (string word in new[] { "SELECT", "WITH", "INSERT", "UPSERT", "UPDATE", "DELETE", "GETDELETED", "CREATE", "DROP", "ALTER", "CACHE", "REPLICATE", "KILL", "RESET", "METAQUERY", "MEMORYQUERY", "LOADMEMORYQUERY", "QUERYCACHE", "COMMIT" })
 				{
 					if (token.Is(word))
 					{
@@ -505,6 +515,10 @@ namespace EvdeFen.Sql
 						_tokens.EnsureNextToken("EXISTS");
 					}
 					statement = new SqlDropStatement(_dialect, ReadTableName(), ifExists);
+				}
+				else if (IsControlStatement(first))
+				{
+					statement = ReadControlStatement();
 				}
 				else
 				{
