@@ -181,5 +181,50 @@ namespace MelmeTro.Tests
       string gram = "  <sync><before><t id='1'/></before><after><t id='1' name='x'/></after></sync>";
       Assert.Equal(gram, EvdeFen.Sql.SqlParser.Parse(gram).GetXml().GetXmlString());
     }
+
+    /// <summary>The settings a data access is opened with (the connection's own catalog calls are not used here).</summary>
+    private class SettingsConnection : EvdeFen.Sql.IDataConnection
+    {
+      private readonly Asn1Codec.TypedList<string> names = new Asn1Codec.TypedList<string>();
+      private readonly System.Collections.Generic.Dictionary<string, string> values = new System.Collections.Generic.Dictionary<string, string>();
+      public SettingsConnection(string provider, string conn) { SetConnectionProperty("providername", provider); SetConnectionProperty("connectionstring", conn); }
+      public string GetCatalogName() { return null; }
+      public string GetSchemaName() { return null; }
+      public EvdeFen.Sql.TableInfo[] GetTables(string c, string s, string t) { return null; }
+      public EvdeFen.Sql.TableInfo[] GetViews(string c, string s, string t) { return null; }
+      public EvdeFen.Sql.ColumnInfo[] GetColumns(string c, string s, string t) { return null; }
+      public EvdeFen.Sql.SpInfo[] GetProcedures(string c, string s, string p) { return null; }
+      public EvdeFen.Sql.SpParameterInfo[] GetProcedureParameters(string c, string s, string p) { return null; }
+      public Asn1Codec.TypedList<string> ListConnectionPropertyNames() { return names; }
+      public string GetConnectionProperty(string name) { string v; return values.TryGetValue(name, out v) ? v : null; }
+      public void SetConnectionProperty(string name, string value) { if (!values.ContainsKey(name)) names.Add(name); values[name] = value; }
+      public EvdeFen.Sql.IFunctionResolver GetFunctionResolver() { return null; }
+      public void RegisterFunction(EvdeFen.Sql.IFunction function) { }
+      public EvdeFen.Sql.IFunction ResolveFunction(string name) { return null; }
+      public EvdeFen.Sql.ILogger GetLogger() { return null; }
+    }
+
+    [Fact]
+    public void DataAccessProxySendsResetToMariaDbAndAnswersItItselfForPostgreSql()
+    {
+      var statement = EvdeFen.Sql.SqlParser.Parse("RESET QUERY CACHE");
+      var maria = new dbops.RealDbDataAccessProxy();
+      maria.SetConnection(new SettingsConnection("MySql.Data.MySqlClient", "Server=127.0.0.1;Port=3306;Database=melmetro_test;User ID=melmetro;Password=melmetro-pw;"));
+      maria.Connect();
+      var pg = new dbops.RealDbDataAccessProxy();
+      pg.SetConnection(new SettingsConnection("Npgsql", "Host=127.0.0.1;Port=5432;Database=melmetro_test;UserName=melmetro;Password=melmetro-pw;"));
+      pg.Connect();
+      try
+      {
+        // MariaDB gets the statement: its answer is the server's own (the test user may not reload caches).
+        var refused = Assert.ThrowsAny<System.Exception>(() => maria.ExecuteQuery(new EvdeFen.Sql.SQLQuery(statement, 1), new EvdeFen.Sql.QueryParameterCollection(), 0));
+        Assert.Contains("RELOAD", refused.Message);
+        // PostgreSQL, which has no such statement, is not sent it: the proxy answers no rows changed.
+        var rs = pg.ExecuteQuery(new EvdeFen.Sql.SQLQuery(statement, 1), new EvdeFen.Sql.QueryParameterCollection(), 0);
+        Assert.IsType<dbops.RealDbUpdateResultSet>(rs);
+        Assert.Equal(0, rs.GetRowsAffected());
+      }
+      finally { maria.Disconnect(); pg.Disconnect(); }
+    }
   }
 }
