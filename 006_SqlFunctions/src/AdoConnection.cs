@@ -46,7 +46,7 @@ namespace SqlFunctions
             if (results != null && results.Count != 0)
             {
                 Binding last = results[results.Count - 1];
-                ObjectList knownPrefixes = ((RssItem)(object)last).GetRecord().C();
+                ObjectList knownPrefixes = ((Asn1Codec.AttributeItem)(object)last).GetNode().C();
                 List<string> names = new List<string>(last.GetNames());
                 string[] allNames = last.GetNames();
                 foreach (var name in allNames)

@@ -114,8 +114,8 @@ namespace SqlFunctions {
           }
         }
         while (reader.Read()) {
-          AttributeItem item = new AttributeItem();
-          RssItem rssItem = new RssItem(item);
+          Asn1Codec.FeedElement item = new Asn1Codec.FeedElement();
+          Binding rssItem = new Asn1Codec.AttributeItem(item);
           rssItem.SetOpen(true);
           Binding row = rssItem;
           for (int i = 0; i < names.Length; i++) {

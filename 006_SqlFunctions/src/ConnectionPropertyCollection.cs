@@ -20,8 +20,8 @@ namespace SqlFunctions {
             }
             int rowCount = values.Length / names.Length;
             for (int row = 0; row < rowCount; row++) {
-                AttributeItem item = new AttributeItem();
-                RssItem record = new RssItem(item);
+                Asn1Codec.FeedElement item = new Asn1Codec.FeedElement();
+                Binding record = new Asn1Codec.AttributeItem(item);
                 record.SetOpen(true);
                 Binding property = record;
                 for (int column = 0; column < names.Length; column++) {

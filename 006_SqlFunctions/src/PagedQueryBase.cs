@@ -339,8 +339,8 @@ internal abstract class PagedQueryBase : IRowQueue {
         hash = null;
         // When the first row is an array item, its hashtable keys, sorted, define the columns, and
         // the per-row scan below is skipped.
-        if (rows != null && rows.GetCount() > 0 && ((RssItem) rows.GetAt(0)).IsArray()) {
-            hash = ((RssItem) rows.GetAt(0)).GetHashtable();
+        if (rows != null && rows.GetCount() > 0 && rows.GetAt(0).IsArray()) {
+            hash = rows.GetAt(0).GetHashtable();
         }
         if (hash != null) {
             keys = new HashtableKeyComparer(hash);

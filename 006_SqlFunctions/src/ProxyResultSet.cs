@@ -568,7 +568,7 @@ protected internal override object ReadValue(int columnIndex, int type, int flag
   else if (num > -1)
   {
     // Array rows are read by position. A position past the end of the row leaves the value null.
-    var arrayList = ((RssItem)row).GetArrayList();
+    var arrayList = row.GetArrayList();
     if (arrayList.Count > num)
     {
       str = (string)arrayList[num];
@@ -577,7 +577,7 @@ protected internal override object ReadValue(int columnIndex, int type, int flag
   else if (!row.IsArray())
   {
 
-      str = ((RssItem)row).GetRecord().HM(column.accessor, true);
+      str = ((Asn1Codec.AttributeItem)row).GetNode().ResolveValue(column.accessor, true);
   }
 
   // A formula result is returned as is when its declared type matches the requested type.
@@ -755,9 +755,9 @@ public override int GetPageIndex()
 protected internal void BindColumns()
 {
     Hashtable hashtable = null;
-    if (pageRows != null && pageRows.GetCount() > 0 && ((RssItem)pageRows.GetAt(0)).IsArray())
+    if (pageRows != null && pageRows.GetCount() > 0 && pageRows.GetAt(0).IsArray())
     {
-        hashtable = ((RssItem)pageRows.GetAt(0)).GetHashtable();
+        hashtable = pageRows.GetAt(0).GetHashtable();
     }
 
     if (Statement == null)

@@ -1,10 +1,7 @@
 namespace SqlFunctions {
 	internal class RowSet : EventSender {
-		/// <summary>
-		/// The cast throws unless the binding is an RssItem.
-		/// </summary>
 		public void AddRow(Binding o) {
-			((RssItem) o).SetOpen(true);
+			o.SetOpen(true);
 			rows.Add(o);
 			count++;
 		}

@@ -39,8 +39,8 @@ namespace SqlFunctions
     /// </summary>
     public static EvdeFen.Sql.ColumnInfo BuildColumn(string catalog, string schema, string table, string column, string columnSize, int ordinal, string dataType, bool isKey, bool isReadOnly, string nullable, string description, string label, string decimalDigits, bool isAutoIncrement, string unique, bool isHidden, bool isPseudo, string reference, Asn1Codec.ObjectHashtable extraInfo)
     {
-      var attributes = new AttributeItem();
-      RssItem item = new RssItem(attributes);
+      var attributes = new Asn1Codec.FeedElement();
+      Binding item = new Asn1Codec.AttributeItem(attributes);
 
       item.SetOpen(true);
       int typeCode = GetTypeCode(dataType);

@@ -5,19 +5,19 @@ namespace SqlFunctions {
 	class ReaderFactory {
 		public static Binding CreateReader() {
 			// Builds an open result set over a new, empty in-memory table.
-			AttributeItem memoryDataTable = new AttributeItem();
-			RssItem memoryResultSet = new RssItem(memoryDataTable);
+			Asn1Codec.FeedElement memoryDataTable = new Asn1Codec.FeedElement();
+			Binding memoryResultSet = new Asn1Codec.AttributeItem(memoryDataTable);
 			memoryResultSet.SetOpen(true);
 			Binding oresult = memoryResultSet;
 			return oresult;
 		}
 		public static Binding WrapReader(Binding original) {
-			AttributeItem dt = new AttributeItem();
-			// The original must be an RssItem; its record is copied into a new table, so the
+			Asn1Codec.FeedElement dt = new Asn1Codec.FeedElement();
+			// The original must be an Asn1Codec.AttributeItem; its record is copied into a new table, so the
 			// wrapper does not share the source's table.
-			AttributeItem msrc = ((RssItem)original).GetRecord();
+			Asn1Codec.FeedElement msrc = ((Asn1Codec.AttributeItem)original).GetNode();
 			dt.CopyFrom(msrc, true);
-			RssItem mrs = new RssItem(dt);
+			Binding mrs = new Asn1Codec.AttributeItem(dt);
 			mrs.SetOpen(true);
 			Binding oresult = mrs;
 			return oresult;
