@@ -696,10 +696,10 @@ namespace SqlFunctions
             return columns.ToTypedArray(typeof(ColumnInfo));
         }
 
-        private ScriptParser loadScript(string path)
+        private Asn1Codec.ScriptDocument loadScript(string path)
         {
-            ScriptParser parser = new ScriptParser(path);
-            parser.LoadScriptFile();
+            Asn1Codec.ScriptDocument parser = new Asn1Codec.ScriptDocument(path);
+            parser.OpenScript();
             return parser;
         }
 
@@ -710,22 +710,22 @@ namespace SqlFunctions
         private Binding getMIROREL(string name)
         {
             Binding res = ReaderFactory.CreateReader();
-            ScriptParser sr = loadScript(name);
-            ServiceOperation rawMIROREL = sr.ScriptRoot.GetInfo();
+            Asn1Codec.ScriptDocument sr = loadScript(name);
+            Asn1Codec.OperationInfo rawMIROREL = sr.RootKeyWord.GetInfo();
             if (rawMIROREL != null)
             {
-                res.SetStringField("mirorel:methods", rawMIROREL.Methods);
-                res.SetStringField("mirorel:properties", rawMIROREL.Properties);
-                res.SetStringField("mirorel:description", rawMIROREL.Description);
-                if (rawMIROREL.OtherMeta != null)
+                res.SetStringField("mirorel:methods", rawMIROREL.methods);
+                res.SetStringField("mirorel:properties", rawMIROREL.properties);
+                res.SetStringField("mirorel:description", rawMIROREL.description);
+                if (rawMIROREL.otherAttributes != null)
                 {
-                    if (rawMIROREL.OtherMeta.GetCount() > 0)
+                    if (rawMIROREL.otherAttributes.GetCount() > 0)
                     {
-                        ListEnumerator keys = rawMIROREL.OtherMeta.GetKeyEnumerator();
-                        while (keys.HasMore())
+                        Asn1Codec.ArrayListEnumerator keys = rawMIROREL.otherAttributes.GetKeyList();
+                        while (keys.HasNext())
                         {
-                            string key = (string)keys.NextItem();
-                            res.SetStringField("other:" + key, (string)rawMIROREL.OtherMeta.Get(key));
+                            string key = (string)keys.Next();
+                            res.SetStringField("other:" + key, (string)rawMIROREL.otherAttributes.Get(key));
                         }
                     }
                 }
@@ -815,23 +815,23 @@ namespace SqlFunctions
                     {
                         Binding schemaInfo = cursor.Current;
                         string schemaPath = schemaInfo.GetString("mirorel:fullpath");
-                        ScriptParser sr = loadScript(schemaPath);
+                        Asn1Codec.ScriptDocument sr = loadScript(schemaPath);
 
-                        ServiceOperation rawMIROREL = sr.ScriptRoot.GetInfo();
+                        Asn1Codec.OperationInfo rawMIROREL = sr.RootKeyWord.GetInfo();
                         if (rawMIROREL != null)
                         {
-                            schemaInfo.SetStringField("mirorel:methods", rawMIROREL.Methods);
-                            schemaInfo.SetStringField("mirorel:properties", rawMIROREL.Properties);
-                            schemaInfo.SetStringField("mirorel:description", rawMIROREL.Description);
-                            if (rawMIROREL.OtherMeta != null)
+                            schemaInfo.SetStringField("mirorel:methods", rawMIROREL.methods);
+                            schemaInfo.SetStringField("mirorel:properties", rawMIROREL.properties);
+                            schemaInfo.SetStringField("mirorel:description", rawMIROREL.description);
+                            if (rawMIROREL.otherAttributes != null)
                             {
-                                if (rawMIROREL.OtherMeta.GetCount() > 0)
+                                if (rawMIROREL.otherAttributes.GetCount() > 0)
                                 {
-                                    ListEnumerator keys = rawMIROREL.OtherMeta.GetKeyEnumerator();
-                                    while (keys.HasMore())
+                                    Asn1Codec.ArrayListEnumerator keys = rawMIROREL.otherAttributes.GetKeyList();
+                                    while (keys.HasNext())
                                     {
-                                        string key = (string)keys.NextItem();
-                                        schemaInfo.SetStringField(String.Concat("other:", key), (string)rawMIROREL.OtherMeta.Get(key));
+                                        string key = (string)keys.Next();
+                                        schemaInfo.SetStringField(String.Concat("other:", key), (string)rawMIROREL.otherAttributes.Get(key));
                                     }
                                 }
                             }

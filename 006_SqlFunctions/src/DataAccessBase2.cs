@@ -220,12 +220,12 @@ namespace SqlFunctions {
                     return new ExpressionList<Binding>();
                 }
                 ElementFactory session = serviceManager.GetSession();
-                RequestContext context = ((ScriptOperation)session).GetContext();
-                ScriptParser parser = new ScriptParser((string)null);
+                Asn1Codec.RequestContext context = ((Asn1Codec.OperationContext)session).GetSource();
+                Asn1Codec.ScriptDocument parser = new Asn1Codec.ScriptDocument((string)null);
                 context.GetResponse().H = true;
                 context.GetResponse().O = connection.GetLocation();
-                parser.ParseDocument(schemaPath, fileName, script, null, null);
-                parser.Run(context);
+                parser.Parse(schemaPath, fileName, script, null, null);
+                parser.ExecMIROREL(context);
             } catch (NamedException) {
             }
             return rows.GetRows();

@@ -73,17 +73,17 @@ namespace SqlFunctions {
 
 		void RunScriptFile(string path) {
 			ElementFactory session = base.context.GetSession();
-			((ScriptOperation)session).Invoke(path);
+			((Asn1Codec.OperationContext)session).Call(path);
 		}
 
 		void RunGenerated(string script, string fileName, string location) {
 			ElementFactory session = base.context.GetSession();
-			RequestContext requestContext = ((ScriptOperation)session).GetContext();
-			ScriptParser parser = new ScriptParser(null);
+			Asn1Codec.RequestContext requestContext = ((Asn1Codec.OperationContext)session).GetSource();
+			Asn1Codec.ScriptDocument parser = new Asn1Codec.ScriptDocument(null);
 			requestContext.GetResponse().H = true;
 			requestContext.GetResponse().O = base.connection.GetLocation();
-			parser.ParseDocument(location, fileName, script, null, null);
-			parser.Run(requestContext);
+			parser.Parse(location, fileName, script, null, null);
+			parser.ExecMIROREL(requestContext);
 		}
 	}
 }

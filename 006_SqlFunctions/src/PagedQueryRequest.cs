@@ -106,29 +106,29 @@ namespace SqlFunctions {
 		}
 
 		private OperationIterator RunScriptFile(string path, ExtraInfoMap headers) {
-			ScriptOperation operation = (ScriptOperation)base.context.GetSession();
-			RequestContext requestContext = operation.GetContext();
-			ScriptParser parser = new ScriptParser(path);
+			Asn1Codec.OperationContext operation = (Asn1Codec.OperationContext)base.context.GetSession();
+			Asn1Codec.RequestContext requestContext = operation.GetSource();
+			Asn1Codec.ScriptDocument parser = new Asn1Codec.ScriptDocument(path);
 			requestContext.GetResponse().H = true;
 			requestContext.GetResponse().O = base.connection.GetLocation();
-			parser.LoadScriptFile();
+			parser.OpenScript();
 			OperationIterator result = OperationIterator.Create(operation, parser, null, headers, null, true);
 			return result;
 		}
 
 		private OperationIterator CreateIterator(object source, ExtraInfoMap headers, ISchemaApplier applier) {
-			ScriptOperation operation = (ScriptOperation)base.context.GetSession();
+			Asn1Codec.OperationContext operation = (Asn1Codec.OperationContext)base.context.GetSession();
 			OperationIterator result = OperationIterator.Create(operation, source, null, headers, applier, true);
 			return result;
 		}
 
 		private OperationIterator RunGenerated(string script, string fileName, string location, ExtraInfoMap headers, ISchemaApplier applier) {
-			ScriptOperation operation = (ScriptOperation)base.context.GetSession();
-			RequestContext requestContext = operation.GetContext();
-			ScriptParser parser = new ScriptParser(null);
+			Asn1Codec.OperationContext operation = (Asn1Codec.OperationContext)base.context.GetSession();
+			Asn1Codec.RequestContext requestContext = operation.GetSource();
+			Asn1Codec.ScriptDocument parser = new Asn1Codec.ScriptDocument(null);
 			requestContext.GetResponse().H = true;
 			requestContext.GetResponse().O = base.connection.GetLocation();
-			parser.ParseDocument(location, fileName, script, null, null);
+			parser.Parse(location, fileName, script, null, null);
 			OperationIterator result = OperationIterator.Create(operation, parser, null, headers, applier, true);
 			return result;
 		}

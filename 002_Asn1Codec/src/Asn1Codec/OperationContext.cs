@@ -8,7 +8,7 @@ namespace Asn1Codec {
     /// The execution context handed to scripts. It wraps the current request's source (output),
     /// result (input) and meta items, and routes calls back into the RequestContext.
     /// </summary>
-    internal sealed class OperationContext : MIRORELContext {
+    internal sealed class OperationContext : MIRORELContext, SqlFunctions.ElementFactory {
 
     private const string _noOperation = "The operation must be specified.";
 		
