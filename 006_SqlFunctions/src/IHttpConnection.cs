@@ -3507,8 +3507,8 @@ namespace SqlFunctions {
             NtlmAuthenticator ntlm = new NtlmAuthenticator(false, false, false);
             ntlm.SetSessionSecurityEnabled(((ProxiedSocketClient)this).GetEncoding());
             ntlm.SetSealingEnabled(true);
-            MarkupParser parser = new MarkupParser(null, SyncRoot);
-            parser.SetBuildDomTree(true);
+            Asn1Codec.XmlParser parser = new Asn1Codec.XmlParser(null, SyncRoot);
+            parser.SetBuildDomFlag(true);
             string negotiateToken = ByteUtils.X(ntlm.GetAuthenticationToken("NTLM", user, "", password, "", SessionBase.EmptyBytes, null));
             string messageId = ByteUtils.l();
             string contextId = ByteUtils.l();
@@ -3534,9 +3534,9 @@ namespace SqlFunctions {
             SetPostData(((SessionBase)this).Options.q(request));
             DoAction(2);
             string reply = ((SessionBase)this).Options.m(GetTransferredData());
-            parser.AppendString(reply);
-            parser.ValidateXPath("/Envelope/Body/RequestSecurityTokenResponse/BinaryExchange");
-            byte[] challenge = ByteUtils.n(parser.GetSelectedInnerText());
+            parser.AppendName(reply);
+            parser.CheckXPath("/Envelope/Body/RequestSecurityTokenResponse/BinaryExchange");
+            byte[] challenge = ByteUtils.n(parser.GetNodeContent());
             string authenticateToken = ByteUtils.X(ntlm.GetAuthenticationToken("NTLM", user, "", password, "", challenge, null));
             messageId = ByteUtils.l();
             string response = "<s:Envelope xmlns:s=\"http://www.w3.org/2003/05/soap-envelope\" xmlns:a=\"http://www.w3.org/2005/08/addressing\">" +
@@ -3559,20 +3559,20 @@ namespace SqlFunctions {
             SetPostData(((SessionBase)this).Options.q(response));
             DoAction(2);
             string finalReply = ((SessionBase)this).Options.m(GetTransferredData());
-            parser.CloseDocument();
-            parser.AppendString(finalReply);
+            parser.ResetDocument();
+            parser.AppendName(finalReply);
             bool[] secure = new bool[] { ByteUtils.S(urlScheme, httpsScheme) };
-            parser.ValidateXPath("/Envelope/Body/RequestSecurityTokenResponseCollection/RequestSecurityTokenResponse/RequestedProofToken/EncryptedKey/CipherData/CipherValue");
-            byte[] cipherValue = ByteUtils.n(parser.GetSelectedInnerText());
+            parser.CheckXPath("/Envelope/Body/RequestSecurityTokenResponseCollection/RequestSecurityTokenResponse/RequestedProofToken/EncryptedKey/CipherData/CipherValue");
+            byte[] cipherValue = ByteUtils.n(parser.GetNodeContent());
             string result = ByteUtils.X(ntlm.UnsealMessage(cipherValue, 0, secure));
-            parser.ValidateXPath("/Envelope/Body/RequestSecurityTokenResponseCollection/RequestSecurityTokenResponse/RequestedSecurityToken/SecurityContextToken");
-            result = result + ";" + ((AttributeNode)parser.GetCurrentAttributes().f(0)).GetNamespaceUri();
-            parser.ValidateXPath("/Envelope/Body/RequestSecurityTokenResponseCollection/RequestSecurityTokenResponse/RequestedSecurityToken/SecurityContextToken/Identifier");
-            result = result + ";" + parser.GetSelectedInnerText();
-            parser.ValidateXPath("/Envelope/Body/RequestSecurityTokenResponseCollection/RequestSecurityTokenResponse/Lifetime/Expires");
-            result = result + ";" + parser.GetSelectedInnerText();
-            parser.ValidateXPath("/Envelope/Body/RequestSecurityTokenResponseCollection/RequestSecurityTokenResponse");
-            result = result + ";" + ((AttributeNode)parser.GetCurrentAttributes().f(0)).GetNamespaceUri();
+            parser.CheckXPath("/Envelope/Body/RequestSecurityTokenResponseCollection/RequestSecurityTokenResponse/RequestedSecurityToken/SecurityContextToken");
+            result = result + ";" + parser.GetNodeValue(0);
+            parser.CheckXPath("/Envelope/Body/RequestSecurityTokenResponseCollection/RequestSecurityTokenResponse/RequestedSecurityToken/SecurityContextToken/Identifier");
+            result = result + ";" + parser.GetNodeContent();
+            parser.CheckXPath("/Envelope/Body/RequestSecurityTokenResponseCollection/RequestSecurityTokenResponse/Lifetime/Expires");
+            result = result + ";" + parser.GetNodeContent();
+            parser.CheckXPath("/Envelope/Body/RequestSecurityTokenResponseCollection/RequestSecurityTokenResponse");
+            result = result + ";" + parser.GetNodeValue(0);
             return result;
         }
 
