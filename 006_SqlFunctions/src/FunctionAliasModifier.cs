@@ -58,7 +58,7 @@ namespace SqlFunctions {
     protected override SqlColumn Visit(SqlColumn c) {
       if (_clause == CLAUSE_TYPE.COLUMNS) {
         if (ShouldResolveAliases()) {
-          c = ColumnRewriter.I(c, plainColumns);
+          c = Asn1Codec.SqlQueryRewriter.ResolveColumn(c, plainColumns);
         }
       } else if (_clause == CLAUSE_TYPE.ORDERBY || _clause == CLAUSE_TYPE.GROUPBY || _clause == CLAUSE_TYPE.HAVING) {
         bool flag = false;
@@ -79,7 +79,7 @@ namespace SqlFunctions {
         if (flag) {
           c = matchedFormula;
         } else if (ShouldResolveAliases()) {
-          c = ColumnRewriter.I(c, plainColumns);
+          c = Asn1Codec.SqlQueryRewriter.ResolveColumn(c, plainColumns);
           // Aliases are meaningless outside the select list, so the rewritten column is emitted
           // without one.
           if (c.HasAlias()) {
@@ -120,7 +120,7 @@ namespace SqlFunctions {
               // A function not run on the server is replaced by the plain columns it needs,
               // possibly several or none.
               if (!IsServerSideFunction(tableName, (SqlFormulaColumn)sqlColumn)) {
-                SqlCollection<SqlColumn> expandedColumns = ColumnRewriter.X(sqlColumn, plainColumns, functionResolver, tableName);
+                SqlCollection<SqlColumn> expandedColumns = Asn1Codec.SqlQueryRewriter.FlattenReferencedColumns(sqlColumn, plainColumns, functionResolver, tableName);
                 using (SqlCollectionEnum<SqlColumn> enumerator2 = expandedColumns.GetEnumerator()) {
                   while (enumerator2.MoveNext()) {
                     SqlColumn item = enumerator2.Current;

@@ -27,11 +27,11 @@ namespace SqlFunctions
                 {
                     // ORDER BY and GROUP BY may refer to select-list aliases, so those columns are
                     // resolved against the statement's columns instead of the table.
-                    column = ColumnRewriter.I(column, _statement.GetColumns());
+                    column = Asn1Codec.SqlQueryRewriter.ResolveColumn(column, _statement.GetColumns());
                 }
                 else if (_clause == CLAUSE_TYPE.GROUPBY)
                 {
-                    column = ColumnRewriter.I(column, _statement.GetColumns());
+                    column = Asn1Codec.SqlQueryRewriter.ResolveColumn(column, _statement.GetColumns());
                 }
             }
             else if (

@@ -74,10 +74,7 @@ namespace EvdeFen.Sql
 				}
 				_clause = CLAUSE_TYPE.COLUMNS;
 				SqlCollection<SqlColumn> columns = statement.GetColumns();
-				for (int i = 0; i < columns.Size(); i++)
-				{
-					columns.Set(i, Replace(columns.Get(i), Visit(columns.Get(i))));
-				}
+				statement.SetColumns(Replace(columns, Visit(columns)));
 				_clause = CLAUSE_TYPE.TABLE;
 				SqlCollection<SqlTable> tables = statement.GetTables();
 				for (int i = 0; i < tables.Size(); i++)
@@ -138,10 +135,7 @@ namespace EvdeFen.Sql
 		{
 			_clause = CLAUSE_TYPE.ORDERBY;
 			SqlCollection<SqlOrderSpec> orderBy = query.GetOrderBy();
-			for (int i = 0; i < orderBy.Size(); i++)
-			{
-				orderBy.Set(i, Replace(orderBy.Get(i), Visit(orderBy.Get(i))));
-			}
+			query.SetOrderBy(Replace(orderBy, Visit(orderBy)));
 		}
 
 		private void ModifyDefinitions(SqlCollection<SqlColumnDefinition> definitions)
@@ -193,6 +187,22 @@ namespace EvdeFen.Sql
 				_changed = true;
 			}
 			return Visit(result);
+		}
+
+		/// <summary>
+		/// Visits the items of a list (the select list, ORDER BY) in place, each by its own Visit. A
+		/// subclass that rewrites the list itself returns another list, and the same one where
+		/// nothing changed.
+		/// </summary>
+		protected virtual SqlCollection<T> Visit<T>(SqlCollection<T> items) where T : class
+		{
+			for (int i = 0; i < items.Size(); i++)
+			{
+				T item = items.Get(i);
+				object visited = item is SqlColumn ? Visit((SqlColumn) (object) item) : item is SqlOrderSpec ? (object) Visit((SqlOrderSpec) (object) item) : item is SqlExpression ? Visit((SqlExpression) (object) item) : item;
+				items.Set(i, Replace(item, (T) visited));
+			}
+			return items;
 		}
 
 		protected virtual SqlColumnDefinition Visit(SqlColumnDefinition definition)
