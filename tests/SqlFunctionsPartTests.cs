@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Data;
 using SqlFunctions;
 using Xunit;
@@ -225,6 +226,34 @@ namespace MelmeTro.Tests
         Assert.Equal(0, rs.GetRowsAffected());
       }
       finally { maria.Disconnect(); pg.Disconnect(); }
+    }
+
+    /// <summary>The JSON functions run here, every other function on the source.</summary>
+    private class LocalJsonFunctions : EvdeFen.Sql.IFunctionResolver
+    {
+      public EvdeFen.Sql.IFunction ResolveFunction(string name) { return null; }
+      public EvdeFen.Sql.IFunction GetRegisteredFunction(string name) { return null; }
+      public void Register(EvdeFen.Sql.IFunction function) { }
+      public bool IsServerSideFunction(string source, string name) { return !name.StartsWith("JSON_", System.StringComparison.OrdinalIgnoreCase); }
+    }
+
+    [Fact]
+    public void FunctionAliasModifierAsksTheSourceOnlyForWhatItsLocalFunctionsNeed()
+    {
+      var options = new EvdeFen.Sql.DbOption(new EvdeFen.Sql.DbOptionBuilder());
+      var parser = EvdeFen.Sql.SqlParser.Parse("SELECT id, JSON_EXTRACT(doc, '$.a') AS a, UPPER(name) AS n, 5 AS five FROM people ORDER BY n");
+      Assert.True(new FunctionAliasModifier(parser, new LocalJsonFunctions(), options).Modify(parser));
+      // The local JSON function leaves the column it reads; the source's own function stays; the
+      // constant is left to this side; ORDER BY's alias becomes the function it names.
+      var columns = parser.GetStatement().GetColumns();
+      Assert.Equal(new[] { "id", "doc", "n" }, columns.Select(c => c.HasAlias() ? c.GetAlias() : c.GetColumnName()).ToArray());
+      Assert.IsType<EvdeFen.Sql.SqlFormulaColumn>(columns.Get(2));
+      Assert.Same(columns.Get(2), parser.GetSelect().GetOrderBy().Get(0).GetExpr());
+
+      // A select list left empty gets a constant column, so the query stays valid.
+      var only = EvdeFen.Sql.SqlParser.Parse("SELECT JSON_EXTRACT('{}', '$.a') AS a FROM people");
+      new FunctionAliasModifier(only, new LocalJsonFunctions(), options).Modify(only);
+      Assert.Equal("SELECT 1 AS COLUMN0 FROM people", only.GetStatement().ToSql());
     }
   }
 }
