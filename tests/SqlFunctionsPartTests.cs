@@ -181,6 +181,9 @@ namespace MelmeTro.Tests
 
       string gram = "  <sync><before><t id='1'/></before><after><t id='1' name='x'/></after></sync>";
       Assert.Equal(gram, EvdeFen.Sql.SqlParser.Parse(gram).GetXml().GetXmlString());
+      // Its ';' (in entities) don't split it into statements.
+      string amp = "<sync><after><t id='1'>a&amp;b</t></after></sync>";
+      Assert.Equal(amp, Assert.Single(EvdeFen.Sql.SqlParser.ParseAll(amp)).GetXml().GetXmlString());
     }
 
     /// <summary>The settings a data access is opened with (the connection's own catalog calls are not used here).</summary>

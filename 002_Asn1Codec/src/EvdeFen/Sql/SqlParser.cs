@@ -77,6 +77,11 @@ namespace EvdeFen.Sql
 		public static SqlParser[] ParseAll(string sql)
 		{
 			List<SqlParser> parsers = new List<SqlParser>();
+			if (sql != null && sql.TrimStart().StartsWith("<"))
+			{
+				// An updategram is one statement: its ';' belong to the XML.
+				return new[] { Parse(sql) };
+			}
 			SqlTokenizer tokenizer;
 			try
 			{
