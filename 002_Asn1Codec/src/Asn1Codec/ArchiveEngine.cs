@@ -836,7 +836,7 @@ namespace Asn1Codec
 				{
 					// Closing these stream types is left to their owner, since the underlying
 					// archive stream is still needed.
-					if (!(fileStream is GZipInputStream || fileStream is XFb)) // we can't close these streams
+					if (!(fileStream is GZipInputStream || fileStream is Bzip2InputStream)) // we can't close these streams
 					{
 						fileStream.Close();
 					}

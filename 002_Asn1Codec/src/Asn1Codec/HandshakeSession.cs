@@ -34,7 +34,7 @@ namespace Asn1Codec
 		private string cipherFilter = "*";
 		private string expectedHostName = "";
 		private bool requestClientCertificate;
-		private Certificate certificate;
+		private CertificateHolder certificate;
 		private CacheEntry2 session;
 		private int enabledVersions;
 		private bool renegotiationAllowed;
@@ -129,6 +129,12 @@ namespace Asn1Codec
 		}
 
 		public void SetCertificate(Certificate value)
+		{
+			certificate = value;
+		}
+
+		/// <summary>The TCP client's certificate (ProxySocket's, through TlsConnection).</summary>
+		internal void SetCertificateHolder(CertificateHolder value)
 		{
 			certificate = value;
 		}
@@ -322,6 +328,10 @@ namespace Asn1Codec
 				if (control != null)
 				{
 					control.OnSslHandshakeComplete(failure);
+				}
+				else if (alertSink is TlsConnection)
+				{
+					((TlsConnection)alertSink).OnHandshakeComplete(failure);
 				}
 				sink.OnIdle();
 			});

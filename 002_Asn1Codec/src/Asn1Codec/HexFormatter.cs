@@ -31,15 +31,15 @@ namespace Asn1Codec
         /// Auto layout lets the runtime reorder fields, so this struct cannot be marshaled.
         /// </summary>
         [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto)]
-        internal struct DecodeState
+        internal struct CompressorState
         {
-            internal int Index;
-            internal bool HasValue;
-            internal bool IsComplete;
-            internal string Label;
-            internal string Comment;
-            internal StreamAdapter Source;
-            internal FeedTarget Target;
+            internal int BlockSize;
+            internal bool IsOpen;
+            internal bool MergeExtractedData;
+            internal string InputFile;
+            internal string OutputFolder;
+            internal StreamAdapter InputStream;
+            internal Bzip2InputStream Reader;
         }
 
         #endregion

@@ -24,5 +24,13 @@ namespace Asn1Codec
         public string K() { return GetValue(); }
 
         public string B() { return GetValueAsText(); }
+
+        public bool IsNamed(string name) { return MatchesKey(name); }
+
+        public bool IsGet() { return IsFlagOnly(); }
+
+        public bool GetBool() { return ParseBool(); }
+
+        public int GetInt() { return ParseInt(); }
     }
 }

@@ -6,7 +6,7 @@ namespace Asn1Codec
 	/// <summary>
 	/// Encodes and decodes header text according to RFC 2047 encoded words.
 	/// </summary>
-	internal sealed class MimeHeaderEncoder : BufferHelper
+	internal sealed partial class MimeHeaderEncoder : BufferHelper
 	{
 		/// <summary>
 		/// Charsets that every encoder starts from; only ASCII text and text without a charset are

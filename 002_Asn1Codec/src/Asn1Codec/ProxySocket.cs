@@ -3302,7 +3302,7 @@ namespace Asn1Codec
 				bool valid;
 				if (internalTls)
 				{
-					valid = CipherSuite.FindSuiteIndexByName(list[i]) > 0;
+					valid = TlsCipherSuite.FindIdByName(list[i]) > 0;
 				}
 				else
 				{

@@ -25,7 +25,7 @@ namespace Asn1Codec
 				throw new CryptographicException("Symmetric algorithm \"RC2\" is not supported in FIPS compliance mode.");
 			}
 			IDisposable disposable = null;
-			obj = new Rc2Algorithm();
+			obj = new WideKeyCipher();
 			((SymmetricAlgorithm)obj).KeySize = algid;
 			((SymmetricAlgorithm)obj).Padding = PaddingMode.PKCS7;
 			disposable = DsaEncodedKey.CreateTransform((SymmetricAlgorithm)obj, ID, key, 477, 'ƍ');
@@ -46,7 +46,7 @@ namespace Asn1Codec
 			{
 				throw new CryptographicException("Symmetric algorithm \"RC2\" is not supported in FIPS compliance mode.");
 			}
-			obj = new Rc2Algorithm();
+			obj = new WideKeyCipher();
 			((SymmetricAlgorithm)obj).KeySize = algid;
 			((SymmetricAlgorithm)obj).Padding = PaddingMode.PKCS7;
 			obj = FeedRequestHandler.DecryptWith((SymmetricAlgorithm)obj, ID, key, 579, 572);
@@ -69,7 +69,7 @@ namespace Asn1Codec
 				throw new CryptographicException("Symmetric algorithm \"RC2\" is not supported in FIPS compliance mode.");
 			}
 			object obj;
-			obj = new Rc2Algorithm();
+			obj = new WideKeyCipher();
 			((SymmetricAlgorithm)obj).KeySize = algorithm;
 			((SymmetricAlgorithm)obj).Padding = PaddingMode.PKCS7;
 			disposable = DsaEncodedKey.CreateTransform((SymmetricAlgorithm)obj, key, IV, 260, 'Ŕ');
@@ -155,7 +155,7 @@ namespace Asn1Codec
 				throw new CryptographicException("Symmetric algorithm \"RC2\" is not supported in FIPS compliance mode.");
 			}
 			object obj;
-			obj = new Rc2Algorithm();
+			obj = new WideKeyCipher();
 			((SymmetricAlgorithm)obj).KeySize = algorithm;
 			((SymmetricAlgorithm)obj).Padding = PaddingMode.PKCS7;
 			disposable = FeedRequestHandler.DecryptWith((SymmetricAlgorithm)obj, content, key, 443, 452);
@@ -191,7 +191,7 @@ namespace Asn1Codec
 				throw new CryptographicException("Symmetric algorithm \"RC2\" is not supported in FIPS compliance mode.");
 			}
 			object obj;
-			obj = new Rc2Algorithm();
+			obj = new WideKeyCipher();
 			((SymmetricAlgorithm)obj).KeySize = algid;
 			((SymmetricAlgorithm)obj).Padding = PaddingMode.PKCS7;
 			disposable = DsaEncodedKey.CreateTransform((SymmetricAlgorithm)obj, key, IV, 374, 'Ħ');

@@ -62,14 +62,6 @@ namespace Asn1Codec
 		}
 	}
 
-	internal sealed partial class TextHelper
-	{
-		internal static void SetRowValue<T0, T1, T2>(T2 row, T0 column, T1 value, char key1, int key2) where T2 : DataRow
-		{
-			row[(string)(object)column] = value;
-		}
-	}
-
 	internal sealed partial class SettingEntry
 	{
 		internal static bool MatchesWithComparison<T0, T1>(T0 first, T1 second, StringComparison comparison, char key1, char key2)

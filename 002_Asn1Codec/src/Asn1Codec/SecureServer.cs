@@ -360,7 +360,7 @@ namespace Asn1Codec
 			MaxConnections = q;
 			// A positive value switches the socket timeout feature on; zero or less switches it
 			// off.
-			socketImpl.Ds((q > 0));
+			socketImpl.SetFlagC((q > 0));
 		}
 
 		public int GetAuthHeader()

@@ -118,6 +118,7 @@ namespace Asn1Codec
     internal EntryList spareHeaders;
     internal int retryCount2;
     internal string lastResponse;
+    private CharArrays.alg e;
 
     public SmtpMailer(object owner, object sync) : base(owner, sync)
     {
@@ -848,7 +849,7 @@ namespace Asn1Codec
                                && InputStream != null && InputStream.BaseStream != null && TabularData.CanReadStream<Stream>(InputStream.BaseStream, 433, 472);
       if (!(st == 0 && !includeAttachment))
       {
-        base.Segments[0].E = st;
+        base.Segments[0].SetTotal(st);
         this.BytesWritten = 0;
         this.OnProgress(0);
         this.WriteBuffer(MimeHeaderEncoder.DotStuff(new ByteBuilder().Assign(hdr) as ByteBuilder).ToArray(), 2, queueStream);
@@ -1567,7 +1568,7 @@ namespace Asn1Codec
     public override void OnDataWritten(int socket, long size, byte[] bytes)
     {
       if (this.e.W != null)
-        this.e.W.WriteHintSpan(socket, size, base.Segments[socket].S(size));
+        this.e.W.WriteHintSpan(socket, size, base.Segments[socket].ComputePercent(size));
     }
 
     public override void OnFinished(int socket)

@@ -19,6 +19,19 @@ internal sealed class SslChannel : ScriptSession, IStreamReader {
         } catch (Exception) {}
 }
 
+	public SslChannel(bool clientMode, bool useDefaultCredentials, int cipherStrength, string providerName, int securityFlags, bool reuseCredentials, int chainFlags, bool fullChain) : base(new object())
+	{
+		this.state = new ArgumentBuilder.ParseState();
+		this.isClient = clientMode;
+		this.state.isMultiple = useDefaultCredentials;
+		this.contextOptions = cipherStrength;
+		this.credentialName = providerName;
+		this.chainPolicyFlags = securityFlags;
+		this.reuseContext = reuseCredentials;
+		this.chainFlags = chainFlags;
+		this.state.isDefault = fullChain;
+	}
+
 	~SslChannel()
 	{try{ this.DeleteContext(); }catch{}}
 
@@ -723,7 +736,7 @@ internal sealed class SslChannel : ScriptSession, IStreamReader {
             num2 = (int)policyStatus.dwError;
             status = hostName + " [" + policyStatus.dwError.ToString("X8") + "] ";
 
-            switch (policyStatus.dwError)
+            switch ((uint)policyStatus.dwError)
             {
                 case 0u:
                 {
@@ -970,7 +983,7 @@ internal sealed class SslChannel : ScriptSession, IStreamReader {
         SecBuffer secbuf = default(SecBuffer);
         uint num = 49436u;
 
-        int num2 = AlertBuilder.A<SecHandle, SecHandle>(ref secbuf,
+        int num2 = HeaderBlock.A<SecHandle, SecHandle>(ref secbuf,
             this.contextHandle.GetHandle(), this.securityHandle, num, !this.isClient, isEncrypt, (uint)alertID, 
             'I', '0');
         if (num2 < 0)
@@ -1363,7 +1376,7 @@ internal sealed class SslChannel : ScriptSession, IStreamReader {
                 {
                     text.Append(";\r\n    ");
                 }
-                text.Append(CipherSuite.x(suite));
+                text.Append(TlsCipherSuite.NameOrUnknown(suite));
             }
         }
         catch {
@@ -1389,7 +1402,7 @@ internal sealed class SslChannel : ScriptSession, IStreamReader {
             reader.ReadBytes(reader.ReadByte());
             int suite = reader.ReadInt16() & 65535;
             text.Append("Selected Cipher Suite: ");
-            text.Append(CipherSuite.x(suite));
+            text.Append(TlsCipherSuite.NameOrUnknown(suite));
         }
         catch {
             text.SetLength(0);
@@ -1494,7 +1507,7 @@ internal sealed class SslChannel : ScriptSession, IStreamReader {
 	private string negotiatedProtocol;
 	private byte[] receiveBuffer;
 	private byte[] sendBuffer;
-	private object receiveLock;
+	private object receiveLock = new object();
 	private SecurityContextHandle contextHandle;
 	private SecHandle securityHandle;
 	private CertificateHolder certificate;

@@ -27,6 +27,20 @@ internal sealed partial class TlsCipherSuite {
 		return (string)result;
 	}
 
+	/// <summary>The id of the suite the name (e.g. "TLS_RSA_WITH_AES_128_CBC_SHA") stands for, or -1.</summary>
+	internal static int FindIdByName(string name)
+	{
+		foreach (System.Collections.DictionaryEntry entry in TlsCipherSuite.suiteNames)
+		{
+			string text = (string)entry.Value;
+			if (text.Length > name.Length + 1 && text.StartsWith(name + " (", System.StringComparison.Ordinal))
+			{
+				return (int)entry.Key;
+			}
+		}
+		return -1;
+	}
+
 	internal static ObjectHashtable BuildNameTable()
 	{  
 		ObjectHashtable table = new ObjectHashtable();

@@ -8,6 +8,7 @@ namespace Asn1Codec
     internal sealed class XbD : EncryptionStreamBase
     {
         private Adler32Checksum2 checksum = new Adler32Checksum2();
+        private bool rawMode;
 
         public XbD(StreamAdapter output) : base(output)
         {
@@ -18,6 +19,17 @@ namespace Asn1Codec
             SetCompressionLevel(level);
         }
 
+        internal void SetLevel(int level)
+        {
+            SetCompressionLevel(level);
+        }
+
+        /// <summary>In raw mode the bare deflate body is written, with no zlib header or Adler-32.</summary>
+        internal void SetRawMode(bool value)
+        {
+            rawMode = value;
+        }
+
         public override void WriteRange(byte[] data, int offset, int count)
         {
             base.WriteRange(data, offset, count);
@@ -26,12 +38,18 @@ namespace Asn1Codec
 
         protected internal override void OnBeforeFirstWrite()
         {
-            PutShort(0x789C);
+            if (!rawMode)
+            {
+                PutShort(0x789C);
+            }
         }
 
         protected internal override void OnFinish()
         {
-            PutInt((int)checksum.GetValue());
+            if (!rawMode)
+            {
+                PutInt((int)checksum.GetValue());
+            }
         }
     }
 }

@@ -522,7 +522,7 @@ namespace Asn1Codec
 								else
 								{
 										DateTime now = DistinguishedNameWrapper.GetCurrentTime(678, 'ˮ');
-										long num = TimeConverter.ToTimestamp(CommandBase.GetTicks(ref now, 513, 'Ȇ'));
+										long num = PathUtil.TicksToTime(CommandBase.GetTicks(ref now, 513, 'Ȇ'));
 										// Entries after the first are appended to the same output
 										// only when MergeExtractedData is set. If the entry is
 										// refused, its data is read to the end so the next entry
@@ -700,7 +700,7 @@ namespace Asn1Codec
 								flag = (ValueHelper.MeasureStringLength(this.state.OutputFolder, 334, 347) == 0 && ValueHelper.MeasureStringLength(this.state.InputFile, 438, 419) > 0);
 								if (flag)
 								{
-										name = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair(name, this.state.InputFile, 436, 'ƍ');
+										name = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(name, this.state.InputFile, 436, 'ƍ');
 								}
 								else
 								{
@@ -849,7 +849,7 @@ namespace Asn1Codec
 							// The deflater and its memory stream are created lazily on the first
 							// call and reused, so one DeflateCodec holds a single continuous
 							// deflate stream across calls.
-							this.deflaterHolder.Context = new DeflaterOutputStream((StreamAdapter)(Stream)this.output);
+							this.deflaterHolder.Context = new XbD((StreamAdapter)(Stream)this.output);
 							this.deflaterHolder.Context.SetRawMode(true);
 							// The level is read only when the deflater is created; calling
 							// SetCompressionLevel after the first CompressRange has no effect on

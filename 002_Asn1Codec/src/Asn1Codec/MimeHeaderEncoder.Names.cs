@@ -1,0 +1,14 @@
+namespace Asn1Codec
+{
+	/// <summary>The short names the mail classes call the encoder's members by.</summary>
+	internal sealed partial class MimeHeaderEncoder
+	{
+		internal string x(string prefix, string text, int maxBufferSize) { return EncodeWithCharset(prefix, text, maxBufferSize); }
+
+		internal string Y(string text, int maxBufferSize) { return EncodeText(text, maxBufferSize); }
+
+		internal byte[] h(string text) { return TextToBytes(text); }
+
+		internal string S() { return GetCharset(); }
+	}
+}
