@@ -831,7 +831,7 @@ namespace Asn1Codec
       {
           try
           {
-              state.M.YY(value);
+              state.M.SetDate(value);
           }
           catch (OpmlException err)
           {

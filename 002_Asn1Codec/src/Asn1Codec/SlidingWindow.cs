@@ -6,7 +6,7 @@ namespace Asn1Codec
 	/// The output window of an Inflater: the last size bytes decoded (32 KB for deflate, 64 KB for
 	/// deflate64), which back-references copy from, and the bytes not yet handed to the caller.
 	/// </summary>
-	internal sealed class SlidingWindow
+	internal sealed partial class SlidingWindow
 	{
 		private readonly byte[] window;
 		private readonly int mask;
