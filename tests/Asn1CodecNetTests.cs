@@ -281,5 +281,93 @@ namespace MelmeTro.Tests
       mime.ExportToBuffer();
       Assert.Contains("\r\n\r\naGVsbG8=\r\n--XX", Encoding.ASCII.GetString(mime.GetCurrentPartBytes()));
     }
+      /// <summary>A one-message SMTP server on a loopback port: it answers each command and keeps what it got.</summary>
+    private sealed class SmtpListener : IDisposable
+    {
+      private readonly System.Net.Sockets.TcpListener listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+      private readonly System.Threading.Thread thread;
+      public readonly System.Collections.Generic.List<string> Commands = new System.Collections.Generic.List<string>();
+      public string Data = "";
+      public string RcptReply = "250 OK";
+
+      public SmtpListener()
+      {
+        listener.Start();
+        thread = new System.Threading.Thread(Serve) { IsBackground = true };
+        thread.Start();
+      }
+
+      public int Port { get { return ((System.Net.IPEndPoint)listener.LocalEndpoint).Port; } }
+
+      private void Serve()
+      {
+        using (var client = listener.AcceptTcpClient())
+        using (var stream = client.GetStream())
+        {
+          var reader = new StreamReader(stream, Encoding.ASCII);
+          var writer = new StreamWriter(stream, Encoding.ASCII) { NewLine = "\r\n", AutoFlush = true };
+          writer.WriteLine("220 test SMTP");
+          string line;
+          while ((line = reader.ReadLine()) != null)
+          {
+            lock (Commands) Commands.Add(line);
+            string verb = line.Length >= 4 ? line.Substring(0, 4).ToUpperInvariant() : line;
+            if (verb == "DATA")
+            {
+              writer.WriteLine("354 go on");
+              var data = new StringBuilder();
+              while ((line = reader.ReadLine()) != null && line != ".") data.Append(line).Append("\r\n");
+              Data = data.ToString();
+              writer.WriteLine("250 queued");
+            }
+            else if (verb == "RCPT") writer.WriteLine(RcptReply);
+            else if (verb == "QUIT") { writer.WriteLine("221 bye"); break; }
+            else writer.WriteLine("250 OK");
+          }
+        }
+      }
+
+      public void Dispose()
+      {
+        listener.Stop();
+        thread.Join(5000);
+      }
+    }
+
+    /// <summary>
+    /// The SMTP component as a caller sets it up. Its member names are as the class has them:
+    /// SetCertificateThumbprint and SetCertificateStoreCode hold the mail server and port,
+    /// SetProxyDomain the sender, SetCc the To list, SetMessageSubject the subject, SetSubject the
+    /// message text.
+    /// </summary>
+    private static Asn1Codec.MailSession NewMail(int port)
+    {
+      var mail = new Asn1Codec.MailSession();
+      mail.SetCertificateThumbprint("127.0.0.1");
+      mail.SetCertificateStoreCode(port);
+      mail.SetProxyDomain("sender@mail.example");
+      mail.SetCc("Ann <ann@mail.example>, bob@mail.example");
+      mail.SetMessageSubject("Greetings");
+      mail.SetSubject("Hello.\r\n.A line that starts with a dot.");
+      return mail;
+    }
+
+    [Fact]
+    public void MailSessionSendsAMessageToAnSmtpServer()
+    {
+      using (var server = new SmtpListener())
+      using (var mail = NewMail(server.Port))
+      {
+        mail.Send();
+        mail.Disconnect();
+        server.Dispose();
+        Assert.Contains("MAIL FROM: <sender@mail.example>", server.Commands);
+        Assert.Contains("RCPT TO: <ann@mail.example>", server.Commands);
+        Assert.Contains("RCPT TO: <bob@mail.example>", server.Commands);
+        Assert.Contains("Subject: Greetings\r\n", server.Data);
+        Assert.Contains("To: \"Ann\" <ann@mail.example>, bob@mail.example\r\n", server.Data);
+        Assert.Contains("\r\n\r\nHello.\r\n..A line that starts with a dot.\r\n", server.Data);
+      }
+    }
   }
 }
