@@ -369,5 +369,16 @@ namespace MelmeTro.Tests
         Assert.Contains("\r\n\r\nHello.\r\n..A line that starts with a dot.\r\n", server.Data);
       }
     }
+      [Fact]
+    public void MailSessionStopsAtARefusedRecipient()
+    {
+      using (var server = new SmtpListener { RcptReply = "550 No such user here" })
+      using (var mail = NewMail(server.Port))
+      {
+        var error = Assert.Throws<Asn1Codec.AgentWrapperException>(() => mail.Send());
+        Assert.Contains("550 No such user here", error.Message);
+        lock (server.Commands) Assert.DoesNotContain("DATA", server.Commands);
+      }
+    }
   }
 }
