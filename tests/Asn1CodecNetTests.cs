@@ -289,9 +289,16 @@ namespace MelmeTro.Tests
       public readonly System.Collections.Generic.List<string> Commands = new System.Collections.Generic.List<string>();
       public string Data = "";
       public string RcptReply = "250 OK";
+      private readonly System.Security.Cryptography.X509Certificates.X509Certificate2 certificate;
 
-      public SmtpListener()
+      public SmtpListener() : this(null)
       {
+      }
+
+      /// <summary>With a certificate the connection is TLS from its start (implicit TLS).</summary>
+      public SmtpListener(System.Security.Cryptography.X509Certificates.X509Certificate2 certificate)
+      {
+        this.certificate = certificate;
         listener.Start();
         thread = new System.Threading.Thread(Serve) { IsBackground = true };
         thread.Start();
@@ -301,8 +308,27 @@ namespace MelmeTro.Tests
 
       private void Serve()
       {
+        try
+        {
+          Converse();
+        }
+        catch (IOException)
+        {
+          // The client hung up (a refused handshake ends so).
+        }
+        catch (System.Security.Authentication.AuthenticationException)
+        {
+        }
+        catch (System.Net.Sockets.SocketException)
+        {
+          // Disposed before a client came.
+        }
+      }
+
+      private void Converse()
+      {
         using (var client = listener.AcceptTcpClient())
-        using (var stream = client.GetStream())
+        using (Stream stream = Open(client))
         {
           var reader = new StreamReader(stream, Encoding.ASCII);
           var writer = new StreamWriter(stream, Encoding.ASCII) { NewLine = "\r\n", AutoFlush = true };
@@ -327,11 +353,34 @@ namespace MelmeTro.Tests
         }
       }
 
+      private Stream Open(System.Net.Sockets.TcpClient client)
+      {
+        if (certificate == null) return client.GetStream();
+        var ssl = new System.Net.Security.SslStream(client.GetStream(), false);
+        ssl.AuthenticateAsServer(certificate, false, System.Security.Authentication.SslProtocols.Tls12, false);
+        return ssl;
+      }
+
       public void Dispose()
       {
         listener.Stop();
         thread.Join(5000);
       }
+    }
+
+    /// <summary>Accepts the server certificate it is shown and keeps its subject.</summary>
+    private sealed class AcceptingListener : Asn1Codec.IRecordReader
+    {
+      public string Subject;
+      public void ReadNamedValue(string p0, int p1, string p2) { }
+      public void ReadCount(int p0) { }
+      public void ReadTagText(int p0, string p1) { }
+      public void ReadText(string p0) { }
+      public void ReadKeyText(int p0, string p1) { }
+      public void ReadBinaryRecord(byte[] certificate, string subject, string issuer, string status, bool[] accept) { Subject = subject; accept[0] = true; }
+      public void ReadLabel(string p0) { }
+      public void ReadNumber(int p0) { }
+      public void ReadLargeNumber(int p0, long p1, int p2) { }
     }
 
     /// <summary>
@@ -378,6 +427,59 @@ namespace MelmeTro.Tests
         var error = Assert.Throws<Asn1Codec.AgentWrapperException>(() => mail.Send());
         Assert.Contains("550 No such user here", error.Message);
         lock (server.Commands) Assert.DoesNotContain("DATA", server.Commands);
+      }
+    }
+      /// <summary>A self-signed RSA certificate with its key, as a PKCS#12 file (password "pfx-pw").</summary>
+    private static byte[] MakePfx(string subject)
+    {
+      var random = new Org.BouncyCastle.Security.SecureRandom();
+      var generator = new Org.BouncyCastle.Crypto.Generators.RsaKeyPairGenerator();
+      generator.Init(new Org.BouncyCastle.Crypto.KeyGenerationParameters(random, 2048));
+      var pair = generator.GenerateKeyPair();
+      var builder = new Org.BouncyCastle.X509.X509V3CertificateGenerator();
+      var name = new Org.BouncyCastle.Asn1.X509.X509Name("CN=" + subject);
+      builder.SetSerialNumber(Org.BouncyCastle.Math.BigInteger.ValueOf(DateTime.UtcNow.Ticks));
+      builder.SetIssuerDN(name);
+      builder.SetSubjectDN(name);
+      builder.SetNotBefore(DateTime.UtcNow.AddDays(-1));
+      builder.SetNotAfter(DateTime.UtcNow.AddDays(1));
+      builder.SetPublicKey(pair.Public);
+      var certificate = builder.Generate(new Org.BouncyCastle.Crypto.Operators.Asn1SignatureFactory("SHA256WITHRSA", pair.Private, random));
+      var store = new Org.BouncyCastle.Pkcs.Pkcs12StoreBuilder().Build();
+      store.SetKeyEntry(subject, new Org.BouncyCastle.Pkcs.AsymmetricKeyEntry(pair.Private), new[] { new Org.BouncyCastle.Pkcs.X509CertificateEntry(certificate) });
+      var output = new MemoryStream();
+      store.Save(output, "pfx-pw".ToCharArray(), random);
+      return output.ToArray();
+    }
+
+    [Fact]
+    public void MailSessionSendsOverImplicitTls()
+    {
+      var pfx = new System.Security.Cryptography.X509Certificates.X509Certificate2(MakePfx("localhost"), "pfx-pw", System.Security.Cryptography.X509Certificates.X509KeyStorageFlags.Exportable);
+      var events = new AcceptingListener();
+      using (var server = new SmtpListener(pfx))
+      using (var mail = NewMail(server.Port))
+      {
+        mail.SetEventSink(events);
+        mail.SetConnectionMode("IMPLICIT");
+        mail.Send();
+        mail.Disconnect();
+        server.Dispose();
+        Assert.Contains("localhost", events.Subject);
+        Assert.Contains("RCPT TO: <bob@mail.example>", server.Commands);
+        Assert.Contains("Subject: Greetings\r\n", server.Data);
+      }
+    }
+      [Fact]
+    public void MailSessionRefusesAnUntrustedServerCertificate()
+    {
+      var pfx = new System.Security.Cryptography.X509Certificates.X509Certificate2(MakePfx("localhost"), "pfx-pw", System.Security.Cryptography.X509Certificates.X509KeyStorageFlags.Exportable);
+      using (var server = new SmtpListener(pfx))
+      using (var mail = NewMail(server.Port))
+      {
+        mail.SetConnectionMode("IMPLICIT");
+        Assert.Throws<Asn1Codec.AgentWrapperException>(() => mail.Send());
+        lock (server.Commands) Assert.Empty(server.Commands);
       }
     }
   }
