@@ -1,5 +1,5 @@
 namespace Asn1Codec{
-internal sealed class SignedDataElement:AsnValue{
+internal sealed partial class SignedDataElement:AsnValue{
 internal SignedDataHeader SignedHeader;
 internal UriPathElement PathElement=new UriPathElement();
 internal RdnSequenceElement RdnElement=new RdnSequenceElement();
@@ -55,14 +55,6 @@ p=n;
 }
 }
 return p;
-}
-internal sealed class SignerNode
-{
-internal int Level;
-internal TextBuilder2 Entry;
-internal SignerNode()
-{
-}
 }
 }
 }

@@ -10,5 +10,17 @@ namespace Asn1Codec
 		internal byte[] h(string text) { return TextToBytes(text); }
 
 		internal string S() { return GetCharset(); }
+
+		internal void T() { Reset(); }
+
+		internal string P() { return GetValue(); }
+
+		internal void P(string value) { SetValue(value); }
+
+		internal string Q(string value) { return DecodeHeader(value); }
+
+		internal void d(string contentType) { ParseCharsetHeader(contentType); }
+
+		internal string x(byte[] data) { return BytesToText(data); }
 	}
 }

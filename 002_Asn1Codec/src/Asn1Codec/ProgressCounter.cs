@@ -1,6 +1,6 @@
 namespace Asn1Codec
 {
-    class ProgressCounter {
+    partial class ProgressCounter {
 		internal long total = 0L;
 		private int percent = -1;
 

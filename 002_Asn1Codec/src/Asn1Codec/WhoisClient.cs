@@ -460,25 +460,25 @@ namespace Asn1Codec
 		public virtual void WriteBufferTag(int StatusCode, string Description)
 		{
 			if (this.listener != null)
-				this.listener.HandleStatus(StatusCode, Description);
+				this.listener.OnConnected(StatusCode, Description);
 		}
 
 		public virtual void WriteBufferNamed(string Direction, int StatusCode, string Description)
 		{
 			if (this.listener != null)
-				this.listener.HandleData(Direction, StatusCode, Description);
+				this.listener.OnConnectionStatus(Direction, StatusCode, Description);
 		}
 
 		public virtual void WriteBufferKey(int StatusCode, string Description)
 		{
 			if (this.listener != null)
-				this.listener.HandleWarning(StatusCode, Description);
+				this.listener.OnDisconnected(StatusCode, Description);
 		}
 
 		public virtual void WriteBufferValue(int StatusCode, string Description)
 		{
 			if (this.listener != null)
-				this.listener.HandleMessage(StatusCode, Description);
+				this.listener.OnError(StatusCode, Description);
 		}
 	}
 }

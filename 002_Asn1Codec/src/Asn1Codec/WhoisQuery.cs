@@ -78,7 +78,7 @@ namespace Asn1Codec
 		}
 		
 		/// <summary>
-		/// A null name does nothing. An empty name calls Rm and returns without a query. Otherwise
+		/// A null name does nothing. An empty name interrupts (RaiseInterrupted) and returns without a query. Otherwise
 		/// a lookup already running makes this throw ErrorBusy.
 		/// </summary>
 		public void Lookup(string domainName)
@@ -90,7 +90,7 @@ namespace Asn1Codec
 
 			if (domainName.Length == 0)
 			{
-				Rm();
+				RaiseInterrupted();
 				
 				return;
 			}
