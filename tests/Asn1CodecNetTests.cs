@@ -482,5 +482,110 @@ namespace MelmeTro.Tests
         lock (server.Commands) Assert.Empty(server.Commands);
       }
     }
+      /// <summary>A one-query WHOIS server on a loopback port: it reads the query line, answers and closes.</summary>
+    private static System.Threading.Thread StartWhoisServer(System.Net.Sockets.TcpListener listener, Action<string> seen)
+    {
+      var thread = new System.Threading.Thread(() =>
+      {
+        using (var client = listener.AcceptTcpClient())
+        using (var stream = client.GetStream())
+        {
+          var reader = new StreamReader(stream, Encoding.ASCII);
+          string query = reader.ReadLine();
+          seen(query);
+          byte[] answer = Encoding.ASCII.GetBytes("Domain Name: " + query.ToUpperInvariant() + "\r\nRegistrar: Test Registrar\r\n");
+          stream.Write(answer, 0, answer.Length);
+        }
+      }) { IsBackground = true };
+      thread.Start();
+      return thread;
+    }
+
+    [Fact]
+    public void WhoisClientAsksTheServerGivenAndKeepsItsAnswer()
+    {
+      var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+      listener.Start();
+      string query = null;
+      var server = StartWhoisServer(listener, q => query = q);
+      using (var whois = new Asn1Codec.WhoisClient())
+      {
+        // SetQuery holds the registrar server, SetPort its port; SendCommand looks the name up.
+        whois.SetQuery("127.0.0.1");
+        whois.SetPort(((System.Net.IPEndPoint)listener.LocalEndpoint).Port);
+        whois.SendCommand("example.test");
+        server.Join(5000);
+        listener.Stop();
+        Assert.Equal("example.test", query);
+        Assert.Contains("Domain Name: EXAMPLE.TEST", whois.ReadLine());
+        Assert.Contains("Registrar: Test Registrar", whois.ReadLine());
+      }
+    }
+
+    /// <summary>
+    /// A SOCKS5 proxy (RFC 1928, no authentication) for one connection on a loopback port: it
+    /// keeps the address the client asks for and relays both ways.
+    /// </summary>
+    private static System.Threading.Thread StartSocks5Proxy(System.Net.Sockets.TcpListener listener, Action<string> seen)
+    {
+      var thread = new System.Threading.Thread(() =>
+      {
+        using (var client = listener.AcceptTcpClient())
+        using (var stream = client.GetStream())
+        {
+          var reader = new BinaryReader(stream);
+          reader.ReadByte();
+          int methods = reader.ReadByte();
+          reader.ReadBytes(methods);
+          stream.Write(new byte[] { 5, 0 }, 0, 2);
+          byte[] head = reader.ReadBytes(4);
+          string host;
+          if (head[3] == 1) host = new System.Net.IPAddress(reader.ReadBytes(4)).ToString();
+          else host = Encoding.ASCII.GetString(reader.ReadBytes(reader.ReadByte()));
+          int port = (reader.ReadByte() << 8) | reader.ReadByte();
+          seen(host + ":" + port);
+          using (var target = new System.Net.Sockets.TcpClient(host, port))
+          {
+            stream.Write(new byte[] { 5, 0, 0, 1, 127, 0, 0, 1, 0, 0 }, 0, 10);
+            var up = target.GetStream();
+            var back = new System.Threading.Thread(() => { try { up.CopyTo(stream); } catch (IOException) { } client.Client.Shutdown(System.Net.Sockets.SocketShutdown.Send); });
+            back.Start();
+            try { stream.CopyTo(up); } catch (IOException) { }
+            back.Join(5000);
+          }
+        }
+      }) { IsBackground = true };
+      thread.Start();
+      return thread;
+    }
+
+    [Fact]
+    public void WhoisClientGoesThroughASocks5Proxy()
+    {
+      var whoisListener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+      var proxyListener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+      whoisListener.Start();
+      proxyListener.Start();
+      string query = null, asked = null;
+      int whoisPort = ((System.Net.IPEndPoint)whoisListener.LocalEndpoint).Port;
+      var server = StartWhoisServer(whoisListener, q => query = q);
+      var proxy = StartSocks5Proxy(proxyListener, a => asked = a);
+      using (var whois = new Asn1Codec.WhoisClient())
+      {
+        whois.SetProxyTypeName("SOCKS5");
+        whois.SetProxyHost("127.0.0.1");
+        whois.SetProxyPort(((System.Net.IPEndPoint)proxyListener.LocalEndpoint).Port);
+        whois.SetQuery("127.0.0.1");
+        whois.SetPort(whoisPort);
+        whois.SendCommand("example.test");
+        server.Join(5000);
+        proxy.Join(5000);
+        whoisListener.Stop();
+        proxyListener.Stop();
+        Assert.Equal("127.0.0.1:" + whoisPort, asked);
+        Assert.Equal("example.test", query);
+        Assert.Contains("Registrar: Test Registrar", whois.ReadLine());
+      }
+    }
   }
 }

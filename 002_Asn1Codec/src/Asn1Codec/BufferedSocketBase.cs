@@ -869,7 +869,7 @@ namespace Asn1Codec
 								break;
 							if (this.ThrowPendingErrors())
 							{
-								if (!HasFlagG())
+								if (HasFlagG())
 								{
 									af = GetSyncRoot();
 									if (af != null)
