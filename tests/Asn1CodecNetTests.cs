@@ -587,5 +587,95 @@ namespace MelmeTro.Tests
         Assert.Contains("Registrar: Test Registrar", whois.ReadLine());
       }
     }
+      /// <summary>A POP3 server (RFC 1939) with one message for user "ann", password "pw", on a loopback port.</summary>
+    private static System.Threading.Thread StartPop3Server(System.Net.Sockets.TcpListener listener, string message, System.Collections.Generic.List<string> commands)
+    {
+      var thread = new System.Threading.Thread(() =>
+      {
+        using (var client = listener.AcceptTcpClient())
+        using (var stream = client.GetStream())
+        {
+          var reader = new StreamReader(stream, Encoding.ASCII);
+          var writer = new StreamWriter(stream, Encoding.ASCII) { NewLine = "\r\n", AutoFlush = true };
+          writer.WriteLine("+OK POP3 ready");
+          string line;
+          bool user = false, login = false;
+          while ((line = reader.ReadLine()) != null)
+          {
+            lock (commands) commands.Add(line);
+            string[] words = line.Split(' ');
+            string verb = words[0].ToUpperInvariant();
+            if (verb == "USER") { user = words.Length == 2 && words[1] == "ann"; writer.WriteLine("+OK"); }
+            else if (verb == "PASS") { login = user && line == "PASS pw"; writer.WriteLine(login ? "+OK logged in" : "-ERR invalid login"); }
+            else if (!login && verb != "QUIT") writer.WriteLine("-ERR log in first");
+            else if (verb == "STAT") writer.WriteLine("+OK 1 " + message.Length);
+            else if (verb == "LIST") writer.WriteLine("+OK 1 " + message.Length);
+            else if (verb == "RETR" && words.Length == 2 && words[1] == "1")
+            {
+              writer.WriteLine("+OK " + message.Length + " octets");
+              foreach (string text in message.Split(new[] { "\r\n" }, StringSplitOptions.None)) writer.WriteLine(text.StartsWith(".") ? "." + text : text);
+              writer.WriteLine(".");
+            }
+            else if (verb == "QUIT") { writer.WriteLine("+OK bye"); break; }
+            else writer.WriteLine("-ERR no such message");
+          }
+        }
+      }) { IsBackground = true };
+      thread.Start();
+      return thread;
+    }
+
+    /// <summary>
+    /// The POP3 component as a caller sets it up. Its member names are as the class has them:
+    /// SetHeader and SetTimeout hold the mail server and port, SetLogPath and SetCharset the user
+    /// and password, Open logs in, SetFlags picks the message and Stop retrieves it; GetRecordCount
+    /// gives the message count, GetReplyTo the subject and GetRecipient the message text.
+    /// </summary>
+    private static Asn1Codec.SecureMailClient NewPop3(int port, string password)
+    {
+      var pop = new Asn1Codec.SecureMailClient();
+      pop.SetHeader("127.0.0.1");
+      pop.SetTimeout(port);
+      pop.SetLogPath("ann");
+      pop.SetCharset(password);
+      return pop;
+    }
+
+    [Fact]
+    public void SecureMailClientRetrievesAMessageFromAPop3Server()
+    {
+      var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+      listener.Start();
+      var commands = new System.Collections.Generic.List<string>();
+      var server = StartPop3Server(listener, "From: bob@mail.example\r\nSubject: Lunch\r\n\r\nAt noon?\r\n.See you.", commands);
+      using (var pop = NewPop3(((System.Net.IPEndPoint)listener.LocalEndpoint).Port, "pw"))
+      {
+        pop.Open();
+        Assert.Equal(1, pop.GetRecordCount());
+        pop.SetFlags(1);
+        pop.Stop();
+        Assert.Equal("Lunch", pop.GetReplyTo());
+        Assert.Contains("At noon?\r\n.See you.", pop.GetRecipient());
+        pop.Connect();
+      }
+      server.Join(5000);
+      listener.Stop();
+      lock (commands) Assert.Contains("RETR 1", commands);
+    }
+
+    [Fact]
+    public void SecureMailClientReportsARefusedLogin()
+    {
+      var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+      listener.Start();
+      var commands = new System.Collections.Generic.List<string>();
+      var server = StartPop3Server(listener, "Subject: x\r\n\r\ny", commands);
+      using (var pop = NewPop3(((System.Net.IPEndPoint)listener.LocalEndpoint).Port, "wrong"))
+      {
+        var error = Assert.Throws<Asn1Codec.AgentWrapperException>(() => pop.Open());
+        Assert.Contains("invalid login", error.Message);
+      }
+      listener.Stop();
+    }
   }
 }

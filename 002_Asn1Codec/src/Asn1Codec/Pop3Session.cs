@@ -75,7 +75,8 @@ namespace Asn1Codec
     private string subject;
     private string date;
     private string replyTo;
-    private ReplicationJob.JobOptions state;
+    // Made before the base constructor runs, as that calls AssignCallbacks, which sets it.
+    private ReplicationJob.JobOptions state = new ReplicationJob.JobOptions();
 
     /// <summary>
     /// Creator.
@@ -83,7 +84,6 @@ namespace Asn1Codec
     public Pop3Session(object oReceiver, object threadPoolHelper)
       : base(oReceiver, threadPoolHelper)
     {
-      state = new ReplicationJob.JobOptions();
       apopTimestamp = "";
       state.StartIndex = 0;
       readMode = ReadModeNormal;
@@ -433,11 +433,11 @@ namespace Asn1Codec
         SetReadEnabled(true);
 
         // readMode is set to a non-normal value by the caller before this point and is reset by
-        // the receiving thread in RaiseDataReceived or Interrupt; Mh waits for that signal.
+        // the receiving thread in RaiseDataReceived or Interrupt; WaitUntilDeadline waits for that signal.
         while (readMode != ReadModeNormal)
         {
           // Wait for the data to be read.  The read mode is reset by the other thread.
-          Mh();
+          WaitUntilDeadline();
         }
       }
 
@@ -493,7 +493,7 @@ namespace Asn1Codec
     {
       if (command == ActionNone)
       {
-        Rm();
+        RaiseInterrupted();
         return;
       }
 
@@ -1310,9 +1310,9 @@ namespace Asn1Codec
               // Collect the recipients
               if (sName.Length > 0)
               {
-                if (BufferHelper.EqualsOrdinal(sName, RecipientTypeTo))
+                if (PemEncodingHelper.EqualsIgnoreCase(sName, RecipientTypeTo))
                   HeaderParser.ReplaceEntries(state.Owner, sValue, 0);
-                else if (BufferHelper.EqualsOrdinal(sName, RecipientTypeCc))
+                else if (PemEncodingHelper.EqualsIgnoreCase(sName, RecipientTypeCc))
                   HeaderParser.ReplaceEntries(state.Owner, sValue, 1);
               }
               else if (sValue.Length > 0 && state.Level > -1)
@@ -1320,9 +1320,9 @@ namespace Asn1Codec
                 try
                 {
                   TextAccumulator current = (TextAccumulator)headers.GetItem(state.Level);
-                  if (BufferHelper.EqualsOrdinal(RecipientTypeTo, current.GetName()))
+                  if (PemEncodingHelper.EqualsIgnoreCase(RecipientTypeTo, current.GetName()))
                     HeaderParser.ReplaceEntries(state.Owner, current.GetValue(), 0);
-                  else if (BufferHelper.EqualsOrdinal(RecipientTypeCc, current.GetName()))
+                  else if (PemEncodingHelper.EqualsIgnoreCase(RecipientTypeCc, current.GetName()))
                     HeaderParser.ReplaceEntries(state.Owner, current.GetValue(), 1);
                 }
                 catch (OpmlException ex)
@@ -1340,7 +1340,7 @@ namespace Asn1Codec
               }
 
               // Pick up the character set from the content type
-              if (BufferHelper.EqualsOrdinal(state.Text, "Content-Type"))
+              if (PemEncodingHelper.EqualsIgnoreCase(state.Text, "Content-Type"))
               {
                 Settings.d(sValue);
 
@@ -1362,7 +1362,7 @@ namespace Asn1Codec
               // A line holding only "." ends the response. When AllowTerminationOctetInBody is set
               // and the socket check reports true, the dot is kept as body data and the read
               // continues.
-              if (readWritePending == 0 && !(state.IsDirty && socketImpl.Vu()))
+              if (readWritePending == 0 && !(state.IsDirty && socketImpl.HasFlagA()))
               {
                 base.IsSslEnabled();
                 OnFinished(1);

@@ -78,9 +78,10 @@ namespace Asn1Codec
 		}
 
 
+		/// <summary>Names match in any case, as header names do.</summary>
 		public bool MatchesName(String command)
 		{
-			return BufferHelper.EqualsOrdinal(command, this.u);
+			return PemEncodingHelper.EqualsIgnoreCase(command, this.u);
 		}
 
 
