@@ -7,7 +7,7 @@ using System.Data;
 using System.Data.Common;
 
 namespace MelmeTro.DbOps {
-  public class ListViews : DatabaseTypeMapper, MIRORELOperation {
+  public partial class ListViews : DatabaseTypeMapper, MIRORELOperation {
 
     public string Info() {
       return ListViewsInfo + BuildConnectionInputs("db", "") + 
