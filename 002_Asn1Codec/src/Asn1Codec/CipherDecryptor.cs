@@ -5,7 +5,7 @@ namespace Asn1Codec
     /// <summary>
     /// Blowfish decryption with XC's routines; CFB and OFB decryption run the forward cipher.
     /// </summary>
-    internal sealed class CipherDecryptor : DecryptModeBase
+    internal sealed partial class CipherDecryptor : DecryptModeBase
     {
         private readonly uint[] p = new uint[18];
         private readonly uint[] s0 = new uint[256];

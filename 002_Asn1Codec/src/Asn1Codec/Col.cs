@@ -34,6 +34,8 @@ namespace Asn1Codec
     public const int EncryptionExplicit = 2;
     public const int EncryptionNone = 3;
 
+    private CipherDecryptor.J flf;
+
     public Col()
       : this((IRecordWriter) null)
     {
@@ -226,8 +228,8 @@ namespace Asn1Codec
     public string GetAttachmentName(int index)
     {
       {
-        // Reads the name through l(). SetAttachmentName writes it through SetName.
-        return (string) ((AttachmentRecord) FileAttachment.GetListItem<ArrayList>(this.flf.bba.SendSoml(), index, '̝', 888)).l();
+        // Reads the name through GetName. SetAttachmentName writes it through SetName.
+        return (string) ((AttachmentRecord) FileAttachment.GetListItem<ArrayList>(this.flf.bba.SendSoml(), index, '̝', 888)).GetName();
       }
     }
 
@@ -840,7 +842,7 @@ namespace Asn1Codec
     public string GetImageId(int index)
     {
       {
-        return (string) ((EncodedBuffer) FileAttachment.GetListItem<ArrayList>(this.flf.bba.GetImages(), index, 'ȸ', 605)).h();
+        return (string) ((EncodedBuffer) FileAttachment.GetListItem<ArrayList>(this.flf.bba.GetImages(), index, 'ȸ', 605)).ContributorUri();
       }
     }
 
@@ -848,7 +850,7 @@ namespace Asn1Codec
     {
       try
       {
-        ((EncodedBuffer) FileAttachment.GetListItem<ArrayList>(this.flf.bba.GetImages(), index, 'Ϛ', 959)).e(value);
+        ((EncodedBuffer) FileAttachment.GetListItem<ArrayList>(this.flf.bba.GetImages(), index, 'Ϛ', 959)).SetSummary(value);
       }
       catch (OpmlException ex)
       {
@@ -1041,9 +1043,9 @@ namespace Asn1Codec
     {
       try
       {
-        // The message date is written through YY and read back through GetMessageId in
+        // The message date is written through SetDate and read back through GetMessageId in
         // GetMessageDate.
-        this.flf.bba.YY(value);
+        this.flf.bba.SetDate(value);
       }
       catch (OpmlException ex)
       {
@@ -3500,7 +3502,7 @@ namespace Asn1Codec
       {
         // The Stream is cast to StreamAdapter before it is handed to the builder as the message
         // source.
-        this.flf.bba.r((StreamAdapter) stream);
+        this.flf.bba.SetTransport((StreamAdapter) stream);
       }
       catch (OpmlException ex)
       {

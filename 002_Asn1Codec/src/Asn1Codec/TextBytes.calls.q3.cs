@@ -1,5 +1,6 @@
 namespace Asn1Codec {
 	internal sealed partial class TextBytes {
 		public static byte[] F(string text, string charset) { return GetBytes(text, charset); }
+		public static string B(byte[] data, string charset) { return GetString(data, charset); }
 	}
 }
