@@ -677,5 +677,26 @@ namespace MelmeTro.Tests
       }
       listener.Stop();
     }
+      [Fact]
+    public void ColSendsAnHtmlMessageWithItsPlainTextAlternative()
+    {
+      using (var server = new SmtpListener())
+      using (var mail = new Asn1Codec.Col())
+      {
+        mail.SetMailServer("127.0.0.1");
+        mail.SetMailPort(server.Port);
+        mail.SetFrom("sender@mail.example");
+        mail.SetSendTo("ann@mail.example");
+        mail.SetSubject("Menu");
+        mail.SetMessageHtml("<html><body><p>Soup &amp; <b>bread</b></p></body></html>");
+        mail.Send();
+        mail.Disconnect();
+        server.Dispose();
+        Assert.Contains("RCPT TO: <ann@mail.example>", server.Commands);
+        Assert.Contains("multipart/alternative", server.Data);
+        Assert.Contains("<b>bread</b>", server.Data);
+        Assert.Contains("Content-Type: text/plain\r\nContent-Transfer-Encoding: quoted-printable\r\n\r\nSoup & bread", server.Data);
+      }
+    }
   }
 }
