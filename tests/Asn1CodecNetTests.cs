@@ -698,5 +698,32 @@ namespace MelmeTro.Tests
         Assert.Contains("Content-Type: text/plain\r\nContent-Transfer-Encoding: quoted-printable\r\n\r\nSoup & bread", server.Data);
       }
     }
+      [Fact]
+    public void SmtpSendMessageFromTheConsoleSendsTheMessage()
+    {
+      using (var server = new SmtpListener())
+      {
+        var result = Melmetro.Run("smtpSendMessage", "-smtpserver", "127.0.0.1", "-smtpport", server.Port.ToString(),
+          "-from", "sender@mail.example", "-to", "ann@mail.example", "-subject", "Hello", "-text", "Hi Ann.");
+        server.Dispose();
+        Assert.Equal(0, result.code);
+        Assert.Contains("RCPT TO: <ann@mail.example>", server.Commands);
+        Assert.Contains("Subject: Hello\r\n", server.Data);
+        Assert.Contains("\r\n\r\nHi Ann.\r\n", server.Data);
+      }
+    }
+
+    [Fact]
+    public void SmtpSendMessageReportsAServerThatIsNotThere()
+    {
+      var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+      listener.Start();
+      int port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+      listener.Stop();
+      var result = Melmetro.Run("smtpSendMessage", "-smtpserver", "127.0.0.1", "-smtpport", port.ToString(),
+        "-from", "sender@mail.example", "-to", "ann@mail.example", "-text", "x");
+      Assert.Equal(1, result.code);
+      Assert.Contains("smtp:send", result.output + result.error);
+    }
   }
 }
