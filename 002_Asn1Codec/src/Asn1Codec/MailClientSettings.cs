@@ -621,7 +621,7 @@ namespace Asn1Codec {
 		}
 
 		public void SetMessageId(string value) {
-			try { definition.SetMessageId(value); }
+			try { definition.SetDate(value); }
 			catch (OpmlException ex) { throw new AgentWrapperException(ex); }
 		}
 
@@ -2310,22 +2310,22 @@ namespace Asn1Codec {
 		/// </summary>
 		public virtual void WriteStatNamed(string status, int code, string description){
 			if (components != null)
-				components.FireStatNamed(status, code, description);
+				components.OnConnectionStatus(status, code, description);
 		}
 
 		public virtual void WriteStatNumber(int direction) {
 			if (components != null)
-				components.FireStatNumber(direction);
+				components.OnEndTransfer(direction);
 		}
 
 		public virtual void WriteStatTag(int code, string description) {
 			if (components != null)
-				components.FireStatTag(code, description);
+				components.OnError(code, description);
 		}
 
 		public virtual void WriteStatKey(int code, string description) {
 			if (components != null)
-				components.FireStatKey(code, description);
+				components.OnPITrail(code, description);
 		}
 
 		/// <summary>
@@ -2334,17 +2334,17 @@ namespace Asn1Codec {
 		/// </summary>
 		public virtual void WriteBaseBinary(byte[] certEncoded, string certSubject, string certIssuer, string status, bool[] accept) {
 			if (components != null)
-				components.FireBaseBinary(certEncoded, certSubject, certIssuer, status, accept);
+				components.OnSSLServerAuthentication(certEncoded, certSubject, certIssuer, status, accept);
 		}
 
 		public virtual void WriteBase(string message) {
 			if (components != null)
-				components.FireBase(message);
+				components.OnSSLStatus(message);
 		}
 
 		public virtual void WriteStatCount(int direction) {
 			if (components != null)
-				components.FireStatCount(direction);
+				components.OnStartTransfer(direction);
 		}
 
 		/// <summary>
@@ -2353,7 +2353,7 @@ namespace Asn1Codec {
 		/// </summary>
 		public virtual void WriteStatLarge(int direction, long bytesTransferred, int percentDone) {
 			if (components != null)
-				components.FireStatLarge(direction, bytesTransferred, percentDone);
+				components.OnTransfer(direction, bytesTransferred, percentDone);
 		}
 
 		#endregion

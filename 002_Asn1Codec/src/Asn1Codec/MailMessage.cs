@@ -179,11 +179,11 @@ namespace Asn1Codec{
       this.busy=true;
     }
     /// <summary>
-    /// Action 0 only calls Rm, action 1 sends, and any other value does nothing.
+    /// Action 0 only interrupts (RaiseInterrupted), action 1 sends, and any other value does nothing.
     /// </summary>
     private void Execute(int action){
       if(action==0){
-        Rm();
+        RaiseInterrupted();
         return;
       }
       if(action!=1){
