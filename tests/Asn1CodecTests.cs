@@ -618,5 +618,24 @@ namespace MelmeTro.Tests
       processor.SetInputData(hash);
       Assert.False(processor.Verify());
     }
+
+    [Fact]
+    public void Pkcs12KeyDerivationMatchesRfc7292()
+    {
+      // KeyDeriver is the PKCS#12 key derivation (RFC 7292 B.2): the password as big-endian
+      // UTF-16 with a two-byte terminator, diversifiers 1 (key), 2 (IV), 3 (MAC key).
+      byte[] salt = { 1, 2, 3, 4, 5, 6, 7, 8 };
+      var deriver = new Asn1Codec.KeyDeriver();
+      deriver.SetHashName("SHA1");
+      deriver.SetPassword("secret");
+      deriver.SetSalt(salt);
+      var generator = new Org.BouncyCastle.Crypto.Generators.Pkcs12ParametersGenerator(new Org.BouncyCastle.Crypto.Digests.Sha1Digest());
+      generator.Init(Org.BouncyCastle.Crypto.PbeParametersGenerator.Pkcs12PasswordToBytes("secret".ToCharArray()), salt, 2048);
+      var keyAndIv = (Org.BouncyCastle.Crypto.Parameters.ParametersWithIV)generator.GenerateDerivedParameters("DESEDE", 192, 64);
+      Assert.Equal(((Org.BouncyCastle.Crypto.Parameters.KeyParameter)keyAndIv.Parameters).GetKey(), deriver.DeriveKeyFilledOnes(2048, 24));
+      Assert.Equal(keyAndIv.GetIV(), deriver.DeriveKeyFilledTwos(2048, 8));
+      var mac = (Org.BouncyCastle.Crypto.Parameters.KeyParameter)generator.GenerateDerivedMacParameters(160);
+      Assert.Equal(mac.GetKey(), deriver.DeriveKeyFilledThrees(2048, 20));
+    }
   }
 }

@@ -203,15 +203,5 @@ namespace Asn1Codec
 		public Rc2CipherHelper()
 		{
 		}
-
-		internal sealed class CipherStreamPair
-		{
-			internal EntryList First;
-			internal EntryList Second;
-
-			internal CipherStreamPair()
-			{
-			}
-		}
 	}
 }
