@@ -637,5 +637,50 @@ namespace MelmeTro.Tests
       var mac = (Org.BouncyCastle.Crypto.Parameters.KeyParameter)generator.GenerateDerivedMacParameters(160);
       Assert.Equal(mac.GetKey(), deriver.DeriveKeyFilledThrees(2048, 20));
     }
+
+    [Fact]
+    public void AesComponentEncryptsAsCbcWithPkcs7AndBack()
+    {
+      // PlainStream, the AES component of the cipher stream processor: key, IV, input bytes in;
+      // the default mode and padding give the framework's AES-CBC with PKCS#7.
+      byte[] key = Enumerable.Range(1, 16).Select(i => (byte)i).ToArray();
+      byte[] iv = Enumerable.Range(100, 16).Select(i => (byte)i).ToArray();
+      byte[] plain = System.Text.Encoding.ASCII.GetBytes("attack at dawn, twice over");
+      var aes = new Asn1Codec.PlainStream(null, new object());
+      aes.SetKey(key);
+      aes.SetResult(iv);
+      aes.SetKeyMaterial(plain);
+      aes.EncryptStream();
+      byte[] cipher = aes.GetIvBytes();
+      byte[] expected = System.Security.Cryptography.Aes.Create().CreateEncryptor(key, iv).TransformFinalBlock(plain, 0, plain.Length);
+      Assert.Equal(expected, cipher);
+      aes.SetKeyMaterial(cipher);
+      aes.DecryptStream();
+      Assert.Equal(plain, aes.GetIvBytes());
+    }
+
+    [Fact]
+    public void XteaComponentStandardVariantMatchesXtea()
+    {
+      // IntValue, the TEA-family component: variant 1 (XTEA), 32 cycles and the standard
+      // grouping (XTEAAlgorithm=1) give XTEA's ciphertext in ECB with no padding.
+      byte[] key = Enumerable.Range(1, 16).Select(i => (byte)i).ToArray();
+      byte[] plain = Enumerable.Range(0, 16).Select(i => (byte)(i * 7)).ToArray();
+      var xtea = new Asn1Codec.IntValue(null, new object());
+      xtea.SetValue(1);
+      xtea.SetTeaRounds(32);
+      ((Asn1Codec.SessionBase)xtea).QueryProperty("XTEAAlgorithm=1");
+      xtea.SetCipherMode(1);
+      xtea.SetPaddingIndex(2);
+      xtea.SetKey(key);
+      xtea.SetKeyMaterial(plain);
+      xtea.EncryptStream();
+      var engine = new Org.BouncyCastle.Crypto.Engines.XteaEngine();
+      engine.Init(true, new Org.BouncyCastle.Crypto.Parameters.KeyParameter(key));
+      byte[] expected = new byte[16];
+      engine.ProcessBlock(plain, 0, expected, 0);
+      engine.ProcessBlock(plain, 8, expected, 8);
+      Assert.Equal(expected, xtea.GetIvBytes());
+    }
   }
 }

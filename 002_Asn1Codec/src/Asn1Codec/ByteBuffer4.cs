@@ -59,6 +59,7 @@ namespace Asn1Codec
             this.count = 0;
             this.v(bytes);
         }
+        public void d(byte[] bytes, int length) { this.SetBytes(bytes, length); }
         public void SetBytes(byte[] bytes) { this.d(bytes); }
         public void SetData(byte[] bytes) { this.d(bytes); }
         public void CopyFrom(byte[] bytes) { this.d(bytes); }

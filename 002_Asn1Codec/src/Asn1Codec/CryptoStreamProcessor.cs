@@ -1201,11 +1201,11 @@ namespace Asn1Codec
 						CryptoTransform = DebugRequestHandler.CreateDecryptor<SymmetricAlgorithm>((AeadCipher)(object)CryptoAlgorithm, 844, '̽');
 					}
 				}
-				skip = !(CryptoTransform is StreamingCipher);
+				skip = !(CryptoTransform is CipherTransformBase);
 				if (!skip)
 				{
 					bool standardFeedback = this.ThrowPendingErrors() != 5 && !(this.ThrowPendingErrors() == 7);
-					((StreamingCipher)(object)CryptoTransform).P(standardFeedback);
+					((CipherTransformBase)(object)CryptoTransform).SetEncrypting(standardFeedback);
 				}
 			}
 			catch (System.Security.Cryptography.CryptographicException ex)

@@ -336,7 +336,7 @@ internal sealed partial class DefaultCryptoProvider2 : CryptoProviderBase2
 
         if (key == "tea")
         {
-            return new XteaCipher();
+            return new TeaCipher();
         }
 
         if (key == "xtea" || key == "blocktea")

@@ -1,28 +1,10 @@
-using System.Security.Cryptography;
-using Org.BouncyCastle.Crypto;
-using Org.BouncyCastle.Crypto.Engines;
-
 namespace Asn1Codec
 {
     /// <summary>
-    /// XTEA (block TEA): 64-bit block, 128-bit key, 32 cycles.
+    /// The XTEA cipher the default crypto provider creates for "xtea" and "blocktea": XteaCipher,
+    /// whose cycles and variant the cipher component sets.
     /// </summary>
-    internal sealed partial class SspiNativeMethods : EngineCipherAlgorithm
+    internal sealed partial class SspiNativeMethods : XteaCipher
     {
-        public SspiNativeMethods()
-        {
-            LegalKeySizesValue = new KeySizes[] { new KeySizes(128, 128, 0) };
-            LegalBlockSizesValue = new KeySizes[] { new KeySizes(64, 64, 0) };
-            BlockSizeValue = 64;
-            FeedbackSizeValue = 64;
-            KeySizeValue = 128;
-            ModeValue = CipherMode.CBC;
-            PaddingValue = PaddingMode.None;
-        }
-
-        protected override Org.BouncyCastle.Crypto.IBlockCipher CreateEngine()
-        {
-            return new XteaEngine();
-        }
     }
 }
