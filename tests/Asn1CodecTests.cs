@@ -682,5 +682,66 @@ namespace MelmeTro.Tests
       engine.ProcessBlock(plain, 8, expected, 8);
       Assert.Equal(expected, xtea.GetIvBytes());
     }
+
+    [Fact]
+    public void JweDirectKeyTokenReadsBackAndDecryptsAnOutsideToken()
+    {
+      // JweWriter, "dir" with A128GCM: a compact token made here decrypts back; a token made
+      // outside it (AES-GCM over the same protected header, RFC 7516) decrypts too.
+      byte[] key = Enumerable.Range(1, 16).Select(i => (byte)i).ToArray();
+      var writer = new Asn1Codec.JweWriter(null, new object());
+      writer.SetEncryptionAlgorithm(6);
+      writer.SetContentEncryptionAlgorithm(3);
+      writer.SetKeyBytes(key);
+      writer.WriteProtectedHeader(System.Text.Encoding.UTF8.GetBytes("payload text"));
+      writer.Encrypt();
+      string token = System.Text.Encoding.ASCII.GetString(writer.GetSecondaryHeader());
+      Assert.Equal(5, token.Split('.').Length);
+      Assert.Equal("", token.Split('.')[1]);
+      var reader = new Asn1Codec.JweWriter(null, new object());
+      reader.SetKeyBytes(key);
+      reader.WriteProtectedHeader(System.Text.Encoding.ASCII.GetBytes(token));
+      reader.Decrypt();
+      Assert.Equal("payload text", System.Text.Encoding.UTF8.GetString(reader.GetSecondaryHeader()));
+
+      string header = B64Url(System.Text.Encoding.UTF8.GetBytes("{\"alg\":\"dir\",\"enc\":\"A128GCM\"}"));
+      byte[] iv = Enumerable.Range(50, 12).Select(i => (byte)i).ToArray();
+      var gcm = new Org.BouncyCastle.Crypto.Modes.GcmBlockCipher(new Org.BouncyCastle.Crypto.Engines.AesEngine());
+      gcm.Init(true, new Org.BouncyCastle.Crypto.Parameters.AeadParameters(new Org.BouncyCastle.Crypto.Parameters.KeyParameter(key), 128, iv, System.Text.Encoding.ASCII.GetBytes(header)));
+      byte[] plain = System.Text.Encoding.UTF8.GetBytes("made elsewhere");
+      byte[] sealedData = new byte[gcm.GetOutputSize(plain.Length)];
+      gcm.DoFinal(sealedData, gcm.ProcessBytes(plain, 0, plain.Length, sealedData, 0));
+      string outside = header + ".." + B64Url(iv) + "." + B64Url(sealedData.Take(plain.Length).ToArray()) + "." + B64Url(sealedData.Skip(plain.Length).ToArray());
+      var second = new Asn1Codec.JweWriter(null, new object());
+      second.SetKeyBytes(key);
+      second.WriteProtectedHeader(System.Text.Encoding.ASCII.GetBytes(outside));
+      second.Decrypt();
+      Assert.Equal("made elsewhere", System.Text.Encoding.UTF8.GetString(second.GetSecondaryHeader()));
+    }
+
+    [Fact]
+    public void JweTokenWithAlteredCiphertextIsRefused()
+    {
+      // A128CBC-HS256: the HMAC tag covers the ciphertext, so one changed byte fails decryption.
+      byte[] key = Enumerable.Range(1, 32).Select(i => (byte)i).ToArray();
+      var writer = new Asn1Codec.JweWriter(null, new object());
+      writer.SetEncryptionAlgorithm(6);
+      writer.SetContentEncryptionAlgorithm(0);
+      writer.SetKeyBytes(key);
+      writer.WriteProtectedHeader(System.Text.Encoding.UTF8.GetBytes("payload text"));
+      writer.Encrypt();
+      string[] parts = System.Text.Encoding.ASCII.GetString(writer.GetSecondaryHeader()).Split('.');
+      parts[3] = (parts[3][0] == 'A' ? "B" : "A") + parts[3].Substring(1);
+      var reader = new Asn1Codec.JweWriter(null, new object());
+      reader.SetKeyBytes(key);
+      reader.WriteProtectedHeader(System.Text.Encoding.ASCII.GetBytes(string.Join(".", parts)));
+      var error = Assert.ThrowsAny<Exception>(() => reader.Decrypt());
+      Assert.Contains("Error decrypting", error.Message);
+    }
+
+    private static string B64Url(byte[] data)
+    {
+      return Convert.ToBase64String(data).TrimEnd('=').Replace('+', '-').Replace('/', '_');
+    }
   }
 }

@@ -24,5 +24,15 @@ namespace Asn1Codec
         public string K() { return GetValue(); }
 
         public string B() { return GetValueAsText(); }
+
+        public bool IsProperty(string name) { return MatchesKey(name); }
+
+        public bool IsQuery() { return IsFlagOnly(); }
+
+        public int GetInt() { return ParseInt(); }
+
+        public bool GetBool() { return ParseBool(); }
+
+        public string GetString() { return GetValue(); }
     }
 }

@@ -1471,7 +1471,7 @@ namespace Asn1Codec
             bool ajgh = this.Sink != null;
             if (ajgh)
             {
-                this.Sink.FireError(ac, ad);
+                this.Sink.OnError(ac, ad);
             }
         }
 
@@ -1480,7 +1480,7 @@ namespace Asn1Codec
             bool ajgh = this.Sink != null;
             if (ajgh)
             {
-                this.Sink.FireRecipientInfo(ac, ad);
+                this.Sink.OnClaim(ac, ad);
             }
         }
 
@@ -1489,7 +1489,7 @@ namespace Asn1Codec
             bool ajgh = this.Sink != null;
             if (ajgh)
             {
-                this.Sink.FireHeaderParam(ac, ad, af);
+                this.Sink.OnHeaderParam(ac, ad, af);
             }
         }
 
