@@ -25,14 +25,12 @@ namespace Asn1Codec
 
         public string B() { return GetValueAsText(); }
 
-        public bool IsProperty(string name) { return MatchesKey(name); }
+        public bool IsNamed(string name) { return MatchesKey(name); }
 
-        public bool IsQuery() { return IsFlagOnly(); }
-
-        public int GetInt() { return ParseInt(); }
+        public bool IsGet() { return IsFlagOnly(); }
 
         public bool GetBool() { return ParseBool(); }
 
-        public string GetString() { return GetValue(); }
+        public int GetInt() { return ParseInt(); }
     }
 }

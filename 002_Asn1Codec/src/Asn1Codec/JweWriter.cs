@@ -1494,17 +1494,5 @@ namespace Asn1Codec
         }
 
 
-
-        [StructLayout(LayoutKind.Auto)]
-        internal struct HeaderSlot
-        {
-            internal ObjectStack2 Payload;
-
-            internal long Offset;
-
-            internal long Length;
-
-            internal bool IsEnabled;
-        }
     }
 }
