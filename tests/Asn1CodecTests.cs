@@ -743,5 +743,37 @@ namespace MelmeTro.Tests
     {
       return Convert.ToBase64String(data).TrimEnd('=').Replace('+', '-').Replace('/', '_');
     }
+
+    [Fact]
+    public void DetachedCmsSignatureVerifiesAndRefusesOtherContent()
+    {
+      // Pkcs7VerifyStream.VerifySignature, the S/MIME signature check: a detached CMS signature
+      // (SHA-256 with RSA, signed attributes, the signer certificate inside) made by BouncyCastle
+      // verifies against its content and names its digest; other content fails the digest check.
+      var keys = new Org.BouncyCastle.Crypto.Generators.RsaKeyPairGenerator();
+      keys.Init(new Org.BouncyCastle.Crypto.KeyGenerationParameters(new Org.BouncyCastle.Security.SecureRandom(), 1024));
+      var pair = keys.GenerateKeyPair();
+      var name = new Org.BouncyCastle.Asn1.X509.X509Name("CN=Signer Test, O=Example");
+      var certGen = new Org.BouncyCastle.X509.X509V3CertificateGenerator();
+      certGen.SetSerialNumber(Org.BouncyCastle.Math.BigInteger.ValueOf(4660));
+      certGen.SetIssuerDN(name);
+      certGen.SetSubjectDN(name);
+      certGen.SetNotBefore(DateTime.UtcNow.AddDays(-1));
+      certGen.SetNotAfter(DateTime.UtcNow.AddDays(30));
+      certGen.SetPublicKey(pair.Public);
+      var cert = certGen.Generate(new Org.BouncyCastle.Crypto.Operators.Asn1SignatureFactory("SHA256WithRSA", pair.Private));
+      byte[] content = System.Text.Encoding.ASCII.GetBytes("Content-Type: text/plain\r\n\r\nsigned text\r\n");
+      var generator = new Org.BouncyCastle.Cms.CmsSignedDataGenerator();
+      generator.AddSigner(pair.Private, cert, Org.BouncyCastle.Cms.CmsSignedGenerator.DigestSha256);
+      generator.AddCertificates(Org.BouncyCastle.Utilities.Collections.CollectionUtilities.CreateStore(new[] { cert }));
+      byte[] signature = generator.Generate(new Org.BouncyCastle.Cms.CmsProcessableByteArray(content), false).GetEncoded();
+
+      var result = Asn1Codec.Pkcs7VerifyStream.VerifySignature(content, signature, new Asn1Codec.EntryList(), new Asn1Codec.EntryList(), true, false, false);
+      Assert.Equal("sha-256", result.M);
+      Assert.Equal(cert.GetEncoded(), result.v.WQ());
+      byte[] other = System.Text.Encoding.ASCII.GetBytes("Content-Type: text/plain\r\n\r\nother text\r\n");
+      var error = Assert.ThrowsAny<Exception>(() => Asn1Codec.Pkcs7VerifyStream.VerifySignature(other, signature, new Asn1Codec.EntryList(), new Asn1Codec.EntryList(), true, false, false));
+      Assert.Contains("digest", error.Message);
+    }
   }
 }

@@ -3,7 +3,7 @@ namespace Asn1Codec
 	using System;
 	using System.IO;
 
-	internal sealed class SmimeProcessor : ScriptSession, CursorSource
+	internal sealed partial class SmimeProcessor : ScriptSession, CursorSource
 	{
 		public const int ExpectedDataErrorCode = 773;
 
@@ -1068,31 +1068,6 @@ namespace Asn1Codec
 			{
 				logWriter.q(stage, data, offset, count);
 			}
-		}
-
-		public static bool IsPrintableBytes(byte[] data, int offset, int count)
-		{
-			// At most the first 5000 bytes are examined.
-			int limit = 5000;
-			if (count < 5000)
-			{
-				limit = count;
-			}
-
-			int index = offset;
-			while (index < limit)
-			{
-				// Accepted bytes are 9, 10, 13, 32 and the range 43 to 122.
-				bool printable = (data[index] >= 43 || data[index] == 32 || data[index] == 13 || data[index] == 10 || data[index] == 9) && data[index] <= 122;
-				if (!printable)
-				{
-					return false;
-				}
-
-				index++;
-			}
-
-			return true;
 		}
 	}
 }

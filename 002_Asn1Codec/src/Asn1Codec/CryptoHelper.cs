@@ -122,9 +122,9 @@ namespace Asn1Codec
                 MessageChannel.ImportDsaKey<DSA>((DSACryptoServiceProvider)algorithm, (DSAParameters)parameters, 'U', 25);
                 return;
             }
-            if (algorithm is PaddedRsaAlgorithm)
+            if (algorithm is CustomRsa)
             {
-                MelmeTro.help.odata.CalviLia_p_CacheConnection_rst.ImportKeyParameters<RSA>((PaddedRsaAlgorithm)algorithm, (RSAParameters)parameters, 276, 316);
+                MelmeTro.help.odata.CalviLia_p_CacheConnection_rst.ImportKeyParameters<RSA>((CustomRsa)algorithm, (RSAParameters)parameters, 276, 316);
                 return;
             }
             if (algorithm is ManagedDsa)
@@ -159,9 +159,9 @@ namespace Asn1Codec
             {
                 return MelmeTro.help.odata.pg_RSBbreak_rst.ExportDsaParameters<DSA>((DSACryptoServiceProvider)algorithm, includePrivate, 691, 660);
             }
-            if (algorithm is PaddedRsaAlgorithm)
+            if (algorithm is CustomRsa)
             {
-                return StreamSink.ExportRsaParameters<RSA>((PaddedRsaAlgorithm)algorithm, includePrivate, 'ɪ', 'ɚ');
+                return StreamSink.ExportRsaParameters<RSA>((CustomRsa)algorithm, includePrivate, 'ɪ', 'ɚ');
             }
             if (algorithm is ManagedDsa)
             {
@@ -420,13 +420,13 @@ namespace Asn1Codec
                     MelmeTro.help.odata.CalviLia_p_CacheConnection_rst.ImportKeyParameters<RSA>(rsaProvider, (RSAParameters)keyParameters, 869, 845);
                     return CipherDefault.h<RSACryptoServiceProvider, string>(rsaProvider, hash, hashName, 'ƿ', 391);
                 }
-                PaddedRsaAlgorithm paddedRsa = (PaddedRsaAlgorithm)algorithm;
+                CustomRsa paddedRsa = (CustomRsa)algorithm;
                 MelmeTro.help.odata.CalviLia_p_CacheConnection_rst.ImportKeyParameters<RSA>(paddedRsa, (RSAParameters)keyParameters, 664, 688);
                 if (includeHashName)
                 {
-                    return paddedRsa.SignWithPaddingMode(hash, hashName, usePss, mgfHashName, saltLength);
+                    return paddedRsa.SignHashWithOptions(hash, hashName, usePss, mgfHashName, saltLength);
                 }
-                return paddedRsa.SignWithDefaultPadding(hash, usePss, mgfHashName, saltLength);
+                return paddedRsa.SignHashPss(hash, usePss, mgfHashName, saltLength);
             }
             else
             {
@@ -521,9 +521,9 @@ namespace Asn1Codec
                     }
                     else
                     {
-                        PaddedRsaAlgorithm paddedRsa = (PaddedRsaAlgorithm)algorithm;
+                        CustomRsa paddedRsa = (CustomRsa)algorithm;
                         MelmeTro.help.odata.CalviLia_p_CacheConnection_rst.ImportKeyParameters<RSA>(paddedRsa, (RSAParameters)keyParameters, 1022, 982);
-                        result = paddedRsa.VerifyNamedCore(hash, hashName, signature, usePss, mgfHashName, saltLength, includeHashName);
+                        result = paddedRsa.VerifyDataCore(hash, hashName, signature, usePss, mgfHashName, saltLength, includeHashName);
                     }
                 }
                 else
@@ -579,9 +579,9 @@ namespace Asn1Codec
                     MelmeTro.help.odata.CalviLia_p_CacheConnection_rst.ImportKeyParameters<RSA>(rsaProvider, (RSAParameters)keyParameters, 634, 594);
                     return RsaEncryptor.R<RSACryptoServiceProvider>(rsaProvider, data, useOaep, '{', 70);
                 }
-                PaddedRsaAlgorithm paddedRsa = (PaddedRsaAlgorithm)algorithm;
+                CustomRsa paddedRsa = (CustomRsa)algorithm;
                 MelmeTro.help.odata.CalviLia_p_CacheConnection_rst.ImportKeyParameters<RSA>(paddedRsa, (RSAParameters)keyParameters, 392, 416);
-                return paddedRsa.EncryptWithPadding(data, useOaep, label, hashAlgorithm, mgfHashName);
+                return paddedRsa.EncryptSelected(data, useOaep, label, hashAlgorithm, mgfHashName);
             }
             else
             {
@@ -619,9 +619,9 @@ namespace Asn1Codec
                     MelmeTro.help.odata.CalviLia_p_CacheConnection_rst.ImportKeyParameters<RSA>(rsaProvider, (RSAParameters)keyParameters, 466, 506);
                     return MariaDbDialect.v<RSACryptoServiceProvider>(rsaProvider, data, useOaep, 'Ń', 359) as byte[];
                 }
-                PaddedRsaAlgorithm paddedRsa = (PaddedRsaAlgorithm)algorithm;
+                CustomRsa paddedRsa = (CustomRsa)algorithm;
                 MelmeTro.help.odata.CalviLia_p_CacheConnection_rst.ImportKeyParameters<RSA>(paddedRsa, (RSAParameters)keyParameters, 190, 150);
-                return paddedRsa.DecryptWithPadding(data, useOaep, label, hashAlgorithm, mgfHashName) as byte[];
+                return paddedRsa.DecryptSelected(data, useOaep, label, hashAlgorithm, mgfHashName) as byte[];
             }
             else
             {

@@ -396,12 +396,12 @@ namespace Asn1Codec
 			{
 				throw new BufferException(447, "No more data.");
 			}
-			flag = !(c.Recipient.e is CmsSignedDataCodec);
+			flag = !(c.Recipient.Inner is CmsSignedDataCodec);
 			if (flag)
 			{
 				throw new BufferException(196, "Signature is not a correct PKCS7 signature.");
 			}
-			CmsSignedDataCodec cZZ = (CmsSignedDataCodec)c.Recipient.e;
+			CmsSignedDataCodec cZZ = (CmsSignedDataCodec)c.Recipient.Inner;
 			flag = (cZZ.SignerInfos.CaptureTag() <= 0);
 			if (flag)
 			{
@@ -441,22 +441,22 @@ namespace Asn1Codec
 			try
 			{
 				DecryptionResult oBJ = new DecryptionResult();
-				CmsSignedDataCodec cZZ = (CmsSignedDataCodec)c.Recipient.e;
-				AlgorithmIdentifierCodec cZr = (AlgorithmIdentifierCodec)cZZ.DigestAlgorithms.g(0);
-				SignerInfoCodec czu = (SignerInfoCodec)cZZ.SignerInfos.g(f);
-				bool flag = !MelmeTro.unauth_rst.StringsEqual<string, string>(czu.Algorithm.Oid.W, cZr.Oid.W, 273, 364);
+				CmsSignedDataCodec cZZ = (CmsSignedDataCodec)c.Recipient.Inner;
+				AlgorithmIdentifierCodec cZr = (AlgorithmIdentifierCodec)cZZ.DigestAlgorithms.GetItem(0);
+				SignerInfoCodec czu = (SignerInfoCodec)cZZ.SignerInfos.GetItem(f);
+				bool flag = !MelmeTro.unauth_rst.StringsEqual<string, string>(czu.Algorithm.Oid.Value, cZr.Oid.Value, 273, 364);
 				if (flag)
 				{
 					throw new BufferException(220, "Mismatch in message digest algorithm information.");
 				}
-				string signatureOid = czu.DigestAlgorithm.Oid.W;
+				string signatureOid = czu.DigestAlgorithm.Oid.Value;
 				oBJ.u = OidRegistry.SignaturePaddingFromOid(signatureOid);
 				bool isPss = MelmeTro.unauth_rst.StringsEqual<string, string>(signatureOid, "1.2.840.113549.1.1.10", 568, 581);
 				int saltLength = -1;
 				if (isPss)
 				{
 					OaepParameters cZg = (OaepParameters)czu.DigestAlgorithm.Payload;
-					saltLength = cZg.LabelLength.s;
+					saltLength = cZg.LabelLength.Value;
 				}
 				else if (ac)
 				{
@@ -467,8 +467,8 @@ namespace Asn1Codec
 				{
 					throw new BufferException(220, "Message digest was encrypted with unknown algorithm.");
 				}
-				byte[] serialBytes = czu.SerialNumber.J.content;
-				string serialNumber = MelmeTro.unauth_rst.NormalizeName<string>(new BigNumber(1, serialBytes).hs(16), 207, 153);
+				byte[] serialBytes = czu.SerialNumber.Body.content;
+				string serialNumber = MelmeTro.unauth_rst.NormalizeName<string>(new BigNumber(1, serialBytes).ToRadixString(16), 207, 153);
 				int serialLength = ValueHelper.MeasureStringLength<string>(serialNumber, 963, 982);
 				while (serialLength < serialBytes.Length * 2)
 				{
@@ -476,15 +476,15 @@ namespace Asn1Codec
 					serialLength++;
 				}
 				byte[] signatureValue = czu.SignatureParameters.content;
-				EntryList rdnSequences = (EntryList)czu.SerialNumber.y.P.M;
+				EntryList rdnSequences = czu.SerialNumber.Header.ItemEncoder.Items;
 				string subject = "";
 				for (int i = 0; i < rdnSequences.GetCount(); i++)
 				{
-					EntryList names = (EntryList)((RdnSequence)rdnSequences.PeekItem(i)).M;
+					EntryList names = ((RdnSequence)rdnSequences.PeekItem(i)).Items;
 					for (int j = 0; j < names.GetCount(); j++)
 					{
 						RelativeDistinguishedName rdn = (RelativeDistinguishedName)names.PeekItem(j);
-						string attributeName = rdn.AttributeType.W;
+						string attributeName = rdn.AttributeType.Value;
 						object value = "";
 						if (rdn.AttributeValue.expectedTag == 30)
 						{
@@ -563,7 +563,7 @@ namespace Asn1Codec
 				{
 					signerCert = new SignedDataEncoder();
 					signerCert.ReadComplete((byte[])certificateData);
-					if (!Pkcs7VerifyStream.BytesEqual(signerCert.Content.J.content, serialBytes))
+					if (!Pkcs7VerifyStream.BytesEqual(signerCert.Content.SerialNumber.content, serialBytes))
 					{
 						throw new BufferException(201, MessageFormatter.FormatMessage<string, string, string>("The certificate specified does not match the signature. The expected certificate's serial number is: ", serialNumber, ".", '̎', 802));
 					}
@@ -576,7 +576,7 @@ namespace Asn1Codec
 					}
 					for (int index = 0; index < cZZ.Extensions.CaptureTag(); index++)
 					{
-						CertificateChoiceEncoder choice = (CertificateChoiceEncoder)cZZ.Extensions.g(index);
+						CertificateChoiceEncoder choice = (CertificateChoiceEncoder)cZZ.Extensions.GetItem(index);
 						object embedded = null;
 						if (choice.CertificateChoice != null)
 						{
@@ -592,7 +592,7 @@ namespace Asn1Codec
 						}
 						if (signerCert == null)
 						{
-							byte[] embeddedSerial = ((SignedDataEncoder)embedded).Content.J.content;
+							byte[] embeddedSerial = ((SignedDataEncoder)embedded).Content.SerialNumber.content;
 							if (Pkcs7VerifyStream.BytesEqual(embeddedSerial, serialBytes))
 							{
 								signerCert = (SignedDataEncoder)embedded;
@@ -609,13 +609,13 @@ namespace Asn1Codec
 						throw new BufferException(201, MessageFormatter.FormatMessage<string, string, string>("Could not find a certificate matching the signature. The expected certificate's serial number is: ", serialNumber, ".", 'ͽ', 849));
 					}
 				}
-				RsaPublicKeyEncoder publicKey = (RsaPublicKeyEncoder)signerCert.Content.ipe.M;
+				RsaPublicKeyEncoder publicKey = new RsaPublicKeyEncoder(signerCert.Content.SubjectPublicKeyInfo.PublicKey.content);
 				byte[] decrypted = null;
 				if (q && !isPss)
 				{
 					decrypted = RsaSigner.J(signatureValue, publicKey.Modulus.content, publicKey.Exponent.content);
 				}
-				string digestOid = cZr.Oid.W;
+				string digestOid = cZr.Oid.Value;
 				if (MelmeTro.unauth_rst.StringsEqual<string, string>(digestOid, "1.2.840.113549.2.5", 667, 742))
 				{
 					oBJ.M = "md5";
@@ -660,15 +660,15 @@ namespace Asn1Codec
 					bool digestFound = false;
 					for (int index = 0; index < czu.CertificateAuthority.CaptureTag(); index++)
 					{
-						PkcsAttributeSequence attribute = (PkcsAttributeSequence)czu.CertificateAuthority.g(index);
-						if (MelmeTro.unauth_rst.StringsEqual<string, string>(attribute.Identifier.W, "1.2.840.113549.1.9.4", 370, 271))
+						PkcsAttributeSequence attribute = (PkcsAttributeSequence)czu.CertificateAuthority.GetItem(index);
+						if (MelmeTro.unauth_rst.StringsEqual<string, string>(attribute.Identifier.Value, "1.2.840.113549.1.9.4", 370, 271))
 						{
 							AttributeValueSet values = (AttributeValueSet)attribute.Values;
 							if (values.CaptureTag() != 1)
 							{
 								throw new BufferException(196, "Could not find Message Digest in authenticatedAttributes.");
 							}
-							object digestValue = values.g(0);
+							object digestValue = values.GetItem(0);
 							AsnPrimitive primitive = new AsnPrimitive();
 							primitive.ReadComplete(((BerReader)digestValue).ToBytes());
 							if (!Pkcs7VerifyStream.BytesEqual(primitive.content, digest))
@@ -677,12 +677,12 @@ namespace Asn1Codec
 							}
 							digestFound = true;
 						}
-						else if (MelmeTro.unauth_rst.StringsEqual<string, string>(attribute.Identifier.W, "1.2.840.113549.1.9.15", 170, 215))
+						else if (MelmeTro.unauth_rst.StringsEqual<string, string>(attribute.Identifier.Value, "1.2.840.113549.1.9.15", 170, 215))
 						{
 							AttributeValueSet values = (AttributeValueSet)attribute.Values;
 							if (values.CaptureTag() >= 1)
 							{
-								object capabilities = values.g(0);
+								object capabilities = values.GetItem(0);
 								oBJ.x = Pkcs7VerifyStream.ParseCapabilities(((BerReader)capabilities).content);
 							}
 						}
