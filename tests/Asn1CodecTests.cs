@@ -775,5 +775,42 @@ namespace MelmeTro.Tests
       var error = Assert.ThrowsAny<Exception>(() => Asn1Codec.Pkcs7VerifyStream.VerifySignature(other, signature, new Asn1Codec.EntryList(), new Asn1Codec.EntryList(), true, false, false));
       Assert.Contains("digest", error.Message);
     }
+
+    [Fact]
+    public void JwsHmacTokenSignsAsHs256AndVerifies()
+    {
+      // JwsSigner with HS256: the compact token's signature is HMAC-SHA256 over the encoded
+      // header and payload (RFC 7515); the token verifies and gives back its payload, and one
+      // with an altered payload is refused.
+      byte[] key = Enumerable.Range(1, 32).Select(i => (byte)(i * 3)).ToArray();
+      var signer = new Asn1Codec.JwsSigner(null, new object());
+      signer.SetAlgorithm(0);
+      signer.SetKey(key);
+      signer.SetPayload(System.Text.Encoding.UTF8.GetBytes("{\"iss\":\"joe\"}"));
+      signer.Sign();
+      string token = System.Text.Encoding.ASCII.GetString(signer.GetOutputBuffer());
+      string[] parts = token.Split('.');
+      Assert.Equal(3, parts.Length);
+      Assert.Contains("\"HS256\"", System.Text.Encoding.UTF8.GetString(FromB64Url(parts[0])));
+      byte[] expected = new System.Security.Cryptography.HMACSHA256(key).ComputeHash(System.Text.Encoding.ASCII.GetBytes(parts[0] + "." + parts[1]));
+      Assert.Equal(B64Url(expected), parts[2]);
+
+      var verifier = new Asn1Codec.JwsSigner(null, new object());
+      verifier.SetKey(key);
+      verifier.SetPayload(System.Text.Encoding.ASCII.GetBytes(token));
+      verifier.Verify();
+      Assert.Equal("{\"iss\":\"joe\"}", System.Text.Encoding.UTF8.GetString(verifier.GetOutputBuffer()));
+
+      var altered = new Asn1Codec.JwsSigner(null, new object());
+      altered.SetKey(key);
+      altered.SetPayload(System.Text.Encoding.ASCII.GetBytes(parts[0] + "." + B64Url(System.Text.Encoding.UTF8.GetBytes("{\"iss\":\"eve\"}")) + "." + parts[2]));
+      Assert.ThrowsAny<Exception>(() => altered.Verify());
+    }
+
+    private static byte[] FromB64Url(string text)
+    {
+      string b64 = text.Replace('-', '+').Replace('_', '/');
+      return Convert.FromBase64String(b64 + new string('=', (4 - b64.Length % 4) % 4));
+    }
   }
 }

@@ -180,11 +180,11 @@ namespace Asn1Codec
             return num == InvalidId;
         }
 
-        protected internal override void WriteFields(EntryList p1)
+        protected internal override void AddHeaderFields(EntryList p1)
         {
             // Writes the current name under "alg"; an invalid id writes an empty string here, not
             // an omitted field.
-            JoseHeaderBase.AddHeaderField(p1, "alg", this.GetAlgorithmName(), 2);
+            JoseHeaderBase.AddHeaderParameter(p1, "alg", this.GetAlgorithmName(), 2);
         }
 
         public override object Clone()
@@ -197,9 +197,9 @@ namespace Asn1Codec
         {
             // The name is compared through the buffer in the fixed order HS, RS, ES, PS, none; the
             // first match wins and a failure falls through to -1.
-            ByteBuffer2 buffer = new ByteBuffer2();
-            buffer.i(V);
-            bool flag = buffer.jj("HS256");
+            ByteBuffer3 buffer = new ByteBuffer3();
+            buffer.x(V);
+            bool flag = buffer.c("HS256");
             int result;
             if (flag)
             {
@@ -207,77 +207,77 @@ namespace Asn1Codec
             }
             else
             {
-                flag = buffer.jj("HS384");
+                flag = buffer.c("HS384");
                 if (flag)
                 {
                     result = 1;
                 }
                 else
                 {
-                    flag = buffer.jj("HS512");
+                    flag = buffer.c("HS512");
                     if (flag)
                     {
                         result = 2;
                     }
                     else
                     {
-                        flag = buffer.jj("RS256");
+                        flag = buffer.c("RS256");
                         if (flag)
                         {
                             result = 3;
                         }
                         else
                         {
-                            flag = buffer.jj("RS384");
+                            flag = buffer.c("RS384");
                             if (flag)
                             {
                                 result = 4;
                             }
                             else
                             {
-                                flag = buffer.jj("RS512");
+                                flag = buffer.c("RS512");
                                 if (flag)
                                 {
                                     result = 5;
                                 }
                                 else
                                 {
-                                    flag = buffer.jj("ES256");
+                                    flag = buffer.c("ES256");
                                     if (flag)
                                     {
                                         result = 6;
                                     }
                                     else
                                     {
-                                        flag = buffer.jj("ES384");
+                                        flag = buffer.c("ES384");
                                         if (flag)
                                         {
                                             result = 7;
                                         }
                                         else
                                         {
-                                            flag = buffer.jj("ES512");
+                                            flag = buffer.c("ES512");
                                             if (flag)
                                             {
                                                 result = 8;
                                             }
                                             else
                                             {
-                                                flag = buffer.jj("PS256");
+                                                flag = buffer.c("PS256");
                                                 if (flag)
                                                 {
                                                     result = 9;
                                                 }
                                                 else
                                                 {
-                                                    flag = buffer.jj("PS384");
+                                                    flag = buffer.c("PS384");
                                                     if (flag)
                                                     {
                                                         result = 10;
                                                     }
                                                     else
                                                     {
-                                                        flag = buffer.jj("PS512");
+                                                        flag = buffer.c("PS512");
                                                         if (flag)
                                                         {
                                                             // PS512Id and NoneId resolve to 11 and 12, matching
@@ -286,7 +286,7 @@ namespace Asn1Codec
                                                         }
                                                         else
                                                         {
-                                                            flag = buffer.jj("none");
+                                                            flag = buffer.c("none");
                                                             if (flag)
                                                             {
                                                                 result = SigningAlgorithm.NoneId;

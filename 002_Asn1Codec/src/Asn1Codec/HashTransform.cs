@@ -674,7 +674,7 @@ namespace Asn1Codec
         {
             if (this.progressListener != null)
             {
-                this.progressListener.qV(code, message);
+                this.progressListener.OnError(code, message);
             }
         }
 
@@ -682,7 +682,7 @@ namespace Asn1Codec
         {
             if (this.progressListener != null)
             {
-                this.progressListener.qb(processed, percent);
+                this.progressListener.OnProgress(processed, percent);
             }
         }
 

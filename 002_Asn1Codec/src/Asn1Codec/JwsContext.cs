@@ -6,12 +6,12 @@ namespace Asn1Codec
 		{
 			// Clears the header, payload and signature so one context can serve the next sign,
 			// verify or parse run.
-			Header.GetX5tS256();
+			Header.GetJwkSetUrl();
 			Payload.l();
 			Signature.l();
 		}
 
-		public JwsHeader Header = new JwsHeader();
+		public SigningAlgorithm Header = new SigningAlgorithm();
 
 		public ByteBuffer3 Payload = new ByteBuffer3();
 

@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.IO;
 using MelmeTro.Formatters;
-using MelmeTro.help.odata.pg_op_dblistcolumns_rst;
+using MelmeTro.help.odata.pg_op_dblistcolumns_state;
 
 namespace Asn1Codec
 {
@@ -99,13 +99,13 @@ namespace Asn1Codec
 
 		public int GetAlgorithm()
 		{
-			return state.Source.Header.Y();
+			return state.Source.Header.GetAlgorithmId();
 		}
 
 		public void SetAlgorithm(int value)
 		{
 			state.Count = value;
-			state.Source.Header.l(value);
+			state.Source.Header.SetAlgorithmId(value);
 		}
 
 		public byte[] GetTimeout2()
@@ -453,7 +453,7 @@ namespace Asn1Codec
 			// encoded, so they are covered by the signature.
 			context.Header.AddParameters(this.headerParams);
 
-			if (context.Header.d())
+			if (context.Header.IsHmac())
 			{
 				if (this.key.F() <= 0)
 				{
@@ -464,7 +464,7 @@ namespace Asn1Codec
 				SignatureCryptoHelper.EncodeBuffer(this.key, this.keyEncoding, encodedKey);
 				SignHmac(encodedKey.i(), context);
 			}
-			else if (context.Header.GetType())
+			else if (context.Header.GetIv())
 			{
 				// Loads the elliptic-curve key with the private key required; a certificate
 				// holding only a public key is rejected.
@@ -477,7 +477,7 @@ namespace Asn1Codec
 
 				SignEcdsa(signingKey, context);
 			}
-			else if (context.Header.GetPassword())
+			else if (context.Header.GetTag3())
 			{
 				if (!(this.certificate != null && this.certificate.Wz()))
 				{
@@ -486,7 +486,7 @@ namespace Asn1Codec
 
 				SignRsa(this.certificate, context);
 			}
-			else if (!context.Header.U())
+			else if (!context.Header.GetDnTag())
 			{
 				throw new OpmlException(206, "Unsupported JWS algorithm.");
 			}
@@ -498,12 +498,12 @@ namespace Asn1Codec
 
 			// With StrictValidation on, the algorithm in the token must equal the one set through
 			// SetAlgorithm, so a token cannot pick its own algorithm.
-			if (this.state.IsValid && context.Header.Y() != this.state.Count)
+			if (this.state.IsValid && context.Header.GetAlgorithmId() != this.state.Count)
 			{
 				throw new OpmlException(202, "Failed to verify signature: invalid Algorithm.");
 			}
 
-			if (context.Header.d())
+			if (context.Header.IsHmac())
 			{
 				if (this.key.F() <= 0)
 				{
@@ -514,7 +514,7 @@ namespace Asn1Codec
 				SignatureCryptoHelper.EncodeBuffer(this.key, this.keyEncoding, encodedKey);
 				verified = VerifyHmac(encodedKey.i(), context);
 			}
-			else if (context.Header.GetType())
+			else if (context.Header.GetIv())
 			{
 				if (!this.HasCertificate())
 				{
@@ -525,7 +525,7 @@ namespace Asn1Codec
 				EcKeyMaterial publicKey = LoadKey(this.certificate, true);
 				verified = VerifyEcdsa(publicKey, context);
 			}
-			else if (context.Header.GetPassword())
+			else if (context.Header.GetTag3())
 			{
 				if (!this.HasCertificate())
 				{
@@ -534,11 +534,11 @@ namespace Asn1Codec
 
 				verified = VerifyRsa(this.certificate, context);
 			}
-			else if (context.Header.U())
+			else if (context.Header.GetDnTag())
 			{
 				// For an algorithm that passes U() there is no signature to check; the token is
 				// accepted only when its algorithm equals the configured one.
-				verified = context.Header.Y() == this.state.Count;
+				verified = context.Header.GetAlgorithmId() == this.state.Count;
 			}
 			else
 			{
@@ -627,7 +627,7 @@ namespace Asn1Codec
 			}
 		}
 
-		private void ParseHeader(string encodedHeader, JwsHeader header)
+		private void ParseHeader(string encodedHeader, SigningAlgorithm header)
 		{
 			ByteBuffer3 decoded = new ByteBuffer3();
 			// Header parameters from an earlier parse are cleared so the list holds only this
@@ -665,10 +665,10 @@ namespace Asn1Codec
 
 				if (name.c("alg"))
 				{
-					header.B(value);
+					header.SetAlgorithmName(value);
 
 					// An alg value that is not recognised stops parsing with error 206.
-					if (header.c())
+					if (header.GetContentType())
 					{
 						ByteBuffer3 message = new ByteBuffer3();
 						message.l("Unsupported algorithm ");
@@ -767,7 +767,7 @@ namespace Asn1Codec
 			BuildSigningInput(context, signingInput);
 			// Algorithm 0 and 1 choose the first two hash settings; any other value falls back to
 			// the third.
-			int algorithm = context.Header.Y();
+			int algorithm = context.Header.GetAlgorithmId();
 			HashTransform hash = new HashTransform(null, new object());
 
 			if (algorithm == 0)
@@ -791,7 +791,7 @@ namespace Asn1Codec
 
 		private static void SignHmac(byte[] key, JwsContext context)
 		{
-			int algorithm = context.Header.Y();
+			int algorithm = context.Header.GetAlgorithmId();
 			int minimumBits;
 
 			if (algorithm == 0)
@@ -883,7 +883,7 @@ namespace Asn1Codec
 			BuildSigningInput(context, signingInput);
 			CmsProcessor processor = new CmsProcessor(null, new object());
 			processor.SetSigningCertificate(certificate);
-			ConfigureRsa(processor, context.Header.Y());
+			ConfigureRsa(processor, context.Header.GetAlgorithmId());
 			processor.SetContent(signingInput.r());
 			processor.SignHash();
 			context.Signature.F(processor.GetSignature());
@@ -900,7 +900,7 @@ namespace Asn1Codec
 			BuildSigningInput(context, signingInput);
 			CmsProcessor processor = new CmsProcessor(null, new object());
 			processor.SetSignerCertificate(certificate);
-			ConfigureRsa(processor, context.Header.Y());
+			ConfigureRsa(processor, context.Header.GetAlgorithmId());
 			processor.SetContent(signingInput.r());
 			processor.SetSignature(context.Signature.r());
 			return processor.VerifyHash();
@@ -960,7 +960,7 @@ namespace Asn1Codec
 			ByteBuffer3 signingInput = new ByteBuffer3();
 			BuildSigningInput(context, signingInput);
 			SecureMessageProcessor processor = new SecureMessageProcessor(null, new object());
-			ConfigureEcdsa(processor, context.Header.Y());
+			ConfigureEcdsa(processor, context.Header.GetAlgorithmId());
 			processor.SetKeyStore(key);
 			processor.SetPayloadBuffer(signingInput.r());
 			processor.Sign();
@@ -977,7 +977,7 @@ namespace Asn1Codec
 			ByteBuffer3 signingInput = new ByteBuffer3();
 			BuildSigningInput(context, signingInput);
 			SecureMessageProcessor processor = new SecureMessageProcessor(null, new object());
-			ConfigureEcdsa(processor, context.Header.Y());
+			ConfigureEcdsa(processor, context.Header.GetAlgorithmId());
 			processor.SetSignerKeyStore(key);
 			processor.SetPayloadBuffer(signingInput.r());
 			processor.SetSignatureBuffer(context.Signature.r());
@@ -988,7 +988,7 @@ namespace Asn1Codec
 		{
 			if (Listener != null)
 			{
-				Listener.qE(code, description);
+				Listener.OnError(code, description);
 			}
 		}
 
@@ -996,7 +996,7 @@ namespace Asn1Codec
 		{
 			if (Listener != null)
 			{
-				Listener.qt(name, value);
+				Listener.OnClaim(name, value);
 			}
 		}
 
@@ -1004,7 +1004,7 @@ namespace Asn1Codec
 		{
 			if (Listener != null)
 			{
-				Listener.Xy(name, value, type);
+				Listener.OnHeaderParam(name, value, type);
 			}
 		}
 
