@@ -618,5 +618,199 @@ namespace MelmeTro.Tests
       processor.SetInputData(hash);
       Assert.False(processor.Verify());
     }
+
+    [Fact]
+    public void Pkcs12KeyDerivationMatchesRfc7292()
+    {
+      // KeyDeriver is the PKCS#12 key derivation (RFC 7292 B.2): the password as big-endian
+      // UTF-16 with a two-byte terminator, diversifiers 1 (key), 2 (IV), 3 (MAC key).
+      byte[] salt = { 1, 2, 3, 4, 5, 6, 7, 8 };
+      var deriver = new Asn1Codec.KeyDeriver();
+      deriver.SetHashName("SHA1");
+      deriver.SetPassword("secret");
+      deriver.SetSalt(salt);
+      var generator = new Org.BouncyCastle.Crypto.Generators.Pkcs12ParametersGenerator(new Org.BouncyCastle.Crypto.Digests.Sha1Digest());
+      generator.Init(Org.BouncyCastle.Crypto.PbeParametersGenerator.Pkcs12PasswordToBytes("secret".ToCharArray()), salt, 2048);
+      var keyAndIv = (Org.BouncyCastle.Crypto.Parameters.ParametersWithIV)generator.GenerateDerivedParameters("DESEDE", 192, 64);
+      Assert.Equal(((Org.BouncyCastle.Crypto.Parameters.KeyParameter)keyAndIv.Parameters).GetKey(), deriver.DeriveKeyFilledOnes(2048, 24));
+      Assert.Equal(keyAndIv.GetIV(), deriver.DeriveKeyFilledTwos(2048, 8));
+      var mac = (Org.BouncyCastle.Crypto.Parameters.KeyParameter)generator.GenerateDerivedMacParameters(160);
+      Assert.Equal(mac.GetKey(), deriver.DeriveKeyFilledThrees(2048, 20));
+    }
+
+    [Fact]
+    public void AesComponentEncryptsAsCbcWithPkcs7AndBack()
+    {
+      // PlainStream, the AES component of the cipher stream processor: key, IV, input bytes in;
+      // the default mode and padding give the framework's AES-CBC with PKCS#7.
+      byte[] key = Enumerable.Range(1, 16).Select(i => (byte)i).ToArray();
+      byte[] iv = Enumerable.Range(100, 16).Select(i => (byte)i).ToArray();
+      byte[] plain = System.Text.Encoding.ASCII.GetBytes("attack at dawn, twice over");
+      var aes = new Asn1Codec.PlainStream(null, new object());
+      aes.SetKey(key);
+      aes.SetResult(iv);
+      aes.SetKeyMaterial(plain);
+      aes.EncryptStream();
+      byte[] cipher = aes.GetIvBytes();
+      byte[] expected = System.Security.Cryptography.Aes.Create().CreateEncryptor(key, iv).TransformFinalBlock(plain, 0, plain.Length);
+      Assert.Equal(expected, cipher);
+      aes.SetKeyMaterial(cipher);
+      aes.DecryptStream();
+      Assert.Equal(plain, aes.GetIvBytes());
+    }
+
+    [Fact]
+    public void XteaComponentStandardVariantMatchesXtea()
+    {
+      // IntValue, the TEA-family component: variant 1 (XTEA), 32 cycles and the standard
+      // grouping (XTEAAlgorithm=1) give XTEA's ciphertext in ECB with no padding.
+      byte[] key = Enumerable.Range(1, 16).Select(i => (byte)i).ToArray();
+      byte[] plain = Enumerable.Range(0, 16).Select(i => (byte)(i * 7)).ToArray();
+      var xtea = new Asn1Codec.IntValue(null, new object());
+      xtea.SetValue(1);
+      xtea.SetTeaRounds(32);
+      ((Asn1Codec.SessionBase)xtea).QueryProperty("XTEAAlgorithm=1");
+      xtea.SetCipherMode(1);
+      xtea.SetPaddingIndex(2);
+      xtea.SetKey(key);
+      xtea.SetKeyMaterial(plain);
+      xtea.EncryptStream();
+      var engine = new Org.BouncyCastle.Crypto.Engines.XteaEngine();
+      engine.Init(true, new Org.BouncyCastle.Crypto.Parameters.KeyParameter(key));
+      byte[] expected = new byte[16];
+      engine.ProcessBlock(plain, 0, expected, 0);
+      engine.ProcessBlock(plain, 8, expected, 8);
+      Assert.Equal(expected, xtea.GetIvBytes());
+    }
+
+    [Fact]
+    public void JweDirectKeyTokenReadsBackAndDecryptsAnOutsideToken()
+    {
+      // JweWriter, "dir" with A128GCM: a compact token made here decrypts back; a token made
+      // outside it (AES-GCM over the same protected header, RFC 7516) decrypts too.
+      byte[] key = Enumerable.Range(1, 16).Select(i => (byte)i).ToArray();
+      var writer = new Asn1Codec.JweWriter(null, new object());
+      writer.SetEncryptionAlgorithm(6);
+      writer.SetContentEncryptionAlgorithm(3);
+      writer.SetKeyBytes(key);
+      writer.WriteProtectedHeader(System.Text.Encoding.UTF8.GetBytes("payload text"));
+      writer.Encrypt();
+      string token = System.Text.Encoding.ASCII.GetString(writer.GetSecondaryHeader());
+      Assert.Equal(5, token.Split('.').Length);
+      Assert.Equal("", token.Split('.')[1]);
+      var reader = new Asn1Codec.JweWriter(null, new object());
+      reader.SetKeyBytes(key);
+      reader.WriteProtectedHeader(System.Text.Encoding.ASCII.GetBytes(token));
+      reader.Decrypt();
+      Assert.Equal("payload text", System.Text.Encoding.UTF8.GetString(reader.GetSecondaryHeader()));
+
+      string header = B64Url(System.Text.Encoding.UTF8.GetBytes("{\"alg\":\"dir\",\"enc\":\"A128GCM\"}"));
+      byte[] iv = Enumerable.Range(50, 12).Select(i => (byte)i).ToArray();
+      var gcm = new Org.BouncyCastle.Crypto.Modes.GcmBlockCipher(new Org.BouncyCastle.Crypto.Engines.AesEngine());
+      gcm.Init(true, new Org.BouncyCastle.Crypto.Parameters.AeadParameters(new Org.BouncyCastle.Crypto.Parameters.KeyParameter(key), 128, iv, System.Text.Encoding.ASCII.GetBytes(header)));
+      byte[] plain = System.Text.Encoding.UTF8.GetBytes("made elsewhere");
+      byte[] sealedData = new byte[gcm.GetOutputSize(plain.Length)];
+      gcm.DoFinal(sealedData, gcm.ProcessBytes(plain, 0, plain.Length, sealedData, 0));
+      string outside = header + ".." + B64Url(iv) + "." + B64Url(sealedData.Take(plain.Length).ToArray()) + "." + B64Url(sealedData.Skip(plain.Length).ToArray());
+      var second = new Asn1Codec.JweWriter(null, new object());
+      second.SetKeyBytes(key);
+      second.WriteProtectedHeader(System.Text.Encoding.ASCII.GetBytes(outside));
+      second.Decrypt();
+      Assert.Equal("made elsewhere", System.Text.Encoding.UTF8.GetString(second.GetSecondaryHeader()));
+    }
+
+    [Fact]
+    public void JweTokenWithAlteredCiphertextIsRefused()
+    {
+      // A128CBC-HS256: the HMAC tag covers the ciphertext, so one changed byte fails decryption.
+      byte[] key = Enumerable.Range(1, 32).Select(i => (byte)i).ToArray();
+      var writer = new Asn1Codec.JweWriter(null, new object());
+      writer.SetEncryptionAlgorithm(6);
+      writer.SetContentEncryptionAlgorithm(0);
+      writer.SetKeyBytes(key);
+      writer.WriteProtectedHeader(System.Text.Encoding.UTF8.GetBytes("payload text"));
+      writer.Encrypt();
+      string[] parts = System.Text.Encoding.ASCII.GetString(writer.GetSecondaryHeader()).Split('.');
+      parts[3] = (parts[3][0] == 'A' ? "B" : "A") + parts[3].Substring(1);
+      var reader = new Asn1Codec.JweWriter(null, new object());
+      reader.SetKeyBytes(key);
+      reader.WriteProtectedHeader(System.Text.Encoding.ASCII.GetBytes(string.Join(".", parts)));
+      var error = Assert.ThrowsAny<Exception>(() => reader.Decrypt());
+      Assert.Contains("Error decrypting", error.Message);
+    }
+
+    private static string B64Url(byte[] data)
+    {
+      return Convert.ToBase64String(data).TrimEnd('=').Replace('+', '-').Replace('/', '_');
+    }
+
+    [Fact]
+    public void DetachedCmsSignatureVerifiesAndRefusesOtherContent()
+    {
+      // Pkcs7VerifyStream.VerifySignature, the S/MIME signature check: a detached CMS signature
+      // (SHA-256 with RSA, signed attributes, the signer certificate inside) made by BouncyCastle
+      // verifies against its content and names its digest; other content fails the digest check.
+      var keys = new Org.BouncyCastle.Crypto.Generators.RsaKeyPairGenerator();
+      keys.Init(new Org.BouncyCastle.Crypto.KeyGenerationParameters(new Org.BouncyCastle.Security.SecureRandom(), 1024));
+      var pair = keys.GenerateKeyPair();
+      var name = new Org.BouncyCastle.Asn1.X509.X509Name("CN=Signer Test, O=Example");
+      var certGen = new Org.BouncyCastle.X509.X509V3CertificateGenerator();
+      certGen.SetSerialNumber(Org.BouncyCastle.Math.BigInteger.ValueOf(4660));
+      certGen.SetIssuerDN(name);
+      certGen.SetSubjectDN(name);
+      certGen.SetNotBefore(DateTime.UtcNow.AddDays(-1));
+      certGen.SetNotAfter(DateTime.UtcNow.AddDays(30));
+      certGen.SetPublicKey(pair.Public);
+      var cert = certGen.Generate(new Org.BouncyCastle.Crypto.Operators.Asn1SignatureFactory("SHA256WithRSA", pair.Private));
+      byte[] content = System.Text.Encoding.ASCII.GetBytes("Content-Type: text/plain\r\n\r\nsigned text\r\n");
+      var generator = new Org.BouncyCastle.Cms.CmsSignedDataGenerator();
+      generator.AddSigner(pair.Private, cert, Org.BouncyCastle.Cms.CmsSignedGenerator.DigestSha256);
+      generator.AddCertificates(Org.BouncyCastle.Utilities.Collections.CollectionUtilities.CreateStore(new[] { cert }));
+      byte[] signature = generator.Generate(new Org.BouncyCastle.Cms.CmsProcessableByteArray(content), false).GetEncoded();
+
+      var result = Asn1Codec.Pkcs7VerifyStream.VerifySignature(content, signature, new Asn1Codec.EntryList(), new Asn1Codec.EntryList(), true, false, false);
+      Assert.Equal("sha-256", result.M);
+      Assert.Equal(cert.GetEncoded(), result.v.WQ());
+      byte[] other = System.Text.Encoding.ASCII.GetBytes("Content-Type: text/plain\r\n\r\nother text\r\n");
+      var error = Assert.ThrowsAny<Exception>(() => Asn1Codec.Pkcs7VerifyStream.VerifySignature(other, signature, new Asn1Codec.EntryList(), new Asn1Codec.EntryList(), true, false, false));
+      Assert.Contains("digest", error.Message);
+    }
+
+    [Fact]
+    public void JwsHmacTokenSignsAsHs256AndVerifies()
+    {
+      // JwsSigner with HS256: the compact token's signature is HMAC-SHA256 over the encoded
+      // header and payload (RFC 7515); the token verifies and gives back its payload, and one
+      // with an altered payload is refused.
+      byte[] key = Enumerable.Range(1, 32).Select(i => (byte)(i * 3)).ToArray();
+      var signer = new Asn1Codec.JwsSigner(null, new object());
+      signer.SetAlgorithm(0);
+      signer.SetKey(key);
+      signer.SetPayload(System.Text.Encoding.UTF8.GetBytes("{\"iss\":\"joe\"}"));
+      signer.Sign();
+      string token = System.Text.Encoding.ASCII.GetString(signer.GetOutputBuffer());
+      string[] parts = token.Split('.');
+      Assert.Equal(3, parts.Length);
+      Assert.Contains("\"HS256\"", System.Text.Encoding.UTF8.GetString(FromB64Url(parts[0])));
+      byte[] expected = new System.Security.Cryptography.HMACSHA256(key).ComputeHash(System.Text.Encoding.ASCII.GetBytes(parts[0] + "." + parts[1]));
+      Assert.Equal(B64Url(expected), parts[2]);
+
+      var verifier = new Asn1Codec.JwsSigner(null, new object());
+      verifier.SetKey(key);
+      verifier.SetPayload(System.Text.Encoding.ASCII.GetBytes(token));
+      verifier.Verify();
+      Assert.Equal("{\"iss\":\"joe\"}", System.Text.Encoding.UTF8.GetString(verifier.GetOutputBuffer()));
+
+      var altered = new Asn1Codec.JwsSigner(null, new object());
+      altered.SetKey(key);
+      altered.SetPayload(System.Text.Encoding.ASCII.GetBytes(parts[0] + "." + B64Url(System.Text.Encoding.UTF8.GetBytes("{\"iss\":\"eve\"}")) + "." + parts[2]));
+      Assert.ThrowsAny<Exception>(() => altered.Verify());
+    }
+
+    private static byte[] FromB64Url(string text)
+    {
+      string b64 = text.Replace('-', '+').Replace('_', '/');
+      return Convert.FromBase64String(b64 + new string('=', (4 - b64.Length % 4) % 4));
+    }
   }
 }
