@@ -13,18 +13,6 @@ namespace Asn1Codec
 		}
 	}
 
-	internal sealed partial class ConsoleOutput
-	{
-		/// <summary>
-		/// Writes out what the log writer holds; the log flusher keeps writing to it afterwards,
-		/// so the writer stays open.
-		/// </summary>
-		internal static void FlushAndClose<T0>(T0 writer, char key1, char key2) where T0 : TextWriter
-		{
-			writer.Flush();
-		}
-	}
-
 	internal sealed partial class BreakOutsideLoopException
 	{
 		internal static FileInfo[] K<T0, T1>(T1 directory, T0 pattern, char key1, int key2) where T0 : class where T1 : class
