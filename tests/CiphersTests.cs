@@ -7,9 +7,47 @@ using Xunit;
 namespace MelmeTro.Tests
 {
   /// <summary>Jobs of the Ciphers part that the build reaches: the [item.attr] formatter; the config setting parser; the item readers of mirorelReadItem; the
-  /// _cookies item of a web request; the S3 and Azure file services; the template and script panels.</summary>
+  /// _cookies item of a web request; the S3 and Azure file services; the template and script panels; the block ciphers the 005 transforms
+  /// repeat, as the built provider makes them by name.</summary>
   public class CiphersTests
   {
+    [Theory]
+    [InlineData("blowfish", 16, 8)]
+    [InlineData("cast5", 16, 8)]
+    [InlineData("idea", 16, 8)]
+    [InlineData("twofish", 16, 16)]
+    [InlineData("xtea", 16, 8)]
+    [InlineData("3des", 24, 8)]
+    public void TheProviderCipherOfEachNameMatchesTheStandardCipherAndDecryptsWhatItEncrypts(string name, int keySize, int blockSize)
+    {
+      // the 005 transforms repeat these: the program takes them from the built provider by name
+      var key = new byte[keySize];
+      var data = new byte[blockSize * 2];
+      for (int i = 0; i < key.Length; i++) key[i] = (byte)(i * 7 + 1);
+      for (int i = 0; i < data.Length; i++) data[i] = (byte)(0xA0 + i);
+      var cipher = Asn1Codec.CryptoProviderBase2.GetDefaultProvider().CreateSymmetricAlgorithm(name);
+      cipher.Mode = System.Security.Cryptography.CipherMode.ECB;
+      cipher.Padding = System.Security.Cryptography.PaddingMode.None;
+      cipher.KeySize = keySize * 8;
+      cipher.Key = key;
+      cipher.IV = new byte[blockSize];
+      var encrypted = cipher.CreateEncryptor().TransformFinalBlock(data, 0, data.Length);
+
+      Org.BouncyCastle.Crypto.IBlockCipher standard = name == "blowfish" ? new Org.BouncyCastle.Crypto.Engines.BlowfishEngine()
+        : name == "cast5" ? new Org.BouncyCastle.Crypto.Engines.Cast5Engine()
+        : name == "idea" ? new Org.BouncyCastle.Crypto.Engines.IdeaEngine()
+        : name == "twofish" ? new Org.BouncyCastle.Crypto.Engines.TwofishEngine()
+        : name == "xtea" ? new Org.BouncyCastle.Crypto.Engines.XteaEngine()
+        : (Org.BouncyCastle.Crypto.IBlockCipher)new Org.BouncyCastle.Crypto.Engines.DesEdeEngine();
+      standard.Init(true, new Org.BouncyCastle.Crypto.Parameters.KeyParameter(key));
+      var expected = new byte[data.Length];
+      for (int off = 0; off < data.Length; off += blockSize) standard.ProcessBlock(data, off, expected, off);
+      Assert.Equal(System.BitConverter.ToString(expected), System.BitConverter.ToString(encrypted));
+
+      var decrypted = cipher.CreateDecryptor().TransformFinalBlock(encrypted, 0, encrypted.Length);
+      Assert.Equal(data, decrypted);
+    }
+
     [Fact]
     public void AttributeFormatterGivesTheSingleValue()
     {
