@@ -677,7 +677,7 @@ namespace Asn1Codec
     }
   }
 
-  internal sealed class CacheLoadCommand : CacheCommandBase
+  internal sealed partial class CacheLoadCommand : CacheCommandBase
   {
     protected internal override IResultSet CreateResultSet()
     {

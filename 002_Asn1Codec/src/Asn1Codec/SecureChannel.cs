@@ -2253,7 +2253,7 @@ namespace Asn1Codec
 		{
 			try
 			{
-				return sovEndpoint.w(value);
+				return sovEndpoint.QueryProperty(value);
 			}
 			catch (OpmlException err)
 			{

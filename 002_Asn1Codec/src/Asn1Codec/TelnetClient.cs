@@ -368,7 +368,7 @@ namespace Asn1Codec
 			}
 		}
 
-		public override void RaiseStatus(string message, int eventCode, string className, object sourceObject)
+		public override void RaiseStatus(string message, int eventCode, string className, string sourceObject)
 		{
 			if(y_machineState.Target!=null)
 			{
