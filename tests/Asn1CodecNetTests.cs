@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Text;
 using Xunit;
 
@@ -724,6 +725,60 @@ namespace MelmeTro.Tests
         "-from", "sender@mail.example", "-to", "ann@mail.example", "-text", "x");
       Assert.Equal(1, result.code);
       Assert.Contains("smtp:send", result.output + result.error);
+    }
+      /// <summary>Keeps what the Telnet component reports: data, and the options the server asks for.</summary>
+    private sealed class TelnetEvents : Asn1Codec.IEventListener
+    {
+      public readonly MemoryStream Data = new MemoryStream();
+      public readonly System.Collections.Generic.List<string> Events = new System.Collections.Generic.List<string>();
+      public void OnStatus(int status) { Events.Add("status " + status); }
+      public void OnText(int code, string text) { Events.Add("text " + code); }
+      public void OnLabel(string name, int code, string text) { Events.Add("label " + name); }
+      public void OnChunk(byte[] data) { Data.Write(data, 0, data.Length); }
+      public void OnNotice(int code, string text) { Events.Add("notice " + code); }
+      public void OnCount(int count) { Events.Add("count " + count); }
+      public void OnCode(int code) { Events.Add("code " + code); }
+      public void OnWarning(int code, string text) { Events.Add("warning " + code); }
+      public void OnReset() { Events.Add("reset"); }
+      public void OnFrame(byte[] data, string subject, string issuer, string status, bool[] accept) { }
+      public void OnTag(string tag) { }
+      public void OnBlock(byte[] data) { Events.Add("block " + data.Length); }
+      public void OnLevel(int code) { Events.Add("level " + code); }
+      public void OnIndex(int value) { Events.Add("index " + value); }
+    }
+
+    [Fact]
+    public void SecureChannelTalksTelnetAndKeepsOptionsOutOfTheData()
+    {
+      var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+      listener.Start();
+      string line = null;
+      var server = new System.Threading.Thread(() =>
+      {
+        using (var client = listener.AcceptTcpClient())
+        using (var stream = client.GetStream())
+        {
+          // IAC WILL ECHO, then a greeting.
+          byte[] hello = new byte[] { 255, 251, 1 }.Concat(Encoding.ASCII.GetBytes("Welcome\r\n")).ToArray();
+          stream.Write(hello, 0, hello.Length);
+          line = new StreamReader(stream, Encoding.ASCII).ReadLine();
+        }
+      }) { IsBackground = true };
+      server.Start();
+      var events = new TelnetEvents();
+      using (var telnet = new Asn1Codec.SecureChannel(events))
+      {
+        telnet.SetRemoteAddress("127.0.0.1");
+        telnet.SetRemotePort(((System.Net.IPEndPoint)listener.LocalEndpoint).Port);
+        // SetLogging connects, Terminate waits for the events, SendText sends.
+        telnet.SetLogging(true);
+        for (int i = 0; i < 100 && events.Data.Length < 9; i++) telnet.Terminate();
+        telnet.SendText("hello\r\n");
+        server.Join(5000);
+        listener.Stop();
+      }
+      Assert.Equal("Welcome\r\n", Encoding.ASCII.GetString(events.Data.ToArray()));
+      Assert.Equal("hello", line);
     }
   }
 }

@@ -24,7 +24,8 @@ namespace Asn1Codec
         internal static byte[] w(string text) { return Encoding.UTF8.GetBytes(text); }
         internal static byte[] ToAsciiBytes(string text) { return Encoding.ASCII.GetBytes(text); }
         internal static byte[] UD(string text) { return Encoding.ASCII.GetBytes(text); }
-        internal static byte[] hs(string text, string charset) { return Encoding.GetEncoding(charset).GetBytes(text); }
+        /// <summary>With no charset ("", a session's default) the default encoding is used, as PemEncodingHelper.EncodeDefault does.</summary>
+        internal static byte[] hs(string text, string charset) { return (string.IsNullOrEmpty(charset) ? PemEncodingHelper.GetDefaultEncoding() : Encoding.GetEncoding(charset)).GetBytes(text); }
         internal static byte[] EncodeString(string text, string charset) { return hs(text, charset); }
 
         internal static string Us(byte[] data) { return Encoding.UTF8.GetString(data); }
@@ -39,7 +40,7 @@ namespace Asn1Codec
         internal static string DecodeDefault(byte[] data) { return Encoding.UTF8.GetString(data); }
         internal static string AsciiToString(byte[] data) { return Encoding.ASCII.GetString(data); }
         internal static string ToAsciiString(byte[] data) { return Encoding.ASCII.GetString(data); }
-        internal static string hT(byte[] data, string charset) { return Encoding.GetEncoding(charset).GetString(data); }
+        internal static string hT(byte[] data, string charset) { return (string.IsNullOrEmpty(charset) ? PemEncodingHelper.GetDefaultEncoding() : Encoding.GetEncoding(charset)).GetString(data); }
         internal static string DecodeText(byte[] data, string charset) { return hT(data, charset); }
         internal static string DecodeString(byte[] data, string charset) { return hT(data, charset); }
         internal static string Decode(byte[] data, string charset) { return hT(data, charset); }
