@@ -635,5 +635,90 @@ namespace MelmeTro.Tests
         network.Dispose();
       }
     }
+
+    [Fact]
+    public void CacheMySqlDialectIsFoundByProviderNameAndMergesRowsInMariaDb()
+    {
+      ProviderBase provider = ProviderBase.ForProviderName("mysql.data.mysqlclient");
+      Assert.IsType<MySqlDialect2>(provider);
+      Assert.Equal("`a``b`", provider.FormatValue("a`b"));
+      // Strings over 255 characters become longtext unless the length is to be kept.
+      Assert.Equal("longtext", provider.GetStringTypeName(false, 300));
+      Assert.Equal("varchar(300)", provider.GetStringTypeName(true, 300));
+      Assert.Equal("varchar(50)", provider.GetStringTypeName(false, 50));
+      using (System.Data.Common.DbConnection connection = provider.CreateConnection2("Server=" + Host + ";Port=" + Port + ";Database=" + Database + ";User ID=" + User + ";Password=" + Password + ";"))
+      {
+        // The provider makes the connection through the factory registered under its name; the
+        // cache session opens it.
+        connection.Open();
+        Action<string> run = sql =>
+        {
+          using (System.Data.Common.DbCommand command = connection.CreateCommand())
+          {
+            command.CommandText = sql;
+            command.ExecuteNonQuery();
+          }
+        };
+        run("DROP TABLE IF EXISTS p006_cache_target, p006_cache_source, p006_cache_renamed");
+        run("CREATE TABLE p006_cache_target (id INT PRIMARY KEY, name VARCHAR(20))");
+        run("CREATE TABLE p006_cache_source (id INT PRIMARY KEY, name VARCHAR(20))");
+        run("INSERT INTO p006_cache_target VALUES (1, 'old'), (2, 'kept')");
+        run("INSERT INTO p006_cache_source VALUES (1, 'new'), (3, 'added')");
+        ExpressionList<string> columns = new ExpressionList<string>();
+        columns.Add("id");
+        columns.Add("name");
+        // The merge updates the row whose key is there and adds the other.
+        run(provider.BuildIndexSql(provider.FormatValue("p006_cache_target"), provider.FormatValue("p006_cache_source"), columns, new int[] { 0 }));
+        run(provider.BuildRenameTableSql(provider.FormatValue("p006_cache_target"), provider.FormatValue("p006_cache_renamed")));
+        List<string> rows = new List<string>();
+        using (System.Data.Common.DbCommand command = connection.CreateCommand())
+        {
+          command.CommandText = "SELECT id, name FROM p006_cache_renamed ORDER BY id";
+          using (System.Data.IDataReader reader = command.ExecuteReader())
+          {
+            while (reader.Read())
+            {
+              rows.Add(reader.GetInt32(0) + "=" + reader.GetString(1));
+            }
+          }
+        }
+        run("DROP TABLE IF EXISTS p006_cache_target, p006_cache_source, p006_cache_renamed");
+        Assert.Equal(new[] { "1=new", "2=kept", "3=added" }, rows.ToArray());
+      }
+    }
+
+    [Fact]
+    public void CacheSqlServerAndOracleDialectsPageRenameAndMergeInTheirSql()
+    {
+      ExpressionList<string> columns = new ExpressionList<string>();
+      columns.Add("id");
+      columns.Add("name");
+      ProviderBase sqlServer = ProviderBase.ForProviderName("system.data.sqlclient");
+      Assert.IsType<SqlServerDialect2>(sqlServer);
+      Assert.Equal("[a]]b]", sqlServer.FormatValue("a]b"));
+      Assert.Equal("SELECT * FROM (SELECT ROW_NUMBER() OVER (ORDER BY [a] ASC ) AS RowNum, [a] FROM t WHERE [b] = 1) AS RowConstrainedResult WHERE RowNum >= 11 AND RowNum < 16 ORDER BY RowNum",
+        sqlServer.BuildStatement(SqlParser.Parse("SELECT a FROM t WHERE b = 1 ORDER BY a LIMIT 5 OFFSET 10", sqlServer.GetDialect())));
+      Assert.Equal("MERGE [t] AS A USING [s] AS B ON (A.[id]=B.[id]) WHEN MATCHED THEN UPDATE SET A.[name]=B.[name] WHEN NOT MATCHED THEN INSERT ([id],[name]) VALUES (B.[id],B.[name]);",
+        sqlServer.BuildIndexSql("[t]", "[s]", columns, new int[] { 0 }));
+      Assert.Equal("sp_rename [t],[u]", sqlServer.BuildRenameTableSql("[t]", "[u]"));
+      // A date before 1753 is an error, or null where the cache is enabled.
+      Assert.ThrowsAny<Exception>(() => sqlServer.ConvertParameterValue(new DateTime(1700, 1, 1), System.Data.DbType.DateTime));
+      sqlServer.SetCacheEnabled(true);
+      Assert.Null(sqlServer.ConvertParameterValue(new DateTime(1700, 1, 1), System.Data.DbType.DateTime));
+      Assert.Equal(1, sqlServer.ConvertParameterValue(true, System.Data.DbType.Boolean));
+
+      ProviderBase oracle = ProviderBase.ForProviderName("oracle.dataaccess.client");
+      Assert.IsType<OracleDialect>(oracle);
+      Assert.Equal("\"NAME\"", oracle.FormatValue("name"));
+      Assert.Equal("VARCHAR2(50 CHAR)", oracle.GetStringTypeName(false, 50));
+      Assert.Equal("CLOB", oracle.GetStringTypeName(false, 5000));
+      Assert.Equal("MERGE INTO T A USING S B ON (A.\"ID\"=B.\"ID\") WHEN MATCHED THEN UPDATE SET A.\"NAME\"=B.\"NAME\" WHEN NOT MATCHED THEN INSERT (\"ID\",\"NAME\") VALUES (B.\"ID\",B.\"NAME\")",
+        oracle.BuildIndexSql("T", "S", columns, new int[] { 0 }));
+      Assert.Equal("SELECT * FROM ( SELECT sql.*, rownum row_number FROM (SELECT \"a\" FROM \"t\") sql ) WHERE row_number > 10 and row_number <= 15",
+        oracle.BuildStatement(SqlParser.Parse("SELECT a FROM t LIMIT 5 OFFSET 10", oracle.GetDialect())));
+      // A kind of cache database whose provider name is unknown.
+      Assert.IsType<SqlServerDialect2>(ProviderBase.ForProviderType(Asn1Codec.CacheDbType.SqlServer));
+      Assert.IsType<MySqlDialect2>(ProviderBase.ForProviderType(Asn1Codec.CacheDbType.MySql));
+    }
   }
 }

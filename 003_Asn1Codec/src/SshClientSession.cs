@@ -68,6 +68,20 @@ namespace Asn1Codec
 
 		private bool acceptAnyServerKey;
 
+		private string acceptedFingerprints;
+
+		private int sessionMode;
+
+		private bool allowRejectedSignature;
+
+		private int autoReconnect;
+
+		private int retryInterval;
+
+		private string sigAlgorithms;
+
+		private int preferredDhGroupBits;
+
 		private string userName;
 
 		private string password;
@@ -276,7 +290,7 @@ namespace Asn1Codec
 			options.Header = caKey;
 			string[] algorithms = (string[])base.HandleRetry();
 			EntryList ordered = new EntryList();
-			if (!PemEncodingHelper.IsNullOrShort(caKey))
+			if (!PemEncodingHelper.IsNullOrZeroLength(caKey))
 			{
 				ordered.Add("ssh-rsa-cert-v01@openssh.com");
 			}
@@ -292,7 +306,7 @@ namespace Asn1Codec
 			{
 				algorithms[i] = (string)ordered.PeekItem(i);
 			}
-			this.SetHostKeyAlgorithms(algorithms);
+			this.SetPublicKeyAlgorithmArray(algorithms);
 		}
 
 		public void SetFingerprintHashAlgorithm(string value)
@@ -302,7 +316,7 @@ namespace Asn1Codec
 
 		public string GetFingerprintHashAlgorithm()
 		{
-			if (PemEncodingHelper.IsNullOrShort(options.Content))
+			if (PemEncodingHelper.IsNullOrZeroLength(options.Content))
 			{
 				return SessionBase.Sha256Available ? "SHA256" : "MD5";
 			}
@@ -325,7 +339,7 @@ namespace Asn1Codec
 
 		protected internal virtual void TryConnectOnce()
 		{
-			if (IsConnected2())
+			if (IsConnected())
 			{
 				return;
 			}
@@ -339,12 +353,12 @@ namespace Asn1Codec
 				return;
 			}
 
-			lock (syncRoot)
+			lock (SyncRoot)
 			{
 				try
 				{
 					Connect(true);
-					if (IsConnected2())
+					if (IsConnected())
 					{
 						retryCount = 0;
 						OnReconnected();
@@ -352,12 +366,12 @@ namespace Asn1Codec
 				}
 				catch (Exception ex)
 				{
-					if (!IsConnected2())
+					if (!IsConnected())
 					{
 						OnErrorReported(OpmlException.GetErrorCode(ex), OpmlException.GetErrorText(ex));
 						OnReconnectFailed(OpmlException.GetErrorCode(ex), OpmlException.GetErrorText(ex), retryCount + 1, remaining);
 					}
-					throw new CryptoException(ex);
+					throw new OpmlException(ex);
 				}
 			}
 		}
@@ -372,7 +386,7 @@ namespace Asn1Codec
 			{
 				return;
 			}
-			if (CharTables.CurrentTimeMillis() < nextRetryTime)
+			if (ArrayCopier2.x() < nextRetryTime)
 			{
 				return;
 			}
@@ -388,7 +402,7 @@ namespace Asn1Codec
 				catch (Exception ex)
 				{
 					retryCount++;
-					if (ex is CryptoException && ((CryptoException)ex).GetCode() == SessionBase.FatalErrorCode)
+					if (ex is OpmlException && ((OpmlException)ex).GetCode() == SessionBase.FatalErrorCode)
 					{
 						reconnectEnabled = false;
 						retryCount = 0;
@@ -400,12 +414,12 @@ namespace Asn1Codec
 				if (reconnectEnabled && GetMaxRetryCount() > 0 && retryCount >= GetMaxRetryCount())
 				{
 					reconnectEnabled = false;
-					if (!IsConnected2())
+					if (!IsConnected())
 					{
 						OnErrorReported(ReconnectStopped, "Reconnection attempts stopped. MaxRetryCount reached.");
 					}
 				}
-				nextRetryTime = CharTables.CurrentTimeMillis() + retryInterval * 1000;
+				nextRetryTime = ArrayCopier2.x() + retryInterval * 1000;
 				options.IsEncrypted = false;
 			}
 		}
@@ -429,186 +443,186 @@ namespace Asn1Codec
 					OnErrorReported(OpmlException.GetErrorCode(error), OpmlException.GetErrorText(error));
 					ResetSessionState();
 				}
-				lock (syncRoot)
+				lock (SyncRoot)
 				{
 					HandleRetry();
 				}
 			}
 			else if (error != null)
 			{
-				throw new CryptoException(error);
+				throw new OpmlException(error);
 			}
 		}
 
 		protected internal override string ApplyConfigProperty(IConfigReader setting)
 		{
-			if (setting.NameIs("UseNone"))
+			if (setting.MatchesKey("UseNone"))
 			{
-				if (setting.IsQuery())
+				if (setting.IsFlagOnly())
 				{
 					return "" + useNone;
 				}
-				useNone = setting.GetBool();
+				useNone = setting.ParseBool();
 			}
-			else if (setting.NameIs("AcceptAnyServerCert") || setting.NameIs("SSHAcceptAnyServerHostKey"))
+			else if (setting.MatchesKey("AcceptAnyServerCert") || setting.MatchesKey("SSHAcceptAnyServerHostKey"))
 			{
-				if (setting.IsQuery())
+				if (setting.IsFlagOnly())
 				{
 					return "" + GetUseNone();
 				}
-				SetUseNone(setting.GetBool());
+				SetUseNone(setting.ParseBool());
 			}
-			else if (setting.NameIs("SSHAcceptServerHostKeyFingerPrint"))
+			else if (setting.MatchesKey("SSHAcceptServerHostKeyFingerPrint"))
 			{
-				if (setting.IsQuery())
+				if (setting.IsFlagOnly())
 				{
 					return acceptedFingerprints;
 				}
 				acceptedFingerprints = setting.GetValue();
 			}
-			else if (setting.NameIs("SSHAcceptServerCAKey"))
+			else if (setting.MatchesKey("SSHAcceptServerCAKey"))
 			{
-				if (setting.IsQuery())
+				if (setting.IsFlagOnly())
 				{
 					return GetServerHostKeyAlgo();
 				}
 				SetServerCaKey(setting.GetValue());
 			}
-			else if (setting.NameIs("DoNotRepeatAuthMethods"))
+			else if (setting.MatchesKey("DoNotRepeatAuthMethods"))
 			{
-				if (setting.IsQuery())
+				if (setting.IsFlagOnly())
 				{
 					return "" + doNotRepeatAuthMethods;
 				}
-				doNotRepeatAuthMethods = setting.GetBool();
+				doNotRepeatAuthMethods = setting.ParseBool();
 			}
-			else if (setting.NameIs("ClientSSHVersion") || setting.NameIs("ClientSSHVersionString"))
+			else if (setting.MatchesKey("ClientSSHVersion") || setting.MatchesKey("ClientSSHVersionString"))
 			{
-				if (setting.IsQuery())
+				if (setting.IsFlagOnly())
 				{
-					return GetVersionString();
+					return GetRemoteVersion();
 				}
 				SetRemoteVersion(setting.GetValue());
 			}
-			else if (setting.NameIs("KerberosRealm"))
+			else if (setting.MatchesKey("KerberosRealm"))
 			{
-				if (setting.IsQuery())
+				if (setting.IsFlagOnly())
 				{
 					return kerberosRealm;
 				}
 				kerberosRealm = setting.GetText();
 			}
-			else if (setting.NameIs("KerberosDelegation"))
+			else if (setting.MatchesKey("KerberosDelegation"))
 			{
-				if (setting.IsQuery())
+				if (setting.IsFlagOnly())
 				{
 					return "" + options.IsPrivate;
 				}
-				options.IsPrivate = setting.GetBool();
+				options.IsPrivate = setting.ParseBool();
 			}
-			else if (setting.NameIs("GSSAPIMechanisms"))
+			else if (setting.MatchesKey("GSSAPIMechanisms"))
 			{
-				if (setting.IsQuery())
+				if (setting.IsFlagOnly())
 				{
 					return "" + GetGssapiMechanisms();
 				}
-				SetMaxRetryCountValue(setting.GetInt());
+				SetMaxRetryCountValue(setting.ParseInt());
 			}
-			else if (setting.NameIs("KerberosCacheCredentials"))
+			else if (setting.MatchesKey("KerberosCacheCredentials"))
 			{
-				if (setting.IsQuery())
+				if (setting.IsFlagOnly())
 				{
 					return "" + KerberosClient.ReadOption();
 				}
-				KerberosClient.ApplyOption(setting.GetBool());
+				KerberosClient.ApplyOption(setting.ParseBool());
 			}
-			else if (setting.NameIs("KerberosCacheExpiration"))
+			else if (setting.MatchesKey("KerberosCacheExpiration"))
 			{
-				if (setting.IsQuery())
+				if (setting.IsFlagOnly())
 				{
 					return "" + KerberosClient.ReadCount();
 				}
-				KerberosClient.ApplyLimit(setting.GetInt());
+				KerberosClient.ApplyLimit(setting.ParseInt());
 			}
-			else if (setting.NameIs("KerberosReleaseCachedCredentials"))
+			else if (setting.MatchesKey("KerberosReleaseCachedCredentials"))
 			{
 				KerberosClient.RaiseAlert();
 			}
-			else if (setting.NameIs("PreferredDHGroupBits"))
+			else if (setting.MatchesKey("PreferredDHGroupBits"))
 			{
-				if (setting.IsQuery())
+				if (setting.IsFlagOnly())
 				{
 					return "" + this.preferredDhGroupBits;
 				}
-				this.preferredDhGroupBits = SshAlgorithms.NormalizeDhGroupBits(setting.GetInt());
+				this.preferredDhGroupBits = SshAlgorithms.NormalizeDhGroupBits(setting.ParseInt());
 			}
-			else if (setting.NameIs("AllowRejectedSignature"))
+			else if (setting.MatchesKey("AllowRejectedSignature"))
 			{
-				if (setting.IsQuery())
+				if (setting.IsFlagOnly())
 				{
 					return "" + allowRejectedSignature;
 				}
-				allowRejectedSignature = setting.GetBool();
+				allowRejectedSignature = setting.ParseBool();
 			}
-			else if (setting.NameIs("UpdateTerminalSize") && !setting.IsQuery())
+			else if (setting.MatchesKey("UpdateTerminalSize") && !setting.IsFlagOnly())
 			{
-				string[] parts = PemEncodingHelper.SplitString(setting.GetValue(), ",");
+				string[] parts = PemEncodingHelper.SplitDefault(setting.GetValue(), ",");
 				if (parts.Length == 4)
 				{
-					UpdateTerminalSize(GetChannel(parts[0]), (int)PemEncodingHelper.ParseLongDecimal(parts[1]), (int)PemEncodingHelper.ParseLongDecimal(parts[2]), CompareText(parts[3], "true") == 0);
+					UpdateTerminalSize(GetChannel(parts[0]), (int)PemEncodingHelper.ParseLong(parts[1]), (int)PemEncodingHelper.ParseLong(parts[2]), CompareStrings(parts[3], "true") == 0);
 				}
 			}
-			else if (setting.NameIs("SignedSSHCert"))
+			else if (setting.MatchesKey("SignedSSHCert"))
 			{
-				if (setting.IsQuery())
+				if (setting.IsFlagOnly())
 				{
 					return "" + options.Footer;
 				}
 				options.Footer = setting.GetValue();
 			}
-			else if (setting.NameIs("SSHPubKeyAuthSigAlgorithms"))
+			else if (setting.MatchesKey("SSHPubKeyAuthSigAlgorithms"))
 			{
-				if (setting.IsQuery())
+				if (setting.IsFlagOnly())
 				{
 					return "" + sigAlgorithms;
 				}
 				sigAlgorithms = setting.GetText();
 			}
-			else if (setting.NameIs("PasswordPrompt"))
+			else if (setting.MatchesKey("PasswordPrompt"))
 			{
-				if (setting.IsQuery())
+				if (setting.IsFlagOnly())
 				{
 					return passwordPrompt;
 				}
 				passwordPrompt = setting.GetValue();
 			}
-			else if (setting.NameIs("AutoReconnect"))
+			else if (setting.MatchesKey("AutoReconnect"))
 			{
-				if (setting.IsQuery())
+				if (setting.IsFlagOnly())
 				{
 					return "" + autoReconnect;
 				}
-				autoReconnect = setting.GetInt();
+				autoReconnect = setting.ParseInt();
 			}
-			else if (setting.NameIs("MaxRetryCount"))
+			else if (setting.MatchesKey("MaxRetryCount"))
 			{
-				if (setting.IsQuery())
+				if (setting.IsFlagOnly())
 				{
 					return "" + maxRetryCount;
 				}
-				maxRetryCount = setting.GetInt();
+				maxRetryCount = setting.ParseInt();
 			}
-			else if (setting.NameIs("RetryInterval"))
+			else if (setting.MatchesKey("RetryInterval"))
 			{
-				if (setting.IsQuery())
+				if (setting.IsFlagOnly())
 				{
 					return "" + retryInterval;
 				}
-				retryInterval = setting.GetInt();
+				retryInterval = setting.ParseInt();
 			}
-			else if (setting.NameIs("SSHFingerprintHashAlgorithm"))
+			else if (setting.MatchesKey("SSHFingerprintHashAlgorithm"))
 			{
-				if (setting.IsQuery())
+				if (setting.IsFlagOnly())
 				{
 					return GetFingerprintHashAlgorithm();
 				}
@@ -623,7 +637,7 @@ namespace Asn1Codec
 
 		public void SendTerminalRequest(string host, int port)
 		{
-			lock (syncRoot)
+			lock (SyncRoot)
 			{
 				try
 				{
@@ -644,13 +658,13 @@ namespace Asn1Codec
 
 		public void Connect(bool connect)
 		{
-			lock (syncRoot)
+			lock (SyncRoot)
 			{
 				if (connect)
 				{
-					if (IsConnected2())
+					if (IsConnected())
 					{
-						throw new CryptoException(104, "Already connected. If you want to reconnect, close the current connection first.");
+						throw new OpmlException(104, "Already connected. If you want to reconnect, close the current connection first.");
 					}
 					try
 					{
@@ -660,16 +674,16 @@ namespace Asn1Codec
 					catch (Exception ex)
 					{
 						StartConnection(false);
-						if (ex is CryptoException)
+						if (ex is OpmlException)
 						{
-							throw new CryptoException(ex);
+							throw new OpmlException(ex);
 						}
-						throw new CryptoException(ex, SshClientSession.ConnectFailed, "SSH connection failed: " + OpmlException.GetErrorText(ex));
+						throw new OpmlException(ex, SshClientSession.ConnectFailed, "SSH connection failed: " + OpmlException.GetErrorText(ex));
 					}
 				}
 				else
 				{
-					if (IsConnected2())
+					if (IsConnected())
 					{
 						reconnectEnabled = false;
 						Channels.Clear();
@@ -684,9 +698,9 @@ namespace Asn1Codec
 			authenticated = false;
 			ResetSessionState();
 			serverHostKey = null;
-			SetSendPayload(SessionBase.DefaultPolicy);
-			EnableReceiving(true);
-			this.OpenConnection(true, true);
+			SetSendPayload(SessionBase.CrLfBytes);
+			SetReadEnabled(true);
+			this.ProcessConnection(true, true);
 			base.OnConnected();
 			AuthenticateUser("ssh-connection");
 			FinishConnectCleanup();
@@ -710,7 +724,7 @@ namespace Asn1Codec
 
 		public string OpenTcpChannel(string host, int port, string originHost, int originPort)
 		{
-			ArmorStates channel = OpenForwardedChannel(host, port, originHost, originPort);
+			ArmorStates channel = CreateTcpipChannel(host, port, originHost, originPort);
 			return "" + channel.GetId();
 		}
 
@@ -740,7 +754,7 @@ namespace Asn1Codec
 			SetFirewallSettings(null);
 		}
 
-		protected internal override void ApplyDefaultPort()
+		protected internal virtual void ApplyDefaultPort()
 		{
 			SetRemotePort(22);
 		}
@@ -750,12 +764,12 @@ namespace Asn1Codec
 			return SshSession.FindCommonAlgorithm(clientAlgorithms, serverAlgorithms);
 		}
 
-		public override void SetSessionId(BigNumber2 value)
+		public override void SetSessionId(BigNumber value)
 		{
 			base.SessionIdValue = value;
 		}
 
-		public override void SetKeySet(BigNumber2 value)
+		public override void SetKeySet(BigNumber value)
 		{
 			RemoteCookie = value;
 		}
@@ -765,31 +779,31 @@ namespace Asn1Codec
 			if (SshAlgorithms.IsEcdhKex(base.KexAlgorithm))
 			{
 				byte[] secret = null;
-				KeyData peerKey = new KeyData();
+				EccParameters peerKey = new EccParameters();
 				int length = (RemoteCookie.ToByteArray().Length - 1) / 2;
 				byte[] x = new byte[length];
 				byte[] y = new byte[length];
-				AgreementCalculator.SplitPoint(RemoteCookie.ToByteArray(), ref x, ref y);
-				peerKey.PublicX = x;
-				peerKey.PublicY = y;
-				peerKey.CurveId = base.Keys.CurveId;
+				CryptoEngine.DecodePoint(RemoteCookie.ToByteArray(), ref x, ref y);
+				peerKey.PointX = x;
+				peerKey.PointY = y;
+				peerKey.CurveType = base.Keys.CurveType;
 				try
 				{
-					secret = AgreementCalculator.ComputeSharedSecret(base.Keys.PrivateKey, peerKey, false);
+					secret = CryptoEngine.ComputeSharedSecret(base.Keys.PrivateScalar, peerKey, false);
 				}
 				catch (Exception ex)
 				{
-					throw new CryptoException(SshClientSession.KexEcdhFailed, OpmlException.GetErrorText(ex));
+					throw new OpmlException(SshClientSession.KexEcdhFailed, OpmlException.GetErrorText(ex));
 				}
 				if (secret == null || secret.Length == 0)
 				{
-					throw new CryptoException(SshClientSession.KexEcdhFailed, "Cannot compute ECDH shared secret.");
+					throw new OpmlException(SshClientSession.KexEcdhFailed, "Cannot compute ECDH shared secret.");
 				}
-				LocalCookie = new BigNumber2(1, secret);
+				LocalCookie = new BigNumber(1, secret);
 			}
 			else
 			{
-				LocalCookie = RemoteCookie.ModPow(base.LocalExchangeValue, DhPrime);
+				LocalCookie = RemoteCookie.modPow(base.LocalExchangeValue, DhPrime);
 			}
 		}
 
@@ -810,12 +824,12 @@ namespace Asn1Codec
 
 		public override void SetClientKexInit(byte[] data)
 		{
-			clientKexInit = data;
+			LocalKexInit = data;
 		}
 
 		public override void SetServerKexInit(byte[] data)
 		{
-			serverKexInit = data;
+			RemoteKexInit = data;
 		}
 
 		protected internal override void ReadAlgorithmList(ByteBuffer packet)
@@ -834,7 +848,7 @@ namespace Asn1Codec
 				InitDhGroup();
 				this.LogMessage("Sending Diffie-Hellman key exchange initialization request.");
 				packet = SshSession.CreatePacket(30);
-				packet.WritePayload(GetRemoteCookie().ToByteArray());
+				packet.WriteByteArray(GetRemoteCookie().ToByteArray());
 				WritePacket(packet, true);
 			}
 		}
@@ -843,9 +857,9 @@ namespace Asn1Codec
 		{
 			this.LogMessage("Sending Diffie-Hellman Group key exchange initialization request.");
 			ByteBuffer packet = SshSession.CreatePacket(34);
-			packet.WriteInt(SshSession.DefaultBufferSize);
-			packet.WriteInt(this.preferredDhGroupBits);
-			packet.WriteInt(8192);
+			packet.WriteInt32(SshSession.DefaultBufferSize);
+			packet.WriteInt32(this.preferredDhGroupBits);
+			packet.WriteInt32(8192);
 			WritePacket(packet, true);
 		}
 
@@ -855,37 +869,37 @@ namespace Asn1Codec
 			try
 			{
 				ByteBuffer packet = SshSession.CreatePacket(30);
-				AgreementCalculator agreement = (AgreementCalculator)CryptoHelper.CreateAsymmetricAlgorithm("ecdh");
+				CryptoEngine agreement = (CryptoEngine)CryptoHelper.CreateAsymmetricAlgorithm("ecdh");
 				if (base.KexAlgorithm == "ecdh-sha2-nistp256")
 				{
-					agreement.SetCurve(0);
+					agreement.SetCurveId(0);
 					ExchangeHashAlgorithm = CryptoHelper.CreateHashAlgorithm("SHA256");
 				}
 				else if (base.KexAlgorithm == "ecdh-sha2-nistp384")
 				{
-					agreement.SetCurve(1);
+					agreement.SetCurveId(1);
 					ExchangeHashAlgorithm = CryptoHelper.CreateHashAlgorithm("SHA384");
 				}
 				else if (base.KexAlgorithm == "ecdh-sha2-nistp521")
 				{
-					agreement.SetCurve(2);
+					agreement.SetCurveId(2);
 					ExchangeHashAlgorithm = CryptoHelper.CreateHashAlgorithm("SHA512");
 				}
-				base.Keys = agreement.GenerateKeyPair(true);
-				base.SessionIdValue = new BigNumber2(AgreementCalculator.EncodePoint(false, base.Keys.PublicX, base.Keys.PublicY));
-				packet.WritePayload(base.SessionIdValue.ToByteArray());
+				base.Keys = agreement.ExportCurveParameters(true);
+				base.SessionIdValue = new BigNumber(1, CryptoEngine.EncodePoint(false, base.Keys.PointX, base.Keys.PointY));
+				packet.WriteByteArray(base.SessionIdValue.ToByteArray());
 				WritePacket(packet, true);
 			}
 			catch (CryptographicException ex)
 			{
-				throw new CryptoException(SshClientSession.KexEcdhFailed, OpmlException.GetErrorText(ex));
+				throw new OpmlException(SshClientSession.KexEcdhFailed, OpmlException.GetErrorText(ex));
 			}
 		}
 
 		protected internal void HandleDhGroupReply(ByteBuffer packet)
 		{
-			DhPrime = new BigNumber2(1, packet.ReadPayload());
-			DhGenerator = new BigNumber2(1, packet.ReadPayload());
+			DhPrime = new BigNumber(1, packet.ReadPrefixedBytes());
+			DhGenerator = new BigNumber(1, packet.ReadPrefixedBytes());
 			int bits = DhPrime.BitLength();
 			try
 			{
@@ -900,19 +914,19 @@ namespace Asn1Codec
 			}
 			catch (CryptographicException ex)
 			{
-				throw new CryptoException(KexGroupFailed, "Cannot set diffie-hellman group: " + OpmlException.GetErrorText(ex));
+				throw new OpmlException(KexGroupFailed, "Cannot set diffie-hellman group: " + OpmlException.GetErrorText(ex));
 			}
-			SetLocalExchangeValue(new BigNumber2(CryptoHelper.GenerateRandomBytes(bits / 8)));
+			SetLocalExchangeValue(new BigNumber(1, CryptoHelper.GenerateRandomBytes(bits / 8)));
 			this.LogMessage("Sending Diffie-Hellman group exchange init message. Server selected safe prime with order of " + bits + " bits.");
 			packet = SshSession.CreatePacket(32);
-			packet.WritePayload(base.SessionIdValue.ToByteArray());
+			packet.WriteByteArray(base.SessionIdValue.ToByteArray());
 			WritePacket(packet, true);
 		}
 
 		protected internal void HandleDhReply(ByteBuffer packet)
 		{
 			this.LogMessage("Verifying server's Diffie-Hellman key exchange response.");
-			byte[] hostKeyBlob = packet.ReadPayload();
+			byte[] hostKeyBlob = packet.ReadPrefixedBytes();
 			SetServerHostKeyBlob(hostKeyBlob);
 			byte[] caKey = SessionBase.EmptyBytes;
 			bool signedKeyValid = false;
@@ -955,14 +969,14 @@ namespace Asn1Codec
 				string fingerprint = serverHostKey.GetFingerprint(GetFingerprintHashAlgorithm());
 				if (acceptedFingerprints != null && acceptedFingerprints.Length > 0)
 				{
-					string[] fingerprints = PemEncodingHelper.Split(acceptedFingerprints, ",", true, false);
+					string[] fingerprints = PemEncodingHelper.SplitString(acceptedFingerprints, ",", true, false);
 					for (int i = 0; fingerprints != null && i < fingerprints.Length; i++)
 					{
 						accept[0] = accept[0] | PemEncodingHelper.EqualsIgnoreCase(fingerprint, fingerprints[i]);
 					}
 				}
 
-				if (!accept[0] && signedKeyValid && caKey.Length > 0 && !PemEncodingHelper.IsNullOrShort(options.Header))
+				if (!accept[0] && signedKeyValid && caKey.Length > 0 && !PemEncodingHelper.IsNullOrZeroLength(options.Header))
 				{
 					if (PemEncodingHelper.BytesEqual(caKey, ParseSignedCert(options.Header, null)))
 					{
@@ -973,7 +987,7 @@ namespace Asn1Codec
 				OnHostKeyPrompt(hostKeyBlob, fingerprint, HostKeyAlgorithm, certSubject, certIssuer, "", accept);
 				if (!accept[0])
 				{
-					throw new CryptoException(KexDhGroupFailed, "Server's host key has been rejected by user.");
+					throw new OpmlException(KexDhGroupFailed, "Server's host key has been rejected by user.");
 				}
 			}
 			else
@@ -988,18 +1002,18 @@ namespace Asn1Codec
 				}
 				if (!matched)
 				{
-					throw new CryptoException(KexDhGroupFailed, "Server's host key was different during key renegotiation.");
+					throw new OpmlException(KexDhGroupFailed, "Server's host key was different during key renegotiation.");
 				}
 				this.LogMessage("Verified server's host key matched original.");
 			}
 
-			SetKeySet(new BigNumber2(1, packet.ReadPayload()));
-			byte[] signature = packet.ReadPayload();
+			SetKeySet(new BigNumber(1, packet.ReadPrefixedBytes()));
+			byte[] signature = packet.ReadPrefixedBytes();
 			ComputeExchangeHash();
 			string signatureAlgorithm = HostKeyAlgorithm == "ssh-rsa-cert-v01@openssh.com" ? "ssh-rsa" : HostKeyAlgorithm;
-			if (!VerifyHostKeySignature(serverHostKey, signatureAlgorithm, signature, GetSessionId()))
+			if (!VerifySignatureWithKey(serverHostKey, signatureAlgorithm, signature, GetSessionId()))
 			{
-				throw new CryptoException(HostKeyVerifyFailed, "Cannot verify server host key.");
+				throw new OpmlException(HostKeyVerifyFailed, "Cannot verify server host key.");
 			}
 			this.LogMessage("Diffie-Hellman key exchange complete. Calculating key sets.");
 			DeriveAllKeys();
@@ -1013,13 +1027,13 @@ namespace Asn1Codec
 		{
 			this.LogMessage("Sending new key packet to server. Setting client keys.");
 			WritePacket(SshSession.CreatePacket(21), true);
-			InitEncryption(ClientCipherName, clientEncryptionKey, clientEncryptionIv, ClientMacName, clientMacKey, ClientCompression);
+			InitEncryption(ClientCipherName, ClientIv, ClientKey, ClientMacName, ClientMacKey, ClientCompression);
 		}
 
 		protected internal override void ReceiveNewKeys()
 		{
 			this.LogMessage("Received new key packet from server. Setting server keys.");
-			InitDecryption(ServerCipherName, serverEncryptionKey, serverEncryptionIv, ServerMacName, serverMacKey, ServerCompression);
+			InitDecryption(ServerCipherName, ServerIv, ServerKey, ServerMacName, ServerMacKey, ServerCompression);
 		}
 
 		private string SelectSignatureAlgorithm()
@@ -1029,11 +1043,11 @@ namespace Asn1Codec
 			{
 				list = sigAlgorithms + list;
 			}
-			string[] names = PemEncodingHelper.Split(list, ",", true, true);
+			string[] names = PemEncodingHelper.SplitString(list, ",", true, true);
 			for (int i = 0; i < names.Length; i++)
 			{
 				string name = names[i].Trim();
-				bool listEmpty = PemEncodingHelper.IsNullOrShort(sigAlgorithms);
+				bool listEmpty = PemEncodingHelper.IsNullOrZeroLength(sigAlgorithms);
 				if ((listEmpty || PemEncodingHelper.EqualsIgnoreCase(name, "ssh-rsa")) && GetKeyType() == 1)
 				{
 					return "ssh-rsa";
@@ -1045,7 +1059,7 @@ namespace Asn1Codec
 				if ((listEmpty || PemEncodingHelper.EqualsIgnoreCase(name, "ecdsa-sha2-nistp256") || PemEncodingHelper.EqualsIgnoreCase(name, "ecdsa-sha2-nistp384") || PemEncodingHelper.EqualsIgnoreCase(name, "ecdsa-sha2-nistp521")) && GetKeyType() == 3)
 				{
 					ByteBuffer keyBlob = new ByteBuffer(BuildRsaOrDsaBlob());
-					return keyBlob.ReadString();
+					return keyBlob.ReadDefaultString();
 				}
 				if (PemEncodingHelper.EqualsIgnoreCase(name, "x509v3-sign-rsa") && GetKeyType() == 1 && !GetClientCertificate().IsHardwareKey())
 				{
@@ -1057,11 +1071,11 @@ namespace Asn1Codec
 				}
 			}
 
-			if (PemEncodingHelper.IsNullOrShort(sigAlgorithms))
+			if (PemEncodingHelper.IsNullOrZeroLength(sigAlgorithms))
 			{
-				throw new CryptoException(1032, "Can not find a valid client signing algorithm.");
+				throw new OpmlException(1032, "Can not find a valid client signing algorithm.");
 			}
-			throw new CryptoException(1032, "The client signing algorithm is not available: " + sigAlgorithms);
+			throw new OpmlException(1032, "The client signing algorithm is not available: " + sigAlgorithms);
 		}
 
 		protected internal void AuthenticateUser(string service)
@@ -1069,16 +1083,16 @@ namespace Asn1Codec
 			this.RequestService("ssh-userauth");
 			this.LogMessage("Authenticating user for service \"" + service + "\".");
 			ByteBuffer request = SshSession.CreatePacket(50);
-			request.WriteString(userName, "UTF-8");
-			request.WriteString(service, "US-ASCII");
+			request.WriteEncodedString(userName, "UTF-8");
+			request.WriteEncodedString(service, "US-ASCII");
 			if (useNone)
 			{
-				request.WriteString("none", "US-ASCII");
+				request.WriteEncodedString("none", "US-ASCII");
 			}
 			else
 			{
 				request.WriteString("");
-				request.WriteBoolean(false);
+				request.WriteBool(false);
 			}
 
 			this.LogMessage("Requesting user's authentication mechanism list from SSH host.");
@@ -1086,7 +1100,7 @@ namespace Asn1Codec
 			string methods = "";
 			if (GetMessageType(response) != 52)
 			{
-				methods = response.ReadString();
+				methods = response.ReadDefaultString();
 			}
 
 			bool[] attempted = new bool[7];
@@ -1094,11 +1108,11 @@ namespace Asn1Codec
 
 			while (GetMessageType(response) != 52)
 			{
-				string[] available = PemEncodingHelper.SplitString(methods, ",");
+				string[] available = PemEncodingHelper.SplitDefault(methods, ",");
 				string method = "Anonymous";
 				request = SshSession.CreatePacket(50);
-				request.WriteString(userName, "UTF-8");
-				request.WriteString(service, "US-ASCII");
+				request.WriteEncodedString(userName, "UTF-8");
+				request.WriteEncodedString(service, "US-ASCII");
 
 				if (GetSessionMode() == 6)
 				{
@@ -1108,9 +1122,9 @@ namespace Asn1Codec
 						string[] token = new string[] { this.DecodeBytesToString(response.ToArray()) };
 						OnCustomPrompt(token);
 						request = new ByteBuffer();
-						request.WriteInt(0);
+						request.WriteInt32(0);
 						request.WriteByte(0);
-						request.WriteRaw(EncodeStringToBytes(token[0]));
+						request.WriteBytes(EncodeStringToBytes(token[0]));
 						response = SendAndWait(request, SessionBase.EmptyBytes);
 					}
 					while (GetMessageType(response) != 52 && GetMessageType(response) != 51);
@@ -1121,7 +1135,7 @@ namespace Asn1Codec
 					this.LogMessage("Attempting public key authentication.");
 					byte[] keyBlob = SessionBase.EmptyBytes;
 					string algorithm = "";
-					if (!PemEncodingHelper.IsNullOrShort(options.Footer))
+					if (!PemEncodingHelper.IsNullOrZeroLength(options.Footer))
 					{
 						string[] certAlgorithm = new string[1];
 						keyBlob = ParseSignedCert(options.Footer, certAlgorithm);
@@ -1136,24 +1150,24 @@ namespace Asn1Codec
 						algorithm = SelectSignatureAlgorithm();
 						keyBlob = this.GetHostKeyBlob(algorithm);
 					}
-					request.WriteString("publickey", "US-ASCII");
-					request.WriteBoolean(false);
+					request.WriteEncodedString("publickey", "US-ASCII");
+					request.WriteBool(false);
 					request.WriteString(algorithm);
-					request.WritePayload(keyBlob);
+					request.WriteByteArray(keyBlob);
 					response = SendAndWait(request, new byte[] { 60, 51, 52 });
 					if (GetMessageType(response) == 60)
 					{
 						request = SshSession.CreatePacket(50);
-						request.WriteString(userName, "UTF-8");
-						request.WriteString(service, "US-ASCII");
-						request.WriteString("publickey", "US-ASCII");
-						request.WriteBoolean(true);
+						request.WriteEncodedString(userName, "UTF-8");
+						request.WriteEncodedString(service, "US-ASCII");
+						request.WriteEncodedString("publickey", "US-ASCII");
+						request.WriteBool(true);
 						request.WriteString(algorithm);
-						request.WritePayload(keyBlob);
+						request.WriteByteArray(keyBlob);
 						ByteBuffer signedData = new ByteBuffer();
-						signedData.WritePayload(GetExchangeHash());
-						signedData.WriteRaw(request.GetBytesFrom(5));
-						this.SignAndAppend(request, signedData.ToArray(), algorithm);
+						signedData.WriteByteArray(GetExchangeHash());
+						signedData.WriteBytes(request.CopyFrom(5));
+						this.SignData(request, signedData.ToArray(), algorithm);
 						response = SendAndWait(request, new byte[] { 52, 51 });
 						if (GetMessageType(response) == 51 && allowRejectedSignature)
 						{
@@ -1169,24 +1183,24 @@ namespace Asn1Codec
 				{
 					method = "GSS-API with MIC";
 					this.LogMessage("Attempting GSS-API with MIC authentication.");
-					request.WriteString("gssapi-with-mic", "US-ASCII");
+					request.WriteEncodedString("gssapi-with-mic", "US-ASCII");
 					KerberosClient kerberos = new KerberosClient();
 					try
 					{
 						string[] mechanisms = SshAlgorithms.BuildGssMechanismOids(GetGssapiMechanisms());
-						request.WriteInt(mechanisms.Length);
+						request.WriteInt32(mechanisms.Length);
 						for (int i = 0; i < mechanisms.Length; i++)
 						{
 							BerCodec oid = new BerCodec();
-							oid.WriteObjectIdentifier(mechanisms[i]);
-							request.WritePayload(oid.GetEncodedBytes());
+							oid.WriteObjectId(mechanisms[i]);
+							request.WriteByteArray(oid.ToBytes());
 						}
 						response = SendAndWait(request, new byte[] { 60, 51 });
 						if (GetMessageType(response) == 60)
 						{
 							bool useRealm = true;
 							string realm = kerberosRealm;
-							kerberos.SetTarget(SshAlgorithms.GetGssMechanismName(response.ReadPayload()));
+							kerberos.SetTarget(SshAlgorithms.GetGssMechanismName(response.ReadPrefixedBytes()));
 							useRealm = kerberos.IsConnected();
 							bool hasPassword = GetPassword() != null && GetPassword().Length > 0;
 							bool skipRealmLookup;
@@ -1222,10 +1236,10 @@ namespace Asn1Codec
 							}
 
 							ByteBuffer micData = new ByteBuffer();
-							micData.WritePayload(GetExchangeHash());
-							micData.WriteMessageCode(50);
-							micData.WriteString(userName, "UTF-8");
-							micData.WriteString(service, "US-ASCII");
+							micData.WriteByteArray(GetExchangeHash());
+							micData.WriteUByte(50);
+							micData.WriteEncodedString(userName, "UTF-8");
+							micData.WriteEncodedString(service, "US-ASCII");
 							micData.WriteString("gssapi-with-mic");
 							kerberos.SetStringFlag(servicePrincipal, false);
 
@@ -1239,27 +1253,27 @@ namespace Asn1Codec
 								if (continueNeeded)
 								{
 									request = SshSession.CreatePacket(61);
-									request.WritePayload(clientToken);
+									request.WriteByteArray(clientToken);
 									response = SendAndWait(request, new byte[] { 61, 51 });
 									if (GetMessageType(response) != 61)
 									{
 										this.LogMessage("GSSAPI-WITH-MIC authentication failed - invalid server response");
 										break;
 									}
-									serverToken = response.ReadPayload();
+									serverToken = response.ReadPrefixedBytes();
 								}
 							}
 							if (clientToken != null && clientToken.Length > 0)
 							{
 								request = SshSession.CreatePacket(61);
-								request.WritePayload(clientToken);
+								request.WriteByteArray(clientToken);
 								SendPacket(request);
 							}
 							this.LogMessage("Authenticating with username '" + kerberos.GetRealm() + "'.");
 							this.LogMessage("Signing GSSAPI MIC packet.");
 							byte[] mic = kerberos.ReadTicket(micData.ToArray());
 							request = SshSession.CreatePacket(66);
-							request.WritePayload(mic);
+							request.WriteByteArray(mic);
 							response = SendAndWait(request, new byte[] { 52, 51, 64 });
 						}
 					}
@@ -1276,9 +1290,9 @@ namespace Asn1Codec
 				{
 					method = "Password";
 					this.LogMessage("Attempting password authentication.");
-					request.WriteString("password", "US-ASCII");
-					request.WriteBoolean(false);
-					request.WriteString(password, "UTF-8");
+					request.WriteEncodedString("password", "US-ASCII");
+					request.WriteBool(false);
+					request.WriteEncodedString(password, "UTF-8");
 					response = SendAndWait(request, new byte[] { 52, 51, 60 });
 					if (GetMessageType(response) == 60)
 					{
@@ -1291,12 +1305,12 @@ namespace Asn1Codec
 						}
 						this.LogMessage("Requesting new user password.");
 						request = SshSession.CreatePacket(50);
-						request.WriteString(userName, "UTF-8");
-						request.WriteString(service, "US-ASCII");
-						request.WriteString("password", "US-ASCII");
-						request.WriteBoolean(true);
-						request.WriteString(password, "UTF-8");
-						request.WriteString(newPassword[0], "UTF-8");
+						request.WriteEncodedString(userName, "UTF-8");
+						request.WriteEncodedString(service, "US-ASCII");
+						request.WriteEncodedString("password", "US-ASCII");
+						request.WriteBool(true);
+						request.WriteEncodedString(password, "UTF-8");
+						request.WriteEncodedString(newPassword[0], "UTF-8");
 						response = SendAndWait(request, new byte[] { 52, 51 });
 						if (GetMessageType(response) != 51)
 						{
@@ -1312,19 +1326,19 @@ namespace Asn1Codec
 				{
 					method = "Keyboard-Interactive";
 					this.LogMessage("Attempting keyboard-interactive authentication.");
-					request.WriteString("keyboard-interactive", "US-ASCII");
+					request.WriteEncodedString("keyboard-interactive", "US-ASCII");
 					request.WriteString("");
 					request.WriteString("");
 					response = SendAndWait(request, new byte[] { 52, 60, 51 });
 					while (GetMessageType(response) == 60)
 					{
-						string name = response.ReadString();
-						string instruction = response.ReadString();
-						response.ReadString();
-						int promptsCount = response.ReadInt();
+						string name = response.ReadDefaultString();
+						string instruction = response.ReadDefaultString();
+						response.ReadDefaultString();
+						int promptsCount = response.ReadInt32();
 						string[] passcode = { "" };
 						request = SshSession.CreatePacket(61);
-						request.WriteInt(promptsCount);
+						request.WriteInt32(promptsCount);
 						if (promptsCount == 0)
 						{
 							OnKeyboardPrompt(name, instruction, "", passcode, false);
@@ -1333,8 +1347,8 @@ namespace Asn1Codec
 						{
 							for (int p = 0; p < promptsCount; p++)
 							{
-								string prompt = response.ReadString();
-								bool echo = response.ReadBoolean();
+								string prompt = response.ReadDefaultString();
+								bool echo = response.ReadBool();
 								if (EncodingLookup.Matches(prompt.ToLower().Trim(), passwordPrompt.ToLower()))
 								{
 									passcode[0] = password;
@@ -1357,16 +1371,16 @@ namespace Asn1Codec
 				}
 				else
 				{
-					throw new CryptoException(1032, "Cannot authenticate with provided credentials. The following authentication methods are available for this user: " + methods + ".");
+					throw new OpmlException(1032, "Cannot authenticate with provided credentials. The following authentication methods are available for this user: " + methods + ".");
 				}
 
 				if (GetMessageType(response) == 51)
 				{
-					methods = response.ReadString();
-					bool partialSuccess = response.ReadBoolean();
+					methods = response.ReadDefaultString();
+					bool partialSuccess = response.ReadBool();
 					if (!partialSuccess)
 					{
-						throw new CryptoException(1032, method + " authentication failed. The following authentication methods are available for this user: " + methods + ".");
+						throw new OpmlException(1032, method + " authentication failed. The following authentication methods are available for this user: " + methods + ".");
 					}
 				}
 				this.LogMessage(method + " authentication succeeded.");
@@ -1385,19 +1399,19 @@ namespace Asn1Codec
 			int channelId = channel.GetId();
 			this.LogMessage("Attempting to open " + terminal + " terminal for channel [" + channelId + "].");
 			ByteBuffer request = SshSession.CreatePacket(98);
-			request.WriteInt(channel.GetRemoteId());
+			request.WriteInt32(channel.GetRemoteId());
 			request.WriteString("pty-req");
-			request.WriteBoolean(true);
+			request.WriteBool(true);
 			request.WriteString(terminal);
-			request.WriteInt(pixels ? 0 : width);
-			request.WriteInt(pixels ? 0 : height);
-			request.WriteInt(pixels ? width : 0);
-			request.WriteInt(pixels ? height : 0);
+			request.WriteInt32(pixels ? 0 : width);
+			request.WriteInt32(pixels ? 0 : height);
+			request.WriteInt32(pixels ? width : 0);
+			request.WriteInt32(pixels ? height : 0);
 			request.WriteString(modes);
 			ByteBuffer response = SendAndWait(request, new byte[] { 99, 100 });
 			if (GetMessageType(response) == 100)
 			{
-				throw new CryptoException(1033, "Could not open " + terminal + " terminal for channel [" + channelId + "].");
+				throw new OpmlException(1033, "Could not open " + terminal + " terminal for channel [" + channelId + "].");
 			}
 			this.LogMessage("Successfully opened " + terminal + " terminal for channel [" + channelId + "].");
 		}
@@ -1407,13 +1421,13 @@ namespace Asn1Codec
 			int channelId = channel.GetId();
 			this.LogMessage("Attempting to update terminal size for channel [" + channelId + "].");
 			ByteBuffer request = SshSession.CreatePacket(98);
-			request.WriteInt(channel.GetRemoteId());
+			request.WriteInt32(channel.GetRemoteId());
 			request.WriteString("window-change");
-			request.WriteBoolean(false);
-			request.WriteInt(pixels ? 0 : width);
-			request.WriteInt(pixels ? 0 : height);
-			request.WriteInt(pixels ? width : 0);
-			request.WriteInt(pixels ? height : 0);
+			request.WriteBool(false);
+			request.WriteInt32(pixels ? 0 : width);
+			request.WriteInt32(pixels ? 0 : height);
+			request.WriteInt32(pixels ? width : 0);
+			request.WriteInt32(pixels ? height : 0);
 			SendPacket(request);
 			this.LogMessage("Successfully update terminal size for channel [" + channelId + "].");
 		}
@@ -1429,17 +1443,17 @@ namespace Asn1Codec
 			int channelId = channel.GetId();
 			this.LogMessage("Attempting to start service \"" + description + "\" on channel [" + channelId + "].");
 			ByteBuffer request = SshSession.CreatePacket(98);
-			request.WriteInt(channel.GetRemoteId());
+			request.WriteInt32(channel.GetRemoteId());
 			request.WriteString(service);
-			request.WriteBoolean(true);
+			request.WriteBool(true);
 			if (parameter != null && parameter.Length > 0)
 			{
-				request.WriteString(parameter, GetEncoding());
+				request.WriteEncodedString(parameter, GetCharset());
 			}
 			ByteBuffer response = SendAndWait(request, new byte[] { 99, 100 });
 			if (GetMessageType(response) == 100)
 			{
-				throw new CryptoException(1033, "Channel request failed: could not start \"" + description + "\".");
+				throw new OpmlException(1033, "Channel request failed: could not start \"" + description + "\".");
 			}
 			this.LogMessage("Successfully started service \"" + description + "\" on channel [" + channelId + "].");
 		}
@@ -1454,10 +1468,10 @@ namespace Asn1Codec
 			switch (GetMessageType(packet))
 			{
 				case 53:
-					this.LogMessage("Userauth banner: " + packet.ReadString("UTF-8"));
+					this.LogMessage("Userauth banner: " + packet.ReadEncodedString("UTF-8"));
 					break;
 				case 64:
-					OnErrorReported(1032, "(" + packet.ReadInt() + "." + packet.ReadInt() + ") " + packet.ReadString("UTF-8"));
+					OnErrorReported(1032, "(" + packet.ReadInt32() + "." + packet.ReadInt32() + ") " + packet.ReadEncodedString("UTF-8"));
 					break;
 				default:
 					return base.HandleUserAuthMessage(packet);
@@ -1469,11 +1483,11 @@ namespace Asn1Codec
 		{
 			try
 			{
-				if (PemEncodingHelper.IsNullOrShort(signedCert))
+				if (PemEncodingHelper.IsNullOrZeroLength(signedCert))
 				{
 					return SessionBase.EmptyBytes;
 				}
-				string[] parts = PemEncodingHelper.Split(signedCert, " ", true, false);
+				string[] parts = PemEncodingHelper.SplitString(signedCert, " ", true, false);
 				if (parts.Length != 3)
 				{
 					return SessionBase.EmptyBytes;
@@ -1482,7 +1496,7 @@ namespace Asn1Codec
 				{
 					algorithm[0] = parts[0];
 				}
-				return PemEncodingHelper.DecodeBase64Text(parts[1]);
+				return PemEncodingHelper.Base64DecodeToBytes(parts[1]);
 			}
 			catch (Exception)
 			{
@@ -1505,24 +1519,24 @@ namespace Asn1Codec
 			try
 			{
 				ByteBuffer reader = new ByteBuffer(keyBytes);
-				reader.ReadString();
-				reader.ReadPayload();
-				byte[] exponent = reader.ReadPayload();
-				byte[] modulus = reader.ReadPayload();
+				reader.ReadDefaultString();
+				reader.ReadPrefixedBytes();
+				byte[] exponent = reader.ReadPrefixedBytes();
+				byte[] modulus = reader.ReadPrefixedBytes();
 				reader.ReadBytes(8);
-				reader.ReadInt();
-				reader.ReadString();
-				reader.ReadPayload();
+				reader.ReadInt32();
+				reader.ReadDefaultString();
+				reader.ReadPrefixedBytes();
 				long validAfter = reader.ReadInt64();
 				long validBefore = reader.ReadInt64();
-				reader.ReadPayload();
-				reader.ReadPayload();
-				reader.ReadPayload();
-				byte[] caKey = reader.ReadPayload();
+				reader.ReadPrefixedBytes();
+				reader.ReadPrefixedBytes();
+				reader.ReadPrefixedBytes();
+				byte[] caKey = reader.ReadPrefixedBytes();
 				ByteBuffer caReader = new ByteBuffer(caKey);
 				caReader.ReadString();
-				byte[] caExponent = caReader.ReadPayload();
-				byte[] caModulus = caReader.ReadPayload();
+				byte[] caExponent = caReader.ReadPrefixedBytes();
+				byte[] caModulus = caReader.ReadPrefixedBytes();
 				long now = PemEncodingHelper.UnixTimeSeconds();
 				if (now < validAfter || now > validBefore)
 				{
@@ -1534,10 +1548,10 @@ namespace Asn1Codec
 					int signedLength = reader.GetPosition();
 					reader.Rewind();
 					byte[] signedData = reader.ReadBytes(signedLength);
-					byte[] signatureBlob = reader.ReadPayload();
+					byte[] signatureBlob = reader.ReadPrefixedBytes();
 					ByteBuffer signatureReader = new ByteBuffer(signatureBlob);
 					signatureReader.ReadString();
-					byte[] signature = signatureReader.ReadPayload();
+					byte[] signature = signatureReader.ReadPrefixedBytes();
 					RSAParameters caParameters = new RSAParameters() { Exponent = caExponent, Modulus = caModulus };
 					if (!CryptoHelper.VerifySignature(caParameters, signature, signedData, "SHA1"))
 					{
@@ -1547,8 +1561,8 @@ namespace Asn1Codec
 				}
 				ByteBuffer hostKey = new ByteBuffer();
 				hostKey.WriteString("ssh-rsa");
-				hostKey.WritePayload(exponent);
-				hostKey.WritePayload(modulus);
+				hostKey.WriteByteArray(exponent);
+				hostKey.WriteByteArray(modulus);
 				result["HostKey"] = hostKey.ToArray();
 				result["CAKey"] = caKey;
 			}
@@ -1569,7 +1583,7 @@ namespace Asn1Codec
 					case 31:
 						if (KexState != 1)
 						{
-							throw new CryptoException(13003, "Received unexpected message SSH_MSG_KEX_DH_GEX_GROUP from server.");
+							throw new OpmlException(13003, "Received unexpected message SSH_MSG_KEX_DH_GEX_GROUP from server.");
 						}
 						HandleDhGroupReply(packet);
 						KexState = 2;
@@ -1577,7 +1591,7 @@ namespace Asn1Codec
 					case 33:
 						if (KexState != 2)
 						{
-							throw new CryptoException(13003, "Received unexpected message SSH_MSG_KEX_DH_GEX_REPLY from server.");
+							throw new OpmlException(13003, "Received unexpected message SSH_MSG_KEX_DH_GEX_REPLY from server.");
 						}
 						HandleDhReply(packet);
 						KexState = 3;
@@ -1594,7 +1608,7 @@ namespace Asn1Codec
 				}
 				if (KexState != 1)
 				{
-					throw new CryptoException(13003, "Received unexpected message SSH_MSG_KEXDH_REPLY from server.");
+					throw new OpmlException(13003, "Received unexpected message SSH_MSG_KEXDH_REPLY from server.");
 				}
 				HandleDhReply(packet);
 				KexState = 3;
@@ -1611,7 +1625,7 @@ namespace Asn1Codec
 			base.RaiseConnectionError(code, text);
 			if (channelEvents != null)
 			{
-				channelEvents.DebugMessage(code, text);
+				channelEvents.OnStatus(code, text);
 			}
 		}
 
@@ -1619,7 +1633,7 @@ namespace Asn1Codec
 		{
 			if (channelEvents != null)
 			{
-				channelEvents.Banner(text, code, host);
+				channelEvents.OnLog(text, code, host);
 			}
 		}
 
@@ -1628,10 +1642,10 @@ namespace Asn1Codec
 			base.RaiseClosed(code, text);
 			if (channelEvents != null)
 			{
-				channelEvents.Disconnected(code, text);
+				channelEvents.OnWarning(code, text);
 			}
 			authenticated = false;
-			Hashtable channelTable = (Hashtable)GetChannelTable();
+			Hashtable channelTable = (Hashtable)GetChannels();
 			IEnumerator keys = HashtableUtil.GetKeys(channelTable);
 			while (keys.MoveNext())
 			{
@@ -1643,7 +1657,7 @@ namespace Asn1Codec
 		{
 			if (channelEvents != null)
 			{
-				channelEvents.Error(code, text);
+				channelEvents.OnError(code, text);
 			}
 		}
 
@@ -1651,7 +1665,7 @@ namespace Asn1Codec
 		{
 			if (channelEvents != null)
 			{
-				channelEvents.ChannelClosed("" + channel.GetId());
+				channelEvents.OnEnd("" + channel.GetId());
 			}
 		}
 
@@ -1659,7 +1673,7 @@ namespace Asn1Codec
 		{
 			if (channelEvents != null)
 			{
-				channelEvents.ChannelEof("" + channel.GetId());
+				channelEvents.OnText("" + channel.GetId());
 			}
 		}
 
@@ -1667,7 +1681,7 @@ namespace Asn1Codec
 		{
 			if (channelEvents != null)
 			{
-				channelEvents.ChannelOpened("" + channel.GetId());
+				channelEvents.OnBegin("" + channel.GetId());
 			}
 		}
 
@@ -1675,7 +1689,7 @@ namespace Asn1Codec
 		{
 			if (channelEvents != null)
 			{
-				channelEvents.ChannelData(channel.GetChannelId(), data.ReadPayload());
+				channelEvents.OnData(channel.GetChannelId(), data.ReadPrefixedBytes());
 			}
 		}
 
@@ -1683,7 +1697,7 @@ namespace Asn1Codec
 		{
 			if (channelEvents != null)
 			{
-				channelEvents.ChannelRequest(channel.GetChannelId(), requestType, data.ToArray(), accept);
+				channelEvents.OnVerify(channel.GetChannelId(), requestType, data.ToArray(), accept);
 			}
 		}
 
@@ -1691,7 +1705,7 @@ namespace Asn1Codec
 		{
 			if (channelEvents != null)
 			{
-				channelEvents.ChannelExtendedData(channel.GetChannelId(), dataType, data.ToArray());
+				channelEvents.OnKey(channel.GetChannelId(), dataType, data.ToArray());
 			}
 		}
 
@@ -1699,7 +1713,7 @@ namespace Asn1Codec
 		{
 			if (clientEvents != null)
 			{
-				clientEvents.CustomPrompt(token);
+				clientEvents.OnList(token);
 			}
 		}
 
@@ -1707,7 +1721,7 @@ namespace Asn1Codec
 		{
 			if (clientEvents != null)
 			{
-				clientEvents.HostKeyPrompt(hostKey, fingerprint, keyAlgorithm, certSubject, certIssuer, extra, accept);
+				clientEvents.OnBlock(hostKey, fingerprint, keyAlgorithm, certSubject, certIssuer, extra, accept);
 			}
 		}
 
@@ -1715,7 +1729,7 @@ namespace Asn1Codec
 		{
 			if (clientEvents != null)
 			{
-				clientEvents.Log(message);
+				clientEvents.OnMessage(message);
 			}
 		}
 
@@ -1723,7 +1737,7 @@ namespace Asn1Codec
 		{
 			if (clientEvents != null)
 			{
-				clientEvents.KeyboardPrompt(name, instruction, prompt, response, echo);
+				clientEvents.OnRecord(name, instruction, prompt, response, echo);
 			}
 		}
 
@@ -1731,7 +1745,7 @@ namespace Asn1Codec
 		{
 			if (channelEvents != null)
 			{
-				channelEvents.Signature(algorithm, keyName, data, handled);
+				channelEvents.OnSign(algorithm, keyName, data, handled);
 			}
 		}
 	}

@@ -28,7 +28,7 @@ namespace Ciphers
 
         internal EntryMetadata()
         {
-            payload = CryptoProviderBase.emptyBytes;
+            payload = Asn1Codec.SessionBase.EmptyBytes;
             entry.Ordinal = 0;
             name = "";
             comment = "";
@@ -58,7 +58,7 @@ namespace Ciphers
         /// </summary>
         public void SetPayload(byte[] value)
         {
-            payload = EncodingUtilities.CopyBytes(value);
+            payload = Asn1Codec.PemEncodingHelper.CloneBytes(value);
         }
 
         public string GetName()
