@@ -780,5 +780,34 @@ namespace MelmeTro.Tests
       Assert.Equal("Welcome\r\n", Encoding.ASCII.GetString(events.Data.ToArray()));
       Assert.Equal("hello", line);
     }
+      private static byte[] Bzip2(string text)
+    {
+      var output = new MemoryStream();
+      using (var z = new Org.BouncyCastle.Utilities.Bzip2.CBZip2OutputStream(output))
+      {
+        byte[] data = Encoding.ASCII.GetBytes(text);
+        z.Write(data, 0, data.Length);
+      }
+      return output.ToArray();
+    }
+
+    [Fact]
+    public void Bzip2ArchiveExtractsEachStreamOfTheFile()
+    {
+      Directory.CreateDirectory(root);
+      string archive = Path.Combine(root, "notes.txt.bz2");
+      File.WriteAllBytes(archive, Bzip2("first part\n").Concat(Bzip2("second part\n")).ToArray());
+      string folder = Path.Combine(root, "out");
+      Directory.CreateDirectory(folder);
+      var bzip2 = new Asn1Codec.ArchiveCompressor(null, new object());
+      bzip2.SetArchivePath(archive);
+      // SetThreadCulture holds the output folder.
+      bzip2.SetThreadCulture(folder);
+      // AreEventsSynchronized extracts every stream of the archive.
+      bzip2.AreEventsSynchronized();
+      // The first stream keeps the archive's name less ".bz2"; later ones get their index before it.
+      Assert.Equal("first part\n", File.ReadAllText(Path.Combine(folder, "notes.txt")));
+      Assert.Equal("second part\n", File.ReadAllText(Path.Combine(folder, "1_notes.txt")));
+    }
   }
 }

@@ -19,6 +19,7 @@ namespace Asn1Codec
 		private byte[] header;
 		private int peeked = -1;
 		private Stream member;
+		private bool ended;
 
 		internal Bzip2InputStream(StreamAdapter input)
 		{
@@ -56,8 +57,13 @@ namespace Asn1Codec
 			{
 				return true;
 			}
+			if (this.ended)
+			{
+				return false;
+			}
 			this.peeked = this.input.ReadByte();
-			return this.peeked >= 0;
+			this.ended = this.peeked < 0;
+			return !this.ended;
 		}
 
 		/// <summary>Reads the signature of the next stream; it is kept and handed to the decoder.</summary>
@@ -128,10 +134,13 @@ namespace Asn1Codec
 			return read;
 		}
 
+		/// <summary>After Close no more data is reported.</summary>
 		public override void Close()
 		{
+			this.ended = true;
 			this.member = null;
 			this.header = null;
+			this.peeked = -1;
 			if (this.closeStream)
 			{
 				this.input.Close();
