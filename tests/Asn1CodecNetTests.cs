@@ -809,5 +809,18 @@ namespace MelmeTro.Tests
       Assert.Equal("first part\n", File.ReadAllText(Path.Combine(folder, "notes.txt")));
       Assert.Equal("second part\n", File.ReadAllText(Path.Combine(folder, "1_notes.txt")));
     }
+      [Fact]
+    public void Bzip2ArchiveRefusesAFileWithoutTheBzip2Signature()
+    {
+      Directory.CreateDirectory(root);
+      string archive = Path.Combine(root, "plain.bz2");
+      File.WriteAllText(archive, "not compressed at all");
+      var bzip2 = new Asn1Codec.ArchiveCompressor(null, new object());
+      bzip2.SetArchivePath(archive);
+      bzip2.SetThreadCulture(root);
+      var error = Assert.Throws<Asn1Codec.OpmlException>(() => bzip2.AreEventsSynchronized());
+      Assert.Contains("bzip2", error.Message);
+      Assert.False(File.Exists(Path.Combine(root, "plain")));
+    }
   }
 }

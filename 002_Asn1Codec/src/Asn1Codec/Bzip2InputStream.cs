@@ -91,7 +91,7 @@ namespace Asn1Codec
 			}
 			if (count < bytes.Length || bytes[0] != 'B' || bytes[1] != 'Z' || bytes[2] != 'h' || bytes[3] < '1' || bytes[3] > '9')
 			{
-				throw new IOException("Not a bzip2 stream: invalid header.");
+				throw new OpmlException("Not a bzip2 stream: invalid header.");
 			}
 			this.header = bytes;
 		}
