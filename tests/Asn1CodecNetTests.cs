@@ -822,5 +822,20 @@ namespace MelmeTro.Tests
       Assert.Contains("bzip2", error.Message);
       Assert.False(File.Exists(Path.Combine(root, "plain")));
     }
+      [Fact]
+    public void AppSendEmailSendsTheNotificationThroughSmtpSendMessage()
+    {
+      Directory.CreateDirectory(root);
+      using (var server = new SmtpListener())
+      {
+        var result = Melmetro.Run("appSendEmail", "-@appdir", root, "-SMTPServer", "127.0.0.1", "-SMTPPort", server.Port.ToString(),
+          "-From", "app@mail.example", "-To", "ann@mail.example", "-Subject", "Alert", "-Message", "Disk almost full.", "-Async", "false");
+        server.Dispose();
+        Assert.Equal(0, result.code);
+        Assert.Contains("MAIL FROM: <app@mail.example>", server.Commands);
+        Assert.Contains("Subject: Alert\r\n", server.Data);
+        Assert.Contains("\r\n\r\nDisk almost full.\r\n", server.Data);
+      }
+    }
   }
 }
