@@ -4,8 +4,9 @@ namespace Asn1Codec
 {
 	/// <summary>
 	/// The listener's certificate and its SSH gateway settings (ServerListener sets them). They are kept as
-	/// settings; the gateway session itself (ServerEventBase, over 003 SshClientSession) is defined nowhere,
-	/// so starting the gateway (ew) fails with an error its callers catch and log.
+	/// settings; the gateway session itself (ServerEventForwarder on ServerEventBase, over 003
+	/// SshClientSession) is not built yet, so starting the gateway (ew) fails with an error its callers
+	/// catch and log.
 	/// </summary>
 	internal sealed partial class GatewayClient
 	{
