@@ -242,5 +242,174 @@ namespace MelmeTro.Tests
       Assert.Equal("2.16.840.1.101.3.4.1.2", read.encryptedContentInfo.contentEncryptionAlgorithm.x.R);
       Assert.Equal(new byte[] { 1, 2, 3, 4 }, sink.Bytes.ToArray());
     }
+  
+
+    // openssl cms -sign -nodetach -noattr (P-256 certificate CN=kwo) of "hello cms"
+    private const string SignedMessage = "MIICTAYJKoZIhvcNAQcCoIICPTCCAjkCAQExDTALBglghkgBZQMEAgEwGAYJKoZIhvcNAQcBoAsECWhlbGxvIGNtc6CCAXYwggFyMIIBF6ADAgECAhQaTD+RSEuwDVuTyKtwQhlQ4vQLSTAKBggqhkjOPQQDAjAOMQwwCgYDVQQDDANrd28wHhcNMjYxMjEzMjM0ODQxWhcNMzYxMjEwMjM0ODQxWjAOMQwwCgYDVQQDDANrd28wWTATBgcqhkjOPQIBBggqhkjOPQMBBwNCAAQXdTdYq26gcE8Kv7jkq9UX5Gm+8k/IfgqaHdRKzMfaqHgEapHnAHp/uq7PdnnbJ+LycSVW1HSmNL4ergLMiY6to1MwUTAdBgNVHQ4EFgQU2T42Fj+1mDITUqqU90be3Isv2T4wHwYDVR0jBBgwFoAU2T42Fj+1mDITUqqU90be3Isv2T4wDwYDVR0TAQH/BAUwAwEB/zAKBggqhkjOPQQDAgNJADBGAiEAlKFFvDkvEcUzMcge50HNMP3fgEsFoMItkzC+nGNxxgcCIQCKuZLZChXeE1I36M8rkeadOep15igoGB1CpDTf1harFTGBkDCBjQIBATAmMA4xDDAKBgNVBAMMA2t3bwIUGkw/kUhLsA1bk8ircEIZUOL0C0kwCwYJYIZIAWUDBAIBMAoGCCqGSM49BAMCBEcwRQIhAOY0QZ35R+yX6glweUnwj3eB596Ens2U8cHtpmbnB4CpAiB6GDlQHzVr8ldacazwQdkpje2ok8n0mDpVMOObVgs8tQ==";
+
+    [Fact]
+    public void ContentInfoStreamsTheContentOfASignedMessageToTheSink()
+    {
+      var sink = new ContentSink();
+      var info = new APIServer.Cms.ContentInfo(sink);
+      info.u(Convert.FromBase64String(SignedMessage));
+      var signed = (kwo170n.RXa)info.content.inner;
+      Assert.Equal("hello cms", System.Text.Encoding.ASCII.GetString(sink.Bytes.ToArray()));
+      Assert.Equal(1, signed.certificates.f());
+      Assert.False(signed.crls.K());
+      Assert.Equal(1, signed.signerInfos.f());
+    }
+
+    [Fact]
+    public void ContentInfoReadsEncryptedDataWithItsAlgorithmAndCiphertext()
+    {
+      // openssl cms -EncryptedData_encrypt -aes128 of "hello cms"
+      var info = new APIServer.Cms.ContentInfo(new ContentSink());
+      info.u(Convert.FromBase64String("MFAGCSqGSIb3DQEHBqBDMEECAQAwPAYJKoZIhvcNAQcBMB0GCWCGSAFlAwQBAgQQ1/z0zerhcrJHRjBlzGzP3IAQc/t0m6vGVhw9l2cYlJ0uAg=="));
+      var encrypted = (kwo170n.RXM)info.content.inner;
+      Assert.Equal("2.16.840.1.101.3.4.1.2", encrypted.encryptedContentInfo.contentEncryptionAlgorithm.x.R);
+      Assert.Equal(16, encrypted.encryptedContentInfo.encryptedContent.t.Length);
+    }
+
+    [Fact]
+    public void ContentInfoPassesCompressedContentToTheSink()
+    {
+      var written = new APIServer.Cms.ContentInfo();
+      written.contentType.R = "1.2.840.113549.1.9.16.1.9";
+      var compressed = new kwo170n.AlgorithmContentSequence();
+      compressed.Content.x.R = "1.2.840.113549.1.9.16.3.8";
+      compressed.Content.iha.L(false);
+      compressed.Data.contentType.R = "1.2.840.113549.1.7.1";
+      compressed.Data.content.inner = new kwo170n.RgM { t = new byte[] { 0x78, 0x9c, 3, 0 } };
+      written.content.inner = compressed;
+      var sink = new ContentSink();
+      var read = new APIServer.Cms.ContentInfo(sink);
+      read.u(written.u());
+      Assert.Equal("1.2.840.113549.1.9.16.3.8", ((kwo170n.AlgorithmContentSequence)read.content.inner).Content.x.R);
+      Assert.Equal(new byte[] { 0x78, 0x9c, 3, 0 }, sink.Bytes.ToArray());
+    }
+
+    [Fact]
+    public void ContentInfoRejectsAnUnknownContentType()
+    {
+      var written = new APIServer.Cms.ContentInfo();
+      written.contentType.R = "1.2.3.4";
+      written.content.inner = new kwo170n.RgM { t = new byte[] { 1 } };
+      var error = Assert.ThrowsAny<Exception>(() => new APIServer.Cms.ContentInfo(new ContentSink()).u(written.u()));
+      Assert.Equal(224, kwo170n.RjR.u(error));
+      Assert.Contains("1.2.3.4", error.Message);
+    }
+  
+
+    [Fact]
+    public void Pkcs12FileReadsItsVersionMacAndSafeContents()
+    {
+      // openssl pkcs12 -export (P-256 key and certificate, password "kwo"): PBES2/AES-256 bags, SHA-256 MAC
+      var pfx = new kwo170n.RBS();
+      pfx.u(Convert.FromBase64String("MIID/AIBAzCCA7IGCSqGSIb3DQEHAaCCA6MEggOfMIIDmzCCAlIGCSqGSIb3DQEHBqCCAkMwggI/AgEAMIICOAYJKoZIhvcNAQcBMFcGCSqGSIb3DQEFDTBKMCkGCSqGSIb3DQEFDDAcBAiQT7MMOQ8C7QICCAAwDAYIKoZIhvcNAgkFADAdBglghkgBZQMEASoEEFG2mKuPKFeJxxZraY4xUG6AggHQkpYj5dIdhYFtzQZ9ZwTVVFTffyvuYFpZpvjy8QPyd+co1KpA7wgINRgs50oGzL+k7Hi4n70jv1Vex9KeiSeuVzwoyZiYneJ2AxY9X258Ho1J1uEMgPZw7c+vWVV0P+HdEVQIm0ORshgPKVgItXJMZgiRLJ2I1l2KANGgERSiBl5UxCnb7UZJ3LTw/MbQK/Q9IgZN0h0JGuyDo8XM+dsaUza03a1xejOBcH3njYrs1TT0qBZhD2Evsi2S90BosjKtW8i+5fBVwCMZaMXKFd3SD+KTVt9TXO8+6pgZI2qYC4gpgCsXlBcrFH53QaGDIA5ET8TTGwfHWMwAMFIK61usm+UCpxA+jM4NzAi26gfom8+hetXHaS+akEixULnmrKESfwM5n/Z2r5fmUDBlYWCkhJJCow7vNjFtCZjvFPL7xZq0tbZr+dZdfmM0SkqczuFIGJAOuNBm13GPRL3xhtGw1klEf2khUDoa74c0mfKh6E6SULL9bmO0+nqY723IfFvhCfFHm+FXT3LZcq/nzawl105+2VLtOwqQ4Mj7M8efokRPwOvQY2qwACId3yzKu1LCfK+bmGcWHqqD7AeJr1aDNlNLJ+LQjPFj9XZoh3P258UwggFBBgkqhkiG9w0BBwGgggEyBIIBLjCCASowggEmBgsqhkiG9w0BDAoBAqCB7zCB7DBXBgkqhkiG9w0BBQ0wSjApBgkqhkiG9w0BBQwwHAQIefDKfVaSst4CAggAMAwGCCqGSIb3DQIJBQAwHQYJYIZIAWUDBAEqBBCiWpYmSVx0E4sVLIvlwu18BIGQhMre7OMk0WIjXnpB5/2m/6fJzKFbdCGXo3mCI2fnYc7g3qgtrcVLQm1ABvjGRciUnqeNqF8LSmLuXd9hwzUKJU0tZE0wLPq7d4TG24wsYGUj/zyX8X4pwmEyI8ft1gqzjv3yz6siGQ2I5EMQtvU1+QckqA+jmhEJrVwKiGoXdV9RaNrphy0bHP/eDyc/n9IjMSUwIwYJKoZIhvcNAQkVMRYEFP2BmXRU/D3xc+GvE6C4ibViVPf7MEEwMTANBglghkgBZQMEAgEFAAQggYTF5nFR4Q0D/1yF7QwOKI8srqOD5hVJ8lOqdVCdMwsECBv/hTRmXxdqAgIIAA=="));
+      Assert.Equal(3, pfx.i.H);
+      Assert.Equal("2.16.840.1.101.3.4.2.1", pfx.n.F.t.x.R);
+      Assert.Equal(8, pfx.n.l.t.Length);
+      Assert.Equal(2048, pfx.n.A.H);
+      Assert.Equal("1.2.840.113549.1.7.1", pfx.S.contentType.R);
+      var safe = new kwo170n.RBL();
+      safe.u(((kwo170n.RgT)pfx.S.content.inner).t);
+      Assert.Equal(2, safe.f());
+      var certificates = (APIServer.Cms.ContentInfo)safe.L(0);
+      Assert.Equal("1.2.840.113549.1.7.6", certificates.contentType.R);
+      Assert.Equal("1.2.840.113549.1.5.13", ((kwo170n.RXM)certificates.content.inner).encryptedContentInfo.contentEncryptionAlgorithm.x.R);
+      Assert.Equal("1.2.840.113549.1.7.1", ((APIServer.Cms.ContentInfo)safe.L(1)).contentType.R);
+    }
+  
+
+    // openssl pkcs8 -topk8 -nocrypt of a P-256 key
+    private const string Pkcs8EcKey = "MIGHAgEAMBMGByqGSM49AgEGCCqGSM49AwEHBG0wawIBAQQgYO3rtOAVAR3UDV7H6W4pAu4QkR1i6fU6FqUuDL918E2hRANCAAQXdTdYq26gcE8Kv7jkq9UX5Gm+8k/IfgqaHdRKzMfaqHgEapHnAHp/uq7PdnnbJ+LycSVW1HSmNL4ergLMiY6t";
+
+    [Fact]
+    public void PrivateKeyInfoReadsAPkcs8KeyAndWritesItBack()
+    {
+      byte[] der = Convert.FromBase64String(Pkcs8EcKey);
+      var key = new kwo170n.RBa();
+      key.u(der);
+      Assert.Equal(0, key.igv.H);
+      Assert.Equal("1.2.840.10045.2.1", key.M.x.R);
+      Assert.Equal(109, key.y.t.Length);
+      Assert.False(key.N.K());
+      Assert.Equal(der, key.u());
+    }
+
+    [Fact]
+    public void PrivateKeyInfoReadsItsAttributesWhenTheContextTagFollows()
+    {
+      var written = new kwo170n.RBa();
+      written.M.x.R = "1.2.840.113549.1.1.1";
+      written.M.iha.L(false);
+      written.y.t = new byte[] { 1, 2, 3 };
+      var attribute = new kwo170n.RBj();
+      attribute.n.R = "2.5.29.15";
+      attribute.i.a(new kwo170n.RgM { t = new byte[] { 7 } });
+      written.N.L(true);
+      written.N.a(attribute);
+      var read = new kwo170n.RBa();
+      read.u(written.u());
+      Assert.True(read.N.K());
+      Assert.Equal("2.5.29.15", ((kwo170n.RBj)read.N.L(0)).n.R);
+      Assert.Equal(new byte[] { 1, 2, 3 }, read.y.t);
+    }
+  
+
+    [Fact]
+    public void PublicKeyInfoWritesTheSubjectPublicKeyInfoOfAnEcKey()
+    {
+      // openssl pkey -pubout of the P-256 key above
+      byte[] expected = Convert.FromBase64String("MFkwEwYHKoZIzj0CAQYIKoZIzj0DAQcDQgAEF3U3WKtuoHBPCr+45KvVF+RpvvJPyH4Kmh3USszH2qh4BGqR5wB6f7quz3Z52yfi8nElVtR0pjS+Hq4CzImOrQ==");
+      var info = new APIServer.Cms.PublicKeyInfo();
+      info.parametersOid = "1.2.840.10045.3.1.7";
+      info.publicKey = new byte[66];  // the BIT STRING content: unused-bit count 0, then the point
+      Array.Copy(expected, 25, info.publicKey, 0, 66);
+      Assert.Equal(expected, info.u());
+    }
+
+    [Fact]
+    public void ValuePairReadsAnEcdsaSignatureAndWritesItBack()
+    {
+      // openssl dgst -sha256 -sign with the P-256 key: SEQUENCE { r, s }, s with a leading zero byte
+      byte[] der = Convert.FromBase64String("MEUCIA+4iqoT2dWdATBhYdjGu4nKvzehUwfPmoQ9TyYIE98+AiEAvX1nR9hAqMMUv2CV2la8uP4THtRsA4fdBDYmtBe1yUw=");
+      var pair = new APIServer.Cms.ValuePairSequence();
+      pair.u(der);
+      Assert.Equal(32, pair.first.t.Length);
+      Assert.Equal(33, pair.second.t.Length);
+      Assert.Equal(der, pair.u());
+    }
+  
+
+    [Fact]
+    public void IsaacBytesContinueTheLastWordAcrossCalls()
+    {
+      int[] seed = { 1, 2, 3, 4, 5 };
+      var words = new kwo170n.IsaacByteRandom(seed);
+      int first = words.Next(), second = words.Next();
+      byte[] whole = new byte[8];
+      new kwo170n.IsaacByteRandom(seed).NextBytes(ref whole);
+      var split = new kwo170n.IsaacByteRandom(seed);
+      byte[] head = new byte[6], tail = new byte[2];
+      split.NextBytes(ref head);
+      split.NextBytes(ref tail);
+      Assert.Equal(new[] { (byte)(first >> 24), (byte)(first >> 16), (byte)(first >> 8), (byte)first,
+        (byte)(second >> 24), (byte)(second >> 16), (byte)(second >> 8), (byte)second }, whole);
+      Assert.Equal(whole, System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Concat(head, tail)));
+    }
+
+    [Fact]
+    public void IsaacAddSeedChangesTheStream()
+    {
+      var plain = new kwo170n.IsaacByteRandom(new[] { 7 });
+      var seeded = new kwo170n.IsaacByteRandom(new[] { 7 });
+      seeded.AddSeed(new byte[] { 1, 2, 3, 4, 5 });
+      byte[] a = new byte[16], b = new byte[16];
+      plain.NextBytes(ref a);
+      seeded.NextBytes(ref b);
+      Assert.NotEqual(a, b);
+    }
   }
 }
