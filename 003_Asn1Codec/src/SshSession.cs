@@ -1214,8 +1214,8 @@ namespace Asn1Codec
                 }
                 ByteBuffer signatureReader = new ByteBuffer(rawSignature);
                 ByteBuffer3 encoded = new ByteBuffer3();
-                encoded.K(CryptoEngine.PadToLength(signatureReader.ReadPrefixedBytes(), CryptoEngine.CurveByteLength(ecKey.CurveType)));
-                encoded.K(CryptoEngine.PadToLength(signatureReader.ReadPrefixedBytes(), CryptoEngine.CurveByteLength(ecKey.CurveType)));
+                encoded.Append(CryptoEngine.PadToLength(signatureReader.ReadPrefixedBytes(), CryptoEngine.CurveByteLength(ecKey.CurveType)));
+                encoded.Append(CryptoEngine.PadToLength(signatureReader.ReadPrefixedBytes(), CryptoEngine.CurveByteLength(ecKey.CurveType)));
                 rawSignature = encoded.r();
             }
             return CryptoHelper.VerifySignature(keyParameters, rawSignature, data, hashName);
@@ -1369,7 +1369,7 @@ namespace Asn1Codec
                         signature = encoded.ToArray();
                     }
                 }
-                catch (CharLookup ex)
+                catch (CryptographicException ex)
                 {
                     if (!SessionBase.PlatformSecurityEnabled)
                     {
