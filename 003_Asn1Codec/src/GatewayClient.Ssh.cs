@@ -73,16 +73,32 @@ namespace Asn1Codec
 			Sq("SSHRemotePort=" + remotePort);
 		}
 
-		/// <summary>Disconnects the gateway; as ew connects none, there is only the log line.</summary>
+		/// <summary>Disconnects the gateway, if its session is connected.</summary>
 		internal void eP()
 		{
-			G(3, "SSH gateway: not connected.");
+			bool stopped = false;
+			StopSshSession(ref stopped);
+			if (!stopped)
+			{
+				G(3, "SSH gateway: not connected.");
+			}
 		}
 
 		/// <summary>Connects the gateway to the SSH host (SSHHost, SSHPort) and asks it to forward SSHRemotePort here.</summary>
 		internal void ew()
 		{
-			throw new NotSupportedException("The SSH gateway to " + Sq("SSHHost") + ":" + Sq("SSHPort") + " can't be started: its session (ServerEventBase over SshClientSession) is not built.");
+			bool started = false;
+			StartSshSession(ref started);
+			if (!started)
+			{
+				throw new NotSupportedException("The SSH gateway to " + Sq("SSHHost") + ":" + Sq("SSHPort") + " can't be started: its session (ServerEventBase over SshClientSession) is not built.");
+			}
 		}
+
+		/// <summary>Starts the SSH session (GatewayClient.SshSession.cs, built with the session's classes).</summary>
+		partial void StartSshSession(ref bool started);
+
+		/// <summary>Stops the SSH session (GatewayClient.SshSession.cs).</summary>
+		partial void StopSshSession(ref bool stopped);
 	}
 }
