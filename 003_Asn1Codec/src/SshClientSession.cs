@@ -1506,8 +1506,8 @@ namespace Asn1Codec
 
 		private string FormatUnixTime(long seconds)
 		{
-			DateValue time = new DateValue("19700101000000+00:00").AddMinutes((int)seconds);
-			return time.FormatAs("yyyy-MM-dd HH:mm:ss");
+			DateValue time = new DateValue("19700101000000+00:00").AddSeconds((int)seconds);
+			return time.FormatPattern("yyyy-MM-dd HH:mm:ss");
 		}
 
 		protected internal Hashtable ParseSignedHostKey(byte[] keyBytes)
