@@ -750,7 +750,7 @@ namespace Asn1Codec
 			SetHost("");
 			this.SetPort(22);
 			this.SetCertificate(null);
-			SetKerberosSpn("");
+			QueryProperty("KerberosSPN=");
 			SetFirewallSettings(null);
 		}
 
@@ -1349,7 +1349,7 @@ namespace Asn1Codec
 							{
 								string prompt = response.ReadDefaultString();
 								bool echo = response.ReadBool();
-								if (EncodingLookup.Matches(prompt.ToLower().Trim(), passwordPrompt.ToLower()))
+								if (WildcardMatcher.MatchPattern(prompt.ToLower().Trim(), passwordPrompt.ToLower()))
 								{
 									passcode[0] = password;
 								}
