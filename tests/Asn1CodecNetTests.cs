@@ -281,5 +281,449 @@ namespace MelmeTro.Tests
       mime.ExportToBuffer();
       Assert.Contains("\r\n\r\naGVsbG8=\r\n--XX", Encoding.ASCII.GetString(mime.GetCurrentPartBytes()));
     }
+      /// <summary>A one-message SMTP server on a loopback port: it answers each command and keeps what it got.</summary>
+    private sealed class SmtpListener : IDisposable
+    {
+      private readonly System.Net.Sockets.TcpListener listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+      private readonly System.Threading.Thread thread;
+      public readonly System.Collections.Generic.List<string> Commands = new System.Collections.Generic.List<string>();
+      public string Data = "";
+      public string RcptReply = "250 OK";
+      private readonly System.Security.Cryptography.X509Certificates.X509Certificate2 certificate;
+
+      public SmtpListener() : this(null)
+      {
+      }
+
+      /// <summary>With a certificate the connection is TLS from its start (implicit TLS).</summary>
+      public SmtpListener(System.Security.Cryptography.X509Certificates.X509Certificate2 certificate)
+      {
+        this.certificate = certificate;
+        listener.Start();
+        thread = new System.Threading.Thread(Serve) { IsBackground = true };
+        thread.Start();
+      }
+
+      public int Port { get { return ((System.Net.IPEndPoint)listener.LocalEndpoint).Port; } }
+
+      private void Serve()
+      {
+        try
+        {
+          Converse();
+        }
+        catch (IOException)
+        {
+          // The client hung up (a refused handshake ends so).
+        }
+        catch (System.Security.Authentication.AuthenticationException)
+        {
+        }
+        catch (System.Net.Sockets.SocketException)
+        {
+          // Disposed before a client came.
+        }
+      }
+
+      private void Converse()
+      {
+        using (var client = listener.AcceptTcpClient())
+        using (Stream stream = Open(client))
+        {
+          var reader = new StreamReader(stream, Encoding.ASCII);
+          var writer = new StreamWriter(stream, Encoding.ASCII) { NewLine = "\r\n", AutoFlush = true };
+          writer.WriteLine("220 test SMTP");
+          string line;
+          while ((line = reader.ReadLine()) != null)
+          {
+            lock (Commands) Commands.Add(line);
+            string verb = line.Length >= 4 ? line.Substring(0, 4).ToUpperInvariant() : line;
+            if (verb == "DATA")
+            {
+              writer.WriteLine("354 go on");
+              var data = new StringBuilder();
+              while ((line = reader.ReadLine()) != null && line != ".") data.Append(line).Append("\r\n");
+              Data = data.ToString();
+              writer.WriteLine("250 queued");
+            }
+            else if (verb == "RCPT") writer.WriteLine(RcptReply);
+            else if (verb == "QUIT") { writer.WriteLine("221 bye"); break; }
+            else writer.WriteLine("250 OK");
+          }
+        }
+      }
+
+      private Stream Open(System.Net.Sockets.TcpClient client)
+      {
+        if (certificate == null) return client.GetStream();
+        var ssl = new System.Net.Security.SslStream(client.GetStream(), false);
+        ssl.AuthenticateAsServer(certificate, false, System.Security.Authentication.SslProtocols.Tls12, false);
+        return ssl;
+      }
+
+      public void Dispose()
+      {
+        listener.Stop();
+        thread.Join(5000);
+      }
+    }
+
+    /// <summary>Accepts the server certificate it is shown and keeps its subject.</summary>
+    private sealed class AcceptingListener : Asn1Codec.IRecordReader
+    {
+      public string Subject;
+      public void ReadNamedValue(string p0, int p1, string p2) { }
+      public void ReadCount(int p0) { }
+      public void ReadTagText(int p0, string p1) { }
+      public void ReadText(string p0) { }
+      public void ReadKeyText(int p0, string p1) { }
+      public void ReadBinaryRecord(byte[] certificate, string subject, string issuer, string status, bool[] accept) { Subject = subject; accept[0] = true; }
+      public void ReadLabel(string p0) { }
+      public void ReadNumber(int p0) { }
+      public void ReadLargeNumber(int p0, long p1, int p2) { }
+    }
+
+    /// <summary>
+    /// The SMTP component as a caller sets it up. Its member names are as the class has them:
+    /// SetCertificateThumbprint and SetCertificateStoreCode hold the mail server and port,
+    /// SetProxyDomain the sender, SetCc the To list, SetMessageSubject the subject, SetSubject the
+    /// message text.
+    /// </summary>
+    private static Asn1Codec.MailSession NewMail(int port)
+    {
+      var mail = new Asn1Codec.MailSession();
+      mail.SetCertificateThumbprint("127.0.0.1");
+      mail.SetCertificateStoreCode(port);
+      mail.SetProxyDomain("sender@mail.example");
+      mail.SetCc("Ann <ann@mail.example>, bob@mail.example");
+      mail.SetMessageSubject("Greetings");
+      mail.SetSubject("Hello.\r\n.A line that starts with a dot.");
+      return mail;
+    }
+
+    [Fact]
+    public void MailSessionSendsAMessageToAnSmtpServer()
+    {
+      using (var server = new SmtpListener())
+      using (var mail = NewMail(server.Port))
+      {
+        mail.Send();
+        mail.Disconnect();
+        server.Dispose();
+        Assert.Contains("MAIL FROM: <sender@mail.example>", server.Commands);
+        Assert.Contains("RCPT TO: <ann@mail.example>", server.Commands);
+        Assert.Contains("RCPT TO: <bob@mail.example>", server.Commands);
+        Assert.Contains("Subject: Greetings\r\n", server.Data);
+        Assert.Contains("To: \"Ann\" <ann@mail.example>, bob@mail.example\r\n", server.Data);
+        Assert.Contains("\r\n\r\nHello.\r\n..A line that starts with a dot.\r\n", server.Data);
+      }
+    }
+      [Fact]
+    public void MailSessionStopsAtARefusedRecipient()
+    {
+      using (var server = new SmtpListener { RcptReply = "550 No such user here" })
+      using (var mail = NewMail(server.Port))
+      {
+        var error = Assert.Throws<Asn1Codec.AgentWrapperException>(() => mail.Send());
+        Assert.Contains("550 No such user here", error.Message);
+        lock (server.Commands) Assert.DoesNotContain("DATA", server.Commands);
+      }
+    }
+      /// <summary>A self-signed RSA certificate with its key, as a PKCS#12 file (password "pfx-pw").</summary>
+    private static byte[] MakePfx(string subject)
+    {
+      var random = new Org.BouncyCastle.Security.SecureRandom();
+      var generator = new Org.BouncyCastle.Crypto.Generators.RsaKeyPairGenerator();
+      generator.Init(new Org.BouncyCastle.Crypto.KeyGenerationParameters(random, 2048));
+      var pair = generator.GenerateKeyPair();
+      var builder = new Org.BouncyCastle.X509.X509V3CertificateGenerator();
+      var name = new Org.BouncyCastle.Asn1.X509.X509Name("CN=" + subject);
+      builder.SetSerialNumber(Org.BouncyCastle.Math.BigInteger.ValueOf(DateTime.UtcNow.Ticks));
+      builder.SetIssuerDN(name);
+      builder.SetSubjectDN(name);
+      builder.SetNotBefore(DateTime.UtcNow.AddDays(-1));
+      builder.SetNotAfter(DateTime.UtcNow.AddDays(1));
+      builder.SetPublicKey(pair.Public);
+      var certificate = builder.Generate(new Org.BouncyCastle.Crypto.Operators.Asn1SignatureFactory("SHA256WITHRSA", pair.Private, random));
+      var store = new Org.BouncyCastle.Pkcs.Pkcs12StoreBuilder().Build();
+      store.SetKeyEntry(subject, new Org.BouncyCastle.Pkcs.AsymmetricKeyEntry(pair.Private), new[] { new Org.BouncyCastle.Pkcs.X509CertificateEntry(certificate) });
+      var output = new MemoryStream();
+      store.Save(output, "pfx-pw".ToCharArray(), random);
+      return output.ToArray();
+    }
+
+    [Fact]
+    public void MailSessionSendsOverImplicitTls()
+    {
+      var pfx = new System.Security.Cryptography.X509Certificates.X509Certificate2(MakePfx("localhost"), "pfx-pw", System.Security.Cryptography.X509Certificates.X509KeyStorageFlags.Exportable);
+      var events = new AcceptingListener();
+      using (var server = new SmtpListener(pfx))
+      using (var mail = NewMail(server.Port))
+      {
+        mail.SetEventSink(events);
+        mail.SetConnectionMode("IMPLICIT");
+        mail.Send();
+        mail.Disconnect();
+        server.Dispose();
+        Assert.Contains("localhost", events.Subject);
+        Assert.Contains("RCPT TO: <bob@mail.example>", server.Commands);
+        Assert.Contains("Subject: Greetings\r\n", server.Data);
+      }
+    }
+      [Fact]
+    public void MailSessionRefusesAnUntrustedServerCertificate()
+    {
+      var pfx = new System.Security.Cryptography.X509Certificates.X509Certificate2(MakePfx("localhost"), "pfx-pw", System.Security.Cryptography.X509Certificates.X509KeyStorageFlags.Exportable);
+      using (var server = new SmtpListener(pfx))
+      using (var mail = NewMail(server.Port))
+      {
+        mail.SetConnectionMode("IMPLICIT");
+        Assert.Throws<Asn1Codec.AgentWrapperException>(() => mail.Send());
+        lock (server.Commands) Assert.Empty(server.Commands);
+      }
+    }
+      /// <summary>A one-query WHOIS server on a loopback port: it reads the query line, answers and closes.</summary>
+    private static System.Threading.Thread StartWhoisServer(System.Net.Sockets.TcpListener listener, Action<string> seen)
+    {
+      var thread = new System.Threading.Thread(() =>
+      {
+        using (var client = listener.AcceptTcpClient())
+        using (var stream = client.GetStream())
+        {
+          var reader = new StreamReader(stream, Encoding.ASCII);
+          string query = reader.ReadLine();
+          seen(query);
+          byte[] answer = Encoding.ASCII.GetBytes("Domain Name: " + query.ToUpperInvariant() + "\r\nRegistrar: Test Registrar\r\n");
+          stream.Write(answer, 0, answer.Length);
+        }
+      }) { IsBackground = true };
+      thread.Start();
+      return thread;
+    }
+
+    [Fact]
+    public void WhoisClientAsksTheServerGivenAndKeepsItsAnswer()
+    {
+      var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+      listener.Start();
+      string query = null;
+      var server = StartWhoisServer(listener, q => query = q);
+      using (var whois = new Asn1Codec.WhoisClient())
+      {
+        // SetQuery holds the registrar server, SetPort its port; SendCommand looks the name up.
+        whois.SetQuery("127.0.0.1");
+        whois.SetPort(((System.Net.IPEndPoint)listener.LocalEndpoint).Port);
+        whois.SendCommand("example.test");
+        server.Join(5000);
+        listener.Stop();
+        Assert.Equal("example.test", query);
+        Assert.Contains("Domain Name: EXAMPLE.TEST", whois.ReadLine());
+        Assert.Contains("Registrar: Test Registrar", whois.ReadLine());
+      }
+    }
+
+    /// <summary>
+    /// A SOCKS5 proxy (RFC 1928, no authentication) for one connection on a loopback port: it
+    /// keeps the address the client asks for and relays both ways.
+    /// </summary>
+    private static System.Threading.Thread StartSocks5Proxy(System.Net.Sockets.TcpListener listener, Action<string> seen)
+    {
+      var thread = new System.Threading.Thread(() =>
+      {
+        using (var client = listener.AcceptTcpClient())
+        using (var stream = client.GetStream())
+        {
+          var reader = new BinaryReader(stream);
+          reader.ReadByte();
+          int methods = reader.ReadByte();
+          reader.ReadBytes(methods);
+          stream.Write(new byte[] { 5, 0 }, 0, 2);
+          byte[] head = reader.ReadBytes(4);
+          string host;
+          if (head[3] == 1) host = new System.Net.IPAddress(reader.ReadBytes(4)).ToString();
+          else host = Encoding.ASCII.GetString(reader.ReadBytes(reader.ReadByte()));
+          int port = (reader.ReadByte() << 8) | reader.ReadByte();
+          seen(host + ":" + port);
+          using (var target = new System.Net.Sockets.TcpClient(host, port))
+          {
+            stream.Write(new byte[] { 5, 0, 0, 1, 127, 0, 0, 1, 0, 0 }, 0, 10);
+            var up = target.GetStream();
+            var back = new System.Threading.Thread(() => { try { up.CopyTo(stream); } catch (IOException) { } client.Client.Shutdown(System.Net.Sockets.SocketShutdown.Send); });
+            back.Start();
+            try { stream.CopyTo(up); } catch (IOException) { }
+            back.Join(5000);
+          }
+        }
+      }) { IsBackground = true };
+      thread.Start();
+      return thread;
+    }
+
+    [Fact]
+    public void WhoisClientGoesThroughASocks5Proxy()
+    {
+      var whoisListener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+      var proxyListener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+      whoisListener.Start();
+      proxyListener.Start();
+      string query = null, asked = null;
+      int whoisPort = ((System.Net.IPEndPoint)whoisListener.LocalEndpoint).Port;
+      var server = StartWhoisServer(whoisListener, q => query = q);
+      var proxy = StartSocks5Proxy(proxyListener, a => asked = a);
+      using (var whois = new Asn1Codec.WhoisClient())
+      {
+        whois.SetProxyTypeName("SOCKS5");
+        whois.SetProxyHost("127.0.0.1");
+        whois.SetProxyPort(((System.Net.IPEndPoint)proxyListener.LocalEndpoint).Port);
+        whois.SetQuery("127.0.0.1");
+        whois.SetPort(whoisPort);
+        whois.SendCommand("example.test");
+        server.Join(5000);
+        proxy.Join(5000);
+        whoisListener.Stop();
+        proxyListener.Stop();
+        Assert.Equal("127.0.0.1:" + whoisPort, asked);
+        Assert.Equal("example.test", query);
+        Assert.Contains("Registrar: Test Registrar", whois.ReadLine());
+      }
+    }
+      /// <summary>A POP3 server (RFC 1939) with one message for user "ann", password "pw", on a loopback port.</summary>
+    private static System.Threading.Thread StartPop3Server(System.Net.Sockets.TcpListener listener, string message, System.Collections.Generic.List<string> commands)
+    {
+      var thread = new System.Threading.Thread(() =>
+      {
+        using (var client = listener.AcceptTcpClient())
+        using (var stream = client.GetStream())
+        {
+          var reader = new StreamReader(stream, Encoding.ASCII);
+          var writer = new StreamWriter(stream, Encoding.ASCII) { NewLine = "\r\n", AutoFlush = true };
+          writer.WriteLine("+OK POP3 ready");
+          string line;
+          bool user = false, login = false;
+          while ((line = reader.ReadLine()) != null)
+          {
+            lock (commands) commands.Add(line);
+            string[] words = line.Split(' ');
+            string verb = words[0].ToUpperInvariant();
+            if (verb == "USER") { user = words.Length == 2 && words[1] == "ann"; writer.WriteLine("+OK"); }
+            else if (verb == "PASS") { login = user && line == "PASS pw"; writer.WriteLine(login ? "+OK logged in" : "-ERR invalid login"); }
+            else if (!login && verb != "QUIT") writer.WriteLine("-ERR log in first");
+            else if (verb == "STAT") writer.WriteLine("+OK 1 " + message.Length);
+            else if (verb == "LIST") writer.WriteLine("+OK 1 " + message.Length);
+            else if (verb == "RETR" && words.Length == 2 && words[1] == "1")
+            {
+              writer.WriteLine("+OK " + message.Length + " octets");
+              foreach (string text in message.Split(new[] { "\r\n" }, StringSplitOptions.None)) writer.WriteLine(text.StartsWith(".") ? "." + text : text);
+              writer.WriteLine(".");
+            }
+            else if (verb == "QUIT") { writer.WriteLine("+OK bye"); break; }
+            else writer.WriteLine("-ERR no such message");
+          }
+        }
+      }) { IsBackground = true };
+      thread.Start();
+      return thread;
+    }
+
+    /// <summary>
+    /// The POP3 component as a caller sets it up. Its member names are as the class has them:
+    /// SetHeader and SetTimeout hold the mail server and port, SetLogPath and SetCharset the user
+    /// and password, Open logs in, SetFlags picks the message and Stop retrieves it; GetRecordCount
+    /// gives the message count, GetReplyTo the subject and GetRecipient the message text.
+    /// </summary>
+    private static Asn1Codec.SecureMailClient NewPop3(int port, string password)
+    {
+      var pop = new Asn1Codec.SecureMailClient();
+      pop.SetHeader("127.0.0.1");
+      pop.SetTimeout(port);
+      pop.SetLogPath("ann");
+      pop.SetCharset(password);
+      return pop;
+    }
+
+    [Fact]
+    public void SecureMailClientRetrievesAMessageFromAPop3Server()
+    {
+      var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+      listener.Start();
+      var commands = new System.Collections.Generic.List<string>();
+      var server = StartPop3Server(listener, "From: bob@mail.example\r\nSubject: Lunch\r\n\r\nAt noon?\r\n.See you.", commands);
+      using (var pop = NewPop3(((System.Net.IPEndPoint)listener.LocalEndpoint).Port, "pw"))
+      {
+        pop.Open();
+        Assert.Equal(1, pop.GetRecordCount());
+        pop.SetFlags(1);
+        pop.Stop();
+        Assert.Equal("Lunch", pop.GetReplyTo());
+        Assert.Contains("At noon?\r\n.See you.", pop.GetRecipient());
+        pop.Connect();
+      }
+      server.Join(5000);
+      listener.Stop();
+      lock (commands) Assert.Contains("RETR 1", commands);
+    }
+
+    [Fact]
+    public void SecureMailClientReportsARefusedLogin()
+    {
+      var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+      listener.Start();
+      var commands = new System.Collections.Generic.List<string>();
+      var server = StartPop3Server(listener, "Subject: x\r\n\r\ny", commands);
+      using (var pop = NewPop3(((System.Net.IPEndPoint)listener.LocalEndpoint).Port, "wrong"))
+      {
+        var error = Assert.Throws<Asn1Codec.AgentWrapperException>(() => pop.Open());
+        Assert.Contains("invalid login", error.Message);
+      }
+      listener.Stop();
+    }
+      [Fact]
+    public void ColSendsAnHtmlMessageWithItsPlainTextAlternative()
+    {
+      using (var server = new SmtpListener())
+      using (var mail = new Asn1Codec.Col())
+      {
+        mail.SetMailServer("127.0.0.1");
+        mail.SetMailPort(server.Port);
+        mail.SetFrom("sender@mail.example");
+        mail.SetSendTo("ann@mail.example");
+        mail.SetSubject("Menu");
+        mail.SetMessageHtml("<html><body><p>Soup &amp; <b>bread</b></p></body></html>");
+        mail.Send();
+        mail.Disconnect();
+        server.Dispose();
+        Assert.Contains("RCPT TO: <ann@mail.example>", server.Commands);
+        Assert.Contains("multipart/alternative", server.Data);
+        Assert.Contains("<b>bread</b>", server.Data);
+        Assert.Contains("Content-Type: text/plain\r\nContent-Transfer-Encoding: quoted-printable\r\n\r\nSoup & bread", server.Data);
+      }
+    }
+      [Fact]
+    public void SmtpSendMessageFromTheConsoleSendsTheMessage()
+    {
+      using (var server = new SmtpListener())
+      {
+        var result = Melmetro.Run("smtpSendMessage", "-smtpserver", "127.0.0.1", "-smtpport", server.Port.ToString(),
+          "-from", "sender@mail.example", "-to", "ann@mail.example", "-subject", "Hello", "-text", "Hi Ann.");
+        server.Dispose();
+        Assert.Equal(0, result.code);
+        Assert.Contains("RCPT TO: <ann@mail.example>", server.Commands);
+        Assert.Contains("Subject: Hello\r\n", server.Data);
+        Assert.Contains("\r\n\r\nHi Ann.\r\n", server.Data);
+      }
+    }
+
+    [Fact]
+    public void SmtpSendMessageReportsAServerThatIsNotThere()
+    {
+      var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+      listener.Start();
+      int port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+      listener.Stop();
+      var result = Melmetro.Run("smtpSendMessage", "-smtpserver", "127.0.0.1", "-smtpport", port.ToString(),
+        "-from", "sender@mail.example", "-to", "ann@mail.example", "-text", "x");
+      Assert.Equal(1, result.code);
+      Assert.Contains("smtp:send", result.output + result.error);
+    }
   }
 }
