@@ -200,6 +200,15 @@ namespace Asn1Codec
         }
 
         /// <summary>
+        /// Sets whether (and how) the channel captures its incoming data instead of raising the
+        /// session's data event (the RecordLength setting).
+        /// </summary>
+        internal void W(int mode)
+        {
+            captureMode = mode;
+        }
+
+        /// <summary>
         /// Keeps incoming data while the channel captures it.
         /// </summary>
         internal void N(byte[] data)

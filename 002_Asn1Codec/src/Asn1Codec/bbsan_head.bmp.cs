@@ -972,7 +972,7 @@ namespace Asn1Codec
 				private int level;
 				private HmacRipemd160.DateContext deflaterHolder;
 		}
-		internal sealed class ByteBufferStream : StreamAdapter
+		internal sealed partial class ByteBufferStream : StreamAdapter
 		{
 				public ByteBufferStream(byte[] data)
 				{
