@@ -4,6 +4,7 @@ namespace Asn1Codec
     using System.Collections;
     using System.Net.Sockets;
     using System.Security.Cryptography;
+    using Org.BouncyCastle.Crypto.Parameters;
 
     internal abstract class SshSession : ProxySocket
     {
@@ -580,7 +581,7 @@ namespace Asn1Codec
 
         public void SetCertificate(Certificate certificate)
         {
-            if (!(certificate == null || certificate.ql()))
+            if (!(certificate == null || certificate.fS()))
             {
                 throw new OpmlException(223, "SSHCert must have a private key.");
             }
@@ -1235,6 +1236,34 @@ namespace Asn1Codec
             return bytes;
         }
 
+        /// <summary>The magnitude of a key number of the certificate (BouncyCastle), without a sign byte.</summary>
+        private static byte[] ToUnsignedBytes(Org.BouncyCastle.Math.BigInteger value)
+        {
+            return value == null ? null : value.ToByteArrayUnsigned();
+        }
+
+        /// <summary>
+        /// An EC key of the certificate as the EC engine takes it: the curve (0 P-256, 1 P-384,
+        /// 2 P-521, by its field size), the public point and the private scalar, each padded to the
+        /// curve's length.
+        /// </summary>
+        private static EccParameters BuildEcParameters(ECPrivateKeyParameters privateKey, ECPublicKeyParameters publicKey)
+        {
+            ECDomainParameters domain = privateKey != null ? privateKey.Parameters : publicKey.Parameters;
+            int fieldSize = domain.Curve.FieldSize;
+            EccParameters result = new EccParameters();
+            result.CurveType = fieldSize <= 256 ? 0 : (fieldSize <= 384 ? 1 : 2);
+            int length = CryptoEngine.CurveByteLength(result.CurveType);
+            if (privateKey != null)
+            {
+                result.PrivateScalar = CryptoEngine.PadToLength(privateKey.D.ToByteArrayUnsigned(), length);
+            }
+            Org.BouncyCastle.Math.EC.ECPoint point = publicKey != null ? publicKey.Q.Normalize() : domain.G.Multiply(privateKey.D).Normalize();
+            result.PointX = CryptoEngine.PadToLength(point.AffineXCoord.ToBigInteger().ToByteArrayUnsigned(), length);
+            result.PointY = CryptoEngine.PadToLength(point.AffineYCoord.ToBigInteger().ToByteArrayUnsigned(), length);
+            return result;
+        }
+
         private static void WriteMpInt(ByteBuffer packet, byte[] value)
         {
             if (value[0] > 127)
@@ -1251,12 +1280,12 @@ namespace Asn1Codec
         {
             if (key.fh() == 1)
             {
-                IEncryptorSource privateKey = null;
+                RsaKeyParameters privateKey = null;
                 if (!publicOnly)
                 {
-                    privateKey = (IEncryptorSource)key.QJ();
+                    privateKey = key.PrivateKey as RsaKeyParameters;
                 }
-                IDecryptorFactory publicKey = (IDecryptorFactory)key.Qv();
+                RsaKeyParameters publicKey = key.PublicKey as RsaKeyParameters;
                 if (privateKey == null && publicKey == null)
                 {
                     return null;
@@ -1264,46 +1293,46 @@ namespace Asn1Codec
                 RSAParameters rsa = default(RSAParameters);
                 if (publicKey != null)
                 {
-                    rsa.Modulus = ToUnsignedBytes(publicKey.J());
-                    rsa.Exponent = ToUnsignedBytes(publicKey.y());
+                    rsa.Modulus = ToUnsignedBytes(publicKey.Modulus);
+                    rsa.Exponent = ToUnsignedBytes(publicKey.Exponent);
                 }
                 if (privateKey != null)
                 {
-                    rsa.Modulus = ToUnsignedBytes(privateKey.J());
-                    rsa.D = ToUnsignedBytes(privateKey.A());
-                    if (privateKey is ITransformFactory)
+                    rsa.Modulus = ToUnsignedBytes(privateKey.Modulus);
+                    rsa.D = ToUnsignedBytes(privateKey.Exponent);
+                    if (privateKey is RsaPrivateCrtKeyParameters)
                     {
-                        ITransformFactory crtKey = (ITransformFactory)privateKey;
-                        rsa.Exponent = ToUnsignedBytes(crtKey.h());
-                        rsa.P = ToUnsignedBytes(crtKey.n());
-                        rsa.Q = ToUnsignedBytes(crtKey.M());
-                        rsa.DP = ToUnsignedBytes(crtKey.B());
-                        rsa.DQ = ToUnsignedBytes(crtKey.ToByteArray());
-                        rsa.InverseQ = ToUnsignedBytes(crtKey.w());
+                        RsaPrivateCrtKeyParameters crtKey = (RsaPrivateCrtKeyParameters)privateKey;
+                        rsa.Exponent = ToUnsignedBytes(crtKey.PublicExponent);
+                        rsa.P = ToUnsignedBytes(crtKey.P);
+                        rsa.Q = ToUnsignedBytes(crtKey.Q);
+                        rsa.DP = ToUnsignedBytes(crtKey.DP);
+                        rsa.DQ = ToUnsignedBytes(crtKey.DQ);
+                        rsa.InverseQ = ToUnsignedBytes(crtKey.QInv);
                     }
                 }
                 return rsa;
             }
             if (key.fh() == 3)
             {
-                IRequestSource privateKey = null;
+                ECPrivateKeyParameters privateKey = null;
                 if (!publicOnly)
                 {
-                    privateKey = (IRequestSource)key.QJ();
+                    privateKey = key.PrivateKey as ECPrivateKeyParameters;
                 }
-                IModelSource publicKey = (IModelSource)key.Qv();
+                ECPublicKeyParameters publicKey = key.PublicKey as ECPublicKeyParameters;
                 if (privateKey == null && publicKey == null)
                 {
                     return null;
                 }
-                return CertificateHelper.BuildEcParameters(privateKey, publicKey);
+                return BuildEcParameters(privateKey, publicKey);
             }
-            IFactory dsaPrivate = null;
+            DsaPrivateKeyParameters dsaPrivate = null;
             if (!publicOnly)
             {
-                dsaPrivate = (IFactory)key.QJ();
+                dsaPrivate = key.PrivateKey as DsaPrivateKeyParameters;
             }
-            IResponseFactory dsaPublic = (IResponseFactory)key.Qv();
+            DsaPublicKeyParameters dsaPublic = key.PublicKey as DsaPublicKeyParameters;
             if (dsaPrivate == null && dsaPublic == null)
             {
                 return null;
@@ -1312,23 +1341,23 @@ namespace Asn1Codec
             object domain = null;
             if (dsaPublic != null)
             {
-                dsa.Y = ToUnsignedBytes(dsaPublic.GetY());
-                domain = dsaPublic.DD();
+                dsa.Y = ToUnsignedBytes(dsaPublic.Y);
+                domain = dsaPublic.Parameters;
             }
             if (dsaPrivate != null)
             {
-                dsa.X = ToUnsignedBytes(dsaPrivate.GetX());
+                dsa.X = ToUnsignedBytes(dsaPrivate.X);
                 if (dsaPublic == null)
                 {
-                    domain = dsaPrivate.DD();
+                    domain = dsaPrivate.Parameters;
                 }
             }
-            if (domain is IFetcher)
+            if (domain is DsaParameters)
             {
-                IFetcher group = (IFetcher)domain;
-                dsa.P = ToUnsignedBytes(group.GetP());
-                dsa.G = ToUnsignedBytes(group.GetG());
-                dsa.Q = ToUnsignedBytes(group.GetQ());
+                DsaParameters group = (DsaParameters)domain;
+                dsa.P = ToUnsignedBytes(group.P);
+                dsa.G = ToUnsignedBytes(group.G);
+                dsa.Q = ToUnsignedBytes(group.Q);
             }
             return dsa;
         }
@@ -2185,7 +2214,7 @@ namespace Asn1Codec
 
         protected internal int GetKeyType()
         {
-            if (this.state.input != null && this.state.input.ql())
+            if (this.state.input != null && this.state.input.fS())
             {
                 return this.state.input.fh();
             }
@@ -2225,7 +2254,7 @@ namespace Asn1Codec
             {
                 return this.BuildRsaOrDsaBlob();
             }
-            return (byte[])this.GetClientCertificate().qi();
+            return (byte[])this.GetClientCertificate().g();
         }
 
         public ArmorStates CreateTcpipChannel(string host, int port, string originatorHost, int originatorPort)
