@@ -854,12 +854,12 @@ namespace SqlFunctions {
                 if (ameta != null) {
 
                     ColumnInfoCollection insert = null;
-                    TypedHashtable<string, ExpressionList<ada.ColumnInfo>> tableSchema = query.GetPreparedSchema();
+                    Asn1Codec.TypedHashtable<string, Asn1Codec.TypedList<ada.ColumnInfo>> tableSchema = query.GetPreparedSchema();
 
                     if (tableSchema != null && query.GetQuery().GetInsert() != null) {
                         string table = query.GetQuery().GetInsert().GetTableName().ToLower();
-                        ExpressionList<ada.ColumnInfo> tableColumns = tableSchema.Get(table);
-                        insert = new ColumnInfoCollection(tableColumns.ToTypedArray(typeof(ada.ColumnInfo)));
+                        Asn1Codec.TypedList<ada.ColumnInfo> tableColumns = tableSchema.Get2(table);
+                        insert = new ColumnInfoCollection(tableColumns.ToArray());
                     }
 
                     return GetStatementResult(ameta.GetResultIndex(), insert, parameters);
