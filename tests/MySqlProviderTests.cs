@@ -16,7 +16,8 @@ namespace MelmeTro.Tests
   /// for the cache connection and the query planner), so these tests drive the classes under them:
   /// the provider's messenger (NetworkConnection over ServerSession and the TCP client), the socket
   /// channel (SocketChannel) and the protocol classes (PacketHelpers, ProtocolHelper, the packet
-  /// readers and writers) as ServerConnection, PreparedStatement and MySqlResultSet call them.
+  /// readers and writers) as ServerConnection, PreparedStatement and MySqlResultSet call them; and
+  /// the cache connection's SQL dialects for MySQL (against the same server), SQL Server and Oracle.
   /// </summary>
   public class MySqlProviderTests
   {
