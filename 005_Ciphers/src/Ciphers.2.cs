@@ -621,7 +621,7 @@ namespace Ciphers
 					int cln = count - count % AesBlockSize;
 					if (cln > 0)
 					{
-						System.Array clx = EncodingUtilities.CopyClampedRange(buffer, offset, cln);
+						System.Array clx = Asn1Codec.PemEncodingHelper.CopyRange(buffer, offset, cln);
 						this.Cipher.ApplyKeystream(clx as byte[]);
 						HashBlockWriter.Q<HashAlgorithm>(this.Hmac, clx as byte[], 0, (clx as byte[]).Length, clx as byte[], 0, 665, 761);
 						this.OutputStream.ReadChunk(clx as byte[], 0, (clx as byte[]).Length);
@@ -675,7 +675,7 @@ namespace Ciphers
 					this.OutputStream.ReadChunk(this.Block, 0, this.BufferedCount);
 				}
 
-				ZipEntryMetadata.FinalizeTransform<HashAlgorithm>(this.Hmac, CryptoProviderBase.emptyBytes, 0, 0, 916, 957);
+				ZipEntryMetadata.FinalizeTransform<HashAlgorithm>(this.Hmac, Asn1Codec.SessionBase.EmptyBytes, 0, 0, 916, 957);
 				System.Array clt = CryptoBridge.GetHashValue(this.Hmac as HashAlgorithm);
 				// Only the first 10 bytes of the hash are written as the authentication code,
 				// after all data.
