@@ -87,7 +87,7 @@ namespace SqlFunctions {
 				EvdeFen.Sql.SqlUtilities.CheckTableReference(this.ParsedQuery.GetSelect());
 			}
 			if (this.ParsedQuery.GetSelect() != null) {
-				global::ColumnRewriter.u(this.ParsedQuery.GetSelect().GetColumns());
+				Asn1Codec.SqlQueryRewriter.RebuildAliasedColumns(this.ParsedQuery.GetSelect().GetColumns());
 			}
 			// Criteria that can be evaluated locally are handled here. A constant false sets
 			// Behavior to 2. A constant true drops the WHERE clause and reparses the query.

@@ -18,7 +18,7 @@ namespace EvdeFen.Sql
 		public static readonly RebuildOptions PostgreSQL = new RebuildOptions("\"{0}\"", "@{0}", true, false, true, true, true);
 
 		private readonly string _quoteFormat;
-		private readonly string _parameterFormat;
+		private string _parameterFormat;
 		private readonly bool _batching;
 		private readonly bool _identity;
 		private readonly bool _describe;
@@ -209,9 +209,9 @@ namespace EvdeFen.Sql
 		/// </summary>
 		public string FormatParameter(string name)
 		{
-			if (name == "?")
+			if (name == "?" || _parameterFormat == "?")
 			{
-				return name;
+				return "?";
 			}
 			string bare = name.TrimStart('@', ':', '?');
 			return _parameterFormat.Contains("{0}") ? _parameterFormat.Replace("{0}", bare) : _parameterFormat + bare;
@@ -220,6 +220,15 @@ namespace EvdeFen.Sql
 		public RebuildOptions Clone()
 		{
 			return (RebuildOptions) MemberwiseClone();
+		}
+
+		/// <summary>
+		/// Sets the parameter format (see FormatParameter); "?" writes every parameter as a
+		/// positional '?'.
+		/// </summary>
+		public void SetParaNamePattern(string pattern)
+		{
+			_parameterFormat = pattern;
 		}
 	}
 

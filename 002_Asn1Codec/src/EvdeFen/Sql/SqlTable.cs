@@ -206,6 +206,27 @@ namespace EvdeFen.Sql
 		}
 
 		/// <summary>
+		/// The named table (a procedure's too) that this reference stands for, apart from its alias
+		/// and joins; a name written in one quoted piece with dots is read as catalog.schema.name.
+		/// </summary>
+		public SqlTable Resolve()
+		{
+			if (_name == null || _query != null || _tableValueFunction != null)
+			{
+				return this;
+			}
+			string[] parts = _name.Split('.');
+			if (parts.Length == 1 || parts.Length > 3 || _catalog != null || _schema != null)
+			{
+				return new SqlTable(_catalog, _schema, _name);
+			}
+			string name = parts[parts.Length - 1];
+			string schema = parts[parts.Length - 2];
+			string catalog = parts.Length == 3 ? parts[0] : null;
+			return new SqlTable(catalog, schema, name);
+		}
+
+		/// <summary>
 		/// The table and the joins that follow it, as FROM text.
 		/// </summary>
 		public string ToSql()
