@@ -8,15 +8,15 @@ namespace SqlFunctions {
 	/// connection and query id.
 	/// </summary>
 	sealed class PagedQueryRequest : QueryRequestBase {
-		private ISchemaApplier schemaApplier;
+		private Asn1Codec.IResponseWriter schemaApplier;
 
-		private OperationIterator iterator;
+		private Asn1Codec.OperationIterator iterator;
 
 		private string queryId;
 
 		private int slotKey;
 
-		public PagedQueryRequest(ServiceManager context, CacheDataConnection connection, StatementBase statement, DbProvider provider, SQLQuery query, QueryParameterCollection parameters, int behavior, object target, int pageNumber, ExecuteMode options, ExtraInfoMap headers, ISchemaApplier schemaApplier, DataAccessBase dataAccess) : base(context, connection, statement, provider, query, parameters, behavior, target, pageNumber, options, headers, dataAccess) {
+		public PagedQueryRequest(ServiceManager context, CacheDataConnection connection, StatementBase statement, DbProvider provider, SQLQuery query, QueryParameterCollection parameters, int behavior, object target, int pageNumber, ExecuteMode options, ExtraInfoMap headers, Asn1Codec.IResponseWriter schemaApplier, DataAccessBase dataAccess) : base(context, connection, statement, provider, query, parameters, behavior, target, pageNumber, options, headers, dataAccess) {
 			this.schemaApplier = schemaApplier;
 			bool hasQuery = query != null;
 			if (hasQuery) {
@@ -78,9 +78,9 @@ namespace SqlFunctions {
 			if (hasIterator) {
 				this.iterator.SetOverflowPolicy(1);
 				this.iterator.SetTimeoutSeconds(-1);
-				bool isStatusSink = this.schemaApplier is IStatusSink;
+				bool isStatusSink = this.schemaApplier is Asn1Codec.CursorOptions;
 				if (isStatusSink) {
-					this.iterator.SetStatusListener((IStatusSink)this.schemaApplier);
+					this.iterator.SetStateListener((Asn1Codec.CursorOptions)this.schemaApplier);
 				}
 			}
 		}
@@ -94,8 +94,8 @@ namespace SqlFunctions {
 				}
 				// WaitForItems(-1) blocks until items arrive or the iterator finishes, and a false
 				// return ends the read.
-				while (!this.iterator.IsFinished() && this.iterator.WaitForItems(-1)) {
-					rows.Add(this.iterator.ReadItem());
+				while (!this.iterator.IsFinished() && this.iterator.TryWaitForItem(-1)) {
+					rows.Add((Binding)this.iterator.TakeItem());
 				}
 				return rows;
 			} finally {
@@ -105,31 +105,31 @@ namespace SqlFunctions {
 			}
 		}
 
-		private OperationIterator RunScriptFile(string path, ExtraInfoMap headers) {
+		private Asn1Codec.OperationIterator RunScriptFile(string path, ExtraInfoMap headers) {
 			Asn1Codec.OperationContext operation = (Asn1Codec.OperationContext)base.context.GetSession();
 			Asn1Codec.RequestContext requestContext = operation.GetSource();
 			Asn1Codec.ScriptDocument parser = new Asn1Codec.ScriptDocument(path);
 			requestContext.GetResponse().H = true;
 			requestContext.GetResponse().O = base.connection.GetLocation();
 			parser.OpenScript();
-			OperationIterator result = OperationIterator.Create(operation, parser, null, headers, null, true);
+			Asn1Codec.OperationIterator result = Asn1Codec.OperationIterator.Create(operation, parser, null, headers, null, true);
 			return result;
 		}
 
-		private OperationIterator CreateIterator(object source, ExtraInfoMap headers, ISchemaApplier applier) {
+		private Asn1Codec.OperationIterator CreateIterator(object source, ExtraInfoMap headers, Asn1Codec.IResponseWriter applier) {
 			Asn1Codec.OperationContext operation = (Asn1Codec.OperationContext)base.context.GetSession();
-			OperationIterator result = OperationIterator.Create(operation, source, null, headers, applier, true);
+			Asn1Codec.OperationIterator result = Asn1Codec.OperationIterator.Create(operation, source, null, headers, applier, true);
 			return result;
 		}
 
-		private OperationIterator RunGenerated(string script, string fileName, string location, ExtraInfoMap headers, ISchemaApplier applier) {
+		private Asn1Codec.OperationIterator RunGenerated(string script, string fileName, string location, ExtraInfoMap headers, Asn1Codec.IResponseWriter applier) {
 			Asn1Codec.OperationContext operation = (Asn1Codec.OperationContext)base.context.GetSession();
 			Asn1Codec.RequestContext requestContext = operation.GetSource();
 			Asn1Codec.ScriptDocument parser = new Asn1Codec.ScriptDocument(null);
 			requestContext.GetResponse().H = true;
 			requestContext.GetResponse().O = base.connection.GetLocation();
 			parser.Parse(location, fileName, script, null, null);
-			OperationIterator result = OperationIterator.Create(operation, parser, null, headers, applier, true);
+			Asn1Codec.OperationIterator result = Asn1Codec.OperationIterator.Create(operation, parser, null, headers, applier, true);
 			return result;
 		}
 

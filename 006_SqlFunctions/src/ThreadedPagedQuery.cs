@@ -157,7 +157,7 @@ namespace SqlFunctions {
         /// Called from the worker's schema callback. Each distinct token is queued once per slot,
         /// and nothing is queued in schema-only or first-row modes.
         /// </summary>
-        private void QueueNextPage(ThreadedPagedQuery.WorkerSlot worker, AttributeItem item) {
+        private void QueueNextPage(ThreadedPagedQuery.WorkerSlot worker, Asn1Codec.FeedElement item) {
             string nextToken = item.GetAttr("rows@next", false);
 
             // We don't need to requery if there are no more results.
@@ -297,7 +297,7 @@ namespace SqlFunctions {
     }
 
     // Threading nested class, used to handle query-specific instructions.
-    internal sealed class WorkerSlot : ISchemaApplier, IStatusSink {
+    internal sealed class WorkerSlot : Asn1Codec.IResponseWriter, Asn1Codec.CursorOptions {
         private ThreadedPagedQuery owner = null;
         /// <summary>
         /// A placeholder to say if the thread is clear (0), executing (1), or done (2).
@@ -330,14 +330,14 @@ namespace SqlFunctions {
             this.owner = owner;
         }
         
-        public void ApplySchema(RequestContext context, AttributeItem item) {
+        public void WriteEntry(Asn1Codec.RequestContext context, Asn1Codec.FeedElement item) {
             owner.QueueNextPage(this, item);
         }
         
         /// <summary>
         /// Status 3 marks the end of the request, and the page timing in the logs depends on it.
         /// </summary>
-        public void SetStatus(int status) {
+        public void SetPosition(int status) {
             if (status == 3) {
                 EndTicks = SystemHelper.NowUnixMillis();
             }
