@@ -635,8 +635,8 @@ namespace SqlFunctions
                 case 2:
                     return QueryCatalog("sys_views", names, values, columns);
                 default:
-                    ResultSetWrapper wrapper = new ResultSetWrapper();
-                    wrapper.a(QueryCatalog("sys_tablesviews", names, values, columns));
+                    Asn1Codec.MultipleResultSet2 wrapper = new Asn1Codec.MultipleResultSet2();
+                    wrapper.AddResultSet(QueryCatalog("sys_tablesviews", names, values, columns));
                     return wrapper;
             }
         }

@@ -5,7 +5,6 @@ using System.Data.Common;
 using MelmeTro;
 using EvdeFen.Sql;
 using EvdeFen.Functions;
-using EvdeFen.Source;
 
 namespace Asn1Codec
 {

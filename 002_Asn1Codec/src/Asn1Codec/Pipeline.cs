@@ -8,7 +8,7 @@ namespace Asn1Codec
     /// raw deflate (RFC 1951) data for the sink; with a codec the codec takes the bytes, and its
     /// output, read from its bit writer, goes to the sink.
     /// </summary>
-    internal sealed class Pipeline
+    internal sealed partial class Pipeline
     {
         private Sink sink;
         private CodecBase2 codec;
