@@ -721,5 +721,39 @@ namespace MelmeTro.Tests
       Assert.IsType<SqlServerDialect2>(ProviderBase.ForProviderType(Asn1Codec.CacheDbType.SqlServer));
       Assert.IsType<MySqlDialect2>(ProviderBase.ForProviderType(Asn1Codec.CacheDbType.MySql));
     }
+
+    /// <summary>
+    /// The EvdeFen.Sql rules the provider's cache statements use: a selected column's table must be
+    /// one of FROM's tables or aliases; columns are found by name (a function column by its
+    /// function) and table; the MySQL rebuild with the '?' pattern writes positional parameters; a
+    /// procedure name written in one quoted piece reads as schema and name.
+    /// </summary>
+    [Fact]
+    public void CacheStatementSqlRules()
+    {
+      SqlUtilities.CheckTableReference(SqlParser.Parse("SELECT o.id, t.name, 1 FROM orders o JOIN t ON o.id = t.id").GetSelect());
+      Assert.ThrowsAny<Exception>(() => SqlUtilities.CheckTableReference(SqlParser.Parse("SELECT x.id FROM orders o").GetSelect()));
+
+      SqlQueryStatement select = SqlParser.Parse("SELECT UPPER(o.name), o.id, t.id FROM orders o, t").GetSelect();
+      Assert.Equal(1, select.GetColumns("upper", null).Size());
+      Assert.Equal(1, select.GetColumns("id", "t").Size());
+      Assert.Equal(2, select.GetColumns("ID", null).Size());
+      Assert.Equal(0, select.GetColumns("id", "x").Size());
+
+      SqlBuilder builder = SqlBuilder.CreateBuilder("MySQL");
+      RebuildOptions options = RebuildOptions.MySQL.Clone();
+      options.SetParaNamePattern("?");
+      builder.SetBuildOptions(options);
+      string sql = builder.Build(SqlParser.Parse("SELECT a FROM t WHERE b = @b AND c = @c").GetStatement());
+      Assert.DoesNotContain("@", sql);
+      Assert.Equal(2, sql.Split('?').Length - 1);
+      Assert.Contains("@b", SqlBuilder.CreateBuilder("MySQL").Build(SqlParser.Parse("SELECT a FROM t WHERE b = @b").GetStatement()));
+
+      SqlTable proc = new SqlTable("dbo.sp_list").Resolve();
+      Assert.Equal("dbo", proc.GetSchema());
+      Assert.Equal("sp_list", proc.GetName());
+      Assert.Equal("p", new SqlTable(null, "s", "p", "a").Resolve().GetName());
+      Assert.False(new SqlTable(null, "s", "p", "a").Resolve().HasAlias());
+    }
   }
 }

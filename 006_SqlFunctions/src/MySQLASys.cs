@@ -87,7 +87,7 @@ namespace SqlFunctions {
 		/// </summary>
 		protected internal override void PrepareQuery() {
 			base.PrepareQuery();
-			SqlSelectStatement select = SqlParser.Parse(ParsedQuery.GetMetaQuery().GetQuery()).GetSelect();
+			SqlSelectStatement select = SqlParser.Parse(ParsedQuery.GetMetaQuery().GetQuery()).GetSelect() as SqlSelectStatement;
 			if (select == null) {
 				throw ErrorFactory.Create("MetaQueryStatement", "The '{0}' is invalid meta query.", ParsedQuery.GetMemoryQuery().GetQuery());
 			}
