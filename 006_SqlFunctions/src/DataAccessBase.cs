@@ -477,12 +477,12 @@ namespace SqlFunctions {
 
     protected internal ExpressionList<Binding> ExecuteRows(SQLQuery query, QueryParameterCollection qpc, int replicate, object etn, ExtraInfoMap s, int i_maxRows, ExecuteMode printOpts) {
       QueryRequestBase st = CreateContext(query, qpc, i_maxRows, replicate, etn, s, printOpts);
-      RetryPolicyExecutor mei = new RetryPolicyExecutor(st.GetConnection(), st);
-      mei.Prepare();
-      ExpressionList<FieldCondition> es = mei.Errors();
+      Asn1Codec.RetryingOperation mei = new Asn1Codec.RetryingOperation(st.GetConnection(), st);
+      mei.Execute();
+      Asn1Codec.TypedList<Asn1Codec.FilterCondition3> es = mei.GetErrors();
       // Only the first error is thrown; the others are dropped.
       if (es.GetCount() > 0) {
-        throw es.GetAt(0);
+        throw es.Get(0);
       }
 
       ExpressionList<Binding> rows = st.GetRows();
@@ -597,7 +597,7 @@ namespace SqlFunctions {
       return dh;
     }
 
-    internal virtual QueryRequestBase CreateExtendedContext(SQLQuery query, QueryParameterCollection qpc, int maxRows, int replicate, object etn, ExtraInfoMap s, ExecuteMode printOpts, ISchemaApplier parent) {
+    internal virtual QueryRequestBase CreateExtendedContext(SQLQuery query, QueryParameterCollection qpc, int maxRows, int replicate, object etn, ExtraInfoMap s, ExecuteMode printOpts, Asn1Codec.IResponseWriter parent) {
       QueryRequestBase dh = new PagedQueryRequest(GetServiceManager(), connection, FindParentStatement(), GetProvider(), query, qpc, replicate, etn, maxRows, printOpts, s, parent, this);
       return dh;
     }

@@ -215,22 +215,22 @@ internal abstract class PagedQueryBase : IRowQueue {
     /// afterwards from the request itself.
     /// </summary>
     protected internal static void ThrowIfError(QueryRequestBase request) {
-        RetryPolicyExecutor executor = new RetryPolicyExecutor(request.GetConnection(), request);
-        executor.Prepare();
+        Asn1Codec.RetryingOperation executor = new Asn1Codec.RetryingOperation(request.GetConnection(), request);
+        executor.Execute();
         
-        ExpressionList<FieldCondition> errors = executor.Errors();
+        Asn1Codec.TypedList<Asn1Codec.FilterCondition3> errors = executor.GetErrors();
         if (errors.GetCount() > 0) {
-            throw errors.GetAt(0);
+            throw errors.Get(0);
         }
     }
     
-    protected internal ExpressionList<Binding> CollectRows(RetryPolicyExecutor executor) {
+    protected internal ExpressionList<Binding> CollectRows(Asn1Codec.RetryingOperation executor) {
         
-        ExpressionList<Binding> rows = executor.GetRows();
-        ExpressionList<FieldCondition> errors = executor.Errors();
+        ExpressionList<Binding> rows = QueryRequestBase.ToRows(executor.ReadItems());
+        Asn1Codec.TypedList<Asn1Codec.FilterCondition3> errors = executor.GetErrors();
         
         if (errors.GetCount() > 0) {
-            throw errors.GetAt(0);
+            throw errors.Get(0);
         }
         
         return rows;

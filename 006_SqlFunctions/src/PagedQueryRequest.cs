@@ -109,8 +109,8 @@ namespace SqlFunctions {
 			Asn1Codec.OperationContext operation = (Asn1Codec.OperationContext)base.context.GetSession();
 			Asn1Codec.RequestContext requestContext = operation.GetSource();
 			Asn1Codec.ScriptDocument parser = new Asn1Codec.ScriptDocument(path);
-			requestContext.GetResponse().H = true;
-			requestContext.GetResponse().O = base.connection.GetLocation();
+			requestContext.GetOutputSettings().ctc = true;
+			requestContext.GetOutputSettings().Q = base.connection.GetLocation();
 			parser.OpenScript();
 			Asn1Codec.OperationIterator result = Asn1Codec.OperationIterator.Create(operation, parser, null, headers, null, true);
 			return result;
@@ -126,8 +126,8 @@ namespace SqlFunctions {
 			Asn1Codec.OperationContext operation = (Asn1Codec.OperationContext)base.context.GetSession();
 			Asn1Codec.RequestContext requestContext = operation.GetSource();
 			Asn1Codec.ScriptDocument parser = new Asn1Codec.ScriptDocument(null);
-			requestContext.GetResponse().H = true;
-			requestContext.GetResponse().O = base.connection.GetLocation();
+			requestContext.GetOutputSettings().ctc = true;
+			requestContext.GetOutputSettings().Q = base.connection.GetLocation();
 			parser.Parse(location, fileName, script, null, null);
 			Asn1Codec.OperationIterator result = Asn1Codec.OperationIterator.Create(operation, parser, null, headers, applier, true);
 			return result;

@@ -6,7 +6,7 @@ namespace SqlFunctions {
 	/// Shared state for requests that run a query through a script: either a cached definition, a
 	/// script file or generated script text.
 	/// </summary>
-	abstract class QueryRequestBase : IRowBatch {
+	abstract class QueryRequestBase : IRowBatch, Asn1Codec.IItemSource {
 		protected internal ServiceManager context;
 
 		protected internal DbProvider resolver;
@@ -36,6 +36,38 @@ namespace SqlFunctions {
 		public abstract void Prepare();
 
 		public abstract ExpressionList<Binding> GetRows();
+
+		// The item source that Asn1Codec.RetryingOperation retries: Execute prepares, ReadItems
+		// reads the rows (each an Asn1Codec.AttributeItem, a MIRORELItem).
+		void Asn1Codec.IItemSource.Execute() {
+			Prepare();
+		}
+
+		Asn1Codec.TypedList<MelmeTro.MIRORELItem> Asn1Codec.IItemSource.ReadItems() {
+			ExpressionList<Binding> rows = GetRows();
+			if (rows == null) {
+				return null;
+			}
+			Asn1Codec.TypedList<MelmeTro.MIRORELItem> items = new Asn1Codec.TypedList<MelmeTro.MIRORELItem>();
+			for (int i = 0; i < rows.GetCount(); i++) {
+				items.Add((MelmeTro.MIRORELItem)rows.GetAt(i));
+			}
+			return items;
+		}
+
+		/// <summary>
+		/// The rows a RetryingOperation read (ReadItems) as this runtime's items; null stays null.
+		/// </summary>
+		internal static ExpressionList<Binding> ToRows(Asn1Codec.TypedList<MelmeTro.MIRORELItem> items) {
+			if (items == null) {
+				return null;
+			}
+			ExpressionList<Binding> rows = new ExpressionList<Binding>();
+			for (int i = 0; i < items.GetCount(); i++) {
+				rows.Add((Binding)items.Get(i));
+			}
+			return rows;
+		}
 
 		public QueryRequestBase(ServiceManager context, CacheDataConnection connection, StatementBase statement, DbProvider provider, SQLQuery query, QueryParameterCollection parameters, int behavior, object target, int pageNumber, ExecuteMode options, ExtraInfoMap headers, DataAccessBase dataAccess) {
          this.context = context;

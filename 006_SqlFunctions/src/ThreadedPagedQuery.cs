@@ -90,7 +90,7 @@ namespace SqlFunctions {
 
                     QueryRequestBase preparedQuery = this.Factory.CreateExtendedContext(this.Query, this.Parameters, this.Timeout, this.Mode, this.Context, this.Arguments, this.Listener, currThread);
                     
-                    currThread.Reader = new RetryPolicyExecutor(Connection, preparedQuery);
+                    currThread.Reader = new Asn1Codec.RetryingOperation(Connection, preparedQuery);
                     currThread.Reader.ExecuteOnce();
                     
                     currThread.Command = preparedQuery;
@@ -207,7 +207,7 @@ namespace SqlFunctions {
                     worker.StartTicks = SystemHelper.NowUnixMillis();
     
                     QueryRequestBase request = Factory.CreateExtendedContext(this.Query, this.Parameters, this.Timeout, this.Mode, this.Context, pageArguments, this.Listener, worker);
-                    worker.Reader = new RetryPolicyExecutor(Connection, request);
+                    worker.Reader = new Asn1Codec.RetryingOperation(Connection, request);
                     worker.Reader.ExecuteOnce();
                     worker.Command = request;
                     worker.State = 1;
@@ -310,7 +310,7 @@ namespace SqlFunctions {
         /// <summary>
         /// The executor reading the results of the thread.
         /// </summary>
-        public RetryPolicyExecutor Reader = null;
+        public Asn1Codec.RetryingOperation Reader = null;
         // A placeholder for the current list.
         public ExpressionList<Binding> Rows = new ExpressionList<Binding>();
         /// <summary>
