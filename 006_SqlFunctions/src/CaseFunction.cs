@@ -34,7 +34,7 @@ namespace SqlFunctions {
         else {
           object arg0 = args[0];
           for(int c = 1; c <= to; c += 2) {
-            bool isEq = _comparer.V(arg0, args[c], ComparisonType.EQUAL);
+            bool isEq = _comparer.Compare(arg0, args[c], ComparisonType.EQUAL);
             if(isEq) {
               return args[c + 1];
             }
@@ -150,6 +150,6 @@ namespace SqlFunctions {
       return 16;
     }
 
-    private static ValueComparer _comparer = new ValueComparer();
+    private static Asn1Codec.ComparisonEvaluator _comparer = new Asn1Codec.ComparisonEvaluator();
   }
 }
