@@ -733,28 +733,28 @@ namespace SqlFunctions
 
             if (sr.RootElement != null)
             {
-                for (int iGrp = 0; iGrp < sr.RootElement.GetChildCount(); iGrp++)
+                for (int iGrp = 0; iGrp < sr.RootElement.GetChildTotal(); iGrp++)
                 {
-                    XmlElementNode grp = sr.RootElement.GetChildAt(iGrp);
-                    if (grp != null && grp.UserData is ScriptElement)
+                    Asn1Codec.PathNode2 grp = sr.RootElement.GetChildAt(iGrp);
+                    if (grp != null && grp.tag is Asn1Codec.ElementBase)
                     {
-                        for (int iSetting = 0; iSetting < grp.GetChildCount(); iSetting++)
+                        for (int iSetting = 0; iSetting < grp.GetChildTotal(); iSetting++)
                         {
-                            XmlElementNode setting = grp.GetChildAt(iSetting);
-                            if (setting != null && setting.UserData is ColumnNode2)
+                            Asn1Codec.PathNode2 setting = grp.GetChildAt(iSetting);
+                            if (setting != null && setting.tag is Asn1Codec.SetElement)
                             {
                                 string attribute = null;
                                 string value = null;
-                                foreach (object content in setting.Attributes)
+                                foreach (object content in setting.conditions)
                                 {
-                                    if (content is XmlAttributeNode)
+                                    if (content is Asn1Codec.SettingEntry)
                                     {
-                                        XmlAttributeNode element = (XmlAttributeNode)content;
-                                        if (Utilities.EqualsIgnoreCase("attr", element.GetLocalName()))
+                                        Asn1Codec.SettingEntry element = (Asn1Codec.SettingEntry)content;
+                                        if (Utilities.EqualsIgnoreCase("attr", element.GetKey()))
                                         {
                                             attribute = element.GetValue();
                                         }
-                                        else if (Utilities.EqualsIgnoreCase("value", element.GetLocalName()))
+                                        else if (Utilities.EqualsIgnoreCase("value", element.GetKey()))
                                         {
                                             value = element.GetValue();
                                         }
