@@ -423,7 +423,7 @@ namespace SqlFunctions
                             
                             if (!mayHaveSubquery)
                             {
-                                TypedHashtable<string, object> settings = new TypedHashtable<string, object>();
+                                Asn1Codec.TypedHashtable<string, object> settings = new Asn1Codec.TypedHashtable<string, object>();
                                 // A null model here throws and is swallowed below, leaving
                                 // mayHaveSubquery false.
                                 string[] settingsKeys = model.GetNamesMatching("set:*");
@@ -445,11 +445,11 @@ namespace SqlFunctions
                                         {
                                             indexedSettings[i] = model.GetStringAt(settingsKey, i);
                                         }
-                                        settings.Replace(setting, indexedSettings);
+                                        settings.Put(setting, indexedSettings);
                                     }
                                     else
                                     {
-                                        settings.Replace(setting, model.GetString(settingsKey));
+                                        settings.Put(setting, model.GetString(settingsKey));
                                     }
                                 }
                                 query.SetSettings(settings);
