@@ -1918,7 +1918,7 @@ namespace SqlFunctions {
       try {
         ConnectionProxy proxy = new ConnectionProxy(null);
         proxy.SetConnection(this);
-        rows = proxy.l("sys_connect.rsd", true);
+        rows = proxy.ExecuteFile("sys_connect.rsd", true);
       } catch (NamedException) {
         rows = null;
       }

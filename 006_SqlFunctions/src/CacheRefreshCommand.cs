@@ -89,7 +89,7 @@ namespace SqlFunctions
                 else
                     rows = new ExpressionList<Binding>();
 
-                SqlParser query = GetSourceQuery();
+                SqlParser query = BuildCacheParser();
                 results = new PagedResultSet(rows, query.GetStatement(), Context, this);
             }
             return results;

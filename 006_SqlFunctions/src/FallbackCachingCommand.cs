@@ -21,12 +21,12 @@ namespace SqlFunctions
         {
             IResultSet results;
 
-            // Pooled result type 1 and non-cacheable queries always go direct.
-            if(m_PooledRSType != 1 && IsCacheable())
+            // Cache mode 1 and non-cacheable queries always go direct.
+            if(CacheMode != 1 && CanUseCache())
             {
                 try
                 {
-                    results = DoCachedQuery();
+                    results = ExecuteCachedQuery();
                 }
                 catch(Exception ex)
                 {
