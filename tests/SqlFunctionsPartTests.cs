@@ -252,6 +252,8 @@ namespace MelmeTro.Tests
       Assert.Equal(new[] { "id", "doc", "n" }, columns.Select(c => c.HasAlias() ? c.GetAlias() : c.GetColumnName()).ToArray());
       Assert.IsType<EvdeFen.Sql.SqlFormulaColumn>(columns.Get(2));
       Assert.Same(columns.Get(2), parser.GetSelect().GetOrderBy().Get(0).GetExpr());
+      // ORDER BY writes the function itself: an alias has no place there.
+      Assert.EndsWith(" ORDER BY UPPER(name) ASC", parser.GetStatement().ToSql());
 
       // A select list left empty gets a constant column, so the query stays valid.
       var only = EvdeFen.Sql.SqlParser.Parse("SELECT JSON_EXTRACT('{}', '$.a') AS a FROM people");

@@ -113,6 +113,13 @@ namespace EvdeFen.Sql
 			return copy;
 		}
 
+		internal SqlColumn WithoutAlias()
+		{
+			SqlColumn copy = (SqlColumn) MemberwiseClone();
+			copy._alias = null;
+			return copy;
+		}
+
 		protected string WithAlias(string sql, SqlBuilder b)
 		{
 			return _alias == null ? sql : sql + " AS " + b.QuoteName(_alias);

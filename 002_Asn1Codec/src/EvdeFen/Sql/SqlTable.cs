@@ -417,7 +417,9 @@ namespace EvdeFen.Sql
 
 		internal string ToSql(SqlBuilder b)
 		{
-			string sql = _expr.ToSql(b) + (_order == SortOrder.Desc ? " DESC" : " ASC");
+			// A select-list column the order points at is written without its alias.
+			SqlColumn column = _expr as SqlColumn;
+			string sql = (column != null && column.HasAlias() ? column.WithoutAlias() : _expr).ToSql(b) + (_order == SortOrder.Desc ? " DESC" : " ASC");
 			if (_hasNulls)
 			{
 				sql += _nullsFirst ? " NULLS FIRST" : " NULLS LAST";
