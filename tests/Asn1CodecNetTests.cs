@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Text;
 using Xunit;
 
@@ -724,6 +725,117 @@ namespace MelmeTro.Tests
         "-from", "sender@mail.example", "-to", "ann@mail.example", "-text", "x");
       Assert.Equal(1, result.code);
       Assert.Contains("smtp:send", result.output + result.error);
+    }
+      /// <summary>Keeps what the Telnet component reports: data, and the options the server asks for.</summary>
+    private sealed class TelnetEvents : Asn1Codec.IEventListener
+    {
+      public readonly MemoryStream Data = new MemoryStream();
+      public readonly System.Collections.Generic.List<string> Events = new System.Collections.Generic.List<string>();
+      public void OnStatus(int status) { Events.Add("status " + status); }
+      public void OnText(int code, string text) { Events.Add("text " + code); }
+      public void OnLabel(string name, int code, string text) { Events.Add("label " + name); }
+      public void OnChunk(byte[] data) { Data.Write(data, 0, data.Length); }
+      public void OnNotice(int code, string text) { Events.Add("notice " + code); }
+      public void OnCount(int count) { Events.Add("count " + count); }
+      public void OnCode(int code) { Events.Add("code " + code); }
+      public void OnWarning(int code, string text) { Events.Add("warning " + code); }
+      public void OnReset() { Events.Add("reset"); }
+      public void OnFrame(byte[] data, string subject, string issuer, string status, bool[] accept) { }
+      public void OnTag(string tag) { }
+      public void OnBlock(byte[] data) { Events.Add("block " + data.Length); }
+      public void OnLevel(int code) { Events.Add("level " + code); }
+      public void OnIndex(int value) { Events.Add("index " + value); }
+    }
+
+    [Fact]
+    public void SecureChannelTalksTelnetAndKeepsOptionsOutOfTheData()
+    {
+      var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+      listener.Start();
+      string line = null;
+      var server = new System.Threading.Thread(() =>
+      {
+        using (var client = listener.AcceptTcpClient())
+        using (var stream = client.GetStream())
+        {
+          // IAC WILL ECHO, then a greeting.
+          byte[] hello = new byte[] { 255, 251, 1 }.Concat(Encoding.ASCII.GetBytes("Welcome\r\n")).ToArray();
+          stream.Write(hello, 0, hello.Length);
+          line = new StreamReader(stream, Encoding.ASCII).ReadLine();
+        }
+      }) { IsBackground = true };
+      server.Start();
+      var events = new TelnetEvents();
+      using (var telnet = new Asn1Codec.SecureChannel(events))
+      {
+        telnet.SetRemoteAddress("127.0.0.1");
+        telnet.SetRemotePort(((System.Net.IPEndPoint)listener.LocalEndpoint).Port);
+        // SetLogging connects, Terminate waits for the events, SendText sends.
+        telnet.SetLogging(true);
+        for (int i = 0; i < 100 && events.Data.Length < 9; i++) telnet.Terminate();
+        telnet.SendText("hello\r\n");
+        server.Join(5000);
+        listener.Stop();
+      }
+      Assert.Equal("Welcome\r\n", Encoding.ASCII.GetString(events.Data.ToArray()));
+      Assert.Equal("hello", line);
+    }
+      private static byte[] Bzip2(string text)
+    {
+      var output = new MemoryStream();
+      using (var z = new Org.BouncyCastle.Utilities.Bzip2.CBZip2OutputStream(output))
+      {
+        byte[] data = Encoding.ASCII.GetBytes(text);
+        z.Write(data, 0, data.Length);
+      }
+      return output.ToArray();
+    }
+
+    [Fact]
+    public void Bzip2ArchiveExtractsEachStreamOfTheFile()
+    {
+      Directory.CreateDirectory(root);
+      string archive = Path.Combine(root, "notes.txt.bz2");
+      File.WriteAllBytes(archive, Bzip2("first part\n").Concat(Bzip2("second part\n")).ToArray());
+      string folder = Path.Combine(root, "out");
+      Directory.CreateDirectory(folder);
+      var bzip2 = new Asn1Codec.ArchiveCompressor(null, new object());
+      bzip2.SetArchivePath(archive);
+      // SetThreadCulture holds the output folder.
+      bzip2.SetThreadCulture(folder);
+      // AreEventsSynchronized extracts every stream of the archive.
+      bzip2.AreEventsSynchronized();
+      // The first stream keeps the archive's name less ".bz2"; later ones get their index before it.
+      Assert.Equal("first part\n", File.ReadAllText(Path.Combine(folder, "notes.txt")));
+      Assert.Equal("second part\n", File.ReadAllText(Path.Combine(folder, "1_notes.txt")));
+    }
+      [Fact]
+    public void Bzip2ArchiveRefusesAFileWithoutTheBzip2Signature()
+    {
+      Directory.CreateDirectory(root);
+      string archive = Path.Combine(root, "plain.bz2");
+      File.WriteAllText(archive, "not compressed at all");
+      var bzip2 = new Asn1Codec.ArchiveCompressor(null, new object());
+      bzip2.SetArchivePath(archive);
+      bzip2.SetThreadCulture(root);
+      var error = Assert.Throws<Asn1Codec.OpmlException>(() => bzip2.AreEventsSynchronized());
+      Assert.Contains("bzip2", error.Message);
+      Assert.False(File.Exists(Path.Combine(root, "plain")));
+    }
+      [Fact]
+    public void AppSendEmailSendsTheNotificationThroughSmtpSendMessage()
+    {
+      Directory.CreateDirectory(root);
+      using (var server = new SmtpListener())
+      {
+        var result = Melmetro.Run("appSendEmail", "-@appdir", root, "-SMTPServer", "127.0.0.1", "-SMTPPort", server.Port.ToString(),
+          "-From", "app@mail.example", "-To", "ann@mail.example", "-Subject", "Alert", "-Message", "Disk almost full.", "-Async", "false");
+        server.Dispose();
+        Assert.Equal(0, result.code);
+        Assert.Contains("MAIL FROM: <app@mail.example>", server.Commands);
+        Assert.Contains("Subject: Alert\r\n", server.Data);
+        Assert.Contains("\r\n\r\nDisk almost full.\r\n", server.Data);
+      }
     }
   }
 }
