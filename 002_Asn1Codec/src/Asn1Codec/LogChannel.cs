@@ -215,7 +215,7 @@ namespace Asn1Codec
 				}
 				if (null != state.Source)
 				{
-					state.Source.F((string)ValueHelper2.ConvertToString<object>(line, '\u00ED', 206), level);
+					state.Source.Log((string)ValueHelper2.ConvertToString<object>(line, '\u00ED', 206), level);
 				}
 				if (state.IsResolved == false)
 				{

@@ -25,6 +25,7 @@ namespace Asn1Codec
         internal static string RQ(object value) { return SqlFunctions.Utilities.ToInvariantString(value); }
         internal static string Unquote(string name, bool strict) { return SqlFunctions.Utilities.ToSnakeCase(name, strict); }
         internal static string ToKey(string key) { return SqlFunctions.Utilities.ToLowerInvariant(key); }
+        internal static string RV(bool value) { return SqlFunctions.Utilities.ToTrueFalseString(value); }
         internal static string TrimText(string text) { return SqlFunctions.Utilities.TrimOrEmpty(text); }
 
         /// <summary>
