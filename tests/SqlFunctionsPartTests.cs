@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Data;
 using SqlFunctions;
 using Xunit;
@@ -152,6 +153,110 @@ namespace MelmeTro.Tests
       Assert.Contains("\"xml\":\"a&lt;b&amp;c\"", r.output);
       // The GS1 check digit of an EAN-13 body.
       Assert.Contains("\"check\":\"3\"", r.output);
+    }
+
+    [Fact]
+    public void ParserReadsTheCacheControlStatements()
+    {
+      var kill = EvdeFen.Sql.SqlParser.Parse("KILL QUERY 'q-17'");
+      Assert.Equal("q-17", kill.GetKill().GetQueryId());
+      Assert.Null(kill.GetSelect());
+      // KILL wants QUERY before the id.
+      var bad = EvdeFen.Sql.SqlParser.Parse("KILL 'q-17'");
+      Assert.Null(bad.GetStatement());
+      Assert.Contains("'QUERY' expected", bad.GetFailedParseException().Message);
+
+      var memory = EvdeFen.Sql.SqlParser.Parse("MEMORYQUERY people 'SELECT id FROM people WHERE name = ''Ann'''");
+      Assert.Equal("people", memory.GetMemoryQuery().GetTableName());
+      Assert.Equal("SELECT id FROM people WHERE name = 'Ann'", memory.GetMemoryQuery().GetQuery());
+      Assert.Equal("SELECT * FROM asys_tables", EvdeFen.Sql.SqlParser.Parse("METAQUERY 'SELECT * FROM asys_tables';").GetMetaQuery().GetQuery());
+
+      // A bare RESET is the statement, not a procedure of that name; only SCHEMA CACHE resets the schema cache.
+      var reset = EvdeFen.Sql.SqlParser.Parse("RESET");
+      Assert.Equal(EvdeFen.Sql.StatementType.RESET, reset.GetStatementType());
+      Assert.False(reset.IsStoredProcedure());
+      Assert.False(reset.GetReset().GetResetSchemaCache());
+      Assert.True(EvdeFen.Sql.SqlParser.Parse("reset schema cache").GetReset().GetResetSchemaCache());
+      Assert.False(EvdeFen.Sql.SqlParser.Parse("RESET QUERY CACHE").GetReset().GetResetSchemaCache());
+
+      string gram = "  <sync><before><t id='1'/></before><after><t id='1' name='x'/></after></sync>";
+      Assert.Equal(gram, EvdeFen.Sql.SqlParser.Parse(gram).GetXml().GetXmlString());
+      // Its ';' (in entities) don't split it into statements.
+      string amp = "<sync><after><t id='1'>a&amp;b</t></after></sync>";
+      Assert.Equal(amp, Assert.Single(EvdeFen.Sql.SqlParser.ParseAll(amp)).GetXml().GetXmlString());
+    }
+
+    /// <summary>The settings a data access is opened with (the connection's own catalog calls are not used here).</summary>
+    private class SettingsConnection : EvdeFen.Sql.IDataConnection
+    {
+      private readonly Asn1Codec.TypedList<string> names = new Asn1Codec.TypedList<string>();
+      private readonly System.Collections.Generic.Dictionary<string, string> values = new System.Collections.Generic.Dictionary<string, string>();
+      public SettingsConnection(string provider, string conn) { SetConnectionProperty("providername", provider); SetConnectionProperty("connectionstring", conn); }
+      public string GetCatalogName() { return null; }
+      public string GetSchemaName() { return null; }
+      public EvdeFen.Sql.TableInfo[] GetTables(string c, string s, string t) { return null; }
+      public EvdeFen.Sql.TableInfo[] GetViews(string c, string s, string t) { return null; }
+      public EvdeFen.Sql.ColumnInfo[] GetColumns(string c, string s, string t) { return null; }
+      public EvdeFen.Sql.SpInfo[] GetProcedures(string c, string s, string p) { return null; }
+      public EvdeFen.Sql.SpParameterInfo[] GetProcedureParameters(string c, string s, string p) { return null; }
+      public Asn1Codec.TypedList<string> ListConnectionPropertyNames() { return names; }
+      public string GetConnectionProperty(string name) { string v; return values.TryGetValue(name, out v) ? v : null; }
+      public void SetConnectionProperty(string name, string value) { if (!values.ContainsKey(name)) names.Add(name); values[name] = value; }
+      public EvdeFen.Sql.IFunctionResolver GetFunctionResolver() { return null; }
+      public void RegisterFunction(EvdeFen.Sql.IFunction function) { }
+      public EvdeFen.Sql.IFunction ResolveFunction(string name) { return null; }
+      public EvdeFen.Sql.ILogger GetLogger() { return null; }
+    }
+
+    [Fact]
+    public void DataAccessProxySendsResetToMariaDbAndAnswersItItselfForPostgreSql()
+    {
+      var statement = EvdeFen.Sql.SqlParser.Parse("RESET QUERY CACHE");
+      var maria = new dbops.RealDbDataAccessProxy();
+      maria.SetConnection(new SettingsConnection("MySql.Data.MySqlClient", "Server=127.0.0.1;Port=3306;Database=melmetro_test;User ID=melmetro;Password=melmetro-pw;"));
+      maria.Connect();
+      var pg = new dbops.RealDbDataAccessProxy();
+      pg.SetConnection(new SettingsConnection("Npgsql", "Host=127.0.0.1;Port=5432;Database=melmetro_test;UserName=melmetro;Password=melmetro-pw;"));
+      pg.Connect();
+      try
+      {
+        // MariaDB gets the statement: its answer is the server's own (the test user may not reload caches).
+        var refused = Assert.ThrowsAny<System.Exception>(() => maria.ExecuteQuery(new EvdeFen.Sql.SQLQuery(statement, 1), new EvdeFen.Sql.QueryParameterCollection(), 0));
+        Assert.Contains("RELOAD", refused.Message);
+        // PostgreSQL, which has no such statement, is not sent it: the proxy answers no rows changed.
+        var rs = pg.ExecuteQuery(new EvdeFen.Sql.SQLQuery(statement, 1), new EvdeFen.Sql.QueryParameterCollection(), 0);
+        Assert.IsType<dbops.RealDbUpdateResultSet>(rs);
+        Assert.Equal(0, rs.GetRowsAffected());
+      }
+      finally { maria.Disconnect(); pg.Disconnect(); }
+    }
+
+    /// <summary>The JSON functions run here, every other function on the source.</summary>
+    private class LocalJsonFunctions : EvdeFen.Sql.IFunctionResolver
+    {
+      public EvdeFen.Sql.IFunction ResolveFunction(string name) { return null; }
+      public EvdeFen.Sql.IFunction GetRegisteredFunction(string name) { return null; }
+      public void Register(EvdeFen.Sql.IFunction function) { }
+      public bool IsServerSideFunction(string source, string name) { return !name.StartsWith("JSON_", System.StringComparison.OrdinalIgnoreCase); }
+    }
+
+    [Fact]
+    public void FunctionAliasModifierAsksTheSourceOnlyForWhatItsLocalFunctionsNeed()
+    {
+      var options = new EvdeFen.Sql.DbOption(new EvdeFen.Sql.DbOptionBuilder());
+      var parser = EvdeFen.Sql.SqlParser.Parse("SELECT id, JSON_EXTRACT(doc, '$.a') AS a, UPPER(name) AS n, 5 AS five FROM people ORDER BY n");
+      Assert.True(new FunctionAliasModifier(parser, new LocalJsonFunctions(), options).Modify(parser));
+      // The local JSON function leaves the column it reads; the source's own function stays; the
+      // constant is left to this side; ORDER BY's alias becomes the function it names.
+      var columns = parser.GetStatement().GetColumns();
+      Assert.Equal(new[] { "id", "doc", "n" }, columns.Select(c => c.HasAlias() ? c.GetAlias() : c.GetColumnName()).ToArray());
+      Assert.IsType<EvdeFen.Sql.SqlFormulaColumn>(columns.Get(2));
+      Assert.Same(columns.Get(2), parser.GetSelect().GetOrderBy().Get(0).GetExpr());
+
+      // A select list left empty gets a constant column, so the query stays valid.
+      var only = EvdeFen.Sql.SqlParser.Parse("SELECT JSON_EXTRACT('{}', '$.a') AS a FROM people");
+      new FunctionAliasModifier(only, new LocalJsonFunctions(), options).Modify(only);
+      Assert.Equal("SELECT 1 AS COLUMN0 FROM people", only.GetStatement().ToSql());
     }
   }
 }

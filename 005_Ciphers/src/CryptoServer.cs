@@ -55,7 +55,7 @@ namespace Ciphers
         internal BerStream(byte[] buffer, int tag, BerStream parentStream)
         {
             state = new LockGate.LockState();
-            data = CryptoProviderBase.emptyBytes;
+            data = Asn1Codec.SessionBase.EmptyBytes;
             position = 0;
             state.Depth = 0;
             state.Limit = 0;
@@ -79,7 +79,7 @@ namespace Ciphers
         internal BerStream(byte[] buffer, int tag)
         {
             state = new LockGate.LockState();
-            data = CryptoProviderBase.emptyBytes;
+            data = Asn1Codec.SessionBase.EmptyBytes;
             position = 0;
             state.Depth = 0;
             state.Limit = 0;
@@ -101,7 +101,7 @@ namespace Ciphers
         internal BerStream(byte[] buffer)
         {
             state = new LockGate.LockState();
-            data = CryptoProviderBase.emptyBytes;
+            data = Asn1Codec.SessionBase.EmptyBytes;
             position = 0;
             state.Depth = 0;
             state.Limit = 0;
@@ -122,7 +122,7 @@ namespace Ciphers
         internal void Reset()
         {
             output = new ExecBuffer();
-            data = CryptoProviderBase.emptyBytes;
+            data = Asn1Codec.SessionBase.EmptyBytes;
             state.Total = 0;
             parent = null;
             position = 0;
@@ -715,7 +715,7 @@ namespace Ciphers
         internal BerStream()
         {
             state = new LockGate.LockState();
-            data = CryptoProviderBase.emptyBytes;
+            data = Asn1Codec.SessionBase.EmptyBytes;
             position = 0;
             state.Depth = 0;
             state.Limit = 0;
@@ -1278,11 +1278,11 @@ namespace Ciphers
                             {
                                 if ((reader.flags & Constructed) == Constructed)
                                 {
-                                    inner = EncodingUtilities.CopyClampedRange(reader.data, reader.position, index - reader.position);
+                                    inner = Asn1Codec.PemEncodingHelper.CopyRange(reader.data, reader.position, index - reader.position);
                                 }
                                 if (index + 2 < reader.length)
                                 {
-                                    rest = EncodingUtilities.CopyClampedRange(reader.data, index + 2, reader.length - index - 2);
+                                    rest = Asn1Codec.PemEncodingHelper.CopyRange(reader.data, index + 2, reader.length - index - 2);
                                 }
                                 break;
                             }
@@ -1302,13 +1302,13 @@ namespace Ciphers
                         }
                         if ((reader.flags & Constructed) == Constructed)
                         {
-                            inner = EncodingUtilities.CopyClampedRange(reader.data, reader.position, contentSize);
+                            inner = Asn1Codec.PemEncodingHelper.CopyRange(reader.data, reader.position, contentSize);
                         }
                         // Trailing bytes after this element are queued so that a sequence of
                         // top-level or sibling elements is checked one after another.
                         if (reader.position + contentSize < reader.length)
                         {
-                            rest = EncodingUtilities.CopyClampedRange(reader.data, reader.position + contentSize, reader.length - reader.position - contentSize);
+                            rest = Asn1Codec.PemEncodingHelper.CopyRange(reader.data, reader.position + contentSize, reader.length - reader.position - contentSize);
                         }
                     }
                     if (inner != null)

@@ -248,7 +248,7 @@ namespace SqlFunctions
                 // commandFlags holds; 2 from GetColumns becomes 6.
                 var datareader = dbRetriever.ExecuteReader(query, (CommandBehavior)(commandFlags | 4), parameters);
 
-                return new DataReaderResultSet(datareader, -1, (DataAccessBase3)null);
+                return new DataReaderResultSet(datareader, -1, (dbops.RealDbDataAccess)null);
             }
             catch (Exception e)
             {
@@ -330,7 +330,7 @@ namespace SqlFunctions
             // quoting GetColumns uses.
             if (this.cacheAccess != null && this.cacheAccess.GetDriver() != null)
             {
-                quoted = this.cacheAccess.GetDriver().E(input);
+                quoted = this.cacheAccess.GetDriver().QuoteName(input);
             }
             else
             {
@@ -344,7 +344,7 @@ namespace SqlFunctions
             string suffix;
             if (this.cacheAccess != null && this.cacheAccess.GetDriver() != null)
             {
-                suffix = this.cacheAccess.GetDriver().y(flag, i, j, k, l);
+                suffix = this.cacheAccess.GetDriver().GetNativeType(flag, i, j, k, l);
             }
             else
             {

@@ -5,19 +5,19 @@ namespace SqlFunctions {
 	class ReaderFactory {
 		public static Binding CreateReader() {
 			// Builds an open result set over a new, empty in-memory table.
-			AttributeItem memoryDataTable = new AttributeItem();
-			RssItem memoryResultSet = new RssItem(memoryDataTable);
+			Asn1Codec.FeedElement memoryDataTable = new Asn1Codec.FeedElement();
+			Binding memoryResultSet = new Asn1Codec.AttributeItem(memoryDataTable);
 			memoryResultSet.SetOpen(true);
 			Binding oresult = memoryResultSet;
 			return oresult;
 		}
 		public static Binding WrapReader(Binding original) {
-			AttributeItem dt = new AttributeItem();
-			// The original must be an RssItem; its record is copied into a new table, so the
+			Asn1Codec.FeedElement dt = new Asn1Codec.FeedElement();
+			// The original must be an Asn1Codec.AttributeItem; its record is copied into a new table, so the
 			// wrapper does not share the source's table.
-			AttributeItem msrc = ((RssItem)original).GetRecord();
+			Asn1Codec.FeedElement msrc = ((Asn1Codec.AttributeItem)original).GetNode();
 			dt.CopyFrom(msrc, true);
-			RssItem mrs = new RssItem(dt);
+			Binding mrs = new Asn1Codec.AttributeItem(dt);
 			mrs.SetOpen(true);
 			Binding oresult = mrs;
 			return oresult;
@@ -248,7 +248,7 @@ namespace SqlFunctions {
 					String schema = table.GetSchema();
 					String name = table.GetName();
 
-					this.ParameterCache = Context.GetProcedureParameters(catalogName, schema, name);
+					this.ParameterCache = Context.GetProcedureParameterSet(catalogName, schema, name);
 				}
 				catch (Exception ex) {
 					throw new NamedException("StoredProcedureStatement", ErrorFormatter.GetMessage(ex));
@@ -271,7 +271,7 @@ namespace SqlFunctions {
 
 		protected internal override void OnPrepare() {
 			// Read-only mode rejects any statement that is not a SELECT before it is prepared.
-			if (Context.GetBooleanProperty("readonly", false) && !Context.IsSelectStatement()) {
+			if (Context.GetBooleanProperty("readonly", false) && !Context.ShouldParseSql()) {
 				throw ErrorFactory.Create("ExecuteException", "The read-only data source supports only SELECT queries.", new object[0]);
 			}
 		}
