@@ -68,7 +68,7 @@ public class MetadataConnection : ProxyIDataAccess, IQueryEvaluation
   public IQueryEvaluationResult CanExecute(SQLQuery statement)
   {
     // Every statement is reported as partially executable, whatever it contains.
-    return new QueryResultEvaluation(ResultInfo.Partial);
+    return new SqlFunctions.QueryEvaluationResult(ResultInfo.Partial);
   }
 
   /// <summary>
