@@ -39,6 +39,9 @@ namespace EvdeFen.Sql
 		protected string[] f;
 		protected global::Asn1Codec.TypedList<string> dgi;
 		protected QueryParameterCollection J;
+		// A table-renaming modifier's name flags (dgk) and default catalog (P).
+		protected int dgk;
+		protected string P;
 		private bool _changed;
 
 		protected SqlModifier()
