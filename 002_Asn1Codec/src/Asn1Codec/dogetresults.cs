@@ -571,7 +571,7 @@ namespace Asn1Codec
 		{
 			SqlCacheManager cache = state.Connection.GetSchemaCache() as SqlCacheManager;
 			if (cache != null && cache.cacheAccess != null) {
-				return MessageFormatter2.ConcatValues<object, object, object>(cache.cacheAccess.GetQueryConnection().GetParameterPrefix(), "p", (object)index, 'Ǐ', 'ǆ');
+				return MessageFormatter2.ConcatValues<object, object, object>(cache.cacheAccess.GetConnection().GetParameterPrefix(), "p", (object)index, 'Ǐ', 'ǆ');
 			}
 			// Without a cache access object the name falls back to the "@" prefix, for example
 			// "@p2" for index 2.
