@@ -224,7 +224,7 @@ namespace Asn1Codec {
     /// <param name="dataSchemaUtil">the formula factory</param>
     /// <param name="stmt">statement</param>
     /// <returns>select columns</returns>
-    public string BuildSelectColumnList(FormulaFactory dataSchemaUtil, SqlStatement stmt) {
+    internal string BuildSelectColumnList(FormulaFactory dataSchemaUtil, SqlStatement stmt) {
       TextBuilder sb = new TextBuilder();
 
       if(stmt is SqlSelectStatement && stmt.GetColumns() != null) {
