@@ -14,7 +14,7 @@ using MelmeTro;
  */
 namespace Asn1Codec
 {
-  public class SqlCacheManager
+  public partial class SqlCacheManager
   {
     public TypedList<string> GetPendingKeys()
     {
