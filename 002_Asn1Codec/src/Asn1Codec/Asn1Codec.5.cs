@@ -592,7 +592,7 @@ namespace Asn1Codec {
               return (fnResult);
             }
 
-            propValue = C.Y(fnResult);
+            propValue = WriteState.Y(fnResult);
           }
           catch (System.Exception ex)
           {
@@ -632,23 +632,23 @@ namespace Asn1Codec {
                 case DataTypeDateTime:
                   if (StringUtil.rg(info.GetExtraInfo("useIndependentTime"), false))
                   {
-                    result = e.Y((FlexDate)C.l(propValue, dataType, productTimeZoneID, false));
+                    result = ReadState.Y((FlexDate)WriteState.l(propValue, dataType, productTimeZoneID, false));
                   }
                   else
                   {
-                    result = e.Y((FlexDate)C.l(propValue, dataType, productTimeZoneID));
+                    result = ReadState.Y((FlexDate)WriteState.l(propValue, dataType, productTimeZoneID));
                   }
                   break;
 
                 case DataTypeDate:
-                  result = e.l((FlexDate)C.l(propValue, dataType, productTimeZoneID), "yyyy-MM-dd");
+                  result = ReadState.l((FlexDate)WriteState.l(propValue, dataType, productTimeZoneID), "yyyy-MM-dd");
                   break;
 
                 case DataTypeTime:
-                  FlexDate timeValue = (FlexDate)C.l(propValue, dataType, productTimeZoneID);
+                  FlexDate timeValue = (FlexDate)WriteState.l(propValue, dataType, productTimeZoneID);
                   // Milliseconds are shown only when GetDayOfWeek on the parsed value is greater
                   // than 0.
-                  result = e.l(timeValue, timeValue.GetDayOfWeek() > 0 ? "HH:mm:ss.fff" : "HH:mm:ss");
+                  result = ReadState.l(timeValue, timeValue.GetDayOfWeek() > 0 ? "HH:mm:ss.fff" : "HH:mm:ss");
                   break;
 
                 case DataTypeBinary:
@@ -656,7 +656,7 @@ namespace Asn1Codec {
                   break;
 
                 default:
-                  result = e.Y(C.l(propValue, dataType, productTimeZoneID));
+                  result = ReadState.Y(WriteState.l(propValue, dataType, productTimeZoneID));
                   break;
               }
               return result;
@@ -692,15 +692,15 @@ namespace Asn1Codec {
               }
               if (useIndependentTime)
               {
-                return C.l(propValue, dataType, productTimeZoneID, false);
+                return WriteState.l(propValue, dataType, productTimeZoneID, false);
               }
               if ((dataType == DataTypeDate) || (dataType == DataTypeDateTime) || (dataType == DataTypeTime))
               {
-                return C.l(propValue, dataType, productTimeZoneID);
+                return WriteState.l(propValue, dataType, productTimeZoneID);
               }
             }
           }
-          return C.l(propValue, targetType, productTimeZoneID);
+          return WriteState.l(propValue, targetType, productTimeZoneID);
         }
         catch (System.Exception ex)
         {
