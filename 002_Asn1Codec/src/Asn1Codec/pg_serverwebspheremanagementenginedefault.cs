@@ -532,6 +532,20 @@ namespace Asn1Codec {
 		private BlockMacComputer.LookupTable lookupTable;
 
 		/// <summary>
+		/// The names are the keys of the table, which gives each its position.
+		/// </summary>
+		public ObjectNameComparer(System.Collections.Hashtable positions) : base(NamesOf(positions)) {
+			this.lookupTable = new BlockMacComputer.LookupTable();
+			this.lookupTable.Entries = positions;
+		}
+
+		private static string[] NamesOf(System.Collections.Hashtable positions) {
+			string[] names = new string[positions.Count];
+			positions.Keys.CopyTo(names, 0);
+			return names;
+		}
+
+		/// <summary>
 		/// Orders two object names by the positions stored for them in the lookup table.
 		/// </summary>
 		/// <param name="left">A string</param>

@@ -42,6 +42,8 @@ namespace EvdeFen.Sql
 		// A table-renaming modifier's name flags (dgk) and default catalog (P).
 		protected int dgk;
 		protected string P;
+		// The function resolver a column-rewriting modifier asks which functions the server runs.
+		protected IFunctionResolver i;
 		private bool _changed;
 
 		protected SqlModifier()
