@@ -611,7 +611,7 @@ namespace Asn1Codec {
         {
           if ((info.GetDataType() == DataTypeBinary) && (info.GetBinaryDataType() == BinaryDataTypeStream))
           {
-            BinaryDataHandler dsData = this.Options == null ? null : this.Options.J();
+            BinaryDataHandler dsData = this.Options == null ? null : this.Options.GetBinaryHandler();
 
             if (dsData != null)
             {

@@ -108,6 +108,11 @@ namespace Asn1Codec
         internal SqlParser                            OriginalParser     = null;
 
         /// <summary>
+        /// Defines the key query an update runs in place of the statement (UpdateCommandBase).
+        /// </summary>
+        internal SqlParser                            Parser2            = null;
+
+        /// <summary>
         /// Defines the pending count.
         /// </summary>
         internal int                                  PendingCount;
