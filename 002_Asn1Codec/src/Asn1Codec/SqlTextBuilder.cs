@@ -331,7 +331,7 @@ namespace Asn1Codec {
             else {
               buf.Append(columnName);
             }
-            buf.Append(" " + (column.GetOrder() == SqlOrderOp.ASC ? "ASC" : "DESC"));
+            buf.Append(" " + (column.GetOrder() == SortOrder.Asc ? "ASC" : "DESC"));
           }
         }
       }
