@@ -1997,7 +1997,7 @@ namespace Asn1Codec
 				bool flag2 = proto as TypedEnumerator<ReplicateTable> != null;
 				if (flag2)
 				{
-					(proto as TypedEnumerator<ReplicateTable>).Dispose();
+					((System.IDisposable)(proto as TypedEnumerator<ReplicateTable>)).Dispose();
 				}
 			}
 			Array diA = ConfigReader.Instance.GetConfigAsStringArray(DbOptions.ReplicationSkipTables);
@@ -2615,7 +2615,7 @@ namespace Asn1Codec
 				bool flag2 = obj as TypedEnumerator<ReplicateTable> != null;
 				if (flag2)
 				{
-					(obj as TypedEnumerator<ReplicateTable>).Dispose();
+					((System.IDisposable)(obj as TypedEnumerator<ReplicateTable>)).Dispose();
 				}
 			}
 			result = null;
