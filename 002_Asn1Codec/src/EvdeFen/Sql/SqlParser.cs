@@ -160,6 +160,15 @@ namespace EvdeFen.Sql
 			return _statement is SqlQueryStatement;
 		}
 
+		/// <summary>
+		/// Whether the text is a query (SELECT, or a UNION of them); text that does not parse is
+		/// not.
+		/// </summary>
+		public static bool IsSelect(string sql)
+		{
+			return Parse(sql).IsSelect();
+		}
+
 		public SqlQueryStatement GetSelect()
 		{
 			return _statement as SqlQueryStatement;
