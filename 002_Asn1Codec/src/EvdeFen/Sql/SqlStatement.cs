@@ -46,6 +46,24 @@ namespace EvdeFen.Sql
 			return _columns;
 		}
 
+		/// <summary>
+		/// The select-list columns that call the named function (names compare without case), of
+		/// the named table or, with none, of any.
+		/// </summary>
+		public SqlCollection<SqlColumn> GetColumns(string functionName, string tableName)
+		{
+			SqlCollection<SqlColumn> found = new SqlCollection<SqlColumn>();
+			foreach (SqlColumn column in _columns)
+			{
+				if (column is SqlFormulaColumn && string.Equals(column.GetColumnName(), functionName, StringComparison.OrdinalIgnoreCase)
+					&& (tableName == null || (column.GetTable() != null && string.Equals(column.GetTable().GetName(), tableName, StringComparison.OrdinalIgnoreCase))))
+				{
+					found.Add(column);
+				}
+			}
+			return found;
+		}
+
 		public void SetColumns(SqlCollection<SqlColumn> columns)
 		{
 			_columns = columns ?? new SqlCollection<SqlColumn>();
