@@ -2124,7 +2124,7 @@ namespace Asn1Codec {
             try {
                 ForwardingConnection forwarding = new ForwardingConnection(null);
                 forwarding.SetConnection(this);
-                connectItems = forwarding.K("sys_connect.rsd", true);
+                connectItems = forwarding.GetResultsWithInfo("sys_connect.rsd", true);
             }
             catch (MelmeTro.MIRORELException) {
                 connectItems = null;
