@@ -411,5 +411,31 @@ namespace MelmeTro.Tests
       seeded.NextBytes(ref b);
       Assert.NotEqual(a, b);
     }
+
+    [Fact]
+    public void Rc4ComponentEncryptsTheKnownVectorAndBack()
+    {
+      // CryptographyProviderService, the component over CipherBlock2048 (algorithm 6, RC4):
+      // its Text is the engine's key, KeyBin the input, HashUpdate encrypts, HashInit decrypts.
+      var rc4 = new kwo170n.CryptographyProviderService();
+      rc4.SetText(System.Text.Encoding.ASCII.GetBytes("Key"));
+      rc4.SetKeyBin(System.Text.Encoding.ASCII.GetBytes("Plaintext"));
+      rc4.HashUpdate();
+      byte[] cipher = rc4.Output();
+      Assert.Equal(new byte[] { 0xBB, 0xF3, 0x16, 0xE8, 0xD9, 0x40, 0xAF, 0x0A, 0xD3 }, cipher);
+      rc4.SetKeyBin(cipher);
+      rc4.HashInit();
+      Assert.Equal("Plaintext", System.Text.Encoding.ASCII.GetString(rc4.Output()));
+    }
+
+    [Fact]
+    public void Rc4ComponentRefusesAnUnknownModeName()
+    {
+      var rc4 = new kwo170n.CryptographyProviderService();
+      var e = Assert.Throws<Asn1Codec.CryptoWrapperException>(() => rc4.SetModeString("XYZ"));
+      Assert.Equal("The Enum string value 'XYZ' is invalid.", e.Message);
+      rc4.SetModeString("OFB");
+      Assert.Equal("OFB", rc4.ModeString());
+    }
   }
 }

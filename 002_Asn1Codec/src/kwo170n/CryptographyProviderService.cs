@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Runtime.InteropServices;
+using Asn1Codec;
 
 namespace kwo170n
 {
@@ -11,7 +12,7 @@ namespace kwo170n
     /// Same wrapper as CryptographyProvider, built on RZX. The listener is held in a plain field,
     /// and there are no block transform methods.
     /// </summary>
-    internal class CryptographyProviderService : FEF, FnT, IDisposable
+    internal class CryptographyProviderService : FEF, IBlockCipher2, IDisposable
     {
         #region Fields & Properties
 
@@ -29,7 +30,7 @@ namespace kwo170n
         public const int PaddingANSIX923=3;
         public const int PaddingISO10126=4;
 
-        private RZX engine=null;
+        private CipherBlock2048 engine=null;
         /// <summary>
         /// Null means progress callbacks are silently dropped.
         /// </summary>
@@ -55,20 +56,20 @@ namespace kwo170n
             {
                 // If this constructor throws, engine stays null, and every later call throws
                 // NullReferenceException.
-                engine=new RZX(this, this);
+                engine=new CipherBlock2048(this, this);
 
-                engine.J(ModeCBC);
-                engine.r("");
-                engine.P(new byte[0]);
-                engine.K(new byte[0]);
-                engine.H(new byte[0]);
-                engine.Hb("");
-                engine.L("");
-                engine.HH(false);
-                engine.a(PaddingPKCS7);
-                engine.HK(false);
+                engine.SetCipherMode(ModeCBC);
+                engine.ParseInteger("");
+                engine.SetKeyMaterial(new byte[0]);
+                engine.SetResult(new byte[0]);
+                engine.SetKey(new byte[0]);
+                engine.SetSalt("");
+                engine.QueryProperty("");
+                engine.SetOverwrite(false);
+                engine.SetPaddingIndex(PaddingPKCS7);
+                engine.SetBufferedMode(false);
             }
-            catch (RjR)
+            catch (OpmlException)
             {
             }
         }
@@ -107,12 +108,12 @@ namespace kwo170n
         /// </summary>
         public int Mode()
         {
-            int m=engine.f();
+            int m=engine.ThrowPendingErrors();
             return m;
         }
 
         /// <summary>
-        /// Mode 6 and other unknown codes raise RjR, which is rethrown as FpO.
+        /// Mode 6 and other unknown codes raise OpmlException, which is rethrown as CryptoWrapperException.
         /// </summary>
         public string ModeString()
         {
@@ -129,19 +130,19 @@ namespace kwo170n
                     case ModeCTS: return "CTS";
                     case Mode8OFB: return "8OFB";
                     case Mode8CFB: return "8CFB";
-                    default: throw new RjR("The Enum value '" + m + "' is invalid.");
+                    default: throw new OpmlException("The Enum value '" + m + "' is invalid.");
                 }
             }
-            catch(RjR e) { throw new FpO(e); }
+            catch(OpmlException e) { throw new CryptoWrapperException(e); }
         }
 
         public void SetMode(int value)
         {
             try
             {
-                engine.J(value);
+                engine.SetCipherMode(value);
             }
-            catch(RjR e) { throw new FpO(e); }
+            catch(OpmlException e) { throw new CryptoWrapperException(e); }
         }
 
         /// <summary>
@@ -153,7 +154,7 @@ namespace kwo170n
             try
             {
                 if (value==null)
-                    throw new RjR("The Enum string value can't be null.");
+                    throw new OpmlException("The Enum string value can't be null.");
 
                 // Only a string result is looked up. Anything else leads to the invalid-value
                 // error.
@@ -190,9 +191,9 @@ namespace kwo170n
                     }
                 }
 
-                throw new RjR("The Enum string value '" + value + "' is invalid.");
+                throw new OpmlException("The Enum string value '" + value + "' is invalid.");
             }
-            catch (RjR e) { throw new FpO(e); }
+            catch (OpmlException e) { throw new CryptoWrapperException(e); }
         }
         #endregion   
 
@@ -200,7 +201,7 @@ namespace kwo170n
 
         public string Key()
         {
-            string m=engine.pJ() as string;
+            string m=engine.GetTimeout2() as string;
             return m;
         }
 
@@ -208,9 +209,9 @@ namespace kwo170n
         {
             try
             {
-                engine.r(value);
+                engine.ParseInteger(value);
             }
-            catch(RjR e) { throw new FpO(e); }
+            catch(OpmlException e) { throw new CryptoWrapperException(e); }
         }
 
         /// <summary>
@@ -219,7 +220,7 @@ namespace kwo170n
         /// </summary>
         public byte[] KeyBin()
         {
-            object val=engine.pC();
+            object val=engine.GetKeyMaterial();
             return val as byte[];
         }
 
@@ -227,9 +228,9 @@ namespace kwo170n
         {
             try
             {
-                engine.P(value);
+                engine.SetKeyMaterial(value);
             }
-            catch(RjR e) { throw new FpO(e); }
+            catch(OpmlException e) { throw new CryptoWrapperException(e); }
         }
 
         /// <summary>
@@ -239,21 +240,21 @@ namespace kwo170n
         {
             try
             {
-                engine.P(Rjk.S(value, offset, len));
+                engine.SetKeyMaterial(Rjk.S(value, offset, len));
             }
-            catch(RjR e) { throw new FpO(e); }
+            catch(OpmlException e) { throw new CryptoWrapperException(e); }
         }
 
         /// <summary>
-        /// Converted by Rij.T using engine.bl(), then stored as the binary key.
+        /// Converted by Rij.T using engine.GetCharset(), then stored as the binary key.
         /// </summary>
         public void SetKeyString(string value)
         {
             try
             {
-                engine.P(Rij.T(value, engine.bl()));
+                engine.SetKeyMaterial(TextBytes.GetBytes(value, engine.GetCharset()));
             }
-            catch(RjR e) { throw new FpO(e); }
+            catch(OpmlException e) { throw new CryptoWrapperException(e); }
         }
 
         #endregion  
@@ -265,7 +266,7 @@ namespace kwo170n
         /// </summary>
         public byte[] IV()
         {
-            object val=engine.r();
+            object val=engine.GetResult();
             return val as byte[];
         }
 
@@ -273,27 +274,27 @@ namespace kwo170n
         {
             try
             {
-                engine.K(value);
+                engine.SetResult(value);
             }
-            catch(RjR e) { throw new FpO(e); }
+            catch(OpmlException e) { throw new CryptoWrapperException(e); }
         }
 
         public void SetIVat(byte[] value, int offset, int len)
         {
             try
             {
-                engine.K(Rjk.S(value, offset, len));
+                engine.SetResult(Rjk.S(value, offset, len));
             }
-            catch(RjR e) { throw new FpO(e); }
+            catch(OpmlException e) { throw new CryptoWrapperException(e); }
         }
 
         public void SetIVString(string value)
         {
             try
             {
-                engine.K(Rij.T(value, engine.bl()));
+                engine.SetResult(TextBytes.GetBytes(value, engine.GetCharset()));
             }
-            catch(RjR e) { throw new FpO(e); }
+            catch(OpmlException e) { throw new CryptoWrapperException(e); }
         }
 
         #endregion  
@@ -305,7 +306,7 @@ namespace kwo170n
         /// </summary>
         public byte[] Text()
         {
-            object val=engine.C();
+            object val=engine.GetKey();
             return (byte[])val;
         }
 
@@ -313,27 +314,27 @@ namespace kwo170n
         {
             try
             {
-                engine.H(value);
+                engine.SetKey(value);
             }
-            catch(RjR e) { throw new FpO(e); }
+            catch(OpmlException e) { throw new CryptoWrapperException(e); }
         }
 
         public void SetTextAt(byte[] value, int offset, int len)
         {
             try
             {
-                engine.H(Rjk.S(value, offset, len));
+                engine.SetKey(Rjk.S(value, offset, len));
             }
-            catch(RjR e) { throw new FpO(e); }
+            catch(OpmlException e) { throw new CryptoWrapperException(e); }
         }
 
         public void SetTextString(string value)
         {
             try
             {
-                engine.H(Rij.T(value, engine.bl()));
+                engine.SetKey(TextBytes.GetBytes(value, engine.GetCharset()));
             }
-            catch(RjR e) { throw new FpO(e); }
+            catch(OpmlException e) { throw new CryptoWrapperException(e); }
         }
 
         /// <summary>
@@ -341,7 +342,7 @@ namespace kwo170n
         /// </summary>
         public string TextString()
         {
-            object val=engine.Yf();
+            object val=engine.GetSalt();
             return val as string;
         }
 
@@ -349,9 +350,9 @@ namespace kwo170n
         {
             try
             {
-                engine.Hb(value);
+                engine.SetSalt(value);
             }
-            catch(RjR e) { throw new FpO(e); }
+            catch(OpmlException e) { throw new CryptoWrapperException(e); }
         }
 
         #endregion
@@ -360,7 +361,7 @@ namespace kwo170n
 
         public string PreviousTextString()
         {
-            object val=engine.pf();
+            object val=engine.GetOutputFileName();
             return val as string;
         }
 
@@ -368,9 +369,9 @@ namespace kwo170n
         {
             try
             {
-                engine.L(value);
+                engine.QueryProperty(value);
             }
-            catch(RjR e) { throw new FpO(e); }
+            catch(OpmlException e) { throw new CryptoWrapperException(e); }
         }
 
         #endregion  
@@ -382,7 +383,7 @@ namespace kwo170n
         /// </summary>
         public byte[] Output()
         {
-            object val=engine.pH();
+            object val=engine.GetIvBytes();
             return val as byte[];
         }
 
@@ -392,16 +393,16 @@ namespace kwo170n
 
         public bool Committed()
         {
-            return engine.Yr();
+            return engine.GetOverwrite();
         }
 
         public void SetCommitted(bool value)
         {
             try
             {
-                engine.HH(value);
+                engine.SetOverwrite(value);
             }
-            catch(RjR e) { throw new FpO(e); }
+            catch(OpmlException e) { throw new CryptoWrapperException(e); }
         }
 
         #endregion        
@@ -410,12 +411,12 @@ namespace kwo170n
 
         public int Padding()
         {
-            int m=engine.Q();
+            int m=engine.GetPaddingIndex();
             return m;
         }
 
         /// <summary>
-        /// An unknown code raises RjR, which is rethrown as FpO.
+        /// An unknown code raises OpmlException, which is rethrown as CryptoWrapperException.
         /// </summary>
         public string PaddingString()
         {
@@ -430,31 +431,31 @@ namespace kwo170n
                     case PaddingNone: return "NONE";
                     case PaddingANSIX923: return "ANSIX923";
                     case PaddingISO10126: return "ISO10126";
-                    default: throw new RjR("The Enum value '" + m + "' is invalid.");
+                    default: throw new OpmlException("The Enum value '" + m + "' is invalid.");
                 }
             }
-            catch(RjR e) { throw new FpO(e); }
+            catch(OpmlException e) { throw new CryptoWrapperException(e); }
         }
 
         public void SetPadding(int value)
         {
             try
             {
-                engine.a(value);
+                engine.SetPaddingIndex(value);
             }
-            catch(RjR e) { throw new FpO(e); }
+            catch(OpmlException e) { throw new CryptoWrapperException(e); }
         }
 
         /// <summary>
         /// Tries each padding name through FRC.F in turn. The first match sets the padding, and no
-        /// match ends in FpO.
+        /// match ends in CryptoWrapperException.
         /// </summary>
         public void SetPaddingString(string value)
         {
             try
             {
                 if (value==null)
-                    throw new RjR("The Enum string value can't be null.");
+                    throw new OpmlException("The Enum string value can't be null.");
 
                 object svalue=EdE.F<string>(value, 620, 'ɑ');
 
@@ -467,9 +468,9 @@ namespace kwo170n
                     else if (FRC.F<string, string>((string)svalue, "ISO10126", 1021, 964)) { SetPadding(PaddingISO10126); return; }
                 }
 
-                throw new RjR("The Enum string value '" + value + "' is invalid.");
+                throw new OpmlException("The Enum string value '" + value + "' is invalid.");
             }
-            catch(RjR e) { throw new FpO(e); }
+            catch(OpmlException e) { throw new CryptoWrapperException(e); }
         }
 
         #endregion
@@ -478,7 +479,7 @@ namespace kwo170n
 
         public bool ZeroizeOnDispose()
         {
-            bool val=engine.pZ();
+            bool val=engine.GetBufferedMode();
             return val;
         }
 
@@ -486,9 +487,9 @@ namespace kwo170n
         {
             try
             {
-                engine.HK(value);
+                engine.SetBufferedMode(value);
             }
-            catch(RjR e) { throw new FpO(e); }
+            catch(OpmlException e) { throw new CryptoWrapperException(e); }
         }
 
         #endregion        
@@ -497,7 +498,7 @@ namespace kwo170n
         #region Hashing / HMAC
 
         /// <summary>
-        /// Only RjR is wrapped. A result that is not a string gives null.
+        /// Only OpmlException is wrapped. A result that is not a string gives null.
         /// </summary>
         public string HMAC(string param)
         {
@@ -505,9 +506,9 @@ namespace kwo170n
 
             try
             {
-                val = engine.m(param);
+                val = ((SessionBase)engine).QueryProperty(param);
             }
-            catch(RjR e) { throw new FpO(e); }
+            catch(OpmlException e) { throw new CryptoWrapperException(e); }
 
             return val as string;
         }
@@ -518,27 +519,27 @@ namespace kwo170n
         {
             try
             {
-                engine.dZ();
+                engine.DecryptStream();
             }
-            catch(RjR e) { throw new FpO(e); }
+            catch(OpmlException e) { throw new CryptoWrapperException(e); }
         }
 
         public void HashUpdate()
         {
             try
             {
-                engine.dQ();
+                engine.EncryptStream();
             }
-            catch(RjR e) { throw new FpO(e); }
+            catch(OpmlException e) { throw new CryptoWrapperException(e); }
         }
 
         public void HashFinal()
         {
             try
             {
-                engine.Fb();
+                engine.ResetSession();
             }
-            catch(RjR e) { throw new FpO(e); }
+            catch(OpmlException e) { throw new CryptoWrapperException(e); }
         }
 
         #endregion        
@@ -554,9 +555,9 @@ namespace kwo170n
         {
             try
             {
-                engine.Hi((RdX)stream);
+                engine.SetInputStream((StreamAdapter)stream);
             }
-            catch(RjR e) { throw new FpO(e); }
+            catch(OpmlException e) { throw new CryptoWrapperException(e); }
         }
 
         /// <summary>
@@ -566,9 +567,9 @@ namespace kwo170n
         {
             try
             {
-                engine.HD((RdX)stream);
+                engine.SetOutputStreamTarget((StreamAdapter)stream);
             }
-            catch(RjR e) { throw new FpO(e); }
+            catch(OpmlException e) { throw new CryptoWrapperException(e); }
         }
 
         #endregion        
@@ -577,12 +578,12 @@ namespace kwo170n
         /// <summary>
         /// Forwarded only when a listener is attached.
         /// </summary>
-        public virtual void pU(int progress, string msg)
+        public virtual void NotifyStatus(int progress, string msg)
         {
             if (this.events!=null) { this.events.oV(progress, msg); }
         }
 
-        public virtual void pW(long progress, int pct)
+        public virtual void NotifyProgress(long progress, int pct)
         {
             if (this.events!=null) { this.events.oz(progress, pct); }
         }
@@ -627,7 +628,7 @@ namespace kwo170n
         {
             internal EF Source;
             internal bool Raised;
-            internal CX Context;
+            internal XmlNamespaceDeclaration Context;
         }
         #endregion
 	}
