@@ -548,7 +548,7 @@ namespace kwo170n
         #region Data Transfer / Streaming
 
         /// <summary>
-        /// The stream must be an RdX. Any other type throws InvalidCastException, which is not
+        /// The stream is converted to a StreamAdapter (a new adapter over it), which is not
         /// wrapped.
         /// </summary>
         public void TransferTo(Stream stream)
@@ -561,7 +561,7 @@ namespace kwo170n
         }
 
         /// <summary>
-        /// Same RdX requirement as TransferTo.
+        /// Converted like TransferTo.
         /// </summary>
         public void TransferFrom(Stream stream)
         {

@@ -8,7 +8,7 @@ namespace kwo170n
         internal sealed class M {
             // Fields
             internal ZC u;
-            internal vj t;
+            internal Asn1Codec.PathNode2 t;
         }
     }
 }

@@ -10,9 +10,9 @@ namespace kwo170n
 
 			internal string Name;
 
-			internal nkH Node;
+			internal Asn1Codec.FormatParser Node;
 
-			internal vj Data;
+			internal Asn1Codec.PathNode2 Data;
 
 			internal bool Enabled;
 		}
