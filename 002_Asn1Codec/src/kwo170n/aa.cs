@@ -22,7 +22,7 @@ namespace kwo170n
 
 			internal RpE K;
 
-			internal Rpg F;
+			internal Asn1Codec.JsonTreeReader F;
 		}
 	}
 }
