@@ -437,5 +437,16 @@ namespace MelmeTro.Tests
       rc4.SetModeString("OFB");
       Assert.Equal("OFB", rc4.ModeString());
     }
+
+    [Fact]
+    public void Rc4ComponentReadsPaddingNamesInAnyCase()
+    {
+      var rc4 = new kwo170n.CryptographyProviderService();
+      rc4.SetPaddingString("zeros");
+      Assert.Equal(kwo170n.CryptographyProviderService.PaddingZeros, rc4.Padding());
+      Assert.Equal("ZEROS", rc4.PaddingString());
+      var e = Assert.Throws<Asn1Codec.CryptoWrapperException>(() => rc4.SetPaddingString(null));
+      Assert.Equal("The Enum string value can't be null.", e.Message);
+    }
   }
 }
