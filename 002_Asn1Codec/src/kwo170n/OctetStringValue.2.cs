@@ -6,17 +6,17 @@ namespace kwo170n
         internal struct StateRecord {
             internal bool Flag;
             internal string Name;
-            internal iL Info;
-            internal nkH First;
+            internal Asn1Codec.ConnectionSettings7 Info;
+            internal Asn1Codec.FormatParser First;
             internal string Key;
             internal string Label;
-            internal nkH Second;
-            internal nkH Third;
-            internal nkH Fourth;
-            internal nkH Fifth;
-            internal Za Begin;
-            internal Za Finish;
-            internal ZQ Options;
+            internal Asn1Codec.FormatParser Second;
+            internal Asn1Codec.FormatParser Third;
+            internal Asn1Codec.FormatParser Fourth;
+            internal Asn1Codec.FormatParser Fifth;
+            internal Asn1Codec.ContextAction Begin;
+            internal Asn1Codec.ContextAction Finish;
+            internal Asn1Codec.ErrorHandler Options;
         }
 	}
 }
