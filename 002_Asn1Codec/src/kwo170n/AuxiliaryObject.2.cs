@@ -7,7 +7,7 @@ namespace kwo170n
             internal byte SecondByte;
             internal bool Flag;
             internal int Count;
-            internal RiL Source;
+            internal Asn1Codec.PacketSink Source;
             internal EntryState() {
             }
         }

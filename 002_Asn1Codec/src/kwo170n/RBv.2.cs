@@ -40,7 +40,7 @@ namespace kwo170n
 
          internal bool w;
 
-         internal EQF j;
+         internal Asn1Codec.XmlDocumentBuilder j;
 
          internal EQk o;
 
