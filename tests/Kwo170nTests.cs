@@ -448,5 +448,18 @@ namespace MelmeTro.Tests
       var e = Assert.Throws<Asn1Codec.CryptoWrapperException>(() => rc4.SetPaddingString(null));
       Assert.Equal("The Enum string value can't be null.", e.Message);
     }
+
+    [Fact]
+    public void Rc4ComponentEncryptsFromAStreamToAStream()
+    {
+      // TransferTo gives the input stream, TransferFrom the output stream: the same RC4 vector.
+      var rc4 = new kwo170n.CryptographyProviderService();
+      rc4.SetText(System.Text.Encoding.ASCII.GetBytes("Key"));
+      var output = new System.IO.MemoryStream();
+      rc4.TransferTo(new System.IO.MemoryStream(System.Text.Encoding.ASCII.GetBytes("Plaintext")));
+      rc4.TransferFrom(output);
+      rc4.HashUpdate();
+      Assert.Equal(new byte[] { 0xBB, 0xF3, 0x16, 0xE8, 0xD9, 0x40, 0xAF, 0x0A, 0xD3 }, output.ToArray());
+    }
   }
 }
