@@ -9,7 +9,7 @@ namespace kwo170n
     #region CLASS - CryptographyProviderService
 
     /// <summary>
-    /// Same wrapper as CryptographyProvider, built on RZX. The listener is held in a plain field,
+    /// Same wrapper as CryptographyProvider, built on CipherBlock2048 (RC4). The listener is held in a plain field,
     /// and there are no block transform methods.
     /// </summary>
     internal class CryptographyProviderService : FEF, IBlockCipher2, IDisposable
@@ -246,7 +246,7 @@ namespace kwo170n
         }
 
         /// <summary>
-        /// Converted by Rij.T using engine.GetCharset(), then stored as the binary key.
+        /// Converted by TextBytes.GetBytes in engine.GetCharset(), then stored as the binary key.
         /// </summary>
         public void SetKeyString(string value)
         {
