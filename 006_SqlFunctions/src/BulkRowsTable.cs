@@ -63,11 +63,11 @@ namespace SqlFunctions
                             obj = (string)result.GetValue(ei, 16);
                             if (null == obj)
                             {
-                                temp.SetEntry("null:" + dn, "");
+                                temp.SetPrefixedString("null:" + dn, "");
                             }
                             else
                             {
-                                temp.SetValue(dn, obj);
+                                temp.SetStringField(dn, obj);
                             }
                         }
                         catch (ColumnNotFoundException)
