@@ -27,7 +27,7 @@ namespace SqlFunctions {
 
 		protected internal QueryParameterCollection parameters;
 
-		internal Definition cachedDefinition;
+		internal MelmeTro.MIRORELOperation cachedDefinition;
 
 		protected internal int pageNumber;
 
@@ -95,7 +95,7 @@ namespace SqlFunctions {
 			this.cachedDefinition = null;
 			bool found = MySqlDbOptions.typeAliasMap != null && MySqlDbOptions.typeAliasMap.ContainsKey(this.target);
 			if (found) {
-				this.cachedDefinition = (Definition)LockHelper.B(MySqlDbOptions.typeAliasMap.Get((string)this.target));
+				this.cachedDefinition = (MelmeTro.MIRORELOperation)LockHelper.CreateInstance(MySqlDbOptions.typeAliasMap.Get((string)this.target));
 			}
 		}
 
