@@ -230,7 +230,7 @@ namespace SqlFunctions {
 				// ended as failed here, with the raw results returned.
 				System.Action<EvdeFen.Sql.IResultSet> onResult = new System.Action<EvdeFen.Sql.IResultSet>(callbacks.HandleResultSet);
 				System.Action<bool> onComplete = new System.Action<bool>(callbacks.HandleCompletion);
-				return new ProxyResultSet(results, onResult, onComplete);
+				return new Asn1Codec.ProxyResultSet(results, onResult, onComplete);
 			}
 			catch (System.Exception)
 			{
