@@ -812,5 +812,25 @@ namespace MelmeTro.Tests
       string b64 = text.Replace('-', '+').Replace('_', '/');
       return Convert.FromBase64String(b64 + new string('=', (4 - b64.Length % 4) % 4));
     }
+
+    [Fact]
+    public void JweComponentEncryptsAndDecryptsWithADirectKey()
+    {
+      // JoseCryptoContext, the public JWE component over JweWriter: "dir" with A256GCM, the
+      // token it writes decrypts back through a second component.
+      byte[] key = Enumerable.Range(1, 32).Select(i => (byte)i).ToArray();
+      var encrypter = new Asn1Codec.JoseCryptoContext();
+      encrypter.SetKeyAlgorithmType(6);
+      encrypter.SetEncryptionAlgorithmType(5);
+      encrypter.SetRawBytesTwo(key);
+      encrypter.SetRawBytesOne(System.Text.Encoding.UTF8.GetBytes("component payload"));
+      encrypter.ResetRawTwo();
+      byte[] token = encrypter.GetRawBytesThree();
+      var decrypter = new Asn1Codec.JoseCryptoContext();
+      decrypter.SetRawBytesTwo(key);
+      decrypter.SetRawBytesOne(token);
+      decrypter.ResetRawOne();
+      Assert.Equal("component payload", System.Text.Encoding.UTF8.GetString(decrypter.GetRawBytesThree()));
+    }
   }
 }

@@ -12,7 +12,7 @@ namespace Asn1Codec
 	/// CryptoWrapperException, so callers only see the wrapper type. Most getters call the writer
 	/// directly and let its exceptions pass through unwrapped.
 	/// </summary>
-	public class JoseCryptoContext : CryptoContextBase, IDisposable
+	public partial class JoseCryptoContext : CryptoContextBase, IDisposable
 	{
 		void CryptoContextBase.OnError(int errorCode, string description) { this.OnKeyRecordChanged(errorCode, description); }
 		void CryptoContextBase.OnHeaderParam(string name, string value, int kind) { this.OnSignatureAdded(name, value, kind); }
@@ -1662,20 +1662,6 @@ namespace Asn1Codec
 			{
 				eventListener.OnWarning(name, value);
 			}
-		}
-
-		/// <summary>
-		/// Returns null unless check XOR key equals 102. Only after that test passes does it look
-		/// up the MAC address, and both arguments must really be strings for the casts to succeed.
-		/// </summary>
-		internal static string ResolveMacAddress<T0, T1>(T0 adapter, T1 address, short key, char check) where T0 : class where T1 : class
-		{
-			if (((check ^ key) - 102) != 0)
-			{
-				return null;
-			}
-			IEquatable<string> result = SystemIPHlpAPI.GetMacAddress((string)(object)adapter, (string)(object)address);
-			return result as string;
 		}
 
 		internal sealed class NativeHandleHolder

@@ -1,0 +1,16 @@
+using System.Collections.Generic;
+
+namespace Asn1Codec
+{
+	internal static partial class EnumCache
+	{
+		/// <summary>JoseCryptoContext's certificate store type names.</summary>
+		internal static Dictionary<string, int> TN;
+
+		/// <summary>JoseCryptoContext's content encryption algorithm names.</summary>
+		internal static Dictionary<string, int> lkc;
+
+		/// <summary>JoseCryptoContext's key encryption algorithm names.</summary>
+		internal static Dictionary<string, int> lkd;
+	}
+}
