@@ -832,5 +832,23 @@ namespace MelmeTro.Tests
       decrypter.ResetRawOne();
       Assert.Equal("component payload", System.Text.Encoding.UTF8.GetString(decrypter.GetRawBytesThree()));
     }
+
+    [Fact]
+    public void HashComponentGivesShaAndHmacDigests()
+    {
+      // HashAlgorithmWrapper, the public hash component over HashTransform: SHA-256 of the data,
+      // and HMAC-SHA256 with the key given, as raw bytes.
+      byte[] data = System.Text.Encoding.ASCII.GetBytes("The quick brown fox");
+      byte[] key = System.Text.Encoding.ASCII.GetBytes("secret key");
+      var hash = new Asn1Codec.HashAlgorithmWrapper();
+      hash.SetAlgorithmId(Asn1Codec.HashAlgorithmWrapper.Sha256);
+      hash.SetEnabled(false);
+      Assert.Equal(System.Security.Cryptography.SHA256.Create().ComputeHash(data), hash.ComputeHashOf(data, true));
+      var hmac = new Asn1Codec.HashAlgorithmWrapper();
+      hmac.SetAlgorithmId(Asn1Codec.HashAlgorithmWrapper.HmacSha256);
+      hmac.SetEnabled(false);
+      hmac.SetIv(key);
+      Assert.Equal(new System.Security.Cryptography.HMACSHA256(key).ComputeHash(data), hmac.ComputeHashOf(data, true));
+    }
   }
 }

@@ -3,7 +3,7 @@ namespace Asn1Codec
     /// <summary>
     /// An entity set from the schema. It stores only its EntityType attribute beyond the base data.
     /// </summary>
-    internal sealed class EntitySetInfo : SchemaElement
+    internal sealed partial class EntitySetInfo : SchemaElement
     {
         private string entityType = "";
 

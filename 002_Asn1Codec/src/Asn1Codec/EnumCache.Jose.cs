@@ -12,5 +12,8 @@ namespace Asn1Codec
 
 		/// <summary>JoseCryptoContext's key encryption algorithm names.</summary>
 		internal static Dictionary<string, int> lkd;
+
+		/// <summary>HashAlgorithmWrapper's hash algorithm names.</summary>
+		internal static Dictionary<string, int> lkb;
 	}
 }
