@@ -850,5 +850,29 @@ namespace MelmeTro.Tests
       hmac.SetIv(key);
       Assert.Equal(new System.Security.Cryptography.HMACSHA256(key).ComputeHash(data), hmac.ComputeHashOf(data, true));
     }
+
+    [Fact]
+    public void CipherComponentRunsTripleDesAsTheFrameworkDoes()
+    {
+      // SymmetricCipherWrapper, the public symmetric cipher component over the cipher stream
+      // processor, with 3DES (algorithm 8) in CBC with PKCS#7: the framework's ciphertext, and
+      // back. (Its member names are the code's own: the key goes in by SetDataBytes, the IV by
+      // SetKeyBytes, the input by SetIvBytes; FinishTransform encrypts, ResetState decrypts.)
+      byte[] key = Enumerable.Range(1, 24).Select(i => (byte)(i * 5)).ToArray();
+      byte[] iv = Enumerable.Range(9, 8).Select(i => (byte)i).ToArray();
+      byte[] plain = System.Text.Encoding.ASCII.GetBytes("eleven bytes and more");
+      var cipher = new Asn1Codec.SymmetricCipherWrapper();
+      cipher.SetAlgorithmIndex(Asn1Codec.SymmetricCipherWrapper.AlgorithmTripleDes);
+      cipher.SetDataBytes(key);
+      cipher.SetKeyBytes(iv);
+      cipher.SetIvBytes(plain);
+      cipher.FinishTransform();
+      byte[] encrypted = cipher.GetHashBytes();
+      var tdes = System.Security.Cryptography.TripleDES.Create();
+      Assert.Equal(tdes.CreateEncryptor(key, iv).TransformFinalBlock(plain, 0, plain.Length), encrypted);
+      cipher.SetIvBytes(encrypted);
+      cipher.ResetState();
+      Assert.Equal(plain, cipher.GetHashBytes());
+    }
   }
 }

@@ -297,7 +297,7 @@ namespace Asn1Codec {
         /// </summary>
         public void SetIvText(string value) {
             try {
-                encryption.SetKeyMaterial(TextBytes.Decode(value, encryption.GetCharset()));
+                encryption.SetKeyMaterial(TextBytes.F(value, encryption.GetCharset()));
             } catch (OpmlException ex) {
                 throw new CryptoWrapperException(ex);
             }
@@ -333,7 +333,7 @@ namespace Asn1Codec {
         /// </summary>
         public void SetKeyText(string value) {
             try {
-                encryption.SetResult(TextBytes.Decode(value, encryption.GetCharset()));
+                encryption.SetResult(TextBytes.F(value, encryption.GetCharset()));
             } catch (OpmlException ex) {
                 throw new CryptoWrapperException(ex);
             }
@@ -362,7 +362,7 @@ namespace Asn1Codec {
 
         public void SetDataText(string value) {
             try {
-                encryption.SetKey(TextBytes.Decode(value, encryption.GetCharset()));
+                encryption.SetKey(TextBytes.F(value, encryption.GetCharset()));
             } catch (OpmlException ex) {
                 throw new CryptoWrapperException(ex);
             }
@@ -588,7 +588,7 @@ namespace Asn1Codec {
         /// </summary>
         virtual public void NotifyStatus(int code, string message) {
             if (listener != null) {
-                listener.OnStatus(code, message);
+                listener.OnError(code, message);
             }
         }
 
