@@ -6,7 +6,7 @@ using Xunit;
 
 namespace MelmeTro.Tests
 {
-  /// <summary>Jobs of the Ciphers part that the build reaches: the [item.attr] formatter; the config setting parser; the
+  /// <summary>Jobs of the Ciphers part that the build reaches: the [item.attr] formatter; the config setting parser; the item readers of mirorelReadItem; the
   /// _cookies item of a web request; the S3 and Azure file services; the template and script panels.</summary>
   public class CiphersTests
   {
@@ -249,6 +249,104 @@ namespace MelmeTro.Tests
       finally
       {
         Directory.Delete(dir, true);
+      }
+    }
+    private static (int code, string output, string error) ReadItem(string ext, string text, params string[] args)
+    {
+      string file = Path.Combine(Path.GetTempPath(), "p005item" + Process.GetCurrentProcess().Id + ext);
+      File.WriteAllText(file, text);
+      try
+      {
+        var all = new System.Collections.Generic.List<string> { "mirorelReadItem", "-file", file };
+        all.AddRange(args);
+        all.Add("-@json");
+        return Melmetro.Run(all.ToArray());
+      }
+      finally
+      {
+        File.Delete(file);
+      }
+    }
+
+    [Fact]
+    public void ReadItemReadsAnXmlItemWithItsElementAttributes()
+    {
+      var r = ReadItem(".xml", "<item><title>A &amp; B caf\u00e9</title><link href=\"http://x/1\">x</link></item>");
+      Assert.Equal(0, r.code);
+      // The file is read as UTF-8.
+      Assert.Contains("\"mirorel:title\":\"A & B caf\u00e9\"", r.output);
+      Assert.Contains("\"mirorel:link_href\":\"http://x/1\"", r.output);
+    }
+
+    [Fact]
+    public void ReadItemKeepsJsonNumbersAndLiteralsWhole()
+    {
+      // Only strings come quoted: a number, true or null is not cut at both ends.
+      var r = ReadItem(".json", "{\"a\":\"x\\\"y\",\"n\":7,\"k\":2.5,\"b\":true,\"m\":null}", "-format", "JSON");
+      Assert.Equal(0, r.code);
+      Assert.Contains("{\"mirorel:a\":\"x\\\"y\",\"mirorel:b\":\"true\",\"mirorel:k\":\"2.5\",\"mirorel:m\":\"null\",\"mirorel:n\":\"7\"}", r.output);
+    }
+
+    [Fact]
+    public void ReadItemReadsEachVCardAndCardPropertyOnlyDropsCustomProperties()
+    {
+      string cards = "BEGIN:VCARD\r\nVERSION:4.0\r\nFN:Ann Lee\r\nN:Lee;Ann;;;\r\nTEL;VALUE=uri;TYPE=work:tel:+1-555-0100\r\nX-PET:cat\r\nEND:VCARD\r\n"
+        + "BEGIN:VCARD\r\nVERSION:4.0\r\nFN:Bo\r\nX-PET:dog\r\nEND:VCARD\r\n";
+      var all = ReadItem(".vcf", cards, "-format", "VCARD");
+      Assert.Equal(0, all.code);
+      Assert.Contains("\"mirorel:familyname\":\"Lee\"", all.output);
+      Assert.Contains("\"mirorel:tel\":\"+1-555-0100\"", all.output);
+      Assert.Contains("\"mirorel:tel_type\":\"work\"", all.output);
+      Assert.Contains("\"mirorel:x-pet\":\"dog\"", all.output);
+      var known = ReadItem(".vcf", cards, "-format", "VCARD", "-cardpropertyonly", "true");
+      Assert.Equal(0, known.code);
+      Assert.Contains("\"mirorel:fn\":\"Bo\"", known.output);
+      Assert.DoesNotContain("x-pet", known.output);
+    }
+
+    [Fact]
+    public void ReadItemRefusesAMissingFile()
+    {
+      var missing = Melmetro.Run("mirorelReadItem", "-file", "/nonexistent/p005.xml");
+      Assert.Equal(1, missing.code);
+      Assert.Contains("Unable to find the file specified.", missing.output + missing.error);
+    }
+    [Fact]
+    public void FeedGetReadsALocalFeedFile()
+    {
+      string file = Path.Combine(Path.GetTempPath(), "p005feed" + Process.GetCurrentProcess().Id + ".rss");
+      File.WriteAllText(file, "<?xml version=\"1.0\"?><rss version=\"2.0\"><channel><title>T</title>"
+        + "<item><title>one</title><link>http://x/1</link></item><item><title>two</title><link>http://x/2</link></item></channel></rss>");
+      try
+      {
+        var r = Melmetro.Run("feedSort", "-feed", "file://" + file, "-sort", "-rss:title", "-@json");
+        Assert.Equal(0, r.code);
+        Assert.Equal("{\"items\":[{\"rss:link\":\"http://x/2\",\"rss:title\":\"two\"},\n{\"rss:link\":\"http://x/1\",\"rss:title\":\"one\"}]}", r.output.Trim());
+      }
+      finally
+      {
+        File.Delete(file);
+      }
+    }
+    [Fact]
+    public void WriteItemWritesTheItemThatReadItemReadsBackAndKeepsAFileWithoutOverwrite()
+    {
+      string file = Path.Combine(Path.GetTempPath(), "p005write" + Process.GetCurrentProcess().Id + ".json");
+      File.Delete(file);
+      try
+      {
+        var w = Melmetro.Run("mirorelWriteItem", "-file", file, "-format", "JSON", "-prefix", "rss", "-rss:title", "caf\u00e9", "-rss:link", "http://x/1");
+        Assert.Equal(0, w.code);
+        Assert.Equal("{\"rss:title\":\"caf\u00e9\",\"rss:link\":\"http://x/1\"}", File.ReadAllText(file));
+        var r = Melmetro.Run("mirorelReadItem", "-file", file, "-format", "JSON", "-@json");
+        Assert.Contains("\"rss:title\":\"caf\u00e9\"", r.output);
+        var again = Melmetro.Run("mirorelWriteItem", "-file", file, "-overwrite", "false", "-rss:title", "x");
+        Assert.Equal(1, again.code);
+        Assert.Contains("File exists and overwrite is set to false.", again.output + again.error);
+      }
+      finally
+      {
+        File.Delete(file);
       }
     }
   }

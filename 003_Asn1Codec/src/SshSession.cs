@@ -42,6 +42,8 @@ namespace Asn1Codec
         private const int BlockAlignment = 16;
         private const int GcmTagLength = 16;
         private const int DefaultBlockSize = 8;
+        private const int DefaultPacketSize = 32768;
+        private const int MillisecondsPerSecond = 1000;
         private const int MinPaddingLength = 4;
         private const int ReadStateStart = 0;
         private const int ReadStateHeader = 1;
@@ -55,7 +57,7 @@ namespace Asn1Codec
         protected internal const int DefaultCompressionLevel = 5;
 
         private static byte[] ZlibHeader;
-        private static PatternMatcher versionMatcher;
+        private static AlgorithmNameRegex versionMatcher;
 
         protected internal bool AcceptAnyVersion;
         protected internal string RemoteVersion;
@@ -64,6 +66,13 @@ namespace Asn1Codec
         protected internal Hashtable Channels;
         protected internal int NextChannelIndex;
         protected internal int KexState;
+        protected internal int MaxWindowSize;
+        protected internal int MaxPacketSize;
+        protected internal int OutMacLength;
+        protected internal int InMacLength;
+        protected internal int InMacIndex;
+        protected internal int KeepAliveCountMax;
+        protected internal int DefaultChannelIdleTimeout;
         protected internal bool RekeyRequested;
         protected internal bool KeyAlgorithmMismatch;
         private long rekeyThreshold;
@@ -75,13 +84,13 @@ namespace Asn1Codec
         private string[] publicKeyAlgorithms;
         private string[] cipherAlgorithms;
         private string[] macAlgorithms;
-        protected internal BigNumber2 DhPrime;
-        protected internal BigNumber2 DhGenerator;
-        protected internal BigNumber2 LocalExchangeValue;
-        protected internal BigNumber2 LocalCookie;
-        protected internal BigNumber2 SessionIdValue;
-        protected internal BigNumber2 RemoteCookie;
-        protected internal BigNumber2 ExtraValue;
+        protected internal BigNumber DhPrime;
+        protected internal BigNumber DhGenerator;
+        protected internal BigNumber LocalExchangeValue;
+        protected internal BigNumber LocalCookie;
+        protected internal BigNumber SessionIdValue;
+        protected internal BigNumber RemoteCookie;
+        protected internal BigNumber ExtraValue;
         protected internal int GexPreferredBits;
         protected internal int GexMinBits;
         protected internal int GexMaxBits;
@@ -132,8 +141,8 @@ namespace Asn1Codec
         internal string SocksProxyUser;
         private XmlTransform.CryptoState state;
 
-        public abstract void SetSessionId(BigNumber2 value);
-        public abstract void SetKeySet(BigNumber2 value);
+        public abstract void SetSessionId(BigNumber value);
+        public abstract void SetKeySet(BigNumber value);
         public abstract void SetServerVersion(string version);
         public abstract void SetClientVersion(string version);
         public abstract string GetClientVersion();
@@ -153,7 +162,7 @@ namespace Asn1Codec
 
         public static bool IsValidVersion(string version)
         {
-            return versionMatcher.r(version);
+            return versionMatcher.IsMatch(version);
         }
 
         public SshSession(object owner, object context) : this(owner, (Socket)null, context)
@@ -170,8 +179,8 @@ namespace Asn1Codec
             this.HostKeyAlgorithm = "";
             this.Channels = new Hashtable();
             this.NextChannelIndex = 0;
-            this.MaxWindowSize = SessionBase.D;
-            this.MaxPacketSize = 32768;
+            this.MaxWindowSize = SessionBase.MaxBufferSize;
+            this.MaxPacketSize = DefaultPacketSize;
             this.KexState = KexStateIdle;
             this.RekeyRequested = false;
             this.KeyAlgorithmMismatch = false;
@@ -238,15 +247,15 @@ namespace Asn1Codec
             this.state.hmacAlgorithm = null;
             this.OutMacLength = 0;
             this.InMacLength = 0;
-            this.receivedMac = SessionBase.v;
+            this.receivedMac = SessionBase.EmptyBytes;
             this.InMacIndex = 0;
             this.state.bufferSize = 0;
             this.state.outputCount = 0;
             this.compressor = null;
-            this.compressBuffer = SessionBase.v;
+            this.compressBuffer = SessionBase.EmptyBytes;
             this.compressHeaderSent = false;
             this.state.reader = null;
-            this.state.buffer = SessionBase.v;
+            this.state.buffer = SessionBase.EmptyBytes;
             this.state.isComplete = false;
             this.state.isOpen = false;
             this.bugCompatibleHmac = false;
@@ -273,8 +282,8 @@ namespace Asn1Codec
             this.HostKeyAlgorithm = "";
             this.Channels = new Hashtable();
             this.NextChannelIndex = 0;
-            this.MaxWindowSize = SessionBase.D;
-            this.MaxPacketSize = 32768;
+            this.MaxWindowSize = SessionBase.MaxBufferSize;
+            this.MaxPacketSize = DefaultPacketSize;
             this.KexState = KexStateIdle;
             this.RekeyRequested = false;
             this.KeyAlgorithmMismatch = false;
@@ -340,15 +349,15 @@ namespace Asn1Codec
             this.state.hmacAlgorithm = null;
             this.OutMacLength = 0;
             this.InMacLength = 0;
-            this.receivedMac = SessionBase.v;
+            this.receivedMac = SessionBase.EmptyBytes;
             this.InMacIndex = 0;
             this.state.bufferSize = 0;
             this.state.outputCount = 0;
             this.compressor = null;
-            this.compressBuffer = SessionBase.v;
+            this.compressBuffer = SessionBase.EmptyBytes;
             this.compressHeaderSent = false;
             this.state.reader = null;
-            this.state.buffer = SessionBase.v;
+            this.state.buffer = SessionBase.EmptyBytes;
             this.state.isComplete = false;
             this.state.isOpen = false;
             this.bugCompatibleHmac = false;
@@ -391,27 +400,27 @@ namespace Asn1Codec
 
         public string GetFingerprintHashAlgorithm()
         {
-            return PemEncodingHelper.JoinStrings(",", this.state.names);
+            return PemEncodingHelper.JoinWithSeparator(",", this.state.names);
         }
 
         public string GetSessionMode()
         {
-            return PemEncodingHelper.JoinStrings(",", this.cipherAlgorithms);
+            return PemEncodingHelper.JoinWithSeparator(",", this.cipherAlgorithms);
         }
 
         public string GetKexAlgorithmList()
         {
-            return PemEncodingHelper.JoinStrings(",", this.kexAlgorithms);
+            return PemEncodingHelper.JoinWithSeparator(",", this.kexAlgorithms);
         }
 
         public string GetMacAlgorithmList()
         {
-            return PemEncodingHelper.JoinStrings(",", this.macAlgorithms);
+            return PemEncodingHelper.JoinWithSeparator(",", this.macAlgorithms);
         }
 
         public string GetPublicKeyAlgorithmList()
         {
-            return PemEncodingHelper.JoinStrings(",", this.publicKeyAlgorithms);
+            return PemEncodingHelper.JoinWithSeparator(",", this.publicKeyAlgorithms);
         }
 
         public string[] GetGssapiMechanisms()
@@ -511,27 +520,27 @@ namespace Asn1Codec
 
         public void SetCompressionAlgorithms(string algorithms)
         {
-            this.SetCompressionAlgorithmArray(PemEncodingHelper.V(algorithms, ",", true));
+            this.SetCompressionAlgorithmArray(PemEncodingHelper.SplitWithOptions(algorithms, ",", true));
         }
 
         public void SetCipherAlgorithms(string algorithms)
         {
-            this.SetCipherAlgorithmArray(PemEncodingHelper.V(algorithms, ",", true));
+            this.SetCipherAlgorithmArray(PemEncodingHelper.SplitWithOptions(algorithms, ",", true));
         }
 
         public void SetKexAlgorithms(string algorithms)
         {
-            this.SetKexAlgorithmArray(PemEncodingHelper.V(algorithms, ",", true));
+            this.SetKexAlgorithmArray(PemEncodingHelper.SplitWithOptions(algorithms, ",", true));
         }
 
         public void SetMacAlgorithms(string algorithms)
         {
-            this.SetMacAlgorithmArray(PemEncodingHelper.V(algorithms, ",", true));
+            this.SetMacAlgorithmArray(PemEncodingHelper.SplitWithOptions(algorithms, ",", true));
         }
 
         public void SetPublicKeyAlgorithms(string algorithms)
         {
-            this.SetPublicKeyAlgorithmArray(PemEncodingHelper.V(algorithms, ",", true));
+            this.SetPublicKeyAlgorithmArray(PemEncodingHelper.SplitWithOptions(algorithms, ",", true));
         }
 
         public void SetMaxChannelCount(int count)
@@ -596,22 +605,22 @@ namespace Asn1Codec
         internal override void WaitForMilliseconds(int timeout)
         {
             base.WaitForMilliseconds(timeout);
-            if (!this.IsKeyExchangeComplete() || !this.IsConnected2())
+            if (!this.IsKeyExchangeComplete() || !this.IsConnected())
             {
                 return;
             }
             if (this.GetKeepAliveInterval() > 0)
             {
-                lock (this.aqf)
+                lock (this.SyncRoot)
                 {
                     this.SendKeepAlive();
                 }
             }
-            lock (this.aqf)
+            lock (this.SyncRoot)
             {
                 IEnumerator keys = (IEnumerator)HashtableUtil.X(this.Channels);
                 EntryList idleChannels = new EntryList();
-                long now = ArrayCopier.P();
+                long now = ArrayCopier2.x();
                 while (keys.MoveNext())
                 {
                     object channel = HashtableUtil.d(this.Channels, keys.Current);
@@ -628,7 +637,7 @@ namespace Asn1Codec
                     }
                     catch (OpmlException ex)
                     {
-                        this.Y(ex);
+                        this.ReportError(ex);
                     }
                 }
             }
@@ -636,11 +645,11 @@ namespace Asn1Codec
 
         private void SendKeepAlive()
         {
-            if (this.sendingKeepAlive || !(ArrayCopier.P() > this.NextKeepAliveTicks))
+            if (this.sendingKeepAlive || !(ArrayCopier2.x() > this.NextKeepAliveTicks))
             {
                 return;
             }
-            this.NextKeepAliveTicks = ArrayCopier.P() + this.GetKeepAliveInterval() * 1000;
+            this.NextKeepAliveTicks = ArrayCopier2.x() + this.GetKeepAliveInterval() * 1000;
             this.sendingKeepAlive = true;
             this.KeepAliveCount++;
             try
@@ -649,13 +658,13 @@ namespace Asn1Codec
                 {
                     if (this.GetKeepAliveCountMax() > 0 && this.KeepAliveCount > this.GetKeepAliveCountMax())
                     {
-                        this.O(false, false);
+                        this.ProcessConnection(false, false);
                     }
                     else
                     {
                         ByteBuffer packet = CreatePacket(80);
-                        packet.yp("keepalive@openssh.com");
-                        packet.yy(true);
+                        packet.WriteString("keepalive@openssh.com");
+                        packet.WriteBool(true);
                         this.SendPacket(packet);
                     }
                 }
@@ -672,221 +681,221 @@ namespace Asn1Codec
 
         protected internal override string ApplyConfigProperty(IConfigReader entry)
         {
-            if (entry.X("X"))
+            if (entry.MatchesKey("X"))
             {
-                if (entry.t())
+                if (entry.IsFlagOnly())
                 {
                     return this.GetPendingString();
                 }
-                this.SetRemoteExchangeValue(entry.W());
+                this.SetRemoteExchangeValue(entry.GetValue());
             }
-            else if (entry.X("SendLocalKeysAfterRemoteKeys"))
+            else if (entry.MatchesKey("SendLocalKeysAfterRemoteKeys"))
             {
-                if (entry.t())
+                if (entry.IsFlagOnly())
                 {
                     return NumberBlock.JoinPair<object, object>("", (object)this.GetCompressionFlag(), 292, 353);
                 }
-                this.SetCompressionFlag(entry.u());
+                this.SetCompressionFlag(entry.ParseBool());
             }
-            else if (entry.X("FailOnBadSSHVersion"))
+            else if (entry.MatchesKey("FailOnBadSSHVersion"))
             {
-                if (entry.t())
+                if (entry.IsFlagOnly())
                 {
                     return NumberBlock.JoinPair<object, object>("", (object)this.AcceptAnyVersion, 836, 769);
                 }
-                this.AcceptAnyVersion = entry.u();
+                this.AcceptAnyVersion = entry.ParseBool();
             }
-            else if (entry.X("SSHVersion"))
+            else if (entry.MatchesKey("SSHVersion"))
             {
-                if (entry.t())
+                if (entry.IsFlagOnly())
                 {
                     return this.GetRemoteVersion();
                 }
-                this.SetRemoteVersion(entry.W());
+                this.SetRemoteVersion(entry.GetValue());
             }
-            else if (entry.X("KeyRenegotiationThreshold"))
+            else if (entry.MatchesKey("KeyRenegotiationThreshold"))
             {
-                if (entry.t())
+                if (entry.IsFlagOnly())
                 {
                     return NumberBlock.JoinPair<object, object>("", (object)this.GetRekeyThreshold(), 1009, 948);
                 }
-                this.SetRekeyThreshold(entry.H());
+                this.SetRekeyThreshold(entry.ParseLong());
             }
-            else if (entry.X("MaxWindowSize"))
+            else if (entry.MatchesKey("MaxWindowSize"))
             {
-                if (entry.t())
+                if (entry.IsFlagOnly())
                 {
                     return NumberBlock.JoinPair<object, object>("", (object)this.MaxWindowSize, 651, 718);
                 }
-                this.MaxWindowSize = entry.C();
+                this.MaxWindowSize = entry.ParseInt();
             }
-            else if (entry.X("MaxPacketSize"))
+            else if (entry.MatchesKey("MaxPacketSize"))
             {
-                if (entry.t())
+                if (entry.IsFlagOnly())
                 {
                     return NumberBlock.JoinPair<object, object>("", (object)this.MaxPacketSize, 623, 554);
                 }
-                this.MaxPacketSize = entry.C();
+                this.MaxPacketSize = entry.ParseInt();
             }
-            else if (entry.X("SSHKeyRenegotiate") && entry.t())
+            else if (entry.MatchesKey("SSHKeyRenegotiate") && entry.IsFlagOnly())
             {
                 this.BeginKeyExchange();
             }
-            else if (entry.X("SSHEncryptionAlgorithms"))
+            else if (entry.MatchesKey("SSHEncryptionAlgorithms"))
             {
-                if (entry.t())
+                if (entry.IsFlagOnly())
                 {
                     return this.GetSessionMode();
                 }
-                this.SetCipherAlgorithms(entry.W());
+                this.SetCipherAlgorithms(entry.GetValue());
             }
-            else if (entry.X("SSHMacAlgorithms"))
+            else if (entry.MatchesKey("SSHMacAlgorithms"))
             {
-                if (entry.t())
+                if (entry.IsFlagOnly())
                 {
                     return this.GetMacAlgorithmList();
                 }
-                this.SetMacAlgorithms(entry.W());
+                this.SetMacAlgorithms(entry.GetValue());
             }
-            else if (entry.X("SSHCompressionAlgorithms"))
+            else if (entry.MatchesKey("SSHCompressionAlgorithms"))
             {
-                if (entry.t())
+                if (entry.IsFlagOnly())
                 {
                     return this.GetFingerprintHashAlgorithm();
                 }
-                this.SetCompressionAlgorithms(entry.W());
+                this.SetCompressionAlgorithms(entry.GetValue());
             }
-            else if (entry.X("SSHKeyExchangeAlgorithms"))
+            else if (entry.MatchesKey("SSHKeyExchangeAlgorithms"))
             {
-                if (entry.t())
+                if (entry.IsFlagOnly())
                 {
                     return this.GetKexAlgorithmList();
                 }
-                this.SetKexAlgorithms(entry.W());
+                this.SetKexAlgorithms(entry.GetValue());
             }
-            else if (entry.X("SSHPublicKeyAlgorithms"))
+            else if (entry.MatchesKey("SSHPublicKeyAlgorithms"))
             {
-                if (entry.t())
+                if (entry.IsFlagOnly())
                 {
                     return this.GetPublicKeyAlgorithmList();
                 }
-                this.SetPublicKeyAlgorithms(entry.W());
+                this.SetPublicKeyAlgorithms(entry.GetValue());
             }
-            else if (entry.X("PuttyCompatible"))
+            else if (entry.MatchesKey("PuttyCompatible"))
             {
-                if (entry.t())
+                if (entry.IsFlagOnly())
                 {
                     return NumberBlock.JoinPair<object, object>("", (object)this.state.isFinal, 232, 173);
                 }
-                this.state.isFinal = entry.u();
+                this.state.isFinal = entry.ParseBool();
             }
-            else if (entry.X("OpenSSHCompatible"))
+            else if (entry.MatchesKey("OpenSSHCompatible"))
             {
-                if (entry.t())
+                if (entry.IsFlagOnly())
                 {
                     return NumberBlock.JoinPair<object, object>("", (object)this.openSshCompatible, 330, 271);
                 }
-                this.openSshCompatible = entry.u();
+                this.openSshCompatible = entry.ParseBool();
             }
-            else if (entry.X("LogSSHPackets"))
+            else if (entry.MatchesKey("LogSSHPackets"))
             {
-                if (entry.t())
+                if (entry.IsFlagOnly())
                 {
                     return NumberBlock.JoinPair<object, object>("", (object)this.logPackets, 391, 450);
                 }
-                this.logPackets = entry.u();
+                this.logPackets = entry.ParseBool();
             }
-            else if (entry.X("LogSSHPacketsBytes"))
+            else if (entry.MatchesKey("LogSSHPacketsBytes"))
             {
-                if (entry.t())
+                if (entry.IsFlagOnly())
                 {
                     return NumberBlock.JoinPair<object, object>("", (object)this.logPacketBytes, 776, 845);
                 }
-                this.logPacketBytes = entry.u();
+                this.logPacketBytes = entry.ParseBool();
             }
-            else if (entry.X("LogDebug"))
+            else if (entry.MatchesKey("LogDebug"))
             {
-                if (entry.t())
+                if (entry.IsFlagOnly())
                 {
                     return NumberBlock.JoinPair<object, object>("", (object)this.logDebug, 226, 167);
                 }
-                this.logDebug = entry.u();
+                this.logDebug = entry.ParseBool();
             }
-            else if (entry.X("ExpectRawSignature"))
+            else if (entry.MatchesKey("ExpectRawSignature"))
             {
-                if (entry.t())
+                if (entry.IsFlagOnly())
                 {
                     return NumberBlock.JoinPair<object, object>("", (object)this.state.isOpen, 783, 842);
                 }
-                this.state.isOpen = entry.u();
+                this.state.isOpen = entry.ParseBool();
             }
-            else if (entry.X("UseBugCompatibleHMAC"))
+            else if (entry.MatchesKey("UseBugCompatibleHMAC"))
             {
-                if (entry.t())
+                if (entry.IsFlagOnly())
                 {
                     return NumberBlock.JoinPair<object, object>("", (object)this.bugCompatibleHmac, 543, 602);
                 }
-                this.bugCompatibleHmac = entry.u();
+                this.bugCompatibleHmac = entry.ParseBool();
             }
-            else if (entry.X("SSHHostIP") && entry.t())
+            else if (entry.MatchesKey("SSHHostIP") && entry.IsFlagOnly())
             {
-                return this.GetSocketStatus();
+                return this.GetSocketInfo();
             }
-            else if (entry.X("SendEOFBeforeCloseChannel"))
+            else if (entry.MatchesKey("SendEOFBeforeCloseChannel"))
             {
-                if (entry.t())
+                if (entry.IsFlagOnly())
                 {
                     return NumberBlock.JoinPair<object, object>("", (object)this.state.isValid, 689, 756);
                 }
-                this.state.isValid = entry.u();
+                this.state.isValid = entry.ParseBool();
             }
-            else if (entry.X("IgnoreInvalidPackets"))
+            else if (entry.MatchesKey("IgnoreInvalidPackets"))
             {
-                if (entry.t())
+                if (entry.IsFlagOnly())
                 {
                     return NumberBlock.JoinPair<object, object>("", (object)this.state.isDirty, 628, 561);
                 }
-                this.state.isDirty = entry.u();
+                this.state.isDirty = entry.ParseBool();
             }
-            else if (entry.X("RecordLength") && !PemEncodingHelper.IsNullOrShort(entry.O()))
+            else if (entry.MatchesKey("RecordLength") && !PemEncodingHelper.IsNullOrZeroLength(entry.GetText()))
             {
-                if (entry.t())
+                if (entry.IsFlagOnly())
                 {
-                    return NumberBlock.JoinPair<object, object>("", (object)this.GetChannel(entry.O()).j(), 254, 187);
+                    return NumberBlock.JoinPair<object, object>("", (object)this.GetChannel(entry.GetText()).j(), 254, 187);
                 }
-                this.GetChannel(entry.O()).W(entry.C());
+                this.GetChannel(entry.GetText()).W(entry.ParseInt());
             }
-            else if (entry.X("SSHKeepAliveInterval"))
+            else if (entry.MatchesKey("SSHKeepAliveInterval"))
             {
-                if (entry.t())
+                if (entry.IsFlagOnly())
                 {
                     return NumberBlock.JoinPair<object, object>("", (object)this.state.total, 320, 261);
                 }
-                this.state.total = entry.C();
+                this.state.total = entry.ParseInt();
             }
-            else if (entry.X("SSHKeepAliveCountMax"))
+            else if (entry.MatchesKey("SSHKeepAliveCountMax"))
             {
-                if (entry.t())
+                if (entry.IsFlagOnly())
                 {
                     return NumberBlock.JoinPair<object, object>("", (object)this.KeepAliveCountMax, 983, 914);
                 }
-                this.KeepAliveCountMax = entry.C();
+                this.KeepAliveCountMax = entry.ParseInt();
             }
-            else if (entry.X("MaxChannelCount"))
+            else if (entry.MatchesKey("MaxChannelCount"))
             {
-                if (entry.t())
+                if (entry.IsFlagOnly())
                 {
                     return string.Concat("", this.maxChannelCount);
                 }
-                this.maxChannelCount = entry.C();
+                this.maxChannelCount = entry.ParseInt();
             }
-            else if (entry.X("DefaultChannelIdleTimeout"))
+            else if (entry.MatchesKey("DefaultChannelIdleTimeout"))
             {
-                if (entry.t())
+                if (entry.IsFlagOnly())
                 {
                     return string.Concat("", this.DefaultChannelIdleTimeout);
                 }
-                this.DefaultChannelIdleTimeout = entry.C();
+                this.DefaultChannelIdleTimeout = entry.ParseInt();
             }
             else
             {
@@ -941,18 +950,18 @@ namespace Asn1Codec
             if (!XmlName.AreEqual<string, string>(channelId, "", 248, 143))
             {
                 ArmorStates channel = this.GetChannel(channelId);
-                packet.yk(channel.a());
+                packet.WriteInt32(channel.a());
             }
-            packet.j(payload);
+            packet.WriteBytes(payload);
             this.SendPacket(packet);
         }
 
         public static ByteBuffer CreatePacket(byte messageType)
         {
             ByteBuffer packet = new ByteBuffer();
-            packet.yk(0);
-            packet.ym(0);
-            packet.yN(messageType);
+            packet.WriteInt32(0);
+            packet.WriteUByte(0);
+            packet.WriteByte(messageType);
             return packet;
         }
 
@@ -972,24 +981,24 @@ namespace Asn1Codec
 
         protected internal void WritePacket(ByteBuffer packet, bool duringKeyExchange)
         {
-            lock (this.aqf)
+            lock (this.SyncRoot)
             {
                 while (this.state.isReady)
                 {
-                    this.BR();
+                    this.PumpEvents();
                 }
                 if (!duringKeyExchange)
                 {
                     while (!this.IsKeyExchangeComplete() || this.KeyRenegotiating)
                     {
-                        this.BR();
+                        this.PumpEvents();
                     }
                 }
                 this.state.isReady = true;
             }
             this.LogPacket(packet, true);
             byte[] output = null;
-            int length = packet.GetPayloadLength();
+            int length = packet.GetWrittenLength();
             int total = 0;
             int padding = 0;
             try
@@ -1003,7 +1012,7 @@ namespace Asn1Codec
                         compressed += ZlibHeader.Length;
                         this.compressHeaderSent = true;
                     }
-                    byte[] raw = (byte[])packet.u();
+                    byte[] raw = (byte[])packet.GetRawArray();
                     this.compressor.j(raw, 5, length - 5);
                     do
                     {
@@ -1026,9 +1035,9 @@ namespace Asn1Codec
                     }
                     else
                     {
-                        packet.B(5, length - 5, output, 5);
+                        packet.CopyWithPadding(5, length - 5, output, 5);
                     }
-                    CryptoHelper.FillRandomRange(output, total - padding - 16, padding);
+                    CryptoHelper.FillRandom(output, total - padding - 16, padding);
                     ((StringFinder)this.state.transform).A(this.WriteIv, output, 0, output.Length, output, 0);
                 }
                 else
@@ -1044,13 +1053,13 @@ namespace Asn1Codec
                     }
                     else
                     {
-                        packet.B(5, length - 5, output, 5);
+                        packet.CopyWithPadding(5, length - 5, output, 5);
                     }
-                    CryptoHelper.FillRandomRange(output, total - padding, padding);
+                    CryptoHelper.FillRandom(output, total - padding, padding);
                     if (this.state.macAlgorithm != null)
                     {
                         HashInitializer.InitializeHash<HashAlgorithm>(this.state.macAlgorithm, 116, 8);
-                        byte[] sequence = (byte[])PemEncodingHelper.Int32ToBytes(this.state.bufferSize);
+                        byte[] sequence = (byte[])PemEncodingHelper.ToBytes32(this.state.bufferSize);
                         TeaSymmetricAlgorithm.TransformHashBlock<HashAlgorithm>(this.state.macAlgorithm, sequence, 0, sequence.Length, sequence, 0, 'Ř', 296);
                         TeaSymmetricAlgorithm.TransformHashBlock<HashAlgorithm>(this.state.macAlgorithm, output, 0, total, output, 0, '̥', 853);
                         BufferedStream.TransformData<HashAlgorithm>(this.state.macAlgorithm, new byte[0], 0, 0, 612, 597);
@@ -1067,29 +1076,29 @@ namespace Asn1Codec
                 string message = AtomFeed.ConcatValues<string, string>("Error encrypting packet: ", OpmlException.GetErrorText(ex), 963, 1018);
                 try
                 {
-                    this.O(false, false);
+                    this.ProcessConnection(false, false);
                 }
                 finally
                 {
-                    lock (this.aqf)
+                    lock (this.SyncRoot)
                     {
                         this.state.isReady = false;
-                        HashtableUtil.K(this.aqf);
+                        SocketHelper.J(this.SyncRoot);
                     }
                 }
                 throw new OpmlException(ex, ErrorEncryption, message);
             }
-            lock (this.aqf)
+            lock (this.SyncRoot)
             {
                 try
                 {
-                    this.a(output, 0, total + this.OutMacLength, 1);
+                    this.WriteSized(output, 0, total + this.OutMacLength, 1);
                 }
                 catch (Exception ex)
                 {
                     try
                     {
-                        this.O(false, false);
+                        this.ProcessConnection(false, false);
                     }
                     finally
                     {
@@ -1104,40 +1113,40 @@ namespace Asn1Codec
                 {
                     this.state.byteCount += total;
                 }
-                HashtableUtil.K(this.aqf);
+                SocketHelper.J(this.SyncRoot);
             }
         }
 
-        internal override void RekeyIfNeeded()
+        internal override void RaiseInterrupted()
         {
-            if (!this.IsConnected2())
+            if (!this.IsConnected())
             {
                 return;
             }
-            lock (this.aqf)
+            lock (this.SyncRoot)
             {
                 if (!this.KeyExchangeInProgress)
                 {
                     this.KeyExchangeInProgress = true;
                     while (this.state.isReady || this.waitingForMessage)
                     {
-                        this.BR();
+                        this.PumpEvents();
                     }
                 }
-                base.RekeyIfNeeded();
+                base.RaiseInterrupted();
                 this.KeyExchangeInProgress = false;
-                HashtableUtil.K(this.aqf);
+                SocketHelper.J(this.SyncRoot);
             }
         }
 
         protected internal ByteBuffer ReceivePacket()
         {
-            lock (this.aqf)
+            lock (this.SyncRoot)
             {
                 while (this.state.processors.GetCount() == 0)
                 {
-                    this.BR();
-                    if (!this.IsConnected2())
+                    this.PumpEvents();
+                    if (!this.IsConnected())
                     {
                         throw new OpmlException(ErrorNotConnected, "Encountered error while waiting for packet: remote end disconnected.");
                     }
@@ -1157,11 +1166,11 @@ namespace Asn1Codec
         {
             this.LogMessage(TextValue2.JoinStrings(new object[] { "Disconnecting: [", reasonCode, "] ", description }, 706, '˓'));
             ByteBuffer packet = CreatePacket(1);
-            packet.yk(reasonCode);
-            packet.yp(description);
-            packet.yp("");
+            packet.WriteInt32(reasonCode);
+            packet.WriteString(description);
+            packet.WriteString("");
             this.SendPacket(packet);
-            this.O(false, false);
+            this.ProcessConnection(false, false);
         }
 
         protected internal bool VerifySignature(byte[] key, string algorithm, byte[] signature, byte[] data)
@@ -1179,49 +1188,49 @@ namespace Asn1Codec
             }
             else
             {
-                string foundAlgorithm = reader.Be();
+                string foundAlgorithm = reader.ReadDefaultString();
                 if (StringLengthHelper.LengthOf<string>(algorithm, 532, 567) > 0 && !XmlName.AreEqual<string, string>(algorithm, foundAlgorithm, 23, 96))
                 {
                     throw new OpmlException(ErrorSignatureVerification, NamespaceXmlWriter.JoinStrings(new string[] { "Cannot verify signature: found public key algorithm \"", foundAlgorithm, "\" while parsing signature blob; expected \"", algorithm, "\"." }, 397, 'ǟ'));
                 }
-                rawSignature = reader.ReadPayload();
+                rawSignature = reader.ReadPrefixedBytes();
             }
             object keyParameters = GetKeyParameters(key, true);
             string hashName = "SHA1";
             if (keyParameters is EccParameters)
             {
                 EccParameters ecKey = (EccParameters)keyParameters;
-                if (ecKey.S == 0)
+                if (ecKey.CurveType == 0)
                 {
                     hashName = "SHA256";
                 }
-                else if (ecKey.S == 1)
+                else if (ecKey.CurveType == 1)
                 {
                     hashName = "SHA384";
                 }
-                else if (ecKey.S == 2)
+                else if (ecKey.CurveType == 2)
                 {
                     hashName = "SHA521";
                 }
                 ByteBuffer signatureReader = new ByteBuffer(rawSignature);
                 ByteBuffer3 encoded = new ByteBuffer3();
-                encoded.K(CryptoEngine.i(signatureReader.ReadPayload(), CryptoEngine.a(ecKey.S)));
-                encoded.K(CryptoEngine.i(signatureReader.ReadPayload(), CryptoEngine.a(ecKey.S)));
+                encoded.K(CryptoEngine.PadToLength(signatureReader.ReadPrefixedBytes(), CryptoEngine.CurveByteLength(ecKey.CurveType)));
+                encoded.K(CryptoEngine.PadToLength(signatureReader.ReadPrefixedBytes(), CryptoEngine.CurveByteLength(ecKey.CurveType)));
                 rawSignature = encoded.r();
             }
             return CryptoHelper.VerifySignature(keyParameters, rawSignature, data, hashName);
         }
 
-        private static byte[] ToUnsignedBytes(BigNumber2 value)
+        private static byte[] ToUnsignedBytes(BigNumber value)
         {
             if (value == null)
             {
                 return null;
             }
-            byte[] bytes = value.q();
+            byte[] bytes = value.ToByteArray();
             if (bytes[0] == 0)
             {
-                bytes = PemEncodingHelper.CopySegment(bytes, 1, bytes.Length - 1);
+                bytes = PemEncodingHelper.CopyRange(bytes, 1, bytes.Length - 1);
             }
             return bytes;
         }
@@ -1235,7 +1244,7 @@ namespace Asn1Codec
                 padded[0] = 0;
                 value = padded;
             }
-            packet.WritePayload(value);
+            packet.WriteByteArray(value);
         }
 
         public static object GetKeyParameters(Certificate key, bool publicOnly)
@@ -1269,7 +1278,7 @@ namespace Asn1Codec
                         rsa.P = ToUnsignedBytes(crtKey.n());
                         rsa.Q = ToUnsignedBytes(crtKey.M());
                         rsa.DP = ToUnsignedBytes(crtKey.B());
-                        rsa.DQ = ToUnsignedBytes(crtKey.q());
+                        rsa.DQ = ToUnsignedBytes(crtKey.ToByteArray());
                         rsa.InverseQ = ToUnsignedBytes(crtKey.w());
                     }
                 }
@@ -1337,32 +1346,32 @@ namespace Asn1Codec
                     if (keyParameters is EccParameters)
                     {
                         EccParameters ecKey = (EccParameters)keyParameters;
-                        if (ecKey.S == 0)
+                        if (ecKey.CurveType == 0)
                         {
                             hashName = "SHA256";
                         }
-                        else if (ecKey.S == 1)
+                        else if (ecKey.CurveType == 1)
                         {
                             hashName = "SHA384";
                         }
-                        else if (ecKey.S == 2)
+                        else if (ecKey.CurveType == 2)
                         {
                             hashName = "SHA521";
                         }
                     }
-                    signature = CryptoHelper.SignWithAlgorithm(keyParameters, data, hashName);
+                    signature = CryptoHelper.SignData(keyParameters, data, hashName);
                     if (keyParameters is EccParameters)
                     {
                         ByteBuffer encoded = new ByteBuffer();
                         int half = signature.Length / 2;
-                        encoded.WritePayload(CryptoHelper.PrependSignByte(PemEncodingHelper.CopySegment(signature, 0, half)));
-                        encoded.WritePayload(CryptoHelper.PrependSignByte(PemEncodingHelper.CopySegment(signature, half, half)));
-                        signature = encoded.V();
+                        encoded.WriteByteArray(CryptoHelper.AddLeadingZero(PemEncodingHelper.CopyRange(signature, 0, half)));
+                        encoded.WriteByteArray(CryptoHelper.AddLeadingZero(PemEncodingHelper.CopyRange(signature, half, half)));
+                        signature = encoded.ToArray();
                     }
                 }
                 catch (CharLookup ex)
                 {
-                    if (!SessionBase.s)
+                    if (!SessionBase.PlatformSecurityEnabled)
                     {
                         throw;
                     }
@@ -1382,31 +1391,31 @@ namespace Asn1Codec
                 string keyType = "";
                 if (keyParameters is RSAParameters)
                 {
-                    keyType = PemEncodingHelper.IsNullOrShort(algorithmName) ? "ssh-rsa" : algorithmName;
+                    keyType = PemEncodingHelper.IsNullOrZeroLength(algorithmName) ? "ssh-rsa" : algorithmName;
                 }
                 else if (keyParameters is EccParameters)
                 {
                     EccParameters ecKey = (EccParameters)keyParameters;
-                    if (ecKey.S == 0)
+                    if (ecKey.CurveType == 0)
                     {
                         keyType = "ecdsa-sha2-nistp256";
                     }
-                    else if (ecKey.S == 1)
+                    else if (ecKey.CurveType == 1)
                     {
                         keyType = "ecdsa-sha2-nistp384";
                     }
-                    else if (ecKey.S == 2)
+                    else if (ecKey.CurveType == 2)
                     {
                         keyType = "ecdsa-sha2-nistp521";
                     }
                 }
                 else
                 {
-                    keyType = PemEncodingHelper.IsNullOrShort(algorithmName) ? "ssh-dss" : algorithmName;
+                    keyType = PemEncodingHelper.IsNullOrZeroLength(algorithmName) ? "ssh-dss" : algorithmName;
                 }
-                packet.yk(StringLengthHelper.LengthOf<string>(keyType, 696, 667) + signature.Length + 8);
-                packet.yp(keyType);
-                packet.WritePayload(signature);
+                packet.WriteInt32(StringLengthHelper.LengthOf<string>(keyType, 696, 667) + signature.Length + 8);
+                packet.WriteString(keyType);
+                packet.WriteByteArray(signature);
             }
             catch (CryptographicException ex)
             {
@@ -1421,24 +1430,24 @@ namespace Asn1Codec
             {
                 while (channel.P() == 0L)
                 {
-                    this.BR();
-                    if (!this.IsConnected2() || channel.QU())
+                    this.PumpEvents();
+                    if (!this.IsConnected() || channel.QU())
                     {
                         throw new OpmlException(ErrorNotConnected, "Cannot send channel data: remote end disconnected before adjusting window.");
                     }
                 }
-                lock (this.aqf)
+                lock (this.SyncRoot)
                 {
                     int chunk = ClampHelper.d(count - sent, channel.N() - 48, 'Ͽ', 982);
                     chunk = (int)EcdhKeyExchange.MinOfLongs(chunk, channel.P(), 'ȓ', 571);
                     ByteBuffer packet = CreatePacket(94);
-                    packet.yk(channel.a());
-                    packet.m(data, offset + sent, chunk);
+                    packet.WriteInt32(channel.a());
+                    packet.WritePrefixedBytes(data, offset + sent, chunk);
                     this.SendPacket(packet);
                     channel.i(chunk);
                     if (channel.K() > 0)
                     {
-                        channel.X(ArrayCopier.P() + channel.K() * g);
+                        channel.X(ArrayCopier2.x() + channel.K() * MillisecondsPerSecond);
                     }
                     sent += chunk;
                 }
@@ -1454,7 +1463,7 @@ namespace Asn1Codec
         {
             this.waitingForMessage = true;
             ByteBuffer packet = null;
-            lock (this.aqf)
+            lock (this.SyncRoot)
             {
                 try
                 {
@@ -1481,7 +1490,7 @@ namespace Asn1Codec
                 finally
                 {
                     this.waitingForMessage = false;
-                    HashtableUtil.K(this.aqf);
+                    SocketHelper.J(this.SyncRoot);
                 }
             }
             return packet;
@@ -1500,7 +1509,7 @@ namespace Asn1Codec
         protected internal ByteBuffer SendAndWait(ByteBuffer packet, byte[] messageTypes)
         {
             ByteBuffer reply;
-            lock (this.aqf)
+            lock (this.SyncRoot)
             {
                 this.SendPacket(packet);
                 reply = this.WaitForMessage(messageTypes);
@@ -1524,9 +1533,9 @@ namespace Asn1Codec
             this.OutMacLength = 0;
             this.InMacLength = 0;
             this.InMacIndex = 0;
-            this.compressBuffer = SessionBase.v;
-            this.state.buffer = SessionBase.v;
-            this.receivedMac = SessionBase.v;
+            this.compressBuffer = SessionBase.EmptyBytes;
+            this.state.buffer = SessionBase.EmptyBytes;
+            this.receivedMac = SessionBase.EmptyBytes;
             this.compressor = null;
             this.state.reader = null;
             this.compressHeaderSent = false;
@@ -1563,14 +1572,14 @@ namespace Asn1Codec
         {
             this.SetServerVersion(this.RemoteVersion);
             this.LogMessage(MessageBuilder.Format<string, string, string>("Sending local version: \"", this.RemoteVersion, "\".", 689, 'ː'));
-            this.gz(this.RemoteVersion);
-            this.SetSendPayload(SessionBase.apw);
-            this.gx(true);
+            this.SendLine(this.RemoteVersion);
+            this.SetSendPayload(SessionBase.CrLfBytes);
+            this.SetSingleLineMode(true);
             string line = null;
             string received = "";
             while (true)
             {
-                line = (string)this.gp(VersionLineLimit);
+                line = (string)this.ReadString(VersionLineLimit);
                 received = AtomFeed.ConcatValues<string, string>(received, line, 752, 713);
                 if (!TripleDesHelper.MatchStrings<string, string>(line, "SSH-", 490, 473) && StringLengthHelper.LengthOf<string>(received, 239, 204) < ReadBufferSize)
                 {
@@ -1586,32 +1595,32 @@ namespace Asn1Codec
                 {
                     throw error;
                 }
-                this.Y(error);
+                this.ReportError(error);
             }
             this.LogMessage("Read remote version string: \"" + line + "\".");
             this.SetClientVersion(received);
-            this.gx(false);
-            this.SetSendPayload(SessionBase.v);
+            this.SetSingleLineMode(false);
+            this.SetSendPayload(SessionBase.EmptyBytes);
         }
 
         protected internal void SendAlgorithmList()
         {
             this.LogMessage("Preparing algorithm negotiation.");
             ByteBuffer packet = CreatePacket(20);
-            packet.yc(16);
-            packet.yp(PemEncodingHelper.JoinWithSeparator(this.kexAlgorithms, ","));
-            packet.yp(PemEncodingHelper.JoinWithSeparator(this.publicKeyAlgorithms, ","));
-            packet.yp(PemEncodingHelper.JoinWithSeparator(this.cipherAlgorithms, ","));
-            packet.yp(PemEncodingHelper.JoinWithSeparator(this.cipherAlgorithms, ","));
-            packet.yp(PemEncodingHelper.JoinWithSeparator(this.macAlgorithms, ","));
-            packet.yp(PemEncodingHelper.JoinWithSeparator(this.macAlgorithms, ","));
-            packet.yp(PemEncodingHelper.JoinWithSeparator(this.state.names, ","));
-            packet.yp(PemEncodingHelper.JoinWithSeparator(this.state.names, ","));
-            packet.yp("");
-            packet.yp("");
-            packet.yy(false);
-            packet.WritePayload(SessionBase.v);
-            this.SetClientKexInit(packet.b(5));
+            packet.WriteZeros(16);
+            packet.WriteString(PemEncodingHelper.JoinWithLastSeparator(this.kexAlgorithms, ","));
+            packet.WriteString(PemEncodingHelper.JoinWithLastSeparator(this.publicKeyAlgorithms, ","));
+            packet.WriteString(PemEncodingHelper.JoinWithLastSeparator(this.cipherAlgorithms, ","));
+            packet.WriteString(PemEncodingHelper.JoinWithLastSeparator(this.cipherAlgorithms, ","));
+            packet.WriteString(PemEncodingHelper.JoinWithLastSeparator(this.macAlgorithms, ","));
+            packet.WriteString(PemEncodingHelper.JoinWithLastSeparator(this.macAlgorithms, ","));
+            packet.WriteString(PemEncodingHelper.JoinWithLastSeparator(this.state.names, ","));
+            packet.WriteString(PemEncodingHelper.JoinWithLastSeparator(this.state.names, ","));
+            packet.WriteString("");
+            packet.WriteString("");
+            packet.WriteBool(false);
+            packet.WriteByteArray(SessionBase.EmptyBytes);
+            this.SetClientKexInit(packet.CopyFrom(5));
             this.KexState = KexStateIdle;
             this.LogMessage("Sending local enabled algorithm list.");
             this.WritePacket(packet, true);
@@ -1622,29 +1631,29 @@ namespace Asn1Codec
             this.ServerHostKeyBlob = blob;
         }
 
-        public BigNumber2 GetRemoteCookie()
+        public BigNumber GetRemoteCookie()
         {
             return this.SessionIdValue;
         }
 
-        public BigNumber2 GetLocalCookie()
+        public BigNumber GetLocalCookie()
         {
             return this.RemoteCookie;
         }
 
-        public BigNumber2 GetLocalCookieAlt()
+        public BigNumber GetLocalCookieAlt()
         {
             return this.LocalCookie;
         }
 
         public void SetRemoteExchangeValue(string hexValue)
         {
-            this.SetLocalExchangeValue(new BigNumber2(hexValue, 16));
+            this.SetLocalExchangeValue(new BigNumber(hexValue, 16));
         }
 
         public string GetPendingString()
         {
-            return this.LocalExchangeValue != null ? this.LocalExchangeValue.qy(16) : "";
+            return this.LocalExchangeValue != null ? this.LocalExchangeValue.ToRadixString(16) : "";
         }
 
         public void InitDhGroup()
@@ -1654,15 +1663,15 @@ namespace Asn1Codec
             {
                 if (XmlName.AreEqual<string, string>(this.KexAlgorithm, SshAlgorithms.KexGroup1Sha1, 555, 604))
                 {
-                    this.DhPrime = new BigNumber2("FFFFFFFFFFFFFFFFC90FDAA22168C234C4C6628B80DC1CD129024E088A67CC74020BBEA63B139B22514A08798E3404DDEF9519B3CD3A431B302B0A6DF25F14374FE1356D6D51C245E485B576625E7EC6F44C42E9A637ED6B0BFF5CB6F406B7EDEE386BFB5A899FA5AE9F24117C4B1FE649286651ECE65381FFFFFFFFFFFFFFFF", 16);
-                    this.DhGenerator = new BigNumber2("2", 10);
+                    this.DhPrime = new BigNumber("FFFFFFFFFFFFFFFFC90FDAA22168C234C4C6628B80DC1CD129024E088A67CC74020BBEA63B139B22514A08798E3404DDEF9519B3CD3A431B302B0A6DF25F14374FE1356D6D51C245E485B576625E7EC6F44C42E9A637ED6B0BFF5CB6F406B7EDEE386BFB5A899FA5AE9F24117C4B1FE649286651ECE65381FFFFFFFFFFFFFFFF", 16);
+                    this.DhGenerator = new BigNumber("2", 10);
                     bits = 1024;
                     this.ExchangeHashAlgorithm = CryptoHelper.CreateHashAlgorithm("SHA1");
                 }
                 else if (XmlName.AreEqual<string, string>(this.KexAlgorithm, SshAlgorithms.KexGroup14Sha1, 812, 859))
                 {
-                    this.DhPrime = new BigNumber2("FFFFFFFFFFFFFFFFC90FDAA22168C234C4C6628B80DC1CD129024E088A67CC74020BBEA63B139B22514A08798E3404DDEF9519B3CD3A431B302B0A6DF25F14374FE1356D6D51C245E485B576625E7EC6F44C42E9A637ED6B0BFF5CB6F406B7EDEE386BFB5A899FA5AE9F24117C4B1FE649286651ECE45B3DC2007CB8A163BF0598DA48361C55D39A69163FA8FD24CF5F83655D23DCA3AD961C62F356208552BB9ED529077096966D670C354E4ABC9804F1746C08CA18217C32905E462E36CE3BE39E772C180E86039B2783A2EC07A28FB5C55DF06F4C52C9DE2BCBF6955817183995497CEA956AE515D2261898FA051015728E5A8AACAA68FFFFFFFFFFFFFFFF", 16);
-                    this.DhGenerator = new BigNumber2("2", 10);
+                    this.DhPrime = new BigNumber("FFFFFFFFFFFFFFFFC90FDAA22168C234C4C6628B80DC1CD129024E088A67CC74020BBEA63B139B22514A08798E3404DDEF9519B3CD3A431B302B0A6DF25F14374FE1356D6D51C245E485B576625E7EC6F44C42E9A637ED6B0BFF5CB6F406B7EDEE386BFB5A899FA5AE9F24117C4B1FE649286651ECE45B3DC2007CB8A163BF0598DA48361C55D39A69163FA8FD24CF5F83655D23DCA3AD961C62F356208552BB9ED529077096966D670C354E4ABC9804F1746C08CA18217C32905E462E36CE3BE39E772C180E86039B2783A2EC07A28FB5C55DF06F4C52C9DE2BCBF6955817183995497CEA956AE515D2261898FA051015728E5A8AACAA68FFFFFFFFFFFFFFFF", 16);
+                    this.DhGenerator = new BigNumber("2", 10);
                     bits = 2048;
                     this.ExchangeHashAlgorithm = CryptoHelper.CreateHashAlgorithm("SHA1");
                 }
@@ -1671,50 +1680,50 @@ namespace Asn1Codec
             {
                 throw new OpmlException(ErrorKeyGeneration, AtomFeed.ConcatValues<string, string>("Cannot generate X: ", OpmlException.GetErrorText(ex), 902, 959));
             }
-            this.SetLocalExchangeValue(new BigNumber2(CryptoHelper.GenerateRandomBytes(bits / 8)));
+            this.SetLocalExchangeValue(new BigNumber(1, CryptoHelper.GenerateRandomBytes(bits / 8)));
         }
 
-        public void SetLocalExchangeValue(BigNumber2 value)
+        public void SetLocalExchangeValue(BigNumber value)
         {
             this.LocalExchangeValue = value;
-            this.SetSessionId(this.DhGenerator.K(this.LocalExchangeValue, this.DhPrime));
+            this.SetSessionId(this.DhGenerator.modPow(this.LocalExchangeValue, this.DhPrime));
         }
 
         protected internal virtual void ReadAlgorithmList(ByteBuffer packet)
         {
             this.LogMessage("Reading remote enabled algorithm list.");
-            this.SetServerKexInit(packet.V());
-            packet.yq(16);
-            string[] remoteKex = PemEncodingHelper.SplitString(packet.Be(), ",");
-            string[] remoteHostKey = PemEncodingHelper.SplitString(packet.Be(), ",");
+            this.SetServerKexInit(packet.ToArray());
+            packet.ReadBytes(16);
+            string[] remoteKex = PemEncodingHelper.SplitDefault(packet.ReadDefaultString(), ",");
+            string[] remoteHostKey = PemEncodingHelper.SplitDefault(packet.ReadDefaultString(), ",");
             this.KexAlgorithm = this.NegotiateOrThrow(this.kexAlgorithms, remoteKex, "key exchange");
             this.HostKeyAlgorithm = this.NegotiateOrThrow(this.publicKeyAlgorithms, remoteHostKey, "server host key");
-            this.ClientCipherName = this.NegotiateOrThrow(this.cipherAlgorithms, PemEncodingHelper.SplitString(packet.Be(), ","), "client encryption");
-            this.ServerCipherName = this.NegotiateOrThrow(this.cipherAlgorithms, PemEncodingHelper.SplitString(packet.Be(), ","), "server encryption");
+            this.ClientCipherName = this.NegotiateOrThrow(this.cipherAlgorithms, PemEncodingHelper.SplitDefault(packet.ReadDefaultString(), ","), "client encryption");
+            this.ServerCipherName = this.NegotiateOrThrow(this.cipherAlgorithms, PemEncodingHelper.SplitDefault(packet.ReadDefaultString(), ","), "server encryption");
             if (this.IsGcmCipher(this.ClientCipherName))
             {
-                packet.Be();
+                packet.ReadDefaultString();
                 this.ClientMacName = "none";
             }
             else
             {
-                this.ClientMacName = this.NegotiateOrThrow(this.macAlgorithms, PemEncodingHelper.SplitString(packet.Be(), ","), "client MAC");
+                this.ClientMacName = this.NegotiateOrThrow(this.macAlgorithms, PemEncodingHelper.SplitDefault(packet.ReadDefaultString(), ","), "client MAC");
             }
             if (this.IsGcmCipher(this.ServerCipherName))
             {
-                packet.Be();
+                packet.ReadDefaultString();
                 this.ServerMacName = "none";
             }
             else
             {
-                this.ServerMacName = this.NegotiateOrThrow(this.macAlgorithms, PemEncodingHelper.SplitString(packet.Be(), ","), "server MAC");
+                this.ServerMacName = this.NegotiateOrThrow(this.macAlgorithms, PemEncodingHelper.SplitDefault(packet.ReadDefaultString(), ","), "server MAC");
             }
-            this.ClientCompression = this.NegotiateOrThrow(this.state.names, PemEncodingHelper.SplitString(packet.Be(), ","), "client compression");
-            this.ServerCompression = this.NegotiateOrThrow(this.state.names, PemEncodingHelper.SplitString(packet.Be(), ","), "server compression");
-            packet.Be();
-            packet.Be();
+            this.ClientCompression = this.NegotiateOrThrow(this.state.names, PemEncodingHelper.SplitDefault(packet.ReadDefaultString(), ","), "client compression");
+            this.ServerCompression = this.NegotiateOrThrow(this.state.names, PemEncodingHelper.SplitDefault(packet.ReadDefaultString(), ","), "server compression");
+            packet.ReadDefaultString();
+            packet.ReadDefaultString();
             this.KeyAlgorithmMismatch = false;
-            bool guessFollows = packet.G();
+            bool guessFollows = packet.ReadBool();
             if (guessFollows)
             {
                 if (!(PemEncodingHelper.EqualsIgnoreCase(this.KexAlgorithm, remoteKex[0]) && PemEncodingHelper.EqualsIgnoreCase(this.HostKeyAlgorithm, remoteHostKey[0])))
@@ -1747,22 +1756,22 @@ namespace Asn1Codec
 
         protected internal void BeginKeyExchange()
         {
-            if (!this.IsConnected2())
+            if (!this.IsConnected())
             {
                 throw new OpmlException(ErrorNotConnected, "Action impossible while not connected.");
             }
-            lock (this.aqf)
+            lock (this.SyncRoot)
             {
                 this.LogMessage("Beginning key exchange.");
                 this.SendAlgorithmList();
                 this.SetReadEnabled(true);
                 while (this.KexState != KexStateComplete)
                 {
-                    if (!this.IsConnected2())
+                    if (!this.IsConnected())
                     {
                         throw new OpmlException(ErrorNotConnected, "Other end disconnected during key negotiation.");
                     }
-                    this.BR();
+                    this.PumpEvents();
                 }
             }
         }
@@ -1777,37 +1786,37 @@ namespace Asn1Codec
         {
             this.ComputeKeys();
             ByteBuffer buffer = new ByteBuffer();
-            buffer.yp(this.StripVersionPrefix(this.LocalIdentification));
-            buffer.yp(this.StripVersionPrefix(this.RemoteIdentification));
-            buffer.WritePayload(this.LocalKexInit);
-            buffer.WritePayload(this.RemoteKexInit);
-            buffer.WritePayload(this.ServerHostKeyBlob);
+            buffer.WriteString(this.StripVersionPrefix(this.LocalIdentification));
+            buffer.WriteString(this.StripVersionPrefix(this.RemoteIdentification));
+            buffer.WriteByteArray(this.LocalKexInit);
+            buffer.WriteByteArray(this.RemoteKexInit);
+            buffer.WriteByteArray(this.ServerHostKeyBlob);
             if (SshAlgorithms.IsGroupExchangeKex(this.KexAlgorithm))
             {
                 if (!this.UseOldGexRequest)
                 {
-                    buffer.yk(this.GexMinBits);
+                    buffer.WriteInt32(this.GexMinBits);
                 }
-                buffer.yk(this.GexPreferredBits);
+                buffer.WriteInt32(this.GexPreferredBits);
                 if (!this.UseOldGexRequest)
                 {
-                    buffer.yk(this.GexMaxBits);
+                    buffer.WriteInt32(this.GexMaxBits);
                 }
-                buffer.WritePayload(this.DhPrime.q());
-                buffer.WritePayload(this.DhGenerator.q());
-                buffer.WritePayload(this.SessionIdValue.q());
-                buffer.WritePayload(this.RemoteCookie.q());
-                buffer.WritePayload(this.LocalCookie.q());
+                buffer.WriteByteArray(this.DhPrime.ToByteArray());
+                buffer.WriteByteArray(this.DhGenerator.ToByteArray());
+                buffer.WriteByteArray(this.SessionIdValue.ToByteArray());
+                buffer.WriteByteArray(this.RemoteCookie.ToByteArray());
+                buffer.WriteByteArray(this.LocalCookie.ToByteArray());
             }
             else
             {
-                buffer.WritePayload(this.SessionIdValue.q());
-                buffer.WritePayload(this.RemoteCookie.q());
-                buffer.WritePayload(this.LocalCookie.q());
+                buffer.WriteByteArray(this.SessionIdValue.ToByteArray());
+                buffer.WriteByteArray(this.RemoteCookie.ToByteArray());
+                buffer.WriteByteArray(this.LocalCookie.ToByteArray());
             }
             try
             {
-                this.SessionId = Asn1DigestReader.ComputeDigest<HashAlgorithm>(this.ExchangeHashAlgorithm, buffer.V(), 865, 774);
+                this.SessionId = Asn1DigestReader.ComputeDigest<HashAlgorithm>(this.ExchangeHashAlgorithm, buffer.ToArray(), 865, 774);
             }
             catch (CryptographicException ex)
             {
@@ -1864,22 +1873,22 @@ namespace Asn1Codec
             {
                 byte[] key = new byte[length];
                 byte[] hash = this.GetSessionId();
-                byte[] secret = this.LocalCookie.q();
+                byte[] secret = this.LocalCookie.ToByteArray();
                 ByteBuffer buffer = new ByteBuffer();
-                buffer.WritePayload(secret);
-                buffer.j(hash);
-                buffer.yN((byte)letter);
-                buffer.j(this.ExchangeHash);
-                byte[] digest = Asn1DigestReader.ComputeDigest<HashAlgorithm>(this.ExchangeHashAlgorithm, buffer.V(), 862, 825);
+                buffer.WriteByteArray(secret);
+                buffer.WriteBytes(hash);
+                buffer.WriteByte((byte)letter);
+                buffer.WriteBytes(this.ExchangeHash);
+                byte[] digest = Asn1DigestReader.ComputeDigest<HashAlgorithm>(this.ExchangeHashAlgorithm, buffer.ToArray(), 862, 825);
                 int filled = ClampHelper.d(digest.Length, length, '\u0082', 171);
                 ArrayCopier.F(digest, 0, key, 0, filled);
                 while (filled < key.Length)
                 {
                     buffer = new ByteBuffer();
-                    buffer.WritePayload(secret);
-                    buffer.j(hash);
-                    buffer.S(key, 0, filled);
-                    digest = Asn1DigestReader.ComputeDigest<HashAlgorithm>(this.ExchangeHashAlgorithm, buffer.V(), 277, 370);
+                    buffer.WriteByteArray(secret);
+                    buffer.WriteBytes(hash);
+                    buffer.WriteBytesRange(key, 0, filled);
+                    digest = Asn1DigestReader.ComputeDigest<HashAlgorithm>(this.ExchangeHashAlgorithm, buffer.ToArray(), 277, 370);
                     ArrayCopier.F(digest, 0, key, filled, ClampHelper.d(length - filled, digest.Length, 'ʫ', 642));
                     filled += digest.Length;
                 }
@@ -1915,8 +1924,8 @@ namespace Asn1Codec
                 }
                 else
                 {
-                    string[] parts = PemEncodingHelper.SplitString(macName, "-");
-                    string hashName = PemEncodingHelper.F("", parts, 0, 2);
+                    string[] parts = PemEncodingHelper.SplitDefault(macName, "-");
+                    string hashName = PemEncodingHelper.JoinRange("", parts, 0, 2);
                     if (XmlName.AreEqual<string, string>(hashName, "hmacsha2", 812, 859))
                     {
                         if (parts.Length >= 3 && !XmlName.AreEqual<string, string>(parts[2], "256", 637, 522))
@@ -1929,11 +1938,11 @@ namespace Asn1Codec
                         }
                     }
                     this.state.macAlgorithm = null;
-                    if ((object)CryptoProviderBase2.GetCurrentProvider() is DefaultCryptoProvider2)
+                    if ((object)CryptoProviderBase2.GetDefaultProvider() is DefaultCryptoProvider2)
                     {
                         try
                         {
-                            this.state.macAlgorithm = CryptoHelper.CreateKeyedHashAlgorithmScoped(hashName, true) as KeyedHashAlgorithm;
+                            this.state.macAlgorithm = CryptoHelper.CreateKeyedHashAlgorithmChecked(hashName, true) as KeyedHashAlgorithm;
                         }
                         catch (Exception)
                         {
@@ -1943,7 +1952,7 @@ namespace Asn1Codec
                     {
                         this.state.macAlgorithm = CryptoHelper.CreateKeyedHashAlgorithm(hashName) as KeyedHashAlgorithm;
                     }
-                    CryptoHelper.SetHashKey(this.state.macAlgorithm, macKey);
+                    CryptoHelper.SetHmacKey((KeyedHashAlgorithm)this.state.macAlgorithm, macKey);
                     this.OutMacLength = CryptoHelper.GetHashSize(this.state.macAlgorithm);
                     int truncated = nsoftware.core.CHTTPContextWrapper.IndexOfString<string, string>(macName, "-96", 464, 'ǻ');
                     if (truncated > -1)
@@ -1978,7 +1987,7 @@ namespace Asn1Codec
             ICryptoTransform transform;
             if (Poly1305Mac.EndsWithText<string, string>(cipherName, "-gcm@openssh.com", 'Η', 'ο') && TripleDesHelper.MatchStrings<string, string>(cipherName, "aes", 888, 843))
             {
-                if (SessionBase.aqa)
+                if (SessionBase.FipsCompliant)
                 {
                     throw new OpmlException(SessionBase.r, MessageBuilder.Format<string, string, string>("Could not create symmetric algorithm: ", cipherName, ". Not supported in FIPS mode.", 225, '\u0080'));
                 }
@@ -1997,11 +2006,11 @@ namespace Asn1Codec
                 if (Poly1305Mac.EndsWithText<string, string>(cipherName, "-ctr", 'd', 'L'))
                 {
                     cipherName = PemEncodingHelper.SubstringRange(cipherName, 0, StringLengthHelper.LengthOf<string>(cipherName, 914, 945) - 4);
-                    if ((object)CryptoProviderBase2.GetCurrentProvider() is DefaultCryptoProvider2)
+                    if ((object)CryptoProviderBase2.GetDefaultProvider() is DefaultCryptoProvider2)
                     {
                         try
                         {
-                            algorithm = CryptoHelper.CreateSymmetricAlgorithmScoped(cipherName, true) as SymmetricAlgorithm;
+                            algorithm = CryptoHelper.CreateSymmetricAlgorithmChecked(cipherName, true) as SymmetricAlgorithm;
                         }
                         catch (Exception)
                         {
@@ -2017,11 +2026,11 @@ namespace Asn1Codec
                 }
                 else
                 {
-                    if ((object)CryptoProviderBase2.GetCurrentProvider() is DefaultCryptoProvider2)
+                    if ((object)CryptoProviderBase2.GetDefaultProvider() is DefaultCryptoProvider2)
                     {
                         try
                         {
-                            algorithm = CryptoHelper.CreateSymmetricAlgorithmScoped(cipherName, true) as SymmetricAlgorithm;
+                            algorithm = CryptoHelper.CreateSymmetricAlgorithmChecked(cipherName, true) as SymmetricAlgorithm;
                         }
                         catch (Exception)
                         {
@@ -2033,7 +2042,7 @@ namespace Asn1Codec
                     }
                     CryptoHelper.SetCipherMode(algorithm, CipherMode.CBC);
                 }
-                CryptoHelper.SetPaddingMode(algorithm, PaddingMode.None);
+                CryptoHelper.SetPadding(algorithm, PaddingMode.None);
                 if (direction == 0)
                 {
                     if (counterMode)
@@ -2080,8 +2089,8 @@ namespace Asn1Codec
                 }
                 else
                 {
-                    string[] parts = PemEncodingHelper.SplitString(macName, "-");
-                    string hashName = PemEncodingHelper.F("", parts, 0, 2);
+                    string[] parts = PemEncodingHelper.SplitDefault(macName, "-");
+                    string hashName = PemEncodingHelper.JoinRange("", parts, 0, 2);
                     if (XmlName.AreEqual<string, string>(hashName, "hmacsha2", 942, 985))
                     {
                         if (parts.Length >= 3 && !XmlName.AreEqual<string, string>(parts[2], "256", 585, 574))
@@ -2094,11 +2103,11 @@ namespace Asn1Codec
                         }
                     }
                     this.state.hmacAlgorithm = null;
-                    if ((object)CryptoProviderBase2.GetCurrentProvider() is DefaultCryptoProvider2)
+                    if ((object)CryptoProviderBase2.GetDefaultProvider() is DefaultCryptoProvider2)
                     {
                         try
                         {
-                            this.state.hmacAlgorithm = CryptoHelper.CreateKeyedHashAlgorithmScoped(hashName, true) as KeyedHashAlgorithm;
+                            this.state.hmacAlgorithm = CryptoHelper.CreateKeyedHashAlgorithmChecked(hashName, true) as KeyedHashAlgorithm;
                         }
                         catch (Exception)
                         {
@@ -2108,7 +2117,7 @@ namespace Asn1Codec
                     {
                         this.state.hmacAlgorithm = CryptoHelper.CreateKeyedHashAlgorithm(hashName) as KeyedHashAlgorithm;
                     }
-                    CryptoHelper.SetHashKey(this.state.hmacAlgorithm, macKey);
+                    CryptoHelper.SetHmacKey(this.state.hmacAlgorithm, macKey);
                     this.InMacLength = CryptoHelper.GetHashSize(this.state.hmacAlgorithm);
                     int truncated = nsoftware.core.CHTTPContextWrapper.IndexOfString<string, string>(macName, "-96", 979, 'ϸ');
                     if (truncated > -1)
@@ -2163,7 +2172,7 @@ namespace Asn1Codec
         {
             for (int offset = counter.Length - 4; offset > 0; offset -= 4)
             {
-                long value = PemEncodingHelper.ReadLittleEndianUnsigned(counter, offset, 4);
+                long value = PemEncodingHelper.ReadBigEndianValue(counter, offset, 4);
                 value++;
                 if (value <= 4294967295L)
                 {
@@ -2190,9 +2199,9 @@ namespace Asn1Codec
             if (keyParameters is RSAParameters)
             {
                 RSAParameters rsa = (RSAParameters)keyParameters;
-                blob.yp("ssh-rsa");
-                blob.WritePayload(new BigNumber2(1, rsa.Exponent).q());
-                blob.WritePayload(new BigNumber2(1, rsa.Modulus).q());
+                blob.WriteString("ssh-rsa");
+                blob.WriteByteArray(new BigNumber(1, rsa.Exponent).ToByteArray());
+                blob.WriteByteArray(new BigNumber(1, rsa.Modulus).ToByteArray());
             }
             else if (keyParameters is EccParameters)
             {
@@ -2201,13 +2210,13 @@ namespace Asn1Codec
             else
             {
                 DSAParameters dsa = (DSAParameters)keyParameters;
-                blob.yp("");
-                blob.WritePayload(new BigNumber2(1, dsa.P).q());
-                blob.WritePayload(new BigNumber2(1, dsa.Q).q());
-                blob.WritePayload(new BigNumber2(1, dsa.G).q());
-                blob.WritePayload(new BigNumber2(1, dsa.Y).q());
+                blob.WriteString("");
+                blob.WriteByteArray(new BigNumber(1, dsa.P).ToByteArray());
+                blob.WriteByteArray(new BigNumber(1, dsa.Q).ToByteArray());
+                blob.WriteByteArray(new BigNumber(1, dsa.G).ToByteArray());
+                blob.WriteByteArray(new BigNumber(1, dsa.Y).ToByteArray());
             }
-            return blob.V();
+            return blob.ToArray();
         }
 
         protected internal byte[] GetHostKeyBlob(string algorithm)
@@ -2245,22 +2254,22 @@ namespace Asn1Codec
 
         public void ProcessChannelOpen(ArmorStates channel, object[] args)
         {
-            if (!this.IsConnected2())
+            if (!this.IsConnected())
             {
                 throw new OpmlException(ErrorNotConnected, "Action impossible while not connected.");
             }
             string channelType = channel.X();
             ByteBuffer packet = CreatePacket(90);
-            packet.yp(channelType);
-            packet.yk(channel.S());
-            packet.yk(channel.b());
-            packet.yk(channel.t());
+            packet.WriteString(channelType);
+            packet.WriteInt32(channel.S());
+            packet.WriteInt32(channel.b());
+            packet.WriteInt32(channel.t());
             if (PemEncodingHelper.EqualsIgnoreCase(channelType, "direct-tcpip") || PemEncodingHelper.EqualsIgnoreCase(channelType, "forwarded-tcpip"))
             {
-                packet.yp((string)args[0]);
-                packet.yk((int)args[1]);
-                packet.yp((string)args[2]);
-                packet.yk((int)args[3]);
+                packet.WriteString((string)args[0]);
+                packet.WriteInt32((int)args[1]);
+                packet.WriteString((string)args[2]);
+                packet.WriteInt32((int)args[3]);
             }
             ByteBuffer reply = this.SendAndWait(packet, new byte[] { 91, 92 });
             switch (GetMessageType(reply))
@@ -2271,7 +2280,7 @@ namespace Asn1Codec
                     {
                         break;
                     }
-                    channel.r(reply.BB(), reply.yf(4), reply.BB());
+                    channel.r(reply.ReadInt32(), reply.ReadSized(4), reply.ReadInt32());
                     this.LogMessage(NamespaceXmlWriter.JoinStrings(new string[] { "Successfully opened \"", channel.X(), "\" channel [", channel.W(), "]." }, 358, 'Ĵ'));
                     this.OnChannelClosed(channel);
                     break;
@@ -2322,32 +2331,32 @@ namespace Asn1Codec
                 }
             }
             this.NextChannelIndex = index;
-            string channelType = packet.Be();
-            int senderChannel = packet.BB();
-            long initialWindow = packet.BB();
-            int maxPacket = packet.BB();
-            byte[] extraData = (byte[])packet.H(packet.e(), packet.GetPayloadLength() - packet.e());
+            string channelType = packet.ReadDefaultString();
+            int senderChannel = packet.ReadInt32();
+            long initialWindow = packet.ReadInt32();
+            int maxPacket = packet.ReadInt32();
+            byte[] extraData = (byte[])packet.GetBytes(packet.GetPosition(), packet.GetWrittenLength() - packet.GetPosition());
             bool[] accepted = new bool[1];
             this.OnSignature(NumberBlock.JoinPair<object, object>("", (object)index, 772, 833), channelType, extraData, accepted);
             if (!accepted[0])
             {
                 packet = CreatePacket(92);
-                packet.yk(senderChannel);
-                packet.yk(2);
-                packet.yp("Connection denied by software.");
-                packet.yp("");
+                packet.WriteInt32(senderChannel);
+                packet.WriteInt32(2);
+                packet.WriteString("Connection denied by software.");
+                packet.WriteString("");
             }
             else
             {
                 ArmorStates channel = this.CreateChannel(this, channelType, NumberBlock.JoinPair<object, object>("", (object)index, 619, 558));
-                channel.O(this.NextChannelIndex, SessionBase.D, SessionBase.B);
+                channel.O(this.NextChannelIndex, SessionBase.MaxBufferSize, DefaultPacketSize);
                 channel.r(senderChannel, initialWindow, maxPacket);
                 HashtableUtil.Y(this.Channels, NumberBlock.JoinPair<object, object>("", (object)index, 791, 850), channel);
                 packet = CreatePacket(91);
-                packet.yk(channel.a());
-                packet.yk(channel.S());
-                packet.yk(channel.b());
-                packet.yk(channel.t());
+                packet.WriteInt32(channel.a());
+                packet.WriteInt32(channel.S());
+                packet.WriteInt32(channel.b());
+                packet.WriteInt32(channel.t());
                 this.OnChannelClosed(channel);
             }
             this.SendPacket(packet);
@@ -2369,7 +2378,7 @@ namespace Asn1Codec
 
         protected internal ArmorStates GetMessageChannel(ByteBuffer packet, bool consumeWindow)
         {
-            string channelId = NumberBlock.JoinPair<object, object>("", (object)packet.BB(), 925, 984);
+            string channelId = NumberBlock.JoinPair<object, object>("", (object)packet.ReadInt32(), 925, 984);
             if (!NameValueAttribute.HasKey<object, Hashtable>(this.Channels, channelId, 825, '͛'))
             {
                 if (this.state.isDirty)
@@ -2381,7 +2390,7 @@ namespace Asn1Codec
             ArmorStates channel = (ArmorStates)HashtableUtil.d(this.Channels, channelId);
             if (consumeWindow)
             {
-                int length = packet.GetPayloadLength();
+                int length = packet.GetWrittenLength();
                 channel.t(length);
                 if (channel.b() <= 0 && this.IsKeyExchangeComplete() && channel.QK())
                 {
@@ -2395,8 +2404,8 @@ namespace Asn1Codec
         {
             int increment = this.MaxWindowSize - channel.b();
             ByteBuffer packet = CreatePacket(93);
-            packet.yk(channel.a());
-            packet.yk(increment);
+            packet.WriteInt32(channel.a());
+            packet.WriteInt32(increment);
             this.SendPacket(packet);
             channel.f(increment);
         }
@@ -2419,7 +2428,7 @@ namespace Asn1Codec
         {
             this.LogMessage(MessageBuilder.Format<string, string, string>("Requesting service: \"", serviceName, "\".", 826, '͛'));
             ByteBuffer packet = CreatePacket(5);
-            packet.yp(serviceName);
+            packet.WriteString(serviceName);
             this.SendAndWait(packet, (byte)6);
             this.LogMessage(MessageBuilder.Format<string, string, string>("Service request \"", serviceName, "\" accepted.", ErrorCode1005, 'Ό'));
         }
@@ -2429,7 +2438,7 @@ namespace Asn1Codec
             string selected = this.NegotiateAlgorithm(local, remote);
             if (selected == null)
             {
-                throw new OpmlException(ErrorNegotiationFailed, NamespaceXmlWriter.JoinStrings(new string[] { "Could not negotiate ", description, " algorithm. Remote host supports the following algorithms: \"", PemEncodingHelper.JoinWithSeparator(remote, ","), "\"." }, 705, 'ʓ'));
+                throw new OpmlException(ErrorNegotiationFailed, NamespaceXmlWriter.JoinStrings(new string[] { "Could not negotiate ", description, " algorithm. Remote host supports the following algorithms: \"", PemEncodingHelper.JoinWithLastSeparator(remote, ","), "\"." }, 705, 'ʓ'));
             }
             this.LogMessage(NamespaceXmlWriter.JoinStrings(new string[] { "Selected ", description, " algorithm: \"", selected, "\"." }, 947, 'ϡ'));
             return selected;
@@ -2452,7 +2461,7 @@ namespace Asn1Codec
 
         public static int GetMessageType(ByteBuffer packet)
         {
-            return packet.m(0);
+            return packet.GetByte(0);
         }
 
         protected internal virtual void HandleChannelData(ArmorStates channel, int increment)
@@ -2463,7 +2472,7 @@ namespace Asn1Codec
         protected internal virtual bool HandleUserAuthMessage(ByteBuffer packet)
         {
             ArmorStates channel = null;
-            this.NextKeepAliveTicks = ArrayCopier.P() + this.GetKeepAliveInterval() * 1000;
+            this.NextKeepAliveTicks = ArrayCopier2.x() + this.GetKeepAliveInterval() * 1000;
             this.KeepAliveCount = 0;
             if (this.KeyRenegotiating && GetMessageType(packet) == 20)
             {
@@ -2474,11 +2483,11 @@ namespace Asn1Codec
             {
                 case 1:
                     {
-                        int reason = packet.BB();
-                        string description = packet.Be();
-                        packet.Be();
+                        int reason = packet.ReadInt32();
+                        string description = packet.ReadDefaultString();
+                        packet.ReadDefaultString();
                         this.LogMessage(TextValue2.JoinStrings(new object[] { "Disconnected: [", reason, "] ", description }, 909, 'Μ'));
-                        this.O(false, false);
+                        this.ProcessConnection(false, false);
                         break;
                     }
                 case 2:
@@ -2524,9 +2533,9 @@ namespace Asn1Codec
                     }
                 case 80:
                     {
-                        int position = packet.e();
-                        string requestName = packet.Be();
-                        bool wantReply = packet.G();
+                        int position = packet.GetPosition();
+                        string requestName = packet.ReadDefaultString();
+                        bool wantReply = packet.ReadBool();
                         if (PemEncodingHelper.EqualsIgnoreCase(requestName, "keepalive@openssh.com"))
                         {
                             if (wantReply)
@@ -2535,7 +2544,7 @@ namespace Asn1Codec
                             }
                             break;
                         }
-                        packet.r(position);
+                        packet.SetPosition(position);
                         return false;
                     }
                 case 90:
@@ -2550,11 +2559,11 @@ namespace Asn1Codec
                         {
                             channel = this.GetChannel(NumberBlock.JoinPair<object, object>((object)this.NextChannelIndex, "", 856, 797));
                             channel.m(this.GetDefaultChannelIdleTimeout());
-                            channel.X(ArrayCopier.P() + channel.K() * g);
+                            channel.X(ArrayCopier2.x() + channel.K() * MillisecondsPerSecond);
                         }
                         catch (OpmlException ex)
                         {
-                            this.Y(ex);
+                            this.ReportError(ex);
                         }
                     }
                     this.OnIncomingChannelOpened(NumberBlock.JoinPair<object, object>("", (object)this.NextChannelIndex, 50, 119));
@@ -2567,7 +2576,7 @@ namespace Asn1Codec
                     channel = this.GetMessageChannel(packet, false);
                     if (channel != null)
                     {
-                        this.HandleChannelData(channel, packet.BB());
+                        this.HandleChannelData(channel, packet.ReadInt32());
                     }
                     break;
                 case 94:
@@ -2580,11 +2589,11 @@ namespace Asn1Codec
                     {
                         if (channel.K() > 0)
                         {
-                            channel.X(ArrayCopier.P() + channel.K() * g);
+                            channel.X(ArrayCopier2.x() + channel.K() * MillisecondsPerSecond);
                         }
                         if (channel.j() > 0)
                         {
-                            channel.N(packet.ReadPayload());
+                            channel.N(packet.ReadPrefixedBytes());
                         }
                         else
                         {
@@ -2642,8 +2651,8 @@ namespace Asn1Codec
                         {
                             break;
                         }
-                        string requestType = packet.Be();
-                        bool wantReply = packet.G();
+                        string requestType = packet.ReadDefaultString();
+                        bool wantReply = packet.ReadBool();
                         bool[] handled = new bool[1];
                         bool isKeepAlive = PemEncodingHelper.EqualsIgnoreCase(requestType, "keepalive@openssh.com");
                         if (this.state.isFinal && PemEncodingHelper.EqualsIgnoreCase(requestType, "winadj@putty.projects.tartarus.org"))
@@ -2661,7 +2670,7 @@ namespace Asn1Codec
                         if (wantReply)
                         {
                             ByteBuffer reply = handled[0] ? CreatePacket(99) : CreatePacket(100);
-                            reply.yk(channel.a());
+                            reply.WriteInt32(channel.a());
                             channel.j(reply);
                         }
                         if (handled[0] && !isKeepAlive)
@@ -2678,7 +2687,7 @@ namespace Asn1Codec
 
         private void ProcessQueuedPackets()
         {
-            lock (this.aqf)
+            lock (this.SyncRoot)
             {
                 while (this.state.processors.GetCount() > 0)
                 {
@@ -2749,7 +2758,7 @@ namespace Asn1Codec
                     this.LogDebug(TextValue2.JoinStrings(new object[] { "Received ", data.Length, " bytes:\r\n", this.ToHex(data) }, 1008, 'ϡ'));
                     this.LogDebug(TextValue2.JoinStrings(new object[]
                     {
-                        "Parameters:\r\n  SingleLineMode:  ", this.GetSingleLineMode(),
+                        "Parameters:\r\n  SingleLineMode:  ", this.IsSingleLineMode(),
                         "\r\n  ProcessState:    ", this.readState,
                         "\r\n  InRead:          ", this.state.depth,
                         "\r\n  InDecrypted:     ", this.state.endPosition,
@@ -2760,7 +2769,7 @@ namespace Asn1Codec
                         "\r\n"
                     }, 582, 'ɗ'));
                 }
-                if (this.GetSingleLineMode())
+                if (this.IsSingleLineMode())
                 {
                     return;
                 }
@@ -2788,7 +2797,7 @@ namespace Asn1Codec
                         {
                             continue;
                         }
-                        long packetLength = (long)PemEncodingHelper.ReadInt32At(this.readBuffer, 0) + 4 + (this.IsDecryptorGcm() ? 16 : 0);
+                        long packetLength = (long)PemEncodingHelper.ReadInt32(this.readBuffer, 0) + 4 + (this.IsDecryptorGcm() ? 16 : 0);
                         if (packetLength < this.state.depth || packetLength < PacketHeaderSize || packetLength > (long)Math.Max(ReadBufferSize, this.MaxPacketSize) + ReadBufferSize)
                         {
                             throw new OpmlException(ErrorPacketVerification, TemplateFormatter.X<object, object, object>("SSH packet verification failed: invalid packet length (", (object)packetLength, ").", 867, 796));
@@ -2837,10 +2846,10 @@ namespace Asn1Codec
                     if (this.state.hmacAlgorithm != null)
                     {
                         HashInitializer.InitializeHash<HashAlgorithm>(this.state.hmacAlgorithm, 336, 300);
-                        byte[] sequence = (byte[])PemEncodingHelper.Int32ToBytes(this.state.outputCount);
+                        byte[] sequence = (byte[])PemEncodingHelper.ToBytes32(this.state.outputCount);
                         TeaSymmetricAlgorithm.TransformHashBlock<HashAlgorithm>(this.state.hmacAlgorithm, sequence, 0, sequence.Length, sequence, 0, 'å', 149);
                         TeaSymmetricAlgorithm.TransformHashBlock<HashAlgorithm>(this.state.hmacAlgorithm, this.readBuffer, 0, this.state.index, this.readBuffer, 0, 'K', 59);
-                        BufferedStream.TransformData<HashAlgorithm>(this.state.hmacAlgorithm, SessionBase.v, 0, 0, 202, 251);
+                        BufferedStream.TransformData<HashAlgorithm>(this.state.hmacAlgorithm, SessionBase.EmptyBytes, 0, 0, 202, 251);
                         byte[] expectedMac = (byte[])CryptoHelper.GetHashValue(this.state.hmacAlgorithm);
                         for (int i = 0; i < this.InMacLength; i++)
                         {
@@ -2851,7 +2860,7 @@ namespace Asn1Codec
                         }
                     }
                     this.state.outputCount++;
-                    byte[] payload = PemEncodingHelper.CopySegment(this.readBuffer, 5, this.state.index - 5 - this.readBuffer[4] - (this.IsDecryptorGcm() ? 16 : 0));
+                    byte[] payload = PemEncodingHelper.CopyRange(this.readBuffer, 5, this.state.index - 5 - this.readBuffer[4] - (this.IsDecryptorGcm() ? 16 : 0));
                     int payloadOffset = 0;
                     if (this.state.reader != null)
                     {
@@ -2882,23 +2891,23 @@ namespace Asn1Codec
                             }
                             this.state.isComplete = true;
                         }
-                        this.state.reader.AppendInput(payload, payloadOffset, payload.Length - payloadOffset);
+                        this.state.reader.AddInput(payload, payloadOffset, payload.Length - payloadOffset);
                         int inflated = 0;
                         do
                         {
                             inflated += this.state.reader.Inflate(this.state.buffer, inflated, this.state.buffer.Length - inflated);
-                        } while (this.state.reader.GetAvailableOutput() > 0);
-                        payload = PemEncodingHelper.CopySegment(this.state.buffer, 0, inflated);
+                        } while (this.state.reader.GetOutputAvailable() > 0);
+                        payload = PemEncodingHelper.CopyRange(this.state.buffer, 0, inflated);
                     }
                     this.readState = ReadStateStart;
                     ByteBuffer received = new ByteBuffer(payload);
-                    received.GetSequence();
+                    received.ReadByte();
                     this.LogPacket(received, false);
                     if (!this.HandleUserAuthMessage(received))
                     {
                         this.state.processors.AddItem(received);
                     }
-                    HashtableUtil.K(this.aqf);
+                    SocketHelper.J(this.SyncRoot);
                     if (this.KexState == KexStateComplete)
                     {
                         this.state.byteCount += this.state.index;
@@ -2914,7 +2923,7 @@ namespace Asn1Codec
             }
             catch (Exception ex)
             {
-                this.DD(ex is OpmlException ? (OpmlException)ex : new OpmlException(ex));
+                this.SetSecondaryError(ex is OpmlException ? (OpmlException)ex : new OpmlException(ex));
             }
         }
 
@@ -2945,8 +2954,8 @@ namespace Asn1Codec
             line.Append(outgoing ? "Outgoing" : "Incoming");
             line.Append(" packet type ");
             int start = outgoing ? 5 : 0;
-            byte[] raw = (byte[])packet.u();
-            int length = packet.GetPayloadLength() - start;
+            byte[] raw = (byte[])packet.GetRawArray();
+            int length = packet.GetWrittenLength() - start;
             int paddedLength = length + (16 - length % 16);
             line.Append(TemplateFormatter.X<object, object, object>("(", (object)raw[start], ")", 415, 480));
             string typeName = "Unknown";
@@ -2998,7 +3007,7 @@ namespace Asn1Codec
                 while (index < paddedLength)
                 {
                     line.Append("\r\n");
-                    line.Append(PemEncodingHelper.j((long)index, 4, true));
+                    line.Append(PemEncodingHelper.LongToTextFlag((long)index, 4, true));
                     line.Append("  ");
                     printable.SetLength(0);
                     for (int column = 0; column < 16; column++, index++)
@@ -3007,7 +3016,7 @@ namespace Asn1Codec
                         if (index < length)
                         {
                             byte value = raw[start + index];
-                            line.Append(PemEncodingHelper.j((long)value, 1, true));
+                            line.Append(PemEncodingHelper.LongToTextFlag((long)value, 1, true));
                             character = (value >= 32 && value <= 126) ? (char)value : '.';
                         }
                         else
@@ -3051,7 +3060,7 @@ namespace Asn1Codec
             {
                 for (int column = 0; column < 16 && index < data.Length; column++, index++)
                 {
-                    text.Append(PemEncodingHelper.j((long)data[index], 1, true));
+                    text.Append(PemEncodingHelper.LongToTextFlag((long)data[index], 1, true));
                     text.Append(" ");
                 }
                 text.Append("\r\n");
@@ -3061,7 +3070,7 @@ namespace Asn1Codec
 
         protected internal static bool IsX509Algorithm(string algorithm)
         {
-            if (PemEncodingHelper.IsNullOrShort(algorithm))
+            if (PemEncodingHelper.IsNullOrZeroLength(algorithm))
             {
                 return false;
             }
@@ -3096,7 +3105,7 @@ namespace Asn1Codec
         static SshSession()
         {
             ZlibHeader = new byte[] { 120, 156 };
-            versionMatcher = new PatternMatcher(VersionRegex, 4);
+            versionMatcher = new AlgorithmNameRegex(VersionRegex, 4);
         }
     }
 }

@@ -11,7 +11,7 @@ namespace Ciphers
   /// Two-block public blob with the exponent before the modulus. The caller's buffer position
   /// advances past both blocks.
   /// </summary>
-  internal sealed class RsaPublicKeyBlob : RsaKeyBase
+  internal sealed partial class RsaPublicKeyBlob : RsaKeyBase
   {
     public RsaPublicKeyBlob(PacketBuffer e, string g)
     {
@@ -26,26 +26,6 @@ namespace Ciphers
         throw new CodecException(280, (object)k as string);
       }
       ValidateKeyData(g);
-    }
-
-    internal sealed class KeyEntry
-    {
-      internal ValuePair KeyProvider;
-      internal string KeyLabel;
-
-      internal KeyEntry()
-      {
-      }
-    }
-
-    internal sealed class KeyMarker
-    {
-      internal char KeySymbol;
-      internal int KeyOffset;
-
-      internal KeyMarker()
-      {
-      }
     }
   }
 }
