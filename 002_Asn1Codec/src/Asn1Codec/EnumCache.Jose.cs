@@ -15,5 +15,11 @@ namespace Asn1Codec
 
 		/// <summary>HashAlgorithmWrapper's hash algorithm names.</summary>
 		internal static Dictionary<string, int> lkb;
+
+		/// <summary>BlockCipher's cipher mode names (XWX.cs).</summary>
+		internal static Dictionary<string, int> TA;
+
+		/// <summary>SymmetricCipher2's cipher mode names (XWX.cs).</summary>
+		internal static Dictionary<string, int> ljv;
 	}
 }

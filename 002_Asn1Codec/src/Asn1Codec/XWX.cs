@@ -67,12 +67,12 @@ namespace Asn1Codec {
         try {
           impl = new PlainStream(this,this);
           impl.SetCipherMode(0);
-          impl.F("");
+          impl.ParseInteger("");
           impl.SetKeyMaterial(new byte[0]);
           impl.SetResult(new byte[0]);
           impl.SetKey(new byte[0]);
           impl.SetSalt("");
-          impl.w("");
+          impl.QueryProperty("");
           impl.SetOverwrite(false);
           impl.SetPaddingIndex(0);
           impl.SetBufferedMode(false);
@@ -96,7 +96,7 @@ namespace Asn1Codec {
       }
 
       public int GetModeIndex() {
-        int ret = impl.r();
+        int ret = impl.ThrowPendingErrors();
         return ret;
       }
 
@@ -182,13 +182,13 @@ namespace Asn1Codec {
 
       public string GetText() {
         // Uses "as", so a non-string value from the engine comes back as null instead of throwing.
-        object ret = impl.g();
+        object ret = impl.GetTimeout2();
         return ret as string;
       }
 
       public void SetText(string val) {
         try {
-          impl.F(val);
+          impl.ParseInteger(val);
         } 
         catch(OpmlException ex) {
           throw new CryptoWrapperException(ex);
@@ -326,7 +326,7 @@ namespace Asn1Codec {
 
       public void SetAlias(string val) {
         try {
-          impl.w(val);
+          impl.QueryProperty(val);
         } 
         catch(OpmlException ex) {
           throw new CryptoWrapperException(ex);
@@ -605,12 +605,12 @@ namespace Asn1Codec {
         try {
           impl = new SignStream(this,this);
           impl.SetCipherMode(0);
-          impl.F("");
+          impl.ParseInteger("");
           impl.SetKeyMaterial(new byte[0]);
           impl.SetResult(new byte[0]);
           impl.SetKey(new byte[0]);
           impl.SetSalt("");
-          impl.w("");
+          impl.QueryProperty("");
           impl.SetOverwrite(false);
           impl.SetPaddingIndex(0);
           impl.SetBufferedMode(false);
@@ -630,7 +630,7 @@ namespace Asn1Codec {
       }
 
       public int GetModeIndex() {
-        int ret = impl.r();
+        int ret = impl.ThrowPendingErrors();
         return ret;
       }
 
@@ -709,13 +709,13 @@ namespace Asn1Codec {
       }
 
       public string GetText() {
-        object ret = impl.g();
+        object ret = impl.GetTimeout2();
         return (string)ret;
       }
 
       public void SetText(string val) {
         try {
-          impl.F(val);
+          impl.ParseInteger(val);
         } 
         catch(OpmlException ex) {
           throw new CryptoWrapperException(ex);
@@ -839,7 +839,7 @@ namespace Asn1Codec {
 
       public void SetAlias(string val) {
         try {
-          impl.w(val);
+          impl.QueryProperty(val);
         } 
         catch(OpmlException ex) {
           throw new CryptoWrapperException(ex);
