@@ -874,5 +874,24 @@ namespace MelmeTro.Tests
       cipher.ResetState();
       Assert.Equal(plain, cipher.GetHashBytes());
     }
+
+    [Fact]
+    public void TwofishComponentMatchesTwofishCbc()
+    {
+      // SymmetricCipher5, the Twofish component over the cipher stream processor: CBC with
+      // PKCS#7 by default, as BouncyCastle's Twofish gives it. (Its member names are the code's
+      // own: SetData takes the key, SetIv the IV, SetKey the input; Finish encrypts.)
+      byte[] key = Enumerable.Range(1, 16).Select(i => (byte)(i * 7)).ToArray();
+      byte[] iv = Enumerable.Range(40, 16).Select(i => (byte)i).ToArray();
+      byte[] plain = System.Text.Encoding.ASCII.GetBytes("twofish test input, 35 bytes long!!");
+      var cipher = new Asn1Codec.SymmetricCipher5();
+      cipher.SetData(key);
+      cipher.SetIv(iv);
+      cipher.SetKey(plain);
+      cipher.Finish();
+      var engine = new Org.BouncyCastle.Crypto.Paddings.PaddedBufferedBlockCipher(new Org.BouncyCastle.Crypto.Modes.CbcBlockCipher(new Org.BouncyCastle.Crypto.Engines.TwofishEngine()));
+      engine.Init(true, new Org.BouncyCastle.Crypto.Parameters.ParametersWithIV(new Org.BouncyCastle.Crypto.Parameters.KeyParameter(key), iv));
+      Assert.Equal(engine.DoFinal(plain), cipher.GetBytes());
+    }
   }
 }

@@ -21,5 +21,8 @@ namespace Asn1Codec
 
 		/// <summary>SymmetricCipher2's cipher mode names (XWX.cs).</summary>
 		internal static Dictionary<string, int> ljv;
+
+		/// <summary>SymmetricCipher5's cipher mode names.</summary>
+		internal static Dictionary<string, int> lkl;
 	}
 }

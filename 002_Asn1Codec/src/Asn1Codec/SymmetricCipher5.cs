@@ -64,16 +64,16 @@ namespace Asn1Codec
                 // The engine gets this object twice, so it can call back into it, for example for
                 // NotifyStatus and NotifyProgress.
                 engine = new FlagValue(this, this);
-                engine.g(0);
-                engine.F("");
-                engine.x(new byte[0]);
-                engine.l(new byte[0]);
-                engine.h(new byte[0]);
-                engine.hl("");
-                engine.w("");
-                engine.Q(false);
-                engine.B(0);
-                engine.P(false);
+                engine.SetCipherMode(0);
+                engine.ParseInteger("");
+                engine.SetKeyMaterial(new byte[0]);
+                engine.SetResult(new byte[0]);
+                engine.SetKey(new byte[0]);
+                engine.SetSalt("");
+                engine.QueryProperty("");
+                engine.SetOverwrite(false);
+                engine.SetPaddingIndex(0);
+                engine.SetBufferedMode(false);
             } catch (OpmlException)
             {
             }
@@ -107,7 +107,7 @@ namespace Asn1Codec
         {
             // Getters do not wrap errors the way setters do, so an engine failure here reaches the
             // caller as the engine's own exception.
-            int e = engine.r();
+            int e = engine.ThrowPendingErrors();
             return e;
         }
 
@@ -162,7 +162,7 @@ namespace Asn1Codec
         {
             try
             {
-                engine.g(e);
+                engine.SetCipherMode(e);
             } catch (OpmlException n)
             {
                 Exception j = n;
@@ -246,7 +246,7 @@ namespace Asn1Codec
 
         public string GetKeyText()
         {
-            object e = engine.g();
+            object e = engine.GetTimeout2();
             return (string) e;
         }
 
@@ -254,7 +254,7 @@ namespace Asn1Codec
         {
             try
             {
-                engine.F(e);
+                engine.ParseInteger(e);
             } catch (OpmlException n)
             {
                 object j = n;
@@ -264,7 +264,7 @@ namespace Asn1Codec
 
         public byte[] GetKey()
         {
-            object e = engine.M();
+            object e = engine.GetKeyMaterial();
             return (byte[]) e;
         }
 
@@ -272,7 +272,7 @@ namespace Asn1Codec
         {
             try
             {
-                engine.x(e);
+                engine.SetKeyMaterial(e);
             } catch (OpmlException n)
             {
                 Exception j = n;
@@ -286,7 +286,7 @@ namespace Asn1Codec
             {
                 // Only the slice starting at offset j with length n is passed to the engine, not
                 // the whole buffer.
-                engine.x(BufferHelper.F(e, j, n));
+                engine.SetKeyMaterial(BufferHelper.F(e, j, n));
             } catch (OpmlException p)
             {
                 OpmlException o = p;
@@ -301,7 +301,7 @@ namespace Asn1Codec
                 // Despite its name, this method stores the text bytes as the key through engine.x,
                 // the same call SetKey uses, not as the IV; SetIvFromText is the one that sets the
                 // IV.
-                engine.x(TextBytes.F(e, engine.Ry()));
+                engine.SetKeyMaterial(TextBytes.F(e, engine.GetCharset()));
             } catch (OpmlException n)
             {
                 Exception j = n;
@@ -311,7 +311,7 @@ namespace Asn1Codec
 
         public byte[] GetIv()
         {
-            object e = engine.K();
+            object e = engine.GetResult();
             return (byte[]) e;
         }
 
@@ -319,7 +319,7 @@ namespace Asn1Codec
         {
             try
             {
-                engine.l(e);
+                engine.SetResult(e);
             } catch (OpmlException n)
             {
                 object j = n;
@@ -331,7 +331,7 @@ namespace Asn1Codec
         {
             try
             {
-                engine.l(BufferHelper.F(e, j, n));
+                engine.SetResult(BufferHelper.F(e, j, n));
             } catch (OpmlException p)
             {
                 Exception o = p;
@@ -345,7 +345,7 @@ namespace Asn1Codec
             {
                 // The text is turned into bytes with the encoding name held by the engine, so
                 // SetEncodingName must come first for a non-default encoding.
-                engine.l(TextBytes.F(e, engine.Ry()));
+                engine.SetResult(TextBytes.F(e, engine.GetCharset()));
             } catch (OpmlException n)
             {
                 object j = n;
@@ -355,7 +355,7 @@ namespace Asn1Codec
 
         public byte[] GetBlockData()
         {
-            object e = engine.x();
+            object e = engine.GetKey();
             return (byte[]) e;
         }
 
@@ -363,7 +363,7 @@ namespace Asn1Codec
         {
             try
             {
-                engine.h(e);
+                engine.SetKey(e);
             } catch (OpmlException n)
             {
                 object j = n;
@@ -375,7 +375,7 @@ namespace Asn1Codec
         {
             try
             {
-                engine.h(BufferHelper.F(e, j, n));
+                engine.SetKey(BufferHelper.F(e, j, n));
             } catch (OpmlException p)
             {
                 OpmlException o = p;
@@ -388,7 +388,7 @@ namespace Asn1Codec
             try
             {
                 // Like the IV text, data text is encoded with the engine's current encoding name.
-                engine.h(TextBytes.F(e, engine.Ry()));
+                engine.SetKey(TextBytes.F(e, engine.GetCharset()));
             } catch (OpmlException n)
             {
                 Exception j = n;
@@ -398,7 +398,7 @@ namespace Asn1Codec
 
         public string GetKeyName()
         {
-            object e = engine.KA();
+            object e = engine.GetSalt();
             return (string) e;
         }
 
@@ -406,7 +406,7 @@ namespace Asn1Codec
         {
             try
             {
-                engine.hl(e);
+                engine.SetSalt(e);
             } catch (OpmlException n)
             {
                 Exception j = n;
@@ -416,7 +416,7 @@ namespace Asn1Codec
 
         public string GetText()
         {
-            IConvertible e = engine.o();
+            IConvertible e = engine.GetOutputFileName();
             return ((object) e) as string;
         }
 
@@ -424,7 +424,7 @@ namespace Asn1Codec
         {
             try
             {
-                engine.w(e);
+                engine.QueryProperty(e);
             } catch (OpmlException n)
             {
                 object j = n;
@@ -434,13 +434,13 @@ namespace Asn1Codec
 
         public byte[] GetBytes()
         {
-            object e = engine.T();
+            object e = engine.GetIvBytes();
             return (byte[]) e;
         }
 
         public bool IsEnabled()
         {
-            bool e = engine.KV();
+            bool e = engine.GetOverwrite();
             return e;
         }
 
@@ -448,7 +448,7 @@ namespace Asn1Codec
         {
             try
             {
-                engine.Q(e);
+                engine.SetOverwrite(e);
             } catch (OpmlException n)
             {
                 Exception j = n;
@@ -458,7 +458,7 @@ namespace Asn1Codec
 
         public int GetPadding()
         {
-            int e = engine.F();
+            int e = engine.GetPaddingIndex();
             return e;
         }
 
@@ -503,7 +503,7 @@ namespace Asn1Codec
         {
             try
             {
-                engine.B(e);
+                engine.SetPaddingIndex(e);
             } catch (OpmlException n)
             {
                 object j = n;
@@ -564,7 +564,7 @@ namespace Asn1Codec
 
         public bool GetFlag()
         {
-            bool e = engine.z();
+            bool e = engine.GetBufferedMode();
             return e;
         }
 
@@ -572,7 +572,7 @@ namespace Asn1Codec
         {
             try
             {
-                engine.P(e);
+                engine.SetBufferedMode(e);
             } catch (OpmlException n)
             {
                 Exception j = n;
@@ -601,7 +601,7 @@ namespace Asn1Codec
         {
             try
             {
-                engine.Kd();
+                engine.DecryptStream();
             } catch (OpmlException j)
             {
                 Exception e = j;
@@ -618,7 +618,7 @@ namespace Asn1Codec
             Array o;
             try
             {
-                o = engine.r(e, j);
+                o = engine.DecryptBytes(e, j);
             } catch (OpmlException p)
             {
                 n = p;
@@ -632,7 +632,7 @@ namespace Asn1Codec
         {
             try
             {
-                engine.KF();
+                engine.EncryptStream();
             } catch (OpmlException j)
             {
                 Exception e = j;
@@ -646,7 +646,7 @@ namespace Asn1Codec
             Array o;
             try
             {
-                o = engine.S(e, j);
+                o = engine.EncryptBytes(e, j);
             } catch (OpmlException p)
             {
                 n = p;
@@ -659,7 +659,7 @@ namespace Asn1Codec
         {
             try
             {
-                engine.bt();
+                engine.ResetSession();
             } catch (OpmlException j)
             {
                 Exception e = j;
@@ -673,7 +673,7 @@ namespace Asn1Codec
             {
                 // The stream is cast straight to StreamAdapter, so any other Stream type raises
                 // InvalidCastException, which is not wrapped.
-                engine.hV((StreamAdapter) e);
+                engine.SetInputStream((StreamAdapter) e);
             } catch (OpmlException n)
             {
                 Exception j = n;
@@ -686,7 +686,7 @@ namespace Asn1Codec
             try
             {
                 // Same cast as LoadFromStream: only StreamAdapter instances are accepted.
-                engine.hn((StreamAdapter) e);
+                engine.SetOutputStreamTarget((StreamAdapter) e);
             } catch (OpmlException n)
             {
                 Exception j = n;
@@ -700,7 +700,7 @@ namespace Asn1Codec
             bool n = observerState.State == null;
             if (!n)
             {
-                observerState.State.OL(e, j);
+                observerState.State.OnError(e, j);
             }
         }
 
@@ -709,7 +709,7 @@ namespace Asn1Codec
             bool n = observerState.State == null;
             if (!n)
             {
-                observerState.State.Op(e, j);
+                observerState.State.OnProgress(e, j);
             }
         }
     }

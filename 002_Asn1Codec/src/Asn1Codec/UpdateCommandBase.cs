@@ -8,7 +8,7 @@ namespace Asn1Codec
     /// <summary>
     /// The class is responsible for update statements, also those fed by a select.
     /// </summary>
-    internal class UpdateCommandBase : DmlExecutor
+    internal partial class UpdateCommandBase : DmlExecutor
     {
         /// <summary>
         /// Exposes the key select built by the where check as a parser, or null when the statement
