@@ -687,7 +687,7 @@ namespace Asn1Codec {
 		public virtual void NotifyStatus(int code, string message)  {
 			// Without a listener, status notifications are dropped silently. Subclasses may
 			// override this to intercept them.
-			if (this.listener != null) this.listener.OnStatus(code, message);
+			if (this.listener != null) this.listener.OnError(code, message);
 		} // void
 
 		/// Passes a progress notification to the user callback, if any.
@@ -1317,7 +1317,7 @@ namespace Asn1Codec {
 		/// <param name="message" />
 		public virtual void NotifyStatus(int code, string message)  {
 			// Status notifications are dropped when no sink is set. Overrides can intercept them.
-			if (this.listener != null) this.listener.OnStatusChanged(code, message);
+			if (this.listener != null) this.listener.OnError(code, message);
 		} // void
 
 
@@ -1327,7 +1327,7 @@ namespace Asn1Codec {
 		public virtual void NotifyProgress(long count, int percent)  {
 			// Progress notifications are dropped when no sink is set. Overrides can intercept
 			// them.
-			if (this.listener != null) this.listener.OnProgressChanged(count, percent);
+			if (this.listener != null) this.listener.OnProgress(count, percent);
 		} // void
 
 		/// <summary>
