@@ -1,4 +1,4 @@
-using MelmeTro.help.odata.pg_RSBunset_rst;
+using PageState = MelmeTro.help.odata.pg_RSBunset_rst.PageState;
 using System;
 using System.IO;
 using System.Security.Cryptography;

@@ -128,7 +128,7 @@ None
     /// <summary>
     /// Nested holder with fields only; nothing in this class reads or writes it.
     /// </summary>
-    sealed class PageState {
+    internal sealed class PageState {
       internal string Title;
       internal byte[] KeyBytes;
       internal byte[] Payload;
