@@ -893,5 +893,52 @@ namespace MelmeTro.Tests
       engine.Init(true, new Org.BouncyCastle.Crypto.Parameters.ParametersWithIV(new Org.BouncyCastle.Crypto.Parameters.KeyParameter(key), iv));
       Assert.Equal(engine.DoFinal(plain), cipher.GetBytes());
     }
+
+    [Fact]
+    public void EnvelopedCmsDecryptsWithTheRecipientsPfxKey()
+    {
+      // SmimeDecryptor, the S/MIME decryptor: CMS enveloped data (AES-128-CBC, the key sent to an
+      // RSA recipient by issuer and serial) made by BouncyCastle decrypts with the recipient's
+      // certificate and key from a PFX blob (store type 3).
+      var random = new Org.BouncyCastle.Security.SecureRandom();
+      var keys = new Org.BouncyCastle.Crypto.Generators.RsaKeyPairGenerator();
+      keys.Init(new Org.BouncyCastle.Crypto.KeyGenerationParameters(random, 2048));
+      var pair = keys.GenerateKeyPair();
+      var name = new Org.BouncyCastle.Asn1.X509.X509Name("CN=Recipient Test");
+      var certGen = new Org.BouncyCastle.X509.X509V3CertificateGenerator();
+      certGen.SetSerialNumber(Org.BouncyCastle.Math.BigInteger.ValueOf(48879));
+      certGen.SetIssuerDN(name);
+      certGen.SetSubjectDN(name);
+      certGen.SetNotBefore(DateTime.UtcNow.AddDays(-1));
+      certGen.SetNotAfter(DateTime.UtcNow.AddDays(30));
+      certGen.SetPublicKey(pair.Public);
+      var cert = certGen.Generate(new Org.BouncyCastle.Crypto.Operators.Asn1SignatureFactory("SHA256WithRSA", pair.Private));
+      var store = new Org.BouncyCastle.Pkcs.Pkcs12StoreBuilder().Build();
+      store.SetKeyEntry("recipient", new Org.BouncyCastle.Pkcs.AsymmetricKeyEntry(pair.Private), new[] { new Org.BouncyCastle.Pkcs.X509CertificateEntry(cert) });
+      var pfx = new System.IO.MemoryStream();
+      store.Save(pfx, "pw".ToCharArray(), random);
+      byte[] content = System.Text.Encoding.ASCII.GetBytes("Content-Type: text/plain\r\n\r\nsealed text\r\n");
+      var generator = new Org.BouncyCastle.Cms.CmsEnvelopedDataGenerator();
+      generator.AddKeyTransRecipient(cert);
+      byte[] enveloped = generator.Generate(new Org.BouncyCastle.Cms.CmsProcessableByteArray(content), Org.BouncyCastle.Cms.CmsEnvelopedGenerator.Aes128Cbc).GetEncoded();
+
+      var sink = new DecryptSink();
+      var holder = new Asn1Codec.CertificateHolder(3, pfx.ToArray(), "pw", "*");
+      var decryptor = new Asn1Codec.SmimeDecryptor(null, sink, holder, "", "", true);
+      decryptor.ReadDecrypted(enveloped, 0, enveloped.Length);
+      decryptor.FinishDecryption();
+      Assert.Equal(content, sink.Output.ToArray());
+      Assert.Equal("2.16.840.1.101.3.4.1.2", decryptor.GetContentOid());
+    }
+
+    private sealed class DecryptSink : Asn1Codec.CursorSource
+    {
+      public readonly System.IO.MemoryStream Output = new System.IO.MemoryStream();
+      public void ProcessDecryptChunk(byte[] buffer, int offset, int size, bool last) { Output.Write(buffer, offset, size); }
+      public void ProcessDecompressChunk(byte[] buffer, int offset, int size, bool last) { }
+      public void ProcessVerifyChunk(byte[] buffer, int offset, int size, bool last) { }
+      public void ProcessOutputChunk(byte[] buffer, int offset, int size, bool last) { }
+      public void SetContent(string content) { }
+    }
   }
 }

@@ -152,7 +152,7 @@ namespace Asn1Codec {
             byte[] temp = new byte[pending.Length + length];
             Array.Copy(pending, 0, temp, 0, pending.Length);
             Array.Copy(inbuf, start, temp, pending.Length, length);
-            int encStart = content.Xy(temp, 0);
+            int encStart = content.ReadFrom(temp, 0);
             pending = new byte[temp.Length - encStart];
             Array.Copy(temp, encStart, pending, 0, temp.Length - encStart);
 
@@ -179,14 +179,14 @@ namespace Asn1Codec {
 
         private static bool MatchIssuer(string certSubject, AlgorithmParser info, Hashtable X520Attributes, string[] issuer) {
             bool isMatching = false;
-            EntryList rdns = (EntryList)info.Header.P.M;
+            EntryList rdns = (EntryList)info.Header.ItemEncoder.Items;
 
             for (int i = 0; i < rdns.GetCount(); i++) {
-                EntryList attributes = (EntryList)((RdnSequence)rdns.PeekItem(i)).M;
+                EntryList attributes = (EntryList)((RdnSequence)rdns.PeekItem(i)).Items;
                 bool unknownAttributes = attributes.GetCount() > 0;
                 for (int j = 0; j < attributes.GetCount(); j++) {
                     RelativeDistinguishedName attribute = (RelativeDistinguishedName)attributes.PeekItem(j);
-                    string newAttribute = attribute.AttributeType.W;
+                    string newAttribute = attribute.AttributeType.Value;
                     string value = "";
                     if (attribute.AttributeValue.expectedTag == 30)
                         value = BufferHelper.hT(attribute.AttributeValue.content, "UTF-16BE");
@@ -238,15 +238,15 @@ namespace Asn1Codec {
                 }
 
                 /* Decrypt */
-                if (!(content.Recipient.e is CertificateSequence))
+                if (!(content.Recipient.Inner is CertificateSequence))
                     throw new OpmlException(193, "Data is not encrypted data!");
 
-                CertificateSequence envelope = (CertificateSequence)content.Recipient.e;
+                CertificateSequence envelope = (CertificateSequence)content.Recipient.Inner;
 
-                if (!string.Equals(envelope.Signature.K.W, "1.2.840.113549.1.7.1"))
+                if (!string.Equals(envelope.Signature.TimerOptions.Value, "1.2.840.113549.1.7.1"))
                     throw new OpmlException(193, "Unrecognized encrypted content type.");
 
-                contentAlgorithm = envelope.Signature.a.h.W;
+                contentAlgorithm = envelope.Signature.ValueOptions.Oid.Value;
 
                 if (!string.Equals(contentAlgorithm, "1.2.840.113549.3.7") /*3des*/
                     && !string.Equals(contentAlgorithm, "1.2.840.113549.3.2") /*rc2*/
@@ -258,7 +258,7 @@ namespace Asn1Codec {
                     )
                     throw new OpmlException(194, "Unrecognized encryption algorithm.");
 
-                object encParam = envelope.Signature.a.K;
+                object encParam = envelope.Signature.ValueOptions.Payload;
                 byte[] ivec = null;
 
                 if (string.Equals(contentAlgorithm, "1.2.840.113549.3.7")
@@ -276,19 +276,19 @@ namespace Asn1Codec {
                 if (!string.Equals(contentAlgorithm, "1.2.840.113549.3.4") && !contentAlgorithm.StartsWith("2.16.840.1.101.3.4.1") && ivec.Length != 8)
                     throw new OpmlException(192, "Length of initialization vector must be 8.");
 
-                if (envelope.SerialNumber.r() == 0)
+                if (envelope.SerialNumber.CaptureTag() == 0)
                     throw new OpmlException(192, "No RecipientInfos specified!");
 
                 PrivateKeyInfoCoder myri = null;
                 int offset = -1;
                 int issuerOffset = -1;
                 string issuers = "";
-                for (int i = 0; i < envelope.SerialNumber.r(); i++) {
-                    PrivateKeyInfoCoder r = (PrivateKeyInfoCoder)envelope.SerialNumber.g(i);
+                for (int i = 0; i < envelope.SerialNumber.CaptureTag(); i++) {
+                    PrivateKeyInfoCoder r = (PrivateKeyInfoCoder)envelope.SerialNumber.GetItem(i);
                     byte[] serialNumberBytes = r.KeyAlgorithm.Body.content;
                     byte[] keyIdBytes = r.ContextTag.content;
                     byte[] issuerBytes = new BigNumber(1, serialNumberBytes).HE();
-                    string issuerSerialNumber = MelmeTro.unauth_rst.NormalizeName<string>(new BigNumber(1, serialNumberBytes).hs(16), 90, 12);
+                    string issuerSerialNumber = MelmeTro.unauth_rst.NormalizeName<string>(new BigNumber(1, serialNumberBytes).ToRadixString(16), 90, 12);
 
                     issuerSerialNumber = issuerSerialNumber.Length % 2 == 1 ? "0" + issuerSerialNumber : issuerSerialNumber;
 
@@ -354,7 +354,7 @@ namespace Asn1Codec {
                 }
 
                 if (myri == null && offset != -1)
-                    myri = (PrivateKeyInfoCoder)envelope.SerialNumber.g(offset);
+                    myri = (PrivateKeyInfoCoder)envelope.SerialNumber.GetItem(offset);
 
                 if (myri == null) {
                     String text = "This certificate cannot be used to decrypt this message. The message can be decrypted with one of the following certificates:" + issuers;
@@ -368,33 +368,33 @@ namespace Asn1Codec {
                 CertificateHolder matchedRecipient = (CertificateHolder)recipients.PeekItem(issuerOffset);
                 byte[] keyBytes = null;
 
-                keyAlgorithm = OidRegistry.EncryptionPaddingFromOid(myri.Attributes.h.W);
+                keyAlgorithm = OidRegistry.EncryptionPaddingFromOid(myri.Attributes.Oid.Value);
 
                 bool useOaep;
 
-                if (string.Equals(myri.Attributes.h.W, "1.2.840.113549.1.1.1"))
+                if (string.Equals(myri.Attributes.Oid.Value, "1.2.840.113549.1.1.1"))
                     useOaep = false;
-                else if (string.Equals(myri.Attributes.h.W, "1.2.840.113549.1.1.7"))
+                else if (string.Equals(myri.Attributes.Oid.Value, "1.2.840.113549.1.1.7"))
                     useOaep = true;
                 else
-                    throw new OpmlException(194, "Unrecognized secret key encryption algorithm (OID: " + myri.Attributes.h.W + "). Please use RSA.");
+                    throw new OpmlException(194, "Unrecognized secret key encryption algorithm (OID: " + myri.Attributes.Oid.Value + "). Please use RSA.");
 
                 if (!usePkcs1Decryptor || useOaep) {
                     RSAParameters key = (RSAParameters)CertificateKeyExtractor.S(matchedRecipient);
                     byte[] param = null;
                     string pHashAlg = null, mgfHashAlg = null;
                     if (useOaep) {
-                        HashAlgorithmCoder rparam = (HashAlgorithmCoder)myri.Attributes.K;
+                        HashAlgorithmCoder rparam = (HashAlgorithmCoder)myri.Attributes.Payload;
                         if (rparam != null) {
                             if (rparam.Algorithm != null)
-                                pHashAlg = OidRegistry.HashNameFromOid(rparam.Algorithm.h.W);
+                                pHashAlg = OidRegistry.HashNameFromOid(rparam.Algorithm.Oid.Value);
 
                             if (rparam.Curve != null)
-                                mgfHashAlg = OidRegistry.HashNameFromOid(rparam.Curve.V.h.W);
+                                mgfHashAlg = OidRegistry.HashNameFromOid(rparam.Curve.Digest.Oid.Value);
 
-                            if (rparam.Digest != null && rparam.Digest.K != null
-                                && rparam.Digest.K.content != null && rparam.Digest.K.content.Length > 0)
-                                param = rparam.Digest.K.content;
+                            if (rparam.Digest != null && rparam.Digest.Payload != null
+                                && rparam.Digest.Payload.content != null && rparam.Digest.Payload.content.Length > 0)
+                                param = rparam.Digest.Payload.content;
                         }
                     }
                     else if (requireOaep) {
@@ -481,7 +481,7 @@ namespace Asn1Codec {
             if (workingCount > 0)
                 TransformChunk(workingBuffer, 0, workingCount);
 
-            if (!content.B)
+            if (!content.complete)
                 throw new RecordException(447, "No more data.");
 
             byte[] df = SessionBase.EmptyBytes;
