@@ -750,7 +750,7 @@ namespace Asn1Codec
 			SetHost("");
 			this.SetPort(22);
 			this.SetCertificate(null);
-			SetKerberosSpn("");
+			QueryProperty("KerberosSPN=");
 			SetFirewallSettings(null);
 		}
 
@@ -1349,7 +1349,7 @@ namespace Asn1Codec
 							{
 								string prompt = response.ReadDefaultString();
 								bool echo = response.ReadBool();
-								if (EncodingLookup.Matches(prompt.ToLower().Trim(), passwordPrompt.ToLower()))
+								if (WildcardMatcher.MatchPattern(prompt.ToLower().Trim(), passwordPrompt.ToLower()))
 								{
 									passcode[0] = password;
 								}
@@ -1506,8 +1506,8 @@ namespace Asn1Codec
 
 		private string FormatUnixTime(long seconds)
 		{
-			DateValue time = new DateValue("19700101000000+00:00").AddMinutes((int)seconds);
-			return time.FormatAs("yyyy-MM-dd HH:mm:ss");
+			DateValue time = new DateValue("19700101000000+00:00").AddSeconds((int)seconds);
+			return time.FormatPattern("yyyy-MM-dd HH:mm:ss");
 		}
 
 		protected internal Hashtable ParseSignedHostKey(byte[] keyBytes)
