@@ -724,8 +724,7 @@ namespace MelmeTro.Tests
 
     /// <summary>
     /// The EvdeFen.Sql rules the provider's cache statements use: a selected column's table must be
-    /// one of FROM's tables or aliases; columns are found by name (a function column by its
-    /// function) and table; the MySQL rebuild with the '?' pattern writes positional parameters; a
+    /// one of FROM's tables or aliases; the MySQL rebuild with the '?' pattern writes positional parameters; a
     /// procedure name written in one quoted piece reads as schema and name.
     /// </summary>
     [Fact]
@@ -733,12 +732,6 @@ namespace MelmeTro.Tests
     {
       SqlUtilities.CheckTableReference(SqlParser.Parse("SELECT o.id, t.name, 1 FROM orders o JOIN t ON o.id = t.id").GetSelect());
       Assert.ThrowsAny<Exception>(() => SqlUtilities.CheckTableReference(SqlParser.Parse("SELECT x.id FROM orders o").GetSelect()));
-
-      SqlQueryStatement select = SqlParser.Parse("SELECT UPPER(o.name), o.id, t.id FROM orders o, t").GetSelect();
-      Assert.Equal(1, select.GetColumns("upper", null).Size());
-      Assert.Equal(1, select.GetColumns("id", "t").Size());
-      Assert.Equal(2, select.GetColumns("ID", null).Size());
-      Assert.Equal(0, select.GetColumns("id", "x").Size());
 
       SqlBuilder builder = SqlBuilder.CreateBuilder("MySQL");
       RebuildOptions options = RebuildOptions.MySQL.Clone();

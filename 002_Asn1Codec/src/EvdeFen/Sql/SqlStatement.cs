@@ -240,27 +240,6 @@ namespace EvdeFen.Sql
 		}
 
 		/// <summary>
-		/// The selected columns of a name (a function column's name is its function), of the table
-		/// or alias given; of any table where the table is null.
-		/// </summary>
-		public SqlCollection<SqlColumn> GetColumns(string columnName, string tableName)
-		{
-			SqlCollection<SqlColumn> found = new SqlCollection<SqlColumn>();
-			foreach (SqlColumn column in _columns)
-			{
-				if (tableName != null && (column.GetTable() == null || !string.Equals(column.GetTableName(), tableName, StringComparison.OrdinalIgnoreCase) && !string.Equals(column.GetTable().GetName(), tableName, StringComparison.OrdinalIgnoreCase)))
-				{
-					continue;
-				}
-				if (string.Equals(column.GetColumnName(), columnName, StringComparison.OrdinalIgnoreCase))
-				{
-					found.Add(column);
-				}
-			}
-			return found;
-		}
-
-		/// <summary>
 		/// Visits the statement, then its tables, columns and the nodes of its WHERE clause.
 		/// </summary>
 		public void Accept(ISqlQueryVisitor visitor)
