@@ -39,6 +39,11 @@ namespace EvdeFen.Sql
 		protected string[] f;
 		protected global::Asn1Codec.TypedList<string> dgi;
 		protected QueryParameterCollection J;
+		// A table-renaming modifier's name flags (dgk) and default catalog (P).
+		protected int dgk;
+		protected string P;
+		// The function resolver a column-rewriting modifier asks which functions the server runs.
+		protected IFunctionResolver i;
 		private bool _changed;
 
 		protected SqlModifier()
