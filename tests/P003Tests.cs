@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using Asn1Codec;
@@ -176,6 +177,46 @@ namespace MelmeTro.Tests
       Assert.Equal("Kerberos", SshAlgorithms.GetGssMechanismName(Oid("1.2.840.113554.1.2.2")));
       var refused = Assert.Throws<OpmlException>(() => SshAlgorithms.NegotiateGssMechanism(serverList(), 4));
       Assert.Contains("Could not agree on GSSAPI Mechanism", refused.Message);
+    }
+
+    /// <summary>
+    /// SSH AES-GCM packets (RFC 5647): the length goes in clear, the rest is encrypted under the
+    /// packet counter nonce with a 16-byte tag; the reader waits for a whole packet, steps its
+    /// nonce as the writer does, and refuses a packet whose bytes were changed.
+    /// </summary>
+    [Fact]
+    public void SshGcmPacketsCarryTheLengthInClearAndCountTheNonce()
+    {
+      byte[] key = new byte[16];
+      for (int i = 0; i < key.Length; i++) key[i] = (byte)(i * 7 + 1);
+      byte[] writeIv = { 1, 2, 3, 4, 0, 0, 0, 0, 0, 0, 0, 255 };
+      byte[] readIv = (byte[])writeIv.Clone();
+      var writer = new StringFinder(key, writeIv, 128, true);
+      var reader = new StringFinder(key, readIv, 128, false);
+      for (int n = 0; n < 2; n++)
+      {
+        // length 28: padding length byte, 11 payload bytes, 16 padding bytes; then the tag
+        byte[] packet = new byte[4 + 28 + 16];
+        packet[3] = 28;
+        packet[4] = 16;
+        for (int i = 0; i < 11; i++) packet[5 + i] = (byte)('a' + i + n);
+        byte[] plain = (byte[])packet.Clone();
+        Assert.Equal(packet.Length, writer.A(writeIv, packet, 0, packet.Length, packet, 0));
+        Assert.Equal(28, packet[3]);
+        Assert.NotEqual(plain[5], packet[5]);
+        Assert.Equal(0, reader.A(readIv, packet, 0, 20, packet, 0));
+        Assert.Equal(packet.Length, reader.A(readIv, packet, 0, packet.Length, packet, 0));
+        Assert.Equal(plain.Take(32), packet.Take(32));
+      }
+      Assert.Equal(new byte[] { 1, 2, 3, 4, 0, 0, 0, 0, 0, 0, 1, 1 }, writeIv);
+      Assert.Equal(writeIv, readIv);
+
+      byte[] next = new byte[4 + 12 + 16];
+      next[3] = 12;
+      next[4] = 4;
+      writer.A(writeIv, next, 0, next.Length, next, 0);
+      next[10] ^= 1;
+      Assert.Throws<System.Security.Cryptography.CryptographicException>(() => reader.A(readIv, next, 0, next.Length, next, 0));
     }
 
     /// <summary>Holds a ServerListener in the domain it is made in.</summary>

@@ -7,5 +7,11 @@ namespace Asn1Codec
 		{
 			return System.Math.Min(first, second);
 		}
+
+		/// <summary>Call proxy: the user name of the Kerberos context.</summary>
+		internal static System.IEquatable<string> g(nsoftware.Sys.Internal.Public.Kerberos kerberos, char key1, int key2)
+		{
+			return kerberos.GetUserName();
+		}
 	}
 }

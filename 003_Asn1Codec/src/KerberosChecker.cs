@@ -2,7 +2,7 @@ namespace Asn1Codec {
   /// <summary>
   /// Adds nothing to SubjectPublicKeyCoder; it is kept as its own type.
   /// </summary>
-  internal sealed class KerberosChecker : SubjectPublicKeyCoder {
+  internal sealed partial class KerberosChecker : SubjectPublicKeyCoder {
     public KerberosChecker() {
     }
   }

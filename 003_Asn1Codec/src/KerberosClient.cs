@@ -31,7 +31,7 @@ namespace Asn1Codec{
       VersionedDataSequence.ClearCredentialCache('\u01DF', 423);
     }
     public static int ReadCount() {
-      int count = RdnSequenceWriter.QueryNativeStatus(544, '\u024F');
+      int count = RdnSequence.QueryNativeStatus(544, '\u024F');
       return count;
     }
     public static void ApplyLimit(int limit) {

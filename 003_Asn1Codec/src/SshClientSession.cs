@@ -958,9 +958,9 @@ namespace Asn1Codec
 				bool[] accept = new bool[] { acceptAnyServerKey };
 				if (trustedHostKey != null)
 				{
-					IKeyProvider trusted = trustedHostKey.GetPublicKeyData();
-					IKeyProvider received = serverHostKey.GetPublicKeyData();
-					if (trusted is KeyData2 && (KeyData2)received != null)
+					IBytesSource trusted = trustedHostKey.GetPublicKeyData();
+					IBytesSource received = serverHostKey.GetPublicKeyData();
+					if (trusted is IKeyProvider && (IKeyProvider)received != null)
 					{
 						accept[0] = object.Equals(trusted, received);
 					}
@@ -993,10 +993,10 @@ namespace Asn1Codec
 			else
 			{
 				this.LogMessage("Verifying that server's host key matches original.");
-				IKeyProvider current = hostKey.GetPublicKeyData();
-				IKeyProvider original = serverHostKey.GetPublicKeyData();
+				IBytesSource current = hostKey.GetPublicKeyData();
+				IBytesSource original = serverHostKey.GetPublicKeyData();
 				bool matched = false;
-				if ((KeyData2)current != null && original as KeyData2 != null)
+				if ((IKeyProvider)current != null && original as IKeyProvider != null)
 				{
 					matched = object.Equals(current, original);
 				}

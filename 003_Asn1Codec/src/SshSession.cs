@@ -366,7 +366,7 @@ namespace Asn1Codec
             this.state.isValid = true;
             this.state.isDirty = false;
             this.f(false);
-            this.RK(ReadBufferSize);
+            this.SetSendBufferSize(ReadBufferSize);
             this.SetReadEnabled(false);
             this.SetTcpNoDelay(true);
             this.SetTimeoutValue(60);
@@ -1407,9 +1407,9 @@ namespace Asn1Codec
                     try
                     {
                         keyParameters = GetKeyParameters(this.state.input, true);
-                        if (KeyRing2.CompareHandles(this.state.input.JS(), IntPtr.Zero, 'Π', 934))
+                        if (KeyRing2.CompareHandles(this.state.input.QD(), IntPtr.Zero, 'Π', 934))
                         {
-                            signature = ArchiveProcessor.ComputeSignature(data, this.state.input.JS(), 32772, 748, 666);
+                            signature = ArchiveProcessor.ComputeSignature(data, this.state.input.QD(), 32772, 748, 666);
                         }
                     }
                     catch
@@ -2018,7 +2018,7 @@ namespace Asn1Codec
             {
                 if (SessionBase.FipsCompliant)
                 {
-                    throw new OpmlException(SessionBase.r, MessageBuilder.Format<string, string, string>("Could not create symmetric algorithm: ", cipherName, ". Not supported in FIPS mode.", 225, '\u0080'));
+                    throw new OpmlException(SessionBase.PlatformUnavailableCode, MessageBuilder.Format<string, string, string>("Could not create symmetric algorithm: ", cipherName, ". Not supported in FIPS mode.", 225, '\u0080'));
                 }
                 if (direction == 0)
                 {
@@ -2968,7 +2968,7 @@ namespace Asn1Codec
 
         private bool IsGcmCipher(string cipherName)
         {
-            return XmlName.AreEqual<string, string>(cipherName, "aes128-gcm@openssh.com", ProxySocket.c, 365) || XmlName.AreEqual<string, string>(cipherName, "aes256-gcm@openssh.com", 615, 528);
+            return XmlName.AreEqual<string, string>(cipherName, "aes128-gcm@openssh.com", 0, 365) || XmlName.AreEqual<string, string>(cipherName, "aes256-gcm@openssh.com", 615, 528);
         }
 
         private void LogPacket(ByteBuffer packet, bool outgoing)

@@ -199,7 +199,7 @@ namespace Asn1Codec
 		}
 	}
 
-	internal sealed class SignedDataEncoder2 : AsnValue
+	internal sealed partial class SignedDataEncoder2 : AsnValue
 	{
 		internal ContentBodyEncoder Content = new ContentBodyEncoder();
 		internal OptionalElement DigestList = new OptionalElement();
@@ -1006,7 +1006,7 @@ namespace Asn1Codec
 		}
 	}
 
-	internal sealed class VersionedDataSequence : AsnValue
+	internal sealed partial class VersionedDataSequence : AsnValue
 	{
 		internal UriPathElement Version = new UriPathElement();
 		internal VersionNumber VersionNumberField = new VersionNumber();

@@ -3,7 +3,7 @@ using System.IO;
 
 namespace Asn1Codec
 {
-	internal sealed class ArchiveProcessor : ArchiveEngine, IArchive
+	internal sealed partial class ArchiveProcessor : ArchiveEngine, IArchive
 	{
 		internal const int ModeDefault = 0;
 

@@ -862,7 +862,7 @@ namespace Asn1Codec
     /// One feed item; Text caches the item's XML and Body holds extra markup written after its
     /// children.
     /// </summary>
-    internal sealed class RssItem : RssElement
+    internal sealed partial class RssItem : RssElement
     {
         public const string TitleKey = "title";
         public const string DescriptionKey = "description";

@@ -8,7 +8,7 @@ namespace Asn1Codec
 	/// name it: the certificate holder under their names. Its own bytes (an encoded certificate, or
 	/// "*" as a pin that matches any) are kept as given.
 	/// </summary>
-	internal class Certificate : CertificateHolder, CertificateBase
+	internal partial class Certificate : CertificateHolder, CertificateBase
 	{
 		public Certificate() : base()
 		{

@@ -748,7 +748,7 @@ namespace Asn1Codec
 
 
 	///////////////////////////////////////////////////////////////////////////////
-	internal sealed class PrivateKeyEntry
+	internal sealed partial class PrivateKeyEntry
 	{
 		internal string LocalKeyId = "";
 		internal string FriendlyName = "";

@@ -144,7 +144,7 @@ namespace Asn1Codec
         }
     }//end class PolicySequenceOf
 
-    internal sealed class SubjectAltNameSequence : NodeListBase
+    internal sealed partial class SubjectAltNameSequence : NodeListBase
     {
         public SubjectAltNameSequence()
         {
