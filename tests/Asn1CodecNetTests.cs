@@ -837,5 +837,60 @@ namespace MelmeTro.Tests
         Assert.Contains("\r\n\r\nDisk almost full.\r\n", server.Data);
       }
     }
+
+    /// <summary>
+    /// A rexec server (port, user, password and command, each NUL-terminated) for one connection on
+    /// a loopback port: it writes an error line back on the standard error port the client names,
+    /// then a zero status byte and two lines of output.
+    /// </summary>
+    private static System.Threading.Thread StartRexecServer(System.Net.Sockets.TcpListener listener, Action<string[]> seen)
+    {
+      var thread = new System.Threading.Thread(() =>
+      {
+        using (var client = listener.AcceptTcpClient())
+        using (var stream = client.GetStream())
+        {
+          var fields = new string[4];
+          for (int i = 0; i < 4; i++)
+          {
+            var field = new StringBuilder();
+            int b;
+            while ((b = stream.ReadByte()) > 0) field.Append((char)b);
+            fields[i] = field.ToString();
+          }
+          seen(fields);
+          if (fields[0] != "0")
+            using (var error = new System.Net.Sockets.TcpClient("127.0.0.1", int.Parse(fields[0])))
+              error.GetStream().Write(Encoding.ASCII.GetBytes("warning: no tty\n"), 0, 16);
+          byte[] answer = Encoding.ASCII.GetBytes("\0total 2\nreport.txt\n");
+          stream.Write(answer, 0, answer.Length);
+        }
+      }) { IsBackground = true };
+      thread.Start();
+      return thread;
+    }
+
+    [Fact]
+    public void RexecChannelRunsACommandAndKeepsItsOutputAndStandardError()
+    {
+      var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+      listener.Start();
+      string[] request = null;
+      var server = StartRexecServer(listener, r => request = r);
+      var rexec = new Asn1Codec.BufferedChannel(null, new object());
+      rexec.SetRemoteHost("127.0.0.1");
+      rexec.SetRemotePort(((System.Net.IPEndPoint)listener.LocalEndpoint).Port);
+      rexec.SetTls13SupportedGroups("ann");
+      rexec.SetText("secret");
+      rexec.ExecuteTransfer("ls", true);
+      server.Join(5000);
+      listener.Stop();
+      Assert.Equal(new[] { "ann", "secret", "ls" }, request.Skip(1).ToArray());
+      Assert.InRange(int.Parse(request[0]), 512, 999);
+      Assert.Equal("total 2\nreport.txt\n", Encoding.ASCII.GetString(rexec.GetConnectTimeout()));
+      for (int i = 0; i < 50 && rexec.GetRecordFile().Length == 0; i++) System.Threading.Thread.Sleep(100);
+      Assert.Equal("warning: no tty\n", Encoding.ASCII.GetString(rexec.GetRecordFile()));
+      Assert.Equal("", rexec.AreEventsSynchronized());
+    }
   }
 }

@@ -86,4 +86,15 @@ namespace Asn1Codec
 			internal string Text;
 		}
 	}
+
+	internal static class SkW
+	{
+		/// <summary>An rcp session's remote file name, its protocol (0 rexec, 1 rsh) and its event listener.</summary>
+		internal struct SessionSettings
+		{
+			internal string h;
+			internal int d;
+			internal IGroupSink x;
+		}
+	}
 }

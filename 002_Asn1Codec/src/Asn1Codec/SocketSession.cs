@@ -69,7 +69,7 @@ namespace Asn1Codec
             // Every chunk delivered with its end flag set gets this payload appended, so by
             // default each line keeps its line feed.
             SetSendPayload(this.payload);
-            socketImpl.RH(true);
+            socketImpl.SetFlagD(true);
         }
 
         /// <summary>
