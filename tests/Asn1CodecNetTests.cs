@@ -892,5 +892,62 @@ namespace MelmeTro.Tests
       Assert.Equal("warning: no tty\n", Encoding.ASCII.GetString(rexec.GetRecordFile()));
       Assert.Equal("", rexec.AreEventsSynchronized());
     }
+
+    /// <summary>An NNTP server for one connection on a loopback port: LIST gives two groups, GROUP its numbers.</summary>
+    private static System.Threading.Thread StartNntpServer(System.Net.Sockets.TcpListener listener, System.Collections.Generic.List<string> commands)
+    {
+      var thread = new System.Threading.Thread(() =>
+      {
+        using (var client = listener.AcceptTcpClient())
+        using (var stream = client.GetStream())
+        {
+          var reader = new StreamReader(stream, Encoding.ASCII);
+          var writer = new StreamWriter(stream, Encoding.ASCII) { NewLine = "\r\n", AutoFlush = true };
+          writer.WriteLine("200 news.test ready");
+          string line;
+          while ((line = reader.ReadLine()) != null)
+          {
+            lock (commands) commands.Add(line);
+            if (line == "LIST")
+              writer.Write("215 list follows\r\ncomp.lang 0002 0001 y\r\nmisc.test 0010 0003 n\r\n.\r\n");
+            else if (line.StartsWith("GROUP "))
+              writer.WriteLine("211 8 3 10 " + line.Substring(6));
+            else if (line == "QUIT")
+            {
+              writer.WriteLine("205 bye");
+              break;
+            }
+            else
+              writer.WriteLine("500 what?");
+          }
+        }
+      }) { IsBackground = true };
+      thread.Start();
+      return thread;
+    }
+
+    [Fact]
+    public void NntpSessionListsTheGroupsAndSelectsOne()
+    {
+      var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+      listener.Start();
+      var commands = new System.Collections.Generic.List<string>();
+      var server = StartNntpServer(listener, commands);
+      var nntp = new Asn1Codec.NntpSession(null, new object());
+      nntp.SetRemoteHost("127.0.0.1");
+      nntp.SetRemotePort(((System.Net.IPEndPoint)listener.LocalEndpoint).Port);
+      nntp.Run(3);
+      Assert.Equal(2, nntp.GetGroupInfoCount());
+      Assert.Equal("comp.lang", nntp.GetGroupInfo(0).GetPath());
+      Assert.Equal("misc.test", nntp.GetGroupInfo(1).GetPath());
+      nntp.SetGroupName("misc.test");
+      Assert.Equal(8L, nntp.GetArticleCount());
+      Assert.Equal(3L, nntp.GetFirstArticle());
+      Assert.Equal(10L, nntp.GetLastArticle());
+      nntp.Run(2);
+      server.Join(5000);
+      listener.Stop();
+      Assert.Equal(new[] { "LIST", "GROUP misc.test", "QUIT" }, commands.ToArray());
+    }
   }
 }

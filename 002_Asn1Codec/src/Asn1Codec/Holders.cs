@@ -97,4 +97,39 @@ namespace Asn1Codec
 			internal IGroupSink x;
 		}
 	}
+
+	internal static class Protocol
+	{
+		/// <summary>
+		/// An NNTP session's state: its listener (C), the command in progress (J), the article
+		/// text (T) and headers (f) with their limits and counters, and the texts of its requests.
+		/// </summary>
+		internal struct SessionState2
+		{
+			internal IDateSink C;
+			internal int J;
+			internal int V;
+			internal int i;
+			internal long k;
+			internal long u;
+			internal long X;
+			internal bool N;
+			internal ByteBuilder T;
+			internal TextBuilder2 f;
+			internal string D, G, M, P, Q, R, S, a, b, h, o, w, y;
+		}
+	}
+}
+
+namespace MelmeTro.Formatters
+{
+	internal static class CosFormatter
+	{
+		/// <summary>A text with a flag: a transfer's file name and whether more follows, an RSS cache's output text and whether it is set.</summary>
+		internal struct CosState
+		{
+			internal string Text;
+			internal bool HasValue;
+		}
+	}
 }

@@ -199,6 +199,8 @@ namespace Asn1Codec
 
 		internal bool IsModified;
 
+		internal long q;
+
 		internal string Title;
 
 		internal string Summary;

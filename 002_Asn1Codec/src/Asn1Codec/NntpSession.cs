@@ -647,7 +647,7 @@ namespace Asn1Codec
 		{
             if (action == 0)
             {
-                Rm();
+                RaiseInterrupted();
                 return;
             }
 
@@ -883,7 +883,7 @@ namespace Asn1Codec
 
 		public void SetBodyText(string S)
 		{
-			state.P = BufferHelper.a(S);
+			state.P = PemEncodingHelper.TrimTrailingNewlines(S);
 		}
 
 		public string GetMessageText()

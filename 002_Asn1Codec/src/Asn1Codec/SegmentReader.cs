@@ -7,7 +7,7 @@ namespace Asn1Codec
         public const string Empty = "";
         private string delimiter;
         private int position = -1;
-        private XTg.CommandInfo segment = new XTg.CommandInfo();
+        private OutputWindow.CommandInfo segment = new OutputWindow.CommandInfo();
 
         internal SegmentReader(string inputString, string args)
         {
