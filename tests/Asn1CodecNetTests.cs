@@ -949,5 +949,35 @@ namespace MelmeTro.Tests
       listener.Stop();
       Assert.Equal(new[] { "LIST", "GROUP misc.test", "QUIT" }, commands.ToArray());
     }
+
+    private sealed class DatagramListener : Asn1Codec.ConnectionHandle
+    {
+      public readonly System.Collections.Concurrent.BlockingCollection<string> Received = new System.Collections.Concurrent.BlockingCollection<string>();
+      public void NotifyBytes(byte[] data, string host, int port) { Received.Add(host + " " + Encoding.ASCII.GetString(data)); }
+      public void NotifyText(int code, string text) { Received.Add("error " + code + " " + text); }
+      public void NotifyComplete() { }
+    }
+
+    [Fact]
+    public void UdpSocketSendsADatagramAndReceivesTheAnswer()
+    {
+      using (var echo = new System.Net.Sockets.UdpClient(new System.Net.IPEndPoint(System.Net.IPAddress.Loopback, 0)))
+      {
+        var listener = new DatagramListener();
+        var udp = new Asn1Codec.CTX(listener, new object());
+        udp.SetRemoteHost("127.0.0.1");
+        udp.SetRemotePort(((System.Net.IPEndPoint)echo.Client.LocalEndPoint).Port);
+        udp.SetMasterThreadEnabled(true);
+        udp.SendBytes(Encoding.ASCII.GetBytes("ping"));
+        var from = new System.Net.IPEndPoint(System.Net.IPAddress.Any, 0);
+        echo.Client.ReceiveTimeout = 5000;
+        Assert.Equal("ping", Encoding.ASCII.GetString(echo.Receive(ref from)));
+        echo.Send(Encoding.ASCII.GetBytes("pong"), 4, from);
+        string got;
+        Assert.True(listener.Received.TryTake(out got, 5000));
+        Assert.Equal("127.0.0.1 pong", got);
+        udp.SetMasterThreadEnabled(false);
+      }
+    }
   }
 }

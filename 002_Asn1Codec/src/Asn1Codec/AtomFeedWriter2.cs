@@ -10,7 +10,7 @@ namespace Asn1Codec
 	/// Atom variant: writes entry elements, with content and title falling back to their RSS
 	/// counterparts, and also handles categories and links.
 	/// </summary>
-	internal sealed class AtomFeedWriter2 : FeedWriterBase
+	internal sealed partial class AtomFeedWriter2 : FeedWriterBase
 	{
 		public AtomFeedWriter2()
 		{
@@ -142,41 +142,6 @@ namespace Asn1Codec
 				d.Append(XmlItemFormatter.EscapeText(text));
 			}
 			d.Append("</" + tag + ">");
-		}
-
-		internal sealed class SocketState
-		{
-			internal byte[] Buffer;
-
-			internal int BytesRead;
-
-			internal string Address;
-
-			internal int Port;
-
-			internal int Timeout;
-
-			internal bool IsConnected;
-
-			internal bool IsClosed;
-
-			internal bool IsReading;
-
-			internal AsyncCallback OnConnected;
-
-			internal AsyncCallback OnReceived;
-
-			internal System.Net.Sockets.AddressFamily Family;
-
-			internal bool IsSecure;
-
-			internal IntPtr Handle;
-
-			internal int Attempts;
-
-			internal SocketState()
-			{
-			}
 		}
 
 		[StructLayout(LayoutKind.Auto)]

@@ -130,5 +130,10 @@ namespace Asn1Codec
 		{
 			return info.Address;
 		}
+
+		internal static IPAddress GetPacketAddress(ref IPPacketInformation info, int key1, int key2)
+		{
+			return info.Address;
+		}
 	}
 }

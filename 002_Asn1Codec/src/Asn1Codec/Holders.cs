@@ -87,6 +87,45 @@ namespace Asn1Codec
 		}
 	}
 
+	/// <summary>A UDP socket's receive state (UdpControl keeps one); moved unchanged from AtomFeedWriter2.cs, which stays out as a repeat.</summary>
+	internal sealed partial class AtomFeedWriter2
+	{
+		internal sealed class SocketState
+		{
+			internal byte[] Buffer;
+
+			internal int BytesRead;
+
+			internal string Address;
+
+			internal int Port;
+
+			internal int Timeout;
+
+			internal bool IsConnected;
+
+			internal bool IsClosed;
+
+			internal bool IsReading;
+
+			internal System.AsyncCallback OnConnected;
+
+			internal System.AsyncCallback OnReceived;
+
+			internal System.Net.Sockets.AddressFamily Family;
+
+			internal bool IsSecure;
+
+			internal System.IntPtr Handle;
+
+			internal int Attempts;
+
+			internal SocketState()
+			{
+			}
+		}
+	}
+
 	internal static class SkW
 	{
 		/// <summary>An rcp session's remote file name, its protocol (0 rexec, 1 rsh) and its event listener.</summary>

@@ -3,7 +3,7 @@ namespace Asn1Codec
     /// <summary>
     /// Holds three strings; the default constructor sets all of them to empty so none are null.
     /// </summary>
-    internal sealed class NamedPair : KeyBase
+    internal sealed partial class NamedPair : KeyBase
     {
         private RdnSequence.NameValuePair pair;
 

@@ -56,6 +56,11 @@ namespace Asn1Codec
 		{
 			socket.Shutdown(how);
 		}
+
+		internal static void B<T0>(T0 socket, SocketShutdown how, int key1, int key2) where T0 : Socket
+		{
+			socket.Shutdown(how);
+		}
 	}
 
 	internal sealed partial class Base64Decoder2

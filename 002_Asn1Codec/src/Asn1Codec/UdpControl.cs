@@ -424,14 +424,14 @@ namespace Asn1Codec {
 		}
 
 		protected System.Net.IPAddress IsSecurityBypassed() {
-			long scopeId = (remoteAddress == null) ? 0L : NameValuePair.ResolveScopeId<System.Net.IPAddress>(remoteAddress, 470, 'ǿ');
+			long scopeId = (remoteAddress == null) ? 0L : NamedPair.ResolveScopeId<System.Net.IPAddress>(remoteAddress, 470, 'ǿ');
 			ICollection collection = LocalAddressLister.GetLocalAddresses(true);
 			bool flag = scopeId > 0L;
 			if (flag) {
 				int i = 0;
 				while (i < ColumnVisitor.CountItems<ArrayList>((object)collection as ArrayList, '\u0012', '}')) {
 					IPAddress iPAddress = (IPAddress)FileAttachment.GetListItem<ArrayList>((ArrayList)collection, i, 'Ǎ', 424);
-					bool flag2 = scopeId == NameValuePair.ResolveScopeId<System.Net.IPAddress>(iPAddress, 354, 'ŋ');
+					bool flag2 = scopeId == NamedPair.ResolveScopeId<System.Net.IPAddress>(iPAddress, 354, 'ŋ');
 					if (flag2) {
 						return iPAddress;
 					}

@@ -108,7 +108,7 @@ namespace EvdeFen.Sql
 	/// <summary>
 	/// RENAME COLUMN source TO target.
 	/// </summary>
-	public class ReNameColumnAction : AlterTableAction
+	public partial class ReNameColumnAction : AlterTableAction
 	{
 		private readonly SqlColumn _source;
 		private readonly SqlColumn _target;
