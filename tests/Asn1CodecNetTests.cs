@@ -979,5 +979,23 @@ namespace MelmeTro.Tests
         udp.SetMasterThreadEnabled(false);
       }
     }
+
+    [Fact]
+    public void SyslogSenderSendsPriorityTimestampHostAndMessage()
+    {
+      using (var collector = new System.Net.Sockets.UdpClient(new System.Net.IPEndPoint(System.Net.IPAddress.Loopback, 0)))
+      {
+        var syslog = new Asn1Codec.SyslogSender(null, new object());
+        syslog.SetRemoteHost("127.0.0.1");
+        syslog.SetRemotePort(((System.Net.IPEndPoint)collector.Client.LocalEndPoint).Port);
+        syslog.WriteMessage(4, 2, "disk almost full");
+        var from = new System.Net.IPEndPoint(System.Net.IPAddress.Any, 0);
+        collector.Client.ReceiveTimeout = 5000;
+        string line = Encoding.UTF8.GetString(collector.Receive(ref from));
+        syslog.SetMasterThreadEnabled(false);
+        // Facility 4, severity 2: priority 34; the day of the month is space-padded below 10.
+        Assert.Matches(@"^<34>[A-Z][a-z]{2} ( \d|\d\d) \d\d:\d\d:\d\d " + System.Text.RegularExpressions.Regex.Escape(System.Net.Dns.GetHostName()) + " disk almost full$", line);
+      }
+    }
   }
 }

@@ -74,6 +74,9 @@ namespace Asn1Codec
 
 		internal string F(int group) { return Group(group); }
 
+		/// <summary>Whether a group of the current match is empty (did not take part or matched nothing).</summary>
+		internal bool r(int group) { return Group(group).Length == 0; }
+
 		/// <summary>
 		/// The input with every match replaced by the replacement ($1 and the like name groups).
 		/// The caller checks IsMatch first; afterwards the first match is current again.

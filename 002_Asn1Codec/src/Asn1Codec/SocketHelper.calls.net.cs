@@ -35,6 +35,12 @@ namespace Asn1Codec
 			return Dns.GetHostName();
 		}
 
+		/// <summary>This machine's first address, as a syslog header names a host without its name.</summary>
+		internal static string S()
+		{
+			return Dns.GetHostAddresses(Dns.GetHostName())[0].ToString();
+		}
+
 		/// <summary>Every address the host name resolves to.</summary>
 		internal static string[] Q(string host)
 		{

@@ -83,8 +83,8 @@ namespace Asn1Codec
 			byte num=(byte)((facility<<3&248)|(severity&7));
 			DateValue cFo=new DateValue();
 			string format=string.Empty;
-			// For hours 0 to 9 the day is padded with a space instead of a zero. Which format is
-			// chosen depends only on the hour, not on the day of the month.
+			// For days 1 to 9 the day is padded with a space instead of a zero (GetHour gives the
+			// day of the month).
 			if(cFo.GetHour()>=10)
 			{
 				format="MMM dd HH:mm:ss";
