@@ -812,5 +812,133 @@ namespace MelmeTro.Tests
       string b64 = text.Replace('-', '+').Replace('_', '/');
       return Convert.FromBase64String(b64 + new string('=', (4 - b64.Length % 4) % 4));
     }
+
+    [Fact]
+    public void JweComponentEncryptsAndDecryptsWithADirectKey()
+    {
+      // JoseCryptoContext, the public JWE component over JweWriter: "dir" with A256GCM, the
+      // token it writes decrypts back through a second component.
+      byte[] key = Enumerable.Range(1, 32).Select(i => (byte)i).ToArray();
+      var encrypter = new Asn1Codec.JoseCryptoContext();
+      encrypter.SetKeyAlgorithmType(6);
+      encrypter.SetEncryptionAlgorithmType(5);
+      encrypter.SetRawBytesTwo(key);
+      encrypter.SetRawBytesOne(System.Text.Encoding.UTF8.GetBytes("component payload"));
+      encrypter.ResetRawTwo();
+      byte[] token = encrypter.GetRawBytesThree();
+      var decrypter = new Asn1Codec.JoseCryptoContext();
+      decrypter.SetRawBytesTwo(key);
+      decrypter.SetRawBytesOne(token);
+      decrypter.ResetRawOne();
+      Assert.Equal("component payload", System.Text.Encoding.UTF8.GetString(decrypter.GetRawBytesThree()));
+    }
+
+    [Fact]
+    public void HashComponentGivesShaAndHmacDigests()
+    {
+      // HashAlgorithmWrapper, the public hash component over HashTransform: SHA-256 of the data,
+      // and HMAC-SHA256 with the key given, as raw bytes.
+      byte[] data = System.Text.Encoding.ASCII.GetBytes("The quick brown fox");
+      byte[] key = System.Text.Encoding.ASCII.GetBytes("secret key");
+      var hash = new Asn1Codec.HashAlgorithmWrapper();
+      hash.SetAlgorithmId(Asn1Codec.HashAlgorithmWrapper.Sha256);
+      hash.SetEnabled(false);
+      Assert.Equal(System.Security.Cryptography.SHA256.Create().ComputeHash(data), hash.ComputeHashOf(data, true));
+      var hmac = new Asn1Codec.HashAlgorithmWrapper();
+      hmac.SetAlgorithmId(Asn1Codec.HashAlgorithmWrapper.HmacSha256);
+      hmac.SetEnabled(false);
+      hmac.SetIv(key);
+      Assert.Equal(new System.Security.Cryptography.HMACSHA256(key).ComputeHash(data), hmac.ComputeHashOf(data, true));
+    }
+
+    [Fact]
+    public void CipherComponentRunsTripleDesAsTheFrameworkDoes()
+    {
+      // SymmetricCipherWrapper, the public symmetric cipher component over the cipher stream
+      // processor, with 3DES (algorithm 8) in CBC with PKCS#7: the framework's ciphertext, and
+      // back. (Its member names are the code's own: the key goes in by SetDataBytes, the IV by
+      // SetKeyBytes, the input by SetIvBytes; FinishTransform encrypts, ResetState decrypts.)
+      byte[] key = Enumerable.Range(1, 24).Select(i => (byte)(i * 5)).ToArray();
+      byte[] iv = Enumerable.Range(9, 8).Select(i => (byte)i).ToArray();
+      byte[] plain = System.Text.Encoding.ASCII.GetBytes("eleven bytes and more");
+      var cipher = new Asn1Codec.SymmetricCipherWrapper();
+      cipher.SetAlgorithmIndex(Asn1Codec.SymmetricCipherWrapper.AlgorithmTripleDes);
+      cipher.SetDataBytes(key);
+      cipher.SetKeyBytes(iv);
+      cipher.SetIvBytes(plain);
+      cipher.FinishTransform();
+      byte[] encrypted = cipher.GetHashBytes();
+      var tdes = System.Security.Cryptography.TripleDES.Create();
+      Assert.Equal(tdes.CreateEncryptor(key, iv).TransformFinalBlock(plain, 0, plain.Length), encrypted);
+      cipher.SetIvBytes(encrypted);
+      cipher.ResetState();
+      Assert.Equal(plain, cipher.GetHashBytes());
+    }
+
+    [Fact]
+    public void TwofishComponentMatchesTwofishCbc()
+    {
+      // SymmetricCipher5, the Twofish component over the cipher stream processor: CBC with
+      // PKCS#7 by default, as BouncyCastle's Twofish gives it. (Its member names are the code's
+      // own: SetData takes the key, SetIv the IV, SetKey the input; Finish encrypts.)
+      byte[] key = Enumerable.Range(1, 16).Select(i => (byte)(i * 7)).ToArray();
+      byte[] iv = Enumerable.Range(40, 16).Select(i => (byte)i).ToArray();
+      byte[] plain = System.Text.Encoding.ASCII.GetBytes("twofish test input, 35 bytes long!!");
+      var cipher = new Asn1Codec.SymmetricCipher5();
+      cipher.SetData(key);
+      cipher.SetIv(iv);
+      cipher.SetKey(plain);
+      cipher.Finish();
+      var engine = new Org.BouncyCastle.Crypto.Paddings.PaddedBufferedBlockCipher(new Org.BouncyCastle.Crypto.Modes.CbcBlockCipher(new Org.BouncyCastle.Crypto.Engines.TwofishEngine()));
+      engine.Init(true, new Org.BouncyCastle.Crypto.Parameters.ParametersWithIV(new Org.BouncyCastle.Crypto.Parameters.KeyParameter(key), iv));
+      Assert.Equal(engine.DoFinal(plain), cipher.GetBytes());
+    }
+
+    [Fact]
+    public void EnvelopedCmsDecryptsWithTheRecipientsPfxKey()
+    {
+      // SmimeDecryptor, the S/MIME decryptor: CMS enveloped data (AES-128-CBC, the key sent to an
+      // RSA recipient by issuer and serial) made by BouncyCastle decrypts with the recipient's
+      // certificate and key from a PFX blob (store type 3).
+      var random = new Org.BouncyCastle.Security.SecureRandom();
+      var keys = new Org.BouncyCastle.Crypto.Generators.RsaKeyPairGenerator();
+      keys.Init(new Org.BouncyCastle.Crypto.KeyGenerationParameters(random, 2048));
+      var pair = keys.GenerateKeyPair();
+      var name = new Org.BouncyCastle.Asn1.X509.X509Name("CN=Recipient Test");
+      var certGen = new Org.BouncyCastle.X509.X509V3CertificateGenerator();
+      certGen.SetSerialNumber(Org.BouncyCastle.Math.BigInteger.ValueOf(48879));
+      certGen.SetIssuerDN(name);
+      certGen.SetSubjectDN(name);
+      certGen.SetNotBefore(DateTime.UtcNow.AddDays(-1));
+      certGen.SetNotAfter(DateTime.UtcNow.AddDays(30));
+      certGen.SetPublicKey(pair.Public);
+      var cert = certGen.Generate(new Org.BouncyCastle.Crypto.Operators.Asn1SignatureFactory("SHA256WithRSA", pair.Private));
+      var store = new Org.BouncyCastle.Pkcs.Pkcs12StoreBuilder().Build();
+      store.SetKeyEntry("recipient", new Org.BouncyCastle.Pkcs.AsymmetricKeyEntry(pair.Private), new[] { new Org.BouncyCastle.Pkcs.X509CertificateEntry(cert) });
+      var pfx = new System.IO.MemoryStream();
+      store.Save(pfx, "pw".ToCharArray(), random);
+      byte[] content = System.Text.Encoding.ASCII.GetBytes("Content-Type: text/plain\r\n\r\nsealed text\r\n");
+      var generator = new Org.BouncyCastle.Cms.CmsEnvelopedDataGenerator();
+      generator.AddKeyTransRecipient(cert);
+      byte[] enveloped = generator.Generate(new Org.BouncyCastle.Cms.CmsProcessableByteArray(content), Org.BouncyCastle.Cms.CmsEnvelopedGenerator.Aes128Cbc).GetEncoded();
+
+      var sink = new DecryptSink();
+      var holder = new Asn1Codec.CertificateHolder(3, pfx.ToArray(), "pw", "*");
+      var decryptor = new Asn1Codec.SmimeDecryptor(null, sink, holder, "", "", true);
+      decryptor.ReadDecrypted(enveloped, 0, enveloped.Length);
+      decryptor.FinishDecryption();
+      Assert.Equal(content, sink.Output.ToArray());
+      Assert.Equal("2.16.840.1.101.3.4.1.2", decryptor.GetContentOid());
+    }
+
+    private sealed class DecryptSink : Asn1Codec.CursorSource
+    {
+      public readonly System.IO.MemoryStream Output = new System.IO.MemoryStream();
+      public void ProcessDecryptChunk(byte[] buffer, int offset, int size, bool last) { Output.Write(buffer, offset, size); }
+      public void ProcessDecompressChunk(byte[] buffer, int offset, int size, bool last) { }
+      public void ProcessVerifyChunk(byte[] buffer, int offset, int size, bool last) { }
+      public void ProcessOutputChunk(byte[] buffer, int offset, int size, bool last) { }
+      public void SetContent(string content) { }
+    }
   }
 }
