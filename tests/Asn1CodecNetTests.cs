@@ -837,5 +837,165 @@ namespace MelmeTro.Tests
         Assert.Contains("\r\n\r\nDisk almost full.\r\n", server.Data);
       }
     }
+
+    /// <summary>
+    /// A rexec server (port, user, password and command, each NUL-terminated) for one connection on
+    /// a loopback port: it writes an error line back on the standard error port the client names,
+    /// then a zero status byte and two lines of output.
+    /// </summary>
+    private static System.Threading.Thread StartRexecServer(System.Net.Sockets.TcpListener listener, Action<string[]> seen)
+    {
+      var thread = new System.Threading.Thread(() =>
+      {
+        using (var client = listener.AcceptTcpClient())
+        using (var stream = client.GetStream())
+        {
+          var fields = new string[4];
+          for (int i = 0; i < 4; i++)
+          {
+            var field = new StringBuilder();
+            int b;
+            while ((b = stream.ReadByte()) > 0) field.Append((char)b);
+            fields[i] = field.ToString();
+          }
+          seen(fields);
+          if (fields[0] != "0")
+            using (var error = new System.Net.Sockets.TcpClient("127.0.0.1", int.Parse(fields[0])))
+              error.GetStream().Write(Encoding.ASCII.GetBytes("warning: no tty\n"), 0, 16);
+          byte[] answer = Encoding.ASCII.GetBytes("\0total 2\nreport.txt\n");
+          stream.Write(answer, 0, answer.Length);
+        }
+      }) { IsBackground = true };
+      thread.Start();
+      return thread;
+    }
+
+    [Fact]
+    public void RexecChannelRunsACommandAndKeepsItsOutputAndStandardError()
+    {
+      var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+      listener.Start();
+      string[] request = null;
+      var server = StartRexecServer(listener, r => request = r);
+      var rexec = new Asn1Codec.BufferedChannel(null, new object());
+      rexec.SetRemoteHost("127.0.0.1");
+      rexec.SetRemotePort(((System.Net.IPEndPoint)listener.LocalEndpoint).Port);
+      rexec.SetTls13SupportedGroups("ann");
+      rexec.SetText("secret");
+      rexec.ExecuteTransfer("ls", true);
+      server.Join(5000);
+      listener.Stop();
+      Assert.Equal(new[] { "ann", "secret", "ls" }, request.Skip(1).ToArray());
+      Assert.InRange(int.Parse(request[0]), 512, 999);
+      Assert.Equal("total 2\nreport.txt\n", Encoding.ASCII.GetString(rexec.GetConnectTimeout()));
+      for (int i = 0; i < 50 && rexec.GetRecordFile().Length == 0; i++) System.Threading.Thread.Sleep(100);
+      Assert.Equal("warning: no tty\n", Encoding.ASCII.GetString(rexec.GetRecordFile()));
+      Assert.Equal("", rexec.AreEventsSynchronized());
+    }
+
+    /// <summary>An NNTP server for one connection on a loopback port: LIST gives two groups, GROUP its numbers.</summary>
+    private static System.Threading.Thread StartNntpServer(System.Net.Sockets.TcpListener listener, System.Collections.Generic.List<string> commands)
+    {
+      var thread = new System.Threading.Thread(() =>
+      {
+        using (var client = listener.AcceptTcpClient())
+        using (var stream = client.GetStream())
+        {
+          var reader = new StreamReader(stream, Encoding.ASCII);
+          var writer = new StreamWriter(stream, Encoding.ASCII) { NewLine = "\r\n", AutoFlush = true };
+          writer.WriteLine("200 news.test ready");
+          string line;
+          while ((line = reader.ReadLine()) != null)
+          {
+            lock (commands) commands.Add(line);
+            if (line == "LIST")
+              writer.Write("215 list follows\r\ncomp.lang 0002 0001 y\r\nmisc.test 0010 0003 n\r\n.\r\n");
+            else if (line.StartsWith("GROUP "))
+              writer.WriteLine("211 8 3 10 " + line.Substring(6));
+            else if (line == "QUIT")
+            {
+              writer.WriteLine("205 bye");
+              break;
+            }
+            else
+              writer.WriteLine("500 what?");
+          }
+        }
+      }) { IsBackground = true };
+      thread.Start();
+      return thread;
+    }
+
+    [Fact]
+    public void NntpSessionListsTheGroupsAndSelectsOne()
+    {
+      var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+      listener.Start();
+      var commands = new System.Collections.Generic.List<string>();
+      var server = StartNntpServer(listener, commands);
+      var nntp = new Asn1Codec.NntpSession(null, new object());
+      nntp.SetRemoteHost("127.0.0.1");
+      nntp.SetRemotePort(((System.Net.IPEndPoint)listener.LocalEndpoint).Port);
+      nntp.Run(3);
+      Assert.Equal(2, nntp.GetGroupInfoCount());
+      Assert.Equal("comp.lang", nntp.GetGroupInfo(0).GetPath());
+      Assert.Equal("misc.test", nntp.GetGroupInfo(1).GetPath());
+      nntp.SetGroupName("misc.test");
+      Assert.Equal(8L, nntp.GetArticleCount());
+      Assert.Equal(3L, nntp.GetFirstArticle());
+      Assert.Equal(10L, nntp.GetLastArticle());
+      nntp.Run(2);
+      server.Join(5000);
+      listener.Stop();
+      Assert.Equal(new[] { "LIST", "GROUP misc.test", "QUIT" }, commands.ToArray());
+    }
+
+    private sealed class DatagramListener : Asn1Codec.ConnectionHandle
+    {
+      public readonly System.Collections.Concurrent.BlockingCollection<string> Received = new System.Collections.Concurrent.BlockingCollection<string>();
+      public void NotifyBytes(byte[] data, string host, int port) { Received.Add(host + " " + Encoding.ASCII.GetString(data)); }
+      public void NotifyText(int code, string text) { Received.Add("error " + code + " " + text); }
+      public void NotifyComplete() { }
+    }
+
+    [Fact]
+    public void UdpSocketSendsADatagramAndReceivesTheAnswer()
+    {
+      using (var echo = new System.Net.Sockets.UdpClient(new System.Net.IPEndPoint(System.Net.IPAddress.Loopback, 0)))
+      {
+        var listener = new DatagramListener();
+        var udp = new Asn1Codec.CTX(listener, new object());
+        udp.SetRemoteHost("127.0.0.1");
+        udp.SetRemotePort(((System.Net.IPEndPoint)echo.Client.LocalEndPoint).Port);
+        udp.SetMasterThreadEnabled(true);
+        udp.SendBytes(Encoding.ASCII.GetBytes("ping"));
+        var from = new System.Net.IPEndPoint(System.Net.IPAddress.Any, 0);
+        echo.Client.ReceiveTimeout = 5000;
+        Assert.Equal("ping", Encoding.ASCII.GetString(echo.Receive(ref from)));
+        echo.Send(Encoding.ASCII.GetBytes("pong"), 4, from);
+        string got;
+        Assert.True(listener.Received.TryTake(out got, 5000));
+        Assert.Equal("127.0.0.1 pong", got);
+        udp.SetMasterThreadEnabled(false);
+      }
+    }
+
+    [Fact]
+    public void SyslogSenderSendsPriorityTimestampHostAndMessage()
+    {
+      using (var collector = new System.Net.Sockets.UdpClient(new System.Net.IPEndPoint(System.Net.IPAddress.Loopback, 0)))
+      {
+        var syslog = new Asn1Codec.SyslogSender(null, new object());
+        syslog.SetRemoteHost("127.0.0.1");
+        syslog.SetRemotePort(((System.Net.IPEndPoint)collector.Client.LocalEndPoint).Port);
+        syslog.WriteMessage(4, 2, "disk almost full");
+        var from = new System.Net.IPEndPoint(System.Net.IPAddress.Any, 0);
+        collector.Client.ReceiveTimeout = 5000;
+        string line = Encoding.UTF8.GetString(collector.Receive(ref from));
+        syslog.SetMasterThreadEnabled(false);
+        // Facility 4, severity 2: priority 34; the day of the month is space-padded below 10.
+        Assert.Matches(@"^<34>[A-Z][a-z]{2} ( \d|\d\d) \d\d:\d\d:\d\d " + System.Text.RegularExpressions.Regex.Escape(System.Net.Dns.GetHostName()) + " disk almost full$", line);
+      }
+    }
   }
 }

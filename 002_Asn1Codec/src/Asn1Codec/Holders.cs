@@ -86,4 +86,89 @@ namespace Asn1Codec
 			internal string Text;
 		}
 	}
+
+	/// <summary>A UDP socket's receive state (UdpControl keeps one); moved unchanged from AtomFeedWriter2.cs, which stays out as a repeat.</summary>
+	internal sealed partial class AtomFeedWriter2
+	{
+		internal sealed class SocketState
+		{
+			internal byte[] Buffer;
+
+			internal int BytesRead;
+
+			internal string Address;
+
+			internal int Port;
+
+			internal int Timeout;
+
+			internal bool IsConnected;
+
+			internal bool IsClosed;
+
+			internal bool IsReading;
+
+			internal System.AsyncCallback OnConnected;
+
+			internal System.AsyncCallback OnReceived;
+
+			internal System.Net.Sockets.AddressFamily Family;
+
+			internal bool IsSecure;
+
+			internal System.IntPtr Handle;
+
+			internal int Attempts;
+
+			internal SocketState()
+			{
+			}
+		}
+	}
+
+	internal static class SkW
+	{
+		/// <summary>An rcp session's remote file name, its protocol (0 rexec, 1 rsh) and its event listener.</summary>
+		internal struct SessionSettings
+		{
+			internal string h;
+			internal int d;
+			internal IGroupSink x;
+		}
+	}
+
+	internal static class Protocol
+	{
+		/// <summary>
+		/// An NNTP session's state: its listener (C), the command in progress (J), the article
+		/// text (T) and headers (f) with their limits and counters, and the texts of its requests.
+		/// </summary>
+		internal struct SessionState2
+		{
+			internal IDateSink C;
+			internal int J;
+			internal int V;
+			internal int i;
+			internal long k;
+			internal long u;
+			internal long X;
+			internal bool N;
+			internal ByteBuilder T;
+			internal TextBuilder2 f;
+			internal string D, G, M, P, Q, R, S, a, b, h, o, w, y;
+		}
+	}
+}
+
+namespace MelmeTro.Formatters
+{
+	internal static class CosFormatter
+	{
+		/// <summary>A text with a flag: a transfer's file name and whether more follows, an RSS cache's output text and whether it is set.</summary>
+		internal struct CosState
+		{
+			internal string Text;
+			internal bool HasValue;
+		}
+	}
 }
