@@ -4,7 +4,7 @@ using System.IO;
 
 namespace Asn1Codec
 {
-    internal sealed partial class MimeMessageBuilder : SmtpMailer, IPathSink
+    internal sealed class MimeMessageBuilder : SmtpMailer, IPathSink
     {
         private bool useTempFile;
         private EntryList attachments;

@@ -269,6 +269,10 @@ namespace Asn1Codec
 			{
 				handler = (IItemSink)sink;
 			}
+			else if (sink is IPathSink)
+			{
+				handler = new PathSinkItems((IPathSink)sink);
+			}
 			Initialize();
 		}
 
@@ -277,6 +281,10 @@ namespace Asn1Codec
 			if (sink is IItemSink)
 			{
 				handler = (IItemSink)sink;
+			}
+			else if (sink is IPathSink)
+			{
+				handler = new PathSinkItems((IPathSink)sink);
 			}
 		}
 
