@@ -435,8 +435,8 @@ namespace Asn1Codec {
       NamedValueSet ad = (NamedValueSet)base.ProcessDescriptor.Peek();
       // Each pending declaration is written once and then marked default. A later call on the same
       // element therefore never repeats an xmlns attribute.
-      for (int ae = 0; ae < ad.Items.l(); ae++) {
-        NamespaceDeclaration an = (NamespaceDeclaration)ad.Items.T(ae);
+      for (int ae = 0; ae < ad.Items.GetCount(); ae++) {
+        NamespaceDeclaration an = (NamespaceDeclaration)ad.Items.GetItem(ae);
         if (!an.IsDefault()) {
           an.SetDefault(true);
           this.WriteRaw(" xmlns");
