@@ -285,7 +285,7 @@ namespace Asn1Codec
 
 			if (state.FirstKey == null && !(this.GetLength(state.Name) > 0))
 			{
-				state.Owner.WriteText(inputText);
+				state.Owner.WriteTextString(inputText);
 
 				return;
 			}
@@ -317,7 +317,7 @@ namespace Asn1Codec
 					{
 						string text = new string(buffer, 0, count);
 
-						state.Owner.WriteText(text);
+						state.Owner.WriteTextString(text);
 					}
 				}
 				catch (IOException ex)
@@ -447,7 +447,7 @@ namespace Asn1Codec
 
 		public bool HasAttribute(string xpath)
 		{
-			return state.Owner.HasXPathMatch(xpath);
+			return state.Owner.HasXPathNode(xpath);
 		}
 
 		public bool IsAllowed(string xpath)
@@ -457,7 +457,7 @@ namespace Asn1Codec
 
 		public string GetLocalName(string name)
 		{
-			return state.Owner.GetAttributeString(name) as string;
+			return state.Owner.GetAttributeText(name) as string;
 		}
 
 		public void Clear()
@@ -479,11 +479,11 @@ namespace Asn1Codec
 			{
 				if (config.i())
 				{
-					og = "" + state.Owner.IsWindowsPlatform();
+					og = "" + state.Owner.GetCharset();
 				}
 				else
 				{
-					state.Owner.SetFullDocument(config.a());
+					state.Owner.SetIgnoreAttributePrefixes(config.a());
 				}
 			}
 			else
@@ -492,11 +492,11 @@ namespace Asn1Codec
 				{
 					if (config.i())
 					{
-						og = "" + state.Owner.GetSignatureXml();
+						og = "" + state.Owner.GetBufferSize();
 					}
 					else
 					{
-						state.Owner.SetBuffered(config.a());
+						state.Owner.SetKeepText(config.a());
 					}
 				}
 				else
@@ -505,11 +505,11 @@ namespace Asn1Codec
 					{
 						if (config.i())
 						{
-							og = "" + state.Owner.GetBuildCache();
+							og = "" + state.Owner.HasContentCapture();
 						}
 						else
 						{
-							state.Owner.SetBuildCache(config.a());
+							state.Owner.SetContentCapture(config.a());
 						}
 					}
 					else
@@ -524,11 +524,11 @@ namespace Asn1Codec
 							{
 								if (config.i())
 								{
-									og = "" + state.Owner.IsReady();
+									og = "" + state.Owner.GetResolveXPathOnSet();
 								}
 								else
 								{
-									state.Owner.S(config.a());
+									state.Owner.SetResolveXPathOnSet(config.a());
 								}
 							}
 							else
@@ -541,7 +541,7 @@ namespace Asn1Codec
 									}
 									else
 									{
-										state.Owner.SetPrefix(config.K());
+										state.Owner.AddCustomNamespaces(config.K());
 									}
 								}
 								else
@@ -550,11 +550,11 @@ namespace Asn1Codec
 									{
 										if (config.i())
 										{
-											og = "" + state.Owner.IsPreserveWhitespace();
+											og = "" + state.Owner.IsShiftJis();
 										}
 										else
 										{
-											state.Owner.SetWriteToProgressEvent(config.a());
+											state.Owner.SetPreserveWhitespace(config.a());
 										}
 									}
 									else
@@ -567,7 +567,7 @@ namespace Asn1Codec
 										{
 											if (config.r("HasXPath") && !config.i())
 											{
-												og = "" + state.Owner.HasXPathMatch(config.K());
+												og = "" + state.Owner.HasXPathNode(config.K());
 											}
 											else
 											{
@@ -594,11 +594,11 @@ namespace Asn1Codec
 														{
 															if (config.i())
 															{
-																og = "" + state.Owner.IsKeepWhitespace();
+																og = "" + state.Owner.GetPreserveFlag();
 															}
 															else
 															{
-																state.Owner.SetKeepWhitespace(config.a());
+																state.Owner.SetPreserveFlag(config.a());
 															}
 														}
 														else
