@@ -35,7 +35,7 @@ namespace Asn1Codec {
 			}
 
 			parser = new XmlParser(this, this);
-			parser.SetBuildDom(true);
+			parser.SetBuildDomFlag(true);
 		}
 
 		public string IsRunningOnMono() {
@@ -81,11 +81,11 @@ namespace Asn1Codec {
 		}
 
 		public bool ThrowPendingErrors() {
-			return parser.IsBuildDom();
+			return parser.GetBuildDomFlag();
 		}
 
 		public void SetArchiveFlag(bool value) {
-			parser.SetBuildDom(value);
+			parser.SetBuildDomFlag(value);
 		}
 
 		public EntryList GetArchiveEntries() {
@@ -93,15 +93,15 @@ namespace Asn1Codec {
 		}
 
 		public bool IsArchiveClosed() {
-			return parser.IsRootClosed();
+			return parser.GetDocumentFlag();
 		}
 
 		public void SetArchiveMode(bool value) {
-			parser.SetRootClosed(value);
+			parser.SetDocumentFlag(value);
 		}
 
 		public EntryList UpdateDeadline() {
-			return (EntryList) parser.GetNodeList();
+			return (EntryList) parser.GetCurrentNodes();
 		}
 
 		public EntryList AcquireMasterThread() {
@@ -109,15 +109,15 @@ namespace Asn1Codec {
 		}
 
 		public string GetArchiveName() {
-			return parser.GetNodeName();
+			return parser.GetNodeValueText();
 		}
 
 		public string GetRecordFile() {
-			return parser.GetNodeName();
+			return parser.GetNodeValueText();
 		}
 
 		public string GetArchiveAlias() {
-			return parser.GetNodeAttribute();
+			return parser.GetNodeLabel();
 		}
 
 		public string GetArchiveTitle() {
@@ -129,11 +129,11 @@ namespace Asn1Codec {
 		}
 
 		public string IsMasterThreadEnabled() {
-			return parser.GetNodeType();
+			return parser.GetNodeData();
 		}
 
 		public string GetArchiveSource() {
-			return parser.GetNodeValueA();
+			return parser.GetNodeQName();
 		}
 
 		public string GetArchiveKey() {
@@ -174,7 +174,7 @@ namespace Asn1Codec {
 				state.Archive = null;
 			}
 
-			parser.Flush();
+			parser.ResetDocument();
 			partName = "";
 			state.PartData = SessionBase.EmptyBytes;
 		}
@@ -223,7 +223,7 @@ namespace Asn1Codec {
 		/// than the previous part's tree.
 		/// </summary>
 		public void LoadPartStream() {
-			parser.Flush();
+			parser.ResetDocument();
 			StreamAdapter stream = null;
 			try {
 				if (ValueHelper.MeasureStringLength<string>(partName, 683, 702) > 0) {
@@ -465,7 +465,7 @@ namespace Asn1Codec {
 			if (stream != null) {
 				try {
 					XmlParser reader = new XmlParser(null, new object());
-					reader.SetBuildDom(true);
+					reader.SetBuildDomFlag(true);
 					reader.ParseStream(stream);
 					for (XPathNode node = reader.rootNode.GetFirstChild(); node != null; node = node.GetNextSibling()) {
 						EvdeFen.Functions.SIGN.AddToList<System.Collections.ArrayList, object>(properties, new DocumentProperty(node), 300, 'ĺ');
@@ -503,7 +503,7 @@ namespace Asn1Codec {
 
 			try {
 				XmlParser reader = new XmlParser(null, new object());
-				reader.SetBuildDom(true);
+				reader.SetBuildDomFlag(true);
 				reader.ParseStream(stream);
 				reader.CheckXPath("/Relationships");
 				// Assumes "_rels" appears in the path. The base is everything before it, with a
@@ -537,7 +537,7 @@ namespace Asn1Codec {
 			if (stream != null) {
 				try {
 					XmlParser reader = new XmlParser(null, new object());
-					reader.SetBuildDom(true);
+					reader.SetBuildDomFlag(true);
 					reader.ParseStream(stream);
 					for (XPathNode node = reader.rootNode.GetFirstChild(); node != null; node = node.GetNextSibling()) {
 						EvdeFen.Functions.SIGN.AddToList<System.Collections.ArrayList, object>(state.ContentTypes, new ContentTypes(node), 867, '͵');

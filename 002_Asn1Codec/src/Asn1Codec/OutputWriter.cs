@@ -73,12 +73,12 @@ namespace Asn1Codec
 
 		public bool HasFlag()
 		{
-			return state.Owner.IsBuildDom();
+			return state.Owner.GetBuildDomFlag();
 		}
 		
 		public void SetFlag(bool value)
 		{
-			state.Owner.SetBuildDom(value);
+			state.Owner.SetBuildDomFlag(value);
 		}
 		
 		public string GetContent()
@@ -137,12 +137,12 @@ namespace Asn1Codec
 		
 		public bool GetError()
 		{
-			return state.Owner.IsRootClosed();
+			return state.Owner.GetDocumentFlag();
 		}
 		
 		public void SetTrimming(bool value)
 		{
-			state.Owner.SetRootClosed(value);
+			state.Owner.SetDocumentFlag(value);
 		}
 		
 		public EntryList GetTimeout2()
@@ -157,7 +157,7 @@ namespace Asn1Codec
 		
 		public string GetLineEnding()
 		{
-			return state.Owner.GetNodeName();
+			return state.Owner.GetNodeValueText();
 		}
 		
 		/// <summary>
@@ -173,7 +173,7 @@ namespace Asn1Codec
 		
 		public string GetPrefix()
 		{
-			return state.Owner.GetNodeAttribute();
+			return state.Owner.GetNodeLabel();
 		}
 		
 		public string GetDelimiter()
@@ -188,7 +188,7 @@ namespace Asn1Codec
 		
 		public string GetSeparator()
 		{
-			return state.Owner.GetNodeValueA();
+			return state.Owner.GetNodeQName();
 		}
 		
 		public string GetEncoding()
@@ -219,7 +219,7 @@ namespace Asn1Codec
 		
 		public string GetHeader()
 		{
-			return state.Owner.GetNodeType();
+			return state.Owner.GetNodeData();
 		}
 		
 		public void ValidateOption(string value)
@@ -237,7 +237,7 @@ namespace Asn1Codec
 		
 		public EntryList GetChildren()
 		{
-			return state.Owner.GetNodeList() as EntryList;
+			return state.Owner.GetCurrentNodes() as EntryList;
 		}
 
 		public XmlDeclaration GetPolicy()
@@ -268,7 +268,7 @@ namespace Asn1Codec
 			processed = false;
 			outputStarted = false;
 
-			state.Owner.Flush();
+			state.Owner.ResetDocument();
 			state.Context.GetRecordFile();
 		}
 
@@ -294,7 +294,7 @@ namespace Asn1Codec
 			{
 				try
 				{
-					state.Owner.Flush();
+					state.Owner.ResetDocument();
 
 					// A file name wins over a supplied reader stream. A file opened here is always
 					// closed afterwards. A caller's stream is closed only when
@@ -427,7 +427,7 @@ namespace Asn1Codec
 
 		public void Configure(string text)
 		{
-			state.Owner.ParseWithFactory(text);
+			state.Owner.BuildDomFromString(text);
 		}
 
 		public void Flush(string text)
