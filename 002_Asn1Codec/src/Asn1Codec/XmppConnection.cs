@@ -755,7 +755,7 @@ namespace Asn1Codec
                 htmlBuilder = new TextBuilder2();
                 state.Parent = new TextBuilder2();
 
-                state.IssuerKey.WriteRaw(body);
+                state.IssuerKey.WriteTextString(body);
                 htmlBody = (htmlBuilder.ToText());
                 plainBody = (state.Parent.ToText());
             }
@@ -1043,14 +1043,14 @@ namespace Asn1Codec
         private void ResetStreams()
         {
             state.IssuerName.CloseDocument();
-            state.IssuerName.SetBuildDom(false);
-            state.IssuerName.SetRootClosed(true);
+            state.IssuerName.SetBuildDomFlag(false);
+            state.IssuerName.SetDocumentFlag(true);
             state.SubjectName.CloseDocument();
-            state.SubjectName.SetBuildDom(false);
-            state.SubjectName.SetRootClosed(true);
+            state.SubjectName.SetBuildDomFlag(false);
+            state.SubjectName.SetDocumentFlag(true);
             state.SubjectKey.CloseDocument();
-            state.SubjectKey.SetBuildCache(true);
-            state.SubjectKey.SetBuildDom(true);
+            state.SubjectKey.SetContentCapture(true);
+            state.SubjectKey.SetBuildDomFlag(true);
             Encoding = "";
             state.PathLength = 0;
             state.IsSigned = false;
@@ -1213,8 +1213,8 @@ namespace Asn1Codec
         {
             if (streamOpen)
             {
-                state.SubjectName.SetRootClosed(false);
-                state.IssuerName.SetRootClosed(false);
+                state.SubjectName.SetDocumentFlag(false);
+                state.IssuerName.SetDocumentFlag(false);
 
                 SendXml(XmppConnection.StreamEnd);
                 streamOpen = false;
@@ -1284,7 +1284,7 @@ namespace Asn1Codec
                 {
                     state.SubjectKey.CheckXPath("/iq/query/[" + (index) + ("]"));
 
-                    name = state.SubjectKey.GetNodeName();
+                    name = state.SubjectKey.GetNodeValueText();
 
                     if (!(BufferHelper.EqualsOrdinal(name, "instructions") || IsElement("x", XmppConnection.DataFormsNamespace)))
                     {
@@ -1391,8 +1391,8 @@ namespace Asn1Codec
 
             state.SubjectKey.CheckXPath("/iq/query/");
 
-            digestOffered = state.SubjectKey.HasXPathMatch("digest");
-            passwordOffered = state.SubjectKey.HasXPathMatch("password");
+            digestOffered = state.SubjectKey.HasXPathNode("digest");
+            passwordOffered = state.SubjectKey.HasXPathNode("password");
 
             if (!(digestOffered || passwordOffered))
             {
@@ -1445,7 +1445,7 @@ namespace Asn1Codec
                 }
                 else if (!String.IsNullOrEmpty(state.SubjectKey.GetNodeNamespace()))
                 {
-                    String tag = state.SubjectKey.GetNodeName();
+                    String tag = state.SubjectKey.GetNodeValueText();
                     reply.Append("<" + tag + ">" + state.SubjectKey.GetNodeNamespace() + "</" + tag + ">");
                 }
 
@@ -2032,7 +2032,7 @@ namespace Asn1Codec
 
             if (this.IsTag("iq"))
             {
-                String type = state.SubjectKey.GetAttributeString("type");
+                String type = state.SubjectKey.GetAttributeText("type");
 
                 if (BufferHelper.EqualsOrdinal(type, "result"))
                 {
@@ -2160,11 +2160,11 @@ namespace Asn1Codec
             if (state.SubjectKey.GetChildNodes().GetCount() > 0)
             {
                 state.SubjectKey.CheckXPath("[1]");
-                message = state.SubjectKey.GetNodeName();
+                message = state.SubjectKey.GetNodeValueText();
                 state.SubjectKey.CheckXPath("..");
             }
 
-            if (state.SubjectKey.HasXPathMatch("str:text"))
+            if (state.SubjectKey.HasXPathNode("str:text"))
             {
                 state.SubjectKey.CheckXPath("str:text");
                 message = ((!String.IsNullOrEmpty(message)) ? (message + ": ") : "") + (state.SubjectKey.GetNodeNamespace());
@@ -2197,8 +2197,8 @@ namespace Asn1Codec
             {
                 state.SubjectKey.CheckXPath("error");
 
-                code = state.SubjectKey.GetAttributeString("code");
-                type = state.SubjectKey.GetAttributeString("type");
+                code = state.SubjectKey.GetAttributeText("code");
+                type = state.SubjectKey.GetAttributeText("type");
 
                 if (!String.IsNullOrEmpty(code))
                 {
@@ -2210,7 +2210,7 @@ namespace Asn1Codec
                     message = message + " (" + node.GetFullName() + ")";
                 }
 
-                if (state.SubjectKey.HasXPathMatch("text"))
+                if (state.SubjectKey.HasXPathNode("text"))
                 {
                     state.SubjectKey.CheckXPath("text");
                 }
@@ -2276,7 +2276,7 @@ namespace Asn1Codec
                     }
                     else if (IsElement("starttls", XmppConnection.TlsNamespace))
                     {
-                        if (state.SubjectKey.HasXPathMatch("required"))
+                        if (state.SubjectKey.HasXPathNode("required"))
                         {
                             if (!base.IsModeActive())
                             {
@@ -2319,7 +2319,7 @@ namespace Asn1Codec
 
         private bool IsElement(String name, String ns)
         {
-            return (String.IsNullOrEmpty(ns) || String.Equals(state.SubjectKey.GetNodeChildren(), ns)) && state.SubjectKey.GetNodeName().Equals(name);
+            return (String.IsNullOrEmpty(ns) || String.Equals(state.SubjectKey.GetNodeChildren(), ns)) && state.SubjectKey.GetNodeValueText().Equals(name);
         }
 
         private bool HasNamespace(String ns)
@@ -2351,9 +2351,9 @@ namespace Asn1Codec
 
         private void HandlePresence()
         {
-            String from = state.SubjectKey.GetAttributeString("from");
-            String to = state.SubjectKey.GetAttributeString("to");
-            String type = state.SubjectKey.GetAttributeString("type");
+            String from = state.SubjectKey.GetAttributeText("from");
+            String to = state.SubjectKey.GetAttributeText("to");
+            String type = state.SubjectKey.GetAttributeText("type");
 
             if (BufferHelper.EqualsOrdinal(type, "error"))
             {
@@ -2386,7 +2386,7 @@ namespace Asn1Codec
                 {
                     state.SubjectKey.CheckXPath("[" + (child) + ("]"));
 
-                    if (BufferHelper.EqualsOrdinal(state.SubjectKey.GetNodeName(), "show"))
+                    if (BufferHelper.EqualsOrdinal(state.SubjectKey.GetNodeValueText(), "show"))
                     {
                         String show = state.SubjectKey.GetNodeNamespace();
 
@@ -2403,7 +2403,7 @@ namespace Asn1Codec
                             }
                         }
                     }
-                    else if (BufferHelper.EqualsOrdinal(state.SubjectKey.GetNodeName(), "status"))
+                    else if (BufferHelper.EqualsOrdinal(state.SubjectKey.GetNodeValueText(), "status"))
                     {
                         status = state.SubjectKey.GetNodeNamespace();
                     }
@@ -2422,10 +2422,10 @@ namespace Asn1Codec
 
         private void HandleMessage()
         {
-            String from = state.SubjectKey.GetAttributeString("from");
-            String to = state.SubjectKey.GetAttributeString("to");
-            String id = state.SubjectKey.GetAttributeString("id");
-            String type = state.SubjectKey.GetAttributeString("type");
+            String from = state.SubjectKey.GetAttributeText("from");
+            String to = state.SubjectKey.GetAttributeText("to");
+            String id = state.SubjectKey.GetAttributeText("id");
+            String type = state.SubjectKey.GetAttributeText("type");
             int typeIndex = XmppConnection.FirstIndex;
 
             for (int index = XmppConnection.FirstIndex; index < MessageTypeNames.Length; index++)
@@ -2447,7 +2447,7 @@ namespace Asn1Codec
 
                 try
                 {
-                    code = int.Parse(state.SubjectKey.GetAttributeString("code"));
+                    code = int.Parse(state.SubjectKey.GetAttributeText("code"));
                 }
                 catch (System.FormatException)
                 {
@@ -2474,7 +2474,7 @@ namespace Asn1Codec
                 {
                     state.SubjectKey.CheckXPath("/message/[" + (child) + "]");
 
-                    String name = (state.SubjectKey.GetNodeName());
+                    String name = (state.SubjectKey.GetNodeValueText());
 
                     if (BufferHelper.EqualsOrdinal(name, "body"))
                     {
@@ -2486,7 +2486,7 @@ namespace Asn1Codec
                     }
                     else if (BufferHelper.EqualsOrdinal(name, "html"))
                     {
-                        html = state.SubjectKey.GetNodeValueA();
+                        html = state.SubjectKey.GetNodeQName();
                     }
                     else if (BufferHelper.EqualsOrdinal(name, "subject"))
                     {
@@ -2494,7 +2494,7 @@ namespace Asn1Codec
                     }
                     else if (state.IsTrusted && IsElement("received", XmppConnection.ReceiptsNamespace))
                     {
-                        Nonce = state.SubjectKey.GetAttributeString("id");
+                        Nonce = state.SubjectKey.GetAttributeText("id");
                     }
                     else if (state.IsTrusted && IsElement("request", XmppConnection.ReceiptsNamespace))
                     {
@@ -2502,11 +2502,11 @@ namespace Asn1Codec
                     }
                     else if (IsElement("delay", XmppConnection.DelayNamespace))
                     {
-                        state.FriendlyName = state.SubjectKey.GetAttributeString("stamp");
+                        state.FriendlyName = state.SubjectKey.GetAttributeText("stamp");
                     }
                     else
                     {
-                        other.Append(state.SubjectKey.GetNodeValueA());
+                        other.Append(state.SubjectKey.GetNodeQName());
                     }
                 }
 
@@ -2525,9 +2525,9 @@ namespace Asn1Codec
 
         private void HandleIq()
         {
-            String id = state.SubjectKey.GetAttributeString("id");
-            String type = state.SubjectKey.GetAttributeString("type");
-            String from = state.SubjectKey.GetAttributeString("from");
+            String id = state.SubjectKey.GetAttributeText("id");
+            String type = state.SubjectKey.GetAttributeText("type");
+            String from = state.SubjectKey.GetAttributeText("from");
             bool[] handled = new bool[1];
 
             NotifySubscription(ResponseText, id, from, type, handled);
@@ -2665,7 +2665,7 @@ namespace Asn1Codec
                 from = this.GetServer();
             }
 
-            transfer = this.FindTransfer(state.SubjectKey.GetAttributeString("sid"), true, 1);
+            transfer = this.FindTransfer(state.SubjectKey.GetAttributeText("sid"), true, 1);
 
             if (transfer == null)
             {
@@ -2815,7 +2815,7 @@ namespace Asn1Codec
             if (BufferHelper.EqualsOrdinal(type, "set"))
             {
                 transfer = new FileTransfer(1);
-                transfer.MimeType = state.SubjectKey.GetAttributeString("id");
+                transfer.MimeType = state.SubjectKey.GetAttributeText("id");
 
                 if (!state.SubjectKey.SelectAndSetNode("/iq/si/file"))
                 {
@@ -2823,10 +2823,10 @@ namespace Asn1Codec
                     return;
                 }
 
-                transfer.FileName = state.SubjectKey.GetAttributeString("name");
-                transfer.Timestamp = state.SubjectKey.GetAttributeString("date");
+                transfer.FileName = state.SubjectKey.GetAttributeText("name");
+                transfer.Timestamp = state.SubjectKey.GetAttributeText("date");
                 transfer.Label = id;
-                transfer.total = BufferHelper.UR(state.SubjectKey.GetAttributeString("size"));
+                transfer.total = BufferHelper.UR(state.SubjectKey.GetAttributeText("size"));
 
                 if (!state.SubjectKey.SelectAndSetNode("/iq/si/feature/x/field"))
                 {
@@ -2835,7 +2835,7 @@ namespace Asn1Codec
                     return;
                 }
 
-                if (state.SubjectKey.GetNodeValueA().IndexOf(XmppConnection.IbbNamespace) < 0)
+                if (state.SubjectKey.GetNodeQName().IndexOf(XmppConnection.IbbNamespace) < 0)
                 {
                     this.OnErrorReported(611, "XMPP file transfer protocol error: Cannot found IBB protocol.");
                     this.SendIqError(id, from, "service-unavailable");
@@ -2882,7 +2882,7 @@ namespace Asn1Codec
                     return;
                 }
 
-                if (!state.SubjectKey.SelectAndSetNode("/iq/si/feature/x/field") || state.SubjectKey.GetNodeValueA().IndexOf(XmppConnection.IbbNamespace) < 0)
+                if (!state.SubjectKey.SelectAndSetNode("/iq/si/feature/x/field") || state.SubjectKey.GetNodeQName().IndexOf(XmppConnection.IbbNamespace) < 0)
                 {
                     this.SendIqError(id, from, "service-unavailable");
                     this.OnErrorReported(611, "Unsupported file transfer protocol.");
@@ -2971,16 +2971,16 @@ namespace Asn1Codec
 
             if (!(IsTag("item")))
             {
-                String message = "XML data is invalid: expected \"item\" tag but found \"" + (state.SubjectKey.GetNodeName()) + ("\".");
+                String message = "XML data is invalid: expected \"item\" tag but found \"" + (state.SubjectKey.GetNodeValueText()) + ("\".");
                 throw new OpmlException(XmppConnection.InvalidXml, message);
             }
 
-            item.Address = CreateJabberId(state.SubjectKey.GetAttributeString("jid"));
-            item.Label = state.SubjectKey.GetAttributeString("name");
-            item.Text = state.SubjectKey.GetAttributeString("ask");
-            item.Identifier = state.SubjectKey.GetAttributeString("nickname");
+            item.Address = CreateJabberId(state.SubjectKey.GetAttributeText("jid"));
+            item.Label = state.SubjectKey.GetAttributeText("name");
+            item.Text = state.SubjectKey.GetAttributeText("ask");
+            item.Identifier = state.SubjectKey.GetAttributeText("nickname");
 
-            String subscription = state.SubjectKey.GetAttributeString("subscription");
+            String subscription = state.SubjectKey.GetAttributeText("subscription");
 
             for (int name = 0; name < XmppConnection.SubscriptionNames.Length; name++)
             {
@@ -3000,7 +3000,7 @@ namespace Asn1Codec
 
                 if (!(IsTag("group")))
                 {
-                    String message = "XML data is invalid: expected \"group\" tag but found \"" + (state.SubjectKey.GetNodeName()) + ("\".");
+                    String message = "XML data is invalid: expected \"group\" tag but found \"" + (state.SubjectKey.GetNodeValueText()) + ("\".");
                     throw new OpmlException(XmppConnection.InvalidXml, message);
                 }
 
@@ -3077,9 +3077,9 @@ namespace Asn1Codec
         {
             this.OnStatus(XmppConnection.LogIncoming, xml);
 
-            Encoding = state.IssuerName.GetAttributeString("id");
+            Encoding = state.IssuerName.GetAttributeText("id");
 
-            if (String.Equals(state.IssuerName.GetAttributeString("version"), "1.0"))
+            if (String.Equals(state.IssuerName.GetAttributeText("version"), "1.0"))
             {
                 state.PathLength = 1;
             }
@@ -3113,8 +3113,8 @@ namespace Asn1Codec
 
             state.SubjectKey.BuildStructure(xml, true);
 
-            name = state.SubjectKey.GetNodeName();
-            type = state.SubjectKey.GetNodeType();
+            name = state.SubjectKey.GetNodeValueText();
+            type = state.SubjectKey.GetNodeData();
             ns = state.SubjectKey.GetNodeChildren();
 
             if (state.IsExportable)
@@ -3135,8 +3135,8 @@ namespace Asn1Codec
 
                     if (IsTag("iq"))
                     {
-                        String id = state.SubjectKey.GetAttributeString("id");
-                        String iqType = state.SubjectKey.GetAttributeString("type");
+                        String id = state.SubjectKey.GetAttributeText("id");
+                        String iqType = state.SubjectKey.GetAttributeText("type");
                         matched = (BufferHelper.EqualsOrdinal(id, lastId) && BufferHelper.EqualsOrdinal(iqType, "result"));
                     }
                     else
@@ -3170,7 +3170,7 @@ namespace Asn1Codec
                 }
                 else if (BufferHelper.EqualsOrdinal(type, "stream:stream"))
                 {
-                    String message = "XML data is invalid: encountered unknown root element tag \"" + (state.SubjectKey.GetNodeName()) + ("\".");
+                    String message = "XML data is invalid: encountered unknown root element tag \"" + (state.SubjectKey.GetNodeValueText()) + ("\".");
                     SetError(new OpmlException(XmppConnection.InvalidXml, message));
                 }
             }
