@@ -129,7 +129,7 @@ namespace Asn1Codec {
 		}
 
 		public string IsMasterThreadEnabled() {
-			return parser.GetNodeData();
+			return parser.GetNodeInfo();
 		}
 
 		public string GetArchiveSource() {

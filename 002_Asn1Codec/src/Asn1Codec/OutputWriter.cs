@@ -206,7 +206,7 @@ namespace Asn1Codec
 		
 		public string GetComment()
 		{
-			return state.Owner.GetNodeChildren();
+			return state.Owner.GetNodeData();
 		}
 		
 		public void ValidateMode(string value)
@@ -219,7 +219,7 @@ namespace Asn1Codec
 		
 		public string GetHeader()
 		{
-			return state.Owner.GetNodeData();
+			return state.Owner.GetNodeInfo();
 		}
 		
 		public void ValidateOption(string value)
@@ -605,7 +605,7 @@ namespace Asn1Codec
 														{
 															if (config.r("XContents") && config.i())
 															{
-																og = state.Owner.GetNodeValueB();
+																og = state.Owner.GetNodeBaseName();
 															}
 															else
 															{

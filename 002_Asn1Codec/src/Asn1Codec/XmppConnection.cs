@@ -342,16 +342,16 @@ namespace Asn1Codec
             Settings.w("utf-8");
 
             state.SubjectName = new StreamParser(null, context);
-            state.SubjectName.SetOverwrite(false);
+            state.SubjectName.SetIgnoreEntities(false);
 
             state.IssuerName = new StreamParser(this, context);
-            state.IssuerName.SetOverwrite(false);
+            state.IssuerName.SetIgnoreEntities(false);
 
             state.SubjectKey = new XmlParser(null, context);
-            state.SubjectKey.SetOverwrite(false);
+            state.SubjectKey.SetIgnoreEntities(false);
 
             state.IssuerKey = new XmlParser(this, context);
-            state.IssuerKey.SetOverwrite(false);
+            state.IssuerKey.SetIgnoreEntities(false);
 
             try
             {
@@ -1048,7 +1048,7 @@ namespace Asn1Codec
             state.SubjectName.CloseDocument();
             state.SubjectName.SetBuildDomFlag(false);
             state.SubjectName.SetDocumentFlag(true);
-            state.SubjectKey.CloseDocument();
+            state.SubjectKey.ResetDocument();
             state.SubjectKey.SetContentCapture(true);
             state.SubjectKey.SetBuildDomFlag(true);
             Encoding = "";
@@ -2319,12 +2319,12 @@ namespace Asn1Codec
 
         private bool IsElement(String name, String ns)
         {
-            return (String.IsNullOrEmpty(ns) || String.Equals(state.SubjectKey.GetNodeChildren(), ns)) && state.SubjectKey.GetNodeValueText().Equals(name);
+            return (String.IsNullOrEmpty(ns) || String.Equals(state.SubjectKey.GetNodeData(), ns)) && state.SubjectKey.GetNodeValueText().Equals(name);
         }
 
         private bool HasNamespace(String ns)
         {
-            bool result = String.Equals(state.SubjectKey.GetNodeChildren(), ns);
+            bool result = String.Equals(state.SubjectKey.GetNodeData(), ns);
             return result;
         }
 
@@ -2453,7 +2453,7 @@ namespace Asn1Codec
                 {
                 }
 
-                String text = state.SubjectKey.GetNodeValueB();
+                String text = state.SubjectKey.GetNodeBaseName();
                 this.OnErrorReported(code, text);
 
                 errorKey = "," + (code) + (",");
@@ -3114,8 +3114,8 @@ namespace Asn1Codec
             state.SubjectKey.BuildStructure(xml, true);
 
             name = state.SubjectKey.GetNodeValueText();
-            type = state.SubjectKey.GetNodeData();
-            ns = state.SubjectKey.GetNodeChildren();
+            type = state.SubjectKey.GetNodeInfo();
+            ns = state.SubjectKey.GetNodeData();
 
             if (state.IsExportable)
             {

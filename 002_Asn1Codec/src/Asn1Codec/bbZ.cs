@@ -25,7 +25,7 @@ namespace Asn1Codec
 			connection = null;
 			depth = 0;
 			state.Payload = null;
-			SetBuildCache(false);
+			SetContentCapture(false);
 			connection = owner;
 			bool noOwner = owner == null;
 			if (!noOwner)
@@ -34,7 +34,7 @@ namespace Asn1Codec
 			}
 		}
 
-		public override void WriteRaw(string text)
+		public void WriteRaw(string text)
 		{
 			bool hasText = text != null && text.Length != 0;
 			if (hasText)
@@ -51,13 +51,13 @@ namespace Asn1Codec
 					// The parser is fed one character at a time and pending errors are rethrown
 					// after each, so a bad open or close tag stops processing before any later
 					// character is buffered or parsed.
-					base.WriteRaw(text.Substring(index, 1));
-					((SessionBase)this).ThrowPendingErrors();
+					AppendName(text.Substring(index, 1));
+					ThrowPendingErrors();
 				}
 			}
 		}
 
-		public override void CloseDocument()
+		public void CloseDocument()
 		{
 			// Depth and buffered text are cleared so a new document starts from the stream open
 			// tag.
@@ -66,7 +66,7 @@ namespace Asn1Codec
 			{
 				state.Payload.SetLength(0);
 			}
-			base.CloseDocument();
+			ResetDocument();
 		}
 
 		private string TakeBufferedText()
@@ -76,7 +76,7 @@ namespace Asn1Codec
 			return text;
 		}
 
-		public override void OnAttributeStart(string namespaceUri, string localName, string qualifiedName, bool isEmpty)
+		public override void HandleStartElement(string namespaceUri, string localName, string qualifiedName, bool isEmpty)
 		{
 			// Without an owner there is no payload buffer and no depth tracking, and the parser
 			// only forwards text to the base class.
@@ -100,7 +100,7 @@ namespace Asn1Codec
 			}
 		}
 
-		public override void OnAttributeEnd(string namespaceUri, string localName, string qualifiedName, bool isEmpty)
+		public override void HandleEndElement(string namespaceUri, string localName, string qualifiedName, bool isEmpty)
 		{
 			if (connection != null)
 			{
@@ -146,7 +146,7 @@ namespace Asn1Codec
 
 			internal short Mask;
 
-			internal ParseMode Mode;
+			internal int Mode;
 
 			internal short[] Keys;
 
