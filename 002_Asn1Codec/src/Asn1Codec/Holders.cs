@@ -126,6 +126,69 @@ namespace Asn1Codec
 		}
 	}
 
+	internal partial class SetOfObjectEncoder
+	{
+		internal sealed class CertificateRequestState
+		{
+			internal StreamParser SubjectName;
+			internal StreamParser IssuerName;
+			internal XmlParser SubjectKey;
+			internal XmlParser IssuerKey;
+			internal bool IsCa;
+			internal int PathLength;
+			internal bool IsSigned;
+			internal bool IsValid;
+			internal string CommonName;
+			internal string EmailAddress;
+			internal string OrganizationName;
+			internal bool HasExtensions;
+			internal string[] KeyUsages;
+			internal EntryList PublicKey;
+			internal EntryList PrivateKey;
+			internal System.Collections.Hashtable Properties;
+			internal EntryList Signer;
+			internal TextBuilder2 Issuer;
+			internal string Subject;
+			internal string Thumbprint;
+			internal string FriendlyName;
+			internal TextBuilder2 Parent;
+			internal bool IsRoot;
+			internal string SerialText;
+			internal int KeySize;
+			internal int KeyType;
+			internal bool HasPrivateKey;
+			internal bool IsExportable;
+			internal string[] AlternativeNames;
+			internal bool IsCritical;
+			internal bool IsEncoded;
+			internal StreamAdapter KeyFormat;
+			internal EntryList CertificateChain;
+			internal bool IsTrusted;
+			internal int ValidityDays;
+
+			internal CertificateRequestState() { }
+		}
+	}
+
+	internal abstract partial class MaskGeneratorBase
+	{
+		/// <summary>An XMPP agent's connection (Q) and its event handler (U).</summary>
+		internal sealed class O
+		{
+			internal XmppConnection Q;
+			internal IRecordCodec U;
+		}
+	}
+
+	internal sealed partial class CookiesObject
+	{
+		/// <summary>The raw text of the XMPP element being parsed, handed on whole when it closes.</summary>
+		internal sealed class CookieWrapperState
+		{
+			internal TextBuilder2 Payload;
+		}
+	}
+
 	internal static class SkW
 	{
 		/// <summary>An rcp session's remote file name, its protocol (0 rexec, 1 rsh) and its event listener.</summary>

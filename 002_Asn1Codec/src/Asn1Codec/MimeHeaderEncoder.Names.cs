@@ -22,5 +22,9 @@ namespace Asn1Codec
 		internal void d(string contentType) { ParseCharsetHeader(contentType); }
 
 		internal string x(byte[] data) { return BytesToText(data); }
+
+		internal void c(string charset) { SetValue(charset); }
+
+		internal void w(string charset) { SetCharset(charset); }
 	}
 }

@@ -8,7 +8,7 @@ using System.Security.Cryptography;
 
 namespace Asn1Codec
 {
-	internal sealed class ResourceAddress
+	internal sealed partial class ResourceAddress
 	{
 		internal string Origin = "";
 
@@ -170,11 +170,6 @@ namespace Asn1Codec
 			// The hash comes from the base object, so two equal addresses can hash differently;
 			// lookups by value in a hash table will miss.
 			return base.GetHashCode();
-		}
-
-		internal sealed class AddressScope
-		{
-			internal ThreadedPagedQuery Slot;
 		}
 	}
 }

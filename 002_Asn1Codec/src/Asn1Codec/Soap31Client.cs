@@ -237,47 +237,6 @@ namespace Asn1Codec
 
             internal AttributeHolder() { }
         }
-
-        internal sealed class CertificateRequestState
-        {
-            internal StreamParser SubjectName;
-            internal StreamParser IssuerName;
-            internal XmlParser SubjectKey;
-            internal XmlParser IssuerKey;
-            internal bool IsCa;
-            internal int PathLength;
-            internal bool IsSigned;
-            internal bool IsValid;
-            internal string CommonName;
-            internal string EmailAddress;
-            internal string OrganizationName;
-            internal bool HasExtensions;
-            internal string[] KeyUsages;
-            internal EntryList PublicKey;
-            internal EntryList PrivateKey;
-            internal System.Collections.Hashtable Properties;
-            internal EntryList Signer;
-            internal TextBuilder2 Issuer;
-            internal string Subject;
-            internal string Thumbprint;
-            internal string FriendlyName;
-            internal TextBuilder2 Parent;
-            internal bool IsRoot;
-            internal string SerialText;
-            internal int KeySize;
-            internal int KeyType;
-            internal bool HasPrivateKey;
-            internal bool IsExportable;
-            internal string[] AlternativeNames;
-            internal bool IsCritical;
-            internal bool IsEncoded;
-            internal StreamAdapter KeyFormat;
-            internal EntryList CertificateChain;
-            internal bool IsTrusted;
-            internal int ValidityDays;
-
-            internal CertificateRequestState() { }
-        }
     }
 
     internal sealed class SetOfAttributeValuesEncoder : NodeListBase

@@ -58,5 +58,23 @@ namespace Asn1Codec
 		{
 			return ArrayCopyHelper.d(host, ipv6);
 		}
+
+		/// <summary>The value a hash table keeps under the key.</summary>
+		internal static object g(System.Collections.Hashtable table, object key)
+		{
+			return table[key];
+		}
+
+		/// <summary>Keeps the value under the key, in place of any value it had.</summary>
+		internal static void S(System.Collections.Hashtable table, object key, object value)
+		{
+			table[key] = value;
+		}
+
+		/// <summary>The keys of a hash table, one at a time.</summary>
+		internal static System.Collections.IEnumerator S(System.Collections.Hashtable table)
+		{
+			return table.Keys.GetEnumerator();
+		}
 	}
 }

@@ -2476,7 +2476,7 @@ namespace Asn1Codec
 			}
 		}
 
-		public void HandleStartElement(string namespaceUri, string localName, string tag, bool isEmpty)
+		public virtual void HandleStartElement(string namespaceUri, string localName, string tag, bool isEmpty)
 		{
 			if (handler != null)
 			{
@@ -2484,7 +2484,7 @@ namespace Asn1Codec
 			}
 		}
 
-		public void HandleEndElement(string namespaceUri, string localName, string tag, bool isEmpty)
+		public virtual void HandleEndElement(string namespaceUri, string localName, string tag, bool isEmpty)
 		{
 			if (handler != null)
 			{

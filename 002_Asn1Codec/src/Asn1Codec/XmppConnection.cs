@@ -2206,8 +2206,8 @@ namespace Asn1Codec
                 }
                 else if (String.Equals(type, "cancel") && state.SubjectKey.GetNodeCount() == 1)
                 {
-                    XPathNode node = (XPathNode)state.SubjectKey.GetChildNodes().PeekItem(0);
-                    message = message + " (" + node.GetFullName() + ")";
+                    PathNode2 node = (PathNode2)state.SubjectKey.GetChildNodes().ReadAt(0);
+                    message = message + " (" + node.GetDotNetVersionLabel() + ")";
                 }
 
                 if (state.SubjectKey.HasXPathNode("text"))
@@ -3111,7 +3111,7 @@ namespace Asn1Codec
 
             this.OnStatus(XmppConnection.LogIncoming, xml);
 
-            state.SubjectKey.BuildStructure(xml, true);
+            state.SubjectKey.ParseElement(xml, true);
 
             name = state.SubjectKey.GetNodeValueText();
             type = state.SubjectKey.GetNodeInfo();
@@ -3556,11 +3556,10 @@ namespace Asn1Codec
                 inPreformatted = true;
             }
 
-            for (index = 0; index < state.IssuerKey.attributes.GetCount(); index++)
+            for (index = 0; index < state.IssuerKey.GetAttributeCount(); index++)
             {
-                NamedValue attribute = (NamedValue)(state.IssuerKey.attributes.GetItem(index));
-                String name = attribute.GetName();
-                String value = attribute.GetValue();
+                String name = state.IssuerKey.GetAttributeValue(index);
+                String value = state.IssuerKey.GetAttributeName(index);
 
                 XmppConnection.AppendText(htmlBuilder, " " + (name));
 
