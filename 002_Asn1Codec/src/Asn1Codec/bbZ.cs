@@ -52,7 +52,7 @@ namespace Asn1Codec
 					// after each, so a bad open or close tag stops processing before any later
 					// character is buffered or parsed.
 					AppendName(text.Substring(index, 1));
-					ThrowPendingErrors();
+					((TextProcessorBase)this).ThrowPendingErrors();
 				}
 			}
 		}
