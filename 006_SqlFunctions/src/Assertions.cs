@@ -9,10 +9,6 @@ namespace SqlFunctions
 			Assertions.Assert (c, null);
 		}
 
-		public static void W (bool c) {
-			Assertions.Assert (c);
-		}
-
 		public static void Assert (bool c, string e) {
 			string i = "Assertion error " + ((e == null) ? "" : e);
 		}
