@@ -931,6 +931,45 @@ namespace MelmeTro.Tests
       Assert.Equal("2.16.840.1.101.3.4.1.2", decryptor.GetContentOid());
     }
 
+    // Keys made by ssh-keygen; the SubjectPublicKeyInfo each should read as is ssh-keygen -e -m PKCS8 of the same key.
+    private const string SshRsa = "AAAAB3NzaC1yc2EAAAADAQABAAAAgQDYYu0vE+mmgYqdBYyXxUcJSOD5SSpEr7USBFpDZ5YFBCRPLqa4nY9A9XWhKWb7Buy12dhwRq4TKRQWDEQ3xjV1THD+OPas3M4XDaX48nzbcBJGK6AsyV/SCXaAj4Bsza0kWD33g/+FZ0C0sHeZlb+7zGM0AQWJDVmCNpKiKylhzw==";
+    private const string SshRsaSpki = "MIGfMA0GCSqGSIb3DQEBAQUAA4GNADCBiQKBgQDYYu0vE+mmgYqdBYyXxUcJSOD5SSpEr7USBFpDZ5YFBCRPLqa4nY9A9XWhKWb7Buy12dhwRq4TKRQWDEQ3xjV1THD+OPas3M4XDaX48nzbcBJGK6AsyV/SCXaAj4Bsza0kWD33g/+FZ0C0sHeZlb+7zGM0AQWJDVmCNpKiKylhzwIDAQAB";
+    private const string SshEc = "AAAAE2VjZHNhLXNoYTItbmlzdHAyNTYAAAAIbmlzdHAyNTYAAABBBO6/TgyfmuubRa3YApcNlYWNiQIWESs+iFTRc/IU9Jg7ANQncNPB57S+E6vJRwcAikaL13dcgjktP9RR4wyHItw=";
+    private const string SshEcSpki = "MFkwEwYHKoZIzj0CAQYIKoZIzj0DAQcDQgAE7r9ODJ+a65tFrdgClw2VhY2JAhYRKz6IVNFz8hT0mDsA1Cdw08HntL4Tq8lHBwCKRovXd1yCOS0/1FHjDIci3A==";
+    private const string SshDss = "AAAAB3NzaC1kc3MAAACBAMNOzzz2TqBt43f8PfGmb663kyDSpGs70ddfekQCR3lMNtTUMwn5m2LukLEryWPCn3WADvgB6VfD8zfzdkpfRIO4/EwnS4lCyjUefMSxR4jIClAL7Rr6NAgkS7Cjsy6fqpl3njAkD8JJGB3tQIW1FE0tlm68P0IofoU9pOfkpkGNAAAAFQCvIrWutpO4BoLScIeiEFvBLOAiZwAAAIEAlFPBAWFqCmZ2NE+GTbvm69w0Y/yaSEt4Y1DUNrtsKMEkloKuyt6vVLcSS7+qfuIpSZcou8yCz9A9Ms6j1e5ElFmijC++Q9wnRkdiCmr7N+191QVbHwSxFtYdxHEyMlMrA5aQtY3jLQebHJUcgozPTPXt5Qs1pzKqtoZOWNVMJ3cAAACBALrrqE0pn7N+enjjVxgjqmoaiIGErcAnSOrc6Klvpiz1VZqiHwlUQV7cVFZxrd5CxWhsvX3+VQc7/J+adYWXncanNwzRCwkxHHuyTivKj6EQ+puRMadw82l2CdWgK9DUf0QNFbBmgTFDpw0kTjcnX3uDx3ouTKUR4UOd9FcYBpuw";
+    private const string SshDssSpki = "MIIBuDCCASwGByqGSM44BAEwggEfAoGBAMNOzzz2TqBt43f8PfGmb663kyDSpGs70ddfekQCR3lMNtTUMwn5m2LukLEryWPCn3WADvgB6VfD8zfzdkpfRIO4/EwnS4lCyjUefMSxR4jIClAL7Rr6NAgkS7Cjsy6fqpl3njAkD8JJGB3tQIW1FE0tlm68P0IofoU9pOfkpkGNAhUAryK1rraTuAaC0nCHohBbwSzgImcCgYEAlFPBAWFqCmZ2NE+GTbvm69w0Y/yaSEt4Y1DUNrtsKMEkloKuyt6vVLcSS7+qfuIpSZcou8yCz9A9Ms6j1e5ElFmijC++Q9wnRkdiCmr7N+191QVbHwSxFtYdxHEyMlMrA5aQtY3jLQebHJUcgozPTPXt5Qs1pzKqtoZOWNVMJ3cDgYUAAoGBALrrqE0pn7N+enjjVxgjqmoaiIGErcAnSOrc6Klvpiz1VZqiHwlUQV7cVFZxrd5CxWhsvX3+VQc7/J+adYWXncanNwzRCwkxHHuyTivKj6EQ+puRMadw82l2CdWgK9DUf0QNFbBmgTFDpw0kTjcnX3uDx3ouTKUR4UOd9FcYBpuw";
+
+    [Theory]
+    [InlineData(SshRsa, SshRsaSpki, 1, 1024)]
+    [InlineData(SshEc, SshEcSpki, 3, 256)]
+    public void SshHostKeyBlobIsReadAsItsKey(string blob, string spki, int algorithm, int bits)
+    {
+      // The host key as SshClientSession makes it: store type 10 over the blob from the server.
+      var key = new Asn1Codec.Certificate(10, Convert.FromBase64String(blob), "", "");
+      Assert.Equal(spki, key.TW());
+      Assert.Equal(algorithm, key.Ty());
+      Assert.Equal(bits, key.Tm());
+      Assert.Null(key.PrivateKey);
+    }
+
+    [Fact]
+    public void SshPublicKeyLineIsReducedToItsBlob()
+    {
+      // The certificate picker passes the authorized_keys line as typed.
+      var key = new Asn1Codec.Certificate(10, System.Text.Encoding.ASCII.GetBytes("ssh-dss " + SshDss + " me@host\n"), "", "*");
+      Assert.Equal(SshDssSpki, key.TW());
+      Assert.Equal(2, key.Ty());
+    }
+
+    [Fact]
+    public void SshBlobOfAnUnknownAlgorithmIsRefused()
+    {
+      byte[] blob = Convert.FromBase64String(SshRsa);
+      blob[4] = (byte)'x';
+      var ex = Assert.Throws<Asn1Codec.OpmlException>(() => new Asn1Codec.Certificate(10, blob, "", ""));
+      Assert.Contains("unrecognized SSH public key", ex.Message);
+    }
+
     private sealed class DecryptSink : Asn1Codec.CursorSource
     {
       public readonly System.IO.MemoryStream Output = new System.IO.MemoryStream();

@@ -8,6 +8,7 @@ using Org.BouncyCastle.Asn1;
 using Org.BouncyCastle.Asn1.X509;
 using Org.BouncyCastle.Crypto;
 using Org.BouncyCastle.Crypto.Parameters;
+using Org.BouncyCastle.Crypto.Utilities;
 using Org.BouncyCastle.OpenSsl;
 using Org.BouncyCastle.Pkcs;
 using Org.BouncyCastle.Security;
@@ -196,6 +197,9 @@ namespace Asn1Codec
 				case 8:
 				case 9:
 					looseKey = ReadPem(StoreBytes(storeType == 6 || storeType == 8), found);
+					break;
+				case 10:
+					looseKey = ReadSshKey(store);
 					break;
 				case 11:
 				case 12:
@@ -426,6 +430,20 @@ namespace Asn1Codec
 			catch (Exception ex)
 			{
 				throw new OpmlException(270, "Unable to read the PEM data: " + FirstLine(ex.Message));
+			}
+		}
+
+		/// <summary>An SSH public key blob (RFC 4253 6.6, RFC 5656), or its "ssh-rsa AAAA... comment" line.</summary>
+		private static AsymmetricKeyParameter ReadSshKey(byte[] data)
+		{
+			string[] fields = Encoding.ASCII.GetString(data).Trim().Split(' ');
+			try
+			{
+				return OpenSshPublicKeyUtilities.ParsePublicKey(data[0] != 0 && fields.Length > 1 ? Convert.FromBase64String(fields[1]) : data);
+			}
+			catch (Exception ex)
+			{
+				throw new OpmlException(271, "Cannot open certificate store: unrecognized SSH public key: " + FirstLine(ex.Message));
 			}
 		}
 
