@@ -251,6 +251,23 @@ namespace Asn1Codec
 			this.SetRequireEnd(false);
 		}
 
+		/// <summary>The tag the time is read or written with: 23 UTCTime, 24 GeneralizedTime.</summary>
+		internal int Kind
+		{
+			get { return this.expectedTag; }
+		}
+
+		/// <summary>The time text; set, it takes the tag its length calls for, as ToDataObject does.</summary>
+		internal string y
+		{
+			get { return this.Value; }
+			set
+			{
+				this.Value = value;
+				this.expectedTag = value.Length != 13 ? 24 : 23;
+			}
+		}
+
 		public DateField(string c)
 		{
 			this.expectedTag = 23;

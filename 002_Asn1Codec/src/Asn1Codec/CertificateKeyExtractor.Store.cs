@@ -1,0 +1,148 @@
+using System;
+using System.Globalization;
+using System.IO;
+using System.Text;
+
+namespace Asn1Codec
+{
+	/// <summary>
+	/// What the certificate stores read their data with: the PEM, SSH2 and PuTTY key patterns, the
+	/// ASN.1 times, store files and base64 text, signature algorithm names.
+	/// </summary>
+	internal static partial class CertificateKeyExtractor
+	{
+		// A PEM block: 2 the dashes, 3 the label, 5 the key kind ("RSA", "SSH2", ...), 7 PRIVATE or
+		// PUBLIC, 8 the header lines, 9 the base64 body.
+		internal static AlgorithmNameRegex PemBlockPattern = new AlgorithmNameRegex("((-{4,5})[ \\t]?BEGIN ((((?:(.+) )?(PRIVATE|PUBLIC)) KEY)|CERTIFICATE)[ \\t]?\\2)(?:[\\r\\n|\\r|\\n]*)((?:.*:(?:[ \\t](?:[^\\\\\\r\\n]*(?:\\\\(?:\\r\\n|\\r|\\n)?)?)*)?(?:\\r\\n|\\r|\\n))*)(?:[\\r\\n|\\r|\\n]*)((?:[a-zA-Z0-9+/]+={0,2}(?:[\\r\\n|\\r|\\n]+))+)(\\2[ \\t]?END \\3[ \\t]?\\2)(?:[\\r\\n|\\r|\\n]*)", 6);
+
+		// A PEM header line ("Name: value", continued by a trailing backslash).
+		internal static AlgorithmNameRegex PemHeaderPattern = new AlgorithmNameRegex("([^: \\t\\r\\n]+)[ \\t]*:((?:[^\\\\\\r\\n]*(?:[ \\t]*\\\\(?:\\r\\n|\\r|\\n))*)+)(?:\\r\\n|\\r|\\n)", 6);
+
+		// An OpenSSH public key line: 6 the base64 blob, 7 the comment.
+		internal static AlgorithmNameRegex Ssh2KeyPattern = new AlgorithmNameRegex("((ssh-(rsa|dsa|dss))|(ecdsa-sha2-nistp(256|384|521))) ([a-zA-Z0-9+/]+={0,2})(?: (.*))?", 6);
+
+		// A PuTTY key file: 3 the encryption, 4 the comment, 6 the public lines, 8 the private lines, 9 the MAC.
+		internal static AlgorithmNameRegex PpkFilePattern = new AlgorithmNameRegex("PuTTY-User-Key-File-(1|2):[ \\t]*ssh-(rsa|dss)[ \\t]*(?:[\\r\\n|\\r|\\n]*)Encryption:[ \\t]*(aes256-cbc|none)[ \\t]*(?:[\\r\\n|\\r|\\n]*)Comment:[ \\t]*(.*)[ \\t]*(?:[\\r\\n|\\r|\\n]*)Public-Lines:[ \\t]*(\\d+)[ \\t]*(?:[\\r\\n|\\r|\\n]*)([a-zA-Z0-9+/\\s]+={0,2})[ \\t]*(?:[\\r\\n|\\r|\\n]*)Private-Lines:[ \\t]*(\\d+)[ \\t]*(?:[\\r\\n|\\r|\\n]*)([a-zA-Z0-9+/\\s]+={0,2})[ \\t]*(?:[\\r\\n|\\r|\\n]*)Private-MAC:[ \\t]*([a-zA-Z0-9]+)[ \\t]*(?:[\\r\\n|\\r|\\n]*)", 6);
+
+		/// <summary>
+		/// An ASN.1 time: tag 24 a GeneralizedTime, any other a UTCTime, whose two-digit years below 50
+		/// are taken as 20xx.
+		/// </summary>
+		internal static DateTime ToDateTime(string text, int tag)
+		{
+			if (tag == 24)
+			{
+				string[] formats = new string[] { "yyyyMMddHH", "yyyyMMddHHmm", "yyyyMMddHHmmss", "yyyyMMddHHmmss.fff", "yyyyMMddHHZ", "yyyyMMddHHmmZ", "yyyyMMddHHmmssZ", "yyyyMMddHHmmss.ffZ", "yyyyMMddHHmmss.fffZ" };
+				return DateValue.ParseDateCore(text, formats, true);
+			}
+			if (int.Parse(text.Substring(0, 2), CultureInfo.InvariantCulture) < 50)
+			{
+				text = "20" + text;
+			}
+			return DateValue.ParseDate(text);
+		}
+
+		/// <summary>The ASN.1 time of a date: UTCTime before 2050, GeneralizedTime from then on.</summary>
+		internal static string o(DateTime time)
+		{
+			if (time.Year < 2050)
+			{
+				return time.ToString("yyMMddHHmmss", CultureInfo.InvariantCulture) + "Z";
+			}
+			return time.ToString("yyyyMMddHHmmss", CultureInfo.InvariantCulture) + "Z";
+		}
+
+		/// <summary>A store file's bytes; a file that can't be opened or read through is an error.</summary>
+		internal static byte[] LoadData(string path)
+		{
+			FileStream stream;
+			try
+			{
+				stream = new FileStream(path, FileMode.Open, FileAccess.Read);
+			}
+			catch (IOException)
+			{
+				throw new OpmlException(303, "Could not open file (" + path + ").");
+			}
+			byte[] data = new byte[(int)new FileInfo(path).Length];
+			int done = 0;
+			int read;
+			try
+			{
+				while (done < data.Length && (read = stream.Read(data, done, data.Length - done)) > 0)
+				{
+					done += read;
+				}
+			}
+			catch (IOException)
+			{
+				throw new OpmlException(305, "Could not read file contents (" + path + ").");
+			}
+			finally
+			{
+				stream.Close();
+			}
+			if (done < data.Length)
+			{
+				throw new OpmlException(305, "Could not read file contents: reached unexpected EOF (" + path + ").");
+			}
+			return data;
+		}
+
+		/// <summary>A file's bytes; a missing file gives none.</summary>
+		internal static byte[] ReadFileBytes(string path)
+		{
+			if (!File.Exists(path))
+			{
+				return new byte[0];
+			}
+			try
+			{
+				return File.ReadAllBytes(path);
+			}
+			catch (Exception)
+			{
+				throw new OpmlException(305, "Could not read file (" + path + ").");
+			}
+		}
+
+		/// <summary>Store data that is all ASCII is base64 text and is decoded; other data is kept as given.</summary>
+		internal static byte[] a(byte[] data)
+		{
+			foreach (byte b in data)
+			{
+				if (b > 127) return data;
+			}
+			return DecodeBase64(data);
+		}
+
+		/// <summary>Base64 text to bytes.</summary>
+		internal static byte[] T(string text)
+		{
+			return DecodeBase64(Encoding.ASCII.GetBytes(text));
+		}
+
+		/// <summary>A signature algorithm OID's name ("sha1RSA", "ECDSA_SHA256", ...).</summary>
+		internal static string GetSignatureAlgorithmName(string oid)
+		{
+			switch (oid)
+			{
+				case "1.3.14.3.2.29": return "sha1RSA";
+				case "1.2.840.113549.1.1.5": return "RSA_SHA1RSA";
+				case "1.2.840.10040.4.3": return "DATA_STRUCTURE";
+				case "1.2.840.113549.1.1.4": return "RSA_MD5";
+				case "1.2.840.10045.4.1": return "ECDSA_SHA1";
+				case "1.2.840.10045.4.3.1": return "ECDSA_SHA224";
+				case "1.2.840.10045.4.3.2": return "ECDSA_SHA256";
+				case "1.2.840.10045.4.3.3": return "ECDSA_SHA384";
+				case "1.2.840.10045.4.3.4": return "ECDSA_SHA512";
+			}
+			return ho(oid);
+		}
+
+		internal static string hI(string oid)
+		{
+			return GetSignatureAlgorithmName(oid);
+		}
+	}
+}
