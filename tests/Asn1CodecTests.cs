@@ -970,6 +970,30 @@ namespace MelmeTro.Tests
       Assert.Contains("unrecognized SSH public key", ex.Message);
     }
 
+    // An RSA key that openssl genrsa -traditional -des3 wrote under the password "secret", and the same key unencrypted.
+    private const string PemDes3Iv = "A1A711F39EBDBF08";
+    private const string PemDes3Body = "6fOF/AT1hMcOSZdKMQUjs0Kf+pgcIJcDMN4vRF6mWR0l2tTaDl3aNfFam8kNAAsEqeHrziZBIS+VFlU5tZuHocvAStVUw0U9h5WZt6uWhIwaFEs6rlj4McyKI6zj5FYN3bU1BaAgmGz1zx8rnWpw5RyaPc+sl6IlvMO9A0nQVSPf7cWFVobGwahfRtQcREaxXeRmEdLCY1IKyS9pnCkS4WQ2UReWy0+RZ4rqp2ePMCjLetnFpOGDkSlCt0CTnPBQEtMolYdGRuYqaZ6XVvbOrZC20qchqLzsPu1kM7TSD7GdKds6oy7M3n50EZ20fkbSBKbHqw/Vj547qLEVVELAstw1TKqY4ADONhy15G30fzLyBWAwpgVqul7iyEuru+eItyzqpUJIJmGcUQ2GF4vaAeZhxCzJ/gR0+DoyjM3gMs0=";
+    private const string PemPlainKey = "MIIBOwIBAAJBANGI/JfLv+FW0iMiILe7u7Rq5MbH4E2vaJhOyzMTwUKDj3wFj8x9NnuRmAK1NAm/rgnEQXTmvlB84kdDEoCkQfcCAwEAAQJBAJgNdm+ZNacKX/eK3n82RqJIJ7hwdz8omRhdpWttXIMssQgrk8LmCmjTr/GtvohjUC5Qn/plnnrj1EfwggUys8ECIQDtM9hRxWAywwGOe4JyuYMaEOMegzF2F1BnsLFxLMcwcQIhAOIj2YGaJ1p6VfZbji1buX2U0VdsBURuWCkBk6IB5kznAiBQegWLgLapokW17KuOduhHALG92W7/jNtnwqgBKNsP0QIhANW266f/95EabIMWo5daSELWkcD85T12yvp18v/4q52hAiAt2LiL+9fKrH9t+C23MW8kgGbsVE3Yyu0oxsA94wJuew==";
+
+    [Fact]
+    public void PemKeyUnderDes3IsDecryptedWithItsPassword()
+    {
+      // As the store reads a PEM key whose DEK-Info names DES-EDE3-CBC: the IV is also the key's salt.
+      byte[] iv = Enumerable.Range(0, PemDes3Iv.Length / 2).Select(i => Convert.ToByte(PemDes3Iv.Substring(i * 2, 2), 16)).ToArray();
+      byte[] plain = Asn1Codec.CertificateKeyExtractor.DecryptPrivateKey(Convert.FromBase64String(PemDes3Body), "secret", "DES-EDE3-CBC", iv, false);
+      byte[] expected = Convert.FromBase64String(PemPlainKey);
+      // No padding is taken off: the block padding stays after the key.
+      Assert.Equal(expected, plain.Take(expected.Length).ToArray());
+      Assert.Equal(plain.Length - expected.Length, plain[plain.Length - 1]);
+    }
+
+    [Fact]
+    public void UnknownPemCipherIsRefused()
+    {
+      var ex = Assert.Throws<Asn1Codec.OpmlException>(() => Asn1Codec.CertificateKeyExtractor.DecryptPrivateKey(new byte[16], "secret", "BF-CBC", new byte[8], false));
+      Assert.Contains("unknown algorithm identifer \"BF-CBC\"", ex.Message);
+    }
+
     private sealed class DecryptSink : Asn1Codec.CursorSource
     {
       public readonly System.IO.MemoryStream Output = new System.IO.MemoryStream();

@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using System.IO;
+using System.Security.Cryptography;
 using System.Text;
 
 namespace Asn1Codec
@@ -143,6 +144,120 @@ namespace Asn1Codec
 		internal static string hI(string oid)
 		{
 			return GetSignatureAlgorithmName(oid);
+		}
+		/// <summary>A PEM key body decrypted with the password and the DEK-Info cipher; "none" or no cipher leaves it as is.</summary>
+		internal static byte[] DecryptPrivateKey(byte[] data, string password, string algorithm, byte[] salt, bool deriveIv)
+		{
+			return DecryptPbes2(data, password, algorithm, salt, deriveIv, null, 0, null);
+		}
+
+		/// <summary>
+		/// Decrypts data with 3DES (CBC or CFB) or AES-128-CBC, the key derived from the password and
+		/// the salt's first 8 bytes (PBKDF2 when hashName names an HMAC, else the iterated hash). The
+		/// IV is the one given, else the derived one when deriveIv is set, else the salt.
+		/// </summary>
+		internal static byte[] DecryptPbes2(byte[] data, string password, string algorithm, byte[] salt, bool deriveIv, string hashName, int iterations, byte[] iv)
+		{
+			if (algorithm == null || string.Equals(algorithm, "none", StringComparison.OrdinalIgnoreCase))
+			{
+				return data;
+			}
+			string cipherName;
+			byte[] key;
+			if (algorithm == "DES-EDE3-CBC" || algorithm == "3des-cbc" || algorithm == "DES-EDE3-CFB")
+			{
+				cipherName = "3des";
+				key = new byte[24];
+			}
+			else if (string.Equals(algorithm, "AES-128-CBC", StringComparison.OrdinalIgnoreCase))
+			{
+				cipherName = "aes";
+				key = new byte[16];
+			}
+			else
+			{
+				throw new OpmlException(271, "Cannot open certificate store: unknown algorithm identifer \"" + algorithm + "\".");
+			}
+			byte[] derivedIv = deriveIv ? new byte[8] : null;
+			SymmetricAlgorithm cipher;
+			try
+			{
+				cipher = CryptoHelper.CreateSymmetricAlgorithm(cipherName);
+			}
+			catch (Exception ex)
+			{
+				throw new OpmlException(271, OpmlException.GetErrorText(ex));
+			}
+			CryptoHelper.SetCipherMode(cipher, algorithm.EndsWith("CFB", StringComparison.Ordinal) ? CipherMode.CFB : CipherMode.CBC);
+			CryptoHelper.SetPadding(cipher, PaddingMode.None);
+			try
+			{
+				HmacComputer deriver = new HmacComputer();
+				if (hashName != null) deriver.SetHashName(hashName);
+				deriver.SetPassword(password);
+				if (salt != null && salt.Length > 8)
+				{
+					byte[] head = new byte[8];
+					Array.Copy(salt, head, 8);
+					deriver.SetSalt(head);
+				}
+				else
+				{
+					deriver.SetSalt(salt);
+				}
+				deriver.ComputeBlock(iterations, key, null, deriveIv);
+				byte[] cipherIv = deriveIv ? derivedIv : salt;
+				if (iv != null && iv.Length > 0) cipherIv = iv;
+				return cipher.CreateDecryptor(key, cipherIv).TransformFinalBlock(data, 0, data.Length);
+			}
+			catch (Exception ex)
+			{
+				throw new OpmlException(271, "Cannot open certificate store: could not decrypt data (" + OpmlException.GetErrorText(ex) + ").");
+			}
+		}
+
+		/// <summary>
+		/// A PuTTY private blob decrypted: aes256-cbc under SHA1(00000000 || passphrase) followed by the
+		/// first 12 bytes of SHA1(00000001 || passphrase), zero IV; "none" leaves it as is.
+		/// </summary>
+		internal static byte[] DecryptPpk(byte[] data, string passphrase, string encryption)
+		{
+			if (encryption == null || string.Equals(encryption, "none", StringComparison.OrdinalIgnoreCase))
+			{
+				return data;
+			}
+			if (encryption.ToLowerInvariant() != "aes256-cbc")
+			{
+				throw new OpmlException(271, "Cannot open certificate store: unknown algorithm identifer \"" + encryption + "\".");
+			}
+			SymmetricAlgorithm cipher;
+			try
+			{
+				cipher = CryptoHelper.CreateSymmetricAlgorithm("aes");
+			}
+			catch (Exception ex)
+			{
+				throw new OpmlException(271, OpmlException.GetErrorText(ex));
+			}
+			CryptoHelper.SetCipherMode(cipher, CipherMode.CBC);
+			try
+			{
+				byte[] secret = ByteConverter.EncodeDefault(passphrase);
+				byte[] key = new byte[32];
+				HashAlgorithm sha1 = CryptoHelper.CreateHashAlgorithm("SHA1");
+				sha1.TransformBlock(new byte[] { 0, 0, 0, 0 }, 0, 4, key, 0);
+				sha1.TransformFinalBlock(secret, 0, secret.Length);
+				Array.Copy(sha1.Hash, 0, key, 0, 20);
+				sha1.Initialize();
+				sha1.TransformBlock(new byte[] { 0, 0, 0, 1 }, 0, 4, key, 20);
+				sha1.TransformFinalBlock(secret, 0, secret.Length);
+				Array.Copy(sha1.Hash, 0, key, 20, 12);
+				return cipher.CreateDecryptor(key, new byte[16]).TransformFinalBlock(data, 0, data.Length);
+			}
+			catch (Exception ex)
+			{
+				throw new OpmlException(271, "Cannot open certificate store: could not decrypt data (" + OpmlException.GetErrorText(ex) + ").");
+			}
 		}
 	}
 }
