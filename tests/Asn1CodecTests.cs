@@ -994,6 +994,19 @@ namespace MelmeTro.Tests
       Assert.Contains("unknown algorithm identifer \"BF-CBC\"", ex.Message);
     }
 
+    [Theory]
+    [InlineData(SshRsaSpki, "RSA_RSA", 1024)]
+    [InlineData(SshDssSpki, "X957_DSA", 1024)]
+    [InlineData(SshEcSpki, "IdEcPublicKey", 0)]
+    public void StoreNamesACertificateKeysAlgorithmAndSize(string spki, string name, int bits)
+    {
+      var keyInfo = new Asn1Codec.SubjectPublicKeyInfoCodec();
+      byte[] data = Convert.FromBase64String(spki);
+      keyInfo.ReadFrom(data, 0);
+      Assert.Equal(name, Asn1Codec.CertificateKeyExtractor.GetPublicKeyAlgorithm(keyInfo));
+      Assert.Equal(bits, Asn1Codec.CertificateKeyExtractor.GetPublicKeyLength(keyInfo));
+    }
+
     private sealed class DecryptSink : Asn1Codec.CursorSource
     {
       public readonly System.IO.MemoryStream Output = new System.IO.MemoryStream();

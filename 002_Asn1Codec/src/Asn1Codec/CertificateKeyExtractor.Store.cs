@@ -259,5 +259,43 @@ namespace Asn1Codec
 				throw new OpmlException(271, "Cannot open certificate store: could not decrypt data (" + OpmlException.GetErrorText(ex) + ").");
 			}
 		}
+		/// <summary>The public key as PEM: "RSA PUBLIC KEY" or "DSA PUBLIC KEY" over the key info; another key's bytes as text.</summary>
+		internal static string GetPublicKeyOid(SubjectPublicKeyInfoCodec keyInfo)
+		{
+			byte[] encoded = keyInfo.ToBytes();
+			string oid = Org.BouncyCastle.Asn1.X509.SubjectPublicKeyInfo.GetInstance(encoded).Algorithm.Algorithm.Id;
+			if (oid == "1.2.840.113549.1.1.1") return ToPem("RSA PUBLIC KEY", encoded);
+			if (oid == "1.2.840.10040.4.1") return ToPem("DSA PUBLIC KEY", encoded);
+			return ByteConverter.DecodeDefault(encoded);
+		}
+
+		/// <summary>The key algorithm's name: RSA_RSA, X957_DSA, IdEcPublicKey, or "" for another.</summary>
+		internal static string GetPublicKeyAlgorithm(SubjectPublicKeyInfoCodec keyInfo)
+		{
+			switch (Org.BouncyCastle.Asn1.X509.SubjectPublicKeyInfo.GetInstance(keyInfo.ToBytes()).Algorithm.Algorithm.Id)
+			{
+				case "1.2.840.113549.1.1.1": return "RSA_RSA";
+				case "1.2.840.10040.4.1": return "X957_DSA";
+				case "1.2.840.10045.2.1": return "IdEcPublicKey";
+			}
+			return "";
+		}
+
+		/// <summary>The key's size in bits, rounded up to whole bytes: the RSA modulus, the DSA public value; 0 for another key.</summary>
+		internal static int GetPublicKeyLength(SubjectPublicKeyInfoCodec keyInfo)
+		{
+			Org.BouncyCastle.Asn1.Asn1Object key;
+			try
+			{
+				key = Org.BouncyCastle.Asn1.X509.SubjectPublicKeyInfo.GetInstance(keyInfo.ToBytes()).ParsePublicKey();
+			}
+			catch (Exception)
+			{
+				return 0;
+			}
+			Org.BouncyCastle.Asn1.Asn1Sequence pair = key as Org.BouncyCastle.Asn1.Asn1Sequence;
+			Org.BouncyCastle.Asn1.DerInteger value = pair != null && pair.Count == 2 ? pair[0] as Org.BouncyCastle.Asn1.DerInteger : key as Org.BouncyCastle.Asn1.DerInteger;
+			return value == null ? 0 : (value.PositiveValue.BitLength + 7) / 8 * 8;
+		}
 	}
 }
