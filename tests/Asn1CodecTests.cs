@@ -1007,6 +1007,23 @@ namespace MelmeTro.Tests
       Assert.Equal(bits, Asn1Codec.CertificateKeyExtractor.GetPublicKeyLength(keyInfo));
     }
 
+    [Fact]
+    public void Pkcs8ExportUnderAPasswordReadsBackThroughTheStoresDecryption()
+    {
+      // The PKCS8 export form of the certificate manager, read back as the store reads a PBES2 key.
+      string pem = "-----BEGIN RSA PRIVATE KEY-----\n" + PemPlainKey + "\n-----END RSA PRIVATE KEY-----\n";
+      string exported = Asn1Codec.CertificateKeyExtractor.se(pem, "pw");
+      var info = (Org.BouncyCastle.Utilities.IO.Pem.PemObject)new Org.BouncyCastle.Utilities.IO.Pem.PemReader(new System.IO.StringReader(exported)).ReadPemObject();
+      Assert.Equal("ENCRYPTED PRIVATE KEY", info.Type);
+      var encrypted = Org.BouncyCastle.Asn1.Pkcs.EncryptedPrivateKeyInfo.GetInstance(info.Content);
+      var scheme = Org.BouncyCastle.Asn1.Pkcs.PbeS2Parameters.GetInstance(encrypted.EncryptionAlgorithm.Parameters);
+      var kdf = Org.BouncyCastle.Asn1.Pkcs.Pbkdf2Params.GetInstance(scheme.KeyDerivationFunc.Parameters);
+      byte[] iv = Org.BouncyCastle.Asn1.Asn1OctetString.GetInstance(scheme.EncryptionScheme.Parameters).GetOctets();
+      byte[] plain = Asn1Codec.CertificateKeyExtractor.DecryptPbes2(encrypted.GetEncryptedData(), "pw", "DES-EDE3-CBC", kdf.GetSalt(), false, "hmacsha1", kdf.IterationCount.IntValue, iv);
+      var key = Org.BouncyCastle.Asn1.Pkcs.PrivateKeyInfo.GetInstance(Org.BouncyCastle.Asn1.Asn1Object.FromByteArray(plain.Take(plain.Length - plain[plain.Length - 1]).ToArray()));
+      Assert.Equal(Convert.FromBase64String(PemPlainKey), key.ParsePrivateKey().GetDerEncoded());
+    }
+
     private sealed class DecryptSink : Asn1Codec.CursorSource
     {
       public readonly System.IO.MemoryStream Output = new System.IO.MemoryStream();

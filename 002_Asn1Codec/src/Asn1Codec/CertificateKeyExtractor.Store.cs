@@ -297,5 +297,82 @@ namespace Asn1Codec
 			Org.BouncyCastle.Asn1.DerInteger value = pair != null && pair.Count == 2 ? pair[0] as Org.BouncyCastle.Asn1.DerInteger : key as Org.BouncyCastle.Asn1.DerInteger;
 			return value == null ? 0 : (value.PositiveValue.BitLength + 7) / 8 * 8;
 		}
+		/// <summary>The body of the first PEM block of the data, decoded; data with no PEM block is kept as given.</summary>
+		internal static byte[] DecodeArmored(byte[] data)
+		{
+			AsnNode match = PemBlockPattern.Match(Encoding.ASCII.GetString(data));
+			if (!match.IsSuccess())
+			{
+				return data;
+			}
+			return a(DecodeBase64(Encoding.ASCII.GetBytes(match.Group(9))));
+		}
+		/// <summary>
+		/// A PEM RSA or DSA private key written again in its traditional form ("RSA PRIVATE KEY", "DSA
+		/// PRIVATE KEY"), encrypted with DES-EDE3-CBC under the password when one is given.
+		/// </summary>
+		internal static string sH(string pem, string password)
+		{
+			Org.BouncyCastle.Crypto.AsymmetricKeyParameter key = ReadPrivatePem(pem);
+			StringWriter text = new StringWriter();
+			Org.BouncyCastle.OpenSsl.PemWriter writer = new Org.BouncyCastle.OpenSsl.PemWriter(text);
+			if (string.IsNullOrEmpty(password))
+			{
+				writer.WriteObject(key);
+			}
+			else
+			{
+				writer.WriteObject(key, "DES-EDE3-CBC", password.ToCharArray(), new Org.BouncyCastle.Security.SecureRandom());
+			}
+			writer.Writer.Flush();
+			return text.ToString();
+		}
+
+		/// <summary>
+		/// A PEM RSA or DSA private key as PKCS#8: "PRIVATE KEY", or with a password an "ENCRYPTED PRIVATE
+		/// KEY" (PBES2, PBKDF2 with HMAC-SHA1 over 2048 iterations, DES-EDE3-CBC).
+		/// </summary>
+		internal static string se(string pem, string password)
+		{
+			byte[] info = Org.BouncyCastle.Pkcs.PrivateKeyInfoFactory.CreatePrivateKeyInfo(ReadPrivatePem(pem)).GetDerEncoded();
+			if (string.IsNullOrEmpty(password))
+			{
+				return ToPem("PRIVATE KEY", info);
+			}
+			Org.BouncyCastle.Security.SecureRandom random = new Org.BouncyCastle.Security.SecureRandom();
+			byte[] salt = new byte[8];
+			byte[] iv = new byte[8];
+			random.NextBytes(salt);
+			random.NextBytes(iv);
+			Org.BouncyCastle.Crypto.Generators.Pkcs5S2ParametersGenerator deriver = new Org.BouncyCastle.Crypto.Generators.Pkcs5S2ParametersGenerator(new Org.BouncyCastle.Crypto.Digests.Sha1Digest());
+			deriver.Init(Org.BouncyCastle.Crypto.PbeParametersGenerator.Pkcs5PasswordToUtf8Bytes(password.ToCharArray()), salt, 2048);
+			Org.BouncyCastle.Crypto.IBufferedCipher cipher = Org.BouncyCastle.Security.CipherUtilities.GetCipher("DESede/CBC/PKCS7Padding");
+			cipher.Init(true, new Org.BouncyCastle.Crypto.Parameters.ParametersWithIV(deriver.GenerateDerivedMacParameters(192), iv));
+			Org.BouncyCastle.Asn1.Pkcs.PbeS2Parameters scheme = new Org.BouncyCastle.Asn1.Pkcs.PbeS2Parameters(
+				new Org.BouncyCastle.Asn1.Pkcs.KeyDerivationFunc(Org.BouncyCastle.Asn1.Pkcs.PkcsObjectIdentifiers.IdPbkdf2, new Org.BouncyCastle.Asn1.Pkcs.Pbkdf2Params(salt, 2048)),
+				new Org.BouncyCastle.Asn1.Pkcs.EncryptionScheme(Org.BouncyCastle.Asn1.Pkcs.PkcsObjectIdentifiers.DesEde3Cbc, new Org.BouncyCastle.Asn1.DerOctetString(iv)));
+			Org.BouncyCastle.Asn1.X509.AlgorithmIdentifier algorithm = new Org.BouncyCastle.Asn1.X509.AlgorithmIdentifier(Org.BouncyCastle.Asn1.Pkcs.PkcsObjectIdentifiers.IdPbeS2, scheme);
+			return ToPem("ENCRYPTED PRIVATE KEY", new Org.BouncyCastle.Asn1.Pkcs.EncryptedPrivateKeyInfo(algorithm, cipher.DoFinal(info)).GetDerEncoded());
+		}
+
+		private static Org.BouncyCastle.Crypto.AsymmetricKeyParameter ReadPrivatePem(string pem)
+		{
+			object item;
+			try
+			{
+				item = new Org.BouncyCastle.OpenSsl.PemReader(new StringReader(pem)).ReadObject();
+			}
+			catch (Exception ex)
+			{
+				throw new OpmlException(270, "Unable to read the PEM data: " + OpmlException.GetErrorText(ex));
+			}
+			Org.BouncyCastle.Crypto.AsymmetricCipherKeyPair pair = item as Org.BouncyCastle.Crypto.AsymmetricCipherKeyPair;
+			Org.BouncyCastle.Crypto.AsymmetricKeyParameter key = pair != null ? pair.Private : item as Org.BouncyCastle.Crypto.AsymmetricKeyParameter;
+			if (key == null || !key.IsPrivate)
+			{
+				throw new OpmlException(278, "No private key available.");
+			}
+			return key;
+		}
 	}
 }
