@@ -1024,6 +1024,35 @@ namespace MelmeTro.Tests
       Assert.Equal(Convert.FromBase64String(PemPlainKey), key.ParsePrivateKey().GetDerEncoded());
     }
 
+    private static Org.BouncyCastle.X509.X509Certificate MakeCertificate(string subject, string issuer, Org.BouncyCastle.Crypto.AsymmetricKeyParameter key, Org.BouncyCastle.Crypto.AsymmetricKeyParameter signer)
+    {
+      var certGen = new Org.BouncyCastle.X509.X509V3CertificateGenerator();
+      certGen.SetSerialNumber(Org.BouncyCastle.Math.BigInteger.ValueOf(7));
+      certGen.SetIssuerDN(new Org.BouncyCastle.Asn1.X509.X509Name(issuer));
+      certGen.SetSubjectDN(new Org.BouncyCastle.Asn1.X509.X509Name(subject));
+      certGen.SetNotBefore(DateTime.UtcNow.AddDays(-1));
+      certGen.SetNotAfter(DateTime.UtcNow.AddDays(1));
+      certGen.SetPublicKey(key);
+      return certGen.Generate(new Org.BouncyCastle.Crypto.Operators.Asn1SignatureFactory("SHA256WithECDSA", signer));
+    }
+
+    [Fact]
+    public void StoreTellsTheIssuerByTheSignatureNotTheName()
+    {
+      var generator = new Org.BouncyCastle.Crypto.Generators.ECKeyPairGenerator();
+      generator.Init(new Org.BouncyCastle.Crypto.KeyGenerationParameters(new Org.BouncyCastle.Security.SecureRandom(), 256));
+      var ca = generator.GenerateKeyPair();
+      var other = generator.GenerateKeyPair();
+      var leaf = generator.GenerateKeyPair();
+      var caCert = MakeCertificate("CN=ca", "CN=ca", ca.Public, ca.Private);
+      var impostor = MakeCertificate("CN=ca", "CN=ca", other.Public, other.Private);
+      byte[] leafBytes = MakeCertificate("CN=leaf", "CN=ca", leaf.Public, ca.Private).GetEncoded();
+      var certificate = new Asn1Codec.SignedDataEncoder();
+      certificate.ReadFrom(leafBytes, 0);
+      Assert.True(Asn1Codec.CertificateKeyExtractor.IsIssuedBy(certificate, new Asn1Codec.CertificateHolder(caCert.GetEncoded())));
+      Assert.False(Asn1Codec.CertificateKeyExtractor.IsIssuedBy(certificate, new Asn1Codec.CertificateHolder(impostor.GetEncoded())));
+    }
+
     private sealed class DecryptSink : Asn1Codec.CursorSource
     {
       public readonly System.IO.MemoryStream Output = new System.IO.MemoryStream();

@@ -374,5 +374,15 @@ namespace Asn1Codec
 			}
 			return key;
 		}
+		/// <summary>Whether the issuer's key (RSA, DSA or EC) verifies the certificate's signature; another key type never does.</summary>
+		internal static bool IsIssuedBy(SignedDataEncoder certificate, CertificateHolder issuer)
+		{
+			Org.BouncyCastle.Crypto.AsymmetricKeyParameter key = issuer.PublicKey;
+			if (!(key is Org.BouncyCastle.Crypto.Parameters.RsaKeyParameters || key is Org.BouncyCastle.Crypto.Parameters.DsaPublicKeyParameters || key is Org.BouncyCastle.Crypto.Parameters.ECPublicKeyParameters))
+			{
+				return false;
+			}
+			return new Org.BouncyCastle.X509.X509CertificateParser().ReadCertificate(certificate.ToBytes()).IsSignatureValid(key);
+		}
 	}
 }
