@@ -1053,6 +1053,31 @@ namespace MelmeTro.Tests
       Assert.False(Asn1Codec.CertificateKeyExtractor.IsIssuedBy(certificate, new Asn1Codec.CertificateHolder(impostor.GetEncoded())));
     }
 
+    [Fact]
+    public void StoreListsExtensionsWithTheirCriticalFlag()
+    {
+      var generator = new Org.BouncyCastle.Crypto.Generators.ECKeyPairGenerator();
+      generator.Init(new Org.BouncyCastle.Crypto.KeyGenerationParameters(new Org.BouncyCastle.Security.SecureRandom(), 256));
+      var pair = generator.GenerateKeyPair();
+      var certGen = new Org.BouncyCastle.X509.X509V3CertificateGenerator();
+      certGen.SetSerialNumber(Org.BouncyCastle.Math.BigInteger.ValueOf(9));
+      certGen.SetIssuerDN(new Org.BouncyCastle.Asn1.X509.X509Name("CN=ext"));
+      certGen.SetSubjectDN(new Org.BouncyCastle.Asn1.X509.X509Name("CN=ext"));
+      certGen.SetNotBefore(DateTime.UtcNow.AddDays(-1));
+      certGen.SetNotAfter(DateTime.UtcNow.AddDays(1));
+      certGen.SetPublicKey(pair.Public);
+      certGen.AddExtension(Org.BouncyCastle.Asn1.X509.X509Extensions.BasicConstraints, true, new Org.BouncyCastle.Asn1.X509.BasicConstraints(true));
+      certGen.AddExtension(Org.BouncyCastle.Asn1.X509.X509Extensions.SubjectAlternativeName, false, new Org.BouncyCastle.Asn1.X509.GeneralNames(new Org.BouncyCastle.Asn1.X509.GeneralName(Org.BouncyCastle.Asn1.X509.GeneralName.DnsName, "a.example")));
+      var cert = certGen.Generate(new Org.BouncyCastle.Crypto.Operators.Asn1SignatureFactory("SHA256WithECDSA", pair.Private));
+
+      var codec = new Asn1Codec.ExtensionsSequenceCodec();
+      codec.ReadFrom(cert.CertificateStructure.TbsCertificate.Extensions.GetDerEncoded(), 0);
+      var list = Asn1Codec.CertificateKeyExtractor.GetExtensionList(codec).Cast<Asn1Codec.ContentBlock>().ToList();
+      Assert.Equal(new[] { "2.5.29.19", "2.5.29.17" }, list.Select(e => e.GetText()).ToArray());
+      Assert.Equal(new[] { true, false }, list.Select(e => e.HasEncryption()).ToArray());
+      Assert.Equal(new Org.BouncyCastle.Asn1.X509.BasicConstraints(true).GetDerEncoded(), list[0].GetData());
+    }
+
     private sealed class DecryptSink : Asn1Codec.CursorSource
     {
       public readonly System.IO.MemoryStream Output = new System.IO.MemoryStream();

@@ -384,5 +384,16 @@ namespace Asn1Codec
 			}
 			return new Org.BouncyCastle.X509.X509CertificateParser().ReadCertificate(certificate.ToBytes()).IsSignatureValid(key);
 		}
+		/// <summary>The certificate's extensions: OID, value and whether it is critical (a BOOLEAN present whose first byte is not 0).</summary>
+		internal static EntryList GetExtensionList(ExtensionsSequenceCodec extensions)
+		{
+			EntryList list = new EntryList();
+			for (int i = 0; i < extensions.Items.GetCount(); i++)
+			{
+				ExtensionListCodec extension = (ExtensionListCodec)extensions.Items.PeekItem(i);
+				list.Add(new ContentBlock(extension.Header.Value, extension.Body.content, extension.Flags.IsEmptyAllowed() && extension.Flags.content[0] != 0));
+			}
+			return list;
+		}
 	}
 }
