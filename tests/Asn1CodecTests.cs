@@ -1078,6 +1078,25 @@ namespace MelmeTro.Tests
       Assert.Equal(new Org.BouncyCastle.Asn1.X509.BasicConstraints(true).GetDerEncoded(), list[0].GetData());
     }
 
+    [Theory]
+    [InlineData(SshRsaSpki)]
+    [InlineData(SshDssSpki)]
+    public void StoreMakesTheCertificatesKeyThroughTheKeyFactories(string spki)
+    {
+      var keyInfo = new Asn1Codec.SubjectPublicKeyInfoCodec();
+      byte[] data = Convert.FromBase64String(spki);
+      keyInfo.ReadFrom(data, 0);
+      Assert.Equal(spki, Convert.ToBase64String(Asn1Codec.CertificateKeyExtractor.CreatePublicKey(keyInfo).GetBytes()));
+    }
+
+    [Fact]
+    public void StoreRefusesAnEcKeyAsAPublicKeyObject()
+    {
+      var keyInfo = new Asn1Codec.SubjectPublicKeyInfoCodec();
+      keyInfo.ReadFrom(Convert.FromBase64String(SshEcSpki), 0);
+      Assert.Throws<Asn1Codec.OpmlException>(() => Asn1Codec.CertificateKeyExtractor.CreatePublicKey(keyInfo));
+    }
+
     private sealed class DecryptSink : Asn1Codec.CursorSource
     {
       public readonly System.IO.MemoryStream Output = new System.IO.MemoryStream();

@@ -395,5 +395,40 @@ namespace Asn1Codec
 			}
 			return list;
 		}
+		/// <summary>The certificate's RSA or DSA public key as the key factories make it; another key type is an error.</summary>
+		internal static IBytesSource CreatePublicKey(SubjectPublicKeyInfoCodec keyInfo)
+		{
+			Org.BouncyCastle.Asn1.X509.SubjectPublicKeyInfo info = Org.BouncyCastle.Asn1.X509.SubjectPublicKeyInfo.GetInstance(keyInfo.ToBytes());
+			string oid = info.Algorithm.Algorithm.Id;
+			if (oid == "1.2.840.113549.1.1.1")
+			{
+				Org.BouncyCastle.Asn1.X509.RsaPublicKeyStructure rsa;
+				try
+				{
+					rsa = Org.BouncyCastle.Asn1.X509.RsaPublicKeyStructure.GetInstance(info.ParsePublicKey());
+				}
+				catch (Exception)
+				{
+					throw new OpmlException(0, "Failed to parse RSA public key.");
+				}
+				return AsymmetricKeyBase.CreateKey("RSA", "").ToPublicKey(new IRsaPublicKeySpec(new BigNumber(1, rsa.Modulus.ToByteArrayUnsigned()), new BigNumber(1, rsa.PublicExponent.ToByteArrayUnsigned())));
+			}
+			if (oid == "1.2.840.10040.4.1")
+			{
+				Org.BouncyCastle.Asn1.X509.DsaParameter group;
+				Org.BouncyCastle.Asn1.DerInteger y;
+				try
+				{
+					group = Org.BouncyCastle.Asn1.X509.DsaParameter.GetInstance(info.Algorithm.Parameters);
+					y = Org.BouncyCastle.Asn1.DerInteger.GetInstance(info.ParsePublicKey());
+				}
+				catch (Exception)
+				{
+					throw new OpmlException(0, "Failed to parse DSA public key.");
+				}
+				return AsymmetricKeyBase.CreateKey("DSA", "").ToPublicKey(new EncryptionKeySpec(new BigNumber(1, y.PositiveValue.ToByteArrayUnsigned()), new BigNumber(1, group.P.ToByteArrayUnsigned()), new BigNumber(1, group.Q.ToByteArrayUnsigned()), new BigNumber(1, group.G.ToByteArrayUnsigned())));
+			}
+			throw new OpmlException(0, "Failed to parse public key.");
+		}
 	}
 }
