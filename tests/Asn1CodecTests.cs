@@ -1097,6 +1097,21 @@ namespace MelmeTro.Tests
       Assert.Throws<Asn1Codec.OpmlException>(() => Asn1Codec.CertificateKeyExtractor.CreatePublicKey(keyInfo));
     }
 
+    [Fact]
+    public void StoreTakesADsaKeysValuesFromItsKeyObjects()
+    {
+      var keyInfo = new Asn1Codec.SubjectPublicKeyInfoCodec();
+      keyInfo.ReadFrom(Convert.FromBase64String(SshDssSpki), 0);
+      var publicKey = (Asn1Codec.IBranchPair)Asn1Codec.CertificateKeyExtractor.CreatePublicKey(keyInfo);
+      var values = (System.Security.Cryptography.DSAParameters)Asn1Codec.CertificateKeyExtractor.CreateDsaKeyInfo(null, publicKey);
+      var expected = (Org.BouncyCastle.Crypto.Parameters.DsaPublicKeyParameters)Org.BouncyCastle.Security.PublicKeyFactory.CreateKey(Convert.FromBase64String(SshDssSpki));
+      Assert.Equal(expected.Y.ToByteArray(), values.Y);
+      Assert.Equal(expected.Parameters.P.ToByteArray(), values.P);
+      Assert.Equal(expected.Parameters.Q.ToByteArray(), values.Q);
+      Assert.Equal(expected.Parameters.G.ToByteArray(), values.G);
+      Assert.Null(values.X);
+    }
+
     private sealed class DecryptSink : Asn1Codec.CursorSource
     {
       public readonly System.IO.MemoryStream Output = new System.IO.MemoryStream();

@@ -430,5 +430,40 @@ namespace Asn1Codec
 			}
 			throw new OpmlException(0, "Failed to parse public key.");
 		}
+		/// <summary>
+		/// A DSA key's values (DSAParameters) from its private and public key objects, either may be
+		/// null: Y from the public key, X from the private one, whose domain parameters then win.
+		/// </summary>
+		internal static object CreateDsaKeyInfo(IPairedNode privateKey, IBranchPair publicKey)
+		{
+			if (privateKey == null && publicKey == null)
+			{
+				return null;
+			}
+			DSAParameters result = default(DSAParameters);
+			INodeTriple group = null;
+			if (publicKey != null)
+			{
+				result.Y = ToBytes(publicKey.GetBranchNode());
+				group = publicKey.GetHeldNode();
+			}
+			if (privateKey != null)
+			{
+				result.X = ToBytes(privateKey.GetPair());
+				group = privateKey.GetHeldNode();
+			}
+			if (group != null)
+			{
+				result.P = ToBytes(group.GetLeft());
+				result.Q = ToBytes(group.GetMiddle());
+				result.G = ToBytes(group.GetRight());
+			}
+			return result;
+		}
+
+		private static byte[] ToBytes(BigNumber value)
+		{
+			return value == null ? null : value.ToByteArray();
+		}
 	}
 }
