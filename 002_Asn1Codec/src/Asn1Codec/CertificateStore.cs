@@ -328,7 +328,7 @@ namespace Asn1Codec
         private static CertificateChoiceEncoder ParseCertificate(byte[] data)
         {
             CertificateChoiceEncoder certificate = new CertificateChoiceEncoder();
-            certificate.Decode(data);
+            certificate.ReadFrom(data, 0);
             return certificate;
         }
 
@@ -1310,7 +1310,7 @@ namespace Asn1Codec
 
         protected internal byte[] GetEncodedCertificate(CertificateChoiceEncoder certificate)
         {
-            return BufferHelper.CloneBytes(certificate.Encode());
+            return BufferHelper.CloneBytes(certificate.ToBytes());
         }
 
         protected internal string GetNotAfterText(CertificateChoiceEncoder certificate)
@@ -1383,7 +1383,7 @@ namespace Asn1Codec
 
         protected internal string GetSignatureAlgorithm(CertificateChoiceEncoder certificate)
         {
-            string oid = certificate.CertificateChoice.SignatureAlgorithm.Identifier.Value;
+            string oid = certificate.CertificateChoice.SignatureAlgorithm.Oid.Value;
             string name = CertificateKeyExtractor.GetSignatureAlgorithmName(oid);
             return name;
         }
