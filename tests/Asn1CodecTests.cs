@@ -1112,6 +1112,48 @@ namespace MelmeTro.Tests
       Assert.Null(values.X);
     }
 
+    private sealed class EcKeyHolder : Asn1Codec.IStructNode
+    {
+      public Asn1Codec.EcPoint Point;
+      public Asn1Codec.EcDomainParameters Domain;
+      public Asn1Codec.EcPoint GetStruct() { return Point; }
+      public Asn1Codec.EcDomainParameters GetInfo() { return Domain; }
+      public byte[] GetBytes() { return null; }
+    }
+
+    private static Asn1Codec.BigNumber Big(Org.BouncyCastle.Math.BigInteger value)
+    {
+      return new Asn1Codec.BigNumber(1, value.ToByteArrayUnsigned());
+    }
+
+    private static Asn1Codec.EcDomainParameters Domain(Org.BouncyCastle.Asn1.X9.X9ECParameters curve, Org.BouncyCastle.Math.BigInteger order)
+    {
+      var field = new Asn1Codec.PrimeField(Big(curve.Curve.Field.Characteristic));
+      var g = curve.G.Normalize();
+      return new Asn1Codec.EcDomainParameters(new Asn1Codec.EcCurve(field, Big(curve.Curve.A.ToBigInteger()), Big(curve.Curve.B.ToBigInteger()), null), new Asn1Codec.EcPoint(Big(g.AffineXCoord.ToBigInteger()), Big(g.AffineYCoord.ToBigInteger())), Big(order), 1);
+    }
+
+    [Fact]
+    public void StoreTakesAnEcKeysPointAndCurveFromItsKeyObject()
+    {
+      var curve = Org.BouncyCastle.Asn1.Nist.NistNamedCurves.GetByName("P-384");
+      var point = curve.G.Multiply(Org.BouncyCastle.Math.BigInteger.ValueOf(12345)).Normalize();
+      var key = new EcKeyHolder { Point = new Asn1Codec.EcPoint(Big(point.AffineXCoord.ToBigInteger()), Big(point.AffineYCoord.ToBigInteger())), Domain = Domain(curve, curve.N) };
+      var values = (Asn1Codec.EccParameters)Asn1Codec.CertificateKeyExtractor.CreateEcKeyInfo(null, key);
+      Assert.Equal(Asn1Codec.CryptoEngine.CurveIdFromOid("1.3.132.0.34"), values.CurveType);
+      Assert.Equal(point.AffineXCoord.GetEncoded(), values.PointY);
+      Assert.Equal(point.AffineYCoord.GetEncoded(), values.PrivateScalar);
+    }
+
+    [Fact]
+    public void EcKeyOnAnUnknownCurveIsRefused()
+    {
+      var curve = Org.BouncyCastle.Asn1.Nist.NistNamedCurves.GetByName("P-256");
+      var key = new EcKeyHolder { Point = new Asn1Codec.EcPoint(Big(curve.G.Normalize().AffineXCoord.ToBigInteger()), Big(curve.G.Normalize().AffineYCoord.ToBigInteger())), Domain = Domain(curve, curve.N.Add(Org.BouncyCastle.Math.BigInteger.Two)) };
+      var ex = Assert.Throws<Asn1Codec.OpmlException>(() => Asn1Codec.CertificateKeyExtractor.CreateEcKeyInfo(null, key));
+      Assert.Contains("unsupported EC curve", ex.Message);
+    }
+
     private sealed class DecryptSink : Asn1Codec.CursorSource
     {
       public readonly System.IO.MemoryStream Output = new System.IO.MemoryStream();

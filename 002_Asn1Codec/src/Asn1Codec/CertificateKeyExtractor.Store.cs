@@ -465,5 +465,61 @@ namespace Asn1Codec
 		{
 			return value == null ? null : value.ToByteArray();
 		}
+		/// <summary>
+		/// An EC key's values (EccParameters, filled as v() fills them) from its private and public key
+		/// objects, either may be null; the private key's curve is taken first. Domain parameters of a
+		/// curve other than P-256, P-384 or P-521 are an error.
+		/// </summary>
+		internal static object CreateEcKeyInfo(IDetailNode privateKey, IStructNode publicKey)
+		{
+			if (privateKey == null && publicKey == null)
+			{
+				return null;
+			}
+			EccParameters result = new EccParameters();
+			EcDomainParameters domain = null;
+			int curve = -1;
+			if (privateKey != null)
+			{
+				domain = privateKey.GetInfo();
+				curve = CurveOf(domain);
+				result.PointX = CryptoEngine.PadToLength(ToBytes(privateKey.GetDetail()), CryptoEngine.CurveByteLength(curve));
+			}
+			if (publicKey != null)
+			{
+				domain = publicKey.GetInfo();
+				if (curve == -1) curve = CurveOf(domain);
+				result.PointY = CryptoEngine.PadToLength(ToBytes(publicKey.GetStruct().GetX()), CryptoEngine.CurveByteLength(curve));
+				result.PrivateScalar = CryptoEngine.PadToLength(ToBytes(publicKey.GetStruct().GetY()), CryptoEngine.CurveByteLength(curve));
+			}
+			if (domain != null)
+			{
+				if (curve == -1)
+				{
+					throw new OpmlException(280, "Error decoding key: unsupported EC curve.");
+				}
+				result.CurveType = curve;
+				result.CurveData = CryptoEngine.CurveFromId(curve);
+			}
+			return result;
+		}
+
+		/// <summary>The curve id (CryptoEngine's) of a NIST prime curve's domain, found by its order; -1 for another.</summary>
+		private static int CurveOf(EcDomainParameters domain)
+		{
+			if (domain == null || domain.GetOrder() == null)
+			{
+				return -1;
+			}
+			Org.BouncyCastle.Math.BigInteger order = new Org.BouncyCastle.Math.BigInteger(domain.GetOrder().ToByteArray());
+			foreach (string name in new string[] { "P-256", "P-384", "P-521" })
+			{
+				if (Org.BouncyCastle.Asn1.Nist.NistNamedCurves.GetByName(name).N.Equals(order))
+				{
+					return CryptoEngine.CurveIdFromOid(Org.BouncyCastle.Asn1.Nist.NistNamedCurves.GetOid(name).Id);
+				}
+			}
+			return -1;
+		}
 	}
 }
