@@ -931,6 +931,229 @@ namespace MelmeTro.Tests
       Assert.Equal("2.16.840.1.101.3.4.1.2", decryptor.GetContentOid());
     }
 
+    // Keys made by ssh-keygen; the SubjectPublicKeyInfo each should read as is ssh-keygen -e -m PKCS8 of the same key.
+    private const string SshRsa = "AAAAB3NzaC1yc2EAAAADAQABAAAAgQDYYu0vE+mmgYqdBYyXxUcJSOD5SSpEr7USBFpDZ5YFBCRPLqa4nY9A9XWhKWb7Buy12dhwRq4TKRQWDEQ3xjV1THD+OPas3M4XDaX48nzbcBJGK6AsyV/SCXaAj4Bsza0kWD33g/+FZ0C0sHeZlb+7zGM0AQWJDVmCNpKiKylhzw==";
+    private const string SshRsaSpki = "MIGfMA0GCSqGSIb3DQEBAQUAA4GNADCBiQKBgQDYYu0vE+mmgYqdBYyXxUcJSOD5SSpEr7USBFpDZ5YFBCRPLqa4nY9A9XWhKWb7Buy12dhwRq4TKRQWDEQ3xjV1THD+OPas3M4XDaX48nzbcBJGK6AsyV/SCXaAj4Bsza0kWD33g/+FZ0C0sHeZlb+7zGM0AQWJDVmCNpKiKylhzwIDAQAB";
+    private const string SshEc = "AAAAE2VjZHNhLXNoYTItbmlzdHAyNTYAAAAIbmlzdHAyNTYAAABBBO6/TgyfmuubRa3YApcNlYWNiQIWESs+iFTRc/IU9Jg7ANQncNPB57S+E6vJRwcAikaL13dcgjktP9RR4wyHItw=";
+    private const string SshEcSpki = "MFkwEwYHKoZIzj0CAQYIKoZIzj0DAQcDQgAE7r9ODJ+a65tFrdgClw2VhY2JAhYRKz6IVNFz8hT0mDsA1Cdw08HntL4Tq8lHBwCKRovXd1yCOS0/1FHjDIci3A==";
+    private const string SshDss = "AAAAB3NzaC1kc3MAAACBAMNOzzz2TqBt43f8PfGmb663kyDSpGs70ddfekQCR3lMNtTUMwn5m2LukLEryWPCn3WADvgB6VfD8zfzdkpfRIO4/EwnS4lCyjUefMSxR4jIClAL7Rr6NAgkS7Cjsy6fqpl3njAkD8JJGB3tQIW1FE0tlm68P0IofoU9pOfkpkGNAAAAFQCvIrWutpO4BoLScIeiEFvBLOAiZwAAAIEAlFPBAWFqCmZ2NE+GTbvm69w0Y/yaSEt4Y1DUNrtsKMEkloKuyt6vVLcSS7+qfuIpSZcou8yCz9A9Ms6j1e5ElFmijC++Q9wnRkdiCmr7N+191QVbHwSxFtYdxHEyMlMrA5aQtY3jLQebHJUcgozPTPXt5Qs1pzKqtoZOWNVMJ3cAAACBALrrqE0pn7N+enjjVxgjqmoaiIGErcAnSOrc6Klvpiz1VZqiHwlUQV7cVFZxrd5CxWhsvX3+VQc7/J+adYWXncanNwzRCwkxHHuyTivKj6EQ+puRMadw82l2CdWgK9DUf0QNFbBmgTFDpw0kTjcnX3uDx3ouTKUR4UOd9FcYBpuw";
+    private const string SshDssSpki = "MIIBuDCCASwGByqGSM44BAEwggEfAoGBAMNOzzz2TqBt43f8PfGmb663kyDSpGs70ddfekQCR3lMNtTUMwn5m2LukLEryWPCn3WADvgB6VfD8zfzdkpfRIO4/EwnS4lCyjUefMSxR4jIClAL7Rr6NAgkS7Cjsy6fqpl3njAkD8JJGB3tQIW1FE0tlm68P0IofoU9pOfkpkGNAhUAryK1rraTuAaC0nCHohBbwSzgImcCgYEAlFPBAWFqCmZ2NE+GTbvm69w0Y/yaSEt4Y1DUNrtsKMEkloKuyt6vVLcSS7+qfuIpSZcou8yCz9A9Ms6j1e5ElFmijC++Q9wnRkdiCmr7N+191QVbHwSxFtYdxHEyMlMrA5aQtY3jLQebHJUcgozPTPXt5Qs1pzKqtoZOWNVMJ3cDgYUAAoGBALrrqE0pn7N+enjjVxgjqmoaiIGErcAnSOrc6Klvpiz1VZqiHwlUQV7cVFZxrd5CxWhsvX3+VQc7/J+adYWXncanNwzRCwkxHHuyTivKj6EQ+puRMadw82l2CdWgK9DUf0QNFbBmgTFDpw0kTjcnX3uDx3ouTKUR4UOd9FcYBpuw";
+
+    [Theory]
+    [InlineData(SshRsa, SshRsaSpki, 1, 1024)]
+    [InlineData(SshEc, SshEcSpki, 3, 256)]
+    public void SshHostKeyBlobIsReadAsItsKey(string blob, string spki, int algorithm, int bits)
+    {
+      // The host key as SshClientSession makes it: store type 10 over the blob from the server.
+      var key = new Asn1Codec.Certificate(10, Convert.FromBase64String(blob), "", "");
+      Assert.Equal(spki, key.TW());
+      Assert.Equal(algorithm, key.Ty());
+      Assert.Equal(bits, key.Tm());
+      Assert.Null(key.PrivateKey);
+    }
+
+    [Fact]
+    public void SshPublicKeyLineIsReducedToItsBlob()
+    {
+      // The certificate picker passes the authorized_keys line as typed.
+      var key = new Asn1Codec.Certificate(10, System.Text.Encoding.ASCII.GetBytes("ssh-dss " + SshDss + " me@host\n"), "", "*");
+      Assert.Equal(SshDssSpki, key.TW());
+      Assert.Equal(2, key.Ty());
+    }
+
+    [Fact]
+    public void SshBlobOfAnUnknownAlgorithmIsRefused()
+    {
+      byte[] blob = Convert.FromBase64String(SshRsa);
+      blob[4] = (byte)'x';
+      var ex = Assert.Throws<Asn1Codec.OpmlException>(() => new Asn1Codec.Certificate(10, blob, "", ""));
+      Assert.Contains("unrecognized SSH public key", ex.Message);
+    }
+
+    // An RSA key that openssl genrsa -traditional -des3 wrote under the password "secret", and the same key unencrypted.
+    private const string PemDes3Iv = "A1A711F39EBDBF08";
+    private const string PemDes3Body = "6fOF/AT1hMcOSZdKMQUjs0Kf+pgcIJcDMN4vRF6mWR0l2tTaDl3aNfFam8kNAAsEqeHrziZBIS+VFlU5tZuHocvAStVUw0U9h5WZt6uWhIwaFEs6rlj4McyKI6zj5FYN3bU1BaAgmGz1zx8rnWpw5RyaPc+sl6IlvMO9A0nQVSPf7cWFVobGwahfRtQcREaxXeRmEdLCY1IKyS9pnCkS4WQ2UReWy0+RZ4rqp2ePMCjLetnFpOGDkSlCt0CTnPBQEtMolYdGRuYqaZ6XVvbOrZC20qchqLzsPu1kM7TSD7GdKds6oy7M3n50EZ20fkbSBKbHqw/Vj547qLEVVELAstw1TKqY4ADONhy15G30fzLyBWAwpgVqul7iyEuru+eItyzqpUJIJmGcUQ2GF4vaAeZhxCzJ/gR0+DoyjM3gMs0=";
+    private const string PemPlainKey = "MIIBOwIBAAJBANGI/JfLv+FW0iMiILe7u7Rq5MbH4E2vaJhOyzMTwUKDj3wFj8x9NnuRmAK1NAm/rgnEQXTmvlB84kdDEoCkQfcCAwEAAQJBAJgNdm+ZNacKX/eK3n82RqJIJ7hwdz8omRhdpWttXIMssQgrk8LmCmjTr/GtvohjUC5Qn/plnnrj1EfwggUys8ECIQDtM9hRxWAywwGOe4JyuYMaEOMegzF2F1BnsLFxLMcwcQIhAOIj2YGaJ1p6VfZbji1buX2U0VdsBURuWCkBk6IB5kznAiBQegWLgLapokW17KuOduhHALG92W7/jNtnwqgBKNsP0QIhANW266f/95EabIMWo5daSELWkcD85T12yvp18v/4q52hAiAt2LiL+9fKrH9t+C23MW8kgGbsVE3Yyu0oxsA94wJuew==";
+
+    [Fact]
+    public void PemKeyUnderDes3IsDecryptedWithItsPassword()
+    {
+      // As the store reads a PEM key whose DEK-Info names DES-EDE3-CBC: the IV is also the key's salt.
+      byte[] iv = Enumerable.Range(0, PemDes3Iv.Length / 2).Select(i => Convert.ToByte(PemDes3Iv.Substring(i * 2, 2), 16)).ToArray();
+      byte[] plain = Asn1Codec.CertificateKeyExtractor.DecryptPrivateKey(Convert.FromBase64String(PemDes3Body), "secret", "DES-EDE3-CBC", iv, false);
+      byte[] expected = Convert.FromBase64String(PemPlainKey);
+      // No padding is taken off: the block padding stays after the key.
+      Assert.Equal(expected, plain.Take(expected.Length).ToArray());
+      Assert.Equal(plain.Length - expected.Length, plain[plain.Length - 1]);
+    }
+
+    [Fact]
+    public void UnknownPemCipherIsRefused()
+    {
+      var ex = Assert.Throws<Asn1Codec.OpmlException>(() => Asn1Codec.CertificateKeyExtractor.DecryptPrivateKey(new byte[16], "secret", "BF-CBC", new byte[8], false));
+      Assert.Contains("unknown algorithm identifer \"BF-CBC\"", ex.Message);
+    }
+
+    [Theory]
+    [InlineData(SshRsaSpki, "RSA_RSA", 1024)]
+    [InlineData(SshDssSpki, "X957_DSA", 1024)]
+    [InlineData(SshEcSpki, "IdEcPublicKey", 0)]
+    public void StoreNamesACertificateKeysAlgorithmAndSize(string spki, string name, int bits)
+    {
+      var keyInfo = new Asn1Codec.SubjectPublicKeyInfoCodec();
+      byte[] data = Convert.FromBase64String(spki);
+      keyInfo.ReadFrom(data, 0);
+      Assert.Equal(name, Asn1Codec.CertificateKeyExtractor.GetPublicKeyAlgorithm(keyInfo));
+      Assert.Equal(bits, Asn1Codec.CertificateKeyExtractor.GetPublicKeyLength(keyInfo));
+    }
+
+    [Fact]
+    public void Pkcs8ExportUnderAPasswordReadsBackThroughTheStoresDecryption()
+    {
+      // The PKCS8 export form of the certificate manager, read back as the store reads a PBES2 key.
+      string pem = "-----BEGIN RSA PRIVATE KEY-----\n" + PemPlainKey + "\n-----END RSA PRIVATE KEY-----\n";
+      string exported = Asn1Codec.CertificateKeyExtractor.se(pem, "pw");
+      var info = (Org.BouncyCastle.Utilities.IO.Pem.PemObject)new Org.BouncyCastle.Utilities.IO.Pem.PemReader(new System.IO.StringReader(exported)).ReadPemObject();
+      Assert.Equal("ENCRYPTED PRIVATE KEY", info.Type);
+      var encrypted = Org.BouncyCastle.Asn1.Pkcs.EncryptedPrivateKeyInfo.GetInstance(info.Content);
+      var scheme = Org.BouncyCastle.Asn1.Pkcs.PbeS2Parameters.GetInstance(encrypted.EncryptionAlgorithm.Parameters);
+      var kdf = Org.BouncyCastle.Asn1.Pkcs.Pbkdf2Params.GetInstance(scheme.KeyDerivationFunc.Parameters);
+      byte[] iv = Org.BouncyCastle.Asn1.Asn1OctetString.GetInstance(scheme.EncryptionScheme.Parameters).GetOctets();
+      byte[] plain = Asn1Codec.CertificateKeyExtractor.DecryptPbes2(encrypted.GetEncryptedData(), "pw", "DES-EDE3-CBC", kdf.GetSalt(), false, "hmacsha1", kdf.IterationCount.IntValue, iv);
+      var key = Org.BouncyCastle.Asn1.Pkcs.PrivateKeyInfo.GetInstance(Org.BouncyCastle.Asn1.Asn1Object.FromByteArray(plain.Take(plain.Length - plain[plain.Length - 1]).ToArray()));
+      Assert.Equal(Convert.FromBase64String(PemPlainKey), key.ParsePrivateKey().GetDerEncoded());
+    }
+
+    private static Org.BouncyCastle.X509.X509Certificate MakeCertificate(string subject, string issuer, Org.BouncyCastle.Crypto.AsymmetricKeyParameter key, Org.BouncyCastle.Crypto.AsymmetricKeyParameter signer)
+    {
+      var certGen = new Org.BouncyCastle.X509.X509V3CertificateGenerator();
+      certGen.SetSerialNumber(Org.BouncyCastle.Math.BigInteger.ValueOf(7));
+      certGen.SetIssuerDN(new Org.BouncyCastle.Asn1.X509.X509Name(issuer));
+      certGen.SetSubjectDN(new Org.BouncyCastle.Asn1.X509.X509Name(subject));
+      certGen.SetNotBefore(DateTime.UtcNow.AddDays(-1));
+      certGen.SetNotAfter(DateTime.UtcNow.AddDays(1));
+      certGen.SetPublicKey(key);
+      return certGen.Generate(new Org.BouncyCastle.Crypto.Operators.Asn1SignatureFactory("SHA256WithECDSA", signer));
+    }
+
+    [Fact]
+    public void StoreTellsTheIssuerByTheSignatureNotTheName()
+    {
+      var generator = new Org.BouncyCastle.Crypto.Generators.ECKeyPairGenerator();
+      generator.Init(new Org.BouncyCastle.Crypto.KeyGenerationParameters(new Org.BouncyCastle.Security.SecureRandom(), 256));
+      var ca = generator.GenerateKeyPair();
+      var other = generator.GenerateKeyPair();
+      var leaf = generator.GenerateKeyPair();
+      var caCert = MakeCertificate("CN=ca", "CN=ca", ca.Public, ca.Private);
+      var impostor = MakeCertificate("CN=ca", "CN=ca", other.Public, other.Private);
+      byte[] leafBytes = MakeCertificate("CN=leaf", "CN=ca", leaf.Public, ca.Private).GetEncoded();
+      var certificate = new Asn1Codec.SignedDataEncoder();
+      certificate.ReadFrom(leafBytes, 0);
+      Assert.True(Asn1Codec.CertificateKeyExtractor.IsIssuedBy(certificate, new Asn1Codec.CertificateHolder(caCert.GetEncoded())));
+      Assert.False(Asn1Codec.CertificateKeyExtractor.IsIssuedBy(certificate, new Asn1Codec.CertificateHolder(impostor.GetEncoded())));
+    }
+
+    [Fact]
+    public void StoreListsExtensionsWithTheirCriticalFlag()
+    {
+      var generator = new Org.BouncyCastle.Crypto.Generators.ECKeyPairGenerator();
+      generator.Init(new Org.BouncyCastle.Crypto.KeyGenerationParameters(new Org.BouncyCastle.Security.SecureRandom(), 256));
+      var pair = generator.GenerateKeyPair();
+      var certGen = new Org.BouncyCastle.X509.X509V3CertificateGenerator();
+      certGen.SetSerialNumber(Org.BouncyCastle.Math.BigInteger.ValueOf(9));
+      certGen.SetIssuerDN(new Org.BouncyCastle.Asn1.X509.X509Name("CN=ext"));
+      certGen.SetSubjectDN(new Org.BouncyCastle.Asn1.X509.X509Name("CN=ext"));
+      certGen.SetNotBefore(DateTime.UtcNow.AddDays(-1));
+      certGen.SetNotAfter(DateTime.UtcNow.AddDays(1));
+      certGen.SetPublicKey(pair.Public);
+      certGen.AddExtension(Org.BouncyCastle.Asn1.X509.X509Extensions.BasicConstraints, true, new Org.BouncyCastle.Asn1.X509.BasicConstraints(true));
+      certGen.AddExtension(Org.BouncyCastle.Asn1.X509.X509Extensions.SubjectAlternativeName, false, new Org.BouncyCastle.Asn1.X509.GeneralNames(new Org.BouncyCastle.Asn1.X509.GeneralName(Org.BouncyCastle.Asn1.X509.GeneralName.DnsName, "a.example")));
+      var cert = certGen.Generate(new Org.BouncyCastle.Crypto.Operators.Asn1SignatureFactory("SHA256WithECDSA", pair.Private));
+
+      var codec = new Asn1Codec.ExtensionsSequenceCodec();
+      codec.ReadFrom(cert.CertificateStructure.TbsCertificate.Extensions.GetDerEncoded(), 0);
+      var list = Asn1Codec.CertificateKeyExtractor.GetExtensionList(codec).Cast<Asn1Codec.ContentBlock>().ToList();
+      Assert.Equal(new[] { "2.5.29.19", "2.5.29.17" }, list.Select(e => e.GetText()).ToArray());
+      Assert.Equal(new[] { true, false }, list.Select(e => e.HasEncryption()).ToArray());
+      Assert.Equal(new Org.BouncyCastle.Asn1.X509.BasicConstraints(true).GetDerEncoded(), list[0].GetData());
+    }
+
+    [Theory]
+    [InlineData(SshRsaSpki)]
+    [InlineData(SshDssSpki)]
+    public void StoreMakesTheCertificatesKeyThroughTheKeyFactories(string spki)
+    {
+      var keyInfo = new Asn1Codec.SubjectPublicKeyInfoCodec();
+      byte[] data = Convert.FromBase64String(spki);
+      keyInfo.ReadFrom(data, 0);
+      Assert.Equal(spki, Convert.ToBase64String(Asn1Codec.CertificateKeyExtractor.CreatePublicKey(keyInfo).GetBytes()));
+    }
+
+    [Fact]
+    public void StoreRefusesAnEcKeyAsAPublicKeyObject()
+    {
+      var keyInfo = new Asn1Codec.SubjectPublicKeyInfoCodec();
+      keyInfo.ReadFrom(Convert.FromBase64String(SshEcSpki), 0);
+      Assert.Throws<Asn1Codec.OpmlException>(() => Asn1Codec.CertificateKeyExtractor.CreatePublicKey(keyInfo));
+    }
+
+    [Fact]
+    public void StoreTakesADsaKeysValuesFromItsKeyObjects()
+    {
+      var keyInfo = new Asn1Codec.SubjectPublicKeyInfoCodec();
+      keyInfo.ReadFrom(Convert.FromBase64String(SshDssSpki), 0);
+      var publicKey = (Asn1Codec.IBranchPair)Asn1Codec.CertificateKeyExtractor.CreatePublicKey(keyInfo);
+      var values = (System.Security.Cryptography.DSAParameters)Asn1Codec.CertificateKeyExtractor.CreateDsaKeyInfo(null, publicKey);
+      var expected = (Org.BouncyCastle.Crypto.Parameters.DsaPublicKeyParameters)Org.BouncyCastle.Security.PublicKeyFactory.CreateKey(Convert.FromBase64String(SshDssSpki));
+      Assert.Equal(expected.Y.ToByteArray(), values.Y);
+      Assert.Equal(expected.Parameters.P.ToByteArray(), values.P);
+      Assert.Equal(expected.Parameters.Q.ToByteArray(), values.Q);
+      Assert.Equal(expected.Parameters.G.ToByteArray(), values.G);
+      Assert.Null(values.X);
+    }
+
+    private sealed class EcKeyHolder : Asn1Codec.IStructNode
+    {
+      public Asn1Codec.EcPoint Point;
+      public Asn1Codec.EcDomainParameters Domain;
+      public Asn1Codec.EcPoint GetStruct() { return Point; }
+      public Asn1Codec.EcDomainParameters GetInfo() { return Domain; }
+      public byte[] GetBytes() { return null; }
+    }
+
+    private static Asn1Codec.BigNumber Big(Org.BouncyCastle.Math.BigInteger value)
+    {
+      return new Asn1Codec.BigNumber(1, value.ToByteArrayUnsigned());
+    }
+
+    private static Asn1Codec.EcDomainParameters Domain(Org.BouncyCastle.Asn1.X9.X9ECParameters curve, Org.BouncyCastle.Math.BigInteger order)
+    {
+      var field = new Asn1Codec.PrimeField(Big(curve.Curve.Field.Characteristic));
+      var g = curve.G.Normalize();
+      return new Asn1Codec.EcDomainParameters(new Asn1Codec.EcCurve(field, Big(curve.Curve.A.ToBigInteger()), Big(curve.Curve.B.ToBigInteger()), null), new Asn1Codec.EcPoint(Big(g.AffineXCoord.ToBigInteger()), Big(g.AffineYCoord.ToBigInteger())), Big(order), 1);
+    }
+
+    [Fact]
+    public void StoreTakesAnEcKeysPointAndCurveFromItsKeyObject()
+    {
+      var curve = Org.BouncyCastle.Asn1.Nist.NistNamedCurves.GetByName("P-384");
+      var point = curve.G.Multiply(Org.BouncyCastle.Math.BigInteger.ValueOf(12345)).Normalize();
+      var key = new EcKeyHolder { Point = new Asn1Codec.EcPoint(Big(point.AffineXCoord.ToBigInteger()), Big(point.AffineYCoord.ToBigInteger())), Domain = Domain(curve, curve.N) };
+      var values = (Asn1Codec.EccParameters)Asn1Codec.CertificateKeyExtractor.CreateEcKeyInfo(null, key);
+      Assert.Equal(Asn1Codec.CryptoEngine.CurveIdFromOid("1.3.132.0.34"), values.CurveType);
+      Assert.Equal(point.AffineXCoord.GetEncoded(), values.PointY);
+      Assert.Equal(point.AffineYCoord.GetEncoded(), values.PrivateScalar);
+    }
+
+    [Fact]
+    public void EcKeyOnAnUnknownCurveIsRefused()
+    {
+      var curve = Org.BouncyCastle.Asn1.Nist.NistNamedCurves.GetByName("P-256");
+      var key = new EcKeyHolder { Point = new Asn1Codec.EcPoint(Big(curve.G.Normalize().AffineXCoord.ToBigInteger()), Big(curve.G.Normalize().AffineYCoord.ToBigInteger())), Domain = Domain(curve, curve.N.Add(Org.BouncyCastle.Math.BigInteger.Two)) };
+      var ex = Assert.Throws<Asn1Codec.OpmlException>(() => Asn1Codec.CertificateKeyExtractor.CreateEcKeyInfo(null, key));
+      Assert.Contains("unsupported EC curve", ex.Message);
+    }
+
     private sealed class DecryptSink : Asn1Codec.CursorSource
     {
       public readonly System.IO.MemoryStream Output = new System.IO.MemoryStream();
