@@ -19,14 +19,9 @@ namespace EvdeFen.Sql
 			return _queryId;
 		}
 
-		internal static string Literal(string text)
-		{
-			return "'" + (text ?? "").Replace("'", "''") + "'";
-		}
-
 		internal override string ToSql(SqlBuilder b)
 		{
-			return "KILL QUERY " + Literal(_queryId);
+			return "KILL QUERY " + SqlExpression.Quote(_queryId ?? "");
 		}
 	}
 
@@ -110,7 +105,7 @@ namespace EvdeFen.Sql
 			{
 				sql.Append(' ').Append(GetTable().ToSql(b));
 			}
-			return sql.Append(' ').Append(SqlKillStatement.Literal(_query)).ToString();
+			return sql.Append(' ').Append(SqlExpression.Quote(_query ?? "")).ToString();
 		}
 	}
 
