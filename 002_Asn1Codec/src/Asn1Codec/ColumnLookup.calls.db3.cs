@@ -1,6 +1,6 @@
 namespace Asn1Codec
 {
-	internal static partial class ColumnLookup
+	internal partial class ColumnLookup
 	{
 		internal static string ConcatAll(object[] parts, char key1, int key2)
 		{

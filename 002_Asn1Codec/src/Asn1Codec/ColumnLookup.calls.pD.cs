@@ -1,7 +1,7 @@
 namespace Asn1Codec
 {
 	/// <summary>Call proxy: the parts joined into one text.</summary>
-	internal static partial class ColumnLookup
+	internal partial class ColumnLookup
 	{
 		internal static string a(object[] parts, int key1, int key2)
 		{

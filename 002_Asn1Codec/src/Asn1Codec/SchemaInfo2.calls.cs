@@ -14,7 +14,7 @@ namespace Asn1Codec
 		}
 	}
 
-	internal static partial class KeyColumnValidator
+	internal partial class KeyColumnValidator
 	{
 		internal static void SetPrimaryKey<T0>(T0 table, DataColumn[] columns, char key1, char key2) where T0 : DataTable
 		{

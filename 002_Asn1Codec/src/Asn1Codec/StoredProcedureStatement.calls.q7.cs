@@ -3,7 +3,7 @@ using nsoftware.Sys.Internal.Public;
 
 namespace Asn1Codec
 {
-	internal static partial class StoredProcedureStatement
+	internal partial class StoredProcedureStatement
 	{
 		/// <summary>The subject name of a certificate context.</summary>
 		internal static string P(System.IntPtr certificate, int key1, int key2)

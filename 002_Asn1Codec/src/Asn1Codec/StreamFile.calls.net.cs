@@ -20,7 +20,7 @@ namespace Asn1Codec
 		}
 	}
 
-	internal static partial class IndexFinder
+	internal partial class IndexFinder
 	{
 		/// <summary>Call proxy: the index of the last occurrence of the value in the text, -1 if none.</summary>
 		internal static int o<T0, T1>(T0 text, T1 value, int key1, char key2) where T0 : class where T1 : class
