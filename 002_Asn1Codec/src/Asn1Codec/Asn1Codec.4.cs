@@ -723,13 +723,6 @@ namespace Asn1Codec
 
       return cqry as IResultSet;
     }
-
-    internal sealed class LoadState
-    {
-      internal int Position;
-      internal ByteBuilder Source;
-      internal ChannelBase Target;
-    }
   }
 
   internal sealed class CacheQueryCommand : CacheCommandBase
