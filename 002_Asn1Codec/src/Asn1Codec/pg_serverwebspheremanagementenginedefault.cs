@@ -19,9 +19,6 @@ namespace Asn1Codec {
 		LookupMode lookupMode, ObjectHashtable reqOptions, Asn1Codec.DataAccessBase dataAccess) 
 			: base(engine, conn, statement, qi, query, parameters, behavior, objId, method,
 				lookupMode, reqOptions, dataAccess) {
-			// Replaces the engine passed to the base constructor, so this command never runs on
-			// the caller's engine.
-			this.engine = new XaF.EngineStub();
 		}
 
 		#endregion
