@@ -227,7 +227,7 @@ namespace Asn1Codec {
             LogVerbosity = -1;
             properties = new TypedHashtable<string, object>();
             formatSettings = new FormatSettings();
-            context.ConnectionText = Skh.GetIdentifier();
+            context.ConnectionText = SqlFunctions.IdGenerator.NewId();
             connectionId = null;
             isOpen = false;
             logSource = null;

@@ -8,6 +8,9 @@ namespace Asn1Codec
     /// </summary>
     public static class AppConfig
     {
+        /// <summary>Types registered under a type name; the engine's type resolver asks here before the formatter registry (TypeResolver).</summary>
+        public static TypedHashtable<string, System.Type> TypeMap = new TypedHashtable<string, System.Type>();
+
         public static DbOptionBuilder ConfigReader
         {
             get { return Asn1Codec.ConfigReader.i; }

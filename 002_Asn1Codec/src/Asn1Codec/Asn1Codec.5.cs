@@ -571,7 +571,7 @@ namespace Asn1Codec {
         {
           // pull by the parsed member name in case there are invalid attribute
           // name characters in returned items.
-          propValue = ((AttributeItem)(object)currentItem).GetNode().nk(mapping.Value, true);
+          propValue = ((AttributeItem)(object)currentItem).GetNode().ResolveAttributeValue(mapping.Value, true);
         }
 
         if (columnMeta.Formula != null && columnMeta.EvaluateFormula)
@@ -850,7 +850,7 @@ namespace Asn1Codec {
           }
           if (propName != null)
           {
-            propName = StringUtil.Fh(propName, true);
+            propName = StringUtil.Unquote(propName, true);
 
             // When the name cannot be parsed, OriginalName is rewritten on the shared column
             // metadata and parsed again, so the change is visible outside this result set.

@@ -21,6 +21,14 @@ namespace Asn1Codec
 		}
 	}
 
+	internal static partial class ArrayCopyHelper
+	{
+		internal static object Et(System.Type type)
+		{
+			return System.Activator.CreateInstance(type);
+		}
+	}
+
 	internal sealed partial class NameValidator
 	{
 		internal static bool IsDirectory<T0>(T0 path, int key1, char key2) where T0 : class

@@ -69,7 +69,7 @@ namespace Asn1Codec {
 			// Leaves operation null when no entry is registered under the object name, which
 			// callers take as the signal to look for a script or table instead.
 			if (ConfigReader.G != null && MelmeTro.includes.uiInputBox_rst.HasKey<System.Collections.Hashtable, object>(ConfigReader.G, this.objectName, 639, 576)) {
-				this.operation = (MelmeTro.MIRORELOperation)ArrayCopyHelper.Et(ConfigReader.G.y((string)this.objectName));
+				this.operation = (MelmeTro.MIRORELOperation)ArrayCopyHelper.Et(ConfigReader.G.Get2((string)this.objectName));
 			}
 		}
 

@@ -27,6 +27,7 @@ namespace Asn1Codec
         internal static string ToKey(string key) { return SqlFunctions.Utilities.ToLowerInvariant(key); }
         internal static string RV(bool value) { return SqlFunctions.Utilities.ToTrueFalseString(value); }
         internal static string TrimText(string text) { return SqlFunctions.Utilities.TrimOrEmpty(text); }
+        internal static string aw(string text) { return SqlFunctions.Utilities.UnescapeXml(text); }
 
         /// <summary>
         /// The script file name of an object name, through the context's file service; a name the

@@ -4,7 +4,7 @@ namespace Asn1Codec
 	/// Bit-flag constants plus per-sync settings. The State* values share bits with the Flag*
 	/// values, so only test them against the field they belong to.
 	/// </summary>
-	public class SyncOptions
+	public partial class SyncOptions
 	{
 		public const int FlagRead = 0x001;
 		public const int FlagWrite = 0x002;
