@@ -10,6 +10,8 @@ namespace Asn1Codec
     {
         internal string UG() { return GetSchemaPath(); }
         internal string UD() { return GetLocation(); }
+        /// <summary>The folder the local scripts are read from when no Location is set (006's twin is GetWorkingDirectory).</summary>
+        internal string Uf() { return (string)GetRawConnectionProperty("_defaultlocation"); }
         internal bool P(string name, bool defaultValue) { return GetConnectionBool(name, defaultValue); }
         internal void AR(string message, int level) { LogMessage(message, level); }
         internal bool Uh() { return UsesUpperCaseIdentifiers(); }

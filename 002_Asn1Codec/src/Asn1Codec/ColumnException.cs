@@ -8,6 +8,11 @@ namespace Asn1Codec
   /// </summary>
   internal sealed class ColumnException : Exception
   {
+    /// <summary>The column whose value the row lacks.</summary>
+    internal ColumnException(string column) : base(column)
+    {
+    }
+
     /// <summary>
     /// LayoutKind.Auto lets the runtime choose the field layout, so the struct cannot be marshalled
     /// to unmanaged code.

@@ -191,10 +191,10 @@ public class ConnectionPool : global::EvdeFen.Sql.IConnectionPool
 				if ((global::Asn1Codec.StringUtil.ru(name, UseConnectionPooling) || global::Asn1Codec.StringUtil.ru(name, PoolMaxSize) || global::Asn1Codec.StringUtil.ru(name, PoolWaitTime) || global::Asn1Codec.StringUtil.ru(name, PoolIdleTimeout) || MelmeTro.help.odata.CalviLia_p_CacheConnection_rst.HasPrefix<string, string>(name, "_", 896, 936))) {
 					continue;
 				}
-				(builder as global::Asn1Codec.CipherWriter).F(name, (string)value);
+				(builder as global::Asn1Codec.CipherWriter).Append(name, (string)value);
 			}
 		}
-		object key = (builder as global::Asn1Codec.CipherWriter).J();
+		object key = (builder as global::Asn1Codec.CipherWriter).Build();
 		return (string)key;
 	}
 

@@ -17,5 +17,11 @@ namespace Asn1Codec
 		{
 			return FormatLocal(format, true);
 		}
+
+		/// <summary>The same point in time (006's twin is DateValue.EqualsValue).</summary>
+		public bool EqualsValue(FlexDate other)
+		{
+			return other != null && value == other.value;
+		}
 	}
 }

@@ -10,6 +10,17 @@ namespace Asn1Codec
     internal static partial class IntParser
     {
         internal static string[] w(SqlTokenizer tokenizer) { return SplitName(tokenizer); }
+
+        /// <summary>
+        /// A select of one plain table, with no join, nested query, grouping or DISTINCT: its
+        /// rows are the source's rows as they come.
+        /// </summary>
+        internal static bool IsSimpleSelect(SqlSelectStatement select)
+        {
+            SqlTable table = select.GetTable() as SqlTable;
+            return table != null && SqlUtilities.IsSimpleTable(table) && !select.IsJoinQuery()
+                && (select.GetGroupBy() == null || select.GetGroupBy().Size() == 0) && !select.IsDistinct();
+        }
         internal static string[] ParseIdentifier(SqlTokenizer tokenizer) { return SplitName(tokenizer); }
         internal static string[] ReadIdentifiers(SqlTokenizer tokenizer) { return SplitName(tokenizer); }
         internal static bool IsParameter(SqlExpression expression) { return B(expression); }

@@ -9,6 +9,12 @@ namespace Asn1Codec
     /// </summary>
     public partial class QueryConnection
     {
+        /// <summary>The cache database is the embedded one, whose names have a length limit (006's twin is DbSession.IsJavaDbProvider).</summary>
+        public bool IsEmbeddedDialect()
+        {
+            return GetDialect() is OracleSqlDialect;
+        }
+
         public bool ReadRow()
         {
             EnsureReader();

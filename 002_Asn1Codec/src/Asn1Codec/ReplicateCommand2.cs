@@ -1515,7 +1515,7 @@ namespace Asn1Codec
 			try
 			{
 				options = CacheConfig.ParseConfig(f.GetConnectionString(false));
-				options.CacheDriver = f.GetSchemaCache().GetDriverName();
+				options.CacheDriver = f.GetSchemaCache().GetCacheConnectionString();
 				cacheTolerance = 0;
 			}
 			catch (System.Exception e)

@@ -65,7 +65,7 @@ internal sealed class ResultSetHelper
    /// </summary>
    public static System.String QuoteIdentifier (QueryConnection c, System.String d)
    {
-      return c.GetDialect().It(d);
+      return c.GetDialect().GetQuotedName(d);
    }
 }
 

@@ -617,7 +617,7 @@ namespace Asn1Codec
 
 		private void QueueNextPage(ThreadedPagedQuery.PageWorker worker, FeedElement element)
 		{
-			object obj = element.GetValue(NextPageKey, false);
+			object obj = element.ResolveValue(NextPageKey, false);
 			if (!StringUtil.IsNullOrEmpty(obj as string) && !this.workerState.Stopped)
 			{
 				// The same token reported twice by one worker is queued only once.

@@ -41,7 +41,7 @@ namespace Asn1Codec
             formula.context.Formula = column;
             formula.functionSource = functionSource;
             string statementTable = statement == null ? "Dummy" : statement.GetTableName();
-            formula.function = FormulaFactory.F(formula.context.Resolver, statementTable, column.GetColumnName(), functionSource);
+            formula.function = formula.context.Resolver.ResolveFunction(column.GetColumnName());
             formula.tableName = tableName;
             formula.Validate();
             formula.columns = tableColumns;

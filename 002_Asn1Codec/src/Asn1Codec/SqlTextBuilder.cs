@@ -221,10 +221,10 @@ namespace Asn1Codec {
     /// <summary>
     /// Gets Select Columns.
     /// </summary>
-    /// <param name="dataSchemaUtil">the formula factory</param>
+    /// <param name="dataSchemaUtil">the connection's function resolver</param>
     /// <param name="stmt">statement</param>
     /// <returns>select columns</returns>
-    internal string BuildSelectColumnList(FormulaFactory dataSchemaUtil, SqlStatement stmt) {
+    internal string BuildSelectColumnList(EvdeFen.Sql.IFunctionResolver dataSchemaUtil, SqlStatement stmt) {
       TextBuilder sb = new TextBuilder();
 
       if(stmt is SqlSelectStatement && stmt.GetColumns() != null) {
@@ -443,7 +443,7 @@ namespace Asn1Codec {
         paramValues[i] = p.GetValueAsString();
       }
 
-      return StringUtil.Join(",", paramValues, true);
+      return StringUtil.Join(",", paramValues);
     }
 
     /// <summary>

@@ -225,7 +225,7 @@ namespace Asn1Codec
                 // set; otherwise the parameters are passed through unchanged to the inner layer.
                 if (!CacheOptionFlags.IsOptionAlpha(options))
                 {
-                    ParameterBinder.Bind(
+                    ParameterBinder.a(
                         effective as SqlParser,
                         parameters,
                         AppConfig.ConfigReader.GetConfigAsString(DbOptions.SourceDatetimeStringFormat, "yyyy-MM-dd'T'HH:mm:ss.fffzzz"));

@@ -110,7 +110,7 @@ namespace Asn1Codec {
 
 		public PagedQueryCommand(MelmeTro.MIRORELEngine engine, Asn1Codec.ApiServerConnectionBase conn, Asn1Codec.BaseDataStatement statement, SqlFunctions.DbProvider qi,
 		SQLQuery query, QueryParameterCollection parameters, int behavior, object objId, int method,
-		LookupMode lookupMode, ObjectHashtable reqOptions, DateBound metaLoader, Asn1Codec.DataAccessBase dataAccess)
+		LookupMode lookupMode, ObjectHashtable reqOptions, IResponseWriter metaLoader, Asn1Codec.DataAccessBase dataAccess)
 			: base(engine, conn, statement, qi, query, parameters, behavior, objId, method,
 				lookupMode, reqOptions, dataAccess) {			
 			this._metaLoader = metaLoader;
@@ -141,7 +141,7 @@ namespace Asn1Codec {
 		// semaphore for SYNC across all instances of the connection
 		private static TypedHashtable<string, System.Threading.Semaphore> _rsblocks;
 
-		private DateBound _metaLoader;
+		private IResponseWriter _metaLoader;
 		private OperationIterator _wp;
 
 		// static method to destroy any shared objects with the text <connection>:<queryid>
@@ -409,13 +409,13 @@ namespace Asn1Codec {
 			return (OperationIterator)wp;
 		}
 
-		private OperationIterator createOperation(object op, ObjectHashtable reqOptions, DateBound metaLoader) {
+		private OperationIterator createOperation(object op, ObjectHashtable reqOptions, IResponseWriter metaLoader) {
 			MelmeTro.MIRORELContext s = (OperationContext)this.engine.GetContext();
 			object listMethod = OperationIterator.Create((OperationContext)s, op, null, reqOptions, metaLoader, true);
 			return listMethod as OperationIterator;
 		}
 
-		private OperationIterator createTableIterator(string fullTableName, string schemaName, string tableName, ObjectHashtable reqOptions, DateBound metaLoader) {
+		private OperationIterator createTableIterator(string fullTableName, string schemaName, string tableName, ObjectHashtable reqOptions, IResponseWriter metaLoader) {
 			object e = (OperationContext)this.engine.GetContext();
 			object hS = ((OperationContext)e).GetSource();
 			object soi = new ScriptDocument((string)null);

@@ -183,6 +183,31 @@ namespace dbops
             return columns;
         }
 
+        /// <summary>
+        /// The reader's columns by the lower-case name of the table each comes from (the table
+        /// named where the provider's schema gives none), as the cache access expands a query's
+        /// asterisk and resolves its columns against them.
+        /// </summary>
+        public static Asn1Codec.TypedHashtable<string, Asn1Codec.ColumnInfoCollection> GetSchemas(IDataReader reader, SqlStatement statement, string tableName)
+        {
+            Asn1Codec.TypedHashtable<string, Asn1Codec.ColumnInfoCollection> schemas = new Asn1Codec.TypedHashtable<string, Asn1Codec.ColumnInfoCollection>();
+            foreach (ColumnInfo column in new RealDbSingleResultSet(reader, statement, -1, null).GetMetadata())
+            {
+                string table = column.GetTableName() ?? tableName;
+                if (table == null)
+                {
+                    continue;
+                }
+                string key = table.ToLowerInvariant();
+                if (!schemas.ContainsKey(key))
+                {
+                    schemas.Put(key, new Asn1Codec.ColumnInfoCollection());
+                }
+                schemas.Get2(key).Add2(column);
+            }
+            return schemas;
+        }
+
         private static string GetString(DataRow row, string name)
         {
             if (!row.Table.Columns.Contains(name) || row[name] is DBNull)

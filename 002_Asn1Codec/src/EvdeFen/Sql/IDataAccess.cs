@@ -17,6 +17,8 @@ namespace EvdeFen.Sql
 
         void TestConnection();
 
+        void Reset();
+
         DbOption GetDbOption();
 
         string[] GetCatalogs();
