@@ -866,7 +866,7 @@ namespace Asn1Codec
         /// </summary>
         protected internal bool RunPreEvaluation()
         {
-            PreEvaluator ctx = new PreEvaluator(this.GetContext());
+            PreEvalSqlModifier ctx = new PreEvalSqlModifier(this.GetContext());
 
             try 
             {

@@ -109,7 +109,7 @@ MelmeTro.MIRORELItem row = RowFactory.CreateRow() as MelmeTro.MIRORELItem;
 row.SetAttr("X", "X");
 rows.Add(row);
 e = PrepareParser("Disable");
-return new CachedResultSet((EvdeFen.Sql.IResultSet)new PagedResultSet(rows, e.GetStatement(), ConnectionContext, (BaseDataStatement)this), e.GetStatement(), ConnectionContext);
+return new NumberParser((EvdeFen.Sql.IResultSet)new PagedResultSet(rows, e.GetStatement(), ConnectionContext, (BaseDataStatement)this), e.GetStatement(), ConnectionContext);
 }
 if (CacheMode == CachedQuery)
 {

@@ -18,7 +18,7 @@ namespace Asn1Codec
             bool passthrough = ConnectionContext.IsPassthroughQuery();
             if (!passthrough)
             {
-                bool modified = new Sqg(ConnectionContext).Modify(Parser);
+                bool modified = new StatementModifier(ConnectionContext).Modify(Parser);
                 if (modified)
                 {
                     ReplaceParser(Parser);

@@ -539,17 +539,17 @@ namespace Asn1Codec
       private OutputWindow.CommandInfo info = new OutputWindow.CommandInfo();
       public ColumnSlot(int position, string name)
       {
-        info.Position = position;
-        info.Name = name;
+        info.a = position;
+        info.y = name;
       }
       public int GetPosition()
       {
-        int position = info.Position;
+        int position = info.a;
         return position;
       }
       public string GetAlias2()
       {
-        string name = info.Name;
+        string name = info.y;
         return name;
       }
     }

@@ -261,7 +261,7 @@ namespace Asn1Codec {
             // the expanded select list.
             EvdeFen.Sql.SqlStatement stmt = this.BuildResultStatement((EvdeFen.Sql.SqlSelectStatement)this.expandedParser.GetStatement(), results.GetMetadata());
 
-            return new MetadataResultSet(results, stmt, this.ConnectionContext);
+            return new SqlRecordReader(results, stmt, this.ConnectionContext);
         }
     
         private EvdeFen.Sql.SqlStatement BuildResultStatement(SqlSelectStatement select, ColumnInfo[] columns)

@@ -1,7 +1,4 @@
 using System.Runtime.InteropServices;
-using EvdeFen.Global;
-using EvdeFen.Data;
-using EvdeFen.Provider;
 using System.Security.Cryptography;
 using System.Net.Security;
 using System.Web;

@@ -344,7 +344,7 @@ namespace Asn1Codec
 
                 // The result is wrapped so callers see column metadata resolved against the
                 // original statement rather than the rewritten one sent to the source.
-                var wrapped = new CachedResultSet(
+                var wrapped = new NumberParser(
                     (IResultSet)result,
                     ((SqlParser)parsed).GetStatement(),
                     this.connection,
@@ -462,7 +462,7 @@ namespace Asn1Codec
 
             ((SqlStatement)select).SetTable(table);
 
-            var wrapped = new CachedResultSet(
+            var wrapped = new NumberParser(
                 result,
                 select as SqlStatement,
                 this.connection,
