@@ -260,5 +260,28 @@ namespace MelmeTro.Tests
       new FunctionAliasModifier(only, new LocalJsonFunctions(), options).Modify(only);
       Assert.Equal("SELECT 1 AS COLUMN0 FROM people", only.GetStatement().ToSql());
     }
+
+    private static EvdeFen.Sql.ColumnInfo Column(int ordinal, string name, bool isKey)
+    {
+      return new EvdeFen.Sql.ColumnInfo(ordinal, name, null, null, "t", "t", name, name, 4, 10, 0, 0, "int",
+        false, false, false, true, false, isKey, false, null, null, null);
+    }
+
+    [Fact]
+    public void KeyColumnValidatorKeepsOnlyTheKeyComparisonsOfTheWhereClause()
+    {
+      var columns = new Asn1Codec.TypedHashtable<string, Asn1Codec.ColumnInfoCollection>();
+      columns.Put("t", new Asn1Codec.ColumnInfoCollection(new[] {
+        Column(0, "id", true), Column(1, "name", false), Column(2, "a", false) }));
+      var parser = EvdeFen.Sql.SqlParser.Parse("UPDATE t SET a = 1 WHERE id = 5 AND name = 'x'");
+      Assert.True(new Asn1Codec.KeyColumnValidator(columns, new EvdeFen.Sql.SqlTable("t"), true).Modify(parser));
+      // The comparison on the non-key column goes, and the AND with it; the SET list stays.
+      Assert.Equal("UPDATE t SET a = 1 WHERE id = 5", parser.GetStatement().ToSql());
+
+      // With no key compared, the WHERE clause goes altogether.
+      var noKey = EvdeFen.Sql.SqlParser.Parse("UPDATE t SET a = 1 WHERE name = 'x' OR a = 2");
+      new Asn1Codec.KeyColumnValidator(columns, new EvdeFen.Sql.SqlTable("t"), true).Modify(noKey);
+      Assert.Null(noKey.GetStatement().GetCriteria());
+    }
   }
 }

@@ -114,9 +114,9 @@ return new NumberParser((EvdeFen.Sql.IResultSet)new PagedResultSet(rows, e.GetSt
 if (CacheMode == CachedQuery)
 {
 EvdeFen.Sql.IResultSet p = ExecuteSelect();
-// Only results of non-simple selects are copied into the cache table. Simple selects return the
-// source result unchanged.
-bn = !((object)Parser.GetStatement() is EvdeFen.Sql.SqlSelectStatement) || !IntParser.IsSimpleSelect((EvdeFen.Sql.SqlSelectStatement)(object)Parser.GetSelect());
+// Results whose rows are rows of their table are copied into the cache table; a select that
+// joins, groups or is DISTINCT returns the source result unchanged.
+bn = !((object)Parser.GetStatement() is EvdeFen.Sql.SqlSelectStatement) || !SqlFunctions.ExpressionChecker.V((EvdeFen.Sql.SqlSelectStatement)(object)Parser.GetSelect());
 if (bn)
 {
 p = WrapResultSet(ConnectionContext.GetSchemaCache().cacheAccess, p);

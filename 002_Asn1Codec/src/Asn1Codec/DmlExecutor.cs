@@ -193,7 +193,7 @@ namespace Asn1Codec
             bool noCache = ((cache as SqlCacheManager).schemaCache == null);
             if (!noCache)
             {
-                (cache as SqlCacheManager).schemaCache.g(Table.GetName());
+                (cache as SqlCacheManager).schemaCache.DropTableQuietly(Table.GetName());
             }
         }
 
