@@ -113,7 +113,7 @@ namespace Asn1Codec {
             // Columns are read from the source query's table when a source query is given, else
             // from the statement's table. The casts to SqlTable throw if either element is not a
             // plain table.
-            EvdeFen.Sql.ColumnInfo[] columns = ParameterBinder.L(this.connection, ((SqlTable)(table)).GetCatalog(), ((SqlTable)(table)).GetSchema(), ((SqlTable)(table)).GetName());
+            EvdeFen.Sql.ColumnInfo[] columns = SqlFunctions.SchemaHelper.GetColumnsOrThrow(this.connection, ((SqlTable)(table)).GetCatalog(), ((SqlTable)(table)).GetSchema(), ((SqlTable)(table)).GetName());
             EvdeFen.Sql.SqlCollection<EvdeFen.Sql.SqlColumn> keyColumns = this.GetKeyColumns(columns);
             string timestampColumn = this.FindTimestampColumn(columns);
             EvdeFen.Sql.ColumnInfo referenceColumn = this.FindReferenceKeyColumn(columns);
@@ -122,7 +122,7 @@ namespace Asn1Codec {
                 // Opens a scope on the cache store. The finally block below always commits and
                 // then closes it, even when the check throws, so any repair work done before a
                 // failure is still committed.
-                this.connection.GetSchemaCache().djb.c();
+                this.connection.GetSchemaCache().cacheAccess.BeginTransaction();
                 bool useParentId = AppConfig.ConfigReader.GetConfigAsBoolean(EvdeFen.Sql.DbOptions.CheckCacheUseParentId);
                 EvdeFen.Sql.SqlCollection<EvdeFen.Sql.SqlColumn> cacheKeys;
                 EvdeFen.Sql.SqlCollection<EvdeFen.Sql.SqlColumn> sourceKeys;
@@ -148,7 +148,7 @@ namespace Asn1Codec {
                 EvdeFen.Sql.SqlStatement cacheQuery = this.BuildCacheQuery(statement, cacheKeys, timestampColumn);
                 // The cache query is built with cacheKeys and the source query with sourceKeys, in
                 // the same order, so that equal rows produce equal key strings in both tables.
-                TypedHashtable<string, CacheRecord> cacheRecords = LoadRecords(this.connection.GetSchemaCache().djb, cacheQuery, timestampColumn, statement.GetStartDate(), statement.GetEndDate());
+                TypedHashtable<string, CacheRecord> cacheRecords = LoadRecords(this.connection.GetSchemaCache().cacheAccess, cacheQuery, timestampColumn, statement.GetStartDate(), statement.GetEndDate());
                 TypedHashtable<string, CacheRecord> sourceRecords = LoadRecords(this.connection.GetDataAccess(), sourceQuery, timestampColumn, statement.GetStartDate(), statement.GetEndDate());
                 // Must run before any repair, because it fills the lists that the repair steps
                 // consume.
@@ -175,8 +175,8 @@ namespace Asn1Codec {
                 result = new EmptyResultSet(mismatchCount);
             }
             finally {
-                this.connection.GetSchemaCache().djb.CommitTransaction();
-                this.connection.GetSchemaCache().djb.e();
+                this.connection.GetSchemaCache().cacheAccess.CommitTransaction();
+                this.connection.GetSchemaCache().cacheAccess.CloseConnection();
             }
             return (EvdeFen.Sql.IResultSet)(result);
         }
@@ -204,8 +204,8 @@ namespace Asn1Codec {
                     else {
                         query.SetCriteria(new EvdeFen.Sql.SqlCondition(query.GetCriteria(), EvdeFen.Sql.SqlLogicalOperator.And, new EvdeFen.Sql.SqlCondition(((EvdeFen.Sql.SqlCriteria)(startCriteria)), EvdeFen.Sql.SqlLogicalOperator.And, ((EvdeFen.Sql.SqlCriteria)(endCriteria)))));
                     }
-                    parameters.Add(new EvdeFen.Sql.QueryParameter("1", EvdeFen.Sql.TypeFamily.TIMESTAMP, (this.convertToGmt ? startDate.Clone() : startDate)));
-                    parameters.Add(new EvdeFen.Sql.QueryParameter("2", EvdeFen.Sql.TypeFamily.TIMESTAMP, (this.convertToGmt ? endDate.Clone() : endDate)));
+                    parameters.Add(new EvdeFen.Sql.QueryParameter("1", EvdeFen.Sql.ColumnInfo.DATA_TYPE_TIMESTAMP, (this.convertToGmt ? startDate.Clone() : startDate)));
+                    parameters.Add(new EvdeFen.Sql.QueryParameter("2", EvdeFen.Sql.ColumnInfo.DATA_TYPE_TIMESTAMP, (this.convertToGmt ? endDate.Clone() : endDate)));
                 }
             }
             else if ((startDate != null || (endDate != null))) {
@@ -219,7 +219,7 @@ namespace Asn1Codec {
             try {
                 // Streaming results are read once in order. The finally block closes the result
                 // set even if reading fails.
-                resultSet = dataAccess.ExecuteQuery(new EvdeFen.Sql.SQLQuery(parser, 1), parameters, QueryType.STREAMING);
+                resultSet = dataAccess.ExecuteQuery(new EvdeFen.Sql.SQLQuery(parser, 1), parameters, EvdeFen.Sql.CommandBehaviors.DEFAULT);
                 object records = new TypedHashtable<string, CacheRecord>();
                 int columnCount = resultSet.GetColumnCount();
                 while (resultSet.Next()) {
@@ -231,10 +231,10 @@ namespace Asn1Codec {
                     int index = 0;
                     while ((index < columnCount)) {
                         if ((hasTimestamp && (index == (columnCount - 1)))) {
-                            record.Checksum = ((FlexDate)resultSet.GetValue(index, EvdeFen.Sql.TypeFamily.TIMESTAMP));
+                            record.Checksum = ((FlexDate)resultSet.GetValue(index, EvdeFen.Sql.ColumnInfo.DATA_TYPE_TIMESTAMP));
                         }
                         else {
-                            record.Values[index] = ((string)resultSet.GetValue(index, EvdeFen.Sql.TypeFamily.STRING));
+                            record.Values[index] = ((string)resultSet.GetValue(index, EvdeFen.Sql.ColumnInfo.DATA_TYPE_VARCHAR));
                             // The key is the key values joined with no separator, so ("ab","c")
                             // and ("a","bc") both give "abc". Put then keeps only the last of such
                             // colliding rows, and the same happens for exact duplicate keys.
@@ -285,7 +285,7 @@ namespace Asn1Codec {
             if (!StringUtil.aR(timestampColumn)) {
                 columns.Add(new EvdeFen.Sql.SqlGeneralColumn(timestampColumn));
             }
-            ((query as SqlStatement).SetColumns(columns));
+            (query as SqlStatement).SetColumns(columns);
             EvdeFen.Sql.ISqlElement element = ((EvdeFen.Sql.SqlStatement)(((object)(query))));
             object result = (element as EvdeFen.Sql.SqlStatement);
             return ((EvdeFen.Sql.SqlStatement)(result));
@@ -371,7 +371,7 @@ namespace Asn1Codec {
                 if (MelmeTro.includes.uiInputBox_rst.HasKey<System.Collections.Hashtable, object>(cacheRecords, key, 881, 846)) {
                     if (hasTimestamp) {
                         object cacheRecord = cacheRecords.Get2(((string)(key)));
-                        if ((((CacheRecord)(cacheRecord)).Checksum.EqualsValue(((CacheRecord)(sourceRecord)).Checksum) != true)) {
+                        if ((((CacheRecord)(cacheRecord)).Checksum.CompareTo(((CacheRecord)(sourceRecord)).Checksum) != 0)) {
                             // The source record is stored, so the repair step uses the source's
                             // key values.
                             this.outdatedRecords.Add(((CacheRecord)(sourceRecord)));
@@ -418,7 +418,7 @@ namespace Asn1Codec {
             EvdeFen.Sql.SqlStatement cacheStatement = new EvdeFen.Sql.SqlCacheStatement(null);
             ((cacheStatement as EvdeFen.Sql.SqlCacheStatement) as EvdeFen.Sql.SqlStatement).SetTable(cacheTable);
             ((cacheStatement as EvdeFen.Sql.SqlCacheStatement)).SetCacheStatement((select as EvdeFen.Sql.SqlSelectStatement));
-            EvdeFen.Sql.ISqlCloneable builder = EvdeFen.Sql.SqlBuilder.CreateBuilder();
+            EvdeFen.Sql.SqlBuilder builder = EvdeFen.Sql.SqlBuilder.CreateBuilder();
             ((builder as EvdeFen.Sql.SqlBuilder)).SetStatement((cacheStatement as EvdeFen.Sql.SqlCacheStatement));
             System.IComparable<string> sql = ((builder as EvdeFen.Sql.SqlBuilder) as EvdeFen.Sql.SqlBuilder).Build();
             object result = (sql as string);
@@ -513,11 +513,11 @@ namespace Asn1Codec {
                     try {
                         // The delete runs in its own scope on the cache store, closed by the
                         // finally block even if the delete fails.
-                        this.connection.GetSchemaCache().djb.c();
-                        resultSet = this.connection.GetSchemaCache().djb.ExecuteQuery(new EvdeFen.Sql.SQLQuery(EvdeFen.Sql.SqlParser.Parse(((string)(deleteSql))), 1), parameters as EvdeFen.Sql.QueryParameterCollection, QueryType.STREAMING);
+                        this.connection.GetSchemaCache().cacheAccess.BeginTransaction();
+                        resultSet = this.connection.GetSchemaCache().cacheAccess.ExecuteQuery(new EvdeFen.Sql.SQLQuery(EvdeFen.Sql.SqlParser.Parse(((string)(deleteSql))), 1), parameters as EvdeFen.Sql.QueryParameterCollection, EvdeFen.Sql.CommandBehaviors.DEFAULT);
                     }
                     finally {
-                        this.connection.GetSchemaCache().djb.e();
+                        this.connection.GetSchemaCache().cacheAccess.CloseConnection();
                     }
                 }
                 rowsAffected += ((resultSet as EvdeFen.Sql.IResultSet).GetRowsAffected());
