@@ -157,7 +157,7 @@ namespace Asn1Codec
             bool unsupported = !ByteConverter.EqualsOrdinalIgnoreCase(scheme, "csv");
             if (!unsupported)
             {
-                access = new Skl(null);
+                access = new DelimitedFileDataAccess(null);
             }
             else
             {

@@ -4,7 +4,7 @@ using unauth_rst = MelmeTro.unauth_rst;
 
 namespace MelmeTro.FeedOps
 {
-	public class Union : FeedOperationBase, MIRORELOperation
+	public partial class Union : FeedOperationBase, MIRORELOperation
 	{
 		public string Info() 
 		{
