@@ -219,7 +219,7 @@ namespace Asn1Codec {
             try {
                 // Streaming results are read once in order. The finally block closes the result
                 // set even if reading fails.
-                resultSet = dataAccess.ExecuteQuery(new EvdeFen.Sql.SQLQuery(parser, 1), parameters, 0);
+                resultSet = dataAccess.ExecuteQuery(new EvdeFen.Sql.SQLQuery(parser, 1), parameters, EvdeFen.Sql.CommandBehaviors.DEFAULT);
                 object records = new TypedHashtable<string, CacheRecord>();
                 int columnCount = resultSet.GetColumnCount();
                 while (resultSet.Next()) {
@@ -371,7 +371,7 @@ namespace Asn1Codec {
                 if (MelmeTro.includes.uiInputBox_rst.HasKey<System.Collections.Hashtable, object>(cacheRecords, key, 881, 846)) {
                     if (hasTimestamp) {
                         object cacheRecord = cacheRecords.Get2(((string)(key)));
-                        if ((((CacheRecord)(cacheRecord)).Checksum.EqualsValue(((CacheRecord)(sourceRecord)).Checksum) != true)) {
+                        if ((((CacheRecord)(cacheRecord)).Checksum.CompareTo(((CacheRecord)(sourceRecord)).Checksum) != 0)) {
                             // The source record is stored, so the repair step uses the source's
                             // key values.
                             this.outdatedRecords.Add(((CacheRecord)(sourceRecord)));
@@ -514,7 +514,7 @@ namespace Asn1Codec {
                         // The delete runs in its own scope on the cache store, closed by the
                         // finally block even if the delete fails.
                         this.connection.GetSchemaCache().cacheAccess.BeginTransaction();
-                        resultSet = this.connection.GetSchemaCache().cacheAccess.ExecuteQuery(new EvdeFen.Sql.SQLQuery(EvdeFen.Sql.SqlParser.Parse(((string)(deleteSql))), 1), parameters as EvdeFen.Sql.QueryParameterCollection, 0);
+                        resultSet = this.connection.GetSchemaCache().cacheAccess.ExecuteQuery(new EvdeFen.Sql.SQLQuery(EvdeFen.Sql.SqlParser.Parse(((string)(deleteSql))), 1), parameters as EvdeFen.Sql.QueryParameterCollection, EvdeFen.Sql.CommandBehaviors.DEFAULT);
                     }
                     finally {
                         this.connection.GetSchemaCache().cacheAccess.CloseConnection();
