@@ -17,7 +17,7 @@ public class FormatterRegistry
 {
     /// <summary>
     /// The lookup is case-sensitive, so callers must pass the key in the same upper-case form used
-    /// below. Names not in the table go to CXD.J, and its result is returned as a Type.
+    /// below. Names not in the table go to the general formatter registry (FormatterRegistry2).
     /// </summary>
     public static Type GetFormatterType(string s)
     {
@@ -29,19 +29,19 @@ public class FormatterRegistry
             n = new TypedHashtable<string, Type>();
             // Some keys carry a "2" suffix, and some map to types whose names differ from the key.
             // Change a key only together with every caller that looks it up by that exact string.
-            n.Put("MELMETRO.FORMATTERS.ABS2", typeof(AbsFormatter));
-            n.Put("MELMETRO.FORMATTERS.ACOS", typeof(AcosFormatter));
-            n.Put("MELMETRO.FORMATTERS.ASCII", typeof(AsciiFormatter));
-            n.Put("MELMETRO.FORMATTERS.ASIN", typeof(AsinFormatter));
-            n.Put("MELMETRO.FORMATTERS.ATAN", typeof(AtanFormatter));
-            n.Put("MELMETRO.FORMATTERS.ATN2", typeof(Atan2Formatter));
+            n.Put("MELMETRO.FORMATTERS.ABS2", typeof(abs2));
+            n.Put("MELMETRO.FORMATTERS.ACOS", typeof(acos));
+            n.Put("MELMETRO.FORMATTERS.ASCII", typeof(ascii));
+            n.Put("MELMETRO.FORMATTERS.ASIN", typeof(asin));
+            n.Put("MELMETRO.FORMATTERS.ATAN", typeof(atan));
+            n.Put("MELMETRO.FORMATTERS.ATN2", typeof(atn2));
             n.Put("MELMETRO.FORMATTERS.CEILING2", typeof(ceiling2));
             n.Put("MELMETRO.FORMATTERS.CHAR2", typeof(char2));
             n.Put("MELMETRO.FORMATTERS.CHARINDEX", typeof(charindex));
             n.Put("MELMETRO.FORMATTERS.CONCAT", typeof(concat));
             n.Put("MELMETRO.FORMATTERS.CONTAINS2", typeof(contains2));
             n.Put("MELMETRO.FORMATTERS.COS", typeof(CosFormatter));
-            n.Put("MELMETRO.FORMATTERS.COT", typeof(CotFormatter));
+            n.Put("MELMETRO.FORMATTERS.COT", typeof(cot));
             n.Put("MELMETRO.FORMATTERS.CURRENT_DATE", typeof(current_date));
             n.Put("MELMETRO.FORMATTERS.CURRENT_TIMESTAMP", typeof(current_timestamp));
             n.Put("MELMETRO.FORMATTERS.DATEADD2", typeof(dateadd2));
@@ -65,7 +65,7 @@ public class FormatterRegistry
             n.Put("MELMETRO.FORMATTERS.ISDATE", typeof(isdate));
             n.Put("MELMETRO.FORMATTERS.ISNULL", typeof(isnull));
             n.Put("MELMETRO.FORMATTERS.JSON_EXTRACT", typeof(json_extract));
-            n.Put("MELMETRO.FORMATTERS.LEFT", typeof(XmlAttributeFormatter));
+            n.Put("MELMETRO.FORMATTERS.LEFT", typeof(left));
             n.Put("MELMETRO.FORMATTERS.LEN", typeof(len));
             n.Put("MELMETRO.FORMATTERS.LOG", typeof(log));
             n.Put("MELMETRO.FORMATTERS.LOG10", typeof(log10));
@@ -98,18 +98,18 @@ public class FormatterRegistry
             n.Put("MELMETRO.FORMATTERS.SUBSTRING2", typeof(substring2));
             n.Put("MELMETRO.FORMATTERS.SYSDATETIME", typeof(sysdatetime));
             n.Put("MELMETRO.FORMATTERS.SYSUTCDATETIME", typeof(sysutcdatetime));
-            n.Put("MELMETRO.FORMATTERS.TAN", typeof(tan));
-            n.Put("MELMETRO.FORMATTERS.TIMEFROMPARTS", typeof(timefromparts));
-            n.Put("MELMETRO.FORMATTERS.TRIM2", typeof(trim2));
-            n.Put("MELMETRO.FORMATTERS.TOSTRING", typeof(tostring));
-            n.Put("MELMETRO.FORMATTERS.UNICODE", typeof(unicode));
-            n.Put("MELMETRO.FORMATTERS.UPPER", typeof(upper));
-            n.Put("MELMETRO.FORMATTERS.XML_EXTRACT", typeof(xml_extract));
-            n.Put("MELMETRO.FORMATTERS.YEAR2", typeof(year2));
+            n.Put("MELMETRO.FORMATTERS.TAN", typeof(EvdeFen.Functions.TAN));
+            n.Put("MELMETRO.FORMATTERS.TIMEFROMPARTS", typeof(EvdeFen.Functions.TIMEFROMPARTS));
+            n.Put("MELMETRO.FORMATTERS.TRIM2", typeof(EvdeFen.Functions.TRIM));
+            n.Put("MELMETRO.FORMATTERS.TOSTRING", typeof(EvdeFen.Functions.TOSTRING));
+            n.Put("MELMETRO.FORMATTERS.UNICODE", typeof(EvdeFen.Functions.UNICODE));
+            n.Put("MELMETRO.FORMATTERS.UPPER", typeof(EvdeFen.Functions.UPPER));
+            n.Put("MELMETRO.FORMATTERS.XML_EXTRACT", typeof(EvdeFen.Functions.XML_EXTRACT));
+            n.Put("MELMETRO.FORMATTERS.YEAR2", typeof(EvdeFen.Functions.YEAR));
         }
 
-        // ContainsKey is checked before Get2, so a known name never falls through to CXD.J.
-        return (Type)(n.ContainsKey(s) ? n.Get2(s) : CXD.J(s));
+        // ContainsKey is checked before Get2, so a known name never falls through to FormatterRegistry2.
+        return (Type)(n.ContainsKey(s) ? n.Get2(s) : SqlFunctions.FormatterRegistry2.GetFormatterType(s));
     }
     
     /// <summary>
