@@ -227,6 +227,22 @@ namespace nsoftware.Sys.Internal.Public
 			return SystemNTLM.QueryContextAttrNames(context);
 		}
 
+		/// <summary>The two buffers (data, then token) of a signature message.</summary>
+		private static SecBufferDesc SignatureMessage(SecBuffer* buffers, byte* pData, int dataLength, byte* pSignature, int signatureLength)
+		{
+			buffers[0].BufferType = SECBUFFER_DATA;
+			buffers[0].cbBuffer = dataLength;
+			buffers[0].pvBuffer = pData;
+			buffers[1].BufferType = SECBUFFER_TOKEN;
+			buffers[1].cbBuffer = signatureLength;
+			buffers[1].pvBuffer = pSignature;
+			SecBufferDesc message;
+			message.ulVersion = 0;
+			message.cBuffers = 2;
+			message.pBuffers = buffers;
+			return message;
+		}
+
 		/// <summary>The message integrity code (MIC) of data under the context.</summary>
 		public byte[] MakeSignature(byte[] data)
 		{
@@ -241,16 +257,7 @@ namespace nsoftware.Sys.Internal.Public
 			fixed (byte* pSignature = signature)
 			{
 				SecBuffer* buffers = stackalloc SecBuffer[2];
-				buffers[0].BufferType = SECBUFFER_DATA;
-				buffers[0].cbBuffer = data.Length;
-				buffers[0].pvBuffer = pData;
-				buffers[1].BufferType = SECBUFFER_TOKEN;
-				buffers[1].cbBuffer = signature.Length;
-				buffers[1].pvBuffer = pSignature;
-				SecBufferDesc message;
-				message.ulVersion = 0;
-				message.cBuffers = 2;
-				message.pBuffers = buffers;
+				SecBufferDesc message = SignatureMessage(buffers, pData, data.Length, pSignature, signature.Length);
 				status = MakeSignatureNative(context, 0, &message, 0);
 				if (status < 0)
 				{
@@ -269,16 +276,7 @@ namespace nsoftware.Sys.Internal.Public
 			fixed (byte* pSignature = signature)
 			{
 				SecBuffer* buffers = stackalloc SecBuffer[2];
-				buffers[0].BufferType = SECBUFFER_DATA;
-				buffers[0].cbBuffer = data.Length;
-				buffers[0].pvBuffer = pData;
-				buffers[1].BufferType = SECBUFFER_TOKEN;
-				buffers[1].cbBuffer = signature.Length;
-				buffers[1].pvBuffer = pSignature;
-				SecBufferDesc message;
-				message.ulVersion = 0;
-				message.cBuffers = 2;
-				message.pBuffers = buffers;
+				SecBufferDesc message = SignatureMessage(buffers, pData, data.Length, pSignature, signature.Length);
 				uint qop = 0;
 				int status = VerifySignatureNative(context, &message, 0, &qop);
 				if (status < 0)
