@@ -6,14 +6,14 @@ namespace kwo170n
         {
             internal aje() { }
             //
-            internal RFZ m;
+            internal Asn1Codec.EcCurve m;
             internal Asn1Codec.BigNumber W;
         }
         internal sealed class ajf
         {
             internal ajf() { }
             //
-            internal FRL W;
+            internal Asn1Codec.CompressedDataPacket W;
         }
     }
 }
