@@ -7,7 +7,7 @@ namespace kwo170n
 		/// </summary>
 		internal sealed class v
 		{
-			internal RTk K;
+			internal Asn1Codec.NntpSession K;
 		}
 	}
 }
