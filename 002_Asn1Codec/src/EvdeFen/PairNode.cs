@@ -7,10 +7,10 @@ namespace EvdeFen {
 	/// </summary>
 	public sealed class PairNode : EEp
 	{
-		private readonly ERj first;
-		private ERj second;
+		private readonly EvdeFen.Sql.SqlColumn first;
+		private EvdeFen.Sql.SqlColumn second;
 
-		public PairNode(ERj first, ERj second)
+		public PairNode(EvdeFen.Sql.SqlColumn first, EvdeFen.Sql.SqlColumn second)
 			: base(ERn.E, new ERv<ERw>(), false, false, false)
 		{
 			this.first = first;
@@ -18,12 +18,12 @@ namespace EvdeFen {
 		}
 
 
-		public ERj GetFirst()
+		public EvdeFen.Sql.SqlColumn GetFirst()
 		{
 			return first;
 		}
 
-		public ERj GetSecond()
+		public EvdeFen.Sql.SqlColumn GetSecond()
 		{
 			return second;
 		}
