@@ -467,5 +467,34 @@ namespace MelmeTro.Tests
         access.Disconnect();
       }
     }
+
+    [Fact]
+    public void ApiServerConnectionAnswersASelectFromTheProvidersScripts()
+    {
+      // The API server's connection answers SQL through the scripts in its Location: the table's
+      // columns come from sys_tablecolumns.rsd, its rows from sys_data.rsd, which gets the table
+      // name and the WHERE values as inputs.
+      File.WriteAllText(Path.Combine(dir, "api", "sys_tablecolumns.rsd"),
+        "<mirorel:set attr=\"ColumnName\" value=\"id\"/><mirorel:set attr=\"SystemDataType\" value=\"int\"/><mirorel:push/>\n" +
+        "<mirorel:set attr=\"ColumnName\" value=\"name\"/><mirorel:set attr=\"SystemDataType\" value=\"varchar\"/><mirorel:push/>\n");
+      File.WriteAllText(Path.Combine(dir, "api", "sys_data.rsd"),
+        "<mirorel:set attr=\"name\" value=\"[Table] [id]\"/><mirorel:push/>\n");
+      var connection = new Asn1Codec.PooledConnection("APIServer");
+      connection.SetConnectionProperty("Location", Path.Combine(dir, "api"));
+      connection.OpenConnection();
+      try
+      {
+        var statement = connection.CreateDataContext().CreateStatement(connection, 1, "SELECT name FROM people WHERE id = 2");
+        EvdeFen.Sql.IResultSet rows = statement.ExecuteQuery2(new EvdeFen.Sql.QueryParameterCollection());
+        Assert.Equal(1, rows.GetColumnCount());
+        Assert.True(rows.Next());
+        Assert.Equal("people 2", rows.GetValue(0));
+        Assert.False(rows.Next());
+      }
+      finally
+      {
+        connection.CloseConnection();
+      }
+    }
   }
 }

@@ -5,13 +5,14 @@ namespace Asn1Codec
     public static partial class ConfigReader
     {
         /// <summary>
-        /// The data access of the API server's provider for a connection's options: the scripted
-        /// data access, which runs the connection's table scripts (006's twin is
-        /// MySqlDbOptions.CreateDataAccess, its provider's data access).
+        /// The data access of the API server's provider for a connection's options: the tables,
+        /// views and procedures of the script files in the connection's Location
+        /// (ForwardingConnection), over the provider's own sys_ scripts (ScriptedDataProvider).
+        /// 006's twin is MySqlDbOptions.CreateDataAccess, its provider's data access.
         /// </summary>
         internal static IDataAccess K(DataAccessOptions options)
         {
-            return new ScriptedDataProvider(null);
+            return new ForwardingConnection(new ScriptedDataProvider(null));
         }
     }
 }

@@ -427,6 +427,9 @@ namespace Asn1Codec
 					if (output.o == null)
 						output.o = "console";
 				}
+				else if (name == "@info")
+					// The info as items, in the format chosen (a data access reads a script's columns so).
+					output.Format = "info";
 				else if (name == "@infocon")
 				{
 					output.Format = "info";

@@ -43,6 +43,9 @@ namespace MelmeTro
     public void SetResponseCallBack(MIRORELCallback value)
     {
       callback = value;
+      // What the request context runs by itself (a script called by its path) writes to it too.
+      if (context != null && value != null)
+        ((Asn1Codec.OperationContext)context).GetSource().PushOperation(new Asn1Codec.FeedRequestHandler(value));
     }
   }
 }

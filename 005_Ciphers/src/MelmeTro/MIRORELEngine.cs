@@ -59,11 +59,17 @@ namespace MelmeTro
 
     public void SetHttpParams(HttpClientSettings settings) { http = settings; }
 
-    /// <summary>Takes the inputs and sets up the request context they go into.</summary>
+    /// <summary>
+    /// Takes the inputs into the request context, which is set up for them when there is none yet;
+    /// one already made keeps what was set on it.
+    /// </summary>
     public void SetInput(Hashtable inputs)
     {
       input = inputs;
-      SetUp();
+      if (context == null)
+        SetUp();
+      else
+        host.ApplyParameters(context, input);
     }
 
     /// <summary>The context operations run in; made for the inputs given so far when there is none yet.</summary>
