@@ -970,6 +970,35 @@ namespace MelmeTro.Tests
       Assert.Contains("unrecognized SSH public key", ex.Message);
     }
 
+    [Fact]
+    public void RandomGeneratorDrawsIsaacBytesFromItsSeed()
+    {
+      var random = new Asn1Codec.RandomGenerator();
+      random.SetStateText("seed");
+      random.SetOutputLength(6);
+      random.Reseed();
+      var isaac = new kwo170n.IsaacByteRandom();
+      isaac.AddSeed(System.Text.Encoding.UTF8.GetBytes("seed"));
+      byte[] expected = new byte[6];
+      isaac.NextBytes(ref expected);
+      Assert.Equal("ISAAC", random.GetGeneratorName());
+      Assert.Equal(expected, random.GetSeedBytes());
+    }
+
+    [Fact]
+    public void RandomValueFallsInItsRangeAndAnEmptyRangeIsRefused()
+    {
+      var random = new Asn1Codec.RandomGenerator();
+      random.SetGeneratorName("PLATFORM");
+      random.SetSeedLength(3);
+      random.SetPoolSize(10);
+      random.FinishGeneration();
+      Assert.InRange(random.GetFlags(), 3, 9);
+      random.SetSeedLength(10);
+      var ex = Assert.Throws<Asn1Codec.CryptoWrapperException>(() => random.FinishGeneration());
+      Assert.Contains("Min must be less than max", ex.Message);
+    }
+
     private sealed class DecryptSink : Asn1Codec.CursorSource
     {
       public readonly System.IO.MemoryStream Output = new System.IO.MemoryStream();

@@ -227,7 +227,7 @@ namespace Asn1Codec {
         /// </summary>
         public void SetStateText(string value) {
             try {
-                generator.FeedSeed(TextBytes.Decode(value, generator.GetCharset()));
+                generator.FeedSeed(TextBytes.GetBytes(value, generator.GetCharset()));
             } catch (OpmlException ex) {
                 throw new CryptoWrapperException(ex);
             }

@@ -21,7 +21,7 @@ namespace Asn1Codec
         private int randBytesLength;
         private ByteBuffer4 outputBuffer;
         private int state;
-        private SeedSource seedSource;
+        private kwo170n.IsaacByteRandom seedSource;
         private Rc4Generator arrayRandomizer;
         private RandomNumberGenerator rng;
         internal System.Random systemRandom;
@@ -157,7 +157,7 @@ namespace Asn1Codec
                     this.context.Writer.d(data, data.Length);
                     break;
                 case Default:
-                    this.seedSource.x(ref data);
+                    this.seedSource.NextBytes(ref data);
                     this.context.Writer.d(data);
                     break;
                 case SystemRandom:
@@ -198,7 +198,7 @@ namespace Asn1Codec
                 break;
                 case Default:
                 {
-                    this.context.Depth = this.seedSource.r();
+                    this.context.Depth = this.seedSource.Next();
                 }
 
                 break;
@@ -304,8 +304,8 @@ namespace Asn1Codec
             if (this.algorithm == Default)
             {
                 if (this.seedSource == null)
-                    this.seedSource = new SeedSource();
-                this.seedSource.F(this.context.Reader.r());
+                    this.seedSource = new kwo170n.IsaacByteRandom();
+                this.seedSource.AddSeed(this.context.Reader.r());
             }
             else if (this.algorithm == SystemRandom)
             {

@@ -21,7 +21,7 @@ namespace Asn1Codec
 
         public void FillRandomBytes(byte[] buffer)
         {
-            GetTables.FillRandomBytes(source.S, buffer, 10, 't');
+            GetTables.FillRandomBytes<RandomNumberGenerator>(source.S, buffer, 10, 't');
         }
 
         /// <summary>
