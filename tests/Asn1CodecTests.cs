@@ -999,6 +999,35 @@ namespace MelmeTro.Tests
       Assert.Contains("Min must be less than max", ex.Message);
     }
 
+    [Fact]
+    public void PfxIsBuiltWithANewKeyAndReadBack()
+    {
+      var extensions = new Asn1Codec.EntryList();
+      extensions.Add(new Asn1Codec.Attachment("2.5.29.19", new byte[] { 0x30, 0x03, 0x01, 0x01, 0xFF }, true));
+      byte[] pfx = Asn1Codec.CertificateKeyExtractor.BuildPfx("CN=Test Store, O=Example", 7, "pw", 0, 30, null, null, extensions, 1024, "SHA256");
+      var holder = new Asn1Codec.CertificateHolder(3, pfx, "pw", "*");
+      Assert.Equal("CN=Test Store,O=Example", holder.Wx());
+      Assert.Equal("7", holder.Ta());
+      Assert.True(holder.HasPrivateKey());
+      var certificate = new Org.BouncyCastle.X509.X509CertificateParser().ReadCertificate(holder.GetEncoded());
+      Assert.Equal("SHA-256withRSA", certificate.SigAlgName);
+      Assert.Equal(int.MaxValue, certificate.GetBasicConstraints());
+    }
+
+    [Fact]
+    public void CertificateIssuedByAnotherIsSignedWithItsKey()
+    {
+      byte[] pfx = Asn1Codec.CertificateKeyExtractor.BuildPfx("CN=Issuer", 1, "pw", 0, 30, null, null, null, 1024, "SHA1");
+      var issuer = new Asn1Codec.CertificateHolder(3, pfx, "pw", "*");
+      object key;
+      using (var rsa = new System.Security.Cryptography.RSACryptoServiceProvider(1024)) key = rsa.ExportParameters(false);
+      var issued = Asn1Codec.CertificateKeyExtractor.CreateSelfSigned(key, "CN=Leaf", 2, -1, 10, issuer, null, "SHA1");
+      Assert.True(Asn1Codec.CertificateKeyExtractor.IsIssuedBy(issued, issuer));
+      var certificate = new Org.BouncyCastle.X509.X509CertificateParser().ReadCertificate(issued.ToBytes());
+      Assert.Equal("CN=Issuer", certificate.IssuerDN.ToString());
+      Assert.True(certificate.NotBefore < DateTime.UtcNow && certificate.NotAfter > DateTime.UtcNow.AddDays(8));
+    }
+
     private sealed class DecryptSink : Asn1Codec.CursorSource
     {
       public readonly System.IO.MemoryStream Output = new System.IO.MemoryStream();

@@ -309,7 +309,7 @@ namespace Asn1Codec
                 }
                 else
                 {
-                    keyInfo = CertificateKeyExtractor.CreateRsaKeyInfo((IKeyNode)key.GetKeyParams(), (IBranchNode)key.GetKeyInstance());
+                    keyInfo = CertificateKeyExtractor.CreateRsaKeyInfo((ILeafNode)key.GetKeyParams(), (IBranchNode)key.GetKeyInstance());
                 }
             }
 

@@ -420,7 +420,7 @@ namespace Asn1Codec
 			internal string Title;
 			internal string Description;
 			internal string Alias;
-			internal QuotedPrintableDecoder Owner;
+			internal QuotedPrintableStreamDecoder Owner;
 			internal byte[] Payload;
 		}
 
@@ -456,7 +456,7 @@ namespace Asn1Codec
 			}
 			else if (decodeQuotedPrintable && MelmeTro.unauth_rst.StringsEqual<string, string>(transferEncoding, "quoted-printable", 104, 21))
 			{
-				part.Owner = new QuotedPrintableDecoder();
+				part.Owner = new QuotedPrintableStreamDecoder();
 			}
 			part.Title = MelmeTro.includes.infoModal_rst.GetPathPart<string>(SmimeMessage.GetHeaderValue(headerList, "Content-Type"), 919, 928);
 			bool noFileName = false;

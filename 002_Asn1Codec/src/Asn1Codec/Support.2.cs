@@ -100,7 +100,7 @@ namespace Asn1Codec
             }
         }
     }
-    internal class DnsResolver : UdpRequestBase
+    internal partial class DnsResolver : UdpRequestBase
     {
         public const int BusyErrorCode = 530;
         private const int DnsPort = 53;
@@ -565,12 +565,6 @@ namespace Asn1Codec
             {
                 this.resultSink.WriteBoundsTag(code, description);
             }
-        }
-        internal sealed class ResolverState
-        {
-            internal byte[] Buffer;
-            internal bool IsDone;
-            internal ResolverState() {}
         }
     }
 }

@@ -1,0 +1,12 @@
+namespace Asn1Codec
+{
+    internal partial class DnsResolver
+    {
+        internal sealed class ResolverState
+        {
+            internal byte[] Buffer;
+            internal bool IsDone;
+            internal ResolverState() {}
+        }
+    }
+}
