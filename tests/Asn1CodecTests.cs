@@ -1028,6 +1028,23 @@ namespace MelmeTro.Tests
       Assert.True(certificate.NotBefore < DateTime.UtcNow && certificate.NotAfter > DateTime.UtcNow.AddDays(8));
     }
 
+    [Fact]
+    public void SmimeSignatureOfAContentVerifies()
+    {
+      var signer = new Asn1Codec.CertificateHolder(3, Asn1Codec.CertificateKeyExtractor.BuildPfx("CN=Signer", 5, "pw", 0, 30, null, null, null, 1024, "SHA256"), "pw", "*");
+      byte[] content = System.Text.Encoding.ASCII.GetBytes("Content-Type: text/plain\r\n\r\nHello\r\n");
+      byte[] digest = System.Security.Cryptography.SHA256.Create().ComputeHash(content);
+      foreach (bool raw in new[] { false, true })
+      {
+        byte[] signature = Asn1Codec.SignedMimeStream.BuildSignature(digest, signer, 4, true, true, false, null, true, raw, false);
+        var signed = new Org.BouncyCastle.Cms.CmsSignedData(new Org.BouncyCastle.Cms.CmsProcessableByteArray(content), signature);
+        var certificate = new Org.BouncyCastle.X509.X509CertificateParser().ReadCertificate(signer.GetEncoded());
+        var signerInfo = signed.GetSignerInfos().GetSigners().Cast<Org.BouncyCastle.Cms.SignerInformation>().Single();
+        Assert.True(signerInfo.Verify(certificate));
+        Assert.Single(signed.GetCertificates().EnumerateMatches(null));
+      }
+    }
+
     private sealed class DecryptSink : Asn1Codec.CursorSource
     {
       public readonly System.IO.MemoryStream Output = new System.IO.MemoryStream();

@@ -1055,18 +1055,18 @@ namespace Asn1Codec
 
 		private void LogText(string stage, string text)
 		{
-			if (logWriter != null && logWriter.b())
+			if (logWriter != null && logWriter.HasValues())
 			{
 				byte[] bytes = BufferHelper.Ux(text);
-				logWriter.q(stage, bytes, 0, bytes.Length);
+				logWriter.AppendValue(stage, bytes, 0, bytes.Length);
 			}
 		}
 
 		private void LogBytes(string stage, byte[] data, int offset, int count)
 		{
-			if (logWriter != null && logWriter.b())
+			if (logWriter != null && logWriter.HasValues())
 			{
-				logWriter.q(stage, data, offset, count);
+				logWriter.AppendValue(stage, data, offset, count);
 			}
 		}
 	}

@@ -176,11 +176,11 @@ namespace Asn1Codec
 				SignerInfoCodec signerInfo = BuildSignerInfo(digest, algorithm, includeSignedAttributes, signingEncoded, signingCertificate, wrapDigestInfo, useRawSigner, usePss);
 				SignerInfoCodec additionalSignerInfo = ((additionalCertificate == null) ? null : BuildSignerInfo(digest, algorithm, includeSignedAttributes, additionalEncoded, additionalCertificate, wrapDigestInfo, useRawSigner, usePss));
 				CmsSignedDataCodec signedData = new CmsSignedDataCodec();
-				signedData.Version.s = 1;
-				signedData.DigestAlgorithms.N(algorithm);
-				signedData.ContentInfo.Version.W = "1.2.840.113549.1.7.1";
-				signedData.ContentInfo.Recipient.e = new BerNullReader();
-				signedData.ContentInfo.Recipient.w(false);
+				signedData.Version.Value = 1;
+				signedData.DigestAlgorithms.Add(algorithm);
+				signedData.ContentInfo.Version.Value = "1.2.840.113549.1.7.1";
+				signedData.ContentInfo.Recipient.Inner = new BerReader();
+				signedData.ContentInfo.Recipient.SetEmptyAllowed(false);
 				if (includeCertificates)
 				{
 					CertificateExtensionsCodec certificates = new CertificateExtensionsCodec();
@@ -191,16 +191,16 @@ namespace Asn1Codec
 					}
 					signedData.Extensions = certificates;
 				}
-				signedData.Extensions.w(includeCertificates);
-				signedData.SignerInfos.N(signerInfo);
+				signedData.Extensions.SetEmptyAllowed(includeCertificates);
+				signedData.SignerInfos.Add(signerInfo);
 				if (additionalCertificate != null)
 				{
-					signedData.SignerInfos.N(additionalSignerInfo);
+					signedData.SignerInfos.Add(additionalSignerInfo);
 				}
 				ContentTypeChoice contentInfo = new ContentTypeChoice();
-				contentInfo.Version.W = "1.2.840.113549.1.7.2";
-				contentInfo.Recipient.e = signedData;
-				return contentInfo.U();
+				contentInfo.Version.Value = "1.2.840.113549.1.7.2";
+				contentInfo.Recipient.Inner = signedData;
+				return contentInfo.ToBytes();
 			}
 			catch (Exception ex)
 			{
@@ -217,28 +217,28 @@ namespace Asn1Codec
 			SignerInfoCodec signerInfo = new SignerInfoCodec();
 			if (includeSignedAttributes)
 			{
-				signerInfo.CertificateAuthority.w(true);
+				signerInfo.CertificateAuthority.SetEmptyAllowed(true);
 				PkcsAttributeSequence contentType = new PkcsAttributeSequence();
-				contentType.Identifier.W = "1.2.840.113549.1.9.3";
+				contentType.Identifier.Value = "1.2.840.113549.1.9.3";
 				AsnSequenceBase dataType = new AsnSequenceBase();
-				dataType.W = "1.2.840.113549.1.7.1";
-				contentType.Values.N(dataType);
-				signerInfo.CertificateAuthority.N(contentType);
+				dataType.Value = "1.2.840.113549.1.7.1";
+				contentType.Values.Add(dataType);
+				signerInfo.CertificateAuthority.Add(contentType);
 				PkcsAttributeSequence signingTime = new PkcsAttributeSequence();
-				signingTime.Identifier.W = "1.2.840.113549.1.9.5";
+				signingTime.Identifier.Value = "1.2.840.113549.1.9.5";
 				DateField now = new DateField();
 				now.ToDataObject();
-				signingTime.Values.N(now);
-				signerInfo.CertificateAuthority.N(signingTime);
+				signingTime.Values.Add(now);
+				signerInfo.CertificateAuthority.Add(signingTime);
 				PkcsAttributeSequence messageDigest = new PkcsAttributeSequence();
-				messageDigest.Identifier.W = "1.2.840.113549.1.9.4";
+				messageDigest.Identifier.Value = "1.2.840.113549.1.9.4";
 				AsnPrimitive digestValue = new AsnPrimitive();
 				digestValue.content = data;
-				messageDigest.Values.N(digestValue);
-				signerInfo.CertificateAuthority.N(messageDigest);
-				byte[] encoded = signerInfo.CertificateAuthority.U();
+				messageDigest.Values.Add(digestValue);
+				signerInfo.CertificateAuthority.Add(messageDigest);
+				byte[] encoded = signerInfo.CertificateAuthority.ToBytes();
 				encoded[0] = 49;
-				data = ComputeDigest(encoded, algorithm.h.W);
+				data = ComputeDigest(encoded, algorithm.Oid.Value);
 			}
 			int saltLength = -1;
 			object signature;
@@ -248,9 +248,9 @@ namespace Asn1Codec
 				if (wrapDigestInfo)
 				{
 					CertificateAttributesCodec digestInfo = new CertificateAttributesCodec();
-					digestInfo.Version.h = algorithm.h;
+					digestInfo.Version.Oid = algorithm.Oid;
 					digestInfo.Attributes.content = data;
-					input = digestInfo.U();
+					input = digestInfo.ToBytes();
 				}
 				signature = RsaSigner.M(input, signer.TP(), signer.TV(), true);
 			}
@@ -261,7 +261,7 @@ namespace Asn1Codec
 				rsaParameters.D = signer.TV();
 				try
 				{
-					string hashName = OidRegistry.HashNameFromOid(algorithm.h.W);
+					string hashName = OidRegistry.HashNameFromOid(algorithm.Oid.Value);
 					signature = CryptoHelper.SignDataCore(rsaParameters, data, hashName, usePss, hashName, saltLength, false, wrapDigestInfo);
 				}
 				catch (CryptographicException ex)
@@ -269,19 +269,19 @@ namespace Asn1Codec
 					throw new OpmlException(ex, 220, "Unable to sign data");
 				}
 			}
-			signerInfo.Version.s = 1;
-			signerInfo.SerialNumber.y = certificate.Content.s;
-			signerInfo.SerialNumber.J = certificate.Content.J;
+			signerInfo.Version.Value = 1;
+			signerInfo.SerialNumber.Header.ReadComplete(certificate.Content.Issuer.ToBytes());
+			signerInfo.SerialNumber.Body.content = certificate.Content.SerialNumber.content;
 			signerInfo.Algorithm = algorithm;
 			if (usePss)
 			{
-				signerInfo.DigestAlgorithm.h.W = "1.2.840.113549.1.1.10";
-				OaepParameters pssParameters = new OaepParameters(algorithm.h.W, algorithm.h.W, saltLength);
-				signerInfo.DigestAlgorithm.K = pssParameters;
+				signerInfo.DigestAlgorithm.Oid.Value = "1.2.840.113549.1.1.10";
+				OaepParameters pssParameters = new OaepParameters(algorithm.Oid.Value, algorithm.Oid.Value, saltLength);
+				signerInfo.DigestAlgorithm.Payload = pssParameters;
 			}
 			else
 			{
-				signerInfo.DigestAlgorithm.h.W = "1.2.840.113549.1.1.1";
+				signerInfo.DigestAlgorithm.Oid.Value = "1.2.840.113549.1.1.1";
 			}
 			signerInfo.SignatureParameters.content = signature as byte[];
 			return signerInfo;
@@ -292,23 +292,23 @@ namespace Asn1Codec
 			AlgorithmIdentifierCodec algorithm = new AlgorithmIdentifierCodec();
 			if (hashAlgorithm == 1)
 			{
-				algorithm.h.W = "1.3.14.3.2.26";
+				algorithm.Oid.Value = "1.3.14.3.2.26";
 			}
 			else if (hashAlgorithm == 2)
 			{
-				algorithm.h.W = "1.2.840.113549.2.5";
+				algorithm.Oid.Value = "1.2.840.113549.2.5";
 			}
 			else if (hashAlgorithm == 4)
 			{
-				algorithm.h.W = "2.16.840.1.101.3.4.2.1";
+				algorithm.Oid.Value = "2.16.840.1.101.3.4.2.1";
 			}
 			else if (hashAlgorithm == 5)
 			{
-				algorithm.h.W = "2.16.840.1.101.3.4.2.2";
+				algorithm.Oid.Value = "2.16.840.1.101.3.4.2.2";
 			}
 			else if (hashAlgorithm == 6)
 			{
-				algorithm.h.W = "2.16.840.1.101.3.4.2.3";
+				algorithm.Oid.Value = "2.16.840.1.101.3.4.2.3";
 			}
 			else
 			{
@@ -316,7 +316,7 @@ namespace Asn1Codec
 				{
 					throw new OpmlException(194, "Unrecognized hash algorithm.");
 				}
-				algorithm.h.W = "2.16.840.1.101.3.4.2.4";
+				algorithm.Oid.Value = "2.16.840.1.101.3.4.2.4";
 			}
 			return algorithm;
 		}
@@ -326,7 +326,7 @@ namespace Asn1Codec
 			SignedDataEncoder encoder = new SignedDataEncoder();
 			try
 			{
-				encoder.o(certificate.WQ());
+				encoder.ReadComplete(certificate.WQ());
 			}
 			catch (Exception)
 			{
@@ -339,7 +339,7 @@ namespace Asn1Codec
 		{
 			CertificateChoiceEncoder choice = new CertificateChoiceEncoder();
 			choice.CertificateChoice = encoded;
-			certificates.N(choice);
+			certificates.Add(choice);
 			CertificateHolder[] chain = (includeChain ? certificate.x() : null) as CertificateHolder[];
 			if (chain == null)
 			{
@@ -350,7 +350,7 @@ namespace Asn1Codec
 				CertificateChoiceEncoder chainChoice = new CertificateChoiceEncoder();
 				SignedDataEncoder chainEncoded = ParseCertificate(chain[i]);
 				chainChoice.CertificateChoice = chainEncoded;
-				certificates.N(chainChoice);
+				certificates.Add(chainChoice);
 			}
 		}
 
@@ -449,7 +449,7 @@ namespace Asn1Codec
 			part.Primary = mirror;
 			EntryList headerList = new EntryList();
 			HeaderCollection.ParseInto(headerList, headers);
-			string transferEncoding = MelmeTro.includes.infoModal_rst.GetPathPart<string>(SmimeMessage.GetHeaderValue(headerList, "Content-Transfer-Encoding"), 859, 876);
+			string transferEncoding = MelmeTro.includes.infoModal_rst.GetPathPart<string>(HeaderCollection.GetValueOf(headerList, "Content-Transfer-Encoding"), 859, 876);
 			if (MelmeTro.unauth_rst.StringsEqual<string, string>(transferEncoding, "base64", 876, 785))
 			{
 				Reader = new Base64Decoder();
@@ -458,20 +458,20 @@ namespace Asn1Codec
 			{
 				part.Owner = new QuotedPrintableStreamDecoder();
 			}
-			part.Title = MelmeTro.includes.infoModal_rst.GetPathPart<string>(SmimeMessage.GetHeaderValue(headerList, "Content-Type"), 919, 928);
+			part.Title = MelmeTro.includes.infoModal_rst.GetPathPart<string>(HeaderCollection.GetValueOf(headerList, "Content-Type"), 919, 928);
 			bool noFileName = false;
 			bool renamed = false;
 			bool duplicate = false;
-			string fileName = GetDispositionFileName(SmimeMessage.GetHeaderValue(headerList, "Content-Disposition"));
+			string fileName = GetDispositionFileName(HeaderCollection.GetValueOf(headerList, "Content-Disposition"));
 			noFileName = BufferHelper.IsNullOrEmpty(fileName);
 			if (noFileName && (nameSource == 2 || nameSource == -1))
 			{
 				try
 				{
-					fileName = GetDispositionFileName(SmimeMessage.GetHeaderValue(headerList, "Content-Type"));
+					fileName = GetDispositionFileName(HeaderCollection.GetValueOf(headerList, "Content-Type"));
 					if (BufferHelper.IsNullOrEmpty(fileName))
 					{
-						fileName = GetHeaderParameter(SmimeMessage.GetHeaderValue(headerList, "Content-Type"), "name");
+						fileName = GetHeaderParameter(HeaderCollection.GetValueOf(headerList, "Content-Type"), "name");
 					}
 					noFileName = BufferHelper.IsNullOrEmpty(fileName);
 				}
@@ -485,10 +485,10 @@ namespace Asn1Codec
 				{
 					EntryList outerList = new EntryList();
 					HeaderCollection.ParseInto(outerList, outerHeaders);
-					fileName = GetDispositionFileName(SmimeMessage.GetHeaderValue(outerList, "Content-Disposition"));
+					fileName = GetDispositionFileName(HeaderCollection.GetValueOf(outerList, "Content-Disposition"));
 					if (BufferHelper.IsNullOrEmpty(fileName))
 					{
-						fileName = GetHeaderParameter(SmimeMessage.GetHeaderValue(outerList, "Content-Type"), "name");
+						fileName = GetHeaderParameter(HeaderCollection.GetValueOf(outerList, "Content-Type"), "name");
 					}
 					noFileName = BufferHelper.IsNullOrEmpty(fileName);
 				}
@@ -575,7 +575,7 @@ namespace Asn1Codec
 			{
 				if (collector != null && collector is ReceiptWriter)
 				{
-					((ReceiptWriter)collector).U(part.Alias, part.Title, noFileName, renamed, duplicate);
+					((ReceiptWriter)collector).WriteEntry(part.Alias, part.Title, noFileName, renamed, duplicate);
 				}
 			}
 			catch (OpmlException ex)

@@ -4,7 +4,7 @@ using Asn1Codec;
 
 namespace MelmeTro.FeedOps
 {
-public class Range : FeedOperationBase, MIRORELOperation, MIRORELCallback
+public partial class Range : FeedOperationBase, MIRORELOperation, MIRORELCallback
 {
     protected internal long FirstIndex = 0;
     protected internal long LastIndex = 0;
