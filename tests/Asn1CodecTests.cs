@@ -1045,6 +1045,29 @@ namespace MelmeTro.Tests
       }
     }
 
+    [Fact]
+    public void JwsIsSignedWithHs256AndVerifiedBack()
+    {
+      byte[] key = System.Text.Encoding.ASCII.GetBytes("0123456789abcdef0123456789abcdef");
+      var signer = new Asn1Codec.JwtKeyWrapper();
+      signer.SetAlgorithmByName("hs256");
+      signer.SetDataBuffer(key);
+      signer.SetDataBytes(System.Text.Encoding.UTF8.GetBytes("{\"sub\":\"me\"}"));
+      signer.ApplySigning();
+      string compact = System.Text.Encoding.ASCII.GetString(signer.GetDataObject());
+      string[] parts = compact.Split('.');
+      Assert.Equal(3, parts.Length);
+      byte[] mac = new System.Security.Cryptography.HMACSHA256(key).ComputeHash(System.Text.Encoding.ASCII.GetBytes(parts[0] + "." + parts[1]));
+      Assert.Equal(Convert.ToBase64String(mac).TrimEnd('=').Replace('+', '-').Replace('/', '_'), parts[2]);
+      var verifier = new Asn1Codec.JwtKeyWrapper();
+      verifier.SetDataBuffer(key);
+      verifier.SetDataBytes(System.Text.Encoding.ASCII.GetBytes(compact));
+      verifier.ResetSigningState();
+      Assert.Equal("{\"sub\":\"me\"}", System.Text.Encoding.UTF8.GetString(verifier.GetDataObject()));
+      verifier.SetDataBuffer(System.Text.Encoding.ASCII.GetBytes("another key, another key, anoth."));
+      Assert.Throws<Asn1Codec.CryptoWrapperException>(() => verifier.ResetSigningState());
+    }
+
     private sealed class DecryptSink : Asn1Codec.CursorSource
     {
       public readonly System.IO.MemoryStream Output = new System.IO.MemoryStream();

@@ -4,8 +4,8 @@ namespace Asn1Codec
 	{
 		internal sealed class FeedState
 		{
-			internal JwsSigner Template;
-			internal IEventSink2 Source;
+			internal IEventSink2 Template;
+			internal JwsSigner Source;
 		}
 	}
 }
