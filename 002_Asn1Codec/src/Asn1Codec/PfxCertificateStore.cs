@@ -85,7 +85,7 @@ namespace Asn1Codec
 
 			for (int aj = 0; aj < (af as ContentInfosCodec).CaptureTag(); aj++)
 			{
-				BerReader an = (ContentTypeChoice)((ContentInfosCodec)af).GetElement(aj);
+				BerReader an = (ContentTypeChoice)((ContentInfosCodec)af).GetItem(aj);
 
 				// Plain data entries are parsed directly. Encrypted data entries are decrypted
 				// with the password-based algorithm named in that entry first.
@@ -118,7 +118,7 @@ namespace Asn1Codec
 
 			for (int af = 0; af < ((SafeContentsCodec)ad).CaptureTag(); af++)
 			{
-				BerReader aj = (SafeBag)((SafeContentsCodec)ad).GetElement(af);
+				BerReader aj = (SafeBag)((SafeContentsCodec)ad).GetItem(af);
 
 
 				if ((aj as SafeBag).ExplicitContent.Inner is CertificateBagChoice)
@@ -131,7 +131,7 @@ namespace Asn1Codec
 					if ((an as CertificateBagChoice).Header.Value == "1.2.840.113549.1.9.22.1")
 					{
 
-					DataTableConfigurator ap = new CertificateChoiceEncoder();
+					CertificateChoiceEncoder ap = new CertificateChoiceEncoder();
 					((CertificateChoiceEncoder)ap).ReadComplete(((CertificateValue)((CertificateBagChoice)an).Value.Inner).content);
 
 
