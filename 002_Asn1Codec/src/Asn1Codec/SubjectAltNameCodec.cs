@@ -91,7 +91,7 @@ namespace Asn1Codec
 			}
 			// For a user principal name other name, the text stops at the first zero byte or at
 			// the end of the buffer.
-			if (tag == 0 && (inner as CertificatePolicyCodec).Header.W == "1.3.6.1.4.1.311.20.2.3")
+			if (tag == 0 && (inner as CertificatePolicyCodec).Header.Value == "1.3.6.1.4.1.311.20.2.3")
 			{
 				var bytes = (inner as CertificatePolicyCodec).Body.Inner.content;
 				var end = 0;
