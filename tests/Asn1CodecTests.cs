@@ -1068,6 +1068,20 @@ namespace MelmeTro.Tests
       Assert.Throws<Asn1Codec.CryptoWrapperException>(() => verifier.ResetSigningState());
     }
 
+    [Fact]
+    public void PssParametersEncodeTheirSha1Defaults()
+    {
+      byte[] der = new Asn1Codec.DigestAndSaltParams().GetBytes();
+      var parameters = Org.BouncyCastle.Asn1.Pkcs.RsassaPssParameters.GetInstance(Org.BouncyCastle.Asn1.Asn1Object.FromByteArray(der));
+      Assert.Equal("1.3.14.3.2.26", parameters.HashAlgorithm.Algorithm.Id);
+      Assert.Equal("1.2.840.113549.1.1.8", parameters.MaskGenAlgorithm.Algorithm.Id);
+      Assert.Equal(20, parameters.SaltLength.IntValueExact);
+      var decoded = new Asn1Codec.DigestAndSaltParams();
+      decoded.DecodeAll(der);
+      Assert.Equal(20, decoded.SaltLength.value);
+      Assert.Equal("1.3.14.3.2.26", decoded.HashAlgorithm.Identifier.oid);
+    }
+
     private sealed class DecryptSink : Asn1Codec.CursorSource
     {
       public readonly System.IO.MemoryStream Output = new System.IO.MemoryStream();

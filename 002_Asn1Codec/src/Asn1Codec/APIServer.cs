@@ -261,10 +261,10 @@ namespace Asn1Codec
 		/// </summary>
 		public MaskGenAlgorithm2()
 		{
-			Identifier.k = "1.2.840.113549.1.1.8";
+			Identifier.oid = "1.2.840.113549.1.1.8";
 			OptionalPayload = HashAlgorithm;
 			HashAlgorithm.OptionalPayload.SetFlag(false);
-			HashAlgorithm.Identifier.k = "1.3.14.3.2.26";
+			HashAlgorithm.Identifier.oid = "1.3.14.3.2.26";
 		}
 	}
 
@@ -277,10 +277,10 @@ namespace Asn1Codec
 
 		public DigestAndSaltParams()
 		{
-			HashAlgorithm.Identifier.k = "1.3.14.3.2.26";
+			HashAlgorithm.Identifier.oid = "1.3.14.3.2.26";
 			HashAlgorithm.OptionalPayload.SetFlag(false);
-			SaltLength.t = 20;
-			TrailerField.t = 1;
+			SaltLength.value = 20;
+			TrailerField.value = 1;
 			expectedTag = 48;
 		}
 
@@ -290,13 +290,13 @@ namespace Asn1Codec
 		/// </summary>
 		public DigestAndSaltParams(string hashOid, string maskHashOid, int saltLength)
 		{
-			HashAlgorithm.Identifier.k = "1.3.14.3.2.26";
+			HashAlgorithm.Identifier.oid = "1.3.14.3.2.26";
 			HashAlgorithm.OptionalPayload.SetFlag(false);
-			SaltLength.t = 20;
-			TrailerField.t = 1;
+			SaltLength.value = 20;
+			TrailerField.value = 1;
 			expectedTag = 48;
-			HashAlgorithm.Identifier.k = hashOid;
-			MaskGenerator.HashAlgorithm.Identifier.k = maskHashOid;
+			HashAlgorithm.Identifier.oid = hashOid;
+			MaskGenerator.HashAlgorithm.Identifier.oid = maskHashOid;
 			if (saltLength < 0)
 			{
 				try
@@ -312,7 +312,7 @@ namespace Asn1Codec
 					throw new MimeCodecException(ex);
 				}
 			}
-			SaltLength.t = saltLength;
+			SaltLength.value = saltLength;
 		}
 
 		/// <summary>
@@ -859,7 +859,7 @@ namespace Asn1Codec
 		{
 			BerStream content = new BerStream();
 			// The version is forced to 1 on every encode, whatever value was decoded or set.
-			Version.t = 1;
+			Version.value = 1;
 			Version.Encode(content);
 			DigestAlgorithms.Encode(content);
 			EncapsulatedContent.Encode(content);

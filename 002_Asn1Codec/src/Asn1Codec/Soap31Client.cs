@@ -601,12 +601,6 @@ namespace Asn1Codec
             }
             base.isPrimitive = true;
         }
-
-        [StructLayout(LayoutKind.Auto)]
-        internal struct RawValueHolder
-        {
-            internal mk Value;
-        }
     }
 
     internal sealed class DistinguishedNameEncoder : NodeListBase

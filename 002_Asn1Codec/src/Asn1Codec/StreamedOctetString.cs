@@ -63,7 +63,7 @@ return n;
 x=this.Source==null;
 if(!x)
 {
-this.Source.P(d,p,contentLength);
+this.Source.Write(d,p,contentLength);
 }
 else
 {
@@ -107,7 +107,7 @@ break;
 x=this.Source==null;
 if(!x)
 {
-this.Source.P(d,p,contentLength);
+this.Source.Write(d,p,contentLength);
 }
 else
 {
@@ -124,7 +124,7 @@ return t;
 x=this.Source==null;
 if(!x)
 {
-this.Source.P(d,n,contentLength);
+this.Source.Write(d,n,contentLength);
 }
 else
 {
@@ -140,7 +140,7 @@ if(x)
 return n;
 }
 v=MelmeTro.help.odata.pg_apiformathtml_rst.MinimumOf(contentLength - ChunkedCount,d.Length - n,609,'ɝ');
-this.Source.P(d,n,v);
+this.Source.Write(d,n,v);
 n+=v;
 ChunkedCount+=v;
 x=ChunkedCount>=contentLength;
