@@ -15,13 +15,13 @@ namespace Asn1Codec
 		public override void WriteTo(BerCodec writer)
 		{
 			var content = new BerCodec();
-			for (int index = 0; index < M.GetCount(); index++)
+			for (int index = 0; index < Items.GetCount(); index++)
 			{
-				if (M.PeekItem(index) is SubjectAltNameCodec == false)
+				if (Items.PeekItem(index) is SubjectAltNameCodec == false)
 				{
 					throw new OpmlException(222, "Type validation error in Extensions.");
 				}
-				((SubjectAltNameCodec)M.PeekItem(index)).WriteTo(content as BerCodec);
+				((SubjectAltNameCodec)Items.PeekItem(index)).WriteTo(content as BerCodec);
 			}
 			(content as BerCodec).SetIdentifier(expectedTag);
 			writer.WriteContentPart((content as BerCodec).BuildContentPart());

@@ -13,13 +13,13 @@ int n=d;
 switch(n)
 {
 case 40:
-this.CipherState.t=160;
+this.CipherState.value=160;
 break;
 case 64:
-this.CipherState.t=120;
+this.CipherState.value=120;
 break;
 case 128:
-this.CipherState.t=58;
+this.CipherState.value=58;
 break;
 default:
 throw new MimeCodecException(InvalidKeySizeCode,"Unsupported key size for RC2.");
@@ -28,7 +28,7 @@ throw new MimeCodecException(InvalidKeySizeCode,"Unsupported key size for RC2.")
 public int CheckTag()
 {
 int d;
-switch(this.CipherState.t)
+switch(this.CipherState.value)
 {
 case 160:
 d=40;
