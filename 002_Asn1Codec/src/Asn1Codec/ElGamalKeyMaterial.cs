@@ -24,6 +24,7 @@ namespace Asn1Codec
     {
         #region Local variables
 
+        ByteBuffer3 W;
         ByteBuffer3 tBuffer;
         ByteBuffer3 yBuffer;
         ByteBuffer3 pemBuffer;

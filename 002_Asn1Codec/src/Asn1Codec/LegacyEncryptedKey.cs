@@ -34,7 +34,7 @@ namespace Asn1Codec
 				constructed = (algorithm.PeekByte() & 0x10) == 0x10;
 				if (constructed) {
 					this.DomainParameters = Pkcs8EcKey.ParseEcPrivateKey(algorithm.ReadContentBytes());
-					curveName = EcUtilities.h(EcKeyBase.CalculateCurveBits(this.DomainParameters));
+					curveName = EcUtilities.GetCurveOid(EcKeyBase.CalculateCurveBits(this.DomainParameters));
 				} else {
 					curveName = algorithm.ReadObjectIdText();
 					this.DomainParameters = EcKeyBase.GetDomainParameters(curveName as String);
