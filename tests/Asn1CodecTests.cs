@@ -1082,6 +1082,22 @@ namespace MelmeTro.Tests
       Assert.Equal("1.3.14.3.2.26", decoded.HashAlgorithm.Identifier.oid);
     }
 
+    [Fact]
+    public void KeyedHashDerivesThePbkdf2Key()
+    {
+      byte[] salt = { 1, 2, 3, 4, 5, 6, 7, 8 };
+      var kdf = new Asn1Codec.KeyedHash();
+      kdf.SetHashName("hmacsha1");
+      kdf.SetKdfAlgorithmByName("pbkdf2");
+      kdf.SetIterationCount(1000);
+      kdf.SetKeySize(160);
+      kdf.SetSaltText("password");
+      kdf.SetIv(salt);
+      kdf.Start();
+      Assert.Equal(new System.Security.Cryptography.Rfc2898DeriveBytes("password", salt, 1000).GetBytes(20), kdf.GetSalt());
+      Assert.Throws<Asn1Codec.CryptoWrapperException>(() => kdf.SetHashName("sha3"));
+    }
+
     private sealed class DecryptSink : Asn1Codec.CursorSource
     {
       public readonly System.IO.MemoryStream Output = new System.IO.MemoryStream();
