@@ -1098,6 +1098,16 @@ namespace MelmeTro.Tests
       Assert.Throws<Asn1Codec.CryptoWrapperException>(() => kdf.SetHashName("sha3"));
     }
 
+    [Fact]
+    public void CryptoHelperHmacMatchesThePlatformsWithALongKey()
+    {
+      byte[] key = new byte[100];
+      for (int i = 0; i < key.Length; i++) key[i] = (byte)i;
+      byte[] message = System.Text.Encoding.ASCII.GetBytes("GET&http%3A%2F%2Fexample.com&a%3D1");
+      Assert.Equal(Convert.ToBase64String(new System.Security.Cryptography.HMACSHA256(key).ComputeHash(message)), Asn1Codec.CryptoHelper2.ComputeHmac(key, message, "SHA256"));
+      Assert.Equal(Convert.ToBase64String(new System.Security.Cryptography.HMACSHA1(key).ComputeHash(message)), Asn1Codec.CryptoHelper2.ComputeHmac(key, message, "SHA1"));
+    }
+
     private sealed class DecryptSink : Asn1Codec.CursorSource
     {
       public readonly System.IO.MemoryStream Output = new System.IO.MemoryStream();
