@@ -997,5 +997,146 @@ namespace MelmeTro.Tests
         Assert.Matches(@"^<34>[A-Z][a-z]{2} ( \d|\d\d) \d\d:\d\d:\d\d " + System.Text.RegularExpressions.Regex.Escape(System.Net.Dns.GetHostName()) + " disk almost full$", line);
       }
     }
-  }
+  
+    /// <summary>
+    /// A TFTP server for one read request on a loopback port: it answers from a second port (the
+    /// transfer port) with the file in 512-byte blocks, waiting for each ACK, or with an ERROR packet
+    /// when it has no file.
+    /// </summary>
+    private static System.Threading.Thread StartTftpServer(System.Net.Sockets.UdpClient server, byte[] file, System.Collections.Generic.List<string> seen)
+    {
+      var thread = new System.Threading.Thread(() =>
+      {
+        var from = new System.Net.IPEndPoint(System.Net.IPAddress.Any, 0);
+        byte[] request = server.Receive(ref from);
+        string[] parts = Encoding.ASCII.GetString(request, 2, request.Length - 3).Split('\0');
+        lock (seen) seen.Add(request[1] + " " + parts[0] + " " + parts[1]);
+        using (var transfer = new System.Net.Sockets.UdpClient(new System.Net.IPEndPoint(System.Net.IPAddress.Loopback, 0)))
+        {
+          transfer.Client.ReceiveTimeout = 5000;
+          if (file == null)
+          {
+            byte[] error = new byte[] { 0, 5, 0, 1 }.Concat(Encoding.ASCII.GetBytes("File not found")).Concat(new byte[] { 0 }).ToArray();
+            transfer.Send(error, error.Length, from);
+            return;
+          }
+          for (int block = 1; ; block++)
+          {
+            int offset = (block - 1) * 512;
+            int count = Math.Min(512, file.Length - offset);
+            byte[] data = new byte[] { 0, 3, (byte)(block >> 8), (byte)block }.Concat(file.Skip(offset).Take(count)).ToArray();
+            transfer.Send(data, data.Length, from);
+            byte[] ack = transfer.Receive(ref from);
+            lock (seen) seen.Add("ack " + (ack[2] * 256 + ack[3]));
+            if (count < 512) break;
+          }
+        }
+      }) { IsBackground = true };
+      thread.Start();
+      return thread;
+    }
+
+    [Fact]
+    public void TftpClientDownloadsAFileInBlocks()
+    {
+      byte[] file = Enumerable.Range(0, 1300).Select(n => (byte)(n * 7)).ToArray();
+      var seen = new System.Collections.Generic.List<string>();
+      Directory.CreateDirectory(root);
+      string local = Path.Combine(root, "got.bin");
+      using (var server = new System.Net.Sockets.UdpClient(new System.Net.IPEndPoint(System.Net.IPAddress.Loopback, 0)))
+      using (var tftp = new Asn1Codec.DatabaseConnection())
+      {
+        var thread = StartTftpServer(server, file, seen);
+        // SetUser names the server, SetBatchSize its port, SetCatalog the remote file, ConnectTo
+        // the local one; Rollback gets the file.
+        tftp.SetUser("127.0.0.1");
+        tftp.SetBatchSize(((System.Net.IPEndPoint)server.Client.LocalEndPoint).Port);
+        tftp.SetCatalog("boot/image.bin");
+        tftp.ConnectTo(local);
+        tftp.Rollback();
+        thread.Join(5000);
+      }
+      Assert.Equal(file, File.ReadAllBytes(local));
+      Assert.Equal(new[] { "1 boot/image.bin octet", "ack 1", "ack 2", "ack 3" }, seen.ToArray());
+    }
+
+    [Fact]
+    public void TftpClientReportsTheServersErrorPacket()
+    {
+      var seen = new System.Collections.Generic.List<string>();
+      Directory.CreateDirectory(root);
+      using (var server = new System.Net.Sockets.UdpClient(new System.Net.IPEndPoint(System.Net.IPAddress.Loopback, 0)))
+      using (var tftp = new Asn1Codec.DatabaseConnection())
+      {
+        var thread = StartTftpServer(server, null, seen);
+        tftp.SetUser("127.0.0.1");
+        tftp.SetBatchSize(((System.Net.IPEndPoint)server.Client.LocalEndPoint).Port);
+        tftp.SetCatalog("missing.bin");
+        tftp.ConnectTo(Path.Combine(root, "missing.bin"));
+        var error = Assert.Throws<Asn1Codec.AgentWrapperException>(() => tftp.Rollback());
+        thread.Join(5000);
+        Assert.Contains("Server error. [1] File not found.", error.Message);
+      }
+    }
+
+    /// <summary>A time server for one request on a loopback port: it keeps the request and sends the answer given.</summary>
+    private static System.Threading.Thread StartTimeServer(System.Net.Sockets.UdpClient server, byte[] answer, Action<byte[]> seen)
+    {
+      var thread = new System.Threading.Thread(() =>
+      {
+        var from = new System.Net.IPEndPoint(System.Net.IPAddress.Any, 0);
+        seen(server.Receive(ref from));
+        server.Send(answer, answer.Length, from);
+      }) { IsBackground = true };
+      thread.Start();
+      return thread;
+    }
+
+    [Fact]
+    public void TimeClientAsksATimeServerAndReadsSecondsSince1900()
+    {
+      // 3,913,056,000 s after 1900-01-01 is 2024-01-01 00:00:00 UTC.
+      byte[] answer = { 0xE9, 0x3C, 0x7F, 0x00 };
+      byte[] request = null;
+      using (var server = new System.Net.Sockets.UdpClient(new System.Net.IPEndPoint(System.Net.IPAddress.Loopback, 0)))
+      {
+        var thread = StartTimeServer(server, answer, r => request = r);
+        var time = new Asn1Codec.NistTimeClient(null, new object());
+        // The server host (clock.nist.gov unless set) and the port; UpdateDeadline asks without
+        // setting the clock.
+        time.SetRecordFile("127.0.0.1");
+        time.SetPort(((System.Net.IPEndPoint)server.Client.LocalEndPoint).Port);
+        time.UpdateDeadline();
+        thread.Join(5000);
+        Assert.Equal("time?", Encoding.ASCII.GetString(request));
+        Assert.Equal("01/01/2024 00:00:00", time.GetLastError());
+        Assert.Equal(new DateTime(2024, 1, 1, 0, 0, 0, DateTimeKind.Utc).ToLocalTime().ToString("MM/dd/yyyy HH:mm:ss"), time.GetQosFlags());
+      }
+    }
+
+    [Fact]
+    public void TimeClientInSntpModeReadsTheTransmitTimestampAndItsFraction()
+    {
+      byte[] answer = new byte[48];
+      answer[0] = 0x1C;
+      new byte[] { 0xE9, 0x3C, 0x7F, 0x01, 0x80, 0, 0, 0 }.CopyTo(answer, 40);
+      byte[] request = null;
+      using (var server = new System.Net.Sockets.UdpClient(new System.Net.IPEndPoint(System.Net.IPAddress.Loopback, 0)))
+      {
+        var thread = StartTimeServer(server, answer, r => request = r);
+        var time = new Asn1Codec.NistTimeClient(null, new object());
+        time.SetProtocolMode(1);
+        Assert.Equal(123, time.GetPort());
+        time.SetRecordFile("127.0.0.1");
+        time.SetPort(((System.Net.IPEndPoint)server.Client.LocalEndPoint).Port);
+        time.QueryProperty("ReturnSecondsFraction=true");
+        time.UpdateDeadline();
+        thread.Join(5000);
+        // A client request: 48 bytes, version 3, mode 3.
+        Assert.Equal(48, request.Length);
+        Assert.Equal(27, request[0]);
+        Assert.Equal("01/01/2024 00:00:01.5000", time.GetLastError());
+      }
+    }
+}
 }

@@ -322,7 +322,7 @@ internal sealed class RsaSplitKey : RsaKeyBase {
   }
 
   internal sealed class RsaKeyHolder {
-    internal ConnectionListener Material;
+    internal ConnectionObserver Material;
   }
 }
 

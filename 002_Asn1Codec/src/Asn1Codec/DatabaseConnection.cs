@@ -22,7 +22,7 @@ public partial class DatabaseConnection : ConnectionWrapperBase, IDisposable
     /// The listener may be null; every Notify method checks for null before forwarding, so events
     /// are dropped until one is set.
     /// </summary>
-    public DatabaseConnection(ConnectionListener listener)
+    public DatabaseConnection(ConnectionObserver listener)
     {
         listenerHolder = new RsaSplitKey.RsaKeyHolder();
 
@@ -66,7 +66,7 @@ public partial class DatabaseConnection : ConnectionWrapperBase, IDisposable
     /// Can be called at any time; only events raised afterwards reach the new listener, and null
     /// detaches it.
     /// </summary>
-    public void SetListener(ConnectionListener listener)
+    public void SetListener(ConnectionObserver listener)
     {
         listenerHolder.Material = listener;
     }

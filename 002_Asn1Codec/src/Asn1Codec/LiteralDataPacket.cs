@@ -4,7 +4,7 @@ namespace Asn1Codec
     /// A literal-data packet body holds a one-byte format, a length-prefixed file name, a timestamp
     /// and the raw content. Setters re-encode the packet only when the value actually changes.
     /// </summary>
-    internal sealed class LiteralDataPacket : BufferedPacketStream
+    internal sealed partial class LiteralDataPacket : BufferedPacketStream
     {
         private AsnIntegerEncoder.KeyMaterial packetData;
 

@@ -665,7 +665,7 @@ namespace Asn1Codec
             if (Attempts == OpError)
             {
                 int code = BufferHelper.P(receiveBuffer, 2, 2);
-                object message = global::MessageFormatter.r<object, object, object>("Server error. [", code, "] ", 'ĵ', 'ļ');
+                object message = MessageFormatter.r<object, object, object>("Server error. [", code, "] ", 'ĵ', 'ļ');
                 // The server's error text starts at byte 4, and the trailing zero terminator is
                 // excluded from it.
                 message = StringFormatter.FormatMessage<string, string, string>((string)message, BufferHelper.GF(receiveBuffer, 4, this.ReadOffset2 - 4 - 1), ".", 'µ', 153);
@@ -696,7 +696,7 @@ namespace Asn1Codec
             if (more && Attempts == OpError)
             {
                 int code = BufferHelper.P(receiveBuffer, 2, 2);
-                object message = global::MessageFormatter.r<object, object, object>("Server error. [", code, "] ", 'ʺ', 'ʳ');
+                object message = MessageFormatter.r<object, object, object>("Server error. [", code, "] ", 'ʺ', 'ʳ');
                 message = StringFormatter.FormatMessage<string, string, string>(message as string, BufferHelper.GF(receiveBuffer, 4, this.ReadOffset2 - 4), ".", 'ɚ', 630);
                 throw new OpmlException(ErrServerError, message as string);
             }

@@ -753,7 +753,7 @@ internal sealed class DsaPrivateKeySpec : IKeySpec
 
     #endregion
 }
-internal sealed class DsaKeyFactory2 : AsymmetricKeyFactory
+internal sealed partial class DsaKeyFactory2 : AsymmetricKeyFactory
 {
     #region Constructors
 
