@@ -9,7 +9,6 @@ using System.Windows;
 using System.Xml;
 using System.Management;
 using MelmeTro;
-using MelmeTro.Providers;
 using MelmeTro.help.odata;
 using EvdeFen.Functions;
 

@@ -131,7 +131,7 @@ internal sealed class RsaPublicKeySpec2 : IKeySpec
 
     #endregion
 }
-internal class RsaPrivateKeySpec : IKeySpec
+internal partial class RsaPrivateKeySpec : IKeySpec
 {
     #region Constructors
 
