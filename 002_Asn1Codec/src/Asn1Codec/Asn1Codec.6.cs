@@ -1222,13 +1222,5 @@ namespace Asn1Codec
                 output.Append(MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(this.Body, "\r\n", 341, '\u016C'));
             }
         }
-
-        [StructLayout(LayoutKind.Auto)]
-        internal struct ItemContext
-        {
-            internal bool IsEnabled;
-            internal FeedRepeater.Arg[] Args;
-            internal EventHandler<ItemEventArgs> Handler;
-        }
     }
 }

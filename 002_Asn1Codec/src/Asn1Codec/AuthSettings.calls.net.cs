@@ -14,15 +14,6 @@ namespace Asn1Codec
 		}
 	}
 
-	internal sealed partial class OpmlReader
-	{
-		/// <summary>Call proxy: splits the text at any of the separators.</summary>
-		internal static string[] SplitString<T>(T text, char[] separators, StringSplitOptions options, char key1, char key2) where T : class
-		{
-			return ((string)(object)text).Split(separators, options);
-		}
-	}
-
 	internal sealed partial class DynamicTempItem
 	{
 		/// <summary>Call proxy: opens a registry subkey for reading; null when it is missing.</summary>

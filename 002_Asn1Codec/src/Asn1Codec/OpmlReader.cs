@@ -270,16 +270,5 @@ namespace Asn1Codec
 			if (this._listener != null)
 				this._listener.WritePairRecord(rb, text, type, title, url, xmlUrl, htmlUrl, created, desc, attributes);
 		}
-
-		internal static string[] SplitString<T0>(T0 th, char[] vK, StringSplitOptions mK, char rs, char cs)
-			where T0 : class
-		{
-			// Returns null unless rs XOR cs equals 124.
-			if (((rs ^ cs) - 124) != 0)
-			{
-				return null;
-			}
-			return (th as string).Split(vK, mK);
-		}
 	}
 }

@@ -455,7 +455,7 @@ namespace Asn1Codec {
 		}
 
 
-		public override void Reset() {
+		public override void ResetState() {
 			channel.Reset();
 			state.Writer.Clear();
 			state.Buffer = SessionBase.EmptyBytes;
@@ -686,17 +686,17 @@ namespace Asn1Codec {
 			}
 		}
 
-		public override void ReportIndexedText(System.Int32 statusCode, System.String description) {
+		public override void RaiseConnectionError(System.Int32 statusCode, System.String description) {
 			if (state.Owner != null) {
 				state.Owner.WriteReportTag(statusCode, description);
 			}
 		}
-		public override void ReportElement(System.String rnOfData, System.Int32 value, System.String valueType, System.String param) {
+		public override void RaiseStatus(System.String rnOfData, System.Int32 value, System.String valueType, System.String param) {
 			if (state.Owner != null) {
 				state.Owner.WriteReportNamed(rnOfData, value, valueType);
 			}
 		}
-		public override void ReportIntText(System.Int32 status, System.String description) {
+		public override void RaiseClosed(System.Int32 status, System.String description) {
 			if (state.Owner != null) {
 				state.Owner.WriteReportKey(status, description);
 			}
@@ -737,7 +737,7 @@ namespace Asn1Codec {
 				state.Owner.WriteReportRecord(encoding, version, standalone, DTD, DTDPublicID, inExternalSubset);
 			}
 		}
-		public override void ReportMixed(System.String name, System.Int32 status, System.String message) {
+		public override void ReportStatus(System.String name, System.Int32 status, System.String message) {
 			if (state.Owner != null) {
 				state.Owner.WriteReportEntry(name, status, message);
 			}

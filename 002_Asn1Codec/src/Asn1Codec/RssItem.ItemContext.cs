@@ -1,0 +1,16 @@
+namespace Asn1Codec
+{
+    using System;
+    using System.Runtime.InteropServices;
+
+    internal sealed partial class RssItem
+    {
+        [StructLayout(LayoutKind.Auto)]
+        internal struct ItemContext
+        {
+            internal bool IsEnabled;
+            internal FeedRepeater.Arg[] Args;
+            internal EventHandler<ItemEventArgs> Handler;
+        }
+    }
+}
