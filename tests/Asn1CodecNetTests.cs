@@ -1138,5 +1138,37 @@ namespace MelmeTro.Tests
         Assert.Equal("01/01/2024 00:00:01.5000", time.GetLastError());
       }
     }
+
+    private sealed class DatagramObserver : Asn1Codec.CertificateObserver
+    {
+      public readonly System.Collections.Concurrent.BlockingCollection<string> Received = new System.Collections.Concurrent.BlockingCollection<string>();
+      public override void ProcessBytes(byte[] data, string source, int length) { Received.Add(source + " " + Encoding.ASCII.GetString(data)); }
+      public override void ProcessMessage(int code, string message) { Received.Add("error " + code + " " + message); }
+    }
+
+    [Fact]
+    public void UdpComponentSendsTextAndPassesTheAnswerToItsObserver()
+    {
+      using (var echo = new System.Net.Sockets.UdpClient(new System.Net.IPEndPoint(System.Net.IPAddress.Loopback, 0)))
+      {
+        var observer = new DatagramObserver();
+        using (var udp = new Asn1Codec.SecureConnection(observer))
+        {
+          // SetSchema names the remote host, SetOffset its port; SetCompressed(true) activates the socket.
+          udp.SetSchema("127.0.0.1");
+          udp.SetOffset(((System.Net.IPEndPoint)echo.Client.LocalEndPoint).Port);
+          udp.SetCompressed(true);
+          udp.WriteText("ping");
+          var from = new System.Net.IPEndPoint(System.Net.IPAddress.Any, 0);
+          echo.Client.ReceiveTimeout = 5000;
+          Assert.Equal("ping", Encoding.ASCII.GetString(echo.Receive(ref from)));
+          echo.Send(Encoding.ASCII.GetBytes("pong"), 4, from);
+          string got;
+          Assert.True(observer.Received.TryTake(out got, 5000));
+          Assert.Equal("127.0.0.1 pong", got);
+          udp.SetCompressed(false);
+        }
+      }
+    }
 }
 }

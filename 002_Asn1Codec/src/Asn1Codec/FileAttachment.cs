@@ -91,7 +91,7 @@ namespace Asn1Codec{
       return this.MemberwiseClone();
     }
     internal sealed class AttachmentState{
-      internal CertificateListener state;
+      internal CertificateObserver state;
       internal AttachmentState(){
       }
     }

@@ -20,7 +20,7 @@ public class SecureConnection : ConnectionHandle, IDisposable
     /// <summary>
     /// The owner may be null; events are dropped until SetOwner supplies one.
     /// </summary>
-    public SecureConnection(CertificateListener owner)
+    public SecureConnection(CertificateObserver owner)
     {
         ownerState = new FileAttachment.AttachmentState();
 
@@ -56,7 +56,7 @@ public class SecureConnection : ConnectionHandle, IDisposable
         }
     }
 
-    public void SetOwner(CertificateListener owner)
+    public void SetOwner(CertificateObserver owner)
     {
         ownerState.state = owner;
     }
