@@ -623,34 +623,34 @@ namespace Asn1Codec
 			}
 		}
 
-		public override void OnNameValue(string name,string value)
+		public override void ReportPair(string name,string value)
 		{
 			if(fields.tertiary!=null)
 			{	fields.tertiary.WriteMetricPair(name,value);
 			}
 		}
 
-		public override void OnBoolArray(string name,Boolean[] flags)
+		public override void ReportFlags(string name,Boolean[] flags)
 		{
 			if(fields.tertiary!=null)
 			{	fields.tertiary.WriteMetricFlags(name,flags);
 			}
 		}
 
-		public override void OnCompositeEvent(string first,string second,string third,string fourth,string fifth,Boolean flag)
+		public override void ReportRecord(string first,string second,string third,string fourth,string fifth,Boolean flag)
 		{
 			if(fields.tertiary!=null)
 			{	fields.tertiary.WriteMetricRecord(first,second,third,fourth,fifth,flag);
 			}
 		}
 
-		public override void OnQualifiedName(string name,Int32 code,string text)
+		public override void ReportStatus(string name,Int32 code,string text)
 		{
 			if(fields.tertiary!=null)
 			{	fields.tertiary.WriteMetricEntry(name,code,text);
 			}
 		}
-		public override void OnIndexedValue(int index,String name,string value)
+		public override void ReportTriple(int index,String name,string value)
 		{
 			if(fields.tertiary!=null)
 			{	fields.tertiary.WriteMetricRange(index,name,value);

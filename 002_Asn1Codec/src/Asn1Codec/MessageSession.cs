@@ -344,7 +344,7 @@ namespace Asn1Codec
 				parts.PublicKeyInfo.WriteStepNumber(percent);
 		}
 
-		public override void OnDataBlock(int direction, long offset, int length, byte[] data)
+		public override void ReportTransfer(int direction, long offset, int length, byte[] data)
 		{
 			if (parts.PublicKeyInfo != null)
 				parts.PublicKeyInfo.WriteStepBlock(direction, offset, length, data);
@@ -362,7 +362,7 @@ namespace Asn1Codec
 				parts.PublicKeyInfo.WriteStepNamed(name, code, text);
 		}
 
-		public override void OnFlags(string name, bool[] flags)
+		public override void ReportFlags(string name, bool[] flags)
 		{
 			if (parts.PublicKeyInfo != null)
 				parts.PublicKeyInfo.WriteStepFlags(name, flags);
@@ -374,14 +374,14 @@ namespace Asn1Codec
 				parts.PublicKeyInfo.WriteStepKey(code, text);
 		}
 
-		public override void OnAttribute(string name, string value)
+		public override void ReportPair(string name, string value)
 		{
 			// Attribute and record events are suppressed while PendingError is set.
 			if (parts.PublicKeyInfo != null && PendingError == null)
 				parts.PublicKeyInfo.WriteStepPair(name, value);
 		}
 
-		public override void OnRecord(string tag, string uri, string prefix, string value, string attributes, bool flag)
+		public override void ReportRecord(string tag, string uri, string prefix, string value, string attributes, bool flag)
 		{
 			if (parts.PublicKeyInfo != null && PendingError == null)
 				parts.PublicKeyInfo.WriteStepRecord(tag, uri, prefix, value, attributes, flag);
@@ -393,13 +393,13 @@ namespace Asn1Codec
 				parts.PublicKeyInfo.WriteStepValue(code, text);
 		}
 
-		public override void OnEntry(string name, int code, string text)
+		public override void ReportStatus(string name, int code, string text)
 		{
 			if (parts.PublicKeyInfo != null)
 				parts.PublicKeyInfo.WriteStepEntry(name, code, text);
 		}
 
-		public override void OnRange(int code, string first, string second)
+		public override void ReportTriple(int code, string first, string second)
 		{
 			if (parts.PublicKeyInfo != null)
 				parts.PublicKeyInfo.WriteStepRange(code, first, second);
