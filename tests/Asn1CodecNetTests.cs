@@ -1170,5 +1170,45 @@ namespace MelmeTro.Tests
         }
       }
     }
+
+    private sealed class CollectingTcpClient : Asn1Codec.ProxyClient
+    {
+      public readonly System.Collections.Concurrent.BlockingCollection<string> Received = new System.Collections.Concurrent.BlockingCollection<string>();
+      public override void WriteExtBytes(byte[] batch, bool end) { Received.Add(Encoding.ASCII.GetString(batch)); }
+    }
+
+    [Fact]
+    public void TcpClientComponentConnectsSendsALineAndReceivesTheAnswer()
+    {
+      var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+      listener.Start();
+      string line = null;
+      var server = new System.Threading.Thread(() =>
+      {
+        using (var peer = listener.AcceptTcpClient())
+        using (var stream = peer.GetStream())
+        {
+          line = new StreamReader(stream, Encoding.ASCII).ReadLine();
+          byte[] answer = Encoding.ASCII.GetBytes(line.ToUpperInvariant() + "\r\n");
+          stream.Write(answer, 0, answer.Length);
+          stream.ReadByte();
+        }
+      }) { IsBackground = true };
+      server.Start();
+      using (var tcp = new CollectingTcpClient())
+      {
+        // SetProxyValue connects to the host and port, WriteProxyLine sends a line, ResetProxy
+        // disconnects.
+        tcp.SetProxyValue("127.0.0.1", ((System.Net.IPEndPoint)listener.LocalEndpoint).Port);
+        tcp.WriteProxyLine("hello");
+        string got;
+        Assert.True(tcp.Received.TryTake(out got, 5000));
+        Assert.Equal("hello", line);
+        Assert.Equal("HELLO\r\n", got);
+        tcp.ResetProxy();
+      }
+      server.Join(5000);
+      listener.Stop();
+    }
 }
 }

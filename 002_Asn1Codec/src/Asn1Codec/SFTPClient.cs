@@ -143,9 +143,9 @@ namespace Asn1Codec {
 
     public void WriteString(string batch) {
       try {
-        // The string is turned into bytes with the socket's own Ry() value as the second argument,
+        // The string is turned into bytes with the socket's charset as the second argument,
         // so the same text can give different bytes when that socket value differs.
-        socket.SendBytesIfAny(TextBytes.F(batch, socket.Ry()));
+        socket.SendBytesIfAny(TextBytes.F(batch, socket.GetCharset()));
       } 
       catch (OpmlException exception) {
         throw new AgentWrapperException(exception);
@@ -181,8 +181,8 @@ namespace Asn1Codec {
 
     public void SetReadString(string batch) {
       try {
-        // Encoded the same way as WriteString, using the socket's Ry() value.
-        socket.SetSendPayload(TextBytes.F(batch, socket.Ry()));
+        // Encoded the same way as WriteString, using the socket's charset.
+        socket.SetSendPayload(TextBytes.F(batch, socket.GetCharset()));
       } 
       catch (OpmlException exception) {
         throw new AgentWrapperException(exception);
@@ -1879,7 +1879,7 @@ namespace Asn1Codec {
         public int GetProxyModeLevel() {
       // The socket value is cast to int and returned. SetProxyModeLevel writes a different socket
       // value, so a set followed by this get need not return the same number.
-      int retInt = (int) socket.IsRunningOnMono();
+      int retInt = (int) ((ScriptSession) socket).IsRunningOnMono();
       return retInt;
     }
 
@@ -1931,7 +1931,7 @@ namespace Asn1Codec {
 
     public void ConnectProxy() {
       try {                          
-        socket.Mt();
+        socket.WaitBriefly();
       } 
       catch (OpmlException exception) {
         throw new AgentWrapperException(exception);
