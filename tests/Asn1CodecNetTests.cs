@@ -1210,5 +1210,138 @@ namespace MelmeTro.Tests
       server.Join(5000);
       listener.Stop();
     }
+
+    /// <summary>An LDAP server for one client on a loopback port: it accepts any simple bind and answers every search with one entry.</summary>
+    private sealed class LdapServer : IDisposable
+    {
+      private readonly System.Net.Sockets.TcpListener listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+      private readonly System.Threading.Thread thread;
+      public readonly System.Collections.Generic.List<string> Requests = new System.Collections.Generic.List<string>();
+
+      public LdapServer()
+      {
+        listener.Start();
+        thread = new System.Threading.Thread(Serve) { IsBackground = true };
+        thread.Start();
+      }
+
+      public int Port { get { return ((System.Net.IPEndPoint)listener.LocalEndpoint).Port; } }
+
+      private static byte[] Tlv(int tag, params byte[][] parts)
+      {
+        byte[] body = parts.SelectMany(x => x).ToArray();
+        byte[] length = body.Length < 128 ? new[] { (byte)body.Length } : new byte[] { 0x82, (byte)(body.Length >> 8), (byte)body.Length };
+        return new[] { (byte)tag }.Concat(length).Concat(body).ToArray();
+      }
+
+      private static byte[] Text(int tag, string text) { return Tlv(tag, Encoding.UTF8.GetBytes(text)); }
+
+      private static byte[] Result(int id, int tag) { return Tlv(0x30, new byte[] { 2, 1, (byte)id }, Tlv(tag, new byte[] { 0x0A, 1, 0 }, Text(4, ""), Text(4, ""))); }
+
+      private static byte[] ReadElement(Stream stream)
+      {
+        int tag = stream.ReadByte();
+        if (tag < 0) return null;
+        int length = stream.ReadByte();
+        if (length > 127)
+        {
+          int count = length & 127;
+          length = 0;
+          for (int n = 0; n < count; n++) length = length * 256 + stream.ReadByte();
+        }
+        byte[] body = new byte[length];
+        for (int read = 0; read < length;) read += stream.Read(body, read, length - read);
+        return new[] { (byte)tag }.Concat(body).ToArray();
+      }
+
+      private void Serve()
+      {
+        try
+        {
+          using (var client = listener.AcceptTcpClient())
+          using (var stream = client.GetStream())
+          {
+            byte[] message;
+            while ((message = ReadElement(stream)) != null)
+            {
+              // SEQUENCE { messageID INTEGER (one byte here), protocolOp }
+              int id = message[3];
+              int op = message[4];
+              lock (Requests) Requests.Add(op.ToString("X2") + " " + Encoding.UTF8.GetString(message, 5, message.Length - 5).Replace("\0", ""));
+              byte[] answer;
+              if (op == 0x60) answer = Result(id, 0x61);
+              else if (op == 0x63)
+                answer = Tlv(0x30, new byte[] { 2, 1, (byte)id }, Tlv(0x64, Text(4, "uid=alice,dc=test"),
+                  Tlv(0x30, Tlv(0x30, Text(4, "cn"), Tlv(0x31, Text(4, "Alice Liddell"))), Tlv(0x30, Text(4, "mail"), Tlv(0x31, Text(4, "alice@mail.test"))))))
+                  .Concat(Result(id, 0x65)).ToArray();
+              else break;
+              stream.Write(answer, 0, answer.Length);
+            }
+          }
+        }
+        catch (IOException)
+        {
+        }
+        catch (System.Net.Sockets.SocketException)
+        {
+        }
+      }
+
+      public void Dispose()
+      {
+        listener.Stop();
+        thread.Join(5000);
+      }
+    }
+
+    private sealed class LdapEntries : Asn1Codec.LdapListener
+    {
+      public Asn1Codec.LdapConnection2 Client;
+      public readonly System.Collections.Generic.List<string> Entries = new System.Collections.Generic.List<string>();
+      public void OnConnected(int code, string description) { }
+      public void OnConnectionStatus(string connectionEvent, int code, string description) { }
+      public void OnDisconnected(int code, string description) { }
+      public void OnError(int code, string description) { Entries.Add("error " + code + " " + description); }
+      public void OnExtendedResponse(int messageId, string dn, int resultCode, string description, string responseName, byte[] responseValue) { }
+      public void OnLog(int level, string message, string logType) { }
+      public void OnResult(int messageId, string dn, int resultCode, string description) { }
+      public void OnSearchComplete(int messageId, string dn, int resultCode, string description) { Entries.Add("done " + resultCode); }
+      public void OnSearchPage(int messageId, string dn, int resultCode, string description, bool[] cancel) { }
+      public void OnSearchResult(int messageId, string dn)
+      {
+        var text = new StringBuilder(dn);
+        for (int n = 0; n < Client.GetAttributeCount(); n++) text.Append("; " + Client.GetAttributeType(n) + "=" + Client.GetAttributeValue(n));
+        Entries.Add(text.ToString());
+      }
+      public void OnSearchResultReference(int messageId, string url) { }
+      public void OnSslServerAuthentication(byte[] certificate, string subject, string issuer, string status, bool[] accept) { }
+      public void OnSslStatus(string message) { }
+    }
+
+    [Fact]
+    public void LdapClientBindsAndSearchesAndReadsTheEntrysAttributes()
+    {
+      using (var server = new LdapServer())
+      {
+        var events = new LdapEntries();
+        using (var ldap = new Asn1Codec.LdapConnection2(events))
+        {
+          events.Client = ldap;
+          ldap.SetServerName("127.0.0.1");
+          ldap.SetServerPort(server.Port);
+          ldap.SetDn("cn=admin,dc=test");
+          ldap.SetPassword("secret");
+          ldap.Bind();
+          Assert.Equal(0, ldap.GetResultCode());
+          ldap.SetDn("dc=test");
+          ldap.Search("(uid=alice)");
+          ldap.Unbind();
+        }
+        Assert.Equal(new[] { "uid=alice,dc=test; cn=Alice Liddell; mail=alice@mail.test", "done 0" }, events.Entries.ToArray());
+        Assert.StartsWith("60 ", server.Requests[0]);
+        Assert.Contains("cn=admin,dc=test", server.Requests[0]);
+        Assert.StartsWith("63 ", server.Requests[1]);
+      }
+    }
 }
 }

@@ -37,7 +37,7 @@ namespace Asn1Codec
         /// <summary>
         /// The listener may be null. Events raised while it is null are dropped.
         /// </summary>
-        public LdapConnection2(IEventSink4 o)
+        public LdapConnection2(LdapListener o)
         {
             dataSource.Settings = null;
             dataSource.Options = null;
@@ -92,7 +92,7 @@ namespace Asn1Codec
         /// The listener can be replaced or removed (by passing null) at any time. Events that come
         /// after the change go to the new value.
         /// </summary>
-        public void SetEventSink(IEventSink4 o)
+        public void SetEventSink(LdapListener o)
         {
             dataSource.Options = o;
         }

@@ -11,6 +11,8 @@ namespace Asn1Codec
 
 		internal string S() { return GetCharset(); }
 
+		internal string Y() { return GetCharset(); }
+
 		internal void T() { Reset(); }
 
 		internal string P() { return GetValue(); }

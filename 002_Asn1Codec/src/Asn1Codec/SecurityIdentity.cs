@@ -20,7 +20,7 @@ namespace Asn1Codec
         {
         }
 
-        public SecurityIdentity(string type) : this(type, Defaults.DefaultValue, 0)
+        public SecurityIdentity(string type) : this(type, Defaults.Empty, 0)
         {
         }
 

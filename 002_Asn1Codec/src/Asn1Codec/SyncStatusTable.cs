@@ -26,7 +26,7 @@ namespace Asn1Codec
 		/// <summary>
 		/// One entry of the status table.
 		/// </summary>
-		public class SyncEntry
+		public partial class SyncEntry
 		{
 			public SqlTable Table;
 			public FlexDate LastModTime;
@@ -67,16 +67,6 @@ namespace Asn1Codec
 				internal long Length;
 
 				internal BufferState()
-				{
-				}
-			}
-			internal sealed class ConnectionOptions
-			{
-				internal LdapConnection Settings;
-
-				internal IEventSink4 Options;
-
-				internal ConnectionOptions()
 				{
 				}
 			}

@@ -7,54 +7,8 @@ namespace Asn1Codec
 	/// Metadata for one zip archive entry. Sizes, offsets and the data offset use -1 to mean not
 	/// yet known.
 	/// </summary>
-	internal sealed class ZipEntry2
+	internal sealed partial class ZipEntry2
 	{
-		[System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto)]
-		internal struct EntryHeader
-		{
-			internal int version;
-
-			internal bool hasCrc;
-
-			internal string fileName;
-
-			internal string comment;
-
-			internal string extraText;
-
-			internal int flags;
-
-			internal string passwordText;
-
-			internal string linkName;
-
-			internal int method;
-
-			internal int time;
-
-			internal BerCodec crcInfo;
-
-			internal int size;
-
-			internal BerCodec sizeInfo;
-
-			internal byte[] rawData;
-
-			internal bool isZip64Header;
-
-			internal EntryList primaryHeader;
-
-			internal EntryList localHeader;
-
-			internal EntryList centralHeader;
-
-			internal EntryList dataDescriptor;
-
-			internal bool isValid;
-
-			internal IIndexSink cryptoState;
-		}
-
 		public const int MethodStored = 0;
 
 		public const int MethodDeflated = 8;
