@@ -1101,16 +1101,18 @@ namespace MelmeTro.Tests
       using (var server = new System.Net.Sockets.UdpClient(new System.Net.IPEndPoint(System.Net.IPAddress.Loopback, 0)))
       {
         var thread = StartTimeServer(server, answer, r => request = r);
-        var time = new Asn1Codec.NistTimeClient(null, new object());
-        // The server host (clock.nist.gov unless set) and the port; UpdateDeadline asks without
-        // setting the clock.
-        time.SetRecordFile("127.0.0.1");
-        time.SetPort(((System.Net.IPEndPoint)server.Client.LocalEndPoint).Port);
-        time.UpdateDeadline();
-        thread.Join(5000);
-        Assert.Equal("time?", Encoding.ASCII.GetString(request));
-        Assert.Equal("01/01/2024 00:00:00", time.GetLastError());
-        Assert.Equal(new DateTime(2024, 1, 1, 0, 0, 0, DateTimeKind.Utc).ToLocalTime().ToString("MM/dd/yyyy HH:mm:ss"), time.GetQosFlags());
+        using (var time = new Asn1Codec.NistTimeClient2())
+        {
+          // SetHost names the time server (time.nist.gov unless set), SetRetries its port; Open
+          // asks without setting the clock.
+          time.SetHost("127.0.0.1");
+          time.SetRetries(((System.Net.IPEndPoint)server.Client.LocalEndPoint).Port);
+          time.Open();
+          thread.Join(5000);
+          Assert.Equal("time?", Encoding.ASCII.GetString(request));
+          Assert.Equal("01/01/2024 00:00:00", time.ReadServerName());
+          Assert.Equal(new DateTime(2024, 1, 1, 0, 0, 0, DateTimeKind.Utc).ToLocalTime().ToString("MM/dd/yyyy HH:mm:ss"), time.ReadLocalAddress());
+        }
       }
     }
 
@@ -1124,18 +1126,21 @@ namespace MelmeTro.Tests
       using (var server = new System.Net.Sockets.UdpClient(new System.Net.IPEndPoint(System.Net.IPAddress.Loopback, 0)))
       {
         var thread = StartTimeServer(server, answer, r => request = r);
-        var time = new Asn1Codec.NistTimeClient(null, new object());
-        time.SetProtocolMode(1);
-        Assert.Equal(123, time.GetPort());
-        time.SetRecordFile("127.0.0.1");
-        time.SetPort(((System.Net.IPEndPoint)server.Client.LocalEndPoint).Port);
-        time.QueryProperty("ReturnSecondsFraction=true");
-        time.UpdateDeadline();
-        thread.Join(5000);
-        // A client request: 48 bytes, version 3, mode 3.
-        Assert.Equal(48, request.Length);
-        Assert.Equal(27, request[0]);
-        Assert.Equal("01/01/2024 00:00:01.5000", time.GetLastError());
+        using (var time = new Asn1Codec.NistTimeClient2())
+        {
+          // Choosing SNTP moves the port to 123.
+          time.SetProtocol("sntp");
+          Assert.Equal(123, time.ReadRetries());
+          time.SetHost("127.0.0.1");
+          time.SetRetries(((System.Net.IPEndPoint)server.Client.LocalEndPoint).Port);
+          time.ReadOption("ReturnSecondsFraction=true");
+          time.Open();
+          thread.Join(5000);
+          // A client request: 48 bytes, version 3, mode 3.
+          Assert.Equal(48, request.Length);
+          Assert.Equal(27, request[0]);
+          Assert.Equal("01/01/2024 00:00:01.5000", time.ReadServerName());
+        }
       }
     }
 

@@ -7,7 +7,7 @@ namespace Asn1Codec
     /// <summary>
     /// Statement answered from the metadata cache instead of the live data source.
     /// </summary>
-    internal sealed class MetadataQuery : BaseDataStatement
+    internal sealed partial class MetadataQuery : BaseDataStatement
     {
         protected internal override IResultSet CreateResultSet()
         {
