@@ -1348,5 +1348,85 @@ namespace MelmeTro.Tests
         Assert.StartsWith("63 ", server.Requests[1]);
       }
     }
+
+    /// <summary>An HTTP server for one request on a loopback port: it keeps the request (head and body) and sends the answer given.</summary>
+    private static System.Threading.Thread StartHttpServer(System.Net.Sockets.TcpListener listener, string answer, Action<string> seen)
+    {
+      var thread = new System.Threading.Thread(() =>
+      {
+        using (var client = listener.AcceptTcpClient())
+        using (var stream = client.GetStream())
+        {
+          var request = new StringBuilder();
+          var buffer = new byte[4096];
+          int length = -1;
+          while (true)
+          {
+            int read = stream.Read(buffer, 0, buffer.Length);
+            if (read <= 0) break;
+            request.Append(Encoding.ASCII.GetString(buffer, 0, read));
+            string text = request.ToString();
+            int end = text.IndexOf("\r\n\r\n");
+            if (end < 0) continue;
+            var m = System.Text.RegularExpressions.Regex.Match(text, "Content-Length: (\\d+)");
+            length = m.Success ? int.Parse(m.Groups[1].Value) : 0;
+            if (text.Length >= end + 4 + length) break;
+          }
+          seen(request.ToString());
+          byte[] bytes = Encoding.ASCII.GetBytes(answer);
+          stream.Write(bytes, 0, bytes.Length);
+        }
+      }) { IsBackground = true };
+      thread.Start();
+      return thread;
+    }
+
+    [Fact]
+    public void HttpComponentPostsItsDataWithTheHeadersSetAndKeepsTheAnswer()
+    {
+      var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+      listener.Start();
+      string request = null;
+      var server = StartHttpServer(listener, "HTTP/1.1 200 OK\r\nContent-Length: 5\r\nSet-Cookie: sid=42; Path=/\r\n\r\nhello", r => request = r);
+      Directory.CreateDirectory(root);
+      string local = Path.Combine(root, "answer.txt");
+      using (var http = new Asn1Codec.ForwardingHandle())
+      {
+        http.SetAccept("text/plain");
+        http.SetReferer("http://referrer.test/");
+        http.SetContentType("application/x-www-form-urlencoded");
+        http.SetPostData("a=1&b=2");
+        http.SetLocalFile(local);
+        http.Post("http://127.0.0.1:" + ((System.Net.IPEndPoint)listener.LocalEndpoint).Port + "/form?x=y");
+        server.Join(5000);
+        Assert.Equal("hello", Encoding.ASCII.GetString(http.GetTransferredData()));
+        Assert.Equal("HTTP/1.1 200 OK", http.GetStatusLine());
+        Assert.Equal(1, http.GetCookieCount());
+        Assert.Equal("sid", http.GetCookieName(0));
+      }
+      listener.Stop();
+      Assert.StartsWith("POST /form?x=y HTTP/1.1\r\n", request);
+      Assert.Contains("Accept: text/plain\r\n", request);
+      Assert.Contains("Referer: http://referrer.test/\r\n", request);
+      Assert.Contains("Content-Type: application/x-www-form-urlencoded\r\nContent-Length: 7\r\n", request);
+      Assert.EndsWith("\r\n\r\na=1&b=2", request);
+      Assert.Equal("hello", File.ReadAllText(local));
+    }
+
+    [Fact]
+    public void HttpComponentReportsAnErrorStatusAsAProtocolError()
+    {
+      var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+      listener.Start();
+      var server = StartHttpServer(listener, "HTTP/1.1 404 Not Found\r\nContent-Length: 0\r\n\r\n", r => { });
+      using (var http = new Asn1Codec.ForwardingHandle())
+      {
+        var error = Assert.Throws<Asn1Codec.AgentWrapperException>(() => http.Get("http://127.0.0.1:" + ((System.Net.IPEndPoint)listener.LocalEndpoint).Port + "/missing"));
+        server.Join(5000);
+        Assert.Contains("404 Not Found", error.Message);
+        Assert.Equal("HTTP/1.1 404 Not Found", http.GetStatusLine());
+      }
+      listener.Stop();
+    }
 }
 }

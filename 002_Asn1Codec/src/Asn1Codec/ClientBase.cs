@@ -40,6 +40,15 @@ namespace Asn1Codec
 		private EntryList cookies;
 		private byte[] transferredData;
 		private MemoryStream received;
+		private string accept;
+		private string from;
+		private string ifModifiedSince;
+		private string pragma;
+		private string referer;
+		private string range;
+		private string httpVersion;
+		private string transferredHeaders;
+		private AuthSettings proxy;
 
 		public ClientBase(object owner, object listener) : base(owner, listener)
 		{
@@ -60,13 +69,22 @@ namespace Asn1Codec
 			httpMethod = "";
 			otherHeaders = "";
 			followRedirects = 0;
-			transferLimit = -1L;
+			transferLimit = 0L;
 			allowCompression = true;
 			statusLine = "";
 			responseHeaders = new EntryList();
 			cookies = new EntryList();
 			transferredData = SessionBase.EmptyBytes;
 			received = new MemoryStream();
+			accept = "";
+			from = "";
+			ifModifiedSince = "";
+			pragma = "";
+			referer = "";
+			range = "";
+			httpVersion = "1.1";
+			transferredHeaders = "";
+			proxy = new AuthSettings();
 		}
 
 		public override void ResetState()
@@ -135,7 +153,7 @@ namespace Asn1Codec
 			otherHeaders = value ?? "";
 		}
 
-		/// <summary>The most bytes of a body that are kept; -1 keeps all.</summary>
+		/// <summary>The most bytes of a body that are kept; 0 (what the components start with) keeps all.</summary>
 		public void iT(long value)
 		{
 			transferLimit = value;
@@ -144,6 +162,232 @@ namespace Asn1Codec
 		public void hZ(bool value)
 		{
 			allowCompression = value;
+		}
+
+		public bool fK()
+		{
+			return allowCompression;
+		}
+
+		/// <summary>The Accept header; empty sends */*.</summary>
+		public string fE()
+		{
+			return accept;
+		}
+
+		public void @in(string value)
+		{
+			accept = value ?? "";
+		}
+
+		public int fh()
+		{
+			return authScheme;
+		}
+
+		public string fD()
+		{
+			return contentType;
+		}
+
+		public int QJ()
+		{
+			return followRedirects;
+		}
+
+		public string fl()
+		{
+			return from;
+		}
+
+		public void iK(string value)
+		{
+			from = value ?? "";
+		}
+
+		public string Qa()
+		{
+			return httpMethod;
+		}
+
+		public string QN()
+		{
+			return httpVersion;
+		}
+
+		/// <summary>The version the request line names: "1.0" or "1.1".</summary>
+		public void iR(string value)
+		{
+			if (value != "1.0" && value != "1.1")
+			{
+				throw new OpmlException(202, "Invalid HTTP version: " + value + ".");
+			}
+			httpVersion = value;
+		}
+
+		/// <summary>True while no request runs.</summary>
+		public bool ff()
+		{
+			return currentAction == 0;
+		}
+
+		public string fY()
+		{
+			return ifModifiedSince;
+		}
+
+		public void iq(string value)
+		{
+			ifModifiedSince = value ?? "";
+		}
+
+		public string QP()
+		{
+			return otherHeaders;
+		}
+
+		public string fc()
+		{
+			return password;
+		}
+
+		public byte[] fi()
+		{
+			return postData;
+		}
+
+		public string fz()
+		{
+			return pragma;
+		}
+
+		public void ig(string value)
+		{
+			pragma = value ?? "";
+		}
+
+		/// <summary>The HTTP proxy the requests go through (a tunnel to its host and port); no host, none.</summary>
+		public AuthSettings fW()
+		{
+			return proxy;
+		}
+
+		public void hp(AuthSettings value)
+		{
+			proxy = value ?? new AuthSettings();
+		}
+
+		public void i(string value)
+		{
+			referer = value ?? "";
+		}
+
+		public string GetReferer()
+		{
+			return referer;
+		}
+
+		public string fb()
+		{
+			return range;
+		}
+
+		public void iM(string value)
+		{
+			range = value ?? "";
+		}
+
+		public long Qv()
+		{
+			return transferLimit;
+		}
+
+		/// <summary>The header lines of the last response, status line first.</summary>
+		public string QS()
+		{
+			return transferredHeaders;
+		}
+
+		public string fQ()
+		{
+			return url;
+		}
+
+		public string fm()
+		{
+			return user;
+		}
+
+		public string fU()
+		{
+			return UrlPart().Path;
+		}
+
+		public void hO(string value)
+		{
+			UriBuilder parts = UrlPart();
+			parts.Path = value ?? "";
+			url = parts.Uri.AbsoluteUri;
+		}
+
+		public int fv()
+		{
+			return UrlPart().Port;
+		}
+
+		public void hx(int value)
+		{
+			UriBuilder parts = UrlPart();
+			parts.Port = value;
+			url = parts.Uri.AbsoluteUri;
+		}
+
+		public string fN()
+		{
+			return UrlPart().Scheme;
+		}
+
+		public void hc(string value)
+		{
+			UriBuilder parts = UrlPart();
+			parts.Scheme = value ?? "";
+			url = parts.Uri.AbsoluteUri;
+		}
+
+		public string fJ()
+		{
+			return UrlPart().Host;
+		}
+
+		public void hT(string value)
+		{
+			UriBuilder parts = UrlPart();
+			parts.Host = value ?? "";
+			url = parts.Uri.AbsoluteUri;
+		}
+
+		/// <summary>The parts of the URL; an empty URL is http with no host.</summary>
+		private UriBuilder UrlPart()
+		{
+			return url.Length == 0 ? new UriBuilder("http", "") : new UriBuilder(url);
+		}
+
+		/// <summary>The value of a setting, or "" after setting it ("Name=value").</summary>
+		public string w(string setting)
+		{
+			return QueryProperty(setting);
+		}
+
+		/// <summary>The response body goes to this stream (the local stream) as well.</summary>
+		public void c(StreamAdapter stream)
+		{
+			SetLocalStream(stream);
+		}
+
+		/// <summary>The request body is read from this stream (the input stream) instead of the post data.</summary>
+		public void U(StreamAdapter stream)
+		{
+			SetInputStream(stream);
 		}
 
 		public string Qf()
@@ -189,6 +433,32 @@ namespace Asn1Codec
 		{
 			hR(target);
 			hU(2);
+		}
+
+		public void Os(string target)
+		{
+			hR(target);
+			hU(3);
+		}
+
+		public void Ot(string target)
+		{
+			hR(target);
+			hU(5);
+		}
+
+		public void OH(string target)
+		{
+			hR(target);
+			hU(6);
+		}
+
+		/// <summary>A request with the method given; it sends the post data (or upload stream) when there is any.</summary>
+		public void U(string method, string target)
+		{
+			httpMethod = method ?? "";
+			hR(target);
+			hU(postData.Length > 0 || InputStream != null || InputPath.Length > 0 ? 2 : 1);
 		}
 
 		/// <summary>Runs one request with its redirects; any action while another runs is refused.</summary>
@@ -261,11 +531,12 @@ namespace Asn1Codec
 			responseHeaders.Clear();
 			transferredData = SessionBase.EmptyBytes;
 			received.SetLength(0L);
-			byte[] body = sendBody ? postData : SessionBase.EmptyBytes;
+			byte[] body = !sendBody ? SessionBase.EmptyBytes : RequestBody();
 			byte[] head = System.Text.Encoding.ASCII.GetBytes(BuildRequest(method, uri, sendBody, body.Length));
 			// Mode 1 starts TLS as soon as the connection is up, 3 runs plain.
 			SetConnectionMode(uri.Scheme == "https" ? 1 : 3);
 			((ScriptSession)this).GetSyncRoot();
+			SetFirewallSettings(proxy.GetHostName().Length == 0 ? null : new FirewallSettings(proxy.GetHostName(), proxy.GetPassword3(), proxy.GetPassword(), 1, proxy.GetUserName()));
 			ConnectTo(uri.Host, uri.Port);
 			try
 			{
@@ -289,9 +560,14 @@ namespace Asn1Codec
 		private string BuildRequest(string method, Uri uri, bool sendBody, int bodyLength)
 		{
 			StringBuilder request = new StringBuilder();
-			request.Append(method).Append(' ').Append(uri.PathAndQuery).Append(" HTTP/1.1\r\n");
+			request.Append(method).Append(' ').Append(uri.PathAndQuery).Append(" HTTP/").Append(httpVersion).Append("\r\n");
 			request.Append("Host: ").Append(uri.IsDefaultPort ? uri.Host : uri.Host + ":" + uri.Port).Append("\r\n");
-			request.Append("Accept: */*\r\n");
+			request.Append("Accept: ").Append(accept.Length > 0 ? accept : "*/*").Append("\r\n");
+			AppendHeader(request, "From", from);
+			AppendHeader(request, "If-Modified-Since", ifModifiedSince);
+			AppendHeader(request, "Pragma", pragma);
+			AppendHeader(request, "Referer", referer);
+			AppendHeader(request, "Range", range);
 			if (allowCompression)
 			{
 				request.Append("Accept-Encoding: gzip, deflate\r\n");
@@ -329,6 +605,34 @@ namespace Asn1Codec
 				request.Append(line).Append("\r\n");
 			}
 			return request.Append("\r\n").ToString();
+		}
+
+		private static void AppendHeader(StringBuilder request, string name, string value)
+		{
+			if (value.Length > 0)
+			{
+				request.Append(name).Append(": ").Append(value).Append("\r\n");
+			}
+		}
+
+		/// <summary>The input stream's rest, the attached (input) file, or the post data.</summary>
+		private byte[] RequestBody()
+		{
+			if (InputStream != null)
+			{
+				MemoryStream all = new MemoryStream();
+				((Stream)InputStream).CopyTo(all);
+				return all.ToArray();
+			}
+			if (InputPath.Length > 0)
+			{
+				if (!File.Exists(InputPath))
+				{
+					throw new OpmlException(303, "Specified file does not exist.");
+				}
+				return File.ReadAllBytes(InputPath);
+			}
+			return postData;
 		}
 
 		/// <summary>
@@ -376,11 +680,21 @@ namespace Asn1Codec
 				content = Unchunk(content);
 			}
 			content = Decode(content, FindHeader("Content-Encoding"));
-			if (transferLimit >= 0L && content.Length > transferLimit)
+			if (transferLimit > 0L && content.Length > transferLimit)
 			{
 				content = BufferHelper.F(content, 0, (int)transferLimit);
 			}
 			transferredData = content;
+			// The body goes to the local stream or the local (output) file too, when one is set.
+			if (IsMasterThreadEnabled())
+			{
+				if (LocalStream == null)
+				{
+					OpenForWriting(0L);
+				}
+				SendRawBytes(content, SessionBase.EmptyBytes);
+				IsSslEnabled();
+			}
 			ReportTransfer(1, content.Length, 100, content);
 			OnFinished(1);
 		}
@@ -425,6 +739,7 @@ namespace Asn1Codec
 		{
 			string[] lines = head.Split(new string[] { "\r\n" }, StringSplitOptions.None);
 			statusLine = lines[0];
+			transferredHeaders = head;
 			responseHeaders.Clear();
 			string[] parts = statusLine.Split(new char[] { ' ' }, 3);
 			ReportStatus(parts[0].Replace("HTTP/", ""), StatusCode(), parts.Length > 2 ? parts[2] : "");

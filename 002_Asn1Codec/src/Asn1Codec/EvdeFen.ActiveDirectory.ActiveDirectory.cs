@@ -662,7 +662,7 @@ namespace Asn1Codec
     }
 
     public string GetReferer() {
-      return td.GetAuthHeader() as string;
+      return td.GetReferer();
     }
 
     public void SetReferer(string InValue) {
