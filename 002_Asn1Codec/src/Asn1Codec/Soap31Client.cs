@@ -19,7 +19,7 @@ namespace Asn1Codec
     }
 
     // SEQUENCE of a byte string followed by an integer
-    internal sealed class TimeRangeEncoder : AsnValue
+    internal sealed partial class TimeRangeEncoder : AsnValue
     {
         internal ByteStringField Start = new ByteStringField();
 

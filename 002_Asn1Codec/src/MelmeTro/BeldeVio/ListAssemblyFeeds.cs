@@ -36,7 +36,7 @@ namespace MelmeTro.BeldeVio {
 			infoxml = execmodel.SelectStatement.ParseBoolFlag<string>(mirorelContext.GetInput("listinfo"), '\u00BE', 138);
 
             object thisCtx = ((Asn1Codec.OperationContext)mirorelContext).GetSource();
-            connectorName = ((Asn1Codec.RequestContext)thisCtx).output.T;
+            connectorName = ((Asn1Codec.RequestContext)thisCtx).output.Connection;
 
 			foreach(string s in resources){
 				MelmeTro.includes.infoModal_rst.GetPathPart<string>(s, 38, 17);
