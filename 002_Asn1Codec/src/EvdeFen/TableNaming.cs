@@ -1,3 +1,4 @@
+using kwo170n;
 using System;
 using System.Data.Common;
 
