@@ -461,5 +461,87 @@ namespace MelmeTro.Tests
       rc4.HashUpdate();
       Assert.Equal(new byte[] { 0xBB, 0xF3, 0x16, 0xE8, 0xD9, 0x40, 0xAF, 0x0A, 0xD3 }, output.ToArray());
     }
+
+    [Fact]
+    public void ListAssemblyFeedsListsTheScriptsAnAssemblyCarriesWithTheirInfo()
+    {
+      // An assembly beside melmetro.exe with one script as a resource, made with mcs.
+      string dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "kwo-feeds-" + Guid.NewGuid().ToString("N"));
+      System.IO.Directory.CreateDirectory(dir);
+      string dll = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(Melmetro.Exe), "kwofeeds.dll");
+      try
+      {
+        System.IO.File.WriteAllText(System.IO.Path.Combine(dir, "hello.mirorel"), "<mirorel:info title=\"Hello feed\" desc=\"Says hello.\"><input name=\"who\"/></mirorel:info>\n<mirorel:push/>\n");
+        System.IO.File.WriteAllText(System.IO.Path.Combine(dir, "e.cs"), "class Empty {}");
+        var mcs = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("mcs", "-target:library -resource:hello.mirorel,hello.mirorel \"-out:" + dll + "\" e.cs") { UseShellExecute = false, WorkingDirectory = dir });
+        mcs.WaitForExit();
+        var r = Melmetro.Run("mirorelListAssemblyFeeds", "-assembly", "kwofeeds", "-@json");
+        Assert.Equal(0, r.code);
+        Assert.Contains("\"mirorel:title\":\"Hello feed\"", r.output);
+        Assert.Contains("\"mirorel:description\":\"Says hello.\"", r.output);
+        Assert.Contains("\"mirorel:url\":\"resource://kwofeeds::hello.mirorel\"", r.output);
+      }
+      finally
+      {
+        System.IO.File.Delete(dll);
+        System.IO.Directory.Delete(dir, true);
+      }
+    }
+
+    [Fact]
+    public void AuthenticateUserAcceptsTheSitesCredentialsAndRefusesOthers()
+    {
+      // The shipped site with a user among its forms credentials, served by the xsp4 stand-in.
+      string repo = AppDomain.CurrentDomain.BaseDirectory;
+      while (!System.IO.File.Exists(System.IO.Path.Combine(repo, "site", "web.config")))
+        repo = System.IO.Path.GetDirectoryName(repo.TrimEnd(System.IO.Path.DirectorySeparatorChar));
+      string dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "kwo-web-" + Guid.NewGuid().ToString("N"));
+      System.IO.Directory.CreateDirectory(System.IO.Path.Combine(dir, "bin"));
+      System.IO.File.WriteAllText(System.IO.Path.Combine(dir, "web.config"), System.IO.File.ReadAllText(System.IO.Path.Combine(repo, "site", "web.config")).Replace("<authentication mode=\"None\" />",
+        "<authentication mode=\"None\"><forms><credentials passwordFormat=\"Clear\"><user name=\"ann\" password=\"pw\" /></credentials></forms></authentication>"));
+      foreach (string file in System.IO.Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory, "*.dll"))
+        System.IO.File.Copy(file, System.IO.Path.Combine(dir, "bin", System.IO.Path.GetFileName(file)));
+      System.IO.File.Copy(Melmetro.Exe, System.IO.Path.Combine(dir, "bin", "melmetro.exe"));
+      System.IO.File.WriteAllText(System.IO.Path.Combine(dir, "auth.rsd"), "<mirorel:set attr=\"username\" value=\"[user]\"/><mirorel:set attr=\"password\" value=\"[pw]\"/>\n<mirorel:call op=\"mirorelAuthenticateUser\"/>\n<mirorel:set attr=\"ok\" value=\"yes\"/><mirorel:push/>\n");
+      string host = System.IO.Path.Combine(dir, "xsp4.exe");
+      System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("mcs", "-r:System.Web \"-out:" + host + "\" \"" + System.IO.Path.Combine(repo, "stubs", "xsp4", "xsp4.cs") + "\"") { UseShellExecute = false }).WaitForExit();
+      var free = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+      free.Start();
+      int port = ((System.Net.IPEndPoint)free.LocalEndpoint).Port;
+      free.Stop();
+      var server = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("mono", "\"" + host + "\" --address 127.0.0.1 --port " + port + " --root \"" + dir + "\"") { UseShellExecute = false, RedirectStandardOutput = true });
+      try
+      {
+        server.StandardOutput.ReadLine();
+        Func<string, (int, string)> get = query =>
+        {
+          var request = (System.Net.HttpWebRequest)System.Net.WebRequest.Create("http://127.0.0.1:" + port + "/auth.rsd?" + query + "&@json");
+          request.Timeout = 120000;
+          try
+          {
+            using (var response = (System.Net.HttpWebResponse)request.GetResponse())
+            using (var reader = new System.IO.StreamReader(response.GetResponseStream()))
+              return ((int)response.StatusCode, reader.ReadToEnd());
+          }
+          catch (System.Net.WebException e) when (e.Response != null)
+          {
+            using (var reader = new System.IO.StreamReader(e.Response.GetResponseStream()))
+              return ((int)((System.Net.HttpWebResponse)e.Response).StatusCode, reader.ReadToEnd());
+          }
+        };
+        var good = get("user=ann&pw=pw");
+        Assert.Equal(200, good.Item1);
+        Assert.Contains("\"ok\":\"yes\"", good.Item2);
+        var bad = get("user=ann&pw=wrong");
+        Assert.Equal(500, bad.Item1);
+        Assert.Contains("User credentials were not validated.", bad.Item2);
+      }
+      finally
+      {
+        if (!server.HasExited) server.Kill();
+        server.WaitForExit();
+        System.IO.Directory.Delete(dir, true);
+      }
+    }
   }
 }

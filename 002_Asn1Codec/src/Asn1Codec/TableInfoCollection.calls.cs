@@ -7,7 +7,7 @@ namespace Asn1Codec
         }
 
         internal static bool ValidateCredentials<T0, T1>(T0 user, T1 password, int key1, int key2) {
-            return System.Web.Security.Membership.ValidateUser((string)(object)user, (string)(object)password);
+            return System.Web.Security.FormsAuthentication.Authenticate((string)(object)user, (string)(object)password);
         }
     }
 }

@@ -65,7 +65,7 @@ namespace MelmeTro.BeldeVio {
             try {
                 Asn1Codec.ScriptDocument feed = new Asn1Codec.ScriptDocument((string)null);
                 feed.Parse(null, infoURL, infostring, null, null);
-                object info = feed.RootKeyWord.x();
+                object info = feed.RootKeyWord.GetInfo();
 
                 string inforesource = "resource://" + infoURL;
 
