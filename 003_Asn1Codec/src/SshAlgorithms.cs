@@ -420,7 +420,7 @@ namespace Asn1Codec
             BerCodec codec = new BerCodec();
             codec.WriteObjectId(oid);
             byte[] buffer = codec.ToBytes();
-            return ("gss-" + group + "-" + hash + "-" + PemEncodingHelper.DecodeDefault(PemEncodingHelper.RunTransform(1, buffer)));
+            return ("gss-" + group + "-" + hash + "-" + PemEncodingHelper.DecodeDefault(PemEncodingHelper.RunTransformAll(1, buffer)));
         }
         /// <summary>
         /// Splits on commas and passes the parts to the matching Negotiate method. The order of the

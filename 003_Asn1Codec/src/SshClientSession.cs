@@ -402,7 +402,7 @@ namespace Asn1Codec
 				catch (Exception ex)
 				{
 					retryCount++;
-					if (ex is OpmlException && ((OpmlException)ex).GetCode() == SessionBase.FatalErrorCode)
+					if (ex is OpmlException && ((OpmlException)ex).GetCode() == SessionBase.InterruptedErrorCode)
 					{
 						reconnectEnabled = false;
 						retryCount = 0;
@@ -441,7 +441,7 @@ namespace Asn1Codec
 				if (error != null)
 				{
 					OnErrorReported(OpmlException.GetErrorCode(error), OpmlException.GetErrorText(error));
-					ResetSessionState();
+					CloseForReconnect();
 				}
 				lock (SyncRoot)
 				{
@@ -696,7 +696,7 @@ namespace Asn1Codec
 		protected internal override void OnConnected()
 		{
 			authenticated = false;
-			ResetSessionState();
+			CloseForReconnect();
 			serverHostKey = null;
 			SetSendPayload(SessionBase.CrLfBytes);
 			SetReadEnabled(true);

@@ -365,7 +365,7 @@ namespace Asn1Codec
             this.KeyRenegotiating = false;
             this.state.isValid = true;
             this.state.isDirty = false;
-            this.f(false);
+            this.SetReuseConnection(false);
             this.SetSendBufferSize(ReadBufferSize);
             this.SetReadEnabled(false);
             this.SetTcpNoDelay(true);
@@ -986,13 +986,13 @@ namespace Asn1Codec
             {
                 while (this.state.isReady)
                 {
-                    this.PumpEvents();
+                    this.WaitUntilDeadline();
                 }
                 if (!duringKeyExchange)
                 {
                     while (!this.IsKeyExchangeComplete() || this.KeyRenegotiating)
                     {
-                        this.PumpEvents();
+                        this.WaitUntilDeadline();
                     }
                 }
                 this.state.isReady = true;
@@ -1028,7 +1028,7 @@ namespace Asn1Codec
                     total = 4 + PemEncodingHelper.RoundUpToMultiple(IdeaAlgorithm.I(length + 4, 16, 665, 'ˌ'), this.state.width) + 16;
                     padding = total - length - 16;
                     output = new byte[total];
-                    PemEncodingHelper.WriteLittleEndian(total - 4 - 16, output, 0, 4);
+                    PemEncodingHelper.WriteBigEndian(total - 4 - 16, output, 0, 4);
                     output[4] = (byte)padding;
                     if (this.compressor != null)
                     {
@@ -1046,7 +1046,7 @@ namespace Asn1Codec
                     total = PemEncodingHelper.RoundUpToMultiple(IdeaAlgorithm.I(length + 4, 16, 836, '̑'), this.state.width);
                     padding = total - length;
                     output = new byte[total + this.OutMacLength];
-                    PemEncodingHelper.WriteLittleEndian(total - 4, output, 0, 4);
+                    PemEncodingHelper.WriteBigEndian(total - 4, output, 0, 4);
                     output[4] = (byte)padding;
                     if (this.compressor != null)
                     {
@@ -1131,7 +1131,7 @@ namespace Asn1Codec
                     this.KeyExchangeInProgress = true;
                     while (this.state.isReady || this.waitingForMessage)
                     {
-                        this.PumpEvents();
+                        this.WaitUntilDeadline();
                     }
                 }
                 base.RaiseInterrupted();
@@ -1146,7 +1146,7 @@ namespace Asn1Codec
             {
                 while (this.state.processors.GetCount() == 0)
                 {
-                    this.PumpEvents();
+                    this.WaitUntilDeadline();
                     if (!this.IsConnected())
                     {
                         throw new OpmlException(ErrorNotConnected, "Encountered error while waiting for packet: remote end disconnected.");
@@ -1459,7 +1459,7 @@ namespace Asn1Codec
             {
                 while (channel.P() == 0L)
                 {
-                    this.PumpEvents();
+                    this.WaitUntilDeadline();
                     if (!this.IsConnected() || channel.QU())
                     {
                         throw new OpmlException(ErrorNotConnected, "Cannot send channel data: remote end disconnected before adjusting window.");
@@ -1592,7 +1592,7 @@ namespace Asn1Codec
             this.NextChannelIndex = 0;
             StringPair.ClearHashtable<Hashtable>(this.Channels, '\u0344', '̈');
             TableInfoCollection.ClearArrayList<ArrayList>(this.state.processors, 992, 899);
-            this.St();
+            this.GetSyncRoot();
             this.ExchangeVersions();
             this.BeginKeyExchange();
         }
@@ -1800,7 +1800,7 @@ namespace Asn1Codec
                     {
                         throw new OpmlException(ErrorNotConnected, "Other end disconnected during key negotiation.");
                     }
-                    this.PumpEvents();
+                    this.WaitUntilDeadline();
                 }
             }
         }
@@ -2205,10 +2205,10 @@ namespace Asn1Codec
                 value++;
                 if (value <= 4294967295L)
                 {
-                    PemEncodingHelper.WriteLittleEndian(value, counter, offset, 4);
+                    PemEncodingHelper.WriteBigEndian(value, counter, offset, 4);
                     return;
                 }
-                PemEncodingHelper.WriteLittleEndian(0L, counter, offset, 4);
+                PemEncodingHelper.WriteBigEndian(0L, counter, offset, 4);
             }
         }
 
