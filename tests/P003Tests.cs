@@ -219,6 +219,148 @@ namespace MelmeTro.Tests
       Assert.Throws<System.Security.Cryptography.CryptographicException>(() => reader.A(readIv, next, 0, next.Length, next, 0));
     }
 
+    /// <summary>An OpenSSH server (Debian's sshd) on a free loopback port with its own RSA host key, one authorized
+    /// RSA key ("user"; "other" is not authorized) for the user the tests run as, and password logons; ssh-rsa
+    /// signatures (SHA-1), the only RSA ones the client makes, are turned back on. Stopped on Dispose.</summary>
+    private sealed class OpenSshServer : IDisposable
+    {
+      public readonly string Dir = Path.Combine(Path.GetTempPath(), "melmetro-sshd-" + Guid.NewGuid().ToString("N"));
+      public readonly int Port = FreePort();
+      private readonly System.Diagnostics.Process process;
+
+      public OpenSshServer()
+      {
+        Directory.CreateDirectory(Dir);
+        Directory.CreateDirectory("/run/sshd");
+        foreach (string key in new[] { "host", "user", "other" })
+          using (var keygen = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("/usr/bin/ssh-keygen",
+            "-q -t rsa -b 2048 -m PEM -N \"\" -f " + Path.Combine(Dir, key)) { UseShellExecute = false }))
+            keygen.WaitForExit();
+        File.Copy(Path.Combine(Dir, "user.pub"), Path.Combine(Dir, "authorized_keys"));
+        File.WriteAllText(Path.Combine(Dir, "sshd_config"), string.Join("\n",
+          "Port " + Port, "ListenAddress 127.0.0.1", "HostKey " + Path.Combine(Dir, "host"), "PidFile " + Path.Combine(Dir, "sshd.pid"),
+          "AuthorizedKeysFile " + Path.Combine(Dir, "authorized_keys"), "StrictModes no", "PermitRootLogin yes",
+          "PasswordAuthentication yes", "KbdInteractiveAuthentication no", "UsePAM no",
+          "HostKeyAlgorithms +ssh-rsa", "PubkeyAcceptedAlgorithms +ssh-rsa", ""));
+        process = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("/usr/sbin/sshd", "-D -e -f " + Path.Combine(Dir, "sshd_config"))
+          { UseShellExecute = false, RedirectStandardError = true });
+        for (int i = 0; i < 100; i++)
+        {
+          try { using (new TcpClient("127.0.0.1", Port)) return; }
+          catch (SocketException) { System.Threading.Thread.Sleep(50); }
+        }
+        Dispose();
+        throw new Exception("sshd did not start");
+      }
+
+      public void Dispose()
+      {
+        if (!process.HasExited) process.Kill();
+        process.WaitForExit();
+        Directory.Delete(Dir, true);
+      }
+
+      /// <summary>A client session for the user the tests run as, logging on with the named key.</summary>
+      public ExecSession Session(string key)
+      {
+        var session = new ExecSession();
+        session.SetUserName(Environment.UserName);
+        session.SetTimeoutValue(20);
+        if (key != null)
+        {
+          session.SetCertificate(new Certificate(6, Path.Combine(Dir, key), "", "*"));
+          session.SetSessionMode(3);
+        }
+        return session;
+      }
+    }
+
+    /// <summary>An SSH client session that keeps what its channel writes and whether the channel closed.</summary>
+    private sealed class ExecSession : SshClientSession
+    {
+      public readonly System.Text.StringBuilder Output = new System.Text.StringBuilder();
+      public bool Closed;
+      public ExecSession() : base(null, new object()) { }
+      protected internal override void OnChannelData(ArmorStates channel, ByteBuffer data)
+      {
+        Output.Append(System.Text.Encoding.UTF8.GetString(data.ReadPrefixedBytes()));
+      }
+      // The session calls this on the channel's close message.
+      protected internal override void OnChannelEof(ArmorStates channel) { Closed = true; }
+    }
+
+    /// <summary>
+    /// The SSH client logs on to OpenSSH with an RSA key (group-exchange key agreement, the server's host key
+    /// verified against the exchange hash), opens a session channel and runs a command on it (exec): its
+    /// output comes back on the channel, which the server then closes.
+    /// </summary>
+    [Fact]
+    public void SshExecRunsCommandOnOpenSsh()
+    {
+      using (var server = new OpenSshServer())
+      {
+        ExecSession session = server.Session("user");
+        session.SetUseNone(true);
+        session.SendTerminalRequest("127.0.0.1", server.Port);
+        Assert.True(session.IsAuthenticated());
+        string channel = session.ExecuteCommand("session");
+        session.StartService(channel, "exec", "echo hello from $((6*7))");
+        for (int i = 0; i < 200 && !session.Closed; i++)
+          session.WaitBriefly();
+        Assert.True(session.Closed);
+        Assert.Equal("hello from 42\n", session.Output.ToString());
+        session.Connect();
+      }
+    }
+
+    /// <summary>A key the server does not list is refused, and the logon ends there with the methods the server offers.</summary>
+    [Fact]
+    public void SshRefusedKeyEndsLogon()
+    {
+      using (var server = new OpenSshServer())
+      {
+        ExecSession session = server.Session("other");
+        session.SetUseNone(true);
+        var error = Assert.Throws<OpmlException>(() => session.SendTerminalRequest("127.0.0.1", server.Port));
+        Assert.Equal(1032, error.GetCode());
+        Assert.StartsWith("Public key authentication failed. The following authentication methods are available for this user: publickey,password", OpmlException.GetErrorText(error));
+        Assert.False(session.IsAuthenticated());
+      }
+    }
+
+    /// <summary>A wrong password is refused by the server: the logon fails with error 1032.</summary>
+    [Fact]
+    public void SshWrongPasswordFails()
+    {
+      using (var server = new OpenSshServer())
+      {
+        ExecSession session = server.Session(null);
+        session.SetPassword("not-the-password");
+        session.SetUseNone(true);
+        var error = Assert.Throws<OpmlException>(() => session.SendTerminalRequest("127.0.0.1", server.Port));
+        Assert.Equal(1032, error.GetCode());
+        Assert.StartsWith("Password authentication failed.", OpmlException.GetErrorText(error));
+      }
+    }
+
+    /// <summary>
+    /// A server host key that is neither accepted outright nor among the accepted fingerprints is rejected
+    /// (error 1030) before any logon.
+    /// </summary>
+    [Fact]
+    public void SshRejectsHostKeyNotAccepted()
+    {
+      using (var server = new OpenSshServer())
+      {
+        ExecSession session = server.Session("user");
+        session.QueryProperty("SSHAcceptServerHostKeyFingerPrint=00:11:22:33:44:55:66:77:88:99:aa:bb:cc:dd:ee:ff");
+        var error = Assert.Throws<OpmlException>(() => session.SendTerminalRequest("127.0.0.1", server.Port));
+        Assert.Equal(1030, error.GetCode());
+        Assert.Equal("Server's host key has been rejected by user.", OpmlException.GetErrorText(error));
+        Assert.False(session.IsAuthenticated());
+      }
+    }
+
     /// <summary>Holds a ServerListener in the domain it is made in.</summary>
     public class ListenerHost : MarshalByRefObject
     {

@@ -33,22 +33,23 @@ namespace Asn1Codec
 			TextCodec2 codec = new TextCodec2(null, new object());
 			codec.SetHandleProgress(false);
 			codec.SetInputTextBytes(password);
-			codec.SetOutputBytes(data);
+			codec.SetInputBytes(data);
 			codec.SetProgressState(mode);
-			codec.Encode();
-			return codec.GetInputBytes();
+			// The codec's Decode runs the encoding (input to output), as in PemEncodingHelper.RunTransformFull.
+			codec.Decode();
+			return codec.GetOutputBytes();
 		}
 
 		/// <summary>The bytes as hex text.</summary>
 		internal static string O(byte[] data)
 		{
-			return PemEncodingHelper.DecodeAsciiText(PemEncodingHelper.RunTransform(8, data));
+			return PemEncodingHelper.DecodeAsciiText(PemEncodingHelper.RunTransformAll(8, data));
 		}
 
 		/// <summary>The bytes of hex text.</summary>
 		internal static byte[] j(string text)
 		{
-			return PemEncodingHelper.RunTransformAll(8, PemEncodingHelper.EncodeAsciiOrLatin(text));
+			return PemEncodingHelper.RunTransform(8, PemEncodingHelper.EncodeAsciiOrLatin(text));
 		}
 	}
 }

@@ -858,7 +858,9 @@ namespace Asn1Codec
 			this.LogMessage("Sending Diffie-Hellman Group key exchange initialization request.");
 			ByteBuffer packet = SshSession.CreatePacket(34);
 			packet.WriteInt32(SshSession.DefaultBufferSize);
-			packet.WriteInt32(this.preferredDhGroupBits);
+			// The exchange hash reads the size asked for from the session's GexPreferredBits.
+			GexPreferredBits = this.preferredDhGroupBits;
+			packet.WriteInt32(GexPreferredBits);
 			packet.WriteInt32(8192);
 			WritePacket(packet, true);
 		}

@@ -1211,7 +1211,7 @@ namespace Asn1Codec
                 }
                 else if (ecKey.CurveType == 2)
                 {
-                    hashName = "SHA521";
+                    hashName = "SHA512";
                 }
                 ByteBuffer signatureReader = new ByteBuffer(rawSignature);
                 ByteBuffer3 encoded = new ByteBuffer3();
@@ -1219,7 +1219,7 @@ namespace Asn1Codec
                 encoded.Append(CryptoEngine.PadToLength(signatureReader.ReadPrefixedBytes(), CryptoEngine.CurveByteLength(ecKey.CurveType)));
                 rawSignature = encoded.r();
             }
-            return CryptoHelper.VerifySignature(keyParameters, rawSignature, data, hashName);
+            return CryptoHelper.VerifyData(keyParameters, rawSignature, data, hashName);
         }
 
         private static byte[] ToUnsignedBytes(BigNumber value)
@@ -1385,7 +1385,7 @@ namespace Asn1Codec
                         }
                         else if (ecKey.CurveType == 2)
                         {
-                            hashName = "SHA521";
+                            hashName = "SHA512";
                         }
                     }
                     signature = CryptoHelper.SignData(keyParameters, data, hashName);
