@@ -361,6 +361,50 @@ namespace MelmeTro.Tests
       }
     }
 
+    /// <summary>
+    /// The self-host's SSH gateway logs on to OpenSSH with a key, asks it to listen on a port of its own
+    /// (tcpip-forward) and relays each connection the server forwards back to the self-host: a page asked for
+    /// at the SSH server's port comes from the site; after eP the server's port is closed.
+    /// </summary>
+    [Fact]
+    public void SshGatewayServesSiteOnServerPort()
+    {
+      using (var sshd = new OpenSshServer())
+      {
+        string dir = Path.Combine(sshd.Dir, "site");
+        Directory.CreateDirectory(Path.Combine(dir, "bin"));
+        File.Copy(Melmetro.Exe, Path.Combine(dir, "bin", "melmetro.exe"));
+        File.WriteAllText(Path.Combine(dir, "hello.txt"), "hello through ssh");
+        int port = FreePort();
+        int remote = FreePort();
+        GatewayClient server = new GatewayClient(null);
+        server.C(dir);
+        server.V(port);
+        server.ec();
+        try
+        {
+          server.SU("127.0.0.1");
+          server.St(sshd.Port);
+          server.SF(Environment.UserName);
+          server.Yq(3);
+          server.q(6, Path.Combine(sshd.Dir, "user"), "", "*");
+          server.i(remote);
+          server.Sq("SSHAcceptAnyServerHostKey=true");
+          server.ew();
+          var page = Get("http://127.0.0.1:" + remote + "/hello.txt");
+          Assert.True(page.status == 200, page.status + " " + page.body);
+          Assert.Equal("hello through ssh", page.body);
+          server.eP();
+          System.Threading.Thread.Sleep(200);
+          Assert.Throws<SocketException>(() => new TcpClient("127.0.0.1", remote).Close());
+        }
+        finally
+        {
+          server.ex();
+        }
+      }
+    }
+
     /// <summary>Holds a ServerListener in the domain it is made in.</summary>
     public class ListenerHost : MarshalByRefObject
     {

@@ -5,8 +5,7 @@ namespace Asn1Codec
 	/// <summary>
 	/// The listener's certificate and its SSH gateway settings (ServerListener sets them). They are kept as
 	/// settings; the gateway session itself (ServerEventForwarder on ServerEventBase, over 003
-	/// SshClientSession) is not built yet, so starting the gateway (ew) fails with an error its callers
-	/// catch and log.
+	/// SshClientSession) is started and stopped in GatewayClient.SshSession.cs.
 	/// </summary>
 	internal sealed partial class GatewayClient
 	{
