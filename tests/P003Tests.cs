@@ -362,6 +362,39 @@ namespace MelmeTro.Tests
     }
 
     /// <summary>
+    /// Lines a server sends before its version line are passed over; a version other than 2.0 (or 1.99) ends
+    /// the connect with error 1002 before any key exchange.
+    /// </summary>
+    [Fact]
+    public void SshRefusesServerOfAnotherVersion()
+    {
+      TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+      listener.Start();
+      var serve = System.Threading.Tasks.Task.Run(() =>
+      {
+        using (TcpClient client = listener.AcceptTcpClient())
+        {
+          byte[] lines = System.Text.Encoding.ASCII.GetBytes("Welcome to the test host\r\nSSH-1.5-OldServer\r\n");
+          client.GetStream().Write(lines, 0, lines.Length);
+          client.GetStream().Read(new byte[256], 0, 256);
+        }
+      });
+      try
+      {
+        ExecSession session = new ExecSession();
+        session.SetTimeoutValue(10);
+        var error = Assert.Throws<OpmlException>(() => session.SendTerminalRequest("127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port));
+        Assert.Equal(1002, error.GetCode());
+        Assert.Equal("Unrecognized remote SSH version string format: SSH-1.5-OldServer", OpmlException.GetErrorText(error));
+      }
+      finally
+      {
+        listener.Stop();
+      }
+      serve.Wait(5000);
+    }
+
+    /// <summary>
     /// The self-host's SSH gateway logs on to OpenSSH with a key, asks it to listen on a port of its own
     /// (tcpip-forward) and relays each connection the server forwards back to the self-host: a page asked for
     /// at the SSH server's port comes from the site; after eP the server's port is closed.
