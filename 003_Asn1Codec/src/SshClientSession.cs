@@ -402,7 +402,7 @@ namespace Asn1Codec
 				catch (Exception ex)
 				{
 					retryCount++;
-					if (ex is OpmlException && ((OpmlException)ex).GetCode() == SessionBase.FatalErrorCode)
+					if (ex is OpmlException && ((OpmlException)ex).GetCode() == SessionBase.InterruptedErrorCode)
 					{
 						reconnectEnabled = false;
 						retryCount = 0;
@@ -441,7 +441,7 @@ namespace Asn1Codec
 				if (error != null)
 				{
 					OnErrorReported(OpmlException.GetErrorCode(error), OpmlException.GetErrorText(error));
-					ResetSessionState();
+					CloseForReconnect();
 				}
 				lock (SyncRoot)
 				{
@@ -696,7 +696,7 @@ namespace Asn1Codec
 		protected internal override void OnConnected()
 		{
 			authenticated = false;
-			ResetSessionState();
+			CloseForReconnect();
 			serverHostKey = null;
 			SetSendPayload(SessionBase.CrLfBytes);
 			SetReadEnabled(true);
@@ -858,7 +858,9 @@ namespace Asn1Codec
 			this.LogMessage("Sending Diffie-Hellman Group key exchange initialization request.");
 			ByteBuffer packet = SshSession.CreatePacket(34);
 			packet.WriteInt32(SshSession.DefaultBufferSize);
-			packet.WriteInt32(this.preferredDhGroupBits);
+			// The exchange hash reads the size asked for from the session's GexPreferredBits.
+			GexPreferredBits = this.preferredDhGroupBits;
+			packet.WriteInt32(GexPreferredBits);
 			packet.WriteInt32(8192);
 			WritePacket(packet, true);
 		}
