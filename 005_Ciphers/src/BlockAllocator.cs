@@ -402,7 +402,7 @@ namespace Ciphers
 			int bin = SizeToBin[units - 1];
 			// Moves only a block near Head that lies no higher than its bin's first free block. A
 			// vacated block at Head raises Head instead of going to a bin.
-			if (block.Offset > Head.Offset + 16384 || block.Offset > Bins[bin].GetNext().Address)
+			if (block.Offset > Head.Offset + 16384 || !Bins[bin].HasNext() || block.Offset > Bins[bin].GetNext().Address)
 			{
 				result = block;
 			}

@@ -1,7 +1,7 @@
 using System;
 using System.Security.Cryptography;
 namespace Ciphers{
-sealed class PpmdDecoder:Inflater{
+sealed class PpmdDecoder:Asn1Codec.Inflater{
 protected internal const int StateReadHeader=0;
 protected internal const int StateStart=1;
 protected internal const int StateFinished=2;
@@ -9,6 +9,9 @@ protected internal const int MaxOrder=16;
 protected internal const int StateInitial=1;
 protected internal const int MaxAllocation=256;
 protected internal const int StateReset=14;
+internal long inputCount;
+internal PpmdModel checksum;
+/// <summary>size is the entry's uncompressed size (-1 when unknown).</summary>
 public PpmdDecoder(long memorySize){
 this.inputCount=0;
 inputCount=memorySize;
@@ -17,13 +20,13 @@ internal sealed class DataBuffer{
 internal uint[] Table;
 }
 /// <summary>
-/// Header is 16 bits. The low 4 bits hold order - 1 and the next 8 bits hold size - 1. For example,
-/// 0x0135 gives order 6 and size 20.
+/// Header is 16 bits. The low 4 bits hold order - 1, the next 8 bits hold size - 1 and the top 4
+/// bits the restoration method. For example, 0x0135 gives order 6 and size 20.
 /// </summary>
-protected internal override bool DecodeNext(){
+protected internal override bool DecodeStep(){
 try{
-if(state==StateReadHeader){
-int header=bitInput.ReadBits(MaxOrder);
+if(State==StateReadHeader){
+int header=BitInput.U(MaxOrder);
 // ReadBits consumes nothing on failure, so the header is read again on the next call.
 if(header==-1) {
 throw new CodecException(130,"Out of input.");
@@ -36,25 +39,24 @@ throw new CodecException(101,"Bad model order.");
 if(size<1||size>MaxAllocation) {
 throw new CodecException(101,"Bad allocation size.");
 }
-checksum=new PpmdModel(order,size);
-if(!this.checksum.Allocate(inputCount-2L)) {
+checksum=new PpmdModel(order,size,header>>12);
+if(!this.checksum.Allocate(inputCount)) {
 throw new CodecException(153,"Memory allocation for PPMd failed!");
 }
-state=StateStart;
+State=StateStart;
 }
-switch(state){
+switch(State){
 case StateStart:
 // A result of 1 moves to state 7, and every later call returns false.
-if(this.checksum.Decode(bitInput,outputWindow)==1){
-state=7;
+if(this.checksum.Decode(BitInput,OutputWindow)==1){
+State=7;
 return true;
 }
 return false;
-// Set by OnEndOfStream. It restarts the model, decodes once more and then finishes.
+// Set by OnEndedEarly: all input is in hand, so decoding goes on to the last symbol.
 case StateReset:this.checksum.Restart(0);
-this.checksum.Decode(bitInput,outputWindow);
-state=7;
-return true;
+State=StateStart;
+goto case StateStart;
 case 7:
 return false;
 }
@@ -69,8 +71,8 @@ throw;}
 catch(Exception){
 throw new CodecException(101,"Error decoding compressed data.");}
 }
-public override void OnEndOfStream(){
-state=StateReset;
+public override void OnEndedEarly(){
+State=StateReset;
 }
 }
 }

@@ -318,13 +318,6 @@ namespace Ciphers
             builder.WriteContext().Write(")").EndStatement();
         }
 
-        internal sealed class ElementHolder
-        {
-            internal HeapMemory child;
-            internal ElementHolder()
-            {
-            }
-        }
         void Directive.Execute(FeedContext context)
         {
             WriteTo(context);
