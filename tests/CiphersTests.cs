@@ -8,7 +8,7 @@ namespace MelmeTro.Tests
 {
   /// <summary>Jobs of the Ciphers part that the build reaches: the [item.attr] formatter; the config setting parser; the item readers of mirorelReadItem; the
   /// _cookies item of a web request; the S3 and Azure file services; the template and script panels; the block ciphers the 005 transforms
-  /// repeat, as the built provider makes them by name.</summary>
+  /// repeat, as the built provider makes them by name; the PPMd decoder of zip method 98.</summary>
   public class CiphersTests
   {
     [Theory]
@@ -386,6 +386,67 @@ namespace MelmeTro.Tests
       {
         File.Delete(file);
       }
+    }
+    // fox.zip, made by p7zip 16.02 (`7z a -m0=PPMd fox.zip fox.txt`): one entry, method 98 (PPMd variant I: order 8, 1 MB), 805 bytes.
+    private const string PpmdZip =
+        "UEsDBD8AAABiALQUjl0fKUIkJQMAAL5SAAAHAAAAZm94LnR4dAcAa/txnEwkqU/EY6KDRIPagCb2C2vgTrVHQ1180cgDfbDL2tD+"
+      + "S2Az+5lnhyzUeBLfey/iQxCXuhv5gwCugPJ9s5iPO0IWEsp5U6SVZjB2ZKPZkTQA8A2bQFiz6mRbU6O86vn64tVuRTWwq7N5Cbtb"
+      + "h56tThZRMFrv7ptHoDwuQthUT/TKroLv1AJMIC32ojBiIq1552+NZtggfroccHSHiO66azLh5SQJhRZvt8gxbV3aD5egriRQRs+H"
+      + "AYHWw/O+y3+88ckspB32udne+aQEYv0FNFMip/6O/0Sky5McAN3DpsS8bLhKM9RupRqoyIqY6UwTwxdMX5qe/INzZazkMBtOMlD7"
+      + "xxZY8+irUXMLnbrljfeblWMeeGbcwq6XWGIs+W+JMuwJgCcSOQ5opimGjGPunddhm15/lY+tERO2nYW2XUFUAoqnLOtRAO8wge6w"
+      + "0z+HffvTRisTjLXSRGwfX41wEQiujLstRY6O6s0l76z7Pnn5y16QaAFkUbpAk61HK5IREyXk9eKF6p1EPfutSs/o/r61HpiJGuzz"
+      + "GEQJRUBtjDDFggFg1V/I+z/VduZD27YtJ6b24DXzCzDRLW9eYtNgPTU1fyqb6wrrhtOeA7ELPNusD1HBC1+hTmR+RF0y2l7Slxdd"
+      + "VBK712HKtvhepQpCPk14nbj1eN9blz3LmUonLW6fjTcdV4rqLDG5h+vxQ7ZM/Sr85eVIrJ0PWiIkfwynW4Bq/NYqtsdtZexjOSIk"
+      + "VoJnkDNWrWFrCXxdkSR7cAXvGyptgxHDv0+TnzwTPNV8re9vfmwgKKYFZX7pvAvJwdrLb9YNWIfgcpjswZm0BDPVuIWAxgsuVnaV"
+      + "tvUnPZmZ8OZBrIKEiS+g7DUW4LrkR1+3muwn+1BJSP/575h6u6USkeiaYUwyrIUs8yfPmoNjplZwDjYIEklZaaBDYFRrqvMlSn5v"
+      + "s43YsoLTOhSkiplx7w7d9hn3Y7hCqnzdxyWZ0C2KWOsdTPw4vmqUkn/WDnQPAeWYHGIjIQje4rXA9s1cYCC958RQnqytjcdtJW2G"
+      + "EfEV1d3UZkQ4vmCBNrae+ABQSwECPwM/AAAAYgC0FI5dHylCJCUDAAC+UgAABwAkAAAAAAAAACCApIEAAAAAZm94LnR4dAoAIAAA"
+      + "AAAAAQAYAOaF8BV0i90BAAAAAAAAAAAAAAAAAAAAAFBLBQYAAAAAAQABAFkAAABKAwAAAAA=";
+
+    private static string FoxText()
+    {
+      var text = new System.Text.StringBuilder();
+      for (int i = 0; i < 400; i++)
+      {
+        text.Append("line " + i + ": the quick brown fox jumps over " + (i * 7 % 13) + " lazy dogs\n");
+      }
+      return text.ToString();
+    }
+
+    /// <summary>The entry's data stream as the zip component builds it for method 98: its compressed bytes through InflaterStream
+    /// over the PPMd decoder, which stops at the entry's size; InflaterStream checks the CRC on Close.</summary>
+    private static Asn1Codec.InflaterStream PpmdEntryStream(byte[] zip, int packed)
+    {
+      int start = 30 + System.BitConverter.ToUInt16(zip, 26) + System.BitConverter.ToUInt16(zip, 28);
+      return new Asn1Codec.InflaterStream(new Asn1Codec.ByteArrayStream(zip, start, packed),
+        new Ciphers.PpmdDecoder(System.BitConverter.ToUInt32(zip, 22)), 4096, System.BitConverter.ToInt32(zip, 14), true);
+    }
+
+    [Fact]
+    public void AZipEntryThat7zCompressedWithPpmdDecodesToItsTextAndCrc()
+    {
+      byte[] zip = System.Convert.FromBase64String(PpmdZip);
+      Assert.Equal(98, System.BitConverter.ToUInt16(zip, 8));
+      var entry = PpmdEntryStream(zip, System.BitConverter.ToInt32(zip, 18));
+      var text = new MemoryStream();
+      byte[] buffer = new byte[1000];
+      int n;
+      while ((n = entry.Read(buffer, 0, buffer.Length)) > 0)
+      {
+        text.Write(buffer, 0, n);
+      }
+      entry.Close();
+      Assert.Equal(FoxText(), System.Text.Encoding.ASCII.GetString(text.ToArray()));
+    }
+
+    [Fact]
+    public void APpmdEntryCutShortIsAnErrorNotALoop()
+    {
+      byte[] zip = System.Convert.FromBase64String(PpmdZip);
+      var entry = PpmdEntryStream(zip, System.BitConverter.ToInt32(zip, 18) - 40);
+      byte[] buffer = new byte[1000];
+      var error = Assert.Throws<Ciphers.CodecException>(() => { while (entry.Read(buffer, 0, buffer.Length) > 0) { } });
+      Assert.Equal("PPMd stream ends early.", error.Message);
     }
   }
 }

@@ -1107,7 +1107,8 @@ namespace Ciphers
 			case 12:
 				return new AssemblyFileLoader(input, new FeedInflater(), 4096, crc, verify);
 			case 98:
-				return new CompressionInputStream(input, new PpmdDecoder(entry.GetCrc32()), 4096, crc, verify);
+				// The PPMd decoder stops at the entry's size; the reader keeps it under SetCompressedSize.
+				return new CompressionInputStream(input, new PpmdDecoder(entry.GetCompressedSize()), 4096, crc, verify);
 			default:
 				throw new CodecException(199, "Unsupported compression method");
 			}

@@ -1146,7 +1146,8 @@ namespace Asn1Codec
                     result = new InflaterStream(input as StreamAdapter, new LargeWindowInflater(), 4096, (int)(((ZipEntry) entry).GetLocalHeaderOffset() & unchecked((long) 0xffffffff)), verifyCrc);
                     break;
                 case 98:
-                    result = new InflaterStream(input as StreamAdapter, new XTb(((long) (entry as ZipEntry).GetUncompressedSize())), 4096, (int)(((ZipEntry) entry).GetLocalHeaderOffset() & unchecked((long) 0xffffffff)), verifyCrc);
+                    // The PPMd decoder stops at the entry's size; the reader keeps it under SetCompressedSize.
+                    result = new InflaterStream(input as StreamAdapter, new Ciphers.PpmdDecoder((entry as ZipEntry).GetCompressedSize()), 4096, (int)(((ZipEntry) entry).GetLocalHeaderOffset() & unchecked((long) 0xffffffff)), verifyCrc);
                     break;
                 case 12:
                     result = new IStreamFinalizer(input as StreamAdapter, new XTk(), 4096, (int)(((ZipEntry) entry).GetLocalHeaderOffset() & unchecked((long) 0xffffffff)), verifyCrc);
