@@ -15,7 +15,7 @@ namespace Ciphers
 		internal ObjectList B;
 
 		// the table header indexes refer to
-		internal HeaderTable brl;
+		internal Asn1Codec.StaticHeaderTable brl;
 
 
 
