@@ -178,6 +178,10 @@ namespace Ciphers
 			{
 				Append(b);
 			}
+			if (outputLeft == 0)
+			{
+				return 1;
+			}
 			if (!coderReady)
 			{
 				if (inputEnd - inputStart < 4 && !inputComplete)
