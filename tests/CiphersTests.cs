@@ -8,7 +8,7 @@ namespace MelmeTro.Tests
 {
   /// <summary>Jobs of the Ciphers part that the build reaches: the [item.attr] formatter; the config setting parser; the item readers of mirorelReadItem; the
   /// _cookies item of a web request; the S3 and Azure file services; the template and script panels; the block ciphers the 005 transforms
-  /// repeat, as the built provider makes them by name; the PPMd decoder of zip method 98.</summary>
+  /// repeat, as the built provider makes them by name; the PPMd decoder and encoder of zip method 98.</summary>
   public class CiphersTests
   {
     [Theory]
@@ -437,6 +437,30 @@ namespace MelmeTro.Tests
       }
       entry.Close();
       Assert.Equal(FoxText(), System.Text.Encoding.ASCII.GetString(text.ToArray()));
+    }
+
+    [Fact]
+    public void ThePpmdEncoderOfTheZipWriterMakesTheBytes7zMakes()
+    {
+      byte[] zip = System.Convert.FromBase64String(PpmdZip);
+      int start = 30 + System.BitConverter.ToUInt16(zip, 26) + System.BitConverter.ToUInt16(zip, 28);
+      byte[] text = System.Text.Encoding.ASCII.GetBytes(FoxText());
+      var encoder = new Asn1Codec.PpmdEncoder2(8, 1);
+      encoder.SetInput(text);
+      var packed = new MemoryStream();
+      byte[] buffer = new byte[1000];
+      while (!encoder.IsAtBlockEnd())
+      {
+        packed.Write(buffer, 0, encoder.ProcessBlock(buffer, 0, buffer.Length));
+      }
+      encoder.MarkDecoding();
+      while (!encoder.IsAtFinalState())
+      {
+        packed.Write(buffer, 0, encoder.ProcessBlock(buffer, 0, buffer.Length));
+      }
+      byte[] expected = new byte[System.BitConverter.ToInt32(zip, 18)];
+      System.Array.Copy(zip, start, expected, 0, expected.Length);
+      Assert.Equal(expected, packed.ToArray());
     }
 
     [Fact]

@@ -3,11 +3,11 @@ using System;
 namespace Ciphers
 {
 	/// <summary>
-	/// The PPMd variant I (revision 1) model of zip method 98 and its range decoder. Contexts (12
+	/// The PPMd variant I (revision 1) model of zip method 98 and its range coder. Contexts (12
 	/// bytes: symbol count - 1, flags, frequency sum, states, suffix) and states (6 bytes: symbol,
 	/// frequency, successor) live in a HeapMemory handed out by BlockAllocator; the text area holds
-	/// the symbols seen, below the units. PpmdDecoder drives it: Allocate once the header is read,
-	/// then Decode for each batch of input.
+	/// the symbols seen, below the units. PpmdDecoder drives it (Allocate once the header is read,
+	/// then Decode for each batch of input), PpmdEncoder2 likewise (AllocateMemory, then Encode).
 	/// </summary>
 	internal sealed partial class PpmdModel
 	{
@@ -60,6 +60,7 @@ namespace Ciphers
 		private int inputEnd;
 		private bool inputComplete;
 		private long outputLeft;
+		private bool encoderReady;
 
 		/// <summary>Secondary escape estimation: one adaptive escape frequency.</summary>
 		internal sealed class SeeContext
@@ -82,6 +83,24 @@ namespace Ciphers
 					Summ = (ushort)(Summ << 1);
 					Count = 3 << Shift++;
 				}
+			}
+		}
+
+		/// <summary>
+		/// What one encoding step codes: the input the codec holds, or, with no codec, the end of the
+		/// stream.
+		/// </summary>
+		internal sealed class PpmdContext
+		{
+			internal readonly Asn1Codec.CodecBase2 Codec;
+
+			public PpmdContext()
+			{
+			}
+
+			public PpmdContext(Asn1Codec.CodecBase2 codec)
+			{
+				Codec = codec;
 			}
 		}
 
@@ -156,6 +175,49 @@ namespace Ciphers
 			outputLeft = length;
 			RestartModel();
 			return true;
+		}
+
+		/// <summary>Takes the model memory and starts the model for encoding.</summary>
+		public bool AllocateMemory(long reserved)
+		{
+			if (!allocator.TryGrow(memoryMegabytes))
+			{
+				return false;
+			}
+			heap = allocator.Store;
+			RestartModel();
+			return true;
+		}
+
+		/// <summary>
+		/// Codes the input the context's codec holds into coder; with no codec it ends the stream
+		/// (the end mark, an escape out of the order -1 context, then the four bytes that close the
+		/// range coder, as 7-Zip writes it) and gives 1.
+		/// </summary>
+		public int Encode(PpmdContext context, Asn1Codec.BitWriter2 coder)
+		{
+			if (!encoderReady)
+			{
+				low = 0;
+				range = 0xFFFFFFFF;
+				encoderReady = true;
+			}
+			if (context.Codec == null)
+			{
+				EncodeSymbol(-1, coder);
+				for (int i = 0; i < 4; i++, low <<= 8)
+				{
+					coder.WriteBits((int)(low >> 24), 8);
+				}
+				encoderReady = false;
+				return 1;
+			}
+			Asn1Codec.CodecBase2 codec = context.Codec;
+			while (codec.inputPosition < codec.inputEnd)
+			{
+				EncodeSymbol(codec.input[codec.inputPosition++] & 0xFF, coder);
+			}
+			return 0;
 		}
 
 		/// <summary>
@@ -1056,6 +1118,142 @@ namespace Ciphers
 		{
 			range = (0 - low) & (RangeBottom - 1);
 			return true;
+		}
+
+		private void EncodeRange(uint start, uint size, uint total, Asn1Codec.BitWriter2 coder)
+		{
+			low += start * (range /= total);
+			range *= size;
+			NormalizeEncoder(coder);
+		}
+
+		private void NormalizeEncoder(Asn1Codec.BitWriter2 coder)
+		{
+			while ((low ^ (low + range)) < RangeTop || (range < RangeBottom && SetRangeToBottom()))
+			{
+				coder.WriteBits((int)(low >> 24), 8);
+				range <<= 8;
+				low <<= 8;
+			}
+		}
+
+		private void EncodeSymbol(int symbol, Asn1Codec.BitWriter2 coder)
+		{
+			int ns = NumStats(minContext);
+			if (ns != 0)
+			{
+				int s = Stats(minContext);
+				uint summ = (uint)SummFreq(minContext);
+				if (Symbol(s) == symbol)
+				{
+					EncodeRange(0, (uint)Freq(s), summ, coder);
+					foundState = s;
+					Update1First();
+					return;
+				}
+				prevSuccess = 0;
+				uint sum = (uint)Freq(s);
+				int i = ns;
+				do
+				{
+					s += 6;
+					if (Symbol(s) == symbol)
+					{
+						EncodeRange(sum, (uint)Freq(s), summ, coder);
+						foundState = s;
+						Update1();
+						return;
+					}
+					sum += (uint)Freq(s);
+				}
+				while (--i != 0);
+				Array.Clear(masked, 0, 256);
+				masked[Symbol(s)] = true;
+				i = ns;
+				do
+				{
+					s -= 6;
+					masked[Symbol(s)] = true;
+				}
+				while (--i != 0);
+				EncodeRange(sum, summ - sum, summ, coder);
+			}
+			else
+			{
+				int one = OneState(minContext);
+				int row = ns2Index[Freq(one) - 1];
+				int column = ns2BinIndex[NumStats(Suffix(minContext))] + prevSuccess + Flags(minContext) + ((runLength >> 26) & 0x20);
+				uint prob = binarySummary[row, column];
+				if (Symbol(one) == symbol)
+				{
+					range = (range >> 14) * prob;
+					NormalizeEncoder(coder);
+					binarySummary[row, column] = (ushort)(prob + (1 << 7) - ((prob + 32) >> 7));
+					foundState = one;
+					UpdateBinary();
+					return;
+				}
+				low += prob * (range >>= 14);
+				range *= BinScale - prob;
+				NormalizeEncoder(coder);
+				prob = (uint)(prob - ((prob + 32) >> 7));
+				binarySummary[row, column] = (ushort)prob;
+				initialEscape = ExpEscape[prob >> 10];
+				Array.Clear(masked, 0, 256);
+				masked[Symbol(one)] = true;
+				prevSuccess = 0;
+			}
+			while (true)
+			{
+				int numMasked = NumStats(minContext);
+				do
+				{
+					orderFall++;
+					if (Suffix(minContext) == 0)
+					{
+						return;
+					}
+					minContext = Suffix(minContext);
+				}
+				while (NumStats(minContext) == numMasked);
+				uint escFreq;
+				SeeContext escape = MakeEscFreq(numMasked, out escFreq);
+				int s = Stats(minContext);
+				uint sum = 0;
+				int i = NumStats(minContext) + 1;
+				do
+				{
+					int current = Symbol(s);
+					if (current == symbol)
+					{
+						uint lowCount = sum;
+						int s1 = s;
+						do
+						{
+							if (!masked[Symbol(s)])
+							{
+								sum += (uint)Freq(s);
+							}
+							s += 6;
+						}
+						while (--i != 0);
+						EncodeRange(lowCount, (uint)Freq(s1), sum + escFreq, coder);
+						escape.Update();
+						foundState = s1;
+						Update2();
+						return;
+					}
+					if (!masked[current])
+					{
+						sum += (uint)Freq(s);
+					}
+					masked[current] = true;
+					s += 6;
+				}
+				while (--i != 0);
+				EncodeRange(sum, escFreq, sum + escFreq, coder);
+				escape.Summ = (ushort)(escape.Summ + sum + escFreq);
+			}
 		}
 
 		/// <summary>One symbol (0..255); -1 for the end mark, -2 for data the model can't hold.</summary>

@@ -5,8 +5,8 @@ namespace Asn1Codec {
 	/// Encodes input with a PPMd model and writes the result through the bit writer.
 	/// </summary>
 	internal  sealed class PpmdEncoder2 : CodecBase2 {
-		private TagInfo model = null;
-		private EntryInfo.DotState settings = new EntryInfo.DotState();
+		private Ciphers.PpmdModel model = null;
+		private JZ.DotState settings = new JZ.DotState();
 
 		   /// <summary>
 		   /// Creates an encoder with the given model settings.
@@ -61,14 +61,14 @@ namespace Asn1Codec {
 					}
 					if (this.model == null)
 					{
-						this.model = new TagInfo(settings.K, settings.m);
-						if (!model.h(0))
+						this.model = new Ciphers.PpmdModel(settings.K, settings.m);
+						if (!model.AllocateMemory(0))
 						{
 							throw new OpmlException(153, "Memory allocation for PPMd failed!");
 						}
 					}
-					context = new TagInfo.gR();
-					this.model.J((TagInfo.gR) context, bits);
+					context = new Ciphers.PpmdModel.PpmdContext();
+					this.model.Encode((Ciphers.PpmdModel.PpmdContext) context, bits);
 					copied = ReadRange(buffer, offset, count);
 					state = 2;
 					this.settings.H = false;
@@ -81,8 +81,8 @@ namespace Asn1Codec {
 						header = CodecBase2.MaxUShort & (settings.K - 1 | (settings.m - 1 << 4));
 						bits.WriteBits(header & 0xff, 8);
 						bits.WriteBits((header >> 8) & 0xff, 8);
-						this.model = new TagInfo(settings.K, settings.m);
-						if (!model.h(0))
+						this.model = new Ciphers.PpmdModel(settings.K, settings.m);
+						if (!model.AllocateMemory(0))
 						{
 							throw new OpmlException(153, "Memory allocation for PPMd failed!");
 						}
@@ -90,8 +90,8 @@ namespace Asn1Codec {
 					}
 					// Setting this flag stops a later finish call from writing a second header.
 					this.settings.H = true;
-					context = new TagInfo.gR((CodecBase2) this);
-					status = this.model.J((TagInfo.gR) context, bits);
+					context = new Ciphers.PpmdModel.PpmdContext((CodecBase2) this);
+					status = this.model.Encode((Ciphers.PpmdModel.PpmdContext) context, bits);
 					copied = ReadRange(buffer, offset, count);
 					// A status of 1 from the model marks the stream as done, so later calls fall
 					// through to the default branch and return 0.
