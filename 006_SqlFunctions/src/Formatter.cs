@@ -162,7 +162,7 @@ namespace System.Data.CData.MySQL {
     ToolboxItem("System.Data.CData.MySQL.MySQLDataAdapterToolboxItem, System.Data.CData.MySQL.Designer, Version=17.0.0.0, Culture=neutral, PublicKeyToken=cdc168f89cffe9cf"),
     Designer("System.Data.CData.MySQL.MySQLDataAdapterDesigner, System.Data.CData.MySQL.Designer, Version=17.0.0.0, Culture=neutral, PublicKeyToken=cdc168f89cffe9cf")
     ]
-    public class MySQLDataAdapter : SqlFunctions.BatchingDataAdapter, IDbDataAdapter {
+    public class MySQLDataAdapter : global::EvdeFen.ADO.ADODataAdapterImpl, IDbDataAdapter {
         private MySQLCommand selectCommand;
         private MySQLCommand insertCommand;
         private MySQLCommand updateCommand;
@@ -267,7 +267,7 @@ namespace System.Data.CData.MySQL {
             }
         }
 
-        protected override SqlFunctions.AdoConnection GetConnection() {
+        protected override global::EvdeFen.ADO.ADOConnectionImpl GetConnection() {
             if (this.selectCommand != null && this.selectCommand.Connection != null) {
                 return this.selectCommand.Connection;
             }
@@ -304,7 +304,7 @@ namespace System.Data.CData.MySQL {
         }
     }
 
-    public class MySQLDataReader : SqlFunctions.ResultSetDataReader {
+    public class MySQLDataReader : global::EvdeFen.ADO.ADODataReaderImpl {
         internal MySQLDataReader(global::EvdeFen.Sql.IResultSet results, string schemaTableName) : base(results, schemaTableName) {
         }
 
@@ -313,8 +313,8 @@ namespace System.Data.CData.MySQL {
         }
 
         public event EventHandler Closed {
-            add { closeHandler += value; }
-            remove { closeHandler -= value; }
+            add { closing += value; }
+            remove { closing -= value; }
         }
 
         public override object this[int ordinal] {
@@ -448,11 +448,11 @@ namespace System.Data.CData.MySQL {
         }
 
         public new TimeSpan GetTimeSpan(int ordinal) {
-            return GetTimeSpan2(ordinal);
+            return base.GetTimeSpan(ordinal);
         }
 
         public new TimeSpan GetTimeSpan(string name) {
-            return GetTimeSpan2(GetOrdinal(name));
+            return base.GetTimeSpan(GetOrdinal(name));
         }
 
         public override decimal GetDecimal(int ordinal) {

@@ -4,9 +4,9 @@ namespace SqlFunctions
 	/// Rewrites a SEARCH(...) condition as MATCH(...) with the connection's FullTextSearchMode
 	/// appended as a trailing string argument; everything else goes to the base rewriter.
 	/// </summary>
-	internal sealed class FullTextSearchRewriter : DateLiteralRewriter
+	internal sealed class FullTextSearchRewriter : global::Asn1Codec.DateLiteralModifier
 	{
-		protected internal override EvdeFen.Sql.SqlConditionNode RewriteDateCriteria(EvdeFen.Sql.SqlCriteria criteria)
+		protected internal override EvdeFen.Sql.SqlConditionNode RewriteDateLiteralCriteria(EvdeFen.Sql.SqlCriteria criteria)
 		{
 			if (criteria.GetLeft() is EvdeFen.Sql.SqlFormulaColumn)
 			{
@@ -20,7 +20,7 @@ namespace SqlFunctions
 					{
 						// A missing property becomes an empty mode string, so MATCH always gets
 						// one extra argument.
-						string mode = Utilities.ValueOrDefault(this.Connection.GetConnectionProperty("FullTextSearchMode"), "");
+						string mode = Utilities.ValueOrDefault(this.DataContext.GetConnectionProperty("FullTextSearchMode"), "");
 						EvdeFen.Sql.SqlCollection<EvdeFen.Sql.SqlExpression> arguments = new EvdeFen.Sql.SqlCollection<EvdeFen.Sql.SqlExpression>();
 						arguments.AddAll(parameters);
 						arguments.Add(new EvdeFen.Sql.SqlValueExpression(new EvdeFen.Sql.SqlValue(EvdeFen.Sql.SqlValueType.STRING, mode)));
@@ -32,7 +32,7 @@ namespace SqlFunctions
 					}
 				}
 			}
-			return base.RewriteDateCriteria(criteria);
+			return base.RewriteDateLiteralCriteria(criteria);
 		}
 	}
 }

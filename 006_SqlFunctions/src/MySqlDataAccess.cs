@@ -6,7 +6,7 @@ using System.Windows.Forms;
 
 namespace SqlFunctions {
     internal class MySqlDataAccess : ada.IDataAccess, ada.IDataNode, ada.IBatchOperationMgr {
-        private CacheDataConnection m_default_EvdeFen_Sql_IDataConnection;
+        private global::Asn1Codec.ApiServerConnectionBase m_default_EvdeFen_Sql_IDataConnection;
         private ServerConnection m_conn;
         private ada.DbOption m_dbOption;
         private List<BatchExecution> _stmtBundle;
@@ -65,11 +65,11 @@ namespace SqlFunctions {
 
 
         /// <summary>
-        /// The cast throws if the connection is not a CacheDataConnection. make_connection later
+        /// The cast throws if the connection is not an ApiServerConnectionBase. make_connection later
         /// reads its properties.
         /// </summary>
         public void SetConnection(ada.IDataConnection connection) {
-            m_default_EvdeFen_Sql_IDataConnection = (CacheDataConnection)connection;
+            m_default_EvdeFen_Sql_IDataConnection = (global::Asn1Codec.ApiServerConnectionBase)connection;
         }
 
 
@@ -853,13 +853,13 @@ namespace SqlFunctions {
 
                 if (ameta != null) {
 
-                    ColumnInfoCollection insert = null;
+                    global::Asn1Codec.ColumnInfoCollection insert = null;
                     Asn1Codec.TypedHashtable<string, Asn1Codec.TypedList<ada.ColumnInfo>> tableSchema = query.GetPreparedSchema();
 
                     if (tableSchema != null && query.GetQuery().GetInsert() != null) {
                         string table = query.GetQuery().GetInsert().GetTableName().ToLower();
                         Asn1Codec.TypedList<ada.ColumnInfo> tableColumns = tableSchema.Get2(table);
-                        insert = new ColumnInfoCollection(tableColumns.ToArray());
+                        insert = new global::Asn1Codec.ColumnInfoCollection(tableColumns.ToArray());
                     }
 
                     return GetStatementResult(ameta.GetResultIndex(), insert, parameters);
@@ -911,10 +911,10 @@ namespace SqlFunctions {
                         if (ex.GetInsertId() != null) {
                             autoinc = ex.GetInsertId().ToString();
                         }
-                        ColumnInfoCollection insert = null;
+                        global::Asn1Codec.ColumnInfoCollection insert = null;
                         if (query.GetQuery().GetInsert() != null) {
                             ada.SqlTable insertSqlObject = query.GetQuery().GetInsert().GetTable();
-                            insert = m_default_EvdeFen_Sql_IDataConnection.GetColumnSet(insertSqlObject.GetCatalog(), insertSqlObject.GetSchema(), insertSqlObject.GetName());
+                            insert = m_default_EvdeFen_Sql_IDataConnection.FindColumns(insertSqlObject.GetCatalog(), insertSqlObject.GetSchema(), insertSqlObject.GetName());
                         }
                         return new StaticResultSet(numRows, insert, autoinc);
                     } else if (stype == ada.StatementType.UPDATE || stype == ada.StatementType.DELETE) {
@@ -1136,7 +1136,7 @@ namespace SqlFunctions {
         //===============================================================
         // functions for ada.IDataAccess
 
-        private CacheDataConnection GetConnection() {
+        private global::Asn1Codec.ApiServerConnectionBase GetConnection() {
             return m_default_EvdeFen_Sql_IDataConnection;
         }
 
@@ -1170,7 +1170,7 @@ namespace SqlFunctions {
             return value.Replace("\\", "\\\\").Replace("'", "''");
         }
 
-        private ada.IResultSet GetStatementResult(int cf_native, ColumnInfoCollection insert, ada.QueryParameterCollection parameters) {
+        private ada.IResultSet GetStatementResult(int cf_native, global::Asn1Codec.ColumnInfoCollection insert, ada.QueryParameterCollection parameters) {
             CharsetMap settings = m_conn.GetCapabilities();
             NetworkConnection network = settings.GetConnection();
 
@@ -1319,7 +1319,7 @@ namespace SqlFunctions {
         /// option.
         /// </summary>
         private static ServerConnection make_connection(MySqlDataAccess dest) {
-            CacheDataConnection conn = dest.GetConnection();
+            global::Asn1Codec.ApiServerConnectionBase conn = dest.GetConnection();
 
             string server = conn.GetConnectionProperty("server");
 
@@ -1330,7 +1330,7 @@ namespace SqlFunctions {
                 server = "127.0.0.1";
             }
 
-            int port = conn.GetIntProperty("port", 3306);
+            int port = conn.GetConnectionInt("port", 3306);
 
             string database = conn.GetConnectionProperty("database");
             string username = conn.GetConnectionProperty("user");

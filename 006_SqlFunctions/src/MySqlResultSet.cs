@@ -12,7 +12,7 @@ namespace SqlFunctions
 	internal class MySqlResultSet : IResultSet, IMultipleResultSet, ICounter
 	{
 		private bool moreResults;
-		private ValueConverter2 converter;
+		private global::Asn1Codec.SqlValueConverter converter;
 		private CharsetMap charsetMap;
 		private PacketQueue packetQueue;
 		private int state;
@@ -29,7 +29,7 @@ namespace SqlFunctions
 		private bool rowAvailable;
 		private bool nullForZeroDates;
 
-		public MySqlResultSet(MySqlCommand connection, ValueConverter2 convert)
+		public MySqlResultSet(MySqlCommand connection, global::Asn1Codec.SqlValueConverter convert)
 		{
 			Reset(null, null);
 			this.command = connection;

@@ -11,9 +11,9 @@ namespace SqlFunctions
 	{
 		private ParameterBuffer outputRow;
 
-		private ParameterInfoList parameters;
+		private global::Asn1Codec.IParameterRows parameters;
 
-		public MySqlStoredProcResultSet(MySqlCommand connection, ValueConverter2 convert) : base(connection, convert)
+		public MySqlStoredProcResultSet(MySqlCommand connection, global::Asn1Codec.SqlValueConverter convert) : base(connection, convert)
 		{
 		}
 
@@ -71,7 +71,7 @@ namespace SqlFunctions
 		private void LoadParameters()
 		{
 			if (parameters == null) {
-				parameters = new ParameterInfoList();
+				parameters = new global::Asn1Codec.IParameterRows();
 
 				try {
 					EvdeFen.Sql.ColumnInfo[] metadata = GetMetadata();

@@ -24,7 +24,7 @@ namespace SqlFunctions
         private TypedList<ProcedureCacheEntry> procedureCache;
         private int serverCollation;
         private ConnectionLogger logger;
-        private ValueConverter2 converter;
+        private global::Asn1Codec.SqlValueConverter converter;
         private SqlBuilder2 server = new SqlBuilder2();
         private SqlBuilder2 database = new SqlBuilder2();
         private SqlBuilder2 user = new SqlBuilder2();
@@ -36,17 +36,17 @@ namespace SqlFunctions
 
 
         /// <summary>
-        /// The owner is always a CacheDataConnection, so the first branch is the one taken; the
-        /// else branch would itself cast connection to CacheDataConnection.
+        /// The owner is always an ApiServerConnectionBase, so the first branch is the one taken; the
+        /// else branch would itself cast connection to ApiServerConnectionBase.
         /// </summary>
-        public ServerConnection(CacheDataConnection owner, String serverName, int serverPort, String databaseName, String userName,
+        public ServerConnection(global::Asn1Codec.ApiServerConnectionBase owner, String serverName, int serverPort, String databaseName, String userName,
                    String userPassword) {
             connection = owner;
-            if (connection is CacheDataConnection) {
-                converter = ((CacheDataConnection) connection).GetValueFormatter();
+            if (connection is global::Asn1Codec.ApiServerConnectionBase) {
+                converter = ((global::Asn1Codec.ApiServerConnectionBase) connection).GetSqlDialect();
             } else {
-                converter = ValueConverter2.Instance.Clone();
-                converter.SetCulture(((CacheDataConnection) connection).GetConnectionOptions().GetCulture());
+                converter = global::Asn1Codec.SqlValueConverter.Default.Clone();
+                converter.SetCulture(((global::Asn1Codec.ApiServerConnectionBase) connection).GetSettings().GetCulture());
             }
             Initialize(serverName, serverPort, databaseName, userName, userPassword);
         }
@@ -93,7 +93,7 @@ namespace SqlFunctions
             return charsetMap;
         }
 
-        public ValueConverter2 GetSessionContext() {
+        public global::Asn1Codec.SqlValueConverter GetSessionContext() {
             return converter;
         }
 

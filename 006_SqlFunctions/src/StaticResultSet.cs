@@ -17,7 +17,7 @@ namespace SqlFunctions
 		{
 		}
 
-		public StaticResultSet(int updateCount, ColumnInfoCollection columns, string resultValue)
+		public StaticResultSet(int updateCount, global::Asn1Codec.ColumnInfoCollection columns, string resultValue)
 		{
 			rowsAffected = updateCount;
 			ExpressionList<EvdeFen.Sql.ColumnInfo> list = new ExpressionList<EvdeFen.Sql.ColumnInfo>();

@@ -31,7 +31,7 @@ namespace System.Data.CData.MySQL {
     [Designer("System.Data.CData.MySQL.MySQLConnectionDesigner, System.Data.CData.MySQL.Designer, Version=17.0.0.0, Culture=neutral, PublicKeyToken=cdc168f89cffe9cf")]
     [LicenseProvider(typeof(MySQLConnectionExtraValues))]
     [ToolboxItem("System.Data.CData.MySQL.MySQLConnectionToolboxItem, System.Data.CData.MySQL.Designer, Version=17.0.0.0, Culture=neutral, PublicKeyToken=cdc168f89cffe9cf")]
-    public class MySQLConnection : AdoConnection, IDbConnection, IDisposable, ICloneable {
+    public class MySQLConnection : global::EvdeFen.ADO.ADOConnectionImpl, IDbConnection, IDisposable, ICloneable {
         string rtk = null;
         License license;
         internal MySQLConnectionStringBuilder connString = new MySQLConnectionStringBuilder();
@@ -54,12 +54,12 @@ namespace System.Data.CData.MySQL {
 
         static readonly object licenseManagerLock = new object();
 
-        internal override String GetDataSourceProductName() {
+        internal override String ProductName() {
             String ret = "CData ADO.NET Provider for MySQL 2017J";
             return ret;
         }
 
-        internal override String GetDataSourceProductVersion() {
+        internal override String ProductVersion() {
             String ret = "17.0.6656.0";
             return ret;
         }
@@ -149,14 +149,14 @@ namespace System.Data.CData.MySQL {
         public override string ConnectionString {
             get { return connString.ConnectionString; }
             set {
-                EnsureConnectionClosed();
+                EnsureConnectionStringEditable();
                 connString.ConnectionString = value;
             }
         }
 
         public override int ConnectionTimeout {
             get {
-                int ret = ActiveConnection.GetTimeout();
+                int ret = InnerConnection.GetTimeoutSeconds();
                 return ret;
             }
         }
@@ -198,7 +198,7 @@ namespace System.Data.CData.MySQL {
 
         public override ConnectionState State {
             get {
-                ConnectionState ret = ActiveConnection.IsOpen() ? ConnectionState.Open : ConnectionState.Closed;
+                ConnectionState ret = InnerConnection.IsConnected() ? ConnectionState.Open : ConnectionState.Closed;
                 return ret;
             }
         }
@@ -206,28 +206,28 @@ namespace System.Data.CData.MySQL {
 
         #region Events
 
-        public event AdoConnection.InfoMessageHandler2 Log {
-            add { this.InfoMessageHandler += value; ActiveConnection.SetLogSink(this); }
-            remove { ActiveConnection.SetLogSink(null); this.InfoMessageHandler -= value; }
+        public event global::EvdeFen.ADO.ADOConnectionImpl.LogEventHandler Log {
+            add { this.LogHandler += value; InnerConnection.SetLogEventSink(this); }
+            remove { InnerConnection.SetLogEventSink(null); this.LogHandler -= value; }
         }
 
         public event SyncTransformEventHandler SyncTransformSchema {
             add {
-                TransformStartHandler = Delegate.Combine(TransformStartHandler, value);
-                ActiveConnection.SetConnectionOwner(this);
+                TransformStartedHandler = Delegate.Combine(TransformStartedHandler, value);
+                InnerConnection.SetUpdateLog(this);
             }
             remove {
-                TransformStartHandler = Delegate.Remove(TransformStartHandler, value);
+                TransformStartedHandler = Delegate.Remove(TransformStartedHandler, value);
             }
         }
 
         public event SyncTransformEventHandler SyncTransformRow {
             add {
-                TransformEndHandler = Delegate.Combine(TransformEndHandler, value);
-                ActiveConnection.SetConnectionOwner(this);
+                TransformCompletedHandler = Delegate.Combine(TransformCompletedHandler, value);
+                InnerConnection.SetUpdateLog(this);
             }
             remove {
-                TransformEndHandler = Delegate.Remove(TransformEndHandler, value);
+                TransformCompletedHandler = Delegate.Remove(TransformCompletedHandler, value);
             }
         }
 
@@ -247,8 +247,8 @@ namespace System.Data.CData.MySQL {
                     if (State != ConnectionState.Open)
                         Open();
 
-                    ActiveConnection.SetIsolation((int)isolationLevel);
-                    ActiveConnection.StartTransaction();
+                    InnerConnection.SetTransactionIsolation((int)isolationLevel);
+                    InnerConnection.StartTransaction();
                 }
                 catch (Exception e) {
                     throw ErrorMessages3.WrapException(e);
@@ -289,81 +289,82 @@ namespace System.Data.CData.MySQL {
             return ret;
         }
         public override void Open() {
-            if (ActiveConnection.IsOpen())
+            CheckLicense();
+            if (InnerConnection.IsConnected())
                 throw ErrorMessages3.CreateException(200);
 
             try {
-                if (ActiveConnection.GetConnectionProperty("Database") == null)
-                    ActiveConnection.SetConnectionProperty("Database", connString.Database.ToString());
+                if (InnerConnection.GetConnectionProperty("Database") == null)
+                    InnerConnection.SetConnectionProperty("Database", connString.Database.ToString());
 
-                if (ActiveConnection.GetConnectionProperty("IntegratedSecurity") == null)
-                    ActiveConnection.SetConnectionProperty("IntegratedSecurity", connString.IntegratedSecurity.ToString());
+                if (InnerConnection.GetConnectionProperty("IntegratedSecurity") == null)
+                    InnerConnection.SetConnectionProperty("IntegratedSecurity", connString.IntegratedSecurity.ToString());
 
-                if (ActiveConnection.GetConnectionProperty("Location") == null)
-                    ActiveConnection.SetConnectionProperty("Location", connString.Location.ToString());
+                if (InnerConnection.GetConnectionProperty("Location") == null)
+                    InnerConnection.SetConnectionProperty("Location", connString.Location.ToString());
 
-                if (ActiveConnection.GetConnectionProperty("Logfile") == null)
-                    ActiveConnection.SetConnectionProperty("Logfile", connString.Logfile.ToString());
+                if (InnerConnection.GetConnectionProperty("Logfile") == null)
+                    InnerConnection.SetConnectionProperty("Logfile", connString.Logfile.ToString());
 
-                if (ActiveConnection.GetConnectionProperty("MaxLogFileSize") == null)
-                    ActiveConnection.SetConnectionProperty("MaxLogFileSize", connString.MaxLogFileSize.ToString());
+                if (InnerConnection.GetConnectionProperty("MaxLogFileSize") == null)
+                    InnerConnection.SetConnectionProperty("MaxLogFileSize", connString.MaxLogFileSize.ToString());
 
-                if (ActiveConnection.GetConnectionProperty("Offline") == null)
-                    ActiveConnection.SetConnectionProperty("Offline", connString.Offline.ToString());
+                if (InnerConnection.GetConnectionProperty("Offline") == null)
+                    InnerConnection.SetConnectionProperty("Offline", connString.Offline.ToString());
 
-                if (ActiveConnection.GetConnectionProperty("Other") == null)
-                    ActiveConnection.SetConnectionProperty("Other", connString.Other.ToString());
+                if (InnerConnection.GetConnectionProperty("Other") == null)
+                    InnerConnection.SetConnectionProperty("Other", connString.Other.ToString());
 
-                if (ActiveConnection.GetConnectionProperty("Password") == null)
-                    ActiveConnection.SetConnectionProperty("Password", connString.Password.ToString());
+                if (InnerConnection.GetConnectionProperty("Password") == null)
+                    InnerConnection.SetConnectionProperty("Password", connString.Password.ToString());
 
-                if (ActiveConnection.GetConnectionProperty("PoolIdleTimeout") == null)
-                    ActiveConnection.SetConnectionProperty("PoolIdleTimeout", connString.PoolIdleTimeout.ToString());
+                if (InnerConnection.GetConnectionProperty("PoolIdleTimeout") == null)
+                    InnerConnection.SetConnectionProperty("PoolIdleTimeout", connString.PoolIdleTimeout.ToString());
 
-                if (ActiveConnection.GetConnectionProperty("PoolMaxSize") == null)
-                    ActiveConnection.SetConnectionProperty("PoolMaxSize", connString.PoolMaxSize.ToString());
+                if (InnerConnection.GetConnectionProperty("PoolMaxSize") == null)
+                    InnerConnection.SetConnectionProperty("PoolMaxSize", connString.PoolMaxSize.ToString());
 
-                if (ActiveConnection.GetConnectionProperty("PoolWaitTime") == null)
-                    ActiveConnection.SetConnectionProperty("PoolWaitTime", connString.PoolWaitTime.ToString());
+                if (InnerConnection.GetConnectionProperty("PoolWaitTime") == null)
+                    InnerConnection.SetConnectionProperty("PoolWaitTime", connString.PoolWaitTime.ToString());
 
-                if (ActiveConnection.GetConnectionProperty("Port") == null)
-                    ActiveConnection.SetConnectionProperty("Port", connString.Port.ToString());
+                if (InnerConnection.GetConnectionProperty("Port") == null)
+                    InnerConnection.SetConnectionProperty("Port", connString.Port.ToString());
 
-                if (ActiveConnection.GetConnectionProperty("") == null)
-                    ActiveConnection.SetConnectionProperty("QueryPassthrough", connString.QueryPassthrough.ToString());
+                if (InnerConnection.GetConnectionProperty("") == null)
+                    InnerConnection.SetConnectionProperty("QueryPassthrough", connString.QueryPassthrough.ToString());
 
-                if (ActiveConnection.GetConnectionProperty("Readonly") == null)
-                    ActiveConnection.SetConnectionProperty("Readonly", connString.Readonly.ToString());
+                if (InnerConnection.GetConnectionProperty("Readonly") == null)
+                    InnerConnection.SetConnectionProperty("Readonly", connString.Readonly.ToString());
 
-                if (ActiveConnection.GetConnectionProperty("RTK") == null)
-                    ActiveConnection.SetConnectionProperty("RTK", connString.RTK.ToString());
+                if (InnerConnection.GetConnectionProperty("RTK") == null)
+                    InnerConnection.SetConnectionProperty("RTK", connString.RTK.ToString());
 
-                if (ActiveConnection.GetConnectionProperty("Server") == null)
-                    ActiveConnection.SetConnectionProperty("Server", connString.Server.ToString());
+                if (InnerConnection.GetConnectionProperty("Server") == null)
+                    InnerConnection.SetConnectionProperty("Server", connString.Server.ToString());
 
-                if (ActiveConnection.GetConnectionProperty("Tables") == null)
-                    ActiveConnection.SetConnectionProperty("Tables", connString.Tables.ToString());
+                if (InnerConnection.GetConnectionProperty("Tables") == null)
+                    InnerConnection.SetConnectionProperty("Tables", connString.Tables.ToString());
 
-                if (ActiveConnection.GetConnectionProperty("Timeout") == null)
-                    ActiveConnection.SetConnectionProperty("Timeout", connString.Timeout.ToString());
+                if (InnerConnection.GetConnectionProperty("Timeout") == null)
+                    InnerConnection.SetConnectionProperty("Timeout", connString.Timeout.ToString());
 
-                if (ActiveConnection.GetConnectionProperty("UseConnectionPooling") == null)
-                    ActiveConnection.SetConnectionProperty("UseConnectionPooling", connString.UseConnectionPooling.ToString());
+                if (InnerConnection.GetConnectionProperty("UseConnectionPooling") == null)
+                    InnerConnection.SetConnectionProperty("UseConnectionPooling", connString.UseConnectionPooling.ToString());
 
-                if (ActiveConnection.GetConnectionProperty("User") == null)
-                    ActiveConnection.SetConnectionProperty("User", connString.User.ToString());
+                if (InnerConnection.GetConnectionProperty("User") == null)
+                    InnerConnection.SetConnectionProperty("User", connString.User.ToString());
 
-                if (ActiveConnection.GetConnectionProperty("Verbosity") == null)
-                    ActiveConnection.SetConnectionProperty("Verbosity", connString.Verbosity.ToString());
+                if (InnerConnection.GetConnectionProperty("Verbosity") == null)
+                    InnerConnection.SetConnectionProperty("Verbosity", connString.Verbosity.ToString());
 
-                if (ActiveConnection.GetConnectionProperty("Views") == null)
-                    ActiveConnection.SetConnectionProperty("Views", connString.Views.ToString());
+                if (InnerConnection.GetConnectionProperty("Views") == null)
+                    InnerConnection.SetConnectionProperty("Views", connString.Views.ToString());
 
-                if (ActiveConnection.GetConnectionProperty("ZeroDatesToNull") == null)
-                    ActiveConnection.SetConnectionProperty("ZeroDatesToNull", connString.ZeroDatesToNull.ToString());
+                if (InnerConnection.GetConnectionProperty("ZeroDatesToNull") == null)
+                    InnerConnection.SetConnectionProperty("ZeroDatesToNull", connString.ZeroDatesToNull.ToString());
 
                 foreach (KeyValuePair<string, string> prop in connString.UndocumentedProperties)
-                    ActiveConnection.SetConnectionProperty(prop.Key, prop.Value);
+                    InnerConnection.SetConnectionProperty(prop.Key, prop.Value);
 
                 ConnectionState beforeState = this.State;
                 base.Open();
@@ -390,10 +391,6 @@ namespace System.Data.CData.MySQL {
                 if (LicenseChecker.IsEnabled())
                 {
                     LicenseChecker.ValidateLicense(15, typeof(MySQLConnection), rtk, ref daysLeft);
-                    if (0 < daysLeft && daysLeft <= 30)
-                    {
-                        ActiveConnection.TrialDelay = (int)1000 / 20;
-                    }
                 }
                 else
                 {
@@ -406,16 +403,16 @@ namespace System.Data.CData.MySQL {
         }
 
         public System.Collections.Hashtable GetLastResult() {
-            System.Collections.Hashtable ret = BuildParameterMap();
+            System.Collections.Hashtable ret = BuildAttributeTable();
             return ret;
         }
 
-        public void TestConnection() {
-            EnsureConnectionOpen();
+        public new void TestConnection() {
+            base.TestConnection();
         }
 
         public void SetConnectionProperty(string name, object value) {
-            ActiveConnection.SetProperty(name, value);
+            InnerConnection.StoreConnectionProperty(name, value);
         }
 
         public override DataTable GetSchema() {
@@ -430,7 +427,7 @@ namespace System.Data.CData.MySQL {
 
         public override DataTable GetSchema(string collection, string[] restrictions) {
             try {
-                return GetSchemaCollection(collection, restrictions);
+                return ReadSchemaTable(collection, restrictions);
             }
 
             catch (DbException) {
@@ -448,7 +445,7 @@ namespace System.Data.CData.MySQL {
                     if (State != ConnectionState.Open)
                         throw ErrorMessages3.CreateException(201);
 
-                    ActiveConnection.CommitChanges();
+                    InnerConnection.CommitPendingTransaction();
                 }
                 catch (Exception e) {
                     throw ErrorMessages3.WrapException(e);
@@ -462,7 +459,7 @@ namespace System.Data.CData.MySQL {
                     if (State != ConnectionState.Open)
                         throw ErrorMessages3.CreateException(201);
 
-                    ActiveConnection.RollbackChanges();
+                    InnerConnection.RollbackPendingTransaction();
                 }
                 catch (Exception e) {
                     throw ErrorMessages3.WrapException(e);
@@ -472,8 +469,8 @@ namespace System.Data.CData.MySQL {
 
         public string Config(string config)
         {
-            AttributeParser setting = new AttributeParser(config);
-            return GetConnectionSetting(setting);
+            global::Asn1Codec.ConnectionOptions7 setting = new global::Asn1Codec.ConnectionOptions7(config);
+            return ResolveConnectionOption(setting);
         }
 
 #endregion
@@ -482,15 +479,15 @@ namespace System.Data.CData.MySQL {
 
         public static void ClearPool(MySQLConnection connection) {
             if (connection != null) {
-                if (ConnectionPool.Instance != null) {
-                    ConnectionPool.Instance.ReleaseConn(connection.GetActiveConnection());
+                if (global::Asn1Codec.ConnectionPool.Instance != null) {
+                    global::Asn1Codec.ConnectionPool.Instance.ReleaseConn(connection.GetInnerConnection());
                 }
             }
         }
 
         public static void ClearAllPools() {
-            if (ConnectionPool.Instance != null) {
-                ConnectionPool.Instance.ClearAll();
+            if (global::Asn1Codec.ConnectionPool.Instance != null) {
+                global::Asn1Codec.ConnectionPool.Instance.ClearAll();
             }
         }
         #endregion

@@ -6,13 +6,13 @@ using SqlFunctions;
 
 namespace System.Data.CData.MySQL {
 	[Designer("System.Data.CData.MySQL.MySQLCommandDesigner, System.Data.CData.MySQL.Designer, Version=17.0.0.0, Culture=neutral, PublicKeyToken=cdc168f89cffe9cf")]
-	public class MySQLCommand : DataCommandBase, IDbCommand, IDisposable, ICloneable
+	public class MySQLCommand : global::EvdeFen.ADO.ADOCommandImpl, IDbCommand, IDisposable, ICloneable
 	{
 		private delegate int NonQueryEventHandler (CommandBehavior behavior);
 		private delegate MySQLDataReader ReaderQueryEventHandler (CommandBehavior behavior);
 
 		private MySQLConnection providermysqljConnection;
-		private StatementBase _adoStatement;
+		private global::Asn1Codec.BaseDataStatement _adoStatement;
 		private MySQLCommand.NonQueryEventHandler _nonQueryEvent;
 		private MySQLCommand.ReaderQueryEventHandler _readerQueryEvent;
 
@@ -258,7 +258,7 @@ namespace System.Data.CData.MySQL {
 				// open when they close.
 				EventHandler close_handler = (behavior & CommandBehavior.CloseConnection) != 0 ? (EventHandler)this.OnDataReaderClosed : null;
 
-				this._adoStatement = this.providermysqljConnection.CreateCommand2 (this._commandType, this._commandText);
+				this._adoStatement = this.providermysqljConnection.CreateStatement (this._commandType, this._commandText);
 				this._adoStatement.SetBehavior (SchemaHelper.CommandBehaviorToInt (behavior));
 
 				string alias;
@@ -266,21 +266,21 @@ namespace System.Data.CData.MySQL {
 				// alias.
 				if (this._adoStatement.GetTable2 () == null)
 				{
-					alias = SchemaHelper2.SchemaTableName;
+					alias = global::Asn1Codec.SchemaInfo2.SchemaTableName;
 				}
 				else
 				{
 					alias = this._adoStatement.GetTable2 ().GetAlias ();
 				}
 
-				reader = new MySQLDataReader (this._adoStatement.Execute (this.DeriveParameters ()), alias);
+				reader = new MySQLDataReader (this._adoStatement.ExecuteQuery2 (this.CurrentParameters ()), alias);
 
 				// This hook copies output and return values back into Parameters once the
 				// procedure's output is fetched. It must be in place before the first result is
 				// advanced to.
-				reader.AddStoredProcedureHandler (new EventHandler (OnSPOutputResultFetched));
+				reader.ResultSetChanged += new EventHandler (OnSPOutputResultFetched);
 				reader.Closed += close_handler;
-				reader.AdvanceToNextResult ();
+				reader.AdvanceResultSet ();
 
 				return reader;
 			}
@@ -296,10 +296,10 @@ namespace System.Data.CData.MySQL {
 
 			try
 			{
-				this._adoStatement = this.providermysqljConnection.CreateCommand2 (this._commandType, this._commandText);
+				this._adoStatement = this.providermysqljConnection.CreateStatement (this._commandType, this._commandText);
 				this._adoStatement.SetBehavior (SchemaHelper.CommandBehaviorToInt (behavior));
 
-				global::EvdeFen.Sql.IResultSet result = this._adoStatement.Execute (this.DeriveParameters ());
+				global::EvdeFen.Sql.IResultSet result = this._adoStatement.ExecuteQuery2 (this.CurrentParameters ());
 
 				// A statement with no result set reports 0 rows. The row count is narrowed to int.
 				if (result != null)
@@ -340,16 +340,16 @@ namespace System.Data.CData.MySQL {
 
 		new public MySQLDataReader ExecuteReader ()
 		{
-			if (dataReader != null && !dataReader.IsClosed) { dataReader.Close (); }
-			dataReader = base.ExecuteReader ();
-			return (MySQLDataReader)dataReader;
+			if (_reader != null && !_reader.IsClosed) { _reader.Close (); }
+			_reader = base.ExecuteReader ();
+			return (MySQLDataReader)_reader;
 		}
 
 		new public MySQLDataReader ExecuteReader (CommandBehavior behavior)
 		{
-			if (dataReader != null && !dataReader.IsClosed) { dataReader.Close (); }
-			dataReader = base.ExecuteReader (behavior);
-			return (MySQLDataReader)dataReader;
+			if (_reader != null && !_reader.IsClosed) { _reader.Close (); }
+			_reader = base.ExecuteReader (behavior);
+			return (MySQLDataReader)_reader;
 		}
 
 		#region ADONet ASYNC Execution
@@ -428,7 +428,7 @@ namespace System.Data.CData.MySQL {
 		/// Uses the same lower-cased cache as the CommandText setter. On a miss the text is parsed
 		/// and stored before it is returned.
 		/// </summary>
-		internal override global::EvdeFen.Sql.SqlParser GetSqlParser (string commandText)
+		internal override global::EvdeFen.Sql.SqlParser sqlparse (string commandText)
 		{
 			string key = commandText.ToLower ();
 			global::EvdeFen.Sql.SqlParser result;
@@ -504,7 +504,7 @@ namespace System.Data.CData.MySQL {
 		/// for output and 2 for input-output. ReturnValue and any other direction fall to 1, like
 		/// output.
 		/// </summary>
-		internal override global::EvdeFen.Sql.QueryParameterCollection DeriveParameters ()
+		internal override global::EvdeFen.Sql.QueryParameterCollection CurrentParameters ()
 		{
 			global::EvdeFen.Sql.QueryParameterCollection _sqlParameters = new global::EvdeFen.Sql.QueryParameterCollection ();
 
@@ -567,10 +567,10 @@ namespace System.Data.CData.MySQL {
 		#region Connection & Error management
 		private void UpdateConnection ()
 		{
-			CacheDataConnection settings = null;
+			global::Asn1Codec.ApiServerConnectionBase settings = null;
 			if (this.providermysqljConnection != null)
 			{
-				settings = this.providermysqljConnection.ActiveConnection;
+				settings = this.providermysqljConnection.InnerConnection;
 			}
 		}
 
@@ -612,7 +612,7 @@ namespace System.Data.CData.MySQL {
 		private void OnDataReaderClosed (object sender, EventArgs e)
 		{
 			if (this._adoStatement != null) {
-				this._adoStatement.ClearState();
+				this._adoStatement.CloseResources();
 			}
 		
 			if (this.Connection != null)
