@@ -3,7 +3,7 @@ using EvdeFen.Sql;
 namespace SqlFunctions
 {
     /// <summary>
-    /// The SQL functions a connection knows: the built-in ones (FunctionRegistry2) and, when the
+    /// The SQL functions a connection knows: the built-in ones (EvdeFen.Functions.DbFunctions) and, when the
     /// connection allows custom functions, those registered on it or for every connection
     /// (MySQLConnection.RegisterFunction). Names match without regard to case; a custom function
     /// comes before a built-in one of the same name.
@@ -53,8 +53,8 @@ namespace SqlFunctions
                         return shared.Get(key);
                 }
             }
-            TypedHashtable<string, IFunction> builtIn = FunctionRegistry2.GetFunctions();
-            return builtIn.ContainsKey(key) ? builtIn.Get(key) : null;
+            Asn1Codec.TypedHashtable<string, IFunction> builtIn = EvdeFen.Functions.DbFunctions.GetFunctions();
+            return builtIn.ContainsKey(key) ? builtIn.Get2(key) : null;
         }
 
         /// <summary>

@@ -652,7 +652,7 @@ namespace SqlFunctions {
         }
 
         public ada.IndexInfo[] GetIndexes(string catalog, string schema, string name) {
-            throw new MetaQueryException("Get_indexes is not supported.");
+            throw new global::Asn1Codec.BridgeException("Get_indexes is not supported.");
         }
 
         public ada.SpInfo[] GetProcedures(string catalog, string schema, string pattern) {
@@ -954,6 +954,14 @@ namespace SqlFunctions {
                 throw new NamedException("DataContext", ErrorFormatter.GetFullString(e));
 
             }
+        }
+
+        /// <summary>
+        /// Called when the pool takes its connection back; the MySQL session stays open for the
+        /// next use (that is what the pool keeps), so there is nothing to reset, as in 002's
+        /// scripted and SQL data accesses.
+        /// </summary>
+        public void Reset() {
         }
 
         public void TestConnection() {

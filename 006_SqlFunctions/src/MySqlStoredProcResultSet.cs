@@ -23,7 +23,7 @@ namespace SqlFunctions
 
 			if (IsRowAvailable()) {
 				LoadParameters();
-				result = this.parameters.ToArray();
+				result = this.parameters.Items.ToArray();
 			} else {
 				result = null;
 			}
@@ -40,7 +40,7 @@ namespace SqlFunctions
 
 			if (this.outputRow != null) {
 				LoadParameters();
-				int columnOrdinal = this.parameters.IndexOf(parameterName);
+				int columnOrdinal = this.parameters.IndexOfKey(parameterName);
 
 				if (columnOrdinal > -1) {
 					result = ReadTypedValue(this.outputRow, columnOrdinal, fieldType);
@@ -78,7 +78,7 @@ namespace SqlFunctions
 
 					for (int i = 0; i < metadata.Length; i++) {
 						EvdeFen.Sql.ColumnInfo columnInfo = metadata[i];
-						parameters.Add(new SpParameterInfo(i, "", null, null, null, columnInfo.GetColumnName(), 4, columnInfo.GetDataType(), columnInfo.GetColumnSize(), columnInfo.GetPrecision(), columnInfo.GetScale(), false, columnInfo.GetDataTypeName(), null, null));
+						parameters.Add2(new SpParameterInfo(i, "", null, null, null, columnInfo.GetColumnName(), 4, columnInfo.GetDataType(), columnInfo.GetColumnSize(), columnInfo.GetPrecision(), columnInfo.GetScale(), false, columnInfo.GetDataTypeName(), null, null));
 					}
 				} catch (Exception) {
 				}

@@ -27,7 +27,7 @@ namespace SqlFunctions
 				// Only columns that are flagged as keys are kept.
 				while (i < columns.Count()) {
 					if (columns.IsKeyAt(i)) {
-						list.Add(((SearchableList<EvdeFen.Sql.ColumnInfo>)columns).GetAt(i));
+						list.Add(((global::Asn1Codec.LookupCollection<EvdeFen.Sql.ColumnInfo>)columns).GetAt(i));
 					}
 					i++;
 				}

@@ -342,7 +342,7 @@ namespace EvdeFen.ADO {
     public override bool NextResult() {
 
       // Check if reader is closed.
-      if (this.IsClosed()) {
+      if (this.IsClosed2()) {
         throw ApiExceptionFactory.CreateDbException(500, "Invalid attempt to call NextResult when reader is closed.", new object[0]);
       }
 
@@ -738,11 +738,11 @@ namespace EvdeFen.ADO {
     /// <summary>
     /// Reports only whether AdvanceResultSet found a first row in the current result set.
     /// </summary>
-    internal bool HasRows() {
+    internal bool HasRows2() {
       return this.fetchRow;
     }
 
-    internal bool IsClosed() {
+    internal bool IsClosed2() {
       return rs == null;
     }
 
