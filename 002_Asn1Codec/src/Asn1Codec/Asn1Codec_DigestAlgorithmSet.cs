@@ -1,6 +1,6 @@
 using System.Collections;
 namespace Asn1Codec{
-internal sealed class DigestAlgorithmSet:AsnValue{
+internal sealed partial class DigestAlgorithmSet:AsnValue{
 internal AsnUtcTime DigestElement=new AsnUtcTime();
 internal AsnUtcTime ContentElement=new AsnUtcTime();
 public DigestAlgorithmSet()
@@ -39,12 +39,6 @@ p=n;
 }
 }
 return p;
-}
-[System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto)]
-internal struct SignerEntry
-{
-internal StatementCache Signature;
-internal Hashtable Attributes;
 }
 }
 }

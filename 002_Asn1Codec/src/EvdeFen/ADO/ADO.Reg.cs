@@ -99,13 +99,13 @@ namespace EvdeFen.ADO {
     protected override int AddToBatch(IDbCommand command) {
       batchCommands.Add(command);
 
-      var parameters = ((ADOCommandImpl)command).GetQueryParameterCollection();
+      var parameters = ((ADOCommandImpl)command).CurrentParameters();
 
       QueryParameterCollection queryParameterCollection = parameters as QueryParameterCollection;
 
       // Command text is expanded before it is handed to the manager, so the batch holds the final
       // text rather than the raw CommandText.
-      batchOpMgr.AddBatch(((ADOCommandImpl)command).ExpandCommandText(command.CommandText), queryParameterCollection);
+      batchOpMgr.AddBatch(((ADOCommandImpl)command).sqlparse(command.CommandText), queryParameterCollection);
 
       // The returned identifier is the zero-based position in the manager's batch, which is what
       // GetBatchedParameter and GetBatchedRecordsAffected expect back.
@@ -1174,11 +1174,11 @@ namespace EvdeFen.ADO {
         dbType = DbType.Binary;
         // Byte arrays are stored wrapped in an OutputStream rather than as the raw array, so
         // GetValue returns the wrapper in that case.
-        value = new OutputStream((byte[])obj);
+        value = new OutputStream(new MemoryStream((byte[])obj));
       }
       else
       {
-        dbType = ParameterBinder.ToDbType(obj.GetType());
+        dbType = ParameterBinder.M(obj.GetType());
       }
     }
     }

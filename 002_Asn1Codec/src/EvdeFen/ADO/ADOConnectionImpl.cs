@@ -56,7 +56,7 @@ namespace EvdeFen.ADO {
       TypedList<MIRORELItem> items = session == null ? null : session.GetItems();
       if (items != null && items.Count != 0) {
         MIRORELItem item = items[items.Count - 1];
-        var propertyNames = ((AttributeItem)(object)item).GetNode().GetPropertyNames();
+        var propertyNames = ((AttributeItem)(object)item).GetNode().GetValueList();
         var attrNames = new List<string>(item.ListAttrs());
         foreach (string attrName in item.ListAttrs()) {
           // A name of the form "prefix:rest" also gets a short key "rest", but only when the
@@ -229,25 +229,25 @@ namespace EvdeFen.ADO {
     /// an empty string.
     /// </summary>
     internal string ResolveConnectionOption(ConnectionOptions7 queryOptions) {
-      if (queryOptions.MatchConnectionProperty("Timeout")) {
-        if (queryOptions.IsRead()) {
+      if (queryOptions.MatchesName("Timeout")) {
+        if (queryOptions.IsBare()) {
           return StringUtil.ToText(InnerConnection.GetTimeoutSeconds());
         }
-        InnerConnection.SetConnectionProperty("Timeout", queryOptions.GetString());
-      } else if (queryOptions.MatchConnectionProperty("FlatProcedureResults")) {
-        if (queryOptions.IsRead()) {
+        InnerConnection.SetConnectionProperty("Timeout", queryOptions.GetValue());
+      } else if (queryOptions.MatchesName("FlatProcedureResults")) {
+        if (queryOptions.IsBare()) {
           return InnerConnection.IsTracing() ? "True" : "False";
         }
-        InnerConnection.SetTracing(queryOptions.GetBoolean());
+        InnerConnection.SetTracing(queryOptions.ParseBool());
       } else {
-        var importantProperty = StringUtil.NormalizeKey(queryOptions.GetKeyString());
+        var importantProperty = StringUtil.NormalizeKey(queryOptions.GetName());
         if (connectionCache.Attributes.ContainsKey(importantProperty)) {
-          if (queryOptions.IsRead()) {
+          if (queryOptions.IsBare()) {
             return (string)connectionCache.Attributes[importantProperty];
           }
           connectionCache.Attributes[importantProperty] = queryOptions.GetValue();
         } else {
-          if (queryOptions.IsRead()) {
+          if (queryOptions.IsBare()) {
             return String.Empty;
           }
           connectionCache.Attributes.Add(importantProperty, queryOptions.GetValue());
@@ -481,7 +481,7 @@ namespace EvdeFen.ADO {
         }
       }
 
-      BaseDataStatement ret = new RawDataReader(false);
+      BaseDataStatement ret = new UserTableSelectStatement(false);
 
       ret.Initialize(InnerConnection, SqlParser.Parse(sb.ToString()), 1);
 
@@ -648,7 +648,7 @@ namespace EvdeFen.ADO {
         row.Add("1");
         row.Add(SerializeGroupBy());
         // The SQL dialect value comes from configuration and falls back to "Sqlite".
-        row.Add(ConfigReader.Current.GetConfigAsString(DbOptions.Dialect, "Sqlite"));
+        row.Add(ConfigReader.i.GetConfigAsString(DbOptions.Dialect, "Sqlite"));
         ObjectStack2 value = new ObjectStack2();
         value.Add(row);
         dataSourceInformation = value;
@@ -807,15 +807,15 @@ namespace EvdeFen.ADO {
     /// test, so "NO_RELATION" anywhere in the value sets that flag.
     /// </summary>
     private int SerializeGroupBy() {
-      SQLCapabilities ret = SQLCapabilities.none;
+      SqlFunctions.GroupByFlags ret = SqlFunctions.GroupByFlags.Supported;
 
       // Retrieve the group by functionality type.
       string groupByCapability = GetValue("SELECT VALUE FROM sys_sqlinfo WHERE NAME = 'GROUP_BY'");
       if (groupByCapability.Contains("NO_RELATION")) {
-        ret |= SQLCapabilities.groupByNoRelation;
+        ret |= SqlFunctions.GroupByFlags.NoRelation;
       }
       if (groupByCapability.Contains("EQUALS_SELECT")) {
-        ret |= SQLCapabilities.groupByEqualsSelect;
+        ret |= SqlFunctions.GroupByFlags.EqualsSelect;
       }
 
       return (int)ret;
@@ -826,20 +826,20 @@ namespace EvdeFen.ADO {
     /// none.
     /// </summary>
     private int SerializeOJCapabilities() {
-      ResultFlags ret = ResultFlags.none;
+      SqlFunctions.OuterJoinFlags ret = SqlFunctions.OuterJoinFlags.None;
 
       string ojCapability = GetValue("SELECT VALUE FROM sys_sqlinfo WHERE NAME = 'OJ_CAPABILITIES'");
       if (ojCapability.Contains("LEFT")) {
-        ret |= ResultFlags.left;
+        ret |= SqlFunctions.OuterJoinFlags.Left;
       }
       if (ojCapability.Contains("RIGHT")) {
-        ret |= ResultFlags.right;
+        ret |= SqlFunctions.OuterJoinFlags.Right;
       }
       if (ojCapability.Contains("FULL")) {
-        ret |= ResultFlags.full;
+        ret |= SqlFunctions.OuterJoinFlags.Full;
       }
       if (ojCapability.Contains("INNER")) {
-        ret |= ResultFlags.inner;
+        ret |= SqlFunctions.OuterJoinFlags.Inner;
       }
 
       return (int)ret;
@@ -964,7 +964,7 @@ namespace EvdeFen.ADO {
       var ret = new ObjectStack2();
 
       ret.Add(t.Name);
-      ret.Add((int)ParameterBinder.GetProviderType(t));
+      ret.Add((int)ParameterBinder.M(t));
       ret.Add(null);
       ret.Add(null);
       ret.Add(null);
