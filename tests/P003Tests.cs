@@ -376,7 +376,8 @@ namespace MelmeTro.Tests
         {
           byte[] lines = System.Text.Encoding.ASCII.GetBytes("Welcome to the test host\r\nSSH-1.5-OldServer\r\n");
           client.GetStream().Write(lines, 0, lines.Length);
-          client.GetStream().Read(new byte[256], 0, 256);
+          // Held open until the client gives up, so its answer is the version check and not the close.
+          while (client.GetStream().Read(new byte[256], 0, 256) > 0) { }
         }
       });
       try
