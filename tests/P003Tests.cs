@@ -219,29 +219,30 @@ namespace MelmeTro.Tests
       Assert.Throws<System.Security.Cryptography.CryptographicException>(() => reader.A(readIv, next, 0, next.Length, next, 0));
     }
 
-    /// <summary>An OpenSSH server (Debian's sshd) on a free loopback port with its own RSA host key, one authorized
-    /// RSA key ("user"; "other" is not authorized) for the user the tests run as, and password logons; ssh-rsa
-    /// signatures (SHA-1), the only RSA ones the client makes, are turned back on. Stopped on Dispose.</summary>
+    /// <summary>An OpenSSH server (Debian's sshd) on a free loopback port with its own RSA host key (or the lines
+    /// given instead of HostKeyAlgorithms, with an ECDSA P-256 host key), one authorized RSA key ("user"; "other" is
+    /// not authorized) for the user the tests run as, and password logons; ssh-rsa signatures (SHA-1), the only RSA
+    /// ones the client makes, are turned back on. Stopped on Dispose.</summary>
     private sealed class OpenSshServer : IDisposable
     {
       public readonly string Dir = Path.Combine(Path.GetTempPath(), "melmetro-sshd-" + Guid.NewGuid().ToString("N"));
       public readonly int Port = FreePort();
       private readonly System.Diagnostics.Process process;
 
-      public OpenSshServer()
+      public OpenSshServer(params string[] ecdsaHostKeyLines)
       {
         Directory.CreateDirectory(Dir);
         Directory.CreateDirectory("/run/sshd");
         foreach (string key in new[] { "host", "user", "other" })
           using (var keygen = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("/usr/bin/ssh-keygen",
-            "-q -t rsa -b 2048 -m PEM -N \"\" -f " + Path.Combine(Dir, key)) { UseShellExecute = false }))
+            (key == "host" && ecdsaHostKeyLines.Length > 0 ? "-q -t ecdsa -b 256" : "-q -t rsa -b 2048") + " -m PEM -N \"\" -f " + Path.Combine(Dir, key)) { UseShellExecute = false }))
             keygen.WaitForExit();
         File.Copy(Path.Combine(Dir, "user.pub"), Path.Combine(Dir, "authorized_keys"));
         File.WriteAllText(Path.Combine(Dir, "sshd_config"), string.Join("\n",
           "Port " + Port, "ListenAddress 127.0.0.1", "HostKey " + Path.Combine(Dir, "host"), "PidFile " + Path.Combine(Dir, "sshd.pid"),
           "AuthorizedKeysFile " + Path.Combine(Dir, "authorized_keys"), "StrictModes no", "PermitRootLogin yes",
           "PasswordAuthentication yes", "KbdInteractiveAuthentication no", "UsePAM no",
-          "HostKeyAlgorithms +ssh-rsa", "PubkeyAcceptedAlgorithms +ssh-rsa", ""));
+          ecdsaHostKeyLines.Length > 0 ? string.Join("\n", ecdsaHostKeyLines) : "HostKeyAlgorithms +ssh-rsa", "PubkeyAcceptedAlgorithms +ssh-rsa", ""));
         process = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("/usr/sbin/sshd", "-D -e -f " + Path.Combine(Dir, "sshd_config"))
           { UseShellExecute = false, RedirectStandardError = true });
         for (int i = 0; i < 100; i++)
@@ -309,6 +310,28 @@ namespace MelmeTro.Tests
           session.WaitBriefly();
         Assert.True(session.Closed);
         Assert.Equal("hello from 42\n", session.Output.ToString());
+        session.Connect();
+      }
+    }
+
+    /// <summary>
+    /// With an ECDSA P-256 host key (sshd's default kind) and ECDH key agreement on P-256, the client verifies the
+    /// server's ecdsa-sha2-nistp256 signature of the exchange hash, logs on and runs a command.
+    /// </summary>
+    [Fact]
+    public void SshEcdsaHostKeyAndEcdhRunCommandOnOpenSsh()
+    {
+      using (var server = new OpenSshServer("HostKeyAlgorithms ecdsa-sha2-nistp256", "KexAlgorithms ecdh-sha2-nistp256"))
+      {
+        ExecSession session = server.Session("user");
+        session.SetUseNone(true);
+        session.SendTerminalRequest("127.0.0.1", server.Port);
+        Assert.True(session.IsAuthenticated());
+        string channel = session.ExecuteCommand("session");
+        session.StartService(channel, "exec", "echo ecdsa $((6*7))");
+        for (int i = 0; i < 200 && !session.Closed; i++)
+          session.WaitBriefly();
+        Assert.Equal("ecdsa 42\n", session.Output.ToString());
         session.Connect();
       }
     }

@@ -784,12 +784,12 @@ namespace Asn1Codec
 				byte[] x = new byte[length];
 				byte[] y = new byte[length];
 				CryptoEngine.DecodePoint(RemoteCookie.ToByteArray(), ref x, ref y);
-				peerKey.PointX = x;
-				peerKey.PointY = y;
+				peerKey.PointY = x;
+				peerKey.PrivateScalar = y;
 				peerKey.CurveType = base.Keys.CurveType;
 				try
 				{
-					secret = CryptoEngine.ComputeSharedSecret(base.Keys.PrivateScalar, peerKey, false);
+					secret = CryptoEngine.ComputeSharedSecret(base.Keys.PointX, peerKey, false);
 				}
 				catch (Exception ex)
 				{
@@ -888,7 +888,7 @@ namespace Asn1Codec
 					ExchangeHashAlgorithm = CryptoHelper.CreateHashAlgorithm("SHA512");
 				}
 				base.Keys = agreement.ExportCurveParameters(true);
-				base.SessionIdValue = new BigNumber(1, CryptoEngine.EncodePoint(false, base.Keys.PointX, base.Keys.PointY));
+				base.SessionIdValue = new BigNumber(1, CryptoEngine.EncodePoint(false, base.Keys.PointY, base.Keys.PrivateScalar));
 				packet.WriteByteArray(base.SessionIdValue.ToByteArray());
 				WritePacket(packet, true);
 			}

@@ -1244,8 +1244,9 @@ namespace Asn1Codec
 
         /// <summary>
         /// An EC key of the certificate as the EC engine takes it: the curve (0 P-256, 1 P-384,
-        /// 2 P-521, by its field size), the public point and the private scalar, each padded to the
-        /// curve's length.
+        /// 2 P-521, by its field size), the private scalar and the public point, each padded to the
+        /// curve's length, in the engine's fields (PointX the private scalar, PointY the point's x,
+        /// PrivateScalar its y).
         /// </summary>
         private static EccParameters BuildEcParameters(ECPrivateKeyParameters privateKey, ECPublicKeyParameters publicKey)
         {
@@ -1256,11 +1257,11 @@ namespace Asn1Codec
             int length = CryptoEngine.CurveByteLength(result.CurveType);
             if (privateKey != null)
             {
-                result.PrivateScalar = CryptoEngine.PadToLength(privateKey.D.ToByteArrayUnsigned(), length);
+                result.PointX = CryptoEngine.PadToLength(privateKey.D.ToByteArrayUnsigned(), length);
             }
             Org.BouncyCastle.Math.EC.ECPoint point = publicKey != null ? publicKey.Q.Normalize() : domain.G.Multiply(privateKey.D).Normalize();
-            result.PointX = CryptoEngine.PadToLength(point.AffineXCoord.ToBigInteger().ToByteArrayUnsigned(), length);
-            result.PointY = CryptoEngine.PadToLength(point.AffineYCoord.ToBigInteger().ToByteArrayUnsigned(), length);
+            result.PointY = CryptoEngine.PadToLength(point.AffineXCoord.ToBigInteger().ToByteArrayUnsigned(), length);
+            result.PrivateScalar = CryptoEngine.PadToLength(point.AffineYCoord.ToBigInteger().ToByteArrayUnsigned(), length);
             return result;
         }
 

@@ -125,9 +125,12 @@ internal sealed partial class DefaultCryptoProvider2 : CryptoProviderBase2
             return new EcUtilities();
         }
 
-        if (key == "ecdsa")
+        if (key == "ecdsa" || key == "ecdh")
         {
-            return new CryptoEngine();
+            // This provider's EC engine runs its own (managed) code, not the platform's CNG.
+            CryptoEngine engine = new CryptoEngine();
+            engine.SetIsEphemeral(false);
+            return engine;
         }
 
         throw new CryptographicException("Could not create asymmetric algorithm: \"" + name + "\" not supported.");
