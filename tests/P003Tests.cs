@@ -288,6 +288,7 @@ namespace MelmeTro.Tests
       }
       // The session calls this on the channel's close message.
       protected internal override void OnChannelEof(ArmorStates channel) { Closed = true; }
+      public bool Verify(byte[] key, string algorithm, byte[] signature, byte[] data) { return VerifySignature(key, algorithm, signature, data); }
     }
 
     /// <summary>
@@ -334,6 +335,40 @@ namespace MelmeTro.Tests
         Assert.Equal("ecdsa 42\n", session.Output.ToString());
         session.Connect();
       }
+    }
+
+    /// <summary>
+    /// A server's ecdsa-sha2-nistp256 signature (RFC 5656: r and s as mpints) verifies against its key blob only
+    /// over the data signed: other data, or a changed s, is refused.
+    /// </summary>
+    [Fact]
+    public void SshEcdsaSignatureVerifiesOnlyForTheSignedData()
+    {
+      var generator = new Org.BouncyCastle.Crypto.Generators.ECKeyPairGenerator();
+      generator.Init(new Org.BouncyCastle.Crypto.KeyGenerationParameters(new Org.BouncyCastle.Security.SecureRandom(), 256));
+      var pair = generator.GenerateKeyPair();
+      var blob = new ByteBuffer();
+      blob.WriteString("ecdsa-sha2-nistp256");
+      blob.WriteString("nistp256");
+      blob.WriteByteArray(((Org.BouncyCastle.Crypto.Parameters.ECPublicKeyParameters)pair.Public).Q.GetEncoded(false));
+      byte[] data = System.Text.Encoding.ASCII.GetBytes("exchange hash");
+      var signer = new Org.BouncyCastle.Crypto.Signers.ECDsaSigner();
+      signer.Init(true, pair.Private);
+      var rs = signer.GenerateSignature(System.Security.Cryptography.SHA256.Create().ComputeHash(data));
+      Func<Org.BouncyCastle.Math.BigInteger, byte[]> signature = s =>
+      {
+        var numbers = new ByteBuffer();
+        numbers.WriteByteArray(rs[0].ToByteArray());
+        numbers.WriteByteArray(s.ToByteArray());
+        var packet = new ByteBuffer();
+        packet.WriteString("ecdsa-sha2-nistp256");
+        packet.WriteByteArray(numbers.ToArray());
+        return packet.ToArray();
+      };
+      var session = new ExecSession();
+      Assert.True(session.Verify(blob.ToArray(), "ecdsa-sha2-nistp256", signature(rs[1]), data));
+      Assert.False(session.Verify(blob.ToArray(), "ecdsa-sha2-nistp256", signature(rs[1]), System.Text.Encoding.ASCII.GetBytes("exchange hasH")));
+      Assert.False(session.Verify(blob.ToArray(), "ecdsa-sha2-nistp256", signature(rs[1].Add(Org.BouncyCastle.Math.BigInteger.One)), data));
     }
 
     /// <summary>A key the server does not list is refused, and the logon ends there with the methods the server offers.</summary>
@@ -397,6 +432,8 @@ namespace MelmeTro.Tests
       {
         using (TcpClient client = listener.AcceptTcpClient())
         {
+          // The server answers the client's version line (RFC 4253 4.2 lets either side send first).
+          client.GetStream().Read(new byte[256], 0, 256);
           byte[] lines = System.Text.Encoding.ASCII.GetBytes("Welcome to the test host\r\nSSH-1.5-OldServer\r\n");
           client.GetStream().Write(lines, 0, lines.Length);
           client.GetStream().Read(new byte[256], 0, 256);
