@@ -469,16 +469,16 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
-    public void ApiServerConnectionAnswersASelectFromTheProvidersScripts()
+    public void ApiServerConnectionAnswersASelectFromAResourceScript()
     {
-      // The API server's connection answers SQL through the scripts in its Location: the table's
-      // columns come from sys_tablecolumns.rsd, its rows from sys_data.rsd, which gets the table
-      // name and the WHERE values as inputs.
-      File.WriteAllText(Path.Combine(dir, "api", "sys_tablecolumns.rsd"),
-        "<mirorel:set attr=\"ColumnName\" value=\"id\"/><mirorel:set attr=\"SystemDataType\" value=\"int\"/><mirorel:push/>\n" +
-        "<mirorel:set attr=\"ColumnName\" value=\"name\"/><mirorel:set attr=\"SystemDataType\" value=\"varchar\"/><mirorel:push/>\n");
-      File.WriteAllText(Path.Combine(dir, "api", "sys_data.rsd"),
-        "<mirorel:set attr=\"name\" value=\"[Table] [id]\"/><mirorel:push/>\n");
+      // The API server's connection answers SQL from the resource scripts in its Location: the
+      // table's columns are the attrs of its mirorel:info, its rows what its GET block pushes, run
+      // with the WHERE values as inputs.
+      File.WriteAllText(Path.Combine(dir, "api", "people.rsd"),
+        "<mirorel:script xmlns:mirorel=\"http://www.melmetro.com/ns?BeldeVio/v2/\" xmlns:xs=\"http://www.w3.org/2001/XMLSchema\">\n" +
+        "<mirorel:info title=\"people\"><attr name=\"id\" xs:type=\"int\" key=\"true\"/><attr name=\"name\" xs:type=\"string\"/></mirorel:info>\n" +
+        "<mirorel:script method=\"GET\"><mirorel:set attr=\"name\" value=\"person [id]\"/><mirorel:push/></mirorel:script>\n" +
+        "</mirorel:script>\n");
       var connection = new Asn1Codec.PooledConnection("APIServer");
       connection.SetConnectionProperty("Location", Path.Combine(dir, "api"));
       connection.OpenConnection();
@@ -488,7 +488,7 @@ namespace MelmeTro.Tests
         EvdeFen.Sql.IResultSet rows = statement.ExecuteQuery2(new EvdeFen.Sql.QueryParameterCollection());
         Assert.Equal(1, rows.GetColumnCount());
         Assert.True(rows.Next());
-        Assert.Equal("people 2", rows.GetValue(0));
+        Assert.Equal("person 2", rows.GetValue(0));
         Assert.False(rows.Next());
       }
       finally

@@ -750,7 +750,7 @@ namespace Asn1Codec
         {
             MelmeTro.MIRORELItem info = RowFactory.i();
             ScriptDocument document = LoadScript(path);
-            OperationInfo operation = document.RootKeyWord.x() as OperationInfo;
+            OperationInfo operation = document.RootKeyWord.GetInfo() as OperationInfo;
             if(operation != null)
             {
                 info.SetAttr("mirorel:methods", operation.methods);
@@ -865,7 +865,7 @@ namespace Asn1Codec
                         MelmeTro.MIRORELItem item = enumerator.Current;
                         string fullPath = item.GetAttr("mirorel:fullpath");
                         ScriptDocument document = LoadScript(fullPath);
-                        OperationInfo operation = document.RootKeyWord.x() as OperationInfo;
+                        OperationInfo operation = document.RootKeyWord.GetInfo() as OperationInfo;
                         if(operation != null)
                         {
                             item.SetAttr("mirorel:methods", operation.methods);

@@ -218,6 +218,19 @@ namespace Asn1Codec {
                         info = ((KeywordBase)tag).GetInfo();
                     }
                 }
+                // The methods of a script are those of its nested script blocks (method="get", ...),
+                // as a compiled page has them set.
+                if (info != null && string.IsNullOrEmpty(info.GetMethods())) {
+                    string methods = "";
+                    cursor = (ArrayListEnumerator)((ObjectStack2)element.GetDescendants()).CreateCursor();
+                    while (cursor.HasNext()) {
+                        KeywordBase block = ((PathNode2)cursor.Next()).tag as KeywordBase;
+                        if (block != null && !string.IsNullOrEmpty(block.method)) {
+                            methods = methods.Length == 0 ? block.method : methods + ", " + block.method;
+                        }
+                    }
+                    info.SetMethods(methods);
+                }
             }
             return info;
         }
