@@ -970,6 +970,144 @@ namespace MelmeTro.Tests
       Assert.Contains("unrecognized SSH public key", ex.Message);
     }
 
+    [Fact]
+    public void RandomGeneratorDrawsIsaacBytesFromItsSeed()
+    {
+      var random = new Asn1Codec.RandomGenerator();
+      random.SetStateText("seed");
+      random.SetOutputLength(6);
+      random.Reseed();
+      var isaac = new kwo170n.IsaacByteRandom();
+      isaac.AddSeed(System.Text.Encoding.UTF8.GetBytes("seed"));
+      byte[] expected = new byte[6];
+      isaac.NextBytes(ref expected);
+      Assert.Equal("ISAAC", random.GetGeneratorName());
+      Assert.Equal(expected, random.GetSeedBytes());
+    }
+
+    [Fact]
+    public void RandomValueFallsInItsRangeAndAnEmptyRangeIsRefused()
+    {
+      var random = new Asn1Codec.RandomGenerator();
+      random.SetGeneratorName("PLATFORM");
+      random.SetSeedLength(3);
+      random.SetPoolSize(10);
+      random.FinishGeneration();
+      Assert.InRange(random.GetFlags(), 3, 9);
+      random.SetSeedLength(10);
+      var ex = Assert.Throws<Asn1Codec.CryptoWrapperException>(() => random.FinishGeneration());
+      Assert.Contains("Min must be less than max", ex.Message);
+    }
+
+    [Fact]
+    public void PfxIsBuiltWithANewKeyAndReadBack()
+    {
+      var extensions = new Asn1Codec.EntryList();
+      extensions.Add(new Asn1Codec.Attachment("2.5.29.19", new byte[] { 0x30, 0x03, 0x01, 0x01, 0xFF }, true));
+      byte[] pfx = Asn1Codec.CertificateKeyExtractor.BuildPfx("CN=Test Store, O=Example", 7, "pw", 0, 30, null, null, extensions, 1024, "SHA256");
+      var holder = new Asn1Codec.CertificateHolder(3, pfx, "pw", "*");
+      Assert.Equal("CN=Test Store,O=Example", holder.Wx());
+      Assert.Equal("7", holder.Ta());
+      Assert.True(holder.HasPrivateKey());
+      var certificate = new Org.BouncyCastle.X509.X509CertificateParser().ReadCertificate(holder.GetEncoded());
+      Assert.Equal("SHA-256withRSA", certificate.SigAlgName);
+      Assert.Equal(int.MaxValue, certificate.GetBasicConstraints());
+    }
+
+    [Fact]
+    public void CertificateIssuedByAnotherIsSignedWithItsKey()
+    {
+      byte[] pfx = Asn1Codec.CertificateKeyExtractor.BuildPfx("CN=Issuer", 1, "pw", 0, 30, null, null, null, 1024, "SHA1");
+      var issuer = new Asn1Codec.CertificateHolder(3, pfx, "pw", "*");
+      object key;
+      using (var rsa = new System.Security.Cryptography.RSACryptoServiceProvider(1024)) key = rsa.ExportParameters(false);
+      var issued = Asn1Codec.CertificateKeyExtractor.CreateSelfSigned(key, "CN=Leaf", 2, -1, 10, issuer, null, "SHA1");
+      Assert.True(Asn1Codec.CertificateKeyExtractor.IsIssuedBy(issued, issuer));
+      var certificate = new Org.BouncyCastle.X509.X509CertificateParser().ReadCertificate(issued.ToBytes());
+      Assert.Equal("CN=Issuer", certificate.IssuerDN.ToString());
+      Assert.True(certificate.NotBefore < DateTime.UtcNow && certificate.NotAfter > DateTime.UtcNow.AddDays(8));
+    }
+
+    [Fact]
+    public void SmimeSignatureOfAContentVerifies()
+    {
+      var signer = new Asn1Codec.CertificateHolder(3, Asn1Codec.CertificateKeyExtractor.BuildPfx("CN=Signer", 5, "pw", 0, 30, null, null, null, 1024, "SHA256"), "pw", "*");
+      byte[] content = System.Text.Encoding.ASCII.GetBytes("Content-Type: text/plain\r\n\r\nHello\r\n");
+      byte[] digest = System.Security.Cryptography.SHA256.Create().ComputeHash(content);
+      foreach (bool raw in new[] { false, true })
+      {
+        byte[] signature = Asn1Codec.SignedMimeStream.BuildSignature(digest, signer, 4, true, true, false, null, true, raw, false);
+        var signed = new Org.BouncyCastle.Cms.CmsSignedData(new Org.BouncyCastle.Cms.CmsProcessableByteArray(content), signature);
+        var certificate = new Org.BouncyCastle.X509.X509CertificateParser().ReadCertificate(signer.GetEncoded());
+        var signerInfo = signed.GetSignerInfos().GetSigners().Cast<Org.BouncyCastle.Cms.SignerInformation>().Single();
+        Assert.True(signerInfo.Verify(certificate));
+        Assert.Single(signed.GetCertificates().EnumerateMatches(null));
+      }
+    }
+
+    [Fact]
+    public void JwsIsSignedWithHs256AndVerifiedBack()
+    {
+      byte[] key = System.Text.Encoding.ASCII.GetBytes("0123456789abcdef0123456789abcdef");
+      var signer = new Asn1Codec.JwtKeyWrapper();
+      signer.SetAlgorithmByName("hs256");
+      signer.SetDataBuffer(key);
+      signer.SetDataBytes(System.Text.Encoding.UTF8.GetBytes("{\"sub\":\"me\"}"));
+      signer.ApplySigning();
+      string compact = System.Text.Encoding.ASCII.GetString(signer.GetDataObject());
+      string[] parts = compact.Split('.');
+      Assert.Equal(3, parts.Length);
+      byte[] mac = new System.Security.Cryptography.HMACSHA256(key).ComputeHash(System.Text.Encoding.ASCII.GetBytes(parts[0] + "." + parts[1]));
+      Assert.Equal(Convert.ToBase64String(mac).TrimEnd('=').Replace('+', '-').Replace('/', '_'), parts[2]);
+      var verifier = new Asn1Codec.JwtKeyWrapper();
+      verifier.SetDataBuffer(key);
+      verifier.SetDataBytes(System.Text.Encoding.ASCII.GetBytes(compact));
+      verifier.ResetSigningState();
+      Assert.Equal("{\"sub\":\"me\"}", System.Text.Encoding.UTF8.GetString(verifier.GetDataObject()));
+      verifier.SetDataBuffer(System.Text.Encoding.ASCII.GetBytes("another key, another key, anoth."));
+      Assert.Throws<Asn1Codec.CryptoWrapperException>(() => verifier.ResetSigningState());
+    }
+
+    [Fact]
+    public void PssParametersEncodeTheirSha1Defaults()
+    {
+      byte[] der = new Asn1Codec.DigestAndSaltParams().GetBytes();
+      var parameters = Org.BouncyCastle.Asn1.Pkcs.RsassaPssParameters.GetInstance(Org.BouncyCastle.Asn1.Asn1Object.FromByteArray(der));
+      Assert.Equal("1.3.14.3.2.26", parameters.HashAlgorithm.Algorithm.Id);
+      Assert.Equal("1.2.840.113549.1.1.8", parameters.MaskGenAlgorithm.Algorithm.Id);
+      Assert.Equal(20, parameters.SaltLength.IntValueExact);
+      var decoded = new Asn1Codec.DigestAndSaltParams();
+      decoded.DecodeAll(der);
+      Assert.Equal(20, decoded.SaltLength.value);
+      Assert.Equal("1.3.14.3.2.26", decoded.HashAlgorithm.Identifier.oid);
+    }
+
+    [Fact]
+    public void KeyedHashDerivesThePbkdf2Key()
+    {
+      byte[] salt = { 1, 2, 3, 4, 5, 6, 7, 8 };
+      var kdf = new Asn1Codec.KeyedHash();
+      kdf.SetHashName("hmacsha1");
+      kdf.SetKdfAlgorithmByName("pbkdf2");
+      kdf.SetIterationCount(1000);
+      kdf.SetKeySize(160);
+      kdf.SetSaltText("password");
+      kdf.SetIv(salt);
+      kdf.Start();
+      Assert.Equal(new System.Security.Cryptography.Rfc2898DeriveBytes("password", salt, 1000).GetBytes(20), kdf.GetSalt());
+      Assert.Throws<Asn1Codec.CryptoWrapperException>(() => kdf.SetHashName("sha3"));
+    }
+
+    [Fact]
+    public void CryptoHelperHmacMatchesThePlatformsWithALongKey()
+    {
+      byte[] key = new byte[100];
+      for (int i = 0; i < key.Length; i++) key[i] = (byte)i;
+      byte[] message = System.Text.Encoding.ASCII.GetBytes("GET&http%3A%2F%2Fexample.com&a%3D1");
+      Assert.Equal(Convert.ToBase64String(new System.Security.Cryptography.HMACSHA256(key).ComputeHash(message)), Asn1Codec.CryptoHelper2.ComputeHmac(key, message, "SHA256"));
+      Assert.Equal(Convert.ToBase64String(new System.Security.Cryptography.HMACSHA1(key).ComputeHash(message)), Asn1Codec.CryptoHelper2.ComputeHmac(key, message, "SHA1"));
+    }
+
     private sealed class DecryptSink : Asn1Codec.CursorSource
     {
       public readonly System.IO.MemoryStream Output = new System.IO.MemoryStream();

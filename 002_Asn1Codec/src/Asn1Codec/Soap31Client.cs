@@ -19,7 +19,7 @@ namespace Asn1Codec
     }
 
     // SEQUENCE of a byte string followed by an integer
-    internal sealed class TimeRangeEncoder : AsnValue
+    internal sealed partial class TimeRangeEncoder : AsnValue
     {
         internal ByteStringField Start = new ByteStringField();
 
@@ -600,12 +600,6 @@ namespace Asn1Codec
                 Attributes.SetFlag(true);
             }
             base.isPrimitive = true;
-        }
-
-        [StructLayout(LayoutKind.Auto)]
-        internal struct RawValueHolder
-        {
-            internal mk Value;
         }
     }
 
