@@ -283,5 +283,35 @@ namespace MelmeTro.Tests
       new Asn1Codec.KeyColumnValidator(columns, new EvdeFen.Sql.SqlTable("t"), true).Modify(noKey);
       Assert.Null(noKey.GetStatement().GetCriteria());
     }
+
+    /// <summary>An API server connection over the table scripts of a new, empty folder.</summary>
+    private static Asn1Codec.PooledConnection ScriptConnection()
+    {
+      string folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "p006b-" + System.Guid.NewGuid().ToString("N"));
+      System.IO.Directory.CreateDirectory(folder);
+      var connection = new Asn1Codec.PooledConnection("APIServer");
+      connection.SetConnectionProperty("Location", folder);
+      return connection;
+    }
+
+    private static EvdeFen.Sql.IResultSet Query(Asn1Codec.ApiServerConnectionBase connection, int commandType, string sql, params EvdeFen.Sql.QueryParameter[] parameters)
+    {
+      var collection = new EvdeFen.Sql.QueryParameterCollection();
+      foreach (var parameter in parameters) collection.Add(parameter);
+      return connection.CreateDataContext().CreateStatement(connection, commandType, sql).ExecuteQuery2(collection);
+    }
+
+    [Fact]
+    public void DualTableGivesOneRowWhoseDummyIsX()
+    {
+      var connection = ScriptConnection();
+      connection.SetConnectionProperty("IncludeDualTable", "true");
+      Assert.IsType<Asn1Codec.DualTableStatement>(connection.CreateDataContext().CreateStatement(connection, 1, "SELECT * FROM DUAL"));
+      var rows = Query(connection, 1, "SELECT * FROM dual");
+      Assert.Equal("DUMMY", rows.GetMetadata()[0].GetColumnName());
+      Assert.True(rows.Next());
+      Assert.Equal("X", rows.GetValue(0));
+      Assert.False(rows.Next());
+    }
   }
 }
