@@ -490,6 +490,11 @@ namespace MelmeTro.Tests
         Assert.True(rows.Next());
         Assert.Equal("person 2", rows.GetValue(0));
         Assert.False(rows.Next());
+
+        // A table with no script in the Location has no columns to select.
+        var none = connection.CreateDataContext().CreateStatement(connection, 1, "SELECT name FROM nosuch");
+        var error = Assert.Throws<MIRORELException>(() => none.ExecuteQuery2(new EvdeFen.Sql.QueryParameterCollection()));
+        Assert.Contains("Unable to retrieve columns for table [nosuch]", error.Message);
       }
       finally
       {
