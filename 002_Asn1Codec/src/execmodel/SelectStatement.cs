@@ -405,8 +405,9 @@ namespace execmodel
                 return result;
             }
 
+            // A plain column stands for itself (its GetExpr is the column): it becomes a source path.
             SqlExpression expr = column.GetExpr();
-            if (expr != null)
+            if (expr != null && !ReferenceEquals(expr, column))
                 return ConvertImpl(expr, column.GetAlias(), parent, null, havingClause, tables);
 
             if (column is SqlGeneralColumn)
