@@ -184,14 +184,16 @@ public class MetadataConnection : ProxyIDataAccess, IQueryEvaluation
     else
       columnName = !object.Equals(columnFilter, stringEval) ? null : stringEval.ToString();
 
-    object criteriaValue = select.GetCriteria() == null ? null : select.GetCriteria().Evaluate();
+    // Only a criteria known without a row (WHERE 1=0) is evaluated here; one that reads columns
+    // is left to the query engine, which filters the rows built below.
+    object criteriaValue = select.GetCriteria() == null || !select.GetCriteria().IsEvaluatable() ? null : select.GetCriteria().Evaluate();
 
     TypedList<MelmeTro.MIRORELItem> collection = null;
 
     // Rows are built only when there is no remaining criteria, or when the remaining criteria does
     // not evaluate to null or false. A WHERE that has already been settled as false leaves
     // collection null, and the empty list at line 350 is used in its place.
-    if (!(select.GetCriteria() != null && (criteriaValue == null || object.Equals(criteriaValue, false))))
+    if (!(select.GetCriteria() != null && select.GetCriteria().IsEvaluatable() && (criteriaValue == null || object.Equals(criteriaValue, false))))
     {
       // Table names are matched here with case-sensitive Equals, while GetColumns matches them
       // ignoring case. A name that differs only in case therefore gets column definitions but no
