@@ -467,5 +467,34 @@ namespace MelmeTro.Tests
         access.Disconnect();
       }
     }
+
+    [Fact]
+    public void ApiServerConnectionAnswersASelectFromAResourceScript()
+    {
+      // The API server's connection answers SQL from the resource scripts in its Location: the
+      // table's columns are the attrs of its mirorel:info, its rows what its GET block pushes, run
+      // with the WHERE values as inputs.
+      File.WriteAllText(Path.Combine(dir, "api", "people.rsd"),
+        "<mirorel:script xmlns:mirorel=\"http://www.melmetro.com/ns?BeldeVio/v2/\" xmlns:xs=\"http://www.w3.org/2001/XMLSchema\">\n" +
+        "<mirorel:info title=\"people\"><attr name=\"id\" xs:type=\"int\" key=\"true\"/><attr name=\"name\" xs:type=\"string\"/></mirorel:info>\n" +
+        "<mirorel:script method=\"GET\"><mirorel:set attr=\"name\" value=\"person [id]\"/><mirorel:push/></mirorel:script>\n" +
+        "</mirorel:script>\n");
+      var connection = new Asn1Codec.PooledConnection("APIServer");
+      connection.SetConnectionProperty("Location", Path.Combine(dir, "api"));
+      connection.OpenConnection();
+      try
+      {
+        var statement = connection.CreateDataContext().CreateStatement(connection, 1, "SELECT name FROM people WHERE id = 2");
+        EvdeFen.Sql.IResultSet rows = statement.ExecuteQuery2(new EvdeFen.Sql.QueryParameterCollection());
+        Assert.Equal(1, rows.GetColumnCount());
+        Assert.True(rows.Next());
+        Assert.Equal("person 2", rows.GetValue(0));
+        Assert.False(rows.Next());
+      }
+      finally
+      {
+        connection.CloseConnection();
+      }
+    }
   }
 }
