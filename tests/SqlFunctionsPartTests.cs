@@ -313,5 +313,40 @@ namespace MelmeTro.Tests
       Assert.Equal("X", rows.GetValue(0));
       Assert.False(rows.Next());
     }
+
+    [Fact]
+    public void SystemTablesAreQueriedThroughTheQueryEngine()
+    {
+      var connection = ScriptConnection();
+      connection.OpenConnection();
+      try
+      {
+        Assert.IsType<Asn1Codec.UserTableSelectStatement>(connection.CreateDataContext().CreateStatement(connection, 1, "SELECT * FROM sys_sqlinfo"));
+        // The engine filters the metadata rows by the WHERE clause...
+        var quote = Query(connection, 1, "SELECT VALUE FROM sys_sqlinfo WHERE NAME = 'IDENTIFIER_QUOTE_OPEN_CHAR'");
+        Assert.True(quote.Next());
+        Assert.Equal("[", quote.GetValue(0));
+        Assert.False(quote.Next());
+        // ...and sorts them by ORDER BY.
+        var names = Query(connection, 1, "SELECT NAME FROM sys_sqlinfo WHERE NAME LIKE 'IDENTIFIER%' ORDER BY NAME DESC");
+        var read = new System.Collections.Generic.List<object>();
+        while (names.Next()) read.Add(names.GetValue(0));
+        Assert.Equal(new object[] { "IDENTIFIER_QUOTE_OPEN_CHAR", "IDENTIFIER_QUOTE_CLOSE_CHAR", "IDENTIFIER_PATTERN" }, read.ToArray());
+      }
+      finally
+      {
+        connection.CloseConnection();
+      }
+    }
+
+    [Fact]
+    public void ExecArgumentNamingAParameterNotGivenIsRefused()
+    {
+      var connection = ScriptConnection();
+      var statement = connection.CreateDataContext().CreateStatement(connection, 1, "EXEC count_older @min_age = @age");
+      Assert.IsType<Asn1Codec.IndexFinder>(statement);
+      var error = Assert.Throws<MIRORELException>(() => statement.ExecuteQuery2(new EvdeFen.Sql.QueryParameterCollection()));
+      Assert.Contains("Unable to bind the parameter: min_age.", error.Message);
+    }
   }
 }
