@@ -348,5 +348,41 @@ namespace MelmeTro.Tests
       var error = Assert.Throws<MIRORELException>(() => statement.ExecuteQuery2(new EvdeFen.Sql.QueryParameterCollection()));
       Assert.Contains("Unable to bind the parameter: min_age.", error.Message);
     }
+
+    [Fact]
+    public void StatementModifierWritesNumbersOfDecimalColumnsInTheConnectionsCulture()
+    {
+      var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+      System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+      var connection = ScriptConnection();
+      System.IO.File.WriteAllText(System.IO.Path.Combine(connection.GetConnectionProperty("Location"), "goods.rsd"),
+        "<mirorel:script xmlns:mirorel=\"http://www.melmetro.com/ns?BeldeVio/v2/\" xmlns:xs=\"http://www.w3.org/2001/XMLSchema\">\n" +
+        "<mirorel:info title=\"goods\"><attr name=\"id\" xs:type=\"int\" key=\"true\"/><attr name=\"price\" xs:type=\"double\"/>" +
+        "<attr name=\"amount\" xs:type=\"decimal\"/><attr name=\"code\" xs:type=\"string\"/></mirorel:info>\n" +
+        "<mirorel:script method=\"GET\"><mirorel:push/></mirorel:script>\n</mirorel:script>\n");
+      try
+      {
+        connection.OpenConnection();
+        System.Func<string, string> modified = sql =>
+        {
+          var parser = EvdeFen.Sql.SqlParser.Parse(sql);
+          new Asn1Codec.StatementModifier(connection).Modify(parser);
+          return parser.GetStatement().ToSql();
+        };
+        // Double and decimal columns take the culture's decimal comma, on either side of a
+        // comparison and in the values an UPDATE or INSERT gives them...
+        Assert.Equal("SELECT id FROM goods WHERE price = 1,5", modified("SELECT id FROM goods WHERE price = 1.5"));
+        Assert.Equal("SELECT id FROM goods WHERE 2,25 < amount", modified("SELECT id FROM goods WHERE 2.25 < amount"));
+        Assert.Equal("UPDATE goods SET price = 3,75 WHERE id = 1", modified("UPDATE goods SET price = 3.75 WHERE id = 1"));
+        // ...while integer and string columns keep the number as written.
+        Assert.Equal("SELECT id FROM goods WHERE id = 1.5", modified("SELECT id FROM goods WHERE id = 1.5"));
+        Assert.Equal("SELECT id FROM goods WHERE code = 2.5", modified("SELECT id FROM goods WHERE code = 2.5"));
+      }
+      finally
+      {
+        System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+        connection.CloseConnection();
+      }
+    }
   }
 }

@@ -44,7 +44,8 @@ namespace Asn1Codec
 			SqlExpression left = criteria.GetLeft();
 			SqlExpression right = criteria.GetRight();
 			// A literal on the left is rebuilt as a typed literal, so the column/literal pairing
-			// below sees a plain value.
+			// below sees a plain value. A parsed number keeps its text as its value, so its type
+			// tells it from a string.
 			if (SqlFunctions.ExpressionChecker.IsLiteral(left))
 			{
 				SqlValue value = ((SqlValueExpression)left).Evaluate();
@@ -53,11 +54,11 @@ namespace Asn1Codec
 				{
 					left = new SqlValueExpression(SqlValue.GetNullValueInstance());
 				}
-				else if (SqlFunctions.SchemaHelper.IsNumeric(original))
+				else if (SqlFunctions.SchemaHelper.IsNumeric(original) || value.GetValueType() == SqlValueType.NUMBER)
 				{
 					left = new SqlValueExpression(SqlValueType.NUMBER, value.GetValueAsString((string)null));
 				}
-				else if (original is bool)
+				else if (original is bool || value.GetValueType() == SqlValueType.BOOLEAN)
 				{
 					left = new SqlValueExpression(SqlValueType.BOOLEAN, value.GetValueAsString((string)null));
 				}
