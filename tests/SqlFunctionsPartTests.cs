@@ -384,5 +384,16 @@ namespace MelmeTro.Tests
         connection.CloseConnection();
       }
     }
+
+    [Fact]
+    public void ProcedureCallIsRefusedOnAReadOnlyConnection()
+    {
+      var connection = ScriptConnection();
+      connection.SetConnectionProperty("readonly", "true");
+      var call = connection.CreateDataContext().CreateStatement(connection, 4, "count_older");
+      Assert.IsType<Asn1Codec.StoredProcedureStatement>(call);
+      var error = Assert.Throws<MIRORELException>(() => call.ExecuteQuery2(new EvdeFen.Sql.QueryParameterCollection()));
+      Assert.Contains("The read-only data source supports only SELECT queries.", error.Message);
+    }
   }
 }
