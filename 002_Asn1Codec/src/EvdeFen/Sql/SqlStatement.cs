@@ -99,9 +99,13 @@ namespace EvdeFen.Sql
 			_tables = tables ?? new SqlCollection<SqlTable>();
 		}
 
+		/// <summary>
+		/// The name of the statement's table; "" for a select without a table (SELECT 1), which is
+		/// how the statement factory and the cached statements tell it.
+		/// </summary>
 		public string GetTableName()
 		{
-			return GetTable() == null ? null : GetTable().GetName();
+			return GetTable() == null ? "" : GetTable().GetName();
 		}
 
 		public SqlConditionNode GetCriteria()
