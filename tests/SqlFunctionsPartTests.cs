@@ -395,5 +395,26 @@ namespace MelmeTro.Tests
       var error = Assert.Throws<MIRORELException>(() => call.ExecuteQuery2(new EvdeFen.Sql.QueryParameterCollection()));
       Assert.Contains("The read-only data source supports only SELECT queries.", error.Message);
     }
+
+    [Fact]
+    public void SelectWithoutATableAnswersOneRowOfItsValues()
+    {
+      var connection = ScriptConnection();
+      connection.SetConnectionProperty("IncludeDualTable", "true");
+      connection.OpenConnection();
+      try
+      {
+        var rows = Query(connection, 1, "SELECT 'a' AS x, 2 AS y");
+        Assert.Equal(new[] { "x", "y" }, new[] { rows.GetMetadata()[0].GetColumnName(), rows.GetMetadata()[1].GetColumnName() });
+        Assert.True(rows.Next());
+        Assert.Equal("a", rows.GetValue(0));
+        Assert.Equal("2", System.Convert.ToString(rows.GetValue(1), System.Globalization.CultureInfo.InvariantCulture));
+        Assert.False(rows.Next());
+      }
+      finally
+      {
+        connection.CloseConnection();
+      }
+    }
   }
 }
