@@ -721,7 +721,7 @@ namespace Asn1Codec
             BerCodec extension1 = new BerCodec();
             extension1.BeginSequence();
             extension1.WriteObjectId("2.5.29.17");
-            extension1.WriteTaggedOctetsDefault(((ExtensionsSetCodec)altName).U());
+            extension1.WriteTaggedOctetsDefault(((ExtensionsSetCodec)altName).ToBytes());
 
             BerCodec extension2 = new BerCodec();
             extension2.BeginSequence();
@@ -765,10 +765,10 @@ namespace Asn1Codec
 
       RSAParameters rsaParameters = rsa.ExportParameters(false);
       RsaPublicKeyEncoder publicKey = new RsaPublicKeyEncoder();
-      publicKey.Modulus.gfd = new BigNumber(1, rsaParameters.Modulus).HE();
-      publicKey.Exponent.gfd = new BigNumber(1, rsaParameters.Exponent).HE();
+      publicKey.Modulus.content = new BigNumber(1, rsaParameters.Modulus).HE();
+      publicKey.Exponent.content = new BigNumber(1, rsaParameters.Exponent).HE();
 
-      byte[] encodedRSA = publicKey.U();
+      byte[] encodedRSA = publicKey.ToBytes();
       byte[] encodedRSAWithLeadingZeros = new byte[encodedRSA.Length + 1];
       Array.Copy(encodedRSA, 0, encodedRSAWithLeadingZeros, 1, encodedRSA.Length);
 
@@ -801,7 +801,7 @@ namespace Asn1Codec
         BerCodec extension1 = new BerCodec();
         extension1.BeginSequence();
         extension1.WriteObjectId("2.5.29.17");
-        extension1.WriteTaggedOctetsDefault(((ExtensionsSetCodec)altName).U());
+        extension1.WriteTaggedOctetsDefault(((ExtensionsSetCodec)altName).ToBytes());
 
         if (extensionSequence == null)
         {
@@ -815,9 +815,9 @@ namespace Asn1Codec
       {
         PkcsAttributeSequence attribute = new PkcsAttributeSequence();
         BerPrimitiveReader attributeValue = new BerPrimitiveReader();
-        attributeValue.o(extensionSequence.ToBytes());
-        attribute.Identifier.W = "1.2.840.113549.1.9.14";
-        attribute.Values.N(attributeValue);
+        attributeValue.ReadComplete(extensionSequence.ToBytes());
+        attribute.Identifier.Value = "1.2.840.113549.1.9.14";
+        attribute.Values.Add(attributeValue);
         requestInformation.i.c.N(attribute);
       }
 

@@ -169,7 +169,7 @@ namespace Asn1Codec
 
 				if (((PkcsAttribute)aj).Identifier.Value == ad)
 				{
-					BerReader an= ((PkcsAttribute)aj).Values.GetElement(0);
+					BerReader an= ((PkcsAttribute)aj).Values.GetItem(0);
 					System.Array ap= (an as BerReader).content;
 
 
@@ -339,8 +339,8 @@ namespace Asn1Codec
 				// Key and IV come from the PKCS#12 key derivation (ID 1 for the key, ID 2 for the
 				// IV), with the iteration count taken from the algorithm parameters. The IV is
 				// always 8 bytes, which is the block size of 3DES and RC2.
-				at = (@as as KeyDeriver).DeriveKeyFilledOnes(((AlgorithmParameters)ap).Body.IntValue, aj / 8);
-				av = ((KeyDeriver)@as).DeriveKeyFilledTwos(((AlgorithmParameters)ap).Body.IntValue, 8);
+				at = (@as as KeyDeriver).DeriveKeyFilledOnes(((AlgorithmParameters)ap).Body.Value, aj / 8);
+				av = ((KeyDeriver)@as).DeriveKeyFilledTwos(((AlgorithmParameters)ap).Body.Value, 8);
 				aw = null;
 
 				if (ad == "1.2.840.113549.1.12.1.1" || ad == "1.2.840.113549.1.12.1.2")
@@ -489,7 +489,7 @@ namespace Asn1Codec
 			{
 				System.Array ap= BufferHelper.CopyOf(((EncryptedContentInfo)an).Extra.content);
 				an = new EncryptedContentInfo();
-				((EncryptedContentInfo)an).Algorithm.IntValue = 0;
+				((EncryptedContentInfo)an).Algorithm.Value = 0;
 				((EncryptedContentInfo)an).Content.Oid.Value = this.keyAlgorithm;
 				((EncryptedContentInfo)an).Extra.content = (byte[])ap as byte[];
 				System.Array @as= BufferHelper.CopyOf(((EncryptedContentInfo)an).ToBytes());

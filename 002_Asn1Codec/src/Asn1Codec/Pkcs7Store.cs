@@ -101,7 +101,7 @@ ad = ((ByteBuilder)an).ToArray(); }
 			{
 				// Add certificate to private list
 				object an = new CertificateEntry();
-				((CertificateEntry)an).Certificate = (CertificateChoiceEncoder)((CmsSignedDataCodec)af).Extensions.GetElement(aj);
+				((CertificateEntry)an).Certificate = (CertificateChoiceEncoder)((CmsSignedDataCodec)af).Extensions.GetItem(aj);
 				((CertificateEntry)an).Name = CertificateStore.GetCommonName(((CertificateEntry)an).Certificate);
 				EvdeFen.Functions.SIGN.AddToList<System.Collections.ArrayList, object>(Entries, an as CertificateEntry, 616, 'ɾ');
 				aj++;
@@ -243,7 +243,7 @@ ad = ((ByteBuilder)an).ToArray(); }
 			object an = new SignedDataEncoder();
 			((SignedDataEncoder)an).ReadComplete((byte[])ad);
 			(aj as CertificateChoiceEncoder).CertificateChoice = (SignedDataEncoder)an;
-			((CmsSignedDataCodec)af).Extensions.AddElement((CertificateChoiceEncoder)aj);
+			((CmsSignedDataCodec)af).Extensions.Add((CertificateChoiceEncoder)aj);
 		}
 
 
