@@ -1108,6 +1108,18 @@ namespace MelmeTro.Tests
       Assert.Equal(Convert.ToBase64String(new System.Security.Cryptography.HMACSHA1(key).ComputeHash(message)), Asn1Codec.CryptoHelper2.ComputeHmac(key, message, "SHA1"));
     }
 
+    [Fact]
+    public void AesCipherEncryptsAsThePlatformsAes()
+    {
+      byte[] key = new byte[32], iv = new byte[16], data = new byte[48];
+      for (int i = 0; i < 48; i++) { data[i] = (byte)(i * 7); if (i < 32) key[i] = (byte)i; if (i < 16) iv[i] = (byte)(255 - i); }
+      var aes = new Asn1Codec.AesCipher();
+      byte[] encrypted = aes.CreateEncryptor(key, iv).TransformFinalBlock(data, 0, data.Length);
+      using (var platform = new System.Security.Cryptography.AesManaged { Key = key, IV = iv, Padding = System.Security.Cryptography.PaddingMode.None })
+        Assert.Equal(platform.CreateEncryptor().TransformFinalBlock(data, 0, data.Length), encrypted);
+      Assert.Equal(data, aes.CreateDecryptor(key, iv).TransformFinalBlock(encrypted, 0, encrypted.Length));
+    }
+
     private sealed class DecryptSink : Asn1Codec.CursorSource
     {
       public readonly System.IO.MemoryStream Output = new System.IO.MemoryStream();

@@ -47,20 +47,5 @@ namespace Asn1Codec
 			ICryptoTransform encryptor = new EncryptorAes(rgbKey, rgbIv, ModeValue, PaddingValue, BlockSizeValue/8);
 			return encryptor;
 		}
-		
-		internal sealed class Session
-		{
-			internal ConnectionProvider Context;
-			
-			internal System.Data.Common.DbConnection Connection;
-			
-			internal string Name;
-			
-			internal string Path;
-			
-			internal QueryConnection Reader;
-			
-			internal CacheDataAccess Writer;									
-		}
 	}
 }
