@@ -1120,6 +1120,31 @@ namespace MelmeTro.Tests
       Assert.Equal(data, aes.CreateDecryptor(key, iv).TransformFinalBlock(encrypted, 0, encrypted.Length));
     }
 
+    [Fact]
+    public void CertificateRequestIsSignedAndVerified()
+    {
+      using (var rsa = new System.Security.Cryptography.RSACryptoServiceProvider(1024))
+      {
+        var key = rsa.ExportParameters(false);
+        byte[] publicKey = new Org.BouncyCastle.Asn1.X509.RsaPublicKeyStructure(new Org.BouncyCastle.Math.BigInteger(1, key.Modulus), new Org.BouncyCastle.Math.BigInteger(1, key.Exponent)).GetDerEncoded();
+        var request = new Asn1Codec.CertificateRequestBuilder();
+        request.RequestInfo.Subject = Asn1Codec.CertificateKeyExtractor.h("CN=Request, O=Example");
+        request.RequestInfo.SubjectPublicKeyInfo.Algorithm.Oid.Value = "1.2.840.113549.1.1.1";
+        request.RequestInfo.SubjectPublicKeyInfo.PublicKey.content = new byte[] { 0 }.Concat(publicKey).ToArray();
+        request.SignatureAlgorithm.Oid.Value = "1.2.840.113549.1.1.5";
+        byte[] signature = rsa.SignData(request.RequestInfo.ToBytes(), new System.Security.Cryptography.SHA1CryptoServiceProvider());
+        request.Signature.content = new byte[] { 0 }.Concat(signature).ToArray();
+        byte[] der = request.ToBytes();
+        var parsed = new Org.BouncyCastle.Pkcs.Pkcs10CertificationRequest(der);
+        Assert.True(parsed.Verify());
+        Assert.Equal("CN=Request,O=Example", parsed.GetCertificationRequestInfo().Subject.ToString());
+        var read = new Asn1Codec.CertificateRequestBuilder();
+        read.ReadComplete(der);
+        Assert.Equal(request.RequestInfo.SubjectPublicKeyInfo.PublicKey.content, read.RequestInfo.SubjectPublicKeyInfo.PublicKey.content);
+        Assert.Equal("1.2.840.113549.1.1.5", read.SignatureAlgorithm.Oid.Value);
+      }
+    }
+
     private sealed class DecryptSink : Asn1Codec.CursorSource
     {
       public readonly System.IO.MemoryStream Output = new System.IO.MemoryStream();

@@ -173,6 +173,15 @@ namespace Asn1Codec
 			return output.ToArray();
 		}
 
+		/// <summary>A distinguished name ("CN=..., O=...") as the DER Name a certificate or request holds.</summary>
+		internal static BerReader h(string name)
+		{
+			BerReader result = new BerReader();
+			result.SetTagNumber(48);
+			result.ReadComplete(new X509Name(name).GetDerEncoded());
+			return result;
+		}
+
 		/// <summary>The RSA signature algorithm of a hash name: MD2, MD5, SHA1, SHA256, SHA384, SHA512, SHA224 (with or without "-"); SHA1 when empty; another text is taken as an OID.</summary>
 		private static string RsaSignatureName(string hash)
 		{

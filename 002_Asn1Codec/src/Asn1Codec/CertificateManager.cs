@@ -773,9 +773,9 @@ namespace Asn1Codec
       Array.Copy(encodedRSA, 0, encodedRSAWithLeadingZeros, 1, encodedRSA.Length);
 
       CertificateRequestBuilder requestInformation = new CertificateRequestBuilder();
-      requestInformation.i.Y.P = CertificateKeyExtractor.h(subject);
-      requestInformation.i.F.y.h.W = "1.2.840.113549.1.1.1";
-      requestInformation.i.F.J.gfd = encodedRSAWithLeadingZeros;
+      requestInformation.RequestInfo.Subject = CertificateKeyExtractor.h(subject);
+      requestInformation.RequestInfo.SubjectPublicKeyInfo.Algorithm.Oid.Value = "1.2.840.113549.1.1.1";
+      requestInformation.RequestInfo.SubjectPublicKeyInfo.PublicKey.content = encodedRSAWithLeadingZeros;
 
       BerCodec extensionSequence = null;
       for (int index = 0; index < extensions.GetCount(); index++)
@@ -818,19 +818,19 @@ namespace Asn1Codec
         attributeValue.ReadComplete(extensionSequence.ToBytes());
         attribute.Identifier.Value = "1.2.840.113549.1.9.14";
         attribute.Values.Add(attributeValue);
-        requestInformation.i.c.N(attribute);
+        requestInformation.RequestInfo.Attributes.Add(attribute);
       }
 
-      requestInformation.B.h.W = "1.2.840.113549.1.1.5";
+      requestInformation.SignatureAlgorithm.Oid.Value = "1.2.840.113549.1.1.5";
 
-      byte[] signature = rsa.SignData(requestInformation.i.U(), new SHA1CryptoServiceProvider());
+      byte[] signature = rsa.SignData(requestInformation.RequestInfo.ToBytes(), new SHA1CryptoServiceProvider());
 
       byte[] signatureWithLeadingZeroes = new byte[signature.Length + 1];
       Array.Copy(signature, 0, signatureWithLeadingZeroes, 1, signature.Length);
 
-      requestInformation.N.gfd = signatureWithLeadingZeroes;
+      requestInformation.Signature.content = signatureWithLeadingZeroes;
 
-      byte[] encodedCertificateRequest = requestInformation.U();
+      byte[] encodedCertificateRequest = requestInformation.ToBytes();
       return BufferHelper.Us(BufferHelper.Y(encodedCertificateRequest, "NEW CERTIFICATE REQUEST"));
     }
 
