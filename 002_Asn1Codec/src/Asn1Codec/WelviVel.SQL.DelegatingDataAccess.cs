@@ -225,7 +225,7 @@ namespace Asn1Codec
                 // set; otherwise the parameters are passed through unchanged to the inner layer.
                 if (!CacheOptionFlags.IsOptionAlpha(options))
                 {
-                    ParameterBinder.Bind(
+                    ParameterBinder.a(
                         effective as SqlParser,
                         parameters,
                         AppConfig.ConfigReader.GetConfigAsString(DbOptions.SourceDatetimeStringFormat, "yyyy-MM-dd'T'HH:mm:ss.fffzzz"));
@@ -344,7 +344,7 @@ namespace Asn1Codec
 
                 // The result is wrapped so callers see column metadata resolved against the
                 // original statement rather than the rewritten one sent to the source.
-                var wrapped = new CachedResultSet(
+                var wrapped = new NumberParser(
                     (IResultSet)result,
                     ((SqlParser)parsed).GetStatement(),
                     this.connection,
@@ -462,7 +462,7 @@ namespace Asn1Codec
 
             ((SqlStatement)select).SetTable(table);
 
-            var wrapped = new CachedResultSet(
+            var wrapped = new NumberParser(
                 result,
                 select as SqlStatement,
                 this.connection,
