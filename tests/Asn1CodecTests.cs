@@ -1145,6 +1145,16 @@ namespace MelmeTro.Tests
       }
     }
 
+    [Fact]
+    public void SubjectAltNamesAreWrittenAsGeneralNames()
+    {
+      byte[] der = Asn1Codec.CertificateKeyExtractor.hJ("DNS:www.example.com,email:me@example.com,ip:10.1.2.3").ToBytes();
+      var names = Org.BouncyCastle.Asn1.X509.GeneralNames.GetInstance(Org.BouncyCastle.Asn1.Asn1Object.FromByteArray(der)).GetNames();
+      Assert.Equal(new[] { "2:www.example.com", "1:me@example.com", "7:#0a010203" }, names.Select(n => n.TagNo + ":" + n.Name).ToArray());
+      Assert.Throws<Asn1Codec.OpmlException>(() => Asn1Codec.CertificateKeyExtractor.hJ("othername:x"));
+      Assert.Throws<Asn1Codec.OpmlException>(() => Asn1Codec.CertificateKeyExtractor.hJ("www.example.com"));
+    }
+
     private sealed class DecryptSink : Asn1Codec.CursorSource
     {
       public readonly System.IO.MemoryStream Output = new System.IO.MemoryStream();

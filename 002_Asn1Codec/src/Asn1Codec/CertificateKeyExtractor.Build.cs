@@ -173,6 +173,40 @@ namespace Asn1Codec
 			return output.ToArray();
 		}
 
+		/// <summary>
+		/// Subject alternative names given as comma separated "type:value" entries (email, dns, uri,
+		/// rid, ip) as the GeneralNames a subjectAltName extension holds; dirname, othername and
+		/// other types are refused, as is an entry with no type.
+		/// </summary>
+		internal static ExtensionsSetCodec hJ(string names)
+		{
+			ExtensionsSetCodec result = new ExtensionsSetCodec();
+			foreach (string entry in names.Split(','))
+			{
+				int colon = entry.IndexOf(':');
+				if (colon <= 0 || colon >= entry.Length)
+				{
+					throw new OpmlException("Bad format in SubjectAltNames");
+				}
+				string type = entry.Substring(0, colon).ToLowerInvariant();
+				int tag;
+				switch (type)
+				{
+					case "email": tag = 1; break;
+					case "uri": tag = 6; break;
+					case "dns": tag = 2; break;
+					case "rid": tag = 8; break;
+					case "ip": tag = 7; break;
+					default: throw new OpmlException(type + " not supported.");
+				}
+				SubjectAltNameCodec name = new SubjectAltNameCodec();
+				name.Value = entry.Substring(colon + 1);
+				name.SetTagNumber(tag | 128);
+				result.Add(name);
+			}
+			return result;
+		}
+
 		/// <summary>A distinguished name ("CN=..., O=...") as the DER Name a certificate or request holds.</summary>
 		internal static BerReader h(string name)
 		{
