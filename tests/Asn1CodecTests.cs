@@ -1155,6 +1155,19 @@ namespace MelmeTro.Tests
       Assert.Throws<Asn1Codec.OpmlException>(() => Asn1Codec.CertificateKeyExtractor.hJ("www.example.com"));
     }
 
+    [Fact]
+    public void DssParametersAreReadAndWrittenBack()
+    {
+      var group = new Org.BouncyCastle.Asn1.X509.DsaParameter(Org.BouncyCastle.Math.BigInteger.ValueOf(283), Org.BouncyCastle.Math.BigInteger.ValueOf(47), Org.BouncyCastle.Math.BigInteger.ValueOf(60));
+      byte[] der = group.GetDerEncoded();
+      var parameters = new Asn1Codec.DssParameters();
+      parameters.ReadComplete(der);
+      Assert.Equal(new byte[] { 1, 27 }, parameters.Prime.content);
+      Assert.Equal(new byte[] { 47 }, parameters.SubPrime.content);
+      Assert.Equal(new byte[] { 60 }, parameters.Generator.content);
+      Assert.Equal(der, parameters.ToBytes());
+    }
+
     private sealed class DecryptSink : Asn1Codec.CursorSource
     {
       public readonly System.IO.MemoryStream Output = new System.IO.MemoryStream();

@@ -622,17 +622,17 @@ namespace Asn1Codec
 				}
 				else if (this.keyAlgorithm == "1.2.840.10040.4.1")
 				{
-					BerReader bt= new DsaParameters();
-					((DsaParameters)bt).ReadComplete(((EncryptedContentInfo)@as).Content.Payload.ToBytes());
+					BerReader bt= new DssParameters();
+					((DssParameters)bt).ReadComplete(((EncryptedContentInfo)@as).Content.Payload.ToBytes());
 
 
 					object bw= new DsaPrivateKey();
 					(bw as DsaPrivateKey).ReadComplete(((EncryptedContentInfo)@as).Extra.content);
 
 					object bx= new BigNumber(1, (bw as DsaPrivateKey).content);
-					object bz= new BigNumber(1, ((DsaParameters)bt).Prime.content);
-					object ca= new BigNumber(1, ((DsaParameters)bt).SubPrime.content);
-					object cb= new BigNumber(1, ((DsaParameters)bt).Generator.content);
+					object bz= new BigNumber(1, ((DssParameters)bt).Prime.content);
+					object ca= new BigNumber(1, ((DssParameters)bt).SubPrime.content);
+					object cb= new BigNumber(1, ((DssParameters)bt).Generator.content);
 
 					object bp = new DsaKeySpec(bx as BigNumber, bz as BigNumber, (BigNumber)ca, cb as BigNumber);
 					object bs = AsymmetricAlgorithm2.T("DSA");
