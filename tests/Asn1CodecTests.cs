@@ -1168,6 +1168,18 @@ namespace MelmeTro.Tests
       Assert.Equal(der, parameters.ToBytes());
     }
 
+    [Fact]
+    public void Poly1305TagMatchesTheRfc8439Vector()
+    {
+      byte[] key = Enumerable.Range(0, 32).Select(i => Convert.ToByte("85d6be7857556d337f4452fe42d506a80103808afb0db2fd4abff6af4149f51b".Substring(i * 2, 2), 16)).ToArray();
+      var mac = new Asn1Codec.BufferedTransform();
+      mac.AppendBytes(key);
+      byte[] tag = mac.TransformBytes(System.Text.Encoding.ASCII.GetBytes("Cryptographic Forum Research Group"), true);
+      Assert.Equal("a8061dc1305136c6c22b8baf0c0127a9", BitConverter.ToString(tag).Replace("-", "").ToLowerInvariant());
+      mac.AppendBytes(new byte[16]);
+      Assert.Throws<Asn1Codec.CryptoWrapperException>(() => mac.TransformBytes(new byte[1], true));
+    }
+
     private sealed class DecryptSink : Asn1Codec.CursorSource
     {
       public readonly System.IO.MemoryStream Output = new System.IO.MemoryStream();

@@ -176,10 +176,10 @@ namespace Asn1Codec {
 			}
 		}
 		public virtual void NotifyProgressText(int p0, String p1) {
-			if (listener != null) {listener.ReportProgress(p0, p1);}
+			if (listener != null) {listener.OnError(p0, p1);}
 		}
 		public virtual void NotifyProgressCount(long p0, int p1) {
-			if (listener != null) {listener.ReportCount(p0, p1);}
+			if (listener != null) {listener.OnProgress(p0, p1);}
 		}
 		/// <summary>
 		/// A holder pairing an offset with an ExecutionContext. Both fields start at their

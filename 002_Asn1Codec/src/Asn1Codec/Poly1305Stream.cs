@@ -208,7 +208,7 @@ namespace Asn1Codec {
       this.context.G.Finish();
 
       // The tag is 128 bits, which is 16 bytes.
-      this.context.n.B(this.context.G.GetTag(), MacSizeBits);
+      this.context.n.B(this.context.G.GetTag(), MacSizeBits / 8);
 
       this.state = StateFinished;
      }
@@ -266,14 +266,14 @@ namespace Asn1Codec {
   /// Forwards an error to the listener.
   public override void OnErrorReported(int code, string message) {
    if (this.progressListener != null) {
-    this.progressListener.qZ(code, message);
+    this.progressListener.OnError(code, message);
    }
   }
 
   /// Forwards the progress to the listener.
   public void NotifyProgress(long count, int percent) {
    if (this.progressListener != null) {
-    this.progressListener.LG(count, percent);
+    this.progressListener.OnProgress(count, percent);
    }
   }
  #endregion

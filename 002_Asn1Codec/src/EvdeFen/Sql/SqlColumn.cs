@@ -166,7 +166,7 @@ namespace EvdeFen.Sql
 	/// <summary>
 	/// table.* or *.
 	/// </summary>
-	public class SqlWildcardColumn : SqlGeneralColumn
+	public partial class SqlWildcardColumn : SqlGeneralColumn
 	{
 		public SqlWildcardColumn() : this(null)
 		{
