@@ -11,12 +11,12 @@ internal sealed class PgpKey2: KeyBase
     private KeyringManager keyring;
     private ByteBuffer3 keySelector;
     private ByteBuffer3 description;
-    private ResultHandlerState state;
+    private ResultHandlerBase.ResultHandlerState state;
 
     public PgpKey2()
         : base()
     {
-        state = new ResultHandlerState();
+        state = new ResultHandlerBase.ResultHandlerState();
         state.Header = new ByteBuffer3();
         keySelector = new ByteBuffer3();
         description = new ByteBuffer3();
@@ -40,7 +40,7 @@ internal sealed class PgpKey2: KeyBase
     public PgpKey2(string path, string userId)
         : base()
     {
-        state = new ResultHandlerState();
+        state = new ResultHandlerBase.ResultHandlerState();
         state.Header = new ByteBuffer3();
         keySelector = new ByteBuffer3();
         description = new ByteBuffer3();
@@ -51,7 +51,7 @@ internal sealed class PgpKey2: KeyBase
     public PgpKey2(string path, string publicFile, string secretFile, string userId)
         : base()
     {
-        state = new ResultHandlerState();
+        state = new ResultHandlerBase.ResultHandlerState();
         state.Header = new ByteBuffer3();
         keySelector = new ByteBuffer3();
         description = new ByteBuffer3();
@@ -62,7 +62,7 @@ internal sealed class PgpKey2: KeyBase
     public PgpKey2(byte[] data, string userId)
         : base()
     {
-        state = new ResultHandlerState();
+        state = new ResultHandlerBase.ResultHandlerState();
         state.Header = new ByteBuffer3();
         keySelector = new ByteBuffer3();
         description = new ByteBuffer3();
@@ -1220,7 +1220,6 @@ internal abstract partial class KeyOptions: SessionBase
     internal ByteBuffer3 buffer7;
     internal ByteBuffer3 buffer8;
     internal ByteBuffer3 buffer9;
-    internal ResultSink resultSink;
     internal bool option14;
     internal bool option15;
     internal bool option16;

@@ -1,0 +1,7 @@
+namespace Asn1Codec
+{
+    internal abstract partial class KeyOptions
+    {
+        internal ResultSink resultSink;
+    }
+}
