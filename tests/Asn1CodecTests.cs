@@ -1180,6 +1180,21 @@ namespace MelmeTro.Tests
       Assert.Throws<Asn1Codec.CryptoWrapperException>(() => mac.TransformBytes(new byte[1], true));
     }
 
+    [Fact]
+    public void SmimeProcessorOpensAnEnvelopedMessage()
+    {
+      var recipient = new Asn1Codec.CertificateHolder(3, Asn1Codec.CertificateKeyExtractor.BuildPfx("CN=Recipient", 9, "pw", 0, 30, null, null, null, 1024, "SHA256"), "pw", "*");
+      byte[] content = System.Text.Encoding.ASCII.GetBytes("Content-Type: text/plain\r\n\r\nsealed text\r\n");
+      var generator = new Org.BouncyCastle.Cms.CmsEnvelopedDataGenerator();
+      generator.AddKeyTransRecipient(new Org.BouncyCastle.X509.X509CertificateParser().ReadCertificate(recipient.GetEncoded()));
+      byte[] enveloped = generator.Generate(new Org.BouncyCastle.Cms.CmsProcessableByteArray(content), Org.BouncyCastle.Cms.CmsEnvelopedGenerator.Aes128Cbc).GetEncoded();
+      var output = new Asn1Codec.StreamBuffer();
+      var processor = new Asn1Codec.SmimeProcessor(null, new object(), output, true);
+      processor.SetCertificate(recipient);
+      processor.ProcessMessage("Content-Type: application/pkcs7-mime; smime-type=enveloped-data; name=smime.p7m\r\nContent-Transfer-Encoding: binary\r\n", new Asn1Codec.ByteStream2(enveloped));
+      Assert.Equal("sealed text\r\n", System.Text.Encoding.ASCII.GetString(output.ToBytes()));
+    }
+
     private sealed class DecryptSink : Asn1Codec.CursorSource
     {
       public readonly System.IO.MemoryStream Output = new System.IO.MemoryStream();
