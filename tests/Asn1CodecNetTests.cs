@@ -1428,5 +1428,32 @@ namespace MelmeTro.Tests
       }
       listener.Stop();
     }
+
+    [Fact]
+    public void MultipartRequestPostsItsFormFieldsAndFileAsOneBody()
+    {
+      Directory.CreateDirectory(root);
+      string upload = Path.Combine(root, "notes.txt");
+      File.WriteAllText(upload, "file body");
+      var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+      listener.Start();
+      string request = null;
+      var server = StartHttpServer(listener, "HTTP/1.1 200 OK\r\nContent-Length: 2\r\n\r\nok", r => request = r);
+      var multipart = new Asn1Codec.MultipartRequest(null, new object());
+      multipart.AddFormField("name", "Alice");
+      multipart.AddFileField("upload", upload);
+      multipart.SubmitTo("http://127.0.0.1:" + ((System.Net.IPEndPoint)listener.LocalEndpoint).Port + "/upload");
+      server.Join(5000);
+      listener.Stop();
+      var boundary = System.Text.RegularExpressions.Regex.Match(request, "Content-Type: multipart/form-data; boundary=\"([^\"]+)\"\r\n");
+      Assert.True(boundary.Success, request);
+      Assert.StartsWith("POST /upload HTTP/1.1\r\n", request);
+      string body = request.Substring(request.IndexOf("\r\n\r\n") + 4);
+      Assert.Contains("--" + boundary.Groups[1].Value, body);
+      Assert.Matches("Content-Disposition: form-data; name=\"name\"\r\n(.*\r\n)*\r\nAlice\r\n", body);
+      // The file part's header line is folded before its file name, which is the path given.
+      Assert.Contains("Content-Disposition: form-data; name=\"upload\";\r\n filename=\"" + upload + "\"\r\n", body);
+      Assert.Contains("\r\n\r\nfile body\r\n--" + boundary.Groups[1].Value + "--", body);
+    }
 }
 }

@@ -18,7 +18,7 @@ namespace Asn1Codec
 		public const int NoServerError = 152;
 		public const int SchemeError = 153;
 		private const int MaxRedirects = 20;
-		/// <summary>The actions of hU: 1 GET, 2 POST, 3 HEAD, 5 PUT, 6 DELETE.</summary>
+		/// <summary>The actions of hU: 1 GET, 2 POST, 3 HEAD, 5 PUT, 6 DELETE; 4 resets the client.</summary>
 		private static readonly string[] ActionMethods = { null, "GET", "POST", "HEAD", null, "PUT", "DELETE" };
 
 		private IIndexedSink listener;
@@ -88,6 +88,11 @@ namespace Asn1Codec
 		}
 
 		public override void ResetState()
+		{
+			ResetClient();
+		}
+
+		private void ResetClient()
 		{
 			base.ResetState();
 			ClearProperties();
@@ -423,19 +428,19 @@ namespace Asn1Codec
 			otherHeaders = "";
 		}
 
-		public void Ok(string target)
+		public virtual void Ok(string target)
 		{
 			hR(target);
 			hU(1);
 		}
 
-		public void OE(string target)
+		public virtual void OE(string target)
 		{
 			hR(target);
 			hU(2);
 		}
 
-		public void Os(string target)
+		public virtual void Os(string target)
 		{
 			hR(target);
 			hU(3);
@@ -447,7 +452,7 @@ namespace Asn1Codec
 			hU(5);
 		}
 
-		public void OH(string target)
+		public virtual void OH(string target)
 		{
 			hR(target);
 			hU(6);
@@ -464,6 +469,11 @@ namespace Asn1Codec
 		/// <summary>Runs one request with its redirects; any action while another runs is refused.</summary>
 		public void hU(int action)
 		{
+			if (action == 4)
+			{
+				ResetClient();
+				return;
+			}
 			if (currentAction != 0)
 			{
 				throw new OpmlException(BusyError, "Busy performing other action.");

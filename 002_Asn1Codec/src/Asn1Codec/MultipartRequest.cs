@@ -147,22 +147,22 @@ namespace Asn1Codec {
       PerformAction(action);
     }
 
-    public override void WriteText(string value) {
+    public override void Ok(string value) {
       hR(value);
       hU(1);
     }
 
-    public override void WriteFileName(string value) {
+    public override void Os(string value) {
       hR(value);
       hU(3);
     }
 
-    public override void WriteContentType(string value) {
+    public override void OE(string value) {
       hR(value);
       hU(2);
     }
 
-    public override void WriteFieldName(string value) {
+    public override void OH(string value) {
       hR(value);
       hU(6);
     }
@@ -181,7 +181,7 @@ namespace Asn1Codec {
       }
     }
 
-    public override void OnWriteFlags(string name, bool[] flags) {
+    public override void ReportFlags(string name, bool[] flags) {
       if (m_listener != null) {
         m_listener.OnFlagsChanged(name, flags);
       }
@@ -200,13 +200,13 @@ namespace Asn1Codec {
       }
     }
 
-    public override void OnWriteString(string name, string value) {
+    public override void ReportPair(string name, string value) {
       if (m_listener != null && PendingError == null) {
         m_listener.OnNameChanged(name, value);
       }
     }
 
-    public override void OnWriteSection(string first, string second, string third, string fourth, string fifth, bool flag) {
+    public override void ReportRecord(string first, string second, string third, string fourth, string fifth, bool flag) {
       if (m_listener != null && PendingError == null) {
         m_listener.OnRecordChanged(first, second, third, fourth, fifth, flag);
       }
@@ -243,13 +243,13 @@ namespace Asn1Codec {
       }
     }
 
-    public override void OnWriteTriple(int code, string first, string second) {
+    public override void ReportTriple(int code, string first, string second) {
       if (m_listener != null) {
         m_listener.OnRangeChanged(code, first, second);
       }
     }
 
-    public override void OnWriteNamed(string name, int code, string text) {
+    public override void ReportStatus(string name, int code, string text) {
       if (m_listener != null) {
         m_listener.OnEntryChanged(name, code, text);
       }
@@ -275,7 +275,7 @@ namespace Asn1Codec {
 
     private void PerformAction(int action) {
       if (action == ActionNone) {
-        Rm();
+        RaiseInterrupted();
         return;
       }
       object syncRoot;

@@ -726,9 +726,5 @@ namespace Asn1Codec {
       }
     }
 
-    internal sealed class ColumnPosition {
-      internal int Index;
-      internal EntryList Descriptor;
-    }
   }
 }
