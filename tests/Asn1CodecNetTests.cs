@@ -1430,7 +1430,7 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
-    public void MultipartRequestPostsItsFormFieldsAndFileAsOneBody()
+    public void MultipartComponentPostsItsFormFieldsAndFileAsOneBody()
     {
       Directory.CreateDirectory(root);
       string upload = Path.Combine(root, "notes.txt");
@@ -1439,11 +1439,14 @@ namespace MelmeTro.Tests
       listener.Start();
       string request = null;
       var server = StartHttpServer(listener, "HTTP/1.1 200 OK\r\nContent-Length: 2\r\n\r\nok", r => request = r);
-      var multipart = new Asn1Codec.MultipartRequest(null, new object());
-      multipart.AddFormField("name", "Alice");
-      multipart.AddFileField("upload", upload);
-      multipart.SubmitTo("http://127.0.0.1:" + ((System.Net.IPEndPoint)listener.LocalEndpoint).Port + "/upload");
-      server.Join(5000);
+      using (var multipart = new Asn1Codec.ConnectionWrapper2())
+      {
+        multipart.AddFormVarItem("name", "Alice");
+        multipart.AddFileVarItem("upload", upload);
+        multipart.SubmitTo("http://127.0.0.1:" + ((System.Net.IPEndPoint)listener.LocalEndpoint).Port + "/upload");
+        server.Join(5000);
+        Assert.Equal("ok", Encoding.ASCII.GetString(multipart.GetTransferredData()));
+      }
       listener.Stop();
       var boundary = System.Text.RegularExpressions.Regex.Match(request, "Content-Type: multipart/form-data; boundary=\"([^\"]+)\"\r\n");
       Assert.True(boundary.Success, request);

@@ -30,7 +30,7 @@ namespace Asn1Codec {
 		{
 			listenerHolder = new AuthSettings.SettingsHolder();
 			request = null;
-			listenerHolder.P = listener;
+			listenerHolder.Events = listener;
 
 			try
 			{
@@ -66,7 +66,7 @@ namespace Asn1Codec {
 
 		#region Properties
 
-		public void SetEventListener(IConnectionEvents value) { this.listenerHolder.P = value; }
+		public void SetEventListener(IConnectionEvents value) { this.listenerHolder.Events = value; }
 
 		public string GetAccept() {
 			return this.request.fE();
@@ -1649,7 +1649,7 @@ namespace Asn1Codec {
 		public void Reset()
 		{
 			try {
-				this.request.Cancel();
+				this.request.ResetState();
 			} catch (OpmlException e) { throw new AgentWrapperException(e); }
 		}
 
@@ -1673,77 +1673,77 @@ namespace Asn1Codec {
 
 		public virtual void OnItemChanged(int code, string text)
 		{
-			if ( this.listenerHolder.P != null ) { this.listenerHolder.P.Vj(code, text); }
+			if ( this.listenerHolder.Events != null ) { this.listenerHolder.Events.OnConnected(code, text); }
 		}
 
 		public virtual void OnItemAdded(string name, int code, string text)
 		{
-			if ( this.listenerHolder.P != null ) { this.listenerHolder.P.ID(name, code, text); }
+			if ( this.listenerHolder.Events != null ) { this.listenerHolder.Events.OnConnectionStatus(name, code, text); }
 		}
 
 		public virtual void OnItemUpdated(int code, string text)
 		{
-			if ( this.listenerHolder.P != null ) { this.listenerHolder.P.Vu(code, text); }
+			if ( this.listenerHolder.Events != null ) { this.listenerHolder.Events.OnDisconnected(code, text); }
 		}
 
 		public virtual void OnItemRemoved(int code)
 		{
-			if ( this.listenerHolder.P != null ) { this.listenerHolder.P.ZW(code); }
+			if ( this.listenerHolder.Events != null ) { this.listenerHolder.Events.OnEndTransfer(code); }
 		}
 
 		public virtual void OnValueChanged(int code, string text)
 		{
-			if ( this.listenerHolder.P != null ) { this.listenerHolder.P.Vy(code, text); }
+			if ( this.listenerHolder.Events != null ) { this.listenerHolder.Events.OnError(code, text); }
 		}
 
 		public virtual void OnNameChanged(string name, string value)
 		{
-			if ( this.listenerHolder.P != null ) { this.listenerHolder.P.VX(name, value); }
+			if ( this.listenerHolder.Events != null ) { this.listenerHolder.Events.OnHeader(name, value); }
 		}
 
 		public virtual void OnRangeChanged(int code, string first, string second)
 		{
-			if ( this.listenerHolder.P != null ) { this.listenerHolder.P.If(code, first, second); }
+			if ( this.listenerHolder.Events != null ) { this.listenerHolder.Events.OnLog(code, first, second); }
 		}
 
 		public virtual void OnFlagsChanged(string text, bool[] flags)
 		{
-			if ( this.listenerHolder.P != null ) { this.listenerHolder.P.Vm(text, flags); }
+			if ( this.listenerHolder.Events != null ) { this.listenerHolder.Events.OnRedirect(text, flags); }
 		}
 
 		public virtual void OnRecordChanged(string first, string second, string third, string fourth, string fifth, bool flag)
 		{
-			if ( this.listenerHolder.P != null ) { this.listenerHolder.P.nR(first, second, third, fourth, fifth, flag); }
+			if ( this.listenerHolder.Events != null ) { this.listenerHolder.Events.OnSetCookie(first, second, third, fourth, fifth, flag); }
 		}
 
 		public virtual void WriteBaseBinary(byte[] data, string first, string second, string third, bool[] flags)
 		{
-			if ( this.listenerHolder.P != null ) { this.listenerHolder.P.Ab(data, first, second, third, flags); }
+			if ( this.listenerHolder.Events != null ) { this.listenerHolder.Events.OnSSLServerAuthentication(data, first, second, third, flags); }
 		}
 
 		public virtual void WriteBase(string text)
 		{
-			if ( this.listenerHolder.P != null ) { this.listenerHolder.P.Zq(text); }
+			if ( this.listenerHolder.Events != null ) { this.listenerHolder.Events.OnSSLStatus(text); }
 		}
 
 		public virtual void OnIndexChanged(int index)
 		{
-			if ( this.listenerHolder.P != null ) { this.listenerHolder.P.ZL(index); }
+			if ( this.listenerHolder.Events != null ) { this.listenerHolder.Events.OnStartTransfer(index); }
 		}
 
 		public virtual void OnEntryChanged(string name, int code, string text)
 		{
-			if ( this.listenerHolder.P != null ) { this.listenerHolder.P.IV(name, code, text); }
+			if ( this.listenerHolder.Events != null ) { this.listenerHolder.Events.OnStatus(name, code, text); }
 		}
 
 		public virtual void OnPayloadChanged(int direction, long bytesTransferred, int percentDone, byte[] text)
 		{
-			if ( this.listenerHolder.P != null ) { this.listenerHolder.P.jE(direction, bytesTransferred, percentDone, text); }
+			if ( this.listenerHolder.Events != null ) { this.listenerHolder.Events.OnTransfer(direction, bytesTransferred, percentDone, text); }
 		}
 
 		public virtual void OnCountChanged(int count)
 		{
-			if ( this.listenerHolder.P != null ) { this.listenerHolder.P.Zp(count); }
+			if ( this.listenerHolder.Events != null ) { this.listenerHolder.Events.OnSignal(count); }
 		}
 
 		#endregion
