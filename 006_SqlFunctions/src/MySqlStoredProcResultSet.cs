@@ -11,9 +11,9 @@ namespace SqlFunctions
 	{
 		private ParameterBuffer outputRow;
 
-		private ParameterInfoList parameters;
+		private global::Asn1Codec.IParameterRows parameters;
 
-		public MySqlStoredProcResultSet(MySqlCommand connection, ValueConverter2 convert) : base(connection, convert)
+		public MySqlStoredProcResultSet(MySqlCommand connection, global::Asn1Codec.SqlValueConverter convert) : base(connection, convert)
 		{
 		}
 
@@ -23,7 +23,7 @@ namespace SqlFunctions
 
 			if (IsRowAvailable()) {
 				LoadParameters();
-				result = this.parameters.ToArray();
+				result = this.parameters.Items.ToArray();
 			} else {
 				result = null;
 			}
@@ -40,7 +40,7 @@ namespace SqlFunctions
 
 			if (this.outputRow != null) {
 				LoadParameters();
-				int columnOrdinal = this.parameters.IndexOf(parameterName);
+				int columnOrdinal = this.parameters.IndexOfKey(parameterName);
 
 				if (columnOrdinal > -1) {
 					result = ReadTypedValue(this.outputRow, columnOrdinal, fieldType);
@@ -71,14 +71,14 @@ namespace SqlFunctions
 		private void LoadParameters()
 		{
 			if (parameters == null) {
-				parameters = new ParameterInfoList();
+				parameters = new global::Asn1Codec.IParameterRows();
 
 				try {
 					EvdeFen.Sql.ColumnInfo[] metadata = GetMetadata();
 
 					for (int i = 0; i < metadata.Length; i++) {
 						EvdeFen.Sql.ColumnInfo columnInfo = metadata[i];
-						parameters.Add(new SpParameterInfo(i, "", null, null, null, columnInfo.GetColumnName(), 4, columnInfo.GetDataType(), columnInfo.GetColumnSize(), columnInfo.GetPrecision(), columnInfo.GetScale(), false, columnInfo.GetDataTypeName(), null, null));
+						parameters.Add2(new SpParameterInfo(i, "", null, null, null, columnInfo.GetColumnName(), 4, columnInfo.GetDataType(), columnInfo.GetColumnSize(), columnInfo.GetPrecision(), columnInfo.GetScale(), false, columnInfo.GetDataTypeName(), null, null));
 					}
 				} catch (Exception) {
 				}

@@ -18,7 +18,7 @@ namespace Asn1Codec
             bool passthrough = ConnectionContext.IsPassthroughQuery();
             if (!passthrough)
             {
-                bool modified = new Sqg(ConnectionContext).Modify(Parser);
+                bool modified = new StatementModifier(ConnectionContext).Modify(Parser);
                 if (modified)
                 {
                     ReplaceParser(Parser);
@@ -193,7 +193,7 @@ namespace Asn1Codec
             bool noCache = ((cache as SqlCacheManager).schemaCache == null);
             if (!noCache)
             {
-                (cache as SqlCacheManager).schemaCache.g(Table.GetName());
+                (cache as SqlCacheManager).schemaCache.DropTableQuietly(Table.GetName());
             }
         }
 
