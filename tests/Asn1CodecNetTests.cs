@@ -1458,5 +1458,22 @@ namespace MelmeTro.Tests
       Assert.Contains("Content-Disposition: form-data; name=\"upload\";\r\n filename=\"" + upload + "\"\r\n", body);
       Assert.Contains("\r\n\r\nfile body\r\n--" + boundary.Groups[1].Value + "--", body);
     }
+
+    [Fact]
+    public void XmlWriterComponentWritesIndentedElementsAttributesTextAndComments()
+    {
+      using (var xml = new Asn1Codec.ScriptClient())
+      {
+        // Set opens an element, Replace writes an attribute, Insert a whole element with its text,
+        // Delete a comment, Reset closes the element and Flush ends the document.
+        xml.Set("root", "");
+        xml.Replace("id", "", "7");
+        xml.Insert("name", "", "A&B <x>");
+        xml.Delete("note");
+        xml.Reset();
+        xml.Flush();
+        Assert.Equal("<root id=\"7\">\r\n\t<name>A&amp;B &lt;x&gt;</name>\r\n\t<!-- note -->\r\n</root>", Encoding.UTF8.GetString(xml.ReadBytes()));
+      }
+    }
 }
 }

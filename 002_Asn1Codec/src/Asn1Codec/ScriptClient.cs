@@ -131,7 +131,7 @@ namespace Asn1Codec {
 		public string Evaluate(string value) {
 			System.IConvertible result;
 			try {
-				result = ((IndentingXmlWriter)this.writer).w(value);
+				result = ((IndentingXmlWriter)this.writer).QueryProperty(value);
 			}
 			catch (OpmlException ex) {
 				System.Exception error = ex;
@@ -268,7 +268,7 @@ namespace Asn1Codec {
 		public virtual void OnErrorReported(int index , string line)
 		{
 			if(handler != null)
-            handler.Vq(index, line);
+            handler.HandleMessage(index, line);
 		}
 	
 	}
