@@ -1428,5 +1428,52 @@ namespace MelmeTro.Tests
       }
       listener.Stop();
     }
+
+    [Fact]
+    public void MultipartComponentPostsItsFormFieldsAndFileAsOneBody()
+    {
+      Directory.CreateDirectory(root);
+      string upload = Path.Combine(root, "notes.txt");
+      File.WriteAllText(upload, "file body");
+      var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+      listener.Start();
+      string request = null;
+      var server = StartHttpServer(listener, "HTTP/1.1 200 OK\r\nContent-Length: 2\r\n\r\nok", r => request = r);
+      using (var multipart = new Asn1Codec.ConnectionWrapper2())
+      {
+        multipart.AddFormVarItem("name", "Alice");
+        multipart.AddFileVarItem("upload", upload);
+        multipart.SubmitTo("http://127.0.0.1:" + ((System.Net.IPEndPoint)listener.LocalEndpoint).Port + "/upload");
+        server.Join(5000);
+        Assert.Equal("ok", Encoding.ASCII.GetString(multipart.GetTransferredData()));
+      }
+      listener.Stop();
+      var boundary = System.Text.RegularExpressions.Regex.Match(request, "Content-Type: multipart/form-data; boundary=\"([^\"]+)\"\r\n");
+      Assert.True(boundary.Success, request);
+      Assert.StartsWith("POST /upload HTTP/1.1\r\n", request);
+      string body = request.Substring(request.IndexOf("\r\n\r\n") + 4);
+      Assert.Contains("--" + boundary.Groups[1].Value, body);
+      Assert.Matches("Content-Disposition: form-data; name=\"name\"\r\n(.*\r\n)*\r\nAlice\r\n", body);
+      // The file part's header line is folded before its file name, which is the path given.
+      Assert.Contains("Content-Disposition: form-data; name=\"upload\";\r\n filename=\"" + upload + "\"\r\n", body);
+      Assert.Contains("\r\n\r\nfile body\r\n--" + boundary.Groups[1].Value + "--", body);
+    }
+
+    [Fact]
+    public void XmlWriterComponentWritesIndentedElementsAttributesTextAndComments()
+    {
+      using (var xml = new Asn1Codec.ScriptClient())
+      {
+        // Set opens an element, Replace writes an attribute, Insert a whole element with its text,
+        // Delete a comment, Reset closes the element and Flush ends the document.
+        xml.Set("root", "");
+        xml.Replace("id", "", "7");
+        xml.Insert("name", "", "A&B <x>");
+        xml.Delete("note");
+        xml.Reset();
+        xml.Flush();
+        Assert.Equal("<root id=\"7\">\r\n\t<name>A&amp;B &lt;x&gt;</name>\r\n\t<!-- note -->\r\n</root>", Encoding.UTF8.GetString(xml.ReadBytes()));
+      }
+    }
 }
 }
