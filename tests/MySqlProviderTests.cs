@@ -12,9 +12,9 @@ namespace MelmeTro.Tests
   /// <summary>
   /// Part 006 (SqlFunctions): the MySQL provider's wire protocol against the local MariaDB
   /// (127.0.0.1:3306, database melmetro_test, user melmetro / melmetro-pw with mysql_native_password).
-  /// The provider's connection and command classes are not in the build yet (ServerConnection waits
-  /// for the cache connection and the query planner), so these tests drive the classes under them:
-  /// the provider's messenger (NetworkConnection over ServerSession and the TCP client), the socket
+  /// The provider's connection (MySQLConnection, on 002's EvdeFen.ADO and statement/cache classes)
+  /// refuses to open without a licence, so these tests drive the classes under it: MySQLCommand's
+  /// parameters, the provider's messenger (NetworkConnection over ServerSession and the TCP client), the socket
   /// channel (SocketChannel) and the protocol classes (PacketHelpers, ProtocolHelper, the packet
   /// readers and writers) as ServerConnection, PreparedStatement and MySqlResultSet call them; and
   /// the cache connection's SQL dialects for MySQL (against the same server), SQL Server and Oracle.
@@ -747,6 +747,46 @@ namespace MelmeTro.Tests
       Assert.Equal("sp_list", proc.GetName());
       Assert.Equal("p", new SqlTable(null, "s", "p", "a").Resolve().GetName());
       Assert.False(new SqlTable(null, "s", "p", "a").Resolve().HasAlias());
+    }
+      /// <summary>
+    /// The provider's job as far as its licence check lets it: the connection the registered
+    /// factory makes, given the local MariaDB, refuses to open (no licence is installed) and stays
+    /// closed; nothing reaches the server.
+    /// </summary>
+    [Fact]
+    public void ProviderConnectionIsRefusedByItsLicenceCheck()
+    {
+      using (System.Data.Common.DbConnection conn = MySQLProviderFactory.Instance.CreateConnection())
+      {
+        conn.ConnectionString = "Server=" + Host + ";Port=" + Port + ";Database=" + Database + ";User=" + User + ";Password=" + Password + ";";
+        Assert.IsType<MySQLConnection>(conn);
+        Assert.Throws<System.ComponentModel.LicenseException>(() => conn.Open());
+        Assert.Equal(System.Data.ConnectionState.Closed, conn.State);
+      }
+    }
+
+    /// <summary>
+    /// How MySQLCommand hands its parameters to the statement: directions as 0 input, 2
+    /// input-output and 1 for output and return value; DBNull as a null value of type 13; an
+    /// Object type taken from the value's runtime type; a date wrapped in DateValue.
+    /// </summary>
+    [Fact]
+    public void CommandParametersTakeTheStatementsForm()
+    {
+      var cmd = new MySQLCommand("SELECT name FROM t WHERE id = @id");
+      cmd.Parameters.Add(new MySQLParameter { ParameterName = "@id", Value = 5 });
+      cmd.Parameters.Add(new MySQLParameter { ParameterName = "@n", Value = DBNull.Value, Direction = System.Data.ParameterDirection.InputOutput });
+      cmd.Parameters.Add(new MySQLParameter { ParameterName = "@r", Direction = System.Data.ParameterDirection.ReturnValue });
+      cmd.Parameters.Add(new MySQLParameter { ParameterName = "@d", Value = new DateTime(2024, 2, 29) });
+      QueryParameterCollection qp = cmd.CurrentParameters();
+      Assert.Equal(4, qp.Size());
+      Assert.Equal(0, qp.Get(0).GetDirection());
+      Assert.Equal((int)System.Data.DbType.Int32, qp.Get(0).GetDataType());
+      Assert.Equal(2, qp.Get(1).GetDirection());
+      Assert.Null(qp.Get(1).GetOriginalValue());
+      Assert.Equal(13, qp.Get(1).GetDataType());
+      Assert.Equal(1, qp.Get(2).GetDirection());
+      Assert.IsType<DateValue>(qp.Get(3).GetOriginalValue());
     }
   }
 }
