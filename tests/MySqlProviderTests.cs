@@ -749,20 +749,18 @@ namespace MelmeTro.Tests
       Assert.False(new SqlTable(null, "s", "p", "a").Resolve().HasAlias());
     }
       /// <summary>
-    /// The provider's job as far as its licence check lets it: the connection the registered
-    /// factory makes, given the local MariaDB, refuses to open (no licence is installed) and stays
-    /// closed; nothing reaches the server.
+    /// The provider's job as far as its licence check lets it: a query through the project's own
+    /// provider name (registered in melmetro.exe.config) against the local MariaDB is refused, as
+    /// no licence is installed.
     /// </summary>
     [Fact]
-    public void ProviderConnectionIsRefusedByItsLicenceCheck()
+    public void ProviderQueryIsRefusedByItsLicenceCheck()
     {
-      using (System.Data.Common.DbConnection conn = MySQLProviderFactory.Instance.CreateConnection())
-      {
-        conn.ConnectionString = "Server=" + Host + ";Port=" + Port + ";Database=" + Database + ";User=" + User + ";Password=" + Password + ";";
-        Assert.IsType<MySQLConnection>(conn);
-        Assert.Throws<System.ComponentModel.LicenseException>(() => conn.Open());
-        Assert.Equal(System.Data.ConnectionState.Closed, conn.State);
-      }
+      var r = Melmetro.Run("dbQuery", "-driver", "System.Data.CData.MySQL",
+        "-conn", "Server=" + Host + ";Port=" + Port + ";Database=" + Database + ";User=" + User + ";Password=" + Password + ";",
+        "-query", "SELECT 1 AS a");
+      Assert.Equal(1, r.code);
+      Assert.Contains("No licence is installed", r.output + r.error);
     }
 
     /// <summary>
