@@ -764,6 +764,39 @@ namespace MelmeTro.Tests
     }
 
     /// <summary>
+    /// Behind the licence check, the provider's MySQL data access (MySqlDataAccess over its
+    /// ServerConnection, on a cache connection of the statement/cache cycle) runs a query with a
+    /// parameter against the local MariaDB and reads the row.
+    /// </summary>
+    [Fact]
+    public void DataAccessRunsAQueryWithAParameter()
+    {
+      var connection = new Asn1Codec.PooledConnection("MySQL");
+      connection.SetConnectionProperty("server", Host);
+      connection.SetConnectionProperty("port", Port.ToString());
+      connection.SetConnectionProperty("database", Database);
+      connection.SetConnectionProperty("user", User);
+      connection.SetConnectionProperty("password", Password);
+      var access = new MySqlDataAccess();
+      access.SetConnection(connection);
+      access.Connect();
+      try
+      {
+        var parameters = new QueryParameterCollection();
+        parameters.Add(new QueryParameter("n", (int)System.Data.DbType.Int32, 0, 41));
+        IResultSet rows = access.ExecuteQuery(new SQLQuery(SqlParser.Parse("SELECT @n + 1 AS v"), 1), parameters, 0);
+        Assert.Equal("v", rows.GetMetadata()[0].GetColumnName());
+        Assert.True(rows.Next());
+        Assert.Equal(42L, Convert.ToInt64(rows.GetValue(0)));
+        Assert.False(rows.Next());
+      }
+      finally
+      {
+        access.Disconnect();
+      }
+    }
+
+    /// <summary>
     /// How MySQLCommand hands its parameters to the statement: directions as 0 input, 2
     /// input-output and 1 for output and return value; DBNull as a null value of type 13; an
     /// Object type taken from the value's runtime type; a date wrapped in DateValue.
