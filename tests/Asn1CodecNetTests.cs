@@ -997,5 +997,436 @@ namespace MelmeTro.Tests
         Assert.Matches(@"^<34>[A-Z][a-z]{2} ( \d|\d\d) \d\d:\d\d:\d\d " + System.Text.RegularExpressions.Regex.Escape(System.Net.Dns.GetHostName()) + " disk almost full$", line);
       }
     }
-  }
+  
+    /// <summary>
+    /// A TFTP server for one read request on a loopback port: it answers from a second port (the
+    /// transfer port) with the file in 512-byte blocks, waiting for each ACK, or with an ERROR packet
+    /// when it has no file.
+    /// </summary>
+    private static System.Threading.Thread StartTftpServer(System.Net.Sockets.UdpClient server, byte[] file, System.Collections.Generic.List<string> seen)
+    {
+      var thread = new System.Threading.Thread(() =>
+      {
+        var from = new System.Net.IPEndPoint(System.Net.IPAddress.Any, 0);
+        byte[] request = server.Receive(ref from);
+        string[] parts = Encoding.ASCII.GetString(request, 2, request.Length - 3).Split('\0');
+        lock (seen) seen.Add(request[1] + " " + parts[0] + " " + parts[1]);
+        using (var transfer = new System.Net.Sockets.UdpClient(new System.Net.IPEndPoint(System.Net.IPAddress.Loopback, 0)))
+        {
+          transfer.Client.ReceiveTimeout = 5000;
+          if (file == null)
+          {
+            byte[] error = new byte[] { 0, 5, 0, 1 }.Concat(Encoding.ASCII.GetBytes("File not found")).Concat(new byte[] { 0 }).ToArray();
+            transfer.Send(error, error.Length, from);
+            return;
+          }
+          for (int block = 1; ; block++)
+          {
+            int offset = (block - 1) * 512;
+            int count = Math.Min(512, file.Length - offset);
+            byte[] data = new byte[] { 0, 3, (byte)(block >> 8), (byte)block }.Concat(file.Skip(offset).Take(count)).ToArray();
+            transfer.Send(data, data.Length, from);
+            byte[] ack = transfer.Receive(ref from);
+            lock (seen) seen.Add("ack " + (ack[2] * 256 + ack[3]));
+            if (count < 512) break;
+          }
+        }
+      }) { IsBackground = true };
+      thread.Start();
+      return thread;
+    }
+
+    [Fact]
+    public void TftpClientDownloadsAFileInBlocks()
+    {
+      byte[] file = Enumerable.Range(0, 1300).Select(n => (byte)(n * 7)).ToArray();
+      var seen = new System.Collections.Generic.List<string>();
+      Directory.CreateDirectory(root);
+      string local = Path.Combine(root, "got.bin");
+      using (var server = new System.Net.Sockets.UdpClient(new System.Net.IPEndPoint(System.Net.IPAddress.Loopback, 0)))
+      using (var tftp = new Asn1Codec.DatabaseConnection())
+      {
+        var thread = StartTftpServer(server, file, seen);
+        // SetUser names the server, SetBatchSize its port, SetCatalog the remote file, ConnectTo
+        // the local one; Rollback gets the file.
+        tftp.SetUser("127.0.0.1");
+        tftp.SetBatchSize(((System.Net.IPEndPoint)server.Client.LocalEndPoint).Port);
+        tftp.SetCatalog("boot/image.bin");
+        tftp.ConnectTo(local);
+        tftp.Rollback();
+        thread.Join(5000);
+      }
+      Assert.Equal(file, File.ReadAllBytes(local));
+      Assert.Equal(new[] { "1 boot/image.bin octet", "ack 1", "ack 2", "ack 3" }, seen.ToArray());
+    }
+
+    [Fact]
+    public void TftpClientReportsTheServersErrorPacket()
+    {
+      var seen = new System.Collections.Generic.List<string>();
+      Directory.CreateDirectory(root);
+      using (var server = new System.Net.Sockets.UdpClient(new System.Net.IPEndPoint(System.Net.IPAddress.Loopback, 0)))
+      using (var tftp = new Asn1Codec.DatabaseConnection())
+      {
+        var thread = StartTftpServer(server, null, seen);
+        tftp.SetUser("127.0.0.1");
+        tftp.SetBatchSize(((System.Net.IPEndPoint)server.Client.LocalEndPoint).Port);
+        tftp.SetCatalog("missing.bin");
+        tftp.ConnectTo(Path.Combine(root, "missing.bin"));
+        var error = Assert.Throws<Asn1Codec.AgentWrapperException>(() => tftp.Rollback());
+        thread.Join(5000);
+        Assert.Contains("Server error. [1] File not found.", error.Message);
+      }
+    }
+
+    /// <summary>A time server for one request on a loopback port: it keeps the request and sends the answer given.</summary>
+    private static System.Threading.Thread StartTimeServer(System.Net.Sockets.UdpClient server, byte[] answer, Action<byte[]> seen)
+    {
+      var thread = new System.Threading.Thread(() =>
+      {
+        var from = new System.Net.IPEndPoint(System.Net.IPAddress.Any, 0);
+        seen(server.Receive(ref from));
+        server.Send(answer, answer.Length, from);
+      }) { IsBackground = true };
+      thread.Start();
+      return thread;
+    }
+
+    [Fact]
+    public void TimeClientAsksATimeServerAndReadsSecondsSince1900()
+    {
+      // 3,913,056,000 s after 1900-01-01 is 2024-01-01 00:00:00 UTC.
+      byte[] answer = { 0xE9, 0x3C, 0x7F, 0x00 };
+      byte[] request = null;
+      using (var server = new System.Net.Sockets.UdpClient(new System.Net.IPEndPoint(System.Net.IPAddress.Loopback, 0)))
+      {
+        var thread = StartTimeServer(server, answer, r => request = r);
+        using (var time = new Asn1Codec.NistTimeClient2())
+        {
+          // SetHost names the time server (time.nist.gov unless set), SetRetries its port; Open
+          // asks without setting the clock.
+          time.SetHost("127.0.0.1");
+          time.SetRetries(((System.Net.IPEndPoint)server.Client.LocalEndPoint).Port);
+          time.Open();
+          thread.Join(5000);
+          Assert.Equal("time?", Encoding.ASCII.GetString(request));
+          Assert.Equal("01/01/2024 00:00:00", time.ReadServerName());
+          Assert.Equal(new DateTime(2024, 1, 1, 0, 0, 0, DateTimeKind.Utc).ToLocalTime().ToString("MM/dd/yyyy HH:mm:ss"), time.ReadLocalAddress());
+        }
+      }
+    }
+
+    [Fact]
+    public void TimeClientInSntpModeReadsTheTransmitTimestampAndItsFraction()
+    {
+      byte[] answer = new byte[48];
+      answer[0] = 0x1C;
+      new byte[] { 0xE9, 0x3C, 0x7F, 0x01, 0x80, 0, 0, 0 }.CopyTo(answer, 40);
+      byte[] request = null;
+      using (var server = new System.Net.Sockets.UdpClient(new System.Net.IPEndPoint(System.Net.IPAddress.Loopback, 0)))
+      {
+        var thread = StartTimeServer(server, answer, r => request = r);
+        using (var time = new Asn1Codec.NistTimeClient2())
+        {
+          // Choosing SNTP moves the port to 123.
+          time.SetProtocol("sntp");
+          Assert.Equal(123, time.ReadRetries());
+          time.SetHost("127.0.0.1");
+          time.SetRetries(((System.Net.IPEndPoint)server.Client.LocalEndPoint).Port);
+          time.ReadOption("ReturnSecondsFraction=true");
+          time.Open();
+          thread.Join(5000);
+          // A client request: 48 bytes, version 3, mode 3.
+          Assert.Equal(48, request.Length);
+          Assert.Equal(27, request[0]);
+          Assert.Equal("01/01/2024 00:00:01.5000", time.ReadServerName());
+        }
+      }
+    }
+
+    private sealed class DatagramObserver : Asn1Codec.CertificateObserver
+    {
+      public readonly System.Collections.Concurrent.BlockingCollection<string> Received = new System.Collections.Concurrent.BlockingCollection<string>();
+      public override void ProcessBytes(byte[] data, string source, int length) { Received.Add(source + " " + Encoding.ASCII.GetString(data)); }
+      public override void ProcessMessage(int code, string message) { Received.Add("error " + code + " " + message); }
+    }
+
+    [Fact]
+    public void UdpComponentSendsTextAndPassesTheAnswerToItsObserver()
+    {
+      using (var echo = new System.Net.Sockets.UdpClient(new System.Net.IPEndPoint(System.Net.IPAddress.Loopback, 0)))
+      {
+        var observer = new DatagramObserver();
+        using (var udp = new Asn1Codec.SecureConnection(observer))
+        {
+          // SetSchema names the remote host, SetOffset its port; SetCompressed(true) activates the socket.
+          udp.SetSchema("127.0.0.1");
+          udp.SetOffset(((System.Net.IPEndPoint)echo.Client.LocalEndPoint).Port);
+          udp.SetCompressed(true);
+          udp.WriteText("ping");
+          var from = new System.Net.IPEndPoint(System.Net.IPAddress.Any, 0);
+          echo.Client.ReceiveTimeout = 5000;
+          Assert.Equal("ping", Encoding.ASCII.GetString(echo.Receive(ref from)));
+          echo.Send(Encoding.ASCII.GetBytes("pong"), 4, from);
+          string got;
+          Assert.True(observer.Received.TryTake(out got, 5000));
+          Assert.Equal("127.0.0.1 pong", got);
+          udp.SetCompressed(false);
+        }
+      }
+    }
+
+    private sealed class CollectingTcpClient : Asn1Codec.ProxyClient
+    {
+      public readonly System.Collections.Concurrent.BlockingCollection<string> Received = new System.Collections.Concurrent.BlockingCollection<string>();
+      public override void WriteExtBytes(byte[] batch, bool end) { Received.Add(Encoding.ASCII.GetString(batch)); }
+    }
+
+    [Fact]
+    public void TcpClientComponentConnectsSendsALineAndReceivesTheAnswer()
+    {
+      var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+      listener.Start();
+      string line = null;
+      var server = new System.Threading.Thread(() =>
+      {
+        using (var peer = listener.AcceptTcpClient())
+        using (var stream = peer.GetStream())
+        {
+          line = new StreamReader(stream, Encoding.ASCII).ReadLine();
+          byte[] answer = Encoding.ASCII.GetBytes(line.ToUpperInvariant() + "\r\n");
+          stream.Write(answer, 0, answer.Length);
+          stream.ReadByte();
+        }
+      }) { IsBackground = true };
+      server.Start();
+      using (var tcp = new CollectingTcpClient())
+      {
+        // SetProxyValue connects to the host and port, WriteProxyLine sends a line, ResetProxy
+        // disconnects.
+        tcp.SetProxyValue("127.0.0.1", ((System.Net.IPEndPoint)listener.LocalEndpoint).Port);
+        tcp.WriteProxyLine("hello");
+        string got;
+        Assert.True(tcp.Received.TryTake(out got, 5000));
+        Assert.Equal("hello", line);
+        Assert.Equal("HELLO\r\n", got);
+        tcp.ResetProxy();
+      }
+      server.Join(5000);
+      listener.Stop();
+    }
+
+    /// <summary>An LDAP server for one client on a loopback port: it accepts any simple bind and answers every search with one entry.</summary>
+    private sealed class LdapServer : IDisposable
+    {
+      private readonly System.Net.Sockets.TcpListener listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+      private readonly System.Threading.Thread thread;
+      public readonly System.Collections.Generic.List<string> Requests = new System.Collections.Generic.List<string>();
+
+      public LdapServer()
+      {
+        listener.Start();
+        thread = new System.Threading.Thread(Serve) { IsBackground = true };
+        thread.Start();
+      }
+
+      public int Port { get { return ((System.Net.IPEndPoint)listener.LocalEndpoint).Port; } }
+
+      private static byte[] Tlv(int tag, params byte[][] parts)
+      {
+        byte[] body = parts.SelectMany(x => x).ToArray();
+        byte[] length = body.Length < 128 ? new[] { (byte)body.Length } : new byte[] { 0x82, (byte)(body.Length >> 8), (byte)body.Length };
+        return new[] { (byte)tag }.Concat(length).Concat(body).ToArray();
+      }
+
+      private static byte[] Text(int tag, string text) { return Tlv(tag, Encoding.UTF8.GetBytes(text)); }
+
+      private static byte[] Result(int id, int tag) { return Tlv(0x30, new byte[] { 2, 1, (byte)id }, Tlv(tag, new byte[] { 0x0A, 1, 0 }, Text(4, ""), Text(4, ""))); }
+
+      private static byte[] ReadElement(Stream stream)
+      {
+        int tag = stream.ReadByte();
+        if (tag < 0) return null;
+        int length = stream.ReadByte();
+        if (length > 127)
+        {
+          int count = length & 127;
+          length = 0;
+          for (int n = 0; n < count; n++) length = length * 256 + stream.ReadByte();
+        }
+        byte[] body = new byte[length];
+        for (int read = 0; read < length;) read += stream.Read(body, read, length - read);
+        return new[] { (byte)tag }.Concat(body).ToArray();
+      }
+
+      private void Serve()
+      {
+        try
+        {
+          using (var client = listener.AcceptTcpClient())
+          using (var stream = client.GetStream())
+          {
+            byte[] message;
+            while ((message = ReadElement(stream)) != null)
+            {
+              // SEQUENCE { messageID INTEGER (one byte here), protocolOp }
+              int id = message[3];
+              int op = message[4];
+              lock (Requests) Requests.Add(op.ToString("X2") + " " + Encoding.UTF8.GetString(message, 5, message.Length - 5).Replace("\0", ""));
+              byte[] answer;
+              if (op == 0x60) answer = Result(id, 0x61);
+              else if (op == 0x63)
+                answer = Tlv(0x30, new byte[] { 2, 1, (byte)id }, Tlv(0x64, Text(4, "uid=alice,dc=test"),
+                  Tlv(0x30, Tlv(0x30, Text(4, "cn"), Tlv(0x31, Text(4, "Alice Liddell"))), Tlv(0x30, Text(4, "mail"), Tlv(0x31, Text(4, "alice@mail.test"))))))
+                  .Concat(Result(id, 0x65)).ToArray();
+              else break;
+              stream.Write(answer, 0, answer.Length);
+            }
+          }
+        }
+        catch (IOException)
+        {
+        }
+        catch (System.Net.Sockets.SocketException)
+        {
+        }
+      }
+
+      public void Dispose()
+      {
+        listener.Stop();
+        thread.Join(5000);
+      }
+    }
+
+    private sealed class LdapEntries : Asn1Codec.LdapListener
+    {
+      public Asn1Codec.LdapConnection2 Client;
+      public readonly System.Collections.Generic.List<string> Entries = new System.Collections.Generic.List<string>();
+      public void OnConnected(int code, string description) { }
+      public void OnConnectionStatus(string connectionEvent, int code, string description) { }
+      public void OnDisconnected(int code, string description) { }
+      public void OnError(int code, string description) { Entries.Add("error " + code + " " + description); }
+      public void OnExtendedResponse(int messageId, string dn, int resultCode, string description, string responseName, byte[] responseValue) { }
+      public void OnLog(int level, string message, string logType) { }
+      public void OnResult(int messageId, string dn, int resultCode, string description) { }
+      public void OnSearchComplete(int messageId, string dn, int resultCode, string description) { Entries.Add("done " + resultCode); }
+      public void OnSearchPage(int messageId, string dn, int resultCode, string description, bool[] cancel) { }
+      public void OnSearchResult(int messageId, string dn)
+      {
+        var text = new StringBuilder(dn);
+        for (int n = 0; n < Client.GetAttributeCount(); n++) text.Append("; " + Client.GetAttributeType(n) + "=" + Client.GetAttributeValue(n));
+        Entries.Add(text.ToString());
+      }
+      public void OnSearchResultReference(int messageId, string url) { }
+      public void OnSslServerAuthentication(byte[] certificate, string subject, string issuer, string status, bool[] accept) { }
+      public void OnSslStatus(string message) { }
+    }
+
+    [Fact]
+    public void LdapClientBindsAndSearchesAndReadsTheEntrysAttributes()
+    {
+      using (var server = new LdapServer())
+      {
+        var events = new LdapEntries();
+        using (var ldap = new Asn1Codec.LdapConnection2(events))
+        {
+          events.Client = ldap;
+          ldap.SetServerName("127.0.0.1");
+          ldap.SetServerPort(server.Port);
+          ldap.SetDn("cn=admin,dc=test");
+          ldap.SetPassword("secret");
+          ldap.Bind();
+          Assert.Equal(0, ldap.GetResultCode());
+          ldap.SetDn("dc=test");
+          ldap.Search("(uid=alice)");
+          ldap.Unbind();
+        }
+        Assert.Equal(new[] { "uid=alice,dc=test; cn=Alice Liddell; mail=alice@mail.test", "done 0" }, events.Entries.ToArray());
+        Assert.StartsWith("60 ", server.Requests[0]);
+        Assert.Contains("cn=admin,dc=test", server.Requests[0]);
+        Assert.StartsWith("63 ", server.Requests[1]);
+      }
+    }
+
+    /// <summary>An HTTP server for one request on a loopback port: it keeps the request (head and body) and sends the answer given.</summary>
+    private static System.Threading.Thread StartHttpServer(System.Net.Sockets.TcpListener listener, string answer, Action<string> seen)
+    {
+      var thread = new System.Threading.Thread(() =>
+      {
+        using (var client = listener.AcceptTcpClient())
+        using (var stream = client.GetStream())
+        {
+          var request = new StringBuilder();
+          var buffer = new byte[4096];
+          int length = -1;
+          while (true)
+          {
+            int read = stream.Read(buffer, 0, buffer.Length);
+            if (read <= 0) break;
+            request.Append(Encoding.ASCII.GetString(buffer, 0, read));
+            string text = request.ToString();
+            int end = text.IndexOf("\r\n\r\n");
+            if (end < 0) continue;
+            var m = System.Text.RegularExpressions.Regex.Match(text, "Content-Length: (\\d+)");
+            length = m.Success ? int.Parse(m.Groups[1].Value) : 0;
+            if (text.Length >= end + 4 + length) break;
+          }
+          seen(request.ToString());
+          byte[] bytes = Encoding.ASCII.GetBytes(answer);
+          stream.Write(bytes, 0, bytes.Length);
+        }
+      }) { IsBackground = true };
+      thread.Start();
+      return thread;
+    }
+
+    [Fact]
+    public void HttpComponentPostsItsDataWithTheHeadersSetAndKeepsTheAnswer()
+    {
+      var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+      listener.Start();
+      string request = null;
+      var server = StartHttpServer(listener, "HTTP/1.1 200 OK\r\nContent-Length: 5\r\nSet-Cookie: sid=42; Path=/\r\n\r\nhello", r => request = r);
+      Directory.CreateDirectory(root);
+      string local = Path.Combine(root, "answer.txt");
+      using (var http = new Asn1Codec.ForwardingHandle())
+      {
+        http.SetAccept("text/plain");
+        http.SetReferer("http://referrer.test/");
+        http.SetContentType("application/x-www-form-urlencoded");
+        http.SetPostData("a=1&b=2");
+        http.SetLocalFile(local);
+        http.Post("http://127.0.0.1:" + ((System.Net.IPEndPoint)listener.LocalEndpoint).Port + "/form?x=y");
+        server.Join(5000);
+        Assert.Equal("hello", Encoding.ASCII.GetString(http.GetTransferredData()));
+        Assert.Equal("HTTP/1.1 200 OK", http.GetStatusLine());
+        Assert.Equal(1, http.GetCookieCount());
+        Assert.Equal("sid", http.GetCookieName(0));
+      }
+      listener.Stop();
+      Assert.StartsWith("POST /form?x=y HTTP/1.1\r\n", request);
+      Assert.Contains("Accept: text/plain\r\n", request);
+      Assert.Contains("Referer: http://referrer.test/\r\n", request);
+      Assert.Contains("Content-Type: application/x-www-form-urlencoded\r\nContent-Length: 7\r\n", request);
+      Assert.EndsWith("\r\n\r\na=1&b=2", request);
+      Assert.Equal("hello", File.ReadAllText(local));
+    }
+
+    [Fact]
+    public void HttpComponentReportsAnErrorStatusAsAProtocolError()
+    {
+      var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+      listener.Start();
+      var server = StartHttpServer(listener, "HTTP/1.1 404 Not Found\r\nContent-Length: 0\r\n\r\n", r => { });
+      using (var http = new Asn1Codec.ForwardingHandle())
+      {
+        var error = Assert.Throws<Asn1Codec.AgentWrapperException>(() => http.Get("http://127.0.0.1:" + ((System.Net.IPEndPoint)listener.LocalEndpoint).Port + "/missing"));
+        server.Join(5000);
+        Assert.Contains("404 Not Found", error.Message);
+        Assert.Equal("HTTP/1.1 404 Not Found", http.GetStatusLine());
+      }
+      listener.Stop();
+    }
+}
 }

@@ -131,7 +131,7 @@ internal sealed class RsaPublicKeySpec2 : IKeySpec
 
     #endregion
 }
-internal class RsaPrivateKeySpec : IKeySpec
+internal partial class RsaPrivateKeySpec : IKeySpec
 {
     #region Constructors
 
@@ -753,7 +753,7 @@ internal sealed class DsaPrivateKeySpec : IKeySpec
 
     #endregion
 }
-internal sealed class DsaKeyFactory2 : AsymmetricKeyFactory
+internal sealed partial class DsaKeyFactory2 : AsymmetricKeyFactory
 {
     #region Constructors
 
