@@ -797,6 +797,17 @@ namespace MelmeTro.Tests
     }
 
     /// <summary>
+    /// A command run with no connection is refused with the provider's error before anything is
+    /// parsed or sent.
+    /// </summary>
+    [Fact]
+    public void CommandWithoutConnectionIsRefused()
+    {
+      var error = Assert.Throws<MySQLException>(() => new MySQLCommand("SELECT 1").ExecuteNonQuery());
+      Assert.Contains("You must specify a connection object before executing the command.", error.Message);
+    }
+
+    /// <summary>
     /// How MySQLCommand hands its parameters to the statement: directions as 0 input, 2
     /// input-output and 1 for output and return value; DBNull as a null value of type 13; an
     /// Object type taken from the value's runtime type; a date wrapped in DateValue.
