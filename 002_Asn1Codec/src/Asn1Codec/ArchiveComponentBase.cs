@@ -151,7 +151,7 @@ namespace Asn1Codec {
         public string GetQuiet() {
             return BasePath;
         }
-        protected internal override string ApplyConfigProperty(ConfigReader property) {
+        protected internal override string ApplyConfigProperty(IConfigReader property) {
             string result;
             if (property.r("excludedattributes")) {
                 if (property.i()) {

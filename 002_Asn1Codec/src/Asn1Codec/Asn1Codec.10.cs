@@ -92,14 +92,14 @@ namespace Asn1Codec
 	internal sealed class CrcCheckStream : StreamAdapter
 	{
 		internal StreamAdapter inner;
-		internal Crc32 crc;
+		internal Crc32Algorithm crc;
 		internal int expectedCrc;
 		public CrcCheckStream(StreamAdapter source, int expected, bool checkCrc)
 		{
 			inner = source;
 			if (checkCrc)
 			{
-				crc = new Crc32();
+				crc = new Crc32Algorithm();
 				expectedCrc = expected;
 			}
 		}
@@ -125,7 +125,7 @@ namespace Asn1Codec
 			int read = inner.ReadBlock(buffer, offset, count);
 			if (crc != null)
 			{
-				crc.jE(buffer, offset, read);
+				crc.Update(buffer, offset, read);
 			}
 			return read;
 		}
@@ -138,7 +138,7 @@ namespace Asn1Codec
 			inner.Close();
 			// The stored CRC is compared as a signed int, so the computed value is cast to int
 			// before comparison.
-			if (crc != null && expectedCrc != (int)crc.VV())
+			if (crc != null && expectedCrc != (int)crc.GetValue())
 			{
 				throw new OpmlException(127, "The CRC checksum is incorrect.");
 			}
@@ -573,7 +573,7 @@ namespace Asn1Codec
 			return result;
 		}
 	}
-	internal sealed class ZipOutputStream : Pipeline, IArchive
+	internal sealed class ZipOutputStream : DeflateWriter, IArchive
 	{
 		public const int LocalFlagEncrypted = 1;
 		public const int LocalFlagMaxCompression = 2;
@@ -584,14 +584,22 @@ namespace Asn1Codec
 		internal long bytesWrittenInEntry;
 		internal long archiveOffset;
 		internal string encodingName;
-		private SiN.ZipWriterState state;
+		private bool zip64;
+		private WriterState state;
+		/// <summary>The archive comment, the entries written so far and the running CRC of the current entry.</summary>
+		internal sealed class WriterState
+		{
+			internal string comment;
+			internal EntryList entries;
+			internal Crc32Algorithm crc;
+		}
 		public void SetArchiveComment(string comment)
 		{
-			state.w = comment;
+			state.comment = comment;
 		}
 		public void SetZip64(bool value)
 		{
-			G = value;
+			zip64 = value;
 		}
 		/// <summary>
 		/// Builds the 12-byte classic encryption header from random bytes. The last byte, or the
@@ -600,7 +608,7 @@ namespace Asn1Codec
 		/// </summary>
 		private void InitializeEncryptionHeader(byte[] password, long crc, int dosTime, bool useTime)
 		{
-			s = new ZipCryptoEngine(password);
+			cipher = new ZipCryptoEngine(password);
 			encryptionHeader = new byte[12];
 			using (RandomNumberGenerator rng = RandomNumberGenerator.Create())
 			{
@@ -620,21 +628,21 @@ namespace Asn1Codec
 			int index = 0;
 			while (index < 12)
 			{
-				byte b = (byte)(encryptionHeader[index] ^ s.GetDecryptionByte());
-				s.UpdateKeys(encryptionHeader[index]);
+				byte b = (byte)(encryptionHeader[index] ^ cipher.GetDecryptionByte());
+				cipher.UpdateKeys(encryptionHeader[index]);
 				encryptionHeader[index] = b;
 				index++;
 			}
 		}
 		public ZipOutputStream(Sink sink, string entryEncoding) : base(sink)
 		{
-			state = new SiN.ZipWriterState();
-			G = false;
-			state.w = "";
-			jua = null;
-			jub = null;
-			state.v = new EntryList();
-			state.h = new Crc32();
+			state = new WriterState();
+			zip64 = false;
+			state.comment = "";
+			crc = null;
+			header = null;
+			state.entries = new EntryList();
+			state.crc = new Crc32Algorithm();
 			bytesWrittenInEntry = 0L;
 			archiveOffset = 0L;
 			encodingName = "";
@@ -642,13 +650,13 @@ namespace Asn1Codec
 		}
 		public ZipOutputStream(Sink sink, CodecBase2 codec, string szEntryEncoding) : base(sink, codec)
 		{
-			state = new SiN.ZipWriterState();
-			G = false;
-			state.w = "";
-			jua = null;
-			jub = null;
-			state.v = new EntryList();
-			state.h = new Crc32();
+			state = new WriterState();
+			zip64 = false;
+			state.comment = "";
+			crc = null;
+			header = null;
+			state.entries = new EntryList();
+			state.crc = new Crc32Algorithm();
 			bytesWrittenInEntry = 0L;
 			archiveOffset = 0L;
 			encodingName = "";
@@ -662,7 +670,7 @@ namespace Asn1Codec
 		{
 			for (int i = 0; i < entries.Length; i++)
 			{
-				state.v.Add(entries[i]);
+				state.entries.Add(entries[i]);
 			}
 		}
 		public void SetArchiveOffset(long offset)
@@ -685,7 +693,7 @@ namespace Asn1Codec
 			{
 				flags |= 1;
 			}
-			if (jty.CanSeek())
+			if (output.CanSeek())
 			{
 				flags |= 8;
 			}
@@ -715,21 +723,21 @@ namespace Asn1Codec
 		}
 		public void MarkRestorePoint()
 		{
-			if (jty is RestorePointStream)
+			if (output is RestorePointStream)
 			{
-				((RestorePointStream)jty).SetEntryComment("restore");
+				((RestorePointStream)output).SetEntryComment("restore");
 			}
 		}
 		public void RestoreToMark()
 		{
-			jub = null;
-			if (jty is RestorePointStream)
+			header = null;
+			if (output is RestorePointStream)
 			{
-				if (!((RestorePointStream)jty).TryRestoreEntry("restore"))
+				if (!((RestorePointStream)output).TryRestoreEntry("restore"))
 				{
 					throw new OpmlException(199, "Unable to restore file.");
 				}
-				((RestorePointStream)jty).J();
+				((RestorePointStream)output).J();
 				WriteCentralDirectory();
 				return;
 			}
@@ -737,7 +745,7 @@ namespace Asn1Codec
 		}
 		public void PutNextEntry(ZipEntry entry)
 		{
-			if (state.v == null)
+			if (state.entries == null)
 			{
 				throw new OpmlException(199, "Can't put another zip entry -- stream was finished!");
 			}
@@ -746,7 +754,7 @@ namespace Asn1Codec
 			{
 				entry.SetUncompressedSize(entry.GetCompressedSize());
 			}
-			if (jub != null)
+			if (header != null)
 			{
 				CloseEntry();
 			}
@@ -754,17 +762,17 @@ namespace Asn1Codec
 			// The entry records the header's start offset before any header bytes are written.
 			entry.SetFileSize(archiveOffset);
 			entry.SetCompressionMethod(method);
-			h(67324752); // local file header
-			Q(entry.GetVersionMadeBy());
-			Q(ComputeFlags(entry));
-			Q(entry.GetEffectiveMethod());
-			h(entry.GetDosTime());
+			WriteInt32(67324752); // local file header
+			WriteInt16(entry.GetVersionMadeBy());
+			WriteInt16(ComputeFlags(entry));
+			WriteInt16(entry.GetEffectiveMethod());
+			WriteInt32(entry.GetDosTime());
 			// Marks the position of the CRC and size fields so they can be patched in
 			// WriteDataDescriptor after the data is known. Zeros are written for now.
-			jty.SetEntryComment("descriptor");
-			h(0);
-			h(0);
-			h(0);
+			output.SetEntryComment("descriptor");
+			WriteInt32(0);
+			WriteInt32(0);
+			WriteInt32(0);
 			object nameBytes = EncodeName(entry.GetFileName());
 			if (entry.IsAesMode())
 			{
@@ -774,98 +782,98 @@ namespace Asn1Codec
 			// Encrypted entries reserve a 20-byte extra block that is later filled with Zip64
 			// sizes.
 			int zip64Length = entry.GetEncrypted() ? 20 : 0;
-			Q(((byte[])nameBytes).Length);
-			Q(extraLength + zip64Length);
-			jty.Write((byte[])nameBytes, 0, ((byte[])nameBytes).Length);
+			WriteInt16(((byte[])nameBytes).Length);
+			WriteInt16(extraLength + zip64Length);
+			output.Write((byte[])nameBytes, 0, ((byte[])nameBytes).Length);
 			if (entry.GetEncrypted())
 			{
-				jty.SetEntryComment("zip64header");
-				h(0);
-				v(0L);
-				v(0L);
+				output.SetEntryComment("zip64header");
+				WriteInt32(0);
+				WriteInt64(0L);
+				WriteInt64(0L);
 			}
-			jty.Write(entry.GetExtraData(), 0, extraLength);
+			output.Write(entry.GetExtraData(), 0, extraLength);
 			bytesWrittenInEntry = 0L;
-			jub = entry;
-			state.h.e();
+			header = entry;
+			state.crc.Reset();
 			if (method == 8 || method == 98 || method == 12)
 			{
-				M.ResetState();
+				deflater.ResetState();
 			}
 			// The AES path wraps the output stream, so all data for this entry is encrypted until
 			// CloseEntry unwraps it. The classic cipher is cleared so the stored-method loop in
 			// Write is not used.
 			if (entry.GetUseCrc() && entry.IsAesMode())
 			{
-				if (jua == null)
+				if (crc == null)
 				{
-					jua = new PasswordKeyDeriver();
-					jua.SetReuseSalt(!entry.GetIsUnicode());
+					crc = new PasswordKeyDeriver();
+					crc.SetReuseSalt(!entry.GetIsUnicode());
 				}
 				// A salt supplied with the entry replaces the random one and is reused.
 				if (entry.GetRawData() != null && entry.GetRawData().Length > 0)
 				{
-					jua.Salt = entry.GetRawData();
-					jua.SetReuseSalt(true);
+					crc.Salt = entry.GetRawData();
+					crc.SetReuseSalt(true);
 				}
-				jty = new WinZipAesStream(jty, entry.GetAesStrength(), entry.ComputeKeyBytes(), jua);
-				s = null;
+				output = new WinZipAesStream(output, entry.GetAesStrength(), entry.ComputeKeyBytes(), crc);
+				cipher = null;
 				return;
 			}
 			if (entry.GetUseCrc())
 			{
 				InitializeEncryptionHeader(entry.ComputeKeyBytes(), entry.GetLocalHeaderOffset(), entry.GetDosTime(), entry.HasDataDescriptorFlag());
-				jty.Write(encryptionHeader, 0, encryptionHeader.Length);
+				output.Write(encryptionHeader, 0, encryptionHeader.Length);
 				return;
 			}
-			s = null;
+			cipher = null;
 		}
 		public void CloseEntry()
 		{
-			if (jub == null)
+			if (header == null)
 			{
 				throw new OpmlException(199, "current entry is null");
 			}
-			if (jub.GetCompressionMethod() == 8 || jub.GetCompressionMethod() == 98 || jub.GetCompressionMethod() == 12)
+			if (header.GetCompressionMethod() == 8 || header.GetCompressionMethod() == 98 || header.GetCompressionMethod() == 12)
 			{
-				base.WriteCentralDirectory();
+				base.Flush();
 			}
 			// For compressing methods the size comes from the compressor's output position,
 			// otherwise from the raw bytes counted.
-			long size = (jub.GetCompressionMethod() == 8 || jub.GetCompressionMethod() == 98 || jub.GetCompressionMethod() == 12) ? M.GetPosition() : bytesWrittenInEntry;
-			if (jub.ComputeKeyBytes().Length > 0 && jub.GetUseCrc())
+			long size = (header.GetCompressionMethod() == 8 || header.GetCompressionMethod() == 98 || header.GetCompressionMethod() == 12) ? deflater.GetPosition() : bytesWrittenInEntry;
+			if (header.ComputeKeyBytes().Length > 0 && header.GetUseCrc())
 			{
-				if (jub.IsAesMode())
+				if (header.IsAesMode())
 				{
-					WinZipAesStream zipEntryOutputStream = (WinZipAesStream)jty;
-					jty = zipEntryOutputStream.FinishAndReturnInner();
+					WinZipAesStream zipEntryOutputStream = (WinZipAesStream)output;
+					output = zipEntryOutputStream.FinishAndReturnInner();
 					// AES overhead (salt, verifier and 10-byte code) is added to the stored size,
 					// and the CRC field is zeroed.
 					size += (long)zipEntryOutputStream.GetBytesWritten();
-					jub.SetLocalHeaderOffset(0L);
+					header.SetLocalHeaderOffset(0L);
 				}
 				else
 				{
-					if (jub.HasDataDescriptorFlag())
+					if (header.HasDataDescriptorFlag())
 					{
-						jub.SetLocalHeaderOffset(state.h.VV());
+						header.SetLocalHeaderOffset(state.crc.GetValue());
 					}
 					size += (long)encryptionHeader.Length;
 				}
 			}
 			else
 			{
-				jub.SetLocalHeaderOffset(state.h.VV());
+				header.SetLocalHeaderOffset(state.crc.GetValue());
 			}
-			jub.SetCompressedSize(bytesWrittenInEntry);
-			jub.SetUncompressedSize(size);
+			header.SetCompressedSize(bytesWrittenInEntry);
+			header.SetUncompressedSize(size);
 			archiveOffset += size;
 			// Advances past the local header: 30 fixed bytes, the name, the extra data, and the
 			// 20-byte Zip64 block if one was reserved.
-			archiveOffset += 30L + (long)EncodeName(jub.GetFileName()).Length + (long)jub.GetExtraData().Length + (long)(jub.GetEncrypted() ? 20 : 0);
+			archiveOffset += 30L + (long)EncodeName(header.GetFileName()).Length + (long)header.GetExtraData().Length + (long)(header.GetEncrypted() ? 20 : 0);
 			WriteDataDescriptor();
-			state.v.Add(jub);
-			jub = null;
+			state.entries.Add(header);
+			header = null;
 		}
 		/// <summary>
 		/// If the marked header fields can be revisited, they are patched in place. Otherwise, or
@@ -874,89 +882,89 @@ namespace Asn1Codec
 		/// </summary>
 		public void WriteDataDescriptor()
 		{
-			bool tag = jty.TryRestoreEntry("descriptor");
-			long uncompressedSize = jub.GetUncompressedSize();
-			bytesWrittenInEntry = jub.GetCompressedSize();
-			if (jub.HasDataDescriptorFlag() || !tag)
+			bool tag = output.TryRestoreEntry("descriptor");
+			long uncompressedSize = header.GetUncompressedSize();
+			bytesWrittenInEntry = header.GetCompressedSize();
+			if (header.HasDataDescriptorFlag() || !tag)
 			{
-				h(134695760);
-				h((int)jub.GetLocalHeaderOffset());
-				if (G)
+				WriteInt32(134695760);
+				WriteInt32((int)header.GetLocalHeaderOffset());
+				if (zip64)
 				{
-					v(uncompressedSize);
-					v(bytesWrittenInEntry);
+					WriteInt64(uncompressedSize);
+					WriteInt64(bytesWrittenInEntry);
 				}
 				else
 				{
-					h((int)uncompressedSize);
-					h((int)bytesWrittenInEntry);
+					WriteInt32((int)uncompressedSize);
+					WriteInt32((int)bytesWrittenInEntry);
 				}
 				archiveOffset += 16L;
-				if (G)
+				if (zip64)
 				{
 					archiveOffset += 8L;
 				}
-				jty.Finish();
+				output.Finish();
 				// Records the descriptor length: 16 bytes, or 24 with Zip64 (two 8-byte sizes
 				// instead of 4-byte ones).
-				jub.SetDiskStart(G ? 24 : 16);
+				header.SetDiskStart(zip64 ? 24 : 16);
 				return;
 			}
 			if (tag)
 			{
-				h((int)jub.GetLocalHeaderOffset());
-				if (!jub.GetEncrypted())
+				WriteInt32((int)header.GetLocalHeaderOffset());
+				if (!header.GetEncrypted())
 				{
-					h((int)uncompressedSize);
-					h((int)bytesWrittenInEntry);
+					WriteInt32((int)uncompressedSize);
+					WriteInt32((int)bytesWrittenInEntry);
 				}
 				else
 				{
 					// With Zip64 the header size fields are -1, and the real values go into the
 					// reserved extra block (id 1, 16 bytes).
-					h(-1);
-					h(-1);
-					jty.Truncate();
-					jty.TryRestoreEntry("zip64header");
-					Q(1);
-					Q(16);
-					v(bytesWrittenInEntry);
-					v(uncompressedSize);
+					WriteInt32(-1);
+					WriteInt32(-1);
+					output.Truncate();
+					output.TryRestoreEntry("zip64header");
+					WriteInt16(1);
+					WriteInt16(16);
+					WriteInt64(bytesWrittenInEntry);
+					WriteInt64(uncompressedSize);
 				}
-				jty.Truncate();
+				output.Truncate();
 			}
 		}
-		public override void Write(byte[] buffer, int offset, int count)
+		public void Write(byte[] buffer, int offset, int count)
 		{
-			if (jub == null)
+			if (header == null)
 			{
 				throw new OpmlException(199, "current entry is null");
 			}
 			// The CRC is computed on the plaintext before any encryption.
-			if (jub.ComputeKeyBytes().Length == 0 || jub.HasDataDescriptorFlag())
+			if (header.ComputeKeyBytes().Length == 0 || header.HasDataDescriptorFlag())
 			{
-				state.h.jE(buffer, offset, count);
+				state.crc.Update(buffer, offset, count);
 			}
-			if (jub.GetCompressionMethod() == 0)
+			if (header.GetCompressionMethod() == 0)
 			{
-				if (jub.UsesTraditionalWithDescriptor())
+				if (header.UsesTraditionalWithDescriptor())
 				{
 					for (int i = offset; i < offset + count; i++)
 					{
-						byte b = (byte)(buffer[i] ^ s.GetDecryptionByte());
-						s.UpdateKeys(buffer[i]);
+						byte b = (byte)(buffer[i] ^ cipher.GetDecryptionByte());
+						cipher.UpdateKeys(buffer[i]);
 						buffer[i] = b;
 					}
 				}
-				jty.Write(buffer, offset, count);
+				output.Write(buffer, offset, count);
 			}
-			else if (jub.GetCompressionMethod() == 12)
+			else if (header.GetCompressionMethod() == 12)
 			{
 				WriteChunks(buffer, offset, count);
 			}
 			else
 			{
-				base.Write(buffer, offset, count);
+				base.DeflateBlock(buffer, offset, count);
 			}
 			bytesWrittenInEntry += (long)count;
 		}
@@ -966,8 +974,8 @@ namespace Asn1Codec
 			{
 				// Input is fed to the compressor in chunks of at most 1000 bytes.
 				int chunk = (count < 1000) ? count : 1000;
-				M.SetInputRange(buffer, offset, chunk);
-				M.ProcessBlock(null, 0, 0);
+				deflater.SetInputRange(buffer, offset, chunk);
+				deflater.ProcessBlock(null, 0, 0);
 				offset += chunk;
 				count -= chunk;
 			}
@@ -976,7 +984,7 @@ namespace Asn1Codec
 		{
 			try
 			{
-				K(buffer, count);
+				ProcessOutput(buffer, count);
 			}
 			catch (Exception)
 			{
@@ -1003,7 +1011,7 @@ namespace Asn1Codec
 			{
 				throw new IOException("Expected to be writing Zip64 format archive.");
 			}
-			if (!G)
+			if (!zip64)
 			{
 				throw new IOException("Expected to be writing Zip64 format archive.");
 			}
@@ -1014,45 +1022,45 @@ namespace Asn1Codec
 		/// </summary>
 		public void WriteZip64EndRecord(int entryCount, int directorySize)
 		{
-			h(101075792);
-			v(44L);
-			Q(45);
-			Q(45);
-			v(0L);
-			v((long)entryCount);
-			v((long)entryCount);
-			v((long)directorySize);
-			v(archiveOffset);
-			h(117853008);
-			h(0);
-			v(archiveOffset + (long)directorySize);
-			h(1);
+			WriteInt32(101075792);
+			WriteInt64(44L);
+			WriteInt16(45);
+			WriteInt16(45);
+			WriteInt64(0L);
+			WriteInt64((long)entryCount);
+			WriteInt64((long)entryCount);
+			WriteInt64((long)directorySize);
+			WriteInt64(archiveOffset);
+			WriteInt32(117853008);
+			WriteInt32(0);
+			WriteInt64(archiveOffset + (long)directorySize);
+			WriteInt32(1);
 		}
-		public override void WriteCentralDirectory()
+		public void WriteCentralDirectory()
 		{
-			if (state.v == null)
+			if (state.entries == null)
 			{
 				return;
 			}
-			if (jub != null)
+			if (header != null)
 			{
 				CloseEntry();
 			}
-			byte[] comment = EncodeName(state.w);
+			byte[] comment = EncodeName(state.comment);
 
 			int dirsizebyte = 0;
-			for (int i = 0; i < state.v.GetCount(); i++)
+			for (int i = 0; i < state.entries.GetCount(); i++)
 			{
-				ZipEntry iZipEntry = (ZipEntry)state.v.PeekItem(i);
+				ZipEntry iZipEntry = (ZipEntry)state.entries.PeekItem(i);
 				int zip64Length = 0;
 				int method = iZipEntry.GetEffectiveMethod();
-				h(33639248);
-				Q(iZipEntry.GetVersionMadeBy());
-				Q(iZipEntry.GetVersionMadeBy());
-				Q(ComputeFlags(iZipEntry));
-				Q((short)method);
-				h(iZipEntry.GetDosTime());
-				h((int)iZipEntry.GetLocalHeaderOffset());
+				WriteInt32(33639248);
+				WriteInt16(iZipEntry.GetVersionMadeBy());
+				WriteInt16(iZipEntry.GetVersionMadeBy());
+				WriteInt16(ComputeFlags(iZipEntry));
+				WriteInt16((short)method);
+				WriteInt32(iZipEntry.GetDosTime());
+				WriteInt32((int)iZipEntry.GetLocalHeaderOffset());
 				long uncompressedSize = iZipEntry.GetUncompressedSize();
 				// Each oversized value is written as -1 and adds 8 bytes to the Zip64 extra block.
 				// The 4-byte block header is added once at the end if any were needed. For
@@ -1060,24 +1068,24 @@ namespace Asn1Codec
 				if (uncompressedSize > ZipConstants.Zip64SizeThreshold)
 				{
 					EnsureZip64(iZipEntry);
-					h(-1);
+					WriteInt32(-1);
 					zip64Length += 8;
 				}
 				else
 				{
-					h((int)uncompressedSize);
+					WriteInt32((int)uncompressedSize);
 				}
 
 				long compressedSize = iZipEntry.GetCompressedSize();
 				if (compressedSize > ZipConstants.Zip64SizeThreshold)
 				{
 					EnsureZip64(iZipEntry);
-					h(-1);
+					WriteInt32(-1);
 					zip64Length += 8;
 				}
 				else
 				{
-					h((int)compressedSize);
+					WriteInt32((int)compressedSize);
 				}
 				long fileSize = iZipEntry.GetFileSize();
 				if (fileSize > ZipConstants.Zip64SizeThreshold)
@@ -1090,72 +1098,72 @@ namespace Asn1Codec
 					zip64Length += 4;
 				}
 				byte[] nameBytes = EncodeName(iZipEntry.GetFileName());
-				Q(nameBytes.Length);
+				WriteInt16(nameBytes.Length);
 				byte[] extraBytes = iZipEntry.GetExtraData();
-				Q(extraBytes.Length + zip64Length);
+				WriteInt16(extraBytes.Length + zip64Length);
 				byte[] commentBytes = EncodeName(iZipEntry.GetComment());
-				Q(commentBytes.Length);
-				Q(0);
-				Q(iZipEntry.GetUseUtf8() ? 1 : 0);
+				WriteInt16(commentBytes.Length);
+				WriteInt16(0);
+				WriteInt16(iZipEntry.GetUseUtf8() ? 1 : 0);
 				// A name ending in "/" must carry the directory attribute bit (16), otherwise
 				// writing stops.
 				if (iZipEntry.GetFileName().EndsWith("/") && (iZipEntry.GetFlags() & 16) == 0)
 				{
 					throw new IOException("Mismatch in directory attribute.");
 				}
-				h(iZipEntry.GetFlags());
+				WriteInt32(iZipEntry.GetFlags());
 				if (fileSize > ZipConstants.Zip64SizeThreshold)
 				{
-					h(-1);
+					WriteInt32(-1);
 				}
 				else
 				{
-					h((int)fileSize);
+					WriteInt32((int)fileSize);
 				}
-				jty.Write(nameBytes, 0, nameBytes.Length);
+				output.Write(nameBytes, 0, nameBytes.Length);
 				if (zip64Length > 0)
 				{
-					Q(1);
-					Q(zip64Length - 4);
+					WriteInt16(1);
+					WriteInt16(zip64Length - 4);
 					if (compressedSize > ZipConstants.Zip64SizeThreshold)
 					{
-						v(compressedSize);
+						WriteInt64(compressedSize);
 					}
 					if (uncompressedSize > ZipConstants.Zip64SizeThreshold)
 					{
-						v(uncompressedSize);
+						WriteInt64(uncompressedSize);
 					}
 					if (fileSize > ZipConstants.Zip64SizeThreshold)
 					{
-						v(fileSize);
+						WriteInt64(fileSize);
 					}
 				}
-				jty.Write(extraBytes, 0, extraBytes.Length);
-				jty.Write(commentBytes, 0, commentBytes.Length);
+				output.Write(extraBytes, 0, extraBytes.Length);
+				output.Write(commentBytes, 0, commentBytes.Length);
 				// Each record is 46 fixed bytes plus its variable parts. The running total becomes
 				// the directory size in the end records.
 				dirsizebyte += 46 + nameBytes.Length + zip64Length + extraBytes.Length + commentBytes.Length;
 			}
-			if (G)
+			if (zip64)
 			{
-				WriteZip64EndRecord(state.v.GetCount(), dirsizebyte);
+				WriteZip64EndRecord(state.entries.GetCount(), dirsizebyte);
 			}
-			h(101010256);
-			Q(0);
-			Q(0);
-			int entryCount = (state.v.GetCount() >= 65534) ? -1 : state.v.GetCount();
-			Q((short)entryCount);
-			Q((short)entryCount);
-			h(dirsizebyte);
+			WriteInt32(101010256);
+			WriteInt16(0);
+			WriteInt16(0);
+			int entryCount = (state.entries.GetCount() >= 65534) ? -1 : state.entries.GetCount();
+			WriteInt16((short)entryCount);
+			WriteInt16((short)entryCount);
+			WriteInt32(dirsizebyte);
 			int offsetValue = (archiveOffset > ZipConstants.Zip64OffsetThreshold) ? -1 : ((int)archiveOffset);
-			h(offsetValue);
-			Q(comment.Length);
-			jty.Write(comment, 0, comment.Length);
-			jty.Finish();
+			WriteInt32(offsetValue);
+			WriteInt16(comment.Length);
+			output.Write(comment, 0, comment.Length);
+			output.Finish();
 			// Clearing the list makes later calls return at once and blocks further entries.
-			state.v = null;
+			state.entries = null;
 		}
-		public override void Close()
+		public void Close()
 		{
 			try
 			{
@@ -1163,7 +1171,7 @@ namespace Asn1Codec
 			}
 			finally
 			{
-				jty.Flush();
+				output.Flush();
 			}
 		}
 	}
@@ -1174,7 +1182,7 @@ namespace Asn1Codec
 	/// </summary>
 	internal sealed class ZipOutputFacade : ArchiveOutput
 	{
-		private EvdeFen.ADO.ADODataReaderImpl.ReaderHolder holder;
+		private ZipOutputStream stream;
 
 		internal sealed class EntryPair
 		{
@@ -1187,49 +1195,49 @@ namespace Asn1Codec
 
 		public void AddEntries(ZipEntry[] entries)
 		{
-			holder.N.AddEntries(entries);
+			stream.AddEntries(entries);
 		}
 		public void SetZip64(bool value)
 		{
-			holder.N.SetZip64(value);
+			stream.SetZip64(value);
 		}
 		public void SetOffset(long offset)
 		{
-			holder.N.SetArchiveOffset(offset);
+			stream.SetArchiveOffset(offset);
 		}
 		public void SetLevel(int level)
 		{
-			holder.N.P(level);
+			stream.SetLevel(level);
 		}
 		public void SetEncodingFlag(bool value)
 		{
-			holder.N.jty.SetLeaveOpen(value);
+			stream.output.SetLeaveOpen(value);
 		}
 		public ZipOutputFacade(StreamFile file, CodecBase2 codec, string entryEncoding)
 		{
 			ZipOutputStream value = new ZipOutputStream(new RestorePointStream(file), codec, entryEncoding);
-			holder.N = value;
+			stream = value;
 		}
 		public ZipOutputFacade(StreamAdapter source, CodecBase2 codec, string entryEncoding)
 		{
 			ZipOutputStream value = new ZipOutputStream(new SinkAdapter(source, null), codec, entryEncoding);
-			holder.N = value;
+			stream = value;
 		}
 		public void PutNextEntry(ZipEntry entry)
 		{
-			holder.N.PutNextEntry(entry);
+			stream.PutNextEntry(entry);
 		}
 		public void WriteDataDescriptor()
 		{
-			holder.N.WriteDataDescriptor();
+			stream.WriteDataDescriptor();
 		}
 		public void CloseEntry()
 		{
-			holder.N.CloseEntry();
+			stream.CloseEntry();
 		}
 		public void Write(byte[] buffer, int offset, int count)
 		{
-			holder.N.Write(buffer, offset, count);
+			stream.Write(buffer, offset, count);
 		}
 		public void WriteByte(int b)
 		{
@@ -1239,23 +1247,23 @@ namespace Asn1Codec
 		}
 		public void Finish()
 		{
-			holder.N.WriteCentralDirectory();
+			stream.WriteCentralDirectory();
 		}
 		public void Close()
 		{
-			holder.N.Close();
+			stream.Close();
 		}
 		public void SetComment(string comment)
 		{
-			holder.N.SetArchiveComment(comment);
+			stream.SetArchiveComment(comment);
 		}
 		public void MarkRestorePoint()
 		{
-			holder.N.MarkRestorePoint();
+			stream.MarkRestorePoint();
 		}
 		public void RestoreToMark()
 		{
-			holder.N.RestoreToMark();
+			stream.RestoreToMark();
 		}
 	}
 }

@@ -7,7 +7,7 @@ using MelmeTro.includes;
 
 namespace Asn1Codec
 {
-public class ItemComparer : IComparer
+public partial class ItemComparer : IComparer
 {
     public ItemComparer(string[] sort1,  bool[] order, int[] defs)
     {

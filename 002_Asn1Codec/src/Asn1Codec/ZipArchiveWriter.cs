@@ -537,12 +537,12 @@ internal class ZipArchiveWriter : ArchiveComponentBase, IArchive
             long num = 0L;
             byte[] buffer = new byte[ArchiveEngine.BufferSize];
             int num3;
-            Crc32 crc = new Crc32();
+            Crc32Algorithm crc = new Crc32Algorithm();
             // ReadBlock returns -1 at end of input, so a read of 0 bytes does not end the loop.
             while ((num3 = trin.ReadBlock(buffer, 0, ArchiveEngine.BufferSize)) != -1)
             {
                 num += num3;
-                crc.jE(buffer, 0, num3);
+                crc.Update(buffer, 0, num3);
             }
 
             // The seek runs before the availability check. A stream that cannot seek therefore
@@ -554,21 +554,21 @@ internal class ZipArchiveWriter : ArchiveComponentBase, IArchive
                 throw new OpmlException(106, "The input stream does not support seeking. Please use a stream that supports seeking.");
             }
 
-            result = crc.VV();
+            result = crc.GetValue();
         }
         else
         {
             FileStreamReader reader = new FileStreamReader(path);
             byte[] buffer = new byte[ArchiveEngine.BufferSize];
             int num3;
-            Crc32 crc = new Crc32();
+            Crc32Algorithm crc = new Crc32Algorithm();
             while ((num3 = reader.ReadBlock(buffer, 0, ArchiveEngine.BufferSize)) != -1)
             {
-                crc.jE(buffer, 0, num3);
+                crc.Update(buffer, 0, num3);
             }
 
             reader.Close();
-            result = crc.VV();
+            result = crc.GetValue();
         }
 
         return result;

@@ -5,7 +5,7 @@ using Asn1Codec;
 
 namespace MelmeTro.AppOps
 {
-	public class GetAPI : MIRORELOperation
+	public partial class GetAPI : MIRORELOperation
 	{
 		public string Info()
 		{
