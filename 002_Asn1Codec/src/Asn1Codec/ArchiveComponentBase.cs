@@ -85,7 +85,7 @@ namespace Asn1Codec {
         }
         private void ParseOptionFlags(string value) {
             try {
-                int flags = AttributeCodec.r(value);
+                int flags = int.Parse(value);
                 SetOptionFlags(flags);
             } catch (Exception) {
                 int flags = 0;
@@ -376,7 +376,7 @@ namespace Asn1Codec {
                 last.SetName(entryName);
                 last.SetPath(path);
                 int flags = GetFileFlags(node, isDirectory);
-                last.SetRecordType(new AttributeCodec(flags).Q());
+                last.SetRecordType(flags);
             }
             if (isDirectory && recurse) {
                 FileNode copy = (FileNode)node.Clone();
@@ -573,7 +573,7 @@ namespace Asn1Codec {
                 text = text.ToUpper();
                 pattern = pattern.ToUpper();
             }
-            return WildcardMatcher2.N(text, pattern);
+            return WildcardMatcher.IsMatch(text, pattern);
         }
         protected internal bool ToCharSequence(string value) {
             for (int i = 0; i < value.Length; i++) {

@@ -1219,9 +1219,13 @@ namespace Asn1Codec
 			stream = value;
 		}
 		public ZipOutputFacade(StreamAdapter source, CodecBase2 codec, string entryEncoding)
+			: this(source, codec, entryEncoding, null)
 		{
-			ZipOutputStream value = new ZipOutputStream(new SinkAdapter(source, null), codec, entryEncoding);
-			stream = value;
+		}
+		/// <summary>The streaming writer: the callback gets every byte written (SinkAdapter).</summary>
+		public ZipOutputFacade(StreamAdapter source, CodecBase2 codec, string entryEncoding, IArchive callback)
+		{
+			stream = new ZipOutputStream(new SinkAdapter(source, callback), codec, entryEncoding);
 		}
 		public void PutNextEntry(ZipEntry entry)
 		{

@@ -92,6 +92,11 @@ namespace Asn1Codec
             Guard.l<System.IO.Stream>(this.holder.Stream, 742, 764);
         }
 
+        public void SetLength(long f)
+        {
+            holder.Stream.SetLength(f);
+        }
+
         public long GetLength()
         {
             System.IO.Stream p;

@@ -23,6 +23,7 @@ namespace Asn1Codec
         private long headerOffset;
         private byte[] rawHeader;
         private HeaderFields fields;
+        private ByteStream2 bufferReader;
 
         /// <summary>
         /// The caller must supply at least three digit bytes; only the first three are used.
@@ -79,7 +80,7 @@ namespace Asn1Codec
             rawHeader = null;
             fields.c = null;
             fields.q = Defaults.gfk;
-            t = null;
+            bufferReader = null;
             fields.T = false;
             fields.J = true;
             fields.P = Defaults.gfk;
@@ -110,7 +111,7 @@ namespace Asn1Codec
             rawHeader = null;
             fields.c = null;
             fields.q = Defaults.gfk;
-            t = null;
+            bufferReader = null;
             fields.T = false;
             fields.J = true;
             fields.P = Defaults.gfk;
@@ -144,7 +145,7 @@ namespace Asn1Codec
             rawHeader = null;
             fields.c = null;
             fields.q = Defaults.gfk;
-            t = null;
+            bufferReader = null;
             fields.T = false;
             fields.J = true;
             fields.P = Defaults.gfk;
@@ -175,7 +176,7 @@ namespace Asn1Codec
             rawHeader = null;
             fields.c = null;
             fields.q = Defaults.gfk;
-            t = null;
+            bufferReader = null;
             fields.T = false;
             fields.J = true;
             fields.P = Defaults.gfk;
@@ -514,8 +515,8 @@ namespace Asn1Codec
         /// </summary>
         protected internal static int FindLastSeparator(string filePath)
         {
-            int backslash = SqrtFormatter.LastIndexOfChar<string>(filePath, '\\', 633, 581);
-            int slash = SqrtFormatter.LastIndexOfChar<string>(filePath, '/', 816, 780);
+            int backslash = MelmeTro.Formatters.SqrtFormatter.LastIndexOfChar<string>(filePath, '\\', 633, 581);
+            int slash = MelmeTro.Formatters.SqrtFormatter.LastIndexOfChar<string>(filePath, '/', 816, 780);
             return Math.Max(slash, backslash);
         }
 
@@ -545,11 +546,11 @@ namespace Asn1Codec
                 // The stream over the buffer is created once and reused, so later readers share
                 // its position. SetData does not reset it, so a reader made earlier keeps wrapping
                 // the old array.
-                if (t == null)
+                if (bufferReader == null)
                 {
-                    t = new ByteStream2(fields.q);
+                    bufferReader = new ByteStream2(fields.q);
                 }
-                reader = t;
+                reader = bufferReader;
             }
             else
             {

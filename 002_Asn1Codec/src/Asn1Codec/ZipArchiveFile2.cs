@@ -1024,15 +1024,15 @@ namespace Asn1Codec
 
         private void ApplyMetadata(IEntryMetadata metadata, ZipEntry entry)
         {
-            entry.SetLocalHeaderOffset(metadata.l());
-            entry.SetCompressedSize(metadata.B());
-            entry.SetUncompressedSize(metadata.K());
-            entry.SetLastModified(PathUtil.TicksToTime(metadata.d()));
-            entry.SetFileName(metadata.c());
-            entry.SetFlags(metadata.e());
-            entry.SetComment(metadata.x());
-            entry.SetVersionNeeded(metadata.g());
-            entry.SetAesStrengthRaw(metadata.M());
+            entry.SetLocalHeaderOffset(metadata.GetHeaderOffset());
+            entry.SetCompressedSize(metadata.GetEffectiveSize());
+            entry.SetUncompressedSize(metadata.GetRoot());
+            entry.SetLastModified(PathUtil.TicksToTime(metadata.GetSize()));
+            entry.SetFileName(metadata.GetPath());
+            entry.SetFlags(metadata.GetRecordType());
+            entry.SetComment(metadata.GetLinkTarget());
+            entry.SetVersionNeeded(metadata.GetMode());
+            entry.SetAesStrengthRaw(metadata.GetFileFormat());
         }
 
         private void ReplaceFile(FileNode source, FileNode target, bool overwrite)

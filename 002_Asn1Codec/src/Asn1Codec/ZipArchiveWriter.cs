@@ -1246,20 +1246,20 @@ internal class ZipArchiveWriter : ArchiveComponentBase, IArchive
                 // otherwise random access to the file opened "rw".
                 if (IsStreaming && OutputStream != null)
                 {
-                    ActiveWriter = new PathChecker(OutputStream, compressor, Encoding, this);
+                    ActiveWriter = new ZipOutputFacade(OutputStream, compressor, Encoding, this);
                 }
                 else if (OutputStream != null)
                 {
-                    ActiveWriter = new PathChecker(OutputStream, compressor, Encoding, (IArchive)null);
+                    ActiveWriter = new ZipOutputFacade(OutputStream, compressor, Encoding, (IArchive)null);
                 }
                 else if (IsStreaming && archiveFile == null)
                 {
-                    ActiveWriter = new PathChecker((StreamAdapter)null, compressor, Encoding, this);
+                    ActiveWriter = new ZipOutputFacade((StreamAdapter)null, compressor, Encoding, this);
                 }
                 else if (IsStreaming)
                 {
                     StreamAdapter stream = new FileOutputStream(archiveFile);
-                    ActiveWriter = new PathChecker(stream, compressor, Encoding, this);
+                    ActiveWriter = new ZipOutputFacade(stream, compressor, Encoding, this);
                 }
                 else
                 {

@@ -328,7 +328,7 @@ namespace Asn1Codec
             {
                 return BufferHelper.ToBytes(this.filePath);
             }
-            return BufferHelper.ToBytes(this.filePath, this.record.Name);
+            return BufferHelper.hs(this.filePath, this.record.Name);
         }
 
         public void SetFileIndex(int value)
@@ -515,7 +515,7 @@ namespace Asn1Codec
             {
                 return this.dosTime;
             }
-            DateTime time = new DateTime(TimeConverter.ToDateTimeTicks(this.record.Modified));
+            DateTime time = new DateTime(PathUtil.TimeToTicks(this.record.Modified));
             if (RequestData.GetYear(ref time, 823, '͕') < 1980)
             {
                 return 0;
@@ -523,14 +523,14 @@ namespace Asn1Codec
             // Bit layout: year minus 1980 in bits 25 to 31, month 21 to 24, day 16 to 20, hour 11
             // to 15, minute 5 to 10, seconds divided by two in 0 to 4. For example, 1980-01-01
             // 00:00:00 encodes as 0x00210000.
-            return (RequestData.GetYear(ref time, 917, 'Ϸ') - 1980 & 127) << 25 | BearerAuthenticator.ReadDatePart(ref time, 'Ͷ', '͗') << 21 | DateHourPart.GetDay(ref time, 268, 'ŀ') << 16 | SecureClient.GetDateField(ref time, 808, 827) << 11 | time.Minute << 5 | time.Second >> 1;
+            return (RequestData.GetYear(ref time, 917, 'Ϸ') - 1980 & 127) << 25 | BearerAuthenticator.ReadDatePart(ref time, 'Ͷ', '͗') << 21 | DateHourPart.l(ref time, 268, 'ŀ') << 16 | SecureClient.GetDateField(ref time, 808, 827) << 11 | time.Minute << 5 | time.Second >> 1;
         }
 
         public void SetLastModifiedNow()
         {
             this.dosTime = 0;
             DateTime now = DistinguishedNameWrapper.GetCurrentTime(848, '̘');
-            this.record.Modified = TimeConverter.FromDateTimeTicks(CommandBase.GetTicks(ref now, 283, 'Ĝ'));
+            this.record.Modified = PathUtil.TicksToTime(CommandBase.GetTicks(ref now, 283, 'Ĝ'));
         }
 
         public void SetLastModified(long value)
@@ -569,7 +569,7 @@ namespace Asn1Codec
                 // An invalid field, such as month 0 or day 0, throws here. The catch then falls
                 // back to the stored modified time.
                 DateTime time = new DateTime(year, month, day, hour, minute, second);
-                return TimeConverter.FromDateTimeTicks(CommandBase.GetTicks(ref time, 342, 'ő'));
+                return PathUtil.TicksToTime(CommandBase.GetTicks(ref time, 342, 'ő'));
             }
             catch
             {
