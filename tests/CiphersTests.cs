@@ -8,7 +8,7 @@ namespace MelmeTro.Tests
 {
   /// <summary>Jobs of the Ciphers part that the build reaches: the [item.attr] formatter; the config setting parser; the item readers of mirorelReadItem; the
   /// _cookies item of a web request; the S3 and Azure file services; the template and script panels; the block ciphers the 005 transforms
-  /// repeat, as the built provider makes them by name; the PPMd decoder and encoder of zip method 98.</summary>
+  /// repeat, as the built provider makes them by name; the zip component's extraction of a method-98 (PPMd) entry, and the PPMd encoder of its writer.</summary>
   public class CiphersTests
   {
     [Theory]
@@ -423,20 +423,24 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
-    public void AZipEntryThat7zCompressedWithPpmdDecodesToItsTextAndCrc()
+    public void TheZipComponentExtractsAnEntryThat7zCompressedWithPpmd()
     {
-      byte[] zip = System.Convert.FromBase64String(PpmdZip);
-      Assert.Equal(98, System.BitConverter.ToUInt16(zip, 8));
-      var entry = PpmdEntryStream(zip, System.BitConverter.ToInt32(zip, 18));
-      var text = new MemoryStream();
-      byte[] buffer = new byte[1000];
-      int n;
-      while ((n = entry.Read(buffer, 0, buffer.Length)) > 0)
+      string folder = Path.Combine(Path.GetTempPath(), "melmetro-ppmd-" + System.Guid.NewGuid().ToString("N"));
+      Directory.CreateDirectory(folder);
+      try
       {
-        text.Write(buffer, 0, n);
+        string archive = Path.Combine(folder, "fox.zip");
+        File.WriteAllBytes(archive, System.Convert.FromBase64String(PpmdZip));
+        var zip = new Asn1Codec.ZipArchiveWriter(null, new object());
+        zip.SetArchivePath(archive);
+        zip.SetBasePath(Path.Combine(folder, "out"));
+        zip.Extract();
+        Assert.Equal(FoxText(), File.ReadAllText(Path.Combine(folder, "out", "fox.txt")));
       }
-      entry.Close();
-      Assert.Equal(FoxText(), System.Text.Encoding.ASCII.GetString(text.ToArray()));
+      finally
+      {
+        Directory.Delete(folder, true);
+      }
     }
 
     [Fact]

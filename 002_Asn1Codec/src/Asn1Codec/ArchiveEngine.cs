@@ -248,7 +248,9 @@ namespace Asn1Codec
 		/// <param name="attributes">The attributes to set on the file.</param>
 		protected internal void SetFileFlags(FileNode diskfile, int attributes)
 		{
-			(new FileInfo(diskfile.GetPath())).Attributes = (FileAttributes)attributes;
+			// A zip entry's external attributes hold the DOS attributes in the low 16 bits (a Unix-made entry keeps its file
+			// mode in the high ones, which no FileAttributes value takes).
+			(new FileInfo(diskfile.GetPath())).Attributes = (FileAttributes)(attributes & 0xffff);
 		}
 
 		/// <summary>

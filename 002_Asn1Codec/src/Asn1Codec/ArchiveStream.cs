@@ -201,7 +201,7 @@ namespace Asn1Codec
         {
             if (entry.Owner != null)
             {
-                return entry.Owner.GetLength();
+                return entry.Owner.Position;
             }
             if (this.stream != null)
             {
@@ -242,7 +242,7 @@ namespace Asn1Codec
             {
                 if (entry.Owner != null)
                 {
-                    return entry.Owner.Position;
+                    return entry.Owner.GetLength();
                 }
                 if (this.stream != null)
                 {
@@ -260,7 +260,7 @@ namespace Asn1Codec
             {
                 throw new IOException();
             }
-            entry.Owner.SetPosition(length);
+            entry.Owner.SetLength(length);
         }
 
         public void Flush()

@@ -109,7 +109,7 @@ namespace Asn1Codec
         {
             get
             {
-                long f = StreamHelper.x<System.IO.Stream>(this.holder.Stream, 439, 397);
+                long f = this.holder.Stream.Position;
                 return f;
             }
         }

@@ -1155,7 +1155,8 @@ namespace Asn1Codec
                 default:
                     throw new OpmlException(199, "Unsupported compression method");
             }
-            return (StreamAdapter)result;
+            // The inflating streams are codec streams (OutputStream); the others are StreamAdapters already.
+            return result as StreamAdapter ?? new CodecStreamAdapter((OutputStream)result);
         }
 
         public virtual void Close()
