@@ -413,15 +413,6 @@ namespace MelmeTro.Tests
       return text.ToString();
     }
 
-    /// <summary>The entry's data stream as the zip component builds it for method 98: its compressed bytes through InflaterStream
-    /// over the PPMd decoder, which stops at the entry's size; InflaterStream checks the CRC on Close.</summary>
-    private static Asn1Codec.InflaterStream PpmdEntryStream(byte[] zip, int packed)
-    {
-      int start = 30 + System.BitConverter.ToUInt16(zip, 26) + System.BitConverter.ToUInt16(zip, 28);
-      return new Asn1Codec.InflaterStream(new Asn1Codec.ByteArrayStream(zip, start, packed),
-        new Ciphers.PpmdDecoder(System.BitConverter.ToUInt32(zip, 22)), 4096, System.BitConverter.ToInt32(zip, 14), true);
-    }
-
     [Fact]
     public void TheZipComponentExtractsAnEntryThat7zCompressedWithPpmd()
     {
@@ -468,13 +459,35 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
-    public void APpmdEntryCutShortIsAnErrorNotALoop()
+    public void TheZipComponentReportsAPpmdEntryCutShortAsAnErrorNotALoop()
     {
-      byte[] zip = System.Convert.FromBase64String(PpmdZip);
-      var entry = PpmdEntryStream(zip, System.BitConverter.ToInt32(zip, 18) - 40);
-      byte[] buffer = new byte[1000];
-      var error = Assert.Throws<Ciphers.CodecException>(() => { while (entry.Read(buffer, 0, buffer.Length) > 0) { } });
-      Assert.Equal("PPMd stream ends early.", error.Message);
+      byte[] whole = System.Convert.FromBase64String(PpmdZip);
+      int start = 30 + System.BitConverter.ToUInt16(whole, 26) + System.BitConverter.ToUInt16(whole, 28);
+      int packed = System.BitConverter.ToInt32(whole, 18);
+      int central = System.BitConverter.ToInt32(whole, whole.Length - 6);
+      // the entry loses its last 40 bytes; its packed size and the central directory's offset say so
+      var bytes = new System.Collections.Generic.List<byte>(whole);
+      bytes.RemoveRange(start + packed - 40, 40);
+      byte[] cut = bytes.ToArray();
+      System.BitConverter.GetBytes(packed - 40).CopyTo(cut, 18);
+      System.BitConverter.GetBytes(packed - 40).CopyTo(cut, central - 40 + 20);
+      System.BitConverter.GetBytes(central - 40).CopyTo(cut, cut.Length - 6);
+      string folder = Path.Combine(Path.GetTempPath(), "melmetro-ppmd-" + System.Guid.NewGuid().ToString("N"));
+      Directory.CreateDirectory(folder);
+      try
+      {
+        string archive = Path.Combine(folder, "fox.zip");
+        File.WriteAllBytes(archive, cut);
+        var zip = new Asn1Codec.ZipArchiveWriter(null, new object());
+        zip.SetArchivePath(archive);
+        zip.SetBasePath(Path.Combine(folder, "out"));
+        var error = Assert.Throws<Asn1Codec.OpmlException>(() => zip.Extract());
+        Assert.Contains("PPMd stream ends early.", error.Message);
+      }
+      finally
+      {
+        Directory.Delete(folder, true);
+      }
     }
   }
 }
