@@ -8,7 +8,7 @@ namespace MelmeTro.Tests
 {
   /// <summary>Jobs of the Ciphers part that the build reaches: the [item.attr] formatter; the config setting parser; the item readers of mirorelReadItem; the
   /// _cookies item of a web request; the S3 and Azure file services; the template and script panels; the block ciphers the 005 transforms
-  /// repeat, as the built provider makes them by name; the zip component's extraction of a method-98 (PPMd) entry, and the PPMd encoder of its writer.</summary>
+  /// repeat, as the built provider makes them by name; the zip component's extraction and writing of method-98 (PPMd) entries.</summary>
   public class CiphersTests
   {
     [Theory]
@@ -435,27 +435,36 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
-    public void ThePpmdEncoderOfTheZipWriterMakesTheBytes7zMakes()
+    public void TheZipComponentCompressesWithPpmdTheBytes7zMakes()
     {
-      byte[] zip = System.Convert.FromBase64String(PpmdZip);
-      int start = 30 + System.BitConverter.ToUInt16(zip, 26) + System.BitConverter.ToUInt16(zip, 28);
-      byte[] text = System.Text.Encoding.ASCII.GetBytes(FoxText());
-      var encoder = new Asn1Codec.PpmdEncoder2(8, 1);
-      encoder.SetInput(text);
-      var packed = new MemoryStream();
-      byte[] buffer = new byte[1000];
-      while (!encoder.IsAtBlockEnd())
+      byte[] made = System.Convert.FromBase64String(PpmdZip);
+      int start = 30 + System.BitConverter.ToUInt16(made, 26) + System.BitConverter.ToUInt16(made, 28);
+      string folder = Path.Combine(Path.GetTempPath(), "melmetro-ppmd-" + System.Guid.NewGuid().ToString("N"));
+      Directory.CreateDirectory(folder);
+      try
       {
-        packed.Write(buffer, 0, encoder.ProcessBlock(buffer, 0, buffer.Length));
+        string text = Path.Combine(folder, "fox.txt");
+        File.WriteAllText(text, FoxText());
+        string archive = Path.Combine(folder, "fox.zip");
+        var zip = new Asn1Codec.ZipArchiveWriter(null, new object());
+        zip.SetArchivePath(archive);
+        // method 1 is PPMd; 7z's settings: model order 8, 1 MB
+        zip.SetCompressionMethod(1);
+        zip.SetMaximumModelOrder(8);
+        zip.SetPollInterval(1);
+        zip.SetRecordFile(text);
+        zip.Validate();
+        byte[] written = File.ReadAllBytes(archive);
+        Assert.Equal(98, System.BitConverter.ToUInt16(written, 8));
+        int packed = System.BitConverter.ToInt32(written, 18);
+        Assert.Equal(System.BitConverter.ToInt32(made, 18), packed);
+        int at = 30 + System.BitConverter.ToUInt16(written, 26) + System.BitConverter.ToUInt16(written, 28);
+        Assert.Equal(new System.ArraySegment<byte>(made, start, packed), new System.ArraySegment<byte>(written, at, packed));
       }
-      encoder.MarkDecoding();
-      while (!encoder.IsAtFinalState())
+      finally
       {
-        packed.Write(buffer, 0, encoder.ProcessBlock(buffer, 0, buffer.Length));
+        Directory.Delete(folder, true);
       }
-      byte[] expected = new byte[System.BitConverter.ToInt32(zip, 18)];
-      System.Array.Copy(zip, start, expected, 0, expected.Length);
-      Assert.Equal(expected, packed.ToArray());
     }
 
     [Fact]
