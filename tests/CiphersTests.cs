@@ -468,6 +468,31 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void TheZipComponentRefusesAFolderEntryThatLeadsOutOfTheExtractionFolder()
+    {
+      // one folder entry, "../outside/" (made by Python's zipfile)
+      const string OutsideZip = "UEsDBBQAAAAAAAAAIVAAAAAAAAAAAAAAAAALAAAALi4vb3V0c2lkZS9QSwECFAMUAAAAAAAAACFQAAAAAAAAAAAAAAAACwAAAAAAAAAAABAAAAAAAAAALi4vb3V0c2lkZS9QSwUGAAAAAAEAAQA5AAAAKQAAAAAA";
+      string folder = Path.Combine(Path.GetTempPath(), "melmetro-zip-" + System.Guid.NewGuid().ToString("N"));
+      Directory.CreateDirectory(folder);
+      try
+      {
+        string archive = Path.Combine(folder, "outside.zip");
+        File.WriteAllBytes(archive, System.Convert.FromBase64String(OutsideZip));
+        var zip = new Asn1Codec.ZipArchiveWriter(null, new object());
+        zip.SetArchivePath(archive);
+        zip.SetBasePath(Path.Combine(folder, "out"));
+        var error = Assert.Throws<Asn1Codec.OpmlException>(() => zip.Extract());
+        Assert.Equal(113, error.GetCode());
+        Assert.Contains("lies outside the extraction folder", error.Message);
+        Assert.False(Directory.Exists(Path.Combine(folder, "outside")));
+      }
+      finally
+      {
+        Directory.Delete(folder, true);
+      }
+    }
+
+    [Fact]
     public void TheZipComponentReportsAPpmdEntryCutShortAsAnErrorNotALoop()
     {
       byte[] whole = System.Convert.FromBase64String(PpmdZip);
