@@ -210,6 +210,8 @@ namespace Asn1Codec {
         private ILogSource logSource;
         internal NullHandlingOptions EmptyValueMode;
         internal NullHandlingOptions NullValueMode;
+        // Milliseconds the provider sets while a trial licence nears its end.
+        internal int TrialDelay;
         private bool tracing;
         private ResultSetBase nativeConnection;
 

@@ -391,6 +391,10 @@ namespace System.Data.CData.MySQL {
                 if (LicenseChecker.IsEnabled())
                 {
                     LicenseChecker.ValidateLicense(15, typeof(MySQLConnection), rtk, ref daysLeft);
+                    if (0 < daysLeft && daysLeft <= 30)
+                    {
+                        InnerConnection.TrialDelay = (int)1000 / 20;
+                    }
                 }
                 else
                 {
