@@ -312,6 +312,11 @@ namespace MelmeTro.Tests
       Assert.True(rows.Next());
       Assert.Equal("X", rows.GetValue(0));
       Assert.False(rows.Next());
+      // Functions and operations are evaluated over that row.
+      var values = Query(connection, 1, "SELECT LOWER(DUMMY) AS d, 1 + 1 AS two FROM dual");
+      Assert.True(values.Next());
+      Assert.Equal("x", values.GetValue(0));
+      Assert.Equal("2", System.Convert.ToString(values.GetValue(1), System.Globalization.CultureInfo.InvariantCulture));
     }
 
     [Fact]

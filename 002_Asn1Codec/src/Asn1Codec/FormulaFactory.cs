@@ -4,8 +4,9 @@ namespace Asn1Codec
     /// The SQL functions a connection knows: the built-in ones (EvdeFen.Functions.DbFunctions)
     /// and, when the connection allows custom functions, those registered on it. Names match
     /// without regard to case; a custom function comes before a built-in one of the same name.
+    /// It is the connection's function resolver (006's twin is SqlFunctions.FunctionRegistry).
     /// </summary>
-    internal class FormulaFactory
+    internal class FormulaFactory : EvdeFen.Sql.IFunctionResolver
     {
         private TypedHashtable<string, EvdeFen.Sql.IFunction> custom = new TypedHashtable<string, EvdeFen.Sql.IFunction>();
         private bool allowCustom = false;
@@ -35,6 +36,30 @@ namespace Asn1Codec
                 return custom.Get2(key);
             TypedHashtable<string, EvdeFen.Sql.IFunction> builtIn = EvdeFen.Functions.DbFunctions.GetFunctions();
             return builtIn.ContainsKey(key) ? builtIn.Get2(key) : null;
+        }
+
+        /// <summary>
+        /// The function registered on this connection, not a built-in one.
+        /// </summary>
+        public EvdeFen.Sql.IFunction GetRegisteredFunction(string name)
+        {
+            if (name == null)
+                return null;
+            string key = name.ToUpperInvariant();
+            return custom.ContainsKey(key) ? custom.Get2(key) : null;
+        }
+
+        void EvdeFen.Sql.IFunctionResolver.Register(EvdeFen.Sql.IFunction function)
+        {
+            i(function);
+        }
+
+        /// <summary>
+        /// A registered function runs in the engine; every other name is left to the server.
+        /// </summary>
+        public bool IsServerSideFunction(string source, string name)
+        {
+            return GetRegisteredFunction(name) == null;
         }
     }
 }
