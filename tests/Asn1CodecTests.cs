@@ -1108,6 +1108,93 @@ namespace MelmeTro.Tests
       Assert.Equal(Convert.ToBase64String(new System.Security.Cryptography.HMACSHA1(key).ComputeHash(message)), Asn1Codec.CryptoHelper2.ComputeHmac(key, message, "SHA1"));
     }
 
+    [Fact]
+    public void AesCipherEncryptsAsThePlatformsAes()
+    {
+      byte[] key = new byte[32], iv = new byte[16], data = new byte[48];
+      for (int i = 0; i < 48; i++) { data[i] = (byte)(i * 7); if (i < 32) key[i] = (byte)i; if (i < 16) iv[i] = (byte)(255 - i); }
+      var aes = new Asn1Codec.AesCipher();
+      byte[] encrypted = aes.CreateEncryptor(key, iv).TransformFinalBlock(data, 0, data.Length);
+      using (var platform = new System.Security.Cryptography.AesManaged { Key = key, IV = iv, Padding = System.Security.Cryptography.PaddingMode.None })
+        Assert.Equal(platform.CreateEncryptor().TransformFinalBlock(data, 0, data.Length), encrypted);
+      Assert.Equal(data, aes.CreateDecryptor(key, iv).TransformFinalBlock(encrypted, 0, encrypted.Length));
+    }
+
+    [Fact]
+    public void CertificateRequestIsSignedAndVerified()
+    {
+      using (var rsa = new System.Security.Cryptography.RSACryptoServiceProvider(1024))
+      {
+        var key = rsa.ExportParameters(false);
+        byte[] publicKey = new Org.BouncyCastle.Asn1.X509.RsaPublicKeyStructure(new Org.BouncyCastle.Math.BigInteger(1, key.Modulus), new Org.BouncyCastle.Math.BigInteger(1, key.Exponent)).GetDerEncoded();
+        var request = new Asn1Codec.CertificateRequestBuilder();
+        request.RequestInfo.Subject = Asn1Codec.CertificateKeyExtractor.h("CN=Request, O=Example");
+        request.RequestInfo.SubjectPublicKeyInfo.Algorithm.Oid.Value = "1.2.840.113549.1.1.1";
+        request.RequestInfo.SubjectPublicKeyInfo.PublicKey.content = new byte[] { 0 }.Concat(publicKey).ToArray();
+        request.SignatureAlgorithm.Oid.Value = "1.2.840.113549.1.1.5";
+        byte[] signature = rsa.SignData(request.RequestInfo.ToBytes(), new System.Security.Cryptography.SHA1CryptoServiceProvider());
+        request.Signature.content = new byte[] { 0 }.Concat(signature).ToArray();
+        byte[] der = request.ToBytes();
+        var parsed = new Org.BouncyCastle.Pkcs.Pkcs10CertificationRequest(der);
+        Assert.True(parsed.Verify());
+        Assert.Equal("CN=Request,O=Example", parsed.GetCertificationRequestInfo().Subject.ToString());
+        var read = new Asn1Codec.CertificateRequestBuilder();
+        read.ReadComplete(der);
+        Assert.Equal(request.RequestInfo.SubjectPublicKeyInfo.PublicKey.content, read.RequestInfo.SubjectPublicKeyInfo.PublicKey.content);
+        Assert.Equal("1.2.840.113549.1.1.5", read.SignatureAlgorithm.Oid.Value);
+      }
+    }
+
+    [Fact]
+    public void SubjectAltNamesAreWrittenAsGeneralNames()
+    {
+      byte[] der = Asn1Codec.CertificateKeyExtractor.hJ("DNS:www.example.com,email:me@example.com,ip:10.1.2.3").ToBytes();
+      var names = Org.BouncyCastle.Asn1.X509.GeneralNames.GetInstance(Org.BouncyCastle.Asn1.Asn1Object.FromByteArray(der)).GetNames();
+      Assert.Equal(new[] { "2:www.example.com", "1:me@example.com", "7:#0a010203" }, names.Select(n => n.TagNo + ":" + n.Name).ToArray());
+      Assert.Throws<Asn1Codec.OpmlException>(() => Asn1Codec.CertificateKeyExtractor.hJ("othername:x"));
+      Assert.Throws<Asn1Codec.OpmlException>(() => Asn1Codec.CertificateKeyExtractor.hJ("www.example.com"));
+    }
+
+    [Fact]
+    public void DssParametersAreReadAndWrittenBack()
+    {
+      var group = new Org.BouncyCastle.Asn1.X509.DsaParameter(Org.BouncyCastle.Math.BigInteger.ValueOf(283), Org.BouncyCastle.Math.BigInteger.ValueOf(47), Org.BouncyCastle.Math.BigInteger.ValueOf(60));
+      byte[] der = group.GetDerEncoded();
+      var parameters = new Asn1Codec.DssParameters();
+      parameters.ReadComplete(der);
+      Assert.Equal(new byte[] { 1, 27 }, parameters.Prime.content);
+      Assert.Equal(new byte[] { 47 }, parameters.SubPrime.content);
+      Assert.Equal(new byte[] { 60 }, parameters.Generator.content);
+      Assert.Equal(der, parameters.ToBytes());
+    }
+
+    [Fact]
+    public void Poly1305TagMatchesTheRfc8439Vector()
+    {
+      byte[] key = Enumerable.Range(0, 32).Select(i => Convert.ToByte("85d6be7857556d337f4452fe42d506a80103808afb0db2fd4abff6af4149f51b".Substring(i * 2, 2), 16)).ToArray();
+      var mac = new Asn1Codec.BufferedTransform();
+      mac.AppendBytes(key);
+      byte[] tag = mac.TransformBytes(System.Text.Encoding.ASCII.GetBytes("Cryptographic Forum Research Group"), true);
+      Assert.Equal("a8061dc1305136c6c22b8baf0c0127a9", BitConverter.ToString(tag).Replace("-", "").ToLowerInvariant());
+      mac.AppendBytes(new byte[16]);
+      Assert.Throws<Asn1Codec.CryptoWrapperException>(() => mac.TransformBytes(new byte[1], true));
+    }
+
+    [Fact]
+    public void SmimeProcessorOpensAnEnvelopedMessage()
+    {
+      var recipient = new Asn1Codec.CertificateHolder(3, Asn1Codec.CertificateKeyExtractor.BuildPfx("CN=Recipient", 9, "pw", 0, 30, null, null, null, 1024, "SHA256"), "pw", "*");
+      byte[] content = System.Text.Encoding.ASCII.GetBytes("Content-Type: text/plain\r\n\r\nsealed text\r\n");
+      var generator = new Org.BouncyCastle.Cms.CmsEnvelopedDataGenerator();
+      generator.AddKeyTransRecipient(new Org.BouncyCastle.X509.X509CertificateParser().ReadCertificate(recipient.GetEncoded()));
+      byte[] enveloped = generator.Generate(new Org.BouncyCastle.Cms.CmsProcessableByteArray(content), Org.BouncyCastle.Cms.CmsEnvelopedGenerator.Aes128Cbc).GetEncoded();
+      var output = new Asn1Codec.StreamBuffer();
+      var processor = new Asn1Codec.SmimeProcessor(null, new object(), output, true);
+      processor.SetCertificate(recipient);
+      processor.ProcessMessage("Content-Type: application/pkcs7-mime; smime-type=enveloped-data; name=smime.p7m\r\nContent-Transfer-Encoding: binary\r\n", new Asn1Codec.ByteStream2(enveloped));
+      Assert.Equal("sealed text\r\n", System.Text.Encoding.ASCII.GetString(output.ToBytes()));
+    }
+
     private sealed class DecryptSink : Asn1Codec.CursorSource
     {
       public readonly System.IO.MemoryStream Output = new System.IO.MemoryStream();
