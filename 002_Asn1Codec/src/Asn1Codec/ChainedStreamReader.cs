@@ -5,7 +5,7 @@ namespace Asn1Codec
     /// </summary>
     internal sealed class ChainedStreamReader : OutputStream
     {
-        private MetadataResultSet.abu source;
+        private SqlRecordReader.ColumnBuffer source;
         /// <summary>
         /// Constructs a new reader.
         /// </summary>
@@ -13,7 +13,7 @@ namespace Asn1Codec
         /// <param name="d">The associated input.</param>
         public ChainedStreamReader(BitReader c, DoubleTryParser d)
         {
-            source.F = c;
+            source.Binding = c;
             F = d;
         }
 
@@ -25,13 +25,13 @@ namespace Asn1Codec
         {
             // When the bit source reports it needs more input, the associated input is asked to
             // refill it first.
-            if (source.F.S())
+            if (source.Binding.S())
             {
                 F.i();
             }
 
             // Reads exactly eight bits, so each call returns one byte value from the source.
-            int result = source.F.U(8);
+            int result = source.Binding.U(8);
             return result;
         }
     }
