@@ -721,7 +721,7 @@ namespace Asn1Codec
             BerCodec extension1 = new BerCodec();
             extension1.BeginSequence();
             extension1.WriteObjectId("2.5.29.17");
-            extension1.WriteTaggedOctetsDefault(((ExtensionsSetCodec)altName).U());
+            extension1.WriteTaggedOctetsDefault(((ExtensionsSetCodec)altName).ToBytes());
 
             BerCodec extension2 = new BerCodec();
             extension2.BeginSequence();
@@ -765,17 +765,17 @@ namespace Asn1Codec
 
       RSAParameters rsaParameters = rsa.ExportParameters(false);
       RsaPublicKeyEncoder publicKey = new RsaPublicKeyEncoder();
-      publicKey.Modulus.gfd = new BigNumber(1, rsaParameters.Modulus).HE();
-      publicKey.Exponent.gfd = new BigNumber(1, rsaParameters.Exponent).HE();
+      publicKey.Modulus.content = new BigNumber(1, rsaParameters.Modulus).HE();
+      publicKey.Exponent.content = new BigNumber(1, rsaParameters.Exponent).HE();
 
-      byte[] encodedRSA = publicKey.U();
+      byte[] encodedRSA = publicKey.ToBytes();
       byte[] encodedRSAWithLeadingZeros = new byte[encodedRSA.Length + 1];
       Array.Copy(encodedRSA, 0, encodedRSAWithLeadingZeros, 1, encodedRSA.Length);
 
       CertificateRequestBuilder requestInformation = new CertificateRequestBuilder();
-      requestInformation.i.Y.P = CertificateKeyExtractor.h(subject);
-      requestInformation.i.F.y.h.W = "1.2.840.113549.1.1.1";
-      requestInformation.i.F.J.gfd = encodedRSAWithLeadingZeros;
+      requestInformation.RequestInfo.Subject = CertificateKeyExtractor.h(subject);
+      requestInformation.RequestInfo.SubjectPublicKeyInfo.Algorithm.Oid.Value = "1.2.840.113549.1.1.1";
+      requestInformation.RequestInfo.SubjectPublicKeyInfo.PublicKey.content = encodedRSAWithLeadingZeros;
 
       BerCodec extensionSequence = null;
       for (int index = 0; index < extensions.GetCount(); index++)
@@ -801,7 +801,7 @@ namespace Asn1Codec
         BerCodec extension1 = new BerCodec();
         extension1.BeginSequence();
         extension1.WriteObjectId("2.5.29.17");
-        extension1.WriteTaggedOctetsDefault(((ExtensionsSetCodec)altName).U());
+        extension1.WriteTaggedOctetsDefault(((ExtensionsSetCodec)altName).ToBytes());
 
         if (extensionSequence == null)
         {
@@ -815,22 +815,22 @@ namespace Asn1Codec
       {
         PkcsAttributeSequence attribute = new PkcsAttributeSequence();
         BerPrimitiveReader attributeValue = new BerPrimitiveReader();
-        attributeValue.o(extensionSequence.ToBytes());
-        attribute.Identifier.W = "1.2.840.113549.1.9.14";
-        attribute.Values.N(attributeValue);
-        requestInformation.i.c.N(attribute);
+        attributeValue.ReadComplete(extensionSequence.ToBytes());
+        attribute.Identifier.Value = "1.2.840.113549.1.9.14";
+        attribute.Values.Add(attributeValue);
+        requestInformation.RequestInfo.Attributes.Add(attribute);
       }
 
-      requestInformation.B.h.W = "1.2.840.113549.1.1.5";
+      requestInformation.SignatureAlgorithm.Oid.Value = "1.2.840.113549.1.1.5";
 
-      byte[] signature = rsa.SignData(requestInformation.i.U(), new SHA1CryptoServiceProvider());
+      byte[] signature = rsa.SignData(requestInformation.RequestInfo.ToBytes(), new SHA1CryptoServiceProvider());
 
       byte[] signatureWithLeadingZeroes = new byte[signature.Length + 1];
       Array.Copy(signature, 0, signatureWithLeadingZeroes, 1, signature.Length);
 
-      requestInformation.N.gfd = signatureWithLeadingZeroes;
+      requestInformation.Signature.content = signatureWithLeadingZeroes;
 
-      byte[] encodedCertificateRequest = requestInformation.U();
+      byte[] encodedCertificateRequest = requestInformation.ToBytes();
       return BufferHelper.Us(BufferHelper.Y(encodedCertificateRequest, "NEW CERTIFICATE REQUEST"));
     }
 
