@@ -8,7 +8,7 @@ namespace MelmeTro.Tests
 {
   /// <summary>Jobs of the Ciphers part that the build reaches: the [item.attr] formatter; the config setting parser; the item readers of mirorelReadItem; the
   /// _cookies item of a web request; the S3 and Azure file services; the template and script panels; the block ciphers the 005 transforms
-  /// repeat, as the built provider makes them by name; the zip component's extraction and writing of method-98 (PPMd) entries.</summary>
+  /// repeat, as the built provider makes them by name; the zip component: extracting and writing method-98 (PPMd) and deflated entries, and its folder-path rule.</summary>
   public class CiphersTests
   {
     [Theory]
