@@ -92,6 +92,11 @@ namespace Asn1Codec
             Guard.l<System.IO.Stream>(this.holder.Stream, 742, 764);
         }
 
+        public void SetLength(long f)
+        {
+            holder.Stream.SetLength(f);
+        }
+
         public long GetLength()
         {
             System.IO.Stream p;
@@ -104,7 +109,7 @@ namespace Asn1Codec
         {
             get
             {
-                long f = StreamHelper.x<System.IO.Stream>(this.holder.Stream, 439, 397);
+                long f = this.holder.Stream.Position;
                 return f;
             }
         }
