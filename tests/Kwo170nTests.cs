@@ -530,7 +530,7 @@ namespace MelmeTro.Tests
           }
         };
         var good = get("user=ann&pw=pw");
-        Assert.Equal(200, good.Item1);
+        Assert.True(good.Item1 == 200, good.Item2);
         Assert.Contains("\"ok\":\"yes\"", good.Item2);
         var bad = get("user=ann&pw=wrong");
         Assert.Equal(500, bad.Item1);
