@@ -389,7 +389,7 @@ namespace Asn1Codec
     /// <summary>
     /// Registry of the supported date literals.
     /// </summary>
-    internal sealed class DateLiteralRegistry
+    internal sealed partial class DateLiteralRegistry
     {
         /// <summary>
         /// Represents the list of date literal handlers.

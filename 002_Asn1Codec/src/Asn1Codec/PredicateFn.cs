@@ -37,7 +37,7 @@ namespace Asn1Codec
    /// <summary>
    /// The predicate passed in is not used; this evaluator always runs a new SQLCAST.
    /// </summary>
-   internal sealed class TypedFunctionEvaluator : FunctionEvaluator
+   internal sealed partial class TypedFunctionEvaluator : FunctionEvaluator
    {
        public TypedFunctionEvaluator(EvdeFen.Sql.IFunction predicate) : base(new CastFunction())
        {

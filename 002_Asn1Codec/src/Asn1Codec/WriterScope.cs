@@ -2,7 +2,7 @@ namespace Asn1Codec {
 	/// <summary>
 	/// A scope (object or array) opened by the JSON writer.
 	/// </summary>
-	internal sealed class WriterScope {
+	internal sealed partial class WriterScope {
 		public int Kind = 0;
 		public int ItemCount = 0;
 		public int ExpectedState = 1;
