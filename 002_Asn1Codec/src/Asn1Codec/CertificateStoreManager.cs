@@ -695,53 +695,53 @@ namespace Asn1Codec {
             byte[] requestData = (byte[])BufferHelper.P(request, "NEW CERTIFICATE REQUEST");
             CertificateRequestBuilder requestBuilder = new CertificateRequestBuilder();
 
-            requestBuilder.o(requestData);
+            requestBuilder.ReadComplete(requestData);
 
             AsnIntegerEncoder version = new AsnIntegerEncoder();
 
             // X.509 stores the version zero-based, so 2 marks a v3 certificate.
-            version.s = 2;
+            version.Value = 2;
 
             SignedDataEncoder certificate = new SignedDataEncoder();
 
-            certificate.Content.W.e = version;
-            certificate.Content.J.content = new BigNumber(1, BufferHelper.th(serialNumber)).HE();
-            certificate.Content.y.Oid.W = CertificateKeyExtractor.hb(hashAlgorithm);
-            certificate.Content.s.P = CertificateKeyExtractor.h(this.state.Context.GetDefault());
+            certificate.Content.Version.Inner = version;
+            certificate.Content.SerialNumber.content = new BigNumber(1, BufferHelper.th(serialNumber)).HE();
+            certificate.Content.Signature.Oid.Value = CertificateKeyExtractor.hb(hashAlgorithm);
+            certificate.Content.Issuer = CertificateKeyExtractor.h(this.state.Context.GetDefault());
 
-            DateField notBefore = certificate.Content.ipd.y;
+            DateField notBefore = certificate.Content.Validity.NotBefore;
             DateTime now = SystemClock.i('̙', 783);
 
             // NotBefore is the current time shifted by startDays.
-            notBefore.y = CertificateKeyExtractor.o(CipherBase.AddInterval(ref now, startDays, 74, '8'));
+            notBefore.Value = CertificateKeyExtractor.o(CipherBase.AddInterval(ref now, startDays, 74, '8'));
 
-            DateField notAfter = certificate.Content.ipd.f;
+            DateField notAfter = certificate.Content.Validity.NotAfter;
 
             // NotAfter reads the clock again and adds startDays and then validDays. For example,
             // startDays = 1 and validDays = 365 give a NotAfter about 366 days from now.
             now = SystemClock.i('χ', 977);
             now = CipherBase.AddInterval(ref now, startDays, 639, 'ȍ');
-            notAfter.y = CertificateKeyExtractor.o(CipherBase.AddInterval(ref now, validDays, 369, 'ă'));
+            notAfter.Value = CertificateKeyExtractor.o(CipherBase.AddInterval(ref now, validDays, 369, 'ă'));
 
-            certificate.Content.l = requestBuilder.i.Y;
-            certificate.Content.ipe.Algorithm.Oid.W = "1.2.840.113549.1.1.1";
-            certificate.Content.ipe.KeyBits = requestBuilder.i.F.KeyBits;
+            certificate.Content.Subject = requestBuilder.RequestInfo.Subject;
+            certificate.Content.SubjectPublicKeyInfo.Algorithm.Oid.Value = "1.2.840.113549.1.1.1";
+            certificate.Content.SubjectPublicKeyInfo.PublicKey = requestBuilder.RequestInfo.SubjectPublicKeyInfo.PublicKey;
             // The outer signature algorithm must equal the one inside the signed body, so it
             // copies the OID derived from hashAlgorithm.
-            certificate.Algorithms.Oid.W = certificate.Content.y.Oid.W;
+            certificate.SignatureAlgorithm.Oid.Value = certificate.Content.Signature.Oid.Value;
 
-            object attributes = requestBuilder.i.c;
+            object attributes = requestBuilder.RequestInfo.Attributes;
 
             // Extensions are copied only when the request carries a non-empty attribute set;
             // otherwise the extensions field is left unset.
-            if (attributes is AttributeSet && ((AttributeSet)attributes).r() > 0) {
-                certificate.Content.j.emptyAllowed = true;
+            if (attributes is AttributeSet && ((AttributeSet)attributes).Items.GetCount() > 0) {
+                certificate.Content.Extensions.emptyAllowed = true;
                 ExtensionsSequenceCodec requestedExtensions = (ExtensionsSequenceCodec)CertificateKeyExtractor.ha((AttributeSet)attributes);
 
-                certificate.Content.j.content = requestedExtensions.ToBytes();
+                certificate.Content.Extensions.Inner = requestedExtensions;
             }
 
-            CNT privateKey = (CNT)this.GetSession(this.state.Context.GetAlias(), this.state.Target);
+            ILeafNode privateKey = (ILeafNode)this.GetSession(this.state.Context.GetAlias(), this.state.Target);
             IBranchNode publicKey = (IBranchNode)this.GetSessionBytes(this.subjectPattern, this.state.Token);
             string result;
 
@@ -788,9 +788,9 @@ namespace Asn1Codec {
                     byte[] paddedSignature = new byte[signature.Length + 1];
 
                     ArrayCopier2.CopyArray(signature, 0, paddedSignature, 1, signature.Length);
-                    certificate.Certificates.content = paddedSignature;
+                    certificate.Signature.content = paddedSignature;
                 } else {
-                    certificate.Certificates.content = signature;
+                    certificate.Signature.content = signature;
                 }
 
                 result = BufferHelper.Us(BufferHelper.Y(certificate.ToBytes(), "CERTIFICATE"));
