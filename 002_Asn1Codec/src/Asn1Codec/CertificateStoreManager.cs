@@ -211,9 +211,9 @@ namespace Asn1Codec {
 
                     EncryptedContentInfo keyInfo = new EncryptedContentInfo();
 
-                    keyInfo.Algorithm.s = 0;
+                    keyInfo.Algorithm.Value = 0;
                     // rsaEncryption OID; the key body is the RSA key sequence built above.
-                    keyInfo.Content.Oid.W = "1.2.840.113549.1.1.1";
+                    keyInfo.Content.Oid.Value = "1.2.840.113549.1.1.1";
                     keyInfo.Extra.content = rsaKey.ToBytes();
                     keyInfo.Options.emptyAllowed = false;
 
@@ -234,10 +234,10 @@ namespace Asn1Codec {
 
                     EncryptedContentInfo keyInfo = new EncryptedContentInfo();
 
-                    keyInfo.Algorithm.s = 0;
+                    keyInfo.Algorithm.Value = 0;
                     // id-dsa OID; the p, q and g parameters go into the algorithm field and the
                     // private value x into the key body.
-                    keyInfo.Content.Oid.W = "1.2.840.10040.4.1";
+                    keyInfo.Content.Oid.Value = "1.2.840.10040.4.1";
                     keyInfo.Content.Payload.SetEmptyAllowed(true);
                     keyInfo.Content.Payload = domain;
                     keyInfo.Extra.content = privateValue.ToBytes();
