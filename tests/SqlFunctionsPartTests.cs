@@ -283,5 +283,138 @@ namespace MelmeTro.Tests
       new Asn1Codec.KeyColumnValidator(columns, new EvdeFen.Sql.SqlTable("t"), true).Modify(noKey);
       Assert.Null(noKey.GetStatement().GetCriteria());
     }
+
+    /// <summary>An API server connection over the table scripts of a new, empty folder.</summary>
+    private static Asn1Codec.PooledConnection ScriptConnection()
+    {
+      string folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "p006b-" + System.Guid.NewGuid().ToString("N"));
+      System.IO.Directory.CreateDirectory(folder);
+      var connection = new Asn1Codec.PooledConnection("APIServer");
+      connection.SetConnectionProperty("Location", folder);
+      return connection;
+    }
+
+    private static EvdeFen.Sql.IResultSet Query(Asn1Codec.ApiServerConnectionBase connection, int commandType, string sql, params EvdeFen.Sql.QueryParameter[] parameters)
+    {
+      var collection = new EvdeFen.Sql.QueryParameterCollection();
+      foreach (var parameter in parameters) collection.Add(parameter);
+      return connection.CreateDataContext().CreateStatement(connection, commandType, sql).ExecuteQuery2(collection);
+    }
+
+    [Fact]
+    public void DualTableGivesOneRowWhoseDummyIsX()
+    {
+      var connection = ScriptConnection();
+      connection.SetConnectionProperty("IncludeDualTable", "true");
+      Assert.IsType<Asn1Codec.DualTableStatement>(connection.CreateDataContext().CreateStatement(connection, 1, "SELECT * FROM DUAL"));
+      var rows = Query(connection, 1, "SELECT * FROM dual");
+      Assert.Equal("DUMMY", rows.GetMetadata()[0].GetColumnName());
+      Assert.True(rows.Next());
+      Assert.Equal("X", rows.GetValue(0));
+      Assert.False(rows.Next());
+    }
+
+    [Fact]
+    public void SystemTablesAreQueriedThroughTheQueryEngine()
+    {
+      var connection = ScriptConnection();
+      connection.OpenConnection();
+      try
+      {
+        Assert.IsType<Asn1Codec.UserTableSelectStatement>(connection.CreateDataContext().CreateStatement(connection, 1, "SELECT * FROM sys_sqlinfo"));
+        // The engine filters the metadata rows by the WHERE clause...
+        var quote = Query(connection, 1, "SELECT VALUE FROM sys_sqlinfo WHERE NAME = 'IDENTIFIER_QUOTE_OPEN_CHAR'");
+        Assert.True(quote.Next());
+        Assert.Equal("[", quote.GetValue(0));
+        Assert.False(quote.Next());
+        // ...and sorts them by ORDER BY.
+        var names = Query(connection, 1, "SELECT NAME FROM sys_sqlinfo WHERE NAME LIKE 'IDENTIFIER%' ORDER BY NAME DESC");
+        var read = new System.Collections.Generic.List<object>();
+        while (names.Next()) read.Add(names.GetValue(0));
+        Assert.Equal(new object[] { "IDENTIFIER_QUOTE_OPEN_CHAR", "IDENTIFIER_QUOTE_CLOSE_CHAR", "IDENTIFIER_PATTERN" }, read.ToArray());
+      }
+      finally
+      {
+        connection.CloseConnection();
+      }
+    }
+
+    [Fact]
+    public void ExecArgumentNamingAParameterNotGivenIsRefused()
+    {
+      var connection = ScriptConnection();
+      var statement = connection.CreateDataContext().CreateStatement(connection, 1, "EXEC count_older @min_age = @age");
+      Assert.IsType<Asn1Codec.IndexFinder>(statement);
+      var error = Assert.Throws<MIRORELException>(() => statement.ExecuteQuery2(new EvdeFen.Sql.QueryParameterCollection()));
+      Assert.Contains("Unable to bind the parameter: min_age.", error.Message);
+    }
+
+    [Fact]
+    public void StatementModifierWritesNumbersOfDecimalColumnsInTheConnectionsCulture()
+    {
+      var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+      System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+      var connection = ScriptConnection();
+      System.IO.File.WriteAllText(System.IO.Path.Combine(connection.GetConnectionProperty("Location"), "goods.rsd"),
+        "<mirorel:script xmlns:mirorel=\"http://www.melmetro.com/ns?BeldeVio/v2/\" xmlns:xs=\"http://www.w3.org/2001/XMLSchema\">\n" +
+        "<mirorel:info title=\"goods\"><attr name=\"id\" xs:type=\"int\" key=\"true\"/><attr name=\"price\" xs:type=\"double\"/>" +
+        "<attr name=\"amount\" xs:type=\"decimal\"/><attr name=\"code\" xs:type=\"string\"/></mirorel:info>\n" +
+        "<mirorel:script method=\"GET\"><mirorel:push/></mirorel:script>\n</mirorel:script>\n");
+      try
+      {
+        connection.OpenConnection();
+        System.Func<string, string> modified = sql =>
+        {
+          var parser = EvdeFen.Sql.SqlParser.Parse(sql);
+          new Asn1Codec.StatementModifier(connection).Modify(parser);
+          return parser.GetStatement().ToSql();
+        };
+        // Double and decimal columns take the culture's decimal comma, on either side of a
+        // comparison and in the values an UPDATE or INSERT gives them...
+        Assert.Equal("SELECT id FROM goods WHERE price = 1,5", modified("SELECT id FROM goods WHERE price = 1.5"));
+        Assert.Equal("SELECT id FROM goods WHERE 2,25 < amount", modified("SELECT id FROM goods WHERE 2.25 < amount"));
+        Assert.Equal("UPDATE goods SET price = 3,75 WHERE id = 1", modified("UPDATE goods SET price = 3.75 WHERE id = 1"));
+        // ...while integer and string columns keep the number as written.
+        Assert.Equal("SELECT id FROM goods WHERE id = 1.5", modified("SELECT id FROM goods WHERE id = 1.5"));
+        Assert.Equal("SELECT id FROM goods WHERE code = 2.5", modified("SELECT id FROM goods WHERE code = 2.5"));
+      }
+      finally
+      {
+        System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+        connection.CloseConnection();
+      }
+    }
+
+    [Fact]
+    public void ProcedureCallIsRefusedOnAReadOnlyConnection()
+    {
+      var connection = ScriptConnection();
+      connection.SetConnectionProperty("readonly", "true");
+      var call = connection.CreateDataContext().CreateStatement(connection, 4, "count_older");
+      Assert.IsType<Asn1Codec.StoredProcedureStatement>(call);
+      var error = Assert.Throws<MIRORELException>(() => call.ExecuteQuery2(new EvdeFen.Sql.QueryParameterCollection()));
+      Assert.Contains("The read-only data source supports only SELECT queries.", error.Message);
+    }
+
+    [Fact]
+    public void SelectWithoutATableAnswersOneRowOfItsValues()
+    {
+      var connection = ScriptConnection();
+      connection.SetConnectionProperty("IncludeDualTable", "true");
+      connection.OpenConnection();
+      try
+      {
+        var rows = Query(connection, 1, "SELECT 'a' AS x, 2 AS y");
+        Assert.Equal(new[] { "x", "y" }, new[] { rows.GetMetadata()[0].GetColumnName(), rows.GetMetadata()[1].GetColumnName() });
+        Assert.True(rows.Next());
+        Assert.Equal("a", rows.GetValue(0));
+        Assert.Equal("2", System.Convert.ToString(rows.GetValue(1), System.Globalization.CultureInfo.InvariantCulture));
+        Assert.False(rows.Next());
+      }
+      finally
+      {
+        connection.CloseConnection();
+      }
+    }
   }
 }
