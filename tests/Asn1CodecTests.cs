@@ -1195,6 +1195,18 @@ namespace MelmeTro.Tests
       Assert.Equal("sealed text\r\n", System.Text.Encoding.ASCII.GetString(output.ToBytes()));
     }
 
+    [Fact]
+    public void WeakKeyDesEncryptsAsDesAndRefusesAWeakKey()
+    {
+      byte[] key = { 0x13, 0x34, 0x57, 0x79, 0x9B, 0xBC, 0xDF, 0xF1 }, iv = { 1, 2, 3, 4, 5, 6, 7, 8 }, data = System.Text.Encoding.ASCII.GetBytes("sixteen bytes!!!");
+      var des = new Asn1Codec.WeakKeyDes();
+      byte[] encrypted = des.CreateEncryptor(key, iv).TransformFinalBlock(data, 0, data.Length);
+      using (var platform = new System.Security.Cryptography.DESCryptoServiceProvider { Key = key, IV = iv, Padding = System.Security.Cryptography.PaddingMode.None })
+        Assert.Equal(platform.CreateEncryptor().TransformFinalBlock(data, 0, data.Length), encrypted);
+      Assert.Equal(data, des.CreateDecryptor(key, iv).TransformFinalBlock(encrypted, 0, encrypted.Length));
+      Assert.Throws<System.Security.Cryptography.CryptographicException>(() => des.SetKeyBytes(new byte[] { 1, 1, 1, 1, 1, 1, 1, 1 }));
+    }
+
     private sealed class DecryptSink : Asn1Codec.CursorSource
     {
       public readonly System.IO.MemoryStream Output = new System.IO.MemoryStream();
