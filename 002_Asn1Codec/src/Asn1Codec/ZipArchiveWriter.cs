@@ -537,12 +537,12 @@ internal class ZipArchiveWriter : ArchiveComponentBase, IArchive
             long num = 0L;
             byte[] buffer = new byte[ArchiveEngine.BufferSize];
             int num3;
-            Crc32 crc = new Crc32();
+            Crc32Algorithm crc = new Crc32Algorithm();
             // ReadBlock returns -1 at end of input, so a read of 0 bytes does not end the loop.
             while ((num3 = trin.ReadBlock(buffer, 0, ArchiveEngine.BufferSize)) != -1)
             {
                 num += num3;
-                crc.jE(buffer, 0, num3);
+                crc.Update(buffer, 0, num3);
             }
 
             // The seek runs before the availability check. A stream that cannot seek therefore
@@ -554,21 +554,21 @@ internal class ZipArchiveWriter : ArchiveComponentBase, IArchive
                 throw new OpmlException(106, "The input stream does not support seeking. Please use a stream that supports seeking.");
             }
 
-            result = crc.VV();
+            result = crc.GetValue();
         }
         else
         {
             FileStreamReader reader = new FileStreamReader(path);
             byte[] buffer = new byte[ArchiveEngine.BufferSize];
             int num3;
-            Crc32 crc = new Crc32();
+            Crc32Algorithm crc = new Crc32Algorithm();
             while ((num3 = reader.ReadBlock(buffer, 0, ArchiveEngine.BufferSize)) != -1)
             {
-                crc.jE(buffer, 0, num3);
+                crc.Update(buffer, 0, num3);
             }
 
             reader.Close();
-            result = crc.VV();
+            result = crc.GetValue();
         }
 
         return result;
@@ -1246,20 +1246,20 @@ internal class ZipArchiveWriter : ArchiveComponentBase, IArchive
                 // otherwise random access to the file opened "rw".
                 if (IsStreaming && OutputStream != null)
                 {
-                    ActiveWriter = new PathChecker(OutputStream, compressor, Encoding, this);
+                    ActiveWriter = new ZipOutputFacade(OutputStream, compressor, Encoding, this);
                 }
                 else if (OutputStream != null)
                 {
-                    ActiveWriter = new PathChecker(OutputStream, compressor, Encoding, (IArchive)null);
+                    ActiveWriter = new ZipOutputFacade(OutputStream, compressor, Encoding, (IArchive)null);
                 }
                 else if (IsStreaming && archiveFile == null)
                 {
-                    ActiveWriter = new PathChecker((StreamAdapter)null, compressor, Encoding, this);
+                    ActiveWriter = new ZipOutputFacade((StreamAdapter)null, compressor, Encoding, this);
                 }
                 else if (IsStreaming)
                 {
                     StreamAdapter stream = new FileOutputStream(archiveFile);
-                    ActiveWriter = new PathChecker(stream, compressor, Encoding, this);
+                    ActiveWriter = new ZipOutputFacade(stream, compressor, Encoding, this);
                 }
                 else
                 {
