@@ -1025,6 +1025,7 @@ namespace MelmeTro.Tests
       Assert.True(Asn1Codec.CertificateKeyExtractor.IsIssuedBy(issued, issuer));
       var certificate = new Org.BouncyCastle.X509.X509CertificateParser().ReadCertificate(issued.ToBytes());
       Assert.Equal("CN=Issuer", certificate.IssuerDN.ToString());
+      Assert.Equal("CN=Leaf", Asn1Codec.CertificateKeyExtractor.FormatName(issued.Content.Subject));
       Assert.True(certificate.NotBefore < DateTime.UtcNow && certificate.NotAfter > DateTime.UtcNow.AddDays(8));
     }
 

@@ -62,7 +62,7 @@ namespace Asn1Codec
                 // EncKeyLength is given in bits. For example, 256 bits takes the first 32 bytes of
                 // the derived key.
                 byte[] k = PemEncodingHelper.CopyRange(this.DeriveKey(passwordHash), 0, EncKeyLength / 8);
-                this.transform = FeedRequestHandler.DecryptWith<SymmetricAlgorithm>(this.session.Algorithm, k, salt, 885, 778);
+                this.transform = FeedRequestHandler.DecryptWith(this.session.Algorithm, k, salt, 885, 778);
                 byte[] bytes = this.transform.TransformFinalBlock(encryptedEncryptionKey, 0, encryptedEncryptionKey.Length);
                 HashDigestField.InitializeHash<HashAlgorithm>(ius, 187, 'æ');
                 CacheEntry4.TransformBlocks<HashAlgorithm>(ius, salt, 0, salt.Length, salt, 0, '*', 89);

@@ -207,6 +207,12 @@ namespace Asn1Codec
 			return result;
 		}
 
+		/// <summary>A certificate's Name (issuer or subject) as distinguished name text ("CN=...,O=...").</summary>
+		internal static string FormatName(BerReader name)
+		{
+			return X509Name.GetInstance(Asn1Object.FromByteArray(name.ToBytes())).ToString();
+		}
+
 		/// <summary>A distinguished name ("CN=..., O=...") as the DER Name a certificate or request holds.</summary>
 		internal static BerReader h(string name)
 		{

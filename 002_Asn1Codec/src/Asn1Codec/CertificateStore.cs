@@ -921,7 +921,7 @@ namespace Asn1Codec
                     // No padding mode is set, because the private section is already padded to the
                     // cipher block size. The decrypted length equals `length`.
                     CryptoHelper.SetPadding(aes, PaddingMode.None);
-                    ICryptoTransform decryptor = FeedRequestHandler.DecryptWith<SymmetricAlgorithm>(aes, cipherKey, iv, 946, 973);
+                    ICryptoTransform decryptor = FeedRequestHandler.DecryptWith(aes, cipherKey, iv, 946, 973);
                     byte[] plain = decryptor.TransformFinalBlock(reader.ReadBytes(length), 0, length);
                     // The reader is pointed at the plaintext, so the reads that follow work the
                     // same way whether or not the key was encrypted.
@@ -1327,12 +1327,12 @@ namespace Asn1Codec
 
         protected internal EntryList GetExtensions(CertificateChoiceEncoder certificate)
         {
-            bool hasExtensions = certificate.CertificateChoice.TbsCertificate.Extensions.IsPresent;
+            bool hasExtensions = certificate.CertificateChoice.TbsCertificate.Extensions.IsEmptyAllowed();
             ArrayList extensions;
             if (hasExtensions)
             {
                 ExtensionsSequenceCodec codec = new ExtensionsSequenceCodec();
-                codec.Decode(certificate.CertificateChoice.TbsCertificate.Extensions.content);
+                codec.ReadComplete(certificate.CertificateChoice.TbsCertificate.Extensions.Inner.ToBytes());
                 extensions = CertificateKeyExtractor.GetExtensionList(codec);
             }
             else
@@ -1345,7 +1345,7 @@ namespace Asn1Codec
 
         protected internal string GetSubjectName(CertificateChoiceEncoder certificate)
         {
-            string name = CertificateKeyExtractor.FormatName(certificate.CertificateChoice.TbsCertificate.Issuer.Value);
+            string name = CertificateKeyExtractor.FormatName(certificate.CertificateChoice.TbsCertificate.Issuer);
             return name;
         }
 
@@ -1390,13 +1390,13 @@ namespace Asn1Codec
 
         protected internal static string GetCommonName(CertificateChoiceEncoder certificate)
         {
-            string name = CertificateKeyExtractor.FormatName(certificate.CertificateChoice.TbsCertificate.Subject.Value);
+            string name = CertificateKeyExtractor.FormatName(certificate.CertificateChoice.TbsCertificate.Subject);
             return name;
         }
 
         protected internal string GetVersionName(CertificateChoiceEncoder certificate)
         {
-            switch (((VersionCoder)certificate.CertificateChoice.TbsCertificate.Version.Value).Number)
+            switch (((VersionCoder)certificate.CertificateChoice.TbsCertificate.Version.Inner).Value)
             {
                 case 0:
                     return "V1";

@@ -358,7 +358,7 @@ namespace Asn1Codec
 					CryptoHelper.SetCipherMode((System.Security.Cryptography.SymmetricAlgorithm)(object)ax, System.Security.Cryptography.CipherMode.CBC);
 
 
-					aw = FeedRequestHandler.DecryptWith<System.Security.Cryptography.SymmetricAlgorithm>((System.Security.Cryptography.SymmetricAlgorithm)(object)ax, (object)at as byte[], (byte[])av, 213, 170);
+					aw = FeedRequestHandler.DecryptWith((System.Security.Cryptography.SymmetricAlgorithm)(object)ax, (object)at as byte[], (byte[])av, 213, 170);
 						bc = (aw as System.Security.Cryptography.ICryptoTransform).TransformFinalBlock(ac, 0, ac.Length);
 				}
 				else if ((ad == "1.2.840.113549.1.12.1.5") || (ad == "1.2.840.113549.1.12.1.6"))
