@@ -9,5 +9,11 @@ namespace Asn1Codec
 		{
 			((DirectoryInfo)(FileSystemInfo)directory).Create();
 		}
+
+		/// <summary>Call proxy: whether the character is a decimal digit.</summary>
+		internal static bool IsDigitChar(char c, char key1, int key2)
+		{
+			return char.IsDigit(c);
+		}
 	}
 }

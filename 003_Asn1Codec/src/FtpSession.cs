@@ -105,8 +105,8 @@ namespace Asn1Codec
         private string activeModePortAddress;
         private int dirEntryFileDateIndex;
         private int dirEntryNameIndex;
-        private PatternMatcher ntListingPattern;
-        private PatternMatcher as400ListingPattern;
+        private AlgorithmNameRegex ntListingPattern;
+        private AlgorithmNameRegex as400ListingPattern;
         private PendingCall pendingActions;
         private bool synchronizeDirEvents;
         private EntryList dirEntries;
@@ -182,9 +182,9 @@ namespace Asn1Codec
             dirEntryNameIndex = -1;
             dirEntryDateIndex = -1;
             dataIpFilter = "";
-            unixListingPattern = new PatternMatcher(UnixListing, 5);
-            ntListingPattern = new PatternMatcher(NtListing, 5);
-            as400ListingPattern = new PatternMatcher(As400Listing, 5);
+            unixListingPattern = new AlgorithmNameRegex(UnixListing, 5);
+            ntListingPattern = new AlgorithmNameRegex(NtListing, 5);
+            as400ListingPattern = new AlgorithmNameRegex(As400Listing, 5);
             eventSink = null;
             pendingActions = null;
             synchronizeDirEvents = true;
@@ -214,8 +214,8 @@ namespace Asn1Codec
 
         private void Initialize()
         {
-            pendingActions = new PendingCall(this, syncRoot);
-            dataChannel = new LocalFileTransfer(this, syncRoot);
+            pendingActions = new PendingCall(this, SyncRoot);
+            dataChannel = new LocalFileTransfer(this, SyncRoot);
             SetRemotePort(DefaultPort);
             SetSendPayload(SessionBase.DefaultPolicy);
             SetEventsEnabled(true);
@@ -247,7 +247,7 @@ namespace Asn1Codec
 
         private string DecodeUrlPart(string value)
         {
-            if (PemEncodingHelper.IsNullOrShort(value))
+            if (PemEncodingHelper.IsNullOrZeroLength(value))
             {
                 return "";
             }
@@ -293,7 +293,7 @@ namespace Asn1Codec
                     index = CHTTPContextWrapper.IndexOfString<string, string>(url, "@", 812, '̇');
                     string credentials = PemEncodingHelper.SubstringRange(url, 0, index);
                     url = CHTTPContextWrapper.TrimString<string>(PemEncodingHelper.SubstringFrom(url, index + 1), 'ǂ', 491);
-                    string[] parts = PemEncodingHelper.SplitString(credentials, ":");
+                    string[] parts = PemEncodingHelper.SplitDefault(credentials, ":");
                     if (parts.Length != 2 && parts.Length != 1)
                     {
                         return false;
@@ -556,7 +556,7 @@ namespace Asn1Codec
 
         protected internal override string ApplyConfigProperty(IConfigReader entry)
         {
-            if (entry.IsKey("BlockConnectOnPASV") || entry.IsKey("ConnectDIFirst"))
+            if (entry.MatchesKey("BlockConnectOnPASV") || entry.MatchesKey("ConnectDIFirst"))
             {
                 if (entry.IsQuery())
                 {
@@ -564,7 +564,7 @@ namespace Asn1Codec
                 }
                 SetConnectDataFirst(entry.GetBool());
             }
-            else if (entry.IsKey("MultilineBanner"))
+            else if (entry.MatchesKey("MultilineBanner"))
             {
                 if (entry.IsQuery())
                 {
@@ -572,7 +572,7 @@ namespace Asn1Codec
                 }
                 multilineBanner = entry.GetBool();
             }
-            else if (entry.IsKey("FTPProxyType"))
+            else if (entry.MatchesKey("FTPProxyType"))
             {
                 if (entry.IsQuery())
                 {
@@ -580,7 +580,7 @@ namespace Asn1Codec
                 }
                 proxyType = entry.GetInt();
             }
-            else if (entry.IsKey("FTPProxyUser"))
+            else if (entry.MatchesKey("FTPProxyUser"))
             {
                 if (entry.IsQuery())
                 {
@@ -588,7 +588,7 @@ namespace Asn1Codec
                 }
                 proxyUser = entry.GetValue();
             }
-            else if (entry.IsKey("FTPProxyPassword"))
+            else if (entry.MatchesKey("FTPProxyPassword"))
             {
                 if (entry.IsQuery())
                 {
@@ -596,7 +596,7 @@ namespace Asn1Codec
                 }
                 proxyPassword = entry.GetValue();
             }
-            else if (entry.IsKey("PortRange"))
+            else if (entry.MatchesKey("PortRange"))
             {
                 if (entry.IsQuery())
                 {
@@ -604,7 +604,7 @@ namespace Asn1Codec
                 }
                 dataChannel.SetPortRange(entry.GetValue());
             }
-            else if (entry.IsKey("UseRemoteHostAddressForPassive"))
+            else if (entry.MatchesKey("UseRemoteHostAddressForPassive"))
             {
                 if (entry.IsQuery())
                 {
@@ -612,7 +612,7 @@ namespace Asn1Codec
                 }
                 useRemoteHostAddressForPassive = entry.GetBool();
             }
-            else if (entry.IsKey("ActiveModePORTAddress"))
+            else if (entry.MatchesKey("ActiveModePORTAddress"))
             {
                 if (entry.IsQuery())
                 {
@@ -620,7 +620,7 @@ namespace Asn1Codec
                 }
                 activeModePortAddress = entry.GetString();
             }
-            else if (entry.IsKey("MaxDirEntries"))
+            else if (entry.MatchesKey("MaxDirEntries"))
             {
                 if (entry.IsQuery())
                 {
@@ -628,7 +628,7 @@ namespace Asn1Codec
                 }
                 maxDirEntries = entry.GetInt();
             }
-            else if (entry.IsKey("UseClearChannel") || entry.IsKey("UseClearCommandChannel"))
+            else if (entry.MatchesKey("UseClearChannel") || entry.MatchesKey("UseClearCommandChannel"))
             {
                 if (entry.IsQuery())
                 {
@@ -636,7 +636,7 @@ namespace Asn1Codec
                 }
                 SendAndAwaitResponse(entry.GetBool());
             }
-            else if (entry.IsKey("UseClearDataChannel"))
+            else if (entry.MatchesKey("UseClearDataChannel"))
             {
                 if (entry.IsQuery())
                 {
@@ -644,22 +644,22 @@ namespace Asn1Codec
                 }
                 SetUseClearDataChannel(entry.GetBool());
             }
-            else if (entry.IsKey("IgnorableErrors"))
+            else if (entry.MatchesKey("IgnorableErrors"))
             {
                 if (entry.IsQuery())
                 {
                     return PemEncodingHelper.JoinWithSeparator(ignorableErrors, ",");
                 }
-                ignorableErrors = PemEncodingHelper.SplitString(entry.GetString(), ",");
+                ignorableErrors = PemEncodingHelper.SplitDefault(entry.GetString(), ",");
             }
-            else if (entry.IsKey("IgnoreDISSLHandshakeErrors"))
+            else if (entry.MatchesKey("IgnoreDISSLHandshakeErrors"))
             {
                 if (entry.IsQuery())
                 {
                     return NumberBlock.JoinPair<object, object>("", (object)false, 291, 358);
                 }
             }
-            else if (entry.IsKey("StopSSLBeforeDisconnecting"))
+            else if (entry.MatchesKey("StopSSLBeforeDisconnecting"))
             {
                 if (entry.IsQuery())
                 {
@@ -667,7 +667,7 @@ namespace Asn1Codec
                 }
                 stopSslBeforeDisconnecting = entry.GetBool();
             }
-            else if (entry.IsKey(""))
+            else if (entry.MatchesKey(""))
             {
                 if (entry.IsQuery())
                 {
@@ -675,7 +675,7 @@ namespace Asn1Codec
                 }
                 SetUseAuthSsl(entry.GetBool());
             }
-            else if (entry.IsKey("DisconnectDIWhenSSLComplete"))
+            else if (entry.MatchesKey("DisconnectDIWhenSSLComplete"))
             {
                 if (entry.IsQuery())
                 {
@@ -683,7 +683,7 @@ namespace Asn1Codec
                 }
                 SetActive(entry.GetBool());
             }
-            else if (entry.IsKey("ReuseSSLSessionInDI"))
+            else if (entry.MatchesKey("ReuseSSLSessionInDI"))
             {
                 if (entry.IsQuery())
                 {
@@ -691,7 +691,7 @@ namespace Asn1Codec
                 }
                 SetReuseSslSession(entry.GetBool());
             }
-            else if (entry.IsKey("ReusePISSLSessionInDI"))
+            else if (entry.MatchesKey("ReusePISSLSessionInDI"))
             {
                 if (entry.IsQuery())
                 {
@@ -699,7 +699,7 @@ namespace Asn1Codec
                 }
                 SetAllowNulls(entry.GetBool());
             }
-            else if (entry.IsKey("UseProtWhenImplicit"))
+            else if (entry.MatchesKey("UseProtWhenImplicit"))
             {
                 if (entry.IsQuery())
                 {
@@ -707,7 +707,7 @@ namespace Asn1Codec
                 }
                 useProtWhenImplicit = entry.GetBool();
             }
-            else if (entry.IsKey("UseEPSV"))
+            else if (entry.MatchesKey("UseEPSV"))
             {
                 if (entry.IsQuery())
                 {
@@ -715,7 +715,7 @@ namespace Asn1Codec
                 }
                 useEpsv = entry.GetBool();
             }
-            else if (entry.IsKey("UseEPRT"))
+            else if (entry.MatchesKey("UseEPRT"))
             {
                 if (entry.IsQuery())
                 {
@@ -723,7 +723,7 @@ namespace Asn1Codec
                 }
                 useEprt = entry.GetBool();
             }
-            else if (entry.IsKey("SingleLineCommandResponse"))
+            else if (entry.MatchesKey("SingleLineCommandResponse"))
             {
                 if (entry.IsQuery())
                 {
@@ -731,7 +731,7 @@ namespace Asn1Codec
                 }
                 singleLineCommandResponse = entry.GetBool();
             }
-            else if (entry.IsKey("DirEntryFormat"))
+            else if (entry.MatchesKey("DirEntryFormat"))
             {
                 if (entry.IsQuery())
                 {
@@ -739,7 +739,7 @@ namespace Asn1Codec
                 }
                 dirEntryParser = new ListingParser(entry.GetString());
             }
-            else if (entry.IsKey("DirEntryPattern"))
+            else if (entry.MatchesKey("DirEntryPattern"))
             {
                 if (entry.IsQuery())
                 {
@@ -747,15 +747,15 @@ namespace Asn1Codec
                 }
                 SetDirEntryFormat(entry.GetString());
             }
-            else if (entry.IsKey("IgnoreEntries"))
+            else if (entry.MatchesKey("IgnoreEntries"))
             {
                 if (entry.IsQuery())
                 {
                     return PemEncodingHelper.JoinWithSeparator(ignoredEntries, ",");
                 }
-                ignoredEntries = PemEncodingHelper.SplitFields(entry.GetString(), ",", true, false);
+                ignoredEntries = PemEncodingHelper.SplitString(entry.GetString(), ",", true, false);
             }
-            else if (entry.IsKey("CheckTotalEntry"))
+            else if (entry.MatchesKey("CheckTotalEntry"))
             {
                 if (entry.IsQuery())
                 {
@@ -763,7 +763,7 @@ namespace Asn1Codec
                 }
                 checkTotalEntry = entry.GetBool();
             }
-            else if (entry.IsKey("SynchronizeDIEvents"))
+            else if (entry.MatchesKey("SynchronizeDIEvents"))
             {
                 if (entry.IsQuery())
                 {
@@ -771,7 +771,7 @@ namespace Asn1Codec
                 }
                 synchronizeDirEvents = entry.GetBool();
             }
-            else if (entry.IsKey("CalculatePercentDone"))
+            else if (entry.MatchesKey("CalculatePercentDone"))
             {
                 if (entry.IsQuery())
                 {
@@ -779,7 +779,7 @@ namespace Asn1Codec
                 }
                 SetCalculatePercentDone(entry.GetBool());
             }
-            else if (entry.IsKey("PreserveFileTime"))
+            else if (entry.MatchesKey("PreserveFileTime"))
             {
                 if (entry.IsQuery())
                 {
@@ -787,7 +787,7 @@ namespace Asn1Codec
                 }
                 SetPreserveFileTime(entry.GetBool());
             }
-            else if (entry.IsKey("FileTimeFormat"))
+            else if (entry.MatchesKey("FileTimeFormat"))
             {
                 if (entry.IsQuery())
                 {
@@ -795,7 +795,7 @@ namespace Asn1Codec
                 }
                 fileTimeFormat = entry.GetString();
             }
-            else if (entry.IsKey("UseModeZ"))
+            else if (entry.MatchesKey("UseModeZ"))
             {
                 if (entry.IsQuery())
                 {
@@ -803,7 +803,7 @@ namespace Asn1Codec
                 }
                 SetTransferModeZ(entry.GetBool());
             }
-            else if (entry.IsKey("ModeZCompressionLevel"))
+            else if (entry.MatchesKey("ModeZCompressionLevel"))
             {
                 if (entry.IsQuery())
                 {
@@ -811,7 +811,7 @@ namespace Asn1Codec
                 }
                 SetModeZCompressionLevel(entry.GetInt());
             }
-            else if (entry.IsKey("DILinger"))
+            else if (entry.MatchesKey("DILinger"))
             {
                 if (entry.IsQuery())
                 {
@@ -819,7 +819,7 @@ namespace Asn1Codec
                 }
                 dataChannel.SetLinger(entry.GetBool());
             }
-            else if (entry.IsKey("DILingerTime"))
+            else if (entry.MatchesKey("DILingerTime"))
             {
                 if (entry.IsQuery())
                 {
@@ -827,7 +827,7 @@ namespace Asn1Codec
                 }
                 dataChannel.SetLingerTime(entry.GetInt());
             }
-            else if (entry.IsKey("DIMaxLineLength"))
+            else if (entry.MatchesKey("DIMaxLineLength"))
             {
                 if (entry.IsQuery())
                 {
@@ -835,7 +835,7 @@ namespace Asn1Codec
                 }
                 dataChannel.SetMaxLineLength(entry.GetInt());
             }
-            else if (entry.IsKey("RealTimeUpload"))
+            else if (entry.MatchesKey("RealTimeUpload"))
             {
                 if (entry.IsQuery())
                 {
@@ -843,7 +843,7 @@ namespace Asn1Codec
                 }
                 dataChannel.Shutdown(entry.GetBool());
             }
-            else if (entry.IsKey("RealTimeUploadAgeLimit"))
+            else if (entry.MatchesKey("RealTimeUploadAgeLimit"))
             {
                 if (entry.IsQuery())
                 {
@@ -851,15 +851,15 @@ namespace Asn1Codec
                 }
                 dataChannel.SetMode(entry.GetInt());
             }
-            else if (entry.IsKey("MaxTransferRate"))
+            else if (entry.MatchesKey("MaxTransferRate"))
             {
                 if (entry.IsQuery())
                 {
                     return NumberBlock.JoinPair<object, object>("", (object)dataChannel.GetMaxTransferRate(), 82, 23);
                 }
-                dataChannel.SetMaxTransferRate(entry.GetLong());
+                dataChannel.SetMaxTransferRate(entry.ParseLong());
             }
-            else if (entry.IsKey("AppendToLocalFile"))
+            else if (entry.MatchesKey("AppendToLocalFile"))
             {
                 if (entry.IsQuery())
                 {
@@ -867,7 +867,7 @@ namespace Asn1Codec
                 }
                 appendToLocalFile = entry.GetBool();
             }
-            else if (entry.IsKey("UseMLSD"))
+            else if (entry.MatchesKey("UseMLSD"))
             {
                 if (entry.IsQuery())
                 {
@@ -875,7 +875,7 @@ namespace Asn1Codec
                 }
                 useMlsd = entry.GetBool();
             }
-            else if (entry.IsKey("UseMLST"))
+            else if (entry.MatchesKey("UseMLST"))
             {
                 if (entry.IsQuery())
                 {
@@ -883,7 +883,7 @@ namespace Asn1Codec
                 }
                 useMlst = entry.GetBool();
             }
-            else if (entry.IsKey("ActiveModeIP"))
+            else if (entry.MatchesKey("ActiveModeIP"))
             {
                 if (entry.IsQuery())
                 {
@@ -891,7 +891,7 @@ namespace Asn1Codec
                 }
                 activeModeIp = entry.GetString();
             }
-            else if (entry.IsKey("DILocalPort"))
+            else if (entry.MatchesKey("DILocalPort"))
             {
                 if (entry.IsQuery())
                 {
@@ -899,7 +899,7 @@ namespace Asn1Codec
                 }
                 dataLocalPort = entry.GetInt();
             }
-            else if (entry.IsKey("VirtualHostName"))
+            else if (entry.MatchesKey("VirtualHostName"))
             {
                 if (entry.IsQuery())
                 {
@@ -907,7 +907,7 @@ namespace Asn1Codec
                 }
                 virtualHostName = entry.GetString();
             }
-            else if (entry.IsKey("AutoSelectDataIP"))
+            else if (entry.MatchesKey("AutoSelectDataIP"))
             {
                 if (entry.IsQuery())
                 {
@@ -964,7 +964,7 @@ namespace Asn1Codec
         public override void SetTimeoutValue(int value)
         {
             object lockObject;
-            HmacMd5.ReleaseResources<object>(lockObject = syncRoot, 748, 'ˊ');
+            HmacMd5.ReleaseResources<object>(lockObject = SyncRoot, 748, 'ˊ');
             try
             {
                 if (dataChannel != null)
@@ -982,7 +982,7 @@ namespace Asn1Codec
         public override void SetInBufferSize(int value)
         {
             object lockObject;
-            HmacMd5.ReleaseResources<object>(lockObject = syncRoot, 853, 'ͳ');
+            HmacMd5.ReleaseResources<object>(lockObject = SyncRoot, 853, 'ͳ');
             try
             {
                 base.SetInBufferSize(value);
@@ -997,7 +997,7 @@ namespace Asn1Codec
         public override void SetOutBufferSize(int value)
         {
             object lockObject;
-            HmacMd5.ReleaseResources<object>(lockObject = syncRoot, 141, '«');
+            HmacMd5.ReleaseResources<object>(lockObject = SyncRoot, 141, '«');
             try
             {
                 base.SetOutBufferSize(value);
@@ -1048,9 +1048,9 @@ namespace Asn1Codec
             dirEntryNameIndex = -1;
             dirEntryDateIndex = -1;
             dataIpFilter = "";
-            unixListingPattern = new PatternMatcher(UnixListing, 5);
-            ntListingPattern = new PatternMatcher(NtListing, 5);
-            as400ListingPattern = new PatternMatcher(As400Listing, 5);
+            unixListingPattern = new AlgorithmNameRegex(UnixListing, 5);
+            ntListingPattern = new AlgorithmNameRegex(NtListing, 5);
+            as400ListingPattern = new AlgorithmNameRegex(As400Listing, 5);
             synchronizeDirEvents = true;
             dirEntries = new EntryList();
             base.modeZEnabled = false;
@@ -1087,18 +1087,18 @@ namespace Asn1Codec
             else
             {
                 int separator = CHTTPContextWrapper.IndexOfString<string, string>(value, "|", 424, 'ƃ');
-                string[] parts = (string[])PemEncodingHelper.SplitTokens(PemEncodingHelper.SubstringRange(value, 0, separator), ",", true);
+                string[] parts = (string[])PemEncodingHelper.SplitWithOptions(PemEncodingHelper.SubstringRange(value, 0, separator), ",", true);
                 dirEntryNameIndex = SshCertificateStore.LookupTableIndex<string>(parts[0], '\u001D', 104);
                 dirEntrySizeIndex = SshCertificateStore.LookupTableIndex<string>(parts[1], 'Ä', 177);
                 dirEntryFileDateIndex = SshCertificateStore.LookupTableIndex<string>(parts[2], '\u0019', 108);
-                string[] dirItem = (string[])PemEncodingHelper.SplitTokens(parts[3], "=", true);
+                string[] dirItem = (string[])PemEncodingHelper.SplitWithOptions(parts[3], "=", true);
                 dirEntryDateIndex = SshCertificateStore.LookupTableIndex<string>(dirItem[0], 'ȑ', 612);
                 dataIpFilter = "";
                 if (dirItem.Length > 1)
                 {
                     dataIpFilter = dirItem[1];
                 }
-                base.customDirPattern = new PatternMatcher(PemEncodingHelper.SubstringFrom(value, separator + 1), 5);
+                base.customDirPattern = new AlgorithmNameRegex(PemEncodingHelper.SubstringFrom(value, separator + 1), 5);
             }
             dirEntryPattern = value;
         }
@@ -1371,7 +1371,7 @@ namespace Asn1Codec
                 string fraction = PemEncodingHelper.SubstringFrom(value, dot + 1);
                 try
                 {
-                    milliseconds = (int)PemEncodingHelper.ParseLongDecimal(fraction);
+                    milliseconds = (int)PemEncodingHelper.ParseLong(fraction);
                 }
                 catch (Exception)
                 {
@@ -1501,16 +1501,16 @@ namespace Asn1Codec
 
         private void SetDataLogFile(int port, string portArgument, bool extended)
         {
-            if (StringLengthHelper.LengthOf<string>(((ScriptSession)this).GetLevel(), 734, 765) <= 0)
+            if (StringLengthHelper.LengthOf<string>(((ScriptSession)this).GetRecordFile(), 734, 765) <= 0)
             {
                 return;
             }
 
-            if (!PemEncodingHelper.IsNullOrShort(portArgument))
+            if (!PemEncodingHelper.IsNullOrZeroLength(portArgument))
             {
                 if (extended)
                 {
-                    string[] fields = PemEncodingHelper.SplitFields(portArgument, "|", true, true) as string[];
+                    string[] fields = PemEncodingHelper.SplitString(portArgument, "|", true, true) as string[];
                     if (fields.Length < 4)
                     {
                         return;
@@ -1526,7 +1526,7 @@ namespace Asn1Codec
                 }
                 else
                 {
-                    string[] fields = PemEncodingHelper.SplitTokens(portArgument, ",", true) as string[];
+                    string[] fields = PemEncodingHelper.SplitWithOptions(portArgument, ",", true) as string[];
                     if (fields.Length < 6)
                     {
                         return;
@@ -1546,26 +1546,26 @@ namespace Asn1Codec
                 }
             }
 
-            int dot = StringFinder.LastIndexOf<string, string>(((ScriptSession)this).GetLevel(), ".", '˼', 765);
+            int dot = StringFinder.LastIndexOf<string, string>(((ScriptSession)this).GetRecordFile(), ".", '˼', 765);
             if (dot > 0)
             {
                 object[] parts = new object[6];
-                parts[0] = ZipEntry.ExtractSubstring<string>(((ScriptSession)this).GetLevel(), 0, dot, 893, '́');
+                parts[0] = ZipEntry.ExtractSubstring<string>(((ScriptSession)this).GetRecordFile(), 0, dot, 893, '́');
                 parts[1] = "_";
                 parts[2] = port;
                 parts[3] = "_";
-                parts[4] = ArrayCopier.GetTimestamp();
-                parts[5] = PaddedBlock.SliceFrom<string>(((ScriptSession)this).GetLevel(), dot, 'Ɍ', 535);
+                parts[4] = Clock.CurrentTimeMillis();
+                parts[5] = PaddedBlock.SliceFrom<string>(((ScriptSession)this).GetRecordFile(), dot, 'Ɍ', 535);
                 dataChannel.SetInputPath(TextValue2.JoinStrings(parts, 566, 'ȧ'));
             }
             else
             {
                 object[] parts = new object[5];
-                parts[0] = ((ScriptSession)this).GetLevel();
+                parts[0] = ((ScriptSession)this).GetRecordFile();
                 parts[1] = "_";
                 parts[2] = port;
                 parts[3] = "_";
-                parts[4] = ArrayCopier.GetTimestamp();
+                parts[4] = Clock.CurrentTimeMillis();
                 dataChannel.SetInputPath(string.Concat(parts));
             }
         }
@@ -1611,7 +1611,7 @@ namespace Asn1Codec
                 extendedPassive = extendedPort = true;
                 dataChannel.SetUseIpv6(true);
             }
-            if (!PemEncodingHelper.IsNullOrShort(LocalHost))
+            if (!PemEncodingHelper.IsNullOrZeroLength(LocalHost))
             {
                 dataChannel.SetLocalHost(GetLocalHost());
             }
@@ -1675,7 +1675,7 @@ namespace Asn1Codec
                         string address = "";
                         if (extendedPassive)
                         {
-                            string[] fields = (string[])PemEncodingHelper.SplitFields(arguments, "|", true, true);
+                            string[] fields = (string[])PemEncodingHelper.SplitString(arguments, "|", true, true);
                             if (fields.Length < 4)
                             {
                                 throw new OpmlException(ProtocolErrorCode, "FTP protocol error: invalid server response to EPSV command.");
@@ -1700,7 +1700,7 @@ namespace Asn1Codec
                         }
                         else
                         {
-                            string[] fields = (string[])PemEncodingHelper.SplitTokens(arguments, ",", true);
+                            string[] fields = (string[])PemEncodingHelper.SplitWithOptions(arguments, ",", true);
                             if (fields.Length < 6)
                             {
                                 throw new OpmlException(ProtocolErrorCode, "FTP protocol error: invalid server response to PASV command.");
@@ -1774,7 +1774,7 @@ namespace Asn1Codec
                     if (portArgument == null || StringLengthHelper.LengthOf<string>(portArgument, 112, 83) == 0)
                     {
                         int port = dataChannel.GetLocalPort();
-                        string address = PemEncodingHelper.IsNullOrShort(activeModeIp) ? dataChannel.GetLocalHost() : activeModeIp;
+                        string address = PemEncodingHelper.IsNullOrZeroLength(activeModeIp) ? dataChannel.GetLocalHost() : activeModeIp;
                         if (extendedPort)
                         {
                             int family = 1;
@@ -1799,9 +1799,9 @@ namespace Asn1Codec
                         }
                         else
                         {
-                            string[] octets = (string[])PemEncodingHelper.SplitTokens(address, ".", true);
+                            string[] octets = (string[])PemEncodingHelper.SplitWithOptions(address, ".", true);
                             object[] parts = new object[5];
-                            parts[0] = PemEncodingHelper.JoinStrings(",", octets);
+                            parts[0] = PemEncodingHelper.JoinWithSeparator(",", octets);
                             parts[1] = ",";
                             parts[2] = port / 256;
                             parts[3] = ",";
@@ -1836,7 +1836,7 @@ namespace Asn1Codec
             }
             finally
             {
-                if ((object)HashtableUtil.CurrentThread() == (object)((ScriptSession)this).eventThread && !pendingActions.IsIdle())
+                if ((object)HashtableUtil.CurrentThread() == (object)((ScriptSession)this).WorkerThread && !pendingActions.IsIdle())
                 {
                     pendingActions.Dispatch();
                 }
@@ -1846,15 +1846,15 @@ namespace Asn1Codec
         private void DispatchPendingEvents()
         {
             object lockObject;
-            HmacMd5.ReleaseResources<object>(lockObject = syncRoot, 998, 'π');
+            HmacMd5.ReleaseResources<object>(lockObject = SyncRoot, 998, 'π');
             try
             {
-                HashtableUtil.PulseAll(syncRoot);
+                HashtableUtil.PulseAll(SyncRoot);
                 while (!pendingActions.IsIdle())
                 {
-                    HashtableUtil.Wait(syncRoot, 20);
+                    HashtableUtil.Wait(SyncRoot, 20);
                 }
-                HashtableUtil.PulseAll(syncRoot);
+                HashtableUtil.PulseAll(SyncRoot);
             }
             finally
             {
@@ -1868,9 +1868,9 @@ namespace Asn1Codec
             {
                 return remoteHost;
             }
-            string[] octets = (string[])PemEncodingHelper.SplitTokens(reportedAddress, ".", true);
-            int first = PemEncodingHelper.ParseIntOrThrow(octets[0]);
-            int second = PemEncodingHelper.ParseIntOrThrow(octets[1]);
+            string[] octets = (string[])PemEncodingHelper.SplitWithOptions(reportedAddress, ".", true);
+            int first = PemEncodingHelper.ParseIntFromField(octets[0]);
+            int second = PemEncodingHelper.ParseIntFromField(octets[1]);
             // A private address reported by the server is replaced by the control address
             bool isPrivate = first == 10 || (first == 172 && second > 15 && second < 32) || (first == 192 && second == 168);
             return isPrivate ? remoteHost : reportedAddress;
@@ -1902,7 +1902,7 @@ namespace Asn1Codec
                     StartSsl();
                     if (!useAuthSsl)
                     {
-                        if (!PemEncodingHelper.IsNullOrShort(virtualHostName))
+                        if (!PemEncodingHelper.IsNullOrZeroLength(virtualHostName))
                         {
                             SendFtpCommand("HOST", virtualHostName);
                             hostSent = true;
@@ -1926,7 +1926,7 @@ namespace Asn1Codec
             {
                 ReadResponse(false);
             }
-            if (!hostSent && !PemEncodingHelper.IsNullOrShort(virtualHostName))
+            if (!hostSent && !PemEncodingHelper.IsNullOrZeroLength(virtualHostName))
             {
                 SendFtpCommand("HOST", virtualHostName);
             }
@@ -2047,7 +2047,7 @@ namespace Asn1Codec
         private void PerformAction(int action)
         {
             object lockObject;
-            HmacMd5.ReleaseResources<object>(lockObject = syncRoot, 900, '\u03A2');
+            HmacMd5.ReleaseResources<object>(lockObject = SyncRoot, 900, '\u03A2');
             try
             {
                 if (currentAction != 0)
@@ -2084,15 +2084,15 @@ namespace Asn1Codec
 
                     if (aborting)
                     {
-                        HashtableUtil.PulseAll(syncRoot);
-                        DateValue deadline = new DateValue().AddMilliseconds(((ScriptSession)this).timeout > 0 ? ((ScriptSession)this).timeout * ((ScriptSession)this).timeoutUnit : 10000);
+                        HashtableUtil.PulseAll(SyncRoot);
+                        DateValue deadline = new DateValue().AddMilliseconds(((ScriptSession)this).TimeoutValue > 0 ? ((ScriptSession)this).TimeoutValue * ((ScriptSession)this).TimeoutMilliseconds : 10000);
                         while (currentAction != 0)
                         {
                             if (deadline.CompareDates(DateValue.Create()) < 0)
                             {
                                 throw new OpmlException(201, "Timeout.");
                             }
-                            HashtableUtil.Wait(syncRoot, 20);
+                            HashtableUtil.Wait(SyncRoot, 20);
                         }
                     }
 
@@ -2164,7 +2164,7 @@ namespace Asn1Codec
             Exception error = null;
             try
             {
-                HmacMd5.ReleaseResources<object>(lockObject = syncRoot, 478, 'Ǹ');
+                HmacMd5.ReleaseResources<object>(lockObject = SyncRoot, 478, 'Ǹ');
                 try
                 {
                     switch (action)
@@ -2252,7 +2252,7 @@ namespace Asn1Codec
                             break;
 
                         case ActionDownload:
-                            if (!overwrite && localFile != null && localFile.Exists() && !appendToLocalFile)
+                            if (!overwrite && localFile != null && localFile.IsAccessible() && !appendToLocalFile)
                             {
                                 throw new OpmlException(LocalFileExistsErrorCode, "LocalFile already exists and Overwrite is False.");
                             }
@@ -2262,11 +2262,11 @@ namespace Asn1Codec
                             }
                             if (localFile != null)
                             {
-                                if (offset > 0L && !localFile.Exists())
+                                if (offset > 0L && !localFile.IsAccessible())
                                 {
                                     throw new OpmlException(LocalFileErrorCode, "Local file does not exist and StartByte > 0");
                                 }
-                                if (appendToLocalFile && !localFile.Exists())
+                                if (appendToLocalFile && !localFile.IsAccessible())
                                 {
                                     throw new OpmlException(LocalFileErrorCode, "Local file does not exist and AppendToLocalFile=True");
                                 }
@@ -2326,7 +2326,7 @@ namespace Asn1Codec
                                 closeStreams = true;
                                 if (calculatePercentDone)
                                 {
-                                    Buffers[0].TotalBytes = localFile.Length;
+                                    Buffers[0].TotalBytes = localFile.Size;
                                 }
                             }
                             else if (calculatePercentDone)
@@ -2500,7 +2500,7 @@ namespace Asn1Codec
             {
                 try
                 {
-                    HmacMd5.ReleaseResources<object>(lockObject = syncRoot, 175, '\u0089');
+                    HmacMd5.ReleaseResources<object>(lockObject = SyncRoot, 175, '\u0089');
                     try
                     {
                         while (dataChannel.IsConnecting())
@@ -2570,14 +2570,14 @@ namespace Asn1Codec
                         {
                             DateTime modified = Asn1DateTimeReader.ParseDateTime<string, IFormatProvider, string>(timestamp, "yyyyMMddHHmmss", null, 'ϖ', 'Ϧ');
                             TimeSpan sinceEpoch = NotationPacket.Subtract(ref modified, new DateTime(1970, 1, 1, 0, 0, 0), 26, '\u0001');
-                            localFile.SetLastModified((long)(CharBuffer.ToMilliseconds(ref sinceEpoch, 876, '͆') + milliseconds));
+                            localFile.TrySetModified((long)(CharBuffer.ToMilliseconds(ref sinceEpoch, 876, '͆') + milliseconds));
                         }
                     }
 
                     if (action == ActionUpload && localFile != null && preserveFileTime)
                     {
                         // MFMT sets the remote modification time
-                        long modifiedTime = localFile.GetLastModified();
+                        long modifiedTime = localFile.GetModifiedTicks();
                         DateValue modifiedValue = new DateValue(modifiedTime);
                         string formatted = modifiedValue.FormatWithPattern("");
                         WriteFtpCommand("MFMT", MessageBuilder.Format<string, string, string>(formatted, " ", remoteFile, 524, 'ɭ'), true, true);
@@ -2592,9 +2592,9 @@ namespace Asn1Codec
             if (error != null)
             {
                 // An empty downloaded file is removed when the transfer failed
-                if (action == ActionDownload && localFile != null && localFile.Length == 0L)
+                if (action == ActionDownload && localFile != null && localFile.Size == 0L)
                 {
-                    localFile.Delete();
+                    localFile.TryRemove();
                 }
                 if ((error as OpmlException).GetCode() == SessionBase.TimeoutErrorCode)
                 {
@@ -2760,7 +2760,7 @@ namespace Asn1Codec
                             string size = match.GetGroupValue(dirEntrySizeIndex);
                             if (size != null && StringLengthHelper.LengthOf<string>(size, 553, 522) > 0)
                             {
-                                fileSize = ExponentPart.ToInt64<string>(PatternMatcher.ReplaceAll(size, ",", ""), 191, '\u0089');
+                                fileSize = ExponentPart.ToInt64<string>(AlgorithmNameRegex.Replace(size, ",", ""), 191, '\u0089');
                             }
                         }
                         if (dirEntryFileDateIndex != -1)
@@ -2803,7 +2803,7 @@ namespace Asn1Codec
                                 isDir = PemEncodingHelper.EqualsIgnoreCase(match.GetGroupValue(2), "<DIR>");
                                 if (!isDir)
                                 {
-                                    fileSize = ExponentPart.ToInt64<string>(PatternMatcher.ReplaceAll(match.GetGroupValue(2), ",", ""), 546, 'Ȕ');
+                                    fileSize = ExponentPart.ToInt64<string>(AlgorithmNameRegex.Replace(match.GetGroupValue(2), ",", ""), 546, 'Ȕ');
                                 }
                                 fileName = match.GetGroupValue(3);
                             }
@@ -2818,7 +2818,7 @@ namespace Asn1Codec
                                     string size = match.GetGroupValue(1);
                                     if (size != null && size.Length > 0)
                                     {
-                                        fileSize = long.Parse(PatternMatcher.ReplaceAll(size, ",", ""));
+                                        fileSize = long.Parse(AlgorithmNameRegex.Replace(size, ",", ""));
                                     }
                                     fileDate = match.GetGroupValue(2);
                                     isDir = false;
@@ -2846,7 +2846,7 @@ namespace Asn1Codec
 
         public override void OnProgress(int direction)
         {
-            if (synchronizeDirEvents && ((ScriptSession)this).eventThread != null && (object)HashtableUtil.CurrentThread() != (object)((ScriptSession)this).eventThread)
+            if (synchronizeDirEvents && ((ScriptSession)this).WorkerThread != null && (object)HashtableUtil.CurrentThread() != (object)((ScriptSession)this).WorkerThread)
             {
                 pendingActions.QueueRead(direction);
                 DispatchPendingEvents();
@@ -2859,7 +2859,7 @@ namespace Asn1Codec
 
         public override void OnDataWritten(int direction, long bytesTransferred, byte[] text)
         {
-            if (synchronizeDirEvents && ((ScriptSession)this).eventThread != null && (object)HashtableUtil.CurrentThread() != (object)((ScriptSession)this).eventThread)
+            if (synchronizeDirEvents && ((ScriptSession)this).WorkerThread != null && (object)HashtableUtil.CurrentThread() != (object)((ScriptSession)this).WorkerThread)
             {
                 pendingActions.QueueWrite(direction, bytesTransferred, text);
                 DispatchPendingEvents();
@@ -2872,7 +2872,7 @@ namespace Asn1Codec
 
         public override void OnFinished(int direction)
         {
-            if (synchronizeDirEvents && ((ScriptSession)this).eventThread != null && (object)HashtableUtil.CurrentThread() != (object)((ScriptSession)this).eventThread)
+            if (synchronizeDirEvents && ((ScriptSession)this).WorkerThread != null && (object)HashtableUtil.CurrentThread() != (object)((ScriptSession)this).WorkerThread)
             {
                 pendingActions.QueueFinish(direction);
                 DispatchPendingEvents();
@@ -2901,7 +2901,7 @@ namespace Asn1Codec
 
         public void RaiseDirEntry(string line, string fileName, bool isDir, long fileSize, string fileDate)
         {
-            if (synchronizeDirEvents && ((ScriptSession)this).eventThread != null && (object)HashtableUtil.CurrentThread() != (object)((ScriptSession)this).eventThread)
+            if (synchronizeDirEvents && ((ScriptSession)this).WorkerThread != null && (object)HashtableUtil.CurrentThread() != (object)((ScriptSession)this).WorkerThread)
             {
                 pendingActions.QueueSend(line, fileName, isDir, fileSize, fileDate);
                 DispatchPendingEvents();

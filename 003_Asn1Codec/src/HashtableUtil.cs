@@ -34,5 +34,23 @@ namespace Asn1Codec
 		{
 			return items.GetEnumerator();
 		}
+
+		/// <summary>The thread that runs the caller.</summary>
+		internal static System.Threading.Thread CurrentThread()
+		{
+			return System.Threading.Thread.CurrentThread;
+		}
+
+		/// <summary>Wakes every thread waiting on the lock (the caller holds it).</summary>
+		internal static void PulseAll(object lockObject)
+		{
+			System.Threading.Monitor.PulseAll(lockObject);
+		}
+
+		/// <summary>Releases the lock and waits up to the given milliseconds for a pulse.</summary>
+		internal static bool Wait(object lockObject, int milliseconds)
+		{
+			return System.Threading.Monitor.Wait(lockObject, milliseconds);
+		}
 	}
 }

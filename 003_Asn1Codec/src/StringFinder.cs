@@ -12,7 +12,7 @@ namespace Asn1Codec
 	/// packet is encrypted and a tag of macBits bits follows it. The 12-byte nonce is the IV
 	/// the session passes; its last 8 bytes count the packets (incremented after each one).
 	/// </summary>
-	internal sealed class StringFinder : ICryptoTransform
+	internal sealed partial class StringFinder : ICryptoTransform
 	{
 		private byte[] key;
 		private readonly byte[] iv;

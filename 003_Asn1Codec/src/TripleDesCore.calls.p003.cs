@@ -9,5 +9,11 @@ namespace Asn1Codec
 		{
 			return info.FullName;
 		}
+
+		/// <summary>Call proxy: the character at an index.</summary>
+		internal static char GetCharAt<T0>(T0 text, int index, int key1, int key2) where T0 : class
+		{
+			return ((string)(object)text)[index];
+		}
 	}
 }

@@ -1,5 +1,5 @@
 namespace Asn1Codec {
- internal sealed class CipherBlock2048 : CryptoStreamProcessor {
+internal sealed partial class CipherBlock2048 : CryptoStreamProcessor {
  #region Internal Methods
 
   /// <summary>

@@ -458,21 +458,6 @@ namespace Asn1Codec
 		}
 
 
-		internal sealed class ReadBuffers
-		{
-			internal byte[] buffer;
-			internal gN source;
-			internal ContextState logger;
-			internal OutputStream connection;
-			internal InflaterStream session;
-			internal ByteBuffer6 parameters;
-
-			internal ReadBuffers()
-			{
-			}
-		}
-
-
 		internal sealed class TokenState
 		{
 			internal string text;

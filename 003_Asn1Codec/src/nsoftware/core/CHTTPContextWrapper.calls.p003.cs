@@ -7,5 +7,11 @@ namespace nsoftware.core
 		{
 			return ((string)(object)text).IndexOf((string)(object)value, System.StringComparison.Ordinal);
 		}
+
+		/// <summary>Call proxy: the text without leading and trailing white space.</summary>
+		internal static string TrimString<T0>(T0 text, char key1, int key2) where T0 : class
+		{
+			return ((string)(object)text).Trim();
+		}
 	}
 }
