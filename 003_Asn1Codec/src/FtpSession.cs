@@ -113,6 +113,25 @@ namespace Asn1Codec
         private bool useMlsd;
         private bool checkTotalEntry;
         private string multilineResponse;
+        private int currentAction;
+        private string userName;
+        private string password;
+        private string accountName;
+        private bool loggedIn;
+        private int proxyType;
+        private string renameTarget;
+        private string remoteFilePattern;
+        private int maxDirEntries;
+        private string fileTimeFormat;
+        private AlgorithmNameRegex unixListingPattern;
+        private AlgorithmNameRegex customDirPattern;
+        private int dirEntrySizeIndex;
+        private int dirEntryDateIndex;
+        private string dataIpFilter;
+        private int dataLocalPort;
+        private string virtualHostName;
+        private bool modeZEnabled;
+        private bool disconnectDataOnSslComplete;
 
         private bool useSslForData;
         private bool useClearDataChannel;
@@ -139,7 +158,7 @@ namespace Asn1Codec
             useAuthSsl = false;
             useProtWhenImplicit = true;
             stopSslBeforeDisconnecting = false;
-            base.disconnectDataOnSslComplete = false;
+            disconnectDataOnSslComplete = false;
             reuseSslSessionInDataChannel = true;
             reusePiSslSession = true;
             remoteFilePattern = "";
@@ -175,7 +194,7 @@ namespace Asn1Codec
             fileTimeFormat = "M/d/yyyy hh:mm:ss tt";
             activeModeIp = "";
             dirEntryParser = null;
-            base.customDirPattern = null;
+            customDirPattern = null;
             dirEntryPattern = "";
             dirEntrySizeIndex = -1;
             dirEntryFileDateIndex = -1;
@@ -191,7 +210,7 @@ namespace Asn1Codec
             dirEntries = new EntryList();
             calculatePercentDone = true;
             preserveFileTime = false;
-            base.modeZEnabled = false;
+            modeZEnabled = false;
             modeZCompressionLevel = 7;
             useMlsd = false;
             useMlst = false;
@@ -367,7 +386,7 @@ namespace Asn1Codec
                 return false;
             }
 
-            SetUseIpv6(ipv6);
+            SetIPv6Enabled(ipv6);
             SetImplicitSsl(implicitSsl);
             SetUserName(DecodeUrlPart(user));
             SetPassword6(DecodeUrlPart(pass));
@@ -393,7 +412,7 @@ namespace Asn1Codec
             useSslForData = value;
             if (value)
             {
-                ((SessionBase)this).SetFileHashAlgorithm("GracefullyShutDownSSL=true");
+                ((SessionBase)this).QueryProperty("GracefullyShutDownSSL=true");
             }
         }
 
@@ -424,12 +443,12 @@ namespace Asn1Codec
 
         public bool GetResponseText()
         {
-            return base.disconnectDataOnSslComplete;
+            return disconnectDataOnSslComplete;
         }
 
         public void SetActive(bool value)
         {
-            base.disconnectDataOnSslComplete = value;
+            disconnectDataOnSslComplete = value;
         }
 
         public bool GetBuffer()
@@ -533,10 +552,10 @@ namespace Asn1Codec
 
         public void SetUploadStream(StreamAdapter stream)
         {
-            SetReadStream(stream);
+            SetInputStream(stream);
             if (stream != null)
             {
-                TargetPath = "";
+                OutputPath = "";
             }
         }
 
@@ -550,7 +569,7 @@ namespace Asn1Codec
             SetLocalStream(stream);
             if (stream != null)
             {
-                TargetPath = "";
+                OutputPath = "";
             }
         }
 
@@ -815,7 +834,7 @@ namespace Asn1Codec
             {
                 if (entry.IsQuery())
                 {
-                    return NumberBlock.JoinPair<object, object>("", (object)dataChannel.GetLinger(), 892, 825);
+                    return NumberBlock.JoinPair<object, object>("", (object)dataChannel.IsLinger(), 892, 825);
                 }
                 dataChannel.SetLinger(entry.GetBool());
             }
@@ -831,25 +850,25 @@ namespace Asn1Codec
             {
                 if (entry.IsQuery())
                 {
-                    return NumberBlock.JoinPair<object, object>("", (object)dataChannel.GetMaxLineLength(), 941, 1000);
+                    return NumberBlock.JoinPair<object, object>("", (object)dataChannel.GetSendBufferSize(), 941, 1000);
                 }
-                dataChannel.SetMaxLineLength(entry.GetInt());
+                dataChannel.SetSendBufferSize(entry.GetInt());
             }
             else if (entry.MatchesKey("RealTimeUpload"))
             {
                 if (entry.IsQuery())
                 {
-                    return NumberBlock.JoinPair<object, object>("", (object)dataChannel.EndAllElements(), 850, 791);
+                    return NumberBlock.JoinPair<object, object>("", (object)dataChannel.IsAbsoluteTimeout(), 850, 791);
                 }
-                dataChannel.Shutdown(entry.GetBool());
+                dataChannel.SetAbsoluteTimeout(entry.GetBool());
             }
             else if (entry.MatchesKey("RealTimeUploadAgeLimit"))
             {
                 if (entry.IsQuery())
                 {
-                    return NumberBlock.JoinPair<object, object>("", (object)dataChannel.GetHeaders(), 252, 185);
+                    return NumberBlock.JoinPair<object, object>("", (object)dataChannel.UpdateDeadline(), 252, 185);
                 }
-                dataChannel.SetMode(entry.GetInt());
+                dataChannel.SetRetryCount(entry.GetInt());
             }
             else if (entry.MatchesKey("MaxTransferRate"))
             {
@@ -924,10 +943,10 @@ namespace Asn1Codec
 
         public void SetCurrentDirectory(string path)
         {
-            SetTargetPath(path);
-            if (StringLengthHelper.LengthOf<string>(TargetPath, 934, 901) != 0)
+            ParseInteger(path);
+            if (StringLengthHelper.LengthOf<string>(OutputPath, 934, 901) != 0)
             {
-                ReadStream = null;
+                InputStream = null;
             }
         }
 
@@ -1013,7 +1032,7 @@ namespace Asn1Codec
         {
             remoteFile = "";
             currentDirectory = "";
-            TargetPath = "";
+            OutputPath = "";
             accountName = "";
             password = "";
             userName = "";
@@ -1022,7 +1041,7 @@ namespace Asn1Codec
             useSslForData = false;
             useClearDataChannel = false;
             stopSslBeforeDisconnecting = false;
-            base.disconnectDataOnSslComplete = false;
+            disconnectDataOnSslComplete = false;
             reuseSslSessionInDataChannel = true;
             reusePiSslSession = true;
             remoteFilePattern = "";
@@ -1041,7 +1060,7 @@ namespace Asn1Codec
             fileTimeFormat = "M/d/yyyy hh:mm:ss tt";
             activeModeIp = "";
             dirEntryParser = null;
-            base.customDirPattern = null;
+            customDirPattern = null;
             dirEntryPattern = "";
             dirEntrySizeIndex = -1;
             dirEntryFileDateIndex = -1;
@@ -1053,7 +1072,7 @@ namespace Asn1Codec
             as400ListingPattern = new AlgorithmNameRegex(As400Listing, 5);
             synchronizeDirEvents = true;
             dirEntries = new EntryList();
-            base.modeZEnabled = false;
+            modeZEnabled = false;
             modeZCompressionLevel = 7;
             useMlsd = false;
             useMlst = false;
@@ -1082,7 +1101,7 @@ namespace Asn1Codec
         {
             if (value == null || StringLengthHelper.LengthOf<string>(value, 592, 627) == 0)
             {
-                base.customDirPattern = null;
+                customDirPattern = null;
             }
             else
             {
@@ -1098,7 +1117,7 @@ namespace Asn1Codec
                 {
                     dataIpFilter = dirItem[1];
                 }
-                base.customDirPattern = new AlgorithmNameRegex(PemEncodingHelper.SubstringFrom(value, separator + 1), 5);
+                customDirPattern = new AlgorithmNameRegex(PemEncodingHelper.SubstringFrom(value, separator + 1), 5);
             }
             dirEntryPattern = value;
         }
@@ -1129,7 +1148,7 @@ namespace Asn1Codec
             {
                 try
                 {
-                    StartSession();
+                    WaitUntilDeadline();
                     GetCompressionLevel();
                     return dirEntries.GetCount() > 0;
                 }
@@ -1233,7 +1252,7 @@ namespace Asn1Codec
                 switch (TripleDesCore.GetCharAt<string>(ResponseText, 0, 259, 296))
                 {
                     case '1':
-                        dataChannel.GetCompressionId();
+                        dataChannel.ThrowPendingErrors();
                         if (acceptPreliminary)
                         {
                             done = true;
@@ -1247,10 +1266,10 @@ namespace Asn1Codec
                     case '5':
                         while (dataChannel.IsConnecting())
                         {
-                            dataChannel.StartSession();
+                            dataChannel.WaitUntilDeadline();
                         }
                         dataChannel.CloseConnection(false, false);
-                        if (!dataChannel.IsConnected2())
+                        if (!dataChannel.IsConnected())
                         {
                             dataChannel.SetState(0);
                         }
@@ -1467,12 +1486,12 @@ namespace Asn1Codec
             {
                 PerformAction(value ? ActionModeZ : ActionModeStream);
             }
-            base.modeZEnabled = value;
+            modeZEnabled = value;
         }
 
         public bool IsTransferModeZ()
         {
-            return base.modeZEnabled;
+            return modeZEnabled;
         }
 
         public void SetModeZCompressionLevel(int value)
@@ -1556,7 +1575,7 @@ namespace Asn1Codec
                 parts[3] = "_";
                 parts[4] = Clock.CurrentTimeMillis();
                 parts[5] = PaddedBlock.SliceFrom<string>(((ScriptSession)this).GetRecordFile(), dot, 'Ɍ', 535);
-                dataChannel.SetInputPath(TextValue2.JoinStrings(parts, 566, 'ȧ'));
+                dataChannel.SetRecordFile(TextValue2.JoinStrings(parts, 566, 'ȧ'));
             }
             else
             {
@@ -1566,56 +1585,56 @@ namespace Asn1Codec
                 parts[2] = port;
                 parts[3] = "_";
                 parts[4] = Clock.CurrentTimeMillis();
-                dataChannel.SetInputPath(string.Concat(parts));
+                dataChannel.SetRecordFile(string.Concat(parts));
             }
         }
 
         private void OpenDataConnection()
         {
             dataChannel.CloseConnection(false, false);
-            while (!dataChannel.IsDisconnected())
+            while (!dataChannel.IsIdle())
             {
-                StartSession();
+                WaitUntilDeadline();
                 dataChannel.WaitForMilliseconds(20);
             }
 
             dataChannel.PrepareSocket();
             if (GetConnectionMode() == SslNone || useClearDataChannel)
             {
-                dataChannel.SetSslStartMode(SslNone);
+                dataChannel.SetConnectionMode(SslNone);
             }
             else
             {
-                dataChannel.SetSslStartMode(SslExplicit);
-                dataChannel.SetSslProvider(GetSslProviderName());
-                dataChannel.SetSslCipherStrength(GetSslCipherStrength());
-                dataChannel.SetSslEnabledProtocols(GetSslEnabledProtocols());
-                dataChannel.SetSslClientCertificate(GetSslClientCertificate());
-                dataChannel.SetSslCertificate(GetSslCertificateInfo());
+                dataChannel.SetConnectionMode(SslExplicit);
+                dataChannel.SetLabel(GetLabel());
+                dataChannel.SetPriority(GetPriority());
+                dataChannel.SetWeight(GetWeight());
+                dataChannel.SetSslClientCertificate(GetCachedSslCertificate());
+                dataChannel.SetOwner(GetSslCertificateInfo());
                 dataChannel.SetSslSessionSource(this);
-                ((SessionBase)dataChannel).SetFileHashAlgorithm(AtomFeed.ConcatValues<string, string>("SSLSecurityFlags=", ((SessionBase)this).SetFileHashAlgorithm("SSLSecurityFlags"), 28, 37));
-                ((SessionBase)dataChannel).SetFileHashAlgorithm(AtomFeed.ConcatValues<string, string>("SSLAlgorithmList=", ((SessionBase)this).SetFileHashAlgorithm("SSLAlgorithmList"), 951, 910));
-                dataChannel.GetAttributeValue(((ProxySocket)this).ReceiveAll());
-                dataChannel.SetInputString(GetPasswordString());
-                dataChannel.WriteString(base.GetSyncFlag());
-                dataChannel.SetFileHashAlgorithm(GetState());
-                dataChannel.SetInBufferSize(GetInBufferSizeValue());
+                ((SessionBase)dataChannel).QueryProperty(AtomFeed.ConcatValues<string, string>("SSLSecurityFlags=", ((SessionBase)this).QueryProperty("SSLSecurityFlags"), 28, 37));
+                ((SessionBase)dataChannel).QueryProperty(AtomFeed.ConcatValues<string, string>("SSLAlgorithmList=", ((SessionBase)this).QueryProperty("SSLAlgorithmList"), 951, 910));
+                dataChannel.SetTls12SignatureAlgorithms(((ProxySocket)this).GetThreadCulture());
+                dataChannel.SetTls12SupportedGroups(IsMasterThreadEnabled());
+                dataChannel.SetAlpnExtension(base.GetAlpnExtension());
+                dataChannel.SetThreadCulture(GetAllowWeakDhKeys());
+                dataChannel.SetInBufferSize(GetRecvBufferSize());
             }
 
             dataChannel.SetAsDataChannel(true);
-            dataChannel.SetComment(GetHost());
+            dataChannel.SetThreadUICulture(IsSslEnabled());
             bool extendedPassive = useEpsv;
             bool extendedPort = useEprt;
-            if (IsIpv6Enabled())
+            if (IsIPv6Enabled())
             {
                 extendedPassive = extendedPort = true;
-                dataChannel.SetUseIpv6(true);
+                dataChannel.SetIPv6Enabled(true);
             }
-            if (!PemEncodingHelper.IsNullOrZeroLength(LocalHost))
+            if (!PemEncodingHelper.IsNullOrZeroLength(localHost))
             {
                 dataChannel.SetLocalHost(GetLocalHost());
             }
-            dataChannel.SetThrottle(base.modeZEnabled, modeZCompressionLevel);
+            dataChannel.SetProgress(modeZEnabled, modeZCompressionLevel);
             dataChannel.SetLocalPort(dataLocalPort);
 
             try
@@ -1633,7 +1652,7 @@ namespace Asn1Codec
 
                     if (TripleDesCore.GetCharAt<string>(ResponseText, 0, 604, 631) == '2' && TripleDesCore.GetCharAt<string>(ResponseText, 1, 987, 1008) == '2')
                     {
-                        if (Firewall == null)
+                        if (firewallSettings == null)
                         {
                             dataChannel.SetFirewallSettings(null);
                         }
@@ -1641,7 +1660,7 @@ namespace Asn1Codec
                         {
                             try
                             {
-                                dataChannel.SetFirewallSettings((FirewallSettings)Firewall.Clone());
+                                dataChannel.SetFirewallSettings((FirewallSettings)firewallSettings.Clone());
                             }
                             catch (Exception)
                             {
@@ -1734,7 +1753,7 @@ namespace Asn1Codec
 
                         if (dataChannel.HasFirewall() && IsReusePiSslSession())
                         {
-                            if (XmlName.AreEqual<string, string>(address, GetSocketStatus(), 52, 67) && !XmlName.AreEqual<string, string>(GetRemoteHost(), GetSocketStatus(), 531, 612))
+                            if (XmlName.AreEqual<string, string>(address, GetSocketInfo(), 52, 67) && !XmlName.AreEqual<string, string>(GetRemoteHost(), GetSocketInfo(), 531, 612))
                             {
                                 address = GetRemoteHost();
                             }
@@ -1745,20 +1764,20 @@ namespace Asn1Codec
                         SetDataLogFile(port, null, false);
                         try
                         {
-                            dataChannel.GetHost();
+                            dataChannel.IsWindowsPlatform();
                         }
                         catch (OpmlException ex)
                         {
                             OnErrorReported(ex.GetCode(), "Could not open a connection bound to a specific interface, trying INADDR_ANY.");
                             dataChannel.SetLocalHost("");
-                            dataChannel.GetHost();
+                            dataChannel.IsWindowsPlatform();
                         }
 
                         if (connectDataFirst)
                         {
-                            while (!dataChannel.IsConnected2())
+                            while (!dataChannel.IsConnected())
                             {
-                                StartSession();
+                                WaitUntilDeadline();
                             }
                         }
                     }
@@ -1778,7 +1797,7 @@ namespace Asn1Codec
                         if (extendedPort)
                         {
                             int family = 1;
-                            if (IsIpv6Enabled())
+                            if (IsIPv6Enabled())
                             {
                                 family = 2;
                                 int zone = CHTTPContextWrapper.IndexOfString<string, string>(address, "%", 562, 'ș');
@@ -1878,7 +1897,7 @@ namespace Asn1Codec
 
         internal override void UpdateEffectiveMode()
         {
-            protocolVersion = 3;
+            effectiveMode = 3;
         }
 
         private void StartControlConnection()
@@ -2064,7 +2083,7 @@ namespace Asn1Codec
                         try
                         {
                             byte[] interrupt = new byte[] { 255, 244, 255, 242 };
-                            SetIgnoreResetErrors(true);
+                            SetOobInline(true);
                             SendRawBytes(interrupt);
                             WriteFtpCommand("ABOR", null, false, false);
                             abortSent = true;
@@ -2142,11 +2161,11 @@ namespace Asn1Codec
             StreamAdapter uploadStream = null;
             StreamAdapter downloadStream = null;
             FileNode localFile = null;
-            if (StringLengthHelper.LengthOf<string>(TargetPath, 973, 1006) > 0)
+            if (StringLengthHelper.LengthOf<string>(OutputPath, 973, 1006) > 0)
             {
-                localFile = new FileNode(TargetPath);
+                localFile = new FileNode(OutputPath);
             }
-            bool closeStreams = CloseStreamAfterTransfer;
+            bool closeStreams = maintainConnection;
             long offset = 0L;
             try
             {
@@ -2159,7 +2178,7 @@ namespace Asn1Codec
             {
                 throw new OpmlException(202, AtomFeed.ConcatValues<string, string>("Invalid StartByte: ", OpmlException.GetErrorText(ex), 271, 310));
             }
-            dataChannel.SetBytesTransferred(offset);
+            dataChannel.SetOffset(offset);
 
             Exception error = null;
             try
@@ -2189,7 +2208,7 @@ namespace Asn1Codec
                             if (useSslForData)
                             {
                                 SendFtpCommand("CCC");
-                                ResetSslState();
+                                ResetHandshake();
                             }
                             if (transferType == TransferTypeAscii)
                             {
@@ -2199,7 +2218,7 @@ namespace Asn1Codec
                             {
                                 SendFtpCommand("TYPE", "I");
                             }
-                            if (base.modeZEnabled)
+                            if (modeZEnabled)
                             {
                                 SendFtpCommand("MODE", "Z");
                                 SendFtpCommand("OPTS MODE Z LEVEL", NumberBlock.JoinPair<object, object>("", (object)modeZCompressionLevel, 373, 304));
@@ -2242,9 +2261,9 @@ namespace Asn1Codec
                                 }
                                 finally
                                 {
-                                    if (stopSslBeforeDisconnecting && sslState == 3)
+                                    if (stopSslBeforeDisconnecting && handshakeStep == 3)
                                     {
-                                        ResetSslState();
+                                        ResetHandshake();
                                     }
                                     SetControlConnectionState(false);
                                 }
@@ -2278,13 +2297,13 @@ namespace Asn1Codec
                                 downloadStream = LocalStream;
                             }
 
-                            Buffers[1].TotalBytes = 0L;
+                            Segments[1].SetTotal(0L);
                             if (calculatePercentDone)
                             {
                                 try
                                 {
                                     SendFtpCommand("SIZE", remoteFile);
-                                    Buffers[1].TotalBytes = ExponentPart.ToInt64<string>(PemEncodingHelper.SubstringFrom(ResponseText, 4), 711, '˱');
+                                    Segments[1].SetTotal(ExponentPart.ToInt64<string>(PemEncodingHelper.SubstringFrom(ResponseText, 4), 711, '˱'));
                                 }
                                 catch (OpmlException)
                                 {
@@ -2293,7 +2312,7 @@ namespace Asn1Codec
 
                             dataChannel.SetState(downloadStream != null ? DataModeDownloadStream : DataModeDownloadEvents);
                             OpenDataConnection();
-                            dataChannel.SetWriter(downloadStream);
+                            dataChannel.SetSource(downloadStream);
                             if (StringLengthHelper.LengthOf<string>(startByte, 362, 329) > 0 && !XmlName.AreEqual<string, string>(startByte, "0", 475, 428))
                             {
                                 SendFtpCommand("REST", startByte);
@@ -2301,7 +2320,7 @@ namespace Asn1Codec
                             SendFtpCommand("RETR", remoteFile);
                             while (dataChannel.IsConnected() != 0)
                             {
-                                StartSession();
+                                WaitUntilDeadline();
                             }
                             break;
 
@@ -2314,26 +2333,26 @@ namespace Asn1Codec
                             throw new OpmlException(RemoteFileErrorCode, "Please specify a remote file for upload.");
 
                         case ActionStoreUnique:
-                            if (localFile == null && ReadStream == null)
+                            if (localFile == null && InputStream == null)
                             {
                                 throw new OpmlException(LocalFileErrorCode, "Please specify a local file for upload.");
                             }
-                            uploadStream = ReadStream;
-                            Buffers[1].TotalBytes = 0L;
+                            uploadStream = InputStream;
+                            Segments[1].SetTotal(0L);
                             if (uploadStream == null)
                             {
                                 uploadStream = (StreamAdapter)(Stream)new InputStreamAdapter((Stream)new FileStreamReader(localFile));
                                 closeStreams = true;
                                 if (calculatePercentDone)
                                 {
-                                    Buffers[0].TotalBytes = localFile.Size;
+                                    Segments[0].SetTotal(localFile.Size);
                                 }
                             }
                             else if (calculatePercentDone)
                             {
                                 try
                                 {
-                                    Buffers[0].TotalBytes = ReadStream.GetLength();
+                                    Segments[0].SetTotal(InputStream.GetLength());
                                 }
                                 catch (IOException)
                                 {
@@ -2346,7 +2365,7 @@ namespace Asn1Codec
                             }
                             dataChannel.SetState(DataModeUpload);
                             OpenDataConnection();
-                            dataChannel.SetReader(uploadStream);
+                            dataChannel.SetStream(uploadStream);
                             if (StringLengthHelper.LengthOf<string>(startByte, 955, 920) > 0 && !XmlName.AreEqual<string, string>(startByte, "0", 935, 976))
                             {
                                 SendFtpCommand("REST", startByte);
@@ -2365,7 +2384,7 @@ namespace Asn1Codec
                             }
                             while (dataChannel.IsConnected() != 0)
                             {
-                                StartSession();
+                                WaitUntilDeadline();
                             }
                             break;
 
@@ -2395,7 +2414,7 @@ namespace Asn1Codec
                                 SendFtpCommand(useMlsd ? "MLSD" : "NLST", remoteFile);
                                 while (dataChannel.IsConnected() != 0)
                                 {
-                                    StartSession();
+                                    WaitUntilDeadline();
                                 }
                             }
                             break;
@@ -2417,7 +2436,7 @@ namespace Asn1Codec
                                 SendFtpCommand(useMlsd ? "MLSD" : "LIST", remoteFile);
                                 while (dataChannel.IsConnected() != 0)
                                 {
-                                    StartSession();
+                                    WaitUntilDeadline();
                                 }
                             }
                             break;
@@ -2492,7 +2511,7 @@ namespace Asn1Codec
 
             if (error == null)
             {
-                error = ((SessionBase)this).GetCompressionId();
+                error = ((SessionBase)this).GetError();
             }
             ReportError(null);
 
@@ -2505,13 +2524,13 @@ namespace Asn1Codec
                     {
                         while (dataChannel.IsConnecting())
                         {
-                            StartSession();
+                            WaitUntilDeadline();
                         }
                         dataChannel.CloseConnection(false, false);
                         dataChannel.ResetTransfer();
                         while (dataChannel.IsConnected() != 0)
                         {
-                            StartSession();
+                            WaitUntilDeadline();
                         }
                     }
                     finally
@@ -2605,7 +2624,7 @@ namespace Asn1Codec
 
             if (error == null)
             {
-                error = ((SessionBase)this).GetCompressionId();
+                error = ((SessionBase)this).GetError();
             }
             ReportError(null);
 
@@ -2639,7 +2658,7 @@ namespace Asn1Codec
                 SetControlConnectionState(false);
             }
             ReportError((OpmlException)error);
-            ((SessionBase)this).IsFlagSet();
+            ((SessionBase)this).ThrowPendingErrors();
         }
 
         public EntryList GetDirEntries()
@@ -2738,9 +2757,9 @@ namespace Asn1Codec
                 else
                 {
                     bool useDefaults;
-                    if (base.customDirPattern != null)
+                    if (customDirPattern != null)
                     {
-                        MatchEnumerator customMatch = base.customDirPattern.Match(line);
+                        MatchEnumerator customMatch = customDirPattern.Match(line);
                         match = customMatch;
                         useDefaults = !customMatch.IsDone();
                     }
@@ -2866,7 +2885,7 @@ namespace Asn1Codec
             }
             else if (eventSink != null)
             {
-                eventSink.FireTransfer(direction, bytesTransferred, calculatePercentDone ? Buffers[direction].GetPercent(bytesTransferred) : 0, text);
+                eventSink.FireTransfer(direction, bytesTransferred, calculatePercentDone ? Segments[direction].ComputePercent(bytesTransferred) : 0, text);
             }
         }
 
