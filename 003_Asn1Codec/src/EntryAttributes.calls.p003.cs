@@ -7,5 +7,11 @@ namespace Asn1Codec
 		{
 			return kerberos.LookupRealm(name);
 		}
+
+		/// <summary>Call proxy: the index of the first occurrence of the character (-1 when there is none).</summary>
+		internal static int IndexOfChar<T0>(T0 text, char value, int key1, char key2) where T0 : class
+		{
+			return ((string)(object)text).IndexOf(value);
+		}
 	}
 }

@@ -236,8 +236,8 @@ namespace Asn1Codec
             pendingActions = new PendingCall(this, SyncRoot);
             dataChannel = new LocalFileTransfer(this, SyncRoot);
             SetRemotePort(DefaultPort);
-            SetSendPayload(SessionBase.DefaultPolicy);
-            SetEventsEnabled(true);
+            SetSendPayload(SessionBase.CrLfBytes);
+            SetSingleLineMode(true);
             currentAction = 0;
             transferType = 0;
             usePassiveMode = false;
@@ -271,7 +271,7 @@ namespace Asn1Codec
                 return "";
             }
             ByteBuffer2 buffer = new ByteBuffer2();
-            buffer.Append(value);
+            buffer.AppendText(value);
             buffer.Decode();
             return buffer.ToText();
         }
@@ -387,7 +387,7 @@ namespace Asn1Codec
             }
 
             SetIPv6Enabled(ipv6);
-            SetImplicitSsl(implicitSsl);
+            SetModeActive(implicitSsl);
             SetUserName(DecodeUrlPart(user));
             SetPassword6(DecodeUrlPart(pass));
             SetRemoteHost(DecodeUrlPart(host));
@@ -619,9 +619,9 @@ namespace Asn1Codec
             {
                 if (entry.IsQuery())
                 {
-                    return AtomFeed.ConcatValues<string, string>("", dataChannel.GetPortRange(), 368, 329);
+                    return AtomFeed.ConcatValues<string, string>("", dataChannel.GetThreadCulture(), 368, 329);
                 }
-                dataChannel.SetPortRange(entry.GetValue());
+                dataChannel.ParseInteger(entry.GetValue());
             }
             else if (entry.MatchesKey("UseRemoteHostAddressForPassive"))
             {
@@ -643,7 +643,7 @@ namespace Asn1Codec
             {
                 if (entry.IsQuery())
                 {
-                    return NumberBlock.JoinPair<object, object>("", (object)maxDirEntries, 837, formatKey);
+                    return NumberBlock.JoinPair<object, object>("", (object)maxDirEntries, 837, 'ȿ');
                 }
                 maxDirEntries = entry.GetInt();
             }
@@ -667,7 +667,7 @@ namespace Asn1Codec
             {
                 if (entry.IsQuery())
                 {
-                    return PemEncodingHelper.JoinWithSeparator(ignorableErrors, ",");
+                    return PemEncodingHelper.JoinWithLastSeparator(ignorableErrors, ",");
                 }
                 ignorableErrors = PemEncodingHelper.SplitDefault(entry.GetString(), ",");
             }
@@ -722,7 +722,7 @@ namespace Asn1Codec
             {
                 if (entry.IsQuery())
                 {
-                    return NumberBlock.JoinPair<object, object>("", (object)useProtWhenImplicit, SessionBase.IoErrorCode, 362);
+                    return NumberBlock.JoinPair<object, object>("", (object)useProtWhenImplicit, 878, 362);
                 }
                 useProtWhenImplicit = entry.GetBool();
             }
@@ -754,7 +754,7 @@ namespace Asn1Codec
             {
                 if (entry.IsQuery())
                 {
-                    return dirEntryParser != null ? dirEntryParser.GetSource() : "";
+                    return dirEntryParser != null ? dirEntryParser.GetListingText() : "";
                 }
                 dirEntryParser = new ListingParser(entry.GetString());
             }
@@ -770,7 +770,7 @@ namespace Asn1Codec
             {
                 if (entry.IsQuery())
                 {
-                    return PemEncodingHelper.JoinWithSeparator(ignoredEntries, ",");
+                    return PemEncodingHelper.JoinWithLastSeparator(ignoredEntries, ",");
                 }
                 ignoredEntries = PemEncodingHelper.SplitString(entry.GetString(), ",", true, false);
             }
@@ -1138,7 +1138,7 @@ namespace Asn1Codec
 
         public bool ExecuteQueuedCommands()
         {
-            if (!IsConnected2())
+            if (!IsConnected())
             {
                 RequestRmdir();
             }
@@ -1190,7 +1190,7 @@ namespace Asn1Codec
             }
             OnStatus(0, command == "PASS" ? command + " ********" : line);
             responseComplete = false;
-            SetText(AtomFeed.ConcatValues<string, string>(line, "\r\n", 22, 47));
+            SetTls13SupportedGroups(AtomFeed.ConcatValues<string, string>(line, "\r\n", 22, 47));
             if (waitForResponse)
             {
                 ReadResponse(acceptPreliminary);
@@ -1199,7 +1199,7 @@ namespace Asn1Codec
 
         protected internal override string DecodeText(byte[] data, int offset, int length)
         {
-            return ((SessionBase)this).Codec.GetString(data, offset, length);
+            return ((SessionBase)this).Settings.DecodeBytes(data, offset, length);
         }
 
         private void ReadResponse(bool acceptPreliminary)
@@ -1268,7 +1268,7 @@ namespace Asn1Codec
                         {
                             dataChannel.WaitUntilDeadline();
                         }
-                        dataChannel.CloseConnection(false, false);
+                        dataChannel.ProcessConnection(false, false);
                         if (!dataChannel.IsConnected())
                         {
                             dataChannel.SetState(0);
@@ -1341,7 +1341,7 @@ namespace Asn1Codec
                 path = "";
             }
             currentDirectory = path;
-            if (IsConnected2())
+            if (IsConnected())
             {
                 PerformAction(ActionChangeDirectory);
             }
@@ -1349,7 +1349,7 @@ namespace Asn1Codec
 
         public string GetCurrentDirectory()
         {
-            if (IsConnected2())
+            if (IsConnected())
             {
                 currentDirectory = "";
                 SendFtpCommand("PWD");
@@ -1405,7 +1405,7 @@ namespace Asn1Codec
                 int.Parse(value.Substring(10, 2)),
                 int.Parse(value.Substring(12)),
                 milliseconds);
-            return DateValue.FormatWith(time.ToLocalTime(), fileTimeFormat);
+            return DateValue.FormatDate(time.ToLocalTime(), fileTimeFormat);
         }
 
         public string GetFileTimeSafe()
@@ -1461,7 +1461,7 @@ namespace Asn1Codec
 
         public void SetTransferType(int value)
         {
-            if (IsConnected2())
+            if (IsConnected())
             {
                 if (value == TransferTypeAscii)
                 {
@@ -1482,7 +1482,7 @@ namespace Asn1Codec
 
         public void SetTransferModeZ(bool value)
         {
-            if (IsConnected2())
+            if (IsConnected())
             {
                 PerformAction(value ? ActionModeZ : ActionModeStream);
             }
@@ -1497,7 +1497,7 @@ namespace Asn1Codec
         public void SetModeZCompressionLevel(int value)
         {
             modeZCompressionLevel = value;
-            if (IsConnected2())
+            if (IsConnected())
             {
                 PerformAction(ActionModeZLevel);
             }
@@ -1591,14 +1591,14 @@ namespace Asn1Codec
 
         private void OpenDataConnection()
         {
-            dataChannel.CloseConnection(false, false);
+            dataChannel.ProcessConnection(false, false);
             while (!dataChannel.IsIdle())
             {
                 WaitUntilDeadline();
                 dataChannel.WaitForMilliseconds(20);
             }
 
-            dataChannel.PrepareSocket();
+            dataChannel.CloseForReconnect();
             if (GetConnectionMode() == SslNone || useClearDataChannel)
             {
                 dataChannel.SetConnectionMode(SslNone);
@@ -1609,20 +1609,20 @@ namespace Asn1Codec
                 dataChannel.SetLabel(GetLabel());
                 dataChannel.SetPriority(GetPriority());
                 dataChannel.SetWeight(GetWeight());
-                dataChannel.SetSslClientCertificate(GetCachedSslCertificate());
-                dataChannel.SetOwner(GetSslCertificateInfo());
-                dataChannel.SetSslSessionSource(this);
+                dataChannel.SetClientCertificate(GetCachedSslCertificate());
+                dataChannel.SetOwner(GetOwner());
+                dataChannel.CopySslSettings(this);
                 ((SessionBase)dataChannel).QueryProperty(AtomFeed.ConcatValues<string, string>("SSLSecurityFlags=", ((SessionBase)this).QueryProperty("SSLSecurityFlags"), 28, 37));
                 ((SessionBase)dataChannel).QueryProperty(AtomFeed.ConcatValues<string, string>("SSLAlgorithmList=", ((SessionBase)this).QueryProperty("SSLAlgorithmList"), 951, 910));
                 dataChannel.SetTls12SignatureAlgorithms(((ProxySocket)this).GetThreadCulture());
-                dataChannel.SetTls12SupportedGroups(IsMasterThreadEnabled());
+                dataChannel.SetTls12SupportedGroups(((ProxySocket)this).IsMasterThreadEnabled());
                 dataChannel.SetAlpnExtension(base.GetAlpnExtension());
-                dataChannel.SetThreadCulture(GetAllowWeakDhKeys());
+                dataChannel.SetAllowWeakDhKeys(GetAllowWeakDhKeys());
                 dataChannel.SetInBufferSize(GetRecvBufferSize());
             }
 
-            dataChannel.SetAsDataChannel(true);
-            dataChannel.SetThreadUICulture(IsSslEnabled());
+            dataChannel.SetSslClientMode(true);
+            dataChannel.SetSynchronizeEvents(((ProxySocket)this).IsSslEnabled());
             bool extendedPassive = useEpsv;
             bool extendedPort = useEprt;
             if (IsIPv6Enabled())
@@ -1714,7 +1714,7 @@ namespace Asn1Codec
                             }
                             catch (FormatException ex)
                             {
-                                throw new OpmlException(ProtocolErrorCode, MessageBuilder.Format<string, string, string>("FTP protocol error: cannot parse port (", OpmlException.GetErrorText(ex), ").", SessionBase.ConfigKey, 'ż'));
+                                throw new OpmlException(ProtocolErrorCode, MessageBuilder.Format<string, string, string>("FTP protocol error: cannot parse port (", OpmlException.GetErrorText(ex), ").", 678, 'ż'));
                             }
                         }
                         else
@@ -1751,7 +1751,7 @@ namespace Asn1Codec
                             }
                         }
 
-                        if (dataChannel.HasFirewall() && IsReusePiSslSession())
+                        if (dataChannel.IsModeActive() && IsReusePiSslSession())
                         {
                             if (XmlName.AreEqual<string, string>(address, GetSocketInfo(), 52, 67) && !XmlName.AreEqual<string, string>(GetRemoteHost(), GetSocketInfo(), 531, 612))
                             {
@@ -1902,7 +1902,7 @@ namespace Asn1Codec
 
         private void StartControlConnection()
         {
-            base.ReceiveAll();
+            base.GetThreadUICulture();
             bool responseRead = false;
             bool hostSent = false;
             switch (GetConnectionMode())
@@ -2017,7 +2017,7 @@ namespace Asn1Codec
         {
             if (connect)
             {
-                if (!IsConnected2())
+                if (!IsConnected())
                 {
                     object[] parts = new object[5];
                     parts[0] = "Connecting to FTP server at ";
@@ -2033,7 +2033,7 @@ namespace Asn1Codec
             else
             {
                 StartConnection(connect);
-                dataChannel.CloseConnection(false, false);
+                dataChannel.ProcessConnection(false, false);
             }
         }
 
@@ -2084,7 +2084,7 @@ namespace Asn1Codec
                         {
                             byte[] interrupt = new byte[] { 255, 244, 255, 242 };
                             SetOobInline(true);
-                            SendRawBytes(interrupt);
+                            SendFirewallBytes(interrupt);
                             WriteFtpCommand("ABOR", null, false, false);
                             abortSent = true;
                         }
@@ -2098,7 +2098,7 @@ namespace Asn1Codec
                     if (action == ActionIdle)
                     {
                         base.RaiseInterrupted();
-                        dataChannel.CloseConnection(false, false);
+                        dataChannel.ProcessConnection(false, false);
                     }
 
                     if (aborting)
@@ -2107,7 +2107,7 @@ namespace Asn1Codec
                         DateValue deadline = new DateValue().AddMilliseconds(((ScriptSession)this).TimeoutValue > 0 ? ((ScriptSession)this).TimeoutValue * ((ScriptSession)this).TimeoutMilliseconds : 10000);
                         while (currentAction != 0)
                         {
-                            if (deadline.CompareDates(DateValue.Create()) < 0)
+                            if (deadline.CompareTo2(DateValue.CreateDefault()) < 0)
                             {
                                 throw new OpmlException(201, "Timeout.");
                             }
@@ -2129,7 +2129,7 @@ namespace Asn1Codec
 
                 if (action == ActionReset)
                 {
-                    if (IsConnected2())
+                    if (IsConnected())
                     {
                         throw new OpmlException(BusyErrorCode, "Busy performing current action.");
                     }
@@ -2144,7 +2144,7 @@ namespace Asn1Codec
                 CipherBlock2048.ExitLock<object>(lockObject, 739, '˭');
             }
 
-            if (!IsConnected2())
+            if (!IsConnected())
             {
                 switch (action)
                 {
@@ -2242,7 +2242,7 @@ namespace Asn1Codec
                             break;
 
                         case ActionLogoff:
-                            if (IsConnected2())
+                            if (IsConnected())
                             {
                                 try
                                 {
@@ -2289,7 +2289,7 @@ namespace Asn1Codec
                                 {
                                     throw new OpmlException(LocalFileErrorCode, "Local file does not exist and AppendToLocalFile=True");
                                 }
-                                downloadStream = (StreamAdapter)(Stream)new OutputStreamAdapter((Stream)new FileOutputStream(localFile, offset > 0L || appendToLocalFile));
+                                downloadStream = (StreamAdapter)(Stream)new WriteOnlyStreamAdapter(new FileOutputStream(localFile, offset > 0L || appendToLocalFile));
                                 closeStreams = true;
                             }
                             else
@@ -2318,7 +2318,7 @@ namespace Asn1Codec
                                 SendFtpCommand("REST", startByte);
                             }
                             SendFtpCommand("RETR", remoteFile);
-                            while (dataChannel.IsConnected() != 0)
+                            while (dataChannel.AcquireMasterThread() != 0)
                             {
                                 WaitUntilDeadline();
                             }
@@ -2341,7 +2341,7 @@ namespace Asn1Codec
                             Segments[1].SetTotal(0L);
                             if (uploadStream == null)
                             {
-                                uploadStream = (StreamAdapter)(Stream)new InputStreamAdapter((Stream)new FileStreamReader(localFile));
+                                uploadStream = (StreamAdapter)(Stream)new ReadOnlyStreamAdapter(new FileStreamReader(localFile));
                                 closeStreams = true;
                                 if (calculatePercentDone)
                                 {
@@ -2382,7 +2382,7 @@ namespace Asn1Codec
                                     SendFtpCommand("STOU", remoteFile);
                                     break;
                             }
-                            while (dataChannel.IsConnected() != 0)
+                            while (dataChannel.AcquireMasterThread() != 0)
                             {
                                 WaitUntilDeadline();
                             }
@@ -2412,7 +2412,7 @@ namespace Asn1Codec
                                 dataChannel.SetState(useMlsd ? DataModeMachineList : DataModeNameList);
                                 OpenDataConnection();
                                 SendFtpCommand(useMlsd ? "MLSD" : "NLST", remoteFile);
-                                while (dataChannel.IsConnected() != 0)
+                                while (dataChannel.AcquireMasterThread() != 0)
                                 {
                                     WaitUntilDeadline();
                                 }
@@ -2434,7 +2434,7 @@ namespace Asn1Codec
                                 dataChannel.SetState(useMlsd ? DataModeMachineList : DataModeList);
                                 OpenDataConnection();
                                 SendFtpCommand(useMlsd ? "MLSD" : "LIST", remoteFile);
-                                while (dataChannel.IsConnected() != 0)
+                                while (dataChannel.AcquireMasterThread() != 0)
                                 {
                                     WaitUntilDeadline();
                                 }
@@ -2498,7 +2498,7 @@ namespace Asn1Codec
             }
             catch (IOException ex)
             {
-                error = new OpmlException(SessionBase.IoErrorCode, AtomFeed.ConcatValues<string, string>("Could not open LocalFile: ", OpmlException.GetErrorText(ex), 165, 156));
+                error = new OpmlException(SessionBase.RecordFileErrorCode, AtomFeed.ConcatValues<string, string>("Could not open LocalFile: ", OpmlException.GetErrorText(ex), 165, 156));
             }
             catch (OpmlException ex)
             {
@@ -2526,9 +2526,9 @@ namespace Asn1Codec
                         {
                             WaitUntilDeadline();
                         }
-                        dataChannel.CloseConnection(false, false);
-                        dataChannel.ResetTransfer();
-                        while (dataChannel.IsConnected() != 0)
+                        dataChannel.ProcessConnection(false, false);
+                        ((SocketServer)dataChannel).AreEventsSynchronized();
+                        while (dataChannel.AcquireMasterThread() != 0)
                         {
                             WaitUntilDeadline();
                         }
@@ -2598,7 +2598,7 @@ namespace Asn1Codec
                         // MFMT sets the remote modification time
                         long modifiedTime = localFile.GetModifiedTicks();
                         DateValue modifiedValue = new DateValue(modifiedTime);
-                        string formatted = modifiedValue.FormatWithPattern("");
+                        string formatted = modifiedValue.FormatRaw("");
                         WriteFtpCommand("MFMT", MessageBuilder.Format<string, string, string>(formatted, " ", remoteFile, 524, 'ɭ'), true, true);
                     }
                 }
@@ -2617,7 +2617,7 @@ namespace Asn1Codec
                 }
                 if ((error as OpmlException).GetCode() == SessionBase.TimeoutErrorCode)
                 {
-                    string message = IsConnected2() ? "Interrupted." : "Timeout.";
+                    string message = IsConnected() ? "Interrupted." : "Timeout.";
                     error = new OpmlException((Exception)(error as OpmlException), (error as OpmlException).GetCode(), message);
                 }
             }
@@ -2632,7 +2632,7 @@ namespace Asn1Codec
             {
                 try
                 {
-                    if (!responseComplete && IsConnected2())
+                    if (!responseComplete && IsConnected())
                     {
                         ReadResponse(false, error == null);
                     }
@@ -2653,7 +2653,7 @@ namespace Asn1Codec
                 currentAction = 0;
             }
 
-            if (error != null && action == ActionLogon && IsConnected2())
+            if (error != null && action == ActionLogon && IsConnected())
             {
                 SetControlConnectionState(false);
             }
@@ -2710,7 +2710,7 @@ namespace Asn1Codec
                 string fileDate = "";
                 long fileSize = 0L;
                 bool isDir = false;
-                MatchEnumerator match = null;
+                AsnNode match = null;
 
                 if (format == 4)
                 {
@@ -2759,9 +2759,9 @@ namespace Asn1Codec
                     bool useDefaults;
                     if (customDirPattern != null)
                     {
-                        MatchEnumerator customMatch = customDirPattern.Match(line);
+                        AsnNode customMatch = customDirPattern.Match(line);
                         match = customMatch;
-                        useDefaults = !customMatch.IsDone();
+                        useDefaults = !customMatch.IsMatch();
                     }
                     else
                     {
@@ -2772,11 +2772,11 @@ namespace Asn1Codec
                     {
                         if (dirEntryDateIndex != -1)
                         {
-                            isDir = XmlName.AreEqual<string, string>(match.GetGroupValue(dirEntryDateIndex), dataIpFilter, 765, 650);
+                            isDir = XmlName.AreEqual<string, string>(match.Group(dirEntryDateIndex), dataIpFilter, 765, 650);
                         }
                         if (dirEntrySizeIndex != -1)
                         {
-                            string size = match.GetGroupValue(dirEntrySizeIndex);
+                            string size = match.Group(dirEntrySizeIndex);
                             if (size != null && StringLengthHelper.LengthOf<string>(size, 553, 522) > 0)
                             {
                                 fileSize = ExponentPart.ToInt64<string>(AlgorithmNameRegex.Replace(size, ",", ""), 191, '\u0089');
@@ -2784,62 +2784,62 @@ namespace Asn1Codec
                         }
                         if (dirEntryFileDateIndex != -1)
                         {
-                            fileDate = match.GetGroupValue(dirEntryFileDateIndex);
+                            fileDate = match.Group(dirEntryFileDateIndex);
                         }
                         if (dirEntryNameIndex != -1)
                         {
-                            fileName = match.GetGroupValue(dirEntryNameIndex);
+                            fileName = match.Group(dirEntryNameIndex);
                         }
                     }
                     else if (dirEntryParser != null)
                     {
-                        dirEntryParser.ApplyAttributes(line);
-                        isDir = dirEntryParser.IsValid();
-                        fileSize = dirEntryParser.GetSize();
+                        dirEntryParser.ParseRow(line);
+                        isDir = dirEntryParser.HasHeader();
+                        fileSize = dirEntryParser.GetFileSize();
                         fileDate = dirEntryParser.GetFileTime();
                         fileName = dirEntryParser.GetFileName();
                     }
                     else
                     {
                         // Unix listing
-                        MatchEnumerator unixMatch = unixListingPattern.Match(line);
+                        AsnNode unixMatch = unixListingPattern.Match(line);
                         match = unixMatch;
-                        if (unixMatch.IsDone())
+                        if (unixMatch.IsMatch())
                         {
-                            isDir = PemEncodingHelper.EqualsIgnoreCase(match.GetGroupValue(1), "d");
-                            fileSize = ExponentPart.ToInt64<string>(match.GetGroupValue(2), 276, 'Ģ');
-                            fileDate = match.GetGroupValue(3);
-                            fileName = match.GetGroupValue(4);
+                            isDir = PemEncodingHelper.EqualsIgnoreCase(match.Group(1), "d");
+                            fileSize = ExponentPart.ToInt64<string>(match.Group(2), 276, 'Ģ');
+                            fileDate = match.Group(3);
+                            fileName = match.Group(4);
                         }
                         else
                         {
                             // NT/OS2 listing
-                            MatchEnumerator ntMatch = ntListingPattern.Match(line);
+                            AsnNode ntMatch = ntListingPattern.Match(line);
                             match = ntMatch;
-                            if (ntMatch.IsDone())
+                            if (ntMatch.IsMatch())
                             {
-                                fileDate = match.GetGroupValue(1);
-                                isDir = PemEncodingHelper.EqualsIgnoreCase(match.GetGroupValue(2), "<DIR>");
+                                fileDate = match.Group(1);
+                                isDir = PemEncodingHelper.EqualsIgnoreCase(match.Group(2), "<DIR>");
                                 if (!isDir)
                                 {
-                                    fileSize = ExponentPart.ToInt64<string>(AlgorithmNameRegex.Replace(match.GetGroupValue(2), ",", ""), 546, 'Ȕ');
+                                    fileSize = ExponentPart.ToInt64<string>(AlgorithmNameRegex.Replace(match.Group(2), ",", ""), 546, 'Ȕ');
                                 }
-                                fileName = match.GetGroupValue(3);
+                                fileName = match.Group(3);
                             }
                             else
                             {
                                 // OS/400 listing
-                                MatchEnumerator as400Match = as400ListingPattern.Match(line);
+                                AsnNode as400Match = as400ListingPattern.Match(line);
                                 match = as400Match;
-                                if (as400Match.IsDone())
+                                if (as400Match.IsMatch())
                                 {
-                                    fileName = match.GetGroupValue(3);
-                                    string size = match.GetGroupValue(1);
+                                    fileName = match.Group(3);
+                                    string size = match.Group(1);
                                     if (size != null && size.Length > 0)
                                     {
                                         fileSize = long.Parse(AlgorithmNameRegex.Replace(size, ",", ""));
                                     }
-                                    fileDate = match.GetGroupValue(2);
+                                    fileDate = match.Group(2);
                                     isDir = false;
                                 }
                             }
@@ -2847,11 +2847,11 @@ namespace Asn1Codec
                     }
                 }
 
-                RaiseDirEntry(line, fileName, isDir, fileSize, fileDate);
+                AddDirEntry(line, fileName, isDir, fileSize, fileDate);
             }
             catch (Exception)
             {
-                RaiseDirEntry(line, line, false, 0L, "");
+                AddDirEntry(line, line, false, 0L, "");
             }
         }
 
@@ -2859,7 +2859,7 @@ namespace Asn1Codec
         {
             if (eventSink != null)
             {
-                eventSink.FireMessage(direction, code, message);
+                eventSink.WriteJobNamed(direction, code, message);
             }
         }
 
@@ -2867,12 +2867,12 @@ namespace Asn1Codec
         {
             if (synchronizeDirEvents && ((ScriptSession)this).WorkerThread != null && (object)HashtableUtil.CurrentThread() != (object)((ScriptSession)this).WorkerThread)
             {
-                pendingActions.QueueRead(direction);
+                pendingActions.QueueRelease(direction);
                 DispatchPendingEvents();
             }
             else if (eventSink != null)
             {
-                eventSink.FireStartTransfer(direction);
+                eventSink.WriteJobCount(direction);
             }
         }
 
@@ -2885,7 +2885,7 @@ namespace Asn1Codec
             }
             else if (eventSink != null)
             {
-                eventSink.FireTransfer(direction, bytesTransferred, calculatePercentDone ? Segments[direction].ComputePercent(bytesTransferred) : 0, text);
+                eventSink.WriteJobBlock(direction, bytesTransferred, calculatePercentDone ? Segments[direction].ComputePercent(bytesTransferred) : 0, text);
             }
         }
 
@@ -2893,12 +2893,12 @@ namespace Asn1Codec
         {
             if (synchronizeDirEvents && ((ScriptSession)this).WorkerThread != null && (object)HashtableUtil.CurrentThread() != (object)((ScriptSession)this).WorkerThread)
             {
-                pendingActions.QueueFinish(direction);
+                pendingActions.QueueDelete(direction);
                 DispatchPendingEvents();
             }
             else if (eventSink != null)
             {
-                eventSink.FireEndTransfer(direction);
+                eventSink.WriteJobNumber(direction);
             }
         }
 
@@ -2906,7 +2906,7 @@ namespace Asn1Codec
         {
             if (eventSink != null)
             {
-                eventSink.FireError(code, message);
+                eventSink.WriteJobTag(code, message);
             }
         }
 
@@ -2914,15 +2914,15 @@ namespace Asn1Codec
         {
             if (eventSink != null)
             {
-                eventSink.FireLog(level, message);
+                eventSink.WriteJobKey(level, message);
             }
         }
 
-        public void RaiseDirEntry(string line, string fileName, bool isDir, long fileSize, string fileDate)
+        public void AddDirEntry(string line, string fileName, bool isDir, long fileSize, string fileDate)
         {
             if (synchronizeDirEvents && ((ScriptSession)this).WorkerThread != null && (object)HashtableUtil.CurrentThread() != (object)((ScriptSession)this).WorkerThread)
             {
-                pendingActions.QueueSend(line, fileName, isDir, fileSize, fileDate);
+                pendingActions.QueueLoad(line, fileName, isDir, fileSize, fileDate);
                 DispatchPendingEvents();
             }
             else
@@ -2934,7 +2934,7 @@ namespace Asn1Codec
                 }
                 if (eventSink != null)
                 {
-                    eventSink.FireDirEntry(line, fileName, isDir, fileSize, fileDate);
+                    eventSink.WriteJobRecord(line, fileName, isDir, fileSize, fileDate);
                 }
             }
         }

@@ -4,7 +4,7 @@ using System.Text;
 
 namespace Asn1Codec
 {
-    public class ByteBuffer2
+    public partial class ByteBuffer2
     {
         /// <summary>
         /// This array is shared by every caller that gets an empty result, so writing into it would

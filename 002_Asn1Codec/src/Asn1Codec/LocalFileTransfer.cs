@@ -46,13 +46,13 @@ namespace Asn1Codec
 		/// </summary>
 		public void IsWindowsPlatform()
 		{
-			SetReuseSslSession(_entry.owner.UpdateDeadline());
-			if (_entry.owner.GetThreadCulture())
+			SetReuseSslSession(_entry.owner.GetBuffer());
+			if (_entry.owner.IsReusePiSslSession())
 			{
 				SetSessionObject(_entry.owner.GetSessionObject());
 			}
 
-			SetSynchronizeEvents(_entry.owner.GetPollInterval());
+			SetSynchronizeEvents(_entry.owner.GetResponseText());
 
 			if (!BufferHelper.IsNullOrEmpty(((ProxySocket)_entry.owner).localHost))
 			{
@@ -70,13 +70,13 @@ namespace Asn1Codec
 
 		public override void Activate(bool initialCreation)
 		{
-			SetReuseSslSession(_entry.owner.UpdateDeadline());
-			if (_entry.owner.GetThreadCulture())
+			SetReuseSslSession(_entry.owner.GetBuffer());
+			if (_entry.owner.IsReusePiSslSession())
 			{
 				SetSessionObject(_entry.owner.GetSessionObject());
 			}
 
-			SetSynchronizeEvents(_entry.owner.GetPollInterval());
+			SetSynchronizeEvents(_entry.owner.GetResponseText());
 			SetLocalHost(_entry.owner.GetLocalHost());
 			SetReadEnabled(false);
 
@@ -255,7 +255,7 @@ namespace Asn1Codec
 			// accepted address.
 			if (MelmeTro.unauth_rst.StringsEqual(address, _entry.owner.GetSocketInfo(), 828, 833)
 				&& !MelmeTro.unauth_rst.StringsEqual(address, _entry.owner.GetRemoteHost(), 103, 26)
-				&& _entry.owner.GetThreadCulture())
+				&& _entry.owner.IsReusePiSslSession())
 			{
 				SetRemoteHost(_entry.owner.GetRemoteHost());
 			}

@@ -5,7 +5,7 @@ using System.Runtime.CompilerServices;
 
 namespace Asn1Codec
 {
-	internal class StreamAdapter
+	internal partial class StreamAdapter
 	{
 		
 		/// <summary>

@@ -560,7 +560,7 @@ namespace Asn1Codec
 		}
 	}
 
-	internal sealed class ArticleInfo : KeyBase
+	internal sealed partial class ArticleInfo : KeyBase
 	{
 		private string subject;
 
