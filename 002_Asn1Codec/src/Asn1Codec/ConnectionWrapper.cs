@@ -66,21 +66,21 @@ namespace Asn1Codec
         // Passing this twice registers the wrapper as both the job sink and the base sink.
         session = new FtpSession(this, this);
 
-        session.SetAccount("");
-        session.SetRemoteDirectory("");
-        session.SetOverwriteFile(false);
-        session.SetActiveMode(true);
-        session.SetUser("");
-        session.SetRemotePath("");
-        session.SetConnectionString("");
-        session.ChangeDirectory("");
+        session.SetAccountName("");
+        session.SetCurrentDirectory("");
+        session.SetDirEntryFilterDisabled(false);
+        session.SetLoggedInFlag(true);
+        session.SetPassword6("");
+        session.SetRemoteFileName("");
+        session.ConnectToUrl("");
+        session.SetCurrentDirectoryPath("");
         // 3 is the code that GetLoggingModeName reports as "NONE".
         session.SetConnectionMode(3);
         // The same setter backs SetCacheSize, so 60 is also what that setting starts at.
         session.SetTimeoutValue(60);
         // 0 matches DefaultTransferMode.
         session.SetTransferType(0);
-        session.SetHost("");
+        session.SetUserName("");
       } catch (OpmlException)
       { }
     }
@@ -114,7 +114,7 @@ namespace Asn1Codec
     #region public methods
       public String GetHostAddress()
       {
-        Object result = session.GetAccount();
+        Object result = session.GetAccountName();
         // The "as" cast yields null when the session returns something other than a string, so
         // callers must handle null. The same holds for every getter below that ends this way.
         return (result as String);
@@ -124,7 +124,7 @@ namespace Asn1Codec
       {
         try
         {
-          session.SetAccount(value);
+          session.SetAccountName(value);
         }
         catch (OpmlException ex) { throw new AgentWrapperException(ex); }
       }
@@ -133,7 +133,7 @@ namespace Asn1Codec
       {
         try
         {
-          session.SendSiteCommand(value);
+          session.SetRenameSource(value);
         }
         catch (OpmlException ex) { throw new AgentWrapperException(ex); }
       }
@@ -148,7 +148,7 @@ namespace Asn1Codec
       {
         try
         {
-          session.SetConnectionState(value);
+          session.SetControlConnectionState(value);
         }
         catch (OpmlException ex) { throw new AgentWrapperException(ex); }
       }
@@ -196,19 +196,19 @@ namespace Asn1Codec
 
       public Boolean HasPendingChanges()
       {
-        Boolean result = session.Execute();
+        Boolean result = session.ExecuteQueuedCommands();
         return result;
       }
 
       public long GetCounter()
       {
-        Int64 result = session.TryGetFileSize();
+        Int64 result = session.GetFileSizeSafe();
         return result;
       }
 
       public String GetUserName()
       {
-        Object result = session.TryGetModifiedTime();
+        Object result = session.GetFileTimeSafe();
         return (result as String);
       }
 
@@ -381,7 +381,7 @@ namespace Asn1Codec
 
       public Boolean IsProxyEnabled()
       {
-        Boolean result = session.IsIdle3();
+        Boolean result = session.IsIdle();
         return result;
       }
 
@@ -401,7 +401,7 @@ namespace Asn1Codec
       {
         try
         {
-          session.SetRemoteDirectory(value);
+          session.SetCurrentDirectory(value);
         }
         catch (OpmlException ex) { throw new AgentWrapperException(ex); }
       }
@@ -423,7 +423,7 @@ namespace Asn1Codec
 
       public Boolean IsSecure()
       {
-        Boolean result = session.IsOverwriteFile();
+        Boolean result = session.IsDirEntryFilterDisabled();
         return result;
       }
 
@@ -431,14 +431,14 @@ namespace Asn1Codec
       {
         try
         {
-          session.SetOverwriteFile(value);
+          session.SetDirEntryFilterDisabled(value);
         }
         catch (OpmlException ex) { throw new AgentWrapperException(ex); }
       }
 
       public Boolean IsCompressed()
       {
-        Boolean result = session.IsActiveMode();
+        Boolean result = session.IsLoggedIn();
         return result;
       }
 
@@ -446,14 +446,14 @@ namespace Asn1Codec
       {
         try
         {
-          session.SetActiveMode(value);
+          session.SetLoggedInFlag(value);
         }
         catch (OpmlException ex) { throw new AgentWrapperException(ex); }
       }
 
       public String GetSignature()
       {
-        Object result = session.GetUser();
+        Object result = session.GetPassword();
         return (result as String);
       }
 
@@ -461,14 +461,14 @@ namespace Asn1Codec
       {
         try
         {
-          session.SetUser(value);
+          session.SetPassword6(value);
         }
         catch (OpmlException ex) { throw new AgentWrapperException(ex); }
       }
 
       public String GetTrailer()
       {
-        Object result = session.GetRemotePath();
+        Object result = session.GetRemoteFileName();
         return (result as String);
       }
 
@@ -476,7 +476,7 @@ namespace Asn1Codec
       {
         try
         {
-          session.SetRemotePath(value);
+          session.SetRemoteFileName(value);
         }
         catch (OpmlException ex) { throw new AgentWrapperException(ex); }
       }
@@ -491,14 +491,14 @@ namespace Asn1Codec
       {
         try
         {
-          session.SetConnectionString(value);
+          session.ConnectToUrl(value);
         }
         catch (OpmlException ex) { throw new AgentWrapperException(ex); }
       }
 
       public String GetBody()
       {
-        Object result = session.GetWorkingDirectory();
+        Object result = session.GetCurrentDirectory();
         return (result as String);
       }
 
@@ -506,7 +506,7 @@ namespace Asn1Codec
       {
         try
         {
-          session.ChangeDirectory(value);
+          session.SetCurrentDirectoryPath(value);
         }
         catch (OpmlException ex) { throw new AgentWrapperException(ex); }
       }
@@ -2113,7 +2113,7 @@ namespace Asn1Codec
 
       public String GetCertificateName()
       {
-        Object result = session.GetHost();
+        Object result = session.GetUserName();
         return (result as String);
       }
 
@@ -2121,7 +2121,7 @@ namespace Asn1Codec
       {
         try
         {
-          session.SetHost(value);
+          session.SetUserName(value);
         }
         catch (OpmlException ex) { throw new AgentWrapperException(ex); }
       }
@@ -2238,7 +2238,7 @@ namespace Asn1Codec
       {
         try
         {
-          session.CreateDirectory(value);
+          session.GetAttributeValue(value);
         }
         catch (OpmlException ex) { throw new AgentWrapperException(ex); }
       }
@@ -2247,7 +2247,7 @@ namespace Asn1Codec
       {
         try
         {
-          session.RemoveDirectory(value);
+          session.SetFileHashAlgorithm(value);
         }
         catch (OpmlException ex) { throw new AgentWrapperException(ex); }
       }
@@ -2256,7 +2256,7 @@ namespace Asn1Codec
       {
         try
         {
-          session.RenameFile(value);
+          session.SendText(value);
         }
         catch (OpmlException ex) { throw new AgentWrapperException(ex); }
       }
@@ -2304,7 +2304,7 @@ namespace Asn1Codec
       {
         try
         {
-          session.Upload();
+          session.RequestGetFileTime();
         }
         catch (OpmlException ex) { throw new AgentWrapperException(ex); }
       }
@@ -2319,31 +2319,31 @@ namespace Asn1Codec
       public virtual void WriteJobNamed(string eventText, int eventType, string dateTime)
       {
         ExecutionState listener = state.Pending;
-        if (listener != null) { listener.mX(eventText, eventType, dateTime); }
+        if (listener != null) { listener.OnConnectionStatus(eventText, eventType, dateTime); }
       }
 
       public virtual void WriteJobRecord(string message, string directory, bool isFile, long length, string modified)
       {
         ExecutionState listener = state.Pending;
-        if (listener != null) { listener.An(message, directory, isFile, length, modified); }
+        if (listener != null) { listener.OnDirList(message, directory, isFile, length, modified); }
       }
 
       public virtual void WriteJobNumber(int statusCode)
       {
         ExecutionState listener = state.Pending;
-        if (listener != null) { listener.tC(statusCode); }
+        if (listener != null) { listener.OnEndTransfer(statusCode); }
       }
 
       public virtual void WriteJobKey(int statusCode, string resultData)
       {
         ExecutionState listener = state.Pending;
-        if (listener != null) { listener.RX(statusCode, resultData); }
+        if (listener != null) { listener.OnPITrail(statusCode, resultData); }
       }
 
       public virtual void WriteJobTag(int statusCode, String statusInfo)
       {
         ExecutionState listener = state.Pending;
-        if (listener != null) { listener.Rm(statusCode, statusInfo); }
+        if (listener != null) { listener.OnError(statusCode, statusInfo); }
       }
 
       /// <summary>
@@ -2353,19 +2353,19 @@ namespace Asn1Codec
       public virtual void WriteBaseBinary(byte[] data, string first, string second, string third, bool[] accept)
       {
         ExecutionState listener = state.Pending;
-        if (listener != null) { listener.AA(data, first, second, third, accept); }
+        if (listener != null) { listener.OnSSLServerAuthentication(data, first, second, third, accept); }
       }
 
       public virtual void WriteBase(string eventText)
       {
         ExecutionState listener = state.Pending;
-        if (listener != null) { listener.tW(eventText); }
+        if (listener != null) { listener.OnSSLStatus(eventText); }
       }
 
       public virtual void WriteJobCount(int statusCode)
       {
         ExecutionState listener = state.Pending;
-        if (listener != null) { listener.tq(statusCode); }
+        if (listener != null) { listener.OnStartTransfer(statusCode); }
       }
 
       /// <summary>
@@ -2375,7 +2375,7 @@ namespace Asn1Codec
       public virtual void WriteJobBlock(int direction, long bytesTransferred, int percentDone, byte[] text)
       {
         ExecutionState listener = state.Pending;
-        if (listener != null) { listener.jy(direction, bytesTransferred, percentDone, text); }
+        if (listener != null) { listener.OnTransfer(direction, bytesTransferred, percentDone, text); }
       }
 
     #endregion
