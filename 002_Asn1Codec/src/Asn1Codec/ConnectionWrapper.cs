@@ -2135,7 +2135,7 @@ namespace Asn1Codec
       {
         try
         {
-          session.IsRunningOnMono();
+          session.ReceiveAll();
         }
         catch (OpmlException ex) { throw new AgentWrapperException(ex); }
       }
@@ -2144,7 +2144,7 @@ namespace Asn1Codec
       {
         try
         {
-          session.AcquireMasterThread();
+          session.GetTargetPath();
         }
         catch (OpmlException ex) { throw new AgentWrapperException(ex); }
       }
@@ -2166,7 +2166,7 @@ namespace Asn1Codec
       {
         try
         {
-          session.SetTls13SupportedGroups(value);
+          session.SendCommandAndWait(value);
         }
         catch (OpmlException ex) { throw new AgentWrapperException(ex); }
       }
@@ -2184,7 +2184,7 @@ namespace Asn1Codec
       {
         try
         {
-          session.IsAbsoluteTimeout();
+          session.EndAllElements();
         }
         catch (OpmlException ex) { throw new AgentWrapperException(ex); }
       }
@@ -2202,7 +2202,7 @@ namespace Asn1Codec
       {
         try
         {
-          session.GetError();
+          session.GetCompressionLevel();
         }
         catch (OpmlException ex) { throw new AgentWrapperException(ex); }
       }
@@ -2211,7 +2211,7 @@ namespace Asn1Codec
       {
         try
         {
-          session.GetTls13KeyShareGroups();
+          session.RequestRename();
         }
         catch (OpmlException ex) { throw new AgentWrapperException(ex); }
       }
@@ -2220,7 +2220,7 @@ namespace Asn1Codec
       {
         try
         {
-          session.IsWindowsPlatform();
+          session.RequestMkdir();
         }
         catch (OpmlException ex) { throw new AgentWrapperException(ex); }
       }
@@ -2229,7 +2229,7 @@ namespace Asn1Codec
       {
         try
         {
-          session.GetTimeout2();
+          session.RequestRmdir();
         }
         catch (OpmlException ex) { throw new AgentWrapperException(ex); }
       }
@@ -2295,7 +2295,7 @@ namespace Asn1Codec
       {
         try
         {
-          session.GetAlpnExtension();
+          session.RequestSetTransferModeZ();
         }
         catch (OpmlException ex) { throw new AgentWrapperException(ex); }
       }
