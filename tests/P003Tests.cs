@@ -514,5 +514,118 @@ namespace MelmeTro.Tests
         return new ZalroRex.XmlConfig().GetValue(name.ToUpper());
       }
     }
+
+    /// <summary>The FTP component's events: the listing's entries and the errors.</summary>
+    private sealed class FtpEvents : ExecutionState
+    {
+      public readonly System.Collections.Generic.List<string> Names = new System.Collections.Generic.List<string>();
+      public readonly System.Collections.Generic.List<string> Errors = new System.Collections.Generic.List<string>();
+      public void OnConnectionStatus(string connectionEvent, int statusCode, string description) { }
+      public void OnDirList(string dirEntry, string fileName, bool isDir, long fileSize, string fileTime) { Names.Add(fileName); }
+      public void OnEndTransfer(int direction) { }
+      public void OnError(int errorCode, string description) { Errors.Add(description); }
+      public void OnPITrail(int direction, string message) { }
+      public void OnSSLServerAuthentication(byte[] certEncoded, string certSubject, string certIssuer, string status, bool[] accept) { }
+      public void OnSSLStatus(string message) { }
+      public void OnStartTransfer(int direction) { }
+      public void OnTransfer(int direction, long bytesTransferred, int percentDone, byte[] text) { }
+    }
+
+    /// <summary>A pyftpdlib server (Debian's python3-pyftpdlib) on a loopback port, user "alice", password "secret",
+    /// writable root dir.</summary>
+    private static System.Diagnostics.Process StartFtpServer(string root, int port)
+    {
+      var server = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("/usr/bin/python3",
+        "-m pyftpdlib -i 127.0.0.1 -p " + port + " -d " + root + " -u alice -P secret -w")
+      { UseShellExecute = false, RedirectStandardError = true, RedirectStandardOutput = true });
+      server.ErrorDataReceived += (s, e) => { };
+      server.BeginErrorReadLine();
+      for (int i = 0; i < 100; i++)
+      {
+        try { using (new TcpClient("127.0.0.1", port)) return server; }
+        catch (SocketException) { System.Threading.Thread.Sleep(100); }
+      }
+      return server;
+    }
+
+    /// <summary>
+    /// The FTP component (ConnectionWrapper over FtpSession and its data channel LocalFileTransfer) logs in to a
+    /// local FTP server, uploads a file in passive mode, lists the folder and downloads the file again.
+    /// </summary>
+    [Fact]
+    public void FtpUploadsListsAndDownloads()
+    {
+      string root = Path.Combine(Path.GetTempPath(), "melmetro-ftp-" + Guid.NewGuid().ToString("N"));
+      Directory.CreateDirectory(root);
+      string local = Path.Combine(root, "..", Path.GetFileName(root) + "-up.txt");
+      string back = local + ".back";
+      File.WriteAllText(local, "hello over ftp\r\n");
+      int port = FreePort();
+      using (var server = StartFtpServer(root, port))
+      {
+        try
+        {
+          var events = new FtpEvents();
+          var ftp = new ConnectionWrapper(events);
+          ftp.SetHeader("127.0.0.1");          // RemoteHost
+          ftp.SetTimeout(port);                 // RemotePort
+          ftp.SetCertificateName("alice");      // User
+          ftp.SetSignature("secret");           // Password
+          ftp.SetCompressed(true);              // Passive
+          ftp.ReloadCache();                    // Logon
+          ftp.SetTransferMode(2);               // binary (TYPE I): the bytes as they are
+          ftp.SetCommandText(local);            // LocalFile
+          ftp.SetTrailer("up.txt");             // RemoteFile
+          ftp.ResumeCache();                    // Upload
+          Assert.Equal("hello over ftp\r\n", File.ReadAllText(Path.Combine(root, "up.txt")));
+          ftp.SetTrailer("");
+          ftp.CloseCache();                     // ListDirectory
+          Assert.Contains("up.txt", events.Names);
+          ftp.SetCommandText(back);
+          ftp.SetTrailer("up.txt");
+          ftp.CommitCache();                    // Download
+          Assert.Equal("hello over ftp\r\n", File.ReadAllText(back));
+          ftp.RefreshCache();                   // Logoff
+        }
+        finally
+        {
+          server.Kill();
+          File.Delete(local);
+          File.Delete(back);
+          Directory.Delete(root, true);
+        }
+      }
+    }
+
+    /// <summary>A refused login (wrong password) fails Logon with the server's 530 reply, and no error event is
+    /// raised for the commands that went well before it.</summary>
+    [Fact]
+    public void FtpRefusedLoginFails()
+    {
+      string root = Path.Combine(Path.GetTempPath(), "melmetro-ftp-" + Guid.NewGuid().ToString("N"));
+      Directory.CreateDirectory(root);
+      int port = FreePort();
+      using (var server = StartFtpServer(root, port))
+      {
+        try
+        {
+          var events = new FtpEvents();
+          var ftp = new ConnectionWrapper(events);
+          ftp.SetHeader("127.0.0.1");
+          ftp.SetTimeout(port);
+          ftp.SetCertificateName("alice");
+          ftp.SetSignature("wrong");
+          var e = Assert.ThrowsAny<Exception>(() => ftp.ReloadCache());
+          Assert.Contains("530", e.Message);
+          Assert.False(ftp.IsEnabled());
+          Assert.Empty(events.Errors);
+        }
+        finally
+        {
+          server.Kill();
+          Directory.Delete(root, true);
+        }
+      }
+    }
   }
 }

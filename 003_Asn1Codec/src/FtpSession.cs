@@ -1158,7 +1158,7 @@ namespace Asn1Codec
             }
             finally
             {
-                ReportError(null);
+                SetError(null);
                 TableInfoCollection.ClearArrayList<ArrayList>(dirEntries, 729, 698);
                 maxDirEntries = previousMax;
             }
@@ -2256,7 +2256,7 @@ namespace Asn1Codec
                                         {
                                             OnStatus(2, "Forcing disconnection from FTP server.");
                                         }
-                                        ReportError(ex);
+                                        SetError(ex);
                                     }
                                 }
                                 finally
@@ -2513,7 +2513,7 @@ namespace Asn1Codec
             {
                 error = ((SessionBase)this).GetError();
             }
-            ReportError(null);
+            SetError(null);
 
             try
             {
@@ -2626,7 +2626,7 @@ namespace Asn1Codec
             {
                 error = ((SessionBase)this).GetError();
             }
-            ReportError(null);
+            SetError(null);
 
             try
             {
@@ -2657,7 +2657,7 @@ namespace Asn1Codec
             {
                 SetControlConnectionState(false);
             }
-            ReportError((OpmlException)error);
+            SetError((OpmlException)error);
             ((SessionBase)this).ThrowPendingErrors();
         }
 

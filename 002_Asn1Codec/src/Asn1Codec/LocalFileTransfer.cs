@@ -233,11 +233,11 @@ namespace Asn1Codec
 						lines[i] = _entry.path + lines[i];
 						_entry.path = null;
 					}
-					_entry.owner.ConnectTo(lines[i], command);
+					_entry.owner.ParseDirLine(lines[i], command);
 				}
 				return;
 			}
-			_entry.owner.ConnectTo(text, command);
+			_entry.owner.ParseDirLine(text, command);
 		}
 
 
