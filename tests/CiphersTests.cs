@@ -8,7 +8,7 @@ namespace MelmeTro.Tests
 {
   /// <summary>Jobs of the Ciphers part that the build reaches: the [item.attr] formatter; the config setting parser; the item readers of mirorelReadItem; the
   /// _cookies item of a web request; the S3 and Azure file services; the template and script panels; the block ciphers the 005 transforms
-  /// repeat, as the built provider makes them by name; the PPMd decoder and encoder of zip method 98.</summary>
+  /// repeat, as the built provider makes them by name; the zip component: extracting and writing method-98 (PPMd) and deflated entries, and its folder-path rule.</summary>
   public class CiphersTests
   {
     [Theory]
@@ -413,64 +413,144 @@ namespace MelmeTro.Tests
       return text.ToString();
     }
 
-    /// <summary>The entry's data stream as the zip component builds it for method 98: its compressed bytes through InflaterStream
-    /// over the PPMd decoder, which stops at the entry's size; InflaterStream checks the CRC on Close.</summary>
-    private static Asn1Codec.InflaterStream PpmdEntryStream(byte[] zip, int packed)
+    [Fact]
+    public void TheZipComponentExtractsAnEntryThat7zCompressedWithPpmd()
     {
-      int start = 30 + System.BitConverter.ToUInt16(zip, 26) + System.BitConverter.ToUInt16(zip, 28);
-      return new Asn1Codec.InflaterStream(new Asn1Codec.ByteArrayStream(zip, start, packed),
-        new Ciphers.PpmdDecoder(System.BitConverter.ToUInt32(zip, 22)), 4096, System.BitConverter.ToInt32(zip, 14), true);
+      string folder = Path.Combine(Path.GetTempPath(), "melmetro-ppmd-" + System.Guid.NewGuid().ToString("N"));
+      Directory.CreateDirectory(folder);
+      try
+      {
+        string archive = Path.Combine(folder, "fox.zip");
+        File.WriteAllBytes(archive, System.Convert.FromBase64String(PpmdZip));
+        var zip = new Asn1Codec.ZipArchiveWriter(null, new object());
+        zip.SetArchivePath(archive);
+        zip.SetBasePath(Path.Combine(folder, "out"));
+        zip.Extract();
+        Assert.Equal(FoxText(), File.ReadAllText(Path.Combine(folder, "out", "fox.txt")));
+      }
+      finally
+      {
+        Directory.Delete(folder, true);
+      }
     }
 
     [Fact]
-    public void AZipEntryThat7zCompressedWithPpmdDecodesToItsTextAndCrc()
+    public void TheZipComponentCompressesWithPpmdTheBytes7zMakes()
     {
-      byte[] zip = System.Convert.FromBase64String(PpmdZip);
-      Assert.Equal(98, System.BitConverter.ToUInt16(zip, 8));
-      var entry = PpmdEntryStream(zip, System.BitConverter.ToInt32(zip, 18));
-      var text = new MemoryStream();
-      byte[] buffer = new byte[1000];
-      int n;
-      while ((n = entry.Read(buffer, 0, buffer.Length)) > 0)
+      byte[] made = System.Convert.FromBase64String(PpmdZip);
+      int start = 30 + System.BitConverter.ToUInt16(made, 26) + System.BitConverter.ToUInt16(made, 28);
+      string folder = Path.Combine(Path.GetTempPath(), "melmetro-ppmd-" + System.Guid.NewGuid().ToString("N"));
+      Directory.CreateDirectory(folder);
+      try
       {
-        text.Write(buffer, 0, n);
+        string text = Path.Combine(folder, "fox.txt");
+        File.WriteAllText(text, FoxText());
+        string archive = Path.Combine(folder, "fox.zip");
+        var zip = new Asn1Codec.ZipArchiveWriter(null, new object());
+        zip.SetArchivePath(archive);
+        // method 1 is PPMd; 7z's settings: model order 8, 1 MB
+        zip.SetCompressionMethod(1);
+        zip.SetMaximumModelOrder(8);
+        zip.SetPollInterval(1);
+        zip.SetRecordFile(text);
+        zip.Validate();
+        byte[] written = File.ReadAllBytes(archive);
+        Assert.Equal(98, System.BitConverter.ToUInt16(written, 8));
+        int packed = System.BitConverter.ToInt32(written, 18);
+        Assert.Equal(System.BitConverter.ToInt32(made, 18), packed);
+        int at = 30 + System.BitConverter.ToUInt16(written, 26) + System.BitConverter.ToUInt16(written, 28);
+        Assert.Equal(new System.ArraySegment<byte>(made, start, packed), new System.ArraySegment<byte>(written, at, packed));
       }
-      entry.Close();
-      Assert.Equal(FoxText(), System.Text.Encoding.ASCII.GetString(text.ToArray()));
+      finally
+      {
+        Directory.Delete(folder, true);
+      }
     }
 
     [Fact]
-    public void ThePpmdEncoderOfTheZipWriterMakesTheBytes7zMakes()
+    public void TheZipComponentRefusesAFolderEntryThatLeadsOutOfTheExtractionFolder()
     {
-      byte[] zip = System.Convert.FromBase64String(PpmdZip);
-      int start = 30 + System.BitConverter.ToUInt16(zip, 26) + System.BitConverter.ToUInt16(zip, 28);
-      byte[] text = System.Text.Encoding.ASCII.GetBytes(FoxText());
-      var encoder = new Asn1Codec.PpmdEncoder2(8, 1);
-      encoder.SetInput(text);
-      var packed = new MemoryStream();
-      byte[] buffer = new byte[1000];
-      while (!encoder.IsAtBlockEnd())
+      // one folder entry, "../outside/" (made by Python's zipfile)
+      const string OutsideZip = "UEsDBBQAAAAAAAAAIVAAAAAAAAAAAAAAAAALAAAALi4vb3V0c2lkZS9QSwECFAMUAAAAAAAAACFQAAAAAAAAAAAAAAAACwAAAAAAAAAAABAAAAAAAAAALi4vb3V0c2lkZS9QSwUGAAAAAAEAAQA5AAAAKQAAAAAA";
+      string folder = Path.Combine(Path.GetTempPath(), "melmetro-zip-" + System.Guid.NewGuid().ToString("N"));
+      Directory.CreateDirectory(folder);
+      try
       {
-        packed.Write(buffer, 0, encoder.ProcessBlock(buffer, 0, buffer.Length));
+        string archive = Path.Combine(folder, "outside.zip");
+        File.WriteAllBytes(archive, System.Convert.FromBase64String(OutsideZip));
+        var zip = new Asn1Codec.ZipArchiveWriter(null, new object());
+        zip.SetArchivePath(archive);
+        zip.SetBasePath(Path.Combine(folder, "out"));
+        var error = Assert.Throws<Asn1Codec.OpmlException>(() => zip.Extract());
+        Assert.Equal(113, error.GetCode());
+        Assert.Contains("lies outside the extraction folder", error.Message);
+        Assert.False(Directory.Exists(Path.Combine(folder, "outside")));
       }
-      encoder.MarkDecoding();
-      while (!encoder.IsAtFinalState())
+      finally
       {
-        packed.Write(buffer, 0, encoder.ProcessBlock(buffer, 0, buffer.Length));
+        Directory.Delete(folder, true);
       }
-      byte[] expected = new byte[System.BitConverter.ToInt32(zip, 18)];
-      System.Array.Copy(zip, start, expected, 0, expected.Length);
-      Assert.Equal(expected, packed.ToArray());
     }
 
     [Fact]
-    public void APpmdEntryCutShortIsAnErrorNotALoop()
+    public void TheZipComponentDeflatesAFileAndExtractsItAgain()
     {
-      byte[] zip = System.Convert.FromBase64String(PpmdZip);
-      var entry = PpmdEntryStream(zip, System.BitConverter.ToInt32(zip, 18) - 40);
-      byte[] buffer = new byte[1000];
-      var error = Assert.Throws<Ciphers.CodecException>(() => { while (entry.Read(buffer, 0, buffer.Length) > 0) { } });
-      Assert.Equal("PPMd stream ends early.", error.Message);
+      string folder = Path.Combine(Path.GetTempPath(), "melmetro-zip-" + System.Guid.NewGuid().ToString("N"));
+      Directory.CreateDirectory(folder);
+      try
+      {
+        string text = Path.Combine(folder, "fox.txt");
+        File.WriteAllText(text, FoxText());
+        string archive = Path.Combine(folder, "fox.zip");
+        var zip = new Asn1Codec.ZipArchiveWriter(null, new object());
+        zip.SetArchivePath(archive);
+        zip.SetRecordFile(text);
+        zip.Validate();
+        byte[] written = File.ReadAllBytes(archive);
+        Assert.Equal(8, System.BitConverter.ToUInt16(written, 8));
+        Assert.True(System.BitConverter.ToInt32(written, 18) < FoxText().Length / 4);
+        var again = new Asn1Codec.ZipArchiveWriter(null, new object());
+        again.SetArchivePath(archive);
+        again.SetBasePath(Path.Combine(folder, "out"));
+        again.Extract();
+        Assert.Equal(FoxText(), File.ReadAllText(Path.Combine(folder, "out", "fox.txt")));
+      }
+      finally
+      {
+        Directory.Delete(folder, true);
+      }
+    }
+
+    [Fact]
+    public void TheZipComponentReportsAPpmdEntryCutShortAsAnErrorNotALoop()
+    {
+      byte[] whole = System.Convert.FromBase64String(PpmdZip);
+      int start = 30 + System.BitConverter.ToUInt16(whole, 26) + System.BitConverter.ToUInt16(whole, 28);
+      int packed = System.BitConverter.ToInt32(whole, 18);
+      int central = System.BitConverter.ToInt32(whole, whole.Length - 6);
+      // the entry loses its last 40 bytes; its packed size and the central directory's offset say so
+      var bytes = new System.Collections.Generic.List<byte>(whole);
+      bytes.RemoveRange(start + packed - 40, 40);
+      byte[] cut = bytes.ToArray();
+      System.BitConverter.GetBytes(packed - 40).CopyTo(cut, 18);
+      System.BitConverter.GetBytes(packed - 40).CopyTo(cut, central - 40 + 20);
+      System.BitConverter.GetBytes(central - 40).CopyTo(cut, cut.Length - 6);
+      string folder = Path.Combine(Path.GetTempPath(), "melmetro-ppmd-" + System.Guid.NewGuid().ToString("N"));
+      Directory.CreateDirectory(folder);
+      try
+      {
+        string archive = Path.Combine(folder, "fox.zip");
+        File.WriteAllBytes(archive, cut);
+        var zip = new Asn1Codec.ZipArchiveWriter(null, new object());
+        zip.SetArchivePath(archive);
+        zip.SetBasePath(Path.Combine(folder, "out"));
+        var error = Assert.Throws<Asn1Codec.OpmlException>(() => zip.Extract());
+        Assert.Contains("PPMd stream ends early.", error.Message);
+      }
+      finally
+      {
+        Directory.Delete(folder, true);
+      }
     }
   }
 }
