@@ -521,7 +521,8 @@ namespace MelmeTro.Tests
       public readonly System.Collections.Generic.List<string> Names = new System.Collections.Generic.List<string>();
       public readonly System.Collections.Generic.List<string> Errors = new System.Collections.Generic.List<string>();
       public void OnConnectionStatus(string connectionEvent, int statusCode, string description) { }
-      public void OnDirList(string dirEntry, string fileName, bool isDir, long fileSize, string fileTime) { Names.Add(fileName); }
+      public readonly System.Collections.Generic.List<(string name, bool isDir, long size)> Entries = new System.Collections.Generic.List<(string, bool, long)>();
+      public void OnDirList(string dirEntry, string fileName, bool isDir, long fileSize, string fileTime) { Names.Add(fileName); Entries.Add((fileName, isDir, fileSize)); }
       public void OnEndTransfer(int direction) { }
       public void OnError(int errorCode, string description) { Errors.Add(description); }
       public void OnPITrail(int direction, string message) { }
@@ -619,6 +620,39 @@ namespace MelmeTro.Tests
           Assert.Contains("530", e.Message);
           Assert.False(ftp.IsEnabled());
           Assert.Empty(events.Errors);
+        }
+        finally
+        {
+          server.Kill();
+          Directory.Delete(root, true);
+        }
+      }
+    }
+
+    /// <summary>A long listing (LIST) is read by the Unix listing rule: each entry's name, folder flag and size.</summary>
+    [Fact]
+    public void FtpLongListingParsesEntries()
+    {
+      string root = Path.Combine(Path.GetTempPath(), "melmetro-ftp-" + Guid.NewGuid().ToString("N"));
+      Directory.CreateDirectory(Path.Combine(root, "sub"));
+      File.WriteAllText(Path.Combine(root, "a file.txt"), "0123456789");
+      int port = FreePort();
+      using (var server = StartFtpServer(root, port))
+      {
+        try
+        {
+          var events = new FtpEvents();
+          var ftp = new ConnectionWrapper(events);
+          ftp.SetHeader("127.0.0.1");
+          ftp.SetTimeout(port);
+          ftp.SetCertificateName("alice");
+          ftp.SetSignature("secret");
+          ftp.SetCompressed(true);
+          ftp.ReloadCache();                    // Logon
+          ftp.OpenCache();                      // ListDirectoryLong
+          ftp.RefreshCache();                   // Logoff
+          Assert.Contains(("a file.txt", false, 10L), events.Entries);
+          Assert.Contains(events.Entries, e => e.name == "sub" && e.isDir);
         }
         finally
         {
