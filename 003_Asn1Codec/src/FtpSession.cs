@@ -105,14 +105,33 @@ namespace Asn1Codec
         private string activeModePortAddress;
         private int dirEntryFileDateIndex;
         private int dirEntryNameIndex;
-        private PatternMatcher ntListingPattern;
-        private PatternMatcher as400ListingPattern;
+        private AlgorithmNameRegex ntListingPattern;
+        private AlgorithmNameRegex as400ListingPattern;
         private PendingCall pendingActions;
         private bool synchronizeDirEvents;
         private EntryList dirEntries;
         private bool useMlsd;
         private bool checkTotalEntry;
         private string multilineResponse;
+        private int currentAction;
+        private string userName;
+        private string password;
+        private string accountName;
+        private bool loggedIn;
+        private int proxyType;
+        private string renameTarget;
+        private string remoteFilePattern;
+        private int maxDirEntries;
+        private string fileTimeFormat;
+        private AlgorithmNameRegex unixListingPattern;
+        private AlgorithmNameRegex customDirPattern;
+        private int dirEntrySizeIndex;
+        private int dirEntryDateIndex;
+        private string dataIpFilter;
+        private int dataLocalPort;
+        private string virtualHostName;
+        private bool modeZEnabled;
+        private bool disconnectDataOnSslComplete;
 
         private bool useSslForData;
         private bool useClearDataChannel;
@@ -139,7 +158,7 @@ namespace Asn1Codec
             useAuthSsl = false;
             useProtWhenImplicit = true;
             stopSslBeforeDisconnecting = false;
-            base.disconnectDataOnSslComplete = false;
+            disconnectDataOnSslComplete = false;
             reuseSslSessionInDataChannel = true;
             reusePiSslSession = true;
             remoteFilePattern = "";
@@ -175,23 +194,23 @@ namespace Asn1Codec
             fileTimeFormat = "M/d/yyyy hh:mm:ss tt";
             activeModeIp = "";
             dirEntryParser = null;
-            base.customDirPattern = null;
+            customDirPattern = null;
             dirEntryPattern = "";
             dirEntrySizeIndex = -1;
             dirEntryFileDateIndex = -1;
             dirEntryNameIndex = -1;
             dirEntryDateIndex = -1;
             dataIpFilter = "";
-            unixListingPattern = new PatternMatcher(UnixListing, 5);
-            ntListingPattern = new PatternMatcher(NtListing, 5);
-            as400ListingPattern = new PatternMatcher(As400Listing, 5);
+            unixListingPattern = new AlgorithmNameRegex(UnixListing, 5);
+            ntListingPattern = new AlgorithmNameRegex(NtListing, 5);
+            as400ListingPattern = new AlgorithmNameRegex(As400Listing, 5);
             eventSink = null;
             pendingActions = null;
             synchronizeDirEvents = true;
             dirEntries = new EntryList();
             calculatePercentDone = true;
             preserveFileTime = false;
-            base.modeZEnabled = false;
+            modeZEnabled = false;
             modeZCompressionLevel = 7;
             useMlsd = false;
             useMlst = false;
@@ -214,11 +233,11 @@ namespace Asn1Codec
 
         private void Initialize()
         {
-            pendingActions = new PendingCall(this, syncRoot);
-            dataChannel = new LocalFileTransfer(this, syncRoot);
+            pendingActions = new PendingCall(this, SyncRoot);
+            dataChannel = new LocalFileTransfer(this, SyncRoot);
             SetRemotePort(DefaultPort);
-            SetSendPayload(SessionBase.DefaultPolicy);
-            SetEventsEnabled(true);
+            SetSendPayload(SessionBase.CrLfBytes);
+            SetSingleLineMode(true);
             currentAction = 0;
             transferType = 0;
             usePassiveMode = false;
@@ -247,12 +266,12 @@ namespace Asn1Codec
 
         private string DecodeUrlPart(string value)
         {
-            if (PemEncodingHelper.IsNullOrShort(value))
+            if (PemEncodingHelper.IsNullOrZeroLength(value))
             {
                 return "";
             }
             ByteBuffer2 buffer = new ByteBuffer2();
-            buffer.Append(value);
+            buffer.AppendText(value);
             buffer.Decode();
             return buffer.ToText();
         }
@@ -293,7 +312,7 @@ namespace Asn1Codec
                     index = CHTTPContextWrapper.IndexOfString<string, string>(url, "@", 812, '̇');
                     string credentials = PemEncodingHelper.SubstringRange(url, 0, index);
                     url = CHTTPContextWrapper.TrimString<string>(PemEncodingHelper.SubstringFrom(url, index + 1), 'ǂ', 491);
-                    string[] parts = PemEncodingHelper.SplitString(credentials, ":");
+                    string[] parts = PemEncodingHelper.SplitDefault(credentials, ":");
                     if (parts.Length != 2 && parts.Length != 1)
                     {
                         return false;
@@ -367,8 +386,8 @@ namespace Asn1Codec
                 return false;
             }
 
-            SetUseIpv6(ipv6);
-            SetImplicitSsl(implicitSsl);
+            SetIPv6Enabled(ipv6);
+            SetModeActive(implicitSsl);
             SetUserName(DecodeUrlPart(user));
             SetPassword6(DecodeUrlPart(pass));
             SetRemoteHost(DecodeUrlPart(host));
@@ -393,7 +412,7 @@ namespace Asn1Codec
             useSslForData = value;
             if (value)
             {
-                ((SessionBase)this).SetFileHashAlgorithm("GracefullyShutDownSSL=true");
+                ((SessionBase)this).QueryProperty("GracefullyShutDownSSL=true");
             }
         }
 
@@ -424,12 +443,12 @@ namespace Asn1Codec
 
         public bool GetResponseText()
         {
-            return base.disconnectDataOnSslComplete;
+            return disconnectDataOnSslComplete;
         }
 
         public void SetActive(bool value)
         {
-            base.disconnectDataOnSslComplete = value;
+            disconnectDataOnSslComplete = value;
         }
 
         public bool GetBuffer()
@@ -533,10 +552,10 @@ namespace Asn1Codec
 
         public void SetUploadStream(StreamAdapter stream)
         {
-            SetReadStream(stream);
+            SetInputStream(stream);
             if (stream != null)
             {
-                TargetPath = "";
+                OutputPath = "";
             }
         }
 
@@ -550,13 +569,13 @@ namespace Asn1Codec
             SetLocalStream(stream);
             if (stream != null)
             {
-                TargetPath = "";
+                OutputPath = "";
             }
         }
 
         protected internal override string ApplyConfigProperty(IConfigReader entry)
         {
-            if (entry.IsKey("BlockConnectOnPASV") || entry.IsKey("ConnectDIFirst"))
+            if (entry.MatchesKey("BlockConnectOnPASV") || entry.MatchesKey("ConnectDIFirst"))
             {
                 if (entry.IsQuery())
                 {
@@ -564,7 +583,7 @@ namespace Asn1Codec
                 }
                 SetConnectDataFirst(entry.GetBool());
             }
-            else if (entry.IsKey("MultilineBanner"))
+            else if (entry.MatchesKey("MultilineBanner"))
             {
                 if (entry.IsQuery())
                 {
@@ -572,7 +591,7 @@ namespace Asn1Codec
                 }
                 multilineBanner = entry.GetBool();
             }
-            else if (entry.IsKey("FTPProxyType"))
+            else if (entry.MatchesKey("FTPProxyType"))
             {
                 if (entry.IsQuery())
                 {
@@ -580,7 +599,7 @@ namespace Asn1Codec
                 }
                 proxyType = entry.GetInt();
             }
-            else if (entry.IsKey("FTPProxyUser"))
+            else if (entry.MatchesKey("FTPProxyUser"))
             {
                 if (entry.IsQuery())
                 {
@@ -588,7 +607,7 @@ namespace Asn1Codec
                 }
                 proxyUser = entry.GetValue();
             }
-            else if (entry.IsKey("FTPProxyPassword"))
+            else if (entry.MatchesKey("FTPProxyPassword"))
             {
                 if (entry.IsQuery())
                 {
@@ -596,15 +615,15 @@ namespace Asn1Codec
                 }
                 proxyPassword = entry.GetValue();
             }
-            else if (entry.IsKey("PortRange"))
+            else if (entry.MatchesKey("PortRange"))
             {
                 if (entry.IsQuery())
                 {
-                    return AtomFeed.ConcatValues<string, string>("", dataChannel.GetPortRange(), 368, 329);
+                    return AtomFeed.ConcatValues<string, string>("", dataChannel.GetThreadCulture(), 368, 329);
                 }
-                dataChannel.SetPortRange(entry.GetValue());
+                dataChannel.ParseInteger(entry.GetValue());
             }
-            else if (entry.IsKey("UseRemoteHostAddressForPassive"))
+            else if (entry.MatchesKey("UseRemoteHostAddressForPassive"))
             {
                 if (entry.IsQuery())
                 {
@@ -612,7 +631,7 @@ namespace Asn1Codec
                 }
                 useRemoteHostAddressForPassive = entry.GetBool();
             }
-            else if (entry.IsKey("ActiveModePORTAddress"))
+            else if (entry.MatchesKey("ActiveModePORTAddress"))
             {
                 if (entry.IsQuery())
                 {
@@ -620,15 +639,15 @@ namespace Asn1Codec
                 }
                 activeModePortAddress = entry.GetString();
             }
-            else if (entry.IsKey("MaxDirEntries"))
+            else if (entry.MatchesKey("MaxDirEntries"))
             {
                 if (entry.IsQuery())
                 {
-                    return NumberBlock.JoinPair<object, object>("", (object)maxDirEntries, 837, formatKey);
+                    return NumberBlock.JoinPair<object, object>("", (object)maxDirEntries, 837, 'ȿ');
                 }
                 maxDirEntries = entry.GetInt();
             }
-            else if (entry.IsKey("UseClearChannel") || entry.IsKey("UseClearCommandChannel"))
+            else if (entry.MatchesKey("UseClearChannel") || entry.MatchesKey("UseClearCommandChannel"))
             {
                 if (entry.IsQuery())
                 {
@@ -636,7 +655,7 @@ namespace Asn1Codec
                 }
                 SendAndAwaitResponse(entry.GetBool());
             }
-            else if (entry.IsKey("UseClearDataChannel"))
+            else if (entry.MatchesKey("UseClearDataChannel"))
             {
                 if (entry.IsQuery())
                 {
@@ -644,22 +663,22 @@ namespace Asn1Codec
                 }
                 SetUseClearDataChannel(entry.GetBool());
             }
-            else if (entry.IsKey("IgnorableErrors"))
+            else if (entry.MatchesKey("IgnorableErrors"))
             {
                 if (entry.IsQuery())
                 {
-                    return PemEncodingHelper.JoinWithSeparator(ignorableErrors, ",");
+                    return PemEncodingHelper.JoinWithLastSeparator(ignorableErrors, ",");
                 }
-                ignorableErrors = PemEncodingHelper.SplitString(entry.GetString(), ",");
+                ignorableErrors = PemEncodingHelper.SplitDefault(entry.GetString(), ",");
             }
-            else if (entry.IsKey("IgnoreDISSLHandshakeErrors"))
+            else if (entry.MatchesKey("IgnoreDISSLHandshakeErrors"))
             {
                 if (entry.IsQuery())
                 {
                     return NumberBlock.JoinPair<object, object>("", (object)false, 291, 358);
                 }
             }
-            else if (entry.IsKey("StopSSLBeforeDisconnecting"))
+            else if (entry.MatchesKey("StopSSLBeforeDisconnecting"))
             {
                 if (entry.IsQuery())
                 {
@@ -667,7 +686,7 @@ namespace Asn1Codec
                 }
                 stopSslBeforeDisconnecting = entry.GetBool();
             }
-            else if (entry.IsKey(""))
+            else if (entry.MatchesKey(""))
             {
                 if (entry.IsQuery())
                 {
@@ -675,7 +694,7 @@ namespace Asn1Codec
                 }
                 SetUseAuthSsl(entry.GetBool());
             }
-            else if (entry.IsKey("DisconnectDIWhenSSLComplete"))
+            else if (entry.MatchesKey("DisconnectDIWhenSSLComplete"))
             {
                 if (entry.IsQuery())
                 {
@@ -683,7 +702,7 @@ namespace Asn1Codec
                 }
                 SetActive(entry.GetBool());
             }
-            else if (entry.IsKey("ReuseSSLSessionInDI"))
+            else if (entry.MatchesKey("ReuseSSLSessionInDI"))
             {
                 if (entry.IsQuery())
                 {
@@ -691,7 +710,7 @@ namespace Asn1Codec
                 }
                 SetReuseSslSession(entry.GetBool());
             }
-            else if (entry.IsKey("ReusePISSLSessionInDI"))
+            else if (entry.MatchesKey("ReusePISSLSessionInDI"))
             {
                 if (entry.IsQuery())
                 {
@@ -699,15 +718,15 @@ namespace Asn1Codec
                 }
                 SetAllowNulls(entry.GetBool());
             }
-            else if (entry.IsKey("UseProtWhenImplicit"))
+            else if (entry.MatchesKey("UseProtWhenImplicit"))
             {
                 if (entry.IsQuery())
                 {
-                    return NumberBlock.JoinPair<object, object>("", (object)useProtWhenImplicit, SessionBase.IoErrorCode, 362);
+                    return NumberBlock.JoinPair<object, object>("", (object)useProtWhenImplicit, 878, 362);
                 }
                 useProtWhenImplicit = entry.GetBool();
             }
-            else if (entry.IsKey("UseEPSV"))
+            else if (entry.MatchesKey("UseEPSV"))
             {
                 if (entry.IsQuery())
                 {
@@ -715,7 +734,7 @@ namespace Asn1Codec
                 }
                 useEpsv = entry.GetBool();
             }
-            else if (entry.IsKey("UseEPRT"))
+            else if (entry.MatchesKey("UseEPRT"))
             {
                 if (entry.IsQuery())
                 {
@@ -723,7 +742,7 @@ namespace Asn1Codec
                 }
                 useEprt = entry.GetBool();
             }
-            else if (entry.IsKey("SingleLineCommandResponse"))
+            else if (entry.MatchesKey("SingleLineCommandResponse"))
             {
                 if (entry.IsQuery())
                 {
@@ -731,15 +750,15 @@ namespace Asn1Codec
                 }
                 singleLineCommandResponse = entry.GetBool();
             }
-            else if (entry.IsKey("DirEntryFormat"))
+            else if (entry.MatchesKey("DirEntryFormat"))
             {
                 if (entry.IsQuery())
                 {
-                    return dirEntryParser != null ? dirEntryParser.GetSource() : "";
+                    return dirEntryParser != null ? dirEntryParser.GetListingText() : "";
                 }
                 dirEntryParser = new ListingParser(entry.GetString());
             }
-            else if (entry.IsKey("DirEntryPattern"))
+            else if (entry.MatchesKey("DirEntryPattern"))
             {
                 if (entry.IsQuery())
                 {
@@ -747,15 +766,15 @@ namespace Asn1Codec
                 }
                 SetDirEntryFormat(entry.GetString());
             }
-            else if (entry.IsKey("IgnoreEntries"))
+            else if (entry.MatchesKey("IgnoreEntries"))
             {
                 if (entry.IsQuery())
                 {
-                    return PemEncodingHelper.JoinWithSeparator(ignoredEntries, ",");
+                    return PemEncodingHelper.JoinWithLastSeparator(ignoredEntries, ",");
                 }
-                ignoredEntries = PemEncodingHelper.SplitFields(entry.GetString(), ",", true, false);
+                ignoredEntries = PemEncodingHelper.SplitString(entry.GetString(), ",", true, false);
             }
-            else if (entry.IsKey("CheckTotalEntry"))
+            else if (entry.MatchesKey("CheckTotalEntry"))
             {
                 if (entry.IsQuery())
                 {
@@ -763,7 +782,7 @@ namespace Asn1Codec
                 }
                 checkTotalEntry = entry.GetBool();
             }
-            else if (entry.IsKey("SynchronizeDIEvents"))
+            else if (entry.MatchesKey("SynchronizeDIEvents"))
             {
                 if (entry.IsQuery())
                 {
@@ -771,7 +790,7 @@ namespace Asn1Codec
                 }
                 synchronizeDirEvents = entry.GetBool();
             }
-            else if (entry.IsKey("CalculatePercentDone"))
+            else if (entry.MatchesKey("CalculatePercentDone"))
             {
                 if (entry.IsQuery())
                 {
@@ -779,7 +798,7 @@ namespace Asn1Codec
                 }
                 SetCalculatePercentDone(entry.GetBool());
             }
-            else if (entry.IsKey("PreserveFileTime"))
+            else if (entry.MatchesKey("PreserveFileTime"))
             {
                 if (entry.IsQuery())
                 {
@@ -787,7 +806,7 @@ namespace Asn1Codec
                 }
                 SetPreserveFileTime(entry.GetBool());
             }
-            else if (entry.IsKey("FileTimeFormat"))
+            else if (entry.MatchesKey("FileTimeFormat"))
             {
                 if (entry.IsQuery())
                 {
@@ -795,7 +814,7 @@ namespace Asn1Codec
                 }
                 fileTimeFormat = entry.GetString();
             }
-            else if (entry.IsKey("UseModeZ"))
+            else if (entry.MatchesKey("UseModeZ"))
             {
                 if (entry.IsQuery())
                 {
@@ -803,7 +822,7 @@ namespace Asn1Codec
                 }
                 SetTransferModeZ(entry.GetBool());
             }
-            else if (entry.IsKey("ModeZCompressionLevel"))
+            else if (entry.MatchesKey("ModeZCompressionLevel"))
             {
                 if (entry.IsQuery())
                 {
@@ -811,15 +830,15 @@ namespace Asn1Codec
                 }
                 SetModeZCompressionLevel(entry.GetInt());
             }
-            else if (entry.IsKey("DILinger"))
+            else if (entry.MatchesKey("DILinger"))
             {
                 if (entry.IsQuery())
                 {
-                    return NumberBlock.JoinPair<object, object>("", (object)dataChannel.GetLinger(), 892, 825);
+                    return NumberBlock.JoinPair<object, object>("", (object)dataChannel.IsLinger(), 892, 825);
                 }
                 dataChannel.SetLinger(entry.GetBool());
             }
-            else if (entry.IsKey("DILingerTime"))
+            else if (entry.MatchesKey("DILingerTime"))
             {
                 if (entry.IsQuery())
                 {
@@ -827,39 +846,39 @@ namespace Asn1Codec
                 }
                 dataChannel.SetLingerTime(entry.GetInt());
             }
-            else if (entry.IsKey("DIMaxLineLength"))
+            else if (entry.MatchesKey("DIMaxLineLength"))
             {
                 if (entry.IsQuery())
                 {
-                    return NumberBlock.JoinPair<object, object>("", (object)dataChannel.GetMaxLineLength(), 941, 1000);
+                    return NumberBlock.JoinPair<object, object>("", (object)dataChannel.GetSendBufferSize(), 941, 1000);
                 }
-                dataChannel.SetMaxLineLength(entry.GetInt());
+                dataChannel.SetSendBufferSize(entry.GetInt());
             }
-            else if (entry.IsKey("RealTimeUpload"))
+            else if (entry.MatchesKey("RealTimeUpload"))
             {
                 if (entry.IsQuery())
                 {
-                    return NumberBlock.JoinPair<object, object>("", (object)dataChannel.EndAllElements(), 850, 791);
+                    return NumberBlock.JoinPair<object, object>("", (object)dataChannel.IsAbsoluteTimeout(), 850, 791);
                 }
-                dataChannel.Shutdown(entry.GetBool());
+                dataChannel.SetAbsoluteTimeout(entry.GetBool());
             }
-            else if (entry.IsKey("RealTimeUploadAgeLimit"))
+            else if (entry.MatchesKey("RealTimeUploadAgeLimit"))
             {
                 if (entry.IsQuery())
                 {
-                    return NumberBlock.JoinPair<object, object>("", (object)dataChannel.GetHeaders(), 252, 185);
+                    return NumberBlock.JoinPair<object, object>("", (object)dataChannel.UpdateDeadline(), 252, 185);
                 }
-                dataChannel.SetMode(entry.GetInt());
+                dataChannel.SetRetryCount(entry.GetInt());
             }
-            else if (entry.IsKey("MaxTransferRate"))
+            else if (entry.MatchesKey("MaxTransferRate"))
             {
                 if (entry.IsQuery())
                 {
                     return NumberBlock.JoinPair<object, object>("", (object)dataChannel.GetMaxTransferRate(), 82, 23);
                 }
-                dataChannel.SetMaxTransferRate(entry.GetLong());
+                dataChannel.SetMaxTransferRate(entry.ParseLong());
             }
-            else if (entry.IsKey("AppendToLocalFile"))
+            else if (entry.MatchesKey("AppendToLocalFile"))
             {
                 if (entry.IsQuery())
                 {
@@ -867,7 +886,7 @@ namespace Asn1Codec
                 }
                 appendToLocalFile = entry.GetBool();
             }
-            else if (entry.IsKey("UseMLSD"))
+            else if (entry.MatchesKey("UseMLSD"))
             {
                 if (entry.IsQuery())
                 {
@@ -875,7 +894,7 @@ namespace Asn1Codec
                 }
                 useMlsd = entry.GetBool();
             }
-            else if (entry.IsKey("UseMLST"))
+            else if (entry.MatchesKey("UseMLST"))
             {
                 if (entry.IsQuery())
                 {
@@ -883,7 +902,7 @@ namespace Asn1Codec
                 }
                 useMlst = entry.GetBool();
             }
-            else if (entry.IsKey("ActiveModeIP"))
+            else if (entry.MatchesKey("ActiveModeIP"))
             {
                 if (entry.IsQuery())
                 {
@@ -891,7 +910,7 @@ namespace Asn1Codec
                 }
                 activeModeIp = entry.GetString();
             }
-            else if (entry.IsKey("DILocalPort"))
+            else if (entry.MatchesKey("DILocalPort"))
             {
                 if (entry.IsQuery())
                 {
@@ -899,7 +918,7 @@ namespace Asn1Codec
                 }
                 dataLocalPort = entry.GetInt();
             }
-            else if (entry.IsKey("VirtualHostName"))
+            else if (entry.MatchesKey("VirtualHostName"))
             {
                 if (entry.IsQuery())
                 {
@@ -907,7 +926,7 @@ namespace Asn1Codec
                 }
                 virtualHostName = entry.GetString();
             }
-            else if (entry.IsKey("AutoSelectDataIP"))
+            else if (entry.MatchesKey("AutoSelectDataIP"))
             {
                 if (entry.IsQuery())
                 {
@@ -924,10 +943,10 @@ namespace Asn1Codec
 
         public void SetCurrentDirectory(string path)
         {
-            SetTargetPath(path);
-            if (StringLengthHelper.LengthOf<string>(TargetPath, 934, 901) != 0)
+            ParseInteger(path);
+            if (StringLengthHelper.LengthOf<string>(OutputPath, 934, 901) != 0)
             {
-                ReadStream = null;
+                InputStream = null;
             }
         }
 
@@ -964,7 +983,7 @@ namespace Asn1Codec
         public override void SetTimeoutValue(int value)
         {
             object lockObject;
-            HmacMd5.ReleaseResources<object>(lockObject = syncRoot, 748, 'ˊ');
+            HmacMd5.ReleaseResources<object>(lockObject = SyncRoot, 748, 'ˊ');
             try
             {
                 if (dataChannel != null)
@@ -982,7 +1001,7 @@ namespace Asn1Codec
         public override void SetInBufferSize(int value)
         {
             object lockObject;
-            HmacMd5.ReleaseResources<object>(lockObject = syncRoot, 853, 'ͳ');
+            HmacMd5.ReleaseResources<object>(lockObject = SyncRoot, 853, 'ͳ');
             try
             {
                 base.SetInBufferSize(value);
@@ -997,7 +1016,7 @@ namespace Asn1Codec
         public override void SetOutBufferSize(int value)
         {
             object lockObject;
-            HmacMd5.ReleaseResources<object>(lockObject = syncRoot, 141, '«');
+            HmacMd5.ReleaseResources<object>(lockObject = SyncRoot, 141, '«');
             try
             {
                 base.SetOutBufferSize(value);
@@ -1013,7 +1032,7 @@ namespace Asn1Codec
         {
             remoteFile = "";
             currentDirectory = "";
-            TargetPath = "";
+            OutputPath = "";
             accountName = "";
             password = "";
             userName = "";
@@ -1022,7 +1041,7 @@ namespace Asn1Codec
             useSslForData = false;
             useClearDataChannel = false;
             stopSslBeforeDisconnecting = false;
-            base.disconnectDataOnSslComplete = false;
+            disconnectDataOnSslComplete = false;
             reuseSslSessionInDataChannel = true;
             reusePiSslSession = true;
             remoteFilePattern = "";
@@ -1041,19 +1060,19 @@ namespace Asn1Codec
             fileTimeFormat = "M/d/yyyy hh:mm:ss tt";
             activeModeIp = "";
             dirEntryParser = null;
-            base.customDirPattern = null;
+            customDirPattern = null;
             dirEntryPattern = "";
             dirEntrySizeIndex = -1;
             dirEntryFileDateIndex = -1;
             dirEntryNameIndex = -1;
             dirEntryDateIndex = -1;
             dataIpFilter = "";
-            unixListingPattern = new PatternMatcher(UnixListing, 5);
-            ntListingPattern = new PatternMatcher(NtListing, 5);
-            as400ListingPattern = new PatternMatcher(As400Listing, 5);
+            unixListingPattern = new AlgorithmNameRegex(UnixListing, 5);
+            ntListingPattern = new AlgorithmNameRegex(NtListing, 5);
+            as400ListingPattern = new AlgorithmNameRegex(As400Listing, 5);
             synchronizeDirEvents = true;
             dirEntries = new EntryList();
-            base.modeZEnabled = false;
+            modeZEnabled = false;
             modeZCompressionLevel = 7;
             useMlsd = false;
             useMlst = false;
@@ -1082,23 +1101,23 @@ namespace Asn1Codec
         {
             if (value == null || StringLengthHelper.LengthOf<string>(value, 592, 627) == 0)
             {
-                base.customDirPattern = null;
+                customDirPattern = null;
             }
             else
             {
                 int separator = CHTTPContextWrapper.IndexOfString<string, string>(value, "|", 424, 'ƃ');
-                string[] parts = (string[])PemEncodingHelper.SplitTokens(PemEncodingHelper.SubstringRange(value, 0, separator), ",", true);
+                string[] parts = (string[])PemEncodingHelper.SplitWithOptions(PemEncodingHelper.SubstringRange(value, 0, separator), ",", true);
                 dirEntryNameIndex = SshCertificateStore.LookupTableIndex<string>(parts[0], '\u001D', 104);
                 dirEntrySizeIndex = SshCertificateStore.LookupTableIndex<string>(parts[1], 'Ä', 177);
                 dirEntryFileDateIndex = SshCertificateStore.LookupTableIndex<string>(parts[2], '\u0019', 108);
-                string[] dirItem = (string[])PemEncodingHelper.SplitTokens(parts[3], "=", true);
+                string[] dirItem = (string[])PemEncodingHelper.SplitWithOptions(parts[3], "=", true);
                 dirEntryDateIndex = SshCertificateStore.LookupTableIndex<string>(dirItem[0], 'ȑ', 612);
                 dataIpFilter = "";
                 if (dirItem.Length > 1)
                 {
                     dataIpFilter = dirItem[1];
                 }
-                base.customDirPattern = new PatternMatcher(PemEncodingHelper.SubstringFrom(value, separator + 1), 5);
+                customDirPattern = new AlgorithmNameRegex(PemEncodingHelper.SubstringFrom(value, separator + 1), 5);
             }
             dirEntryPattern = value;
         }
@@ -1119,7 +1138,7 @@ namespace Asn1Codec
 
         public bool ExecuteQueuedCommands()
         {
-            if (!IsConnected2())
+            if (!IsConnected())
             {
                 RequestRmdir();
             }
@@ -1129,7 +1148,7 @@ namespace Asn1Codec
             {
                 try
                 {
-                    StartSession();
+                    WaitUntilDeadline();
                     GetCompressionLevel();
                     return dirEntries.GetCount() > 0;
                 }
@@ -1139,7 +1158,7 @@ namespace Asn1Codec
             }
             finally
             {
-                ReportError(null);
+                SetError(null);
                 TableInfoCollection.ClearArrayList<ArrayList>(dirEntries, 729, 698);
                 maxDirEntries = previousMax;
             }
@@ -1171,7 +1190,7 @@ namespace Asn1Codec
             }
             OnStatus(0, command == "PASS" ? command + " ********" : line);
             responseComplete = false;
-            SetText(AtomFeed.ConcatValues<string, string>(line, "\r\n", 22, 47));
+            SetTls13SupportedGroups(AtomFeed.ConcatValues<string, string>(line, "\r\n", 22, 47));
             if (waitForResponse)
             {
                 ReadResponse(acceptPreliminary);
@@ -1180,7 +1199,7 @@ namespace Asn1Codec
 
         protected internal override string DecodeText(byte[] data, int offset, int length)
         {
-            return ((SessionBase)this).Codec.GetString(data, offset, length);
+            return ((SessionBase)this).Settings.DecodeBytes(data, offset, length);
         }
 
         private void ReadResponse(bool acceptPreliminary)
@@ -1233,7 +1252,7 @@ namespace Asn1Codec
                 switch (TripleDesCore.GetCharAt<string>(ResponseText, 0, 259, 296))
                 {
                     case '1':
-                        dataChannel.GetCompressionId();
+                        dataChannel.ThrowPendingErrors();
                         if (acceptPreliminary)
                         {
                             done = true;
@@ -1247,10 +1266,10 @@ namespace Asn1Codec
                     case '5':
                         while (dataChannel.IsConnecting())
                         {
-                            dataChannel.StartSession();
+                            dataChannel.WaitUntilDeadline();
                         }
-                        dataChannel.CloseConnection(false, false);
-                        if (!dataChannel.IsConnected2())
+                        dataChannel.ProcessConnection(false, false);
+                        if (!dataChannel.IsConnected())
                         {
                             dataChannel.SetState(0);
                         }
@@ -1322,7 +1341,7 @@ namespace Asn1Codec
                 path = "";
             }
             currentDirectory = path;
-            if (IsConnected2())
+            if (IsConnected())
             {
                 PerformAction(ActionChangeDirectory);
             }
@@ -1330,7 +1349,7 @@ namespace Asn1Codec
 
         public string GetCurrentDirectory()
         {
-            if (IsConnected2())
+            if (IsConnected())
             {
                 currentDirectory = "";
                 SendFtpCommand("PWD");
@@ -1371,7 +1390,7 @@ namespace Asn1Codec
                 string fraction = PemEncodingHelper.SubstringFrom(value, dot + 1);
                 try
                 {
-                    milliseconds = (int)PemEncodingHelper.ParseLongDecimal(fraction);
+                    milliseconds = (int)PemEncodingHelper.ParseLong(fraction);
                 }
                 catch (Exception)
                 {
@@ -1386,7 +1405,7 @@ namespace Asn1Codec
                 int.Parse(value.Substring(10, 2)),
                 int.Parse(value.Substring(12)),
                 milliseconds);
-            return DateValue.FormatWith(time.ToLocalTime(), fileTimeFormat);
+            return DateValue.FormatDate(time.ToLocalTime(), fileTimeFormat);
         }
 
         public string GetFileTimeSafe()
@@ -1442,7 +1461,7 @@ namespace Asn1Codec
 
         public void SetTransferType(int value)
         {
-            if (IsConnected2())
+            if (IsConnected())
             {
                 if (value == TransferTypeAscii)
                 {
@@ -1463,22 +1482,22 @@ namespace Asn1Codec
 
         public void SetTransferModeZ(bool value)
         {
-            if (IsConnected2())
+            if (IsConnected())
             {
                 PerformAction(value ? ActionModeZ : ActionModeStream);
             }
-            base.modeZEnabled = value;
+            modeZEnabled = value;
         }
 
         public bool IsTransferModeZ()
         {
-            return base.modeZEnabled;
+            return modeZEnabled;
         }
 
         public void SetModeZCompressionLevel(int value)
         {
             modeZCompressionLevel = value;
-            if (IsConnected2())
+            if (IsConnected())
             {
                 PerformAction(ActionModeZLevel);
             }
@@ -1501,16 +1520,16 @@ namespace Asn1Codec
 
         private void SetDataLogFile(int port, string portArgument, bool extended)
         {
-            if (StringLengthHelper.LengthOf<string>(((ScriptSession)this).GetLevel(), 734, 765) <= 0)
+            if (StringLengthHelper.LengthOf<string>(((ScriptSession)this).GetRecordFile(), 734, 765) <= 0)
             {
                 return;
             }
 
-            if (!PemEncodingHelper.IsNullOrShort(portArgument))
+            if (!PemEncodingHelper.IsNullOrZeroLength(portArgument))
             {
                 if (extended)
                 {
-                    string[] fields = PemEncodingHelper.SplitFields(portArgument, "|", true, true) as string[];
+                    string[] fields = PemEncodingHelper.SplitString(portArgument, "|", true, true) as string[];
                     if (fields.Length < 4)
                     {
                         return;
@@ -1526,7 +1545,7 @@ namespace Asn1Codec
                 }
                 else
                 {
-                    string[] fields = PemEncodingHelper.SplitTokens(portArgument, ",", true) as string[];
+                    string[] fields = PemEncodingHelper.SplitWithOptions(portArgument, ",", true) as string[];
                     if (fields.Length < 6)
                     {
                         return;
@@ -1546,76 +1565,76 @@ namespace Asn1Codec
                 }
             }
 
-            int dot = StringFinder.LastIndexOf<string, string>(((ScriptSession)this).GetLevel(), ".", '˼', 765);
+            int dot = StringFinder.LastIndexOf<string, string>(((ScriptSession)this).GetRecordFile(), ".", '˼', 765);
             if (dot > 0)
             {
                 object[] parts = new object[6];
-                parts[0] = ZipEntry.ExtractSubstring<string>(((ScriptSession)this).GetLevel(), 0, dot, 893, '́');
+                parts[0] = ZipEntry.ExtractSubstring<string>(((ScriptSession)this).GetRecordFile(), 0, dot, 893, '́');
                 parts[1] = "_";
                 parts[2] = port;
                 parts[3] = "_";
-                parts[4] = ArrayCopier.GetTimestamp();
-                parts[5] = PaddedBlock.SliceFrom<string>(((ScriptSession)this).GetLevel(), dot, 'Ɍ', 535);
-                dataChannel.SetInputPath(TextValue2.JoinStrings(parts, 566, 'ȧ'));
+                parts[4] = Clock.CurrentTimeMillis();
+                parts[5] = PaddedBlock.SliceFrom<string>(((ScriptSession)this).GetRecordFile(), dot, 'Ɍ', 535);
+                dataChannel.SetRecordFile(TextValue2.JoinStrings(parts, 566, 'ȧ'));
             }
             else
             {
                 object[] parts = new object[5];
-                parts[0] = ((ScriptSession)this).GetLevel();
+                parts[0] = ((ScriptSession)this).GetRecordFile();
                 parts[1] = "_";
                 parts[2] = port;
                 parts[3] = "_";
-                parts[4] = ArrayCopier.GetTimestamp();
-                dataChannel.SetInputPath(string.Concat(parts));
+                parts[4] = Clock.CurrentTimeMillis();
+                dataChannel.SetRecordFile(string.Concat(parts));
             }
         }
 
         private void OpenDataConnection()
         {
-            dataChannel.CloseConnection(false, false);
-            while (!dataChannel.IsDisconnected())
+            dataChannel.ProcessConnection(false, false);
+            while (!dataChannel.IsIdle())
             {
-                StartSession();
+                WaitUntilDeadline();
                 dataChannel.WaitForMilliseconds(20);
             }
 
-            dataChannel.PrepareSocket();
+            dataChannel.CloseForReconnect();
             if (GetConnectionMode() == SslNone || useClearDataChannel)
             {
-                dataChannel.SetSslStartMode(SslNone);
+                dataChannel.SetConnectionMode(SslNone);
             }
             else
             {
-                dataChannel.SetSslStartMode(SslExplicit);
-                dataChannel.SetSslProvider(GetSslProviderName());
-                dataChannel.SetSslCipherStrength(GetSslCipherStrength());
-                dataChannel.SetSslEnabledProtocols(GetSslEnabledProtocols());
-                dataChannel.SetSslClientCertificate(GetSslClientCertificate());
-                dataChannel.SetSslCertificate(GetSslCertificateInfo());
-                dataChannel.SetSslSessionSource(this);
-                ((SessionBase)dataChannel).SetFileHashAlgorithm(AtomFeed.ConcatValues<string, string>("SSLSecurityFlags=", ((SessionBase)this).SetFileHashAlgorithm("SSLSecurityFlags"), 28, 37));
-                ((SessionBase)dataChannel).SetFileHashAlgorithm(AtomFeed.ConcatValues<string, string>("SSLAlgorithmList=", ((SessionBase)this).SetFileHashAlgorithm("SSLAlgorithmList"), 951, 910));
-                dataChannel.GetAttributeValue(((ProxySocket)this).ReceiveAll());
-                dataChannel.SetInputString(GetPasswordString());
-                dataChannel.WriteString(base.GetSyncFlag());
-                dataChannel.SetFileHashAlgorithm(GetState());
-                dataChannel.SetInBufferSize(GetInBufferSizeValue());
+                dataChannel.SetConnectionMode(SslExplicit);
+                dataChannel.SetLabel(GetLabel());
+                dataChannel.SetPriority(GetPriority());
+                dataChannel.SetWeight(GetWeight());
+                dataChannel.SetClientCertificate(GetCachedSslCertificate());
+                dataChannel.SetOwner(GetOwner());
+                dataChannel.CopySslSettings(this);
+                ((SessionBase)dataChannel).QueryProperty(AtomFeed.ConcatValues<string, string>("SSLSecurityFlags=", ((SessionBase)this).QueryProperty("SSLSecurityFlags"), 28, 37));
+                ((SessionBase)dataChannel).QueryProperty(AtomFeed.ConcatValues<string, string>("SSLAlgorithmList=", ((SessionBase)this).QueryProperty("SSLAlgorithmList"), 951, 910));
+                dataChannel.SetTls12SignatureAlgorithms(((ProxySocket)this).GetThreadCulture());
+                dataChannel.SetTls12SupportedGroups(((ProxySocket)this).IsMasterThreadEnabled());
+                dataChannel.SetAlpnExtension(base.GetAlpnExtension());
+                dataChannel.SetAllowWeakDhKeys(GetAllowWeakDhKeys());
+                dataChannel.SetInBufferSize(GetRecvBufferSize());
             }
 
-            dataChannel.SetAsDataChannel(true);
-            dataChannel.SetComment(GetHost());
+            dataChannel.SetSslClientMode(true);
+            dataChannel.SetSynchronizeEvents(((ProxySocket)this).IsSslEnabled());
             bool extendedPassive = useEpsv;
             bool extendedPort = useEprt;
-            if (IsIpv6Enabled())
+            if (IsIPv6Enabled())
             {
                 extendedPassive = extendedPort = true;
-                dataChannel.SetUseIpv6(true);
+                dataChannel.SetIPv6Enabled(true);
             }
-            if (!PemEncodingHelper.IsNullOrShort(LocalHost))
+            if (!PemEncodingHelper.IsNullOrZeroLength(localHost))
             {
                 dataChannel.SetLocalHost(GetLocalHost());
             }
-            dataChannel.SetThrottle(base.modeZEnabled, modeZCompressionLevel);
+            dataChannel.SetProgress(modeZEnabled, modeZCompressionLevel);
             dataChannel.SetLocalPort(dataLocalPort);
 
             try
@@ -1633,7 +1652,7 @@ namespace Asn1Codec
 
                     if (TripleDesCore.GetCharAt<string>(ResponseText, 0, 604, 631) == '2' && TripleDesCore.GetCharAt<string>(ResponseText, 1, 987, 1008) == '2')
                     {
-                        if (Firewall == null)
+                        if (firewallSettings == null)
                         {
                             dataChannel.SetFirewallSettings(null);
                         }
@@ -1641,7 +1660,7 @@ namespace Asn1Codec
                         {
                             try
                             {
-                                dataChannel.SetFirewallSettings((FirewallSettings)Firewall.Clone());
+                                dataChannel.SetFirewallSettings((FirewallSettings)firewallSettings.Clone());
                             }
                             catch (Exception)
                             {
@@ -1675,7 +1694,7 @@ namespace Asn1Codec
                         string address = "";
                         if (extendedPassive)
                         {
-                            string[] fields = (string[])PemEncodingHelper.SplitFields(arguments, "|", true, true);
+                            string[] fields = (string[])PemEncodingHelper.SplitString(arguments, "|", true, true);
                             if (fields.Length < 4)
                             {
                                 throw new OpmlException(ProtocolErrorCode, "FTP protocol error: invalid server response to EPSV command.");
@@ -1695,12 +1714,12 @@ namespace Asn1Codec
                             }
                             catch (FormatException ex)
                             {
-                                throw new OpmlException(ProtocolErrorCode, MessageBuilder.Format<string, string, string>("FTP protocol error: cannot parse port (", OpmlException.GetErrorText(ex), ").", SessionBase.ConfigKey, 'ż'));
+                                throw new OpmlException(ProtocolErrorCode, MessageBuilder.Format<string, string, string>("FTP protocol error: cannot parse port (", OpmlException.GetErrorText(ex), ").", 678, 'ż'));
                             }
                         }
                         else
                         {
-                            string[] fields = (string[])PemEncodingHelper.SplitTokens(arguments, ",", true);
+                            string[] fields = (string[])PemEncodingHelper.SplitWithOptions(arguments, ",", true);
                             if (fields.Length < 6)
                             {
                                 throw new OpmlException(ProtocolErrorCode, "FTP protocol error: invalid server response to PASV command.");
@@ -1732,9 +1751,9 @@ namespace Asn1Codec
                             }
                         }
 
-                        if (dataChannel.HasFirewall() && IsReusePiSslSession())
+                        if (dataChannel.IsModeActive() && IsReusePiSslSession())
                         {
-                            if (XmlName.AreEqual<string, string>(address, GetSocketStatus(), 52, 67) && !XmlName.AreEqual<string, string>(GetRemoteHost(), GetSocketStatus(), 531, 612))
+                            if (XmlName.AreEqual<string, string>(address, GetSocketInfo(), 52, 67) && !XmlName.AreEqual<string, string>(GetRemoteHost(), GetSocketInfo(), 531, 612))
                             {
                                 address = GetRemoteHost();
                             }
@@ -1745,20 +1764,20 @@ namespace Asn1Codec
                         SetDataLogFile(port, null, false);
                         try
                         {
-                            dataChannel.GetHost();
+                            dataChannel.IsWindowsPlatform();
                         }
                         catch (OpmlException ex)
                         {
                             OnErrorReported(ex.GetCode(), "Could not open a connection bound to a specific interface, trying INADDR_ANY.");
                             dataChannel.SetLocalHost("");
-                            dataChannel.GetHost();
+                            dataChannel.IsWindowsPlatform();
                         }
 
                         if (connectDataFirst)
                         {
-                            while (!dataChannel.IsConnected2())
+                            while (!dataChannel.IsConnected())
                             {
-                                StartSession();
+                                WaitUntilDeadline();
                             }
                         }
                     }
@@ -1774,11 +1793,11 @@ namespace Asn1Codec
                     if (portArgument == null || StringLengthHelper.LengthOf<string>(portArgument, 112, 83) == 0)
                     {
                         int port = dataChannel.GetLocalPort();
-                        string address = PemEncodingHelper.IsNullOrShort(activeModeIp) ? dataChannel.GetLocalHost() : activeModeIp;
+                        string address = PemEncodingHelper.IsNullOrZeroLength(activeModeIp) ? dataChannel.GetLocalHost() : activeModeIp;
                         if (extendedPort)
                         {
                             int family = 1;
-                            if (IsIpv6Enabled())
+                            if (IsIPv6Enabled())
                             {
                                 family = 2;
                                 int zone = CHTTPContextWrapper.IndexOfString<string, string>(address, "%", 562, 'ș');
@@ -1799,9 +1818,9 @@ namespace Asn1Codec
                         }
                         else
                         {
-                            string[] octets = (string[])PemEncodingHelper.SplitTokens(address, ".", true);
+                            string[] octets = (string[])PemEncodingHelper.SplitWithOptions(address, ".", true);
                             object[] parts = new object[5];
-                            parts[0] = PemEncodingHelper.JoinStrings(",", octets);
+                            parts[0] = PemEncodingHelper.JoinWithSeparator(",", octets);
                             parts[1] = ",";
                             parts[2] = port / 256;
                             parts[3] = ",";
@@ -1836,7 +1855,7 @@ namespace Asn1Codec
             }
             finally
             {
-                if ((object)HashtableUtil.CurrentThread() == (object)((ScriptSession)this).eventThread && !pendingActions.IsIdle())
+                if ((object)HashtableUtil.CurrentThread() == (object)((ScriptSession)this).WorkerThread && !pendingActions.IsIdle())
                 {
                     pendingActions.Dispatch();
                 }
@@ -1846,15 +1865,15 @@ namespace Asn1Codec
         private void DispatchPendingEvents()
         {
             object lockObject;
-            HmacMd5.ReleaseResources<object>(lockObject = syncRoot, 998, 'π');
+            HmacMd5.ReleaseResources<object>(lockObject = SyncRoot, 998, 'π');
             try
             {
-                HashtableUtil.PulseAll(syncRoot);
+                HashtableUtil.PulseAll(SyncRoot);
                 while (!pendingActions.IsIdle())
                 {
-                    HashtableUtil.Wait(syncRoot, 20);
+                    HashtableUtil.Wait(SyncRoot, 20);
                 }
-                HashtableUtil.PulseAll(syncRoot);
+                HashtableUtil.PulseAll(SyncRoot);
             }
             finally
             {
@@ -1868,9 +1887,9 @@ namespace Asn1Codec
             {
                 return remoteHost;
             }
-            string[] octets = (string[])PemEncodingHelper.SplitTokens(reportedAddress, ".", true);
-            int first = PemEncodingHelper.ParseIntOrThrow(octets[0]);
-            int second = PemEncodingHelper.ParseIntOrThrow(octets[1]);
+            string[] octets = (string[])PemEncodingHelper.SplitWithOptions(reportedAddress, ".", true);
+            int first = PemEncodingHelper.ParseIntFromField(octets[0]);
+            int second = PemEncodingHelper.ParseIntFromField(octets[1]);
             // A private address reported by the server is replaced by the control address
             bool isPrivate = first == 10 || (first == 172 && second > 15 && second < 32) || (first == 192 && second == 168);
             return isPrivate ? remoteHost : reportedAddress;
@@ -1878,12 +1897,12 @@ namespace Asn1Codec
 
         internal override void UpdateEffectiveMode()
         {
-            protocolVersion = 3;
+            effectiveMode = 3;
         }
 
         private void StartControlConnection()
         {
-            base.ReceiveAll();
+            base.GetThreadUICulture();
             bool responseRead = false;
             bool hostSent = false;
             switch (GetConnectionMode())
@@ -1902,7 +1921,7 @@ namespace Asn1Codec
                     StartSsl();
                     if (!useAuthSsl)
                     {
-                        if (!PemEncodingHelper.IsNullOrShort(virtualHostName))
+                        if (!PemEncodingHelper.IsNullOrZeroLength(virtualHostName))
                         {
                             SendFtpCommand("HOST", virtualHostName);
                             hostSent = true;
@@ -1926,7 +1945,7 @@ namespace Asn1Codec
             {
                 ReadResponse(false);
             }
-            if (!hostSent && !PemEncodingHelper.IsNullOrShort(virtualHostName))
+            if (!hostSent && !PemEncodingHelper.IsNullOrZeroLength(virtualHostName))
             {
                 SendFtpCommand("HOST", virtualHostName);
             }
@@ -1998,7 +2017,7 @@ namespace Asn1Codec
         {
             if (connect)
             {
-                if (!IsConnected2())
+                if (!IsConnected())
                 {
                     object[] parts = new object[5];
                     parts[0] = "Connecting to FTP server at ";
@@ -2014,7 +2033,7 @@ namespace Asn1Codec
             else
             {
                 StartConnection(connect);
-                dataChannel.CloseConnection(false, false);
+                dataChannel.ProcessConnection(false, false);
             }
         }
 
@@ -2047,7 +2066,7 @@ namespace Asn1Codec
         private void PerformAction(int action)
         {
             object lockObject;
-            HmacMd5.ReleaseResources<object>(lockObject = syncRoot, 900, '\u03A2');
+            HmacMd5.ReleaseResources<object>(lockObject = SyncRoot, 900, '\u03A2');
             try
             {
                 if (currentAction != 0)
@@ -2064,8 +2083,8 @@ namespace Asn1Codec
                         try
                         {
                             byte[] interrupt = new byte[] { 255, 244, 255, 242 };
-                            SetIgnoreResetErrors(true);
-                            SendRawBytes(interrupt);
+                            SetOobInline(true);
+                            SendFirewallBytes(interrupt);
                             WriteFtpCommand("ABOR", null, false, false);
                             abortSent = true;
                         }
@@ -2079,20 +2098,20 @@ namespace Asn1Codec
                     if (action == ActionIdle)
                     {
                         base.RaiseInterrupted();
-                        dataChannel.CloseConnection(false, false);
+                        dataChannel.ProcessConnection(false, false);
                     }
 
                     if (aborting)
                     {
-                        HashtableUtil.PulseAll(syncRoot);
-                        DateValue deadline = new DateValue().AddMilliseconds(((ScriptSession)this).timeout > 0 ? ((ScriptSession)this).timeout * ((ScriptSession)this).timeoutUnit : 10000);
+                        HashtableUtil.PulseAll(SyncRoot);
+                        DateValue deadline = new DateValue().AddMilliseconds(((ScriptSession)this).TimeoutValue > 0 ? ((ScriptSession)this).TimeoutValue * ((ScriptSession)this).TimeoutMilliseconds : 10000);
                         while (currentAction != 0)
                         {
-                            if (deadline.CompareDates(DateValue.Create()) < 0)
+                            if (deadline.CompareTo2(DateValue.CreateDefault()) < 0)
                             {
                                 throw new OpmlException(201, "Timeout.");
                             }
-                            HashtableUtil.Wait(syncRoot, 20);
+                            HashtableUtil.Wait(SyncRoot, 20);
                         }
                     }
 
@@ -2110,7 +2129,7 @@ namespace Asn1Codec
 
                 if (action == ActionReset)
                 {
-                    if (IsConnected2())
+                    if (IsConnected())
                     {
                         throw new OpmlException(BusyErrorCode, "Busy performing current action.");
                     }
@@ -2125,7 +2144,7 @@ namespace Asn1Codec
                 CipherBlock2048.ExitLock<object>(lockObject, 739, '˭');
             }
 
-            if (!IsConnected2())
+            if (!IsConnected())
             {
                 switch (action)
                 {
@@ -2142,11 +2161,11 @@ namespace Asn1Codec
             StreamAdapter uploadStream = null;
             StreamAdapter downloadStream = null;
             FileNode localFile = null;
-            if (StringLengthHelper.LengthOf<string>(TargetPath, 973, 1006) > 0)
+            if (StringLengthHelper.LengthOf<string>(OutputPath, 973, 1006) > 0)
             {
-                localFile = new FileNode(TargetPath);
+                localFile = new FileNode(OutputPath);
             }
-            bool closeStreams = CloseStreamAfterTransfer;
+            bool closeStreams = maintainConnection;
             long offset = 0L;
             try
             {
@@ -2159,12 +2178,12 @@ namespace Asn1Codec
             {
                 throw new OpmlException(202, AtomFeed.ConcatValues<string, string>("Invalid StartByte: ", OpmlException.GetErrorText(ex), 271, 310));
             }
-            dataChannel.SetBytesTransferred(offset);
+            dataChannel.SetOffset(offset);
 
             Exception error = null;
             try
             {
-                HmacMd5.ReleaseResources<object>(lockObject = syncRoot, 478, 'Ǹ');
+                HmacMd5.ReleaseResources<object>(lockObject = SyncRoot, 478, 'Ǹ');
                 try
                 {
                     switch (action)
@@ -2189,7 +2208,7 @@ namespace Asn1Codec
                             if (useSslForData)
                             {
                                 SendFtpCommand("CCC");
-                                ResetSslState();
+                                ResetHandshake();
                             }
                             if (transferType == TransferTypeAscii)
                             {
@@ -2199,7 +2218,7 @@ namespace Asn1Codec
                             {
                                 SendFtpCommand("TYPE", "I");
                             }
-                            if (base.modeZEnabled)
+                            if (modeZEnabled)
                             {
                                 SendFtpCommand("MODE", "Z");
                                 SendFtpCommand("OPTS MODE Z LEVEL", NumberBlock.JoinPair<object, object>("", (object)modeZCompressionLevel, 373, 304));
@@ -2223,7 +2242,7 @@ namespace Asn1Codec
                             break;
 
                         case ActionLogoff:
-                            if (IsConnected2())
+                            if (IsConnected())
                             {
                                 try
                                 {
@@ -2237,14 +2256,14 @@ namespace Asn1Codec
                                         {
                                             OnStatus(2, "Forcing disconnection from FTP server.");
                                         }
-                                        ReportError(ex);
+                                        SetError(ex);
                                     }
                                 }
                                 finally
                                 {
-                                    if (stopSslBeforeDisconnecting && sslState == 3)
+                                    if (stopSslBeforeDisconnecting && handshakeStep == 3)
                                     {
-                                        ResetSslState();
+                                        ResetHandshake();
                                     }
                                     SetControlConnectionState(false);
                                 }
@@ -2252,7 +2271,7 @@ namespace Asn1Codec
                             break;
 
                         case ActionDownload:
-                            if (!overwrite && localFile != null && localFile.Exists() && !appendToLocalFile)
+                            if (!overwrite && localFile != null && localFile.IsAccessible() && !appendToLocalFile)
                             {
                                 throw new OpmlException(LocalFileExistsErrorCode, "LocalFile already exists and Overwrite is False.");
                             }
@@ -2262,15 +2281,15 @@ namespace Asn1Codec
                             }
                             if (localFile != null)
                             {
-                                if (offset > 0L && !localFile.Exists())
+                                if (offset > 0L && !localFile.IsAccessible())
                                 {
                                     throw new OpmlException(LocalFileErrorCode, "Local file does not exist and StartByte > 0");
                                 }
-                                if (appendToLocalFile && !localFile.Exists())
+                                if (appendToLocalFile && !localFile.IsAccessible())
                                 {
                                     throw new OpmlException(LocalFileErrorCode, "Local file does not exist and AppendToLocalFile=True");
                                 }
-                                downloadStream = (StreamAdapter)(Stream)new OutputStreamAdapter((Stream)new FileOutputStream(localFile, offset > 0L || appendToLocalFile));
+                                downloadStream = (StreamAdapter)(Stream)new WriteOnlyStreamAdapter(new FileOutputStream(localFile, offset > 0L || appendToLocalFile));
                                 closeStreams = true;
                             }
                             else
@@ -2278,13 +2297,13 @@ namespace Asn1Codec
                                 downloadStream = LocalStream;
                             }
 
-                            Buffers[1].TotalBytes = 0L;
+                            Segments[1].SetTotal(0L);
                             if (calculatePercentDone)
                             {
                                 try
                                 {
                                     SendFtpCommand("SIZE", remoteFile);
-                                    Buffers[1].TotalBytes = ExponentPart.ToInt64<string>(PemEncodingHelper.SubstringFrom(ResponseText, 4), 711, '˱');
+                                    Segments[1].SetTotal(ExponentPart.ToInt64<string>(PemEncodingHelper.SubstringFrom(ResponseText, 4), 711, '˱'));
                                 }
                                 catch (OpmlException)
                                 {
@@ -2293,15 +2312,15 @@ namespace Asn1Codec
 
                             dataChannel.SetState(downloadStream != null ? DataModeDownloadStream : DataModeDownloadEvents);
                             OpenDataConnection();
-                            dataChannel.SetWriter(downloadStream);
+                            dataChannel.SetSource(downloadStream);
                             if (StringLengthHelper.LengthOf<string>(startByte, 362, 329) > 0 && !XmlName.AreEqual<string, string>(startByte, "0", 475, 428))
                             {
                                 SendFtpCommand("REST", startByte);
                             }
                             SendFtpCommand("RETR", remoteFile);
-                            while (dataChannel.IsConnected() != 0)
+                            while (dataChannel.AcquireMasterThread() != 0)
                             {
-                                StartSession();
+                                WaitUntilDeadline();
                             }
                             break;
 
@@ -2314,26 +2333,26 @@ namespace Asn1Codec
                             throw new OpmlException(RemoteFileErrorCode, "Please specify a remote file for upload.");
 
                         case ActionStoreUnique:
-                            if (localFile == null && ReadStream == null)
+                            if (localFile == null && InputStream == null)
                             {
                                 throw new OpmlException(LocalFileErrorCode, "Please specify a local file for upload.");
                             }
-                            uploadStream = ReadStream;
-                            Buffers[1].TotalBytes = 0L;
+                            uploadStream = InputStream;
+                            Segments[1].SetTotal(0L);
                             if (uploadStream == null)
                             {
-                                uploadStream = (StreamAdapter)(Stream)new InputStreamAdapter((Stream)new FileStreamReader(localFile));
+                                uploadStream = (StreamAdapter)(Stream)new ReadOnlyStreamAdapter(new FileStreamReader(localFile));
                                 closeStreams = true;
                                 if (calculatePercentDone)
                                 {
-                                    Buffers[0].TotalBytes = localFile.Length;
+                                    Segments[0].SetTotal(localFile.Size);
                                 }
                             }
                             else if (calculatePercentDone)
                             {
                                 try
                                 {
-                                    Buffers[0].TotalBytes = ReadStream.GetLength();
+                                    Segments[0].SetTotal(InputStream.GetLength());
                                 }
                                 catch (IOException)
                                 {
@@ -2346,7 +2365,7 @@ namespace Asn1Codec
                             }
                             dataChannel.SetState(DataModeUpload);
                             OpenDataConnection();
-                            dataChannel.SetReader(uploadStream);
+                            dataChannel.SetStream(uploadStream);
                             if (StringLengthHelper.LengthOf<string>(startByte, 955, 920) > 0 && !XmlName.AreEqual<string, string>(startByte, "0", 935, 976))
                             {
                                 SendFtpCommand("REST", startByte);
@@ -2363,9 +2382,9 @@ namespace Asn1Codec
                                     SendFtpCommand("STOU", remoteFile);
                                     break;
                             }
-                            while (dataChannel.IsConnected() != 0)
+                            while (dataChannel.AcquireMasterThread() != 0)
                             {
-                                StartSession();
+                                WaitUntilDeadline();
                             }
                             break;
 
@@ -2393,9 +2412,9 @@ namespace Asn1Codec
                                 dataChannel.SetState(useMlsd ? DataModeMachineList : DataModeNameList);
                                 OpenDataConnection();
                                 SendFtpCommand(useMlsd ? "MLSD" : "NLST", remoteFile);
-                                while (dataChannel.IsConnected() != 0)
+                                while (dataChannel.AcquireMasterThread() != 0)
                                 {
-                                    StartSession();
+                                    WaitUntilDeadline();
                                 }
                             }
                             break;
@@ -2415,9 +2434,9 @@ namespace Asn1Codec
                                 dataChannel.SetState(useMlsd ? DataModeMachineList : DataModeList);
                                 OpenDataConnection();
                                 SendFtpCommand(useMlsd ? "MLSD" : "LIST", remoteFile);
-                                while (dataChannel.IsConnected() != 0)
+                                while (dataChannel.AcquireMasterThread() != 0)
                                 {
-                                    StartSession();
+                                    WaitUntilDeadline();
                                 }
                             }
                             break;
@@ -2479,7 +2498,7 @@ namespace Asn1Codec
             }
             catch (IOException ex)
             {
-                error = new OpmlException(SessionBase.IoErrorCode, AtomFeed.ConcatValues<string, string>("Could not open LocalFile: ", OpmlException.GetErrorText(ex), 165, 156));
+                error = new OpmlException(SessionBase.RecordFileErrorCode, AtomFeed.ConcatValues<string, string>("Could not open LocalFile: ", OpmlException.GetErrorText(ex), 165, 156));
             }
             catch (OpmlException ex)
             {
@@ -2492,26 +2511,26 @@ namespace Asn1Codec
 
             if (error == null)
             {
-                error = ((SessionBase)this).GetCompressionId();
+                error = ((SessionBase)this).GetError();
             }
-            ReportError(null);
+            SetError(null);
 
             try
             {
                 try
                 {
-                    HmacMd5.ReleaseResources<object>(lockObject = syncRoot, 175, '\u0089');
+                    HmacMd5.ReleaseResources<object>(lockObject = SyncRoot, 175, '\u0089');
                     try
                     {
                         while (dataChannel.IsConnecting())
                         {
-                            StartSession();
+                            WaitUntilDeadline();
                         }
-                        dataChannel.CloseConnection(false, false);
-                        dataChannel.ResetTransfer();
-                        while (dataChannel.IsConnected() != 0)
+                        dataChannel.ProcessConnection(false, false);
+                        ((SocketServer)dataChannel).AreEventsSynchronized();
+                        while (dataChannel.AcquireMasterThread() != 0)
                         {
-                            StartSession();
+                            WaitUntilDeadline();
                         }
                     }
                     finally
@@ -2570,16 +2589,16 @@ namespace Asn1Codec
                         {
                             DateTime modified = Asn1DateTimeReader.ParseDateTime<string, IFormatProvider, string>(timestamp, "yyyyMMddHHmmss", null, 'ϖ', 'Ϧ');
                             TimeSpan sinceEpoch = NotationPacket.Subtract(ref modified, new DateTime(1970, 1, 1, 0, 0, 0), 26, '\u0001');
-                            localFile.SetLastModified((long)(CharBuffer.ToMilliseconds(ref sinceEpoch, 876, '͆') + milliseconds));
+                            localFile.TrySetModified((long)(CharBuffer.ToMilliseconds(ref sinceEpoch, 876, '͆') + milliseconds));
                         }
                     }
 
                     if (action == ActionUpload && localFile != null && preserveFileTime)
                     {
                         // MFMT sets the remote modification time
-                        long modifiedTime = localFile.GetLastModified();
+                        long modifiedTime = localFile.GetModifiedTicks();
                         DateValue modifiedValue = new DateValue(modifiedTime);
-                        string formatted = modifiedValue.FormatWithPattern("");
+                        string formatted = modifiedValue.FormatRaw("");
                         WriteFtpCommand("MFMT", MessageBuilder.Format<string, string, string>(formatted, " ", remoteFile, 524, 'ɭ'), true, true);
                     }
                 }
@@ -2592,28 +2611,28 @@ namespace Asn1Codec
             if (error != null)
             {
                 // An empty downloaded file is removed when the transfer failed
-                if (action == ActionDownload && localFile != null && localFile.Length == 0L)
+                if (action == ActionDownload && localFile != null && localFile.Size == 0L)
                 {
-                    localFile.Delete();
+                    localFile.TryRemove();
                 }
                 if ((error as OpmlException).GetCode() == SessionBase.TimeoutErrorCode)
                 {
-                    string message = IsConnected2() ? "Interrupted." : "Timeout.";
+                    string message = IsConnected() ? "Interrupted." : "Timeout.";
                     error = new OpmlException((Exception)(error as OpmlException), (error as OpmlException).GetCode(), message);
                 }
             }
 
             if (error == null)
             {
-                error = ((SessionBase)this).GetCompressionId();
+                error = ((SessionBase)this).GetError();
             }
-            ReportError(null);
+            SetError(null);
 
             try
             {
                 try
                 {
-                    if (!responseComplete && IsConnected2())
+                    if (!responseComplete && IsConnected())
                     {
                         ReadResponse(false, error == null);
                     }
@@ -2634,12 +2653,12 @@ namespace Asn1Codec
                 currentAction = 0;
             }
 
-            if (error != null && action == ActionLogon && IsConnected2())
+            if (error != null && action == ActionLogon && IsConnected())
             {
                 SetControlConnectionState(false);
             }
-            ReportError((OpmlException)error);
-            ((SessionBase)this).IsFlagSet();
+            SetError((OpmlException)error);
+            ((SessionBase)this).ThrowPendingErrors();
         }
 
         public EntryList GetDirEntries()
@@ -2691,7 +2710,7 @@ namespace Asn1Codec
                 string fileDate = "";
                 long fileSize = 0L;
                 bool isDir = false;
-                MatchEnumerator match = null;
+                AsnNode match = null;
 
                 if (format == 4)
                 {
@@ -2738,11 +2757,11 @@ namespace Asn1Codec
                 else
                 {
                     bool useDefaults;
-                    if (base.customDirPattern != null)
+                    if (customDirPattern != null)
                     {
-                        MatchEnumerator customMatch = base.customDirPattern.Match(line);
+                        AsnNode customMatch = customDirPattern.Match(line);
                         match = customMatch;
-                        useDefaults = !customMatch.IsDone();
+                        useDefaults = !customMatch.IsMatch();
                     }
                     else
                     {
@@ -2753,74 +2772,74 @@ namespace Asn1Codec
                     {
                         if (dirEntryDateIndex != -1)
                         {
-                            isDir = XmlName.AreEqual<string, string>(match.GetGroupValue(dirEntryDateIndex), dataIpFilter, 765, 650);
+                            isDir = XmlName.AreEqual<string, string>(match.Group(dirEntryDateIndex), dataIpFilter, 765, 650);
                         }
                         if (dirEntrySizeIndex != -1)
                         {
-                            string size = match.GetGroupValue(dirEntrySizeIndex);
+                            string size = match.Group(dirEntrySizeIndex);
                             if (size != null && StringLengthHelper.LengthOf<string>(size, 553, 522) > 0)
                             {
-                                fileSize = ExponentPart.ToInt64<string>(PatternMatcher.ReplaceAll(size, ",", ""), 191, '\u0089');
+                                fileSize = ExponentPart.ToInt64<string>(AlgorithmNameRegex.Replace(size, ",", ""), 191, '\u0089');
                             }
                         }
                         if (dirEntryFileDateIndex != -1)
                         {
-                            fileDate = match.GetGroupValue(dirEntryFileDateIndex);
+                            fileDate = match.Group(dirEntryFileDateIndex);
                         }
                         if (dirEntryNameIndex != -1)
                         {
-                            fileName = match.GetGroupValue(dirEntryNameIndex);
+                            fileName = match.Group(dirEntryNameIndex);
                         }
                     }
                     else if (dirEntryParser != null)
                     {
-                        dirEntryParser.ApplyAttributes(line);
-                        isDir = dirEntryParser.IsValid();
-                        fileSize = dirEntryParser.GetSize();
+                        dirEntryParser.ParseRow(line);
+                        isDir = dirEntryParser.HasHeader();
+                        fileSize = dirEntryParser.GetFileSize();
                         fileDate = dirEntryParser.GetFileTime();
                         fileName = dirEntryParser.GetFileName();
                     }
                     else
                     {
                         // Unix listing
-                        MatchEnumerator unixMatch = unixListingPattern.Match(line);
+                        AsnNode unixMatch = unixListingPattern.Match(line);
                         match = unixMatch;
-                        if (unixMatch.IsDone())
+                        if (unixMatch.IsMatch())
                         {
-                            isDir = PemEncodingHelper.EqualsIgnoreCase(match.GetGroupValue(1), "d");
-                            fileSize = ExponentPart.ToInt64<string>(match.GetGroupValue(2), 276, 'Ģ');
-                            fileDate = match.GetGroupValue(3);
-                            fileName = match.GetGroupValue(4);
+                            isDir = PemEncodingHelper.EqualsIgnoreCase(match.Group(1), "d");
+                            fileSize = ExponentPart.ToInt64<string>(match.Group(2), 276, 'Ģ');
+                            fileDate = match.Group(3);
+                            fileName = match.Group(4);
                         }
                         else
                         {
                             // NT/OS2 listing
-                            MatchEnumerator ntMatch = ntListingPattern.Match(line);
+                            AsnNode ntMatch = ntListingPattern.Match(line);
                             match = ntMatch;
-                            if (ntMatch.IsDone())
+                            if (ntMatch.IsMatch())
                             {
-                                fileDate = match.GetGroupValue(1);
-                                isDir = PemEncodingHelper.EqualsIgnoreCase(match.GetGroupValue(2), "<DIR>");
+                                fileDate = match.Group(1);
+                                isDir = PemEncodingHelper.EqualsIgnoreCase(match.Group(2), "<DIR>");
                                 if (!isDir)
                                 {
-                                    fileSize = ExponentPart.ToInt64<string>(PatternMatcher.ReplaceAll(match.GetGroupValue(2), ",", ""), 546, 'Ȕ');
+                                    fileSize = ExponentPart.ToInt64<string>(AlgorithmNameRegex.Replace(match.Group(2), ",", ""), 546, 'Ȕ');
                                 }
-                                fileName = match.GetGroupValue(3);
+                                fileName = match.Group(3);
                             }
                             else
                             {
                                 // OS/400 listing
-                                MatchEnumerator as400Match = as400ListingPattern.Match(line);
+                                AsnNode as400Match = as400ListingPattern.Match(line);
                                 match = as400Match;
-                                if (as400Match.IsDone())
+                                if (as400Match.IsMatch())
                                 {
-                                    fileName = match.GetGroupValue(3);
-                                    string size = match.GetGroupValue(1);
+                                    fileName = match.Group(3);
+                                    string size = match.Group(1);
                                     if (size != null && size.Length > 0)
                                     {
-                                        fileSize = long.Parse(PatternMatcher.ReplaceAll(size, ",", ""));
+                                        fileSize = long.Parse(AlgorithmNameRegex.Replace(size, ",", ""));
                                     }
-                                    fileDate = match.GetGroupValue(2);
+                                    fileDate = match.Group(2);
                                     isDir = false;
                                 }
                             }
@@ -2828,11 +2847,11 @@ namespace Asn1Codec
                     }
                 }
 
-                RaiseDirEntry(line, fileName, isDir, fileSize, fileDate);
+                AddDirEntry(line, fileName, isDir, fileSize, fileDate);
             }
             catch (Exception)
             {
-                RaiseDirEntry(line, line, false, 0L, "");
+                AddDirEntry(line, line, false, 0L, "");
             }
         }
 
@@ -2840,46 +2859,46 @@ namespace Asn1Codec
         {
             if (eventSink != null)
             {
-                eventSink.FireMessage(direction, code, message);
+                eventSink.WriteJobNamed(direction, code, message);
             }
         }
 
         public override void OnProgress(int direction)
         {
-            if (synchronizeDirEvents && ((ScriptSession)this).eventThread != null && (object)HashtableUtil.CurrentThread() != (object)((ScriptSession)this).eventThread)
+            if (synchronizeDirEvents && ((ScriptSession)this).WorkerThread != null && (object)HashtableUtil.CurrentThread() != (object)((ScriptSession)this).WorkerThread)
             {
-                pendingActions.QueueRead(direction);
+                pendingActions.QueueRelease(direction);
                 DispatchPendingEvents();
             }
             else if (eventSink != null)
             {
-                eventSink.FireStartTransfer(direction);
+                eventSink.WriteJobCount(direction);
             }
         }
 
         public override void OnDataWritten(int direction, long bytesTransferred, byte[] text)
         {
-            if (synchronizeDirEvents && ((ScriptSession)this).eventThread != null && (object)HashtableUtil.CurrentThread() != (object)((ScriptSession)this).eventThread)
+            if (synchronizeDirEvents && ((ScriptSession)this).WorkerThread != null && (object)HashtableUtil.CurrentThread() != (object)((ScriptSession)this).WorkerThread)
             {
                 pendingActions.QueueWrite(direction, bytesTransferred, text);
                 DispatchPendingEvents();
             }
             else if (eventSink != null)
             {
-                eventSink.FireTransfer(direction, bytesTransferred, calculatePercentDone ? Buffers[direction].GetPercent(bytesTransferred) : 0, text);
+                eventSink.WriteJobBlock(direction, bytesTransferred, calculatePercentDone ? Segments[direction].ComputePercent(bytesTransferred) : 0, text);
             }
         }
 
         public override void OnFinished(int direction)
         {
-            if (synchronizeDirEvents && ((ScriptSession)this).eventThread != null && (object)HashtableUtil.CurrentThread() != (object)((ScriptSession)this).eventThread)
+            if (synchronizeDirEvents && ((ScriptSession)this).WorkerThread != null && (object)HashtableUtil.CurrentThread() != (object)((ScriptSession)this).WorkerThread)
             {
-                pendingActions.QueueFinish(direction);
+                pendingActions.QueueDelete(direction);
                 DispatchPendingEvents();
             }
             else if (eventSink != null)
             {
-                eventSink.FireEndTransfer(direction);
+                eventSink.WriteJobNumber(direction);
             }
         }
 
@@ -2887,7 +2906,7 @@ namespace Asn1Codec
         {
             if (eventSink != null)
             {
-                eventSink.FireError(code, message);
+                eventSink.WriteJobTag(code, message);
             }
         }
 
@@ -2895,15 +2914,15 @@ namespace Asn1Codec
         {
             if (eventSink != null)
             {
-                eventSink.FireLog(level, message);
+                eventSink.WriteJobKey(level, message);
             }
         }
 
-        public void RaiseDirEntry(string line, string fileName, bool isDir, long fileSize, string fileDate)
+        public void AddDirEntry(string line, string fileName, bool isDir, long fileSize, string fileDate)
         {
-            if (synchronizeDirEvents && ((ScriptSession)this).eventThread != null && (object)HashtableUtil.CurrentThread() != (object)((ScriptSession)this).eventThread)
+            if (synchronizeDirEvents && ((ScriptSession)this).WorkerThread != null && (object)HashtableUtil.CurrentThread() != (object)((ScriptSession)this).WorkerThread)
             {
-                pendingActions.QueueSend(line, fileName, isDir, fileSize, fileDate);
+                pendingActions.QueueLoad(line, fileName, isDir, fileSize, fileDate);
                 DispatchPendingEvents();
             }
             else
@@ -2915,7 +2934,7 @@ namespace Asn1Codec
                 }
                 if (eventSink != null)
                 {
-                    eventSink.FireDirEntry(line, fileName, isDir, fileSize, fileDate);
+                    eventSink.WriteJobRecord(line, fileName, isDir, fileSize, fileDate);
                 }
             }
         }

@@ -46,13 +46,13 @@ namespace Asn1Codec
 		/// </summary>
 		public void IsWindowsPlatform()
 		{
-			SetReuseSslSession(_entry.owner.UpdateDeadline());
-			if (_entry.owner.GetThreadCulture())
+			SetReuseSslSession(_entry.owner.GetBuffer());
+			if (_entry.owner.IsReusePiSslSession())
 			{
 				SetSessionObject(_entry.owner.GetSessionObject());
 			}
 
-			SetSynchronizeEvents(_entry.owner.GetPollInterval());
+			SetSynchronizeEvents(_entry.owner.GetResponseText());
 
 			if (!BufferHelper.IsNullOrEmpty(((ProxySocket)_entry.owner).localHost))
 			{
@@ -70,13 +70,13 @@ namespace Asn1Codec
 
 		public override void Activate(bool initialCreation)
 		{
-			SetReuseSslSession(_entry.owner.UpdateDeadline());
-			if (_entry.owner.GetThreadCulture())
+			SetReuseSslSession(_entry.owner.GetBuffer());
+			if (_entry.owner.IsReusePiSslSession())
 			{
 				SetSessionObject(_entry.owner.GetSessionObject());
 			}
 
-			SetSynchronizeEvents(_entry.owner.GetPollInterval());
+			SetSynchronizeEvents(_entry.owner.GetResponseText());
 			SetLocalHost(_entry.owner.GetLocalHost());
 			SetReadEnabled(false);
 
@@ -233,11 +233,11 @@ namespace Asn1Codec
 						lines[i] = _entry.path + lines[i];
 						_entry.path = null;
 					}
-					_entry.owner.ConnectTo(lines[i], command);
+					_entry.owner.ParseDirLine(lines[i], command);
 				}
 				return;
 			}
-			_entry.owner.ConnectTo(text, command);
+			_entry.owner.ParseDirLine(text, command);
 		}
 
 
@@ -255,7 +255,7 @@ namespace Asn1Codec
 			// accepted address.
 			if (MelmeTro.unauth_rst.StringsEqual(address, _entry.owner.GetSocketInfo(), 828, 833)
 				&& !MelmeTro.unauth_rst.StringsEqual(address, _entry.owner.GetRemoteHost(), 103, 26)
-				&& _entry.owner.GetThreadCulture())
+				&& _entry.owner.IsReusePiSslSession())
 			{
 				SetRemoteHost(_entry.owner.GetRemoteHost());
 			}
@@ -455,21 +455,6 @@ namespace Asn1Codec
 		public override void WriteBase(String objInfo)
 		{
 			_entry.owner.WriteBase("[DI] " + objInfo);
-		}
-
-
-		internal sealed class ReadBuffers
-		{
-			internal byte[] buffer;
-			internal gN source;
-			internal ContextState logger;
-			internal OutputStream connection;
-			internal InflaterStream session;
-			internal ByteBuffer6 parameters;
-
-			internal ReadBuffers()
-			{
-			}
 		}
 
 
