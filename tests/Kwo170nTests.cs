@@ -543,5 +543,26 @@ namespace MelmeTro.Tests
         System.IO.Directory.Delete(dir, true);
       }
     }
+
+    [Fact]
+    public void ScriptOutputAsSoapCarriesTheScriptsOutputs()
+    {
+      // The soap writer reads the script's info (its outputs) from the running script's root keyword.
+      string dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "kwo-soap-" + Guid.NewGuid().ToString("N"));
+      System.IO.Directory.CreateDirectory(dir);
+      try
+      {
+        string script = System.IO.Path.Combine(dir, "hello.mirorel");
+        System.IO.File.WriteAllText(script, "<mirorel:info title=\"Hello\" desc=\"Says hello.\"><input name=\"who\"/><output name=\"greeting\"/></mirorel:info>\n<mirorel:set attr=\"greeting\" value=\"hi [who]\"/>\n<mirorel:push/>\n");
+        var r = Melmetro.Run(script, "-who", "bob", "-@format", "soap");
+        Assert.Equal(0, r.code);
+        Assert.Contains("<soap:Body><MIRORELCallResponse", r.output);
+        Assert.Contains("<Item><greeting>hi bob</greeting></Item>", r.output);
+      }
+      finally
+      {
+        System.IO.Directory.Delete(dir, true);
+      }
+    }
   }
 }

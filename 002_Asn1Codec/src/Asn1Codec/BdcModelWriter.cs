@@ -47,7 +47,7 @@ namespace Asn1Codec
                 KeywordBase keyword = (KeywordBase)c.output.V.o();
                 if (keyword != null)
                 {
-                    context.Sorter = keyword.x() as OperationInfo;
+                    context.Sorter = keyword.GetInfo();
                 }
             }
             else

@@ -239,7 +239,7 @@ namespace Asn1Codec
 				KeywordBase keyword = (KeywordBase) context.output.V.o();
 				if (keyword != null)
 				{
-					object operation = keyword.x();
+					object operation = keyword.GetInfo();
 					state.Source = operation as OperationInfo ;
 				}
 			}
