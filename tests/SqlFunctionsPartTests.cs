@@ -345,6 +345,30 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void CountIsEvaluatedByTheQueryEngineForEachGroup()
+    {
+      var connection = ScriptConnection();
+      connection.OpenConnection();
+      try
+      {
+        // The aggregates are the engine's own: they need no allowcustomfunctions, and COUNT gives
+        // one row for each group, not one for each row read.
+        var counts = Query(connection, 1, "SELECT NAME, COUNT(*) FROM sys_sqlinfo WHERE NAME LIKE 'IDENTIFIER%' GROUP BY NAME ORDER BY NAME");
+        var read = new System.Collections.Generic.List<string>();
+        while (counts.Next()) read.Add(counts.GetValue(0) + "=" + System.Convert.ToString(counts.GetValue(1), System.Globalization.CultureInfo.InvariantCulture));
+        Assert.Equal(new[] { "IDENTIFIER_PATTERN=1", "IDENTIFIER_QUOTE_CLOSE_CHAR=1", "IDENTIFIER_QUOTE_OPEN_CHAR=1" }, read.ToArray());
+        var total = Query(connection, 1, "SELECT COUNT(*) FROM sys_sqlinfo WHERE NAME LIKE 'IDENTIFIER%'");
+        Assert.True(total.Next());
+        Assert.Equal("3", System.Convert.ToString(total.GetValue(0), System.Globalization.CultureInfo.InvariantCulture));
+        Assert.False(total.Next());
+      }
+      finally
+      {
+        connection.CloseConnection();
+      }
+    }
+
+    [Fact]
     public void ExecArgumentNamingAParameterNotGivenIsRefused()
     {
       var connection = ScriptConnection();

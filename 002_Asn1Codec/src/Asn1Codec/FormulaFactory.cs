@@ -2,8 +2,9 @@ namespace Asn1Codec
 {
     /// <summary>
     /// The SQL functions a connection knows: the built-in ones (EvdeFen.Functions.DbFunctions)
-    /// and, when the connection allows custom functions, those registered on it. Names match
-    /// without regard to case; a custom function comes before a built-in one of the same name.
+    /// and those registered on it: the query engine's aggregates (evaluated by the source) always,
+    /// the others when the connection allows custom functions. Names match without regard to
+    /// case; a registered function comes before a built-in one of the same name.
     /// It is the connection's function resolver (006's twin is SqlFunctions.FunctionRegistry).
     /// </summary>
     internal class FormulaFactory : EvdeFen.Sql.IFunctionResolver
@@ -32,7 +33,7 @@ namespace Asn1Codec
             if (name == null)
                 return null;
             string key = name.ToUpperInvariant();
-            if (allowCustom && custom.ContainsKey(key))
+            if (custom.ContainsKey(key) && (allowCustom || custom.Get2(key).IsEvaluatedOnServer()))
                 return custom.Get2(key);
             TypedHashtable<string, EvdeFen.Sql.IFunction> builtIn = EvdeFen.Functions.DbFunctions.GetFunctions();
             return builtIn.ContainsKey(key) ? builtIn.Get2(key) : null;
@@ -55,11 +56,13 @@ namespace Asn1Codec
         }
 
         /// <summary>
-        /// A registered function runs in the engine; every other name is left to the server.
+        /// A registered function runs in the engine, unless it is evaluated by the source (the
+        /// query engine's aggregates); every other name is left to the server.
         /// </summary>
         public bool IsServerSideFunction(string source, string name)
         {
-            return GetRegisteredFunction(name) == null;
+            EvdeFen.Sql.IFunction registered = GetRegisteredFunction(name);
+            return registered == null || registered.IsEvaluatedOnServer();
         }
     }
 }
