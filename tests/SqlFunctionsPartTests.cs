@@ -369,6 +369,37 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void SystemTablesListTheScriptsOfTheLocation()
+    {
+      var connection = ScriptConnection();
+      string folder = connection.GetConnectionProperty("Location");
+      System.Func<string, string, string> script = (title, blocks) =>
+        "<mirorel:script xmlns:mirorel=\"http://www.melmetro.com/ns?BeldeVio/v2/\" xmlns:xs=\"http://www.w3.org/2001/XMLSchema\">\n" +
+        "<mirorel:info title=\"" + title + "\"><attr name=\"id\" xs:type=\"int\" key=\"true\"/></mirorel:info>\n" + blocks + "</mirorel:script>\n";
+      string get = "<mirorel:script method=\"GET\"><mirorel:push/></mirorel:script>\n";
+      System.IO.File.WriteAllText(System.IO.Path.Combine(folder, "people.rsd"), script("people", get + "<mirorel:script method=\"POST\"><mirorel:push/></mirorel:script>\n"));
+      System.IO.File.WriteAllText(System.IO.Path.Combine(folder, "notes.rsd"), script("notes", get));
+      connection.OpenConnection();
+      try
+      {
+        // The tables are the scripts in the Location itself (not its parent folder), named after
+        // the file; a script that only answers GET is a view.
+        var tables = Query(connection, 1, "SELECT TableName FROM sys_tables");
+        Assert.True(tables.Next());
+        Assert.Equal("people", tables.GetValue(0));
+        Assert.False(tables.Next());
+        var views = Query(connection, 1, "SELECT TableName FROM sys_views");
+        Assert.True(views.Next());
+        Assert.Equal("notes", views.GetValue(0));
+        Assert.False(views.Next());
+      }
+      finally
+      {
+        connection.CloseConnection();
+      }
+    }
+
+    [Fact]
     public void ExecArgumentNamingAParameterNotGivenIsRefused()
     {
       var connection = ScriptConnection();

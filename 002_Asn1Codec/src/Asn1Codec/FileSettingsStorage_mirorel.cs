@@ -143,7 +143,7 @@ namespace Asn1Codec
 			{
                 // A missing file gives an empty store and creates its directory, so the first save
                 // has somewhere to write.
-                Asn1Codec.StringUtil.CreateDirectory(Asn1Codec.StringUtil.Ru(filePath));
+                Asn1Codec.StringUtil.CreateDirectory(System.IO.Path.GetDirectoryName(filePath));
 				return new Asn1Codec.IniFile();
 			}
 		}

@@ -846,13 +846,13 @@ namespace Asn1Codec
                 for(int i = 0; i < fileInfos.Length; i++)
                 {
                     FileInfo file = fileInfos[i];
-                    string fileName = MelmeTro.includes.infoModal_rst.GetPathPart<string>(SqlSelectStatement.h<FileSystemInfo>(file, '\u03C6', 1005), 764, 715);
+                    string fileName = MelmeTro.includes.infoModal_rst.GetPathPart<string>(file.Name, 764, 715);
                     bool isScript = AuthenticatedAesStream.CheckSuffix<string, string>(fileName, ".mirorel", 995, 988) || AuthenticatedAesStream.CheckSuffix<string, string>(fileName, ".rsd", 76, 115);
                     if(isScript && !MelmeTro.help.odata.CalviLia_p_CacheConnection_rst.HasPrefix<string, string>(fileName, "sys_", 949, 925))
                     {
                         MelmeTro.MIRORELItem item = RowFactory.i();
                         item.SetAttr("mirorel:fullpath", SqlSelectStatement.h<FileSystemInfo>(file, '\u0230', 540));
-                        item.SetAttr("mirorel:filename", SqlSelectStatement.h<FileSystemInfo>(file, '\u00A4', 143));
+                        item.SetAttr("mirorel:filename", file.Name);
                         files.Add(item);
                     }
                 }
@@ -895,7 +895,7 @@ namespace Asn1Codec
 
         private string ToTableName(string fileName)
         {
-            return MelmeTro.unauth_rst.NormalizeName<string>(fileName, 528, 584);
+            return Path.GetFileNameWithoutExtension(fileName);
         }
 
         /// <summary>

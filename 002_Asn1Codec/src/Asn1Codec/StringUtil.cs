@@ -102,7 +102,7 @@ namespace Asn1Codec
         internal static string cH(byte[] data) { return Encoding.UTF8.GetString(data); }
 
         // Files and streams.
-        internal static string Ru(string path) { return Path.GetDirectoryName(path); }
+        internal static string Ru(string path) { return Path.GetFullPath(path); }
         internal static string Combine(string first, string second) { return Path.Combine(first, second); }
         internal static string CombinePath(string first, string second) { return Path.Combine(first, second); }
         internal static bool FileExists(string path) { return File.Exists(path); }
