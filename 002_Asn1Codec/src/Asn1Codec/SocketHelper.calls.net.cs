@@ -71,6 +71,12 @@ namespace Asn1Codec
 			table[key] = value;
 		}
 
+		/// <summary>How many entries a hash table holds.</summary>
+		internal static int h(System.Collections.Hashtable table)
+		{
+			return table.Count;
+		}
+
 		/// <summary>The keys of a hash table, one at a time.</summary>
 		internal static System.Collections.IEnumerator S(System.Collections.Hashtable table)
 		{
