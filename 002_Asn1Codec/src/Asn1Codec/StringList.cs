@@ -30,6 +30,7 @@ namespace Asn1Codec
         /// <summary>The length of the item at index.</summary>
         public int o(int index) { return this.items[index].Length; }
 
+        public void a(int index) { this.items.RemoveAt(index); }
         public void B(int index, string value) { this.items[index] = value; }
         public void Assign(int index, int value) { this.items[index] = value.ToString(CultureInfo.InvariantCulture); }
 
