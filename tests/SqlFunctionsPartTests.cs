@@ -476,5 +476,32 @@ namespace MelmeTro.Tests
         connection.CloseConnection();
       }
     }
+
+    [Fact]
+    public void TableColumnsListTheAttrsOfATablesScript()
+    {
+      var connection = ScriptConnection();
+      System.Func<string, string, string> script = (title, attrs) =>
+        "<mirorel:script xmlns:mirorel=\"http://www.melmetro.com/ns?BeldeVio/v2/\" xmlns:xs=\"http://www.w3.org/2001/XMLSchema\">\n" +
+        "<mirorel:info title=\"" + title + "\">" + attrs + "</mirorel:info>\n" +
+        "<mirorel:script method=\"GET\"><mirorel:push/></mirorel:script>\n<mirorel:script method=\"POST\"><mirorel:push/></mirorel:script>\n</mirorel:script>\n";
+      string folder = connection.GetConnectionProperty("Location");
+      System.IO.File.WriteAllText(System.IO.Path.Combine(folder, "people.rsd"), script("people",
+        "<attr name=\"id\" xs:type=\"int\" key=\"true\"/><attr name=\"name\" xs:type=\"string\"/>"));
+      System.IO.File.WriteAllText(System.IO.Path.Combine(folder, "notes.rsd"), script("notes", "<attr name=\"text\" xs:type=\"string\"/>"));
+      connection.OpenConnection();
+      try
+      {
+        // The columns are the attrs of the table's script, narrowed to the table the WHERE names.
+        var columns = Query(connection, 1, "SELECT ColumnName, IsKey FROM sys_tablecolumns WHERE TableName = 'people'");
+        var read = new System.Collections.Generic.List<string>();
+        while (columns.Next()) read.Add(columns.GetValue(0) + "=" + columns.GetValue(1));
+        Assert.Equal(new[] { "id=True", "name=False" }, read.ToArray());
+      }
+      finally
+      {
+        connection.CloseConnection();
+      }
+    }
   }
 }

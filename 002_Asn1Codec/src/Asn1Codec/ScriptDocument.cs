@@ -129,7 +129,7 @@ namespace Asn1Codec {
             object classname;
             
             classname = new FileItem(declaringType).GetDirectoryName();
-            // A type with no directory name produces no output at all.
+            // A type with no file name produces no output at all.
             if (Utilities2.IsEmpty(classname as String)) {
                 return;
             }

@@ -15,12 +15,13 @@ namespace EvdeFen.Sql
 
     public partial class SqlSelectStatement
     {
+        // The keys pick the member, as their callers and twins show: 43 the bare name, 44 the full path.
         internal static string h<T0>(object info, char key1, int key2) {
-            return ((FileSystemInfo)info).FullName;
+            return (key1 ^ key2) - 43 == 0 ? ((FileSystemInfo)info).Name : ((FileSystemInfo)info).FullName;
         }
 
         internal static string GetFullPath<T0>(object info, char key1, int key2) {
-            return ((FileSystemInfo)info).FullName;
+            return (key1 ^ key2) - 43 == 0 ? ((FileSystemInfo)info).Name : ((FileSystemInfo)info).FullName;
         }
 
         internal static string i<T0>(object certificate, char key1, int key2) {
