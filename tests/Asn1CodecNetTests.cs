@@ -1454,8 +1454,8 @@ namespace MelmeTro.Tests
       string body = request.Substring(request.IndexOf("\r\n\r\n") + 4);
       Assert.Contains("--" + boundary.Groups[1].Value, body);
       Assert.Matches("Content-Disposition: form-data; name=\"name\"\r\n(.*\r\n)*\r\nAlice\r\n", body);
-      // The file part's header line is folded before its file name, which is the path given.
-      Assert.Contains("Content-Disposition: form-data; name=\"upload\";\r\n filename=\"" + upload + "\"\r\n", body);
+      // The file part gives the file's bare name.
+      Assert.Contains("Content-Disposition: form-data; name=\"upload\"; filename=\"" + Path.GetFileName(upload) + "\"\r\n", body);
       Assert.Contains("\r\n\r\nfile body\r\n--" + boundary.Groups[1].Value + "--", body);
     }
 

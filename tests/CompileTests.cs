@@ -102,7 +102,7 @@ namespace MelmeTro.Tests
         // A second run into the same folder finds the file already there and writes nothing over it.
         r = Melmetro.Run("appCompile", "-outputdirectory", output);
         Assert.Equal(1, r.code);
-        Assert.Contains("Duplicate file detected. The file " + Path.Combine(output, "small_one_mirorel.java") + " could not be written.", r.error);
+        Assert.Contains("Duplicate file detected. The file small_one_mirorel.java could not be written.", r.error);
       }
       finally
       {
