@@ -4,7 +4,7 @@ namespace Asn1Codec
     using execmodel;
     using MelmeTro;
 
-    internal sealed partial class HexFormatter : TarEntryHeader
+    internal sealed partial class HexFormatter : TarHeader
     {
         public HexFormatter()
         {
@@ -20,7 +20,7 @@ namespace Asn1Codec
         {
         }
 
-        public HexFormatter(string name, OutputStream stream)
+        public HexFormatter(string name, StreamAdapter stream)
             : base(name, stream)
         {
         }

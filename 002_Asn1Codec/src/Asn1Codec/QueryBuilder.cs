@@ -3,7 +3,7 @@ using System.Security.Cryptography;
 
 namespace Asn1Codec
 {
-	internal sealed class QueryBuilder : TarEntryHeader
+	internal sealed class QueryBuilder : TarHeader
 	{
 
 		public QueryBuilder()
@@ -22,7 +22,7 @@ namespace Asn1Codec
 
 		}
 
-		public QueryBuilder(string message, OutputStream stream)
+		public QueryBuilder(string message, StreamAdapter stream)
 		: base(message, stream)
 		{
 
