@@ -964,7 +964,7 @@ namespace MelmeTro.Tests
       using (var echo = new System.Net.Sockets.UdpClient(new System.Net.IPEndPoint(System.Net.IPAddress.Loopback, 0)))
       {
         var listener = new DatagramListener();
-        var udp = new Asn1Codec.CTX(listener, new object());
+        var udp = new Asn1Codec.UdpRequestBase(listener, new object());
         udp.SetRemoteHost("127.0.0.1");
         udp.SetRemotePort(((System.Net.IPEndPoint)echo.Client.LocalEndPoint).Port);
         udp.SetMasterThreadEnabled(true);

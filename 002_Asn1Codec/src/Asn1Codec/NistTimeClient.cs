@@ -6,7 +6,7 @@ namespace Asn1Codec
 	/// Queries a time server over the Time protocol (port 37, "time?" request) or over NTP (port
 	/// 123) and can set the system clock from the reply.
 	/// </summary>
-	internal sealed class NistTimeClient : CTX
+	internal sealed class NistTimeClient : UdpRequestBase
 	{
 		public const int BusyErrorCode = 1000;
 

@@ -4,12 +4,12 @@ using MelmeTro;
 namespace Asn1Codec
 {
 /// <summary>
-/// Wraps a CTX socket, turns its OpmlException into AgentWrapperException and forwards socket
+/// Wraps a UdpRequestBase socket, turns its OpmlException into AgentWrapperException and forwards socket
 /// events to the owner.
 /// </summary>
 public class SecureConnection : ConnectionHandle, IDisposable
 {
-    CTX socket;
+    UdpRequestBase socket;
     FileAttachment.AttachmentState ownerState;
 
     public SecureConnection()
@@ -28,11 +28,11 @@ public class SecureConnection : ConnectionHandle, IDisposable
         ownerState.state = owner;
 
         // Defaults of port 0, empty host and TTL 0 are applied inside a catch that swallows
-        // failures; if CTX creation throws, socket stays null and later calls fail with
+        // failures; if UdpRequestBase creation throws, socket stays null and later calls fail with
         // NullReferenceException.
         try
         {
-            socket = new CTX(this, this);
+            socket = new UdpRequestBase(this, this);
             socket.SetLocalPort(0);
             socket.SetRemoteHost("");
             socket.SetRemotePort(0);

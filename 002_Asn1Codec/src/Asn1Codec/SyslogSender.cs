@@ -2,7 +2,7 @@ using System;
 
 namespace Asn1Codec
 {
-	internal sealed class SyslogSender:CTX
+	internal sealed class SyslogSender:UdpRequestBase
 	{
 		private const string SyslogPattern="<(\\d{1,3})>((?:Jan|Feb|Mar|Apr|May|Jun|Jul|Aug|Sep|Oct|Nov|Dec) ([ \\d]?\\d)( \\d{4})? \\d{2}:\\d{2}:\\d{2}(:\\d{2,3})?) ([^ ]+) (.*)";
 		private static AlgorithmNameRegex y_syslogRegex=new AlgorithmNameRegex(SyslogPattern,5

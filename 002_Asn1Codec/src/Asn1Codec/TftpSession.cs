@@ -4,7 +4,7 @@ using System.Threading;
 
 namespace Asn1Codec
 {
-    internal sealed class TftpSession : CTX
+    internal sealed class TftpSession : UdpRequestBase
     {
         public const int BaseServerPort = 8000;
         public const int ErrPacketTooLarge = 122;

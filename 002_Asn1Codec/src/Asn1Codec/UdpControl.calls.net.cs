@@ -3,13 +3,19 @@ using nsoftware.Sys.Internal.Public;
 
 namespace Asn1Codec
 {
-	/// <summary>Call proxy: closes a UDP socket's QoS handle (qwave QOSCloseHandle) and clears it.</summary>
+	/// <summary>Call proxies: a UDP socket's QoS handle and flow (qwave).</summary>
 	internal static class ConnectionOps
 	{
 		internal static void U(ref System.IntPtr qosHandle)
 		{
 			NSSystem.QOSCloseHandle(qosHandle);
 			qosHandle = System.IntPtr.Zero;
+		}
+
+		/// <summary>Call proxy: takes a UDP socket out of its QoS flow (removed) and puts one in (added).</summary>
+		internal static void M(Socket removed, Socket added, ref System.IntPtr qosHandle, short trafficType, ref int flowId, int flags)
+		{
+			NSSystem.UpdateQOS(removed, added, ref qosHandle, trafficType, ref flowId, flags);
 		}
 	}
 

@@ -1,17 +1,27 @@
 using System;
 using System.ComponentModel;
 using System.Diagnostics;
+using System.Net.Sockets;
 using System.Runtime.InteropServices;
 
 namespace nsoftware.Sys.Internal.Public
 {
 	/// <summary>
-	/// Local memory, last-error text and the performance counter.
+	/// Local memory, last-error text, the performance counter and QoS flows.
 	/// </summary>
 	public static class NSSystem
 	{
 		[DllImport("qwave.dll", EntryPoint = "QOSCloseHandle", SetLastError = true)]
 		private static extern bool QOSCloseHandleNative(IntPtr qosHandle);
+
+		[DllImport("qwave.dll", SetLastError = true)]
+		private static extern bool QOSCreateHandle(ref int version, out IntPtr qosHandle);
+
+		[DllImport("qwave.dll", SetLastError = true)]
+		private static extern bool QOSAddSocketToFlow(IntPtr qosHandle, IntPtr socket, IntPtr destination, int trafficType, int flags, ref int flowId);
+
+		[DllImport("qwave.dll", SetLastError = true)]
+		private static extern bool QOSRemoveSocketFromFlow(IntPtr qosHandle, IntPtr socket, int flowId, int flags);
 
 		/// <summary>A zero-filled block of size bytes (LocalAlloc with LPTR).</summary>
 		public static IntPtr AllocHLocal(int size)
@@ -64,6 +74,32 @@ namespace nsoftware.Sys.Internal.Public
 		public static bool QOSCloseHandle(IntPtr qosHandle)
 		{
 			return QOSCloseHandleNative(qosHandle);
+		}
+
+		/// <summary>
+		/// Takes removed out of its QoS flow (flowId, then 0) and adds added to a flow of the traffic
+		/// type, to the socket's connected peer, creating the QoS handle (version 1.0) on first use.
+		/// </summary>
+		public static void UpdateQOS(Socket removed, Socket added, ref IntPtr qosHandle, short trafficType, ref int flowId, int flags)
+		{
+			if (removed != null && qosHandle != IntPtr.Zero && flowId != 0)
+			{
+				QOSRemoveSocketFromFlow(qosHandle, removed.Handle, flowId, 0);
+				flowId = 0;
+			}
+			if (added == null)
+			{
+				return;
+			}
+			int version = 1;
+			if (qosHandle == IntPtr.Zero && !QOSCreateHandle(ref version, out qosHandle))
+			{
+				throw new Win32Exception(GetLastError());
+			}
+			if (!QOSAddSocketToFlow(qosHandle, added.Handle, IntPtr.Zero, trafficType, flags, ref flowId))
+			{
+				throw new Win32Exception(GetLastError());
+			}
 		}
 	}
 }
