@@ -981,6 +981,35 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void UdpSocketWithUseConnectionTakesDatagramsFromItsPeerOnly()
+    {
+      using (var peer = new System.Net.Sockets.UdpClient(new System.Net.IPEndPoint(System.Net.IPAddress.Loopback, 0)))
+      using (var other = new System.Net.Sockets.UdpClient(new System.Net.IPEndPoint(System.Net.IPAddress.Loopback, 0)))
+      {
+        var listener = new DatagramListener();
+        var udp = new Asn1Codec.UdpRequestBase(listener, new object());
+        udp.SetRemoteHost("127.0.0.1");
+        udp.SetRemotePort(((System.Net.IPEndPoint)peer.Client.LocalEndPoint).Port);
+        udp.QueryProperty("UseConnection=true");
+        udp.SetMasterThreadEnabled(true);
+        udp.SendBytes(Encoding.ASCII.GetBytes("ping"));
+        var from = new System.Net.IPEndPoint(System.Net.IPAddress.Any, 0);
+        peer.Client.ReceiveTimeout = 5000;
+        peer.Receive(ref from);
+        other.Send(Encoding.ASCII.GetBytes("stranger"), 8, from);
+        peer.Send(Encoding.ASCII.GetBytes("pong"), 4, from);
+        string got;
+        Assert.True(listener.Received.TryTake(out got, 5000));
+        Assert.Equal("127.0.0.1 pong", got);
+        Assert.False(listener.Received.TryTake(out got, 500));
+        // The connection can't change while the socket is active.
+        var e = Assert.Throws<Asn1Codec.OpmlException>(() => udp.QueryProperty("UseConnection=false"));
+        Assert.Equal(117, e.GetCode());
+        udp.SetMasterThreadEnabled(false);
+      }
+    }
+
+    [Fact]
     public void SyslogSenderSendsPriorityTimestampHostAndMessage()
     {
       using (var collector = new System.Net.Sockets.UdpClient(new System.Net.IPEndPoint(System.Net.IPAddress.Loopback, 0)))
