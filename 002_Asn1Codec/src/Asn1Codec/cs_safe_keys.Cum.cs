@@ -19,15 +19,15 @@ namespace Asn1Codec
 			checked
 			{
 				Int32 num = 0;
-				while (num < M.GetCount())
+				while (num < Items.GetCount())
 				{
 					// The items are checked as they are encoded, and the first wrong-typed item
 					// throws before anything reaches chew.
-					if (!(M.PeekItem(num) is SafeBag))
+					if (!(Items.PeekItem(num) is SafeBag))
 					{
 						throw new OpmlException(222, "Type validation error in SafeContents.");
 					}
-					var Yummy=((SafeBag)M.PeekItem(num));
+					var Yummy=((SafeBag)Items.PeekItem(num));
 					Yummy.WriteTo(Yumm);
 					num++;
 				}
