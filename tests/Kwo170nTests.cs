@@ -529,6 +529,11 @@ namespace MelmeTro.Tests
               return ((int)((System.Net.HttpWebResponse)e.Response).StatusCode, reader.ReadToEnd());
           }
         };
+        // The first request starts the application and its store, as in tests/WebTests.cs.
+        get("x=1");
+        for (int i = 0; i < 100 && !System.IO.File.Exists(System.IO.Path.Combine(dir, "app_data", "app_logs.db")); i++)
+          System.Threading.Thread.Sleep(100);
+        System.Threading.Thread.Sleep(1000);
         var good = get("user=ann&pw=pw");
         Assert.True(good.Item1 == 200, good.Item2);
         Assert.Contains("\"ok\":\"yes\"", good.Item2);
