@@ -501,5 +501,27 @@ namespace MelmeTro.Tests
         connection.CloseConnection();
       }
     }
+
+    [Fact]
+    public void GetProfileListsTheProfileEntriesTheOperationsUse()
+    {
+      // mirorelGetProfile reads the request's _profile item (which runs mirorelProfile) and the
+      // profile entries each operation names; none is set in a console run, so db_user is missing.
+      var r = Melmetro.Run("mirorelGetProfile", "-source", "missing", "-mask", "db_user", "-@json");
+      Assert.True(r.code == 0, r.output + r.error);
+      Assert.Contains("\"mirorel:name\":\"db_user\"", r.output);
+      Assert.Contains("\"dbQuery\"", r.output);
+      Assert.DoesNotContain("db_password", r.output);
+    }
+
+    [Fact]
+    public void FileCopiedIntoAFolderKeepsItsName()
+    {
+      Directory.CreateDirectory(Path.Combine(dir, "to"));
+      File.WriteAllText(Path.Combine(dir, "Ab.txt"), "hi");
+      var r = Melmetro.Run("fileCopy", "-source", Path.Combine(dir, "Ab.txt"), "-destination", Path.Combine(dir, "to"));
+      Assert.True(r.code == 0, r.output + r.error);
+      Assert.True(File.Exists(Path.Combine(dir, "to", "Ab.txt")));
+    }
   }
 }

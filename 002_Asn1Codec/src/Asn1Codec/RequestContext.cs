@@ -64,6 +64,7 @@ namespace Asn1Codec
 			itemTable[ServerInfoObject.AboutName] = new ServerInfoObject(this);
 			itemTable[SettingsContext.ContextName] = new SettingsContext(this);
 			itemTable[SettingsConnection.SettingsKey] = new SettingsConnection(this);
+			itemTable[ProfileObject.ProfileName] = new ProfileObject(this);
 			// The output item reads through to the input, and is the default item of both stacks.
 			outputItem.RemoveChild(inputItem);
 			PushSource(outputItem);

@@ -33,13 +33,13 @@ namespace MelmeTro.BeldeVio
             FeedElement config = (FeedElement)request.LookupItem(ProfileObject.ProfileName);
 
             _profile = new SortedList();
-            object names = config.ListOptions( "*" );
+            object names = config.FindAttrs( "*" );
             for (int i = 0; i < ((ObjectStack2)names).GetCount(); i++)
             {
                 ProfileEntry pinfo = new ProfileEntry();
                 string name = (string)((ObjectStack2)names).ReadAt(i);
                 pinfo.Name = name;
-                pinfo.Value = config.ReadValue(name);
+                pinfo.Value = config.GetAttr(name, false);
                 _profile.Add(name, pinfo);
             }
 
