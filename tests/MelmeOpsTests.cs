@@ -523,5 +523,28 @@ namespace MelmeTro.Tests
       Assert.True(r.code == 0, r.output + r.error);
       Assert.True(File.Exists(Path.Combine(dir, "to", "Ab.txt")));
     }
+
+    [Fact]
+    public void PublishWritesTheApiPageHelpConfigAndLibraries()
+    {
+      // apiserverPublish stops at the licence check; the operation behind it runs by its own name.
+      Script("api.rsc", "<mirorel:script xmlns:mirorel=\"http://www.melmetro.com/ns?BeldeVio/v2/\"><mirorel:info title=\"api\"/></mirorel:script>\n");
+      Directory.CreateDirectory(Path.Combine(dir, "src"));
+      Script(Path.Combine("src", "exportApiDocuments.mirorel"), "<mirorel:set attr=\"d.name\" value=\"index.html\"/><mirorel:set attr=\"d.data\" value=\"aGVsbG8=\"/><mirorel:push item=\"d\"/>\n");
+      Directory.CreateDirectory(Path.Combine(dir, "app_data", "publish"));
+      Script(Path.Combine("app_data", "publish", "WelviVel.dll"), "dll");
+      Script(Path.Combine("app_data", "publish", "Global.asax"), "<%@ Application %>");
+      string output = Path.Combine(dir, "out");
+      var r = Melmetro.Run("apiserverPublishImpl", "-platform", "Windows", "-pub:method", "localFolder", "-pub:path", output,
+        "-userdbtype", "MySql.Data.MySqlClient", "-userdbconn", "Server=db;Password=a&b", "-useuserdb", "true", "@appdir", dir);
+      Assert.True(r.code == 0, r.output + r.error);
+      Assert.Equal("5", Attr(r.output, "result"));
+      Assert.Contains("ctx.Execute();", File.ReadAllText(Path.Combine(output, "api.aspx")));
+      Assert.Equal("hello", File.ReadAllText(Path.Combine(output, "help", "index.html")));
+      Assert.Equal("dll", File.ReadAllText(Path.Combine(output, "bin", "WelviVel.dll")));
+      // Web.Config is XML: the connection string keeps its ampersand.
+      var config = System.Xml.Linq.XDocument.Load(Path.Combine(output, "Web.Config"));
+      Assert.Contains(config.Descendants("add"), e => (string)e.Attribute("connectionString") == "Server=db;Password=a&b");
+    }
   }
 }

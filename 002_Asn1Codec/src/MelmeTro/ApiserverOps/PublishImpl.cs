@@ -509,11 +509,8 @@ namespace MelmeTro.ApiserverOps
             sb.Append("  </system.data>\r\n");
 
             sb.Append("  <connectionStrings>\r\n");
-            // Connection strings and setting values are inserted without escaping, so a quote or
-            // ampersand in them yields malformed XML in this file; the Java generator escapes its
-            // values.
-            sb.Append("    <add name=\"AppUsers\" " + "providerName=\"" + TransCSDataProviderName("Windows", appusertype) + "\" connectionString=\"" + appuserconn + "\"/>\r\n");
-            sb.Append("    <add name=\"AppLogs\" " + "providerName=\"" + TransCSDataProviderName("Windows", applogtype) + "\" connectionString=\"" + applogconn + "\"/>\r\n");
+            sb.Append("    <add name=\"AppUsers\" " + "providerName=\"" + TransCSDataProviderName("Windows", appusertype) + "\" connectionString=\"" + MIRORELUtil.Escape(appuserconn) + "\"/>\r\n");
+            sb.Append("    <add name=\"AppLogs\" " + "providerName=\"" + TransCSDataProviderName("Windows", applogtype) + "\" connectionString=\"" + MIRORELUtil.Escape(applogconn) + "\"/>\r\n");
             sb.Append("  </connectionStrings>\r\n");
 
             sb.Append("  <appSettings>\r\n");
@@ -533,7 +530,7 @@ namespace MelmeTro.ApiserverOps
                 else
                 {
                     var attrValue = settings.GetAttr(attrKey);
-                    sb.Append("    <add key=\"" + attrKey + "\" value=\"" + attrValue + "\" />\n");
+                    sb.Append("    <add key=\"" + MIRORELUtil.Escape(attrKey) + "\" value=\"" + MIRORELUtil.Escape(attrValue) + "\" />\n");
                 }
             }
 
