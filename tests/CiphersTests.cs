@@ -159,6 +159,25 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void TheProfileItemOfAWebRequestReadsTheSitesProfileRefusesChangesAndIsListed()
+    {
+      WithSite(new[] {
+        "MelmeTro.config", "<MelmeTroGlobalProfile><theme>dark</theme></MelmeTroGlobalProfile>",
+        "read.rsd", "<mirorel:set attr=\"theme\" value=\"[_profile.theme]\"/>\n<mirorel:push/>\n",
+        "write.rsd", "<mirorel:set item=\"_profile\" attr=\"theme\" value=\"light\"/>\n<mirorel:push/>\n",
+        "list.rsd", "<mirorel:call op=\"mirorelGetProfile\"><mirorel:push/></mirorel:call>\n" }, site =>
+      {
+        // The item reads through the mirorelProfile operation, which takes the site's MelmeTro.config.
+        Assert.Equal("{\"items\":[{\"theme\":\"dark\"}]}", Body((HttpWebRequest)WebRequest.Create(site + "/read.rsd?@json")));
+        var e = Assert.Throws<WebException>(() => Body((HttpWebRequest)WebRequest.Create(site + "/write.rsd?@json")));
+        using (var reader = new StreamReader(e.Response.GetResponseStream()))
+          Assert.Contains("MelmeTro profile entries cannot be modified.", reader.ReadToEnd());
+        // mirorelGetProfile lists the item's entries.
+        Assert.Equal("{\"items\":[{\"mirorel:name\":\"theme\",\"mirorel:value\":\"dark\"}]}", Body((HttpWebRequest)WebRequest.Create(site + "/list.rsd?@json")));
+      });
+    }
+
+    [Fact]
     public void TheLogItemOfAWebRequestKeepsTheLastMessageOfEachLevel()
     {
       WithSite(new[] {

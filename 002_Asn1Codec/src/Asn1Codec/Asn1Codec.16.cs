@@ -4,7 +4,7 @@ using System.Reflection;
 using System.Security.Cryptography;
 namespace Asn1Codec
 {
-	internal abstract class EncryptModeBase : CipherTransformBase
+	internal abstract partial class EncryptModeBase : CipherTransformBase
 	{
 		protected EncryptModeBase(byte[] key, int blockSize, int feedbackSize, CipherMode mode, PaddingMode padding) : base(key, blockSize, feedbackSize, mode, padding)
 		{

@@ -7,7 +7,7 @@ using MelmeTro.Formatters;
 
 namespace Asn1Codec
 {
-    sealed class FileSystemWriter : IOutputPackage
+    sealed partial class FileSystemWriter : IOutputPackage
     {
         //field
         private string Y = null;

@@ -13,7 +13,7 @@ namespace MelmeTro
       SetUp();
       // The request's web items: its headers (what is set on it, Content-Type, ..., goes to the
       // response's headers), the request (server variables, form fields, user), the response
-      // (status, redirect, ...), the request's cookies and session, the script's log, the
+      // (status, redirect, ...), the request's cookies, session and profile, the script's log, the
       // runtime's own (the user) and the application's settings; listed in the output's Payload,
       // so the requests a script runs in take them too.
       RequestContext source = ((OperationContext)context).GetSource();
@@ -22,6 +22,7 @@ namespace MelmeTro
       AddItem(source, ResponseObject.ResponseName, new ResponseObject(source));
       AddItem(source, Ciphers.CookieHandler.CookiesName, new Ciphers.CookieHandler(source));
       AddItem(source, Ciphers.SessionProvider.SessionKey, new Ciphers.SessionProvider());
+      AddItem(source, ProfileObject.ProfileName, new ProfileObject(source));
       AddItem(source, Ciphers.LogProvider.LogKey, new Ciphers.LogProvider(source));
       AddItem(source, MirorelContext.MirorelName, new MirorelContext(source));
       AddItem(source, SettingsConnection.SettingsKey, new SettingsConnection(source));
