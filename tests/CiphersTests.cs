@@ -178,6 +178,28 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void TheRequestItemReadsTheQueryFormAndServerAndTheResponseItemSetsStatusAndHeaders()
+    {
+      WithSite(new[] {
+        "req.rsd", "<mirorel:set attr=\"q\" value=\"[_request.qstring:name]\"/>\n<mirorel:set attr=\"m\" value=\"[_request.server:REQUEST_METHOD]\"/>\n" +
+          "<mirorel:set attr=\"f\" value=\"[_request.form:x]\"/>\n<mirorel:set item=\"_response\" attr=\"header:X-Test\" value=\"yes\"/>\n" +
+          "<mirorel:set item=\"_response\" attr=\"statuscode\" value=\"201\"/>\n<mirorel:push/>\n" }, site =>
+      {
+        var request = (HttpWebRequest)WebRequest.Create(site + "/req.rsd?@json&name=ann");
+        request.Method = "POST";
+        request.ContentType = "application/x-www-form-urlencoded";
+        using (var body = request.GetRequestStream()) body.Write(new byte[] { (byte)'x', (byte)'=', (byte)'1' }, 0, 3);
+        using (var response = (HttpWebResponse)request.GetResponse())
+        using (var reader = new StreamReader(response.GetResponseStream()))
+        {
+          Assert.Equal(HttpStatusCode.Created, response.StatusCode);
+          Assert.Equal("yes", response.Headers["X-Test"]);
+          Assert.Equal("{\"items\":[{\"f\":\"1\",\"m\":\"POST\",\"q\":\"ann\"}]}", reader.ReadToEnd().Trim());
+        }
+      });
+    }
+
+    [Fact]
     public void TheLogItemOfAWebRequestKeepsTheLastMessageOfEachLevel()
     {
       WithSite(new[] {
