@@ -10,7 +10,7 @@ namespace APIServer.Cms
             {
             }
 
-            internal njd Target;
+            internal EvdeFen.Sql.IBatchOperationMgr Target;
         }
 
         internal sealed class ValueScope
@@ -23,7 +23,7 @@ namespace APIServer.Cms
 
             internal Rdj Value;
 
-            internal RSS Source;
+            internal Asn1Codec.CertificateHolder Source;
         }
     }
 }

@@ -13,7 +13,7 @@ namespace APIServer.Cms
 
             internal int Count;
 
-            internal njT Item;
+            internal Asn1Codec.IItemSource Item;
         }
     }
 }
