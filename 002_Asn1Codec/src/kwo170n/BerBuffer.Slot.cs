@@ -8,8 +8,8 @@ namespace kwo170n
         internal struct Slot
         {
             internal EgF First;
-            internal EFX Second;
-            internal nLC Third;
+            internal EvdeFen.Sql.SqlParser Second;
+            internal EvdeFen.Sql.IResultSet Third;
         }
     }
 }
