@@ -840,8 +840,8 @@ namespace Asn1Codec{
 			}
 		}
 		
-		public override void Cancel() {
-			base.Cancel();
+		public override void Abort() {
+			base.Abort();
 			if (this.gzipWriter != null) {
 				this.gzipWriter.Cancel();
 			}
@@ -1147,7 +1147,7 @@ namespace Asn1Codec{
 			}
 		}
 		
-		protected internal override void ProcessPending() {
+		protected internal override void ReleaseResources() {
 			if (this.tarStream != null) {
 				this.IsFlagSet();
 			}

@@ -414,17 +414,17 @@ namespace Asn1Codec
 			// added when the body did not end with one.
 			if (text.hx(text.Q() - 1) != '\n')
 			{
-				text.l(Defaults.r);
+				text.l(Defaults.CrLfText);
 			}
 			
 			text.l(ChecksumPrefix);
 			ComputeChecksum(data, checksum);
 			text.l(checksum.o());
-			text.l(Defaults.r);
+			text.l(Defaults.CrLfText);
 			text.l(EndMarker);
 			text.l(GetBlockName(type));
 			text.l(Dashes);
-			text.l(Defaults.r);
+			text.l(Defaults.CrLfText);
 		}
 
 		public int FindHeaderIndex(string name)
@@ -626,7 +626,7 @@ namespace Asn1Codec
 			FlushBuffer(false);
 			if (pending.Q() > 0)
 			{
-				pending.l(Defaults.r);
+				pending.l(Defaults.CrLfText);
 				WriteOutput(pending.r(), 0, pending.Q());
 				pending.l();
 			}
@@ -636,12 +636,12 @@ namespace Asn1Codec
 			footer.l(ChecksumPrefix);
 			EncodeChecksum(context.position, checksum);
 			footer.l(checksum.o());
-			footer.l(Defaults.r);
+			footer.l(Defaults.CrLfText);
 			footer.l(EndMarker);
 			// A clear-signed output always ends with the END line of the signature block.
 			footer.l(GetBlockName(blockType == SignedMessageBlock ? SignatureBlock : blockType));
 			footer.l(Dashes);
-			footer.l(Defaults.r);
+			footer.l(Defaults.CrLfText);
 			WriteOutput(footer.r(), 0, footer.Q());
 			state = StateDone;
 		}
@@ -999,8 +999,8 @@ namespace Asn1Codec
 				
 				ByteBuffer3 key = new ByteBuffer3();
 				ByteBuffer3 value = new ByteBuffer3();
-				key.Q(line.o(), separator);
-				value.x(line.hT(separator + 2));
+				key.h(line.o(), separator);
+				value.F(line.hT(separator + 2));
 				// Within a signed message only "Hash" headers are allowed. Repeated ones are
 				// joined with commas, so "Hash: A" and "Hash: B" give "A,B".
 				if (blockType == SignedMessageBlock)
@@ -1074,7 +1074,7 @@ namespace Asn1Codec
 				}
 				else
 				{
-					content.l(Defaults.r);
+					content.l(Defaults.CrLfText);
 				}
 				
 				content.S(line.r(), line.Q());
@@ -1125,7 +1125,7 @@ namespace Asn1Codec
 			text.l(BeginMarker);
 			text.l(GetBlockName(type));
 			text.l(Dashes);
-			text.l(Defaults.r);
+			text.l(Defaults.CrLfText);
 			
 			if (clearText)
 			{
@@ -1137,7 +1137,7 @@ namespace Asn1Codec
 					
 					if (text.hx(text.Q() - 1) != '\n')
 					{
-						text.l(Defaults.r);
+						text.l(Defaults.CrLfText);
 					}
 				}
 			}
@@ -1160,7 +1160,7 @@ namespace Asn1Codec
 						text.h(value.o(), context.count - key.Q() - CryptoHelper4.Uw(HeaderSeparator));
 						if (text.hx(text.Q() - 1) != '\n')
 						{
-							text.l(Defaults.r);
+							text.l(Defaults.CrLfText);
 						}
 						value.Q(context.count - key.Q() - CryptoHelper4.Uw(HeaderSeparator));
 					}
@@ -1170,12 +1170,12 @@ namespace Asn1Codec
 					text.l(value.o());
 					if (text.hx(text.Q() - 1) != '\n')
 					{
-						text.l(Defaults.r);
+						text.l(Defaults.CrLfText);
 					}
 				}
 			}
 			
-			text.l(Defaults.r);
+			text.l(Defaults.CrLfText);
 		}
 
 		private void WriteOutput(byte[] buffer, int offset, int count)
@@ -1243,7 +1243,7 @@ namespace Asn1Codec
 				{
 					// When the clear text ended on a line break, this writes the extra line break
 					// that comes before the signature header.
-					this.WriteOutput(Defaults.g, 0, 2);
+					this.WriteOutput(Defaults.CrLfBytes, 0, 2);
 				}
 			}
 			
@@ -1271,7 +1271,7 @@ namespace Asn1Codec
 				while (remaining >= context.count)
 				{
 					this.WriteOutput(encoded, offset, context.count);
-					this.WriteOutput(Defaults.g, 0, 2);
+					this.WriteOutput(Defaults.CrLfBytes, 0, 2);
 					offset += context.count;
 					remaining -= context.count;
 				}
@@ -1295,7 +1295,7 @@ namespace Asn1Codec
 				line.x(escaped.o());
 			}
 			
-			line.l(Defaults.r);
+			line.l(Defaults.CrLfText);
 		}
 
 		private void ReportProgress(long count)

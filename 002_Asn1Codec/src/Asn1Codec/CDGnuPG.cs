@@ -331,7 +331,7 @@ internal sealed class PgpKey2: KeyBase
 
             PgpKeyRing.WriteKeyBlock(GetPublicKeyStore(), block);
 
-            ArmorStream.DecodeArmor(output, block.r(), block.Q(), 1);
+            ArmorStream.Encode(output, block.r(), block.Q(), 1);
         }
     }
 
@@ -351,7 +351,7 @@ internal sealed class PgpKey2: KeyBase
 
             PgpKeyRing.WriteKeyBlock(GetSecretKeyStore(), block);
 
-            ArmorStream.DecodeArmor(output, block.r(), block.Q(), 2);
+            ArmorStream.Encode(output, block.r(), block.Q(), 2);
         }
     }
 
@@ -1196,34 +1196,34 @@ internal abstract partial class KeyOptions: SessionBase
     internal EntryList userIds;
     internal EntryList subkeys;
     internal EntryList signatures;
-    internal bool option1;
-    internal bool option2;
-    internal ByteBuffer3 buffer1;
-    internal ByteBuffer3 buffer2;
-    internal ByteBuffer3 buffer3;
-    internal ByteBuffer3 buffer4;
-    internal bool option3;
-    internal bool option4;
-    internal bool option5;
+    internal bool E;
+    internal bool O;
+    internal ByteBuffer3 F;
+    internal ByteBuffer3 J;
+    internal ByteBuffer3 Y;
+    internal ByteBuffer3 h;
+    internal bool T;
+    internal bool U;
+    internal bool g;
     internal StreamAdapter cipherChoice;
-    internal bool option6;
-    internal bool option7;
-    internal bool option8;
-    internal bool option9;
-    internal ByteBuffer3 buffer5;
-    internal ByteBuffer3 buffer6;
-    internal int count;
-    internal bool option10;
-    internal bool option11;
-    internal bool option12;
-    internal bool option13;
-    internal ByteBuffer3 buffer7;
-    internal ByteBuffer3 buffer8;
-    internal ByteBuffer3 buffer9;
-    internal bool option14;
-    internal bool option15;
-    internal bool option16;
-    internal ByteBuffer3 buffer10;
+    internal bool k;
+    internal bool w;
+    internal bool y;
+    internal bool H;
+    internal ByteBuffer3 i;
+    internal ByteBuffer3 r;
+    internal int hh;
+    internal bool I;
+    internal bool R;
+    internal bool a;
+    internal bool b;
+    internal ByteBuffer3 s;
+    internal ByteBuffer3 L;
+    internal ByteBuffer3 jgy;
+    internal bool jgx;
+    internal bool jhb;
+    internal bool q;
+    internal ByteBuffer3 jgz;
 
     public KeyOptions(object owner)
         : base(owner) {

@@ -7,7 +7,7 @@ namespace Asn1Codec
 	/// Compresses one file, stream or byte buffer into an archive, or expands one; State is 2 while
 	/// compressing, 3 while expanding, then reset.
 	/// </summary>
-	internal sealed class CompressedArchive : ArchiveEngine, IArchive
+	internal sealed partial class CompressedArchive : ArchiveEngine, IArchive
 	{
 		private StreamAdapter inputStream;
 		private MelmeTro.OdataOps.InstallLicense.LicenseData data = new MelmeTro.OdataOps.InstallLicense.LicenseData();
@@ -318,19 +318,6 @@ namespace Asn1Codec
 		protected internal override void ReleaseResources()
 		{
 			
-		}
-		internal sealed class ParseContext
-		{
-			internal StringList archive;
-			internal ByteBuffer3 first;
-			internal ByteBuffer3 second;
-			internal int count;
-			internal bool isOpen;
-			internal bool isDone;
-			internal byte[] buffer;
-			internal int offset;
-			internal int length;
-			internal int position;
 		}
 	}
 }

@@ -11,7 +11,7 @@ namespace Asn1Codec
 	/// All state is static and shared by every caller in the process: the product name, the three
 	/// preference buffers, the FIPS flag and RetainLimit.
 	/// </summary>
-	internal sealed class CryptoHelper4
+	internal sealed partial class CryptoHelper4
 	{
 		private static char separator = FileNode.SeparatorChar;
 

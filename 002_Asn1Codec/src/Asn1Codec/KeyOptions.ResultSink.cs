@@ -2,6 +2,6 @@ namespace Asn1Codec
 {
     internal abstract partial class KeyOptions
     {
-        internal ResultSink resultSink;
+        internal ResultSink jha;
     }
 }

@@ -262,7 +262,7 @@ namespace Asn1Codec
                     if (keyName.GetLength() == 0 || keyName.EqualsText("*"))
                     {
                         keyName.Clear();
-                        key.WriteDescription(keyName);
+                        key.WriteUserIdInfo(keyName);
                     }
 
                     this.MergeKey(key, keyName);
@@ -271,7 +271,7 @@ namespace Asn1Codec
             else
             {
                 PgpKey2 key = new PgpKey2();
-                key.LoadFromFile(path, publicFileName, secretFileName, keyName.ToText());
+                key.LoadFromFiles(path, publicFileName, secretFileName, keyName.ToText());
                 this.MergeKey(key, keyName);
             }
 
@@ -301,7 +301,7 @@ namespace Asn1Codec
                     if (keyName.GetLength() == 0 || keyName.EqualsText("*"))
                     {
                         keyName.Clear();
-                        key.WriteDescription(keyName);
+                        key.WriteUserIdInfo(keyName);
                     }
 
                     this.MergeKey(key, keyName);
@@ -481,7 +481,7 @@ namespace Asn1Codec
             try
             {
                 output = new FileOutputStream(path);
-                output.Write(data.GetBytes());
+                output.WriteBytes(data.GetBytes());
             }
             finally
             {
@@ -512,7 +512,7 @@ namespace Asn1Codec
             {
                 PgpKey2 key = context.Encoder.PeekItem(index) as PgpKey2;
                 message.SetText("Saving key: ");
-                key.WriteDescription(message);
+                key.WriteUserIdInfo(message);
                 LogInfo(message.ToText());
                 if ((keyTypes & 1) != 0)
                 {

@@ -26,7 +26,7 @@ namespace Asn1Codec
 		public PgpKeyRing() {
 			context = new NextMonthsRange.ControlContext();
 			subkeys = new EntryList();
-			base.U = new EntryList();
+			base.Entries = new EntryList();
 			revocations = new EntryList();
 			context.Target = new EntryList();
 			primaryUserId = new ByteBuffer3();
@@ -50,7 +50,7 @@ namespace Asn1Codec
 			// Version 4 takes its input from the first user ID's key version. Version 3 derives it
 			// from the key packet, and any other version is rejected.
 			if (context.Source.GetVersion() == 4)
-				CryptoHelper4.hi(((PgpKey)base.U.PeekItem(0)).GetKeyVersion(), context.Source.StartReading(), p);
+				CryptoHelper4.hi(((PgpKey)base.Entries.PeekItem(0)).GetKeyVersion(), context.Source.StartReading(), p);
 			else if (context.Source.GetVersion() == 3)
 				CryptoHelper4.hi(CryptoHelper4.e(context.Source.ContributorUri()), context.Source.StartReading(), p);
 			else
@@ -99,26 +99,26 @@ namespace Asn1Codec
 		/// ID and 0x0C on a subkey give 0x0F.
 		/// </summary>
 		public Int32 GetCombinedKeyFlags() {
-			int flags = ((PgpKey)base.U.PeekItem(0)).GetValidityDays();
+			int flags = ((PgpKey)base.Entries.PeekItem(0)).GetValidityDays();
 			for (int i = 0; (i < subkeys.GetCount()); i++)
 				flags |= ((PgpSubkey)subkeys.PeekItem(i)).GetSubkeyFlags();
 			return flags;
 		}
 		public Int32 GetPrimaryUserFlags() {
-			return ((PgpKey)base.U.PeekItem(0)).GetKeyStrength();
+			return ((PgpKey)base.Entries.PeekItem(0)).GetKeyStrength();
 		}
 		public void WriteFingerprintBuffer(ByteBuffer3 p) {
 			BuildUserIdSummary(false);
 			p.h(primaryUserId.o(), primaryUserId.Q());
 		}
 		public void WriteUserIdData(ByteBuffer3 p) {
-			((PgpKey)base.U.PeekItem(0)).AddHashPreferences(p);
+			((PgpKey)base.Entries.PeekItem(0)).AddHashPreferences(p);
 		}
 		public void WriteUserIdInfo(ByteBuffer3 p) {
-			((PgpKey)base.U.PeekItem(0)).AddCipherPreferences(p);
+			((PgpKey)base.Entries.PeekItem(0)).AddCipherPreferences(p);
 		}
 		public void WriteUserIdName(ByteBuffer3 p) {
-			((PgpKey)base.U.PeekItem(0)).AddCompressionPreferences(p);
+			((PgpKey)base.Entries.PeekItem(0)).AddCompressionPreferences(p);
 		}
 		public void WriteRevokerNames(ByteBuffer3 p) {
 			ByteBuffer3 buffer = new ByteBuffer3();
@@ -154,7 +154,7 @@ namespace Asn1Codec
 			return subkeys;
 		}
 		public EntryList GetUserIds() {
-			return base.U;
+			return base.Entries;
 		}
 		public EntryList GetPassword() {
 			return revocations;
@@ -172,7 +172,7 @@ namespace Asn1Codec
 					((PgpSubkey)subkeys.PeekItem(i)).CopyTo(copy, true);
 					EvdeFen.Functions.SIGN.AddToList<ArrayList, Object>((ArrayList)p.subkeys, copy, 740, '˲');
 				}
-				for (int i = 0; i < base.U.GetCount(); i++)		{ EvdeFen.Functions.SIGN.AddToList<ArrayList, Object>((ArrayList)((KeyBase)p).U, ((PgpKey)base.U.PeekItem(i)).Clone(), 942, 'θ'); }
+				for (int i = 0; i < base.Entries.GetCount(); i++)		{ EvdeFen.Functions.SIGN.AddToList<ArrayList, Object>((ArrayList)((KeyBase)p).Entries, ((PgpKey)base.Entries.PeekItem(i)).Clone(), 942, 'θ'); }
 				for (int i = 0; i < revocations.GetCount(); i++)		{ EvdeFen.Functions.SIGN.AddToList<ArrayList, Object>((ArrayList)p.revocations, ((PgpRevocation)revocations.PeekItem(i)).Clone(), 374, 'Š'); }
 				for (int i = 0; i < context.Target.GetCount(); i++)		{ EvdeFen.Functions.SIGN.AddToList<ArrayList, Object>((ArrayList)p.context.Target, ((PgpUserAttributes)context.Target.PeekItem(i)).Clone(), 981, 'σ'); }
 			} catch (Exception ex) {
@@ -203,7 +203,7 @@ namespace Asn1Codec
 		public void SignCertification(PgpKeyRing p, string password, byte hashAlgorithm, string userId) {
 			if ((p == null) || !p.HasSecretKey())
 				throw new OpmlException(508, "No secret key, should not happen!");
-			AddUserId(userId, (SecretKeyPacket)p.context.Source, password, GetCombinedKeyFlags(), hashAlgorithm, ((PgpKey)base.U.PeekItem(0)).GetKeyVersion());
+			AddUserId(userId, (SecretKeyPacket)p.context.Source, password, GetCombinedKeyFlags(), hashAlgorithm, ((PgpKey)base.Entries.PeekItem(0)).GetKeyVersion());
 			BuildUserIdSummary(true);
 		}
 		public void ApplyCertifications(PgpKeyRing p, string password, int level) {
@@ -213,8 +213,8 @@ namespace Asn1Codec
 			SecretKeyPacket signer = (SecretKeyPacket)p.FindKey("*", false, true);
 			if (signer == null)
 				throw new OpmlException(128, CryptoHelper4.UR(128));
-			for (int i = 0; (i < base.U.GetCount()); i++) {
-				PgpKey key = (PgpKey)base.U.PeekItem(i);
+			for (int i = 0; (i < base.Entries.GetCount()); i++) {
+				PgpKey key = (PgpKey)base.Entries.PeekItem(i);
 				key.SignKey(signer, password, level);
 			}
 			for (int i = 0; (i < subkeys.GetCount()); i++) {
@@ -310,14 +310,14 @@ namespace Asn1Codec
 				last = first + 1;
 			} else {
 				first = 0;
-				last = base.U.GetCount();
+				last = base.Entries.GetCount();
 			}
 			p.CheckRevoked(0L);
 			SecretKeyPacket signer = (SecretKeyPacket)p.FindKey("*", false, true);
 			if (signer == null)
 				throw new OpmlException(128, CryptoHelper4.UR(128));
 			for (index = first; (index < last); index++) {
-				PgpKey key = (PgpKey)base.U.PeekItem(index);
+				PgpKey key = (PgpKey)base.Entries.PeekItem(index);
 				SignaturePacket signature = new SignaturePacket();
 				signature.SetSignatureType(16);
 				signature.AddDefaultSubpackets(16);
@@ -350,8 +350,8 @@ namespace Asn1Codec
 		public void RefreshPacketKeys() {
 			for (int i = 0; (i < revocations.GetCount()); i++)
 				((PgpRevocation)revocations.PeekItem(i)).ProcessRevocation(context.Source);
-			for (int i = 0; (i < base.U.GetCount()); i++)
-				((PgpKey)base.U.PeekItem(i)).VerifyUserId(context.Source);
+			for (int i = 0; (i < base.Entries.GetCount()); i++)
+				((PgpKey)base.Entries.PeekItem(i)).VerifyUserId(context.Source);
 			for (int i = 0; (i < subkeys.GetCount()); i++)
 				((PgpSubkey)subkeys.PeekItem(i)).VerifySubkeys(context.Source);
 		}
@@ -536,7 +536,7 @@ namespace Asn1Codec
 			signature.SetPublicKeyAlgorithm(signer.GetAlgorithm());
 			signature.SignWithSigner(signer, password, (OpenPgpPacket)userIdPacket);
 			key.SetKeyPacket(signature, 2);
-			{ EvdeFen.Functions.SIGN.AddToList<ArrayList, Object>((ArrayList)base.U, key, 911, 'Ι'); }
+			{ EvdeFen.Functions.SIGN.AddToList<ArrayList, Object>((ArrayList)base.Entries, key, 911, 'Ι'); }
 		}
 		/// <summary>
 		/// A positive flags value takes priority: 0x04 or 0x08 is needed to encrypt, and 0x02 to
@@ -570,7 +570,7 @@ namespace Asn1Codec
 			PgpKey key = null;
 			PgpSubkey subkey = null;
 			if ((buffer.Q() == 0) || (buffer.c("*"))) {
-				key = (PgpKey)base.U.PeekItem(0);
+				key = (PgpKey)base.Entries.PeekItem(0);
 				if (CanUse((Int32)context.Source.GetAlgorithm(), (key.IsEncrypted()) ? ((Int32)key.GetValidityDays()) : ((Int32)(-1)), forEncryption, forSigning))
 					return context.Source;
 				for (int i = 0; i < subkeys.GetCount(); i++) {
@@ -588,7 +588,7 @@ namespace Asn1Codec
 			if (index <= -1)
 				index = FindKeyIndex(p);
 			if (0 == index) {
-				key = (PgpKey)base.U.PeekItem(0);
+				key = (PgpKey)base.Entries.PeekItem(0);
 				if (CanUse((Int32)context.Source.GetAlgorithm(), (key.IsEncrypted()) ? ((Int32)key.GetValidityDays()) : ((Int32)(-1)), forEncryption, forSigning))
 					return context.Source;
 			} else if (index > 0) {
@@ -638,27 +638,27 @@ namespace Asn1Codec
 				return ;
 			primaryUserId.l();
 			otherUserIds.l();
-			if (base.U.GetCount() <= 0)
+			if (base.Entries.GetCount() <= 0)
 				return ;
 			PgpKey key = null;
-			if (base.U.GetCount() == 1) {
-				key = (PgpKey)base.U.PeekItem(0);
+			if (base.Entries.GetCount() == 1) {
+				key = (PgpKey)base.Entries.PeekItem(0);
 				primaryUserId.x(key.GetPassword());
 				return ;
 			}
 			PgpKey primary = null;
 			// The scan starts at index 1 and keeps replacing the candidate whenever IsSameKey
 			// holds against it.
-			for (int i = 1; i < base.U.GetCount(); i++) {
-				key = (PgpKey)base.U.PeekItem(i);
+			for (int i = 1; i < base.Entries.GetCount(); i++) {
+				key = (PgpKey)base.Entries.PeekItem(i);
 				if ((primary == null) || (key.IsSameKey(primary)))
 					primary = key;
 			}
 			if (primary == null)
 				return ;
 			primaryUserId.x(primary.GetPassword());
-			for (int i = 0; i < base.U.GetCount(); i++) {
-				key = (PgpKey)base.U.PeekItem(i);
+			for (int i = 0; i < base.Entries.GetCount(); i++) {
+				key = (PgpKey)base.Entries.PeekItem(i);
 				if (((object)key) == ((object)primary))
 					continue;
 				if (otherUserIds.Q() > 0)
@@ -676,8 +676,8 @@ namespace Asn1Codec
 			ByteBuffer3 buffer = new ByteBuffer3();
 			buffer.x(p);
 			bool isEmail = (buffer.hi("@") > 0);
-			for (int i = 0; i < base.U.GetCount(); i++) {
-				PgpKey key = (PgpKey)base.U.PeekItem(i);
+			for (int i = 0; i < base.Entries.GetCount(); i++) {
+				PgpKey key = (PgpKey)base.Entries.PeekItem(i);
 				buffer.x(key.GetPassword());
 				if (buffer.hl(p))
 					return i;
@@ -738,9 +738,9 @@ namespace Asn1Codec
 				return ;
 			if (context.Source == null)
 				throw new OpmlException(119, "Missing Primary key packet.");
-			if (base.U.GetCount() <= 0)
+			if (base.Entries.GetCount() <= 0)
 				throw new OpmlException(119, "Missing User Id packet.");
-			PgpKey key = (PgpKey)base.U.PeekItem(base.U.GetCount() - 1);
+			PgpKey key = (PgpKey)base.Entries.PeekItem(base.Entries.GetCount() - 1);
 			ByteBuffer3 keyId = new ByteBuffer3();
 			context.Source.WriteKeyId(keyId);
 			if (keyId.z(p.IsComplete(), 8))
@@ -824,7 +824,7 @@ namespace Asn1Codec
 							if (packet.GetTag() == 13) {
 								PgpKey key = new PgpKey();
 								key.CopyPackets((UserIdPacket)packet);
-								EvdeFen.Functions.SIGN.AddToList<ArrayList, Object>((ArrayList)((KeyBase)ring).U, key, 937, 'ο');
+								EvdeFen.Functions.SIGN.AddToList<ArrayList, Object>((ArrayList)((KeyBase)ring).Entries, key, 937, 'ο');
 								state = 3;
 							} else if ((state != 2) && (packet.GetTag() == 2))
 								ring.AddUserIdSignature((SignaturePacket)packet);
@@ -937,10 +937,10 @@ namespace Asn1Codec
 			{ EvdeFen.Functions.SIGN.AddToList<ArrayList, Object>((ArrayList)r, p.context.Source, 925, '\u038B'); }
 			for (i = 0; i < p.revocations.GetCount(); i++)
 				{ EvdeFen.Functions.SIGN.AddToList<ArrayList, Object>((ArrayList)r, ((PgpRevocation)p.revocations.PeekItem(i)).GetRevocationPacket(), 997, 'ϳ'); }
-			if ((validate) && (((KeyBase) p).U.GetCount() <= 0))
+			if ((validate) && (((KeyBase) p).Entries.GetCount() <= 0))
 				throw new OpmlException(118, "Invalid key structure. Key must has one user id packet at least.");
-			for (i = 0; i < ((KeyBase) p).U.GetCount(); i++) {
-				PgpKey key = (PgpKey)((KeyBase) p).U.PeekItem(i);
+			for (i = 0; i < ((KeyBase) p).Entries.GetCount(); i++) {
+				PgpKey key = (PgpKey)((KeyBase) p).Entries.PeekItem(i);
 				EvdeFen.Functions.SIGN.AddToList<ArrayList, Object>((ArrayList)r, key.GetPackets(), 791, '\u0301');
 				key.CollectSubkeys(r);
 			}

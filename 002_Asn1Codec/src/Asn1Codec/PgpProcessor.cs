@@ -668,7 +668,7 @@ namespace Asn1Codec
 			if (this.state.isOpen)
 			{
 				this.LogVerbose("Starting to read data from Progress event");
-				base.cipherChoice = new PassthroughInputStream(this);
+				base.cipherChoice = new NameValidator(this);
 				this.I = true;
 			}
 			else if (base.cipherChoice == null)
@@ -708,7 +708,7 @@ namespace Asn1Codec
 			if (this.state.isDone)
 			{
 				this.LogVerbose("Starting to write data to Progress event");
-				this.state.parser = new ProgressOutputStream(this);
+				this.state.parser = new BufferedWriteStream(this);
 				base.U = true;
 			}
 			else if (this.state.parser == null)
@@ -1427,7 +1427,7 @@ namespace Asn1Codec
 			if (key != null)
 			{
 				bool verified = false;
-				verified = key.g(signature, keyId.o(), hash);
+				verified = key.VerifySignature(signature, keyId.o(), hash);
 				result = (verified ? 0 : 1);
 			}
 			if (this.b)
@@ -2055,7 +2055,7 @@ namespace Asn1Codec
 				this.CreateSignaturePackets(hash as HashAlgorithm, keys, signaturePackets, true, false);
 				this.LogPackets(signaturePackets);
 				PacketFactory.WriteAll(signaturePackets, data);
-				output.LX(data.r(), data.Q());
+				output.Write(data.r(), data.Q());
 			}
 			this.LogInfo("Starting to write PGPLiteralDataPacket");
 			LiteralDataPacket literal = new LiteralDataPacket();
@@ -2120,10 +2120,10 @@ namespace Asn1Codec
 				this.CreateSignaturePackets(hash as HashAlgorithm, keys, signaturePackets, false, true);
 				this.LogPackets(signaturePackets);
 				PacketFactory.WriteAll(signaturePackets, data);
-				output.LX(data.r(), data.Q());
+				output.Write(data.r(), data.Q());
 				this.LogInfo("Finished signing");
 			}
-			output.sR(true);
+			output.Finish(true);
 			if (compress)
 			{
 				this.LogInfo("Finished compressing data");
@@ -2152,7 +2152,7 @@ namespace Asn1Codec
 				this.LogPackets(keyPackets);
 				ByteBuffer3 data = new ByteBuffer3();
 				PacketFactory.WriteAll(keyPackets, data);
-				output.LX(data.r(), data.Q());
+				output.Write(data.r(), data.Q());
 				if (base.T)
 				{
 					((SymmetricEncryptedIntegrityProtectedData)encryptedStream).InitializeHasher(sessionKey.r(), sessionKey.Q(), algorithm);
@@ -2263,7 +2263,7 @@ namespace Asn1Codec
 			}
 			if (onePass && signatures)
 			{
-				throw new OpmlException(f, "Should not happen!");
+				throw new OpmlException(508, "Should not happen!");
 			}
 			byte hashAlgorithm = CryptoHelper4.Uk(this.GetSignatureHashAlgorithm());
 			int signerCount = 0;
@@ -2285,7 +2285,7 @@ namespace Asn1Codec
 							}
 						}
 						OnePassSignaturePacket onePassPacket = new OnePassSignaturePacket();
-						key.M(hashAlgorithm, onePassPacket);
+						key.WriteSecretKeyPacket(hashAlgorithm, onePassPacket);
 						output.Add(onePassPacket);
 					}
 					if (signatures)
@@ -2293,7 +2293,7 @@ namespace Asn1Codec
 						SignaturePacket signature = new SignaturePacket();
 						ICryptoTransform copy = CryptoHelper4.c(hash);
 						key.SetOptions(this);
-						key.h(copy as HashAlgorithm, hashAlgorithm, signature);
+						key.WriteKeyPacketHeader(copy as HashAlgorithm, hashAlgorithm, signature);
 						output.Add(signature);
 					}
 				}
@@ -2510,7 +2510,7 @@ namespace Asn1Codec
 				{
 					SignaturePacket signature = new SignaturePacket();
 					key.SetOptions(this);
-					key.h((HashAlgorithm)hashes.PeekItem(index), hashAlgorithm, signature);
+					key.WriteKeyPacketHeader((HashAlgorithm)hashes.PeekItem(index), hashAlgorithm, signature);
 					output.Add(signature);
 				}
 			}
@@ -2585,7 +2585,7 @@ namespace Asn1Codec
 				if (key.HasSecretKey())
 				{
 					OnePassSignaturePacket onePass = new OnePassSignaturePacket();
-					key.M(hashAlgorithm, onePass);
+					key.WriteSecretKeyPacket(hashAlgorithm, onePass);
 					ICryptoTransform hash = CryptoHelper4.a((int)hashAlgorithm);
 					try
 					{
@@ -2597,7 +2597,7 @@ namespace Asn1Codec
 					}
 					SignaturePacket signature = new SignaturePacket();
 					key.SetOptions(this);
-					key.h(hash as HashAlgorithm, hashAlgorithm, signature);
+					key.WriteKeyPacketHeader(hash as HashAlgorithm, hashAlgorithm, signature);
 					signerCount++;
 					for (int position = 0; position < output.GetCount(); position++)
 					{
@@ -2819,7 +2819,7 @@ namespace Asn1Codec
 			}
 			if (!this.state.isOpen)
 			{
-				throw new OpmlException(f, "ReadFromProgressEvent is false, should not happen");
+				throw new OpmlException(508, "ReadFromProgressEvent is false, should not happen");
 			}
 			bool[] cancel = {base.k};
 			int percent = this.AddProgress(0L);
@@ -2831,7 +2831,7 @@ namespace Asn1Codec
 		{
 			if (!this.state.isDone)
 			{
-				throw new OpmlException(f, "WriteToProgressEvent is false, should not happen");
+				throw new OpmlException(508, "WriteToProgressEvent is false, should not happen");
 			}
 			base.J.S(source.r(), source.Q());
 			bool[] cancel = {(source.Q() <= 0)};

@@ -1,7 +1,7 @@
 using System;
 namespace Asn1Codec
 {
-    internal sealed class XmlPrettyWriter : NamespaceXmlWriter
+    internal sealed partial class XmlPrettyWriter : NamespaceXmlWriter
     {
         protected internal const int ModeNone8 = 0;
         protected internal const int ModeIndented = 1;
