@@ -977,12 +977,12 @@ namespace Asn1Codec
 
 		public static bool FileExists(string f)
 		{
-			return new FileNode(f).IsPathValid();
+			return new FileNode(f).IsAccessible();
 		}
 
 		public static bool IsDirectory(string f)
 		{
-			return new FileNode(f).IsAccessible();
+			return new FileNode(f).IsPathValid();
 		}
 
 		public static void AppendTrailingSeparator(string f, ByteBuffer3 j)
